@@ -1,0 +1,3 @@
+namespace Extension.Domain.ExtensionTalneria;
+
+public sealed record TalneriaProprietesDTO(string Url, string Login, string MotDePasse);

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+internal sealed partial class DashboardUsageItem
+{
+    private readonly string name;
+    private readonly List<ItemGroup> groups;
+
+    internal DashboardUsageItem()
+    {
+        SetGroups(new List<ItemGroup>());
+    }
+}

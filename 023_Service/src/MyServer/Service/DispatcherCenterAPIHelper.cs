@@ -1,0 +1,73 @@
+using MyException.FW.Classe;
+using GalroVik.FW.Helper;
+using MyMessenger.BI.Classe;
+using MyTranslation.FW;
+using System;
+using System.Threading.Tasks;
+
+namespace MyServer.Service
+{
+    public static class DispatcherCenterAPIHelper
+    {
+        public static bool IsBaseAddressRenseigned()
+        {
+            return ServerConnectionChecker.IsSet(ServiceProjetsServeur.Singleton.AdresseServeurAPI);
+        }
+
+        public static async Task<RetourAvecErreur> ViderCacheProjetAsync(string projectName)
+        {
+            return await ServerConnectionChecker.ActualiserDonneesAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI, ServiceProjetsServeur.Singleton.AdresseServeurAuthentification, projectName);
+        }
+
+        public static async Task<RetourAvecErreur> MettreAJourCacheDashboardAsync(string projectName, string dashboardId)
+        {
+            return await ServerConnectionChecker.ActualiserDonneesAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI, ServiceProjetsServeur.Singleton.AdresseServeurAuthentification, projectName, dashboardId);
+        }
+
+        public static async Task<RetourAvecErreur> SupprimerCacheDashboardAsync(string projectName, string dashboardId)
+        {
+            return await ServerConnectionChecker.SupprimerCacheDashboardAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI, ServiceProjetsServeur.Singleton.AdresseServeurAuthentification, projectName, dashboardId);
+        }
+
+        public static async Task<RetourAvecErreur> TesterServeurCenter()
+        {
+            if (string.IsNullOrEmpty(ServiceProjetsServeur.Singleton.AdresseServeurCenter))
+            {
+                return new RetourAvecErreur(true, Traduction.rs_AdresseCenterClientNonRenseignee);
+            }
+            else
+            {
+                return await ServerConnectionChecker.TesterServeurCenterAsync(ServiceProjetsServeur.Singleton.AdresseServeurCenter);
+            }
+        }
+
+        public static async Task<RetourAvecErreur> TesterServeurAPI()
+        {
+            if (string.IsNullOrEmpty(ServiceProjetsServeur.Singleton.AdresseServeurAPI))
+            {
+                return new RetourAvecErreur(true, Traduction.rs_AdresseAPINonRenseignee);
+            }
+            else
+            {
+                return await ServerConnectionChecker.TesterServeurAPIAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI);
+            }
+        }
+
+        public static async Task<RetourAvecErreur> TesterServeurAuthentification()
+        {
+            if (string.IsNullOrEmpty(ServiceProjetsServeur.Singleton.AdresseServeurAuthentification))
+            {
+                return new RetourAvecErreur(true, Traduction.rs_AdresseAuthNonRenseignee);
+            }
+            else
+            {
+                return await ServerConnectionChecker.TesterServeurAuthentificationAsync(ServiceProjetsServeur.Singleton.AdresseServeurAuthentification);
+            }
+        }
+
+        public static async Task<RetourAvecErreur> ViderCacheLicencesAsync()
+        {
+            return await ServerConnectionChecker.ViderCacheServeurAuthAsync(ServiceProjetsServeur.Singleton.AdresseServeurAuthentification);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using MyBuilder.BI.BI.MyEnum;
+using GalroVik.FW.Classe;
+using GalroVik.FW.MyEnum;
+using MyKernel.BI.Attribut;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.MyEnum;
+
+namespace MyBuilder.BI.BI.Classe;
+
+[ClasseAutomatized(IsPersistable = false)]
+public sealed partial class ModeleMultiReport : IModeleSource
+{
+    #region Méthodes internes et protected
+
+    /// <summary>
+    /// One group field per sub-report, built anew on each enumeration and holding only that
+    /// report's active fields.
+    /// </summary>
+    protected override IEnumerable<ChampBase> GetInternalLesChamps()
+    {
+        foreach (var report in UR.SousReportList)
+        {
+            var champGroupe = new ChampGroupe(report.Identifiant, report.Nom, null, report);
+            champGroupe.Liste.AddRange(report.GetChamps().GetActifs());
+            yield return champGroupe;
+        }
+    }
+
+    protected override IEnumerable<Filtre> GetInternalLesFiltres()
+    {
+        // This model contributes no filters of its own.
+        yield break;
+    }
+    #endregion
+}

@@ -1,0 +1,13 @@
+namespace MyBuilder.BI.BI.MyEnum
+{
+	/// <summary>
+	/// Where a chart indicator is shown: in the tooltip or at one of three ranked positions.
+	/// </summary>
+	public enum EnumPositionIndicateurGraphique
+	{
+		Infobulle,
+		Principale,
+		Secondaire,
+		Tertiaire
+	}
+}

@@ -1,0 +1,7 @@
+namespace MyBuilder.Engine.MyEnum;
+
+public enum EnumAlignementIndicateur : int
+{
+    Ligne,
+    Colonne
+}

@@ -1,0 +1,8 @@
+namespace MyBuilder.Engine.MyEnum;
+
+public enum EnumDispositionEnteteTableau : int
+{
+    LibelleSurValeur,
+    LibelleGaucheValeur2Cellules,
+    LibelleGaucheValeur1Cellule
+}

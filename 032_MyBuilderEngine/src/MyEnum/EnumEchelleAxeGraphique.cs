@@ -1,0 +1,8 @@
+namespace MyBuilder.Engine.MyEnum;
+
+public enum EnumEchelleAxeGraphique : int
+{
+    Auto,
+    AfficherZero,
+    Personnalised
+}

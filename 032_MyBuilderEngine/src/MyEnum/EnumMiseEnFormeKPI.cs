@@ -1,0 +1,8 @@
+namespace MyBuilder.Engine.MyEnum;
+
+public enum EnumMiseEnFormeKPI
+{
+    IndicateurPrincipal,
+    Tendance,
+    CouleurFond,
+}

@@ -1,0 +1,8 @@
+namespace MyBuilder.Engine.MyEnum;
+
+public enum EnumPositionElement : int
+{
+    Aucun,
+    Tete,
+    Pied
+}

@@ -1,0 +1,8 @@
+namespace MyBuilder.Engine.MyEnum;
+
+public enum EnumRegroupement : int
+{
+    SansRegroupement,
+    Regrouped,
+    RegroupedEnCascade
+}

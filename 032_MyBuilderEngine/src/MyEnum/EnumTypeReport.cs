@@ -1,0 +1,24 @@
+namespace MyBuilder.Engine.MyEnum;
+
+/// <summary>
+/// Implicit values from 0; append only, so stored report types keep their meaning.
+/// </summary>
+public enum EnumTypeReport : int
+{
+    TableauCroise,
+    Listing,
+    Cellule,
+    ListeDeroulante,
+    Invite,
+    Camembert,
+    Graphique,
+    Jauge,
+    Titre,
+    TableauCroiseTcd,
+    ListingTcd,
+    KPI,
+    Liste,
+    SaisieLibre,
+    Carte,
+    Waterfall
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Traitements sur les indicateurs
+/// </summary>
+internal static class IndicatorCaches
+{
+}

@@ -1,0 +1,53 @@
+using MyBuilder.BI.BI.Classe;
+using MyBuilder.RUI.VueModele;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface;
+using MyKernel.RUI.VueModele;
+using MyTranslation.FW;
+using System.Linq;
+
+internal sealed class LiaisonFieldsRule : RegleBase
+{
+    private readonly FenetreLiaisonDC _fenetreLiaison;
+
+    public LiaisonFieldsRule(FenetreLiaisonDC fenetreLiaison)
+    {
+        _fenetreLiaison = fenetreLiaison;
+    }
+
+    protected override void InternalVerifier()
+    {
+        // With more than one detail row, at least two must be checked to form a link; a single row
+        // is not checked by this step.
+        var nombreLiaisonSelectionne = _fenetreLiaison.LiaisonsDetails.Count(l => l.IsChecked);
+
+        if (_fenetreLiaison.LiaisonsDetails.Count > 1 && nombreLiaisonSelectionne < 2)
+        {
+            IsRespected = false;
+            Description = Traduction.rs_UneLiaisonDoitFaireSurDeuxChamps;
+            return;
+        }
+
+        // Rows without a chosen field are ignored by the type check.
+        var champs = _fenetreLiaison.LiaisonsDetails
+            .Select(l => l.ObjetBinde.Champ)
+            .Where(c => c != null)
+            .ToList();
+
+        // Numeric and the other field kind match only their own kind; text and date may be linked
+        // to each other.
+        if (champs.Any(c =>
+                c is ChampNumerique && champs.Any(c2 => c2 is ChampMaton || c2 is ChampTexte || c2 is ChampDate) ||
+                c is ChampMaton && champs.Any(c2 => c2 is ChampNumerique || c2 is ChampTexte || c2 is ChampDate) ||
+                c is ChampTexte && champs.Any(c2 => c2 is ChampNumerique || c2 is ChampMaton) ||
+                c is ChampDate && champs.Any(c2 => c2 is ChampNumerique || c2 is ChampMaton)))
+        {
+            IsRespected = false;
+            Description = string.Format(Traduction.rs_LaisonChampsTypeDifferent);
+            return;
+        }
+
+        IsRespected = true;
+        Description = string.Empty;
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Globalization;
+using System.Windows.Controls;
+using System.Windows.Data;
+using MyKernel.RUI.VueModele.Interface;
+
+namespace MyBuilder.RUI.Vue.Converters;
+
+/// <summary>
+/// Converter spécifique pour convertir un format de disposition en image.
+/// </summary>
+[ValueConversion(typeof(ITriVM), typeof(ControlTemplate))]
+public sealed partial class ConverterImageTri : IValueConverter
+{
+    #region Méthodes d'instance
+
+    #region Méthodes de IValueConverter
+
+    /// <summary>
+    /// Conversion is one-way only. A binding that writes back through this converter throws
+    /// NotSupportedException.
+    /// </summary>
+    public Object ConvertBack(Object value, Type targetType, Object parameter, CultureInfo culture) => throw new NotSupportedException();
+
+    #endregion
+    #endregion
+}

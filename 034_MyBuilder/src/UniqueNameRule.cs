@@ -1,0 +1,25 @@
+using MyKernel.RUI.VueModele;
+using MyTranslation.FW;
+
+/// <summary>
+/// Holds the description that names must be unique; verification itself does nothing.
+/// </summary>
+internal sealed class UniqueNameRule : RegleBase
+{
+    #region Constructors
+
+    internal UniqueNameRule()
+    {
+        this.Description = Traduction.rs_NomDoiventEtreUniques;
+    }
+
+    #endregion Constructors
+
+    #region Methods
+
+    protected override void InternalVerifier()
+    {
+    }
+
+    #endregion Methods
+}

@@ -1,0 +1,42 @@
+using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.MyEnum;
+using MyBuilder.BI.BI.Interface;
+using MyException.FW.Interface;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.MyManager.Classe;
+using System;
+
+#nullable disable
+namespace VelmeRex.BI.Classe
+{
+  /// <summary>
+  /// Serves a single fixed source whatever project or server name is asked for.
+  /// </summary>
+  public sealed class ManagerProjetBuilderPourCenter : IManagerReport, IManagerSource
+  {
+    private readonly SourceProjetServeur _Source;
+
+    public ManagerProjetBuilderPourCenter(SourceProjetServeur source) => this._Source = source;
+
+    public SourceBase GetSource(string nomProjet, string nomServeur, bool isUniquementMySystem) => (SourceBase) this._Source;
+
+    public IRetourAvecErreur ChargerComplementModele(
+      ComplementModele complement,
+      SourceBase source)
+    {
+      throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// Only "PieChart" and "Heatmap" get their own categories; every other key, including null or
+    /// an unknown key, falls to Evolution.
+    /// </summary>
+    public EnumCategorieReport GetEnumCategorieReport(string cle)
+    {
+      if (cle == "PieChart")
+        return EnumCategorieReport.Repartition;
+      return cle == "Heatmap" ? EnumCategorieReport.Correlation : EnumCategorieReport.Evolution;
+    }
+  }
+}

@@ -1,0 +1,50 @@
+using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.MyEnum;
+using MyCore.FW.Classe;
+using MyException.FW.Interface;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyKernel.BI.BI.Classe;
+
+#nullable disable
+namespace VelmeRex.BI.Classe
+{
+  /// <summary>
+  /// Page-side manager built around at most one client source; server loading is not offered here.
+  /// </summary>
+  public sealed class ManagerProjetBuilderPourPage : ManagerProjetBuilderBase
+  {
+    private readonly SourceProjetClient _Source;
+
+    public ManagerProjetBuilderPourPage(
+      EnumProduit produit,
+      SourceProjetClient source,
+      bool isChargerPreference)
+      : base(false, produit, isChargerPreference)
+    {
+      this._Source = source;
+      // A null source leaves ServeursProjets empty, and GetSource then returns null.
+      if (source == null)
+        return;
+      ServeurProjet serveurProjet = new ServeurProjet(source.Configuration);
+      serveurProjet.SourceProjets.Add((SourceBase) source);
+      this.ServeursProjets.Add(serveurProjet);
+    }
+
+    public override SourceBase GetSource(string nomProjet, string nomServeur, bool isUniquementMySystem) => (SourceBase) this._Source;
+
+    /// <summary>
+    /// Always throws, because the only server is the one built from the source in the constructor.
+    /// </summary>
+    public override IRetourAvecErreur ChargerServeurs() => throw new InterneException(Langue.ManagerProjetBuilderPourAjaxText_ChargerServeurMethodNotAvailable);
+
+    /// <summary>
+    /// Same mapping as the Center manager: unknown keys become Evolution.
+    /// </summary>
+    public override EnumCategorieReport GetEnumCategorieReport(string cle)
+    {
+      if (cle == "PieChart")
+        return EnumCategorieReport.Repartition;
+      return cle == "Heatmap" ? EnumCategorieReport.Correlation : EnumCategorieReport.Evolution;
+    }
+  }
+}

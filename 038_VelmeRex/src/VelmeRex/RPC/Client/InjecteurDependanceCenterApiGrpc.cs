@@ -1,0 +1,27 @@
+using System.Net.Http;
+using Grpc.Net.Client;
+using VelmeRex.RPC.Client;
+using VelmeRex.BI.Service.Interface;
+using MyIdentity.BI.Interface;
+using MyKernel.RPC.Client.Interface;
+
+namespace VelmeRex.RPC.Client
+{
+    public static class InjecteurDependanceCenterApiGrpc
+    {
+        public static void Initialiser(IReadOnlyConfigurationServeur configuration)
+        {
+            // Registers a factory, so each request to FabriqueServiceCenterApi creates a new
+            // client bound to this configuration.
+            FabriqueServiceCenterApi.Initialiser(() => new ServiceCenterApiGrpc(configuration));
+        }
+        
+        /// <summary>
+        /// Creates a client directly, without going through the factory.
+        /// </summary>
+        public static ServiceCenterApiGrpc CreerServiceCenterApiGrpc(IReadOnlyConfigurationServeur configuration)
+        {
+            return new ServiceCenterApiGrpc(configuration);
+        }
+    }
+}

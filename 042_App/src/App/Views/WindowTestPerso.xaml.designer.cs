@@ -1,0 +1,57 @@
+namespace App.Views {
+    using System;
+    using System.Diagnostics;
+    using System.Windows;
+    using System.Windows.Automation;
+    using System.Windows.Controls;
+    using System.Windows.Ink;
+    using System.Windows.Markup;
+    using System.Windows.Media.Animation;
+    using GalroVik.RUI.Vue.Fenetres;
+    
+    
+    internal sealed class SimpleWindow : global::GalroVik.RUI.Vue.Fenetres.MyWindow, global::System.Windows.Markup.IComponentConnector {
+        
+        private readonly PreferenceSettingsViewModel viewModel;
+        
+        private bool _contentLoaded;
+        
+        public SimpleWindow(PreferenceSettingsViewModel viewModel) {
+            this.viewModel = viewModel;
+            this.InitializeComponent();
+        }
+        public override string NomUniquePourSizeForm {
+            get {
+                return $"{nameof(SimpleWindow)}_{nameof(MyWindow)}";
+             }
+        }
+        protected override void OnActivated(System.EventArgs e) {
+            base.OnActivated(e);
+            if ((this.DataContext == null)) {
+                this.DataContext = this.viewModel;
+            }
+        }
+
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "9.0.0.0")]
+        public void InitializeComponent() {
+            if (this._contentLoaded) {
+                return;
+            }
+            this._contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri("/RUI;component/vue/mywindow/windowtestperso.xaml", System.UriKind.Relative);
+            #line 1 "..\..\..\..\RUI\Vue\MyWindow\WindowTestPerso.xaml"
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+            
+            #line default
+            #line hidden
+        }
+        
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "9.0.0.0")]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
+            this._contentLoaded = true;
+        }
+    }
+}

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MyData.RUI.VueModele;
+using MyException.FW.Classe;
+using GalroVik.FW.Classe;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface;
+using MyKernel.RUI.UndoRedo;
+using MyKernel.RUI.VueModele.Interface;
+
+internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
+{
+    /// <summary>
+    /// All work happens here: each listed model is loaded and its changes are queued as
+    /// sub-actions, so Do and UnDo have nothing of their own to run.
+    /// </summary>
+    public ModelFieldsUpdateAction(ChampBaseDestinationBaseVM champVM, Modele modele, List<ItemModeleDataVM> modeleVMs, ProjetDataDC projetDataVM)
+    {
+        #region "OpeningConnexion"
+
+        foreach (var itemModeleVM in modeleVMs)
+        {
+            // If any model fails to load, the action is aborted and later models are skipped.
+            // Sub-actions already queued for earlier models stay.
+            var retourSource = projetDataVM.SourceProjet.ChargerModeleEtConnexion(itemModeleVM.ObjetBinded, false);
+            if (!retourSource.IsOperationReussie)
+            {
+                Prompt.ShowRetourAvecErreur(retourSource);
+
+                IsAborted = true;
+                return;
+            }
+
+            #region "Logique Changement"
+
+            var constructionModeleVM = itemModeleVM.GetConstructionModeleDataOuThrow(false);
+            itemModeleVM.IsModified = true;
+
+            var listTableVMAChanger = new List<ChampBaseTableBaseVM>();
+            var modeleCached = constructionModeleVM.GetItemsSource();
+            // Only tables flagged for import display are searched for linked fields.
+            var listModelAffected = modeleCached.Where(p => p.AfficherModelePourImport).ToList();
+
+            #region "TrouverTablePourModeleDataSilver"
+
+            if (champVM.ObjetBinded is Champ champ)
+            {
+                foreach (TableVM tableVM in listModelAffected)
+                {
+                    var champVM2 = ChampTableFilters.CreateChampVM(tableVM.Champs, true).OfType<ChampTableVM>().FirstOrDefault(p => p.ObjetBinded.LienSource == champ);
+                    if (champVM2 != null)
+                        listTableVMAChanger.Add(champVM2);
+                }
+            }
+            else if (champVM.ObjetBinded is ChampGroupe champGroupe)
+            {
+                foreach (TableVM tableVM in listModelAffected)
+                {
+                    var listChampGroupe = ChampTableFilters.CreateChampVM(tableVM.Champs, true).OfType<ChampGroupeTableVM>().Where(p => p.ObjetBinded.LienSource == champGroupe).ToList();
+                    // A grouped field that is linked once is taken directly. With several links,
+                    // only the one whose measure index matches the group's destination index is
+                    // kept.
+                    if (listChampGroupe.Count == 1)
+                        listTableVMAChanger.Add(listChampGroupe[0]);
+                    else
+                    {
+                        var indexChampDestination = FindIndexDestination(champGroupe, modele.ChampDestinations);
+                        var champgroupeTableChampDestination = listChampGroupe.FirstOrDefault(p => p.ObjetBinded.MesureBase.Index == indexChampDestination);
+                        if (champgroupeTableChampDestination != null)
+                            listTableVMAChanger.Add(champgroupeTableChampDestination);
+                    }
+                }
+
+            }
+
+            #endregion
+
+            #region "Rafraichissment"
+
+            var listChampsAChanger = listTableVMAChanger.OfType<ChampTableVM>().Select(p => p.ObjetBinded).ToList();
+
+            // Fields are removed in descending index order, so removing one does not shift the
+            // index of a field still to be removed.
+            foreach (var tableVMAChanger in ChampTableFilters.CreateChampVM(listTableVMAChanger, true).Distinct().OrderBy(p => p.ObjetBinded.Index).Reverse())
+            {
+                AddSousAction(new SupprimerChampTableAction(tableVMAChanger, tableVMAChanger.Table.Champs, itemModeleVM.ObjetBinded, tableVMAChanger.Table.ObjetBinded));
+            }
+
+            #region "Changer format"
+
+            // Joins and virtual links that use any changed field get their own action.
+            var listJointure = itemModeleVM.kel().Jointures.Concat(itemModeleVM.kel().LiensVirtuels).Where(p => listChampsAChanger.Intersect(p.ObjetBinded.GetChampsFromStructure()).Any()).ToList();
+            foreach (var jointureTableVM in listJointure)
+            {
+                AddSousAction(new JointureLinkAction(jointureTableVM, itemModeleVM.kel()));
+            }
+
+            #region "Formule"
+
+            var listChampDestinations = new List<ChampBaseDestinationBaseVM>();
+            var listUndoRedoReaffecter = new List<ChampDestinationFormuleUndo>();
+            foreach (var champ2 in listChampsAChanger)
+            {
+                // Only the first destination field that points at each changed field is queued for
+                // deletion.
+                var firstChampDestinationVM = itemModeleVM.kel().ChampsDestinations.EnumererArbreChamp().OfType<ChampDestinationVM>().Where(p => p.LienSource == champ2).FirstOrDefault();
+                if (firstChampDestinationVM != null)
+                    listChampDestinations.Add(firstChampDestinationVM);
+
+                // The match is a case-insensitive text search for the field identifier, so a
+                // formula that merely contains the identifier as a substring also matches.
+                var listChampDestinationVM = itemModeleVM.kel().ChampsDestinations.EnumererArbreChamp().OfType<ChampDestinationVM>().Where(p => p.ObjetBinded.TexteFormule.TexteOrigine.Contains(champ2.Identifiant, StringComparison.OrdinalIgnoreCase)).ToList();
+
+                foreach (ChampDestinationVM champDestinationVM in listChampDestinationVM)
+                {
+                    var texteFormuleOrigine = champDestinationVM.ObjetBinded.TexteFormule.TexteOrigine;
+                    var entete = MyKernel.BI.Helper.InterpreteurChampHelper.InterpreterChamp(champ2);
+                    // The interpreted field header is removed from the formula text, ignoring
+                    // case.
+                    var texteFormuleNouveau = MyCore.FW.Helper.StringHelper.Remplacer(champDestinationVM.ObjetBinded.TexteFormule.TexteOrigine, entete, string.Empty, StringComparison.OrdinalIgnoreCase);
+                    listUndoRedoReaffecter.Add(new ChampDestinationFormuleUndo(champDestinationVM, texteFormuleOrigine, texteFormuleNouveau, string.Empty, itemModeleVM.kel()));
+                }
+            }
+
+            // Destination fields are deleted before the formulas are rewritten, and the rewrites
+            // are queued in the order they were found.
+            if (listChampDestinations.Any())
+                AddSousAction(new SupprimerChampsDestination(listChampDestinations, itemModeleVM.kel(), projetDataVM, string.Empty));
+
+            foreach (ChampDestinationFormuleUndo undoRedoReaffecter in listUndoRedoReaffecter)
+            {
+                AddSousAction(undoRedoReaffecter);
+            }
+
+
+            #endregion
+
+            #endregion
+
+            #endregion
+            #endregion
+        }
+        #endregion
+    }
+
+    protected override void InternalDo()
+    {
+    }
+
+    protected override void InternalUnDo()
+    {
+    }
+
+    #region "IUndoRedo Interface"
+
+    protected override bool InternalIsUtile()
+    {
+        return true;
+    }
+
+    public override string GetLibelle()
+    {
+        return string.Empty;
+    }
+
+    #endregion
+}

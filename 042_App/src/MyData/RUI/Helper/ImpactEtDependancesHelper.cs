@@ -1,0 +1,60 @@
+using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.MyEnum;
+using MyTranslation.FW;
+
+namespace MyData.RUI.Helper;
+
+/// <summary>
+/// Maps each impact summary category to its translated label for display.
+/// </summary>
+public static class ImpactEtDependancesHelper
+{
+    public static string Traduction(this EnumImpactEtDependanceTypeItemResume categorie)
+	{
+		string result = default(string);
+		// Each case maps to exactly one translated resource; a new enum member needs its own case
+		// here.
+		switch (categorie)
+		{
+		case EnumImpactEtDependanceTypeItemResume.TableauxDeBord:
+			result = MyTranslation.FW.Traduction.rs_TableauxDeBord;
+			break;
+		case EnumImpactEtDependanceTypeItemResume.Diffusions:
+			result = MyTranslation.FW.Traduction.rs_Diffusions;
+			break;
+		case EnumImpactEtDependanceTypeItemResume.Classeurs:
+			result = MyTranslation.FW.Traduction.rs_Classeurs;
+			break;
+		case EnumImpactEtDependanceTypeItemResume.Modeles:
+			result = MyTranslation.FW.Traduction.rs_Modeles;
+			break;
+		case EnumImpactEtDependanceTypeItemResume.Champs:
+			result = MyTranslation.FW.Traduction.rs_Champs;
+			break;
+		case EnumImpactEtDependanceTypeItemResume.Filtres:
+			result = MyTranslation.FW.Traduction.rs_Filtres;
+			break;
+		case EnumImpactEtDependanceTypeItemResume.Jointures:
+			result = MyTranslation.FW.Traduction.rs_Jointures;
+			break;
+		case EnumImpactEtDependanceTypeItemResume.Proprietaires:
+			result = MyTranslation.FW.Traduction.rs_Proprietaires;
+			break;
+		case EnumImpactEtDependanceTypeItemResume.Lecteurs:
+			result = MyTranslation.FW.Traduction.rs_Lecteurs;
+			break;
+		case EnumImpactEtDependanceTypeItemResume.ModelesSources:
+			result = MyTranslation.FW.Traduction.rs_ModelesSources;
+			break;
+		case EnumImpactEtDependanceTypeItemResume.ModelesIntermediaires:
+			result = MyTranslation.FW.Traduction.rs_ModelesIntermediaires;
+			break;
+		// Any other value is reported as unexpected, and the method then returns null rather than
+		// throwing.
+		default:
+			ErrorReporter.SignalerValeurInattendue(categorie);
+			break;
+		}
+		return result;
+	}
+}

@@ -1,0 +1,565 @@
+using App.Views;
+using MyCore.FW.Helper;
+using MyData.BI.Classe;
+using MyData.RUI.VueModele.Interface;
+using MyDatabase.Interface.MyEnum;
+using MyException.BI.MyEnum;
+using MyException.FW.Classe;
+using MyException.FW.Interface;
+using GalroVik.FW.Classe;
+using GalroVik.RUI.Vue;
+using GalroVik.RUI.VueModele;
+using GalroVik.RUI.VueModele.Interface;
+using MyIdentity.BI.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Service.Persistance.Interface;
+using MyKernel.RUI.VueModele;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+
+namespace MyData.RUI.VueModele
+{
+    public sealed partial class ProjetDataDC :
+        VueModeleBase<ProjetData>, IDossierVM<ProjetData>, IItemProjetVM<ProjetData>, IAuthentificationPersistanceMySystemCallback
+    {
+        #region Methodes
+
+        /// <summary>
+        /// Resolves the folder that should receive a new item. On the data warehouse tab, the root
+        /// from kfj is used when nothing is selected or the selection is outside that tree.
+        /// Otherwise a selection outside the project list falls back to this project itself.
+        /// </summary>
+        IDossierVM<Dossier> GetDossierSelectionneOuCourant()
+        {
+            if (IsOngletDatawareHouseSelected)
+            {
+                if (SelectedItemProjet == null)
+                    return kfj();
+
+                if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)kfj()).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
+                {
+                    // A selected project is not a folder, so its parent is used as the container
+                    // instead.
+                    var dos = (SelectedItemProjet.ItemProjetType != EnumItemProjetType.Projet) ? SelectedItemProjet : SelectedItemProjet.Parent;
+                    return (IDossierVM<Dossier>)dos;
+                }
+
+                return kfj();
+            }
+
+            if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)Liste).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
+            {
+                var dos = (SelectedItemProjet.ItemProjetType != EnumItemProjetType.Projet) ? SelectedItemProjet : SelectedItemProjet.Parent;
+                return (IDossierVM<Dossier>)dos;
+            }
+
+            return this;
+        }
+
+        #endregion
+
+        #region Commandes
+
+        #region Rubando
+
+        #region Projet Collapse
+
+        public ICommand OptionProjetCommand
+        {
+            get
+            {
+                return ica ?? (
+                    ica = new DelegateCommand<LogCategory>(
+                        VerifieImporterTableau, null, false
+                    )
+                );
+            }
+        }
+        /// <summary>
+        /// Ouvre la fenêtre des options du projet
+        /// </summary>
+        internal void VerifieImporterTableau(LogCategory projetVm)
+        {
+            ProjetEditeurVM vm = new ProjetEditeurVM(this, kfb().PersistanceProjet, projetVm);
+
+            var win = new TabbedWindow(vm);
+
+            WindowManager.ShowWindow(win, vm, true, true);
+        }
+
+        #endregion
+
+        #region Onglet Acceuil
+
+        public ICommand OuvrirTraductionFromRubanCommand
+        {
+            get
+            {
+                return icb ?? (
+                    icb = new DelegateCommand(
+                        OuvrirTraductionFromRuban
+                    )
+                );
+            }
+        }
+
+        void OuvrirTraductionFromRuban()
+        {
+            var vm = new TraductionViewModel(this, kfc());
+            var win = new TraductionWindow(vm);
+
+            WindowManager.ShowWindow(win, vm, true, true);
+        }
+
+        public ICommand PartageGlobalCommand
+        {
+            get
+            {
+                return icc ?? (
+                    icc = new DelegateCommand(
+                        PartageGlobal, CanPartageGlobal
+                    )
+                );
+            }
+        }
+
+        /// <summary>
+        /// Global sharing needs a logged-in administrator, and is refused while the
+        /// model-construction cache is locked. A null cache counts as unlocked.
+        /// </summary>
+        bool CanPartageGlobal()
+        {
+            var a_isVerrouilled = constructionModeleCache != null && constructionModeleCache.IsVerrouilled;
+
+            return kfb().UtilisateurLogged != null && kfb().IsUtilisateurLoggedAdmin && !a_isVerrouilled;
+        }
+
+        void PartageGlobal()
+        {
+            var vm = new ItemSharingViewModel(this, kfb());
+            var win = new ContextWindow(vm);
+
+            WindowManager.ShowWindow(win, vm, true, true);
+        }
+
+        #region NouvelleConnexionCommand
+
+        /// <summary>
+        /// Gestion du menu Nouvelle Connexion du Projet
+        /// </summary>
+        public ICommand NouvelleConnexionCommand
+        {
+            get
+            {
+                return icd ?? (
+                    icd = new DelegateCommand(
+                        NouvelleConnexion, CanNouvelleConnexion
+                    )
+                );
+            }
+        }
+
+        #region Methodes
+
+        /// <summary>
+        /// Active possibilité créer nouvelle connexion bdd ou web services selon la selection
+        /// </summary>
+        /// <returns>Boolean</returns>
+        bool CanNouvelleConnexion()
+        {
+            // Without a logged-in licence nothing can be created, and the licence is not
+            // dereferenced.
+            if (kfb().LicenceLogged == null)
+                return false;
+
+            if (kfb().LicenceLogged.IsAutoriseCreerDossierOuConnexion())
+            {
+                // Connections are never created from the data warehouse tab.
+                if (IsOngletDatawareHouseSelected) return false;
+                // With no selection the connection goes at the project root, so it is allowed.
+                if (SelectedItemProjet == null)
+                    return true;
+                if (ItemProjetHelper2.cxp(SelectedItemProjet))
+                    return false;
+
+                // Only a data warehouse or folder that is not already inside a database connection
+                // may hold a new connection.
+                return ExtensionsHelper.IsIn(SelectedItemProjet.ObjetBinded.ItemProjetType, new[] { EnumItemProjetType.DataWareHouse, EnumItemProjetType.Dossier }) && SelectedItemProjet.ObjetBinded.GetConnexionBaseDeDonneeParent() == null;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Permet la création de connexion d'après la selection
+        /// </summary>
+        void NouvelleConnexion()
+        {
+            // The edition check runs on execution as well as in the Can method, so a restricted
+            // edition gets an explanatory warning instead of a silent refusal.
+            if (!EnumEditionProduitHelper.IsAutoriseCreationConnexionDossierModele(kfg()))
+            {
+                Prompt.ShowWarning(MyTranslation.FW.Traduction.rs_CreationConnexionsDossiersModelesBridedStarter);
+                return;
+            }
+
+            ConnexionBaseDeDonnee connexionBaseDeDonnee;
+            IItemProjetVM<ItemProjetBase> connexionBaseDeDonneeParent;
+
+            // Counts every connection in the whole project tree against the edition's limit before
+            // any dialog opens.
+            var droitProjet = StarterHelper.HasNombreDeConnexionCorrect(kfg(), ItemProjetHelper.EnumererArbreOfType<ConnexionBase>(ObjetBinded.Liste), true);
+            if (!droitProjet.IsOperationReussie)
+            {
+                Prompt.ShowRetourAvecErreur(droitProjet);
+                return;
+            }
+            string nom;
+            if (SelectedItemProjet == null)
+                nom = NomHelper.NouveauNom((IEnumerable<ItemProjetBase>)ObjetBinded, MyTranslation.FW.Traduction.rs_NouvelleConnexion);
+            else
+                nom = NomHelper.NouveauNom((IEnumerable<ItemProjetBase>)(Dossier)SelectedItemProjet.ObjetBinded, MyTranslation.FW.Traduction.rs_NouvelleConnexion);
+
+            // Without a selection the project itself is the parent; the name above is chosen among
+            // the same parent's children so it stays unique there.
+            connexionBaseDeDonneeParent = SelectedItemProjet == null ? this : SelectedItemProjet;
+
+            var win = new ConnexionDialogVM(false, true, DataDC.GetBarresLateralesVisibles());
+
+            // A cancelled type-selection dialog creates nothing and leaves the current selection
+            // untouched.
+            if (!WindowManager.ShowWindow(win, win, true, true))
+                return;
+
+            foreach (var item in kfh().ToList())
+            {
+                ((ISelectable)item).IsSelected = false;
+            }
+
+            bool isConnexionBaseDeDonneeCree;
+
+            if (win.SelectedTypeConnexion.Valeur.EnumTypeConnexion == DatabaseType.WebService)
+            {
+                var cwb = new ConnexionWebService(nom, (Dossier)connexionBaseDeDonneeParent.ObjetBinded);
+                // Marked loaded so the new connection is treated as already in memory rather than
+                // fetched.
+                cwb.IsCharged = true;
+
+                ((Projet)ObjetBinded).GenererEtModifierId(cwb);
+
+                var vm = new ConnexionItemVM(cwb, this, kfb(), kfc(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, kff());
+                // The creator of a new connection edits it with administrator rights.
+                vm.DroitUtilisateurLogued = EnumDroit.Administrateur;
+
+                hxz = new ConnexionWebServiceEditionVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, kfc(), this, kfb().Configuration);
+                var win1 = new WebServiceParameterWindow(hxz);
+
+                WindowManager.ShowWindow(win1, hxz, true, true);
+
+                // Captured before the editor reference is cleared below; the result decides
+                // whether a further connection is offered.
+                isConnexionBaseDeDonneeCree = hxz.GetPrecedentDemande();
+
+                // The editor field only holds the editor while its window is open, and is cleared
+                // once the modal window returns.
+                hxz = null;
+            }
+            else
+            {
+                var cbd = new ConnexionBaseDeDonnee(nom, (Dossier)connexionBaseDeDonneeParent.ObjetBinded);
+                cbd.IsCharged = true;
+
+                connexionBaseDeDonnee = cbd;
+
+                ((Projet)ObjetBinded).GenererEtModifierId(connexionBaseDeDonnee);
+
+                connexionBaseDeDonnee.ConnexionType = win.jwp();
+
+                // This cloud connection type takes the database configured in the dialog, renamed
+                // to the connection name; other types get a default database built from the
+                // connection type.
+                if (connexionBaseDeDonnee.ConnexionType == EnumConnexion.BaseDeDonneeCDataConnectCloud)
+                {
+                    var baseDeDonneeCDataConnectCloud = win.BaseDeDonneeCDataConnectCloud;
+                    baseDeDonneeCDataConnectCloud.Nom = nom;
+                    connexionBaseDeDonnee.BaseDeDonnees.Add(baseDeDonneeCDataConnectCloud);
+                }
+                else
+                {
+                    var baseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion(nom, connexionBaseDeDonnee.ConnexionType);
+
+                    connexionBaseDeDonnee.BaseDeDonnees.Add(baseDeDonnee);
+                }
+
+                var vm = new ConnexionItemVM(connexionBaseDeDonnee, this, kfb(), kfc(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, kff());
+                vm.DroitUtilisateurLogued = EnumDroit.Administrateur;
+
+                verrouCourant = new ConnexionEditorVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, kfc(), this, true);
+                var win1 = new ConnexionBaseDeDonneeWindow(verrouCourant);
+
+                WindowManager.ShowWindow(win1, verrouCourant, true, true);
+
+                isConnexionBaseDeDonneeCree = verrouCourant.IsPrecedentDemande();
+
+                // Cleared after the modal editor closes, so the field refers to an editor only
+                // while a connection window is showing.
+                verrouCourant = null;
+            }
+
+            if (isConnexionBaseDeDonneeCree)
+            {
+                // Re-evaluated after each successful creation so the dialog chain reopens for
+                // another connection only while creation is still permitted; the recursion ends
+                // when the user cancels or the rule turns false.
+                if (CanNouvelleConnexion())
+                    NouvelleConnexion();
+            }
+        }
+
+        #endregion
+
+        #endregion
+
+        #region NouveauDossierCommand
+
+        /// <summary>
+        /// Gestion du menu Nouveau Dossier du Projet
+        /// </summary>
+        public ICommand NouveauDossierCommand
+        {
+            get
+            {
+                return ice ?? (
+                    ice = new DelegateCommand(
+                        NouveauDossier, CanNouveauDossier
+                    )
+                );
+            }
+        }
+
+        #region Methodes
+
+        /// <summary>
+        /// Active possibilité créer nouveau dossier d'après la selection
+        /// </summary>
+        /// <returns>Boolean</returns>
+        bool CanNouveauDossier()
+        {
+            if (kfb().LicenceLogged == null)
+                return false;
+
+            if (kfb().LicenceLogged.IsAutoriseCreerDossierOuConnexion())
+            {
+                if (SelectedItemProjet != null)
+                {
+                    // When a project is selected, rights are checked on its parent, the container
+                    // that would receive the folder.
+                    IItemProjetVM<ItemProjetBase> a_dossier = SelectedItemProjet.ItemProjetType != EnumItemProjetType.Projet ? SelectedItemProjet : SelectedItemProjet.Parent;
+
+                    if (ItemProjetHelper2.cxp(a_dossier))
+                        return false;
+
+                    return DroitChecker.cwh(a_dossier.DroitUtilisateurLogued, null);
+                }
+                // With no selection the folder goes at project level, so the project's own rights
+                // decide.
+                return DroitChecker.cwh(DroitUtilisateurLogued, null);
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Permet la création de nouveau dossier
+        /// </summary>
+        void NouveauDossier()
+        {
+            if (!EnumEditionProduitHelper.IsAutoriseCreationConnexionDossierModele(kfg()))
+            {
+                Prompt.ShowWarning(MyTranslation.FW.Traduction.rs_CreationConnexionsDossiersModelesBridedStarter);
+                return;
+            }
+            IDossierVM<Dossier> vmItemProjetParent;
+
+            #region GetDossierSelectionneOuCourant
+
+            // Same resolution as GetDossierSelectionneOuCourant: a selection outside the active
+            // tree falls back to that tree's root, and a selected project is replaced by its
+            // parent.
+            if (IsOngletDatawareHouseSelected)
+            {
+                if (SelectedItemProjet == null)
+                    vmItemProjetParent = kfj();
+                else if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)kfj()).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
+                {
+                    var dos = (SelectedItemProjet.ItemProjetType != EnumItemProjetType.Projet) ? SelectedItemProjet : SelectedItemProjet.Parent;
+                    vmItemProjetParent = (IDossierVM<Dossier>)dos;
+                }
+                else
+                    vmItemProjetParent = kfj();
+            }
+            else
+            {
+                if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)Liste).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
+                {
+                    var dos = (SelectedItemProjet.ItemProjetType != EnumItemProjetType.Projet) ? SelectedItemProjet : SelectedItemProjet.Parent;
+                    vmItemProjetParent = (IDossierVM<Dossier>)dos;
+                }
+                else
+                    vmItemProjetParent = this;
+            }
+
+            #endregion
+
+            var nom = NomHelper.NouveauNom((IEnumerable<ItemProjetBase>)vmItemProjetParent.ObjetBinded, MyTranslation.FW.Traduction.rs_Dossier);
+
+            MyObservableItemProjetCollection objetBindedParentListe;
+            if (vmItemProjetParent != null && vmItemProjetParent != this)
+            {
+                objetBindedParentListe = vmItemProjetParent.Liste;
+            }
+            else
+                objetBindedParentListe = Liste;
+
+            // Only sibling projects and folders count for name uniqueness; connections or other
+            // item types with the same name do not block the new folder.
+            var projetParentListe = objetBindedParentListe.Where(a => a.ItemProjetType == EnumItemProjetType.Projet || a.ItemProjetType == EnumItemProjetType.Dossier).Select(a => a.Nom).ToList();
+            IRetourAvecErreur Unicite(string i_nom)
+            {
+                if (i_nom.IsDansLaListe(projetParentListe))
+                    return new RetourAvecErreur<EnumRetourAvecErreur>(EnumRetourAvecErreur.VeuillezSaisirNomNonExistant);
+
+                return null;
+            }
+
+            if (Prompt.ShowInputDialog(MyTranslation.FW.Traduction.rs_VeuillezSaisirNomDossier, MyTranslation.FW.Traduction.rs_NomDossier, nom, out string a_nom, null, Unicite))
+            {
+                // The validator already rejects duplicates; this second check also stops an empty
+                // name and any name that reached here unchecked. The name is compared before
+                // trimming, so a name that differs only by surrounding spaces passes this check.
+                if (projetParentListe.Contains(a_nom) || string.IsNullOrEmpty(a_nom))
+                    return;
+
+                a_nom = a_nom.Trim();
+
+                var dossierData = new Dossier((Dossier)vmItemProjetParent.ObjetBinded)
+                {
+                    Nom = a_nom
+                };
+                ((Projet)ObjetBinded).GenererEtModifierId(dossierData);
+                // Clears the previous selection before the undoable add, so the new folder can be
+                // the only selected item afterwards.
+                kff().Deselectionner(true);
+
+                var undo = new AddItemProjetUndoRedo(this, dossierData, vmItemProjetParent, false, true);
+
+                ((ISelectable)undo.avb()).IsVisible = true;
+
+                // Adding through the undo stack lets the creation be undone; the item is made
+                // visible first so it appears at once.
+                kfc().AjouterEtDo(undo);
+
+                // Refreshes the tree of the active tab: the data warehouse root when that tab is
+                // selected, otherwise the project list.
+                if (IsOngletDatawareHouseSelected)
+                    ItemProjetRegistry.eaj(kfj().Liste);
+                else
+                    ItemProjetRegistry.eaj(Liste);
+
+                // Deselection de tous
+                foreach (var item in kfh().ToList())
+                {
+                    ((ISelectable)item).IsSelected = false;
+                }
+
+                ((ISelectable)undo.avb()).IsSelected = true;
+            }
+        }
+
+        #endregion
+
+        #endregion
+
+        #region NouveauModeleCommand
+
+        /// <summary>
+        /// Gestion du menu Nouveau Modèle du Projet
+        /// </summary>
+        public ICommand NouveauModeleCommand
+        {
+            get
+            {
+                return icf ?? (
+                    icf = new DelegateCommand(
+                        NouveauModele, CanNouveauModele
+                    )
+                );
+            }
+        }
+
+        #region Methodes
+
+        /// <summary>
+        /// Active possibilité créer nouveau modèle d'après la selection
+        /// </summary>
+        /// <returns>Boolean</returns>
+        bool CanNouveauModele()
+        {
+            var item = SelectedItemProjet;
+
+            // On the data warehouse tab with no selection, the warehouse root is the target.
+            if (item == null && IsOngletDatawareHouseSelected)
+            {
+                item = kfj();
+            }
+
+            if (item != null)
+            {
+                if (ItemProjetHelper2.cxp(item))
+                    return false;
+
+                // Whether the item belongs to a connection layer chooses between the licence rules
+                // for connection-based and file-based models.
+                var isCouche = ItemProjetHelper2.cxp((IItemProjetVM)item) != null;
+
+                var infoExtensions = kfn();
+
+                bool autorise = isCouche
+                    ? kfb().LicenceLogged.IsAutoriseCreerModeleConnexion(infoExtensions, IsOngletDatawareHouseSelected)
+                    : kfb().LicenceLogged.IsAutoriseCreerModeleFichier(infoExtensions, IsOngletDatawareHouseSelected);
+
+                if (!autorise)
+                    return false;
+
+                switch (item.ItemProjetType)
+                {
+                    case EnumItemProjetType.Projet:
+                        // For a project, rights on its parent container decide.
+                        return DroitChecker.cwh(item.Parent.DroitUtilisateurLogued, null);
+                    case EnumItemProjetType.Dossier:
+                    case EnumItemProjetType.ConnexionBase:
+                        return DroitChecker.cwh(item.DroitUtilisateurLogued, null);
+                    // A data warehouse item only accepts a model while its own tab is selected.
+                    case EnumItemProjetType.DataWareHouse: return IsOngletDatawareHouseSelected;
+                }
+            }
+            // With no target item, a model is possible only on the data warehouse tab and with
+            // sufficient rights on this project.
+            return IsOngletDatawareHouseSelected && DroitChecker.cwh(DroitUtilisateurLogued, null);
+        }
+
+        #endregion
+
+        #endregion
+
+        #endregion
+
+        #endregion
+
+        #endregion
+    }
+}

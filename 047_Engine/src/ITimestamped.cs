@@ -1,0 +1,9 @@
+/// <summary>
+/// For objects that go stale: stamp them, then ask whether the stamp has expired.
+/// </summary>
+internal interface ITimestamped
+{
+    void SetTimestamp(DateTime horodatage);
+
+    bool IsExpired();
+}

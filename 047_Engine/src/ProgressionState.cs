@@ -1,0 +1,9 @@
+/// <summary>
+/// State of a running job: running, paused or cancelled.
+/// </summary>
+internal enum ProgressionState
+{
+    EnCours,
+    Pause,
+    Annuler
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace GalroVik.FW.Helper
+{
+    /// <summary>
+    /// Classe d'aide pour gérer les async
+    /// </summary>
+    public static class AsyncHelper
+    {
+        private static Action _rafraichir;
+
+        /// <summary>
+        /// Permet d'initialiser la fonction pour rafraichir en attendant le chargement du helper
+        /// </summary>
+        /// <param name="rafraichir">Fonction pour rafraichir</param>
+        public static void Initialiser(Action rafraichir)
+        {
+            _rafraichir = rafraichir;
+        }
+
+        /// <summary>
+        /// Méthode appelant la méthode asynchrone en attendant de façon synchrone
+        /// cela évite les blocages
+        /// </summary>
+        public static void CallAndWait(Func<Task> fonction, Action rafraichir)
+        {
+            // An explicit callback takes priority over the one given to Initialiser.
+            RunSync(fonction, rafraichir ?? _rafraichir);
+        }
+        /// <summary>
+        /// Méthode appelant la méthode asynchrone en attendant de façon synchrone
+        /// cela évite les blocages
+        /// </summary>
+        public static void CallAndWait(Func<Task> fonction)
+        {
+            RunSync(fonction, _rafraichir);
+        }
+
+        // retour void
+        private static void RunSync(Func<Task> function, Action rafraichir)
+        {
+            // On a non-STA thread the call blocks directly.
+            if (Thread.CurrentThread.GetApartmentState() != ApartmentState.STA)
+            {
+                function().GetAwaiter().GetResult();
+                return;
+            }
+
+            // On an STA thread the work runs on a separate thread. The calling thread then stays
+            // free to call rafraichir every 100 ms until the work ends.
+            var thread = new Thread(() =>
+            {
+                function().Wait();
+            });
+            thread.Start();
+            while (thread.IsAlive)
+            {
+                rafraichir?.Invoke();
+                Thread.Sleep(100);
+            }
+        }
+
+        // Retoune t
+        private static T RunSync<T>(Func<Task<T>> function, Action rafraichir)
+        {
+            if (Thread.CurrentThread.GetApartmentState() != ApartmentState.STA)
+            {
+                return function().GetAwaiter().GetResult();
+            }
+
+            // This is set inside the worker thread and read only after that thread has ended.
+            Task<T> result = null;
+
+            var thread = new Thread(() =>
+            {
+                result = function();
+                result.Wait();
+            });
+
+            thread.Start();
+            while (thread.IsAlive)
+            {
+                rafraichir?.Invoke();
+                Thread.Sleep(100);
+            }
+
+            // Result rethrows a failure of the task wrapped in an AggregateException.
+            return result.Result;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace GalroVik.RUI.Vue.ProprietesAttacheds
+{
+  /// <summary>
+  /// Vertical placement choice.
+  /// </summary>
+  public enum EnumVerticalPlacement
+  {
+    Standard,
+    ToTop
+  }
+}

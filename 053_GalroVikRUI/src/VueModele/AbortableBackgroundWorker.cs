@@ -1,0 +1,89 @@
+using GalroVik.FW.Helper;
+using GalroVik.RUI.Helper;
+using System.ComponentModel;
+using System.Threading;
+using System.Windows;
+
+namespace GalroVik.RUI.VueModele;
+
+/// <summary>
+/// BackgroundWorker registered with WorkerManager while running, whose thread can be stopped by
+/// force through Abort.
+/// </summary>
+public sealed class AbortableBackgroundWorker : BackgroundWorker
+{
+	private readonly WorkerManager _workerManager;
+	private readonly string _descriptionTache;
+	private readonly bool _isAbortableSansDemanderConfirmation;
+	private readonly bool _isAfficherCursorWait;
+	private Thread? _thread;
+	private bool _isAborted;
+
+	public AbortableBackgroundWorker(WorkerManager workerManager, string descriptionTache, bool isAbortableSansDemanderConfirmation, bool isAfficherCursorWait)
+	{
+		_workerManager = workerManager;
+		_descriptionTache = descriptionTache;
+		_isAbortableSansDemanderConfirmation = isAbortableSansDemanderConfirmation;
+		_isAfficherCursorWait = isAfficherCursorWait;
+		SetIsAborted(isVal: false);
+	}
+
+	internal string GetDescriptionTache() => _descriptionTache;
+	internal bool GetIsAbortableSansDemanderConfirmation() => _isAbortableSansDemanderConfirmation;
+
+	public bool IsAborted
+	{
+		get => _isAborted;
+	}
+
+	private void SetIsAborted(bool isVal)
+	{
+		_isAborted = isVal;
+	}
+
+	protected override void OnDoWork(DoWorkEventArgs e)
+	{
+		_workerManager.ahf(this);
+		// Keeps the worker thread so Abort can target it; cleared once aborted.
+		_thread = Thread.CurrentThread;
+
+		try
+		{
+			if (_isAfficherCursorWait && Application.Current is not null)
+			{
+				WindowHelper.SetCursorWait();
+			}
+
+			base.OnDoWork(e);
+		}
+		catch (ThreadAbortException ex)
+		{
+			Journal.EcrireException(ex);
+			e.Cancel = true;
+			Thread.ResetAbort();
+		}
+	}
+
+	protected override void OnRunWorkerCompleted(RunWorkerCompletedEventArgs e)
+	{
+		_workerManager.ahg(this);
+		base.OnRunWorkerCompleted(e);
+		if (_isAfficherCursorWait)
+		{
+			WindowHelper.SetCursorNull();
+		}
+	}
+
+	internal void Abort()
+	{
+		if (_thread != null)
+		{
+			SetIsAborted(isVal: true);
+			_thread.Abort();
+			_thread = null;
+			// Completion is raised by hand because the aborted work never reaches the normal
+			// completion path; this unregisters the worker and resets the cursor.
+			OnRunWorkerCompleted(new RunWorkerCompletedEventArgs(null, null, cancelled: true));
+		}
+	}
+}

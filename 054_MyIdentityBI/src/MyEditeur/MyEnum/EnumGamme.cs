@@ -1,0 +1,27 @@
+using System.Runtime.Serialization;
+
+namespace MyIdentity.BI.MyEditeur.MyEnum
+{
+    /// <summary>
+    /// Enumeration des différentes gammes
+    /// </summary>
+    [DataContract(Name = "ProductRange", Namespace = "TelbeZa.DataContract")]
+    public enum EnumGamme
+    {
+        /// <summary>
+        /// Gamme longue
+        /// </summary>
+        [EnumMember(Value = "Long")]
+        Long,
+        /// <summary>
+        /// Gamme courte
+        /// </summary>
+        [EnumMember(Value = "Short")]
+        Court,
+        /// <summary>
+        /// Pas de gamme
+        /// </summary>
+        [EnumMember(Value = "None")]
+        Aucun
+    }
+}

@@ -1,0 +1,84 @@
+using System.Runtime.Serialization;
+
+namespace MyIdentity.BI.MyEditeur.MyEnum
+{
+    /// <summary>
+    /// Énumération des différents produits
+    /// </summary>
+    [DataContract(Name = "Product", Namespace = "TelbeZa.DataContract")]
+    public enum EnumProduit
+    {
+        /// <summary>
+        /// Erreur
+        /// </summary>
+        [EnumMember(Value = "Error")]
+        Erreur = 0,
+
+        /// <summary>
+        /// Data
+        /// </summary>
+        [EnumMember(Value = "Data")]
+        Data = 1,
+
+        /// <summary>
+        /// Cyritia
+        /// </summary>
+        [EnumMember(Value = "Cyritia")]
+        Cyritia = 2,
+
+        /// <summary>
+        /// Builder
+        /// </summary>
+        [EnumMember(Value = "Builder")]
+        Builder = 3,
+
+        /// <summary>
+        /// Viewer
+        /// </summary>
+        [EnumMember(Value = "Viewer")]
+        Viewer = 4,
+
+        /// <summary>
+        /// Messenger
+        /// </summary>
+        [EnumMember(Value = "Messenger")]
+        Messenger = 5,
+
+        /// <summary>
+        /// Messenger Run
+        /// </summary>
+        [EnumMember(Value = "MessengerRun")]
+        MessengerRun = 6,
+
+        /// <summary>
+        /// Server
+        /// </summary>
+        [EnumMember(Value = "Server")]
+        Server = 7,
+
+        /// <summary>
+        /// Page
+        /// </summary>
+        [EnumMember(Value = "Page")]
+        Page = 8,
+
+        /// <summary>
+        /// Center
+        /// </summary>
+        [EnumMember(Value = "Center")]
+        Center = 9,
+
+        /// <summary>
+        /// Administrateur
+        /// </summary>
+        /// <remarks>pas utilisé en pratique mais utilisé dans le webservice repertory</remarks>
+        [EnumMember(Value = "Administrator")]
+        Administrator = 10,
+
+        /// <summary>
+        /// Serveur qui porte le Center
+        /// </summary>
+        [EnumMember(Value = "ServerCenter")]
+        ServerCenter = 11,
+    }
+}

@@ -1,0 +1,22 @@
+using System.Runtime.Serialization;
+
+namespace MyIdentity.BI.MyEnum;
+
+/// <summary>
+/// Énumeration des différentes éditions d'un produit
+/// </summary>
+[DataContract(Name = "Edition", Namespace = "TelbeZa.DataContract")]
+public enum EnumEditionProduit
+{
+    /// <summary>
+    /// Starter
+    /// </summary>
+    [EnumMember(Value = "Connect")]
+    Starter = 0,
+    
+    /// <summary>
+    /// BE
+    /// </summary>
+    [EnumMember(Value = "Premium")]
+    BusinessEvolution = 2
+}

@@ -1,0 +1,22 @@
+namespace MyIdentity.BI.MyEnum;
+
+/// <summary>
+/// Premium - Inside - Inside+
+/// </summary>
+public enum EnumInside
+{
+    /// <summary>
+    /// Non DE-INSIDE 
+    /// </summary>
+    Non,
+
+    /// <summary>
+    /// INSIDE
+    /// </summary>
+    Inside,
+    
+    /// <summary>
+    /// INSIDE+
+    /// </summary>
+    InsidePlus
+}

@@ -1,0 +1,44 @@
+namespace MyIdentity.BI.MyEnum;
+
+/// <summary>
+/// 3.6.95 - Live Page
+/// 3.6.112 - Ajouter Modèles à distance - MD-2668
+/// </summary>
+public enum EnumLicence
+{
+    /// <summary>
+    /// Licence manager (et également les licences cyritia standard).
+    /// </summary>
+    Manager,
+
+    /// <summary>
+    /// Licence viewer.
+    /// </summary>
+    Viewer,
+
+    /// <summary>
+    /// Licence de type Center.
+    /// </summary>
+    Center,
+
+    /// <summary>
+    /// Licences pour les extensions QlikSense, Tableau, PowerBI, etc.
+    /// </summary>
+    Embedded
+}
+
+/// <summary>
+/// Options pour la licence Starter
+/// </summary>
+public enum EnumOptionExtension
+{
+    /// <summary>
+    /// Ajouter des modèles à distance
+    /// </summary>
+    AjouterModele,
+
+    /// <summary>
+    /// Ajouter des modèles fichier à distance
+    /// </summary>
+    AjouterModeleFichier
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+
+namespace MyKernel.BI.Classe
+{
+    /// <summary>
+    /// Tokens are equal when product, project, user, machine and session match, with strings
+    /// compared case-insensitively. NetBios, the versions and the TSE flag are ignored.
+    /// </summary>
+    public sealed class JetonComparer : IEqualityComparer<Jeton>
+    {
+        public bool Equals(Jeton x, Jeton y)
+        {
+            // A null token is unequal even to another null token.
+            if (x == null || y == null)
+            {
+                return false;
+            }
+
+            if (x.Produit != y.Produit)
+            {
+                return false;
+            }
+
+            if (!String.Equals(x.NomProjet, y.NomProjet, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+
+            if (!String.Equals(x.NomUtilisateur, y.NomUtilisateur, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+
+            if (!String.Equals(x.Machine, y.Machine, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+
+            if (!String.Equals(x.Session, y.Session, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// The hash takes the strings as given while Equals ignores case, so two equal tokens that
+        /// differ only in case may hash differently.
+        /// </summary>
+        public int GetHashCode(Jeton obj)
+        {
+            return MyCore.FW.Helper.HashCodeHelper.GetHashCode(
+                obj.NomProjet,
+                obj.NomUtilisateur,
+                obj.Machine,
+                obj.Session,
+                obj.Produit);
+        }
+    }
+}

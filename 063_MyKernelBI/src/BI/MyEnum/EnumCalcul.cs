@@ -1,0 +1,14 @@
+namespace MyKernel.BI.BI.MyEnum
+{
+    public enum EnumCalcul
+    {
+        /// <summary>
+        /// Aucun is 0, so it is the default value.
+        /// </summary>
+        Aucun, // sert pour la reprise de l'entité front (quand on fait des actions pour désactiver ou réactiver)
+        Interne,
+        SQL,
+        Tableur,
+        Inconnu // cette valeur n'est pas officielle et elle est dediée a l'enregistrement des données calculés en BDD
+    }
+}

@@ -1,0 +1,11 @@
+namespace MyKernel.BI.BI.MyEnum
+{
+    /// <summary>
+    /// DW is 0, so it is the default destination.
+    /// </summary>
+    public enum EnumDestinationType
+    {
+        DW,
+        CSV
+    }
+}

@@ -1,0 +1,290 @@
+using System;
+using MyKernel.BI.Execution;
+
+namespace MyKernel.BI.BI.MyEnum
+{
+    /// <summary>
+    /// No values are set explicitly, so inserting or reordering members shifts every value after
+    /// that point.
+    /// </summary>
+    public enum EnumFormule
+    {
+        #region Opérateurs
+        #region Binaire
+        #region Relationnel
+        // Binaire Relationnel
+        Equals,
+        NotEquals,
+        GreaterThan,
+        GreaterOrEqualsThan,
+        LessThan,
+        LessOrEqualsThan,
+        Between,
+        NotBetween,
+        BeginsWith,
+        NotBeginsWith,
+        Contains,
+        NotContains,
+        EndsWith,
+        NotEndsWith,
+        #region Date
+        Date,
+        DateTime,
+        #endregion Date
+        #endregion Relationnel
+
+        #region Numérique
+        /// <summary>
+        /// This region holds the functions, and their order sets their numbers.
+        /// </summary>
+        Abs,
+        Addition,
+        And,
+        BoolToStr,
+        BoolToFloat,
+        BoolToInt,
+        Capitalize,
+        CaseWhen,
+        Ceil,
+        Char,
+        Concat,
+        Correspondance2Param,
+        Correspondance3Param,
+        Correspondance,
+        DateOf,
+        DateSAPToDate,
+        DateTimeToFloat,
+        DateTimeToStr,
+        DateToDateSAP,
+        DateToStr,
+        DayOf,
+        DayOfTheWeek,
+        DayOfTheYear,
+        DaysInAMonth,
+        DaysInAYear,
+        DaysInMonth,
+        DaysInYear,
+        DaySpan,
+        Decimal,
+        Delete,
+        EncodeDate,
+        EncodeDateHeure,
+        Entier,
+        EtlTag,
+        Exp,
+        Extract,
+        FloatToDateTime,
+        FloatToDate,
+        FloatToTime,
+        FloatToStr,
+        FloatToBool,
+        IntToStr,
+        IntToBool,
+        Floor,
+        FormuleChamp,
+        HourOf,
+        HourSpan,
+        If,
+        IfNullZero,
+        IfZeroNull,
+        Inc,
+        IncDay,
+        IncHour,
+        IncMinute,
+        IncMonth,
+        IncSecond,
+        IncWeek,
+        IncYear,
+        Insert,
+        IsNull,
+        Left,
+        Length,
+        LowerCase,
+        Max,
+        Mid,
+        Min,
+        MinuteOf,
+        MinuteOfTheDay,
+        MinuteSpan,
+        Mod,
+        MonthOf,
+        MonthSpan,
+        Multiplication,
+        Not,
+        Null,
+        NullString,
+        NullDate,
+        Or,
+        Power,
+        PreviousRecord,
+        Quote,
+        Bracket1,
+        Bracket2,
+        Random,
+        ReEncodeDate,
+        RepeatLeft,
+        RepeatRight,
+        Right,
+        Round,
+        RoundTo,
+        Search,
+        SearchFrom,
+        SecondOf,
+        MilliSecondOf,
+        SecondOfTheHour,
+        SecondSpan,
+        Sign,
+        Sqr,
+        Sqrt,
+        StringReplace,
+        StrToBool,
+        StrToDate,
+        StrToDateTime,
+        StrToFloat,
+        StrToInt,
+        StrToTime,
+        Test,
+        Texte,
+        Time,
+        TimeOf,
+        TimeToStr,
+        TimeToNum,
+        Trim,
+        TrimLeft,
+        TrimRight,
+        Trunc,
+        TruncTo,
+        UpperCase,
+        WeekOf,
+        WeekOfTheMonth,
+        WeekSpan,
+        YearOf,
+        YearSpan,
+        #endregion Numérique
+
+        #endregion Binaire
+        #endregion Opérateurs
+
+        #region Constantes
+        /// <summary>
+        /// Constants follow the functions.
+        /// </summary>
+        False,
+        True,
+        #endregion Constantes
+
+
+        #region FormuleVariables
+        /// <summary>
+        /// These members are variables that are resolved at run time.
+        /// </summary>
+        ConnexionName,
+        DatabaseName,
+        ETLDate,
+        ETLDateOK,
+        ModelFullName,
+        ModelName,
+        Now,
+        #endregion FormuleVariables
+
+        #region Filtres
+        /// <summary>
+        /// The filter families come as groups of seven types each, in the order String, Integer,
+        /// Float, Date, DateTime, Time and Boolean.
+        /// </summary>
+        SQLString,
+        SQLInteger,
+        SQLFloat,
+        SQLDate,
+        SQLDateTime,
+        SQLTime,
+        SQLBoolean,
+
+        /// <summary>
+        /// This group is the aggregated form of the SQL family.
+        /// </summary>
+        SQLStringAgrege,
+        SQLIntegerAgrege,
+        SQLFloatAgrege,
+        SQLDateAgrege,
+        SQLDateTimeAgrege,
+        SQLTimeAgrege,
+        SQLBooleanAgrege,
+
+        ExcelString,
+        ExcelInteger,
+        ExcelFloat,
+        ExcelDate,
+        ExcelDateTime,
+        ExcelTime,
+        ExcelBoolean,
+
+        /// <summary>
+        /// The Zone family has an eighth member, ZoneFile.
+        /// </summary>
+        ZoneString,
+        ZoneInteger,
+        ZoneFloat,
+        ZoneDate,
+        ZoneDateTime,
+        ZoneTime,
+        ZoneBoolean,
+        ZoneFile,
+
+        AttributString,
+        AttributInteger,
+        AttributFloat,
+        AttributDate,
+        AttributDateTime,
+        AttributTime,
+        AttributBoolean,
+
+        VariableString,
+        VariableInteger,
+        VariableFloat,
+        VariableDate,
+        VariableDateTime,
+        VariableTime,
+        VariableBoolean,
+
+        /// <summary>
+        /// These are the type checks and regular expression functions.
+        /// </summary>
+        IsDateTime,
+        IsFloat,
+        IsInterger,
+        RegExp,
+        RegExpExtract,
+        RegExpExtract3Params,
+        RegExpReplace,
+
+        /// <summary>
+        /// These are the geographic lookups and normalisations.
+        /// </summary>
+        MunicipalityNameExist,
+        PostalCodeExist,
+        MunicipalityExist,
+        DepartmentNumberOfMunicipality,
+        DepartmentNameExist1Param,
+        DepartmentNameExist,
+        DepartmentNumberExist,
+        DepartmentNameFromNumber,
+        DepartmentNumberFromName,
+        PrefectureOfDepartment,
+        RegionNameExist1Param,
+        RegionNameExist,
+        RegionOfDepartment,
+        CountryNameExist,
+        CapitalOfCountry,
+        NormalizeCountry,
+        NormalizeRegion1Param,
+        NormalizeRegion,
+        NormalizeDepartment1Param,
+        NormalizeDepartment,
+        NormalizeMunicipality3Param,
+        NormalizeMunicipality,
+        MunicipalityNameFromPostalCode,
+        TelbeZa,
+        #endregion Filtres
+    }
+}

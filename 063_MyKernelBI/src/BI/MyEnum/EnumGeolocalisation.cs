@@ -1,0 +1,16 @@
+namespace MyKernel.BI.BI.MyEnum
+{
+    /// <summary>
+    /// There are gaps in the values, at 2 and 7, so the stored numbers are not consecutive.
+    /// </summary>
+    public enum EnumGeolocalisation
+    {
+        Aucune = 0,
+        Pays = 1,
+        Region = 3,
+        Departement = 4,
+        CodeDepartement = 5,
+        FranceCommune = 6,
+        Herite = 8,
+    }
+}

@@ -1,0 +1,12 @@
+namespace MyKernel.BI.BI.MyEnum
+{
+    /// <summary>
+    /// Numbering starts at 1, so 0 matches none of the members.
+    /// </summary>
+    public enum EnumProjetOrigineModification
+    {
+        ImportExtension = 1,
+        MajIdentifiantsModels = 2,
+        SuppressionExtension = 3
+    }
+}

@@ -1,0 +1,15 @@
+namespace MyKernel.BI.BI.MyEnum
+{
+    /// <summary>
+    /// The values are set explicitly.
+    /// </summary>
+    public enum EnumTri
+    {
+        Aucun = 0,
+        Croissant = 1,
+        Decroissant = 2,
+        FixerValeur = 3,
+        Indicateur = 4,
+        FixerZone = 5,
+    }
+}

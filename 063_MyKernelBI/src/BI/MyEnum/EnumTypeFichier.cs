@@ -1,0 +1,11 @@
+namespace MyKernel.BI.BI.MyEnum
+{
+    /// <summary>
+    /// Delimite is 0, so it is the default.
+    /// </summary>
+    public enum EnumTypeFichier
+    {
+        Delimite,
+        Fixe
+    }
+}

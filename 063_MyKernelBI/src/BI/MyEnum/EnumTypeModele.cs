@@ -1,0 +1,15 @@
+namespace MyKernel.BI.BI.MyEnum
+{
+    /// <summary>
+    /// Simple is 0, so it is the default model type.
+    /// </summary>
+    public enum EnumTypeModele
+    {
+        Simple,
+        Conso,
+        Excel,
+        Texte,
+        WebService,
+        Rest
+    }
+}

@@ -1,0 +1,20 @@
+using MyLibrary.MyBI.MyEnum;
+using System.Collections.Generic;
+
+namespace MyKernel.BI.BI.MyEnum
+{
+    public static class EnumTypePaginationHelper
+    {
+        /// <summary>
+        /// Pagination modes for the other connector path, with Aucun first, then the three paging
+        /// styles.
+        /// </summary>
+        public static IEnumerable<EnumTypePagination> EnumerateAll()
+        {
+            yield return EnumTypePagination.Aucun;
+            yield return EnumTypePagination.NumeroDePage;
+            yield return EnumTypePagination.NombreElements;
+            yield return EnumTypePagination.UrlSuivante;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace MyKernel.BI.BI.MyEnum
+{
+    /// <summary>
+    /// SQL is 0, so it is the default.
+    /// </summary>
+    public enum EnumTypeRequeteur
+    {
+        SQL,
+        Excel,
+        Texte,
+        WebService
+    }
+}

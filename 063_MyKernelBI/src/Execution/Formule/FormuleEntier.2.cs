@@ -1,0 +1,18 @@
+namespace MyKernel.BI.Execution.Formule;
+
+public sealed class FormuleEntier : FormuleBase
+{
+	#region Getter
+
+	/// <summary>
+	/// Leaf: yields only itself, unless its kind is the excluded one.
+	/// </summary>
+	public override IEnumerable<FormuleBase> EnumerateFormulas (BI.MyEnum.EnumFormule? formuleExclue)
+	{
+		if (Formule != formuleExclue)
+		{
+			yield return this;
+		}
+	}
+	#endregion
+}

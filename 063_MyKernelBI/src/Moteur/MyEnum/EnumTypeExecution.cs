@@ -1,0 +1,21 @@
+namespace MyKernel.BI.Moteur.MyEnum
+{
+    /// <summary>
+    /// Représente les différents précésseurs qui peuvent être exécutés
+    /// </summary>
+    public enum EnumTypeExecution
+    {
+        /// <summary>
+        /// Le processeur exécute des ETL
+        /// </summary>
+        ETL,
+        /// <summary>
+        /// Le processeur exécute des Reports
+        /// </summary>
+        Report,
+        /// <summary>
+        /// Le processeur exécute des requêtes Data Warehouse
+        /// </summary>
+        RequeteDW
+    }
+}

@@ -1,0 +1,16 @@
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Execution.Formule;
+
+internal sealed class FormuleAbsenceSequence : FormuleBase
+{
+    /// <summary>
+    /// A leaf node: it yields itself unless its kind equals the filter.
+    /// </summary>
+    public override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? formule)
+    {
+        if (Formule != formule)
+        {
+            yield return this;
+        }
+    }
+}

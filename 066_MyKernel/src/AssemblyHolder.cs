@@ -1,0 +1,6 @@
+using System.Reflection;
+
+internal static class AssemblyHolder
+{
+	private static readonly Assembly AssemblyRUI = typeof(AssemblyHolder).Assembly;
+}

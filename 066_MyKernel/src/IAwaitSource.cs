@@ -1,0 +1,4 @@
+internal interface IAwaitSource
+{
+    void Reinitialiser();
+}

@@ -1,0 +1,4 @@
+internal interface IStateMachine
+{
+    IAwaitState ObtenirHandler();
+}

@@ -1,0 +1,29 @@
+using System.Windows.Media;
+using GalroVik.RUI.Vue.Resources;
+using MyKernel.BI.BI.MyEnum;
+
+namespace MyKernel.RUI.Helper;
+
+public static class CouleursItemsHelper
+{
+	public static SolidColorBrush ModeleCharged => Couleurs.TelbeZaPrincipal;
+
+	public static SolidColorBrush ModeleAutoOuIndicateur => Couleurs.BuilderPrincipal;
+
+	public static SolidColorBrush ModeleTpsReelOuDimensionAnalyse => Couleurs.DataPrincipal;
+
+	/// <summary>
+	/// Maps a load state to its item brush; any state without a colour of its own yields null, so
+	/// callers must handle a missing brush.
+	/// </summary>
+	public static SolidColorBrush? GetEtatChargementCouleur(EnumChargementETL chargementETL)
+	{
+		return chargementETL switch
+		{
+			EnumChargementETL.AutomatiqueOuIndicateur => ModeleAutoOuIndicateur, 
+			EnumChargementETL.Charged => ModeleCharged, 
+			EnumChargementETL.TempsReelOuDimensionAnalyse => ModeleTpsReelOuDimensionAnalyse, 
+			_ => null, 
+		};
+	}
+}

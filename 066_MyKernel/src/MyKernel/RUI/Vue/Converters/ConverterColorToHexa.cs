@@ -1,0 +1,63 @@
+namespace MyKernel.RUI.Vue.Converters
+{
+    using System;
+    using System.Drawing;
+    using System.Globalization;
+    using System.Windows.Data;
+    using MyCore.FW.Classe;
+    using MyCore.FW.Helper;
+    using GalroVik.FW.Helper;
+    using GalroVik.RUI.Vue;
+
+    [ComplexType]
+    public sealed class ConverterColorToHexa : IMultiValueConverter
+    {
+        #region Methods
+
+        /// <summary>
+        /// values[0] is a System.Drawing or WPF colour, values[1] a flag that, when true, hides the
+        /// text; any other colour type gives an empty string.
+        /// </summary>
+        public Object Convert(Object[] values, Type targetType, Object parameter, CultureInfo culture)
+        {
+            if (ResourceDictionaryDesign.IsInDesignMode)
+            {
+                return String.Empty;
+            }
+
+            Color? color = null;
+
+            // values[1] must be a boxed bool; a missing or unset second binding throws here.
+            if((bool)values[1])
+            {
+                return String.Empty;
+            }
+
+            switch (values[0])
+            {
+                case Color calueSys:
+                    color = calueSys;
+                    break;
+                case System.Windows.Media.Color value:
+                    // WPF colours are turned into System.Drawing colours so both kinds share one
+                    // hex formatting path.
+                    color = Color.FromArgb(value.A, value.R, value.G, value.B);
+                    break;
+            }
+
+            if (color != null)
+            {
+                return ((Color)color).ToHexaString();
+            }
+            return String.Empty;
+        }
+
+        [NotLocalizable("NIE => Rien")]
+        public Object[] ConvertBack(Object value, Type[] targetTypes, Object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+
+        #endregion
+    }
+}

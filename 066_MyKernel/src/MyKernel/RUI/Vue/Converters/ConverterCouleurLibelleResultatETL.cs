@@ -1,0 +1,44 @@
+namespace MyKernel.RUI.Vue.Converters
+{
+    using System;
+    using System.Windows;
+    using System.Windows.Data;
+    using System.Windows.Media;
+    using MyKernel.BI.BI.Classe;
+    using MyCore.FW.Classe;
+    using GalroVik.RUI.Vue.Resources;
+
+    [ComplexType]
+    public sealed class ConverterCouleurLibelleResultatETL : IValueConverter
+    {
+        /// <summary>
+        /// An unset value gives null; any other value must be an EnumResultatLog or the cast
+        /// throws.
+        /// </summary>
+        public Object Convert(Object value, Type targetType, Object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (value == DependencyProperty.UnsetValue)
+            {
+                return null;
+            }
+            switch ((EnumResultatLog)value)
+            {
+                case EnumResultatLog.NumeroLiaison:
+                    // NumeroLiaison is drawn as a warning, success and None in the normal grey,
+                    // every other result in orange.
+                    return Couleurs.RougeWarning;
+                case EnumResultatLog.Sucess:
+                case EnumResultatLog.None:
+                    return Couleurs.Gris32Foreground;
+            }
+            return Brushes.Orange;
+        }
+
+        [NotLocalizable("NIE => Rien")]
+        public Object ConvertBack(Object value, Type targetType, Object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+
+    }
+}

@@ -1,0 +1,14 @@
+namespace MyKernel.RUI.Vue.DragAndDropManager;
+
+/// <summary>
+/// Values are implicit, 0 to 4 in declaration order, so inserting a member renumbers those after
+/// it.
+/// </summary>
+public enum EnumComposant
+{
+    TreeView,
+    MultipleSelectionTreeView,
+    ListBox,
+    ListView,
+    TabControl,
+}

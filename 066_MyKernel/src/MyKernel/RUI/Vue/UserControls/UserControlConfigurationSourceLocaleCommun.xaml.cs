@@ -1,0 +1,19 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Automation;
+using System.Windows.Controls;
+
+namespace MyKernel.RUI.Vue.UserControls
+{
+    /// <summary>
+    /// Logique d'interaction pour UserControlConfigurationSourceLocaleCommun.xaml
+    /// </summary>
+    public sealed partial class UserControlConfigurationSourceLocaleCommun : UserControl
+    {
+        public UserControlConfigurationSourceLocaleCommun()
+        {
+            // Builds the control from its XAML; this control has no code-behind logic of its own.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace MyKernel.RUI.VueModele;
+
+/// <summary>
+/// Values run 0 to 9 in declaration order, so adding a member in the middle renumbers the later
+/// ones.
+/// </summary>
+public enum EnumItemMenuAjouter
+{
+    NouveauProjet,
+    SourceFichier,
+    SourceExcel,
+    SourceLocale,
+    SourceDistante,
+    Importer,
+    SourceWebService,
+    ServeurProjet,
+    NouveauServeur,
+    NouveauCompte,
+}

@@ -1,0 +1,6 @@
+namespace MyKernel.RUI.VueModele.Interface;
+
+public interface ISurchargesCountersOwner
+{
+    void MettreAJourCompteursSurcharges();
+}

@@ -1,0 +1,9 @@
+namespace MyKernel.RUI.VueModele
+{
+    /// <summary>
+    /// Extensions sur les listes de tuiles
+    /// </summary>
+    public static class ListeTuileVMExtensions
+    {
+    }
+}

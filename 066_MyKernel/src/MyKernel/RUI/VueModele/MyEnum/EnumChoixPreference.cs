@@ -1,0 +1,11 @@
+namespace MyKernel.RUI.VueModele.MyEnum;
+
+public enum EnumChoixPreference
+{
+    /// <summary>
+    /// PoserLaQuestion is 0, so an unset preference falls back to it.
+    /// </summary>
+    PoserLaQuestion,
+    TjrsRepondreOui,
+    TjrsRepondreNon,
+}

@@ -1,0 +1,85 @@
+using GalroVik.RUI.Vue.Fenetres;
+using GalroVik.RUI.VueModele;
+using GalroVik.RUI.VueModele.Interface;
+using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.MyEnum;
+using MyMessenger.RUI.VueModele;
+using System;
+using System.ComponentModel;
+using System.Windows;
+
+namespace App.Search
+{
+    /// <summary>
+    /// Logique d'interaction pour ExecutionExpeditionWindows.xaml
+    /// </summary>
+    internal sealed partial class ExecutionExpeditionWindow : MyWindow
+    {
+        private readonly ExecutionExpeditionDC _context;
+
+        public ExecutionExpeditionWindow(ExecutionExpeditionDC context)
+        {
+            _context = context;
+            InitializeComponent();
+            DataContext = context;
+        }
+
+        public override string NomUniquePourSizeForm => nameof(ExpeditionViewModel);
+
+        /// <summary>
+        /// The window may close only once the shipment is TermineleSucces. In any other state the
+        /// close is cancelled, even after a cancel was requested.
+        /// </summary>
+        protected async override void OnClosing(CancelEventArgs e)
+        {
+            // A shipment waiting asynchronously is cancelled without asking.
+            var lAnnulerExpedition = _context.GetEtatTraitement() == EnumEtatTraitement.EnAttenteAsynchrone;
+
+            if (MyCore.FW.Helper.ExtensionsHelper.IsIn(_context.GetEtatTraitement(), new[] { EnumEtatTraitement.Debute, EnumEtatTraitement.EnLancement }))
+            {
+                var lEnCoursExecutionTraitement = _context.GetEtatTraitement() == EnumEtatTraitement.Debute;
+
+                // A running shipment is paused while the prompt is open. If the user declines to
+                // stop, it is relaunched, so the pause never outlives the prompt.
+                if (lEnCoursExecutionTraitement)
+                {
+                    _context.PauseExpedition();
+                }
+
+                if (GalroVik.FW.Classe.Prompt.ShowMessage(MyTranslation.FW.Traduction.rs_FermerFenetreArreteExpedition, GalroVik.FW.MyEnum.EnumCustomDialogIcons.Important, GalroVik.FW.MyEnum.EnumBoutonsDialog.YESNO) == GalroVik.FW.MyEnum.EnumDialogResult.OK)
+                {
+                    lAnnulerExpedition = true;
+                }
+                else if (lEnCoursExecutionTraitement)
+                {
+                    _context.LancerAsync(false);
+                }
+            }
+
+            if (lAnnulerExpedition)
+            {
+                try
+                {
+                    // A failure to cancel is only logged, and the state check below still decides
+                    // whether the window closes.
+                    await _context.CancelExpeditionAsync();
+                }
+                catch(Exception exception)
+                {
+                    GalroVik.FW.Helper.Journal.EcrireException(exception);
+                }
+            }
+
+            if (_context.GetEtatTraitement() == EnumEtatTraitement.TermineleSucces)
+            {
+                // Outstanding work is drained before the base close runs.
+                _context.WaitUntilNoneRunning();
+                base.OnClosing(e);
+            }
+            else
+            {
+                e.Cancel = true;
+            }
+        }
+    }
+}

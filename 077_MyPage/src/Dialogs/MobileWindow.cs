@@ -1,0 +1,54 @@
+using GalroVik.RUI.Helper;
+using GalroVik.RUI.VueModele;
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows.Markup;
+using MyBuilder.RUI.VueModele;
+using System.Windows.Controls;
+using MyKernel.RUI.Vue.DragAndDropManager;
+using Microsoft.Win32;
+using System.IO;
+using System.Windows;
+using GalroVik.RUI.Vue.Composants;
+using MyBuilder.Engine.Interface;
+using MyTranslation.FW;
+using Dialogs;
+using static IdentityModel.OidcConstants;
+using MyBuilder.RUI.Vue.Fenetres;
+
+namespace Dialogs
+{
+    internal sealed partial class MobileWindow : GalroVik.RUI.Vue.Fenetres.MyWindow
+    {
+
+        /// <summary>
+        /// DataContext is set before InitializeComponent so bindings resolve against the block
+        /// container from the start.
+        /// </summary>
+        internal MobileWindow(MobileBlocsContainer e)
+        {
+            DataContext = e;
+            InitializeComponent();
+        }
+
+        public override string NomUniquePourSizeForm
+        {
+            get => ConfigStore.zt(1897957080);
+        }
+
+        private MobileBlocsContainer GetConteneurBlocs()
+            => DataContext as MobileBlocsContainer;
+
+        /// <summary>
+        /// Runs on every activation, so new drag and drop managers are attached to ListBoxBlocs
+        /// each time the window is activated.
+        /// </summary>
+        protected override void OnActivated(EventArgs e)
+        {
+            base.OnActivated(e);
+
+            FabriqueDragManager.Create<MyPage.RUI.VueModele.BlocMobileVM>(ListBoxBlocs, GetConteneurBlocs(), MyKernel.RUI.Vue.DragAndDropManager.EnumComposant.ListBox);
+            new DropItemsControlManager<ListBoxItem>(ListBoxBlocs, GetConteneurBlocs());
+        }
+    }
+}

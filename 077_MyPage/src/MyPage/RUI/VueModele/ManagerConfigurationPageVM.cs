@@ -1,0 +1,178 @@
+using IdentityModel.Client;
+using VelmeRex.BI;
+using VelmeRex.BI.Classe;
+using VelmeRex.BI.Persistance.Classe;
+using MyCore.FW.Helper;
+using MyException.FW.Classe;
+using MyException.FW.Interface;
+using GalroVik.FW;
+using GalroVik.FW.Classe;
+using GalroVik.FW.Cryptage;
+using GalroVik.FW.Helper;
+using GalroVik.FW.MyEnum;
+using MyIdentity.BI;
+using MyIdentity.BI.DTO;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.MyManager.Classe;
+using MyKernel.BI.Securite.Classe;
+using MyKernel.BI.Service.Persistance.Interface;
+using MyKernel.RUI.VueModele;
+using MyKernel.RUI.VueModele.MyEnum;
+using MyPage.RUI.VueModele.Interface;
+using MyPage.RUI.VueModele.MyDashboardVM;
+using MyTranslation.FW;
+using System.Collections.ObjectModel;
+using System.Net.Http;
+
+namespace MyPage.RUI.VueModele;
+
+public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
+{
+    #region Fields
+
+    private readonly PageDC cpm;
+
+    #endregion
+
+    #region Constructors
+
+    internal ManagerConfigurationPageVM(ManagerProjetClient manager, PageDC pageDataContext) : base(manager)
+    {
+        cpm = pageDataContext;
+    }
+
+    #endregion
+
+    #region Base
+
+    /// <inheritdoc />
+    protected override void RemplirItemsMenuAjoutSource(ObservableCollection<ItemMenuAjouterVM> items)
+    {
+        items.Add(new ItemMenuAjouterVM(EnumItemMenuAjouter.ConnexionServeurProjet, ConnexionServeurProjetCommand));
+    }
+
+    /// <inheritdoc />
+    protected override IAuthentificationPersistanceMySystemCallback CreerProjetDC(SourceProjetClient source, Projet projet)
+    {
+        return new ProjetPageDC(cpm, (ProjetPage) projet, source, cpm.Rafraichir);
+    }
+
+    /// <inheritdoc />
+    protected override IRetourAvecErreur FinaliserSelectionner(IAuthentificationPersistanceMySystemCallback projetDC, SourceProjetClient sourceProjet)
+    {
+        #region InitialisationVariables
+
+        PersistanceProjetClient persistance = sourceProjet.PersistanceProjet;
+        PersistanceMySystemCenterClient persistanceMySystemCenterClient = (PersistanceMySystemCenterClient) persistance.GetPersistance();
+
+        ProjetPage projetPage = ((ProjetPageDC) projetDC).ObjetBinded;
+        Utilisateur user = sourceProjet.UtilisateurLogged;
+
+        #endregion
+
+        #region GetAuthorization
+
+        LibelleChargementEnCours = Traduction.rs_RecuperationInformationsADEnCours;
+        RetourAvecErreur<Utilisateur> retourAutorisation = AsyncHelper.CallAndWait(() => persistanceMySystemCenterClient.GetAuthorizationAsync(user, EnumRole.LectureProjet, EnumRole.EcritureProjet));
+        if (retourAutorisation.IsOperationReussie == false)
+        {
+            return retourAutorisation;
+        }
+
+        Utilisateur utilisateur = retourAutorisation.Retour;
+
+        #endregion
+
+        #region Récupération des infos Center
+
+        LibelleChargementEnCours = Traduction.rs_ChargementProjetEnCours;
+        (bool isLicenceNecessaire, InfosCenterDTO infosLicence) = AsyncHelper.CallAndWait(() => persistanceMySystemCenterClient.GetInfosServeurAsync()).Retour;
+        ServeurProjet serveur = sourceProjet.Serveur;
+        RetourAvecErreur<string> retourAccessTokenRefresh = AsyncHelper.CallAndWait(() => GetTokenIsNeeded(serveur, infosLicence, projetPage.Uri));
+        if (retourAccessTokenRefresh.IsOperationReussie == false)
+        {
+            Prompt.ShowRetourAvecErreur(retourAccessTokenRefresh);
+        }
+
+        #endregion
+
+        ((ProjetPageDC) projetDC).InitialiserProjet(utilisateur, infosLicence, isLicenceNecessaire, retourAccessTokenRefresh.Retour);
+
+        cpm.SelectedProjet = (ProjetPageDC) projetDC;
+        cpm.Rafraichir(utilisateur);
+        cpm.EtatVisualisation = EnumEtatVisualisationGeneral.Affichage;
+
+        VerifierDashboardAvecLicencesManquantes();
+
+        return RetourAvecErreur.OperationReussie;
+    }
+
+    private void VerifierDashboardAvecLicencesManquantes()
+    {
+        List<IDashboardBaseVM<Dashboard>> dashboardsAvecLicenceManquante = cpm.SelectedProjet.Dashboards.EnumererArbreVM().OfType<IDashboardBaseVM<Dashboard>>().Where(x => x.EstUtilisableAvecLicenceCourante == false).ToList();
+
+        if (dashboardsAvecLicenceManquante.Count > 0)
+        {
+            string message = dashboardsAvecLicenceManquante.Select(x => x.Libelle).Concatener(ConfigStore.GetValue(1897962296));
+            Prompt.ShowMessage(Traduction.rs_DashboardsCiDessousSousExtensionLicenceCommerciale, EnumCustomDialogIcons.Warning, message: message);
+        }
+    }
+
+    /// <summary>
+    /// Permet d'avoir le token d'accès si besoin
+    /// </summary>
+    private async Task<RetourAvecErreur<string>> GetTokenIsNeeded(ConfigurationServeur serveur, InfosCenterDTO infosLicence, string uri)
+    {
+        try
+        {
+            if (string.IsNullOrEmpty(infosLicence.AdresseAuthentification))
+            {
+                return new RetourAvecErreur<string>(message: Traduction.rs_AdresseServeurAuthentificationPasRenseigned + Environment.NewLine + Traduction.rs_VousDevrezVousAuthentifierManuellementPourApercu);
+            }
+
+            string login = serveur.Login;
+            string password = MyDES.DeCrypter(serveur.PasswordCrypted, login);
+
+            HttpClient tokenClient = new();
+            PasswordTokenRequest passwordTokenRequest = new()
+            {
+                Address = infosLicence.AdresseAuthentification + ConfigStore.GetValue(1897958930),
+                ClientId = ConfigStore.GetValue(1897962140),
+                ClientSecret = ConfigStore.GetValue(1897962121),
+                GrantType = ConfigStore.GetValue(1897962146),
+                Scope = ConfigStore.GetValue(1897962323),
+                UserName = login,
+                Password = password,
+            };
+            passwordTokenRequest.Parameters.Add(ConfigStore.GetValue(1897962255), uri);
+            TokenResponse response = await Task.Run(() => tokenClient.RequestPasswordTokenAsync(passwordTokenRequest));
+
+            if (response.IsError)
+            {
+                return new RetourAvecErreur<string>(message: Traduction.rs_ServeurAuthentificationPasAccessibleOuAdresseMalRenseigned + Environment.NewLine + Traduction.rs_VousDevrezVousAuthentifierManuellementPourApercu);
+            }
+
+            return response.AccessToken;
+        }
+        catch (Exception ex)
+        {
+            Journal.EcrireException(ex);
+            return new RetourAvecErreur<string>(informationsComplementaires: Traduction.rs_ServeurAuthentificationPasAccessibleOuAdresseMalRenseigned + Environment.NewLine + Traduction.rs_VousDevrezVousAuthentifierManuellementPourApercu,
+                                                informationsComplementairesSupplementaires: ex.Message);
+        }
+    }
+
+    /// <inheritdoc />
+    protected override void OnSelectedSourceChanged()
+    {
+        cpm.EtatVisualisation = EnumEtatVisualisationGeneral.Affichage;
+    }
+
+    /// <inheritdoc />
+    protected override void OnGoingBackToSelectionProjet()
+    {
+        cpm.EtatVisualisation = EnumEtatVisualisationGeneral.Accueil;
+    }
+
+    #endregion
+}

@@ -1,0 +1,32 @@
+using MyKernel.RUI.VueModele;
+using MyPage.RUI.VueModele;
+
+internal sealed partial class ReportKpiRule : RegleBase
+{
+    private readonly ReportCenterVM _reportCenterVM;
+
+    internal ReportKpiRule(ReportCenterVM reportCenterVM)
+    {
+        _reportCenterVM = reportCenterVM;
+    }
+
+    /// <summary>
+    /// Starts as respected with an empty description on every check, so results from an earlier
+    /// check never carry over.
+    /// </summary>
+    protected override void InternalVerifier()
+    {
+        IsRespected = true;
+        Description = string.Empty;
+
+        // Checking is skipped only when the report is not of KPI type and there is also no KPI
+        // data context. Both conditions must hold.
+        if (_reportCenterVM.SelectedTypeReportVM != MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM.KPI && _reportCenterVM.GetBuilderPageDC().ReportKPIDC == null)
+        {
+            return;
+        }
+
+        VerifierReport(_reportCenterVM.GetBuilderPageDC().ReportKPIDC.ObjetBinded.ReportSecondaire);
+        VerifierReport(_reportCenterVM.GetBuilderPageDC().ReportKPIDC.ObjetBinded.ReportTertiaire);
+    }
+}

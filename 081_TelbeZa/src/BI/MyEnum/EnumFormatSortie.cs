@@ -1,0 +1,10 @@
+namespace TelbeZa.BI.MyEnum
+{
+    internal enum EnumFormatSortie
+    {
+        JSon,
+        PrettyJSon,
+        CSV,
+        Simple
+    }
+}

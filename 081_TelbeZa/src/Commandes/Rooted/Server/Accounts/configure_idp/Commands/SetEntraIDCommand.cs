@@ -1,0 +1,130 @@
+using MyAdministrator.BI.Classe;
+using MyException.FW.Classe;
+using GalroVik.FW.Classe;
+using MyIdentity.Service.Classe;
+using MyIdentityProvider.Service.Classe;
+using TelbeZa.Helpers;
+using MyTranslation.FW;
+using System.CommandLine;
+using System.CommandLine.Invocation;
+
+namespace TelbeZa.Commandes.Rooted.Server.Accounts.configure_idp.Commands;
+
+/// <summary>
+/// Configures Entra ID for the account. The settings are tested first and saved only if the test
+/// passes.
+/// </summary>
+internal static class SetEntraIDCommand
+{
+    /// <summary>
+    /// Required options are only checked for options added to the command.
+    /// </summary>
+    private static readonly Option<String> _OptAadTenantName = new("--tenant-name", Traduction.rs_TenantName) { IsRequired = true };
+    private static readonly Option<String> _OptAadTenantId = new("--tenant-id", Traduction.rs_TenantId) { IsRequired = true };
+    private static readonly Option<String> _OptAadClientId = new("--client-id", Traduction.rs_IDClient) { IsRequired = true };
+    private static readonly Option<String> _OptAadClientSecret = new("--client-secret", Traduction.rs_ClientSecret) { IsRequired = true };
+    private static readonly Option<Boolean> _OptIsSynchroAuto = new("--is-auto-synchro", () => false, Traduction.rs_SynchronisationAutoUserIdentityProvider) { IsRequired = false };
+
+    #region Methods internal
+
+    public static void Generer(Command parent)
+    {
+        var commandSub = new Command("set-entra-id", Traduction.rs_cli_ConfigureEntraID);
+
+        // Tenant id, client id and secret are required, so the parser rejects a command without
+        // them before the handler runs.
+        commandSub.AddOption(_OptAadTenantId);
+        commandSub.AddOption(_OptAadClientId);
+        commandSub.AddOption(_OptAadClientSecret);
+        commandSub.AddOption(_OptIsSynchroAuto);
+
+        commandSub.SetHandler(Appliquer);
+        
+        parent.AddCommand(commandSub);
+    }
+
+    #endregion
+
+    #region Methods private
+
+    /// <summary>
+    /// Exit codes: 301 on authentication failure, 500 when any later step fails, 0 on success.
+    /// </summary>
+    private static async Task<Int32> Appliquer(InvocationContext context)
+    {
+        // Authentification
+        var rc1 = Helper.VerifierAuthentificationServerCompte();
+
+        if (!rc1.TryGetRetour(out var data))
+        {
+            Prompt.ShowRetourAvecErreur(rc1, "");
+            return 301;
+        }
+
+        var (authentification, compteValidation) = data;
+
+        var configurationServeur = Helper.CreerConfigurationServeur(authentification);
+
+        // Création du client RPC
+        using var serviceSerialisation = new ServiceSerialisationClient(configurationServeur, new ServiceSerialisationCallBackBouchon());
+
+        // Secure mode is requested before the client secret can be sent in the account.
+        var rc2 = serviceSerialisation.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.ReportOneServer, secureMode: true);
+
+        if (!rc2.IsOperationReussie)
+        {
+            Prompt.ShowRetourAvecErreur(rc2, "");
+            return 500;
+        }
+
+        // The identity provider client is built from the same server configuration as the
+        // serialisation client.
+        using var serviceIdentityProvider = new ServiceIdentityProviderClient(configurationServeur,
+                                                                              null,
+                                                                              Helper.ActionCreerMessageRejeu);
+
+        // Both clients must initialise before the test, so a failure here leaves the account
+        // untouched.
+        var rc3 = serviceIdentityProvider.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.ReportOneServer);
+
+        if (!rc3.IsOperationReussie)
+        {
+            Prompt.ShowRetourAvecErreur(rc3, "");
+            return 500;
+        }
+
+        var aadTenantId = context.ParseResult.GetValueForOption(_OptAadTenantId);
+        var aadClientId = context.ParseResult.GetValueForOption(_OptAadClientId);
+        var aadClientSecret = context.ParseResult.GetValueForOption(_OptAadClientSecret);
+        var isSynchroAuto = context.ParseResult.GetValueForOption(_OptIsSynchroAuto);
+
+        // The credentials are checked against Entra ID before anything is saved.
+        var rc4 = serviceIdentityProvider.TesterEntraID(aadTenantId!, aadClientId!, aadClientSecret!);
+
+        // A failed test stops the command before the account is changed.
+        if (!rc4.IsOperationReussie)
+        {
+            Prompt.ShowRetourAvecErreur(rc4, "");
+            return 500;
+        }
+
+        // The values that passed the test are stored in the account, client secret included.
+        compteValidation.ConfigurationIdentityProvider = new MyIdentityProvider.Abstraction.Classe.ConfigurationIdentityProviderEntraId(aadTenantId!, aadClientId!, aadClientSecret!, isSynchroAuto);
+
+        // Only this call changes the account on the server.
+        var rc5 = await serviceSerialisation.ModifierCompteAsync(compteValidation);
+
+        if (!rc5.IsOperationReussie)
+        {
+            Prompt.ShowRetourAvecErreur(rc5, "");
+            return 500;
+        }
+
+        Prompt.ShowInformation(string.Format(Traduction.rs_cli_Compte0Licence1Modified
+                                           , compteValidation.NomCompte
+                                           , compteValidation.CleLicence));
+
+        return 0;
+    }
+    #endregion
+}

@@ -1,0 +1,31 @@
+using Grpc.Core;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Service.Persistance;
+using TelbeZa.RPC;
+using Jeton = MyKernel.BI.Classe.Jeton;
+
+/// <summary>
+/// Sends persistence callbacks to a gRPC server stream; the expiring-writer base class owns the
+/// stream given to it.
+/// </summary>
+internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBackResponsePersistanceMySystem>
+{
+    #region fields
+    private readonly Jeton _Jeton;
+    private readonly ConfigurationMySystemLocal _ConfigurationLocal;
+    private readonly ServicePersistanceMySystemFichierBase _ServicePersistance;
+    #endregion
+
+    #region constructors
+    /// <summary>
+    /// The token, local configuration and persistence service are kept together so that replies on
+    /// this stream act within that request's context.
+    /// </summary>
+    public CallBackPersistanceHandler(Jeton jeton, ConfigurationMySystemLocal configurationLocal, ServicePersistanceMySystemFichierBase servicePersistance, IServerStreamWriter<CallBackResponsePersistanceMySystem> callBack) : base(callBack)
+    {
+        _Jeton = jeton;
+        _ConfigurationLocal = configurationLocal;
+        _ServicePersistance = servicePersistance;
+    }
+    #endregion
+}

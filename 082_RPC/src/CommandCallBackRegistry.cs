@@ -1,0 +1,31 @@
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Service.Interface;
+using MyServer.Service.Classe;
+using System;
+using System.Collections.Generic;
+using LigneCommande = MyKernel.BI.BI.Classe.LigneCommande;
+
+/// <summary>
+/// Serveur RPC
+/// </summary>
+static class CommandCallBackRegistry
+{
+    #region fields
+
+    private static EventHandler<GalroVik.FW.Events.MessageEventArgs> _DispatcheMessageWCF;
+    private readonly static object _LockObjectInstance = new object();
+    /// <summary>
+    /// Tracks locally running commands by command line; guard every access with the paired lock
+    /// below.
+    /// </summary>
+    private static readonly Dictionary<LigneCommande, RunningProcessInfo> _ServiceCPUCommandesLocal = new Dictionary<LigneCommande, RunningProcessInfo>();
+    private static readonly object _ServiceCPUCommandesLocalLockInstance = new object();
+    /// <summary>
+    /// Weak references let callback subscribers be collected without first unregistering themselves
+    /// here.
+    /// </summary>
+    private static readonly List<WeakReference<IServiceCommandeCallBack>> _ServiceCommandeCallBacks = new List<WeakReference<IServiceCommandeCallBack>>();
+
+    #endregion fields
+}

@@ -1,0 +1,73 @@
+using GalroVik.FW.Classe;
+using GalroVik.FW.Enumeration;
+using GalroVik.FW.Helper;
+using MyKernel.Engine.Source.Service;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Moteur.Source.Service.Moteur;
+using MyKernel.BI.BI.Moteur.Changement.DataPortion.Interface;
+using MyKernel.BI.BI.Moteur.Changement.DataPortion.MyEnum;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Service;
+using MyMessenger.BI.Service.Classe;
+using MyMessenger.BI.Source.Service.Tache;
+using MyMessenger.Engine.Moteur;
+using MyMessenger.Engine.Source.Notification.Valeur;
+using MyMessenger.Engine.Source.Service;
+using MyMessenger.RPC.Client;
+using System.Collections.Concurrent;
+
+using TacheEnCoursMessenger = MyMessenger.BI.Service.Classe.TacheEnCours;
+using TacheEnCoursServeur = MyKernel.BI.Service.TacheEnCours;
+using MyExtensionManagerAPI.RPC.Client;
+using MyMessenger.BI.Service.Interface.Persitance;
+using Moteur = MyKernel.BI.Service.Moteur;
+using MyIdentity.BI.util;
+using MyMessenger.Engine.Source.Service.Obsolete;
+using MyMessenger.BI.Source.Service.Expedition;
+using MyKernel.BI.Service.Service;
+using MyMessenger.Engine.Persistances;
+
+/// <summary>
+/// Session d'envoi lancée par le serveur en utilisant les services de messenger.
+/// </summary>
+internal sealed partial class ExpeditionSession
+{
+    #region Fields
+
+    /// <summary>
+    /// Not readonly, since InitialiserExpeditionSimple assigns it after construction.
+    /// </summary>
+    private MyMessenger.BI.Service.Interface.IExpeditionSimple _ExpeditionSimple;
+    private readonly MyServer.RPC.ServiceExpedition.ServiceExpeditionServeur _ServiceExpeditionServeur;
+    private readonly MyKernel.BI.Classe.Jeton? _Jeton;
+    private readonly string? _idProjet;
+    private readonly string? _ip;
+    private System.Threading.Tasks.Task<MyException.FW.Classe.RetourAvecErreur>? _TaskRunner;
+    DateTime _debut;
+    private MyKernel.BI.Moteur.MyEnum.EnumEtatProgression _Etat;
+
+    #endregion Fields
+
+    #region Methods
+
+    /// <summary>
+    /// Constructeur de la classe <see cref="ExpeditionSession"/>.
+    /// </summary>
+    /// <param name="serviceExpeditionServeur">Service d'envoi du serveur.</param>
+    /// <param name="Jeton">Jeton définissant le projet associé à l'opération.</param>
+    /// <param name="idProjet">Identifiant du projet.</param>
+    /// <param name="ip">Adresse du client.</param>
+    /// <param name="expeditionSimple">Service permet d'envoyer.</param>
+    internal ExpeditionSession(MyServer.RPC.ServiceExpedition.ServiceExpeditionServeur serviceExpeditionServeur, MyKernel.BI.Classe.Jeton Jeton, string idProjet, string ip, MyMessenger.BI.Service.Interface.IExpeditionSimple expeditionSimple)
+    {
+        _ServiceExpeditionServeur = serviceExpeditionServeur;
+        _Jeton = Jeton;
+        _idProjet = idProjet;
+        _ip = ip;
+        // Called last, so the token, project and address are already set when the sending service
+        // is initialised.
+        InitialiserExpeditionSimple(expeditionSimple);
+    }
+
+    #endregion Methods
+}

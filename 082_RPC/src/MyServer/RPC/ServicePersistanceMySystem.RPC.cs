@@ -1,0 +1,195 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading.Tasks;
+using Grpc.Core;
+using MyBuilder.BI.BI.Classe;
+using VelmeRex.Server.Helper;
+using MyException.FW.Classe;
+using GalroVik.FW.Classe;
+using GalroVik.FW.Helper;
+using GalroVik.RPC.Server.Helper;
+using MyIdentity.Service.Converters;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Service.Persistance;
+using MyKernel.RPC.Client.Converters;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using TelbeZa.RPC;
+using MyServer.Service;
+using MyServer.Service.Classe.Scan;
+using MyTableur.FW.FW.Classe;
+using MyTableur.FW.FW.MyEnum;
+using MyHelper = MyServer.Service.MyHelper;
+
+namespace MyServer.RPC;
+
+public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
+{
+    public override async Task<RetourAvecErreurProto> ViderCacheMyExtension(Empty request, ServerCallContext context)
+    {
+        try
+        {
+            var projet = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirConfigurationMySystemLocal();
+            ProjetDashboardHelper.ViderCacheExtension();
+            return await Task.FromResult(new RetourAvecErreurProto(DispatcherCenterAPIHelper.ViderCacheProjetAsync(projet.NomProjet).Result.ToProto()));
+        }
+        catch (System.Exception ex)
+        {
+            Journal.EcrireException(ex);
+            return await Task.FromResult(new RetourAvecErreurProto(new RetourAvecErreur(ex).ToProto()));
+        }
+    }
+    public override async Task<RetourAvecListErreurProto> ActualiserTokensConnexions(NomProjetProtoRequest request, ServerCallContext context)
+    {
+        var retour = await ControleurActionsQuotidiennes.ActualiserTokensConnexions(request.Nom);
+        var retourProto = new RetourAvecListErreurProto
+        {
+            Erreurs = { retour.Select(x => x.ToProto()) }
+        };
+        return retourProto;
+    }
+    public override async Task<RetourListeLogHistoriqueLancementProto> GetHistoriqueLancementsFromLog(GetHistoriqueLancementsFromLogRequest request, ServerCallContext context)
+    {
+        try
+        {
+            var retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirServicePersistanceMySystemServeur().GetHistoriqueLancementsFromLogAsync(request.TypeLog.ToEnum(), request.IdFilter);
+            if (!retour.TryGetRetour(out var logs))
+                return new RetourListeLogHistoriqueLancementProto
+                {
+                    Erreur = retour.ToProto()
+                };
+            return new RetourListeLogHistoriqueLancementProto
+            {
+                Retour = { logs.Select(x => x.ToProto()) },
+                Erreur = retour.ToProto()
+            };
+        }
+        catch (System.Exception ex)
+        {
+            Journal.EcrireException(ex);
+            return new RetourListeLogHistoriqueLancementProto
+            {
+                Erreur = new RetourAvecErreur<List<LogHistoriqueLancement>>(ex).ToProto()
+            };
+        }
+    }
+    public override async Task<RetrouverAlertesResponse> RetrouverAlertes(RetrouverAlertesRequest request, ServerCallContext context)
+    {
+        try
+        {
+            var key = MyGrpcHelper.GetCleSession(context);
+            var configuration = SessionRegistry3.GetSession(key).ObtenirConfigurationMySystemLocal();
+            var jeton = SessionRegistry3.GetSession(key).ObtenirJeton();
+            var groupePersistant = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
+            return await Task.Factory.StartNew(() =>
+            {
+                var stopwatch = new Stopwatch();
+                stopwatch.Start();
+                var resultats = TableurBase.ObtenirAlertesMinimum(request.Query.Select(q => (EnumAlerteAvanced) q));
+
+                var alerteOnFly = MyHelper.ObtenirAlertesOnFly(jeton.NomProjet, request.Query, configuration, groupePersistant);
+                if (alerteOnFly != null)
+                    resultats = resultats.And(alerteOnFly);
+                stopwatch.Stop();
+                Journal.EcrireLigneAsyncOutput($"Temps de récupération des alertes:{stopwatch.Elapsed}");
+                return new RetrouverAlertesResponse
+                {
+                    Id = { resultats?.Select(x => x.Id) ?? [] },
+                    HasMore = false
+                };
+            });
+        }
+        catch (System.Exception ex)
+        {
+            Journal.EcrireException(ex);
+            return await Task.Run(() => new RetrouverAlertesResponse { });
+        }
+    }
+    public override async Task<RetourAvecErreurProto> EnregistrerPalettesProjet(EnregistrerPalettesProjetProtoRequest request, ServerCallContext context)
+    {
+        try
+        {
+            var jeton = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirJeton();
+            var oldPalettes = request.PalettesManager.ToGroupePersistantBinaire();
+            var palettes = new VelmeRex.BI.Classe.Theme.PalettesManager();
+            palettes.Charger(oldPalettes);
+            var oldTheme = request.ThemeProjet.ToGroupePersistantBinaire();
+            var theme = new VelmeRex.BI.Classe.Theme.ThemeProjet(palettes);
+            theme.Charger(oldTheme);
+            var servicePersistanceMySystemFichierBase = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirServicePersistanceMySystemServeur();
+            var retour = await servicePersistanceMySystemFichierBase.EnregistrerPalettesProjet(oldPalettes, oldTheme, jeton);
+            var retourProjet = ProjectServerCache.ChargerProjetServeur(jeton.NomProjet);
+            if (!retourProjet.TryGetRetour(out var projet))
+                return retourProjet.ToProto();
+            projet.OnEnregistrerPalettesProjet(palettes, theme, servicePersistanceMySystemFichierBase);
+            return retour.ToProto();
+        }
+        catch (System.Exception ex)
+        {
+            Journal.EcrireException(ex);
+            return new RetourAvecErreur(ex).ToProto();
+        }
+    }
+    public override async Task<RetourGroupePersistantBinaireProto> GetProjetMySystem(Empty request, ServerCallContext context)
+    {
+        try
+        {
+            var retour = await ProjectServerCache.GroupePersistantBinaireProjetAsync(SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirJeton().NomProjet);
+            return retour.ToProto();
+        }
+        catch (System.Exception ex)
+        {
+            Journal.EcrireException(ex);
+            return new RetourAvecErreur<GroupePersistantBinaire>(ex).ToProto();
+        }
+    }
+    public override async Task<RetourAvecErreurProto> LogUndoRedo(LogUndoRedoRequest request, ServerCallContext context)
+    {
+        try
+        {
+            var session = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context));
+            var jeton = session.ObtenirJeton();
+            return (await Task.Factory.StartNew(() =>
+            {
+                var ps = MyServerHelper.GetProjetLocalServeur(jeton.NomProjet);
+                var utilisationModele = new UtilisationModele(ps.PgGestionnaireDefinition);
+                DispatcherCenterAPIHelper.AddInConfigurationDefinition(request.ToObjectBase(), session.ObtenirConfigurationMySystemLocal(), ps, out var pgModification);
+                var pgInitial = ps.PgGestionnaireDefinition;
+                ps.PgGestionnaireDefinition = pgModification;
+                DispatcherCenterAPIHelper.Reconstruction(utilisationModele, true, request.RunSynchrone);
+                ps.PgGestionnaireDefinition = pgInitial;
+                return new RetourAvecErreur().ToProto();
+            }));
+        }
+        catch (System.Exception ex)
+        {
+            Journal.EcrireException(ex);
+            return await Task.Run(() => new RetourAvecErreur(ex).ToProto());
+        }
+    }
+    public override async Task<RetourAvecErreurProto> TesterAlerte(TesterAlerteRequest request, ServerCallContext context)
+    {
+        try
+        {
+            var nomProjet = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirJeton().NomProjet;
+            var jeton = request.Jeton.ToJeton();
+            return (await Task.Factory.StartNew(() =>
+            {
+                var ps = MyServerHelper.GetProjetLocalServeur(nomProjet);
+                var groupePersistant = GestionnaireDefinition.NePasEnregistrer(request.Alerte);
+                var alerte = new Alerte().Charger(groupePersistant, ps.PersistanceSessionMaitre);
+                var retourEvaluation = alerte.Evaluer(request.IdContextCalcul, jeton.NomModeleSelectionne, jeton.NomVue);
+                if (!retourEvaluation.TryGetRetour(out _))
+                    return retourEvaluation.ToProto();
+                return new RetourAvecErreurProto();
+            }));
+        }
+        catch (System.Exception ex)
+        {
+            Journal.EcrireException(ex);
+            return await new RetourAvecErreur(ex).ToProtoAsync();
+        }
+    }
+}

@@ -1,0 +1,65 @@
+namespace TelbeZa.RPC {
+    /// <summary>
+    /// Holds the reflection descriptor for the console's message contracts. It covers the requests
+    /// that add, change or remove projects, set values, language, secondary servers, port and SSL.
+    /// It also covers the callback and log-list responses. Generated message classes reach their
+    /// own descriptors through this type, so it must be initialized before any of them is used
+    /// reflectively.
+    /// </summary>
+    public static class ConsoleReflection {
+        #region Descriptor
+        
+        /// <summary>
+        /// Assigned once in the static constructor and never reassigned afterwards. It is never
+        /// null after type initialization succeeds.
+        /// </summary>
+        private static Google.Protobuf.Reflection.FileDescriptor descriptor;
+        
+        /// <summary>
+        /// Returns the shared FileDescriptor instance, so callers comparing descriptors by
+        /// reference always see the same object. Other files that import this one must list this
+        /// property among their own dependencies.
+        /// </summary>
+        public static Google.Protobuf.Reflection.FileDescriptor Descriptor {
+            get { return descriptor; }
+        }
+        
+        /// <summary>
+        /// The runtime runs this once per application domain, before the first access to
+        /// Descriptor, and guarantees thread-safe execution. Dependent descriptors referenced here
+        /// are initialized first through their own static constructors. A cycle between those files
+        /// would deadlock or expose a null descriptor.
+        /// </summary>
+        static ConsoleReflection() {
+            descriptor = Google.Protobuf.Reflection.FileDescriptor.FromGeneratedCode(
+            global::System.Convert.FromBase64String(
+            global::c.bf(-916126172) + global::c.bf(-916126105) + global::c.bf(-916126038) + global::c.bf(-916125971) + global::c.bf(-916125904) + global::c.bf(-916125837) + global::c.bf(-916125770) + global::c.bf(-916125703) + global::c.bf(-916126660) + global::c.bf(-916126593) + global::c.bf(-916126590) + global::c.bf(-916126523) + global::c.bf(-916126456) + global::c.bf(-916126389) + global::c.bf(-916126322) + global::c.bf(-916126255) + global::c.bf(-916127212) + global::c.bf(-916127145) + global::c.bf(-916127078) + global::c.bf(-916127011) + global::c.bf(-916126880) + global::c.bf(-916126813) + global::c.bf(-916126746) + global::c.bf(-916127703) + global::c.bf(-916127636) + global::c.bf(-916127569) + global::c.bf(-916127502) + global::c.bf(-916127435) + global::c.bf(-916127368) + global::c.bf(-916127301) + global::c.bf(-916127234) + global::c.bf(-916124159) + global::c.bf(-916124092) + global::c.bf(-916124025) + global::c.bf(-916123958) + global::c.bf(-916123891) + global::c.bf(-916123824) + global::c.bf(-916123757) + global::c.bf(-916123690) + global::c.bf(-916124647) + global::c.bf(-916124580) + global::c.bf(-916124513) + global::c.bf(-916124382) + global::c.bf(-916124315) + global::c.bf(-916124248) + global::c.bf(-916124181) + global::c.bf(-916125138) + global::c.bf(-916125071) + global::c.bf(-916125004) + global::c.bf(-916124937) + global::c.bf(-916124870) + global::c.bf(-916124803) + global::c.bf(-916124800) + global::c.bf(-916124733) + global::c.bf(-916125690) + global::c.bf(-916125623) + global::c.bf(-916125556) + global::c.bf(-916125489) + global::c.bf(-916125422) + global::c.bf(-916125355) + global::c.bf(-916125288) + global::c.bf(-916125221) + global::c.bf(-916122082) + global::c.bf(-916121951) + global::c.bf(-916121884) + global::c.bf(-916121817) + global::c.bf(-916121750) + global::c.bf(-916121683) + global::c.bf(-916121616) + global::c.bf(-916122573) + global::c.bf(-916122506) + global::c.bf(-916122439) + global::c.bf(-916122372) + global::c.bf(-916122305) + global::c.bf(-916122302) + global::c.bf(-916122235) + global::c.bf(-916122168) + global::c.bf(-916123125) + global::c.bf(-916123058) + global::c.bf(-916122991) + global::c.bf(-916122924) + global::c.bf(-916122857) + global::c.bf(-916122790) + global::c.bf(-916122723) + global::c.bf(-916123616) + global::c.bf(-916123549) + global::c.bf(-916123482) + global::c.bf(-916123415) + global::c.bf(-916123348) + global::c.bf(-916123281) + global::c.bf(-916123214) + global::c.bf(-916123147) + global::c.bf(-916120008) + global::c.bf(-916119941) + global::c.bf(-916119874) + global::c.bf(-916119871) + global::c.bf(-916119804) + global::c.bf(-916119737) + global::c.bf(-916119670) + global::c.bf(-916119603) + global::c.bf(-916120560) + global::c.bf(-916120493) + global::c.bf(-916120426) + global::c.bf(-916120359) + global::c.bf(-916120292) + global::c.bf(-916120225) + global::c.bf(-916120094) + global::c.bf(-916121051) + global::c.bf(-916120984) + global::c.bf(-916120917) + global::c.bf(-916120850) + global::c.bf(-916120783) + global::c.bf(-916120716) + global::c.bf(-916120649) + global::c.bf(-916120582) + global::c.bf(-916121539) + global::c.bf(-916121536) + global::c.bf(-916121469) + global::c.bf(-916123147) + global::c.bf(-916121402) + global::c.bf(-916121335) + global::c.bf(-916121268) + global::c.bf(-916121201) + global::c.bf(-916121134) + global::c.bf(-916117995) + global::c.bf(-916117928) + global::c.bf(-916117861) + global::c.bf(-916117794) + global::c.bf(-916117663) + global::c.bf(-916117596) + global::c.bf(-916117529) + global::c.bf(-916118486) + global::c.bf(-916118419) + global::c.bf(-916118352) + global::c.bf(-916118285) + global::c.bf(-916118218) + global::c.bf(-916118151) + global::c.bf(-916118084) + global::c.bf(-916118017) + global::c.bf(-916119038) + global::c.bf(-916118971) + global::c.bf(-916118904) + global::c.bf(-916118837) + global::c.bf(-916118770) + global::c.bf(-916118703) + global::c.bf(-916118636) + global::c.bf(-916118569) + global::c.bf(-916119526) + global::c.bf(-916119459) + global::c.bf(-916119328) + global::c.bf(-916119261) + global::c.bf(-916119194) + global::c.bf(-916119127) + global::c.bf(-916119060) + global::c.bf(-916115921) + global::c.bf(-916115854) + global::c.bf(-916115787) + global::c.bf(-916115720) + global::c.bf(-916115653) + global::c.bf(-916115586) + global::c.bf(-916115583) + global::c.bf(-916115516) + global::c.bf(-916116473) + global::c.bf(-916116406) + global::c.bf(-916116339) + global::c.bf(-916116272) + global::c.bf(-916116205) + global::c.bf(-916116138) + global::c.bf(-916116071) + global::c.bf(-916116004) + global::c.bf(-916116961) + global::c.bf(-916116830) + global::c.bf(-916116763) + global::c.bf(-916116696)), new Google.Protobuf.Reflection.FileDescriptor[] {
+                        global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::MyKernel.RPC.KernelReflection.Descriptor, global::MyIdentity.RPC.IdentityReflection.Descriptor, global::MyKernel.RPC.OperationEnCoursReflection.Descriptor, }, new Google.Protobuf.Reflection.GeneratedClrTypeInfo(new global::System.Type[] {typeof(global::TelbeZa.RPC.EnumLangueProto), typeof(global::TelbeZa.RPC.EnumEtatConnexionProto), }, null, new Google.Protobuf.Reflection.GeneratedClrTypeInfo[] {
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.AjouterProjetRequest), global::TelbeZa.RPC.AjouterProjetRequest.Parser, new[]{ global::c.bf(-916116629), global::c.bf(-916116618) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.SupprimerProjetRequest), global::TelbeZa.RPC.SupprimerProjetRequest.Parser, new[]{ global::c.bf(-916116671) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.ModifierProjetRequest), global::TelbeZa.RPC.ModifierProjetRequest.Parser, new[]{ global::c.bf(-916116660), global::c.bf(-916116649) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.SetValueEntierRequest), global::TelbeZa.RPC.SetValueEntierRequest.Parser, new[]{ global::c.bf(-916116574) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.SetValueBooleenRequest), global::TelbeZa.RPC.SetValueBooleenRequest.Parser, new[]{ global::c.bf(-916116563) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.SetValueStringRequest), global::TelbeZa.RPC.SetValueStringRequest.Parser, new[]{ global::c.bf(-916116552) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.ChangerLangueRequest), global::TelbeZa.RPC.ChangerLangueRequest.Parser, new[]{ global::c.bf(-916116605) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.AjouterServeurRequest), global::TelbeZa.RPC.AjouterServeurRequest.Parser, new[]{ global::c.bf(-916116594) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.SetPortRequest), global::TelbeZa.RPC.SetPortRequest.Parser, new[]{ global::c.bf(-916116583) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.SetSSLRequest), global::TelbeZa.RPC.SetSSLRequest.Parser, new[]{ global::c.bf(-916116508), global::c.bf(-916116497), global::c.bf(-916116486) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.RetirerServeurRequest), global::TelbeZa.RPC.RetirerServeurRequest.Parser, new[]{ global::c.bf(-916116539) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.TesterServeurSecondaireRequest), global::TelbeZa.RPC.TesterServeurSecondaireRequest.Parser, new[]{ global::c.bf(-916116528) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.CallBackResponseConsole), global::TelbeZa.RPC.CallBackResponseConsole.Parser, new[]{ global::c.bf(-916116517), global::c.bf(-916117459), global::c.bf(-916117441), global::c.bf(-916117477) }, new[]{ global::c.bf(-916117391) }, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.CallBackJournaliserResponse), global::TelbeZa.RPC.CallBackJournaliserResponse.Parser, new[]{ global::c.bf(-916117378) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.CallBackAjoutProjetResponse), global::TelbeZa.RPC.CallBackAjoutProjetResponse.Parser, new[]{ global::c.bf(-916117431), global::c.bf(-916117420), global::c.bf(-916117409) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.CallBackSupprimerProjetResponse), global::TelbeZa.RPC.CallBackSupprimerProjetResponse.Parser, new[]{ global::c.bf(-916117334) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.CallBackEtatServeurSecondaireResponse), global::TelbeZa.RPC.CallBackEtatServeurSecondaireResponse.Parser, new[]{ global::c.bf(-916117323), global::c.bf(-916117376) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.IsOperationEnCoursConsoleResponse), global::TelbeZa.RPC.IsOperationEnCoursConsoleResponse.Parser, new[]{ global::c.bf(-916117365), global::c.bf(-916117352) }, new[]{ global::c.bf(-916117391) }, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.GetListeDeLogActivableResponse), global::TelbeZa.RPC.GetListeDeLogActivableResponse.Parser, new[]{ global::c.bf(-916117365), global::c.bf(-916117257) }, new[]{ global::c.bf(-916117391) }, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.ListeDeLogActivableProto), global::TelbeZa.RPC.ListeDeLogActivableProto.Parser, new[]{ global::c.bf(-916117296) }, null, null, null, null),
+                                    new Google.Protobuf.Reflection.GeneratedClrTypeInfo(typeof(global::TelbeZa.RPC.LogActivableProto), global::TelbeZa.RPC.LogActivableProto.Parser, new[]{ global::c.bf(-916117285), global::c.bf(-916117210), global::c.bf(-916117199), global::c.bf(-916117188) }, null, null, null, null)
+                                    }));
+        }
+        
+        #endregion
+        
+    }
+}

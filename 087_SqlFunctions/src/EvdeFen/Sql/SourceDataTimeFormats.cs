@@ -1,0 +1,18 @@
+namespace EvdeFen.Sql {
+	/// <summary>
+	/// Holds the three format strings; none of them are checked.
+	/// </summary>
+	public class SourceDataTimeFormats {
+		public readonly string DateTimeFormat;
+		public readonly string DateFormat;
+		public readonly string TimeFormat;
+
+
+		public SourceDataTimeFormats(string dateTimeFormat, string dateFormat, string timeFormat)
+		{
+			DateTimeFormat = dateTimeFormat;
+			DateFormat = dateFormat;
+			TimeFormat = timeFormat;
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using System.Security.Cryptography;
+namespace SqlFunctions
+{
+	internal sealed class BlowfishEncryptTransform: EV
+	{
+		/// <summary>
+		/// Blowfish's fixed layout is 18 subkeys and four 256-entry substitution boxes; the key
+		/// schedule fills all five arrays.
+		/// </summary>
+		private uint[] subkeys = new uint[18];
+		private uint[] sbox0 = new uint[256];
+		private uint[] sbox1 = new uint[256];
+		private uint[] sbox2 = new uint[256];
+		private uint[] sbox3 = new uint[256];
+		/// <summary>
+		/// Block and feedback sizes of 8 bytes match Blowfish's 64-bit block.
+		/// </summary>
+		internal BlowfishEncryptTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int feedbackSize) :base(iv, 8, 8, mode, padding, feedbackSize)
+		{
+			EF.W(key, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
+			this.aom = true;
+			this.aon = true;
+		}
+		protected override void ProcessBlocks()
+		{
+			EF.r(this.aoq, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
+		}
+	}
+}

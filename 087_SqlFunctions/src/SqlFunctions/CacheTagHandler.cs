@@ -1,0 +1,25 @@
+namespace SqlFunctions
+{
+	/// <summary>A MIRORELRootKeyWord that represents a CACHE loop in an MIROREL script.</summary>
+	internal sealed class CacheTagHandler : IFeedBase
+	{
+		private FeedSink sink;
+		public CacheTagHandler(FeedSink sink)
+		{
+			this.sink = sink;
+		}
+		public void HandleRequest(RequestContext context, AttributeItem mirorelBlock)
+		{
+			// Ignore anything in the escape cache.
+			if (sink != null)
+			{
+				// The wrapper is marked writable before it is queued, so the sink receives the
+				// block as output rather than skipping it.
+				MirorelItemAdapter endBlock = new MirorelItemAdapter(mirorelBlock);
+				endBlock.SetWritable(true);
+				// <escape-cache> just acts as another <section-break> keyword.
+				sink.Nq(endBlock);
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace SqlFunctions {
+  /// <summary>
+  /// Holds no settings.
+  /// </summary>
+  internal class CsvFormatOptions {
+  }
+}

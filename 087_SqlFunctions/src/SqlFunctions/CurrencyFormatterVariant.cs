@@ -1,0 +1,9 @@
+namespace SqlFunctions
+{
+	/// <summary>
+	/// Inherits all behaviour from CurrentDateFormatter.
+	/// </summary>
+	class CurrencyFormatterVariant : CurrentDateFormatter
+	{
+	}
+}

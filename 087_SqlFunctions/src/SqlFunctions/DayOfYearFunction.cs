@@ -1,0 +1,24 @@
+using System;
+using EvdeFen.Sql;
+
+namespace SqlFunctions {
+    internal class DayOfYearFunction : SqlFunctionBase {
+
+        public DayOfYearFunction() : base("DAYOFYEAR", 
+            11, 1, 
+            1) {
+        }
+
+        public override Object Evaluate(EvdeFen.Sql.FunctionEvaluationContext context, Object[] args) {
+
+            ValidateArgCount(args);
+
+            if(IsNullValue(args[0])) {
+                return null;
+            }
+
+            DateValue dt = Converter.GetValueAsMIRORELDateTime(args[0], new DateValue());
+            return dt.GetDayOfYear();
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace SqlFunctions {
+	class DefaultVariant : EqualsFormatter {
+
+	}
+}

@@ -1,0 +1,9 @@
+namespace SqlFunctions
+{
+	/// <summary>
+	/// Inherits all behaviour from FileExtensionFormatter.
+	/// </summary>
+	class FileExtensionVariant : FileExtensionFormatter
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace SqlFunctions
+{
+	/// <summary>
+	/// Empty class with no members.
+	/// </summary>
+	class FormatterBase
+	{
+	}
+}

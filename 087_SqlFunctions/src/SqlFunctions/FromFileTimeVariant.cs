@@ -1,0 +1,9 @@
+namespace SqlFunctions
+{
+	/// <summary>
+	/// Inherits all behaviour from PathAbsolute.
+	/// </summary>
+	class FromFileTimeVariant : PathAbsolute
+	{
+	}
+}

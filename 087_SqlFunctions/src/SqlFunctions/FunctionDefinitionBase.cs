@@ -1,0 +1,10 @@
+namespace SqlFunctions
+{
+	internal class FunctionDefinitionBase
+	{
+		public FunctionDefinitionBase()
+		{
+		}
+	}
+
+}

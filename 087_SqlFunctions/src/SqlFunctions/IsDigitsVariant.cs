@@ -1,0 +1,6 @@
+namespace SqlFunctions 
+{
+	class IsDigitsVariant : IsDigits {
+
+	}
+}

@@ -1,0 +1,7 @@
+namespace SqlFunctions
+{
+	class IsGreaterVariant : IsGreater
+	{
+		
+	}
+}

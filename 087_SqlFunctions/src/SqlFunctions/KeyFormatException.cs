@@ -1,0 +1,5 @@
+namespace SqlFunctions {
+	internal class KeyFormatException : ProviderException {
+		public KeyFormatException(string message) : base("", message) { }
+	}
+}

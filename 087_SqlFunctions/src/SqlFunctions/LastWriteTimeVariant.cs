@@ -1,0 +1,11 @@
+using System.Xml.Schema;
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// Inherits all behaviour from FileLastWriteTimeFormatter.
+	/// </summary>
+	class LastWriteTimeVariant : FileLastWriteTimeFormatter
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace SqlFunctions {
+  /// <summary>
+  /// Declares nothing of its own and behaves exactly as LeftJustifyFormatter.
+  /// </summary>
+  internal class LeftJustifyAlias : LeftJustifyFormatter { }
+}

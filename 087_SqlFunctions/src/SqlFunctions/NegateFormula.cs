@@ -1,0 +1,27 @@
+using EvdeFen.Sql;
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// The result type is the first argument's type; at least one argument is required.
+	/// </summary>
+	internal sealed class NegateFormula : FunctionFormula
+	{
+		private ResultDataType cachedType;
+
+		public NegateFormula(SqlFormulaColumn functionName, ItemList<IFormula> parameters)
+			: base(functionName, "NEGATE", parameters)
+		{
+		}
+
+		public override ResultDataType GetResultDataType(FormulaEvaluationContext context)
+		{
+			if (cachedType == null)
+			{
+				cachedType = GetArgument(0).GetResultDataType(context);
+			}
+			return cachedType;
+		}
+	}
+
+}

@@ -1,0 +1,6 @@
+namespace SqlFunctions {
+	/// <summary>
+	/// Declares nothing of its own and behaves exactly as PathRoot.
+	/// </summary>
+	internal class PassThroughVariant : PathRoot { }
+}

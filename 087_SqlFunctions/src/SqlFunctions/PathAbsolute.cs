@@ -1,0 +1,19 @@
+using System.IO;
+
+
+namespace SqlFunctions {
+  class PathAbsolute : AttributeFormatterBase, TableLoader {
+
+		public string DescribeXml() {
+			return "<mirorel:info title='[rss:attr | " + StringUtil2.GetFormatterName(this) + "()]' desc='Returns the absolute path for the specified path string.'><ns prefix='Path'           name='http://www.melmetro.com/formatters/path' /><output desc='The fully qualified location path.'/></mirorel:info>";
+		}
+
+		public override string Format(string attrval, string[] secondaryAttrVals) {
+			if (StringUtil2.IsNullOrEmpty(attrval))
+				return "";
+
+			return StringUtil2.NormalizePath(PathUtils.GetAbsolutePath(attrval));
+		}
+
+  }
+}

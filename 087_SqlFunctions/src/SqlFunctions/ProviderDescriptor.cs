@@ -1,0 +1,9 @@
+using EvdeFen.Sql;
+using SqlFunctions;
+
+namespace SqlFunctions
+{
+internal class ProviderDescriptor
+{
+}
+}

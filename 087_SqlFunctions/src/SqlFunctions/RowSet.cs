@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using EvdeFen.Sql;
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// Sorted set of row values for IN checks; it also poses as a value itself, but its value
+	/// members return fixed results and its setters do nothing.
+	/// </summary>
+	internal class RowSet : FunctionTable<IComparableValue, object>, IComparableValue
+	{
+		private int mode;
+		private IQuerySettings settings;
+
+		public RowSet(int mode, IQuerySettings settings) : base(new RowComparer(settings))
+		{
+			this.mode = mode;
+			this.settings = settings;
+		}
+
+		public virtual bool ContainsRow(IComparableValue row)
+		{
+			// In mode 16 a non-empty probe is converted to the settings' value form before lookup;
+			// empty probes are looked up as given.
+			if (this.mode == 16 && !row.IsEmpty())
+			{
+				row = new DataValue2(settings.GetConverter(false).ConvertValue(row.GetSortKey()));
+			}
+			return this.ContainsKey(row);
+		}
+
+		public void AddIfAbsent(IComparableValue row)
+		{
+			if (!this.ContainsRow(row))
+			{
+				// Every key maps to the same shared marker, so only key presence carries meaning.
+				this.Insert(row, Present);
+			}
+		}
+
+		public object GetSortKey()
+		{
+			return null;
+		}
+
+		public void SetTag(object value)
+		{
+		}
+
+		public void SetValue(object value)
+		{
+		}
+
+		public bool IsEmpty()
+		{
+			return this.GetSize() == 0;
+		}
+
+		public int CompareRows(IComparableValue other, IQuerySettings querySettings)
+		{
+			return 0;
+		}
+
+		public int GetCount()
+		{
+			return DataValue.DataType.Null.GetCode();
+		}
+
+		public int GetSentinel()
+		{
+			return -99;
+		}
+
+		private static readonly object Present = new object();
+
+		public sealed class RowComparer : IComparer<IComparableValue>
+		{
+			private IQuerySettings settings;
+
+			public RowComparer(IQuerySettings settings)
+			{
+				this.settings = settings;
+			}
+
+			/// <summary>
+			/// Empty rows sort before all non-empty rows, and two empty rows compare equal, so
+			/// CompareRows is only reached when both sides hold values.
+			/// </summary>
+			public int Compare(IComparableValue left, IComparableValue right)
+			{
+				if (!left.IsEmpty())
+				{
+					if (!right.IsEmpty())
+					{
+						return left.CompareRows(right, this.settings);
+					}
+					return int.MaxValue;
+				}
+				else
+				{
+					if (!right.IsEmpty())
+					{
+						return -2147483647;
+					}
+					return 0;
+				}
+			}
+		}
+	}
+}

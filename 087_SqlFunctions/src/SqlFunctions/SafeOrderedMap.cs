@@ -1,0 +1,80 @@
+namespace SqlFunctions
+{
+    using System.Collections;
+    using System.Collections.Specialized;
+
+    /// <summary>
+    /// Wraps an OrderedDictionary so single lookups, adds and removes each run under a lock on the
+    /// inner dictionary; keys keep insertion order.
+    /// </summary>
+    sealed class SafeOrderedMap
+    {
+        private OrderedDictionary dictionary;
+
+        public SafeOrderedMap()
+        {
+            this.dictionary = new OrderedDictionary();
+        }
+
+        public SafeOrderedMap(OrderedDictionary items)
+        {
+            this.dictionary = items;
+        }
+
+        public bool ContainsKey(object key)
+        {
+            lock (this.dictionary)
+            {
+                return this.dictionary.Contains(key);
+            }
+        }
+
+        public object GetValue(string key)
+        {
+            lock (this.dictionary)
+            {
+                return this.dictionary[key];
+            }
+        }
+
+        public void AddItem(object key, object value)
+        {
+            lock (this.dictionary)
+            {
+                this.dictionary.Add(key, value);
+            }
+        }
+
+        public void RemoveItem(object key)
+        {
+            lock (this.dictionary)
+            {
+                this.dictionary.Remove(key);
+            }
+        }
+
+        /// <summary>
+        /// Takes no lock; callers that walk the entries lock the map themselves, as
+        /// CatalogNode.GetSchemas does.
+        /// </summary>
+        public IDictionaryEnumerator GetEnumerator()
+        {
+            return this.dictionary.GetEnumerator();
+        }
+
+        /// <summary>
+        /// Copies entries in order without locking, so invalidation can drop a key from the copy
+        /// and swap it in while readers keep the old map.
+        /// </summary>
+        public SafeOrderedMap Clone()
+        {
+            OrderedDictionary copy = new OrderedDictionary(this.dictionary.Count);
+            IDictionaryEnumerator enumerator = this.dictionary.GetEnumerator();
+            while (enumerator.MoveNext())
+            {
+                copy.Add(enumerator.Key, enumerator.Value);
+            }
+            return new SafeOrderedMap(copy);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using EvdeFen.Sql;
+
+namespace DataAccess {
+ /// <summary>
+ /// Reports only the affected-row count.
+ /// </summary>
+ internal sealed class AffectedRowsReporter : DataStatementBase {
+  protected internal override void ProcessResult(IResultSet result)
+  {
+   ReadRowsAffected(result);
+  }
+ }
+}

@@ -1,0 +1,7 @@
+namespace DataAccess {
+    internal abstract class ColumnValueFactory : IColumnMapper {
+        private protected ColumnValueFactory() {
+        }
+        public abstract StreamWrapper MapColumn(ProviderConnection d, EvdeFen.Sql.ColumnInfo e, ConnectionProperties2 f);
+    }
+}

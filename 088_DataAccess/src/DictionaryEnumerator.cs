@@ -1,0 +1,7 @@
+namespace DataAccess;
+
+public interface DictionaryEnumerator
+{
+    object GetValue();
+    bool HasValue();
+}

@@ -1,0 +1,10 @@
+using EvdeFen;
+using EvdeFen.Sql;
+
+namespace DataAccess {
+	/// <summary>
+	/// Declares no members.
+	/// </summary>
+	internal class EmptyMarker2 {
+	}
+}

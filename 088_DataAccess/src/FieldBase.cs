@@ -1,0 +1,10 @@
+namespace DataAccess
+{
+	internal class FieldBase : BaseCommand
+	{
+		public virtual bool MatchesNode(string d)
+		{
+			return false;
+		}
+	}
+}

@@ -1,0 +1,22 @@
+namespace DataAccess{
+
+	internal class FileExists:FormatterBase, IFormatter {
+		public string GetHelp() {
+			return "<mirorel:info title='[rss:attr | fileexists([ifexist][, ifnotexist])]' desc='Returns true (or ifexist) if the file exists, false (or ifnotexist) otherwise.'><ns prefix='Path'           name='http://www.formatters.example/formatters/path' /><input name='ifexist' desc='The optional value returned if the file exists.' default= 'true' /><input name='ifnotexist' desc='The optional value returned if the file does not exist.' default= 'false' /><output desc='The string true/false or ifexist/ifnotexist as described.'/></mirorel:info>";
+		}
+
+		/// <summary>
+		/// Unlike the directory check, this needs only a non-empty value that passes a single
+		/// existence check.
+		/// </summary>
+		public override string Evaluate(string val, string[] pars) {
+			var ifexist = pars != null && pars.Length != 0 ? pars[0] : "true";
+			var ifnotexist = pars != null && pars.Length > 1 ? pars[1] : "false";
+
+			if ( !StringUtil.IsNullOrEmpty(val) && StringUtil.C(val) ) {
+				return ifexist;
+			}
+			return ifnotexist;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// Not instantiable; holds no members.
+	/// </summary>
+	internal class Helpers
+	{
+		private Helpers()
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using System.Xml.XPath;
+
+namespace DataAccess {
+internal class ListenerConfig {
+	/// <summary>
+	/// Holds no state.
+	/// </summary>
+	public ListenerConfig() {
+	}
+}
+}

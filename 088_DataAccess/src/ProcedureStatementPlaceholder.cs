@@ -1,0 +1,9 @@
+namespace DataAccess
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    internal class ProcedureStatementPlaceholder
+    {
+    }
+}

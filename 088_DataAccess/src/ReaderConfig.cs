@@ -1,0 +1,9 @@
+namespace DataAccess {
+internal class ReaderConfig {
+	/// <summary>
+	/// Holds no state.
+	/// </summary>
+	public ReaderConfig() {
+	}
+}
+}

@@ -1,0 +1,9 @@
+namespace DataAccess
+{
+	class StaticHelpers
+	{
+		private StaticHelpers()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace DataAccess
+{
+	internal sealed class ThreeModeStream : AsymmetricKeyBase
+	{
+        public ThreeModeStream(object owner, object context) : base(owner, context, 3)
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace DataAccess
+{
+	internal abstract class ValidatorBase
+	{
+		protected ValidatorBase()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace DataAccess {
+internal class WriterConfig {
+	/// <summary>
+	/// Holds no state.
+	/// </summary>
+	public WriterConfig() {
+	}
+}
+}

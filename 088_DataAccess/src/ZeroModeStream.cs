@@ -1,0 +1,9 @@
+namespace DataAccess
+{
+	internal sealed class ZeroModeStream : AsymmetricKeyBase
+	{
+        public ZeroModeStream(object owner, object context) : base(owner, context, 0)
+		{
+		}
+	}
+}

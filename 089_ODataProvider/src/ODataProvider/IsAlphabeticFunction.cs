@@ -1,0 +1,26 @@
+using EvdeFen.Sql;
+
+namespace ODataProvider {
+    internal class IsAlphabeticFunction : SqlFunctionBase {
+        public IsAlphabeticFunction()
+            : base("ISALPHABETIC", 11, 1, 1) {
+        } // IsAlphabeticFunction
+
+        /// <summary>
+        /// Returns 1 only when every character is a Unicode letter. Null or empty input gives 0.
+        /// </summary>
+        public override object Evaluate(FunctionEvaluationContext context, object[] args) {
+            ValidateArguments(args);
+            string text = SqlFunctionBase.converter.GetValueAsString(args[0], null);
+            if (text == null || text.Length == 0) {
+                return 0;
+            }
+            for (int i = 0; i < text.Length; i++) {
+                if (!char.IsLetter(text[i])) {
+                    return 0;
+                }
+            }
+            return 1;
+        } // Evaluate
+    } // IsAlphabeticFunction
+}

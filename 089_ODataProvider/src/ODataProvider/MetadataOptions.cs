@@ -1,0 +1,8 @@
+namespace ODataProvider
+{
+    internal class MetadataOptions
+    {
+        public bool ReportMetadataExceptions;
+        public bool UpperCaseIdentifiers;
+    }
+}

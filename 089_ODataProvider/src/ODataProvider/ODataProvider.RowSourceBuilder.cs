@@ -1,0 +1,39 @@
+namespace ODataProvider {
+   class RowSourceBuilder : BuilderBase<JoinContext2,  IQueryContext> {
+      private JoinContext2 context;
+
+      internal RowSourceBuilder (IQueryContext ast) : base (ast) {}
+
+      /// <summary>
+      /// Native mode stays off while the tree is built; ExecuteVisit turns it on when done.
+      /// </summary>
+      protected override void Initialize (IQueryContext ast) {
+         context = new SqlQueryRewriter (ast);
+         ApplyNative (false);
+      }
+
+      public override JoinContext2 GetResult () {
+         return context;
+      }
+      
+      private void ApplyNative (bool f) {
+         GetResult ().SetNativeEnabled (f);
+      }
+
+      protected override JoinContext2 BuildFromChild (IChainNode<IQueryContext> pt,  IQueryContext ast) {
+         // The check tests for the IDataConnection2 node type but casts to the IQueryContext one,
+         // so the cast succeeds only where both hold.
+         if (pt is StatementNode<IDataConnection2>) {
+            StatementNode<IQueryContext> tp = (StatementNode<IQueryContext>) pt;
+            tp.Prepare (GetResult ());
+         }
+
+         return GetResult ();
+      }
+    
+      protected override JoinContext2 BuildFromStatement (StatementNode<IQueryContext> pt,  IQueryContext ast) {
+         pt.ExecuteVisit (GetResult ());
+         return GetResult ();
+      }
+   }
+}

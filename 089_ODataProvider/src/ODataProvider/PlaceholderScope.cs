@@ -1,0 +1,11 @@
+using EvdeFen.Sql;
+
+namespace ODataProvider
+{
+    internal class PlaceholderScope
+    {
+        public PlaceholderScope()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using EvdeFen.Sql;
+
+namespace ODataProvider {
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal class ProcedureRequest {
+        public ProcedureRequest() {
+        }
+    }
+}

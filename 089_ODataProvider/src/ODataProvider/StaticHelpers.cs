@@ -1,0 +1,6 @@
+namespace ODataProvider {
+	internal class StaticHelpers {
+		private StaticHelpers() {
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ODataProvider
+{
+	internal sealed class StatusEventArgs : EventArgs
+	{
+		public int Code = 0;
+
+		public bool IsCompleted = false;
+	}
+}

@@ -1,0 +1,7 @@
+namespace ODataProvider
+{
+	internal class SyncLockHolder
+	{
+		private static object syncRoot = new object();
+	}
+}

@@ -1,0 +1,15 @@
+namespace OAuthClient
+{
+ /// <summary>This class is internally used to store private key information.</summary>
+ internal sealed class BagEntry
+ {
+ internal shD CertificateBag;
+ internal shs KeyBag;
+ internal string LocalKeyId = "";
+ internal string FriendlyName = "";
+
+ public BagEntry()
+ {
+ }
+ }
+}

@@ -1,0 +1,101 @@
+namespace OAuthClient
+{
+    /// <summary>
+    /// <para>Represents a stream backed by an in-memory byte buffer.</para>
+    /// </summary>
+    internal sealed class ByteBufferStream : DataStream
+    {
+        /// <summary>
+        /// the current position
+        /// </summary>
+        internal int readPosition = 0;
+
+        /// <summary>
+        /// the underlying data
+        /// </summary>
+        internal byte[] buffer = null;
+
+        public ByteBufferStream(byte[] data)
+        {
+            buffer = data;
+        }
+
+        public override void WriteAll(byte[] data)
+        {
+            AppendBytes(data, 0, data.Length);
+        }
+
+        public override void AppendBytes(byte[] data, int offset, int count)
+        {
+            // The buffer is grown to exactly count + readPosition, keeping its old bytes; nothing
+            // is trimmed when it is already large enough.
+            if (count + readPosition > buffer.Length)
+            {
+                byte[] copy = new byte[buffer.Length];
+                BufferCopier.H(buffer, 0, copy, 0, buffer.Length);
+                buffer = new byte[count + readPosition];
+                BufferCopier.H(copy, 0, buffer, 0, copy.Length);
+            }
+            // Writing starts at readPosition, and readPosition does not advance, so each append
+            // overwrites from the current read point rather than adding after earlier writes.
+            BufferCopier.H(data, offset, buffer, readPosition, count);
+        }
+
+        public override int ReadNextByte()
+        {
+            // Once more than 65536 bytes have been read they are dropped and the unread tail is
+            // moved to the front, which bounds the memory held by consumed data.
+            if (readPosition > 65536)
+            {
+                byte[] remaining = new byte[buffer.Length - readPosition];
+                BufferCopier.H(buffer, readPosition, remaining, 0, buffer.Length - readPosition);
+                buffer = remaining;
+                readPosition = 0;
+            }
+            if (readPosition >= buffer.Length)
+            {
+                return -1;
+            }
+            // Masking with 255 keeps the result in 0..255, so -1 can only mean end of data.
+            return buffer[readPosition++] & 255;
+        }
+
+        /// <summary>
+        /// Reads some number of bytes from the input stream and stores them into the buffer array b.
+        /// </summary>
+        /// <param name="data">The buffer into which the data is read.</param>
+        /// <returns>The total number of bytes read into the buffer.</returns>
+        public override int ReadBuffer(byte[] data)
+        {
+            return ReadBlock(data, 0, data.Length);
+        }
+
+        /// <summary>
+        /// Reads len bytes from the input stream into an array of bytes.
+        /// </summary>
+        /// <param name="data">The buffer into which the data is read.</param>
+        /// <param name="offset">The start index of where to start reading from.</param>
+        /// <param name="count">The maximum number of bytes to read.</param>
+        /// <returns>The total number of bytes read into the buffer.</returns>
+        public override int ReadBlock(byte[] data, int offset, int count)
+        {
+            int m = 0;
+            int value = -1;
+            for (; m < count; ++m)
+            {
+                value = ReadNextByte();
+                if (value == -1)
+                {
+                    break;
+                }
+                // When data is null the bytes are still consumed and counted, which lets a caller
+                // skip input.
+                if (data != null)
+                {
+                    data[offset + m] = (byte)value;
+                }
+            }
+            return m;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Concurrent;
+using System.Data.Common;
+using System.Data.Entity.Infrastructure;
+using System.Data.Entity.Spatial;
+using System.Security.Cryptography;
+using EvdeFen.Sql;
+using MelmeTro;
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// Has no members; it only provides an instance type.
+	/// </summary>
+	internal class ConnectionStringDefaults
+	{
+		public ConnectionStringDefaults()
+		{
+		}
+	}
+}

@@ -1,0 +1,66 @@
+namespace OAuthClient
+{
+    internal class DiscardCheckOut : MelmeTro.MIRORELOperation, IBinarySink
+    {
+        private MelmeTro.MIRORELContext context;
+
+        public void Exec(MelmeTro.MIRORELContext ctx)
+        {
+            context = ctx;
+            var client = new SharePointClient(this);
+            RequestDispatcher.j(ctx, client);
+            if (StringUtil2.V() != false)
+            {
+                StringUtil2.Eh(ctx, null);
+                client.GetPropertyValue("UsePlatformHTTPClient=true");
+            }
+
+            RequestDispatcher.Y("library", ctx);
+            var location = RequestDispatcher.o(ctx.GetInput("siteURL"), ctx.GetInput("library"), ctx.GetInput("remotefile"));
+            try
+            {
+                ((SharePointOnlineClient)client).SetServerUrl(location.name);
+                client.ChangeLibrary(location.o);
+                client.SetSoapAction(location.kind);
+                ctx.SetOutput("Success", "true");
+                ctx.PushItem("Successfully discard check out the document in document library " + ctx.GetInput("library"), null);
+            }
+            catch (System.Exception error)
+            {
+                RequestDispatcher.o(ctx, error);
+            }
+        }
+
+        public System.String Info()
+        {
+            return "";
+        }
+
+		public void HandleUploadRequest(System.String value1, System.String value2, System.String value3, System.String value4, System.String value5, System.String value6, System.String value7, System.Boolean flag)
+		{
+		}
+
+		public void HandleDownloadRequest(System.String value1, System.String value2, System.String value3, long size, System.String value4, System.String value5)
+		{
+		}
+
+		public void HandleProgressUpdate(int code, System.String value1, System.String value2)
+		{
+		}
+
+		public void ProcessFileData(byte[] certificate, System.String subject, System.String issuer, System.String status, System.Boolean[] accept)
+		{
+            try
+            {
+                accept[0] = CertificateValidator.ValidateContext(context, certificate, accept[0]);
+            }
+            catch (System.Exception)
+            {
+            }
+		}
+
+        public DiscardCheckOut()
+		{
+		}
+	}
+}

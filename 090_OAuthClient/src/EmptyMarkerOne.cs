@@ -1,0 +1,9 @@
+namespace OAuthClient
+{
+	/// <summary>
+	/// Empty type.
+	/// </summary>
+	internal class EmptyMarkerOne
+	{
+	}
+}

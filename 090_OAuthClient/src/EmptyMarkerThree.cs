@@ -1,0 +1,12 @@
+namespace OAuthClient
+{
+	/// <summary>
+	/// Type with only an empty constructor.
+	/// </summary>
+	internal class EmptyMarkerThree
+	{
+        public EmptyMarkerThree()
+		{
+		}
+	} //class EmptyMarkerThree
+}

@@ -1,0 +1,4 @@
+namespace OAuthClient{
+  internal class GenericFormatterAlias:IndexOfFormatter2{ 
+  }
+}

@@ -1,0 +1,4 @@
+namespace OAuthClient{
+  internal class UnnamedFormatterAlias:IsGreaterFormatter{ 
+  }
+}

@@ -1,0 +1,18 @@
+namespace OAuthClient
+{
+	/// <summary>
+	/// Holds parallel code and name arrays together with a lookup from name to index.
+	/// </summary>
+	internal class NameIndex
+	{
+		public readonly int[] Codes;
+		public readonly string[] Names;
+		public readonly KeyValueMap<string, int> NameToIndex;
+		public NameIndex(int[] codes, string[] names, KeyValueMap<string, int> nameToIndex)
+		{
+			this.Codes = codes;
+			this.Names = names;
+			this.NameToIndex = nameToIndex;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace OAuthClient
+{
+	/// <summary>
+	/// Simple mutable name/value pair; either field may be null.
+	/// </summary>
+	internal class NameValuePair
+	{
+		public string name;
+		public string value;
+		public NameValuePair(string a, string b) {
+			name = a; value = b;
+		}
+	}
+}

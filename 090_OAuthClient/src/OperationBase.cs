@@ -1,0 +1,10 @@
+namespace OAuthClient
+{
+	internal class OperationBase
+	{
+		public virtual void Process(IConnection connection)
+		{
+		    return;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace OAuthClient
+{
+    class RandomIntegerFormatterAlias : RandomIntegerFormatter
+    {
+    }
+}

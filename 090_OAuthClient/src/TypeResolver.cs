@@ -1,0 +1,34 @@
+namespace OAuthClient {
+    using MelmeTro;
+
+    /// <summary>
+    /// Asks the DTe source for a type first and uses the bQW lookup when there is no source or it
+    /// finds no type.
+    /// </summary>
+    sealed class TypeResolver : bQL {
+        private bQW fallback;
+        private DTe typeSource;
+
+        public TypeResolver(bQW state, DTe prop) {
+            fallback = state;
+            typeSource = prop;
+        }
+
+        /// <summary>
+        /// Definitions are ignored.
+        /// </summary>
+        public void OnDefine(string name, string className, string localClass) { }
+
+        public bQA Lookup(string path, int mode) {
+            if (typeSource != null) {
+                System.Type type = typeSource.zQ(StringUtil2.nZ(path));
+                if (type != null) {
+                    return new bQA {
+                        E = type
+                    };
+                }
+            }
+            return fallback.hA(path, mode);
+        }
+    }
+}
