@@ -1,0 +1,18 @@
+using Microsoft.AspNetCore.Server.Kestrel.Core;
+
+// Start of the back end (the "TelbeZa_Analytical_Service" that MyServiceHelper installs):
+// hosts the gRPC services over HTTP/2 on the clients' default port 9089, plus any port given with --urls.
+var builder = WebApplication.CreateBuilder(args);
+builder.WebHost.ConfigureKestrel((context, kestrel) =>
+{
+    kestrel.ListenAnyIP(9089, listen => listen.Protocols = HttpProtocols.Http2);
+    foreach (var url in (context.Configuration["urls"] ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries))
+    {
+        var uri = new Uri(url.Replace("*", "0.0.0.0").Replace("+", "0.0.0.0"));
+        kestrel.Listen(System.Net.IPAddress.Parse(uri.Host == "localhost" ? "127.0.0.1" : uri.Host), uri.Port, listen => listen.Protocols = HttpProtocols.Http2);
+    }
+});
+builder.Services.AddGrpc();
+
+var app = builder.Build();
+app.Run();
