@@ -12,7 +12,7 @@ public sealed class IdentityProviderAucun : IdentityProviderBase
         // Casts the configuration, so any other configuration type throws InvalidCastException;
         // the callback and reload action are ignored.
         Func<IConfigurationIdentityProvider, IServiceIdentityProviderCallBack, Action<InfoRechargementCacheIdentityProvider>, IIdentityProvider> construire = (conf, cb, action) => new IdentityProviderAucun((ConfigurationIdentityProviderAucun)conf);
-        FabriqueIdentityProvider.Initialiser(MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.AUCUN, construire);
+        FabriqueIdentityProvider.Initialiser(MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.Aucun, construire);
     }
 
     /// <summary>
@@ -30,18 +30,18 @@ public sealed class IdentityProviderAucun : IdentityProviderBase
 
     protected override RetourAvecErreurIdentityProvider<InfoUtilisateurIdentityProvider?> InterneGetInfoUtilisateurBySid(
       string sid, CacheIdentityProvider cache, bool isChargerGroupesParents = false)
-        => new(isErreurVisible: true, string.Format(Traduction.rs_UtilisateurPortantIdentifiantXNonRetrouved, sid));
+        => new(isIdentityProviderAccessible: true, string.Format(Traduction.rs_UtilisateurPortantIdentifiantXNonRetrouved, sid));
 
 
     protected override RetourAvecErreurIdentityProvider<InfoUtilisateurIdentityProvider?> InterneGetInfoUtilisateurByLogin(
         string login, CacheIdentityProvider cache, bool isChargerGroupesParents = false)
-        => new(isErreurVisible: true, string.Format(Traduction.rs_UtilisateurPortantIdentifiantXNonRetrouved, login));
+        => new(isIdentityProviderAccessible: true, string.Format(Traduction.rs_UtilisateurPortantIdentifiantXNonRetrouved, login));
 
     /// <summary>
     /// The domain placeholder gets an empty string, so the message names no domain.
     /// </summary>
     protected override RetourAvecErreurIdentityProvider<InfoGroupeIdentityProvider?> InterneGetInfoGroupeBySid(string sid, CacheIdentityProvider cache)
-        => new(isErreurVisible: true, string.Format(Traduction.rs_GroupeXPasEteTrouveSurDomaineY, sid, string.Empty));
+        => new(isIdentityProviderAccessible: true, string.Format(Traduction.rs_GroupeXPasEteTrouveSurDomaineY, sid, string.Empty));
 
     /// <summary>
     /// Loading always returns an empty cache of users and groups.

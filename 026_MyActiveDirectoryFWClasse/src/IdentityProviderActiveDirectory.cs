@@ -76,7 +76,7 @@ namespace MyActiveDirectory.FW.Classe
 				EnumLogHelper.Ecrire( EnumJournalDiagnostic.DebugMedium, () => $"** Entrée dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurBySid )}( ... {nameof( sid )}:={sid} ) **" );
 
 				// Rechercher l'utilisateur directement dans le cache
-				var retourUtilisateur = GetInfoUtilisateur( cache, sid, EnumTypeReference.Sid, isChargerGroupesParents );
+				var retourUtilisateur = GetInfoUtilisateur( cache, sid, _configurationActiveDirectory, EnumTypeReference.Sid, isChargerGroupesParents );
 
 				// Log Fin AD
 				EnumLogHelper.Ecrire( EnumJournalDiagnostic.DebugMedium, () => $"** Sortie dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurBySid )}() **" );
@@ -97,7 +97,7 @@ namespace MyActiveDirectory.FW.Classe
 				// Log Début Actif Directory
 				EnumLogHelper.Ecrire( EnumJournalDiagnostic.DebugMedium, () => $"** Entrée dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurByLogin )}( ... {nameof( login )}:={login} ) **" );
 
-				var retourUtilisateur = GetInfoUtilisateur( cache, login, EnumTypeReference.NomUtilisateur, isChargerGroupesParents );
+				var retourUtilisateur = GetInfoUtilisateur( cache, login, _configurationActiveDirectory, EnumTypeReference.NomUtilisateur, isChargerGroupesParents );
 
 				// Log Fin AD
 				EnumLogHelper.Ecrire( EnumJournalDiagnostic.DebugMedium, () => $"** Sortie dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurByLogin )}() **" );
@@ -119,16 +119,16 @@ namespace MyActiveDirectory.FW.Classe
 			if( !GetPrincipal().TryGetRetour( out var principalContext ) )
 				return new RetourAvecErreurIdentityProvider<CacheIdentityProviderTravail>( cacheTravail, true, false, Traduction.rs_ErreurLorsChargementCacheIdentityProvider );
 
-			CallBack_Chargement_EnCours( _configurationActiveDirectory, EnumProgressionChargementCacheIdP.DebutChargement );
+			CallBack_Chargement_EnCours( _configurationActiveDirectory, EnumProgressionChargementCacheIdP.Initialisation );
 
 			cacheTravail.Utilisateurs.AddRangeIfNotContains( GetUtilisateurs( principalContext ) );
 
-			CallBack_Chargement_EnCours( _configurationActiveDirectory, EnumProgressionChargementCacheIdP.UtilisateursCharger );
+			CallBack_Chargement_EnCours( _configurationActiveDirectory, EnumProgressionChargementCacheIdP.ChargementUtilisateurs );
 
 			cacheTravail.Groupes.AddRangeIfNotContains( GetGroupes( principalContext ) );
 
 			// Charger les groupes
-			CallBack_Chargement_EnCours( _configurationActiveDirectory, EnumProgressionChargementCacheIdP.GroupesCharger );
+			CallBack_Chargement_EnCours( _configurationActiveDirectory, EnumProgressionChargementCacheIdP.ChargementGroupes );
 
 			principalContext.Dispose();
 
@@ -139,13 +139,13 @@ namespace MyActiveDirectory.FW.Classe
 		{
 			return MemoiseurHelper.Memoiser( () =>
 			{
-				var domainName = _configurationActiveDirectory.DomainName;
+				var domainName = _configurationActiveDirectory.Domaine;
 
 				try
 				{
 					// Si toutes les propriétés de l'identité provider sont renseignés 
-					if( _configurationActiveDirectory.HasUtilisateurAndMdpEncrypte )
-						return new RetourAvecErreurIdentityProvider<PrincipalContext>( new PrincipalContext( ContextType.Domain, domainName, _configurationActiveDirectory.UtilisateurPourRechercher, _configurationActiveDirectory.MdpUtilisateurPourRechercher.DeCrypter() ), true );
+					if( !string.IsNullOrEmpty( _configurationActiveDirectory.Identifiant ) && !string.IsNullOrEmpty( _configurationActiveDirectory.MotDePasse ) )
+						return new RetourAvecErreurIdentityProvider<PrincipalContext>( new PrincipalContext( ContextType.Domain, domainName, _configurationActiveDirectory.Identifiant, _configurationActiveDirectory.MotDePasse.DeCrypter() ), true );
 
 					return new RetourAvecErreurIdentityProvider<PrincipalContext>( new PrincipalContext( ContextType.Domain, domainName ), true );
 				}
@@ -221,7 +221,7 @@ namespace MyActiveDirectory.FW.Classe
 
 		private static InfoGroupeIdentityProvider GetInfoGroupe( CacheIdentityProvider cacheTravail, string referenceRecherche, ConfigurationIdPActiveDirectory configuration, EnumTypeReference enumTypeReference )
 		{
-			return CacheLoadClosures.GetInfoUtilisateur( referenceRecherche, cacheTravail.Utilisateurs, cacheTravail.Groupes, configuration, enumTypeReference, true );
+			return CacheLoadClosures.GetInfoGroupe( referenceRecherche, cacheTravail.Utilisateurs, cacheTravail.Groupes, configuration, enumTypeReference, true );
 		}
 		private static InfoUtilisateurIdentityProvider GetInfoUtilisateur( CacheIdentityProvider cacheTravail, string referenceRecherche, ConfigurationIdPActiveDirectory configuration, EnumTypeReference enumTypeReference, bool isChargerGroupesParents )
 		{

@@ -1,10 +1,9 @@
 using Azure.Core;
 using Azure.Identity;
 using Microsoft.Graph;
-using Microsoft.Graph.Beta;
-using Microsoft.Graph.Beta.Models;
-using Microsoft.Graph.Beta.Users.Item.TransitiveMemberOf;
-using Microsoft.Graph.Beta.Users.Item.TransitiveMemberOf.GraphGroup;
+using Microsoft.Graph.Models;
+using Microsoft.Graph.Users.Item.TransitiveMemberOf;
+using Microsoft.Graph.Users.Item.TransitiveMemberOf.GraphGroup;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
@@ -24,7 +23,7 @@ using System.Threading.Tasks;
 
 namespace MyAzureActiveDirectory.FW.Classe
 {
-    public abstract class IdentityProviderAzureBase : IdentityProviderBase
+    public abstract class IdentityProviderAzureBase : MyIdentityProvider.FW.Classe.IdentityProviderBase
     {
         private readonly IConfigurationIdentityProviderGraph _Configuration;
 
@@ -202,7 +201,7 @@ namespace MyAzureActiveDirectory.FW.Classe
             // Progress is reported in a fixed order: users, groups, group members, then the end.
             // Any failing step returns at once with its error, and no further progress is
             // reported.
-            CallBack_Chargement_EnCours(_Configuration, EnumProgressionChargementCacheIdP.ChargementDesUtilisateurs);
+            CallBack_Chargement_EnCours(_Configuration, EnumProgressionChargementCacheIdP.ChargementUtilisateurs);
 
             var cacheTravail = new CacheIdentityProviderTravail();
 
@@ -215,7 +214,7 @@ namespace MyAzureActiveDirectory.FW.Classe
                 return RetourAvecErreurHelper.ToRetour<CacheIdentityProviderTravail>(resultatHttp);
             }
 
-            CallBack_Chargement_EnCours(_Configuration, EnumProgressionChargementCacheIdP.ChargementDesGroupes);
+            CallBack_Chargement_EnCours(_Configuration, EnumProgressionChargementCacheIdP.ChargementGroupes);
 
             var chargementDesGroupes = await InterneListerGroupes();
 
@@ -224,7 +223,7 @@ namespace MyAzureActiveDirectory.FW.Classe
                 return RetourAvecErreurHelper.ToRetour<CacheIdentityProviderTravail>(chargementDesGroupes);
             }
 
-            CallBack_Chargement_EnCours(_Configuration, EnumProgressionChargementCacheIdP.ChargementDesMembresDesGroupe);
+            CallBack_Chargement_EnCours(_Configuration, EnumProgressionChargementCacheIdP.ChargementGroupes);
 
             // With no groups at all, the member loading step is skipped and the cache holds only
             // users.
@@ -237,7 +236,7 @@ namespace MyAzureActiveDirectory.FW.Classe
                 }
             }
 
-            CallBack_Chargement_EnCours(_Configuration, EnumProgressionChargementCacheIdP.TerminerLeChargement);
+            CallBack_Chargement_EnCours(_Configuration, EnumProgressionChargementCacheIdP.Finalisation);
 
             return cacheTravail;
         }

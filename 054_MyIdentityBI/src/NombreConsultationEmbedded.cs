@@ -18,7 +18,7 @@ public readonly struct NombreAccesAutorisedEmbedded
     public NombreAccesAutorisedEmbedded(NombreLicenceEmbedded nbLicence)
     {
         // Takes the licence count as the number of allowed accesses.
-        _nbAccess = nbLicence.GetNombreLicence();
+        _nbAccess = nbLicence.NombreLicence;
     }
 
     public NombreAccesAutorisedEmbedded(int nbAccess)

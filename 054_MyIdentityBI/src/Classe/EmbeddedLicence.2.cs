@@ -16,7 +16,7 @@ namespace MyIdentity.BI.Classe
             get
             {
                 Func<EnumLicence, bool, EntreeAttributionLicenceDTO> creerEntreeAttributionLicence =
-                    (type, isLocatif) => new EntreeAttributionLicenceDTO(type, isLocatif, EnumInside.Non, null);
+                    (type, isLocatif) => new EntreeAttributionLicenceDTO { Type = type, IsLocatif = isLocatif, IsInside = false };
 
                 // Grant only when a group requires a rented embedded licence and none is held, so
                 // an existing licence is never requested twice.
@@ -33,7 +33,7 @@ namespace MyIdentity.BI.Classe
             get
             {
                 Func<EnumLicence, bool, string, EntreeLiberationLicenceDTO> creerEntreeLiberationLicence =
-                    (type, isLocatif, cleLicence) => new EntreeLiberationLicenceDTO(cleLicence, type, isLocatif, false);
+                    (type, isLocatif, cleLicence) => new EntreeLiberationLicenceDTO { IdLicence = cleLicence, Type = type, IsLocatif = isLocatif };
 
                 // Release the held rented licence, identified by licenceIdRent, once no group
                 // requires it.

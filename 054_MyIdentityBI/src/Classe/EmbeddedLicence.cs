@@ -9,7 +9,7 @@ namespace MyIdentity.BI.Classe;
 /// <summary>
 /// Informations liées à l'identiication des licences des utilisateurs FireEmbedded
 /// </summary>
-public sealed class EmbeddedLicence
+public sealed partial class EmbeddedLicence
 {
     public int Id { get; private set; }
 
@@ -59,13 +59,13 @@ public sealed class EmbeddedLicence
         // Yields nothing when no rent licence is held, so callers get an empty sequence rather
         // than null.
         if (IsLicenceEmbeddedRent)
-            yield return new EntreeLiberationLicenceDTO(MyEnum.EnumLicence.Embedded, true, this.licenceIdRent);
+            yield return new EntreeLiberationLicenceDTO { Type = MyEnum.EnumLicence.Embedded, IsLocatif = true, IdLicence = this.licenceIdRent };
     }
 
     public IEnumerable<EntreeAttributionLicenceDTO> GetAttributions()
     {
         if (IsLicenceEmbeddedRent)
-            yield return new EntreeAttributionLicenceDTO(MyEnum.EnumLicence.Embedded, true);
+            yield return new EntreeAttributionLicenceDTO { Type = MyEnum.EnumLicence.Embedded, IsLocatif = true };
     }
 
     /// <summary>

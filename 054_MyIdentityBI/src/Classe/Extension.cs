@@ -2,8 +2,6 @@ using MyIdentity.BI.DTO;
 using System;
 using System.Collections.Generic;
 using MyIdentity.BI.MyEnum;
-using GalroVik.FW.Condition;
-using GalroVik.FW.Core;
 
 namespace MyIdentity.BI.Classe
 {

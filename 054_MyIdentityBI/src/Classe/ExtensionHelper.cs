@@ -1,7 +1,5 @@
 using MyIdentity.BI.DTO;
 using System;
-using GalroVik.FW.Condition;
-using GalroVik.FW.Core;
 using MyIdentity.BI.MyEnum;
 
 namespace MyIdentity.BI.Classe

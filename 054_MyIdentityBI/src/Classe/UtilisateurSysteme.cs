@@ -219,7 +219,7 @@ namespace MyIdentity.BI.Classe
                 Categories.Add(catUS);
             }
 
-            Sessions.AddRange(userDto.Sessions.Select(a => new SessionSysteme(a.Machine, a.GetSessionUnique(), a.IsTSE)));
+            Sessions.AddRange(userDto.Sessions.Select(a => new SessionSysteme(a.Machine, a.Session, a.IsTSE)));
         }
 
         public void AffecterGroupeDTO(UserLicenceDTO userDto)
@@ -240,7 +240,7 @@ namespace MyIdentity.BI.Classe
 
         public IEnumerable<EntreeAttributionLicenceDTO> GetAttributions(IEnumerable<CategorieSysteme> categories)
         {
-            return categories.Select(a => CreateAttributionEntry(a.Type, a.IsRent, a.Inside, a.CleEditeurInside));
+            return categories.Select(a => CreateAttributionEntry(a.Type, a.IsRent, a.Inside != EnumInside.Non, a.InsideEditorKey));
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace MyIdentity.BI.Classe
         /// </summary>
         public void AffecterLicence(EnumLicence type, Boolean isLocatif, String idLicence, Boolean isInside, String cleEditeurInside, IReadOnlyCollection<CategorieSysteme> toutesCategories)
         {
-            CategorieSysteme categorieSysteme = toutesCategories.First(a => a.Type == type && a.IsRent == isLocatif && a.CleEditeurInside == cleEditeurInside && a.Inside == isInside);
+            CategorieSysteme categorieSysteme = toutesCategories.First(a => a.Type == type && a.IsRent == isLocatif && a.InsideEditorKey == cleEditeurInside && (a.Inside != EnumInside.Non) == isInside);
             CategorieUtilisateurSysteme nouveauUS = new CategorieUtilisateurSysteme { IdLicence = idLicence, Categorie = categorieSysteme };
             Categories.Add(nouveauUS);
         }

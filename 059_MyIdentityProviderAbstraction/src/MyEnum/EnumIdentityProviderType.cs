@@ -34,7 +34,7 @@ namespace MyIdentityProvider.Abstraction.MyEnum
     /// <summary>
     /// Lists the provider types and maps each one to its translated display label.
     /// </summary>
-    public static class EnumIdentityProviderTypeHelper
+    public static partial class EnumIdentityProviderTypeHelper
     {
         /// <summary>
         /// Obtenir tous les types

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace MyIdentityProvider.Abstraction.MyEnum
 {
-    public static class EnumIdentityProviderTypeHelper
+    public static partial class EnumIdentityProviderTypeHelper
     {
         /// <summary>
         /// Yields the four values lazily in this fixed order; each enumeration restarts from the
