@@ -14,12 +14,12 @@ using MyIdentityProvider.Abstraction.Classe;
 using MyIdentityProvider.Abstraction.Interface;
 
 using Microsoft.Graph;
-using Microsoft.Graph.Models;
-using Microsoft.Graph.Users;
+using Microsoft.Graph.Beta.Models;
+using Microsoft.Graph.Beta.Users;
 
 using MyTranslation.FW;
 using GalroVik.FW;
-using Microsoft.Graph.Users.Item;
+using Microsoft.Graph.Beta.Users.Item;
 
 namespace MyAzureActiveDirectory.FW.Classe
 {

@@ -450,7 +450,7 @@ namespace MyAzureActiveDirectory.FW.Classe
             {
                 // Exceptions are turned into an error result, so cache loading stops at the user
                 // step.
-                return new RetourAvecErreur<HashSet<InfoUtilisateurIdentityProvider>>(ex, result: Traduction.rs_ErreurLorsChargementCacheIdentityProvider);
+                return new RetourAvecErreur<HashSet<InfoUtilisateurIdentityProvider>>(ex, message: Traduction.rs_ErreurLorsChargementCacheIdentityProvider);
             }
         }
 
@@ -489,7 +489,7 @@ namespace MyAzureActiveDirectory.FW.Classe
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return new RetourAvecErreur<HashSet<InfoGroupeIdentityProvider>>(ex, result: Traduction.rs_ErreurLorsChargementCacheIdentityProvider);
+                return new RetourAvecErreur<HashSet<InfoGroupeIdentityProvider>>(ex, message: Traduction.rs_ErreurLorsChargementCacheIdentityProvider);
             }
         }
 
@@ -517,7 +517,7 @@ namespace MyAzureActiveDirectory.FW.Classe
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return new RetourAvecErreur(ex, result: Traduction.rs_ErreurLorsChargementCacheIdentityProvider);
+                return new RetourAvecErreur(ex, message: Traduction.rs_ErreurLorsChargementCacheIdentityProvider);
             }
         }
 
@@ -634,7 +634,7 @@ namespace MyAzureActiveDirectory.FW.Classe
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return new RetourAvecErreur<ConcurrentDictionary<string, InfoUtilisateurIdentityProvider>>(ex, result: Traduction.rs_ErreurLorsChargementCacheIdentityProvider);
+                return new RetourAvecErreur<ConcurrentDictionary<string, InfoUtilisateurIdentityProvider>>(ex, message: Traduction.rs_ErreurLorsChargementCacheIdentityProvider);
             }
         }
 
