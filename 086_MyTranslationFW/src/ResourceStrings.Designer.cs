@@ -7,7 +7,7 @@ using System.CodeDom.Compiler;
 // Pour ajouter ou supprimer un membre, modifiez votre fichier .ResX, puis réexécutez ResGen avec l'option /str ou régénérez votre projet VS.
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
 [global::System.Diagnostics.DebuggerNonUserCode]
-internal sealed class ResourceStrings {
+internal sealed partial class ResourceStrings {
     private static global::System.Resources.ResourceManager resourceMan;
     private static global::System.Globalization.CultureInfo resourceCulture;
 

@@ -4,7 +4,7 @@ namespace MyTranslation.FW
     /// Static holder of the interface texts. Each property below resolves its text again on every
     /// read, so a label shows the active language only if it is read after the last culture change.
     /// </summary>
-    public static class Traduction
+    public static partial class Traduction
     {
         //==================================================================
         public static void ChangerCulture(System.Globalization.CultureInfo ci)

@@ -1,6 +1,4 @@
 using Microsoft.Identity.Client;
-using GalroVik.FW.Mail.Authentification;
-using GalroVik.FW.Resources;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
 using System;
@@ -44,7 +42,7 @@ namespace GalroVik.FW.Authentification
         /// <summary>
         /// The outcome comes back as a RetourAvecErreur.
         /// </summary>
-        MyException.FW.Classe.RetourAvecErreur Authentifier<TClientAuth, TParam>(TClientAuth clientAuthentification, TParam authentificationParametres) where
+        global::MyException.FW.Classe.RetourAvecErreur Authentifier<TClientAuth, TParam>(TClientAuth clientAuthentification, TParam authentificationParametres) where
             TParam : IAuthentificationParametres;
     }
 }

@@ -15,6 +15,7 @@ namespace GalroVik.FW.Helper
         PerformanceProgrammationEtEtl,
         PerformanceDiffusion,
         RequeteurSql,
-        IdentityServeur
+        IdentityServeur,
+        Aucun = Default
     }
 }

@@ -19,7 +19,7 @@ namespace GalroVik.FW.Interface
         /// Returns a bool and gives the typed text through valeursaisie. The optional validation
         /// checks the text and returns an IRetourAvecErreur.
         /// </summary>
-        bool ShowInputDialog(string label, string caption, string valeurdefaut, out string valeursaisie, string explication1 = null, System.Func<string, MyException.FW.Interface.IRetourAvecErreur> validation = null);
+        bool ShowInputDialog(string label, string caption, string valeurdefaut, out string valeursaisie, string explication1 = null, System.Func<string, global::MyException.FW.Interface.IRetourAvecErreur> validation = null);
         bool ShowInputDialog2Valeurs(string label, string caption, string valeurdefaut, out string valeursaisie, string valeurdefaut2, string label2, out string valeurSaisie2, string explication1 = null, string explication2 = null);
 
         EnumDialogResult ShowSaveFileDialog(string titre, string nomFichier, string extension, string filter, bool isVerifierSiFichierExiste, out string filename, string repertoireInitial);

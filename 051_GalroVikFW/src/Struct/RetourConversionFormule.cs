@@ -64,5 +64,7 @@ namespace GalroVik.FW.Struct
         public bool IsException => isException;
 
         public string PileAppel => pileAppel;
+
+        public bool IsAvecPileAppel => isException;
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace MyTranslation.FW.MyEnum
 {
-    public static class EnumLangueHelper
+    public static partial class EnumLangueHelper
     {
         /// <summary>
         /// Lazy iterator: yields Francais then Anglais, re-run on each enumeration.

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace MyTranslation.FW.MyEnum;
 
-public static class EnumLangueHelper {
+public static partial class EnumLangueHelper {
     public static CultureInfo GetCultureInfo(this EnumLangue langue) =>
         new(GetIsoCulture(langue));
     

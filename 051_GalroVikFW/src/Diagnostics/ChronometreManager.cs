@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+
+namespace GalroVik.FW.Diagnostics
+{
+    /// <summary>
+    /// Time spent per method while the diagnostics mode is on: Lancer and Arreter bracket one
+    /// call of the method on one object, Export lists the totals.
+    /// </summary>
+    public static class ChronometreManager
+    {
+        private static readonly ConcurrentDictionary<(object, string), Stopwatch> _enCours = new ConcurrentDictionary<(object, string), Stopwatch>();
+        private static readonly ConcurrentDictionary<string, TimeSpan> _durees = new ConcurrentDictionary<string, TimeSpan>();
+
+        public static void Lancer(object source, string methode)
+        {
+            if (Diagnostics.IsActif)
+            {
+                _enCours[(source, methode)] = Stopwatch.StartNew();
+            }
+        }
+
+        public static void Arreter(object source, string methode)
+        {
+            if (_enCours.TryRemove((source, methode), out Stopwatch chrono))
+            {
+                _durees.AddOrUpdate(source.GetType().Name + "." + methode, chrono.Elapsed, (cle, duree) => duree + chrono.Elapsed);
+            }
+        }
+
+        public static string Export()
+        {
+            return string.Join(Environment.NewLine, _durees.OrderByDescending(p => p.Value).Select(p => $"{p.Key} : {p.Value}"));
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace GalroVik.FW.Helper.Interface
+{
+    public interface IFichierIniHelper
+    {
+        string[] ReadSectionNames();
+
+        List<KeyValuePair<string, string>> ReadSectionValues(string section);
+    }
+}

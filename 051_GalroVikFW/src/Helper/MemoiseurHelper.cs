@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Concurrent;
+
+namespace GalroVik.FW.Helper
+{
+    public static class MemoiseurHelper
+    {
+        /// <summary>
+        /// fonction computed once per argument value; later calls with an equal argument return the
+        /// kept result.
+        /// </summary>
+        public static Func<TArg, TResult> Memoiser<TArg, TResult>(Func<TArg, TResult> fonction)
+        {
+            var resultats = new ConcurrentDictionary<TArg, TResult>();
+            return argument => resultats.GetOrAdd(argument, fonction);
+        }
+    }
+}
