@@ -15,7 +15,7 @@ namespace GalroVik.FW.Classe
 
         public static IndexKeyedCollection<T> ToKeyedCollection<T>(this IEnumerable<T> liste, Func<T, int> getIndex)
         {
-            return new IndexKeyedCollection<T>(liste, getIndex);
+            return new IndexKeyedCollection<T>(liste.Select(element => element.ToMyIndex(getIndex(element))));
         }
 
         /// <summary>
