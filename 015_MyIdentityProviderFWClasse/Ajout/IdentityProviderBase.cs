@@ -143,7 +143,7 @@ public abstract class IdentityProviderBase : IIdentityProvider
 
     public Task<RetourAvecErreur> ChargerCacheIdentityProviderAsync() => Task.Run(ChargerCacheIdentityProvider);
 
-    public RetourAvecErreur<InfoChargementCacheIdentityProvider> GetInfoChargementCacheIdentityProvider() => _infoChargement;
+    public RetourAvecErreur<InfoChargementCacheIdentityProvider> GetInfoChargementCacheIdentityProvider() => new(_infoChargement);
 
     #endregion
 

@@ -137,7 +137,7 @@ namespace MyActiveDirectory.FW.Classe
 
 		private RetourAvecErreurIdentityProvider<PrincipalContext> GetPrincipal()
 		{
-			return MemoiseurHelper.Memoiser( () =>
+			return new Func<RetourAvecErreurIdentityProvider<PrincipalContext>>( () =>
 			{
 				var domainName = _configurationActiveDirectory.Domaine;
 
@@ -145,7 +145,7 @@ namespace MyActiveDirectory.FW.Classe
 				{
 					// Si toutes les propriétés de l'identité provider sont renseignés 
 					if( !string.IsNullOrEmpty( _configurationActiveDirectory.Identifiant ) && !string.IsNullOrEmpty( _configurationActiveDirectory.MotDePasse ) )
-						return new RetourAvecErreurIdentityProvider<PrincipalContext>( new PrincipalContext( ContextType.Domain, domainName, _configurationActiveDirectory.Identifiant, _configurationActiveDirectory.MotDePasse.DeCrypter() ), true );
+						return new RetourAvecErreurIdentityProvider<PrincipalContext>( new PrincipalContext( ContextType.Domain, domainName, _configurationActiveDirectory.Identifiant, MyRijndael.DeCrypter( _configurationActiveDirectory.MotDePasse ) ), true );
 
 					return new RetourAvecErreurIdentityProvider<PrincipalContext>( new PrincipalContext( ContextType.Domain, domainName ), true );
 				}

@@ -132,11 +132,11 @@ namespace MyAzureActiveDirectory.FW.Classe
                     requestConfiguration.QueryParameters.Top = 1;
                 });
 
-                return ConsoleHelper.WriteLine(new RetourAvecErreur(true, Traduction.rs_ConnexionRealiseeAvecSucces, null, false, null), string.Empty);
+                return new RetourAvecErreur(true, Traduction.rs_ConnexionRealiseeAvecSucces, null, false, null);
             }
             catch (System.Exception ex)
             {
-                return ConsoleHelper.WriteLine(new RetourAvecErreur(ex, false, Traduction.rs_ProblemeConnexionIdentityProvider), string.Empty);
+                return new RetourAvecErreur(ex, false, Traduction.rs_ProblemeConnexionIdentityProvider);
             }
         }
 
