@@ -66,6 +66,11 @@ namespace MyCore.FW.Helper
         /// </summary>
         public static IEnumerable<T> Sauf<T>(this IEnumerable<T> elements, params T[] exclus) => elements.Where(e => !exclus.Contains(e));
 
+        /// <summary>
+        ///     Les éléments sauf le dernier.
+        /// </summary>
+        public static IEnumerable<T> SaufDernier<T>(this IEnumerable<T> elements) => elements.SkipLast(1);
+
         public static IEnumerable<T> AjouterEnFin<T>(this IEnumerable<T> elements, params T[] fin) => elements.Concat(fin);
 
         public static int MyIndexOf<T>(this IEnumerable<T> elements, T element)
@@ -93,9 +98,30 @@ namespace MyCore.FW.Helper
         }
 
         /// <summary>
+        ///     Les éléments (convertis en <typeparamref name="T"/>), du dernier au premier si <paramref name="isDecroissant"/>.
+        /// </summary>
+        public static IEnumerable<T> EnumererDesc<T>(System.Collections.IEnumerable elements, bool isDecroissant)
+        {
+            List<T> liste = elements.Cast<T>().ToList();
+            if (isDecroissant)
+                liste.Reverse();
+            return liste;
+        }
+
+        /// <summary>
         ///     Parcourt deux séquences ensemble, jusqu'à la fin de la plus courte.
         /// </summary>
         public static IEnumerable<Tuple<T1, T2>> EnumererMultiple<T1, T2>(IEnumerable<T1> premiers, IEnumerable<T2> seconds) => premiers.Zip(seconds, Tuple.Create);
+
+        /// <summary>
+        ///     Vrai si la séquence est nulle ou vide.
+        /// </summary>
+        public static bool IsEnumarableEmpty<T>(this IEnumerable<T> elements) => elements == null || !elements.Any();
+
+        /// <summary>
+        ///     Les éléments non nuls.
+        /// </summary>
+        public static IEnumerable<T> NotNull<T>(this IEnumerable<T> elements) where T : class => elements.Where(e => e != null);
 
         public static IReadOnlyList<T> ToReadOnlyList<T>(this IEnumerable<T> elements) => elements as IReadOnlyList<T> ?? elements.ToList();
 
@@ -129,14 +155,15 @@ namespace MyCore.FW.Helper
         /// <summary>
         ///     Mêmes éléments dans le même ordre.
         /// </summary>
-        public static bool AreListPareil<T>(this IReadOnlyList<T> liste1, IReadOnlyList<T> liste2)
+        public static bool AreListPareil<T>(this IReadOnlyList<T> liste1, IReadOnlyList<T> liste2, IEqualityComparer<T> comparateur = null)
         {
+            comparateur ??= EqualityComparer<T>.Default;
             if (ReferenceEquals(liste1, liste2))
                 return true;
             if (liste1 == null || liste2 == null || liste1.Count != liste2.Count)
                 return false;
             for (int i = 0; i < liste1.Count; i++)
-                if (!Equals(liste1[i], liste2[i]))
+                if (!comparateur.Equals(liste1[i], liste2[i]))
                     return false;
             return true;
         }
@@ -158,6 +185,15 @@ namespace MyCore.FW.Helper
                 return false;
             collection.Add(element);
             return true;
+        }
+
+        /// <summary>
+        ///     Retire de la collection chacun des éléments donnés.
+        /// </summary>
+        public static void RemoveRange<T>(this ICollection<T> collection, IEnumerable<T> elements)
+        {
+            foreach (T element in elements.ToList())
+                collection.Remove(element);
         }
 
         public static void AddRangeIfNotContains<T>(this ICollection<T> collection, IEnumerable<T> elements)

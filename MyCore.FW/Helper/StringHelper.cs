@@ -28,6 +28,30 @@ namespace MyCore.FW.Helper
         }
 
         /// <summary>
+        ///     Remplace la première occurrence seulement.
+        /// </summary>
+        public static string ReplaceOnce(string texte, string ancienne, string nouvelle, StringComparison comparaison)
+        {
+            int position = string.IsNullOrEmpty(texte) || string.IsNullOrEmpty(ancienne) ? -1 : texte.IndexOf(ancienne, comparaison);
+            return position < 0 ? texte : texte.Substring(0, position) + nouvelle + texte.Substring(position + ancienne.Length);
+        }
+
+        /// <summary>
+        ///     Remplace la dernière occurrence seulement.
+        /// </summary>
+        public static string ReplaceLastOnce(string texte, string ancienne, string nouvelle, StringComparison comparaison)
+        {
+            int position = string.IsNullOrEmpty(texte) || string.IsNullOrEmpty(ancienne) ? -1 : texte.LastIndexOf(ancienne, comparaison);
+            return position < 0 ? texte : texte.Substring(0, position) + nouvelle + texte.Substring(position + ancienne.Length);
+        }
+
+        /// <summary>
+        ///     Caractères refusés dans un nom de zone (nom défini d'un classeur).
+        /// </summary>
+        public static char[] CharacteresNomZoneInvalides() =>
+            new[] { ' ', '!', '"', '#', '$', '%', '&', '\'', '(', ')', '*', '+', ',', '-', '/', ':', ';', '<', '=', '>', '?', '@', '[', ']', '^', '`', '{', '|', '}', '~' };
+
+        /// <summary>
         ///     Texte de l'objet, ou <paramref name="defaut"/> s'il est nul.
         /// </summary>
         public static string ToSecureString(this object valeur, string defaut = null) => valeur?.ToString() ?? defaut;
@@ -42,6 +66,8 @@ namespace MyCore.FW.Helper
         }
 
         public static bool DebuteEtFiniParCrochet(string texte) => texte != null && texte.Length >= 2 && texte[0] == '[' && texte[^1] == ']';
+
+        public static string AjouterParenthese(this string texte) => "(" + texte + ")";
 
         public static string AjouterAccolade(this string texte) => "{" + texte + "}";
 

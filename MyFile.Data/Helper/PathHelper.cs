@@ -60,7 +60,7 @@ namespace MyFile.Data.Helper
         /// <summary>
         ///     Un chemin absolu commence par une racine (lecteur, "\\serveur" ou "/").
         /// </summary>
-        public static bool IsCheminAbsolu(string chemin)
+        public static bool IsCheminAbsolu(this string chemin)
         {
             if (string.IsNullOrWhiteSpace(chemin))
                 return false;
@@ -74,7 +74,7 @@ namespace MyFile.Data.Helper
         /// <summary>
         ///     Nom du fichier d'un chemin, avec ou sans son extension.
         /// </summary>
-        public static string GetNomFichier(string chemin, bool avecExtension = true)
+        public static string GetNomFichier(this string chemin, bool avecExtension = true)
         {
             if (chemin == null)
                 return null;
