@@ -14,10 +14,33 @@ namespace MyPersistance.FW.Persistance.Classe
 
         public string Cle { get; set; }
 
+        public string GetKey() => Cle;
+
+        /// <summary> Copie profonde du noeud </summary>
+        public DonneePersistanteBase Clone() => ToGroupePersistantBinaire().ToDonneePersistante();
+
         /// <summary> Forme binaire du noeud et de tout ce qu'il contient </summary>
         public GroupePersistantBinaire ToGroupePersistantBinaire()
         {
             return GroupePersistantBinaire.Creer(this);
+        }
+
+        /// <summary> Ecrit le noeud en binaire dans le flux (signature d'écriture d'une entrée de zip) </summary>
+        public void EnregistrerFichierBinaire(string nomEntree, Stream stream)
+        {
+            using (var writer = new BinaryWriter(stream, System.Text.Encoding.UTF8, true))
+            {
+                ConvertisseurToBinaire.ToBinaire(this, writer);
+            }
+        }
+
+        /// <summary> Ecrit le noeud en XML (UTF-8) dans le flux </summary>
+        public void EnregistrerFichierXML(string nomEntree, Stream stream)
+        {
+            using (var writer = new StreamWriter(stream, new System.Text.UTF8Encoding(false), 4096, true))
+            {
+                writer.Write(ConvertisseurToXML.ToXML(this));
+            }
         }
 
         public string ToStringXML()
@@ -67,6 +90,12 @@ namespace MyPersistance.FW.Persistance.Classe
         public override string GetValeurString()
         {
             return Valeur;
+        }
+
+        /// <summary> La clé lue comme membre de l'énumération </summary>
+        public T CleAsEnum<T>() where T : struct, Enum
+        {
+            return PersistanceHelper.GetObjectFromString<T>(Cle);
         }
 
         /// <summary> Lit une couleur écrite "A;R;G;B", "R;G;B", en entier ARGB ou par son nom </summary>

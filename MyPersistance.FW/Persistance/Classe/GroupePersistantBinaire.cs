@@ -19,7 +19,7 @@ namespace MyPersistance.FW.Persistance.Classe
             _octets = octets;
         }
 
-        public bool IsEmpty => _octets == null || _octets.Length == 0;
+        public bool IsEmpty() => _octets == null || _octets.Length == 0;
 
         /// <summary> Copie des octets </summary>
         public byte[] ToArray() => _octets == null ? Array.Empty<byte>() : (byte[])_octets.Clone();
@@ -42,7 +42,7 @@ namespace MyPersistance.FW.Persistance.Classe
 
         public DonneePersistanteBase ToDonneePersistante()
         {
-            if (IsEmpty)
+            if (IsEmpty())
             {
                 return new GroupePersistantDico(string.Empty);
             }
@@ -55,10 +55,27 @@ namespace MyPersistance.FW.Persistance.Classe
         /// <summary> Le dictionnaire écrit ; InvalidCastException si les octets sont ceux d'une liste </summary>
         public GroupePersistantDico ToGroupePersistantDico() => (GroupePersistantDico)ToDonneePersistante();
 
-        public GroupePersistantList ToGroupePersistantList() => IsEmpty ? new GroupePersistantList(string.Empty) : (GroupePersistantList)ToDonneePersistante();
+        public GroupePersistantList ToGroupePersistantList() => IsEmpty() ? new GroupePersistantList(string.Empty) : (GroupePersistantList)ToDonneePersistante();
 
         /// <summary> Texte base 64 porté par les messages RPC (vide pour Empty) </summary>
-        public string GetMessagePourProto() => IsEmpty ? string.Empty : Convert.ToBase64String(_octets);
+        public string GetMessagePourProto() => IsEmpty() ? string.Empty : Convert.ToBase64String(_octets);
+
+        public string GetMessage() => GetMessagePourProto();
+
+        /// <summary> Ecrit les octets dans le flux (signature d'écriture d'une entrée de zip) </summary>
+        public void EnregistrerFichierBinaire(string nomEntree, Stream stream)
+        {
+            if (!IsEmpty())
+            {
+                stream.Write(_octets, 0, _octets.Length);
+            }
+        }
+
+        /// <summary> Ecrit l'arbre en XML (UTF-8) dans le flux </summary>
+        public void EnregistrerFichierXML(string nomEntree, Stream stream)
+        {
+            ToDonneePersistante().EnregistrerFichierXML(nomEntree, stream);
+        }
 
         public static GroupePersistantBinaire GetGroupePersistantBinairePourProto(string message)
         {

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Runtime.CompilerServices;
 using MyException.FW.Classe;
 using MyPersistance.FW.Helper;
 using MyPersistance.FW.Persistance.Interface;
@@ -30,6 +31,9 @@ namespace MyPersistance.FW.Persistance.Classe
         public DonneePersistanteBase this[string cle] => Trouver(cle);
 
         public bool Contains(string cle) => IndexOf(cle) >= 0;
+
+        /// <summary> Vrai si la clé ou la clé Gray est présente </summary>
+        public bool Contains(string cle, string cleGray) => Contains(cle) || (cleGray != null && Contains(cleGray));
 
         public void Add(DonneePersistanteBase donnee)
         {
@@ -63,8 +67,8 @@ namespace MyPersistance.FW.Persistance.Classe
 
         #region Valeurs
 
-        /// <summary> Ajoute la valeur sous la clé </summary>
-        public void AjouterValeur<T>(T valeur, string cle)
+        /// <summary> Ajoute la valeur sous la clé ; sans clé, le texte de l'argument sert de clé (AjouterValeur(Type) : "Type") </summary>
+        public void AjouterValeur<T>(T valeur, [CallerArgumentExpression(nameof(valeur))] string cle = null)
         {
             _donnees.Add(new ProprieteString(cle, PersistanceHelper.GetStringForXmlByObject(valeur)));
         }
@@ -78,6 +82,45 @@ namespace MyPersistance.FW.Persistance.Classe
             }
         }
 
+        /// <summary>
+        /// Ajoute une valeur de type quelconque : sa sorte (EnumTypeRetour) sous cleType et son texte sous cleValeur ;
+        /// EnumTypeRetour.ChargerValeurInconnueSelonTypeRetour la relit.
+        /// </summary>
+        public void AjouterValeurInconnue(object valeur, string cleType, string cleValeur)
+        {
+            AjouterValeur(EnumTypeRetourHelper.GetTypeRetour(valeur), cleType);
+            AjouterValeur(valeur, cleValeur);
+        }
+
+        /// <summary> Remplace la valeur de la clé à sa place (l'ajoute si la clé est absente) </summary>
+        public void RemplacerValeur<T>(T valeur, string cle)
+        {
+            int index = IndexOf(cle);
+            var propriete = new ProprieteString(cle, PersistanceHelper.GetStringForXmlByObject(valeur));
+            if (index < 0)
+            {
+                _donnees.Add(propriete);
+            }
+            else
+            {
+                _donnees[index] = propriete;
+            }
+        }
+
+        /// <summary>
+        /// Valeur au bout du chemin : les premières clés sont des groupes imbriqués, la dernière la propriété.
+        /// Chemin absent : defaut. Rien n'est retiré.
+        /// </summary>
+        public T GetValeurParChemin<T>(T defaut, params string[] chemin)
+        {
+            GroupePersistantDico groupe = this;
+            for (int i = 0; i < chemin.Length - 1 && groupe != null; i++)
+            {
+                groupe = groupe.GetDonnee(chemin[i]) as GroupePersistantDico;
+            }
+            return groupe == null || chemin.Length == 0 ? defaut : groupe.GetPropriete(chemin[chemin.Length - 1], null, defaut);
+        }
+
         /// <summary> Place la valeur à la position donnée, à la place de celle de la même clé </summary>
         public void InsererValeur<T>(T valeur, string cle, int index = 0)
         {
@@ -89,6 +132,11 @@ namespace MyPersistance.FW.Persistance.Classe
         public string GetPropriete(string cle, string cleGray = null)
         {
             return LireTexte(cle, cleGray, false, out _, out _);
+        }
+
+        public string GetPropriete(string cle, string cleGray, string defaut)
+        {
+            return Lire(cle, cleGray, defaut, null, false);
         }
 
         public T GetPropriete<T>(string cle, string cleGray = null, T defaut = default, Func<string, T> convert = null)
@@ -106,6 +154,11 @@ namespace MyPersistance.FW.Persistance.Classe
             return LireTexte(cle, cleGray, true, out _, out _);
         }
 
+        public string GetProprieteAndRemove(string cle, string cleGray, string defaut)
+        {
+            return Lire(cle, cleGray, defaut, null, true);
+        }
+
         /// <summary>
         /// Lit et retire la propriété de la clé, ou à défaut celle de la clé Gray (passée alors par convert
         /// s'il est donné). Clé absente : defaut. Texte qui n'est pas du type T : FormatException.
@@ -115,9 +168,9 @@ namespace MyPersistance.FW.Persistance.Classe
             return Lire(cle, cleGray, defaut, convert, true);
         }
 
-        public T GetProprieteAndRemove<T>(string cle, T defaut)
+        public T GetProprieteAndRemove<T>(string cle, T defaultValue)
         {
-            return Lire<T>(cle, null, defaut, null, true);
+            return Lire<T>(cle, null, defaultValue, null, true);
         }
 
         public T? GetProprieteAsNullableAndRemove<T>(string cle, string cleGray = null, T? defaut = null, Func<string, T?> convert = null) where T : struct
@@ -166,6 +219,13 @@ namespace MyPersistance.FW.Persistance.Classe
             {
                 liste.Add(PersistanceHelper.GetObjectFromString<T>((donnee as ProprietePersistanteBase)?.GetValeurString()));
             }
+        }
+
+        /// <summary> Valeurs texte de la liste de la clé (ou de la clé Gray), null si elle est absente ; rien n'est retiré </summary>
+        public List<string> GetList(string cle, string cleGray = null)
+        {
+            var groupe = GetDonnee(cle, cleGray) as GroupePersistantList;
+            return groupe?.Select(d => (d as ProprietePersistanteBase)?.GetValeurString()).ToList();
         }
 
         /// <summary> Valeurs texte de la liste de la clé, retirée ; liste vide si la clé est absente </summary>
@@ -295,16 +355,16 @@ namespace MyPersistance.FW.Persistance.Classe
             return objets;
         }
 
-        /// <summary> Vide la liste puis la remplit des objets de la clé (voir l'autre surcharge) </summary>
-        public RetourAvecListErreur GetListAndRemove<T>(ICollection<T> liste, bool isChargerDepuisGray, EnumEnregistrerArgs args, string cle, string cleGray, Func<GroupePersistantDico, T> creer) where T : IEnregistrable
+        /// <summary> Vide la liste puis la remplit des objets de la clé (voir l'autre surcharge) ; valeurParDefaut fabrique chaque objet </summary>
+        public RetourAvecListErreur GetListAndRemove<T>(ICollection<T> liste, bool isChargerDepuisGray, EnumEnregistrerArgs args, string cle, string cleGray = null, Func<GroupePersistantDico, T> valeurParDefaut = null) where T : IEnregistrable
         {
             liste.Clear();
-            return ChargerListe(liste, isChargerDepuisGray, args, cle, cleGray, creer);
+            return ChargerListe(liste, isChargerDepuisGray, args, cle, cleGray, valeurParDefaut);
         }
 
-        public RetourAvecListErreur GetListAndRemove<T>(ICollection<T> liste, bool isChargerDepuisGray, EnumEnregistrerArgs args, string cle, Func<GroupePersistantDico, T> creer) where T : IEnregistrable
+        public RetourAvecListErreur GetListAndRemove<T>(ICollection<T> liste, bool isChargerDepuisGray, EnumEnregistrerArgs args, string cle, Func<GroupePersistantDico, T> valeurDefaut) where T : IEnregistrable
         {
-            return GetListAndRemove(liste, isChargerDepuisGray, args, cle, null, creer);
+            return GetListAndRemove(liste, isChargerDepuisGray, args, cle, null, valeurDefaut);
         }
 
         private RetourAvecListErreur ChargerListe<T>(ICollection<T> liste, bool isChargerDepuisGray, EnumEnregistrerArgs args, string cle, string cleGray, Func<GroupePersistantDico, T> creer) where T : IEnregistrable
@@ -314,6 +374,10 @@ namespace MyPersistance.FW.Persistance.Classe
             if (groupeListe == null)
             {
                 return retour;
+            }
+            if (creer == null)
+            {
+                throw new ArgumentNullException(nameof(creer));
             }
             foreach (var groupe in groupeListe.OfType<GroupePersistantDico>())
             {

@@ -8,8 +8,11 @@ namespace MyPersistance.FW.Persistance.Interface
     /// </summary>
     public partial interface IEnregistrable
     {
-        /// <summary> Clé du groupe de l'objet quand l'appelant n'en donne pas (et dans les listes) </summary>
-        string Cle { get; }
+        /// <summary>
+        /// Clé du groupe de l'objet quand l'appelant n'en donne pas (et dans les listes). Une classe sans
+        /// propriété Cle publique prend le nom de son type.
+        /// </summary>
+        string Cle => GetType().Name;
 
         /// <summary> Ecrit l'objet dans le groupe </summary>
         void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args);
