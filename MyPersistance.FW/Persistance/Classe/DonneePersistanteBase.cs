@@ -63,6 +63,12 @@ namespace MyPersistance.FW.Persistance.Classe
 
         /// <summary> Valeur sous sa forme texte, telle qu'elle est écrite en XML et en binaire </summary>
         public abstract string GetValeurString();
+
+        /// <summary> La valeur lue dans le type demandé ; FormatException si elle n'en est pas </summary>
+        public T As<T>()
+        {
+            return PersistanceHelper.GetObjectFromString<T>(GetValeurString());
+        }
     }
 
     public partial class ProprietePersistante<T> : ProprietePersistanteBase

@@ -56,10 +56,11 @@ namespace MyPersistance.FW.Persistance.Classe
 
         public GroupePersistantList ToGroupePersistantList() => this;
 
-        /// <summary> Ajoute une valeur simple (sa clé est la position dans la liste) </summary>
-        public void AjouterValeur(object valeur)
+        /// <summary> Ajoute une valeur simple ; sans clé, sa clé est sa position dans la liste </summary>
+        public void AjouterValeur(object valeur, string cle = null)
         {
-            _donnees.Add(new ProprieteString(_donnees.Count.ToString(System.Globalization.CultureInfo.InvariantCulture), PersistanceHelper.GetStringForXmlByObject(valeur)));
+            cle ??= _donnees.Count.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            _donnees.Add(new ProprieteString(cle, PersistanceHelper.GetStringForXmlByObject(valeur)));
         }
 
         public GroupePersistantDico AjouterGroupe(string cle)
