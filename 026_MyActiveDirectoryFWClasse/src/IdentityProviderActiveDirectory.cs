@@ -42,7 +42,7 @@ namespace MyActiveDirectory.FW.Classe
 			try
 			{
 				// Log Début Actif Directory
-				EnumLogHelper.Ecrire( EnumJournalDiagnostic.DebugMedium, () => $"** Entrée dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneVerifierMotDePasse )}( ... {nameof( login )}:={login} ) **" );
+				EnumLogHelper.Ecrire( EnumJournalDiagnostic.CacheIdentityProvider, () => $"** Entrée dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneVerifierMotDePasse )}( ... {nameof( login )}:={login} ) **" );
 
 				// Récupérer le contexte du principal
 				if( !GetPrincipal().TryGetRetour( out var principalContext ) )
@@ -73,13 +73,13 @@ namespace MyActiveDirectory.FW.Classe
 			try
 			{
 				// Log Début Actif Directory
-				EnumLogHelper.Ecrire( EnumJournalDiagnostic.DebugMedium, () => $"** Entrée dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurBySid )}( ... {nameof( sid )}:={sid} ) **" );
+				EnumLogHelper.Ecrire( EnumJournalDiagnostic.CacheIdentityProvider, () => $"** Entrée dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurBySid )}( ... {nameof( sid )}:={sid} ) **" );
 
 				// Rechercher l'utilisateur directement dans le cache
 				var retourUtilisateur = GetInfoUtilisateur( cache, sid, _configurationActiveDirectory, EnumTypeReference.Sid, isChargerGroupesParents );
 
 				// Log Fin AD
-				EnumLogHelper.Ecrire( EnumJournalDiagnostic.DebugMedium, () => $"** Sortie dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurBySid )}() **" );
+				EnumLogHelper.Ecrire( EnumJournalDiagnostic.CacheIdentityProvider, () => $"** Sortie dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurBySid )}() **" );
 
 				return new RetourAvecErreurIdentityProvider<InfoUtilisateurIdentityProvider>( retourUtilisateur, true );
 			}
@@ -95,12 +95,12 @@ namespace MyActiveDirectory.FW.Classe
 			try
 			{
 				// Log Début Actif Directory
-				EnumLogHelper.Ecrire( EnumJournalDiagnostic.DebugMedium, () => $"** Entrée dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurByLogin )}( ... {nameof( login )}:={login} ) **" );
+				EnumLogHelper.Ecrire( EnumJournalDiagnostic.CacheIdentityProvider, () => $"** Entrée dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurByLogin )}( ... {nameof( login )}:={login} ) **" );
 
 				var retourUtilisateur = GetInfoUtilisateur( cache, login, _configurationActiveDirectory, EnumTypeReference.NomUtilisateur, isChargerGroupesParents );
 
 				// Log Fin AD
-				EnumLogHelper.Ecrire( EnumJournalDiagnostic.DebugMedium, () => $"** Sortie dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurByLogin )}() **" );
+				EnumLogHelper.Ecrire( EnumJournalDiagnostic.CacheIdentityProvider, () => $"** Sortie dans {nameof( IdentityProviderActiveDirectory )}.{nameof( InterneGetInfoUtilisateurByLogin )}() **" );
 
 				return new RetourAvecErreurIdentityProvider<InfoUtilisateurIdentityProvider>( retourUtilisateur, true );
 			}
@@ -151,7 +151,7 @@ namespace MyActiveDirectory.FW.Classe
 				}
 				catch( Exception ex )
 				{
-					return new RetourAvecErreurIdentityProvider<PrincipalContext>( new PrincipalContext( ContextType.Domain, domainName ), true, ex.Message );
+					return new RetourAvecErreurIdentityProvider<PrincipalContext>( new PrincipalContext( ContextType.Domain, domainName ), true, false, ex.Message );
 				}
 
 			} ).Invoke();

@@ -6,7 +6,7 @@ namespace GalroVik.FW.Helper
     /// Shadow mode: the programs keep their data under DossierShadow instead of the profile and
     /// machine folders. It is on once a host sets DossierShadow.
     /// </summary>
-    public static class TelbeZaShadowGlobalHelper
+    public static partial class TelbeZaShadowGlobalHelper
     {
         public static string DossierShadow { get; set; }
 
