@@ -6,18 +6,11 @@ using MyException.FW.Interface;
 namespace MyException.FW.Classe
 {
     /// <summary>
-    /// Classe immutable gérant le retour d'une opération qui soit peut réussir soit peut rencontrer une erreur
+    /// Base immutable des retours d'une opération qui soit peut réussir soit peut rencontrer une erreur
     /// </summary>
-    [DebuggerDisplay("Reussie = {IsOperationReussie}, Message = {MessageErreur}")]
-    [DataContract(Name = "ReturnWithError", Namespace = "TelbeZa.DataContract")]
-    public partial class RetourAvecErreur : IRetourAvecErreur
+    [DataContract(Name = "ReturnWithErrorBase", Namespace = "TelbeZa.DataContract")]
+    public abstract partial class RetourAvecErreurBase : IRetourAvecErreur
     {
-        /// <summary>Instance de retour spécifiant que l'opération s'est déroulée avec succès</summary>
-        public static readonly RetourAvecErreur OperationReussie = new RetourAvecErreur();
-
-        /// <summary>Retour d'une opération réussie (même instance que <see cref="OperationReussie"/>)</summary>
-        public static RetourAvecErreur RetourOk => OperationReussie;
-
         [DataMember(Name = "IsSuccessfulOperation")]
         private readonly bool isOperationReussie;
 
@@ -36,17 +29,10 @@ namespace MyException.FW.Classe
         [DataMember(Name = "StackTrace")]
         private readonly string pileAppel;
 
-        /// <summary>Opération réussie</summary>
-        public RetourAvecErreur() : this(true, false, null, null, false, null) { }
-
-        /// <summary>Retour réussi ou en erreur avec son message</summary>
-        public RetourAvecErreur(bool isOperationReussie, string message = null, string detailErreur = null, bool isAvecPileAppel = false, string pileAppel = null)
-            : this(isOperationReussie, false, message, detailErreur, isAvecPileAppel, pileAppel) { }
-
         /// <summary>Retour complet; annulé et réussi à la fois est impossible</summary>
-        public RetourAvecErreur(bool isOperationReussie, bool isAnnuled, string message, string detailErreur = null, bool isAvecPileAppel = false, string pileAppel = null)
+        protected RetourAvecErreurBase(bool isOperationReussie, bool isAnnuled, string message, string detailErreur = null, bool isAvecPileAppel = false, string pileAppel = null)
         {
-            if (isAnnuled && isOperationReussie) { throw new InterneException("Résultat impossible - annulé et réussi"); }
+            if (isAnnuled && isOperationReussie) { throw new ArgumentException("Résultat impossible - annulé et réussi"); }
 
             this.isOperationReussie = isOperationReussie;
             this.isAnnuled = isAnnuled;
@@ -56,18 +42,15 @@ namespace MyException.FW.Classe
             this.pileAppel = pileAppel;
         }
 
-        /// <summary>Erreur avec son message</summary>
-        public RetourAvecErreur(string message, string detailErreur = null) : this(false, false, message, detailErreur, false, null) { }
-
         /// <summary>
         /// Erreur venant d'une exception: le message est celui donné, sinon celui de l'exception; le détail
         /// porte les messages de toutes les exceptions internes et la pile d'appel n'est ajoutée que sur demande.
         /// </summary>
-        public RetourAvecErreur(Exception e, bool isAvecPileAppel = false, string message = null)
+        protected RetourAvecErreurBase(Exception e, bool isAvecPileAppel = false, string message = null)
             : this(false, false, message ?? e?.Message, e?.GetMessage(false), isAvecPileAppel && e != null, isAvecPileAppel ? e?.GetMessage(true) : null) { }
 
         /// <summary>Copie l'état d'un autre retour</summary>
-        public RetourAvecErreur(IRetourAvecErreur retourAvecErreur)
+        protected RetourAvecErreurBase(IRetourAvecErreur retourAvecErreur)
             : this(retourAvecErreur.IsOperationReussie, retourAvecErreur.IsAnnuled, retourAvecErreur.MessageErreur, retourAvecErreur.DetailErreur, retourAvecErreur.IsException, retourAvecErreur.PileAppel) { }
 
         /// <summary>L'opération s'est-elle déroulée avec succès?</summary>
@@ -92,5 +75,39 @@ namespace MyException.FW.Classe
         public string PileAppel => pileAppel;
 
         public override string ToString() => IsOperationReussie ? "OK" : MessageErreur;
+    }
+
+    /// <summary>
+    /// Classe immutable gérant le retour d'une opération qui soit peut réussir soit peut rencontrer une erreur
+    /// </summary>
+    [DebuggerDisplay("Reussie = {IsOperationReussie}, Message = {MessageErreur}")]
+    [DataContract(Name = "ReturnWithError", Namespace = "TelbeZa.DataContract")]
+    public partial class RetourAvecErreur : RetourAvecErreurBase
+    {
+        /// <summary>Instance de retour spécifiant que l'opération s'est déroulée avec succès</summary>
+        public static readonly RetourAvecErreur OperationReussie = new RetourAvecErreur();
+
+        /// <summary>Retour d'une opération réussie (même instance que <see cref="OperationReussie"/>)</summary>
+        public static RetourAvecErreur RetourOk => OperationReussie;
+
+        /// <summary>Opération réussie</summary>
+        public RetourAvecErreur() : base(true, false, null, null, false, null) { }
+
+        /// <summary>Retour réussi ou en erreur avec son message</summary>
+        public RetourAvecErreur(bool isOperationReussie, string message = null, string detailErreur = null, bool isAvecPileAppel = false, string pileAppel = null)
+            : base(isOperationReussie, false, message, detailErreur, isAvecPileAppel, pileAppel) { }
+
+        /// <summary>Retour complet; annulé et réussi à la fois est impossible</summary>
+        public RetourAvecErreur(bool isOperationReussie, bool isAnnuled, string message, string detailErreur = null, bool isAvecPileAppel = false, string pileAppel = null)
+            : base(isOperationReussie, isAnnuled, message, detailErreur, isAvecPileAppel, pileAppel) { }
+
+        /// <summary>Erreur avec son message</summary>
+        public RetourAvecErreur(string message, string detailErreur = null) : base(false, false, message, detailErreur, false, null) { }
+
+        /// <summary>Erreur venant d'une exception</summary>
+        public RetourAvecErreur(Exception e, bool isAvecPileAppel = false, string message = null) : base(e, isAvecPileAppel, message) { }
+
+        /// <summary>Copie l'état d'un autre retour</summary>
+        public RetourAvecErreur(IRetourAvecErreur retourAvecErreur) : base(retourAvecErreur) { }
     }
 }

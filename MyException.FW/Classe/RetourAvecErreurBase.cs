@@ -36,5 +36,21 @@ namespace MyException.FW.Classe
 
         /// <summary>La valeur retournée</summary>
         public T Retour => retour;
+
+        /// <summary>Lit la valeur; vrai seulement si l'opération a réussi</summary>
+        public bool TryGetRetour(out T retour)
+        {
+            retour = this.retour;
+            return IsOperationReussie;
+        }
+
+        /// <summary>var (retour, isOperationReussie, messageErreur, detailErreur) = ...</summary>
+        public void Deconstruct(out T retour, out bool isOperationReussie, out string messageErreur, out string detailErreur)
+        {
+            retour = this.retour;
+            isOperationReussie = IsOperationReussie;
+            messageErreur = MessageErreur;
+            detailErreur = DetailErreur;
+        }
     }
 }

@@ -23,12 +23,15 @@ namespace MyException.FW.Classe
         public RetourAvecErreur(string messageErreur, string detailErreur = null) : base(messageErreur, detailErreur) { }
 
         /// <summary>Erreur venant d'une exception, sans valeur</summary>
-        public RetourAvecErreur(Exception ex, bool isAvecPileAppel = false, string message = null) : base(ex, isAvecPileAppel, message) { }
+        public RetourAvecErreur(Exception e, bool isAvecPileAppel = false, string message = null) : base(e, isAvecPileAppel, message) { }
 
         /// <summary>Copie l'état d'un autre retour (et sa valeur s'il porte le même type)</summary>
         public RetourAvecErreur(IRetourAvecErreur retourAvecErreur) : base(retourAvecErreur) { }
 
         /// <summary>Une valeur avec l'état d'un autre retour</summary>
         public RetourAvecErreur(T retour, IRetourAvecErreur retourAvecErreur) : base(retour, retourAvecErreur) { }
+
+        /// <summary>Une valeur seule vaut opération réussie</summary>
+        public static implicit operator RetourAvecErreur<T>(T retour) => new RetourAvecErreur<T>(retour);
     }
 }

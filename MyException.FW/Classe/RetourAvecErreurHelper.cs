@@ -11,6 +11,9 @@ namespace MyException.FW.Classe
         /// <summary>Opération réussie avec sa valeur</summary>
         public static RetourAvecErreur<T> Create<T>(T retour) => new RetourAvecErreur<T>(retour);
 
+        /// <summary>Opération réussie avec la valeur par défaut du type</summary>
+        public static RetourAvecErreur<T> Create<T>() => new RetourAvecErreur<T>(default(T));
+
         /// <summary>Opération en erreur portant malgré tout une valeur</summary>
         public static RetourAvecErreur<T> CreateAvecErreur<T>(T retour, string messageErreur = null, string detailErreur = null)
             => new RetourAvecErreur<T>(retour, false, messageErreur, detailErreur);

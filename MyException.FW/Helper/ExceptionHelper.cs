@@ -7,9 +7,9 @@ namespace MyException.FW.Helper
     {
         /// <summary>
         /// Messages de l'exception et de toutes ses exceptions internes, un par ligne;
-        /// avec la pile d'appel de chacune si <paramref name="isAvecPileAppel"/>.
+        /// avec la pile d'appel de chacune si <paramref name="conFullMessage"/>.
         /// </summary>
-        public static string GetMessage(this Exception ex, bool isAvecPileAppel = false)
+        public static string GetMessage(this Exception ex, bool conFullMessage = false)
         {
             if (ex == null) { return string.Empty; }
 
@@ -18,7 +18,7 @@ namespace MyException.FW.Helper
             {
                 if (sb.Length > 0) { sb.AppendLine(); }
                 sb.Append(courante.Message);
-                if (isAvecPileAppel && !string.IsNullOrEmpty(courante.StackTrace))
+                if (conFullMessage && !string.IsNullOrEmpty(courante.StackTrace))
                 {
                     sb.AppendLine().Append(courante.StackTrace);
                 }
@@ -27,7 +27,7 @@ namespace MyException.FW.Helper
                 {
                     foreach (Exception interne in agg.InnerExceptions.Skip(1))
                     {
-                        sb.AppendLine().Append(interne.GetMessage(isAvecPileAppel));
+                        sb.AppendLine().Append(interne.GetMessage(conFullMessage));
                     }
                 }
             }

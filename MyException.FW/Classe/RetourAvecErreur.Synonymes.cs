@@ -1,0 +1,21 @@
+namespace MyException.FW.Classe
+{
+    // Autres noms sous lesquels les appelants (082_RPC) lisent l'état d'un retour.
+    public abstract partial class RetourAvecErreurBase
+    {
+        /// <summary>L'opération a-t-elle échoué?</summary>
+        public bool YaEuErreur => !IsOperationReussie;
+
+        /// <summary>L'opération a-t-elle échoué?</summary>
+        public bool IsOperationEchec => !IsOperationReussie;
+
+        /// <summary>L'opération a-t-elle échoué?</summary>
+        public bool IsOperationEnEchec => !IsOperationReussie;
+    }
+
+    public abstract partial class RetourAvecErreurBase<T>
+    {
+        /// <summary>La valeur retournée</summary>
+        public T Resultat => Retour;
+    }
+}
