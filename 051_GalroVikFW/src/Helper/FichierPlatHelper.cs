@@ -165,7 +165,7 @@ namespace GalroVik.FW.Helper
             var isPremierFichier = true;
             foreach (var item in stream)
             {
-                if (item.Element != null)
+                if (item.Element.Element != null)
 				{
                     // Each stream is rewound because it may have been partially read before.
                     item.Element.Element.Seek(0, SeekOrigin.Begin);
