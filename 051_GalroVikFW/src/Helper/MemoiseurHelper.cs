@@ -14,5 +14,14 @@ namespace GalroVik.FW.Helper
             var resultats = new ConcurrentDictionary<TArg, TResult>();
             return argument => resultats.GetOrAdd(argument, fonction);
         }
+
+        /// <summary>
+        /// fonction computed at the first call only; later calls return the kept result.
+        /// </summary>
+        public static Func<TResult> Memoiser<TResult>(Func<TResult> fonction)
+        {
+            var resultat = new Lazy<TResult>(fonction);
+            return () => resultat.Value;
+        }
     }
 }

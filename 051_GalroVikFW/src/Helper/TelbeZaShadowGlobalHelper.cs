@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace GalroVik.FW.Helper
@@ -11,6 +12,12 @@ namespace GalroVik.FW.Helper
         public static string DossierShadow { get; set; }
 
         public static bool IsModeShadow => !string.IsNullOrEmpty(DossierShadow);
+
+        /// <summary>Version that the shadow programs report.</summary>
+        public static Version VersionShadow { get; set; }
+
+        /// <summary>Port of the shadow server.</summary>
+        public static int PortShadow { get; set; }
 
         public static string GetCheminAppDataUser() => Path.Combine(DossierShadow, "User");
 
