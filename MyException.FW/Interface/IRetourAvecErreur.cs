@@ -29,6 +29,6 @@ namespace MyException.FW.Interface
         T Retour { get; }
 
         /// <summary>La pile d'appel est-elle portée par le retour?</summary>
-        bool IsAvecPileAppel { get; }
+        bool IsAvecPileAppel => IsException;
     }
 }
