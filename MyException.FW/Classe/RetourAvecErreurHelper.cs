@@ -42,5 +42,19 @@ namespace MyException.FW.Classe
             => retourAvecErreur.IsOperationReussie && !retourAvecErreur.IsAnnuled && string.IsNullOrEmpty(retourAvecErreur.MessageErreur)
                 ? RetourAvecErreur.OperationReussie
                 : new RetourAvecErreur(retourAvecErreur);
+
+        /// <summary>Les valeurs des retours réussis; les retours en échec sont mis dans <paramref name="erreurs"/> au fil du parcours</summary>
+        public static IEnumerable<T> ToTAvecErreur<T>(this IEnumerable<RetourAvecListErreur<T>> retours, List<RetourAvecListErreur<T>> erreurs)
+        {
+            foreach (RetourAvecListErreur<T> retour in retours)
+            {
+                if (retour.IsOperationReussie) { yield return retour.Retour; }
+                else { erreurs.Add(retour); }
+            }
+        }
+
+        /// <summary>Chaque valeur devient un retour réussi</summary>
+        public static IEnumerable<RetourAvecListErreur<T>> ToEnumerableRetourAvecListErreur<T>(this IEnumerable<T> valeurs)
+            => valeurs.Select(valeur => new RetourAvecListErreur<T>(valeur));
     }
 }

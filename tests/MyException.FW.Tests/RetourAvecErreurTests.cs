@@ -107,6 +107,17 @@ namespace MyException.FW.Tests
         }
 
         [Fact]
+        public void ToTAvecErreur_SepareValeursEtEchecs()
+        {
+            RetourAvecListErreur<int> echec = new RetourAvecListErreur<int>(new RetourAvecErreur(false, "ko"));
+            List<RetourAvecListErreur<int>> retours = new[] { 1, 2 }.ToEnumerableRetourAvecListErreur().Append(echec).ToList();
+            List<RetourAvecListErreur<int>> erreurs = new List<RetourAvecListErreur<int>>();
+
+            Assert.Equal(new[] { 1, 2 }, retours.ToTAvecErreur(erreurs).ToList());
+            Assert.Same(echec, Assert.Single(erreurs));
+        }
+
+        [Fact]
         public void ErreurEtWarning_UnAvertissementNeFaitPasEchouer()
         {
             Assert.True(new RetourAvecErreurEtWarning(EnumRetour.Warning, "attention").IsOperationReussie);
