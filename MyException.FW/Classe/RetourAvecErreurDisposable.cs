@@ -15,9 +15,6 @@ namespace MyException.FW.Classe
 
         public RetourAvecErreurDisposable(IRetourAvecErreur retourAvecErreur) : base(retourAvecErreur) { }
 
-        /// <summary>La ressource portée</summary>
-        public T Element => Retour;
-
         /// <summary>Libère la valeur portée</summary>
         public void Dispose()
         {
