@@ -11,6 +11,9 @@ namespace MyException.FW.Classe
         /// <summary>Opération réussie avec sa valeur</summary>
         public static RetourAvecErreur<T> Create<T>(T retour) => new RetourAvecErreur<T>(retour);
 
+        /// <summary>Opération réussie avec la valeur par défaut du type</summary>
+        public static RetourAvecErreur<T> Create<T>() => new RetourAvecErreur<T>(default(T));
+
         /// <summary>Opération en erreur portant malgré tout une valeur</summary>
         public static RetourAvecErreur<T> CreateAvecErreur<T>(T retour, string messageErreur = null, string detailErreur = null)
             => new RetourAvecErreur<T>(retour, false, messageErreur, detailErreur);
@@ -39,5 +42,19 @@ namespace MyException.FW.Classe
             => retourAvecErreur.IsOperationReussie && !retourAvecErreur.IsAnnuled && string.IsNullOrEmpty(retourAvecErreur.MessageErreur)
                 ? RetourAvecErreur.OperationReussie
                 : new RetourAvecErreur(retourAvecErreur);
+
+        /// <summary>Les valeurs des retours réussis; les retours en échec sont mis dans <paramref name="erreurs"/> au fil du parcours</summary>
+        public static IEnumerable<T> ToTAvecErreur<T>(this IEnumerable<RetourAvecListErreur<T>> retours, List<RetourAvecListErreur<T>> erreurs)
+        {
+            foreach (RetourAvecListErreur<T> retour in retours)
+            {
+                if (retour.IsOperationReussie) { yield return retour.Retour; }
+                else { erreurs.Add(retour); }
+            }
+        }
+
+        /// <summary>Chaque valeur devient un retour réussi</summary>
+        public static IEnumerable<RetourAvecListErreur<T>> ToEnumerableRetourAvecListErreur<T>(this IEnumerable<T> valeurs)
+            => valeurs.Select(valeur => new RetourAvecListErreur<T>(valeur));
     }
 }

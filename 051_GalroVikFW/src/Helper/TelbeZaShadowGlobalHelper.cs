@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace GalroVik.FW.Helper
@@ -6,11 +7,17 @@ namespace GalroVik.FW.Helper
     /// Shadow mode: the programs keep their data under DossierShadow instead of the profile and
     /// machine folders. It is on once a host sets DossierShadow.
     /// </summary>
-    public static partial class TelbeZaShadowGlobalHelper
+    public static class TelbeZaShadowGlobalHelper
     {
         public static string DossierShadow { get; set; }
 
         public static bool IsModeShadow => !string.IsNullOrEmpty(DossierShadow);
+
+        /// <summary>Version that the shadow programs report.</summary>
+        public static Version VersionShadow { get; set; }
+
+        /// <summary>Port of the shadow server.</summary>
+        public static int PortShadow { get; set; }
 
         public static string GetCheminAppDataUser() => Path.Combine(DossierShadow, "User");
 
