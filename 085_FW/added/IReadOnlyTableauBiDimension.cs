@@ -1,0 +1,14 @@
+namespace MyTableur.FW.FW.Classe
+{
+	/// <summary>
+	/// Grille en lecture seule indexée (x, y).
+	/// </summary>
+	public interface IReadOnlyTableauBiDimension<out T>
+	{
+		T GetValeur(int x, int y);
+
+		int CountX { get; }
+
+		int CountY { get; }
+	}
+}

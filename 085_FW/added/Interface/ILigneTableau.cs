@@ -1,0 +1,12 @@
+namespace MyTableur.FW.FW.Interface
+{
+	/// <summary>
+	/// Ligne d'un tableau.
+	/// </summary>
+	public interface ILigneTableau<T>
+	{
+		T[] Cellules { get; }
+
+		T this[int index] { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace MyTableur.FW.FW.Interface
+{
+	/// <summary>
+	/// Propriétés de sparkline lues dans un tableur et reportées à l'écriture suivante.
+	/// </summary>
+	public interface IProprieteSparkline
+	{
+	}
+}

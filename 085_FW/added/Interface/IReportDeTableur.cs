@@ -1,0 +1,18 @@
+namespace MyTableur.FW.FW.Interface
+{
+	/// <summary>
+	/// Taille et décalages d'un report par rapport à sa cellule de commentaire.
+	/// </summary>
+	public interface IReportDeTableur
+	{
+		int NombreColonne { get; }
+
+		int NombreLigne { get; }
+
+		int DecalageLigne { get; }
+
+		int DecalageColonne { get; }
+
+		int DecalageTitre { get; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace MyTableur.FW.FW.Interface
+{
+	/// <summary>
+	/// Surcharge d'une série de graphique.
+	/// </summary>
+	public interface ISurchargeSerie
+	{
+	}
+}

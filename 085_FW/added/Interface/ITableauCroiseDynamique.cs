@@ -1,0 +1,9 @@
+namespace MyTableur.FW.FW.Interface
+{
+	/// <summary>
+	/// Tableau croisé dynamique à créer dans un tableur.
+	/// </summary>
+	public interface ITableauCroiseDynamique
+	{
+	}
+}

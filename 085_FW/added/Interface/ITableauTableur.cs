@@ -1,0 +1,12 @@
+namespace MyTableur.FW.FW.Interface
+{
+	/// <summary>
+	/// Tableau de cellules avec la lecture de ses valeurs.
+	/// </summary>
+	public interface ITableauTableur<out T> : ITableauTableurSimple<T>
+	{
+		object[,] GetValeurs();
+
+		object[,] GetValeursColonne(int indexColonne);
+	}
+}

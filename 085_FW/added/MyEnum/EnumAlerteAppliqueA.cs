@@ -1,0 +1,22 @@
+namespace MyTableur.FW.FW.MyEnum
+{
+	/// <summary>
+	/// Cible d'une alerte dans le tableau (valeurs reprises des appelants).
+	/// </summary>
+	public enum EnumAlerteAppliqueA
+	{
+		Colonnes,
+		Lignes,
+		Zone,
+		ColonneEnTete,
+		LigneEnTete,
+		Valeur,
+		Rangs,
+		RangsVersus,
+		Valeurs,
+		SousTotaux,
+		Totaux,
+		Ligne,
+		Colonne
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+
+namespace MyTableur.FW.FW.MyEnum
+{
+	public static class EnumCategorieAlerteAvanceeHelper
+	{
+		/// <summary>
+		/// Catégorie d'une alerte avancée, suivant les listes de EnumAlerteAvancedHelper : surbrillances
+		/// (SurbrillanceDouble à part), barres, icônes, divers (valeurs) et nuances de deux couleurs.
+		/// Lève ArgumentOutOfRangeException pour une valeur hors de ces listes.
+		/// </summary>
+		public static EnumCategorieAlerteAvancee GetCategorie(this EnumAlerteAvanced alerte)
+		{
+			if (alerte == EnumAlerteAvanced.SurbrillanceDouble)
+			{
+				return EnumCategorieAlerteAvancee.SubrillanceDouble;
+			}
+
+			foreach (var (valeurs, categorie) in new[]
+			         {
+				         (EnumAlerteAvancedHelper.GetToutesValeurs(), EnumCategorieAlerteAvancee.Subrillance),
+				         (EnumAlerteAvancedHelper.GetBarres(), EnumCategorieAlerteAvancee.Barre),
+				         (EnumAlerteAvancedHelper.GetIcones(), EnumCategorieAlerteAvancee.Icone),
+				         (EnumAlerteAvancedHelper.GetDivers(), EnumCategorieAlerteAvancee.Valeur),
+				         (EnumAlerteAvancedHelper.GetNuances(), EnumCategorieAlerteAvancee.Nuance2Couleurs)
+			         })
+			{
+				if (System.Linq.Enumerable.Contains(valeurs, alerte))
+				{
+					return categorie;
+				}
+			}
+
+			throw new ArgumentOutOfRangeException(nameof(alerte), alerte, null);
+		}
+	}
+}

@@ -1,0 +1,16 @@
+namespace MyTableur.FW.FW.MyEnum
+{
+	/// <summary>
+	/// État de figeage du tableur pendant une écriture (valeurs reprises des appelants).
+	/// </summary>
+	public enum EnumFiger
+	{
+		No,
+		Default,
+		ValeurTextuellesEtFiger,
+		Figer,
+		Defiger,
+		NeRienFaire,
+		DeclencheManuellement
+	}
+}

@@ -1,0 +1,16 @@
+namespace MyTableur.FW.FW.MyEnum
+{
+	/// <summary>
+	/// Format d'enregistrement d'un classeur (valeurs reprises des appelants).
+	/// </summary>
+	public enum EnumFormat
+	{
+		Resultat,
+		Classeur,
+		Texte,
+		Csv,
+		Pdf,
+		Xps,
+		Html
+	}
+}

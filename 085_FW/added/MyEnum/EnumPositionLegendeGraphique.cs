@@ -1,0 +1,13 @@
+namespace MyTableur.FW.FW.MyEnum
+{
+	/// <summary>
+	/// Position de la légende d'un graphique (valeurs reprises des appelants).
+	/// </summary>
+	public enum EnumPositionLegendeGraphique
+	{
+		Top,
+		Bottom,
+		Inconnue,
+		Aucune
+	}
+}
