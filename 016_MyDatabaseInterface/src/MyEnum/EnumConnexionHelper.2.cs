@@ -8,7 +8,7 @@ namespace MyDatabase.Interface.MyEnum
     /// <summary>
     /// Filters of EnumConnexion for screens that offer local database engines.
     /// </summary>
-    public static class EnumConnexionHelper
+    public static partial class EnumConnexionHelper
     {
         /// <summary>
         /// Every EnumConnexion value except Fichier, in the order EnumHelper.GetValeurs returns
@@ -42,8 +42,8 @@ namespace MyDatabase.Interface.MyEnum
 
                 // Adding a kind here is the only way to offer it for this case; listing Fichier
                 // here has no effect because it is already filtered out above.
-                IEnumerable<EnumConnexion> liaiseon = [EnumConnexion.Access,
-                    EnumConnexion.Postgre,
+                IEnumerable<EnumConnexion> liaiseon = [EnumConnexion.AccessOleDB,
+                    EnumConnexion.PostgreSQL,
                     EnumConnexion.MySQL];
 
                 // Intersect keeps the order of the first sequence and drops duplicates, so the

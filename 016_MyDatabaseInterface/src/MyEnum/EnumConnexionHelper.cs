@@ -6,7 +6,7 @@ using MyException.FW;
 using MyTranslation.FW;
 
 namespace MyDatabase.Interface.MyEnum {
-	public static class EnumConnexionHelper {
+	public static partial class EnumConnexionHelper {
 		/// <summary>
 		/// Each family test covers the native kind plus its ODBC variant where one exists.
 		/// </summary>

@@ -5,7 +5,7 @@ namespace MyDatabase.Interface.MyEnum
     /// <summary>
     /// Supplies the cloud connector kinds in the order they appear on screen.
     /// </summary>
-    public static class TypeConnexionConnectCloudVMHelper
+    public static partial class TypeConnexionConnectCloudVMHelper
     {
         /// <summary>
         /// Lists every EnumTypeConnexionConnectCloud member except Undefined, exactly once each.

@@ -8,7 +8,7 @@ namespace MyDatabase.Interface.MyEnum
     /// Builds the list of cloud connector types offered for selection and gives each enum value its
     /// translated label.
     /// </summary>
-    public static class TypeConnexionConnectCloudVMHelper
+    public static partial class TypeConnexionConnectCloudVMHelper
     {
 
         /// <summary>

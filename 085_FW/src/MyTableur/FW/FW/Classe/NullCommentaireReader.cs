@@ -12,6 +12,8 @@ namespace MyTableur.FW.FW.Classe
     public class NullCommentaireReader:ICommentaireReader
     {
 	    #region Public methodes
+	    public string MotCleCommentaire => null;
+
         /// <summary>
         /// Returns a result wrapping a null inner error, so callers see no report.
         /// </summary>
