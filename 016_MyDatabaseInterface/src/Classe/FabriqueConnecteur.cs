@@ -11,9 +11,9 @@ namespace MyDatabase.Interface.Classe {
 	/// locking, so registration is expected to finish before lookups run concurrently.
 	/// </summary>
 	public static class FabriqueConnecteur {
-		private static readonly Dictionary<Interface.MyEnum.EnumConnexion, Func<IReadOnlyDictionary<string, string>, string, TimeSpan, Interface.IConnecteurBase>> _dicConstructeur = new Dictionary<Interface.MyEnum.EnumConnexion, Func<IReadOnlyDictionary<string, string>, string, TimeSpan, Interface.IConnecteurBase>>();
+		private static readonly Dictionary<Interface.MyEnum.EnumConnexion, Func<IReadOnlyDictionary<string, string>, string, TimeSpan, IConnecteurBase>> _dicConstructeur = new Dictionary<Interface.MyEnum.EnumConnexion, Func<IReadOnlyDictionary<string, string>, string, TimeSpan, IConnecteurBase>>();
 
-		public static void Add(Interface.MyEnum.EnumConnexion typeconnexion, Func<IReadOnlyDictionary<string, string>, string, TimeSpan, Interface.IConnecteurBase> constructeur) {
+		public static void Add(Interface.MyEnum.EnumConnexion typeconnexion, Func<IReadOnlyDictionary<string, string>, string, TimeSpan, IConnecteurBase> constructeur) {
 			// First registration wins; a later Add for the same kind is silently ignored rather
 			// than replacing or throwing.
 			if (_dicConstructeur.ContainsKey(typeconnexion) == false) {
@@ -21,7 +21,7 @@ namespace MyDatabase.Interface.Classe {
 			}
 		}
 
-		public static Interface.IConnecteurBase GetConnecteur(Interface.Struct.ParametresConnexion paramConnexion, IReadOnlyDictionary<string, string> connectionstring, string nomBDD) {
+		public static IConnecteurBase GetConnecteur(Interface.Struct.ParametresConnexion paramConnexion, IReadOnlyDictionary<string, string> connectionstring, string nomBDD) {
 			// Throws KeyNotFoundException when no constructor was registered for the kind; the
 			// timeout comes from the parameters, not the caller.
 			return _dicConstructeur[paramConnexion.ConnexionType](connectionstring, nomBDD, paramConnexion.TimeOut);

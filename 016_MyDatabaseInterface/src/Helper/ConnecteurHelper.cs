@@ -46,7 +46,7 @@ namespace MyDatabase.Interface.Helper {
 			if (readerTask.Wait(timeOut)) {
 				return new RetourAvecErreurDisposable<IDataReader?>(readerTask.Result, true);
 			}
-			EnumLogHelper.Ecrire(EnumJournalDiagnostic.Connecteur,
+			EnumLogHelper.Ecrire(EnumJournalDiagnostic.ConnexionSQL,
 			                         () => "ConnecteurHelper-OuvrirReader : Erreur de temps d'exécution - Temps imparti dépassé");
 			// Cancel asks the provider to stop; the background task may still complete later and
 			// its reader is never disposed here.

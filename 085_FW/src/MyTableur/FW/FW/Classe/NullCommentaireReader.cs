@@ -41,7 +41,7 @@ namespace MyTableur.FW.FW.Classe
 
 		public RetourAvecErreur<System.Tuple<GroupePersistantDico, bool>> CreerGroupeDicoDepuisCommentaire(IMyRange range, bool isChargerStructure = false)
 		{
-			return new RetourAvecErreur<System.Tuple<GroupePersistantDico, bool>>(null, true);
+			return new RetourAvecErreur<System.Tuple<GroupePersistantDico, bool>>((System.Tuple<GroupePersistantDico, bool>)null, true);
 		}
 		#endregion
 	}

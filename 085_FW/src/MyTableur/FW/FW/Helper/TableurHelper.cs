@@ -354,7 +354,7 @@ namespace MyTableur.FW.FW.Helper
             foreach (var range in zone)
             {
                 var worksheet = range.Parent;
-                var feuilleCellule = grouperParFeuille.FirstOrDefault(x => x.FeuilleName.Equals(worksheet));
+                var feuilleCellule = grouperParFeuille.FirstOrDefault(x => x.Worksheet.Equals(worksheet));
                 if (feuilleCellule == null)
                 {
                     feuilleCellule = new FeuilleCellule(worksheet);
