@@ -8,7 +8,7 @@ using System;
 namespace GalroVik.FW.Helper
 {
     /// <summary>Classe statique d'aide pour la connexion aux SMTP classiques</summary>
-    public static class SmtpHelper
+    public static partial class SmtpHelper
     {
         #region OAuth
         /// <summary>
