@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Classe
 	/// <summary>
 	/// Grille en lecture seule indexée (x, y).
 	/// </summary>
-	public interface IReadOnlyTableauBiDimension<out T>
+	public partial interface IReadOnlyTableauBiDimension<out T>
 	{
 		T GetValeur(int x, int y);
 

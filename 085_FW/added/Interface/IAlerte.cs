@@ -5,7 +5,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Alerte (mise en forme conditionnelle) à poser sur les cellules d'un tableau.
 	/// </summary>
-	public interface IAlerte
+	public partial interface IAlerte
 	{
 		EnumAlerteAvanced TypeAlerteAvancee { get; }
 
@@ -52,5 +52,7 @@ namespace MyTableur.FW.FW.Interface
 		string GetValeurIcone(int indexIcone);
 
 		bool GetTypeIconeIsPourcentage(int indexIcone);
+
+		EnumOperateurTableur GetOperateurIcone(int indexIcone);
 	}
 }

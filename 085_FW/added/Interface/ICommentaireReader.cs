@@ -8,7 +8,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Lecture des commentaires de report posés dans les cellules.
 	/// </summary>
-	public interface ICommentaireReader
+	public partial interface ICommentaireReader
 	{
 		/// <summary>
 		/// Chaîne qui marque un commentaire de report.

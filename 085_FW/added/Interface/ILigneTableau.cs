@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Ligne d'un tableau.
 	/// </summary>
-	public interface ILigneTableau<T>
+	public partial interface ILigneTableau<T>
 	{
 		T[] Cellules { get; }
 

@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Graphique posé dans un tableur.
 	/// </summary>
-	public interface IMyGraphe
+	public partial interface IMyGraphe
 	{
 		void Selectionner();
 	}

@@ -8,7 +8,7 @@ namespace MyTableur.FW.FW.Interface
 	/// Plage de cellules d'un tableur (membres repris de la région "Implementation IMyRange" des
 	/// implémentations et des appels de TableurBase).
 	/// </summary>
-	public interface IMyRange
+	public partial interface IMyRange
 	{
 		bool IsPourGraphAutonome { get; }
 

@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Feuille d'un tableur.
 	/// </summary>
-	public interface IMyWorksheet
+	public partial interface IMyWorksheet
 	{
 		string Nom { get; set; }
 

@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Propriétés de sparkline lues dans un tableur et reportées à l'écriture suivante.
 	/// </summary>
-	public interface IProprieteSparkline
+	public partial interface IProprieteSparkline
 	{
 	}
 }

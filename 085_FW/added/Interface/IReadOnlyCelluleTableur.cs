@@ -6,7 +6,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Cellule d'un tableau à écrire dans un tableur.
 	/// </summary>
-	public interface IReadOnlyCelluleTableur
+	public partial interface IReadOnlyCelluleTableur
 	{
 		object Valeur { get; }
 

@@ -6,7 +6,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Format de cellule en lecture seule ; une valeur nulle laisse le style du tableur.
 	/// </summary>
-	public interface IReadOnlyFormat
+	public partial interface IReadOnlyFormat
 	{
 		string FontName { get; }
 

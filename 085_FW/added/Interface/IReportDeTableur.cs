@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Taille et décalages d'un report par rapport à sa cellule de commentaire.
 	/// </summary>
-	public interface IReportDeTableur
+	public partial interface IReportDeTableur
 	{
 		int NombreColonne { get; }
 

@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Surcharge d'une série de graphique.
 	/// </summary>
-	public interface ISurchargeSerie
+	public partial interface ISurchargeSerie
 	{
 	}
 }

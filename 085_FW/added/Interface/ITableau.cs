@@ -5,7 +5,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Grille indexée [x, y] : x la colonne, y la ligne.
 	/// </summary>
-	public interface ITableau<out T>
+	public partial interface ITableau<out T>
 	{
 		T this[int x, int y] { get; }
 

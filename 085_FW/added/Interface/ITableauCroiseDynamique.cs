@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Tableau croisé dynamique à créer dans un tableur.
 	/// </summary>
-	public interface ITableauCroiseDynamique
+	public partial interface ITableauCroiseDynamique
 	{
 	}
 }

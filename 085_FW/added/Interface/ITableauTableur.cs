@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Tableau de cellules avec la lecture de ses valeurs.
 	/// </summary>
-	public interface ITableauTableur<out T> : ITableauTableurSimple<T>
+	public partial interface ITableauTableur<out T> : ITableauTableurSimple<T>
 	{
 		object[,] GetValeurs();
 

@@ -5,7 +5,7 @@ namespace MyTableur.FW.FW.Interface
 	/// <summary>
 	/// Tableau de cellules tel que TableurBase l'écrit.
 	/// </summary>
-	public interface ITableauTableurSimple<out T> : ITableau<T>
+	public partial interface ITableauTableurSimple<out T> : ITableau<T>
 	{
 		/// <summary>
 		/// Copie transposée : la cellule (m, n) passe en (n, m).

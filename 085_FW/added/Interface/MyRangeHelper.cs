@@ -1,6 +1,6 @@
 namespace MyTableur.FW.FW.Interface
 {
-	public static class MyRangeHelper
+	public static partial class MyRangeHelper
 	{
 		/// <summary>
 		/// Vrai quand le commentaire de la plage contient la chaîne ; une chaîne vide ou nulle ne

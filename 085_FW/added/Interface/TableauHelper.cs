@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace MyTableur.FW.FW.Interface
 {
-	public static class TableauHelper
+	public static partial class TableauHelper
 	{
 		/// <summary>
 		/// Vue du tableau donnant, pour chaque cellule, ses alertes (null pour une cellule nulle).

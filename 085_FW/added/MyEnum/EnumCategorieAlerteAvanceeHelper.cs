@@ -2,7 +2,7 @@ using System;
 
 namespace MyTableur.FW.FW.MyEnum
 {
-	public static class EnumCategorieAlerteAvanceeHelper
+	public static partial class EnumCategorieAlerteAvanceeHelper
 	{
 		/// <summary>
 		/// Catégorie d'une alerte avancée, suivant les listes de EnumAlerteAvancedHelper : surbrillances

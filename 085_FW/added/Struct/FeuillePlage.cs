@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Struct
 	/// <summary>
 	/// Plage (adresse ou zone nommée) sur une feuille, ou la feuille entière.
 	/// </summary>
-	public readonly struct FeuillePlage
+	public readonly partial struct FeuillePlage
 	{
 		private readonly bool _isConserverType;
 

@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Struct
 	/// <summary>
 	/// Options d'export CSV ; un délimiteur de texte à 0 laisse le moteur choisir.
 	/// </summary>
-	public sealed class OptionsCSV
+	public sealed partial class OptionsCSV
 	{
 		public string OptRegionaleSeparateurDecimale { get; set; }
 

@@ -3,7 +3,7 @@ namespace MyTableur.FW.FW.Struct
 	/// <summary>
 	/// Zone nommée d'un classeur ; Nom vaut "Feuille!Zone" pour une zone propre à une feuille.
 	/// </summary>
-	public struct Zone
+	public partial struct Zone
 	{
 		public Zone(string nom, bool isZoneFeuille, string nomFeuille, string reference, string commentaire)
 		{

@@ -1,0 +1,18 @@
+namespace MyTableur.FW.FW.MyEnum
+{
+	/// <summary>
+	/// Opérateur de comparaison d'une règle d'alerte (valeurs reprises des appelants).
+	/// </summary>
+	public enum EnumOperateurTableur
+	{
+		NoEquals,
+		ELE,
+		EDIFF,
+		SUP,
+		SUPEGAL,
+		INF,
+		INFEGAL,
+		BETWEENEXCULSIVE,
+		BETWEENINCULSIVE
+	}
+}
