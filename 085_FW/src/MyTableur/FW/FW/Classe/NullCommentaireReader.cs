@@ -12,6 +12,8 @@ namespace MyTableur.FW.FW.Classe
     public class NullCommentaireReader:ICommentaireReader
     {
 	    #region Public methodes
+	    public string MotCleCommentaire => null;
+
         /// <summary>
         /// Returns a result wrapping a null inner error, so callers see no report.
         /// </summary>
@@ -39,7 +41,7 @@ namespace MyTableur.FW.FW.Classe
 
 		public RetourAvecErreur<System.Tuple<GroupePersistantDico, bool>> CreerGroupeDicoDepuisCommentaire(IMyRange range, bool isChargerStructure = false)
 		{
-			return new RetourAvecErreur<System.Tuple<GroupePersistantDico, bool>>(null, true);
+			return new RetourAvecErreur<System.Tuple<GroupePersistantDico, bool>>((System.Tuple<GroupePersistantDico, bool>)null, true);
 		}
 		#endregion
 	}
