@@ -1,6 +1,6 @@
 namespace MyException.FW.Classe
 {
-    // Autres noms sous lesquels les appelants (082_RPC) lisent l'état d'un retour.
+    // Autres noms sous lesquels les appelants (082_RPC, 063 Calculateur) lisent l'état d'un retour.
     public abstract partial class RetourAvecErreurBase
     {
         /// <summary>L'opération a-t-elle échoué?</summary>
@@ -17,5 +17,11 @@ namespace MyException.FW.Classe
     {
         /// <summary>La valeur retournée</summary>
         public T Resultat => Retour;
+    }
+
+    public partial class RetourAvecListErreur
+    {
+        /// <summary>Aucune erreur?</summary>
+        public bool IsOK => IsOperationReussie;
     }
 }

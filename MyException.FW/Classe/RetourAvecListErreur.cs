@@ -120,6 +120,9 @@ namespace MyException.FW.Classe
 
         public RetourAvecListErreur(T retour, IRetourAvecErreur retourAvecErreur) : base(retourAvecErreur) { Retour = retour; }
 
+        /// <summary>Une valeur accompagnée des erreurs d'un autre retour</summary>
+        public RetourAvecListErreur(T retour, IEnumerable<IRetourAvecErreur> erreurs) : base(erreurs) { Retour = retour; }
+
         public RetourAvecListErreur(Exception ex, bool isAvecPileAppel = false, string message = null) : base(ex, isAvecPileAppel, message) { }
 
         protected RetourAvecListErreur(T retour, bool isException, string pileAppel, bool isAnnuled, IEnumerable<RetourAvecErreur> erreurs)
