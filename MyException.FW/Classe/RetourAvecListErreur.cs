@@ -59,7 +59,8 @@ namespace MyException.FW.Classe
 
             if (retourAvecErreur.IsOperationReussie) { return; }
 
-            erreurs.Add(retourAvecErreur as RetourAvecErreur ?? new RetourAvecErreur(retourAvecErreur));
+            // Seul l'état de l'erreur est gardé, pas la valeur d'un retour générique.
+            erreurs.Add(retourAvecErreur.GetType() == typeof(RetourAvecErreur) ? (RetourAvecErreur)retourAvecErreur : new RetourAvecErreur(retourAvecErreur));
         }
 
         public void AddRange(IEnumerable<IRetourAvecErreur> retours)
