@@ -74,7 +74,6 @@ namespace MyException.FW.Classe
         /// <summary>Une éventuelle pile d'appel</summary>
         public string PileAppel => pileAppel;
 
-        public override string ToString() => IsOperationReussie ? "OK" : MessageErreur;
     }
 
     /// <summary>
