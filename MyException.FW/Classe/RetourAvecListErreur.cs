@@ -59,7 +59,8 @@ namespace MyException.FW.Classe
 
             if (retourAvecErreur.IsOperationReussie) { return; }
 
-            erreurs.Add(retourAvecErreur as RetourAvecErreur ?? new RetourAvecErreur(retourAvecErreur));
+            // Seul l'état de l'erreur est gardé, pas la valeur d'un retour générique.
+            erreurs.Add(retourAvecErreur.GetType() == typeof(RetourAvecErreur) ? (RetourAvecErreur)retourAvecErreur : new RetourAvecErreur(retourAvecErreur));
         }
 
         public void AddRange(IEnumerable<IRetourAvecErreur> retours)
@@ -119,6 +120,9 @@ namespace MyException.FW.Classe
         public RetourAvecListErreur(IEnumerable<IRetourAvecErreur> retours) : base(retours) { }
 
         public RetourAvecListErreur(T retour, IRetourAvecErreur retourAvecErreur) : base(retourAvecErreur) { Retour = retour; }
+
+        /// <summary>Une valeur accompagnée des erreurs d'un autre retour</summary>
+        public RetourAvecListErreur(T retour, IEnumerable<IRetourAvecErreur> erreurs) : base(erreurs) { Retour = retour; }
 
         public RetourAvecListErreur(Exception ex, bool isAvecPileAppel = false, string message = null) : base(ex, isAvecPileAppel, message) { }
 
