@@ -129,7 +129,7 @@ namespace MyCore.FW.Helper
         #endregion
 
         #region Concaténation
-        public static string Concatener(this IEnumerable<string> elements, string separateur) => string.Join(separateur, elements);
+        public static string Concatener<T>(this IEnumerable<T> elements, string separateur) => string.Join(separateur, elements);
 
         public static string ConcatenerStruct<T>(this IEnumerable<T> elements, string separateur) where T : struct => string.Join(separateur, elements);
         #endregion

@@ -120,3 +120,17 @@ namespace MyFile.Data.Helper
         }
     }
 }
+
+namespace MyFile.Data.Helper
+{
+    /// <summary>
+    ///     Chemins sur disque.
+    /// </summary>
+    public static partial class DisqueHelper
+    {
+        /// <summary>
+        ///     Vrai si la valeur est déjà un chemin complet (absolu), et non un simple nom à chercher.
+        /// </summary>
+        public static bool EstUnChemein(string valeur) => PathHelper.IsCheminAbsolu(valeur);
+    }
+}
