@@ -348,7 +348,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Text;
-   internal class StringHelper : SqlFunctions.AsciiConstants
+   internal partial class StringHelper : SqlFunctions.AsciiConstants
    {
       internal static string Utf8EncodingName = "UTF-8";
       internal static string EmptyEncodingName = EmptyString;
@@ -930,7 +930,7 @@ using System.Text;
    /// Byte stream wrapper around a System.IO.Stream. Reads report the end as -1, and single-value
    /// writes emit one byte.
    /// </summary>
-   public class DataStream
+   public partial class DataStream
    {
       protected internal System.IO.Stream InnerStream;
       internal static byte[] ScratchBuffer;

@@ -66,7 +66,8 @@ namespace EvdeFen.Sql
         BOOLEAN,
         NUMBER,
         DATETIME,
-        BINARY
+        BINARY,
+        DOUBLE
     }
 
     #region DDL Syntax Types
