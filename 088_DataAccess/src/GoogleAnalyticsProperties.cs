@@ -2,7 +2,6 @@ namespace DataAccess
 {
     using System;
     using System.IO;
-    using Xamarin.Forms;
 
     /// <summary>
     /// Describes each connection setting as a fixed-width record in one flat string array returned

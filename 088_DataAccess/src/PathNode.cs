@@ -1,4 +1,3 @@
-using Xamarin.Forms;
 using System;
 using System.Data.Common;
 using System.Data.CData.GoogleAnalytics;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Data.Common;
-using System.Data.Entity.Infrastructure;
-using System.Data.Entity.Spatial;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading;

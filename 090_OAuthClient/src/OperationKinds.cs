@@ -1,7 +1,5 @@
 using System.Collections.Concurrent;
 using System.Data.Common;
-using System.Data.Entity.Infrastructure;
-using System.Data.Entity.Spatial;
 using System.Security.Cryptography;
 using EvdeFen.Sql;
 using MelmeTro;

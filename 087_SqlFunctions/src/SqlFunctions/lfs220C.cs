@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Text;
 using System.Globalization;
-using Xamarin.Forms;
 
 namespace SqlFunctions
 {
