@@ -1,0 +1,101 @@
+using System;
+using System.Data;
+using EvdeFen.Sql;
+using Xunit;
+
+namespace EvdeFen.Sql.Tests;
+
+public class SqlExecutorTests
+{
+    private static DataTable Ventes()
+    {
+        var t = new DataTable("Ventes");
+        t.Columns.Add("Id", typeof(long));
+        t.Columns.Add("Region", typeof(string));
+        t.Columns.Add("Montant", typeof(double));
+        t.Rows.Add(1L, "Nord", 10.5);
+        t.Rows.Add(2L, "Sud", 4.0);
+        t.Rows.Add(3L, "Nord", 7.5);
+        t.Rows.Add(4L, "Est", 20.0);
+        return t;
+    }
+
+    private static DataTable Regions()
+    {
+        var t = new DataTable("Regions");
+        t.Columns.Add("Code", typeof(string));
+        t.Columns.Add("Chef", typeof(string));
+        t.Rows.Add("Nord", "Anne");
+        t.Rows.Add("Sud", "Paul");
+        return t;
+    }
+
+    private static SqlExecutor Executor(DataTable ventes, QueryParameterCollection parameters = null)
+    {
+        var regions = Regions();
+        return new SqlExecutor(t => string.Equals(t.GetName(), "Ventes", StringComparison.OrdinalIgnoreCase) ? ventes
+            : string.Equals(t.GetName(), "Regions", StringComparison.OrdinalIgnoreCase) ? regions : null, parameters);
+    }
+
+    [Fact]
+    public void Select_with_where_and_order_by_returns_the_matching_rows_in_order()
+    {
+        var parameters = new QueryParameterCollection { new QueryParameter("@min", 5.0) };
+        var result = Executor(Ventes(), parameters).ExecuteQuery(new SqlParser("SELECT Id, Montant FROM Ventes WHERE Montant > @min ORDER BY Montant DESC"));
+
+        Assert.Equal(new[] { "Id", "Montant" }, new[] { result.Columns[0].ColumnName, result.Columns[1].ColumnName });
+        Assert.Equal(new[] { 4L, 1L, 3L }, new[] { (long)result.Rows[0][0], (long)result.Rows[1][0], (long)result.Rows[2][0] });
+    }
+
+    [Fact]
+    public void Group_by_gives_the_sum_and_count_of_each_group()
+    {
+        var result = Executor(Ventes()).ExecuteQuery(new SqlParser("SELECT Region, SUM(Montant) AS Total, COUNT(*) AS N FROM Ventes GROUP BY Region HAVING COUNT(*) >= 1 ORDER BY Region"));
+
+        Assert.Equal(3, result.Rows.Count);
+        Assert.Equal(("Est", 20.0, 1L), ((string)result.Rows[0]["Region"], (double)result.Rows[0]["Total"], (long)result.Rows[0]["N"]));
+        Assert.Equal(("Nord", 18.0, 2L), ((string)result.Rows[1]["Region"], (double)result.Rows[1]["Total"], (long)result.Rows[1]["N"]));
+    }
+
+    [Fact]
+    public void Left_join_keeps_the_rows_without_a_match()
+    {
+        var result = Executor(Ventes()).ExecuteQuery(new SqlParser("SELECT v.Id, r.Chef FROM Ventes v LEFT JOIN Regions r ON v.Region = r.Code ORDER BY v.Id"));
+
+        Assert.Equal(4, result.Rows.Count);
+        Assert.Equal("Anne", result.Rows[0]["Chef"]);
+        Assert.Equal(DBNull.Value, result.Rows[3]["Chef"]);
+    }
+
+    [Fact]
+    public void Insert_update_and_delete_change_the_driver_table()
+    {
+        var ventes = Ventes();
+        var exec = Executor(ventes);
+
+        Assert.Equal(1, exec.ExecuteUpdate(new SqlParser("INSERT INTO Ventes (Id, Region, Montant) VALUES (5, 'Ouest', 1.5)")));
+        Assert.Equal(2, exec.ExecuteUpdate(new SqlParser("UPDATE Ventes SET Montant = Montant * 2 WHERE Region = 'Nord'")));
+        Assert.Equal(1, exec.ExecuteUpdate(new SqlParser("DELETE FROM Ventes WHERE Region LIKE 'S%'")));
+
+        Assert.Equal(4, ventes.Rows.Count);
+        Assert.Equal(21.0, (double)ventes.Select("Id = 1")[0]["Montant"]);
+        Assert.Equal("Ouest", ventes.Select("Id = 5")[0]["Region"]);
+    }
+
+    [Theory]
+    [InlineData("SELECT Id FROM")]
+    [InlineData("SELECT Id Ventes WHERE")]
+    [InlineData("SELEC * FROM Ventes")]
+    [InlineData("INSERT INTO Ventes (Id, Region) VALUES (1)")]
+    public void Bad_sql_is_refused_by_the_parser(string sql)
+    {
+        Assert.Throws<SqlParseException>(() => new SqlParser(sql));
+    }
+
+    [Fact]
+    public void An_unknown_column_fails_at_execution()
+    {
+        var ex = Assert.Throws<SqlParseException>(() => Executor(Ventes()).ExecuteQuery(new SqlParser("SELECT Prix FROM Ventes")));
+        Assert.Contains("Prix", ex.Message);
+    }
+}
