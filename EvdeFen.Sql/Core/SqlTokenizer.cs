@@ -100,7 +100,15 @@ namespace EvdeFen.Sql
 			return new SqlParseException("Malformed SQL Statement: " + message + " Position " + pos + ".");
 		}
 
+		/// <summary>Reads the next token; the blanks and comments after it are skipped too.</summary>
 		public SqlToken NextToken()
+		{
+			SqlToken t = ReadToken();
+			SkipBlanks();
+			return t;
+		}
+
+		private SqlToken ReadToken()
 		{
 			SkipBlanks();
 			if (pos >= sql.Length)

@@ -99,3 +99,26 @@ public class SqlExecutorTests
         Assert.Contains("Prix", ex.Message);
     }
 }
+
+public class PostgreSQLDialectTests
+{
+    [Fact]
+    public void Copy_statement_is_parsed_by_the_dialect_and_written_back_for_stdin()
+    {
+        var parser = new SqlParser("COPY Ventes (Id, Region) FROM 'ventes.csv' WITH CSV HEADER", new PostgreSQLDialect());
+
+        var copy = Assert.IsType<SqlCopyFromStatement>(parser.GetStatement());
+        Assert.Equal("ventes.csv", copy.GetPath());
+        Assert.Equal("COPY \"ventes\"(Id, Region) FROM STDIN WITH CSV HEADER", copy.ToString());
+    }
+
+    [Fact]
+    public void Auto_increment_maps_integer_to_serial_and_refuses_other_types()
+    {
+        var dialect = new PostgreSQLDialect();
+
+        Assert.Equal("\"id\" serial", dialect.BuildColumnDefinition(new SqlColumnDefinition("id") { DataType = "integer", AutoIncrement = true }));
+        Assert.Equal("\"nom\" varchar(20)", dialect.BuildColumnDefinition(new SqlColumnDefinition("nom") { DataType = "varchar", ColumnSize = "20" }));
+        Assert.Throws<SqlFunctions.ProviderException>(() => dialect.BuildColumnDefinition(new SqlColumnDefinition("nom") { DataType = "varchar", AutoIncrement = true }));
+    }
+}

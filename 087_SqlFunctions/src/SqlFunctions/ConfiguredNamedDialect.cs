@@ -1,6 +1,5 @@
 using System;
 
-using CData;
 using EvdeFen.Sql;
 
 namespace SqlFunctions

@@ -1,6 +1,5 @@
 using System;
 using EvdeFen.Sql;
-using CData;
 
 namespace SqlFunctions {
 internal class JsonExtractFunction:SqlFunctionBase, IJsonParserHandler, IJsonHandler {

@@ -1,4 +1,3 @@
-using CData;
 namespace SqlFunctions
 {
     /// <summary>

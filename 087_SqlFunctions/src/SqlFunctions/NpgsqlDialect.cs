@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 
-using CData;
 using EvdeFen.Sql;
 namespace SqlFunctions
 {

@@ -1,6 +1,5 @@
 using System.Data.Common;
 
-using CData;
 using EvdeFen.Sql;
 namespace SqlFunctions
 {

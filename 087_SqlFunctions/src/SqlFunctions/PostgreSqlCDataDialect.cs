@@ -1,4 +1,3 @@
-using CData;
 using EvdeFen.Sql;
 
 namespace SqlFunctions
