@@ -217,7 +217,6 @@ namespace EvdeFen.Sql
 			}
 			if (s.GetOrderBy().Count > 0)
 			{
-				List<KeyValuePair<Row, SqlValue[]>> sorted = new List<KeyValuePair<Row, SqlValue[]>>(result);
 				Dictionary<KeyValuePair<Row, SqlValue[]>, SqlValue[]> keys = new Dictionary<KeyValuePair<Row, SqlValue[]>, SqlValue[]>();
 				foreach (KeyValuePair<Row, SqlValue[]> p in result)
 				{
@@ -229,7 +228,7 @@ namespace EvdeFen.Sql
 					keys[p] = k;
 				}
 				// A stable sort keeps the source order of equal keys.
-				sorted = new List<KeyValuePair<Row, SqlValue[]>>(System.Linq.Enumerable.OrderBy(result, p => p, Comparer<KeyValuePair<Row, SqlValue[]>>.Create((a, b) =>
+				result = new List<KeyValuePair<Row, SqlValue[]>>(System.Linq.Enumerable.OrderBy(result, p => p, Comparer<KeyValuePair<Row, SqlValue[]>>.Create((a, b) =>
 				{
 					for (int i = 0; i < s.GetOrderBy().Count; i++)
 					{
@@ -241,7 +240,6 @@ namespace EvdeFen.Sql
 					}
 					return 0;
 				})));
-				result = sorted;
 			}
 			int offset = s.GetOffsetExpr() == null ? 0 : Convert.ToInt32(Eval(s.GetOffsetExpr(), null).GetValue(), CultureInfo.InvariantCulture);
 			int limit = s.GetLimitExpr() == null ? int.MaxValue : Convert.ToInt32(Eval(s.GetLimitExpr(), null).GetValue(), CultureInfo.InvariantCulture);
