@@ -97,10 +97,6 @@ namespace SqlFunctions
 	}
 }
 
-namespace EvdeFen.Sql.IL
-{
-}
-
 namespace SqlFunctions
 {
 	/// <summary>An error whose message is shown to the user as is.</summary>

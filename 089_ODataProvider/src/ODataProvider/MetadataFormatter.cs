@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlTypes;
 using System.Security.Cryptography.X509Certificates;
-using CData.Jdbc.SQL;
 using EvdeFen.Sql.SIS.Value;
 using EvdeFen.Sql;
 using EvdeFen.Sql.SIS;

@@ -3,10 +3,6 @@ using System;
 using System.Data;
 
 using System.Data.CData.ADONetNamespace;
-using CData.Jdbc.SQL;
-using CData.Utilities.Configuration;
-using CData.Utilities.Configuration.Net;
-using CData.Jdbc;
 namespace ODataProvider
 {
 	internal sealed class PagedQueryOperation : CommandBase, EvdeFen.Sql.INextPageWatcher

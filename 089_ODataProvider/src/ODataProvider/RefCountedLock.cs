@@ -1,7 +1,5 @@
 using System.Threading;
 using EvdeFen.Sql;
-using CData.RDS.Utilities;
-using CData.RDS.Config.RDSConfigParser;
 namespace ODataProvider
 {
 	internal abstract class RefCountedLock : IValueFactory

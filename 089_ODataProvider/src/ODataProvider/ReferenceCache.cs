@@ -1,6 +1,4 @@
 using EvdeFen.Sql;
-using CData.RDS.Utilities;
-using CData.RDS.Config.RDSConfigParser;
 namespace ODataProvider
 {
 	internal sealed class ReferenceCache

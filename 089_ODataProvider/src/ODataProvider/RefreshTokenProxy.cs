@@ -4,17 +4,12 @@ using System.Collections.Generic;
 using System.Diagnostics.Contracts;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using CData.Jdbc.SQL;
-using CData.Jdbc;
-using CData.Jdbc.SQL.Object;
 using EvdeFen.Sql.SIS.Func.str.One;
 using EvdeFen.Sql.SIS;
 using EvdeFen.Sql.SIS.Oper;
 using EvdeFen.Sql.SIS.Oper.mhNz;
 using EvdeFen.Sql.SIS.Value;
 using EvdeFen.Sql;
-using CData.Utilities.Configuration;
-using CData.Utilities.Configuration.Net;
 namespace ODataProvider
 {
 	internal class RefreshTokenProxy : IProfileResolver

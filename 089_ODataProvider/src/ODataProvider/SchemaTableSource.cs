@@ -2,13 +2,11 @@ using System;
 
 
 using System.Data.CData.ADONetNamespace;
-using CData.Jdbc.SQL;
 using EvdeFen.Sql.SIS.Oper;
 using EvdeFen.Sql.SIS.NamedArg;
 using EvdeFen.Sql.SIS;
 using EvdeFen.Sql.SIS.Value;
 using EvdeFen.Sql;
-using CData.Utilities.Configuration;
 namespace ODataProvider
 {
 	internal class SchemaTableSource : StatementBase
