@@ -11,7 +11,7 @@ namespace EvdeFen.Sql
 	public class SqlTokenizer
 	{
 		private static readonly string[] Keywords = {
-			"SELECT", "FROM", "WHERE", "GROUP", "BY", "ORDER", "HAVING", "INSERT", "INTO", "VALUES", "UPDATE", "SET",
+			"SELECT", "FROM", "WHERE", "GROUP", "BY", "ORDER", "HAVING", "WITH", "USING", "EXCEPT", "INTERSECT", "INSERT", "INTO", "VALUES", "UPDATE", "SET",
 			"DELETE", "AND", "OR", "NOT", "NULL", "IS", "IN", "LIKE", "BETWEEN", "AS", "ON", "JOIN", "INNER", "LEFT",
 			"RIGHT", "FULL", "OUTER", "CROSS", "ASC", "DESC", "DISTINCT", "LIMIT", "OFFSET", "TOP", "EXISTS",
 			"CREATE", "DROP", "ALTER", "TABLE", "VIEW", "UNION", "ALL", "CASE", "WHEN", "THEN", "ELSE", "END" };
