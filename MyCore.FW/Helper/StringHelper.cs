@@ -17,6 +17,8 @@ namespace MyCore.FW.Helper
 
         public static bool IsStringNotNullOrEmpty(this string valeur) => !string.IsNullOrEmpty(valeur);
 
+        public static bool IsNotNullAndNotEmpty(this string valeur) => !string.IsNullOrEmpty(valeur);
+
         /// <summary>
         ///     Remplace toutes les occurrences (comparaison ordinale par défaut) ; une chaîne nulle reste nulle.
         /// </summary>
@@ -50,6 +52,19 @@ namespace MyCore.FW.Helper
         /// </summary>
         public static char[] CharacteresNomZoneInvalides() =>
             new[] { ' ', '!', '"', '#', '$', '%', '&', '\'', '(', ')', '*', '+', ',', '-', '/', ':', ';', '<', '=', '>', '?', '@', '[', ']', '^', '`', '{', '|', '}', '~' };
+
+        /// <summary>
+        ///     Nom de zone valide : chaque caractère refusé (<see cref="CharacteresNomZoneInvalides"/>) devient "_",
+        ///     et un nom qui commence par un chiffre est préfixé par "_".
+        /// </summary>
+        public static string FormatNomZone(this string nom)
+        {
+            if (string.IsNullOrEmpty(nom))
+                return nom;
+            char[] invalides = CharacteresNomZoneInvalides();
+            string resultat = new string(nom.Select(c => Array.IndexOf(invalides, c) >= 0 ? '_' : c).ToArray());
+            return char.IsDigit(resultat[0]) ? "_" + resultat : resultat;
+        }
 
         /// <summary>
         ///     Texte de l'objet, ou <paramref name="defaut"/> s'il est nul.
