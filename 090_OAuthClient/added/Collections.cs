@@ -1,0 +1,286 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace OAuthClient
+{
+	/// <summary>Enumerator over a snapshot of items; MoveNext/Current in the .NET way.</summary>
+	public class ItemEnumerator<T> : IEnumerator<T>
+	{
+		private readonly IList<T> items;
+		private int position = -1;
+
+		public ItemEnumerator(IList<T> items)
+		{
+			this.items = items;
+		}
+
+		public T Current { get { return this.items[this.position]; } }
+
+		object IEnumerator.Current { get { return this.Current; } }
+
+		public bool MoveNext()
+		{
+			this.position++;
+			return this.position < this.items.Count;
+		}
+
+		public void Reset()
+		{
+			this.position = -1;
+		}
+
+		public void Dispose()
+		{
+		}
+	}
+
+	/// <summary>
+	/// Enumerator over keys or values, used in both styles that the callers write: HasNext/Next (and
+	/// the short nwb/nwm) read the next item; MoveNext/GetCurrent advance and then read.
+	/// </summary>
+	public class AttributeEnumerator : IEnumerable
+	{
+		private readonly IList items;
+		private int position = -1;
+
+		public AttributeEnumerator(IEnumerable source)
+		{
+			this.items = new ArrayList();
+			foreach (object o in source)
+			{
+				this.items.Add(o);
+			}
+		}
+
+		public bool HasNext() { return this.position + 1 < this.items.Count; }
+		public bool nwb() { return this.HasNext(); }
+		public bool HasMore() { return this.HasNext(); }
+		public bool HasMoreElements() { return this.HasNext(); }
+
+		public object Next()
+		{
+			this.position++;
+			return this.items[this.position];
+		}
+		public object nwm() { return this.Next(); }
+		public object NextElement() { return this.Next(); }
+
+		public bool MoveNext()
+		{
+			this.position++;
+			return this.position < this.items.Count;
+		}
+		public object GetCurrent() { return this.items[this.position]; }
+		public object Current() { return this.GetCurrent(); }
+		public object CurrentKey() { return this.GetCurrent(); }
+
+		public IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
+	}
+
+	/// <summary>A growing list of items.</summary>
+	public class ItemList<T> : IEnumerable<T>
+	{
+		protected readonly List<T> items = new List<T>();
+
+		public ItemList()
+		{
+		}
+
+		public ItemList(int capacity)
+		{
+			this.items.Capacity = capacity;
+		}
+
+		public ItemList(IEnumerable<T> source)
+		{
+			this.items.AddRange(source);
+		}
+
+		public void Add(T item) { this.items.Add(item); }
+		public void Insert(int index, T item) { this.items.Insert(index, item); }
+		/// <summary>Adds every item of the collection.</summary>
+		public void B(IEnumerable<T> source) { this.items.AddRange(source); }
+		/// <summary>The items as a .NET list.</summary>
+		public List<T> B() { return new List<T>(this.items); }
+		/// <summary>Replaces the items with those of the list.</summary>
+		public void W(IEnumerable<T> source)
+		{
+			this.items.Clear();
+			this.items.AddRange(source);
+		}
+
+		public int yC() { return this.items.Count; }
+		public int Size() { return this.items.Count; }
+		public int GetCount() { return this.items.Count; }
+
+		public T bf(int index) { return this.items[index]; }
+		public T Get(int index) { return this.items[index]; }
+		public T GetAt(int index) { return this.items[index]; }
+		public T GetItem(int index) { return this.items[index]; }
+
+		public void j(int index, T item) { this.items[index] = item; }
+		public void Set(int index, T item) { this.items[index] = item; }
+		public void RemoveAt(int index) { this.items.RemoveAt(index); }
+		public void Clear() { this.items.Clear(); }
+
+		public T[] S() { return this.items.ToArray(); }
+		/// <summary>The items in an array of the given element type.</summary>
+		public Array l(Type elementType)
+		{
+			Array array = Array.CreateInstance(elementType, this.items.Count);
+			for (int i = 0; i < this.items.Count; i++)
+			{
+				array.SetValue(this.items[i], i);
+			}
+			return array;
+		}
+
+		public ItemEnumerator<T> a() { return new ItemEnumerator<T>(this.items.ToArray()); }
+		public ItemEnumerator<T> Iterate() { return this.a(); }
+		public ItemEnumerator<T> Iterator() { return this.a(); }
+		public ItemEnumerator<T> GetItemEnumerator() { return this.a(); }
+		public ItemEnumerator<T> GetEnumerator() { return this.a(); }
+		public IEnumerable<T> GetItems() { return this.items.ToArray(); }
+
+		IEnumerator<T> IEnumerable<T>.GetEnumerator() { return this.a(); }
+		IEnumerator IEnumerable.GetEnumerator() { return this.a(); }
+	}
+
+	/// <summary>A list of items read by position, with inserts and removals anywhere.</summary>
+	public class ItemQueue<T> : IEnumerable<T>
+	{
+		private List<T> items = new List<T>();
+
+		public ItemQueue()
+		{
+		}
+
+		public ItemQueue(int capacity)
+		{
+			this.items.Capacity = capacity;
+		}
+
+		public void Add(T item) { this.items.Add(item); }
+		/// <summary>Adds every item of the collection.</summary>
+		public void M(IEnumerable<T> source) { this.items.AddRange(source); }
+
+		public int H() { return this.items.Count; }
+		public int Size() { return this.items.Count; }
+		public int GetCount() { return this.items.Count; }
+
+		public T P(int index) { return this.items[index]; }
+		public T Get(int index) { return this.items[index]; }
+		public T GetAt(int index) { return this.items[index]; }
+
+		/// <summary>Removes the item at the index and returns it.</summary>
+		public T B(int index)
+		{
+			T item = this.items[index];
+			this.items.RemoveAt(index);
+			return item;
+		}
+		public void x(int index) { this.items.RemoveAt(index); }
+		public void RemoveAt(int index) { this.items.RemoveAt(index); }
+		public void RemoveIndex(int index) { this.items.RemoveAt(index); }
+
+		/// <summary>Inserts the item at the index.</summary>
+		public void r(T item, int index) { this.items.Insert(index, item); }
+
+		/// <summary>Sets the item at the index; an index past the end appends it.</summary>
+		public void j(int index, T item)
+		{
+			if (index < this.items.Count)
+			{
+				this.items[index] = item;
+			}
+			else
+			{
+				this.items.Add(item);
+			}
+		}
+		public void Set(T item, int index) { this.j(index, item); }
+		public void SetAt(T item, int index) { this.j(index, item); }
+		public void SetValue(T item, int index) { this.j(index, item); }
+
+		/// <summary>Cuts the list to the given size, or fills it with default items up to it.</summary>
+		public void SetSize(int size)
+		{
+			if (size < this.items.Count)
+			{
+				this.items.RemoveRange(size, this.items.Count - size);
+			}
+			while (this.items.Count < size)
+			{
+				this.items.Add(default(T));
+			}
+		}
+
+		public void Clear() { this.items.Clear(); }
+
+		public object Clone()
+		{
+			ItemQueue<T> copy = new ItemQueue<T>();
+			copy.items = new List<T>(this.items);
+			return copy;
+		}
+
+		public IEnumerator<T> GetEnumerator() { return this.items.GetEnumerator(); }
+		IEnumerator IEnumerable.GetEnumerator() { return this.items.GetEnumerator(); }
+	}
+
+	/// <summary>A map of keys to values; reading a missing key gives the default value.</summary>
+	public class VariableDictionary<TKey, TValue>
+	{
+		private readonly Dictionary<TKey, TValue> map;
+
+		public VariableDictionary()
+		{
+			this.map = new Dictionary<TKey, TValue>();
+		}
+
+		public VariableDictionary(IEqualityComparer<TKey> comparer)
+		{
+			this.map = new Dictionary<TKey, TValue>(comparer);
+		}
+
+		public void S(TKey key, TValue value) { this.map[key] = value; }
+		public void Put(TKey key, TValue value) { this.map[key] = value; }
+		public void Set(TKey key, TValue value) { this.map[key] = value; }
+		public void Add(TKey key, TValue value) { this.map[key] = value; }
+
+		public TValue N(TKey key)
+		{
+			TValue value;
+			if (key != null && this.map.TryGetValue(key, out value))
+			{
+				return value;
+			}
+			return default(TValue);
+		}
+		public TValue Get(TKey key) { return this.N(key); }
+		public string getString(TKey key)
+		{
+			TValue value = this.N(key);
+			return value == null ? null : value.ToString();
+		}
+
+		public bool ContainsKey(TKey key) { return key != null && this.map.ContainsKey(key); }
+		public void r(TKey key)
+		{
+			if (key != null)
+			{
+				this.map.Remove(key);
+			}
+		}
+		public void Clear() { this.map.Clear(); }
+
+		public int V() { return this.map.Count; }
+		public int Count { get { return this.map.Count; } }
+		public ICollection<TValue> Values { get { return this.map.Values; } }
+
+		public AttributeEnumerator W() { return new AttributeEnumerator(this.map.Keys); }
+		public AttributeEnumerator GetKeys() { return this.W(); }
+		public AttributeEnumerator GetKeyEnumerator() { return this.W(); }
+	}
+}
