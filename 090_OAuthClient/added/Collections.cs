@@ -78,73 +78,63 @@ namespace OAuthClient
 		public IEnumerator GetEnumerator() { return this.items.GetEnumerator(); }
 	}
 
-	/// <summary>A growing list of items.</summary>
-	public class ItemList<T> : IEnumerable<T>
+	/// <summary>A growing list of items: a .NET list with the names that the callers use.</summary>
+	public class ItemList<T> : List<T>
 	{
-		protected readonly List<T> items = new List<T>();
-
 		public ItemList()
 		{
 		}
 
-		public ItemList(int capacity)
+		public ItemList(int capacity) : base(capacity)
 		{
-			this.items.Capacity = capacity;
 		}
 
-		public ItemList(IEnumerable<T> source)
+		public ItemList(IEnumerable<T> source) : base(source)
 		{
-			this.items.AddRange(source);
 		}
 
-		public void Add(T item) { this.items.Add(item); }
-		public void Insert(int index, T item) { this.items.Insert(index, item); }
 		/// <summary>Adds every item of the collection.</summary>
-		public void B(IEnumerable<T> source) { this.items.AddRange(source); }
-		/// <summary>The items as a .NET list.</summary>
-		public List<T> B() { return new List<T>(this.items); }
+		public void B(IEnumerable<T> source) { this.AddRange(source); }
+		/// <summary>The items as a new .NET list.</summary>
+		public List<T> B() { return new List<T>(this); }
 		/// <summary>Replaces the items with those of the list.</summary>
 		public void W(IEnumerable<T> source)
 		{
-			this.items.Clear();
-			this.items.AddRange(source);
+			List<T> copy = new List<T>(source);
+			this.Clear();
+			this.AddRange(copy);
 		}
 
-		public int yC() { return this.items.Count; }
-		public int Size() { return this.items.Count; }
-		public int GetCount() { return this.items.Count; }
+		public int yC() { return this.Count; }
+		public int Size() { return this.Count; }
+		public int GetCount() { return this.Count; }
 
-		public T bf(int index) { return this.items[index]; }
-		public T Get(int index) { return this.items[index]; }
-		public T GetAt(int index) { return this.items[index]; }
-		public T GetItem(int index) { return this.items[index]; }
+		public T bf(int index) { return this[index]; }
+		public T Get(int index) { return this[index]; }
+		public T GetAt(int index) { return this[index]; }
+		public T GetItem(int index) { return this[index]; }
 
-		public void j(int index, T item) { this.items[index] = item; }
-		public void Set(int index, T item) { this.items[index] = item; }
-		public void RemoveAt(int index) { this.items.RemoveAt(index); }
-		public void Clear() { this.items.Clear(); }
+		public void j(int index, T item) { this[index] = item; }
+		public void Set(int index, T item) { this[index] = item; }
 
-		public T[] S() { return this.items.ToArray(); }
+		public T[] S() { return this.ToArray(); }
 		/// <summary>The items in an array of the given element type.</summary>
 		public Array l(Type elementType)
 		{
-			Array array = Array.CreateInstance(elementType, this.items.Count);
-			for (int i = 0; i < this.items.Count; i++)
+			Array array = Array.CreateInstance(elementType, this.Count);
+			for (int i = 0; i < this.Count; i++)
 			{
-				array.SetValue(this.items[i], i);
+				array.SetValue(this[i], i);
 			}
 			return array;
 		}
 
-		public ItemEnumerator<T> a() { return new ItemEnumerator<T>(this.items.ToArray()); }
+		public ItemEnumerator<T> a() { return new ItemEnumerator<T>(this.ToArray()); }
 		public ItemEnumerator<T> Iterate() { return this.a(); }
 		public ItemEnumerator<T> Iterator() { return this.a(); }
 		public ItemEnumerator<T> GetItemEnumerator() { return this.a(); }
-		public ItemEnumerator<T> GetEnumerator() { return this.a(); }
-		public IEnumerable<T> GetItems() { return this.items.ToArray(); }
-
-		IEnumerator<T> IEnumerable<T>.GetEnumerator() { return this.a(); }
-		IEnumerator IEnumerable.GetEnumerator() { return this.a(); }
+		public new ItemEnumerator<T> GetEnumerator() { return this.a(); }
+		public IEnumerable<T> GetItems() { return this.ToArray(); }
 	}
 
 	/// <summary>A list of items read by position, with inserts and removals anywhere.</summary>
@@ -217,6 +207,8 @@ namespace OAuthClient
 		}
 
 		public void Clear() { this.items.Clear(); }
+		public bool Contains(T item) { return this.items.Contains(item); }
+		public int IndexOf(T item) { return this.items.IndexOf(item); }
 
 		public object Clone()
 		{

@@ -42,6 +42,9 @@ namespace OAuthClient
 			return this;
 		}
 
+		public TextBuilder2 Append(string value) { return this.nwd(value); }
+		public TextBuilder2 Append(char value) { return this.nwd(value); }
+
 		public void Kb(char[] chars, int offset, int count) { this.text.Append(chars, offset, count); }
 		public void Insert(int index, string value) { this.text.Insert(index, value); }
 
