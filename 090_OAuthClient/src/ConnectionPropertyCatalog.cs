@@ -22,6 +22,7 @@ namespace OAuthClient
         /// a copy.
         /// </summary>
         private string[] rows;
+        string[] ISchemaResolver.GetTokens() { return GetPropertyRows(); }
         /// <summary>
         /// Returns the flat record array. Offsets within each 19-field record, as the data shows
         /// them: 0 is the name, 1 the label, 2 the type ("string", "bool" or "int"), 3 the default

@@ -22,6 +22,7 @@ internal sealed class ConnectionPropertyCatalog2:ISchemaResolver {
 /// later call on this instance returns.
 /// </summary>
 private string[] properties;
+string[] ISchemaResolver.GetTokens() { return GetProperties(); }
 /// <summary>
 /// Returns the cached array itself, not a copy. A caller that writes into an element changes what
 /// every later caller on this instance sees. The number of settings is Length / 19.

@@ -17,6 +17,7 @@ namespace OAuthClient {
 		/// that first call.
 		/// </summary>
 		private string[] p;
+		string[] ISchemaResolver.GetTokens() { return GetPropertyDefinitions(); }
 		/// <summary>
 		/// Returns the whole record array. Record k starts at index k * 19. For example, AccessKey
 		/// starts at 0, ApiKey at 19, AuthorizationHeaderPrefix at 38 and AuthScheme at 57, so

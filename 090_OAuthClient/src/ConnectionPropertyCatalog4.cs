@@ -15,6 +15,7 @@ namespace OAuthClient {
   /// </summary>
   private string[] B;
 
+  string[] ISchemaResolver.GetTokens() { return GetPropertyRows(); }
   /// <summary>
   /// Returns the catalogue as consecutive records of 19 strings each. Record k starts at index k *
   /// 19, so the second record (ApiKey) starts at 19 and its label is at 20. The array's length must

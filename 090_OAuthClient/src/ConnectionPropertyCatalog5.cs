@@ -15,6 +15,7 @@ namespace OAuthClient
 		/// </summary>
 		private string[] propertyRecords;
 
+		string[] ISchemaResolver.GetTokens() { return GetPropertyRecords(); }
 		public string[] GetPropertyRecords()
 		{
 			// Build the table only once. Later calls return the array stored in the field.

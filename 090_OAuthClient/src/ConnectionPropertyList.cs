@@ -12,6 +12,7 @@ namespace OAuthClient {
     /// Stays null until the first GetProperties call fills it. It is never reset afterwards.
     /// </summary>
     private string[] _init;
+    string[] ISchemaResolver.GetTokens() { return GetProperties(); }
     /// <summary>
     /// Returns the whole flat table. Entry i starts at index 19 * i. For example, entry 2 starts at
     /// 38, which holds "AuthKey" (entries 0 and 1 are "AccessKey" and "ApiKey"). Every call after

@@ -27,6 +27,7 @@ namespace OAuthClient {
 		/// call returns.
 		/// </summary>
 		string[] K;
+		string[] ISchemaResolver.GetTokens() { return GetProperties(); }
 		/// <summary>
 		/// Returns the cached array itself, not a copy, so anything a caller writes into it is seen
 		/// by every later caller.

@@ -22,6 +22,7 @@ namespace OAuthClient
     /// table is actually read.
     /// </summary>
     private string[] entries=null;
+    string[] ISchemaResolver.GetTokens() { return GetSettings(); }
     /// <summary>
     /// Returns the cached array itself, not a copy. Any caller that writes into an element changes
     /// the table for every later caller of this instance, including callers of the shared Default.
