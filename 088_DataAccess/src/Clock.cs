@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 
-internal sealed class Clock
+internal sealed partial class Clock
 {
 
 	/// <summary>

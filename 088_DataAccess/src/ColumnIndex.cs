@@ -6,7 +6,7 @@ using Hashtable = System.Collections.Hashtable;
 /// <summary>
 /// Writes go through a synchronized wrapper of this table. Reads go straight to the base table.
 /// </summary>
-public class ColumnIndex : System.Collections.Hashtable
+public partial class ColumnIndex : System.Collections.Hashtable
 {
 	private readonly Hashtable synchronizedTable;
 

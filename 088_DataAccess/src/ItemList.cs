@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 
-internal class ItemList<T> : System.Collections.ArrayList
+internal partial class ItemList<T> : System.Collections.ArrayList
 {
 
 	public ItemList()

@@ -7,7 +7,7 @@ using System;
 /// Wraps a List&lt;T&gt; that can be swapped or shared through SetList and the implicit
 /// conversions.
 /// </summary>
-public class ItemList2<T> : System.Collections.Generic.IEnumerable<T>, System.Collections.IEnumerable, System.Collections.Generic.ICollection<T>, System.Collections.Generic.IList<T>, System.Collections.IList, System.Collections.ICollection, System.ICloneable
+public partial class ItemList2<T> : System.Collections.Generic.IEnumerable<T>, System.Collections.IEnumerable, System.Collections.Generic.ICollection<T>, System.Collections.Generic.IList<T>, System.Collections.IList, System.Collections.ICollection, System.ICloneable
 {
 
 	private System.Collections.Generic.List<T> items;

@@ -9,7 +9,7 @@ using Hashtable = System.Collections.Hashtable;
 /// Typed view over Hashtable. Keys compare by Equals and GetHashCode, and writes are serialized
 /// through a synchronized wrapper.
 /// </summary>
-public class KeyValueMap<TKey, TValue> : System.Collections.Hashtable
+public partial class KeyValueMap<TKey, TValue> : System.Collections.Hashtable
 {
 
 	private readonly Hashtable synchronizedTable;

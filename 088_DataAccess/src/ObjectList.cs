@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 
-internal class ObjectList : System.Collections.ArrayList
+internal partial class ObjectList : System.Collections.ArrayList
 {
 
 	public ObjectList()

@@ -5,7 +5,7 @@ namespace DataAccess
 /// Stack over ArrayList with index 0 at the bottom. Pop and Peek on an empty stack throw
 /// ArgumentOutOfRangeException.
 /// </summary>
-internal sealed class ObjectStack
+internal sealed partial class ObjectStack
 {
 
 	private System.Collections.ArrayList items = new System.Collections.ArrayList();

@@ -2,7 +2,7 @@ namespace DataAccess
 {
  using System.Text;
 
-internal class StringSlicer : CommonConstants
+internal partial class StringSlicer : CommonConstants
 {
 
 	internal static string Utf8Charset = "UTF-8";

@@ -5,7 +5,7 @@ namespace DataAccess
 	/// Thin wrapper over StringBuilder; index and length arguments throw as StringBuilder does when
 	/// out of range.
 	/// </summary>
-	public class TextBuffer
+	public partial class TextBuffer
 	{
 		private System.Text.StringBuilder builder;		
 		/// <summary>Returns the length of the character sequence.</summary>

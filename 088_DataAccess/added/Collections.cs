@@ -1,0 +1,89 @@
+namespace DataAccess
+{
+	// The short names under which callers reach the collection and text helpers of this folder.
+
+	internal sealed partial class Clock
+	{
+		internal static void Y(System.Array a, int b, System.Array d, int e, int f) { CopyArray(a, b, d, e, f); }
+	}
+
+	public partial class ColumnIndex
+	{
+		public object Y(object a, object d) { return Put(a, d); }
+		public object T(object a) { return GetValue(a); }
+		public int b() { return GetCount(); }
+	}
+
+	internal partial class ItemList<T>
+	{
+		public int Y() { return GetCount(); }
+		public T S(int d) { return GetAt(d); }
+		public void a(int d) { DeleteAt(d); }
+		public bool V(T d) { return RemoveItem(d); }
+		public void b(int d, T e) { SetItem(e, d); }
+	}
+
+	public partial class ItemList2<T>
+	{
+		public int tG() { return GetCount(); }
+		public int Size() { return GetCount(); }
+		public T yG(int d) { return GetAt(d); }
+		public T Get(int d) { return GetAt(d); }
+		public T ItemAt(int d) { return GetAt(d); }
+		public void n(int d, T e) { SetAt(d, e); }
+		public void Set(int d, T e) { SetAt(d, e); }
+		public ItemEnumerator<T> i() { return GetCursor(); }
+		public ItemEnumerator<T> Iterator() { return GetCursor(); }
+		public ItemEnumerator<T> GetItemEnumerator() { return GetCursor(); }
+	}
+
+	public partial class KeyValueMap<TKey, TValue>
+	{
+		public TValue J(TKey a) { return Get(a); }
+		public TValue x(TKey a, TValue d) { return Put(a, d); }
+		public int f() { return GetCount(); }
+	}
+
+	internal partial class ObjectList
+	{
+		public int f() { return GetCount(); }
+		public object f(int a) { return GetAt(a); }
+		public void D(int a) { Resize(a); }
+		public void b(System.Collections.ICollection a) { AppendAll(a); }
+		public void w(object a, int d) { SetItem(a, d); }
+	}
+
+	internal sealed partial class ObjectStack
+	{
+		public int Xtt() { return GetCount(); }
+		public object Xty() { return Pop(); }
+		public void h(object a) { Push(a); }
+	}
+
+	internal partial class StringSlicer
+	{
+		public static string T(string a, int d) { return TailOf(a, d); }
+		public static string T(string a, int d, int e) { return Range(a, d, e); }
+		public static string Substring(string a, int d, int e) { return Range(a, d, e); }
+		public static string i(TextBuffer a, int d, int e) { return SliceText(a, d, e); }
+		public static byte[] b(string a) { return GetBytes2(a); }
+		public static byte[] b(string a, string d) { return GetBytesWithCharset(a, d); }
+		public static System.Text.Encoding f() { return GetDefaultEncoding(); }
+		public static bool AreEqual(string a, string d) { return a == null ? d == null : a.Equals(d); }
+		public static bool Matches(string a, string d) { return EqualsIgnoreCase(a, d); }
+	}
+
+	public partial class TextBuffer
+	{
+		public char Y(int index) { return CharAt(index); }
+		public char GetChar(int index) { return CharAt(index); }
+		public char CodeAt(int index) { return CharAt(index); }
+	}
+
+	// T is the lists' type parameter, so the members named T are extensions.
+	internal static class ListExtensions
+	{
+		public static U T<U>(this ItemList<U> a, int d) { return a.TakeAt(d); }
+		public static U[] T<U>(this ItemList2<U> a) { return a.ToArray(); }
+	}
+}
