@@ -1,0 +1,140 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The string helpers that the callers reach under StringUtil (names as the callers use them).
+	/// </summary>
+	internal static class StringUtil
+	{
+		public static bool IsNullOrEmpty(string a) { return a == null || a.Length == 0; }
+
+		public static bool EqualsIgnoreCase(string a, string b) { return a == null ? b == null : string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+		public static bool Iq(string a, string b) { return EqualsIgnoreCase(a, b); }
+		public static bool IL(string a, string b) { return EqualsIgnoreCase(a, b); }
+		public static bool Gd(string a, string b) { return EqualsIgnoreCase(a, b); }
+
+		/// <summary>Ordinal comparison of two names, as a sort order.</summary>
+		public static int IZ(string a, string b) { return string.CompareOrdinal(a, b); }
+
+		/// <summary>Whether the rest of a from index ao equals the rest of b from index bo, ignoring case.</summary>
+		public static bool C(string a, int ao, string b, int bo) { return string.Equals(a.Substring(ao), b.Substring(bo), StringComparison.OrdinalIgnoreCase); }
+
+		public static bool Im(string[] a, string b) { return a != null && Array.Exists(a, x => EqualsIgnoreCase(x, b)); }
+
+		/// <summary>Identifier to lower case (unquoted names, option keys).</summary>
+		public static string av(string a) { return a == null ? null : a.ToLowerInvariant(); }
+		public static string aw(string a) { return a == null ? null : a.ToLowerInvariant(); }
+		/// <summary>Text to upper case, for case-free comparisons.</summary>
+		public static string ax(string a) { return a == null ? null : a.ToUpperInvariant(); }
+
+		/// <summary>The key under which a connection option is looked up and the one under which it is stored: the same compact lower-case name.</summary>
+		public static string ToLookupKey(string a) { return aw(a); }
+		public static string ToOptionName(string a) { return aw(a); }
+
+		public static string aB(string a) { return a == null ? "" : a; }
+		public static string II(string a, string b) { return IsNullOrEmpty(a) ? b : a; }
+		public static string CH(string a, string b, string c) { return a.Replace(b, c); }
+
+		public static string Format(string a, params object[] b) { return string.Format(CultureInfo.InvariantCulture, a, b); }
+		public static string YR(string a, params object[] b) { return Format(a, b); }
+
+		public static string sw(Exception a) { return a == null ? "" : a.Message; }
+
+		public static string ay(int a) { return a.ToString(CultureInfo.InvariantCulture); }
+		public static string aJ(double a) { return a == Math.Floor(a) && Math.Abs(a) < 1e15 ? ((long) a).ToString(CultureInfo.InvariantCulture) : a.ToString("R", CultureInfo.InvariantCulture); }
+
+		public static int Kh(string a, int b)
+		{
+			int result;
+			return a != null && int.TryParse(a.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : b;
+		}
+
+		public static int aM(string a) { return int.Parse(a.Trim(), CultureInfo.InvariantCulture); }
+
+		/// <summary>Whether the text is made of digits only.</summary>
+		public static bool aH(string a)
+		{
+			if (IsNullOrEmpty(a)) return false;
+			foreach (char c in a) if (!char.IsDigit(c)) return false;
+			return true;
+		}
+
+		public static double Kq(string a, double b)
+		{
+			double result;
+			return a != null && double.TryParse(a.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : b;
+		}
+
+		public static double Kp(object a, double b)
+		{
+			if (a == null) return b;
+			if (a is string) return Kq((string) a, b);
+			try { return Convert.ToDouble(a, CultureInfo.InvariantCulture); } catch (Exception) { return b; }
+		}
+
+		public static bool ToBoolean(string a, bool b)
+		{
+			if (a == null) return b;
+			a = a.Trim();
+			if (EqualsIgnoreCase(a, "true") || a == "1") return true;
+			if (EqualsIgnoreCase(a, "false") || a == "0") return false;
+			return b;
+		}
+
+		/// <summary>A value read as a boolean; text that is neither a boolean nor a number throws FormatException.</summary>
+		public static bool Id(object a, bool b)
+		{
+			if (a == null) return b;
+			if (a is bool) return (bool) a;
+			string s = a as string;
+			if (s == null) return Convert.ToDouble(a, CultureInfo.InvariantCulture) != 0;
+			s = s.Trim();
+			if (EqualsIgnoreCase(s, "true")) return true;
+			if (EqualsIgnoreCase(s, "false")) return false;
+			return double.Parse(s, CultureInfo.InvariantCulture) != 0;
+		}
+
+		public static string[] Split(string a, string b) { return a.Split(new string[] { b }, StringSplitOptions.None); }
+		public static string[] Yd(string a, string b) { return Split(a, b); }
+
+		/// <summary>Splits on a character; with b set the parts are trimmed.</summary>
+		public static string[] CX(string a, bool b, char c)
+		{
+			string[] parts = a.Split(c);
+			if (b) for (int i = 0; i < parts.Length; i++) parts[i] = parts[i].Trim();
+			return parts;
+		}
+
+		public static bool IsLike(string a, string b)
+		{
+			if (a == null || b == null) return false;
+			string pattern = "^" + System.Text.RegularExpressions.Regex.Escape(b).Replace("%", ".*").Replace("_", ".") + "$";
+			return System.Text.RegularExpressions.Regex.IsMatch(a, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+		}
+
+		public static byte[] sM(string a) { return Encoding.UTF8.GetBytes(a); }
+		public static byte[] Yu(string a, string b) { return Encoding.GetEncoding(b).GetBytes(a); }
+		public static string bf(byte[] a, int b, int c, string d) { return Encoding.GetEncoding(d).GetString(a, b, c); }
+
+		public static string GetPlatformName() { return Environment.OSVersion.Platform.ToString(); }
+
+		public static string a(string a) { return Path.GetFileName(a); }
+		public static string HU(string a) { return Path.GetDirectoryName(Path.GetFullPath(a)); }
+		public static void Hn(string a) { File.Delete(a); }
+
+		/// <summary>The files of a directory that match a wildcard pattern, or null if the directory is missing.</summary>
+		public static string[] C(string a, string b) { return Directory.Exists(a) ? Directory.GetFiles(a, b) : null; }
+
+		/// <summary>Moves a file aside under its name with a time stamp before the extension ("app.log" to "app20260101120000.log").</summary>
+		public static void n(string a)
+		{
+			if (!File.Exists(a)) return;
+			string target = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(a)), Path.GetFileNameWithoutExtension(a) + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) + Path.GetExtension(a));
+			File.Move(a, target);
+		}
+	}
+}
