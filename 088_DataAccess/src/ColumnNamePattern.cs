@@ -148,7 +148,7 @@ namespace DataAccess
 				// 文字種確認
 				using (ItemEnumerator<CharRange> e = denyRanges.i()) {
 					while (e.MoveNext()) {
-						if (e.get_Current().Matches(ch)) {
+						if (e.Current.Matches(ch)) {
 							// 一致するものが存在したので不許可。
 							return false;
 						}
@@ -159,7 +159,7 @@ namespace DataAccess
 				// 文字種確認
 				using (ItemEnumerator<CharRange> e = allowRanges.i()) {
 					while (e.MoveNext()) {
-						if (e.get_Current().Matches(ch)) {
+						if (e.Current.Matches(ch)) {
 							// 一致するものが存在したので許可。
 							return true;
 						}

@@ -58,7 +58,7 @@ namespace DataAccess
 			using (ItemEnumerator<PathMapping> it = PathResolver.mappings.GetItemEnumerator()) {
 				while (it.MoveNext())
 				{
-					PathMapping d = it.get_Current();
+					PathMapping d = it.Current;
 					if (tempUrl.StartsWith(d.Prefix))
 					{
 						string trail = url.Substring(d.Prefix.Length);

@@ -42,7 +42,7 @@ namespace DataAccess
 			
 			using (ItemEnumerator<ITransformEvents> en = events.i()) {
 				while (en.MoveNext()) {
-					en.get_Current().FireTransformSchema(ne);
+					en.Current.FireTransformSchema(ne);
 					// An event that leaves TransformedColumns null passes its input through, and
 					// the last non-null result is kept.
 					if (ne.TransformedColumns != null) {
