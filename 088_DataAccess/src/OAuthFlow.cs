@@ -1,7 +1,6 @@
 using System;
 using EvdeFen.Sql;
 using System.Runtime.InteropServices;
-using Xamarin.Forms;
 
 namespace DataAccess
 {
@@ -780,7 +779,7 @@ namespace DataAccess
 
 		private static void OpenUri(string url)
 		{
-			Device.OpenUri(new Uri(url));
+			System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(new Uri(url).ToString()) { UseShellExecute = true });
 		}
 
 		private static void LaunchBrowser(OAuthSettings accessInfo, string url, EvdeFen.Sql.ILogger logger)
