@@ -112,6 +112,9 @@ namespace ODataProvider {
 
         public ItemList(int capacity) : base(capacity) { }
 
+        /// <summary>Adds a value that the caller holds as an object.</summary>
+        public void Add(object value) { base.Add((T)value); }
+
         public int y() { return Count; }
         public int Size() { return Count; }
 

@@ -72,6 +72,7 @@ namespace ODataProvider {
         }
 
         public static int TH(string[] array, string s) { return TE(array, s); }
+        public static bool TG(string[] array, string s, bool caseSensitive) { return Contains(array, s, !caseSensitive); }
         public static bool TA(string[] array, string s) { return TE(array, s) > -1; }
         public static bool Contains(string[] array, string s, bool ignoreCase) { return ignoreCase ? TE(array, s) > -1 : Array.IndexOf(array, s) > -1; }
 

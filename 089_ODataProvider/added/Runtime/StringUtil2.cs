@@ -29,8 +29,8 @@ namespace ODataProvider {
             return args == null || args.Length == 0 ? format : string.Format(System.Globalization.CultureInfo.InvariantCulture, format, args);
         }
 
-        public static ConnectorException N(string code, string format, object[] args) { return new ConnectorException(code, Format(format, args)); }
-        public static ConnectorException Create(string code, string format, object[] args) { return N(code, format, args); }
+        public static ConnectorException N(string code, string format, params object[] args) { return new ConnectorException(code, Format(format, args)); }
+        public static ConnectorException Create(string code, string format, params object[] args) { return N(code, format, args); }
 
         public static ConnectorException GetException(string code, string format, Exception inner, params object[] args) {
             return new ConnectorException(code, Format(format, args), inner);

@@ -1,0 +1,146 @@
+// The driver's item of named values (a script row: each name holds one or more values), its
+// argument map and its text builder, written from their callers (Dq = first value of a name,
+// Lc = set it, Le = add a value, OGI = append, ...).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+
+namespace ODataProvider {
+    public class DataRow2 {
+        private readonly List<string> names = new List<string>();
+        private readonly Dictionary<string, List<string>> fields = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+        private ObjectList values;
+        private Hashtable columnMap;
+        private bool hasRow;
+
+        private List<string> Values(string name, bool create) {
+            List<string> list;
+            if (!fields.TryGetValue(name, out list) && create) {
+                list = new List<string>();
+                fields[name] = list;
+                names.Add(name);
+            }
+            return list;
+        }
+
+        /// <summary>The first value of name, or null.</summary>
+        public string Dq(string name) {
+            List<string> list = Values(name, false);
+            return list == null || list.Count == 0 ? null : list[0];
+        }
+
+        public string Get(string name) { return Dq(name); }
+        public string GetField(string name) { return Dq(name); }
+        public string GetString(string name) { return Dq(name); }
+        public string GetParameter(string name) { return Dq(name); }
+
+        /// <summary>Sets name to the one value.</summary>
+        public void Lc(string name, string value) {
+            List<string> list = Values(name, true);
+            list.Clear();
+            list.Add(value);
+        }
+
+        public void Set(string name, string value) { Lc(name, value); }
+        public void SetParameter(string name, string value) { Lc(name, value); }
+
+        /// <summary>Adds a value to name.</summary>
+        public void Le(string name, string value) { Values(name, true).Add(value); }
+        public void Add(string name, string value) { Le(name, value); }
+
+        /// <summary>The value of name at index, or null.</summary>
+        public string Lq(string name, int index) {
+            List<string> list = Values(name, false);
+            return list == null || index >= list.Count ? null : list[index];
+        }
+
+        public string GetAt(string name, int index) { return Lq(name, index); }
+        public string GetStringAt(string name, int index) { return Lq(name, index); }
+
+        /// <summary>How many values name holds.</summary>
+        public int Dc(string name) {
+            List<string> list = Values(name, false);
+            return list == null ? 0 : list.Count;
+        }
+
+        public int GetValueCount(string name) { return Dc(name); }
+
+        /// <summary>Sets the value of name at index.</summary>
+        public void Mw(string name, string value, int index) {
+            List<string> list = Values(name, true);
+            while (list.Count <= index) list.Add(null);
+            list[index] = value;
+        }
+
+        /// <summary>Removes name ("*": every name).</summary>
+        public void Dh(string name) {
+            if (name == "*") {
+                fields.Clear();
+                names.Clear();
+                return;
+            }
+            if (fields.Remove(name)) names.RemoveAll(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The names that hold values, in the order they came.</summary>
+        public string[] ps() { return names.ToArray(); }
+        public string[] GetNames() { return ps(); }
+        public string[] GetFieldNames() { return ps(); }
+
+        /// <summary>The row of values read with the item, its column map, and whether it holds one.</summary>
+        public void Dn(ObjectList row) { values = row; }
+        public ObjectList pp() { return values; }
+        public void DY(Hashtable map) { columnMap = map; }
+        public Hashtable pk() { return columnMap; }
+        public void DI(bool value) { hasRow = value; }
+        public bool px() { return hasRow; }
+    }
+
+    /// <summary>Named arguments (connection properties, headers, column indexes).</summary>
+    public class ArgumentList : KeyValueMap<object, object> {
+        public void S(object key, object value) { this[key] = value; }
+        public void SetMemberProperty(object key, object value) { this[key] = value; }
+        public void Add(object key, object value) { this[key] = value; }
+        public object B(object key) { return Get(key); }
+        public int W() { return Count; }
+        public KeyEnumerator m() { return v(); }
+        public new KeyEnumerator Keys() { return v(); }
+    }
+
+    /// <summary>A text being built (appends return the builder).</summary>
+    public class SqlStringBuilder {
+        private readonly StringBuilder sb;
+
+        public SqlStringBuilder() { sb = new StringBuilder(); }
+        public SqlStringBuilder(int capacity) { sb = new StringBuilder(capacity); }
+        public SqlStringBuilder(string text) { sb = new StringBuilder(text); }
+
+        public SqlStringBuilder OGI(object value) { sb.Append(value); return this; }
+        public SqlStringBuilder append(object value) { return OGI(value); }
+
+        public int W() { return sb.Length; }
+        public int Length() { return sb.Length; }
+        public int GetLength() { return sb.Length; }
+        public void C(int length) { sb.Length = length; }
+        public void SetLength(int length) { sb.Length = length; }
+        public char N(int index) { return sb[index]; }
+
+        public SqlStringBuilder nz(int index, string text) { sb.Insert(index, text); return this; }
+        public SqlStringBuilder Insert(int index, string text) { return nz(index, text); }
+
+        /// <summary>Removes the characters from start up to (not including) end.</summary>
+        public SqlStringBuilder H(int start, int end) { sb.Remove(start, end - start); return this; }
+        public SqlStringBuilder Delete(int start, int end) { return H(start, end); }
+        public SqlStringBuilder H(int index) { sb.Remove(index, 1); return this; }
+
+        /// <summary>Puts text in place of the characters from start up to end.</summary>
+        public SqlStringBuilder i(int start, int end, string text) { sb.Remove(start, end - start).Insert(start, text); return this; }
+
+        public int y(string text) { return sb.ToString().IndexOf(text, StringComparison.Ordinal); }
+        public int j(string text) { return sb.ToString().LastIndexOf(text, StringComparison.Ordinal); }
+        public int LastIndexOf(string text) { return j(text); }
+
+        public override string ToString() { return sb.ToString(); }
+    }
+}
