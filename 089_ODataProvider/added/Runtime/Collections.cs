@@ -206,6 +206,9 @@ namespace ODataProvider {
 
         public void Set(K key, V value) { this[key] = value; }
 
+        /// <summary>Whether the key (held as an object by the caller) is in the map.</summary>
+        public bool ContainsKey(object key) { return key is K && base.ContainsKey((K)key); }
+
         /// <summary>Removes key and returns the value it held.</summary>
         public V C(K key) {
             V old = Get(key);
