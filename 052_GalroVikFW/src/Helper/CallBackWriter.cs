@@ -1,7 +1,7 @@
 using Grpc.Core;
 using GalroVik.FW.Classe;
 
-namespace GalroVik.FW.Helper;
+namespace GalroVik.RPC.Server.Helper;
 
 public class CallBackWriter<T>
 {

@@ -18,7 +18,7 @@ public static class MyGrpcClientHelper
 
 	/// <summary>
 	/// Each call makes a new session key and a new HttpClient, so every channel carries its own
-	/// action_user header value.
+	/// session-key header value (CleSession.SESSION_KEY, read by the server).
 	/// </summary>
 	private static (GrpcChannelOptions options, CleSession cleSession) GenererChannelOptionsEtCle(TimeSpan? timeOut = null)
 	{
@@ -102,7 +102,7 @@ public static class MyGrpcClientHelper
 		var cleSession = CleSession.Creer();
 
 		var httpclient = new HttpClient(httpClientHandler);
-		httpclient.DefaultRequestHeaders.Add("action_user", cleSession.Cle);
+		httpclient.DefaultRequestHeaders.Add(CleSession.SESSION_KEY, cleSession.Cle);
 		// Without a timeout the client waits indefinitely.
 		httpclient.Timeout = timeOut ?? Timeout.InfiniteTimeSpan;
 
