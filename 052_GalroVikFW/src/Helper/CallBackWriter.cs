@@ -1,3 +1,4 @@
+using GalroVik.FW.Helper;
 using Grpc.Core;
 using GalroVik.FW.Classe;
 
