@@ -1,6 +1,6 @@
 // The driver's date and time value, written from its callers: a DateTime that the SQL functions
 // read by parts and move (P = year, j = month, K = day, C = add months, l = add years, W = add
-// days), with its kind (1 = date only, 2 = time only, 0 = date and time).
+// days; a long is taken as ticks), with its kind (1 = date only, 2 = time only, 0 = date and time).
 using System;
 using System.Globalization;
 
@@ -13,8 +13,8 @@ namespace ODataProvider {
 
         public DateTimeParts(DateTime value) { this.value = value; }
 
-        /// <summary>The time at millis milliseconds after 1970-01-01 UTC.</summary>
-        public DateTimeParts(long millis) : this(DateTime.UnixEpoch.AddMilliseconds(millis)) { }
+        /// <summary>The time of the ticks (100 ns since 0001-01-01).</summary>
+        public DateTimeParts(long ticks) : this(new DateTime(ticks)) { }
 
         public DateTimeParts(int year, int month, int day) : this(new DateTime(year, month, day)) {
             kind = 1;
@@ -49,7 +49,7 @@ namespace ODataProvider {
             return new DateTimeParts(utc ? t : t.ToLocalTime());
         }
 
-        public static DateTimeParts FromMilliseconds(long millis) { return new DateTimeParts(millis); }
+        public static DateTimeParts FromMilliseconds(long millis) { return H(millis, true); }
 
         /// <summary>The time zone of the id (local when none is given).</summary>
         public static TimeZoneInfo SD(string id) { return string.IsNullOrEmpty(id) ? TimeZoneInfo.Local : TimeZoneInfo.FindSystemTimeZoneById(id); }

@@ -1,0 +1,93 @@
+// Value conversion of the OData driver, written from its callers: ValueConverter2 reads a value
+// as a given type (falling back to the default given when it cannot), the casts of the cache
+// (IValueConverter2) turn a value into what the cache database takes, under the cache options,
+// and ConverterEngine.CultureFormatter writes values as text in a culture.
+using System;
+using System.Globalization;
+
+namespace ODataProvider {
+    internal class ValueConverter2 {
+        private static T Read<T>(object value, T defaultValue, Func<object, T> convert) {
+            if (value == null || value is DBNull) return defaultValue;
+            if (value is T) return (T)value;
+            try {
+                return convert(value is string ? ((string)value).Trim() : value);
+            } catch (FormatException) {
+                return defaultValue;
+            } catch (InvalidCastException) {
+                return defaultValue;
+            } catch (OverflowException) {
+                return defaultValue;
+            }
+        }
+
+        public string GetValueAsString(object value, string defaultValue) {
+            if (value == null || value is DBNull) return defaultValue;
+            if (value is DateTimeParts) return value.ToString();
+            if (value is byte[]) return Convert.ToBase64String((byte[])value);
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        public int GetValueAsInt(object value, int defaultValue) { return Read(value, defaultValue, v => Convert.ToInt32(v, CultureInfo.InvariantCulture)); }
+        public long GetValueAsLong(object value, long defaultValue) { return Read(value, defaultValue, v => Convert.ToInt64(v, CultureInfo.InvariantCulture)); }
+        public short GetValueAsShort(object value, short defaultValue) { return Read(value, defaultValue, v => Convert.ToInt16(v, CultureInfo.InvariantCulture)); }
+        public byte GetValueAsByte(object value, byte defaultValue) { return Read(value, defaultValue, v => Convert.ToByte(v, CultureInfo.InvariantCulture)); }
+        public double GetValueAsDouble(object value, double defaultValue) { return Read(value, defaultValue, v => Convert.ToDouble(v, CultureInfo.InvariantCulture)); }
+        public float GetValueAsFloat(object value, float defaultValue) { return Read(value, defaultValue, v => Convert.ToSingle(v, CultureInfo.InvariantCulture)); }
+        public decimal GetValueAsDecimal(object value, decimal defaultValue) { return Read(value, defaultValue, v => Convert.ToDecimal(v, CultureInfo.InvariantCulture)); }
+        public object GetValueAsObject(object value, object defaultValue) { return value == null || value is DBNull ? defaultValue : value; }
+
+        public bool GetValueAsBoolean(object value, bool defaultValue) {
+            if (value is string) return StringUtil.Tx((string)value, defaultValue);
+            return Read(value, defaultValue, v => Convert.ToBoolean(v, CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>The value as a date and time: a DateTimeParts, a DateTime or a text that reads as one.</summary>
+        public DateTimeParts GetValueAsMIRORELDateTime(object value, DateTimeParts defaultValue) {
+            if (value is DateTimeParts) return (DateTimeParts)value;
+            if (value is DateTime) return new DateTimeParts((DateTime)value);
+            if (value is DateTimeOffset) return new DateTimeParts(((DateTimeOffset)value).DateTime);
+            DateTime t;
+            if (value is string && DateTime.TryParse((string)value, CultureInfo.InvariantCulture, DateTimeStyles.None, out t)) return new DateTimeParts(t);
+            return defaultValue;
+        }
+    }
+
+    /// <summary>A cast of a value for the cache database.</summary>
+    internal interface IValueConverter2 {
+        object Convert(object value, CacheOptions options);
+
+        object re(object value, CacheOptions options) { return Convert(value, options); }
+    }
+
+    /// <summary>The options that the casts of the cache read.</summary>
+    internal partial class CacheOptions {
+        /// <summary>The pattern of dates written as text, and the culture they are written in.</summary>
+        public string DateFormat;
+        public CultureInfo DateCulture = CultureInfo.InvariantCulture;
+
+        /// <summary>The culture of numbers written as text.</summary>
+        public string CultureName = "";
+
+        /// <summary>The pattern of timestamps written as text (empty: ISO 8601), and whether they are written in UTC.</summary>
+        public string aqk;
+        public bool aqm;
+    }
+
+    /// <summary>Writes values as text in a culture.</summary>
+    internal class ConverterEngine {
+        public static readonly ConverterEngine CultureFormatter = new ConverterEngine();
+
+        private CultureInfo culture = CultureInfo.InvariantCulture;
+
+        public void SetCulture(CultureInfo culture) { this.culture = culture ?? CultureInfo.InvariantCulture; }
+
+        public string Format(object value) {
+            if (value is IFormattable) return ((IFormattable)value).ToString(null, culture);
+            return Convert.ToString(value, culture);
+        }
+
+        /// <summary>Bytes as hexadecimal text.</summary>
+        public string NG(object value) { return Convert.ToHexString((byte[])value); }
+    }
+}
