@@ -91,3 +91,27 @@ namespace ODataProvider {
         public string NG(object value) { return Convert.ToHexString((byte[])value); }
     }
 }
+
+namespace ODataProvider {
+    /// <summary>A function argument bound at prepare time: its column description, or its value when it is known then.</summary>
+    internal sealed class FunctionBinding : EvdeFen.Sql.IFunctionArg {
+        private readonly EvdeFen.Sql.ColumnInfo dynamicBinding;
+        private readonly EvdeFen.Sql.SqlValue staticBinding;
+
+        public FunctionBinding(EvdeFen.Sql.ColumnInfo dynamicBinding, EvdeFen.Sql.SqlValue staticBinding) {
+            this.dynamicBinding = dynamicBinding;
+            this.staticBinding = staticBinding;
+        }
+
+        public EvdeFen.Sql.ColumnInfo GetDynamicBinding() { return dynamicBinding; }
+
+        public EvdeFen.Sql.SqlValue GetStaticBinding() { return staticBinding; }
+    }
+
+    internal static partial class SqlUtilities {
+        /// <summary>The value a SQL value holds (null for a SQL NULL).</summary>
+        public static object GetObjectFromSqlValue(EvdeFen.Sql.SqlValue value) {
+            return value == null || value.IsNull() ? null : value.GetValue();
+        }
+    }
+}

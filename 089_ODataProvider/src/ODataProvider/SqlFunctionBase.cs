@@ -96,7 +96,7 @@ namespace ODataProvider
                 }
                 // A null context is passed, so any function folded here must not use its context.
                 object result = Evaluate(null, vals);
-                return new FunctionBinding(null, new SqlValue(GetReturnDataType(), result, null));
+                return new FunctionBinding(null, new SqlValue(SqlValue.FromObject(result).GetValueType(), result, null));
             }
 
             return new FunctionBinding(new MetaInfo(-1, "", "", "", "", GetName(), GetName(), GetReturnDataType(), 0, 0,0, 0, false, false, false, true, true, false, false, null, null, null), null);
