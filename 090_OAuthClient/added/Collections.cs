@@ -119,14 +119,14 @@ namespace OAuthClient
 
 		public T[] S() { return this.ToArray(); }
 		/// <summary>The items in an array of the given element type.</summary>
-		public Array l(Type elementType)
+		public T[] l(Type elementType)
 		{
 			Array array = Array.CreateInstance(elementType, this.Count);
 			for (int i = 0; i < this.Count; i++)
 			{
 				array.SetValue(this[i], i);
 			}
-			return array;
+			return (T[])array;
 		}
 
 		public ItemEnumerator<T> a() { return new ItemEnumerator<T>(this.ToArray()); }
@@ -207,8 +207,8 @@ namespace OAuthClient
 		}
 
 		public void Clear() { this.items.Clear(); }
-		public bool Contains(T item) { return this.items.Contains(item); }
-		public int IndexOf(T item) { return this.items.IndexOf(item); }
+		public bool Contains(object item) { return item is T && this.items.Contains((T)item); }
+		public int IndexOf(object item) { return item is T ? this.items.IndexOf((T)item) : -1; }
 
 		public object Clone()
 		{

@@ -37,6 +37,7 @@ namespace OAuthClient
 		public static string EncodeBase64(string s) { return Base64Encode(s); }
 		public static string Base64EncodeString(string s) { return Base64Encode(s); }
 		public static string EncodeStringToBase64(string s) { return Base64Encode(s); }
+		public static string Ef(string s) { return s == null ? null : Convert.ToBase64String(wk(s)); }
 		public static byte[] EZ(string s) { return Convert.FromBase64String(s); }
 		public static string Base64Decode(string s) { return wq(Convert.FromBase64String(s)); }
 		public static string DecodeBase64(string s) { return Base64Decode(s); }

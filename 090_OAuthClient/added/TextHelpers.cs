@@ -112,87 +112,75 @@ namespace OAuthClient
 		public static long CurrentTimeMillis() { return V(); }
 	}
 
-	/// <summary>A list of objects read by position.</summary>
-	public class ItemList2
+	/// <summary>A list of objects read by position: a .NET ArrayList with the names that the callers use.</summary>
+	public class ItemList2 : ArrayList
 	{
-		private ArrayList items;
-
 		public ItemList2()
 		{
-			this.items = new ArrayList();
 		}
 
-		public ItemList2(int capacity)
+		public ItemList2(int capacity) : base(Math.Max(capacity, 0))
 		{
-			this.items = new ArrayList(Math.Max(capacity, 0));
 		}
 
-		public ItemList2(ICollection values)
+		public ItemList2(ICollection values) : base(values)
 		{
-			this.items = new ArrayList(values);
 		}
 
-		public int Capacity { set { this.items.Capacity = Math.Max(value, this.items.Count); } }
-
-		public void Add(object item) { this.items.Add(item); }
-		public void g(object item) { this.items.Add(item); }
+		public void g(object item) { this.Add(item); }
 		/// <summary>Adds every item of the other list.</summary>
-		public void S(ItemList2 other) { this.items.AddRange(other.items); }
+		public void S(ItemList2 other) { this.AddRange(other); }
 
-		public int D() { return this.items.Count; }
-		public int H() { return this.items.Count; }
-		public int Size() { return this.items.Count; }
-		public int GetCount() { return this.items.Count; }
-		public int GetSize() { return this.items.Count; }
+		public int D() { return this.Count; }
+		public int H() { return this.Count; }
+		public int Size() { return this.Count; }
+		public int GetCount() { return this.Count; }
+		public int GetSize() { return this.Count; }
 
-		public object q(int index) { return this.items[index]; }
-		public object i(int index) { return this.items[index]; }
-		public object P(int index) { return this.items[index]; }
-		public object Get(int index) { return this.items[index]; }
-		public object GetAt(int index) { return this.items[index]; }
-		public object GetItem(int index) { return this.items[index]; }
-		public object ItemAt(int index) { return this.items[index]; }
-		public object GetValue(int index) { return this.items[index]; }
+		public object q(int index) { return this[index]; }
+		public object i(int index) { return this[index]; }
+		public object P(int index) { return this[index]; }
+		public object Get(int index) { return this[index]; }
+		public object GetAt(int index) { return this[index]; }
+		public object GetItem(int index) { return this[index]; }
+		public object ItemAt(int index) { return this[index]; }
+		public object GetValue(int index) { return this[index]; }
 
 		/// <summary>Sets the item at the index.</summary>
-		public void S(int index, object item) { this.items[index] = item; }
-		public void SetAt(int index, object item) { this.items[index] = item; }
-		public void i(object item, int index) { this.items[index] = item; }
-		public void Set(object item, int index) { this.items[index] = item; }
-		public void SetValue(object item, int index) { this.items[index] = item; }
-		public void SetElementAt(object item, int index) { this.items[index] = item; }
+		public void S(int index, object item) { this[index] = item; }
+		public void SetAt(int index, object item) { this[index] = item; }
+		public void i(object item, int index) { this[index] = item; }
+		public void Set(object item, int index) { this[index] = item; }
+		public void SetValue(object item, int index) { this[index] = item; }
+		public void SetElementAt(object item, int index) { this[index] = item; }
 
 		/// <summary>Inserts the item at the index.</summary>
-		public void H(object item, int index) { this.items.Insert(index, item); }
-		public void g(int index, object item) { this.items.Insert(index, item); }
-		public void InsertElementAt(object item, int index) { this.items.Insert(index, item); }
+		public void H(object item, int index) { this.Insert(index, item); }
+		public void g(int index, object item) { this.Insert(index, item); }
+		public void InsertElementAt(object item, int index) { this.Insert(index, item); }
 
-		public void H(int index) { this.items.RemoveAt(index); }
-		public void B(int index) { this.items.RemoveAt(index); }
-		public void RemoveElementAt(int index) { this.items.RemoveAt(index); }
+		public void H(int index) { this.RemoveAt(index); }
+		public void B(int index) { this.RemoveAt(index); }
+		public void RemoveElementAt(int index) { this.RemoveAt(index); }
 
 		/// <summary>Cuts the list to the given size, or fills it with nulls up to it.</summary>
 		public void SetSize(int size)
 		{
-			if (size < this.items.Count)
+			if (size < this.Count)
 			{
-				this.items.RemoveRange(size, this.items.Count - size);
+				this.RemoveRange(size, this.Count - size);
 			}
-			while (this.items.Count < size)
+			while (this.Count < size)
 			{
-				this.items.Add(null);
+				this.Add(null);
 			}
 		}
 
-		public void Clear() { this.items.Clear(); }
-
-		public object Clone()
+		public override object Clone()
 		{
-			ItemList2 copy = new ItemList2();
-			copy.items = new ArrayList(this.items);
-			return copy;
+			return new ItemList2(this);
 		}
 
-		public AttributeEnumerator j() { return new AttributeEnumerator(this.items); }
+		public AttributeEnumerator j() { return new AttributeEnumerator(this); }
 	}
 }

@@ -39,7 +39,7 @@ namespace OAuthClient
 			using (ItemEnumerator<PathMapping> enumerator = _path_list.a())
 			{
 				while (enumerator.MoveNext()) {
-					PathMapping mapping = enumerator.get_Current();
+					PathMapping mapping = enumerator.Current;
 					if (upperPath.StartsWith(mapping.token)) {
 						// %APPDATA%
 						string s = StringHelper.S(p, mapping.token.Length);

@@ -616,7 +616,7 @@ namespace OAuthClient
 			{
 				while (iterator.MoveNext())
 				{
-					var column = iterator.get_Current();
+					var column = iterator.Current;
 
 					// Empty currency values are left as they are.
 					if (StringUtil2.Tk(item.GetAttr(column)))
@@ -655,7 +655,7 @@ namespace OAuthClient
 			{
 				while (iterator.MoveNext())
 				{
-					var column = iterator.get_Current();
+					var column = iterator.Current;
 
 					string value = item.GetAttr(column);
 					if (!StringUtil2.Tk(value))
@@ -1031,14 +1031,14 @@ namespace OAuthClient
 			using (ItemEnumerator<IErrorReceiver> iterator = this.transformList.a())
 			{
 				while (iterator.MoveNext())
-					iterator.get_Current().ReceiveError(this.context);
+					iterator.Current.ReceiveError(this.context);
 			}
 
 			RunInner();
 			using (ItemEnumerator<IErrorReceiver> iterator = this.transformList.a())
 			{
 				while (iterator.MoveNext())
-					iterator.get_Current().ClearErrorContext(context);
+					iterator.Current.ClearErrorContext(context);
 			}
 		}
 
@@ -1063,7 +1063,7 @@ namespace OAuthClient
 					// but ReceiveItemError only when HasErrors is true. HasNotices suppresses the
 					// final push for this item, and HasWarnings stops later transforms from seeing
 					// it at all.
-					IErrorReceiver transform = iterator.get_Current();
+					IErrorReceiver transform = iterator.Current;
 					transform.ReceiveErrorItem(item);
 					if (transform.HasErrors())
 					{

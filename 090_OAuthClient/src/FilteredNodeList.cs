@@ -35,7 +35,7 @@ namespace OAuthClient {
 			if (items.yC() > 0) {
 				using (ItemEnumerator<StorageItem> enumerator = items.a()) {
 					while (enumerator.MoveNext()) {
-						StorageItem item = enumerator.get_Current();
+						StorageItem item = enumerator.Current;
 						Add(item);
 					}
 				}
@@ -55,7 +55,7 @@ namespace OAuthClient {
 			
 			using (ItemEnumerator<FilterRule> enumerator = rules.a()) {
 				while (enumerator.MoveNext()) {
-					FilterRule rule = enumerator.get_Current();
+					FilterRule rule = enumerator.Current;
 					if (rule.isDateRule) {
 						DateParser itemDate = null;
 						

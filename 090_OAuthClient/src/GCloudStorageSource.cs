@@ -141,7 +141,7 @@ namespace OAuthClient
                 {
                     while (enumerator.MoveNext())
                     {
-                        StorageItem node = enumerator.get_Current();
+                        StorageItem node = enumerator.Current;
                         // Only file entries are copied; folder placeholder entries are skipped.
                         if (node.N())
                         {

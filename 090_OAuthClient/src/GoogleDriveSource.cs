@@ -221,7 +221,7 @@ namespace OAuthClient
             {
                 while(enumerator.MoveNext())
                 {
-                    StorageItem candidate = enumerator.get_Current();
+                    StorageItem candidate = enumerator.Current;
                     if(StringUtil2.kC(candidate.l(), trimmedPath))
                     {
                         return candidate;
@@ -248,7 +248,7 @@ namespace OAuthClient
             {
                 while(enumerator.MoveNext())
                 {
-                    MIRORELItem drive = enumerator.get_Current();
+                    MIRORELItem drive = enumerator.Current;
                     drives.Add(new GoogleDriveSource.DriveNode(drive.GetAttr("Id"), 
                         drive.GetAttr("Name"), new String[]
                         {
@@ -274,7 +274,7 @@ namespace OAuthClient
             {
                 while(enumerator.MoveNext())
                 {
-                    GoogleDriveSource.DriveNode drive = enumerator.get_Current();
+                    GoogleDriveSource.DriveNode drive = enumerator.Current;
                     if(StringUtil2.kN(firstSegment, drive.GetName()))
                     {
                         return drive.GetId();
@@ -678,7 +678,7 @@ namespace OAuthClient
                     {
                         while(enumerator.MoveNext())
                         {
-                            GoogleDriveSource.DriveNode candidate = enumerator.get_Current();
+                            GoogleDriveSource.DriveNode candidate = enumerator.Current;
                             if(StringUtil2.ki(candidate.GetParentIds(), current.GetId()))
                             {
                                 queue.Add(candidate);
@@ -697,7 +697,7 @@ namespace OAuthClient
                 {
                     while(enumerator.MoveNext())
                     {
-                        GoogleDriveSource.DriveNode candidate = enumerator.get_Current();
+                        GoogleDriveSource.DriveNode candidate = enumerator.Current;
                         AddToMatchingParents(root, candidate.GetId(), candidate.GetName(), candidate.IsFolder(), candidate.GetModified(), candidate.GetCreated(), candidate.GetParentIds());
                     }
                 }
@@ -717,7 +717,7 @@ namespace OAuthClient
                 {
                     while(enumerator.MoveNext())
                     {
-                        GoogleDriveSource.DriveNode child = enumerator.get_Current();
+                        GoogleDriveSource.DriveNode child = enumerator.Current;
                         AddToMatchingParents(child, id, name, isFile, modified, created, parents);
                     }
                 }
@@ -743,7 +743,7 @@ namespace OAuthClient
                 {
                     while(enumerator.MoveNext())
                     {
-                        GoogleDriveSource.DriveNode child = enumerator.get_Current();
+                        GoogleDriveSource.DriveNode child = enumerator.Current;
                         CollectPaths(child, ids, depth + 1, maxDepth);
                     }
                 }
@@ -762,7 +762,7 @@ namespace OAuthClient
                 {
                     while(enumerator.MoveNext())
                     {
-                        GoogleDriveSource.DriveNode child = enumerator.get_Current();
+                        GoogleDriveSource.DriveNode child = enumerator.Current;
                         found |= ContainsIdIn(child, id);
                     }
                 }
@@ -803,7 +803,7 @@ namespace OAuthClient
                     {
                         while(enumerator.MoveNext())
                         {
-                            GoogleDriveSource.DriveNode child = enumerator.get_Current();
+                            GoogleDriveSource.DriveNode child = enumerator.Current;
                             if(StringUtil2.kC(child.GetName(), segments[matched]))
                             {
                                 queue.Add(child);
@@ -828,7 +828,7 @@ namespace OAuthClient
                 {
                     while(enumerator.MoveNext())
                     {
-                        GoogleDriveSource.DriveNode child = enumerator.get_Current();
+                        GoogleDriveSource.DriveNode child = enumerator.Current;
                         PruneBelowDepth(child, depth + 1, maxDepth);
                     }
                 }
@@ -840,7 +840,7 @@ namespace OAuthClient
                 {
                     while(enumerator.MoveNext())
                     {
-                        GoogleDriveSource.DriveNode child = enumerator.get_Current();
+                        GoogleDriveSource.DriveNode child = enumerator.Current;
                         String childPath = !StringUtil2.Tk(path) ? path + "/" + child.GetName() : child.GetName();
                         StorageItem storageItem = new StorageItem(ConnectionType.GoogleDrive, childPath, child.GetName(), child.IsFolder(), child.GetModified(), child.GetCreated());
                         storageItem.x("GoogleDriveInternalId", child.GetId());

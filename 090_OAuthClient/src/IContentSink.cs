@@ -178,7 +178,7 @@ namespace OAuthClient {
 				try {
 					while (paths.MoveNext()) {
 						string rowPath;
-						rowPath = paths.get_Current();
+						rowPath = paths.Current;
 						if (rowPath.EndsWith("/*")) {
 							wildcardRepeatPaths.Add(rowPath);
 						} else {
@@ -294,7 +294,7 @@ namespace OAuthClient {
 			try {
 				while (paths.MoveNext()) {
 					string nestedPath;
-					nestedPath = paths.get_Current();
+					nestedPath = paths.Current;
 					nestedRepeatPaths.Add(NormalizePath(nestedPath));
 				}
 			} finally {

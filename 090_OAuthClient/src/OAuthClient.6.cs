@@ -272,7 +272,7 @@ namespace OAuthClient
             ItemList<MIRORELItem> result = new ItemList<MIRORELItem>();
             using (ItemEnumerator<MIRORELItem> enumerator = source.a()) {
                 while (enumerator.MoveNext()) {
-                    MIRORELItem item = enumerator.get_Current();
+                    MIRORELItem item = enumerator.Current;
                     string attr = item.GetAttr(column);
                     if (attr != null)
                     {
@@ -675,7 +675,7 @@ namespace OAuthClient
 
                     using (ItemEnumerator<MIRORELItem> enumerator = items.a()) {
                         while (enumerator.MoveNext()) {
-                            MIRORELItem item = enumerator.get_Current();
+                            MIRORELItem item = enumerator.Current;
                             ItemList2 values = new ItemList2(jbt.Length);
                             values.H(jbt.Length);
                             // When no key column is known, the record's "Id" attribute is used
@@ -870,7 +870,7 @@ namespace OAuthClient
             ItemList<MIRORELItem> result = new ItemList<MIRORELItem>();
             using (ItemEnumerator<MIRORELItem> enumerator = source.a()) {
                 while (enumerator.MoveNext()) {
-                    MIRORELItem item = enumerator.get_Current();
+                    MIRORELItem item = enumerator.Current;
                     string attr = item.GetAttr(column);
                     if (attr != null)
                     {

@@ -200,7 +200,7 @@ namespace OAuthClient {
 			String driveId = null;
 			using (ItemEnumerator<StorageItem> enumerator = sharedItems.a()) {
 				while (enumerator.MoveNext()) {
-					StorageItem shared = enumerator.get_Current();
+					StorageItem shared = enumerator.Current;
 					if (StringUtil2.kC(shared.V(), driveName)) { 
 						driveId = shared.c(@"DriveId");
 						break;

@@ -33,7 +33,7 @@ namespace OAuthClient
 			{
 				while (enumerator.MoveNext())
 				{
-					MelmeTro.MIRORELItem item = enumerator.get_Current();
+					MelmeTro.MIRORELItem item = enumerator.Current;
 					PipelineHelpers.CopyItem(item, a.GetOutputItem());
 					a.PushItem();
 				}

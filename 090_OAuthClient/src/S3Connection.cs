@@ -56,7 +56,7 @@ namespace OAuthClient {
 			}
 			using (ItemEnumerator<String> names = context.GetSettingNames().a()) {
 				while (names.MoveNext()) {
-					String name = names.get_Current();
+					String name = names.Current;
 					// Credentials, paths and URLs are excluded so a user setting cannot replace
 					// the values set explicitly.
 					if (IsPassThroughSetting(name)) {

@@ -108,7 +108,7 @@ namespace OAuthClient {
 						scriptColumns = new ItemList<ColumnInfo>();
 						using (ItemEnumerator<MIRORELItem> enumerator = s.r().a()) {
 							while (enumerator.MoveNext()) {
-								string tFilename = enumerator.get_Current().GetAttr("mirorel:filename");
+								string tFilename = enumerator.Current.GetAttr("mirorel:filename");
 								if (StringUtil2.EA(tFilename, ".rsd", true)) {
 									OperationDefinition tScript = s.u(tFilename, tScriptTypes);
 									if ((tScript != null) && (!IsInternalScript(tScript))) {
@@ -135,7 +135,7 @@ namespace OAuthClient {
 														columnKeys = new VariableDictionary<string, ColumnInfo>();
 														using (ItemEnumerator<ColumnInfo> enumerator1 = scriptColumns.a()) {
 															while (enumerator1.MoveNext()) {
-																ColumnInfo tCol = enumerator1.get_Current();
+																ColumnInfo tCol = enumerator1.Current;
 																columnKeys.S(GetColumnKey(tCol), tCol);
 															}
 														}
@@ -244,7 +244,7 @@ namespace OAuthClient {
 				bool useInputCatAndScheInProcedures = connection.GetDbOptionFlag(DbOptions.UseInputCatAndScheInProcedures, false);
 				using (ItemEnumerator<MIRORELItem> enumerator = filelist.a()) {
 					while (enumerator.MoveNext()) {
-						string tFilename = enumerator.get_Current().GetAttr("mirorel:filename");
+						string tFilename = enumerator.Current.GetAttr("mirorel:filename");
 						// Procedures come from .mirorel scripts, while tables come from .rsd scripts.
 						if (StringUtil2.EA(tFilename, ".mirorel", true)) {
 							OperationDefinition tScript = s.u(tFilename, tScriptTypes);
@@ -264,7 +264,7 @@ namespace OAuthClient {
 									ItemList<string> extraInfo = new ItemList<string>();
 									using (ItemEnumerator<MIRORELItem> enumerator1 = s.P(tScript).a()) {
 										while (enumerator1.MoveNext()) {
-											MIRORELItem row = enumerator1.get_Current();
+											MIRORELItem row = enumerator1.Current;
 											string type = row.GetAttr("info:type");
 											// A non-summary row named "*" marks the procedure as
 											// producing wildcard output; one such row is enough,
@@ -352,7 +352,7 @@ namespace OAuthClient {
 			if (procName == null) {
 				using (ItemEnumerator<MIRORELItem> enumerator = s.r().a()) {
 					while (enumerator.MoveNext()) {
-						string tFilename = enumerator.get_Current().GetAttr("mirorel:filename");
+						string tFilename = enumerator.Current.GetAttr("mirorel:filename");
 						if (StringUtil2.EA(tFilename, ".mirorel", true)) {
 							OperationDefinition tScript = s.u(tFilename, tScriptTypes);
 							if (tScript != null) {
@@ -831,7 +831,7 @@ namespace OAuthClient {
 			int tOrdinal = 0;
 			using (ItemEnumerator<MIRORELItem> enumerator = rows.a()) {
 				while (enumerator.MoveNext()) {
-					MIRORELItem row = enumerator.get_Current();
+					MIRORELItem row = enumerator.Current;
 					string type = row.GetAttr("info:type");
 					// Summary rows only set the procedure name, taken from the title with spaces
 					// removed; rows after them use it.
@@ -924,7 +924,7 @@ namespace OAuthClient {
 			int tScriptTypes = GetEnabledScriptTypes();
 			using (ItemEnumerator<MIRORELItem> enumerator = filelist.a()) {
 				while (enumerator.MoveNext()) {
-					string tFilename = enumerator.get_Current().GetAttr("mirorel:filename");
+					string tFilename = enumerator.Current.GetAttr("mirorel:filename");
 					if (StringUtil2.EA(tFilename, ".rsd", true)) {
 						OperationDefinition tScript = s.u(tFilename, tScriptTypes);
 						if ((tScript != null) && (!IsInternalScript(tScript))) {

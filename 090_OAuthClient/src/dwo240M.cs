@@ -314,7 +314,7 @@ namespace OAuthClient
 			{
 				while (uris.MoveNext())
 				{
-					string uri = uris.get_Current();
+					string uri = uris.Current;
 					// The storage context is built from Item, so the URI must be set here before
 					// the storage is created.
 					this.Item.SetAttr("URI", uri);
@@ -349,7 +349,7 @@ namespace OAuthClient
 						{
 							while (files.MoveNext())
 							{
-								StorageItem entry = files.get_Current();
+								StorageItem entry = files.Current;
 								string name = entry.V();
 								// Only entries passing N() that are not archives are kept. Names
 								// are rebuilt from the URI's root prefix.
