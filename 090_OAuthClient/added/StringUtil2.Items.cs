@@ -1,0 +1,81 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Runtime.InteropServices;
+using MelmeTro;
+
+namespace OAuthClient
+{
+	/// <summary>Number, item and platform helpers of StringUtil2.</summary>
+	public static partial class StringUtil2
+	{
+		/// <summary>Reads a number; the default when the text is empty or not a number.</summary>
+		public static double ku(string s, double defaultValue)
+		{
+			double value;
+			if (s != null && double.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+			{
+				return value;
+			}
+			return defaultValue;
+		}
+
+		/// <summary>A number as text, without a fraction when it is whole.</summary>
+		public static string TV(double value) { return value.ToString("R", CultureInfo.InvariantCulture); }
+
+		public static bool kN(string a, string b) { return string.Equals(a, b, StringComparison.Ordinal); }
+
+		/// <summary>Percent-encodes one segment of a URL path.</summary>
+		public static string TY(string segment) { return Tq(segment); }
+
+		public static string uh(string separator, ItemList<string> values) { return values == null ? "" : string.Join(separator, values); }
+
+		/// <summary>A sorted copy of the names.</summary>
+		public static string[] wc(string[] names)
+		{
+			string[] copy = (string[])names.Clone();
+			Array.Sort(copy, StringComparer.Ordinal);
+			return copy;
+		}
+
+		/// <summary>The attributes of the item whose names match "prefix*", keyed by the rest of the name.</summary>
+		public static HeaderCollection Ek(MIRORELItem item, string pattern)
+		{
+			string prefix = pattern.EndsWith("*", StringComparison.Ordinal) ? pattern.Substring(0, pattern.Length - 1) : pattern;
+			HeaderCollection result = new HeaderCollection();
+			foreach (string attr in item.ListAttrs())
+			{
+				if (attr.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) && attr.Length > prefix.Length)
+				{
+					result.t(attr.Substring(prefix.Length), item.GetAttr(attr));
+				}
+			}
+			return result;
+		}
+
+		/// <summary>The last write time of a file in milliseconds since 1970, or 0 when it does not exist.</summary>
+		public static long E(string path)
+		{
+			if (!File.Exists(path))
+			{
+				return 0;
+			}
+			return new DateTimeOffset(File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds();
+		}
+
+		/// <summary>The name of the operating system: Windows, Linux or Mac OS X.</summary>
+		public static string GetOsName()
+		{
+			if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+			{
+				return "Windows";
+			}
+			if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
+			{
+				return "Mac OS X";
+			}
+			return "Linux";
+		}
+		public static string GetOSName() { return GetOsName(); }
+	}
+}
