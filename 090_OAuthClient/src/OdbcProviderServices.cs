@@ -1,3 +1,4 @@
+using Qfj = OAuthClient.StringUtil2;
 using System;
 using System.Collections.Generic;
 using System.Data;
