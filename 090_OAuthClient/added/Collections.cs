@@ -258,6 +258,7 @@ namespace OAuthClient
 		}
 
 		public bool ContainsKey(TKey key) { return key != null && this.map.ContainsKey(key); }
+		public bool ContainsKey(object key) { return key is TKey && this.map.ContainsKey((TKey)key); }
 		public void r(TKey key)
 		{
 			if (key != null)
