@@ -1,17 +1,18 @@
-// The log modules of the OData driver, written from their callers: each names the source of a log
-// message; H gives the module for one connection, C a sub-module. The fields the driver calls by
-// short names carry those names as their text, since their original names are not known.
+// The log modules of the OData driver, written from their callers: a LogModules value names the
+// source of a log message (the driver passes them as parameters of that type); H gives the module
+// for one connection, C a sub-module. The fields the driver calls by short names carry those names
+// as their text, since their original names are not known.
 using System.Text;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    public class LogModule : ILogModule {
+    public class LogModules : ILogModule {
         private readonly string name;
         private readonly string connectionId;
 
-        public LogModule(string name) : this(name, null) { }
+        public LogModules(string name) : this(name, null) { }
 
-        public LogModule(string name, string connectionId) {
+        public LogModules(string name, string connectionId) {
             this.name = name;
             this.connectionId = connectionId;
         }
@@ -24,44 +25,45 @@ namespace ODataProvider {
         }
 
         /// <summary>The module for the connection of the id.</summary>
-        public LogModule H(object connectionId) { return new LogModule(name, connectionId == null ? null : connectionId.ToString()); }
-        public LogModule WithConnection(string connectionId) { return H(connectionId); }
+        public LogModules H(object connectionId) { return new LogModules(name, connectionId == null ? null : connectionId.ToString()); }
+        public LogModules WithConnection(string connectionId) { return H(connectionId); }
 
         /// <summary>The sub-module of the name.</summary>
-        public LogModule C(string sub) { return new LogModule(name + "." + sub, connectionId); }
-        public LogModule Get(object source) { return C(source == null ? "" : source.ToString()); }
+        public LogModules C(string sub) { return new LogModules(name + "." + sub, connectionId); }
+        public LogModules Get(object source) { return C(source == null ? "" : source.ToString()); }
+        public LogModules WithSource(object source) { return Get(source); }
 
         public override string ToString() {
             StringBuilder s = new StringBuilder();
             Build(s);
             return s.ToString();
         }
-    }
 
-    public static class LogModules {
-        public static readonly LogModule Default = new LogModule("Default");
-        public static readonly LogModule General = new LogModule("General");
-        public static readonly LogModule Execution = new LogModule("Execution");
-        public static readonly LogModule Query = new LogModule("Query");
-        public static readonly LogModule Read = new LogModule("Read");
-        public static readonly LogModule Jobs = new LogModule("Jobs");
-        public static readonly LogModule Parallel = new LogModule("Parallel");
-        public static readonly LogModule Conversion = new LogModule("Conversion");
-        public static readonly LogModule DataIntegration = new LogModule("DataIntegration");
-        public static readonly LogModule vc = new LogModule("vc");
-        public static readonly LogModule w = new LogModule("w");
-        public static readonly LogModule U = new LogModule("U");
-        public static readonly LogModule Y = new LogModule("Y");
-        public static readonly LogModule vA = new LogModule("vA");
-        public static readonly LogModule z = new LogModule("z");
-        public static readonly LogModule f = new LogModule("f");
-        public static readonly LogModule vS = new LogModule("vS");
-        public static readonly LogModule J = new LogModule("J");
-        public static readonly LogModule vv = new LogModule("vv");
-        public static readonly LogModule K = new LogModule("K");
-        public static readonly LogModule vU = new LogModule("vU");
-        public static readonly LogModule vR = new LogModule("vR");
-        public static readonly LogModule o = new LogModule("o");
-        public static readonly LogModule E = new LogModule("E");
+        public static readonly LogModules Default = new LogModules("Default");
+        public static readonly LogModules General = new LogModules("General");
+        public static readonly LogModules Execution = new LogModules("Execution");
+        public static readonly LogModules Query = new LogModules("Query");
+        public static readonly LogModules Read = new LogModules("Read");
+        public static readonly LogModules Jobs = new LogModules("Jobs");
+        public static readonly LogModules Parallel = new LogModules("Parallel");
+        public static readonly LogModules Conversion = new LogModules("Conversion");
+        public static readonly LogModules DataIntegration = new LogModules("DataIntegration");
+        public static readonly LogModules vc = new LogModules("vc");
+        public static readonly LogModules w = new LogModules("w");
+        public static readonly LogModules U = new LogModules("U");
+        public static readonly LogModules Y = new LogModules("Y");
+        public static readonly LogModules vA = new LogModules("vA");
+        public static readonly LogModules z = new LogModules("z");
+        public static readonly LogModules f = new LogModules("f");
+        public static readonly LogModules vS = new LogModules("vS");
+        public static readonly LogModules J = new LogModules("J");
+        public static readonly LogModules vv = new LogModules("vv");
+        public static readonly LogModules K = new LogModules("K");
+        public static readonly LogModules vU = new LogModules("vU");
+        public static readonly LogModules vR = new LogModules("vR");
+        public static readonly LogModules o = new LogModules("o");
+        public static readonly LogModules E = new LogModules("E");
+        public static readonly LogModules iha = new LogModules("iha");
+        public static readonly LogModules ihb = new LogModules("ihb");
     }
 }
