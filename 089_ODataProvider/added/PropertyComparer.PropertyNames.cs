@@ -1,0 +1,7 @@
+// The field of PropertyComparer that its static constructor fills (the names of the property
+// columns), written from that constructor.
+namespace ODataProvider {
+    internal partial class PropertyComparer {
+        internal static string[] PropertyNames;
+    }
+}
