@@ -146,6 +146,7 @@ namespace ODataProvider {
         }
 
         public int Size() { return Count; }
+        public int W() { return Count; }
         public bool y() { return Count == 0; }
         /// <summary>The last item.</summary>
         public object i() { return this[Count - 1]; }
@@ -156,6 +157,8 @@ namespace ODataProvider {
         public object ItemAt(int index) { return this[index]; }
 
         public void K(int index, object value) { this[index] = value; }
+        /// <summary>Adds the values of another list.</summary>
+        public void K(ObjectList values) { AddRange(values); }
         public void Set(int index, object value) { this[index] = value; }
         public void SetAt(int index, object value) { this[index] = value; }
         public void g(object value, int index) { this[index] = value; }

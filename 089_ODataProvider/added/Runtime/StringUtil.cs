@@ -107,6 +107,7 @@ namespace ODataProvider {
         public static string[] TP(string s, bool trim, char separator) { return TO(s, trim, separator.ToString()); }
         public static string[] Nf(string s, char separator) { return TO(s, true, separator.ToString()); }
         public static string[] Split(string s, bool trim, string separator) { return TO(s, trim, separator); }
+        public static string[] Split(string s, string separator) { return s == null ? new string[0] : s.Split(new string[] { separator }, StringSplitOptions.None); }
         public static string[] SplitString(string s, bool trim, char separator) { return TP(s, trim, separator); }
 
         /// <summary>s with every from replaced by to.</summary>
@@ -116,7 +117,7 @@ namespace ODataProvider {
         public static string Tb(string s, string pattern, string to) { return s == null ? null : System.Text.RegularExpressions.Regex.Replace(s, pattern, to); }
 
         /// <summary>The format filled with the values.</summary>
-        public static string rd(string format, object[] args) { return string.Format(CultureInfo.InvariantCulture, format, args); }
+        public static string rd(string format, params object[] args) { return args == null || args.Length == 0 ? format : string.Format(CultureInfo.InvariantCulture, format, args); }
         public static string rf(string format, object[] args) { return rd(format, args); }
         public static string Format(string format, object[] args) { return rd(format, args); }
 
