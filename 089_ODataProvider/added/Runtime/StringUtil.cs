@@ -212,6 +212,19 @@ namespace ODataProvider {
             return sb.Append('"').ToString();
         }
 
+        /// <summary>Appends s escaped for JSON to the builder, in quotes when asked.</summary>
+        public static void TU(string s, bool quote, SqlStringBuilder builder) {
+            string literal = rC(s ?? "");
+            builder.OGI(quote ? literal : literal.Substring(1, literal.Length - 2));
+        }
+
+        /// <summary>s escaped for XML text and attribute values.</summary>
+        public static string NZ(string s) { return s == null ? null : System.Security.SecurityElement.Escape(s); }
+
+        /// <summary>The UTF-8 bytes of s.</summary>
+        public static byte[] GE(string s) { return Encoding.UTF8.GetBytes(s ?? ""); }
+        public static byte[] ToBytes(string s) { return GE(s); }
+
         /// <summary>s encoded for a URL (form data, key names).</summary>
         public static string Nw(string s) { return s == null ? "" : Uri.EscapeDataString(s); }
 
