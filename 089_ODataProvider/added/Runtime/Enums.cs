@@ -15,15 +15,6 @@ namespace ODataProvider {
         Ifc
     }
 
-    /// <summary>The clause of a query that a column rule looks at.</summary>
-    internal enum CLAUSE_TYPE {
-        COLUMNS,
-        CRITERIA,
-        GROUPBY,
-        HAVING,
-        ORDERBY
-    }
-
     /// <summary>The part of a date that the date functions (DATEPART, DATEDIFF, DATE_TRUNC, EXTRACT) take.</summary>
     internal enum DatePart {
         None,
