@@ -4,8 +4,6 @@
 namespace ODataProvider {
     internal interface CommandBase {
         void Execute(IStreamContext context);
-
-        string GetDescription();
     }
 
     internal interface IStreamContext {

@@ -23,7 +23,6 @@ namespace ODataProvider {
       return authenticator.GetResource();
     }
     public virtual void Execute(IStreamContext context) {}
-    string CommandBase.GetDescription() { return DM(); }
     public string DM() {
       return "";
     }
