@@ -3,6 +3,7 @@ using EvdeFen.Sql;
 
 namespace ODataProvider {
   internal class ManagedIdentityAuthenticator : CommandBase {
+    void CommandBase.Execute(IStreamContext context) { Authenticate(context); }
     public void Authenticate(IStreamContext context) {
       DataRow2 settings = context.pI();
       StringUtil.NI(context.pe(), settings, false);

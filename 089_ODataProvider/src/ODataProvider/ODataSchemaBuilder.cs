@@ -34,6 +34,7 @@ class ODataSchemaBuilder : ODataRequestBuilder, CommandBase {
 	public string GetDisplayName() {
 		return "";
 	}
+	void CommandBase.Execute(IStreamContext context) { Run(context); }
 	public void Run(IStreamContext context) {
 		this.Initialize(context);
 		BuildSchema(context);

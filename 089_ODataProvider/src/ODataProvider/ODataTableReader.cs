@@ -85,6 +85,7 @@ namespace ODataProvider
 			return "";
 		}
 
+		void CommandBase.Execute(IStreamContext context) { ProcessRequest(context); }
 		public void ProcessRequest(IStreamContext context)
 		{
 			Initialize(context);

@@ -18,6 +18,7 @@ namespace ODataProvider
 			return "";
 		}
 
+		void CommandBase.Execute(IStreamContext context) { ExecutePagedQuery(context); }
 		public void ExecutePagedQuery(IStreamContext context)
 		{
 			DataRow2 request = context.pe();

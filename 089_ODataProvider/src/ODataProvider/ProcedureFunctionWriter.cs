@@ -9,6 +9,7 @@ namespace ODataProvider
 			return "";
 		}
 
+		void CommandBase.Execute(IStreamContext context) { WriteMetadata(context); }
 		public void WriteMetadata(IStreamContext context)
 		{
 			Initialize(context);

@@ -69,6 +69,7 @@ namespace ODataProvider
 			ProcessRows(rowsManager);
 		}
 
+		void CommandBase.Execute(IStreamContext context) { Run(context); }
 		public void Run(IStreamContext context)
 		{
 			Initialize(context);
