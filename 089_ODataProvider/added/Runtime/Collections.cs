@@ -81,13 +81,11 @@ namespace ODataProvider {
         public int Ux() { return Count; }
         public int Size() { return Count; }
         public int GetCount() { return Count; }
-        public int get_Count() { return Count; }
 
         public T VI(int index) { return this[index]; }
         public T Get(int index) { return this[index]; }
         public T GetAt(int index) { return this[index]; }
         public T GetItem(int index) { return this[index]; }
-        public T get_Item(int index) { return this[index]; }
 
         public void C(int index, T value) { this[index] = value; }
         public void N(int index, T value) { Insert(index, value); }

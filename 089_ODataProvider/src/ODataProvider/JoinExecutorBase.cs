@@ -945,7 +945,7 @@ namespace ODataProvider
 		private ItemList2<IRowCollection> ApplyExpressions(ItemList2<IRowCollection> input, bool always)
 		{
 			// Without expressions the joined rows are the result, unchanged.
-			if (expressions.get_Count() == 0)
+			if (expressions.Count == 0)
 			{
 				return input;
 			}
@@ -966,9 +966,9 @@ namespace ODataProvider
 					// The expressions after the select list are walked from the end. Grouping
 					// nodes give the group key and the rest are filters; a filter that is not true
 					// drops the row unless always is set.
-					for (int index = expressions.get_Count() - 1; index >= selectCount && accepted; index--)
+					for (int index = expressions.Count - 1; index >= selectCount && accepted; index--)
 					{
-						IRowNode node = expressions.get_Item(index);
+						IRowNode node = expressions[index];
 						if (!node.IsVisible())
 						{
 							IRowValue value = node.FindRow(current);
@@ -1149,7 +1149,7 @@ namespace ODataProvider
 			TriState state = TriState.FalseValue;
 			for (int i = 0; i < count; i++)
 			{
-				IRowNode node = nodes.get_Item(i);
+				IRowNode node = nodes[i];
 				// An enabled node is bound to the current group's value and to its absolute column
 				// before it is evaluated.
 				if (node.IsEnabled())
@@ -1624,7 +1624,7 @@ namespace ODataProvider
 						// group filter is tested.
 						for (int i = 0; i < selectCount; i++)
 						{
-							IRowNode node = expressions.get_Item(i);
+							IRowNode node = expressions[i];
 							if (node.IsEnabled())
 							{
 								node.GetRow(current);
