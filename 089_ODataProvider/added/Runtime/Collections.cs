@@ -81,13 +81,11 @@ namespace ODataProvider {
         public int Ux() { return Count; }
         public int Size() { return Count; }
         public int GetCount() { return Count; }
-        public int get_Count() { return Count; }
 
         public T VI(int index) { return this[index]; }
         public T Get(int index) { return this[index]; }
         public T GetAt(int index) { return this[index]; }
         public T GetItem(int index) { return this[index]; }
-        public T get_Item(int index) { return this[index]; }
 
         public void C(int index, T value) { this[index] = value; }
         public void N(int index, T value) { Insert(index, value); }
@@ -146,6 +144,7 @@ namespace ODataProvider {
         }
 
         public int Size() { return Count; }
+        public int W() { return Count; }
         public bool y() { return Count == 0; }
         /// <summary>The last item.</summary>
         public object i() { return this[Count - 1]; }
@@ -156,6 +155,8 @@ namespace ODataProvider {
         public object ItemAt(int index) { return this[index]; }
 
         public void K(int index, object value) { this[index] = value; }
+        /// <summary>Adds the values of another list.</summary>
+        public void K(ObjectList values) { AddRange(values); }
         public void Set(int index, object value) { this[index] = value; }
         public void SetAt(int index, object value) { this[index] = value; }
         public void g(object value, int index) { this[index] = value; }

@@ -107,6 +107,7 @@ namespace ODataProvider {
         public static string[] TP(string s, bool trim, char separator) { return TO(s, trim, separator.ToString()); }
         public static string[] Nf(string s, char separator) { return TO(s, true, separator.ToString()); }
         public static string[] Split(string s, bool trim, string separator) { return TO(s, trim, separator); }
+        public static string[] Split(string s, string separator) { return s == null ? new string[0] : s.Split(new string[] { separator }, StringSplitOptions.None); }
         public static string[] SplitString(string s, bool trim, char separator) { return TP(s, trim, separator); }
 
         /// <summary>s with every from replaced by to.</summary>
@@ -116,7 +117,7 @@ namespace ODataProvider {
         public static string Tb(string s, string pattern, string to) { return s == null ? null : System.Text.RegularExpressions.Regex.Replace(s, pattern, to); }
 
         /// <summary>The format filled with the values.</summary>
-        public static string rd(string format, object[] args) { return string.Format(CultureInfo.InvariantCulture, format, args); }
+        public static string rd(string format, params object[] args) { return args == null || args.Length == 0 ? format : string.Format(CultureInfo.InvariantCulture, format, args); }
         public static string rf(string format, object[] args) { return rd(format, args); }
         public static string Format(string format, object[] args) { return rd(format, args); }
 
@@ -210,6 +211,19 @@ namespace ODataProvider {
             }
             return sb.Append('"').ToString();
         }
+
+        /// <summary>Appends s escaped for JSON to the builder, in quotes when asked.</summary>
+        public static void TU(string s, bool quote, SqlStringBuilder builder) {
+            string literal = rC(s ?? "");
+            builder.OGI(quote ? literal : literal.Substring(1, literal.Length - 2));
+        }
+
+        /// <summary>s escaped for XML text and attribute values.</summary>
+        public static string NZ(string s) { return s == null ? null : System.Security.SecurityElement.Escape(s); }
+
+        /// <summary>The UTF-8 bytes of s.</summary>
+        public static byte[] GE(string s) { return Encoding.UTF8.GetBytes(s ?? ""); }
+        public static byte[] ToBytes(string s) { return GE(s); }
 
         /// <summary>s encoded for a URL (form data, key names).</summary>
         public static string Nw(string s) { return s == null ? "" : Uri.EscapeDataString(s); }
