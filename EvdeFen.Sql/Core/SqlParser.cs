@@ -159,6 +159,32 @@ namespace EvdeFen.Sql
 			return StatementType.UNKNOWN;
 		}
 
+		public static SqlParser Parse(string sql)
+		{
+			return new SqlParser(sql);
+		}
+
+		public SqlInsertStatement GetInsert()
+		{
+			return statement as SqlInsertStatement;
+		}
+
+		public SqlUpdateStatement GetUpdate()
+		{
+			return statement as SqlUpdateStatement;
+		}
+
+		public SqlDeleteStatement GetDelete()
+		{
+			return statement as SqlDeleteStatement;
+		}
+
+		/// <summary>True when the statement calls a stored procedure (EXEC, CALL).</summary>
+		public bool IsStoredProcedure()
+		{
+			return type == StatementType.EXEC || type == StatementType.CALL || type == StatementType.SP;
+		}
+
 		public string GetOriginal()
 		{
 			return original ?? (statement == null ? null : statement.ToString());

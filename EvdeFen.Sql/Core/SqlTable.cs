@@ -51,6 +51,21 @@ namespace EvdeFen.Sql
 			return new SqlTable(null, null, alias, alias);
 		}
 
+		public static SqlTableBuilder CreateBuilder(string name)
+		{
+			return new SqlTableBuilder(null, null, name);
+		}
+
+		public static SqlTableBuilder CreateBuilder(string catalog, string schema, string name)
+		{
+			return new SqlTableBuilder(catalog, schema, name);
+		}
+
+		public bool HasAlias()
+		{
+			return !string.IsNullOrEmpty(alias);
+		}
+
 		public string GetCatalog()
 		{
 			return catalog;
@@ -249,6 +264,33 @@ namespace EvdeFen.Sql
 		public void SetCrossApply(SqlCrossApply c)
 		{
 			next = c;
+		}
+	}
+
+	/// <summary>Builds a table reference step by step: its name, then its alias.</summary>
+	public class SqlTableBuilder
+	{
+		private readonly string catalog;
+		private readonly string schema;
+		private readonly string name;
+		private string alias;
+
+		public SqlTableBuilder(string catalog, string schema, string name)
+		{
+			this.catalog = catalog;
+			this.schema = schema;
+			this.name = name;
+		}
+
+		public SqlTableBuilder SetAlias(string alias)
+		{
+			this.alias = alias;
+			return this;
+		}
+
+		public SqlTable Build()
+		{
+			return new SqlTable(catalog, schema, name, alias);
 		}
 	}
 }
