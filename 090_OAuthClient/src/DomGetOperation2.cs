@@ -1,4 +1,5 @@
 using System;
+using MelmeTro;
 using EvdeFen;
 using EvdeFen.Sql;
 
