@@ -110,6 +110,13 @@ namespace OAuthClient
 			return new DateParser(seconds ? DateTimeOffset.FromUnixTimeSeconds(unixTime).UtcDateTime : DateTimeOffset.FromUnixTimeMilliseconds(unixTime).UtcDateTime);
 		}
 
+		/// <summary>The date of a time in milliseconds since 1970.</summary>
+		public static DateParser B(long unixMillis, bool utc)
+		{
+			DateParser d = S(unixMillis, false);
+			return utc ? d : new DateParser(d.value.ToLocalTime().Ticks);
+		}
+
 		public static bool IsLeapYear(int year) { return DateTime.IsLeapYear(year); }
 
 		/// <summary>Java-style pattern letters in their .NET form.</summary>

@@ -79,3 +79,32 @@ namespace OAuthClient
 		public static string GetOSName() { return GetOsName(); }
 	}
 }
+
+namespace OAuthClient
+{
+	public static partial class StringUtil2
+	{
+		/// <summary>Splits on any of the separator characters; parts are trimmed with trim, empty ones dropped with skipEmpty.</summary>
+		public static string[] i(string s, bool trim, string separators, bool skipEmpty)
+		{
+			if (s == null)
+			{
+				return new string[0];
+			}
+			StringSplitOptions options = (trim ? StringSplitOptions.TrimEntries : StringSplitOptions.None) | (skipEmpty ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None);
+			return s.Split(separators.ToCharArray(), options);
+		}
+		public static string[] Tokenize(string s, bool trim, string separators, bool skipEmpty) { return i(s, trim, separators, skipEmpty); }
+		public static string[] SplitTokens(string s, bool trim, string separators, bool skipEmpty) { return i(s, trim, separators, skipEmpty); }
+		public static string[] SplitList(string s, bool trim, string separators, bool skipEmpty) { return i(s, trim, separators, skipEmpty); }
+		public static string[] D(string s, bool trim, char separator, bool skipEmpty) { return i(s, trim, separator.ToString(), skipEmpty); }
+	}
+
+	/// <summary>The separator of local file paths.</summary>
+	internal partial class PathSeparatorHolder
+	{
+		public static string q() { return System.IO.Path.DirectorySeparatorChar.ToString(); }
+		public static string Get() { return q(); }
+		public static string GetSeparator() { return q(); }
+	}
+}
