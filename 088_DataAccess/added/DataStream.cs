@@ -65,6 +65,7 @@ namespace DataAccess
 		public virtual void WriteAll(byte[] a) { Write(a, 0, a.Length); }
 		public virtual void Nu(byte[] a, int b, int c) { Write(a, b, c); }
 
+		public virtual void Flush() { if (InnerStream != null) InnerStream.Flush(); }
 		public virtual void Close() { if (InnerStream != null) InnerStream.Close(); }
 		public virtual void uZ() { Close(); }
 	}
