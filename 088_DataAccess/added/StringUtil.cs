@@ -24,6 +24,7 @@ namespace DataAccess
 		public static bool C(string a, int ao, string b, int bo) { return string.Equals(a.Substring(ao), b.Substring(bo), StringComparison.OrdinalIgnoreCase); }
 
 		public static bool Im(string[] a, string b) { return a != null && Array.Exists(a, x => EqualsIgnoreCase(x, b)); }
+		public static bool Contains(string[] a, string b) { return Im(a, b); }
 
 		/// <summary>Identifier to lower case (unquoted names, option keys).</summary>
 		public static string av(string a) { return a == null ? null : a.ToLowerInvariant(); }

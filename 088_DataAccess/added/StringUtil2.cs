@@ -27,6 +27,8 @@ namespace DataAccess
 		public static string GT(System.Collections.Generic.IEnumerable<string> a, string b) { return string.Join(b, a); }
 		public static string[] Gx(string a, string b) { return a.Split(new string[] { b }, StringSplitOptions.None); }
 		public static string[] SplitString(string a, string b) { return Gx(a, b); }
+		/// <summary>Integer of hexadecimal text (chunk sizes, character references).</summary>
+		public static int xv(string a) { return int.Parse(a.Trim(), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture); }
 		public static int xQ(string a) { return int.Parse(a.Trim(), System.Globalization.CultureInfo.InvariantCulture); }
 		public static string NewGuid() { return Guid.NewGuid().ToString(); }
 
