@@ -1,0 +1,74 @@
+using System;
+using System.Text;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// A growable byte buffer. q() is the backing array (it can be longer than the content), g()
+	/// and getBytes() a copy of the content, U() its length. Ranges given as (start, end) end before
+	/// end. x(charset) sets the charset that C() and GetText() decode with; x() empties the buffer.
+	/// </summary>
+	internal partial class ByteBuilder
+	{
+		private byte[] data;
+		private int length;
+		private string charset = "UTF-8";
+
+		public ByteBuilder() : this(64) { }
+
+		public ByteBuilder(int a) { data = new byte[Math.Max(a, 1)]; }
+
+		private void Grow(int extra)
+		{
+			if (length + extra > data.Length)
+			{
+				Array.Resize(ref data, Math.Max(data.Length * 2, length + extra));
+			}
+		}
+
+		public void Write(byte[] a, int b, int c)
+		{
+			Grow(c);
+			Array.Copy(a, b, data, length, c);
+			length += c;
+		}
+
+		public void WriteByte(byte a) { Grow(1); data[length++] = a; }
+		public void f(byte a) { WriteByte(a); }
+		public void appendByte(byte a) { WriteByte(a); }
+		public void Append(byte a) { WriteByte(a); }
+		public void C(byte[] a) { Write(a, 0, a.Length); }
+		public void S(byte[] a, int b, int c) { Write(a, b, c - b); }
+		public void AppendRange(byte[] a, int b, int c) { Write(a, b, c - b); }
+		public void l(string a) { C(Encoding.GetEncoding(charset).GetBytes(a)); }
+
+		public int U() { return length; }
+		public int GetLength() { return length; }
+		public byte[] q() { return data; }
+		public byte[] g() { byte[] r = new byte[length]; Array.Copy(data, r, length); return r; }
+		public byte[] getBytes() { return g(); }
+		/// <summary>Copy of the content from index a to the end.</summary>
+		public byte[] mx(int a) { byte[] r = new byte[length - a]; Array.Copy(data, a, r, 0, r.Length); return r; }
+
+		public void R() { length = 0; }
+		public void x() { length = 0; }
+		public void Clear() { length = 0; }
+		public void x(string a) { charset = a; }
+
+		/// <summary>Removes the bytes from index a up to index b.</summary>
+		public void a(int a, int b) { Array.Copy(data, b, data, a, length - b); length -= b - a; }
+
+		/// <summary>Index of a byte sequence from index b, or -1; p looks only before index c.</summary>
+		public int i(byte[] a, int b) { return p(a, b, length); }
+		public int p(byte[] a, int b, int c)
+		{
+			int found = data.AsSpan(b, Math.Min(c, length) - b).IndexOf(a);
+			return found < 0 ? -1 : found + b;
+		}
+
+		public bool StartsWith(byte[] a) { return length >= a.Length && data.AsSpan(0, a.Length).SequenceEqual(a); }
+
+		public string C() { return Encoding.GetEncoding(charset).GetString(data, 0, length); }
+		public string GetText() { return C(); }
+	}
+}
