@@ -33,7 +33,7 @@ namespace DataAccess
 			length += c;
 		}
 
-		public void WriteByte(byte a) { Grow(1); data[length++] = a; }
+		public void WriteByte(int a) { Grow(1); data[length++] = (byte) a; }
 		public void f(byte a) { WriteByte(a); }
 		public void appendByte(byte a) { WriteByte(a); }
 		public void Append(byte a) { WriteByte(a); }
@@ -47,6 +47,7 @@ namespace DataAccess
 		public byte[] q() { return data; }
 		public byte[] g() { byte[] r = new byte[length]; Array.Copy(data, r, length); return r; }
 		public byte[] getBytes() { return g(); }
+		public byte[] ToArray() { return g(); }
 		/// <summary>Copy of the content from index a to the end.</summary>
 		public byte[] mx(int a) { byte[] r = new byte[length - a]; Array.Copy(data, a, r, 0, r.Length); return r; }
 
