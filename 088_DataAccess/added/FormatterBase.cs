@@ -1,14 +1,19 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// A value formatter of the script language ("[attr | name(params)]"): its help text and the
-	/// formatted value of an attribute's values.
+	/// A value formatter of the script language ("[attr | name(params)]"): the formatted value of
+	/// an attribute's values. (Each formatter also has a help text, under several names; no caller
+	/// reads it through this interface.)
 	/// </summary>
 	internal interface IFormatter
 	{
-		string GetHelp();
-
 		string Evaluate(string[] values, string[] parameters);
+	}
+
+	internal static class FormatterExtensions
+	{
+		/// <summary>The name under which the script code runs a formatter.</summary>
+		public static string cB(this IFormatter a, string[] values, string[] parameters) { return a.Evaluate(values, parameters); }
 	}
 
 	/// <summary>
