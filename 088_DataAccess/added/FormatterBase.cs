@@ -35,3 +35,13 @@ namespace DataAccess
 		public virtual string Invoke(string value, string[] parameters) { return Evaluate(value, parameters); }
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The same one-value formatter base, under the name that some formatters use.
+	/// </summary>
+	internal abstract class FormatterBaseTwo : FormatterBase
+	{
+	}
+}
