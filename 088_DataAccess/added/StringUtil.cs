@@ -121,6 +121,17 @@ namespace DataAccess
 		public static byte[] Yu(string a, string b) { return Encoding.GetEncoding(b).GetBytes(a); }
 		public static string bf(byte[] a, int b, int c, string d) { return Encoding.GetEncoding(d).GetString(a, b, c); }
 
+		/// <summary>The name under which a formatter or function is called: its class name in lower case.</summary>
+		public static string iH(object a) { return a.GetType().Name.ToLowerInvariant(); }
+		public static string GetFormatterName(object a) { return iH(a); }
+		public static string GetFunctionName(object a) { return iH(a); }
+
+		public static int ParseInt(string a, int b) { return Kh(a, b); }
+
+		public static bool HJ(string a) { return Directory.Exists(a); }
+		public static bool C(string a) { return Directory.Exists(a) || File.Exists(a); }
+		public static string Hp(string a) { return Path.GetFullPath(a); }
+
 		public static string GetPlatformName() { return Environment.OSVersion.Platform.ToString(); }
 
 		public static string a(string a) { return Path.GetFileName(a); }
