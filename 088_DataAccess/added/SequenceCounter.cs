@@ -2,11 +2,13 @@ namespace DataAccess
 {
 	/// <summary>
 	/// Running state of an aggregate or window function (sum, count, average, rank, concat):
-	/// a current value, a reset that each kind defines, and a copy for a new group.
+	/// a current value, a count of the rows seen (Increment, GetValue2, ClearCount; Reset leaves it),
+	/// a reset that each kind defines, and a copy for a new group.
 	/// </summary>
 	internal abstract class SequenceCounter
 	{
 		private object value;
+		private long count;
 
 		protected SequenceCounter(object value)
 		{
@@ -20,6 +22,12 @@ namespace DataAccess
 		public virtual bool IsNull() { return GetValue() == null; }
 
 		public void Reset() { OnReset(); }
+
+		protected void Increment() { count++; }
+
+		protected long GetValue2() { return count; }
+
+		protected void ClearCount() { count = 0; }
 
 		protected abstract void OnReset();
 
