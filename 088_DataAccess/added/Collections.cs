@@ -65,6 +65,7 @@ namespace DataAccess
 		public static string T(string a, int d) { return TailOf(a, d); }
 		public static string T(string a, int d, int e) { return Range(a, d, e); }
 		public static string Substring(string a, int d, int e) { return Range(a, d, e); }
+		public static string Substring(string a, int d) { return TailOf(a, d); }
 		public static string i(TextBuffer a, int d, int e) { return SliceText(a, d, e); }
 		public static byte[] b(string a) { return GetBytes2(a); }
 		public static byte[] b(string a, string d) { return GetBytesWithCharset(a, d); }

@@ -132,6 +132,58 @@ namespace DataAccess
 		public static bool C(string a) { return Directory.Exists(a) || File.Exists(a); }
 		public static string Hp(string a) { return Path.GetFullPath(a); }
 
+		public static bool ParseBoolean(string a, bool b) { return ToBoolean(a, b); }
+
+		/// <summary>A new GUID as text ("xxxxxxxx-xxxx-...").</summary>
+		public static string S() { return Guid.NewGuid().ToString(); }
+
+		public static string EncodeBase64(string a) { return Convert.ToBase64String(Encoding.UTF8.GetBytes(a)); }
+		public static string EncodeBase64(byte[] a) { return Convert.ToBase64String(a); }
+		/// <summary>The UTF-8 text of Base64 data.</summary>
+		public static string DecodeBase64(string a) { return Encoding.UTF8.GetString(Convert.FromBase64String(a)); }
+
+		public static string Ha(string a) { return Path.GetDirectoryName(a); }
+		public static string HR(string a) { return Path.GetPathRoot(a); }
+
+		/// <summary>A CSV field: quoted, with quotes doubled, when it holds a comma, a quote or a line break.</summary>
+		public static string EscapeCsv(string a)
+		{
+			if (a == null) return "";
+			return a.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) < 0 ? a : "\"" + a.Replace("\"", "\"\"") + "\"";
+		}
+
+		/// <summary>HTML-escaped text; with b set, spaces become &amp;nbsp; too.</summary>
+		public static string HtmlEncode(string a, bool b) { string r = System.Net.WebUtility.HtmlEncode(a); return b ? r.Replace(" ", "&nbsp;") : r; }
+		public static string HtmlDecode(string a) { return System.Net.WebUtility.HtmlDecode(a); }
+
+		/// <summary>JSON string content: quotes, backslashes and control characters escaped.</summary>
+		public static string JsonEscape(string a)
+		{
+			if (a == null) return "";
+			string quoted = System.Text.Json.JsonSerializer.Serialize(a, new System.Text.Json.JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
+			return quoted.Substring(1, quoted.Length - 2);
+		}
+
+		/// <summary>A single-line JavaScript string literal's content (quotes, backslashes and line breaks escaped), in double quotes when b is set.</summary>
+		public static string JsEscape(string a, bool b)
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (char c in a ?? "")
+			{
+				switch (c)
+				{
+					case '\\': sb.Append("\\\\"); break;
+					case '\'': sb.Append("\\'"); break;
+					case '"': sb.Append("\\\""); break;
+					case '\n': sb.Append("\\n"); break;
+					case '\r': sb.Append("\\r"); break;
+					case '\t': sb.Append("\\t"); break;
+					default: sb.Append(c); break;
+				}
+			}
+			return b ? "\"" + sb + "\"" : sb.ToString();
+		}
+
 		public static string GetPlatformName() { return Environment.OSVersion.Platform.ToString(); }
 
 		public static string a(string a) { return Path.GetFileName(a); }
