@@ -1,12 +1,34 @@
 using System;
+using System.Globalization;
 
 namespace DataAccess
 {
 	/// <summary>
-	/// Date and time values of the engine; U() is the current local time.
+	/// Date and time values of the engine; U() is the current local time. XOr formats with a .NET
+	/// format string ("s" is yyyy-MM-ddTHH:mm:ss), or "file" for the Windows file time.
 	/// </summary>
 	internal partial class DateTimeValue
 	{
+		private readonly DateTime value;
+
+		public DateTimeValue(DateTime value)
+		{
+			this.value = value;
+		}
+
 		public static DateTime U() { return DateTime.Now; }
+
+		public static bool IsLeapYear(int year) { return DateTime.IsLeapYear(year); }
+
+		public string XOr(string format)
+		{
+			return format == "file" ? value.ToFileTime().ToString(CultureInfo.InvariantCulture) : value.ToString(format, CultureInfo.InvariantCulture);
+		}
+	}
+
+	internal static class DateTimeValueExtensions
+	{
+		/// <summary>XOr on the DateTime that U() gives.</summary>
+		public static string XOr(this DateTime a, string format) { return new DateTimeValue(a).XOr(format); }
 	}
 }
