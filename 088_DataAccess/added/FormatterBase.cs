@@ -1,0 +1,47 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// A value formatter of the script language ("[attr | name(params)]"): the formatted value of
+	/// an attribute's values. (Each formatter also has a help text, under several names; no caller
+	/// reads it through this interface.)
+	/// </summary>
+	internal interface IFormatter
+	{
+		string Evaluate(string[] values, string[] parameters);
+	}
+
+	internal static class FormatterExtensions
+	{
+		/// <summary>The name under which the script code runs a formatter.</summary>
+		public static string cB(this IFormatter a, string[] values, string[] parameters) { return a.Evaluate(values, parameters); }
+	}
+
+	/// <summary>
+	/// Base of the one-value formatters: the value is the attribute's first value (null when it has
+	/// none). Subclasses override the one-value operation under one of three names (Evaluate, Format,
+	/// Invoke); each of these calls the next, so every name reaches the subclass's own.
+	/// </summary>
+	internal abstract class FormatterBase
+	{
+		public string Evaluate(string[] values, string[] parameters)
+		{
+			return Evaluate(values == null || values.Length == 0 ? null : values[0], parameters);
+		}
+
+		public virtual string Evaluate(string value, string[] parameters) { return Format(value, parameters); }
+
+		public virtual string Format(string value, string[] parameters) { return Invoke(value, parameters); }
+
+		public virtual string Invoke(string value, string[] parameters) { return Evaluate(value, parameters); }
+	}
+}
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The same one-value formatter base, under the name that some formatters use.
+	/// </summary>
+	internal abstract class FormatterBaseTwo : FormatterBase
+	{
+	}
+}
