@@ -1,0 +1,33 @@
+using System;
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// The short names by which the Connect driver's files call the engine's collections and text
+	/// builder (TextBuilder, ItemList, ItemEnumerator, FunctionTable), each mapped to its member.
+	/// </summary>
+	internal static class CollectionCalls
+	{
+		public static TextBuilder oS(this TextBuilder b, string value) { return b.Append(value); }
+		public static TextBuilder oS(this TextBuilder b, char value) { return b.Append(value); }
+		public static TextBuilder oS(this TextBuilder b, TextBuilder value) { return b.Append(value); }
+		public static TextBuilder oS(this TextBuilder b, object value) { return b.Append(value); }
+		public static int P(this TextBuilder b) { return b.GetLength(); }
+		public static char L(this TextBuilder b, int index) { return b.CharAt(index); }
+		public static void n(this TextBuilder b, int length) { b.SetLength(length); }
+		public static TextBuilder Ko(this TextBuilder b, int index, string value) { return b.Insert(index, value); }
+		public static TextBuilder b(this TextBuilder b, int start, int end) { return b.RemoveRange(start, end); }
+		public static TextBuilder G(this TextBuilder b) { return b.Reverse(); }
+
+		public static int CM<T>(this ItemList<T> list) { return list.ItemCount(); }
+		public static int GetCount<T>(this ItemList<T> list) { return list.ItemCount(); }
+		public static T hx<T>(this ItemList<T> list, int index) { return list.GetAt(index); }
+		public static ItemEnumerator2<T> i<T>(this ItemList<T> list) { return list.CreateEnumerator(); }
+		public static object f<T>(this ItemList<T> list, Type type) { return list.ToTypedArray(type); }
+
+		public static bool lA(this ItemEnumerator e) { return e.HasMore(); }
+		public static object lV(this ItemEnumerator e) { return e.Read(); }
+
+		public static void Jy<TKey, TValue>(this FunctionTable<TKey, TValue> table, TKey key, TValue value) { table.AddOrReplace(key, value); }
+	}
+}
