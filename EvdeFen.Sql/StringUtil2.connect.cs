@@ -196,5 +196,28 @@ namespace SqlFunctions
 		{
 			return System.IO.File.Exists(path);
 		}
+			public static string[] Split(string s, string separator)
+		{
+			return SG(s, separator);
+		}
+
+		/// <summary>Splits on a character; trim trims each part.</summary>
+		public static string[] Split(string s, bool trim, char separator)
+		{
+			string[] parts = s.Split(separator);
+			if (trim)
+			{
+				for (int i = 0; i < parts.Length; i++)
+				{
+					parts[i] = parts[i].Trim();
+				}
+			}
+			return parts;
+		}
+
+		public static string Join(string separator, string[] values)
+		{
+			return Join(separator, values, false);
+		}
 	}
 }

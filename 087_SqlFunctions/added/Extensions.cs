@@ -28,6 +28,8 @@ namespace SqlFunctions
 		public static bool lA(this ItemEnumerator e) { return e.HasMore(); }
 		public static object lV(this ItemEnumerator e) { return e.Read(); }
 
+		public static void P(this JsonNode4 node, string indent, TextBuilder builder, bool pretty) { node.WriteTo(indent, builder, pretty); }
+
 		public static void Jy<TKey, TValue>(this FunctionTable<TKey, TValue> table, TKey key, TValue value) { table.AddOrReplace(key, value); }
 	}
 }
