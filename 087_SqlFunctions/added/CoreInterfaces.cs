@@ -75,4 +75,208 @@ namespace SqlFunctions
 	internal interface CacheConnection
 	{
 	}
+
+	internal interface IArchiveStream
+	{
+	}
+
+	internal interface ICallbackHandler
+	{
+	}
+
+	internal interface IChainLink<T>
+	{
+	}
+
+	internal interface IClientHelloCallback
+	{
+	}
+
+	internal interface ICompressionSettings
+	{
+	}
+
+	internal interface ICondition2
+	{
+	}
+
+	internal interface IConnectionInfo
+	{
+	}
+
+	internal interface IDataListener
+	{
+	}
+
+	internal interface IDataSink
+	{
+	}
+
+	internal interface IDataStream
+	{
+	}
+
+	internal interface IDecompressor
+	{
+	}
+
+	internal interface IDirectoryFileService
+	{
+	}
+
+	internal interface IErrorCallback
+	{
+	}
+
+	internal interface IErrorSink
+	{
+	}
+
+	internal interface IFeedBase
+	{
+	}
+
+	internal interface IFileService
+	{
+	}
+
+	internal interface IFrame
+	{
+	}
+
+	internal interface IHint
+	{
+	}
+
+	internal interface IHttpCallbacks
+	{
+	}
+
+	internal interface IJoinResult
+	{
+	}
+
+	internal interface IJsonHandler
+	{
+	}
+
+	internal interface IJsonNavigator
+	{
+	}
+
+	internal interface IJsonParserHandler
+	{
+	}
+
+	internal interface ILibraryResolver
+	{
+	}
+
+	internal interface ILogSink
+	{
+	}
+
+	internal interface IMarkup
+	{
+	}
+
+	internal interface IMarkupEventSink
+	{
+	}
+
+	internal interface IMimeListener
+	{
+	}
+
+	internal interface IOptionReader
+	{
+	}
+
+	internal interface IPacket
+	{
+	}
+
+	internal interface IPageEventSink
+	{
+	}
+
+	internal interface IPageProvider
+	{
+	}
+
+	internal interface IPagedCursor
+	{
+	}
+
+	internal interface IPendingRow
+	{
+	}
+
+	internal interface IPipeline
+	{
+	}
+
+	internal interface IProgressListener
+	{
+	}
+
+	internal interface IReplicator
+	{
+	}
+
+	internal interface IRequestListener
+	{
+	}
+
+	internal interface IResponseSink
+	{
+	}
+
+	internal interface IRowCounter
+	{
+	}
+
+	internal interface IRowIndex<T, U>
+	{
+	}
+
+	internal interface IScriptHost
+	{
+	}
+
+	internal interface ISessionStore
+	{
+	}
+
+	internal interface ISocketConnection
+	{
+	}
+
+	internal interface IStatementRewriter
+	{
+	}
+
+	internal interface ISwitchNotifier
+	{
+	}
+
+	internal interface ITransferEvents
+	{
+	}
+
+	internal interface IValueChain
+	{
+	}
+
+	internal interface IVerificationListener
+	{
+	}
+
+	internal interface IVerificationLogger
+	{
+	}
+
+	internal interface IZipEntryWriter
+	{
+	}
 }

@@ -8,6 +8,7 @@ namespace SqlFunctions
 	/// </summary>
 	class CurrentDirectoryFormatter : TableLoader
 	{
+		string TableLoader.Evaluate(string[] values, string[] parameters) { return GetCurrentDirectoryPath(values, parameters); }
 
 		#region Member Functions (3)
 		public string DescribeCurrentDirectory()

@@ -9,6 +9,7 @@ namespace SqlFunctions
 	/// </summary>
 	class ExpressionFormatter : TableLoader
 	{
+		string TableLoader.Evaluate(string[] values, string[] parameters) { return EvaluateExpression(values, parameters); }
 
 		#region Member Functions (3)
 		public string DescribeExpression()

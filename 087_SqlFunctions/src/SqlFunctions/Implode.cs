@@ -7,6 +7,7 @@ namespace SqlFunctions {
 	/// Implodes multiple values an attribute to a string.
 	/// </summary>
 	class Implode : TableLoader {
+		string TableLoader.Evaluate(string[] values, string[] parameters) { return JoinValues(values, parameters); }
 
 		public string DescribeXml() {
 			return "<mirorel:info title='[rss:attr | " + StringUtil2.GetFormatterName(this) + "([separator])]' desc='Implodes multiple values to a string separated by a separator.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><input name='separator' desc='The optional separator.' default=' ' /><output desc='All the values of the attribute concatenated using the separator.'/>.'</mirorel:info>";

@@ -1,5 +1,6 @@
 namespace SqlFunctions {
   internal class JoinValuesFormatter : TableLoader {
+  	string TableLoader.Evaluate(string[] values, string[] parameters) { return Apply(values, parameters); }
 
     public string GetHelp() {
       return "<mirorel:info title='[rss:attr | print([delim])]' desc='Returns a string with all the values of the attribute concatenated using the specified delimiter.'><ns prefix=String         name=http://www.vendor.example/formatters/string /><input name='delim' desc='The optional delimiter to separate values with. Default is a comma.' default=','/><output desc='The concatenated values.'/></mirorel:info>";

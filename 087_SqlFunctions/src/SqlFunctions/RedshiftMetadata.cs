@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using System.Data.CData.Sql;
+using EvdeFen.Sql;
 using System.Data.Common;
 using System.Text;
 #if !SQLLEGACY

@@ -643,6 +643,7 @@ namespace SqlFunctions
   
   class ArrayAverageFormatter: TableLoader
   {
+    string TableLoader.Evaluate(string[] values, string[] parameters) { return Compute(values, parameters); }
     public String GetHelp ()
     {
       return "<mirorel:info title='[rss:attr | arrayaverage()]' desc='Returns the average of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><output desc='A double value.'/></mirorel:info>";
@@ -661,6 +662,7 @@ namespace SqlFunctions
   
   class ArrayFindFormatter: TableLoader
   {
+    string TableLoader.Evaluate(string[] values, string[] parameters) { return Compute(values, parameters); }
     public String GetHelp ()
     {
       return "<mirorel:info title='[rss:attr | arrayfind(substring)]' desc='Returns the index at which the string is found in the attribute array. The index is 1 based.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><input name='searchstring' desc='The string to search for in the original value.' required='true' /><output desc='The index at which the string is found.  If the string is not found, -1 is returned.'/></mirorel:info>";
@@ -685,6 +687,7 @@ namespace SqlFunctions
   }
   class ArrayMaxFormatter:TableLoader
   {
+    string TableLoader.Evaluate(string[] values, string[] parameters) { return Compute(values, parameters); }
     public String GetHelp ()
     {
       return "<mirorel:info title='[rss:attr | arraymax()]' desc='Returns the maximum value of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><output desc='A double value.'/></mirorel:info>";
@@ -715,6 +718,7 @@ namespace SqlFunctions
   
   class ArrayMedianFormatter:TableLoader
   {
+    string TableLoader.Evaluate(string[] values, string[] parameters) { return Compute(values, parameters); }
     public String GetHelp ()
     {
       return "<mirorel:info title='[rss:attr | arraymedian()]' desc='Returns the median of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><output desc='A double value.'/></mirorel:info>";
@@ -748,6 +752,7 @@ namespace SqlFunctions
   
   class ArrayMinFormatter : TableLoader
   { 
+    string TableLoader.Evaluate(string[] values, string[] parameters) { return Compute(values, parameters); }
     public String GetHelp ()
     {
       // This class returns the smallest parsed element of the array, with unparsable elements read
@@ -775,6 +780,7 @@ namespace SqlFunctions
   
   class ArrayModeFormatter : TableLoader
   { 
+    string TableLoader.Evaluate(string[] values, string[] parameters) { return Compute(values, parameters); }
     public String GetHelp ()
     {
       return "<mirorel:info title='[rss:attr | arraymode([index])]' desc='Returns the mode of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><input name='index' desc='The index of modes.' required='1' /><output desc='Return the mode value when the mode exist in the array, or return an empty.'/></mirorel:info>";
@@ -836,6 +842,7 @@ namespace SqlFunctions
   
   class ArraySumFormatter : TableLoader
   { 
+    string TableLoader.Evaluate(string[] values, string[] parameters) { return Compute(values, parameters); }
     public String GetHelp ()
     {
       return "<mirorel:info title='[rss:attr | arraysum()]' desc='Returns the sum of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><output desc='A double value.'/></mirorel:info>";

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data.CData.Sql;
+using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
