@@ -7,7 +7,7 @@ using MyTranslation.FW;
 /// <summary>
 /// Formule représentant une date fixe.
 /// </summary>
-internal sealed class DateFormula : FormuleBase
+internal sealed partial class DateFormula : FormuleBase
 {
     private readonly DateTime _Date;
 

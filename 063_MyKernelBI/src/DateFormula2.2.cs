@@ -1,5 +1,5 @@
 /// <summary>
 /// Declares no members, so every behaviour comes from FormuleBase unchanged.
 /// </summary>
-internal sealed class DateFormula2 : MyKernel.BI.Execution.Formule.FormuleBase {
+internal sealed partial class DateFormula2 : MyKernel.BI.Execution.Formule.FormuleBase {
 }

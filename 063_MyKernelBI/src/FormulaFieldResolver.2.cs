@@ -1,5 +1,5 @@
 /// <summary>
 /// Declares no members, so every behaviour comes from FormuleBase unchanged.
 /// </summary>
-internal sealed class FormulaFieldResolver : MyKernel.BI.Execution.Formule.FormuleBase {
+internal sealed partial class FormulaFieldResolver : MyKernel.BI.Execution.Formule.FormuleBase {
 }

@@ -1,5 +1,5 @@
 /// <summary>
 /// Declares no members, so every behaviour comes from FormuleBase unchanged.
 /// </summary>
-internal sealed class FormuleSiblings : MyKernel.BI.Execution.Formule.FormuleBase {
+internal sealed partial class FormuleSiblings : MyKernel.BI.Execution.Formule.FormuleBase {
 }

@@ -1,12 +1,12 @@
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Formule;
 
-internal sealed class FormuleAbsenceSequence : FormuleBase
+internal sealed partial class FormuleAbsenceSequence : FormuleBase
 {
     /// <summary>
     /// A leaf node: it yields itself unless its kind equals the filter.
     /// </summary>
-    public override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? formule)
+    internal override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? formule)
     {
         if (Formule != formule)
         {

@@ -20,7 +20,7 @@ namespace MyKernel.BI.Moteur
     /// Computes the derived fields of records one at a time, and serves as the resolver that
     /// formulas call back into for field values, the record count and aggregates.
     /// </summary>
-    public sealed class Calculateur : IChampResolver
+    public sealed partial class Calculateur : IChampResolver
     {
         #region Fields
 

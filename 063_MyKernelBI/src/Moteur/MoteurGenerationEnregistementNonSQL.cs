@@ -12,7 +12,7 @@ using MyKernel.BI.Moteur.Classe;
 
 namespace MyKernel.BI.Moteur;
 
-public static class MoteurGenerationEnregistementNonSQL
+public static partial class MoteurGenerationEnregistementNonSQL
 {
 	/// <summary>
 	/// Field order is destination fields, then WHERE filter fields, then HAVING fields. This order

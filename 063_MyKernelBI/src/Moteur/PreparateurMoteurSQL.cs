@@ -19,7 +19,7 @@ namespace MyKernel.BI.Moteur;
 /// Builds the query plan. It gathers the fields used, their position in the select, the tables and
 /// the joins, for a source model, the data warehouse or a consolidated model.
 /// </summary>
-public static class PreparateurMoteurSQL
+public static partial class PreparateurMoteurSQL
 {
     public static PreparationMoteurSQL PreparerGenererListeEnregistrementSourceOuDW(IChampOwner generateur, Modele modele,
         IReadOnlyList<IFormuleExecutionBI<Champ>> champsDestination, IFiltreGroupeExecution filtreWhere,

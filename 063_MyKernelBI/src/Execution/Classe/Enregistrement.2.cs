@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 namespace MyKernel.BI.Execution.Classe;
 
 [DebuggerDisplay("Taille = {Taille}, Debug = {_Debug}")]
-[DataContract(IsReference = true, Name = "Record", Namespace = "TelbeZa.DataContract")]
 public sealed partial class Enregistrement : IReadOnlyEnregistrement, IReadOnlyList<object>
 {
 

@@ -13,7 +13,7 @@ namespace MyKernel.BI.Execution.Classe
     /// </summary>
     [DebuggerDisplay("Taille = {" + nameof(Taille) + "}, Debug = {_Debug}")]
     [DataContract(IsReference = true, Name = "Record", Namespace = "TelbeZa.DataContract")]
-    public sealed class Enregistrement : IReadOnlyEnregistrement
+    public sealed partial class Enregistrement : IReadOnlyEnregistrement
     {
         private readonly EspionGC gcTracker;
         [DataMember(Name = "Table")]

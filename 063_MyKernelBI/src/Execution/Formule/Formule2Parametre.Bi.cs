@@ -13,7 +13,7 @@ namespace MyKernel.BI.Execution.Formule
     /// gives a meaningful result, and each accessor answers unlisted kinds with an error result
     /// rather than an exception.
     /// </summary>
-    public class Formule2Parametre : FormuleBase
+    public partial class Formule2Parametre : FormuleBase
     {
         #region Attribut
 

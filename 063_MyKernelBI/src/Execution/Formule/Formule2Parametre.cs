@@ -10,7 +10,7 @@ public partial class Formule2Parametre : FormuleBase
 	/// When this formula's kind equals the excluded one, neither it nor either parameter's subtree
 	/// is yielded.
 	/// </summary>
-	public override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? formuleExclue)
+	internal override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? formuleExclue)
 	{
 		if (Formule != formuleExclue)
 		{

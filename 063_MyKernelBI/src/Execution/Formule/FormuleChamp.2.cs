@@ -2,14 +2,14 @@ using MyKernel.BI.BI.MyEnum;
 
 namespace MyKernel.BI.Execution.Formule;
 
-public sealed class FormuleChamp : FormuleBase
+public sealed partial class FormuleChamp : FormuleBase
 {
 	#region Method - Getter
 
 	/// <summary>
 	/// Leaf in the walk: yields only itself, unless its kind is the excluded one.
 	/// </summary>
-	public override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? formuleExclue)
+	internal override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? formuleExclue)
 	{
 		if (Formule != formuleExclue)
 		{

@@ -13,7 +13,7 @@ namespace MyKernel.BI.Execution.Formule;
 /// Formula node that reads a report field through the resolver and converts its raw value to the
 /// type each Parse or Evaluer method asks for.
 /// </summary>
-public sealed class FormuleChamp : FormuleBase
+public sealed partial class FormuleChamp : FormuleBase
 {
     private Champ champ;
     private readonly EnumAgregation? agregation;

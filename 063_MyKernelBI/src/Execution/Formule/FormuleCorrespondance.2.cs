@@ -9,7 +9,7 @@ public sealed partial class FormuleCorrespondance : FormuleBase
 	/// <summary>
 	/// Pre-order: this node, then the value formula, then the optional column and default formulas.
 	/// </summary>
-	public override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? formuleExclue)
+	internal override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? formuleExclue)
 	{
 		if (Formule != formuleExclue)
 		{

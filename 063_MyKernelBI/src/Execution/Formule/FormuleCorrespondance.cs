@@ -12,7 +12,7 @@ namespace MyKernel.BI.Execution.Formule;
 /// Looks up the text form of a value in a mapping table, with an optional column number and an
 /// optional default formula for keys not found.
 /// </summary>
-public sealed class FormuleCorrespondance : FormuleBase
+public sealed partial class FormuleCorrespondance : FormuleBase
 {
     private readonly FormuleBase formuleValeur;
     private readonly FormuleBase formuleColonne;

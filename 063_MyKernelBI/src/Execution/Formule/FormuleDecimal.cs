@@ -8,7 +8,7 @@ namespace MyKernel.BI.Execution.Formule;
 /// <summary>
 /// Constant decimal literal in a formula.
 /// </summary>
-public sealed class FormuleDecimal : FormuleBase
+public sealed partial class FormuleDecimal : FormuleBase
 {
     private readonly decimal valeur;
 

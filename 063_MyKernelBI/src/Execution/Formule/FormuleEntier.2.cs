@@ -1,13 +1,13 @@
 namespace MyKernel.BI.Execution.Formule;
 
-public sealed class FormuleEntier : FormuleBase
+public sealed partial class FormuleEntier : FormuleBase
 {
 	#region Getter
 
 	/// <summary>
 	/// Leaf: yields only itself, unless its kind is the excluded one.
 	/// </summary>
-	public override IEnumerable<FormuleBase> EnumerateFormulas (BI.MyEnum.EnumFormule? formuleExclue)
+	internal override IEnumerable<FormuleBase> EnumerateFormulas (BI.MyEnum.EnumFormule? formuleExclue)
 	{
 		if (Formule != formuleExclue)
 		{

@@ -8,7 +8,7 @@ namespace MyKernel.BI.Execution.Formule;
 /// <summary>
 /// Constant integer literal in a formula; it converts only to integer and decimal.
 /// </summary>
-public sealed class FormuleEntier : FormuleBase
+public sealed partial class FormuleEntier : FormuleBase
 {
     private int valeur;
 

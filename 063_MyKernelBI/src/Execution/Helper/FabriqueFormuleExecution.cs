@@ -11,7 +11,7 @@ using System.Linq;
 
 namespace MyKernel.BI.Execution.Helper;
 
-public static class FabriqueFormuleExecution
+public static partial class FabriqueFormuleExecution
 {
     /// <summary>
     /// Uses the calculation mode already stored on the field, so no SQL or spreadsheet capability

@@ -5,7 +5,7 @@ using MyKernel.BI.BI.Classe;
 
 namespace MyKernel.BI.Moteur.Classe;
 
-public abstract class RecuperationFichierBase : IDisposable
+public abstract partial class RecuperationFichierBase : IDisposable
 {
     protected ConfigurationFichier _Configuration;
 

@@ -14,7 +14,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.Moteur.Classe
 {
-    public abstract class TraitementFichierTexteBase : TraitementFichierBase
+    public abstract partial class TraitementFichierTexteBase : TraitementFichierBase
     {
         #region méthodes
 

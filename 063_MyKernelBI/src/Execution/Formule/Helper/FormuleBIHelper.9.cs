@@ -6,7 +6,7 @@ namespace MyKernel.BI.Execution.Formule.Helper
     /// <summary>
     /// Helper pour les formules BI
     /// </summary>
-    public static class FormuleBIHelper
+    public static partial class FormuleBIHelper
     {
         /// <summary>
         /// Formulas taking three arguments. Each of these methods is an iterator, so every call
