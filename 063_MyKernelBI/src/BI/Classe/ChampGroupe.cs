@@ -21,7 +21,7 @@ namespace MyKernel.BI.BI.Classe
     /// </summary>
     [DebuggerDisplay("Nom = {Nom}")]
     [ClasseAutomatized(Cle = "GroupField", HasPostEnregistrer = true, HasPostCopy = true, HasPostCharger = true)]
-    public sealed class ChampGroupe : ChampBase, IMyGroupe<ChampBase, ChampGroupe, List<ChampBase>>, IMyGroupe, IReadOnlyCollection<ChampBase>
+    public sealed partial class ChampGroupe : ChampBase, IMyGroupe<ChampBase, ChampGroupe, List<ChampBase>>, IMyGroupe, IReadOnlyCollection<ChampBase>
     {
         #region Attributs
 

@@ -19,8 +19,8 @@ using MyPersistance.FW.Persistance.Interface;
 /// Cette classe représente une connexion à un service web
 /// </summary>
 [DebuggerDisplay("ConnexionWebService Nom = {Nom} - {IdInstance}")]
-[ClasseAutomatized<ConnexionWebService>("ConnectionWebService", HasPostCopy = true, HasPreCharger = true, HasPostCharger = true)]
-public sealed class ConnexionWebService : ConnexionBase, ICopyable, IEnregistrable
+[ClasseAutomatized(Cle = "ConnectionWebService", HasPostCopy = true, HasPreCharger = true, HasPostCharger = true)]
+public sealed partial class ConnexionWebService : ConnexionBase, ICopyable, IEnregistrable
    {
 
    private MyURL baseUrlData;

@@ -12,7 +12,7 @@ using MyKernel.BI.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 
-[ClasseAutomatized<ConteneurCollaboratif>("ConteneurCollaboratif", HasPostCopy = true)]
+[ClasseAutomatized(Cle = "ConteneurCollaboratif", HasPostCopy = true)]
 public sealed class ConteneurCollaboratif : ICopyable, IEnregistrable
 	{
 	private readonly HashSet<Jeton> mBloqueurs;

@@ -28,7 +28,7 @@ namespace MyKernel.BI.BI.Classe;
 /// </summary>
 [DebuggerDisplay("Dossier Nom = {Nom} - {IdInstance}")]
 [ClasseAutomatized(Cle = "Folder", HasPostCopy = true, HasPostCharger = true)]
-public class Dossier : ItemProjetBase, IMyGroupe<ItemProjetBase, Dossier, List<ItemProjetBase>>
+public partial class Dossier : ItemProjetBase, IMyGroupe<ItemProjetBase, Dossier, List<ItemProjetBase>>
 {
     #region initialisation
     public Dossier() : this(null)

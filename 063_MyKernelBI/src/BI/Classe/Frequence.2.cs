@@ -7,7 +7,6 @@ using MyPersistance.FW.Persistance.Interface;
 namespace MyKernel.BI.BI.Classe;
 
 #region Fréquence
-[ClasseAutomatized(Cle = "Frequence", HasPostCharger = true)]
 public sealed partial class Frequence : ICopyable, IEnregistrable
 {
     public IEnumerable<DateTime> GetDates(DateTime dateDebut, int nbFrequence, int step)

@@ -5,7 +5,6 @@ using MyPersistance.FW.Persistance.Interface;
 
 namespace MyKernel.BI.BI.Classe;
 
-[ClasseAutomatized(Cle = "Frequence", HasPostCharger = true)]
 public sealed partial class Frequence : ICopyable, IEnregistrable
 {
 	public IEnumerable<DateTime> GetHeures(DateTime heureValeurDeReference, int nbDeValeur, int pas)

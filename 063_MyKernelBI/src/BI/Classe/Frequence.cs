@@ -21,7 +21,7 @@ namespace MyKernel.BI.BI.Classe
          Cle = nameof(Frequence),
          HasPostCharger = true)
      ]
-    public sealed class Frequence : ICopyable, IEnregistrable
+    public sealed partial class Frequence : ICopyable, IEnregistrable
     {
         /// <summary>
         /// Fields start at the same defaults used when loading, so a new instance and an empty load

@@ -17,7 +17,7 @@ using MyPersistance.FW.Persistance.Interface;
 
 namespace MyKernel.BI.BI.Classe;
 
-[ClasseAutomatized<MyPath>("MyPath", HasPostCharger = true)]
+[ClasseAutomatized(Cle = "MyPath", HasPostCharger = true)]
 public sealed class MyPath : ICopyable, IEnregistrable
 {
     [ProprieteAutomatized("Paths", "$g => new FichierExplorateur()$", EnumCasDeCopie.ListeDObjet)]

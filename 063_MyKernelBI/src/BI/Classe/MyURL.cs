@@ -16,7 +16,7 @@ using MyPersistance.FW.Persistance.Interface;
 
 namespace MyKernel.BI.BI.Classe;
 
-[ClasseAutomatized<MyURL>("MyURL", HasPostCharger = true)]
+[ClasseAutomatized(Cle = "MyURL", HasPostCharger = true)]
 public sealed class MyURL : ICopyable, IEnregistrable
 {
     private string _uri;

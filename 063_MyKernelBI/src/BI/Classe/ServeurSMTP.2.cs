@@ -23,8 +23,7 @@ using MyKernel.BI.Extension;
 
 namespace MyKernel.BI.BI.Classe
 {
-	[ClasseAutomatized(Cle = "SMTPServer", HasPostCharger = true, HasPostEnregistrer = true)]
-	public sealed class ServeurSMTP : IServeurSMTP, IEnregistrable, ICopyable
+	public sealed partial class ServeurSMTP : IServeurSMTP, IEnregistrable, ICopyable
 	{
 		#region Methodes Fonctions
 

@@ -22,7 +22,7 @@ namespace MyKernel.BI.BI.Classe
 	///   SMTP server.
 	/// </summary>
 	[ClasseAutomatized(Cle = "SMTPServer", HasPostCharger = true, HasPostEnregistrer = true)]
-	public sealed class ServeurSMTP: IServeurSMTP, IEnregistrable, ICopyable
+	public sealed partial class ServeurSMTP: IServeurSMTP, IEnregistrable, ICopyable
 	{
 		#region Champs
 

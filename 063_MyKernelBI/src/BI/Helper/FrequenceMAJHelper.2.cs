@@ -3,7 +3,7 @@ using MyKernel.BI.BI.MyEnum;
 
 namespace MyKernel.BI.BI.Helper
 {
-	public static class FrequenceMAJHelper
+	public static partial class FrequenceMAJHelper
 	{
 		#region Methodes Fonctions
 

@@ -9,7 +9,7 @@ namespace MyKernel.BI.BI.Helper
     /// Maps each refresh frequency to its translated display label and lists the frequencies
     /// offered for selection.
     /// </summary>
-    public static class FrequenceMAJHelper
+    public static partial class FrequenceMAJHelper
     {
         //Méthodes d'extensions
         public static string GetLibelle(this EnumFrequenceMAJ frequence)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumChampHelper
+    public static partial class EnumChampHelper
     {
         /// <summary>
         /// Yields the field types in a fixed order; callers that show a picker get them in this

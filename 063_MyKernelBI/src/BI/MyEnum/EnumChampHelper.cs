@@ -8,7 +8,7 @@ namespace MyKernel.BI.BI.MyEnum;
 /// <summary>
 /// Helper sur l'enumération <see cref="EnumChamp"/>.
 /// </summary>
-public static class EnumChampHelper
+public static partial class EnumChampHelper
 {
     public static string GetLibelle(this EnumChamp champ)
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumDroitHelper
+    public static partial class EnumDroitHelper
     {
         /// <summary>
         /// Reading is always offered; Modification is added only when PC is true, so a false flag

@@ -6,7 +6,7 @@ namespace MyKernel.BI.BI.MyEnum;
 /// <summary>
 /// Helper de l'enumération <see cref="EnumDroit"/>
 /// </summary>
-public static class EnumDroitHelper
+public static partial class EnumDroitHelper
 {
     public static string GetLibelle(this EnumDroit droit)
     {

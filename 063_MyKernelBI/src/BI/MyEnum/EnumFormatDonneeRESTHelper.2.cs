@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumFormatDonneeRESTHelper
+    public static partial class EnumFormatDonneeRESTHelper
     {
         /// <summary>
         /// Lists the REST data formats, JSON first, so pickers show it first.

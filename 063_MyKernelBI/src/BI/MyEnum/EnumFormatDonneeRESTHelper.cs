@@ -2,7 +2,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumFormatDonneeRESTHelper
+public static partial class EnumFormatDonneeRESTHelper
 {
     public static string GetLibelle(this EnumFormatDonneeREST typePagination)
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumGeolocalisationHelper
+    public static partial class EnumGeolocalisationHelper
     {
         /// <summary>
         /// Herite is yielded last, after the concrete geographic levels, in this fixed order.

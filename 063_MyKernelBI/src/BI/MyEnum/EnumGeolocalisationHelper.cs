@@ -3,7 +3,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumGeolocalisationHelper
+public static partial class EnumGeolocalisationHelper
 {
     public static string GetLibelle(this EnumGeolocalisation geoloc)
     {

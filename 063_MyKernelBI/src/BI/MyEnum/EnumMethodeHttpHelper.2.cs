@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumMethodeHttpHelper
+    public static partial class EnumMethodeHttpHelper
     {
         /// <summary>
         /// Only GET and POST are offered; no other HTTP method is yielded.

@@ -2,7 +2,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumMethodeHttpHelper
+public static partial class EnumMethodeHttpHelper
 {
     public static string GetLibelle(this EnumMethodeHttp typeAuthentification)
     {

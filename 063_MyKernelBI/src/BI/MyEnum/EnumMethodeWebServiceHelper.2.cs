@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumMethodeWebServiceHelper
+    public static partial class EnumMethodeWebServiceHelper
     {
         /// <summary>
         /// Full list for web service calls, including HEAD.

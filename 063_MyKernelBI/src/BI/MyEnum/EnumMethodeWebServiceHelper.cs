@@ -2,7 +2,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumMethodeWebServiceHelper
+public static partial class EnumMethodeWebServiceHelper
 {
     public static string GetLibelle(this EnumMethodeWebService typeAuthentification)
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumPaysHelper
+    public static partial class EnumPaysHelper
     {
         /// <summary>
         /// Seven countries, FR first; any country not listed here is never offered.

@@ -3,7 +3,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumPaysHelper
+public static partial class EnumPaysHelper
 {
     /// <summary>
     /// Values not listed throw InterneException.

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumProduitsOptionsHelper
+    public static partial class EnumProduitsOptionsHelper
     {
         /// <summary>
         /// Every product, including CenterVisualisation, which has no pair in EnumerateByProduit.

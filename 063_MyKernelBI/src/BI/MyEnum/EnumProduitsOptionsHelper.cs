@@ -8,7 +8,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumProduitsOptionsHelper
+public static partial class EnumProduitsOptionsHelper
 {
     #region Internal
     

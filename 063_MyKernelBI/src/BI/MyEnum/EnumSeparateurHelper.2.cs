@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumSeparateurHelper
+    public static partial class EnumSeparateurHelper
     {
         /// <summary>
         /// The four fixed separators are always yielded; Autre is appended last only when AvecAutre

@@ -4,7 +4,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumSeparateurHelper
+public static partial class EnumSeparateurHelper
 {
     public static string GetLibelle(this EnumSeparateur separateur)
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumTriHelper
+    public static partial class EnumTriHelper
     {
         /// <summary>
         /// Aucun comes first only if SansAucun. The indicator-related modes appear only with

@@ -4,7 +4,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumTriHelper
+public static partial class EnumTriHelper
 {
     /// <summary>
     /// isTypeListing only changes the Indicateur label, to sort by field instead of sort by

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumTypeAuthentificationCDataHelper
+    public static partial class EnumTypeAuthentificationCDataHelper
     {
         /// <summary>
         /// Choices depend on the connection type. ODATA is the only type offering

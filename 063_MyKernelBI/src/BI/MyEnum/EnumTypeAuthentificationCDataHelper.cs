@@ -6,7 +6,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumTypeAuthentificationCDataHelper
+public static partial class EnumTypeAuthentificationCDataHelper
 {
     /// <summary>
     /// ApiKey, which ToTypesAuthentificationCData offers for HTTPS, has no case here and throws

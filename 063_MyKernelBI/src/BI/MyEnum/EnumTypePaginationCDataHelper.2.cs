@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumTypePaginationCDataHelper
+    public static partial class EnumTypePaginationCDataHelper
     {
         /// <summary>
         /// Pagination modes for CData connectors, with Aucun first as the default-looking choice.

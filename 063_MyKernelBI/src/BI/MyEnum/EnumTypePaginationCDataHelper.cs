@@ -5,7 +5,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumTypePaginationCDataHelper
+public static partial class EnumTypePaginationCDataHelper
 {
     public static string GetLibelle(this EnumPaginationCData typePagination)
     {

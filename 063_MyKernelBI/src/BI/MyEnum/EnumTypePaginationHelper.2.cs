@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumTypePaginationHelper
+    public static partial class EnumTypePaginationHelper
     {
         /// <summary>
         /// Pagination modes for the other connector path, with Aucun first, then the three paging

@@ -4,7 +4,7 @@ using MyCore.FW.Helper;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumTypePaginationHelper
+public static partial class EnumTypePaginationHelper
 {
     public static string GetLibelle(this EnumTypePagination typePagination)
     {

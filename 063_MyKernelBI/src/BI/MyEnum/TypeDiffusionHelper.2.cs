@@ -1,6 +1,6 @@
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class TypeDiffusionHelper
+public static partial class TypeDiffusionHelper
 {
 	/// <summary>
 	/// Distribution channels in the order they are listed to callers.

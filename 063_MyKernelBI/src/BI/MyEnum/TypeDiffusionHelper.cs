@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class TypeDiffusionHelper
+    public static partial class TypeDiffusionHelper
     {
         /// <summary>
         /// Yields the delivery ways in a fixed display order, which is not the enum's declaration
