@@ -1,5 +1,5 @@
 /// <summary>
 /// Adds nothing, so retrieval behaviour is entirely that of RecuperationFichierBase.
 /// </summary>
-internal sealed class FichierRetrieval : MyKernel.BI.Moteur.Classe.RecuperationFichierBase {
+internal sealed partial class FichierRetrieval : MyKernel.BI.Moteur.Classe.RecuperationFichierBase {
 }

@@ -5,29 +5,22 @@ using MyCore.FW.Helper;
 using MyFile.Data.Helper;
 using GalroVik.FW.Helper;
 using MyIdentity.BI.Classe;
-using MyIdentity.BI.Classe.CertifieeProprietes;
-using MyIdentity.BI.Enum;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.Classe;
-using MyKernel.BI.Exception;
 using MyKernel.BI.Helper;
 using MyKernel.BI.Interface;
-using MyKernel.BI.Managers.KernelManagerServer;
-using MyKernel.BI.Message.Message;
 using MyKernel.BI.Persistance;
 using MyKernel.BI.Persistance.Helper;
 using MyKernel.BI.Persistance.MyEnum;
-using MyKernel.BI.Persistance.Service;
-using MyKernel.BI.Service.Certificate;
 using MyKernel.BI.Service.Persistance;
-using MyKernel.BI.Service.Persistance.Helper;
 using MyPersistance.FW.Persistance.Classe;
 using MyTranslation.FW;
-using MyTranslation.Message;
 using System.Collections.Concurrent;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using KellermanSoftware.CompareNetObjects;
+
+namespace MyKernel.BI.Service.Persistance;
 
 /// <summary>
 /// Classe qui gère la persistance des données du système.

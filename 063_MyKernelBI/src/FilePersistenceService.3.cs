@@ -10,10 +10,11 @@ using MyKernel.BI.Persistance.MyEnum;
 using MyKernel.BI.Service.Persistance;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyTableur.FW.Helper;
 using MyTranslation.FW;
 using System;
 using System.Xml;
+
+namespace MyKernel.BI.Service.Persistance;
 
 /// <summary>
 /// Service de persistance qui utilise les fichiers pour sauvegarder les données

@@ -12,17 +12,18 @@ using MyFile.Data.Helper;
 using MyException.FW.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
-using MyKernel.BI.Librairie.Helper;
 using MyKernel.BI.Persistance.MyEnum;
 using MyKernel.BI.Service.Persistance;
 using MyTranslation.FW;
+
+namespace MyKernel.BI.Service.Persistance;
 
 /// <summary>
 /// Cette gestion de la persistance vérifie
 /// les types de stockage pour savoir quels fichiers charger.
 /// En cas d'echec, cette gestion retourne une exception.
 /// </summary>
-internal sealed class FilePersistenceService : ServicePersistanceMySystemFichierBase
+internal sealed partial class FilePersistenceService : ServicePersistanceMySystemFichierBase
 {
     /// <summary>
     /// Loads a distribution by name from the distribution folder. A missing file is not an error

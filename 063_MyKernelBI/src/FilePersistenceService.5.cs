@@ -10,10 +10,12 @@ using GalroVik.FW.Helper;
 using MyCore.FW.Classe;
 using MyFile.Data.Helper;
 
+namespace MyKernel.BI.Service.Persistance;
+
 /// <summary>
 /// Service de persistance : le systeme de fichier
 /// </summary>
-internal sealed class FilePersistenceService : ServicePersistanceMySystemFichierBase
+internal sealed partial class FilePersistenceService : ServicePersistanceMySystemFichierBase
 {
     #region ServicePersistanceBase
 

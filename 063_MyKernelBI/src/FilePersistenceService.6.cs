@@ -2,7 +2,6 @@ using KellermanSoftware.CompareNetObjects;
 using MyException.FW.Classe;
 using MyException.FW.Helper;
 using MyException.FW.Interface;
-using MyFile.Data.Classe;
 using MyFile.Data.Helper;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Helper;
@@ -10,7 +9,6 @@ using GalroVik.FW.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
-using MyKernel.BI.MyEnum;
 using MyKernel.BI.Persistance.Classe;
 using MyKernel.BI.Persistance.Helper;
 using MyKernel.BI.Persistance.Interface;
@@ -19,10 +17,11 @@ using MyKernel.BI.Service.Persistance;
 using MyKernel.BI.Service.Streaming;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyTableur.FW.Table.Model;
 using MyTranslation.FW;
 using System.Collections.Concurrent;
 
+
+namespace MyKernel.BI.Service.Persistance;
 
 internal sealed partial class FilePersistenceService : ServicePersistanceMySystemFichierBase
 {

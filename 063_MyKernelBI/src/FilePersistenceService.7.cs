@@ -1,26 +1,23 @@
-using MyTableur.FW.TableData.Model.Helper;
-using MyTableur.FW.MysystemData.Model.Helper;
 using System.IO;
 using MyException.FW.Classe;
 using MyFile.Data.Helper;
 using GalroVik.FW.Helper;
-using MyIdentity.BI.Model.Helper;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Helper;
 using MyKernel.BI.Persistance.Helper;
 using MyKernel.BI.Persistance.MyEnum;
-using MyKernel.BI.Persistance.MyEnum.Helper;
 using MyKernel.BI.Service.Persistance;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Helper;
 using MyPersistance.FW.Persistance.Interface;
-using MyTranslation.FW.Locations.Model.Service;
 using System;
 using System.Collections.Generic;
 using MyKernel.BI.Service.Log;
 using MyTranslation.FW;
+
+namespace MyKernel.BI.Service.Persistance;
 
 internal sealed partial class FilePersistenceService : ServicePersistanceMySystemFichierBase
 {

@@ -7,7 +7,6 @@ using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.Persistance.Classe;
 using MyKernel.BI.Persistance.Helper;
 using MyKernel.BI.Persistance.MyEnum;
-using MyKernel.BI.Service.MyMapper;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
@@ -16,6 +15,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+
+namespace MyKernel.BI.Service.Persistance;
 
 internal sealed partial class FilePersistenceService
 	: MyKernel.BI.Service.Persistance.ServicePersistanceMySystemFichierBase

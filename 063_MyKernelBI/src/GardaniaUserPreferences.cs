@@ -8,10 +8,8 @@ using MyPersistance.FW.Persistance.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyException.FW.Extension;
 using MyException.FW.Classe;
-using MyException.FW.Persistance;
 using MyException.FW;
 using MyException.FW.Interface;
-using MyCore.FW.Interfaces;
 using MyIdentity.BI.Securite.MyEnum;
 
 /// <summary>

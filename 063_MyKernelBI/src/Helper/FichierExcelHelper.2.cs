@@ -1,9 +1,7 @@
 #region Using(s)
 using MyCore.FW.Helper;
-using MyFile.Data.Excel;
 using GalroVik.FW.Diagnostics;
 using GalroVik.FW.Helper;
-using GalroVik.FW.Symbole;
 using MyKernel.BI.BI.BO;
 using System;
 using System.Buffers.Binary;
@@ -16,7 +14,7 @@ namespace MyKernel.BI.Helper
     /// <summary>
     ///      Classe statique permettant de gérer le fichier .xlsx
     /// </summary>
-    public static class FichierExcelHelper
+    public static partial class FichierExcelHelper
     {
         #region Méthode(s)
         /// <summary>

@@ -6,7 +6,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.Helper;
 
-public static class FichierExcelHelper
+public static partial class FichierExcelHelper
 {
     public const string EXTENSION_XLSX = ".xlsx";
     public const string EXTENSION_EXCEL = ".xls;.xlsx;.xlsm;.xlsb";

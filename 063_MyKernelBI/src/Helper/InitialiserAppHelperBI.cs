@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.CommandLine.IO;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Diagnostics;
 using GalroVik.FW.Helper;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Persistance;
-using GalroVik.FW.Tools;
 using MyIdentity.BI.MyEditeur;
 
 

@@ -1,4 +1,3 @@
-using System.CommandLine;
 
 using GalroVik.FW.Helper;
 using GalroVik.FW.Interface;

@@ -1,11 +1,7 @@
 using System.Text;
 using MyPersistance.FW.Persistance.Helper;
-using MyPersistance.FW.Writer;
 using MyPersistance.FW.Persistance.Interface;
 using MyPersistance.FW.Persistance;
-using MyPersistance.FW.Serializer;
-using MyPersistance.FW.Persistance.Services;
-using MyCore.FW.Service;
 
 namespace MyKernel.BI.Persistance
 {

@@ -1,4 +1,3 @@
-using MyFile.Data.DTOBinary;
 
 namespace MyKernel.BI.Helper.ParamsCDATA;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalroVik.FW.Authentification;
 using GalroVik.FW.Helper;
-using GalroVik.FW.Symbole;
 using MyKernel.BI.BI.Interface;
 #endregion
 

@@ -1,9 +1,8 @@
-using MyKernel.BI.Helper.ParamsCDATA.Datas;
 using static MyTranslation.FW.Traduction;
 
 namespace MyKernel.BI.Helper.ParamsCDATA;
 
-public static class ParamsCdataHelper
+public static partial class ParamsCdataHelper
 {
     /// <summary>
     /// Filled on first read of ParamsCdata and kept for the process lifetime; the lazy assignment

@@ -1,11 +1,8 @@
 using MyException.FW.Classe;
 using MyException.FW.Interface;
-using MyFile.Data.Common.Interface;
 using MyFile.Data.Helper;
 using GalroVik.FW.Helper;
 using MyIdentity.BI.MyEditeur.MyEnum;
-using MyIdentity.BI.OnLine.Client.Persistance.Classe;
-using MyIdentity.BI.User.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;

@@ -8,16 +8,13 @@ using MyException.FW.Classe;
 using MyFile.Data.Helper;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Cryptage;
-using GalroVik.FW.Enumeration;
 using GalroVik.FW.Helper;
 using GalroVik.FW.MyEnum;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyTranslation.FW;
-using MyKernel.BI.PersistanceConfiguration.MyEnum;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using GalroVik.FW.Helper.Interface;
-using MyFile.Data.Helper.Interface;
 using Ionic.Zip;
 using MyKernel.BI.BI.Classe;
 

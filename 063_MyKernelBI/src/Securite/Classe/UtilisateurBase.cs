@@ -9,7 +9,6 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Helper;
-using MyKernel.BI.Res;
 using MyException.FW.Classe;
 using GalroVik.FW.Cryptage;
 using GalroVik.FW.Helper;

@@ -10,7 +10,6 @@ using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Helper;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyTableur.FW.MyEnum;
 using MyTranslation.FW.MyEnum;
 using System;
 using System.Collections.Generic;

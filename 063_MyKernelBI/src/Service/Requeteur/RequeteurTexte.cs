@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
 using GalroVik.FW.Classe;
-using GalroVik.FW.Extension;
 using GalroVik.FW.Helper;
 using GalroVik.FW.Interface;
 using GalroVik.FW.MyEnum;

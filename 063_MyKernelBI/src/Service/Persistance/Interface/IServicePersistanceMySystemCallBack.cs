@@ -7,11 +7,6 @@ using MyKernel.BI.Service.Streaming;
 using MyKernel.BI.Service.Streaming.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyTableur.FW.FW.Abstract;
-using MyTableur.FW.FW.Code;
-using MyTableur.FW.FW.Exceptions;
-using MyTableur.FW.FW.Rules;
-using MyTableur.FW.FW.Struct.Config;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
