@@ -12,7 +12,7 @@ namespace MyKernel.BI.Execution.Formule
     /// <summary>
     /// Formule au niveau d'une zone
     /// </summary>
-    public sealed class FormuleZone : FormuleBase
+    public class FormuleZone : FormuleBase
     {
 
         /// <summary>

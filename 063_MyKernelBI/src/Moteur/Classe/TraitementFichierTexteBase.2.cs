@@ -30,14 +30,14 @@ public abstract partial class TraitementFichierTexteBase : TraitementFichierBase
             var loRetour = enumerator.Current;
             // Cancellation is checked before the pause loop, so a cancel raised while paused is
             // only seen once the state leaves Paused and the next record arrives.
-            if (loGetEtatExecution() == EnumEtatExecution.Cancelling)
+            if (loGetEtatExecution() == EnumEtatExecution.Annuler)
             {
                 yield break;
             }
 
             // Polls every 100 ms and blocks the calling thread while paused; the current record is
             // kept and yielded once the pause ends.
-            while (loGetEtatExecution() == EnumEtatExecution.Paused)
+            while (loGetEtatExecution() == EnumEtatExecution.Pause)
             {
                 Thread.Sleep(100);
             }
