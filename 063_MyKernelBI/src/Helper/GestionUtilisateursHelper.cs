@@ -17,7 +17,7 @@ using static MyKernel.BI.Helper.AutorisationHelper;
 
 namespace MyKernel.BI.Helper
 {
-    public static class GestionUtilisateursHelper
+    public static partial class GestionUtilisateursHelper
     {
         /// <summary>
         /// Default display form: login shown in parentheses, surname before first name.

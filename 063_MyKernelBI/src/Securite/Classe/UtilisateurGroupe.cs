@@ -2,6 +2,7 @@ using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using MyIdentityProvider.Abstraction.Classe;
+using MyInterface.Ressource;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;

@@ -8,6 +8,7 @@ namespace MyKernel.BI.Securite.Enum
         Herited,
         Interdit,
         AutorisedModification,
-        AutorisedConsommation
+        AutorisedConsommation,
+        Autorised
     }
 }
