@@ -10,14 +10,14 @@ namespace GalroVik.FW.Interface
         IMyGroupe Parent { get; }
     }
 
-    public interface IMyGroupe : IMyComposite
+    public partial interface IMyGroupe : IMyComposite
     {
     }
 
     /// <summary>
     /// Element C of a tree whose groups are G, holding their children in an L.
     /// </summary>
-    public interface IMyComposite<C, G, L> : IMyComposite
+    public partial interface IMyComposite<C, G, L> : IMyComposite
         where C : class, IMyComposite<C, G, L>
         where G : class, IMyGroupe<C, G, L>
         where L : class, IReadOnlyList<C>
@@ -27,7 +27,7 @@ namespace GalroVik.FW.Interface
     /// <summary>
     /// Group of a tree: enumerating it gives its direct children (ArbreHelper walks them).
     /// </summary>
-    public interface IMyGroupe<C, G, L> : IMyComposite<C, G, L>, IMyGroupe, IEnumerable<C>
+    public partial interface IMyGroupe<C, G, L> : IMyComposite<C, G, L>, IMyGroupe, IEnumerable<C>
         where C : class, IMyComposite<C, G, L>
         where G : class, IMyGroupe<C, G, L>
         where L : class, IReadOnlyList<C>

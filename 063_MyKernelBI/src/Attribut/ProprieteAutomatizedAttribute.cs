@@ -29,6 +29,20 @@ namespace MyKernel.BI.Attribut
             ConditionCopy = Condition;
         }
 
+        /// <summary>
+        /// Clé, valeur par défaut (FuncDeCreationDefaut, texte "$...$", quand elle n'est pas donnée) et type de copie en
+        /// arguments; Desc ne sert qu'à la lecture du code.
+        /// </summary>
+        public ProprieteAutomatizedAttribute(string Cle, object ValeurParDefaut = null, EnumCasDeCopie TypeDeCopie = EnumCasDeCopie.TypeDeBase, string FuncDeCreationDefaut = null, string Desc = null)
+            : this()
+        {
+            this.Cle = Cle;
+            this.ValeurParDefaut = ValeurParDefaut ?? FuncDeCreationDefaut;
+            this.TypeDeCopie = TypeDeCopie;
+            IsToujoursCharger = IsChargerSiPropExiste || this.ValeurParDefaut == null;
+            IsToujoursEnregistrer = this.ValeurParDefaut == null;
+        }
+
         public bool IsCopyable { get; set; }
         public bool IsPersistant { get; set; }
         public bool IsInitialiser { get; set; }

@@ -1,6 +1,4 @@
 using MyCore.FW.Helper;
-using MyException.FW.Constante;
-using MyPersistance.FW.Constante;
 using MyTranslation.FW;
 using System;
 

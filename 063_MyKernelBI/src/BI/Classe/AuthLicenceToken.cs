@@ -30,7 +30,7 @@ namespace MyKernel.BI.BI.Classe
                                 EnumInside        inside,
                                 string            cleEditeurInside,
                                 string            nomEditeurInside,
-                                EnumErreurLicenceLocatives etatLicence = EnumErreurLicenceLocatives.void_EnumErreurLicenceLocatives)
+                                EnumErreurLicenceLocatives etatLicence = default)
         {
             _ID_LICENCE         = idLicence;
             _TYPE               = type;

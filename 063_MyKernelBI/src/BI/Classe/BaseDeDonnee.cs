@@ -19,7 +19,6 @@ using MyPersistance.FW.Helper;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
-using MyCore.FW.MyEnum;
 
 namespace MyKernel.BI.BI.Classe
 {

@@ -1,7 +1,6 @@
 namespace MyKernel.BI.BI.Classe
 {
     using MyCore.FW.Classe;
-    using MyCore.FW.Extension;
     using MyCore.FW.Helper;
     using MyException.FW.Classe;
     using GalroVik.FW.Cryptage;

@@ -27,7 +27,7 @@ public sealed class BaseDeDonneeCDataOdata : BaseDeDonneeCDataBase, ICopyable, I
     /// <summary>
     /// The connection type can be overridden by callers; it defaults to OData.
     /// </summary>
-    public BaseDeDonneeCDataOdata(string nom, EnumConnexion typeConnexion = EnumConnexion.CDataOdata) : base(nom, typeConnexion)
+    public BaseDeDonneeCDataOdata(string nom, EnumConnexion typeConnexion = EnumConnexion.CDataOData) : base(nom, typeConnexion)
     {
     }
 

@@ -10,7 +10,6 @@ using MyDatabase.Interface.MyEnum;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
 using GalroVik.FW;
-using GalroVik.FW.Abstract;
 using GalroVik.FW.Diagnostics;
 using GalroVik.FW.Helper;
 using GalroVik.FW.Interface;
@@ -24,7 +23,6 @@ using MyKernel.BI.Execution.Formule;
 using MyKernel.BI.Execution.Formule.Helper;
 using MyKernel.BI.Execution.Helper;
 using MyKernel.BI.Helper;
-using MyKernel.BI.Interface;
 using MyKernel.BI.Moteur;
 using MyKernel.BI.Moteur.MyEnum;
 using MyPersistance.FW.Persistance.Classe;
@@ -42,7 +40,7 @@ namespace MyKernel.BI.BI.Classe
         HasPostCharger = true,
         HasPreEnregistrer = true,
         HasPostEnregistrer = true)]
-    public class Champ : ChampBase, IChampSQL, IChampFormule, IElementObsolete
+    public partial class Champ : ChampBase, IChampSQL, IChampFormule, IElementObsolete
     {
         #region Constantes
 

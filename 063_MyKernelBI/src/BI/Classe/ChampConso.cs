@@ -7,8 +7,6 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.Execution.Helper;
 using MyKernel.BI.Moteur.MyEnum;
-using MyTableur.FW.Helper;
-using MyTableur.FW.Tableur.Source;
 
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;

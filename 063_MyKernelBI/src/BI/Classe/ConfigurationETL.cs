@@ -1,7 +1,6 @@
 using System;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
-using GalroVik.FW.Global;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.BI.Interface;

@@ -915,8 +915,8 @@ namespace MyKernel.BI.BI.Classe
 					case EnumConnexion.CloudConnect:
 						BaseDeDonnees.Add(new BaseDeDonneeCDataConnectCloud(Nom));
 						break;
-					case EnumConnexion.CDataOdata:
-						BaseDeDonnees.Add(new BaseDeDonneeCDataOdata(Nom, EnumConnexion.CDataOdata));
+					case EnumConnexion.CDataOData:
+						BaseDeDonnees.Add(new BaseDeDonneeCDataOdata(Nom, EnumConnexion.CDataOData));
 						break;
 					default:
 						BaseDeDonnees.Add(new BaseDeDonnee(Nom, ConnexionType));

@@ -53,7 +53,7 @@ public sealed partial class ConnexionWebService : ConnexionBase, ICopyable, IEnr
 		set { baseUrlData = value; }
       }
 
-	[ProprieteAutomatized(Cle = "AuthType", ValeurParDefaut = EnumTypeAuthentification.Aucune)]
+	[ProprieteAutomatized(Cle = "AuthType", ValeurParDefaut = EnumTypeAuthentification.Aucun)]
 	public EnumTypeAuthentification TypeAuthentification
       {
 		get { return typeAuthentification; }
@@ -168,7 +168,7 @@ public sealed partial class ConnexionWebService : ConnexionBase, ICopyable, IEnr
       {
       // Walks the enum from Aucune to OAuth2 by incrementing. This relies on the members being
       // consecutive and on OAuth2 being the last one to list.
-      for (var i = EnumTypeAuthentification.Aucune; i <= EnumTypeAuthentification.OAuth2; i++)
+      for (var i = EnumTypeAuthentification.Aucun; i <= EnumTypeAuthentification.OAuth20; i++)
          {
          yield return i;
          }
@@ -286,7 +286,7 @@ public sealed partial class ConnexionWebService : ConnexionBase, ICopyable, IEnr
 		// and Initialiser: Aucune, an empty string, GET and 1.
 		groupe.ChargerIEnregistrable(isChargerDepuisGray, args, BaseURLDonnees, "MyDataUrl");
 
-		TypeAuthentification = groupe.GetProprieteAndRemove<EnumTypeAuthentification>("AuthType", null, EnumTypeAuthentification.Aucune);
+		TypeAuthentification = groupe.GetProprieteAndRemove<EnumTypeAuthentification>("AuthType", null, EnumTypeAuthentification.Aucun);
 		Login = groupe.GetProprieteAndRemove("Login", null, string.Empty);
 		PasswordCrypted = groupe.GetProprieteAndRemove("PasswordCrypted", null, string.Empty);
 
@@ -329,7 +329,7 @@ public sealed partial class ConnexionWebService : ConnexionBase, ICopyable, IEnr
 		// Keys and defaults must stay in step with Charger; a value equal to its default may be
 		// left out of the group.
 		groupe.AjouterIEnregistrable(args, BaseURLDonnees, false, "MyDataUrl");
-		groupe.AjouterValeur(TypeAuthentification, "AuthType", EnumTypeAuthentification.Aucune);
+		groupe.AjouterValeur(TypeAuthentification, "AuthType", EnumTypeAuthentification.Aucun);
 		groupe.AjouterValeur(Login, "Login", "");
 		groupe.AjouterValeur(PasswordCrypted, "PasswordCrypted", "");
 		groupe.AjouterIEnregistrable(args, URLAuthentification, false, "MyURLAuth");
@@ -387,7 +387,7 @@ public sealed partial class ConnexionWebService : ConnexionBase, ICopyable, IEnr
 		base.Initialiser();
 
 		BaseURLDonnees = new MyURL();
-		TypeAuthentification = EnumTypeAuthentification.Aucune;
+		TypeAuthentification = EnumTypeAuthentification.Aucun;
 		Login = string.Empty;
 		PasswordCrypted = string.Empty;
 		URLAuthentification = new MyURL();

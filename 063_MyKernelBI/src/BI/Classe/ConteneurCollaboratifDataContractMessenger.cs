@@ -2,9 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using MyCore.FW.Classe;
 using MyCore.FW.Interface;
-using MyIdentityProvider.Service.Abstraction;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.BI.Structure;
 using MyKernel.BI.Classe;
 using MyPersistance.FW.Persistance.Classe;
 

@@ -2,7 +2,6 @@ using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.BI.Structure;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 

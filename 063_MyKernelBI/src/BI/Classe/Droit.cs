@@ -7,7 +7,6 @@ using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Data.Helper;
 using MyKernel.BI.Securite.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;

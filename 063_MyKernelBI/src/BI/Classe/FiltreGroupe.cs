@@ -11,7 +11,6 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Moteur.MyEnum;
-using MyKernel.BI.Moteur.MyEnum.MyFormuleParenthese;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;

@@ -101,7 +101,7 @@ namespace MyKernel.BI.BI.Classe
         /// Not persisted either, and reset to Premium by Initialiser on every load.
         /// </summary>
         [ProprieteAutomatized(Cle            = "Edition"
-                             ,ValeurParDefaut   = EnumEditionProduit.Premium
+                             ,ValeurParDefaut   = EnumEditionProduit.BusinessEvolution
                              ,IsPersistant = false)]
         public EnumEditionProduit Edition
         {
@@ -570,7 +570,7 @@ namespace MyKernel.BI.BI.Classe
             this.Nom = String.Empty;
             this.Id = 0;
             this.CleLicence = String.Empty;
-            this.Edition = EnumEditionProduit.Premium;
+            this.Edition = EnumEditionProduit.BusinessEvolution;
 
             this.IsSynchroAuto = false;
         }

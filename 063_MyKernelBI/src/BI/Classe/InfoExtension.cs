@@ -5,7 +5,6 @@ namespace MyKernel.BI.BI.Classe
   using KernelGlobal = GalroVik.FW.Cryptage.MyDES;
   using System;
   using MyCore.FW.Helper;
-  using GalroVik.FW.Culture;
   using MyKernel.BI.Attribut;
   using MyKernel.BI.BI.Interface;
   using MyPersistance.FW.Persistance.Classe;

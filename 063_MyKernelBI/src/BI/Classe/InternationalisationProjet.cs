@@ -12,7 +12,6 @@ namespace MyKernel.BI.BI.Classe
   using System;
   using MyKernel.BI.BI.Helper;
   using MyCore.FW.Classe;
-  using GalroVik.FW.Culture;
 
   #endregion
 

@@ -1,6 +1,5 @@
 using GalroVik.FW;
 using GalroVik.FW.Helper;
-using GalroVik.FW.Outils;
 using MyTranslation.FW;
 using System.Globalization;
 using System.Runtime.Serialization;

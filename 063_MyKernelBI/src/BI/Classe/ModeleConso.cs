@@ -1,12 +1,10 @@
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
-using MyCore.FW.MesType;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Loader.MyEnum;
 using MyKernel.BI.Moteur.MyEnum;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;

@@ -4,7 +4,6 @@ using KellermanSoftware.CompareNetObjects;
 using MyCore.FW.Attribut;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
-using MyException.FW.Hepler;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;

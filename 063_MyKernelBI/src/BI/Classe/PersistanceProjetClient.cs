@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using MyKernel.BI.BI;
-using MyKernel.BI.BI.Classe.DeploimentProject;
 using MyKernel.BI.Classe;
-using MyKernel.BI.Interface;
-using MyTableur.BI.Classe.Classic;
 
 namespace MyKernel.BI.BI.Classe
 {

@@ -13,7 +13,6 @@ using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution;
 using MyKernel.BI.Securite.Classe;
 using MyIdentityProvider.Service.Classe;
-using MyIdentity.FW.Enum;
 using MyIdentity.BI.Interface;
 using GalroVik.FW;
 using MyException.FW.Interface;

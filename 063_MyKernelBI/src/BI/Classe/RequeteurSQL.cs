@@ -10,11 +10,9 @@ using GalroVik.FW.Diagnostics;
 using GalroVik.FW.Helper;
 using GalroVik.FW.Interface;
 using MyTranslation.FW;
-using MyTranslation.FW.Extension;
 using MyDatabase.Interface;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.Execution.Classe;
-using MyDatabase.Interface.Extension;
 
 namespace MyKernel.BI.BI.Classe
 {

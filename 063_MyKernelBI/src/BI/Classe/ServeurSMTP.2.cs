@@ -23,7 +23,8 @@ using MyKernel.BI.Extension;
 
 namespace MyKernel.BI.BI.Classe
 {
-	public sealed partial class ServeurSMTP : IServeurSMTP, IEnregistrable, ICopyable
+	[ClasseAutomatized(Cle = "SMTPServer", HasPostCharger = true, HasPostEnregistrer = true)]
+	public sealed class ServeurSMTP : IServeurSMTP, IEnregistrable, ICopyable
 	{
 		#region Methodes Fonctions
 

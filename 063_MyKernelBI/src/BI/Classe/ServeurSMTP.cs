@@ -3,7 +3,6 @@ namespace MyKernel.BI.BI.Classe
 	using System;
 	using System.Collections.Generic;
 	using MyCore.FW.Classe;
-	using MyCore.FW.Classe.Misc.Helper;
 	using MyException.FW.Classe;
 	using MyException.FW.Interface;
 	using GalroVik.FW;
@@ -22,7 +21,7 @@ namespace MyKernel.BI.BI.Classe
 	///   SMTP server.
 	/// </summary>
 	[ClasseAutomatized(Cle = "SMTPServer", HasPostCharger = true, HasPostEnregistrer = true)]
-	public sealed partial class ServeurSMTP: IServeurSMTP, IEnregistrable, ICopyable
+	public sealed class ServeurSMTP: IServeurSMTP, IEnregistrable, ICopyable
 	{
 		#region Champs
 
@@ -96,11 +95,11 @@ namespace MyKernel.BI.BI.Classe
 					AuthentificationParametres = new AucuneAuthentificationParametres(AuthentificationParametres);
 					break;
 					
-				case EnumTypeAuthentification.LoginMotDePasse:
+				case EnumTypeAuthentification.LoginMdp:
 					AuthentificationParametres = new AuthentificationLoginMotDePasseParametresSMTP(AuthentificationParametres, EmailExpediteur);
 					break;
 				
-				case EnumTypeAuthentification.ClientCredential:
+				case EnumTypeAuthentification.ClientCredentials:
 					AuthentificationParametres = new AuthentificationClientCredentialParametresSMTP(AuthentificationParametres, EmailExpediteur);
 					break;
 				
@@ -113,8 +112,8 @@ namespace MyKernel.BI.BI.Classe
 		public static IEnumerable<EnumTypeAuthentification> GetTypeAuthentifications()
 		{
 			yield return EnumTypeAuthentification.Aucun;
-			yield return EnumTypeAuthentification.LoginMotDePasse;
-			yield return EnumTypeAuthentification.ClientCredential;
+			yield return EnumTypeAuthentification.LoginMdp;
+			yield return EnumTypeAuthentification.ClientCredentials;
 		}
 
 		/// <summary>
@@ -129,7 +128,7 @@ namespace MyKernel.BI.BI.Classe
 			
 			if (!string.IsNullOrEmpty(loginExpediteur)) //Donnée d'avant.
 			{
-				SetTypeAuthentificationParametres(EnumTypeAuthentification.LoginMotDePasse);
+				SetTypeAuthentificationParametres(EnumTypeAuthentification.LoginMdp);
 				if (AuthentificationParametres is AuthentificationLoginMotDePasseParametresSMTP authentificationLoginMotDePasseParametresSMTP)
 				{
 					authentificationLoginMotDePasseParametresSMTP.Login = loginExpediteur;
@@ -200,8 +199,8 @@ namespace MyKernel.BI.BI.Classe
 			}
 			
 			LoadAuthentificationGroup(groupe, nameof(AucuneAuthentificationParametres)       , EnumTypeAuthentification.Aucun          , args, isChargerDepuisGray);
-			LoadAuthentificationGroup(groupe, nameof(AuthentificationLoginMotDePasseParametresSMTP), EnumTypeAuthentification.LoginMotDePasse, args, isChargerDepuisGray);
-			LoadAuthentificationGroup(groupe, nameof(AuthentificationClientCredentialParametresSMTP), EnumTypeAuthentification.ClientCredential, args, isChargerDepuisGray);
+			LoadAuthentificationGroup(groupe, nameof(AuthentificationLoginMotDePasseParametresSMTP), EnumTypeAuthentification.LoginMdp, args, isChargerDepuisGray);
+			LoadAuthentificationGroup(groupe, nameof(AuthentificationClientCredentialParametresSMTP), EnumTypeAuthentification.ClientCredentials, args, isChargerDepuisGray);
 			
 			return new RetourAvecListErreur();
 		}

@@ -4,7 +4,6 @@ using MyException.FW.Interface;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Interface;
-using MyPersistance.FW.BDD.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;

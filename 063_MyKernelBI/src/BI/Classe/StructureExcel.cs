@@ -5,18 +5,13 @@ using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.Classe.Types;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.BI.Node;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.BI.Node.Base;
-using MyKernel.BI.BI.RaI.Base;
 using MyKernel.BI.Moteur;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
-using MyTableur.FW.Classe;
 
 namespace MyKernel.BI.BI.Classe
 {

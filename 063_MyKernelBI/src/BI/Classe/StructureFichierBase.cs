@@ -2,9 +2,6 @@ using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.BI.Node;
-using MyKernel.BI.BI.Node.Base;
-using MyKernel.BI.BI.RaI.Base;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 

@@ -16,7 +16,7 @@ namespace MyKernel.BI.BI.Classe
 {
     [System.Diagnostics.DebuggerDisplay("Nom = {Nom}, Alias = {Alias}")]
     [ClasseAutomatized(Cle = "Table", HasPostCharger = true, HasPreEnregistrer = true, HasPostCopy = true)]
-    public class Table : INom, IChampOwner, IIdentifiable, IHeritable, IEnregistrerHeritage
+    public partial class Table : INom, IChampOwner, IIdentifiable, IHeritable, IEnregistrerHeritage
     {
 
         #region Constructeur

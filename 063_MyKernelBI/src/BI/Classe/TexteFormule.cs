@@ -10,7 +10,6 @@ using MyKernel.BI.Helper;
 using MyKernel.BI.Moteur;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyTableur.FW.Moteur;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using MyTranslation.FW;

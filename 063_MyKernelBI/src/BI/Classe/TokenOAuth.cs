@@ -1,11 +1,9 @@
 #region Using Directives
 
 using MyCore.FW.Classe;
-using MyCore.FW.Classe.Exception;
 using MyException.FW.Classe;
 using GalroVik.FW.Interface;
 using MyKernel.BI.Attribut;
-using MyKernel.BI.BI.Exception;
 using MyKernel.BI.BI.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;

@@ -1,12 +1,8 @@
 using MyCore.FW.Classe;
-using MyCore.FW.Classe.Exception;
-using MyCore.FW.Constante;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;
-using GalroVik.FW.Constante;
 using GalroVik.FW.Interface;
 using MyKernel.BI.Attribut;
-using MyKernel.BI.BI.Exception;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyPersistance.FW.Persistance.Classe;

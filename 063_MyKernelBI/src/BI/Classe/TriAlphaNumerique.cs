@@ -1,10 +1,8 @@
 using MyCore.FW.Classe;
-using MyCore.FW.Classe.Exception;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;
 using MyKernel.BI.Attribut;
-using MyKernel.BI.BI.Exception;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;

@@ -1,8 +1,6 @@
-using MyCore.FW.Classe.Exception;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;
 using MyKernel.BI.Attribut;
-using MyKernel.BI.BI.Exception;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyPersistance.FW.Persistance.Classe;

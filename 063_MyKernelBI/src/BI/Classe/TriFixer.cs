@@ -1,9 +1,7 @@
 using MyCore.FW.Classe;
-using MyCore.FW.Classe.Exception;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;
 using MyKernel.BI.Attribut;
-using MyKernel.BI.BI.Exception;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyPersistance.FW.Persistance.Classe;

@@ -1,11 +1,7 @@
 using MyCore.FW.Classe;
-using MyCore.FW.Classe.Exception;
-using MyCore.FW.Persistance;
 using GalroVik.FW.Classe;
 using MyKernel.BI.Attribut;
-using MyKernel.BI.BI.Exception;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.BI.Mapping;
 using MyPersistance.FW.Persistance.Classe;
 
 namespace MyKernel.BI.BI.Classe

@@ -18,7 +18,7 @@ namespace MyKernel.BI.BI.Helper
                 case EnumConnexion.CDataConnectCloud:
                     // Unlike the other cases, the connection type is not passed here.
                     return new BaseDeDonneeCDataConnectCloud(nomMyBase);
-                case EnumConnexion.CDataOdata:
+                case EnumConnexion.CDataOData:
                     return new BaseDeDonneeCDataOdata(nomMyBase, typeConnexion);
                 default:
                     return new BaseDeDonnee(nomMyBase, typeConnexion);

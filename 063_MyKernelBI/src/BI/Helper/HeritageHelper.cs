@@ -1,7 +1,5 @@
-using GalroVik.FW.Compilation;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
-using MyKernel.Service.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Helper;
 using MyPersistance.FW.Persistance.Interface;

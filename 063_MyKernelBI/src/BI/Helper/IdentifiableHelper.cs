@@ -1,4 +1,3 @@
-using GalroVik.FW.Compilation;
 using MyKernel.BI.BI.Classe;
 using GalroVik.FW.Interface;
 

@@ -1,4 +1,3 @@
-using GalroVik.FW.Compilation;
 using GalroVik.FW.Cryptage;
 using MyIdentity.BI.DTO;
 using MyKernel.BI.BI.Classe;

@@ -2,7 +2,6 @@ using MyKernel.BI.BI.MyEnum;
 using MyPersistance.FW.Persistance.Interface;
 using GalroVik.FW.Interface;
 using MyKernel.BI.Execution.Classe;
-using MyKernel.BI.Execution.Bases;
 
 namespace MyKernel.BI.BI.Interface
 {

@@ -5,7 +5,6 @@ using MyPersistance.FW.Persistance.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Execution.Interface;
-using MyKernel.BI.Execution.Version;
 
 
 namespace MyKernel.BI.BI.Interface

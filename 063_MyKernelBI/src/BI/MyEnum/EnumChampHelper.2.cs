@@ -1,4 +1,3 @@
-using MyLibrary.MyBI.MyEnum;
 using System;
 using System.Collections.Generic;
 

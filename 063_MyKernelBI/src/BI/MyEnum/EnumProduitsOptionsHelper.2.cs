@@ -1,5 +1,4 @@
 using MyIdentity.BI.MyEditeur.MyEnum;
-using MyIdentity.BI.MyEditeur.MyStatic;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using MyLibrary.MyBI.MyEnum;
 using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum

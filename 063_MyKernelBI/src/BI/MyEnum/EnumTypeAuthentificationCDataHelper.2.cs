@@ -1,5 +1,4 @@
 using MyDatabase.Interface.MyEnum;
-using MyLibrary.MyBI.MyEnum;
 using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum

@@ -1,7 +1,6 @@
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.BI.Structure;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 

@@ -1,0 +1,16 @@
+using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Moteur.MyEnum;
+
+namespace MyKernel.BI.BI.Classe;
+
+public abstract partial class FiltreBase
+{
+    /// <summary>
+    /// Compatibilité du filtre (ou du groupe) avec le type d'exécution donné.
+    /// </summary>
+    public abstract EnumCompatibiliteExecutionFiltre GetCompatibilite(EnumTypeExecution typeExecution, bool isForcerEnfantMemeExecution, bool isTraductionSQLPossible);
+
+    /// <inheritdoc cref="ICopyable.CreerInstance" />
+    public abstract ICopyable CreerInstance();
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+
+namespace MyKernel.BI.BI.Classe
+{
+    public partial class Table
+    {
+        #region IChampOwner membres
+
+        /// <summary>Une table ne connaît pas sa connexion.</summary>
+        public string GetConnexionName() => null;
+
+        /// <summary>Le nom de la table tient lieu de nom de modèle.</summary>
+        public string GetModelName() => Nom;
+
+        public string GetModelFullName() => Nom;
+
+        /// <summary>Une table n'est pas chargée par l'ETL.</summary>
+        public DateTime? GetETLDate() => null;
+
+        public DateTime? GetETLDateOK() => null;
+
+        /// <summary>Une table est une seule requête (IsSourceMultiRequete est faux).</summary>
+        public bool IsChampsRequetesDifferentes(IEnumerable<Champ> champs) => false;
+
+        #endregion IChampOwner membres
+    }
+}
