@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using MyCore.FW.Helper;
 using MyEnum =MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.BI;
 
 namespace MyKernel.BI.Execution
 {

@@ -11,7 +11,7 @@ namespace MyKernel.BI.Execution.Classe
 {
 
     [DebuggerDisplay("Nom = {Nom}, Type = {Type}, Calcul = {Calcul}, Agregation = {Agregation}, IsACalculer = {IsACalculer}, IsIgnored = {IsIgnored} ")]
-    public sealed class ChampCalculateur
+    public sealed partial class ChampCalculateur
     {
         private readonly IFormuleOnlyBI _formuleOwner;
         private bool _isACalculer;
