@@ -1,0 +1,11 @@
+using GalroVik.FW.Interface;
+
+namespace MyKernel.BI.BI.Interface
+{
+    /// <summary>
+    /// Un élément portant une formule TelbeZa calculable.
+    /// </summary>
+    public interface IFormuleBI : ICalculBI, IFormuleOnlyBI, IIdentifiable
+    {
+    }
+}
