@@ -25,7 +25,7 @@ namespace MyKernel.BI.Authentification
             Initialiser();
         }
 
-        public override EnumTypeAuthentification Type => EnumTypeAuthentification.Aucune;
+        public override EnumTypeAuthentification Type => EnumTypeAuthentification.Aucun;
 
         public override ICopyable CreerInstance()
         {

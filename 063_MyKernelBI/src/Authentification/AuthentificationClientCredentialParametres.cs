@@ -24,7 +24,7 @@ namespace MyKernel.BI.Authentification
         {
         }
 
-        public override EnumTypeAuthentification Type => EnumTypeAuthentification.ClientCredential;
+        public override EnumTypeAuthentification Type => EnumTypeAuthentification.ClientCredentials;
 
         public override ICopyable CreerInstance()
         {

@@ -21,7 +21,7 @@ namespace MyKernel.BI.Authentification
         {
         }
 
-        public override EnumTypeAuthentification Type => EnumTypeAuthentification.Login;
+        public override EnumTypeAuthentification Type => EnumTypeAuthentification.LoginMdp;
 
         public override ICopyable CreerInstance()
         {

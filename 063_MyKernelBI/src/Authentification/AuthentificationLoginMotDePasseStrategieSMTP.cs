@@ -27,15 +27,15 @@ public sealed class AuthentificationLoginMotDePasseStrategieSMTP<TClient, TAuthe
             }
             catch (MailKit.Security.AuthenticationException ex)
             {
-                return new RetourAvecErreur(isGenerateCustomException: false, SmtpHelper.TraduireSmtpErreur(ex), ex.Message);
+                return new RetourAvecErreur(false, SmtpHelper.TraduireSmtpErreur(ex), ex.Message);
             }
             catch (MailKit.Net.Smtp.SmtpCommandException ex2)
             {
-                return new RetourAvecErreur(isGenerateCustomException: false, SmtpHelper.TraduireSmtpErreur(ex2), ex2.Message);
+                return new RetourAvecErreur(false, SmtpHelper.TraduireSmtpErreur(ex2), ex2.Message);
             }
             catch (Exception ex3)
             {
-                return new RetourAvecErreur(isGenerateCustomException: false, Traduction.rs_ErreurSMTPBoiteMailInjoignable, ex3.Message);
+                return new RetourAvecErreur(false, Traduction.rs_ErreurSMTPBoiteMailInjoignable, ex3.Message);
             }
         }
         throw new MyCore.FW.Classe.InterneException($"Type d'authentification {clientAuthentification.GetType()}, attendu {typeof(TClient)}");

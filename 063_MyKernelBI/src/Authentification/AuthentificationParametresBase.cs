@@ -15,7 +15,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.Authentification;
 [ClasseAutomatized(Cle = "AuthenticationParameters", HasPostCharger = true, HasPreEnregistrer = true)]
-public abstract class AuthentificationParametresBase : IAuthentificationParametres, IUri, IEnregistrable, ICopyable
+public abstract partial class AuthentificationParametresBase : IAuthentificationParametres, IUri, IEnregistrable, ICopyable
 {
     [ProprieteAutomatized(Cle = "ServerURI", ValeurParDefaut = "")]
     private string _serveurUriString;
@@ -68,7 +68,7 @@ public abstract class AuthentificationParametresBase : IAuthentificationParametr
         }
         catch (Exception ex)
         {
-            return new RetourAvecErreur(ex, isGenerateCustomException: false);
+            return new RetourAvecErreur(ex, false);
         }
     }
 
@@ -78,14 +78,14 @@ public abstract class AuthentificationParametresBase : IAuthentificationParametr
         {
             if (string.IsNullOrWhiteSpace(shema))
             {
-                return new RetourAvecErreur(isGenerateCustomException: false, Traduction.rs_UriCantBeEmpty);
+                return new RetourAvecErreur(false, Traduction.rs_UriCantBeEmpty);
             }
             ServeurURI = new Uri(shema);
             return RetourAvecErreur.OperationReussie;
         }
         catch (Exception ex)
         {
-            return new RetourAvecErreur(ex, isGenerateCustomException: false);
+            return new RetourAvecErreur(ex, false);
         }
     }
 

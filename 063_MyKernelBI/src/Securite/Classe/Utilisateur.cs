@@ -88,12 +88,12 @@ namespace MyKernel.BI.Securite.Classe
         internal EnumOrigineUtilisateur GetOrigineUtilisateur()
         {
             if (IsUserLicence)
-                return EnumOrigineUtilisateur.LicenceRoleManagement;
+                return EnumOrigineUtilisateur.Licence;
 
             if (IsAD)
                 return EnumOrigineUtilisateur.ActiveDirectory;
 
-            return EnumOrigineUtilisateur.Personnelle;
+            return EnumOrigineUtilisateur.TelbeZa;
         }
 
         [ProprieteAutomatized(Cle = "IdUserLicence", ValeurParDefaut = -1)]

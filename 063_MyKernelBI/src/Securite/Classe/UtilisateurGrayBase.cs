@@ -25,7 +25,7 @@ namespace MyKernel.BI.Securite.Classe
 	#endregion
 
 	[ClasseAutomatized(IsCopyable = false, HasPostCharger = true, HasPostInitialiser = true)]
-	public abstract class UtilisateurGrayBase : INom, IEnregistrable, IPersistableFichier
+	public abstract partial class UtilisateurGrayBase : INom, IEnregistrable, IPersistableFichier
 	{
 		#region Private Fields
 
