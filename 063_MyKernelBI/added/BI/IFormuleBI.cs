@@ -1,4 +1,5 @@
 using GalroVik.FW.Interface;
+using MyKernel.BI.Execution.Formule;
 
 namespace MyKernel.BI.BI.Interface
 {
@@ -7,5 +8,9 @@ namespace MyKernel.BI.BI.Interface
     /// </summary>
     public interface IFormuleBI : ICalculBI, IFormuleOnlyBI, IIdentifiable
     {
+        /// <summary>
+        /// La formule dont on lit les tables de correspondance (null sans formule).
+        /// </summary>
+        FormuleBase FormuleWithCorrespondances => FormuleTelbeZa;
     }
 }
