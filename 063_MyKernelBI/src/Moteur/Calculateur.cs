@@ -108,7 +108,7 @@ namespace MyKernel.BI.Moteur
                     // internal are reset and computed again.
                     if(isFiltrerQueInterne)
                     {
-                        var infoCalcul = formule.EnumererFormulesChamp().Select(x => (ChampCalculateur)x.Formule).Where(x => x != null && x.GetEnumCalcul() != EnumCalcul.Interne).ToList();
+                        var infoCalcul = formule.EnumererFormulesChamp().Select(x => formuleChampCache(x)).Where(x => x != null && x.GetEnumCalcul() != EnumCalcul.Interne).ToList();
                         foreach(var famule in infoCalcul)
                         {
                             enregistrement.Retour.ReinitialiserRetour(famule.GetIndex());

@@ -2,10 +2,8 @@ using MyException.FW.Classe;
 using GalroVik.FW.Struct;
 using GalroVik.FW.MyEnum;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.BI.Transformation.Connection.Classe.PasseSimple;
 using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Moteur.Classe;
-using MyKernel.BI.Moteur.MyEnum.Classe;
 
 namespace MyKernel.BI.Moteur;
 

@@ -10,7 +10,7 @@ namespace MyKernel.BI.Execution.Formule;
 
 /// <summary>
 /// Représente une formule.</summary>
-public abstract class FormuleBase
+public abstract partial class FormuleBase
 {
   #region Champs privés
 

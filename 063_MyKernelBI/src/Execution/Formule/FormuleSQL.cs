@@ -5,7 +5,6 @@ using MyException.FW.Classe;
 using MyException.FW.Interface;
 using MyFile.Data;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.MyInterface;
 using MyTranslation.FW;
 using MyTranslation.FW.MyEnum;
 using System;

@@ -301,7 +301,7 @@ namespace MyKernel.BI.Execution.Formule
 					return EvaluateCollection((fb) => fb.ParseDecimal(tableur), (fb, i) => fb.EvaluerDecimalColonne(tableur, i), (num1, num2) => CompareNullity(num1, num2) || num1 == num2);
 				case EnumChamp.Date:
 				case EnumChamp.DateHeure:
-					return EvaluateCollection((fb) => fb.ParseDateTime(tableur), (fb, i) => fb.EvaluerDateColonne(tableur, i), (num1, num2) => CompareNullity(num1, num2) || num1 == num2);
+					return EvaluateCollection((fb) => fb.ParseDateTime(tableur), (fb, i) => fb.EvaluerDateHeureColonne(tableur, i), (num1, num2) => CompareNullity(num1, num2) || num1 == num2);
 				case EnumChamp.Heure:
 					return EvaluateCollection((fb) => fb.ParseTimeSpan(tableur), (fb, i) => fb.EvaluerHeureColonne(tableur, i), (num1, num2) => CompareNullity(num1, num2) || num1 == num2);
 				case EnumChamp.Booleen:

@@ -6,13 +6,7 @@ using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using MyException.FW.Helper;
-using MyIdentity.BI.Business.Identity;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Conception.Common;
-using MyKernel.BI.Donnee.Data;
-using MyKernel.BI.Donnee.MyBusinessObject;
-using MyKernel.BI.Execution.Element;
-using MyKernel.BI.Execution.SQL;
 using MyKernel.BI.Moteur.MyEnum;
 using MyTranslation.FW;
 
@@ -1252,7 +1246,7 @@ namespace MyKernel.BI.Execution.Formule
 				case EnumFormule.EncodeDateHeure:
 					// A date built from parts can run in SQL when every one of its operands can.
 					// Every other case is left to the base rule.
-					if (this.Parametres.All((item) => item.IsCompatibleSQL()))
+					if (this.Parametres.All((item) => item.IsFormuleEntierementCompatibleSQL(execution, isTraductionSQLPossible)))
 					{
 						return true;
 					}

@@ -8,7 +8,6 @@ using System.Text;
 using MyException.FW.Classe;
 
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Execution.Exception;
 using MyKernel.BI.Execution.Helper.LocalisationClassesJSONHelper;
 
 using MyTranslation.FW;

@@ -8,7 +8,6 @@ using GalroVik.FW.BinarySerialisable.Interface;
 using GalroVik.FW.Diagnostics;
 using GalroVik.FW.MyEnum;
 using MyKernel.BI.Execution.Classe;
-using MyKernel.BI.Marche.Classe;
 using MyTableur.FW.FW.Interface;
 using MyTableur.FW.FW.MyEnum;
 

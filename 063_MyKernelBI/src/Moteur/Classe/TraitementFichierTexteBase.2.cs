@@ -3,7 +3,6 @@ using GalroVik.FW.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
-using MyKernel.BI.Moteur.MyEnum.Classe;
 
 namespace MyKernel.BI.Moteur.Classe;
 

@@ -10,7 +10,6 @@ using MyException.FW.Classe;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Helper;
 using GalroVik.FW.Struct;
-using MyIdentity.BI.Helper;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;

@@ -4,7 +4,6 @@ using GalroVik.FW.Struct;
 using GalroVik.FW.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Moteur.MyEnum.Classe;
 using Newtonsoft.Json.Linq;
 
 namespace MyKernel.BI.Moteur.Classe;

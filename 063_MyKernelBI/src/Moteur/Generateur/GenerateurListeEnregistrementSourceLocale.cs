@@ -64,12 +64,12 @@ namespace MyKernel.BI.Moteur.Generateur
                 IParametreRequeteur parametre = modeleFichier.TypeRequeteur switch
                 {
                     EnumTypeRequeteur.Excel => new ParametreRequeteurExcel(identifiantConnexion, modeleFichier,
-                        preparation.ChampUtilises.Select(p => p.Champ).ToList(), gestionnaire),
+                        preparation.ChampUtilises.Select(p => p.FormuleBI).ToList(), gestionnaire),
 
                     EnumTypeRequeteur.Texte => new ParametreRequeteurTexte(identifiantConnexion, modeleFichier,
-                        preparation.ChampUtilises.Select(p => p.Champ).ToList(), gestionnaire),
+                        preparation.ChampUtilises.Select(p => p.FormuleBI).ToList(), gestionnaire),
 
-                    EnumTypeRequeteur.WebService => new ParametreRequeteurWebService(modeleFichier, preparation.ChampUtilises.Select(p => p.Champ).ToList()),
+                    EnumTypeRequeteur.WebService => new ParametreRequeteurWebService(modeleFichier, preparation.ChampUtilises.Select(p => p.FormuleBI).ToList()),
 
                     _ => throw new ArgumentOutOfRangeException()
                 };
@@ -102,7 +102,7 @@ namespace MyKernel.BI.Moteur.Generateur
                     modeleFichier.GetTimeOut())
                 .LoadEnregistrements(
                     modeleFichier,
-                    preparation.ChampUtilises.Select(p => p.Champ).ToList());
+                    preparation.ChampUtilises.Select(p => p.FormuleBI).ToList());
             if (!enumerableMySystem.IsOperationReussie)
             {
                 return enumerableMySystem;

@@ -1,4 +1,3 @@
-using MyKernel.BI.BI.DataContract;
 using System.Data.Common;
 
 namespace MyKernel.BI.Moteur.Interface

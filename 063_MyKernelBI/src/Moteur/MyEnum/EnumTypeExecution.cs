@@ -16,6 +16,10 @@ namespace MyKernel.BI.Moteur.MyEnum
         /// <summary>
         /// Le processeur exécute des requêtes Data Warehouse
         /// </summary>
-        RequeteDW
+        RequeteDW,
+        Normal,
+        Source,
+        ModeMixte,
+        EnregistrementExecutable
     }
 }

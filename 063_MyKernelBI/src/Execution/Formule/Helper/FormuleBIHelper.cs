@@ -1,6 +1,5 @@
 using GalroVik.FW.Helper;
 using MyKernel.BI.BI.MyEnum;
-using MyTableur.FW.MyEnum;
 using MyTranslation.FW.MyEnum;
 using System.Collections.Generic;
 using System.Linq;
