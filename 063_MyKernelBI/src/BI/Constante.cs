@@ -7,7 +7,7 @@ namespace MyKernel.BI.BI
 	/// <summary>
 	/// Classe regroupant diverses constantes dont MyKernel a besoin
 	/// </summary>
-	public static class Constante
+	public static partial class Constante
 	{
 		/// <summary>
 		/// Valeur à vide.

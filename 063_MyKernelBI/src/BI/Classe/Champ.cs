@@ -29,6 +29,7 @@ using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
 using MyTranslation.FW.MyEnum;
+using MyKernel.BI.Persistance;
 
 namespace MyKernel.BI.BI.Classe
 {

@@ -14,7 +14,7 @@ namespace MyKernel.BI.BI.Classe;
 
 [ClasseAutomatized]
 
-public sealed class ConfigurationMySystemLocal : ConfigurationMySystemBase, ICopyable, IEnregistrable
+public sealed partial class ConfigurationMySystemLocal : ConfigurationMySystemBase, ICopyable, IEnregistrable
 {
     private string _cheminMySystem;
     private readonly bool _isDisposeDonneeMySystemOnClose;

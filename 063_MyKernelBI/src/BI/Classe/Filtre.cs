@@ -977,7 +977,7 @@ namespace MyKernel.BI.BI.Classe
                 if (formule.Formule == EnumFormule.And)
                 {
                     var parametres = ((Execution.Formule.FormuleXParametre)formule)
-                        .Parametres.Skip(1).Where(f => f.Formule == EnumFormule.Zone).Cast<Execution.Formule.FormuleZone>()
+                        .Parametres.Skip(1).Where(f => f is Execution.Formule.FormuleZone).Cast<Execution.Formule.FormuleZone>()
                         .ToList();
                     if (parametres.Count == 0)
                     {
@@ -1040,7 +1040,7 @@ namespace MyKernel.BI.BI.Classe
                 if (formule.Formule == EnumFormule.And)
                 {
                     var parametres = ((Execution.Formule.FormuleXParametre)formule)
-                        .Parametres.Skip(1).Where(f => f.Formule == EnumFormule.Attribut)
+                        .Parametres.Skip(1).Where(f => f is Execution.Formule.FormuleAttribut)
                         .Cast<Execution.Formule.FormuleAttribut>().ToList();
                     if (parametres.Count > 0)
                     {

@@ -16,6 +16,7 @@ using MyKernel.BI.Moteur.MyEnum;
 using MyKernel.BI.Securite.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
+using MyKernel.BI.Persistance;
 using EnumEnregistrerArgs = MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs;
 
 namespace MyKernel.BI.BI.Classe

@@ -1,0 +1,12 @@
+using MyKernel.BI.Persistance.MyEnum;
+
+namespace MyKernel.BI.BI.Classe;
+
+public sealed partial class ConfigurationMySystemLocal
+{
+    /// <summary>Dossier des tableaux de bord (nom appelé par FilePersistenceService).</summary>
+    internal string GetCheminDashboard() => GetCheminDossierDashboard();
+
+    /// <summary>Fichier projet (Project.xml ou Project.bin) selon le stockage.</summary>
+    internal string GetCheminFichier(EnumTypeStockageFichier stockage) => GetCheminFichierProject(stockage);
+}
