@@ -17,7 +17,7 @@ using MyIdentity.BI.Securite.MyEnum;
 /// copyable models.
 /// </summary>
 [ClasseAutomatized(Cle = "GardaniaUtilisateur", HasPostCharger = true, IsCopyable = false)]
-internal sealed class GardaniaUserPreferences : UtilisateurGrayBase, IEnregistrable
+internal sealed partial class GardaniaUserPreferences : UtilisateurGrayBase, IEnregistrable
 {
     #region ctor
 

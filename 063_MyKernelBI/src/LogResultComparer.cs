@@ -23,14 +23,14 @@ internal sealed class LogResultComparer : IComparer<LogHistoriqueLancement>
         }
 
         // Information is always lowest, so any other value ranks after it.
-        if (result == EnumResultatLog.Information)
+        if (result == EnumResultatLog.OK)
         {
             return -1;
         }
 
         if (result == EnumResultatLog.Problem)
         {
-            if (otherResult == EnumResultatLog.Information)
+            if (otherResult == EnumResultatLog.OK)
             {
                 return 1;
             }
