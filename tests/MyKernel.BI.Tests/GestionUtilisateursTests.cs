@@ -1,0 +1,53 @@
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Securite.Classe;
+using Xunit;
+
+namespace MyKernel.BI.Tests
+{
+    public class GestionUtilisateursTests
+    {
+        private static (Projet projet, GestionUtilisateurs gestion, Utilisateur utilisateur) CreerProjetAvecUtilisateur(string login)
+        {
+            var projet = new Projet(EnumProduit.Data);
+            var gestion = projet.GestionUtilisateurs;
+            var utilisateur = new Utilisateur(projet, gestion, login);
+            gestion.AjouterUtilisateurAGestionEtGroupeBase(utilisateur);
+            return (projet, gestion, utilisateur);
+        }
+
+        [Fact]
+        public void MembreDuGroupeAdminEstProprietaire()
+        {
+            var (projet, gestion, utilisateur) = CreerProjetAvecUtilisateur("jdupont");
+            var groupeAdmin = new UtilisateurGroupe(projet, gestion, UtilisateurGroupe.NomDuGroupeAdmin);
+            gestion.Groupes.Add(groupeAdmin);
+            groupeAdmin.Add(utilisateur);
+
+            Assert.True(gestion.IsUtilisateurAdmin(utilisateur));
+            Assert.Same(groupeAdmin, gestion.GroupeAdmin);
+            Assert.Equal(EnumDroit.Proprietaire, new Droit().GetDroitUtilisateur(gestion, utilisateur));
+        }
+
+        [Fact]
+        public void HorsGroupeAdminLeDroitEstLAccesPublic()
+        {
+            var (_, gestion, utilisateur) = CreerProjetAvecUtilisateur("mmartin");
+
+            Assert.False(gestion.IsUtilisateurAdmin(utilisateur));
+            Assert.Equal(EnumDroit.Aucun, new Droit().GetDroitUtilisateur(gestion, utilisateur));
+            Assert.Equal(EnumDroit.Lecture, new Droit { AccesPublic = EnumDroit.Lecture }.GetDroitUtilisateur(gestion, utilisateur));
+        }
+
+        [Fact]
+        public void UtilisateurInconnuIntrouvable()
+        {
+            var (_, gestion, utilisateur) = CreerProjetAvecUtilisateur("jdupont");
+
+            Assert.Same(utilisateur, gestion.GetUtilisateurByLogin("JDUPONT", false));
+            Assert.Null(gestion.GetUtilisateurByLogin("jdupont", true));
+            Assert.Null(gestion.GetUtilisateurByIdentifiant("inconnu"));
+        }
+    }
+}
