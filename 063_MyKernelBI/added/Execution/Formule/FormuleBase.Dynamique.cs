@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MyKernel.BI.Execution.Formule.Helper;
 
 namespace MyKernel.BI.Execution.Formule
@@ -13,5 +14,10 @@ namespace MyKernel.BI.Execution.Formule
         /// Détermine si la formule peut être calculée en interne (hors agrégat SQL).
         /// </summary>
         internal bool IsCompatibleInterne() => !Formule.IsFormuleSQLAgrege();
+
+        /// <summary>
+        /// Formules de correspondance de l'arbre de la formule.
+        /// </summary>
+        public IEnumerable<FormuleCorrespondance> GetCorrespondances() => EnumerateCorrespondances();
     }
 }

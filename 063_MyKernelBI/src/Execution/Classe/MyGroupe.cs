@@ -50,7 +50,7 @@ namespace MyKernel.BI.Execution.Classe
             }
         }
 
-        public MyGroupe(IEnumerable<Enregistrement> enregistrements, Enregistrement clef, int indexClef) : this()
+        public MyGroupe(IEnumerable<Enregistrement> enregistrements, Enregistrement clef = null, int indexClef = 0) : this()
         {
             this.subGroups = new List<MyGroupe>();
             this.records = enregistrements.ToList();
@@ -67,7 +67,7 @@ namespace MyKernel.BI.Execution.Classe
             this.depth = indexClef + 1;
         }
  
-        public MyGroupe(List<MyGroupe> groupes, Enregistrement clef, int indexClef, bool isAjoutedFromTriFixed) : this()
+        public MyGroupe(List<MyGroupe> groupes, Enregistrement clef, int indexClef, bool isAjoutedFromTriFixed = false) : this()
         {
             this.subGroups = groupes;
             this.records = new List<Enregistrement>();

@@ -111,11 +111,11 @@ namespace MyKernel.BI.Moteur.Generateur
                                 {
                                     list.Add(FormuleBIHelper.GetNomFormule(result ? EnumFormule.True : EnumFormule.False, langue));
                                 }
-                                else if (item == "0" || string.Equals(item, FormuleBIHelper.GetNomFormule(EnumFormule.False), StringComparison.OrdinalIgnoreCase))
+                                else if (item == "0" || string.Equals(item, FormuleBIHelper.GetNomFormule(EnumFormule.False, langue), StringComparison.OrdinalIgnoreCase))
                                 {
                                     list.Add(FormuleBIHelper.GetNomFormule(EnumFormule.False, langue));
                                 }
-                                else if (int.TryParse(item, out var _) || string.Equals(item, FormuleBIHelper.GetNomFormule(EnumFormule.True), StringComparison.OrdinalIgnoreCase))
+                                else if (int.TryParse(item, out var _) || string.Equals(item, FormuleBIHelper.GetNomFormule(EnumFormule.True, langue), StringComparison.OrdinalIgnoreCase))
                                 {
                                     list.Add(FormuleBIHelper.GetNomFormule(EnumFormule.True, langue));
                                 }

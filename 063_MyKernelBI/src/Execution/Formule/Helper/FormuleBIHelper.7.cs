@@ -61,7 +61,7 @@ namespace MyKernel.BI.Execution.Formule.Helper
                     // switch below sends If to GetIfFormuleSql and its case/when form. Every other
                     // connection type gets iif here, so If never reaches the per-dialect builders
                     // for them.
-                    if (sqlOwner.ConnexionType != EnumConnexion.SqlServer)
+                    if (sqlOwner.ConnexionType != EnumConnexion.SQLServer)
                         return RetourAvecErreurHelper.Create("iif(@@param1, @@param2, @@param3)");
                     break;
                 case EnumFormule.IfNullZero:
@@ -86,33 +86,28 @@ namespace MyKernel.BI.Execution.Formule.Helper
             // returning an error result.
             switch (sqlOwner.ConnexionType)
             {
-                case EnumConnexion.Access:
-                case EnumConnexion.AccessOdbc:
-                case EnumConnexion.Excel:
-                case EnumConnexion.ExcelOdbc:
+                case EnumConnexion.AccessOleDB:
                     // Access and Excel connections get GetFormuleLabel's output directly as the
                     // SQL template.
                     return RetourAvecErreurHelper.Create(FormuleBIHelper.GetFormuleLabel(formule));
-                case EnumConnexion.MySql:
-                case EnumConnexion.MySqlOdbc:
-                case EnumConnexion.MariaDb:
-                case EnumConnexion.MariaDbOdbc:
+                case EnumConnexion.MySQL:
+                case EnumConnexion.ODBCMySQL:
+                case EnumConnexion.MariaDB:
+                case EnumConnexion.ODBCMariaDB:
                     return RetourAvecErreurHelper.Create(FormuleBIHelper.GetLegacyFormuleSql(formule));
-                case EnumConnexion.PostgreSql:
-                case EnumConnexion.PostgreSqlOdbc:
-                case EnumConnexion.Redshift:
+                case EnumConnexion.PostgreSQL:
+                case EnumConnexion.ODBCPostgreSQL:
                     return RetourAvecErreurHelper.Create(FormuleBIHelper.GetVariantFormuleSql(formule, sqlOwner));
                 case EnumConnexion.SQLite:
-                case EnumConnexion.SQLiteOdbc:
                     return RetourAvecErreurHelper.Create(FormuleBIHelper.GetOtherVariantFormuleSql(formule, sqlOwner));
                 case EnumConnexion.Oracle:
-                case EnumConnexion.OracleOdbc:
+                case EnumConnexion.ODBCOracle:
                     return RetourAvecErreurHelper.Create(FormuleBIHelper.GetStandardFormuleSql(formule, sqlOwner));
-                case EnumConnexion.OracleManaged:
+                case EnumConnexion.OracleClient:
                     // OracleManaged goes through its own entry point, but it currently produces
                     // the same SQL as Oracle and OracleOdbc.
                     return RetourAvecErreurHelper.Create(FormuleBIHelper.GetStandardFormuleSqlVariant(formule, sqlOwner));
-                case EnumConnexion.SqlServer:
+                case EnumConnexion.SQLServer:
                     // Only If is handled for SqlServer at this level. Any other formula that
                     // reaches here throws ArgumentException.
                     return RetourAvecErreurHelper.Create(FormuleBIHelper.GetIfFormuleSql(formule));

@@ -44,7 +44,7 @@ namespace MyKernel.BI.Execution.Formule.Helper
             // The list is materialised once so the three filters below do not each enumerate the
             // enum again.
             var toutes = GetToutesFormules().ToList();
-            var sql = toutes.Where(f => f.IsCompatibleSql());
+            var sql = toutes.Where(f => f.IsCompatibleSQL(false));
             var interne = toutes.Where(IsOutsideReservedRange);
             var excel = toutes.Where(f => f.IsCompatibleExcel());
             
