@@ -16,7 +16,7 @@ namespace MyKernel.BI.BI.Classe
     using System.Linq;
 
     [ClasseAutomatized(Cle = "CDataDataBaseRest", HasPostCharger = true)]
-    public abstract class BaseDeDonneeCDataBase : BaseDeDonnee
+    public abstract partial class BaseDeDonneeCDataBase : BaseDeDonnee
     {
         public override string Cle => "BD_CDataDataBase";
 

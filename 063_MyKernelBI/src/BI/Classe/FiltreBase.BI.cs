@@ -11,7 +11,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace MyKernel.BI.BI.Classe;
 
 [ClasseAutomatized(Cle = "FilterBase", HasPostEnregistrer = true, HasPostCharger = true)]
-public abstract class FiltreBase : IMyComposite, IIdentifiableModifiable, IFiltreExecutionBase, IMyComposite<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>, IHeritable, ICopyable, IEnregistrable
+public abstract partial class FiltreBase : IMyComposite, IIdentifiableModifiable, IFiltreExecutionBase, IMyComposite<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>, IHeritable, ICopyable, IEnregistrable
 {
 
 	protected FiltreBase() : this(string.Empty, null)

@@ -4,6 +4,7 @@ using GalroVik.FW.Interface;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Moteur.MyEnum;
+using MyKernel.BI.Moteur.MyEnum.MyFormuleParenthese;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using System.Collections.Generic;
