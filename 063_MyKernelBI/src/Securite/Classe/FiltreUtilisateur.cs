@@ -103,7 +103,7 @@ namespace MyKernel.BI.Securite.Classe
             {
                 // If the identifier cannot be resolved, loading fails. Without a provider, only
                 // the identifier is kept, for deferred resolution.
-                Owner = _fournisseurmodele.GetByIdentifiant(_idOwner, null);
+                Owner = _fournisseurmodele.GetByIdentifiant(_idOwner, (Modele)null);
                 if (Owner == null)
                 {
                     return new RetourAvecErreur(false);
@@ -192,7 +192,7 @@ namespace MyKernel.BI.Securite.Classe
             // identifier is pending.
             if (Owner == null && !string.IsNullOrEmpty(_idOwner))
             {
-                Owner = _fournisseurmodele.GetByIdentifiant(_idOwner, null);
+                Owner = _fournisseurmodele.GetByIdentifiant(_idOwner, (Modele)null);
             }
 
             return base.ChargerChampsDiffere();
