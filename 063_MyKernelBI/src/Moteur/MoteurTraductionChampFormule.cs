@@ -30,7 +30,7 @@ namespace MyKernel.BI.Moteur
             // enumerates it, so generator changes made before enumeration are seen.
             var Result = TexteFormuleHelper.RechercherChampsDansFormule(texteformule, isQuoteString)
                  .Select(t => t.Item1)
-                .Select(nom => generateur.FindChampByName(nom));
+                .Select<string, RetourAvecErreur<Champ>>(nom => generateur.FindChampByName(nom));
 
             return Result;
         }

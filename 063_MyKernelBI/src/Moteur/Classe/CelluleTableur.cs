@@ -17,7 +17,7 @@ namespace MyKernel.BI.Moteur.Classe;
 /// Spreadsheet cell carrying a value, formats, alerts and a validation zone, saved to and read back
 /// from binary through ToBinaire and the reader constructor.
 /// </summary>
-public sealed class CelluleTableur : IReadOnlyCelluleTableur, IBinarySerialisable
+public sealed partial class CelluleTableur : IReadOnlyCelluleTableur, IBinarySerialisable
 {
     readonly EspionGC _espionGc;
 

@@ -51,7 +51,7 @@ public class PreparationMoteurSQL : IReadOnlyPreparationMoteurSQL, IReadOnlyPrep
     public void AjouterChampDansSelect(IChampSQL champSource, Champ champDestination, EnumTypeExecution execution)
     {
         //Il ne faut pas ajouter le même champ 2 fois
-        if (_ChampsDansSelect.All(b => !b.ChampSrc.EstIdentiqueUtilise(champSource)))
+        if (_ChampsDansSelect.All(b => !b.ChampSource.EstIdentiqueUtilise(champSource)))
             _ChampsDansSelect.Add(new(champSource, champDestination, execution));
     }
 

@@ -91,7 +91,7 @@ namespace MyKernel.BI.Moteur.Classe
                     if ((this[i, j] == null))
                     {
 
-                        this[i, j] = new CelluleTableur(null, null, null, null, null);
+                        this[i, j] = new CelluleTableur(null, null, null, null, false);
                     }
                 }
             }
@@ -102,7 +102,7 @@ namespace MyKernel.BI.Moteur.Classe
                 _TableauDeCellules = new ILigneTableau<CelluleTableur>[cellulesConserves.GetLength(1)];
                 for (int j = 0; j < cellulesConserves.GetLength(1); j++)
                 {
-                    _TableauDeCellules[j] = new LigneTableau<CelluleTableur>(cellulesConserves.GetLength(0));
+                    _TableauDeCellules[j] = new TableRow<CelluleTableur>(cellulesConserves.GetLength(0));
                     for (int i = 0; i < cellulesConserves.GetLength(0); i++)
                     {
                         _TableauDeCellules[j].Cellules[i] = cellulesConserves[i, j];
