@@ -11,6 +11,12 @@ namespace MyKernel.BI.BI
 		public const string GUILLEMET = "\"";
 		public const string GUILLEMET_DOUBLE = "\"\"";
 		public const string LOCALHOST = "localhost";
+
+		/// <summary>Caractères qui bornent un nom de variable dans une formule.</summary>
+		public const string StringFormule = "+-*/()[]{},;:=<>&|!\"'";
+
+		/// <summary>Séparateur entre table et champ ("Table.Champ", voir RegexHelper.RecupererTableEtNomChamp).</summary>
+		public const string TableSeparateur = ".";
 		public const string FormatDateCsv = "yyyy-MM-dd";
 		public const string FormatDateTimeCsv = "yyyy-MM-dd HH:mm:ss";
 

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using MyException.FW.Classe;
+using MyKernel.BI.BI.MyEnum;
 
 namespace MyKernel.BI.BI.Classe
 {
@@ -11,5 +13,16 @@ namespace MyKernel.BI.BI.Classe
         {
             InterneRemplirChampUtilise(champs, Owner, isRecursif);
         }
+
+        /// <summary>Identifiant du champ.</summary>
+        public string IdChamp => Identifiant;
+
+        /// <summary>Type de données du champ.</summary>
+        public EnumChamp EnumChamp => Type;
+
+        /// <summary>
+        /// Ajoute a la liste champs les champs sources, sans s'arrêter au premier champ de modèle ou de table.
+        /// </summary>
+        public RetourAvecErreur RemplirChampSourceUtilise(List<Champ> champs) => RemplirChampSourceUtilise(champs, false);
     }
 }

@@ -8,6 +8,13 @@ namespace MyKernel.BI.BI.Classe
     {
         /// <summary>Instance partagée, créée une fois par le constructeur statique.</summary>
         internal static Filtre FiltrePourGetByIdentifiant;
+
+        /// <summary>Formule du filtre (celle de IFormuleOnlyBI), modifiable par l'exécution.</summary>
+        public Execution.Formule.FormuleBase? FormuleTelbeZa
+        {
+            get => _formuleTelbeZa;
+            set => _formuleTelbeZa = value;
+        }
         // Formats d'affichage standard de .NET.
         private const string DATECOURTES = "d";
         private const string DATELONGUES = "D";

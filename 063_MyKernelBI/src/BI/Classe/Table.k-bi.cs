@@ -24,5 +24,8 @@ namespace MyKernel.BI.BI.Classe
         public bool IsChampsRequetesDifferentes(IEnumerable<Champ> champs) => false;
 
         #endregion IChampOwner membres
+
+        /// <summary>Ajoute le champ à la fin de la liste racine.</summary>
+        public void AjouterChampBase(ChampBase champ) => AjouterChampBase(champ, null);
     }
 }

@@ -9,6 +9,7 @@ namespace MyKernel.BI.BI.MyEnum
         Interne,
         SQL,
         Tableur,
-        Inconnu // cette valeur n'est pas officielle et elle est dediée a l'enregistrement des données calculés en BDD
+        Inconnu, // cette valeur n'est pas officielle et elle est dediée a l'enregistrement des données calculés en BDD
+        NonCalcule
     }
 }
