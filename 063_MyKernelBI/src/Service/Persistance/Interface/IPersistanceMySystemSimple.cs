@@ -7,7 +7,6 @@ using MyKernel.BI.Persistance.MyEnum;
 using MyKernel.BI.Service.Streaming;
 using MyFile.Data;
 using MyPersistance.FW.Persistance.Classe;
-using Google.Apis.Drive.v3.Data;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
