@@ -26,7 +26,7 @@ namespace MyKernel.BI.BI.Classe
     /// </summary>
     [ClasseAutomatized(Cle = "Model", HasPreEnregistrer = true, HasPostCharger = true, HasPreCharger = true, HasPostCopy = true, InitialiserAuCharger = false, HasPostEnregistrer = true)]
     [DebuggerDisplay("Nom = {Nom} - {IdInstance}")]
-    public class Modele : ItemProjetBase, INomTraduisible, INomModifiable, INom, IDescriptionTraduisible, ITableOwner, IModeleEtTableDW, IChampOwner, GalroVik.FW.Interface.IIdentifiable, IModeleETL, IIdentifiableModifiable, ICollaboratif, IModeleRang, IModeleSource, IGestionnaireChamp, IGenerateurIdentifiant<IChampBase>, ICopyable, IElementObsolete, IEnregistrerHeritage, IFiltreOwner, IEnregistrable
+    public partial class Modele : ItemProjetBase, INomTraduisible, INomModifiable, INom, IDescriptionTraduisible, ITableOwner, IModeleEtTableDW, IChampOwner, GalroVik.FW.Interface.IIdentifiable, IModeleETL, IIdentifiableModifiable, ICollaboratif, IModeleRang, IModeleSource, IGestionnaireChamp, IGenerateurIdentifiant<IChampBase>, ICopyable, IElementObsolete, IEnregistrerHeritage, IFiltreOwner, IEnregistrable
     {
         #region Constructeur
         private bool _IsBuilderAndCo;

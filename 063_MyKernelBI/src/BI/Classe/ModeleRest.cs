@@ -21,7 +21,7 @@ namespace MyKernel.BI.BI.Classe
 {
     [DebuggerDisplay("Nom = {Nom} - {IdInstance}")]
     [ClasseAutomatized(HasPostEnregistrer = true, HasPreCharger = true, HasPreCopy = true)]
-    public sealed class ModeleRest : Modele, ICopyable, IEnregistrable
+    public sealed partial class ModeleRest : Modele, ICopyable, IEnregistrable
     {
         #region Constructeur
         /// <summary>

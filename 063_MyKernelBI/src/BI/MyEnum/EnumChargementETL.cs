@@ -7,6 +7,8 @@ namespace MyKernel.BI.BI.MyEnum
     {
         Automatique,
         AvecETL,
-        SansETL
+        SansETL,
+        Differentiel,
+        TableauComplet
     }
 }
