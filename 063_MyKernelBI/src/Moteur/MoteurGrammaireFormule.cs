@@ -16,7 +16,7 @@ using MyTranslation.FW.MyEnum;
 
 namespace MyKernel.BI.Moteur
 {
-    public static class MoteurGrammaireFormule
+    public static partial class MoteurGrammaireFormule
     {
         private static readonly LanguageData _languageData;
         private static readonly Parser _parser;

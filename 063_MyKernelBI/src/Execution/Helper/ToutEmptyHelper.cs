@@ -55,7 +55,7 @@ public static class ToutEmptyHelper
         return value;
     }
 
-    public static bool IsVide(string value)
+    public static bool IsVide(this string value)
     {
         // Null or empty input counts as empty.
         if (string.IsNullOrEmpty(value))
