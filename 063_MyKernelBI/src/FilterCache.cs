@@ -1,6 +1,6 @@
 /// <summary>
 /// Holds no members, so it neither stores nor returns anything.
 /// </summary>
-internal static class FilterCache
+internal static partial class FilterCache
 {
 }
