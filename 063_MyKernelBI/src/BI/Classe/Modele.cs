@@ -29,7 +29,7 @@ namespace MyKernel.BI.BI.Classe
     public partial class Modele : ItemProjetBase, INomTraduisible, INomModifiable, INom, IDescriptionTraduisible, ITableOwner, IModeleEtTableDW, IChampOwner, GalroVik.FW.Interface.IIdentifiable, IModeleETL, IIdentifiableModifiable, ICollaboratif, IModeleRang, IModeleSource, IGestionnaireChamp, IGenerateurIdentifiant<IChampBase>, ICopyable, IElementObsolete, IEnregistrerHeritage, IFiltreOwner, IEnregistrable
     {
         #region Constructeur
-        private bool _IsBuilderAndCo;
+        protected bool _IsBuilderAndCo;
 
         private Modele(Dossier parent) : base(parent)
         {
