@@ -69,7 +69,7 @@ public static class CompareLogicHelper
             {
                 if (parE is Utilisateur utilisateur)
                 {
-                    utilisateurBase.Attributs.Add(new Attribut(nameof(Utilisateur.Login)),
+                    utilisateurBase.Attributs.Add(new BI.Classe.Attribut(nameof(Utilisateur.Login)),
                         new List<ValeurAttribut>
                         {
                                 new ValeurAttribut(utilisateur.Login)
