@@ -2,7 +2,6 @@ using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Interface;
 using MyKernel.BI.Securite.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyPersistance.FW.Persistance.Classe;

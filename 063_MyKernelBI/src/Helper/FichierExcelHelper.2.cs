@@ -2,7 +2,6 @@
 using MyCore.FW.Helper;
 using GalroVik.FW.Diagnostics;
 using GalroVik.FW.Helper;
-using MyKernel.BI.BI.BO;
 using System;
 using System.Buffers.Binary;
 using System.Collections.Generic;

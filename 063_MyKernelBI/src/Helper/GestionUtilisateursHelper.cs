@@ -1,9 +1,7 @@
 using GalroVik.FW.Classe;
 using GalroVik.FW.Helper;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.Extension;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.BI.MetaData.Classe;
 using MyKernel.BI.Persistance.Classe;
 using MyKernel.BI.Securite.Classe;
 using MyKernel.BI.Securite.Enum;

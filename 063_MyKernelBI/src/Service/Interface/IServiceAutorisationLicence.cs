@@ -1,6 +1,5 @@
 using MyPersistance.FW.Persistance.Classe;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.DataContract;
 using MyKernel.BI.Moteur.MyEnum;
 using System.ServiceModel;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.DataContract;
 using MyKernel.BI.Moteur.MyEnum;
 using System.ServiceModel;
 

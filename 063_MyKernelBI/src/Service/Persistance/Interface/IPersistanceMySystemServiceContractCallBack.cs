@@ -4,7 +4,6 @@ using MyPersistance.FW.Persistance.Classe;
 using MyKernel.BI.Classe;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.BI.Persistance.Classe;
 
 namespace MyKernel.BI.Service.Persistance.Interface
 {
