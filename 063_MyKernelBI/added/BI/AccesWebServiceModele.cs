@@ -1,0 +1,50 @@
+using MyCore.FW.Classe;
+using MyException.FW.Classe;
+using MyKernel.BI.BI.Interface;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+
+namespace MyKernel.BI.BI.Classe
+{
+    /// <summary>
+    /// L'accès d'un modèle fichier à un web service : l'URL (et ses paramètres) qui s'ajoute à la connexion pour lire les données.
+    /// </summary>
+    public sealed class AccesWebServiceModele : AccesFichierBase
+    {
+        private const string CleSuffixeURLDonnees = "DataUrl";
+
+        public MyURL SuffixeURLDonnees { get; private set; } = new MyURL();
+
+        internal override RetourAvecErreur ValiderCheminFichier(bool isUriRelatifVerif) => RetourAvecErreur.OperationReussie;
+
+        internal override bool EstEquivalent(AccesFichierBase objet) => objet is AccesWebServiceModele autre && autre.SuffixeURLDonnees.Equals(SuffixeURLDonnees);
+
+        public override string Cle => nameof(AccesWebServiceModele);
+
+        public override ICopyable CreerInstance() => new AccesWebServiceModele();
+
+        public override RetourAvecListErreur Charger(GroupePersistantDico groupe, EnumEnregistrerArgs args, bool isChargerDepuisGray)
+        {
+            RetourAvecListErreur retour = base.Charger(groupe, args, isChargerDepuisGray);
+            SuffixeURLDonnees = new MyURL();
+            retour.AddRange(groupe.ChargerIEnregistrable(isChargerDepuisGray, args, SuffixeURLDonnees, CleSuffixeURLDonnees));
+            return retour;
+        }
+
+        public override void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
+        {
+            base.Enregistrer(groupe, args);
+            groupe.AjouterIEnregistrable(args, SuffixeURLDonnees, false, CleSuffixeURLDonnees);
+        }
+
+        public override void Copy(ICopyable elementACopier, CopyArgs copyArgs)
+        {
+            base.Copy(elementACopier, copyArgs);
+            if (elementACopier is not AccesWebServiceModele acces)
+            {
+                throw new InterneException(TypeCopieIncompatibleException.Message + elementACopier.GetType() + TypeCopieIncompatibleException.MessageCopieQuNotCopier + GetType());
+            }
+            SuffixeURLDonnees.Copy(acces.SuffixeURLDonnees, copyArgs);
+        }
+    }
+}

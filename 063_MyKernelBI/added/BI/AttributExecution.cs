@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+namespace MyKernel.BI.BI.Classe
+{
+    /// <summary>
+    /// Les valeurs d'un attribut telles qu'une formule les lit pour un utilisateur : les siennes, ou celles
+    /// d'un de ses groupes (nommé).
+    /// </summary>
+    public sealed class AttributExecution
+    {
+        public AttributExecution(List<ValeurAttribut> valeurs, bool isGroupe, string nomGroupe)
+        {
+            Valeurs = valeurs;
+            IsGroupe = isGroupe;
+            NomGroupe = nomGroupe;
+        }
+
+        public List<ValeurAttribut> Valeurs { get; }
+
+        /// <summary>Vrai quand les valeurs viennent d'un groupe de l'utilisateur.</summary>
+        public bool IsGroupe { get; }
+
+        public string NomGroupe { get; }
+    }
+}
