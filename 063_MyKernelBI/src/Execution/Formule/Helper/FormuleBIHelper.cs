@@ -21,7 +21,7 @@ namespace MyKernel.BI.Execution.Formule.Helper
             // indexer and never adds outer entries under the lock.
             foreach (var l in EnumHelper.GetValeurs<EnumLangue>())
             {
-                formuleNamesByLangue.Add(l, []);
+                formuleNamesByLangue.TryAdd(l, []);
             }
         }
 
