@@ -1,10 +1,12 @@
+using System.Collections.Generic;
+using GalroVik.FW.Interface;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Moteur.MyEnum;
 
 namespace MyKernel.BI.BI.Classe;
 
-public abstract partial class FiltreBase
+public abstract partial class FiltreBase : IMyComposite<FiltreBase, FiltreGroupe, List<FiltreBase>>
 {
     /// <summary>
     /// Compatibilité du filtre (ou du groupe) avec le type d'exécution donné.

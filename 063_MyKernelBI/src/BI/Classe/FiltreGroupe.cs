@@ -20,7 +20,7 @@ namespace MyKernel.BI.BI.Classe;
 [ClasseAutomatized(Cle = "FilterGroup", HasPostCopy = true)]
 public sealed class FiltreGroupe : FiltreBase, IFiltreGroupeExecution, IMyGroupe, IMyGroupe<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>, ICopyable,
     IMyComposite<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>,
-    IReadOnlyCollection<IFiltreExecutionBase>, IEnumerable<FiltreBase>
+    IReadOnlyCollection<IFiltreExecutionBase>, IEnumerable<FiltreBase>, IMyGroupe<FiltreBase, FiltreGroupe, List<FiltreBase>>
 {
     #region Les propriétés
     IEnumerable<IFiltreExecutionBase> IMyGroupe<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>.Enumerer() => Enumerer();

@@ -23,7 +23,7 @@ namespace MyKernel.BI.BI.Classe
     /// </summary>
     [DebuggerDisplay("Nom = {Nom} - {IdInstance}")]
     [ClasseAutomatized(Cle = "ItemProjet", InitialiserAuCharger = false, HasPreEnregistrer = true, HasPreCharger = true)]
-    public abstract class ItemProjetBase : INom, IMyComposite<ItemProjetBase, Dossier, List<ItemProjetBase>>, IIdentifiableModifiable, IIdentifiableModifiable<IdentifiantItemProjetBase>, IInfoExtension, INomComplet, ICopyable
+    public abstract class ItemProjetBase : INom, IMyComposite<ItemProjetBase, Dossier, List<ItemProjetBase>>, IIdentifiableModifiable, IIdentifiableModifiable<IdentifiantItemProjetBase>, IInfoExtension, INomComplet, ICopyable, IEnregistrable
     {
         #region Attributs.
 

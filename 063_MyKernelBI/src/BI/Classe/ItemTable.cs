@@ -14,7 +14,7 @@ namespace MyKernel.BI.BI.Classe
     /// Permet de gérer la saisie des informations de liaison entre la table en base et le schéma auquel elle est liée.
     /// </summary>
     [ClasseAutomatized(Cle = "ItemTable")]
-    public sealed class ItemTable : ICopyable
+    public sealed class ItemTable : ICopyable, IEnregistrable
     {
         /// <summary>
         /// Table name without its schema.

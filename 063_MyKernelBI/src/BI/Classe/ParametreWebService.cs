@@ -13,7 +13,7 @@ using MyKernel.BI.Moteur;
 namespace MyKernel.BI.BI.Classe
 {
 	[ClasseAutomatized(Cle = "WebServiceParameter")]
-	public sealed class ParametreWebService : IFormuleBI, ICalculBI
+	public sealed class ParametreWebService : IFormuleBI, ICalculBI, ICopyable, IEnregistrable
 	{
 		#region Fields
 		string m_id;

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using MyKernel.BI.BI.Interface;
+using MyPersistance.FW.Persistance.Interface;
 
 namespace MyKernel.BI.BI.Classe
 {
-    public partial class Table
+    public partial class Table : ICopyable, IEnregistrable
     {
         #region IChampOwner membres
 
