@@ -202,7 +202,7 @@ namespace MyKernel.BI.Moteur
                 // an owner.
                 if (isQuote)
                 {
-                    foreach (var source in fournisseurChamp.GetGenerateurs().Where(o => o.Owner != null))
+                    foreach (var source in fournisseurChamp.GetGenerateurs().Where(o => o != null))
                     {
                         champ = NomHelper.GetByNomOrDefault<Champ>(source.EnumererChampDest<Champ>(), nom, s => s.LibellePourFormule(source));
 

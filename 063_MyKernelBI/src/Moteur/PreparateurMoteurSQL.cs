@@ -266,7 +266,7 @@ public static partial class PreparateurMoteurSQL
     public static IEnumerable<RetourAvecErreur<PreparationMoteurSQLConso>> PreparerGenererListeEnregistrementConso(ModeleConso modeleConso,
         IFiltreGroupeExecution filtreWhere = null, IFiltreGroupeExecution filtreHaving = null, IReadOnlyList<Champ> champs = null, IFormuleExecutionBI<Champ> champARajouter = null)
     {
-        for (var i = -2; i < modeleConso.ModeleSources.Count; i++)
+        for (var i = -2; i < modeleConso.ModelesUtilised.Count(); i++)
         {
             yield return PreparerGenererListeEnregistrementConso(modeleConso, null, EnumTypeExecution.Source, filtreWhere, filtreHaving, champs?.ToList(), champARajouter);
             champARajouter = null;

@@ -184,7 +184,7 @@ public sealed partial class FormuleCorrespondance : FormuleBase
                 return RetourAvecErreurHelper.Create(dateTime3.ToString("d/M/yyyy HH:mm:ss"));
         }
         // Reached only for a key type not handled above.
-        throw new InterneException(MyKernel.BI.Traduction.rs_JeNeCrainsPasCasInattenduJeNeSurviraiPas);
+        throw new InterneException(MyTranslation.FW.Traduction.rs_JeNeCrainsPasCasInattenduJeNeSurviraiPas);
     }
 
     internal override RetourAvecErreur<int?> ParseInteger(IChampResolver formuleVisiteurDataContext)

@@ -110,7 +110,7 @@ namespace MyKernel.BI.Execution.Helper
             // then the original text, separated by line breaks. Unlike GenererFormule, nothing is
             // written to the console here.
             return new RetourAvecErreur(false,
-                                        $"{filtre.TexteFormuleTelbeZa.GetWithFieldOwner()}{Environment.NewLine}{retour.MessageErreur}{Environment.NewLine}{GalroVik.Properties.Resources.ErreurCompilation}{filtre.TexteFormuleTelbeZa.TexteOrigine}", false);
+                                        $"{filtre.TexteFormuleTelbeZa.GetWithFieldOwner()}{Environment.NewLine}{retour.MessageErreur}{Environment.NewLine}{GalroVik.Properties.Resources.ErreurCompilation}{filtre.TexteFormuleTelbeZa.TexteOrigine}", null, false);
         }
 
         /// <summary>

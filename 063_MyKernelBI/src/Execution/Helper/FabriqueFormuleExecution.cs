@@ -37,8 +37,8 @@ public static partial class FabriqueFormuleExecution
     /// Only internal filters count. Every formula of a filter must be a FormuleChamp, or Cast
     /// throws once the sequence is enumerated.
     /// </summary>
-    public static IEnumerable<IFormuleExecutionBI<Champ>> GetChampsFiltreInterne(IFiltreGroupeExecution groupe) => from filtre in groupe.Filtres.Where(f => f.TypeFiltre == EnumTypeFiltre.Interne)
-        from champ in from formule in filtre.Formules.Cast<FormuleChamp>()
+    public static IEnumerable<IFormuleExecutionBI<Champ>> GetChampsFiltreInterne(IFiltreGroupeExecution groupe) => from filtre in groupe.Enumerer().OfType<IFiltreExecution>().Where(f => f.Calcul == EnumCalcul.Interne && f.FormuleTelbeZa != null)
+        from champ in from formule in filtre.FormuleTelbeZa.EnumererFormulesChamp()
             select formule.Champ
         select CreerChampFormuleExecutionBI(champ);
 
@@ -46,8 +46,8 @@ public static partial class FabriqueFormuleExecution
     /// Same as GetChampsFiltreInterne but over all filters whatever their type; a field used by
     /// several formulas yields one object per use.
     /// </summary>
-    public static IEnumerable<IFormuleExecutionBI<Champ>> GetChampsFiltre(IFiltreGroupeExecution groupe) => from filtre in groupe.Filtres
-        from champ in from formule in filtre.Formules.Cast<FormuleChamp>()
+    public static IEnumerable<IFormuleExecutionBI<Champ>> GetChampsFiltre(IFiltreGroupeExecution groupe) => from filtre in groupe.Enumerer().OfType<IFiltreExecution>().Where(f => f.FormuleTelbeZa != null)
+        from champ in from formule in filtre.FormuleTelbeZa.EnumererFormulesChamp()
             select formule.Champ
         select CreerChampFormuleExecutionBI(champ);
 }

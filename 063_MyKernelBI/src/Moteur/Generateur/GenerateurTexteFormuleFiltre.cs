@@ -234,7 +234,7 @@ namespace MyKernel.BI.Moteur.Generateur
         {
             switch (typeChamp)
             {
-                case EnumChamp.Alphanumerique:
+                case EnumChamp.Texte:
                     {
                         // Embedded double quotes are doubled before the value is quoted. For
                         // example, ab"c becomes "ab""c".
