@@ -7,7 +7,7 @@ namespace GalroVik.FW
     /// <summary>
     /// Reading of the command line arguments.
     /// </summary>
-    public static class Divers
+    public static partial class Divers
     {
         /// <summary>
         /// True when one of the arguments is one of the keys, ignoring case.

@@ -438,7 +438,7 @@ namespace MyKernel.BI.Execution.Helper
         {
             Projet projet = modele.GetProjet();
 
-            FiltreGroupe filtre = new FiltreGroupe(MyKernel.BI.Client.MyResources.SourceMultireport);
+            FiltreGroupe filtre = new FiltreGroupe(MyKernel.BI.Client.MyResources.SourceMultireport, null);
             // Builds the WHERE filters of the model into a new group. The HAVING group is used as
             // the model holds it.
             modele.RemplirFiltreWherePourSelect(filtre, null, null, true, false);
