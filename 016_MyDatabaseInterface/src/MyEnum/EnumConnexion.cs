@@ -77,6 +77,37 @@ namespace MyDatabase.Interface.MyEnum
         /// </summary>
         CDataRest,
         CDataConnectCloud,
-        CDataOData
+        CDataOData,
+        // Kinds named by MyKernel.BI (063), appended after the first commit's members (kernel-k-bi).
+        AS400Jdbc,
+        AS400Odbc,
+        AccessJDBC,
+        AccessODBC,
+        Ado,
+        CDataConnectRest,
+        CSV,
+        CloudConnect,
+        ConnexionWebHttp,
+        ConnexionWebHttps,
+        DB2ODBC,
+        Defaut,
+        MariaDb,
+        MySql3,
+        MySql5,
+        MySql9,
+        Netezza,
+        ODATA,
+        ODB,
+        Odata,
+        Odbc,
+        OracleNhibernate,
+        OracleOdbc,
+        OracleOleDB,
+        REST,
+        REST_OAUTH2_CLOUD,
+        SQLServerOLEDB,
+        SQLServerOLEDBHighLoad,
+        SQLServerOdbc,
+        Snowflake
     }
 }

@@ -18,5 +18,8 @@ public enum EnumEditionProduit
     /// BE
     /// </summary>
     [EnumMember(Value = "Premium")]
-    BusinessEvolution = 2
+    BusinessEvolution = 2,
+    // kernel-k-bi: named by MyKernel.BI (063) GestionPermissionsByLicences, appended
+    Advanced,
+    Professionnel
 }

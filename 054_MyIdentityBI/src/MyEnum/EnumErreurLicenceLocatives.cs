@@ -24,5 +24,11 @@ public enum EnumErreurLicenceLocatives
     /// <summary>
     /// moins de 7 jours D'utilisation restant pour la licence
     /// </summary>
-    LocationMoins7Jours
+    LocationMoins7Jours,
+    // kernel-k-bi: named by MyKernel.BI (063) GestionPermissionsByLicences, appended
+    Ok,
+    OkLocatif,
+    OfflineExpiree,
+    OfflineTerminee,
+    LocationExpire
 }

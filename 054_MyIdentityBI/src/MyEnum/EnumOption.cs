@@ -24,7 +24,20 @@ public enum EnumLicence
     /// <summary>
     /// Licences pour les extensions QlikSense, Tableau, PowerBI, etc.
     /// </summary>
-    Embedded
+    Embedded,
+    // kernel-k-bi: named by MyKernel.BI (063) GestionPermissionsByLicences, appended
+    Administrator,
+    ClientCreate,
+    ClientSimpleCreate,
+    DiffusionCollaborateur,
+    ExtensionCAE,
+    ExtensionVAR,
+    HubAdministrator,
+    InsideCreate,
+    InsidePlusCreate,
+    InstanteViewer,
+    SiAdministrator,
+    SiMaker
 }
 
 /// <summary>
@@ -40,5 +53,7 @@ public enum EnumOptionExtension
     /// <summary>
     /// Ajouter des modèles fichier à distance
     /// </summary>
-    AjouterModeleFichier
+    AjouterModeleFichier,
+    // kernel-k-bi: named by MyKernel.BI (063) GestionPermissionsByLicences, appended
+    ModeleCreate
 }

@@ -208,7 +208,7 @@ namespace MyKernel.BI.BI.Classe
         {
             if (EnumProduit.GestionCommercial == _produit)
             {
-                return GetLicencesActive().Any(x => x.Inside == EnumInside.OutSide);
+                return GetLicencesActive().Any(x => x.Inside == EnumInside.Non);
             }
 
             return false;
@@ -223,7 +223,7 @@ namespace MyKernel.BI.BI.Classe
         {
             if (EnumProduit.CommunicationInstantanee == _produit)
             {
-                return GetLicencesActive().Any(x => x.Type == EnumDroitsLicence.InstanteViewer);
+                return GetLicencesActive().Any(x => x.Type == EnumLicence.InstanteViewer);
             }
 
             return false;
@@ -239,7 +239,7 @@ namespace MyKernel.BI.BI.Classe
         {
             if (EnumProduit.PilotageSIDocumentaire == _produit)
             {
-                return GetLicencesActive().Any(x => x.Type == EnumDroitsLicence.HubAdministrator || x.Type == EnumDroitsLicence.SiAdministrator);
+                return GetLicencesActive().Any(x => x.Type == EnumLicence.HubAdministrator || x.Type == EnumLicence.SiAdministrator);
             }
 
             return false;
@@ -270,7 +270,7 @@ namespace MyKernel.BI.BI.Classe
                     }
 
                     // Non-Inside items under GestionCommercial need an active OutSide licence.
-                    return licences.Any(x => x.Inside == EnumInside.OutSide);
+                    return licences.Any(x => x.Inside == EnumInside.Non);
                 default:
                     if (item.InfoExtension.IsInside)
                     {
@@ -294,7 +294,7 @@ namespace MyKernel.BI.BI.Classe
             var licences = GetLicencesActive().ToList();
 
             // An active Administrator licence bypasses every per-item check.
-            if (licences.Any(x => x.Type == EnumDroitsLicence.Administrator))
+            if (licences.Any(x => x.Type == EnumLicence.Administrator))
             {
                 return true;
             }
@@ -326,11 +326,11 @@ namespace MyKernel.BI.BI.Classe
                 {
                     // Without the item's own licence, only an active SiMaker licence allows the
                     // change.
-                    return licences.Any(x => x.Type == EnumDroitsLicence.SiMaker);
+                    return licences.Any(x => x.Type == EnumLicence.SiMaker);
                 }
                 return true; // On a la licence Inside qui a permis la creation de l'element
             }
-            return licences.Any(x => x.Inside == EnumInside.OutSide);
+            return licences.Any(x => x.Inside == EnumInside.Non);
         }
 
         /// <summary>
@@ -348,11 +348,11 @@ namespace MyKernel.BI.BI.Classe
             {
                 if (!licences.Any(x => x.IdLicence == item.InfoExtension.IdLicence))
                 {
-                    return licences.Any(x => x.Type == EnumDroitsLicence.SiMaker);
+                    return licences.Any(x => x.Type == EnumLicence.SiMaker);
                 }
                 return true; // On a la licence Inside qui a permis la creation du modele
             }
-            return licences.Any(x => x.Inside == EnumInside.OutSide);
+            return licences.Any(x => x.Inside == EnumInside.Non);
         }
         /// <summary>
         ///  Permet de savoir si l'utilisateur a le droit d'enrichir un modèle
@@ -373,19 +373,19 @@ namespace MyKernel.BI.BI.Classe
                 {
                     if (!licences.Any(x => x.IdLicence == item.InfoExtension.IdLicence))
                     {
-                        return licences.Any(x => x.Type == EnumDroitsLicence.SiMaker);
+                        return licences.Any(x => x.Type == EnumLicence.SiMaker);
                     }
                     return true; //la licence qui a permis la creation du modele
                 }
 
                 // In these editions a non-Inside model is also open to SiMaker, not only to
                 // OutSide licences.
-                return licences.Any(x => x.Type == EnumDroitsLicence.SiMaker || x.Inside == EnumInside.OutSide);
+                return licences.Any(x => x.Type == EnumLicence.SiMaker || x.Inside == EnumInside.Non);
             }
 
             if (!item.InfoExtension.IsInside)
             {
-                return licences.Any(x => x.Inside == EnumInside.OutSide);
+                return licences.Any(x => x.Inside == EnumInside.Non);
             }
 
             return false;
@@ -405,10 +405,10 @@ namespace MyKernel.BI.BI.Classe
             if (!item.InfoExtension.IsInside)
             {
                 return licences.Any(x =>
-                    x.Type == EnumDroitsLicence.SiMaker ||
-                    x.Type == EnumDroitsLicence.ClientSimpleCreate ||
-                    x.Type == EnumDroitsLicence.InsideCreate ||
-                    x.Type == EnumDroitsLicence.InsidePlusCreate);
+                    x.Type == EnumLicence.SiMaker ||
+                    x.Type == EnumLicence.ClientSimpleCreate ||
+                    x.Type == EnumLicence.InsideCreate ||
+                    x.Type == EnumLicence.InsidePlusCreate);
             }
 
             return false;
@@ -425,7 +425,7 @@ namespace MyKernel.BI.BI.Classe
             {
                 // All() over an empty sequence is true, so a user with no active licence at all
                 // passes this check; any active licence of another type makes it false.
-                return GetLicencesActive().All(x => x.Type == EnumDroitsLicence.InsidePlusCreate);
+                return GetLicencesActive().All(x => x.Type == EnumLicence.InsidePlusCreate);
             }
 
             return false;
@@ -442,8 +442,8 @@ namespace MyKernel.BI.BI.Classe
 
             // GetLicencesActive is evaluated twice here. ClientSimpleCreate is tested first, so it
             // denies the item even when the user also holds DiffusionCollaborateur.
-            var grgCT = GetLicencesActive().Any(x => x.Type == EnumDroitsLicence.ClientSimpleCreate);
-            var grpDC = GetLicencesActive().Any(x => x.Type == EnumDroitsLicence.DiffusionCollaborateur);
+            var grgCT = GetLicencesActive().Any(x => x.Type == EnumLicence.ClientSimpleCreate);
+            var grpDC = GetLicencesActive().Any(x => x.Type == EnumLicence.DiffusionCollaborateur);
 
             if (grgCT)
             {
@@ -550,7 +550,7 @@ namespace MyKernel.BI.BI.Classe
                     string message;
                     // For an OutSide licence, the message names only the licence type. Otherwise,
                     // the Inside publisher name is added as a second argument.
-                    if (l.Inside == EnumInside.OutSide)
+                    if (l.Inside == EnumInside.Non)
                     {
                         message = string.Format(TranslationMyKernel.rs_DateFinLocationExpired, l.Type.GetFormattedLibelle());
                     }
@@ -597,7 +597,7 @@ namespace MyKernel.BI.BI.Classe
             {
                 if (extension.Options.Exists(x => x == EnumOptionExtension.ModeleCreate))
                 {
-                    return GetLicencesActive().Any(x => x.Type == EnumDroitsLicence.InsidePlusCreate);
+                    return GetLicencesActive().Any(x => x.Type == EnumLicence.InsidePlusCreate);
                 }
             }
 
@@ -611,8 +611,8 @@ namespace MyKernel.BI.BI.Classe
         {
             // The licence's Inside value must equal the extension's own value, so an extension
             // only pairs with a licence on the same side.
-            return GetLicencesActive().Any(x => x.Inside == extension.Inside && (x.Type == EnumDroitsLicence.ExtensionCAE || x.Type == EnumDroitsLicence.ExtensionVAR
-            || x.Type == EnumDroitsLicence.ClientCreate || x.Type == EnumDroitsLicence.ClientSimpleCreate));
+            return GetLicencesActive().Any(x => x.Inside == extension.Inside && (x.Type == EnumLicence.ExtensionCAE || x.Type == EnumLicence.ExtensionVAR
+            || x.Type == EnumLicence.ClientCreate || x.Type == EnumLicence.ClientSimpleCreate));
         }
 
         #endregion Method Priv

@@ -12,7 +12,6 @@ namespace MyKernel.BI.BI.Classe
   using MyException.FW.Classe;
   using MyIdentity.BI;
   using MyIdentity.BI.DTO;
-  using MyKernel.BI.BI.Exception;
   using System.Collections.Generic;
 
   #endregion
