@@ -80,5 +80,18 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         /// </summary>
         [EnumMember(Value = "ServerCenter")]
         ServerCenter = 11,
+
+        // Products that 063's configuration persistence (PersistanceConfigurationFichier) still names.
+        MyRecord = 12,
+        MyRecordAffichage = 13,
+        MyRecordCli = 14,
+        MyRecordWeb = 15,
+        MyRecordServeur = 16,
+        MyRecordService = 17,
+        MyTable = 18,
+        MyTableConception = 19,
+        MyTableAffichage = 20,
+        MyTableVisionneur = 21,
+        MyTableBase = 22,
     }
 }

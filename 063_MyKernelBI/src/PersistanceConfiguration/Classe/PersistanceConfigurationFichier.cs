@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MyKernel.BI.PersistanceConfiguration.Interface;
+using MyKernel.BI.PersistanceConfiguration.MyEnum;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using MyFile.Data.Helper;
@@ -608,7 +609,7 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                     {
                         if (!FileHelper.IsFichierExiste(cheminFichierSource))
                         {
-                            return new RetourAvecErreur(success: false, string.Format(Traduction.rs_FichierNexistePas, cheminFichierSource));
+                            return new RetourAvecErreur(false, string.Format(Traduction.rs_FichierNexistePas, cheminFichierSource));
                         }
                         
                         zip.AddFile(cheminFichierSource, string.Empty);

@@ -874,7 +874,7 @@ namespace MyKernel.BI.Securite.Classe
                     {
                         //Si l'info extension est présente, c'est que c'est une colonne attribut ou modèle ou dossier ou tableur verrouillé. Donc la ligne n'est pas inhérente.
                         GroupePersistantDico groupeInfoExtension = new GroupePersistantDico(GlobalRes.ProprieteAttributModeVerrou);
-                        groupeInfoExtension.AjouterIEnregistrable(args, pair.Key.InfoExtension, forcerEnregistrementComplet: true);
+                        groupeInfoExtension.AjouterIEnregistrable(args, pair.Key.InfoExtension);
                         groupeDico.Add(groupeInfoExtension);
                     }
 
