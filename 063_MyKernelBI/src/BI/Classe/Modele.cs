@@ -671,7 +671,7 @@ namespace MyKernel.BI.BI.Classe
 
         public string GetPrefixeIdentifiant(FiltreBase type)
         {
-            return "$$$" + InfoExtension.Heritage.GetHeritageString();
+            return "$$$" + InfoExtension.Heritage.LevelText();
         }
 
         public IChampBase GetByIdentifiant(string id, IChampBase type)
@@ -681,7 +681,7 @@ namespace MyKernel.BI.BI.Classe
 
         public string GetPrefixeIdentifiant(IChampBase type)
         {
-            return "###" + InfoExtension.Heritage.GetHeritageString();
+            return "###" + InfoExtension.Heritage.LevelText();
         }
         #endregion GetByIdentifiant
 
@@ -1093,7 +1093,7 @@ namespace MyKernel.BI.BI.Classe
             }
             else
             {
-                Droit.AccesPublic = _DroitPublicImportExport ? EnumDroit.Modification : EnumDroit.Consultation;
+                Droit.AccesPublic = _DroitPublicImportExport ? EnumDroit.Modification : EnumDroit.Lecture;
                 if (!string.IsNullOrEmpty(_ExportOwnerLoginImportExport) && _ExportOwnerLoginImportExport != EnumTexteTousLesUtilisateurs.TousLesUtilisateurs.GetString())
                 {
                     GestionUtilisateurs gestionUtilisateurs = GetProjet()?.GestionUtilisateurs;
@@ -1530,12 +1530,12 @@ namespace MyKernel.BI.BI.Classe
                     if (champCreate is ChampGroupe champGrp)
                         champsGroupe.Add(champGrp);
                     champCreate.Charger(groupe, args, isChargerDepuisGray);
-                    if (string.IsNullOrEmpty(champCreate.Identifiant) && groupe.Contains(ConstantePersistance.ROOT, nameof(IIdentifiable.IdentifiantBis)))
-                        GenerateurIdentifiant.ModifierId<IChampBase>(this, champCreate, groupe.GetPropriete(ConstantePersistance.ROOT, nameof(IIdentifiable.IdentifiantBis), string.Empty), false);
+                    if (string.IsNullOrEmpty(champCreate.Identifiant) && groupe.Contains(ConstantePersistance.ROOT, "IdentifiantBis"))
+                        GenerateurIdentifiant.ModifierId<IChampBase>(this, champCreate, groupe.GetPropriete(ConstantePersistance.ROOT, "IdentifiantBis", string.Empty), false);
 
                     var idChampParentEtl = string.Empty;
-                    if (groupe.Contains(nameof(GroupeGroupe.GroupeSuivant), nameof(ChampGroupe.GroupeETLID)))
-                        idChampParentEtl = groupe.GetProprieteAndRemove(nameof(GroupeGroupe.GroupeSuivant), nameof(ChampGroupe.GroupeETLID));
+                    if (groupe.Contains("GroupeSuivant", "GroupeETLID"))
+                        idChampParentEtl = groupe.GetProprieteAndRemove("GroupeSuivant", "GroupeETLID");
 
                     var idPrecedent = champCreate.IdChampPrecedent;
 
@@ -1559,7 +1559,7 @@ namespace MyKernel.BI.BI.Classe
 
                     if (string.IsNullOrEmpty(idPrecedent))
                     {
-                        int indexDernierChampEnfantParent = champs.LastIndexOf(champ => champ.Parent == champCreate.Parent);
+                        int indexDernierChampEnfantParent = champs.FindLastIndex(champ => champ.Parent == champCreate.Parent);
                         champs.Insert(indexDernierChampEnfantParent + 1, champCreate);
                     }
                     else
@@ -1691,7 +1691,7 @@ namespace MyKernel.BI.BI.Classe
             }
             foreach (Requete item in Requetes)
             {
-                item.ChangerOwner(this);
+                item.SetTableOwner(this);
             }
 
         }
@@ -1750,7 +1750,7 @@ namespace MyKernel.BI.BI.Classe
                 NomAvantTraduction = groupe.GetProprieteAndRemove(nameof(NomAvantTraduction));
             Documentation = groupe.GetProprieteAndRemove(nameof(Documentation), default(string), string.Empty).OterDiese();
             if (groupe.Contains(nameof(_IsBuilderAndCo)))
-                _IsBuilderAndCo = groupe.GetProprieteAndRemove<bool>(nameof(_IsBuilderAndCo), default(string), default(Func<string, bool>));
+                _IsBuilderAndCo = groupe.GetProprieteAndRemove<bool>(nameof(_IsBuilderAndCo), default(string), convert: default(Func<string, bool>));
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, Obsolescence, nameof(Obsolescence));
 
             RetourAvecListErreur resultatParties = ChargerParties(groupe, args, isChargerDepuisGray);

@@ -16,7 +16,7 @@ namespace MyKernel.BI.BI.Classe;
 /// Revoit les indications du moteur des données à charger pour cet Transformer
 /// </summary>
 [ClasseAutomatized(Cle = "Query",HasPreEnregistrer = true,HasPostCharger = true)]
-public sealed class Requete : IRequete, IEnumerable<Table>, ICopyable, IEnregistrable
+public sealed partial class Requete : IRequete, IEnumerable<Table>, ICopyable, IEnregistrable
 {
     /// <summary>
     /// table SUper Class
