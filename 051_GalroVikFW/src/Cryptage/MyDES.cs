@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace GalroVik.FW.Cryptage
 {
-    public static class MyDES
+    public static partial class MyDES
     {
         private static readonly ByteLiteral<byte> _hashSalt = new ByteLiteral<byte>("_84%,`Pom<");
 

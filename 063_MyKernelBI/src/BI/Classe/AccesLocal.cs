@@ -128,7 +128,7 @@ public sealed class AccesLocal : AccesFichierBase, IDriveOwner, ICopyable, IEnre
     {
         if (!isUriRelatifVerif && CheminFichier.IsVide())
         {
-            return new RetourAvecErreur(isGenerateCustomException: false, Traduction.rs_CheminRenseignerVide);
+            return new RetourAvecErreur(isOperationReussie: false, Traduction.rs_CheminRenseignerVide);
         }
         return RetourAvecErreur.OperationReussie;
     }

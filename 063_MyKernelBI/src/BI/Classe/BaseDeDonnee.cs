@@ -445,7 +445,7 @@ namespace MyKernel.BI.BI.Classe
             if (isAvecGray && !groupe.Contains("SqlConnectionString"))
             {
                 return new RetourAvecErreur(
-                        blnOperationReussie: false,
+                        isOperationReussie: false,
                         strMessage: string.Format(
                                 Traduction.rs_ProjetGrayTropAncien,
                                 Editeur.Solution,

@@ -163,7 +163,7 @@ namespace MyKernel.BI.BI.Classe
                 foreach (var item in listModel)
                 {
                     //#12884 - Autoriser la création d'un modèle de connexion à une base de données si la valeur est contenue dans les extensions
-                    if (GetExtensionsInsidePourCreationModele().Any(x => x.IdExtension == item.InfoExtension.Id))
+                    if (GetExtensionsInsidePourCreationModele().Any(x => x.IdExtension == item.InfoExtension.IdExtension))
                         return true;
                 }
             }
@@ -187,7 +187,7 @@ namespace MyKernel.BI.BI.Classe
                 foreach (var item in listModel)
                 {
                     //#12884 - Autoriser la création d'un modèle de fichier si la valeur est contenue dans les extensions
-                    if (GetExtensionsInsidePlus().Any(x => x.IdExtension == item.InfoExtension.Id))
+                    if (GetExtensionsInsidePlus().Any(x => x.IdExtension == item.InfoExtension.IdExtension))
                         return true;
                 }
             }

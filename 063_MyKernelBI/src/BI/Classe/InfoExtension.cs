@@ -263,8 +263,8 @@ namespace MyKernel.BI.BI.Classe
 
       if (args == EnumEnregistrerArgs.CopierColler)
       {
-        _cleEditeurInside = groupe.GetProprieteAndRemove("CleEditeurInside", defaultValueSiNull: string.Empty);
-        _nomEditeurInside = groupe.GetProprieteAndRemove("NomEditeurInside", defaultValueSiNull: string.Empty);
+        _cleEditeurInside = groupe.GetProprieteAndRemove("CleEditeurInside", defaut: string.Empty);
+        _nomEditeurInside = groupe.GetProprieteAndRemove("NomEditeurInside", defaut: string.Empty);
       }
 
       #endregion
@@ -326,12 +326,12 @@ namespace MyKernel.BI.BI.Classe
 
       groupe.ChargerIEnregistrable(isChargerDepuisGray, args, Heritage);
 
-      Version = groupe.GetProprieteAndRemove("Version", defaultValueSiNull: string.Empty);
+      Version = groupe.GetProprieteAndRemove("Version", defaut: string.Empty);
       CleProduitCommericalCrypted = groupe.GetProprieteAndRemove("CommercialProductKey", defaultValueSiNull: KernelGlobal.Crypter(string.Empty));
-      NomExtension = groupe.GetProprieteAndRemove("ExtensionName", defaultValueSiNull: string.Empty);
-      CoordonneesContactExtension = groupe.GetProprieteAndRemove("ExtensionCoordonneesContact", defaultValueSiNull: string.Empty);
+      NomExtension = groupe.GetProprieteAndRemove("ExtensionName", defaut: string.Empty);
+      CoordonneesContactExtension = groupe.GetProprieteAndRemove("ExtensionCoordonneesContact", defaut: string.Empty);
 
-      IsVerrouilled = groupe.GetProprieteAndRemove("IsVerrouilled", defaultValueSiNull: false);
+      IsVerrouilled = groupe.GetProprieteAndRemove("IsVerrouilled", defaut: false);
 
       RetourAvecListErreur retour = PostCharger(groupe, args, isChargerDepuisGray);
       if (!retour.IsOperationReussie)

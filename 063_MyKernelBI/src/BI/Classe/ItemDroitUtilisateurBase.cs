@@ -173,9 +173,9 @@ namespace MyKernel.BI.BI.Classe
 
       RetourAvecListErreur listeRetour = new RetourAvecListErreur();
 
-      SidOuIdUtilisateurBase = groupe.GetProprieteAndRemove("UserId", defaultValueSiNull: string.Empty);
-      IsGroupe = groupe.GetProprieteAndRemove("IsGroup", defaultValueSiNull: false);
-      Droit = groupe.GetProprieteAndRemove("Authorization", defaultValueSiNull: EnumDroit.Aucun);
+      SidOuIdUtilisateurBase = groupe.GetProprieteAndRemove("UserId", defaut: string.Empty);
+      IsGroupe = groupe.GetProprieteAndRemove("IsGroup", defaut: false);
+      Droit = groupe.GetProprieteAndRemove("Authorization", defaut: EnumDroit.Aucun);
 
       if (args.IsIn(EnumEnregistrerArgs.CopierColler, EnumEnregistrerArgs.ExecutionTCPIP))
       {

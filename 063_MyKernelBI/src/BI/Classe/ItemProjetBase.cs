@@ -422,7 +422,7 @@ namespace MyKernel.BI.BI.Classe
             // that would save empty is left out.
             if (Droit != null && !(this is Projet) && !Droit.IsEnregistrerVide())
             {
-                groupe.AjouterIEnregistrable(args, Droit, isToujoursTest: false, ConstantePersistance.ChargementDroit);
+                groupe.AjouterIEnregistrable(args, Droit, false, ConstantePersistance.ChargementDroit);
             }
 
             groupe.AjouterValeur(Identifiant, ConstantePersistance.ChargementId, string.Empty);

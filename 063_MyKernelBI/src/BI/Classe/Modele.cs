@@ -1213,7 +1213,7 @@ namespace MyKernel.BI.BI.Classe
                 return;
             }
 
-            List<string> tous = Droit.DroitUtilisateursBase.Select(e => e.Identifiant).ToList();
+            List<string> tous = Droit.DroitUtilisateursBase.Select(e => e.SidOuIdUtilisateurBase).ToList();
             tous.RemoveAll(s => groupesAConserver.Any(e => e.Identifiant == s));
             foreach (string loginAEnlever in tous)
             {
@@ -1639,7 +1639,7 @@ namespace MyKernel.BI.BI.Classe
 
             if (InfoExtension.IsLicenceCommerciale)
             {
-                InfoExtension.AffecterNomModele(Nom);
+                InfoExtension.SetNom(Nom);
                 string cleNomExtension = "ExtensionNom";
                 if (grp.Contains(cleNomExtension))
                     InfoExtension.NomExtension = grp.GetProprieteAndRemove(cleNomExtension, string.Empty);

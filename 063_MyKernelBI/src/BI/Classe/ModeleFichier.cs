@@ -511,7 +511,7 @@ namespace MyKernel.BI.BI.Classe
             {
                 if (Configuration != null && Configuration.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer))
                 {
-                    groupe.AjouterIEnregistrable(args, Configuration, renommerSiExiste: false, nomEnregistrement: cle_Configuration);
+                    groupe.AjouterIEnregistrable(args, Configuration, false, cleGroupePersistant: cle_Configuration);
                 }
             }
 

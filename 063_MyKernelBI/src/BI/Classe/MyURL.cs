@@ -132,7 +132,7 @@ public sealed class MyURL : ICopyable, IEnregistrable
         var res = new RetourAvecListErreur();
 
         URL = groupe.GetProprieteAndRemove("URL", null, string.Empty);
-        res.AddRange(groupe.GetListAndRemove(Parametres, isChargerDepuisGray, args, "RES-Param", itemDefaut: d => new ParametreWebService()));
+        res.AddRange(groupe.GetListAndRemove(Parametres, isChargerDepuisGray, args, "RES-Param", valeurParDefaut: d => new ParametreWebService()));
         MethodeHttp = groupe.GetProprieteAndRemove("MethodeHttp", null, EnumMethodeHttp.GET);
 
         var res2 = ProcessDonneeObsolete(groupe, args, isChargerDepuisGray);

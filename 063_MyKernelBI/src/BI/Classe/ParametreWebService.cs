@@ -158,9 +158,9 @@ namespace MyKernel.BI.BI.Classe
 			groupe.AjouterIEnregistrable(args, Valeur, false, "Value");
 			// Values equal to the default are passed with it, and Charger reads the same defaults
 			// back, so a save and reload gives the same values.
-			groupe.AjouterValeur(Methode, "Method", defaultValue: EnumMethodeWebService.GET);
-			groupe.AjouterValeur(IsPassword, "IsPassword", defaultValue: false);
-			groupe.AjouterValeur(IsRequis, "IsRequired", defaultValue: false);
+			groupe.AjouterValeur(Methode, "Method", defaut: EnumMethodeWebService.GET);
+			groupe.AjouterValeur(IsPassword, "IsPassword", defaut: false);
+			groupe.AjouterValeur(IsRequis, "IsRequired", defaut: false);
 		}
 
 		/// <summary>

@@ -395,14 +395,14 @@ namespace MyKernel.BI.BI.Classe
             // IsEntete falls back to HasEntete, and NoPremiereLigneImportation falls back to
             // PremLigneImport.
             this.IsEntete = groupe.GetProprieteAndRemove(nameof(this.IsEntete), IReadOnlyConfigurationExcel.HasEntete, true);
-            this.NoLigneEntete = groupe.GetProprieteAndRemove(nameof(this.NoLigneEntete), valeurParDefaut: 1);
+            this.NoLigneEntete = groupe.GetProprieteAndRemove(nameof(this.NoLigneEntete), defaut: 1);
             this.NoPremiereLigneImportation = groupe.GetProprieteAndRemove(nameof(this.NoPremiereLigneImportation), IReadOnlyConfigurationExcel.PremLigneImport, 2);
-            this.CheminCellules = groupe.GetProprieteAndRemove(nameof(this.CheminCellules), valeurParDefaut: string.Empty);
-            this.NumeroFeuille = groupe.GetProprieteAndRemove(nameof(this.NumeroFeuille), valeurParDefaut: 1);
-            this.SelectionDonnee = groupe.GetProprieteAndRemove(nameof(this.SelectionDonnee), valeurParDefaut: EnumSelectionDonnee.CheminCellules);
-            this.IsInstanceEnCours = groupe.GetProprieteAndRemove(nameof(this.IsInstanceEnCours), valeurParDefaut: false);
-            this.IsModeListing = groupe.GetProprieteAndRemove(nameof(this.IsModeListing), valeurParDefaut: true);
-            this.IsForcerCalculFormule = groupe.GetProprieteAndRemove(nameof(this.IsForcerCalculFormule), valeurParDefaut: false);
+            this.CheminCellules = groupe.GetProprieteAndRemove(nameof(this.CheminCellules), defaut: string.Empty);
+            this.NumeroFeuille = groupe.GetProprieteAndRemove(nameof(this.NumeroFeuille), defaut: 1);
+            this.SelectionDonnee = groupe.GetProprieteAndRemove(nameof(this.SelectionDonnee), defaut: EnumSelectionDonnee.CheminCellules);
+            this.IsInstanceEnCours = groupe.GetProprieteAndRemove(nameof(this.IsInstanceEnCours), defaut: false);
+            this.IsModeListing = groupe.GetProprieteAndRemove(nameof(this.IsModeListing), defaut: true);
+            this.IsForcerCalculFormule = groupe.GetProprieteAndRemove(nameof(this.IsForcerCalculFormule), defaut: false);
             // The loaded points are added into the lists that Initialiser just emptied. Item
             // errors are collected, and loading carries on with the next property.
             retour.AddRange(groupe.GetListAndRemove(this.CellulesFlagIndicateur, isChargerDepuisGray, args, nameof(this.CellulesFlagIndicateur), valeurParDefaut: g => new PointPersistant()));
@@ -426,10 +426,10 @@ namespace MyKernel.BI.BI.Classe
             // A value equal to its default is passed along with that default. Charger supplies the
             // same defaults, so these two calls must stay in sync.
             groupe.AjouterValeur<bool>(this.IsEntete, nameof(this.IsEntete), true);
-            groupe.AjouterValeur<int>(this.NoLigneEntete, nameof(this.NoLigneEntete), valeurParDefaut: 1);
-            groupe.AjouterValeur<int>(this.NoPremiereLigneImportation, nameof(this.NoPremiereLigneImportation), valeurParDefaut: 2);
+            groupe.AjouterValeur<int>(this.NoLigneEntete, nameof(this.NoLigneEntete), defaut: 1);
+            groupe.AjouterValeur<int>(this.NoPremiereLigneImportation, nameof(this.NoPremiereLigneImportation), defaut: 2);
             groupe.AjouterValeur<string>(this.CheminCellules, nameof(this.CheminCellules), string.Empty);
-            groupe.AjouterValeur<int>(this.NumeroFeuille, nameof(this.NumeroFeuille), valeurParDefaut: 1);
+            groupe.AjouterValeur<int>(this.NumeroFeuille, nameof(this.NumeroFeuille), defaut: 1);
             groupe.AjouterValeur<bool>(this.IsInstanceEnCours, nameof(this.IsInstanceEnCours), false);
             groupe.AjouterValeur<bool>(this.IsModeListing, nameof(this.IsModeListing), true);
             groupe.AjouterValeur<bool>(this.IsForcerCalculFormule, nameof(this.IsForcerCalculFormule), false);

@@ -53,7 +53,7 @@ namespace MyKernel.BI.BI.Classe
         /// </summary>
         private RetourAvecErreur CompletionApresUpgrade(GroupePersistantDico groupe)
         {
-            this.IsUtiliseCache = groupe.GetPropriete(nameof(this.IsUtiliseCache), valeurParDefaut: true);
+            this.IsUtiliseCache = groupe.GetPropriete(nameof(this.IsUtiliseCache), defaut: true);
             return RetourAvecErreur.OperationReussie;
         }
 

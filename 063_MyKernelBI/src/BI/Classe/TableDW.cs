@@ -114,7 +114,7 @@ namespace MyKernel.BI.BI.Classe
 			if (!String.IsNullOrEmpty(IdModele) && gen != null)
 			{
 				var lSource =
-					gen.GetByIdentifiant(IdModele) as Modele;
+					gen.GetByIdentifiant(IdModele, null) as Modele;
 				if (lSource != null)
 					SetLienModeleSource(lSource);
 			}
