@@ -93,5 +93,23 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         MyTableAffichage = 20,
         MyTableVisionneur = 21,
         MyTableBase = 22,
+        // kernel-k-bi: named by MyKernel.BI (063) EnumProduitsOptionsHelper, GestionPermissionsByLicences, LogProjet; appended
+        AccesAdministrator,
+        AccesData,
+        AccesMessenger,
+        BuilderCreation,
+        CenterCreation,
+        CenterVisualisation,
+        CommunicationInstantanee,
+        CyriTiaOne,
+        ETL,
+        EditeurCreation,
+        EditeurVisualisation,
+        GestionCommercial,
+        Inconnu,
+        Kernel,
+        MySystem_4_0,
+        PilotageSIDocumentaire,
+        ViewerPlus,
     }
 }

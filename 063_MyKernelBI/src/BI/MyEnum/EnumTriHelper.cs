@@ -1,3 +1,4 @@
+using GalroVik.FW.Helper;
 using MyCore.FW.Helper;
 
 using MyTranslation.FW;
@@ -47,7 +48,7 @@ public static partial class EnumTriHelper
     /// <returns>Enumération des types de tri</returns>
     public static IEnumerable<EnumTri> GetTypeTri(bool isAjouterAucun, bool isRupture, bool isNonAgreged)
     {
-        foreach (EnumTri type in EnumHelper.GetAll<EnumTri>())
+        foreach (EnumTri type in EnumHelper.GetValeurs<EnumTri>())
         {
             if (!isAjouterAucun)
                 if (type == EnumTri.Aucun)

@@ -1,3 +1,4 @@
+using GalroVik.FW.Helper;
 using MyCore.FW.Helper;
 using MyDatabase.Interface.MyEnum;
 
@@ -35,7 +36,7 @@ public static partial class EnumTypePaginationCDataHelper
     public static IEnumerable<EnumPaginationCData> GetTypePaginations()
     {
         foreach (EnumPaginationCData enumPagination
-                 in EnumHelper.GetAll<EnumPaginationCData>().Where(x => x != EnumPaginationCData.Curseur && x != EnumPaginationCData.TresGrandeQuantite))
+                 in EnumHelper.GetValeurs<EnumPaginationCData>().Where(x => x != EnumPaginationCData.Curseur && x != EnumPaginationCData.TresGrandeQuantite))
         {
             yield return enumPagination;
         }

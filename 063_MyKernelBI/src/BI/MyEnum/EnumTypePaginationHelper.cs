@@ -1,3 +1,4 @@
+using GalroVik.FW.Helper;
 using MyTranslation.FW;
 
 using MyCore.FW.Helper;
@@ -33,6 +34,6 @@ public static partial class EnumTypePaginationHelper
     /// </summary>
     public static IEnumerable<EnumTypePagination> GetTypePaginations()
     {
-        foreach (EnumTypePagination enumPagination in EnumHelper.GetAll<EnumTypePagination>()) yield return enumPagination;
+        foreach (EnumTypePagination enumPagination in EnumHelper.GetValeurs<EnumTypePagination>()) yield return enumPagination;
     }
 }
