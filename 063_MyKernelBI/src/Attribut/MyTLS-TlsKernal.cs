@@ -601,7 +601,12 @@ namespace MyKernel.BI.BI.Classe
 		/// The custom mask keeps the value 17, which sits between the time-and-date masks and the
 		/// duration masks (28 and 29).
 		/// </summary>
-		MasquePersonnalised = 17
+		MasquePersonnalised = 17,
+		// legacy masks named by Champ, appended (values clear of the others)
+		EntierDollarZalralin = 100,
+		EntierEuroZalralin = 101,
+		DecimalDollarZalralin = 102,
+		DecimalEuroZalralin = 103
 	}
 	/// <summary>
 	/// The data contract serializes the English EnumMember values, not the French member names.

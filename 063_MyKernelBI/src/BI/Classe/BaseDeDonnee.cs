@@ -210,20 +210,20 @@ namespace MyKernel.BI.BI.Classe
             switch (typeChamp)
             {
                 case EnumChamp.Texte:
-                    return typeChampDatabase == EnumChampDatabase.String;
+                    return typeChampDatabase == EnumChampDatabase.Texte;
                 case EnumChamp.Entier:
-                    return typeChampDatabase == EnumChampDatabase.Integer;
+                    return typeChampDatabase == EnumChampDatabase.Entier;
                 case EnumChamp.Decimal:
                     return typeChampDatabase == EnumChampDatabase.Decimal;
                 case EnumChamp.Date:
                     return (typeChampDatabase == EnumChampDatabase.Date ||
-                            typeChampDatabase == EnumChampDatabase.TimeStamp);
+                            typeChampDatabase == EnumChampDatabase.DateHeure);
                 case EnumChamp.Heure:
-                    return (typeChampDatabase == EnumChampDatabase.Time);
+                    return (typeChampDatabase == EnumChampDatabase.Heure);
                 case EnumChamp.DateHeure:
-                    return typeChampDatabase == EnumChampDatabase.TimeStamp;
+                    return typeChampDatabase == EnumChampDatabase.DateHeure;
                 case EnumChamp.Booleen:
-                    return typeChampDatabase == EnumChampDatabase.Boolean;
+                    return typeChampDatabase == EnumChampDatabase.Booleen;
                 default:
                     throw new ArgumentOutOfRangeException(
                             nameof(typeChamp),
@@ -446,7 +446,7 @@ namespace MyKernel.BI.BI.Classe
             {
                 return new RetourAvecErreur(
                         isOperationReussie: false,
-                        strMessage: string.Format(
+                        message: string.Format(
                                 Traduction.rs_ProjetGrayTropAncien,
                                 Editeur.Solution,
                                 Editeur.TelbeZaStandard,

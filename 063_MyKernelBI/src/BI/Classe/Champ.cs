@@ -238,7 +238,7 @@ namespace MyKernel.BI.BI.Classe
             : this()
         {
             // Registers the owner.
-            ChangeOwner(owner);
+            ChangeOwner(owner, false);
         }
 
         /// <summary> Constructeur </summary>
@@ -534,7 +534,7 @@ namespace MyKernel.BI.BI.Classe
             switch (agregation)
             {
                 // Count.
-                case EnumAgregation.Compte:
+                case EnumAgregation.NombreDe:
                     // Integer count.
                     return EnumChamp.Entier;
 
@@ -544,7 +544,7 @@ namespace MyKernel.BI.BI.Classe
                     return EnumChamp.Decimal;
 
                 // Distinct count.
-                case EnumAgregation.CompteDistinct:
+                case EnumAgregation.NombreDeSansDoublon:
                     // Integer distinct count.
                     return EnumChamp.Entier;
 

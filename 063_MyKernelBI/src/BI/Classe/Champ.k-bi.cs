@@ -6,6 +6,12 @@ namespace MyKernel.BI.BI.Classe
 {
     public partial class Champ
     {
+        /// <summary>Clé de persistance de la classe (celle de ClasseAutomatized).</summary>
+        private const string CLE = "Field";
+
+        /// <summary>Clé de persistance du nom SQL (elle reprend le nom de la propriété, README).</summary>
+        private const string NOM_SQL = "NomSQL";
+
         /// <summary>
         /// Rempli la liste des champs utilisés par ce champ (ChampConso y ajoute ses champs sources).
         /// </summary>

@@ -9,6 +9,10 @@ namespace MyKernel.BI.BI.MyEnum
         /// Dimension is 0, so it is the default.
         /// </summary>
         Dimension,
-        Indicateur
+        Indicateur,
+        // named by Champ and Table, appended
+        Mesure,
+        CEE,
+        Nominale
     }
 }

@@ -11,5 +11,7 @@ namespace MyKernel.BI.BI.MyEnum
         FixerValeur = 3,
         Indicateur = 4,
         FixerZone = 5,
+        // named by Champ (tri hérité), appended
+        DecroissantSansValeur
     }
 }
