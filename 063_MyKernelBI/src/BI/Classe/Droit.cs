@@ -18,7 +18,7 @@ namespace MyKernel.BI.BI.Classe
     /// Une classe de gestion des droits pour les nodes, les fichiers, les actions 
     /// </summary>
     [ClasseAutomatized(Cle = "Authorization", HasPostCharger = true, HasPostEnregistrer = true, HasPreCharger = true, InitialiserAuCharger = false)]
-    public sealed class Droit : IEnregistrerHeritage
+    public sealed class Droit : IEnregistrerHeritage, ICopyable, IEnregistrable
     {
         #region Variables
 

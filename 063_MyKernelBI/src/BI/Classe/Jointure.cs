@@ -22,7 +22,7 @@ namespace MyKernel.BI.BI.Classe
     ///     Liaison entre 2 champs. Elle contient également des filtres de jointure.
     /// </summary>
     [ClasseAutomatized(Cle = "Join", HasPreEnregistrer = true, HasPostCharger = true)]
-    public sealed class Jointure : IHeritable, ICopyable, IEnregistrable
+    public sealed class Jointure : IHeritable, ICopyable, IEnregistrable, IGenerateurIdentifiant<FiltreBase>
     {
         private IGestionnaireChamp m_owner;
 

@@ -11,7 +11,7 @@ using MyCore.FW.Classe;
 namespace MyKernel.BI.BI.Classe
 {
 	[ClasseAutomatized(Cle = "Token")]
-	public abstract class TokenBase : ITokenWebService, ICopyable
+	public abstract class TokenBase : ITokenWebService, ICopyable, IEnregistrable
 	{
 		#region properties
 		private String mID;
