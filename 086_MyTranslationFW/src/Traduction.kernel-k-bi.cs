@@ -46,5 +46,10 @@ namespace MyTranslation.FW
         /// Lu par son nom dans les ressources de traduction (appelé par MyKernel.BI).
         /// </summary>
         public static string rs_Zone => GetRessource(nameof(rs_Zone), string.Empty);
+
+        /// <summary>
+        /// Lu par son nom dans les ressources de traduction (appelé par MyKernel.BI).
+        /// </summary>
+        public static string rs_CibleEst => GetRessource(nameof(rs_CibleEst), string.Empty);
     }
 }

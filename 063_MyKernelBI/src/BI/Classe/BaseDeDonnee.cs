@@ -451,7 +451,7 @@ namespace MyKernel.BI.BI.Classe
                                 Editeur.Solution,
                                 Editeur.TelbeZaStandard,
                                 Editeur.TelbeZaDataStandard),
-                        strStackTrace: null);
+                        pileAppel: null);
             }
             return RetourAvecErreur.OperationReussie;
         }

@@ -114,7 +114,7 @@ public partial class Dossier : ItemProjetBase, IMyGroupe<ItemProjetBase, Dossier
     {
         // Searches the whole subtree, not only direct children, and matches on the full path, so a
         // bare folder name only matches a top-level folder.
-        return Liste.EnumererArbreOfType<Dossier>().FirstOrDefault(e => e.CheminComplet == folderName);
+        return Liste.EnumererArbreOfType<Dossier>().FirstOrDefault(e => e.NomComplet == folderName);
     }
 
     public override void PostMigration()
@@ -182,7 +182,7 @@ public partial class Dossier : ItemProjetBase, IMyGroupe<ItemProjetBase, Dossier
     IList IMyGroupe.Liste => Liste;
     public IEnumerator<ItemProjetBase> GetEnumerator() => Liste.GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    public IEnumerable<ItemProjetBase> Enumerer() => this.EnumererArbre();
+    public IEnumerable<ItemProjetBase> Enumerer() => this.EnumererArbre<ItemProjetBase, Dossier, List<ItemProjetBase>>();
     #endregion
 
     public int Count => Liste.Count;

@@ -44,7 +44,7 @@ namespace MyKernel.BI.BI.Classe
 
         public Drive(Projet projet, EnumTypeDrive typeDeDrive) : this()
         {
-            Identifiant = GenerateurIdentifiant.GenererIdentifiant<Drive>(projet, false);
+            Identifiant = GenerateurIdentifiant.GenererIdentifiant<Drive>(projet, false, null);
             TypeDeDrive = typeDeDrive;
         }
 

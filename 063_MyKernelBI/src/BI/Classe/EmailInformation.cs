@@ -11,7 +11,7 @@ namespace MyKernel.BI.BI.Classe;
 /// Email information.
 /// </summary>
 [ClasseAutomatized(Cle = "EmailInformation")]
-public sealed class EmailInformation : IEmail
+public sealed class EmailInformation : IEmail, ICopyable, IEnregistrable
 {
     /// <summary>
     /// Gets or sets a value indicating whether IsEmailSend.

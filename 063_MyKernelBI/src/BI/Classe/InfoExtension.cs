@@ -327,7 +327,7 @@ namespace MyKernel.BI.BI.Classe
       groupe.ChargerIEnregistrable(isChargerDepuisGray, args, Heritage);
 
       Version = groupe.GetProprieteAndRemove("Version", defaut: string.Empty);
-      CleProduitCommericalCrypted = groupe.GetProprieteAndRemove("CommercialProductKey", defaultValueSiNull: KernelGlobal.Crypter(string.Empty));
+      CleProduitCommericalCrypted = groupe.GetProprieteAndRemove("CommercialProductKey", defaut: KernelGlobal.Crypter(string.Empty));
       NomExtension = groupe.GetProprieteAndRemove("ExtensionName", defaut: string.Empty);
       CoordonneesContactExtension = groupe.GetProprieteAndRemove("ExtensionCoordonneesContact", defaut: string.Empty);
 

@@ -1,3 +1,4 @@
+using glo = MyTranslation.FW.Traduction;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Helper;
