@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using MyException.FW.Classe;
+using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 
 namespace MyKernel.BI.BI.Classe
 {
-    public partial class Champ
+    public partial class Champ : IChampQualite
     {
         /// <summary>Clé de persistance de la classe (celle de ClasseAutomatized).</summary>
         private const string CLE = "Field";
@@ -19,6 +20,9 @@ namespace MyKernel.BI.BI.Classe
         {
             InterneRemplirChampUtilise(champs, Owner, isRecursif);
         }
+
+        /// <summary>Le champ porte une règle de qualité (unicité, plage de valeurs ou formule de validation).</summary>
+        public bool IsQualite => QualiteIsUnique || QualiteIsDansPlage || !QualiteTexteFormuleValidation.IsFormuleVide();
 
         /// <summary>Identifiant du champ.</summary>
         public string IdChamp => Identifiant;

@@ -18,7 +18,7 @@ namespace MyKernel.BI.BI.Classe
 	/// Classe de base des champs dans le modèle BI
 	/// </summary>
 	[ClasseAutomatized(HasPreEnregistrer = true, HasPostCharger = true)]
-	public abstract class ChampBase : IChampBase, INomTraduisible, INomModifiable, INom, IIdentifiableModifiable, IIdentifiable, IMyComposite<ChampBase, ChampGroupe, List<ChampBase>>, IMyComposite, ISynchronisable<ChampBase>, ICopyable, IHeritable, IEnregistrable
+	public abstract partial class ChampBase : IChampBase, INomTraduisible, INomModifiable, INom, IIdentifiableModifiable, IIdentifiable, IMyComposite<ChampBase, ChampGroupe, List<ChampBase>>, IMyComposite, ISynchronisable<ChampBase>, ICopyable, IHeritable, IEnregistrable
 	{
 		#region Methodes de classe
 

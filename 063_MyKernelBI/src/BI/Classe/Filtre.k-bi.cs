@@ -1,3 +1,8 @@
+using System.Linq;
+using MyKernel.BI.BI.Interface;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+
 namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
@@ -8,6 +13,23 @@ namespace MyKernel.BI.BI.Classe
     {
         /// <summary>Instance partagée, créée une fois par le constructeur statique.</summary>
         internal static Filtre FiltrePourGetByIdentifiant;
+
+        /// <summary>
+        /// Charge dans le groupe les filtres d'une liste enregistrée : un groupe de filtres pour chaque entrée de la clé
+        /// des groupes, sinon un filtre du propriétaire.
+        /// </summary>
+        internal static void ChargerFiltreBase(IChampOwner owner, FiltreGroupe groupeFiltre, GroupePersistantList groupes, EnumEnregistrerArgs args, bool isChargerDepuisGray)
+        {
+            string cleGroupe = new FiltreGroupe().Cle;
+            foreach (GroupePersistantDico groupe in groupes.OfType<GroupePersistantDico>())
+            {
+                FiltreBase filtre = groupe.Cle == cleGroupe
+                    ? new FiltreGroupe(string.Empty, groupeFiltre)
+                    : new Filtre(owner, string.Empty, groupeFiltre);
+                filtre.Charger(groupe, args, isChargerDepuisGray);
+                groupeFiltre.Liste.Add(filtre);
+            }
+        }
 
         /// <summary>Formule du filtre (celle de IFormuleOnlyBI), modifiable par l'exécution.</summary>
         public Execution.Formule.FormuleBase? FormuleTelbeZa

@@ -414,7 +414,7 @@ namespace MyKernel.BI.BI.Classe
         /// <summary>
         /// Le nom des index qui doivent être créés dans la table de destination
         /// </summary>
-        public List<string> NomsIndex { get { return (!IsCharged ? _ModelesDifferentsPourUnIdentifiantSQLFusion : ChampDestinations.EnumererArbreChamp().OfType<Champ>().Where(champ => champ.AIndex).Select(e => e.NomHeader).ToList()) ?? new List<string>(); } }
+        public List<string> NomsIndex { get { return (!IsCharged ? _ModelesDifferentsPourUnIdentifiantSQLFusion : ChampDestinations.EnumererArbreChamp().OfType<Champ>().Where(champ => champ.IsIndex).Select(e => e.NomSQL).ToList()) ?? new List<string>(); } }
 
         #endregion
 
@@ -1168,8 +1168,8 @@ namespace MyKernel.BI.BI.Classe
             foreach (ChampConso champConso in champsConso)
             {
                 GroupePersistantDico groupeChampConso = listeGoupsChampsConso.AjouterGroupe(nameof(ChampConso));
-                groupeChampConso.AjouterValeur(champConso.Identifiant, nameof(ChampConso.OwnerIDTer));
-                champConso.SauverLesSources(groupeChampConso);
+                groupeChampConso.AjouterValeur(champConso.Identifiant, "OwnerIDTer");
+                champConso.EnregistrerChampSource(groupeChampConso);
             }
         }
 
@@ -1184,13 +1184,13 @@ namespace MyKernel.BI.BI.Classe
 
             foreach (GroupePersistantDico groupe in grpChampsConso.OfType<GroupePersistantDico>())
             {
-                var id = groupe.GetProprieteAndRemove(nameof(ChampConso.OwnerIDTer), string.Empty);
+                var id = groupe.GetProprieteAndRemove("OwnerIDTer", string.Empty);
                 ChampConso champConso = ChampDestinations.EnumererArbreChamp().OfType<ChampConso>().GetByIdentifiant(id);
                 if (champConso != null)
                 {
                     var oldCount = champConso.ChampSources.ToList();
                     champConso.ChampSources.Clear();
-                    champConso.ChargerLesSources(groupe);
+                    champConso.ChargerSourcesDepuisGroupe(groupe);
                     if (oldCount.Count != champConso.ChampSources.Count)
                         champConso.HasSurchargeChampsSource = true;
                 }
@@ -1266,7 +1266,7 @@ namespace MyKernel.BI.BI.Classe
                 grp.AjouterValeur(InfoExtension.CoordonneesContactExtension, nameof(InfoExtension.CoordonneesContactExtension));
             }
             grp.AjouterValeur(InfoExtension.NomExtension, nameof(InfoExtension.NomExtension));
-            grp.AjouterValeur(InfoExtension.Heritage.GetNiveauHeritage(), nameof(MyKernel.BI.Securite.Classe.Utilisateur.GroupeUtilisateurs));
+            grp.AjouterValeur(InfoExtension.Heritage.GetNiveauHeritage(), "GroupeUtilisateurs");
             //si c'est un export on n'enregistre pas le groupe etl
             if (args != EnumEnregistrerArgs.Export)
             {
@@ -1379,9 +1379,9 @@ namespace MyKernel.BI.BI.Classe
                 InfoExtension.CoordonneesContactExtension = grp.GetProprieteAndRemove(nameof(InfoExtension.CoordonneesContactExtension), string.Empty);
             }
 
-            if (grp.Contains(nameof(MyKernel.BI.Securite.Classe.Utilisateur.GroupeUtilisateurs)))
+            if (grp.Contains("GroupeUtilisateurs"))
             {
-                InfoExtension.Heritage = new Heritage(grp.GetProprieteAndRemove(nameof(MyKernel.BI.Securite.Classe.Utilisateur.GroupeUtilisateurs), 0));
+                InfoExtension.Heritage = new Heritage(grp.GetProprieteAndRemove("GroupeUtilisateurs", 0));
             }
 
             if (!InfoExtension.Heritage.IsItemVerrouilled && !StringHelper.IsStringNullOrEmpty(InfoExtension.CleProduit))
@@ -1599,7 +1599,7 @@ namespace MyKernel.BI.BI.Classe
                 }
             });
 
-            ConfigurationETL.ChargerProprietesModele(grp, args, isChargerDepuisGray);
+            ConfigurationETL.Charger(grp, args, isChargerDepuisGray);
             if (isChargerDepuisGray)
             {
                 _ExportOwnerLoginImportExport = grp.GetProprieteAndRemove(default(string), "OwnerLoginImportExport", default(string), s => s);

@@ -24,7 +24,7 @@ namespace MyKernel.BI.BI.Classe
 	/// </summary>
 	[ClasseAutomatized(Cle = "FormulaText", HasPreEnregistrer = true, HasPostEnregistrer = true, HasPostCharger = true, HasPreCharger = true)]
 	[DebuggerDisplay("Texte = {TexteOrigine}, Langue = {Langue.ToString()}")]
-	public sealed class TexteFormule : ICopyable, IEnregistrable
+	public sealed partial class TexteFormule : ICopyable, IEnregistrable
 	{
 		public const String FORMULE = "Formula";
 
