@@ -734,6 +734,8 @@ namespace MyKernel.BI.BI.Classe
 		IReadOnlyCollection<Table> ReadOnlyTables { get; }
 
 		bool ContainsTable(Table table);
+
+		IEnumerable<ChampBase> Champs { get; }
 	}
 }
 namespace MyKernel.BI.BI.Interface

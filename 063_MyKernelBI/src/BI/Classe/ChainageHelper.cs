@@ -46,7 +46,7 @@ public static class ChainageHelper
                 // A connected join is removed even when its query is already in the chain, so it
                 // is never seen again.
                 joins.Remove(lien);
-                var typeTable = requetes.FirstOrDefault(q => q.Champs.Any(champ => ReferenceEquals(champ, linkage.CastIn<IChampDefinition>())));
+                var typeTable = requetes.FirstOrDefault(q => q.Champs.Any(champ => ReferenceEquals(champ, linkage)));
 
                 if (chain.TryAddChainon(typeTable, (Champ)linkage) && AddJoin(lien, joins, chain, requetes))
                 {

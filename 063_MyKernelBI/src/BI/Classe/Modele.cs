@@ -749,7 +749,7 @@ namespace MyKernel.BI.BI.Classe
             foreach (Champ champ in lChamps)
             {
                 var lRequetes = requetes.Where(requete => requete.IsUtilised(champ)).ToList();
-                if (ChainageHelper.AreLinked(lChainages, champ, lRequetes))
+                if (ChainageHelper.ContainsChamp(lChainages, champ, lRequetes))
                     continue;
                 ensembleRequetesDeChaqueChampSelect.Add(lRequetes);
             }
