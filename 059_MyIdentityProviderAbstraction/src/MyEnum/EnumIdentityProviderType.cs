@@ -28,7 +28,9 @@ namespace MyIdentityProvider.Abstraction.MyEnum
         /// <summary>
         /// AzureB2C
         /// </summary>
-        AzureB2C
+        AzureB2C,
+        // kernel-k-bi: named by MyKernel.BI (063) InfoCompte, appended
+        LDAP
     }
 
     /// <summary>

@@ -22,6 +22,9 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         /// Pas de gamme
         /// </summary>
         [EnumMember(Value = "None")]
-        Aucun
+        Aucun,
+        // kernel-k-bi: named by MyKernel.BI (063), appended
+        Editeur,
+        Standard
     }
 }

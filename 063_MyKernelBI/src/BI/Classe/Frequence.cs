@@ -565,7 +565,7 @@ namespace MyKernel.BI.BI.Classe
                     {
                         return false;
                     }
-                    var dateWeekOfTheMonth = magicDate.WeekOfTheMonth();
+                    var dateWeekOfTheMonth = DateTimeHelper.WeekOfTheMonth(magicDate);
 
                     // Un quatrième jour de la semaine suivi d'aucun autre dans le mois est aussi le dernier.
                     if (dateWeekOfTheMonth == 4)

@@ -232,7 +232,7 @@ namespace MyKernel.BI.BI.Classe
 
       RetourAvecListErreur retour = new RetourAvecListErreur();
 
-      retour.AddRange(groupe.GetListAndRemove<TraductionLangue>(Langues, isChargerDepuisGray, args, "TraductionProjetLangue", null, (oGroup) => new TraductionLangue(oGroup)));
+      retour.AddRange(groupe.GetListAndRemove<TraductionLangue>(Langues, isChargerDepuisGray, args, "TraductionProjetLangue", null, (oGroup) => new TraductionLangue(string.Empty, string.Empty)));
       return retour;
     }
 

@@ -245,7 +245,7 @@ public readonly partial struct LogHistoriqueLancement
         private static readonly CultureInfo Culture = CultureInfo.CreateSpecificCulture(StringResources.arw(-2049163726));
 
         /// <summary> La conversion mémoïsée</summary>
-        private static readonly Func<(string, string), DateTime> MemoizedParse = MemoiseurHelper.Memoiser<(string, string), DateTime>(ParseDateTime, null);
+        private static readonly Func<(string, string), DateTime> MemoizedParse = MemoiseurHelper.Memoiser<(string, string), DateTime>(ParseDateTime);
 
         /// <summary> Le verrou</summary>
         private static readonly object SyncRoot = new();

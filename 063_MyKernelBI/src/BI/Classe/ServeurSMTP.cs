@@ -35,7 +35,7 @@ namespace MyKernel.BI.BI.Classe
 		{
 			ResetDefaults();
 
-			AuthentificationParametres.Protocole = EnumProtocole.Smtps;
+			AuthentificationParametres.Protocole = EnumProtocole.SMTPS;
 			AuthentificationParametres.Port      = 587;
 			AuthentificationParametres.Serveur   = Traduction.rs_CleServeurNonRenseigner;
 		}
@@ -140,11 +140,11 @@ namespace MyKernel.BI.BI.Classe
 				}
 			}
 
-			AuthentificationParametres.Protocole = EnumProtocole.Smtp;
+			AuthentificationParametres.Protocole = EnumProtocole.SMTP;
 #pragma warning disable CS0618 // Type ou membre est obsolète
 			if (groupe.GetProprieteAndRemove(TraductionData.rs_CleActiverSSL, false))
 			{
-				AuthentificationParametres.Protocole = EnumProtocole.Smtps;
+				AuthentificationParametres.Protocole = EnumProtocole.SMTPS;
 			}
 
 			var server = groupe.GetProprieteAndRemove(Cle, string.Empty);
@@ -160,7 +160,7 @@ namespace MyKernel.BI.BI.Classe
 			}
 			else
 			{
-				AuthentificationParametres.Port = AuthentificationParametres.Protocole == EnumProtocole.Smtps ? 587 : 25;
+				AuthentificationParametres.Port = AuthentificationParametres.Protocole == EnumProtocole.SMTPS ? 587 : 25;
 			}
 #pragma warning restore CS0618 // Type ou membre est obsolète
 		}

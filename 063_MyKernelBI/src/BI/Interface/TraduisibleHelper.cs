@@ -36,7 +36,7 @@ public static class TraduisibleHelper
     {
         // Translation is always looked up from the original text, so translating again into
         // another language does not chain translations.
-        string? s = traduction.GetTraduction(traduisible.GetNomOriginal());
+        string? s = traduction.GetTraduction(traduisible.GetNomOriginal(), null);
         // A null result means no translation exists and the name is left unchanged.
         if (s != null)
         {
@@ -53,7 +53,7 @@ public static class TraduisibleHelper
 
     public static void TraduireDescription(this IDescriptionTraduisible traduisible, TraductionLangue traduction)
     {
-        string? s = traduction.GetTraduction(traduisible.GetDescriptionOriginal());
+        string? s = traduction.GetTraduction(traduisible.GetDescriptionOriginal(), null);
         if (s != null)
         {
             // Keeps the very first description so repeated translations can be reverted or redone.

@@ -8,6 +8,9 @@ namespace MyKernel.BI.BI.MyEnum
         Aucun,
         Offset,
         Page,
-        URL
+        URL,
+        // named by EnumTypePaginationCDataHelper, appended
+        Curseur,
+        TresGrandeQuantite
     }
 }

@@ -228,13 +228,13 @@ public static partial class EnumProduitsOptionsHelper
 
             case EnumProduitsOptions.ViewerPlus:
                 // The suffix " interactif" is a literal and is not translated.
-                return Editeur.GetNomProduit(EnumProduit.ViewerPlus) + " interactif";
+                return Editeur.GetNomProduit(EnumProduit.ViewerPlus, false) + " interactif";
 
             case EnumProduitsOptions.MessengerRun:
-                return Editeur.GetNomProduit(EnumProduit.MessengerRun);
+                return Editeur.GetNomProduit(EnumProduit.MessengerRun, false);
             
             case EnumProduitsOptions.Center:
-                return Editeur.GetNomProduit(EnumProduit.Center);
+                return Editeur.GetNomProduit(EnumProduit.Center, false);
 
             case EnumProduitsOptions.ExtensionManager:
                 return Traduction.rs_AutorisationExtensionManager;

@@ -11,6 +11,8 @@ namespace MyKernel.BI.BI.MyEnum
         ClientCredentials,
         BasicAuth,
         Digest,
-        OAuth20ConnectCloud
+        OAuth20ConnectCloud,
+        // named by EnumTypeAuthentificationCDataHelper, appended
+        ApiKey
     }
 }

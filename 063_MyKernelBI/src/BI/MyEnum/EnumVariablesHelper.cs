@@ -162,7 +162,7 @@ public static partial class EnumVariablesHelper
                 EnumTypeVariables.EmailMessengerPieceJointe => GetEmailAttachmentVariables(),
                 EnumTypeVariables.Data => GetDataVariables(),
                 EnumTypeVariables.OneDrive => GetOneDriveVariables(),
-                EnumTypeVariables.CenterBE => GetCenterBEVariables(),
+                EnumTypeVariables.CenterBE => GetEnumVariablesForLinkCenter(),
                 _ => throw new ArgumentOutOfRangeException(nameof(typeVariables), typeVariables, null),
             };
     }
@@ -242,9 +242,9 @@ public static partial class EnumVariablesHelper
                 EnumVariables.Day => date.Day.ToString("00"),
                 EnumVariables.Month => date.Month.ToString("00"),
                 EnumVariables.Year => date.Year.ToString("00"),
-                EnumVariables.Week => date.WeekOfTheYear().ToString() ,
-                EnumVariables.Week_WW => date.WeekOfTheYear().ToString("00") ,
-                EnumVariables.WeekOfTheMonth => date.WeekOfTheMonth().ToString() ,
+                EnumVariables.Week => DateTimeHelper.WeekOfTheYear(date).ToString() ,
+                EnumVariables.Week_WW => DateTimeHelper.WeekOfTheYear(date).ToString("00") ,
+                EnumVariables.WeekOfTheMonth => DateTimeHelper.WeekOfTheMonth(date).ToString() ,
                 EnumVariables.Time => GestionDate(date.ToShortTimeString(), isPath),
                 EnumVariables.DriveLink => GetLinks(links),
 
@@ -268,9 +268,9 @@ public static partial class EnumVariablesHelper
                 EnumVariables.Day => date.Day.ToString("00"),
                 EnumVariables.Month => date.Month.ToString("00"),
                 EnumVariables.Year => date.Year.ToString("00"),
-                EnumVariables.Week => date.WeekOfTheYear().ToString(),
-                EnumVariables.Week_WW => date.WeekOfTheYear().ToString("00"),
-                EnumVariables.WeekOfTheMonth => date.WeekOfTheMonth().ToString(),
+                EnumVariables.Week => DateTimeHelper.WeekOfTheYear(date).ToString(),
+                EnumVariables.Week_WW => DateTimeHelper.WeekOfTheYear(date).ToString("00"),
+                EnumVariables.WeekOfTheMonth => DateTimeHelper.WeekOfTheMonth(date).ToString(),
                 EnumVariables.Time => GestionDate(date.ToShortTimeString(), isPath),
                 _ => throw new ArgumentOutOfRangeException("Cas non prevu"),
             };
