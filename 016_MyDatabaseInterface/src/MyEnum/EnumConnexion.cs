@@ -78,7 +78,7 @@ namespace MyDatabase.Interface.MyEnum
         CDataRest,
         CDataConnectCloud,
         CDataOData,
-        // Kinds named by MyKernel.BI (063), appended after the first commit's members (kernel-k-bi).
+        // Kinds named by MyKernel.BI (063), appended after the first commit's members (kernel-k-bi); MySql3..MySql9, MariaDb in that order (ParametreParDefautConnexionBdd tests the ranges).
         AS400Jdbc,
         AS400Odbc,
         AccessJDBC,
@@ -91,10 +91,10 @@ namespace MyDatabase.Interface.MyEnum
         ConnexionWebHttps,
         DB2ODBC,
         Defaut,
-        MariaDb,
         MySql3,
         MySql5,
         MySql9,
+        MariaDb,
         Netezza,
         ODATA,
         ODB,

@@ -754,7 +754,7 @@ namespace MyKernel.BI.BI.Interface
 
 		string DernierFormuleCreer { get; set; }
 	}
-	public interface IChampOwner : GalroVik.FW.Interface.IIdentifiable
+	public partial interface IChampOwner : GalroVik.FW.Interface.IIdentifiable
 	{
 		/// <summary>
 		/// The type argument T filters the results to fields of that class. The table argument

@@ -82,7 +82,7 @@ namespace MyKernel.BI.BI.Classe
             // Each value is read under two keys, the current one and an alternate, and is removed
             // from the group once read.
             if(groupe.Contains(StringCatalog.arw(-2049172509), StringCatalog.arw(-2049172504)))
-                IsActiveDirectory = groupe.GetProprieteAndRemove<bool>(StringCatalog.arw(-2049172509), StringCatalog.arw(-2049172504), null);
+                IsActiveDirectory = groupe.GetProprieteAndRemove<bool>(StringCatalog.arw(-2049172509), StringCatalog.arw(-2049172504), false);
             if(groupe.Contains(StringCatalog.arw(-2049172608), StringCatalog.arw(-2049172557)))
                 Domaine = groupe.GetProprieteAndRemove(StringCatalog.arw(-2049172608), StringCatalog.arw(-2049172557), null);
             

@@ -1465,7 +1465,7 @@ namespace MyKernel.BI.BI.Classe
             {
                 if (this.IsTexteDynamique)
                 {
-                    Moteur.Generateur.GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltre(this);
+                    Moteur.Generateur.GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltre(this, false);
                 }
                 else
                 {

@@ -349,7 +349,7 @@ public sealed class MyPath : ICopyable, IEnregistrable
 
         var res = new RetourAvecListErreur();
 
-        res.AddRange(groupe.GetListAndRemove(_paths, isChargerDepuisGray, args, "P", valeurParDefaut: d => new FichierExplorateur(string.Empty)));
+        res.AddRange(groupe.GetListAndRemove(_paths, isChargerDepuisGray, args, "P", valeurParDefaut: d => new FichierExplorateur()));
         _fileType = groupe.GetProprieteAndRemove("FileType", null, EnumIdentificationFichier.ArborescenceLocale);
         // The stored default is "/", matching Enregistrer, while new instances pick a default
         // based on the operating system.

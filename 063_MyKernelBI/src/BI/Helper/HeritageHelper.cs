@@ -1,3 +1,4 @@
+using MyKernel.BI.Persistance;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
 using MyPersistance.FW.Persistance.Classe;
@@ -30,7 +31,7 @@ namespace MyKernel.BI.BI.Helper
             retourRecursiveTab.Add(gp);
 
 
-            var nbNiveaux = gp.GetPropriete<int>(Persistance.IS_NIVEAU_HERITAGE, defaut: 0);
+            var nbNiveaux = gp.GetPropriete<int>(ConstantePersistance.IS_NIVEAU_HERITAGE, defaut: 0);
             for (var i = 1; i <= nbNiveaux; i++)
             {
                 retourRecursive = chargerAvecHeritageFunc(i);

@@ -27,9 +27,9 @@ public static class TableDeCorrespondanceHelper
 
         var filtreGroupeWhere = champOwner.FiltreWhere;
         // Both filter groups are generated with generateForTypeSensWhere set to true.
-        ExecutionHelper.GenererFormuleFiltreGroupe(filtreGroupeWhere, containerGenerateurIdentifiantChamp, champOwner, projet, generateForTypeSensWhere: true, isTraductionSQLPossible, EnumTypeExecution.ETL);
+        ExecutionHelper.GenererFormuleFiltreGroupe(filtreGroupeWhere, containerGenerateurIdentifiantChamp, champOwner, projet, isAutoriseCalculSQL: true, isTraductionSQLPossible, EnumTypeExecution.ETL);
 
-        ExecutionHelper.GenererFormuleFiltreGroupe(champOwner.FiltreHaving, containerGenerateurIdentifiantChamp, champOwner, projet, generateForTypeSensWhere: true, isTraductionSQLPossible, EnumTypeExecution.ETL);
+        ExecutionHelper.GenererFormuleFiltreGroupe(champOwner.FiltreHaving, containerGenerateurIdentifiantChamp, champOwner, projet, isAutoriseCalculSQL: true, isTraductionSQLPossible, EnumTypeExecution.ETL);
 
         // These queries are lazy and run only when AddRangeIfNotContains reads them, after
         // generation has finished.
