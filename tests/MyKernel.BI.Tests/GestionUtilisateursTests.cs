@@ -2,6 +2,7 @@ using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Securite.Classe;
+using MyKernel.BI.Securite.Enum;
 using Xunit;
 
 namespace MyKernel.BI.Tests
@@ -48,6 +49,25 @@ namespace MyKernel.BI.Tests
             Assert.Same(utilisateur, gestion.GetUtilisateurByLogin("JDUPONT", false));
             Assert.Null(gestion.GetUtilisateurByLogin("jdupont", true));
             Assert.Null(gestion.GetUtilisateurByIdentifiant("inconnu"));
+        }
+
+        [Fact]
+        public void DroitSurUnModeleVenantDesGroupes()
+        {
+            var (projet, gestion, utilisateur) = CreerProjetAvecUtilisateur("lbernard");
+            var modele = new Modele("Ventes", projet, false);
+            projet.Liste.Add(modele);
+            var groupe = new UtilisateurGroupe(projet, gestion, "Commerciaux");
+            gestion.Groupes.Add(groupe);
+            groupe.Add(utilisateur);
+
+            Assert.Equal(EnumAutorisation.Interdit, gestion.CanUtilisateurUtiliserModele(modele, utilisateur));
+
+            groupe.Autorisations.Add(new Autorisation<Modele>(modele, EnumAutorisation.AutorisedConsommation));
+            Assert.Equal(EnumAutorisation.AutorisedConsommation, gestion.CanUtilisateurUtiliserModele(modele, utilisateur));
+
+            utilisateur.Autorisations.Add(new Autorisation<Modele>(modele, EnumAutorisation.Interdit));
+            Assert.Equal(EnumAutorisation.Interdit, gestion.CanUtilisateurUtiliserModele(modele, utilisateur));
         }
     }
 }

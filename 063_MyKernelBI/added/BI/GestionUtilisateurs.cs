@@ -5,6 +5,8 @@ using MyException.FW.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Helper;
+using MyKernel.BI.Securite.Enum;
 using MyKernel.BI.Securite.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
@@ -20,6 +22,8 @@ namespace MyKernel.BI.BI.Classe
         public const string CleUtilisateurs = "Users";
         public const string CleGroupes = "Groups";
         public const string CleHeritage = "Heritage";
+        /// <summary>La clé de la propriété login d'un utilisateur persisté.</summary>
+        public const string IdProprieteLogin = "Login";
 
         private readonly IFournisseurModele _fournisseurModele;
 
@@ -61,6 +65,19 @@ namespace MyKernel.BI.BI.Classe
         {
             return Utilisateurs.FirstOrDefault(u => u.IsAD == isAD && string.Equals(u.Login, login, StringComparison.OrdinalIgnoreCase));
         }
+
+        public Utilisateur GetUtilisateurByIdLicence(int idLicence) => Utilisateurs.FirstOrDefault(u => u.IdUtilisateurLicence == idLicence);
+
+        /// <summary>
+        /// Le groupe de ce sid (de l'annuaire seulement si isADSeulement) ; null s'il n'y en a pas.
+        /// </summary>
+        public UtilisateurGroupe GetGroupesBySid(string sid, bool isADSeulement)
+        {
+            return Groupes.FirstOrDefault(g => (!isADSeulement || g.IsAD) && string.Equals(g.Sid, sid, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>Les groupes qu'apporte l'extension de ce produit.</summary>
+        public IEnumerable<UtilisateurGroupe> GetGroupesExtension(string cleProduit) => Groupes.Where(g => g.InfoExtension?.CleProduit == cleProduit);
 
         /// <summary>
         /// Les groupes dont l'utilisateur est membre.
@@ -111,6 +128,81 @@ namespace MyKernel.BI.BI.Classe
         }
         #endregion
 
+        #region Droits sur les éléments
+        /// <summary>
+        /// Le droit de l'utilisateur sur le modèle : total pour un administrateur, sinon le sien s'il en a un,
+        /// sinon celui de ses groupes réunis (un interdit l'emporte ; sans aucun droit donné, interdit).
+        /// </summary>
+        public EnumAutorisation CanUtilisateurUtiliserModele(Modele modele, Utilisateur utilisateur)
+        {
+            if (IsUtilisateurAdmin(utilisateur))
+            {
+                return EnumAutorisation.AutorisedModification;
+            }
+            EnumAutorisation autorisation = utilisateur.Autorisation(modele);
+            if (autorisation != EnumAutorisation.Herited)
+            {
+                return autorisation;
+            }
+            return GetGroupesDeUtilisateur(utilisateur).Select(groupe => groupe.Autorisation(modele)).AgregerAutorisationModele();
+        }
+
+        public EnumAutorisation CanUtilisateurLoggedUtiliserModele(Modele modele, Utilisateur utilisateur) => CanUtilisateurUtiliserModele(modele, utilisateur);
+
+        public EnumAutorisation CanGroupeUtiliserModele(Modele modele, UtilisateurGroupe groupe) => groupe.Autorisation(modele);
+
+        /// <summary>
+        /// Un champ est utilisable sauf s'il est interdit à l'utilisateur ou à l'un de ses groupes ; toujours pour un administrateur.
+        /// </summary>
+        public bool CanUtilisateurLoggedUtiliserChampWithId(Modele modele, ChampBase champ, Utilisateur utilisateur)
+        {
+            if (IsUtilisateurAdmin(utilisateur))
+            {
+                return true;
+            }
+            return PorteursDe(utilisateur).All(porteur => porteur.AutorisationChamp(modele, champ) != EnumAutorisation.Interdit);
+        }
+
+        /// <summary>
+        /// Un programme ETL est utilisable quand l'utilisateur et ses groupes ne le donnent qu'autorisé, au moins une fois ;
+        /// toujours pour un administrateur.
+        /// </summary>
+        public bool CanUtilisateurUtiliserEtl(IProgrammable etl, Utilisateur utilisateur)
+        {
+            return IsUtilisateurAdmin(utilisateur) || PorteursDe(utilisateur).Select(porteur => porteur.AutorisationEtl(etl)).EvaluateAutorisations(false);
+        }
+
+        public EnumAutorisation CanGroupeUtiliserEtl(IProgrammable etl, UtilisateurGroupe groupe) => groupe.AutorisationEtl(etl);
+
+        /// <summary>
+        /// Même règle que pour les programmes ETL.
+        /// </summary>
+        public bool CanUtilisateurUtiliserDiffusion(IProgrammable diffusion, Utilisateur utilisateur)
+        {
+            return IsUtilisateurAdmin(utilisateur) || PorteursDe(utilisateur).Select(porteur => porteur.AutorisationDiffusion(diffusion)).EvaluateAutorisations(false);
+        }
+
+        public EnumAutorisation CanGroupeUtiliserDiffusion(IProgrammable diffusion, UtilisateurGroupe groupe) => groupe.AutorisationDiffusion(diffusion);
+
+        /// <summary>
+        /// L'option est ouverte à l'utilisateur quand lui et ses groupes ne la donnent qu'ouverte, au moins une fois.
+        /// </summary>
+        public bool CanUtilisateurUtiliserProduitOption(EnumProduitsOptions option, Utilisateur utilisateur)
+        {
+            return PorteursDe(utilisateur).Select(porteur => porteur.AutorisationProduit(option))
+                .Select(valeur => valeur == null ? EnumAutorisation.Herited : valeur.Value ? EnumAutorisation.Autorised : EnumAutorisation.Interdit)
+                .EvaluateAutorisations(false);
+        }
+
+        public bool? CanGroupeUtiliserProduitOption(EnumProduitsOptions option, UtilisateurGroupe groupe) => groupe.AutorisationProduit(option);
+
+        /// <summary>L'utilisateur puis ses groupes.</summary>
+        private IEnumerable<UtilisateurBase> PorteursDe(Utilisateur utilisateur)
+        {
+            return new UtilisateurBase[] { utilisateur }.Concat(GetGroupesDeUtilisateur(utilisateur));
+        }
+        #endregion
+
         #region Modification
         /// <summary>
         /// Ajoute l'utilisateur (s'il n'y est pas) et le rend membre du groupe de base, créé au besoin.
@@ -129,6 +221,53 @@ namespace MyKernel.BI.BI.Classe
             }
             groupeBase.Add(utilisateur);
         }
+
+        /// <summary>
+        /// Ajoute l'utilisateur (groupe de base compris) et le rend membre du groupe administrateur, créé au besoin.
+        /// </summary>
+        public void AjouterUtilisateurAGestionEtGroupeAdmin(Utilisateur utilisateur)
+        {
+            AjouterUtilisateurAGestionEtGroupeBase(utilisateur);
+            UtilisateurGroupe groupeAdmin = GroupeAdmin;
+            if (groupeAdmin == null)
+            {
+                groupeAdmin = new UtilisateurGroupe(_fournisseurModele, this, UtilisateurGroupe.NomDuGroupeAdmin);
+                Groupes.Add(groupeAdmin);
+            }
+            groupeAdmin.Add(utilisateur);
+        }
+
+        /// <summary>
+        /// Retire l'utilisateur de la gestion et de tous ses groupes, groupe de base compris.
+        /// </summary>
+        public void RetirerUtilisateurDeGestionEtGroupeBase(Utilisateur utilisateur)
+        {
+            Utilisateurs.Remove(utilisateur);
+            foreach (UtilisateurGroupe groupe in Groupes)
+            {
+                groupe.Utilisateurs.Remove(utilisateur);
+            }
+        }
+
+        /// <summary>
+        /// Crée le groupe de base et le groupe administrateur qui manquent.
+        /// </summary>
+        public void GestionUtilisateurParDefaut(IFournisseurModele fournisseurModele)
+        {
+            if (GroupeBase == null)
+            {
+                Groupes.Add(new UtilisateurGroupe(fournisseurModele, this, MyInterface.Ressource.MyKernel_BI_Resume_Securite_Groupe.NomGroupeParDefaut));
+            }
+            if (GroupeAdmin == null)
+            {
+                Groupes.Add(new UtilisateurGroupe(fournisseurModele, this, UtilisateurGroupe.NomDuGroupeAdmin));
+            }
+        }
+
+        /// <summary>
+        /// Vrai quand le groupe administrateur garde au moins un membre si l'on en retire un.
+        /// </summary>
+        public bool AdminSupprimable() => GroupeAdmin?.Utilisateurs.Count > 1;
 
         public void Reinitialiser()
         {

@@ -2,6 +2,7 @@ using MyException.FW.Classe;
 using MyIdentity.BI.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.FW.Classe;
 using MyTranslation.FW;
 using System.Collections.Generic;
 using System.Linq;
