@@ -1587,8 +1587,8 @@ namespace MyKernel.BI.BI.Classe
                         List<FormuleChamp> retour =
                             champFormule.Retour.FormuleTelbeZa.EnumererFormulesChamp().ToList();
                         bool isAnyUnagreged =
-                            retour.Any(champ => !champ.Champ.Player.IsAgrege());
-                        bool isAnyAgreged = retour.Any(champ => champ.Champ.Player.IsAgrege());
+                            retour.Any(champ => !champ.Champ.IsAgrege);
+                        bool isAnyAgreged = retour.Any(champ => champ.Champ.IsAgrege);
                         if (isAnyUnagreged && isAnyAgreged)
                         {
                             // Mixed aggregation.
@@ -2004,7 +2004,7 @@ namespace MyKernel.BI.BI.Classe
             if (isChargerDepuisGray)
             {
                 // The key is removed once it is read.
-                SetAgregationFormule(groupe.GetProprieteAndRemove(ConstantePersistance.Champ.TYPE_CHAMP_CALCUL_COLONNE_GRAY,
+                SetAgregationFormule(groupe.GetProprieteAndRemove(ConstantePersistance.Champ.TYPE_CHAMP_CALCUL_COLONNE_GRAY, null,
                     EnumAgregationFormule.Aucune, ConvertEnumAgregationFormuleGrey));
             }
 

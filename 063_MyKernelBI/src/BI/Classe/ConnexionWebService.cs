@@ -203,7 +203,7 @@ public sealed partial class ConnexionWebService : ConnexionBase, ICopyable, IEnr
 
 			if (groupe.Contains("Params"))
 				{
-				groupe.GetListAndRemove<ParametreWebService>(BaseURLDonnees.Parametres, isChargerDepuisGray, args, "Params", null, g => new ParametreWebService(g));
+				groupe.GetListAndRemove<ParametreWebService>(BaseURLDonnees.Parametres, isChargerDepuisGray, args, "Params", null, g => new ParametreWebService());
 				}
 
 			// The HTTP method is derived, not stored: POST as soon as any parameter has a

@@ -17,7 +17,7 @@ namespace MyKernel.BI.BI.Classe
     /// its stored text.
     /// </summary>
     [ClasseAutomatized(Cle = "ParametreSupplementaireCData")]
-    public sealed class ParametreSupplementaireCData : IFormuleBI, ICopyable, IEnregistrable
+    public sealed partial class ParametreSupplementaireCData : IFormuleBI, ICopyable, IEnregistrable
     {
         public ParametreSupplementaireCData()
         {

@@ -11,7 +11,7 @@ namespace MyKernel.BI.BI.Helper
         /// Sorts by NomWB with culture-sensitive string.Compare. A null name sorts before any other
         /// name.
         /// </summary>
-        public static readonly IComparer<INom> ComparateurNom = FabriqueComparer<INom>.Fabriquer((a, b) => string.Compare(a.NomWB, b.NomWB));
+        public static readonly IComparer<INom> ComparateurNom = FabriqueComparer<INom>.Fabriquer((a, b) => string.Compare(a.Nom, b.Nom));
         #endregion
 
     }
