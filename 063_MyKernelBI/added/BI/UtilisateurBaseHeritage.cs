@@ -1,0 +1,22 @@
+using MyKernel.BI.Securite.Classe;
+
+namespace MyKernel.BI.BI.Classe
+{
+    /// <summary>
+    /// Un utilisateur ou un groupe désigné par un élément du projet (destinataire d'une diffusion), avec le niveau
+    /// d'héritage de cette désignation.
+    /// </summary>
+    public sealed class UtilisateurBaseHeritage : IHeritable
+    {
+        public UtilisateurBaseHeritage(UtilisateurBase utilisateurBase)
+        {
+            UtilisateurBase = utilisateurBase;
+        }
+
+        public UtilisateurBase UtilisateurBase { get; }
+
+        public Heritage Heritage { get; } = new Heritage();
+
+        public string GetIdentifiant() => UtilisateurBase.Identifiant;
+    }
+}
