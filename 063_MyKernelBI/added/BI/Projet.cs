@@ -66,6 +66,8 @@ namespace MyKernel.BI.BI.Classe
 
         public override ICopyable CreerInstance() => new Projet(_produit);
 
+        public override string Cle => "Project";
+
         /// <summary>
         /// Remplace la gestion des utilisateurs (projet chargé depuis le serveur).
         /// </summary>
