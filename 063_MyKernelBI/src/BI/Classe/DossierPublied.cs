@@ -94,7 +94,7 @@ public sealed partial class DossierPublied : IDossierPublied
                 foreach (GroupePersistantDico groupePublied in liste.OfType<GroupePersistantDico>())
                 {
                     string id = groupePublied.GetProprieteAndRemove(EnumGroupe.Id)!;
-                    Modele? modele = Owner.GetByIdentifiant(id);
+                    Modele? modele = Owner.GetByIdentifiant(id, (Modele)null);
                     if (modele != null)
                     {
                         Modeles.Add(modele);

@@ -1,4 +1,3 @@
-using MyKernel.BI.Persistance;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
 using MyPersistance.FW.Persistance.Classe;
