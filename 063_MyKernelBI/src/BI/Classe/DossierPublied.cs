@@ -79,7 +79,7 @@ public sealed partial class DossierPublied : IDossierPublied
             {
                 // Models the owner cannot resolve are skipped silently, so a renamed or deleted
                 // model just drops out of the folder.
-                Modele? modele = Owner!.GetModele(groupePublied.GetProprieteAndRemove(EnumGroupe.Name));
+                Modele? modele = Owner!.GetModeles().GetByNomOrDefault(groupePublied.GetProprieteAndRemove(EnumGroupe.Name));
                 if (modele != null)
                 {
                     Modeles.Add(modele);

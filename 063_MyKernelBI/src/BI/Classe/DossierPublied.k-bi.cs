@@ -1,3 +1,5 @@
+using MyKernel.BI.BI.Interface;
+
 namespace MyKernel.BI.BI.Classe;
 
 public sealed partial class DossierPublied
