@@ -500,7 +500,7 @@ namespace MyKernel.BI.BI.Classe
 			AjouterNomsDeLaVariableDansListe(nomTable, listeClefVariables);
 			string nomTableFormate = listeClefVariables.Aggregate(nomTable, delegate(string strSource, string clef)
 			{
-				if (baseDeDonnee.Variables.TryGetValue(clef, out string value))
+				if (baseDeDonnee.ReadOnlyVariables.TryGetValue(clef, out string value))
 				{
 					strSource = strSource.Replace("{var:" + clef + "}", value);
 				}
@@ -546,7 +546,7 @@ namespace MyKernel.BI.BI.Classe
 		public List<string> GetBaseDeDonneesContenantTable(string nomCompletTable)
 		{
 			return (from o in BaseDeDonnees
-					where o.Tables.Any((ItemTable t) => string.Equals(t.NomComplet, nomCompletTable, StringComparison.OrdinalIgnoreCase))
+					where o.NomTables.Any((ItemTable t) => string.Equals(t.GetNomComplet(), nomCompletTable, StringComparison.OrdinalIgnoreCase))
 					select o.Nom).ToList();
 		}
 
@@ -567,8 +567,8 @@ namespace MyKernel.BI.BI.Classe
 			{
 				listeDeBaseDeDonneesPourRecupererTables = BaseDeDonnees;
 			}
-			return (from o in listeDeBaseDeDonneesPourRecupererTables.SelectMany((BaseDeDonnee o) => o.Tables)
-					select o).Distinct((ItemTable x) => x.NomComplet).ToList();
+			return (from o in listeDeBaseDeDonneesPourRecupererTables.SelectMany((BaseDeDonnee o) => o.NomTables)
+					select o).Distinct((ItemTable x) => x.GetNomComplet()).ToList();
 		}
 
 		/// <summary>

@@ -394,9 +394,9 @@ namespace MyKernel.BI.BI.Classe
             // The overloads that take a second key also accept the alternate name for older data.
             // IsEntete falls back to HasEntete, and NoPremiereLigneImportation falls back to
             // PremLigneImport.
-            this.IsEntete = groupe.GetProprieteAndRemove(nameof(this.IsEntete), IReadOnlyConfigurationExcel.HasEntete, true);
+            this.IsEntete = groupe.GetProprieteAndRemove(nameof(this.IsEntete), "HasEntete", true);
             this.NoLigneEntete = groupe.GetProprieteAndRemove(nameof(this.NoLigneEntete), defaut: 1);
-            this.NoPremiereLigneImportation = groupe.GetProprieteAndRemove(nameof(this.NoPremiereLigneImportation), IReadOnlyConfigurationExcel.PremLigneImport, 2);
+            this.NoPremiereLigneImportation = groupe.GetProprieteAndRemove(nameof(this.NoPremiereLigneImportation), "PremLigneImport", 2);
             this.CheminCellules = groupe.GetProprieteAndRemove(nameof(this.CheminCellules), defaut: string.Empty);
             this.NumeroFeuille = groupe.GetProprieteAndRemove(nameof(this.NumeroFeuille), defaut: 1);
             this.SelectionDonnee = groupe.GetProprieteAndRemove(nameof(this.SelectionDonnee), defaut: EnumSelectionDonnee.CheminCellules);

@@ -12,7 +12,7 @@ namespace MyKernel.BI.BI.Classe
     /// save, copy and compare pattern that subclasses extend.
     /// </summary>
     [ClasseAutomatized(Cle = nameof(StructureFichierBase), HasPreEnregistrer = true, HasPreCharger = true)]
-    public abstract class StructureFichierBase : ICopyable, IEnregistrable
+    public abstract partial class StructureFichierBase : ICopyable, IEnregistrable
     {
         private bool _IsUtiliseCache;
 
