@@ -181,7 +181,7 @@ public sealed class ConfigurationFichier : IHeritable, ICopyable, IEnregistrable
                 {
                     // The workbook is opened inside a using block so it is released even when
                     // GetFeuille throws.
-                    using (RetourAvecErreurDisposable<TableurBase> classeur = FabriqueTableur.OuvrirClasseur(TableurApplication.TableurSecondaire, cheminReference.GetPath(false), false, false))
+                    using (RetourAvecErreurDisposable<TableurBase> classeur = FabriqueTableur.OuvrirClasseur(TableurApplication.TableurSecondaire, cheminReference.GetPath(false), false, false, EnumFiger.No, false))
                     {
                         if (!classeur.IsOperationReussie)
                         {

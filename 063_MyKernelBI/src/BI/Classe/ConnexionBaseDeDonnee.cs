@@ -568,7 +568,7 @@ namespace MyKernel.BI.BI.Classe
 				listeDeBaseDeDonneesPourRecupererTables = BaseDeDonnees;
 			}
 			return (from o in listeDeBaseDeDonneesPourRecupererTables.SelectMany((BaseDeDonnee o) => o.NomTables)
-					select o).Distinct((ItemTable x) => x.GetNomComplet()).ToList();
+					select o).DistinctBy((ItemTable x) => x.GetNomComplet()).ToList();
 		}
 
 		/// <summary>

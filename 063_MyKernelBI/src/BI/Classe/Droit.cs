@@ -186,7 +186,7 @@ namespace MyKernel.BI.BI.Classe
 
                 if (listSid != null)
                 {
-                    if (listSid.Exists(x => x.Equals(ownerId.SidOrWindows)))
+                    if (listSid.Exists(x => x.Equals(ownerId.Sid)))
                     {
                         if (EnumDroitHelper.IsLessThan(res, item.Droit))
                             res = item.Droit;

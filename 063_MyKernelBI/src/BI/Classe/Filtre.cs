@@ -625,7 +625,7 @@ namespace MyKernel.BI.BI.Classe
                 // si les champs ne sont pas compatible avec la source ( champ contenu dans le parent ).
                 isFormuleCompatibleSQL = resultInterpreterFormule.Retour.EnumererFormulesChamp()
                     .Select(f => f.Champ!)
-                    .All(ch => ch!.IsCompatibleAvecNiveauAgregation(execution, isTraductionSQLPossible));
+                    .All(ch => ch!.IsCompatibleSQL(execution, isTraductionSQLPossible));
             }
 
             // Both engines possible gives the either-way result. Only SQL or only internal narrows

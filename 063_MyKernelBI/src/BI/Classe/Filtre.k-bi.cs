@@ -31,6 +31,15 @@ namespace MyKernel.BI.BI.Classe
             }
         }
 
+        /// <summary>
+        /// Retrouve dans un modèle le champ d'un ancien filtre : par son identifiant, sinon par son nom SQL.
+        /// </summary>
+        private static class ModeleNavigation
+        {
+            internal static Champ GetChampByModeleChamp(Modele modele, string idChampModele, string nomChamp)
+                => modele.GetChampDestByIdentifiant<Champ>(idChampModele) ?? modele.GetChampDestByNomSQL<Champ>(nomChamp);
+        }
+
         /// <summary>Formule du filtre (celle de IFormuleOnlyBI), modifiable par l'exécution.</summary>
         public Execution.Formule.FormuleBase? FormuleTelbeZa
         {

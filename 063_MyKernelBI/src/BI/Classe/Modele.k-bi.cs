@@ -1,3 +1,4 @@
+using System.Linq;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 
@@ -7,6 +8,16 @@ namespace MyKernel.BI.BI.Classe
     {
         /// <summary>Modèle créé pour BuilderAndCo (donné au constructeur).</summary>
         public bool IsBuilderAndCo => _IsBuilderAndCo;
+
+        /// <summary>
+        /// Champ d'un ancien lien vers un modèle intermédiaire : le champ du modèle dont la source est le champ
+        /// idChampMatrice du modèle idModeleIntermediaire, sinon le champ du modèle d'identifiant idChampMatrice.
+        /// </summary>
+        public Champ GetChampMatriceByMatriceIdAndIntModelId(string idModeleIntermediaire, string idChampMatrice)
+            => EnumererChampDest<Champ>().FirstOrDefault(champ => champ.ChampSource is Champ source
+                   && source.Identifiant == idChampMatrice
+                   && source.Owner is Modele modele && modele.Identifiant == idModeleIntermediaire)
+               ?? GetChampDestByIdentifiant<Champ>(idChampMatrice);
 
         /// <summary>
         /// Donne au modèle (source d'une table datawarehouse) un identifiant tiré du générateur s'il n'en a pas.
