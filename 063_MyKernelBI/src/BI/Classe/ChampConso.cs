@@ -235,7 +235,7 @@ namespace MyKernel.BI.BI.Classe
         {
             // Boolean sources are ignored. If no source remains, MaxBy returns null and the next
             // line throws.
-            var champ = ChampSources.Where(c => c.DataType != EnumDataFinalTypeName.BooleanDataType).MaxBy(c => c.Taille);
+            var champ = ChampSources.Where(c => c.Type != MyEnum.EnumChamp.Booleen).MaxBy(c => c.Taille);
 
             this.Taille = champ.Taille;
         }

@@ -9,6 +9,13 @@ namespace MyKernel.BI.BI.Classe
         /// <summary>Modèle créé pour BuilderAndCo (donné au constructeur).</summary>
         public bool IsBuilderAndCo => _IsBuilderAndCo;
 
+        /// <summary>Le modèle a ses tables d'origine (celles dont ses champs sont tirés).</summary>
+        internal bool CanGetOriginalTable() => Tables.Any();
+
+        /// <summary>Origine du modèle : apporté par une extension, sinon local.</summary>
+        public EnumOrigineModele Origine
+            => !string.IsNullOrEmpty(InfoExtension.CleProduit) || InfoExtension.IsInside ? EnumOrigineModele.Extension : EnumOrigineModele.Local;
+
         /// <summary>
         /// Champ d'un ancien lien vers un modèle intermédiaire : le champ du modèle dont la source est le champ
         /// idChampMatrice du modèle idModeleIntermediaire, sinon le champ du modèle d'identifiant idChampMatrice.
