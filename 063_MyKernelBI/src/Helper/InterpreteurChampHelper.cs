@@ -9,7 +9,7 @@ namespace MyKernel.BI.Helper
         /// <summary>
         /// Obtenir le champ formulé : [identifiant]
         /// </summary>
-        public static string InterpreterChamp(this IChamp champ)
+        public static string InterpreterChamp(this IChampBase champ)
         {
             if (champ == null)
                 return string.Empty;
