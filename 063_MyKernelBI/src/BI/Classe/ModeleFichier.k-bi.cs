@@ -1,4 +1,6 @@
+using MyCore.FW.Helper;
 using MyKernel.BI.BI.MyEnum;
+using MyTranslation.FW.MyEnum;
 
 namespace MyKernel.BI.BI.Classe
 {
@@ -19,5 +21,14 @@ namespace MyKernel.BI.BI.Classe
         private const string cle_ConfigurationStructure = "Structure";
         private const string cle_Dossier = "Dossier";
         private const string cle_DossierRacine = "DossierRacine";
+
+        /// <summary>Filtre dont la formule peut citer des zones à convertir en champs.</summary>
+        private static bool IsFiltreAConvertir(Filtre filtre) => !filtre.TexteFormuleTelbeZa.IsFormuleVide();
+
+        /// <summary>Écrit dans une formule la référence au champ généré pour une zone.</summary>
+        private static class FormulaTextBuilder
+        {
+            internal static string EcrireFormuleParametre(Champ champ, EnumChamp type, EnumLangue langue) => champ.Identifiant.AjouterCrochet();
+        }
     }
 }
