@@ -64,7 +64,7 @@ public sealed class MyURL : ICopyable, IEnregistrable
         // Each parameter's formula text is interpreted again after loading. Empty texts and texts
         // that fail to interpret leave FormuleTelbeZa unchanged, and no error is returned.
         var isResultatSucces = Interpreteur.Interpreter(param.Valeur, false,
-            new ContainerGenerateurIdentifiantChamp([]));
+            new ContainerGenerateurIdentifiantChamp([]), null, null, null, null);
 
         if (!isResultatSucces.IsOperationReussie)
         {
