@@ -136,7 +136,7 @@ namespace MyKernel.BI.Securite.Classe
             {
                 if (this.IsTexteDynamique)
                 {
-                    this.GenererTexteFormuleFiltre(false);
+                    GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltre(this, false);
                 }
                 else
                 {

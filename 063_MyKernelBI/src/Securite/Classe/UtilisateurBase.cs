@@ -658,7 +658,7 @@ namespace MyKernel.BI.Securite.Classe
         /// </summary>
         public MyKernel.BI.BI.Classe.FiltreBase GetByIdentifiant(string id, FiltreBase type)
         {
-            return FiltreWhere.Enumerer().GetByNomOrDefault(id, f => f.GenerateurIdentifiant.GetIdentifiant());
+            return FiltreWhere.Enumerer().GetByNomOrDefault(id, f => f.Identifiant);
         }
         #endregion
 
@@ -725,7 +725,7 @@ namespace MyKernel.BI.Securite.Classe
                     // its values rather than adding a second entry.
                     MyKernel.BI.BI.Classe.Attribut att = new MyKernel.BI.BI.Classe.Attribut(grpModel.GetProprieteAndRemove(GlobalRes.ProprieteAttributNom));
 
-                    var valeurs = grpModel.GetGroupeListAndRemove(GlobalRes.ProprieteAttributListeValeurs).OfType<ProprieteString>().Select(p => new ValeurAttribut(p)).ToList();
+                    var valeurs = grpModel.GetGroupeListAndRemove(GlobalRes.ProprieteAttributListeValeurs).OfType<ProprieteString>().Select(p => new ValeurAttribut(p.GetValeurString())).ToList();
 
                     // The lock info is only present for locked attributes. Unlocked attributes
                     // keep their default InfoExtension.
@@ -738,7 +738,7 @@ namespace MyKernel.BI.Securite.Classe
                         {
                             // Duplicate values are dropped by comparing GetValeur. For example,
                             // existing {A} plus loaded {A, B} gives {A, B}.
-                            if (!Attributs[att].Any(_ => _.GetValeur() == val.GetValeur()))
+                            if (!Attributs[att].Any(_ => _.Valeur == val.Valeur))
                                 Attributs[att].Add(val);
                         }
                     }

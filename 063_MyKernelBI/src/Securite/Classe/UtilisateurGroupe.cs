@@ -196,10 +196,10 @@ public sealed partial class UtilisateurGroupe : UtilisateurBase, IEnumerable, IN
     {
         if (FiltreWhere.Liste.Any())
         {
-            FiltreWhere.Enumerer().ForEach(a => a.AugmenterHeritageItemGroupe());
+            FiltreWhere.Enumerer().ForEach(a => a.Heritage.AugmenterHeritage());
         }
 
-        Attributs.Values.ForEach(a1 => a1.ForEach(a2 => a2.AugmenterHeritageItemGroupe()));
+        Attributs.Values.ForEach(a1 => a1.ForEach(a2 => a2.Heritage.AugmenterHeritage()));
         Autorisations.ForEach(a => a.AugmenterHeritageItemGroupe());
         AutorisationsChamp.ForEach(a => a.AugmenterHeritageItemGroupe());
         AutorisationsDiffusions.ForEach(a => a.AugmenterHeritageItemGroupe());
