@@ -24,6 +24,15 @@ namespace MyKernel.BI.BI.Classe
         /// <summary>Le champ porte une règle de qualité (unicité, plage de valeurs ou formule de validation).</summary>
         public bool IsQualite => QualiteIsUnique || QualiteIsDansPlage || !QualiteTexteFormuleValidation.IsFormuleVide();
 
+        /// <summary>La formule du champ agrège ses sources (fonction d'agrégat SQL).</summary>
+        public bool IsTousChampsAgregeSource => _formuleTelbeZa != null && _formuleTelbeZa.IsUtiliseFormuleSQLAgrege();
+
+        /// <summary>Le champ est agrégé dans le modèle (destination), sa formule n'agrégeant pas ses sources.</summary>
+        public bool IsTousChampsAgregeDestination => IsAgrege && !IsTousChampsAgregeSource;
+
+        /// <summary>Le champ n'est agrégé ni en source ni en destination : il s'accorde avec l'un ou l'autre.</summary>
+        public bool IsTousChampsAgregePossible => !IsAgrege && !IsTousChampsAgregeSource;
+
         /// <summary>Identifiant du champ.</summary>
         public string IdChamp => Identifiant;
 

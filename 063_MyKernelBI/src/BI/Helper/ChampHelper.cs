@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.Helper
 {
-    public static class ChampHelper
+    public static partial class ChampHelper
     {
         public static IEnumerable<ChampBase> EnumererArbreChamp(this IEnumerable<ChampBase> enumere)
         {
