@@ -40,6 +40,9 @@ namespace MyKernel.BI.BI.Classe
                 => modele.GetChampDestByIdentifiant<Champ>(idChampModele) ?? modele.GetChampDestByNomSQL<Champ>(nomChamp);
         }
 
+        /// <summary>Le filtre est enregistré comme filtre d'un utilisateur (marqué par UtilisateurBase).</summary>
+        public bool IsEstFiltreUtilisateur { get; set; }
+
         /// <summary>Formule du filtre (celle de IFormuleOnlyBI), modifiable par l'exécution.</summary>
         public Execution.Formule.FormuleBase? FormuleTelbeZa
         {

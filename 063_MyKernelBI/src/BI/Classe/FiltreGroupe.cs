@@ -18,7 +18,7 @@ using MyTranslation.FW;
 namespace MyKernel.BI.BI.Classe;
 
 [ClasseAutomatized(Cle = "FilterGroup", HasPostCopy = true)]
-public sealed class FiltreGroupe : FiltreBase, IFiltreGroupeExecution, IMyGroupe, IMyGroupe<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>, ICopyable,
+public sealed partial class FiltreGroupe : FiltreBase, IFiltreGroupeExecution, IMyGroupe, IMyGroupe<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>, ICopyable,
     IMyComposite<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>,
     IReadOnlyCollection<IFiltreExecutionBase>, IEnumerable<FiltreBase>, IMyGroupe<FiltreBase, FiltreGroupe, List<FiltreBase>>
 {
