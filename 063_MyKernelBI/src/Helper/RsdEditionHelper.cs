@@ -89,7 +89,7 @@ public static class RsdEditionHelper
         var rsdWIthoutComments = string.Join("\n", text);
 
         //on ajoute la configuration de pagination dans le RSD au bon endroit
-        if (typePagination != EnumPaginationCData.None)
+        if (typePagination != EnumPaginationCData.Aucun)
         {
             // Only the first occurrence of "Layout" is used; with no such text the pagination
             // block is not inserted at all.
