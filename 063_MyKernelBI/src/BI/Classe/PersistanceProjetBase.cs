@@ -227,7 +227,7 @@ namespace MyKernel.BI.BI.Classe
 
             // Only the Retour value is read, so a failed check here counts as false and turns off
             // the identity provider lookup below.
-            Boolean isRenvoyerLesInformationsDeIdp = PersistanceProjetHelper.IsRenvoyerLesInformationsDeIdp(GetConfiguration() as ConfigurationServeur, InfoCompte.IdentityProviderType != EnumIdentityProviderType.INCONNU, InfoCompte.GetConfigurationIdentityProvider()).Retour;
+            Boolean isRenvoyerLesInformationsDeIdp = PersistanceProjetHelper.IsRenvoyerLesInformationsDeIdp(GetConfiguration() as ConfigurationServeur, InfoCompte.IdentityProviderType != EnumIdentityProviderType.Aucun, InfoCompte.GetConfigurationIdentityProvider()).Retour;
 
             foreach (string idUtilisateur in idUtilisateurs)
             {
@@ -781,7 +781,7 @@ namespace MyKernel.BI.BI.Classe
                 // This applies only when an identity provider is configured. Without a member
                 // lookup, the group is marked as loaded from its own name and sid only, so later
                 // passes skip it.
-                if (InfoCompte.IdentityProviderType != EnumIdentityProviderType.INCONNU && groupe.IsAD && !groupe.IsChargedFromLdap)
+                if (InfoCompte.IdentityProviderType != EnumIdentityProviderType.Aucun && groupe.IsAD && !groupe.IsChargedFromLdap)
                 {
                     if (isRecupererUtilisateurDesGroupesIdP)
                     {
@@ -806,7 +806,7 @@ namespace MyKernel.BI.BI.Classe
             EnumLogHelper.Ecrire(EnumJournalDiagnostic.ServiceInterne, () => "ChargerGroupes_ChargerGroupeFromM.Sys" + ":" + chrono.Elapsed);
             chrono.Restart();
             //Charger les groupes AD qui ne sont pas chargés via mSys
-            if (isChargerGroupeAdPur && InfoCompte.IdentityProviderType != EnumIdentityProviderType.INCONNU)
+            if (isChargerGroupeAdPur && InfoCompte.IdentityProviderType != EnumIdentityProviderType.Aucun)
             {
                 // A ConcurrentBag is used because the Parallel.ForEach body adds to it from
                 // several threads; Groupes is only changed after the loop ends.

@@ -466,7 +466,7 @@ namespace MyKernel.BI.BI.Classe
                     // itself. Any other enum value throws.
                     switch(champ.QualiteSourcePlage)
                     {
-                        case EnumQualiteSourcePlage.Local:
+                        case EnumQualiteSourcePlage.Source:
                         {
                             foreach(Modele modeleUtilised in modele.ModelesUtilised)
                             {
