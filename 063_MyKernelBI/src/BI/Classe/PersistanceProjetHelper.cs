@@ -28,7 +28,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.Classe
 {
-    public static class PersistanceProjetHelper
+    public static partial class PersistanceProjetHelper
     {
         internal static RetourAvecErreur<bool> TestConnexionIdentityProvider(ConfigurationServeur configuration, bool isCrawling, IConfigurationIdentityProvider infoIdentityProvider)
         {
@@ -164,7 +164,7 @@ namespace MyKernel.BI.BI.Classe
                 // Formulas may yield correspondences whose table is null, and those are skipped.
                 if(table != null)
                 {
-                    IRetourAvecErreur retourModele = persistance.ChargerTableCorrespondance(table);
+                    IRetourAvecErreur retourModele = persistance.ChargerTableCorrespondance(table, null);
                     if(!retourModele.IsOperationReussie)
                     {
                         isOk = false;
@@ -197,10 +197,10 @@ namespace MyKernel.BI.BI.Classe
         {
             bool isOk = true;
             string messageErreur = String.Empty;
-            var filtres = groupe.Enumerer().OfType<IFiltreExecution>().Where(x => x.Formule != null).SelectMany(x => x.Formule!.GetCorrespondances());
+            var filtres = groupe.Enumerer().OfType<IFiltreExecution>().Where(x => x.FormuleTelbeZa != null).SelectMany(x => x.FormuleTelbeZa!.GetCorrespondances());
             foreach(FormuleCorrespondance extraireTablesDeCorrespondance in filtres)
             {
-                IRetourAvecErreur retourModele = persistance.ChargerTableCorrespondance(extraireTablesDeCorrespondance.TableCorrespondance);
+                IRetourAvecErreur retourModele = persistance.ChargerTableCorrespondance(extraireTablesDeCorrespondance.TableCorrespondance, null);
                 if(!retourModele.IsOperationReussie)
                 {
                     isOk = false;
@@ -451,9 +451,9 @@ namespace MyKernel.BI.BI.Classe
             }
 
             //on charge la structure du modèle source
-            persist.ChargerModeleEtConnexion(modeleSource, false);
+            persist.ChargerModeleEtConnexion(modeleSource, false, true);
             //on charge la structure du modele recherche
-            persist.ChargerModeleEtConnexion(modeleRecherche, false);
+            persist.ChargerModeleEtConnexion(modeleRecherche, false, true);
             var l_ChampNonLocaux = MyKernel.BI.BI.Helper.ChampHelper.EnumererArbreChamp(modeleSource.ChampDestinations).OfType<Champ>().Where(x => x.QualitePlageModeleId != null);
             foreach(var champ in l_ChampNonLocaux)
             {
