@@ -110,7 +110,7 @@ namespace MyKernel.BI.Execution.Helper
             // then the original text, separated by line breaks. Unlike GenererFormule, nothing is
             // written to the console here.
             return new RetourAvecErreur(false,
-                                        $"{filtre.TexteFormuleTelbeZa.GetWithFieldOwner()}{Environment.NewLine}{retour.MessageErreur}{Environment.NewLine}{GalroVik.Properties.Resources.ErreurCompilation}{filtre.TexteFormuleTelbeZa.TexteOrigine}", null, false);
+                                        $"{filtre.TexteFormuleTelbeZa.TexteOrigine}{Environment.NewLine}{retour.MessageErreur}{Environment.NewLine}{GalroVik.Properties.Resources.ErreurCompilation}{filtre.TexteFormuleTelbeZa.TexteOrigine}", null, false);
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace MyKernel.BI.Execution.Helper
                         champFormule.RemplirChampSourceUtilise(listeChampsRequete, false);
                     }
 
-                    if (gestionnaireChamp.IsChampsRequetesDifferentes(listeChampsRequete) || champsFormule.Any(x => !x.ChampsGeo.Any()))
+                    if (gestionnaireChamp.IsChampsRequetesDifferentes(listeChampsRequete))
                     {
                         return EnumCalcul.Interne;
                     }
