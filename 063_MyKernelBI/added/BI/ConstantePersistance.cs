@@ -8,6 +8,7 @@ namespace MyKernel.BI.BI.Classe
     /// </summary>
     public static class ConstantePersistance
     {
+        public const string IS_NIVEAU_HERITAGE = "IS_NIVEAU_HERITAGE";
         public const string Anti = "\\";
         public const string AntiTable = ".";
         public const string CLE_AND = "CLE_AND";
@@ -170,7 +171,8 @@ namespace MyKernel.BI.BI.Classe
             public const string QUALITE_FORMUALE = "QUALITE_FORMUALE";
             public const string QUALITE_GRAY = "QUALITE_GRAY";
             public const string QUALITE_SOURCE_PLAGE = "QUALITE_SOURCE_PLAGE";
-            public const string SIZE_DEFAULT = "SIZE_DEFAULT";
+            /// <summary>La taille par défaut d'un champ (elle n'est pas écrite quand le champ la garde).</summary>
+            public const int SIZE_DEFAULT = 50;
             public const string SOURCE_FIELD_ID = "SOURCE_FIELD_ID";
             public const string SOURCE_TABLE_ALIAS = "SOURCE_TABLE_ALIAS";
             public const string TABLE_SOURCE = "TABLE_SOURCE";
