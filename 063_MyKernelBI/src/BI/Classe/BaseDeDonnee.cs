@@ -27,7 +27,7 @@ namespace MyKernel.BI.BI.Classe
     /// class.
     /// </summary>
     [ClasseAutomatized(Cle = "DataBase" , HasPostEnregistrer = true , HasPostCharger = true , HasPostCopy = true, HasPreCharger = true)]
-    public class BaseDeDonnee : IIdentifiableModifiable, IReadOnlyBaseDeDonnee, ICopyable, IEnregistrable
+    public partial class BaseDeDonnee : IIdentifiableModifiable, IReadOnlyBaseDeDonnee, ICopyable, IEnregistrable
     {
         public virtual string Cle =>
             "DataBase";

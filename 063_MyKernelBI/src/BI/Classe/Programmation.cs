@@ -37,7 +37,7 @@ public sealed class Programmation : INom, IInfoExtension, IIdentifiableModifiabl
     {
         this._projet = projet;
         Nom = nom;
-        Identifiant = GenerateurIdentifiant.GenererIdentifiant(projet, true, Nom);
+        Identifiant = GenerateurIdentifiant.GenererIdentifiant<IProgrammable>(projet, true, Nom);
     }
 
     #endregion
