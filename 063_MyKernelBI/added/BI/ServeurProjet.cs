@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using MyKernel.BI.BI.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
@@ -10,7 +9,7 @@ namespace MyKernel.BI.BI.Classe
     /// Un serveur de projets joignable par le client : sa configuration, le compte qui s'y connecte et les
     /// sources (projets) qu'il sert.
     /// </summary>
-    public class ServeurProjet : INom, IEnregistrable
+    public partial class ServeurProjet : INom, IEnregistrable
     {
         public const string CleServeurProjet = "ServeurProjet";
         private const string CleConfiguration = "Configuration";
@@ -34,10 +33,6 @@ namespace MyKernel.BI.BI.Classe
 
         /// <summary>Vrai quand le serveur est désigné (un hôte est renseigné) ; seuls ceux-là sont enregistrés.</summary>
         public bool IsOk => !string.IsNullOrEmpty(ConfigurationServeur.Serveur);
-
-        public List<SourceProjetClient> Sources { get; } = new List<SourceProjetClient>();
-
-        public IEnumerable<SourceProjetClient> GetSources() => Sources;
 
         public string Cle => CleServeurProjet;
 

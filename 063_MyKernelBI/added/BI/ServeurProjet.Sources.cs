@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace MyKernel.BI.BI.Classe
+{
+    /// <summary>
+    /// Les sources (projets) que sert le serveur ; à part parce qu'elles suivent SourceProjetClient dans le build.
+    /// </summary>
+    public partial class ServeurProjet
+    {
+        public List<SourceProjetClient> Sources { get; } = new List<SourceProjetClient>();
+
+        public IEnumerable<SourceProjetClient> GetSources() => Sources;
+    }
+}
