@@ -9,9 +9,19 @@ using Xunit;
 namespace MyKernel.BI.Tests
 {
     /// <summary>
+    /// Le mode « shadow » est un réglage global du processus (il change aussi la version lue par Editeur) :
+    /// ces tests ne tournent pas en même temps que les autres.
+    /// </summary>
+    [CollectionDefinition(nameof(ModeShadow), DisableParallelization = true)]
+    public sealed class ModeShadow
+    {
+    }
+
+    /// <summary>
     /// Les fichiers d'un projet (complément de modèle, fichier projet) dans le dossier des projets ; le dossier
     /// AppData est celui du mode « shadow », placé dans un dossier temporaire.
     /// </summary>
+    [Collection(nameof(ModeShadow))]
     public sealed class PersistanceConfigurationFichierTests : IDisposable
     {
         private readonly string _dossierShadowPrecedent = TelbeZaShadowGlobalHelper.DossierShadow;

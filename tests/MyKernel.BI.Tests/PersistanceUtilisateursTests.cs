@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
+using MyKernel.BI.BI.Interface;
 using MyKernel.BI.Helper;
 using MyKernel.BI.Securite.Classe;
 using MyKernel.BI.Securite.Enum;
@@ -27,6 +29,7 @@ namespace MyKernel.BI.Tests
         {
             var projet = new Projet(EnumProduit.Data);
             var modele = new Modele("Ventes", projet, false);
+            ((IGenerateurIdentifiant<Modele>)projet).GenererEtModifierId(modele, true, string.Empty);
             projet.Liste.Add(modele);
             var utilisateur = new Utilisateur(projet, projet.GestionUtilisateurs, "jdupont")
             {
