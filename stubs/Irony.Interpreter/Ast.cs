@@ -1,8 +1,6 @@
-// Stand-in for Irony.Interpreter (not served): only the AST node types and the string-template settings
-// that 063_MyKernelBI's GrammaireFormule names. The grammar only parses (no AST is built), so the node types
+// Stand-in for Irony.Interpreter (not served): only the AST node types that 063_MyKernelBI's
+// GrammaireFormule names (StringTemplateSettings comes from Irony.Parsing). The grammar only parses (no AST is built), so the node types
 // are named, never instantiated.
-using Irony.Parsing;
-
 namespace Irony.Interpreter.Ast
 {
     public class StatementListNode { }
@@ -12,9 +10,4 @@ namespace Irony.Interpreter.Ast
     public class FunctionCallNode { }
 
     public class ExpressionListNode { }
-
-    public class StringTemplateSettings
-    {
-        public NonTerminal ExpressionRoot;
-    }
 }
