@@ -49,8 +49,8 @@ namespace MyKernel.BI.BI.MyEnum
         public const string GRAY_OPERATOR_SMALLER_THAN_3 = "GRAY_OPERATOR_SMALLER_THAN_3";
         public const string GRAY_OPERATOR_SMALLER_THAN_4 = "GRAY_OPERATOR_SMALLER_THAN_4";
         public const string GRAY_OPERATOR_SMALLER_THAN_5 = "GRAY_OPERATOR_SMALLER_THAN_5";
-        public const string OPERATOR_FORMULA_BEGINS_WITH = "({0},{1})";
-        public const string OPERATOR_FORMULA_BETWEEN = "({0},{1},{2})";
+        public const string OPERATOR_FORMULA_BEGINS_WITH = "({0};{1})";
+        public const string OPERATOR_FORMULA_BETWEEN = "({0};{1};{2})";
         public const string OPERATOR_FORMULA_CONTAINS = "({0})";
         public const string OPERATOR_FORMULA_DIFFERENT = "{0} <> {1}";
         public const string OPERATOR_FORMULA_EQUAL = "{0} = {1}";
