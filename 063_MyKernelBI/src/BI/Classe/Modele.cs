@@ -968,6 +968,7 @@ namespace MyKernel.BI.BI.Classe
             return GetConnexionWebServiceParent();
         }
 
+#if PERSISTANCE_PROJET_CLIENT
         public IEnumerable<Modele> GetModeleChampQualite(SourceProjetBase sourceProjet)
         {
             foreach (Champ item in ChampDestinations.EnumererArbreChamp().OfType<Champ>().Where(c => c.IsQualite))
@@ -987,6 +988,7 @@ namespace MyKernel.BI.BI.Classe
                 yield return modele;
             }
         }
+#endif
 
         /// <summary>
         /// Si la source de champ qualité est geré par le moteur qui peut généré les formules champ sur le modèle sans aucun plus
