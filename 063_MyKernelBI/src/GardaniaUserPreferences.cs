@@ -2,16 +2,13 @@ using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Interface;
 using MyKernel.BI.Securite.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyException.FW.Extension;
 using MyException.FW.Classe;
-using MyException.FW.Persistance;
 using MyException.FW;
 using MyException.FW.Interface;
-using MyCore.FW.Interfaces;
 using MyIdentity.BI.Securite.MyEnum;
 
 /// <summary>
@@ -19,7 +16,7 @@ using MyIdentity.BI.Securite.MyEnum;
 /// copyable models.
 /// </summary>
 [ClasseAutomatized(Cle = "GardaniaUtilisateur", HasPostCharger = true, IsCopyable = false)]
-internal sealed class GardaniaUserPreferences : UtilisateurGrayBase, IEnregistrable
+internal sealed partial class GardaniaUserPreferences : UtilisateurGrayBase, IEnregistrable
 {
     #region ctor
 

@@ -1,6 +1,4 @@
 using MyCore.FW.Helper;
-using MyException.FW.Constante;
-using MyPersistance.FW.Constante;
 using MyTranslation.FW;
 using System;
 
@@ -9,7 +7,7 @@ namespace MyKernel.BI.BI
 	/// <summary>
 	/// Classe regroupant diverses constantes dont MyKernel a besoin
 	/// </summary>
-	public static class Constante
+	public static partial class Constante
 	{
 		/// <summary>
 		/// Valeur à vide.

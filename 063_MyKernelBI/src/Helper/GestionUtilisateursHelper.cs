@@ -1,23 +1,11 @@
 using GalroVik.FW.Classe;
-using GalroVik.FW.Extension;
 using GalroVik.FW.Helper;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.Extension;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.BI.MetaData.Classe;
 using MyKernel.BI.Persistance.Classe;
-using MyKernel.BI.ReferentielEditeur.Classe;
-using MyKernel.BI.ReferentielEditeur.Interface;
 using MyKernel.BI.Securite.Classe;
-using MyKernel.BI.Securite.Classe.Autorisation;
 using MyKernel.BI.Securite.Enum;
-using MyKernel.BI.Securite.Exception;
-using MyKernel.BI.Securite.Interface;
-using MyKernel.BI.WacService.Classe;
 using MyPersistance.FW.Persistance.Classe;
-using MyPersistance.FW.Persistance.Services;
-using MyTranslationFW.Classe;
-using MyTranslationFW.MyEnum;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,7 +15,7 @@ using static MyKernel.BI.Helper.AutorisationHelper;
 
 namespace MyKernel.BI.Helper
 {
-    public static class GestionUtilisateursHelper
+    public static partial class GestionUtilisateursHelper
     {
         /// <summary>
         /// Default display form: login shown in parentheses, surname before first name.

@@ -20,7 +20,7 @@ namespace MyKernel.BI.Moteur
     /// Computes the derived fields of records one at a time, and serves as the resolver that
     /// formulas call back into for field values, the record count and aggregates.
     /// </summary>
-    public sealed class Calculateur : IChampResolver
+    public sealed partial class Calculateur : IChampResolver
     {
         #region Fields
 
@@ -108,7 +108,7 @@ namespace MyKernel.BI.Moteur
                     // internal are reset and computed again.
                     if(isFiltrerQueInterne)
                     {
-                        var infoCalcul = formule.EnumererFormulesChamp().Select(x => (ChampCalculateur)x.Formule).Where(x => x != null && x.GetEnumCalcul() != EnumCalcul.Interne).ToList();
+                        var infoCalcul = formule.EnumererFormulesChamp().Select(x => formuleChampCache(x)).Where(x => x != null && x.GetEnumCalcul() != EnumCalcul.Interne).ToList();
                         foreach(var famule in infoCalcul)
                         {
                             enregistrement.Retour.ReinitialiserRetour(famule.GetIndex());

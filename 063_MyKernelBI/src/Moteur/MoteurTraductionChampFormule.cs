@@ -30,7 +30,7 @@ namespace MyKernel.BI.Moteur
             // enumerates it, so generator changes made before enumeration are seen.
             var Result = TexteFormuleHelper.RechercherChampsDansFormule(texteformule, isQuoteString)
                  .Select(t => t.Item1)
-                .Select(nom => generateur.FindChampByName(nom));
+                .Select<string, RetourAvecErreur<Champ>>(nom => generateur.FindChampByName(nom));
 
             return Result;
         }
@@ -202,7 +202,7 @@ namespace MyKernel.BI.Moteur
                 // an owner.
                 if (isQuote)
                 {
-                    foreach (var source in fournisseurChamp.GetGenerateurs().Where(o => o.Owner != null))
+                    foreach (var source in fournisseurChamp.GetGenerateurs().Where(o => o != null))
                     {
                         champ = NomHelper.GetByNomOrDefault<Champ>(source.EnumererChampDest<Champ>(), nom, s => s.LibellePourFormule(source));
 

@@ -19,7 +19,7 @@ namespace MyKernel.BI.Moteur;
 /// Builds the query plan. It gathers the fields used, their position in the select, the tables and
 /// the joins, for a source model, the data warehouse or a consolidated model.
 /// </summary>
-public static class PreparateurMoteurSQL
+public static partial class PreparateurMoteurSQL
 {
     public static PreparationMoteurSQL PreparerGenererListeEnregistrementSourceOuDW(IChampOwner generateur, Modele modele,
         IReadOnlyList<IFormuleExecutionBI<Champ>> champsDestination, IFiltreGroupeExecution filtreWhere,
@@ -266,7 +266,7 @@ public static class PreparateurMoteurSQL
     public static IEnumerable<RetourAvecErreur<PreparationMoteurSQLConso>> PreparerGenererListeEnregistrementConso(ModeleConso modeleConso,
         IFiltreGroupeExecution filtreWhere = null, IFiltreGroupeExecution filtreHaving = null, IReadOnlyList<Champ> champs = null, IFormuleExecutionBI<Champ> champARajouter = null)
     {
-        for (var i = -2; i < modeleConso.ModeleSources.Count; i++)
+        for (var i = -2; i < modeleConso.ModelesUtilised.Count(); i++)
         {
             yield return PreparerGenererListeEnregistrementConso(modeleConso, null, EnumTypeExecution.Source, filtreWhere, filtreHaving, champs?.ToList(), champARajouter);
             champARajouter = null;

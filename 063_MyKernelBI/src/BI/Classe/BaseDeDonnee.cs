@@ -19,7 +19,6 @@ using MyPersistance.FW.Helper;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
-using MyCore.FW.MyEnum;
 
 namespace MyKernel.BI.BI.Classe
 {
@@ -28,7 +27,7 @@ namespace MyKernel.BI.BI.Classe
     /// class.
     /// </summary>
     [ClasseAutomatized(Cle = "DataBase" , HasPostEnregistrer = true , HasPostCharger = true , HasPostCopy = true, HasPreCharger = true)]
-    public class BaseDeDonnee : IIdentifiableModifiable, IReadOnlyBaseDeDonnee
+    public partial class BaseDeDonnee : IIdentifiableModifiable, IReadOnlyBaseDeDonnee, ICopyable, IEnregistrable
     {
         public virtual string Cle =>
             "DataBase";
@@ -211,20 +210,20 @@ namespace MyKernel.BI.BI.Classe
             switch (typeChamp)
             {
                 case EnumChamp.Texte:
-                    return typeChampDatabase == EnumChampDatabase.String;
+                    return typeChampDatabase == EnumChampDatabase.Texte;
                 case EnumChamp.Entier:
-                    return typeChampDatabase == EnumChampDatabase.Integer;
+                    return typeChampDatabase == EnumChampDatabase.Entier;
                 case EnumChamp.Decimal:
                     return typeChampDatabase == EnumChampDatabase.Decimal;
                 case EnumChamp.Date:
                     return (typeChampDatabase == EnumChampDatabase.Date ||
-                            typeChampDatabase == EnumChampDatabase.TimeStamp);
+                            typeChampDatabase == EnumChampDatabase.DateHeure);
                 case EnumChamp.Heure:
-                    return (typeChampDatabase == EnumChampDatabase.Time);
+                    return (typeChampDatabase == EnumChampDatabase.Heure);
                 case EnumChamp.DateHeure:
-                    return typeChampDatabase == EnumChampDatabase.TimeStamp;
+                    return typeChampDatabase == EnumChampDatabase.DateHeure;
                 case EnumChamp.Booleen:
-                    return typeChampDatabase == EnumChampDatabase.Boolean;
+                    return typeChampDatabase == EnumChampDatabase.Booleen;
                 default:
                     throw new ArgumentOutOfRangeException(
                             nameof(typeChamp),
@@ -446,13 +445,13 @@ namespace MyKernel.BI.BI.Classe
             if (isAvecGray && !groupe.Contains("SqlConnectionString"))
             {
                 return new RetourAvecErreur(
-                        blnOperationReussie: false,
-                        strMessage: string.Format(
+                        isOperationReussie: false,
+                        message: string.Format(
                                 Traduction.rs_ProjetGrayTropAncien,
                                 Editeur.Solution,
                                 Editeur.TelbeZaStandard,
                                 Editeur.TelbeZaDataStandard),
-                        strStackTrace: null);
+                        pileAppel: null);
             }
             return RetourAvecErreur.OperationReussie;
         }

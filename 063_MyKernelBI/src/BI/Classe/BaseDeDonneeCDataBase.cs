@@ -1,7 +1,6 @@
 namespace MyKernel.BI.BI.Classe
 {
     using MyCore.FW.Classe;
-    using MyCore.FW.Extension;
     using MyCore.FW.Helper;
     using MyException.FW.Classe;
     using GalroVik.FW.Cryptage;
@@ -17,7 +16,7 @@ namespace MyKernel.BI.BI.Classe
     using System.Linq;
 
     [ClasseAutomatized(Cle = "CDataDataBaseRest", HasPostCharger = true)]
-    public abstract class BaseDeDonneeCDataBase : BaseDeDonnee
+    public abstract partial class BaseDeDonneeCDataBase : BaseDeDonnee
     {
         public override string Cle => "BD_CDataDataBase";
 

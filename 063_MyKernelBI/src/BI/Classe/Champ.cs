@@ -10,7 +10,6 @@ using MyDatabase.Interface.MyEnum;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
 using GalroVik.FW;
-using GalroVik.FW.Abstract;
 using GalroVik.FW.Diagnostics;
 using GalroVik.FW.Helper;
 using GalroVik.FW.Interface;
@@ -24,13 +23,13 @@ using MyKernel.BI.Execution.Formule;
 using MyKernel.BI.Execution.Formule.Helper;
 using MyKernel.BI.Execution.Helper;
 using MyKernel.BI.Helper;
-using MyKernel.BI.Interface;
 using MyKernel.BI.Moteur;
 using MyKernel.BI.Moteur.MyEnum;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
 using MyTranslation.FW.MyEnum;
+using MyKernel.BI.Persistance;
 
 namespace MyKernel.BI.BI.Classe
 {
@@ -42,7 +41,7 @@ namespace MyKernel.BI.BI.Classe
         HasPostCharger = true,
         HasPreEnregistrer = true,
         HasPostEnregistrer = true)]
-    public class Champ : ChampBase, IChampSQL, IChampFormule, IElementObsolete
+    public partial class Champ : ChampBase, IChampSQL, IChampFormule, IElementObsolete
     {
         #region Constantes
 
@@ -239,7 +238,7 @@ namespace MyKernel.BI.BI.Classe
             : this()
         {
             // Registers the owner.
-            ChangeOwner(owner);
+            ChangeOwner(owner, false);
         }
 
         /// <summary> Constructeur </summary>
@@ -535,7 +534,7 @@ namespace MyKernel.BI.BI.Classe
             switch (agregation)
             {
                 // Count.
-                case EnumAgregation.Compte:
+                case EnumAgregation.NombreDe:
                     // Integer count.
                     return EnumChamp.Entier;
 
@@ -545,7 +544,7 @@ namespace MyKernel.BI.BI.Classe
                     return EnumChamp.Decimal;
 
                 // Distinct count.
-                case EnumAgregation.CompteDistinct:
+                case EnumAgregation.NombreDeSansDoublon:
                     // Integer distinct count.
                     return EnumChamp.Entier;
 
@@ -1588,8 +1587,8 @@ namespace MyKernel.BI.BI.Classe
                         List<FormuleChamp> retour =
                             champFormule.Retour.FormuleTelbeZa.EnumererFormulesChamp().ToList();
                         bool isAnyUnagreged =
-                            retour.Any(champ => !champ.Champ.Player.IsAgrege());
-                        bool isAnyAgreged = retour.Any(champ => champ.Champ.Player.IsAgrege());
+                            retour.Any(champ => !champ.Champ.IsAgrege);
+                        bool isAnyAgreged = retour.Any(champ => champ.Champ.IsAgrege);
                         if (isAnyUnagreged && isAnyAgreged)
                         {
                             // Mixed aggregation.
@@ -2005,7 +2004,7 @@ namespace MyKernel.BI.BI.Classe
             if (isChargerDepuisGray)
             {
                 // The key is removed once it is read.
-                SetAgregationFormule(groupe.GetProprieteAndRemove(ConstantePersistance.Champ.TYPE_CHAMP_CALCUL_COLONNE_GRAY,
+                SetAgregationFormule(groupe.GetProprieteAndRemove(ConstantePersistance.Champ.TYPE_CHAMP_CALCUL_COLONNE_GRAY, null,
                     EnumAgregationFormule.Aucune, ConvertEnumAgregationFormuleGrey));
             }
 

@@ -7,8 +7,6 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.Execution.Helper;
 using MyKernel.BI.Moteur.MyEnum;
-using MyTableur.FW.Helper;
-using MyTableur.FW.Tableur.Source;
 
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
@@ -237,7 +235,7 @@ namespace MyKernel.BI.BI.Classe
         {
             // Boolean sources are ignored. If no source remains, MaxBy returns null and the next
             // line throws.
-            var champ = ChampSources.Where(c => c.DataType != EnumDataFinalTypeName.BooleanDataType).MaxBy(c => c.Taille);
+            var champ = ChampSources.Where(c => c.Type != MyEnum.EnumChamp.Booleen).MaxBy(c => c.Taille);
 
             this.Taille = champ.Taille;
         }

@@ -4,12 +4,10 @@ using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using GalroVik.FW.Interface;
 using MyKernel.BI.Attribut;
-using MyKernel.BI.BI.Attribut;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.BI.Persistance.Helper;
 using MyKernel.BI.Securite.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
@@ -28,7 +26,7 @@ namespace MyKernel.BI.BI.Classe;
 /// </summary>
 [DebuggerDisplay("Dossier Nom = {Nom} - {IdInstance}")]
 [ClasseAutomatized(Cle = "Folder", HasPostCopy = true, HasPostCharger = true)]
-public class Dossier : ItemProjetBase, IMyGroupe<ItemProjetBase, Dossier, List<ItemProjetBase>>
+public partial class Dossier : ItemProjetBase, IMyGroupe<ItemProjetBase, Dossier, List<ItemProjetBase>>
 {
     #region initialisation
     public Dossier() : this(null)
@@ -116,7 +114,7 @@ public class Dossier : ItemProjetBase, IMyGroupe<ItemProjetBase, Dossier, List<I
     {
         // Searches the whole subtree, not only direct children, and matches on the full path, so a
         // bare folder name only matches a top-level folder.
-        return Liste.EnumererArbreOfType<Dossier>().FirstOrDefault(e => e.CheminComplet == folderName);
+        return Liste.EnumererArbreOfType<Dossier>().FirstOrDefault(e => e.NomComplet == folderName);
     }
 
     public override void PostMigration()
@@ -184,7 +182,7 @@ public class Dossier : ItemProjetBase, IMyGroupe<ItemProjetBase, Dossier, List<I
     IList IMyGroupe.Liste => Liste;
     public IEnumerator<ItemProjetBase> GetEnumerator() => Liste.GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    public IEnumerable<ItemProjetBase> Enumerer() => this.EnumererArbre();
+    public IEnumerable<ItemProjetBase> Enumerer() => this.EnumererArbre<ItemProjetBase, Dossier, List<ItemProjetBase>>();
     #endregion
 
     public int Count => Liste.Count;

@@ -7,9 +7,6 @@ using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Data.Helper;
-using MyKernel.BI.Data.Interface;
-using MyKernel.BI.Securite.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyException.FW.Classe;
@@ -22,7 +19,7 @@ namespace MyKernel.BI.BI.Classe
     /// La classe du Drive (compte) de l'utilisateur qui utilise le logiciel. 
     /// </summary>
     [ClasseAutomatized(Cle = "OneDriveProperties", HasPostCharger = true, HasPostEnregistrer = true)]
-    public sealed class Drive : IIdentifiableModifiable
+    public sealed class Drive : IIdentifiableModifiable, ICopyable, IEnregistrable
     {
         #region Variables
 
@@ -47,7 +44,7 @@ namespace MyKernel.BI.BI.Classe
 
         public Drive(Projet projet, EnumTypeDrive typeDeDrive) : this()
         {
-            Identifiant = GenerateurIdentifiant.GenererIdentifiant<Drive>(projet, false);
+            Identifiant = GenerateurIdentifiant.GenererIdentifiant<Drive>(projet, false, null);
             TypeDeDrive = typeDeDrive;
         }
 

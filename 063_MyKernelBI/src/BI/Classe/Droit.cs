@@ -7,7 +7,6 @@ using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Data.Helper;
 using MyKernel.BI.Securite.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
@@ -19,7 +18,7 @@ namespace MyKernel.BI.BI.Classe
     /// Une classe de gestion des droits pour les nodes, les fichiers, les actions 
     /// </summary>
     [ClasseAutomatized(Cle = "Authorization", HasPostCharger = true, HasPostEnregistrer = true, HasPreCharger = true, InitialiserAuCharger = false)]
-    public sealed class Droit : IEnregistrerHeritage
+    public sealed class Droit : IEnregistrerHeritage, ICopyable, IEnregistrable
     {
         #region Variables
 
@@ -128,6 +127,7 @@ namespace MyKernel.BI.BI.Classe
             return res;
         }
 
+#if PERSISTANCE_PROJET_CLIENT
         /// <summary>
         /// Returns Aucun when nobody is logged in. A direct entry for the user again wins outright.
         /// Otherwise the result is the higher of the application-group rights and the
@@ -187,7 +187,7 @@ namespace MyKernel.BI.BI.Classe
 
                 if (listSid != null)
                 {
-                    if (listSid.Exists(x => x.Equals(ownerId.SidOrWindows)))
+                    if (listSid.Exists(x => x.Equals(ownerId.Sid)))
                     {
                         if (EnumDroitHelper.IsLessThan(res, item.Droit))
                             res = item.Droit;
@@ -198,6 +198,7 @@ namespace MyKernel.BI.BI.Classe
 
             return res;
         }
+#endif
 
         /// <summary>
         /// Retourne la liste des utilisateurs (y compris les groupes) en fonction d'un droit.

@@ -625,7 +625,7 @@ namespace MyKernel.BI.BI.Classe
                 // si les champs ne sont pas compatible avec la source ( champ contenu dans le parent ).
                 isFormuleCompatibleSQL = resultInterpreterFormule.Retour.EnumererFormulesChamp()
                     .Select(f => f.Champ!)
-                    .All(ch => ch!.IsCompatibleAvecNiveauAgregation(execution, isTraductionSQLPossible));
+                    .All(ch => ch!.IsCompatibleSQL(execution, isTraductionSQLPossible));
             }
 
             // Both engines possible gives the either-way result. Only SQL or only internal narrows
@@ -977,7 +977,7 @@ namespace MyKernel.BI.BI.Classe
                 if (formule.Formule == EnumFormule.And)
                 {
                     var parametres = ((Execution.Formule.FormuleXParametre)formule)
-                        .Parametres.Skip(1).Where(f => f.Formule == EnumFormule.Zone).Cast<Execution.Formule.FormuleZone>()
+                        .Parametres.Skip(1).Where(f => f is Execution.Formule.FormuleZone).Cast<Execution.Formule.FormuleZone>()
                         .ToList();
                     if (parametres.Count == 0)
                     {
@@ -1040,7 +1040,7 @@ namespace MyKernel.BI.BI.Classe
                 if (formule.Formule == EnumFormule.And)
                 {
                     var parametres = ((Execution.Formule.FormuleXParametre)formule)
-                        .Parametres.Skip(1).Where(f => f.Formule == EnumFormule.Attribut)
+                        .Parametres.Skip(1).Where(f => f is Execution.Formule.FormuleAttribut)
                         .Cast<Execution.Formule.FormuleAttribut>().ToList();
                     if (parametres.Count > 0)
                     {
@@ -1465,7 +1465,7 @@ namespace MyKernel.BI.BI.Classe
             {
                 if (this.IsTexteDynamique)
                 {
-                    Moteur.Generateur.GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltre(this);
+                    Moteur.Generateur.GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltre(this, false);
                 }
                 else
                 {

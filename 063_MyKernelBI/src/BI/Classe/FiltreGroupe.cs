@@ -11,7 +11,6 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Moteur.MyEnum;
-using MyKernel.BI.Moteur.MyEnum.MyFormuleParenthese;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
@@ -19,9 +18,9 @@ using MyTranslation.FW;
 namespace MyKernel.BI.BI.Classe;
 
 [ClasseAutomatized(Cle = "FilterGroup", HasPostCopy = true)]
-public sealed class FiltreGroupe : FiltreBase, IFiltreGroupeExecution, IMyGroupe, IMyGroupe<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>, ICopyable,
+public sealed partial class FiltreGroupe : FiltreBase, IFiltreGroupeExecution, IMyGroupe, IMyGroupe<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>, ICopyable,
     IMyComposite<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>,
-    IReadOnlyCollection<IFiltreExecutionBase>, IEnumerable<FiltreBase>
+    IReadOnlyCollection<IFiltreExecutionBase>, IEnumerable<FiltreBase>, IMyGroupe<FiltreBase, FiltreGroupe, List<FiltreBase>>
 {
     #region Les propriétés
     IEnumerable<IFiltreExecutionBase> IMyGroupe<IFiltreExecutionBase, IFiltreGroupeExecution, IReadOnlyList<IFiltreExecutionBase>>.Enumerer() => Enumerer();

@@ -21,7 +21,7 @@ namespace MyKernel.BI.BI.Classe
          Cle = nameof(Frequence),
          HasPostCharger = true)
      ]
-    public sealed class Frequence : ICopyable, IEnregistrable
+    public sealed partial class Frequence : ICopyable, IEnregistrable
     {
         /// <summary>
         /// Fields start at the same defaults used when loading, so a new instance and an empty load
@@ -565,7 +565,7 @@ namespace MyKernel.BI.BI.Classe
                     {
                         return false;
                     }
-                    var dateWeekOfTheMonth = magicDate.WeekOfTheMonth();
+                    var dateWeekOfTheMonth = DateTimeHelper.WeekOfTheMonth(magicDate);
 
                     // Un quatrième jour de la semaine suivi d'aucun autre dans le mois est aussi le dernier.
                     if (dateWeekOfTheMonth == 4)

@@ -5,7 +5,6 @@ namespace MyKernel.BI.BI.Classe
   using KernelGlobal = GalroVik.FW.Cryptage.MyDES;
   using System;
   using MyCore.FW.Helper;
-  using GalroVik.FW.Culture;
   using MyKernel.BI.Attribut;
   using MyKernel.BI.BI.Interface;
   using MyPersistance.FW.Persistance.Classe;
@@ -13,7 +12,6 @@ namespace MyKernel.BI.BI.Classe
   using MyException.FW.Classe;
   using MyIdentity.BI;
   using MyIdentity.BI.DTO;
-  using MyKernel.BI.BI.Exception;
   using System.Collections.Generic;
 
   #endregion
@@ -265,8 +263,8 @@ namespace MyKernel.BI.BI.Classe
 
       if (args == EnumEnregistrerArgs.CopierColler)
       {
-        _cleEditeurInside = groupe.GetProprieteAndRemove("CleEditeurInside", defaultValueSiNull: string.Empty);
-        _nomEditeurInside = groupe.GetProprieteAndRemove("NomEditeurInside", defaultValueSiNull: string.Empty);
+        _cleEditeurInside = groupe.GetProprieteAndRemove("CleEditeurInside", defaut: string.Empty);
+        _nomEditeurInside = groupe.GetProprieteAndRemove("NomEditeurInside", defaut: string.Empty);
       }
 
       #endregion
@@ -328,12 +326,12 @@ namespace MyKernel.BI.BI.Classe
 
       groupe.ChargerIEnregistrable(isChargerDepuisGray, args, Heritage);
 
-      Version = groupe.GetProprieteAndRemove("Version", defaultValueSiNull: string.Empty);
-      CleProduitCommericalCrypted = groupe.GetProprieteAndRemove("CommercialProductKey", defaultValueSiNull: KernelGlobal.Crypter(string.Empty));
-      NomExtension = groupe.GetProprieteAndRemove("ExtensionName", defaultValueSiNull: string.Empty);
-      CoordonneesContactExtension = groupe.GetProprieteAndRemove("ExtensionCoordonneesContact", defaultValueSiNull: string.Empty);
+      Version = groupe.GetProprieteAndRemove("Version", defaut: string.Empty);
+      CleProduitCommericalCrypted = groupe.GetProprieteAndRemove("CommercialProductKey", defaut: KernelGlobal.Crypter(string.Empty));
+      NomExtension = groupe.GetProprieteAndRemove("ExtensionName", defaut: string.Empty);
+      CoordonneesContactExtension = groupe.GetProprieteAndRemove("ExtensionCoordonneesContact", defaut: string.Empty);
 
-      IsVerrouilled = groupe.GetProprieteAndRemove("IsVerrouilled", defaultValueSiNull: false);
+      IsVerrouilled = groupe.GetProprieteAndRemove("IsVerrouilled", defaut: false);
 
       RetourAvecListErreur retour = PostCharger(groupe, args, isChargerDepuisGray);
       if (!retour.IsOperationReussie)

@@ -23,7 +23,7 @@ namespace MyKernel.BI.BI.Classe
     /// </summary>
     [DebuggerDisplay("Nom = {Nom} - {IdInstance}")]
     [ClasseAutomatized(Cle = "ItemProjet", InitialiserAuCharger = false, HasPreEnregistrer = true, HasPreCharger = true)]
-    public abstract class ItemProjetBase : INom, IMyComposite<ItemProjetBase, Dossier, List<ItemProjetBase>>, IIdentifiableModifiable, IIdentifiableModifiable<IdentifiantItemProjetBase>, IInfoExtension, INomComplet, ICopyable
+    public abstract class ItemProjetBase : INom, IMyComposite<ItemProjetBase, Dossier, List<ItemProjetBase>>, IIdentifiableModifiable, IIdentifiableModifiable<IdentifiantItemProjetBase>, IInfoExtension, INomComplet, ICopyable, IEnregistrable
     {
         #region Attributs.
 
@@ -422,7 +422,7 @@ namespace MyKernel.BI.BI.Classe
             // that would save empty is left out.
             if (Droit != null && !(this is Projet) && !Droit.IsEnregistrerVide())
             {
-                groupe.AjouterIEnregistrable(args, Droit, isToujoursTest: false, ConstantePersistance.ChargementDroit);
+                groupe.AjouterIEnregistrable(args, Droit, false, ConstantePersistance.ChargementDroit);
             }
 
             groupe.AjouterValeur(Identifiant, ConstantePersistance.ChargementId, string.Empty);

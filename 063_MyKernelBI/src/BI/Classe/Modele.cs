@@ -7,19 +7,16 @@ using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using GalroVik.FW.Cryptage;
 using MyKernel.BI.Attribut;
-using MyKernel.BI.Automatisation;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Formule.Helper;
 using MyKernel.BI.Execution.Helper;
-using MyKernel.BI.Execution.Language.Helper;
 using MyKernel.BI.Moteur.MyEnum;
 using MyKernel.BI.Securite.Classe;
-using MyKernel.BI.Securite.Helper;
-using MyKernel.BI.Supports.MyKernel.SourceProjets.Helper;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
+using MyKernel.BI.Persistance;
 using EnumEnregistrerArgs = MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs;
 
 namespace MyKernel.BI.BI.Classe
@@ -29,10 +26,10 @@ namespace MyKernel.BI.BI.Classe
     /// </summary>
     [ClasseAutomatized(Cle = "Model", HasPreEnregistrer = true, HasPostCharger = true, HasPreCharger = true, HasPostCopy = true, InitialiserAuCharger = false, HasPostEnregistrer = true)]
     [DebuggerDisplay("Nom = {Nom} - {IdInstance}")]
-    public class Modele : ItemProjetBase, INomTraduisible, INomModifiable, INom, IDescriptionTraduisible, ITableOwner, IModeleEtTableDW, IChampOwner, GalroVik.FW.Interface.IIdentifiable, IModeleETL, IIdentifiableModifiable, ICollaboratif, IModeleRang, IModeleSource, IGestionnaireChamp, IGenerateurIdentifiant<IChampBase>, ICopyable, IElementObsolete, IEnregistrerHeritage, IFiltreOwner, IEnregistrable
+    public partial class Modele : ItemProjetBase, INomTraduisible, INomModifiable, INom, IDescriptionTraduisible, ITableOwner, IModeleEtTableDW, IChampOwner, GalroVik.FW.Interface.IIdentifiable, IModeleETL, IIdentifiableModifiable, ICollaboratif, IModeleRang, IModeleSource, IGestionnaireChamp, IGenerateurIdentifiant<IChampBase>, ICopyable, IElementObsolete, IEnregistrerHeritage, IFiltreOwner, IEnregistrable
     {
         #region Constructeur
-        private bool _IsBuilderAndCo;
+        protected bool _IsBuilderAndCo;
 
         private Modele(Dossier parent) : base(parent)
         {
@@ -417,7 +414,7 @@ namespace MyKernel.BI.BI.Classe
         /// <summary>
         /// Le nom des index qui doivent être créés dans la table de destination
         /// </summary>
-        public List<string> NomsIndex { get { return (!IsCharged ? _ModelesDifferentsPourUnIdentifiantSQLFusion : ChampDestinations.EnumererArbreChamp().OfType<Champ>().Where(champ => champ.AIndex).Select(e => e.NomHeader).ToList()) ?? new List<string>(); } }
+        public List<string> NomsIndex { get { return (!IsCharged ? _ModelesDifferentsPourUnIdentifiantSQLFusion : ChampDestinations.EnumererArbreChamp().OfType<Champ>().Where(champ => champ.IsIndex).Select(e => e.NomSQL).ToList()) ?? new List<string>(); } }
 
         #endregion
 
@@ -674,7 +671,7 @@ namespace MyKernel.BI.BI.Classe
 
         public string GetPrefixeIdentifiant(FiltreBase type)
         {
-            return "$$$" + InfoExtension.Heritage.GetHeritageString();
+            return "$$$" + InfoExtension.Heritage.LevelText();
         }
 
         public IChampBase GetByIdentifiant(string id, IChampBase type)
@@ -684,7 +681,7 @@ namespace MyKernel.BI.BI.Classe
 
         public string GetPrefixeIdentifiant(IChampBase type)
         {
-            return "###" + InfoExtension.Heritage.GetHeritageString();
+            return "###" + InfoExtension.Heritage.LevelText();
         }
         #endregion GetByIdentifiant
 
@@ -752,7 +749,7 @@ namespace MyKernel.BI.BI.Classe
             foreach (Champ champ in lChamps)
             {
                 var lRequetes = requetes.Where(requete => requete.IsUtilised(champ)).ToList();
-                if (ChainageHelper.AreLinked(lChainages, champ, lRequetes))
+                if (ChainageHelper.ContainsChamp(lChainages, champ, lRequetes))
                     continue;
                 ensembleRequetesDeChaqueChampSelect.Add(lRequetes);
             }
@@ -971,6 +968,7 @@ namespace MyKernel.BI.BI.Classe
             return GetConnexionWebServiceParent();
         }
 
+#if PERSISTANCE_PROJET_CLIENT
         public IEnumerable<Modele> GetModeleChampQualite(SourceProjetBase sourceProjet)
         {
             foreach (Champ item in ChampDestinations.EnumererArbreChamp().OfType<Champ>().Where(c => c.IsQualite))
@@ -990,6 +988,7 @@ namespace MyKernel.BI.BI.Classe
                 yield return modele;
             }
         }
+#endif
 
         /// <summary>
         /// Si la source de champ qualité est geré par le moteur qui peut généré les formules champ sur le modèle sans aucun plus
@@ -1096,7 +1095,7 @@ namespace MyKernel.BI.BI.Classe
             }
             else
             {
-                Droit.AccesPublic = _DroitPublicImportExport ? EnumDroit.Modification : EnumDroit.Consultation;
+                Droit.AccesPublic = _DroitPublicImportExport ? EnumDroit.Modification : EnumDroit.Lecture;
                 if (!string.IsNullOrEmpty(_ExportOwnerLoginImportExport) && _ExportOwnerLoginImportExport != EnumTexteTousLesUtilisateurs.TousLesUtilisateurs.GetString())
                 {
                     GestionUtilisateurs gestionUtilisateurs = GetProjet()?.GestionUtilisateurs;
@@ -1171,8 +1170,8 @@ namespace MyKernel.BI.BI.Classe
             foreach (ChampConso champConso in champsConso)
             {
                 GroupePersistantDico groupeChampConso = listeGoupsChampsConso.AjouterGroupe(nameof(ChampConso));
-                groupeChampConso.AjouterValeur(champConso.Identifiant, nameof(ChampConso.OwnerIDTer));
-                champConso.SauverLesSources(groupeChampConso);
+                groupeChampConso.AjouterValeur(champConso.Identifiant, "OwnerIDTer");
+                champConso.EnregistrerChampSource(groupeChampConso);
             }
         }
 
@@ -1187,13 +1186,13 @@ namespace MyKernel.BI.BI.Classe
 
             foreach (GroupePersistantDico groupe in grpChampsConso.OfType<GroupePersistantDico>())
             {
-                var id = groupe.GetProprieteAndRemove(nameof(ChampConso.OwnerIDTer), string.Empty);
+                var id = groupe.GetProprieteAndRemove("OwnerIDTer", string.Empty);
                 ChampConso champConso = ChampDestinations.EnumererArbreChamp().OfType<ChampConso>().GetByIdentifiant(id);
                 if (champConso != null)
                 {
                     var oldCount = champConso.ChampSources.ToList();
                     champConso.ChampSources.Clear();
-                    champConso.ChargerLesSources(groupe);
+                    champConso.ChargerSourcesDepuisGroupe(groupe);
                     if (oldCount.Count != champConso.ChampSources.Count)
                         champConso.HasSurchargeChampsSource = true;
                 }
@@ -1216,7 +1215,7 @@ namespace MyKernel.BI.BI.Classe
                 return;
             }
 
-            List<string> tous = Droit.DroitUtilisateursBase.Select(e => e.Identifiant).ToList();
+            List<string> tous = Droit.DroitUtilisateursBase.Select(e => e.SidOuIdUtilisateurBase).ToList();
             tous.RemoveAll(s => groupesAConserver.Any(e => e.Identifiant == s));
             foreach (string loginAEnlever in tous)
             {
@@ -1269,7 +1268,7 @@ namespace MyKernel.BI.BI.Classe
                 grp.AjouterValeur(InfoExtension.CoordonneesContactExtension, nameof(InfoExtension.CoordonneesContactExtension));
             }
             grp.AjouterValeur(InfoExtension.NomExtension, nameof(InfoExtension.NomExtension));
-            grp.AjouterValeur(InfoExtension.Heritage.GetNiveauHeritage(), nameof(MyKernel.BI.Securite.Classe.Utilisateur.GroupeUtilisateurs));
+            grp.AjouterValeur(InfoExtension.Heritage.GetNiveauHeritage(), "GroupeUtilisateurs");
             //si c'est un export on n'enregistre pas le groupe etl
             if (args != EnumEnregistrerArgs.Export)
             {
@@ -1382,9 +1381,9 @@ namespace MyKernel.BI.BI.Classe
                 InfoExtension.CoordonneesContactExtension = grp.GetProprieteAndRemove(nameof(InfoExtension.CoordonneesContactExtension), string.Empty);
             }
 
-            if (grp.Contains(nameof(MyKernel.BI.Securite.Classe.Utilisateur.GroupeUtilisateurs)))
+            if (grp.Contains("GroupeUtilisateurs"))
             {
-                InfoExtension.Heritage = new Heritage(grp.GetProprieteAndRemove(nameof(MyKernel.BI.Securite.Classe.Utilisateur.GroupeUtilisateurs), 0));
+                InfoExtension.Heritage = new Heritage(grp.GetProprieteAndRemove("GroupeUtilisateurs", 0));
             }
 
             if (!InfoExtension.Heritage.IsItemVerrouilled && !StringHelper.IsStringNullOrEmpty(InfoExtension.CleProduit))
@@ -1533,12 +1532,12 @@ namespace MyKernel.BI.BI.Classe
                     if (champCreate is ChampGroupe champGrp)
                         champsGroupe.Add(champGrp);
                     champCreate.Charger(groupe, args, isChargerDepuisGray);
-                    if (string.IsNullOrEmpty(champCreate.Identifiant) && groupe.Contains(ConstantePersistance.ROOT, nameof(IIdentifiable.IdentifiantBis)))
-                        GenerateurIdentifiant.ModifierId<IChampBase>(this, champCreate, groupe.GetPropriete(ConstantePersistance.ROOT, nameof(IIdentifiable.IdentifiantBis), string.Empty), false);
+                    if (string.IsNullOrEmpty(champCreate.Identifiant) && groupe.Contains(ConstantePersistance.ROOT, "IdentifiantBis"))
+                        GenerateurIdentifiant.ModifierId<IChampBase>(this, champCreate, groupe.GetPropriete(ConstantePersistance.ROOT, "IdentifiantBis", string.Empty), false);
 
                     var idChampParentEtl = string.Empty;
-                    if (groupe.Contains(nameof(GroupeGroupe.GroupeSuivant), nameof(ChampGroupe.GroupeETLID)))
-                        idChampParentEtl = groupe.GetProprieteAndRemove(nameof(GroupeGroupe.GroupeSuivant), nameof(ChampGroupe.GroupeETLID));
+                    if (groupe.Contains("GroupeSuivant", "GroupeETLID"))
+                        idChampParentEtl = groupe.GetProprieteAndRemove("GroupeSuivant", "GroupeETLID");
 
                     var idPrecedent = champCreate.IdChampPrecedent;
 
@@ -1562,7 +1561,7 @@ namespace MyKernel.BI.BI.Classe
 
                     if (string.IsNullOrEmpty(idPrecedent))
                     {
-                        int indexDernierChampEnfantParent = champs.LastIndexOf(champ => champ.Parent == champCreate.Parent);
+                        int indexDernierChampEnfantParent = champs.FindLastIndex(champ => champ.Parent == champCreate.Parent);
                         champs.Insert(indexDernierChampEnfantParent + 1, champCreate);
                     }
                     else
@@ -1602,7 +1601,7 @@ namespace MyKernel.BI.BI.Classe
                 }
             });
 
-            ConfigurationETL.ChargerProprietesModele(grp, args, isChargerDepuisGray);
+            ConfigurationETL.Charger(grp, args, isChargerDepuisGray);
             if (isChargerDepuisGray)
             {
                 _ExportOwnerLoginImportExport = grp.GetProprieteAndRemove(default(string), "OwnerLoginImportExport", default(string), s => s);
@@ -1642,7 +1641,7 @@ namespace MyKernel.BI.BI.Classe
 
             if (InfoExtension.IsLicenceCommerciale)
             {
-                InfoExtension.AffecterNomModele(Nom);
+                InfoExtension.SetNom(Nom);
                 string cleNomExtension = "ExtensionNom";
                 if (grp.Contains(cleNomExtension))
                     InfoExtension.NomExtension = grp.GetProprieteAndRemove(cleNomExtension, string.Empty);
@@ -1694,7 +1693,7 @@ namespace MyKernel.BI.BI.Classe
             }
             foreach (Requete item in Requetes)
             {
-                item.ChangerOwner(this);
+                item.SetTableOwner(this);
             }
 
         }
@@ -1753,7 +1752,7 @@ namespace MyKernel.BI.BI.Classe
                 NomAvantTraduction = groupe.GetProprieteAndRemove(nameof(NomAvantTraduction));
             Documentation = groupe.GetProprieteAndRemove(nameof(Documentation), default(string), string.Empty).OterDiese();
             if (groupe.Contains(nameof(_IsBuilderAndCo)))
-                _IsBuilderAndCo = groupe.GetProprieteAndRemove<bool>(nameof(_IsBuilderAndCo), default(string), default(Func<string, bool>));
+                _IsBuilderAndCo = groupe.GetProprieteAndRemove<bool>(nameof(_IsBuilderAndCo), default(string), convert: default(Func<string, bool>));
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, Obsolescence, nameof(Obsolescence));
 
             RetourAvecListErreur resultatParties = ChargerParties(groupe, args, isChargerDepuisGray);

@@ -12,12 +12,9 @@ using MyKernel.BI.Execution;
 using MyKernel.BI.Execution.Formule;
 using MyKernel.BI.Execution.Formule.Helper;
 using MyKernel.BI.Execution.Helper;
-using MyKernel.BI.Loader;
-using MyKernel.BI.Loader.Classe;
 using MyKernel.BI.Moteur.MyEnum;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyTableur.FW.Interface;
 using MyTranslation.FW;
 using System;
 using System.Collections.Generic;
@@ -514,7 +511,7 @@ namespace MyKernel.BI.BI.Classe
             {
                 if (Configuration != null && Configuration.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer))
                 {
-                    groupe.AjouterIEnregistrable(args, Configuration, renommerSiExiste: false, nomEnregistrement: cle_Configuration);
+                    groupe.AjouterIEnregistrable(args, Configuration, false, cleGroupePersistant: cle_Configuration);
                 }
             }
 

@@ -4,7 +4,6 @@ using KellermanSoftware.CompareNetObjects;
 using MyCore.FW.Attribut;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
-using MyException.FW.Hepler;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
@@ -16,7 +15,7 @@ using MyPersistance.FW.Persistance.Interface;
 
 namespace MyKernel.BI.BI.Classe;
 
-[ClasseAutomatized<MyURL>("MyURL", HasPostCharger = true)]
+[ClasseAutomatized(Cle = "MyURL", HasPostCharger = true)]
 public sealed class MyURL : ICopyable, IEnregistrable
 {
     private string _uri;
@@ -65,7 +64,7 @@ public sealed class MyURL : ICopyable, IEnregistrable
         // Each parameter's formula text is interpreted again after loading. Empty texts and texts
         // that fail to interpret leave FormuleTelbeZa unchanged, and no error is returned.
         var isResultatSucces = Interpreteur.Interpreter(param.Valeur, false,
-            new ContainerGenerateurIdentifiantChamp([]));
+            new ContainerGenerateurIdentifiantChamp([]), null, null, null, null);
 
         if (!isResultatSucces.IsOperationReussie)
         {
@@ -133,7 +132,7 @@ public sealed class MyURL : ICopyable, IEnregistrable
         var res = new RetourAvecListErreur();
 
         URL = groupe.GetProprieteAndRemove("URL", null, string.Empty);
-        res.AddRange(groupe.GetListAndRemove(Parametres, isChargerDepuisGray, args, "RES-Param", itemDefaut: d => new ParametreWebService()));
+        res.AddRange(groupe.GetListAndRemove(Parametres, isChargerDepuisGray, args, "RES-Param", valeurParDefaut: d => new ParametreWebService()));
         MethodeHttp = groupe.GetProprieteAndRemove("MethodeHttp", null, EnumMethodeHttp.GET);
 
         var res2 = ProcessDonneeObsolete(groupe, args, isChargerDepuisGray);

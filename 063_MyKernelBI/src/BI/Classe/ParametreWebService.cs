@@ -13,7 +13,7 @@ using MyKernel.BI.Moteur;
 namespace MyKernel.BI.BI.Classe
 {
 	[ClasseAutomatized(Cle = "WebServiceParameter")]
-	public sealed class ParametreWebService : IFormuleBI, ICalculBI
+	public sealed class ParametreWebService : IFormuleBI, ICalculBI, ICopyable, IEnregistrable
 	{
 		#region Fields
 		string m_id;
@@ -158,9 +158,9 @@ namespace MyKernel.BI.BI.Classe
 			groupe.AjouterIEnregistrable(args, Valeur, false, "Value");
 			// Values equal to the default are passed with it, and Charger reads the same defaults
 			// back, so a save and reload gives the same values.
-			groupe.AjouterValeur(Methode, "Method", defaultValue: EnumMethodeWebService.GET);
-			groupe.AjouterValeur(IsPassword, "IsPassword", defaultValue: false);
-			groupe.AjouterValeur(IsRequis, "IsRequired", defaultValue: false);
+			groupe.AjouterValeur(Methode, "Method", defaut: EnumMethodeWebService.GET);
+			groupe.AjouterValeur(IsPassword, "IsPassword", defaut: false);
+			groupe.AjouterValeur(IsRequis, "IsRequired", defaut: false);
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using glo = MyTranslation.FW.Traduction;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Helper;
@@ -36,7 +37,7 @@ public sealed class Programmation : INom, IInfoExtension, IIdentifiableModifiabl
     {
         this._projet = projet;
         Nom = nom;
-        Identifiant = GenerateurIdentifiant.GenererIdentifiant(projet, true, Nom);
+        Identifiant = GenerateurIdentifiant.GenererIdentifiant<IProgrammable>(projet, true, Nom);
     }
 
     #endregion

@@ -5,18 +5,13 @@ using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.Classe.Types;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.BI.Node;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.BI.Node.Base;
-using MyKernel.BI.BI.RaI.Base;
 using MyKernel.BI.Moteur;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
-using MyTableur.FW.Classe;
 
 namespace MyKernel.BI.BI.Classe
 {
@@ -399,15 +394,15 @@ namespace MyKernel.BI.BI.Classe
             // The overloads that take a second key also accept the alternate name for older data.
             // IsEntete falls back to HasEntete, and NoPremiereLigneImportation falls back to
             // PremLigneImport.
-            this.IsEntete = groupe.GetProprieteAndRemove(nameof(this.IsEntete), IReadOnlyConfigurationExcel.HasEntete, true);
-            this.NoLigneEntete = groupe.GetProprieteAndRemove(nameof(this.NoLigneEntete), valeurParDefaut: 1);
-            this.NoPremiereLigneImportation = groupe.GetProprieteAndRemove(nameof(this.NoPremiereLigneImportation), IReadOnlyConfigurationExcel.PremLigneImport, 2);
-            this.CheminCellules = groupe.GetProprieteAndRemove(nameof(this.CheminCellules), valeurParDefaut: string.Empty);
-            this.NumeroFeuille = groupe.GetProprieteAndRemove(nameof(this.NumeroFeuille), valeurParDefaut: 1);
-            this.SelectionDonnee = groupe.GetProprieteAndRemove(nameof(this.SelectionDonnee), valeurParDefaut: EnumSelectionDonnee.CheminCellules);
-            this.IsInstanceEnCours = groupe.GetProprieteAndRemove(nameof(this.IsInstanceEnCours), valeurParDefaut: false);
-            this.IsModeListing = groupe.GetProprieteAndRemove(nameof(this.IsModeListing), valeurParDefaut: true);
-            this.IsForcerCalculFormule = groupe.GetProprieteAndRemove(nameof(this.IsForcerCalculFormule), valeurParDefaut: false);
+            this.IsEntete = groupe.GetProprieteAndRemove(nameof(this.IsEntete), "HasEntete", true);
+            this.NoLigneEntete = groupe.GetProprieteAndRemove(nameof(this.NoLigneEntete), defaut: 1);
+            this.NoPremiereLigneImportation = groupe.GetProprieteAndRemove(nameof(this.NoPremiereLigneImportation), "PremLigneImport", 2);
+            this.CheminCellules = groupe.GetProprieteAndRemove(nameof(this.CheminCellules), defaut: string.Empty);
+            this.NumeroFeuille = groupe.GetProprieteAndRemove(nameof(this.NumeroFeuille), defaut: 1);
+            this.SelectionDonnee = groupe.GetProprieteAndRemove(nameof(this.SelectionDonnee), defaut: EnumSelectionDonnee.CheminCellules);
+            this.IsInstanceEnCours = groupe.GetProprieteAndRemove(nameof(this.IsInstanceEnCours), defaut: false);
+            this.IsModeListing = groupe.GetProprieteAndRemove(nameof(this.IsModeListing), defaut: true);
+            this.IsForcerCalculFormule = groupe.GetProprieteAndRemove(nameof(this.IsForcerCalculFormule), defaut: false);
             // The loaded points are added into the lists that Initialiser just emptied. Item
             // errors are collected, and loading carries on with the next property.
             retour.AddRange(groupe.GetListAndRemove(this.CellulesFlagIndicateur, isChargerDepuisGray, args, nameof(this.CellulesFlagIndicateur), valeurParDefaut: g => new PointPersistant()));
@@ -431,10 +426,10 @@ namespace MyKernel.BI.BI.Classe
             // A value equal to its default is passed along with that default. Charger supplies the
             // same defaults, so these two calls must stay in sync.
             groupe.AjouterValeur<bool>(this.IsEntete, nameof(this.IsEntete), true);
-            groupe.AjouterValeur<int>(this.NoLigneEntete, nameof(this.NoLigneEntete), valeurParDefaut: 1);
-            groupe.AjouterValeur<int>(this.NoPremiereLigneImportation, nameof(this.NoPremiereLigneImportation), valeurParDefaut: 2);
+            groupe.AjouterValeur<int>(this.NoLigneEntete, nameof(this.NoLigneEntete), defaut: 1);
+            groupe.AjouterValeur<int>(this.NoPremiereLigneImportation, nameof(this.NoPremiereLigneImportation), defaut: 2);
             groupe.AjouterValeur<string>(this.CheminCellules, nameof(this.CheminCellules), string.Empty);
-            groupe.AjouterValeur<int>(this.NumeroFeuille, nameof(this.NumeroFeuille), valeurParDefaut: 1);
+            groupe.AjouterValeur<int>(this.NumeroFeuille, nameof(this.NumeroFeuille), defaut: 1);
             groupe.AjouterValeur<bool>(this.IsInstanceEnCours, nameof(this.IsInstanceEnCours), false);
             groupe.AjouterValeur<bool>(this.IsModeListing, nameof(this.IsModeListing), true);
             groupe.AjouterValeur<bool>(this.IsForcerCalculFormule, nameof(this.IsForcerCalculFormule), false);

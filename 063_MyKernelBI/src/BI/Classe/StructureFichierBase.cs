@@ -2,9 +2,6 @@ using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.BI.Node;
-using MyKernel.BI.BI.Node.Base;
-using MyKernel.BI.BI.RaI.Base;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 
@@ -15,7 +12,7 @@ namespace MyKernel.BI.BI.Classe
     /// save, copy and compare pattern that subclasses extend.
     /// </summary>
     [ClasseAutomatized(Cle = nameof(StructureFichierBase), HasPreEnregistrer = true, HasPreCharger = true)]
-    public abstract class StructureFichierBase : ICopyable, IEnregistrable
+    public abstract partial class StructureFichierBase : ICopyable, IEnregistrable
     {
         private bool _IsUtiliseCache;
 
@@ -56,7 +53,7 @@ namespace MyKernel.BI.BI.Classe
         /// </summary>
         private RetourAvecErreur CompletionApresUpgrade(GroupePersistantDico groupe)
         {
-            this.IsUtiliseCache = groupe.GetPropriete(nameof(this.IsUtiliseCache), valeurParDefaut: true);
+            this.IsUtiliseCache = groupe.GetPropriete(nameof(this.IsUtiliseCache), defaut: true);
             return RetourAvecErreur.OperationReussie;
         }
 

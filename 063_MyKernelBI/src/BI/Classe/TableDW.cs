@@ -6,16 +6,12 @@ using MyDatabase.Interface;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
 using GalroVik.FW;
-using GalroVik.FW.Interface.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.Enum;
-using MyKernel.BI.Localisation;
 using MyKernel.BI.Moteur;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyTableur.FW.Moteur;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using MyTranslation.FW;
@@ -118,7 +114,7 @@ namespace MyKernel.BI.BI.Classe
 			if (!String.IsNullOrEmpty(IdModele) && gen != null)
 			{
 				var lSource =
-					gen.GetByIdentifiant(IdModele) as Modele;
+					gen.GetByIdentifiant(IdModele, null) as Modele;
 				if (lSource != null)
 					SetLienModeleSource(lSource);
 			}

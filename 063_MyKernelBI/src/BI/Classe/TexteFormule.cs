@@ -10,7 +10,6 @@ using MyKernel.BI.Helper;
 using MyKernel.BI.Moteur;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyTableur.FW.Moteur;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using MyTranslation.FW;
@@ -25,7 +24,7 @@ namespace MyKernel.BI.BI.Classe
 	/// </summary>
 	[ClasseAutomatized(Cle = "FormulaText", HasPreEnregistrer = true, HasPostEnregistrer = true, HasPostCharger = true, HasPreCharger = true)]
 	[DebuggerDisplay("Texte = {TexteOrigine}, Langue = {Langue.ToString()}")]
-	public sealed class TexteFormule : ICopyable, IEnregistrable
+	public sealed partial class TexteFormule : ICopyable, IEnregistrable
 	{
 		public const String FORMULE = "Formula";
 

@@ -1,7 +1,5 @@
-using GalroVik.FW.Compilation;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
-using MyKernel.Service.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Helper;
 using MyPersistance.FW.Persistance.Interface;
@@ -32,7 +30,7 @@ namespace MyKernel.BI.BI.Helper
             retourRecursiveTab.Add(gp);
 
 
-            var nbNiveaux = gp.GetPropriete<int>(Persistance.IS_NIVEAU_HERITAGE, defaut: 0);
+            var nbNiveaux = gp.GetPropriete<int>(ConstantePersistance.IS_NIVEAU_HERITAGE, defaut: 0);
             for (var i = 1; i <= nbNiveaux; i++)
             {
                 retourRecursive = chargerAvecHeritageFunc(i);

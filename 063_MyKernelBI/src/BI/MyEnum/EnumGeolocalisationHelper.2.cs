@@ -1,9 +1,8 @@
-using MyLibrary.MyBI.MyEnum;
 using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumGeolocalisationHelper
+    public static partial class EnumGeolocalisationHelper
     {
         /// <summary>
         /// Herite is yielded last, after the concrete geographic levels, in this fixed order.

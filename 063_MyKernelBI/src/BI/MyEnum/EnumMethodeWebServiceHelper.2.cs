@@ -1,9 +1,8 @@
-using MyLibrary.MyBI.MyEnum;
 using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumMethodeWebServiceHelper
+    public static partial class EnumMethodeWebServiceHelper
     {
         /// <summary>
         /// Full list for web service calls, including HEAD.

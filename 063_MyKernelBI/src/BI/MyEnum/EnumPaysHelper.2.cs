@@ -1,9 +1,8 @@
-using MyLibrary.MyBI.MyEnum;
 using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumPaysHelper
+    public static partial class EnumPaysHelper
     {
         /// <summary>
         /// Seven countries, FR first; any country not listed here is never offered.

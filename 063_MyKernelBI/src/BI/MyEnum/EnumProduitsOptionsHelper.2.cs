@@ -1,11 +1,10 @@
 using MyIdentity.BI.MyEditeur.MyEnum;
-using MyIdentity.BI.MyEditeur.MyStatic;
 using System;
 using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumProduitsOptionsHelper
+    public static partial class EnumProduitsOptionsHelper
     {
         /// <summary>
         /// Every product, including CenterVisualisation, which has no pair in EnumerateByProduit.

@@ -1,9 +1,8 @@
-using MyLibrary.MyBI.MyEnum;
 using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumTriHelper
+    public static partial class EnumTriHelper
     {
         /// <summary>
         /// Aucun comes first only if SansAucun. The indicator-related modes appear only with

@@ -1,10 +1,11 @@
+using GalroVik.FW.Helper;
 using MyCore.FW.Helper;
 
 using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumTriHelper
+public static partial class EnumTriHelper
 {
     /// <summary>
     /// isTypeListing only changes the Indicateur label, to sort by field instead of sort by
@@ -47,7 +48,7 @@ public static class EnumTriHelper
     /// <returns>Enumération des types de tri</returns>
     public static IEnumerable<EnumTri> GetTypeTri(bool isAjouterAucun, bool isRupture, bool isNonAgreged)
     {
-        foreach (EnumTri type in EnumHelper.GetAll<EnumTri>())
+        foreach (EnumTri type in EnumHelper.GetValeurs<EnumTri>())
         {
             if (!isAjouterAucun)
                 if (type == EnumTri.Aucun)

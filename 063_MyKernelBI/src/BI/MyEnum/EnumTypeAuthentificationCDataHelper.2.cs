@@ -1,10 +1,9 @@
 using MyDatabase.Interface.MyEnum;
-using MyLibrary.MyBI.MyEnum;
 using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumTypeAuthentificationCDataHelper
+    public static partial class EnumTypeAuthentificationCDataHelper
     {
         /// <summary>
         /// Choices depend on the connection type. ODATA is the only type offering

@@ -1,9 +1,8 @@
-using MyLibrary.MyBI.MyEnum;
 using System.Collections.Generic;
 
 namespace MyKernel.BI.BI.MyEnum
 {
-    public static class EnumTypePaginationCDataHelper
+    public static partial class EnumTypePaginationCDataHelper
     {
         /// <summary>
         /// Pagination modes for CData connectors, with Aucun first as the default-looking choice.

@@ -1,3 +1,4 @@
+using GalroVik.FW.Helper;
 using MyCore.FW.Helper;
 using MyDatabase.Interface.MyEnum;
 
@@ -5,7 +6,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumTypePaginationCDataHelper
+public static partial class EnumTypePaginationCDataHelper
 {
     public static string GetLibelle(this EnumPaginationCData typePagination)
     {
@@ -35,7 +36,7 @@ public static class EnumTypePaginationCDataHelper
     public static IEnumerable<EnumPaginationCData> GetTypePaginations()
     {
         foreach (EnumPaginationCData enumPagination
-                 in EnumHelper.GetAll<EnumPaginationCData>().Where(x => x != EnumPaginationCData.Curseur && x != EnumPaginationCData.TresGrandeQuantite))
+                 in EnumHelper.GetValeurs<EnumPaginationCData>().Where(x => x != EnumPaginationCData.Curseur && x != EnumPaginationCData.TresGrandeQuantite))
         {
             yield return enumPagination;
         }

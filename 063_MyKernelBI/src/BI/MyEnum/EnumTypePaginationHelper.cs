@@ -1,10 +1,11 @@
+using GalroVik.FW.Helper;
 using MyTranslation.FW;
 
 using MyCore.FW.Helper;
 
 namespace MyKernel.BI.BI.MyEnum;
 
-public static class EnumTypePaginationHelper
+public static partial class EnumTypePaginationHelper
 {
     public static string GetLibelle(this EnumTypePagination typePagination)
     {
@@ -33,6 +34,6 @@ public static class EnumTypePaginationHelper
     /// </summary>
     public static IEnumerable<EnumTypePagination> GetTypePaginations()
     {
-        foreach (EnumTypePagination enumPagination in EnumHelper.GetAll<EnumTypePagination>()) yield return enumPagination;
+        foreach (EnumTypePagination enumPagination in EnumHelper.GetValeurs<EnumTypePagination>()) yield return enumPagination;
     }
 }

@@ -12,7 +12,7 @@ namespace MyKernel.BI.Execution.Formule;
 /// Looks up the text form of a value in a mapping table, with an optional column number and an
 /// optional default formula for keys not found.
 /// </summary>
-public sealed class FormuleCorrespondance : FormuleBase
+public sealed partial class FormuleCorrespondance : FormuleBase
 {
     private readonly FormuleBase formuleValeur;
     private readonly FormuleBase formuleColonne;
@@ -184,7 +184,7 @@ public sealed class FormuleCorrespondance : FormuleBase
                 return RetourAvecErreurHelper.Create(dateTime3.ToString("d/M/yyyy HH:mm:ss"));
         }
         // Reached only for a key type not handled above.
-        throw new InterneException(MyKernel.BI.Traduction.rs_JeNeCrainsPasCasInattenduJeNeSurviraiPas);
+        throw new InterneException(MyTranslation.FW.Traduction.rs_JeNeCrainsPasCasInattenduJeNeSurviraiPas);
     }
 
     internal override RetourAvecErreur<int?> ParseInteger(IChampResolver formuleVisiteurDataContext)

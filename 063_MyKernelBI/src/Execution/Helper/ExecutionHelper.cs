@@ -10,13 +10,10 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Client;
 using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Execution.Formule;
 using MyKernel.BI.Execution.Formule.Helper;
 using MyKernel.BI.Execution.Interface;
-using MyKernel.BI.Execution.Request;
-using MyKernel.BI.Execution.Request.Helper;
 using MyKernel.BI.Helper;
 using MyKernel.BI.Moteur.MyEnum;
 using MyTranslation.FW;
@@ -113,7 +110,7 @@ namespace MyKernel.BI.Execution.Helper
             // then the original text, separated by line breaks. Unlike GenererFormule, nothing is
             // written to the console here.
             return new RetourAvecErreur(false,
-                                        $"{filtre.TexteFormuleTelbeZa.GetWithFieldOwner()}{Environment.NewLine}{retour.MessageErreur}{Environment.NewLine}{GalroVik.Properties.Resources.ErreurCompilation}{filtre.TexteFormuleTelbeZa.TexteOrigine}", false);
+                                        $"{filtre.TexteFormuleTelbeZa.TexteOrigine}{Environment.NewLine}{retour.MessageErreur}{Environment.NewLine}{GalroVik.Properties.Resources.ErreurCompilation}{filtre.TexteFormuleTelbeZa.TexteOrigine}", null, false);
         }
 
         /// <summary>
@@ -330,7 +327,7 @@ namespace MyKernel.BI.Execution.Helper
                         champFormule.RemplirChampSourceUtilise(listeChampsRequete, false);
                     }
 
-                    if (gestionnaireChamp.IsChampsRequetesDifferentes(listeChampsRequete) || champsFormule.Any(x => !x.ChampsGeo.Any()))
+                    if (gestionnaireChamp.IsChampsRequetesDifferentes(listeChampsRequete))
                     {
                         return EnumCalcul.Interne;
                     }
@@ -441,7 +438,7 @@ namespace MyKernel.BI.Execution.Helper
         {
             Projet projet = modele.GetProjet();
 
-            FiltreGroupe filtre = new FiltreGroupe(MyKernel.BI.Client.MyResources.SourceMultireport);
+            FiltreGroupe filtre = new FiltreGroupe(MyKernel.BI.Client.MyResources.SourceMultireport, null);
             // Builds the WHERE filters of the model into a new group. The HAVING group is used as
             // the model holds it.
             modele.RemplirFiltreWherePourSelect(filtre, null, null, true, false);

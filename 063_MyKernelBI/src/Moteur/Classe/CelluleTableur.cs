@@ -8,7 +8,6 @@ using GalroVik.FW.BinarySerialisable.Interface;
 using GalroVik.FW.Diagnostics;
 using GalroVik.FW.MyEnum;
 using MyKernel.BI.Execution.Classe;
-using MyKernel.BI.Marche.Classe;
 using MyTableur.FW.FW.Interface;
 using MyTableur.FW.FW.MyEnum;
 
@@ -18,7 +17,7 @@ namespace MyKernel.BI.Moteur.Classe;
 /// Spreadsheet cell carrying a value, formats, alerts and a validation zone, saved to and read back
 /// from binary through ToBinaire and the reader constructor.
 /// </summary>
-public sealed class CelluleTableur : IReadOnlyCelluleTableur, IBinarySerialisable
+public sealed partial class CelluleTableur : IReadOnlyCelluleTableur, IBinarySerialisable
 {
     readonly EspionGC _espionGc;
 

@@ -3,21 +3,19 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MyKernel.BI.PersistanceConfiguration.Interface;
+using MyKernel.BI.PersistanceConfiguration.MyEnum;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using MyFile.Data.Helper;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Cryptage;
-using GalroVik.FW.Enumeration;
 using GalroVik.FW.Helper;
 using GalroVik.FW.MyEnum;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyTranslation.FW;
-using MyKernel.BI.PersistanceConfiguration.MyEnum;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using GalroVik.FW.Helper.Interface;
-using MyFile.Data.Helper.Interface;
 using Ionic.Zip;
 using MyKernel.BI.BI.Classe;
 
@@ -611,7 +609,7 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                     {
                         if (!FileHelper.IsFichierExiste(cheminFichierSource))
                         {
-                            return new RetourAvecErreur(success: false, string.Format(Traduction.rs_FichierNexistePas, cheminFichierSource));
+                            return new RetourAvecErreur(false, string.Format(Traduction.rs_FichierNexistePas, cheminFichierSource));
                         }
                         
                         zip.AddFile(cheminFichierSource, string.Empty);

@@ -7,20 +7,14 @@ using KellermanSoftware.CompareNetObjects;
 using Microsoft.Identity.Client;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
-using GalroVik.FW.Internationalisation.Bibliotheque;
 using MyIdentity.BI.DTO;
 using MyIdentity.BI.Securite.MyEnum;
-using MyIdentity.BI.Statique;
-using MyIdentity.BI.WS;
 using MyIdentityProvider.Abstraction.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.Data;
 using MyKernel.BI.Securite.Enum;
-using MyKernel.BI.Serveur;
-using MyKernel.BI.Statique;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 
@@ -94,12 +88,12 @@ namespace MyKernel.BI.Securite.Classe
         internal EnumOrigineUtilisateur GetOrigineUtilisateur()
         {
             if (IsUserLicence)
-                return EnumOrigineUtilisateur.LicenceRoleManagement;
+                return EnumOrigineUtilisateur.Licence;
 
             if (IsAD)
                 return EnumOrigineUtilisateur.ActiveDirectory;
 
-            return EnumOrigineUtilisateur.Personnelle;
+            return EnumOrigineUtilisateur.TelbeZa;
         }
 
         [ProprieteAutomatized(Cle = "IdUserLicence", ValeurParDefaut = -1)]

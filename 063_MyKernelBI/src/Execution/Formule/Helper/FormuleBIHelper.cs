@@ -1,6 +1,5 @@
 using GalroVik.FW.Helper;
 using MyKernel.BI.BI.MyEnum;
-using MyTableur.FW.MyEnum;
 using MyTranslation.FW.MyEnum;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +21,7 @@ namespace MyKernel.BI.Execution.Formule.Helper
             // indexer and never adds outer entries under the lock.
             foreach (var l in EnumHelper.GetValeurs<EnumLangue>())
             {
-                formuleNamesByLangue.Add(l, []);
+                formuleNamesByLangue.TryAdd(l, []);
             }
         }
 
@@ -45,7 +44,7 @@ namespace MyKernel.BI.Execution.Formule.Helper
             // The list is materialised once so the three filters below do not each enumerate the
             // enum again.
             var toutes = GetToutesFormules().ToList();
-            var sql = toutes.Where(f => f.IsCompatibleSql());
+            var sql = toutes.Where(f => f.IsCompatibleSQL(false));
             var interne = toutes.Where(IsOutsideReservedRange);
             var excel = toutes.Where(f => f.IsCompatibleExcel());
             

@@ -1,0 +1,34 @@
+using MyCore.FW.Helper;
+using MyKernel.BI.BI.MyEnum;
+using MyTranslation.FW.MyEnum;
+
+namespace MyKernel.BI.BI.Classe
+{
+    /// <summary>
+    /// Champs et clés de persistance du modèle fichier que le premier commit utilise sans les déclarer. Les clés
+    /// reprennent le nom de leur constante (README).
+    /// </summary>
+    public partial class ModeleFichier
+    {
+        private bool _IsModeleMySystem;
+        private EnumTypeModele _TypeModele;
+        private ConfigurationFichier _Configuration;
+        private string _cheminFichierCourantServeur;
+        private string _cheminDossierCourantServeur;
+
+        private const string cle_Configuration = "Configuration";
+        private const string cle_ConfigurationAcces = "Acces";
+        private const string cle_ConfigurationStructure = "Structure";
+        private const string cle_Dossier = "Dossier";
+        private const string cle_DossierRacine = "DossierRacine";
+
+        /// <summary>Filtre dont la formule peut citer des zones à convertir en champs.</summary>
+        private static bool IsFiltreAConvertir(Filtre filtre) => !filtre.TexteFormuleTelbeZa.IsFormuleVide();
+
+        /// <summary>Écrit dans une formule la référence au champ généré pour une zone.</summary>
+        private static class FormulaTextBuilder
+        {
+            internal static string EcrireFormuleParametre(Champ champ, EnumChamp type, EnumLangue langue) => champ.Identifiant.AjouterCrochet();
+        }
+    }
+}
