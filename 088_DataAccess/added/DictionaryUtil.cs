@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// Table and array helpers: h puts a value under a key, Y reads it (null when absent),
+	/// C copies an array range.
+	/// </summary>
+	internal static partial class DictionaryUtil
+	{
+		public static void h(IDictionary a, object key, object value) { a[key] = value; }
+
+		public static object Y(IDictionary a, object key) { return a[key]; }
+
+		public static void C(Array a, int b, Array c, int d, int e) { Array.Copy(a, b, c, d, e); }
+	}
+}
