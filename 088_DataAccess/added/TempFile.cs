@@ -1,0 +1,41 @@
+using System.IO;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// A file path, Java style: Y() its name, h() its folder, Pw() the full path, w() whether it
+	/// exists, M() delete; p(prefix, suffix) makes a new empty file in the temporary folder.
+	/// </summary>
+	internal partial class TempFile
+	{
+		private readonly string path;
+
+		public TempFile(string path) { this.path = path; }
+
+		public TempFile(string folder, string name) : this(Path.Combine(folder, name)) { }
+
+		public static TempFile p(string prefix, string suffix)
+		{
+			string file = Path.Combine(Path.GetTempPath(), prefix + Path.GetRandomFileName().Replace(".", "") + "." + suffix);
+			File.WriteAllBytes(file, new byte[0]);
+			return new TempFile(file);
+		}
+
+		public string Y() { return Path.GetFileName(path); }
+		public string h() { return Path.GetDirectoryName(Path.GetFullPath(path)); }
+		public string Pw() { return Path.GetFullPath(path); }
+		public bool w() { return File.Exists(path) || Directory.Exists(path); }
+		public bool M() { if (!File.Exists(path)) return false; File.Delete(path); return true; }
+	}
+
+	internal static partial class DictionaryUtil
+	{
+		/// <summary>Renames file a to b; false when it cannot.</summary>
+		public static bool a(TempFile a, TempFile b)
+		{
+			try { File.Move(a.Pw(), b.Pw()); return true; }
+			catch (IOException) { return false; }
+			catch (System.UnauthorizedAccessException) { return false; }
+		}
+	}
+}
