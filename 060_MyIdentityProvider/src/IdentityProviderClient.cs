@@ -9,7 +9,7 @@ using MyIdentityProvider.Abstraction.Classe;
 using MyIdentityProvider.Abstraction.Interface;
 using MyIdentityProvider.Service.Converters;
 using TelbeZa.RPC;
-using TelbeZa.RPC.IdentityProviderService;
+using static TelbeZa.RPC.IdentityProviderService;
 
 /// <summary>
 /// SAP.

@@ -44,7 +44,7 @@ public static class MyGrpcClientHelper
 			// With chain errors only, each chain status is checked; statuses of
 			// RevocationStatusUnknown are skipped so an unreachable revocation check does not
 			// reject the server.
-			var chainStatusList = chain!.ChainElements.SelectMany(x => x.ChainStatus);
+			var chainStatusList = chain!.ChainElements.SelectMany(x => x.ChainElementStatus);
 			foreach (var chainStatus in chainStatusList)
 			{
 				if (chainStatus.Status == X509ChainStatusFlags.RevocationStatusUnknown)
