@@ -8,7 +8,6 @@ using MyKernel.DataAccess;
 using MyException.FW.Classe;
 using System;
 using System.Collections.Generic;
-using MyPersistance.FW.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using System.Runtime.Serialization;
@@ -108,7 +107,7 @@ namespace MyPersistanceCenter.Interface.Classes.DTO
         /// <summary>
         /// Donne la liste des exécutions de la distribution
         /// </summary>
-        [ProprieteAutomatized(Cle = "Executions", ValeurParDefaut = "$_ => new ExecutionDTO()$", TypeDeCopie = EnumCasDeCopie.Object)]
+        [ProprieteAutomatized(Cle = "Executions", ValeurParDefaut = "$_ => new ExecutionDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ExecutionDTO> Executions
         {
             get => _executions;

@@ -5,7 +5,6 @@ using MyKernel.DataAccess;
 using MyException.FW.Classe;
 using System;
 using System.Collections.Generic;
-using MyPersistance.FW.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyKernel.BI.BI.Helper;
@@ -111,7 +110,7 @@ namespace MyPersistanceCenter.Interface.Classes.DTO
         /// <summary>
         /// Liste des fichiers d'un rapport
         /// </summary>
-        [ProprieteAutomatized(Cle = "FileExecutions", ValeurParDefaut = "$_ => new FileExecutionDTO()$", TypeDeCopie = EnumCasDeCopie.Object)]
+        [ProprieteAutomatized(Cle = "FileExecutions", ValeurParDefaut = "$_ => new FileExecutionDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<FileExecutionDTO> FileExecutionsDTO
         {
             get { return _fileExecutionsDTO; }
@@ -121,7 +120,7 @@ namespace MyPersistanceCenter.Interface.Classes.DTO
         /// <summary>
         /// Liste des auteurs d'un rapport
         /// </summary>
-        [ProprieteAutomatized(Cle = "Authors", ValeurParDefaut = "$new List<string>()$", TypeDeCopie = EnumCasDeCopie.Value)]
+        [ProprieteAutomatized(Cle = "Authors", ValeurParDefaut = "$new List<string>()$", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase)]
         public List<string> Createurs
         {
             get { return _createurs; }

@@ -7,7 +7,6 @@ using MyKernel.DataAccess;
 using MyException.FW.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyPersistance.FW.Classe;
 using System.Runtime.Serialization;
 
 namespace MyPersistanceCenter.Interface.Classes.DTO

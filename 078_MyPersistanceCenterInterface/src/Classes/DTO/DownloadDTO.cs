@@ -7,7 +7,6 @@ using MyKernel.BI.BI.Helper;
 
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyPersistance.FW.Classe;
 using MyException.FW.Classe;
 using System.Runtime.Serialization;
 

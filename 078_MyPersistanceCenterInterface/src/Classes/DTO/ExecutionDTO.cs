@@ -133,7 +133,7 @@ namespace MyPersistanceCenter.Interface.Classes.DTO
 
         /// <summary>Obtient ou définit la liste des fichiers de l'exécution.</summary>
         /// <value>Liste des fichiers de l'exécution.</value>
-        [ProprieteAutomatized(Cle = "Files", TypeDeCopie = EnumCasDeCopie.AvecClonage, ValeurParDefaut = "$_ => new FileDTO()$")]
+        [ProprieteAutomatized(Cle = "Files", TypeDeCopie = EnumCasDeCopie.ListeDObjet, ValeurParDefaut = "$_ => new FileDTO()$")]
         public List<FileDTO> Files
         {
             get { return m_Files; }

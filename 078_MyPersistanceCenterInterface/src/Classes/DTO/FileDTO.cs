@@ -141,7 +141,7 @@ namespace MyPersistanceCenter.Interface.Classes.DTO
 
         /// <summary>Obtient ou définit la liste des destinataires du fichier.</summary>
         /// <value>Liste des destinataires du fichier.</value>
-        [ProprieteAutomatized(Cle = "RecipientFiles", TypeDeCopie = EnumCasDeCopie.AvecClonage, ValeurParDefaut = "$_ => new RecipientFileDTO()$")]
+        [ProprieteAutomatized(Cle = "RecipientFiles", TypeDeCopie = EnumCasDeCopie.ListeDObjet, ValeurParDefaut = "$_ => new RecipientFileDTO()$")]
         public List<RecipientFileDTO> RecipientFiles
         {
             get { return m_RecipientFiles; }

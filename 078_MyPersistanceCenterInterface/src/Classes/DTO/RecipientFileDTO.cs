@@ -114,7 +114,7 @@ Downloads = new List<DownloadDTO>();
             set { _IsNew = value; }
         }
 
-[ProprieteAutomatized (Cle = "Downloads" ,TypeDeCopie = EnumCasDeCopie.Cloner, ValeurParDefaut = "$_ => new DownloadDTO()$")]
+[ProprieteAutomatized (Cle = "Downloads" ,TypeDeCopie = EnumCasDeCopie.ListeDObjet, ValeurParDefaut = "$_ => new DownloadDTO()$")]
         public List<DownloadDTO> Downloads
         {
             get { return _Downloads; }

@@ -78,7 +78,7 @@ Executions = new List<ExecutionsHistoryCenterDTO>();
             set { _Description = value; }
         }
 
-[ProprieteAutomatized (Cle = "Executions" ,TypeDeCopie = EnumCasDeCopie.Cloner, ValeurParDefaut = "$_ => new ExecutionsHistoryCenterDTO()$")]
+[ProprieteAutomatized (Cle = "Executions" ,TypeDeCopie = EnumCasDeCopie.ListeDObjet, ValeurParDefaut = "$_ => new ExecutionsHistoryCenterDTO()$")]
         public List<ExecutionsHistoryCenterDTO> Executions
         {
             get { return _Executions; }
