@@ -54,7 +54,7 @@ namespace MyData.BI.Classe
         /// <summary>
         /// Clé d'un dictionnaire contenant les valeurs possibles des champs du projet.
         /// </summary>
-        [ProprieteAutomatized(Cle = "Dictionary", IsPersistant = false, IsInitialiser = false, TypeDeCopie = EnumCasDeCopie.MustJustClone)]
+        [ProprieteAutomatized(Cle = "Dictionary", IsPersistant = false, IsInitialiser = false, TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public MyKeyedCollection<string, ValeurDictionnaire> Dictionnaire
         {
             get { return m_dictionnaire; }

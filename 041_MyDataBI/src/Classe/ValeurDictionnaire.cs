@@ -1,7 +1,6 @@
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using MyCore.FW.Interface;
-using MyData.BI.Helper;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Classe;
@@ -36,7 +35,7 @@ namespace MyData.BI.Classe
         /// <summary>
         /// Indique si la valeur est active sa vaeur par defaut est true
         /// </summary>
-        [ProprieteAutomatized(Cle = "IsActif", ValeurParDefaut = true, TypeDeCopie = EnumCasDeCopie.MustCopyByValue)]
+        [ProprieteAutomatized(Cle = "IsActif", ValeurParDefaut = true, TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         public bool IsActif
         {
             get { return m_isActif; }
@@ -48,7 +47,7 @@ namespace MyData.BI.Classe
         /// <summary>
         /// Nom de la clé
         /// </summary>
-        [ProprieteAutomatized(Cle = "Key", CleGray = "NomSource", ValeurParDefaut = "", TypeDeCopie = EnumCasDeCopie.MustCopyByValue)]
+        [ProprieteAutomatized(Cle = "Key", CleGray = "NomSource", ValeurParDefaut = "", TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         public string Clef
         {
             get { return m_cle; }
@@ -77,7 +76,7 @@ namespace MyData.BI.Classe
         /// Champs indiquant le type de données, dimension(EnumChamp.STRING, EnumChamp.INTEGER, EnumChamp.context, EnumChamp.FLOAT), par défaut il a pour valeur EnumChamp.String
         /// </summary>
         [ProprieteAutomatized(Cle = "Type", CleGray = "TypeChamp",
-            NomFonctionConvertionGrayPink = "EnumChampHelper.ConvertirStringChampTypeGray", ValeurParDefaut = EnumChamp.String)]
+            NomFonctionConvertionGrayPink = "EnumChampHelper.ConvertirStringChampTypeGray", ValeurParDefaut = EnumChamp.Texte)]
         public EnumChamp Type
         {
             get { return m_Type; }
@@ -90,7 +89,7 @@ namespace MyData.BI.Classe
         /// Masque d'affichage du champ
         /// </summary>
         [ProprieteAutomatized(Cle = "FieldMask", ValeurParDefaut = "$FabriqueMasqueAffichage.CreerMasque(EnumMasqueAffichage.MasqueStandard)$",
-            TypeDeCopie = EnumCasDeCopie.MustCopyByReference)]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public MasqueAffichage Masque
         {
             get { return m_masque; }
@@ -170,7 +169,7 @@ namespace MyData.BI.Classe
             Type = groupe.GetProprieteAndRemove(
                 "ActifType",
                 "TypeChamp",
-                EnumChamp.String,
+                EnumChamp.Texte,
                 EnumChampHelper.ConvertirStringChampTypeGray);
 
             // Loads into the mask object set by Initialiser; the mask has to exist before this
@@ -195,7 +194,7 @@ namespace MyData.BI.Classe
             groupe.AjouterValeur(IsActif, "ActifIsActif", true);
             groupe.AjouterValeur(Clef, "ActifKey", string.Empty);
             groupe.AjouterValeur(Qualification, "ActifQualif", EnumQualification.Dimension);
-            groupe.AjouterValeur(Type, "ActifType", EnumChamp.String);
+            groupe.AjouterValeur(Type, "ActifType", EnumChamp.Texte);
             groupe.AjouterIEnregistrable(args, Masque, false, "ActifFieldMask");
             groupe.AjouterValeur(Description.AjouterDiese(), "ActifDescription", string.Empty);
             groupe.AjouterValeur(Libelle, "ActifLabel", string.Empty);
@@ -230,7 +229,7 @@ namespace MyData.BI.Classe
             IsActif = true;
             Clef = string.Empty;
             Qualification = EnumQualification.Dimension;
-            Type = EnumChamp.String;
+            Type = EnumChamp.Texte;
             // A new standard mask for each instance, so values never share one mask object.
             Masque = FabriqueMasqueAffichage.CreerMasque(EnumMasqueAffichage.MasqueStandard);
             Description = string.Empty;

@@ -30,7 +30,7 @@ using System.Linq;
 
 namespace MyData.BI.Helper
 {
-    public static class DictionnaireChampHelper
+    public static partial class DictionnaireChampHelper
     {
         /// <summary>
         /// Lazy iterator: nothing runs until enumerated, and each enumeration walks the models

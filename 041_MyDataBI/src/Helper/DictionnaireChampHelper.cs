@@ -10,7 +10,7 @@ namespace MyData.BI.Helper
     /// <summary>
     /// Contient des méthodes d'extensions manipulant des champs relatifs au dictionnaire.
     /// </summary>
-    public static class DictionnaireChampHelper
+    public static partial class DictionnaireChampHelper
     {
         /// <summary>
         /// Balaye les dictionnaires d'une collection de modèles et retourne toutes les clés associées à ces dictionnaires.
