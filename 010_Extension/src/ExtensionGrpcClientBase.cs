@@ -4,14 +4,13 @@ using System.Threading.Tasks;
 using Extension.BE.Grpc.Client.Configuration;
 using Extension.Domain.Abstraction;
 using Extension.Domain.Commun;
-using Extension.Domain.Exception;
 using Extension.Domain.Propriete;
 using Grpc.Net.Client;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using MyException.FW.Classe;
 using TelbeZa.ExtensionManagerAPI.RPC;
-using TelbeZa.ExtensionManagerAPI.RPC.ExtensionManagerAPIService;
+using static TelbeZa.ExtensionManagerAPI.RPC.ExtensionManagerAPIService;
 
 /// <summary>
 /// This base class holds one gRPC channel per instance. Derived services reuse that channel for
@@ -23,6 +22,10 @@ internal abstract class ExtensionGrpcClientBase
     protected readonly IExtensionRepository _repository;
     protected readonly ILogger<ExtensionGrpcClientBase> _logger;
     protected readonly TimeSpan _timeOut;
+    protected GrpcChannel channel => _channel;
+    protected IExtensionRepository repository => _repository;
+    protected ILogger<ExtensionGrpcClientBase> logger => _logger;
+    protected TimeSpan timeout => _timeOut;
 
     /// <summary>
     /// The channel is opened once from ChannelUrl, so each call only creates a lightweight client

@@ -2,7 +2,6 @@ using Extension.BE.Grpc.Client.Configuration;
 using Extension.BE.Grpc.Client.Mappers;
 using Extension.Domain.Abstraction;
 using Extension.Domain.Commun;
-using Extension.Domain.Exceptions;
 using Extension.Domain.ExtensionTalneria;
 using Grpc.Net.Client;
 using Microsoft.Extensions.Logging;

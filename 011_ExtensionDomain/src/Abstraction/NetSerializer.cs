@@ -63,6 +63,8 @@ namespace Extension.Domain.Abstraction {
 		/// Starts a scheduled job chosen by its name within the filtered extension.
 		/// </summary>
 		System.Threading.Tasks.Task<MyException.FW.Classe.RetourAvecErreur> LaunchProgrammationByNameAsync (Commun.IExtensionFilter filter, string nameProgrammation, System.Threading.CancellationToken token);
+		System.Threading.Tasks.Task<MyException.FW.Classe.RetourAvecErreur<ExtensionTalneria.TalneriaProprieteURL>> GetConnectionUrlAsync (Commun.IExtensionFilter filter, System.Threading.CancellationToken token);
+		System.Threading.Tasks.Task<MyException.FW.Classe.RetourAvecErreur> SetConnectionUrlAsync (Commun.IExtensionFilter filter, ExtensionTalneria.TalneriaProprieteURL url, System.Threading.CancellationToken token);
 	}
 
 	public interface IExtensionService {

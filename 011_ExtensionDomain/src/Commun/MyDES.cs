@@ -1,7 +1,6 @@
 using System.Security.Cryptography;
 using System.Text;
 
-using MyCore.FW.Extension;
 
 namespace Extension.Domain.Commun;
 

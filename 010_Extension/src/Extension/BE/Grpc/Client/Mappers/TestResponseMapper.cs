@@ -12,6 +12,6 @@ public static class TestResponseMapper
     /// </summary>
     /// <param name="source">Réponse du test de connexion.</param>
     /// <returns>Résultat de test d'extension.</returns>
-    public static Extension.Domain.Commun.TestExtensionResult MapToResult(TestConnectionResponse source) =>
+    public static Extension.Domain.Commun.TestExtensionResult MapToResult(this TestConnectionResponse source) =>
         new(source.CanConnect, source.ErrorMessage);
 }
