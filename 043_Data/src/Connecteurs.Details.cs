@@ -2,15 +2,21 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Data;
 using System;
+#if CDATA_ODATA
 using System.Data.CData.OData;
+#endif
 using System.Data.OleDb;
 using System.Globalization;
 
 using Microsoft.Data.Sqlite;
+#if MYSQL_DATA
 using MySql.Data.MySqlClient;
 using MySql.Data.Types;
+#endif
 
+#if CDATA_CONNECT_CLOUD
 using MyCData.Data;
+#endif
 using MyCore.FW.Helper;
 using MyDatabase.Data.Config;
 using MyDatabase.Data.Data.Classe;
@@ -24,6 +30,7 @@ using GalroVik.FW.Helper;
 using GalroVik.FW.MyEnum;
 
 #region CloudConnector
+#if CDATA_CONNECT_CLOUD
 
 internal sealed class CloudConnector : ConnecteurBase
 {
@@ -95,6 +102,7 @@ internal sealed class CloudConnector : ConnecteurBase
         return base.GetTypeDbColumn(type, parametre);
     }
 }
+#endif
 #endregion
 
 #region SqliteConnector
@@ -186,6 +194,7 @@ internal sealed class SqliteConnector : ConnecteurBase
 #endregion
 
 #region MySqlConnector2
+#if MYSQL_DATA
 
 internal sealed class MySqlConnector2 : ConnecteurDWBase
 {
@@ -278,6 +287,7 @@ internal sealed class MySqlConnector2 : ConnecteurDWBase
         return base.VerifierException(exception);
     }
 }
+#endif
 #endregion
 
 #region OleDbConnector
@@ -407,6 +417,7 @@ internal sealed class OleDbConnector : ConnecteurBase
 #endregion
 
 #region ODataConnector
+#if CDATA_ODATA
 internal sealed class ODataConnector : ConnecteurBase
 {
     private readonly List<ValueTuple<string, string>> _ParametreConnexions = [];
@@ -458,4 +469,5 @@ internal sealed class ODataConnector : ConnecteurBase
     protected override bool IsDbAdapterDisponible() => true;
     protected override bool IsRecupererTypeParameter(DbParameter parameter) => false;
 }
+#endif
 #endregion
