@@ -106,7 +106,7 @@ internal sealed class CloudConnector : ConnecteurBase
 #endregion
 
 #region SqliteConnector
-internal sealed class SqliteConnector : ConnecteurBase
+internal sealed partial class SqliteConnector : ConnecteurBase
 {
     private readonly string _Mdp;
 
@@ -135,11 +135,11 @@ internal sealed class SqliteConnector : ConnecteurBase
 
         string journalMode = SystemeExploitationHelper.SystemeExploitation switch
         {
-            EnumSystemeExploitation.MacOS => "PERSIST",
             EnumSystemeExploitation.Windows => "WAL",
             _ => string.Empty
         };
 
+        if (journalMode.Length == 0) return;
         command.CommandText = "pragma journal_mode = " + journalMode + ";";
         command.ExecuteNonQuery();
     }
@@ -291,6 +291,7 @@ internal sealed class MySqlConnector2 : ConnecteurDWBase
 #endregion
 
 #region OleDbConnector
+#if OLEDB_KOBOTOOLBOX
 internal sealed class OleDbConnector : ConnecteurBase
 {
     private readonly bool _HasTrimChar;
@@ -414,6 +415,7 @@ internal sealed class OleDbConnector : ConnecteurBase
     
     protected override bool IsRecupererViews() => false;
 }
+#endif
 #endregion
 
 #region ODataConnector

@@ -5,7 +5,7 @@ namespace GalroVik.FW.Diagnostics
     /// <summary>
     /// Diagnostic lines on the console, written only while the diagnostics mode is on.
     /// </summary>
-    public static class ConsoleHelper
+    public static partial class ConsoleHelper
     {
         public static void WriteLine(string message)
         {

@@ -1,6 +1,6 @@
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
-using MyDatabase.Data.Data.Classe.ExtractionMetaChamps;
+using MyDatabase.Data.Config;
 using MyDatabase.Interface;
 using MyDatabase.Interface.Classe;
 using MyDatabase.Interface.MyEnum;
@@ -131,13 +131,13 @@ public abstract class ConnecteurBase : ConnecteurSimpleBase, IConnecteurBase
         // into Indefinie.
         if (dataType == typeof(TimeSpan))
         {
-            return EnumChampDatabase.Time;
+            return EnumChampDatabase.Heure;
         }
         // 8- to 32-bit integers and Char map to Texte, while 64-bit integers and floating types
         // map to Numerique.
         return Type.GetTypeCode(dataType) switch
         {
-            TypeCode.Boolean => EnumChampDatabase.Bool,
+            TypeCode.Boolean => EnumChampDatabase.Booleen,
             TypeCode.Char => EnumChampDatabase.Texte,
             TypeCode.SByte => EnumChampDatabase.Texte,
             TypeCode.Byte => EnumChampDatabase.Texte,
@@ -145,13 +145,13 @@ public abstract class ConnecteurBase : ConnecteurSimpleBase, IConnecteurBase
             TypeCode.UInt16 => EnumChampDatabase.Texte,
             TypeCode.Int32 => EnumChampDatabase.Texte,
             TypeCode.UInt32 => EnumChampDatabase.Texte,
-            TypeCode.Int64 => EnumChampDatabase.Numerique,
-            TypeCode.UInt64 => EnumChampDatabase.Numerique,
-            TypeCode.Single => EnumChampDatabase.Numerique,
-            TypeCode.Double => EnumChampDatabase.Numerique,
-            TypeCode.Decimal => EnumChampDatabase.Numerique,
-            TypeCode.DateTime => EnumChampDatabase.DateOuTime,
-            _ => EnumChampDatabase.Indefinie
+            TypeCode.Int64 => EnumChampDatabase.Decimal,
+            TypeCode.UInt64 => EnumChampDatabase.Decimal,
+            TypeCode.Single => EnumChampDatabase.Decimal,
+            TypeCode.Double => EnumChampDatabase.Decimal,
+            TypeCode.Decimal => EnumChampDatabase.Decimal,
+            TypeCode.DateTime => EnumChampDatabase.DateHeure,
+            _ => EnumChampDatabase.Texte
         };
     }
 
@@ -160,11 +160,11 @@ public abstract class ConnecteurBase : ConnecteurSimpleBase, IConnecteurBase
         return dbType switch
         {
             DbType.Date => EnumChampDatabase.Date,
-            DbType.Time => EnumChampDatabase.Time,
-            DbType.DateTime => EnumChampDatabase.DateOuTime,
-            DbType.DateTime2 => EnumChampDatabase.DateOuTime,
-            DbType.DateTimeOffset => EnumChampDatabase.DateOuTime,
-            _ => EnumChampDatabase.Indefinie,
+            DbType.Time => EnumChampDatabase.Heure,
+            DbType.DateTime => EnumChampDatabase.DateHeure,
+            DbType.DateTime2 => EnumChampDatabase.DateHeure,
+            DbType.DateTimeOffset => EnumChampDatabase.DateHeure,
+            _ => EnumChampDatabase.Texte,
         };
     }
 
@@ -379,7 +379,7 @@ public abstract class ConnecteurBase : ConnecteurSimpleBase, IConnecteurBase
         EnumChampDatabase typeDonnee;
         if (dataType == null)
         {
-            typeDonnee = EnumChampDatabase.Indefinie;
+            typeDonnee = EnumChampDatabase.Texte;
         }
         else if (!IsTypeDateTime(dataType))
         {
@@ -397,15 +397,17 @@ public abstract class ConnecteurBase : ConnecteurSimpleBase, IConnecteurBase
         bool isBlob = IsTypeBlob(typeDonnee, dbType);
         // Size clamping only applies to columns whose type could not be resolved; a negative
         // MaxLength from FillSchema becomes 0.
-        if (typeDonnee == EnumChampDatabase.Indefinie)
+        if (typeDonnee == EnumChampDatabase.Texte)
         {
             if (taille < 0) taille = 0;
+#if CDATA_REST
             if (this is RestConnector && taille == 2000) taille = _TAILLE_TEXTE_VALEUR_PAR_DEFAUT;
+#endif
         }
         // A column counts as a unique key only when it is not the primary key and it appears by
         // name, ignoring case, in the index list; a null list means indexes were not requested or
         // their retrieval failed.
-        bool isKeyUnique = !isClePrimaire && index != null && index.Any(info => info.NomColonne.Equals(nom, StringComparison.OrdinalIgnoreCase));
+        bool isKeyUnique = !isClePrimaire && index != null && index.Any(info => info.NomChamp.Equals(nom, StringComparison.OrdinalIgnoreCase));
         var description = string.Empty;
         if (isRecupererDescription)
         {
@@ -539,39 +541,22 @@ public abstract class ConnecteurBase : ConnecteurSimpleBase, IConnecteurBase
     {
         switch (_TypeConnexion)
         {
-            case EnumConnexion.AccessOleDb:
+            case EnumConnexion.AccessOleDB:
             case EnumConnexion.Odbc:
-            case EnumConnexion.Odbc_Jet:
-            case EnumConnexion.CData_OData:
+            case EnumConnexion.CDataOData:
                 return false;
 
-            case EnumConnexion.Sqlite_MicrosoftData:
-            case EnumConnexion.SqlServer:
-            case EnumConnexion.OracleODPNet:
-            case EnumConnexion.MySql:
+            case EnumConnexion.SQLite:
+            case EnumConnexion.SQLServer:
+            case EnumConnexion.Oracle:
+            case EnumConnexion.MySQL:
             case EnumConnexion.MariaDb:
-            case EnumConnexion.SqlServerExpress:
-            case EnumConnexion.OracleDevart:
-            case EnumConnexion.SqlCE:
-            case EnumConnexion.SqlCE35:
             case EnumConnexion.PostgreSQL:
             case EnumConnexion.Firebird:
-            case EnumConnexion.CData_Rest:
-            case EnumConnexion.MySqlConnector:
-            case EnumConnexion.SqlServerLocalDb:
-            case EnumConnexion.AzureSql:
-            case EnumConnexion.Sqlite_SystemData:
+            case EnumConnexion.CDataRest:
+            case EnumConnexion.SQLiteNatif:
                 return true;
-
-            case EnumConnexion.MsJetOleDb:
-            case EnumConnexion.Csv:
-            case EnumConnexion.Excel:
-            case EnumConnexion.Dbf:
-            case EnumConnexion.Json:
-            case EnumConnexion.Xml:
-            case EnumConnexion.OpenText:
-            case EnumConnexion.SQLite_OdbcDriver:
-            case EnumConnexion.ExtensionUtilisateur:
+            case EnumConnexion.CSV:
                 return false;
 
             default: throw new ArgumentOutOfRangeException();
