@@ -16,7 +16,7 @@ internal sealed class MySqlDatabaseConnector : ConnecteurDWBase
 {
     private readonly IReadOnlyList<string> _TablesSysteme = ["information_schema", "mysql", "performance_schema", "sys"];
 
-    internal MySqlDatabaseConnector(IReadOnlyDictionary<string, string> informations, string designCrypt) : base(EnumConnexion.MySql)
+    internal MySqlDatabaseConnector(IReadOnlyDictionary<string, string> informations, string designCrypt) : base(EnumConnexion.MySQL)
     {
         var csb = new MySqlConnectionStringBuilder { Server = informations["Server"], Database = informations["Database"], UserID = informations["UserID"], Password = MyDES.DeCrypter(informations["Password"], designCrypt), AllowZeroDateTime = true, Pooling = false, SslMode = MySqlSslMode.Disabled, AllowLoadLocalInfile = true };
         if (informations.TryGetValue(nameof(MySqlConnectionStringBuilder.Port), out string? port) && string.IsNullOrEmpty(port) is false)

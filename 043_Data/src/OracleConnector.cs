@@ -125,7 +125,7 @@ internal sealed class OracleConnector : ConnecteurDWBase
         return parameter != null 
                && parameter.DbType == DbType.Decimal 
                && parameter.Precision == 38 
-               && parameter.Scale == 0 ? EnumChampDatabase.TYPE_INT32 : base.GetTypeDbColumn( typeNet, sourceDbParameter );
+               && parameter.Scale == 0 ? EnumChampDatabase.Entier : base.GetTypeDbColumn( typeNet, sourceDbParameter );
     }
 
     public override async Task BulkCopy( DbConnection db,
@@ -150,7 +150,7 @@ internal sealed class OracleConnector : ConnecteurDWBase
 
         if (nbDonnee != null)
         {
-            obs.OracleRowsCopied += ( sender, e ) => nbDonnee( sender, ( ( int ) e.RowsCopied, false ) );
+            obs.OracleRowsCopied += ( sender, e ) => nbDonnee( sender, new EventArgs< (int, bool) >( ( ( int ) e.RowsCopied, false ) ) );
         }
 
         obs.WriteToServer( dr );

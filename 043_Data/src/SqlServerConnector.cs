@@ -10,9 +10,9 @@ using System.Threading.Tasks;
 using GalroVik.FW.Cryptage;
 using GalroVik.FW.Events;
 
-internal sealed class SqlServerConnector : ConnecteurDWBase
+internal sealed partial class SqlServerConnector : ConnecteurDWBase
 {
-    internal SqlServerConnector(IReadOnlyDictionary<string, string> informations, string designCrypt) : base(EnumConnexion.SqlServer)
+    internal SqlServerConnector(IReadOnlyDictionary<string, string> informations, string designCrypt) : base(EnumConnexion.SQLServer)
     {
         var dataSource = informations[nameof(SqlConnectionStringBuilder.DataSource)];
         if (informations.TryGetValue("Port", out string? port) && string.IsNullOrEmpty(port) is false)

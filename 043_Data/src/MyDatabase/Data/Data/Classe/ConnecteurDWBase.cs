@@ -40,27 +40,27 @@ namespace MyDatabase.Data.Data.Classe
 
         private static string RequeteRenommer(EnumConnexion typeConnexion, string ancienneTable, string nouvelleTable)
         {
-            if (typeConnexion.IsIn(EnumConnexion.OracleManaged, EnumConnexion.OleDb))
+            if (typeConnexion.IsIn(EnumConnexion.Oracle, EnumConnexion.OleDB))
             {
                 return $"ALTER TABLE {typeConnexion} MODIFY";
             }
 
-            if (typeConnexion.IsIn(EnumConnexion.SqlServer,EnumConnexion.SqlServerCData))
+            if (typeConnexion.IsIn(EnumConnexion.SQLServer))
             {
                 return $"RENAME OBJECT {ancienneTable} TO {nouvelleTable}";
             }
 
-            if (typeConnexion.IsIn(EnumConnexion.Access))
+            if (typeConnexion.IsIn(EnumConnexion.AccessOleDB))
             {
                 return $"SELECT * INTO {ancienneTable} FROM {nouvelleTable}";
             }
 
-            if (typeConnexion.IsIn(EnumConnexion.Postgres, EnumConnexion.Vertica))
+            if (typeConnexion.IsIn(EnumConnexion.PostgreSQL))
             {
                 return $"ALTER TABLE {ancienneTable} RENAME TO {nouvelleTable}";
             }
 
-            if (typeConnexion.IsIn(EnumConnexion.MySql))
+            if (typeConnexion.IsIn(EnumConnexion.MySQL))
             {
                 return $"ALTER TABLE {ancienneTable} RENAME TO {nouvelleTable}";
             }
@@ -328,7 +328,7 @@ namespace MyDatabase.Data.Data.Classe
         {
      
             string requete;
-            if (_TypeConnexion.IsIn(EnumConnexion.SqlServer, EnumConnexion.SqlServerCData))
+            if (_TypeConnexion.IsIn(EnumConnexion.SQLServer))
             {
                 requete = "ALTER TABLE " + nomTable + " DROP CONSTRAINT";
                 return ExecuterRequete(requete, true);
