@@ -54,7 +54,7 @@ namespace MyKernel.Engine.Moteur
 
                 switch (champ.Element)
                 {
-                    case EnumChamp.Chaine:
+                    case EnumChamp.Texte:
                         // The value is not escaped, so a delimiter inside the text ends up written
                         // as is.
                         sb.Append(delimiteurTexteATile + enregistrement[champ.Index] + delimiteurTexteATile);

@@ -7,7 +7,6 @@ using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Helper;
 using MyKernel.BI.Securite.Classe;
 using MyEmail.FW.Classe;
-using MyEmail.FW.Interface;
 using MyException.FW.Classe;
 
 namespace MyKernel.Engine.Moteur

@@ -2,14 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using MyCore.FW.Classe;
-using MyCore.FW.CustomException;
 using MyCore.FW.Helper;
 using MyException.FW.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.Engine.Moteur.Interface;
-using MyPersistance.FW.Fabrique;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 
