@@ -2,7 +2,6 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Moteur.MyEnum;
-using MyKernel.BI.Moteur.MyEnum.Helper;
 using System;
 using System.ServiceModel;
 
