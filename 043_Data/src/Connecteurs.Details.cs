@@ -135,6 +135,9 @@ internal sealed partial class SqliteConnector : ConnecteurBase
 
         string journalMode = SystemeExploitationHelper.SystemeExploitation switch
         {
+#if SYSTEME_MACOS
+            EnumSystemeExploitation.MacOS => "PERSIST",
+#endif
             EnumSystemeExploitation.Windows => "WAL",
             _ => string.Empty
         };
