@@ -2,15 +2,21 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Data;
 using System;
+#if CDATA_ODATA
 using System.Data.CData.OData;
+#endif
 using System.Data.OleDb;
 using System.Globalization;
 
 using Microsoft.Data.Sqlite;
+#if MYSQL_DATA
 using MySql.Data.MySqlClient;
 using MySql.Data.Types;
+#endif
 
+#if CDATA_CONNECT_CLOUD
 using MyCData.Data;
+#endif
 using MyCore.FW.Helper;
 using MyDatabase.Data.Config;
 using MyDatabase.Data.Data.Classe;
@@ -24,6 +30,7 @@ using GalroVik.FW.Helper;
 using GalroVik.FW.MyEnum;
 
 #region CloudConnector
+#if CDATA_CONNECT_CLOUD
 
 internal sealed class CloudConnector : ConnecteurBase
 {
@@ -95,10 +102,11 @@ internal sealed class CloudConnector : ConnecteurBase
         return base.GetTypeDbColumn(type, parametre);
     }
 }
+#endif
 #endregion
 
 #region SqliteConnector
-internal sealed class SqliteConnector : ConnecteurBase
+internal sealed partial class SqliteConnector : ConnecteurBase
 {
     private readonly string _Mdp;
 
@@ -127,11 +135,14 @@ internal sealed class SqliteConnector : ConnecteurBase
 
         string journalMode = SystemeExploitationHelper.SystemeExploitation switch
         {
+#if SYSTEME_MACOS
             EnumSystemeExploitation.MacOS => "PERSIST",
+#endif
             EnumSystemeExploitation.Windows => "WAL",
             _ => string.Empty
         };
 
+        if (journalMode.Length == 0) return;
         command.CommandText = "pragma journal_mode = " + journalMode + ";";
         command.ExecuteNonQuery();
     }
@@ -186,6 +197,7 @@ internal sealed class SqliteConnector : ConnecteurBase
 #endregion
 
 #region MySqlConnector2
+#if MYSQL_DATA
 
 internal sealed class MySqlConnector2 : ConnecteurDWBase
 {
@@ -278,9 +290,11 @@ internal sealed class MySqlConnector2 : ConnecteurDWBase
         return base.VerifierException(exception);
     }
 }
+#endif
 #endregion
 
 #region OleDbConnector
+#if OLEDB_KOBOTOOLBOX
 internal sealed class OleDbConnector : ConnecteurBase
 {
     private readonly bool _HasTrimChar;
@@ -404,9 +418,11 @@ internal sealed class OleDbConnector : ConnecteurBase
     
     protected override bool IsRecupererViews() => false;
 }
+#endif
 #endregion
 
 #region ODataConnector
+#if CDATA_ODATA
 internal sealed class ODataConnector : ConnecteurBase
 {
     private readonly List<ValueTuple<string, string>> _ParametreConnexions = [];
@@ -458,4 +474,5 @@ internal sealed class ODataConnector : ConnecteurBase
     protected override bool IsDbAdapterDisponible() => true;
     protected override bool IsRecupererTypeParameter(DbParameter parameter) => false;
 }
+#endif
 #endregion
