@@ -82,7 +82,7 @@ internal sealed partial class FileTableWriter : IDatawarehouseWriter, IDisposabl
 	}
 
 
-	public Task BulkCopyAsync(IEnumerable<Enregistrement> enregistrements, string nomTable, EventHandler<EventArgs<(int rowsCopied, bool withEvent)>> rowsCopiedEventHandler)
+	public Task BulkCopyAsync(IEnumerable<Enregistrement> enregistrements, string nomTable, EventHandler<EventArgs<(int index, bool isEnErreur)>> rowsCopiedEventHandler)
 	{
 		throw new NotSupportedException();
 	}

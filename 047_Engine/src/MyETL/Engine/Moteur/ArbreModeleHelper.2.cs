@@ -2,7 +2,7 @@ using MyKernel.BI.BI.Interface;
 
 namespace MyETL.Engine.Moteur;
 
-public static class ArbreModeleHelper
+public static partial class ArbreModeleHelper
 {
     /// <summary>
     /// Depth-first walk over the trees; it yields a node once per path that reaches it, so shared

@@ -1,6 +1,6 @@
 namespace MyETL.Engine.Moteur;
 
-public static class ArbreModeleHelper
+public static partial class ArbreModeleHelper
 {
     /// <summary>
     /// Depth-first pre-order walk without recursion: each level keeps its own enumerator on the

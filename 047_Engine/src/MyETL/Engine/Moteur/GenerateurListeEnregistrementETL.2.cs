@@ -7,7 +7,7 @@ using MyKernel.Engine.Moteur.Helper;
 
 namespace MyETL.Engine.Moteur;
 
-public static class GenerateurListeEnregistrementETL
+public static partial class GenerateurListeEnregistrementETL
 {
     /// <summary>
     /// Lazy pass over the records: failed reads go through untouched, successful ones lose their

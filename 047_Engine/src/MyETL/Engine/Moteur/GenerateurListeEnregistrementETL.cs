@@ -20,7 +20,7 @@ using global::System;
 using global::System.Collections.Generic;
 using global::System.Linq;
 
-public static class GenerateurListeEnregistrementETL
+public static partial class GenerateurListeEnregistrementETL
 {
   internal static RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> GenererListeEnregistrementSQL(
     Modele                                             modeleSource,

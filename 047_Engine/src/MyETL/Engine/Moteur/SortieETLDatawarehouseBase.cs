@@ -38,7 +38,7 @@ namespace MyETL.Engine.Moteur
     /// row-level add/update/delete, finalisation and rollback; failures are reported through
     /// OnError as well as returned.
     /// </summary>
-    public abstract class SortieETLDatawarehouseBase : IDatawarehouseWriter, IDisposable
+    public abstract partial class SortieETLDatawarehouseBase : IDatawarehouseWriter, IDisposable
     {
         private readonly ConnexionBaseDeDonnee connexion;
         private readonly IReadOnlyBaseDeDonnee baseDeDonnee;

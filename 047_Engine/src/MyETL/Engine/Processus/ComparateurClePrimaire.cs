@@ -38,13 +38,13 @@ namespace MyETL.Engine.Processus
 
 				switch (index.Element)
 				{
-					case EnumChamp.String:
+					case EnumChamp.Texte:
 						// Strings go through NullSafeStringComparer, while the other types are
 						// unboxed directly and need the stored value to have exactly that type.
 						var instance = new NullSafeStringComparer();
 						valeurComparee = instance.Compare((string)x[index.Index], (string)y[index.Index]);
 						break;
-					case EnumChamp.Int:
+					case EnumChamp.Entier:
 						valeurComparee = ((int)x[index.Index]).CompareTo((int)y[index.Index]);
 						break;
 					case EnumChamp.Decimal:
@@ -59,7 +59,7 @@ namespace MyETL.Engine.Processus
 					case EnumChamp.Heure:
 						valeurComparee = ((System.DateTime)x[index.Index]).CompareTo((System.DateTime)y[index.Index]);
 						break;
-					case EnumChamp.Boolean:
+					case EnumChamp.Booleen:
 						valeurComparee = ((bool)x[index.Index]).CompareTo((bool)y[index.Index]);
 						break;
 				}
