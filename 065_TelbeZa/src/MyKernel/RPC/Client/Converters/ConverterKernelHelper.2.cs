@@ -1,5 +1,4 @@
 using MyIdentity.BI;
-using MyIdentity.RPC.Client.Converters;
 
 using TelbeZa.RPC;
 

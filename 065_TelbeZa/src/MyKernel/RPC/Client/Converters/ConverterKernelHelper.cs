@@ -11,12 +11,14 @@ using MyIdentity.Service.Converters;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
+#if MOTEUR_ENGINE // MyKernel.Engine.Moteur (064) is not in the build yet
 using MyKernel.Engine.Moteur.Classe;
+#endif
 using MyPersistance.FW.Persistance.Classe;
 using TelbeZa.RPC;
 
 namespace MyKernel.RPC.Client.Converters;
-public static class ConverterKernelHelper
+public static partial class ConverterKernelHelper
 {
 	#region GroupePersistantBinaire
 
@@ -152,7 +154,7 @@ public static class ConverterKernelHelper
 			// ToProto cannot store null in Valeur, so a successful null result leaves the oneof
 			// empty.
 			case RetourStringProto.RetourOneofCase.None:
-				return new RetourAvecErreur<string>(null,true);
+				return new RetourAvecErreur<string>((string)null,true);
 			default:
 				throw new InterneException(nameof(proto));
 		}
@@ -437,6 +439,7 @@ public static class ConverterKernelHelper
 	{
 		return enumerableObjects.Select(objProto => objProto.ValuesToObjectArray());
 	}
+#if MOTEUR_ENGINE
 	/// <summary>
 	/// Copies zones, attributes and variables one key at a time into protobuf maps. A duplicate key
 	/// would make MapField.Add throw, so the keys in each collection must be unique.
@@ -519,6 +522,7 @@ public static class ConverterKernelHelper
 		recuperateurValeurs._GroupeTablesCorrespondances = proto.GroupeTablesCorrespondances.Select(g => g.ToGroupePersistantBinaire()).ToList();
 		return recuperateurValeurs;
 	}
+#endif
 	#endregion
 
 	public static RetourAvecErreur<List<Enregistrement>> ToRetourListeEnregistrement(this RetourListeEnregistrementProto proto)

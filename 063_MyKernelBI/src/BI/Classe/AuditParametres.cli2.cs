@@ -1,0 +1,33 @@
+namespace MyKernel.BI.BI.Classe
+{
+    /// <summary>
+    /// Written from its callers (065 ConverterKernelHelper): the complementary audit parameters of
+    /// one execution, at most one per kind of origin.
+    /// </summary>
+    public sealed partial class AuditParametres
+    {
+        private AuditParametres(AuditParametresClasseur? classeur, AuditParametresDashBoard? dashboard, AuditParametresDashBoardOnglet? dashboardOnglet, AuditParametresProgrammation? programmation, AuditParametresDiffusion? diffusion)
+        {
+            Classeur        = classeur;
+            Dashboard       = dashboard;
+            DashboardOnglet = dashboardOnglet;
+            Programmation   = programmation;
+            Diffusion       = diffusion;
+        }
+
+        public AuditParametresClasseur? Classeur { get; }
+
+        public AuditParametresDashBoard? Dashboard { get; }
+
+        public AuditParametresDashBoardOnglet? DashboardOnglet { get; }
+
+        public AuditParametresProgrammation? Programmation { get; }
+
+        public AuditParametresDiffusion? Diffusion { get; }
+
+        public static AuditParametres GetAuditParametresPourProto(AuditParametresClasseur? classeur, AuditParametresDashBoard? dashboard, AuditParametresDashBoardOnglet? dashboardOnglet, AuditParametresProgrammation? programmation, AuditParametresDiffusion? diffusion)
+        {
+            return new AuditParametres(classeur, dashboard, dashboardOnglet, programmation, diffusion);
+        }
+    }
+}
