@@ -7,7 +7,6 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Persistance.MyEnum;
 using MyKernel.BI.Service.Streaming;
-using MyKernel.RPC.Client.Decorators;
 using TelbeZa.RPC;
 
 namespace MyKernel.RPC.Client.Converters

@@ -101,7 +101,7 @@ namespace MyKernel.RPC.Client.Converters
                 case EnumTypeTacheProto.RequeteExcel:
                     return EnumTypeTache.RequeteExcel;
                 case EnumTypeTacheProto.RequeteSql:
-                    return EnumTypeTache.RequeteSql;
+                    return EnumTypeTache.RequeteSQL;
                 case EnumTypeTacheProto.CreationTableau:
                     return EnumTypeTache.CreationTableau;
                 case EnumTypeTacheProto.Persistance:
@@ -109,7 +109,7 @@ namespace MyKernel.RPC.Client.Converters
                 // The business enum spells this member ReqeteWebService; the two names differ but
                 // stand for the same task type.
                 case EnumTypeTacheProto.RequeteWebService:
-                    return EnumTypeTache.ReqeteWebService;
+                    return EnumTypeTache.RequeteWebService;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(@as), @as, null);
             }
@@ -135,13 +135,13 @@ namespace MyKernel.RPC.Client.Converters
                     return EnumTypeTacheProto.RequeteTexte;
                 case EnumTypeTache.RequeteExcel:
                     return EnumTypeTacheProto.RequeteExcel;
-                case EnumTypeTache.RequeteSql:
+                case EnumTypeTache.RequeteSQL:
                     return EnumTypeTacheProto.RequeteSql;
                 case EnumTypeTache.CreationTableau:
                     return EnumTypeTacheProto.CreationTableau;
                 case EnumTypeTache.Persistance:
                     return EnumTypeTacheProto.Persistance;
-                case EnumTypeTache.ReqeteWebService:
+                case EnumTypeTache.RequeteWebService:
                     return EnumTypeTacheProto.RequeteWebService;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(@as), @as, null);
