@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MyException.FW.Classe;
 using GalroVik.FW.Helper;
 using static MyCore.FW.Helper.ProfilHelper;
-using static GalroVik.FW.MyResource.ListeResourcesHelper;
 using System.Collections.Concurrent;
 using Grpc.Core;
 using Grpc.Net.Client;

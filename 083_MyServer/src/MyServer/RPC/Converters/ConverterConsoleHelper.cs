@@ -2,6 +2,7 @@ using MyCore.FW.Helper;
 using GalroVik.FW.Helper;
 using TelbeZa.RPC;
 using Google.Protobuf.WellKnownTypes;
+using Enum = System.Enum;
 using MyTranslation.FW.MyEnum;
 using System;
 using System.Collections.Generic;
