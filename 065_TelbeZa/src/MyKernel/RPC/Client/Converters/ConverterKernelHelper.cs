@@ -11,7 +11,7 @@ using MyIdentity.Service.Converters;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
-#if MOTEUR_ENGINE // MyKernel.Engine.Moteur (064) is not in the build yet
+#if MOTEUR_ENGINE // the RecuperateurValeurs pair reads AttributExecution.Groupe/IsAttributGroupe and ValeurAttribut.Nom, which 063 does not have
 using MyKernel.Engine.Moteur.Classe;
 #endif
 using MyPersistance.FW.Persistance.Classe;
