@@ -219,5 +219,145 @@ namespace SqlFunctions
 		{
 			return Join(separator, values, false);
 		}
+			public static string[] Split(string s, bool trim, string separator)
+		{
+			string[] parts = SG(s, separator);
+			if (trim)
+			{
+				for (int i = 0; i < parts.Length; i++)
+				{
+					parts[i] = parts[i].Trim();
+				}
+			}
+			return parts;
+		}
+
+		public static bool ToBool(string s, bool defaultValue)
+		{
+			return cS(s, defaultValue);
+		}
+
+		public static int ToInt(string s, int defaultValue)
+		{
+			return z(s, defaultValue);
+		}
+
+		public static long ToLong(string s, long defaultValue)
+		{
+			long value;
+			return s != null && long.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+		}
+
+		public static double ToDouble(string s, double defaultValue)
+		{
+			double value;
+			return s != null && double.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+		}
+
+		public static string FormatDouble(double value)
+		{
+			return gm(value);
+		}
+
+		public static string FormatLong(long value)
+		{
+			return gN(value);
+		}
+
+		/// <summary>The name of an object's class, for its messages.</summary>
+		public static string GetClassName(object o)
+		{
+			return o == null ? "" : o.GetType().Name;
+		}
+
+		public static string ToLower(string s)
+		{
+			return gI(s);
+		}
+
+		public static string ToUpper(string s)
+		{
+			return gs(s);
+		}
+
+		public static string TrimStart(string s)
+		{
+			return s == null ? null : s.TrimStart();
+		}
+
+		public static string TrimEnd(string s)
+		{
+			return s == null ? null : s.TrimEnd();
+		}
+
+		/// <summary>The hexadecimal digits of the bytes, as ASCII bytes.</summary>
+		public static byte[] EncodeHex(byte[] bytes, bool lowerCase)
+		{
+			string hex = System.Convert.ToHexString(bytes);
+			return Encoding.ASCII.GetBytes(lowerCase ? hex.ToLowerInvariant() : hex);
+		}
+
+		public static string GetString(byte[] bytes)
+		{
+			return os(bytes);
+		}
+
+		public static string UrlDecode(string s)
+		{
+			return s == null ? null : System.Net.WebUtility.UrlDecode(s);
+		}
+
+		/// <summary>A value on one line for a tab-separated file: tabs, line breaks and backslashes escaped.</summary>
+		public static string TsvEscape(string s)
+		{
+			if (s == null)
+			{
+				return null;
+			}
+			return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
+		}
+
+		/// <summary>Reads a date in the given format (or any known format when none), or the default when the text is empty.</summary>
+		public static DateValue ParseDate(string s, DateValue defaultValue, string format)
+		{
+			if (string.IsNullOrEmpty(s))
+			{
+				return defaultValue;
+			}
+			return string.IsNullOrEmpty(format) ? DateValue.Parse(s) : DateValue.ParseFormat(s, format);
+		}
+
+		private static readonly object snowflakeLock = new object();
+		private static long snowflakeLastTime = -1;
+		private static long snowflakeSequence;
+
+		/// <summary>
+		/// The next Snowflake id: milliseconds since 2010-11-04 (41 bits), data center (5 bits),
+		/// worker (5 bits) and a sequence within the millisecond (12 bits).
+		/// </summary>
+		public static long NextSnowflakeId(int dataCenterId, int workerId)
+		{
+			lock (snowflakeLock)
+			{
+				long now = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 1288834974657L;
+				if (now == snowflakeLastTime)
+				{
+					snowflakeSequence = (snowflakeSequence + 1) & 4095;
+					if (snowflakeSequence == 0)
+					{
+						while (now <= snowflakeLastTime)
+						{
+							now = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 1288834974657L;
+						}
+					}
+				}
+				else
+				{
+					snowflakeSequence = 0;
+				}
+				snowflakeLastTime = now;
+				return (now << 22) | ((long)(dataCenterId & 31) << 17) | ((long)(workerId & 31) << 12) | snowflakeSequence;
+			}
+		}
 	}
 }

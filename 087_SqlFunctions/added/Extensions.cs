@@ -13,6 +13,7 @@ namespace SqlFunctions
 		public static TextBuilder oS(this TextBuilder b, TextBuilder value) { return b.Append(value); }
 		public static TextBuilder oS(this TextBuilder b, object value) { return b.Append(value); }
 		public static int P(this TextBuilder b) { return b.GetLength(); }
+		public static int Length(this TextBuilder b) { return b.GetLength(); }
 		public static char L(this TextBuilder b, int index) { return b.CharAt(index); }
 		public static void n(this TextBuilder b, int length) { b.SetLength(length); }
 		public static TextBuilder Ko(this TextBuilder b, int index, string value) { return b.Insert(index, value); }

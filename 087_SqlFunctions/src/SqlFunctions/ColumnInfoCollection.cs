@@ -78,7 +78,8 @@ namespace SqlFunctions
             return this.FindColumn(table, column) != null;
         }
 
-    protected internal override string GetColumnProperty(EvdeFen.Sql.ColumnInfo column, string property)
+    protected internal override string GetItemValue(EvdeFen.Sql.ColumnInfo column, string property) { return GetColumnProperty(column, property); }
+    protected internal string GetColumnProperty(EvdeFen.Sql.ColumnInfo column, string property)
     {
       if (StringUtil2.EqualsIgnoreCase("CatalogName", property))
         return column.GetCatalogName();
@@ -248,22 +249,26 @@ namespace SqlFunctions
       return new ColumnInfoCollection(filtered.ToArray(typeof (EvdeFen.Sql.ColumnInfo)));
     }
 
-        public override string ExtraInfoAt(int index, string name)
+        public override string GetExtraInfo(int index, string name) { return ExtraInfoAt(index, name); }
+        public string ExtraInfoAt(int index, string name)
         {
             return this.GetItem(index).GetExtraInfo(name);
         }
 
-        public override string ExtraInfoByName(string column, string name)
+        public override string GetExtraInfo(string column, string name) { return ExtraInfoByName(column, name); }
+        public string ExtraInfoByName(string column, string name)
         {
             return this.GetItemByName(column).GetExtraInfo(name);
         }
 
-        public override string[] ExtraInfoNamesAt(int index, string name)
+        public override string[] GetExtraInfoArray(int index, string name) { return ExtraInfoNamesAt(index, name); }
+        public string[] ExtraInfoNamesAt(int index, string name)
         {
             return this.GetItem(index).ListExtraInfoNames();
         }
 
-        public override string[] ExtraInfoNamesByName(string column)
+        public override string[] GetExtraInfoKeys(string column) { return ExtraInfoNamesByName(column); }
+        public string[] ExtraInfoNamesByName(string column)
         {
             return this.GetItemByName(column).ListExtraInfoNames();
         }
@@ -272,7 +277,8 @@ namespace SqlFunctions
         /// Null on either side compares as equal. Otherwise the order is catalog, then schema, then
         /// table, then column.
         /// </summary>
-        public override int CompareColumns(EvdeFen.Sql.ColumnInfo first, EvdeFen.Sql.ColumnInfo second)
+        public override int CompareItems(EvdeFen.Sql.ColumnInfo first, EvdeFen.Sql.ColumnInfo second) { return CompareColumns(first, second); }
+        public int CompareColumns(EvdeFen.Sql.ColumnInfo first, EvdeFen.Sql.ColumnInfo second)
         {
             bool anyNull = first == null || second == null;
             int result;
@@ -314,7 +320,8 @@ namespace SqlFunctions
             return result;
         }
 
-        protected internal override string GetColumnKey(EvdeFen.Sql.ColumnInfo column)
+        protected internal override string GetItemName(EvdeFen.Sql.ColumnInfo column) { return GetColumnKey(column); }
+        protected internal string GetColumnKey(EvdeFen.Sql.ColumnInfo column)
         {
             return column.GetColumnName();
         }
@@ -323,7 +330,8 @@ namespace SqlFunctions
     /// The table named in the message is the first column's table, even when the index is past the
     /// end.
     /// </summary>
-    protected internal override void ThrowInvalidColumnIndex(int index)
+    protected internal override void ThrowIndexOutOfRange(int index) { ThrowInvalidColumnIndex(index); }
+    protected internal void ThrowInvalidColumnIndex(int index)
     {
       if (this.GetCount() > 0)
         throw new ProviderException("SqlException", ErrorFactory2.FormatMessage("Invalid column index [{0}] for table '{1}'.", new object[2]
@@ -337,7 +345,8 @@ namespace SqlFunctions
       }));
     }
 
-    protected internal override void ThrowInvalidColumnName(string name)
+    protected internal override void ThrowKeyNotFound(string name) { ThrowInvalidColumnName(name); }
+    protected internal void ThrowInvalidColumnName(string name)
     {
       if (this.GetCount() > 0)
         throw new ProviderException("SqlException", ErrorFactory2.FormatMessage("Invalid column name '{0}' for table '{1}'.", new object[2]
@@ -355,7 +364,8 @@ namespace SqlFunctions
         /// Filter 1001 keeps visible columns. Filter 1002 keeps non-pseudo columns and drops any
         /// column whose flag cannot be parsed. Other filters go to the base class.
         /// </summary>
-        protected internal override bool MatchesFilter(EvdeFen.Sql.ColumnInfo column, int filter, string pattern, string extra)
+        protected internal override bool MatchesCriteria(EvdeFen.Sql.ColumnInfo column, int filter, string pattern, string extra) { return MatchesFilter(column, filter, pattern, extra); }
+        protected internal bool MatchesFilter(EvdeFen.Sql.ColumnInfo column, int filter, string pattern, string extra)
         {
             bool result;
             if (filter == 1001)
@@ -379,7 +389,7 @@ namespace SqlFunctions
                 }
                 else
                 {
-                    result = base.MatchesFilter(column, filter, pattern, extra);
+                    result = base.MatchesCriteria(column, filter, pattern, extra);
                 }
             }
             return result;

@@ -6,7 +6,8 @@ namespace SqlFunctions
 		/// Orders rows by ColumnName. If either row is null, or a ProviderException is thrown, the
 		/// comparison returns 0 or the last result computed.
 		/// </summary>
-		public override int CompareColumns(DataRow2 left, DataRow2 right)
+		public override int CompareItems(DataRow2 left, DataRow2 right) { return CompareColumns(left, right); }
+		public int CompareColumns(DataRow2 left, DataRow2 right)
 		{
 			if (left != null && right != null)
 			{
@@ -33,7 +34,8 @@ namespace SqlFunctions
 			return 0;
 		}
 
-		protected internal override string GetColumnKey(DataRow2 row)
+		protected internal override string GetItemName(DataRow2 row) { return GetColumnKey(row); }
+		protected internal string GetColumnKey(DataRow2 row)
 		{
 			try
 			{

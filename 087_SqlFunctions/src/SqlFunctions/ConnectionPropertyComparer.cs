@@ -6,7 +6,8 @@ namespace SqlFunctions
 		/// Orders rows by Category and then by Name. If either row is null, or a ProviderException
 		/// is thrown, the comparison returns 0 or the last result computed.
 		/// </summary>
-		public override int CompareRecords(DataRow2 left, DataRow2 right)
+		public override int CompareItems(DataRow2 left, DataRow2 right) { return CompareRecords(left, right); }
+		public int CompareRecords(DataRow2 left, DataRow2 right)
 		{
 			if (left != null && right != null)
 			{
@@ -36,7 +37,8 @@ namespace SqlFunctions
 		/// <summary>
 		/// A row without a readable Name is keyed by "", so such rows share one key.
 		/// </summary>
-		protected internal override string GetRecordKey(DataRow2 row)
+		protected internal override string GetItemName(DataRow2 row) { return GetRecordKey(row); }
+		protected internal string GetRecordKey(DataRow2 row)
 		{
 			try
 			{
@@ -48,7 +50,8 @@ namespace SqlFunctions
 			return "";
 		}
 
-		protected internal override void ThrowInvalidIndex(int index)
+		protected internal override void ThrowIndexOutOfRange(int index) { ThrowInvalidIndex(index); }
+		protected internal void ThrowInvalidIndex(int index)
 		{
 			throw new ProviderException("SqlException", ErrorFactory2.b("Invalid porperty index [{0}].", new object[]
 			{
@@ -56,7 +59,8 @@ namespace SqlFunctions
 			}));
 		}
 
-		protected internal override void ThrowInvalidName(string name)
+		protected internal override void ThrowKeyNotFound(string name) { ThrowInvalidName(name); }
+		protected internal void ThrowInvalidName(string name)
 		{
 			throw new ProviderException("SqlException", ErrorFactory2.b("Invalid property name '{0}'.", new object[]
 			{

@@ -21,7 +21,8 @@ namespace SqlFunctions
 		/// <param name="second">The second index info object</param>
 		/// <returns>An integer value greater than or equal to zero if obj2 is greater than or equal
 		/// to obj1, and a negative number otherwise.</returns>
-		public override int My(EvdeFen.Sql.IndexInfo first, EvdeFen.Sql.IndexInfo second)
+		public override int CompareItems(EvdeFen.Sql.IndexInfo first, EvdeFen.Sql.IndexInfo second) { return My(first, second); }
+		public int My(EvdeFen.Sql.IndexInfo first, EvdeFen.Sql.IndexInfo second)
 		{
 			// When either side is null the pair counts as equal. A null entry therefore has no
 			// fixed place in the sort order.
@@ -44,7 +45,8 @@ namespace SqlFunctions
 		/// <param name="index">The index info object</param>
 		/// <param name="field">The field for which to find a value</param>
 		/// <returns>The string value for the field within the provided index info object</returns>
-		protected internal override string Mh(EvdeFen.Sql.IndexInfo index, string field)
+		protected internal override string GetItemValue(EvdeFen.Sql.IndexInfo index, string field) { return Mh(index, field); }
+		protected internal string Mh(EvdeFen.Sql.IndexInfo index, string field)
 		{
 			// Any field name other than the four listed falls back to the table name.
 			if (StringUtil2.ch("CatalogName", field))
@@ -71,7 +73,8 @@ namespace SqlFunctions
 		/// </summary>
 		/// <param name="index">The index info object whose catalog name is needed</param>
 		/// <returns>Null, because index info objects do not support catalog restrictions.</returns>
-		protected internal override string gK(EvdeFen.Sql.IndexInfo index)
+		protected internal override string GetItemName(EvdeFen.Sql.IndexInfo index) { return gK(index); }
+		protected internal string gK(EvdeFen.Sql.IndexInfo index)
 		{
 			// Always returns null for every index.
 			return null;

@@ -173,6 +173,10 @@ namespace SqlFunctions
             this.filePath = file;
             this.maxLevel = level;
         }
+        public bool IsEnabled(int level, ILogModule module) { return level <= this.maxLevel; }
+        public void Log(int level, ILogModule module, string message, params object[] args) { Log(level, module.Name(), args == null || args.Length == 0 ? message : string.Format(message, args)); }
+        public void Log(int level, ILogModule module, byte[] message, int offset, int length) { Log(level, module.Name(), message, offset, offset + length); }
+        public void Log(int level, ILogModule module, Exception ex) { LogException(level, module.Name(), ex); }
         public void Log(int level, string label, string msg)
         {
             Log(level, label, msg, (string[])null);

@@ -1204,12 +1204,14 @@ namespace SqlFunctions
       return EmptyArrays.n();
     }
 
-    public override int Compare(PrimaryKeyInfo left, PrimaryKeyInfo right)
+    public override int CompareItems(PrimaryKeyInfo left, PrimaryKeyInfo right) { return Compare(left, right); }
+    public int Compare(PrimaryKeyInfo left, PrimaryKeyInfo right)
     {
       return 0;
     }
 
-    protected internal override string GetKey(PrimaryKeyInfo item)
+    protected internal override string GetItemName(PrimaryKeyInfo item) { return GetKey(item); }
+    protected internal string GetKey(PrimaryKeyInfo item)
     {
       return null;
     }

@@ -1107,7 +1107,8 @@ namespace SqlFunctions
             this.order = order;
         }
 
-        public override int Compare(string left, string right)
+        public override int CompareItems(string left, string right) { return Compare(left, right); }
+        public int Compare(string left, string right)
         {
             int leftOrder = (int) this.order[left];
             int rightOrder = (int) this.order[right];
@@ -1123,7 +1124,8 @@ namespace SqlFunctions
             return 0;
         }
 
-        protected internal override string GetKey(string item)
+        protected internal override string GetItemName(string item) { return GetKey(item); }
+        protected internal string GetKey(string item)
         {
             return null;
         }

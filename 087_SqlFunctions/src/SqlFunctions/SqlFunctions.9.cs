@@ -757,7 +757,7 @@ namespace SqlFunctions
 				throw new ExpressionException(-1, "Missing operands for " + ExpressionParser.GetOperatorText(op) + ".");
 			}
 			ExpressionParser other = (ExpressionParser)operands.Pop();
-			operands.Push(new BinaryNode(op, operand, other, options));
+			operands.Push(new BinaryOperatorNode(op, operand, other, options));
 		}
 		protected internal static bool IsNumber(object value)
 		{
@@ -924,9 +924,9 @@ namespace SqlFunctions
 		private ExpressionParser operand;
 	}
 
-	sealed class BinaryNode : ExpressionParser
+	sealed class BinaryOperatorNode : ExpressionParser
 	{
-		public BinaryNode(int op, ExpressionParser right, ExpressionParser left, int options) : base(options)
+		public BinaryOperatorNode(int op, ExpressionParser right, ExpressionParser left, int options) : base(options)
 		{
 			this.right = right;
 			this.left = left;

@@ -1002,9 +1002,11 @@ namespace SqlFunctions {
         /// Every pair compares equal and every key is null, so the order in which items were added
         /// is all that distinguishes them.
         /// </summary>
-        public override int Compare(EvdeFen.Sql.ForeignKeyInfo x, EvdeFen.Sql.ForeignKeyInfo y)
+        public override int CompareItems(EvdeFen.Sql.ForeignKeyInfo x, EvdeFen.Sql.ForeignKeyInfo y) { return Compare(x, y); }
+        public int Compare(EvdeFen.Sql.ForeignKeyInfo x, EvdeFen.Sql.ForeignKeyInfo y)
         { return 0; }
-        protected internal override string GetKey(EvdeFen.Sql.ForeignKeyInfo key)
+        protected internal override string GetItemName(EvdeFen.Sql.ForeignKeyInfo key) { return GetKey(key); }
+        protected internal string GetKey(EvdeFen.Sql.ForeignKeyInfo key)
         { return null; }
     }
 

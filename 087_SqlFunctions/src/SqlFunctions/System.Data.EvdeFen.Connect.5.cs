@@ -126,11 +126,13 @@ namespace SqlFunctions
 			}
 			return 0;
 		}
-		protected internal override string GetKey(SchemaInfo item)
+		protected internal override string GetItemName(SchemaInfo item) { return GetKey(item); }
+		protected internal string GetKey(SchemaInfo item)
 		{
 			return item.GetSchemaName();
 		}
-		protected internal override string GetFieldValue(SchemaInfo item, string field)
+		protected internal override string GetItemValue(SchemaInfo item, string field) { return GetFieldValue(item, field); }
+		protected internal string GetFieldValue(SchemaInfo item, string field)
 		{
 			if (StringUtil2.ch("CatalogName", field))
 			{
@@ -811,25 +813,30 @@ namespace SqlFunctions
 		{
 			return EmptyArrays.n<SpInfo>();
 		}
-		public override string GetExtraInfo7(int index, string name)
+		public override string GetExtraInfo(int index, string name) { return GetExtraInfo7(index, name); }
+		public string GetExtraInfo7(int index, string name)
 		{
 			return Y(index).GetExtraInfo(name);
 		}
 
-		public override string GetExtraInfo6(string key, string name)
+		public override string GetExtraInfo(string key, string name) { return GetExtraInfo6(key, name); }
+		public string GetExtraInfo6(string key, string name)
 		{
 			return X(key).GetExtraInfo(name);
 		}
-		public override string[] GetExtraInfoNames(int index, string name)
+		public override string[] GetExtraInfoArray(int index, string name) { return GetExtraInfoNames(index, name); }
+		public string[] GetExtraInfoNames(int index, string name)
 		{
 			return Y(index).ListExtraInfoNames();
 		}
 
-		public override string[] GetExtraInfoNamesByName(string key)
+		public override string[] GetExtraInfoKeys(string key) { return GetExtraInfoNamesByName(key); }
+		public string[] GetExtraInfoNamesByName(string key)
 		{
 			return X(key).ListExtraInfoNames();
 		}
-		protected internal override string GetFieldValue(SpInfo item, string field)
+		protected internal override string GetItemValue(SpInfo item, string field) { return GetFieldValue(item, field); }
+		protected internal string GetFieldValue(SpInfo item, string field)
 		{
 			if (StringUtil2.ch("CatalogName", field))
 			{
@@ -867,18 +874,21 @@ namespace SqlFunctions
 			}
 			return 0;
 		}
-		protected internal override string GetKey(SpInfo item)
+		protected internal override string GetItemName(SpInfo item) { return GetKey(item); }
+		protected internal string GetKey(SpInfo item)
 		{
 			return item.GetProcedureName();
 		}
-		protected internal override void ThrowInvalidIndex(int index)
+		protected internal override void ThrowIndexOutOfRange(int index) { ThrowInvalidIndex(index); }
+		protected internal void ThrowInvalidIndex(int index)
 		{
 			throw new ProviderException("SqlException", ErrorFactory2.b("Invalid procedure index [{0}].", new object[1]
 			{
 			index
 			}));
 		}
-		protected internal override void ThrowInvalidName(string name)
+		protected internal override void ThrowKeyNotFound(string name) { ThrowInvalidName(name); }
+		protected internal void ThrowInvalidName(string name)
 		{
 			throw new ProviderException("SqlException", ErrorFactory2.b("Invalid procedure name '{0}'", new object[1]
 			{
@@ -888,7 +898,8 @@ namespace SqlFunctions
 		/// <summary>
 		/// Filter 1001 shows every procedure that is not hidden, whatever the catalog and schema.
 		/// </summary>
-		protected internal override bool IsProcedureVisible(SpInfo item, int filter, string catalog, string schema)
+		protected internal override bool MatchesCriteria(SpInfo item, int filter, string catalog, string schema) { return IsProcedureVisible(item, filter, catalog, schema); }
+		protected internal bool IsProcedureVisible(SpInfo item, int filter, string catalog, string schema)
 		{
 			if (filter == 1001)
 			{
@@ -1100,21 +1111,25 @@ namespace SqlFunctions
 		{
 			return base.Y(index).GetOrdinal();
 		}
-		public override string GetExtraInfo3(int index, string name)
+		public override string GetExtraInfo(int index, string name) { return GetExtraInfo3(index, name); }
+		public string GetExtraInfo3(int index, string name)
 		{
 			return base.Y(index).GetExtraInfo(name);
 		}
 
-		public override string GetExtraInfo2(string key, string name)
+		public override string GetExtraInfo(string key, string name) { return GetExtraInfo2(key, name); }
+		public string GetExtraInfo2(string key, string name)
 		{
 			return X(key).GetExtraInfo(name);
 		}
-		public override string[] GetExtraInfoNames(int index, string name)
+		public override string[] GetExtraInfoArray(int index, string name) { return GetExtraInfoNames(index, name); }
+		public string[] GetExtraInfoNames(int index, string name)
 		{
 			return base.Y(index).ListExtraInfoNames();
 		}
 
-		public override string[] GetExtraInfoNamesByName(string key)
+		public override string[] GetExtraInfoKeys(string key) { return GetExtraInfoNamesByName(key); }
+		public string[] GetExtraInfoNamesByName(string key)
 		{
 			return X(key).ListExtraInfoNames();
 		}
@@ -1128,7 +1143,8 @@ namespace SqlFunctions
 			return 0;
 		}
 
-		protected internal override string GetFieldValue(SpParameterInfo item, string field)
+		protected internal override string GetItemValue(SpParameterInfo item, string field) { return GetFieldValue(item, field); }
+		protected internal string GetFieldValue(SpParameterInfo item, string field)
 		{
 			if (StringUtil2.ch("CatalogName", field))
 			{
@@ -1190,7 +1206,8 @@ namespace SqlFunctions
 			return EmptyArrays.n<SpParameterInfo>();
 		}
 
-		protected internal override string GetKey(SpParameterInfo item)
+		protected internal override string GetItemName(SpParameterInfo item) { return GetKey(item); }
+		protected internal string GetKey(SpParameterInfo item)
 		{
 			return item.GetParameterName();
 		}
@@ -1198,7 +1215,8 @@ namespace SqlFunctions
 		/// The message names the procedure of the first parameter and assumes that all entries
 		/// belong to one procedure.
 		/// </summary>
-		protected internal override void ThrowInvalidIndex(int index)
+		protected internal override void ThrowIndexOutOfRange(int index) { ThrowInvalidIndex(index); }
+		protected internal void ThrowInvalidIndex(int index)
 		{
 			if (base.a() > 0)
 			{
@@ -1213,7 +1231,8 @@ namespace SqlFunctions
 			index
 			}));
 		}
-		protected internal override void ThrowInvalidName(string name)
+		protected internal override void ThrowKeyNotFound(string name) { ThrowInvalidName(name); }
+		protected internal void ThrowInvalidName(string name)
 		{
 			if (base.a() > 0)
 			{

@@ -48,19 +48,23 @@ namespace SqlFunctions {
 			return -1;
 		}
 
-		public override string GetExtraInfo5(int index, string name) {
+		public override string GetExtraInfo(int index, string name) { return GetExtraInfo5(index, name); }
+		public string GetExtraInfo5(int index, string name) {
 			return Y(index).GetExtraInfo(name);
 		}
 		
-		public override string GetExtraInfo4(string name, string name2) {
+		public override string GetExtraInfo(string name, string name2) { return GetExtraInfo4(name, name2); }
+		public string GetExtraInfo4(string name, string name2) {
 			return X(name).GetExtraInfo(name2);
 		}
 
-		public override string[] GetExtraInfoNames(int index, string nm) {
+		public override string[] GetExtraInfoArray(int index, string nm) { return GetExtraInfoNames(index, nm); }
+		public string[] GetExtraInfoNames(int index, string nm) {
 			return Y(index).ListExtraInfoNames();
 		}
 		
-		public override string[] GetExtraInfoNames(string name) {
+		public override string[] GetExtraInfoKeys(string name) { return GetExtraInfoNames(name); }
+		public string[] GetExtraInfoNames(string name) {
 			return X(name).ListExtraInfoNames();
 		}
 		   
@@ -69,7 +73,8 @@ namespace SqlFunctions {
 		/// </summary>
 		/// <param name="o1">TableInfo.</param>
 		/// <param name="o2">TableInfo to compare.</param>
-		public override int Compare(TableInfo o1, TableInfo o2) {
+		public override int CompareItems(TableInfo o1, TableInfo o2) { return Compare(o1, o2); }
+		public int Compare(TableInfo o1, TableInfo o2) {
 			// A null on either side compares as equal (0), so a null entry matches any key in
 			// FindTableIndex.
 			if (o1 != null && o2 != null) {
@@ -94,13 +99,15 @@ namespace SqlFunctions {
 		/// </summary>
 		/// <param name="o">TableInfo.</param>
 		/// <returns>String table name.</returns>
-		protected internal override String GetKey(TableInfo o) {
+		protected internal override string GetItemName(TableInfo o) { return GetKey(o); }
+		protected internal String GetKey(TableInfo o) {
 			// Lookups by name use only the table name, so tables sharing a name across schemas
 			// share a key.
 			return o.GetTableName ();
 		}
 		        
-		protected internal override String GetFieldValue(TableInfo o, String property) {
+		protected internal override string GetItemValue(TableInfo o, String property) { return GetFieldValue(o, property); }
+		protected internal String GetFieldValue(TableInfo o, String property) {
 			if (StringUtil2.ch("CatalogName", property)) {
 				return o.GetCatalogName();
 			}
@@ -121,26 +128,29 @@ namespace SqlFunctions {
 			return o.GetTableName();
 		}
 
-		protected internal override bool MatchesFilter(TableInfo info, int filterType, string value, string property) {
+		protected internal override bool MatchesCriteria(TableInfo info, int filterType, string value, string property) { return MatchesFilter(info, filterType, value, property); }
+		protected internal bool MatchesFilter(TableInfo info, int filterType, string value, string property) {
 			// Filter type 1001 ignores value and property and keeps only entries that are not
 			// hidden.
 			if(filterType == 1001) {
 				return !(info.GetIsHidden());
 			} else if(property != null && property.Equals("TableName")) {
 				string internalName = info.GetExtraInfo("InternalTableName");
-				if(internalName != null && internalName.Length > 0 && base.MatchesFilter(info, filterType, value, "InternalTableName")) {
+				if(internalName != null && internalName.Length > 0 && base.MatchesCriteria(info, filterType, value, "InternalTableName")) {
 					return true;
 				}
 			}
 
-			return (base.MatchesFilter(info, filterType, value, property));
+			return (base.MatchesCriteria(info, filterType, value, property));
 		}
 
-		protected internal override void ThrowInvalidIndex(int index) {
+		protected internal override void ThrowIndexOutOfRange(int index) { ThrowInvalidIndex(index); }
+		protected internal void ThrowInvalidIndex(int index) {
 			throw new ProviderException("SqlException", ErrorFactory2.b("Invalid table index [{0}].", index));
 		}
 
-		protected internal override void ThrowInvalidName(string name) {
+		protected internal override void ThrowKeyNotFound(string name) { ThrowInvalidName(name); }
+		protected internal void ThrowInvalidName(string name) {
 			throw new ProviderException("SqlException", ErrorFactory2.b("Invalid table name '{0}'", name));
 		}
 	}
