@@ -279,4 +279,12 @@ namespace SqlFunctions
 	internal interface IZipEntryWriter
 	{
 	}
+
+	internal interface RowKey
+	{
+	}
+
+	internal interface MatchValue
+	{
+	}
 }
