@@ -10,6 +10,12 @@ namespace SqlFunctions
 			VALUE
 		}
 
+		/// <summary>The execution mode of a command: its CommandBehavior flags.</summary>
+		public static int ToExecutionMode(System.Data.CommandBehavior behavior)
+		{
+			return (int)behavior;
+		}
+
 		/// <summary>The DbType of a .NET value type.</summary>
 		public static System.Data.DbType r(System.Type type)
 		{
