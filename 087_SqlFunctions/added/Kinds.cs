@@ -48,4 +48,34 @@ namespace SqlFunctions
 		RefreshToken = 7,
 		TestOnly = 8
 	}
+
+	/// <summary>Which rows of a pseudo column's table a criteria names: all, a range, or specific values.</summary>
+	internal enum PseudoColumnKind
+	{
+		All,
+		Range,
+		Specific
+	}
+
+	/// <summary>The operational status of a network interface (IF_OPER_STATUS of the IP helper API).</summary>
+	internal enum IfOperStatus
+	{
+		Up = 1,
+		Down = 2,
+		Testing = 3,
+		Unknown = 4,
+		Dormant = 5,
+		NotPresent = 6,
+		LowerLayerDown = 7
+	}
+
+	/// <summary>Where an IP address prefix comes from (IP_PREFIX_ORIGIN of the IP helper API).</summary>
+	internal enum PrefixOrigin
+	{
+		Other = 0,
+		Manual = 1,
+		WellKnown = 2,
+		Dhcp = 3,
+		RouterAdvertisement = 4
+	}
 }
