@@ -15,7 +15,7 @@ namespace SqlFunctions
 	/// the subclass gives the layout and its Size; this class reads and writes fields by byte offset.
 	/// A structure made with no pointer owns a zeroed block of Size bytes and frees it.
 	/// </summary>
-	internal abstract class NativeStructBase : IDisposable
+	internal abstract partial class NativeStructBase : IDisposable
 	{
 		internal IntPtr p;
 		private bool ownsMemory;
@@ -152,5 +152,120 @@ namespace SqlFunctions
 		{
 			Marshal.WriteInt32(this.p, offset, value);
 		}
+		/// <summary>The address that the SOCKET_ADDRESS at offset points to (a sockaddr_in or sockaddr_in6), or null.</summary>
+		protected System.Net.IPAddress v(int offset)
+		{
+			IntPtr sockaddr = ReadIntPtr(offset);
+			if (sockaddr == IntPtr.Zero)
+			{
+				return null;
+			}
+			short family = Marshal.ReadInt16(sockaddr);
+			if (family == (short)System.Net.Sockets.AddressFamily.InterNetworkV6)
+			{
+				byte[] address = new byte[16];
+				Marshal.Copy(sockaddr + 8, address, 0, 16);
+				return new System.Net.IPAddress(address, (uint)Marshal.ReadInt32(sockaddr, 24));
+			}
+			byte[] v4 = new byte[4];
+			Marshal.Copy(sockaddr + 4, v4, 0, 4);
+			return new System.Net.IPAddress(v4);
+		}
+
+		/// <summary>The address list node that the pointer points to, or null.</summary>
+		protected IpAddressEntry f(IntPtr pointer)
+		{
+			return pointer == IntPtr.Zero ? null : new IpAddressEntry(false, pointer);
+		}
+
+		/// <summary>The unicast address node that the pointer points to, or null.</summary>
+		protected UnicastAddress e(IntPtr pointer)
+		{
+			return pointer == IntPtr.Zero ? null : new UnicastAddress(false, pointer);
+		}
+
+		/// <summary>The IP_ADDR_STRING node that the pointer points to, or null.</summary>
+		protected IpAddressNode u(IntPtr pointer)
+		{
+			return pointer == IntPtr.Zero ? null : new IpAddressNode(false, pointer);
+		}
+
+		/// <summary>The IP_ADDR_STRING node held inline at offset.</summary>
+		protected IpAddressNode r(int offset)
+		{
+			return new IpAddressNode(false, this.p + offset);
+		}
+	}
+
+	/// <summary>
+	/// An IP_ADDR_STRING node of the IP helper API: the next node, the address text (16 bytes), the
+	/// mask text (16 bytes) and a context value.
+	/// </summary>
+	internal sealed class IpAddressNode : NativeStructBase
+	{
+		internal static int NextOffset = 0;
+		internal static int AddressOffset = IpAddressNode.NextOffset + StructBase.PTR_SIZE;
+		internal static int MaskOffset = IpAddressNode.AddressOffset + 16;
+		internal static int ContextOffset = IpAddressNode.MaskOffset + 16;
+		internal static int F = IpAddressNode.ContextOffset + 4 + (StructBase.PTR_SIZE == 8 ? 4 : 0);
+
+		protected override int Size
+		{
+			get { return IpAddressNode.F; }
+		}
+
+		internal IpAddressNode(bool ownsMemory, IntPtr pointer) : base(ownsMemory, pointer)
+		{
+		}
+
+		/// <summary>The next node, or null at the end of the list.</summary>
+		internal IpAddressNode L()
+		{
+			return u(ReadIntPtr(IpAddressNode.NextOffset));
+		}
+
+		/// <summary>The address text of this node.</summary>
+		internal IpAddressText O()
+		{
+			return new IpAddressText(ReadCString(IpAddressNode.AddressOffset, 16));
+		}
+	}
+
+	/// <summary>The dotted text of an IP address (IP_ADDRESS_STRING); c gives it.</summary>
+	internal sealed class IpAddressText
+	{
+		private readonly string text;
+
+		internal IpAddressText(string text)
+		{
+			this.text = text;
+		}
+
+		internal string c()
+		{
+			return this.text;
+		}
+	}
+
+	/// <summary>A Win32 error code that an IP helper call returned.</summary>
+	internal sealed class CSystemException : System.ComponentModel.Win32Exception
+	{
+		internal CSystemException(int code) : base(code)
+		{
+		}
+	}
+
+	/// <summary>The network parameters of the host (GetNetworkParams), as IpHelper.GetNetworkParameters reads them.</summary>
+	internal sealed class NetworkParameters
+	{
+		internal string hostName;
+		internal string domainName;
+		internal int nodeType;
+		internal string dnsServer;
+		internal string otherDNSServers;
+		internal string scopeId;
+		internal bool routingEnabled;
+		internal bool proxyEnabled;
+		internal bool dnsEnabled;
 	}
 }
