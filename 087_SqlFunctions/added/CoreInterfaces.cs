@@ -287,4 +287,12 @@ namespace SqlFunctions
 	internal interface MatchValue
 	{
 	}
+
+	/// <summary>A rule that rewrites a column of a query (IIF, IF, COALESCE, NULLIF, system variables) when it applies.</summary>
+	internal interface RewriteRule
+	{
+		bool CanRewrite(EvdeFen.Sql.SqlColumn column);
+
+		EvdeFen.Sql.SqlExpression Rewrite(EvdeFen.Sql.SqlColumn column);
+	}
 }
