@@ -295,4 +295,15 @@ namespace SqlFunctions
 
 		EvdeFen.Sql.SqlExpression Rewrite(EvdeFen.Sql.SqlColumn column);
 	}
+
+	/// <summary>
+	/// A rewrite of the expressions of a query (SqlRewriteHelpers.RewriteExpression walks the tree):
+	/// xt tells whether an expression under its parent is to be rewritten, xF gives its replacement.
+	/// </summary>
+	internal interface ExpressionRewriter2
+	{
+		bool xt(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent);
+
+		EvdeFen.Sql.SqlExpression xF(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent);
+	}
 }
