@@ -359,5 +359,61 @@ namespace SqlFunctions
 				return (now << 22) | ((long)(dataCenterId & 31) << 17) | ((long)(workerId & 31) << 12) | snowflakeSequence;
 			}
 		}
+			/// <summary>The script name of a formatter: its class name in lower case, without a trailing "Formatter".</summary>
+		public static string GetFormatterName(object formatter)
+		{
+			string name = GetClassName(formatter);
+			if (name.EndsWith("Formatter", System.StringComparison.Ordinal) && name.Length > "Formatter".Length)
+			{
+				name = name.Substring(0, name.Length - "Formatter".Length);
+			}
+			return name.ToLowerInvariant();
+		}
+
+		public static string GetExceptionMessage(Exception e)
+		{
+			return QA(e);
+		}
+
+		public static string GetErrorMessage(Exception e)
+		{
+			return QA(e);
+		}
+
+		public static int ParseInt(string s, int defaultValue)
+		{
+			return z(s, defaultValue);
+		}
+
+		public static double ParseDouble(string s, double defaultValue)
+		{
+			return ToDouble(s, defaultValue);
+		}
+
+		public static bool ToBoolean(string s, bool defaultValue)
+		{
+			return cS(s, defaultValue);
+		}
+
+		public static bool ParseBool(string s, bool defaultValue)
+		{
+			return cS(s, defaultValue);
+		}
+
+		public static string IntToString(int value)
+		{
+			return value.ToString(CultureInfo.InvariantCulture);
+		}
+
+		public static string ToUpperInvariant(string s)
+		{
+			return gs(s);
+		}
+
+		/// <summary>Percent-encodes a text for a URL or an OAuth signature (RFC 3986 unreserved characters stay).</summary>
+		public static string gD(string s)
+		{
+			return s == null ? null : System.Uri.EscapeDataString(s);
+		}
 	}
 }
