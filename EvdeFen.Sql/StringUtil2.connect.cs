@@ -415,5 +415,13 @@ namespace SqlFunctions
 		{
 			return s == null ? null : System.Uri.EscapeDataString(s);
 		}
+			/// <summary>The line break of the platform.</summary>
+		public static string NewLine = System.Environment.NewLine;
+
+		/// <summary>Splits on a separator text; trim trims each part.</summary>
+		public static string[] ox(string s, bool trim, string separator)
+		{
+			return Split(s, trim, separator);
+		}
 	}
 }
