@@ -173,6 +173,22 @@ namespace OAuthClient
 
 		/// <summary>-1, 0 or 1 as this date is before, equal to or after the other.</summary>
 		public int Lt(DateParser other) { return Math.Sign(this.value.Ticks.CompareTo(other.value.Ticks)); }
+		public int CompareTo(DateParser other) { return this.Lt(other); }
+
+		/// <summary>Whole days (0), hours (1), minutes (2), seconds (3) or milliseconds (4) from this date to the other.</summary>
+		public long Difference(DateParser other, int unit)
+		{
+			TimeSpan span = other.value - this.value;
+			switch (unit)
+			{
+			case 0: return (long)span.TotalDays;
+			case 1: return (long)span.TotalHours;
+			case 2: return (long)span.TotalMinutes;
+			case 3: return (long)span.TotalSeconds;
+			case 4: return (long)span.TotalMilliseconds;
+			default: throw new ArgumentException("Unknown date part " + unit + ".");
+			}
+		}
 
 		// Formatting.
 		/// <summary>The date in the pattern: "file" gives the file time, "s" the sortable form, empty the ISO form.</summary>
@@ -223,5 +239,6 @@ namespace OAuthClient
 		public static DateParser Ec(string text, DateParser now, string pattern) { return DateParser.Parse(text, pattern); }
 		/// <summary>Reads a date written as a file time.</summary>
 		public static DateParser km(string text, DateParser now) { return DateParser.u(text, "FILE"); }
+		public static DateParser ParseDate(string text, DateParser now, string pattern) { return Ec(text, now, pattern); }
 	}
 }

@@ -16,12 +16,12 @@ namespace OAuthClient
 		}
 
 		public void t(string key, object value) { this[key] = value; }
-		public void Put(string key, object value) { this[key] = value; }
+		public void Put(object key, object value) { this[key] = value; }
 		public void Set(string key, object value) { this[key] = value; }
 		public void add(string key, object value) { this[key] = value; }
 
 		public object k(string key) { return key == null ? null : this[key]; }
-		public object Get(string key) { return this.k(key); }
+		public object Get(object key) { return key == null ? null : this[key]; }
 		public object get(string key) { return this.k(key); }
 		public object GetValue(string key) { return this.k(key); }
 

@@ -21,6 +21,11 @@ namespace OAuthClient
 			return new MIRORELException(code, c(message, args));
 		}
 
+		public static MIRORELException Create(string code, string message, params object[] args)
+		{
+			return Y(code, message, args);
+		}
+
 		public static MIRORELException CreateException(string code, string message)
 		{
 			return new MIRORELException(code, message);

@@ -97,6 +97,20 @@ namespace OAuthClient
 		public static string[] Tokenize(string s, bool trim, string separators, bool skipEmpty) { return i(s, trim, separators, skipEmpty); }
 		public static string[] SplitTokens(string s, bool trim, string separators, bool skipEmpty) { return i(s, trim, separators, skipEmpty); }
 		public static string[] SplitList(string s, bool trim, string separators, bool skipEmpty) { return i(s, trim, separators, skipEmpty); }
+		public static bool StringEquals(string a, string b) { return kN(a, b); }
+		public static string DefaultIfEmpty(string s, string defaultValue) { return kq(s, defaultValue); }
+		public static string LongToString(long value) { return Tj(value); }
+
+		/// <summary>Quotes a value for a CSV line when it holds a comma, a quote or a line break.</summary>
+		public static string CsvEscape(string s)
+		{
+			if (s == null || s.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) < 0)
+			{
+				return s;
+			}
+			return "\"" + s.Replace("\"", "\"\"") + "\"";
+		}
+
 		public static string[] D(string s, bool trim, char separator, bool skipEmpty) { return i(s, trim, separator.ToString(), skipEmpty); }
 	}
 

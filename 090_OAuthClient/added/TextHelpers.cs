@@ -44,6 +44,7 @@ namespace OAuthClient
 
 		public TextBuilder2 Append(string value) { return this.nwd(value); }
 		public TextBuilder2 Append(char value) { return this.nwd(value); }
+		public TextBuilder2 Append(object value) { return this.nwd(value); }
 
 		public void Kb(char[] chars, int offset, int count) { this.text.Append(chars, offset, count); }
 		public void Insert(int index, string value) { this.text.Insert(index, value); }
