@@ -277,3 +277,14 @@ namespace OAuthClient
 		public AttributeEnumerator GetKeyEnumerator() { return this.W(); }
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>A typed list read by position: a .NET list with the names that the callers use.</summary>
+	public class ItemList2<T> : List<T>
+	{
+		public T P(int index) { return this[index]; }
+		public int H() { return this.Count; }
+		public void B(int index) { this.RemoveAt(index); }
+	}
+}
