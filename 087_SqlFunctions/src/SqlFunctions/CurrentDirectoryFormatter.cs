@@ -17,6 +17,7 @@ namespace SqlFunctions
 				+ "<output desc='The current working directory.'/>"
 				+ "</mirorel:info>";
 		}
+		public string Evaluate(string[] values, string[] args) { return GetCurrentDirectoryPath(values, args); }
 		public  string GetCurrentDirectoryPath(string[] values, string[] args)
 		{
 			try

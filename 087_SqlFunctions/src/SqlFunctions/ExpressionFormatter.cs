@@ -19,6 +19,7 @@ namespace SqlFunctions
 				+ "<output desc='The value of the expression.'/>"
 				+ "</mirorel:info>";
 		}
+		public string Evaluate(string[] values, string[] args) { return EvaluateExpression(values, args); }
 		public  string EvaluateExpression(string[] values, string[] args)
 		{
 			if (args.Length < 1)

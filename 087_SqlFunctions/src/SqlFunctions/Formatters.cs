@@ -105,6 +105,7 @@ namespace SqlFunctions
 		}
 	}
 	internal abstract class FormatterBase2 {
+		public string Evaluate(string[] values, string[] args) { return Format(values, args); }
 		public string Format(string[] values, string[] args) {
 			try {
 				if (values.Length > 1) {
@@ -123,6 +124,7 @@ namespace SqlFunctions
 	}
 	internal abstract class AttributeFormatterBase
 	{
+		public string Evaluate(string[] values, string[] args) { return Format(values, args); }
 		public string Format(string[] values, string[] args) {
 			try {
 				if (values.Length > 1) {

@@ -10,6 +10,7 @@ namespace SqlFunctions
 			return "<mirorel:info title='[rss:attr | googlemeter([label][, integer_width][, integer_height])]' desc='Returns a Google-o-meter chart pointing to the specified attribute value.'><ns prefix='Graphic'    name='http://www.melmetro.com/formatters/graphics' /><input name='label'  desc='The optional chart label.' default='' /><input name='width'  desc='The optional width of the chart. Default is 400.' default='400' /><input name='height' desc='The optional height of the chart. Default is 600.' default='600' /><output desc='Google-o-meter chart pointing to the specified attr value.'/></mirorel:info>";
 		}
 
+		public string Evaluate(string[] values, string[] args) { return BuildMeterImages(values, args); }
 		public string BuildMeterImages(string[] attrvals, string[] secondaryAttrVals) {
       string res = "";
 

@@ -10,6 +10,7 @@ namespace SqlFunctions
 			return "<mirorel:info title='[rss:attr | googleqrcode([integer_width][, integer_height][, encoding])]' desc='Returns a QR code that encodes the attribute value.'><ns prefix='Graphic'    name='http://www.melmetro.com/formatters/graphics' /><input name='width'  desc='The optional width of the output. Default is 400.' default='400' /><input name='height' desc='The optional height of the output. Default is 600.' default='600' /><input name='encoding' desc='The optional encoding of the output. Available encodings are Shift_JIS, UTF-8, or ISO-8859-1. Default is UTF-8.' /><output desc='Google-o-meter chart pointing to the specified attr value.'/></mirorel:info>";
 		}
 
+		public string Evaluate(string[] values, string[] args) { return BuildQrImages(values, args); }
 		public string BuildQrImages(string[] attrvals, string[] secondaryAttrVals) {
       string res = "";
 

@@ -12,6 +12,7 @@ namespace SqlFunctions {
 			return "<mirorel:info title='[rss:attr | " + StringUtil2.GetFormatterName(this) + "([separator])]' desc='Implodes multiple values to a string separated by a separator.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><input name='separator' desc='The optional separator.' default=' ' /><output desc='All the values of the attribute concatenated using the separator.'/>.'</mirorel:info>";
 		}
 
+		public string Evaluate(string[] values, string[] args) { return JoinValues(values, args); }
 		public string JoinValues(string[] attrvals, string[] secondaryAttrVals) {
 			var separator = " ";
 

@@ -8,6 +8,7 @@ namespace SqlFunctions {
     /// <summary>
     /// Works on every value of a multi-valued attribute at once, not on a single value.
     /// </summary>
+    public string Evaluate(string[] values, string[] args) { return Apply(values, args); }
     public string Apply(string[] values, string[] args) {
       // Concatenate all values of an attribute and return a string with with values delimited by delim
 

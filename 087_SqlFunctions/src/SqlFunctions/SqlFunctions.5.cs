@@ -647,6 +647,7 @@ namespace SqlFunctions
     {
       return "<mirorel:info title='[rss:attr | arrayaverage()]' desc='Returns the average of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><output desc='A double value.'/></mirorel:info>";
     }
+    public string Evaluate(string[] values, string[] args) { return Compute(values, args); }
     public String Compute (String[] values,String[] args)
     {
       double sum=0;
@@ -665,6 +666,7 @@ namespace SqlFunctions
     {
       return "<mirorel:info title='[rss:attr | arrayfind(substring)]' desc='Returns the index at which the string is found in the attribute array. The index is 1 based.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><input name='searchstring' desc='The string to search for in the original value.' required='true' /><output desc='The index at which the string is found.  If the string is not found, -1 is returned.'/></mirorel:info>";
     }
+    public string Evaluate(string[] values, string[] args) { return Compute(values, args); }
     public String Compute (String[] values,String[] args)
     {
       if (args.Length<1)
@@ -689,6 +691,7 @@ namespace SqlFunctions
     {
       return "<mirorel:info title='[rss:attr | arraymax()]' desc='Returns the maximum value of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><output desc='A double value.'/></mirorel:info>";
     }
+    public string Evaluate(string[] values, string[] args) { return Compute(values, args); }
     public String Compute (String[] values,String[] args)
     {
       double max=0;
@@ -719,6 +722,7 @@ namespace SqlFunctions
     {
       return "<mirorel:info title='[rss:attr | arraymedian()]' desc='Returns the median of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><output desc='A double value.'/></mirorel:info>";
     }
+    public string Evaluate(string[] values, string[] args) { return Compute(values, args); }
     public String Compute (String[] values,String[] args)
     {
       double median=0;
@@ -754,6 +758,7 @@ namespace SqlFunctions
       // as 0.
       return "<mirorel:info title='[rss:attr | arraymin()]' desc='Returns the minimum value of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><output desc='A double value.'/></mirorel:info>";
     }
+    public string Evaluate(string[] values, string[] args) { return Compute(values, args); }
     public String Compute (String[] values,String[] args)
     {
       double min=0;
@@ -779,6 +784,7 @@ namespace SqlFunctions
     {
       return "<mirorel:info title='[rss:attr | arraymode([index])]' desc='Returns the mode of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><input name='index' desc='The index of modes.' required='1' /><output desc='Return the mode value when the mode exist in the array, or return an empty.'/></mirorel:info>";
     }
+    public string Evaluate(string[] values, string[] args) { return Compute(values, args); }
     public String Compute (String[] values,String[] args)
     {
       ParentList modes=new ParentList();
@@ -840,6 +846,7 @@ namespace SqlFunctions
     {
       return "<mirorel:info title='[rss:attr | arraysum()]' desc='Returns the sum of the attribute array elements.'><ns prefix=String         name=http://www.formatter-schema.example/formatters/string /><output desc='A double value.'/></mirorel:info>";
     }
+    public string Evaluate(string[] values, string[] args) { return Compute(values, args); }
     public String Compute (String[] values,String[] args)
     {
       double sum=0;
