@@ -7,6 +7,20 @@ namespace SqlFunctions
 	public static partial class StringUtil2
 	{
 		public static bool EqualsIgnoreCase(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+		public static bool w(string a, string b, bool ignoreCase) { return string.Equals(a, b, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal); }
+		public static bool cS(string s, bool defaultValue) { return ToBool(s, defaultValue); }
+		public static string GetFunctionName(object function) { return Qx(function); }
+		public static string GetFormatterName(object formatter) { return Qx(formatter); }
+
+		/// <summary>Quotes a value for a CSV line when it holds a comma, a quote or a line break.</summary>
+		public static string CsvEscape(string s)
+		{
+			if (s == null || s.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) < 0)
+			{
+				return s;
+			}
+			return "\"" + s.Replace("\"", "\"\"") + "\"";
+		}
 		public static string FormatInt(int value) { return value.ToString(CultureInfo.InvariantCulture); }
 
 		/// <summary>Reads an integer; the default when the text is empty or not a number.</summary>
