@@ -23,6 +23,85 @@ namespace SqlFunctions
 		}
 		public static string FormatInt(int value) { return value.ToString(CultureInfo.InvariantCulture); }
 
+		public static string GetString(byte[] data) { return data == null ? null : System.Text.Encoding.UTF8.GetString(data); }
+		public static string GetClassName(object formatter) { return Qx(formatter); }
+		public static string GetMessage(Exception e) { return e == null ? "" : (string.IsNullOrEmpty(e.Message) ? e.GetType().Name : e.Message); }
+		public static int ToInt(string s, int defaultValue) { return z(s, defaultValue); }
+		public static long ToLong(string s, long defaultValue)
+		{
+			long value;
+			return s != null && long.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+		}
+		public static double ToDouble(string s, double defaultValue)
+		{
+			double value;
+			return s != null && double.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+		}
+		public static string FormatLong(long value) { return value.ToString(CultureInfo.InvariantCulture); }
+		public static string FormatDouble(double value) { return value.ToString("R", CultureInfo.InvariantCulture); }
+		public static string ToUpper(string s) { return s == null ? null : s.ToUpperInvariant(); }
+		public static string ToLower(string s) { return s == null ? null : s.ToLowerInvariant(); }
+		public static string TrimStart(string s) { return s == null ? null : s.TrimStart(); }
+		public static string TrimEnd(string s) { return s == null ? null : s.TrimEnd(); }
+		public static string UrlDecode(string s) { return s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' ')); }
+
+		/// <summary>Escapes a value for a tab-separated line.</summary>
+		public static string TsvEscape(string s) { return s == null ? null : s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\r", "\\r").Replace("\n", "\\n"); }
+
+		/// <summary>The bytes as hexadecimal characters (lower case when lower is set).</summary>
+		public static byte[] EncodeHex(byte[] data, bool lower)
+		{
+			string hex = Convert.ToHexString(data);
+			return System.Text.Encoding.ASCII.GetBytes(lower ? hex.ToLowerInvariant() : hex);
+		}
+
+		/// <summary>Splits on any of the separator characters; with trim, parts are trimmed and empty ones dropped.</summary>
+		public static string[] Split(string s, bool trim, string separators)
+		{
+			if (s == null)
+			{
+				return new string[0];
+			}
+			return s.Split(separators.ToCharArray(), trim ? StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries : StringSplitOptions.None);
+		}
+		public static string[] ox(string s, bool trim, string separators) { return Split(s, trim, separators); }
+		public static string[] Split(string s, char separator) { return s == null ? new string[0] : s.Split(separator); }
+
+		/// <summary>Reads a date in the given format (any usual form when there is none).</summary>
+		public static DateValue ParseDate(string text, DateValue now, string format)
+		{
+			return string.IsNullOrEmpty(format) ? DateValue.Parse(text) : DateValue.ParseFormat(text, format);
+		}
+
+		private static long snowflakeLast;
+		private static long snowflakeSequence;
+
+		/// <summary>A unique 64-bit id: milliseconds since 2010-11-04 (41 bits), data center (5), worker (5), sequence (12).</summary>
+		public static long NextSnowflakeId(int dataCenterId, int workerId)
+		{
+			lock (typeof(StringUtil2))
+			{
+				long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 1288834974657L;
+				if (now == snowflakeLast)
+				{
+					snowflakeSequence = (snowflakeSequence + 1) & 4095;
+					if (snowflakeSequence == 0)
+					{
+						while (now <= snowflakeLast)
+						{
+							now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 1288834974657L;
+						}
+					}
+				}
+				else
+				{
+					snowflakeSequence = 0;
+				}
+				snowflakeLast = now;
+				return (now << 22) | ((long)(dataCenterId & 31) << 17) | ((long)(workerId & 31) << 12) | snowflakeSequence;
+			}
+		}
+
 		/// <summary>Reads an integer; the default when the text is empty or not a number.</summary>
 		public static int z(string s, int defaultValue)
 		{
@@ -99,5 +178,11 @@ namespace SqlFunctions
 		internal static string Substring(string s, int start, int end) { return s.Substring(start, end - start); }
 		internal static string Substring(string s, int start) { return s.Substring(start); }
 		internal static bool n(string a, string b) { return string.Equals(a, b, StringComparison.Ordinal); }
+	}
+
+	/// <summary>The length under the name the callers use.</summary>
+	public partial class TextBuilder
+	{
+		public int Length() { return this.GetLength(); }
 	}
 }

@@ -771,7 +771,7 @@ using System.Text;
    /// methods taking (offset, count) or (start, length) take a length.
    /// </summary>
    [System.Reflection.DefaultMember("Item")]
-   public class TextBuilder
+   public partial class TextBuilder
    {
       private System.Text.StringBuilder builder;
       [System.Runtime.CompilerServices.SpecialName]
