@@ -6,7 +6,7 @@ namespace SqlFunctions{
 /// List wrapper over a held List&lt;T&gt;. SetList and the implicit conversions share that instance
 /// rather than copying it, so changes made through either side are seen by both.
 /// </summary>
-public class ItemList<T> : System.Collections.Generic.IEnumerable<T>, System.Collections.IEnumerable, System.Collections.Generic.ICollection<T>, System.Collections.Generic.IList<T>, System.Collections.IList, System.Collections.ICollection, System.ICloneable{
+public partial class ItemList<T> : System.Collections.Generic.IEnumerable<T>, System.Collections.IEnumerable, System.Collections.Generic.ICollection<T>, System.Collections.Generic.IList<T>, System.Collections.IList, System.Collections.ICollection, System.ICloneable{
     private System.Collections.Generic.List<T> items;
     public ItemList()
     {this.items = new System.Collections.Generic.List<T>();}
