@@ -24,6 +24,30 @@ namespace SqlFunctions
 		public static string FormatInt(int value) { return value.ToString(CultureInfo.InvariantCulture); }
 
 		public static string GetString(byte[] data) { return data == null ? null : System.Text.Encoding.UTF8.GetString(data); }
+		public static string IntToString(int value) { return FormatInt(value); }
+		public static string gm(double value) { return FormatDouble(value); }
+		public static string GetExceptionMessage(System.Exception e) { return GetMessage(e); }
+		public static int ParseInt(string s, int defaultValue) { return z(s, defaultValue); }
+		public static int ParseInt(string s) { return int.Parse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture); }
+		public static int ParseInt32(string s, int defaultValue) { return z(s, defaultValue); }
+		public static string gI(string s) { return s == null ? null : s.Trim(); }
+		public static byte[] QJ(string s) { return s == null ? null : System.Text.Encoding.UTF8.GetBytes(s); }
+		public static bool PathExists(string path) { return System.IO.File.Exists(path) || System.IO.Directory.Exists(path); }
+		public static bool IsDirectory(string path) { return System.IO.Directory.Exists(path); }
+		public static string GetDirectoryName(string path) { return System.IO.Path.GetDirectoryName(path); }
+		public static string GetPathRoot(string path) { return System.IO.Path.GetPathRoot(path); }
+		public static string k(string folder, string name) { return System.IO.Path.Combine(folder ?? "", name ?? ""); }
+
+		/// <summary>Escapes the characters that XML text may not hold; with attribute, quotes too.</summary>
+		public static string cj(string s, bool attribute)
+		{
+			if (s == null)
+			{
+				return null;
+			}
+			string text = s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
+			return attribute ? text.Replace("\"", "&quot;").Replace("'", "&apos;") : text;
+		}
 		public static string GetClassName(object formatter) { return Qx(formatter); }
 		public static string GetMessage(Exception e) { return e == null ? "" : (string.IsNullOrEmpty(e.Message) ? e.GetType().Name : e.Message); }
 		public static int ToInt(string s, int defaultValue) { return z(s, defaultValue); }
