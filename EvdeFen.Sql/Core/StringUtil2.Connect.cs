@@ -6,6 +6,9 @@ namespace SqlFunctions
 	/// <summary>String helpers that the Connect driver's formatters and statements call.</summary>
 	public static partial class StringUtil2
 	{
+		/// <summary>The line break of the formatters' output.</summary>
+		public static readonly string deb = "\n";
+
 		public static bool EqualsIgnoreCase(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
 		public static bool w(string a, string b, bool ignoreCase) { return string.Equals(a, b, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal); }
 		public static bool cS(string s, bool defaultValue) { return ToBool(s, defaultValue); }
