@@ -51,6 +51,58 @@ namespace SqlFunctions
 			string text = s.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 			return attribute ? text.Replace("\"", "&quot;").Replace("'", "&apos;") : text;
 		}
+		public static string gN(int value) { return FormatInt(value); }
+		public static string QA(System.Exception e) { return GetMessage(e); }
+		public static string oT(string s, string oldValue, string newValue) { return s == null || string.IsNullOrEmpty(oldValue) ? s : s.Replace(oldValue, newValue ?? ""); }
+		public static string ValueOrDefault(string s, string defaultValue) { return string.IsNullOrEmpty(s) ? defaultValue : s; }
+		public static bool cF(string a, string b) { return EqualsIgnoreCase(a, b); }
+		public static bool cc(string s, bool defaultValue) { return ToBool(s, defaultValue); }
+		public static double ParseDouble(string s, double defaultValue) { return ToDouble(s, defaultValue); }
+		/// <summary>True when the text is a whole number.</summary>
+		public static bool Qk(string s)
+		{
+			long value;
+			return s != null && long.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
+		}
+		/// <summary>Percent-encodes a text as one URL component.</summary>
+		public static string gD(string s) { return s == null ? "" : Uri.EscapeDataString(s); }
+		/// <summary>Escapes a value for a pipe-separated, single-line text.</summary>
+		public static string Qc(string s) { return s == null ? null : s.Replace("\\", "\\\\").Replace("|", "\\|").Replace("\r", "\\r").Replace("\n", "\\n"); }
+		public static DateValue s(string text, DateValue now, string format) { return ParseDate(text, now, format); }
+		public static byte[] Si(byte[] data, bool lower) { return EncodeHex(data, lower); }
+		public static string oP(byte[] data) { return GetString(data); }
+
+		/// <summary>A text as a JSON string literal, quotes included.</summary>
+		public static string oJ(string s)
+		{
+			if (s == null)
+			{
+				return "null";
+			}
+			System.Text.StringBuilder sb = new System.Text.StringBuilder("\"");
+			foreach (char c in s)
+			{
+				switch (c)
+				{
+				case '"': sb.Append("\\\""); break;
+				case '\\': sb.Append("\\\\"); break;
+				case '\n': sb.Append("\\n"); break;
+				case '\r': sb.Append("\\r"); break;
+				case '\t': sb.Append("\\t"); break;
+				default:
+					if (c < ' ')
+					{
+						sb.Append("\\u").Append(((int)c).ToString("x4"));
+					}
+					else
+					{
+						sb.Append(c);
+					}
+					break;
+				}
+			}
+			return sb.Append('"').ToString();
+		}
 		public static string GetClassName(object formatter) { return Qx(formatter); }
 		public static string GetMessage(Exception e) { return e == null ? "" : (string.IsNullOrEmpty(e.Message) ? e.GetType().Name : e.Message); }
 		public static int ToInt(string s, int defaultValue) { return z(s, defaultValue); }
