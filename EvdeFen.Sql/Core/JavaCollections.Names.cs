@@ -9,6 +9,7 @@ namespace SqlFunctions
 		public int CM() { return this.ItemCount(); }
 		public int Size() { return this.ItemCount(); }
 		public int GetSize() { return this.ItemCount(); }
+		public int GetCount() { return this.ItemCount(); }
 		public T hx(int index) { return this.GetAt(index); }
 		public T Get(int index) { return this.GetAt(index); }
 		public T GetItem(int index) { return this.GetAt(index); }

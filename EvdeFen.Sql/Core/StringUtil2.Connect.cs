@@ -103,6 +103,33 @@ namespace SqlFunctions
 			}
 			return sb.Append('"').ToString();
 		}
+		public static string DoubleToString(double value) { return FormatDouble(value); }
+		public static string HtmlDecode(string s) { return System.Net.WebUtility.HtmlDecode(s); }
+		/// <summary>Encodes the characters that HTML may not hold; with all, every non-ASCII character too.</summary>
+		public static string HtmlEncode(string s, bool all)
+		{
+			string text = System.Net.WebUtility.HtmlEncode(s);
+			if (!all || text == null)
+			{
+				return text;
+			}
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			foreach (char c in text)
+			{
+				if (c > 127)
+				{
+					sb.Append("&#").Append((int)c).Append(';');
+				}
+				else
+				{
+					sb.Append(c);
+				}
+			}
+			return sb.ToString();
+		}
+		public static bool Qm(byte[] a, byte[] b) { return a == null ? b == null : b != null && ((ReadOnlySpan<byte>)a).SequenceEqual(b); }
+		public static string Su(string separator, string[] values) { return string.Join(separator, values); }
+		public static string QG(string format, string[] values) { return string.Format(CultureInfo.InvariantCulture, format, values); }
 		public static string GetClassName(object formatter) { return Qx(formatter); }
 		public static string GetMessage(Exception e) { return e == null ? "" : (string.IsNullOrEmpty(e.Message) ? e.GetType().Name : e.Message); }
 		public static int ToInt(string s, int defaultValue) { return z(s, defaultValue); }
@@ -257,6 +284,8 @@ namespace SqlFunctions
 		internal static string Substring(string s, int start, int end) { return s.Substring(start, end - start); }
 		internal static string Substring(string s, int start) { return s.Substring(start); }
 		internal static bool n(string a, string b) { return string.Equals(a, b, StringComparison.Ordinal); }
+		/// <summary>The text of the builder from start up to (not including) end.</summary>
+		internal static string d(TextBuilder builder, int start, int end) { return Substring(builder.ToString(), start, end); }
 	}
 
 	/// <summary>The length under the name the callers use.</summary>
