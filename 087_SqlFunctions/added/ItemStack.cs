@@ -1,9 +1,10 @@
+using System.Collections;
 using System.Collections.Generic;
 
 namespace SqlFunctions
 {
 	/// <summary>A last-in first-out stack whose items can also be read by position from the bottom.</summary>
-	internal class ItemStack<T>
+	internal class ItemStack<T> : IEnumerable<T>
 	{
 		private readonly List<T> items = new List<T>();
 
@@ -52,5 +53,8 @@ namespace SqlFunctions
 		public void v() { Clear(); }
 		public int i() { return Count(); }
 		public T Q(int index) { return GetAt(index); }
+
+		public IEnumerator<T> GetEnumerator() { return this.items.GetEnumerator(); }
+		IEnumerator IEnumerable.GetEnumerator() { return this.items.GetEnumerator(); }
 	}
 }

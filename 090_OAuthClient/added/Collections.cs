@@ -258,6 +258,7 @@ namespace OAuthClient
 		}
 
 		public bool ContainsKey(TKey key) { return key != null && this.map.ContainsKey(key); }
+		public bool ContainsKey(object key) { return key is TKey && this.map.ContainsKey((TKey)key); }
 		public void r(TKey key)
 		{
 			if (key != null)
@@ -274,5 +275,16 @@ namespace OAuthClient
 		public AttributeEnumerator W() { return new AttributeEnumerator(this.map.Keys); }
 		public AttributeEnumerator GetKeys() { return this.W(); }
 		public AttributeEnumerator GetKeyEnumerator() { return this.W(); }
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>A typed list read by position: a .NET list with the names that the callers use.</summary>
+	public class ItemList2<T> : List<T>
+	{
+		public T P(int index) { return this[index]; }
+		public int H() { return this.Count; }
+		public void B(int index) { this.RemoveAt(index); }
 	}
 }
