@@ -59,7 +59,8 @@ namespace SqlFunctions
             return item.GetCatalogName();
         }
 
-        protected override internal string GetItemField(EvdeFen.Sql.CatalogInfo item, string field)
+        protected override internal string GetItemValue(EvdeFen.Sql.CatalogInfo item, string field) { return GetItemField(item, field); }
+        protected internal string GetItemField(EvdeFen.Sql.CatalogInfo item, string field)
         {
             if (StringUtil2.ch("CatalogName", field))
             {
