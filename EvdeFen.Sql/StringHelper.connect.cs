@@ -14,25 +14,5 @@ namespace SqlFunctions
 			return new string(chars, start, end - start);
 		}
 
-		internal static string d(TextBuilder text, int start, int end)
-		{
-			return text.Substring(start, end - start);
-		}
-
-		internal static string Substring(string s, int start, int end)
-		{
-			return s.Substring(start, end - start);
-		}
-
-		internal static string Substring(string s, int start)
-		{
-			return s.Substring(start);
-		}
-
-		/// <summary>Equal, ignoring case.</summary>
-		internal static bool n(string a, string b)
-		{
-			return string.Equals(a, b, System.StringComparison.OrdinalIgnoreCase);
-		}
 	}
 }

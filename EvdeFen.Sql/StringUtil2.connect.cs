@@ -7,55 +7,10 @@ namespace SqlFunctions
 	/// <summary>String and value helpers that the Connect driver (087) calls, from their callers.</summary>
 	public static partial class StringUtil2
 	{
-		/// <summary>Equal, ignoring case.</summary>
-		public static bool cF(string a, string b)
-		{
-			return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
-		}
-
-		public static bool EqualsIgnoreCase(string a, string b)
-		{
-			return cF(a, b);
-		}
-
-		/// <summary>Lower case (invariant).</summary>
-		public static string gI(string s)
-		{
-			return s == null ? null : s.ToLowerInvariant();
-		}
-
 		/// <summary>Upper case (invariant).</summary>
 		public static string gs(string s)
 		{
 			return s == null ? null : s.ToUpperInvariant();
-		}
-
-		/// <summary>Whether s starts with prefix.</summary>
-		public static bool w(string s, string prefix, bool ignoreCase)
-		{
-			return s != null && prefix != null && s.StartsWith(prefix, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
-		}
-
-		/// <summary>A whole number, or the default when the text is empty or no number.</summary>
-		public static int z(string s, int defaultValue)
-		{
-			int value;
-			return s != null && int.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
-		}
-
-		/// <summary>A truth value ("true"/"false", "1"/"0", "yes"/"no"), or the default.</summary>
-		public static bool cS(string s, bool defaultValue)
-		{
-			if (string.IsNullOrEmpty(s))
-			{
-				return defaultValue;
-			}
-			switch (s.Trim().ToLowerInvariant())
-			{
-				case "true": case "1": case "yes": case "on": return true;
-				case "false": case "0": case "no": case "off": return false;
-			}
-			return defaultValue;
 		}
 
 		/// <summary>The text, or the default when it is empty.</summary>
@@ -69,43 +24,9 @@ namespace SqlFunctions
 			return cS(s, defaultValue);
 		}
 
-		/// <summary>A number as text (invariant culture, no trailing ".0").</summary>
-		public static string gm(double value)
-		{
-			return value.ToString("R", CultureInfo.InvariantCulture);
-		}
-
 		public static string gN(long value)
 		{
 			return value.ToString(CultureInfo.InvariantCulture);
-		}
-
-		/// <summary>The name of a function object, for its messages.</summary>
-		public static string GetFunctionName(object function)
-		{
-			return function == null ? "" : function.GetType().Name;
-		}
-
-		public static string Qx(object function)
-		{
-			return GetFunctionName(function);
-		}
-
-		/// <summary>The message of an exception.</summary>
-		public static string QA(Exception e)
-		{
-			return e == null ? "" : e.Message;
-		}
-
-		public static string GetMessage(Exception e)
-		{
-			return QA(e);
-		}
-
-		/// <summary>Formats a message with string arguments.</summary>
-		public static string QG(string format, string[] args)
-		{
-			return args == null || args.Length == 0 ? format : string.Format(CultureInfo.InvariantCulture, format, args);
 		}
 
 		public static string om(string format, string[] args, bool unused)
@@ -152,12 +73,6 @@ namespace SqlFunctions
 			return b.ToString();
 		}
 
-		/// <summary>A JSON string literal, with its quotes.</summary>
-		public static string oJ(string s)
-		{
-			return "\"" + ce(s, false) + "\"";
-		}
-
 		/// <summary>Appends the text, escaped for JSON, to the builder.</summary>
 		public static void oo(string s, bool asciiOnly, TextBuilder builder)
 		{
@@ -187,11 +102,6 @@ namespace SqlFunctions
 			return s.Split(new string[] { separator }, StringSplitOptions.None);
 		}
 
-		public static string k(string folder, string name)
-		{
-			return System.IO.Path.Combine(folder, name);
-		}
-
 		public static bool e(string path)
 		{
 			return System.IO.File.Exists(path);
@@ -219,5 +129,29 @@ namespace SqlFunctions
 		{
 			return Join(separator, values, false);
 		}
+
+		public static string GetErrorMessage(Exception e)
+		{
+			return QA(e);
+		}
+
+		public static bool ToBoolean(string s, bool defaultValue)
+		{
+			return cS(s, defaultValue);
+		}
+
+		public static bool ParseBool(string s, bool defaultValue)
+		{
+			return cS(s, defaultValue);
+		}
+
+		public static string ToUpperInvariant(string s)
+		{
+			return gs(s);
+		}
+
+			/// <summary>The line break of the platform.</summary>
+		public static string NewLine = System.Environment.NewLine;
+
 	}
 }
