@@ -4,6 +4,7 @@ using System.Linq;
 using MyIdentityProvider.Abstraction.Classe;
 using MyIdentityProvider.Abstraction.Interface;
 using MyIdentityProvider.Abstraction.MyEnum;
+using MyIdentityProvider.Service.Converters;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;
@@ -160,8 +161,8 @@ public static class ControleurIdentityProvider
 				CallBackResponseChargementCacheIdentityProvider callBack = new CallBackResponseChargementCacheIdentityProvider
 				{
 					CallBackType = 0,
-					ChargementCacheIdPEnCours = configurationIdentityProvider.Identifiant,
-					DateHeure = System.DateTime.Now
+					Debut = new DebutProto { Configuration = configurationIdentityProvider.ToProto() },
+					DateHeure = System.DateTime.Now.ToString("o")
 				};
 				// The task is not awaited, so a write failure does not stop the other sessions
 				// from being notified. gRPC allows only one pending write per stream, so two
@@ -180,9 +181,8 @@ public static class ControleurIdentityProvider
 				CallBackResponseChargementCacheIdentityProvider callBack = new CallBackResponseChargementCacheIdentityProvider
 				{
 					CallBackType = 1,
-					ChargementCacheIdPEnCours = configurationIdentityProvider.Identifiant,
-					Progression = progression,
-					DateHeure = System.DateTime.Now
+					EnCours = new EnCoursProto { Configuration = configurationIdentityProvider.ToProto(), Progression = progression.ToProtoEnum() },
+					DateHeure = System.DateTime.Now.ToString("o")
 				};
 				status.CallBack.WriteAsync(callBack);
 			});
@@ -202,11 +202,8 @@ public static class ControleurIdentityProvider
 				CallBackResponseChargementCacheIdentityProvider callBack = new CallBackResponseChargementCacheIdentityProvider
 				{
 					CallBackType = 2,
-					ChargementCacheIdPEnCours = configurationIdentityProvider.Identifiant,
-					Duree = infoChargementCacheIdP.DureeChargement,
-					NbrGroupes = infoChargementCacheIdP.NbrGroupes,
-					NbrUtilisateurs = infoChargementCacheIdP.NbrUtilisateurs,
-					DateHeure = System.DateTime.Now
+					Termine = new TermineProto { Configuration = configurationIdentityProvider.ToProto(), Informations = infoChargementCacheIdP.ToProto() },
+					DateHeure = System.DateTime.Now.ToString("o")
 				};
 				status.CallBack.WriteAsync(callBack);
 			});
@@ -222,9 +219,9 @@ public static class ControleurIdentityProvider
 				CallBackResponseChargementCacheIdentityProvider callBack = new CallBackResponseChargementCacheIdentityProvider
 				{
 					CallBackType = 3,
-					ChargementCacheIdPEnCours = configurationIdentityProvider.Identifiant,
+					EnErreur = new EnErreurProto { Configuration = configurationIdentityProvider.ToProto(), Message = message },
 					MessageErreur = message,
-					DateHeure = System.DateTime.Now
+					DateHeure = System.DateTime.Now.ToString("o")
 				};
 				status.CallBack.WriteAsync(callBack);
 			});
