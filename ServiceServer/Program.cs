@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Server.Kestrel.Core;
+using MyIdentityProvider.Server.Classe;
 
 // Start of the back end (the "TelbeZa_Analytical_Service" that MyServiceHelper installs):
 // hosts the gRPC services over HTTP/2 on the clients' default port 9089, plus any port given with --urls.
@@ -12,7 +13,13 @@ builder.WebHost.ConfigureKestrel((context, kestrel) =>
         kestrel.Listen(System.Net.IPAddress.Parse(uri.Host == "localhost" ? "127.0.0.1" : uri.Host), uri.Port, listen => listen.Protocols = HttpProtocols.Http2);
     }
 });
-builder.Services.AddGrpc();
+// The clients lift the receive limit (MyGrpcClientHelper); the server takes messages of any size too.
+builder.Services.AddGrpc(options => options.MaxReceiveMessageSize = null);
+
+// Identity providers, as 082's ProgramHelper registers them (the Azure ones stay out of the build).
+MyActiveDirectory.FW.Classe.IdentityProviderActiveDirectory.InitialiserActiveDirectory();
+MyIdentityProvider.FW.Classe.IdentityProviderAucun.InitialiserAucun();
 
 var app = builder.Build();
+app.MapGrpcService<ServiceIdentityProviderServeur>();
 app.Run();
