@@ -1,4 +1,6 @@
+using Grpc.Core;
 using Grpc.Net.Client;
+using GalroVik.FW.Classe;
 using Microsoft.AspNetCore.Mvc.Testing;
 using MyIdentity.BI.Interface;
 using MyIdentity.BI.MyEditeur;
@@ -7,6 +9,7 @@ using MyIdentityProvider.Abstraction.Classe;
 using MyIdentityProvider.Service;
 using MyIdentityProvider.Service.Classe;
 using MyIdentityProvider.Service.Fabrique;
+using TelbeZa.RPC;
 using Xunit;
 
 namespace ServiceServer.Tests;
@@ -52,5 +55,38 @@ public class ServiceIdentityProviderServeurTests
         var retour = client.TesterConnexion(new ConfigurationAzureB2C("tenant", "id", "client", "secret", "domaine", "login", "ropc"));
         Assert.False(retour.IsOperationReussie);
         Assert.Contains("Type d'identity provider inconnu", retour.MessageErreur);
+    }
+
+    [Fact]
+    public async Task La_session_abonnee_recoit_le_debut_et_l_erreur_du_chargement_du_cache()
+    {
+        using var factory = new WebApplicationFactory<Program>();
+        var channel = GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpHandler = factory.Server.CreateHandler() });
+        var client = new IdentityProviderService.IdentityProviderServiceClient(channel);
+        var session = new Metadata { { CleSession.SESSION_KEY, Guid.NewGuid().ToString() } };
+        // Active Directory can't load here (no directory on this machine), so the load ends in error.
+        var configuration = new ConfigurationIdentityProviderProto { ActiveDirectory = new ConfigurationActiveDirectoryProto { Domaine = "annuaire.test" } };
+
+        Assert.True((await client.InitialiserAsync(new TelbeZa.RPC.Empty(), session)).IsOperationReussie);
+        using var abonnement = client.Abonner(new TelbeZa.RPC.Empty(), session);
+        var lecture = abonnement.ResponseStream.MoveNext(CancellationToken.None);
+        var recus = new List<CallBackResponseChargementCacheIdentityProvider>();
+        RetourAvecErreurProto retour = null;
+        // The stream is attached once the server has taken the Abonner call: load again until a start and an error came.
+        for (int i = 0; i < 50 && !(recus.Any(r => r.RetourCase == CallBackResponseChargementCacheIdentityProvider.RetourOneofCase.Debut) && recus.Any(r => r.RetourCase == CallBackResponseChargementCacheIdentityProvider.RetourOneofCase.EnErreur)); i++)
+        {
+            retour = await client.ChargerCacheIdentityProviderAsync(configuration);
+            while (await Task.WhenAny(lecture, Task.Delay(100)) == lecture && await lecture)
+            {
+                recus.Add(abonnement.ResponseStream.Current);
+                lecture = abonnement.ResponseStream.MoveNext(CancellationToken.None);
+            }
+        }
+
+        var debut = recus.First(r => r.RetourCase == CallBackResponseChargementCacheIdentityProvider.RetourOneofCase.Debut);
+        Assert.Equal("annuaire.test", debut.Debut.Configuration.ActiveDirectory.Domaine);
+        var erreur = recus.First(r => r.RetourCase == CallBackResponseChargementCacheIdentityProvider.RetourOneofCase.EnErreur);
+        Assert.Equal(3, erreur.CallBackType);
+        Assert.False(retour.IsOperationReussie);
     }
 }
