@@ -26,6 +26,7 @@ namespace MyBuilder.BI.BI.Classe
     public class Alerte : IAlerte, ICopyable, IEnregistrable
     {
         #region ClassBase
+        public string Tag { get; set; }
         /// <summary>
         /// Each instance gets a new identifier. Copy and Charger may overwrite it with the source's
         /// one.

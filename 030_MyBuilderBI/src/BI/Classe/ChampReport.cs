@@ -35,7 +35,7 @@ namespace MyBuilder.BI.BI.Classe
     /// Représente les champs calculés d'un <see cref="ReportExecutableBase"/>.
     /// </summary>
     [ClasseAutomatized("ReportField", HasPostCharger = true, HasPostEnregistrer = true, HasPostCopy = true)]
-    public class ChampReport : ChampCalculed, IReadOnlyChampRupture, IChampDimensionSimple, IChampPodium, IChampSousTotal, IChampTriAvecCalcul, IChampMiseEnForme, IChampListingSousTotal, IChampIndicateurSousTotal, IChampIndicateur, IChampDifferenceVariation, IChampKPI, IChampMaitreDetail
+    public partial class ChampReport : ChampCalculed, IReadOnlyChampRupture, IChampDimensionSimple, IChampPodium, IChampSousTotal, IChampTriAvecCalcul, IChampMiseEnForme, IChampListingSousTotal, IChampIndicateurSousTotal, IChampIndicateur, IChampDifferenceVariation, IChampKPI, IChampMaitreDetail
     {
         #region Champs
 

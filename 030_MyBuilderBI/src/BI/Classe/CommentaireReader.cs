@@ -22,6 +22,7 @@ public class CommentaireReader : ICommentaireReader
     private readonly IList<string> _errorAdresse = new List<string>();
     private IRetourAvecErreur _error;
     private readonly IPersistanceReport _persistReport;
+    public string MotCleCommentaire => PersistanceReport.cCOMMENTAIRE_VERSION1.Trim();
 
     public CommentaireReader()
     {

@@ -23,6 +23,9 @@ namespace MyBuilder.BI.BI.Classe
     public class Format: IReadOnlyFormat, IReadOnlyFormatPodium, IEquatable<Format>, IFormatPodium, IEnregistrable, ICopyable
 	{
 		private readonly EspionGC espionGC;
+		public string Tag { get; set; }
+		public bool IsDrillable { get; set; }
+		public bool IsSecondaryDrillable { get; set; }
 
 		/// <summary>
 		/// Initialiser runs before the identifier is assigned, and each new instance gets a unique

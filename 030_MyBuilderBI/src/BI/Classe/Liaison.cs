@@ -216,7 +216,7 @@ namespace MyBuilder.BI.BI.Classe
             // Initialiser recreates the field with the current _model before loading, so _model
             // must already be set on this instance.
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, _monChamp, "Champ");
-            Nom = groupe.GetProprieteAndRemove("Libelle", defaultValue: string.Empty, convert: x => x);
+            Nom = groupe.GetProprieteAndRemove("Libelle", defaut: string.Empty, convert: x => x);
             retourErreur.AddRange(groupe.GetListAndRemove(LiaisonDetails, isChargerDepuisGray, args, "LiaisonDetail", defaultValue: null, createItem: CreerLiaisonDetail));
             return retourErreur;
         }
@@ -224,7 +224,7 @@ namespace MyBuilder.BI.BI.Classe
         public void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
         {
             groupe.AjouterIEnregistrable(args, _monChamp, false, "Champ");
-            groupe.AjouterValeur(Nom, "Libelle", defaultValue: string.Empty);
+            groupe.AjouterValeur(Nom, "Libelle", defaut: string.Empty);
             groupe.AjouterFromList(args, LiaisonDetails, "LiaisonDetail");
         }
 

@@ -26,7 +26,7 @@ namespace MyBuilder.BI.BI.Classe;
 /// Extends the base manager with two local servers. One holds the sources saved locally and the
 /// other holds the sources of the open workbook.
 /// </summary>
-public class ManagerProjetBuilder : ManagerProjetBuilderBase
+public partial class ManagerProjetBuilder : ManagerProjetBuilderBase
 {
   private readonly ManagerInstanceEnCours _ManagerInstanceEnCours;
   private readonly List<ServeurLocal> _ServeursLocals;

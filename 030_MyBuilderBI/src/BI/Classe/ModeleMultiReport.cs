@@ -15,7 +15,7 @@ namespace MyBuilder.BI.BI.Classe
     /// Le modèle pour le report multi
     /// </summary>
     [MyKernel.BI.Attribut.ClasseAutomatizedAttribute(IsPersistable = false)]
-    public sealed class ModeleMultiReport : IModeleSource, IGestionnaireChamp, IGenerateurIdentifiant<IChampBase>,
+    public sealed partial class ModeleMultiReport : IModeleSource, IGestionnaireChamp, IGenerateurIdentifiant<IChampBase>,
         IChampOwner, IIdentifiable, ICopyable
     {
         /// <summary>

@@ -11,7 +11,7 @@ namespace MyBuilder.BI.BI.Classe
     /// Noeud de Fixer.
     /// </summary>
     [DebuggerDisplay("Nom = {Nom}, Count = {Enfants.Count}")]
-    public sealed class NoeudFixer : INoeudFixer, IReadOnlyNoeudFixerExecution, INom
+    public sealed partial class NoeudFixer : INoeudFixer, IReadOnlyNoeudFixerExecution, INom
     {
         private INoeudFixer _Parent;
         private readonly List<NoeudFixer> _Enfants;

@@ -543,32 +543,32 @@ namespace MyBuilder.BI.BI.Classe
             // GetListAndRemove then fills.
             InitialiserValeurs();
             RetourAvecListErreur retourAvecListErreur = new RetourAvecListErreur();
-            IsExecuterAvecGraphe = groupe.GetProprieteAndRemove("GrapheArecGraphe", "GrapheAvecGraphe", defaultValeur: false);
-            IsGraphiqueAutonome = groupe.GetProprieteAndRemove("GrapheAutonome", defaultValeur: false);
+            IsExecuterAvecGraphe = groupe.GetProprieteAndRemove("GrapheArecGraphe", "GrapheAvecGraphe", defaut: false);
+            IsGraphiqueAutonome = groupe.GetProprieteAndRemove("GrapheAutonome", defaut: false);
             HauteurGraphe = groupe.GetProprieteAndRemove("GrapheHauteur", "A1", 200);
             LargeurGraphe = groupe.GetProprieteAndRemove("GrapheLargeur", "B1", 400);
-            IsConserverProportion = groupe.GetProprieteAndRemove("GrapheConserverProportion", defaultValeur: true);
-            PositionGraphe = groupe.GetProprieteAndRemove("GraphePosition", defaultValeur: EnumPositionGraphique.AuMilieu);
-            PositionTitreGraphe = groupe.GetProprieteAndRemove("GraphePositionTitre", defaultValeur: EnumPositionTitreGraphique.Rien);
+            IsConserverProportion = groupe.GetProprieteAndRemove("GrapheConserverProportion", defaut: true);
+            PositionGraphe = groupe.GetProprieteAndRemove("GraphePosition", defaut: EnumPositionGraphique.AuMilieu);
+            PositionTitreGraphe = groupe.GetProprieteAndRemove("GraphePositionTitre", defaut: EnumPositionTitreGraphique.Rien);
             TitreGraphe = groupe.GetProprieteAndRemove("GrapheTitre", "Graphe2Titre", string.Empty);
-            IsSeparationAvecTitreReport = groupe.GetProprieteAndRemove("GrapheSeparationTitreReport", defaultValeur: false);
-            TypeGraphe = groupe.GetProprieteAndRemove("GrapheType", defaultValeur: EnumTypeGraphique.Bar);
+            IsSeparationAvecTitreReport = groupe.GetProprieteAndRemove("GrapheSeparationTitreReport", defaut: false);
+            TypeGraphe = groupe.GetProprieteAndRemove("GrapheType", defaut: EnumTypeGraphique.Bar);
             // In the older key, only the exact string "grille" converts to true.
-            IsAbscisseColonneGraphe = groupe.GetProprieteAndRemove("GrapheAbscissecolonne", "Graphe5AbscissePointilles", defaultValeur: false, (string val) => val == "grille");
-            PositionLegendeGraphe = groupe.GetProprieteAndRemove("GraphePositionLegende", defaultValeur: EnumPositionLegendeGraphique.Top);
+            IsAbscisseColonneGraphe = groupe.GetProprieteAndRemove("GrapheAbscissecolonne", "Graphe5AbscissePointilles", defaut: false, (string val) => val == "grille");
+            PositionLegendeGraphe = groupe.GetProprieteAndRemove("GraphePositionLegende", defaut: EnumPositionLegendeGraphique.Top);
             // Errors from loading the series overrides are collected rather than thrown, so
             // loading goes on with the remaining keys.
             retourAvecListErreur.AddRange(groupe.GetListAndRemove(SurchargeSerie, isChargerDepuisGray, args, "GrapheSurchargeSerie", null, (GroupePersistantDico sousGroupe) => new SurchargeSerie()));
 
-            IsAjusterTaille = groupe.GetProprieteAndRemove("GrapheAjusterTaille", defaultValeur: false);
+            IsAjusterTaille = groupe.GetProprieteAndRemove("GrapheAjusterTaille", defaut: false);
             BackColor1 = groupe.GetProprieteAsNullableAndRemove<Color>("GrapheCouleurFond1");
             BackColor2 = groupe.GetProprieteAsNullableAndRemove<Color>("GrapheCouleurFond2");
             BorderColor = groupe.GetProprieteAsNullableAndRemove<Color>("GrapheCouleurBordure");
             TotalColor = groupe.GetProprieteAsNullableAndRemove<Color>("GrapheCouleurTotal");
             PositiveColor = groupe.GetProprieteAsNullableAndRemove<Color>("GrapheCouleurPositif");
             NegativeColor = groupe.GetProprieteAsNullableAndRemove<Color>("GrapheCouleurNegatif");
-            Border = groupe.GetProprieteAndRemove("GrapheBordure", defaultValeur: EnumEpaisseurBordure.Mince);
-            IsCoinsArrondi = groupe.GetProprieteAndRemove("GrapheCoinsArrondi", defaultValeur: false);
+            Border = groupe.GetProprieteAndRemove("GrapheBordure", defaut: EnumEpaisseurBordure.Mince);
+            IsCoinsArrondi = groupe.GetProprieteAndRemove("GrapheCoinsArrondi", defaut: false);
             // PostCharger must run last, because it reads the size, type and overrides loaded
             // above. Its errors are merged only when it reports a failure.
             RetourAvecListErreur retourPostCharger = PostCharger(groupe, isChargerDepuisGray);
@@ -584,22 +584,22 @@ namespace MyBuilder.BI.BI.Classe
         {
             // IsExecuterAvecGraphe is not written here, so after saving and reloading it comes
             // back false unless the group holds one of its load keys.
-            groupe.AjouterValeur(IsGraphiqueAutonome, "GrapheAutonome", defaultValeur: false);
+            groupe.AjouterValeur(IsGraphiqueAutonome, "GrapheAutonome", defaut: false);
             // Each default passed here matches the one used in Charger and InitialiserValeurs.
             // Change them together, or values equal to a default may be skipped on save and read
             // back differently.
             groupe.AjouterValeur(HauteurGraphe, "GrapheHauteur", 200);
             groupe.AjouterValeur(LargeurGraphe, "GrapheLargeur", 400);
-            groupe.AjouterValeur(IsConserverProportion, "GrapheConserverProportion", defaultValeur: true);
-            groupe.AjouterValeur(PositionGraphe, "GraphePosition", defaultValeur: EnumPositionGraphique.AuMilieu);
-            groupe.AjouterValeur(PositionTitreGraphe, "GraphePositionTitre", defaultValeur: EnumPositionTitreGraphique.Rien);
+            groupe.AjouterValeur(IsConserverProportion, "GrapheConserverProportion", defaut: true);
+            groupe.AjouterValeur(PositionGraphe, "GraphePosition", defaut: EnumPositionGraphique.AuMilieu);
+            groupe.AjouterValeur(PositionTitreGraphe, "GraphePositionTitre", defaut: EnumPositionTitreGraphique.Rien);
             groupe.AjouterValeur(TitreGraphe, "GrapheTitre", string.Empty);
-            groupe.AjouterValeur(IsSeparationAvecTitreReport, "GrapheSeparationTitreReport", defaultValeur: false);
-            groupe.AjouterValeur(TypeGraphe, "GrapheType", defaultValeur: EnumTypeGraphique.Bar);
-            groupe.AjouterValeur(IsAbscisseColonneGraphe, "GrapheAbscissecolonne", defaultValeur: false);
-            groupe.AjouterValeur(PositionLegendeGraphe, "GraphePositionLegende", defaultValeur: EnumPositionLegendeGraphique.Top);
+            groupe.AjouterValeur(IsSeparationAvecTitreReport, "GrapheSeparationTitreReport", defaut: false);
+            groupe.AjouterValeur(TypeGraphe, "GrapheType", defaut: EnumTypeGraphique.Bar);
+            groupe.AjouterValeur(IsAbscisseColonneGraphe, "GrapheAbscissecolonne", defaut: false);
+            groupe.AjouterValeur(PositionLegendeGraphe, "GraphePositionLegende", defaut: EnumPositionLegendeGraphique.Top);
             groupe.AjouterFromList(args, SurchargeSerie, "GrapheSurchargeSerie");
-            groupe.AjouterValeur(IsAjusterTaille, "GrapheAjusterTaille", defaultValeur: false);
+            groupe.AjouterValeur(IsAjusterTaille, "GrapheAjusterTaille", defaut: false);
 
             // Colours are written only when set. Charger reads them as nullable, so an absent key
             // loads back as null, meaning no colour was chosen.
@@ -633,8 +633,8 @@ namespace MyBuilder.BI.BI.Classe
                 groupe.AjouterValeur(NegativeColor.Value, "GrapheCouleurNegatif");
             }
 
-            groupe.AjouterValeur(Border, "GrapheBordure", defaultValeur: EnumEpaisseurBordure.Mince);
-            groupe.AjouterValeur(IsCoinsArrondi, "GrapheCoinsArrondi", defaultValeur: false);
+            groupe.AjouterValeur(Border, "GrapheBordure", defaut: EnumEpaisseurBordure.Mince);
+            groupe.AjouterValeur(IsCoinsArrondi, "GrapheCoinsArrondi", defaut: false);
         }
 
         /// <summary>
