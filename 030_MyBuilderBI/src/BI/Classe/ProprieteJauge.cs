@@ -64,7 +64,7 @@ public sealed class ProprieteJauge : IProprieteGraphe
     /// <summary>
     /// Les tranches de la jauge.
     /// </summary>
-    [ProprieteAutomatized(Cle = "Slices", ValeurParDefaut = "$d => new Tranche(0)$", TypeDeCopie = EnumCasDeCopie.Copiable)]
+    [ProprieteAutomatized(Cle = "Slices", ValeurParDefaut = "$d => new Tranche(0)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
     public List<Tranche> Tranches { get; private set; } = null!;
 
     /// <summary>

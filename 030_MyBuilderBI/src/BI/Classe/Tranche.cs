@@ -3,15 +3,13 @@ using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Interface;
-using MyPersistance.FW.Persistance.Attribut;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyPersistance.FW.Persistance.Utils;
 
 namespace MyBuilder.BI.BI.Classe
 {
     [ClasseAutomatized(Cle = "Slice")]
-    public sealed class Tranche : ICopyable
+    public sealed class Tranche : ICopyable, IEnregistrable
     {
         int _valeur;
         Color? _couleur;
