@@ -137,7 +137,7 @@ namespace MyBuilder.BI.BI.Classe
             set;
         }
 
-        [ProprieteAutomatized(Cle = "Format", ValeurParDefaut = "$new Format()$", TypeDeCopie = EnumCasDeCopie.ALaCreation)]
+        [ProprieteAutomatized(Cle = "Format", ValeurParDefaut = "$new Format()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format FormatAlerte
         {
             get;
@@ -156,28 +156,28 @@ namespace MyBuilder.BI.BI.Classe
         /// </summary>
         public bool IsAfficherValeur => Champ.IsAfficherValeurAlertes;
 
-        [ProprieteAutomatized(Cle = "Property1", CleGray = "Propriete1", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.ALaCreation, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
+        [ProprieteAutomatized(Cle = "Property1", CleGray = "Propriete1", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
         public ProprieteJeuIcone Propriete1
         {
             get;
             private set;
         }
 
-        [ProprieteAutomatized(Cle = "Property2", CleGray = "Propriete2", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.ALaCreation, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
+        [ProprieteAutomatized(Cle = "Property2", CleGray = "Propriete2", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
         public ProprieteJeuIcone Propriete2
         {
             get;
             private set;
         }
 
-        [ProprieteAutomatized(Cle = "Property3", CleGray = "Propriete3", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.ALaCreation, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
+        [ProprieteAutomatized(Cle = "Property3", CleGray = "Propriete3", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
         public ProprieteJeuIcone Propriete3
         {
             get;
             private set;
         }
 
-        [ProprieteAutomatized(Cle = "Property4", CleGray = "Propriete4", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.ALaCreation, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
+        [ProprieteAutomatized(Cle = "Property4", CleGray = "Propriete4", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
         public ProprieteJeuIcone Propriete4
         {
             get;

@@ -28,7 +28,7 @@ namespace MyBuilder.BI.BI.Classe
         private string myLienHypertexte;
         private int? myLargeurColonne;
 
-        [ProprieteAutomatizedAttribute(Cle = "LibelleCalculed", ValeurParDefaut = "", TypeDeCopie = EnumCasDeCopie.CopieDeproprieteStrong)]
+        [ProprieteAutomatizedAttribute(Cle = "LibelleCalculed", ValeurParDefaut = "", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public TexteFormule LibelleCalculed
         {
             get { return myLibelleCalculed; }

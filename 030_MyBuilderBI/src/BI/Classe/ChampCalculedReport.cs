@@ -38,7 +38,7 @@ namespace MyBuilder.BI.BI.Classe
             set { myNom = value; }
         }
 
-        [ProprieteAutomatizedAttribute(Cle = "Field", ValeurParDefaut = "$FabriqueChampReport.Fabriquer<ChampReport>(EnumCategorieChampReport.ChampReport)$", TypeDeCopie = EnumCasDeCopie.CopieDeproprieteStrong)]
+        [ProprieteAutomatizedAttribute(Cle = "Field", ValeurParDefaut = "$FabriqueChampReport.Fabriquer<ChampReport>(EnumCategorieChampReport.ChampReport)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ChampReport ChampReport
         {
             get { return myChampReport; }
@@ -49,7 +49,7 @@ namespace MyBuilder.BI.BI.Classe
         /// Copy merges this list with CopieDeProprieteUnionSansSuppressionSansAjout semantics, so
         /// it is not a plain replace.
         /// </summary>
-        [ProprieteAutomatizedAttribute(Cle = "UsedField", ValeurParDefaut = "$d => new ChampCalculedReport()$", TypeDeCopie = EnumCasDeCopie.CopieDeProprieteUnionSansSuppressionSansAjout)]
+        [ProprieteAutomatizedAttribute(Cle = "UsedField", ValeurParDefaut = "$d => new ChampCalculedReport()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampCalculedReport> ChampsReportUtilised
         {
             get { return myChampsReportUtilised; }

@@ -72,7 +72,7 @@ namespace MyBuilder.BI.BI.Classe
 
         private EnumRupture _TypeRupture;
         private Boolean _IsFormatInclutTotal;
-        [ProprieteAutomatized("CustomFieldFormat", ValeurParDefaut = "$new Format()$", TypeDeCopie = EnumCasDeCopie.CloneNonPersistant)]
+        [ProprieteAutomatized("CustomFieldFormat", ValeurParDefaut = "$new Format()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         private Format _Format;
 
         private String _MessageAvertissement;
@@ -244,7 +244,7 @@ namespace MyBuilder.BI.BI.Classe
 
         [ProprieteAutomatized("",
                                 ValeurParDefaut = "",
-                                TypeDeCopie = EnumCasDeCopie.CloneNonPersistant,
+                                TypeDeCopie = EnumCasDeCopie.TypeDObjet,
                                 IsInitialiser = false)]
         public ProprieteTotal SousTotal
         {
@@ -291,7 +291,7 @@ namespace MyBuilder.BI.BI.Classe
             }
         }
 
-        [ProprieteAutomatized("", ValeurParDefaut = "$CreerPodium()$", TypeDeCopie = EnumCasDeCopie.CloneNonPersistant)]
+        [ProprieteAutomatized("", ValeurParDefaut = "$CreerPodium()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Podium Podium
         {
             get
@@ -404,7 +404,7 @@ namespace MyBuilder.BI.BI.Classe
         }
 
         [ProprieteAutomatized(ValeurParDefaut = "$new OperationIndicateur(() => EnumOperation.Rang)$",
-                                TypeDeCopie = EnumCasDeCopie.CloneNonPersistant,
+                                TypeDeCopie = EnumCasDeCopie.TypeDObjet,
                                 ConditionCharger = "IsRang",
                                 ConditionEnregistrer = "IsRang")]
         public OperationIndicateur Rang
@@ -425,7 +425,7 @@ namespace MyBuilder.BI.BI.Classe
         }
 
         [ProprieteAutomatized(ValeurParDefaut = "$new OperationIndicateur(() => EnumOperation.Pourcentage)$",
-                                TypeDeCopie = EnumCasDeCopie.CloneNonPersistant,
+                                TypeDeCopie = EnumCasDeCopie.TypeDObjet,
                                 ConditionCharger = "IsPourcentage || IsGroupePourcentage(groupe)",
                                 ConditionEnregistrer = "IsPourcentage")]
         public OperationIndicateur Pourcentage
@@ -446,7 +446,7 @@ namespace MyBuilder.BI.BI.Classe
         }
 
         [ProprieteAutomatized(ValeurParDefaut = "$new OperationIndicateur(() => EnumOperation.Cumul)$",
-            TypeDeCopie = EnumCasDeCopie.CloneNonPersistant,
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet,
             ConditionCharger = "IsCumul || IsGroupeCumul(groupe)",
             ConditionEnregistrer = "IsCumul")]
         public OperationIndicateur Cumul
@@ -467,7 +467,7 @@ namespace MyBuilder.BI.BI.Classe
         }
 
         [ProprieteAutomatized(ValeurParDefaut = "$new OperationIndicateur(() => IsVariation ? EnumOperation.Variation : EnumOperation.Difference)$",
-                                TypeDeCopie = EnumCasDeCopie.CloneNonPersistant,
+                                TypeDeCopie = EnumCasDeCopie.TypeDObjet,
                                 ConditionCharger = "IsDifference || IsVariation || IsGroupeDifVar(groupe)",
                                 ConditionEnregistrer = "IsDifference || IsVariation")]
         public OperationIndicateur VariationDifference
@@ -490,7 +490,7 @@ namespace MyBuilder.BI.BI.Classe
 
         #region Alert
 
-        [ProprieteAutomatized("Alerts", CleGray = "Alertes", ValeurParDefaut = "$d => FabriqueAlerte.Fabriquer<Alerte>(this)$", TypeDeCopie = EnumCasDeCopie.CloneExportable)]
+        [ProprieteAutomatized("Alerts", CleGray = "Alertes", ValeurParDefaut = "$d => FabriqueAlerte.Fabriquer<Alerte>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<Alerte> Alertes
         {
             get

@@ -61,14 +61,14 @@ public sealed partial class ComplementModele : IGestionnaireChamp, IGenerateurId
 
     public string Identifiant => null;
 
-    [ProprieteAutomatized(IsPersistant = false, IsInitialiser = false, TypeDeCopie = EnumCasDeCopie.CopieByRef)]
+    [ProprieteAutomatized(IsPersistant = false, IsInitialiser = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     public IModeleSource Modele => _modele;
 
     /// <summary>
     /// Champs favoris.
     /// </summary>
     [ProprieteAutomatized(IsPersistant = false, Cle = "FavoriteFields", ValeurParDefaut = "",
-        TypeDeCopie = EnumCasDeCopie.CopieNewValeur)]
+        TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
     public List<ChampBase> ChampsFavoris
     {
         get => _champsFavoris;
@@ -78,7 +78,7 @@ public sealed partial class ComplementModele : IGestionnaireChamp, IGenerateurId
     /// <summary>
     /// Représente les champs calculés du rapport.
     /// </summary>
-    [ProprieteAutomatized(Cle = "CalculatedFields", ValeurParDefaut = "$new MesChampsCalculed(this)$", TypeDeCopie = EnumCasDeCopie.CopieByRef)]
+    [ProprieteAutomatized(Cle = "CalculatedFields", ValeurParDefaut = "$new MesChampsCalculed(this)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     public MesChampsCalculed MesChampsCalculed
     {
         get => _mesChampsCalculed;

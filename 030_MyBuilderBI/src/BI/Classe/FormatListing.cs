@@ -34,31 +34,31 @@ namespace MyBuilder.BI.BI.Classe
         [ProprieteAutomatized(Cle = "FormatName", ValeurParDefaut = "fTelbeZaViolet", IsToujoursEnregistrer = true)]
         public string NomModeleFormat { get; set; }
 
-        [ProprieteAutomatized(Cle = "ListingLabel", ValeurParDefaut = "$new Format() {Tag = \"rnpLibelleListing\"}$", TypeDeCopie = EnumCasDeCopie.Complet, CleGray="rnpLibelleListing")]
+        [ProprieteAutomatized(Cle = "ListingLabel", ValeurParDefaut = "$new Format() {Tag = \"rnpLibelleListing\"}$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, CleGray="rnpLibelleListing")]
         public Format LibelleListing { get; private set; }
 
-        [ProprieteAutomatized(Cle = "Row1Listing", ValeurParDefaut = "$new Format() {Tag = \"rnpLigne1Listing\"}$", TypeDeCopie = EnumCasDeCopie.Complet, CleGray = "rnpLigne1Listing")]
+        [ProprieteAutomatized(Cle = "Row1Listing", ValeurParDefaut = "$new Format() {Tag = \"rnpLigne1Listing\"}$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, CleGray = "rnpLigne1Listing")]
         public Format Ligne1Listing { get; private set; }
         
-        [ProprieteAutomatized(Cle = "Row2Listing", ValeurParDefaut = "$new Format() {Tag = \"rnpLigne2Listing\"}$", TypeDeCopie = EnumCasDeCopie.Complet, CleGray="rnpLigne2Listing")]
+        [ProprieteAutomatized(Cle = "Row2Listing", ValeurParDefaut = "$new Format() {Tag = \"rnpLigne2Listing\"}$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, CleGray="rnpLigne2Listing")]
         public Format Ligne2Listing { get; private set; }
 
-        [ProprieteAutomatized(Cle = "SubTotalListing", ValeurParDefaut = "$new Format() {Tag = \"rnpSousTotalListing\"}$", TypeDeCopie = EnumCasDeCopie.Complet, CleGray="rnpSousTotalListing")]
+        [ProprieteAutomatized(Cle = "SubTotalListing", ValeurParDefaut = "$new Format() {Tag = \"rnpSousTotalListing\"}$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, CleGray="rnpSousTotalListing")]
         public Format SousTotalListing { get; private set; }
         
-        [ProprieteAutomatized(Cle = "TotalListing", ValeurParDefaut = "$new Format() {Tag = \"rnpTotalListing\"}$", TypeDeCopie = EnumCasDeCopie.Complet, CleGray="rnpTotalListing")]
+        [ProprieteAutomatized(Cle = "TotalListing", ValeurParDefaut = "$new Format() {Tag = \"rnpTotalListing\"}$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, CleGray="rnpTotalListing")]
         public Format TotalListing { get; private set; }
         
         [ProprieteAutomatized(Cle = "IsZebraFormat", CleGray="IsFormatZebre", ValeurParDefaut = false, IsToujoursEnregistrer = true)]
         public bool IsFormatZebre { get; set; }
 
-        [ProprieteAutomatized(Cle = "HeaderLabel", ValeurParDefaut = "$new Format() {Tag = \"rnpLibelleFiltreRupture\"}$", TypeDeCopie = EnumCasDeCopie.Complet, CleGray="rnpLibelleFiltreRupture")]
+        [ProprieteAutomatized(Cle = "HeaderLabel", ValeurParDefaut = "$new Format() {Tag = \"rnpLibelleFiltreRupture\"}$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, CleGray="rnpLibelleFiltreRupture")]
         public Format LibelleEntete { get; private set; }
 
-        [ProprieteAutomatized(Cle = "HeaderValue", ValeurParDefaut = "$new Format() {Tag = ConstantePersistance.RNP_VALEUR_FILTRE_RUPTURE}$", TypeDeCopie = EnumCasDeCopie.Complet, CleGray="rnpValeurFiltreRupture")]
+        [ProprieteAutomatized(Cle = "HeaderValue", ValeurParDefaut = "$new Format() {Tag = ConstantePersistance.RNP_VALEUR_FILTRE_RUPTURE}$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, CleGray="rnpValeurFiltreRupture")]
         public Format ValeurEntete { get; private set; }
         
-        [ProprieteAutomatized(Cle = "ListingTitle", ValeurParDefaut = "$new Format() {Tag = \"TitreReport\"}$", TypeDeCopie = EnumCasDeCopie.Complet)]
+        [ProprieteAutomatized(Cle = "ListingTitle", ValeurParDefaut = "$new Format() {Tag = \"TitreReport\"}$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format TitreReport { get; private set; }
 
         #region On renvoi le format suivant l'enum EnumDisposition

@@ -4,6 +4,7 @@ using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTableur.FW.FW.MyEnum;
@@ -39,9 +40,9 @@ namespace MyBuilder.BI.BI.Classe
         private Format _indicTotalSsTotalLigne;
         private Format _indicTotalSsTotalColonne;
         private Format _indicTotalCroise;
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_SPARKLINE_LINE, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_SPARKLINE_LIGNE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur, ConditionEnregistrer = ConstantePersistance.CONDITION_SPARKLINE)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_SPARKLINE_LINE, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_SPARKLINE_LIGNE, TypeDeCopie = EnumCasDeCopie.TypeDObjet, ConditionEnregistrer = ConstantePersistance.CONDITION_SPARKLINE)]
         private Format _sparklineLine;
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_SPARKLINE_COLUMN, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_SPARKLINE_COLONNE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur, ConditionEnregistrer = ConstantePersistance.CONDITION_SPARKLINE)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_SPARKLINE_COLUMN, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_SPARKLINE_COLONNE, TypeDeCopie = EnumCasDeCopie.TypeDObjet, ConditionEnregistrer = ConstantePersistance.CONDITION_SPARKLINE)]
         private Format _sparklineColumn;
 
         private Format _libelleEntete;
@@ -88,7 +89,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des valeurs
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_ROW_VALUE, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_ROW_VALUE, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_LIGNE_VALEUR, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_ROW_VALUE, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_ROW_VALUE, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_LIGNE_VALEUR, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format LigneValeur
         {
             get
@@ -107,7 +108,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des sous-totaux sur les lignes
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_ROW_SUB_TOTAL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_ROW_SUB_TOTAL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_LIGNE_SUB_TOTAL, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_ROW_SUB_TOTAL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_ROW_SUB_TOTAL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_LIGNE_SUB_TOTAL, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format LigneSsTotal
         {
             get
@@ -124,7 +125,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des totaux sur les lignes
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_ROW_TOTAL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_ROW_TOTAL,ValeurParDefaut = ConstantePersistance.NEW_FORMAT_LIGNE_TOTAL, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_ROW_TOTAL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_ROW_TOTAL,ValeurParDefaut = ConstantePersistance.NEW_FORMAT_LIGNE_TOTAL, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format LigneTotal
         {
             get
@@ -141,7 +142,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des libellés sur les lignes
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_ROW_LABEL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_ROW_LABEL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_LIGNE_LIBELLE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_ROW_LABEL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_ROW_LABEL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_LIGNE_LIBELLE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format LigneLibelle
         {
             get
@@ -158,7 +159,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des valeurs
         /// </summary>
-        [ProprieteAutomatized(Cle =  ConstantePersistance.CLE_COLUMN_VALUE,CleGray =  ConstantePersistance.CLE_PIVOT_TABLE_COLUMN_VALUE,ValeurParDefaut = ConstantePersistance.NEW_FORMAT_COLONNE_VALEUR,TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle =  ConstantePersistance.CLE_COLUMN_VALUE,CleGray =  ConstantePersistance.CLE_PIVOT_TABLE_COLUMN_VALUE,ValeurParDefaut = ConstantePersistance.NEW_FORMAT_COLONNE_VALEUR,TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format ColonneValeur
         {
             get
@@ -175,7 +176,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des sous-totaux sur les colonnes
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_COLUMN_SUB_TOTAL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_COLUMN_SUB_TOTAL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_COLONNE_SUB_TOTAL, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_COLUMN_SUB_TOTAL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_COLUMN_SUB_TOTAL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_COLONNE_SUB_TOTAL, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format ColonneSsTotal
         {
             get
@@ -192,7 +193,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des totaux sur les colonnes
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_COLUMN_TOTAL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_COLUMN_TOTAL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_COLONNE_TOTAL, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_COLUMN_TOTAL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_COLUMN_TOTAL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_COLONNE_TOTAL, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format ColonneTotal
         {
             get
@@ -209,7 +210,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des libellés sur les colonnes
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_COLUMN_LABEL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_COLUMN_LABEL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_COLONNE_LIBELLE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_COLUMN_LABEL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_COLUMN_LABEL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_COLONNE_LIBELLE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format ColonneLibelle
         {
             get
@@ -226,7 +227,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format valeur des indicateurs
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_VALUE, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_VALUE, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_VALEUR, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_VALUE, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_VALUE, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_VALEUR, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format IndicValeur
         {
             get
@@ -243,7 +244,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des sous-totaux sur les indicateurs en ligne
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_SUB_TOTAL_ROW, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_SUB_TOTAL_ROW, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_SUB_TOTAL_LIGNE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_SUB_TOTAL_ROW, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_SUB_TOTAL_ROW, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_SUB_TOTAL_LIGNE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format IndicSsTotalLigne
         {
             get
@@ -260,7 +261,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des sous-totaux sur les indicateurs en colonne
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_SUB_TOTAL_COLUMN, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_SUB_TOTAL_COLUMN, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_SUB_TOTAL_COLONNE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_SUB_TOTAL_COLUMN, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_SUB_TOTAL_COLUMN, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_SUB_TOTAL_COLONNE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format IndicSsTotalColonne
         {
             get
@@ -277,7 +278,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des sous-totaux sur les indicateurs croisés
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_SUB_TOTAL_CROSSED, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_SUB_TOTAL_CROSSED, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_SUB_TOTAL_CROISE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_SUB_TOTAL_CROSSED, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_SUB_TOTAL_CROSSED, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_SUB_TOTAL_CROISE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format IndicSsTotalCroise
         {
             get
@@ -294,7 +295,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des totaux sur les indicateurs en ligne
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_TOTAL_ROW, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_TOTAL_ROW, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_TOTAL_LIGNE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_TOTAL_ROW, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_TOTAL_ROW, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_TOTAL_LIGNE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format IndicTotalLigne
         {
             get
@@ -311,7 +312,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des totaux sur les indicateurs en colonne
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_TOTAL_COLUMN, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_TOTAL_COLUMN, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_TOTAL_COLONNE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_TOTAL_COLUMN, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_TOTAL_COLUMN, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_TOTAL_COLONNE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format IndicTotalColonne
         {
             get
@@ -328,7 +329,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des sous-totaux sur les Totaux indicateurs en ligne
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_TOTAL_SUB_TOTAL_ROW, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_TOTAL_SUB_TOTAL_ROW, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_TOTAL_SUB_TOTAL_LIGNE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_TOTAL_SUB_TOTAL_ROW, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_TOTAL_SUB_TOTAL_ROW, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_TOTAL_SUB_TOTAL_LIGNE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format IndicTotalSsTotalLigne
         {
             get
@@ -345,7 +346,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des sous-totaux sur les Totaux indicateurs en colonne
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_TOTAL_SUB_TOTAL_COLUMN, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_TOTAL_SUB_TOTAL_COLUMN, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_TOTAL_SUB_TOTAL_COLONNE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_TOTAL_SUB_TOTAL_COLUMN, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_TOTAL_SUB_TOTAL_COLUMN, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_TOTAL_SUB_TOTAL_COLONNE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format IndicTotalSsTotalColonne
         {
             get
@@ -362,7 +363,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des totaux sur les Totaux indicateurs croisés
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_TOTAL_CROSSED, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_TOTAL_CROSSED, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_TOTAL_CROISE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_INDIC_TOTAL_CROSSED, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_INDIC_TOTAL_CROSSED, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_INDIC_TOTAL_CROISE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format IndicTotalCroise
         {
             get
@@ -379,7 +380,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des liibelle entete filtre rupture 
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_RUPTURE_LABEL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_RUPTURE_LABEL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_LIBELLE_ENTETE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_RUPTURE_LABEL, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_RUPTURE_LABEL, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_LIBELLE_ENTETE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format LibelleEntete
         {
             get
@@ -396,7 +397,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format des valeurs entete filtre rupture 
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_RUPTURE_VALUE, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_RUPTURE_VALUE, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_VALEUR_ENTETE, TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_RUPTURE_VALUE, CleGray = ConstantePersistance.CLE_PIVOT_TABLE_RUPTURE_VALUE, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_VALEUR_ENTETE, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format ValeurEntete
         {
             get
@@ -413,7 +414,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Format du titre du report TRP
         /// </summary>
-        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_PIVOT_TABLE_TITLE, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_TITRE,TypeDeCopie = EnumCasDeCopie.CopierElementDansConteneur)]
+        [ProprieteAutomatized(Cle = ConstantePersistance.CLE_PIVOT_TABLE_TITLE, ValeurParDefaut = ConstantePersistance.NEW_FORMAT_TITRE,TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format TitreReport
         {
             get

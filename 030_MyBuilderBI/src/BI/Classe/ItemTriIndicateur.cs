@@ -110,7 +110,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         ///     Les valeurs les du champ utilisé pour le tri
         /// </summary>
-        [ProprieteAutomatizedAttribute(IsPersistant = false, Cle = "", TypeDeCopie = EnumCasDeCopie.Clonage, ValeurParDefaut = null)]
+        [ProprieteAutomatizedAttribute(IsPersistant = false, Cle = "", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase, ValeurParDefaut = null)]
         public List<string> Valeurs
         {
             get { return _valeurs; }

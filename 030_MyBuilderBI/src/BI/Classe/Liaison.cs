@@ -38,7 +38,7 @@ namespace MyBuilder.BI.BI.Classe
         /// not reset it.
         /// </summary>
         private bool isDejaInitierLeChamp;
-        [ProprieteAutomatized(Cle = "FieldLiaison", ValeurParDefaut = "$new Champ(_Modele)$", TypeDeCopie = EnumCasDeCopie.ClonageSimple)] 
+        [ProprieteAutomatized(Cle = "FieldLiaison", ValeurParDefaut = "$new Champ(_Modele)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)] 
         private Champ _monChamp;
         private string _nom;
         private List<LiaisonDetail> _mesLiaisonDetails;
@@ -167,7 +167,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         ///     Nom de la liaison
         /// </summary>
-        [ProprieteAutomatized(Cle = "NomLiaison", ValeurParDefaut = "", TypeDeCopie = EnumCasDeCopie.AucunClonage)]
+        [ProprieteAutomatized(Cle = "NomLiaison", ValeurParDefaut = "", TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         public string Nom
         {
             get { return _nom; }
@@ -187,7 +187,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         ///     Liste des champs lié pour faire la liaison
         /// </summary>
-        [ProprieteAutomatized(Cle = "LiaisonDetails", ValeurParDefaut = "$c => new LiaisonDetail(_ReportFinal, _Modele)$", TypeDeCopie = EnumCasDeCopie.Copie)]
+        [ProprieteAutomatized(Cle = "LiaisonDetails", ValeurParDefaut = "$c => new LiaisonDetail(_ReportFinal, _Modele)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<LiaisonDetail> LiaisonDetails
         {
             get { return _mesLiaisonDetails; }

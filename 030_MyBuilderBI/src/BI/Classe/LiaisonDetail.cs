@@ -24,7 +24,7 @@ namespace MyBuilder.BI.BI.Classe
         /// </summary>
         private readonly IModeleSource _model;
         private Champ _monChamp;
-        [ProprieteAutomatized(Cle = "SimpleJointure", ValeurParDefaut = EnumJointureSimple.LIAISON, TypeDeCopie = EnumCasDeCopie.AucunClonage)]
+        [ProprieteAutomatized(Cle = "SimpleJointure", ValeurParDefaut = EnumJointureSimple.LIAISON, TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         private EnumJointureSimple _simpleJointure;
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         ///     Table associée du liaison détail
         /// </summary>
-        [ProprieteAutomatized(Cle = "Table", IsPersistant = false, ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.AucunClonage)]
+        [ProprieteAutomatized(Cle = "Table", IsPersistant = false, ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ReportExecutableBase Report { get; private set; }
 
         #endregion
@@ -74,7 +74,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         ///     Le champ associé du liaison détail
         /// </summary>
-        [ProprieteAutomatized(Cle = "Field", IsPersistant = false, ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.AucunClonage)]
+        [ProprieteAutomatized(Cle = "Field", IsPersistant = false, ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Champ Champ
         {
             get { return _monChamp; }

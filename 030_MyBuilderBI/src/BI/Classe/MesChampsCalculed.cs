@@ -45,14 +45,14 @@ namespace MyBuilder.BI.BI.Classe
         /// Les champs calculés report.
         /// </summary>
         [MyKernel.BI.Attribut.ProprieteAutomatizedAttribute(Cle = "ReportCalculatedFields", ValeurParDefaut = "$d => new ChampCalculedReport()$",
-            TypeDeCopie = MyKernel.BI.Attribut.EnumCasDeCopie.CopyInstance)]
+            TypeDeCopie = MyKernel.BI.Attribut.EnumCasDeCopie.ListeDObjet)]
         public List<ChampCalculedReport> ChampsCalculedReport { get; private set; }
 
         /// <summary>
         /// Les champs calculés. old
         /// </summary>
         [MyKernel.BI.Attribut.ProprieteAutomatizedAttribute(Cle = "CalculatedFields", ValeurParDefaut = "$d => new ChampCalculed(_Owner)$",
-            TypeDeCopie = MyKernel.BI.Attribut.EnumCasDeCopie.CopyInstance)]
+            TypeDeCopie = MyKernel.BI.Attribut.EnumCasDeCopie.ListeDObjet)]
         public List<ChampCalculed> ChampsCalculed { get; private set; }
 
         #region ICopyable Membres

@@ -44,7 +44,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Identifiant du modèle.
         /// </summary>
-        [MyKernel.BI.Attribut.ProprieteAutomatizedAttribute(TypeDeCopie = MyKernel.BI.Attribut.EnumCasDeCopie.CopyReference,
+        [MyKernel.BI.Attribut.ProprieteAutomatizedAttribute(TypeDeCopie = MyKernel.BI.Attribut.EnumCasDeCopie.TypeDeBase,
             ValeurParDefaut = "$Guid.NewGuid().ToString()$")]
         public string Identifiant { get; private set; }
 

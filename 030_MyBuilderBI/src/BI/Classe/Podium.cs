@@ -128,7 +128,7 @@ namespace MyBuilder.BI.BI.Classe
         [ProprieteAutomatized(Cle = "TypeOtherRegroupment", CleGray = "TypeRegroupementAutre", ValeurParDefaut = EnumRegroupement.AutreLigne)]
         public EnumRegroupement TypeRegroupementAutre { get; set; }
 
-        [ProprieteAutomatized(Cle = "FormatByTheTop", CleGray = "FormatParLeHaut", ValeurParDefaut = "$CreerFormat()$", TypeDeCopie = EnumCasDeCopie.ObjetUniquementLaReference)]
+        [ProprieteAutomatized(Cle = "FormatByTheTop", CleGray = "FormatParLeHaut", ValeurParDefaut = "$CreerFormat()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public IFormatPodium FormatParLeHaut { get; private set; }
 
         public IReadOnlyFormatPodium GetFormatParLeHaut()
@@ -136,7 +136,7 @@ namespace MyBuilder.BI.BI.Classe
             return FormatParLeHaut;
         }
 
-        [ProprieteAutomatized(Cle = "FormatByTheBack", CleGray = "FormatParLeBas", ValeurParDefaut = "$CreerFormat()$", TypeDeCopie = EnumCasDeCopie.ObjetUniquementLaReference)]
+        [ProprieteAutomatized(Cle = "FormatByTheBack", CleGray = "FormatParLeBas", ValeurParDefaut = "$CreerFormat()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public IFormatPodium FormatParLeBas { get; private set; }
 
         public IReadOnlyFormatPodium GetFormatParLeBas()
@@ -144,7 +144,7 @@ namespace MyBuilder.BI.BI.Classe
             return FormatParLeBas;
         }
 
-        [ProprieteAutomatized(Cle = "OtherFormat", CleGray = "FormatAutre", ValeurParDefaut = "$CreerFormat()$", TypeDeCopie = EnumCasDeCopie.ObjetUniquementLaReference)]
+        [ProprieteAutomatized(Cle = "OtherFormat", CleGray = "FormatAutre", ValeurParDefaut = "$CreerFormat()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public IFormatPodium FormatAutre { get; private set; }
 
         public IReadOnlyFormatPodium GetFormatAutre()

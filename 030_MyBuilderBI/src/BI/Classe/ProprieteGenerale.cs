@@ -311,7 +311,7 @@ namespace MyBuilder.BI.BI.Classe
 			Cle = "LeafDetail",
 			CleGray = "FeuilleDetail",
 			ValeurParDefaut = "",
-			TypeDeCopie = EnumCasDeCopie.AvecReferences)]
+			TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase)]
 		public List<string> FeuillesDetail
 		{
 			get { return this.feuillesDetail; }
@@ -511,7 +511,7 @@ namespace MyBuilder.BI.BI.Classe
 			Cle = "ReportTitle",
 			ConditionCharger = "false",
 			ValeurParDefaut = "",
-			TypeDeCopie = EnumCasDeCopie.NullSiNonPersonnalisable)]
+			TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public TexteFormule TitreReport
 		{
 			get { return this.titreReport; }

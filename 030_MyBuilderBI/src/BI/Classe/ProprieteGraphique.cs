@@ -256,7 +256,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// The default builds a new SurchargeSerie, and copies of this list are deep.
         /// </summary>
-        [ProprieteAutomatized(Cle = "SeriesOverload", ValeurParDefaut = "$d => new SurchargeSerie()$", TypeDeCopie = EnumCasDeCopie.ByDeepCopy)]
+        [ProprieteAutomatized(Cle = "SeriesOverload", ValeurParDefaut = "$d => new SurchargeSerie()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<SurchargeSerie> SurchargeSerie
         {
             get

@@ -77,7 +77,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Obtient la valeur par défaut.
         /// </summary>
-        [ProprieteAutomatized(Cle = "DefaultValue", ValeurParDefaut = "", CleGray = NomBalise.Valeur1ParDefaut, IsPersistant = false, TypeDeCopie = EnumCasDeCopie.Renommage)]
+        [ProprieteAutomatized(Cle = "DefaultValue", ValeurParDefaut = "", CleGray = NomBalise.Valeur1ParDefaut, IsPersistant = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public TexteFormule ValeurParDefaut { get; private set; }
 
         /// <summary>

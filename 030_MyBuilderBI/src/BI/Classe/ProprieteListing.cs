@@ -46,7 +46,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Obtient la propriété des total du listing.
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteTotal(EnumTypeTotal.Listing)$", TypeDeCopie = EnumCasDeCopie.Renommage)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteTotal(EnumTypeTotal.Listing)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteTotal ProprieteTotalListing { get; private set; }
         #endregion
 

@@ -59,7 +59,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Liste des liaisons entre les différents sous reports.
         /// </summary>
-        [ProprieteAutomatized(Cle = "Links", CleGray = "ConsolidationLinks", ValeurParDefaut = "$c => new Liaison(_Report, _Report.Modele)$", TypeDeCopie = EnumCasDeCopie.Aucun)]
+        [ProprieteAutomatized(Cle = "Links", CleGray = "ConsolidationLinks", ValeurParDefaut = "$c => new Liaison(_Report, _Report.Modele)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<Liaison> Liaisons
         {
             get

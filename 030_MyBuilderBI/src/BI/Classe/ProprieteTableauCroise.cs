@@ -100,7 +100,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Récupère ou définit la propriété totaux pour les totaux en ligne
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteTotal(EnumTypeTotal.Ligne)$", TypeDeCopie = EnumCasDeCopie.DeepCopy)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteTotal(EnumTypeTotal.Ligne)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteTotal ProprieteTotalEnLigne
         {
             get { return proprieteTotalEnLigne; }
@@ -111,7 +111,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Récupère ou définit la propriété totaux pour les totaux en colonne
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteTotal(EnumTypeTotal.Colonne)$", TypeDeCopie = EnumCasDeCopie.DeepCopy)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteTotal(EnumTypeTotal.Colonne)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteTotal ProprieteTotalEnColonne
         {
             get { return proprieteTotalEnColonne; }
@@ -132,7 +132,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Récupère ou définit le tri en ligne
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new TriFixerHierarchique(true)$", TypeDeCopie = EnumCasDeCopie.DeepCopy)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new TriFixerHierarchique(true)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public TriFixerHierarchique FixerLigne
         {
             get { return fixerLigne; }
@@ -153,7 +153,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Récupère ou définit le tri en colonne
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new TriFixerHierarchique(false)$", TypeDeCopie = EnumCasDeCopie.DeepCopy)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new TriFixerHierarchique(false)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public TriFixerHierarchique FixerColonne
         {
             get { return fixerColonne; }

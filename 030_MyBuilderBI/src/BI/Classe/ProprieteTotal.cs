@@ -100,7 +100,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Récupère ou définit une liste de <see cref="Total"/>
         /// </summary>
-        [ProprieteAutomatized(Cle = "$GetCleTotaux(true)$", ValeurParDefaut = "$d => new Total()$", TypeDeCopie = EnumCasDeCopie.DeepCopyList)]
+        [ProprieteAutomatized(Cle = "$GetCleTotaux(true)$", ValeurParDefaut = "$d => new Total()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<Total> Totaux
         {
             get { return totaux; }

@@ -149,7 +149,7 @@ namespace MyBuilder.BI.BI.Classe
         [ProprieteAutomatized(
             Cle = "",
             ValeurParDefaut = "$new ProprieteGenerale(this)$",
-            TypeDeCopie = EnumCasDeCopie.CopieInterface)]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteGenerale ProprieteGenerale
         {
             get { return _proprieteGenerale; }
@@ -191,7 +191,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ segments.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldSlicers", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldSlicers", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampSegments
         {
             get { return _champSegments; }
@@ -368,7 +368,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ lignes.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldRows", CleGray = "ChampLigneList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldRows", CleGray = "ChampLigneList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampLignes
         {
             get { return _champLignes; }
@@ -395,7 +395,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ colonnes.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldColumns", CleGray = "ChampColonneList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldColumns", CleGray = "ChampColonneList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampColonnes
         {
             get { return _champColonnes; }
@@ -422,7 +422,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ listings.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldListings", CleGray = "ChampListingList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldListings", CleGray = "ChampListingList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampListings
         {
             get { return _champListings; }
@@ -448,7 +448,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ cellules.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldCells", CleGray = "ChampCelluleList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldCells", CleGray = "ChampCelluleList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampCellules
         {
             get { return _champCellules; }
@@ -466,7 +466,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ seuil bas.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldLowLimit", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldLowLimit", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampSeuilBas
         {
             get { return _champSeuilBas; }
@@ -476,7 +476,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ seuil haut.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldHightLimit", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldHightLimit", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampSeuilHaut
         {
             get { return _champSeuilHaut; }
@@ -486,7 +486,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ ruptures.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldBreakings", CleGray = "ChampRuptureList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldBreakings", CleGray = "ChampRuptureList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampRuptures
         {
             get { return _champRuptures; }
@@ -504,7 +504,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ listes deroulantes.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldComboLists", CleGray = "ChampComboList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldComboLists", CleGray = "ChampComboList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampListeDeroulantes
         {
             get { return _champListeDeroulantes; }
@@ -524,7 +524,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ invites.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldPrompts", CleGray = "ChampPromptList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldPrompts", CleGray = "ChampPromptList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampInvites
         {
             get { return _champInvites; }
@@ -542,7 +542,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ indicateurs.
         /// </summary>
-        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldIndicators", CleGray = "ChampIndicateurList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldIndicators", CleGray = "ChampIndicateurList", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampIndicateurs
         {
             get { return _champIndicateurs; }
@@ -569,7 +569,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the champ maitre.
         /// </summary>
-        [ProprieteAutomatized(ConditionEnregistrer = "args == EnumEnregistrerArgs.ExecutionTCPIP", ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldMaster", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict)]
+        [ProprieteAutomatized(ConditionEnregistrer = "args == EnumEnregistrerArgs.ExecutionTCPIP", ConditionCopy = "copyArgs.IsAvecChamp", Cle = "FieldMaster", ValeurParDefaut = "$_ => FabriqueChampReport.Fabriquer<ChampReport>(this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ChampReport> ChampMaitre
         {
             get { return _champMaitre; }
@@ -579,7 +579,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the sous report list.
         /// </summary>
-        [ProprieteAutomatized(IsPersistant = false, Cle = "", TypeDeCopie = EnumCasDeCopie.CopieAuraStrict, OrdrePersistance = 3)]
+        [ProprieteAutomatized(IsPersistant = false, Cle = "", TypeDeCopie = EnumCasDeCopie.ListeDObjet, OrdrePersistance = 3)]
         public List<ReportExecutableBase> SousReportList
         {
             get { return _sousReportList; }
@@ -615,7 +615,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the filtre where.
         /// </summary>
-        [ProprieteAutomatized(IsPersistant = false, Cle = "", ValeurParDefaut = "$new FiltreGroupe(ConstantePersistance.CLE_RACINE, null)$", TypeDeCopie = EnumCasDeCopie.CopieInterface)]
+        [ProprieteAutomatized(IsPersistant = false, Cle = "", ValeurParDefaut = "$new FiltreGroupe(ConstantePersistance.CLE_RACINE, null)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public FiltreGroupe FiltreWhere
         {
             get { return _filtreWhere; }
@@ -625,7 +625,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the filtre having.
         /// </summary>
-        [ProprieteAutomatized(IsPersistant = false, Cle = "", ValeurParDefaut = "$new FiltreGroupe(ConstantePersistance.CLE_RACINE, null)$", TypeDeCopie = EnumCasDeCopie.CopieInterface)]
+        [ProprieteAutomatized(IsPersistant = false, Cle = "", ValeurParDefaut = "$new FiltreGroupe(ConstantePersistance.CLE_RACINE, null)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public FiltreGroupe FiltreHaving
         {
             get { return _filtreHaving; }
@@ -651,7 +651,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the propriete listing.
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteListing()$", ConditionCharger = "TypeReport.IsIn(EnumTypeReport.Listing, EnumTypeReport.ListingTcd)", ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.Listing, EnumTypeReport.ListingTcd)", TypeDeCopie = EnumCasDeCopie.CopieInterface)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteListing()$", ConditionCharger = "TypeReport.IsIn(EnumTypeReport.Listing, EnumTypeReport.ListingTcd)", ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.Listing, EnumTypeReport.ListingTcd)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteListing ProprieteListing
         {
             get { return _proprieteListing; }
@@ -677,7 +677,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the propriete graphique.
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteGraphique()$", ConditionCharger = "TypeReport.IsIn(EnumTypeReport.TableauCroise, EnumTypeReport.TableauCroiseTcd, EnumTypeReport.Waterfall)", ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.TableauCroise, EnumTypeReport.TableauCroiseTcd, EnumTypeReport.Waterfall)", TypeDeCopie = EnumCasDeCopie.CopieInterface)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteGraphique()$", ConditionCharger = "TypeReport.IsIn(EnumTypeReport.TableauCroise, EnumTypeReport.TableauCroiseTcd, EnumTypeReport.Waterfall)", ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.TableauCroise, EnumTypeReport.TableauCroiseTcd, EnumTypeReport.Waterfall)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteGraphique ProprieteGraphique
         {
             get { return _proprieteGraphique; }
@@ -733,7 +733,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the propriete jauge.
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteJauge()$", ConditionCharger = "EnumTypeReport.Cellule == TypeReport", ConditionEnregistrer = "EnumTypeReport.Cellule == TypeReport", TypeDeCopie = EnumCasDeCopie.CopieInterface)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteJauge()$", ConditionCharger = "EnumTypeReport.Cellule == TypeReport", ConditionEnregistrer = "EnumTypeReport.Cellule == TypeReport", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteJauge ProprieteJauge
         {
             get { return _proprieteJauge; }
@@ -744,7 +744,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the propriete pivot.
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteTableauCroise()$", ConditionCharger = "TypeReport.IsIn(EnumTypeReport.TableauCroise, EnumTypeReport.TableauCroiseTcd)", ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.TableauCroise, EnumTypeReport.TableauCroiseTcd)", TypeDeCopie = EnumCasDeCopie.CopieInterface)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteTableauCroise()$", ConditionCharger = "TypeReport.IsIn(EnumTypeReport.TableauCroise, EnumTypeReport.TableauCroiseTcd)", ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.TableauCroise, EnumTypeReport.TableauCroiseTcd)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteTableauCroise ProprieteTableauCroise
         {
             get { return _proprieteTableauCroise; }
@@ -810,7 +810,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the propriete liste.
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteListe()$", ConditionCharger = "TypeReport.IsIn(EnumTypeReport.ListeDeroulante, EnumTypeReport.Invite, EnumTypeReport.Liste, EnumTypeReport.SaisieLibre)", ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.ListeDeroulante, EnumTypeReport.Invite, EnumTypeReport.Liste, EnumTypeReport.SaisieLibre)", TypeDeCopie = EnumCasDeCopie.CopieInterface)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteListe()$", ConditionCharger = "TypeReport.IsIn(EnumTypeReport.ListeDeroulante, EnumTypeReport.Invite, EnumTypeReport.Liste, EnumTypeReport.SaisieLibre)", ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.ListeDeroulante, EnumTypeReport.Invite, EnumTypeReport.Liste, EnumTypeReport.SaisieLibre)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteListe ProprieteListe
         {
             get { return _proprieteListe; }
@@ -850,7 +850,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Gets o sets the propriete multi report.
         /// </summary>
-        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteMultiReport(this)$", ConditionCharger = "false", ConditionEnregistrer = "IsMultiReport", TypeDeCopie = EnumCasDeCopie.CopieInterface)]
+        [ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteMultiReport(this)$", ConditionCharger = "false", ConditionEnregistrer = "IsMultiReport", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteMultiReport ProprieteMultiReport
         {
             get { return _proprieteMultiReport; }

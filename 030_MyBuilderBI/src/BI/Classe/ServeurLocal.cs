@@ -42,7 +42,7 @@ namespace MyBuilder.BI.BI.Classe
 
         #region Propriétés
 
-        [ProprieteAutomatized(Cle = "LocalsSources", ValeurParDefaut = "$s => new SourceLocale()$", TypeDeCopie = EnumCasDeCopie.CopieProfonde)]
+        [ProprieteAutomatized(Cle = "LocalsSources", ValeurParDefaut = "$s => new SourceLocale()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<SourceLocale> SourceLocales { get => _sourceLocales; internal set => _sourceLocales = value; }
 
         public bool IsServerInstanceEnCours { get => _isServerInstanceEnCours; }
@@ -140,13 +140,13 @@ namespace MyBuilder.BI.BI.Classe
         /// Not persisted nor copied: it is always rebuilt from ModeleFichier after the
         /// configuration is loaded.
         /// </summary>
-        [ProprieteAutomatized(Cle = "AdditionalModel", ValeurParDefaut = "$new ComplementModele()$", TypeDeCopie = EnumCasDeCopie.CopieProfondeSaufExeption, IsPersistant = false, IsInitialiser = false, IsCopyable = false)]
+        [ProprieteAutomatized(Cle = "AdditionalModel", ValeurParDefaut = "$new ComplementModele()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsPersistant = false, IsInitialiser = false, IsCopyable = false)]
         public ComplementModele ComplementModele { get => _complement; private set => _complement = value; }
 
-        [ProprieteAutomatized(Cle = "Model", TypeDeCopie = EnumCasDeCopie.CopieProfondeSaufExeption, IsInitialiser = false, ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "Model", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionCharger = "false")]
         public ModeleFichier ModeleFichier { get => _modeleFichier; private set => _modeleFichier = value; }
 
-        [ProprieteAutomatized(Cle = "Configuration", ValeurParDefaut = "$new ConfigurationFichier()$", TypeDeCopie = EnumCasDeCopie.CopieProfondeSaufExeption, IsChargerSiPropExiste = true, ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "Configuration", ValeurParDefaut = "$new ConfigurationFichier()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsChargerSiPropExiste = true, ConditionCharger = "false")]
         public ConfigurationFichier Configuration { get => _config; private set => _config = value; }
 
         #endregion

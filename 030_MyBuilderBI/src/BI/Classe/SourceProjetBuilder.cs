@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.Extensions.Options;
-using MyBuilder.Engine.Classe;
 using MyBuilder.Engine.Element;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
@@ -45,7 +44,7 @@ namespace MyBuilder.BI.BI.Classe
             AdditionalModels = new List<ComplementModele>();
         }
 
-        [ProprieteAutomatized(Cle = "AdditionalModels", IsPersistant = false, TypeDeCopie = EnumCasDeCopie.Ignorer)]
+        [ProprieteAutomatized(Cle = "AdditionalModels", IsPersistant = false, TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         internal List<ComplementModele> AdditionalModels { get; private set; }
 
         public void ChargerChampsInterdit(Modele modele)

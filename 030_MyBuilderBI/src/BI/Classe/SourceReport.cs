@@ -42,7 +42,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using MyBuilder.BI.BI.Helper;
 using Microsoft.Extensions.Options;
-using MyBuilder.Engine.Classe;
 using MyBuilder.Engine.Element;
 using MyCore.FW.Helper;
 using MyFile.Data.Fichier;

@@ -1,6 +1,5 @@
 using System.Text.Json.Nodes;
 using ClosedXML.Excel;
-using MyBuilder.Engine.Classe;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyException.FW.Interface;

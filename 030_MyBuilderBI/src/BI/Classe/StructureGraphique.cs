@@ -1,3 +1,10 @@
+using MyException.FW.Classe;
+using MyKernel.BI.Attribut;
+using MyKernel.BI.BI.Interface;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using MyTableur.FW.FW.Interface;
+
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
@@ -21,7 +28,7 @@ namespace MyBuilder.BI.BI.Classe
             Cle = "",
             ValeurParDefaut = "$new ProprieteGraphique()$",
             ConditionEnregistrer = "false",
-            TypeDeCopie = EnumCasDeCopie.Copiable
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet
             )]
         public ProprieteGraphique ProprieteGraphique { get; private set; }
 
@@ -30,7 +37,7 @@ namespace MyBuilder.BI.BI.Classe
             Cle = "",
             ValeurParDefaut = "$new ProprieteJauge()$",
             ConditionEnregistrer = "false",
-            TypeDeCopie = EnumCasDeCopie.Copiable
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet
             )]
         public ProprieteJauge ProprieteJauge { get; private set; }
 

@@ -1,4 +1,10 @@
 using MyBuilder.Engine.MyEnum;
+using MyException.FW.Classe;
+using MyKernel.BI.Attribut;
+using MyKernel.BI.BI.Interface;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using MyTableur.FW.FW.Interface;
 
 namespace MyBuilder.BI.BI.Classe
 {
@@ -72,7 +78,7 @@ namespace MyBuilder.BI.BI.Classe
         [ProprieteAutomatized(Cle = "TcdId", ValeurParDefaut = "", ConditionEnregistrer = "false")]
         public string IdentifiantTblCroiseDynamique { get; private set; }
 
-        [ProprieteAutomatized(Cle = "FieldSlicers", ValeurParDefaut = "$d => new StructureChampReport()$", TypeDeCopie = EnumCasDeCopie.CopiableClone, ConditionEnregistrer = "false")]
+        [ProprieteAutomatized(Cle = "FieldSlicers", ValeurParDefaut = "$d => new StructureChampReport()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet, ConditionEnregistrer = "false")]
         public List<StructureChampReport> IdentifiantsSlicers { get; private set; }
 
         [ProprieteAutomatized(Cle = "HasRupture", ValeurParDefaut = false, ConditionEnregistrer = "false")]
@@ -87,7 +93,7 @@ namespace MyBuilder.BI.BI.Classe
         [ProprieteAutomatized(Cle = "HasRuptureFeuille", ValeurParDefaut = false, ConditionEnregistrer = "false")]
         public bool HasRuptureFeuille { get; set; }
 
-        [ProprieteAutomatized(Cle = VALEUR_RUPTURE, CleGray = VALEUR_RUPTURE_GRAY, TypeDeCopie = EnumCasDeCopie.CopiableMemeInstance, ConditionEnregistrer = "null != ValeurRupture && ValeurRupture.Count > 0")]
+        [ProprieteAutomatized(Cle = VALEUR_RUPTURE, CleGray = VALEUR_RUPTURE_GRAY, TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase, ConditionEnregistrer = "null != ValeurRupture && ValeurRupture.Count > 0")]
         public List<string> ValeurRupture { get; set; }
 
         [ProprieteAutomatized(Cle = HAS_TITRE_REPORT, ValeurParDefaut = false)]
@@ -96,7 +102,7 @@ namespace MyBuilder.BI.BI.Classe
         [ProprieteAutomatized(
             Cle = "ReportTitle",
             ValeurParDefaut = "",
-            TypeDeCopie = EnumCasDeCopie.Copiable,
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet,
             ConditionCharger = "false",
             ConditionEnregistrer = "HasTitre")]
         public TexteFormule TitreReport { get; set; }
@@ -123,7 +129,7 @@ namespace MyBuilder.BI.BI.Classe
         [ProprieteAutomatized(Cle = "NameReportZone", ValeurParDefaut = "", IsPersistant = false)]
         public string NomZone { get; set; }
 
-        [ProprieteAutomatized(Cle = "ListingZonesNames", TypeDeCopie = EnumCasDeCopie.CopiableMemeInstance, ConditionEnregistrer = "false")]
+        [ProprieteAutomatized(Cle = "ListingZonesNames", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase, ConditionEnregistrer = "false")]
         public List<string> NomsZonesListing { get; private set; }
 
         /// <summary>

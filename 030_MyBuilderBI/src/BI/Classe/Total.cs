@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MyBuilder.Engine.Base.MyEnum;
-using MyBuilder.Engine.Classe;
 using MyBuilder.Engine.Classe.Domaine.Classe;
 using MyBuilder.Engine.Exception;
 using MyBuilder.Engine.Interface;

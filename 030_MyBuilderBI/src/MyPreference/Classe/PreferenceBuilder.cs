@@ -74,14 +74,14 @@ namespace MyBuilder.BI.MyPreference.Classe
         /// Propriétés génériques du report
         /// </summary>
         [ProprieteAutomatizedAttribute(Cle = "MainProperties", ValeurParDefaut = "$new ProprieteGenerale(null)$",
-            TypeDeCopie = EnumCasDeCopie.CopyCustom)]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteGenerale ProprieteGenerale { get; private set; }
 
         /// <summary>
         /// Propriétés Tableau croisé du report
         /// </summary>
         [ProprieteAutomatizedAttribute(Cle = "CrossedTableProperties", ValeurParDefaut = "$new ProprieteTableauCroise()$",
-            TypeDeCopie = EnumCasDeCopie.CopyCustom)]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteTableauCroise ProprieteTableauCroise { get; private set; }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace MyBuilder.BI.MyPreference.Classe
         /// key.
         /// </summary>
         [ProprieteAutomatizedAttribute(Cle = "", ValeurParDefaut = "$new FormatTableauCroise()$",
-            TypeDeCopie = EnumCasDeCopie.CopyCustom, ConditionCharger = "false")]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet, ConditionCharger = "false")]
         public FormatTableauCroise FormatTableauCroise { get; private set; }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace MyBuilder.BI.MyPreference.Classe
         /// an empty key.
         /// </summary>
         [ProprieteAutomatizedAttribute(Cle = "", ValeurParDefaut = "$new FormatListing()$",
-            TypeDeCopie = EnumCasDeCopie.CopyCustom, ConditionCharger = "false")]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet, ConditionCharger = "false")]
         public FormatListing FormatListing { get; private set; }
 
         #endregion IFormatListingOwner
@@ -155,7 +155,7 @@ namespace MyBuilder.BI.MyPreference.Classe
         /// Propriétés liste du report
         /// </summary>
         [ProprieteAutomatizedAttribute(Cle = "ListingProperties", ValeurParDefaut = "$new ProprieteListing()$",
-            TypeDeCopie = EnumCasDeCopie.CopyCustom)]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteListing ProprieteListing { get; private set; }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace MyBuilder.BI.MyPreference.Classe
         /// ChargerMasqueEtFormat.
         /// </summary>
         [ProprieteAutomatizedAttribute(Cle = "DisplayMasks", ValeurParDefaut = "$d => new MasqueAffichage()$", IsPersistant = false,
-            TypeDeCopie = EnumCasDeCopie.CopyList)]
+            TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<MasqueAffichage> MasquesAffichage { get; private set; }
         #endregion Masques d'affichage
 
@@ -178,7 +178,7 @@ namespace MyBuilder.BI.MyPreference.Classe
         /// <summary>
         /// nombre maximum de mo autorisés pour le chargement des données en memoire
         /// </summary>
-        [ProprieteAutomatizedAttribute(Cle = "MaxAllowedMemory", ValeurParDefaut = 2, TypeDeCopie = EnumCasDeCopie.NoCopy)]
+        [ProprieteAutomatizedAttribute(Cle = "MaxAllowedMemory", ValeurParDefaut = 2, TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         public int MaxAllowedMemory { get; set; }
         #endregion Paramétrage indicateur
 
@@ -187,20 +187,20 @@ namespace MyBuilder.BI.MyPreference.Classe
         /// Propriétés des éléments graphiques du report
         /// </summary>
         [ProprieteAutomatizedAttribute(Cle = "GraphicProperties", ValeurParDefaut = "$new ProprieteGraphique()$",
-            TypeDeCopie = EnumCasDeCopie.CopyCustom)]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteGraphique ProprieteGraphique { get; private set; }
 
         /// <summary>
         /// Propriétés des éléments graphiques du report
         /// </summary>
         [ProprieteAutomatizedAttribute(Cle = "GaugeProperties", ValeurParDefaut = "$new ProprieteJauge()$",
-            TypeDeCopie = EnumCasDeCopie.CopyCustom)]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ProprieteJauge ProprieteJauge { get; private set; }
         #endregion Paramétrages des indicateurs
 
         #region Liste des modèles récents
 
-        [ProprieteAutomatizedAttribute(Cle = "LastUsedModels", ValeurParDefaut = "$d => new ModeleRecent()$", TypeDeCopie = EnumCasDeCopie.CopyList)]
+        [ProprieteAutomatizedAttribute(Cle = "LastUsedModels", ValeurParDefaut = "$d => new ModeleRecent()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ModeleRecent> ModelesRecents { get; private set; }
 
         #endregion Liste des modèles récents
