@@ -37,5 +37,6 @@ namespace MyBuilder.BI.Globale
         public const string TitreMessageSaisie = nameof(TitreMessageSaisie);
         public const string Valeur = nameof(Valeur);
         public const string Values = nameof(Values);
+        public const string Valeur1ParDefaut = nameof(Valeur1ParDefaut);
     }
 }
