@@ -9,7 +9,7 @@ namespace MyKernel.BI.BI.Helper
     /// Convertit les valeurs de l'ancien format (Gray) : couleurs entières (octets bleu, vert, rouge) et noms
     /// d'énumération précédés d'un préfixe en minuscules.
     /// </summary>
-    public static class ConvertisseurGrayHelper
+    public static partial class ConvertisseurGrayHelper
     {
         public static Color ConvertColorGrey(string valeur)
         {
