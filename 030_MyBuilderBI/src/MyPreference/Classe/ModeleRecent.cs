@@ -7,7 +7,6 @@ using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using MyPersistance.FW.TypeSystem;
 
 
 namespace MyBuilder.BI.MyPreference.Classe

@@ -1,0 +1,10 @@
+namespace MyBuilder.BI.MyParametrage.Cst
+{
+    /// <summary>
+    /// Clés de persistance des préférences (written from ModeleRecent: its key is the Cle of its ClasseAutomatized attribute).
+    /// </summary>
+    public static class CstClePersistance
+    {
+        public const string ModeleRecent = "ModeleRecent";
+    }
+}
