@@ -26,6 +26,7 @@ namespace MyBuilder.BI.BI.Classe
     public class Alerte : IAlerte, ICopyable, IEnregistrable
     {
         #region ClassBase
+        public string Tag { get; set; }
         /// <summary>
         /// Each instance gets a new identifier. Copy and Charger may overwrite it with the source's
         /// one.
@@ -136,7 +137,7 @@ namespace MyBuilder.BI.BI.Classe
             set;
         }
 
-        [ProprieteAutomatized(Cle = "Format", ValeurParDefaut = "$new Format()$", TypeDeCopie = EnumCasDeCopie.ALaCreation)]
+        [ProprieteAutomatized(Cle = "Format", ValeurParDefaut = "$new Format()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Format FormatAlerte
         {
             get;
@@ -155,28 +156,28 @@ namespace MyBuilder.BI.BI.Classe
         /// </summary>
         public bool IsAfficherValeur => Champ.IsAfficherValeurAlertes;
 
-        [ProprieteAutomatized(Cle = "Property1", CleGray = "Propriete1", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.ALaCreation, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
+        [ProprieteAutomatized(Cle = "Property1", CleGray = "Propriete1", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
         public ProprieteJeuIcone Propriete1
         {
             get;
             private set;
         }
 
-        [ProprieteAutomatized(Cle = "Property2", CleGray = "Propriete2", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.ALaCreation, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
+        [ProprieteAutomatized(Cle = "Property2", CleGray = "Propriete2", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
         public ProprieteJeuIcone Propriete2
         {
             get;
             private set;
         }
 
-        [ProprieteAutomatized(Cle = "Property3", CleGray = "Propriete3", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.ALaCreation, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
+        [ProprieteAutomatized(Cle = "Property3", CleGray = "Propriete3", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
         public ProprieteJeuIcone Propriete3
         {
             get;
             private set;
         }
 
-        [ProprieteAutomatized(Cle = "Property4", CleGray = "Propriete4", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.ALaCreation, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
+        [ProprieteAutomatized(Cle = "Property4", CleGray = "Propriete4", ValeurParDefaut = "$new ProprieteJeuIcone()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, Condition = "TypeAlerteAvancee.GetCategorie() == EnumCategorieAlerteAvancee.Icone")]
         public ProprieteJeuIcone Propriete4
         {
             get;
