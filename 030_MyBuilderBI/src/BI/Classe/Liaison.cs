@@ -38,7 +38,7 @@ namespace MyBuilder.BI.BI.Classe
         /// not reset it.
         /// </summary>
         private bool isDejaInitierLeChamp;
-        [ProprieteAutomatized(Cle = "FieldLiaison", ValeurParDefaut = "$new Champ(_Modele)$", TypeDeCopie = EnumCasDeCopie.ClonageSimple)] 
+        [ProprieteAutomatized(Cle = "FieldLiaison", ValeurParDefaut = "$new Champ(_Modele)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)] 
         private Champ _monChamp;
         private string _nom;
         private List<LiaisonDetail> _mesLiaisonDetails;
@@ -167,7 +167,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         ///     Nom de la liaison
         /// </summary>
-        [ProprieteAutomatized(Cle = "NomLiaison", ValeurParDefaut = "", TypeDeCopie = EnumCasDeCopie.AucunClonage)]
+        [ProprieteAutomatized(Cle = "NomLiaison", ValeurParDefaut = "", TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         public string Nom
         {
             get { return _nom; }
@@ -187,7 +187,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         ///     Liste des champs lié pour faire la liaison
         /// </summary>
-        [ProprieteAutomatized(Cle = "LiaisonDetails", ValeurParDefaut = "$c => new LiaisonDetail(_ReportFinal, _Modele)$", TypeDeCopie = EnumCasDeCopie.Copie)]
+        [ProprieteAutomatized(Cle = "LiaisonDetails", ValeurParDefaut = "$c => new LiaisonDetail(_ReportFinal, _Modele)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<LiaisonDetail> LiaisonDetails
         {
             get { return _mesLiaisonDetails; }
@@ -216,7 +216,7 @@ namespace MyBuilder.BI.BI.Classe
             // Initialiser recreates the field with the current _model before loading, so _model
             // must already be set on this instance.
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, _monChamp, "Champ");
-            Nom = groupe.GetProprieteAndRemove("Libelle", defaultValue: string.Empty, convert: x => x);
+            Nom = groupe.GetProprieteAndRemove("Libelle", defaut: string.Empty, convert: x => x);
             retourErreur.AddRange(groupe.GetListAndRemove(LiaisonDetails, isChargerDepuisGray, args, "LiaisonDetail", defaultValue: null, createItem: CreerLiaisonDetail));
             return retourErreur;
         }
@@ -224,7 +224,7 @@ namespace MyBuilder.BI.BI.Classe
         public void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
         {
             groupe.AjouterIEnregistrable(args, _monChamp, false, "Champ");
-            groupe.AjouterValeur(Nom, "Libelle", defaultValue: string.Empty);
+            groupe.AjouterValeur(Nom, "Libelle", defaut: string.Empty);
             groupe.AjouterFromList(args, LiaisonDetails, "LiaisonDetail");
         }
 

@@ -15,7 +15,7 @@ namespace MyBuilder.BI.BI.Classe
     /// Le modèle pour le report multi
     /// </summary>
     [MyKernel.BI.Attribut.ClasseAutomatizedAttribute(IsPersistable = false)]
-    public sealed class ModeleMultiReport : IModeleSource, IGestionnaireChamp, IGenerateurIdentifiant<IChampBase>,
+    public sealed partial class ModeleMultiReport : IModeleSource, IGestionnaireChamp, IGenerateurIdentifiant<IChampBase>,
         IChampOwner, IIdentifiable, ICopyable
     {
         /// <summary>
@@ -44,7 +44,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Identifiant du modèle.
         /// </summary>
-        [MyKernel.BI.Attribut.ProprieteAutomatizedAttribute(TypeDeCopie = MyKernel.BI.Attribut.EnumCasDeCopie.CopyReference,
+        [MyKernel.BI.Attribut.ProprieteAutomatizedAttribute(TypeDeCopie = MyKernel.BI.Attribut.EnumCasDeCopie.TypeDeBase,
             ValeurParDefaut = "$Guid.NewGuid().ToString()$")]
         public string Identifiant { get; private set; }
 
