@@ -57,6 +57,7 @@ namespace MyETL.Service.RPC.Client.Converters
         #endregion
 
         #region InitialiserETLRequest
+#if MOTEUR_ENGINE // RecuperateurValeurs.ToProto, under the same #if in 065 (ConverterKernelHelper)
 
         /// <summary>
         /// Builds the initialisation request for ETL run pId. Recuperateur, configuration,
@@ -123,6 +124,7 @@ namespace MyETL.Service.RPC.Client.Converters
             return result;
         }
 
+#endif
         #endregion
 
         #region EnumParallelisationProto
@@ -192,10 +194,10 @@ namespace MyETL.Service.RPC.Client.Converters
         {
             var result = proto switch
             {
-                EnumEtatTraitementProto.TraitementEnAttente => EnumEtatTraitement.TraitementEnAttente,
-                EnumEtatTraitementProto.TraitementEnCours => EnumEtatTraitement.TraitementEnCours,
-                EnumEtatTraitementProto.TraitementEnPause => EnumEtatTraitement.TraitementEnPause,
-                EnumEtatTraitementProto.TraitementPasLanced => EnumEtatTraitement.TraitementPasLance,
+                EnumEtatTraitementProto.TraitementEnAttente => EnumEtatTraitement.EnAttente,
+                EnumEtatTraitementProto.TraitementEnCours => EnumEtatTraitement.EnCours,
+                EnumEtatTraitementProto.TraitementEnPause => EnumEtatTraitement.EnPause,
+                EnumEtatTraitementProto.TraitementPasLanced => EnumEtatTraitement.PasLanced,
                 _ => throw new ArgumentOutOfRangeException(nameof(proto), proto, null)
             };
 
@@ -209,10 +211,10 @@ namespace MyETL.Service.RPC.Client.Converters
         {
             var result = objet switch
             {
-                EnumEtatTraitement.TraitementEnAttente => EnumEtatTraitementProto.TraitementEnAttente,
-                EnumEtatTraitement.TraitementEnCours => EnumEtatTraitementProto.TraitementEnCours,
-                EnumEtatTraitement.TraitementEnPause => EnumEtatTraitementProto.TraitementEnPause,
-                EnumEtatTraitement.TraitementPasLance => EnumEtatTraitementProto.TraitementPasLanced,
+                EnumEtatTraitement.EnAttente => EnumEtatTraitementProto.TraitementEnAttente,
+                EnumEtatTraitement.EnCours => EnumEtatTraitementProto.TraitementEnCours,
+                EnumEtatTraitement.EnPause => EnumEtatTraitementProto.TraitementEnPause,
+                EnumEtatTraitement.PasLanced => EnumEtatTraitementProto.TraitementPasLanced,
                 _ => throw new ArgumentOutOfRangeException(nameof(objet), objet, null)
             };
 
@@ -221,6 +223,7 @@ namespace MyETL.Service.RPC.Client.Converters
 
         #endregion
 
+#if TACHES_ET_MESSAGES_ETL // EnumTypeTache (MiseAJour, PurgeDesReferenciels, ...) and EnumMessageRessource (Accessible, Action, ...) members that 063 does not have
         #region TacheEnCours
 
         /// <summary>
@@ -463,6 +466,7 @@ namespace MyETL.Service.RPC.Client.Converters
         }
 
         #endregion
+#endif
 
         #region LogDetailErreur
 
@@ -476,26 +480,26 @@ namespace MyETL.Service.RPC.Client.Converters
             if (proto != null)
             {
                 result = new LogDetailErreur(
-                    pServeurVersion: proto.ServeurVersion,
-                    pClientVersion: proto.ClientVersion,
-                    pProduit: proto.Produit,
-                    pNomProjet: proto.NomProjet,
-                    pNomObjet: proto.NomObjet,
-                    pDate: proto.Date,
-                    pTime: proto.Time,
-                    pNombreDeLigne: proto.NombreDeLigne,
-                    pDestinataires: proto.Destinataires,
-                    pErreur: proto.Erreur,
-                    pLibelleErreur: proto.LibelleErreur,
-                    pStartDateTime: proto.StartDateTime,
-                    pLauncherId: proto.LauncherId,
-                    pLauncherName: proto.LauncherName,
-                    pLauncherMachine: proto.LauncherMachine,
-                    pProgramId: proto.ProgramId,
-                    pProgramName: proto.ProgramName,
-                    pSchedulesId: proto.SchedulesId,
-                    pSchedulesName: proto.SchedulesName,
-                    pSchedulesStartDateTime: proto.SchedulesStartDateTime);
+                    serveurVersion: proto.ServeurVersion,
+                    clientVersion: proto.ClientVersion,
+                    produit: proto.Produit,
+                    nomProjet: proto.NomProjet,
+                    nomObjet: proto.NomObjet,
+                    date: proto.Date,
+                    time: proto.Time,
+                    nombreDeLigne: proto.NombreDeLigne,
+                    destinataires: proto.Destinataires,
+                    erreur: proto.Erreur,
+                    libelleErreur: proto.LibelleErreur,
+                    startDateTime: proto.StartDateTime,
+                    launcherId: proto.LauncherId,
+                    launcherName: proto.LauncherName,
+                    launcherMachine: proto.LauncherMachine,
+                    programId: proto.ProgramId,
+                    programName: proto.ProgramName,
+                    schedulesId: proto.SchedulesId,
+                    schedulesName: proto.SchedulesName,
+                    schedulesStartDateTime: proto.SchedulesStartDateTime);
             }
 
             return result;
@@ -522,12 +526,12 @@ namespace MyETL.Service.RPC.Client.Converters
                 NomProjet = o.NomProjet,
                 NomObjet = o.NomObjet,
                 Date = o.Date,
-                Time = o.SchedulesStartDateTime,
+                Time = o.Time,
                 NombreDeLigne = o.NombreDeLigne,
                 LibelleErreur = o.LibelleErreur,
                 Erreur = o.Erreur,
                 Destinataires = o.Destinataires,
-                StartDateTime = o.SchedulesStartDateTime,
+                StartDateTime = o.StartDateTime,
                 LauncherId = o.LauncherId,
                 LauncherName = o.LauncherName,
                 LauncherMachine = o.LauncherMachine,
