@@ -5,7 +5,6 @@ using Grpc.Net.Client;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.Classe;
-using MyKernel.BI.Message;
 using MyKernel.BI.Service.Maintenance;
 using MyKernel.RPC;
 using MyKernel.RPC.Client;
