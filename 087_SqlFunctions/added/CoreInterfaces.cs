@@ -279,4 +279,31 @@ namespace SqlFunctions
 	internal interface IZipEntryWriter
 	{
 	}
+
+	internal interface RowKey
+	{
+	}
+
+	internal interface MatchValue
+	{
+	}
+
+	/// <summary>A rule that rewrites a column of a query (IIF, IF, COALESCE, NULLIF, system variables) when it applies.</summary>
+	internal interface RewriteRule
+	{
+		bool CanRewrite(EvdeFen.Sql.SqlColumn column);
+
+		EvdeFen.Sql.SqlExpression Rewrite(EvdeFen.Sql.SqlColumn column);
+	}
+
+	/// <summary>
+	/// A rewrite of the expressions of a query (SqlRewriteHelpers.RewriteExpression walks the tree):
+	/// xt tells whether an expression under its parent is to be rewritten, xF gives its replacement.
+	/// </summary>
+	internal interface ExpressionRewriter2
+	{
+		bool xt(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent);
+
+		EvdeFen.Sql.SqlExpression xF(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent);
+	}
 }
