@@ -48,19 +48,19 @@ namespace MyKernel.Engine.Moteur
                 // blank left item built with puritem true.
                 if (itemGauche == null)
                 {
-                    yield return fusionneur.Construire(fusionneur.CreerItemVierge(niveau, puritem: true), itemDroite);
+                    yield return fusionneur.Construire(fusionneur.CreerItemVierge(niveau, isGauche: true), itemDroite);
                     finDroite = !enumerateurDroite.MoveNext();
                     continue;
                 }
                 if (itemDroite == null)
                 {
-                    yield return fusionneur.Construire(itemGauche, fusionneur.CreerItemVierge(niveau, puritem: false));
+                    yield return fusionneur.Construire(itemGauche, fusionneur.CreerItemVierge(niveau, isGauche: false));
                     finGauche = !enumerateurGauche.MoveNext();
                     continue;
                 }
                 // A negative result means the left item sorts first, so it is emitted alone and
                 // only the left side advances.
-                int comparaison = fusionneur.Compare(itemGauche, itemDroite, niveau, EnumFusionZalralin.Les2);
+                int comparaison = fusionneur.Compare(itemGauche, itemDroite, niveau, EnumFusionZalralin.GaucheEtDroite);
                 if (comparaison == 0)
                 {
                     // Equal keys consume one item from each side, so duplicates are paired in
@@ -71,12 +71,12 @@ namespace MyKernel.Engine.Moteur
                 }
                 else if (comparaison < 0)
                 {
-                    yield return fusionneur.Construire(itemGauche, fusionneur.CreerItemVierge(niveau, puritem: false));
+                    yield return fusionneur.Construire(itemGauche, fusionneur.CreerItemVierge(niveau, isGauche: false));
                     finGauche = !enumerateurGauche.MoveNext();
                 }
                 else
                 {
-                    yield return fusionneur.Construire(fusionneur.CreerItemVierge(niveau, puritem: true), itemDroite);
+                    yield return fusionneur.Construire(fusionneur.CreerItemVierge(niveau, isGauche: true), itemDroite);
                     finDroite = !enumerateurDroite.MoveNext();
                 }
             }

@@ -32,7 +32,7 @@ namespace MyKernel.Engine.Moteur.Classe
         {
             // A simple load checks only the model itself; a null project sends a null project
             // name.
-            if (modele.ChargementETL == MyKernel.BI.BI.MyEnum.EnumChargementETL.ChargementSimple)
+            if (modele.ChargementETL == MyKernel.BI.BI.MyEnum.EnumChargementETL.AvecETL)
             {
                 // RemoteCallback
                 return _etlEnCours.IsETLEnCours(modele.GetProjet()?.Nom, modele.Identifiant).Retour;
