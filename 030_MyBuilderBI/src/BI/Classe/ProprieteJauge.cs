@@ -20,7 +20,7 @@ namespace MyBuilder.BI.BI.Classe;
     HasPostInitialiser = true,
     HasPostCharger = true
 )]
-public sealed class ProprieteJauge : IProprieteGraphe
+public sealed class ProprieteJauge : IProprieteGraphe, IEnregistrable
 {
     /// <summary>
     /// Hauteur d'un compteur.

@@ -1,3 +1,4 @@
+using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Interface;

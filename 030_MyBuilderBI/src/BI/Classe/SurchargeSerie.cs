@@ -10,6 +10,7 @@ using MyException.FW.Classe;
 using MyIdentity.BI.BI.Interface;
 using MyIdentity.BI.BI.MyEnum;
 using MyKernel.BI.Attribut;
+using MyKernel.BI.BI;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.Helper;
 using MyPersistance.FW.Persistance.Attribut;
@@ -27,7 +28,7 @@ namespace MyBuilder.BI.BI.Classe
     /// Surcharge d'une série d'un graphique Excel.
     /// </summary>
     [ClasseAutomatized(Cle = "SerieOverload")]
-    public sealed class SurchargeSerie : ISurchargeSerie
+    public sealed class SurchargeSerie : ISurchargeSerie, ICopyable, IEnregistrable
     {
         public SurchargeSerie() => Initialiser();
 

@@ -1,0 +1,11 @@
+namespace MyBuilder.BI.BI.Classe
+{
+    /// <summary>
+    /// Libellés des propriétés de report (written from its callers ProprieteListe and ProprieteListing; the text is the
+    /// one StructureGraphique writes for the same fault).
+    /// </summary>
+    internal static class UtileLibellePropriete
+    {
+        internal static string GetCopieNonValide() => "Impossible de copier l'element de type ";
+    }
+}
