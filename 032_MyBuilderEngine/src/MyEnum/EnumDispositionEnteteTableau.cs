@@ -4,6 +4,5 @@ public enum EnumDispositionEnteteTableau : int
 {
     LibelleSurValeur,
     LibelleGaucheValeur2Cellules,
-    LibelleGaucheValeur1Cellule,
-    Aucun
+    LibelleGaucheValeur1Cellule
 }

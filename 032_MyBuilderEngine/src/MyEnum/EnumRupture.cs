@@ -10,6 +10,5 @@ public enum EnumRupture : int
 {
     Ligne,
     Colonne,
-    Feuille,
-    None
+    Feuille
 }
