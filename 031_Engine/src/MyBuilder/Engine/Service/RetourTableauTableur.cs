@@ -79,7 +79,7 @@ namespace MyBuilder.Engine.Service
 			{
 				// The setter replaces the tables with a fresh list built from the strings; a null
 				// value throws, and tables come back in the same order as the strings.
-				this.SetTableaux(value.Select(t => t.Deserialiser((MyBinaryReader m) => TableauTableurAvecRupture.CreerTableau(m))).ToList());
+				this.SetTableaux(value.Select(t => t.Deserialiser((MyBinaryReader m) => new TableauTableurAvecRupture(m))).ToList());
 			}
 		}
 		/// <summary>

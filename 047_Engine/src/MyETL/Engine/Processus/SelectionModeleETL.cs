@@ -44,18 +44,18 @@ public static class SelectionModeleETL
         foreach (var arbreItemProjet in arbresModeles.Except(arbresModelesANePasCocher))
         {
             // si aucune coche n'est spécifiée, on ne fait rien
-            if (arbreItemProjet.ModeleETL.ChargementETL == EnumChargementETL.Toujours)
+            if (arbreItemProjet.ModeleETL.ChargementETL == EnumChargementETL.AvecETL)
             {
                 // Toujours ticks unconditionally; Jamais and any other setting leave IsCoched as
                 // it was.
                 arbreItemProjet.IsCoched = true;
             }
-            else if (arbreItemProjet.ModeleETL.ChargementETL == EnumChargementETL.AuMoinsUn)
+            else if (arbreItemProjet.ModeleETL.ChargementETL == EnumChargementETL.Automatique)
             {
                 // on regarde si des OI l'utilise
                 // à parti du moment qu'un développeur d'OI l'utilise, on le coche
                 if (projet.GetModelesUtlisant(arbreItemProjet.ModeleETL)
-                    .Any(p => p.ChargementETL != EnumChargementETL.AuMoinsUn))
+                    .Any(p => p.ChargementETL != EnumChargementETL.Automatique))
                 {
                     // AuMoinsUn is ticked only when some model using it has a different load
                     // setting; if all users are AuMoinsUn it stays unticked.
@@ -77,7 +77,7 @@ public static class SelectionModeleETL
         {
             CocherArbreModele(
                 arbreItemProjet.ModelesEnfant
-                    .Where(p => p.ModeleETL.ChargementETL != EnumChargementETL.Jamais).ToHashSet(),
+                    .Where(p => p.ModeleETL.ChargementETL != EnumChargementETL.SansETL).ToHashSet(),
                 arbresModelesANePasCocher,
                 projet, isForcerModeleSource);
         }
@@ -130,16 +130,16 @@ public static class SelectionModeleETL
         foreach (var arbreItemProjet in arbresModeles.Except(arbresModelesANePasCocher))
         {
             // si aucune coche n'est spécifiée, on ne fait rien
-            if (arbreItemProjet.ModeleETL.ChargementETL == EnumChargementETL.Toujours)
+            if (arbreItemProjet.ModeleETL.ChargementETL == EnumChargementETL.AvecETL)
             {
                 arbreItemProjet.IsCoched = true;
             }
-            else if (arbreItemProjet.ModeleETL.ChargementETL == EnumChargementETL.AuMoinsUn)
+            else if (arbreItemProjet.ModeleETL.ChargementETL == EnumChargementETL.Automatique)
             {
                 // on regarde si des OI l'utilise
                 // à parti du moment qu'un développeur d'OI l'utilise, on le coche
                 if (projet.GetModelesUtlisant(arbreItemProjet.ModeleETL)
-                    .Any(p => p.ChargementETL != EnumChargementETL.AuMoinsUn))
+                    .Any(p => p.ChargementETL != EnumChargementETL.Automatique))
                 {
                     arbreItemProjet.IsCoched = true;
                 }
@@ -181,8 +181,8 @@ public static class SelectionModeleETL
         // Only AuMoinsUn and Toujours children enter the tree, so Jamais models never appear in
         // it.
         foreach (var modeleChild in modele.ModelesUtilised.Where(p =>
-                     p.ChargementETL == EnumChargementETL.AuMoinsUn ||
-                     p.ChargementETL == EnumChargementETL.Toujours))
+                     p.ChargementETL == EnumChargementETL.Automatique ||
+                     p.ChargementETL == EnumChargementETL.AvecETL))
         {
             rootNode.ModelesEnfant.Add(GetArborescenceItemProjets(modeleChild, recursivite));
         }
@@ -196,7 +196,7 @@ public static class SelectionModeleETL
         if (isForcerModeleSource || arbreItemProjet.ModeleETL.IsInclureSourceETL)
         {
             CocherArbreModele(
-                arbreItemProjet.ModelesEnfant.Where(p => p.ModeleETL.ChargementETL != EnumChargementETL.Jamais)
+                arbreItemProjet.ModelesEnfant.Where(p => p.ModeleETL.ChargementETL != EnumChargementETL.SansETL)
                     .ToList(),
                 arbresModelesANePasCocher, projet, isForcerModeleSource);
         }
