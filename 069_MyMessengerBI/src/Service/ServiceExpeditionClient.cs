@@ -1,5 +1,4 @@
 using MyException.FW.Classe;
-using MyFile.Data.Excel;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;

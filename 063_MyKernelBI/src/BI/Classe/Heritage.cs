@@ -14,7 +14,7 @@ namespace MyKernel.BI.BI.Classe
     /// </summary>
     [DebuggerDisplay("Niveau = {_NiveauHeritage}")]
     [ClasseAutomatized(Cle = "")]
-    public sealed class Heritage : ICopyable, IEnregistrable
+    public sealed partial class Heritage : ICopyable, IEnregistrable
     {
         /// <summary>
         /// Niveau d'héritage.

@@ -25,7 +25,7 @@ namespace MyKernel.BI.Securite.Classe
     /// </summary>
     [DebuggerDisplay("Nom = {Login}")]
     [ClasseAutomatized(Cle = "User", HasPostCharger = true)]
-    public sealed class Utilisateur : UtilisateurBase, ICopyable, IEnregistrable
+    public sealed partial class Utilisateur : UtilisateurBase, ICopyable, IEnregistrable
     {
         private GestionUtilisateurs _GestionUtilisateurs;
 

@@ -107,7 +107,7 @@ namespace MyMessenger.BI.BI.Classe
       }
     }
 
-    [ProprieteAutomatized(Cle = "InfoExtension", ValeurParDefaut = "$new InfoExtension()$", TypeDeCopie = EnumCasDeCopie.PasDeCopie)]
+    [ProprieteAutomatized(Cle = "InfoExtension", ValeurParDefaut = "$new InfoExtension()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     
     public InfoExtension InfoExtension
     {
@@ -121,7 +121,7 @@ namespace MyMessenger.BI.BI.Classe
       }
     }
 
-    [ProprieteAutomatized(IsPersistant = false, IsInitialiser = false, Cle = "Parent", TypeDeCopie = EnumCasDeCopie.Shallow)]
+    [ProprieteAutomatized(IsPersistant = false, IsInitialiser = false, Cle = "Parent", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     
     public DiffusionGroupe Parent
     {
@@ -201,7 +201,7 @@ namespace MyMessenger.BI.BI.Classe
       }
     }
 
-    [ProprieteAutomatized(IsPersistant = false, IsInitialiser = false, ValeurParDefaut = "$new ConteneurCollaboratif<Modele>(this)$", TypeDeCopie = EnumCasDeCopie.PasDeCopie)]
+    [ProprieteAutomatized(IsPersistant = false, IsInitialiser = false, ValeurParDefaut = "$new ConteneurCollaboratif<Modele>(this)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     
     public ConteneurCollaboratif Collaboratif
     {

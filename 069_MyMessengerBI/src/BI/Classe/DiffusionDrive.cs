@@ -52,7 +52,7 @@ namespace MyMessenger.BI.BI.Classe
         {
             // Fixed per class and excluded from load, copy and initialisation, so Enregistrer
             // writes it explicitly.
-            get { return EnumTypeDiffusion.Drive; }
+            get { return EnumTypeDiffusion.Cloud; }
         }
 
         /// <summary>

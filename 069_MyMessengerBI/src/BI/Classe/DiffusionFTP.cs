@@ -51,7 +51,7 @@ namespace MyMessenger.BI.BI.Classe
         {
             // Fixed per class and excluded from load, copy and initialisation, so Enregistrer
             // writes it explicitly.
-            get { return EnumTypeDiffusion.FTP; }
+            get { return EnumTypeDiffusion.ServeurFTP; }
         }
 
         /// <summary>

@@ -1,16 +1,12 @@
 using System.Collections.Generic;
 using MyCore.FW.Classe;
-using MyCore.FW.Classe.Attribut;
-using MyException.FW.Attribut;
 using GalroVik.FW.Classe;
-using GalroVik.FW.Classe.Utilitaire;
 using GalroVik.FW.Interface;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyMessenger.BI.Languages;
-using MyPersistance.FW.Annotation;
 using System.Collections;
 using System.Diagnostics;
 
@@ -21,7 +17,7 @@ namespace MyMessenger.BI.BI.Classe
     public sealed class DiffusionGroupe : DiffusionBase,IMyGroupe<DiffusionBase, DiffusionGroupe,List<DiffusionBase>>
     {
         // Propriete
-        [ProprieteAutomatized(IsPersistant = false, Cle="Diffusions", ValeurParDefaut = "$new List<DiffusionBase>()$", TypeDeCopie = EnumCasDeCopie.Copie, IsInitialiser = false)]
+        [ProprieteAutomatized(IsPersistant = false, Cle="Diffusions", ValeurParDefaut = "$new List<DiffusionBase>()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet, IsInitialiser = false)]
         public List<DiffusionBase> Liste { get; }
         IList IMyGroupe.Liste => Liste;
 

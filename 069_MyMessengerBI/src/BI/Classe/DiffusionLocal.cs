@@ -9,8 +9,6 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.Evenement.Classe;
-using MyKernel.BI.Message.Classe;
 using MyKernel.BI.Securite.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
@@ -31,7 +29,7 @@ namespace MyMessenger.BI.BI.Classe
     /// </summary>
     [ClasseAutomatized(Cle = "Distribution", HasPreEnregistrer = true, HasPostEnregistrer = true, HasPreCharger = true, HasPostCharger = true, InitialiserAuCharger = false)]
     [DebuggerDisplay("Nom : {Nom}")]
-    public class DiffusionLocal : DiffusionBase, IMyFeuille<DiffusionBase, DiffusionGroupe, List<DiffusionBase>>, IIdentifiableModifiable
+    public partial class DiffusionLocal : DiffusionBase, IMyFeuille<DiffusionBase, DiffusionGroupe, List<DiffusionBase>>, IIdentifiableModifiable
     {
         /// <summary>
         ///     acces seul pour la serialization
@@ -82,7 +80,7 @@ namespace MyMessenger.BI.BI.Classe
         [ProprieteAutomatized(Cle = "Type", ConditionCharger = "false", IsCopyable = false, IsInitialiser = false)]
         public virtual EnumTypeDiffusion Type
         {
-            get { return EnumTypeDiffusion.Inconnu; } 
+            get { return EnumTypeDiffusion.ReseauLocal; } 
         }
 
         /// <summary>
@@ -94,7 +92,7 @@ namespace MyMessenger.BI.BI.Classe
         /// <summary>
         ///     liste des fichiers issus de diffusion
         /// </summary>
-        [ProprieteAutomatized(Cle = "Files", ValeurParDefaut = "$d => FabriqueFichier()$", TypeDeCopie = EnumCasDeCopie.DeepCopy)]
+        [ProprieteAutomatized(Cle = "Files", ValeurParDefaut = "$d => FabriqueFichier()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<FichierDiffused> ListeFichierDiffused { get; private set; }
 
         /// <summary>
@@ -102,14 +100,14 @@ namespace MyMessenger.BI.BI.Classe
         /// </summary>
         [ProprieteAutomatized(
             IsPersistant = false,
-            TypeDeCopie = EnumCasDeCopie.Spécifique,
+            TypeDeCopie = EnumCasDeCopie.ListeDObjet,
             ValeurParDefaut = "$new List<DestinataireDiffusion>()$")]
         public List<UtilisateurBaseHeritage> Destinataires { get; private set; }
 
         /// <summary>
         /// Expediteur (celui qui va envoyer le message)
         /// </summary>
-        [ProprieteAutomatized(IsPersistant = false, TypeDeCopie = EnumCasDeCopie.Référence)]
+        [ProprieteAutomatized(IsPersistant = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Utilisateur Expediteur
         {
             get { return m_Expediteur; }
@@ -125,7 +123,7 @@ namespace MyMessenger.BI.BI.Classe
         /// <summary>
         /// Createur de la diffusion
         /// </summary>
-        [ProprieteAutomatized(IsPersistant = false, TypeDeCopie = EnumCasDeCopie.Référence)]
+        [ProprieteAutomatized(IsPersistant = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Utilisateur Createur
         {
             get { return m_Createur; }
@@ -145,10 +143,10 @@ namespace MyMessenger.BI.BI.Classe
         [ProprieteAutomatized(Cle = "JoinFiles", ValeurParDefaut = false)]
         public bool IsJoindreFichiersDiffused { get; set; }
 
-        [ProprieteAutomatized(Cle = "InfoEmail", TypeDeCopie = EnumCasDeCopie.CopieProfonde, ValeurParDefaut = "$new EmailInformation()$")]
+        [ProprieteAutomatized(Cle = "InfoEmail", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new EmailInformation()$")]
         public EmailInformation EmailInformation { get; private set; }
 
-        [ProprieteAutomatized(Cle = "ErrorEmail", TypeDeCopie = EnumCasDeCopie.CopieProfonde, ValeurParDefaut = "$new EmailInformation()$")]
+        [ProprieteAutomatized(Cle = "ErrorEmail", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new EmailInformation()$")]
         public EmailInformation EmailErreur { get; private set; }
 
         /// <summary>
@@ -156,7 +154,7 @@ namespace MyMessenger.BI.BI.Classe
         /// </summary>
         [ProprieteAutomatized(
             Cle = "Conditions",
-            TypeDeCopie = EnumCasDeCopie.DeepCopy,
+            TypeDeCopie = EnumCasDeCopie.ListeDObjet,
             ValeurParDefaut = "$d => new ConditionMessenger()$")]
         public List<ConditionMessenger> Conditions { get; private set; }
 
@@ -206,6 +204,7 @@ namespace MyMessenger.BI.BI.Classe
             return StringHelper.Remplacer(Identifiant, s.CLE_ID_DIFFUSION, s.CLE_ID_DIFFUSION_U, StringComparison.OrdinalIgnoreCase);
         }
 
+#if PERSISTANCE_PROJET_CLIENT
         /// <summary>
         /// Returns null for an unknown id type, for a licence that is neither in the project nor
         /// found on the server, and for any id that GetUtilisateurById cannot resolve.
@@ -248,7 +247,9 @@ namespace MyMessenger.BI.BI.Classe
 
             return null;
         }        
+#endif
         
+#if PERSISTANCE_PROJET_CLIENT
         /// <summary>
         /// Lookup order: project users, then project groups, then the identity provider (user
         /// first, then group). Returns null when projet is null or nothing matches.
@@ -295,6 +296,7 @@ namespace MyMessenger.BI.BI.Classe
 
             return null;
         }
+#endif
 
         /// <summary>
         /// Groups are expanded into their users, and only licensed users are kept, each listed
@@ -335,7 +337,7 @@ namespace MyMessenger.BI.BI.Classe
         [ProprieteAutomatized(
             Cle = "Recipients",
             ValeurParDefaut = "$des => CreerUserMessenger(des)$",
-            TypeDeCopie = EnumCasDeCopie.DeepCopy,
+            TypeDeCopie = EnumCasDeCopie.ListeDObjet,
             IsChargerSiPropExiste = true)]
         public List<IdDestinataireBase> IdDestinatairesUtilisateurs { get; private set; }
 
@@ -345,20 +347,20 @@ namespace MyMessenger.BI.BI.Classe
         [ProprieteAutomatized(
             IsPersistant = false,
             Cle = "RecipientGroups",
-            TypeDeCopie = EnumCasDeCopie.DeepCopy,
+            TypeDeCopie = EnumCasDeCopie.ListeDObjet,
             ValeurParDefaut = "$d => new IdDestinataireGroup()$")]
         public List<IdDestinataireGroup> IdDestinatairesGroupes { get; private set; }
 
         /// <summary>
         /// Identifiant de l'expediteur... Celui qui va envoyer le message aux destinataires.
         /// </summary>
-        [ProprieteAutomatized(IsPersistant = false, Cle = "UserSender", ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.CopieProfonde, ConditionCopy = "IdExpediteur != null")]
+        [ProprieteAutomatized(IsPersistant = false, Cle = "UserSender", ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.TypeDObjet, ConditionCopy = "IdExpediteur != null")]
         public IdDestinataireBase IdExpediteur { get; set; }
 
         /// <summary>
         /// Identifiant du createur de la diffusion
         /// </summary>
-        [ProprieteAutomatized(IsPersistant = false, Cle = "UserOwner", ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.CopieProfonde, ConditionCopy = "IdCreateur != null")]
+        [ProprieteAutomatized(IsPersistant = false, Cle = "UserOwner", ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.TypeDObjet, ConditionCopy = "IdCreateur != null")]
         public IdDestinataireBase IdCreateur { get; set; }
 
         [ProprieteAutomatized(Cle = "IdLanguage", ValeurParDefaut = null)]
@@ -376,6 +378,7 @@ namespace MyMessenger.BI.BI.Classe
             return null;
         }
 
+#if PERSISTANCE_PROJET_CLIENT
         public void ChargerCreateurExpediteur(IdDestinataireBase idCreateur, IdDestinataireBase idExpediteur, Projet projet, PersistanceProjetBase persistanceProjet)
         {
             // S'il n'y a pas d'expediteur mais qu'il y a un créateur, c'est que ce sont les memes
@@ -387,6 +390,7 @@ namespace MyMessenger.BI.BI.Classe
             Createur = GetUtilisateurByIdDestinateireBase(idCreateur, projet, persistanceProjet) as Utilisateur;
             Expediteur = GetUtilisateurByIdDestinateireBase(idExpediteur, projet, persistanceProjet) as Utilisateur;
         }
+#endif
 
         /// <summary>
         /// Vide la liste des destinataires
@@ -526,6 +530,7 @@ namespace MyMessenger.BI.BI.Classe
             throw new InterneException("");
         }
 
+#if PERSISTANCE_PROJET_CLIENT
         public void OwnerChargementFini(GroupePersistantDico groupe, EnumEnregistrerArgs args, Projet projet, PersistanceProjetBase persistanceProjet)
         {
             // Older data stores recipients as a plain list of strings; each string is resolved to
@@ -637,7 +642,9 @@ namespace MyMessenger.BI.BI.Classe
                 ChargerCreateurExpediteur(IdCreateur, IdExpediteur, projet, persistanceProjet);
             }
         }
+#endif
 
+#if PERSISTANCE_PROJET_CLIENT
         private static IdDestinataireBase GetIdDestinataire(string userId, Projet projet, PersistanceProjetBase persistanceProjet)
         {
             UtilisateurBase user = GetUtilisateurById(userId, projet, persistanceProjet);
@@ -651,6 +658,7 @@ namespace MyMessenger.BI.BI.Classe
 
             return null;
         }
+#endif
 
         /// <summary>
         /// The id form follows the user kind, in this order: licence id first, then the Sid for
@@ -671,6 +679,7 @@ namespace MyMessenger.BI.BI.Classe
             return new IdDestinataireProjet() { Id = user.Identifiant };
         }
 
+#if PERSISTANCE_PROJET_CLIENT
         /// <summary>
         /// Charge les identifiants du créateur et de l'expéditeur de la diffusion
         /// </summary>
@@ -723,6 +732,7 @@ namespace MyMessenger.BI.BI.Classe
 
             return (createur, expediteur);
         }
+#endif
 
         private void SauvegarderCreateurExpediteur(GroupePersistantDico groupe)
         {
@@ -841,16 +851,16 @@ namespace MyMessenger.BI.BI.Classe
             DateCreation = groupe.GetProprieteDateTimeAndRemove(CLE_DATE_CREATION, null, DateTime.Today);            
             // The factory builds the file type that matches Type, so derived types load their own
             // file class.
-            retour.AddRange(groupe.GetListAndRemove(ListeFichierDiffused, isChargerDepuisGray, args, CLE_LISTE_FICHIERS_DIFFUSION, fabriqueItem: (g) => CreerFichierDiffused()));
+            retour.AddRange(groupe.GetListAndRemove(ListeFichierDiffused, isChargerDepuisGray, args, CLE_LISTE_FICHIERS_DIFFUSION, valeurParDefaut: (g) => CreerFichierDiffused()));
             IsJoindreFichiersDiffused = groupe.GetProprieteAndRemove(CLE_JOINDRE_FICHIERS_DIFFUSED, defaut: false);
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, EmailInformation, CLE_EMAIL_INFO);
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, EmailErreur, CLE_EMAIL_ERREUR);            
-            retour.AddRange(groupe.GetListAndRemove(Conditions, isChargerDepuisGray, args, CLE_CONDITIONS, fabriqueItem: d => new ConditionMessenger()));
+            retour.AddRange(groupe.GetListAndRemove(Conditions, isChargerDepuisGray, args, CLE_CONDITIONS, valeurParDefaut: d => new ConditionMessenger()));
             IsDiffusionPublic = groupe.GetProprieteAndRemove(CLE_IS_DIFFUSION_PUBLIC, defaut: false);
 
             if (groupe.Contains(CLE_DESTINATAIRES_UTILISATEUR))
             {
-                retour.AddRange(groupe.GetListAndRemove(IdDestinatairesUtilisateurs, isChargerDepuisGray, args, CLE_DESTINATAIRES_UTILISATEUR, fabriqueItem: des => CreerUserMessenger(des)));
+                retour.AddRange(groupe.GetListAndRemove(IdDestinatairesUtilisateurs, isChargerDepuisGray, args, CLE_DESTINATAIRES_UTILISATEUR, valeurParDefaut: des => CreerUserMessenger(des)));
             }
 
             IdentifiantLangue = groupe.GetProprieteAndRemove(CLE_LANGUE);

@@ -15,15 +15,15 @@ public static class FabriqueDiffusion
     {
         switch (type)
         {
-            case EnumTypeDiffusion.Local:
+            case EnumTypeDiffusion.ReseauLocal:
                 return new DiffusionLocal(nom, parent);
             case EnumTypeDiffusion.Email:
                 return new DiffusionEmail(nom, parent);
-            case EnumTypeDiffusion.FTP:
+            case EnumTypeDiffusion.ServeurFTP:
                 return new DiffusionFTP(nom, parent);
             case EnumTypeDiffusion.Center:
                 return new DiffusionCenter(nom, parent);
-            case EnumTypeDiffusion.Drive:
+            case EnumTypeDiffusion.Cloud:
                 return new DiffusionDrive(nom, parent);
             case EnumTypeDiffusion.CenterBE:
                 return new DiffusionCenterBE(nom, parent);

@@ -10,7 +10,6 @@ using MyMessenger.BI.BI.MyEnum;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTableur.FW.FW.MyEnum;
-using MyKernel.BI.BI.Helper.Persistance;
 
 namespace MyMessenger.BI.BI.Classe;
 
@@ -39,7 +38,7 @@ public class FichierDiffused : ICopyable, IEnregistrable
     public string? NomDuFichier { get; set; }
 
     [ProprieteAutomatized(Cle = "MyFilePathDestination", ValeurParDefaut = "$new MyPath()$",
-        TypeDeCopie = EnumCasDeCopie.CreerInstance, OrdreEnregistrer = -4)]
+        TypeDeCopie = EnumCasDeCopie.TypeDObjet, OrdreEnregistrer = -4)]
     public MyPath Destination { get; set; }
 
     [ProprieteAutomatized(Cle = "FileData", ValeurParDefaut = EnumDonneeFichier.SansMiseAJour)]
@@ -52,7 +51,7 @@ public class FichierDiffused : ICopyable, IEnregistrable
     public EnumFichierExistant GestionFichierExistant { get; set; }
 
     [ProprieteAutomatized(Cle = "MyPathAncienFichier", ValeurParDefaut = "$new MyPath()$",
-        TypeDeCopie = EnumCasDeCopie.CreerInstance, OrdreEnregistrer = -4)]
+        TypeDeCopie = EnumCasDeCopie.TypeDObjet, OrdreEnregistrer = -4)]
     public MyPath PathAncienFichier { get; set; }
 
     /// <summary>
@@ -76,7 +75,7 @@ public class FichierDiffused : ICopyable, IEnregistrable
     public string DelimiteurTexte { get; set; }
 
     [ProprieteAutomatized(Cle = "CultureOption", ValeurParDefaut = "$new OptionRegionale()$",
-        TypeDeCopie = EnumCasDeCopie.CreerInstance)]
+        TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     public OptionRegionale OptionRegionale { get; private set; }
 
     /// <summary>
@@ -156,7 +155,7 @@ public class FichierDiffused : ICopyable, IEnregistrable
     /// value from an earlier load survives. The three path and regional objects are recreated there
     /// and then filled in place.
     /// </summary>
-    public virtual RetourAvecListErreur Charger(GroupePersistantDico? groupe, EnumEnregistrerArgs? args, bool isChargerDepuisGray)
+    public virtual RetourAvecListErreur Charger(GroupePersistantDico? groupe, EnumEnregistrerArgs args, bool isChargerDepuisGray)
     {
         Initialiser();
         var retour = new RetourAvecListErreur();
@@ -187,7 +186,7 @@ public class FichierDiffused : ICopyable, IEnregistrable
     /// The paths are written before the plain values, which matches the OrdreEnregistrer of -4 on
     /// both path properties.
     /// </summary>
-    public virtual void Enregistrer(GroupePersistantDico? groupe, EnumEnregistrerArgs? args)
+    public virtual void Enregistrer(GroupePersistantDico? groupe, EnumEnregistrerArgs args)
     {
         groupe.AjouterIEnregistrable(args, Destination, false, "MyFilePathDestination");
         groupe.AjouterIEnregistrable(args, PathAncienFichier, false, "MyPathAncienFichier");

@@ -53,7 +53,7 @@ public sealed class FichierDiffusedCenterBE : FichierDiffused
         return new FichierDiffusedCenterBE();
     }
 
-    public override RetourAvecListErreur Charger(GroupePersistantDico? groupe,EnumEnregistrerArgs? args, bool isChargerDepuisGray)
+    public override RetourAvecListErreur Charger(GroupePersistantDico? groupe,EnumEnregistrerArgs args, bool isChargerDepuisGray)
     {
         var retour = new RetourAvecListErreur();
         // Any failure from the base load is returned at once, and the version fields keep the
@@ -71,7 +71,7 @@ public sealed class FichierDiffusedCenterBE : FichierDiffused
         return retour;
     }
 
-    public override void Enregistrer(GroupePersistantDico? groupe, EnumEnregistrerArgs? args)
+    public override void Enregistrer(GroupePersistantDico? groupe, EnumEnregistrerArgs args)
     {
         base.Enregistrer(groupe, args);
         // No default is passed, so the version number is always written, in line with

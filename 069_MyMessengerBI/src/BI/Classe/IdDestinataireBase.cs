@@ -43,13 +43,13 @@ public abstract class IdDestinataireBase : IEnregistrable, ICopyable
     /// <summary>
     /// Only resets the object. Subclasses read their own keys after calling this.
     /// </summary>
-    public virtual RetourAvecListErreur Charger(GroupePersistantDico? groupe, EnumEnregistrerArgs? args, bool isChargerDepuisGray)
+    public virtual RetourAvecListErreur Charger(GroupePersistantDico? groupe, EnumEnregistrerArgs args, bool isChargerDepuisGray)
     {
         Initialiser();
         return new RetourAvecListErreur();
     }
 
-    public virtual void Enregistrer(GroupePersistantDico? groupe, EnumEnregistrerArgs? args)
+    public virtual void Enregistrer(GroupePersistantDico? groupe, EnumEnregistrerArgs args)
     {
     }
 

@@ -10,7 +10,7 @@ using MyPersistance.FW.Persistance.Interface;
 namespace MyMessenger.BI.BI.Classe;
 
 [ClasseAutomatized(Cle = "RecipientGroups", HasPostEnregistrer = true, HasPostCharger = true)]
-public sealed class IdDestinataireGroup : IHeritable, ICopyable, IEnregistrable
+public sealed partial class IdDestinataireGroup : IHeritable, ICopyable, IEnregistrable
 {
     #region Constructeur
 
@@ -44,7 +44,7 @@ public sealed class IdDestinataireGroup : IHeritable, ICopyable, IEnregistrable
     /// Permet de savoir si les destinataires sont hérités d'anciennes versions ou non.
     /// </summary>
     [ProprieteAutomatized(IsPersistant = false, ValeurParDefaut = "$new Heritage()$",
-        TypeDeCopie = EnumCasDeCopie.CreerInstance)]
+        TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     public Heritage Heritage { get; set; }
 
     #endregion Propriété
@@ -55,7 +55,7 @@ public sealed class IdDestinataireGroup : IHeritable, ICopyable, IEnregistrable
     /// Heritage is not persistent through the attribute, so it is written by hand here. It is left
     /// out when serialising.
     /// </summary>
-    private void CharferEntiteHeritage(GroupePersistantDico? g, EnumEnregistrerArgs? args)
+    private void CharferEntiteHeritage(GroupePersistantDico? g, EnumEnregistrerArgs args)
     {
         if (args != EnumEnregistrerArgs.Serialiser)
         {
@@ -67,7 +67,7 @@ public sealed class IdDestinataireGroup : IHeritable, ICopyable, IEnregistrable
     /// Mirrors CharferEntiteHeritage. When serialising, Heritage stays as the Anciens value set by
     /// Initialiser.
     /// </summary>
-    private RetourAvecListErreur ChargerEntiteHeritage(GroupePersistantDico? g, EnumEnregistrerArgs? args, bool isChargerDepuisGray)
+    private RetourAvecListErreur ChargerEntiteHeritage(GroupePersistantDico? g, EnumEnregistrerArgs args, bool isChargerDepuisGray)
     {
         var retour = new RetourAvecListErreur();
         if (args != EnumEnregistrerArgs.Serialiser)
@@ -85,7 +85,7 @@ public sealed class IdDestinataireGroup : IHeritable, ICopyable, IEnregistrable
         return new IdDestinataireGroup();
     }
 
-    public RetourAvecListErreur Charger(GroupePersistantDico? groupe, EnumEnregistrerArgs? args,
+    public RetourAvecListErreur Charger(GroupePersistantDico? groupe, EnumEnregistrerArgs args,
         bool isChargerDepuisGray)
     {
         Initialiser();
@@ -100,7 +100,7 @@ public sealed class IdDestinataireGroup : IHeritable, ICopyable, IEnregistrable
         return retour;
     }
 
-    public void Enregistrer(GroupePersistantDico? groupe, EnumEnregistrerArgs? args)
+    public void Enregistrer(GroupePersistantDico? groupe, EnumEnregistrerArgs args)
     {
         groupe.AjouterValeur(IdGroupe, "IdGroup", string.Empty);
         CharferEntiteHeritage(groupe, args);

@@ -1,0 +1,83 @@
+using System.Linq;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Securite.Classe;
+using MyMessenger.BI.BI.Classe;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using Xunit;
+
+namespace MyMessenger.BI.Tests
+{
+    public class DiffusionDestinatairesTests
+    {
+        private static Utilisateur CreerUtilisateur(Projet projet, string login, int idLicence)
+        {
+            var utilisateur = new Utilisateur(projet, projet.GestionUtilisateurs, login) { IdUtilisateurLicence = idLicence };
+            projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeBase(utilisateur);
+            return utilisateur;
+        }
+
+        [Fact]
+        public void DiffusionPrepareePourSesDestinataires()
+        {
+            var projet = new Projet(EnumProduit.Data);
+            var direction = CreerUtilisateur(projet, "jdupont", 12);
+            var commercial = CreerUtilisateur(projet, "mmartin", 13);
+            var stagiaire = CreerUtilisateur(projet, "lbernard", -1);
+            var groupe = new UtilisateurGroupe(projet, projet.GestionUtilisateurs, "Commerciaux");
+            projet.GestionUtilisateurs.Groupes.Add(groupe);
+            groupe.Add(commercial);
+            groupe.Add(stagiaire);
+            groupe.Add(direction);
+
+            var diffusion = new DiffusionLocal("Ventes du mois", null);
+            diffusion.AjouterDestinataire(new UtilisateurBaseHeritage(direction));
+            diffusion.AjouterDestinataire(new UtilisateurBaseHeritage(groupe));
+
+            // Le groupe est éclaté en ses utilisateurs ; seuls ceux qui ont une licence reçoivent, une fois chacun.
+            Assert.Equal(new[] { direction, commercial }, diffusion.GetDestinataires().OrderBy(u => u.IdUtilisateurLicence));
+            Assert.Equal(new[] { stagiaire }, diffusion.GetDestinatairesInactifs());
+            Assert.Equal(new[] { groupe }, diffusion.GetDestinataireGroupes());
+            var idLicence = Assert.IsType<IdDestinataireLicence>(Assert.Single(diffusion.IdDestinatairesUtilisateurs));
+            Assert.Equal(12, idLicence.IdUserLicence);
+            Assert.Equal(groupe.Identifiant, Assert.Single(diffusion.IdDestinatairesGroupes).IdGroupe);
+
+            diffusion.RetirerDestinataire(new UtilisateurBaseHeritage(direction));
+            Assert.Empty(diffusion.IdDestinatairesUtilisateurs);
+        }
+
+        [Fact]
+        public void DiffusionSansFichierNEstPasValide()
+        {
+            var diffusion = new DiffusionLocal("Ventes du mois", null);
+
+            Assert.False(diffusion.IsValide().IsOperationReussie);
+
+            diffusion.ListeFichierDiffused.Add(new FichierDiffused());
+            Assert.True(diffusion.IsValide().IsOperationReussie);
+        }
+
+        [Fact]
+        public void DestinatairesEnregistresPuisRecharges()
+        {
+            var projet = new Projet(EnumProduit.Data);
+            var diffusion = new DiffusionLocal("Ventes du mois", null) { IsDiffusionPublic = true };
+            var groupe = new UtilisateurGroupe(projet, projet.GestionUtilisateurs, "Commerciaux");
+            diffusion.AjouterDestinataire(new UtilisateurBaseHeritage(CreerUtilisateur(projet, "jdupont", 12)));
+            diffusion.AjouterDestinataire(new UtilisateurBaseHeritage(CreerUtilisateur(projet, "ad", -1)));
+            diffusion.AjouterDestinataire(new UtilisateurBaseHeritage(groupe));
+
+            var dico = new GroupePersistantDico(diffusion.Cle);
+            diffusion.Enregistrer(dico, EnumEnregistrerArgs.Defaut);
+            var rechargee = (DiffusionLocal)diffusion.CreerInstance();
+            Assert.True(rechargee.Charger(dico, EnumEnregistrerArgs.Defaut, false).IsOperationReussie);
+
+            Assert.Equal(diffusion.Identifiant, rechargee.Identifiant);
+            Assert.True(rechargee.IsDiffusionPublic);
+            Assert.Equal(12, Assert.IsType<IdDestinataireLicence>(rechargee.IdDestinatairesUtilisateurs[0]).IdUserLicence);
+            Assert.IsType<IdDestinataireProjet>(rechargee.IdDestinatairesUtilisateurs[1]);
+            Assert.Equal(groupe.Identifiant, Assert.Single(rechargee.IdDestinatairesGroupes).IdGroupe);
+        }
+    }
+}
