@@ -10,7 +10,7 @@ using GalroVik.FW.Cryptage;
 
 using FirebirdSql.Data.FirebirdClient;
 
-internal sealed class FirebirdConnector : ConnecteurDWBase
+internal sealed partial class FirebirdConnector : ConnecteurDWBase
 {
 	internal FirebirdConnector( IReadOnlyDictionary< string, string > cs, string ct )
         : base(EnumConnexion.Firebird)

@@ -55,14 +55,14 @@ internal class OdbcDatabaseConnector : ConnecteurDWBase
 
     protected override bool IsTableSysteme(DataTable schemaTable, DataRow row)
     {
-        if (_TypeConnexion.IsIn(EnumConnexion.OdbcMySql))
+        if (_TypeConnexion.IsIn(EnumConnexion.ODBCMySQL))
             return new List<string> { "information_schema", "mysql", "performance_schema", "sys" }.Any(table => ((string)row[schemaTable.Columns["TABLE_NAME"]!]).Contains(table, StringComparison.OrdinalIgnoreCase));
         return base.IsTableSysteme(schemaTable, row);
     }
 
     protected override bool IsTableAppartientADatabase(DataTable schemaTable, DataRow row, string database)
     {
-        if (_TypeConnexion.IsIn(EnumConnexion.OdbcMySql))
+        if (_TypeConnexion.IsIn(EnumConnexion.ODBCMySQL))
         {
             var table = (string)row[schemaTable.Columns["TABLE_SCHEMA"]!];
             return string.IsNullOrEmpty(database) || string.Equals(table, database, StringComparison.OrdinalIgnoreCase);
@@ -74,7 +74,7 @@ internal class OdbcDatabaseConnector : ConnecteurDWBase
 
     protected override RetourAvecErreur<Dictionary<Tuple<string, string>, string>> GetDescriptions(DbConnection connection, List<string> tables)
     {
-        if (_TypeConnexion != EnumConnexion.OdbcSqlServer)
+        if (_TypeConnexion != EnumConnexion.ODBCSQLServer)
             return base.GetDescriptions(connection, tables);
         var parsedTable = new Dictionary<string, List<string>>();
         var mergeRetour = new Dictionary<Tuple<string, string>, string>();
@@ -105,5 +105,5 @@ internal class OdbcDatabaseConnector : ConnecteurDWBase
         return mergeRetour;
     }
 
-    public override bool VerifierException(Exception ex) => _TypeConnexion.IsIn(EnumConnexion.OracleDataAccess) ? ex is OracleException : base.VerifierException(ex);
+    public override bool VerifierException(Exception ex) => _TypeConnexion.IsIn(EnumConnexion.ODBCOracle) ? ex is OracleException : base.VerifierException(ex);
 }

@@ -15,10 +15,10 @@ using Npgsql;
 
 using NpgsqlTypes;
 
-internal sealed class PostgresConnector : ConnecteurDWBase
+internal sealed partial class PostgresConnector : ConnecteurDWBase
 {
 	internal PostgresConnector( IReadOnlyDictionary< string, string > cs, string ct )
-        : base( EnumConnexion.PostgreSql )
+        : base( EnumConnexion.PostgreSQL )
 	{
         AppContext.SetSwitch( StringTable.ct(2077016397), true );
 

@@ -15,7 +15,7 @@ using System.Linq;
 
 namespace MyDatabase.Data.Data.Classe;
 
-public abstract class ConnecteurBase : ConnecteurSimpleBase, IConnecteurBase
+public abstract partial class ConnecteurBase : ConnecteurSimpleBase, IConnecteurBase
 {
     protected const string _MODE = "Mode";
     protected const string _ROLE_NAME = "RoleName";
