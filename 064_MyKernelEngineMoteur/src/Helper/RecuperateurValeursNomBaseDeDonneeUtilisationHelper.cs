@@ -32,7 +32,7 @@ namespace MyKernel.Engine.Moteur.Helper
         private static void RecupererValeursNomBaseDeDonnee(string nomBaseDeDonnee, IEnumerable<IFiltreExecution> filtre)
         {
             // Formula strings are changed in place; nothing is returned.
-            foreach (FormuleString formuleString in filtre.Where(f1 => !f1.IsAttributeNotSet).SelectMany(f1 => f1.FormuleTelbeZa.EnumererFormulesString()))
+            foreach (FormuleString formuleString in filtre.Where(f1 => !f1.IsAttributeNotSet).SelectMany(f1 => f1.FormuleTelbeZa.EnumererFormulesDatabaseName()))
             {
                 formuleString.Element = nomBaseDeDonnee;
             }
@@ -42,7 +42,7 @@ namespace MyKernel.Engine.Moteur.Helper
         {
             // Unlike the attribute helpers, the not-set flag is read on every field, not just on
             // Filtre instances.
-            foreach (FormuleString formuleString in champs.Where(f1 => !f1.IsAttributeNotSet).SelectMany(f1 => f1.FormuleTelbeZa.EnumererFormulesString()))
+            foreach (FormuleString formuleString in champs.Where(f1 => !f1.IsAttributeNotSet).SelectMany(f1 => f1.FormuleTelbeZa.EnumererFormulesDatabaseName()))
             {
                 formuleString.Element = nomBaseDeDonnee;
             }

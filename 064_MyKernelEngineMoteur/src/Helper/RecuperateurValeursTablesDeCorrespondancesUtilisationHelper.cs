@@ -4,6 +4,7 @@ using GalroVik.FW.Interface;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.Execution.Formule;
+using FormuleTelbeZa = MyKernel.BI.Execution.Formule.FormuleBase;
 using MyKernel.Engine.Moteur.Interface;
 using System.Collections.Generic;
 using System.Linq;

@@ -20,7 +20,7 @@ namespace MyKernel.BI.BI.Classe
     /// </summary>
     [System.Diagnostics.DebuggerDisplay("Id = {Identifiant}, Nom = {Nom}")]
     [ClasseAutomatized(Cle = "CorrespondenceTable",HasPreEnregistrer = true,HasPostCharger = true,HasPostCopy = true)]
-    public sealed class TableCorrespondance : INom, IPersistableFichier, IComparable, ICopyable, IEnregistrable
+    public sealed partial class TableCorrespondance : INom, IPersistableFichier, IComparable, ICopyable, IEnregistrable
     {
         #region Constructeur
 
