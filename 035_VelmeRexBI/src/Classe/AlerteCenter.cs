@@ -57,7 +57,7 @@ namespace VelmeRex.BI.Classe
         /// <summary>
         /// Couleur du texte en cas d'alerte
         /// </summary>
-        [ProprieteAutomatized(Cle = "ForegroundColorAlert", IsInitialiser = true, ValeurParDefaut = "$_CouleurTexteDefaut.Cloner()$", ConditionEnregistrer = "!CouleurTexte.Equals(_CouleurTexteDefaut)", TypeDeCopie = EnumCasDeCopie.ByCopy)]
+        [ProprieteAutomatized(Cle = "ForegroundColorAlert", IsInitialiser = true, ValeurParDefaut = "$_CouleurTexteDefaut.Cloner()$", ConditionEnregistrer = "!CouleurTexte.Equals(_CouleurTexteDefaut)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier CouleurTexte
         {
             get => _couleurTexte;
@@ -67,7 +67,7 @@ namespace VelmeRex.BI.Classe
         /// <summary>
         /// Couleur de fond en cas d'alerte
         /// </summary>
-        [ProprieteAutomatized(Cle = "BackgroundColorAlert", IsInitialiser = true, ValeurParDefaut = "$_CouleurFondDefaut.Cloner()$", ConditionEnregistrer = "!CouleurFond.Equals(_CouleurFondDefaut)", TypeDeCopie = EnumCasDeCopie.ByCopy)]
+        [ProprieteAutomatized(Cle = "BackgroundColorAlert", IsInitialiser = true, ValeurParDefaut = "$_CouleurFondDefaut.Cloner()$", ConditionEnregistrer = "!CouleurFond.Equals(_CouleurFondDefaut)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier CouleurFond
         {
             get => _couleurFond;

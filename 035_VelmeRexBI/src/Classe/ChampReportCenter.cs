@@ -105,7 +105,7 @@ public sealed class ChampReportCenter : ChampReport, IChampAlerte
     /// types the default instance stays in place.
     /// </summary>
     [ProprieteAutomatized(Cle = "MapFieldProperties", ValeurParDefaut = "$new ProprieteChampCarte()$",
-        TypeDeCopie = EnumCasDeCopie.CopieParICopyable,
+        TypeDeCopie = EnumCasDeCopie.TypeDObjet,
         ConditionCharger = "_ReportOwner is not null && _ReportOwner.TypeReport.IsIn(EnumTypeReport.Carte)",
         ConditionEnregistrer = "_ReportOwner is not null && _ReportOwner.TypeReport.IsIn(EnumTypeReport.Carte)")]
     public ProprieteChampCarte ProprieteChampCarte

@@ -32,11 +32,11 @@ namespace VelmeRex.BI.Classe
         }
 
         [ProprieteAutomatized(Cle = "ColorIndex", ValeurParDefaut = -1,
-            TypeDeCopie = EnumCasDeCopie.CopieParValeur)]
+            TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         public int IndexCouleur { get; set; }
 
         [ProprieteAutomatized(Cle = "Shade", ValeurParDefaut = -1,
-            TypeDeCopie = EnumCasDeCopie.CopieParValeur)]
+            TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         public int Nuance { get; set; }
 
         public bool IsSansCouleur => IndexCouleur == SANS_COULEUR && Nuance == SANS_COULEUR;

@@ -117,7 +117,7 @@ namespace VelmeRex.BI.Classe
 			}
 		}
 
-		[ProprieteAutomatizedAttribute(Cle = "IdVersion", ConditionEnregistrer = "args != EnumEnregistrerArgs.Persistance", TypeDeCopie = EnumCasDeCopie.Shallow, ValeurParDefaut = "$new IdVersion()$")]
+		[ProprieteAutomatizedAttribute(Cle = "IdVersion", ConditionEnregistrer = "args != EnumEnregistrerArgs.Persistance", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new IdVersion()$")]
 		public IdVersion IdVersion
 		{
 			get
@@ -178,7 +178,7 @@ namespace VelmeRex.BI.Classe
 			}
 		}
 
-		[ProprieteAutomatizedAttribute(Cle = "Partial.EmbeddedDashboardGuid", ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.None)]
+		[ProprieteAutomatizedAttribute(Cle = "Partial.EmbeddedDashboardGuid", ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
 		public string EmbeddedDashboardGuid
 		{
 			get
@@ -191,7 +191,7 @@ namespace VelmeRex.BI.Classe
 			}
 		}
 
-		[ProprieteAutomatizedAttribute(Cle = "Tabs", ValeurParDefaut = "$_ => new Onglet(Manager, this)$", TypeDeCopie = EnumCasDeCopie.Creation)]
+		[ProprieteAutomatizedAttribute(Cle = "Tabs", ValeurParDefaut = "$_ => new Onglet(Manager, this)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		public List<Onglet> Onglets
 		{
 			get
@@ -204,7 +204,7 @@ namespace VelmeRex.BI.Classe
 			}
 		}
 
-		[ProprieteAutomatizedAttribute(Cle = "ConditionsPosition", ValeurParDefaut = EnumPositionConditions.Gauche, TypeDeCopie = EnumCasDeCopie.None)]
+		[ProprieteAutomatizedAttribute(Cle = "ConditionsPosition", ValeurParDefaut = EnumPositionConditions.Gauche, TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
 		public EnumPositionConditions PositionConditions
 		{
 			get
@@ -217,7 +217,7 @@ namespace VelmeRex.BI.Classe
 			}
 		}
 
-		[ProprieteAutomatizedAttribute(Cle = "ConditionTab", ValeurParDefaut = "$_ => new ReportCenter(Manager, \"\")$", TypeDeCopie = EnumCasDeCopie.Creation)]
+		[ProprieteAutomatizedAttribute(Cle = "ConditionTab", ValeurParDefaut = "$_ => new ReportCenter(Manager, \"\")$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		public List<ReportCenter> Conditions
 		{
 			get
@@ -230,7 +230,7 @@ namespace VelmeRex.BI.Classe
 			}
 		}
 
-		[ProprieteAutomatizedAttribute(Cle = "GlossaryTab", ValeurParDefaut = "$_ => new ItemGlossaire()$", TypeDeCopie = EnumCasDeCopie.Creation)]
+		[ProprieteAutomatizedAttribute(Cle = "GlossaryTab", ValeurParDefaut = "$_ => new ItemGlossaire()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		public List<ItemGlossaire> Glossaire
 		{
 			get
@@ -269,7 +269,7 @@ namespace VelmeRex.BI.Classe
 			}
 		}
 
-		[ProprieteAutomatizedAttribute(Cle = "Partial.PalettesManager", ValeurParDefaut = "$new PalettesManager(_PalettesManagerParent)$", IsInitialiser = false, TypeDeCopie = EnumCasDeCopie.Shallow)]
+		[ProprieteAutomatizedAttribute(Cle = "Partial.PalettesManager", ValeurParDefaut = "$new PalettesManager(_PalettesManagerParent)$", IsInitialiser = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public PalettesManager PalettesManager
 		{
 			get
@@ -278,7 +278,7 @@ namespace VelmeRex.BI.Classe
 			}
 		}
 
-		[ProprieteAutomatizedAttribute(Cle = "Partial.ThemeDashboard", ValeurParDefaut = "$new ThemeDashboard(_ThemeProjet)$", IsInitialiser = false, TypeDeCopie = EnumCasDeCopie.Shallow, IsToujoursEnregistrer = true)]
+		[ProprieteAutomatizedAttribute(Cle = "Partial.ThemeDashboard", ValeurParDefaut = "$new ThemeDashboard(_ThemeProjet)$", IsInitialiser = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsToujoursEnregistrer = true)]
 		public ThemeDashboard Theme
 		{
 			get

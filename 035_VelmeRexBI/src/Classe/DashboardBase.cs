@@ -125,7 +125,7 @@ namespace VelmeRex.BI.Classe
 
         #region Getseturs
 
-        [ProprieteAutomatizedAttribute(Cle = "InfoExtension", ValeurParDefaut = "$new InfoExtension()$", TypeDeCopie = EnumCasDeCopie.CopierDirect)]
+        [ProprieteAutomatizedAttribute(Cle = "InfoExtension", ValeurParDefaut = "$new InfoExtension()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public InfoExtension InfoExtension
         {
             get
@@ -171,7 +171,7 @@ namespace VelmeRex.BI.Classe
         /// <summary>
         /// Saved only when the rights are not empty, matching the test in Enregistrer.
         /// </summary>
-        [ProprieteAutomatizedAttribute(Cle = "Authorization", TypeDeCopie = EnumCasDeCopie.CopierDirect, ValeurParDefaut = "$new Droit()$", IsToujoursEnregistrer = true, ConditionEnregistrer = "!Droit.IsEnregistrerVide()")]
+        [ProprieteAutomatizedAttribute(Cle = "Authorization", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new Droit()$", IsToujoursEnregistrer = true, ConditionEnregistrer = "!Droit.IsEnregistrerVide()")]
         public Droit Droit
         {
             get
@@ -188,7 +188,7 @@ namespace VelmeRex.BI.Classe
         /// Not persisted and not copied by the framework, so after a load the parent link has to be
         /// restored by whoever builds the tree.
         /// </summary>
-        [ProprieteAutomatizedAttribute(IsPersistant = false, IsInitialiser = false, Cle = "Parent", TypeDeCopie = EnumCasDeCopie.Aucun)]
+        [ProprieteAutomatizedAttribute(IsPersistant = false, IsInitialiser = false, Cle = "Parent", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public DashboardGroupe Parent
         {
             get
@@ -249,7 +249,7 @@ namespace VelmeRex.BI.Classe
             this.Identifiant = newId;
         }
 
-        [ProprieteAutomatizedAttribute(IsPersistant = false, IsInitialiser = false, ValeurParDefaut = "$new ConteneurCollaboratif<Modele>(this)$", TypeDeCopie = EnumCasDeCopie.CopierDirect)]
+        [ProprieteAutomatizedAttribute(IsPersistant = false, IsInitialiser = false, ValeurParDefaut = "$new ConteneurCollaboratif<Modele>(this)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ConteneurCollaboratif Collaboratif
         {
             get

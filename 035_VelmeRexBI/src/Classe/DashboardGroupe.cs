@@ -50,7 +50,7 @@ namespace VelmeRex.BI.Classe
         /// Not persisted through this property; children are copied one by one only when the copy
         /// arguments are not empty.
         /// </summary>
-        [ProprieteAutomatizedAttribute(IsPersistant = false, Cle = "Dashboards", ValeurParDefaut = "$new List<DashboardBase>()$", TypeDeCopie = EnumCasDeCopie.CopierPar_Copy, IsInitialiser = false, ConditionCopy = "!copyArgs.IsVide")]
+        [ProprieteAutomatizedAttribute(IsPersistant = false, Cle = "Dashboards", ValeurParDefaut = "$new List<DashboardBase>()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet, IsInitialiser = false, ConditionCopy = "!copyArgs.IsVide")]
         public List<DashboardBase> Liste
         {
             get

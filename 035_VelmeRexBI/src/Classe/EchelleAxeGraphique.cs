@@ -22,7 +22,7 @@ namespace VelmeRex.BI.Classe
         #endregion
 
         #region Getseturs
-        [ProprieteAutomatizedAttribute(Cle = "Type", ValeurParDefaut = EnumEchelleAxeGraphique.Automatique)]
+        [ProprieteAutomatizedAttribute(Cle = "Type", ValeurParDefaut = EnumEchelleAxeGraphique.Auto)]
         public EnumEchelleAxeGraphique Type
         {
             get

@@ -38,7 +38,7 @@ namespace VelmeRex.BI.Classe
 
         #region Getseturs
 
-        [ProprieteAutomatizedAttribute(Cle = "FillColorPodium", ValeurParDefaut = "$_CouleurRemplissageParDefaut.Cloner()$", ConditionEnregistrer = "!CouleurRemplissage.Equals(_CouleurRemplissageParDefaut)", TypeDeCopie = EnumCasDeCopie.CopierDirect)]
+        [ProprieteAutomatizedAttribute(Cle = "FillColorPodium", ValeurParDefaut = "$_CouleurRemplissageParDefaut.Cloner()$", ConditionEnregistrer = "!CouleurRemplissage.Equals(_CouleurRemplissageParDefaut)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier CouleurRemplissage
         {
             get
@@ -51,7 +51,7 @@ namespace VelmeRex.BI.Classe
             }
         }
 
-        [ProprieteAutomatizedAttribute(Cle = "TextColorPodium", ValeurParDefaut = "$_CouleurTexteParDefaut.Cloner()$", ConditionEnregistrer = "!CouleurTexte.Equals(_CouleurTexteParDefaut)", TypeDeCopie = EnumCasDeCopie.CopierDirect)]
+        [ProprieteAutomatizedAttribute(Cle = "TextColorPodium", ValeurParDefaut = "$_CouleurTexteParDefaut.Cloner()$", ConditionEnregistrer = "!CouleurTexte.Equals(_CouleurTexteParDefaut)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier CouleurTexte
         {
             get

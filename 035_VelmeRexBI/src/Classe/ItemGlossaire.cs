@@ -45,7 +45,7 @@ namespace VelmeRex.BI.Classe
       set => this._Description = value;
     }
 
-    [ProprieteAutomatized(Cle = "Tabs", ValeurParDefaut = "$new List<string>()$", TypeDeCopie = EnumCasDeCopie.Copier)]
+    [ProprieteAutomatized(Cle = "Tabs", ValeurParDefaut = "$new List<string>()$", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase)]
     public List<string> Onglets
     {
       get => this._Onglets;
@@ -59,7 +59,7 @@ namespace VelmeRex.BI.Classe
       set => this._Nom = value;
     }
 
-    [ProprieteAutomatized(Cle = "Id", TypeDeCopie = EnumCasDeCopie.NePasCopier, ValeurParDefaut = "$Guid.NewGuid().ToString()$")]
+    [ProprieteAutomatized(Cle = "Id", TypeDeCopie = EnumCasDeCopie.TypeDeBase, ValeurParDefaut = "$Guid.NewGuid().ToString()$")]
     public string Identifiant
     {
       get => this._Identifiant;

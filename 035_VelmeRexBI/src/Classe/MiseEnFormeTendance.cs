@@ -55,7 +55,7 @@ namespace VelmeRex.BI.Classe
       set => this._Seuil = value;
     }
 
-    [ProprieteAutomatized(Cle = "SelectedColorChart", IsInitialiser = false, ConditionEnregistrer = "!Couleur.Equals(_CouleurParDefaut)", TypeDeCopie = EnumCasDeCopie.Referencement)]
+    [ProprieteAutomatized(Cle = "SelectedColorChart", IsInitialiser = false, ConditionEnregistrer = "!Couleur.Equals(_CouleurParDefaut)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     public CouleurNuancier Couleur
     {
       get => this._Couleur;

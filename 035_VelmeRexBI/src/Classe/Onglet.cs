@@ -79,7 +79,7 @@ namespace VelmeRex.BI.Classe
       set => this._Colonnes = value;
     }
 
-    [ProprieteAutomatized(Cle = "Reports", ValeurParDefaut = "$_ => new Bloc(_Manager)$", TypeDeCopie = EnumCasDeCopie.CopierSeulementListe)]
+    [ProprieteAutomatized(Cle = "Reports", ValeurParDefaut = "$_ => new Bloc(_Manager)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
     public List<Bloc> Blocs
     {
       get => this._Blocs;

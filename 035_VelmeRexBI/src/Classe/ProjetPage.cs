@@ -38,14 +38,14 @@ namespace VelmeRex.BI.Classe
 
     public List<DashboardBase> Dashboards => this._Dashboards;
 
-    [ProprieteAutomatized(Cle = "Palettes", TypeDeCopie = EnumCasDeCopie.Referencement, ValeurParDefaut = "$new PalettesManager()$")]
+    [ProprieteAutomatized(Cle = "Palettes", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new PalettesManager()$")]
     public PalettesManager PalettesManager
     {
       get => this._PalettesManager;
       private set => this._PalettesManager = value;
     }
 
-    [ProprieteAutomatized(Cle = "ThemeProject", TypeDeCopie = EnumCasDeCopie.Referencement, ValeurParDefaut = "$new ThemeProjet(PalettesManager)$")]
+    [ProprieteAutomatized(Cle = "ThemeProject", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new ThemeProjet(PalettesManager)$")]
     public ThemeProjet Theme
     {
       get => this._Theme;

@@ -100,15 +100,15 @@ namespace VelmeRex.BI.Classe
         #region Proprietes enregistrables
         [ProprieteAutomatized(Cle = "MapRepresentation", ValeurParDefaut = EnumRepresentationCarte.Couleur)]
         public EnumRepresentationCarte RepresentationCarte { get; set; }
-        [ProprieteAutomatized(Cle = "MarkerNuancedColor", ValeurParDefaut = "$_CouleurMarqueurParDefaut.Cloner()$", ConditionEnregistrer ="!CouleurMarqueur.Equals(_CouleurMarqueurParDefaut)", TypeDeCopie = EnumCasDeCopie.Cloner)]
+        [ProprieteAutomatized(Cle = "MarkerNuancedColor", ValeurParDefaut = "$_CouleurMarqueurParDefaut.Cloner()$", ConditionEnregistrer ="!CouleurMarqueur.Equals(_CouleurMarqueurParDefaut)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier CouleurMarqueur { get; set; }
         [ProprieteAutomatized(Cle = "IsShadedColor", ValeurParDefaut = true)]
         public bool IsCouleurDegraded { get; set; }
-        [ProprieteAutomatized(Cle = "MainNuancedColor", ValeurParDefaut = "$_CouleurPrincipaleParDefaut.Cloner()$", ConditionEnregistrer = "!CouleurPrincipale.Equals(_CouleurPrincipaleParDefaut)", TypeDeCopie = EnumCasDeCopie.Cloner)]
+        [ProprieteAutomatized(Cle = "MainNuancedColor", ValeurParDefaut = "$_CouleurPrincipaleParDefaut.Cloner()$", ConditionEnregistrer = "!CouleurPrincipale.Equals(_CouleurPrincipaleParDefaut)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier CouleurPrincipale { get; set; }
         [ProprieteAutomatized(Cle = "IsColorForMaximum", ValeurParDefaut = true)]
         public bool IsCouleurPourMax { get; set; }
-        [ProprieteAutomatized(Cle = "ColorsNuanced", IsChargerSiPropExiste = true, TypeDeCopie = EnumCasDeCopie.CopyList, ValeurParDefaut = "$_ => new CouleurNuancier(EnumTypeCouleur.Palette, 0)$")]
+        [ProprieteAutomatized(Cle = "ColorsNuanced", IsChargerSiPropExiste = true, TypeDeCopie = EnumCasDeCopie.ListeDObjet, ValeurParDefaut = "$_ => new CouleurNuancier(EnumTypeCouleur.Palette, 0)$")]
         public List<CouleurNuancier> Couleurs { get; set; }
         [ProprieteAutomatized(Cle = "AreStepsAuto", ValeurParDefaut = true)]
         public bool IsSeuilAuto { get; set; }
@@ -116,7 +116,7 @@ namespace VelmeRex.BI.Classe
         public int NombreCouleurs { get; set; }
         [ProprieteAutomatized(Cle = "ArePercentSteps", ValeurParDefaut = true)]
         public bool IsSeuilPourcent { get; set; }
-        [ProprieteAutomatized(Cle = "Steps", TypeDeCopie = EnumCasDeCopie.Copy, IsChargerSiPropExiste = true, ConditionEnregistrer = "!Seuils.AreListPareil(_SeuilsParDefaut)")]
+        [ProprieteAutomatized(Cle = "Steps", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase, IsChargerSiPropExiste = true, ConditionEnregistrer = "!Seuils.AreListPareil(_SeuilsParDefaut)")]
         public List<double> Seuils { get; set; }
         #endregion
 

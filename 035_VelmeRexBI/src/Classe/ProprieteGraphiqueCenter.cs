@@ -60,7 +60,7 @@ public sealed partial class ProprieteGraphiqueCenter : IPositionLegende, MyPersi
 	[ProprieteAutomatized(Cle = "TargetValue", ValeurParDefaut = 0.0, IsToujoursEnregistrer = true, ConditionEnregistrer = nameof(IsAfficherCible))]
 	public double ValeurCible { get; set; }
 
-	[ProprieteAutomatized(Cle = "TargetValueColor", ValeurParDefaut = "$new CouleurNuancier(EnumTypeCouleur.Palette, 0)$", TypeDeCopie = EnumCasDeCopie.Custom, IsToujoursEnregistrer = true, ConditionEnregistrer = nameof(IsAfficherCible))]
+	[ProprieteAutomatized(Cle = "TargetValueColor", ValeurParDefaut = "$new CouleurNuancier(EnumTypeCouleur.Palette, 0)$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsToujoursEnregistrer = true, ConditionEnregistrer = nameof(IsAfficherCible))]
 	public CouleurNuancier ValeurCibleCouleur { get; private set; }
 
 	[ProprieteAutomatized(Cle = "IsLabelFixed", ValeurParDefaut = false)]
@@ -96,16 +96,16 @@ public sealed partial class ProprieteGraphiqueCenter : IPositionLegende, MyPersi
 	[ProprieteAutomatized(Cle = "ChartArgumentAxisLongLabels", ValeurParDefaut = EnumTexteLongLabelsAxeGraphique.Tronquer)]
 	public EnumTexteLongLabelsAxeGraphique TexteLongLabelsAxeGraphique { get; set; }
 
-	[ProprieteAutomatized(Cle = "ThemeChart", TypeDeCopie = EnumCasDeCopie.Custom, ValeurParDefaut = "$new ThemeGraphique()$")]
+	[ProprieteAutomatized(Cle = "ThemeChart", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new ThemeGraphique()$")]
 	public ThemeGraphique ThemeGraphique { get; private set; }
 
-	[ProprieteAutomatized(Cle = "ThemeWaterfall", TypeDeCopie = EnumCasDeCopie.Custom, ValeurParDefaut = "$new ThemeWaterfall()$")]
+	[ProprieteAutomatized(Cle = "ThemeWaterfall", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new ThemeWaterfall()$")]
 	public ThemeWaterfall ThemeWaterfall { get; private set; }
 
-	[ProprieteAutomatized(Cle = "MainAxisRange", TypeDeCopie = EnumCasDeCopie.Custom, ValeurParDefaut = "$new EchelleAxeGraphique()$", IsToujoursEnregistrer = true)]
+	[ProprieteAutomatized(Cle = "MainAxisRange", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new EchelleAxeGraphique()$", IsToujoursEnregistrer = true)]
 	public EchelleAxeGraphique EchelleAxePrincipal { get; private set; }
 
-	[ProprieteAutomatized(Cle = "SecondaryAxisRange", TypeDeCopie = EnumCasDeCopie.Custom, ValeurParDefaut = "$new EchelleAxeGraphique()$", IsToujoursEnregistrer = true)]
+	[ProprieteAutomatized(Cle = "SecondaryAxisRange", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new EchelleAxeGraphique()$", IsToujoursEnregistrer = true)]
 	public EchelleAxeGraphique EchelleAxeSecondaire { get; private set; }
 
 	public ICopyable CreerInstance()

@@ -75,7 +75,7 @@ namespace VelmeRex.BI.Classe
 		[ProprieteAutomatized( Cle = "", ValeurParDefaut = "$new ProprieteGraphiqueCenter()$", 
 			ConditionCharger = "TypeReport.IsIn(EnumTypeReport.Camembert, EnumTypeReport.Graphique, EnumTypeReport.Waterfall)", 
 			ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.Camembert, EnumTypeReport.Graphique, EnumTypeReport.Waterfall)",
-			TypeDeCopie = EnumCasDeCopie.ExplorationReflexive)]
+			TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public ProprieteGraphiqueCenter ProprieteGraphiqueCenter { get; private set; }
 
 		
@@ -83,14 +83,14 @@ namespace VelmeRex.BI.Classe
 		[ProprieteAutomatized( Cle = "", ValeurParDefaut = "$new ProprieteListingCenter()$", 
 			ConditionCharger = "TypeReport.IsIn(EnumTypeReport.Listing)", 
 			ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.Listing)",
-			TypeDeCopie = EnumCasDeCopie.ExplorationReflexive)]
+			TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public ProprieteListingCenter ProprieteListingCenter { get; private set; }
 
 		//--------------------------------------------------------
 		[ProprieteAutomatized( Cle = "", ValeurParDefaut = "$new ProprieteCarte()$", 
 			ConditionCharger = "TypeReport.IsIn(EnumTypeReport.Carte)", 
 			ConditionEnregistrer = "TypeReport.IsIn(EnumTypeReport.Carte)",
-			TypeDeCopie = EnumCasDeCopie.ExplorationReflexive)]
+			TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public ProprieteCarte ProprieteCarte { get; private set; }
 
 		//--------------------------------------------------------
@@ -105,17 +105,17 @@ namespace VelmeRex.BI.Classe
 		}
 
 		//--------------------------------------------------------
-		[ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteConditionCenter()$", TypeDeCopie = EnumCasDeCopie.ExplorationReflexive)]
+		[ProprieteAutomatized(Cle = "", ValeurParDefaut = "$new ProprieteConditionCenter()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public ProprieteConditionCenter ProprieteConditionCenter { get; private set; }
 
 
 		//--------------------------------------------------------
-		[ProprieteAutomatized(Cle = "TitleFormat", ValeurParDefaut = "$new FormatTitre()$", TypeDeCopie = EnumCasDeCopie.ExplorationReflexive)]
+		[ProprieteAutomatized(Cle = "TitleFormat", ValeurParDefaut = "$new FormatTitre()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public FormatTitre FormatTitre { get; set; } = new FormatTitre();
 
 		//--------------------------------------------------------
 
-		[ProprieteAutomatized(Cle = "IdRelatedReports", ValeurParDefaut = "$new List<string>()$", TypeDeCopie = EnumCasDeCopie.Deplacer, IsCopyable = false)]
+		[ProprieteAutomatized(Cle = "IdRelatedReports", ValeurParDefaut = "$new List<string>()$", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase, IsCopyable = false)]
 		private List<string> IdRelatedReports;
 
 		[ProprieteAutomatized(IsPersistant = false, ValeurParDefaut = "$new List<ReportCenter>()$", IsCopyable = false)]
@@ -127,7 +127,7 @@ namespace VelmeRex.BI.Classe
 		public List<ReportCenter> ConditionsDuReport { get; private set; }
 
 		[ProprieteAutomatized(Cle = "Trend", ValeurParDefaut = "$new TendanceKPI()$", ConditionCharger = "EnumTypeReport.KPI == TypeReport",
-			ConditionEnregistrer = "EnumTypeReport.KPI == TypeReport", TypeDeCopie = EnumCasDeCopie.ExplorationReflexive)]
+			ConditionEnregistrer = "EnumTypeReport.KPI == TypeReport", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public TendanceKPI TendanceKPI { get; private set; }
 
 		public ITendanceKPI Tendance

@@ -80,11 +80,11 @@ namespace VelmeRex.BI.Classe
         #region Propriétés à enregistrées
 
         #region IReport
-        [ProprieteAutomatized(Cle = CLE_MAIN_REPORT, ValeurParDefaut = "$FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, ManagerReport, \"\")$", IsToujoursEnregistrer = true, IsChargerSiPropExiste = true, ConditionCharger = "false", TypeDeCopie = EnumCasDeCopie.Prive)]
+        [ProprieteAutomatized(Cle = CLE_MAIN_REPORT, ValeurParDefaut = "$FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, ManagerReport, \"\")$", IsToujoursEnregistrer = true, IsChargerSiPropExiste = true, ConditionCharger = "false", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ReportCenter ReportPrincipal { get; set; }
-        [ProprieteAutomatized(Cle = CLE_SECONDARY_REPORT, ValeurParDefaut = "$FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, ManagerReport, \"\")$", IsToujoursEnregistrer = true, IsChargerSiPropExiste = true, ConditionCharger = "false", TypeDeCopie = EnumCasDeCopie.Prive)]
+        [ProprieteAutomatized(Cle = CLE_SECONDARY_REPORT, ValeurParDefaut = "$FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, ManagerReport, \"\")$", IsToujoursEnregistrer = true, IsChargerSiPropExiste = true, ConditionCharger = "false", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ReportCenter ReportSecondaire { get; set; }
-        [ProprieteAutomatized(Cle = CLE_TERNARY_REPORT, ValeurParDefaut = "$FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, ManagerReport, \"\")$", IsToujoursEnregistrer = true, IsChargerSiPropExiste = true, ConditionCharger = "false", TypeDeCopie = EnumCasDeCopie.Prive)]
+        [ProprieteAutomatized(Cle = CLE_TERNARY_REPORT, ValeurParDefaut = "$FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, ManagerReport, \"\")$", IsToujoursEnregistrer = true, IsChargerSiPropExiste = true, ConditionCharger = "false", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ReportCenter ReportTertiaire { get; set; }
         #endregion
 
@@ -99,7 +99,7 @@ namespace VelmeRex.BI.Classe
         #endregion
 
         #region Autre
-        [ProprieteAutomatized(Cle = "BackgroundColor", TypeDeCopie = EnumCasDeCopie.Prive, ValeurParDefaut = "$new CouleurNuancier(EnumTypeCouleur.Complementaire, 0)$")]
+        [ProprieteAutomatized(Cle = "BackgroundColor", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new CouleurNuancier(EnumTypeCouleur.Complementaire, 0)$")]
         public CouleurNuancier CouleurDeFond { get; set; }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace VelmeRex.BI.Classe
         /// </summary>
         public static CouleurNuancier CouleurDeFondParDefaut => new CouleurNuancier(EnumTypeCouleur.Complementaire, 0, 100);
 
-        [ProprieteAutomatized(Cle = "BackgroundColorAdditionalColors", ValeurParDefaut = "$_ => new CouleurTheme(EnumTypeCouleur.Complementaire, CouleursComplementairesCouleurDeFond.Count, CouleursTheme.DefaultCouleurPalette)$", TypeDeCopie = EnumCasDeCopie.Vrai)]
+        [ProprieteAutomatized(Cle = "BackgroundColorAdditionalColors", ValeurParDefaut = "$_ => new CouleurTheme(EnumTypeCouleur.Complementaire, CouleursComplementairesCouleurDeFond.Count, CouleursTheme.DefaultCouleurPalette)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<CouleurTheme> CouleursComplementairesCouleurDeFond { get; set; }
         #endregion
 

@@ -62,12 +62,12 @@ namespace VelmeRex.BI.Classe
 
         [ProprieteAutomatizedAttribute(Cle = "TitleFormat",
             ValeurParDefaut = "$new FormatTitre()$",
-            TypeDeCopie = EnumCasDeCopie.ObjetComplexe)]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public FormatTitre FormatTitre { get; private set; } = new FormatTitre();
 
         [ProprieteAutomatizedAttribute(Cle = "ReportTitle",
             ValeurParDefaut = "",
-            TypeDeCopie = EnumCasDeCopie.ObjetComplexe,
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet,
             ConditionCharger = "false")]
         public TexteFormule TitreReport { get; private set; }
 
@@ -78,7 +78,7 @@ namespace VelmeRex.BI.Classe
         IsInitialiser = true,
         ValeurParDefaut = "$_CouleurFondDefaut.Cloner()$",
             ConditionEnregistrer = "!CouleurFond.Equals(_CouleurFondDefaut)",
-            TypeDeCopie = EnumCasDeCopie.ObjetComplexe)]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier CouleurFond { get; set; }
 
         /// <summary>

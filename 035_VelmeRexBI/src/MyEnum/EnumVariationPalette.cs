@@ -13,7 +13,7 @@ public enum EnumVariationPalette
     Chaud = 1
 }
 
-public static class EnumVariationPaletteHelper
+public static partial class EnumVariationPaletteHelper
 {
     /// <summary>
     /// Yields Froid, Defaut, Chaud in that order by walking the integer range -1..1; adding a

@@ -1,6 +1,6 @@
 namespace VelmeRex.BI.MyEnum;
 
-public static class EnumVariationPaletteHelper
+public static partial class EnumVariationPaletteHelper
 {
     #region Methode public
     /// <summary>

@@ -68,7 +68,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// </summary>
         /// <value>Le rapport.</value>
         [DataMember(Name = "report")]
-        [ProprieteAutomatized(Cle = "report", ConditionCharger = "false", ConditionEnregistrer = "false", TypeDeCopie = EnumCasDeCopie.Reference)]
+        [ProprieteAutomatized(Cle = "report", ConditionCharger = "false", ConditionEnregistrer = "false", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CenterReportBaseDTO? Report { get; set; }
 
         /// <summary>

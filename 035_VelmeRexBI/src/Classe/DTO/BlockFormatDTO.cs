@@ -32,7 +32,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// </summary>
         /// <value>La couleur.</value>
         [DataMember(Name = "colorCustomFormat")]
-        [ProprieteAutomatized(Cle = "colorCustomFormat", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.Reference, ValeurParDefaut = null, ConditionCharger = "Couleur is not null")]
+        [ProprieteAutomatized(Cle = "colorCustomFormat", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = null, ConditionCharger = "Couleur is not null")]
         public CouleurCenterDTO? Couleur { get; set; }
 
         /// <summary>

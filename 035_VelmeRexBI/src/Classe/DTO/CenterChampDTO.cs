@@ -42,7 +42,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// </summary>
         /// <value>The masque.</value>
         [DataMember(Name = "mask")]
-        [ProprieteAutomatized(Cle = "mask", ValeurParDefaut = "$new CenterMasqueDTO()$", TypeDeCopie = EnumCasDeCopie.Reference)]
+        [ProprieteAutomatized(Cle = "mask", ValeurParDefaut = "$new CenterMasqueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CenterMasqueDTO? Masque { get; set; }
 
         #endregion Attributs privées

@@ -33,13 +33,13 @@ namespace VelmeRex.BI.Classe.DTO
         /// </summary>
         /// 
         [DataMember(Name = "choroplethsColors")]
-        [MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle = "choroplethsColors", ValeurParDefaut = "$ new List<string>()$", TypeDeCopie = MyCoreBI.Attribut.EnumCasDeCopie.Copy)]
+        [MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle = "choroplethsColors", ValeurParDefaut = "$ new List<string>()$", TypeDeCopie = MyCoreBI.Attribut.EnumCasDeCopie.ListeDeTypeDeBase)]
         public List<string> CouleursChoroplethes { get; set; }
         /// <summary>
         /// Récupère les seuils de chaque partie de la choroplèthe.
         /// </summary>
         [DataMember(Name = "choroplethsSteps")]
-        [MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle = "choroplethsSteps", ValeurParDefaut = "$ new List<double>()$", TypeDeCopie = MyCoreBI.Attribut.EnumCasDeCopie.Copy)]
+        [MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle = "choroplethsSteps", ValeurParDefaut = "$ new List<double>()$", TypeDeCopie = MyCoreBI.Attribut.EnumCasDeCopie.ListeDeTypeDeBase)]
         public List<double> SeuilsChoroplethes { get; set; }
         /// <summary>
         /// Récupère un booléen vrai, si il faut appliquer un pourcentage sur les seuils des choroplèthes.

@@ -44,7 +44,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// Récupère ou définit le pays de référence
 		/// </summary>
 		[DataMember(Name ="countryLocation")]
-		[MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle ="countryLocation", ValeurParDefaut=MyCoreBI.BI.MyEnum.EnumPays.France)]
+		[MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle ="countryLocation", ValeurParDefaut=MyCoreBI.BI.MyEnum.EnumPays.FR)]
 		public MyCoreBI.BI.MyEnum.EnumPays PaysReferenceLocalisation { get; set; }
 		/// <summary>
 		/// Récupère ou définit le champ de référence
@@ -52,7 +52,7 @@ namespace VelmeRex.BI.Classe.DTO
 		[DataMember(Name ="customLocation")]
 		[MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle = "customLocation", 
 			IsCopyable = false, 
-			TypeDeCopie = MyCoreBI.Attribut.EnumCasDeCopie.Clone, 
+			TypeDeCopie = MyCoreBI.Attribut.EnumCasDeCopie.TypeDObjet, 
 			ValeurParDefaut = null, 
 			ConditionCharger = "ChampReferenceLocalisation is not null")]
 		public CenterChampDTO ChampReferenceLocalisation { get; set; }

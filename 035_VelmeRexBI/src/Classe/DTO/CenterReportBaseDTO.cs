@@ -38,7 +38,7 @@ namespace VelmeRex.BI.Classe.DTO
         public EnumCenterReportDTO? Type { get; set; }
 
         [DataMember( Name = "idReferedReports" )]
-        [ProprieteAutomatized( Cle = "idReferedReports", ValeurParDefaut = "$ new List<string>()$", TypeDeCopie = EnumCasDeCopie.ListeSimple )]
+        [ProprieteAutomatized( Cle = "idReferedReports", ValeurParDefaut = "$ new List<string>()$", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase )]
         public List< string > IdReportAssocied { get; set; }
 
         [DataMember( Name = "isEmptyDetail" )]
@@ -46,11 +46,11 @@ namespace VelmeRex.BI.Classe.DTO
         public bool IsDetailVide { get; set; }
 
         [DataMember( Name = "deprecatedItems" )]
-        [ProprieteAutomatized( Cle = "deprecatedItems", ValeurParDefaut = "$ _ => new ElementObsoleteDTO()$", TypeDeCopie = EnumCasDeCopie.ListeCopyable )]
+        [ProprieteAutomatized( Cle = "deprecatedItems", ValeurParDefaut = "$ _ => new ElementObsoleteDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet )]
         public List< ElementObsoleteDTO > ElementsObsoletes { get; set; }
 
         [DataMember( Name = "titleFormat" )]
-        [ProprieteAutomatized( Cle = "titleFormat", ValeurParDefaut = "$ new FormatTitreDTO()$", TypeDeCopie = EnumCasDeCopie.Copyable, IsToujoursEnregistrer = true )]
+        [ProprieteAutomatized( Cle = "titleFormat", ValeurParDefaut = "$ new FormatTitreDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsToujoursEnregistrer = true )]
         public FormatTitreDTO FormatTitre { get; set; }
 
         [DataMember( Name = "dateLastETLUpdate" )]

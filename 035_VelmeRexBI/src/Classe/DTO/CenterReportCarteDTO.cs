@@ -26,19 +26,19 @@ namespace VelmeRex.BI.Classe.DTO
         }
 
         [DataMember( Name = "location" )]
-        [ProprieteAutomatized( Cle = "location", ValeurParDefaut = "$_ => new CenterChampLocalisationDTO()$", TypeDeCopie = EnumCasDeCopie.ListeCopyable )]
+        [ProprieteAutomatized( Cle = "location", ValeurParDefaut = "$_ => new CenterChampLocalisationDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet )]
         public List< CenterChampLocalisationDTO > ChampsLocalisation { get; set; }
 
         [DataMember( Name = "choroplethIndicator" )]
-        [ProprieteAutomatized( Cle = "choroplethIndicator", ValeurParDefaut = "$new CenterChampIndicateurChoroplethesDTO()$", TypeDeCopie = EnumCasDeCopie.Copyable, IsInitialiser = false, ConditionEnregistrer = "IndicateurChoroplethe != null", ConditionCharger = "false" )]
+        [ProprieteAutomatized( Cle = "choroplethIndicator", ValeurParDefaut = "$new CenterChampIndicateurChoroplethesDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionEnregistrer = "IndicateurChoroplethe != null", ConditionCharger = "false" )]
         public CenterChampIndicateurChoroplethesDTO IndicateurChoroplethe { get; set; }
 
         [DataMember( Name = "markerIndicator" )]
-        [ProprieteAutomatized( Cle = "markerIndicator", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.Copyable, ValeurParDefaut = null, ConditionCharger = "IndicateurMarqueur is not null" )]
+        [ProprieteAutomatized( Cle = "markerIndicator", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = null, ConditionCharger = "IndicateurMarqueur is not null" )]
         public CenterChampIndicateurMarqueurDTO IndicateurMarqueur { get; set; }
 
         [DataMember( Name = "tooltips" )]
-        [ProprieteAutomatized( Cle = "tooltips", ValeurParDefaut = "$_ => new CenterChampIndicateurInfobulleDTO()$", TypeDeCopie = EnumCasDeCopie.ListeCopyable )]
+        [ProprieteAutomatized( Cle = "tooltips", ValeurParDefaut = "$_ => new CenterChampIndicateurInfobulleDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet )]
         public List< CenterChampIndicateurInfobulleDTO > InfoBulles { get; set; }
 
         [DataMember( Name = "zoom" )]

@@ -33,28 +33,28 @@ public sealed class CenterReportChartDTO : CenterReportBaseDTO, ICopyable, IEnre
     /// Champ de l'abscisse
     /// </summary>
     [DataMember(Name = "categories")]
-    [ProprieteAutomatized(Cle = "categories", ValeurParDefaut = "$_ => new CenterChampChartDTO()$", TypeDeCopie = EnumCasDeCopie.CreerInstance)]
+    [ProprieteAutomatized(Cle = "categories", ValeurParDefaut = "$_ => new CenterChampChartDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
     public List<CenterChampChartDTO> ChampsAbscisse { get; set; }
 
     /// <summary>
     /// Liste des champs des series
     /// </summary>
     [DataMember(Name = "series")]
-    [ProprieteAutomatized(Cle = "series", ValeurParDefaut = "$_ => new CenterChampChartDTO()$", TypeDeCopie = EnumCasDeCopie.CreerInstance)]
+    [ProprieteAutomatized(Cle = "series", ValeurParDefaut = "$_ => new CenterChampChartDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
     public List<CenterChampChartDTO> ChampsSeries { get; set; }
 
     /// <summary>
     /// Liste des champs des indicateurs
     /// </summary>
     [DataMember(Name = "indicators")]
-    [ProprieteAutomatized(Cle = "indicators", ValeurParDefaut = "$_ => new CenterChampChartDTO()$", TypeDeCopie = EnumCasDeCopie.CreerInstance)]
+    [ProprieteAutomatized(Cle = "indicators", ValeurParDefaut = "$_ => new CenterChampChartDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
     public List<CenterChampChartDTO> ChampsIndicateur { get; set; }
 
     /// <summary>
     /// Les properties du graphique
     /// </summary>
     [DataMember(Name = "properties")]
-    [ProprieteAutomatized(Cle = "properties", ValeurParDefaut = null, IsCopyable = false, TypeDeCopie = EnumCasDeCopie.Aucun, ConditionCharger = "ProprieteGraphique is not null", IsToujoursEnregistrer = true)]
+    [ProprieteAutomatized(Cle = "properties", ValeurParDefaut = null, IsCopyable = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet, ConditionCharger = "ProprieteGraphique is not null", IsToujoursEnregistrer = true)]
     public ProprieteGraphiqueCenterDTO ProprieteGraphique { get; set; }
 
     #endregion

@@ -32,7 +32,7 @@ public sealed class CenterReportConditionDTO : CenterReportBaseDTO, ICopyable, I
     /// Champs de condition
     /// </summary>
     [DataMember(Name = "fields")]
-    [ProprieteAutomatized(Cle = "fields", ValeurParDefaut = "$_ => new CenterChampConditionDTO()$", TypeDeCopie = EnumCasDeCopie.CreerInstance)]
+    [ProprieteAutomatized(Cle = "fields", ValeurParDefaut = "$_ => new CenterChampConditionDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
     public List<CenterChampConditionDTO> ChampsCondition { get; set; }
 
     /// <summary>

@@ -37,18 +37,18 @@ namespace VelmeRex.BI.Classe.DTO
         /// valeur de la cellule principale : valeur de l'indicateur
         /// </summary>
         [DataMember(Name = "mainValue")]
-        [ProprieteAutomatized(Cle = "mainValue", TypeDeCopie = EnumCasDeCopie.Copier, ValeurParDefaut = "$new CenterChampDTO()$")]
+        [ProprieteAutomatized(Cle = "mainValue", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new CenterChampDTO()$")]
         public CenterChampDTO ValeurPrincipale { get; set; }
 
         /// <summary>
         /// valeur de la deuxieme cellule : valeur comparative si présente de l'indicateur
         /// </summary>
         [DataMember(Name = "secondValue")]
-        [ProprieteAutomatized(Cle = "secondValue", TypeDeCopie = EnumCasDeCopie.Copier, ValeurParDefaut = null, ConditionEnregistrer = "ValeurSecondaire != null", IsInitialiser = false, ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "secondValue", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = null, ConditionEnregistrer = "ValeurSecondaire != null", IsInitialiser = false, ConditionCharger = "false")]
         public CenterChampDTO ValeurSecondaire { get; set; }
 
         [DataMember(Name = "thirdValue")]
-        [ProprieteAutomatized(Cle = "thirdValue", TypeDeCopie = EnumCasDeCopie.Copier, ValeurParDefaut = null, ConditionEnregistrer = "ValeurTertiaire != null", IsInitialiser = false, ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "thirdValue", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = null, ConditionEnregistrer = "ValeurTertiaire != null", IsInitialiser = false, ConditionCharger = "false")]
         public CenterChampDTO ValeurTertiaire { get; set; }
 
 
@@ -56,21 +56,21 @@ namespace VelmeRex.BI.Classe.DTO
         /// mise en forme conditionnelle attaché a la valeur principale, définis dans le designer
         /// </summary>
         [DataMember(Name = "conditionalFormatting")]
-        [ProprieteAutomatized(Cle = "conditionalFormatting", TypeDeCopie = EnumCasDeCopie.Copier, ValeurParDefaut = "$new MiseEnFormeDTO()$")]
+        [ProprieteAutomatized(Cle = "conditionalFormatting", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = "$new MiseEnFormeDTO()$")]
         public MiseEnFormeDTO MiseEnFormePrincipale { get; set; }
 
         /// <summary>
         /// Pour les indicateurs doubles, representation visuel de la tendences par délégation du premier (fleche, couleur)
         /// </summary>
         [DataMember(Name = "tendencyComparator1")]
-        [ProprieteAutomatized(Cle = "tendencyComparator1", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.Copier, IsToujoursEnregistrer = true, ValeurParDefaut = null, ConditionCharger = "TendanceComparateur1!=null")]
+        [ProprieteAutomatized(Cle = "tendencyComparator1", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsToujoursEnregistrer = true, ValeurParDefaut = null, ConditionCharger = "TendanceComparateur1!=null")]
         public TendanceDTO TendanceComparateur1 { get; set; }
 
         /// <summary>
         /// Pour les indicateurs double et triple, representation visuel de la tendences par délégation du second (fleche, couleur)
         /// </summary>
         [DataMember(Name = "tendencyComparator2")]
-        [ProprieteAutomatized(Cle = "tendencyComparator2", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.Copier, IsToujoursEnregistrer = true, ValeurParDefaut = null, ConditionCharger = "TendanceComparateur2 != null")]
+        [ProprieteAutomatized(Cle = "tendencyComparator2", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsToujoursEnregistrer = true, ValeurParDefaut = null, ConditionCharger = "TendanceComparateur2 != null")]
         public TendanceDTO TendanceComparateur2 { get; set; }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// Couleur de l'indicateur
         /// </summary>
         [DataMember(Name = "backgroundColor")]
-        [ProprieteAutomatized(Cle = "backgroundColor", ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.Referer)]
+        [ProprieteAutomatized(Cle = "backgroundColor", ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         public string? CouleurDeFond { get; set; }
 
         #endregion

@@ -35,7 +35,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// Liste des champs de la liste
         /// </summary>
         [DataMember(Name = "fields")]
-        [ProprieteAutomatized(Cle = "fields", TypeDeCopie = EnumCasDeCopie.ACopierALinit, ValeurParDefaut = "$_ => new CenterChampListingDTO()$")]
+        [ProprieteAutomatized(Cle = "fields", TypeDeCopie = EnumCasDeCopie.ListeDObjet, ValeurParDefaut = "$_ => new CenterChampListingDTO()$")]
         public List<CenterChampListingDTO> ChampsListing { get; set; }
 
         [DataMember(Name = "displaySearchPanel")]

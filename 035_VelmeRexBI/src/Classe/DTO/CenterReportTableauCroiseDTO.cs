@@ -54,7 +54,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// CenterChampTableauCroiseDTO, and the list is copied item by item.
         /// </summary>
         [DataMember(Name = "rows")]
-        [ProprieteAutomatized(Cle = "rows", ValeurParDefaut = "$_ => new CenterChampTableauCroiseDTO()$", TypeDeCopie = EnumCasDeCopie.Liste)]
+        [ProprieteAutomatized(Cle = "rows", ValeurParDefaut = "$_ => new CenterChampTableauCroiseDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<CenterChampTableauCroiseDTO> ChampsLigne
         {
             get => _champsLigne;
@@ -62,7 +62,7 @@ namespace VelmeRex.BI.Classe.DTO
         }
 
         [DataMember(Name = "columns")]
-        [ProprieteAutomatized(Cle = "columns", ValeurParDefaut = "$_ => new CenterChampTableauCroiseDTO()$", TypeDeCopie = EnumCasDeCopie.Liste)]
+        [ProprieteAutomatized(Cle = "columns", ValeurParDefaut = "$_ => new CenterChampTableauCroiseDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<CenterChampTableauCroiseDTO> ChampsColonne
         {
             get => _champsColonne;
@@ -70,7 +70,7 @@ namespace VelmeRex.BI.Classe.DTO
         }
 
         [DataMember(Name = "indicators")]
-        [ProprieteAutomatized(Cle = "indicators", ValeurParDefaut = "$_ => new CenterChampTableauCroiseDTO()$", TypeDeCopie = EnumCasDeCopie.Liste)]
+        [ProprieteAutomatized(Cle = "indicators", ValeurParDefaut = "$_ => new CenterChampTableauCroiseDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<CenterChampTableauCroiseDTO> ChampsIndicateur
         {
             get => _champsIndicateur;

@@ -18,7 +18,7 @@ namespace VelmeRex.BI.Classe.DTO
 {
     /// <summary>Représente un dashboard</summary>
     [DataContract]
-    [ClasseAutomatized("Dashboard", HasPostCharger = true, HasPreEnregistrer = true)]
+    [ClasseAutomatized(Cle = "Dashboard", HasPostCharger = true, HasPreEnregistrer = true)]
     public sealed class DashboardDTO : IObjetComparable, ICopyable, IEnregistrable
     {
         #region Attributs
@@ -90,7 +90,7 @@ namespace VelmeRex.BI.Classe.DTO
         }
 
         [DataMember(Name = "tabs")]
-        [ProprieteAutomatized("tabs", FuncDeCreationDefaut: "$_ => new OngletDTO()$", TypeDeCopie = EnumCasDeCopie.ListeAvecClone)]
+        [ProprieteAutomatized("tabs", FuncDeCreationDefaut: "$_ => new OngletDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<OngletDTO> Tabs
         {
             get { return tabs; }
@@ -106,7 +106,7 @@ namespace VelmeRex.BI.Classe.DTO
         }
 
         [DataMember(Name = "glossary")]
-        [ProprieteAutomatized("glossary", FuncDeCreationDefaut: "$_ => new ItemGlossaireDTO()$", TypeDeCopie = EnumCasDeCopie.ListeAvecClone)]
+        [ProprieteAutomatized("glossary", FuncDeCreationDefaut: "$_ => new ItemGlossaireDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<ItemGlossaireDTO> Glossaire
         {
             get { return glossaire; }
@@ -118,7 +118,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// EnregistrerConditions and Charger reads it back through ChargerConditions.
         /// </summary>
         [DataMember(Name = "conditions")]
-        [ProprieteAutomatized("conditions", FuncDeCreationDefaut: "$new List<CenterReportBaseDTO>()$", IsPersistant = false, TypeDeCopie = EnumCasDeCopie.ListeAvecClone)]
+        [ProprieteAutomatized("conditions", FuncDeCreationDefaut: "$new List<CenterReportBaseDTO>()$", IsPersistant = false, TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<CenterReportBaseDTO> Conditions
         {
             get { return conditions; }
@@ -134,7 +134,7 @@ namespace VelmeRex.BI.Classe.DTO
         }
 
         [DataMember(Name = "theme")]
-        [ProprieteAutomatized("ThemeDashboard", FuncDeCreationDefaut: "$new ThemeDashboardDTO()$", TypeDeCopie = EnumCasDeCopie.Clone)]
+        [ProprieteAutomatized("ThemeDashboard", FuncDeCreationDefaut: "$new ThemeDashboardDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ThemeDashboardDTO Theme
         {
             get { return theme; }
@@ -142,7 +142,7 @@ namespace VelmeRex.BI.Classe.DTO
         }
 
         [DataMember(Name = "dashboardOwners")]
-        [ProprieteAutomatized("dashboardOwners", FuncDeCreationDefaut: "$ new List<string>()$", TypeDeCopie = EnumCasDeCopie.CopyValue)]
+        [ProprieteAutomatized("dashboardOwners", FuncDeCreationDefaut: "$ new List<string>()$", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase)]
         public List<string> ProprietairesDashboard
         {
             get { return proprietaireDashboard; }
@@ -150,7 +150,7 @@ namespace VelmeRex.BI.Classe.DTO
         }
 
         [DataMember(Name = "connectors")]
-        [ProprieteAutomatized("connectors", FuncDeCreationDefaut: "$_ => new InfoExtensionDTO()$", TypeDeCopie = EnumCasDeCopie.ListeAvecClone)]
+        [ProprieteAutomatized("connectors", FuncDeCreationDefaut: "$_ => new InfoExtensionDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<InfoExtensionDTO> ExtensionsActives
         {
             get { return extentionActive; }
@@ -174,7 +174,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// NomProjet carry no DataMember, so the data contract serializer leaves them out; only
         /// keyed storage and Copy carry them.
         /// </summary>
-        [ProprieteAutomatized("owners", FuncDeCreationDefaut: "$new List<string>()$", TypeDeCopie = EnumCasDeCopie.CopyValue)]
+        [ProprieteAutomatized("owners", FuncDeCreationDefaut: "$new List<string>()$", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase)]
         public List<string>? Proprietaires
         {
             get { return proprietaires; }
@@ -195,7 +195,7 @@ namespace VelmeRex.BI.Classe.DTO
             set { dateFinPublication = value; }
         }
 
-        [ProprieteAutomatized("infoExtension", FuncDeCreationDefaut: "$new CenterInfoExtensionDTO()$", TypeDeCopie = EnumCasDeCopie.Clone)]
+        [ProprieteAutomatized("infoExtension", FuncDeCreationDefaut: "$new CenterInfoExtensionDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CenterInfoExtensionDTO InfoExtension
         {
             get { return infoExtension; }

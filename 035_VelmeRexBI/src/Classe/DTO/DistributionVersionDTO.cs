@@ -13,7 +13,7 @@ namespace VelmeRex.BI.Classe.DTO;
 
 /// <summary>Représente une version de mise à jour pour un dashboard</summary>
 [DataContract]
-[ClasseAutomatized("DistributionVersion")]
+[ClasseAutomatized(Cle = "DistributionVersion")]
 public sealed class DistributionVersionDTO : ICopyable, IEnregistrable
 {
     #region Attributs
@@ -55,7 +55,7 @@ public sealed class DistributionVersionDTO : ICopyable, IEnregistrable
 
     /// <summary>Liste des updates de la version</summary>
     [DataMember(Name = "updates")]
-    [ProprieteAutomatized("updates", TypeDeCopie = EnumCasDeCopie.ListeAvecClone, FuncDeCreationDefaut = "$_ => new UpdateVersionDTO()$")]
+    [ProprieteAutomatized("updates", TypeDeCopie = EnumCasDeCopie.ListeDObjet, ValeurParDefaut = "$_ => new UpdateVersionDTO()$")]
     public List<UpdateVersionDTO> Updates
     {
         get { return updates; }

@@ -53,28 +53,28 @@ namespace VelmeRex.BI.Classe.DTO {
         ///     Les dossiers Center fils.
         /// </summary>
         [ProprieteAutomatized(Cle = "Groups", ValeurParDefaut = "$_ => new DossierCenterDTO()$",
-            TypeDeCopie = EnumCasDeCopie.Recursif)]
+            TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<DossierCenterDTO> DossiersCenter { get; set; }
 
         /// <summary>
         ///     Les tableaux de bord fils.
         /// </summary>
         [ProprieteAutomatized(Cle = "Dashboards", ValeurParDefaut = "$_ => new DashboardDTO()$",
-            TypeDeCopie = EnumCasDeCopie.Recursif)]
+            TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<DashboardDTO> Dashboards { get; set; }
 
         /// <summary>
         ///     Les diffusions.
         /// </summary>
         [ProprieteAutomatized(Cle = "Distributions", ValeurParDefaut = "$_ => new DistributionExecutionDTO()$",
-            TypeDeCopie = EnumCasDeCopie.Recursif)]
+            TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         public List<DistributionExecutionDTO> Diffusions { get; set; }
 
         /// <summary>
         ///     Les informations d'extension.
         /// </summary>
         [ProprieteAutomatized(Cle = "infoExtension", ValeurParDefaut = "$new CenterInfoExtensionDTO()$",
-            TypeDeCopie = EnumCasDeCopie.ApresInitialisation)]
+            TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CenterInfoExtensionDTO InfoExtension { get; set; }
 
         /// <summary>

@@ -27,14 +27,14 @@ namespace VelmeRex.BI.Classe.DTO {
         ///     L'alignement horizontal du titre.
         /// </summary>
         [ProprieteAutomatized(Cle = "horizontalAlignment", ValeurParDefaut = EnumAlignementHorizontal.Gauche,
-            TypeDeCopie = EnumCasDeCopie.Simple)]
+            TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         [DataMember(Name = "horizontalAlignment")]
         public EnumAlignementHorizontal AlignementHorizontal { get; set; }
 
         /// <summary>
         ///     La couleur du titre.
         /// </summary>
-        [ProprieteAutomatized(Cle = "color", ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.Simple)]
+        [ProprieteAutomatized(Cle = "color", ValeurParDefaut = null, TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         [DataMember(Name = "color")]
         public string Couleur { get; set; }
 

@@ -33,7 +33,7 @@ namespace VelmeRex.BI.Classe.DTO {
         /// <summary>
         ///     Les onglets concerné par l'item.
         /// </summary>
-        [ProprieteAutomatized(Cle = "Tabs", ValeurParDefaut = "$new List<string>()$", TypeDeCopie = EnumCasDeCopie.DeepCopy)]
+        [ProprieteAutomatized(Cle = "Tabs", ValeurParDefaut = "$new List<string>()$", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase)]
         [DataMember(Name = "tabs")]
         public List<string> Onglets { get; set; }
 
@@ -47,7 +47,7 @@ namespace VelmeRex.BI.Classe.DTO {
         /// <summary>
         ///     L'identifiant de l'item.
         /// </summary>
-        [ProprieteAutomatized(Cle = "Id", TypeDeCopie = EnumCasDeCopie.Simple, ValeurParDefaut = "")]
+        [ProprieteAutomatized(Cle = "Id", TypeDeCopie = EnumCasDeCopie.TypeDeBase, ValeurParDefaut = "")]
         [DataMember(Name = "id")]
         public string Identifiant { get; set; }
 

@@ -25,15 +25,15 @@ public class MiseEnFormeDTO : ICopyable, IEnregistrable
     }
 
     [DataMember(Name = "positiveFormat")]
-    [ProprieteAutomatized(Cle = "positiveFormat", TypeDeCopie = EnumCasDeCopie.DansLeConstructeur, ValeurParDefaut = null, ConditionCharger = nameof(MiseEnFormeValeurPositive) + " is not null", IsCopyable = false)]
+    [ProprieteAutomatized(Cle = "positiveFormat", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = null, ConditionCharger = nameof(MiseEnFormeValeurPositive) + " is not null", IsCopyable = false)]
     public MiseEnFormeDetailDTO? MiseEnFormeValeurPositive { get; set; }
 
     [DataMember(Name = "neutralFormat")]
-    [ProprieteAutomatized(Cle = "neutralFormat", TypeDeCopie = EnumCasDeCopie.DansLeConstructeur, ValeurParDefaut = null, ConditionCharger = nameof(MiseEnFormeValeurNulle) + " is not null", IsCopyable = false)]
+    [ProprieteAutomatized(Cle = "neutralFormat", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = null, ConditionCharger = nameof(MiseEnFormeValeurNulle) + " is not null", IsCopyable = false)]
     public MiseEnFormeDetailDTO? MiseEnFormeValeurNulle { get; set; }
 
     [DataMember(Name = "negativeFormat")]
-    [ProprieteAutomatized(Cle = "negativeFormat", TypeDeCopie = EnumCasDeCopie.DansLeConstructeur, ValeurParDefaut = null, ConditionCharger = nameof(MiseEnFormeValeurNegative) + " is not null", IsCopyable = false)]
+    [ProprieteAutomatized(Cle = "negativeFormat", TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = null, ConditionCharger = nameof(MiseEnFormeValeurNegative) + " is not null", IsCopyable = false)]
     public MiseEnFormeDetailDTO? MiseEnFormeValeurNegative { get; set; }
 
     [DataMember(Name = "isDisplayIndicatorLabel")]

@@ -51,7 +51,7 @@ public sealed class OngletDTO : ICopyable, IEnregistrable
     [DataMember(Name = "columns")]
     public int Columns { get; set; }
 
-    [ProprieteAutomatized(Cle = "blocks", ValeurParDefaut = "$_ => new BlockDTO()$", TypeDeCopie = EnumCasDeCopie.PostCopy)]
+    [ProprieteAutomatized(Cle = "blocks", ValeurParDefaut = "$_ => new BlockDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
     [DataMember(Name = "blocks")]
     public List<BlockDTO> Blocs { get; set; } = new();
 

@@ -72,11 +72,11 @@ public sealed partial class ProprieteGraphiqueCenterDTO : ICopyable, IEnregistra
     public bool IsAfficherPoints { get; set; }
     
     [DataMember(Name = "mainAxisRange")]
-    [ProprieteAutomatized(Cle = "mainAxisRange", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.Copier, ValeurParDefaut = null, ConditionCharger = "EchelleAxePrincipal is not null", IsToujoursEnregistrer = true)]
+    [ProprieteAutomatized(Cle = "mainAxisRange", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = null, ConditionCharger = "EchelleAxePrincipal is not null", IsToujoursEnregistrer = true)]
     public EchelleAxeGraphiqueDTO? EchelleAxePrincipal { get; set; }
     
     [DataMember(Name = "secondaryAxisRange")]
-    [ProprieteAutomatized(Cle = "secondaryAxisRange", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.Copier, ValeurParDefaut = null, ConditionCharger = "EchelleAxeSecondaire is not null", IsToujoursEnregistrer = true)]
+    [ProprieteAutomatized(Cle = "secondaryAxisRange", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = null, ConditionCharger = "EchelleAxeSecondaire is not null", IsToujoursEnregistrer = true)]
     public EchelleAxeGraphiqueDTO? EchelleAxeSecondaire { get; set; }
 
     [DataMember(Name = "argumentAxisLabelsDisplay")]
@@ -92,11 +92,11 @@ public sealed partial class ProprieteGraphiqueCenterDTO : ICopyable, IEnregistra
     public EnumTexteLongLabelsAxeGraphiqueDTO TexteLongLabelsAxeGraphique { get; set; }
     
     [DataMember(Name = "themeChart")]
-    [ProprieteAutomatized(Cle = "ThemeChart", ValeurParDefaut = "$new ThemeGraphiqueDTO()$", TypeDeCopie = EnumCasDeCopie.Copier)]
+    [ProprieteAutomatized(Cle = "ThemeChart", ValeurParDefaut = "$new ThemeGraphiqueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     public ThemeGraphiqueDTO ThemeGraphique { get; set; }
     
     [DataMember(Name = "themeWaterfall")]
-    [ProprieteAutomatized(Cle = "ThemeWaterfall", ValeurParDefaut = "$new ThemeWaterfallDTO()$", TypeDeCopie = EnumCasDeCopie.Copier)]
+    [ProprieteAutomatized(Cle = "ThemeWaterfall", ValeurParDefaut = "$new ThemeWaterfallDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     public ThemeWaterfallDTO ThemeWaterfall { get; set; }
 
     /// <summary>

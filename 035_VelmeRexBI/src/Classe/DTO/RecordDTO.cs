@@ -6,7 +6,6 @@ using MyCore.FW.Classe;
 using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.MyEnum;
 using System.Runtime.Serialization;
-using Assert = MyKernel.BI.BI.Helper.Assert;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyList;
 using MyKernel.BI.BI.Helper;
@@ -55,7 +54,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// </summary>
 		[ProprieteAutomatizedAttribute(Cle="values", 
     					      ValeurParDefaut="$Array.Empty<object>()$", 
-    					      TypeDeCopie = EnumCasDeCopie.NECOPIE_PAS, 
+    					      TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase, 
     					      IsPersistant = false, 
     					      IsCopyable = false)]
 		[DataMember(Name="values")]
@@ -68,7 +67,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// </summary>
 		[ProprieteAutomatizedAttribute(Cle="details",
     					      ValeurParDefaut="$_ => new RecordDTO()$",
-    					      TypeDeCopie = EnumCasDeCopie.RECOPIE_OBJET,
+    					      TypeDeCopie = EnumCasDeCopie.ListeDObjet,
     					      IsInitialiser = false,
     					      ConditionEnregistrer = "Details != null",
     					      ConditionCharger = "false")]

@@ -58,7 +58,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// </summary>
 		[ProprieteAutomatizedAttribute(Cle="datas",
     					      ValeurParDefaut="$_ => new ResultEngineChartDataDTO()$",
-    					      TypeDeCopie = EnumCasDeCopie.RECOPIE_OBJET)]
+    					      TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		[DataMember(Name="datas")]
 		public List<ResultEngineChartDataDTO> Data { get; set; }
 

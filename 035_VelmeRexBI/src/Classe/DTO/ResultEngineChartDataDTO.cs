@@ -46,7 +46,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// </summary>
 		[ProprieteAutomatizedAttribute(Cle="values", 
     					      ValeurParDefaut="$Array.Empty<object[]>()$", 
-    					      TypeDeCopie = EnumCasDeCopie.NECOPIE_PAS, 
+    					      TypeDeCopie = EnumCasDeCopie.ListeDObjet, 
     					      IsPersistant = false, 
     					      IsCopyable = false)]
 		[DataMember(Name="values")]
@@ -59,7 +59,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// </summary>
 		[ProprieteAutomatizedAttribute(Cle="datas",
     					      ValeurParDefaut="$_ => new ResultEngineChampDTO()$",
-    					      TypeDeCopie = EnumCasDeCopie.RECOPIE_OBJET)]
+    					      TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		[DataMember(Name="fields")]
 		public List<ResultEngineChampDTO> Champs { get; set; }
 

@@ -85,7 +85,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// </summary>
 		[ProprieteAutomatizedAttribute(Cle="field",
     					      ValeurParDefaut="$new ResultEngineChampDTO()$",
-    					      TypeDeCopie = EnumCasDeCopie.NECOPIE_PAS)]
+    					      TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		[DataMember(Name="field")]
 		public ResultEngineChampDTO Champ { get; set; }
 

@@ -55,7 +55,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// Champ sur lequel doit porter la condition
         /// </summary>
         [DataMember(Name = "field")]
-        [ProprieteAutomatized(Cle = "field", ValeurParDefaut = "$new ResultEngineChampDTO()$", TypeDeCopie = EnumCasDeCopie.CopiableToujours)]
+        [ProprieteAutomatized(Cle = "field", ValeurParDefaut = "$new ResultEngineChampDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public ResultEngineChampDTO Champ { get; set; }
 
         /// <summary>

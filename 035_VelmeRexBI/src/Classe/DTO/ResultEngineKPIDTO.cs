@@ -53,55 +53,55 @@ namespace VelmeRex.BI.Classe.DTO
         /// Resultat value
         /// </summary>
         [DataMember(Name = "firstValue")]
-        [ProprieteAutomatized(Cle = "firstValue", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.CopiableToujours, IsInitialiser = false, ConditionEnregistrer = "ValeurPrincipale != null", ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "firstValue", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionEnregistrer = "ValeurPrincipale != null", ConditionCharger = "false")]
         public ResultValueDTO ValeurPrincipale { get; set; }
         /// <summary>
         /// Resultat de la première comparaison relative à la valeur
         /// </summary>
         [DataMember(Name = "comparaison1Valeur")]
-        [ProprieteAutomatized(Cle = "comparaison1Valeur", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.CopiableToujours, IsInitialiser = false, ConditionEnregistrer = "Comparaison1Valeur != null", ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "comparaison1Valeur", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionEnregistrer = "Comparaison1Valeur != null", ConditionCharger = "false")]
         public ResultValueDTO Comparaison1Valeur { get; set; }
         /// <summary>
         /// Resultat de la première comparaison relative à la variation par rapport à la première valeur
         /// </summary>
         [DataMember(Name = "comparaison1Variation")]
-        [ProprieteAutomatized(Cle = "comparaison1Variation", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.CopiableToujours, IsInitialiser = false, ConditionEnregistrer = "Comparaison1Variation != null", ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "comparaison1Variation", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionEnregistrer = "Comparaison1Variation != null", ConditionCharger = "false")]
         public ResultValueDTO Comparaison1Variation { get; set; }
         /// <summary>
         /// Resultat de la première comparaison relative à l'écart par rapport à la première valeur
         /// </summary>
         [DataMember(Name = "comparaison1Ecart")]
-        [ProprieteAutomatized(Cle = "comparaison1Ecart", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.CopiableToujours, IsInitialiser = false, ConditionEnregistrer = "Comparaison1Ecart != null", ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "comparaison1Ecart", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionEnregistrer = "Comparaison1Ecart != null", ConditionCharger = "false")]
         public ResultValueDTO Comparaison1Ecart { get; set; }
         /// <summary>
         /// Taux de réalisation dans la première comparaison relative à la valeur
         /// </summary>
         [DataMember(Name = "comparaison1Completion")]
-        [ProprieteAutomatized(Cle = "comparaison1Completion", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.CopiableToujours, IsInitialiser = false, ConditionEnregistrer = "Comparaison1Completion != null", ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "comparaison1Completion", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionEnregistrer = "Comparaison1Completion != null", ConditionCharger = "false")]
         public ResultValueDTO Comparaison1Completion { get; set; }
         /// <summary>
         /// Resultat de la seconde comparaison relative à la valeur
         /// </summary>
         [DataMember(Name = "comparaison2Valeur")]
-        [ProprieteAutomatized(Cle = "comparaison2Valeur", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.CopiableToujours, IsInitialiser = false, ConditionEnregistrer = "Comparaison2Valeur != null", ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "comparaison2Valeur", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionEnregistrer = "Comparaison2Valeur != null", ConditionCharger = "false")]
         public ResultValueDTO Comparaison2Valeur { get; set; }
         /// <summary>
         /// Resultat de la seconde comparaison relative à la variation par rapport à la première valeur
         /// </summary>
         [DataMember(Name = "comparaison2Variation")]
-        [ProprieteAutomatized(Cle = "comparaison2Variation", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.CopiableToujours, IsInitialiser = false, ConditionEnregistrer = "Comparaison2Variation != null", ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "comparaison2Variation", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionEnregistrer = "Comparaison2Variation != null", ConditionCharger = "false")]
         public ResultValueDTO Comparaison2Variation { get; set; }
         /// <summary>
         /// Resultat de la seconde comparaison relative à l'écart par rapport à la première valeur
         /// </summary>
         [DataMember(Name = "comparaison2Ecart")]
-        [ProprieteAutomatized(Cle = "comparaison2Ecart", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.CopiableToujours, IsInitialiser = false, ConditionEnregistrer = "Comparaison2Ecart != null", ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "comparaison2Ecart", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionEnregistrer = "Comparaison2Ecart != null", ConditionCharger = "false")]
         public ResultValueDTO Comparaison2Ecart { get; set; }
         /// <summary>
         /// Taux de réalisation dans la seconde comparaison relative à la valeur
         /// </summary>
         [DataMember(Name = "comparaison2Completion")]
-        [ProprieteAutomatized(Cle = "comparaison2Completion", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.CopiableToujours, IsInitialiser = false, ConditionEnregistrer = "Comparaison2Completion != null", ConditionCharger = "false")]
+        [ProprieteAutomatized(Cle = "comparaison2Completion", ValeurParDefaut = "$new ResultValueDTO()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet, IsInitialiser = false, ConditionEnregistrer = "Comparaison2Completion != null", ConditionCharger = "false")]
         public ResultValueDTO Comparaison2Completion { get; set; }
         ///<summary>
         /// Sens du symbole de tendance

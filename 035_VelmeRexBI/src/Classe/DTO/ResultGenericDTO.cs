@@ -60,7 +60,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// Retourne les données du résultat
 		/// </summary>
 		[DataMember(Name = "datas")]
-		[ProprieteAutomatized(Cle = "datas", ValeurParDefaut = "$_ => new ResultGenericDataDTO()$", TypeDeCopie = EnumCasDeCopie.CloneOrNewInstance)]
+		[ProprieteAutomatized(Cle = "datas", ValeurParDefaut = "$_ => new ResultGenericDataDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		public List<ResultGenericDataDTO> Donnees
 		{
 			get { return donnees; }

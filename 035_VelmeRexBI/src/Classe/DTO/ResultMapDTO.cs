@@ -49,7 +49,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// Retourne les données du résultat
 		/// </summary>
 		[DataMember(Name = "datas")]
-		[ProprieteAutomatized(Cle = "datas", ValeurParDefaut = "$_ => new ResultMapDataDTO()$", TypeDeCopie = EnumCasDeCopie.CloneOrNewInstance)]
+		[ProprieteAutomatized(Cle = "datas", ValeurParDefaut = "$_ => new ResultMapDataDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		public List<ResultMapDataDTO> Donnees
 		{
 			get { return donnees; }

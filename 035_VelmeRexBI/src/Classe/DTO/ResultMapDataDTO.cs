@@ -25,7 +25,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// Retourne la liste des champs
 		/// </summary>
 		[DataMember(Name = "fields")]
-		[ProprieteAutomatized(Cle = "fields", ValeurParDefaut = "$_ => new ResultEngineChampDTO()$", TypeDeCopie = EnumCasDeCopie.CloneOrNewInstance)]
+		[ProprieteAutomatized(Cle = "fields", ValeurParDefaut = "$_ => new ResultEngineChampDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		public List<ResultEngineChampDTO> Champs
 		{
 			get { return champs; }
@@ -36,7 +36,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// Retourne la liste des valeurs en fonction des champs
 		/// </summary>
 		[DataMember(Name = "values")]
-		[ProprieteAutomatized(Cle = "values", ValeurParDefaut = "$_ => new RecordDTO()$", TypeDeCopie = EnumCasDeCopie.CloneOrNewInstance)]
+		[ProprieteAutomatized(Cle = "values", ValeurParDefaut = "$_ => new RecordDTO()$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		public List<RecordDTO> Valeurs
 		{
 			get { return valeurs; }
@@ -51,7 +51,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// Retourne le regroupemnt personalisé
 		/// </summary>
 		[DataMember(Name = "customGrouping")]
-		[ProprieteAutomatized(Cle = "customGrouping", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.CustomCopy, ValeurParDefaut = null, ConditionCharger = "Regroupement is not null")]
+		[ProprieteAutomatized(Cle = "customGrouping", IsCopyable = false, TypeDeCopie = EnumCasDeCopie.TypeDObjet, ValeurParDefaut = null, ConditionCharger = "Regroupement is not null")]
 		public ResultGenericDataDTO Regroupement
 		{
 			get { return regroupement; }

@@ -46,7 +46,7 @@ namespace VelmeRex.BI.Classe.DTO
     public object Valeur { get; set; }
 
     [DataMember(Name = "type")]
-    [ProprieteAutomatized(Cle = "type", ValeurParDefaut = EnumChamp.String)]
+    [ProprieteAutomatized(Cle = "type", ValeurParDefaut = EnumChamp.Texte)]
 
     public EnumChamp Type { get; set; }
 
@@ -103,7 +103,7 @@ namespace VelmeRex.BI.Classe.DTO
 
       // Deplacé en premier pour initialiser le type du champ
       //  avant le chargement de sa valeur par defaut
-      Type = groupe.GetProprieteAndRemove(ClasseAutomatized<ResultValueDTO>.GetCle(x => x.Type), null, EnumChamp.String);
+      Type = groupe.GetProprieteAndRemove(ClasseAutomatized<ResultValueDTO>.GetCle(x => x.Type), null, EnumChamp.Texte);
       Masque = groupe.GetProprieteAndRemove(ClasseAutomatized<ResultValueDTO>.GetCle(x => x.Masque), null, "");
 
       // Runs after Type is read, so the value is rebuilt once the field type is known.
@@ -120,7 +120,7 @@ namespace VelmeRex.BI.Classe.DTO
     public void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
     {
 
-      groupe.AjouterValeur(Type, ClasseAutomatized<ResultValueDTO>.GetCle(x => x.Type), EnumChamp.String);
+      groupe.AjouterValeur(Type, ClasseAutomatized<ResultValueDTO>.GetCle(x => x.Type), EnumChamp.Texte);
       groupe.AjouterValeur(Masque, ClasseAutomatized<ResultValueDTO>.GetCle(x => x.Masque), "");
 
       PreTraitementEnregistrer(groupe, args);
@@ -146,7 +146,7 @@ namespace VelmeRex.BI.Classe.DTO
     private void Initialiser()
     {
       Valeur = null;
-      Type = EnumChamp.String;
+      Type = EnumChamp.Texte;
       Masque = "";
     }
 

@@ -39,11 +39,11 @@ namespace VelmeRex.BI.Classe.DTO
     /// data to load.
     /// </summary>
     [DataMember(Name = "actionButtonColor")]
-    [ProprieteAutomatized(Cle = "ActionButtonColor", TypeDeCopie = EnumCasDeCopie.ShallowCopyOnly, ValeurParDefaut = "")]
+    [ProprieteAutomatized(Cle = "ActionButtonColor", TypeDeCopie = EnumCasDeCopie.TypeDeBase, ValeurParDefaut = "")]
     public string CouleurBoutonAction { get; set; }
 
     [DataMember(Name = "dashboardIconColor")]
-    [ProprieteAutomatized(Cle = "DashboardIconColor", TypeDeCopie = EnumCasDeCopie.ShallowCopyOnly, ValeurParDefaut = "")]
+    [ProprieteAutomatized(Cle = "DashboardIconColor", TypeDeCopie = EnumCasDeCopie.TypeDeBase, ValeurParDefaut = "")]
     public string IconeTableauDeBord { get; set; }
 
 

@@ -44,7 +44,7 @@ namespace VelmeRex.BI.Classe.DTO
     /// "colors". Those literals decide what is actually stored.
     /// </summary>
     [DataMember(Name = "colors")]
-    [ProprieteAutomatized(Cle = "Colors", TypeDeCopie = EnumCasDeCopie.DeepCopy)]
+    [ProprieteAutomatized(Cle = "Colors", TypeDeCopie = EnumCasDeCopie.ListeDeTypeDeBase)]
     public List<string> Couleurs { get; set; }
 
     #endregion

@@ -164,14 +164,14 @@ namespace VelmeRex.BI.Classe.Theme
         public bool IsNuanced => Opacite != 100;
 
         /// <inheritdoc cref="IdentifiantCouleur"/>
-        [ProprieteAutomatized(Cle = "ColorId", ValeurParDefaut = "$new IdentifiantCouleur()$", TypeDeCopie = EnumCasDeCopie.DeepCopy)]
+        [ProprieteAutomatized(Cle = "ColorId", ValeurParDefaut = "$new IdentifiantCouleur()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public IdentifiantCouleur Identifiant
         {
             get => _Identifiant;
             set => _Identifiant = value;
         }
 
-        [ProprieteAutomatized(Cle = "Opacity", ValeurParDefaut = 100, TypeDeCopie = EnumCasDeCopie.CopieSimple)]
+        [ProprieteAutomatized(Cle = "Opacity", ValeurParDefaut = 100, TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         public int Opacite
         {
             get => _Opacite;

@@ -47,7 +47,7 @@ namespace VelmeRex.BI.Classe.Theme
 
 		#region Members
 
-		[ProprieteAutomatized(Cle = "ColorType", TypeDeCopie = EnumCasDeCopie.CopieNormaleAvecInitialisation, IsInitialiser = false)]
+		[ProprieteAutomatized(Cle = "ColorType", TypeDeCopie = EnumCasDeCopie.TypeDeBase, IsInitialiser = false)]
 		public EnumTypeCouleur TypeCouleur
 		{
 			get;
@@ -55,7 +55,7 @@ namespace VelmeRex.BI.Classe.Theme
 		}
 
 
-		[ProprieteAutomatized(Cle = "Index", TypeDeCopie = EnumCasDeCopie.CopieNormaleAvecInitialisation, IsInitialiser = false)]
+		[ProprieteAutomatized(Cle = "Index", TypeDeCopie = EnumCasDeCopie.TypeDeBase, IsInitialiser = false)]
 		private int _Numero
 		{
 			get;

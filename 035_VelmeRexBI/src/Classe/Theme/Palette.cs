@@ -49,7 +49,7 @@ namespace VelmeRex.BI.Classe.Theme
         /// </summary>
         [ProprieteAutomatized(Cle = "Colors", 
                               ValeurParDefaut = "$_ => new CouleurTheme(EnumTypeCouleur.Palette, _Couleurs.Count, CouleursTheme.DefaultCouleurPalette)$",
-                              TypeDeCopie = EnumCasDeCopie.GetSetCopy)]
+                              TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
         private List<CouleurTheme> _Couleurs = new();
 
         private CouleurTheme _tendancePositive;
@@ -106,7 +106,7 @@ namespace VelmeRex.BI.Classe.Theme
 
         [ProprieteAutomatized(Cle = "TrendColorPositive", 
                               ValeurParDefaut = "$new CouleurTheme(EnumTypeCouleur.Tendance, 0, CouleursTheme.DefaultCouleurTendance1)$",
-                              TypeDeCopie = EnumCasDeCopie.Copie)]
+                              TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurTheme TendancePositive
         {
             get => _tendancePositive;
@@ -115,7 +115,7 @@ namespace VelmeRex.BI.Classe.Theme
 
         [ProprieteAutomatized(Cle = "TrendColorNeutral", 
                               ValeurParDefaut = "$new CouleurTheme(EnumTypeCouleur.Tendance, 1, CouleursTheme.DefaultCouleurTendance3)$",
-                              TypeDeCopie = EnumCasDeCopie.Copie)]
+                              TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurTheme TendanceNeutre
         {
             get => _tendanceNeutre;
@@ -124,7 +124,7 @@ namespace VelmeRex.BI.Classe.Theme
 
         [ProprieteAutomatized(Cle = "TrendColorNegative", 
                               ValeurParDefaut = "$new CouleurTheme(EnumTypeCouleur.Tendance, 2, CouleursTheme.DefaultCouleurTendance2)$",
-                              TypeDeCopie = EnumCasDeCopie.Copie)]
+                              TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurTheme TendanceNegative
         {
             get => _tendanceNegative;
@@ -137,7 +137,7 @@ namespace VelmeRex.BI.Classe.Theme
         /// </summary>
         [ProprieteAutomatized(IsPersistant = false, 
                               ValeurParDefaut = "$new Heritage()$",
-                              TypeDeCopie = EnumCasDeCopie.Copie)]
+                              TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public Heritage Heritage { get => _heritage; private set => _heritage = value; }
 
         public IEnumerable<CouleurTheme> GetCouleurs() => _Couleurs;

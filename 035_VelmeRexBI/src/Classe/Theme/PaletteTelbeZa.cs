@@ -79,7 +79,7 @@ namespace VelmeRex.BI.Classe.Theme
 
         [ProprieteAutomatized(Cle = "TrendColorPositive", 
                               ValeurParDefaut = "$new CouleurTheme(EnumTypeCouleur.Tendance, 0, CouleursTheme.DefaultCouleurTendance1)$",
-                              TypeDeCopie = EnumCasDeCopie.Copie)]
+                              TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurTheme TendancePositive
         {
             get => _tendancePositive;
@@ -91,7 +91,7 @@ namespace VelmeRex.BI.Classe.Theme
         /// </summary>
         [ProprieteAutomatized(Cle = "TrendColorNeutre", 
                               ValeurParDefaut = "$new CouleurTheme(EnumTypeCouleur.Tendance, 1, CouleursTheme.DefaultCouleurTendance3)$",
-                              TypeDeCopie = EnumCasDeCopie.Copie)]
+                              TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurTheme TendanceNeutre
         {
             get => _tendanceNeutre;
@@ -100,7 +100,7 @@ namespace VelmeRex.BI.Classe.Theme
 
         [ProprieteAutomatized(Cle = "TrendColorNegative", 
                               ValeurParDefaut = "$new CouleurTheme(EnumTypeCouleur.Tendance, 2, CouleursTheme.DefaultCouleurTendance2)$",
-                              TypeDeCopie = EnumCasDeCopie.Copie)]
+                              TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurTheme TendanceNegative
         {
             get => _tendanceNegative;

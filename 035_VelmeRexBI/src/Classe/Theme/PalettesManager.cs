@@ -32,7 +32,7 @@ namespace VelmeRex.BI.Classe.Theme
         /// <summary>
         /// Palettes produit par l'utilisateur
         /// </summary>
-        [ProprieteAutomatized(Cle = "Palettes", ValeurParDefaut = "$gp => InstancierIPalette(gp.Cle)$", TypeDeCopie = EnumCasDeCopie.CloneComplet, IsInitialiser = false, IsChargerSiPropExiste = true)]
+        [ProprieteAutomatized(Cle = "Palettes", ValeurParDefaut = "$gp => InstancierIPalette(gp.Cle)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet, IsInitialiser = false, IsChargerSiPropExiste = true)]
         private readonly List<IPalette> _palettes = [];
 
         #endregion

@@ -64,7 +64,7 @@ namespace VelmeRex.BI.Classe.Theme
         }
 
 
-        [ProprieteAutomatized("MainColor", "$new CouleurNuancier(EnumTypeCouleur.Palette, 0)$", EnumCasDeCopie.Reference)]
+        [ProprieteAutomatized("MainColor", "$new CouleurNuancier(EnumTypeCouleur.Palette, 0)$", EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier CouleurPrincipale
         {
             get
@@ -77,7 +77,7 @@ namespace VelmeRex.BI.Classe.Theme
             }
         }
 
-        [ProprieteAutomatized("MarkerColor", "$new CouleurNuancier(EnumTypeCouleur.Tendance, 1)$", EnumCasDeCopie.Reference)]
+        [ProprieteAutomatized("MarkerColor", "$new CouleurNuancier(EnumTypeCouleur.Tendance, 1)$", EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier CouleurMarqueur
         {
             get
@@ -90,7 +90,7 @@ namespace VelmeRex.BI.Classe.Theme
             }
         }
 
-        [ProprieteAutomatized("ThresholdColor", "$_ => new CouleurNuancier(EnumTypeCouleur.Tendance, 2)$", EnumCasDeCopie.CloneComplet)]
+        [ProprieteAutomatized("ThresholdColor", "$_ => new CouleurNuancier(EnumTypeCouleur.Tendance, 2)$", EnumCasDeCopie.ListeDObjet)]
         public List<CouleurNuancier> CouleursSeuil
         {
             get

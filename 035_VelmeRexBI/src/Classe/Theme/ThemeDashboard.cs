@@ -84,7 +84,7 @@ namespace VelmeRex.BI.Classe.Theme
 
         #region Position Titre
 
-        [ProprieteAutomatized("HorizontalAlignment", EnumAlignementHorizontal.Gauche, EnumCasDeCopie.Valeur)]
+        [ProprieteAutomatized("HorizontalAlignment", EnumAlignementHorizontal.Gauche, EnumCasDeCopie.TypeDeBase)]
         public EnumAlignementHorizontal PositionHorizontaleTitre { get; set; }
 
         #endregion
@@ -92,7 +92,7 @@ namespace VelmeRex.BI.Classe.Theme
         #region Couleur bouton action
 
 
-        [ProprieteAutomatized("ActionButtonColor", "$DefaultCouleurBoutonAction$", EnumCasDeCopie.Reference)]
+        [ProprieteAutomatized("ActionButtonColor", "$DefaultCouleurBoutonAction$", EnumCasDeCopie.TypeDObjet)]
         public CouleurTheme CouleurBoutonAction { get; set; }
 
         public static CouleurTheme DefaultCouleurBoutonAction => new(EnumTypeCouleur.Independante, 0, CouleursTheme.DefaultCouleurBoutonAction);
@@ -102,14 +102,14 @@ namespace VelmeRex.BI.Classe.Theme
 
         #region IconeTableauDeBord
 
-        [ProprieteAutomatized("Partial.DashboardIconColor", "$new CouleurNuancier(EnumTypeCouleur.Palette, 0)$", EnumCasDeCopie.Reference)]
+        [ProprieteAutomatized("Partial.DashboardIconColor", "$new CouleurNuancier(EnumTypeCouleur.Palette, 0)$", EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier IconeTableauDeBord { get; set; }
 
         #endregion
 
         #region InfoExtension
 
-        [ProprieteAutomatized("InfoExtension", "$new InfoExtension()$", EnumCasDeCopie.Reference)]
+        [ProprieteAutomatized("InfoExtension", "$new InfoExtension()$", EnumCasDeCopie.TypeDObjet)]
         public InfoExtension InfoExtension { get; private set; }
 
         #endregion

@@ -35,14 +35,14 @@ namespace VelmeRex.BI.Classe.Theme
 
 		private EnumVariationPalette? m_variationPalette;
 
-		[ProprieteAutomatized(Cle = "AdditionalColors", ValeurParDefaut = "$_ => new CouleurTheme(EnumTypeCouleur.Complementaire, CouleursComplementaires.Count, CouleursTheme.DefaultCouleurPalette)$", TypeDeCopie = EnumCasDeCopie.CopierAsList)]
+		[ProprieteAutomatized(Cle = "AdditionalColors", ValeurParDefaut = "$_ => new CouleurTheme(EnumTypeCouleur.Complementaire, CouleursComplementaires.Count, CouleursTheme.DefaultCouleurPalette)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		public List<CouleurTheme> CouleursComplementaires
 		{
 			get { return m_couleursComplementaires; }
 			set { m_couleursComplementaires = value; }
 		}
 
-		[ProprieteAutomatized(Cle = "PaletteOrder", ValeurParDefaut = "$_ => new IdentifiantCouleur(EnumTypeCouleur.Palette, 0)$", TypeDeCopie = EnumCasDeCopie.CopierAsList)]
+		[ProprieteAutomatized(Cle = "PaletteOrder", ValeurParDefaut = "$_ => new IdentifiantCouleur(EnumTypeCouleur.Palette, 0)$", TypeDeCopie = EnumCasDeCopie.ListeDObjet)]
 		public List<IdentifiantCouleur> Ordre
 		{
 			get { return m_ordre; }

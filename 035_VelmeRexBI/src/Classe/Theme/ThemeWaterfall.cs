@@ -38,21 +38,21 @@ namespace VelmeRex.BI.Classe.Theme
 		private CouleurNuancier couleurHausse;
 		private CouleurNuancier couleurBaisse;
 
-		[ProprieteAutomatized(Cle = "TotalColor", ValeurParDefaut = "$CouleurTotalDefaut.Cloner()$", TypeDeCopie = EnumCasDeCopie.Copier)]
+		[ProprieteAutomatized(Cle = "TotalColor", ValeurParDefaut = "$CouleurTotalDefaut.Cloner()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public CouleurNuancier CouleurTotal
 		{
 			get { return couleurTotal; }
 			set { couleurTotal = value; }
 		}
 
-		[ProprieteAutomatized(Cle = "IncreaseColor", ValeurParDefaut = "$CouleurHausseDefaut.Cloner()$", TypeDeCopie = EnumCasDeCopie.Copier)]
+		[ProprieteAutomatized(Cle = "IncreaseColor", ValeurParDefaut = "$CouleurHausseDefaut.Cloner()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public CouleurNuancier CouleurHausse
 		{
 			get { return couleurHausse; }
 			set { couleurHausse = value; }
 		}
 
-		[ProprieteAutomatized(Cle = "LoweringColor", ValeurParDefaut = "$CouleurBaisseDefaut.Cloner()$", TypeDeCopie = EnumCasDeCopie.Copier)]
+		[ProprieteAutomatized(Cle = "LoweringColor", ValeurParDefaut = "$CouleurBaisseDefaut.Cloner()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
 		public CouleurNuancier CouleurBaisse
 		{
 			get { return couleurBaisse; }

@@ -1,0 +1,2 @@
+// The DTO files of 035 put [DataContract]/[DataMember] on their members without importing the attributes' namespace.
+global using System.Runtime.Serialization;

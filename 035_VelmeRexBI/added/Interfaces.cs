@@ -1,0 +1,34 @@
+using MyTableur.FW.FW.MyEnum;
+
+namespace VelmeRex.BI.Interface
+{
+    /// <summary>An object whose legend can be placed (ProprieteCarte, ProprieteGraphiqueCenter).</summary>
+    public interface IPositionLegende
+    {
+        EnumPositionLegendeGraphique PositionLegende { get; set; }
+    }
+
+    /// <summary>The trend formatting of a KPI (MiseEnFormeTendance); its callers use no member through it.</summary>
+    public interface IMiseEnFormeTendance
+    {
+    }
+}
+
+namespace VelmeRex.BI.Interface.Theme
+{
+    using VelmeRex.BI.Classe.Theme;
+
+    /// <summary>A colour theme (the palettes); its callers use no member through it.</summary>
+    public interface ITheme
+    {
+    }
+
+    /// <summary>The theme of a dashboard as the swatches (Nuancier*) read it; ThemeDashboard implements it.</summary>
+    public interface IThemeDashboard
+    {
+        CouleurTheme CouleurBoutonAction { get; }
+        IEnumerable<CouleurTheme> GetCouleurs();
+        IEnumerable<CouleurTheme> GetCouleursTendances();
+        IPalette GetPaletteSelectionned();
+    }
+}
