@@ -48,9 +48,9 @@ public readonly struct ColonneCsv
             {
                 switch (Type)
                 {
-                    case EnumChamp.Text:
+                    case EnumChamp.Texte:
                         return typeof(string);
-                    case EnumChamp.Bool:
+                    case EnumChamp.Booleen:
                         return typeof(bool);
                     default:
                         return typeof(string);
@@ -67,10 +67,10 @@ public readonly struct ColonneCsv
         string result;
         switch (Type)
         {
-            case EnumChamp.Text:
+            case EnumChamp.Texte:
                 result = FormatValue((string)valeur, false);
                 break;
-            case EnumChamp.Bool:
+            case EnumChamp.Booleen:
                 result = FormatValue((bool)valeur);
                 break;
             default:

@@ -36,7 +36,7 @@ namespace MyAdministrator.BI.Classe
             account = compteSysteme;
             _Structure = StructureGroupeLicence.Singleton;
         }
-        public override RetourAvecErreurEtWarning<(List<GroupeSysteme>, List<GroupeSysteme>, List<GroupeSysteme>, List<GroupeSysteme>, Dictionary<(EnumLicence Type, bool), int>)> Importer()
+        public override RetourAvecErreurEtWarning<(List<GroupeSysteme>, List<GroupeSysteme>, List<GroupeSysteme>, List<GroupeSysteme>, Dictionary<(EnumLicence, bool), int>)> Importer()
         {
             List<GroupeLicenceDTO> groupeLicenceDTOs = BuildGroupeLicenceDtos();
             // Only account groups whose origin is a group are candidates for matching provider
@@ -616,7 +616,7 @@ namespace MyAdministrator.BI.Classe
             // declared type and whether it is required.
             for (int i = 1; i < ligne.Count; i++)
             {
-                if (columns[i].Type == EnumChamp.BoolElemList && !bool.TryParse(ligne[i], out bool _))
+                if (columns[i].Type == EnumChamp.Booleen && !bool.TryParse(ligne[i], out bool _))
                 {
                     var libelle = string.Format(Traduction.rs_ErreurLeChampXNAcceptePasLaValeurYDansSaPlageDeValeursCle, ligne[i], i + 1, indexLigne, string.Empty);
                     listMessageErreur.AddErreur(new RetourAvecErreur(false, libelle));

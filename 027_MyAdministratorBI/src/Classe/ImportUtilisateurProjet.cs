@@ -153,7 +153,7 @@ public sealed partial class ImportUtilisateurProjet : ImportCsvBase<StructureUti
 
         for (int i = 0; i < ligne.Count; i++)
         {
-            if (structure[i].Type == EnumChamp.BOOL && !bool.TryParse(ligne[i], out _))
+            if (structure[i].Type == EnumChamp.Booleen && !bool.TryParse(ligne[i], out _))
             {
                 // The column number in the message is one-based: i = 0 is reported as column 1.
                 string erreur = string.Format(Traduction.rs_ErreurLeChampXNAcceptePasLaValeurYDansSaPlageDeValeursCle, ligne[i], i + 1, indexLigne, string.Empty);

@@ -42,7 +42,7 @@ namespace MyAdministrator.BI.Classe
         /// <summary>
         /// The list is a copied, initialised property; Initialiser gives it an empty list.
         /// </summary>
-        [ProprieteAutomatizedAttribute(Cle = "Accounts", TypeDeCopie = EnumCasDeCopie.Copy, IsInitialiser = true, ValeurParDefaut = "$_ => new ComptePresentation()$")]
+        [ProprieteAutomatizedAttribute(Cle = "Accounts", TypeDeCopie = EnumCasDeCopie.ListeDObjet, IsInitialiser = true, ValeurParDefaut = "$_ => new ComptePresentation()$")]
         public List<ComptePresentation> ComptePresentation
         {
             get

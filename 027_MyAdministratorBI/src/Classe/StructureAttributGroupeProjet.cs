@@ -17,7 +17,7 @@ public sealed class StructureAttributGroupeProjet : StructureCsvBase<MyKernel.BI
 	}
 
 
-	private static readonly ColonneCsv _Nom = new ColonneCsv(0, Ressource.Groupe, Traduction.rs_ExempleGroupe, MyKernel.BI.BI.MyEnum.EnumChamp.TEXT, string.Empty);
+	private static readonly ColonneCsv _Nom = new ColonneCsv(0, Ressource.Groupe, Traduction.rs_ExempleGroupe, MyKernel.BI.BI.MyEnum.EnumChamp.Texte, string.Empty);
 
 	internal static ColonneCsv GetGroupColumn()
 	{
@@ -34,7 +34,7 @@ public sealed class StructureAttributGroupeProjet : StructureCsvBase<MyKernel.BI
 		foreach (Attribut attribut in _attributs.Where(q => q.Type == MyKernel.BI.BI.MyEnum.EnumChamp.UNIQUEID))
 		{
 			index++;
-			liste.Add(new ColonneCsv(index, attribut.Nom, string.Empty, MyKernel.BI.BI.MyEnum.EnumChamp.TEXT, string.Empty));
+			liste.Add(new ColonneCsv(index, attribut.Nom, string.Empty, MyKernel.BI.BI.MyEnum.EnumChamp.Texte, string.Empty));
 		}
 		return liste;
 	}

@@ -16,8 +16,8 @@ public sealed class StructureAttributProjet : StructureCsvBase<MyKernel.BI.Secur
 		_attributs = attributs;
 	}
 
-	private static readonly ColonneCsv _Login = new ColonneCsv(0, Ressource.Login, Traduction.rs_ExempleString, MyKernel.BI.BI.MyEnum.EnumChamp.TEXT, string.Empty);
-	private static readonly ColonneCsv _Email = new ColonneCsv(1, Ressource.Email, Traduction.rs_ExempleString, MyKernel.BI.BI.MyEnum.EnumChamp.TEXT, string.Empty);
+	private static readonly ColonneCsv _Login = new ColonneCsv(0, Ressource.Login, Traduction.rs_ExempleString, MyKernel.BI.BI.MyEnum.EnumChamp.Texte, string.Empty);
+	private static readonly ColonneCsv _Email = new ColonneCsv(1, Ressource.Email, Traduction.rs_ExempleString, MyKernel.BI.BI.MyEnum.EnumChamp.Texte, string.Empty);
 
 	internal static ColonneCsv GetLoginColumn()
 	{
@@ -40,7 +40,7 @@ public sealed class StructureAttributProjet : StructureCsvBase<MyKernel.BI.Secur
 		foreach (Attribut attribut in _attributs.Where(q => q.Type == MyKernel.BI.BI.MyEnum.EnumChamp.UNIQUEID))
 		{
 			index++;
-			liste.Add(new ColonneCsv(index, attribut.Nom, string.Empty, MyKernel.BI.BI.MyEnum.EnumChamp.TEXT, string.Empty));
+			liste.Add(new ColonneCsv(index, attribut.Nom, string.Empty, MyKernel.BI.BI.MyEnum.EnumChamp.Texte, string.Empty));
 		}
 		return liste;
 	}

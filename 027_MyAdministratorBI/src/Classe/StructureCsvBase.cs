@@ -38,7 +38,7 @@ namespace MyAdministrator.BI.Classe
 					{
 						ListeValeur[i] = ListeColonne[i].Defaut;
 					}
-					if (ListeColonne[i].Type == EnumChamp.COCHABLE)
+					if (ListeColonne[i].Type == EnumChamp.Booleen)
 					{
 						if (ListeValeur[i].Equals("x", StringComparison.OrdinalIgnoreCase))
 						{
@@ -49,7 +49,7 @@ namespace MyAdministrator.BI.Classe
 							ListeValeur[i] = Ressource.ValeurFalse;
 						}
 					}
-					if (ListeColonne[i].Type == EnumChamp.TEXT)
+					if (ListeColonne[i].Type == EnumChamp.Texte)
 					{
 						ListeValeur[i] = ListeValeur[i]?.Trim();
 					}

@@ -14,13 +14,13 @@ public sealed class StructureGroupeLicence : StructureCsvBase<MyIdentity.BI.Clas
 	{
 	}
 
-	private static readonly ColonneCsv _Nom = new ColonneCsv(0, Ressource.NomGroupe, Traduction.rs_ExempleString, EnumChamp.TEXT, string.Empty);
-	private static readonly ColonneCsv _Standard = new ColonneCsv(1, Ressource.Standard, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _Premium = new ColonneCsv(2, Ressource.Premium, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _Developpeur = new ColonneCsv(3, Ressource.Developpeur, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _NormalAD = new ColonneCsv(4, Ressource.NormalAD, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _StandardAD = new ColonneCsv(5, Ressource.StandardAD, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _PremiumAD = new ColonneCsv(6, Ressource.PremiumAD, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _Nom = new ColonneCsv(0, Ressource.NomGroupe, Traduction.rs_ExempleString, EnumChamp.Texte, string.Empty);
+	private static readonly ColonneCsv _Standard = new ColonneCsv(1, Ressource.Standard, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _Premium = new ColonneCsv(2, Ressource.Premium, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _Developpeur = new ColonneCsv(3, Ressource.Developpeur, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _NormalAD = new ColonneCsv(4, Ressource.NormalAD, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _StandardAD = new ColonneCsv(5, Ressource.StandardAD, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _PremiumAD = new ColonneCsv(6, Ressource.PremiumAD, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
 
 	internal static ColonneCsv GetNameColumn()
 	{

@@ -14,9 +14,9 @@ public sealed class StructureGroupeProjet : StructureCsvBase<(MyKernel.BI.Securi
 	{
 	}
 
-	private static readonly ColonneCsv _Login = new ColonneCsv(0, Ressource.Login, Traduction.rs_ExempleString, EnumChamp.TEXT, string.Empty);
-	private static readonly ColonneCsv _Email = new ColonneCsv(1, Ressource.Email, Traduction.rs_ExempleString, EnumChamp.TEXT, string.Empty);
-	private static readonly ColonneCsv _Nom = new ColonneCsv(2, Ressource.NomGroupe, Traduction.rs_ExempleString, EnumChamp.TEXT, string.Empty);
+	private static readonly ColonneCsv _Login = new ColonneCsv(0, Ressource.Login, Traduction.rs_ExempleString, EnumChamp.Texte, string.Empty);
+	private static readonly ColonneCsv _Email = new ColonneCsv(1, Ressource.Email, Traduction.rs_ExempleString, EnumChamp.Texte, string.Empty);
+	private static readonly ColonneCsv _Nom = new ColonneCsv(2, Ressource.NomGroupe, Traduction.rs_ExempleString, EnumChamp.Texte, string.Empty);
 
 	internal static ColonneCsv GetLoginColumn()
 	{

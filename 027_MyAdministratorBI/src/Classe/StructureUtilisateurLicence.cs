@@ -15,20 +15,20 @@ public sealed class StructureUtilisateurLicence : StructureCsvBase<MyIdentity.BI
 	{
 	}
 
-	private static readonly ColonneCsv _Login = new ColonneCsv(0, Ressource.Login, Traduction.rs_ExempleString, EnumChamp.TEXT, string.Empty);
-	private static readonly ColonneCsv _Nom = new ColonneCsv(1, Ressource.Nom, Traduction.rs_ExempleString, EnumChamp.TEXT, string.Empty);
-	private static readonly ColonneCsv _Prenom = new ColonneCsv(2, Ressource.Prenom, Traduction.rs_ExempleString, EnumChamp.TEXT, string.Empty);
-	private static readonly ColonneCsv _Email = new ColonneCsv(3, Ressource.Email, Traduction.rs_ExempleString, EnumChamp.TEXT, string.Empty);
-	private static readonly ColonneCsv _MotDePasse = new ColonneCsv(4, Ressource.MotDePasse, Traduction.rs_ExempleString, EnumChamp.TEXT, null);
-	private static readonly ColonneCsv _IsAD = new ColonneCsv(5, Ressource.IsAD, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _IsActif = new ColonneCsv(6, Ressource.IsActif, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurTrue);
-	private static readonly ColonneCsv _Standard = new ColonneCsv(7, Ressource.Standard, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _Premium = new ColonneCsv(8, Ressource.Premium, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _Developpeur = new ColonneCsv(9, Ressource.Developpeur, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _NormalAD = new ColonneCsv(10, Ressource.NormalAD, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _StandardAD = new ColonneCsv(11, Ressource.StandardAD, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _PremiumAD = new ColonneCsv(12, Ressource.PremiumAD, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
-	private static readonly ColonneCsv _IsCreationProjet = new ColonneCsv(13, Ressource.IsCreationProjet, Traduction.rs_ExempleBooleen, EnumChamp.COCHABLE, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _Login = new ColonneCsv(0, Ressource.Login, Traduction.rs_ExempleString, EnumChamp.Texte, string.Empty);
+	private static readonly ColonneCsv _Nom = new ColonneCsv(1, Ressource.Nom, Traduction.rs_ExempleString, EnumChamp.Texte, string.Empty);
+	private static readonly ColonneCsv _Prenom = new ColonneCsv(2, Ressource.Prenom, Traduction.rs_ExempleString, EnumChamp.Texte, string.Empty);
+	private static readonly ColonneCsv _Email = new ColonneCsv(3, Ressource.Email, Traduction.rs_ExempleString, EnumChamp.Texte, string.Empty);
+	private static readonly ColonneCsv _MotDePasse = new ColonneCsv(4, Ressource.MotDePasse, Traduction.rs_ExempleString, EnumChamp.Texte, null);
+	private static readonly ColonneCsv _IsAD = new ColonneCsv(5, Ressource.IsAD, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _IsActif = new ColonneCsv(6, Ressource.IsActif, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurTrue);
+	private static readonly ColonneCsv _Standard = new ColonneCsv(7, Ressource.Standard, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _Premium = new ColonneCsv(8, Ressource.Premium, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _Developpeur = new ColonneCsv(9, Ressource.Developpeur, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _NormalAD = new ColonneCsv(10, Ressource.NormalAD, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _StandardAD = new ColonneCsv(11, Ressource.StandardAD, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _PremiumAD = new ColonneCsv(12, Ressource.PremiumAD, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
+	private static readonly ColonneCsv _IsCreationProjet = new ColonneCsv(13, Ressource.IsCreationProjet, Traduction.rs_ExempleBooleen, EnumChamp.Booleen, Ressource.ValeurFalse);
 
 	internal static ColonneCsv GetLoginColumn()
 	{

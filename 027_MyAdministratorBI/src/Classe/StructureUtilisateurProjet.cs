@@ -75,7 +75,7 @@ namespace MyAdministrator.BI.Classe
         /// Of these columns, only this one is typed EnumChamp.Bool, and its default "Oui" is the
         /// value IsObligatoire compares against.
         /// </summary>
-        private static readonly ColonneCsv _ColonneIsAD        = new ColonneCsv(4, "ActiveDirectory", Traduction.rs_ExempleBooleen, EnumChamp.Bool, "Oui");
+        private static readonly ColonneCsv _ColonneIsAD        = new ColonneCsv(4, "ActiveDirectory", Traduction.rs_ExempleBooleen, EnumChamp.Booleen, "Oui");
         /// <summary>
         /// The active flag is a text column with a null default. GetValeur writes it as "Oui" or
         /// "Non".

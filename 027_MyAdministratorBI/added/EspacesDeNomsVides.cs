@@ -1,0 +1,6 @@
+// Namespaces that files of 027 import but that no part of the snapshot fills, and from which those files use no type:
+// declared empty so that their using directives resolve (no type is added to them here).
+namespace MyAdministratorService.Abstraction { }
+namespace MyIdentityProvider.Service.Abstraction { }
+namespace MyKernel.BI.Securite.MyEnum { }
+namespace MyIdentity.BI.MyLicence.Abstraction.Interface { }
