@@ -113,10 +113,10 @@ namespace VelmeRex.BI.Classe.DTO
             groupe.AjouterValeur(this.IdExtension, nameof(this.IdExtension));
             // The false defaults here must match those given in Charger so a flag saved as its
             // default loads back the same.
-            groupe.AjouterValeur(this.IsExtension, nameof(this.IsExtension), defaultValue: false);
-            groupe.AjouterValeur(this.IsLicenceLocativeExpired, nameof(this.IsLicenceLocativeExpired), defaultValue: false);
-            groupe.AjouterValeur(this.IsLicenseCommercial, nameof(this.IsLicenseCommercial), defaultValue: false);
-            groupe.AjouterValeur(this.IsLicenseInactive, nameof(this.IsLicenseInactive), defaultValue: false);
+            groupe.AjouterValeur(this.IsExtension, nameof(this.IsExtension), defaut: false);
+            groupe.AjouterValeur(this.IsLicenceLocativeExpired, nameof(this.IsLicenceLocativeExpired), defaut: false);
+            groupe.AjouterValeur(this.IsLicenseCommercial, nameof(this.IsLicenseCommercial), defaut: false);
+            groupe.AjouterValeur(this.IsLicenseInactive, nameof(this.IsLicenseInactive), defaut: false);
             groupe.AjouterValeur(this.Name, nameof(this.Name));
             groupe.AjouterValeur(this.ContactExtension, nameof(this.ContactExtension));
         }

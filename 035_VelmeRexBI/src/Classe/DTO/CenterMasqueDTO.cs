@@ -70,8 +70,8 @@ namespace VelmeRex.BI.Classe.DTO
         {
             // The defaults here must stay equal to those in Charger and Initialiser; if they
             // differ, a saved default may load as another value.
-            groupe.AjouterValeur(this.TypeMasque, nameof(this.TypeMasque), defaultValue: EnumMasqueDTO.MasqueTexte);
-            groupe.AjouterValeur(this.IsAdaptatif, nameof(this.IsAdaptatif), defaultValue: false);
+            groupe.AjouterValeur(this.TypeMasque, nameof(this.TypeMasque), defaut: EnumMasqueDTO.MasqueTexte);
+            groupe.AjouterValeur(this.IsAdaptatif, nameof(this.IsAdaptatif), defaut: false);
         }
 
         /// <inheritdoc cref="ICopyable.Copy"/>

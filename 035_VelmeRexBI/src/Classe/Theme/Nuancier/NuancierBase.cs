@@ -177,7 +177,7 @@ namespace VelmeRex.BI.Classe.Theme.Nuancier
 			{
 				return identifiantCouleur.GetEnumIndexCouleursIndependantes() switch
 				{
-					EnumIndexCouleursIndependantes.CouleurBoutonAction => _Theme.CouleurBoutonAction,
+					EnumIndexCouleursIndependantes.ButtonCapacity => _Theme.CouleurBoutonAction,
 					_ => throw new NotImplementedException(@"EnumIndexCouleursIndependantes non gérée dans le cas actuelle"),
 				};
 			}
