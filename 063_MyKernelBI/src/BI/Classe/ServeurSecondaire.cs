@@ -9,7 +9,7 @@ using MyTranslation.FW;
 namespace MyKernel.BI.BI.Classe
 {
     [ClasseAutomatized(Cle = "SecondServer")]
-    public sealed class ServeurSecondaire : ICopyable, IEnregistrable
+    public sealed partial class ServeurSecondaire : ICopyable, IEnregistrable
     {
         public ServeurSecondaire()
         {

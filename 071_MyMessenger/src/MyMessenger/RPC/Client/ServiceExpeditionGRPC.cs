@@ -2,9 +2,7 @@ using Grpc.Core;
 using Grpc.Net.Client;
 using MyException.FW.Classe;
 using MyException.FW.Helper;
-using GalroVik.FW.Constantes;
 using GalroVik.FW.Helper;
-using MyIdentity.BI.Database.Classe;
 using MyIdentity.BI.Interface;
 using MyIdentity.Service.Converters;
 using MyIdentity.Service.Helper;
@@ -28,7 +26,7 @@ using MyCore.FW.Constantes;
 
 namespace MyMessenger.RPC.Client;
 
-public sealed class ServiceExpeditionGRPC : IExpeditionSimple
+public sealed partial class ServiceExpeditionGRPC : IExpeditionSimple
 {
     #region fields
 
@@ -386,7 +384,7 @@ public sealed class ServiceExpeditionGRPC : IExpeditionSimple
             Journal.EcrireException(ex);
             // A transport or client failure is reported as a technical connection error. It
             // carries both the short message and the detailed message taken from the exception.
-            return new RetourWelcomeFTP(EnumConnexionFTP.ERREUR_TECHNIQUE, ExceptionHelper.GetMessage(ex), ExceptionHelper.GetMessage(ex, true));
+            return new RetourWelcomeFTP(EnumConnexionFTP.Echoued, ExceptionHelper.GetMessage(ex), ExceptionHelper.GetMessage(ex, true), null);
         }
     }
 
@@ -422,7 +420,7 @@ public sealed class ServiceExpeditionGRPC : IExpeditionSimple
         }
     }
 
-    public async Task<RetourAvecListErreur<ScanInfoClasseur>> LancerAnalyseContenuFichier(string dossierDiffusion, GroupePersistantBinaire fichier, string? identifiantLangue, bool isExport, GroupePersistantBinaire? configuration, Jeton jeton, GroupePersistantBinaire gpIdentifiantConnexion, bool isCalculedModelesEtChampsUtilised, CancellationToken cancellationToken)
+    public async Task<RetourAvecListErreur<ScanInfoClasseur>> LancerAnalyseContenuFichier(string dossierDiffusion, GroupePersistantBinaire fichier, string? identifiantLangue, bool isExport, GroupePersistantBinaire configuration, Jeton jeton, GroupePersistantBinaire gpIdentifiantConnexion, bool isCalculedModelesEtChampsUtilised, CancellationToken cancellationToken)
     {
         try
         {

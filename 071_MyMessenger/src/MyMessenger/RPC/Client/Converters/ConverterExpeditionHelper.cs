@@ -153,7 +153,6 @@ namespace MyMessenger.RPC.Client.Converters
             };
         }
 
-#if CHAMPS_EXPEDITION // Champ.ToProto and the reverse ToObjet of a ModeleEtChampsProto.Champs element, which no file holds (the proto carries Champs as string)
 
         /// <summary>
         /// Keeps pair order, so the receiver rebuilds models and fields in the same sequence.
@@ -222,7 +221,6 @@ namespace MyMessenger.RPC.Client.Converters
             // model pair.
             return new Tuple<Modele, IReadOnlyList<Champ>>(modele, champs.ToReadOnlyList());
         }
-#endif
 
     }
 }
