@@ -3,13 +3,11 @@ using Grpc.Core;
 using MyException.FW.Classe;
 using MyException.FW.Helper;
 using MyException.FW.Interface;
-using GalroVik.FW.Enumeration;
 using GalroVik.FW.Helper;
 using MyIdentity.BI.Interface;
 using MyIdentity.Service.Converters;
 using MyIdentity.Service.Helper;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.Interface;
 using MyKernel.BI.Service.Streaming.Interface;
 using MyKernel.RPC.Client.Converters;
 using TelbeZa.RPC;
@@ -54,7 +52,7 @@ internal sealed class StreamingFileClient : IStreamingSimple
         try
         {
             // Version de la dll
-            VersionResponse version = _clientStreaming.GetVersion(new Empty());
+            GetVersionResponse version = _clientStreaming.GetVersion(new Empty());
             return version.InfoVersion;
         }
         catch (Exception e)

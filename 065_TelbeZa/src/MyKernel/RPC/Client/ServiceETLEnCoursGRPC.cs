@@ -2,7 +2,6 @@ using System;
 
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
-using GalroVik.FW.Delegue;
 using MyKernel.BI.Service.Interface;
 using TelbeZa.RPC;
 using MyIdentity.Service.Converters;

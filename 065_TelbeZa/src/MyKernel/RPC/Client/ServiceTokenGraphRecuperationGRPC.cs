@@ -4,10 +4,8 @@ using Grpc.Net.Client;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyIdentity.BI.Service.Interface;
-using MyIdentity.RPC;
 using MyIdentity.Service.Converters;
 using MyException.FW.Interface;
-using MyKernel.BI.Service.Persistance.Liste;
 using TelbeZa.RPC;
 using MyTranslation.FW;
 

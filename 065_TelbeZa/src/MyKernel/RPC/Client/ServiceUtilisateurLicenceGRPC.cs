@@ -1,13 +1,11 @@
 using Grpc.Core;
 using Grpc.Net.Client;
 using TelbeZa.RPC;
-using MyIdentity.RPC.Client;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyIdentity.BI.DTO;
 using MyIdentity.BI.Service.Interface;
 using MyIdentity.Service.Converters;
-using MyKernel.BI.Helpers;
 using MyKernel.RPC.Client.Converters;
 using MyTranslation.FW;
 

@@ -37,7 +37,7 @@ namespace MyKernel.RPC.Client.Converters
                     return EnumContexteEnregistrement.EnregistrementPage;
 
                 case EnumContexteEnregistrementProto.EnregistrementFinEtl:
-                    return EnumContexteEnregistrement.EnregistrementFinEtl;
+                    return EnumContexteEnregistrement.EnregistrementFinETL;
 
                 // This path is also reached for integer values that are not defined in the
                 // protobuf enum.
@@ -61,7 +61,7 @@ namespace MyKernel.RPC.Client.Converters
                 case EnumContexteEnregistrement.EnregistrementPage:
                     return EnumContexteEnregistrementProto.EnregistrementPage;
 
-                case EnumContexteEnregistrement.EnregistrementFinEtl:
+                case EnumContexteEnregistrement.EnregistrementFinETL:
                     return EnumContexteEnregistrementProto.EnregistrementFinEtl;
 
                 default:
@@ -81,7 +81,7 @@ namespace MyKernel.RPC.Client.Converters
             switch (proto)
             {
                 case EnumTypeStockageFichierProto.Xml:
-                    return EnumTypeStockageFichier.Xml;
+                    return EnumTypeStockageFichier.XML;
 
                 case EnumTypeStockageFichierProto.Binaire:
                     return EnumTypeStockageFichier.Binaire;
@@ -100,7 +100,7 @@ namespace MyKernel.RPC.Client.Converters
         {
             switch (objet)
             {
-                case EnumTypeStockageFichier.Xml:
+                case EnumTypeStockageFichier.XML:
                     return EnumTypeStockageFichierProto.Xml;
 
                 case EnumTypeStockageFichier.Binaire:
@@ -300,7 +300,7 @@ namespace MyKernel.RPC.Client.Converters
             switch (proto)
             {
                 case EnumTypeLogProto.Etl:
-                    return EnumTypeLog.Etl;
+                    return EnumTypeLog.ETL;
                 case EnumTypeLogProto.Expedition:
                     return EnumTypeLog.Expedition;
                 case EnumTypeLogProto.Commande:
@@ -321,7 +321,7 @@ namespace MyKernel.RPC.Client.Converters
         {
             switch (objet)
             {
-                case EnumTypeLog.Etl:
+                case EnumTypeLog.ETL:
                     return EnumTypeLogProto.Etl;
                 case EnumTypeLog.Expedition:
                     return EnumTypeLogProto.Expedition;
@@ -344,13 +344,13 @@ namespace MyKernel.RPC.Client.Converters
             switch (proto)
             {
                 case EnumResultatLogProto.Ok:
-                    return EnumResultatLog.Ok;
+                    return EnumResultatLog.OK;
                 case EnumResultatLogProto.Error:
                     return EnumResultatLog.Error;
                 case EnumResultatLogProto.Problem:
                     // The names differ on purpose between the two sides: Problem on the wire maps
                     // to Probleme here. The reverse mapping must stay symmetric.
-                    return EnumResultatLog.Probleme;
+                    return EnumResultatLog.Problem;
                 default:
                     throw new NotImplementedException("L'enum" + proto.ToString() + "n'est pas implementée.");
             }
@@ -365,12 +365,12 @@ namespace MyKernel.RPC.Client.Converters
         {
             switch (objet)
             {
-                case EnumResultatLog.Ok:
+                case EnumResultatLog.OK:
                     return EnumResultatLogProto.Ok;
                 case EnumResultatLog.Error:
                     return EnumResultatLogProto.Error;
                 // Probleme maps back to the wire name Problem.
-                case EnumResultatLog.Probleme:
+                case EnumResultatLog.Problem:
                     return EnumResultatLogProto.Problem;
                 default:
                     throw new NotImplementedException("L'enum" + objet.ToString() + "n'est pas implementée.");
@@ -612,13 +612,13 @@ namespace MyKernel.RPC.Client.Converters
         {
             switch (objet)
             {
-                case EnumTypeDiffusion.CenterBe:
+                case EnumTypeDiffusion.CenterBE:
                     return EnumTypeDiffusionProto.CenterBe;
 
                 case EnumTypeDiffusion.Cloud:
                     return EnumTypeDiffusionProto.Cloud;
 
-                case EnumTypeDiffusion.FichierReseauLocal:
+                case EnumTypeDiffusion.ReseauLocal:
                     // The local name FichierReseauLocal maps to ReseauLocal on the wire. The
                     // matching ToEnum must keep the same pair.
                     return EnumTypeDiffusionProto.ReseauLocal;
@@ -626,7 +626,7 @@ namespace MyKernel.RPC.Client.Converters
                 case EnumTypeDiffusion.Email:
                     return EnumTypeDiffusionProto.Email;
 
-                case EnumTypeDiffusion.ServeurFtp:
+                case EnumTypeDiffusion.ServeurFTP:
                     return EnumTypeDiffusionProto.ServeurFtp;
 
                 case EnumTypeDiffusion.Center:
@@ -647,20 +647,20 @@ namespace MyKernel.RPC.Client.Converters
             switch (proto)
             {
                 case EnumTypeDiffusionProto.CenterBe:
-                    return EnumTypeDiffusion.CenterBe;
+                    return EnumTypeDiffusion.CenterBE;
 
                 case EnumTypeDiffusionProto.Cloud:
                     return EnumTypeDiffusion.Cloud;
 
                 // ReseauLocal on the wire maps to FichierReseauLocal locally.
                 case EnumTypeDiffusionProto.ReseauLocal:
-                    return EnumTypeDiffusion.FichierReseauLocal;
+                    return EnumTypeDiffusion.ReseauLocal;
 
                 case EnumTypeDiffusionProto.Email:
                     return EnumTypeDiffusion.Email;
 
                 case EnumTypeDiffusionProto.ServeurFtp:
-                    return EnumTypeDiffusion.ServeurFtp;
+                    return EnumTypeDiffusion.ServeurFTP;
 
                 case EnumTypeDiffusionProto.Center:
                     return EnumTypeDiffusion.Center;
@@ -683,7 +683,7 @@ namespace MyKernel.RPC.Client.Converters
                 case EnumTypeProgramme.Diffusion:
                     return EnumTypeProgrammeProto.Diffusion;
 
-                case EnumTypeProgramme.ProgrammeEtl:
+                case EnumTypeProgramme.ETL:
                     return EnumTypeProgrammeProto.ProgrammeEtl;
 
                 case EnumTypeProgramme.LigneCommande:
@@ -707,7 +707,7 @@ namespace MyKernel.RPC.Client.Converters
                     return EnumTypeProgramme.Diffusion;
 
                 case EnumTypeProgrammeProto.ProgrammeEtl:
-                    return EnumTypeProgramme.ProgrammeEtl;
+                    return EnumTypeProgramme.ETL;
 
                 case EnumTypeProgrammeProto.LigneCommande:
                     return EnumTypeProgramme.LigneCommande;
@@ -779,19 +779,19 @@ namespace MyKernel.RPC.Client.Converters
             switch (proto)
             {
                 case EnumTypeItemImpactedProto.TypeItemImpactedClasseur:
-                    return EnumImpactEtDependanceTypeItemImpacted.TypeItemImpactedClasseur;
+                    return EnumImpactEtDependanceTypeItemImpacted.Classeur;
 
                 case EnumTypeItemImpactedProto.TypeItemImpactedDiffusion:
-                    return EnumImpactEtDependanceTypeItemImpacted.TypeItemImpactedDiffusion;
+                    return EnumImpactEtDependanceTypeItemImpacted.Diffusion;
 
                 case EnumTypeItemImpactedProto.TypeItemImpactedFiltre:
-                    return EnumImpactEtDependanceTypeItemImpacted.TypeItemImpactedFiltre;
+                    return EnumImpactEtDependanceTypeItemImpacted.Filtre;
 
                 case EnumTypeItemImpactedProto.TypeItemImpactedJointure:
-                    return EnumImpactEtDependanceTypeItemImpacted.TypeItemImpactedJointure;
+                    return EnumImpactEtDependanceTypeItemImpacted.Jointure;
 
                 case EnumTypeItemImpactedProto.TypeItemImpactedTableauDeBord:
-                    return EnumImpactEtDependanceTypeItemImpacted.TypeItemImpactedTableauDeBord;
+                    return EnumImpactEtDependanceTypeItemImpacted.TableauDeBord;
 
                 default:
                     throw new NotImplementedException("L'enum" + proto.ToString() + "n'est pas implementée.");
@@ -807,19 +807,19 @@ namespace MyKernel.RPC.Client.Converters
             // Mirror of the mapping above. The two must list the same five kinds.
             switch (objet)
             {
-                case EnumImpactEtDependanceTypeItemImpacted.TypeItemImpactedClasseur:
+                case EnumImpactEtDependanceTypeItemImpacted.Classeur:
                     return EnumTypeItemImpactedProto.TypeItemImpactedClasseur;
 
-                case EnumImpactEtDependanceTypeItemImpacted.TypeItemImpactedDiffusion:
+                case EnumImpactEtDependanceTypeItemImpacted.Diffusion:
                     return EnumTypeItemImpactedProto.TypeItemImpactedDiffusion;
 
-                case EnumImpactEtDependanceTypeItemImpacted.TypeItemImpactedFiltre:
+                case EnumImpactEtDependanceTypeItemImpacted.Filtre:
                     return EnumTypeItemImpactedProto.TypeItemImpactedFiltre;
 
-                case EnumImpactEtDependanceTypeItemImpacted.TypeItemImpactedJointure:
+                case EnumImpactEtDependanceTypeItemImpacted.Jointure:
                     return EnumTypeItemImpactedProto.TypeItemImpactedJointure;
 
-                case EnumImpactEtDependanceTypeItemImpacted.TypeItemImpactedTableauDeBord:
+                case EnumImpactEtDependanceTypeItemImpacted.TableauDeBord:
                     return EnumTypeItemImpactedProto.TypeItemImpactedTableauDeBord;
 
                 default:

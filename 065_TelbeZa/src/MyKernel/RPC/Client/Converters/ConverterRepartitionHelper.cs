@@ -42,7 +42,7 @@ public static class ConverterRepartitionHelper
                 // when the Valeur case is set.
                 return new RetourAvecErreur<Disponibilite>(valeur.ToDisponibilite(), true);
             case GetDisponibiliteResponse.RetourOneofCase.Erreur:
-                IRetourAvecErreurDTOProto erreur = proto.Erreur;
+                RetourAvecErreurProto erreur = proto.Erreur;
                 return erreur.ToRetour<Disponibilite>();
             default:
                 throw new InterneException($"{nameof(proto.RetourCase)}:{proto.RetourCase}");
