@@ -122,6 +122,7 @@ namespace ODataProvider {
         public T GetAt(int index) { return this[index]; }
         /// <summary>The last item.</summary>
         public T A() { return this[Count - 1]; }
+        public void A(T value) { base.Add(value); }
 
         public void m(T value, int index) { this[index] = value; }
         public void S(int index, T value) { this[index] = value; }

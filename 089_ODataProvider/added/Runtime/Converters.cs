@@ -84,11 +84,35 @@ namespace ODataProvider {
 
         public string Format(object value) {
             if (value is IFormattable) return ((IFormattable)value).ToString(null, culture);
-            return Convert.ToString(value, culture);
+            return System.Convert.ToString(value, culture);
         }
 
         /// <summary>Bytes as hexadecimal text.</summary>
-        public string NG(object value) { return Convert.ToHexString((byte[])value); }
+        public string NG(object value) { return System.Convert.ToHexString((byte[])value); }
+
+        /// <summary>Text read back as a value of one of ColumnInfo's data types (decimals rounded to scale when it is given).</summary>
+        public object Convert(string text, int dataType, int scale) {
+            if (text == null) return null;
+            switch (dataType) {
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_BOOLEAN: return bool.Parse(text);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_TINYINT: return byte.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_SMALLINT: return short.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER: return int.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_BIGINT: return long.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_FLOAT: return float.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_DOUBLE: return double.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_DECIMAL:
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_NUMERIC:
+                    decimal d = decimal.Parse(text, NumberStyles.Float, culture);
+                    return scale > 0 ? Math.Round(d, scale) : d;
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_DATE:
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP: return DateTime.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIME: return TimeSpan.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_UUID: return Guid.Parse(text);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_BINARY: return System.Convert.FromBase64String(text);
+                default: return text;
+            }
+        }
     }
 }
 
