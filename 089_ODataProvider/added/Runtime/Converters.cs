@@ -137,5 +137,23 @@ namespace ODataProvider {
         public static object GetObjectFromSqlValue(EvdeFen.Sql.SqlValue value) {
             return value == null || value.IsNull() ? null : value.GetValue();
         }
+
+        /// <summary>Adds to found the elements of source that comparer matches (CompareTo gives 0).</summary>
+        public static void FetchElement<T>(EvdeFen.Sql.SqlCollection<T> source, EvdeFen.Sql.SqlCollection<T> found, EvdeFen.Sql.ISqlElementComparable<T> comparer) where T : EvdeFen.Sql.ISqlElement {
+            if (source == null) return;
+            foreach (T element in source) {
+                if (comparer.CompareTo(element) == 0) found.Add(element);
+            }
+        }
+
+        /// <summary>Whether a statement's table name stands for no table (a SELECT without FROM).</summary>
+        public static bool IsNoTable(string tableName) { return string.IsNullOrEmpty(tableName); }
+
+        /// <summary>Whether a select column is a constant: a constant column, or one whose expression evaluates without rows.</summary>
+        public static bool IsConstantColumn(EvdeFen.Sql.SqlColumn column) {
+            if (column is EvdeFen.Sql.SqlConstantColumn) return true;
+            EvdeFen.Sql.SqlExpression e = column.GetExpr();
+            return e != null && e.IsEvaluatable();
+        }
     }
 }

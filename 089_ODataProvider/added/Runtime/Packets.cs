@@ -1,0 +1,48 @@
+// Small bases and helpers of the driver's protocol code, written from their callers: Packet2, the
+// base of the PGP packets (l sets the packet's tag, f reads it); ByteWriter, the growing byte
+// buffer that the block classes serialize into (Sp and Z write a 32-bit integer, most significant
+// byte first, C the bytes of an array, W gives what was written); EdiFileWriterBase, the base of
+// the EDI file writers (its first argument, the standard's tag and the default file name);
+// IXmlSink, the listener that the driver's XML readers call (its implementers are out of the build
+// with ComponentWrapper, the caller of its members).
+namespace ODataProvider {
+    internal abstract class Packet2 {
+        private int tag;
+
+        protected void l(int tag) { this.tag = tag; }
+
+        public int f() { return tag; }
+    }
+
+    internal sealed class ByteWriter {
+        private readonly System.IO.MemoryStream stream = new System.IO.MemoryStream();
+
+        public void Sp(int value) {
+            stream.WriteByte((byte)(value >> 24));
+            stream.WriteByte((byte)(value >> 16));
+            stream.WriteByte((byte)(value >> 8));
+            stream.WriteByte((byte)value);
+        }
+
+        public void Z(int value) { Sp(value); }
+
+        public void C(byte[] bytes) { stream.Write(bytes, 0, bytes.Length); }
+
+        public byte[] W() { return stream.ToArray(); }
+    }
+
+    internal abstract class EdiFileWriterBase {
+        protected readonly string name;
+        protected readonly string standard;
+        protected readonly string defaultFileName;
+
+        protected EdiFileWriterBase(string name, string standard, string defaultFileName) {
+            this.name = name;
+            this.standard = standard;
+            this.defaultFileName = defaultFileName;
+        }
+    }
+
+    internal interface IXmlSink {
+    }
+}
