@@ -1,0 +1,68 @@
+// Helpers of the OData driver, written from their callers: ExceptionFormatter (the text of an
+// exception, put into the driver's own errors: N, Format, GetMessage), CollectionHelper (d puts a
+// value under a key of a table, i reads it, null when missing) and ByteSink, the byte stream base
+// of the driver's buffers and codecs: it reads and writes through the stream it wraps, if any; the
+// subclasses override what they hold themselves.
+using System;
+using System.Collections;
+
+namespace ODataProvider {
+    internal static class ExceptionFormatter {
+        public static string N(Exception e) {
+            if (e == null) return "";
+            return string.IsNullOrEmpty(e.Message) ? e.GetType().Name : e.Message;
+        }
+
+        public static string Format(Exception e) { return N(e); }
+
+        public static string GetMessage(Exception e) { return N(e); }
+    }
+
+    internal static partial class CollectionHelper {
+        public static void d(IDictionary table, object key, object value) { table[key] = value; }
+
+        public static object i(IDictionary table, object key) { return key == null || !table.Contains(key) ? null : table[key]; }
+    }
+
+    internal abstract class ByteSink {
+        private readonly System.IO.Stream inner;
+
+        protected ByteSink() { }
+
+        protected ByteSink(System.IO.Stream inner) { this.inner = inner; }
+
+        public virtual int ReadByte() { return inner == null ? -1 : inner.ReadByte(); }
+
+        public virtual int Read(byte[] data, int offset, int count) {
+            if (inner != null) return inner.Read(data, offset, count);
+            int n = 0;
+            while (n < count) {
+                int b = ReadByte();
+                if (b < 0) break;
+                data[offset + n++] = (byte)b;
+            }
+            return n == 0 && count > 0 ? -1 : n;
+        }
+
+        public virtual int ReadAll(byte[] data) { return Read(data, 0, data.Length); }
+
+        public virtual void WriteByte(int value) {
+            if (inner == null) throw new NotSupportedException();
+            inner.WriteByte((byte)value);
+        }
+
+        public virtual void Write(byte[] data, int offset, int count) {
+            if (inner != null) {
+                inner.Write(data, offset, count);
+                return;
+            }
+            for (int i = 0; i < count; i++) WriteByte(data[offset + i]);
+        }
+
+        public virtual void WriteAll(byte[] data) { Write(data, 0, data.Length); }
+
+        public virtual void Close() {
+            if (inner != null) inner.Close();
+        }
+    }
+}
