@@ -5,8 +5,9 @@ namespace EvdeFen.Sql
 	/// 087 and 088): Modify walks a statement clause by clause (table and joins, select list, WHERE,
 	/// GROUP BY, HAVING, ORDER BY), with _clause telling the clause and _statement the statement
 	/// being walked, and puts back whatever a Visit returns in place of what it was given. Sub-queries
-	/// are walked in turn. The default visits return what they are given, so a modifier overrides
-	/// only the visits it rewrites.
+	/// are walked in turn. A visit that returns null drops what it was given (a select column, a
+	/// GROUP BY or ORDER BY term, a condition or one side of AND/OR). The default visits return what
+	/// they are given, so a modifier overrides only the visits it rewrites.
 	/// </summary>
 	public abstract class SqlModifier
 	{
@@ -63,7 +64,7 @@ namespace EvdeFen.Sql
 						SqlExpression e = Visit(groupBy[i]);
 						if (e != groupBy[i])
 						{
-							groupBy[i] = e;
+							Replace(groupBy, ref i, e);
 							modified = true;
 						}
 					}
@@ -84,7 +85,7 @@ namespace EvdeFen.Sql
 						SqlOrderSpec spec = Visit(orderBy[i]);
 						if (spec != orderBy[i])
 						{
-							orderBy[i] = spec;
+							Replace(orderBy, ref i, spec);
 							modified = true;
 						}
 					}
@@ -106,11 +107,24 @@ namespace EvdeFen.Sql
 				SqlColumn c = Visit(columns[i]);
 				if (c != columns[i])
 				{
-					columns[i] = c;
+					Replace(columns, ref i, c);
 					modified = true;
 				}
 			}
 			return modified;
+		}
+
+		/// <summary>Puts item at index, or removes the place when item is null (index then stays on the next one).</summary>
+		private static void Replace<T>(SqlCollection<T> items, ref int index, T item) where T : class
+		{
+			if (item == null)
+			{
+				items.RemoveAt(index--);
+			}
+			else
+			{
+				items[index] = item;
+			}
 		}
 
 		protected virtual SqlTable Visit(SqlTable table)
@@ -171,11 +185,19 @@ namespace EvdeFen.Sql
 				SqlCondition c = (SqlCondition)node;
 				SqlConditionNode left = Visit(c.GetLeft());
 				SqlConditionNode right = Visit(c.GetRight());
+				if (left == null || right == null)
+				{
+					return left ?? right;
+				}
 				return left != c.GetLeft() || right != c.GetRight() ? new SqlCondition(left, c.GetLogicOp(), right) : node;
 			}
 			if (node is SqlConditionNot)
 			{
 				SqlConditionNode inner = Visit(((SqlConditionNot)node).GetCondition());
+				if (inner == null)
+				{
+					return null;
+				}
 				return inner != ((SqlConditionNot)node).GetCondition() ? new SqlConditionNot(inner) : node;
 			}
 			if (node is SqlCriteria)
@@ -216,6 +238,10 @@ namespace EvdeFen.Sql
 		protected virtual SqlOrderSpec Visit(SqlOrderSpec spec)
 		{
 			SqlExpression e = Visit(spec.GetExpr());
+			if (e == null)
+			{
+				return null;
+			}
 			return e != spec.GetExpr() ? new SqlOrderSpec(e, spec.GetOrder()) : spec;
 		}
 

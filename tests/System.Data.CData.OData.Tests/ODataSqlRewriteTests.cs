@@ -1,0 +1,52 @@
+using EvdeFen.Sql;
+using ODataProvider;
+using Xunit;
+
+namespace System.Data.CData.OData.Tests;
+
+// The driver's own rewriters and type rules, run over statements that the engine parses.
+public class ODataSqlRewriteTests
+{
+    private sealed class Appliquer<T> where T : SqlModifier, new()
+    {
+        public static SqlSelectStatement Sur(string sql)
+        {
+            var parser = new SqlParser(sql);
+            new T().Modify(parser);
+            return parser.GetSelect();
+        }
+    }
+
+    [Fact]
+    public void UnTriSurUneConstanteTexteEstRetire()
+    {
+        var select = Appliquer<RedundantOrderByRemover>.Sur("SELECT Nom, Prix FROM Produits WHERE Prix > 2 ORDER BY 'x', Prix DESC");
+
+        var tri = Assert.Single(select.GetOrderBy());
+        Assert.False(tri.IsAscending());
+        Assert.Equal("Prix", ((SqlColumn)tri.GetExpr()).GetName());
+    }
+
+    [Fact]
+    public void LesColonnesCalculeesSansAliasSontNommeesDansLOrdre()
+    {
+        var select = Appliquer<UnnamedColumnNamer>.Sur("SELECT Nom, Prix * 2, Prix + 1 AS Plus, Prix - 1 FROM Produits");
+
+        var colonnes = select.GetColumns();
+        Assert.Equal("Nom", colonnes[0].GetName());
+        Assert.Equal("Column0", colonnes[1].GetAlias());
+        Assert.Equal("Plus", colonnes[2].GetAlias());
+        Assert.Equal("Column1", colonnes[3].GetAlias());
+    }
+
+    [Theory]
+    [InlineData("Edm.Int32", true, 11)]
+    [InlineData("Edm.DateTimeOffset", true, 6)]
+    [InlineData("Edm.Guid", true, 9)]
+    [InlineData("Edm.Guid", false, 16)]
+    [InlineData("Collection(Edm.Int32)", true, 16)]
+    public void LesTypesEdmDonnentLeurCode(string edm, bool guid, int code)
+    {
+        Assert.Equal(code, EdmTypeMapper2.GetTypeCode(edm, guid));
+    }
+}
