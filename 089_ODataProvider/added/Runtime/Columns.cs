@@ -3,7 +3,7 @@
 // column), ConstantColumnChecker (the rule that tells constant select columns; OVw: whether a
 // constant stands for a parameter) and StringHelper.ia (null or empty).
 namespace ODataProvider {
-    internal static partial class ChangeCaptureAccess {
+    internal partial class ChangeCaptureAccess {
         public static string GetTypeName(int dataType) {
             switch (dataType) {
                 case EvdeFen.Sql.ColumnInfo.DATA_TYPE_BINARY: return "System.Byte[]";
