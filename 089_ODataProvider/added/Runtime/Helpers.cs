@@ -66,3 +66,14 @@ namespace ODataProvider {
         }
     }
 }
+
+namespace ODataProvider {
+    /// <summary>The digits of a ScaledNumber: an unsigned whole number read from its digit string (written from its caller).</summary>
+    internal sealed class Qdl {
+        private readonly System.Numerics.BigInteger value;
+
+        public Qdl(string digits) { value = System.Numerics.BigInteger.Parse(digits, System.Globalization.CultureInfo.InvariantCulture); }
+
+        public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+    }
+}

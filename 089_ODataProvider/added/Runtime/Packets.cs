@@ -46,3 +46,20 @@ namespace ODataProvider {
     internal interface IXmlSink {
     }
 }
+
+namespace ODataProvider {
+    /// <summary>
+    /// The driver's access to files by path (the members that its file provider, HttpFileProvider,
+    /// implements): open or create a stream, move, delete, create a folder, the file's name and its
+    /// last change.
+    /// </summary>
+    internal interface mhO {
+        System.IO.Stream OpenFile(string path, string mode, bool bReadOnly);
+        void MoveFile(string oldPath, string newName);
+        void DeleteFile(string path);
+        void CreateDirectory(string path);
+        string GetFileName(string path);
+        long GetLastModified2(string path);
+        System.IO.Stream CreateFileStream(string path, string mode, bool bReadOnly);
+    }
+}
