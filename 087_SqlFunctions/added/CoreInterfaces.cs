@@ -280,6 +280,26 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>Where DiagnosticLog sends its lines when one is set.</summary>
+	internal interface gF
+	{
+		void n(string message, object[] args);
+	}
+
+	internal interface ResultListener
+	{
+	}
+
+	internal interface TableComparerBase
+	{
+		bool TablesMatch(EvdeFen.Sql.SqlTable a, EvdeFen.Sql.SqlTable b);
+	}
+
+	internal interface ColumnComparerBase
+	{
+		bool ColumnsMatch(EvdeFen.Sql.SqlColumn a, EvdeFen.Sql.SqlColumn b);
+	}
+
 	internal interface RowKey
 	{
 	}

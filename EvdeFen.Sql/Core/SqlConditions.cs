@@ -3,7 +3,7 @@ using System;
 namespace EvdeFen.Sql
 {
 	/// <summary>A node of a WHERE, HAVING or ON condition tree.</summary>
-	public abstract class SqlConditionNode : ISqlElement, ISqlCloneable
+	public abstract partial class SqlConditionNode : ISqlElement, ISqlCloneable
 	{
 		public abstract object Clone();
 

@@ -1,0 +1,47 @@
+namespace SqlFunctions
+{
+	/// <summary>Wildcard matching of names and attribute values: '*' stands for any run of characters, '?' for one.</summary>
+	internal static class GlobMatcher
+	{
+		public static bool IsMatch(string text, string pattern)
+		{
+			return d(text, pattern);
+		}
+
+		public static bool d(string text, string pattern)
+		{
+			if (text == null || pattern == null)
+			{
+				return false;
+			}
+			int t = 0, p = 0, star = -1, mark = 0;
+			while (t < text.Length)
+			{
+				if (p < pattern.Length && (pattern[p] == '?' || pattern[p] == text[t]))
+				{
+					t++;
+					p++;
+				}
+				else if (p < pattern.Length && pattern[p] == '*')
+				{
+					star = p++;
+					mark = t;
+				}
+				else if (star >= 0)
+				{
+					p = star + 1;
+					t = ++mark;
+				}
+				else
+				{
+					return false;
+				}
+			}
+			while (p < pattern.Length && pattern[p] == '*')
+			{
+				p++;
+			}
+			return p == pattern.Length;
+		}
+	}
+}

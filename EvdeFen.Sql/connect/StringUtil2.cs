@@ -1,0 +1,108 @@
+using System;
+using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace SqlFunctions
+{
+	/// <summary>String helpers that the Connect driver's formatters and option readers call, from their callers.</summary>
+	public static partial class StringUtil2
+	{
+		public static string LongToString(long value)
+		{
+			return value.ToString(CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>A Windows file time (100 ns since 1601) as a date; the fallback when the text is no number.</summary>
+		public static DateValue ParseFileTime(string text, DateValue fallback)
+		{
+			long ticks;
+			if (string.IsNullOrEmpty(text) || !long.TryParse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out ticks))
+			{
+				return fallback;
+			}
+			return new DateValue(ticks, true);
+		}
+
+		public static string EscapeRegex(string text)
+		{
+			return text == null ? null : Regex.Escape(text);
+		}
+
+		/// <summary>A JavaScript string literal body on one line (quotes, backslash and control characters escaped), in double quotes when asked.</summary>
+		public static string cT(string value, bool padWithQuotes)
+		{
+			StringBuilder sb = new StringBuilder();
+			foreach (char c in value ?? "")
+			{
+				switch (c)
+				{
+					case '\\': sb.Append("\\\\"); break;
+					case '"': sb.Append("\\\""); break;
+					case '\'': sb.Append("\\'"); break;
+					case '\n': sb.Append("\\n"); break;
+					case '\r': sb.Append("\\r"); break;
+					case '\t': sb.Append("\\t"); break;
+					case '\b': sb.Append("\\b"); break;
+					case '\f': sb.Append("\\f"); break;
+					default:
+						if (c < ' ')
+						{
+							sb.Append("\\u").Append(((int)c).ToString("x4"));
+						}
+						else
+						{
+							sb.Append(c);
+						}
+						break;
+				}
+			}
+			return padWithQuotes ? "\"" + sb + "\"" : sb.ToString();
+		}
+
+		/// <summary>An option value without the quotes around it ('x' or "x").</summary>
+		public static string og(string value)
+		{
+			if (value != null && value.Length >= 2 && (value[0] == '"' || value[0] == '\'') && value[value.Length - 1] == value[0])
+			{
+				return value.Substring(1, value.Length - 2);
+			}
+			return value;
+		}
+
+		/// <summary>Splits a URL query (a=1&amp;b=2) into its decoded names and values; a pair without '=' gets an empty value.</summary>
+		internal static void on(string query, ObjectList names, ObjectList values)
+		{
+			if (string.IsNullOrEmpty(query))
+			{
+				return;
+			}
+			foreach (string pair in query.Split('&'))
+			{
+				if (pair.Length == 0)
+				{
+					continue;
+				}
+				int eq = pair.IndexOf('=');
+				names.Add(Uri.UnescapeDataString((eq < 0 ? pair : pair.Substring(0, eq)).Replace('+', ' ')));
+				values.Add(eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1).Replace('+', ' ')));
+			}
+		}
+
+		/// <summary>A path with one kind of separator (the system's) and no trailing separator except at the root.</summary>
+		public static string NormalizePath(string path)
+		{
+			if (string.IsNullOrEmpty(path))
+			{
+				return path;
+			}
+			string p = path.Replace('\\', System.IO.Path.DirectorySeparatorChar).Replace('/', System.IO.Path.DirectorySeparatorChar);
+			string root = System.IO.Path.GetPathRoot(p) ?? "";
+			while (p.Length > root.Length && p.EndsWith(System.IO.Path.DirectorySeparatorChar))
+			{
+				p = p.Substring(0, p.Length - 1);
+			}
+			return p;
+		}
+	}
+}
