@@ -192,7 +192,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>A constant or a parameter marker. A parameter carries its name and no value until bound.</summary>
-	public class SqlValueExpression : SqlExpression
+	public partial class SqlValueExpression : SqlExpression
 	{
 		private SqlValue value;
 		private string parameterName;

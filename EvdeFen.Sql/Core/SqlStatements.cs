@@ -86,13 +86,13 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>A statement that returns rows.</summary>
-	public abstract class SqlQueryStatement : SqlStatement
+	public abstract partial class SqlQueryStatement : SqlStatement
 	{
 		protected SqlQueryStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
 	}
 
 	/// <summary>SELECT [DISTINCT] columns FROM tables [WHERE] [GROUP BY] [HAVING] [ORDER BY] [LIMIT/OFFSET].</summary>
-	public class SqlSelectStatement : SqlQueryStatement
+	public partial class SqlSelectStatement : SqlQueryStatement
 	{
 		private SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
 		private SqlConditionNode criteria;

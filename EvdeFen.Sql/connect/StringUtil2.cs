@@ -104,5 +104,56 @@ namespace SqlFunctions
 			}
 			return p;
 		}
+		/// <summary>Hexadecimal characters of the bytes, as ASCII bytes (lower case when asked).</summary>
+		public static byte[] ToHex(byte[] data, bool lower)
+		{
+			string hex = Convert.ToHexString(data ?? new byte[0]);
+			return Encoding.ASCII.GetBytes(lower ? hex.ToLowerInvariant() : hex);
+		}
+
+		/// <summary>Bytes of ASCII text as the string a formatter returns.</summary>
+		public static string ToOutputString(byte[] data)
+		{
+			return data == null ? null : Encoding.ASCII.GetString(data);
+		}
+
+		public static string ToBase64(byte[] data)
+		{
+			return data == null ? null : Convert.ToBase64String(data);
+		}
+
+		/// <summary>Binary data as text (base64).</summary>
+		public static string oU(byte[] data)
+		{
+			return ToBase64(data);
+		}
+
+		/// <summary>Base64 text as bytes.</summary>
+		public static byte[] oR(string text)
+		{
+			return text == null ? null : Convert.FromBase64String(text.Trim());
+		}
+
+		/// <summary>Hexadecimal characters (as bytes of text) as the bytes they spell.</summary>
+		public static byte[] ok(byte[] hexText)
+		{
+			return hexText == null ? null : Convert.FromHexString(Encoding.ASCII.GetString(hexText).Trim());
+		}
+
+		/// <summary>A byte read in the culture; the default when the text is empty.</summary>
+		public static byte m(string text, byte defaultValue, CultureInfo culture)
+		{
+			return string.IsNullOrEmpty(text) ? defaultValue : byte.Parse(text.Trim(), NumberStyles.Integer, culture ?? CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>Whether length characters of text at offset equal those of other at otherOffset, in any case.</summary>
+		public static bool P(string text, int offset, string other, int otherOffset, int length)
+		{
+			if (text == null || other == null || offset < 0 || otherOffset < 0 || offset + length > text.Length || otherOffset + length > other.Length)
+			{
+				return false;
+			}
+			return string.Compare(text, offset, other, otherOffset, length, StringComparison.OrdinalIgnoreCase) == 0;
+		}
 	}
 }

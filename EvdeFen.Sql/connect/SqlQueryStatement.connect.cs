@@ -1,0 +1,119 @@
+using System;
+
+namespace EvdeFen.Sql
+{
+	/// <summary>
+	/// The clauses that 087 reads on any query statement (its statement groups override the ordering).
+	/// A SELECT holds them; another query kind has none.
+	/// </summary>
+	public abstract partial class SqlQueryStatement
+	{
+		public virtual SqlCollection<SqlOrderSpec> GetOrderBy()
+		{
+			SqlSelectStatement s = this as SqlSelectStatement;
+			return s == null ? new SqlCollection<SqlOrderSpec>() : s.GetOrderBy();
+		}
+
+		public virtual void SetOrderBy(SqlCollection<SqlOrderSpec> orderBy)
+		{
+			AsSelect().SetOrderBy(orderBy);
+		}
+
+		public virtual SqlCollection<SqlExpression> GetGroupBy()
+		{
+			SqlSelectStatement s = this as SqlSelectStatement;
+			return s == null ? new SqlCollection<SqlExpression>() : s.GetGroupBy();
+		}
+
+		public virtual bool IsDistinct()
+		{
+			SqlSelectStatement s = this as SqlSelectStatement;
+			return s != null && s.IsDistinct();
+		}
+
+		public virtual SqlExpression GetLimitExpr()
+		{
+			SqlSelectStatement s = this as SqlSelectStatement;
+			return s == null ? null : s.GetLimitExpr();
+		}
+
+		public virtual void SetLimitExpr(SqlExpression e)
+		{
+			AsSelect().SetLimitExpr(e);
+		}
+
+		public virtual SqlExpression GetOffsetExpr()
+		{
+			SqlSelectStatement s = this as SqlSelectStatement;
+			return s == null ? null : s.GetOffsetExpr();
+		}
+
+		public virtual void SetOffsetExpr(SqlExpression e)
+		{
+			AsSelect().SetOffsetExpr(e);
+		}
+
+		/// <summary>The LIMIT (TOP) as a number: -1 when there is none or it is a parameter not bound yet.</summary>
+		public int GetLimit()
+		{
+			return ToCount(GetLimitExpr());
+		}
+
+		/// <summary>The OFFSET as a number: -1 when there is none.</summary>
+		public int GetOffset()
+		{
+			return ToCount(GetOffsetExpr());
+		}
+
+		/// <summary>The joins of the FROM clause in their order (the chain that starts at the main table).</summary>
+		public SqlCollection<SqlJoin> GetJoins()
+		{
+			SqlCollection<SqlJoin> joins = new SqlCollection<SqlJoin>();
+			for (SqlTable t = GetTable(); t != null && t.GetJoin() != null; t = t.GetJoin().GetTable())
+			{
+				joins.Add(t.GetJoin());
+			}
+			return joins;
+		}
+
+		private static int ToCount(SqlExpression e)
+		{
+			if (e == null || !e.IsEvaluatable())
+			{
+				return -1;
+			}
+			double d;
+			SqlValue v = e.Evaluate();
+			return v != null && v.TryGetNumber(out d) ? (int)d : -1;
+		}
+
+		private SqlSelectStatement AsSelect()
+		{
+			SqlSelectStatement s = this as SqlSelectStatement;
+			if (s == null)
+			{
+				throw new NotSupportedException(GetType().Name + " has no such clause.");
+			}
+			return s;
+		}
+	}
+
+	public partial class SqlValueExpression
+	{
+		/// <summary>A named parameter (@p1, ?) whose value is bound later.</summary>
+		public SqlValueExpression(string parameterName) : this(SqlValue.GetNullValueInstance())
+		{
+			this.parameterName = parameterName;
+		}
+
+		public object GetParameterValue()
+		{
+			return value.GetValue();
+		}
+
+		public string GetParameterValueAsString()
+		{
+			return value.GetValueAsString(null);
+		}
+	}
+}
