@@ -84,8 +84,12 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>A link of a chain of joined sources: the link it wraps, and a walk of a result visitor down to the root.</summary>
 	internal interface IChainLink<T>
 	{
+		IChainLink<T> GetInner();
+
+		void Visit<TResult>(ResultVisitor<TResult, T> action);
 	}
 
 	internal interface IClientHelloCallback
@@ -298,6 +302,20 @@ namespace SqlFunctions
 	internal interface ColumnComparerBase
 	{
 		bool ColumnsMatch(EvdeFen.Sql.SqlColumn a, EvdeFen.Sql.SqlColumn b);
+	}
+
+	/// <summary>A walk over a chain of joined sources that yields one result (ResultDispatcher, JoinSource).</summary>
+	internal interface ResultVisitor<TResult, TContext>
+	{
+		TResult Resolve(IChainLink<TContext> link, TContext context);
+
+		TResult GetContext();
+	}
+
+	/// <summary>How DefaultHolder combines its conditions.</summary>
+	internal enum HolderValue
+	{
+		Or
 	}
 
 	internal interface RowKey

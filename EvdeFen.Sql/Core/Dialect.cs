@@ -5,7 +5,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// How identifiers and parameters are written when a statement is rebuilt as text for a source.
 	/// </summary>
-	public class RebuildOptions : ISqlCloneable
+	public partial class RebuildOptions : ISqlCloneable
 	{
 		public static readonly RebuildOptions SQL = new RebuildOptions("\"{0}\"", "@{0}", false, true, false, false, false);
 		public static readonly RebuildOptions DB = new RebuildOptions("[{0}]", "@{0}", false, true, false, false, false);

@@ -54,7 +54,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>Writes expressions and column lists back as SQL text with a dialect's rebuild options.</summary>
-	public class SqlBuilder
+	public partial class SqlBuilder
 	{
 		private readonly Dialect dialect;
 		private RebuildOptions options = RebuildOptions.SQL;

@@ -112,7 +112,7 @@ namespace EvdeFen.Sql
 	/// One comparison: left operator right. IN and NOT IN take a list of values; BETWEEN is parsed
 	/// into two comparisons.
 	/// </summary>
-	public class SqlCriteria : SqlConditionNode
+	public partial class SqlCriteria : SqlConditionNode
 	{
 		private readonly SqlExpression left;
 		private readonly ComparisonType op;

@@ -206,7 +206,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>A join to the next table of a FROM clause: its kind, the table and the ON condition.</summary>
-	public class SqlJoin : ISqlCloneable
+	public partial class SqlJoin : ISqlCloneable
 	{
 		private readonly JoinType type;
 		private readonly SqlTable table;

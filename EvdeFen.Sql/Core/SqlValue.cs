@@ -6,7 +6,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// A typed constant of a statement: its kind (string, number, date, ...) and its value.
 	/// </summary>
-	public class SqlValue
+	public partial class SqlValue
 	{
 		private static readonly SqlValue NullValue = new SqlValue(SqlValueType.NULL, null);
 
