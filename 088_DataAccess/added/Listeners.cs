@@ -1,0 +1,50 @@
+namespace DataAccess
+{
+	/// <summary>Receives the validation errors of an EDI segment or element.</summary>
+	internal interface ErrorReporter
+	{
+		void Report(int code, string message, int segmentIndex, string segmentText, string group, string errorCode, string elementCode, int elementPosition, int line, int column);
+	}
+
+	/// <summary>Receives the log lines of the Kerberos component.</summary>
+	internal interface LogHandlerBase
+	{
+		void LogError(int code, string message);
+		void LogWithLevel(int level, string message, string detail);
+		void LogMessage(int code, string message);
+	}
+
+	/// <summary>The callbacks of a secure connection that files and certificate hashes are handed to.</summary>
+	internal interface ICallbackSink
+	{
+	}
+
+	/// <summary>Tells whether two tables of a statement are the same (by name or alias).</summary>
+	internal interface ITableMatcher
+	{
+		bool TablesMatch(EvdeFen.Sql.SqlTable a, EvdeFen.Sql.SqlTable b);
+	}
+
+	/// <summary>Tells whether two columns of a statement are the same (by table and name or alias).</summary>
+	internal interface ColumnMatcherBase
+	{
+		bool ColumnsMatch(EvdeFen.Sql.SqlColumn a, EvdeFen.Sql.SqlColumn b);
+	}
+
+	/// <summary>Rewrites a column of a SELECT (a function the source does not know) into an expression it knows.</summary>
+	internal interface IColumnRewriter
+	{
+		bool CanRewrite(EvdeFen.Sql.SqlColumn column);
+		EvdeFen.Sql.SqlExpression Rewrite(EvdeFen.Sql.SqlColumn column);
+	}
+
+	/// <summary>The side of an HTTP request listener that receives the body.</summary>
+	internal interface IWriteSink
+	{
+	}
+
+	/// <summary>The events of an HTTP request (status, headers, redirects, transfer, errors).</summary>
+	internal interface IHttpContext
+	{
+	}
+}
