@@ -35,6 +35,7 @@ namespace DataAccess
 
 		public void WriteByte(int a) { Grow(1); data[length++] = (byte) a; }
 		public void f(byte a) { WriteByte(a); }
+		public void D(int a) { WriteByte(a); }
 		public void appendByte(byte a) { WriteByte(a); }
 		public void Append(byte a) { WriteByte(a); }
 		public void C(byte[] a) { Write(a, 0, a.Length); }

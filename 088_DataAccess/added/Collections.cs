@@ -5,6 +5,10 @@ namespace DataAccess
 	internal sealed partial class Clock
 	{
 		internal static void Y(System.Array a, int b, System.Array d, int e, int f) { CopyArray(a, b, d, e, f); }
+		/// <summary>The current time in milliseconds since 1970 (UTC).</summary>
+		internal static long Y() { return UnixTimeMillis(); }
+		/// <summary>The current time in ticks (100 ns).</summary>
+		internal static long GetTicks() { return System.DateTime.Now.Ticks; }
 	}
 
 	public partial class ColumnIndex
@@ -67,6 +71,7 @@ namespace DataAccess
 		public static string Substring(string a, int d, int e) { return Range(a, d, e); }
 		public static string Substring(string a, int d) { return TailOf(a, d); }
 		public static string i(TextBuffer a, int d, int e) { return SliceText(a, d, e); }
+		public static string SliceBuffer(TextBuffer a, int d, int e) { return SliceText(a, d, e); }
 		public static byte[] b(string a) { return GetBytes2(a); }
 		public static byte[] b(string a, string d) { return GetBytesWithCharset(a, d); }
 		public static System.Text.Encoding f() { return GetDefaultEncoding(); }

@@ -13,5 +13,6 @@ namespace DataAccess
 		public void V(object a, int b) { this[b] = a; }
 
 		public void re(object a) { Remove(a); }
+		public void f(int a) { RemoveAt(a); }
 	}
 }

@@ -12,6 +12,9 @@ namespace DataAccess
 	{
 		public static bool IsNullOrEmpty(string a) { return a == null || a.Length == 0; }
 
+		/// <summary>The values joined with the separator (a null value counts as empty).</summary>
+		public static string Ya(string separator, string[] values) { return values == null ? "" : string.Join(separator, values); }
+
 		public static bool EqualsIgnoreCase(string a, string b) { return a == null ? b == null : string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
 		public static bool Iq(string a, string b) { return EqualsIgnoreCase(a, b); }
 		public static bool IL(string a, string b) { return EqualsIgnoreCase(a, b); }

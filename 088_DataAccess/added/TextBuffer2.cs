@@ -14,6 +14,8 @@ namespace DataAccess
 		public TextBuffer2 appendChar(char a) { text.Append(a); return this; }
 
 		public string S() { return text.ToString(); }
+		/// <summary>The length of the text.</summary>
+		public int a() { return text.Length; }
 		public string getString() { return text.ToString(); }
 
 		public override string ToString() { return text.ToString(); }
