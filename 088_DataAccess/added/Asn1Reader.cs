@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// An encoded ASN.1 (DER) node: its bytes (Y) and the offset where its content starts (V).
+	/// </summary>
+	internal sealed class SignedCms
+	{
+		public byte[] Y;
+		public int V;
+
+		public SignedCms(byte[] encoded, int contentOffset)
+		{
+			Y = encoded;
+			V = contentOffset;
+		}
+
+		public byte[] Encoded { get { return Y; } }
+		public int ContentOffset { get { return V; } }
+	}
+
+	/// <summary>
+	/// Builds DER-encoded ASN.1: each call appends one tag-length-value to the buffer; k() wraps what was written so
+	/// far into one constructed value, and pF() gives the encoded node.
+	/// </summary>
+	internal sealed class Asn1Reader
+	{
+		private MemoryStream buffer = new MemoryStream();
+		private int contentOffset;
+
+		public Asn1Reader()
+		{
+		}
+
+		/// <summary>A primitive value: the tag, the length and the content bytes.</summary>
+		public void S(byte[] content, int tag)
+		{
+			if (content == null)
+			{
+				content = new byte[0];
+			}
+			WriteHeader(tag, content.Length);
+			buffer.Write(content, 0, content.Length);
+		}
+
+		/// <summary>An INTEGER from its big-endian two's-complement bytes.</summary>
+		public void l(byte[] value, int tag)
+		{
+			S(value, tag);
+		}
+
+		/// <summary>A BIT STRING whose content already holds its unused-bits byte.</summary>
+		public void vv(byte[] value, int tag)
+		{
+			S(value, tag);
+		}
+
+		/// <summary>An INTEGER in its shortest two's-complement form.</summary>
+		public void b(int value, int tag)
+		{
+			byte[] bytes = BitConverter.GetBytes(value);
+			if (BitConverter.IsLittleEndian)
+			{
+				Array.Reverse(bytes);
+			}
+			int start = 0;
+			while (start < 3 && ((bytes[start] == 0 && (bytes[start + 1] & 0x80) == 0) || (bytes[start] == 0xFF && (bytes[start + 1] & 0x80) != 0)))
+			{
+				start++;
+			}
+			byte[] content = new byte[4 - start];
+			Array.Copy(bytes, start, content, 0, content.Length);
+			S(content, tag);
+		}
+
+		/// <summary>A NULL: the tag and a zero length.</summary>
+		public void GW(int tag)
+		{
+			WriteHeader(tag, 0);
+		}
+
+		/// <summary>An OBJECT IDENTIFIER from its dotted form ("1.2.840.113549").</summary>
+		public void D(string oid, int tag)
+		{
+			string[] parts = oid.Split('.');
+			MemoryStream content = new MemoryStream();
+			long first = long.Parse(parts[0]) * 40 + (parts.Length > 1 ? long.Parse(parts[1]) : 0);
+			WriteBase128(content, first);
+			for (int i = 2; i < parts.Length; i++)
+			{
+				WriteBase128(content, long.Parse(parts[i]));
+			}
+			S(content.ToArray(), tag);
+		}
+
+		/// <summary>Wraps everything written so far into one constructed value with the given tag.</summary>
+		public void k(int tag)
+		{
+			byte[] content = buffer.ToArray();
+			buffer = new MemoryStream();
+			WriteHeader(tag, content.Length);
+			contentOffset = (int)buffer.Length;
+			buffer.Write(content, 0, content.Length);
+		}
+
+		/// <summary>Appends an already encoded node.</summary>
+		public void T(SignedCms node)
+		{
+			buffer.Write(node.Y, 0, node.Y.Length);
+		}
+
+		/// <summary>The encoded bytes written so far.</summary>
+		public SignedCms pF()
+		{
+			return new SignedCms(buffer.ToArray(), contentOffset);
+		}
+
+		private void WriteHeader(int tag, int length)
+		{
+			buffer.WriteByte((byte)tag);
+			if (length < 0x80)
+			{
+				buffer.WriteByte((byte)length);
+				return;
+			}
+			int count = 0;
+			for (int l = length; l > 0; l >>= 8)
+			{
+				count++;
+			}
+			buffer.WriteByte((byte)(0x80 | count));
+			for (int i = count - 1; i >= 0; i--)
+			{
+				buffer.WriteByte((byte)(length >> (8 * i)));
+			}
+		}
+
+		private static void WriteBase128(MemoryStream output, long value)
+		{
+			int groups = 1;
+			for (long v = value >> 7; v > 0; v >>= 7)
+			{
+				groups++;
+			}
+			for (int i = groups - 1; i >= 0; i--)
+			{
+				int b = (int)((value >> (7 * i)) & 0x7F);
+				output.WriteByte((byte)(i > 0 ? b | 0x80 : b));
+			}
+		}
+	}
+}
