@@ -153,3 +153,58 @@ namespace DataAccess
 		}
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>
+	/// An explicitly tagged ASN.1 value ([n] { inner }): the tag given at creation, and the inner element A.
+	/// </summary>
+	internal sealed class loH : Asn1Element
+	{
+		internal Asn1Element A;
+
+		public loH(int tag)
+		{
+			ExpectedTag = tag;
+		}
+
+		public override void Encode(Asn1Reader writer)
+		{
+			Asn1Reader content = new Asn1Reader();
+			if (A != null)
+			{
+				A.Encode(content);
+			}
+			content.k(ExpectedTag);
+			writer.T(content.pF());
+		}
+
+		/// <summary>
+		/// Decodes the explicit tag's header, then the inner element given (which becomes A). Like DecodeFrom, it
+		/// returns the offset reached and may be called again with more data until Complete.
+		/// </summary>
+		public int b(byte[] data, int offset, Asn1Element inner)
+		{
+			if (!HeaderParsed)
+			{
+				A = inner;
+				offset = ReadHeader(data, offset);
+				if (!HeaderParsed)
+				{
+					return offset;
+				}
+				if (ValidateTag)
+				{
+					CheckTag();
+				}
+			}
+			offset = A.DecodeFrom(data, offset);
+			if (A.Complete)
+			{
+				Complete = true;
+				offset = DecodeEndOfContents(data, offset);
+			}
+			return offset;
+		}
+	}
+}
