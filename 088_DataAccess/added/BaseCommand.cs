@@ -12,5 +12,8 @@ namespace DataAccess
 		public virtual object Clone() { return MemberwiseClone(); }
 
 		protected void CopyFrom(BaseCommand other) { }
+
+		/// <summary>The character set of the value's text; the base has none.</summary>
+		public virtual string LN() { return null; }
 	}
 }

@@ -13,3 +13,28 @@ namespace DataAccess
 		}
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>
+	/// A name bound to a value in an XML element: a namespace prefix and its URI, or an attribute name and its value.
+	/// q() is the name (prefix), x() the value (URI).
+	/// </summary>
+	internal sealed class NamespaceBinding
+	{
+		private readonly string value;
+		private readonly string name;
+
+		public NamespaceBinding(string value, string name)
+		{
+			this.value = value;
+			this.name = name;
+		}
+
+		public string q() { return name; }
+		public string x() { return value; }
+
+		/// <summary>Whether the value (URI) is the one given.</summary>
+		public bool R(string other) { return value == null ? other == null : value.Equals(other); }
+	}
+}

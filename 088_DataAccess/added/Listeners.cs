@@ -48,3 +48,13 @@ namespace DataAccess
 	{
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>A data channel of a transfer session: my() sends a block, mN() reads the next block into the buffer.</summary>
+	internal interface IDataChannel
+	{
+		void my(ByteBuffer2 block);
+		void mN(ByteBuffer2 block);
+	}
+}
