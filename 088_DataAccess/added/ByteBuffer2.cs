@@ -158,6 +158,13 @@ namespace DataAccess
 			return f().IndexOf(c);
 		}
 
+		/// <summary>Drops the first count bytes (those consumed).</summary>
+		public void qR(int count)
+		{
+			Array.Copy(data, count, data, 0, length - count);
+			length -= count;
+		}
+
 		/// <summary>The bytes from the given position to the end.</summary>
 		public byte[] qx(int start)
 		{

@@ -11,7 +11,7 @@ namespace EvdeFen.Sql
 	/// A column of a statement: its name, its alias and the table (name or alias) that qualifies it.
 	/// The name "*" stands for all columns.
 	/// </summary>
-	public class SqlColumn : SqlExpression, ISqlElement
+	public partial class SqlColumn : SqlExpression, ISqlElement
 	{
 		private string name;
 		private string alias;
