@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using MyCData.Data.Factory;
+using MyDatabase.Interface.Classe;
+using Xunit;
+
+namespace System.Data.CData.REST.Tests;
+
+// The token store that the program hands the REST driver (021): one store per connection name.
+public class TokenStoreTests
+{
+    private sealed class Service : ITokenWebService
+    {
+        public string Identifiant { get; set; }
+        public string Token { get; set; }
+    }
+
+    [Fact]
+    public void Le_store_du_driver_lit_et_ecrit_le_jeton_du_service_de_la_connexion()
+    {
+        var services = new Dictionary<string, Service> { ["Ventes"] = new Service { Identifiant = "Ventes", Token = "t1" } };
+        ITokenStoreFactory factory = new MyTokenStoreFactory(nom => services.TryGetValue(nom, out var s) ? s : null);
+
+        ITokenStore store = factory.GetStore("Ventes;OAuthAccessToken");
+        Assert.Equal("t1", store.ReadToken("OAuthAccessToken"));
+        store.WriteToken("OAuthAccessToken", "t2");
+        Assert.Equal("t2", services["Ventes"].Token);
+    }
+
+    [Fact]
+    public void Ecrire_un_jeton_sans_service_est_une_erreur()
+    {
+        ITokenStoreFactory factory = new MyTokenStoreFactory(nom => null);
+
+        Assert.Throws<Exception>(() => factory.GetStore("Inconnue;x").WriteToken("x", "t"));
+    }
+}
