@@ -21,6 +21,7 @@ namespace OAuthClient
 		public static Exception Y(string code, string message, params object[] args) { return new MIRORELException(code, c(message, args)); }
 		public static Exception Y(string code, string message, string details) { return new MIRORELException(code, message, details); }
 		public static Exception CreateException(string code, string message, params object[] args) { return Y(code, message, args); }
+		public static Exception Create(string code, string message, params object[] args) { return Y(code, message, args); }
 
 		/// <summary>An error that keeps the exception that caused it.</summary>
 		public static Exception q(string code, string message, Exception cause, params object[] args) { return new MIRORELException(code, c(message, args), cause); }

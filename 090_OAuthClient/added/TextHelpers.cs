@@ -85,6 +85,7 @@ namespace OAuthClient
 
 		public static string g(TextBuilder2 builder, int start, int end) { return S(builder.ToString(), start, end); }
 		public static string g(TextBuilder2 builder, int start) { return S(builder.ToString(), start); }
+		public static string Substring(TextBuilder2 builder, int start, int end) { return g(builder, start, end); }
 
 		public static bool i(string a, string b) { return string.Equals(a, b, StringComparison.Ordinal); }
 		public static bool AreEqual(string a, string b) { return i(a, b); }
