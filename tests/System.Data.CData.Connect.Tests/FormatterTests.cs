@@ -31,3 +31,35 @@ public class FormatterTests
         Assert.Throws<ProviderException>(() => f.Evaluate(new[] { "1", "2" }, new string[0]));
     }
 }
+
+public class HashAndMatchFormatterTests
+{
+    private static string Call(TableLoader f, string value, params string[] args)
+    {
+        return f.Evaluate(new[] { value }, args);
+    }
+
+    private const string Message = "The quick brown fox jumps over the lazy dog";
+    private const string HmacHex = "f7bc83f430538424b13298e6aa6fb143ef4d59a14946175997479dbc2d1a3cd8";
+
+    [Fact]
+    public void Hmacsha256_rend_du_base64_par_defaut_et_de_l_hexadecimal_sur_demande()
+    {
+        Assert.Equal(Convert.ToBase64String(Convert.FromHexString(HmacHex)), Call(new HmacSha256(), Message, "key"));
+        Assert.Equal(HmacHex, Call(new HmacSha256(), Message, "key", "false"));
+    }
+
+    [Fact]
+    public void Hmacsha256_sans_cle_est_refuse()
+    {
+        Assert.Throws<ProviderException>(() => Call(new HmacSha256(), Message));
+    }
+
+    [Fact]
+    public void Ifmatches_compare_au_motif_et_rend_les_valeurs_donnees()
+    {
+        Assert.Equal("oui", Call(new IfMatches(), "Orders#Cache", "*#Cache", "oui", "non"));
+        Assert.Equal("non", Call(new IfMatches(), "Orders", "*#Cache", "oui", "non"));
+        Assert.Equal("true", Call(new IfMatches(), "abc", "a?c"));
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+
+namespace EvdeFen.Sql
+{
+	/// <summary>Checks and small builders over parsed statements that 087's rewriters share.</summary>
+	public static class SqlUtilities
+	{
+		private static readonly string[] aggregates = { "COUNT", "COUNT_DISTINCT", "SUM", "AVG", "MIN", "MAX", "STDEV" };
+
+		/// <summary>A statement without a real table (no FROM, or FROM DUAL).</summary>
+		public static bool IsNoTable(string name)
+		{
+			return string.IsNullOrEmpty(name) || string.Equals(name, "dual", StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>The cache copy of a table (Orders#Cache).</summary>
+		public static bool IsCacheTable(string name)
+		{
+			return HasSuffix(name, "#Cache");
+		}
+
+		/// <summary>The staging companion of a table (Orders#Temp).</summary>
+		public static bool IsTempTable(string name)
+		{
+			return HasSuffix(name, "#Temp");
+		}
+
+		/// <summary>The deleted rows of a table (Orders#Deleted).</summary>
+		public static bool IsDeletedTable(string name)
+		{
+			return HasSuffix(name, "#Deleted");
+		}
+
+		private static bool HasSuffix(string name, string suffix)
+		{
+			return name != null && name.Length > suffix.Length && name.EndsWith(suffix, StringComparison.OrdinalIgnoreCase);
+		}
+
+		public static bool IsKnownAggragation(string functionName)
+		{
+			return functionName != null && Array.IndexOf(aggregates, functionName.ToUpperInvariant()) >= 0;
+		}
+
+		/// <summary>A column that holds a literal value (SELECT 1, 'a').</summary>
+		public static bool IsConstantColumn(SqlColumn column)
+		{
+			return column is SqlConstantColumn;
+		}
+
+		/// <summary>A named table of the source with nothing joined to it.</summary>
+		public static bool IsSimpleTable(SqlTable table)
+		{
+			return table != null && table.IsSourceTable() && !table.HasJoin() && !table.HasCrossApply();
+		}
+
+		/// <summary>Adds to result the elements of source that the comparer finds equal (CompareTo gives 0).</summary>
+		public static void FetchElement<T>(SqlCollection<T> source, SqlCollection<T> result, ISqlElementComparable<T> comparer) where T : ISqlElement
+		{
+			foreach (T element in source)
+			{
+				if (comparer.CompareTo(element) == 0)
+				{
+					result.Add(element);
+				}
+			}
+		}
+
+		/// <summary>The conditions joined with AND or OR, left to right; null when there are none.</summary>
+		public static SqlConditionNode JoinConditions(IEnumerable<SqlConditionNode> conditions, SqlLogicalOperator op)
+		{
+			SqlConditionNode result = null;
+			foreach (SqlConditionNode c in conditions)
+			{
+				if (c != null)
+				{
+					result = result == null ? c : new SqlCondition(result, op, c);
+				}
+			}
+			return result;
+		}
+
+		/// <summary>column op 'value', the value as a string literal.</summary>
+		public static SqlCriteria CreateColumnCondition(string column, ComparisonType op, string value)
+		{
+			return new SqlCriteria(new SqlGeneralColumn(column), op, new SqlValueExpression(SqlValueType.STRING, value));
+		}
+	}
+}
