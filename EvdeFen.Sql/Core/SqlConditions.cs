@@ -3,7 +3,7 @@ using System;
 namespace EvdeFen.Sql
 {
 	/// <summary>A node of a WHERE, HAVING or ON condition tree.</summary>
-	public abstract class SqlConditionNode : ISqlElement, ISqlCloneable
+	public abstract partial class SqlConditionNode : ISqlElement, ISqlCloneable
 	{
 		public abstract object Clone();
 
@@ -112,7 +112,7 @@ namespace EvdeFen.Sql
 	/// One comparison: left operator right. IN and NOT IN take a list of values; BETWEEN is parsed
 	/// into two comparisons.
 	/// </summary>
-	public class SqlCriteria : SqlConditionNode
+	public partial class SqlCriteria : SqlConditionNode
 	{
 		private readonly SqlExpression left;
 		private readonly ComparisonType op;
