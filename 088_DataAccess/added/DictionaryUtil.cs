@@ -12,6 +12,8 @@ namespace DataAccess
 		public static void h(IDictionary a, object key, object value) { a[key] = value; }
 
 		public static object Y(IDictionary a, object key) { return a[key]; }
+		/// <summary>The number of entries.</summary>
+		public static int k(ICollection a) { return a.Count; }
 
 		public static void C(Array a, int b, Array c, int d, int e) { Array.Copy(a, b, c, d, e); }
 	}
