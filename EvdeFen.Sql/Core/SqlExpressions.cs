@@ -11,7 +11,7 @@ namespace EvdeFen.Sql
 	/// A column of a statement: its name, its alias and the table (name or alias) that qualifies it.
 	/// The name "*" stands for all columns.
 	/// </summary>
-	public class SqlColumn : SqlExpression, ISqlElement
+	public partial class SqlColumn : SqlExpression, ISqlElement
 	{
 		private string name;
 		private string alias;
@@ -192,7 +192,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>A constant or a parameter marker. A parameter carries its name and no value until bound.</summary>
-	public class SqlValueExpression : SqlExpression
+	public partial class SqlValueExpression : SqlExpression
 	{
 		private SqlValue value;
 		private string parameterName;
