@@ -35,7 +35,7 @@ namespace MyBuilder.Engine.Classe
     /// <summary>
     /// Engine de création d'un tableau
     /// </summary>
-    public sealed class CreationTableau : ICreationTableauSimple
+    public sealed partial class CreationTableau : ICreationTableauSimple
     {
         #region Membres privés
 

@@ -8,7 +8,7 @@ using MyBuilder.BI.BI.Classe;
 
 namespace MyBuilder.Engine.Classe;
 
-public static class MaitreDetailHelper
+public static partial class MaitreDetailHelper
 {
     /// <summary>
     /// A link field yields its own link by alias; any other field yields every link whose details

@@ -12,7 +12,7 @@ using MyTableur.FW.FW.Interface;
 
 namespace MyBuilder.Engine.Moteur;
 
-public static class MoteurOperation
+public static partial class MoteurOperation
 {
     /// <summary>
     /// Yields each distinct row or column total once, using the total comparer, and omits text
