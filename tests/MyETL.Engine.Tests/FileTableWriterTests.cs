@@ -95,4 +95,24 @@ public class FileTableWriterTests : IDisposable
         Assert.False(retour.IsOperationReussie);
         Assert.True(ecrivain.AjouterEnregistrement("Client", new Enregistrement(new object[] { 1, "Durand", "Lyon" })).IsOperationReussie);
     }
+
+    [Fact]
+    public void UnRunSimuleNEcritRienDansLaDestination()
+    {
+        string destination = Path.Combine(_Dossier, "Client.csv");
+        using var ecrivain = Ecrivain(destination, Path.Combine(_Dossier, "tmp"));
+        using var simulation = new DelegatingTableAccess(ecrivain, false);
+
+        // The simulation answers the capability questions of the real writer but accepts every write as done.
+        Assert.True(simulation.IsSupporteRenommerTable());
+        Assert.True(simulation.CreerTable("Client").IsOperationReussie);
+        foreach (var enregistrement in LireSource())
+        {
+            Assert.True(simulation.AjouterEnregistrement("Client", enregistrement).IsOperationReussie);
+        }
+        Assert.True(simulation.Finaliser().IsOperationReussie);
+        simulation.RenommerTable("Client", "Client");
+
+        Assert.False(File.Exists(destination));
+    }
 }
