@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface;
+
+namespace MyMessenger.BI.BI.Classe
+{
+    /// <summary>
+    /// La partie messagerie d'un projet : ses diffusions (rangées en dossiers), ses serveurs FTP et le chemin du
+    /// Center. Écrit depuis ses appelants (027 ProjetAdministrator, 023 ProjetServeur, 082, 070) ; son chargement
+    /// (ChargerMessenger, ChargerDerniere) passe par PersistanceProjetBase, hors de la construction.
+    /// </summary>
+    public sealed class ProjetMessenger
+    {
+        public ProjetMessenger(Projet projet)
+        {
+            Projet = projet;
+        }
+
+        /// <summary>Le projet dont c'est la messagerie.</summary>
+        public Projet Projet { get; }
+
+        /// <summary>Les diffusions et dossiers de premier niveau.</summary>
+        public List<DiffusionBase> Diffusions { get; } = new List<DiffusionBase>();
+
+        public List<ServeurFTP> ServeursFTP { get; } = new List<ServeurFTP>();
+
+        public string CheminCenter { get; set; }
+
+        /// <summary>La diffusion de cet identifiant, où qu'elle soit rangée (null sinon).</summary>
+        public IProgrammable GetByIdentifiant(string id, IProgrammable type)
+        {
+            return Diffusions.EnumererDiffusion().FirstOrDefault(diffusion => diffusion.Identifiant == id);
+        }
+    }
+
+    /// <summary>
+    /// Parcours de l'arbre des diffusions (dossiers compris), écrit depuis ses appelants.
+    /// </summary>
+    public static class ProjetMessengerHelper
+    {
+        /// <summary>Chaque élément puis, pour un dossier, tout son contenu (en profondeur, dans l'ordre).</summary>
+        public static IEnumerable<DiffusionBase> EnumererDiffusionBase(this IEnumerable<DiffusionBase> diffusions)
+        {
+            foreach (DiffusionBase diffusion in diffusions)
+            {
+                yield return diffusion;
+
+                if (diffusion is DiffusionGroupe groupe)
+                {
+                    foreach (DiffusionBase enfant in groupe.Liste.EnumererDiffusionBase())
+                    {
+                        yield return enfant;
+                    }
+                }
+            }
+        }
+
+        /// <summary>Les diffusions (sans les dossiers) de l'arbre ; l'annulation arrête le parcours.</summary>
+        public static IEnumerable<DiffusionLocal> EnumererDiffusion(this IEnumerable<DiffusionBase> diffusions, CancellationToken cancellationToken = default)
+        {
+            foreach (DiffusionLocal diffusion in diffusions.EnumererDiffusionBase().OfType<DiffusionLocal>())
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+                yield return diffusion;
+            }
+        }
+
+        public static IEnumerable<T> EnumererDiffusionOfType<T>(this IEnumerable<DiffusionBase> diffusions) where T : DiffusionLocal
+        {
+            return diffusions.EnumererDiffusion().OfType<T>();
+        }
+
+        /// <summary>Les éléments de l'arbre qui viennent de l'extension de cette clé produit.</summary>
+        public static IEnumerable<DiffusionBase> EnumererDiffusionBaseExtension(this IEnumerable<DiffusionBase> diffusions, string cleProduit)
+        {
+            return diffusions.EnumererDiffusionBase().Where(diffusion => diffusion.InfoExtension?.CleProduit == cleProduit);
+        }
+    }
+}
