@@ -112,7 +112,7 @@ namespace MyData.BI.Classe
         {
             // Yields one index name per field of every model in the tree, so a name used by
             // several fields appears several times.
-            return this.EnumererArbreModele().SelectMany(m => m.Champs.Select(c => c.ChampIndex));
+            return this.EnumererArbreModele().SelectMany(m => m.Champs.Select(c => c.NomIndex));
         }
 
         public IEnumerable<ProgrammeEtl> GetProgrammesETLsExtension(string cleProduit)
@@ -130,7 +130,7 @@ namespace MyData.BI.Classe
 
         public string GetPrefixeIdentifiant(IProgrammable type)
         {
-            return EnumTypeProgramme.Donnees.ToString();
+            return "Donnees";
         }
         #endregion
 

@@ -1,0 +1,26 @@
+using System;
+using MyCore.FW.Classe;
+using MyCore.FW.Interface;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+
+namespace MyData.BI.Helper
+{
+    /// <summary>
+    /// La liste d'une clé relue dans une collection à clés (écrit depuis son appel : ProjetData.ChargerValeursDico).
+    /// </summary>
+    public static class GroupePersistantDicoKeyedHelper
+    {
+        public static MyKeyedCollection<TKey, T> GetListAndRemove<TKey, T>(this GroupePersistantDico groupe, bool isChargerDepuisGray, EnumEnregistrerArgs args, string cle, string cleGray, Func<GroupePersistantDico, T> creer)
+            where T : IEnregistrable, IMyKeyedItem<TKey>
+        {
+            var collection = new MyKeyedCollection<TKey, T>();
+            foreach (T objet in groupe.GetListAndRemove(isChargerDepuisGray, args, cle, cleGray, creer))
+            {
+                collection.Add(objet);
+            }
+
+            return collection;
+        }
+    }
+}
