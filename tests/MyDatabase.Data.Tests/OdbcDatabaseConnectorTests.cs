@@ -1,0 +1,40 @@
+using System.Data;
+using MyDatabase.Interface.MyEnum;
+using Xunit;
+
+public class OdbcDatabaseConnectorTests
+{
+    /// <summary>Opens the connector's table rules to the test (the connector reads them while listing a source's tables).</summary>
+    private sealed class Connecteur(EnumConnexion type) : OdbcDatabaseConnector(type, new Dictionary<string, string> { ["Dsn"] = "Ventes", ["UserID"] = "", ["Password"] = "" }, "App")
+    {
+        public bool Systeme(DataTable schema, DataRow ligne) => IsTableSysteme(schema, ligne);
+        public bool DansLaBase(DataTable schema, DataRow ligne, string database) => IsTableAppartientADatabase(schema, ligne, database);
+    }
+
+    private static (DataTable, DataRow) Table(string schema, string nom)
+    {
+        var tables = new DataTable();
+        tables.Columns.Add("TABLE_SCHEMA");
+        tables.Columns.Add("TABLE_NAME");
+        return (tables, tables.Rows.Add(schema, nom));
+    }
+
+    [Fact]
+    public void Par_ODBC_MySQL_les_tables_du_serveur_sont_systeme_et_les_tables_sont_rangees_par_base()
+    {
+        var mysql = new Connecteur(EnumConnexion.ODBCMySQL);
+        var (schema, commandes) = Table("ventes", "commandes");
+        var (schemaSys, privileges) = Table("mysql", "performance_schema.users");
+
+        Assert.False(mysql.Systeme(schema, commandes));
+        Assert.True(mysql.Systeme(schemaSys, privileges));
+        Assert.True(mysql.DansLaBase(schema, commandes, "VENTES"));
+        Assert.False(mysql.DansLaBase(schema, commandes, "stock"));
+        Assert.True(mysql.DansLaBase(schema, commandes, ""));
+
+        // Any other ODBC source keeps the connector base's rules.
+        var autre = new Connecteur(EnumConnexion.ODBCPostgreSQL);
+        Assert.False(autre.Systeme(schemaSys, privileges));
+        Assert.True(autre.DansLaBase(schema, commandes, "stock"));
+    }
+}
