@@ -54,5 +54,19 @@ namespace MyBuilder.BI.Tests
             Assert.Equal(EnumTypeGraphique.Bar, relu.TypeGraphe);
             Assert.Equal(new[] { EnumTypeGraphique.Bar, EnumTypeGraphique.Courbe }, relu.SurchargeSerie.Select(s => s.Type));
         }
+
+        [Fact]
+        public void Serie_CouleurEcriteAvecDesTirets_SeRelitCommeAvecDesPointsVirgules()
+        {
+            // An older form writes the colour "A-R-G-B"; the current one "A;R;G;B". Both load to the same colour.
+            var groupe = new GroupePersistantDico("SerieOverload");
+            groupe.AjouterValeur("CA", "Nom", string.Empty);
+            groupe.AjouterValeur("255-200-10-20", "Couleur", string.Empty);
+
+            var serie = new SurchargeSerie();
+            Assert.True(serie.Charger(groupe, EnumEnregistrerArgs.Defaut, false).IsOperationReussie);
+
+            Assert.Equal(Color.FromArgb(255, 200, 10, 20).ToArgb(), serie.Couleur.Value.ToArgb());
+        }
     }
 }
