@@ -70,7 +70,8 @@ namespace OAuthClient
 		/// <summary>
 		/// An unrecognized part falls back to the table name, not the column name.
 		/// </summary>
-		protected internal override String GetNamePart(ColumnInfo column, String part) {
+		protected internal override String GetField(ColumnInfo column, String part) { return GetNamePart(column, part); }
+		protected internal String GetNamePart(ColumnInfo column, String part) {
 			if (StringUtil2.kC("CatalogName", part)) {
 				return column.GetCatalogName();
 			}
@@ -179,26 +180,27 @@ namespace OAuthClient
 			return result;
 		}
 
-		public override String GetExtraInfoAt(Int32 index, String name) {
+		public String GetExtraInfoAt(Int32 index, String name) {
 			return S(index).GetExtraInfo(name);
 		}
 
-		public override String GetExtraInfoOf(String column, String name) {
+		public String GetExtraInfoOf(String column, String name) {
 			return N(column).GetExtraInfo(name);
 		}
 
-		public override String[] ListExtraInfoNamesAt(Int32 index, String name) {
+		public String[] ListExtraInfoNamesAt(Int32 index, String name) {
 			return S(index).ListExtraInfoNames();
 		}
 
-		public override String[] ListExtraInfoNamesOf(String column) {
+		public String[] ListExtraInfoNamesOf(String column) {
 			return N(column).ListExtraInfoNames();
 		}
 
 		/// <summary>
 		/// Orders by catalog, schema, table, then column; null sorts before any non-null column.
 		/// </summary>
-		public override Int32 CompareColumns(ColumnInfo left, ColumnInfo right) {
+		public override Int32 Compare(ColumnInfo left, ColumnInfo right) { return CompareColumns(left, right); }
+		public Int32 CompareColumns(ColumnInfo left, ColumnInfo right) {
 			if (left != null) {
 				if (right != null) {
 					Int32 num = r(left.GetCatalogName(), right.GetCatalogName());
@@ -229,7 +231,8 @@ namespace OAuthClient
 			}
 		}
 
-		protected internal override String GetColumnNameForError(ColumnInfo column) {
+		protected internal override String GetKey(ColumnInfo column) { return GetColumnNameForError(column); }
+		protected internal String GetColumnNameForError(ColumnInfo column) {
 			return column.GetColumnName();
 		}
 
@@ -255,12 +258,13 @@ namespace OAuthClient
 		/// Kind 1001 hides hidden columns, 1002 hides pseudo columns (and hides on a read error);
 		/// other kinds use the base rule.
 		/// </summary>
-		protected internal override Boolean IsColumnVisible(ColumnInfo column, Int32 kind, String first, String second) {
+		protected internal override Boolean JJ(ColumnInfo column, Int32 kind, String first, String second) { return IsColumnVisible(column, kind, first, second); }
+		protected internal Boolean IsColumnVisible(ColumnInfo column, Int32 kind, String first, String second) {
 			if (kind == 1001) {
 				return !column.GetIsHidden();
 			}
 			else if (kind != 1002) {
-				return base.IsColumnVisible(column, kind, first, second);
+				return base.JJ(column, kind, first, second);
 			}
 			else {
 				try {

@@ -4,7 +4,7 @@ namespace OAuthClient
     using System.Collections;
     using EvdeFen.Sql;
 
-    abstract internal class DataAccessBase2 : IDataAccess, INextPageWatcher
+    abstract internal partial class DataAccessBase2 : IDataAccess, INextPageWatcher
     {
         /// <summary>
         /// These are bit flags, so each value must stay a distinct power of two for the masks in

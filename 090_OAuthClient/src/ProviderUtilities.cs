@@ -1138,7 +1138,7 @@ namespace OAuthClient
 		}
 
 
-		public static string StatementTypeName (StatementType s)
+		public static string StatementTypeName (EvdeFen.Sql.StatementType s)
 		{
 			// Zero is checked by its numeric value, so an unset value maps to UNPARSED. Unmatched
 			// values map to "".

@@ -1,4 +1,5 @@
 using EvdeFen;
+using EvdeFen.Sql;
 using MelmeTro;
 
 namespace OAuthClient

@@ -154,7 +154,8 @@ namespace OAuthClient
 		/// Null sorts before any value. Entries are ordered by catalog name first and then by
 		/// schema name.
 		/// </summary>
-		public override int CompareSchemas(EvdeFen.Sql.SchemaInfo left, EvdeFen.Sql.SchemaInfo right)
+		public override int Compare(EvdeFen.Sql.SchemaInfo left, EvdeFen.Sql.SchemaInfo right) { return CompareSchemas(left, right); }
+		public int CompareSchemas(EvdeFen.Sql.SchemaInfo left, EvdeFen.Sql.SchemaInfo right)
 		{
 			int result;
 			if (left == null)
@@ -184,7 +185,8 @@ namespace OAuthClient
 			return result;
 		}
 
-		protected internal override string GetSchemaKey(EvdeFen.Sql.SchemaInfo schema)
+		protected internal override string GetKey(EvdeFen.Sql.SchemaInfo schema) { return GetSchemaKey(schema); }
+		protected internal string GetSchemaKey(EvdeFen.Sql.SchemaInfo schema)
 		{
 			return schema.GetSchemaName();
 		}
@@ -192,7 +194,8 @@ namespace OAuthClient
 		/// <summary>
 		/// Unknown field names give an empty string.
 		/// </summary>
-		protected internal override string GetSchemaField(EvdeFen.Sql.SchemaInfo schema, string fieldName)
+		protected internal override string GetField(EvdeFen.Sql.SchemaInfo schema, string fieldName) { return GetSchemaField(schema, fieldName); }
+		protected internal string GetSchemaField(EvdeFen.Sql.SchemaInfo schema, string fieldName)
 		{
 			if (StringUtil2.kC("CatalogName", fieldName))
 			{
@@ -319,7 +322,7 @@ namespace OAuthClient
 		}
 	}
 
-	internal class BatchOperationManager : EvdeFen.Sql.IBatchOperationMgr, IBatchSink, IBatchRunner, BatchPreparable
+	internal partial class BatchOperationManager : EvdeFen.Sql.IBatchOperationMgr, IBatchSink, IBatchRunner, BatchPreparable
 	{
 		public BatchOperationManager(IConnection connection)
 		{
@@ -988,12 +991,12 @@ namespace OAuthClient
 			return (EvdeFen.Sql.SpInfo[])EmptyArrays.S();
 		}
 
-		public override string[] ListExtraInfoNamesByIndex(int index, string name)
+		public string[] ListExtraInfoNamesByIndex(int index, string name)
 		{
 			return this.S(index).ListExtraInfoNames();
 		}
 
-		public override string[] ListExtraInfoNamesByName(string procedureName)
+		public string[] ListExtraInfoNamesByName(string procedureName)
 		{
 			return this.N(procedureName).ListExtraInfoNames();
 		}
@@ -1001,7 +1004,8 @@ namespace OAuthClient
 		/// <summary>
 		/// Null sorts first. Procedures are ordered by catalog, then schema, then procedure name.
 		/// </summary>
-		public override int CompareProcedures(EvdeFen.Sql.SpInfo left, EvdeFen.Sql.SpInfo right)
+		public override int Compare(EvdeFen.Sql.SpInfo left, EvdeFen.Sql.SpInfo right) { return CompareProcedures(left, right); }
+		public int CompareProcedures(EvdeFen.Sql.SpInfo left, EvdeFen.Sql.SpInfo right)
 		{
 			int result;
 			if (left == null)
@@ -1035,12 +1039,14 @@ namespace OAuthClient
 			return result;
 		}
 
-		protected internal override string GetProcedureKey(EvdeFen.Sql.SpInfo procedure)
+		protected internal override string GetKey(EvdeFen.Sql.SpInfo procedure) { return GetProcedureKey(procedure); }
+		protected internal string GetProcedureKey(EvdeFen.Sql.SpInfo procedure)
 		{
 			return procedure.GetProcedureName();
 		}
 
-		protected internal override void ThrowInvalidProcedureIndex(int index)
+		protected internal override void ThrowInvalidIndex(int index) { ThrowInvalidProcedureIndex(index); }
+		protected internal void ThrowInvalidProcedureIndex(int index)
 		{
 			throw new MIRORELException("SqlException", ErrorFactory.c("Invalid procedure index [{0}].", new object[]
 			{
@@ -1048,7 +1054,8 @@ namespace OAuthClient
 			}));
 		}
 
-		protected internal override void ThrowInvalidProcedureName(string name)
+		protected internal override void ThrowInvalidName(string name) { ThrowInvalidProcedureName(name); }
+		protected internal void ThrowInvalidProcedureName(string name)
 		{
 			throw new MIRORELException("SqlException", ErrorFactory.c("Invalid procedure name '{0}'", new object[]
 			{
@@ -1060,7 +1067,8 @@ namespace OAuthClient
 		/// Filter 1001 shows only procedures that are not hidden. Every other filter is handled by
 		/// the base list.
 		/// </summary>
-		protected internal override bool IsProcedureVisible(EvdeFen.Sql.SpInfo procedure, int filter, string catalogName, string schemaName)
+		protected internal override bool JJ(EvdeFen.Sql.SpInfo procedure, int filter, string catalogName, string schemaName) { return IsProcedureVisible(procedure, filter, catalogName, schemaName); }
+		protected internal bool IsProcedureVisible(EvdeFen.Sql.SpInfo procedure, int filter, string catalogName, string schemaName)
 		{
 			if (filter == 1001)
 			{
@@ -1069,12 +1077,12 @@ namespace OAuthClient
 			return base.JJ(procedure, filter, catalogName, schemaName);
 		}
 
-		public override string GetExtraInfoByIndex(int index, string name)
+		public string GetExtraInfoByIndex(int index, string name)
 		{
 			return this.S(index).GetExtraInfo(name);
 		}
 
-		public override string GetExtraInfoByName(string procedureName, string name)
+		public string GetExtraInfoByName(string procedureName, string name)
 		{
 			return this.N(procedureName).GetExtraInfo(name);
 		}
@@ -1082,7 +1090,8 @@ namespace OAuthClient
 		/// <summary>
 		/// Unknown field names fall back to the procedure name.
 		/// </summary>
-		protected internal override string GetProcedureField(EvdeFen.Sql.SpInfo procedure, string fieldName)
+		protected internal override string GetField(EvdeFen.Sql.SpInfo procedure, string fieldName) { return GetProcedureField(procedure, fieldName); }
+		protected internal string GetProcedureField(EvdeFen.Sql.SpInfo procedure, string fieldName)
 		{
 			if (StringUtil2.kC("CatalogName", fieldName))
 			{
@@ -1427,7 +1436,7 @@ namespace OAuthClient
 		/// </summary>
 		/// <param name="index"></param>
 		/// <returns></returns>
-		public override string GetExtraInfoByIndex(int index, string name)
+		public string GetExtraInfoByIndex(int index, string name)
 		{
 			return base.S(index).GetExtraInfo(name);
 		}
@@ -1437,7 +1446,7 @@ namespace OAuthClient
 		/// </summary>
 		/// <param name="parameterName"></param>
 		/// <returns></returns>
-		public override string GetExtraInfoByName(string parameterName, string name)
+		public string GetExtraInfoByName(string parameterName, string name)
 		{
 			return this.N(parameterName).GetExtraInfo(name);
 		}
@@ -1447,7 +1456,7 @@ namespace OAuthClient
 		/// </summary>
 		/// <param name="index"></param>
 		/// <returns></returns>
-		public override string[] ListExtraInfoNamesByIndex(int index, string name)
+		public string[] ListExtraInfoNamesByIndex(int index, string name)
 		{
 			return base.S(index).ListExtraInfoNames();
 		}
@@ -1457,7 +1466,7 @@ namespace OAuthClient
 		/// </summary>
 		/// <param name="parameterName"></param>
 		/// <returns></returns>
-		public override string[] ListExtraInfoNamesByName(string parameterName)
+		public string[] ListExtraInfoNamesByName(string parameterName)
 		{
 			return this.N(parameterName).ListExtraInfoNames();
 		}
@@ -1465,7 +1474,8 @@ namespace OAuthClient
 		/// <summary>
 		/// Null sorts first. Parameters are ordered by parameter name only.
 		/// </summary>
-		public override int CompareParameters(EvdeFen.Sql.SpParameterInfo left, EvdeFen.Sql.SpParameterInfo right)
+		public override int Compare(EvdeFen.Sql.SpParameterInfo left, EvdeFen.Sql.SpParameterInfo right) { return CompareParameters(left, right); }
+		public int CompareParameters(EvdeFen.Sql.SpParameterInfo left, EvdeFen.Sql.SpParameterInfo right)
 		{
 			int result;
 			if (left == null)
@@ -1490,7 +1500,8 @@ namespace OAuthClient
 			return result;
 		}
 
-		protected internal override string GetParameterField(EvdeFen.Sql.SpParameterInfo parameter, string fieldName)
+		protected internal override string GetField(EvdeFen.Sql.SpParameterInfo parameter, string fieldName) { return GetParameterField(parameter, fieldName); }
+		protected internal string GetParameterField(EvdeFen.Sql.SpParameterInfo parameter, string fieldName)
 		{
 			if (StringUtil2.kC("CatalogName", fieldName))
 			{
@@ -1567,7 +1578,8 @@ namespace OAuthClient
 			return (EvdeFen.Sql.SpParameterInfo[])EmptyArrays.S();
 		}
 
-		protected internal override string GetParameterKey(EvdeFen.Sql.SpParameterInfo parameter)
+		protected internal override string GetKey(EvdeFen.Sql.SpParameterInfo parameter) { return GetParameterKey(parameter); }
+		protected internal string GetParameterKey(EvdeFen.Sql.SpParameterInfo parameter)
 		{
 			return parameter.GetParameterName();
 		}
@@ -1576,7 +1588,8 @@ namespace OAuthClient
 		/// When the list has entries, the message names the procedure of the first entry, since all
 		/// entries are expected to belong to one procedure.
 		/// </summary>
-		protected internal override void ThrowInvalidParameterIndex(int index)
+		protected internal override void ThrowInvalidIndex(int index) { ThrowInvalidParameterIndex(index); }
+		protected internal void ThrowInvalidParameterIndex(int index)
 		{
 			if (this.D() > 0)
 			{
@@ -1592,7 +1605,8 @@ namespace OAuthClient
 			}));
 		}
 
-		protected internal override void ThrowInvalidParameterName(string name)
+		protected internal override void ThrowInvalidName(string name) { ThrowInvalidParameterName(name); }
+		protected internal void ThrowInvalidParameterName(string name)
 		{
 			if (this.D() > 0)
 			{
