@@ -84,11 +84,35 @@ namespace ODataProvider {
 
         public string Format(object value) {
             if (value is IFormattable) return ((IFormattable)value).ToString(null, culture);
-            return Convert.ToString(value, culture);
+            return System.Convert.ToString(value, culture);
         }
 
         /// <summary>Bytes as hexadecimal text.</summary>
-        public string NG(object value) { return Convert.ToHexString((byte[])value); }
+        public string NG(object value) { return System.Convert.ToHexString((byte[])value); }
+
+        /// <summary>Text read back as a value of one of ColumnInfo's data types (decimals rounded to scale when it is given).</summary>
+        public object Convert(string text, int dataType, int scale) {
+            if (text == null) return null;
+            switch (dataType) {
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_BOOLEAN: return bool.Parse(text);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_TINYINT: return byte.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_SMALLINT: return short.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER: return int.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_BIGINT: return long.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_FLOAT: return float.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_DOUBLE: return double.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_DECIMAL:
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_NUMERIC:
+                    decimal d = decimal.Parse(text, NumberStyles.Float, culture);
+                    return scale > 0 ? Math.Round(d, scale) : d;
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_DATE:
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIMESTAMP: return DateTime.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_TIME: return TimeSpan.Parse(text, culture);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_UUID: return Guid.Parse(text);
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_BINARY: return System.Convert.FromBase64String(text);
+                default: return text;
+            }
+        }
     }
 }
 
@@ -112,6 +136,24 @@ namespace ODataProvider {
         /// <summary>The value a SQL value holds (null for a SQL NULL).</summary>
         public static object GetObjectFromSqlValue(EvdeFen.Sql.SqlValue value) {
             return value == null || value.IsNull() ? null : value.GetValue();
+        }
+
+        /// <summary>Adds to found the elements of source that comparer matches (CompareTo gives 0).</summary>
+        public static void FetchElement<T>(EvdeFen.Sql.SqlCollection<T> source, EvdeFen.Sql.SqlCollection<T> found, EvdeFen.Sql.ISqlElementComparable<T> comparer) where T : EvdeFen.Sql.ISqlElement {
+            if (source == null) return;
+            foreach (T element in source) {
+                if (comparer.CompareTo(element) == 0) found.Add(element);
+            }
+        }
+
+        /// <summary>Whether a statement's table name stands for no table (a SELECT without FROM).</summary>
+        public static bool IsNoTable(string tableName) { return string.IsNullOrEmpty(tableName); }
+
+        /// <summary>Whether a select column is a constant: a constant column, or one whose expression evaluates without rows.</summary>
+        public static bool IsConstantColumn(EvdeFen.Sql.SqlColumn column) {
+            if (column is EvdeFen.Sql.SqlConstantColumn) return true;
+            EvdeFen.Sql.SqlExpression e = column.GetExpr();
+            return e != null && e.IsEvaluatable();
         }
     }
 }
