@@ -156,6 +156,8 @@ namespace OAuthClient
 		public void M(IEnumerable<T> source) { this.items.AddRange(source); }
 
 		public int H() { return this.items.Count; }
+		/// <summary>Removes the item; false when it is not there.</summary>
+		public bool H(T item) { return this.items.Remove(item); }
 		public int Size() { return this.items.Count; }
 		public int GetCount() { return this.items.Count; }
 

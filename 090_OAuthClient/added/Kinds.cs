@@ -21,3 +21,9 @@ namespace OAuthClient
 		bool H(string table, string column);
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>The kind of a value of the binary JSON format that JsonValue reads.</summary>
+	internal enum ko { Object, String, Double, Opaque }
+}
