@@ -36,4 +36,39 @@ namespace OAuthClient
 	internal interface hr { }
 	internal interface sC { }
 	internal interface De<TKey> { }
+
+	/// <summary>The certificate bag of a PKCS#12 entry (BagEntry.CertificateBag).</summary>
+	internal class shD { }
+
+	/// <summary>The key bag of a PKCS#12 entry (BagEntry.KeyBag).</summary>
+	internal class shs { }
+
+	/// <summary>The log sink of the Kerberos exchange that KerberosLogger implements.</summary>
+	internal interface IKerberosLogger { }
+
+	/// <summary>The base of the reference-counted locks of ReferenceCache.</summary>
+	internal abstract class RefCountedBase { }
+
+	/// <summary>The base of the sessions that carry a request context (SharePointSession).</summary>
+	internal class ContextHolder { }
+
+	/// <summary>The base of the text writer handles (XmlWriterHandle).</summary>
+	internal class TextSession { }
+
+	/// <summary>A map of keys to values: N reads (default when absent), S writes.</summary>
+	internal class KeyValueMap<TKey, TValue>
+	{
+		private readonly System.Collections.Generic.Dictionary<TKey, TValue> map = new System.Collections.Generic.Dictionary<TKey, TValue>();
+
+		public TValue N(TKey key)
+		{
+			TValue value;
+			return this.map.TryGetValue(key, out value) ? value : default(TValue);
+		}
+
+		public void S(TKey key, TValue value)
+		{
+			this.map[key] = value;
+		}
+	}
 }

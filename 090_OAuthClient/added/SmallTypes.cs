@@ -75,3 +75,28 @@ namespace OAuthClient
 		}
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>A last-in first-out stack (D/Push, x/Pop, Peek, P/Count).</summary>
+	internal sealed class ItemStack<T>
+	{
+		private readonly System.Collections.Generic.List<T> items = new System.Collections.Generic.List<T>();
+
+		public void Push(T item) { this.items.Add(item); }
+		public void D(T item) { this.Push(item); }
+
+		public T Pop()
+		{
+			T last = this.items[this.items.Count - 1];
+			this.items.RemoveAt(this.items.Count - 1);
+			return last;
+		}
+		public T x() { return this.Pop(); }
+
+		public T Peek() { return this.items[this.items.Count - 1]; }
+
+		public int Count() { return this.items.Count; }
+		public int P() { return this.items.Count; }
+	}
+}
