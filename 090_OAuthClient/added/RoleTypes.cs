@@ -72,3 +72,12 @@ namespace OAuthClient
 		}
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>The open cache database session of a connection (CacheConnectionManager).</summary>
+	internal class SessionHandle { }
+
+	/// <summary>The store of the rows of a bulk operation (CacheConnectionManager, BulkRowsManager).</summary>
+	internal class BulkRowsStore { }
+}
