@@ -1,7 +1,8 @@
 // Column helpers of the OData driver, written from their callers: ChangeCaptureAccess.GetTypeName
 // (the .NET type name of one of ColumnInfo's data types, the SystemDataType attribute of a
 // column), ConstantColumnChecker (the rule that tells constant select columns; OVw: whether a
-// constant stands for a parameter) and StringHelper.ia (null or empty).
+// constant stands for a parameter) and the byte and text helpers of the protocol code
+// (StringHelper, Buffers, RandomBytes).
 namespace ODataProvider {
     internal partial class ChangeCaptureAccess {
         public static string GetTypeName(int dataType) {
@@ -36,5 +37,32 @@ namespace ODataProvider {
 
     internal static partial class StringHelper {
         public static bool ia(string s) { return string.IsNullOrEmpty(s); }
+
+        /// <summary>The text as bytes (UTF-8).</summary>
+        public static byte[] WM(string s) { return System.Text.Encoding.UTF8.GetBytes(s); }
+
+        /// <summary>A copy of count bytes of data from offset.</summary>
+        public static byte[] FD(byte[] data, int offset, int count) {
+            byte[] part = new byte[count];
+            System.Array.Copy(data, offset, part, 0, count);
+            return part;
+        }
+
+        /// <summary>The whole number held in count bytes of data from offset, most significant byte first.</summary>
+        public static long MG(byte[] data, int offset, int count) {
+            long value = 0;
+            for (int i = 0; i < count; i++) value = (value << 8) | data[offset + i];
+            return value;
+        }
+    }
+
+    /// <summary>Shared byte arrays of the driver's buffers (Empty2: no bytes).</summary>
+    internal partial class Buffers {
+        public static readonly byte[] Empty2 = new byte[0];
+    }
+
+    /// <summary>The driver's source of random bytes (S: a new cryptographic generator).</summary>
+    internal static partial class RandomBytes {
+        public static System.Security.Cryptography.RandomNumberGenerator S() { return System.Security.Cryptography.RandomNumberGenerator.Create(); }
     }
 }
