@@ -7,7 +7,7 @@ namespace EvdeFen.Sql
 	/// A table of a FROM clause: a named table (catalog.schema.name alias), a nested query or a
 	/// nested join. The tables joined to it follow as a chain of SqlJoin.
 	/// </summary>
-	public class SqlTable : ISqlElement, ISqlCloneable
+	public partial class SqlTable : ISqlElement, ISqlCloneable
 	{
 		private string catalog;
 		private string schema;

@@ -77,3 +77,10 @@ namespace ODataProvider {
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
     }
 }
+
+namespace ODataProvider {
+    /// <summary>Checks on the parts of a statement (written from its callers; H: a name that is null or empty).</summary>
+    internal static partial class ExpressionChecker {
+        public static bool H(string name) { return string.IsNullOrEmpty(name); }
+    }
+}
