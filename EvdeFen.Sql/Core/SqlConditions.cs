@@ -14,7 +14,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>Two conditions joined with AND or OR.</summary>
-	public class SqlCondition : SqlConditionNode
+	public partial class SqlCondition : SqlConditionNode
 	{
 		private readonly SqlConditionNode left;
 		private readonly SqlLogicalOperator op;

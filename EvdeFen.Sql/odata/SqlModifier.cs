@@ -171,6 +171,10 @@ namespace EvdeFen.Sql
 			{
 				return Visit((SqlColumn)expression);
 			}
+			if (expression is SqlConditionNode)
+			{
+				return Visit((SqlConditionNode)expression);
+			}
 			if (expression is SqlSubQueryExpression)
 			{
 				Modify(((SqlSubQueryExpression)expression).GetQuery());
