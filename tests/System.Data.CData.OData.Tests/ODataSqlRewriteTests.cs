@@ -39,6 +39,20 @@ public class ODataSqlRewriteTests
         Assert.Equal("Column1", colonnes[3].GetAlias());
     }
 
+    [Fact]
+    public void UneComparaisonValeurColonneEstRetourneeColonneEnTete()
+    {
+        var select = Appliquer<CriteriaNormalizer>.Sur("SELECT Nom FROM Produits WHERE 5 < Prix AND Nom = 'x'");
+
+        var et = Assert.IsType<SqlCondition>(select.GetCriteria());
+        var prix = Assert.IsType<SqlCriteria>(et.GetLeft());
+        Assert.Equal("Prix", ((SqlColumn)prix.GetLeft()).GetName());
+        Assert.Equal(ComparisonType.BIGGER, prix.GetOperator());
+        Assert.IsType<SqlValueExpression>(prix.GetRight());
+        var nom = Assert.IsType<SqlCriteria>(et.GetRight());
+        Assert.Equal("Nom", ((SqlColumn)nom.GetLeft()).GetName());
+    }
+
     [Theory]
     [InlineData("Edm.Int32", true, 11)]
     [InlineData("Edm.DateTimeOffset", true, 6)]
