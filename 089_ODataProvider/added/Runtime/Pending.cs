@@ -2,8 +2,19 @@
 // them, all still out of the build (see the README): the files in the build only name them.
 // XmlNode: a node of the driver's XML documents (SegmentNodeBase.GetChildren gives one);
 // MetadataRequest: the request that a ResponsePayload answers; ScriptValue: a value of the
-// driver's scripts (EmptyFactory.Create gives none).
+// driver's scripts (EmptyFactory.Create gives none); IOperationListener: what listens to an
+// operation of the driver (its implementers are the request builders and PendingChangeSet; no
+// caller calls a member on it); ODataEntryReader: a row of the driver read from an OData entry
+// (OUz marks the row as queued for a change, as PendingChangeSet.Enqueue does).
 namespace ODataProvider {
+    internal interface IOperationListener { }
+
+    internal partial class ODataEntryReader : DataRow2 {
+        private bool queued;
+
+        public void OUz(bool queued) { this.queued = queued; }
+    }
+
     internal partial class XmlNode { }
 
     internal partial class MetadataRequest { }
