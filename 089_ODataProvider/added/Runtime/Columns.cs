@@ -66,3 +66,35 @@ namespace ODataProvider {
         public static System.Security.Cryptography.RandomNumberGenerator S() { return System.Security.Cryptography.RandomNumberGenerator.Create(); }
     }
 }
+
+namespace ODataProvider {
+    /// <summary>The base of the driver's expression matchers (TableQualifier, the table resolvers, ...).</summary>
+    internal abstract class ExpressionMatcherBase { }
+
+    /// <summary>
+    /// Builds a column reference from a column (l), with the table it belongs to (P(table)) and an
+    /// alias (t, or K(alias, keepName)); P() gives the column.
+    /// </summary>
+    internal sealed class ColumnRefBuilder {
+        private string name;
+        private EvdeFen.Sql.SqlTable table;
+        private string alias;
+
+        public ColumnRefBuilder l(EvdeFen.Sql.SqlExpression column) {
+            name = column is EvdeFen.Sql.SqlColumn ? ((EvdeFen.Sql.SqlColumn)column).GetColumnName() : System.Convert.ToString(column);
+            return this;
+        }
+
+        public ColumnRefBuilder P(EvdeFen.Sql.SqlTable table) {
+            this.table = table;
+            return this;
+        }
+
+        public ColumnRefBuilder t(string alias) {
+            this.alias = alias;
+            return this;
+        }
+
+        public EvdeFen.Sql.SqlColumn P() { return new EvdeFen.Sql.SqlGeneralColumn(table, name, alias); }
+    }
+}
