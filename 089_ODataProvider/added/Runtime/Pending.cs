@@ -5,12 +5,22 @@
 // driver's scripts (EmptyFactory.Create gives none); IOperationListener: what listens to an
 // operation of the driver (its implementers are the request builders and PendingChangeSet; no
 // caller calls a member on it); ODataEntryReader: a row of the driver read from an OData entry
-// (OUz marks the row as queued for a change, as PendingChangeSet.Enqueue does).
+// (it wraps the entry's document, ODataEntryDocument, which K gives back; OUz marks the row as
+// queued for a change, as PendingChangeSet.Enqueue does).
 namespace ODataProvider {
     internal interface IOperationListener { }
 
+    internal partial class ODataEntryDocument {
+        public ODataEntryDocument() { }
+    }
+
     internal partial class ODataEntryReader : DataRow2 {
+        private readonly ODataEntryDocument document;
         private bool queued;
+
+        public ODataEntryReader(ODataEntryDocument document) { this.document = document; }
+
+        public ODataEntryDocument K() { return document; }
 
         public void OUz(bool queued) { this.queued = queued; }
     }
