@@ -1,7 +1,8 @@
 // Column helpers of the OData driver, written from their callers: ChangeCaptureAccess.GetTypeName
 // (the .NET type name of one of ColumnInfo's data types, the SystemDataType attribute of a
 // column), ConstantColumnChecker (the rule that tells constant select columns; OVw: whether a
-// constant stands for a parameter) and StringHelper.ia (null or empty).
+// constant stands for a parameter) and the byte and text helpers of the protocol code
+// (StringHelper, Buffers, RandomBytes).
 namespace ODataProvider {
     internal partial class ChangeCaptureAccess {
         public static string GetTypeName(int dataType) {
@@ -36,5 +37,64 @@ namespace ODataProvider {
 
     internal static partial class StringHelper {
         public static bool ia(string s) { return string.IsNullOrEmpty(s); }
+
+        /// <summary>The text as bytes (UTF-8).</summary>
+        public static byte[] WM(string s) { return System.Text.Encoding.UTF8.GetBytes(s); }
+
+        /// <summary>A copy of count bytes of data from offset.</summary>
+        public static byte[] FD(byte[] data, int offset, int count) {
+            byte[] part = new byte[count];
+            System.Array.Copy(data, offset, part, 0, count);
+            return part;
+        }
+
+        /// <summary>The whole number held in count bytes of data from offset, most significant byte first.</summary>
+        public static long MG(byte[] data, int offset, int count) {
+            long value = 0;
+            for (int i = 0; i < count; i++) value = (value << 8) | data[offset + i];
+            return value;
+        }
+    }
+
+    /// <summary>Shared byte arrays of the driver's buffers (Empty2: no bytes).</summary>
+    internal partial class Buffers {
+        public static readonly byte[] Empty2 = new byte[0];
+    }
+
+    /// <summary>The driver's source of random bytes (S: a new cryptographic generator).</summary>
+    internal static partial class RandomBytes {
+        public static System.Security.Cryptography.RandomNumberGenerator S() { return System.Security.Cryptography.RandomNumberGenerator.Create(); }
+    }
+}
+
+namespace ODataProvider {
+    /// <summary>The base of the driver's expression matchers (TableQualifier, the table resolvers, ...).</summary>
+    internal abstract class ExpressionMatcherBase { }
+
+    /// <summary>
+    /// Builds a column reference from a column (l), with the table it belongs to (P(table)) and an
+    /// alias (t, or K(alias, keepName)); P() gives the column.
+    /// </summary>
+    internal sealed class ColumnRefBuilder {
+        private string name;
+        private EvdeFen.Sql.SqlTable table;
+        private string alias;
+
+        public ColumnRefBuilder l(EvdeFen.Sql.SqlExpression column) {
+            name = column is EvdeFen.Sql.SqlColumn ? ((EvdeFen.Sql.SqlColumn)column).GetColumnName() : System.Convert.ToString(column);
+            return this;
+        }
+
+        public ColumnRefBuilder P(EvdeFen.Sql.SqlTable table) {
+            this.table = table;
+            return this;
+        }
+
+        public ColumnRefBuilder t(string alias) {
+            this.alias = alias;
+            return this;
+        }
+
+        public EvdeFen.Sql.SqlColumn P() { return new EvdeFen.Sql.SqlGeneralColumn(table, name, alias); }
     }
 }
