@@ -116,8 +116,52 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IDataStream
+	/// <summary>
+	/// A byte stream of the transfer layer (decompressors, decryptors, slices): each kind reads its own
+	/// bytes; skipping reads and drops them.
+	/// </summary>
+	internal abstract class IDataStream
 	{
+		public abstract int ReadByte();
+
+		public abstract int Read(byte[] buffer, int offset, int count);
+
+		public virtual void Close()
+		{
+		}
+
+		/// <summary>The length of the stream, for the kinds that know it.</summary>
+		public virtual int Length()
+		{
+			throw new System.NotSupportedException(GetType().Name + " has no length.");
+		}
+
+		public virtual long Seek(long position)
+		{
+			throw new System.NotSupportedException(GetType().Name + " cannot seek.");
+		}
+
+		public virtual int StreamPosition()
+		{
+			throw new System.NotSupportedException(GetType().Name + " has no position.");
+		}
+
+		/// <summary>Skips count bytes; returns how many there were.</summary>
+		public int xo(int count)
+		{
+			byte[] buffer = new byte[System.Math.Min(count, 8192)];
+			int skipped = 0;
+			while (skipped < count)
+			{
+				int n = Read(buffer, 0, System.Math.Min(buffer.Length, count - skipped));
+				if (n <= 0)
+				{
+					break;
+				}
+				skipped += n;
+			}
+			return skipped;
+		}
 	}
 
 	internal interface IDecompressor
@@ -258,6 +302,7 @@ namespace SqlFunctions
 
 	internal interface IStatementRewriter
 	{
+		void Apply(EvdeFen.Sql.SqlStatement statement, EvdeFen.Sql.IDataMetadata metaData);
 	}
 
 	internal interface ISwitchNotifier
