@@ -8,8 +8,14 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>A row of a grouped result: the range of source rows it covers and its grouping depth.</summary>
 	internal interface IRow
 	{
+		int GetMinimum();
+
+		int GetMaximum();
+
+		int GetDepth();
 	}
 
 	internal interface ICondition
@@ -147,13 +153,13 @@ namespace SqlFunctions
 		}
 
 		/// <summary>Skips count bytes; returns how many there were.</summary>
-		public int xo(int count)
+		public long xo(long count)
 		{
-			byte[] buffer = new byte[System.Math.Min(count, 8192)];
-			int skipped = 0;
+			byte[] buffer = new byte[(int)System.Math.Min(count, 8192)];
+			long skipped = 0;
 			while (skipped < count)
 			{
-				int n = Read(buffer, 0, System.Math.Min(buffer.Length, count - skipped));
+				int n = Read(buffer, 0, (int)System.Math.Min(buffer.Length, count - skipped));
 				if (n <= 0)
 				{
 					break;

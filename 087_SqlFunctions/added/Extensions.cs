@@ -8,6 +8,9 @@ namespace SqlFunctions
 	/// </summary>
 	internal static class CollectionCalls
 	{
+		public static int j(this ObjectStack s) { return s.GetCount(); }
+		public static object T(this ObjectStack s, int index) { return s.GetAt(index); }
+		public static void r(this ObjectStack s, object item) { s.Push(item); }
 		public static TextBuilder oS(this TextBuilder b, string value) { return b.Append(value); }
 		public static TextBuilder oS(this TextBuilder b, char value) { return b.Append(value); }
 		public static TextBuilder oS(this TextBuilder b, TextBuilder value) { return b.Append(value); }

@@ -169,7 +169,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>A scalar sub-query used as a column.</summary>
-	public class SqlSubQueryColumn : SqlColumn
+	public partial class SqlSubQueryColumn : SqlColumn
 	{
 		private readonly SqlSubQueryExpression expr;
 

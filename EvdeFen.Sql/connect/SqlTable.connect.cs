@@ -20,3 +20,15 @@ namespace EvdeFen.Sql
 		}
 	}
 }
+
+namespace EvdeFen.Sql
+{
+	public partial class SqlSubQueryColumn
+	{
+		/// <summary>A sub-query column named by name; the name is its alias only when hasAlias is set.</summary>
+		public SqlSubQueryColumn(string name, bool hasAlias, SqlSubQueryExpression expr) : base(name, hasAlias ? name : null)
+		{
+			this.expr = expr;
+		}
+	}
+}

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Text;
 
 namespace SqlFunctions {
-internal sealed class ByteCodec : CommonBase {
+internal sealed partial class ByteCodec : CommonBase {
 	public static byte[] CopyOf(byte[] _ref) {
 		if (_ref != null) {
 			return Slice(_ref, 0, _ref.Length);
