@@ -369,6 +369,37 @@ namespace SqlFunctions
 		Or
 	}
 
+	/// <summary>
+	/// The receiver of the XML reader's events (Epsilon forwards each one): text, namespace declarations,
+	/// element starts and ends, entities, comments, processing instructions, the document type and errors.
+	/// </summary>
+	internal interface XmlEventHandler
+	{
+		void qF(string text);
+
+		void xK(string prefix, string uri);
+
+		void qU(string uri);
+
+		void qB(string text);
+
+		void xM(string entityName, string[] text);
+
+		void yq(string namespaceUri, string localName, string qualifiedName, bool isEmpty);
+
+		void yI(string namespaceUri, string localName, string qualifiedName, bool isEmpty);
+
+		void qI(string declaration);
+
+		void qN(string comment);
+
+		void xx(string name, string data);
+
+		void qg(string docType);
+
+		void xp(int code, string message);
+	}
+
 	internal interface RowKey
 	{
 	}
