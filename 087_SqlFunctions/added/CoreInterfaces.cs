@@ -9,7 +9,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>A row of a grouped result: the range of source rows it covers and its grouping depth.</summary>
-	internal interface IRow
+	internal interface IRow : System.Collections.Generic.IEnumerable<IComparableValue>
 	{
 		int GetMinimum();
 
@@ -398,6 +398,20 @@ namespace SqlFunctions
 		void qg(string docType);
 
 		void xp(int code, string message);
+	}
+
+	/// <summary>The receiver of the JSON reader's events: text, names, values, the culture to use, and errors.</summary>
+	internal interface JsonHandler
+	{
+		void V(string text);
+
+		void f(string name);
+
+		void V(int code, string message);
+
+		void Q(string value);
+
+		void k(string culture);
 	}
 
 	internal interface RowKey

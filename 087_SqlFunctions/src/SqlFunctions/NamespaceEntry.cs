@@ -2,7 +2,7 @@ using SqlFunctions;
 using System;
 
 namespace SqlFunctions {
-internal sealed class NamespaceEntry : CloneableBase {
+internal sealed partial class NamespaceEntry : CloneableBase {
 	private string uri;
 	private string prefix;
 
