@@ -414,6 +414,16 @@ namespace SqlFunctions
 		void k(string culture);
 	}
 
+	/// <summary>A reader of an archive entry header: where the entry's record starts, its attributes and its offset.</summary>
+	internal interface ArchiveHeaderReader
+	{
+		BufferPointer f();
+
+		short a();
+
+		short j();
+	}
+
 	internal interface RowKey
 	{
 	}
