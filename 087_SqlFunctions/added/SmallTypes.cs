@@ -31,3 +31,30 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>A failure of a statement on the server, with its code (retried by SqlWriteCommand, recorded by the executor).</summary>
+	internal class ExecutionError : ProviderException
+	{
+		public ExecutionError(string code, string message) : base(code, message)
+		{
+		}
+	}
+
+	/// <summary>An HTTP or socket failure with its status code (i()): 301, 504, the WinSock codes of a broken connection.</summary>
+	internal class HttpStatusException : ProviderException
+	{
+		private readonly int status;
+
+		public HttpStatusException(int status, string message) : base(status.ToString(System.Globalization.CultureInfo.InvariantCulture), message)
+		{
+			this.status = status;
+		}
+
+		public int i()
+		{
+			return status;
+		}
+	}
+}

@@ -155,5 +155,14 @@ namespace SqlFunctions
 			}
 			return string.Compare(text, offset, other, otherOffset, length, StringComparison.OrdinalIgnoreCase) == 0;
 		}
+		/// <summary>The local path of a file:// URI; any other path as it is.</summary>
+		public static string w(string path)
+		{
+			if (path != null && path.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
+			{
+				return new Uri(path).LocalPath;
+			}
+			return path;
+		}
 	}
 }
