@@ -62,4 +62,18 @@ public class HashAndMatchFormatterTests
         Assert.Equal("non", Call(new IfMatches(), "Orders", "*#Cache", "oui", "non"));
         Assert.Equal("true", Call(new IfMatches(), "abc", "a?c"));
     }
+
+    [Fact]
+    public void Urlencode_d_une_URL_entiere_n_encode_que_la_requete()
+    {
+        Assert.Equal("http://h/p?a%20b=c%26d&flag", Call(new UrlEncodeFormatter(), "http://h/p?a b=c%26d&flag", "false"));
+        Assert.Equal("http%3A%2F%2Fh%2Fp", Call(new UrlEncodeFormatter(), "http://h/p"));
+    }
+
+    [Fact]
+    public void Jsescape_echappe_sur_une_ligne_et_entoure_de_guillemets_sur_demande()
+    {
+        Assert.Equal(@"a\\b\nc\'d", Call(new JsEscapeFormatter(), "a\\b\nc'd"));
+        Assert.Equal("\"x\\\"y\"", Call(new JsEscapeFormatter(), "x\"y", "TRUE"));
+    }
 }
