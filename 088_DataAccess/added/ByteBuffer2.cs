@@ -5,13 +5,14 @@ using System.Text;
 namespace DataAccess
 {
 	/// <summary>
-	/// A growable byte buffer that the protocol components use for both bytes and text (text is kept as UTF-8).
+	/// A growable byte buffer that the protocol components use for both bytes and text: each character of a text is
+	/// one byte (ISO-8859-1), so binary content read as text and written back keeps its bytes.
 	/// M(text) sets the content, x(text)/qN(text) append text, M() gives the bytes and f() the text, k() the
 	/// length, l() clears it.
 	/// </summary>
 	internal sealed class ByteBuffer2
 	{
-		private static readonly Encoding TextEncoding = new UTF8Encoding(false);
+		private static readonly Encoding TextEncoding = Encoding.Latin1;
 
 		private byte[] data = new byte[0];
 		private int length;
@@ -121,6 +122,29 @@ namespace DataAccess
 		{
 			Grow(1);
 			data[length++] = b;
+		}
+
+		/// <summary>Replaces the content with the first count characters of the text.</summary>
+		public void E(string text, int count)
+		{
+			M(text.Substring(0, count));
+		}
+
+		/// <summary>Whether the content equals the first count bytes.</summary>
+		public bool T(byte[] bytes, int count)
+		{
+			if (count != length)
+			{
+				return false;
+			}
+			for (int i = 0; i < count; i++)
+			{
+				if (data[i] != bytes[i])
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 
 		/// <summary>Whether the content equals the bytes.</summary>
