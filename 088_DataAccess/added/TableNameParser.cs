@@ -1,0 +1,15 @@
+using EvdeFen.Sql;
+
+namespace DataAccess
+{
+	/// <summary>Helpers that read names and parameters out of parsed statements.</summary>
+	internal static partial class TableNameParser
+	{
+		/// <summary>Whether the expression is a statement parameter (@name, ?).</summary>
+		public static bool i(SqlExpression expr)
+		{
+			SqlValueExpression value = expr as SqlValueExpression;
+			return value != null && value.IsParameter();
+		}
+	}
+}
