@@ -20,6 +20,16 @@ namespace DataAccess
 		public static byte[] CopyRange(byte[] a, int b, int c) { byte[] result = new byte[c]; Array.Copy(a, b, result, 0, c); return result; }
 
 		public static bool TQ(string a) { return a == null || a.Length == 0; }
+		/// <summary>A copy of the bytes, in reverse order when reverse is true.</summary>
+		public static byte[] x(byte[] a, bool reverse)
+		{
+			byte[] r = (byte[])a.Clone();
+			if (reverse)
+			{
+				Array.Reverse(r);
+			}
+			return r;
+		}
 		/// <summary>The text form of a GUID held in 16 bytes (the byte order of System.Guid).</summary>
 		public static string TM(byte[] a) { return new Guid(a).ToString(); }
 		public static string Substring(string a, int b, int c) { return a.Substring(b, c); }
