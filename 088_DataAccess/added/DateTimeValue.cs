@@ -16,7 +16,18 @@ namespace DataAccess
 			this.value = value;
 		}
 
+		/// <summary>The current local time.</summary>
+		protected DateTimeValue() : this(DateTime.Now)
+		{
+		}
+
 		public static DateTime U() { return DateTime.Now; }
+
+		/// <summary>A value of the current time (of the same kind of clock).</summary>
+		public virtual DateTimeValue Refresh() { return new DateTimeValue(DateTime.Now); }
+
+		/// <summary>The value formatted with a .NET format string.</summary>
+		public virtual string Format(string format) { return value.ToString(format, CultureInfo.InvariantCulture); }
 
 		public static bool IsLeapYear(int year) { return DateTime.IsLeapYear(year); }
 
