@@ -36,6 +36,17 @@ namespace DataAccess
 		public void WriteByte(int a) { Grow(1); data[length++] = (byte) a; }
 		public void f(byte a) { WriteByte(a); }
 		public void D(int a) { WriteByte(a); }
+
+		/// <summary>Whether the bytes end with the suffix.</summary>
+		public static bool n(byte[] data, byte[] suffix)
+		{
+			if (data.Length < suffix.Length) return false;
+			for (int i = 0; i < suffix.Length; i++)
+			{
+				if (data[data.Length - suffix.Length + i] != suffix[i]) return false;
+			}
+			return true;
+		}
 		public void appendByte(byte a) { WriteByte(a); }
 		public void Append(byte a) { WriteByte(a); }
 		public void C(byte[] a) { Write(a, 0, a.Length); }

@@ -71,3 +71,57 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 	}
 }
+
+namespace System.Data.CData.GoogleAnalytics.Tests
+{
+	using System.IO;
+	using System.IO.Compression;
+	using DataAccess;
+	using Xunit;
+
+	/// <summary>The driver's deflate and zlib writers.</summary>
+	public class CompressionTests
+	{
+		private static readonly byte[] Text = System.Text.Encoding.ASCII.GetBytes("header: value\r\nheader: value\r\nheader: value\r\n");
+
+		[Fact]
+		public void DeflateCodecOutputInflatesBackAndItsSyncTrailerIsStripped()
+		{
+			DeflateCodec codec = new DeflateCodec();
+			byte[] flushed = codec.Compress(Text, 0, Text.Length, false);
+			Assert.Equal(new byte[] { 0, 0, 0xFF, 0xFF }, flushed[^4..]);
+			byte[] stripped = DeflateCodec.RemoveTrailer(flushed);
+			Assert.Equal(flushed.Length - 4, stripped.Length);
+			Assert.Equal(flushed, DeflateCodec.AddTrailer(stripped));
+
+			using MemoryStream inflated = new MemoryStream();
+			using (DeflateStream inflater = new DeflateStream(new MemoryStream(flushed), CompressionMode.Decompress))
+			{
+				inflater.CopyTo(inflated);
+			}
+			Assert.Equal(Text, inflated.ToArray());
+		}
+
+		[Fact]
+		public void ZlibStreamHasItsHeaderAndAdlerTrailerAndInflatesBack()
+		{
+			MemoryOutputStream output = new MemoryOutputStream();
+			ZlibOutputStream zlib = new ZlibOutputStream(output);
+			zlib.Write(Text, 0, Text.Length);
+			zlib.uZ();
+			byte[] written = output.ToArray();
+
+			Assert.Equal(new byte[] { 0x78, 0x9C }, written[..2]);
+			Adler32Checksum checksum = new Adler32Checksum();
+			checksum.Update(Text, 0, Text.Length);
+			Assert.Equal(checksum.GetBytes(), written[^4..]);
+
+			using MemoryStream inflated = new MemoryStream();
+			using (ZLibStream inflater = new ZLibStream(new MemoryStream(written), CompressionMode.Decompress))
+			{
+				inflater.CopyTo(inflated);
+			}
+			Assert.Equal(Text, inflated.ToArray());
+		}
+	}
+}
