@@ -18,5 +18,14 @@ namespace DataAccess
 		bool IsCaseSensitive();
 		System.Collections.Hashtable GetAttributes();
 		System.Collections.ArrayList GetItems();
+		void RemoveAttribute(string a);
+
+		// The short names under which the OAuth and script code reach the same operations.
+		string dL(string a) { return GetValue(a); }
+		void cH(string a, string b) { SetValue(a, b); }
+		void dG(string a) { RemoveAttribute(a); }
+		int ds(string a) { return GetValueCount(a); }
+		string cQ(string a, int b) { return GetValueAt(a, b); }
+		void dm(bool a) { SetWritable(a); }
 	}
 }
