@@ -77,6 +77,7 @@ namespace DataAccess
 		public static System.Text.Encoding f() { return GetDefaultEncoding(); }
 		public static bool AreEqual(string a, string d) { return a == null ? d == null : a.Equals(d); }
 		public static bool Matches(string a, string d) { return EqualsIgnoreCase(a, d); }
+		public static bool o(string a, string d) { return EqualsIgnoreCase(a, d); }
 	}
 
 	public partial class TextBuffer

@@ -19,6 +19,13 @@ namespace DataAccess
 	{
 	}
 
+	/// <summary>Receives the elements of an XML document as a parser reads them.</summary>
+	internal interface IXmlHandler
+	{
+		void StartElement(string uri, string localName, string qualifiedName, bool isEmpty);
+		void EndElement(string uri, string localName, string qualifiedName, bool isEmpty);
+	}
+
 	/// <summary>Tells whether two tables of a statement are the same (by name or alias).</summary>
 	internal interface ITableMatcher
 	{

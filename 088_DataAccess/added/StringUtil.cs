@@ -12,6 +12,54 @@ namespace DataAccess
 	{
 		public static bool IsNullOrEmpty(string a) { return a == null || a.Length == 0; }
 
+		/// <summary>XML text with its entity and character references (&amp;lt; &amp;#65; &amp;#x41; ...) replaced by the characters.</summary>
+		public static string aU(string a)
+		{
+			if (a == null || a.IndexOf('&') < 0)
+			{
+				return a;
+			}
+			StringBuilder sb = new StringBuilder(a.Length);
+			for (int i = 0; i < a.Length; i++)
+			{
+				int end = a[i] == '&' ? a.IndexOf(';', i + 1) : -1;
+				if (end < 0)
+				{
+					sb.Append(a[i]);
+					continue;
+				}
+				string name = a.Substring(i + 1, end - i - 1);
+				string text = null;
+				switch (name)
+				{
+					case "lt": text = "<"; break;
+					case "gt": text = ">"; break;
+					case "amp": text = "&"; break;
+					case "quot": text = "\""; break;
+					case "apos": text = "'"; break;
+					default:
+						int code;
+						if (name.StartsWith("#x", StringComparison.OrdinalIgnoreCase) && int.TryParse(name.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out code))
+						{
+							text = char.ConvertFromUtf32(code);
+						}
+						else if (name.StartsWith("#", StringComparison.Ordinal) && int.TryParse(name.Substring(1), NumberStyles.Integer, CultureInfo.InvariantCulture, out code))
+						{
+							text = char.ConvertFromUtf32(code);
+						}
+						break;
+				}
+				if (text == null)
+				{
+					sb.Append(a[i]);
+					continue;
+				}
+				sb.Append(text);
+				i = end;
+			}
+			return sb.ToString();
+		}
+
 		/// <summary>The values joined with the separator (a null value counts as empty).</summary>
 		public static string Ya(string separator, string[] values) { return values == null ? "" : string.Join(separator, values); }
 
