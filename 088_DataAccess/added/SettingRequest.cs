@@ -61,6 +61,7 @@ namespace DataAccess
 			return int.TryParse(argument.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : -1;
 		}
 		public int Index() { return GetIndex(); }
+		public int a() { return GetIndex(); }
 
 		/// <summary>The value given after "=" ("" when none).</summary>
 		public string p() { return value ?? ""; }
