@@ -106,6 +106,18 @@ namespace DataAccess
 			buffer.Write(content, 0, content.Length);
 		}
 
+		/// <summary>Wraps everything written so far into one SEQUENCE.</summary>
+		public void pK()
+		{
+			k(0x30);
+		}
+
+		/// <summary>Appends bytes that are already DER-encoded.</summary>
+		public void z(byte[] encoded)
+		{
+			buffer.Write(encoded, 0, encoded.Length);
+		}
+
 		/// <summary>Appends an already encoded node.</summary>
 		public void T(SignedCms node)
 		{
@@ -205,6 +217,139 @@ namespace DataAccess
 				offset = DecodeEndOfContents(data, offset);
 			}
 			return offset;
+		}
+	}
+}
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The mask generation algorithm of RSA OAEP and PSS (RFC 8017): SEQUENCE { algorithm OID, hash algorithm Y };
+	/// MGF1 with SHA-1 by default.
+	/// </summary>
+	internal sealed class loU : Asn1Element
+	{
+		internal Asn1ObjectIdentifier algorithmOid = new Asn1ObjectIdentifier();
+		internal AlgorithmIdentifier Y = new AlgorithmIdentifier();
+
+		public loU()
+		{
+			ExpectedTag = 48;
+			algorithmOid.OidValue = "1.2.840.113549.1.1.8";
+			Y.algorithmOid.OidValue = "1.3.14.3.2.26";
+		}
+
+		public override void Encode(Asn1Reader output)
+		{
+			Asn1Reader content = new Asn1Reader();
+			algorithmOid.Encode(content);
+			Y.Encode(content);
+			content.k(ExpectedTag);
+			output.T(content.pF());
+		}
+
+		protected internal override int DecodeContent(byte[] data, int offset)
+		{
+			offset = algorithmOid.DecodeFrom(data, offset);
+			if (!algorithmOid.Complete)
+			{
+				return offset;
+			}
+			offset = Y.DecodeFrom(data, offset);
+			if (!Y.Complete)
+			{
+				return offset;
+			}
+			return DecodeEndOfContents(data, offset);
+		}
+	}
+
+	/// <summary>
+	/// The parameters of RSASSA-PSS (RFC 8017): SEQUENCE { [0] hash algorithm, [1] mask generation algorithm,
+	/// [2] salt length, [3] trailer field }, each optional, with SHA-1, MGF1-SHA-1, 20 and 1 by default.
+	/// </summary>
+	internal sealed class loz : Asn1Element
+	{
+		internal AlgorithmIdentifier hashAlgorithm = new AlgorithmIdentifier();
+		internal loU maskGenAlgorithm = new loU();
+		internal int saltLength = 20;
+		internal int trailerField = 1;
+
+		public loz()
+		{
+			ExpectedTag = 48;
+			hashAlgorithm.algorithmOid.OidValue = "1.3.14.3.2.26";
+		}
+
+		public override void Encode(Asn1Reader output)
+		{
+			Asn1Reader content = new Asn1Reader();
+			if (!hashAlgorithm.algorithmOid.OidValue.Equals("1.3.14.3.2.26"))
+			{
+				Asn1Reader tagged = new Asn1Reader();
+				hashAlgorithm.Encode(tagged);
+				tagged.k(160);
+				content.T(tagged.pF());
+			}
+			if (!maskGenAlgorithm.Y.algorithmOid.OidValue.Equals("1.3.14.3.2.26"))
+			{
+				Asn1Reader tagged = new Asn1Reader();
+				maskGenAlgorithm.Encode(tagged);
+				tagged.k(161);
+				content.T(tagged.pF());
+			}
+			if (saltLength != 20)
+			{
+				Asn1Reader tagged = new Asn1Reader();
+				tagged.b(saltLength, 2);
+				tagged.k(162);
+				content.T(tagged.pF());
+			}
+			if (trailerField != 1)
+			{
+				Asn1Reader tagged = new Asn1Reader();
+				tagged.b(trailerField, 2);
+				tagged.k(163);
+				content.T(tagged.pF());
+			}
+			content.k(ExpectedTag);
+			output.T(content.pF());
+		}
+
+		/// <summary>Each field is present only when its context tag (160 to 163) comes next.</summary>
+		protected internal override int DecodeContent(byte[] data, int offset)
+		{
+			if (offset < data.Length && ReadByte(data, offset) == 160)
+			{
+				hashAlgorithm = new AlgorithmIdentifier();
+				hashAlgorithm.Decode(ReadTagged(data, ref offset, 160));
+			}
+			if (offset < data.Length && ReadByte(data, offset) == 161)
+			{
+				maskGenAlgorithm = new loU();
+				maskGenAlgorithm.Decode(ReadTagged(data, ref offset, 161));
+			}
+			if (offset < data.Length && ReadByte(data, offset) == 162)
+			{
+				Asn1Integer value = new Asn1Integer();
+				value.Decode(ReadTagged(data, ref offset, 162));
+				saltLength = value.IntegerValue;
+			}
+			if (offset < data.Length && ReadByte(data, offset) == 163)
+			{
+				Asn1Integer value = new Asn1Integer();
+				value.Decode(ReadTagged(data, ref offset, 163));
+				trailerField = value.IntegerValue;
+			}
+			return DecodeEndOfContents(data, offset);
+		}
+
+		private static byte[] ReadTagged(byte[] data, ref int offset, int tag)
+		{
+			Asn1Element element = new Asn1Element();
+			element.SetExpectedTag(tag);
+			offset = element.DecodeFrom(data, offset);
+			return element.Content;
 		}
 	}
 }

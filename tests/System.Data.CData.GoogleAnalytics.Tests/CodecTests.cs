@@ -125,3 +125,34 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 	}
 }
+
+namespace System.Data.CData.GoogleAnalytics.Tests
+{
+	using DataAccess;
+	using Xunit;
+
+	/// <summary>Algorithm identifiers and their parameters.</summary>
+	public class AlgorithmIdentifierTests
+	{
+		[Fact]
+		public void PssIdentifierDecodesItsParametersAndLeavesDefaultsOut()
+		{
+			AlgorithmIdentifier pss = new AlgorithmIdentifier();
+			pss.algorithmOid.OidValue = "1.2.840.113549.1.1.10";
+			loz parameters = new loz();
+			parameters.hashAlgorithm.algorithmOid.OidValue = "2.16.840.1.101.3.4.2.1";
+			parameters.hashAlgorithm.parameterValue.SetEnabled(false);
+			parameters.saltLength = 32;
+			pss.parameterValue = parameters;
+
+			AlgorithmIdentifier read = new AlgorithmIdentifier();
+			read.Decode(pss.GetEncoded());
+
+			loz readParameters = Assert.IsType<loz>(read.parameterValue);
+			Assert.Equal("2.16.840.1.101.3.4.2.1", readParameters.hashAlgorithm.algorithmOid.OidValue);
+			Assert.Equal(32, readParameters.saltLength);
+			Assert.Equal(1, readParameters.trailerField);
+			Assert.Equal("1.3.14.3.2.26", readParameters.maskGenAlgorithm.Y.algorithmOid.OidValue);
+		}
+	}
+}
