@@ -38,6 +38,10 @@ namespace VelmeRex.BI.Classe.DTO
         public const string CHAMP_GRAPHIQUE = "CenterChampChart";
         public const string PROPRIETE_CALCULID = "calulId";
         public const string CALCULID = "CalculId";
+        public const string PROPRIETE_ISCUSTOMFORMAT = "isCustomFormat";
+        public const string PROPRIETE_COULEUR = "colorCustomFormat";
+        public const string PROPRIETE_ISAPPLYTOTEXT = "isApplyToText";
+        public const string FORMAT = "BlockFormat";
     }
 
     /// <summary>Message of a copy between two types: CONVERSION_ICOPIABLE_IMPOSSIBLE + source type + VERS + target type.</summary>
@@ -72,5 +76,36 @@ namespace VelmeRex.BI.Classe.DTO
         public const string EchelleAxeGraphique = nameof(EchelleAxeGraphique);
         public const string ElementObsolete = nameof(ElementObsolete);
         public const string GlossaryItem = nameof(GlossaryItem);
+    }
+}
+
+namespace VelmeRex.BI.Classe.DTO
+{
+    /// <summary>Persistence keys of CouleurCenterDTO; each key is its own name.</summary>
+    internal static class CouleurCenterProps
+    {
+        public const string indexCouleur = nameof(indexCouleur);
+        public const string nuance = nameof(nuance);
+    }
+
+    /// <summary>Class keys of the Center DTOs; each key is its own name.</summary>
+    internal static class CenterClassesAutomatized
+    {
+        public const string couleur = nameof(couleur);
+    }
+
+    /// <summary>Message of a copy between two types: IrrecevableCast 'source type' Vers 'target type'.</summary>
+    internal static class Libelle
+    {
+        public const string IrrecevableCast = "Conversion irrecevable du type";
+        public const string Vers = "vers le type";
+    }
+}
+
+namespace VelmeRex.BI.Classe
+{
+    /// <summary>The error codes of the Center that CodeErreurHelper checks (by reflection) to be set and distinct; no caller names a code.</summary>
+    public static class CodeErreurCenter
+    {
     }
 }
