@@ -17,7 +17,7 @@ namespace VelmeRex.BI.Classe
     /// </summary>
     [ClasseAutomatized(Cle = "CenterColor")]
     [Obsolete]
-    public sealed class CouleurCenter : IEnregistrable
+    public sealed class CouleurCenter : IEnregistrable, ICopyable
     {
         /// <summary>
         /// Marks "no colour" only when both IndexCouleur and Nuance equal it; -1 is the separate

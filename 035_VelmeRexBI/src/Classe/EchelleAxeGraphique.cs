@@ -90,7 +90,7 @@ namespace VelmeRex.BI.Classe
             this.Initialiser();
             RetourAvecListErreur retour = new RetourAvecListErreur();
 
-            this.Type = groupe.GetProprieteAndRemove<EnumEchelleAxeGraphique>("Type", null, EnumEchelleAxeGraphique.Automatique);
+            this.Type = groupe.GetProprieteAndRemove<EnumEchelleAxeGraphique>("Type", null, EnumEchelleAxeGraphique.Auto);
             this.Maximum = groupe.GetProprieteAndRemove("Max", null, "100000,0");
             this.Minimum = groupe.GetProprieteAndRemove("Min", null, "-1000,0");
 
@@ -101,7 +101,7 @@ namespace VelmeRex.BI.Classe
         {
             // Values equal to the default are passed with that default, so an axis left at its
             // defaults is written with its defaults as reference.
-            groupe.AjouterValeur<EnumEchelleAxeGraphique>(this.Type, "Type", EnumEchelleAxeGraphique.Automatique);
+            groupe.AjouterValeur<EnumEchelleAxeGraphique>(this.Type, "Type", EnumEchelleAxeGraphique.Auto);
             groupe.AjouterValeur(this.Maximum, "Max", "100000,0");
             groupe.AjouterValeur(this.Minimum, "Min","-1000,0");
         }
@@ -121,7 +121,7 @@ namespace VelmeRex.BI.Classe
 
         private void Initialiser()
         {
-            this.Type = EnumEchelleAxeGraphique.Automatique;
+            this.Type = EnumEchelleAxeGraphique.Auto;
             this.Maximum = "100000,0";
             this.Minimum = "-1000,0";
         }
