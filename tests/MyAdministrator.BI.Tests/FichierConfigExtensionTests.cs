@@ -68,6 +68,21 @@ namespace MyAdministrator.BI.Tests
             Assert.Throws<MyCore.FW.Classe.InterneException>(() => config.Copy(new ComptePresentationFictif(), default));
         }
 
+        [Fact]
+        public void ExtensionCommercialeOuVerrouilleeEstVerrouillee()
+        {
+            var libre = new ProjetExtension { Type = EnumTypeExportExtension.Libre };
+            var commerciale = new ProjetExtension { Type = EnumTypeExportExtension.Commercial, CleProduit = "CLE-42" };
+            var sansCle = new ProjetExtension();
+
+            Assert.False(libre.IsVerrouilled);
+            Assert.False(libre.IsCommercial);
+            Assert.True(commerciale.IsVerrouilled);
+            Assert.True(commerciale.IsCommercial);
+            Assert.True(sansCle.IsVerrouilled);
+            Assert.False(sansCle.IsCommercial);
+        }
+
         private sealed class ComptePresentationFictif : MyKernel.BI.BI.Interface.ICopyable
         {
             public MyKernel.BI.BI.Interface.ICopyable CreerInstance() => new ComptePresentationFictif();

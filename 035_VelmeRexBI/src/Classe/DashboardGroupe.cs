@@ -114,7 +114,7 @@ namespace VelmeRex.BI.Classe
         {
             EnumDroit droit = this.Droit.GetDroitUtilisateur(gestion, utilisateurLogged);
             // Admin is accepted outright before the general modification test on the right.
-            if (droit == EnumDroit.Admin)
+            if (droit == EnumDroit.Proprietaire)
             {
                 return true;
             }
