@@ -35,6 +35,33 @@ namespace VelmeRex.BI.Tests
         }
 
         [Fact]
+        public void ResultatDeKpiEnvoyeAuCenterSeRelitAvecSesValeursTypees()
+        {
+            var kpi = new ResultEngineKPIDTO("R1", "Chiffre d'affaires")
+            {
+                ValeurPrincipale = new ResultValueDTO { Valeur = 120.5m, Type = MyKernel.BI.BI.MyEnum.EnumChamp.Decimal, Masque = "# ##0.00" },
+                Comparaison1Valeur = new ResultValueDTO { Valeur = 100, Type = MyKernel.BI.BI.MyEnum.EnumChamp.Entier, Masque = "0" },
+                Comparaison1Variation = new ResultValueDTO { Valeur = 0.205d, Type = MyKernel.BI.BI.MyEnum.EnumChamp.Decimal, Masque = "0.0 %" }
+            };
+            var groupe = new GroupePersistantDico(kpi.Cle);
+            kpi.Enregistrer(groupe, EnumEnregistrerArgs.Defaut);
+
+            string xml = ConvertisseurToXML.ToStringXML(groupe);
+            GroupePersistantDico relu = ConvertisseurFromXML.GroupeFromXML(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)), null, false);
+            var kpiRelu = new ResultEngineKPIDTO();
+
+            Assert.True(kpiRelu.Charger(relu, EnumEnregistrerArgs.Defaut, false).IsOperationReussie);
+            Assert.Equal("R1", kpiRelu.RequestId);
+            Assert.Equal("Chiffre d'affaires", kpiRelu.Titre);
+            Assert.Equal(120.5m, kpiRelu.ValeurPrincipale.Valeur);
+            Assert.Equal("# ##0.00", kpiRelu.ValeurPrincipale.Masque);
+            Assert.Equal(100, kpiRelu.Comparaison1Valeur.Valeur);
+            Assert.Equal(0.205d, kpiRelu.Comparaison1Variation.Valeur);
+            Assert.Null(kpiRelu.Comparaison2Valeur);
+            Assert.Null(kpiRelu.TendanceSymbole);
+        }
+
+        [Fact]
         public void CopieDUnChampDUnAutreGenreEstRefusee()
         {
             var champ = new CenterChampChartDTO();
