@@ -29,7 +29,7 @@ public sealed class ComptePresentation : IEnregistrable, ICopyable
     {
         // Defaults to the "none" provider so the property is not null before InitialiserFrom is
         // called.
-        _ConfigurationIdentityProvider = ConfigurationIdentityProviderAucun.Instance;
+        _ConfigurationIdentityProvider = new ConfigurationIdentityProviderAucun();
         Init();
     }
 
