@@ -32,7 +32,7 @@ namespace MyKernel.RPC.Client.Converters.Requeteurs
         public static List<List<object>> ToObjet(this ListListObjectProto listeProto)
         {
             var result = new List<List<object>>();
-            listeProto.Liste?.ForEach(e => result.Add(e.Liste.ToObjet()));
+            listeProto.Liste?.ForEach(e => result.Add(e.ToObjet()));
             return result;
         }
         
@@ -59,7 +59,7 @@ namespace MyKernel.RPC.Client.Converters.Requeteurs
             {
                 return new RetourListListObjectProto
                 {
-                    Erreur = objet.ToProto()
+                    Erreur = ConverterIdentityHelper.ToProto(objet)
                 };
             }
             
@@ -87,7 +87,7 @@ namespace MyKernel.RPC.Client.Converters.Requeteurs
             {
                 return new RetourListObjectProto
                 {
-                    Erreur = objet.ToProto()
+                    Erreur = ConverterIdentityHelper.ToProto(objet)
                 };
             }
             
@@ -137,7 +137,7 @@ namespace MyKernel.RPC.Client.Converters.Requeteurs
             {
                 return new RetourCurrentProto
                 {
-                    Erreur = objet.ToProto()
+                    Erreur = ConverterIdentityHelper.ToProto(objet)
                 };
             }
             
@@ -207,7 +207,7 @@ namespace MyKernel.RPC.Client.Converters.Requeteurs
             {
                 return new GetTableDonneeResponse()
                 {
-                    Erreur = objet.ToProto()
+                    Erreur = ConverterIdentityHelper.ToProto(objet)
                 };
             }
             

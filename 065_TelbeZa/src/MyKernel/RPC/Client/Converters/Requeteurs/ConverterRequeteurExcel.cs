@@ -67,9 +67,9 @@ public static class ConverterRequeteurExcel
 		ZoneProto zoneProto = new ()
 		{
 			Nom = zone.Nom,
-			IsFeuille = zone.IsFeuille,
+			IsFeuille = zone.IsZoneFeuille,
 			NomFeuille = zone.NomFeuille,
-			Range = zone.Range,
+			Range = zone.Reference,
 			Commentaire = zone.Commentaire
 		};
 		return zoneProto;

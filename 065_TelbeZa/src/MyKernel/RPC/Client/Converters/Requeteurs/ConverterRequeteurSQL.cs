@@ -360,9 +360,9 @@ namespace MyKernel.RPC.Client.Converters.Requeteurs
                     return EnumConnexionProto.Undefined;
                 case EnumConnexion.Fichier:
                     return EnumConnexionProto.Fichier;
-                case EnumConnexion.As400Natif:
+                case EnumConnexion.AS400Natif:
                     return EnumConnexionProto.As400Natif;
-                case EnumConnexion.As400OleDb:
+                case EnumConnexion.AS400OleDB:
                     return EnumConnexionProto.As400OleDb;
                 case EnumConnexion.Firebird:
                     return EnumConnexionProto.Firebird;
@@ -370,55 +370,55 @@ namespace MyKernel.RPC.Client.Converters.Requeteurs
                     return EnumConnexionProto.Informix;
                 case EnumConnexion.Interbase:
                     return EnumConnexionProto.Interbase;
-                case EnumConnexion.MySql:
+                case EnumConnexion.MySQL:
                     return EnumConnexionProto.MySql;
-                case EnumConnexion.MariaDb:
+                case EnumConnexion.MariaDB:
                     return EnumConnexionProto.MariaDb;
-                case EnumConnexion.Odbc:
+                case EnumConnexion.ODBC:
                     return EnumConnexionProto.Odbc;
-                case EnumConnexion.OleDb:
+                case EnumConnexion.OleDB:
                     return EnumConnexionProto.OleDb;
                 case EnumConnexion.Oracle:
                     return EnumConnexionProto.Oracle;
-                case EnumConnexion.PostgreSql:
+                case EnumConnexion.PostgreSQL:
                     return EnumConnexionProto.PostgreSql;
-                case EnumConnexion.Sqlserver:
+                case EnumConnexion.SQLServer:
                     return EnumConnexionProto.Sqlserver;
-                case EnumConnexion.Sqlite:
+                case EnumConnexion.SQLite:
                     return EnumConnexionProto.Sqlite;
-                case EnumConnexion.SqliteNatif:
+                case EnumConnexion.SQLiteNatif:
                     return EnumConnexionProto.SqliteNatif;
-                case EnumConnexion.AccessOleDb:
+                case EnumConnexion.AccessOleDB:
                     return EnumConnexionProto.AccessOleDb;
-                case EnumConnexion.Odbcfirebird:
+                case EnumConnexion.ODBCFirebird:
                     return EnumConnexionProto.Odbcfirebird;
-                case EnumConnexion.Odbcinterbase:
+                case EnumConnexion.ODBCInterbase:
                     return EnumConnexionProto.Odbcinterbase;
-                case EnumConnexion.OdbcmySql:
+                case EnumConnexion.ODBCMySQL:
                     return EnumConnexionProto.OdbcmySql;
-                case EnumConnexion.OdbcmariaDb:
+                case EnumConnexion.ODBCMariaDB:
                     return EnumConnexionProto.OdbcmariaDb;
-                case EnumConnexion.Odbcoracle:
+                case EnumConnexion.ODBCOracle:
                     return EnumConnexionProto.Odbcoracle;
-                case EnumConnexion.Odbcsqlserver:
+                case EnumConnexion.ODBCSQLServer:
                     return EnumConnexionProto.Odbcsqlserver;
-                case EnumConnexion.OdbcpostgreSql:
+                case EnumConnexion.ODBCPostgreSQL:
                     return EnumConnexionProto.OdbcpostgreSql;
-                case EnumConnexion.Odbcas400:
+                case EnumConnexion.ODBCAS400:
                     return EnumConnexionProto.Odbcas400;
-                case EnumConnexion.Odbcsaphana:
+                case EnumConnexion.ODBCSAPHana:
                     return EnumConnexionProto.Odbcsaphana;
-                case EnumConnexion.HyperFileOleDb:
+                case EnumConnexion.HyperFileOleDB:
                     return EnumConnexionProto.HyperFileOleDb;
                 case EnumConnexion.OracleClient:
                     return EnumConnexionProto.OracleClient;
                 case EnumConnexion.WebService:
                     return EnumConnexionProto.WebService;
-                case EnumConnexion.CdataRest:
+                case EnumConnexion.CDataRest:
                     return EnumConnexionProto.CdataRest;
-                case EnumConnexion.CdataConnectCloud:
+                case EnumConnexion.CDataConnectCloud:
                     return EnumConnexionProto.CdataConnectCloud;
-                case EnumConnexion.CdataOdata:
+                case EnumConnexion.CDataOData:
                     return EnumConnexionProto.CdataOdata;
                 default:
                     // Any value added to EnumConnexion without a matching case here fails at send
@@ -442,9 +442,9 @@ namespace MyKernel.RPC.Client.Converters.Requeteurs
                 case EnumConnexionProto.Fichier:
                     return EnumConnexion.Fichier;
                 case EnumConnexionProto.As400Natif:
-                    return EnumConnexion.As400Natif;
+                    return EnumConnexion.AS400Natif;
                 case EnumConnexionProto.As400OleDb:
-                    return EnumConnexion.As400OleDb;
+                    return EnumConnexion.AS400OleDB;
                 case EnumConnexionProto.Firebird:
                     return EnumConnexion.Firebird;
                 case EnumConnexionProto.Informix:
@@ -452,55 +452,55 @@ namespace MyKernel.RPC.Client.Converters.Requeteurs
                 case EnumConnexionProto.Interbase:
                     return EnumConnexion.Interbase;
                 case EnumConnexionProto.MySql:
-                    return EnumConnexion.MySql;
+                    return EnumConnexion.MySQL;
                 case EnumConnexionProto.MariaDb:
-                    return EnumConnexion.MariaDb;
+                    return EnumConnexion.MariaDB;
                 case EnumConnexionProto.Odbc:
-                    return EnumConnexion.Odbc;
+                    return EnumConnexion.ODBC;
                 case EnumConnexionProto.OleDb:
-                    return EnumConnexion.OleDb;
+                    return EnumConnexion.OleDB;
                 case EnumConnexionProto.Oracle:
                     return EnumConnexion.Oracle;
                 case EnumConnexionProto.PostgreSql:
-                    return EnumConnexion.PostgreSql;
+                    return EnumConnexion.PostgreSQL;
                 case EnumConnexionProto.Sqlserver:
-                    return EnumConnexion.Sqlserver;
+                    return EnumConnexion.SQLServer;
                 case EnumConnexionProto.Sqlite:
-                    return EnumConnexion.Sqlite;
+                    return EnumConnexion.SQLite;
                 case EnumConnexionProto.SqliteNatif:
-                    return EnumConnexion.SqliteNatif;
+                    return EnumConnexion.SQLiteNatif;
                 case EnumConnexionProto.AccessOleDb:
-                    return EnumConnexion.AccessOleDb;
+                    return EnumConnexion.AccessOleDB;
                 case EnumConnexionProto.Odbcfirebird:
-                    return EnumConnexion.Odbcfirebird;
+                    return EnumConnexion.ODBCFirebird;
                 case EnumConnexionProto.Odbcinterbase:
-                    return EnumConnexion.Odbcinterbase;
+                    return EnumConnexion.ODBCInterbase;
                 case EnumConnexionProto.OdbcmySql:
-                    return EnumConnexion.OdbcmySql;
+                    return EnumConnexion.ODBCMySQL;
                 case EnumConnexionProto.OdbcmariaDb:
-                    return EnumConnexion.OdbcmariaDb;
+                    return EnumConnexion.ODBCMariaDB;
                 case EnumConnexionProto.Odbcoracle:
-                    return EnumConnexion.Odbcoracle;
+                    return EnumConnexion.ODBCOracle;
                 case EnumConnexionProto.Odbcsqlserver:
-                    return EnumConnexion.Odbcsqlserver;
+                    return EnumConnexion.ODBCSQLServer;
                 case EnumConnexionProto.OdbcpostgreSql:
-                    return EnumConnexion.OdbcpostgreSql;
+                    return EnumConnexion.ODBCPostgreSQL;
                 case EnumConnexionProto.Odbcas400:
-                    return EnumConnexion.Odbcas400;
+                    return EnumConnexion.ODBCAS400;
                 case EnumConnexionProto.Odbcsaphana:
-                    return EnumConnexion.Odbcsaphana;
+                    return EnumConnexion.ODBCSAPHana;
                 case EnumConnexionProto.HyperFileOleDb:
-                    return EnumConnexion.HyperFileOleDb;
+                    return EnumConnexion.HyperFileOleDB;
                 case EnumConnexionProto.OracleClient:
                     return EnumConnexion.OracleClient;
                 case EnumConnexionProto.WebService:
                     return EnumConnexion.WebService;
                 case EnumConnexionProto.CdataRest:
-                    return EnumConnexion.CdataRest;
+                    return EnumConnexion.CDataRest;
                 case EnumConnexionProto.CdataConnectCloud:
-                    return EnumConnexion.CdataConnectCloud;
+                    return EnumConnexion.CDataConnectCloud;
                 case EnumConnexionProto.CdataOdata:
-                    return EnumConnexion.CdataOdata;
+                    return EnumConnexion.CDataOData;
                 default:
                     // Also reached when the message carries a number unknown to this side.
                     throw new ArgumentOutOfRangeException(nameof(enumConnexionProto), enumConnexionProto, null);

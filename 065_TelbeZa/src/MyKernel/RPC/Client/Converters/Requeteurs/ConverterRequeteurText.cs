@@ -14,7 +14,7 @@ namespace MyKernel.RPC.Client.Converters.Requeteurs
         {
             List<RetourAvecErreur<List<string>>> liste = new List<RetourAvecErreur<List<string>>>();
             // Each element is unwrapped separately, so one failed item does not affect the others.
-            listeProto.Liste?.ForEach(x => liste.Add(x.ToRetour()));
+            listeProto.Liste?.ForEach(x => liste.Add(x.ToRetourListeString()));
             return liste;
         }
 
