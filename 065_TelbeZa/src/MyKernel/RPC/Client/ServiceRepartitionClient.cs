@@ -1,14 +1,10 @@
 using Grpc.Core;
 using Grpc.Net.Client;
 using MyException.FW.Classe;
-using MyException.FW.Helpers;
 using MyException.FW.Interface;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.Helpers;
-using MyKernel.BI.Exception;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
-using TelbeZa.RPC.TestConnexion;
 using MyTranslation.FW;
 
 namespace MyKernel.RPC.Client;

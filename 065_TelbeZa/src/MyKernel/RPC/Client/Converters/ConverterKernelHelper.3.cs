@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MyCore.RPC.Client;
-using MyIdentity.RPC.Client.Converters;
 
 namespace MyKernel.RPC.Client.Converters
 {
@@ -15,7 +13,7 @@ namespace MyKernel.RPC.Client.Converters
         {
             // A null list throws only on first enumeration; changing the list mid-loop throws.
             foreach (var elm in @this)
-                yield return elm.ToConverter();
+                yield return elm.TupleToProto();
         }    
     }
 }
