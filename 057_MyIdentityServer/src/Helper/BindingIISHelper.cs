@@ -1,5 +1,4 @@
 using System;
-using MyIdentity.BI.Enumerator;
 
 namespace MyIdentity.Server.Helper;
 
