@@ -40,6 +40,13 @@ namespace ODataProvider {
 
         /// <summary>The text as bytes (UTF-8).</summary>
         public static byte[] WM(string s) { return System.Text.Encoding.UTF8.GetBytes(s); }
+        public static byte[] EncodeUtf8(string s) { return WM(s); }
+
+        /// <summary>count bytes of data from offset read as text (UTF-8, of which ASCII is part).</summary>
+        public static string Mh(byte[] data, int offset, int count) { return System.Text.Encoding.UTF8.GetString(data, offset, count); }
+
+        /// <summary>Whether two texts are equal ignoring case.</summary>
+        public static bool SQ(string a, string b) { return string.Equals(a, b, System.StringComparison.OrdinalIgnoreCase); }
 
         /// <summary>A copy of count bytes of data from offset.</summary>
         public static byte[] FD(byte[] data, int offset, int count) {
@@ -56,9 +63,10 @@ namespace ODataProvider {
         }
     }
 
-    /// <summary>Shared byte arrays of the driver's buffers (Empty2: no bytes).</summary>
+    /// <summary>Shared byte arrays of the driver's buffers (Empty2: no bytes; hdn: the carriage return that ends an OFTP command).</summary>
     internal partial class Buffers {
         public static readonly byte[] Empty2 = new byte[0];
+        public static readonly byte[] hdn = new byte[] { 0x0D };
     }
 
     /// <summary>The driver's source of random bytes (S: a new cryptographic generator).</summary>
