@@ -4,7 +4,7 @@ namespace ODataProvider {
     /// <summary>
     /// Carries the numeric code of a wrapped ProtocolException, or -1 when there is none.
     /// </summary>
-    internal class ErrorCodeException : Exception {
+    internal partial class ErrorCodeException : Exception {
         public ErrorCodeException() {
         }
         private int errorCode = -1;
