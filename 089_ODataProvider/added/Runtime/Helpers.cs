@@ -84,3 +84,26 @@ namespace ODataProvider {
         public static bool H(string name) { return string.IsNullOrEmpty(name); }
     }
 }
+
+namespace ODataProvider {
+    /// <summary>Shared empty values (I: no bytes).</summary>
+    internal static partial class EmptyBytes {
+        public static readonly byte[] I = new byte[0];
+    }
+
+    /// <summary>A byte stream that reads an array (the data of an archive entry, ...).</summary>
+    internal sealed class ByteArrayStream : ByteSink {
+        public ByteArrayStream(byte[] data) : base(new System.IO.MemoryStream(data, false)) { }
+    }
+
+    /// <summary>A file by its path: N whether it exists, m its length in bytes.</summary>
+    internal sealed partial class SchemaPath {
+        private readonly string path;
+
+        public SchemaPath(string path) { this.path = path; }
+
+        public bool N() { return System.IO.File.Exists(path); }
+
+        public long m() { return new System.IO.FileInfo(path).Length; }
+    }
+}
