@@ -133,6 +133,8 @@ namespace OAuthClient
 		public int Et() { return this.value.Minute; }
 		public int EI() { return this.value.Second; }
 		public int Eq() { return this.value.Millisecond; }
+		/// <summary>The date in the given .NET pattern, invariant culture.</summary>
+		public string FormatDate(string pattern) { return this.value.ToString(pattern, System.Globalization.CultureInfo.InvariantCulture); }
 		public int GetHour() { return this.value.Hour; }
 		public int GetMinute() { return this.value.Minute; }
 		public int GetSecond() { return this.value.Second; }

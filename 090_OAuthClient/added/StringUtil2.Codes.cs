@@ -72,6 +72,12 @@ namespace OAuthClient
 			return Encoding.ASCII.GetBytes(lower ? hex.ToLowerInvariant() : hex);
 		}
 
+		/// <summary>The MD5 hash of the UTF-8 text as lower-case hexadecimal (32 digits); RebuildDialect names primary keys with it.</summary>
+		public static string cm(string s)
+		{
+			return Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(s))).ToLowerInvariant();
+		}
+
 		/// <summary>ASCII bytes as text.</summary>
 		public static string ER(byte[] data) { return Encoding.ASCII.GetString(data); }
 

@@ -69,6 +69,15 @@ namespace OAuthClient
 			this.text.Insert(start, value);
 		}
 
+		/// <summary>Reverses the characters in place.</summary>
+		public TextBuilder2 Reverse()
+		{
+			char[] chars = this.text.ToString().ToCharArray();
+			System.Array.Reverse(chars);
+			this.text.Clear().Append(chars);
+			return this;
+		}
+
 		public override string ToString() { return this.text.ToString(); }
 	}
 

@@ -59,9 +59,14 @@ namespace EvdeFen.Sql
 			return concatAsFunction;
 		}
 
-		public object Clone()
+		public RebuildOptions Clone()
 		{
-			return MemberwiseClone();
+			return (RebuildOptions)MemberwiseClone();
+		}
+
+		object ISqlCloneable.Clone()
+		{
+			return this.Clone();
 		}
 	}
 
