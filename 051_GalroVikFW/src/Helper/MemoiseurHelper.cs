@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 
 namespace GalroVik.FW.Helper
 {
-    public static class MemoiseurHelper
+    public static partial class MemoiseurHelper
     {
         /// <summary>
         /// fonction computed once per argument value; later calls with an equal argument return the
