@@ -8,8 +8,14 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IRow
+	/// <summary>A row of a grouped result: the range of source rows it covers and its grouping depth.</summary>
+	internal interface IRow : System.Collections.Generic.IEnumerable<IComparableValue>
 	{
+		int GetMinimum();
+
+		int GetMaximum();
+
+		int GetDepth();
 	}
 
 	internal interface ICondition
@@ -116,8 +122,52 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IDataStream
+	/// <summary>
+	/// A byte stream of the transfer layer (decompressors, decryptors, slices): each kind reads its own
+	/// bytes; skipping reads and drops them.
+	/// </summary>
+	internal abstract class IDataStream
 	{
+		public abstract int ReadByte();
+
+		public abstract int Read(byte[] buffer, int offset, int count);
+
+		public virtual void Close()
+		{
+		}
+
+		/// <summary>The length of the stream, for the kinds that know it.</summary>
+		public virtual int Length()
+		{
+			throw new System.NotSupportedException(GetType().Name + " has no length.");
+		}
+
+		public virtual long Seek(long position)
+		{
+			throw new System.NotSupportedException(GetType().Name + " cannot seek.");
+		}
+
+		public virtual int StreamPosition()
+		{
+			throw new System.NotSupportedException(GetType().Name + " has no position.");
+		}
+
+		/// <summary>Skips count bytes; returns how many there were.</summary>
+		public long xo(long count)
+		{
+			byte[] buffer = new byte[(int)System.Math.Min(count, 8192)];
+			long skipped = 0;
+			while (skipped < count)
+			{
+				int n = Read(buffer, 0, (int)System.Math.Min(buffer.Length, count - skipped));
+				if (n <= 0)
+				{
+					break;
+				}
+				skipped += n;
+			}
+			return skipped;
+		}
 	}
 
 	internal interface IDecompressor
@@ -258,6 +308,7 @@ namespace SqlFunctions
 
 	internal interface IStatementRewriter
 	{
+		void Apply(EvdeFen.Sql.SqlStatement statement, EvdeFen.Sql.IDataMetadata metaData);
 	}
 
 	internal interface ISwitchNotifier
@@ -316,6 +367,61 @@ namespace SqlFunctions
 	internal enum HolderValue
 	{
 		Or
+	}
+
+	/// <summary>
+	/// The receiver of the XML reader's events (Epsilon forwards each one): text, namespace declarations,
+	/// element starts and ends, entities, comments, processing instructions, the document type and errors.
+	/// </summary>
+	internal interface XmlEventHandler
+	{
+		void qF(string text);
+
+		void xK(string prefix, string uri);
+
+		void qU(string uri);
+
+		void qB(string text);
+
+		void xM(string entityName, string[] text);
+
+		void yq(string namespaceUri, string localName, string qualifiedName, bool isEmpty);
+
+		void yI(string namespaceUri, string localName, string qualifiedName, bool isEmpty);
+
+		void qI(string declaration);
+
+		void qN(string comment);
+
+		void xx(string name, string data);
+
+		void qg(string docType);
+
+		void xp(int code, string message);
+	}
+
+	/// <summary>The receiver of the JSON reader's events: text, names, values, the culture to use, and errors.</summary>
+	internal interface JsonHandler
+	{
+		void V(string text);
+
+		void f(string name);
+
+		void V(int code, string message);
+
+		void Q(string value);
+
+		void k(string culture);
+	}
+
+	/// <summary>A reader of an archive entry header: where the entry's record starts, its attributes and its offset.</summary>
+	internal interface ArchiveHeaderReader
+	{
+		BufferPointer f();
+
+		short a();
+
+		short j();
 	}
 
 	internal interface RowKey

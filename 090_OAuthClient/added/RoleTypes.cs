@@ -1,0 +1,83 @@
+using EvdeFen.Sql;
+
+namespace OAuthClient
+{
+	// The types that the interfaces of OAuthClient.10.cs name in their signatures and that no part holds.
+	// No caller in the build names a member of them yet: each gets the members its callers use when they come in.
+
+	/// <summary>The date and time formats of a session (IDataSession.GetTimeFormat/GetTimeFormatAlt).</summary>
+	internal class SessionSettings { }
+
+	/// <summary>A block of a stored stream (OpenBlock/StreamOpenAt).</summary>
+	internal class DataStream { }
+
+	/// <summary>Makes the statements of a connection (IDataSession.GetSessionOptions).</summary>
+	internal abstract class StatementFactory { }
+
+	/// <summary>The cache session of a connection (IDataSession.OpenSession).</summary>
+	internal class CacheConnection2 { }
+
+	/// <summary>A provider statement ready to run on a connection.</summary>
+	internal abstract class AdoStatement { }
+
+	internal interface IDataReceiver { }
+	internal interface ConnectionContract { }
+	internal interface DI { }
+	internal interface DN { }
+	internal interface DT { }
+	internal interface DZ { }
+	internal interface Dj { }
+	internal interface GA { }
+	internal interface Gs { }
+	internal interface XL { }
+	internal interface XN { }
+	internal interface XoI { }
+	internal interface bb { }
+	internal interface hr { }
+	internal interface sC { }
+	internal interface De<TKey> { }
+
+	/// <summary>The certificate bag of a PKCS#12 entry (BagEntry.CertificateBag).</summary>
+	internal class shD { }
+
+	/// <summary>The key bag of a PKCS#12 entry (BagEntry.KeyBag).</summary>
+	internal class shs { }
+
+	/// <summary>The log sink of the Kerberos exchange that KerberosLogger implements.</summary>
+	internal interface IKerberosLogger { }
+
+	/// <summary>The base of the reference-counted locks of ReferenceCache.</summary>
+	internal abstract class RefCountedBase { }
+
+	/// <summary>The base of the sessions that carry a request context (SharePointSession).</summary>
+	internal class ContextHolder { }
+
+	/// <summary>The base of the text writer handles (XmlWriterHandle).</summary>
+	internal class TextSession { }
+
+	/// <summary>A map of keys to values: N reads (default when absent), S writes.</summary>
+	internal class KeyValueMap<TKey, TValue>
+	{
+		private readonly System.Collections.Generic.Dictionary<TKey, TValue> map = new System.Collections.Generic.Dictionary<TKey, TValue>();
+
+		public TValue N(TKey key)
+		{
+			TValue value;
+			return this.map.TryGetValue(key, out value) ? value : default(TValue);
+		}
+
+		public void S(TKey key, TValue value)
+		{
+			this.map[key] = value;
+		}
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>The open cache database session of a connection (CacheConnectionManager).</summary>
+	internal class SessionHandle { }
+
+	/// <summary>The store of the rows of a bulk operation (CacheConnectionManager, BulkRowsManager).</summary>
+	internal class BulkRowsStore { }
+}
