@@ -65,3 +65,21 @@ namespace DataAccess
 		void mN(ByteBuffer2 block);
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The settings and file store of a messaging component that its log writer uses: QP() appends the value of a
+	/// named pattern field (false when it has none), Qd() hands a finished log entry (by extension) to the component.
+	/// </summary>
+	internal interface IEbmsSettings
+	{
+		bool QP(TextBuffer2 output, string name);
+		void Qd(string key, byte[] data);
+	}
+
+	/// <summary>A log of a component's messages and data (its members are not named by a compiled caller yet).</summary>
+	internal interface ILogger2
+	{
+	}
+}

@@ -26,6 +26,35 @@ namespace DataAccess
 		public string Pw() { return Path.GetFullPath(path); }
 		public bool w() { return File.Exists(path) || Directory.Exists(path); }
 		public bool M() { if (!File.Exists(path)) return false; File.Delete(path); return true; }
+
+		/// <summary>The full path (same as Pw).</summary>
+		public string Pb() { return Pw(); }
+
+		/// <summary>The folder separator of paths.</summary>
+		public static char PE() { return Path.DirectorySeparatorChar; }
+
+		/// <summary>Creates the folder and its parents.</summary>
+		public void Pj() { Directory.CreateDirectory(path); }
+
+		/// <summary>Creates the file when it does not exist yet; false when it exists or cannot be created.</summary>
+		public bool Ph()
+		{
+			try
+			{
+				using (new FileStream(path, FileMode.CreateNew, FileAccess.Write))
+				{
+				}
+				return true;
+			}
+			catch (IOException)
+			{
+				return false;
+			}
+			catch (System.UnauthorizedAccessException)
+			{
+				return false;
+			}
+		}
 	}
 
 	internal static partial class DictionaryUtil

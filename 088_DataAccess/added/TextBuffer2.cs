@@ -14,6 +14,9 @@ namespace DataAccess
 		public TextBuffer2 appendChar(char a) { text.Append(a); return this; }
 
 		public string S() { return text.ToString(); }
+		/// <summary>Cuts the text to that length.</summary>
+		public void g(int length) { text.Length = length; }
+
 		/// <summary>The length of the text.</summary>
 		public int a() { return text.Length; }
 		public string getString() { return text.ToString(); }
