@@ -37,6 +37,18 @@ namespace DataAccess
 		public void f(byte a) { WriteByte(a); }
 		public void D(int a) { WriteByte(a); }
 
+		/// <summary>The first position from start (below end) where the pattern begins in the data, or -1.</summary>
+		public static int x(byte[] data, byte[] pattern, int start, int end)
+		{
+			for (int i = start; i + pattern.Length <= end; i++)
+			{
+				int j = 0;
+				while (j < pattern.Length && data[i + j] == pattern[j]) j++;
+				if (j == pattern.Length) return i;
+			}
+			return -1;
+		}
+
 		/// <summary>Whether the bytes end with the suffix.</summary>
 		public static bool n(byte[] data, byte[] suffix)
 		{

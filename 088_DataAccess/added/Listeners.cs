@@ -83,3 +83,12 @@ namespace DataAccess
 	{
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>Turns the bytes of a whole body (or multipart body) into its text.</summary>
+	internal interface TextDecoder
+	{
+		string i(byte[] data);
+	}
+}
