@@ -92,3 +92,19 @@ namespace DataAccess
 		string i(byte[] data);
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>A bit reader of a compressed stream: w() tells that it needs more input, k(n) reads n bits.</summary>
+	internal interface PacketReader2
+	{
+		bool w();
+		int k(int bits);
+	}
+
+	/// <summary>Flushes the pending output of a compressor (o()).</summary>
+	internal interface CompressionFlusher
+	{
+		void o();
+	}
+}
