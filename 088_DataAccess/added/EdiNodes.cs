@@ -38,3 +38,25 @@ namespace DataAccess
 		public bool R(string other) { return value == null ? other == null : value.Equals(other); }
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>An item of an EDI schema (element, repeat, ...): its kind (l) and its name (J, n).</summary>
+	internal abstract class ItemBase : BaseCommand
+	{
+		private int kind;
+		private string name = "";
+
+		public void l(int value) { kind = value; }
+		public string J() { return name; }
+		public void n(string value) { name = value ?? ""; }
+	}
+
+	/// <summary>An element item of an EDI schema; n(true) marks it as the first of a repeat.</summary>
+	internal sealed class ElementItem : ItemBase
+	{
+		private bool first;
+
+		public void n(bool value) { first = value; }
+	}
+}
