@@ -71,3 +71,47 @@ namespace DataAccess
 		}
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>
+	/// A file read and written at any position (mode "r" reads, "w" writes a new file, "rw" reads and writes, creating
+	/// it when missing): g() moves to a position, D() is the file's length, x()/q() write, a() reads, f() sets the
+	/// length, T() closes.
+	/// </summary>
+	internal sealed class FileWriter2
+	{
+		private readonly FileStream stream;
+
+		public FileWriter2(string path, string mode)
+		{
+			switch (mode)
+			{
+				case "r":
+					stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+					break;
+				case "w":
+					stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read);
+					break;
+				default:
+					stream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read);
+					break;
+			}
+		}
+
+		public void x(byte[] data, int offset, int count) { stream.Write(data, offset, count); }
+		public void q(byte[] data) { x(data, 0, data.Length); }
+
+		/// <summary>Reads into the buffer; the count read, -1 at the end.</summary>
+		public int a(byte[] buffer)
+		{
+			int n = stream.Read(buffer, 0, buffer.Length);
+			return n == 0 && buffer.Length > 0 ? -1 : n;
+		}
+
+		public void g(long position) { stream.Position = position; }
+		public long D() { return stream.Length; }
+		public void f(long length) { stream.SetLength(length); }
+		public void T() { stream.Dispose(); }
+	}
+}
