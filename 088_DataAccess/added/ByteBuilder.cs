@@ -36,6 +36,8 @@ namespace DataAccess
 		public void WriteByte(int a) { Grow(1); data[length++] = (byte) a; }
 		public void f(byte a) { WriteByte(a); }
 		public void D(int a) { WriteByte(a); }
+		public void Append(byte[] a, int b, int c) { Write(a, b, c); }
+		public void Append(byte[] a) { C(a); }
 
 		/// <summary>The first position from start (below end) where the pattern begins in the data, or -1.</summary>
 		public static int x(byte[] data, byte[] pattern, int start, int end)

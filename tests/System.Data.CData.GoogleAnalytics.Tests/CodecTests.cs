@@ -103,6 +103,29 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void ZlibCompressorPartsMakeOneZlibStream()
+		{
+			ZlibCompressor compressor = new ZlibCompressor();
+			using MemoryStream whole = new MemoryStream();
+			whole.Write(compressor.Compress(Text));
+			byte[] flushed = compressor.Flush();
+			Assert.Equal(new byte[] { 0, 0, 0xFF, 0xFF }, flushed[^4..]);
+			whole.Write(flushed);
+			whole.Write(compressor.CompressRange(Text, 0, 10));
+			whole.Write(compressor.Finish());
+
+			using MemoryStream inflated = new MemoryStream();
+			using (ZLibStream inflater = new ZLibStream(new MemoryStream(whole.ToArray()), CompressionMode.Decompress))
+			{
+				inflater.CopyTo(inflated);
+			}
+			byte[] expected = new byte[Text.Length + 10];
+			Array.Copy(Text, expected, Text.Length);
+			Array.Copy(Text, 0, expected, Text.Length, 10);
+			Assert.Equal(expected, inflated.ToArray());
+		}
+
+		[Fact]
 		public void ZlibStreamHasItsHeaderAndAdlerTrailerAndInflatesBack()
 		{
 			MemoryOutputStream output = new MemoryOutputStream();
