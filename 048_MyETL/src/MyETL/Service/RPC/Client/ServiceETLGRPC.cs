@@ -18,8 +18,6 @@ using MyKernel.BI.Classe;
 using MyKernel.BI.Service;
 using MyKernel.BI.Service.Interface;
 using MyKernel.Engine.Moteur.Classe;
-using MyKernel.Engine.Moteur.Classe.ETL;
-using MyKernel.Engine.Moteur.Classe.ETL.LogDetail;
 using MyKernel.RPC.Client.Converters;
 using MyPersistance.FW.Persistance.Classe;
 using TelbeZa.RPC;
@@ -250,12 +248,12 @@ public sealed class ServiceETLGRPC:IETLSimple
 	}
 
 	public RetourAvecErreur<int> InitialiserETL(int idETL, RecuperateurValeurs recuperateur, EnumParallelisation parallelisation, string nomConfiguration, GroupePersistantBinaire gpConfiguration, string launcherId, string launcherName, string launcherMachine, string programId, string programName,
-		string schedulesId, string schedulesName, DateTime? schedulesStartDateTime, string cheminLogErreurSecondaire, EnumProduit produit, bool isAvecBOM, bool isSimulation, int nbLigneALire, GroupePersistantBinaire gpIdentifiantConnexion, bool isCreerTablesAVide, string dossierDestinationServeur)
+		string schedulesId, string schedulesName, DateTime? schedulesStartDateTime, string cheminLogErreurSecondaire, EnumProduit produit, bool isAvecBOM, bool isSimulation, int nbLigneALire, GroupePersistantBinaire? gpIdentifiantConnexion, bool isCreerTablesAVide, string dossierDestinationServeur)
 	{
 		try
 		{
 			var request = ConverterETLHelper.BuildInitialiserRequest(idETL, recuperateur, parallelisation, nomConfiguration, gpConfiguration, launcherId, launcherName, launcherMachine, programId, programName, schedulesId, schedulesName, schedulesStartDateTime, cheminLogErreurSecondaire, produit, isAvecBOM, isSimulation,
-				nbLigneALire, gpIdentifiantConnexion, isCreerTablesAVide, dossierDestinationServeur);
+				nbLigneALire, gpIdentifiantConnexion ?? GroupePersistantBinaire.Empty, isCreerTablesAVide, dossierDestinationServeur);
 			var retour = m_clientGRPC.InitialiserETL(request!);
 
 			// The response is a oneof: either a server error converted to a failed result, or the

@@ -11,9 +11,7 @@ using MyIdentity.Service.Converters;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
-#if MOTEUR_ENGINE // the RecuperateurValeurs pair reads AttributExecution.Groupe/IsAttributGroupe and ValeurAttribut.Nom, which 063 does not have
 using MyKernel.Engine.Moteur.Classe;
-#endif
 using MyPersistance.FW.Persistance.Classe;
 using TelbeZa.RPC;
 
@@ -439,7 +437,6 @@ public static partial class ConverterKernelHelper
 	{
 		return enumerableObjects.Select(objProto => objProto.ValuesToObjectArray());
 	}
-#if MOTEUR_ENGINE
 	/// <summary>
 	/// Copies zones, attributes and variables one key at a time into protobuf maps. A duplicate key
 	/// would make MapField.Add throw, so the keys in each collection must be unique.
@@ -466,7 +463,7 @@ public static partial class ConverterKernelHelper
 		}
 		// The correspondence-table groups are copied in order; ToRecuperateurValeurs restores them
 		// in that same order.
-		recuperateurValeursProto.GroupeTablesCorrespondances.AddRange(recuperateurValeurs._GroupeTablesCorrespondances.Select(g=>g.ToProto()));
+		recuperateurValeursProto.GroupeTablesCorrespondances.AddRange(recuperateurValeurs._GroupeTablesCorrespondances.Select(g=>g.ToGroupePersistantBinaire().ToProto()));
 		return recuperateurValeursProto;
 	}
 	private static AttributsExecutionProto AttributExecutionsToProto(this IEnumerable<AttributExecution> attributs)
@@ -485,10 +482,10 @@ public static partial class ConverterKernelHelper
 	{
 		AttributExecutionProto attributExecutionProto = new AttributExecutionProto
 		{
-			Groupe = attribut.Groupe,
-			IsAttributGroupe = attribut.IsAttributGroupe
+			Groupe = attribut.NomGroupe,
+			IsAttributGroupe = attribut.IsGroupe
 		};
-		attributExecutionProto.Valeurs.AddRange(attribut.Valeurs.Select(item => item.Nom).ToList());
+		attributExecutionProto.Valeurs.AddRange(attribut.Valeurs.Select(item => item.Valeur).ToList());
 		return attributExecutionProto;
 	}
 	/// <summary>
@@ -497,7 +494,7 @@ public static partial class ConverterKernelHelper
 	/// </summary>
 	private static AttributExecution AttributExecutionFromProto(this AttributExecutionProto attributExecutionProto)
 	{
-		return new AttributExecution(attributExecutionProto.Valeurs.Select(nom => new ValeurAttribut(nom)), attributExecutionProto.IsAttributGroupe, attributExecutionProto.Groupe);
+		return new AttributExecution(attributExecutionProto.Valeurs.Select(nom => new ValeurAttribut(nom)).ToList(), attributExecutionProto.IsAttributGroupe, attributExecutionProto.Groupe);
 	}
 	/// <summary>
 	/// Rebuilds the values through the Ajouter methods, so the same key rules apply as when the
@@ -519,10 +516,9 @@ public static partial class ConverterKernelHelper
 		{
 			recuperateurValeurs.AjouterVariable(nom, valeur);
 		}
-		recuperateurValeurs._GroupeTablesCorrespondances = proto.GroupeTablesCorrespondances.Select(g => g.ToGroupePersistantBinaire()).ToList();
+		recuperateurValeurs._GroupeTablesCorrespondances = proto.GroupeTablesCorrespondances.Select(g => g.ToGroupePersistantBinaire().ToGroupePersistantDico()).ToList();
 		return recuperateurValeurs;
 	}
-#endif
 	#endregion
 
 	public static RetourAvecErreur<List<Enregistrement>> ToRetourListeEnregistrement(this RetourListeEnregistrementProto proto)

@@ -57,7 +57,6 @@ namespace MyETL.Service.RPC.Client.Converters
         #endregion
 
         #region InitialiserETLRequest
-#if MOTEUR_ENGINE // RecuperateurValeurs.ToProto, under the same #if in 065 (ConverterKernelHelper)
 
         /// <summary>
         /// Builds the initialisation request for ETL run pId. Recuperateur, configuration,
@@ -124,7 +123,6 @@ namespace MyETL.Service.RPC.Client.Converters
             return result;
         }
 
-#endif
         #endregion
 
         #region EnumParallelisationProto
