@@ -213,49 +213,6 @@ public static class ConverterAdministratorHelper
     public static VersionProto ToProto(this Version version)
         => new() { Major = version.Major, Minor = version.Minor, Build = version.Build };
 
-    public static ExtensionDTOProto ToProto(this ExtensionDTO objet)
-    {
-        var proto = new ExtensionDTOProto
-        {
-            Id = objet.Id,
-            CleProduit = objet.CleProduit ?? string.Empty,
-            CleLicence = objet.CleLicence ?? string.Empty,
-            Commentaire = objet.Commentaire ?? string.Empty,
-            Nom = objet.Nom ?? string.Empty,
-            NomServeur = objet.NomServeur ?? string.Empty,
-            NomProjet = objet.NomProjet ?? string.Empty,
-            ProLicenceId = objet.ProLicenseId ?? string.Empty,
-            IsInside = objet.IsInside,
-            CleEditeurInside = objet.CleEditeurInside ?? string.Empty,
-            NomEditeurInside = objet.NomEditeurInside ?? string.Empty,
-            IsLocatif = objet.IsLocatif,
-            DateFinLocation = objet.DateFinLocation.ToProto(),
-            DateDerniereConnexionOK = objet.DateDerniereConnexionOK.ToProto(),
-            DateDebutOffline = objet.DateDebutOffline.ToProto(),
-            EtatLicence = (EnumErreurLicenceLocativesProto)objet.EtatLicence,
-            ErreurLicence = objet.ErreurLicence ?? string.Empty,
-            Version = objet.Version ?? string.Empty
-        };
-        proto.Options.AddRange((objet.Options ?? []).Select(o => (EnumOptionExtensionProto)o));
-        return proto;
-    }
-
-    public static IEnumerable<ExtensionDTOProto> ToProto(this List<ExtensionDTO> objets)
-        => objets.Select(e => e.ToProto());
-
-    /// <summary>
-    /// L'identifiant de l'extension n'est pas sur le fil : ExtensionDTO le recalcule de la clé produit et de la version.
-    /// </summary>
-    public static ExtensionDTO ToDto(this ExtensionDTOProto proto)
-        => new(proto.Id, null, proto.CleProduit, proto.CleLicence, proto.Commentaire, proto.Nom, proto.NomServeur, proto.NomProjet, proto.ProLicenceId,
-            proto.IsInside, proto.CleEditeurInside, proto.NomEditeurInside, proto.IsLocatif,
-            proto.DateFinLocation?.ToDto(), proto.DateDerniereConnexionOK?.ToDto(), proto.DateDebutOffline?.ToDto(), proto.Version,
-            proto.Options.Select(o => (EnumOptionExtension)o).ToList())
-        {
-            EtatLicence = (EnumErreurLicenceLocatives)proto.EtatLicence,
-            ErreurLicence = proto.ErreurLicence
-        };
-
     public static EntreeTraitementLicenceDTOProto ToProto(this EntreeTraitementLicenceDTO objet)
     {
         var proto = new EntreeTraitementLicenceDTOProto

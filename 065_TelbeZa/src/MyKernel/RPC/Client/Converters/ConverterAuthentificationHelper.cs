@@ -270,11 +270,11 @@ namespace MyKernel.RPC.Client.Converters
             {
                 case EnumTypeItem.Connexion:
                     return EnumTypeItemProto.Connexion;
-                case EnumTypeItem.Folder:
+                case EnumTypeItem.Dossier:
                     // The names differ between the two sides: Folder becomes Dossier and Models
                     // becomes Modele, and back in ToDto.
                     return EnumTypeItemProto.Dossier;
-                case EnumTypeItem.Models:
+                case EnumTypeItem.Modele:
                     return EnumTypeItemProto.Modele;
             }
             // Only the three known item types map; any other value, including one added to the
@@ -288,9 +288,9 @@ namespace MyKernel.RPC.Client.Converters
                 case EnumTypeItemProto.Connexion:
                     return EnumTypeItem.Connexion;
                 case EnumTypeItemProto.Dossier:
-                    return EnumTypeItem.Folder;
+                    return EnumTypeItem.Dossier;
                 case EnumTypeItemProto.Modele:
-                    return EnumTypeItem.Models;
+                    return EnumTypeItem.Modele;
             }
             // A proto value the client does not know, such as a number from a newer server, throws
             // here rather than being cast.
