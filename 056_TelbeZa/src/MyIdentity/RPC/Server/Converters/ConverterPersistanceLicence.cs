@@ -14,7 +14,6 @@ using MyException.FW.Classe;
 using MyIdentity.Service.Converters;
 using MyIdentity.BI;
 using MyIdentity.BI.Classe;
-using MyIdentityProvider.BI.Classe;
 using MyIdentityProvider.Service.Converters;
 using MyKernel.RPC.Client;
 using MyCore.FW.Helper;
@@ -561,7 +560,7 @@ namespace MyIdentity.RPC.Server.Converters
             {
                 ListUserLicence = new ListUserLicenceDTOProto() { Users = { dto.Item1.ToProto() }, },
                 ListGroupLicence = new ListGroupeLicenceDTOProto()
-                    { Groupes = { dto.Item2.ToProto(teste: true) }, },
+                    { Groupes = { dto.Item2.ToProto(avecUsers: true) }, },
             };
         }
 
@@ -803,7 +802,7 @@ namespace MyIdentity.RPC.Server.Converters
             {
                 return new RetourListGroupsLicenceProto()
                 {
-                    ListeGroupes = new ListGroupeLicenceDTOProto() { Groupes = { dto.Retour.ToProto(teste: true) } }
+                    ListeGroupes = new ListGroupeLicenceDTOProto() { Groupes = { dto.Retour.ToProto(avecUsers: true) } }
                 };
             }
         }
