@@ -43,7 +43,7 @@ public static class ConverterExtensionHelper
         return proto;
     }
 
-    public static IEnumerable<ExtensionDTOProto> ToProto(this List<ExtensionDTO> objets)
+    public static IEnumerable<ExtensionDTOProto> ToProto(this IEnumerable<ExtensionDTO> objets)
         => objets.Select(e => e.ToProto());
 
     /// <summary>
@@ -57,6 +57,14 @@ public static class ConverterExtensionHelper
         {
             EtatLicence = proto.EtatLicence.ToEnum(),
             ErreurLicence = proto.ErreurLicence
+        };
+
+    public static RetourAvecErreur<ExtensionDTO> ToRetour(this RetourExtensionDTOProto proto)
+        => proto.RetourCase switch
+        {
+            RetourExtensionDTOProto.RetourOneofCase.Erreur => proto.Erreur.ToRetour<ExtensionDTO>(),
+            RetourExtensionDTOProto.RetourOneofCase.Extension => new RetourAvecErreur<ExtensionDTO>(proto.Extension.ToDto(), true),
+            _ => throw new InterneException($"{nameof(proto.RetourCase)}:{proto.RetourCase}")
         };
 
     public static RetourAvecErreur<List<ExtensionDTO>> ToRetourListExtensionDTO(this RetourListExtensionDTOProto proto)

@@ -88,11 +88,6 @@ public static class ConverterAdministratorHelper
     public static RetourAvecErreur<List<UserLicenceDTO>> ToRetour(this RetourListUserLicenceDTOProto proto)
         => proto.ToRetourUserLicenceDTO();
 
-    public static RetourAvecErreur<ExtensionDTO> ToRetour(this RetourExtensionDTOProto proto)
-        => ToRetour(proto.Erreur, proto.RetourCase == RetourExtensionDTOProto.RetourOneofCase.Extension,
-            () => proto.Extension.ToDto(),
-            proto.RetourCase.ToString());
-
     public static RetourAvecErreur<SortieActivateExtensions> ToRetour(this RetourSortieActivateExtensionsProto proto)
         => ToRetour(proto.Erreur, proto.RetourCase == RetourSortieActivateExtensionsProto.RetourOneofCase.Valeur,
             () => new SortieActivateExtensions

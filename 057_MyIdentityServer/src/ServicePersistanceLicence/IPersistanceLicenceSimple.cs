@@ -51,7 +51,7 @@ public interface IPersistanceLicenceSimple : IDisposable
     /// account only.
     /// </summary>
     RetourAvecErreur ModifierMotDePasse(int idCompte, string login, string password);
-    RetourAvecErreur<ConfigurationProxy?> GetConfigurationProxy();
+    RetourAvecErreur<ConfigurationProxy> GetConfigurationProxy();
     RetourAvecErreur<List<UserLicenceDTO>?> GetUsersToReleaseByAccountLicenseType(int idCompte, EnumLicence typeLicence);
     RetourAvecErreur<string> GenererEtGetClientIdEmbedded(int idCompte, string nomProjet);
     /// <summary>
@@ -82,7 +82,7 @@ public interface IPersistanceLicenceSimple : IDisposable
     /// Account creation is asynchronous and returns a nullable account, so a successful result may
     /// still carry no account.
     /// </summary>
-    Task<RetourAvecErreur<CompteDTO?>> AjouterCompteAsync(string cleLicence, string nomCompte, EnumEditionProduit edition,
+    Task<RetourAvecErreur<CompteDTO>> AjouterCompteAsync(string cleLicence, string nomCompte, EnumEditionProduit edition,
         IConfigurationIdentityProvider configurationIdentityProvider, bool isSynchroAuto);
     RetourAvecErreur<List<CategorieDTO>> GetCategoriesDuCompte(int idCompte);
     RetourAvecErreur<bool> MettreAJourCategoriesEtGroupesSystemes(int idCompte, List<CategorieDTO> categories);
@@ -127,7 +127,7 @@ public interface IPersistanceLicenceSimple : IDisposable
     RetourAvecErreur<string?> GetPasswordAdministrationServeur();
     RetourAvecErreur<List<ProjectDTO>?> GetProjectsWithoutAccount();
     RetourAvecErreur<string?> SetIdCompteAProjet(int idCompte, string nomProjet);
-    RetourAvecErreur SetConfigurationProxy(ConfigurationProxy? configurationProxy);
+    RetourAvecErreur SetConfigurationProxy(ConfigurationProxy configurationProxy);
     RetourAvecErreur ModifierSource(ProjectDTO projet);
     RetourAvecErreur<List<UserLicenceDTO>?> GetUsersCompteEligiblesAdmin(int idCompte);
     RetourAvecErreur<string?> GetCheminDuProjet(string nomProjet);
@@ -147,10 +147,10 @@ public interface IPersistanceLicenceSimple : IDisposable
     RetourAvecErreur<(List<UserLicenceDTO> usersLicence, List<GroupeLicenceDTO> groupsLicence)>
         GetUsersEtGroupesDuCompte(int idCompte);
 
-    RetourAvecErreur<InfoAccountEmbedded?> GetAccountEmbedded(string clientId);
+    RetourAvecErreur<InfoAccountEmbedded> GetAccountEmbedded(string clientId);
     RetourAvecErreur<NombreAccesAutorisedEmbedded> GetAccesEmbeddedAutorised(int idAccount);
-    RetourAvecErreur<InfoProjetEmbedded?> GetProjetEmbedded(string clientId);
-    RetourAvecErreur<InfoCompteDTO?> GetCompteByProjet(string nomProjet);
+    RetourAvecErreur<InfoProjetEmbedded> GetProjetEmbedded(string clientId);
+    RetourAvecErreur<InfoCompteDTO> GetCompteByProjet(string nomProjet);
     RetourAvecErreur<List<ProjectDTO>> GetProjects();
     RetourAvecErreur<ProjectDTO> EnregistrerSource(ProjectDTO projet);
     RetourAvecErreur SupprimerSource(string nom);

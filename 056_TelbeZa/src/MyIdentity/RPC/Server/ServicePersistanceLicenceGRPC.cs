@@ -166,12 +166,12 @@ namespace MyIdentity.RPC.Server
 
         public RetourAvecErreur<List<ExtensionDTO>> GetExtensions(string nomProjet)
         {
-            return ConverterSerialProtoHelper.ToRetourListExtensionDTO(client.GetExtensions(ConverterPersistanceLicence.ToNomProjetProto(nomProjet)));
+            return ConverterExtensionHelper.ToRetourListExtensionDTO(client.GetExtensions(ConverterPersistanceLicence.ToNomProjetProto(nomProjet)));
         }
 
         public RetourAvecErreur<List<ExtensionDTO>> GetExtensionsInsideActifByClientId(string clientId)
         {
-            return ConverterSerialProtoHelper.ToRetourListExtensionDTO(client.GetExtensionsInsideActifByClientId(new GetExtensionsInsideActifByClientIdRequest()
+            return ConverterExtensionHelper.ToRetourListExtensionDTO(client.GetExtensionsInsideActifByClientId(new GetExtensionsInsideActifByClientIdRequest()
             {
                 ClientId = clientId
             }));
@@ -216,7 +216,7 @@ namespace MyIdentity.RPC.Server
             return ConvertersMyUtilisateurLicenceHelper.ToRetourUserLicenceDTO(client.GetUsersToReleaseByAccountLicenseType(new GetUsersToReleaseByAccountLicenseTypeRequest()
             {
                 CompteId = ConverterPersistanceLicence.ToCompteIdProto(idCompte),
-                Type = ConverterSerialProtoHelper.ToProto(typeLicence)
+                Type = ConverterLicenceHelper.ToProto(typeLicence)
             }));
         }
 
@@ -271,7 +271,7 @@ namespace MyIdentity.RPC.Server
 
         public RetourAvecErreur<ExtensionDTO> AjouterExtension(string cleProduit, string cleLicence, string commentaire, string nomProjet, string nomServeur, string version)
         {
-            return ConverterSerialProtoHelper.ToRetour(client.AjouterExtension(new AjouterExtensionPersistanceLicenceRequest()
+            return ConverterExtensionHelper.ToRetour(client.AjouterExtension(new AjouterExtensionPersistanceLicenceRequest()
             {
                 CleProduit = cleProduit,
                 CleLicence = cleLicence,
@@ -291,7 +291,7 @@ namespace MyIdentity.RPC.Server
         {
             return ConverterIdentityHelper.ToRetour(client.ModifierExtensions(new ListExtensionDTOProto()
             {
-                Extension = { ConverterSerialProtoHelper.ToProto(extensions) }
+                Extension = { ConverterExtensionHelper.ToProto(extensions) }
             }));
         }
 
@@ -299,7 +299,7 @@ namespace MyIdentity.RPC.Server
         {
             return ConverterIdentityHelper.ToRetour(client.SupprimerExtensions(new ListExtensionDTOProto()
             {
-                Extension = { ConverterSerialProtoHelper.ToProto(extensions) }
+                Extension = { ConverterExtensionHelper.ToProto(extensions) }
             }));
         }
 
@@ -448,10 +448,10 @@ namespace MyIdentity.RPC.Server
                 CleEditeurInside = cleEditeurInside,
                 CompteId = ConverterPersistanceLicence.ToCompteIdProto(idCompte),
                 GroupeId = ConverterPersistanceLicence.ToGroupeIdProto(idGroupe),
-                Inside = ConverterSerialProtoHelper.ToProto(inside),
+                Inside = ConverterLicenceHelper.ToProto(inside),
                 IsLocatif = isLocatif,
                 IsAjout = isAjout,
-                Type = ConverterSerialProtoHelper.ToProto(type)
+                Type = ConverterLicenceHelper.ToProto(type)
             }));
         }
 
@@ -660,7 +660,7 @@ namespace MyIdentity.RPC.Server
         /// The tuple element names on the signature are not part of the tuple's type, so an unnamed
         /// tuple result can be returned as the named one.
         /// </summary>
-        public RetourAvecErreur<(List<UserLicenceDTO> users, List<GroupeLicenceDTO> group)> GetUsersEtGroupesDuCompte(int idCompte)
+        public RetourAvecErreur<(List<UserLicenceDTO> usersLicence, List<GroupeLicenceDTO> groupsLicence)> GetUsersEtGroupesDuCompte(int idCompte)
         {
             // The reply uses a oneof, so exactly one of the error or the user-and-group tuple is
             // read. RetourCase is checked before either property is touched.
@@ -704,7 +704,7 @@ namespace MyIdentity.RPC.Server
 
         public RetourAvecErreur<InfoCompteDTO> GetCompteByProjet(string nomProjet)
         {
-            return ConverterSerialProtoHelper.ToRetourInfoCompteDTOProto(client.GetCompteByProjet(ConverterPersistanceLicence.ToNomProjetProto(nomProjet)));
+            return ConverterAuthentificationHelper.ToRetour(client.GetCompteByProjet(ConverterPersistanceLicence.ToNomProjetProto(nomProjet)));
         }
 
         public RetourAvecErreur<List<ProjectDTO>> GetProjects()
@@ -727,7 +727,7 @@ namespace MyIdentity.RPC.Server
             return ConverterIdentityHelper.ToRetour(client.AjouterProjets(new AjouterProjetsRequest() { Projects = { ConverterKernelHelper.ToProto(projects) } }));
         }
 
-        public RetourAvecErreur<(List<UtilisateurLicenceMigration> usersLicences, bool isIdBase)> GetUtilisateurLicenceMigration(int idCompte)
+        public RetourAvecErreur<(List<UtilisateurLicenceMigration> userLicences, bool isNFR)> GetUtilisateurLicenceMigration(int idCompte)
         {
             // Like GetUsersEtGroupesDuCompte, this reply is a oneof of an error or a payload, so
             // the case decides which converter runs.
