@@ -13,7 +13,7 @@ using MyKernel.RPC.Client.Converters;
 using MyKernel.RPC.Client.Converters.Requeteurs;
 using MyPersistance.FW.Persistance.Classe;
 using TelbeZa.RPC;
-using TelbeZa.RPC.RequeteurSqlService;
+using static TelbeZa.RPC.RequeteurSqlService;
 
 internal sealed partial class RemoteSqlRequeteur : IRequeteurSQLSimple, IEnumerableSimple
 {
