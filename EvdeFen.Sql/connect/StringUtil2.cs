@@ -164,5 +164,62 @@ namespace SqlFunctions
 			}
 			return path;
 		}
+		/// <summary>The key under which a connection option is stored (upper case, as ConnectConnection looks them up).</summary>
+		public static string NormalizeKey(string name)
+		{
+			return name == null ? null : name.ToUpperInvariant();
+		}
+
+		public static bool IsEmpty(string s)
+		{
+			return string.IsNullOrEmpty(s);
+		}
+
+		/// <summary>The text, or the fallback when it is empty.</summary>
+		public static string IfEmpty(string s, string fallback)
+		{
+			return string.IsNullOrEmpty(s) ? fallback : s;
+		}
+
+		/// <summary>The position of value in the array, in any case; -1 when it is not there.</summary>
+		public static int IndexOfIgnoreCase(string[] array, string value)
+		{
+			for (int i = 0; array != null && i < array.Length; i++)
+			{
+				if (string.Equals(array[i], value, StringComparison.OrdinalIgnoreCase))
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
+
+		public static int IndexOf(string[] array, string value)
+		{
+			return array == null ? -1 : Array.IndexOf(array, value);
+		}
+
+		public static bool Contains(string[] array, string value)
+		{
+			return IndexOf(array, value) > -1;
+		}
+
+		/// <summary>Whether the exception or one of its inner exceptions is of the type.</summary>
+		public static bool IsCausedBy(Exception e, Type type)
+		{
+			for (; e != null; e = e.InnerException)
+			{
+				if (type.IsInstanceOfType(e))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		public static string CombinePath(string folder, string name)
+		{
+			return System.IO.Path.Combine(folder ?? "", name);
+		}
 	}
 }
