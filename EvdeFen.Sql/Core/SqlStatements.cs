@@ -169,7 +169,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>INSERT INTO table (columns) VALUES (values).</summary>
-	public class SqlInsertStatement : SqlStatement
+	public partial class SqlInsertStatement : SqlStatement
 	{
 		private SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
 		private SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();

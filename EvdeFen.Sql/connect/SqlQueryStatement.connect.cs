@@ -117,3 +117,28 @@ namespace EvdeFen.Sql
 		}
 	}
 }
+
+namespace EvdeFen.Sql
+{
+	/// <summary>A statement that writes rows into a table (INSERT, or an upsert): its rows may come from a query.</summary>
+	public interface SqlXsertStatement
+	{
+		SqlQueryStatement GetSelect();
+	}
+
+	public partial class SqlInsertStatement : SqlXsertStatement
+	{
+		private SqlQueryStatement select;
+
+		/// <summary>The query of INSERT ... SELECT; null for INSERT ... VALUES.</summary>
+		public SqlQueryStatement GetSelect()
+		{
+			return select;
+		}
+
+		public void SetSelect(SqlQueryStatement query)
+		{
+			select = query;
+		}
+	}
+}
