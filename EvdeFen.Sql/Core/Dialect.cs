@@ -69,7 +69,7 @@ namespace EvdeFen.Sql
 	/// What a source adds to the standard grammar: extra statements, column definitions, ALTER
 	/// actions, and how a statement is written back as text.
 	/// </summary>
-	public abstract class Dialect
+	public abstract partial class Dialect
 	{
 		/// <summary>Parses a statement that only this dialect knows, or returns null.</summary>
 		public virtual SqlStatement Parse(SqlTokenizer tokenizer)

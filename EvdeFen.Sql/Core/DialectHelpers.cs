@@ -123,7 +123,7 @@ namespace EvdeFen.Sql
 namespace SqlFunctions
 {
 	/// <summary>Parsing and writing steps that several dialects share.</summary>
-	public static class DialectUtilities
+	public static partial class DialectUtilities
 	{
 		public static string ParseIdentifierName(SqlToken token, Dialect dialect)
 		{
