@@ -61,7 +61,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>NOT of a condition.</summary>
-	public class SqlConditionNot : SqlConditionNode
+	public partial class SqlConditionNot : SqlConditionNode
 	{
 		private readonly SqlConditionNode condition;
 

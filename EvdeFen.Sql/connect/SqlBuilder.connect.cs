@@ -263,15 +263,23 @@ namespace EvdeFen.Sql
 			return null;
 		}
 
+		private string customOp;
+
+		/// <summary>left customOp right: a comparison by an operator word that the dialect knows (CUSTOM).</summary>
+		public SqlCriteria(SqlExpression left, string customOp, SqlExpression right) : this(left, ComparisonType.CUSTOM, right)
+		{
+			this.customOp = customOp;
+		}
+
 		/// <summary>The operator word of a CUSTOM comparison, null for the standard ones.</summary>
 		public string GetCustomOp()
 		{
-			return null;
+			return customOp;
 		}
 
 		public string GetOperatorAsString()
 		{
-			return OperatorText(op);
+			return op == ComparisonType.CUSTOM && customOp != null ? customOp : OperatorText(op);
 		}
 
 		internal static string OperatorText(ComparisonType type)
@@ -293,6 +301,13 @@ namespace EvdeFen.Sql
 				case ComparisonType.CONTAINS: return "CONTAINS";
 				default: return type.ToString();
 			}
+		}
+	}
+
+	public partial class SqlConditionNot
+	{
+		public SqlConditionNot(SqlExpression condition) : this((SqlConditionNode)condition)
+		{
 		}
 	}
 
