@@ -262,7 +262,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>A function call, such as SUM(x) or UPPER(name), used as a column.</summary>
-	public class SqlFormulaColumn : SqlColumn
+	public partial class SqlFormulaColumn : SqlColumn
 	{
 		private SqlCollection<SqlExpression> parameters;
 		private bool distinct;

@@ -32,3 +32,47 @@ namespace EvdeFen.Sql
 		}
 	}
 }
+
+namespace EvdeFen.Sql
+{
+	/// <summary>The OVER clause of a window function: PARTITION BY, ORDER BY and the frame.</summary>
+	public class SqlOverClause
+	{
+		private readonly SqlCollection<SqlExpression> partitionClause;
+		private readonly SqlCollection<SqlOrderSpec> orderClause;
+		private readonly object frameClause;
+
+		public SqlOverClause(SqlCollection<SqlExpression> partitionClause, SqlCollection<SqlOrderSpec> orderClause, object frameClause)
+		{
+			this.partitionClause = partitionClause;
+			this.orderClause = orderClause;
+			this.frameClause = frameClause;
+		}
+
+		public SqlCollection<SqlExpression> GetPartitionClause() { return partitionClause; }
+		public SqlCollection<SqlOrderSpec> GetOrderClause() { return orderClause; }
+		public object GetFrameClause() { return frameClause; }
+	}
+
+	public partial class SqlFormulaColumn
+	{
+		private SqlOverClause overClause;
+
+		/// <summary>name(parameters) [OVER (...)] AS alias, the alias kept only when hasAlias is set.</summary>
+		public SqlFormulaColumn(string name, string alias, SqlCollection<SqlExpression> parameters, bool hasAlias, SqlOverClause overClause) : this(name, hasAlias ? alias : null, parameters)
+		{
+			this.overClause = overClause;
+		}
+
+		public SqlFormulaColumn(string name, SqlCollection<SqlExpression> parameters, SqlOverClause overClause) : this(name, null, parameters)
+		{
+			this.overClause = overClause;
+		}
+
+		/// <summary>The OVER clause of a window function; null for a plain function (the parser reads none).</summary>
+		public SqlOverClause GetOverClause()
+		{
+			return overClause;
+		}
+	}
+}
