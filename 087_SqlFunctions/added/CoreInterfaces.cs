@@ -424,8 +424,10 @@ namespace SqlFunctions
 		short j();
 	}
 
+	/// <summary>The key of a grouped row: it orders itself against another key under the query's settings.</summary>
 	internal interface RowKey
 	{
+		int CompareRow(RowKey other, IQuerySettings settings);
 	}
 
 	internal interface MatchValue
