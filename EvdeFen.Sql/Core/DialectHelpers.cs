@@ -130,11 +130,13 @@ namespace SqlFunctions
 			return dialect == null ? token.Value : dialect.ParseIdentifierName(token);
 		}
 
-		/// <summary>type [(size [, scale])], with multi-word types such as DOUBLE PRECISION kept whole.</summary>
-		public static DataTypeDefinition ParseDataType(SqlTokenizer tokenizer, Dialect dialect)
+		/// <summary>type [(size [, scale])], with multi-word types such as DOUBLE PRECISION kept whole. With a list of the
+		/// dialect's type names, a further word joins the type only while the joined text begins one of them.</summary>
+		public static DataTypeDefinition ParseDataType(SqlTokenizer tokenizer, string[] dataTypes)
 		{
 			StringBuilder type = new StringBuilder(tokenizer.NextToken().Value);
-			while (tokenizer.LookaheadToken2().Kind == TokenKind.Identifier)
+			while (tokenizer.LookaheadToken2().Kind == TokenKind.Identifier
+				&& (dataTypes == null || System.Array.Exists(dataTypes, n => n.StartsWith(type + " " + tokenizer.LookaheadToken2().Value, StringComparison.OrdinalIgnoreCase))))
 			{
 				type.Append(' ').Append(tokenizer.NextToken().Value);
 			}
@@ -156,7 +158,7 @@ namespace SqlFunctions
 		public static SqlColumnDefinition ParseColumnDefinition(SqlTokenizer tokenizer, object unused, Dialect dialect)
 		{
 			SqlColumnDefinition def = new SqlColumnDefinition(ParseIdentifierName(tokenizer.NextToken(), dialect));
-			DataTypeDefinition type = ParseDataType(tokenizer, dialect);
+			DataTypeDefinition type = ParseDataType(tokenizer, null);
 			def.DataType = type.GetDataType();
 			if (type.GetFactors().Length >= 1)
 			{
