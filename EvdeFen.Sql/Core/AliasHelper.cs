@@ -156,6 +156,7 @@ namespace SqlFunctions
 				tokenizer.NextToken();
 				s.SetHavingClause(ParseCondition(tokenizer, s));
 			}
+			if (IsUnion(tokenizer)) return ParseUnion(s, tokenizer, dialect);
 			ParseOptionalOrderBy(s, tokenizer);
 			ParseOptionalLimit(s, tokenizer);
 			return s;

@@ -14,8 +14,8 @@ namespace EvdeFen.Sql
 		public static readonly RebuildOptions Oracle = new RebuildOptions("\"{0}\"", ":{0}", false, true, true, false, false);
 		public static readonly RebuildOptions PostgreSQL = new RebuildOptions("\"{0}\"", "${0}", false, true, true, false, false);
 
-		private readonly string identifierFormat;
-		private readonly string parameterFormat;
+		private string identifierFormat;
+		private string parameterFormat;
 		private readonly bool useDbPropertyComponents;
 		private readonly bool separateAtAndColon;
 		private readonly bool useSchemaName;

@@ -59,7 +59,7 @@ namespace EvdeFen.Sql
 		private readonly Dialect dialect;
 		private RebuildOptions options = RebuildOptions.SQL;
 
-		private SqlBuilder(Dialect dialect)
+		protected SqlBuilder(Dialect dialect)
 		{
 			this.dialect = dialect;
 		}

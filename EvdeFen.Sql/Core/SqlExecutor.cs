@@ -13,7 +13,7 @@ namespace EvdeFen.Sql
 	/// a new table; INSERT, UPDATE and DELETE change the driver's table and return the number of
 	/// rows they touched. The driver gives the tables and stores the changes.
 	/// </summary>
-	public class SqlExecutor
+	public partial class SqlExecutor
 	{
 		private readonly Func<SqlTable, DataTable> tables;
 		private readonly QueryParameterCollection parameters;
@@ -40,6 +40,7 @@ namespace EvdeFen.Sql
 		public DataTable ExecuteQuery(SqlParser parser)
 		{
 			SqlSelectStatement select = parser.GetSelect();
+			if (parser.GetStatement() is SqlSelectUnionStatement u) return Union(u);
 			if (select == null)
 			{
 				throw new SqlParseException("The statement is not a query: " + parser.GetOriginal());

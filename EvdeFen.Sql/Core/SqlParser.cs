@@ -151,7 +151,7 @@ namespace EvdeFen.Sql
 
 		private static StatementType TypeOf(SqlStatement s)
 		{
-			if (s is SqlSelectStatement) return StatementType.SELECT;
+			if (s is SqlSelectStatement || s is SqlSelectUnionStatement) return StatementType.SELECT;
 			if (s is SqlInsertStatement) return StatementType.INSERT;
 			if (s is SqlUpdateStatement) return StatementType.UPDATE;
 			if (s is SqlDeleteStatement) return StatementType.DELETE;

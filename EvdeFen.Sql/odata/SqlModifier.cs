@@ -4,7 +4,7 @@ namespace EvdeFen.Sql
 	/// A rewriter of parsed statements, written from the drivers' modifiers (OData 089, also named by
 	/// 087 and 088): Modify walks a statement clause by clause (table and joins, select list, WHERE,
 	/// GROUP BY, HAVING, ORDER BY), with _clause telling the clause and _statement the statement
-	/// being walked, and puts back whatever a Visit returns in place of what it was given. Sub-queries
+	/// being walked, and puts back whatever a Visit returns in place of what it was given. Sub-queries and both sides of a union
 	/// are walked in turn. A visit that returns null drops what it was given (a select column, a
 	/// GROUP BY or ORDER BY term, a condition or one side of AND/OR). The default visits return what
 	/// they are given, so a modifier overrides only the visits it rewrites.
@@ -25,6 +25,11 @@ namespace EvdeFen.Sql
 		/// <summary>Walks statement; true when a visit replaced part of it.</summary>
 		protected virtual bool Modify(SqlStatement statement)
 		{
+			SqlSelectUnionStatement union = statement as SqlSelectUnionStatement;
+			if (union != null)
+			{
+				return Modify(union.GetLeft()) | Modify(union.GetRight());
+			}
 			SqlStatement outerStatement = _statement;
 			CLAUSE_TYPE outerClause = _clause;
 			_statement = statement;

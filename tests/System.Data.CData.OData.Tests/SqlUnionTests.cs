@@ -1,0 +1,35 @@
+using EvdeFen.Sql;
+using Xunit;
+
+namespace System.Data.CData.OData.Tests;
+
+// UNION, as the driver's rewriters receive it from the engine's parser, run by the engine.
+public class SqlUnionTests
+{
+    private static DataTable Table(string name, params string[] villes)
+    {
+        var t = new DataTable(name);
+        t.Columns.Add("Ville", typeof(string));
+        foreach (var v in villes)
+        {
+            t.Rows.Add(v);
+        }
+        return t;
+    }
+
+    [Fact]
+    public void UneUnionGardeChaqueLigneUneFoisEtTrieLeTout()
+    {
+        var clients = Table("Clients", "Lyon", "Paris", "Lyon");
+        var fournisseurs = Table("Fournisseurs", "Nantes", "Paris");
+        var parser = new SqlParser("SELECT Ville FROM Clients UNION SELECT Ville FROM Fournisseurs ORDER BY Ville DESC LIMIT 2");
+
+        var union = Assert.IsType<SqlSelectUnionStatement>(parser.GetStatement());
+        Assert.Equal(UnionType.UNION, union.GetUnionType());
+        Assert.Empty(((SqlSelectStatement)union.GetRight()).GetOrderBy());
+        var result = new SqlExecutor(t => t.GetName() == "Clients" ? clients : fournisseurs, null).ExecuteQuery(parser);
+
+        Assert.Equal(new object[] { "Paris", "Nantes" }, new object[] { result.Rows[0][0], result.Rows[1][0] });
+        Assert.Equal(2, result.Rows.Count);
+    }
+}
