@@ -6,7 +6,7 @@ namespace EvdeFen.Sql
 	/// The ordered list of parts of a statement (columns, tables, orderings, ...). Clone copies the
 	/// items that can be cloned, so a cloned statement never shares them with its source.
 	/// </summary>
-	public class SqlCollection<T> : List<T>, ISqlCloneable
+	public partial class SqlCollection<T> : List<T>, ISqlCloneable
 	{
 		public SqlCollection() { }
 

@@ -20,7 +20,7 @@ namespace ODataProvider {
                 return;
             }
             SqlSelectStatement stmt = (SqlSelectStatement)o;
-            MetadataBindingVisitor qc = new MetadataBindingVisitor(this, jiw, meta);
+            SubQueryTraverser qc = new SubQueryTraverser(this, jiw, meta);
             stmt.Accept(qc);
             // Only a top-level COUNT whose first argument is a DISTINCT call is replaced. The
             // alias of the COUNT and the arguments of the DISTINCT are carried over.

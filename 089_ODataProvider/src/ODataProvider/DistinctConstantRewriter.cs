@@ -17,7 +17,7 @@ namespace ODataProvider {
                 Rewrite(((SqlSelectUnionStatement)o).GetRight(), meta);
                 return;
             }
-            MetadataBindingVisitor qc = new MetadataBindingVisitor(this, jiw, meta);
+            SubQueryTraverser qc = new SubQueryTraverser(this, jiw, meta);
             o.Accept(qc);
             // The cast assumes every statement reaching this point that is not a union is a
             // select.

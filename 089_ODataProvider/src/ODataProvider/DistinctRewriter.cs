@@ -37,7 +37,7 @@ namespace ODataProvider
                 return;
             }
 
-            MetadataBindingVisitor modifier = new MetadataBindingVisitor(this, jiw, metadata);
+            SubQueryTraverser modifier = new SubQueryTraverser(this, jiw, metadata);
             stmt.Accept(modifier);
 
             // Anything reaching here that is not a union is assumed to be a plain SELECT; another

@@ -43,7 +43,7 @@ namespace ODataProvider
                 return;
             }
 
-            MetadataBindingVisitor modifier = new MetadataBindingVisitor(this, jiw, metadata);
+            SubQueryTraverser modifier = new SubQueryTraverser(this, jiw, metadata);
             stmt.Accept(modifier);
             SqlSelectStatement select_stmt = (SqlSelectStatement)stmt;
 

@@ -8,14 +8,15 @@ namespace ODataProvider {
     internal sealed class DuplicateAliasRenamer : SqlRewriterBase {
         public DuplicateAliasRenamer(SqlRewriterBase parent, IList<System.Exception> errors) : base(parent, errors) {
         }
-        public override void DeduplicateAliases (SqlStatement statement, IDataMetadata metadata) {
+        public override void Rewrite(EvdeFen.Sql.SqlStatement s, EvdeFen.Sql.IDataMetadata m) { DeduplicateAliases(s, m); }
+        public void DeduplicateAliases (SqlStatement statement, IDataMetadata metadata) {
             if (!(statement is SqlQueryStatement)) { return; }
             if (statement is SqlSelectUnionStatement) {
                 DeduplicateAliases(((SqlSelectUnionStatement)statement).GetLeft(), metadata);
                 DeduplicateAliases(((SqlSelectUnionStatement)statement).GetRight(), metadata);
                 return;
             }
-            MetadataBindingVisitor binder = new MetadataBindingVisitor(this, this.jiw, metadata);
+            SubQueryTraverser binder = new SubQueryTraverser(this, this.jiw, metadata);
             statement.Accept(binder);
             SqlSelectStatement select = (SqlSelectStatement)statement;
             SqlCollection<SqlColumn> columns = select.GetColumns();

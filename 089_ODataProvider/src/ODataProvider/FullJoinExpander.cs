@@ -48,7 +48,7 @@ namespace ODataProvider
           return;
         }
 
-        MetadataBindingVisitor modifier = new MetadataBindingVisitor(this, jiw, metadata);
+        SubQueryTraverser modifier = new SubQueryTraverser(this, jiw, metadata);
         select.Accept(modifier);
 
         // Only a FULL type on the first join triggers the rewrite.

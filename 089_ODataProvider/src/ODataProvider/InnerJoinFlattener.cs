@@ -42,7 +42,7 @@ namespace ODataProvider
                 return;
             }
 
-            MetadataBindingVisitor modifier = new MetadataBindingVisitor(this, jiw, metadata);
+            SubQueryTraverser modifier = new SubQueryTraverser(this, jiw, metadata);
             select.Accept(modifier);
 
             // now, check if this table expression has joining structure.

@@ -27,7 +27,7 @@ namespace ODataProvider {
                 return;
             }
             SqlSelectStatement stmt = (SqlSelectStatement)o;
-            MetadataBindingVisitor qc = new MetadataBindingVisitor(this, jiw, meta);
+            SubQueryTraverser qc = new SubQueryTraverser(this, jiw, meta);
             stmt.Accept(qc);
             SqlCollection<SqlColumn> cols = stmt.GetColumns();
             SqlConditionNode node = stmt.GetCriteria();

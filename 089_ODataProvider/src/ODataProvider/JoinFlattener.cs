@@ -8,7 +8,8 @@ namespace ODataProvider {
     internal sealed class JoinFlattener : SqlRewriterBase {
         public JoinFlattener(SqlRewriterBase parent, IList<System.Exception> errors) : base(parent, errors) {
         }
-        public override void Flatten (SqlStatement statement, IDataMetadata metadata) {
+        public override void Rewrite(EvdeFen.Sql.SqlStatement s, EvdeFen.Sql.IDataMetadata m) { Flatten(s, m); }
+        public void Flatten (SqlStatement statement, IDataMetadata metadata) {
             if (!(statement is SqlQueryStatement)) { return; }
             if (statement is SqlSelectUnionStatement) {
                 Flatten(((SqlSelectUnionStatement)statement).GetLeft(), metadata);
@@ -16,7 +17,7 @@ namespace ODataProvider {
                 return;
             }
             SqlSelectStatement select = (SqlSelectStatement)statement;
-            MetadataBindingVisitor binder = new MetadataBindingVisitor(this, this.jiw, metadata);
+            SubQueryTraverser binder = new SubQueryTraverser(this, this.jiw, metadata);
             select.Accept(binder);
             if (select.GetTable() == null) { return; }
             JoinFlattener.ClauseColumnResolver resolver = new JoinFlattener.ClauseColumnResolver(SqlUtilities.GetTables(select, JoinFlattener.tableMatch), select.GetColumns(), this, metadata);

@@ -46,7 +46,7 @@ namespace ODataProvider
 
       SqlSelectStatement select = (SqlSelectStatement)stmt;
 
-      MetadataBindingVisitor modifier = new MetadataBindingVisitor(this, jiw, metadata);
+      SubQueryTraverser modifier = new SubQueryTraverser(this, jiw, metadata);
       select.Accept(modifier);
 
       // Statements this check rejects are left unchanged.

@@ -41,7 +41,7 @@ namespace ODataProvider
 
             SqlSelectStatement select = (SqlSelectStatement)stmt;
 
-            MetadataBindingVisitor modifier = new MetadataBindingVisitor(this, jiw, metadata);
+            SubQueryTraverser modifier = new SubQueryTraverser(this, jiw, metadata);
 
             select.Accept(modifier);
             SqlCollection<SqlTable> tables = select.GetTables();

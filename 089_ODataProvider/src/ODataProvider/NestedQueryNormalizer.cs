@@ -13,7 +13,8 @@ namespace ODataProvider {
 		public NestedQueryNormalizer(SqlRewriterBase parent, IList<Exception> errors) : base(parent, errors) {
 		}
 
-		public override void NormalizeStatement(SqlStatement sql, EvdeFen.Sql.IDataMetadata metadata) {
+		public override void Rewrite(EvdeFen.Sql.SqlStatement s, EvdeFen.Sql.IDataMetadata m) { NormalizeStatement(s, m); }
+public override void NormalizeStatement(SqlStatement sql, EvdeFen.Sql.IDataMetadata metadata) {
 			if (sql is SqlQueryStatement) {
 				// Each side of a union is normalized on its own; the union itself is never merged.
 				if (sql is SqlSelectUnionStatement) {

@@ -37,7 +37,7 @@ namespace ODataProvider {
                 return;
             }
             SqlSelectStatement stmt = (SqlSelectStatement)o;
-            MetadataBindingVisitor qc = new MetadataBindingVisitor(this, jiw, meta);
+            SubQueryTraverser qc = new SubQueryTraverser(this, jiw, meta);
             stmt.Accept(qc);
             SqlConditionNode node = stmt.GetCriteria();
             // A single comparison, or no WHERE clause at all, leaves nothing to merge.

@@ -7,7 +7,8 @@ namespace ODataProvider {
         public RightJoinRewriter(SqlRewriterBase optimizer, System.Collections.Generic.IList<System.Exception> errorList) : base(optimizer, errorList) {
         }
 
-        public override void RewriteStatement(EvdeFen.Sql.SqlStatement sqlStatement, EvdeFen.Sql.IDataMetadata metadata) {
+        public override void Rewrite(EvdeFen.Sql.SqlStatement s, EvdeFen.Sql.IDataMetadata m) { RewriteStatement(s, m); }
+        public void RewriteStatement(EvdeFen.Sql.SqlStatement sqlStatement, EvdeFen.Sql.IDataMetadata metadata) {
             // Statements other than queries are left unchanged.
             if (sqlStatement is EvdeFen.Sql.SqlQueryStatement == false) {
                 return;
@@ -19,7 +20,7 @@ namespace ODataProvider {
             } else {
                 EvdeFen.Sql.SqlSelectStatement sqlSelectStatement = (EvdeFen.Sql.SqlSelectStatement)sqlStatement;
                 // Metadata is bound before the join trees are inspected or rebuilt.
-                MetadataBindingVisitor visitor = new MetadataBindingVisitor(this, jiw, metadata);
+                SubQueryTraverser visitor = new SubQueryTraverser(this, jiw, metadata);
                 sqlSelectStatement.Accept(visitor);
                 EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable> tables = sqlSelectStatement.GetTables();
                 bool modified = false;

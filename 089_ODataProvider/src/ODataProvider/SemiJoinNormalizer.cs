@@ -17,7 +17,8 @@ namespace ODataProvider {
             } else { defaultJoinType = EvdeFen.Sql.JoinType.INNER; }
             this.options = options;
         }
-        public override void Normalize (EvdeFen.Sql.SqlStatement statement, EvdeFen.Sql.IDataMetadata metadata) {
+        public override void Rewrite(EvdeFen.Sql.SqlStatement s, EvdeFen.Sql.IDataMetadata m) { Normalize(s, m); }
+        public void Normalize (EvdeFen.Sql.SqlStatement statement, EvdeFen.Sql.IDataMetadata metadata) {
             if (!(statement is EvdeFen.Sql.SqlQueryStatement)) { return; }
             // Each side of a UNION is normalized on its own, because the rewrite works on a single
             // FROM table and WHERE clause.
@@ -26,7 +27,7 @@ namespace ODataProvider {
                 Normalize(((EvdeFen.Sql.SqlSelectUnionStatement)statement).GetRight(), metadata);
                 return;
             }
-            MetadataBindingVisitor binder = new MetadataBindingVisitor(this, jiw, metadata);
+            SubQueryTraverser binder = new SubQueryTraverser(this, jiw, metadata);
             statement.Accept(binder);
             EvdeFen.Sql.SqlSelectStatement select = (EvdeFen.Sql.SqlSelectStatement)statement;
             EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> columns = select.GetColumns();

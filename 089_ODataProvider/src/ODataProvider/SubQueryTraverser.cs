@@ -10,11 +10,11 @@ namespace ODataProvider {
 	/// failing subquery does not stop the others.
 	/// </summary>
 	internal sealed class SubQueryTraverser : ISqlQueryVisitor {
-		private readonly IQueryRewriter rewriter;
+		private readonly SqlRewriterBase rewriter;
 		private readonly IList<Exception> errors;
 		private readonly EvdeFen.Sql.IDataMetadata metadata;
 
-		public SubQueryTraverser(IQueryRewriter rewriter, IList<Exception> errors, EvdeFen.Sql.IDataMetadata metadata) {
+		public SubQueryTraverser(SqlRewriterBase rewriter, IList<Exception> errors, EvdeFen.Sql.IDataMetadata metadata) {
 			this.rewriter = rewriter;
 			this.errors = errors;
 			this.metadata = metadata;

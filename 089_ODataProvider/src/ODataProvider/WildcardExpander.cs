@@ -71,7 +71,8 @@ namespace ODataProvider {
 			}
 		}
 
-		public override void NormalizeStatement(SqlStatement sql, EvdeFen.Sql.IDataMetadata metadata) {
+		public override void Rewrite(EvdeFen.Sql.SqlStatement s, EvdeFen.Sql.IDataMetadata m) { NormalizeStatement(s, m); }
+public override void NormalizeStatement(SqlStatement sql, EvdeFen.Sql.IDataMetadata metadata) {
 			if (sql is SqlSelectUnionStatement) {
 				NormalizeStatement(
 					((SqlSelectUnionStatement)sql).GetLeft(), metadata);

@@ -1,0 +1,21 @@
+using EvdeFen.Sql;
+
+namespace ODataProvider {
+    /// <summary>Checks on a statement's parts that the rewriters make (written from their callers).</summary>
+    internal static class CollectionUtils {
+        /// <summary>Whether a column of the select list folds rows (an aggregate anywhere in its expression).</summary>
+        public static bool j(SqlCollection<SqlColumn> columns) {
+            return columns != null && columns.Exists(c => HasAggregate(c));
+        }
+
+        private static bool HasAggregate(SqlExpression e) {
+            if (e is SqlFormulaColumn f) {
+                return f.IsAggregate() || f.GetParameters().Exists(p => HasAggregate(p));
+            }
+            if (e is SqlOperationExpression o) {
+                return HasAggregate(o.GetLeft()) || HasAggregate(o.GetRight());
+            }
+            return e is SqlColumn c && c.GetExpr() != null && c.GetExpr() != c && HasAggregate(c.GetExpr());
+        }
+    }
+}
