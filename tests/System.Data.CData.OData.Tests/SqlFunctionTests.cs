@@ -1,0 +1,19 @@
+using ODataProvider;
+using Xunit;
+
+namespace System.Data.CData.OData.Tests;
+
+// The driver's local SQL functions, through their own classes.
+public class SqlFunctionTests
+{
+    [Fact]
+    public void AbsGardeLeTypeEtRefuseUnSecondArgument()
+    {
+        var abs = new AbsFunction();
+
+        Assert.Equal(3, abs.Evaluate(null, new object[] { -3 }));
+        Assert.Null(abs.Evaluate(null, new object[] { null }));
+        var ex = Assert.ThrowsAny<ConnectorException>(() => abs.Evaluate(null, new object[] { 1, 2 }));
+        Assert.Contains("You must set one parameter.", ex.Message);
+    }
+}
