@@ -118,6 +118,7 @@ namespace ODataProvider {
 
         public SqlStringBuilder OGI(object value) { sb.Append(value); return this; }
         public SqlStringBuilder append(object value) { return OGI(value); }
+        public SqlStringBuilder Append(object value) { return OGI(value); }
 
         public int W() { return sb.Length; }
         public int Length() { return sb.Length; }

@@ -7,6 +7,7 @@ namespace ODataProvider {
         public static string d(string s, int start) { return s.Substring(start); }
         public static string d(string s, int start, int end) { return s.Substring(start, end - start); }
         public static string C(string s, int start, int end) { return d(s, start, end); }
+        public static string C(SqlStringBuilder s, int start, int end) { return d(s.ToString(), start, end); }
         public static string Substring(string s, int start) { return s.Substring(start); }
         public static string Substring(string s, int start, int length) { return s.Substring(start, length); }
         public static string Substring(System.Text.StringBuilder s, int start) { return s.ToString(start, s.Length - start); }
