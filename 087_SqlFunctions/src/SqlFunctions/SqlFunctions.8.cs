@@ -1388,7 +1388,7 @@ namespace SqlFunctions {
 
 
 	// a wrapper for the log processing class
-	internal class LogChannel
+	internal partial class LogChannel
 	{
 		private const int SinkTypeFile = 1;
 		private const int SinkTypeStdout = 2;
