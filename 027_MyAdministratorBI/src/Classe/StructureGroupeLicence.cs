@@ -86,17 +86,17 @@ public sealed class StructureGroupeLicence : StructureCsvBase<MyIdentity.BI.Clas
 			case 0:
 				return (colonne.FormatValue(objet.Nom), false);
 			case 1:
-				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Standard, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Manager, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 2:
-				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Premium, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Viewer, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 3:
-				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Developpeur, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Center, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 4:
-				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Standard, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Manager, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 5:
-				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Premium, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Viewer, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 6:
-				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Developpeur, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.IsGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Center, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			default:
 				return (string.Empty, false);
 		}

@@ -171,17 +171,17 @@ public sealed class StructureUtilisateurLicence : StructureCsvBase<MyIdentity.BI
 			case 6:
 				return (colonne.FormatValue(objet.IsActif), false);
 			case 7:
-				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Standard, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Manager, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 8:
-				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Premium, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Viewer, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 9:
-				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Developpeur, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(false, MyIdentity.BI.MyEnum.EnumLicence.Center, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 10:
-				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Standard, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Manager, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 11:
-				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Premium, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Viewer, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 12:
-				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Developpeur, MyIdentity.BI.MyEnum.EnumInside.Aucun, null, null))), false);
+				return (colonne.FormatValue(objet.HasGroupeOf(new MyIdentity.BI.Classe.CategorieSysteme(true, MyIdentity.BI.MyEnum.EnumLicence.Center, MyIdentity.BI.MyEnum.EnumInside.Non, null, null))), false);
 			case 13:
 				return (colonne.FormatValue(objet.IsCreationProjet), false);
 		}
