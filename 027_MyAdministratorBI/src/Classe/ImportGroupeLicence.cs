@@ -67,10 +67,10 @@ namespace MyAdministrator.BI.Classe
             {
                 {(EnumLicence.Manager, true), 0 },
                 {(EnumLicence.Manager, false), 0 },
-                {(EnumLicence.ManagerRent, true), 0 },
-                {(EnumLicence.ManagerRent, false), 0},
-                {(EnumLicence.RentWeb, true), 0 },
-                {(EnumLicence.RentWeb, false), 0}
+                {(EnumLicence.Viewer, true), 0 },
+                {(EnumLicence.Viewer, false), 0},
+                {(EnumLicence.Center, true), 0 },
+                {(EnumLicence.Center, false), 0}
             };
 
             var listeGroupeModified = new List<GroupeSysteme> { };
@@ -102,32 +102,32 @@ namespace MyAdministrator.BI.Classe
                 if (estNouveauGroupe || createIfNotExist)
                 {
                     {
-                        var categorieSysteme = new CategorieSysteme(isLocatif: false, type: EnumLicence.Manager);
+                        var categorieSysteme = new CategorieSysteme(isRent: false, type: EnumLicence.Manager, EnumInside.Non);
                         await ApplyLicenceGroupAsync(groupes, categorieSysteme, newGroupe, bilanLicencesModified, erreurs);
                     }
 
                     {
-                        var categorieSysteme = new CategorieSysteme(isLocatif: false, type: EnumLicence.ManagerRent);
+                        var categorieSysteme = new CategorieSysteme(isRent: false, type: EnumLicence.Viewer, EnumInside.Non);
                         await ApplyLicenceGroupAsync(groupes, categorieSysteme, newGroupe, bilanLicencesModified, erreurs);
                     }
 
                     {
-                        var categorieSysteme = new CategorieSysteme(isLocatif: false, type: EnumLicence.RentWeb);
+                        var categorieSysteme = new CategorieSysteme(isRent: false, type: EnumLicence.Center, EnumInside.Non);
                         await ApplyLicenceGroupAsync(groupes, categorieSysteme, newGroupe, bilanLicencesModified, erreurs);
                     }
 
                     {
-                        var categorieSysteme = new CategorieSysteme(isLocatif: true, type: EnumLicence.Manager);
+                        var categorieSysteme = new CategorieSysteme(isRent: true, type: EnumLicence.Manager, EnumInside.Non);
                         await ApplyLicenceGroupAsync(groupes, categorieSysteme, newGroupe, bilanLicencesModified, erreurs);
                     }
 
                     {
-                        var categorieSysteme = new CategorieSysteme(isLocatif: true, type: EnumLicence.ManagerRent);
+                        var categorieSysteme = new CategorieSysteme(isRent: true, type: EnumLicence.Viewer, EnumInside.Non);
                         await ApplyLicenceGroupAsync(groupes, categorieSysteme, newGroupe, bilanLicencesModified, erreurs);
                     }
 
                     {
-                        var categorieSysteme = new CategorieSysteme(isLocatif: true, type: EnumLicence.RentWeb);
+                        var categorieSysteme = new CategorieSysteme(isRent: true, type: EnumLicence.Center, EnumInside.Non);
                         await ApplyLicenceGroupAsync(groupes, categorieSysteme, newGroupe, bilanLicencesModified, erreurs);
                     }
                 }
@@ -167,7 +167,7 @@ namespace MyAdministrator.BI.Classe
 
         private async Task ApplyLicenceGroupAsync(GroupeLicenceDTO groupes, CategorieSysteme categorieSysteme, GroupeSysteme newGroupe, Dictionary<(EnumLicence type, bool Locatif), int> bilanLicencesModified, List<RetourAvecErreur<int>> erreurs)
         {
-            bool hasLicence = groupes.Categories.Any(c => c.Type == categorieSysteme.Type && c.IsLocatif == categorieSysteme.IsLocatif);
+            bool hasLicence = groupes.Categories.Any(c => c.Type == categorieSysteme.Type && c.IsLocatif == categorieSysteme.IsRent);
             // A licence is applied only when the group's current state differs from the imported
             // line. Matching state is a no-op and adds nothing to the count or the error list.
             if (newGroupe.IsGroupeOf(categorieSysteme) != hasLicence)
@@ -298,27 +298,27 @@ namespace MyAdministrator.BI.Classe
                 var groupeLicenceAdDTO = new GroupeLicenceDTO { Nom = groupeImported.Login };
                 if (groupeImported.GetCanRead())
                 {
-                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Desktop, IsLocatif = false, Type = EnumLicence.Manager });
+                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Non, IsLocatif = false, Type = EnumLicence.Manager });
                 }
                 if (groupeImported.GetCanWrite())
                 {
-                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Desktop, IsLocatif = false, Type = EnumLicence.ManagerRent });
+                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Non, IsLocatif = false, Type = EnumLicence.Viewer });
                 }
                 if (groupeImported.GetCanCreate())
                 {
-                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Desktop, IsLocatif = false, Type = EnumLicence.RentWeb });
+                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Non, IsLocatif = false, Type = EnumLicence.Center });
                 }
                 if (groupeImported.GetCanDelete())
                 {
-                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Desktop, IsLocatif = true, Type = EnumLicence.Manager });
+                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Non, IsLocatif = true, Type = EnumLicence.Manager });
                 }
                 if (groupeImported.GetCanExport())
                 {
-                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Desktop, IsLocatif = true, Type = EnumLicence.ManagerRent });
+                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Non, IsLocatif = true, Type = EnumLicence.Viewer });
                 }
                 if (groupeImported.GetCanAdminister())
                 {
-                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Desktop, IsLocatif = true, Type = EnumLicence.RentWeb });
+                    groupeLicenceAdDTO.Categories.Add(new CategorieGroupeLicenceDTO { Inside = EnumInside.Non, IsLocatif = true, Type = EnumLicence.Center });
                 }
 
                 groupeLicenceAdDTOs.Add(groupeLicenceAdDTO);
