@@ -143,7 +143,7 @@ namespace MyAdministrator.BI.Classe
         /// <summary>
         /// The second element is always false here.
         /// </summary>
-        protected override (string valeur, bool modeJsonIdentifiant) GetValeur(ColonneCsv colonne, Utilisateur objet)
+        protected override (string Valeur, bool IsFailed) GetValeur(ColonneCsv colonne, Utilisateur objet)
         {
             switch (colonne.GetIndex())
             {
