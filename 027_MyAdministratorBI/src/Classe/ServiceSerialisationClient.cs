@@ -4,6 +4,7 @@ using MyException.FW.Interface;
 using MyIdentity.BI;
 using MyIdentity.BI.Classe;
 using MyIdentity.BI.DTO;
+using MyIdentity.BI.MyEnum;
 using MyIdentity.BI.Service;
 using MyIdentity.BI.Service.Interface;
 using MyIdentity.BI.Service.Proxy;
@@ -413,7 +414,7 @@ namespace MyAdministrator.BI.Classe
                 // skipped and is not an error.
                 if (sortie.Attribution != null)
                 {
-                    foreach (SortieAttributionLicence attributionLicence in sortie.Attribution.Where(att => att.UserId == user.Id))
+                    foreach (SortieAttributionLicence attributionLicence in sortie.Attribution.Where(att => att.Login == user.Login))
                     {
                         user.AffecterLicence(attributionLicence.Type, attributionLicence.IsLocatif, attributionLicence.LicenceId.ToString(), attributionLicence.IsInside, attributionLicence.InsideEditorKey, toutesCategories);
                     }
@@ -475,7 +476,7 @@ namespace MyAdministrator.BI.Classe
                 licence.InitialiserFromDTO(licenceDTO);
                 // First() throws if the server names a group this account does not have locally.
                 // That exception escapes instead of becoming an error result.
-                licence.Groupe = compte.Groupes.First(g =>g.Id == licenceDTO.GroupeId);
+                licence.Groupe = compte.Groupes.First(g =>g.Id == licenceDTO.Groupe.Id);
                 compte.LicencesEmbedded.Add( licence);
             }
 
