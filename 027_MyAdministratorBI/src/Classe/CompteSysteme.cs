@@ -111,7 +111,7 @@ public sealed class CompteSysteme
     public RetourAvecErreur<int> RemoveGroupeAD(string groupeSid, ServiceSerialisationClient serviceSerialisationClient)
     {
         // Verifier d'abord que le groupe existe
-        var groupe = Groupes.FirstOrDefault(x => x.Id > 0 && groupeSid == x.SidGroupe);
+        var groupe = Groupes.FirstOrDefault(x => x.Id > 0 && groupeSid == x.Sid);
         if (groupe != null && groupe.Id > 0)
         {
             var retour = serviceSerialisationClient.RemoveGroup(groupe.Id);
