@@ -127,7 +127,7 @@ namespace VelmeRex.BI.Classe
         /// Always reports no report in progress: a null name with an empty, non-null suffix list,
         /// so callers can iterate the list without a null check but must check the name.
         /// </summary>
-        public override (string nomEC, List<string> zoneSufixe) GetZonesReportEnCours(
+        public override (string zoneReport, List<string> chemins) GetZonesReportEnCours(
             ICommentaireReader commentaireReader, CancellationTokenSource cancellationToken)
         {
             return (null, new List<string>());
