@@ -6,11 +6,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using MyIdentity.BI;
-using MyIdentity.BI.MyDelegate;
 using GalroVik.FW;
-using MyPersistance.FW.MyEF;
-using MyIdentityProvider.Service.Abstraction;
-using MyIdentityProvider.Abstraction.Model.Failure;
 using MyIdentityProvider.Abstraction.MyEnum;
 
 namespace MyIdentity.Server.EntityFramework

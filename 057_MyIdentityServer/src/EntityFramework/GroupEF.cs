@@ -17,8 +17,8 @@ namespace MyIdentity.Server.EntityFramework
         /// </summary>
         public GroupEF()
         {
-            this._users = new JoinedCollection<UserEF, GroupEF, UserGroupEF>(this, this.UserGroups);
-            this._categories = new JoinedCollection<CategoryEF, GroupEF, GroupCategoryEF>(this, this.GroupCategories);
+            this._users = new NavigationCollection<UserEF, GroupEF, UserGroupEF>(this, this.UserGroups);
+            this._categories = new NavigationCollection<CategoryEF, GroupEF, GroupCategoryEF>(this, this.GroupCategories);
         }
         #region Columns
         [Key]

@@ -105,8 +105,8 @@ public static class LicenceHelper
             licence.DateFinLocation,
             licence.DateDerniereConnexionOK,
             licence.DateDebutOffline,
-            licence.Category.TypeLicence,
-            licence.Category.Inside,
+            (MyIdentity.BI.MyEnum.EnumLicence)licence.Category.TypeLicence,
+            (MyIdentity.BI.MyEnum.EnumInside)licence.Category.Inside,
             licence.Category.CleEditeurInside,
             licence.Category.NomEditeurInside);
     }

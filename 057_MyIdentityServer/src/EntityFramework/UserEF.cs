@@ -21,7 +21,7 @@ public sealed class UserEF
         // already be initialised, which its property initialiser ensures before the constructor
         // body runs.
         GroupsEF =
-            new JoinedCollection<GroupEF, UserEF, UserGroupEF>(this, UserGroups);
+            new NavigationCollection<GroupEF, UserEF, UserGroupEF>(this, UserGroups);
         Licences = new List<LicenceEF>();
         Sessions = new List<SessionEF>();
     }
