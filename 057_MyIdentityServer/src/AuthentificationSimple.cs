@@ -192,7 +192,7 @@ public class AuthentificationSimple : IDisposable
             // MySoft accounts keep their users only in the licence store, so there is nothing
             // further to ask and the local failure stands.
             if (compte!.ConfigurationIdentityProvider.Type ==
-                MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.MySoft)
+                MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.Aucun)
             {
                 return retourUserLicence.ToRetour<InfoUserLicenceDTO>();
             }

@@ -1,11 +1,8 @@
 using MyIdentity.BI.DTO;
-using MyIdentity.BI.BDDLicence.Interface;
 using System.Collections.Generic;
 using System.Linq;
-using MyIdentity.BI.Helper;
 using System.Security.Cryptography;
 using MyTranslation.FW;
-using MyException.FW.Traduction;
 using MyException.FW.Helper;
 using MyIdentity.Server.ServicePersistanceLicence;
 using System.ServiceModel;

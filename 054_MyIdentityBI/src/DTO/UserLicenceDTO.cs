@@ -61,7 +61,7 @@ public abstract class UserLicenceBaseDTOBase
 /// Firstname, Groups), so keep the Name values when renaming.
 /// </summary>
 [DataContract(Name = "UserLicence", Namespace = "TelbeZa.DataContract", IsReference = true)]
-public sealed class UserLicenceDTO:UserLicenceBaseDTOBase
+public sealed partial class UserLicenceDTO:UserLicenceBaseDTOBase
 {
     #region Members
 
