@@ -1,8 +1,6 @@
-using MyException.FW.Abstraction;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
 using GalroVik.FW.Helper;
-using MyIdentity.BI.Identity;
 using MyIdentity.Service.Converters;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Service.Interface;

@@ -23,7 +23,7 @@ namespace MyKernel.RPC.Client
     /// <summary>
     /// Handle auth gRPC
     /// </summary>
-    public sealed class ServiceAuthentificationGRPC : IAuthentificationSimple, IAuthentificationConnection
+    public sealed partial class ServiceAuthentificationGRPC : IAuthentificationSimple, IAuthentificationConnection
     {
         private readonly AuthentificationServiceClient _AuthentificationServiceClient;
         private readonly IServiceAuthentificationCallBack _CallBack;
