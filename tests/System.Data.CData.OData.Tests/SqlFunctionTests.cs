@@ -16,4 +16,13 @@ public class SqlFunctionTests
         var ex = Assert.ThrowsAny<ConnectorException>(() => abs.Evaluate(null, new object[] { 1, 2 }));
         Assert.Contains("You must set one parameter.", ex.Message);
     }
+
+    [Fact]
+    public void CharLengthCompteLesCaracteresDUnTexteEtLesOctetsDUnBinaire()
+    {
+        var charLength = new CharLengthFunction();
+
+        Assert.Equal(5, charLength.Evaluate(null, new object[] { "héllo" }));
+        Assert.Equal(3, charLength.Evaluate(null, new object[] { new byte[] { 1, 2, 3 } }));
+    }
 }
