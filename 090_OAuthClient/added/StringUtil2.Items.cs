@@ -30,6 +30,39 @@ namespace OAuthClient
 
 		public static string uh(string separator, ItemList<string> values) { return values == null ? "" : string.Join(separator, values); }
 
+		/// <summary>Joins the values with the separator; a value that is itself a list gives its own values in place.
+		/// With quote, each value stands in double quotes; with skipEmpty, empty values are left out.</summary>
+		public static string Ec(ItemList2 values, string separator, bool quote, bool skipEmpty)
+		{
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			bool first = true;
+			Ec(text, values, separator, quote, skipEmpty, ref first);
+			return text.ToString();
+		}
+
+		private static void Ec(System.Text.StringBuilder text, System.Collections.ICollection values, string separator, bool quote, bool skipEmpty, ref bool first)
+		{
+			foreach (object value in values)
+			{
+				if (value is System.Collections.ICollection inner && !(value is string))
+				{
+					Ec(text, inner, separator, quote, skipEmpty, ref first);
+					continue;
+				}
+				string item = Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";
+				if (skipEmpty && item.Length == 0)
+				{
+					continue;
+				}
+				if (!first)
+				{
+					text.Append(separator);
+				}
+				first = false;
+				text.Append(quote ? "\"" + item + "\"" : item);
+			}
+		}
+
 		/// <summary>A sorted copy of the names.</summary>
 		public static string[] wc(string[] names)
 		{
