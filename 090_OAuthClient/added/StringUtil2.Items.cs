@@ -30,6 +30,21 @@ namespace OAuthClient
 
 		public static string uh(string separator, ItemList<string> values) { return values == null ? "" : string.Join(separator, values); }
 
+		/// <summary>All the bytes of a file, read through the context's file service ("file.service").</summary>
+		public static byte[] S(MIRORELContext context, string path)
+		{
+			MIRORELFileService service = (MIRORELFileService)context.GetService("file.service");
+			using (Stream stream = service.Open(path, "r", false))
+			using (MemoryStream bytes = new MemoryStream())
+			{
+				stream.CopyTo(bytes);
+				return bytes.ToArray();
+			}
+		}
+
+		/// <summary>A path without the white space around it (PathResolver2 reads its folder token from the start).</summary>
+		public static string jV(string path) { return path == null ? null : path.Trim(); }
+
 		/// <summary>Joins the values with the separator; a value that is itself a list gives its own values in place.
 		/// With quote, each value stands in double quotes; with skipEmpty, empty values are left out.</summary>
 		public static string Ec(ItemList2 values, string separator, bool quote, bool skipEmpty)
