@@ -65,6 +65,12 @@ namespace OAuthClient
 		/// <summary>A column name with '/' (namespace separators) turned into '.'.</summary>
 		public static string EI(string name) { return name == null ? null : name.Replace('/', '.'); }
 
+		/// <summary>The bytes that a text of hexadecimal digits (as ASCII bytes, two a byte) stands for.</summary>
+		public static byte[] Ek(byte[] hex)
+		{
+			return Convert.FromHexString(Encoding.ASCII.GetString(hex));
+		}
+
 		/// <summary>The bytes as hexadecimal digits (lower case when lower is true), as ASCII bytes.</summary>
 		public static byte[] uL(byte[] data, bool lower)
 		{

@@ -1,0 +1,18 @@
+// BinaryValue is the byte stream of the provider: the file services hand out plain streams
+// (LocalFileService.OpenWrite returns File.Open's stream) that callers cast to BinaryValue.
+global using BinaryValue = System.IO.Stream;
+
+using System.IO;
+
+namespace OAuthClient
+{
+	/// <summary>The short names that callers use for the members of a BinaryValue.</summary>
+	internal static class BinaryValueNames
+	{
+		public static int j(this Stream stream, byte[] buffer, int offset, int count) { return stream.Read(buffer, offset, count); }
+
+		public static void nyO(this Stream stream, byte[] bytes) { stream.Write(bytes, 0, bytes.Length); }
+
+		public static void nyK(this Stream stream) { stream.Close(); }
+	}
+}
