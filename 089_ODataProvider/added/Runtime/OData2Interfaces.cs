@@ -14,4 +14,11 @@ namespace ODataProvider {
     {
         void WriteChars(char[] buffer, int offset, int count);
     }
+
+    /// <summary>What a metadata lock makes for a table or column (RefCountedLock).</summary>
+    internal interface IValueFactory
+    {
+        object CreateValue(string catalog, string schema, string table, string column);
+        object CreateValueAlt(string catalog, string schema, string table, string column);
+    }
 }

@@ -2,7 +2,7 @@ using System;
 
 using System.Data;
 
-using System.Data.CData.ADONetNamespace;
+using System.Data.CData.OData;
 namespace ODataProvider
 {
 	internal sealed class PagedQueryOperation : CommandBase, EvdeFen.Sql.INextPageWatcher

@@ -1,7 +1,7 @@
 using System;
 
 
-using System.Data.CData.ADONetNamespace;
+using System.Data.CData.OData;
 using EvdeFen.Sql.SIS.Oper;
 using EvdeFen.Sql.SIS.NamedArg;
 using EvdeFen.Sql.SIS;

@@ -1,4 +1,4 @@
-using System.Data.CData.ADONetNamespace;
+using System.Data.CData.OData;
 namespace ODataProvider
 {
 	internal sealed class SyncTokenHolder : RefCountedLock
