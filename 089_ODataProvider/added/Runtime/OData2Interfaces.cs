@@ -89,4 +89,9 @@ namespace ODataProvider {
       void RemoveProperty(string name);
       bool HasProperty(string name);
     }
+    internal interface INameList
+    {
+      ODataProvider.ItemList2<string> GetNames();
+      string GetNameAt(string name);
+    }
 }
