@@ -400,7 +400,7 @@ namespace EvdeFen.Sql
 		{
 			if (t.IsNestedQueryTable())
 			{
-				return new Source { Name = t.GetAlias(), Table = Select((SqlSelectStatement)t.GetQuery(), null) };
+				return new Source { Name = t.GetAlias(), Table = Query(t.GetQuery()) };
 			}
 			return new Source { Name = t.GetValueName(), Table = Table(t) };
 		}

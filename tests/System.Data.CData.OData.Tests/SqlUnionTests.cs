@@ -31,5 +31,10 @@ public class SqlUnionTests
 
         Assert.Equal(new object[] { "Paris", "Nantes" }, new object[] { result.Rows[0][0], result.Rows[1][0] });
         Assert.Equal(2, result.Rows.Count);
+
+        // As FullJoinExpander leaves it: the union as a nested table of the outer query.
+        var imbrique = new SqlExecutor(t => t.GetName() == "Clients" ? clients : fournisseurs, null)
+            .ExecuteQuery(new SqlParser("SELECT q.Ville FROM (SELECT Ville FROM Clients UNION ALL SELECT Ville FROM Fournisseurs) q"));
+        Assert.Equal(5, imbrique.Rows.Count);
     }
 }
