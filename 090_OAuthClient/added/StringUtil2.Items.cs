@@ -30,6 +30,26 @@ namespace OAuthClient
 
 		public static string uh(string separator, ItemList<string> values) { return values == null ? "" : string.Join(separator, values); }
 
+		/// <summary>A size in bytes from its text: a number with an optional unit B, KB, MB or GB (1024 each), as the
+		/// MaxLogFileSize property holds it ("100MB", "10 MB").</summary>
+		public static long q(string size)
+		{
+			string text = size.Trim().ToUpperInvariant();
+			long unit = 1;
+			string[] units = { "KB", "MB", "GB", "B" };
+			long[] factors = { 1024L, 1024L * 1024, 1024L * 1024 * 1024, 1 };
+			for (int i = 0; i < units.Length; i++)
+			{
+				if (text.EndsWith(units[i]))
+				{
+					unit = factors[i];
+					text = text.Substring(0, text.Length - units[i].Length).Trim();
+					break;
+				}
+			}
+			return (long)(double.Parse(text, CultureInfo.InvariantCulture) * unit);
+		}
+
 		/// <summary>All the bytes of a file, read through the context's file service ("file.service").</summary>
 		public static byte[] S(MIRORELContext context, string path)
 		{
@@ -165,6 +185,9 @@ namespace OAuthClient
 	/// <summary>The separator of local file paths.</summary>
 	internal partial class PathSeparatorHolder
 	{
+		/// <summary>The absolute form of the path.</summary>
+		public string l() { return System.IO.Path.GetFullPath(this.path); }
+
 		public static string q() { return System.IO.Path.DirectorySeparatorChar.ToString(); }
 		public static string Get() { return q(); }
 		public static string GetSeparator() { return q(); }
