@@ -23,7 +23,7 @@ namespace MyBuilder.BI.Tests
             groupe.AjouterValeur(true, "PBold");
             groupe.AjouterValeur("eebFine", "BordH");
             groupe.AjouterValeur("eebNone", "BordB");
-            groupe.AjouterValeur("Vertical", "Orientation");
+            groupe.AjouterValeur("oVertical", "Orientation");
 
             var format = new Format();
             var retour = format.Charger(Relire(groupe), EnumEnregistrerArgs.Defaut, true);

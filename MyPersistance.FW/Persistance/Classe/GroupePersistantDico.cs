@@ -178,9 +178,13 @@ namespace MyPersistance.FW.Persistance.Classe
             return Lire(cle, cleGray, defaut, convert, true);
         }
 
+        /// <summary> Lit et retire la propriété de la clé, passée par convert s'il est donné ; clé absente : null </summary>
         public T? GetProprieteAsNullableAndRemove<T>(string cle, Func<string, T?> convert) where T : struct
         {
-            return Lire<T?>(cle, null, null, convert, true);
+            if (convert == null)
+                return Lire<T?>(cle, null, null, null, true);
+            string texte = GetProprieteAndRemove(cle);
+            return texte == null ? null : convert(texte);
         }
 
         public DateTime? GetProprieteDateTimeAndRemove(string cle, string cleGray = null, DateTime? defaut = null)
