@@ -109,17 +109,17 @@ namespace EvdeFen.Sql
 		public void SetColumns(SqlCollection<SqlColumn> c) { columns = c; }
 		public override SqlConditionNode GetCriteria() { return criteria; }
 		public override void SetCriteria(SqlConditionNode c) { criteria = c; }
-		public SqlCollection<SqlExpression> GetGroupBy() { return groupBy; }
+		public override SqlCollection<SqlExpression> GetGroupBy() { return groupBy; }
 		public void SetGroupBy(SqlCollection<SqlExpression> g) { groupBy = g; }
 		public SqlConditionNode GetHavingClause() { return having; }
 		public void SetHavingClause(SqlConditionNode h) { having = h; }
-		public SqlCollection<SqlOrderSpec> GetOrderBy() { return orderBy; }
-		public void SetOrderBy(SqlCollection<SqlOrderSpec> o) { orderBy = o; }
-		public SqlExpression GetLimitExpr() { return limitExpr; }
-		public void SetLimitExpr(SqlExpression e) { limitExpr = e; }
-		public SqlExpression GetOffsetExpr() { return offsetExpr; }
-		public void SetOffsetExpr(SqlExpression e) { offsetExpr = e; }
-		public bool IsDistinct() { return distinct; }
+		public override SqlCollection<SqlOrderSpec> GetOrderBy() { return orderBy; }
+		public override void SetOrderBy(SqlCollection<SqlOrderSpec> o) { orderBy = o; }
+		public override SqlExpression GetLimitExpr() { return limitExpr; }
+		public override void SetLimitExpr(SqlExpression e) { limitExpr = e; }
+		public override SqlExpression GetOffsetExpr() { return offsetExpr; }
+		public override void SetOffsetExpr(SqlExpression e) { offsetExpr = e; }
+		public override bool IsDistinct() { return distinct; }
 		public void SetDistinct(bool d) { distinct = d; }
 
 		public override void Accept(ISqlQueryVisitor visitor)

@@ -4,54 +4,18 @@ namespace EvdeFen.Sql
 {
 	/// <summary>
 	/// The clauses that 087 reads on any query statement (its statement groups override the ordering).
-	/// A SELECT holds them; another query kind has none.
+	/// A SELECT (and a union) overrides them; another query kind has none.
 	/// </summary>
 	public abstract partial class SqlQueryStatement
 	{
-		public virtual SqlCollection<SqlOrderSpec> GetOrderBy()
-		{
-			SqlSelectStatement s = this as SqlSelectStatement;
-			return s == null ? new SqlCollection<SqlOrderSpec>() : s.GetOrderBy();
-		}
-
-		public virtual void SetOrderBy(SqlCollection<SqlOrderSpec> orderBy)
-		{
-			AsSelect().SetOrderBy(orderBy);
-		}
-
-		public virtual SqlCollection<SqlExpression> GetGroupBy()
-		{
-			SqlSelectStatement s = this as SqlSelectStatement;
-			return s == null ? new SqlCollection<SqlExpression>() : s.GetGroupBy();
-		}
-
-		public virtual bool IsDistinct()
-		{
-			SqlSelectStatement s = this as SqlSelectStatement;
-			return s != null && s.IsDistinct();
-		}
-
-		public virtual SqlExpression GetLimitExpr()
-		{
-			SqlSelectStatement s = this as SqlSelectStatement;
-			return s == null ? null : s.GetLimitExpr();
-		}
-
-		public virtual void SetLimitExpr(SqlExpression e)
-		{
-			AsSelect().SetLimitExpr(e);
-		}
-
-		public virtual SqlExpression GetOffsetExpr()
-		{
-			SqlSelectStatement s = this as SqlSelectStatement;
-			return s == null ? null : s.GetOffsetExpr();
-		}
-
-		public virtual void SetOffsetExpr(SqlExpression e)
-		{
-			AsSelect().SetOffsetExpr(e);
-		}
+		public virtual SqlCollection<SqlOrderSpec> GetOrderBy() { return new SqlCollection<SqlOrderSpec>(); }
+		public virtual void SetOrderBy(SqlCollection<SqlOrderSpec> orderBy) { throw NoSuchClause(); }
+		public virtual SqlCollection<SqlExpression> GetGroupBy() { return new SqlCollection<SqlExpression>(); }
+		public virtual bool IsDistinct() { return false; }
+		public virtual SqlExpression GetLimitExpr() { return null; }
+		public virtual void SetLimitExpr(SqlExpression e) { throw NoSuchClause(); }
+		public virtual SqlExpression GetOffsetExpr() { return null; }
+		public virtual void SetOffsetExpr(SqlExpression e) { throw NoSuchClause(); }
 
 		/// <summary>The LIMIT (TOP) as a number: -1 when there is none or it is a parameter not bound yet.</summary>
 		public int GetLimit()
@@ -87,14 +51,9 @@ namespace EvdeFen.Sql
 			return v != null && v.TryGetNumber(out d) ? (int)d : -1;
 		}
 
-		private SqlSelectStatement AsSelect()
+		private Exception NoSuchClause()
 		{
-			SqlSelectStatement s = this as SqlSelectStatement;
-			if (s == null)
-			{
-				throw new NotSupportedException(GetType().Name + " has no such clause.");
-			}
-			return s;
+			return new NotSupportedException(GetType().Name + " has no such clause.");
 		}
 	}
 
