@@ -5,7 +5,7 @@ namespace EvdeFen.Sql
 	/// <summary>A node of a WHERE, HAVING or ON condition tree.</summary>
 	public abstract partial class SqlConditionNode : ISqlElement, ISqlCloneable
 	{
-		public abstract object Clone();
+		public abstract override object Clone();
 
 		public virtual void Accept(ISqlQueryVisitor visitor)
 		{
