@@ -8,3 +8,30 @@ namespace MyTranslation.FW
         public static string strErreurCopieType => GetRessource(nameof(strErreurCopieType), string.Empty);
     }
 }
+
+namespace MyTranslation.FW
+{
+    public static partial class Traduction
+    {
+        /// <summary>
+        /// Lus par leur nom dans les ressources de traduction (appelés par les persistances fichier et zip de MyKernel.BI) :
+        /// le suffixe du fichier des droits d'un item, les messages d'une publication et d'un modèle introuvables.
+        /// </summary>
+        public static string ex_Droit => GetRessource(nameof(ex_Droit), ResourceStrings.Cult());
+        public static string rs_PublicationIntrouvable => GetRessource(nameof(rs_PublicationIntrouvable), ResourceStrings.Cult());
+        public static string rs_ModeleIntrouvable => GetRessource(nameof(rs_ModeleIntrouvable), ResourceStrings.Cult());
+    }
+}
+
+namespace MyTranslation.FW
+{
+    public static partial class Traduction
+    {
+        /// <summary>
+        /// Lus par leur nom (appelés par la persistance zip de MyKernel.BI) : l'opération {0} qu'une archive de projet
+        /// ne tient pas (journaux, analyses d'impact, fichiers du serveur), l'utilisateur ou le groupe {0} introuvable.
+        /// </summary>
+        public static string rs_OperationIndisponibleArchive0 => GetRessource(nameof(rs_OperationIndisponibleArchive0), ResourceStrings.Cult());
+        public static string rs_UtilisateurOuGroupe0Introuvable => GetRessource(nameof(rs_UtilisateurOuGroupe0Introuvable), ResourceStrings.Cult());
+    }
+}

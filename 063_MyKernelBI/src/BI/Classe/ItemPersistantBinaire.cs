@@ -9,7 +9,7 @@ namespace MyKernel.BI.BI.Classe
   /// </summary>
   [DebuggerDisplay("NomItem = {NomItem}, NomDossier = {NomDossier}")]
   [DataContract(Name = "PersistentItem", Namespace = "TelbeZa.DataContract")]
-  public readonly struct ItemPersistantBinaire
+  public readonly partial struct ItemPersistantBinaire
   {
 			/// <summary>
 			/// Identifiant de l'item.

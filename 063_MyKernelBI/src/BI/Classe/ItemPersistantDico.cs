@@ -5,7 +5,7 @@ namespace MyKernel.BI.BI.Classe
   /// <summary>
   /// The item persistant dico.
   /// </summary>
-  public readonly struct ItemPersistantDico
+  public readonly partial struct ItemPersistantDico
   {
     #region Fields
 

@@ -706,7 +706,7 @@ namespace MyKernel.BI.Service.Persistance
 			return RetourAvecErreurHelper.CreateAvecErreur<Dictionary<string, Jeton>>(null);
 		}
 
-		public Task<RetourAvecErreur<IReadOnlyList<string>>> GetDashboardsModifiedAsync(IEnumerable<(string idDashboard, IdVersion idVersion)> dashboards)
+		public Task<RetourAvecErreur<IReadOnlyList<string>>> GetDashboardsModifiedAsync(IEnumerable<(string Identifiant, IdVersion Version)> dashboards)
 		{
 			return Task.FromResult(RetourAvecErreurHelper.CreateAvecErreur<IReadOnlyList<string>>(new List<string>()));
 		}
@@ -929,7 +929,7 @@ namespace MyKernel.BI.Service.Persistance
 		public abstract RetourAvecErreur EnregistrerAuditDashboard(List<DetailedDashboardLogsDTO> detailedDashboardLogsDtos);
 		#endregion
 
-		public abstract RetourAvecErreur<Dictionary<(string, string), List<ImpactEtDependanceItemImpacted>>> GetImpactEtDependanceItemsImpacted(IEnumerable<(string idTable, string idChamp)> idChamps);
+		public abstract RetourAvecErreur<Dictionary<(string, string), List<ImpactEtDependanceItemImpacted>>> GetImpactEtDependanceItemsImpacted(IEnumerable<(string, string)> idChamps);
 		public abstract RetourAvecErreur<Dictionary<string, List<ImpactEtDependanceItemImpacted>>> GetImpactEtDependanceModeles(IEnumerable<string> identifiantModeles);
 		public abstract RetourAvecErreur<ImpactEtDependanceAnalyseDetail> GetImpactEtDependanceDetail(ImpactEtDependanceAnalyseDetailParametres parametres);
 
@@ -971,7 +971,7 @@ namespace MyKernel.BI.Service.Persistance
 
 		public abstract Task<RetourAvecErreur> EnregistrerPalettesProjet(GroupePersistantBinaire palettesManager, GroupePersistantBinaire themeProjet, Jeton jetonModificateur);
 
-		public abstract Task<RetourAvecErreur<(GroupePersistantBinaire? palettesManager, GroupePersistantBinaire? themeProjet)>> ChargerPalettesProjet();
+		public abstract Task<RetourAvecErreur<(GroupePersistantBinaire?, GroupePersistantBinaire?)>> ChargerPalettesProjet();
 
 
 		public abstract RetourAvecErreur RenomerDossierConfigurationSourceModel(string oldIdentifiant, string newIdentifiant);

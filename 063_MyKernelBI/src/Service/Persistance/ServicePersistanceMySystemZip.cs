@@ -23,7 +23,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.BI.Service.Persistance;
 
-public sealed class ServicePersistanceMySystemZip : ServicePersistanceMySystemFichierBase
+public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMySystemFichierBase
 {
     private ZipFile _fichierSource;
     private bool _isLocture;
@@ -2228,9 +2228,9 @@ public sealed class ServicePersistanceMySystemZip : ServicePersistanceMySystemFi
 
     /// <inheritdoc />
     public override Task<
-        RetourAvecErreur<(GroupePersistantBinaire? palettesManagerGp, GroupePersistantBinaire? themeProjetGp)>>
-        ChargerPalettesProjet() => Task.FromResult<RetourAvecErreur<(GroupePersistantBinaire? palettesManagerGp, GroupePersistantBinaire? themeProjetGp)>>(
-        new RetourAvecErreur<(GroupePersistantBinaire? palettesManagerGp, GroupePersistantBinaire? themeProjetGp)>(RetourAvecErreur.OperationReussie));
+        RetourAvecErreur<(GroupePersistantBinaire?, GroupePersistantBinaire?)>>
+        ChargerPalettesProjet() => Task.FromResult<RetourAvecErreur<(GroupePersistantBinaire?, GroupePersistantBinaire?)>>(
+        new RetourAvecErreur<(GroupePersistantBinaire?, GroupePersistantBinaire?)>(RetourAvecErreur.OperationReussie));
 
     #endregion
 
