@@ -8,8 +8,8 @@ namespace MyFile.Data.Helper
         #region Constante(s)
         public const string BackSlash = "\\";
         public const string Slash = "/";
-        /// <summary>Forme d'un séparateur "\" dans les noms d'entrée d'un fichier modèle.</summary>
-        public const string BackSlashCorrespondanceModelFile = "\\";
+        /// <summary>Forme d'un séparateur "\" dans les noms d'entrée d'un fichier modèle (une archive zip : "/", la forme que DotNetZip garde).</summary>
+        public const string BackSlashCorrespondanceModelFile = "/";
         /// <summary>Forme d'un séparateur "/" dans les noms d'entrée d'un fichier modèle.</summary>
         public const string SlashCorrespondanceModelFile = "/";
         public const string DoubleSlashCorrespondanceModelFile = "//";
