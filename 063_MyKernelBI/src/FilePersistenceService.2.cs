@@ -19,6 +19,7 @@ using System.Collections.Concurrent;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using KellermanSoftware.CompareNetObjects;
+using FileHelper = MyFile.Data.Helper.FileHelper;
 
 namespace MyKernel.BI.Service.Persistance;
 

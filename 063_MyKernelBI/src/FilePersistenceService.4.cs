@@ -45,7 +45,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                 return new RetourAvecErreur<GroupePersistantBinaire>(null, false, MyTranslation.FW.Traduction.rs_CheminMySystemInvalide);
             }
 
-            GroupePersistantDico groupe = new GroupePersistantDico(MyKernel.BI.Librairie.Helper.HelperNomTableConstante.cst_GroupeDico_Nom);
+            GroupePersistantDico groupe = new GroupePersistantDico(HelperNomTableConstante.cst_GroupeDico_Nom);
             string fichier = PathHelper.Combiner(_Configuration.CheminDossierDiffusionEssential(), nom + ".json");
             if (FileHelper.IsFichierExiste(fichier))
             {
@@ -81,7 +81,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
             return new RetourAvecErreur<GroupePersistantBinaire>(null, false, MyTranslation.FW.Traduction.rs_CheminMySystemInvalide);
         }
 
-        GroupePersistantDico groupe = new GroupePersistantDico(MyKernel.BI.Librairie.Helper.HelperNomTableConstante.cst_GroupeDico_Nom);
+        GroupePersistantDico groupe = new GroupePersistantDico(HelperNomTableConstante.cst_GroupeDico_Nom);
         string sousChemin = _Configuration.MyGoDossierDiffusion();
         if (DirectoryHelper.IsDossierExiste(sousChemin))
         {
@@ -609,6 +609,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
             string sousChemin;
             switch (produit)
             {
+#if PRODUITS_OBSOLETES
                 case MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MySuiteDeControle:
                 case MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyMesureWeb:
                     sousChemin = _Configuration.MyMesDossierEssential();
@@ -621,6 +622,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                 case MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyReaction:
                     sousChemin = _Configuration.MyComDossierConfiguration();
                     break;
+#endif
                 default:
                     throw new InterneException("Produit obsolète/supprimé.");
             }

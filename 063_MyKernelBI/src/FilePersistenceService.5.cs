@@ -35,6 +35,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
 
             switch (produit)
             {
+#if PRODUITS_OBSOLETES
                 case EnumProduit.MyAccess:
                 case EnumProduit.MyAccessExcel:
                     cheminDossierMySystemProduit = _Configuration.GetCheminDossierMySystemAccess();
@@ -48,6 +49,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                 case EnumProduit.MyAccessCenter:
                     cheminDossierMySystemProduit = _Configuration.GetCheminDossierMySystemCenter();
                     break;
+#endif
 
                 default:
                     // An unknown product throws here. The catch below logs it and turns it into an

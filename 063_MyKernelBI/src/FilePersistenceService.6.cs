@@ -1,4 +1,5 @@
 using KellermanSoftware.CompareNetObjects;
+using FileHelper = MyFile.Data.Helper.FileHelper;
 using MyException.FW.Classe;
 using MyException.FW.Helper;
 using MyException.FW.Interface;

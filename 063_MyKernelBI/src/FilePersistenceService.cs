@@ -91,7 +91,11 @@ internal sealed partial class FilePersistenceService
 		retour1 = this.ChargerDossiersPublied();
 		if (!retour1.IsOperationReussie)
 			return new MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire>(retour1);
-		bool flag2 = MyIdentity.BI.MyEditeur.MyEnum.EnumProduitHelper.GetIsDataAndCo(a) || a == MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyFactFormData;
+		bool flag2 = MyIdentity.BI.MyEditeur.MyEnum.EnumProduitHelper.GetIsDataAndCo(a)
+#if PRODUITS_OBSOLETES
+			|| a == MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyFactFormData
+#endif
+			;
 		// An empty result means no published folders were found, which is not an error; nothing is
 		// added and no timing is logged for this step.
 		if (!retour1.Retour.IsEmpty())

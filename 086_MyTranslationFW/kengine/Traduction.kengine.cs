@@ -35,3 +35,15 @@ namespace MyTranslation.FW
         public static string rs_UtilisateurOuGroupe0Introuvable => GetRessource(nameof(rs_UtilisateurOuGroupe0Introuvable), ResourceStrings.Cult());
     }
 }
+
+namespace MyTranslation.FW
+{
+    public static partial class Traduction
+    {
+        /// <summary>
+        /// Lu par son nom (appelé par la persistance dossier de MyKernel.BI) : l'opération {0} que cette persistance ne
+        /// tient pas (analyses d'impact et de dépendance, mises à jour d'un projet sur un serveur).
+        /// </summary>
+        public static string rs_OperationIndisponible0 => GetRessource(nameof(rs_OperationIndisponible0), ResourceStrings.Cult());
+    }
+}

@@ -10,20 +10,18 @@ namespace MyKernel.BI.Service.Persistance
     public abstract partial class ServicePersistanceMySystemFichierBase
     {
         /// <summary>
-        /// Découpe un item (modèle, connexion, tableau de bord) en ses deux fichiers : ses données, puis ses droits
-        /// (le sous-groupe que les chargements rajoutent sous VoStructure.EnteteDroitsSimpleXml). Chaque part porte le
-        /// chemin de l'item sous son dossier (NomDossier/NomItem) et le nom de son fichier (NomItem), ceux que relisent
-        /// ChargerModele, ChargerConnexion et ChargerDashboard ; une part sans groupe (item sans droits) n'est pas écrite.
-        /// isDashboard nomme la sorte de l'item : la découpe est la même.
+        /// Découpe un item (modèle, connexion, tableau de bord) en ses trois fichiers : ses données, ses droits (le
+        /// sous-groupe que les chargements rajoutent sous VoStructure.EnteteDroitsSimpleXml) et ses informations ETL (le
+        /// sous-groupe VoStructure.EnteteEtlSimpleXml). Chaque part porte le chemin de l'item sous son dossier
+        /// (NomDossier/NomItem) et le nom de son fichier (NomItem), ceux que relisent ChargerModele, ChargerConnexion et
+        /// ChargerDashboard ; une part sans groupe (item sans droits ou sans ETL) n'est pas écrite. isDashboard nomme la
+        /// sorte de l'item : la découpe est la même.
         /// </summary>
-        protected static ValueTuple<ItemPersistantDico, EnumTypeExtentionFichier>[] DecoupeGroupeItem(ItemPersistantBinaire item, bool isDashboard)
+        protected internal static ValueTuple<ItemPersistantDico, EnumTypeExtentionFichier>[] DecoupeGroupeItem(ItemPersistantBinaire item, bool isDashboard)
         {
             GroupePersistantDico donnees = item.Groupe.ToGroupePersistantDico();
-            GroupePersistantDico droits = donnees[VoStructure.EnteteDroitsSimpleXml] as GroupePersistantDico;
-            if (droits != null)
-            {
-                donnees.Remove(VoStructure.EnteteDroitsSimpleXml);
-            }
+            GroupePersistantDico droits = Extraire(donnees, VoStructure.EnteteDroitsSimpleXml);
+            GroupePersistantDico etl = Extraire(donnees, VoStructure.EnteteEtlSimpleXml);
 
             string chemin = string.IsNullOrEmpty(item.NomDossier)
                 ? item.NomItem
@@ -32,7 +30,19 @@ namespace MyKernel.BI.Service.Persistance
             {
                 (new ItemPersistantDico(item.NomItem, chemin, donnees), EnumTypeExtentionFichier.Donnee),
                 (new ItemPersistantDico(item.NomItem, chemin, droits), EnumTypeExtentionFichier.Droit),
+                (new ItemPersistantDico(item.NomItem, chemin, etl), EnumTypeExtentionFichier.ETL),
             };
+        }
+
+        private static GroupePersistantDico Extraire(GroupePersistantDico groupe, string cle)
+        {
+            GroupePersistantDico sousGroupe = groupe[cle] as GroupePersistantDico;
+            if (sousGroupe != null)
+            {
+                groupe.Remove(cle);
+            }
+
+            return sousGroupe;
         }
     }
 

@@ -11,7 +11,7 @@ namespace MyKernel.BI.BI.Classe;
 /// fichier explorateur
 /// </summary>
 [ClasseAutomatized(Cle = "FileExplorer")]
-public sealed class FichierExplorateur : ICopyable, IEnregistrable
+public sealed partial class FichierExplorateur : ICopyable, IEnregistrable
 {
     /// <summary>
     /// Valeur forcée pour les versions plus anciennes pour lesquels la propriété n'existe pas

@@ -6,7 +6,7 @@ namespace MyKernel.BI.BI.Classe
     /// Permet de décrire un log sur une exécution d'un élément du projet.
     /// </summary>
     [DataContract(Name = "LogDetail", Namespace = "TelbeZa.DataContract")]
-    public readonly struct LogDetail
+    public readonly partial struct LogDetail
     {
         /// <summary>
         /// The DataMember names make up the serialized contract; renaming a field in code does not

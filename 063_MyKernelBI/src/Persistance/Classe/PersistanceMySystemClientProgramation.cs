@@ -327,7 +327,7 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
 
     #endregion METHODES PUBLIQUES
 
-    protected IRetourAvecErreur ChargerAttributs(List<Attribut> attributsARemplir)
+    protected IRetourAvecErreur ChargerAttributs(List<BI.Classe.Attribut> attributsARemplir)
     {
         RetourAvecErreur<List<string>> retour = RecupererNomsAttributs();
         if (!retour.IsOperationReussie)
@@ -337,11 +337,11 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
 
         // Same all-or-nothing rule as ChargerETLs: attributsARemplir grows only when every
         // attribute has loaded.
-        List<Attribut> aRendre = new List<Attribut>();
+        List<BI.Classe.Attribut> aRendre = new List<BI.Classe.Attribut>();
 
         foreach (string nom in retour.Retour)
         {
-            Attribut programmeEtl = new();
+            BI.Classe.Attribut programmeEtl = new();
             IRetourAvecErreur retourCharger = ChargerAttribut(programmeEtl, nom);
             if (!retourCharger.IsOperationReussie)
             {
@@ -359,8 +359,8 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
         return _ServicePersistanceMySystem.RecupererNomsAttributs();
     }
 
-    private IRetourAvecErreur ChargerAttribut(Attribut aCharger, string nom)
+    private IRetourAvecErreur ChargerAttribut(BI.Classe.Attribut aCharger, string nom)
     {
-        return HeritageHelper.ChargerAvecHeritage<Attribut>(aCharger, niveauH => _ServicePersistanceMySystem.ChargerAttribut(nom, Jeton, niveauH));
+        return HeritageHelper.ChargerAvecHeritage<BI.Classe.Attribut>(aCharger, niveauH => _ServicePersistanceMySystem.ChargerAttribut(nom, Jeton, niveauH));
     }
 }

@@ -8,7 +8,7 @@ namespace MyKernel.BI.Persistance.Helper
     /// In-process reader/writer lock keyed by path. Many readers or one writer can hold a path at a
     /// time. Dispose releases the lock, so it must run exactly once on the thread that acquired it.
     /// </summary>
-    public sealed class LockerFichier : IDisposable
+    public sealed partial class LockerFichier : IDisposable
     {
         private readonly string chemin;
 

@@ -37,7 +37,7 @@ namespace MyKernel.BI.Service.Persistance
                 // returning an error result with no data.
                 if (string.IsNullOrEmpty(base._Configuration.CheminMySystem) || !DirectoryHelper.IsDossierExiste(base._Configuration.CheminMySystem))
                 {
-                    return new RetourAvecErreur<GroupePersistantBinaire>(null, false, Traduction.rs_CheminMySystemInvalide, null, false);
+                    return new RetourAvecErreur<GroupePersistantBinaire>(default, false, Traduction.rs_CheminMySystemInvalide, null, false);
                 }
 
                 string cheminMetaDataLocal = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + StringResources.arw(-2049170074));
@@ -148,7 +148,7 @@ namespace MyKernel.BI.Service.Persistance
                 type = PathHelper.ChangerSeparateurs(type);
                 if (string.IsNullOrEmpty(base._Configuration.CheminMySystem) || !DirectoryHelper.IsDossierExiste(base._Configuration.CheminMySystem))
                 {
-                    return new RetourAvecErreur<GroupePersistantBinaire>(null, false, Traduction.rs_CheminMySystemInvalide, null, false);
+                    return new RetourAvecErreur<GroupePersistantBinaire>(default, false, Traduction.rs_CheminMySystemInvalide, null, false);
                 }
                 GroupePersistantDico donneePersistanteDicoInterne = new GroupePersistantDico(StringResources.arw(-2049157812));
                 // The name is set before loading and again after a successful load, so it stays
@@ -301,7 +301,7 @@ namespace MyKernel.BI.Service.Persistance
 
                     // Any storage type other than these two writes nothing, yet the method still
                     // reports success.
-                    if (typeChargement == EnumTypeStockageFichier.Xml)
+                    if (typeChargement == EnumTypeStockageFichier.XML)
                     {
                         using (Stream sr = GetStreamEnregistrer(cheminMetaData))
                         {

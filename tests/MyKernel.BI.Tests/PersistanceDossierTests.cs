@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Linq;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Persistance.Fabrique;
+using MyKernel.BI.Persistance.MyEnum;
+using MyKernel.BI.Service.Persistance;
+using MyPersistance.FW.Persistance.Classe;
+using Xunit;
+
+namespace MyKernel.BI.Tests
+{
+    /// <summary>
+    /// Un projet enregistré par la persistance dossier (FilePersistenceService, que FabriquePersistanceMySystem choisit
+    /// pour un stockage en dossier) puis relu depuis son dossier.
+    /// </summary>
+    public sealed class PersistanceDossierTests : IDisposable
+    {
+        private readonly string _dossier = Path.Combine(Path.GetTempPath(), "kernel-dossier-" + Guid.NewGuid().ToString("N"));
+        private readonly Jeton _jeton = new Jeton("Ventes", "admin", EnumProduit.MyRecord);
+
+        public PersistanceDossierTests() => Directory.CreateDirectory(_dossier);
+
+        public void Dispose() => Directory.Delete(_dossier, true);
+
+        private ServicePersistanceMySystemFichierBase Persistance() =>
+            FabriquePersistanceMySystem.Fabriquer(new ConfigurationMySystemLocal(_dossier, EnumProduit.MyRecord) { StockageMySystem = EnumStockageMySystem.Dossier });
+
+        private static ItemPersistantBinaire Modele(string titre)
+        {
+            var groupe = new GroupePersistantDico("Modele");
+            groupe.AjouterValeur(titre, "Titre");
+            groupe.AjouterGroupe("Droits").AjouterValeur("Lecture", "U1");
+            return new ItemPersistantBinaire("M1", "CA", "Commercial", null, groupe.ToGroupePersistantBinaire());
+        }
+
+        [Fact]
+        public void ProjetEnregistreDansSonDossierEstReluAvecSesValeurs()
+        {
+            var projet = new GroupePersistantDico("Projet");
+            projet.AjouterValeur("Ventes", "Nom");
+            var ecriture = Persistance();
+            Assert.True(ecriture.EnregistrerProjectInf(projet.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+            Assert.True(ecriture.EnregistrerModele(Modele("Chiffre d'affaires"), default, 0, EnumTypeStockageFichier.XML, _jeton, false).IsOperationReussie);
+
+            var lecture = Persistance();
+            var projetRelu = lecture.ChargerProjet(EnumProduit.MyRecord, true);
+            var modele = lecture.ChargerModele("Commercial", "CA", 0);
+
+            Assert.True(projetRelu.IsOperationReussie, projetRelu.MessageErreur);
+            GroupePersistantDico gpProjet = projetRelu.Retour.ToGroupePersistantDico();
+            Assert.Equal("Ventes", gpProjet.GetPropriete("Nom"));
+            GroupePersistantDico dossier = ((GroupePersistantList)gpProjet["Fichiers"]).OfType<GroupePersistantDico>().Single();
+            Assert.Equal("Commercial", dossier.GetPropriete("Nom"));
+            Assert.Equal("CA", ((GroupePersistantList)dossier["Fichiers"]).OfType<GroupePersistantDico>().Single().GetPropriete("Nom"));
+            Assert.True(modele.IsOperationReussie, modele.MessageErreur);
+            GroupePersistantDico gpModele = modele.Retour.ToGroupePersistantDico();
+            Assert.Equal("Chiffre d'affaires", gpModele.GetPropriete("Titre"));
+            Assert.Equal("Lecture", ((GroupePersistantDico)gpModele["MetaDonnees"]).GetPropriete("U1"));
+        }
+
+        [Fact]
+        public void DossierDeProjetSansFichierProjetNEstPasCharge()
+        {
+            var retour = Persistance().ChargerProjet(EnumProduit.MyRecord, false);
+
+            Assert.False(retour.IsOperationReussie);
+        }
+    }
+}
