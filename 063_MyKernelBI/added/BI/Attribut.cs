@@ -9,7 +9,7 @@ namespace MyKernel.BI.BI.Classe
     /// <summary>
     /// Un attribut d'utilisateur (clé des valeurs d'attribut) : deux attributs de même nom système sont le même attribut.
     /// </summary>
-    public sealed class Attribut : INom, IEnregistrable, IEquatable<Attribut>
+    public sealed partial class Attribut : INom, IEnregistrable, IEquatable<Attribut>
     {
         private const string CleNomSysteme = "SystemName";
         private const string CleNom = "Name";

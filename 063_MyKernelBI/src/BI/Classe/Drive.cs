@@ -19,7 +19,7 @@ namespace MyKernel.BI.BI.Classe
     /// La classe du Drive (compte) de l'utilisateur qui utilise le logiciel. 
     /// </summary>
     [ClasseAutomatized(Cle = "OneDriveProperties", HasPostCharger = true, HasPostEnregistrer = true)]
-    public sealed class Drive : IIdentifiableModifiable, ICopyable, IEnregistrable
+    public sealed partial class Drive : IIdentifiableModifiable, ICopyable, IEnregistrable
     {
         #region Variables
 

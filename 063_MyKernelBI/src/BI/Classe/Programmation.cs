@@ -22,7 +22,7 @@ namespace MyKernel.BI.BI.Classe;
     HasPreEnregistrer = true,
     HasPostInitialiser = true,
     InitialiserAuCharger = false)]
-public sealed class Programmation : INom, IInfoExtension, IIdentifiableModifiable, IIdentifiable, IChargerHeritable, IEnregistrable, ICopyable
+public sealed partial class Programmation : INom, IInfoExtension, IIdentifiableModifiable, IIdentifiable, IChargerHeritable, IEnregistrable, ICopyable
 {
     private int _niveauDheritage = -1;
     private readonly IProjetProgrammation _projet;

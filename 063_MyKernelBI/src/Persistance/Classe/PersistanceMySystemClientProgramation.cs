@@ -50,7 +50,7 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
         {
             return RetourAvecErreur.OperationReussie;
         }
-        return HeritageHelper.ChargerAvecHeritage<BI.Classe.Programmation>(programmation, niveauH => _ServicePersistanceMySystem.ChargerProgrammation(nom, Jeton, niveauH));
+        return HeritageHelper.ChargerAvecHeritage<BI.Classe.Programmation>(programmation, niveauH => _ServicePersistanceMySystem.ChargerProgrammation(nom, niveauH));
     }
 
     public RetourAvecErreur<List<BI.Classe.Programmation>> ChargerProgrammations(Projet projet, IProjetProgrammation projetProgrammation, bool isAjouterProjet = true)
@@ -140,7 +140,7 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
         {
             return RetourAvecErreur.OperationReussie;
         }
-        return HeritageHelper.ChargerAvecHeritage<BI.Classe.ProgrammeEtl>(aCharger, niveauH => _ServicePersistanceMySystem.ChargerETL(nom, chemin, Jeton, niveauH));
+        return HeritageHelper.ChargerAvecHeritage<BI.Classe.ProgrammeEtl>(aCharger, niveauH => _ServicePersistanceMySystem.ChargerETL(nom, chemin, niveauH));
     }
 
     public IRetourAvecErreur ChargerETLs(List<BI.Classe.ProgrammeEtl> etlsARemplir)
@@ -226,7 +226,7 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
         groupePersistantDico.GetGroupeListAndRemove(BI.Classe.Projet.CacheClientCle);
         groupePersistantDico.GetGroupeListAndRemove(BI.Classe.Projet.StockageCacheCle);
 
-        return _ServicePersistanceMySystem.EnregistrerProjectInf(groupePersistantDico.ToGroupePersistantBinaire());
+        return _ServicePersistanceMySystem.EnregistrerProjectInf(groupePersistantDico.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML);
     }
 
     public RetourAvecErreur ChargerEmailErreurParDefaut(EmailInformation aCharger, EnumProduit produit)
@@ -361,6 +361,6 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
 
     private IRetourAvecErreur ChargerAttribut(BI.Classe.Attribut aCharger, string nom)
     {
-        return HeritageHelper.ChargerAvecHeritage<BI.Classe.Attribut>(aCharger, niveauH => _ServicePersistanceMySystem.ChargerAttribut(nom, Jeton, niveauH));
+        return HeritageHelper.ChargerAvecHeritage<BI.Classe.Attribut>(aCharger, niveauH => _ServicePersistanceMySystem.ChargerAttribut(nom, niveauH));
     }
 }

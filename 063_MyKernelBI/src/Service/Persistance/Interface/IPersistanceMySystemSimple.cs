@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 
 namespace MyKernel.BI.Service.Persistance.Interface
 {
-    public interface IPersistanceMySystemSimple
+    public partial interface IPersistanceMySystemSimple
     {
         /// <summary>
         /// Ouvre une connection à la base de données.
