@@ -62,6 +62,34 @@ namespace MyKernel.BI.Tests
         }
 
         [Fact]
+        public async System.Threading.Tasks.Task LancementEtlJournaliseEstReluDansLHistorique()
+        {
+            var persistance = Persistance();
+            DateTime debut = new DateTime(2026, 12, 13, 9, 30, 0);
+            var log = new LogETLCSV("Ventes", "Clients; \"export\"", "Base", "Ajout", 12, 0, 0, 0, 0, 5, debut, debut.AddMinutes(2), TimeSpan.FromMinutes(2),
+                false, false, debut, "MyRecord", "L1", "Lanceur", "P1", "Programme", "S1", "Planification", debut, "1.0");
+
+            Assert.True(persistance.EcrireLogETLCSV(log, false).IsOperationReussie);
+            var historique = await persistance.GetHistoriqueLancementsFromLogAsync(EnumTypeLog.ETL, null);
+
+            Assert.True(historique.IsOperationReussie, historique.MessageErreur);
+            LogHistoriqueLancement lancement = Assert.Single(historique.Retour);
+            Assert.Equal("Clients; \"export\"", lancement.NomObjet);
+            Assert.Equal(EnumResultatLog.OK, lancement.Result);
+            Assert.Equal("L1", lancement.LauncherId);
+        }
+
+        [Fact]
+        public void ModeleAbsentNEstPasCharge()
+        {
+            Persistance().EnregistrerProjectInf(new GroupePersistantDico("Projet").ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML);
+
+            var modele = Persistance().ChargerModele("Commercial", "Inconnu", 0);
+
+            Assert.False(modele.IsOperationReussie);
+        }
+
+        [Fact]
         public void DossierDeProjetSansFichierProjetNEstPasCharge()
         {
             var retour = Persistance().ChargerProjet(EnumProduit.MyRecord, false);
