@@ -585,13 +585,19 @@ public sealed partial class ServicePersistanceMySystemZip
     #region modèles, connexions, dossiers
 
     /// <summary>
-    /// Les informations ETL d'un modèle, à côté de ses fichiers : import/NomDossier/NomItem/NomItem + ExtensionFichierInfoEtl.
+    /// Les informations ETL d'un modèle (la part ETL de sa découpe), à côté de ses fichiers : import/NomDossier/NomItem/NomItem +
+    /// ExtensionFichierInfoEtl ; un modèle sans informations ETL n'écrit rien.
     /// </summary>
     public override RetourAvecErreur EnregistrerInfoETLModele(ItemPersistantBinaire groupe, EnumTypeStockageFichier typeStockageMySystem, Jeton jetonModificateur)
     {
-        ItemPersistantDico item = DecoupeGroupeItem(groupe, false)[0].Item1;
+        ItemPersistantDico item = DecoupeGroupeItem(groupe, false)[2].Item1;
+        if (item.Group == null)
+        {
+            return RetourAvecErreur.OperationReussie;
+        }
+
         return EcrireEntree(PathHelper.Combiner(ConfigurationMySystemLocal.GetNomDossierImport(), item.ItemName, item.ItemId)
-                            + ConfigurationMySystemLocal.ExtensionFichierInfoEtl, groupe.Groupe.ToGroupePersistantDico(), EnumTypeStockageFichier.XML);
+                            + ConfigurationMySystemLocal.ExtensionFichierInfoEtl, item.Group, EnumTypeStockageFichier.XML);
     }
 
     public override RetourAvecErreur RenommerModele(string pathDossier, string ancienNom, string nouveauNom, int niveauHeritage) =>
