@@ -172,7 +172,7 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
         }
         if (EnumChampHelper.IsNumerique(typeReference) && EnumChampHelper.IsNumerique(type))
         {
-            if (typeReference == EnumChamp.Integer)
+            if (typeReference == EnumChamp.Entier)
             {
                 // An Integer side is widened to Decimal before comparing, so 3 and 3.0 compare
                 // equal; the cast assumes the Integer value is boxed as int.
@@ -199,7 +199,7 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
 
         // On the right side, a junction that cannot always merge sorts current1 first without
         // comparing keys.
-        if (zalralin == EnumFusionZalralin.Droite)
+        if (zalralin == EnumFusionZalralin.GaucheEtDroite)
         {
             if (!xGauche.gb() || !xDroite.gb())
                 return -1;
@@ -207,12 +207,12 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
         
         // current1 is keyed with the opposite side, except on the right side where it uses the
         // left fields.
-        var reference = SynthetiserClefs(current1, zalralin == EnumFusionZalralin.Gauche ? xDroite : xGauche);
-        var valeur = SynthetiserClefs(current2, zalralin == EnumFusionZalralin.Gauche || zalralin == EnumFusionZalralin.Droite ? xDroite : xGauche);
+        var reference = SynthetiserClefs(current1, zalralin == EnumFusionZalralin.DroiteUnique ? xDroite : xGauche);
+        var valeur = SynthetiserClefs(current2, zalralin == EnumFusionZalralin.DroiteUnique || zalralin == EnumFusionZalralin.GaucheEtDroite ? xDroite : xGauche);
 
         // No shared fields leaves nothing to match on: equal, or first on the right side.
         if (reference.Count == 0)
-            return zalralin == EnumFusionZalralin.Droite ? -1 : 0;
+            return zalralin == EnumFusionZalralin.GaucheEtDroite ? -1 : 0;
         
         foreach (var tuple in EnumerableHelper.EnumererMultiple(reference, valeur))
         {
