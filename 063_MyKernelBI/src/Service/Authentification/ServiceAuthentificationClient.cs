@@ -127,7 +127,7 @@ public sealed class ServiceAuthentificationClient : IDisposable
             // local machine; configurations that are not server configurations skip this rule.
             if(retourIsLicencePourNFR.Retour && _configuration is ConfigurationServeur cs1 && !cs1.IsConfigurationLocalhost())
             {
-                return new RetourAuthentificationClient(TraduireErreur(MyIdentity.BI.MyEnum.EnumErreurLicence.ServeurLicenceAvecLicenceNFRPasLocalhost, string.Empty, login, cs1.Serveur, compte));
+                return new RetourAuthentificationClient(TraduireErreur(MyIdentity.BI.MyEnum.EnumErreurLicence.ServeurNfrQueLocalhost, string.Empty, login, cs1.Serveur, compte));
             }
 
             // Si on le récupère pas, on retourne une liste vide
@@ -188,18 +188,25 @@ public sealed class ServiceAuthentificationClient : IDisposable
         // ArgumentOutOfRangeException, so new enum members need a branch.
         switch (erreur)
         {
+#if ERREURS_LICENCE_AUTRE_VERSION
             case MyIdentity.BI.MyEnum.EnumErreurLicence.MessageErreurRecu:
                 // The server's message is passed through as it is, with no translation.
                 return messageErreur;
+#endif
             //Retour normal
-            case MyIdentity.BI.MyEnum.EnumErreurLicence.Aucune:
+            case MyIdentity.BI.MyEnum.EnumErreurLicence.Reussie:
+#if ERREURS_LICENCE_AUTRE_VERSION
             case MyIdentity.BI.MyEnum.EnumErreurLicence.ConnexionManuelle:
             case MyIdentity.BI.MyEnum.EnumErreurLicence.LicenceEnModeAdDemoPasDansListeAutorisee:
+#endif
                 return messageErreur;
+#if ERREURS_LICENCE_AUTRE_VERSION
             case MyIdentity.BI.MyEnum.EnumErreurLicence.LaVersionServeurPasActiveeContactezAdministrateur:
                 return Traduction.rs_LaVersionServeurPasActiveeContactezAdministrateur;
+#endif
             case MyIdentity.BI.MyEnum.EnumErreurLicence.LoginMdpIncorrect:
                 return Traduction.rs_LoginMdpIncorrect;
+#if ERREURS_LICENCE_AUTRE_VERSION
             case MyIdentity.BI.MyEnum.EnumErreurLicence.AucuneLicenceAttribuee:
                 return Traduction.rs_AucuneLicenceAttribuee;
             case MyIdentity.BI.MyEnum.EnumErreurLicence.UtilisateurNonRenseigne:
@@ -209,27 +216,34 @@ public sealed class ServiceAuthentificationClient : IDisposable
             case MyIdentity.BI.MyEnum.EnumErreurLicence.UtilisateurXNExistePasPourCompteY:
                 return 
                 string.Format(Traduction.rs_UtilisateurXExistePasPourCompteY, login, compte);
-            case MyIdentity.BI.MyEnum.EnumErreurLicence.LicenceBloque:
+#endif
+            case MyIdentity.BI.MyEnum.EnumErreurLicence.LicenceBloqued:
                 return Traduction.rs_VotreLicenceActuellementBloque;
+#if ERREURS_LICENCE_AUTRE_VERSION
             case MyIdentity.BI.MyEnum.EnumErreurLicence.UserBloque:
                 return Traduction.rs_UtilisateurInactif;
-            case MyIdentity.BI.MyEnum.EnumErreurLicence.LicenceDejaUtilisee:
+#endif
+            case MyIdentity.BI.MyEnum.EnumErreurLicence.LicenceDejaUtilised:
                 return string.Format(Traduction.rs_LaLicenceXEstDejaUtilise, login);
+#if ERREURS_LICENCE_AUTRE_VERSION
             case MyIdentity.BI.MyEnum.EnumErreurLicence.NbMaxSessionLicenceAtteint:
                 return Traduction.rs_CetteLicenceEstUtiliseeNombreMaximalAutorisees;
             case MyIdentity.BI.MyEnum.EnumErreurLicence.LicenceLectureBuilder:
                 return Traduction.rs_LicenceLectureBuilder;
+#endif
             case MyIdentity.BI.MyEnum.EnumErreurLicence.IdpNonAccessible:
                 return Traduction.rs_IdpNonAccessible;
-            case MyIdentity.BI.MyEnum.EnumErreurLicence.ServeurLicenceAvecLicenceNFRPasLocalhost:
+            case MyIdentity.BI.MyEnum.EnumErreurLicence.ServeurNfrQueLocalhost:
                 return Traduction.rs_ServeurNfrQueLocalhost;
+#if ERREURS_LICENCE_AUTRE_VERSION
             case MyIdentity.BI.MyEnum.EnumErreurLicence.BridageProjetsStarter:
                 // The product name is always that of the server product in the Starter range,
                 // whatever product signed in.
                 return string.Format(Traduction.rs_BridageProjetsStarterAvecNomProduitServer, MyIdentity.BI.MyEditeur.Editeur.GetNomProduit(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZaServer,true,MyIdentity.BI.MyEditeur.MyEnum.EnumGamme.Starter));
-            case MyIdentity.BI.MyEnum.EnumErreurLicence.LoginIntrouvable:
+#endif
+            case MyIdentity.BI.MyEnum.EnumErreurLicence.LoginInconnu:
                 return string.Format(Traduction.rs_LoginIntrouvable, login);
-            case MyIdentity.BI.MyEnum.EnumErreurLicence.ServeurLicenceInaccessibleVerificationImpossible:
+            case MyIdentity.BI.MyEnum.EnumErreurLicence.ServeurLicenceInaccessible:
                 return Traduction.rs_ServeurLicenceInaccessibleVerificationImpossible;
             default:
                 throw new ArgumentOutOfRangeException();
@@ -309,6 +323,7 @@ public sealed class ServiceAuthentificationClient : IDisposable
         return _authentificationSimple.GetExtensions(nomProjet);
     }
 
+#if ERREURS_LICENCE_AUTRE_VERSION
     public MyException.FW.Classe.RetourAvecErreur<string> VerifierCleProduit(string cleProduit)
     {
         var retour = _authentificationSimple.VerifierCleProduit(cleProduit);
@@ -358,6 +373,8 @@ public sealed class ServiceAuthentificationClient : IDisposable
         }
         return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
     }
+
+#endif
 
     public MyException.FW.Classe.RetourAvecErreur ModifierMotDePasse(int idCompte, string loginUser, string nouveauMotDePasse)
     {
