@@ -13,7 +13,7 @@ namespace MyKernel.BI.BI.Classe;
 
 [DebuggerDisplay("IdVersion : {_IdVersion}")]
 [ClasseAutomatized(Cle = "Version", HasPreCharger = true, HasPreEnregistrer = true)]
-public sealed class IdVersion : IEquatable<IdVersion>, ICopyable, IEnregistrable
+public sealed partial class IdVersion : IEquatable<IdVersion>, ICopyable, IEnregistrable
 {
     /// <summary>
     /// The initializer gives every new instance its own identifier, so instances from CreerInstance

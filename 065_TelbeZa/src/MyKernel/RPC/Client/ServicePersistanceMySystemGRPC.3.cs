@@ -353,6 +353,7 @@ namespace MyKernel.RPC.Client
             return persistanceClient.IsGestionUtilisateurPink(new Empty()).ToRetour();
         }
 
+#if DOUBLON
         public async Task<RetourAvecErreur<List<ClasseurDTO>>> RetrouverAlertesAsync(string nomDiffusion, List<string> fichiersExcel, GroupePersistantBinaire gpIdentifiantConnexion)
         {
             var request = new RetrouverAlertes2ParamsRequest()
@@ -386,6 +387,7 @@ namespace MyKernel.RPC.Client
                 };
             }
         }
+#endif
 
         public async Task<RetourAvecErreur> TesterAlerteAsync(string nom, string classeur, string feuille, string cellule, GroupePersistantBinaire gpIdentifiantConnexion)
         {

@@ -34,7 +34,7 @@ using static TelbeZa.RPC.PersistanceMySystemService;
 
 namespace MyKernel.RPC.Client;
 
-public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySystemSimple, ServicePersistanceMySystemGRPC.IGrpcPersistanceService
+public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySystemSimple, IGrpcPersistanceService
 {
     // VERROUILLAGE DIFFUSION
 
@@ -47,10 +47,10 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         };
         // Lock and unlock calls return only the server error converted to a RetourAvecErreur; no
         // lock state comes back to the caller.
-        VerrouillerDiffusionResponse reponse = await persistanceClient.VerrouillerDiffusionAsync(request);
+        var reponse = await persistanceClient.VerrouillerDiffusionAsync(request);
         // A refused lock shows up in the returned error, not as an exception; gRPC transport
         // failures still throw from the awaited call.
-        return ConverterIdentityHelper.ToRetour(reponse.Erreur);
+        return ConverterIdentityHelper.ToRetour(reponse);
     }
 
     public async Task<RetourAvecErreur> DeverrouillerDiffusionAsync(string idDiffusion, Jeton jetonModificateur)
@@ -60,8 +60,8 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             IdDiffusion = idDiffusion,
             JetonModificateur = ConverterIdentityHelper.ToProto(jetonModificateur)
         };
-        DeverrouillerDiffusionResponse reponse = await persistanceClient.DeverrouillerDiffusionAsync(request);
-        return ConverterIdentityHelper.ToRetour(reponse.Erreur);
+        var reponse = await persistanceClient.DeverrouillerDiffusionAsync(request);
+        return ConverterIdentityHelper.ToRetour(reponse);
     }
 
     // VERROUILLAGE DASHBOARD
@@ -73,8 +73,8 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             IdDashboard = idDashboard,
             JetonModificateur = ConverterIdentityHelper.ToProto(jetonModificateur)
         };
-        VerrouillerDashboardResponse reponse = await persistanceClient.VerrouillerDashboardAsync(request);
-        return ConverterIdentityHelper.ToRetour(reponse.Erreur);
+        var reponse = await persistanceClient.VerrouillerDashboardAsync(request);
+        return ConverterIdentityHelper.ToRetour(reponse);
     }
 
     public async Task<RetourAvecErreur> DeverrouillerDashboardAsync(string idDashboard, Jeton jetonModificateur)
@@ -84,8 +84,8 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             IdDashboard = idDashboard,
             JetonModificateur = ConverterIdentityHelper.ToProto(jetonModificateur)
         };
-        DeverrouillerDashboardResponse reponse = await persistanceClient.DeverrouillerDashboardAsync(request);
-        return ConverterIdentityHelper.ToRetour(reponse.Erreur);
+        var reponse = await persistanceClient.DeverrouillerDashboardAsync(request);
+        return ConverterIdentityHelper.ToRetour(reponse);
     }
 
     public RetourAvecErreur<Dictionary<string, Jeton>> GetDiffusionsVerrouilled()
@@ -104,7 +104,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         return new RetourAvecErreur<Dictionary<string, Jeton>>(reponse.Retour.ToDictionary(kvp => kvp.Key, kvp => kvp.Value.ToJeton()), ConverterIdentityHelper.ToRetour(reponse.Erreur));
     }
 
-    public async Task<RetourAvecErreur<IReadOnlyList<string>>> GetDashboardsModifiedAsync(IEnumerable<(string identifiant, IdVersion IdVersion)> dashboards)
+    public async Task<RetourAvecErreur<IReadOnlyList<string>>> GetDashboardsModifiedAsync(IEnumerable<(string Identifiant, IdVersion Version)> dashboards)
     {
         var request = new GetDashboardsModifiedRequest();
         // The enumeration is walked once; each dashboard is sent as identifier plus version only,
@@ -113,8 +113,8 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         {
             request.Dashboards.Add(new DashboardProtoIdVersion()
             {
-                Identifiant = dashboard.identifiant,
-                Version = dashboard.IdVersion.Version
+                Identifiant = dashboard.Identifiant,
+                Version = dashboard.Version.Version
             });
         }
 
@@ -132,7 +132,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         {
             Groupe = groupe.ToProto()
         };
-        NotifierServeurSMTPResponse reponse = persistanceClient.NotifierServeurSMTP(request);
+        var reponse = persistanceClient.NotifierServeurSMTP(request);
         // Here the whole response is passed to ToRetour, unlike the lock calls that pass
         // reponse.Erreur.
         return ConverterIdentityHelper.ToRetour(reponse);
@@ -142,13 +142,13 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
     {
         // The e-mail-on-error lock has no identifier: the token alone is sent, so there is a
         // single lock for the whole server.
-        VerrouillerEmailSiErreurMessengerResponse reponse = persistanceClient.VerrouillerEmailSiErreurMessenger(ConverterIdentityHelper.ToProto(jeton));
+        var reponse = persistanceClient.VerrouillerEmailSiErreurMessenger(ConverterIdentityHelper.ToProto(jeton));
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
     public RetourAvecErreur DeverrouillerEmailSiErreurMessenger(Jeton jeton)
     {
-        DeverrouillerEmailSiErreurMessengerResponse reponse = persistanceClient.DeverrouillerEmailSiErreurMessenger(ConverterIdentityHelper.ToProto(jeton));
+        var reponse = persistanceClient.DeverrouillerEmailSiErreurMessenger(ConverterIdentityHelper.ToProto(jeton));
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
@@ -167,15 +167,15 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
 
     public async Task<RetourAvecErreur> LogUndoRedo(string libelle, Jeton jeton)
     {
-        LogerUndoRedoRequest request = new LogerUndoRedoRequest
+        LogUndoRedoRequest request = new LogUndoRedoRequest
         {
             Libelle = libelle,
             Jeton = jeton.ToProto()
         };
         // The label is only logged on the server side under the given token; nothing comes back
         // but an error.
-        LogerUndoRedoResponse reponse = await persistanceClient.LoggerUndoRedoAsync(request);
-        return ConverterIdentityHelper.ToRetour(reponse.Erreur);
+        var reponse = await persistanceClient.LogUndoRedoAsync(request);
+        return ConverterIdentityHelper.ToRetour(reponse);
     }
 
     // PROGRAMMATION
@@ -193,7 +193,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             Type = type.ToProto(),
             Jeton = jeton.ToProto()
         };
-        AjouterProgrammeToProgrammationResponse reponse = persistanceClient.AjouterProgrammeToProgrammation(request);
+        var reponse = persistanceClient.AjouterProgrammeToProgrammation(request);
         // The bool payload and the error are both unpacked by the response's own ToRetour.
         return reponse.ToRetour();
     }
@@ -210,13 +210,13 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             NomProgramme = nomProgramme,
             Jeton = jeton.ToProto()
         };
-        SupprimerProgrammeToProgrammationResponse reponse = persistanceClient.SupprimerProgrammeToProgrammation(request);
+        var reponse = persistanceClient.SupprimerProgrammeToProgrammation(request);
         return reponse.ToRetour();
     }
 
     public RetourAvecErreur<GroupePersistantBinaire> ChargerDashboardIndex()
     {
-        ChargerDashboardIndexResponse reponse = persistanceClient.ChargerDashboardIndex(new Empty());
+        var reponse = persistanceClient.ChargerDashboardIndex(new Empty());
         return reponse.ToRetour();
     }
 
@@ -229,7 +229,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             NiveauHeritage = niveauHeritage,
             Identifiant = identifiant
         };
-        ChargerDashboardResponse reponse = persistanceClient.ChargerDashboard(request);
+        var reponse = persistanceClient.ChargerDashboard(request);
         return reponse.ToRetour();
     }
 
@@ -242,11 +242,11 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             JetonModificateur = jetonModificateur.ToProto(),
             IsEnregistrerAncetre = isEnregistrerAncetre
         };
-        EnregistrerDashboardResponse reponse = persistanceClient.EnregistrerDashboardDistant(request);
+        var reponse = persistanceClient.EnregistrerDashboardDistant(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
-    public RetourAvecErreur EnregistrerDashboardDossier(ItemPersistantBinaire dossier, EnumTypeStockageFichier typeStockageMySystem = EnumTypeStockageFichier.Xml, int niveauHeritage = 0)
+    public RetourAvecErreur EnregistrerDashboardDossier(ItemPersistantBinaire dossier, EnumTypeStockageFichier typeStockageMySystem = EnumTypeStockageFichier.XML, int niveauHeritage = 0)
     {
         EnregistrerDashboardDossierRequest request = new EnregistrerDashboardDossierRequest
         {
@@ -254,7 +254,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             TypeStockageFichier = typeStockageMySystem.ToProto(),
             NiveauHeritage = niveauHeritage
         };
-        EnregistrerDashboardDossierResponse reponse = persistanceClient.EnregistrerDashboardDossier(request);
+        var reponse = persistanceClient.EnregistrerDashboardDossier(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
@@ -268,7 +268,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             JetonModificateur = jeton.ToProto(),
             NiveauHeritage = niveauHeritage
         };
-        SupprimerDashboardResponse reponse = persistanceClient.SupprimerDashboard(request);
+        var reponse = persistanceClient.SupprimerDashboard(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
@@ -282,7 +282,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             JetonModificateur = jeton.ToProto(),
             IdentifiantDashboardDossier = identifiantDashboardDossier
         };
-        SupprimerDashboardDossierResponse reponse = persistanceClient.SupprimerDashboardDossier(request);
+        var reponse = persistanceClient.SupprimerDashboardDossier(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
@@ -297,7 +297,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             Identifiant = identifiant,
             JetonModificateur = jeton.ToProto()
         };
-        RenommerDashboardReponse reponse = persistanceClient.RenommerDashboard(request);
+        var reponse = persistanceClient.RenommerDashboard(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
@@ -311,7 +311,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             IdentifiantNouveauParent = identifiantNouveauParent,
             JetonModificateur = jeton.ToProto()
         };
-        DeplacerDashboardReponse reponse = persistanceClient.DeplacerDashboard(request);
+        var reponse = persistanceClient.DeplacerDashboard(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
@@ -325,7 +325,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             IdentifiantNouveauParent = identifiantNouveauParent,
             JetonModificateur = jeton.ToProto()
         };
-        DeplacerDossierDashboardReponse reponse = persistanceClient.DeplacerDossierDashboard(request);
+        var reponse = persistanceClient.DeplacerDossierDashboard(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
@@ -338,28 +338,28 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
             NomDashboard = nomDashboard,
             JetonModificateur = jeton.ToProto()
         };
-        MettreAJourIdDashboardReponse reponse = persistanceClient.MettreAJourIdDashboard(request);
+        var reponse = persistanceClient.MettreAJourIdDashboard(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
     public RetourAvecErreur BackUpGestionUtilisateurs()
     {
-        BackUpGestionUtilisateursResponse reponse = persistanceClient.BackUpGestionUtilisateurs(new Empty());
+        var reponse = persistanceClient.BackUpGestionUtilisateurs(new Empty());
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
     public async Task<RetourAvecErreur> ViderCacheProjetAsync()
     {
-        ViderCacheProjetResponse reponse = await persistanceClient.ViderCacheProjetAsync(new Empty());
+        var reponse = await persistanceClient.ViderCacheProjetAsync(new Empty());
         // The cache clear is awaited, so callers see its error only after the server has finished.
-        return ConverterIdentityHelper.ToRetour(reponse.Erreur);
+        return ConverterIdentityHelper.ToRetour(reponse);
     }
 
     // AUDIT
 
     public RetourAvecErreur<bool> GetIsAuditActived()
     {
-        GetIsAuditActivedResponse reponse = persistanceClient.GetIsAuditActived(new Empty());
+        var reponse = persistanceClient.GetIsAuditActived(new Empty());
         return reponse.ToRetour();
     }
 
@@ -369,13 +369,13 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         {
             IsActived = isActived
         };
-        SetIsAuditActivedResponse reponse = persistanceClient.SetIsAuditActived(request);
+        var reponse = persistanceClient.SetIsAuditActived(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
     public RetourAvecErreur<int> GetAuditDureeConservationEnJours()
     {
-        GetAuditDureeConservationEnJoursResponse reponse = persistanceClient.GetAuditDureeConservationEnJours(new Empty());
+        var reponse = persistanceClient.GetAuditDureeConservationEnJours(new Empty());
         return reponse.ToRetour();
     }
 
@@ -385,7 +385,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         {
             DureeConservation = auditDureeConservationEnJours
         };
-        SetAuditDureeConservationEnJoursResponse reponse = persistanceClient.SetAuditDureeConservationEnJours(request);
+        var reponse = persistanceClient.SetAuditDureeConservationEnJours(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
@@ -395,7 +395,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         {
             ListeDetailedFieldLogsDTOProto = { detailedFieldLogsDtos.Select(dto => dto.ToProto()) }
         };
-        EnregistrerAuditChampResponse reponse = persistanceClient.EnregistrerAuditChamp(request);
+        var reponse = persistanceClient.EnregistrerAuditChamp(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
@@ -405,7 +405,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         {
             ListeDetailedDistributionLogsDTOProto = { detailedDistributionLogsDtos.Select(dto => dto.ToProto()) }
         };
-        EnregistrerAuditDiffusionProgrammationResponse reponse = persistanceClient.EnregistrerAuditDiffusionProgrammation(request);
+        var reponse = persistanceClient.EnregistrerAuditDiffusionProgrammation(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
@@ -415,11 +415,11 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         {
             ListeDetailedDashboardLogsDTOProto = { detailedDashboardLogsDtos.Select(dto => dto.ToProto()) }
         };
-        EnregistrerAuditDashboardResponse reponse = persistanceClient.EnregistrerAuditDashboard(request);
+        var reponse = persistanceClient.EnregistrerAuditDashboard(request);
         return ConverterIdentityHelper.ToRetour(reponse);
     }
 
-    public RetourAvecErreur<Dictionary<(string, string), List<ImpactEtDependanceItemImpacted>>> GetImpactEtDependanceItemsImpacted(IEnumerable<(string identifiantModele, string identifiantChamp)> idChamps)
+    public RetourAvecErreur<Dictionary<(string, string), List<ImpactEtDependanceItemImpacted>>> GetImpactEtDependanceItemsImpacted(IEnumerable<(string, string)> idChamps)
     {
         GetImpactEtDependanceItemsImpactedRequest request = new GetImpactEtDependanceItemsImpactedRequest()
         {

@@ -1,4 +1,5 @@
 using MyIdentity.RPC.Client;
+using MyException.FW.Classe;
 using MyIdentity.Service.Converters;
 using MyIdentity.SignR.Client;
 using MyKernel.BI.BI.Classe;
@@ -25,6 +26,7 @@ namespace MyKernel.RPC.Client
     public sealed partial class ServicePersistanceMySystemGRPC
         : IPersistanceMySystemSimple, IAuthentificationConnection
     {
+#if DOUBLON
         public async Task<RetourAvecErreur<IReadOnlyList<string>>> GetDashboardsModifiedAsyncAsync(IEnumerable<(string IdDashboard, IdVersion IdVersion)> pListIdDashboardAndVersion)
         {
             // ToDictionary throws ArgumentException if the same dashboard id appears twice, before
@@ -35,19 +37,25 @@ namespace MyKernel.RPC.Client
             // must check both.
             return new RetourAvecErreur<IReadOnlyList<string>>(lResult.Identifiants, lResult.Erreur.ToRetour());
         }
+#endif
 
+#if DOUBLON
         public async Task<RetourAvecErreur> DeverrouillerDashboardAsync(string pIdDashboard, Jeton pJeton)
         {
             RetourAvecErreurProto lRetourProto = await persistanceClient.DeverrouillerDashboardAsync(new DeverrouillerDashboardRequest() { IdDashboard = pIdDashboard, Jeton = pJeton.ToProto() });
             return lRetourProto.ToRetour();
         }
+#endif
 
+#if DOUBLON
         public async Task<RetourAvecErreur> VerrouillerItemAsync(string pIdItem, Jeton pJeton)
         {
             RetourAvecErreurProto lRetourProto = await persistanceClient.VerrouillerItemAsync(new VerrouillerItemRequest() { IdItem = pIdItem, Jeton = pJeton.ToProto() });
             return lRetourProto.ToRetour();
         }
+#endif
 
+#if DOUBLON
         public async Task<RetourAvecErreur<List<LogHistoriqueLancement>>> GethistoriqueLancementProgrammationFromLogAsync(string pIdFilter)
         {
             RetourListeLogHistoriqueLancementProto lResult = await persistanceClient.GethistoriqueLancementProgrammationFromLogAsync(new GethistoriqueLancementProgrammationFromLogRequest() { IdFilter = pIdFilter });
@@ -56,6 +64,7 @@ namespace MyKernel.RPC.Client
             // not null.
             return new RetourAvecErreur<List<LogHistoriqueLancement>>(lResult.Retour.Select(e => e.ToServeur()).ToList(), lResult.Erreur.ToRetour());
         }
+#endif
 
         /// <summary>
         /// Explicit interface implementation: reachable only through an IPersistanceMySystemSimple
@@ -75,12 +84,15 @@ namespace MyKernel.RPC.Client
             return lRetourProto.ToRetour();
         }
 
+#if DOUBLON
         async Task<RetourAvecErreur> IPersistanceMySystemSimple.LogUndoRedoAsync(string pLibelle, Jeton pJeton)
         {
             RetourAvecErreurProto lRetourProto = await persistanceClient.LogUndoRedoAsync(new LogUndoRedoRequest() { Libelle = pLibelle, Jeton = pJeton.ToProto() });
             return lRetourProto.ToRetour();
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// async void: exceptions thrown by the stream or a subscriber are not returned to any
         /// caller and cannot be awaited. The loop ends only when the server closes the stream or
@@ -95,5 +107,6 @@ namespace MyKernel.RPC.Client
                 ICallBackPersistanceMySystemPublisher.GetInstance()._PublierEvenementCallBack(lResponseItem.ToServeur());
             }
         }
+#endif
     }
 }

@@ -27,8 +27,11 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CallBackResponsePersistanceMySystem = TelbeZa.RPC.CallBackResponsePersistanceMySystem;
+#if ALIAS_MESSAGES_ABSENTS
 using ContexteEnregistrementProto = TelbeZa.RPC.ContexteEnregistrementProto;
+#endif
 using Empty = TelbeZa.RPC.Empty;
+#if ALIAS_MESSAGES_ABSENTS
 using EnregistrerAdministrationRequest = TelbeZa.RPC.EnregistrerAdministrationRequest;
 using EnregistrerItemRequest = TelbeZa.RPC.EnregistrerItemRequest;
 using EnregistrerProgrammationRequest = TelbeZa.RPC.EnregistrerProgrammationRequest;
@@ -40,14 +43,18 @@ using EnregistrerProprietesOneDrivesResponse = TelbeZa.RPC.EnregistrerProprietes
 using EnregistrerProprietesRequest = TelbeZa.RPC.EnregistrerProprietesRequest;
 using EnregistrerServeurFTPResponse = TelbeZa.RPC.EnregistrerServeurFTPResponse;
 using EnregistrerTokensOAuthResponse = TelbeZa.RPC.EnregistrerTokensOAuthResponse;
+#endif
 using Exception = System.Exception;
+#if ALIAS_MESSAGES_ABSENTS
 using FusionnerLogsRequest = TelbeZa.RPC.FusionnerLogsRequest;
 using FusionnerLogsResponse = TelbeZa.RPC.FusionnerLogsResponse;
 using FusionnerModeleRequest = TelbeZa.RPC.FusionnerModeleRequest;
 using FusionnerModeleResponse = TelbeZa.RPC.FusionnerModeleResponse;
 using GetDatasCallBackRequest = TelbeZa.RPC.GetDatasCallBackRequest;
 using GetDatasCallBackResponse = TelbeZa.RPC.GetDatasCallBackResponse;
+#endif
 using GetDetailsFromLogRequest = TelbeZa.RPC.GetDetailsFromLogRequest;
+#if ALIAS_MESSAGES_ABSENTS
 using GetDetailsFromLogResponse = TelbeZa.RPC.GetDetailsFromLogResponse;
 using GetDetailsFromLogResponseProto = TelbeZa.RPC.GetDetailsFromLogResponseProto;
 using GetDictionnaireStatAttendueRequest = TelbeZa.RPC.GetDictionnaireStatAttendueRequest;
@@ -81,7 +88,9 @@ using RelierPontRequest = TelbeZa.RPC.RelierPontRequest;
 using RelierPontResponse = TelbeZa.RPC.RelierPontResponse;
 using RenseignerCampagneProjetRequest = TelbeZa.RPC.RenseignerCampagneProjetRequest;
 using RenseignerCampagneProjetResponse = TelbeZa.RPC.RenseignerCampagneProjetResponse;
+#endif
 using RetourAvecErreurProto = TelbeZa.RPC.RetourAvecErreurProto;
+#if ALIAS_MESSAGES_ABSENTS
 using RetournerBookmarks = TelbeZa.RPC.RetournerBookmarks;
 using RetournerRenseignementImportRequest = TelbeZa.RPC.RetournerRenseignementImportRequest;
 using RetournerRenseignementImportResponse = TelbeZa.RPC.RetournerRenseignementImportResponse;
@@ -131,6 +140,7 @@ using VerifierMonitporingCampagnesProjetRequest = TelbeZa.RPC.VerifierMonitporin
 using VerifierMonitporingCampagnesProjetResponse = TelbeZa.RPC.VerifierMonitporingCampagnesProjetResponse;
 using VerifierSIRetoucheRequest = TelbeZa.RPC.VerifierSIRetoucheRequest;
 using VerifierSIRetoucheResponse = TelbeZa.RPC.VerifierSIRetoucheResponse;
+#endif
 using GroupePersistantBinaire = MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire;
 using MyKernel.RPC.Client.Facade.SIService.Facade;
 using MyKernel.BI.BI.DataAlert;
@@ -396,6 +406,7 @@ namespace MyKernel.RPC.Client
         }
 
         #region VerrouillerDashboard (#137548)
+#if DOUBLON
         /// <summary>
         /// Renvoi un retour sur le verrouillage d'un dashboard (#137548)
         /// </summary>
@@ -410,9 +421,11 @@ namespace MyKernel.RPC.Client
             RetourAvecErreurProto retour = await this.persistanceClient.VerrouillerDashboardAsync(new VerrouillerDashboardRequest { IdDashboard = idDashboard, Jeton = jetonModificateur.ToProto() });
             return retour.ToRetour();
         }
+#endif
         #endregion //VerrouillerDashboard
 
         #region GetDetailsFromLog
+#if DOUBLON
         /// <summary>
         /// Récupère le détail d'un log
         /// </summary>
@@ -431,6 +444,7 @@ namespace MyKernel.RPC.Client
             // carry both details and an error.
             return new RetourAvecErreur<List<LogDetail>>(reponse.Retour.Select(logDetail => logDetail.ToLogDetail()).ToList(), reponse.Erreur.ToRetour());
         }
+#endif
         #endregion //GetDetailsFromLog
 
         #region EnregistrerPalettesProjet

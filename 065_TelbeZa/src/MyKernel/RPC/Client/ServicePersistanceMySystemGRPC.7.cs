@@ -25,7 +25,7 @@ using static MyKernel.BI.Helpers.ServicePersistanceMySystemHelper;
 
 namespace MyKernel.RPC.Client;
 
-public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySystemSimple, ServicePersistanceMySystemGRPC.IGrpcPersistanceService
+public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySystemSimple, IGrpcPersistanceService
 {
 
 
@@ -53,6 +53,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         }
     }
 
+#if DOUBLON
     /// <summary>
     /// The tuple holds the project palettes and the shared palettes; either may be null when the
     /// server leaves it out.
@@ -72,6 +73,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
                 throw new InterneException(Resources.GetRandomId());
         }
     }
+#endif
 
     /// <summary>
     /// Only success or error comes back; the lock itself lives on the server.
@@ -86,6 +88,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         return response.ToRetour();
     }
 
+#if DOUBLON
     async Task<RetourAvecErreur<List<LogHistoriqueLancement>>> IPersistanceMySystemSimple.GetListeHistoriqueLancementFromLogAsync(EnumTypeLog type, string id)
     {
         RetourListeLogHistoriqueLancementProto reponse = await persistanceClient.GetHistoriqueLancementsFromLogAsync(
@@ -100,4 +103,5 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         return new(reponse.Retour.Select(x => x.ToModel()).ToList(), reponse.Erreur.ToRetour());
 
     }
+#endif
 }

@@ -1,6 +1,7 @@
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
 using MyKernel.BI.MonitorScore.Persistance.Classe;
 using MyKernel.BI.Service.Persistance.Interface;
 using MyKernel.RPC.Client.Converters;
@@ -18,7 +19,7 @@ using Empty = TelbeZa.RPC.Empty;
 
 namespace MyKernel.RPC.Client
 {
-	public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySystemSimple, ServicePersistanceMySystemGRPC.IGrpcPersistanceService
+	public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySystemSimple, IGrpcPersistanceService
 	{
 		public RetourAvecErreur<Dictionary<string, List<ImpactEtDependanceItemImpacted>>> GetImpactEtDependanceModeles(IEnumerable<string> identifiantModeles)
 		{
@@ -194,18 +195,20 @@ namespace MyKernel.RPC.Client
 
 		}
 
+#if DOUBLON
 		public async Task<RetourAvecErreur> DeverrouillerItem(string idItem, Jeton jeton)
 		{
 			RetourAvecErreurProto proto = await persistanceClient.DeverrouillerItemAsync(new DeverrouillerItemRequest { IdItem = idItem, Jeton = jeton.ToProto() });
 			return proto.ToRetour();
 		}
+#endif
 
         public async Task<RetourAvecErreur> EnregistrerPalettesProjet(GroupePersistantBinaire palettesManager, GroupePersistantBinaire themeProjet, Jeton jetonModificateur)
         {
-            var proto = await persistanceClient.EnregistrerPalettesProjetAsync(new EnregistrerPalettesProjetRequest
+            var proto = await persistanceClient.EnregistrerPalettesProjetAsync(new EnregistrerPalettesProjetProtoRequest
             {
-                GpPalettesManager = palettesManager.ToProto(),
-                GpThemeProjet = themeProjet.ToProto(),
+                PalettesManager = palettesManager.ToProto(),
+                ThemeProjet = themeProjet.ToProto(),
                 JetonModificateur = jetonModificateur.ToProto()
             });
             return proto.ToRetour();
@@ -214,7 +217,7 @@ namespace MyKernel.RPC.Client
 		/// Both groups are returned only when the server sent both; if either is missing the result
 		/// holds (null, null), so a caller never gets one palette part without the other.
 		/// </summary>
-		public async Task<RetourAvecErreur<(GroupePersistantBinaire? gpPalettesManager, GroupePersistantBinaire? gpThemeProjet)>> ChargerPalettesProjet()
+		public async Task<RetourAvecErreur<(GroupePersistantBinaire?, GroupePersistantBinaire?)>> ChargerPalettesProjet()
 		{
 			var proto = await persistanceClient.ChargerPalettesProjetAsync(new Empty());
 			// The result is built without reading any error from the reply, so a reply lacking

@@ -420,7 +420,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
     /// When omitted, niveauHeritage is 0 and the storage type is VIACLASSEDOSSIER. Callers that
     /// rely on the defaults always target that level and mode.
     /// </summary>
-    public RetourAvecErreur EnregistrerDiffusion(string nomDiffusion, string nomDossier, string idDiffusion, GroupePersistantBinaire groupe, Jeton jetonModificateur, int niveauHeritage = 0, EnumTypeStockageFichier typeStockageMySystem = EnumTypeStockageFichier.VIACLASSEDOSSIER)
+    public RetourAvecErreur EnregistrerDiffusion(string nomDiffusion, string nomDossier, string idDiffusion, GroupePersistantBinaire groupe, Jeton jetonModificateur, int niveauHeritage = 0, EnumTypeStockageFichier typeStockageMySystem = EnumTypeStockageFichier.XML)
     {
         var response = persistanceClient.EnregistrerDiffusion(new EnregistrerDiffusionRequest
         {
@@ -449,7 +449,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
     /// <summary>
     /// Omitting the storage type sends VIACLASSEDOSSIER, matching EnregistrerDiffusion's default.
     /// </summary>
-    public RetourAvecErreur EnregistrerDossierDiffusion(string nomDossier, string nomParent, GroupePersistantBinaire groupe, EnumTypeStockageFichier typeStockageMySystem = EnumTypeStockageFichier.VIACLASSEDOSSIER)
+    public RetourAvecErreur EnregistrerDossierDiffusion(string nomDossier, string nomParent, GroupePersistantBinaire groupe, EnumTypeStockageFichier typeStockageMySystem = EnumTypeStockageFichier.XML)
     {
         var response = persistanceClient.EnregistrerDossierDiffusion(new EnregistrerDossierDiffusionRequest
         {
