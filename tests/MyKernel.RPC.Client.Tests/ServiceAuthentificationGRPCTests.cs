@@ -5,6 +5,7 @@ using Xunit;
 
 namespace MyKernel.RPC.Client.Tests;
 
+[Collection(nameof(MyIdentity.Service.Helper.FabriqueGrpcChannel))]
 public class ServiceAuthentificationGRPCTests
 {
 	[Fact]
