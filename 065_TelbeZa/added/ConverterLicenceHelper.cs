@@ -6,7 +6,8 @@ using TelbeZa.RPC;
 namespace MyKernel.RPC.Client.Converters;
 
 /// <summary>
-/// Les types de licence (EnumLicence de 054) et les niveaux Inside sur le fil, membre à membre par leur nom,
+/// Les types de licence (EnumLicence de 054) et les niveaux Inside sur le fil, membre à membre par leur nom (ceux de
+/// ConverterSerialProtoHelper nomment les membres d'une autre énumération de licence),
 /// et les éléments seuls des sessions et des catégories que ConvertersMyUtilisateurLicenceHelper lit en liste.
 /// </summary>
 public static class ConverterLicenceHelper

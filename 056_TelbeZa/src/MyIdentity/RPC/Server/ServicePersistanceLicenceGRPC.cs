@@ -166,12 +166,12 @@ namespace MyIdentity.RPC.Server
 
         public RetourAvecErreur<List<ExtensionDTO>> GetExtensions(string nomProjet)
         {
-            return ConverterExtensionHelper.ToRetourListExtensionDTO(client.GetExtensions(ConverterPersistanceLicence.ToNomProjetProto(nomProjet)));
+            return ConverterSerialProtoHelper.ToRetourListExtensionDTO(client.GetExtensions(ConverterPersistanceLicence.ToNomProjetProto(nomProjet)));
         }
 
         public RetourAvecErreur<List<ExtensionDTO>> GetExtensionsInsideActifByClientId(string clientId)
         {
-            return ConverterExtensionHelper.ToRetourListExtensionDTO(client.GetExtensionsInsideActifByClientId(new GetExtensionsInsideActifByClientIdRequest()
+            return ConverterSerialProtoHelper.ToRetourListExtensionDTO(client.GetExtensionsInsideActifByClientId(new GetExtensionsInsideActifByClientIdRequest()
             {
                 ClientId = clientId
             }));
@@ -271,7 +271,7 @@ namespace MyIdentity.RPC.Server
 
         public RetourAvecErreur<ExtensionDTO> AjouterExtension(string cleProduit, string cleLicence, string commentaire, string nomProjet, string nomServeur, string version)
         {
-            return ConverterExtensionHelper.ToRetour(client.AjouterExtension(new AjouterExtensionPersistanceLicenceRequest()
+            return ConverterSerialProtoHelper.ToRetour(client.AjouterExtension(new AjouterExtensionPersistanceLicenceRequest()
             {
                 CleProduit = cleProduit,
                 CleLicence = cleLicence,
@@ -291,7 +291,7 @@ namespace MyIdentity.RPC.Server
         {
             return ConverterIdentityHelper.ToRetour(client.ModifierExtensions(new ListExtensionDTOProto()
             {
-                Extension = { ConverterExtensionHelper.ToProto(extensions) }
+                Extension = { ConverterSerialProtoHelper.ToProto(extensions) }
             }));
         }
 
@@ -299,7 +299,7 @@ namespace MyIdentity.RPC.Server
         {
             return ConverterIdentityHelper.ToRetour(client.SupprimerExtensions(new ListExtensionDTOProto()
             {
-                Extension = { ConverterExtensionHelper.ToProto(extensions) }
+                Extension = { ConverterSerialProtoHelper.ToProto(extensions) }
             }));
         }
 
@@ -704,7 +704,7 @@ namespace MyIdentity.RPC.Server
 
         public RetourAvecErreur<InfoCompteDTO> GetCompteByProjet(string nomProjet)
         {
-            return ConverterAuthentificationHelper.ToRetour(client.GetCompteByProjet(ConverterPersistanceLicence.ToNomProjetProto(nomProjet)));
+            return ConverterSerialProtoHelper.ToRetourInfoCompteDTOProto(client.GetCompteByProjet(ConverterPersistanceLicence.ToNomProjetProto(nomProjet)));
         }
 
         public RetourAvecErreur<List<ProjectDTO>> GetProjects()

@@ -156,6 +156,7 @@ public static class ConverterSerialProtoHelper
     }
 
 
+#if AUTRE_ENUM_LICENCE
     public static EnumLicence ToEnum(this EnumLicenceProto proto)
     {
         return proto switch
@@ -167,7 +168,9 @@ public static class ConverterSerialProtoHelper
             _ => throw new ArgumentOutOfRangeException(nameof(proto), proto, null)
         };
     }
+#endif
 
+#if AUTRE_ENUM_LICENCE
     public static EnumLicenceProto ToProto(this EnumLicence objet)
     {
         return objet switch
@@ -179,7 +182,9 @@ public static class ConverterSerialProtoHelper
             _ => throw new ArgumentOutOfRangeException(nameof(objet), objet, null)
         };
     }
+#endif
 
+#if AUTRE_ENUM_LICENCE
     public static EnumInside ToEnum(this EnumInsideProto proto)
     {
         return proto switch
@@ -190,8 +195,10 @@ public static class ConverterSerialProtoHelper
             _ => throw new ArgumentOutOfRangeException(nameof(proto), proto, null)
         };
     }
+#endif
 
 
+#if AUTRE_ENUM_LICENCE
     public static EnumInsideProto ToProto(this EnumInside objet)
     {
         return objet switch
@@ -202,6 +209,7 @@ public static class ConverterSerialProtoHelper
             _ => throw new ArgumentOutOfRangeException(nameof(objet), objet, null)
         };
     }
+#endif
 
 
 
@@ -213,7 +221,7 @@ public static class ConverterSerialProtoHelper
     {
         return proto switch
         {
-            EnumErreurLicenceLocativesProto.Reussie => EnumErreurLicenceLocatives.reussie,
+            EnumErreurLicenceLocativesProto.Reussie => EnumErreurLicenceLocatives.Reussie,
             EnumErreurLicenceLocativesProto.OfflinePlus10Jours => EnumErreurLicenceLocatives.OfflinePlus10Jours,
             EnumErreurLicenceLocativesProto.OfflineMoins10Jours => EnumErreurLicenceLocatives.OfflineMoins10Jours,
             EnumErreurLicenceLocativesProto.LocationTermined => EnumErreurLicenceLocatives.LocationTermined,
@@ -227,7 +235,7 @@ public static class ConverterSerialProtoHelper
     {
         return objet switch
         {
-            EnumErreurLicenceLocatives.reussie => EnumErreurLicenceLocativesProto.Reussie,
+            EnumErreurLicenceLocatives.Reussie => EnumErreurLicenceLocativesProto.Reussie,
             EnumErreurLicenceLocatives.OfflinePlus10Jours => EnumErreurLicenceLocativesProto.OfflinePlus10Jours,
             EnumErreurLicenceLocatives.OfflineMoins10Jours => EnumErreurLicenceLocativesProto.OfflineMoins10Jours,
             EnumErreurLicenceLocatives.LocationTermined => EnumErreurLicenceLocativesProto.LocationTermined,
@@ -462,8 +470,8 @@ public static class ConverterSerialProtoHelper
 
         return proto switch
         {
-            EnumOptionExtensionProto.AjouterModel => EnumOptionExtension.AjouterModel,
-            EnumOptionExtensionProto.AjouterModelFichier => EnumOptionExtension.AjouterModelFichier,
+            EnumOptionExtensionProto.AjouterModel => EnumOptionExtension.AjouterModele,
+            EnumOptionExtensionProto.AjouterModelFichier => EnumOptionExtension.AjouterModeleFichier,
             _ => throw new ArgumentOutOfRangeException(nameof(proto), proto, null)
         };
     }
@@ -473,8 +481,8 @@ public static class ConverterSerialProtoHelper
     {
         return enumOption switch
         {
-            EnumOptionExtension.AjouterModel => EnumOptionExtensionProto.AjouterModel,
-            EnumOptionExtension.AjouterModelFichier => EnumOptionExtensionProto.AjouterModelFichier,
+            EnumOptionExtension.AjouterModele => EnumOptionExtensionProto.AjouterModel,
+            EnumOptionExtension.AjouterModeleFichier => EnumOptionExtensionProto.AjouterModelFichier,
             _ => throw new ArgumentOutOfRangeException(nameof(enumOption), enumOption, null)
         };
     }
