@@ -13,6 +13,9 @@ using MyIdentity.EntityFramework.Helper;
 using MyFile.Data.Export.Abstraction;
 using MyPersistance.Implementation;
 using MyException.Error.Containt;
+using EntraParameters = MyIdentityProvider.Abstraction.Classe.ConfigurationAzureActiveDirectory;
+using ActiveDirectorParameters = MyIdentityProvider.Abstraction.Classe.ConfigurationIdPActiveDirectory;
+using B2CParameters = MyIdentityProvider.Abstraction.Classe.ConfigurationAzureB2C;
 
 namespace MyIdentity.Server.Helper
 {
