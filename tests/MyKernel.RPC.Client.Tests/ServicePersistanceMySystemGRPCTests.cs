@@ -5,6 +5,7 @@ using Grpc.Net.Client;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
+using MyCore.FW.Classe;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyIdentity.Service.Helper;
 using MyKernel.BI.BI.Classe;
@@ -34,6 +35,9 @@ public sealed class ServicePersistanceMySystemGRPCTests : IAsyncLifetime
 
 		public override Task Abonner(Empty request, IServerStreamWriter<CallBackResponsePersistanceMySystem> responseStream, ServerCallContext context)
 			=> responseStream.WriteAsync(new CallBackResponsePersistanceMySystem { RenommerItem = new CallBack_RenommerItemProto { IdItem = "m1", Nom = "Marges" } });
+
+		public override Task<GetVersionProjetResponse> GetVersionProjet(Empty request, ServerCallContext context)
+			=> Task.FromResult(new GetVersionProjetResponse { Version = EnumVersionProjetProto.Kernel });
 
 		public override Task<GetImpactEtDependanceDetailResponse> GetImpactEtDependanceDetail(GetImpactEtDependanceDetailRequest request, ServerCallContext context)
 		{
@@ -115,6 +119,14 @@ public sealed class ServicePersistanceMySystemGRPCTests : IAsyncLifetime
 		Assert.Equal("Projet inconnu", retour.MessageErreur);
 		Assert.Equal("Achats", retour.DetailErreur);
 		Assert.False(((Enregistreur)(object)_callBack).Appel.Task.IsCompleted);
+	}
+
+	[Fact]
+	public void UneVersionDeProjetSansRegleDeConversionEstUneErreurInterne()
+	{
+		var exception = Assert.Throws<InterneException>(() => _client.GetVersionProjet());
+
+		Assert.Contains("Règle de conversion manquante", exception.Message);
 	}
 
 	[Fact]
