@@ -8,6 +8,23 @@ namespace SqlFunctions
 	/// <summary>String helpers that the Connect driver's formatters and option readers call, from their callers.</summary>
 	public static partial class StringUtil2
 	{
+		/// <summary>A name in capitals, as the registries of the script operations key them (the import resolvers' name gY).</summary>
+		public static string gY(string s)
+		{
+			return ToUpper(s);
+		}
+
+		/// <summary>The items of a list as text, joined by the separator (empty texts left out when skipEmpty).</summary>
+		public static string Join(System.Collections.IList items, string separator, bool skipEmpty)
+		{
+			string[] values = new string[items.Count];
+			for (int i = 0; i < values.Length; i++)
+			{
+				values[i] = items[i] == null ? null : items[i].ToString();
+			}
+			return Join(separator, values, skipEmpty);
+		}
+
 		public static string LongToString(long value)
 		{
 			return value.ToString(CultureInfo.InvariantCulture);

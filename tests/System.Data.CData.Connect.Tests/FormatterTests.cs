@@ -25,6 +25,14 @@ public class FormatterTests
     }
 
     [Fact]
+    public void Xmlflatten_joint_le_texte_des_noeuds_du_xpath_par_le_separateur()
+    {
+        const string xml = "<r><a>1</a><b>x</b><a>2</a></r>";
+        Assert.Equal("1,2", Call(new XmlFlattenFormatter(), xml, "a"));
+        Assert.Equal("1|2", Call(new XmlFlattenFormatter(), xml, "a", "|"));
+    }
+
+    [Fact]
     public void Un_formateur_refuse_plusieurs_valeurs()
     {
         TableLoader f = new ChecksumFormatter();

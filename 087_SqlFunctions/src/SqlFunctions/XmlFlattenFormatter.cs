@@ -40,7 +40,7 @@ namespace SqlFunctions
 					// The XPath is evaluated relative to the document element, not the document
 					// root.
 					XmlNodeList nodes = doc.DocumentElement.SelectNodes(args[0]);
-					foreach (XmlNode node in nodes)
+					foreach (System.Xml.XmlNode node in nodes)
 					{
 						items.Add(node.InnerText);
 					}
@@ -52,7 +52,7 @@ namespace SqlFunctions
 					throw new LocalizedException(StringUtil2.GetExceptionMessage(ex) + " For xpath = " + args[0]);
 				}
 			}
-			return StringUtil2.Join(new ObjectList { items }, separator, false);
+			return StringUtil2.Join(items, separator, false);
 		}
 		#endregion
 	}
