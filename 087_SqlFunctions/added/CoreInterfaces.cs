@@ -319,7 +319,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IValueChain
+	internal interface IValueChain : RowKey
 	{
 	}
 

@@ -7,7 +7,7 @@ namespace SqlFunctions
     /// An alias keyword object.
     /// </summary>
     internal sealed class AliasKeyword : BaseTag
-    {
+    { void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
         /// <summary>
         /// The name of the keyword.
         /// </summary>

@@ -5,7 +5,7 @@ namespace SqlFunctions
 	/// <summary> A Keyword object.
 	/// </summary>
 	internal sealed class BreakKeyword:BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
 		/// <summary> The name of this keyword </summary>
 		private System.String keywordName;
 		

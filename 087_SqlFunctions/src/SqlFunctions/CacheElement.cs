@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// after the first time the script is run.
 	/// </summary>
 	internal sealed class CacheElement : BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.ProcessRequest(context); } void BaseTag.WU(CodeBuilder builder) { this.Accept(builder); }
 		private string elementName;
 		private CacheTeeStream cacheFileWriter;
 		private FormatTemplate fileNameExpression;

@@ -6,7 +6,7 @@ namespace SqlFunctions {
 	/// Branch of a select. It matches a value exactly, by glob or by regex, and runs its children
 	/// when it matches.
 	/// </summary>
-	internal sealed class CaseKeyword : SqlFunctions.BaseTag {
+	internal sealed class CaseKeyword : SqlFunctions.BaseTag { void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.EmitCode(builder); }
 		private string name;
 		internal static SqlFunctions.KeywordDescriptor Descriptor = new SqlFunctions.KeywordDescriptor("case", "mirorel:case", "api:case", "arc:case", new string[0]);
 		private System.Text.RegularExpressions.Regex regexp;

@@ -7,7 +7,7 @@ namespace SqlFunctions
   /// accepted.
   /// </summary>
   class ConditionalElement: BaseTag,ICondition2
-  {
+  { void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Visit(builder); }
     internal static KeywordDescriptor ElementKind = new KeywordDescriptor("if","mirorel:if","api:if","arc:if",new string[]{});
 
     protected internal FormatTemplate AttributeValue;

@@ -5,7 +5,7 @@ namespace SqlFunctions
   /// element.
   /// </summary>
   sealed class FinallyElement: BaseTag
-  {
+  { void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Visit(builder); }
     internal static KeywordDescriptor ElementKind = new KeywordDescriptor("finally","mirorel:finally","api:finally","arc:finally",new string[]{});
 
     private string name;

@@ -4,7 +4,7 @@ namespace SqlFunctions
   /// Runs its children in order. It may appear only directly under a call or enum keyword.
   /// </summary>
   sealed class FirstElement: BaseTag
-  {
+  { void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Visit(builder); }
     internal static KeywordDescriptor ElementKind = new KeywordDescriptor("first","mirorel:first","api:first","arc:first",new string[]{});
 
     private string name;

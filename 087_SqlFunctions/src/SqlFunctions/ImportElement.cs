@@ -4,7 +4,7 @@ namespace SqlFunctions
 {
 
   sealed class ImportElement: BaseTag
-  {
+  { void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Visit(builder); }
     internal static KeywordDescriptor ElementKind = new KeywordDescriptor("import","mirorel:import","api:import","arc:import",new string[]{});
 
     private String name;

@@ -4,7 +4,7 @@ namespace SqlFunctions
 {
 
   sealed class IncludeElement: BaseTag
-  {
+  { void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Visit(builder); }
     internal static KeywordDescriptor ElementKind = new KeywordDescriptor("includec","mirorel:includec","api:includec","arc:includec",new string[]{});
 
     private String name;

@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// file's raw text through ReadContent.
 	/// </summary>
 	internal sealed class IncludeTag : BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Evaluate(context); } void BaseTag.WU(CodeBuilder builder) { this.WriteTo(builder); }
 		private string tagName;
 		private ElementNode element;
 		private FormatTemplate fileTemplate;

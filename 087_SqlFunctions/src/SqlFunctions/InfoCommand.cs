@@ -1,7 +1,7 @@
 using System;
 
 namespace SqlFunctions {
-internal sealed class InfoCommand:BaseTag {
+internal sealed class InfoCommand:BaseTag { void BaseTag.WN(RequestContext context) { this.AcceptVisitor(context); } void BaseTag.WU(CodeBuilder builder) { this.ExecuteWith(builder); }
 /**
  * Stores full keyword like "Info"
  */

@@ -6,16 +6,16 @@ namespace SqlFunctions
   /// <summary>
   /// An aggregate that gathers data values per pivot value into a map keyed by the pivot value.
   /// </summary>
-  internal sealed class PivotAggregateColumn : ct
+  internal sealed class PivotAggregateColumn : AggregateNode
   {
     public PivotAggregateColumn(EvdeFen.Sql.SqlFormulaColumn column,
               ICondition parent) : base(column, parent) { }
-    protected override ct.cw CreateAggregator(ChildNode node,
+    protected override AggregateNode.Aggregator CreateAggregator(ChildNode node,
                                IQuerySettings settings)
     {
       return new PivotAggregator(node.GetColumnInfo(-1, 1), settings);
     }
-    private sealed class PivotAggregator : ct.cw
+    private sealed class PivotAggregator : AggregateNode.Aggregator
     {
       public PivotAggregator(EvdeFen.Sql.ColumnInfo info,
                 IQuerySettings settings) : base(info, settings) { }

@@ -4,7 +4,7 @@ namespace SqlFunctions {
 
     using EvdeFen.Sql;
 
-    internal sealed class RowCountFunction : SqlFunction {
+    internal sealed class RowCountFunction : SqlFunctionBase {
 
         public RowCountFunction() : base("SYSTEM_VARIABLE", 11, 1, 1) {
         }

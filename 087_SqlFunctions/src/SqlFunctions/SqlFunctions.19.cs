@@ -5,7 +5,7 @@ namespace SqlFunctions
 	/// error as an input item and runs its children with that item on top of the input stack.
 	/// </summary>
 	internal sealed class ExceptionHandler : BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Emit(builder); }
 		private string keywordName;
 
 		private FormatTemplate codeTemplate;
@@ -933,7 +933,7 @@ namespace SqlFunctions
 	}
 
 	internal sealed class SwitchKeyword : BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Emit(builder); }
 		private string keywordName;
 
 		private ElementNode element;

@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions
 {
 	internal sealed class ThrowStatement : BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.Emit(builder); }
 		private string name;
 
 		private FormatTemplate codeTemplate;

@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions
 {
 	internal sealed class ValidateStatement : BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.Emit(builder); }
 		private string name;
 
 		protected internal FormatTemplate itemTemplate;

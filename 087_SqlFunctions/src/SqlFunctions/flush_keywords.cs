@@ -3,7 +3,7 @@ using System.IO;
 namespace SqlFunctions
 {
 	internal sealed class PrintKeyword : BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
 		public PrintKeyword(ElementNode A_0)
 		{
 			this.element = A_0;
@@ -190,7 +190,7 @@ namespace SqlFunctions
 	}
 
 	internal sealed class PushKeyword : BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
 		public PushKeyword(ElementNode A_0)
 		{
 			this.element = A_0;
@@ -373,7 +373,7 @@ namespace SqlFunctions
 	}
 
 	internal sealed class RenderKeyword : BaseTag, ICondition2, IFeedBase
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
 		public RenderKeyword(ElementNode A_0)
 		{
 			this.element = A_0;
@@ -965,7 +965,7 @@ namespace SqlFunctions
 	}
 
 	internal sealed class RestrictKeyword : BaseTag, ICondition2
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
 		public RestrictKeyword(ElementNode A_0)
 		{
 			this.element = A_0;

@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions {
 // KEYWORD
 
-internal class SetNode : BaseTag {
+internal class SetNode : BaseTag { void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.WriteCode(builder); }
 
   internal static KeywordDescriptor SetKeyword =
           new KeywordDescriptor("set", "mirorel:set", "api:set", "arc:set");
