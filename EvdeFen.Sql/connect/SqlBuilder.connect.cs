@@ -30,7 +30,8 @@ namespace EvdeFen.Sql
 			StringBuilder sb = new StringBuilder();
 			if (s is SqlSelectStatement sel)
 			{
-				sb.Append("SELECT ").Append(sel.IsDistinct() ? "DISTINCT " : "").Append(BuildColumns(sel.GetColumns()));
+				string top = dialect == null ? null : dialect.BuildLimitOffset(sel.GetLimitExpr(), sel.GetOffsetExpr());
+				sb.Append("SELECT ").Append(sel.IsDistinct() ? "DISTINCT " : "").Append(top == null ? "" : top + " ").Append(BuildColumns(sel.GetColumns()));
 				if (sel.GetTable() != null)
 				{
 					sb.Append(" FROM ").Append(BuildTable(sel.GetTable()));
@@ -53,11 +54,11 @@ namespace EvdeFen.Sql
 						sb.Append(i > 0 ? ", " : "").Append(BuildExpr(o.GetExpr())).Append(o.IsAscending() ? "" : " DESC");
 					}
 				}
-				if (sel.GetLimitExpr() != null && options.GetUseLimit())
+				if (top == null && sel.GetLimitExpr() != null && options.GetUseLimit())
 				{
 					sb.Append(" LIMIT ").Append(BuildExpr(sel.GetLimitExpr()));
 				}
-				if (sel.GetOffsetExpr() != null && options.GetUseOffset())
+				if (top == null && sel.GetOffsetExpr() != null && options.GetUseOffset())
 				{
 					sb.Append(" OFFSET ").Append(BuildExpr(sel.GetOffsetExpr()));
 				}
@@ -138,7 +139,11 @@ namespace EvdeFen.Sql
 				}
 				sb.Append(options.QuoteIdentifier(t.GetName()));
 			}
-			if (t.HasAlias())
+			if (dialect != null)
+			{
+				sb.Append(dialect.BuildTableAlias(t));
+			}
+			else if (t.HasAlias())
 			{
 				sb.Append(" AS ").Append(options.QuoteIdentifier(t.GetAlias()));
 			}

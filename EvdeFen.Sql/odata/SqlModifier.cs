@@ -9,7 +9,7 @@ namespace EvdeFen.Sql
 	/// GROUP BY or ORDER BY term, a condition or one side of AND/OR). The default visits return what
 	/// they are given, so a modifier overrides only the visits it rewrites.
 	/// </summary>
-	public abstract class SqlModifier
+	public abstract partial class SqlModifier
 	{
 		protected CLAUSE_TYPE _clause = CLAUSE_TYPE.NONE;
 		protected SqlStatement _statement;
@@ -47,6 +47,7 @@ namespace EvdeFen.Sql
 					}
 				}
 				_clause = CLAUSE_TYPE.COLUMNS;
+				modified |= VisitColumnList(statement);
 				modified |= VisitAll(statement.GetColumns());
 				SqlConditionNode criteria = statement.GetCriteria();
 				if (criteria != null)

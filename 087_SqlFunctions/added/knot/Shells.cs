@@ -66,7 +66,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>A resource that its owner frees when the enumeration ends.</summary>
-	internal interface DisposableResource : IDisposable
+	internal interface DisposableResource
 	{
 	}
 

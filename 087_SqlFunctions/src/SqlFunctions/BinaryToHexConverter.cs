@@ -2,8 +2,8 @@ namespace SqlFunctions {
   /// <summary>
   /// Converts binary values to hexadecimal strings.
   /// </summary>
-  internal sealed class BinaryToHexConverter : ValueConverter2 {
-    public object ConvertValue(object a, ParseOptions b) {
+  internal sealed class BinaryToHexConverter : ValueCast {
+    public override object ConvertValue(object a, ParseOptions b) {
       // Null becomes DBNull rather than null.
       if (a == null) {
         return System.DBNull.Value;

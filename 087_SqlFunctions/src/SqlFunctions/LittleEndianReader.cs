@@ -18,19 +18,19 @@ namespace SqlFunctions
 
     private byte[] buffer;
 
-    public abstract void Close();
+    public abstract void Mark();
 
     public abstract void Reset();
 
     public abstract void Skip(int p0);
 
-    public abstract int GetPosition();
+    public abstract int GetRemaining();
 
     public abstract bool ReadBoolean();
 
     public abstract void SetPosition(int p0);
 
-    public abstract int Read(byte[] p0, int p1, int p2);
+    public abstract int ReadBytes(byte[] p0, int p1, int p2);
 
     protected LittleEndianReader()
     {
@@ -43,7 +43,7 @@ namespace SqlFunctions
     /// </summary>
     public int ReadInto(byte[] b, int c)
     {
-      return this.Read(b, 0, c);
+      return this.ReadBytes(b, 0, c);
     }
 
     /// <summary>
@@ -109,7 +109,7 @@ namespace SqlFunctions
     /// <summary>
     /// Two bytes, high byte first. Bytes 0x12, 0x34 give 4660.
     /// </summary>
-    public int ReadUInt16BigEndian()
+    public int ReadIndex()
     {
       byte[] array = this.Fill(2);
       return (int)(ushort)((int) array[0] << 8 & 65280 | (int) byte.MaxValue & (int) array[1]);

@@ -1237,7 +1237,7 @@ namespace SqlFunctions
 		/// <summary>
 		/// This is a shallow copy; all fields are strings, so the copy shares no mutable state.
 		/// </summary>
-		public override object Clone()
+		public object Clone()
 		{
 			return MemberwiseClone();
 		}

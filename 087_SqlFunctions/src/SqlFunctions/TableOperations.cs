@@ -439,9 +439,9 @@ namespace SqlFunctions
     }
 
     // timestamp
-    internal sealed class TimeStampValueCast : ValueConverter2
+    internal sealed class TimeStampValueCast : ValueCast
     {
-        public object Convert(object value, ParseOptions options)
+        public override object ConvertValue(object value, ParseOptions options)
         {
             // A null value becomes DBNull rather than an empty string. Any type other than the
             // ones handled below throws.
@@ -462,9 +462,9 @@ namespace SqlFunctions
     }
 
     // time
-    internal sealed class TimeValueCast : ValueConverter2
+    internal sealed class TimeValueCast : ValueCast
     {
-        public object Convert(object value, ParseOptions options)
+        public override object ConvertValue(object value, ParseOptions options)
         {
             if (value == null) { return DBNull.Value; }
             string format = "HH:mm:ss.fff";
@@ -485,9 +485,9 @@ namespace SqlFunctions
     }
 
     // date
-    internal sealed class DateValueCast : ValueConverter2
+    internal sealed class DateValueCast : ValueCast
     {
-        public object Convert(object value, ParseOptions options)
+        public override object ConvertValue(object value, ParseOptions options)
         {
             if (value == null) { return DBNull.Value; }
             string format = "yyyy-MM-dd";
@@ -504,9 +504,9 @@ namespace SqlFunctions
     }
 
     // number
-    internal sealed class NumberValueCast : ValueConverter2
+    internal sealed class NumberValueCast : ValueCast
     {
-        public object Convert(object value, ParseOptions options)
+        public override object ConvertValue(object value, ParseOptions options)
         {
             if (value == null) { return DBNull.Value; }
             try
@@ -524,9 +524,9 @@ namespace SqlFunctions
     }
 
     // uuid to varchar
-    internal sealed class UuidToVarcharCast : ValueConverter2
+    internal sealed class UuidToVarcharCast : ValueCast
     {
-        public object Convert(object value, ParseOptions options)
+        public override object ConvertValue(object value, ParseOptions options)
         {
             if (value == null) { return DBNull.Value; }
             try

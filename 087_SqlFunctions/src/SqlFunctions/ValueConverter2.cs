@@ -6,7 +6,7 @@ namespace SqlFunctions
     /// Base for column value converters. source parses raw strings and formatter renders values as
     /// text.
     /// </summary>
-    internal abstract class ValueConverter2
+    internal abstract partial class ValueConverter2
     {
         protected internal ConnectionTypeConverter source;
 
