@@ -1,7 +1,41 @@
 namespace SqlFunctions
 {
+	/// <summary>A value that the engine compares, adds and converts under the query's settings (DataValue, and the query
+	/// nodes, row sets and row values that stand for one, which map these members to their own names in one line): its
+	/// value, its type and format codes, and nullness. Callers also use the other names mapped below.</summary>
 	internal interface IComparableValue
 	{
+		int GetFormat();
+
+		int GetTypeCode();
+
+		object GetValue();
+
+		void UpdateValue(object value);
+
+		void StoreConverted(object value);
+
+		bool IsEqualTo(IComparableValue other, IQuerySettings settings);
+
+		bool IsNull();
+
+		int Compare(IComparableValue other, IQuerySettings settings);
+
+		object GetValueData() { return this.GetValue(); }
+
+		object GetSortKey() { return this.GetValue(); }
+
+		void PropagateValue(object value) { this.StoreConverted(value); }
+
+		int CompareValue(IComparableValue other, IQuerySettings settings) { return this.Compare(other, settings); }
+
+		int CompareRows(IComparableValue other, IQuerySettings settings) { return this.Compare(other, settings); }
+
+		bool IsEmpty() { return this.IsNull(); }
+
+		int GetNewId() { return this.GetTypeCode(); }
+
+		int GetValueKind() { return this.GetFormat(); }
 	}
 
 	internal interface IQuerySettings
@@ -34,8 +68,43 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>An item of a script (MirorelItemAdapter over an AttributeItem): values by name or position, their counts,
+	/// names, and settable text. Callers also use the short names and the property names mapped below.</summary>
 	internal interface DataRow2
 	{
+		string GetString(string key);
+
+		string GetString(int index);
+
+		string GetStringAt(string key, int position);
+
+		int GetCount(string key);
+
+		string[] GetNames();
+
+		string[] GetNames(string childTag);
+
+		void SetText(string key, string value);
+
+		void SetValues(string key, ObjectList value);
+
+		string UM(string key) { return this.GetString(key); }
+
+		string UM(int index) { return this.GetString(index); }
+
+		int Ux(string key) { return this.GetCount(key); }
+
+		string pN(string key, int position) { return this.GetStringAt(key, position); }
+
+		void pU(string key, string value) { this.SetText(key, value); }
+
+		string GetProp(string key) { return this.GetString(key); }
+
+		void SetProp(string key, string value) { this.SetText(key, value); }
+
+		int GetPropCount(string key) { return this.GetCount(key); }
+
+		string[] IterProps(string pattern) { return this.GetNames(pattern); }
 	}
 
 	internal interface ConnectionProperties

@@ -14,6 +14,44 @@ namespace SqlFunctions
 			return ToUpper(s);
 		}
 
+		// Names that the knot's callers (cache, replication, metadata and binlog code) use for helpers of this class.
+		public static bool AreEqual(string a, string b) { return EqualsIgnoreCase(a, b); }
+
+		public static bool MatchesIgnoreCase(string a, string b) { return EqualsIgnoreCase(a, b); }
+
+		public static bool CaseSensitiveCompare(string a, string b) { return string.Equals(a, b, StringComparison.Ordinal); }
+
+		public static bool ContainsIgnoreCase(string s, string part) { return s != null && part != null && s.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0; }
+
+		public static string[] SplitByChar(string s, bool trim, char separator) { return Split(s, trim, separator); }
+
+		public static string[] SplitString(string s, bool trim, string separators) { return Split(s, trim, separators); }
+
+		public static int ToInt32(string s, int defaultValue) { return z(s, defaultValue); }
+
+		public static byte[] GetUtf8Bytes(string s) { return QJ(s); }
+
+		public static string BytesToString(byte[] data) { return GetString(data); }
+
+		public static string DecodeBytes(byte[] data, int offset, int count, string encoding) { return hT(data, offset, count, encoding); }
+
+		/// <summary>The bytes as lower-case hexadecimal text.</summary>
+		public static string ToHexString(byte[] data) { return data == null ? null : Encoding.ASCII.GetString(EncodeHex(data, true)); }
+
+		public static string ToStringValue(object value) { return value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture); }
+
+		public static string ExceptionMessage(Exception ex) { return QA(ex); }
+
+		public static bool FileExists(string path) { return !string.IsNullOrEmpty(path) && System.IO.File.Exists(path); }
+
+		public static void DeleteFile(string path)
+		{
+			if (FileExists(path))
+			{
+				System.IO.File.Delete(path);
+			}
+		}
+
 		/// <summary>The items of a list as text, joined by the separator (empty texts left out when skipEmpty).</summary>
 		public static string Join(System.Collections.IList items, string separator, bool skipEmpty)
 		{

@@ -4,7 +4,7 @@ using SqlFunctions;
 
 namespace SqlFunctions
 {
-internal class ColumnTypeInfo
+internal partial class ColumnTypeInfo
 {
 	public string TypeName;
 

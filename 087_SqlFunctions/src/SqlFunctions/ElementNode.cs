@@ -2,7 +2,7 @@ using SqlFunctions;
 using System;
 
 namespace SqlFunctions {
-internal sealed class ElementNode : CloneableBase {
+internal sealed partial class ElementNode : CloneableBase {
 	private ElementNode parent; // parent
 	private ElementNode previousSibling; // prev sibling
 	private ElementNode nextSibling; // next sibling

@@ -8,7 +8,7 @@ using System.Reflection;
 namespace SqlFunctions
 {
 	// An internal base class for DataAccess implements.
-	internal abstract class RealDbDataAccessBase : EvdeFen.Sql.IDataAccess, BulkTransfer, CacheConnection, EvdeFen.Sql.IBatchOperationMgr
+	internal abstract partial class RealDbDataAccessBase : EvdeFen.Sql.IDataAccess, BulkTransfer, CacheConnection, EvdeFen.Sql.IBatchOperationMgr
 	{
 		protected internal ProviderOptions Capabilities;
 

@@ -1,0 +1,31 @@
+namespace SqlFunctions
+{
+	/// <summary>The names that the script keywords and the markup parser use for the members of ElementNode, one line each,
+	/// and the offsets in the script text that the parser records on a node.</summary>
+	internal sealed partial class ElementNode
+	{
+		/// <summary>Offset of the element's start tag, of its inner content's start and end, and of its end.</summary>
+		internal int M;
+		internal int ecx;
+		internal int K;
+		internal int ecw;
+
+		internal object eda { get { return this.Tag; } set { this.Tag = value; } }
+		internal ObjectList ecv { get { return this.Attributes; } }
+		internal ObjectList R { get { return this.Namespaces; } }
+		internal int p { get { return this.LineNumber; } }
+		internal int Line { get { return this.LineNumber; } }
+		internal TextBuilder S { get { return this.Text; } }
+		internal MarkupParser2 edb { get { return this.Parser; } }
+
+		public ElementNode a() { return this.GetParent(); }
+		public ObjectList w() { return this.GetChildren(); }
+		public string e() { return this.GetPrefix(); }
+		public string Y() { return this.GetNamespaceUri(); }
+		public void Y(ElementNode child) { this.AppendChild(child); }
+		public int v() { return this.GetChildCount(); }
+		public string u() { return this.GetPath(); }
+		public ElementNode GetChild(int index) { return this.GetChildAt(index); }
+		public void AddChild(ElementNode child) { this.AppendChild(child); }
+	}
+}
