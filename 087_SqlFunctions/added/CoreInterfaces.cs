@@ -107,8 +107,29 @@ namespace SqlFunctions
 		string[] IterProps(string pattern) { return this.GetNames(pattern); }
 	}
 
+	/// <summary>The context of a script operation (OperationContext): its named properties, as text or as objects. Callers
+	/// also use the short names mapped below.</summary>
 	internal interface ConnectionProperties
 	{
+		string GetStringProperty(string name);
+
+		void SetProperty(string name, string value);
+
+		object GetRawProperty(string name);
+
+		void SetRawProperty(string name, object value);
+
+		string No(string name) { return this.GetStringProperty(name); }
+
+		string GetProperty(string name) { return this.GetStringProperty(name); }
+
+		void py(string name, string value) { this.SetProperty(name, value); }
+
+		object UR(string name) { return this.GetRawProperty(name); }
+
+		object GetObject(string name) { return this.GetRawProperty(name); }
+
+		void pM(string name, object value) { this.SetRawProperty(name, value); }
 	}
 
 	internal interface OperationBase

@@ -14,7 +14,7 @@ namespace EvdeFen.Sql
 	/// A statement as the engine holds it: the original text and the parsed statement. Parsing
 	/// happens at construction; SQL that the grammar does not accept raises SqlParseException.
 	/// </summary>
-	public class SqlParser : ISqlCloneable
+	public partial class SqlParser : ISqlCloneable
 	{
 		private readonly string original;
 		private SqlStatement statement;

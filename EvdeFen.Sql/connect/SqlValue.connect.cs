@@ -4,6 +4,22 @@ namespace EvdeFen.Sql
 {
 	public partial class SqlValue
 	{
+		/// <summary>The value's type as the System.Data.DbType code that 087 sizes columns by (a number by its CLR type).</summary>
+		public int GetDataType()
+		{
+			switch (GetValueType())
+			{
+				case SqlValueType.BOOLEAN: return (int)DbType.Boolean;
+				case SqlValueType.DOUBLE: return (int)DbType.Double;
+				case SqlValueType.DATETIME: return (int)DbType.DateTime;
+				case SqlValueType.BINARY: return (int)DbType.Binary;
+				case SqlValueType.NUMBER:
+					object v = GetValue();
+					return v is int || v is short || v is byte ? (int)DbType.Int32 : v is long ? (int)DbType.Int64 : v is double || v is float ? (int)DbType.Double : (int)DbType.Decimal;
+			}
+			return (int)DbType.String;
+		}
+
 		/// <summary>A value whose type 087 gives as a System.Data.DbType code (the column and parameter types).</summary>
 		public SqlValue(int dataType, object value, SourceDataTimeFormats formats) : this(FromDbType(dataType), value, formats) { }
 

@@ -549,7 +549,7 @@ namespace SqlFunctions
         }
     }
 
-    internal abstract class ComparableList<T>
+    internal abstract partial class ComparableList<T>
     {
 
         protected internal ItemList<T> items;

@@ -11,7 +11,7 @@ namespace SqlFunctions
     /// <summary>
     /// Implementation of Connection for Connect.
     /// </summary>
-    internal class ProviderConnection2 : IDataContext, IDataConnection, IProviderHost {
+    internal partial class ProviderConnection2 : IDataContext, IDataConnection, IProviderHost {
 
         /// <summary>
         /// Shared by every connection in the process. It is filled once under featureLock and never

@@ -1,0 +1,29 @@
+namespace SqlFunctions
+{
+	/// <summary>The names that callers of the metadata lists (columns, tables, schemas, catalogs, procedures and their
+	/// parameters) use for ComparableList's members, one line each.</summary>
+	internal abstract partial class ComparableList<T>
+	{
+		public void Q(T item) { this.AddItem(item); }
+
+		public void Add(T item) { this.AddItem(item); }
+
+		public void P(T[] newItems) { this.AddRange(newItems); }
+
+		public int a() { return this.GetCount(); }
+
+		public T Y(int index) { return this.GetItem(index); }
+
+		public bool m(string name) { return this.ContainsName(name); }
+
+		public T X(string name) { return this.GetItemByName(name); }
+
+		public int w(T item) { return this.IndexOfItem(item); }
+
+		public void d(T item) { this.RemoveItem(item); }
+
+		public void k(ItemList<LikePattern> patterns) { this.FilterBy(patterns); }
+
+		public ItemList<T> GetList() { return this.GetItemList(); }
+	}
+}

@@ -1,0 +1,26 @@
+namespace SqlFunctions
+{
+	/// <summary>The names that the commands and metadata code use for ProviderConnection2's members, one line each.</summary>
+	internal partial class ProviderConnection2
+	{
+		public bool yl(EvdeFen.Sql.DbOptions option, bool defaultValue) { return this.GetBoolOptionFor(option, defaultValue); }
+
+		public bool Cu(EvdeFen.Sql.DbOptions option) { return this.GetBoolOptionFor(option, false); }
+
+		public bool yI(string name, bool defaultValue) { return this.GetBoolOption(name, defaultValue); }
+
+		public string CY(EvdeFen.Sql.DbOptions option) { return this.GetStringOption(option, null); }
+
+		public BulkRowsTable xh() { return this.GetSettings(); }
+
+		public string GetConnectionId() { return this.GetUserConnectionId(); }
+
+		public void l(string message, int level, string category, string detail) { this.LogMessage(message, level, category, detail); }
+
+		public DataTypeDescriptor vk() { return this.GetMetadataAdapter(); }
+
+		public ResultContext Mo() { return this.GetEvaluator(); }
+
+		public CacheConnection GetCacheConnection(bool readOnly) { return this.CreateTransaction(readOnly); }
+	}
+}
