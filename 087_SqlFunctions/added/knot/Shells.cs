@@ -83,6 +83,11 @@ namespace SqlFunctions
 	/// <summary>A connector type that an assembly offers, with its kind.</summary>
 	internal struct ConnectorInfo
 	{
+		public string Name;
+		public string FullName;
+		public string AssemblyQualifiedName;
+		public int Kind;
+		public Type ConnectorType;
 	}
 
 	/// <summary>An aggregate (SUM, AVG, MIN, MAX) of the engine's function table; with a table the server computes it.</summary>
@@ -106,9 +111,24 @@ namespace SqlFunctions
 		}
 	}
 
+	/// <summary>The description of a script's operation (its info element): name, description, operation name, methods,
+	/// properties, other attributes, inputs and outputs.</summary>
 	internal class CommandResult
 	{
-		public CommandResult(string name, string type) { }
+		public string Name;
+		public string Description;
+		public string OperationName;
+		public string Methods;
+		public string Properties;
+		public SynchronizedHashtable OtherAttributes;
+		public ObjectList Inputs = new ObjectList();
+		public ObjectList Outputs = new ObjectList();
+
+		/// <summary>The info of the script name, read from source (a script file or the kind of built-in script).</summary>
+		public CommandResult(string name, string source)
+		{
+			this.Name = name;
+		}
 	}
 
 	internal class JsonNavigator
@@ -129,9 +149,50 @@ namespace SqlFunctions
 		public RequestExecutor(object client) { }
 	}
 
+	/// <summary>A lock by name around the schema files and the user views: mode 1 is shared by every process of the
+	/// machine (a named mutex), mode 0 by this process only.</summary>
 	internal class ReaderSession
 	{
-		public ReaderSession(int mode, string key) { }
+		private readonly System.Threading.Mutex mutex;
+
+		public ReaderSession(int mode, string key)
+		{
+			if (mode == 1)
+			{
+				System.Text.StringBuilder name = new System.Text.StringBuilder("EvdeFen_");
+				foreach (char c in key ?? "")
+				{
+					name.Append(char.IsLetterOrDigit(c) ? c : '_');
+				}
+				this.mutex = new System.Threading.Mutex(false, name.ToString());
+			}
+			else
+			{
+				this.mutex = new System.Threading.Mutex(false);
+			}
+		}
+
+		public System.Threading.Mutex GetConnection()
+		{
+			return this.mutex;
+		}
+
+		/// <summary>Waits for the lock; a lock that its holder left without releasing is taken over.</summary>
+		public void OpenConnection()
+		{
+			try
+			{
+				this.mutex.WaitOne();
+			}
+			catch (System.Threading.AbandonedMutexException)
+			{
+			}
+		}
+
+		public void CloseConnection()
+		{
+			this.mutex.ReleaseMutex();
+		}
 	}
 
 	internal class NativeRequest
@@ -148,21 +209,51 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>The version of the cache or replication database server (major.minor); D is the callers' name for Major.</summary>
 	internal class ServerVersion
 	{
-		public ServerVersion(int major, int minor) { }
+		public readonly int Major;
+		public readonly int Minor;
+
+		public ServerVersion(int major, int minor)
+		{
+			this.Major = major;
+			this.Minor = minor;
+		}
+
+		public int D { get { return this.Major; } }
 	}
 
 	internal class HttpContext
 	{
 	}
 
+	/// <summary>The cancellation of a running script operation, set when the iteration over its rows stops.</summary>
 	internal class CancelSignal
 	{
+		private volatile bool cancelled;
+
+		public void v()
+		{
+			this.cancelled = true;
+		}
 	}
 
+	/// <summary>What an assembly of connectors says of itself (its attributes, location and file name).</summary>
 	internal class AssemblyDetails
 	{
+		public string Version;
+		public string Company;
+		public string Configuration;
+		public string Title;
+		public string Description;
+		public string Product;
+		public string Copyright;
+		public string Keywords;
+		public string Url;
+		public string Platforms;
+		public string Location;
+		public string FileName;
 	}
 
 	internal class AppConstants
@@ -189,9 +280,30 @@ namespace SqlFunctions
 		public HttpClientSession(object owner) { }
 	}
 
+	/// <summary>Text written in an encoding to a byte writer: s adds text, Q hands the bytes gathered so far over in one block.</summary>
 	internal class EncodingWriter
 	{
-		public EncodingWriter(string encoding, object owner) { }
+		private readonly System.Text.Encoding encoding;
+		private readonly IByteWriter sink;
+		private readonly System.IO.MemoryStream bytes = new System.IO.MemoryStream();
+
+		public EncodingWriter(string encoding, IByteWriter sink)
+		{
+			this.encoding = System.Text.Encoding.GetEncoding(encoding);
+			this.sink = sink;
+		}
+
+		public void s(string text)
+		{
+			byte[] data = this.encoding.GetBytes(text ?? "");
+			this.bytes.Write(data, 0, data.Length);
+		}
+
+		public void Q()
+		{
+			this.sink.WriteBytes(this.bytes.GetBuffer(), 0, (int)this.bytes.Length);
+			this.bytes.SetLength(0);
+		}
 	}
 
 	internal class StringList
