@@ -13,3 +13,30 @@ namespace SqlFunctions
 		public string Mt() { return this.GetUserConnectionId(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal abstract partial class MetaCache
+	{
+		/// <summary>The logger and the connection under the names that the metadata storages use.</summary>
+		protected internal EvdeFen.Sql.ILogger log { get { return this.m_logger; } }
+
+		protected internal IDataContext conn { get { return this.m_context; } }
+	}
+
+	internal sealed partial class ExceptionFormatter
+	{
+		public static string H(System.Exception ex) { return GetMessage(ex); }
+
+		public static string Format(System.Exception ex) { return GetMessage(ex); }
+	}
+
+	partial class StringUtil
+	{
+		public static string QA(System.Exception ex) { return StringUtil2.QA(ex); }
+
+		public static bool ge(string s) { return StringUtil2.ge(s); }
+
+		public static bool ch(string a, string b) { return StringUtil2.ch(a, b); }
+	}
+}

@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// Generic JSON node holding a node type, name, value, value type, ordered children and a
 	/// parent link. Subclasses define how a node is cloned.
 	/// </summary>
-	abstract class JsonNodeKind<TNode>
+	abstract partial class JsonNodeKind<TNode>
 	{
 		private int nodeType;
 		private String name;

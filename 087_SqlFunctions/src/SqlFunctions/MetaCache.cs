@@ -9,7 +9,7 @@ namespace SqlFunctions
 	/// table and view type names, and declares the lookup and store operations that each layer
 	/// answers or passes on.
 	/// </summary>
-	internal abstract class MetaCache : ISchemaCatalog, ISchemaSink
+	internal abstract partial class MetaCache : ISchemaCatalog, ISchemaSink
 #pragma warning restore 1591
 	{
 		/// <summary>

@@ -1081,7 +1081,7 @@ namespace SqlFunctions
 		}
 	}
 
-	internal sealed class ExceptionFormatter : System.Exception
+	internal sealed partial class ExceptionFormatter : System.Exception
 	{
 		private int code;
 

@@ -747,7 +747,7 @@ namespace SqlFunctions
             // Do nothing
         }
     }
-    class StringUtil
+    partial class StringUtil
     {
         /// <summary>
         /// The comparison ignores case and uses the current culture, not an ordinal comparison.
