@@ -64,8 +64,49 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>A node of a query plan that stands for a column (QueryNode and its kin): its table, names, expressions,
+	/// indexes and the join, nesting and aggregate facts about it.</summary>
 	internal interface ColumnNode
 	{
+		EvdeFen.Sql.SqlTable GetTable2();
+
+		void SetTable(EvdeFen.Sql.SqlTable table);
+
+		string GetColumnName();
+
+		string GetAlias4();
+
+		bool IsAggregate();
+
+		bool IsPseudo();
+
+		bool IsParameter();
+
+		bool IsFormulaColumn();
+
+		bool IsNested();
+
+		bool IsJoined();
+
+		bool HasWhere();
+
+		bool HasCorrelation();
+
+		bool HasOuterJoin();
+
+		EvdeFen.Sql.SqlExpression GetOriginalExpression();
+
+		EvdeFen.Sql.SqlExpression GetEvaluatedExpression();
+
+		int GetNodeIndex();
+
+		int GetSourceIndex();
+
+		ColumnNode Duplicate();
+
+		void AttachColumn(int index, EvdeFen.Sql.ColumnInfo info);
+
+		void SetParent(ICondition parent);
 	}
 
 	/// <summary>An item of a script (MirorelItemAdapter over an AttributeItem): values by name or position, their counts,
