@@ -38,12 +38,12 @@ namespace SqlFunctions
 		int GetValueKind() { return this.GetFormat(); }
 	}
 
-	internal interface IQuerySettings
+	internal partial interface IQuerySettings
 	{
 	}
 
 	/// <summary>A row of a grouped result: the range of source rows it covers and its grouping depth.</summary>
-	internal interface IRow : System.Collections.Generic.IEnumerable<IComparableValue>
+	internal partial interface IRow : System.Collections.Generic.IEnumerable<IComparableValue>
 	{
 		int GetMinimum();
 
@@ -52,11 +52,11 @@ namespace SqlFunctions
 		int GetDepth();
 	}
 
-	internal interface ICondition
+	internal partial interface ICondition
 	{
 	}
 
-	internal interface ChildNode
+	internal partial interface ChildNode
 	{
 	}
 
@@ -201,7 +201,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IJoinCursor
+	internal partial interface IJoinCursor
 	{
 	}
 
@@ -209,7 +209,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface CacheConnection
+	internal partial interface CacheConnection
 	{
 	}
 
