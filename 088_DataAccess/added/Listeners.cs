@@ -19,11 +19,49 @@ namespace DataAccess
 	{
 	}
 
-	/// <summary>Receives the elements of an XML document as a parser reads them.</summary>
+	/// <summary>
+	/// Receives the events of an XML document as a parser reads them (ConnectionWrapper hands them on under these names):
+	/// Pm text, PF comment, BG end of element, PA end of a namespace prefix, Wj error, WG entity (its replacement text in
+	/// the array), PP whitespace, Pd doctype, PZ processing instruction, WI marked section (keyword, text), BI start of
+	/// element, Wm namespace prefix (prefix, URI). The wrapper lists them in alphabetical order of their event names
+	/// (characters, comment, end element, end prefix, error, entity, whitespace, meta, PI, section, start element, start prefix):
+	/// the argument shapes of its list fit that order only.
+	/// </summary>
 	internal interface IXmlHandler
 	{
-		void StartElement(string uri, string localName, string qualifiedName, bool isEmpty);
-		void EndElement(string uri, string localName, string qualifiedName, bool isEmpty);
+		void Pm(string text);
+		void PF(string text);
+		void BG(string uri, string localName, string qualifiedName, bool isEmpty);
+		void PA(string prefix);
+		void Wj(int code, string message);
+		void WG(string name, string[] replacement);
+		void PP(string text);
+		void Pd(string text);
+		void PZ(string text);
+		void WI(string keyword, string text);
+		void BI(string uri, string localName, string qualifiedName, bool isEmpty);
+		void Wm(string prefix, string uri);
+	}
+
+	/// <summary>
+	/// The receiver of an XML parser's events (XmlTextParser calls them): vL text, vI comment, XF end of element, vs end
+	/// of a namespace prefix, yv error, tB entity (the handler may replace values[0]), vj whitespace, vm doctype,
+	/// vG processing instruction, tK marked section, Xm start of element, tt namespace prefix (prefix, URI).
+	/// </summary>
+	internal interface IEdiWriter
+	{
+		void vL(string text);
+		void vI(string text);
+		void XF(string uri, string localName, string qualifiedName, bool isEmpty);
+		void vs(string uri);
+		void yv(int code, string message);
+		void tB(string name, string[] values);
+		void vj(string text);
+		void vm(string text);
+		void vG(string text);
+		void tK(string keyword, string text);
+		void Xm(string uri, string localName, string qualifiedName, bool isEmpty);
+		void tt(string prefix, string uri);
 	}
 
 	/// <summary>Tells whether two tables of a statement are the same (by name or alias).</summary>

@@ -14,6 +14,9 @@ namespace DataAccess
 		private readonly string argument;
 		private readonly string value;
 
+		/// <summary>The component wrappers hand a setting's text (QueryValue) to the component's setting handler as it is.</summary>
+		public static implicit operator SettingRequest(string text) { return new SettingRequest(text); }
+
 		public SettingRequest(string text)
 		{
 			text = text ?? "";

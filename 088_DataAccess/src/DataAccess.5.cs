@@ -6,7 +6,7 @@ using System.Net;
 
 namespace DataAccess {
 
-internal class ConnectionWrapper : IEdiWriter, System.IDisposable {
+internal partial class ConnectionWrapper : IEdiWriter, System.IDisposable {
 	private XmlTextParser parser;
 	private IXmlHandler handler;
 
@@ -253,7 +253,7 @@ internal class ConnectionWrapper : IEdiWriter, System.IDisposable {
 	}
 };
 
-internal class ReceiverWrapper : SignatureListener, System.IDisposable {
+internal partial class ReceiverWrapper : SignatureListener, System.IDisposable {
 	private SignatureProcessor processor;
 	private gtA listener;
 
@@ -362,7 +362,7 @@ internal class LineFormatterWrapper : ozc, System.IDisposable {
 	}
 };
 
-internal class XmppAgentWrapper : IXmppEvents, ICallbackSink, System.IDisposable {
+internal partial class XmppAgentWrapper : IXmppEvents, ICallbackSink, System.IDisposable {
 	private XmppClient client;
 	private gbo jg;
 

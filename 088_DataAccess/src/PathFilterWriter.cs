@@ -6,7 +6,7 @@ namespace DataAccess
 	/// Parse handler that records element text only at the configured paths. It keys the captured
 	/// values by the full slash-joined path and keeps repeats as a list.
 	/// </summary>
-	internal class PathFilterWriter : IXmlHandler
+	internal partial class PathFilterWriter : IXmlHandler
 	{
 		public virtual void StartElement(string uri, string text, string qualifiedName, bool isEmpty)
 		{
