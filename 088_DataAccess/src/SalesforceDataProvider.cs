@@ -25,7 +25,7 @@ namespace DataAccess {
 			vct.ColumnSize = 131072;
 			vct.CreateFormat = "VARCHAR({0})";
 			vct.CreateParameters = "length";
-			vct.DataType = "VARCHAR";
+			vct.GenericName = "VARCHAR";
 			vct.IsFixedLength = false;
 			vct.IsFixedPrecisionScale = true;
 			vct.DefaultPrecision = null;
@@ -38,7 +38,7 @@ namespace DataAccess {
 			str.ColumnSize = 255;
 			str.CreateFormat = "CHAR({0})";
 			str.CreateParameters = "length";
-			str.DataType = "CHAR";
+			str.GenericName = "CHAR";
 			str.IsFixedLength = false;
 			str.IsFixedPrecisionScale = true;
 			str.DefaultPrecision = null;
@@ -51,7 +51,7 @@ namespace DataAccess {
 			blo.ColumnSize = 1;
 			blo.CreateFormat = "BIT";
 			blo.CreateParameters = null;
-			blo.DataType = "BIT";
+			blo.GenericName = "BIT";
 			blo.IsFixedLength = true;
 			blo.IsFixedPrecisionScale = true;
 			blo.DefaultPrecision = null;
@@ -64,7 +64,7 @@ namespace DataAccess {
 			bil.ColumnSize = 19;
 			bil.CreateFormat = "BIGINT";
 			bil.CreateParameters = null;
-			bil.DataType = "BIGINT";
+			bil.GenericName = "BIGINT";
 			bil.IsFixedLength = true;
 			bil.IsFixedPrecisionScale = true;
 			bil.DefaultPrecision = null;
@@ -77,7 +77,7 @@ namespace DataAccess {
 			vi.ColumnSize = 10;
 			vi.CreateFormat = "INTEGER";
 			vi.CreateParameters = null;
-			vi.DataType = "INTEGER";
+			vi.GenericName = "INTEGER";
 			vi.IsFixedLength = true;
 			vi.IsFixedPrecisionScale = true;
 			vi.DefaultPrecision = null;
@@ -90,7 +90,7 @@ namespace DataAccess {
 			sm.ColumnSize = 5;
 			sm.CreateFormat = "SMALLINT";
 			sm.CreateParameters = null;
-			sm.DataType = "SMALLINT";
+			sm.GenericName = "SMALLINT";
 			sm.IsFixedLength = true;
 			sm.IsFixedPrecisionScale = true;
 			sm.DefaultPrecision = null;
@@ -103,7 +103,7 @@ namespace DataAccess {
 			flo.ColumnSize = 24;
 			flo.CreateFormat = "FLOAT";
 			flo.CreateParameters = null;
-			flo.DataType = "FLOAT";
+			flo.GenericName = "FLOAT";
 			flo.IsFixedLength = true;
 			flo.IsFixedPrecisionScale = true;
 			flo.DefaultPrecision = null;
@@ -116,7 +116,7 @@ namespace DataAccess {
 			dou.ColumnSize = 53;
 			dou.CreateFormat = "DOUBLE";
 			dou.CreateParameters = null;
-			dou.DataType = "DOUBLE";
+			dou.GenericName = "DOUBLE";
 			dou.IsFixedLength = true;
 			dou.IsFixedPrecisionScale = true;
 			dou.DefaultPrecision = null;
@@ -129,7 +129,7 @@ namespace DataAccess {
 			bd.ColumnSize = 18;
 			bd.CreateFormat = "DECIMAL({0},{1})";
 			bd.CreateParameters = "precision, scale";
-			bd.DataType = "DECIMAL";
+			bd.GenericName = "DECIMAL";
 			bd.IsFixedLength = true;
 			bd.IsFixedPrecisionScale = false;
 			bd.DefaultPrecision = "18";
@@ -142,7 +142,7 @@ namespace DataAccess {
 			date.ColumnSize = 3;
 			date.CreateFormat = "DATE";
 			date.CreateParameters = null;
-			date.DataType = "DATE";
+			date.GenericName = "DATE";
 			date.IsFixedLength = true;
 			date.IsFixedPrecisionScale = true;
 			date.DefaultPrecision = null;
@@ -155,7 +155,7 @@ namespace DataAccess {
 			time.ColumnSize = 5;
 			time.CreateFormat = "TIME";
 			time.CreateParameters = null;
-			time.DataType = "TIME";
+			time.GenericName = "TIME";
 			time.IsFixedLength = true;
 			time.IsFixedPrecisionScale = true;
 			time.DefaultPrecision = null;
@@ -168,7 +168,7 @@ namespace DataAccess {
 			datetime.ColumnSize = 8;
 			datetime.CreateFormat = "TIMESTAMP";
 			datetime.CreateParameters = null;
-			datetime.DataType = "TIMESTAMP";
+			datetime.GenericName = "TIMESTAMP";
 			datetime.IsFixedLength = true;
 			datetime.IsFixedPrecisionScale = true;
 			datetime.DefaultPrecision = null;
@@ -199,7 +199,7 @@ namespace DataAccess {
 				uuid.ColumnSize = 16;
 				uuid.CreateFormat = "UUID";
 				uuid.CreateParameters = null;
-				uuid.DataType = "UUID";
+				uuid.GenericName = "UUID";
 				uuid.IsFixedLength = false;
 				uuid.IsFixedPrecisionScale = false;
 				uuid.DefaultPrecision = null;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Collections;
 
 namespace DataAccess {
-  internal class XmlTextParser : EmptyBytes {
+  internal partial class XmlTextParser : EmptyBytes {
 
     private static PatternMatcher pseudoAttributePattern;
     public static byte[] CharClasses;
@@ -146,7 +146,7 @@ namespace DataAccess {
     ///<summary> 
     /// For internal use only 
     ///</summary>
-    protected internal override string ReadProperty(SettingRequest option) {
+    protected internal virtual string ReadProperty(SettingRequest option) {
       if(option.a("IgnoreBadAttributePrefixes")) {
         if(option.S())
           return GetIgnoreBadAttributePrefixes().ToString();
@@ -238,7 +238,7 @@ namespace DataAccess {
         else
           SetTreatEntityAsText(option.b());
       } else
-        return base.ReadProperty(option);
+        return base.Qj(option);
       
       return "";
     }
@@ -2339,7 +2339,7 @@ namespace DataAccess {
       }
     }
 
-    public override void RaiseError(int code, string message) {
+    public virtual void RaiseError(int code, string message) {
       if (this.handler != null) {
         this.handler.yv(code, message);
       }
