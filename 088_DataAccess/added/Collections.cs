@@ -16,6 +16,11 @@ namespace DataAccess
 		public object Y(object a, object d) { return Put(a, d); }
 		public object T(object a) { return GetValue(a); }
 		public int b() { return GetCount(); }
+		public object Get(object a) { return GetValue(a); }
+		public object Set(object a, object d) { return Put(a, d); }
+		public DictionaryEnumerator C() { return GetCursor(); }
+		public DictionaryEnumerator GetKeys() { return GetCursor(); }
+		public int Size() { return GetCount(); }
 	}
 
 	internal partial class ItemList<T>
@@ -55,6 +60,12 @@ namespace DataAccess
 		public void D(int a) { Resize(a); }
 		public void b(System.Collections.ICollection a) { AppendAll(a); }
 		public void w(object a, int d) { SetItem(a, d); }
+		public void S(int a, object d) { SetAt(a, d); }
+		public object h(int a) { return GetAt(a); }
+		public void x(object a) { Append(a); }
+		public void Y(object a, int d) { InsertItem(a, d); }
+		public DictionaryEnumerator C() { return GetCursor(); }
+		public int Size() { return GetCount(); }
 	}
 
 	internal sealed partial class ObjectStack

@@ -19,6 +19,8 @@ namespace DataAccess
 		System.Collections.Hashtable GetAttributes();
 		System.Collections.ArrayList GetItems();
 		void RemoveAttribute(string a);
+		void SetAttributes(System.Collections.Hashtable a);
+		void SetItems(System.Collections.ArrayList a);
 
 		// The short names under which the OAuth and script code reach the same operations.
 		string dL(string a) { return GetValue(a); }
@@ -27,5 +29,13 @@ namespace DataAccess
 		int ds(string a) { return GetValueCount(a); }
 		string cQ(string a, int b) { return GetValueAt(a, b); }
 		void dm(bool a) { SetWritable(a); }
+		string Get(string a) { return GetValue(a); }
+		void Set(string a, string b) { SetValue(a, b); }
+		string[] Ps() { return GetNames(); }
+		System.Collections.Hashtable PG() { return GetAttributes(); }
+		void dF(ColumnIndex a) { SetAttributes(a); }
+		void SetColumnIndex(ColumnIndex a) { SetAttributes(a); }
+		void dA(ObjectList a) { SetItems(a); }
+		void SetRow(ObjectList a) { SetItems(a); }
 	}
 }

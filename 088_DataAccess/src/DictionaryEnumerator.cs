@@ -1,6 +1,6 @@
 namespace DataAccess;
 
-public interface DictionaryEnumerator
+public partial interface DictionaryEnumerator
 {
     object GetValue();
     bool HasValue();

@@ -4,7 +4,7 @@ namespace DataAccess
   /// Kind is 0 for null, empty or a lone '%'; 1 when there is no unescaped '%'; 2 when one sits
   /// only at the end; 3 only at the start; 4 at both ends; and 5 when one sits anywhere in between.
   /// </summary>
-  internal class FilterCriterion
+  internal partial class FilterCriterion
   {
     public readonly int Kind;
     public readonly string Prefix;
