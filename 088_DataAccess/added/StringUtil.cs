@@ -8,7 +8,7 @@ namespace DataAccess
 	/// <summary>
 	/// The string helpers that the callers reach under StringUtil (names as the callers use them).
 	/// </summary>
-	internal static class StringUtil
+	internal static partial class StringUtil
 	{
 		public static bool IsNullOrEmpty(string a) { return a == null || a.Length == 0; }
 
