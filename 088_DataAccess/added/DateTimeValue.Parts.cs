@@ -1,0 +1,49 @@
+using System;
+using System.Globalization;
+
+namespace DataAccess
+{
+	// The parts of a DateTimeValue under the names that the engine's conversions and functions call.
+	internal partial class DateTimeValue
+	{
+		/// <summary>A .NET time is a DateTimeValue (DateTimeValue.U() hands the current time to both forms).</summary>
+		public static implicit operator DateTimeValue(DateTime a) { return new DateTimeValue(a); }
+
+		/// <summary>A time of so many ticks (100 ns) since 0001-01-01.</summary>
+		public DateTimeValue(long ticks) : this(new DateTime(ticks))
+		{
+		}
+
+		public DateTimeValue(int year, int month, int day) : this(new DateTime(year, month, day))
+		{
+		}
+
+		public DateTimeValue(int year, int month, int day, int hour, int minute, int second, int millisecond)
+			: this(new DateTime(year, month, day, hour, minute, second, millisecond))
+		{
+		}
+
+		public static DateTimeValue Now() { return new DateTimeValue(DateTime.Now); }
+
+		public static DateTimeValue Parse(string text) { return new DateTimeValue(DateTime.Parse(text, CultureInfo.InvariantCulture)); }
+
+		/// <summary>The ticks (100 ns) since 0001-01-01.</summary>
+		public long x() { return value.Ticks; }
+		public long GetTicks() { return value.Ticks; }
+
+		/// <summary>The year, month and day.</summary>
+		public int J() { return value.Year; }
+		public int f() { return value.Month; }
+		public int b() { return value.Day; }
+
+		public int GetHour() { return value.Hour; }
+		public int GetMinute() { return value.Minute; }
+		public int GetSecond() { return value.Second; }
+		public int GetMillisecond() { return value.Millisecond; }
+		public int iH() { return value.Hour; }
+		public int iP() { return value.Minute; }
+		public int im() { return value.Second; }
+
+		public DateTimeValue ToUtc() { return new DateTimeValue(value.ToUniversalTime()); }
+	}
+}
