@@ -601,7 +601,7 @@ namespace ODataProvider
    }
 
    // Handles all the Batch Operations for OData.
-   internal class BatchManager : IBatchOperationMgr
+   internal partial class BatchManager : IBatchOperationMgr
    {
       private ODataConnection2 _sqlEngine;
       private IBatchOperationMgr dataAccessBatchManager;

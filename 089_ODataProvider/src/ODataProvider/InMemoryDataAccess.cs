@@ -8,7 +8,7 @@ namespace ODataProvider
     /// Keeps temporary tables in memory and runs SELECT, INSERT, CREATE, DROP and DELETE against
     /// them. Metadata and transaction calls go to the next layer, with defaults when there is none.
     /// </summary>
-    internal class InMemoryDataAccess : EvdeFen.Sql.IDataAccess, ITableResolver
+    internal partial class InMemoryDataAccess : EvdeFen.Sql.IDataAccess, ITableResolver
     {
         public InMemoryDataAccess(EvdeFen.Sql.IDataConnection dataConnection, EvdeFen.Sql.IDataAccess next)
         {

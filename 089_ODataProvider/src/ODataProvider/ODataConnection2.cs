@@ -4,7 +4,7 @@ namespace ODataProvider {
     using System.Globalization;
     using System.Text.RegularExpressions;
     using System.Threading;
-    class ODataConnection2 : IDataConnection2, EvdeFen.Sql.IDataConnection, IStreamSink {
+    partial class ODataConnection2 : IDataConnection2, EvdeFen.Sql.IDataConnection, IStreamSink {
         public static Object lockObject = new Object();
         private static long connectionCounter = 0;
         private static Object featureLock = new Object();

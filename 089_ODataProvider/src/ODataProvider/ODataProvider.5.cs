@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
-using Sql = System.Data.CData.Sql;
+using Sql = EvdeFen.Sql;
 
 namespace ODataProvider
 {

@@ -328,7 +328,7 @@ namespace ODataProvider
   /// Delegates every call to the inner connection. Subclasses override only the virtual members
   /// they need, while the non-virtual ones always pass through unchanged.
   /// </summary>
-  internal class DataConnectionDecorator : IDataConnection2, EvdeFen.Sql.IDataConnection, IStreamSink
+  internal partial class DataConnectionDecorator : IDataConnection2, EvdeFen.Sql.IDataConnection, IStreamSink
   {
     protected internal IDataConnection2 inner;
     public virtual EvdeFen.Sql.IDataAccess GetDataAccess()

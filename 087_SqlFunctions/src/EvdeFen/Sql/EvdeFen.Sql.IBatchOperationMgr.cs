@@ -6,7 +6,7 @@ namespace EvdeFen.Sql
     /// GetBatchAffectedRows and GetBatchError take a position within the batch, below
     /// GetBatchCount.
     /// </summary>
-    public interface IBatchOperationMgr {
+    public partial interface IBatchOperationMgr {
         void AddBatch(SqlParser query);
         void AddBatch(SqlParser query, QueryParameterCollection parameters);
         void ClearBatch();

@@ -3,7 +3,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// Low level access to a data source: metadata, statements, queries and transactions.
 	/// </summary>
-	public interface IDataAccess
+	public partial interface IDataAccess
 	{
 		/// <summary>
 		/// The chained IDataAccess returned here is used as is; this interface says nothing about

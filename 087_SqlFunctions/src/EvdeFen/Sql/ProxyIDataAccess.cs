@@ -5,7 +5,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// Implements the IDataAccess Object with its default base functionality.
 	/// </summary>
-	public abstract class ProxyIDataAccess : IDataAccess, ISupportClose
+	public abstract partial class ProxyIDataAccess : IDataAccess, ISupportClose
 	{
 		protected IDataAccess _next;
 		
