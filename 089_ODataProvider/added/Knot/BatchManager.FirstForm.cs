@@ -14,3 +14,32 @@ namespace ODataProvider
         }
     }
 }
+
+namespace ODataProvider
+{
+    internal partial class BatchOperationManager
+    {
+        public void AddBatch(EvdeFen.Sql.SqlParser sql)
+        {
+            AddBatch(null, sql);
+        }
+
+        public void AddBatch(EvdeFen.Sql.SqlParser sql, EvdeFen.Sql.QueryParameterCollection parameters)
+        {
+            AddBatch(null, sql, parameters);
+        }
+    }
+
+    internal partial class BatchOperationManager2
+    {
+        public void AddBatch(EvdeFen.Sql.SqlParser parser)
+        {
+            AddBatch(null, parser);
+        }
+
+        public void AddBatch(EvdeFen.Sql.SqlParser parser, EvdeFen.Sql.QueryParameterCollection parameters)
+        {
+            AddBatch(null, parser, parameters);
+        }
+    }
+}

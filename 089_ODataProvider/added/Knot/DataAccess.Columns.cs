@@ -10,3 +10,38 @@ namespace ODataProvider
         }
     }
 }
+
+namespace ODataProvider
+{
+    internal sealed partial class NullDataAccess
+    {
+        public EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table)
+        {
+            return GetColumns(catalog, schema, table, null);
+        }
+    }
+
+    internal partial class CsvDataAccess
+    {
+        public EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table)
+        {
+            return GetColumns(catalog, schema, table, null);
+        }
+    }
+
+    internal sealed partial class RetryingDataAccess
+    {
+        public EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table)
+        {
+            return GetColumns(catalog, schema, table, null);
+        }
+    }
+
+    internal sealed partial class DelegatingDataAccess
+    {
+        public EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table)
+        {
+            return GetColumns(catalog, schema, table, null);
+        }
+    }
+}

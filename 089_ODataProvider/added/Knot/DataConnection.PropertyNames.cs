@@ -29,3 +29,25 @@ namespace ODataProvider
         }
     }
 }
+
+namespace ODataProvider
+{
+    internal sealed partial class CatalogQuerySource
+    {
+        private sealed partial class ConnectionWrapper
+        {
+            SqlFunctions.ItemList<string> EvdeFen.Sql.IDataConnection.ListConnectionPropertyNames()
+            {
+                return PropertyNames.Copy(ListConnectionPropertyNames());
+            }
+        }
+    }
+
+    internal partial class ConnectionWrapper
+    {
+        SqlFunctions.ItemList<string> EvdeFen.Sql.IDataConnection.ListConnectionPropertyNames()
+        {
+            return PropertyNames.Copy(ListConnectionPropertyNames());
+        }
+    }
+}

@@ -11,6 +11,15 @@ namespace ODataProvider {
 
         private static readonly Dictionary<string, string> settings = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
 
+        /// <summary>The edition that the driver's sessions run as (the provider setting Edition).</summary>
+        public static string kfi {
+            get { return j("Edition"); }
+        }
+
+        public static string Configuration {
+            get { return kfi; }
+        }
+
         public static string j(string name) {
             string value;
             lock (settings) return settings.TryGetValue(name, out value) ? value : null;

@@ -5,7 +5,7 @@ using System.Globalization;
 namespace ODataProvider
 {
   // Supports the advanced batch operations
-  internal class BatchOperationManager : EvdeFen.Sql.IBatchOperationMgr, IParserStep, IResultSink, IIndexer {
+  internal partial class BatchOperationManager : EvdeFen.Sql.IBatchOperationMgr, IParserStep, IResultSink, IIndexer {
 
     private ODataConnection2 model;
     private KeyValueMap<string, BatchTable> batchTables;

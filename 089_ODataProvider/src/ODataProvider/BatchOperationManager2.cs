@@ -6,7 +6,7 @@ namespace ODataProvider {
 	/// Collects parsed statements with their parameter sets, runs them one by one, and records each
 	/// outcome in the result table.
 	/// </summary>
-	internal class BatchOperationManager2 : IBatchOperationMgr, IIndexer, IParserStep, IResultSink {
+	internal partial class BatchOperationManager2 : IBatchOperationMgr, IIndexer, IParserStep, IResultSink {
 		private ODataConnection2 connection;
 
 		private ItemList2<SqlParser> parsers;

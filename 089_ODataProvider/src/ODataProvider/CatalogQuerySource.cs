@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using EvdeFen.Sql;
 namespace ODataProvider
 {
-	internal sealed class CatalogQuerySource : SchemaTableSource
+	internal sealed partial class CatalogQuerySource : SchemaTableSource
 	{
 		private EvdeFen.Sql.IDataAccess directAccess;
 
@@ -233,7 +233,7 @@ namespace ODataProvider
 			return false;
 		}
 
-		private sealed class ConnectionWrapper : IDataConnection2, EvdeFen.Sql.IDataConnection, IStreamSink
+		private sealed partial class ConnectionWrapper : IDataConnection2, EvdeFen.Sql.IDataConnection, IStreamSink
 		{
 			private ODataConnection2 connection;
 

@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 namespace ODataProvider
 {
     // Used to cache connection properties when a connection string is specified.
-    internal class ConnectionWrapper : IDataConnection2, IDataConnection, IStreamSink
+    internal partial class ConnectionWrapper : IDataConnection2, IDataConnection, IStreamSink
     {
         private IDataConnection innerConnection;
         private ConverterEngine primaryConverter;

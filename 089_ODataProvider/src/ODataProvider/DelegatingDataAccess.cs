@@ -6,7 +6,7 @@ namespace ODataProvider
     /// <summary>
     /// Class that provides access to data stored in a specific data source.
     /// </summary>
-    internal sealed class DelegatingDataAccess : OAuthManager, EvdeFen.Sql.IDataAccess
+    internal sealed partial class DelegatingDataAccess : OAuthManager, EvdeFen.Sql.IDataAccess
     {
         #region Implementation of interface IDataAccess
 

@@ -146,7 +146,7 @@ namespace ODataProvider
 		}
 	}
 
-    internal sealed class NullDataAccess: IDataAccess
+    internal sealed partial class NullDataAccess: IDataAccess
     {
         public NullDataAccess()
         {

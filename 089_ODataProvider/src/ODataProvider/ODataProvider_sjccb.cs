@@ -4,7 +4,7 @@ namespace ODataProvider
 	using System.IO;
 	using EvdeFen.Sql;
 
-	internal class CsvDataAccess : IDataAccess
+	internal partial class CsvDataAccess : IDataAccess
 	{
 		private static object LOCK = new object();
 		private static byte[] BOM_BYTES = new byte[] { 239, 187, 191 };

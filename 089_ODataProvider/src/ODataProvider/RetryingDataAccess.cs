@@ -6,7 +6,7 @@ using EvdeFen.Sql;
 /// Wraps another data access so each call signs in first, and retries after a refresh when the call
 /// fails with a concurrency error.
 /// </summary>
-internal sealed class RetryingDataAccess : OAuthManager, IDataAccess, INextPageWatcher, IRelationalDataAccess {
+internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, INextPageWatcher, IRelationalDataAccess {
     private IDataAccess inner;
     
     public RetryingDataAccess(IDataConnection connection, IDataAccess inner) : 
