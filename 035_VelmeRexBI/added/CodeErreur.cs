@@ -42,6 +42,15 @@ namespace VelmeRex.BI.Classe.DTO
         public const string PROPRIETE_COULEUR = "colorCustomFormat";
         public const string PROPRIETE_ISAPPLYTOTEXT = "isApplyToText";
         public const string FORMAT = "BlockFormat";
+        public const string PROPRIETE_ROW = "row";
+        public const string PROPRIETE_COLUMN = "column";
+        public const string PROPRIETE_ROWSPAN = "rowSpan";
+        public const string PROPRIETE_COLUMNSPAN = "columnSpan";
+        public const string PROPRIETE_INDEXMOBILE = "indexMobile";
+        public const string PROPRIETE_ISEXPORTAUTORISED = "authorizedExport";
+        public const string BLOCK = "Block";
+        public const string PROPRIETE_TYPE = "type";
+        public const string CHAMP_CONDITION = "CenterChampCondition";
     }
 
     /// <summary>Message of a copy between two types: CONVERSION_ICOPIABLE_IMPOSSIBLE + source type + VERS + target type.</summary>
@@ -64,6 +73,11 @@ namespace VelmeRex.BI.Classe.DTO
         public const string Tabs = nameof(Tabs);
         public const string MaxScale = nameof(MaxScale);
         public const string MinScale = nameof(MinScale);
+        public const string Groups = nameof(Groups);
+        public const string Dashboards = nameof(Dashboards);
+        public const string Distributions = nameof(Distributions);
+        public const string InfoExtension = "infoExtension";
+        public const string IsFavori = nameof(IsFavori);
     }
 
     /// <summary>Persistence keys of the DTOs in the desktop (Gray) form; each key is its own name.</summary>
@@ -76,6 +90,7 @@ namespace VelmeRex.BI.Classe.DTO
         public const string EchelleAxeGraphique = nameof(EchelleAxeGraphique);
         public const string ElementObsolete = nameof(ElementObsolete);
         public const string GlossaryItem = nameof(GlossaryItem);
+        public const string DossierCenter = nameof(DossierCenter);
     }
 }
 
@@ -92,6 +107,9 @@ namespace VelmeRex.BI.Classe.DTO
     internal static class CenterClassesAutomatized
     {
         public const string couleur = nameof(couleur);
+        /// <summary>The key under which CenterReportBaseDTO.CreerAndChargerCenterReportDepuisCle builds a crosstab.</summary>
+        public const string tableauCroise = "CenterReportCroise";
+        public const string texte = "CenterReportTexte";
     }
 
     /// <summary>Message of a copy between two types: IrrecevableCast 'source type' Vers 'target type'.</summary>

@@ -46,7 +46,7 @@ namespace VelmeRex.BI.Classe.DTO
         }
     }
 
-    /// <summary>Persistence keys of ResultEngineKPIDTO: each key is the DataMember name of its property, the class key its ClasseAutomatized Cle.</summary>
+    /// <summary>Persistence keys of ResultEngineKPIDTO and ResultEngineConditionValeurParDefautDTO (its value's kind under ValeurTypeeHelper.CLE_TYPE, where ValeurTypeeHelper reads it back): each key is the DataMember name of its property, the class key its ClasseAutomatized Cle.</summary>
     internal static class Constante
     {
         public const string CHAMP_KPI_REFERENCEUNIQUEREQUETE = "requestId";
@@ -65,5 +65,10 @@ namespace VelmeRex.BI.Classe.DTO
         public const string CHAMP_KPI_MISE_EN_FORME_TENDANCE_COMPARATEUR_2 = "comparator2Formatting";
         public const string CHAMP_KPI_TITRE = "title";
         public const string RESULTENGINE_KPI_CLE = "ResultEngineKPI";
+        public const string CHAMP_VALEURPARDEFAUT_REFERENCEUNIQUEREQUETE = "requestId";
+        public const string CHAMP_VALEURPARDEFAUT_CHAMP = "field";
+        public const string CHAMP_VALEURPARDEFAUT_VALEUR = "defaultValue";
+        public const string CHAMP_VALEURPARDEFAUT_TYPE = ValeurTypeeHelper.CLE_TYPE;
+        public const string RESULTENGINE_CONDITIONVALEURPARDEFAUT_CLE = "ResultEngineConditionValeurParDefaut";
     }
 }

@@ -21,7 +21,7 @@ namespace VelmeRex.BI.Helper
     /// Gathers the lookup tables used by a dashboard's reports, and loads saved report definitions
     /// while keeping per-report load errors.
     /// </summary>
-    public static class DashboardHelper
+    public static partial class DashboardHelper
     {
         public static IEnumerable<TableCorrespondance> GetTableDeCorrespondanceUtilised(Dashboard dashboard, IReadOnlyTableCorrespondanceOwner projet)
         {

@@ -17,7 +17,7 @@ namespace VelmeRex.BI.Classe.DTO
     /// </summary>
     [DataContract]
     [ClasseAutomatized(Cle = "Block", HasPostCharger = true, HasPreEnregistrer = true)]
-    public sealed class BlockDTO : ICopyable, IEnregistrable
+    public sealed partial class BlockDTO : ICopyable, IEnregistrable
     {
         #region Attributs privées
 

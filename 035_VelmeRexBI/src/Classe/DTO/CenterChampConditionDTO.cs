@@ -28,7 +28,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// </summary>
         /// <value>Le type.</value>
         [DataMember(Name = "type")]
-        [ProprieteAutomatized(Cle = "type", ValeurParDefaut = EnumChamp.Null)]
+        [ProprieteAutomatized(Cle = "type", ValeurParDefaut = default(EnumChamp))]
         public EnumChamp Type { get; set; }
 
         #endregion Attributs privées
@@ -80,7 +80,7 @@ namespace VelmeRex.BI.Classe.DTO
             }
 
             // A missing key gives EnumChamp.Null, the same value Initialiser sets.
-            Type = groupe.GetProprieteAndRemove(NomCle.PROPRIETE_TYPE, null, EnumChamp.Null);
+            Type = groupe.GetProprieteAndRemove(NomCle.PROPRIETE_TYPE, null, default(EnumChamp));
 
             return retour;
         }
@@ -96,7 +96,7 @@ namespace VelmeRex.BI.Classe.DTO
             // default.
             base.Enregistrer(groupe, args);
 
-            groupe.AjouterValeur(Type, NomCle.PROPRIETE_TYPE, EnumChamp.Null);
+            groupe.AjouterValeur(Type, NomCle.PROPRIETE_TYPE, default(EnumChamp));
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace VelmeRex.BI.Classe.DTO
         {
             base.Initialiser();
 
-            Type = EnumChamp.Null;
+            Type = default(EnumChamp);
         }
 
         #endregion IEnregistrable implementation

@@ -32,7 +32,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// Récupère la representation de la carte.
         /// </summary>
         [DataMember(Name = "mapRepresentation")]
-        [MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle = "mapRepresentation", ValeurParDefaut = MyBuilderBI.BI.MyEnum.EnumRepresentationCarte.Aucun)]
+        [MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle = "mapRepresentation", ValeurParDefaut = default(MyBuilderBI.BI.MyEnum.EnumRepresentationCarte))]
         public MyBuilderBI.BI.MyEnum.EnumRepresentationCarte RepresentationCarte { get; set; }
         /// <summary>
         /// Récupère la couleur des marqueurs.
@@ -83,7 +83,7 @@ namespace VelmeRex.BI.Classe.DTO
 			// attributes. Keep these values aligned when changing any of them.
 			base.Enregistrer(groupe, args);
             // RepresentationCarte
-            groupe.AjouterValeur ( RepresentationCarte, "mapRepresentation", MyBuilderBI.BI.MyEnum.EnumRepresentationCarte.Aucun);
+            groupe.AjouterValeur ( RepresentationCarte, "mapRepresentation", default(MyBuilderBI.BI.MyEnum.EnumRepresentationCarte));
             // CouleurMarqueurs
             groupe.AjouterValeur(CouleurMarqueurs, "markersColor", null);
         }
@@ -113,7 +113,7 @@ namespace VelmeRex.BI.Classe.DTO
             base.Initialiser();
             // Must stay the same as the ValeurParDefaut on the attribute and the default given in
             // Enregistrer.
-            RepresentationCarte = MyBuilderBI.BI.MyEnum.EnumRepresentationCarte.Aucun;
+            RepresentationCarte = default(MyBuilderBI.BI.MyEnum.EnumRepresentationCarte);
             CouleurMarqueurs = null;
         }
         #endregion

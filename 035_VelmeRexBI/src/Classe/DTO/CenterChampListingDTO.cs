@@ -66,7 +66,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// Récupère ou définit le type d'axe (champ, axe progressif, ou table de données)
 		/// </summary>
 		[DataMember(Name = "type")]
-		[MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle = "type", ValeurParDefaut= MyCoreBI.BI.MyEnum.EnumChamp.Specification)]
+		[MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle = "type", ValeurParDefaut= default(MyCoreBI.BI.MyEnum.EnumChamp))]
 		public MyCoreBI.BI.MyEnum.EnumChamp Type { get; set; }
 		#endregion
 		#region Méthodes redéfinies
@@ -106,7 +106,7 @@ namespace VelmeRex.BI.Classe.DTO
 			// LargeurColonne
 			LargeurColonne = groupe.GetProprieteAsNullableAndRemove<int>("columnWidth");
 			// Type
-			Type = groupe.GetProprieteAndRemove<MyCoreBI.BI.MyEnum.EnumChamp>("type", null, MyCoreBI.BI.MyEnum.EnumChamp.Specification);
+			Type = groupe.GetProprieteAndRemove<MyCoreBI.BI.MyEnum.EnumChamp>("type", null, default(MyCoreBI.BI.MyEnum.EnumChamp));
 
 
 			return retour;
@@ -134,7 +134,7 @@ namespace VelmeRex.BI.Classe.DTO
 			if (LargeurColonne.HasValue)
 				groupe.AjouterValeur<int>(LargeurColonne.Value, "columnWidth");
 			// Type
-			groupe.AjouterValeur<MyCoreBI.BI.MyEnum.EnumChamp>(Type, "type", MyCoreBI.BI.MyEnum.EnumChamp.Specification);
+			groupe.AjouterValeur<MyCoreBI.BI.MyEnum.EnumChamp>(Type, "type", default(MyCoreBI.BI.MyEnum.EnumChamp));
 		}
 		/// <summary>
 		/// Copy
@@ -171,7 +171,7 @@ namespace VelmeRex.BI.Classe.DTO
 			// and Enregistrer.
 			LienHypertexte = string.Empty;
 			LargeurColonne = null;
-			Type = MyCoreBI.BI.MyEnum.EnumChamp.Specification;
+			Type = default(MyCoreBI.BI.MyEnum.EnumChamp);
 		}
 		#endregion
 

@@ -38,7 +38,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// Récupère ou définit le type de localisation
 		/// </summary>
 		[DataMember(Name ="locationType")]
-		[MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle= "locationType", ValeurParDefaut = MyCoreBI.BI.MyEnum.EnumGeolocalisation.Code_iso_epci)]
+		[MyCoreBI.Attribut.ProprieteAutomatizedAttribute(Cle= "locationType", ValeurParDefaut = default(MyCoreBI.BI.MyEnum.EnumGeolocalisation))]
 		public MyCoreBI.BI.MyEnum.EnumGeolocalisation ReferentielLocalisation { get; set; }
 		/// <summary>
 		/// Récupère ou définit le pays de référence
@@ -120,9 +120,9 @@ namespace VelmeRex.BI.Classe.DTO
 			base.Enregistrer(groupe, args);
 
 			// ReferentielLocalisation
-			groupe.AjouterValeur<MyCoreBI.BI.MyEnum.EnumGeolocalisation>(ReferentielLocalisation, "locationType", MyCoreBI.BI.MyEnum.EnumGeolocalisation.Code_iso_epci);
+			groupe.AjouterValeur<MyCoreBI.BI.MyEnum.EnumGeolocalisation>(ReferentielLocalisation, "locationType", default(MyCoreBI.BI.MyEnum.EnumGeolocalisation));
 			// PaysReferenceLocalisation
-			groupe.AjouterValeur<MyCoreBI.BI.MyEnum.EnumPays>(PaysReferenceLocalisation, "countryLocation", MyCoreBI.BI.MyEnum.EnumPays.France);
+			groupe.AjouterValeur<MyCoreBI.BI.MyEnum.EnumPays>(PaysReferenceLocalisation, "countryLocation", MyCoreBI.BI.MyEnum.EnumPays.FR);
 			// ChampReferenceLocalisation
 			groupe.AjouterIEnregistrable(args, ChampReferenceLocalisation, false, "customLocation");
 		}
@@ -185,8 +185,8 @@ namespace VelmeRex.BI.Classe.DTO
         {
             base.Initialiser();
 
-            ReferentielLocalisation = MyCoreBI.BI.MyEnum.EnumGeolocalisation.Code_iso_epci;
-            PaysReferenceLocalisation = MyCoreBI.BI.MyEnum.EnumPays.France;
+            ReferentielLocalisation = default(MyCoreBI.BI.MyEnum.EnumGeolocalisation);
+            PaysReferenceLocalisation = MyCoreBI.BI.MyEnum.EnumPays.FR;
             // Null means there is no custom reference field. Charger creates one only when the
             // group holds "customLocation".
             ChampReferenceLocalisation = null;

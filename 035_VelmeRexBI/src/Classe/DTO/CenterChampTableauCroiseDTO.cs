@@ -46,7 +46,7 @@ namespace VelmeRex.BI.Classe.DTO
         /// Gets or sets a value containing Type.
         /// </summary>
         [DataMember(Name = "type")]
-        [ProprieteAutomatized(Cle = "type", ValeurParDefaut = EnumChamp.Rien)]
+        [ProprieteAutomatized(Cle = "type", ValeurParDefaut = default(EnumChamp))]
         public EnumChamp Type { get; set; }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace VelmeRex.BI.Classe.DTO
             // reader has taken; the defaults here match the ones passed to Enregistrer.
             HasSousTotal = groupe.GetProprieteAndRemove(nameof(HasSousTotal), defaultValue: false);
             LienHypertexte = groupe.GetProprieteAndRemove(nameof(LienHypertexte), defaultValue: string.Empty);
-            Type = groupe.GetProprieteAndRemove(nameof(Type), defaultValue: EnumChamp.Rien);
+            Type = groupe.GetProprieteAndRemove(nameof(Type), defaultValue: default(EnumChamp));
             // No default is given, so a missing LibelleTotal comes back as the lookup's own
             // default rather than the empty string used for LienHypertexte.
             LibelleTotal = groupe.GetProprieteAndRemove(nameof(LibelleTotal));
@@ -98,11 +98,11 @@ namespace VelmeRex.BI.Classe.DTO
 
             // The defaults passed here must stay equal to the ones in Charger; if they differ, a
             // value saved as its default may load back differently.
-            groupe.AjouterValeur(this.HasSousTotal, nameof(this.HasSousTotal), defaultValue: false);
-            groupe.AjouterValeur(this.LienHypertexte, nameof(this.LienHypertexte), defaultValue: string.Empty);
-            groupe.AjouterValeur(this.Type, nameof(this.Type), defaultValue: EnumChamp.Rien);
+            groupe.AjouterValeur(this.HasSousTotal, nameof(this.HasSousTotal), defaut: false);
+            groupe.AjouterValeur(this.LienHypertexte, nameof(this.LienHypertexte), defaut: string.Empty);
+            groupe.AjouterValeur(this.Type, nameof(this.Type), defaut: default(EnumChamp));
             groupe.AjouterValeur(this.LibelleTotal, nameof(this.LibelleTotal));
-            groupe.AjouterValeur(this.IsVisible, nameof(this.IsVisible), defaultValue: false);
+            groupe.AjouterValeur(this.IsVisible, nameof(this.IsVisible), defaut: false);
         }
 
         /// <inheritdoc cref="ICopyable.Copy"/>
@@ -133,7 +133,7 @@ namespace VelmeRex.BI.Classe.DTO
 
             this.HasSousTotal = false;
             this.LienHypertexte = string.Empty;
-            this.Type = EnumChamp.Rien;
+            this.Type = default(EnumChamp);
             // LibelleTotal starts as null while LienHypertexte starts as empty, matching the
             // ValeurParDefaut of each attribute.
             this.LibelleTotal = null;

@@ -16,7 +16,7 @@ namespace VelmeRex.BI.Classe.DTO
     /// </summary>
     [DataContract]
     [ClasseAutomatized(Cle = "CenterReportKPI", HasPostCopy = true, HasPostCharger = true,HasPreCharger = true)]
-    public sealed class CenterReportKPIDTO : CenterReportBaseDTO, ICopyable, IEnregistrable
+    public sealed partial class CenterReportKPIDTO : CenterReportBaseDTO, ICopyable, IEnregistrable
     {
         #region Constructeur
 

@@ -15,7 +15,7 @@ namespace VelmeRex.BI.Classe.DTO
     /// </summary>
     [DataContract]
     [ClasseAutomatized(Cle = "CenterReportListing")]
-    public sealed class CenterReportListingDTO : CenterReportBaseDTO, ICopyable, IEnregistrable
+    public sealed partial class CenterReportListingDTO : CenterReportBaseDTO, ICopyable, IEnregistrable
     {
         #region Constructeur
 

@@ -151,11 +151,11 @@ namespace VelmeRex.BI.Classe.DTO
             // created them; any stored item that cannot be read becomes a new empty field, and its
             // errors are added to the result.
             ret.AddRange(groupe.GetListAndRemove(_champsLigne, isChargerDepuisGray, args, CenterReportTableauCroiseProps.champsLigne
-                , valueParserForEachIfNotExist: gp => new CenterChampTableauCroiseDTO()));
+                , valeurDefaut: gp => new CenterChampTableauCroiseDTO()));
             ret.AddRange(groupe.GetListAndRemove(_champsColonne, isChargerDepuisGray, args, CenterReportTableauCroiseProps.champsColonne
-                , valueParserForEachIfNotExist: gp => new CenterChampTableauCroiseDTO()));
+                , valeurDefaut: gp => new CenterChampTableauCroiseDTO()));
             ret.AddRange(groupe.GetListAndRemove(_champsIndicateur, isChargerDepuisGray, args, CenterReportTableauCroiseProps.champsIndicateur
-                , valueParserForEachIfNotExist: gp => new CenterChampTableauCroiseDTO()));
+                , valeurDefaut: gp => new CenterChampTableauCroiseDTO()));
             // Each read removes its key from the group; a missing key falls back to the same
             // default Initialiser uses (0, null or false), so loading an empty group gives a
             // default widget.

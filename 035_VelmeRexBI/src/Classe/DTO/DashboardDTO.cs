@@ -294,9 +294,9 @@ namespace VelmeRex.BI.Classe.DTO
             // retour instead of stopping the load. A missing entry is built with the given default
             // factory.
             retour.AddRange(groupe.GetListAndRemove(Tabs, isChargerDepuisGray, args, nameof(Tabs), valeurDefaut: x => new OngletDTO()));
-            ConditionsPosition = groupe.GetProprieteAndRemove(nameof(ConditionsPosition), valeurDefaut: EnumPositionConditionsDTO.Haut);
+            ConditionsPosition = groupe.GetProprieteAndRemove(nameof(ConditionsPosition), defaultValue: EnumPositionConditionsDTO.Haut);
             retour.AddRange(groupe.GetListAndRemove(Glossaire, isChargerDepuisGray, args, nameof(Glossaire), valeurDefaut: x => new ItemGlossaireDTO()));
-            IsConditionValider = groupe.GetProprieteAndRemove(nameof(IsConditionValider), valeurDefaut: false);
+            IsConditionValider = groupe.GetProprieteAndRemove(nameof(IsConditionValider), defaultValue: false);
             // Theme and InfoExtension are filled in place, so they rely on Initialiser having just
             // created fresh instances. Errors from these loads are not added to retour.
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, Theme, nameof(Theme));
@@ -309,9 +309,9 @@ namespace VelmeRex.BI.Classe.DTO
             EndPublication = groupe.GetProprieteAndRemove(nameof(EndPublication));
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, InfoExtension, nameof(InfoExtension));
             NomProjet = groupe.GetProprieteAndRemove(nameof(NomProjet));
-            IsFavori = groupe.GetProprieteAndRemove(nameof(IsFavori), valeurDefaut: false);
+            IsFavori = groupe.GetProprieteAndRemove(nameof(IsFavori), defaultValue: false);
             DateDernierMiseAJourDonnees = groupe.GetProprieteAndRemove(nameof(DateDernierMiseAJourDonnees));
-            EtatHorodatageReport = groupe.GetProprieteAndRemove(nameof(EtatHorodatageReport), valeurDefaut: EnumEtatHorodatageReport.DonneesDisponible);
+            EtatHorodatageReport = groupe.GetProprieteAndRemove(nameof(EtatHorodatageReport), defaultValue: EnumEtatHorodatageReport.DonneesDisponible);
 
             // Conditions are loaded last, after every other key has been removed. Their errors are
             // merged only when that step reports failure.

@@ -112,11 +112,11 @@ namespace VelmeRex.BI.Classe.DTO {
             // Sub-folders are loaded recursively, each through a new DossierCenterDTO made by the
             // factory; errors from the children are collected rather than thrown.
             retourChargement.AddRange(groupe.GetListAndRemove(DossiersCenter, isChargerDepuisGray, args,
-                PersistanceCenterConstante.Groups, factory: _ => new DossierCenterDTO()));
+                PersistanceCenterConstante.Groups, valeurDefaut: _ => new DossierCenterDTO()));
             retourChargement.AddRange(groupe.GetListAndRemove(Dashboards, isChargerDepuisGray, args,
-                PersistanceCenterConstante.Dashboards, factory: _ => new DashboardDTO()));
+                PersistanceCenterConstante.Dashboards, valeurDefaut: _ => new DashboardDTO()));
             retourChargement.AddRange(groupe.GetListAndRemove(Diffusions, isChargerDepuisGray, args,
-                PersistanceCenterConstante.Distributions, factory: _ => new DistributionExecutionDTO()));
+                PersistanceCenterConstante.Distributions, valeurDefaut: _ => new DistributionExecutionDTO()));
             // InfoExtension is loaded into the instance created by Initialiser, not replaced, so
             // it must not be null here.
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, InfoExtension, PersistanceCenterConstante.InfoExtension);
@@ -135,7 +135,7 @@ namespace VelmeRex.BI.Classe.DTO {
             groupe.AjouterFromList(args, DossiersCenter, PersistanceCenterConstante.Groups);
             groupe.AjouterFromList(args, Dashboards, PersistanceCenterConstante.Dashboards);
             groupe.AjouterFromList(args, Diffusions, PersistanceCenterConstante.Distributions);
-            groupe.AjouterIEnregistrable(args, InfoExtension, property: PersistanceCenterConstante.InfoExtension);
+            groupe.AjouterIEnregistrable(args, InfoExtension, cleGroupePersistant: PersistanceCenterConstante.InfoExtension);
             groupe.AjouterValeur(IsFavori, PersistanceCenterConstante.IsFavori, false);
         }
 

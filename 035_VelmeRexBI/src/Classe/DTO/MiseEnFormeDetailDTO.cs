@@ -64,7 +64,7 @@ public sealed class MiseEnFormeDetailDTO : ICopyable, IEnregistrable
         // The default passed here must stay equal to the one Charger reads with, or a stored
         // default would reload as a different colour.
         groupe.AjouterValeur(Couleur, nameof(Couleur), BICE.Default.Couleur);
-        groupe.AjouterValeur(ApplicationMiseEnForme, nameof(ApplicationMiseEnForme), defaultValue: EnumMiseEnFormeKPIDTO.CouleurFond);
+        groupe.AjouterValeur(ApplicationMiseEnForme, nameof(ApplicationMiseEnForme), defaut: EnumMiseEnFormeKPIDTO.CouleurFond);
     }
 
     /// <inheritdoc />

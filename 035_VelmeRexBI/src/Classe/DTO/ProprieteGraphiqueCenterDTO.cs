@@ -16,7 +16,7 @@ namespace VelmeRex.BI.Classe.DTO;
 public sealed partial class ProprieteGraphiqueCenterDTO : ICopyable, IEnregistrable
 {
     [DataMember(Name = "type")]
-    [ProprieteAutomatized(Cle = "type", ValeurParDefaut = EnumTypeGraphiqueCenter.Vide)]
+    [ProprieteAutomatized(Cle = "type", ValeurParDefaut = default(EnumTypeGraphiqueCenter))]
     public EnumTypeGraphiqueCenter TypeGraphique { get; set; }
     
     [DataMember(Name = "isCombined")]
@@ -177,7 +177,7 @@ public sealed partial class ProprieteGraphiqueCenterDTO : ICopyable, IEnregistra
         // Each key is read and removed from the group. A missing key falls back to the same
         // default used by Init and Enregistrer, so these defaults must stay identical in all three
         // places and in the ProprieteAutomatized attributes.
-        TypeGraphique = groupe.GetProprieteAndRemove(PROP_TYPE_GRAPH, EnumTypeGraphiqueCenter.Vide);
+        TypeGraphique = groupe.GetProprieteAndRemove(PROP_TYPE_GRAPH, default(EnumTypeGraphiqueCenter));
         IsGraphiqueCombined = groupe.GetProprieteAndRemove(PROP_COMBINED_GRAPH, false);
         IsGraphiqueCombinedCourbeAxeSecondaire = groupe.GetProprieteAndRemove(PROP_COMBINED_USES_SEC_AXIS, false);
         IsAfficherCible = groupe.GetProprieteAndRemove(PROP_WITH_TARGET, false);
@@ -220,7 +220,7 @@ public sealed partial class ProprieteGraphiqueCenterDTO : ICopyable, IEnregistra
     {
         // Each value is written with the same default that Charger uses when the key is missing. A
         // mismatch would change the value after a save and reload.
-        groupe.AjouterValeur(TypeGraphique, PROP_TYPE_GRAPH, EnumTypeGraphiqueCenter.Vide);
+        groupe.AjouterValeur(TypeGraphique, PROP_TYPE_GRAPH, default(EnumTypeGraphiqueCenter));
         groupe.AjouterValeur(IsGraphiqueCombined, PROP_COMBINED_GRAPH, false);
         groupe.AjouterValeur(IsGraphiqueCombinedCourbeAxeSecondaire, PROP_COMBINED_USES_SEC_AXIS, false);
         groupe.AjouterValeur(IsAfficherCible, PROP_WITH_TARGET, false);
@@ -286,7 +286,7 @@ public sealed partial class ProprieteGraphiqueCenterDTO : ICopyable, IEnregistra
     /// </summary>
     private void Init()
     {
-        TypeGraphique = EnumTypeGraphiqueCenter.Vide;
+        TypeGraphique = default(EnumTypeGraphiqueCenter);
         IsGraphiqueCombined = false;
         IsGraphiqueCombinedCourbeAxeSecondaire = false;
         IsAfficherCible = false;

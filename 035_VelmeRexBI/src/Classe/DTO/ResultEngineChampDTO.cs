@@ -51,7 +51,7 @@ namespace VelmeRex.BI.Classe.DTO
 		/// Type du champ
 		/// </summary>
 		[ProprieteAutomatizedAttribute(Cle="type", 
-    					      ValeurParDefaut=EnumChamp.EXPRESSION)]
+    					      ValeurParDefaut=default(EnumChamp))]
 		[DataMember(Name="type")]
 		public EnumChamp Type { get; set; }
 
@@ -80,7 +80,7 @@ namespace VelmeRex.BI.Classe.DTO
 			AssignerValeurParDefautAuxProprietes();
 			var retour = new RetourAvecListErreur();
 			Identifiant = groupe.GetProprieteAndRemove("id", null, string.Empty);
-			Type = groupe.GetProprieteAndRemove<EnumChamp>("type", null, EnumChamp.EXPRESSION);
+			Type = groupe.GetProprieteAndRemove<EnumChamp>("type", null, default(EnumChamp));
 			return retour;
 		}
 
@@ -92,7 +92,7 @@ namespace VelmeRex.BI.Classe.DTO
 			// The third argument matches the default used by Charger, so a save followed by a load
 			// round-trips even when the value equals the default.
 			groupe.AjouterValeur(Identifiant, "id", string.Empty);
-			groupe.AjouterValeur(Type, "type", EnumChamp.EXPRESSION);
+			groupe.AjouterValeur(Type, "type", default(EnumChamp));
 		}
 
 		#endregion
@@ -116,7 +116,7 @@ namespace VelmeRex.BI.Classe.DTO
 		private void AssignerValeurParDefautAuxProprietes()
 		{
 			Identifiant = string.Empty;
-			Type = EnumChamp.EXPRESSION;
+			Type = default(EnumChamp);
 		}
     }
 }

@@ -182,7 +182,7 @@ namespace VelmeRex.BI.Classe.DTO
 
 		/// <summary> Méthode PreCharger </summary> 
 		private MyException.FW.Classe.RetourAvecErreur PreCharger(MyPersistance.FW.Persistance.Classe.GroupePersistantDico groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs args, bool isChargerDepuisGray)
-		{ if (groupe.Contains(global::GalroVik.Translate.BI.Resource.TranslateKey.Regroupement.ToString())) { Regroupement = new ResultGenericDataDTO(); } return MyException.FW.Classe.RetourAvecErreur.OperationReussie; }
+		{ if (groupe.Contains(TranslateKey.Regroupement.ToString())) { Regroupement = new ResultGenericDataDTO(); } return MyException.FW.Classe.RetourAvecErreur.OperationReussie; }
 
 	}
 }
