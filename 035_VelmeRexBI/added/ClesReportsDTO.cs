@@ -131,3 +131,17 @@ namespace VelmeRex.BI.Helper
         }
     }
 }
+
+namespace VelmeRex.BI.Mybi
+{
+    /// <summary>
+    /// Keys of the Center report properties: each property key is its ProprieteAutomatized Cle, the class key its
+    /// ClasseAutomatized Cle; the copy message is the one of the DTOs' copies ({0} the source type, {1} the target type).
+    /// </summary>
+    internal static class Const
+    {
+        public const string CleCenterListingProp = "CenterListingProp";
+        public const string PropEnregCenterListgPopup_IsAfficherRecherche = "IsDisplaySearchPanel";
+        public const string CopieCaPropertyDifferent = "Impossible de copier un object de type {0} dans un object {1}";
+    }
+}

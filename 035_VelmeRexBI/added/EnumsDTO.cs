@@ -79,3 +79,22 @@ namespace VelmeRex.BI.Classe.DTO.Enum
         MasquerPartiel
     }
 }
+
+namespace VelmeRex.BI.Classe.DTO.Enum
+{
+    /// <summary>The order of a sort that the Center API asks for (ConverterCenterAPI maps it to EnumSorterProto one to one).</summary>
+    public enum EnumSorter
+    {
+        Asc,
+        Desc
+    }
+
+    /// <summary>The formats of a report export (ConverterCenterAPI maps them to EnumTypeExportProto one to one).</summary>
+    public enum EnumTypeExport
+    {
+        Excel,
+        Mrex,
+        Png,
+        Pdf
+    }
+}

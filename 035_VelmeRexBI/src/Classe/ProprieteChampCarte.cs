@@ -98,7 +98,7 @@ namespace VelmeRex.BI.Classe
         }
         #endregion
         #region Proprietes enregistrables
-        [ProprieteAutomatized(Cle = "MapRepresentation", ValeurParDefaut = EnumRepresentationCarte.Couleur)]
+        [ProprieteAutomatized(Cle = "MapRepresentation", ValeurParDefaut = EnumRepresentationCarte.Choroplethe)]
         public EnumRepresentationCarte RepresentationCarte { get; set; }
         [ProprieteAutomatized(Cle = "MarkerNuancedColor", ValeurParDefaut = "$_CouleurMarqueurParDefaut.Cloner()$", ConditionEnregistrer ="!CouleurMarqueur.Equals(_CouleurMarqueurParDefaut)", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
         public CouleurNuancier CouleurMarqueur { get; set; }
@@ -131,7 +131,7 @@ namespace VelmeRex.BI.Classe
             // Initialiser creates. Absent keys then keep the defaults.
             Initialiser();
             RetourAvecListErreur retourFinal = new RetourAvecListErreur();
-            RepresentationCarte = groupe.GetProprieteAndRemove(nameof(RepresentationCarte), EnumRepresentationCarte.Couleur);
+            RepresentationCarte = groupe.GetProprieteAndRemove(nameof(RepresentationCarte), EnumRepresentationCarte.Choroplethe);
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, CouleurMarqueur, "peldevioColorMarker");
             IsCouleurDegraded = groupe.GetProprieteAndRemove("IsColorShaded", true);
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, CouleurPrincipale, "peldevioColorMain");
@@ -158,7 +158,7 @@ namespace VelmeRex.BI.Classe
         }
         public void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
         {
-            groupe.AjouterValeur(RepresentationCarte, nameof(RepresentationCarte), EnumRepresentationCarte.Couleur);
+            groupe.AjouterValeur(RepresentationCarte, nameof(RepresentationCarte), EnumRepresentationCarte.Choroplethe);
             // Written only when changed from the default. On load, an absent key leaves the
             // default clone from Initialiser.
             if (!CouleurMarqueur.Equals(_CouleurMarqueurParDefaut))
@@ -210,7 +210,7 @@ namespace VelmeRex.BI.Classe
         #region Privée
         private void Initialiser()
         {
-            RepresentationCarte = EnumRepresentationCarte.Couleur;
+            RepresentationCarte = EnumRepresentationCarte.Choroplethe;
             // Cloned so that editing CouleurMarqueur cannot alter the default it is compared with
             // when saving.
             CouleurMarqueur = _CouleurMarqueurParDefaut.Cloner();

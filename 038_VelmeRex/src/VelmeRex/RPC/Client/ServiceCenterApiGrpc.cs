@@ -189,7 +189,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
         {
             TelbeZa.RPC.GetValeurTextResponse.RetourOneofCase.Erreur => response.Erreur
                 .ToRetour<(ResultTextDTO resultDTO, string filterElements)>(),
-            TelbeZa.RPC.GetValeurTextResponse.RetourOneofCase.GetValeurText => response.GetValeurText.ToDto(),
+            TelbeZa.RPC.GetValeurTextResponse.RetourOneofCase.GetValeurText => response.GetValeurText.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };
     }
@@ -208,7 +208,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
             TelbeZa.RPC.GetValeurListingTableauCroiseChartResponse.RetourOneofCase.Erreur => response.Erreur
                 .ToRetour<(ResultGenericDTO resultDTO, string filterElements)>(),
             TelbeZa.RPC.GetValeurListingTableauCroiseChartResponse.RetourOneofCase.GetValeurListingTableauCroiseChart =>
-                response.GetValeurListingTableauCroiseChart.ToDto(),
+                response.GetValeurListingTableauCroiseChart.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };
     }
@@ -226,7 +226,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
             TelbeZa.RPC.GetValeurListingTableauCroiseChartResponse.RetourOneofCase.Erreur => response.Erreur
                 .ToRetour<(ResultGenericDTO resultDTO, string filterElements)>(),
             TelbeZa.RPC.GetValeurListingTableauCroiseChartResponse.RetourOneofCase.GetValeurListingTableauCroiseChart =>
-                response.GetValeurListingTableauCroiseChart.ToDto(),
+                response.GetValeurListingTableauCroiseChart.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };
     }
@@ -243,7 +243,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
         {
             TelbeZa.RPC.GetValeurCartoResponse.RetourOneofCase.Erreur => response.Erreur
                 .ToRetour<(ResultMapDTO resultDTO, string filterElements)>(),
-            TelbeZa.RPC.GetValeurCartoResponse.RetourOneofCase.GetValeurCarto => response.GetValeurCarto.ToDto(),
+            TelbeZa.RPC.GetValeurCartoResponse.RetourOneofCase.GetValeurCarto => response.GetValeurCarto.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };
     }
@@ -261,7 +261,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
             TelbeZa.RPC.GetValeurParDefautConditionResponse.RetourOneofCase.Erreur => response.Erreur
                 .ToRetour<(ResultEngineConditionValeurParDefautDTO result, string filterElements)>(),
             TelbeZa.RPC.GetValeurParDefautConditionResponse.RetourOneofCase.GetValeurParDefautCondition =>
-                response.GetValeurParDefautCondition.ToDto(),
+                response.GetValeurParDefautCondition.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };
     }
@@ -283,7 +283,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
         {
             TelbeZa.RPC.GetValeurConditionResponse.RetourOneofCase.Erreur => response.Erreur
                 .ToRetour<(ResultEngineConditionDTO result, string filterElements)>(),
-            TelbeZa.RPC.GetValeurConditionResponse.RetourOneofCase.GetValeurCondition => response.GetValeurCondition.ToDto(),
+            TelbeZa.RPC.GetValeurConditionResponse.RetourOneofCase.GetValeurCondition => response.GetValeurCondition.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };
     }
@@ -300,7 +300,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
         {
             TelbeZa.RPC.GetValeurKPIResponse.RetourOneofCase.Erreur => response.Erreur
                 .ToRetour<(ResultEngineKPIDTO result, string filterElements)>(),
-            TelbeZa.RPC.GetValeurKPIResponse.RetourOneofCase.GetValeurKPI => response.GetValeurKPI.ToDto(),
+            TelbeZa.RPC.GetValeurKPIResponse.RetourOneofCase.GetValeurKPI => response.GetValeurKPI.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };
     }
@@ -318,7 +318,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
             TelbeZa.RPC.GetValeurListingTableauCroiseChartResponse.RetourOneofCase.Erreur => response.Erreur
                 .ToRetour<(ResultGenericDTO resultDTO, string filterElements)>(),
             TelbeZa.RPC.GetValeurListingTableauCroiseChartResponse.RetourOneofCase.GetValeurListingTableauCroiseChart =>
-                response.GetValeurListingTableauCroiseChart.ToDto(),
+                response.GetValeurListingTableauCroiseChart.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };
     }
@@ -334,7 +334,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
         {
             TelbeZa.RPC.ExportReportResponse.RetourOneofCase.Erreur => response.Erreur
                 .ToRetour<(byte[] file, string fileName, string contentType)>(),
-            TelbeZa.RPC.ExportReportResponse.RetourOneofCase.ExportReport => response.ExportReport.ToDto(),
+            TelbeZa.RPC.ExportReportResponse.RetourOneofCase.ExportReport => response.ExportReport.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };
     }
@@ -382,7 +382,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
         return response.RetourCase switch
         {
             TelbeZa.RPC.GetCalculResponse.RetourOneofCase.Erreur => response.Erreur.ToRetour<(CalculIdDTO result, string dashboardPeutEtreDesactive)>(),
-            TelbeZa.RPC.GetCalculResponse.RetourOneofCase.GetCalcul => response.GetCalcul.ToDto(),
+            TelbeZa.RPC.GetCalculResponse.RetourOneofCase.GetCalcul => response.GetCalcul.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };
     }
@@ -626,7 +626,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
         return result.RetourCase switch
         {
             TelbeZa.RPC.RetourStringProto.RetourOneofCase.Valeur =>
-                new RetourAvecErreur<MyVersionUpdater>(new MyVersionUpdater { Version = result.Valeur }, reussi: true),
+                new RetourAvecErreur<MyVersionUpdater>(new MyVersionUpdater { Version = result.Valeur }, isOperationReussie: true),
             TelbeZa.RPC.RetourStringProto.RetourOneofCase.Erreur or TelbeZa.RPC.RetourStringProto.RetourOneofCase.None => result.Erreur.ToRetour<MyVersionUpdater>(),
             _ => throw new ArgumentOutOfRangeException()
         };

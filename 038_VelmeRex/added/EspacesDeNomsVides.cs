@@ -1,0 +1,2 @@
+// Namespaces that the Center API client imports and uses nothing from.
+namespace MyKernel.BI.DTO { }
