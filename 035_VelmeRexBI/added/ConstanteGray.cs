@@ -43,12 +43,13 @@ namespace VelmeRex.BI.Classe.DTO
     internal static class CHelp
     {
         /// <summary>
-        /// Writes an element held by a DTO into the DTO's own group (BlockDTO's report, which its Charger reads back from
-        /// that same group); nothing when there is no element.
+        /// Writes an element held by a DTO into a group of the element's key inside the DTO's group (BlockDTO's report,
+        /// where CenterReportBaseDTO.TryChargerCenterReportBase looks for it when the block loads); nothing when there is
+        /// no element.
         /// </summary>
         public static void PostChargerIEnregistrable(GroupePersistantDico groupe, IEnregistrable? element, EnumEnregistrerArgs args)
         {
-            element?.Enregistrer(groupe, args);
+            groupe.AjouterIEnregistrable(args, element);
         }
     }
 }
