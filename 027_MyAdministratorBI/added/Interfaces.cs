@@ -6,3 +6,11 @@ namespace MyAdministrator.BI.Interface
     }
 }
 
+
+namespace MyAdministrator.BI.Classe
+{
+    /// <summary>A CSV import (ImportCsvBase); the administrator's view makes one and casts it back to its ImportCsvBase, so no member is called through it.</summary>
+    public interface IImportCsv
+    {
+    }
+}
