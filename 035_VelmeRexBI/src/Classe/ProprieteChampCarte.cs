@@ -138,7 +138,7 @@ namespace VelmeRex.BI.Classe
             IsCouleurPourMax = groupe.GetProprieteAndRemove("IsColorMaximum", true);
             if (groupe.Contains(nameof(Couleurs)))
             {
-                retourFinal.AddRange(groupe.GetListAndRemove(Couleurs, isChargerDepuisGray, args, nameof(Couleurs), null, group => new CouleurNuancier(group)));
+                retourFinal.AddRange(groupe.GetListAndRemove(Couleurs, isChargerDepuisGray, args, nameof(Couleurs), null, group => new CouleurNuancier(new IdentifiantCouleur())));
             }
             IsSeuilAuto = groupe.GetProprieteAndRemove(nameof(IsSeuilAuto), true);
             NombreCouleurs = groupe.GetProprieteAndRemove("ColorsCount", 5);
