@@ -9,7 +9,6 @@ namespace MyBuilder.BI.BI.Classe.PaveParametre { }
 namespace MyBuilder.BI.BI.Classe.Source.Complement { }
 namespace MyBuilder.BI.BI.Exception { }
 namespace MyBuilder.BI.BI.Manager { }
-namespace MyBuilder.BI.BI.Table { }
 namespace MyBuilder.BI.Base { }
 namespace MyBuilder.BI.Exceler.Classe { }
 namespace MyBuilder.BI.Global.Classe { }
@@ -73,3 +72,8 @@ namespace MyTranslation.FW.Interface { }
 namespace MyTranslation.FW.Metier.Parameter.MyEnum { }
 namespace MyTranslation.FW.Metier.Process { }
 namespace GalroVik.FW.FW.Interface.Helper { }
+namespace MyBuilder.BI.BI.Attribut { }
+namespace MyBuilder.BI.BI.EtatEtStatut.Classe { }
+namespace MyBuilder.BI.BI.Exploration.Classe { }
+namespace MyBuilder.BI.BI.MyBIAutomation { }
+namespace MyBuilder.BI.BI.Outil { }

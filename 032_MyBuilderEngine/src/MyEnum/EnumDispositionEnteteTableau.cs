@@ -4,5 +4,6 @@ public enum EnumDispositionEnteteTableau : int
 {
     LibelleSurValeur,
     LibelleGaucheValeur2Cellules,
-    LibelleGaucheValeur1Cellule
+    LibelleGaucheValeur1Cellule,
+    Aucun
 }

@@ -7,5 +7,6 @@ public enum EnumPodium : int
 {
     Count,
     Value,
-    Pourcentage
+    Pourcentage,
+    Vide
 }

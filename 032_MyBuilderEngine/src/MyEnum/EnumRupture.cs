@@ -10,5 +10,6 @@ public enum EnumRupture : int
 {
     Ligne,
     Colonne,
-    Feuille
+    Feuille,
+    None
 }

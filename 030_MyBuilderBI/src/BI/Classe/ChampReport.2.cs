@@ -19,7 +19,7 @@ public partial class ChampReport : ChampCalculed, IReadOnlyChampRupture, IReadOn
     /// Listing and subtotal totals come first. The indicator-sort total comes last, and only when
     /// the field sorts on an indicator.
     /// </summary>
-    protected override IEnumerable<IReadOnlyTotal> GetTotauxReverse()
+    protected IEnumerable<IReadOnlyTotal> GetTotauxReverse()
     {
         foreach (var total in GetTotauxListingEtSousTotal())
         {

@@ -34,7 +34,6 @@ namespace MyBuilder.BI.BI.Classe
     /// <summary>
     /// Représente les champs calculés d'un <see cref="ReportExecutableBase"/>.
     /// </summary>
-    [ClasseAutomatized("ReportField", HasPostCharger = true, HasPostEnregistrer = true, HasPostCopy = true)]
     public partial class ChampReport : ChampCalculed, IReadOnlyChampRupture, IChampDimensionSimple, IChampPodium, IChampSousTotal, IChampTriAvecCalcul, IChampMiseEnForme, IChampListingSousTotal, IChampIndicateurSousTotal, IChampIndicateur, IChampDifferenceVariation, IChampKPI, IChampMaitreDetail
     {
         #region Champs

@@ -14,7 +14,6 @@ using MyTableur.FW.FW.MyEnum;
 
 namespace MyBuilder.BI.BI.Classe;
 
-[ClasseAutomatized(Cle = "AdditionalModel", HasPostCharger = true, HasPostEnregistrer = true, IsCopyable = false)]
 public sealed partial class ComplementModele : IGestionnaireChamp
 {
     #region Méthodes internes et protected
@@ -23,7 +22,7 @@ public sealed partial class ComplementModele : IGestionnaireChamp
     /// Only calculated fields are returned; without MesChampsCalculed the sequence is empty rather
     /// than null.
     /// </summary>
-    protected override IEnumerable<ChampBase> GetInternalLesChamps()
+    protected IEnumerable<ChampBase> GetInternalLesChamps()
     {
         if (MesChampsCalculed == null)
         {

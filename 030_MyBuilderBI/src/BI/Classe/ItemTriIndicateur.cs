@@ -223,7 +223,7 @@ namespace MyBuilder.BI.BI.Classe
             Valeurs = new List<string>();
         }
 
-        public override string Cle
+        public string Cle
         {
             get { return "ItemIndicatorSort"; }
         }

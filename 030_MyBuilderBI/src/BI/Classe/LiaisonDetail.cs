@@ -24,7 +24,7 @@ namespace MyBuilder.BI.BI.Classe
         /// </summary>
         private readonly IModeleSource _model;
         private Champ _monChamp;
-        [ProprieteAutomatized(Cle = "SimpleJointure", ValeurParDefaut = EnumJointureSimple.LIAISON, TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
+        [ProprieteAutomatized(Cle = "SimpleJointure", ValeurParDefaut = EnumJointureSimple.Tous, TypeDeCopie = EnumCasDeCopie.TypeDeBase)]
         private EnumJointureSimple _simpleJointure;
 
         /// <summary>
@@ -137,14 +137,14 @@ namespace MyBuilder.BI.BI.Classe
                 retour.Add(resultat);
                 return retour;
             }
-            _simpleJointure = groupe.GetProprieteAndRemove<EnumJointureSimple>("SimpleJointure", defaultValue: EnumJointureSimple.LIAISON);
+            _simpleJointure = groupe.GetProprieteAndRemove<EnumJointureSimple>("SimpleJointure", defaultValue: EnumJointureSimple.Tous);
             return retour;
         }
 
         public void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
         {
             PreEnregistrer(groupe);
-            groupe.AjouterValeur(_simpleJointure, "SimpleJointure", defaultValue: EnumJointureSimple.LIAISON);
+            groupe.AjouterValeur(_simpleJointure, "SimpleJointure", defaultValue: EnumJointureSimple.Tous);
         }
 
         public void Copy(ICopyable elementACopier, CopyArgs copyArgs)
@@ -165,7 +165,7 @@ namespace MyBuilder.BI.BI.Classe
         {
             Report = null;
             Champ = null;
-            _simpleJointure = EnumJointureSimple.LIAISON;
+            _simpleJointure = EnumJointureSimple.Tous;
         }
 
         public string Cle => "LiaisonDetail";

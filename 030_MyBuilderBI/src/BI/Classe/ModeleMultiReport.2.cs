@@ -9,7 +9,6 @@ using MyKernel.BI.BI.MyEnum;
 
 namespace MyBuilder.BI.BI.Classe;
 
-[ClasseAutomatized(IsPersistable = false)]
 public sealed partial class ModeleMultiReport : IModeleSource
 {
     #region Méthodes internes et protected
@@ -18,7 +17,7 @@ public sealed partial class ModeleMultiReport : IModeleSource
     /// One group field per sub-report, built anew on each enumeration and holding only that
     /// report's active fields.
     /// </summary>
-    protected override IEnumerable<ChampBase> GetInternalLesChamps()
+    protected IEnumerable<ChampBase> GetInternalLesChamps()
     {
         foreach (var report in UR.SousReportList)
         {
@@ -28,7 +27,7 @@ public sealed partial class ModeleMultiReport : IModeleSource
         }
     }
 
-    protected override IEnumerable<Filtre> GetInternalLesFiltres()
+    protected IEnumerable<Filtre> GetInternalLesFiltres()
     {
         // This model contributes no filters of its own.
         yield break;

@@ -125,7 +125,7 @@ namespace MyBuilder.BI.BI.Classe
         [ProprieteAutomatized(Cle = "TypeTopPodium", ValeurParDefaut = EnumPodium.Vide)]
         public EnumPodium TypePodiumHaut { get; set; }
 
-        [ProprieteAutomatized(Cle = "TypeOtherRegroupment", CleGray = "TypeRegroupementAutre", ValeurParDefaut = EnumRegroupement.AutreLigne)]
+        [ProprieteAutomatized(Cle = "TypeOtherRegroupment", CleGray = "TypeRegroupementAutre", ValeurParDefaut = EnumRegroupement.Regrouped)]
         public EnumRegroupement TypeRegroupementAutre { get; set; }
 
         [ProprieteAutomatized(Cle = "FormatByTheTop", CleGray = "FormatParLeHaut", ValeurParDefaut = "$CreerFormat()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
@@ -310,7 +310,7 @@ namespace MyBuilder.BI.BI.Classe
             IsParLeBas = groupe.GetProprieteAndRemove(ConstanteXmlReport.Podium.ProprieteIsByTheBack, null, false, null);
             TypePodiumBas = groupe.GetProprieteAndRemove(ConstanteXmlReport.Podium.ProprieteTypePodiumBas, null, EnumPodium.Vide, null);
             TypePodiumHaut = groupe.GetProprieteAndRemove(ConstanteXmlReport.Podium.ProprieteTypePodiumHaut, null, EnumPodium.Vide, null);
-            TypeRegroupementAutre = groupe.GetProprieteAndRemove(ConstanteXmlReport.Podium.ProprieteTypeRegroupementAuter, ConstanteGray.TypeRegroupementAutre, EnumRegroupement.AutreLigne, null);
+            TypeRegroupementAutre = groupe.GetProprieteAndRemove(ConstanteXmlReport.Podium.ProprieteTypeRegroupementAuter, ConstanteGray.TypeRegroupementAutre, EnumRegroupement.Regrouped, null);
             // The format objects are filled in place. Their references are never replaced, so
             // anything already holding FormatParLeHaut keeps seeing the loaded values.
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, FormatParLeHaut, ConstanteXmlReport.Podium.ProprieteFormatParLeHaut, ConstanteGray.FormatParLeHaut);
@@ -338,7 +338,7 @@ namespace MyBuilder.BI.BI.Classe
             groupe.AjouterValeur(IsParLeBas, ConstanteXmlReport.Podium.ProprieteIsByTheBack, false);
             groupe.AjouterValeur(TypePodiumBas, ConstanteXmlReport.Podium.ProprieteTypePodiumBas, EnumPodium.Vide);
             groupe.AjouterValeur(TypePodiumHaut, ConstanteXmlReport.Podium.ProprieteTypePodiumHaut, EnumPodium.Vide);
-            groupe.AjouterValeur(TypeRegroupementAutre, ConstanteXmlReport.Podium.ProprieteTypeRegroupementAuter, EnumRegroupement.AutreLigne);
+            groupe.AjouterValeur(TypeRegroupementAutre, ConstanteXmlReport.Podium.ProprieteTypeRegroupementAuter, EnumRegroupement.Regrouped);
             groupe.AjouterIEnregistrable(args, FormatParLeHaut, false, ConstanteXmlReport.Podium.ProprieteFormatParLeHaut);
             groupe.AjouterIEnregistrable(args, FormatParLeBas, false, ConstanteXmlReport.Podium.ProprieteFormatParLeBas);
             groupe.AjouterIEnregistrable(args, FormatAutre, false, ConstanteXmlReport.Podium.ProprieteFormatAutre);
@@ -384,7 +384,7 @@ namespace MyBuilder.BI.BI.Classe
             IsParLeBas = false;
             TypePodiumBas = EnumPodium.Vide;
             TypePodiumHaut = EnumPodium.Vide;
-            TypeRegroupementAutre = EnumRegroupement.AutreLigne;
+            TypeRegroupementAutre = EnumRegroupement.Regrouped;
             FormatParLeHaut = CreerFormat();
             FormatParLeBas = CreerFormat();
             FormatAutre = CreerFormat();

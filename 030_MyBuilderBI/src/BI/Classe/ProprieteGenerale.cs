@@ -733,7 +733,7 @@ namespace MyBuilder.BI.BI.Classe
 			Cle = "AlignTableIndicator",
 			CleGray = "AlignIndicateurTableau",
 			NomFonctionConvertionGrayPink = "ConvertEnumAlignementIndicateurGrey",
-			ValeurParDefaut = EnumAlignementIndicateur.Left)]
+			ValeurParDefaut = EnumAlignementIndicateur.Ligne)]
 		[ProprieteAutomatizedAttribute(
 			Cle = "AlignTableIndicator",
 			CleGray = "AlignIndicateurCellule",
@@ -950,7 +950,7 @@ namespace MyBuilder.BI.BI.Classe
 			this.AlignementIndicateur = groupe.GetProprieteAndRemove(
 				"AlignTableIndicator",
 				"AlignIndicateurTableau",
-				EnumAlignementIndicateur.Left,
+				EnumAlignementIndicateur.Ligne,
 				x => ParseAvecTableauEnPlus(x));
 
 			// The older cell-level key, when present, is read after the table-level key and
@@ -1041,7 +1041,7 @@ namespace MyBuilder.BI.BI.Classe
 			// NomZoneReport, HasZoneReport and IsGenererSansDonnees are not written, so after a
 			// save and reload they come back as an empty name, false and false.
 			groupe.AjouterValeur(this.IsAgregerDonneesListingTCD, "IsAgregatePivotTableListingDatas", true);
-			groupe.AjouterValeur(this.AlignementIndicateur, "AlignTableIndicator", EnumAlignementIndicateur.Left);
+			groupe.AjouterValeur(this.AlignementIndicateur, "AlignTableIndicator", EnumAlignementIndicateur.Ligne);
 		}
 
 		#endregion
@@ -1143,7 +1143,7 @@ namespace MyBuilder.BI.BI.Classe
 			this.LargeurSegment = 150;
 			this.IsAgregerDonneesListingTCD = true;
 			this.IsGenererSansDonnees = false;
-			this.AlignementIndicateur = EnumAlignementIndicateur.Left;
+			this.AlignementIndicateur = EnumAlignementIndicateur.Ligne;
 		}
 
 		#endregion

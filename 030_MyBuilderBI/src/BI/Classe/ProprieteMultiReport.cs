@@ -1,4 +1,3 @@
-using MyBuilder.BI.BI.Table;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.Attribut;

@@ -5,6 +5,8 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using MyBuilder.BI.BI.Helper;
+using MyBuilder.BI.BI.MyEnum;
+using MyKernel.BI.Execution.Formule;
 using MyBuilder.BI.BI.Interface;
 using MyBuilder.Engine;
 using MyBuilder.Engine.Execution;

@@ -147,12 +147,15 @@ namespace MyBuilder.BI.BI.Classe
 
         public abstract IReadOnlyList<DossierPublied> GetDossier();
         public abstract ConfigurationServeur GetConfigurationServeur();
+#if PERSISTANCE_PROJET_CLIENT
         public abstract PersistanceProjetBase GetPersistance();
+#endif
         public abstract string GetIdLangue();
 
         public abstract IRetourAvecErreur ChargerModeleEtConnexion(Modele modele);
     }
 
+#if PERSISTANCE_PROJET_CLIENT
     public sealed class SourceReportProjetBuilder : SourceReportProjetBase
     {
         private readonly SourceProjetBuilder m_SourceInterne;
@@ -358,4 +361,5 @@ namespace MyBuilder.BI.BI.Classe
             return SourceProjet.Configuration.IsValide();
         }
     }
+#endif
 }

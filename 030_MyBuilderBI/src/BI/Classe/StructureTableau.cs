@@ -205,7 +205,7 @@ namespace MyBuilder.BI.BI.Classe
             {
                 // With no "TableHeaderLayout" key the layout counts as vertical, so 2 rows are
                 // added.
-                var dispo = EnumDispositionEnteteTableau.Vertical;
+                var dispo = EnumDispositionEnteteTableau.LibelleSurValeur;
                 if (groupe.Contains("TableHeaderLayout"))
                     dispo = ReportExecutableBase.ConvertirEnumDispositionTableauString(((ProprietePersistante<string>)groupe["TableHeaderLayout"]).Valeur);
                 if (dispo != EnumDispositionEnteteTableau.Aucun)
@@ -213,7 +213,7 @@ namespace MyBuilder.BI.BI.Classe
                     // Horizontal or vertical headers take 2 rows and any other layout 3; for
                     // example NbRow 10 with a non-simple layout becomes 11 with a vertical one...
                     // becomes 12 with vertical and 13 otherwise.
-                    if (dispo == EnumDispositionEnteteTableau.Horizontal || dispo == EnumDispositionEnteteTableau.Vertical)
+                    if (dispo == EnumDispositionEnteteTableau.LibelleGaucheValeur2Cellules || dispo == EnumDispositionEnteteTableau.LibelleSurValeur)
                     {
                         this.NombreLigne += 2;
                         this.DecalageLigne += 2;

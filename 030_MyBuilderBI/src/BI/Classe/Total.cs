@@ -84,7 +84,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Shared read-only instance with raw aggregation and no source basis.
         /// </summary>
-        public static readonly IReadOnlyTotal TotalTriSurIndicateur = new Total(EnumAgregation.Brut, isAffecteNomDimension:true, isIsBaseSurSource:false);
+        public static readonly IReadOnlyTotal TotalTriSurIndicateur = new Total(EnumAgregation.Aucune, isAffecteNomDimension:true, isIsBaseSurSource:false);
 
         /// <summary>
         /// Resolves the grouping field from the stored identifier when only the identifier is
@@ -108,7 +108,7 @@ namespace MyBuilder.BI.BI.Classe
             set => _libelle = value;
         }
 
-        [ProprieteAutomatized(Cle = "GeneralAggregation", CleGray = nameof(AgregationGenerale), ValeurParDefaut = EnumAgregation.Brut)]
+        [ProprieteAutomatized(Cle = "GeneralAggregation", CleGray = nameof(AgregationGenerale), ValeurParDefaut = EnumAgregation.Aucune)]
         public EnumAgregation AgregationGenerale
         {
             get => _agregationGenerale;
@@ -209,7 +209,7 @@ namespace MyBuilder.BI.BI.Classe
             Initialiser();
             RetourAvecListErreur ret = new RetourAvecListErreur();
             Libelle = groupe.GetProprieteAndRemove<string>(nameof(Libelle), nameof(Libelle), string.Empty);
-            AgregationGenerale = groupe.GetProprieteAndRemove<EnumAgregation>(nameof(AgregationGenerale), nameof(AgregationGenerale), EnumAgregation.Brut, null);
+            AgregationGenerale = groupe.GetProprieteAndRemove<EnumAgregation>(nameof(AgregationGenerale), nameof(AgregationGenerale), EnumAgregation.Aucune, null);
             // Only the identifier is loaded; the field itself is resolved later by
             // InitialiserChampsOwner.
             _regroupementSurIdentifiant = groupe.GetProprieteAndRemove<string>(nameof(RegroupementSur), null, string.Empty);
@@ -231,7 +231,7 @@ namespace MyBuilder.BI.BI.Classe
             // Must run first so the grouping identifier written below is current.
             EnregistrerPrivPostNouvelleNomenatureSaisie(groupe, args);
             groupe.AjouterValeur(Libelle, nameof(Libelle));
-            groupe.AjouterValeur(AgregationGenerale, nameof(AgregationGenerale), EnumAgregation.Brut);
+            groupe.AjouterValeur(AgregationGenerale, nameof(AgregationGenerale), EnumAgregation.Aucune);
             groupe.AjouterValeur(_regroupementSurIdentifiant, nameof(RegroupementSur), string.Empty);
             groupe.AjouterValeur(IsBaseSurSource, nameof(IsBaseSurSource), false);
         }
@@ -259,7 +259,7 @@ namespace MyBuilder.BI.BI.Classe
         void Initialiser()
         {
             Libelle = string.Empty;
-            AgregationGenerale = EnumAgregation.Brut;
+            AgregationGenerale = EnumAgregation.Aucune;
             _regroupementSurIdentifiant = string.Empty;
             RegroupementSur = null;
             // Each new instance gets a fresh identifier until one is loaded or copied.

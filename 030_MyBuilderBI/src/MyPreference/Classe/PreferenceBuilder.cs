@@ -118,7 +118,7 @@ namespace MyBuilder.BI.MyPreference.Classe
         /// ConvertEnumDispositionEnteteTableauGrey.
         /// </summary>
         [ProprieteAutomatizedAttribute(Cle = "HeaderDisposition", CleGray = "DispositionEntete", NomFonctionConvertionGrayPink = "ConvertEnumDispositionEnteteTableauGrey",
-            ValeurParDefaut = EnumDispositionEnteteTableau.Vertical)]
+            ValeurParDefaut = EnumDispositionEnteteTableau.LibelleSurValeur)]
         public EnumDispositionEnteteTableau DispositionEntete { get; set; }
 
         /// <summary>
@@ -508,7 +508,7 @@ namespace MyBuilder.BI.MyPreference.Classe
             this.IsAjouterTotauxEnColonne = groupe.GetProprieteAndRemove("IsAddColumnTotal", true);
             this.IsAjouterTotauxListing = groupe.GetProprieteAndRemove("IsAddListingTotal", false);
             //Propriétés formats, listes et mesures
-            this.DispositionEntete = groupe.GetProprieteAndRemove("HeaderDisposition", "DispositionEntete", EnumDispositionEnteteTableau.Vertical, ConvertEnumDispositionEnteteTableauGrey);
+            this.DispositionEntete = groupe.GetProprieteAndRemove("HeaderDisposition", "DispositionEntete", EnumDispositionEnteteTableau.LibelleSurValeur, ConvertEnumDispositionEnteteTableauGrey);
             this.IsFormatTableauSurcharge = groupe.GetProprieteAndRemove("IsOverloadedTableFormat", false);
             this.IsFormatListingSurcharge = groupe.GetProprieteAndRemove("IsOverloadedListingFormat", false);
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, this.ProprieteListing, "ListingProperties");
@@ -549,7 +549,7 @@ namespace MyBuilder.BI.MyPreference.Classe
             groupe.AjouterValeur(this.IsAjouterTotauxListing, "IsAddListingTotal", false);
 
             // Always written under the new key; the older key is only read, never written.
-            groupe.AjouterValeur(this.DispositionEntete, "HeaderDisposition", EnumDispositionEnteteTableau.Vertical);
+            groupe.AjouterValeur(this.DispositionEntete, "HeaderDisposition", EnumDispositionEnteteTableau.LibelleSurValeur);
             groupe.AjouterValeur(this.IsFormatTableauSurcharge, "IsOverloadedTableFormat", false);
             // Saved with an empty key, to match the hand-written load in ChargerMasqueEtFormat.
             groupe.AjouterIEnregistrable(args, this.FormatTableauCroise, false, string.Empty);
@@ -640,7 +640,7 @@ namespace MyBuilder.BI.MyPreference.Classe
             this.IsAjouterTotauxEnLigne = true;
             this.IsAjouterTotauxEnColonne = true;
             this.IsAjouterTotauxListing = false;
-            this.DispositionEntete = EnumDispositionEnteteTableau.Vertical;
+            this.DispositionEntete = EnumDispositionEnteteTableau.LibelleSurValeur;
             this.IsFormatTableauSurcharge = false;
             this.FormatTableauCroise = new FormatTableauCroise();
             this.IsFormatListingSurcharge = false;

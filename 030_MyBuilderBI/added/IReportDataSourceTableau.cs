@@ -1,0 +1,10 @@
+namespace MyBuilder.BI.BI.Interface
+{
+    /// <summary>
+    /// Marque le report comme source de données d'un tableau (written from its caller: ReportExecutableBase declares it;
+    /// no file reads a member of it).
+    /// </summary>
+    public interface IReportDataSourceTableau
+    {
+    }
+}

@@ -1,0 +1,50 @@
+using MyException.FW.Classe;
+using MyKernel.BI.BI.Interface;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+
+namespace MyKernel.BI.BI.Classe
+{
+    /// <summary>
+    /// Base d'un serveur de sources (written from its caller: 030's ServeurLocal): sa configuration, enregistrée sous
+    /// "Configuration" et copiée avec lui.
+    /// </summary>
+    public abstract class ServeurBase : IEnregistrable, ICopyable
+    {
+        private const string CleConfiguration = "Configuration";
+
+        protected ServeurBase(ConfigurationServeur configuration)
+        {
+            Configuration = configuration;
+        }
+
+        public ConfigurationServeur Configuration { get; private set; }
+
+        public abstract string Cle { get; }
+
+        public abstract ICopyable CreerInstance();
+
+        protected virtual void Initialiser()
+        {
+            Configuration = new ConfigurationServeur();
+        }
+
+        public virtual RetourAvecListErreur Charger(GroupePersistantDico groupe, EnumEnregistrerArgs args, bool isChargerDepuisGray = false)
+        {
+            RetourAvecListErreur retour = new RetourAvecListErreur();
+            retour.AddRange(groupe.ChargerIEnregistrable(isChargerDepuisGray, args, Configuration, CleConfiguration));
+            return retour;
+        }
+
+        public virtual void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
+        {
+            groupe.AjouterIEnregistrable(args, Configuration, false, CleConfiguration);
+        }
+
+        public virtual void Copy(ICopyable elementACopier, CopyArgs copyArgs)
+        {
+            if (elementACopier is ServeurBase serveur)
+                Configuration.Copy(serveur.Configuration, copyArgs);
+        }
+    }
+}
