@@ -4,5 +4,7 @@ public enum EnumRegroupement : int
 {
     SansRegroupement,
     Regrouped,
-    RegroupedEnCascade
+    RegroupedEnCascade,
+    Top,
+    Bas
 }

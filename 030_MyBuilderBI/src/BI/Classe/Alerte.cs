@@ -246,24 +246,24 @@ namespace MyBuilder.BI.BI.Classe
                 // Parsing uses the current culture's number format, so "1,5" is read as one and a
                 // half only where the comma is the decimal separator.
                 var valueToDecimal = ConverterHelper.ToDecimal(detail, System.Globalization.NumberFormatInfo.CurrentInfo);
-                if (valueToDecimal.IsConverted)
-                    return valueToDecimal.Value.Value.ToString();
+                if (valueToDecimal.IsOperationReussie)
+                    return valueToDecimal.Retour.Value.ToString();
             }
-            if (Champ == null || Champ.TypeAvecAgregation.IsIn(EnumChamp.ChampDate, EnumChamp.ChampDateHeure))
+            if (Champ == null || Champ.TypeAvecAgregation.IsIn(EnumChamp.Date, EnumChamp.DateHeure))
             {
                 // Dates become spreadsheet serial numbers, the day count with the time as a
                 // fraction, written in the current culture.
                 if (DateTime.TryParse(detail, out var myDT))
                     return myDT.ToOADate().ToString(System.Globalization.CultureInfo.CurrentCulture);
             }
-            if (Champ == null || Champ.TypeAvecAgregation == EnumChamp.ChampHeure)
+            if (Champ == null || Champ.TypeAvecAgregation == EnumChamp.Heure)
             {
                 // A time of day becomes a fraction of a day, so "06:00" gives 0.25 and "18:00"
                 // gives 0.75.
                 if (TimeSpan.TryParse(detail, out var ts))
                     return ts.TotalDays.ToString(System.Globalization.CultureInfo.CurrentCulture);
             }
-            if (Champ == null || Champ.TypeAvecAgregation == EnumChamp.ChampTexte)
+            if (Champ == null || Champ.TypeAvecAgregation == EnumChamp.Texte)
             {
                 // Text is reshaped only for the ChangeZoneTexte kind. Other alert kinds on text
                 // fields fall through and return the detail unchanged.

@@ -26,7 +26,7 @@ public partial class ChampReport : ChampCalculed, IReadOnlyChampRupture, IReadOn
             yield return total;
         }
 
-        if (Tri.TypeTri == EnumTri.TriSurIndicateur)
+        if (Tri.TypeTri == EnumTri.Indicateur)
         {
             yield return Total.TotalTriSurIndicateur;
         }

@@ -97,7 +97,7 @@ namespace MyBuilder.BI.BI.Classe
         /// </summary>
         /// <param name="report">Le report propriétaire.</param>
         protected ChampReport(ReportExecutableBase report)
-            : base(GenerateurIdentifiant.GenererIdentifiant(report, true, String.Empty), String.Empty, String.Empty, null, report)
+            : base(GenerateurIdentifiant.GenererIdentifiant<IChampBase>(report, true, String.Empty), String.Empty, String.Empty, null, report)
         {
             this._ReportOwner = report;
             this._SousTotal = new ProprieteTotal(EnumTypeTotal.SousTotal);
@@ -120,7 +120,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <param name="report">Le report propriétaire.</param>
         /// <param name="langue">Le langue d'initialisation de la formule.</param>
         private ChampReport(Champ champSource, ReportExecutableBase report, EnumLangue langue)
-            : base(GenerateurIdentifiant.GenererIdentifiant(report, true, Champ.IdentifiantParDefaut), String.Empty, champSource.Nom, null, report)
+            : base(GenerateurIdentifiant.GenererIdentifiant<IChampBase>(report, true, Champ.IdentifiantParDefaut), String.Empty, champSource.Nom, null, report)
         {
             _ReportOwner = report;
             _SousTotal = new ProprieteTotal(EnumTypeTotal.SousTotal);
@@ -151,13 +151,13 @@ namespace MyBuilder.BI.BI.Classe
         /// <param name="report">Le report propriétaire.</param>
         /// <param name="qualification">La qualification du champ.</param>
         protected ChampReport(ReportExecutableBase report, EnumQualification qualification)
-            : base(GenerateurIdentifiant.GenererIdentifiant(report, true, Champ.IdentifiantParDefaut), String.Empty, NomHelper.NouveauNom(report.GetChampsReport(true, true, false), Traduction.rs_Champ), null, report)
+            : base(GenerateurIdentifiant.GenererIdentifiant<IChampBase>(report, true, Champ.IdentifiantParDefaut), String.Empty, NomHelper.NouveauNom(report.GetChampsReport(true, true, false), Traduction.rs_Champ, false), null, report)
         {
             _ReportOwner = report;
             ChampSource = null;
             EnumChamp type = qualification == EnumQualification.Indicateur
-                                ? EnumChamp.Number
-                                : EnumChamp.Text;
+                                ? EnumChamp.Decimal
+                                : EnumChamp.Texte;
             this.Masque = FabriqueMasqueAffichage.ParDefaut(type);
             Type = type;
             Qualification = qualification;
@@ -175,8 +175,8 @@ namespace MyBuilder.BI.BI.Classe
             EnumCategorieChampReport cat = EnumCategorieChampReport.ChampReport;
             FabriqueChampReport.Initialiser(cat, () => new ChampReport());
             FabriqueChampReport.Initialiser(cat, (report) => new ChampReport(report));
-            FabriqueChampReport.Initialiser(cat, (champSource, report) => new ChampReport(champSource, report));
-            FabriqueChampReport.Initialiser(cat, (report, qualification) => new ChampReport(report, qualification));
+            FabriqueChampReport.Initialiser(cat, (Champ champSource, ReportExecutableBase report) => new ChampReport(champSource, report));
+            FabriqueChampReport.Initialiser(cat, (ReportExecutableBase report, EnumQualification qualification) => new ChampReport(report, qualification));
             FabriqueChampReport.Initialiser(cat, (champSource, report, langue) => new ChampReport(champSource, report, langue));
             Alerte.InitialiseFabrique();
         }
@@ -701,7 +701,7 @@ namespace MyBuilder.BI.BI.Classe
             {
                 // The engine also treats the field as subtotalled when it is sorted on an
                 // indicator, even with no total defined.
-                return SousTotal.Totaux.Any() || Tri.TypeTri == EnumTri.TriSurIndicateur;
+                return SousTotal.Totaux.Any() || Tri.TypeTri == EnumTri.Indicateur;
             }
         }
 
@@ -763,7 +763,7 @@ namespace MyBuilder.BI.BI.Classe
                 // A rank always returns an integer, whatever the type of the source.
                 if (IsRang)
                 {
-                    return EnumChamp.Integer;
+                    return EnumChamp.Entier;
                 }
                 return base.TypeAvecAgregation;
             }
@@ -817,7 +817,7 @@ namespace MyBuilder.BI.BI.Classe
         {
             get
             {
-                return ChampSource?.ReferentielLocalisation ?? EnumGeolocalisation.None;
+                return ChampSource?.ReferentielLocalisation ?? EnumGeolocalisation.Aucune;
             }
             set
             {
@@ -871,10 +871,10 @@ namespace MyBuilder.BI.BI.Classe
         {
             switch (typeTri)
             {
-                case EnumTri.TriSurIndicateur:
+                case EnumTri.Indicateur:
                     return new TriSurIndicateur();
 
-                case EnumTri.Null:
+                case EnumTri.FixerZone:
                     return new TriFixerZone();
 
                 default:
@@ -904,7 +904,7 @@ namespace MyBuilder.BI.BI.Classe
             // Field names are replaced by the destination identifiers only if every referenced
             // field resolves and the formula is not aggregated. Otherwise each name is looked up
             // among the source fields, and names that are not found stay as they are.
-            if (champsUtilises.All(c => c != null) && AgregationFormule == EnumAgregationFormule.None)
+            if (champsUtilises.All(c => c != null) && AgregationFormule == EnumAgregationFormule.Aucune)
             {
                 foreach (var champs in champsUtilises)
                 {
@@ -974,7 +974,7 @@ namespace MyBuilder.BI.BI.Classe
         public override Boolean GetIsTriCroissant()
         {
             Boolean isTriCroissant = base.GetIsTriCroissant();
-            if (!isTriCroissant && EnumTri.TriSurIndicateur == Tri.TypeTri)
+            if (!isTriCroissant && EnumTri.Indicateur == Tri.TypeTri)
             {
                 // For a descending base sort on an indicator, the first indicator entry decides
                 // the direction. With no entry, the base result is kept.
@@ -1184,35 +1184,35 @@ namespace MyBuilder.BI.BI.Classe
 
                     switch (ConvertirOperateur(groupe.GetProprieteAndRemove(keyPrimaire, null)))
                     {
-                        case EnumOperateur.EQUALTO:
+                        case EnumOperateur.EgalA:
                             alerte.TypeAlerteAvancee = EnumAlerteAvanced.EgalValeur;
                             break;
 
-                        case EnumOperateur.NOTEQUALTO:
+                        case EnumOperateur.DifferentDe:
                             alerte.TypeAlerteAvancee = EnumAlerteAvanced.DifferentValeur;
                             break;
 
-                        case EnumOperateur.GREATER:
+                        case EnumOperateur.SuperieurStrictA:
                             alerte.TypeAlerteAvancee = EnumAlerteAvanced.PlusGrandQue;
                             break;
 
-                        case EnumOperateur.ISGREATEROREQUAL:
+                        case EnumOperateur.SuperieurEgalA:
                             alerte.TypeAlerteAvancee = EnumAlerteAvanced.PlusGrandOuEgalQue;
                             break;
 
-                        case EnumOperateur.LESS:
+                        case EnumOperateur.InferieurStrictA:
                             alerte.TypeAlerteAvancee = EnumAlerteAvanced.PlusPetitQue;
                             break;
 
-                        case EnumOperateur.ISLESSOREQUAL:
+                        case EnumOperateur.InferieurEgalA:
                             alerte.TypeAlerteAvancee = EnumAlerteAvanced.PlusPetitOuEgalQue;
                             break;
 
-                        case EnumOperateur.ISWITHINCLOSEDINTERVAL:
+                        case EnumOperateur.ComprisEntre:
                             alerte.TypeAlerteAvancee = EnumAlerteAvanced.CompriseIntervalle;
                             break;
 
-                        case EnumOperateur.ISOUTSIDECLOSEDINTERVAL:
+                        case EnumOperateur.NonComprisEntre:
                             alerte.TypeAlerteAvancee = EnumAlerteAvanced.SortiIntervalle;
                             break;
 
@@ -1290,7 +1290,7 @@ namespace MyBuilder.BI.BI.Classe
                 // A null source name means the legacy field came from this report's own fields;
                 // any other value names the sub-report whose fields are searched by SQL name.
                 ChampSource = _NomChampSource == null
-                                  ? _ReportOwner.GetChampsReport().GetByNomSQL<Champ>(NomSQL)
+                                  ? _ReportOwner.GetChampsReport(true, true, false).GetByNomSQL<Champ>(NomSQL)
                                   : _ReportOwner.GetChampsSousReport(_NomChampSource).GetByNomSQL<Champ>(NomSQL);
 
                 if (ChampSource != null)
@@ -1324,9 +1324,9 @@ namespace MyBuilder.BI.BI.Classe
                         // A numeric field used only as a plain listing column is turned into text
                         // before the multi-branch formula is built, so every branch gets a text
                         // formula type.
-                        if (Type == EnumChamp.Number && Fonction.IsIn(EnumFonction.NONE, EnumFonction.Listing))
+                        if (Type == EnumChamp.Decimal && Fonction.IsIn(EnumFonction.NONE, EnumFonction.Listing))
                         {
-                            Type = EnumChamp.Text;
+                            Type = EnumChamp.Texte;
                         }
 
                         // Builds one multi-branch conditional formula: each stored condition adds
@@ -1337,7 +1337,7 @@ namespace MyBuilder.BI.BI.Classe
                         formule.Append('(');
                         foreach (GroupePersistantDico condition in ((GroupePersistantList)groupeFormule[""]).OfType<GroupePersistantDico>())
                         {
-                            formule.Append(Champ.GetTexteFormuleChampCalculed(getTypeFormule(EnumChamp.Boolean), ((ProprieteString)condition[0]).Valeur, TexteFormule.Langue));
+                            formule.Append(Champ.GetTexteFormuleChampCalculed(getTypeFormule(EnumChamp.Booleen), ((ProprieteString)condition[0]).Valeur, TexteFormule.Langue));
                             formule.Append(" ");
                             formule.Append(Champ.GetTexteFormuleChampCalculed(getTypeFormule(Type), ((ProprieteString)condition[1]).Valeur, TexteFormule.Langue));
                             formule.Append(" ");
@@ -1420,7 +1420,7 @@ namespace MyBuilder.BI.BI.Classe
             String nomIndicateurTri = groupe.GetProprieteAndRemove("", String.Empty);
             if (!String.IsNullOrEmpty(nomIndicateurTri))
             {
-                Tri = InstancierTri(EnumTri.TriSurIndicateur);
+                Tri = InstancierTri(EnumTri.Indicateur);
                 // A leading 't' is stripped so that the rest can parse as an EnumTri name.
                 // Enum.Parse throws on any other unknown text, and an empty string fails on the
                 // index.
@@ -1476,7 +1476,7 @@ namespace MyBuilder.BI.BI.Classe
             }
 
             // A recurrent field cannot keep an indicator-based sort, so it falls back to no sort.
-            if (EnumFonction.Recurrent == Fonction && EnumTri.TriSurIndicateur == Tri.TypeTri)
+            if (EnumFonction.Recurrent == Fonction && EnumTri.Indicateur == Tri.TypeTri)
             {
                 Tri = InstancierTri(EnumTri.Aucun);
             }
@@ -1570,7 +1570,7 @@ namespace MyBuilder.BI.BI.Classe
             // SQL name, then by name compared with the SQL name, in the named sub-report.
             if (ChampSource == null && _ReportOwner.IsMultiReport && !String.IsNullOrEmpty(_NomChampSource))
             {
-                var listeChamp = _ReportOwner.SousReportList.GetByNomOrDefault(_NomChampSource).GetChampsReport().ToList();
+                var listeChamp = _ReportOwner.SousReportList.GetByNomOrDefault(_NomChampSource).GetChampsReport(true, true, false).ToList();
                 Champ champSource = listeChamp.GetByNomSQL(NomSQL) ?? listeChamp.GetByNomOrDefault(NomSQL, x => x.NomSQL);
                 ChampSource = champSource;
             }
@@ -1633,7 +1633,7 @@ namespace MyBuilder.BI.BI.Classe
             {
                 return false;
             }
-            if (!Agregation.IsAgreged() && Fonction == EnumFonction.Measure)
+            if (!Agregation.IsAgreged() && Fonction == EnumFonction.Indicateur)
             {
                 return false;
             }
@@ -1762,7 +1762,7 @@ namespace MyBuilder.BI.BI.Classe
             {
                 case "Measure":
                 case "Mesure":
-                    return EnumFonction.Measure;
+                    return EnumFonction.Indicateur;
 
                 case "Listing":
                     return EnumFonction.Listing;

@@ -25,26 +25,26 @@ public sealed class ChampTcd : IChampTcd
     {
         // Only the plain alphabetical and indicator sorts set the direction; for any other sort
         // type it stays false and TriIndicateur stays null.
-        if (_champReport.Tri.TypeTri == EnumTri.AlphabetiqueCroissant)
+        if (_champReport.Tri.TypeTri == EnumTri.Croissant)
         {
             _isTriCroissant = true;
         }
-        else if (_champReport.Tri.TypeTri == EnumTri.AlphabetiqueDécroissant)
+        else if (_champReport.Tri.TypeTri == EnumTri.Decroissant)
         {
             _isTriCroissant = false;
         }
-        else if (_champReport.Tri.TypeTri == EnumTri.SurIndicateur)
+        else if (_champReport.Tri.TypeTri == EnumTri.Indicateur)
         {
             // Only the first indicator decides the sort; an empty indicator list throws here.
             _isTriCroissant = ((TriSurIndicateur)_champReport.Tri).Indicateurs[0].IsTriCroissant;
 
-            _triIndicateur = _champReport.Tri.TypeTri == EnumTri.SurIndicateur ?
+            _triIndicateur = _champReport.Tri.TypeTri == EnumTri.Indicateur ?
                         ((TriSurIndicateur)_champReport.Tri).Indicateurs[0].Indicateur.Nom :
                         _champReport.Nom;
         }
         // Custom sorts keep a copy of the fixed value order; for every other sort type TriFixe
         // stays null.
-        if (_champReport.Tri.TypeTri.IsIn(EnumTri.PersonnaliséeAlphabetiqueCroissant, EnumTri.PersonnaliséeAlphabetiqueDécroissant))
+        if (_champReport.Tri.TypeTri.IsIn(EnumTri.FixerValeur, EnumTri.FixerZone))
         {
             _triFixe = ((TriFixerBase)_champReport.Tri).ValeurTriPersonnaliseReadOnly.ToList();
         }
@@ -123,7 +123,7 @@ public sealed class ChampTcd : IChampTcd
     /// <summary>
     /// A new list is built on each read, so changing it does not affect the report field.
     /// </summary>
-    public List<int> AgregationSousTotaux => new List<int>(_champReport.SousTotal.Totaux.Select(x => (int)x));
+    public List<int> AgregationSousTotaux => new List<int>(_champReport.SousTotal.Totaux.Select(x => (int)x.AgregationGenerale));
 
     public bool IsTriCroissant => _isTriCroissant;
 

@@ -2,6 +2,7 @@ namespace MyBuilder.BI.BI.Classe
 {
     using System.Collections.Generic;
     using System.Reflection;
+    using global::MyKernel.BI.BI.Classe;
     using global::MyPersistance.FW.Persistance.Classe;
     using global::MyPersistance.FW.Persistance.Interface;
 

@@ -21,7 +21,7 @@ namespace MyBuilder.BI.BI.Classe
     /// through PreEnregistrer and loading through the PostCharger overloads below.
     /// </summary>
     [ClasseAutomatizedAttribute(Cle = "ItemIndicatorSort", HasPreEnregistrer = true, HasPostCharger = true)]
-    public sealed class ItemTriIndicateur : TriAlphaNumerique, IItemTriIndicateur
+    public sealed partial class ItemTriIndicateur : TriAlphaNumerique, IItemTriIndicateur
     {
         /// <summary>
         /// Only the identifier is persisted; the field object itself is resolved again after
@@ -38,7 +38,7 @@ namespace MyBuilder.BI.BI.Classe
 
         internal ItemTriIndicateur()
         {
-            _TypeTriAlphaNumerique = EnumTri.ASC;
+            _TypeTriAlphaNumerique = EnumTri.Croissant;
         }
 
         internal ItemTriIndicateur(string indicateur, EnumTri triCroissant)
@@ -103,8 +103,8 @@ namespace MyBuilder.BI.BI.Classe
         [ProprieteAutomatizedAttribute(Cle = "Sort", ValeurParDefaut = true)]
         public bool IsTriCroissant
         {
-            get { return _TypeTriAlphaNumerique == EnumTri.ASC; }
-            set { _TypeTriAlphaNumerique = value ? EnumTri.ASC : EnumTri.DESC; }
+            get { return _TypeTriAlphaNumerique == EnumTri.Croissant; }
+            set { _TypeTriAlphaNumerique = value ? EnumTri.Croissant : EnumTri.Decroissant; }
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace MyBuilder.BI.BI.Classe
     /// </summary>
     [DebuggerDisplay("Nom = {Nom}")]
     [ClasseAutomatized(Cle = "Liaison")]
-    public sealed partial class Liaison : INom, ICopyable
+    public sealed partial class Liaison : INom, ICopyable, IEnregistrable
     {
         /// <summary>
         /// The model is neither initialised nor persisted; it comes from the constructor or from
@@ -217,7 +217,7 @@ namespace MyBuilder.BI.BI.Classe
             // must already be set on this instance.
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, _monChamp, "Champ");
             Nom = groupe.GetProprieteAndRemove("Libelle", defaut: string.Empty, convert: x => x);
-            retourErreur.AddRange(groupe.GetListAndRemove(LiaisonDetails, isChargerDepuisGray, args, "LiaisonDetail", defaultValue: null, createItem: CreerLiaisonDetail));
+            retourErreur.AddRange(groupe.GetListAndRemove(LiaisonDetails, isChargerDepuisGray, args, "LiaisonDetail", cleGray: null, valeurParDefaut: CreerLiaisonDetail));
             return retourErreur;
         }
 

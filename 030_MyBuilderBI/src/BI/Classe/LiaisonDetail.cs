@@ -16,7 +16,7 @@ namespace MyBuilder.BI.BI.Classe
     ///     Une liaison se décompose en plusieurs LiaisonDetail qui représente une table et un champ
     /// </summary>
     [ClasseAutomatized(Cle = "LiaisonDetail", HasPreCharger = true, HasPreEnregistrer = true)]
-    public sealed partial class LiaisonDetail : ICopyable
+    public sealed partial class LiaisonDetail : ICopyable, IEnregistrable
     {
         /// <summary>
         /// Set only by the internal constructor; the public constructors leave it null, and
@@ -144,7 +144,7 @@ namespace MyBuilder.BI.BI.Classe
         public void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
         {
             PreEnregistrer(groupe);
-            groupe.AjouterValeur(_simpleJointure, "SimpleJointure", defaultValue: EnumJointureSimple.Tous);
+            groupe.AjouterValeur(_simpleJointure, "SimpleJointure", defaut: EnumJointureSimple.Tous);
         }
 
         public void Copy(ICopyable elementACopier, CopyArgs copyArgs)

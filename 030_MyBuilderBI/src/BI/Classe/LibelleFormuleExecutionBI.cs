@@ -15,7 +15,7 @@ namespace MyBuilder.BI.BI.Classe
         public LibelleFormuleExecutionBI(LibelleFormule libelle, string nom)
         {
             FormuleBI = libelle;
-            Nom = nom;
+            Name = nom;
             Identifiant = libelle.Identifiant;
             FormuleTelbeZa = libelle.FormuleTelbeZa;
             Calcul = libelle.Calcul;
@@ -29,7 +29,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         ///     Le nom du champ
         /// </summary>
-        public string Nom { get; }
+        public string Name { get; }
 
         /// <summary>
         ///     Retourne un identifiant unique qui est propre au champ MyBI
@@ -51,7 +51,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         /// Labels are never aggregated; the setters below do nothing by design.
         /// </summary>
-        public EnumAgregation Agregation => EnumAgregation.AUCUNE;
+        public EnumAgregation Agregation => EnumAgregation.Aucune;
 
 
         public void SetAgregation(EnumAgregation agreg)

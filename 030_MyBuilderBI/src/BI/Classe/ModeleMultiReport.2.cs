@@ -19,7 +19,7 @@ public sealed partial class ModeleMultiReport : IModeleSource
     /// </summary>
     protected IEnumerable<ChampBase> GetInternalLesChamps()
     {
-        foreach (var report in UR.SousReportList)
+        foreach (var report in _Report.SousReportList)
         {
             var champGroupe = new ChampGroupe(report.Identifiant, report.Nom, null, report);
             champGroupe.Liste.AddRange(report.GetChamps().GetActifs());

@@ -158,7 +158,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <returns>Le type du modèle.</returns>
         public EnumTypeModele GetTypeModele()
         {
-            return EnumTypeModele.Normal;
+            return EnumTypeModele.Simple;
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace MyBuilder.BI.BI.Classe
         /// </summary>
         public EnumTypeRequeteur TypeRequeteur
         {
-            get { return EnumTypeRequeteur.RequeteurClassique; }
+            get { return EnumTypeRequeteur.SQL; }
         }
 
         /// <summary>

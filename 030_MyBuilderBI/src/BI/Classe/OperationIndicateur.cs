@@ -14,7 +14,7 @@ using System.Linq;
 namespace MyBuilder.BI.BI.Classe
 {
 	[ClasseAutomatizedAttribute(Cle = "IndicatorOperation", HasPreEnregistrer = true, HasPostCopy = true)]
-	public sealed class OperationIndicateur : IReadOnlyOperationIndicateur, ICopyable, IEnregistrable
+	public sealed partial class OperationIndicateur : IReadOnlyOperationIndicateur, ICopyable, IEnregistrable
 	{
 		private readonly Func<EnumOperation> m_FuncOperation;
 
@@ -250,7 +250,7 @@ namespace MyBuilder.BI.BI.Classe
 			case EnumOperation.Variation:
 				groupe.AjouterValeur("IsRankOnRow", "DifVarIsRow");
 				break;
-			case EnumOperation.Aucun:
+			case EnumOperation.Aucune:
 				break;
 			}
 			// Overwrites any identifier read by Charger; if ChargerChamp has not resolved a field,
@@ -389,7 +389,7 @@ namespace MyBuilder.BI.BI.Classe
 			Postinit(groupe);
 			// Only the current keys are written, never the "Op..." ones, so a file loaded through
 			// the "Op..." keys is written back under the operation-specific keys. For
-			// EnumOperation.Aucun none of the reference values are saved.
+			// EnumOperation.Aucune none of the reference values are saved.
 			if (GetOperation() == EnumOperation.Pourcentage)
 			{
 				groupe.AjouterValeur(IsReferenceLigne, "IsRefRow", defaut: false);

@@ -25,7 +25,7 @@ using MyTranslation.FW;
 namespace MyBuilder.BI.BI.Classe
 {
     [ClasseAutomatized(Cle =  "Podium", HasPreEnregistrer = true, HasPostCharger = true)]
-    public class Podium : IReadOnlyPodium, ICopyable, IEnregistrable
+    public partial class Podium : IReadOnlyPodium, ICopyable, IEnregistrable
     {
         #region variables
         private readonly ChampReport champDimension;
@@ -63,8 +63,8 @@ namespace MyBuilder.BI.BI.Classe
         /// </summary>
         private void InverserSiTriCroissant(bool isChargerDepuisGray)
         {
-            if (this.champDimension.Tri.TypeTri != EnumTri.NonTrie)
-                this.champDimension.Tri = this.champDimension.InstancierTri(EnumTri.NonTrie);
+            if (this.champDimension.Tri.TypeTri != EnumTri.Aucun)
+                this.champDimension.Tri = this.champDimension.InstancierTri(EnumTri.Aucun);
             if (!isChargerDepuisGray)
                 return;
             if (!this.IsTriCroissant())

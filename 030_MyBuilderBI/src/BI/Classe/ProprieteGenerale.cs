@@ -424,7 +424,7 @@ namespace MyBuilder.BI.BI.Classe
 				// This property is write-only and is never saved, because its attribute sets
 				// ConditionEnregistrer to false. It exists only to translate the legacy boolean
 				// into AffectationFormat while loading.
-				this.AffectationFormat = value ? EnumAffectationFormat.Affecter : EnumAffectationFormat.PasDeMiseEnForme;
+				this.AffectationFormat = value ? EnumAffectationFormat.Affecter : EnumAffectationFormat.NePasAffecter;
 			}
 		}
 

@@ -236,7 +236,7 @@ namespace MyBuilder.BI.BI.Classe
                 // added to the report's where filter.
                 var groupeReport = new FiltreGroupe(m_Report.GenererIdentifiant(false, MyKernel.BI.BI.Classe.Filtre.IdentifiantParDefaut), m_Report.FiltreWhere)
                 {
-                    Operateur = EnumOperateurLogique.Et
+                    Operateur = EnumOperateurLogique.And
                 };
 
                 m_Report.FiltreWhere.Liste.Add(groupeReport);
@@ -267,7 +267,7 @@ namespace MyBuilder.BI.BI.Classe
                             // Left and Inner joins keep only rows where the first field has a
                             // value, and Right and Inner joins keep only rows where the second
                             // field has a value. So an Inner join adds two filters.
-                            if (itemJointureAll.Key.Type == EnumJointure.Left || itemJointureAll.Key.Type == EnumJointure.Inner)
+                            if (itemJointureAll.Key.Type == EnumJointure.Gauche || itemJointureAll.Key.Type == EnumJointure.Simple)
                             {
                                 var filtre1 = new FiltreReport(m_Report, v_ObtenirNomFiltreMultiReport(groupeReport),groupeReport)
                                 {
@@ -282,7 +282,7 @@ namespace MyBuilder.BI.BI.Classe
                                 GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltre(filtre1, false);
                                 groupeReport.Liste.Add(filtre1);
                             }
-                            if (itemJointureAll.Key.Type == EnumJointure.Right || itemJointureAll.Key.Type == EnumJointure.Inner)
+                            if (itemJointureAll.Key.Type == EnumJointure.Droite || itemJointureAll.Key.Type == EnumJointure.Simple)
                             {
                                 var filtre2 = new FiltreReport(m_Report, v_ObtenirNomFiltreMultiReport(groupeReport), groupeReport)
                                 {

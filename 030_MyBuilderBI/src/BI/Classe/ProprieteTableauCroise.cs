@@ -15,7 +15,7 @@ namespace MyBuilder.BI.BI.Classe
     /// La classe permet de stocker les options de calcul et d'affichage d'un tableau croisé
     /// </summary>
     [ClasseAutomatized(Cle = "PropertyCrossedTable", HasPreCharger = true)]
-    public sealed partial class ProprieteTableauCroise : ICopyable
+    public sealed partial class ProprieteTableauCroise : ICopyable, IEnregistrable
     {
         public string Cle => PROP_CLE;
 

@@ -19,7 +19,7 @@ namespace MyBuilder.BI.BI.Classe
     /// Classe dont le rôle est de stocker les informations relatives aux totaux d'une ligne, d'une colonne ou d'un listing
     /// </summary>
     [ClasseAutomatized(Cle = "PropertyTotal", HasPostCharger = true)]
-    public sealed partial class ProprieteTotal : ICopyable
+    public sealed partial class ProprieteTotal : ICopyable, IEnregistrable
     {
         public string Cle => PROPTOTAL_CLE;
 
@@ -136,22 +136,21 @@ namespace MyBuilder.BI.BI.Classe
             string sousTotal = isSousTotal ? Traduction.rs_SousTotaux : string.Empty;
             switch (agregation)
             {
-                case EnumAgregation.AutomatiqueNombre:
-                case EnumAgregation.AutomatiqueTexte:
+                case EnumAgregation.Defaut:
                     return Traduction.rs_Total + sousTotal;
-                case EnumAgregation.Sans:
+                case EnumAgregation.Aucune:
                     return sousTotal;
                 case EnumAgregation.Somme:
                     return Traduction.rs_Somme + sousTotal;
                 case EnumAgregation.Moyenne:
                     return Traduction.rs_Moyenne + sousTotal;
-                case EnumAgregation.Maxi:
+                case EnumAgregation.Maximum:
                     return Traduction.rs_Maximum + sousTotal;
-                case EnumAgregation.Mini:
+                case EnumAgregation.Minimum:
                     return Traduction.rs_Minimum + sousTotal;
-                case EnumAgregation.Nombre:
+                case EnumAgregation.NombreDe:
                     return Traduction.rs_NombreDe + sousTotal;
-                case EnumAgregation.NombreDif:
+                case EnumAgregation.NombreDeSansDoublon:
                     return Traduction.rs_NombreDeSansDoublon + sousTotal;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -180,7 +179,7 @@ namespace MyBuilder.BI.BI.Classe
 
                     // NombreDif is the only aggregation built with the two extra flags set to
                     // true.
-                    if (eFoncAgreg.IsIn(EnumAgregation.NombreDif))
+                    if (eFoncAgreg.IsIn(EnumAgregation.NombreDeSansDoublon))
                         Totaux.Add(new Total(eFoncAgreg, true, true) { Libelle = ProprieteTotal.GetLibelle(eFoncAgreg, type == EnumTypeTotal.SousTotal) });
                     else
                         Totaux.Add(new Total(eFoncAgreg) { Libelle = ProprieteTotal.GetLibelle(eFoncAgreg, type == EnumTypeTotal.SousTotal) });

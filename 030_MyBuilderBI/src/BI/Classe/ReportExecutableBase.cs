@@ -40,7 +40,8 @@ namespace MyBuilder.BI.BI.Classe
         HasPreCharger = true, HasPostCopy = true, InitialiserAuCharger = false)]
     [DebuggerDisplay("{TypeReport} - {ProprieteGenerale.TitreReport.TexteOrigine} - Id:{Identifiant}")]
     public abstract class ReportExecutableBase : ReportBase, IGestionnaireChamp, IChampOwner, IReportMiseEnForme,
-        IReportDataSourceTableau, IReportTotal, IReadOnlyReportRupture, IFiltreOwner, IEnregistrable
+        IReportDataSourceTableau, IReportTotal, IReadOnlyReportRupture, IFiltreOwner, IEnregistrable, INom,
+        IGenerateurIdentifiant<IChampBase>, IGenerateurIdentifiant<FiltreBase>, IGenerateurIdentifiant<ReportExecutableBase>
     {
         private readonly EspionGC _espionGC;
         private string _identifiantTblCroiseDynamique;
@@ -951,6 +952,7 @@ namespace MyBuilder.BI.BI.Classe
                 return new SourceReportLocale(sl);
             }
 
+#if PERSISTANCE_PROJET_CLIENT
             var spb = source as SourceProjetBuilder;
             if (spb != null)
             {
@@ -968,6 +970,7 @@ namespace MyBuilder.BI.BI.Classe
             {
                 return new SourceReportProjetServeur(sps);
             }
+#endif
             throw new InterneException("Source non gérée");
         }
 
@@ -1034,7 +1037,7 @@ namespace MyBuilder.BI.BI.Classe
                 return RetourAvecErreur.OperationReussie;
             }
 
-            Gestionnaire = Source?.GenererGestionnaireFichier();
+            Gestionnaire = Source?.GetGestionnaireFichier();
 
             // For a MySystem file model, the manager created from the project and the file model
             // replaces the one from the source. If that creation fails, the source's manager stays
@@ -1540,7 +1543,7 @@ namespace MyBuilder.BI.BI.Classe
                 // them. A report alone on its source contributes only its own WHERE filter.
                 if (retour.Keys.Count(x => x.Source.IdentifiantUnique == report.Source.IdentifiantUnique) > 1)
                 {
-                    var filtreGroupSousReport = new FiltreGroupe($"{report.Modele.Identifiant}{StringHelper.GenererChaineAleatoire(4)}", filtreGroup) { Operateur = EnumOperateurLogique.Ou };
+                    var filtreGroupSousReport = new FiltreGroupe($"{report.Modele.Identifiant}{StringHelper.GenererChaineAleatoire(4)}", filtreGroup) { Operateur = EnumOperateurLogique.Or };
                     var sousReportMemeSource = retour.Keys.Where(x => x.Source != null ? string.CompareOrdinal(x.Source.IdentifiantUnique, report.Source.IdentifiantUnique) == 0 : false);
                     foreach (var sousReport in sousReportMemeSource)
                     {
@@ -1648,7 +1651,7 @@ namespace MyBuilder.BI.BI.Classe
 
             // The aggregation is recomputed here from the role, qualification and type. This
             // replaces any aggregation copied from a calculated field above.
-            nouveauChampReport.Agregation = ChampReportHelper.GetAgregation(fonction, nouveauChampReport.Qualification, nouveauChampReport.Type, EnumAgregation.Aucun);
+            nouveauChampReport.Agregation = ChampReportHelper.GetAgregation(fonction, nouveauChampReport.Qualification, nouveauChampReport.Type, EnumAgregation.Aucune);
             // The name is made unique against this report's destination fields, so adding the same
             // source field twice yields two distinct names.
             nouveauChampReport.Nom = NomHelper.NouveauNom<ChampReport>(EnumererChampDest<ChampReport>(), nouveauChampReport.Nom);
@@ -1706,11 +1709,11 @@ namespace MyBuilder.BI.BI.Classe
                     return ChampRuptures;
                 case EnumFonction.Cellule:
                     return ChampCellules;
-                case EnumFonction.FormatSeuilBas:
+                case EnumFonction.SeuilBas:
                     return ChampSeuilBas;
-                case EnumFonction.FormatSeuilHaut:
+                case EnumFonction.SeuilHaut:
                     return ChampSeuilHaut;
-                case EnumFonction.ListeDeroulante:
+                case EnumFonction.Liste:
                     return ChampListeDeroulantes;
                 case EnumFonction.Invite:
                     return ChampInvites;
@@ -3024,7 +3027,7 @@ namespace MyBuilder.BI.BI.Classe
                     // With a single graduation, both refer to the same ChampReport, which then
                     // sits in both threshold lists.
                     var champSeuilBas = champsGraduations[0];
-                    champSeuilBas.Fonction = EnumFonction.FormatSeuilBas;
+                    champSeuilBas.Fonction = EnumFonction.SeuilBas;
                     // The gray zone formula is converted from the name before the name is trimmed.
                     // The formula is therefore built from the untrimmed name.
                     var pinkText = Champ.RemplacerFormulesZoneGray(champSeuilBas.Nom, champSeuilBas.TexteFormule.Langue);
@@ -3033,7 +3036,7 @@ namespace MyBuilder.BI.BI.Classe
                     ChampSeuilBas.Add(champSeuilBas);
 
                     var champSeuilHaut = champsGraduations.Last();
-                    champSeuilHaut.Fonction = EnumFonction.FormatSeuilHaut;
+                    champSeuilHaut.Fonction = EnumFonction.SeuilHaut;
                     pinkText = Champ.RemplacerFormulesZoneGray(champSeuilHaut.Nom, champSeuilHaut.TexteFormule.Langue);
                     champSeuilHaut.Nom = SupprimerEspacesZones(champSeuilHaut.Nom);
                     champSeuilHaut.TexteFormule.SetTexteOrigine(pinkText, champSeuilHaut.TexteFormule.Langue);
@@ -3127,7 +3130,7 @@ namespace MyBuilder.BI.BI.Classe
                 // Fields without a source and without an aggregation formula have the spreadsheet
                 // fields in their formula replaced by report fields. A formula that fails to
                 // interpret is left as it is.
-                foreach (var champ in GetChampsReport(true, true, false).Where(x => x.ChampSource == null && x.AgregationFormule == EnumAgregationFormule.Aucun))
+                foreach (var champ in GetChampsReport(true, true, false).Where(x => x.ChampSource == null && x.AgregationFormule == EnumAgregationFormule.Aucune))
                 {
                     var modeleFichier = Modele as ModeleFichier;
                     var retour = MyKernel.BI.Execution.Interpreteur.Interpreter(champ.TexteFormule, false, new ContainerGenerateurIdentifiantChamp(this), this, GetProjet(), modeleFichier != null ? OptionRegionaleHelper.GetNumberFormatInfo(modeleFichier) : null, modeleFichier != null ? OptionRegionaleHelper.GetDateTimeFormatInfo(modeleFichier) : null);
@@ -3143,7 +3146,7 @@ namespace MyBuilder.BI.BI.Classe
                 // Legacy listing totals are stored under the column-cube key. They are appended to
                 // the listing totals, with the position read separately. The position defaults to
                 // Falsch when it is absent.
-                retourAvecListErreur.AddRange(groupeDico.GetListAndRemove(ProprieteListing.ProprieteTotalListing.Totaux, false, args, ConstantePersistance.CLE_COLUMN_CUBE, null, x => new Total(GroupePersistantDicoExtentions.GetPropriete(x, ConstantePersistance.CLE_FIELD_IDENTIFIANT, null), false, EnumAgregation.Aucun)));
+                retourAvecListErreur.AddRange(groupeDico.GetListAndRemove(ProprieteListing.ProprieteTotalListing.Totaux, false, args, ConstantePersistance.CLE_COLUMN_CUBE, null, x => new Total(GroupePersistantDicoExtentions.GetPropriete(x, ConstantePersistance.CLE_FIELD_IDENTIFIANT, null), false, EnumAgregation.Aucune)));
                 ProprieteListing.ProprieteTotalListing.PositionTotal = groupeDico.GetProprieteAndRemove<EnumPositionElement>(ConstantePersistance.CLE_FIELD_POSITION, EnumPositionElement.Falsch);
             }
 

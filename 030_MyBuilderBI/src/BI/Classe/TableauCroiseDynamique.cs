@@ -72,7 +72,7 @@ namespace MyBuilder.BI.BI.Classe
         /// Unlike the segment settings, these properties read the report on every call and follow
         /// its current state.
         /// </summary>
-        public bool IsTableauCroise => _report.TypeReport == EnumTypeReport.SqlTableauCroise;
+        public bool IsTableauCroise => _report.TypeReport == EnumTypeReport.TableauCroise;
 
         /// <summary>
         /// Totals are on as soon as at least one row total is configured; an empty list means none.
@@ -89,7 +89,7 @@ namespace MyBuilder.BI.BI.Classe
 
         public bool IsIndicateurEnAmont => _report.ProprieteTableauCroise.IsPositionIndicateurAmont;
 
-        public bool IsIndicateurEnLigne => _report.ProprieteGenerale.AlignementIndicateur == EnumAlignementIndicateur.EnLigne;
+        public bool IsIndicateurEnLigne => _report.ProprieteGenerale.AlignementIndicateur == EnumAlignementIndicateur.Ligne;
 
         /// <summary>
         /// True when either the column labels or the row labels are shown.

@@ -37,7 +37,7 @@ namespace MyBuilder.BI.BI.Classe
     /// below implement.
     /// </summary>
     [ClasseAutomatized(Cle = nameof(Total), HasPostCopy = true, HasPreEnregistrer = true, HasPostCharger = true)]
-    public sealed class Total : IReadOnlyTotal
+    public sealed partial class Total : IReadOnlyTotal, ICopyable, IEnregistrable
     {
         IChampOwner _donneeOwner;
         string _libelle;

@@ -1,0 +1,32 @@
+namespace MyBuilder.BI.BI.Classe
+{
+    // The report that owns each of these elements: a field of the pieces of their classes that are not in the
+    // snapshot, set by their constructors and ChangeOwner (written from their callers).
+    public partial class ChampReport
+    {
+        private ReportExecutableBase _ReportOwner;
+    }
+
+    public sealed partial class ProprieteMultiReport
+    {
+        private ReportExecutableBase m_Report;
+    }
+
+    public sealed partial class ProprieteGenerale
+    {
+        private ReportExecutableBase report;
+    }
+
+    public sealed partial class LiaisonDetail
+    {
+        private ReportExecutableBase _report;
+    }
+}
+
+namespace MyBuilder.BI.BI.Classe
+{
+    public sealed partial class Liaison
+    {
+        private ReportExecutableBase _report;
+    }
+}
