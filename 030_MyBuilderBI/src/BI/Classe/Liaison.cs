@@ -97,7 +97,7 @@ namespace MyBuilder.BI.BI.Classe
                 // Detaching from the source and moving to this model must happen before an id is
                 // generated, so the id belongs to the right owner.
                 _monChamp.ChampSource = null;
-                _monChamp.ChangeOwner(_model);
+                _monChamp.ChangeOwner(_model, false);
                 if (string.IsNullOrEmpty(_monChamp.Identifiant))
                     _model.GenererEtModifierId(_monChamp, name: Nom, addToCollection: true);
                 _monChamp.IsChampLiaison = true;

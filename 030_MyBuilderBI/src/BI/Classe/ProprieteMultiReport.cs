@@ -234,7 +234,7 @@ namespace MyBuilder.BI.BI.Classe
             {
                 // All the not-empty filters made from the joins go into one AND group that is
                 // added to the report's where filter.
-                var groupeReport = new FiltreGroupe(m_Report.GenererIdentifiant(false, MyKernel.BI.BI.Classe.Filtre.IdentifiantParDefaut), m_Report.FiltreWhere)
+                var groupeReport = new FiltreGroupe(m_Report.GenererIdentifiant<FiltreBase>(false, MyKernel.BI.BI.Classe.Filtre.IdentifiantParDefaut), m_Report.FiltreWhere)
                 {
                     Operateur = EnumOperateurLogique.And
                 };

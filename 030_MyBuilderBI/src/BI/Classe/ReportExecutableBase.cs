@@ -1195,7 +1195,7 @@ namespace MyBuilder.BI.BI.Classe
                     }
                     else
                     {
-                        champ.Masque = FabriqueMasqueAffichage.CreerMasque(EnumMasqueAffichage.Defaut);
+                        champ.Masque = FabriqueMasqueAffichage.CreerMasque(EnumMasqueAffichage.MasqueStandard);
                     }
                 }
             }
