@@ -5,9 +5,6 @@ namespace OAuthClient
 	// The types that the interfaces of OAuthClient.10.cs name in their signatures and that no part holds.
 	// No caller in the build names a member of them yet: each gets the members its callers use when they come in.
 
-	/// <summary>The date and time formats of a session (IDataSession.GetTimeFormat/GetTimeFormatAlt).</summary>
-	internal class SessionSettings { }
-
 	/// <summary>A block of a stored stream (OpenBlock/StreamOpenAt).</summary>
 	internal class DataStream { }
 
