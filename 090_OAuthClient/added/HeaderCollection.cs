@@ -11,6 +11,10 @@ namespace OAuthClient
 		{
 		}
 
+		public HeaderCollection(IDictionary source) : base(source)
+		{
+		}
+
 		public HeaderCollection(int capacity) : base(capacity)
 		{
 		}

@@ -6,7 +6,7 @@ namespace OAuthClient {
 	/// A branch of a select. It matches a value exactly, by glob or by regular expression, and runs
 	/// its children on a match.
 	/// </summary>
-	internal sealed class CaseKeyword : KeywordBase {
+	internal sealed partial class CaseKeyword : KeywordBase {
 		private string keywordName;
 		private Regex pattern;
 		private ValueExpression valueExpr;

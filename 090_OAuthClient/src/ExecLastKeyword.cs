@@ -5,7 +5,7 @@ namespace OAuthClient {
     /// The "last" block runs its child keywords in order. It is valid only directly inside a call
     /// or enum and takes no attributes; both rules are enforced at parse time.
     /// </summary>
-    sealed class ExecLastKeyword : KeywordBase {
+    sealed partial class ExecLastKeyword : KeywordBase {
         private string name;
         private ElementNode node;
 

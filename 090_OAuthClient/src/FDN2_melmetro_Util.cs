@@ -22,7 +22,7 @@ namespace OAuthClient
 		{
 		}
 	}
-	sealed class ParameterValue
+	sealed partial class ParameterValue
 	{
 		internal string Value = "";
 		public ParameterValue()

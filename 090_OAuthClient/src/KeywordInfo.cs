@@ -6,7 +6,7 @@ namespace OAuthClient {
     /// Describes one script keyword: its local name, its full name under each of the mirorel, api and
     /// arc prefixes, and the aliases that Matches also accepts.
     /// </summary>
-    internal sealed class KeywordInfo {
+    internal sealed partial class KeywordInfo {
         private string keyword;
         private string mirorelName;
         private string apiName;

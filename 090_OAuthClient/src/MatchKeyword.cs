@@ -7,7 +7,7 @@ namespace OAuthClient {
     /// The match block runs its children when the value matches the pattern and runs the attached
     /// else block otherwise.
     /// </summary>
-    sealed class MatchKeyword : KeywordBase, IExecutable {
+    sealed partial class MatchKeyword : KeywordBase, IExecutable {
         private string name;
         private int matchType;
         private ValueExpression patternExpression;

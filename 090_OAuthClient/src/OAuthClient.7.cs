@@ -3,7 +3,7 @@ using System.Net.Sockets;
 using MelmeTro;
 
 namespace OAuthClient {
-internal sealed class CatchNode:KeywordBase{
+internal sealed partial class CatchNode:KeywordBase{
   private string name;
   private ValueExpression codeExpression;
   private bool caught;
@@ -660,7 +660,7 @@ internal sealed class ScriptContext:MIRORELContext{
 internal sealed class BreakException:ScriptException{
   public BreakException(ElementNode a):base("mirorel:break","mirorel:break can only be used within a loop or call.",a) {}
 }
-internal sealed class ContinueNode:KeywordBase{
+internal sealed partial class ContinueNode:KeywordBase{
   private string name;
   private ElementNode node;
   public ContinueNode(ElementNode a) {

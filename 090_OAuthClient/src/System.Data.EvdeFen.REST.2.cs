@@ -77,7 +77,7 @@ namespace OAuthClient
         }
     }
 
-    internal sealed class FeedDeduplicator : ICompilable
+    internal sealed partial class FeedDeduplicator : ICompilable
     {
 
         /// <summary>
@@ -367,7 +367,7 @@ namespace OAuthClient
         }
     }
 
-    internal sealed class MirorelScriptRunner : ScriptParserBase, IScriptHandler
+    internal sealed partial class MirorelScriptRunner : ScriptParserBase, IScriptHandler
     {
         public bool wrapInScript = true;
         private string errors;
@@ -763,7 +763,7 @@ namespace OAuthClient
         }
     }
 
-    internal sealed class FinallyElement : KeywordBase
+    internal sealed partial class FinallyElement : KeywordBase
     {
         internal static KeywordInfo FinallyKeyword = new KeywordInfo("finally", "mirorel:finally", "api:finally", "arc:finally", System.Array.Empty<string>());
         private string name;
@@ -845,7 +845,7 @@ namespace OAuthClient
         }
     }
 
-    internal sealed class FirstElement : KeywordBase
+    internal sealed partial class FirstElement : KeywordBase
     {
         internal static KeywordInfo FirstKeyword = new KeywordInfo("first", "mirorel:first", "api:first", "arc:first", System.Array.Empty<string>());
         private string name;
@@ -926,7 +926,7 @@ namespace OAuthClient
         }
     }
 
-    internal class IfElement : KeywordBase, IExecutable
+    internal partial class IfElement : KeywordBase, IExecutable
     {
 
         private static LruCache<string, bool> expressionCache = new LruCache<string, bool>();
@@ -1604,7 +1604,7 @@ namespace OAuthClient
         }
     }
 
-    internal sealed class ImportElement : KeywordBase
+    internal sealed partial class ImportElement : KeywordBase
     {
         internal static KeywordInfo ImportKeyword = new KeywordInfo("import", "mirorel:import", "api:import", "arc:import", System.Array.Empty<string>());
         private string name;

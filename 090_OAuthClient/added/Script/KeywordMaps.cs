@@ -1,0 +1,48 @@
+namespace OAuthClient
+{
+	// The keywords, receivers and parse handlers name the members of KeywordBase (nyp, nyI), ICompilable (fz),
+	// ScriptParserBase and IScriptHandler under their own names: one line a member leads each name to its own.
+
+	internal sealed partial class CatchNode { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Generate(builder); } }
+	internal sealed partial class ContinueNode { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Generate(builder); } }
+	internal sealed partial class CaseKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Run(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } }
+	internal sealed partial class MatchKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Accept(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } }
+	internal sealed partial class ExecLastKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Accept(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } }
+	internal sealed partial class FinallyElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); } }
+	internal sealed partial class FirstElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); } }
+	internal partial class IfElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); } }
+	internal sealed partial class ImportElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); } }
+	internal sealed partial class FeedDeduplicator { void ICompilable.fz(ExecutionContext2 context, Item item) { this.AddItem(context, item); } }
+
+	internal sealed partial class MirorelScriptRunner
+	{
+		void ScriptParserBase.nyA(string text) { this.WriteOutput(text); }
+		void ScriptParserBase.nys(string text) { this.HandleDeclaration(text); }
+		void ScriptParserBase.LQ(string namespaceUri, string localName, string rawName, bool empty) { this.CloseElement(namespaceUri, localName, rawName, empty); }
+		void ScriptParserBase.nyf(string text) { this.HandleWhitespace(text); }
+		void ScriptParserBase.Gs(int code, string name) { this.HandleEntityRef(code, name); }
+		void ScriptParserBase.Gf(string name, string[] arguments) { this.HandleDirective(name, arguments); }
+		void ScriptParserBase.nyG(string text) { this.AppendText(text); }
+		void ScriptParserBase.nyh(string text) { this.PrintComment(text); }
+		void ScriptParserBase.nyX(string text) { this.PrintProcessingInstruction(text); }
+		void ScriptParserBase.GG(string target, string data) { this.HandleAttribute(target, data); }
+		void ScriptParserBase.Ln(string namespaceUri, string localName, string rawName, bool empty) { this.CloseEmptyElement(namespaceUri, localName, rawName, empty); }
+		void ScriptParserBase.Gh(string prefix, string namespaceUri) { this.HandleEndAttribute(prefix, namespaceUri); }
+		RootDirective IScriptHandler.nyA() { return this.GetRootBlock(); }
+		void IScriptHandler.nww(ExecutionContext2 context) { this.Execute(context); }
+	}
+}
+
+namespace OAuthClient
+{
+	// The names under which the keywords call KeywordInfo and ParameterValue.
+	internal sealed partial class KeywordInfo
+	{
+		public string r(ElementNode node) { return this.ResolveKeyword(node); }
+		public bool P(string name) { return this.Matches(name); }
+		public static string W(string qualifiedName, string name) { return Qualify(qualifiedName, name); }
+		public static void H(ParseContext context) { RegisterPrefixes(context); }
+	}
+
+	internal sealed partial class ParameterValue { internal string v { get { return this.Value; } } }
+}
