@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using GalroVik.FW.Helper;
 using Ionic.Zip;
 using MyCore.FW.Helper;
@@ -43,6 +44,9 @@ public sealed partial class ServicePersistanceMySystemZip
     private const string _CLE_AUDIT_DUREE = "AuditDureeConservationEnJours";
     private const string _CLE_PROGRAMME = "Programme";
     private const string _CLE_NOM_PROGRAMME = "NomProgramme";
+    // balise d'une liste et attribut de sa clé dans le XML qu'écrit ConvertisseurToXML
+    private const string _BALISE_LISTE = "Liste";
+    private const string _ATTRIBUT_CLE = "Cle";
 
     #region entrées de l'archive
 
@@ -64,9 +68,10 @@ public sealed partial class ServicePersistanceMySystemZip
     }
 
     /// <summary>
-    /// Le groupe de l'entrée (binaire si l'extension finit par 'b', XML sinon), null quand l'archive ne l'a pas.
+    /// La donnée de l'entrée (binaire si l'extension finit par 'b', XML sinon), de la sorte de sa racine (liste ou groupe),
+    /// null quand l'archive ne l'a pas.
     /// </summary>
-    private GroupePersistantDico LireEntree(string nomEntree)
+    private DonneePersistanteBase LireDonnee(string nomEntree)
     {
         nomEntree = SupprimerFinalDoubleSlachSlash(nomEntree);
         if (!_fichierSource.ContainsEntry(nomEntree))
@@ -80,11 +85,24 @@ public sealed partial class ServicePersistanceMySystemZip
         string extension = PathHelper.GetExtension(nomEntree);
         if (!string.IsNullOrEmpty(extension) && extension.Last() == 'b')
         {
-            return ChargerBinaire(ms).ToGroupePersistantBinaire().ToGroupePersistantDico();
+            return ChargerBinaire(ms);
         }
 
-        return ConvertisseurFromXML.GroupeFromXML(ms, null, false);
+        XElement racine = XElement.Load(ms, LoadOptions.PreserveWhitespace);
+        if (racine.Name.LocalName != _BALISE_LISTE)
+        {
+            return ConvertisseurFromXML.GroupeFromXML(racine.CreateReader(), null, false);
+        }
+
+        GroupePersistantList liste = new GroupePersistantList((string)racine.Attribute(_ATTRIBUT_CLE));
+        ConvertisseurFromXML.RemplirFromXML(liste, racine.CreateReader());
+        return liste;
     }
+
+    /// <summary>
+    /// Le groupe de l'entrée, null quand l'archive ne l'a pas.
+    /// </summary>
+    private GroupePersistantDico LireEntree(string nomEntree) => (GroupePersistantDico)LireDonnee(nomEntree);
 
     /// <summary>
     /// Le groupe de la première entrée présente parmi les noms (le XML avant le binaire), vide si aucune.
@@ -95,10 +113,10 @@ public sealed partial class ServicePersistanceMySystemZip
         {
             foreach (string nomEntree in nomsEntree)
             {
-                GroupePersistantDico groupe = LireEntree(nomEntree);
-                if (groupe != null)
+                DonneePersistanteBase donnee = LireDonnee(nomEntree);
+                if (donnee != null)
                 {
-                    return RetourAvecErreurHelper.Create(groupe.ToGroupePersistantBinaire());
+                    return RetourAvecErreurHelper.Create(donnee.ToGroupePersistantBinaire());
                 }
             }
 
@@ -472,28 +490,28 @@ public sealed partial class ServicePersistanceMySystemZip
     public override RetourAvecErreur<GroupePersistantBinaire> ChargerServeursFTP() => ChargerEntree(_NOM_FICHIER_FTP);
 
     public override RetourAvecErreur EnregistrerServeursFTP(GroupePersistantBinaire groupe) =>
-        EcrireEntree(_NOM_FICHIER_FTP, groupe.ToGroupePersistantDico(), EnumTypeStockageFichier.XML);
+        EcrireEntree(_NOM_FICHIER_FTP, groupe.ToDonneePersistante(), EnumTypeStockageFichier.XML);
 
     public override RetourAvecErreur<GroupePersistantBinaire> ChargerIdentifiantConnexion() => ChargerEntree(_NOM_FICHIER_IDENTIFIANT_CONNEXION);
 
     public override RetourAvecErreur EnregistrerIdentifiantConnexion(GroupePersistantBinaire groupe) =>
-        EcrireEntree(_NOM_FICHIER_IDENTIFIANT_CONNEXION, groupe.ToGroupePersistantDico(), EnumTypeStockageFichier.XML);
+        EcrireEntree(_NOM_FICHIER_IDENTIFIANT_CONNEXION, groupe.ToDonneePersistante(), EnumTypeStockageFichier.XML);
 
     public override RetourAvecErreur<GroupePersistantBinaire> ChargerProprietesOneDrives() => ChargerEntree(_NOM_FICHIER_ONE_DRIVE);
 
     public override RetourAvecErreur EnregistrerProprietesOneDrives(GroupePersistantBinaire groupe) =>
-        EcrireEntree(_NOM_FICHIER_ONE_DRIVE, groupe.ToGroupePersistantDico(), EnumTypeStockageFichier.XML);
+        EcrireEntree(_NOM_FICHIER_ONE_DRIVE, groupe.ToDonneePersistante(), EnumTypeStockageFichier.XML);
 
     public override RetourAvecErreur<GroupePersistantBinaire> ChargerTokensOAuth() => ChargerEntree(_NOM_FICHIER_OAUTH);
 
     public override RetourAvecErreur EnregistrerTokensOAuth(GroupePersistantBinaire groupe) =>
-        EcrireEntree(_NOM_FICHIER_OAUTH, groupe.ToGroupePersistantDico(), EnumTypeStockageFichier.XML);
+        EcrireEntree(_NOM_FICHIER_OAUTH, groupe.ToDonneePersistante(), EnumTypeStockageFichier.XML);
 
     public override RetourAvecErreur<GroupePersistantBinaire> ChargerEmailErreurParDefaut(EnumProduit produit) =>
         ChargerEntree(string.Format(_NOM_FICHIER_EMAIL_ERREUR, produit));
 
     public override RetourAvecErreur EnregistrerEmailErreurParDefaut(GroupePersistantBinaire groupe, EnumProduit produit) =>
-        EcrireEntree(string.Format(_NOM_FICHIER_EMAIL_ERREUR, produit), groupe.ToGroupePersistantDico(), EnumTypeStockageFichier.XML);
+        EcrireEntree(string.Format(_NOM_FICHIER_EMAIL_ERREUR, produit), groupe.ToDonneePersistante(), EnumTypeStockageFichier.XML);
 
     /// <summary>
     /// Le chemin du Center, une valeur de l'entrée Center (vide si l'archive ne l'a pas).

@@ -115,7 +115,7 @@ public static class InterfacePersistanceMySystemClientLectureMessengerHelper
             retour = persistance.ServicePersistanceMySystem.EnregistrerDiffusion(diffusion.Nom, cheminParent, diffusion.Identifiant,
                                                                           diffusion.Enregistrer(args), jeton,
                                                                           niveauAEnregistrer,
-                                                                          isInterdireHeritage ? MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Ecrasable : MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Global);
+                                                                          isInterdireHeritage ? MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire : MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML);
 
             if (!retour.IsOperationReussie)
             {
@@ -146,7 +146,7 @@ public static class InterfacePersistanceMySystemClientLectureMessengerHelper
         try
         {
             RetourAvecErreur retour = persistance.ServicePersistanceMySystem.EnregistrerDossierDiffusion(diffusionDossier.Nom, diffusionDossier.GetPathParent(), diffusionDossier.Enregistrer(args),
-                                                                                                          diffusionDossier.InfoExtension.IsVerrouilled ? MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Ecrasable : MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Global);
+                                                                                                          diffusionDossier.InfoExtension.IsVerrouilled ? MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire : MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML);
 
             if (!retour.IsOperationReussie)
             {
@@ -162,6 +162,7 @@ public static class InterfacePersistanceMySystemClientLectureMessengerHelper
         }
     }
 
+#if PERSISTANCE_PROJET_CLIENT
     /// <summary>
     /// Loading happens once; IsCharged is set only after every level loads, so a failed load is
     /// tried again on the next call.
@@ -184,6 +185,7 @@ public static class InterfacePersistanceMySystemClientLectureMessengerHelper
 
         return RetourAvecErreur.OperationReussie;
     }
+#endif
 
     public static IRetourAvecErreur SupprimerDiffusion(this IPersistanceMySystemClientLectureMessenger persistance,
                                                        DiffusionLocal aSupprimer, bool isSupprimerDonnees)
