@@ -101,6 +101,29 @@ namespace MyKernel.BI.Tests
         }
 
         [Fact]
+        public void TableauDeBordExporteEstReluAvecSesDroits()
+        {
+            var groupe = new GroupePersistantDico("Dashboard");
+            groupe.AjouterValeur("Suivi des ventes", "Titre");
+            groupe.AjouterGroupe("Droits").AjouterValeur("Lecture", "U1");
+
+            var zip = Ouvrir(_archive, false);
+            Assert.True(zip.EnregistrerDashboardLocal(new ItemPersistantBinaire("D1", "Suivi", "Direction", null, groupe.ToGroupePersistantBinaire())).IsOperationReussie);
+            zip.FinaliserFichier();
+
+            var lecture = Ouvrir(_archive, true);
+            var tableau = lecture.ChargerDashboard("Suivi", "Direction", 0, "D1");
+            var absent = lecture.ChargerDashboard("Inconnu", "Direction", 0, "D2");
+            lecture.FinaliserFichier();
+
+            Assert.True(tableau.IsOperationReussie, tableau.MessageErreur);
+            GroupePersistantDico gpTableau = tableau.Retour.ToGroupePersistantDico();
+            Assert.Equal("Suivi des ventes", gpTableau.GetPropriete("Titre"));
+            Assert.Equal("Lecture", ((GroupePersistantDico)gpTableau["Droits"]).GetPropriete("U1"));
+            Assert.False(absent.IsOperationReussie);
+        }
+
+        [Fact]
         public void ArchiveSansProjetNiPublicationRendUneErreur()
         {
             var zip = Ouvrir(_archive, false);
