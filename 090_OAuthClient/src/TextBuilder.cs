@@ -8,7 +8,7 @@ namespace OAuthClient
 	/// TextBuilder is a simple wrapper class on a string builder.
 	/// </summary>
 
-	internal class TextBuilder
+	internal partial class TextBuilder
 	{
 
 		private TextBuilder2 builder;
