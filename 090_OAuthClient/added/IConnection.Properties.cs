@@ -9,6 +9,12 @@ namespace OAuthClient
 		private readonly Dictionary<string, string> properties = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		private readonly List<string> propertyNames = new List<string>();
 		private static Dictionary<string, string> defaults;
+		private readonly StateStore state = new StateStore();
+
+		/// <summary>What the connection keeps by name between operations.</summary>
+		public StateStore gH() { return this.state; }
+
+		public StateStore GetStateStore() { return this.state; }
 
 		/// <summary>
 		/// The value of a connection property (its name in any case): the value set on the connection, else the

@@ -6,5 +6,11 @@ namespace OAuthClient
 	{
 		/// <summary>The line separator of the system, that generated code and messages put between lines.</summary>
 		public static readonly string Q = Environment.NewLine;
+
+		/// <summary>Replaces every match of a regular expression.</summary>
+		public static string EL(string text, string pattern, string replacement)
+		{
+			return text == null ? null : System.Text.RegularExpressions.Regex.Replace(text, pattern, replacement);
+		}
 	}
 }
