@@ -1,3 +1,6 @@
+// The operations name the same "statestore" object StateStore2 when they read it from a context.
+global using StateStore2 = OAuthClient.StateStore;
+
 using System.Collections;
 
 namespace OAuthClient
@@ -21,6 +24,11 @@ namespace OAuthClient
 		public object GetObject(string key) { return this.nmz(key); }
 
 		public void SetObject(string key, object value) { this.fd(key, value); }
+
+		/// <summary>Removes the value of a key.</summary>
+		public void nbQ(string key) { this.values.Remove(key); }
+
+		public void Remove(string key) { this.nbQ(key); }
 	}
 
 	/// <summary>The file utility of a connection (its "fileutil" state), through which FileLoader opens files; Default (A) reads local files.</summary>
