@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.IO;
+using OAuthClient;
+using Xunit;
+
+namespace System.Data.CData.REST.Tests;
+
+// The sectioned settings files of the driver (ConfigParser): sections, name = value lines, comments and includes.
+public class ConfigParserTests
+{
+    private sealed class Journal : IRecordSink
+    {
+        public readonly List<string> Lignes = new List<string>();
+        public void SinkRecordName(string name) { Lignes.Add("[" + name + "]"); }
+        public void ClearRecords() { Lignes.Add("fin"); }
+        public void SinkRecordText(string text) { Lignes.Add(text); }
+        public void SinkRecordKey(string key) { Lignes.Add("=" + key); }
+    }
+
+    [Fact]
+    public void Un_fichier_inclus_est_lu_avant_la_suite_du_fichier()
+    {
+        string dossier = Path.Combine(Path.GetTempPath(), "rest-config-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dossier);
+        try
+        {
+            string inclus = Path.Combine(dossier, "base.ini");
+            File.WriteAllText(inclus, "[base]\nnom=ventes\n");
+            string racine = Path.Combine(dossier, "serveur.ini");
+            File.WriteAllText(racine, "include " + inclus + "\n# commentaire\n[serveur]\nhote = localhost\nport=9089\n");
+            var journal = new Journal();
+
+            new ConfigParser(journal).ParseRootFile(racine);
+
+            Assert.Equal(new[] { "[base]", "nom", "=ventes", "fin", "[serveur]", "hote", "=localhost", "port", "=9089", "fin" }, journal.Lignes);
+        }
+        finally
+        {
+            Directory.Delete(dossier, true);
+        }
+    }
+
+    [Fact]
+    public void Un_fichier_absent_est_refuse()
+    {
+        var e = Assert.Throws<Exception>(() => new ConfigParser(new Journal()).ParseRootFile(Path.Combine(Path.GetTempPath(), "absent-" + Guid.NewGuid().ToString("N") + ".ini")));
+
+        Assert.StartsWith("Unable to open the file", e.Message);
+    }
+}
