@@ -24,6 +24,10 @@ namespace OAuthClient
 		private readonly List<KeywordBase> keywords = new List<KeywordBase>();
 		private readonly HeaderCollection items = new HeaderCollection();
 		private readonly Hashtable services = new Hashtable();
+		private readonly Hashtable objects = new Hashtable();
+
+		/// <summary>The paths of the scripts being run, the innermost last.</summary>
+		internal readonly ScriptPaths U = new ScriptPaths();
 		private readonly ICompilable receiver;
 		private int line = -1;
 		private KeywordBase failedKeyword;
@@ -139,8 +143,25 @@ namespace OAuthClient
 
 		public void EA(string name, object service) { this.services[name] = service; }
 
+		/// <summary>An object that the run keeps by name ("connection", "statestore", ...), null when absent, and its setting.</summary>
+		public object EY(string name) { return this.objects[name]; }
+
+		public void E(string name, object value) { this.objects[name] = value; }
+
 		/// <summary>The receiver of the items given out.</summary>
 		public ICompilable q() { return this.receiver; }
+
+		/// <summary>The stack of script paths: k enters a script, t leaves it, a is the current one (null outside any).</summary>
+		internal sealed class ScriptPaths
+		{
+			private readonly List<string> paths = new List<string>();
+
+			public void k(string path) { this.paths.Add(path); }
+
+			public void t() { if (this.paths.Count > 0) { this.paths.RemoveAt(this.paths.Count - 1); } }
+
+			public object a() { return this.paths.Count == 0 ? null : this.paths[this.paths.Count - 1]; }
+		}
 
 		/// <summary>Gives an item out to the receiver.</summary>
 		public void EG(Item item)
