@@ -124,6 +124,26 @@ namespace MyKernel.BI.Tests
         }
 
         [Fact]
+        public void TableDeCorrespondanceExporteeEstRelueEtUneAbsenteEstUneErreur()
+        {
+            var table = new GroupePersistantDico("Pays");
+            table.AjouterValeur("France", "FR");
+
+            var zip = Ouvrir(_archive, false);
+            Assert.True(zip.EnregistrerTableCorrespondance(false, "Pays", table.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML, _jeton).IsOperationReussie);
+            zip.FinaliserFichier();
+
+            var lecture = Ouvrir(_archive, true);
+            var relue = lecture.ChargerTableCorrespondance("Pays", null);
+            var absente = lecture.ChargerTableCorrespondance("Devises", null);
+            lecture.FinaliserFichier();
+
+            Assert.True(relue.IsOperationReussie, relue.MessageErreur);
+            Assert.Equal("France", relue.Retour.ToGroupePersistantDico().GetPropriete("FR"));
+            Assert.False(absente.IsOperationReussie);
+        }
+
+        [Fact]
         public void ArchiveSansProjetNiPublicationRendUneErreur()
         {
             var zip = Ouvrir(_archive, false);
