@@ -52,7 +52,7 @@ namespace MyKernel.BI.Service.Persistance
 		/// </summary>
 		public Task<RetourAvecErreur> TesterAlerteAsync(string nom, string classeur, string feuille, string cellule, GroupePersistantBinaire gpIdentifiantConnexion)
 		{
-			return Task.FromResult(new RetourAvecErreur(false, nom, null));
+			return Task.FromResult(new RetourAvecErreur(false, string.Format(MyTranslation.FW.Traduction.rs_OperationIndisponible0, nameof(TesterAlerteAsync)), null));
 		}
 	}
 }
