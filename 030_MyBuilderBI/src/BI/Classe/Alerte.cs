@@ -424,7 +424,7 @@ namespace MyBuilder.BI.BI.Classe
             {
                 if (Champ is { Owner: ReportExecutableBase report })
                 {
-                    return report.TypeReport.IsIn(EnumTypeReport.Listing, EnumTypeReport.LigneSimple);
+                    return report.TypeReport.IsIn(EnumTypeReport.Listing);
                 }
                 return false;
             }
@@ -436,7 +436,7 @@ namespace MyBuilder.BI.BI.Classe
             {
                 if (Champ is { Owner: ReportExecutableBase report })
                 {
-                    return report.TypeReport.IsIn(EnumTypeReport.TableauCroise, EnumTypeReport.ColonneSimple);
+                    return report.TypeReport.IsIn(EnumTypeReport.TableauCroise);
                 }
                 return false;
             }

@@ -832,7 +832,7 @@ namespace MyBuilder.BI.BI.Classe
         {
             get
             {
-                return ChampSource?.PaysReferenceLocalisation ?? EnumPays.None;
+                return ChampSource?.PaysReferenceLocalisation ?? EnumPays.FR;
             }
             set
             {

@@ -232,7 +232,7 @@ namespace MyBuilder.BI.BI.Classe
             )]
         bool HasRuptureLigne
         {
-            get { return ChampRuptures.Any(x => x.Fonction == EnumFonction.Rupture || x.Fonction == EnumFonction.RuptureColLin); }
+            get { return ChampRuptures.Any(x => x.Fonction == EnumFonction.Rupture && x.Rupture == EnumRupture.Ligne); }
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace MyBuilder.BI.BI.Classe
             )]
         bool HasRuptureColonne
         {
-            get { return ChampRuptures.Any(x => x.Fonction == EnumFonction.RuptureColLin || x.Fonction == EnumFonction.RuptureColonne); }
+            get { return ChampRuptures.Any(x => x.Fonction == EnumFonction.Rupture && x.Rupture == EnumRupture.Colonne); }
         }
 
         /// <summary>
@@ -264,7 +264,7 @@ namespace MyBuilder.BI.BI.Classe
             )]
         bool HasRuptureFeuille
         {
-            get { return ChampRuptures.Any(x => x.Fonction == EnumFonction.RuptureFeuille); }
+            get { return ChampRuptures.Any(x => x.Fonction == EnumFonction.Rupture && x.Rupture == EnumRupture.Feuille); }
         }
 
         /// <summary>
@@ -1110,14 +1110,14 @@ namespace MyBuilder.BI.BI.Classe
                 // When spreadsheet fields are excluded, a field is kept only if its formula
                 // generates successfully and does not compute a measure. A field whose formula
                 // fails is dropped silently.
-                bool isTraductionSQLPossible = Modele?.IsTraductionSQLPossible(EnumTypeExecution.MySystem) ?? false;
+                bool isTraductionSQLPossible = Modele?.IsTraductionSQLPossible(EnumTypeExecution.Report) ?? false;
                 var projet = GetProjet();
                 foreach (ChampReport champ in lstChamp)
                 {
                     var retourFormule =
                         ExecutionHelper.GenererFormule(champ, IsAutoriseChampTableur, true, false, projet,
-                            isTraductionSQLPossible, EnumTypeExecution.MySystem);
-                    if (retourFormule.IsOperationReussie && retourFormule.Retour.Calcul != EnumCalcul.CalculMesure)
+                            isTraductionSQLPossible, EnumTypeExecution.Report);
+                    if (retourFormule.IsOperationReussie && retourFormule.Retour.Calcul != EnumCalcul.Tableur)
                     {
                         retour.Add(champ);
                     }
@@ -1257,7 +1257,6 @@ namespace MyBuilder.BI.BI.Classe
             switch (TypeReport)
             {
                 case EnumTypeReport.TableauCroise:
-                case EnumTypeReport.Vierge:
                 case EnumTypeReport.Waterfall:
                     foreach (ChampReport champ in ChampLignes)
                     {
@@ -1297,7 +1296,6 @@ namespace MyBuilder.BI.BI.Classe
                     }
                     break;
                 case EnumTypeReport.ListeDeroulante:
-                case EnumTypeReport.Saisie:
                 case EnumTypeReport.SaisieLibre:
                     foreach (ChampReport champ in ChampListeDeroulantes)
                     {
@@ -1311,7 +1309,6 @@ namespace MyBuilder.BI.BI.Classe
                     }
                     break;
                 case EnumTypeReport.Liste:
-                case EnumTypeReport.Tableur:
                     foreach (ChampReport champ in ChampLignes)
                     {
                         yield return champ;
@@ -1353,15 +1350,6 @@ namespace MyBuilder.BI.BI.Classe
                     {
                         yield return champ;
                     }
-                    break;
-                case EnumTypeReport.ZoneNommee:
-                    foreach (ChampReport champ in ChampCellules)
-                    {
-                        yield return champ;
-                    }
-                    break;
-                case EnumTypeReport.Termometre:
-                case EnumTypeReport.FiltreReport:
                     break;
             }
 
@@ -1644,7 +1632,7 @@ namespace MyBuilder.BI.BI.Classe
 
             // Blank and Liste reports never inherit the source field's sort.
             if (champ.TriPourBuilder != null &&
-                !TypeReport.IsIn(EnumTypeReport.Vierge, EnumTypeReport.Liste))
+                !TypeReport.IsIn(EnumTypeReport.Liste))
             {
                 nouveauChampReport.Tri = nouveauChampReport.InstancierEtCopierTri(champ.TriPourBuilder);
             }
@@ -1654,7 +1642,7 @@ namespace MyBuilder.BI.BI.Classe
             nouveauChampReport.Agregation = ChampReportHelper.GetAgregation(fonction, nouveauChampReport.Qualification, nouveauChampReport.Type, EnumAgregation.Aucune);
             // The name is made unique against this report's destination fields, so adding the same
             // source field twice yields two distinct names.
-            nouveauChampReport.Nom = NomHelper.NouveauNom<ChampReport>(EnumererChampDest<ChampReport>(), nouveauChampReport.Nom);
+            nouveauChampReport.Nom = NomHelper.NouveauNom<ChampReport>(EnumererChampDest<ChampReport>(), nouveauChampReport.Nom, false);
             return nouveauChampReport;
         }
 
@@ -1733,13 +1721,13 @@ namespace MyBuilder.BI.BI.Classe
         {
             // A persisted boolean is used directly. Otherwise the mere presence of the property,
             // whatever its value, marks the group as a multi-report.
-            ProprieteBool isMultiReports = groupe.GetDonnee(ConstantePersistance.CLE_MULTI_REPORTS, ConstantePersistance.CLE_IS_MULTI_REPORTS) as ProprieteBool;
+            ProprietePersistante<bool> isMultiReports = groupe.GetDonnee(ConstantePersistance.CLE_MULTI_REPORTS, ConstantePersistance.CLE_IS_MULTI_REPORTS) as ProprietePersistante<bool>;
             if (isMultiReports != null)
             {
                 return isMultiReports.Valeur;
             }
 
-            return groupe.GetPropriete(ConstantePersistance.CLE_MULTI_REPORTS, ConstantePersistance.CLE_IS_MULTI_REPORTS, MyPersistance.FW.Persistance.Classe.ConstantePersistance.CLE_NON_VALUE) != MyPersistance.FW.Persistance.Classe.ConstantePersistance.CLE_NON_VALUE;
+            return groupe.GetPropriete(ConstantePersistance.CLE_MULTI_REPORTS, ConstantePersistance.CLE_IS_MULTI_REPORTS, ConstantePersistance.CLE_NON_VALUE) != ConstantePersistance.CLE_NON_VALUE;
         }
 
         /// <summary>
@@ -2787,7 +2775,7 @@ namespace MyBuilder.BI.BI.Classe
             // A model queried on the data warehouse uses its last successful ETL date. Otherwise,
             // a data warehouse connection uses the ETL dates of the tables that use timestamping.
             // The current time is returned when no date is found.
-            if (modele.IsRequeteSurDW(EnumTypeExecution.MySystem))
+            if (modele.IsRequeteSurDW(EnumTypeExecution.Report))
             {
                 if (modeleSource.DetailsDernierETL.DateDernierETLOk != null)
                 {
