@@ -1324,7 +1324,7 @@ namespace MyBuilder.BI.BI.Classe
                         // A numeric field used only as a plain listing column is turned into text
                         // before the multi-branch formula is built, so every branch gets a text
                         // formula type.
-                        if (Type == EnumChamp.Decimal && Fonction.IsIn(EnumFonction.NONE, EnumFonction.Listing))
+                        if (Type == EnumChamp.Decimal && Fonction.IsIn(EnumFonction.Listing))
                         {
                             Type = EnumChamp.Texte;
                         }
@@ -1643,7 +1643,7 @@ namespace MyBuilder.BI.BI.Classe
 
         public override bool IsAutoriseCalculTableurSurChampEnAmont()
         {
-            return Fonction.IsIn(EnumFonction.Listing, EnumFonction.NONE);
+            return Fonction.IsIn(EnumFonction.Listing);
         }
 
         public void SetVariationDifference(OperationIndicateur variationDifference)
