@@ -82,7 +82,7 @@ namespace MyBuilder.BI.BI.Zoom
         {
             // Only fields of type Champ are kept, and the column names are their aliases in the
             // model.
-            return (RetourAvecErreur<List<string>>)GetChampsZoom(modele).OfType<Champ>().Select(c => c.AliasInModele).ToList();
+            return (RetourAvecErreur<List<string>>)GetChampsZoom(modele).OfType<Champ>().Select(c => c.Nom).ToList();
         }
 
         public override bool IsUtiliseToutChampPourZoom(IModeleSource modele)
