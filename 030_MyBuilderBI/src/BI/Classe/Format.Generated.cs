@@ -20,7 +20,7 @@ namespace MyBuilder.BI.BI.Classe
 {
     [ClasseAutomatizedAttribute( Cle = "Format", HasPostCharger = true)]
 	[DebuggerDisplay( "Tag = {Tag}" )]
-    public class Format: IReadOnlyFormat, IReadOnlyFormatPodium, IEquatable<Format>, IFormatPodium, IEnregistrable, ICopyable
+    public partial class Format: IReadOnlyFormat, IReadOnlyFormatPodium, IEquatable<Format>, IFormatPodium, IEnregistrable, ICopyable
 	{
 		private readonly EspionGC espionGC;
 		public string Tag { get; set; }

@@ -1,0 +1,11 @@
+namespace MyBuilder.BI.BI.Classe
+{
+    /// <summary>
+    /// Keys of the builder's classes (written from their callers): the listing format's key is the Cle of its
+    /// ClasseAutomatized attribute.
+    /// </summary>
+    internal static class ChaineConstanteBuilder
+    {
+        internal const string CLE_CLASSE_FORMAT_LISTING = "FormatListing";
+    }
+}
