@@ -177,11 +177,11 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface FunctionLoader
+	internal partial interface FunctionLoader
 	{
 	}
 
-	internal interface Formatter
+	internal partial interface Formatter
 	{
 	}
 
@@ -197,7 +197,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IStatementContext
+	internal partial interface IStatementContext
 	{
 	}
 
@@ -205,7 +205,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface SourceNode
+	internal partial interface SourceNode
 	{
 	}
 
@@ -305,7 +305,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IDirectoryFileService
+	internal partial interface IDirectoryFileService
 	{
 	}
 
@@ -321,7 +321,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IFileService
+	internal partial interface IFileService
 	{
 	}
 
@@ -329,7 +329,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IHint
+	internal partial interface IHint
 	{
 	}
 
@@ -353,7 +353,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface ILibraryResolver
+	internal partial interface ILibraryResolver
 	{
 	}
 
@@ -393,7 +393,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IPendingRow
+	internal partial interface IPendingRow
 	{
 	}
 
@@ -417,7 +417,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IRowCounter
+	internal partial interface IRowCounter
 	{
 	}
 

@@ -63,6 +63,34 @@ namespace EvdeFen.Sql
 					sb.Append(" OFFSET ").Append(BuildExpr(sel.GetOffsetExpr()));
 				}
 			}
+			else if (s is SqlCreateTableStatement create)
+			{
+				sb.Append("CREATE ");
+				if (!string.IsNullOrEmpty(create.GetTableType()))
+				{
+					sb.Append(create.GetTableType()).Append(' ');
+				}
+				sb.Append("TABLE ").Append(create.GetCreateIfNotExists() ? "IF NOT EXISTS " : "").Append(BuildTable(create.GetTable())).Append(" (");
+				SqlCollection<SqlColumnDefinition> definitions = create.GetColumnDefinitions();
+				for (int i = 0; i < definitions.Count; i++)
+				{
+					sb.Append(i > 0 ? "," : "").Append(dialect == null ? SqlFunctions.DialectUtilities.BuildColumnDefinition(definitions[i], options) : " " + dialect.BuildColumnDefinition(definitions[i]));
+				}
+				string constraint = dialect == null ? null : dialect.BuildTableConstraint(definitions);
+				if (!string.IsNullOrEmpty(constraint))
+				{
+					sb.Append(", ").Append(constraint);
+				}
+				sb.Append(" )");
+				if (!string.IsNullOrEmpty(create.GetCommitType()))
+				{
+					sb.Append(" ON COMMIT ").Append(create.GetCommitType());
+				}
+			}
+			else if (s is SqlDropStatement drop)
+			{
+				sb.Append("DROP ").Append(drop.DropTargetType()).Append(drop.GetDropIfExist() ? " IF EXISTS " : " ").Append(BuildTable(drop.GetTable()));
+			}
 			else if (s is SqlInsertStatement ins)
 			{
 				sb.Append("INSERT INTO ").Append(BuildTable(ins.GetTable())).Append(" (");

@@ -1,9 +1,56 @@
 namespace EvdeFen.Sql
 {
-	/// <summary>CREATE TABLE table (column definitions).</summary>
+	/// <summary>CREATE [table type] TABLE [IF NOT EXISTS] table (column definitions) [ON COMMIT commit type].</summary>
 	public class SqlCreateTableStatement : SqlStatement
 	{
+		private SqlCollection<SqlColumnDefinition> columnDefinitions = new SqlCollection<SqlColumnDefinition>();
+		private string tableType;
+		private string commitType;
+		private bool createIfNotExists;
+
 		public SqlCreateTableStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
+
+		public SqlCollection<SqlColumnDefinition> GetColumnDefinitions()
+		{
+			return columnDefinitions;
+		}
+
+		public void SetColumnDefinition(SqlCollection<SqlColumnDefinition> definitions)
+		{
+			columnDefinitions = definitions ?? new SqlCollection<SqlColumnDefinition>();
+		}
+
+		/// <summary>The kind of table written before TABLE (TEMP, GLOBAL TEMPORARY, ...); null or empty for a plain table.</summary>
+		public string GetTableType()
+		{
+			return tableType;
+		}
+
+		public void SetTableType(string type)
+		{
+			tableType = type;
+		}
+
+		/// <summary>What a temporary table does with its rows at COMMIT (PRESERVE ROWS, DELETE ROWS); null for nothing.</summary>
+		public string GetCommitType()
+		{
+			return commitType;
+		}
+
+		public void SetCommitType(string type)
+		{
+			commitType = type;
+		}
+
+		public bool GetCreateIfNotExists()
+		{
+			return createIfNotExists;
+		}
+
+		public void SetCreateIfNotExists(bool value)
+		{
+			createIfNotExists = value;
+		}
 
 		public override object Clone()
 		{
@@ -11,18 +58,63 @@ namespace EvdeFen.Sql
 			s.Copy(this);
 			return s;
 		}
+
+		protected override void Copy(SqlStatement obj)
+		{
+			base.Copy(obj);
+			SqlCreateTableStatement o = (SqlCreateTableStatement)obj;
+			columnDefinitions = new SqlCollection<SqlColumnDefinition>();
+			foreach (SqlColumnDefinition d in o.columnDefinitions)
+			{
+				columnDefinitions.Add((SqlColumnDefinition)d.Clone());
+			}
+			tableType = o.tableType;
+			commitType = o.commitType;
+			createIfNotExists = o.createIfNotExists;
+		}
 	}
 
-	/// <summary>DROP TABLE table.</summary>
+	/// <summary>DROP TABLE|VIEW|LOCAL VIEW [IF EXISTS] name.</summary>
 	public class SqlDropStatement : SqlStatement
 	{
+		private string targetType = "TABLE";
+		private bool dropIfExist;
+
 		public SqlDropStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
+
+		/// <summary>What is dropped: TABLE, VIEW or LOCAL VIEW.</summary>
+		public string DropTargetType()
+		{
+			return targetType;
+		}
+
+		public void SetDropTargetType(string type)
+		{
+			targetType = type;
+		}
+
+		public bool GetDropIfExist()
+		{
+			return dropIfExist;
+		}
+
+		public void SetDropIfExist(bool value)
+		{
+			dropIfExist = value;
+		}
 
 		public override object Clone()
 		{
 			SqlDropStatement s = new SqlDropStatement(dialectProcessor);
 			s.Copy(this);
 			return s;
+		}
+
+		protected override void Copy(SqlStatement obj)
+		{
+			base.Copy(obj);
+			targetType = ((SqlDropStatement)obj).targetType;
+			dropIfExist = ((SqlDropStatement)obj).dropIfExist;
 		}
 	}
 

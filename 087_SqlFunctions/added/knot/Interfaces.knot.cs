@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using EvdeFen.Sql;
 
 namespace SqlFunctions
@@ -18,6 +19,24 @@ namespace SqlFunctions
 		ConditionProcessor GetOptions();
 
 		IDataContext GetConnection();
+
+		RowFilterBuilder GetFilterBuilder();
+
+		System.Collections.Generic.HashSet<SqlTable> GetVisitedTables();
+
+		bool IsCaseInsensitive();
+
+		RowFilterBuilder SF() { return this.GetFilterBuilder(); }
+
+		System.Collections.Generic.HashSet<SqlTable> SK() { return this.GetVisitedTables(); }
+
+		bool SN() { return this.IsCaseInsensitive(); }
+
+		bool SD() { return this.IsMirorelTimeEnabled(); }
+
+		ConnectionTypeConverter Ch(bool bMasterGateway) { return this.GetFormatter(bMasterGateway); }
+
+		ConditionProcessor SS() { return this.GetOptions(); }
 	}
 
 	/// <summary>A cursor over the rows of a join (join, union and push-down readers): paging, rewinding and row collection.</summary>
@@ -107,5 +126,87 @@ namespace SqlFunctions
 		EvdeFen.Sql.ColumnInfo GetColumnInfo(int ordinal, int index);
 
 		bool IsAggregate();
+	}
+}
+
+namespace SqlFunctions
+{
+	// Further members that all implementers declare alike (file services, statement context, hints, pending rows,
+	// formatters, library resolvers, row counters, source nodes, function loaders).
+	internal partial interface IFileService
+	{
+		Stream OpenStream(string path, string mode, bool truncate);
+		Stream OpenStreamWithMode(string path, string mode, bool truncate);
+		void MoveFile(string source, string destination);
+		void DeleteFile(string path);
+		void CreateDirectory(string path);
+		string GetFilePath(string path);
+		long GetFileSize(string path);
+	}
+
+	internal partial interface IDirectoryFileService
+	{
+		bool FileExists(string path, string options);
+		string GetContainingDirectory(string path);
+		void MoveFileWithOptions(string source, string destination, string options);
+		void CopyFile(string source, string destination, string options);
+		void DeleteFileWithOptions(string path, string options);
+		void CreateDirectoryWithOptions(string path, string options);
+		CacheEntryInfo[] ListEntries(string path, string pattern, string type);
+		string GetEntryType(string path, string options);
+	}
+
+	internal partial interface IStatementContext
+	{
+		EvdeFen.Sql.SQLQuery GetQuery();
+		bool HasOperations();
+		void SetQueryPassThrough(bool b);
+		void SetTable(EvdeFen.Sql.SqlTable b);
+	}
+
+	internal partial interface IHint
+	{
+		void AddIfAbsent(IValueChain key, IPendingRow value);
+		bool IsEmpty();
+		void RemoveKeys(ItemList<IValueChain> keys);
+	}
+
+	internal partial interface IPendingRow
+	{
+		bool IsFlagged();
+		IValueChain GetKey();
+		void SetMaximum(int value);
+		void RemoveAt(int index);
+	}
+
+	internal partial interface Formatter
+	{
+		System.String GetHeader(DataRow2 a, System.String[] b);
+		System.String FormatTable(DataRow2 row);
+		System.String GetFooter();
+	}
+
+	internal partial interface ILibraryResolver
+	{
+		TypeReference FindType(string name,int kind);
+	}
+
+	internal partial interface IRowCounter
+	{
+		int GetRowsRead(String name);
+		long GetElapsedTicks(String name);
+		int GetFetchCount(String name);
+		int GetCachedRows(String name);
+	}
+
+	internal partial interface SourceNode
+	{
+		void AddColumnNode(ColumnNode column);
+		ItemList<ColumnNode> AsNodeList();
+	}
+
+	internal partial interface FunctionLoader
+	{
+		System.String FormatAttributes(DataRow2 row, System.String[] parameters);
 	}
 }

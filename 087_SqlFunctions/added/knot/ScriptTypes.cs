@@ -25,3 +25,25 @@ namespace SqlFunctions
 		Parameter
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The provider types of the cache dialects' type tables, as the engine's type codes (System.Data.DbType):
+	/// DateTimeType is the type of SQL dates, DBTimestampType of timestamps, DBTimeType of times of day.</summary>
+	internal enum SP_ColumnType
+	{
+		ByteArray = System.Data.DbType.Binary,
+		BooleanType = System.Data.DbType.Boolean,
+		DateTimeType = System.Data.DbType.Date,
+		DBTimestampType = System.Data.DbType.DateTime,
+		DBTimeType = System.Data.DbType.Time,
+		DecimalType = System.Data.DbType.Decimal,
+		DoubleType = System.Data.DbType.Double,
+		GuidType = System.Data.DbType.Guid,
+		Int16 = System.Data.DbType.Int16,
+		Int32 = System.Data.DbType.Int32,
+		Int64 = System.Data.DbType.Int64,
+		SingleType = System.Data.DbType.Single,
+		StringType = System.Data.DbType.String
+	}
+}
