@@ -4,6 +4,21 @@ namespace EvdeFen.Sql
 {
 	public partial class SqlTable
 	{
+		/// <summary>catalog.schema.name with each part between open and close ([a].[b].[c]).</summary>
+		public string GetFullName(char open, char close)
+		{
+			StringBuilder sb = new StringBuilder();
+			if (catalog != null)
+			{
+				sb.Append(open).Append(catalog).Append(close).Append('.');
+			}
+			if (schema != null)
+			{
+				sb.Append(open).Append(schema).Append(close).Append('.');
+			}
+			return sb.Append(open).Append(name).Append(close).ToString();
+		}
+
 		/// <summary>catalog.schema.name as written, without quotes (for messages and keys).</summary>
 		public string GetFullName()
 		{

@@ -25,6 +25,7 @@ namespace SqlFunctions
 		public void Y(ElementNode child) { this.AppendChild(child); }
 		public int v() { return this.GetChildCount(); }
 		public string u() { return this.GetPath(); }
+		public string n() { return this.GetRawName(); }
 		public ElementNode GetChild(int index) { return this.GetChildAt(index); }
 		public void AddChild(ElementNode child) { this.AppendChild(child); }
 	}
