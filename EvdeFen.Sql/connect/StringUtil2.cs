@@ -52,6 +52,33 @@ namespace SqlFunctions
 			}
 		}
 
+		/// <summary>The bytes as base64 text (an encrypted value as stored).</summary>
+		public static string oY(byte[] data) { return data == null ? null : Convert.ToBase64String(data); }
+
+		/// <summary>Bytes read as text in the named encoding.</summary>
+		public static string QQ(byte[] data, string encoding) { return data == null ? null : hT(data, 0, data.Length, encoding); }
+
+		/// <summary>Whether the error is of the type (or derives from it).</summary>
+		public static bool QP(Exception ex, Type type) { return ex != null && type.IsInstanceOfType(ex); }
+
+		public static bool cY(string a, string b) { return EqualsIgnoreCase(a, b); }
+
+		/// <summary>Whether the list holds the value, whatever the case.</summary>
+		public static bool cY(string[] values, string value) { return ck(values, value) > -1; }
+
+		public static int ck(string[] values, string value) { return values == null ? -1 : IndexOfIgnoreCase(values, value); }
+
+		public static string[] Sc(string s, char separator) { return Split(s, separator); }
+
+		/// <summary>Whether s contains part (whatever the case when ignoreCase).</summary>
+		public static bool Q(string s, string part, bool ignoreCase) { return s != null && part != null && s.IndexOf(part, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0; }
+
+		public static string gT(bool value) { return value ? "true" : "false"; }
+
+		public static bool cl(string a, string b) { return EqualsIgnoreCase(a, b); }
+
+		public static bool co(string a, string b) { return EqualsIgnoreCase(a, b); }
+
 		/// <summary>The items of a list as text, joined by the separator (empty texts left out when skipEmpty).</summary>
 		public static string Join(System.Collections.IList items, string separator, bool skipEmpty)
 		{

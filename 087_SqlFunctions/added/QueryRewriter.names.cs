@@ -1,0 +1,63 @@
+using System.Security.Cryptography;
+
+namespace SqlFunctions
+{
+	/// <summary>Query helpers that the cache, replication and OAuth code calls, from their callers.</summary>
+	internal static partial class QueryRewriter
+	{
+		/// <summary>The System.Data.DbType of an engine type code (the engine's codes are DbType codes).</summary>
+		public static System.Data.DbType ToDbType(int dataType)
+		{
+			return (System.Data.DbType)dataType;
+		}
+
+		public static System.Data.DbType DbTypeFromType(System.Type type)
+		{
+			return type == null ? System.Data.DbType.Object : r(type);
+		}
+
+		public static byte[] ComputeMd5(byte[] data)
+		{
+			return MD5.HashData(data);
+		}
+
+		/// <summary>The digest of data by the algorithm's name (MD5, SHA-1, SHA-256, SHA-512, SHA3-224/256/384/512).</summary>
+		public static byte[] Mj(string algorithm, byte[] data)
+		{
+			switch (algorithm)
+			{
+				case "MD5": return MD5.HashData(data);
+				case "SHA-1": return SHA1.HashData(data);
+				case "SHA-256": return SHA256.HashData(data);
+				case "SHA-512": return SHA512.HashData(data);
+				case "SHA3-256": return SHA3_256.HashData(data);
+				case "SHA3-384": return SHA3_384.HashData(data);
+				case "SHA3-512": return SHA3_512.HashData(data);
+			}
+			throw new System.NotSupportedException("Hash algorithm not supported here: " + algorithm);
+		}
+
+		public static bool IsTrue(string text)
+		{
+			return StringUtil2.ToBoolean(text, false);
+		}
+
+		/// <summary>The key=value pairs of a connection string, the keys in lower case.</summary>
+		public static SynchronizedHashtable ParseConnectionString(string connectionString)
+		{
+			System.Data.Common.DbConnectionStringBuilder builder = new System.Data.Common.DbConnectionStringBuilder();
+			builder.ConnectionString = connectionString ?? "";
+			SynchronizedHashtable properties = new SynchronizedHashtable();
+			foreach (string key in builder.Keys)
+			{
+				properties[key.ToLowerInvariant()] = System.Convert.ToString(builder[key], System.Globalization.CultureInfo.InvariantCulture);
+			}
+			return properties;
+		}
+
+		public static SynchronizedHashtable ParseProperties(string connectionString)
+		{
+			return ParseConnectionString(connectionString);
+		}
+	}
+}
