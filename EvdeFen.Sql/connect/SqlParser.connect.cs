@@ -17,6 +17,11 @@ namespace EvdeFen.Sql
 			return statement as SqlCreateTableStatement;
 		}
 
+		public SqlAlterTableStatement GetAlterTable()
+		{
+			return statement as SqlAlterTableStatement;
+		}
+
 		public SqlReplicateStatement GetReplicate()
 		{
 			return statement as SqlReplicateStatement;

@@ -9,6 +9,34 @@ namespace EvdeFen.Sql
 		private static readonly string[] aggregates = { "COUNT", "COUNT_DISTINCT", "SUM", "AVG", "MIN", "MAX", "STDEV" };
 
 		/// <summary>A statement without a real table (no FROM, or FROM DUAL).</summary>
+		/// <summary>The value that a constant holds (null for SQL NULL).</summary>
+		public static object GetObjectFromSqlValue(SqlValue value)
+		{
+			return value == null || value.IsNull() ? null : value.GetValue();
+		}
+
+		public static SqlValue GetSqlValueFromObject(object value)
+		{
+			return SqlValue.FromObject(value);
+		}
+
+		/// <summary>The staging table of a table (Orders#Temp), in the same catalog and schema.</summary>
+		public static SqlTable BuildTempTable(SqlTable table)
+		{
+			return new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName() + "#Temp");
+		}
+
+		/// <summary>The tables that a statement reads: the table of its FROM and those it joins, in order.</summary>
+		public static SqlCollection<SqlTable> GetSourceTables(SqlStatement statement)
+		{
+			SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
+			for (SqlTable t = statement == null ? null : statement.GetTable(); t != null; t = t.GetJoin() == null ? null : t.GetJoin().GetTable())
+			{
+				tables.Add(t);
+			}
+			return tables;
+		}
+
 		public static bool IsNoTable(string name)
 		{
 			return string.IsNullOrEmpty(name) || string.Equals(name, "dual", StringComparison.OrdinalIgnoreCase);
