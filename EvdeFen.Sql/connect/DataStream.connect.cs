@@ -24,3 +24,18 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	public partial class DataStream
+	{
+		// The names that the script keywords use for reading, writing and closing a stream.
+		public int O(byte[] buffer) { return this.ReadBuffer(buffer); }
+
+		public void e(byte[] buffer, int offset, int count) { this.WriteRange(buffer, offset, count); }
+
+		public void WI(byte[] buffer) { this.Write(buffer); }
+
+		public void lI() { this.CloseStream(); }
+	}
+}

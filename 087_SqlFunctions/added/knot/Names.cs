@@ -40,3 +40,23 @@ namespace SqlFunctions
 		public static bool ch(string a, string b) { return StringUtil2.ch(a, b); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal sealed partial class ConfigAttribute
+	{
+		/// <summary>The attribute's value and name under the names that the keywords and feed parsers use.</summary>
+		public string k() { return this.GetValue(); }
+
+		internal string G { get { return this.name; } }
+
+		internal string ebq { get { return this.value; } }
+	}
+
+	internal partial class ParentList
+	{
+		public int X() { return this.GetCount(); }
+
+		public object k(int index) { return this.ItemAt(index); }
+	}
+}

@@ -4,7 +4,7 @@ namespace SqlFunctions {
 /// <summary>
 /// Thin ArrayList subclass whose methods forward directly to matching ArrayList members.
 /// </summary>
-internal class ParentList : System.Collections.ArrayList {
+internal partial class ParentList : System.Collections.ArrayList {
 public ParentList() {}
 public int GetCount(){return this.Count;}
 public object ItemAt(int index){return this[index];}

@@ -1144,7 +1144,7 @@ namespace SqlFunctions
 		}
 	}
 
-	internal sealed class ConfigAttribute : IMarkup
+	internal sealed partial class ConfigAttribute : IMarkup
 	{
 		internal string name;
 
