@@ -11,6 +11,8 @@ namespace SqlFunctions
 		public static int j(this ObjectStack s) { return s.GetCount(); }
 		public static object T(this ObjectStack s, int index) { return s.GetAt(index); }
 		public static void r(this ObjectStack s, object item) { s.Push(item); }
+		public static object O(this ObjectStack s) { return s.Pop(); }
+		public static object H(this ObjectStack s) { return s.Peek(); }
 		public static char j(this TextBuilder b, int index) { return b.CharAt(index); }
 		public static string n(this TextBuilder b, int start, int length) { return b.Substring(start, length); }
 		public static TextBuilder oS(this TextBuilder b, string value) { return b.Append(value); }

@@ -41,6 +41,15 @@ namespace SqlFunctions
 
 		public abstract string ToString2(TimeFormat format);
 
+		// The names that the result readers and the comparers use.
+		public int GetDays() { return this.Days(); }
+		public int GetHours() { return this.Hours(); }
+		public int GetMinutes() { return this.Minutes(); }
+		public int GetSeconds() { return this.Seconds(); }
+		public int GetMilliseconds() { return this.Milliseconds(); }
+		public long GetFraction() { return this.SubsecondNanoseconds(); }
+		public int BA(TimeBase other) { return this.CompareTo(other); }
+
 		public virtual int CompareTo(TimeBase other)
 		{
 			return ToTimeSpan().CompareTo(other.ToTimeSpan());
