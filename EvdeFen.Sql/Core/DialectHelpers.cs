@@ -187,7 +187,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>Escapes the quote character of the rebuild options inside an identifier.</summary>
-	public static class QuoteHelper
+	public static partial class QuoteHelper
 	{
 		public static string j(string name, RebuildOptions options)
 		{
