@@ -60,3 +60,24 @@ namespace SqlFunctions
 		public object k(int index) { return this.ItemAt(index); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The aggregate names under the names that AggregateNode compares with: S COUNT, u COUNT_BIG, Y AVG, n VAR (sample
+	/// variance), t VARP (population variance), v STDEV (sample), e STDEVP (population), K MIN, B MAX, J SUM, i MEDIAN (the
+	/// aggregate that collects its values).</summary>
+	internal abstract partial class CountMarker
+	{
+		public static string S { get { return CountName; } }
+		public static string u { get { return CountBigName; } }
+		public static string Y { get { return AvgName; } }
+		public static string n { get { return VarName; } }
+		public static string t { get { return VarpName; } }
+		public static string v { get { return StdevName; } }
+		public static string e { get { return StdevpName; } }
+		public static string K { get { return MinName; } }
+		public static string B { get { return MaxName; } }
+		public static string J { get { return SumName; } }
+		public static string i { get { return MedianName; } }
+	}
+}

@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// Base class for aggregates. Evaluate gives null because the work is marked server-side and
 	/// row-dependent.
 	/// </summary>
-	internal abstract class CountMarker : SqlFunctionBase
+	internal abstract partial class CountMarker : SqlFunctionBase
 	{
 		public static string AvgName = "AVG";
 		
