@@ -47,3 +47,31 @@ namespace SqlFunctions
 		StringType = System.Data.DbType.String
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The names of the GetSchema collections, as AdoConnectionBase.GetSchema dispatches them and lists them in its
+	/// MetaDataCollections (the ADO.NET common names and the provider's own: Catalogs, Users, ConnectionProperties).</summary>
+	internal static class SchemaCollections
+	{
+		public static readonly string H = System.Data.Common.DbMetaDataCollectionNames.DataSourceInformation;
+		public static readonly string O = System.Data.Common.DbMetaDataCollectionNames.DataTypes;
+		public static readonly string N = System.Data.Common.DbMetaDataCollectionNames.MetaDataCollections;
+		public static readonly string L = System.Data.Common.DbMetaDataCollectionNames.ReservedWords;
+		public static readonly string j = System.Data.Common.DbMetaDataCollectionNames.Restrictions;
+		public static readonly string a = "Catalogs";
+		public static readonly string d = "Tables";
+		public static readonly string I = "Views";
+		public static readonly string M = "Columns";
+		public static readonly string b = "ViewColumns";
+		public static readonly string v = "Procedures";
+		public static readonly string E = "ProcedureParameters";
+		public static readonly string q = "Indexes";
+		public static readonly string W = "IndexColumns";
+		public static readonly string k = "ForeignKeys";
+		public static readonly string T = "Users";
+		public static readonly string y = "ConnectionProperties";
+		public static string ProcedureParameters { get { return E; } }
+		public static string Tables { get { return d; } }
+	}
+}
