@@ -75,3 +75,30 @@ namespace SqlFunctions
 		public static string Tables { get { return d; } }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The column names of the DataSourceInformation collection that AdoConnectionBase fills, where the values it puts
+	/// in them show the ADO.NET common column (DbMetaDataColumnNames). The provider's own columns of that table (B, D, t, m, R,
+	/// i, K, a, z, XN, XX, Xc, XL, XW, Xh, Xo, Xy, XE, XV) are named nowhere in the snapshot and are not written.</summary>
+	internal static class DataSourceColumns
+	{
+		public static readonly string N = System.Data.Common.DbMetaDataColumnNames.CompositeIdentifierSeparatorPattern;
+		public static readonly string X = System.Data.Common.DbMetaDataColumnNames.DataSourceProductName;
+		public static readonly string c = System.Data.Common.DbMetaDataColumnNames.DataSourceProductVersion;
+		public static readonly string L = System.Data.Common.DbMetaDataColumnNames.DataSourceProductVersionNormalized;
+		public static readonly string W = System.Data.Common.DbMetaDataColumnNames.GroupByBehavior;
+		public static readonly string h = System.Data.Common.DbMetaDataColumnNames.IdentifierPattern;
+		public static readonly string o = System.Data.Common.DbMetaDataColumnNames.IdentifierCase;
+		public static readonly string y = System.Data.Common.DbMetaDataColumnNames.OrderByColumnsInSelect;
+		public static readonly string E = System.Data.Common.DbMetaDataColumnNames.ParameterMarkerFormat;
+		public static readonly string V = System.Data.Common.DbMetaDataColumnNames.ParameterMarkerPattern;
+		public static readonly string J = System.Data.Common.DbMetaDataColumnNames.ParameterNameMaxLength;
+		public static readonly string S = System.Data.Common.DbMetaDataColumnNames.ParameterNamePattern;
+		public static readonly string Q = System.Data.Common.DbMetaDataColumnNames.QuotedIdentifierPattern;
+		public static readonly string P = System.Data.Common.DbMetaDataColumnNames.QuotedIdentifierCase;
+		public static readonly string g = System.Data.Common.DbMetaDataColumnNames.StatementSeparatorPattern;
+		public static readonly string F = System.Data.Common.DbMetaDataColumnNames.StringLiteralPattern;
+		public static readonly string u = System.Data.Common.DbMetaDataColumnNames.SupportedJoinOperators;
+	}
+}
