@@ -102,3 +102,23 @@ namespace SqlFunctions
 		public static readonly string u = System.Data.Common.DbMetaDataColumnNames.SupportedJoinOperators;
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The engine type codes (System.Data.DbType) under the names that the change-data readers use.</summary>
+	internal enum DataType
+	{
+		BINARY = System.Data.DbType.Binary,
+		BOOLEAN = System.Data.DbType.Boolean,
+		CURRENCY = System.Data.DbType.Currency,
+		DATE = System.Data.DbType.Date,
+		DATETIME = System.Data.DbType.DateTime,
+		NUMERIC = System.Data.DbType.VarNumeric,
+		DOUBLE = System.Data.DbType.Double,
+		SHORT = System.Data.DbType.Int16,
+		INTEGER = System.Data.DbType.Int32,
+		LONG = System.Data.DbType.Int64,
+		FLOAT = System.Data.DbType.Single,
+		STRING = System.Data.DbType.String
+	}
+}

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Data;
+using StatementType = EvdeFen.Sql.StatementType;
 using System.Collections.Generic;
 
 using EvdeFen.Sql;

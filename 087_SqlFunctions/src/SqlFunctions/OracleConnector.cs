@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using StatementType = EvdeFen.Sql.StatementType;
 using System.Data.Common;
 using System.Reflection;
 using System.Text;

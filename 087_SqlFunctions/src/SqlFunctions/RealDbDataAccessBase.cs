@@ -2,6 +2,7 @@ using EvdeFen.Sql;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using StatementType = EvdeFen.Sql.StatementType;
 using System.Data.Common;
 using System.IO;
 using System.Reflection;

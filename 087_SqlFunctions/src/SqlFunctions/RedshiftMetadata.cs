@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using StatementType = EvdeFen.Sql.StatementType;
 using EvdeFen.Sql;
 using System.Data.Common;
 using System.Text;

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using StatementType = EvdeFen.Sql.StatementType;
 using System.Data.Common;
 
 
