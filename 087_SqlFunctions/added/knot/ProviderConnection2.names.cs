@@ -22,5 +22,10 @@ namespace SqlFunctions
 		public ResultContext Mo() { return this.GetEvaluator(); }
 
 		public CacheConnection GetCacheConnection(bool readOnly) { return this.CreateTransaction(readOnly); }
+
+		/// <summary>The folder of the schema files.</summary>
+		public string lB() { return this.GetLocation(); }
+
+		public bool IsOptionSet(EvdeFen.Sql.DbOptions option) { return this.GetBoolOptionFor(option, false); }
 	}
 }
