@@ -310,8 +310,120 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>AES over .NET's System.Security.Cryptography.Aes for the encrypting and decrypting streams of the cache:
+	/// mode (d), padding (T), key (X), IV (k), the setting IncludeIV=true (r: the IV travels in front of the data, a random one
+	/// when encrypting), and chunk by chunk encryption (f) and decryption (b), the last chunk closing the padding.</summary>
 	internal class AesCipher
 	{
+		private readonly System.Security.Cryptography.Aes aes = System.Security.Cryptography.Aes.Create();
+		private bool includeIV;
+		private System.Security.Cryptography.ICryptoTransform transform;
+		private byte[] pending = new byte[0];
+
+		public void d(string mode)
+		{
+			this.aes.Mode = (System.Security.Cryptography.CipherMode)Enum.Parse(typeof(System.Security.Cryptography.CipherMode), mode, true);
+		}
+
+		public void T(string padding)
+		{
+			this.aes.Padding = (System.Security.Cryptography.PaddingMode)Enum.Parse(typeof(System.Security.Cryptography.PaddingMode), padding, true);
+		}
+
+		public void X(byte[] key)
+		{
+			this.aes.Key = key;
+			this.transform = null;
+		}
+
+		public void k(byte[] iv)
+		{
+			this.aes.IV = iv;
+			this.transform = null;
+		}
+
+		/// <summary>A setting name=value; IncludeIV is the one the streams set.</summary>
+		public void r(string setting)
+		{
+			int eq = setting.IndexOf('=');
+			if (eq > 0 && string.Equals(setting.Substring(0, eq).Trim(), "IncludeIV", StringComparison.OrdinalIgnoreCase))
+			{
+				this.includeIV = StringUtil2.ToBoolean(setting.Substring(eq + 1).Trim(), false);
+			}
+		}
+
+		/// <summary>Encrypts the next chunk; the first one starts with the IV when IncludeIV is set.</summary>
+		public byte[] f(byte[] data, bool isLast)
+		{
+			byte[] head = new byte[0];
+			if (this.transform == null)
+			{
+				if (this.includeIV)
+				{
+					this.aes.GenerateIV();
+					head = this.aes.IV;
+				}
+				this.transform = this.aes.CreateEncryptor();
+			}
+			byte[] body = this.Run(data, isLast);
+			byte[] result = new byte[head.Length + body.Length];
+			Array.Copy(head, result, head.Length);
+			Array.Copy(body, 0, result, head.Length, body.Length);
+			return result;
+		}
+
+		/// <summary>Decrypts the next chunk; with IncludeIV the first block of the data is the IV.</summary>
+		public byte[] b(byte[] data, bool isLast)
+		{
+			if (this.transform == null)
+			{
+				if (this.includeIV)
+				{
+					byte[] all = Concat(this.pending, data);
+					if (all.Length < 16 && !isLast)
+					{
+						this.pending = all;
+						return new byte[0];
+					}
+					byte[] iv = new byte[16];
+					Array.Copy(all, iv, Math.Min(16, all.Length));
+					this.aes.IV = iv;
+					data = new byte[Math.Max(0, all.Length - 16)];
+					Array.Copy(all, 16, data, 0, data.Length);
+					this.pending = new byte[0];
+				}
+				this.transform = this.aes.CreateDecryptor();
+			}
+			return this.Run(data, isLast);
+		}
+
+		/// <summary>Whole blocks now, the rest kept for the next chunk; the last chunk goes through the final block.</summary>
+		private byte[] Run(byte[] data, bool isLast)
+		{
+			byte[] all = Concat(this.pending, data);
+			if (isLast)
+			{
+				this.pending = new byte[0];
+				byte[] last = this.transform.TransformFinalBlock(all, 0, all.Length);
+				this.transform = null;
+				return last;
+			}
+			int whole = all.Length - all.Length % 16;
+			this.pending = new byte[all.Length - whole];
+			Array.Copy(all, whole, this.pending, 0, this.pending.Length);
+			byte[] output = new byte[whole + 16];
+			int written = whole == 0 ? 0 : this.transform.TransformBlock(all, 0, whole, output, 0);
+			Array.Resize(ref output, written);
+			return output;
+		}
+
+		private static byte[] Concat(byte[] a, byte[] b)
+		{
+			byte[] c = new byte[a.Length + b.Length];
+			Array.Copy(a, c, a.Length);
+			Array.Copy(b, 0, c, a.Length, b.Length);
+			return c;
+		}
 	}
 
 	internal class PublicKeyCipher
