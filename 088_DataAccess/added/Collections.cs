@@ -44,6 +44,15 @@ namespace DataAccess
 		public ItemEnumerator<T> i() { return GetCursor(); }
 		public ItemEnumerator<T> Iterator() { return GetCursor(); }
 		public ItemEnumerator<T> GetItemEnumerator() { return GetCursor(); }
+		public ItemEnumerator<T> Iterate() { return GetCursor(); }
+		public ItemEnumerator<T> GetItems() { return GetCursor(); }
+		public ItemEnumerator<T> GetIterator() { return GetCursor(); }
+		public void Y(System.Collections.Generic.ICollection<T> d) { AddAll(d); }
+		public T GetItem(int d) { return GetAt(d); }
+		public T GetRowAt(int d) { return GetAt(d); }
+		public int GetSize() { return GetCount(); }
+		public void RemoveItemAt(int d) { RemoveAt(d); }
+		public void SetItemAt(int d, T e) { SetAt(d, e); }
 	}
 
 	public partial class KeyValueMap<TKey, TValue>
@@ -51,6 +60,15 @@ namespace DataAccess
 		public TValue J(TKey a) { return Get(a); }
 		public TValue x(TKey a, TValue d) { return Put(a, d); }
 		public int f() { return GetCount(); }
+		public TValue k(TKey a) { return Extract(a); }
+		public TValue GetValue(TKey a) { return Get(a); }
+		public int Size() { return GetCount(); }
+		public DictionaryEnumerator R() { return GetCursor(); }
+		public DictionaryEnumerator KeyIterator() { return GetCursor(); }
+		public DictionaryEnumerator GetKeyEnumerator() { return GetCursor(); }
+		public System.Collections.Generic.ICollection<TKey> b() { return GetKeyList(); }
+		public System.Collections.Generic.ICollection<TKey> i() { return GetKeyList(); }
+		public System.Collections.Generic.ICollection<TValue> GetValues() { return GetValueList(); }
 	}
 
 	internal partial class ObjectList
