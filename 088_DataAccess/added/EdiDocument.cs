@@ -37,7 +37,7 @@ namespace DataAccess
 	/// An element of a document tree (the XML form of EDI schemas and documents): its name, attributes, text and
 	/// child elements.
 	/// </summary>
-	internal sealed class EdiDocumentNode
+	internal sealed partial class EdiDocumentNode
 	{
 		private readonly string name;
 		private readonly ArrayList attributes;
