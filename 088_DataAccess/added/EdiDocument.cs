@@ -8,7 +8,7 @@ namespace DataAccess
 	{
 		private readonly string name;
 		private readonly string value;
-		private readonly string namespaceUri;
+		private string namespaceUri;
 		private readonly string prefix;
 
 		public HtmlAttribute(string name, string value) : this(name, value, "", "")
@@ -31,6 +31,8 @@ namespace DataAccess
 		public string V() { return prefix; }
 		/// <summary>The value.</summary>
 		public string f() { return value; }
+		/// <summary>Sets the namespace URI (when a declaration on the same tag binds the prefix).</summary>
+		public void x(string uri) { namespaceUri = uri; }
 	}
 
 	/// <summary>

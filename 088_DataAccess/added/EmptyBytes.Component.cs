@@ -8,11 +8,14 @@ namespace DataAccess
 	/// Qj reads ("Name") or sets ("Name=value") a setting, which each component handles before handing the rest to
 	/// its base (the base knows UseFIPSCompliantAPI, the process-wide FIPS switch hmp); yv is the component's error
 	/// event, Reset puts it back to its first state, and Dispose ends it. The subclasses that name these members
-	/// otherwise map them in one line.
+	/// otherwise map them in one line. a/LX are the component's text encoding, vQ/J an error kept until the component's
+	/// caller can receive it.
 	/// </summary>
 	internal partial class EmptyBytes : IDisposable
 	{
 		protected readonly object context;
+		private System.Text.Encoding encoding = System.Text.Encoding.UTF8;
+		private Exception pendingError;
 
 		public EmptyBytes(object context)
 		{
@@ -38,6 +41,33 @@ namespace DataAccess
 
 		public virtual void Reset(bool cleanup)
 		{
+		}
+
+		/// <summary>The text encoding of the component's input and output, by name ("utf-8", ...), and LX() that encoding.</summary>
+		public void a(string encodingName)
+		{
+			encoding = System.Text.Encoding.GetEncoding(encodingName);
+		}
+
+		public System.Text.Encoding LX()
+		{
+			return encoding;
+		}
+
+		/// <summary>vQ keeps an error that arose in the middle of the component's work (null forgets it); J throws it once.</summary>
+		public void vQ(Exception error)
+		{
+			pendingError = error;
+		}
+
+		public void J()
+		{
+			Exception error = pendingError;
+			if (error != null)
+			{
+				pendingError = null;
+				throw error;
+			}
 		}
 
 		public void Dispose()

@@ -14,5 +14,18 @@ namespace DataAccess
 
 		public void re(object a) { Remove(a); }
 		public void f(int a) { RemoveAt(a); }
+		/// <summary>Whether the list is empty.</summary>
+		public bool i() { return Count == 0; }
+	}
+}
+
+namespace DataAccess
+{
+	/// <summary>List helpers: f() (GetLast, Last) is the last item of a list.</summary>
+	internal static class CollectionHelper
+	{
+		public static object f(System.Collections.IList a) { return a[a.Count - 1]; }
+		public static object GetLast(System.Collections.IList a) { return f(a); }
+		public static object Last(System.Collections.IList a) { return f(a); }
 	}
 }

@@ -20,6 +20,28 @@ namespace DataAccess
 			return matches.Count > 0;
 		}
 
+		private int current;
+
+		/// <summary>Whether there is a match; the first one becomes the current match.</summary>
+		public bool f()
+		{
+			current = 0;
+			return Success();
+		}
+
+		/// <summary>The text of a group of the current match.</summary>
+		public string V(int group)
+		{
+			return matches[current].Groups[group].Value;
+		}
+
+		/// <summary>Moves to the next match; false when there is none.</summary>
+		public bool V()
+		{
+			current++;
+			return current < matches.Count;
+		}
+
 		/// <summary>The text with every match replaced ($1, ${name} ... name the groups of the match).</summary>
 		public string ReplaceText(string replacement)
 		{
