@@ -233,7 +233,7 @@ namespace DataAccess
             {
                 while (enumerator.MoveNext())
                 {
-                    ConnectionProperties2 rRecord = enumerator.get_Current();
+                    ConnectionProperties2 rRecord = enumerator.Current;
                     // Each record starts again at the first line, and each column is written by
                     // index. Null values stay null; all other values are stored through ToString.
                     rPage.MoveFirst();

@@ -404,7 +404,7 @@ namespace DataAccess
                 {
                     while (enumerator.MoveNext())
                     {
-                        TableInfo current = enumerator.get_Current();
+                        TableInfo current = enumerator.Current;
                         SqlTable table = new SqlTable(configAsBoolean ? current.GetCatalogName() : null, configAsBoolean2 ? current.GetSchemaName() : null, current.GetTableName());
                         // A non-empty prefix turns each table into a SELECT * source whose cache
                         // table is named prefix + table name.
@@ -427,7 +427,7 @@ namespace DataAccess
                 {
                     while (enumerator.MoveNext())
                     {
-                        TableInfo current2 = enumerator.get_Current();
+                        TableInfo current2 = enumerator.Current;
                         SqlTable table2 = new SqlTable(configAsBoolean ? current2.GetCatalogName() : null, configAsBoolean2 ? current2.GetSchemaName() : null, current2.GetTableName());
                         if (!StringUtil.IsNullOrEmpty(text))
                         {
@@ -484,7 +484,7 @@ namespace DataAccess
             {
                 while (enumerator2.MoveNext())
                 {
-                    enumerator2.get_Current().Reset();
+                    enumerator2.Current.Reset();
                 }
             }
             if (e.GetExcludedTables().Size() > 0)
@@ -1108,7 +1108,7 @@ namespace DataAccess
             {
                 while (enumerator.MoveNext())
                 {
-                    ReplicateSource current = enumerator.get_Current();
+                    ReplicateSource current = enumerator.Current;
                     SqlTable table = current.Table;
                     if ((j.GetCatalog() == null || StringUtil.Iq(j.GetCatalog(), table.GetCatalog())) && (j.GetSchema() == null || StringUtil.Iq(j.GetSchema(), table.GetSchema())) && StringUtil.Iq(j.GetName(), table.GetName()))
                     {

@@ -33,10 +33,10 @@ namespace DataAccess {
 			 ItemList2<FilterCondition> combinedItems = new ItemList2<FilterCondition>();
 			 using (ItemEnumerator<FilterCondition> outer = (items).i()) {
 				 while (outer.MoveNext()) {
-					 FilterCondition left = outer.get_Current();
+					 FilterCondition left = outer.Current;
 					 using (ItemEnumerator<FilterCondition> inner = (other.items).i()) {
 						 while (inner.MoveNext()) {
-							 FilterCondition right = inner.get_Current();
+							 FilterCondition right = inner.Current;
 							 FilterCondition both = left.And(right, context);
 							 combinedItems.Add(both);
 						 }
@@ -54,10 +54,10 @@ namespace DataAccess {
 			 System.Collections.Generic.HashSet<FilterCondition> unique = new System.Collections.Generic.HashSet<FilterCondition>();
 			 using (ItemEnumerator<FilterCondition> outer = (items).i()) {
 				 while (outer.MoveNext()) {
-					 FilterCondition left = outer.get_Current();
+					 FilterCondition left = outer.Current;
 					 using (ItemEnumerator<FilterCondition> inner = (other.items).i()) {
 						 while (inner.MoveNext()) {
-							 FilterCondition right = inner.get_Current();
+							 FilterCondition right = inner.Current;
 							 FilterCondition either = left.Or(right, false);
 							 if (either != null) {
 								 unique.Add(either);

@@ -231,7 +231,7 @@ namespace DataAccess
         {
           while (enumerator.MoveNext())
           {
-            ColumnInfo current = enumerator.get_Current();
+            ColumnInfo current = enumerator.Current;
             if (StringUtil.Iq(str, current.GetColumnName()))
             {
               return current;

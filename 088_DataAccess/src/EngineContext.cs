@@ -351,7 +351,7 @@ namespace DataAccess
         {
           while (rsd.MoveNext())
           {
-            String rsdName = rsd.get_Current();
+            String rsdName = rsd.Current;
             if (isValidMIROREL(rsdName))
             {
               ConnectionProperties2 info = ReaderFactory.CreateReader();
@@ -379,7 +379,7 @@ namespace DataAccess
         {
           while (rsd.MoveNext())
           {
-            String rsdName = rsd.get_Current();
+            String rsdName = rsd.Current;
             if (isValidMIROREL(rsdName))
             {
               ConnectionProperties2 info = ReaderFactory.CreateReader();

@@ -56,7 +56,7 @@ namespace DataAccess {
 		 public override bool HasArguments() {
 			 using (ItemEnumerator<ColumnLink> enumerator = (GetChildren()).i()) {
 				 while (enumerator.MoveNext()) {
-					 if (!(enumerator.get_Current()).HasArguments()) {
+					 if (!(enumerator.Current).HasArguments()) {
 						 return false;
 					 }
 				 }

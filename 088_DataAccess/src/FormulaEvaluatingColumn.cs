@@ -30,7 +30,7 @@ namespace DataAccess {
 		 protected override ColumnInfo BuildColumnInfo(IQueryContext queryContext) {
 			 using (ItemEnumerator<ColumnLink> enumerator = (GetChildren()).i()) {
 				 while (enumerator.MoveNext()) {
-					 (enumerator.get_Current()).Bind(queryContext);
+					 (enumerator.Current).Bind(queryContext);
 				 }
 			 }
 			 ScopedEvaluationContext scoped = new ScopedEvaluationContext(evaluationContext, GetChildren());
@@ -63,7 +63,7 @@ namespace DataAccess {
 			 ItemList2<object> arguments = new ItemList2<object>();
 			 using (ItemEnumerator<ColumnLink> enumerator = (GetChildren()).i()) {
 				 while (enumerator.MoveNext()) {
-					 ColumnLink link = enumerator.get_Current();
+					 ColumnLink link = enumerator.Current;
 					 if (!(link is NullSourceColumn)) {
 						 object value = ((ColumnProvider) link).GetValue(rows).GetValue();
 						 arguments.Add(value);
@@ -81,7 +81,7 @@ namespace DataAccess {
 			 ItemList2<object> arguments = new ItemList2<object>();
 			 using (ItemEnumerator<ColumnLink> enumerator = (GetChildren()).i()) {
 				 while (enumerator.MoveNext()) {
-					 ColumnLink link = enumerator.get_Current();
+					 ColumnLink link = enumerator.Current;
 					 if (!(link is NullSourceColumn)) {
 						 IRowItem item = link.Evaluate2(rows);
 						 if (item != null) {
@@ -196,7 +196,7 @@ namespace DataAccess {
 			 private ColumnInfo FindColumnInfo(ItemList2<ColumnLink> links, string columnAlias, string tableAlias) {
 				 using (ItemEnumerator<ColumnLink> enumerator = links.i()) {
 					 while (enumerator.MoveNext()) {
-						 foreach (ColumnProvider provider in (enumerator.get_Current()).GetOperands()) {
+						 foreach (ColumnProvider provider in (enumerator.Current).GetOperands()) {
 							 ItemList2<ColumnLink> nested = provider.GetChildren();
 							 if (nested != null) {
 								 ColumnInfo found = FindColumnInfo(nested, columnAlias, tableAlias);

@@ -62,7 +62,7 @@ namespace DataAccess {
                     while (it.MoveNext()) {
                         // Every source gets its turn in order, each one seeing the output of the
                         // source before it.
-                        table2 = it.get_Current().RewriteTable(table2, this.additionalStatement);
+                        table2 = it.Current.RewriteTable(table2, this.additionalStatement);
                     }
                 }
                 if (table2 != table1) {
@@ -98,7 +98,7 @@ namespace DataAccess {
                     SqlTable table = oldTable;
                     using (ItemEnumerator<ViewMetadataSource> it = this.sources.i()) {
                         while (it.MoveNext()) {
-                            table = it.get_Current().RewriteTable(table, this.additionalStatement);
+                            table = it.Current.RewriteTable(table, this.additionalStatement);
                         }
                     }
                     if (oldTable != table && table.IsNestedQueryTable()) {

@@ -463,7 +463,7 @@ namespace DataAccess
             {
                 while (enumerator.MoveNext())
                 {
-                    Object current = enumerator.get_Current();
+                    Object current = enumerator.Current;
                     if (null != current)
                     {
                         string scn = StringUtil.@as(current);

@@ -65,7 +65,7 @@ namespace DataAccess
 				{
 					while (it.MoveNext())
 					{
-						SqlFormulaColumn f = it.get_Current();
+						SqlFormulaColumn f = it.Current;
 						SqlCollection<SqlExpression> parameters = f.GetParameters();
 						// An empty parameter list would still reach Get(0); IsMinMaxOfColumn only
 						// adds columns with exactly one parameter.

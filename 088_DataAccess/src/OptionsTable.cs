@@ -51,7 +51,7 @@ namespace DataAccess {
             ItemList2<ConnectionProperties2> result = new ItemList2<ConnectionProperties2>();
             using (ItemEnumerator<ConnectionProperties2> enumerator = rows.i()) {
                 while (enumerator.MoveNext()) {
-                    ConnectionProperties2 row = enumerator.get_Current();
+                    ConnectionProperties2 row = enumerator.Current;
 
                     string cellValue = row.dL(columnName);
                     if (cellValue != null) {

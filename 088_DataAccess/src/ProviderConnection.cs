@@ -2058,7 +2058,7 @@ namespace DataAccess {
       }
       using (ItemEnumerator<ConnectionProperties2> rows = this.GetConnectInfoRows().i()) {
         while (rows.MoveNext()) {
-          ConnectionProperties2 row = rows.get_Current();
+          ConnectionProperties2 row = rows.Current;
           string name = row.dL("info:name");
           if (name != null) {
             name = StringUtil.CL(name.ToLower(), "\\s+", "");
@@ -2087,7 +2087,7 @@ namespace DataAccess {
       if (records != null) {
         using (ItemEnumerator<ConnectionProperties2> items = records.i()) {
           while (items.MoveNext()) {
-            ConnectionProperties2 row = items.get_Current();
+            ConnectionProperties2 row = items.Current;
             string type = row.dL("info:type");
             if (!StringUtil.Iq("SUMMARY", type)) {
               rows.Add(row);
@@ -3849,7 +3849,7 @@ namespace DataAccess {
             items = configured.GetInnerList().i();
             try {
               while (items.MoveNext()) {
-                EvdeFen.Sql.TableInfo info = items.get_Current();
+                EvdeFen.Sql.TableInfo info = items.Current;
                 int index = sourceTables.IndexOf(info.GetCatalogName(), info.GetSchemaName(), info.GetTableName());
                 // When includeAll is set, source rows are already present. Configured names that
                 // exist in the source are not appended again, which avoids duplicates.
@@ -3877,7 +3877,7 @@ namespace DataAccess {
             items = configuredViews.GetInnerList().i();
             try {
               while (items.MoveNext()) {
-                EvdeFen.Sql.TableInfo info = items.get_Current();
+                EvdeFen.Sql.TableInfo info = items.Current;
                 int index = sourceViews.IndexOf(info.GetCatalogName(), info.GetSchemaName(), info.GetTableName());
                 if (index > -1) {
                   if (!includeAllViews) {
@@ -4332,7 +4332,7 @@ namespace DataAccess {
           if (this.excludedNames != null) {
             using (ItemEnumerator<string> excluded = this.excludedNames.i()) {
               while (excluded.MoveNext()) {
-                if (StringUtil.Iq(excluded.get_Current(), name)) {
+                if (StringUtil.Iq(excluded.Current, name)) {
                   this.AppendProperty(writer, name);
                 }
               }

@@ -391,7 +391,7 @@ internal partial class ProviderHelpers {
 		}
 		using (ItemEnumerator<string> names = connection.ListConnectionPropertyNames().i()) {
 			while (names.MoveNext()) {
-				string name = names.get_Current();
+				string name = names.Current;
 				// The test is for the lower-case "intconfig" prefix, and the prefix length of 9
 				// characters is stripped, so "intconfigfoo" becomes config "foo". An empty name or
 				// value throws and stops the whole method.
@@ -1620,7 +1620,7 @@ internal partial class ProviderHelpers {
 		settings.AddInternalConfig("AlwaysFireStartTransfer=" + StringUtil.Id(connection.GetConnectionProperty("AlwaysFireStartTransfer"), true));
 		using (ItemEnumerator<string> names = connection.ListConnectionPropertyNames().i()) {
 			while (names.MoveNext()) {
-				string name = names.get_Current();
+				string name = names.Current;
 				if (name != null && name.StartsWith("intconfig")) {
 					string configName = StringSlicer.T(name, "IntConfig".Length);
 					string configValue = connection.GetConnectionProperty(name);

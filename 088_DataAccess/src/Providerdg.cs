@@ -351,7 +351,7 @@ namespace DataAccess
 					{
 						while (enumerator.MoveNext())
 						{
-							ConnectionProperties2 row = enumerator.get_Current();
+							ConnectionProperties2 row = enumerator.Current;
 							foreach (string name in row.Ps())
 							{
 								int count = ((attributes != null) ? 1 : row.ds(name));
@@ -390,7 +390,7 @@ namespace DataAccess
 			{
 				while (enumerator.MoveNext())
 				{
-					if (StringUtil.Iq(enumerator.get_Current(), e))
+					if (StringUtil.Iq(enumerator.Current, e))
 					{
 						return true;
 					}

@@ -227,7 +227,7 @@ namespace DataAccess {
             this.jsonReader.ReadJsonText(responseSink.Y(request), "/json/metrics/");
             using (ItemEnumerator<ConnectionProperties2> items = this.jsonReader.GetRecords().i()) {
                 for (; items.MoveNext(); ) {
-                    ConnectionProperties2 item = items.get_Current();
+                    ConnectionProperties2 item = items.Current;
                     string apiName = item.dL("apiName");
                     if ((addAllColumns == true)) {
                         AnalyticsRequestBuilder.ColumnKind kind;
@@ -270,7 +270,7 @@ namespace DataAccess {
             this.jsonReader.ReadJsonText(responseSink.Y(request), "json/items");
             using (ItemEnumerator<ConnectionProperties2> items = this.jsonReader.GetRecords().i()) {
                 for (; items.MoveNext(); ) {
-                    ConnectionProperties2 item = items.get_Current();
+                    ConnectionProperties2 item = items.Current;
                     if ((!StringUtil.IsNullOrEmpty(item.dL("id")) 
                                 && StringUtil.CS(item.dL("id"), "ga:", true))) {
                         string columnName = item.dL("id").Substring(3);

@@ -242,7 +242,7 @@ namespace DataAccess
                     {
                         while (enumerator.MoveNext())
                         {
-                            ConnectionProperties2 row = enumerator.get_Current();
+                            ConnectionProperties2 row = enumerator.Current;
                             string catalogName = row.dL("BaseCatalogName");
                             ItemList2<string> attributes = (ItemList2<string>) collector.CollectNames(row);
                             catalogs.Add(new EvdeFen.Sql.CatalogInfo(catalogName, attributes));
@@ -295,7 +295,7 @@ namespace DataAccess
                     {
                         while (enumerator.MoveNext())
                         {
-                            ConnectionProperties2 row = enumerator.get_Current();
+                            ConnectionProperties2 row = enumerator.Current;
                             // The attributes alternate name and value, for each attribute that has
                             // a value.
                             ItemList2<string> attributes = SchemaFileConnection.GetAttributePairs(row);
@@ -519,7 +519,7 @@ namespace DataAccess
                 {
                     while (enumerator.MoveNext())
                     {
-                        ConnectionProperties2 row = enumerator.get_Current();
+                        ConnectionProperties2 row = enumerator.Current;
                         string catalogName = this.connection.GetCatalogName();
                         string schemaName = this.connection.GetSchemaName();
                         if (multipleSchemas | multipleCatalogs)
@@ -638,7 +638,7 @@ namespace DataAccess
                 {
                     while (enumerator.MoveNext())
                     {
-                        ConnectionProperties2 row = enumerator.get_Current();
+                        ConnectionProperties2 row = enumerator.Current;
                         string catalogName = row.dL("BaseCatalogName");
                         string schemaName = row.dL("BaseSchemaName");
                         string name = row.dL("ProcedureName");
@@ -731,7 +731,7 @@ namespace DataAccess
                 {
                     while (enumerator.MoveNext())
                     {
-                        ConnectionProperties2 row = enumerator.get_Current();
+                        ConnectionProperties2 row = enumerator.Current;
                         string catalogName = row.dL("BaseCatalogName");
                         string schemaName = row.dL("BaseSchemaName");
                         string name = row.dL("ProcedureName");
@@ -1244,7 +1244,7 @@ namespace DataAccess
             {
                 while (enumerator.MoveNext())
                 {
-                    EvdeFen.Sql.ColumnInfo hidden = enumerator.get_Current();
+                    EvdeFen.Sql.ColumnInfo hidden = enumerator.Current;
                     // Hidden columns are renumbered here so that they follow every visible column.
                     // For example, with three visible columns (ordinals 0 to 2) and two hidden
                     // ones, the hidden columns take ordinals 3 and 4. The position of 0 they were
@@ -1369,7 +1369,7 @@ namespace DataAccess
                 {
                     while (enumerator.MoveNext())
                     {
-                        ConnectionProperties2 row = enumerator.get_Current();
+                        ConnectionProperties2 row = enumerator.Current;
                         string tableType = row.dL("TableType");
                         // When types is given, rows with an empty TableType are excluded. Matching
                         // uses StringUtil.Im against the list.

@@ -117,7 +117,7 @@ namespace DataAccess {
                 enumerator = collection.GetNodes().Iterator();
                 try {
                     while (enumerator.MoveNext()) {
-                        BoundarySpec column = enumerator.get_Current();
+                        BoundarySpec column = enumerator.Current;
                         columns.Add(column);
                     }
                 } finally {
@@ -129,7 +129,7 @@ namespace DataAccess {
             enumerator = columns.Iterator();
             try {
                 while (enumerator.MoveNext()) {
-                    BoundarySpec column = enumerator.get_Current();
+                    BoundarySpec column = enumerator.Current;
                     string columnName = column.GetColumnName();
                     string tableName = column.GetTable2().GetName();
                     // A star from the enclosing query is replaced by this query's columns. Each is
@@ -147,7 +147,7 @@ namespace DataAccess {
                             ItemEnumerator<BoundarySpec> inner = collection.GetNodes().Iterator();
                             try {
                                 while (inner.MoveNext()) {
-                                    BoundarySpec candidate = inner.get_Current();
+                                    BoundarySpec candidate = inner.Current;
                                     if (!candidate.IsInCriteria()) {
                                         parentColumns.AddColumn(candidate.GetIndex(), position++, candidate);
                                         break;
@@ -174,7 +174,7 @@ namespace DataAccess {
                             ItemEnumerator<BoundarySpec> inner = collection.GetNodes().Iterator();
                             try {
                                 while (inner.MoveNext()) {
-                                    BoundarySpec match = inner.get_Current();
+                                    BoundarySpec match = inner.Current;
                                     if (!match.IsInCriteria()) {
                                         column.Assign(match);
                                     }
@@ -198,7 +198,7 @@ namespace DataAccess {
                 enumerator = collection.GetNodes().Iterator();
                 try {
                     while (enumerator.MoveNext()) {
-                        BoundarySpec column = enumerator.get_Current();
+                        BoundarySpec column = enumerator.Current;
                         if (column.IsInCriteria()) {
                             parentColumns.AddColumn(column.GetIndex(), -1, column);
                         }
@@ -236,9 +236,9 @@ namespace DataAccess {
                     if (StringSlicer.StartsWith(name, "*")) {
                         using (ItemEnumerator<SqlTable> tableEnumerator = tables.Iterator()) {
                             while (tableEnumerator.MoveNext()) {
-                                using (ItemEnumerator<SqlTable> sourceEnumerator = GetSourceTables(tableEnumerator.get_Current()).Iterator()) {
+                                using (ItemEnumerator<SqlTable> sourceEnumerator = GetSourceTables(tableEnumerator.Current).Iterator()) {
                                     while (sourceEnumerator.MoveNext()) {
-                                        SqlTable source = sourceEnumerator.get_Current();
+                                        SqlTable source = sourceEnumerator.Current;
                                         BoundarySpec copy = column.CloneForCurrent();
                                         copy.SetTable(source);
                                         RegisterColumn(copy);
@@ -499,7 +499,7 @@ namespace DataAccess {
             if (node.GetChildren() != null) {
                 using (ItemEnumerator<CompositeNode> children = node.GetChildren().Iterator()) {
                     while (children.MoveNext()) {
-                        BoundaryEvaluator child = children.get_Current();
+                        BoundaryEvaluator child = children.Current;
                         CollectReferencedTables(child, referencedTables);
                     }
                 }
@@ -578,7 +578,7 @@ namespace DataAccess {
             result = new ItemList2<BoundColumn>();
             using (ItemEnumerator<SqlTable> enumerator = tables.Iterator()) {
                 while (enumerator.MoveNext()) {
-                    SqlTable outer = enumerator.get_Current();
+                    SqlTable outer = enumerator.Current;
                     string alias = outer.GetAlias();
                     if (!SqlNames.IsNullOrEmpty(alias)) {
                         alias = alias.ToLower();
@@ -594,7 +594,7 @@ namespace DataAccess {
                     }
                     using (ItemEnumerator<BoundarySpec> columns = sink.GetUniqueColumns(outer.GetAlias()).Iterator()) {
                         while (columns.MoveNext()) {
-                            BoundarySpec column = columns.get_Current();
+                            BoundarySpec column = columns.Current;
                             result.Add(new BoundColumn(column));
                         }
                     }
@@ -846,14 +846,14 @@ namespace DataAccess {
                 orderColumns = ExpandColumnRefs(orderClause, selectColumns, null, false, tables);
                 using (ItemEnumerator<BoundarySpec> enumerator = orderColumns.Iterator()) {
                     while (enumerator.MoveNext()) {
-                        BoundarySpec column = enumerator.get_Current();
+                        BoundarySpec column = enumerator.Current;
                         BindColumnToTable(column, tables);
                     }
                 }
                 orderColumns = ExpandColumnRefs(orderClause, null, null, false, tables);
                 using (ItemEnumerator<BoundarySpec> enumerator = orderColumns.Iterator()) {
                     while (enumerator.MoveNext()) {
-                        BoundarySpec column = enumerator.get_Current();
+                        BoundarySpec column = enumerator.Current;
                         // An aggregate or windowed function in ORDER BY can only be sorted after
                         // grouping, so it always forces a separate ordering step.
                         if (column.IsAggregate() || column.HasWindowSpec()) {
@@ -876,7 +876,7 @@ namespace DataAccess {
                 groupColumns = ExpandColumnRefs(groupClause, selectColumns, null, false, tables);
                 using (ItemEnumerator<BoundarySpec> enumerator = groupColumns.Iterator()) {
                     while (enumerator.MoveNext()) {
-                        BoundarySpec column = enumerator.get_Current();
+                        BoundarySpec column = enumerator.Current;
                         BindColumnToTable(column, tables);
                     }
                 }
@@ -900,7 +900,7 @@ namespace DataAccess {
                             groupClause.MoveToFront(groupNode);
                             using (ItemEnumerator<BoundarySpec> enumerator = ExpandColumnRefs(orderNode, null, null, false, tables).Iterator()) {
                                 while (enumerator.MoveNext()) {
-                                    BoundarySpec column = enumerator.get_Current();
+                                    BoundarySpec column = enumerator.Current;
                                     columnIndex.RemoveColumn(column);
                                 }
                             }
@@ -937,7 +937,7 @@ namespace DataAccess {
             BoundaryEvaluator node = BindExpression(condition, null, null, join, isHaving, tables);
             using (ItemEnumerator<BoundarySpec> enumerator = ExpandColumnRefs(node, selectColumns, join, isHaving, tables).Iterator()) {
                 while (enumerator.MoveNext()) {
-                    BoundarySpec column = enumerator.get_Current();
+                    BoundarySpec column = enumerator.Current;
                     BindColumnToTable(column, tables);
                 }
             }
@@ -951,7 +951,7 @@ namespace DataAccess {
             foreach (IRowCounter group in columnsByTable.Values) {
                 using (ItemEnumerator<BoundarySpec> enumerator = group.GetRows().Iterator()) {
                     while (enumerator.MoveNext()) {
-                        BoundarySpec column = enumerator.get_Current();
+                        BoundarySpec column = enumerator.Current;
                         if (column.IsAggregate()) {
                             hasAggregate = true;
                         }
@@ -1049,7 +1049,7 @@ namespace DataAccess {
             if (children != null) {
                 using (ItemEnumerator<CompositeNode> enumerator = children.Iterator()) {
                     while (enumerator.MoveNext()) {
-                        BoundaryEvaluator child = enumerator.get_Current();
+                        BoundaryEvaluator child = enumerator.Current;
                         // Literals and aggregates inside an expression need no grouping. A node
                         // with children is grouped when every other child is grouped.
                         if (!child.HasValueExpression() && !child.IsAggregate()) {
@@ -1109,7 +1109,7 @@ namespace DataAccess {
                 CompositeNode node = BindExpression(column, column.GetAlias(), null, null, false, tables);
                 using (ItemEnumerator<BoundarySpec> enumerator = ExpandColumnRefs(node, null, null, false, tables).Iterator()) {
                     while (enumerator.MoveNext()) {
-                        BoundarySpec reference = enumerator.get_Current();
+                        BoundarySpec reference = enumerator.Current;
                         BindColumnToTable(reference, tables);
                     }
                 }
@@ -1163,7 +1163,7 @@ namespace DataAccess {
                     ItemList2<BoundColumn> correlated = BindCorrelatedColumns(table.GetQuery(), tables);
                     using (ItemEnumerator<BoundColumn> enumerator = correlated.Iterator()) {
                         while (enumerator.MoveNext()) {
-                            BoundColumn bound = enumerator.get_Current();
+                            BoundColumn bound = enumerator.Current;
                             BoundarySpec column = bound.GetColumn();
                             // Correlated columns are detached from their subquery parent and bound
                             // to the outer tables.
@@ -1179,7 +1179,7 @@ namespace DataAccess {
         protected virtual ItemList2<IJoinCondition> CollectNestedJoinConditions(ItemList2<SqlTable> tables, ItemList2<IJoinCondition> conditions) {
             using (ItemEnumerator<SqlTable> enumerator = tables.Iterator()) {
                 while (enumerator.MoveNext()) {
-                    SqlTable table = enumerator.get_Current();
+                    SqlTable table = enumerator.Current;
                     if (table.IsNestedJoinTable()) {
                         ItemList2<SqlTable> joinTables = new ItemList2<SqlTable>();
                         SqlTable nested = table.GetNestedJoin();
@@ -1295,7 +1295,7 @@ namespace DataAccess {
                 foreach (ExpressionCollection collection in Values) {
                     using (ItemEnumerator<BoundarySpec> enumerator = collection.GetNodes().Iterator()) {
                         while (enumerator.MoveNext()) {
-                            BoundarySpec column = enumerator.get_Current();
+                            BoundarySpec column = enumerator.Current;
                             IRowCounter group;
                             // Columns are grouped by their table's full name with a
                             // case-insensitive comparer, so two aliases of one table that share a

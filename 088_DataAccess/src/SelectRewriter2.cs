@@ -70,7 +70,7 @@ namespace DataAccess
 			{
 				while (l.MoveNext())
 				{
-					BoundaryEvaluator m = l.get_Current();
+					BoundaryEvaluator m = l.Current;
 					ItemList2<BoundarySpec> k = CollectBoundSpecs(m);
 					d.Y(k);
 					if (a)
@@ -79,7 +79,7 @@ namespace DataAccess
 						{
 							while (u.MoveNext())
 							{
-								BoundarySpec y = u.get_Current();
+								BoundarySpec y = u.Current;
 								EvdeFen.Sql.SqlExpression z = y.tP();
 								if (z is EvdeFen.Sql.SqlColumn)
 								{
@@ -110,7 +110,7 @@ namespace DataAccess
 			{
 				while (l2.MoveNext())
 				{
-					BoundaryEvaluator ac = l2.get_Current();
+					BoundaryEvaluator ac = l2.Current;
 					ab.Y(CollectBoundSpecs(ac));
 					break;
 				}
@@ -119,7 +119,7 @@ namespace DataAccess
 			{
 				while (l3.MoveNext())
 				{
-					BoundaryEvaluator ad = l3.get_Current();
+					BoundaryEvaluator ad = l3.Current;
 					ab.Y(CollectBoundSpecs(ad));
 					break;
 				}
@@ -128,7 +128,7 @@ namespace DataAccess
 			{
 				while (u2.MoveNext())
 				{
-					BoundarySpec ae = u2.get_Current();
+					BoundarySpec ae = u2.Current;
 					d.Add(ae);
 				}
 			}
@@ -136,7 +136,7 @@ namespace DataAccess
 			{
 				while (u3.MoveNext())
 				{
-					BoundarySpec af = u3.get_Current();
+					BoundarySpec af = u3.Current;
 					// Subquery value expressions are skipped here; they are bound separately.
 					if (af.XO() && !(af is SubQueryValueExpression))
 					{
@@ -159,7 +159,7 @@ namespace DataAccess
 			{
 				while (e.MoveNext())
 				{
-					BoundaryEvaluator g = e.get_Current();
+					BoundaryEvaluator g = e.Current;
 					if (g is IColumnFlags)
 					{
 						d.Add(g);
@@ -224,7 +224,7 @@ namespace DataAccess
 				{
 					while (y.MoveNext())
 					{
-						CompositeNode z = y.get_Current();
+						CompositeNode z = y.Current;
 						u = MapColumns(a, d, e, g, (BoundaryEvaluator)z, l, m);
 						if (u != null)
 						{
@@ -232,7 +232,7 @@ namespace DataAccess
 							{
 								while (aa.MoveNext())
 								{
-									BoundarySpec ab = aa.get_Current();
+									BoundarySpec ab = aa.Current;
 									// Each expansion that a child produces is registered on the
 									// parent in place of that child, so a wildcard inside an
 									// expression is expanded in place.
@@ -394,7 +394,7 @@ namespace DataAccess
 			{
 				while (l.MoveNext())
 				{
-					SqlTable m = l.get_Current();
+					SqlTable m = l.Current;
 					string t = m.GetAlias();
 					ItemList2<BoundarySpec> u = new ItemList2<BoundarySpec>();
 					e.x(m, u);
@@ -449,7 +449,7 @@ namespace DataAccess
 				{
 					while (y.MoveNext())
 					{
-						SqlTable z = y.get_Current();
+						SqlTable z = y.Current;
 						ItemList2<BoundarySpec> aa = MapColumns(d, e, k, l, u, z, m);
 						if (aa != null && aa.tG() > 0)
 						{
@@ -459,7 +459,7 @@ namespace DataAccess
 							{
 								while (ad.MoveNext())
 								{
-									BoundarySpec ae = ad.get_Current();
+									BoundarySpec ae = ad.Current;
 									a.l(ab++, (BoundaryEvaluator)ae);
 								}
 							}
@@ -477,12 +477,12 @@ namespace DataAccess
 			{
 				while (y2.MoveNext())
 				{
-					SqlTable af = y2.get_Current();
+					SqlTable af = y2.Current;
 					using (ItemEnumerator<BoundaryEvaluator> ag = primaryChain.i())
 					{
 						while (ag.MoveNext())
 						{
-							BoundaryEvaluator ah = ag.get_Current();
+							BoundaryEvaluator ah = ag.Current;
 							MapColumns(d, e, k, l, ah, af, m);
 							break;
 						}
@@ -491,7 +491,7 @@ namespace DataAccess
 					{
 						while (ai.MoveNext())
 						{
-							BoundaryEvaluator aj = ai.get_Current();
+							BoundaryEvaluator aj = ai.Current;
 							MapColumns(d, e, k, l, aj, af, m);
 							break;
 						}
@@ -502,7 +502,7 @@ namespace DataAccess
 						{
 							while (al.MoveNext())
 							{
-								CompositeNode am = al.get_Current();
+								CompositeNode am = al.Current;
 								MapColumns(d, e, k, l, (BoundaryEvaluator)am, af, m);
 							}
 						}
@@ -520,7 +520,7 @@ namespace DataAccess
 				{
 					while (l.MoveNext())
 					{
-						l.get_Current().Xd();
+						l.Current.Xd();
 					}
 				}
 			}
@@ -530,7 +530,7 @@ namespace DataAccess
 				{
 					while (l2.MoveNext())
 					{
-						l2.get_Current().Xd();
+						l2.Current.Xd();
 					}
 				}
 			}
@@ -540,7 +540,7 @@ namespace DataAccess
 				{
 					while (l3.MoveNext())
 					{
-						l3.get_Current().Xd();
+						l3.Current.Xd();
 					}
 				}
 			}
@@ -575,7 +575,7 @@ namespace DataAccess
 				{
 					while (g.MoveNext())
 					{
-						CompositeNode k = g.get_Current();
+						CompositeNode k = g.Current;
 						d.Y(CollectBoundSpecs(k));
 					}
 				}
@@ -696,7 +696,7 @@ namespace DataAccess
 					{
 						while (t.MoveNext())
 						{
-							BoundarySpec u = t.get_Current();
+							BoundarySpec u = t.Current;
 							if (SqlNames.NamesEqual(u.tF(), l.GetAlias()) && l.GetTable() != null)
 							{
 								if (SqlNames.NamesEqual(u.tm() == null ? "" : u.tm().GetAlias(), l.GetTable().GetAlias()))
@@ -729,7 +729,7 @@ namespace DataAccess
 			{
 				while (u.MoveNext())
 				{
-					SqlTable y = u.get_Current();
+					SqlTable y = u.Current;
 					if (e.J(y).tG() > 0)
 					{
 						m = false;
@@ -742,7 +742,7 @@ namespace DataAccess
 			{
 				while (u2.MoveNext())
 				{
-					SqlTable z = u2.get_Current();
+					SqlTable z = u2.Current;
 					ItemList2<BoundarySpec> aa = e.J(z);
 					bool ab = aa.tG() == 0;
 					bool ac = false;
@@ -751,7 +751,7 @@ namespace DataAccess
 					{
 						while (ae.MoveNext())
 						{
-							BoundarySpec af = ae.get_Current();
+							BoundarySpec af = ae.Current;
 							ad = ad || (SqlNames.NamesEqual(((BoundaryEvaluator)af).XK(), "*"));
 							ac = ac || ((CompositeNode)af).XW() || af.Xc();
 						}
@@ -796,7 +796,7 @@ namespace DataAccess
 						{
 							while (ae.MoveNext())
 							{
-								BoundarySpec aj = ae.get_Current();
+								BoundarySpec aj = ae.Current;
 								if (!ad || ((CompositeNode)aj).XW() || aj.Xc())
 								{
 									l = aj.ty(t ? l.Append(", ") : l);
@@ -920,7 +920,7 @@ namespace DataAccess
 				{
 					while (t.MoveNext())
 					{
-						BoundaryEvaluator u = t.get_Current();
+						BoundaryEvaluator u = t.Current;
 						while (u.Xj() != null)
 						{
 							// A node is a group root when it has the flag and its parent does not,
@@ -1077,7 +1077,7 @@ namespace DataAccess
 					{
 						while (g.MoveNext())
 						{
-							BoundaryEvaluator k = g.get_Current();
+							BoundaryEvaluator k = g.Current;
 							e.Add(k);
 						}
 					}
@@ -1085,7 +1085,7 @@ namespace DataAccess
 					{
 						while (l.MoveNext())
 						{
-							BoundaryEvaluator m = l.get_Current();
+							BoundaryEvaluator m = l.Current;
 							e.Add(m);
 						}
 					}
@@ -1190,7 +1190,7 @@ namespace DataAccess
 			{
 				while (g.MoveNext())
 				{
-					BoundarySpec k = g.get_Current();
+					BoundarySpec k = g.Current;
 					AssertHelper.Assert(k.tm() != null);
 					if ((a == null && !(k is AliasedColumn)) || SqlNames.NamesEqual(k.tm().GetAlias(), a))
 					{

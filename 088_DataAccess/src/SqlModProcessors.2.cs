@@ -236,7 +236,7 @@ namespace DataAccess
 								if (!flag) {
 									using (ItemEnumerator<ColumnInfo> enumerator = matchedColumns.i()) {
 										while (enumerator.MoveNext()) {
-											ColumnInfo columnInfo = enumerator.get_Current();
+											ColumnInfo columnInfo = enumerator.Current;
 											string text6 = (columnInfo.GetColumnAlias() != null) ? columnInfo.GetColumnAlias() : columnInfo.GetColumnName();
 											string text7 = (current2.GetColumnAlias() != null) ? current2.GetColumnAlias() : current2.GetColumnName();
 											if (StringUtil.Iq(text6, text7)) {
@@ -396,7 +396,7 @@ namespace DataAccess
 				if (joinColumns.f() > 0) {
 					using (ItemEnumerator<string> enumerator = joinOrder.i()) {
 						while (enumerator.MoveNext()) {
-							string current = enumerator.get_Current();
+							string current = enumerator.Current;
 							SqlCollection<SqlColumn> sqlCollection3 = joinColumns.J(current);
 							if (!tableColumns.ContainsKey(current)) {
 								tableColumns.x(current, sqlCollection3);
@@ -474,7 +474,7 @@ namespace DataAccess
 						} else if (tableColumns.f() > 0) {
 							using (ItemEnumerator<string> enumerator = tableOrder.i()) {
 								while (enumerator.MoveNext()) {
-									string current3 = enumerator.get_Current();
+									string current3 = enumerator.Current;
 									foreach (SqlColumn current4 in tableColumns.J(current3)) {
 										sqlCollection.Add(current4);
 									}

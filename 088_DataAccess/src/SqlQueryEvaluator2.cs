@@ -739,7 +739,7 @@ internal class SqlQueryEvaluator2 : IQueryEvaluation {
 			if (UnsupportedElements!=null) {
 				using (var elem = UnsupportedElements.i()) {
 					while (elem.MoveNext()) {
-						Object next = elem.get_Current();
+						Object next = elem.Current;
 						if (checkForNonSelective(next, criteria)) {
 							result = false;
 							break;

@@ -68,7 +68,7 @@ internal abstract class SqlQueryFilterBase : IQueryRewriter {
 					if (values.tG() > 0) {
 						using (ItemEnumerator<string> enumerator = values.i()) {
 							while (enumerator.MoveNext()) {
-								string value = enumerator.get_Current();
+								string value = enumerator.Current;
 
 								try {
 									CriteriaRewriter rewriter = new CriteriaRewriter(column, value, maxValueCount);

@@ -52,7 +52,7 @@ namespace DataAccess {
 			 }
 			 using (ItemEnumerator<object> enumerator = (elements).i()) {
 				 while (enumerator.MoveNext()) {
-					 object element = enumerator.get_Current();
+					 object element = enumerator.Current;
 					 OperationRank elementRank = Classify(element);
 					 AddOperation(element, elementRank);
 				 }
@@ -72,7 +72,7 @@ namespace DataAccess {
 				 ItemList2<object> remaining = new ItemList2<object>();
 				 using (ItemEnumerator<object> enumerator = (selectItems).i()) {
 					 while (enumerator.MoveNext()) {
-						 object item = enumerator.get_Current();
+						 object item = enumerator.Current;
 						 if (!(item is SqlConstantColumn)) {
 							 remaining.Add(item);
 						 }
@@ -226,7 +226,7 @@ namespace DataAccess {
 			 }
 			 using (ItemEnumerator<object> enumerator = (list).i()) {
 				 while (enumerator.MoveNext()) {
-					 object element = enumerator.get_Current();
+					 object element = enumerator.Current;
 					 OperationRank elementRank = Classify(element);
 					 // Only moves to a lower rank are recorded; the element is also kept in its
 					 // original list.

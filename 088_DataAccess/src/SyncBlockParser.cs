@@ -399,13 +399,13 @@ namespace DataAccess
 			using(ItemEnumerator<ColumnValue> c = this.afterColumns.GetCursor()) {
 			while (c.MoveNext())
 			{
-				ColumnValue column = c.get_Current();
+				ColumnValue column = c.Current;
 				string value = column.value;
 				bool found = false;
 				using(ItemEnumerator<ColumnValue> f = this.beforeColumns.GetCursor()) {
 				while (f.MoveNext())
 				{
-					ColumnValue whereColumn = f.get_Current();
+					ColumnValue whereColumn = f.Current;
 					if (whereColumn.name.Equals(column.name))
 					{
 						if (!whereColumn.value.Equals(value))
@@ -450,7 +450,7 @@ namespace DataAccess
 			using(ItemEnumerator<ColumnValue> c = this.afterColumns.GetCursor()) {
 			while (c.MoveNext())
 			{
-				ColumnValue column = c.get_Current();
+				ColumnValue column = c.Current;
 				int count = this.parameters.GetCount();
 				columns.Add(new EvdeFen.Sql.SqlGeneralColumn(Unquote(column.name), new EvdeFen.Sql.SqlValueExpression("@_" + count)));
 				this.parameters.Add(new ColumnValue("_" + count, Unquote(column.value), column.attribute));
@@ -520,7 +520,7 @@ namespace DataAccess
 			using(ItemEnumerator<ColumnValue> f = this.beforeColumns.GetCursor()) {
 			while (f.MoveNext())
 			{
-				ColumnValue whereColumn = f.get_Current();
+				ColumnValue whereColumn = f.Current;
 				int count = this.parameters.GetCount();
 				if (node == null)
 				{

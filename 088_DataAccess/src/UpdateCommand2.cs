@@ -719,7 +719,7 @@ namespace DataAccess
                 while (enumerator.MoveNext())
                 {
                     EvdeFen.Sql.SqlColumn current =
-                        enumerator.get_Current();
+                        enumerator.Current;
 
                     string columnName =
                         current.GetColumnName();

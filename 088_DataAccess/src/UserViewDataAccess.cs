@@ -116,7 +116,7 @@ namespace DataAccess {
                     if (StringUtil.IsNullOrEmpty(viewName)) {
                         using (ItemEnumerator<ViewMetadataSource> it = viewSources.i()) {
                             while (it.MoveNext()) {
-                                ViewMetadataSource impl = it.get_Current();
+                                ViewMetadataSource impl = it.Current;
                                 foreach (string name in impl.GetViewNames(ViewMetadataSource.ViewsTypeName)) {
                                     colInfo.Y(impl.GetViewColumns(defaultCatalog, defaultSchema, name));
                                 }
@@ -128,7 +128,7 @@ namespace DataAccess {
                         ColumnInfo[] cis = null;
                         using (ItemEnumerator<ViewMetadataSource> it = viewSources.i()) {
                             while (it.MoveNext()) {
-                                ViewMetadataSource impl = it.get_Current();
+                                ViewMetadataSource impl = it.Current;
                                 string[] names = impl.GetViewNames(ViewMetadataSource.ViewsTypeName);
                                 int index = StringUtil.IG(names, viewName);
                                 if (index >= 0) {
@@ -243,7 +243,7 @@ namespace DataAccess {
                     // handle it returns false; the result is ignored.
                     using (ItemEnumerator<ViewMetadataSource> it = viewSources.i()) {
                         while (it.MoveNext()) {
-                            ViewMetadataSource impl = it.get_Current();
+                            ViewMetadataSource impl = it.Current;
                             SqlTable table = cvs.GetTable();
                             impl.CreateView(table.GetName(), cvs.GetViewQuery());
                         }
@@ -259,7 +259,7 @@ namespace DataAccess {
                     }
                     using (ItemEnumerator<ViewMetadataSource> it = viewSources.i()) {
                         while (it.MoveNext()) {
-                            ViewMetadataSource impl = it.get_Current();
+                            ViewMetadataSource impl = it.Current;
                             SqlTable table = avs.GetTable();
                             impl.AlterView(table.GetName(), avs.GetViewQuery());
                         }
@@ -275,7 +275,7 @@ namespace DataAccess {
                     }
                     using (ItemEnumerator<ViewMetadataSource> it = viewSources.i()) {
                         while (it.MoveNext()) {
-                            ViewMetadataSource impl = it.get_Current();
+                            ViewMetadataSource impl = it.Current;
                             SqlTable table = s.GetTable();
                             impl.DropView(table.GetName());
                         }
@@ -316,7 +316,7 @@ namespace DataAccess {
         public bool HasLocalViews() {
             using (ItemEnumerator<ViewMetadataSource> it = viewSources.i()) {
                 while (it.MoveNext()) {
-                    if (it.get_Current().IsAvailable()) {
+                    if (it.Current.IsAvailable()) {
                         return true;
                     }
                 }

@@ -168,7 +168,7 @@ namespace DataAccess {
             ItemList2<IRowItem> medians = new ItemList2<IRowItem>();
             using (ItemEnumerator<ItemList2<IRowItem>> enumerator = groups.i()) {
                 while (enumerator.MoveNext()) {
-                    ItemList2<IRowItem> group = enumerator.get_Current();
+                    ItemList2<IRowItem> group = enumerator.Current;
                     medians.Add(SortedMedian(group));
                 }
             }
@@ -205,7 +205,7 @@ namespace DataAccess {
             ItemList2<IRowItem> equal = new ItemList2<IRowItem>();
             using (ItemEnumerator<IRowItem> enumerator = values.i()) {
                 while (enumerator.MoveNext()) {
-                    IRowItem value = enumerator.get_Current();
+                    IRowItem value = enumerator.Current;
                     int comparison = value.CompareTo(pivot, context);
                     if (comparison < 0) {
                         lower.Add(value);
@@ -459,7 +459,7 @@ namespace DataAccess {
 
             using (ItemEnumerator<SqlTable> enumerator = tables.i()) {
                 while (enumerator.MoveNext()) {
-                    SqlTable table = enumerator.get_Current();
+                    SqlTable table = enumerator.Current;
                     if (table.HasJoin() && table.GetJoin().GetJoinType() != JoinType.INNER) {
                         return false;
                     }
@@ -486,7 +486,7 @@ namespace DataAccess {
                 if (singleTable && partial && expression.IsPartOfOrderBy()) {
                     using (ItemEnumerator<SqlTable> enumerator = tables.i()) {
                         while (enumerator.MoveNext()) {
-                            SqlTable table = enumerator.get_Current();
+                            SqlTable table = enumerator.Current;
                             var orderBy = this.BuildOrderBy(expression, table, builder);
                             if (orderBy != null) {
                                 orderClauses.x(table, orderBy);
@@ -516,7 +516,7 @@ namespace DataAccess {
                 var allInner = this.AllInnerJoins(tables);
                 using (ItemEnumerator<SqlTable> enumerator = tables.i()) {
                     while (enumerator.MoveNext()) {
-                        var table = enumerator.get_Current();
+                        var table = enumerator.Current;
 
                         // Equivalence classes from the propagator are used only when every join is
                         // inner; for outer joins, substituting an equal column could change which
@@ -622,7 +622,7 @@ namespace DataAccess {
                 bool pushable = true;
                 using (ItemEnumerator<CompositeNode> enumerator = children.i()) {
                     while (enumerator.MoveNext()) {
-                        CompositeNode child = enumerator.get_Current();
+                        CompositeNode child = enumerator.Current;
                         if (!this.IsPushable(child, table, operations, classes, replacements, subQueries)) {
                             // With nothing to collect, the first child that cannot be pushed ends
                             // the check early.
@@ -711,7 +711,7 @@ namespace DataAccess {
             CriteriaDisjunction disjunction;
             using (ItemEnumerator<CompositeNode> enumerator = comparison.GetChildren().i()) {
                 while (enumerator.MoveNext()) {
-                    CompositeNode operand = enumerator.get_Current();
+                    CompositeNode operand = enumerator.Current;
                     if (!(operand is BoundarySpec)) {
                         return null;
                     }
@@ -766,7 +766,7 @@ namespace DataAccess {
                 SqlTable owner = ((QueryExpressionBase)expression).GetTable2();
                 using (ItemEnumerator<SqlTable> enumerator = tables.i()) {
                     while (enumerator.MoveNext()) {
-                        var candidate = enumerator.get_Current();
+                        var candidate = enumerator.Current;
                         if (SqlNames.NamesEqual(owner.GetAlias(), candidate.GetAlias()))
                             return true;
                     }
@@ -776,7 +776,7 @@ namespace DataAccess {
 
             using (ItemEnumerator<CompositeNode> enumerator = children.i()) {
                 while (enumerator.MoveNext()) {
-                    BoundaryEvaluator child = enumerator.get_Current();
+                    BoundaryEvaluator child = enumerator.Current;
                     if (!this.ReferencesOnly(child, tables)) {
                         return false;
                     }
@@ -805,7 +805,7 @@ namespace DataAccess {
             }
             using (ItemEnumerator<BoundaryEvaluator> enumerator = expressions.i()) {
                 while (enumerator.MoveNext()) {
-                    BoundaryEvaluator expression = enumerator.get_Current();
+                    BoundaryEvaluator expression = enumerator.Current;
                     if ( ! expression.IsGroupKey() && !expression.IsPartOfOrderBy() && expression.IsConstant() && !expression.IsCorrelated() && (expression is IJoinCondition)) {
                         IJoinCondition condition = (IJoinCondition)expression;
                         SqlJoin join = condition.GetJoin();
@@ -815,7 +815,7 @@ namespace DataAccess {
                         ItemList2<SqlTable> joinedTables = new ItemList2<SqlTable>();
                         using (ItemEnumerator<SqlTable> tableEnumerator = tables.i()) {
                             while (tableEnumerator.MoveNext()) {
-                                SqlTable table = tableEnumerator.get_Current();
+                                SqlTable table = tableEnumerator.Current;
                                 this.AddJoinPredicates(condition, table, joinedTables, isJoin, isInnerJoin, metaCache);
                             }
                         }
@@ -841,10 +841,10 @@ namespace DataAccess {
             ItemList2<FilterCondition> result = new ItemList2<FilterCondition>();
             using (ItemEnumerator<FilterCondition> outer = left.i()) {
                 while (outer.MoveNext()) {
-                    FilterCondition first = outer.get_Current();
+                    FilterCondition first = outer.Current;
                     using (ItemEnumerator<FilterCondition> inner = right.i()) {
                         while (inner.MoveNext()) {
-                            var second = inner.get_Current();
+                            var second = inner.Current;
                             result.Add(first.And(second, context));
                         }
                     }
@@ -867,7 +867,7 @@ namespace DataAccess {
             bool distinct = false;
             using (ItemEnumerator<SqlTable> enumerator = tables.i()) {
                 while (enumerator.MoveNext()) {
-                    SqlTable table = enumerator.get_Current();
+                    SqlTable table = enumerator.Current;
                     ConditionGroup group = this.conditions.ContainsKey(table) ? this.conditions.J(table) : null;
                     if (group == null)
                         continue;
@@ -1088,9 +1088,9 @@ namespace DataAccess {
 
                 using (ItemEnumerator<CriteriaGroup> groups = criteria.i()) {
                     while (groups.MoveNext()) {
-                        using (ItemEnumerator<Criteria2> items = ((ItemList2<Criteria2>)groups.get_Current()).i()) {
+                        using (ItemEnumerator<Criteria2> items = ((ItemList2<Criteria2>)groups.Current).i()) {
                             while (items.MoveNext()) {
-                                ColumnReference other = items.get_Current().GetColumn();
+                                ColumnReference other = items.Current.GetColumn();
                                 if (SqlNames.NamesEqual(other.GetValue(), table.GetAlias()))
                                     other.ReduceBy(shift);
                             }
@@ -1120,7 +1120,7 @@ namespace DataAccess {
 
             using (ItemEnumerator<ColumnReference> enumerator = empty.i()) {
                 while (enumerator.MoveNext()) {
-                    ColumnReference column = enumerator.get_Current();
+                    ColumnReference column = enumerator.Current;
                     Remove(column);
                 }
             }
