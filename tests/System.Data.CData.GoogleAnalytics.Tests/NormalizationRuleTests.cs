@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using DataAccess;
+using EvdeFen.Sql;
+using Xunit;
+
+namespace System.Data.CData.GoogleAnalytics.Tests
+{
+	/// <summary>The statement checks of the driver's rewrite rules (NormalizationRule).</summary>
+	public class NormalizationRuleTests
+	{
+		/// <summary>A rule that applies to queries with columns and a table, and records each statement it rewrites.</summary>
+		private sealed class QueryRule : NormalizationRule
+		{
+			public readonly List<SqlStatement> Applied = new List<SqlStatement>();
+
+			public QueryRule() : base(default(NormalizationOptions), null, new List<Exception>())
+			{
+			}
+
+			protected internal override bool ShouldApply(SqlStatement statement) { return HasColumnsAndTable(statement); }
+
+			protected internal override void ApplyRule(SqlStatement statement) { Applied.Add(statement); }
+		}
+
+		private static SqlStatement Parse(string sql)
+		{
+			return new SqlParser(sql).GetStatement();
+		}
+
+		[Fact]
+		public void ProcessAppliesTheRuleOnlyToStatementsItAccepts()
+		{
+			QueryRule rule = new QueryRule();
+			SqlStatement select = Parse("SELECT a, b FROM t");
+			rule.Process(select);
+			rule.Process(Parse("DELETE FROM t"));
+
+			Assert.Single(rule.Applied);
+			Assert.Same(select, rule.Applied[0]);
+		}
+
+		[Fact]
+		public void DeleteNeedsOnlyATableWhileInsertAndUpdateNeedColumns()
+		{
+			Assert.True(QueryRule.IsDataModification(Parse("DELETE FROM t")));
+			Assert.True(QueryRule.IsDataModification(Parse("UPDATE t SET a = 1")));
+			Assert.True(QueryRule.IsDataModification(Parse("INSERT INTO t (a) VALUES (1)")));
+			Assert.False(QueryRule.IsDataModification(Parse("SELECT a FROM t")));
+			Assert.False(QueryRule.HasColumnsAndTable(Parse("DELETE FROM t")));
+		}
+	}
+}
