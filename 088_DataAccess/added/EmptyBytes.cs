@@ -17,5 +17,8 @@ namespace DataAccess
 		public static readonly byte[] K = new byte[] { 10 };
 		public static bool hmp;
 		public static bool FipsMode { get { return hmp; } }
+
+		/// <summary>Whether the process runs on Windows (the native certificate and crypto paths need it).</summary>
+		public static bool IsWindows() { return System.OperatingSystem.IsWindows(); }
 	}
 }
