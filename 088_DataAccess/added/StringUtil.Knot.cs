@@ -94,5 +94,8 @@ namespace DataAccess
 		public static string ToHexString(byte[] a) { return Convert.ToHexStringLower(a); }
 
 		public static string UrlDecode(string a) { return WebUtility.UrlDecode(a); }
+
+		/// <summary>A value of a URL query, encoded (spaces as '+').</summary>
+		public static string aQ(string a) { return WebUtility.UrlEncode(a); }
 	}
 }
