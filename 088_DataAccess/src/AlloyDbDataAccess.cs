@@ -1,4 +1,4 @@
-using System.Data.CData.Sql;
+using EvdeFen.Sql;
 namespace DataAccess
 {
 	/**

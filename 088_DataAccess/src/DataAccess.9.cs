@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Data.CData;
-using System.Data.CData.Sql;
+using EvdeFen.Sql;
 using System.Linq;
 using System.Data;
 using System.Data.Common;

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using System.Data.CData.Sql;
+using EvdeFen.Sql;
 namespace DataAccess
 {
 	/**

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
     using System;
-    using System.Data.CData.Sql;
+    using EvdeFen.Sql;
     using System.Collections.Generic;
     using System.Globalization;
 
@@ -135,8 +135,8 @@ namespace DataAccess
             sqlCreateTableStatement.SetCommitType(commitType);
             sqlCreateTableStatement.SetColumnDefinition(collection);
             SQLQuery sQLQuery = new SQLQuery(SqlParser.Parse(SqlBuilder.CreateBuilder("Sqlite").Build(sqlCreateTableStatement)), 1);
-            System.Data.CData.Sql.IDataStatement dataStatement = null;
-            System.Data.CData.Sql.IResultSet resultSet = null;
+            EvdeFen.Sql.IDataStatement dataStatement = null;
+            EvdeFen.Sql.IResultSet resultSet = null;
             try {
                 dataStatement = session.CreateStatement(sQLQuery);
                 resultSet = session.ExecuteQuery(dataStatement, new QueryParameterCollection(), 0);
@@ -180,14 +180,14 @@ namespace DataAccess
         public static void DropTable(IDataAccess dataAccess, SqlTable table) {
             SqlDropStatement statement = new SqlDropStatement((Dialect)null);
             statement.SetTable(table);
-            System.Data.CData.Sql.SqlBuilder sqlBuilder = System.Data.CData.Sql.SqlBuilder.CreateBuilder();
+            EvdeFen.Sql.SqlBuilder sqlBuilder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             sqlBuilder.SetStatement(statement);
-            System.Data.CData.Sql.SQLQuery sQLQuery = new System.Data.CData.Sql.SQLQuery(System.Data.CData.Sql.SqlParser.Parse(sqlBuilder.Build()), 1);
-            System.Data.CData.Sql.IDataStatement dataStatement = null;
-            System.Data.CData.Sql.IResultSet resultSet = null;
+            EvdeFen.Sql.SQLQuery sQLQuery = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(sqlBuilder.Build()), 1);
+            EvdeFen.Sql.IDataStatement dataStatement = null;
+            EvdeFen.Sql.IResultSet resultSet = null;
             try {
                 dataStatement = dataAccess.CreateStatement(sQLQuery);
-                resultSet = dataAccess.ExecuteQuery(dataStatement, new System.Data.CData.Sql.QueryParameterCollection(), 0);
+                resultSet = dataAccess.ExecuteQuery(dataStatement, new EvdeFen.Sql.QueryParameterCollection(), 0);
             }
             finally {
                 if (resultSet != null) {
@@ -223,14 +223,14 @@ namespace DataAccess
             ReNameTableAction alterTableAction = new ReNameTableAction(renamedTable);
             sqlAlterTableStatement.SetAlterTableAction(alterTableAction);
             sqlAlterTableStatement.SetTable(table);
-            System.Data.CData.Sql.SqlBuilder sqlBuilder = System.Data.CData.Sql.SqlBuilder.CreateBuilder();
+            EvdeFen.Sql.SqlBuilder sqlBuilder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             sqlBuilder.SetStatement(sqlAlterTableStatement);
-            System.Data.CData.Sql.SQLQuery sQLQuery = new System.Data.CData.Sql.SQLQuery(System.Data.CData.Sql.SqlParser.Parse(sqlBuilder.Build()), 1);
-            System.Data.CData.Sql.IDataStatement dataStatement = null;
-            System.Data.CData.Sql.IResultSet resultSet = null;
+            EvdeFen.Sql.SQLQuery sQLQuery = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(sqlBuilder.Build()), 1);
+            EvdeFen.Sql.IDataStatement dataStatement = null;
+            EvdeFen.Sql.IResultSet resultSet = null;
             try {
                 dataStatement = dataAccess.CreateStatement(sQLQuery);
-                resultSet = dataAccess.ExecuteQuery(dataStatement, new System.Data.CData.Sql.QueryParameterCollection(), 0);
+                resultSet = dataAccess.ExecuteQuery(dataStatement, new EvdeFen.Sql.QueryParameterCollection(), 0);
             }
             finally {
                 if (resultSet != null) {
@@ -248,14 +248,14 @@ namespace DataAccess
         public static void DeleteAllRows(RealDbDataAccess dataAccess, SqlTable table) {
             SqlDeleteStatement statement = new SqlDeleteStatement((Dialect)null);
             statement.SetTable(table);
-            System.Data.CData.Sql.SqlBuilder sqlBuilder = System.Data.CData.Sql.SqlBuilder.CreateBuilder();
+            EvdeFen.Sql.SqlBuilder sqlBuilder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             sqlBuilder.SetStatement(statement);
-            System.Data.CData.Sql.SQLQuery sQLQuery = new System.Data.CData.Sql.SQLQuery(System.Data.CData.Sql.SqlParser.Parse(sqlBuilder.Build()), 1);
-            System.Data.CData.Sql.IDataStatement dataStatement = null;
-            System.Data.CData.Sql.IResultSet resultSet = null;
+            EvdeFen.Sql.SQLQuery sQLQuery = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(sqlBuilder.Build()), 1);
+            EvdeFen.Sql.IDataStatement dataStatement = null;
+            EvdeFen.Sql.IResultSet resultSet = null;
             try {
                 dataStatement = dataAccess.CreateStatement(sQLQuery);
-                resultSet = dataAccess.ExecuteQuery(dataStatement, new System.Data.CData.Sql.QueryParameterCollection(), 0);
+                resultSet = dataAccess.ExecuteQuery(dataStatement, new EvdeFen.Sql.QueryParameterCollection(), 0);
             }
             finally {
                 if (resultSet != null) {
@@ -282,9 +282,9 @@ namespace DataAccess
         /// </summary>
         public static void CopyTableData(RealDbDataAccess dataAccess, SqlTable source, SqlTable target) {
             ColumnInfo[] columns = dataAccess.GetColumns(source.GetCatalog(), source.GetSchema(), source.GetName(), null);
-            System.Data.CData.Sql.SqlCollection<System.Data.CData.Sql.SqlColumn> sqlCollection = new System.Data.CData.Sql.SqlCollection<System.Data.CData.Sql.SqlColumn>();
+            EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> sqlCollection = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>();
             for (int i = 0; i < columns.Length; i++) {
-                System.Data.CData.Sql.SqlGeneralColumn value = new System.Data.CData.Sql.SqlGeneralColumn(columns[i].GetColumnName());
+                EvdeFen.Sql.SqlGeneralColumn value = new EvdeFen.Sql.SqlGeneralColumn(columns[i].GetColumnName());
                 sqlCollection.Add(value);
             }
             SqlSelectStatement sqlSelectStatement = new SqlSelectStatement((Dialect)null);
@@ -294,14 +294,14 @@ namespace DataAccess
             sqlInsertStatement.SetTable(target);
             sqlInsertStatement.SetColumns(sqlCollection);
             sqlInsertStatement.SetSelect(sqlSelectStatement);
-            System.Data.CData.Sql.SqlBuilder sqlBuilder = System.Data.CData.Sql.SqlBuilder.CreateBuilder();
+            EvdeFen.Sql.SqlBuilder sqlBuilder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             sqlBuilder.SetStatement(sqlInsertStatement);
-            System.Data.CData.Sql.SQLQuery sQLQuery = new System.Data.CData.Sql.SQLQuery(System.Data.CData.Sql.SqlParser.Parse(sqlBuilder.Build()), 1);
-            System.Data.CData.Sql.IDataStatement iDataStatement = null;
-            System.Data.CData.Sql.IResultSet resultSet = null;
+            EvdeFen.Sql.SQLQuery sQLQuery = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(sqlBuilder.Build()), 1);
+            EvdeFen.Sql.IDataStatement iDataStatement = null;
+            EvdeFen.Sql.IResultSet resultSet = null;
             try {
                 iDataStatement = dataAccess.CreateStatement(sQLQuery);
-                resultSet = dataAccess.ExecuteQuery(iDataStatement, new System.Data.CData.Sql.QueryParameterCollection(), 0);
+                resultSet = dataAccess.ExecuteQuery(iDataStatement, new EvdeFen.Sql.QueryParameterCollection(), 0);
             }
             finally {
                 if (resultSet != null) {
@@ -417,12 +417,12 @@ namespace DataAccess
                 .Append(" VALUES (")
                 .Append(insertValues)
                 .Append(");");
-            System.Data.CData.Sql.SQLQuery squery = new System.Data.CData.Sql.SQLQuery(System.Data.CData.Sql.SqlParser.Parse(mergeSql.ToString()), 1);
-            System.Data.CData.Sql.IDataStatement dataStatement = null;
-            System.Data.CData.Sql.IResultSet resultSet = null;
+            EvdeFen.Sql.SQLQuery squery = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(mergeSql.ToString()), 1);
+            EvdeFen.Sql.IDataStatement dataStatement = null;
+            EvdeFen.Sql.IResultSet resultSet = null;
             try {
                 dataStatement = dataAccess.CreateStatement(squery);
-                resultSet = dataAccess.ExecuteQuery(dataStatement, new System.Data.CData.Sql.QueryParameterCollection(), 0);
+                resultSet = dataAccess.ExecuteQuery(dataStatement, new EvdeFen.Sql.QueryParameterCollection(), 0);
             }
             finally {
                 if (resultSet != null) {

@@ -2,7 +2,7 @@ using System;
 using System.Data.Common;
 using System.Globalization;
 using System.Resources;
-using System.Data.CData.Sql;
+using EvdeFen.Sql;
 namespace DataAccess
 {
 	internal sealed class UuidVarcharCaster : IValueMapper
