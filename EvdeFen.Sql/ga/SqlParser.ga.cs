@@ -11,3 +11,12 @@ namespace EvdeFen.Sql
 		public static SqlKillStatement GetKill(this SqlParser parser) { return parser.GetStatement() as SqlKillStatement; }
 	}
 }
+
+namespace EvdeFen.Sql
+{
+	public static class SqlStatementJoins
+	{
+		/// <summary>Whether the statement's table is joined to another.</summary>
+		public static bool IsJoinQuery(this SqlStatement statement) { return statement.GetTable() != null && statement.GetTable().GetJoin() != null; }
+	}
+}
