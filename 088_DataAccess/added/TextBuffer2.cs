@@ -12,6 +12,8 @@ namespace DataAccess
 		public TextBuffer2 Py(string a) { text.Append(a); return this; }
 		public TextBuffer2 Py(char a) { text.Append(a); return this; }
 		public TextBuffer2 appendChar(char a) { text.Append(a); return this; }
+		public TextBuffer2 Append(string a) { text.Append(a); return this; }
+		public TextBuffer2 Append(char a) { text.Append(a); return this; }
 
 		public string S() { return text.ToString(); }
 		/// <summary>Cuts the text to that length.</summary>
