@@ -21,6 +21,14 @@ namespace DataAccess
 		void IEdiWriter.tK(string keyword, string text) => OnPairReceived(keyword, text);
 		void IEdiWriter.Xm(string uri, string localName, string qualifiedName, bool isEmpty) => OnFileSent(uri, localName, qualifiedName, isEmpty);
 		void IEdiWriter.tt(string prefix, string uri) => OnPairSent(prefix, uri);
+
+		// The names under which the response filters (DataAccess.6.cs) and the OAuth client read a document: a setting,
+		// input text, whether a path exists (then SetLabel selects it), an attribute and the text of the selected element.
+		public string LC(string setting) => QueryValue(setting);
+		public void Lk(string text) => Input(text);
+		public bool La(string path) => HasPath(path);
+		public string Li(string attribute) => GetAttribute(attribute);
+		public string i() => GetDomText();
 	}
 
 	internal partial class ReceiverWrapper
