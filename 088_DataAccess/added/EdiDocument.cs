@@ -8,7 +8,7 @@ namespace DataAccess
 	{
 		private readonly string name;
 		private readonly string value;
-		private readonly string namespaceUri;
+		private string namespaceUri;
 		private readonly string prefix;
 
 		public HtmlAttribute(string name, string value) : this(name, value, "", "")
@@ -31,13 +31,15 @@ namespace DataAccess
 		public string V() { return prefix; }
 		/// <summary>The value.</summary>
 		public string f() { return value; }
+		/// <summary>Sets the namespace URI (when a declaration on the same tag binds the prefix).</summary>
+		public void x(string uri) { namespaceUri = uri; }
 	}
 
 	/// <summary>
 	/// An element of a document tree (the XML form of EDI schemas and documents): its name, attributes, text and
 	/// child elements.
 	/// </summary>
-	internal sealed class EdiDocumentNode
+	internal sealed partial class EdiDocumentNode
 	{
 		private readonly string name;
 		private readonly ArrayList attributes;
