@@ -2,13 +2,22 @@
 // one, K(data, length) the first length bytes of one, C(other) the bytes of another buffer; K()
 // and C() give a copy of what the buffer holds, VE(from) the bytes from a position on, E its
 // length; H(pattern, from) and MV(pattern, from, to) find a byte pattern (-1 when absent);
-// K(start, count) drops bytes and i empties the buffer.
+// K(start, count) drops bytes and i empties the buffer; the static A(data, suffix) tells whether
+// data ends with suffix.
 namespace ODataProvider {
     internal sealed class ByteBuffer {
         private byte[] data = new byte[0];
         private int length;
 
         public ByteBuffer() { }
+
+        /// <summary>Whether data ends with the bytes of suffix.</summary>
+        public static bool A(byte[] data, byte[] suffix) {
+            if (data == null || suffix == null || data.Length < suffix.Length) return false;
+            for (int i = 0; i < suffix.Length; i++)
+                if (data[data.Length - suffix.Length + i] != suffix[i]) return false;
+            return true;
+        }
 
         public ByteBuffer Ma(byte[] bytes, int offset, int count) {
             if (length + count > data.Length) System.Array.Resize(ref data, System.Math.Max(length + count, data.Length * 2));
