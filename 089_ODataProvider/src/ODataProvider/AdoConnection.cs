@@ -825,7 +825,7 @@ namespace ODataProvider
             }
             CatalogQuerySource querySource = new CatalogQuerySource(false);
             querySource.SetConnection(DataConnection);
-            querySource.SetParser(new SqlParser((string)null, sqlSelectStatement, StatementType.SELECT));
+            querySource.SetParser(new SqlParser((string)null, sqlSelectStatement, EvdeFen.Sql.StatementType.SELECT));
             querySource.SetOptions(1);
             querySource.ResolveTable();
             int num = querySource.GetFetchCount();
