@@ -1,5 +1,6 @@
 // The base of the driver's metadata lists (procedures, procedure parameters, schemas) and of its
-// row comparers, written from its subclasses: the items by index (f) and by name (o), a comparer
+// row comparers, written from its subclasses: the items by index (f) and by name (o), added one
+// (g) or by array (K), the index of a name (u), sorted by the comparer (N), a comparer
 // of the items (Compare, which each subclass gives), and the hooks that the subclasses override,
 // each under the names they use.
 using System;
@@ -44,6 +45,25 @@ namespace ODataProvider {
         }
 
         public T GetItem(int index) { return f(index); }
+
+        /// <summary>Adds an item.</summary>
+        public void g(T item) { O.Add(item); }
+
+        /// <summary>Adds the items of an array (none when it is null).</summary>
+        public void K(T[] items) {
+            if (items != null) O.AddRange(items);
+        }
+
+        /// <summary>The index of the item of the name (its key, ignoring case), -1 when none has it.</summary>
+        public int u(string name) {
+            for (int i = 0; i < O.Count; i++) {
+                if (string.Equals(GetKey(O[i]), name, StringComparison.OrdinalIgnoreCase)) return i;
+            }
+            return -1;
+        }
+
+        /// <summary>Sorts the items by Compare.</summary>
+        public void N() { O.Sort(this); }
 
         /// <summary>How many items the list holds.</summary>
         public int t() { return O.Count; }

@@ -1,0 +1,34 @@
+// The tables of a metadata listing (ODataConnection2 gathers the tables of each catalog and schema
+// in one, sorts them when the listing asks for it, and gives them as an array), as the other
+// metadata lists hold theirs: sorted by catalog, schema and table name, ignoring case, and found by
+// the table name.
+using EvdeFen.Sql;
+
+namespace ODataProvider {
+    internal sealed class TableInfoList : ColumnInfoList<TableInfo> {
+        public TableInfoList() {
+        }
+
+        public TableInfoList(TableInfo[] tables) : base(tables ?? new TableInfo[0]) {
+        }
+
+        public override int Compare(TableInfo left, TableInfo right) {
+            if (left == null) return right == null ? 0 : -1;
+            if (right == null) return 1;
+            int n = f(left.GetCatalogName(), right.GetCatalogName());
+            if (n != 0) return n;
+            n = f(left.GetSchemaName(), right.GetSchemaName());
+            if (n != 0) return n;
+            return f(left.GetTableName(), right.GetTableName());
+        }
+
+        protected internal override string GetDisplayName(TableInfo table) {
+            return table == null ? null : table.GetTableName();
+        }
+
+        /// <summary>The tables as an array, in the list's order.</summary>
+        public new TableInfo[] N() {
+            return O.ToArray();
+        }
+    }
+}
