@@ -52,4 +52,45 @@ namespace ODataProvider {
         MINUTE,
         SECOND
     }
+
+    // Enums named by their callers (the connection's token refresh, the filter slicing of the
+    // query builders, the matching of columns to a query), each with the members the callers use.
+
+    /// <summary>The state of an access token when the connection checks it (OAuthManager).</summary>
+    internal enum TokenRefreshState {
+        None,
+        Unknown,
+        Missing,
+        Expired,
+        ExpiringSoon
+    }
+
+    /// <summary>Where a token value comes from: the one in use, the persisted one, the token response.</summary>
+    internal enum TokenValueSource {
+        Current,
+        Persisted,
+        TokenResponse
+    }
+
+    /// <summary>How a filter is split for the source: not at all, made false, by functions, as OData v4 allows.</summary>
+    internal enum SlicingMode {
+        None,
+        Falsify,
+        FunctionSlicing,
+        ODataV4
+    }
+
+    /// <summary>How a column matches a query: not, directly, inside an aggregate.</summary>
+    internal enum MatchResult {
+        None,
+        Direct,
+        InAggregate
+    }
+
+    /// <summary>How much of a name matches: nothing, a part, all of it.</summary>
+    internal enum MatchLevel {
+        None,
+        Partial,
+        Full
+    }
 }
