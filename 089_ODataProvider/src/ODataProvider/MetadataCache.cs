@@ -139,7 +139,7 @@ namespace ODataProvider {
 		public override void SetCatalogs(CatalogInfo[] catalogs) {
 			MetadataCache2 store = this.GetStore();
 			store.AddCatalogs(catalogs);
-			store.SetEntryState(CacheKind.Catalog, (String) null, (String) null, (String[]) null, CacheScope.Success);
+			store.SetEntryState(CacheKind.Catalog, (String) null, (String) null, (String[]) null, CacheScope.Full);
 			this.LogMessage(3, "Cached catalogs, count: {0}.", (Object) catalogs.Length);
 		}
 		public override SchemaInfo[] GetSchemas(String catalog) {
@@ -166,9 +166,9 @@ namespace ODataProvider {
 			if (schemas.Length != 0) {
 				bool multipleCatalogs = this.connection.GetBoolOption(DbOptions.SupportsMultipleCatalogs, false);
 				store.AddSchemas(catalog, schemas);
-				store.SetEntryState(CacheKind.Catalog, (String) null, (String) null, (String[]) null, catalog == null || !multipleCatalogs ? CacheScope.Success : CacheScope.Warning);
+				store.SetEntryState(CacheKind.Catalog, (String) null, (String) null, (String[]) null, catalog == null || !multipleCatalogs ? CacheScope.Full : CacheScope.Partial);
 			}
-			store.SetEntryState(CacheKind.Schema, catalog, (String) null, (String[]) null, CacheScope.Success);
+			store.SetEntryState(CacheKind.Schema, catalog, (String) null, (String[]) null, CacheScope.Full);
 			this.LogMessage(3, "Cached schemas for '{0}', count: {1}.", (Object) catalog, (Object) schemas.Length);
 		}
 		public override TableInfo[] GetTables(String catalog, String schema, String table, String[] tableTypes) {
@@ -194,24 +194,24 @@ namespace ODataProvider {
 			if (tables.Length != 0) {
 				store.AddTables(catalog, schema, tables);
 				if (StringUtil.TE((String[]) this.connection.GetDbOption(DbOptions.QueryFullMetadata), "Tables") > -1) {
-					store.SetEntryState(CacheKind.Catalog, (String) null, (String) null, (String[]) null, CacheScope.Success);
-					store.SetEntryState(CacheKind.Schema, (String) null, (String) null, (String[]) null, CacheScope.Success);
+					store.SetEntryState(CacheKind.Catalog, (String) null, (String) null, (String[]) null, CacheScope.Full);
+					store.SetEntryState(CacheKind.Schema, (String) null, (String) null, (String[]) null, CacheScope.Full);
 				}
 				else {
 					bool multipleCatalogs = this.connection.GetBoolOption(DbOptions.SupportsMultipleCatalogs, false);
 					bool multipleSchemas = this.connection.GetBoolOption(DbOptions.SupportsMultipleSchemas, false);
-					store.SetEntryState(CacheKind.Catalog, (String) null, (String) null, (String[]) null, multipleCatalogs ? CacheScope.Warning : CacheScope.Success);
-					store.SetEntryState(CacheKind.Schema, catalog, (String) null, (String[]) null, multipleSchemas ? CacheScope.Warning : CacheScope.Success);
+					store.SetEntryState(CacheKind.Catalog, (String) null, (String) null, (String[]) null, multipleCatalogs ? CacheScope.Partial : CacheScope.Full);
+					store.SetEntryState(CacheKind.Schema, catalog, (String) null, (String[]) null, multipleSchemas ? CacheScope.Partial : CacheScope.Full);
 					// The data source is marked complete for tables only when the query had no
 					// filter that could have narrowed it.
 					if ((!multipleCatalogs || catalog == null) && (!multipleSchemas || schema == null) && table == null && tableTypes == null) {
-						store.SetDataSource(CacheKind.Table, CacheScope.Success);
+						store.SetDataSource(CacheKind.Table, CacheScope.Full);
 					}
 				}
 			}
 			// A name filter means only part of the table list was fetched, so the entry is marked
 			// Warning rather than Success. This holds even for an empty result.
-			store.SetEntryState(CacheKind.Table, catalog, schema, tableTypes, table == null ? CacheScope.Success : CacheScope.Warning);
+			store.SetEntryState(CacheKind.Table, catalog, schema, tableTypes, table == null ? CacheScope.Full : CacheScope.Partial);
 			this.LogMessage(3, "Cached tables for '{0}.{1}.{2}', count: {3}.", (Object) catalog, (Object) schema, (Object) table, (Object) tables.Length);
 		}
 		/// <summary>
@@ -226,7 +226,7 @@ namespace ODataProvider {
 			});
 			store.SetEntryState(CacheKind.Table, catalog, schema, new String[] {
 				tableInfo.GetTableType()
-			}, CacheScope.Warning);
+			}, CacheScope.Partial);
 			this.LogMessage(3, "Cached specified table '{0}.{1}.{2}'.", (Object) tableInfo.GetCatalogName(), (Object) tableInfo.GetSchemaName(), (Object) tableInfo.GetTableName());
 		}
 		public override SpInfo[] GetProcedures(String catalog, String schema, String procedure) {
@@ -247,7 +247,7 @@ namespace ODataProvider {
 			MetadataCache2 store = this.GetStore();
 			store.AddProcedures(catalog, schema, procedures);
 			// Success only when no procedure name narrowed the list.
-			store.SetEntryState(CacheKind.Procedure, catalog, schema, (String[]) null, procedure == null ? CacheScope.Success : CacheScope.Warning);
+			store.SetEntryState(CacheKind.Procedure, catalog, schema, (String[]) null, procedure == null ? CacheScope.Full : CacheScope.Partial);
 			this.LogMessage(3, "Cached procedures for '{0}.{1}.{2}', count: {3}.", (Object) catalog, (Object) schema, (Object) procedure, (Object) procedures.Length);
 		}
 		public override SpInfo[] GetProcedureColumns(String catalog, String schema, String function) {
@@ -268,7 +268,7 @@ namespace ODataProvider {
 			MetadataCache2 store = this.GetStore();
 			store.AddFunctions(catalog, schema, functions);
 			// Success only when no function name narrowed the list.
-			store.SetEntryState(CacheKind.Function, catalog, schema, (String[]) null, function == null ? CacheScope.Success : CacheScope.Warning);
+			store.SetEntryState(CacheKind.Function, catalog, schema, (String[]) null, function == null ? CacheScope.Full : CacheScope.Partial);
 			this.LogMessage(3, "Cached functions for '{0}.{1}.{2}', count: {3}.", (Object) catalog, (Object) schema, (Object) function, (Object) functions.Length);
 		}
 		/// <summary>
