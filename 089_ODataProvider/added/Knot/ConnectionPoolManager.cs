@@ -15,6 +15,8 @@ namespace ODataProvider
         internal int Active;
         internal int MaxSize;
         internal int WaitTime;
+        internal int IdleTimeout;
+        internal readonly List<DateTime> IdleSince = new List<DateTime>();
 
         public DbConnectionStringBuilder ConnectionStringBuilder;
     }
@@ -23,8 +25,8 @@ namespace ODataProvider
     /// Hands the ADO.NET connections their sessions. With "Use Connection Pooling" on, the
     /// sessions of one connection string are kept open when the connection closes and given to the
     /// next connection that opens with it (at most "Pool Max Size" at a time, waiting "Pool Wait
-    /// Time" seconds for one to come back); without it, every open makes a session and every close
-    /// ends it.
+    /// Time" seconds for one to come back, an idle one closed after "Pool Idle Timeout" seconds);
+    /// without it, every open makes a session and every close ends it.
     /// </summary>
     internal class ConnectionPoolManager
     {
@@ -53,25 +55,36 @@ namespace ODataProvider
             }
         }
 
-        /// <summary>An open session for the connection string: an idle one of its pool, or a new one.</summary>
+        /// <summary>
+        /// An open session for the connection string: an idle one of its pool (closing those idle
+        /// longer than Pool Idle Timeout seconds), or a new one. The pool's settings are those of the
+        /// connection string, read once when its pool is made.
+        /// </summary>
         public ODataConnection2 R(string edition, string connectionKey, ArgumentList properties, ArgumentList options)
         {
-            if (!GetBool(options, "useconnectionpooling"))
-            {
-                return OpenSession(edition, properties);
-            }
             ConnectionPoolEntry entry;
             lock (pools)
             {
                 if (!pools.TryGetValue(connectionKey ?? "", out entry))
                 {
-                    entry = new ConnectionPoolEntry();
-                    entry.ConnectionStringBuilder = new System.Data.CData.OData.ODataConnectionStringBuilder(connectionKey);
-                    entry.MaxSize = GetInt(options, "poolmaxsize", 100);
-                    entry.WaitTime = GetInt(options, "poolwaittime", 60);
-                    pools[connectionKey ?? ""] = entry;
+                    System.Data.CData.OData.ODataConnectionStringBuilder builder = new System.Data.CData.OData.ODataConnectionStringBuilder(connectionKey);
+                    if (!builder.UseConnectionPooling)
+                        entry = null;
+                    else
+                    {
+                        entry = new ConnectionPoolEntry();
+                        entry.ConnectionStringBuilder = builder;
+                        entry.MaxSize = builder.PoolMaxSize;
+                        entry.WaitTime = builder.PoolWaitTime;
+                        entry.IdleTimeout = builder.PoolIdleTimeout;
+                        pools[connectionKey ?? ""] = entry;
+                    }
                 }
             }
+            if (entry == null)
+                return OpenSession(edition, properties);
+            List<NativeConnectionSession> expired = new List<NativeConnectionSession>();
+            NativeConnectionSession idle = null;
             lock (entry)
             {
                 DateTime until = DateTime.Now.AddSeconds(entry.WaitTime);
@@ -82,13 +95,26 @@ namespace ODataProvider
                         throw new ConnectorException("ConnectionException", "Timed out waiting for a free connection of the pool.");
                 }
                 entry.Active++;
-                if (entry.Idle.Count > 0)
+                while (idle == null && entry.Idle.Count > 0)
                 {
-                    NativeConnectionSession idle = entry.Idle[entry.Idle.Count - 1];
+                    NativeConnectionSession last = entry.Idle[entry.Idle.Count - 1];
+                    DateTime since = entry.IdleSince[entry.Idle.Count - 1];
                     entry.Idle.RemoveAt(entry.Idle.Count - 1);
-                    return idle;
+                    entry.IdleSince.RemoveAt(entry.IdleSince.Count - 1);
+                    if (entry.IdleTimeout > 0 && (DateTime.Now - since).TotalSeconds > entry.IdleTimeout)
+                        expired.Add(last);
+                    else
+                        idle = last;
                 }
             }
+            foreach (NativeConnectionSession old in expired)
+            {
+                lock (owners)
+                    owners.Remove(old);
+                old.CloseConnection();
+            }
+            if (idle != null)
+                return idle;
             try
             {
                 NativeConnectionSession session = OpenSession(edition, properties);
@@ -126,6 +152,7 @@ namespace ODataProvider
             {
                 entry.Active--;
                 entry.Idle.Add(pooled);
+                entry.IdleSince.Add(DateTime.Now);
                 Monitor.PulseAll(entry);
             }
         }
@@ -162,6 +189,7 @@ namespace ODataProvider
             {
                 idle = new List<NativeConnectionSession>(entry.Idle);
                 entry.Idle.Clear();
+                entry.IdleSince.Clear();
             }
             foreach (NativeConnectionSession session in idle)
             {
@@ -179,17 +207,6 @@ namespace ODataProvider
             return session;
         }
 
-        private static bool GetBool(ArgumentList options, string name)
-        {
-            object value = options == null ? null : options.Get(name);
-            return value != null && StringUtil.ToBool(Convert.ToString(value), false);
-        }
 
-        private static int GetInt(ArgumentList options, string name, int defaultValue)
-        {
-            object value = options == null ? null : options.Get(name);
-            int n;
-            return value != null && int.TryParse(Convert.ToString(value), out n) ? n : defaultValue;
-        }
     }
 }
