@@ -107,7 +107,7 @@ namespace VelmeRex.BI.Classe.Theme.Nuancier
 
 		internal bool isPaletteTelbeZa()
 		{
-			return _Theme.GetPaletteSelectionned() is PaletteTelbeZa;
+			return _Theme.GetPaletteSelectionned()?.IsPaletteTelbeZa == true;
 		}
 
 		/// <summary>
