@@ -63,4 +63,3 @@ namespace MyBuilder.BI.BI.Persistance.Classe { }
 namespace GalroVik.FW.Test.TestAttribut { }
 namespace GalroVik.FW.Enumeration { }
 namespace GalroVik.FW.Dico { }
-namespace VelmeRex.BI.Classe.Theme.Nuancier { }
