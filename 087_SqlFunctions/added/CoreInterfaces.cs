@@ -1,15 +1,49 @@
 namespace SqlFunctions
 {
+	/// <summary>A value that the engine compares, adds and converts under the query's settings (DataValue, and the query
+	/// nodes, row sets and row values that stand for one, which map these members to their own names in one line): its
+	/// value, its type and format codes, and nullness. Callers also use the other names mapped below.</summary>
 	internal interface IComparableValue
 	{
+		int GetFormat();
+
+		int GetTypeCode();
+
+		object GetValue();
+
+		void UpdateValue(object value);
+
+		void StoreConverted(object value);
+
+		bool IsEqualTo(IComparableValue other, IQuerySettings settings);
+
+		bool IsNull();
+
+		int Compare(IComparableValue other, IQuerySettings settings);
+
+		object GetValueData() { return this.GetValue(); }
+
+		object GetSortKey() { return this.GetValue(); }
+
+		void PropagateValue(object value) { this.StoreConverted(value); }
+
+		int CompareValue(IComparableValue other, IQuerySettings settings) { return this.Compare(other, settings); }
+
+		int CompareRows(IComparableValue other, IQuerySettings settings) { return this.Compare(other, settings); }
+
+		bool IsEmpty() { return this.IsNull(); }
+
+		int GetNewId() { return this.GetTypeCode(); }
+
+		int GetValueKind() { return this.GetFormat(); }
 	}
 
-	internal interface IQuerySettings
+	internal partial interface IQuerySettings
 	{
 	}
 
 	/// <summary>A row of a grouped result: the range of source rows it covers and its grouping depth.</summary>
-	internal interface IRow : System.Collections.Generic.IEnumerable<IComparableValue>
+	internal partial interface IRow : System.Collections.Generic.IEnumerable<IComparableValue>
 	{
 		int GetMinimum();
 
@@ -18,11 +52,11 @@ namespace SqlFunctions
 		int GetDepth();
 	}
 
-	internal interface ICondition
+	internal partial interface ICondition
 	{
 	}
 
-	internal interface ChildNode
+	internal partial interface ChildNode
 	{
 	}
 
@@ -30,16 +64,113 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>A node of a query plan that stands for a column (QueryNode and its kin): its table, names, expressions,
+	/// indexes and the join, nesting and aggregate facts about it.</summary>
 	internal interface ColumnNode
 	{
+		EvdeFen.Sql.SqlTable GetTable2();
+
+		void SetTable(EvdeFen.Sql.SqlTable table);
+
+		string GetColumnName();
+
+		string GetAlias4();
+
+		bool IsAggregate();
+
+		bool IsPseudo();
+
+		bool IsParameter();
+
+		bool IsFormulaColumn();
+
+		bool IsNested();
+
+		bool IsJoined();
+
+		bool HasWhere();
+
+		bool HasCorrelation();
+
+		bool HasOuterJoin();
+
+		EvdeFen.Sql.SqlExpression GetOriginalExpression();
+
+		EvdeFen.Sql.SqlExpression GetEvaluatedExpression();
+
+		int GetNodeIndex();
+
+		int GetSourceIndex();
+
+		ColumnNode Duplicate();
+
+		void AttachColumn(int index, EvdeFen.Sql.ColumnInfo info);
+
+		void SetParent(ICondition parent);
 	}
 
+	/// <summary>An item of a script (MirorelItemAdapter over an AttributeItem): values by name or position, their counts,
+	/// names, and settable text. Callers also use the short names and the property names mapped below.</summary>
 	internal interface DataRow2
 	{
+		string GetString(string key);
+
+		string GetString(int index);
+
+		string GetStringAt(string key, int position);
+
+		int GetCount(string key);
+
+		string[] GetNames();
+
+		string[] GetNames(string childTag);
+
+		void SetText(string key, string value);
+
+		void SetValues(string key, ObjectList value);
+
+		string UM(string key) { return this.GetString(key); }
+
+		string UM(int index) { return this.GetString(index); }
+
+		int Ux(string key) { return this.GetCount(key); }
+
+		string pN(string key, int position) { return this.GetStringAt(key, position); }
+
+		void pU(string key, string value) { this.SetText(key, value); }
+
+		string GetProp(string key) { return this.GetString(key); }
+
+		void SetProp(string key, string value) { this.SetText(key, value); }
+
+		int GetPropCount(string key) { return this.GetCount(key); }
+
+		string[] IterProps(string pattern) { return this.GetNames(pattern); }
 	}
 
+	/// <summary>The context of a script operation (OperationContext): its named properties, as text or as objects. Callers
+	/// also use the short names mapped below.</summary>
 	internal interface ConnectionProperties
 	{
+		string GetStringProperty(string name);
+
+		void SetProperty(string name, string value);
+
+		object GetRawProperty(string name);
+
+		void SetRawProperty(string name, object value);
+
+		string No(string name) { return this.GetStringProperty(name); }
+
+		string GetProperty(string name) { return this.GetStringProperty(name); }
+
+		void py(string name, string value) { this.SetProperty(name, value); }
+
+		object UR(string name) { return this.GetRawProperty(name); }
+
+		object GetObject(string name) { return this.GetRawProperty(name); }
+
+		void pM(string name, object value) { this.SetRawProperty(name, value); }
 	}
 
 	internal interface OperationBase
@@ -70,7 +201,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IJoinCursor
+	internal partial interface IJoinCursor
 	{
 	}
 
@@ -78,7 +209,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface CacheConnection
+	internal partial interface CacheConnection
 	{
 	}
 
@@ -319,7 +450,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IValueChain
+	internal interface IValueChain : RowKey
 	{
 	}
 

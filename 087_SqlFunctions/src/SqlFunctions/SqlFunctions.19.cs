@@ -5,7 +5,7 @@ namespace SqlFunctions
 	/// error as an input item and runs its children with that item on top of the input stack.
 	/// </summary>
 	internal sealed class ExceptionHandler : BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Emit(builder); }
 		private string keywordName;
 
 		private FormatTemplate codeTemplate;
@@ -933,7 +933,7 @@ namespace SqlFunctions
 	}
 
 	internal sealed class SwitchKeyword : BaseTag
-	{
+	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Emit(builder); }
 		private string keywordName;
 
 		private ElementNode element;
@@ -1081,7 +1081,7 @@ namespace SqlFunctions
 		}
 	}
 
-	internal sealed class ExceptionFormatter : System.Exception
+	internal sealed partial class ExceptionFormatter : System.Exception
 	{
 		private int code;
 
@@ -1237,7 +1237,7 @@ namespace SqlFunctions
 		/// <summary>
 		/// This is a shallow copy; all fields are strings, so the copy shares no mutable state.
 		/// </summary>
-		public override object Clone()
+		public object Clone()
 		{
 			return MemberwiseClone();
 		}
