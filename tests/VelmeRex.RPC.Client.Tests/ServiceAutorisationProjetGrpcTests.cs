@@ -13,6 +13,8 @@ using Xunit;
 
 namespace VelmeRex.RPC.Client.Tests;
 
+/// <summary>FabriqueGrpcChannel is one for the process: the classes that set it run one after the other.</summary>
+[Collection("FabriqueGrpcChannel")]
 public class ServiceAutorisationProjetGrpcTests
 {
     /// <summary>Service en mémoire : le projet "Ventes" autorise Page et refuse Messenger ; Paul possède le tableau de bord "T1".</summary>
