@@ -28,7 +28,7 @@ namespace MyKernel.BI.Service.Requeteur
         public abstract RetourAvecErreur<List<List<object>>> GetTableauDonneePrecharged();
         public abstract IEnumerable<RetourAvecListErreur<Enregistrement>> EnumererEnregistrement();
         public abstract RetourAvecErreur<int> NombreLignesZoom();
-        internal abstract RetourAvecErreur<List<string>> GetColonneSrc();
+        internal abstract RetourAvecErreur<List<string>> Colonnes();
         protected abstract void FermerConnexion();
         public abstract RetourAvecErreur<bool> IsFichierSourceIdentique();
         public abstract Task<IRetourAvecErreur> TesterConnexion();
@@ -74,6 +74,7 @@ namespace MyKernel.BI.Service.Requeteur
             return RetourAvecErreurHelper.Create(oRet);
         }
 
+#if CHAMPS_SOURCE_PAR_POSITION
         /// <summary>
         /// Aligns the table's fields with the source: fix name casing, drop fields without a match,
         /// add new source fields, then reorder by position. Matching is by exact name with a header
@@ -348,5 +349,6 @@ namespace MyKernel.BI.Service.Requeteur
             }
             return null;
         }
+#endif
     }
 }

@@ -24,7 +24,7 @@ using System.Threading.Tasks;
 /// <summary>
 /// Requeteur SQL.
 /// </summary>
-public sealed class RequeteurClientSQL : RequeteurClientBase
+public sealed partial class RequeteurClientSQL : RequeteurClientBase
 {
     #region Fields
 

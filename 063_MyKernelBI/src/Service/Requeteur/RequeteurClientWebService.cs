@@ -156,7 +156,7 @@ namespace MyKernel.BI.Service.Requeteur
         /// <summary>
         /// Liste des Colonnes présentes dans le requeteur une fois celui-ci initialiser
         /// </summary>
-        internal override RetourAvecErreur<List<string>> GetColonnesOuZonesCore()
+        internal override RetourAvecErreur<List<string>> Colonnes()
         {
             return requeteurWebService.Colonnes();
         }

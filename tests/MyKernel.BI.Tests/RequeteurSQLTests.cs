@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Data.Sqlite;
+using MyDatabase.Data.Config;
+using MyDatabase.Interface.Classe;
+using MyDatabase.Interface.MyEnum;
+using MyDatabase.Interface.Struct;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
+using MyKernel.BI.Service.Requeteur;
+using RequeteurSQL = MyKernel.BI.BI.Classe.RequeteurSQL;
+using Xunit;
+
+namespace MyKernel.BI.Tests
+{
+    /// <summary>
+    /// Une table source SQLite lue par le lecteur de requête SQL (BI.Classe.RequeteurSQL), et l'erreur que le
+    /// requêteur client (RequeteurClientSQL) rend d'une requête qui ne s'ouvre pas. Le client passe la base par son
+    /// groupe persistant, et son rechargement ne garde que les paramètres que les ressources de paramètres par
+    /// défaut d'un type de connexion nomment (absentes du snapshot) : les lectures passent donc par le lecteur.
+    /// </summary>
+    public sealed class RequeteurSQLTests : IDisposable
+    {
+        private readonly string _dossier = Directory.CreateTempSubdirectory("requeteur-sql-").FullName;
+
+        static RequeteurSQLTests()
+        {
+            // Le connecteur SQLite de 043 (son initialiseur de fabrique n'est pas dans la build).
+            Type typeConnecteur = typeof(MyDatabase.Data.Data.Classe.ConnecteurBase).Assembly.GetType("SqliteConnector", true)!;
+            FabriqueConnecteur.Add(EnumConnexion.SQLite, (parametres, nomBase, delai) =>
+                (IConnecteurBase)Activator.CreateInstance(typeConnecteur, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { parametres, nomBase }, null)!);
+        }
+
+        public void Dispose()
+        {
+            SqliteConnection.ClearAllPools();
+            Directory.Delete(_dossier, true);
+        }
+
+        private (ConnexionBaseDeDonnee, BaseDeDonnee) Source()
+        {
+            string fichier = Path.Combine(_dossier, "ventes.db");
+            using (var connexion = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = fichier, Pooling = false }.ConnectionString))
+            {
+                connexion.Open();
+                using var commande = connexion.CreateCommand();
+                commande.CommandText = "CREATE TABLE Vente (Id INTEGER PRIMARY KEY, Client TEXT, Montant REAL);" +
+                                       "INSERT INTO Vente VALUES (1, 'Durand', 120.5), (2, 'Martin', 80), (3, 'Petit', NULL);";
+                commande.ExecuteNonQuery();
+            }
+            BaseDeDonnee baseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion("ventes", EnumConnexion.SQLite);
+            baseDeDonnee.Parametre[Constantes.Fichier] = fichier;
+            baseDeDonnee.Parametre[Constantes.Mdp] = string.Empty;
+            var connexionBdd = new ConnexionBaseDeDonnee("Ventes", null) { ConnexionType = EnumConnexion.SQLite };
+            connexionBdd.BaseDeDonnees.Add(baseDeDonnee);
+            return (connexionBdd, baseDeDonnee);
+        }
+
+        [Fact]
+        public void LitLesLignesDUneTableSource()
+        {
+            var (_, baseDeDonnee) = Source();
+            var requeteur = new RequeteurSQL(new ParametresConnexion(EnumConnexion.SQLite, TimeSpan.Zero), baseDeDonnee, "SELECT Id, Client, Montant FROM Vente ORDER BY Id", null, false);
+
+            var retour = requeteur.OuvrirRequete();
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            Assert.Equal(new[] { "Id", "Client", "Montant" }, requeteur.GetEnTetes());
+
+            var lignes = requeteur.GetEnregistrements().ToList();
+            Assert.All(lignes, l => Assert.True(l.IsOperationReussie));
+            Assert.Equal(new[] { "Durand", "Martin", "Petit" }, lignes.Select(l => l.Retour[1]));
+            Assert.Null(lignes[2].Retour[2]);
+        }
+
+        [Fact]
+        public void UnChampCalculeParLApplicationResteNulDansLEnregistrement()
+        {
+            var (_, baseDeDonnee) = Source();
+            // La colonne 1 du résultat n'est pas lue par la requête : les colonnes lues se décalent après elle.
+            var requeteur = new RequeteurSQL(new ParametresConnexion(EnumConnexion.SQLite, TimeSpan.Zero), baseDeDonnee, "SELECT Id, Client FROM Vente WHERE Id = 1", new List<int> { 1 }, false);
+            Assert.True(requeteur.OuvrirRequete().IsOperationReussie);
+
+            var enregistrement = Assert.Single(requeteur.GetEnregistrements()).Retour;
+            Assert.Equal(3, enregistrement.Taille);
+            Assert.Null(enregistrement[1]);
+            Assert.Equal("Durand", enregistrement[2]);
+        }
+
+        [Fact]
+        public void UneRequeteSurUneTableAbsenteRenvoieLErreurAvecLaRequete()
+        {
+            var (connexion, baseDeDonnee) = Source();
+            using var requeteur = new RequeteurClientSQL(null!);
+
+            var retour = requeteur.InitialiserRequete(new ParametreRequeteurSQL("SELECT * FROM Absente", connexion, baseDeDonnee, new List<int>(), TimeSpan.Zero, false));
+
+            Assert.False(retour.IsOperationReussie);
+            Assert.Contains("SELECT * FROM Absente", retour.DetailErreur);
+        }
+    }
+}
