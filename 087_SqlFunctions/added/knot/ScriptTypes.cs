@@ -25,3 +25,100 @@ namespace SqlFunctions
 		Parameter
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The provider types of the cache dialects' type tables, as the engine's type codes (System.Data.DbType):
+	/// DateTimeType is the type of SQL dates, DBTimestampType of timestamps, DBTimeType of times of day.</summary>
+	internal enum SP_ColumnType
+	{
+		ByteArray = System.Data.DbType.Binary,
+		BooleanType = System.Data.DbType.Boolean,
+		DateTimeType = System.Data.DbType.Date,
+		DBTimestampType = System.Data.DbType.DateTime,
+		DBTimeType = System.Data.DbType.Time,
+		DecimalType = System.Data.DbType.Decimal,
+		DoubleType = System.Data.DbType.Double,
+		GuidType = System.Data.DbType.Guid,
+		Int16 = System.Data.DbType.Int16,
+		Int32 = System.Data.DbType.Int32,
+		Int64 = System.Data.DbType.Int64,
+		SingleType = System.Data.DbType.Single,
+		StringType = System.Data.DbType.String
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The names of the GetSchema collections, as AdoConnectionBase.GetSchema dispatches them and lists them in its
+	/// MetaDataCollections (the ADO.NET common names and the provider's own: Catalogs, Users, ConnectionProperties).</summary>
+	internal static class SchemaCollections
+	{
+		public static readonly string H = System.Data.Common.DbMetaDataCollectionNames.DataSourceInformation;
+		public static readonly string O = System.Data.Common.DbMetaDataCollectionNames.DataTypes;
+		public static readonly string N = System.Data.Common.DbMetaDataCollectionNames.MetaDataCollections;
+		public static readonly string L = System.Data.Common.DbMetaDataCollectionNames.ReservedWords;
+		public static readonly string j = System.Data.Common.DbMetaDataCollectionNames.Restrictions;
+		public static readonly string a = "Catalogs";
+		public static readonly string d = "Tables";
+		public static readonly string I = "Views";
+		public static readonly string M = "Columns";
+		public static readonly string b = "ViewColumns";
+		public static readonly string v = "Procedures";
+		public static readonly string E = "ProcedureParameters";
+		public static readonly string q = "Indexes";
+		public static readonly string W = "IndexColumns";
+		public static readonly string k = "ForeignKeys";
+		public static readonly string T = "Users";
+		public static readonly string y = "ConnectionProperties";
+		public static string ProcedureParameters { get { return E; } }
+		public static string Tables { get { return d; } }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The column names of the DataSourceInformation collection that AdoConnectionBase fills, where the values it puts
+	/// in them show the ADO.NET common column (DbMetaDataColumnNames). The provider's own columns of that table (B, D, t, m, R,
+	/// i, K, a, z, XN, XX, Xc, XL, XW, Xh, Xo, Xy, XE, XV) are named nowhere in the snapshot and are not written.</summary>
+	internal static class DataSourceColumns
+	{
+		public static readonly string N = System.Data.Common.DbMetaDataColumnNames.CompositeIdentifierSeparatorPattern;
+		public static readonly string X = System.Data.Common.DbMetaDataColumnNames.DataSourceProductName;
+		public static readonly string c = System.Data.Common.DbMetaDataColumnNames.DataSourceProductVersion;
+		public static readonly string L = System.Data.Common.DbMetaDataColumnNames.DataSourceProductVersionNormalized;
+		public static readonly string W = System.Data.Common.DbMetaDataColumnNames.GroupByBehavior;
+		public static readonly string h = System.Data.Common.DbMetaDataColumnNames.IdentifierPattern;
+		public static readonly string o = System.Data.Common.DbMetaDataColumnNames.IdentifierCase;
+		public static readonly string y = System.Data.Common.DbMetaDataColumnNames.OrderByColumnsInSelect;
+		public static readonly string E = System.Data.Common.DbMetaDataColumnNames.ParameterMarkerFormat;
+		public static readonly string V = System.Data.Common.DbMetaDataColumnNames.ParameterMarkerPattern;
+		public static readonly string J = System.Data.Common.DbMetaDataColumnNames.ParameterNameMaxLength;
+		public static readonly string S = System.Data.Common.DbMetaDataColumnNames.ParameterNamePattern;
+		public static readonly string Q = System.Data.Common.DbMetaDataColumnNames.QuotedIdentifierPattern;
+		public static readonly string P = System.Data.Common.DbMetaDataColumnNames.QuotedIdentifierCase;
+		public static readonly string g = System.Data.Common.DbMetaDataColumnNames.StatementSeparatorPattern;
+		public static readonly string F = System.Data.Common.DbMetaDataColumnNames.StringLiteralPattern;
+		public static readonly string u = System.Data.Common.DbMetaDataColumnNames.SupportedJoinOperators;
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The engine type codes (System.Data.DbType) under the names that the change-data readers use.</summary>
+	internal enum DataType
+	{
+		BINARY = System.Data.DbType.Binary,
+		BOOLEAN = System.Data.DbType.Boolean,
+		CURRENCY = System.Data.DbType.Currency,
+		DATE = System.Data.DbType.Date,
+		DATETIME = System.Data.DbType.DateTime,
+		NUMERIC = System.Data.DbType.VarNumeric,
+		DOUBLE = System.Data.DbType.Double,
+		SHORT = System.Data.DbType.Int16,
+		INTEGER = System.Data.DbType.Int32,
+		LONG = System.Data.DbType.Int64,
+		FLOAT = System.Data.DbType.Single,
+		STRING = System.Data.DbType.String
+	}
+}
