@@ -100,5 +100,17 @@ namespace MyKernel.BI.Tests
             Assert.False(retour.IsOperationReussie);
             Assert.Contains("SELECT * FROM Absente", retour.DetailErreur);
         }
+
+        [Fact]
+        public void LeTestDUneConnexionSQLiteLitSesTables()
+        {
+            var (_, baseDeDonnee) = Source();
+            IConnecteurBase connecteur = FabriqueConnecteur.GetConnecteur(new ParametresConnexion(EnumConnexion.SQLite, TimeSpan.Zero), baseDeDonnee.ReadOnlyParametre, baseDeDonnee.Nom);
+            Assert.True(MyKernel.BI.Service.Requeteur.RequeteurSQL.TesterConnexion(EnumConnexion.SQLite, connecteur).IsOperationReussie);
+
+            baseDeDonnee.Parametre[Constantes.Fichier] = Path.Combine(_dossier, "absent", "ventes.db");
+            IConnecteurBase connecteurAbsent = FabriqueConnecteur.GetConnecteur(new ParametresConnexion(EnumConnexion.SQLite, TimeSpan.Zero), baseDeDonnee.ReadOnlyParametre, baseDeDonnee.Nom);
+            Assert.False(MyKernel.BI.Service.Requeteur.RequeteurSQL.TesterConnexion(EnumConnexion.SQLite, connecteurAbsent).IsOperationReussie);
+        }
     }
 }
