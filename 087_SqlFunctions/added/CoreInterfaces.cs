@@ -373,8 +373,19 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>A configuration setting handed to a reader's ReadOption: its name (O tests it), whether it is read (X) or
+	/// set, and the value to set as text (s) or as a flag (r).</summary>
 	internal interface IOptionReader
 	{
+		string GetName();
+
+		bool O(string name);
+
+		bool X();
+
+		string s();
+
+		bool r();
 	}
 
 	internal interface IPacket
