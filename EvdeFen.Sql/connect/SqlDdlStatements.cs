@@ -118,10 +118,56 @@ namespace EvdeFen.Sql
 		}
 	}
 
-	/// <summary>CACHE [cache table] query: keeps the rows of a query in the cache database.</summary>
+	/// <summary>CACHE [cache table] query: keeps the rows of a query (the cache statement) in the cache database, with its
+	/// flags (schema only, keep the schema, drop the existing table, truncate it, skip deleted rows); or a cache transaction
+	/// (open, commit, rollback, by its id); or the renaming of a cached table.</summary>
 	public class SqlCacheStatement : SqlStatement
 	{
+		public const int NoTransaction = 0;
+		public const int OpenTransaction = 1;
+		public const int CommitTransaction = 2;
+		public const int RollbackTransaction = 3;
+
+		private SqlStatement cacheStatement;
+		private int transaction = NoTransaction;
+		private string transactionId;
+		private string newTableName;
+		private bool schemaOnly;
+		private bool keepSchema;
+		private bool dropExisting;
+		private bool truncate;
+		private bool skipDeleted;
+
 		public SqlCacheStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
+
+		public SqlStatement GetCacheStatement() { return cacheStatement; }
+		public void SetCacheStatement(SqlStatement statement) { cacheStatement = statement; }
+
+		public void SetTransaction(int kind, string id) { transaction = kind; transactionId = id; }
+		public string GetTransactionId() { return transactionId; }
+		public bool IsTransactionStatement() { return transaction != NoTransaction; }
+		public bool IsOpenTransaction() { return transaction == OpenTransaction; }
+		public bool IsCommitTransaction() { return transaction == CommitTransaction; }
+		public bool IsRollbackTransaction() { return transaction == RollbackTransaction; }
+
+		public void SetNewTableName(string name) { newTableName = name; }
+		public string GetNewTableName() { return newTableName; }
+		public bool IsRenameStatement() { return newTableName != null; }
+
+		public void SetFlags(bool schemaOnly, bool keepSchema, bool dropExisting, bool truncate, bool skipDeleted)
+		{
+			this.schemaOnly = schemaOnly;
+			this.keepSchema = keepSchema;
+			this.dropExisting = dropExisting;
+			this.truncate = truncate;
+			this.skipDeleted = skipDeleted;
+		}
+
+		public bool IsSchemaOnly() { return schemaOnly; }
+		public bool IsKeepSchema() { return keepSchema; }
+		public bool IsDropExisting() { return dropExisting; }
+		public bool IsTruncate() { return truncate; }
+		public bool IsSkipDeleted() { return skipDeleted; }
 
 		public override object Clone()
 		{
@@ -129,18 +175,70 @@ namespace EvdeFen.Sql
 			s.Copy(this);
 			return s;
 		}
+
+		protected override void Copy(SqlStatement obj)
+		{
+			base.Copy(obj);
+			SqlCacheStatement o = (SqlCacheStatement)obj;
+			cacheStatement = o.cacheStatement == null ? null : (SqlStatement)o.cacheStatement.Clone();
+			transaction = o.transaction;
+			transactionId = o.transactionId;
+			newTableName = o.newTableName;
+			schemaOnly = o.schemaOnly;
+			keepSchema = o.keepSchema;
+			dropExisting = o.dropExisting;
+			truncate = o.truncate;
+			skipDeleted = o.skipDeleted;
+		}
 	}
 
-	/// <summary>REPLICATE table query: copies the rows of a query into a table of the replication database.</summary>
+	/// <summary>REPLICATE [table] query, or REPLICATE ALL with the tables included and excluded and the columns left out:
+	/// copies rows into tables of the replication database; its cache statement and column definitions describe the copy.</summary>
 	public class SqlReplicateStatement : SqlStatement
 	{
+		private SqlStatement cacheStatement;
+		private bool replicateAll;
+		private SqlCollection<SqlTable> includedTables = new SqlCollection<SqlTable>();
+		private SqlCollection<SqlTable> excludedTables = new SqlCollection<SqlTable>();
+		private SqlCollection<SqlColumn> excludedColumns = new SqlCollection<SqlColumn>();
+		private SqlCollection<SqlColumnDefinition> columnDefinitions = new SqlCollection<SqlColumnDefinition>();
+
 		public SqlReplicateStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
+
+		public SqlStatement GetCacheStatement() { return cacheStatement; }
+		public void SetCacheStatement(SqlStatement statement) { cacheStatement = statement; }
+
+		public bool IsReplicateAllQuery() { return replicateAll; }
+		public void SetReplicateAllQuery(bool value) { replicateAll = value; }
+
+		public SqlCollection<SqlTable> GetIncludedTables() { return includedTables; }
+		public SqlCollection<SqlTable> GetExcludedTables() { return excludedTables; }
+		public SqlCollection<SqlColumn> GetExcludedColumns() { return excludedColumns; }
+
+		public SqlCollection<SqlColumnDefinition> GetColumnDefinitions() { return columnDefinitions; }
+		public void SetColumnDefinitions(SqlCollection<SqlColumnDefinition> definitions) { columnDefinitions = definitions ?? new SqlCollection<SqlColumnDefinition>(); }
 
 		public override object Clone()
 		{
 			SqlReplicateStatement s = new SqlReplicateStatement(dialectProcessor);
 			s.Copy(this);
 			return s;
+		}
+
+		protected override void Copy(SqlStatement obj)
+		{
+			base.Copy(obj);
+			SqlReplicateStatement o = (SqlReplicateStatement)obj;
+			cacheStatement = o.cacheStatement == null ? null : (SqlStatement)o.cacheStatement.Clone();
+			replicateAll = o.replicateAll;
+			includedTables = new SqlCollection<SqlTable>();
+			includedTables.AddRange(o.includedTables);
+			excludedTables = new SqlCollection<SqlTable>();
+			excludedTables.AddRange(o.excludedTables);
+			excludedColumns = new SqlCollection<SqlColumn>();
+			excludedColumns.AddRange(o.excludedColumns);
+			columnDefinitions = new SqlCollection<SqlColumnDefinition>();
+			columnDefinitions.AddRange(o.columnDefinitions);
 		}
 	}
 
