@@ -13,6 +13,9 @@ namespace SqlFunctions
 		public static void r(this ObjectStack s, object item) { s.Push(item); }
 		public static object O(this ObjectStack s) { return s.Pop(); }
 		public static object H(this ObjectStack s) { return s.Peek(); }
+		public static ItemEnumerator k(this ObjectList list) { return list.CreateReader(); }
+		public static bool HasMoreElements(this ItemEnumerator e) { return e.HasMore(); }
+		public static object NextElement(this ItemEnumerator e) { return e.Read(); }
 		public static char j(this TextBuilder b, int index) { return b.CharAt(index); }
 		public static string n(this TextBuilder b, int start, int length) { return b.Substring(start, length); }
 		public static TextBuilder oS(this TextBuilder b, string value) { return b.Append(value); }
