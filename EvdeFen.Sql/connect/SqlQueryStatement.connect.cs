@@ -74,6 +74,23 @@ namespace EvdeFen.Sql
 		{
 			return value.GetValueAsString(null);
 		}
+
+		/// <summary>The parameter's name as the options write parameters (@p1, :p1, ?), its own marker taken off first.</summary>
+		public string GetValueAsNamedParameter(RebuildOptions options)
+		{
+			string name = parameterName ?? "";
+			if (name.Length > 0 && (name[0] == '@' || name[0] == ':' || name[0] == '?' || name[0] == '$'))
+			{
+				name = name.Substring(1);
+			}
+			return options.FormatParameter(name);
+		}
+
+		/// <summary>The type of the parameter's bound value, as its DbType code.</summary>
+		public int GetParameterDataType()
+		{
+			return value.GetDataType();
+		}
 	}
 }
 
