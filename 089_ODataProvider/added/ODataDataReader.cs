@@ -1,7 +1,8 @@
 // The OData driver's public reader, written from the role that ADO.NET gives it over the engine's
 // result (EvdeFen.Sql.IResultSet; the command that will create it, ODataCommand, waits for
 // ODataConnection): forward only, null values as DBNull, columns found by name ignoring case, the
-// .NET type of each column from its engine data type.
+// .NET type of each column from its engine data type; its schema table (the description that
+// 043's connectors read with CommandBehavior.KeyInfo) from the engine's column metadata.
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -111,6 +112,47 @@ namespace System.Data.CData.OData {
         }
 
         public override string GetDataTypeName(int ordinal) { return GetFieldType(ordinal).Name; }
+
+        /// <summary>
+        /// The columns' description as ADO.NET gives it (SchemaTableColumn's names): name, ordinal,
+        /// size, precision, scale, .NET type, nullability, key, read-only, auto-increment and the
+        /// table and column they come from.
+        /// </summary>
+        public override DataTable GetSchemaTable() {
+            DataTable table = new DataTable("SchemaTable");
+            table.Columns.Add(SchemaTableColumn.ColumnName, typeof(string));
+            table.Columns.Add(SchemaTableColumn.ColumnOrdinal, typeof(int));
+            table.Columns.Add(SchemaTableColumn.ColumnSize, typeof(int));
+            table.Columns.Add(SchemaTableColumn.NumericPrecision, typeof(int));
+            table.Columns.Add(SchemaTableColumn.NumericScale, typeof(int));
+            table.Columns.Add(SchemaTableColumn.DataType, typeof(Type));
+            table.Columns.Add(SchemaTableColumn.AllowDBNull, typeof(bool));
+            table.Columns.Add(SchemaTableColumn.IsKey, typeof(bool));
+            table.Columns.Add(SchemaTableOptionalColumn.IsReadOnly, typeof(bool));
+            table.Columns.Add(SchemaTableOptionalColumn.IsAutoIncrement, typeof(bool));
+            table.Columns.Add(SchemaTableColumn.BaseSchemaName, typeof(string));
+            table.Columns.Add(SchemaTableColumn.BaseTableName, typeof(string));
+            table.Columns.Add(SchemaTableColumn.BaseColumnName, typeof(string));
+            for (int i = 0; i < columns.Length; i++) {
+                ColumnInfo column = columns[i];
+                DataRow row = table.NewRow();
+                row[SchemaTableColumn.ColumnName] = GetName(i);
+                row[SchemaTableColumn.ColumnOrdinal] = i;
+                row[SchemaTableColumn.ColumnSize] = column.GetColumnSize();
+                row[SchemaTableColumn.NumericPrecision] = column.GetPrecision();
+                row[SchemaTableColumn.NumericScale] = column.GetScale();
+                row[SchemaTableColumn.DataType] = GetFieldType(i);
+                row[SchemaTableColumn.AllowDBNull] = column.GetIsNullable();
+                row[SchemaTableColumn.IsKey] = column.GetIsKey();
+                row[SchemaTableOptionalColumn.IsReadOnly] = column.GetIsReadonly();
+                row[SchemaTableOptionalColumn.IsAutoIncrement] = column.GetIsAutoIncrement();
+                row[SchemaTableColumn.BaseSchemaName] = (object)column.GetSchemaName() ?? DBNull.Value;
+                row[SchemaTableColumn.BaseTableName] = (object)column.GetTableName() ?? DBNull.Value;
+                row[SchemaTableColumn.BaseColumnName] = (object)column.GetColumnName() ?? DBNull.Value;
+                table.Rows.Add(row);
+            }
+            return table;
+        }
 
         private T Get<T>(int ordinal) {
             object value = GetValue(ordinal);
