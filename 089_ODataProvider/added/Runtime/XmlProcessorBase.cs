@@ -1,0 +1,22 @@
+// The base of the driver's XML processors (the canonicalization and transform steps of XML
+// signatures and encryption), written from the members that its subclasses in the build call:
+// the owner and context it is made with, and P, the comparison of two texts character for
+// character (entity references such as "&#x", algorithm names such as "AES256GCM").
+namespace ODataProvider {
+    internal class XmlProcessorBase {
+        protected readonly object owner;
+        protected readonly object context;
+
+        protected XmlProcessorBase() {
+        }
+
+        protected XmlProcessorBase(object owner, object context) {
+            this.owner = owner;
+            this.context = context;
+        }
+
+        public static bool P(string left, string right) {
+            return string.Equals(left, right, System.StringComparison.Ordinal);
+        }
+    }
+}
