@@ -1,0 +1,8 @@
+namespace ODataProvider {
+    /// <summary>
+    /// An item of a named group (NamedGroup keeps them with an index by name). No caller makes or
+    /// reads one, so it holds nothing yet.
+    /// </summary>
+    internal sealed class GroupItem {
+    }
+}
