@@ -105,6 +105,9 @@ namespace OAuthClient
 			this.AddRange(copy);
 		}
 
+		/// <summary>Adds an item; a filtering list (FilteredNodeList) decides here which items it keeps.</summary>
+		public new virtual void Add(T item) { base.Add(item); }
+
 		public int yC() { return this.Count; }
 		public int Size() { return this.Count; }
 		public int GetCount() { return this.Count; }

@@ -4,7 +4,7 @@ namespace OAuthClient {
     using System;
     using System.Linq;
     
-    internal class AzureBlobStorageProvider : StorageBase, IStorage {
+    internal partial class AzureBlobStorageProvider : StorageBase, IStorage {
         
         private readonly AzureBlobClient client;
         

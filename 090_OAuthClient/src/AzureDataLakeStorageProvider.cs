@@ -3,7 +3,7 @@ namespace OAuthClient {
     using MelmeTro;
     using System;
     
-    internal class AzureDataLakeStorageProvider : StorageBase, IStorage {
+    internal partial class AzureDataLakeStorageProvider : StorageBase, IStorage {
         
         private readonly ConnectionContext context;
         

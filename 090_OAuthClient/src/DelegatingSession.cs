@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// Read and ListResources go through the archive-aware operations; every other call goes
 	/// straight to the wrapped storage.
 	/// </summary>
-	internal class DelegatingSession : StorageBase, IStorage
+	internal partial class DelegatingSession : StorageBase, IStorage
 	{
 		private readonly StorageBase inner;
 

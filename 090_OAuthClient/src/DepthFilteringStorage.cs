@@ -5,7 +5,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Drops listed items deeper than DirectoryRetrievalDepth below the listed folder.
 	/// </summary>
-	internal sealed class DepthFilteringStorage : StorageBase, IStorage
+	internal sealed partial class DepthFilteringStorage : StorageBase, IStorage
 	{
 		private readonly StorageBase inner;
 

@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// Storage over the cloud file service API: one request at a time is held in request so Abort
 	/// and Close can reach it.
 	/// </summary>
-	internal sealed class DropboxStorage : StorageBase, IStorage
+	internal sealed partial class DropboxStorage : StorageBase, IStorage
 	{
 		private readonly ConnectionContext context;
 

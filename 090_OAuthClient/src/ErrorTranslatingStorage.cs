@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// Wraps a storage so errors are reported through the response handler, and refuses calls after
 	/// Close.
 	/// </summary>
-	internal class ErrorTranslatingStorage : StorageBase, IStorage
+	internal partial class ErrorTranslatingStorage : StorageBase, IStorage
 	{
 		private readonly StorageBase inner;
 

@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Storage over FTP/FTPS. Copy and Move are not supported.
 	/// </summary>
-	internal sealed class FtpStorage : StorageBase, IStorage
+	internal sealed partial class FtpStorage : StorageBase, IStorage
 	{
 		private readonly FtpClient client;
 

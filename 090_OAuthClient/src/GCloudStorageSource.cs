@@ -8,7 +8,7 @@ namespace OAuthClient
     /// Storage-bucket backend; the bucket comes from the "BucketName" URI setting and all object
     /// paths are relative to it.
     /// </summary>
-    internal class GCloudStorageSource : StorageBase, IStorage
+    internal partial class GCloudStorageSource : StorageBase, IStorage
     {
         private readonly ConnectionContext context;
 

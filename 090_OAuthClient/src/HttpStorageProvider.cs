@@ -2,7 +2,7 @@ namespace OAuthClient {
     using EvdeFen.Sql;
     using MelmeTro;
     
-    internal sealed class HttpStorageProvider : StorageBase, IStorage {
+    internal sealed partial class HttpStorageProvider : StorageBase, IStorage {
         
         private readonly ConnectionContext context;
         

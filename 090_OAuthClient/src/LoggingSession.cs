@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// Wraps another storage and writes one trace line before and one after each operation; if the
 	/// wrapped call throws, the closing line is never written.
 	/// </summary>
-	internal class LoggingSession : StorageBase, IStorage
+	internal partial class LoggingSession : StorageBase, IStorage
 	{
 		private readonly StorageBase inner;
 

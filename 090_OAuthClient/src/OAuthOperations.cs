@@ -8,7 +8,7 @@ namespace OAuthClient
    /// Represents a storage that stores the documents on Microsoft Sharepoint or OneDrive
    /// through the Microsoft Graph REST API
    /// </summary>
-   internal class OAuthOperations : StorageBase, IStorage
+   internal partial class OAuthOperations : StorageBase, IStorage
    {
       /// <summary>
       /// The parameters for this connection

@@ -8,7 +8,7 @@ namespace OAuthClient {
 	/// Storage backed by the Graph drive API; items under "SharedWithMe/" are resolved to another
 	/// drive by looking up their drive ID among the shared items.
 	/// </summary>
-	internal class OneDriveStorage : StorageBase, IStorage {
+	internal partial class OneDriveStorage : StorageBase, IStorage {
 		static private readonly string BaseUrl = @"https://graph.microsoft.com/v1.0/me/drive/";
 		
 		private readonly ConnectionContext context;

@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Adds a directory entry for every parent folder of each listed item, each path once.
 	/// </summary>
-	internal class ParentFolderStorage : StorageBase, IStorage
+	internal partial class ParentFolderStorage : StorageBase, IStorage
 	{
 		private readonly StorageBase inner;
 

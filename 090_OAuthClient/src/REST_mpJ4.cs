@@ -4,7 +4,7 @@ namespace OAuthClient
 	using EvdeFen.Sql;
 	using MelmeTro;
 
-	internal class GoogleDriveProvider : StorageBase, IStorage
+	internal partial class GoogleDriveProvider : StorageBase, IStorage
 	{
 		private readonly ConnectionContext conn;
 		private readonly HttpResponseHandler itData;
@@ -292,7 +292,7 @@ namespace OAuthClient
 		}
 	}
 
-	internal class HttpProvider : StorageBase, IStorage
+	internal partial class HttpProvider : StorageBase, IStorage
 	{
 		private HttpRequestProcessor request;
 		private readonly ConnectionContext conn;
@@ -608,7 +608,7 @@ namespace OAuthClient
 		}
 	}
 
-	internal sealed class S3Provider : StorageBase, IStorage
+	internal sealed partial class S3Provider : StorageBase, IStorage
 	{
 		private readonly ConnectionContext conn;
 		private readonly HttpResponseHandler responseHandler;
@@ -856,7 +856,7 @@ namespace OAuthClient
 		}
 	}
 
-	internal sealed class RecursiveListingProvider : StorageBase, IStorage
+	internal sealed partial class RecursiveListingProvider : StorageBase, IStorage
 	{
 		private readonly StorageBase inner;
 		private readonly ConnectionContext conn;
@@ -1071,7 +1071,7 @@ namespace OAuthClient
 		}
 	}
 
-	internal class LocalFileProvider : StorageBase, IStorage
+	internal partial class LocalFileProvider : StorageBase, IStorage
 	{
 		private IDataStream stream;
 		private readonly HttpResponseHandler responseHandler;
@@ -1255,7 +1255,7 @@ namespace OAuthClient
 		}
 	}
 	
-	internal class ProviderDecorator : StorageBase, IStorage
+	internal partial class ProviderDecorator : StorageBase, IStorage
 	{
 		private readonly StorageBase inner;
 

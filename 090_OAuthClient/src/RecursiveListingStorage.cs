@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// Wraps another storage and turns a folder delete into deletes of its contents first; every
 	/// other operation passes straight through.
 	/// </summary>
-	internal sealed class RecursiveListingStorage : StorageBase, IStorage
+	internal sealed partial class RecursiveListingStorage : StorageBase, IStorage
 	{
 		private readonly StorageBase inner;
 		private readonly ConnectionContext context;

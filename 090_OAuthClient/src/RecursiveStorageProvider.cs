@@ -4,7 +4,7 @@ namespace OAuthClient {
     using System;
     using System.Linq;
     
-    internal class RecursiveStorageProvider : StorageBase, IStorage {
+    internal partial class RecursiveStorageProvider : StorageBase, IStorage {
         
         private readonly StorageBase inner;
         

@@ -7,7 +7,7 @@ namespace OAuthClient {
 	/// <remarks>
 	/// Implement any specific behaviour for this wrapper by subclassing.
 	/// </remarks>
-	internal abstract class ReflectiveStorage : StorageBase, IStorage {
+	internal abstract partial class ReflectiveStorage : StorageBase, IStorage {
 		/// <summary>
 		/// All IStorage calls are forwarded by reflection to this instance.
 		/// </summary>

@@ -110,7 +110,7 @@ namespace OAuthClient {
     }
   }
 
-  internal class AzureFileProvider : StorageBase, IStorage {
+  internal partial class AzureFileProvider : StorageBase, IStorage {
     private AzureFileClient client;
     private readonly ConnectionContext context;
     private readonly HttpResponseHandler handler;
@@ -290,7 +290,7 @@ namespace OAuthClient {
     }
   }
 
-  internal class BoxStorageProvider : StorageBase, IStorage {
+  internal partial class BoxStorageProvider : StorageBase, IStorage {
     private readonly ConnectionContext context;
     private readonly HttpResponseHandler handler;
     private HttpRequestProcessor processor;
@@ -957,7 +957,7 @@ namespace OAuthClient {
     }
   }
 
-  internal class TempFileCopyProvider : StorageBase, IStorage {
+  internal partial class TempFileCopyProvider : StorageBase, IStorage {
     private readonly StorageBase inner;
     private readonly HttpResponseHandler handler;
     private readonly ConnectionContext context;

@@ -8,7 +8,7 @@ namespace OAuthClient {
 	/// <summary>
 	/// Main class the object that handles SELECT requests using AWS S3 protocol.
 	/// </summary>
-	internal class S3Storage : StorageBase, IStorage {
+	internal partial class S3Storage : StorageBase, IStorage {
 		private readonly S3Connection connection;
 		private readonly ConnectionContext context;
 		private readonly HttpResponseHandler responseHandler;

@@ -6,7 +6,7 @@ namespace OAuthClient {
 	/// <summary>
 	/// Main class the object that handles SELECT requests using SFTP protocol.
 	/// </summary>
-	internal sealed class SftpStorage : StorageBase, IStorage {
+	internal sealed partial class SftpStorage : StorageBase, IStorage {
 		/// <summary>
 		/// Storage over a single SFTP connection per instance.
 		/// </summary>

@@ -8,7 +8,7 @@ namespace OAuthClient
    /// Represents a storage that stores the documents on Microsoft Sharepoint that uses the 
    /// SOAP API
    /// </summary>
-   internal class SharePointSoapStorage : StorageBase, IStorage
+   internal partial class SharePointSoapStorage : StorageBase, IStorage
    {
       /// <summary>
       /// The parameters for this connection
