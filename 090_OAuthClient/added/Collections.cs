@@ -121,6 +121,7 @@ namespace OAuthClient
 		public void Set(int index, T item) { this[index] = item; }
 
 		public T[] S() { return this.ToArray(); }
+		public T[] ToArray(Type elementType) { return this.l(elementType); }
 		/// <summary>The items in an array of the given element type.</summary>
 		public T[] l(Type elementType)
 		{
@@ -264,6 +265,7 @@ namespace OAuthClient
 
 		public bool ContainsKey(TKey key) { return key != null && this.map.ContainsKey(key); }
 		public bool ContainsKey(object key) { return key is TKey && this.map.ContainsKey((TKey)key); }
+		public bool Contains(object key) { return this.ContainsKey(key); }
 		public void r(TKey key)
 		{
 			if (key != null)

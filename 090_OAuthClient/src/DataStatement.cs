@@ -13,7 +13,7 @@ namespace OAuthClient
 	/// Per-statement state: query, parameters, timeout, passthrough flag and case-insensitive
 	/// context variables.
 	/// </summary>
-	internal class DataStatement : EvdeFen.Sql.IDataStatement
+	internal partial class DataStatement : EvdeFen.Sql.IDataStatement
 	{
 		private static long statementCounter;
 		private string statementId;
