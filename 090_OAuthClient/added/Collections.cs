@@ -155,6 +155,12 @@ namespace OAuthClient
 			this.items.Capacity = capacity;
 		}
 
+		/// <summary>The items as a positional values list (a row's cells for MIRORELItem.SetValues).</summary>
+		public static explicit operator System.Collections.ArrayList(ItemQueue<T> queue)
+		{
+			return queue == null ? null : new System.Collections.ArrayList(queue.items);
+		}
+
 		public void Add(T item) { this.items.Add(item); }
 		/// <summary>Adds every item of the collection.</summary>
 		public void M(IEnumerable<T> source) { this.items.AddRange(source); }
