@@ -105,6 +105,9 @@ namespace OAuthClient
 			this.AddRange(copy);
 		}
 
+		/// <summary>Adds an item; a filtering list (FilteredNodeList) decides here which items it keeps.</summary>
+		public new virtual void Add(T item) { base.Add(item); }
+
 		public int yC() { return this.Count; }
 		public int Size() { return this.Count; }
 		public int GetCount() { return this.Count; }
@@ -118,6 +121,7 @@ namespace OAuthClient
 		public void Set(int index, T item) { this[index] = item; }
 
 		public T[] S() { return this.ToArray(); }
+		public T[] ToArray(Type elementType) { return this.l(elementType); }
 		/// <summary>The items in an array of the given element type.</summary>
 		public T[] l(Type elementType)
 		{
@@ -149,6 +153,12 @@ namespace OAuthClient
 		public ItemQueue(int capacity)
 		{
 			this.items.Capacity = capacity;
+		}
+
+		/// <summary>The items as a positional values list (a row's cells for MIRORELItem.SetValues).</summary>
+		public static explicit operator System.Collections.ArrayList(ItemQueue<T> queue)
+		{
+			return queue == null ? null : new System.Collections.ArrayList(queue.items);
 		}
 
 		public void Add(T item) { this.items.Add(item); }
@@ -261,6 +271,7 @@ namespace OAuthClient
 
 		public bool ContainsKey(TKey key) { return key != null && this.map.ContainsKey(key); }
 		public bool ContainsKey(object key) { return key is TKey && this.map.ContainsKey((TKey)key); }
+		public bool Contains(object key) { return this.ContainsKey(key); }
 		public void r(TKey key)
 		{
 			if (key != null)
