@@ -12,7 +12,7 @@ namespace MyBuilder.Engine.Moteur.Helper
         public static IReadOnlyFormat GetFormat(this IReportFormat report, EnumDisposition disposition, bool isFormatComplet, FusionneurFormat fusionneurFormat, EnumTypeReport typeReport)
         {
             // Distribution reports use the cross-tab format as well as the cross-tab types.
-            bool isTableauCroise = TypeReportHelper.IsFormatTableauCroise(typeReport) || typeReport == EnumTypeReport.Distribution;
+            bool isTableauCroise = TypeReportHelper.IsFormatTableauCroise(typeReport);
             // Without the full format, only the report's own format is returned and no general
             // format is merged in.
             if (!isFormatComplet)
