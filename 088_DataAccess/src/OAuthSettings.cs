@@ -2,7 +2,7 @@ namespace DataAccess {
     using System;
     
     
-    class OAuthSettings {
+    partial class OAuthSettings {
         
         internal const int SignatureHmacSha1 = 0;
         
