@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Threading;
 
 namespace DataAccess {
-  class ProviderConnection : IConnectionHost, EvdeFen.Sql.IDataConnection, IErrorSink {
+  partial class ProviderConnection : IConnectionHost, EvdeFen.Sql.IDataConnection, IErrorSink {
     private static KeyValueMap<string, bool> featureMap;
     protected internal CacheSettings2 locator;
     protected internal MetadataSettings metadataSettings;
