@@ -30,6 +30,10 @@ namespace DataAccess
 		public void a(int d) { DeleteAt(d); }
 		public bool V(T d) { return RemoveItem(d); }
 		public void b(int d, T e) { SetItem(e, d); }
+		public int Size() { return GetCount(); }
+		public T Get(int d) { return GetAt(d); }
+		public T GetItem(int d) { return GetAt(d); }
+		public void Set(T e, int d) { SetItem(e, d); }
 	}
 
 	public partial class ItemList2<T>
@@ -107,6 +111,8 @@ namespace DataAccess
 		public static bool AreEqual(string a, string d) { return a == null ? d == null : a.Equals(d); }
 		public static bool Matches(string a, string d) { return EqualsIgnoreCase(a, d); }
 		public static bool o(string a, string d) { return EqualsIgnoreCase(a, d); }
+		public static string Slice(string a, int d, int e) { return Range(a, d, e); }
+		public static string[] C(string a, string d) { return Split(a, d); }
 	}
 
 	public partial class TextBuffer

@@ -16,6 +16,13 @@ namespace DataAccess
 		public void f(int a) { RemoveAt(a); }
 		/// <summary>Whether the list is empty.</summary>
 		public bool i() { return Count == 0; }
+		public int GetCount() { return Count; }
+		public object Get(int a) { return this[a]; }
+		public object GetItem(int a) { return this[a]; }
+		public object q(int a) { return this[a]; }
+		public void RemoveItem(int a) { RemoveAt(a); }
+		public void SetAt(object a, int b) { this[b] = a; }
+		public void yd(object a, int b) { Insert(b, a); }
 	}
 }
 
