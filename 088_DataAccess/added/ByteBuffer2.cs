@@ -197,6 +197,34 @@ namespace DataAccess
 			return r;
 		}
 
+		/// <summary>The position of a text in the content, or -1.</summary>
+		public int uC(string text)
+		{
+			return f().IndexOf(text, StringComparison.Ordinal);
+		}
+
+		/// <summary>Keeps the content from the given position on.</summary>
+		public void S(int start)
+		{
+			qR(start);
+		}
+
+		/// <summary>Keeps the content from start up to (not including) end.</summary>
+		public void h(int start, int end)
+		{
+			length = end;
+			qR(start);
+		}
+
+		/// <summary>Drops the quote character that starts and ends the content.</summary>
+		public void uV(char quote)
+		{
+			if (length >= 2 && data[0] == (byte) quote && data[length - 1] == (byte) quote)
+			{
+				h(1, length - 1);
+			}
+		}
+
 		public string GetText() { return f(); }
 		public void SetText(string text) { M(text); }
 		public void Append(string text) { x(text); }
