@@ -8,5 +8,8 @@ namespace DataAccess
 	internal static class AppConfig
 	{
 		public static readonly DbOptionBuilder l = new DbOptionBuilder();
+
+		/// <summary>The same builder, under the name the statement code reads it by.</summary>
+		public static DbOptionBuilder Current { get { return l; } }
 	}
 }
