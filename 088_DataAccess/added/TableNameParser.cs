@@ -11,5 +11,11 @@ namespace DataAccess
 			SqlValueExpression value = expr as SqlValueExpression;
 			return value != null && value.IsParameter();
 		}
+
+		/// <summary>The table name ([catalog.][schema.]name) that the tokenizer's text starts with.</summary>
+		public static SqlTable V(SqlTokenizer tokenizer)
+		{
+			return SqlFunctions.AliasHelper.ParseTableName(tokenizer, null);
+		}
 	}
 }
