@@ -26,6 +26,10 @@ namespace DataAccess
 		public static DateTimeValue Now() { return new DateTimeValue(DateTime.Now); }
 
 		public static DateTimeValue Parse(string text) { return new DateTimeValue(DateTime.Parse(text, CultureInfo.InvariantCulture)); }
+		public static DateTimeValue Y(string text) { return Parse(text); }
+
+		/// <summary>Below zero when this time is before the other, zero when equal, above zero when after.</summary>
+		public int ii(DateTimeValue other) { return value.CompareTo(other.value); }
 
 		/// <summary>The ticks (100 ns) since 0001-01-01.</summary>
 		public long x() { return value.Ticks; }
