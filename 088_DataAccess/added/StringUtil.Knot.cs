@@ -95,6 +95,40 @@ namespace DataAccess
 
 		public static string UrlDecode(string a) { return WebUtility.UrlDecode(a); }
 
+		/// <summary>The bytes as text in the named encoding.</summary>
+		public static string YC(byte[] a, string encodingName) { return Encoding.GetEncoding(encodingName).GetString(a); }
+
+		/// <summary>The base64 form of the text's UTF-8 bytes (a Basic authorization's user:password).</summary>
+		public static string Mw(string a) { return EncodeBase64(a); }
+
+		public static byte[] GetBytes(string a) { return sM(a); }
+		public static bool KT(string a, bool b) { return ToBoolean(a, b); }
+		public static long KC(string a, long b) { return ParseLong(a, b); }
+		public static string LongToString(long a) { return a.ToString(CultureInfo.InvariantCulture); }
+		public static string CombinePath(string a, string b) { return Path.Combine(a, b); }
+		public static string i(string a) { return Hp(a); }
+		public static string GetPlatform() { return GetPlatformName(); }
+		public static bool Ip(string a, string b) { return EqualsIgnoreCase(a, b); }
+
+		/// <summary>Whether a contains b (ignoring case when c is set).</summary>
+		public static bool CQ(string a, string b, bool c) { return a != null && b != null && a.IndexOf(b, c ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0; }
+
+		/// <summary>Whether the text is a number made of digits only.</summary>
+		public static bool sp(string a) { return aH(a); }
+
+		/// <summary>The text without the given character at its start.</summary>
+		public static string Ye(string a, char b) { return a == null ? null : a.TrimStart(b); }
+
+		/// <summary>The words between any of the delimiter characters (empty words dropped); with b set they are trimmed.</summary>
+		public static string[] Tokenize(string a, bool b, string delimiters)
+		{
+			string[] parts = a.Split(delimiters.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+			if (b) for (int k = 0; k < parts.Length; k++) parts[k] = parts[k].Trim();
+			return parts;
+		}
+
+		public static string RegexReplace(string a, string pattern, string replacement) { return System.Text.RegularExpressions.Regex.Replace(a, pattern, replacement); }
+
 		/// <summary>A value of a URL query, encoded (spaces as '+').</summary>
 		public static string aQ(string a) { return WebUtility.UrlEncode(a); }
 	}
