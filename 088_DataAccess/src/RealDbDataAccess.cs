@@ -12,7 +12,7 @@ namespace DataAccess {
   /// call to the parent instance when one is set, so a child shares one connection, transaction,
   /// capability set, batch manager and log channel with its parent.
   /// </summary>
-  internal abstract class RealDbDataAccess : IDataAccess, IRowMapper, ISessionAccess, IBatchOperationMgr {
+  internal abstract partial class RealDbDataAccess : IDataAccess, IRowMapper, ISessionAccess, IBatchOperationMgr {
     protected internal ProviderCapabilities capabilities;
     protected internal IDataConnection dataConnection;
     protected internal bool storeGmtDateTime;
