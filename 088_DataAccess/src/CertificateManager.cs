@@ -7,7 +7,7 @@ namespace DataAccess
 	/// validates certificates, reporting each result both to the verifier's events and to a
 	/// tab-separated text buffer.
 	/// </summary>
-	internal sealed class CertificateManager: EmptyBytes
+	internal sealed partial class CertificateManager: EmptyBytes
 
 	{
 		/// <summary>
@@ -288,7 +288,7 @@ namespace DataAccess
         /// Each setting name is tested in turn. A get returns the value, a set falls through to
         /// return "". Names not matched here go to the base class.
         /// </summary>
-        protected internal override string ProcessSetting( SettingRequest request )
+        protected internal string ProcessSetting( SettingRequest request )
 				{
 					if( request.Is( "CertValidityTime" ) )
 						{
@@ -969,7 +969,7 @@ namespace DataAccess
 						}
 					else
 						{
-							return base.ProcessSetting( request );
+							return base.Qj( request );
 						}
 					return "";
 				}
@@ -1401,7 +1401,7 @@ namespace DataAccess
 					output.WriteLine( "{0}\t{1}\t{2}\t{3}", name, type, description, flags );
 				}
 
-        public override void OnProgress( int percent, string message )
+        public void OnProgress( int percent, string message )
 				{
 					if( verifier != null )
 						{

@@ -9,7 +9,7 @@ namespace DataAccess
 	/// a hash or keyed-hash engine. engineState is 0 when the engine must be built, 1 while one is
 	/// ready or the algorithm is rejected, and 2 after a final block.
 	/// </summary>
-	internal sealed class DigestProcessor : EmptyBytes
+	internal sealed partial class DigestProcessor : EmptyBytes
 	{
 		private int algorithm;
 		protected internal CryptoService hashEngine;
@@ -170,7 +170,7 @@ namespace DataAccess
 			return digest.M();
 		}
 
-		protected internal override string GetSetOption(SettingRequest request)
+		protected internal string GetSetOption(SettingRequest request)
 		{
 			if (request.a("HashSize") && request.S()) {
 				return string.Concat(GetDigestSize());
@@ -187,12 +187,12 @@ namespace DataAccess
 				closeInputAfterProcessing = request.b();
 			} else if (request.a("UseFIPSCompliantAPI")) {
 				if (request.S()) {
-					return base.GetSetOption(request);
+					return base.Qj(request);
 				}
 				// The engine is only invalidated when the value actually changes, so setting it to
 				// its current value keeps a partial hash.
 				if (hmp != request.b()) {
-					base.GetSetOption(request);
+					base.Qj(request);
 					engineState = 0;
 				}
 			} else if (request.a("UsePlatformHash")) {
@@ -204,7 +204,7 @@ namespace DataAccess
 				}
 				SetUsePlatformHash(request.b());
 			} else {
-				return base.GetSetOption(request);
+				return base.Qj(request);
 			}
 			return "";
 		}
@@ -468,7 +468,7 @@ namespace DataAccess
 			NotifyProgress(processedLength, percent);
 		}
 
-		public override void ReportStatus(int code, string message)
+		public void ReportStatus(int code, string message)
 		{
 			if (listener != null) {
 				listener.ve(code, message);

@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// Holds JWE settings, header fields, payload and recipients for encryption.
 	/// </summary>
-	internal class JweEncryptor : EmptyBytes
+	internal partial class JweEncryptor : EmptyBytes
 	{
 		private bool started;
 		private CertificateHandle certificate;
@@ -94,7 +94,7 @@ namespace DataAccess
 			ClearState();
 		}
 
-		protected internal override string GetSetOption(SettingRequest request)
+		protected internal virtual string GetSetOption(SettingRequest request)
 		{
 			if (request.a("SerializationMethod")) {
 				if (request.S()) {
@@ -151,7 +151,7 @@ namespace DataAccess
 				if (request.a("RawHeader") && request.S()) {
 					return buffers.headerState.ToString();
 				}
-				return base.GetSetOption(request);
+				return base.Qj(request);
 			}
 			return "";
 		}
@@ -201,7 +201,7 @@ namespace DataAccess
 			throw new EdiException(102, "Unsupported compression algorithm.");
 		}
 
-		public override void ReportStatus(int code, string message)
+		public virtual void ReportStatus(int code, string message)
 		{
 			if (listener != null) {
 				listener.G(code, message);

@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// Holds JWS verification settings, header state, payload and the signatures found.
 	/// </summary>
-	internal class JwsVerifier : EmptyBytes
+	internal partial class JwsVerifier : EmptyBytes
 	{
 		private bool verified;
 		private int algorithm;
@@ -106,7 +106,7 @@ namespace DataAccess
 			ClearState();
 		}
 
-		protected internal override string GetSetOption(SettingRequest request)
+		protected internal virtual string GetSetOption(SettingRequest request)
 		{
 			if (request.a("SerializationType")) {
 				if (request.S()) {
@@ -166,7 +166,7 @@ namespace DataAccess
 					}
 					SetPolicy(request.J());
 				} else {
-					return base.GetSetOption(request);
+					return base.Qj(request);
 				}
 			}
 			return "";
@@ -188,7 +188,7 @@ namespace DataAccess
 			certificate = null;
 		}
 
-		public override void ReportStatus(int code, string message)
+		public virtual void ReportStatus(int code, string message)
 		{
 			if (listener != null) {
 				listener.q(code, message);

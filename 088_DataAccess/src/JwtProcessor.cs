@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	internal sealed class JwtProcessor : EmptyBytes
+	internal sealed partial class JwtProcessor : EmptyBytes
 	{
 		private PrimaryLogForwarder encryptor;
 
@@ -138,7 +138,7 @@ namespace DataAccess
 			this.rawData.M(value);
 		}
 
-		protected internal override string HandleOption(SettingRequest request)
+		protected internal string HandleOption(SettingRequest request)
 		{
 			string result;
 			if (request.a("CloseInputStreamAfterProcess") || request.a("CloseOutputStreamAfterProcess") || request.a("KeyEncoding") || request.a("StrictValidation") || request.a("SerializationMethod") || request.a("RawHeader"))
@@ -303,7 +303,7 @@ namespace DataAccess
 			}
 			else
 			{
-				result = base.HandleOption(request);
+				result = base.Qj(request);
 			}
 			return result;
 		}
@@ -348,7 +348,7 @@ namespace DataAccess
 			return result;
 		}
 
-		public override void ReportCode(int code, string message)
+		public void ReportCode(int code, string message)
 		{
 			if (this.log != null)
 			{

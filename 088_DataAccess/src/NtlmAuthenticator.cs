@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	internal sealed class NtlmAuthenticator : EmptyBytes
+	internal sealed partial class NtlmAuthenticator : EmptyBytes
 	{
 		private NtlmConfig config;
 
@@ -82,7 +82,7 @@ namespace DataAccess
 			this.handler.i(this.usePlatformApi);
 		}
 
-		protected internal override string HandleOption(SettingRequest request)
+		protected internal string HandleOption(SettingRequest request)
 		{
 			string result;
 			if (request.a("UsePlatformNTLMAPI"))
@@ -179,7 +179,7 @@ namespace DataAccess
 			}
 			else
 			{
-				result = base.HandleOption(request);
+				result = base.Qj(request);
 			}
 			return result;
 		}

@@ -4,7 +4,7 @@ namespace DataAccess
 	/// Settings for password-based key derivation: cost, iterations, key length, parallelism and
 	/// salt.
 	/// </summary>
-	internal sealed class PasswordSettings : EmptyBytes
+	internal sealed partial class PasswordSettings : EmptyBytes
 	{
 		private int costFactor;
 		private int iterationCount;
@@ -77,7 +77,7 @@ namespace DataAccess
 			allowEmptyPassword = value;
 		}
 
-		protected internal override string GetSetOption(SettingRequest request)
+		protected internal string GetSetOption(SettingRequest request)
 		{
 			// AllowEmptyPassword is the only option handled here. All others go to the base
 			// handler.
@@ -88,7 +88,7 @@ namespace DataAccess
 				SetAllowEmptyPassword(request.b());
 				return "";
 			}
-			return base.GetSetOption(request);
+			return base.Qj(request);
 		}
 
 		/// <summary>

@@ -9,7 +9,7 @@ namespace DataAccess
 	/// Holds one loaded profile at a time: the self profile from me.cfg or a partner's partner.cfg
 	/// under the data directory, exposed as string settings.
 	/// </summary>
-	internal sealed class ProfileManager : EmptyBytes, IEdiWriter
+	internal sealed partial class ProfileManager : EmptyBytes, IEdiWriter
 	{
 		private XmlTextParser parser;
 
@@ -341,7 +341,7 @@ namespace DataAccess
 		/// <summary>
 		/// Only errors are forwarded to the listener; the other writer callbacks do nothing.
 		/// </summary>
-		public override void OnError(int code, string message)
+		public void OnError(int code, string message)
 		{
 			if (listener != null)
 			{

@@ -2,7 +2,7 @@ using System.IO;
 
 namespace DataAccess
 {
-	internal sealed class SecurityConfiguration : EmptyBytes
+	internal sealed partial class SecurityConfiguration : EmptyBytes
 	{
         private CryptoService cryptoService;
 		private int cipherMode;
@@ -71,7 +71,7 @@ namespace DataAccess
 			leaveOpen = value;
 		}
 
-		protected internal override string ReadSetting(SettingRequest request)
+		protected internal string ReadSetting(SettingRequest request)
 		{
 			if (request.a("ExchangeAlgorithm"))
 			{
@@ -119,12 +119,12 @@ namespace DataAccess
 			{
 				if (request.S())
 				{   
-					return base.ReadSetting(request);
+					return base.Qj(request);
 				}
 				
 				if (EmptyBytes.hmp != request.b())
 				{
-					base.ReadSetting(request);
+					base.Qj(request);
 					cryptoService = new CryptoService();
 				}
 			}
@@ -139,7 +139,7 @@ namespace DataAccess
 			}
 			else
 			{
-				return base.ReadSetting(request);
+				return base.Qj(request);
 			}
 
 			return "";
@@ -199,7 +199,7 @@ namespace DataAccess
             NotifyProgress(progressCurrent, percent);
 		}
 
-		public override void OnStatusChanged(int code, string message)
+		public void OnStatusChanged(int code, string message)
 		{
 			if (progressListener != null)
 			{
