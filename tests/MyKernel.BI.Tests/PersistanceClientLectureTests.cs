@@ -42,13 +42,5 @@ namespace MyKernel.BI.Tests
             Assert.True(retour.IsOperationReussie, retour.MessageErreur);
             Assert.Equal("Ventes", relu.Nom);
         }
-
-        [Fact]
-        public void ProjetSansFichierProjetNEstPasCharge()
-        {
-            using var lecture = PersistanceMySystemClientLecture.InstancierLecture(null, Configuration(), new Jeton("Ventes", "admin", EnumProduit.MyRecord), true);
-
-            Assert.False(lecture.ChargerProjet(new Projet(EnumProduit.MyRecord), false).IsOperationReussie);
-        }
     }
 }

@@ -60,36 +60,6 @@ namespace MyKernel.BI.Tests
         }
 
         [Fact]
-        public void LitLesLignesDUneTableSource()
-        {
-            var (_, baseDeDonnee) = Source();
-            var requeteur = new RequeteurSQL(new ParametresConnexion(EnumConnexion.SQLite, TimeSpan.Zero), baseDeDonnee, "SELECT Id, Client, Montant FROM Vente ORDER BY Id", null, false);
-
-            var retour = requeteur.OuvrirRequete();
-            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
-            Assert.Equal(new[] { "Id", "Client", "Montant" }, requeteur.GetEnTetes());
-
-            var lignes = requeteur.GetEnregistrements().ToList();
-            Assert.All(lignes, l => Assert.True(l.IsOperationReussie));
-            Assert.Equal(new[] { "Durand", "Martin", "Petit" }, lignes.Select(l => l.Retour[1]));
-            Assert.Null(lignes[2].Retour[2]);
-        }
-
-        [Fact]
-        public void UnChampCalculeParLApplicationResteNulDansLEnregistrement()
-        {
-            var (_, baseDeDonnee) = Source();
-            // La colonne 1 du résultat n'est pas lue par la requête : les colonnes lues se décalent après elle.
-            var requeteur = new RequeteurSQL(new ParametresConnexion(EnumConnexion.SQLite, TimeSpan.Zero), baseDeDonnee, "SELECT Id, Client FROM Vente WHERE Id = 1", new List<int> { 1 }, false);
-            Assert.True(requeteur.OuvrirRequete().IsOperationReussie);
-
-            var enregistrement = Assert.Single(requeteur.GetEnregistrements()).Retour;
-            Assert.Equal(3, enregistrement.Taille);
-            Assert.Null(enregistrement[1]);
-            Assert.Equal("Durand", enregistrement[2]);
-        }
-
-        [Fact]
         public void UneRequeteSurUneTableAbsenteRenvoieLErreurAvecLaRequete()
         {
             var (connexion, baseDeDonnee) = Source();

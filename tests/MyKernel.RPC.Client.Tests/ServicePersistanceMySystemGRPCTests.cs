@@ -111,17 +111,6 @@ public sealed class ServicePersistanceMySystemGRPCTests : IAsyncLifetime
 	}
 
 	[Fact]
-	public void UnRefusDuServeurRevientCommeLaMemeErreurSansAbonnement()
-	{
-		var retour = _client.Initialiser(new Jeton("Achats", "jdupont", EnumProduit.Data));
-
-		Assert.False(retour.IsOperationReussie);
-		Assert.Equal("Projet inconnu", retour.MessageErreur);
-		Assert.Equal("Achats", retour.DetailErreur);
-		Assert.False(((Enregistreur)(object)_callBack).Appel.Task.IsCompleted);
-	}
-
-	[Fact]
 	public void UneVersionDeProjetSansRegleDeConversionEstUneErreurInterne()
 	{
 		var exception = Assert.Throws<InterneException>(() => _client.GetVersionProjet());

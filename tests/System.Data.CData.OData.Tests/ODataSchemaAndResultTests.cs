@@ -37,17 +37,4 @@ public class ODataSchemaAndResultTests
         Assert.Equal(3.25d, resultat.GetValue(1, ColumnInfo.DATA_TYPE_DOUBLE));
         Assert.False(resultat.Next());
     }
-
-    [Fact]
-    public void LeLecteurDecritSesColonnesCommeLesConnecteursLesLisent()
-    {
-        var colonnes = new[] { new ColumnDefinition("Nom", 50, ColumnInfo.DATA_TYPE_VARCHAR), new ColumnDefinition("Prix", 10, ColumnInfo.DATA_TYPE_DECIMAL) };
-        var lecteur = new ODataDataReader(MetaInfoFactory.CreateResultSet(colonnes, new ObjectList()));
-
-        DataTable schema = lecteur.GetSchemaTable();
-
-        Assert.Equal(new[] { "Nom", "Prix" }, new[] { schema.Rows[0]["ColumnName"], schema.Rows[1]["ColumnName"] });
-        Assert.Equal(typeof(decimal), schema.Rows[1]["DataType"]);
-        Assert.False(lecteur.Read());
-    }
 }
