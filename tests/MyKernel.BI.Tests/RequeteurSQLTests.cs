@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Data.Sqlite;
 using MyDatabase.Data.Config;
 using MyDatabase.Interface.Classe;
@@ -28,10 +27,8 @@ namespace MyKernel.BI.Tests
 
         static RequeteurSQLTests()
         {
-            // Le connecteur SQLite de 043 (son initialiseur de fabrique n'est pas dans la build).
-            Type typeConnecteur = typeof(MyDatabase.Data.Data.Classe.ConnecteurBase).Assembly.GetType("SqliteConnector", true)!;
-            FabriqueConnecteur.Add(EnumConnexion.SQLite, (parametres, nomBase, delai) =>
-                (IConnecteurBase)Activator.CreateInstance(typeConnecteur, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { parametres, nomBase }, null)!);
+            // Les connecteurs de 043, comme le démarrage les inscrit.
+            MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
         }
 
         public void Dispose()

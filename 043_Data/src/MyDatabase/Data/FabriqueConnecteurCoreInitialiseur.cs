@@ -16,17 +16,24 @@ public static class FabriqueConnecteurCoreInitialiseur
     /// </summary>
     public static void Initialiser(bool isCenter)
     {
-        // Every entry forwards the same three arguments unchanged to its connector's constructor.
-        FabriqueConnecteur.Add(EnumConnexion.PostgreSQL, (p, s, t) => new Postgre(p, s, t));
+        // Every entry forwards the parameters and the base name to its connector's constructor (043's take no time-out).
+        FabriqueConnecteur.Add(EnumConnexion.PostgreSQL, (p, s, t) => new PostgresConnector(p, s));
+#if CONNECTEURS_AUTRE_VERSION
         FabriqueConnecteur.Add(EnumConnexion.MariaDB, (p, s, t) => new MariaDB(p, s, t));
-        FabriqueConnecteur.Add(EnumConnexion.MySql, (p, s, t) => new MySql(p, s, t));
-        FabriqueConnecteur.Add(EnumConnexion.Oracle, (p, s, t) => new Oracle(p, s, t));
+#endif
+        FabriqueConnecteur.Add(EnumConnexion.MySQL, (p, s, t) => new MySqlDatabaseConnector(p, s));
+        FabriqueConnecteur.Add(EnumConnexion.Oracle, (p, s, t) => new OracleConnector(p, s));
+#if CONNECTEURS_AUTRE_VERSION
         FabriqueConnecteur.Add(EnumConnexion.MemDBLocal, (p, s, t) => new MemDBLocal(p, s, t));
-        FabriqueConnecteur.Add(EnumConnexion.SQLite, (p, s, t) => new SQLite(p, s, t));
-        FabriqueConnecteur.Add(EnumConnexion.SqlServer, (p, s, t) => new SqlServer(p, s, t));
-        FabriqueConnecteur.Add(EnumConnexion.OleDB, (p, s, t) => new OleDB(p, s, t));
-        FabriqueConnecteur.Add(EnumConnexion.ODBC, (p, s, t) => new ODBC(p, s, t));
-        FabriqueConnecteur.Add(EnumConnexion.FireBird, (p, s, t) => new FireBird(p, s, t));
+#endif
+        FabriqueConnecteur.Add(EnumConnexion.SQLite, (p, s, t) => new SqliteConnector(p, s));
+        FabriqueConnecteur.Add(EnumConnexion.SQLServer, (p, s, t) => new SqlServerConnector(p, s));
+#if OLEDB_KOBOTOOLBOX
+        FabriqueConnecteur.Add(EnumConnexion.OleDB, (p, s, t) => new OleDbConnector(EnumConnexion.OleDB, p, s));
+#endif
+        FabriqueConnecteur.Add(EnumConnexion.ODBC, (p, s, t) => new OdbcDatabaseConnector(EnumConnexion.ODBC, p, s));
+        FabriqueConnecteur.Add(EnumConnexion.Firebird, (p, s, t) => new FirebirdConnector(p, s));
+#if CONNECTEURS_AUTRE_VERSION
         FabriqueConnecteur.Add(EnumConnexion.CData, (p, s, t) => new MyCData(p, s, t));
         FabriqueConnecteur.Add(EnumConnexion.MyFile, (p, s, t) => new MyFile(p, s, t));
         FabriqueConnecteur.Add(EnumConnexion.ExcelMyOffice, (p, s, t) => new Excel(p, s, t));
@@ -45,5 +52,6 @@ public static class FabriqueConnecteurCoreInitialiseur
         // instance has no constructor for that kind.
         if (isCenter)
             FabriqueConnecteur.Add(EnumConnexion.GlobalDataCenter, (p, s, t) => new GlobalDataCenter(p, s, t));
+#endif
     }
 }
