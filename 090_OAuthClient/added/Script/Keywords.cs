@@ -1,0 +1,425 @@
+using System.IO;
+using MelmeTro;
+
+namespace OAuthClient
+{
+	// The keywords that ContextRegistry builds and that no part holds, written from their callers and from their
+	// sibling keywords (FinallyElement, FirstElement, IfElement, CaseKeyword, MatchKeyword): each takes its element,
+	// runs its children in the context (context.Ev/Y/W and context.c on an error, as the siblings do) and writes
+	// its code as FinallyElement does.
+
+	/// <summary>A keyword told of each child element as ContextRegistry builds it (IfElement, MatchKeyword, CallKeyword, RestrictKeyword).</summary>
+	internal interface IExecutable
+	{
+		void nyz(ElementNode child);
+	}
+
+	internal partial class IfElement { void IExecutable.nyz(ElementNode child) { this.SetElse(child); } }
+	internal sealed partial class MatchKeyword { void IExecutable.nyz(ElementNode child) { this.AttachFallback(child); } }
+
+	/// <summary>The children of a block keyword, run in order and written in order.</summary>
+	internal abstract class BlockKeyword : KeywordBase
+	{
+		protected string name;
+		protected ElementNode node;
+
+		protected BlockKeyword(ElementNode element, KeywordInfo info)
+		{
+			this.node = element;
+			this.name = info.r(element);
+		}
+
+		public string GetName()
+		{
+			return this.name;
+		}
+
+		protected void RunChildren(ExecutionContext2 context)
+		{
+			AttributeEnumerator children = this.node.E().j();
+			while (children.nwb())
+			{
+				KeywordBase child = (KeywordBase)((ElementNode)children.nwm()).Q;
+				if (child != null)
+				{
+					child.Execute(context);
+				}
+			}
+		}
+
+		public virtual void Execute(ExecutionContext2 context)
+		{
+			context.Ev(this.node.A);
+			context.Y((KeywordBase)this);
+			try
+			{
+				this.Run(context);
+			}
+			catch (MIRORELException ex)
+			{
+				context.c((KeywordBase)this, ex);
+				throw;
+			}
+			finally
+			{
+				context.W(this);
+			}
+		}
+
+		protected virtual void Run(ExecutionContext2 context)
+		{
+			this.RunChildren(context);
+		}
+
+		public void Write(CodeBuilderBase builder)
+		{
+			if (!(builder is DefaultCodeBuilder))
+			{
+				builder.ThrowNotSupported(this.GetName());
+				return;
+			}
+			((DefaultCodeBuilder)builder).WriteComment(this.GetName()).WriteIndent();
+			AttributeEnumerator children = this.node.E().j();
+			while (children.nwb())
+			{
+				KeywordBase child = (KeywordBase)((ElementNode)children.nwm()).Q;
+				if (child != null)
+				{
+					child.Write(builder);
+				}
+			}
+		}
+
+		void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); }
+
+		void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); }
+	}
+
+	/// <summary>
+	/// The root of a script (mirorel:script, the element the runner wraps the script text in): runs its children;
+	/// its cache child (H) and its info (g, made by its info child) describe the script's results.
+	/// </summary>
+	internal sealed class RootDirective : BlockKeyword, IExecutable
+	{
+		internal static KeywordInfo jtv = new KeywordInfo("script", "mirorel:script", "api:script", "arc:script", System.Array.Empty<string>());
+		private CacheElement cache;
+		private AttributeRules info;
+
+		public RootDirective(ElementNode element) : base(element, jtv)
+		{
+		}
+
+		public void nyz(ElementNode child)
+		{
+			if (child.Q is CacheElement)
+			{
+				this.cache = (CacheElement)child.Q;
+			}
+			else if (child.Q is AttributeRules)
+			{
+				this.info = (AttributeRules)child.Q;
+			}
+		}
+
+		/// <summary>The cache child of the script, null if it has none.</summary>
+		public CacheElement H()
+		{
+			return this.cache;
+		}
+
+		/// <summary>The info of the script, null if it has no info child.</summary>
+		public CacheInfo g()
+		{
+			return this.info == null ? null : this.info.GetInfo();
+		}
+	}
+
+	/// <summary>
+	/// The info block of a script (mirorel:info): it describes the script and runs nothing; the runner prints none
+	/// of its text (MirorelScriptRunner.CloseEmptyElement).
+	/// </summary>
+	internal sealed class AttributeRules : BlockKeyword
+	{
+		internal static KeywordInfo C = new KeywordInfo("info", "mirorel:info", "api:info", "arc:info", System.Array.Empty<string>());
+		private CacheInfo info;
+
+		public AttributeRules(ElementNode element) : base(element, C)
+		{
+		}
+
+		public CacheInfo GetInfo()
+		{
+			if (this.info == null)
+			{
+				this.info = new CacheInfo(this.node, this.name);
+			}
+			return this.info;
+		}
+
+		protected override void Run(ExecutionContext2 context)
+		{
+		}
+	}
+
+	/// <summary>The else branch of an if, a call, a restrict or a match: its parent detaches it and runs it when its own condition fails.</summary>
+	internal sealed class ElseKeyword : BlockKeyword
+	{
+		internal static KeywordInfo O = new KeywordInfo("else", "mirorel:else", "api:else", "arc:else", System.Array.Empty<string>());
+
+		public ElseKeyword(ElementNode element) : base(element, O)
+		{
+			if (element.jpm != null && element.jpm.D() != 0)
+			{
+				throw new ScriptException(this.GetName(), this.GetName() + " should not have any attributes.", this.node);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The select of a value (mirorel:select value="..."): its case children (CaseKeyword) are tried in order and
+	/// the first that matches the value runs; an else child runs when none matches.
+	/// </summary>
+	internal sealed class ScopeRules : BlockKeyword
+	{
+		internal static KeywordInfo U = new KeywordInfo("select", "mirorel:select", "api:select", "arc:select", System.Array.Empty<string>());
+		private ValueExpression valueExpression;
+
+		public ScopeRules(ElementNode element) : base(element, U)
+		{
+			AttributeEnumerator attributes = this.node.jpm.j();
+			while (attributes.nwb())
+			{
+				ScriptAttribute attribute = (ScriptAttribute)attributes.nwm();
+				if (StringHelper.i(attribute.GetLocalName(), "value"))
+				{
+					this.valueExpression = new ValueExpression(attribute.GetValue(), this.node);
+				}
+				else
+				{
+					throw new ScriptException(this.GetName(), "Unknown attribute " + attribute.GetLocalName() + ".", this.node);
+				}
+			}
+			if (this.valueExpression == null)
+			{
+				throw new ScriptException(this.GetName(), "Attribute value must be specified.", this.node);
+			}
+		}
+
+		protected override void Run(ExecutionContext2 context)
+		{
+			string value = this.valueExpression.B(context);
+			AttributeEnumerator children = this.node.E().j();
+			while (children.nwb())
+			{
+				object child = ((ElementNode)children.nwm()).Q;
+				if ((child is CaseKeyword && ((CaseKeyword)child).Matches(value, context)) || child is ElseKeyword)
+				{
+					((KeywordBase)child).Execute(context);
+					return;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// A loop over the values of an attribute (mirorel:foreach attr="item.name" or item="..." attr="name"): each value
+	/// runs the children with an input item whose _value and _index hold it; continue goes to the next value, break
+	/// ends the loop, and a finally child runs after the loop.
+	/// </summary>
+	internal sealed class ForEachElement : BlockKeyword, IExecutable
+	{
+		internal static KeywordInfo H = new KeywordInfo("foreach", "mirorel:foreach", "api:foreach", "arc:foreach", System.Array.Empty<string>());
+		private ValueExpression itemExpression;
+		private ValueExpression attrExpression;
+		private FinallyElement finallyBlock;
+
+		public ForEachElement(ElementNode element) : base(element, H)
+		{
+			AttributeEnumerator attributes = this.node.jpm.j();
+			while (attributes.nwb())
+			{
+				ScriptAttribute attribute = (ScriptAttribute)attributes.nwm();
+				if (StringHelper.i(attribute.GetLocalName(), "item"))
+				{
+					this.itemExpression = new ValueExpression(attribute.GetValue(), this.node);
+				}
+				else if (StringHelper.i(attribute.GetLocalName(), "attr"))
+				{
+					this.attrExpression = new ValueExpression(attribute.GetValue(), this.node);
+				}
+				else
+				{
+					throw new ScriptException(this.GetName(), "Unknown attribute " + attribute.GetLocalName() + ".", this.node);
+				}
+			}
+			if (this.attrExpression == null)
+			{
+				throw new ScriptException(this.GetName(), "Attribute 'attr' must be specified for " + this.GetName() + ".", this.node);
+			}
+		}
+
+		public void nyz(ElementNode child)
+		{
+			if (child.Q is FinallyElement)
+			{
+				this.node.j(child);
+				this.finallyBlock = (FinallyElement)child.Q;
+			}
+		}
+
+		/// <summary>As in IfElement, "item.name" names an item and its attribute; a bare name is read from the item attribute or the current input.</summary>
+		protected override void Run(ExecutionContext2 context)
+		{
+			string attrName = this.attrExpression.B(context);
+			Item item = this.itemExpression != null ? context.ER(this.itemExpression.B(context)) : context.x();
+			int dotIndex = attrName.IndexOf('.');
+			if (dotIndex != -1)
+			{
+				item = context.ER(attrName.Substring(0, dotIndex));
+				attrName = attrName.Substring(dotIndex + 1);
+			}
+			try
+			{
+				int count = item == null ? 0 : item.CountAttributeValues(attrName);
+				for (int i = 0; i < count; i++)
+				{
+					Item current = new Item(attrName);
+					current.SetAttribute("_value", item.GetValueAt(attrName, i));
+					current.SetAttribute("_index", i.ToString());
+					context.ET(current);
+					try
+					{
+						this.RunChildren(context);
+					}
+					catch (BreakException)
+					{
+					}
+					catch (BreakException2)
+					{
+						break;
+					}
+					finally
+					{
+						context.cn();
+					}
+				}
+			}
+			finally
+			{
+				if (this.finallyBlock != null)
+				{
+					this.finallyBlock.Execute(context);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// A loop over the attributes of an item (mirorel:enum item="..."; the current input without it): each attribute
+	/// runs the children with an input item whose _attr and _value hold its name and value; continue and break as
+	/// in foreach, and a finally child runs after the loop.
+	/// </summary>
+	internal sealed class EnumElement : BlockKeyword, IExecutable
+	{
+		internal static KeywordInfo t = new KeywordInfo("enum", "mirorel:enum", "api:enum", "arc:enum", System.Array.Empty<string>());
+		private ValueExpression itemExpression;
+		private FinallyElement finallyBlock;
+
+		public EnumElement(ElementNode element) : base(element, t)
+		{
+			AttributeEnumerator attributes = this.node.jpm.j();
+			while (attributes.nwb())
+			{
+				ScriptAttribute attribute = (ScriptAttribute)attributes.nwm();
+				if (StringHelper.i(attribute.GetLocalName(), "item"))
+				{
+					this.itemExpression = new ValueExpression(attribute.GetValue(), this.node);
+				}
+				else
+				{
+					throw new ScriptException(this.GetName(), "Unknown attribute " + attribute.GetLocalName() + ".", this.node);
+				}
+			}
+		}
+
+		public void nyz(ElementNode child)
+		{
+			if (child.Q is FinallyElement)
+			{
+				this.node.j(child);
+				this.finallyBlock = (FinallyElement)child.Q;
+			}
+		}
+
+		protected override void Run(ExecutionContext2 context)
+		{
+			Item item = this.itemExpression != null ? context.ER(this.itemExpression.B(context)) : context.x();
+			try
+			{
+				if (item == null)
+				{
+					return;
+				}
+				foreach (string attrName in item.GetValues())
+				{
+					Item current = new Item(attrName);
+					current.SetAttribute("_attr", attrName);
+					current.SetAttribute("_value", item.GetValue(attrName));
+					context.ET(current);
+					try
+					{
+						this.RunChildren(context);
+					}
+					catch (BreakException)
+					{
+					}
+					catch (BreakException2)
+					{
+						break;
+					}
+					finally
+					{
+						context.cn();
+					}
+				}
+			}
+			finally
+			{
+				if (this.finallyBlock != null)
+				{
+					this.finallyBlock.Execute(context);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// The text of a script (mirorel:print, made by the runner for the text between elements, which a adds to): its
+	/// [..] parts are read from the context and the text goes to the writer that the runner gives under the name
+	/// of the keyword (no writer, no output).
+	/// </summary>
+	internal sealed class PrintElement : BlockKeyword
+	{
+		internal static KeywordInfo V = new KeywordInfo("print", "mirorel:print", "api:print", "arc:print", System.Array.Empty<string>());
+
+		public PrintElement(ElementNode element) : base(element, V)
+		{
+		}
+
+		/// <summary>Adds text to print.</summary>
+		public void a(string text)
+		{
+			this.node.n.nwd(text);
+		}
+
+		protected override void Run(ExecutionContext2 context)
+		{
+			string text = new ValueExpression(this.node.n.ToString(), this.node).B(context);
+			TextWriter writer = context.EA(this.GetName()) as TextWriter;
+			if (writer != null && text != null)
+			{
+				writer.Write(text);
+			}
+		}
+	}
+}
