@@ -1,7 +1,7 @@
 namespace OAuthClient {
     using MelmeTro;
 
-    internal sealed class ContextRegistry {
+    internal sealed partial class ContextRegistry {
         /// <summary>
         /// Builds the keyword object for a parsed element and stores it on node.Q. A node that
         /// already has one makes this return null without building again, which lets

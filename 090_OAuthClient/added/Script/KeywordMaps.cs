@@ -46,3 +46,9 @@ namespace OAuthClient
 
 	internal sealed partial class ParameterValue { internal string v { get { return this.Value; } } }
 }
+
+namespace OAuthClient
+{
+	// The keywords build their parent's keyword first under the name E (Create does nothing for a node that has one).
+	internal sealed partial class ContextRegistry { public static KeywordBase E(ElementNode node) { return Create(node); } }
+}
