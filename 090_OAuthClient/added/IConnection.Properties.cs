@@ -57,9 +57,7 @@ namespace OAuthClient
 
 		public int GetIntProperty(string name, int fallback)
 		{
-			int value;
-			string text = this.GetConnectionProperty(name);
-			return text != null && int.TryParse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : fallback;
+			return StringUtil2.kW(this.GetConnectionProperty(name), fallback);
 		}
 
 		/// <summary>The log verbosity (Verbosity, 1 when not set) and the log file (Logfile) of the connection.</summary>
@@ -78,7 +76,7 @@ namespace OAuthClient
 		{
 			if (defaults == null)
 			{
-				string[] table = new ConnectionPropertyList().GetProperties();
+				string[] table = SettingsBase.PropertyTable;
 				Dictionary<string, string> found = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 				for (int i = 0; i + 18 < table.Length; i += 19)
 				{

@@ -53,7 +53,7 @@ namespace OAuthClient
 		/// </summary>
 		internal static StoredProperty[] GetConnectionProperties(ICollection<string> filter)
 		{
-			string[] table = new ConnectionPropertyList().GetProperties();
+			string[] table = SettingsBase.PropertyTable;
 			List<StoredProperty> properties = new List<StoredProperty>();
 			for (int i = 0; i + 18 < table.Length; i += 19)
 			{

@@ -143,11 +143,14 @@ namespace OAuthClient
 			return key == null ? "" : key.Replace(" ", "").ToLowerInvariant();
 		}
 
+		/// <summary>The provider's property table, read once (ConnectionPropertyList builds it anew for each instance).</summary>
+		internal static readonly string[] PropertyTable = new ConnectionPropertyList().GetProperties();
+
 		/// <summary>The documented keywords come from the provider's property table (ConnectionPropertyList): 19 texts a
 		/// property, of which the name, the keyword as shown, the type (string, bool, int) and the default value.</summary>
 		static SettingsBase()
 		{
-			string[] table = new ConnectionPropertyList().GetProperties();
+			string[] table = PropertyTable;
 			for (int i = 0; i + 18 < table.Length; i += 19)
 			{
 				Type type = table[i + 2] == "bool" ? typeof(bool) : table[i + 2] == "int" ? typeof(int) : typeof(string);

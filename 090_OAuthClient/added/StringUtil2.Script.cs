@@ -8,9 +8,6 @@ namespace OAuthClient
 		public static readonly string Q = Environment.NewLine;
 
 		/// <summary>Replaces every match of a regular expression.</summary>
-		public static string EL(string text, string pattern, string replacement)
-		{
-			return text == null ? null : System.Text.RegularExpressions.Regex.Replace(text, pattern, replacement);
-		}
+		public static string EL(string text, string pattern, string replacement) { return ReplaceAll(text, pattern, replacement); }
 	}
 }

@@ -55,15 +55,7 @@ namespace OAuthClient
 		public static bool ToBool(string s, bool defaultValue) { return kd(s, defaultValue); }
 
 		/// <summary>Reads a long integer; the default when the text is empty or not a number.</summary>
-		public static long kS(string s, long defaultValue)
-		{
-			long value;
-			if (s != null && long.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
-			{
-				return value;
-			}
-			return defaultValue;
-		}
+		public static long kS(string s, long defaultValue) { return longValueOf(s, defaultValue); }
 
 		/// <summary>Reads an integer; the default when the text is empty or not a number.</summary>
 		public static int kW(string s, int defaultValue)

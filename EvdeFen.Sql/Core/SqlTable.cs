@@ -169,17 +169,7 @@ namespace EvdeFen.Sql
 
 		public string GetFullName(char quote)
 		{
-			StringBuilder sb = new StringBuilder();
-			if (catalog != null)
-			{
-				sb.Append(quote).Append(catalog).Append(quote).Append('.');
-			}
-			if (schema != null)
-			{
-				sb.Append(quote).Append(schema).Append(quote).Append('.');
-			}
-			sb.Append(quote).Append(name).Append(quote);
-			return sb.ToString();
+			return GetFullName(quote, quote);
 		}
 
 		public virtual void Accept(ISqlQueryVisitor visitor)

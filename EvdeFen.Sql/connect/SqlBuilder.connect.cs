@@ -416,7 +416,7 @@ namespace EvdeFen.Sql
 		/// <summary>The name a column refers to the table by: its alias, else its name.</summary>
 		public string GetValidName()
 		{
-			return alias ?? name;
+			return GetValueName();
 		}
 
 		/// <summary>A table of the data source (not a nested query, nested join or table-valued function).</summary>

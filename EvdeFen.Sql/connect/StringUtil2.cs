@@ -53,7 +53,7 @@ namespace SqlFunctions
 		}
 
 		/// <summary>The bytes as base64 text (an encrypted value as stored).</summary>
-		public static string oY(byte[] data) { return data == null ? null : Convert.ToBase64String(data); }
+		public static string oY(byte[] data) { return ToBase64(data); }
 
 		/// <summary>Bytes read as text in the named encoding.</summary>
 		public static string QQ(byte[] data, string encoding) { return data == null ? null : hT(data, 0, data.Length, encoding); }
@@ -260,7 +260,7 @@ namespace SqlFunctions
 		/// <summary>The text, or the fallback when it is empty.</summary>
 		public static string IfEmpty(string s, string fallback)
 		{
-			return string.IsNullOrEmpty(s) ? fallback : s;
+			return ValueOrDefault(s, fallback);
 		}
 
 		/// <summary>The position of value in the array, in any case; -1 when it is not there.</summary>

@@ -3,7 +3,6 @@ namespace EvdeFen.Sql
 	/// <summary>The parsed statement as the kind that 088's statement dispatch asks for (null when it is another kind).</summary>
 	public static class SqlParserStatementKinds
 	{
-		public static SqlAlterTableStatement GetAlterTable(this SqlParser parser) { return parser.GetStatement() as SqlAlterTableStatement; }
 		public static SqlAlterViewStatement GetAlterView(this SqlParser parser) { return parser.GetStatement() as SqlAlterViewStatement; }
 		public static SqlCreateViewStatement GetCreateView(this SqlParser parser) { return parser.GetStatement() as SqlCreateViewStatement; }
 		public static SqlGetDeletedStatement GetGetDeleted(this SqlParser parser) { return parser.GetStatement() as SqlGetDeletedStatement; }
