@@ -14,13 +14,7 @@ namespace MyData.BI.Helper
         public static MyKeyedCollection<TKey, T> GetListAndRemove<TKey, T>(this GroupePersistantDico groupe, bool isChargerDepuisGray, EnumEnregistrerArgs args, string cle, string cleGray, Func<GroupePersistantDico, T> creer)
             where T : IEnregistrable, IMyKeyedItem<TKey>
         {
-            var collection = new MyKeyedCollection<TKey, T>();
-            foreach (T objet in groupe.GetListAndRemove(isChargerDepuisGray, args, cle, cleGray, creer))
-            {
-                collection.Add(objet);
-            }
-
-            return collection;
+            return new MyKeyedCollection<TKey, T>(groupe.GetListAndRemove(isChargerDepuisGray, args, cle, cleGray, creer));
         }
     }
 }

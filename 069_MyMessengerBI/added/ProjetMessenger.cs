@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using MyKernel.BI.BI.Classe;
+using GalroVik.FW.Interface;
 using MyKernel.BI.BI.Interface;
 
 namespace MyMessenger.BI.BI.Classe
@@ -43,18 +44,7 @@ namespace MyMessenger.BI.BI.Classe
         /// <summary>Chaque élément puis, pour un dossier, tout son contenu (en profondeur, dans l'ordre).</summary>
         public static IEnumerable<DiffusionBase> EnumererDiffusionBase(this IEnumerable<DiffusionBase> diffusions)
         {
-            foreach (DiffusionBase diffusion in diffusions)
-            {
-                yield return diffusion;
-
-                if (diffusion is DiffusionGroupe groupe)
-                {
-                    foreach (DiffusionBase enfant in groupe.Liste.EnumererDiffusionBase())
-                    {
-                        yield return enfant;
-                    }
-                }
-            }
+            return diffusions.EnumererArbre<DiffusionBase, DiffusionGroupe, List<DiffusionBase>>();
         }
 
         /// <summary>Les diffusions (sans les dossiers) de l'arbre ; l'annulation arrête le parcours.</summary>

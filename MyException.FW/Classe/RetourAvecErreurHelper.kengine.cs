@@ -5,9 +5,9 @@ namespace MyException.FW.Classe
     public static partial class RetourAvecErreurHelper
     {
         /// <summary>
-        /// Le même état (réussite, message, détail) portant une autre valeur (appelé par la persistance dossier de MyKernel.BI).
+        /// Le même état portant une autre valeur (appelé par la persistance dossier de MyKernel.BI).
         /// </summary>
         public static RetourAvecErreur<T> ToRetour<T>(this IRetourAvecErreur retourAvecErreur, T retour) =>
-            new RetourAvecErreur<T>(retour, retourAvecErreur.IsOperationReussie, retourAvecErreur.MessageErreur, retourAvecErreur.DetailErreur);
+            new RetourAvecErreur<T>(retour, retourAvecErreur);
     }
 }

@@ -205,9 +205,6 @@ public static class ConverterAdministratorHelper
             PasswordCrypted = objet.PasswordCrypted ?? string.Empty
         };
 
-    public static VersionProto ToProto(this Version version)
-        => new() { Major = version.Major, Minor = version.Minor, Build = version.Build };
-
     public static EntreeTraitementLicenceDTOProto ToProto(this EntreeTraitementLicenceDTO objet)
     {
         var proto = new EntreeTraitementLicenceDTOProto

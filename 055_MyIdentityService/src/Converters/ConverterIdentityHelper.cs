@@ -129,7 +129,7 @@ public static class ConverterIdentityHelper
 	};
 
 	private static Version ToVersion(this VersionProto proto) => new(proto.Major, proto.Minor, proto.Build);
-	private static VersionProto ToProto(this Version version) => new()
+	public static VersionProto ToProto(this Version version) => new()
 	{
 		Major = version.Major,
 		Minor = version.Minor,
