@@ -34,15 +34,20 @@ namespace MyKernel.BI.Service.Persistance
         #region fichiers
 
         /// <summary>
-        /// Écrit un groupe dans un fichier dont l'extension dit la forme : binaire si elle finit par « sml » ou par « b »,
-        /// XML sinon.
+        /// Écrit un groupe dans un fichier dont l'extension dit la forme (IsFichierBinaire), XML sinon.
         /// </summary>
         private RetourAvecErreur EnregistrerFichier(string chemin, GroupePersistantDico groupe)
         {
-            string extension = PathHelper.GetExtension(chemin) ?? string.Empty;
-            bool isBinaire = extension.EndsWith("sml", StringComparison.Ordinal) || extension.EndsWith("b", StringComparison.Ordinal);
+            bool isBinaire = IsFichierBinaire(chemin);
             CreerDossier(DirectoryHelper.GetNomCompletDossierParent(chemin));
             return EnregistrerFichier(chemin, isBinaire ? EnumTypeStockageFichier.Binaire : EnumTypeStockageFichier.XML, groupe, false);
+        }
+
+        /// <summary>La forme d'un fichier selon son extension : binaire si elle finit par « b », « sml » ou « bin ».</summary>
+        private static bool IsFichierBinaire(string chemin)
+        {
+            string extension = PathHelper.GetExtension(chemin) ?? string.Empty;
+            return extension.EndsWith("b", StringComparison.Ordinal) || extension.EndsWith("sml", StringComparison.Ordinal) || extension.EndsWith("bin", StringComparison.Ordinal);
         }
 
         private static string GetSuffixeModele(int version, EnumTypeStockageFichier typeStockage) => typeStockage == EnumTypeStockageFichier.Binaire
@@ -97,13 +102,12 @@ namespace MyKernel.BI.Service.Persistance
         }
 
         /// <summary>
-        /// Le groupe d'un fichier : binaire si son extension finit par « b » ou « sml », XML sinon ; ses enfants sont
+        /// Le groupe d'un fichier : binaire selon IsFichierBinaire, XML sinon ; ses enfants sont
         /// ajoutés au groupe donné.
         /// </summary>
         private static RetourAvecErreur Lire(GroupePersistantDico groupe, string chemin)
         {
-            string extension = PathHelper.GetExtension(chemin) ?? string.Empty;
-            if (extension.EndsWith("b", StringComparison.Ordinal) || extension.EndsWith("sml", StringComparison.Ordinal) || extension.EndsWith("bin", StringComparison.Ordinal))
+            if (IsFichierBinaire(chemin))
             {
                 using (new LockerFichier(chemin, true))
                 using (Stream stream = GetStreamCharger(chemin))

@@ -20,8 +20,8 @@ namespace MyKernel.BI.Service.Persistance
         protected internal static ValueTuple<ItemPersistantDico, EnumTypeExtentionFichier>[] DecoupeGroupeItem(ItemPersistantBinaire item, bool isDashboard)
         {
             GroupePersistantDico donnees = item.Groupe.ToGroupePersistantDico();
-            GroupePersistantDico droits = Extraire(donnees, VoStructure.EnteteDroitsSimpleXml);
-            GroupePersistantDico etl = Extraire(donnees, VoStructure.EnteteEtlSimpleXml);
+            GroupePersistantDico droits = donnees.GetGroupeDicoAndRemove(VoStructure.EnteteDroitsSimpleXml);
+            GroupePersistantDico etl = donnees.GetGroupeDicoAndRemove(VoStructure.EnteteEtlSimpleXml);
 
             string chemin = string.IsNullOrEmpty(item.NomDossier)
                 ? item.NomItem
@@ -32,17 +32,6 @@ namespace MyKernel.BI.Service.Persistance
                 (new ItemPersistantDico(item.NomItem, chemin, droits), EnumTypeExtentionFichier.Droit),
                 (new ItemPersistantDico(item.NomItem, chemin, etl), EnumTypeExtentionFichier.ETL),
             };
-        }
-
-        private static GroupePersistantDico Extraire(GroupePersistantDico groupe, string cle)
-        {
-            GroupePersistantDico sousGroupe = groupe[cle] as GroupePersistantDico;
-            if (sousGroupe != null)
-            {
-                groupe.Remove(cle);
-            }
-
-            return sousGroupe;
         }
     }
 
