@@ -7,7 +7,7 @@ namespace DataAccess
 	internal static partial class StringUtil2
 	{
 		/// <summary>The bytes as text in the named encoding.</summary>
-		public static string Gq(byte[] a, string encodingName) { return Encoding.GetEncoding(encodingName).GetString(a); }
+		public static string Gq(byte[] a, string encodingName) { return Gh(a, encodingName); }
 	}
 
 	internal static partial class ArrayUtil

@@ -96,7 +96,7 @@ namespace DataAccess
 		public static string UrlDecode(string a) { return WebUtility.UrlDecode(a); }
 
 		/// <summary>The bytes as text in the named encoding.</summary>
-		public static string YC(byte[] a, string encodingName) { return Encoding.GetEncoding(encodingName).GetString(a); }
+		public static string YC(byte[] a, string encodingName) { return StringUtil2.Gh(a, encodingName); }
 
 		/// <summary>The base64 form of the text's UTF-8 bytes (a Basic authorization's user:password).</summary>
 		public static string Mw(string a) { return EncodeBase64(a); }

@@ -28,11 +28,6 @@ namespace DataAccess
 
 		public static byte[] copyOf(byte[] a) { return (byte[]) a.Clone(); }
 
-		public static byte[] copyRange(byte[] a, int offset, int length)
-		{
-			byte[] r = new byte[length];
-			Array.Copy(a, offset, r, 0, length);
-			return r;
-		}
+		public static byte[] copyRange(byte[] a, int offset, int length) { return CopyRange(a, offset, length); }
 	}
 }
