@@ -40,9 +40,7 @@ namespace VelmeRex.BI.Classe.DTO
         public static void ChargerValeurTypee(ValeurTypee valeur, GroupePersistantDico groupe, out object res)
         {
             EnumTypeRetour type = groupe.GetProprieteAndRemove(CLE_TYPE, null, EnumTypeRetour.CHARGER_VALEUR_INCONNU);
-            var groupeValeur = new GroupePersistantDico();
-            groupeValeur.AjouterValeur(valeur.Texte, CLE_TYPE);
-            type.ChargerValeurInconnueSelonTypeRetour(groupeValeur, out res);
+            res = type.ConvertirTexte(valeur.Texte);
         }
     }
 

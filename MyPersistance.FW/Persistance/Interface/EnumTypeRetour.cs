@@ -62,8 +62,14 @@ namespace MyPersistance.FW.Persistance.Interface
             {
                 groupe.GetDonneeAndRemove(propriete.Cle);
             }
+            valeur = type.ConvertirTexte(texte);
+        }
+
+        /// <summary> La valeur écrite en texte, relue selon sa sorte </summary>
+        public static object ConvertirTexte(this EnumTypeRetour type, string texte)
+        {
             Type cible = TypesRetour.FirstOrDefault(p => p.Value == type).Key;
-            valeur = type == EnumTypeRetour.NULL ? null : cible == null ? texte : PersistanceHelper.GetObjectFromString(texte, cible);
+            return type == EnumTypeRetour.NULL ? null : cible == null ? texte : PersistanceHelper.GetObjectFromString(texte, cible);
         }
     }
 }
