@@ -9,11 +9,7 @@ namespace MyBuilder.BI.Tests
 {
     public class FormatTests
     {
-        private static GroupePersistantDico Relire(GroupePersistantDico groupe)
-        {
-            string xml = ConvertisseurToXML.ToStringXML(groupe);
-            return ConvertisseurFromXML.GroupeFromXML(new MemoryStream(Encoding.UTF8.GetBytes(xml)), null, false);
-        }
+        private static GroupePersistantDico Relire(GroupePersistantDico groupe) => ProprieteJaugeTests.Relire(groupe);
 
         [Fact]
         public void Format_LuDeSesAnciennesCles_GardePoliceBordureEtOrientation()

@@ -14,7 +14,7 @@ namespace MyBuilder.BI.Tests
     {
         private static ProprieteJauge CreerJauge() => (ProprieteJauge)Activator.CreateInstance(typeof(ProprieteJauge), nonPublic: true);
 
-        private static GroupePersistantDico Relire(GroupePersistantDico groupe)
+        internal static GroupePersistantDico Relire(GroupePersistantDico groupe)
         {
             string xml = ConvertisseurToXML.ToStringXML(groupe);
             return ConvertisseurFromXML.GroupeFromXML(new MemoryStream(Encoding.UTF8.GetBytes(xml)), null, false);

@@ -6,7 +6,7 @@ namespace System.Data.CData.Connect.Tests;
 // The formatters that the Connect driver's engine calls by name (TableLoader).
 public class FormatterTests
 {
-    private static string Call(TableLoader f, string value, params string[] args)
+    internal static string Call(TableLoader f, string value, params string[] args)
     {
         return f.Evaluate(new[] { value }, args);
     }
@@ -42,10 +42,7 @@ public class FormatterTests
 
 public class HashAndMatchFormatterTests
 {
-    private static string Call(TableLoader f, string value, params string[] args)
-    {
-        return f.Evaluate(new[] { value }, args);
-    }
+    private static string Call(TableLoader f, string value, params string[] args) => FormatterTests.Call(f, value, args);
 
     private const string Message = "The quick brown fox jumps over the lazy dog";
     private const string HmacHex = "f7bc83f430538424b13298e6aa6fb143ef4d59a14946175997479dbc2d1a3cd8";
