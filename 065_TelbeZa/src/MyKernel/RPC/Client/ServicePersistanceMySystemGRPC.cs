@@ -417,7 +417,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
     }
 
     /// <summary>
-    /// When omitted, niveauHeritage is 0 and the storage type is VIACLASSEDOSSIER. Callers that
+    /// When omitted, niveauHeritage is 0 and the storage type is XML (063's EnumTypeStockageFichier has no VIACLASSEDOSSIER). Callers that
     /// rely on the defaults always target that level and mode.
     /// </summary>
     public RetourAvecErreur EnregistrerDiffusion(string nomDiffusion, string nomDossier, string idDiffusion, GroupePersistantBinaire groupe, Jeton jetonModificateur, int niveauHeritage = 0, EnumTypeStockageFichier typeStockageMySystem = EnumTypeStockageFichier.XML)
@@ -447,7 +447,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
     }
 
     /// <summary>
-    /// Omitting the storage type sends VIACLASSEDOSSIER, matching EnregistrerDiffusion's default.
+    /// Omitting the storage type sends XML, matching EnregistrerDiffusion's default.
     /// </summary>
     public RetourAvecErreur EnregistrerDossierDiffusion(string nomDossier, string nomParent, GroupePersistantBinaire groupe, EnumTypeStockageFichier typeStockageMySystem = EnumTypeStockageFichier.XML)
     {
