@@ -94,13 +94,21 @@ internal class OdbcDatabaseConnector : ConnecteurDWBase
                 parsedTable.Add(database, new List<string> { tableName });
         }
         if (tablesSansDatabase.Count != 0)
-            mergeRetour = new Dictionary<Tuple<string, string>, string>(base.GetDescriptions(connection, tablesSansDatabase, string.Empty).Retour);
+        {
+            var retourSansDatabase = base.GetDescriptions(connection, tablesSansDatabase, string.Empty);
+            if (!retourSansDatabase.IsOperationReussie) return retourSansDatabase;
+            mergeRetour = new Dictionary<Tuple<string, string>, string>(retourSansDatabase.Retour!);
+        }
         else
             mergeRetour = new Dictionary<Tuple<string, string>, string>();
         foreach (var kvp in parsedTable)
-            foreach (var kvpTablesInfo in base.GetDescriptions(connection, kvp.Value, kvp.Key).Retour)
+        {
+            var retourDatabase = base.GetDescriptions(connection, kvp.Value, kvp.Key);
+            if (!retourDatabase.IsOperationReussie) return retourDatabase;
+            foreach (var kvpTablesInfo in retourDatabase.Retour!)
                 if (!mergeRetour.ContainsKey(kvpTablesInfo.Key))
                     mergeRetour.Add(kvpTablesInfo.Key, kvpTablesInfo.Value);
+        }
 
         return mergeRetour;
     }

@@ -25,7 +25,7 @@ public static partial class SelecteurRequete
     public static IReadOnlyList<IRequete> SelectionnerRequetes(IReadOnlyList<IRequete> requetes, IReadOnlyList<Jointure> liens, IReadOnlyList<IFormuleExecutionBI<Champ>> champsDestination, IFiltreGroupeExecution? filtreWhere)
     {
         //deux types de champ Ã  gÃ©rer : ceux issus de la prÃ©sence dâ€™un calcul intermÃ©diaire et ceux sur la table destination
-        List<Champ> champsCalcul = champsDestination.Select(c => c.ChampASimuler).ToList();
+        List<Champ> champsCalcul = champsDestination.Select(c => c.FormuleBI).ToList();
 
         // A null filter just means no report filter fields are added; only the fields of the
         // destination formulas are used.
@@ -93,7 +93,7 @@ public static partial class SelecteurRequete
     {
         // All tables owned by all the given queries are pooled, so coverage may be split across
         // several queries; an empty table list is always covered.
-        HashSet<Table> tablesFromRequete = new HashSet<Table>(requetes.SelectMany(r => r.Ownables<Table>()));
+        HashSet<Table> tablesFromRequete = new HashSet<Table>(requetes.SelectMany(r => r.ReadOnlyTables));
         return tables.All(t => tablesFromRequete.Contains(t));
     }
 }

@@ -9,6 +9,7 @@ public class OdbcDatabaseConnectorTests
     {
         public bool Systeme(DataTable schema, DataRow ligne) => IsTableSysteme(schema, ligne);
         public bool DansLaBase(DataTable schema, DataRow ligne, string database) => IsTableAppartientADatabase(schema, ligne, database);
+        public MyException.FW.Classe.RetourAvecErreur<Dictionary<Tuple<string, string>, string>> Descriptions(List<string> tables) => GetDescriptions(new System.Data.Odbc.OdbcConnection(), tables);
     }
 
     private static (DataTable, DataRow) Table(string schema, string nom)
@@ -36,5 +37,16 @@ public class OdbcDatabaseConnectorTests
         var autre = new Connecteur(EnumConnexion.ODBCPostgreSQL);
         Assert.False(autre.Systeme(schemaSys, privileges));
         Assert.True(autre.DansLaBase(schema, commandes, "stock"));
+    }
+
+    [Fact]
+    public void Par_ODBC_SQL_Server_une_description_refusee_revient_en_erreur_a_l_appelant()
+    {
+        var sqlServer = new Connecteur(EnumConnexion.ODBCSQLServer);
+
+        // The connector has no reading of descriptions by database: the refusal is the answer, for tables with or without their database.
+        var retour = sqlServer.Descriptions(new List<string> { "commandes", "ventes.clients" });
+        Assert.False(retour.IsOperationReussie);
+        Assert.False(sqlServer.Descriptions(new List<string> { "ventes.clients" }).IsOperationReussie);
     }
 }
