@@ -44,6 +44,7 @@ namespace MyMessenger.BI.Persistance.Classe
             get { return _ServicePersistanceMySystem; }
         }
 
+#if PERSISTANCE_PROJET_CLIENT
         /// <summary>
         /// Loads a project in a fixed order and stops at the first failed step, returning that
         /// step's error; later parts stay unloaded in that case.
@@ -112,12 +113,13 @@ namespace MyMessenger.BI.Persistance.Classe
 
             return RetourAvecErreur.OperationReussie;
         }
+#endif
 
         public IRetourAvecErreur EnregistrerDiffusion(DiffusionLocal aEnregistrer)
         {
             // Saves as a modification with 0 passed for the numeric argument and the folder-change
             // flag off.
-            return InterfacePersistanceMySystemClientLectureMessengerHelper.EnregistrerDiffusion(this, aEnregistrer, Jeton, 0, isModificationDossier: false, EnumEnregistrerArgs.Modification);
+            return InterfacePersistanceMySystemClientLectureMessengerHelper.EnregistrerDiffusion(this, aEnregistrer, Jeton, 0, false, EnumEnregistrerArgs.Modification);
         }
 
         public IRetourAvecErreur EnregistrerDossierDiffusion(DiffusionGroupe aEnregistrer)
@@ -150,7 +152,7 @@ namespace MyMessenger.BI.Persistance.Classe
             diffusion.Enregistrer(cleV, EnumEnregistrerArgs.Modification);
             // A non-local distribution is sent as a folder; the file type is then only a
             // placeholder value.
-            EnumTypeDiffusion eumnTypeDiffusion = EnumTypeDiffusion.Ficher;
+            EnumTypeDiffusion eumnTypeDiffusion = default(EnumTypeDiffusion);
             bool isDossier = false;
             if (diffusion is DiffusionLocal diffusionLocal)
             {
@@ -168,11 +170,11 @@ namespace MyMessenger.BI.Persistance.Classe
             List<ClasseurDTO> listeClasseur = new List<ClasseurDTO>();
             // Only files whose extension equals the XLSX constant are checked; the comparison is
             // case-sensitive, so an upper-case extension is left out.
-            List<FichierDiffused> listeFichierFichierDiffusedXLSX = diffusionBase.ListeFichierDiffused.Where(s => Path.GetExtension(s.Fichier) == Constantes.ExtensionExcelXLSX).ToList();
+            List<FichierDiffused> listeFichierFichierDiffusedXLSX = diffusionBase.ListeFichierDiffused.Where(s => Path.GetExtension(s.Source) == MyKernel.BI.Helper.FichierExcelHelper.EXTENSION_XLSX).ToList();
             // With no matching workbook the service is not called and an empty list comes back.
             if (listeFichierFichierDiffusedXLSX.Any())
             {
-                RetourAvecErreur<List<ClasseurDTO>> retourAvecErreurClasseur = await _ServicePersistanceMySystem.RetrouverAlertesAsync(diffusionBase.GetNomDossierDiffusionUnique(), listeFichierFichierDiffusedXLSX.Select(s => s.Fichier).ToList(), identifiant.Enregistrer(EnumEnregistrerArgs.Secondaire));
+                RetourAvecErreur<List<ClasseurDTO>> retourAvecErreurClasseur = await _ServicePersistanceMySystem.RetrouverAlertesAsync(diffusionBase.GetNomDossierDiffusionUnique(), listeFichierFichierDiffusedXLSX.Select(s => s.Source!).ToList(), identifiant.Enregistrer(EnumEnregistrerArgs.Secondaire));
                 // A failed service call is not passed up: the method still succeeds, with the list
                 // built so far.
                 if (retourAvecErreurClasseur.IsOperationReussie)
@@ -189,6 +191,7 @@ namespace MyMessenger.BI.Persistance.Classe
             return await _ServicePersistanceMySystem.TesterAlerteAsync(diffusionBase.GetNomDossierDiffusionUnique(), classeur, feuille, cellule, identifiant.Enregistrer(EnumEnregistrerArgs.Secondaire));
         }
 
+#if MIGRATION_GRAY
         public RetourAvecErreur<List<DiffusionGrayBase>> ChargerDiffusionsGray(ProjetMessenger projet)
         {
             // The whole tree is enumerated into a list first, so the folder scan is done once
@@ -301,7 +304,6 @@ namespace MyMessenger.BI.Persistance.Classe
             // Folder entries need no loading of their own and always succeed.
             return RetourAvecErreur.OperationReussie;
         }
-
         private IRetourAvecErreur LoadGraySmtpServer(ServeurSMTP serveurSmtp)
         {
             RetourAvecErreur<GroupePersistantBinaire> retourAvecErreurCompteSmtp = this._ServicePersistanceMySystem.ChargerServeurSMTPGray();
@@ -329,6 +331,7 @@ namespace MyMessenger.BI.Persistance.Classe
             // Servers are saved after the distributions that point to them by identifier.
             InterfacePersistanceMySystemClientLectureMessengerHelper.EnregistrerServeursFTP(this, projet);
         }
+#endif
 
         /// <summary>
         /// The lock is taken under this session's Jeton; releasing it goes through
