@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using MyCore.FW.Helper;
 using MyData.BI.Helper;
+#if PERSISTANCE_CLIENT_DATA
 using MyData.BI.Persistance.Classe;
+#endif
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
@@ -16,7 +18,7 @@ namespace MyData.BI.Helper
         public static IEnumerable<TableCorrespondance> GetTableDeCorrespondanceUtilised(Modele modele, IReadOnlyTableCorrespondanceOwner projet)
         {
             var champUtilises = modele.ChampDestinations.EnumererArbreChamp().ToList();
-            bool traductionSQlPossible = modele.IsTraductionSQLPossible(EnumTypeExecution.ExecutionMemoire);
+            bool traductionSQlPossible = modele.IsTraductionSQLPossible(EnumTypeExecution.ETL);
             return TableDeCorrespondanceHelper.GetTableDeCorrespondanceUtilised(modele, champUtilises, traductionSQlPossible, projet);
         }
 
@@ -51,7 +53,7 @@ namespace MyData.BI.Helper
                         .GetByNomSQL(champ.NomSQL);
                     if (newChamp != null)
                     {
-                        item.SetIdentifiant(newChamp.Identifiant);
+                        ((IIdentifiableModifiable)item).SetIdentifiant(newChamp.Identifiant);
                     }
                 }
                 else if (item is ChampGroupe groupe)
@@ -61,7 +63,7 @@ namespace MyData.BI.Helper
 
                     if (oldGroupe != null)
                     {
-                        item.SetIdentifiant(oldGroupe.Identifiant);
+                        ((IIdentifiableModifiable)item).SetIdentifiant(oldGroupe.Identifiant);
                     }
 
                 }
@@ -106,8 +108,9 @@ namespace MyData.BI.Helper
 
         private static int IndexOf(ChampBase champ, IEnumerable<ChampBase> liste)
         {
-            return liste.EnumererArbreChamp().Where(x => x is not Dossier).MyIndexOf(champ);
+            return liste.EnumererArbreChamp().Where(x => x is not ChampGroupe).MyIndexOf(champ);
         }
+#if PERSISTANCE_CLIENT_DATA
         public static void CallbackModeleTermined(Modele modele, Projet projet, PersistanceMySystemClientLectureEcriture persistance, EnumEtatProgression etat, int nombreDeLignesAjouted, int nombreDeLignesModified, int nombreDeLignesSupprimed)
         {
             if (etat.IsIn(
@@ -143,5 +146,6 @@ namespace MyData.BI.Helper
                 }
             }
         }
+#endif
     }
 }
