@@ -17,9 +17,8 @@ namespace MyKernel.BI.Tests
 {
     /// <summary>
     /// Une table source SQLite lue par le lecteur de requête SQL (BI.Classe.RequeteurSQL), et l'erreur que le
-    /// requêteur client (RequeteurClientSQL) rend d'une requête qui ne s'ouvre pas. Le client passe la base par son
-    /// groupe persistant, et son rechargement ne garde que les paramètres que les ressources de paramètres par
-    /// défaut d'un type de connexion nomment (absentes du snapshot) : les lectures passent donc par le lecteur.
+    /// requêteur client (RequeteurClientSQL) lit par son groupe persistant, ou rend en erreur d'une requête qui ne
+    /// s'ouvre pas.
     /// </summary>
     public sealed class RequeteurSQLTests : IDisposable
     {
@@ -54,6 +53,21 @@ namespace MyKernel.BI.Tests
             var connexionBdd = new ConnexionBaseDeDonnee("Ventes", null) { ConnexionType = EnumConnexion.SQLite };
             connexionBdd.BaseDeDonnees.Add(baseDeDonnee);
             return (connexionBdd, baseDeDonnee);
+        }
+
+        [Fact]
+        public void LeRequeteurClientLitLesLignesDeLaSource()
+        {
+            var (connexion, baseDeDonnee) = Source();
+            using var requeteur = new RequeteurClientSQL(null!);
+
+            var retour = requeteur.InitialiserRequete(new ParametreRequeteurSQL("SELECT Client, Montant FROM Vente ORDER BY Id", connexion, baseDeDonnee, new List<int>(), TimeSpan.Zero, false));
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            var lignes = requeteur.EnumererEnregistrement().ToList();
+            Assert.All(lignes, l => Assert.True(l.IsOperationReussie));
+            Assert.Equal(new object[] { "Durand", "Martin", "Petit" }, lignes.Select(l => l.Retour[0]));
+            Assert.Equal(120.5, Convert.ToDouble(lignes[0].Retour[1]));
         }
 
         [Fact]

@@ -338,6 +338,7 @@ namespace MyKernel.BI.BI.Classe
                 // keys outside that set are dropped. For example, defaults {a=1, b=2} with saved
                 // {b=9, c=3} give {a=1, b=9}.
                 var bddParDefaut = ParametreParDefautConnexionBdd.GetParametreParDefaut(TypeConnexion);
+                if (bddParDefaut.Count == 0) bddParDefaut = parametresSauvegardeDictionary; // no default resource for this type: the saved parameters are kept
 
                 foreach (var VARIABLE in bddParDefaut.Keys)
                 {
