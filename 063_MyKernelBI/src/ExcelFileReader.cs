@@ -25,7 +25,7 @@ internal sealed partial class ExcelFileReader : TraitementFichierBase
    /// <summary>
    /// Results can only be streamed while the structure's instance is in progress.
    /// </summary>
-   internal override bool CanStreamResults => _structureExcel.IsInstanceEnCours;
+   internal override bool CanStreamResults() => _structureExcel.IsInstanceEnCours;
 
    internal override RetourAvecErreur<List<Champ>> ReadColumns(Table table)
    {
@@ -41,7 +41,7 @@ internal sealed partial class ExcelFileReader : TraitementFichierBase
       return BuildChamps(modele, rows.Retour, table);
    }
 
-   internal override bool ValidateChamps(List<Champ> champs, ModeleFichier modeleFichier)
+   internal override bool AppliquerModele(List<Champ> champs, ModeleFichier modeleFichier)
    {
       // Invalid settings reject the columns before any comparison.
       if (!_Structure.CheckSettings().IsOperationReussie)
@@ -106,7 +106,7 @@ internal sealed partial class ExcelFileReader : TraitementFichierBase
       return _rowCount.Value;
    }
 
-   internal override RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> GetEnregistrements(IReadOnlyList<Champ> champs, Func<EnumEtatExecution> etatExecution, ModeleFichier modeleFichier, int index = -1)
+   internal override RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> GetListEnregistrement(IReadOnlyList<Champ> champs, Func<EnumEtatExecution> etatExecution, ModeleFichier modeleFichier, int index = -1)
    {
       // GetEnregistrements loads data on every call and does not reuse the cached count.
       RetourAvecErreur<(List<List<object>>, List<InfoEntete>)> donnees = LoadData();

@@ -57,7 +57,7 @@ internal sealed partial class FichierRetrieval : RecuperationFichierBase
         return Task.FromResult((IRetourAvecErreur)Impersonator.Impersonner(new Func<RetourAvecErreur>(new FileRecoveryClosureThree
             {
                 owner = this,
-                resolvedPath = fileSource.Manager.efm(this.cid(), filePath).GetPath(false)
+                resolvedPath = fileSource.Manager.GetCheminFichier(this.cid(), filePath).GetPath(false)
             }.ciy), connection)
             .Invoke());
     }

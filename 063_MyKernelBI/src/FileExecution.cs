@@ -24,7 +24,7 @@ internal sealed class FileExecution : ExecutionFichierBase
     public async Task<MyException.FW.Interface.IRetourAvecErreur> ExecuteAsync()
     {
 
-        return await _RecuperationFichier.ExecuteAsync();
+        return await _RecuperationFichier.GetResultAsync();
     }
     #endregion
 }

@@ -24,7 +24,7 @@ using MyKernel.BI.Moteur.Classe;
         {
             // The result of RecupererAsync is awaited and passed on unchanged, including any error
             // it carries.
-            return await base._RecuperationFichier.RecupererAsync();
+            return await base._RecuperationFichier.GetResultAsync();
         }
 
         #endregion Méthode protégée

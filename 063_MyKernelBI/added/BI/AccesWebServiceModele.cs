@@ -15,6 +15,11 @@ namespace MyKernel.BI.BI.Classe
 
         public MyURL SuffixeURLDonnees { get; private set; } = new MyURL();
 
+        /// <summary>
+        /// La propriété de la réponse qui donne l'URL de la page suivante (pagination par URL suivante).
+        /// </summary>
+        public string UrlSuivanteProprieteNom { get; set; } = string.Empty;
+
         internal override RetourAvecErreur ValiderCheminFichier(bool isUriRelatifVerif) => RetourAvecErreur.OperationReussie;
 
         internal override bool EstEquivalent(AccesFichierBase objet) => objet is AccesWebServiceModele autre && autre.SuffixeURLDonnees.Equals(SuffixeURLDonnees);
@@ -28,6 +33,7 @@ namespace MyKernel.BI.BI.Classe
             RetourAvecListErreur retour = base.Charger(groupe, args, isChargerDepuisGray);
             SuffixeURLDonnees = new MyURL();
             retour.AddRange(groupe.ChargerIEnregistrable(isChargerDepuisGray, args, SuffixeURLDonnees, CleSuffixeURLDonnees));
+            UrlSuivanteProprieteNom = groupe.GetProprieteAndRemove(nameof(UrlSuivanteProprieteNom), null, string.Empty);
             return retour;
         }
 
@@ -35,6 +41,7 @@ namespace MyKernel.BI.BI.Classe
         {
             base.Enregistrer(groupe, args);
             groupe.AjouterIEnregistrable(args, SuffixeURLDonnees, false, CleSuffixeURLDonnees);
+            groupe.AjouterValeur(UrlSuivanteProprieteNom, nameof(UrlSuivanteProprieteNom));
         }
 
         public override void Copy(ICopyable elementACopier, CopyArgs copyArgs)
@@ -45,6 +52,7 @@ namespace MyKernel.BI.BI.Classe
                 throw new InterneException(TypeCopieIncompatibleException.Message + elementACopier.GetType() + TypeCopieIncompatibleException.MessageCopieQuNotCopier + GetType());
             }
             SuffixeURLDonnees.Copy(acces.SuffixeURLDonnees, copyArgs);
+            UrlSuivanteProprieteNom = acces.UrlSuivanteProprieteNom;
         }
     }
 }

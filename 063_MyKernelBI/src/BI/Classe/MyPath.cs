@@ -93,6 +93,10 @@ public sealed class MyPath : ICopyable, IEnregistrable
         {
             Ajouter(new FichierExplorateur(false, @"\", string.Empty));
         }
+        else if (path.StartsWith("/", StringComparison.Ordinal) && SystemeExploitationHelper.SystemeExploitation != GalroVik.FW.MyEnum.EnumSystemeExploitation.Windows)
+        {
+            Ajouter(new FichierExplorateur(false, string.Empty, string.Empty)); // root of an absolute path outside Windows: joined, it gives the leading "/"
+        }
 
         var isPathEndsWith = EndsWithSeparator(path, _separator);
         // Splitting on both separators with RemoveEmptyEntries collapses doubled separators, so

@@ -21,7 +21,7 @@ namespace MyKernel.BI.Moteur.Classe;
 /// Picks how a file is fetched (local, drives or web service) and how it is parsed (Excel, text or
 /// XML/JSON) from the configuration.
 /// </summary>
-public abstract class ExecutionFichierBase : IExecutionFichier, IDisposable
+public abstract partial class ExecutionFichierBase : IExecutionFichier, IDisposable
 {
     volatile EnumEtatExecution _etatExecution;
 
@@ -49,14 +49,16 @@ public abstract class ExecutionFichierBase : IExecutionFichier, IDisposable
             // here and GetStream would fail unless a web service connection is given.
             if (configuration.AccesFichier is AccesLocal)
             {
-                if (gestionnaire.Source == EnumSourceFichier.MyBI)
+                if (gestionnaire.Source == EnumSourceFichier.Local)
                 {
                     _RecuperationFichier = new FichierRetrieval(configuration, gestionnaire, nomDossierDataUnique, identifiantConnexion);
                 }
+#if RECUPERATION_DRIVES
                 else if (gestionnaire.Source == EnumSourceFichier.Drives)
                 {
                     _RecuperationFichier = new RecuperationFichierLocalDrives(configuration, gestionnaire, ControleurServeurSecondaire.ServeurPrincipal);
                 }
+#endif
 
             }
 
@@ -64,9 +66,11 @@ public abstract class ExecutionFichierBase : IExecutionFichier, IDisposable
             // supplies the default one below.
             switch (configuration.StructureFichier)
             {
+#if LECTURE_EXCEL
                 case StructureExcel structureFichierExcel:
                     _traitementFichier = new ExcelFileReader(structureFichierExcel, this);
                     break;
+#endif
                 case StructureTexte structureTexteFichier:
                     _traitementFichier = new TraitementTexte(structureTexteFichier, this);
                     break;
@@ -78,6 +82,7 @@ public abstract class ExecutionFichierBase : IExecutionFichier, IDisposable
             }
         }
         // A web service connection always replaces any local fetcher chosen above.
+#if RECUPERATION_WEB_SERVICE
         if(connexionWebService != null)
         {
             _RecuperationFichier = new RecuperationWebService(configuration, connexionWebService, timeOut, GetInfoDossierDataUnique);
@@ -86,6 +91,7 @@ public abstract class ExecutionFichierBase : IExecutionFichier, IDisposable
             if (_traitementFichier == null)
                 _traitementFichier = new TraitementXMLJson(null, null, this, _ => { });
         }
+#endif
 	
         _listEnteteSpecifique = new List<String>();
         // A new execution starts in the finished state, not running.
@@ -96,7 +102,9 @@ public abstract class ExecutionFichierBase : IExecutionFichier, IDisposable
         ConnexionWebService connexionWebService, IIdentifiantConnexion identifiantConnexion, String nomFichierjson, String nomDossierDataUnique, TimeSpan timeOut) =>
         config.TypeStructure switch
     {
+#if LECTURE_EXCEL
         EnumStructure.Excel => new ExcelExecutionEngine(config, gestionnaire, identifiantConnexion, nomFichierjson, nomDossierDataUnique, timeOut),
+#endif
         EnumStructure.Texte => new FileExecution(config, gestionnaire, identifiantConnexion, nomFichierjson, nomDossierDataUnique, timeOut),
         EnumStructure.XmlJson => new FileExecutor(config, gestionnaire, connexionWebService, identifiantConnexion, nomFichierjson, nomDossierDataUnique, timeOut),
         _ => throw new ArgumentOutOfRangeException(nameof(config), config, null)

@@ -9,7 +9,7 @@ namespace MyKernel.BI.Moteur.Classe;
 /// <summary>
 /// Process-wide cache of loaded tables, normal priority, entries expire after one hour.
 /// </summary>
-public sealed class MemoryCacheDonneesTableHelper : MemoryCacheHelperTBase<CleMemoryCacheDonneesTable, DonneesTableList>
+public sealed partial class MemoryCacheDonneesTableHelper : MemoryCacheHelperTBase<CleMemoryCacheDonneesTable, DonneesTableList>
 {
     public MemoryCacheDonneesTableHelper() { }
     static readonly MemoryCacheDonneesTableHelper _Singleton = new MemoryCacheDonneesTableHelper();

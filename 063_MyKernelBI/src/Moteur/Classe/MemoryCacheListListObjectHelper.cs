@@ -10,7 +10,7 @@ namespace MyKernel.BI.Moteur.Classe;
 /// <summary>
 /// Process-wide cache of rows with their headers, normal priority, one hour expiry.
 /// </summary>
-public sealed class MemoryCacheListListObjectHelper : MemoryCacheHelperTBase<CleMemoryCacheListListObject, (List<List<object>>, List<InfoEntete>)>
+public sealed partial class MemoryCacheListListObjectHelper : MemoryCacheHelperTBase<CleMemoryCacheListListObject, (List<List<object>>, List<InfoEntete>)>
 {
     public MemoryCacheListListObjectHelper() { }
     static readonly MemoryCacheListListObjectHelper _Singleton = new();

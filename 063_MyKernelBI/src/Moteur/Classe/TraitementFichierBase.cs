@@ -8,7 +8,7 @@ namespace MyKernel.BI.Moteur.Classe
     /// Base for file readers: column headers, all rows and the row count, each returned with its
     /// error state.
     /// </summary>
-    public abstract class TraitementFichierBase
+    public abstract partial class TraitementFichierBase
     {
         /// <summary>
         /// Number of lines read ahead of time to preview a file.

@@ -98,7 +98,7 @@ namespace MyKernel.BI.Moteur.Classe
                 {
                     if (boolvaleurs[i])
                     {
-                        string val = donnee.GetValeur(record, champsSource[i].Item1, false).Trim();
+                        string val = donnee.GetValeur(record, champsSource[i].Item1).Trim();
                         if (string.IsNullOrEmpty(val))
                         {
                             isCheVide = true;
@@ -112,10 +112,7 @@ namespace MyKernel.BI.Moteur.Classe
                 }
 
                 // Fields not found on the line get null.
-                var result = new RetourAvecListErreur<Enregistrement>
-                {
-                    Valeur = new Enregistrement(champsSource.Select((champ, i) => GetValeur(donnee, record, champ, boolvaleurs[i], isChampDansLeTableau)).ToArray(), indexligne),
-                };
+                var result = new RetourAvecListErreur<Enregistrement>(new Enregistrement(champsSource.Select((champ, i) => GetValeur(donnee, record, champ, boolvaleurs[i], isChampDansLeTableau)).ToArray()));
                 yield return result;
             }
         }

@@ -283,7 +283,7 @@ public sealed class TraitementTexte : TraitementFichierTexteBase
 		int i;
 		var ligneRetour = new List<string>();
 
-		if (_tableTexteParam.TypeFichier == EnumTypeFichier.Separateur)
+		if (_tableTexteParam.TypeFichier == EnumTypeFichier.Delimite)
 		{
 			var delimiteur = _tableTexteParam.GetSplitCaractere();
 			if (string.IsNullOrEmpty(delimiteur))
@@ -460,7 +460,7 @@ public sealed class TraitementTexte : TraitementFichierTexteBase
 
 	private List<string> TransformationEntete(List<string> liste)
 	{
-		var listeChampRetour = new List<ChampBase>();
+		var listeChampRetour = new List<Champ>();
 		var listeChampEnteteRetour = new List<string>();
 		foreach (var element in liste)
 		{
@@ -476,8 +476,8 @@ public sealed class TraitementTexte : TraitementFichierTexteBase
 			var nomSql = GenerateurNomSQL.GenererNomSQL(
 				nomChamp, listeChampRetour.Select(p => p.NomSQL).ToList(),
 				-1);
-			var champ = new Champ(Champ.IdentifiantParDefaut, nomSql, nomChamp, inGroupeStructure: null,
-				inOwner: null);
+			var champ = new Champ(Champ.IdentifiantParDefaut, nomSql, nomChamp, parent: null,
+				owner: null);
 			listeChampRetour.Add(champ);
 			listeChampEnteteRetour.Add(champ.Nom);
 		}
@@ -568,7 +568,7 @@ public sealed class TraitementTexte : TraitementFichierTexteBase
 		}
 	}
 
-	internal override bool IsSameStructure(List<Champ> liste, ModeleFichier modeleFichier)
+	internal override bool AppliquerModele(List<Champ> liste, ModeleFichier modeleFichier)
 	{
 		var isSuccessFichier = _Structure.VerifierPresenceFichiers();
 		if (!isSuccessFichier.IsOperationReussie)
@@ -610,7 +610,7 @@ public sealed class TraitementTexte : TraitementFichierTexteBase
 		return GetInfoGetDonneesListe();
 	}
 
-	internal override RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> GetEnregistrements(
+	internal override RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> GetListEnregistrement(
 		IReadOnlyList<Champ> champs, Func<GalroVik.FW.MyEnum.EnumEtatExecution> getEtatExecution,
 		ModeleFichier modeleFichier,
 		int nbLigneMax = -1)

@@ -380,7 +380,7 @@ namespace MyKernel.BI.Moteur.Classe
                 // A bare value has no name, so a name is generated from the parent path plus the
                 // translated field label. NouveauNom keeps it distinct from names already
                 // collected.
-                var propriete2 = NomHelper.NouveauNom(colonnes, (string.IsNullOrEmpty(propriete) ? string.Empty : propriete + ".") + Traduction.rs_Champ);
+                var propriete2 = NomHelper.NouveauNom(colonnes, (string.IsNullOrEmpty(propriete) ? string.Empty : propriete + ".") + Traduction.rs_Champ, false);
                 colonnes.Add(propriete2);
             }
             else
@@ -690,7 +690,7 @@ namespace MyKernel.BI.Moteur.Classe
             return r;
         }
 
-        internal override bool FieldsMatchModel(List<Champ> champs, ModeleFichier modeleFichier)
+        internal override bool AppliquerModele(List<Champ> champs, ModeleFichier modeleFichier)
         {
             RetourAvecErreur validation = this._Structure.ValiderChampsEtSyntaxeVariables();
             if (!validation.IsOperationReussie)
@@ -729,7 +729,7 @@ namespace MyKernel.BI.Moteur.Classe
             return this.ReadTableRows();
         }
 
-        internal override RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> ReadRecords(IReadOnlyList<Champ> champs, Func<EnumEtatExecution> arretDemande, ModeleFichier modeleFichier, int limitCount = -1)
+        internal override RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> GetListEnregistrement(IReadOnlyList<Champ> champs, Func<EnumEtatExecution> arretDemande, ModeleFichier modeleFichier, int limitCount = -1)
         {
             // Passing true asks for the consolidated-files homogeneity check when records are
             // imported.

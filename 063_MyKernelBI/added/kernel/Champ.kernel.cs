@@ -1,0 +1,14 @@
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+
+namespace MyKernel.BI.BI.Classe
+{
+    public partial class Champ
+    {
+        /// <summary>
+        /// Le champ enregistré avec les arguments par défaut (sans son identifiant de persistance), comme les
+        /// requêteurs fichier le passent à leur lecteur.
+        /// </summary>
+        internal GroupePersistantBinaire EnregistrerSimplement() => this.Enregistrer(EnumEnregistrerArgs.Defaut);
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using MyException.FW.Classe;
+using MyException.FW.Interface;
+
+namespace MyKernel.BI.Moteur.Classe;
+
+/// <summary>
+/// Les membres de l'exécution fichier que ses appelants demandent (écrits depuis leurs appels : FileExecutor,
+/// RequeteurTexte).
+/// </summary>
+public abstract partial class ExecutionFichierBase
+{
+    /// <summary>
+    /// Le résultat de la récupération du fichier par son récupérateur (FileExecutor le redéfinit de même).
+    /// </summary>
+    internal virtual Task<IRetourAvecErreur> RecupererFichier() => _RecuperationFichier.GetResultAsync();
+
+    /// <summary>
+    /// Le test d'une source fichier : son fichier peut-il être récupéré.
+    /// </summary>
+    internal Task<IRetourAvecErreur> TesterConnexion() => RecupererFichier();
+
+    /// <summary>
+    /// Les lignes brutes des fichiers (au plus nbLigneMax, -1 : toutes), pour placer les largeurs d'un fichier à
+    /// largeurs fixes.
+    /// </summary>
+    internal List<RetourAvecErreur<List<string>>> GetLignesBrutWithPosition(int nbLigneMax) => new() { TraitementTexte.ReadLinesFromStreams(GetStream(), nbLigneMax) };
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
+using Xunit;
+
+namespace MyKernel.BI.Tests
+{
+    /// <summary>
+    /// Une source fichier texte (CSV à en-tête) lue en enregistrements par l'exécution fichier du moteur
+    /// (FileExecution : le récupérateur local FichierRetrieval, le lecteur TraitementTexte), et le test de connexion
+    /// d'un fichier absent. Le requêteur client (RequeteurClientTexte) passe le modèle par son groupe persistant, dont
+    /// la configuration ETL a ses clés cachées (StringCatalog) : il ne se recharge pas, d'où la lecture par l'exécution.
+    /// </summary>
+    public sealed class RequeteurTexteTests : IDisposable
+    {
+        private readonly string _dossier = Directory.CreateTempSubdirectory("requeteur-texte-").FullName;
+
+        private readonly ConfigurationMySystemLocal _configuration;
+
+        public RequeteurTexteTests()
+        {
+            _configuration = new ConfigurationMySystemLocal(_dossier, EnumProduit.MyRecord);
+            Directory.CreateDirectory(_configuration.CheminDossierDonnee());
+        }
+
+        public void Dispose() => Directory.Delete(_dossier, true);
+
+        /// <summary>
+        /// Le fichier est nommé relativement au dossier de données de la configuration locale, comme le serveur le
+        /// résout.
+        /// </summary>
+        private (FileExecution, ModeleFichier, List<Champ>) Execution(string chemin)
+        {
+            var configuration = new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Fichier);
+            ((AccesLocal)configuration.AccesFichier).CheminFichier.StringToPath(chemin);
+            ((StructureTexte)configuration.StructureFichier).IsEntete = true;
+            var modele = new ModeleFichier("Ventes", null, configuration, EnumTypeModele.Texte, false);
+            var champs = new List<Champ>
+            {
+                new Champ("CLIENT", "Client", "Client", null, modele) { Type = EnumChamp.Texte },
+                new Champ("MONTANT", "Montant", "Montant", null, modele) { Type = EnumChamp.Decimal },
+            };
+            var gestionnaire = new GestionnaireFichierSource(new ManagerCheminFichier(_configuration));
+            var execution = new FileExecution(configuration, gestionnaire, new IdentifiantConnexion(), modele.Nom, string.Empty, TimeSpan.Zero);
+            return (execution, modele, champs);
+        }
+
+        [Fact]
+        public void LesLignesDuFichierSontLuesEnEnregistrements()
+        {
+            File.WriteAllText(Path.Combine(_configuration.CheminDossierDonnee(), "ventes.csv"), "Client;Montant\nDurand;120.5\n\"Martin; fils\";80\n");
+            var (execution, modele, champs) = Execution("ventes.csv");
+            using (execution)
+            {
+                var retour = execution.LoadEnregistrements(modele, champs);
+
+                Assert.True(retour.IsOperationReussie, "[" + retour.MessageErreur + "|" + retour.DetailErreur + "]");
+                var lignes = retour.Retour.ToList();
+                Assert.All(lignes, l => Assert.True(l.IsOperationReussie, l.MessageErreur));
+                Assert.Equal(new object[] { "Durand", "Martin; fils" }, lignes.Select(l => l.Retour[0]));
+                Assert.Equal(80m, Convert.ToDecimal(lignes[1].Retour[1]));
+            }
+        }
+
+        [Fact]
+        public void LeTestDUnFichierAbsentRendUneErreurQuiLeNomme()
+        {
+            var (execution, _, _) = Execution("absent.csv");
+            using (execution)
+            {
+                var retour = execution.TesterConnexion().Result;
+
+                Assert.False(retour.IsOperationReussie);
+                Assert.Contains("absent.csv", retour.MessageErreur + retour.DetailErreur);
+            }
+        }
+    }
+}
