@@ -58,6 +58,7 @@ namespace MyKernel.Engine.Moteur
             return GenererListeEnregistrementUneRequete(preparation, connexionARequeter, baseDeDonnee, champsDestination, champsANePasCalculer, filtreWhere, filtreHaving, isDistinct, champAVoirValeur, isOrdonnerClePrimaire, configuration, isAgreger, isRequeteSource: true, isRemonterProblemeFiltre, execution, isDemandeAnnuler, timeOut);
         }
 
+#if MODELE_CONSO_INTRA_SOURCE
         /// <summary>
         /// Génère une liste d'enregistrement (une ligne pour chaque idcle de la table maitre)
         /// </summary>
@@ -145,6 +146,7 @@ namespace MyKernel.Engine.Moteur
             }
         }
 
+#endif
         /// <summary>
         /// Génère une liste d'enregistrement (une ligne pour chaque idcle de la table maitre).
         /// </summary>
@@ -236,7 +238,7 @@ namespace MyKernel.Engine.Moteur
 
             if (preparation.ChampDansSelect.Count > 0)
             {
-                if (connexionARequeter.ConnexionType == EnumConnexion.Non_Configure)
+                if (connexionARequeter.ConnexionType == EnumConnexion.Undefined)
                 {
                     return RetourAvecErreurHelper.CreateAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>>(null, string.Format(Traduction.rs_LaConnexionNEstPasConfiguree, connexionARequeter.Nom), null);
                 }
@@ -310,7 +312,7 @@ namespace MyKernel.Engine.Moteur
                     bool isCalculer = champsANePasCalculer == null || champsANePasCalculer.All(chp1 => !ReferenceEquals(chp1, chp));
 
                     bool isUtilisé = chp.FormuleTelbeZa != null && chp.FormuleTelbeZa.EnumererFormulesChamp().Select(c => c.Champ).Any(c => c != null);
-                    ChampCalculateur? c = new ChampCalculateur(chp, chp.FormuleBI, isCalculer, isUtilisé, chp.Nom);
+                    ChampCalculateur? c = new ChampCalculateur(chp, chp.FormuleBI, isCalculer, isUtilisé, chp.Name);
                     champs1.Add(c);
                 }
 
@@ -343,13 +345,13 @@ namespace MyKernel.Engine.Moteur
             // so it sees aggregated values.
             if (calculateurHaving != null && filtreHaving != null)
             {
-                List<ChampCalculateur> champsPourHaving = champsAvecLesChampsDuFiltreDansLesFormules.ToList().Select(c => new ChampCalculateur(c, c)).ToList();
+                List<ChampCalculateur> champsPourHaving = champsAvecLesChampsDuFiltreDansLesFormules.ToList().Select(c => new ChampCalculateur(c, c.FormuleBI, false, false, c.Name)).ToList();
                 retourEnregistrement = calculateurHaving.CalculerEtFiltrer(retourEnregistrement, champsPourHaving, filtreHaving, true, isRemonterProblemeFiltre, true);
             }
 
             // Records are finally reordered so that only the requested fields' order counts; the
             // extra having fields come after them.
-            retourEnregistrement = OrdonnerEnregistrements(champsAvecLesChampsDuFiltreDansLesFormules.Select((item, index) => new MyIndex<IFormuleExecutionBI<Champ>>(item, index)).ToList(), champs, retourEnregistrement);
+            retourEnregistrement = OrdonnerEnregistrements(champsAvecLesChampsDuFiltreDansLesFormules.Select((item, index) => new MyIndexItem<IFormuleExecutionBI<Champ>>(item, index)).ToList(), champs, retourEnregistrement);
             retour = new RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>>(retourEnregistrement);
 
             return retour;
@@ -415,7 +417,7 @@ namespace MyKernel.Engine.Moteur
                     Enregistrement newEnregistrement = new Enregistrement(count + 1);
                     for (int i1 = 0; i1 < count; i1++)
                     {
-                        newEnregistrement.SetTableau(i1, enregistrement.Retour[i1]);
+                        newEnregistrement[i1] = enregistrement.Retour[i1];
                     }
 
                     yield return new RetourAvecListErreur<Enregistrement>(newEnregistrement);
@@ -452,10 +454,12 @@ namespace MyKernel.Engine.Moteur
                 return new RetourAvecErreur<string>(Traduction.rs_ErreurLorsGenerationRequeteSQL, Traduction.rs_AucunChampPourSelectDansPreparation);
             }
 
+#if MOTEUR_SQL
             if (connexion != null)
             {
                 return new MoteurSQL(preparation, connexion, baseDeDonnee, filtreWhere, filtreHaving, execution).GenererSQL(isDistinct, isOrdonnerClePrimaire, isRequeteSource);
             }
+#endif
 
             // Without a connection the SQL cannot be written for a specific engine, so a failed
             // result with no SQL is returned.
@@ -495,23 +499,23 @@ namespace MyKernel.Engine.Moteur
 
             switch (enumChamp)
             {
-                case EnumChamp.TEXTE:
+                case EnumChamp.Texte:
                     return Convert.ToString(value);
-                case EnumChamp.ENTIER:
+                case EnumChamp.Entier:
                     return Convert.ToInt32(value, CultureInfo.InvariantCulture);
-                case EnumChamp.REEL:
+                case EnumChamp.Decimal:
                     return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
-                case EnumChamp.DATEHEURE:
-                case EnumChamp.DATE:
+                case EnumChamp.DateHeure:
+                case EnumChamp.Date:
                 {
                     // The project date parser is tried first; if it fails, the invariant-culture
                     // conversion below may throw, and ConvertirEnregistrement catches that.
-                    if (editRply && editReply.StrToDateTime(null).TryGetRetour(out DateTime? dateValue))
+                    if (editRply && ConverterHelper.StrToDateTime(editReply, null).TryGetRetour(out DateTime? dateValue))
                         return dateValue;
 
                     return Convert.ToDateTime(value, CultureInfo.InvariantCulture);
                 }
-                case EnumChamp.HEURE:
+                case EnumChamp.Heure:
                     if (editRply)
                     {
                         // A time column can arrive as a duration ("08:30") or as a full date-time
@@ -538,7 +542,7 @@ namespace MyKernel.Engine.Moteur
                     // Values that are neither strings nor DateTime are returned unconverted.
                     return value;
 
-                case EnumChamp.BOOLEEN:
+                case EnumChamp.Booleen:
                     if (editRply)
                     {
                         if (bool.TryParse(editReplyc, out bool BuleeanValue))
@@ -598,9 +602,9 @@ namespace MyKernel.Engine.Moteur
 
             if (isAgreger)
             {
-                bool isChampAgrege = preparation.ChampUtilises.Any(champ => champ.IsAgregation);
-                bool isChampNonAgrege = preparation.ChampUtilises.Any(champ => !champ.IsAgregation);
-                bool isFiltreAgrege = filtre != null && filtre.Enumerer().OfType<IFiltreExecution>().Any(filtreExecution => filtreExecution.IsAgregation);
+                bool isChampAgrege = preparation.ChampUtilises.Any(champ => champ.Agregation.IsAgreged());
+                bool isChampNonAgrege = preparation.ChampUtilises.Any(champ => !champ.Agregation.IsAgreged());
+                bool isFiltreAgrege = filtre != null && filtre.Enumerer().OfType<IFiltreExecution>().Any(filtreExecution => filtreExecution.Agregation.IsAgreged());
 
                 // The single | binds tighter than &&, so this reads isChampAgrege &&
                 // (isChampNonAgrege | isFiltreAgrege): grouping only happens when at least one
@@ -615,7 +619,7 @@ namespace MyKernel.Engine.Moteur
 
                     // The non-aggregated fields, keyed by their destination position, form the
                     // grouping key.
-                    var champsRegroupement = IndexKeyedCollectionHelper.ToKeyedCollection<IReadOnlyChampTriHierarchique>(champs.EnumererAvecIndex(0).Where(index => !index.Value.IsAgregation).Select(index => index.Value.FormuleBIBase.ToMyIndex(index.Index)));
+                    var champsRegroupement = IndexKeyedCollectionHelper.ToKeyedCollection<IReadOnlyChampTriHierarchique>(champs.EnumererAvecIndex(0).Where(index => !index.Element.Agregation.IsAgreged()).Select(index => index.Element.FormuleBI.ToMyIndex(index.Index)));
                     RetourAvecErreur<List<MyGroupe>> groupes = MoteurRegroupementEnregistrement.RegrouperEtAjouterValeurSansOccurence(enregistrementsSansErreur, champsRegroupement, 0, false, isDemandeAnnuler, false, false);
 
                     // When any record failed or grouping failed, only the collected record errors
@@ -627,7 +631,7 @@ namespace MyKernel.Engine.Moteur
 
                     // The aggregated fields keep their destination positions, so each aggregated
                     // row has champs.Count values in the same order.
-                    var champsAgreges = IndexKeyedCollectionHelper.ToKeyedCollection<IFormuleExecutionBI<Champ>>(champs.EnumererAvecIndex(0).Where(index => index.Value.IsAgregation));
+                    var champsAgreges = IndexKeyedCollectionHelper.ToKeyedCollection<IFormuleExecutionBI<Champ>>(champs.EnumererAvecIndex(0).Where(index => index.Element.Agregation.IsAgreged()));
                     enregistrements = MoteurAgregation.Agreger(groupes.Retour, champsAgreges, champs.Count, true, false).ToEnumerableRetourAvecListErreur();
                 }
             }
@@ -674,7 +678,7 @@ namespace MyKernel.Engine.Moteur
                 enregistrements.Retour[i] = value;
                 if (occurenceErreurSurUnChamps)
                 {
-                    enregistrements.Add(new RetourAvecErreur(false, string.Format(Traduction.rs_ProblemeChamp, preparation.ChampUtilises[i].Nom, retourErreur), null));
+                    enregistrements.Add(new RetourAvecErreur(false, string.Format(Traduction.rs_ProblemeChamp, preparation.ChampUtilises[i].Name, retourErreur), null));
                 }
             }
 
@@ -752,7 +756,7 @@ namespace MyKernel.Engine.Moteur
             {
                 // Each field at position i must be the exact same instance as the entry whose
                 // Index is i. First throws if no entry has that Index.
-                return champs.Select((item, index) => (item, index)).All(i => indexChamps.First(index1 => i.index == index1.Index).Value == i.item);
+                return champs.Select((item, index) => (item, index)).All(i => indexChamps.First(index1 => i.index == index1.Index).Element == i.item);
             }
 
             return false;

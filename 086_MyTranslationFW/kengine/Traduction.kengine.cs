@@ -47,3 +47,16 @@ namespace MyTranslation.FW
         public static string rs_OperationIndisponible0 => GetRessource(nameof(rs_OperationIndisponible0), ResourceStrings.Cult());
     }
 }
+
+namespace MyTranslation.FW
+{
+    public static partial class Traduction
+    {
+        /// <summary>
+        /// Lus par leur nom (appelés par le générateur d'enregistrements de MyKernel.Engine) : les noms des calculateurs
+        /// des filtres where et having.
+        /// </summary>
+        public static string rs_CalculateurFiltreWhere => GetRessource(nameof(rs_CalculateurFiltreWhere), ResourceStrings.Cult());
+        public static string rs_CalculateurFiltreHaving => GetRessource(nameof(rs_CalculateurFiltreHaving), ResourceStrings.Cult());
+    }
+}

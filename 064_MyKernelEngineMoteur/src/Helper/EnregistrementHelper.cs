@@ -15,7 +15,7 @@ namespace MyKernel.Engine.Moteur.Helper
             for (int i = 0; i < enregistrement.Taille; i++)
             {
                 // Each value is replaced in place with the field type including its aggregation.
-                enregistrement[i] = GenerateurListeEnregistrementKernel.ConvertToType(enregistrement[i], champs[i].TypeAvecAgregation);
+                enregistrement[i] = GenerateurListeEnregistrementKernel.ConvertirValeur(enregistrement[i], champs[i].TypeAvecAgregation);
             }
         }
     }
