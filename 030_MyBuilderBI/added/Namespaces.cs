@@ -77,3 +77,4 @@ namespace MyBuilder.BI.BI.EtatEtStatut.Classe { }
 namespace MyBuilder.BI.BI.Exploration.Classe { }
 namespace MyBuilder.BI.BI.MyBIAutomation { }
 namespace MyBuilder.BI.BI.Outil { }
+namespace MyBuilder.BI.Persistance.Fabrique { }

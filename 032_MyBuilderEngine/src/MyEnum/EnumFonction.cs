@@ -12,5 +12,7 @@ public enum EnumFonction : int
     Invite,
     SeuilHaut,
     SeuilBas,
-    Segment
+    Segment,
+    /// <summary>No function: the value an unknown name of an older (Gray) report reads as (builder: named by 030's ChampReport, appended).</summary>
+    NONE
 }

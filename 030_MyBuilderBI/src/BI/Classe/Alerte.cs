@@ -395,7 +395,7 @@ namespace MyBuilder.BI.BI.Classe
                 {
                     // Only column fields that are both saved and active are counted, so hidden
                     // fields do not shift positions.
-                    return report.ChampColonnes.Count(x => x.IsEnregistrer && x.IsActif);
+                    return report.ChampColonnes.Count(x => x.IsVisible && x.IsActif);
                 }
                 return 0;
             }
@@ -408,7 +408,7 @@ namespace MyBuilder.BI.BI.Classe
                 if (Champ is { Owner: ReportExecutableBase report })
                 {
                     // Counts listing fields that are both saved and active.
-                    return report.ChampListings.Count(x => x.IsEnregistrer && x.IsActif);
+                    return report.ChampListings.Count(x => x.IsVisible && x.IsActif);
                 }
                 return 0;
             }

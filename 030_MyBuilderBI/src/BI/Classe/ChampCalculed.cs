@@ -19,7 +19,7 @@ namespace MyBuilder.BI.BI.Classe
     /// translations on top of the base field, and hooks into save, load and copy.
     /// </summary>
     [ClasseAutomatizedAttribute(Cle = "CalculatedField", HasPostEnregistrer = true, HasPostCharger = true, HasPostCopy = true)]
-    public class ChampCalculed : Champ, ICopyable
+    public partial class ChampCalculed : Champ, ICopyable
     {
         private TexteFormule myLibelleCalculed;
         private bool myIsLibelleDynamique;

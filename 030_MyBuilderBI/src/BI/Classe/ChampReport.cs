@@ -1041,7 +1041,7 @@ namespace MyBuilder.BI.BI.Classe
 
         protected override Boolean IsChampSeuil()
         {
-            return Fonction.IsIn(EnumFonction.Threshold, EnumFonction.ThresholdParticipation);
+            return Fonction.IsIn(EnumFonction.SeuilHaut, EnumFonction.SeuilBas);
         }
 
         private static EnumOperateur ConvertirOperateur(String valeur)
@@ -1122,9 +1122,9 @@ namespace MyBuilder.BI.BI.Classe
             // conditions, and no alert is created.
             if (!operateur1.IsIn(EnumOperateurTableur.SUP, EnumOperateurTableur.SUPEGAL) || !operateur2.IsIn(EnumOperateurTableur.INF, EnumOperateurTableur.INFEGAL))
             {
-                message = String.Format(Traduction.rs_AlerteGrayIncompatible, MyIdentity.BI.MyEditeur.Editeur.GetNomProduit(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Builder, true, MyIdentity.BI.MyEditeur.MyEnum.EnumGamme.Desktop)) + "\n";
+                message = String.Format(Traduction.rs_AlerteGrayIncompatible, MyIdentity.BI.MyEditeur.Editeur.GetNomProduit(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Builder, true)) + "\n";
 
-                var texteFormule = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(this.TexteFormule, new ContainerGenerateurIdentifiantChamp(this.Owner), EnumSensTraductionChamp.VersLibelle, null);
+                var texteFormule = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(this.TexteFormule, new ContainerGenerateurIdentifiantChamp(this.Owner), EnumSensTraductionChamp.IdentifiantVersNom, null);
                 message += Traduction.rs_Si + " " + texteFormule + " " + operateur1 + " " + valeur1;
 
                 if (!String.IsNullOrEmpty(versusValeur1))
@@ -1254,7 +1254,9 @@ namespace MyBuilder.BI.BI.Classe
                     var gFormat = groupe.GetDonneeAndRemove("Alert" + i + "Format") as GroupePersistantDico;
                     if (gFormat != null)
                     {
+#if AUTRE_VERSION_REPORT
                         alerte.FormatAvanced = (Int32)EnumTypeFormat.FormatAlerte;
+#endif
                         alerte.FormatAlerte.Charger(gFormat, args, true);
                     }
                     if (isVisuMonoValeur)
@@ -1333,7 +1335,7 @@ namespace MyBuilder.BI.BI.Classe
                         // a Boolean test followed by its result, and the last value is the
                         // fallback. Example: two conditions give SiMultiple(c1 r1 c2 r2 fallback).
                         var formule = new StringBuilder();
-                        formule.Append(FormuleBIHelper.GetNomFormule(EnumFormule.SiMultiple, TexteFormule.Langue));
+                        formule.Append(FormuleBIHelper.GetNomFormule(EnumFormule.CaseWhen, TexteFormule.Langue));
                         formule.Append('(');
                         foreach (GroupePersistantDico condition in ((GroupePersistantList)groupeFormule[""]).OfType<GroupePersistantDico>())
                         {
@@ -1369,7 +1371,7 @@ namespace MyBuilder.BI.BI.Classe
                     else
                     {
                         Calcul = EnumCalcul.SQL;
-                        texte = Champ.GetTexteFormuleChampCalculed(AgregationFormule == EnumAgregationFormule.Agregee
+                        texte = Champ.GetTexteFormuleChampCalculed(AgregationFormule != EnumAgregationFormule.Formule
                                                                        ? FormuleBIHelper.GetTypeFormuleSQLAgreged(Type)
                                                                        : FormuleBIHelper.GetTypeFormuleSQL(Type),
                                                                    texte,
@@ -1475,11 +1477,13 @@ namespace MyBuilder.BI.BI.Classe
                 retour.Add(new RetourAvecErreur(false, String.Format(Traduction.rs_LeChampSourceChampXPasEteRetrouve, Nom)));
             }
 
+#if AUTRE_VERSION_REPORT
             // A recurrent field cannot keep an indicator-based sort, so it falls back to no sort.
             if (EnumFonction.Recurrent == Fonction && EnumTri.Indicateur == Tri.TypeTri)
             {
                 Tri = InstancierTri(EnumTri.Aucun);
             }
+#endif
 
             if (ChampSource != null)
             {
@@ -1767,6 +1771,7 @@ namespace MyBuilder.BI.BI.Classe
                 case "Listing":
                     return EnumFonction.Listing;
 
+#if AUTRE_VERSION_REPORT
                 case "Threshold":
                     return EnumFonction.Threshold;
 
@@ -1775,6 +1780,7 @@ namespace MyBuilder.BI.BI.Classe
 
                 case "Repeat":
                     return EnumFonction.Recurrent;
+#endif
 
                 default:
                     // An unknown function name maps to NONE.

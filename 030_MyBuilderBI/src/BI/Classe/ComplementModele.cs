@@ -52,7 +52,7 @@ public sealed partial class ComplementModele : IGestionnaireChamp, IGenerateurId
     {
         // Once fully loaded, the file name is a fixed literal rather than one derived from the
         // model identifier.
-        if (IsComplementCharge())
+        if (IsCharged)
             return "NomFichierComplement";
         return StringHelper.ToNomBonPourFichier(((IIdentifiable)Modele).Identifiant, '_', '_', '_');
     }
@@ -282,7 +282,7 @@ public sealed partial class ComplementModele : IGestionnaireChamp, IGenerateurId
         CreerChampsFavoris(_idChampsFavoris);
         // The source model is loaded only when the group holds it and the complement is fully
         // loaded, and only if the model is of the concrete Modele type.
-        if (groupe.GetDonnee("Modele") is not null && IsComplementCharge())
+        if (groupe.GetDonnee("Modele") is not null && IsCharged)
         {
             //import modele source si cpm est completément chargé
             Modele segementMetDb = Modele as Modele;

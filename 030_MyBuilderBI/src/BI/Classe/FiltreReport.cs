@@ -315,15 +315,15 @@ namespace MyBuilder.BI.BI.Classe
             // the query.
             if (reportExecutableBase.Modele.IsModeleFichierSansChargement)
             {
-                return MyKernel.BI.BI.MyEnum.EnumCompatibiliteExecutionFiltre.NonCompatible;
+                return MyKernel.BI.BI.MyEnum.EnumCompatibiliteExecutionFiltre.ExecutableUniquementTelbeZa;
             }
             if (reportExecutableBase.IsMultiReport)
             {
-                return MyKernel.BI.BI.MyEnum.EnumCompatibiliteExecutionFiltre.NonCompatible;
+                return MyKernel.BI.BI.MyEnum.EnumCompatibiliteExecutionFiltre.ExecutableUniquementTelbeZa;
             }
             // The field check below only applies to multi-query sources whose base result is one
             // of the two query-level compatibilities; every other case keeps the base result.
-            if (!reportExecutableBase.IsSourceMultiRequete || !compatibilite.IsIn(MyKernel.BI.BI.MyEnum.EnumCompatibiliteExecutionFiltre.CompatibleMemeExecutionSql, MyKernel.BI.BI.MyEnum.EnumCompatibiliteExecutionFiltre.CompatibleOnlyExecutable))
+            if (!reportExecutableBase.IsSourceMultiRequete || !compatibilite.IsIn(MyKernel.BI.BI.MyEnum.EnumCompatibiliteExecutionFiltre.ExecutableUniquementSQL, MyKernel.BI.BI.MyEnum.EnumCompatibiliteExecutionFiltre.ExecutableSoitSQLSoitTelbeZa))
             {
                 return compatibilite;
             }
@@ -331,7 +331,7 @@ namespace MyBuilder.BI.BI.Classe
             // The formula is generated on a clone so this filter's own formula state is not
             // changed by the check.
             FiltreReport filtreReport = MyKernel.BI.BI.Helper.Cloneur.Cloner(this);
-            MyKernel.BI.Execution.Helper.ExecutionHelper.GenererFormuleFiltre(filtreReport, new MyKernel.BI.BI.Classe.ContainerGenerateurIdentifiantChamp([base.Owner, reportExecutableBase.Modele]), reportExecutableBase.Modele, reportExecutableBase.GetProjet(), true, isTraductionSQLPossible);
+            MyKernel.BI.Execution.Helper.ExecutionHelper.GenererFormuleFiltre(filtreReport, new MyKernel.BI.BI.Classe.ContainerGenerateurIdentifiantChamp([base.Owner, reportExecutableBase.Modele]), reportExecutableBase.Modele, reportExecutableBase.GetProjet(), true, isTraductionSQLPossible, typeExecution);
             System.Collections.Generic.IEnumerable<MyKernel.BI.Execution.Formule.FormuleChamp> formulesChamp = ((MyKernel.BI.BI.Interface.IFormuleOnlyBI)filtreReport).FormuleTelbeZa.EnumererFormulesChamp();
             System.Collections.Generic.IEnumerable<MyKernel.BI.BI.Classe.Champ> champs = System.Linq.Enumerable.Select<MyKernel.BI.Execution.Formule.FormuleChamp, MyKernel.BI.BI.Classe.Champ>(formulesChamp, (MyKernel.BI.Execution.Formule.FormuleChamp fc) => fc.Champ);
             foreach (MyKernel.BI.BI.Classe.Champ current in champs)
@@ -342,7 +342,7 @@ namespace MyBuilder.BI.BI.Classe
             }
             // If the fields come from different queries, the filter cannot run in a single
             // execution.
-            return !reportExecutableBase.IsChampsRequetesDifferentes(list) ? compatibilite : MyKernel.BI.BI.MyEnum.EnumCompatibiliteExecutionFiltre.NonCompatible;
+            return !reportExecutableBase.IsChampsRequetesDifferentes(list) ? compatibilite : MyKernel.BI.BI.MyEnum.EnumCompatibiliteExecutionFiltre.ExecutableUniquementTelbeZa;
         }
         /// <summary>
         /// For multi-reports the lookup falls back in three steps: source fields, then the base
@@ -355,9 +355,12 @@ namespace MyBuilder.BI.BI.Classe
             if (reportExecutableBase != null && reportExecutableBase.IsMultiReport)
             {
                 System.Collections.Generic.List<MyKernel.BI.BI.Classe.Champ> list = System.Linq.Enumerable.ToList<MyKernel.BI.BI.Classe.Champ>(base.Owner.EnumererChampSource<MyKernel.BI.BI.Classe.Champ>(string.Empty));
+#if AUTRE_VERSION_REPORT
                 System.Collections.Generic.List<MyKernel.BI.BI.Classe.Champ> list2 = System.Linq.Enumerable.ToList<MyKernel.BI.BI.Classe.Champ>(System.Linq.Enumerable.Select<MyKernel.BI.BI.Classe.Champ, MyKernel.BI.BI.Classe.Champ>(System.Linq.Enumerable.Where<MyKernel.BI.BI.Classe.Champ>(list, (MyKernel.BI.BI.Classe.Champ ch) => !ch.IsChampFactice), (MyKernel.BI.BI.Classe.Champ ch) => ch.ChampDeBase));
                 System.Collections.Generic.List<MyKernel.BI.BI.Classe.Champ> list3 = System.Linq.Enumerable.ToList<MyKernel.BI.BI.Classe.Champ>(System.Linq.Enumerable.Select<MyKernel.BI.BI.Classe.Champ, MyKernel.BI.BI.Classe.Champ>(System.Linq.Enumerable.Where<MyKernel.BI.BI.Classe.Champ>(list2, (MyKernel.BI.BI.Classe.Champ ch) => !ch.IsChampMath), (MyKernel.BI.BI.Classe.Champ ch) => ch.ChampDeBase));
+#endif
                 MyKernel.BI.BI.Classe.Champ champ = MyKernel.BI.BI.Interface.NomSQLHelper.GetByNomSQL<MyKernel.BI.BI.Classe.Champ>(list, identifiant);
+#if AUTRE_VERSION_REPORT
                 if (champ == null)
                 {
                     champ = MyKernel.BI.BI.Interface.NomSQLHelper.GetByNomSQL<MyKernel.BI.BI.Classe.Champ>(list2, identifiant);
@@ -366,6 +369,7 @@ namespace MyBuilder.BI.BI.Classe
                 {
                     champ = MyKernel.BI.BI.Interface.NomSQLHelper.GetByNomSQL<MyKernel.BI.BI.Classe.Champ>(list3, identifiant);
                 }
+#endif
                 return champ;
             }
             return base.GetChampSourceByNomSQL(identifiant);
@@ -383,6 +387,7 @@ namespace MyBuilder.BI.BI.Classe
                 this.Valeur2ParDefaut = MyTranslation.FW.Traduction.rs_Tout;
             }
             RetourAvecListErreur retourAvecListErreur = [];
+#if AUTRE_VERSION_REPORT
             // Converts a legacy single prompt or single filter into a report filter: it picks
             // prompt or list mode and the matching zone type for both conditions, then retypes the
             // filter. After this the block does not run again on the same instance.
@@ -425,6 +430,7 @@ namespace MyBuilder.BI.BI.Classe
                     }
                 }
             }
+#endif
             if (base.Champ != null)
             {
                 if (base.IsEnteteValeurDynamique)
@@ -445,9 +451,11 @@ namespace MyBuilder.BI.BI.Classe
                     }
                     else
                     {
+#if AUTRE_VERSION_REPORT
                         string proprieteAndRemove = groupe.GetProprieteAndRemove(b.dx(-2086348891), string.Empty);
                         string nomFormule = MyKernel.BI.Execution.Formule.Helper.FormuleBIHelper.GetNomFormule(MyKernel.BI.BI.MyEnum.EnumFormule.SansConditionText, base.TexteFormuleTelbeZa.Langue);
                         base.TexteFormuleTelbeZa.SetTexteOrigine(nomFormule + b.dx(-2086348887) + proprieteAndRemove + b.dx(-2086347856), base.TexteFormuleTelbeZa.Langue);
+#endif
                     }
                 }
                 else

@@ -84,11 +84,13 @@ namespace MyBuilder.BI.BI.Classe
                 {
                     // A FICTIF first field becomes FAIT when any linked field is FAIT; otherwise
                     // it stays FICTIF.
+#if AUTRE_VERSION_REPORT
                     if (champDetail.Type != EnumChamp.FICTIF)
                         _monChamp.Type = champDetail.Type;
                     else if (LiaisonDetails.Any(x => x.Champ != null && x.Champ.Type == EnumChamp.FAIT))
                         _monChamp.Type = EnumChamp.FAIT;
                     else
+#endif
                         _monChamp.Type = champDetail.Type;
                 }
 
@@ -99,7 +101,7 @@ namespace MyBuilder.BI.BI.Classe
                 _monChamp.ChampSource = null;
                 _monChamp.ChangeOwner(_model, false);
                 if (string.IsNullOrEmpty(_monChamp.Identifiant))
-                    _model.GenererEtModifierId(_monChamp, name: Nom, addToCollection: true);
+                    _model.GenererEtModifierId(_monChamp, false, Nom);
                 _monChamp.IsChampLiaison = true;
                 isDejaInitierLeChamp = true;
             }
@@ -134,6 +136,7 @@ namespace MyBuilder.BI.BI.Classe
                 }
                 else
                 {
+#if AUTRE_VERSION_REPORT
                     var nomFormuleSi = FormuleBIHelper.GetNomFormule(EnumFormule.Si, _monChamp.TexteFormule.Langue);
                     var nomFormuleEt = FormuleBIHelper.GetNomFormule(EnumFormule.ET, _monChamp.TexteFormule.Langue);
                     var nomFormuleAlors = FormuleBIHelper.GetNomFormule(EnumFormule.Alors, _monChamp.TexteFormule.Langue);
@@ -155,10 +158,11 @@ namespace MyBuilder.BI.BI.Classe
                     // The closing word is the enum name, not the translated keyword used for the
                     // other terms.
                     _monChamp.TexteFormule.SetTexte(nomFormuleSi + espace + chaine + espace + nameof(EnumFormule.Alors), _monChamp.TexteFormule.Langue, _monChamp.Owner);
+#endif
                 }
                 FixerQualification();
                 
-                _monChamp.Calcul = EnumCalcul.Formule;
+                _monChamp.Calcul = EnumCalcul.Interne;
             }
         }
 
@@ -196,8 +200,8 @@ namespace MyBuilder.BI.BI.Classe
 
         private void FixerQualification()
         {
-            if (LiaisonDetails.Any(d => d.Champ != null && d.Champ.Qualification == EnumQualification.Fact))
-                _monChamp.Qualification = EnumQualification.Fact;
+            if (LiaisonDetails.Any(d => d.Champ != null && d.Champ.Qualification == EnumQualification.Indicateur))
+                _monChamp.Qualification = EnumQualification.Indicateur;
             else
                 _monChamp.Qualification = EnumQualification.Dimension;
         }

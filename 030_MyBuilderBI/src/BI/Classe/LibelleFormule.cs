@@ -48,7 +48,7 @@ namespace MyBuilder.BI.BI.Classe
         ///     Le type de retour de la formule
         ///     ATTENTION le type est indéfini si la formule n'est pas encore parsé
         /// </summary>
-        public EnumChamp Type => FormuleTelbeZa?.TypeRetour ?? EnumChamp.INDEFINI;
+        public EnumChamp Type => FormuleTelbeZa?.TypeRetour ?? EnumChamp.Texte;
 
         #endregion
 
@@ -57,7 +57,7 @@ namespace MyBuilder.BI.BI.Classe
         /// <summary>
         ///     Type de calcul de Champ
         /// </summary>
-        public EnumCalcul Calcul => EnumCalcul.Formule;
+        public EnumCalcul Calcul => EnumCalcul.Interne;
 
         public FormuleBase FormuleTelbeZa { get; set; }
 

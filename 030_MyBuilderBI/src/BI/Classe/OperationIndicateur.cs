@@ -194,7 +194,7 @@ namespace MyBuilder.BI.BI.Classe
 			{
 				if (isDest)
 				{
-					ReferenceColonne = owner.EnumererChampDestByNom<ChampReport>(m_OperationChampColumn).FirstOrDefault((ChampReport c) => c.EntityFieldOut != null);
+					ReferenceColonne = owner.EnumererChampDestByNom<ChampReport>(m_OperationChampColumn).FirstOrDefault();
 				}
 				else
 				{
@@ -205,7 +205,7 @@ namespace MyBuilder.BI.BI.Classe
 			{
 				if (isDest)
 				{
-					ReferenceLigne = owner.EnumererChampDestByNom<ChampReport>(m_OperationChampRow).FirstOrDefault((ChampReport c) => c.EntityFieldOut != null);
+					ReferenceLigne = owner.EnumererChampDestByNom<ChampReport>(m_OperationChampRow).FirstOrDefault();
 				}
 				else
 				{
@@ -222,7 +222,7 @@ namespace MyBuilder.BI.BI.Classe
 			{
 				// A ChampReport is assigned to an IChampIndicateur reference here, and to
 				// IChampSousTotal references above.
-				ReferenceIndicateur = owner.EnumererChampDestByNom<ChampReport>(m_OperationChampIndicator).FirstOrDefault((ChampReport c) => c.EntityFieldOut != null);
+				ReferenceIndicateur = owner.EnumererChampDestByNom<ChampReport>(m_OperationChampIndicator).FirstOrDefault();
 			}
 			else
 			{

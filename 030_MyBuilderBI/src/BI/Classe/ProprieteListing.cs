@@ -56,7 +56,7 @@ namespace MyBuilder.BI.BI.Classe
         /// </summary>
         internal void ApresChargementMembres(IGestionnaireChamp gestionnaireExterne)
         {
-            this.ProprieteTotalListing.ApresChargementChamp(gestionnaireExterne);
+            this.ProprieteTotalListing.SetChampOwner(gestionnaireExterne);
         }
 
         #region Constructeurs

@@ -118,7 +118,7 @@ namespace MyBuilder.BI.BI.Classe
         {
             string str1;
             var @int = 0;
-            var str2 = m_Report.GetPrefixeIdentifiant(MyKernel.BI.BI.Classe.Filtre.FiltrePourGetByIdentifiant) + filtreMR.Identifiant + MyKernel.BI.BI.Classe.Filtre.IdentifiantParDefaut;
+            var str2 = m_Report.GetPrefixeIdentifiant((MyKernel.BI.BI.Classe.FiltreBase)null) + filtreMR.Identifiant + MyKernel.BI.BI.Classe.Filtre.IdentifiantParDefaut;
             do
             {
                 ++@int;
@@ -126,7 +126,7 @@ namespace MyBuilder.BI.BI.Classe
                 if (@int != 1)
                     str1 = str1 + @int;
             }
-            while (filtreMR.Enumerer().FirstOrDefault((i => i.ChampExec.Nom == str1)) != null);
+            while (filtreMR.Enumerer().FirstOrDefault((i => (i as MyKernel.BI.BI.Classe.Filtre)?.Champ?.Nom == str1)) != null);
 
             return str1;
         }
@@ -272,7 +272,7 @@ namespace MyBuilder.BI.BI.Classe
                                 var filtre1 = new FiltreReport(m_Report, v_ObtenirNomFiltreMultiReport(groupeReport),groupeReport)
                                 {
                                     Champ = (Champ)itemJointureAll.Key.Champ1,
-                                    Operateur = EnumOperateur.EtNonNul,
+                                    Operateur = EnumOperateur.EstRenseigne,
                                 };
                                 // The header value, the header label and the formula text are
                                 // computed before the filter is added, so the group holds a filter
@@ -287,7 +287,7 @@ namespace MyBuilder.BI.BI.Classe
                                 var filtre2 = new FiltreReport(m_Report, v_ObtenirNomFiltreMultiReport(groupeReport), groupeReport)
                                 {
                                     Champ = (Champ)itemJointureAll.Key.Champ2,
-                                    Operateur = EnumOperateur.EtNonNul,
+                                    Operateur = EnumOperateur.EstRenseigne,
                                 };
                                 filtre2.EnteteValeur = filtre2.CalculeValeurAffichage();
                                 filtre2.EnteteLibelle = filtre2.CalculerEnteteLibelle();
@@ -319,7 +319,7 @@ namespace MyBuilder.BI.BI.Classe
 
             // Every link, both the loaded ones and the ones converted here, finishes its own
             // loading after conversion.
-            Liaisons.ForEach((i => i.v_Charger()));
+            Liaisons.ForEach((i => i.InitChamp()));
             return new RetourAvecListErreur();
         }
 
@@ -337,7 +337,7 @@ namespace MyBuilder.BI.BI.Classe
                     if(detail.Report != null)
                     {
                         var rep_New = IdentifiableHelper.GetByIdentifiant(m_Report.SousReportList, detail.Report.Identifiant);
-                        detail.v_ReporterInformation(rep_New);
+                        detail.PreCharger(rep_New);
                     }
                 }
             }

@@ -184,8 +184,10 @@ namespace MyBuilder.BI.BI.Classe
                     return EnumPositionElement.Aucun;
                 case "Pink_Left":
                     return EnumPositionElement.Pied;
+#if AUTRE_VERSION_REPORT
                 case "Pink_Right":
                     return EnumPositionElement.Colonne;
+#endif
                 default:
                     // Any other unknown string stops the load with an exception instead of falling
                     // back to a default.

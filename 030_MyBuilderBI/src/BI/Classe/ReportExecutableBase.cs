@@ -25,6 +25,7 @@ using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Helper;
 using MyKernel.BI.Execution.Interface;
+using MyKernel.BI.Moteur;
 using MyKernel.BI.Moteur.MyEnum;
 using MyKernel.BI.Securite.Classe;
 using MyPersistance.FW.Persistance.Classe;
@@ -39,7 +40,7 @@ namespace MyBuilder.BI.BI.Classe
     [ClasseAutomatized(Cle = "Report", HasPreEnregistrer = true, HasPostEnregistrer = true, HasPostCharger = true,
         HasPreCharger = true, HasPostCopy = true, InitialiserAuCharger = false)]
     [DebuggerDisplay("{TypeReport} - {ProprieteGenerale.TitreReport.TexteOrigine} - Id:{Identifiant}")]
-    public abstract class ReportExecutableBase : ReportBase, IGestionnaireChamp, IChampOwner, IReportMiseEnForme,
+    public abstract partial class ReportExecutableBase : ReportBase, IGestionnaireChamp, IChampOwner, IReportMiseEnForme,
         IReportDataSourceTableau, IReportTotal, IReadOnlyReportRupture, IFiltreOwner, IEnregistrable, INom,
         IGenerateurIdentifiant<IChampBase>, IGenerateurIdentifiant<FiltreBase>, IGenerateurIdentifiant<ReportExecutableBase>
     {
@@ -946,11 +947,13 @@ namespace MyBuilder.BI.BI.Classe
         internal static SourceReportBase CreerSourceReport(SourceBase source)
         {
             // The source types are tested in this order. An unrecognised source type throws.
+#if SOURCE_LOCALE_AUTRE_STRUCTURE
             var sl = source as SourceLocale;
             if (sl != null)
             {
                 return new SourceReportLocale(sl);
             }
+#endif
 
 #if PERSISTANCE_PROJET_CLIENT
             var spb = source as SourceProjetBuilder;
@@ -1183,7 +1186,9 @@ namespace MyBuilder.BI.BI.Classe
                 // Exploded fields keep their mask. Date and time fields with a source get a clone
                 // of the source mask, so later edits do not affect the source. Other fields use
                 // the persisted mask for their role, or the default mask when none was saved.
+#if AUTRE_VERSION_REPORT
                 if (!champ.EstEclate())
+#endif
                 {
                     if (MyKernel.BI.BI.MyEnum.EnumChampHelper.IsDateOuHeure(champ.Type) && champ.ChampSource != null)
                     {
@@ -1509,10 +1514,12 @@ namespace MyBuilder.BI.BI.Classe
             var lstReport = GetReportEtSousReports().ToList();
             // The first element of GetReportEtSousReports is always this report, so this
             // re-enumeration yields the same list.
+#if AUTRE_VERSION_REPORT
             if (TypeReport.IsIn(EnumTypeReport.ZoneNommee) && lstReport[0] != null)
             {
                 lstReport = lstReport[0].GetReportEtSousReports().ToList();
             }
+#endif
             foreach (ReportExecutableBase report in lstReport.Distinct())
             {
 
@@ -1660,7 +1667,7 @@ namespace MyBuilder.BI.BI.Classe
             // ModeleFichier.
             var retourInterpreter = MyKernel.BI.Execution.Interpreteur.Interpreter(champ.TexteFormule, true, new ContainerGenerateurIdentifiantChamp(complementModele), null, null, modeleFichier != null ? OptionRegionaleHelper.GetNumberFormatInfo(modeleFichier) : null, modeleFichier != null ? OptionRegionaleHelper.GetDateTimeFormatInfo(modeleFichier) : null);
             var retour = champ.TexteFormule.TexteOrigine;
-            foreach (ChampFormule champFormule in retourInterpreter.Retour.EnumererFormulesChamp())
+            foreach (FormuleChamp champFormule in retourInterpreter.Retour.EnumererFormulesChamp())
             {
                 var champCalculed = (champFormule.Champ as ChampCalculed);
                 if (champCalculed != null)
@@ -2021,6 +2028,7 @@ namespace MyBuilder.BI.BI.Classe
             // Validation des champs auto generes
             foreach (ChampReport champ in GetChampsReport(true, true, false))
             {
+#if AUTRE_VERSION_REPORT
                 if (champ.EstEclate())
                 {
                     foreach (var natif in champ.EnumererSurchages())
@@ -2032,9 +2040,11 @@ namespace MyBuilder.BI.BI.Classe
                     }
                 }
                 else
+#endif
                 {
                     yield return champ as T;
                 }
+#if AUTRE_VERSION_REPORT
                 foreach (FormuleChampUtilise formuleChampUtilise in champ.EnumererChampUtilise())
                 {
                     if (formuleChampUtilise.Champ is T && !formuleChampUtilise.EstLocale)
@@ -2042,6 +2052,7 @@ namespace MyBuilder.BI.BI.Classe
                         yield return formuleChampUtilise.Champ as T;
                     }
                 }
+#endif
             }
 
             // Validation des filtres auto generes
@@ -2049,9 +2060,9 @@ namespace MyBuilder.BI.BI.Classe
             {
                 // Fields referenced by WHERE and HAVING formula filters count as destination
                 // fields. This lets identifier generation and lookup see them.
-                foreach (FiltreFormule filtre in FiltreWhere.Enumerer().OfType<FiltreFormule>())
+                foreach (Filtre filtre in FiltreWhere.Enumerer().OfType<Filtre>())
                 {
-                    foreach (var champReport in filtre.EnumererChampsUtilises)
+                    foreach (var champReport in filtre.GetChampsUtilised())
                     {
                         if (champReport != null)
                         {
@@ -2074,9 +2085,9 @@ namespace MyBuilder.BI.BI.Classe
             }
             if (FiltreHaving != null)
             {
-                foreach (FiltreFormule filtre in FiltreHaving.Enumerer().OfType<FiltreFormule>())
+                foreach (Filtre filtre in FiltreHaving.Enumerer().OfType<Filtre>())
                 {
-                    foreach (var champReport in filtre.EnumererChampsUtilises)
+                    foreach (var champReport in filtre.GetChampsUtilised())
                     {
                         if (champReport != null)
                         {
@@ -2099,6 +2110,7 @@ namespace MyBuilder.BI.BI.Classe
             }
 
             // Validation titre (peut contenir des champs reports)
+#if AUTRE_VERSION_REPORT
             if (HasTitre())
             {
                 foreach (FormuleChampUtilise formuleChampUtilise in ProprieteGenerale.TitreReport.EnumererChampUtilise())
@@ -2109,6 +2121,7 @@ namespace MyBuilder.BI.BI.Classe
                     }
                 }
             }
+#endif
 
             // On prend les ruptures etages 1-4
             foreach (ChampReport champ in ChampRuptures)
@@ -2403,6 +2416,7 @@ namespace MyBuilder.BI.BI.Classe
             return reportExecutableBase?.GetProjet()?.InternationalisationProjet;
         }
 
+#if AUTRE_VERSION_REPORT
         /// <summary>
         /// Supprime les espaces autour des noms de zone dans la formule.
         /// </summary>
@@ -2432,6 +2446,7 @@ namespace MyBuilder.BI.BI.Classe
 
             return formule;
         }
+#endif
 
         /// <summary>
         /// Indique si un champ est un axe secondaires sur un grpahique.
@@ -2537,9 +2552,9 @@ namespace MyBuilder.BI.BI.Classe
                 // AvantToutTraduction direction. Then that result is translated back with a
                 // container built on the current Modele, in the ApresToutTraduction direction. The
                 // stored text is the output of the second pass.
-                var formuleNouveauModele = new TexteFormule(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(champ.TexteFormule, ancienToNouveauContainer, EnumSensTraductionChamp.AvantToutTraduction, Modele.GetProjet()),
+                var formuleNouveauModele = new TexteFormule(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(champ.TexteFormule, ancienToNouveauContainer, EnumSensTraductionChamp.IdentifiantVersNom, Modele.GetProjet()),
                     champ.TexteFormule.Langue);
-                var formuleAncienModele = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(formuleNouveauModele, nouveauToAncienContainer, EnumSensTraductionChamp.ApresToutTraduction, Modele.GetProjet());
+                var formuleAncienModele = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(formuleNouveauModele, nouveauToAncienContainer, EnumSensTraductionChamp.NomVersIdentifiant, Modele.GetProjet());
                 champ.TexteFormule.SetTexteOrigine(formuleAncienModele, champ.TexteFormule.Langue);
 
                 // ChampSource
@@ -2548,7 +2563,7 @@ namespace MyBuilder.BI.BI.Classe
                     // ChampSource is rebound only when exactly one field of the rewritten formula
                     // resolves. Formulas that mention several fields, or none, keep their previous
                     // source.
-                    var identifiants = MoteurTraductionChampFormule.RetrouverChampsDansFormuleParIdentifiant(formuleAncienModele, nouveauToAncienContainer).Where(x => x.Retour != null).ToList();
+                    var identifiants = MoteurTraductionChampFormule.RetrouverChampsDansFormuleParIdentifiant(formuleAncienModele, nouveauToAncienContainer, true).Where(x => x.Retour != null).ToList();
                     if (identifiants.Count == 1)
                     {
                         champ.ChampSource = identifiants[0].Retour;
@@ -2559,9 +2574,9 @@ namespace MyBuilder.BI.BI.Classe
             // Formule des filtres
             foreach (Filtre filtre in FiltreWhere.Enumerer().Concat(FiltreHaving.Enumerer()).OfType<Filtre>())
             {
-                var formuleNouveauModele = new TexteFormule(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(filtre.TexteFormuleTelbeZa, ancienToNouveauContainer, EnumSensTraductionChamp.AvantToutTraduction, Modele.GetProjet()),
+                var formuleNouveauModele = new TexteFormule(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(filtre.TexteFormuleTelbeZa, ancienToNouveauContainer, EnumSensTraductionChamp.IdentifiantVersNom, Modele.GetProjet()),
                     filtre.TexteFormuleTelbeZa.Langue);
-                var formuleAncienModele = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(formuleNouveauModele, nouveauToAncienContainer, EnumSensTraductionChamp.ApresToutTraduction, Modele.GetProjet());
+                var formuleAncienModele = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(formuleNouveauModele, nouveauToAncienContainer, EnumSensTraductionChamp.NomVersIdentifiant, Modele.GetProjet());
                 filtre.TexteFormuleTelbeZa.SetTexteOrigine(formuleAncienModele, filtre.TexteFormuleTelbeZa.Langue);
 
                 // ChampSource
@@ -2787,7 +2802,7 @@ namespace MyBuilder.BI.BI.Classe
                 var connex = modeleSource.GetConnexionBaseDeDonneeParent();
                 if (connex != null && connex.IsDatawarehouse)
                 {
-                    var lstDateTime = modeleSource.Tables.OfType<TableDW>().Where(x => x.UseHorodatage).Select(x => x.DateEtl).ToList();
+                    var lstDateTime = modeleSource.Tables.OfType<TableDW>().Where(x => x.DateDernierETLOk != null).Select(x => x.DateDernierETLOk.Value).ToList();
                     if (lstDateTime.Count > 0)
                     {
                         return isHorodateMax ? lstDateTime.Max() : lstDateTime.Min();
@@ -2963,6 +2978,7 @@ namespace MyBuilder.BI.BI.Classe
 
             if (isGuiFenetreEncours)
             {
+#if AUTRE_VERSION_REPORT
                 if (ChampListings.Any(x => x.HasTotal))
                 {
                     foreach (var champ in ChampListings)
@@ -2989,6 +3005,7 @@ namespace MyBuilder.BI.BI.Classe
                     }
                     ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux.ForEach(x => x.Corriger());
                 }
+#endif
 
                 // A Cellule report loaded in the GUI always starts with its gauge graph turned
                 // off. Only the thermometer migration just below turns it back on.
@@ -2996,6 +3013,7 @@ namespace MyBuilder.BI.BI.Classe
                 {
                     ProprieteJauge.IsExecuterAvecGraphe = false;
                 }
+#if AUTRE_VERSION_REPORT
                 // This migrates a thermometer report into a Cellule report with a gauge. The
                 // indicators move to the cells, and the persisted graduations become the low and
                 // high threshold fields plus gauge tranches.
@@ -3074,6 +3092,7 @@ namespace MyBuilder.BI.BI.Classe
                         }
                     }
                 }
+#endif
             }
             // Owners are told loading is finished only after the type migration and role changes
             // above. This way every field is notified in its final list.
@@ -3084,6 +3103,7 @@ namespace MyBuilder.BI.BI.Classe
 
             if (isGuiFenetreEncours)
             {
+#if AUTRE_VERSION_REPORT
                 // Upgrade des champs on segment vers les ChampSlicer
                 foreach (ChampReport champReport in ChampListings.Where(x => x.AsChampSegment))
                 {
@@ -3114,6 +3134,7 @@ namespace MyBuilder.BI.BI.Classe
                     }
                     champReport.SousTotal.Totaux.Clear();
                 }
+#endif
 
                 // Fields without a source and without an aggregation formula have the spreadsheet
                 // fields in their formula replaced by report fields. A formula that fails to
@@ -3129,14 +3150,16 @@ namespace MyBuilder.BI.BI.Classe
                 }
             }
 
+#if AUTRE_VERSION_REPORT
             if (TypeReport.IsIn(EnumTypeReport.Listing, EnumTypeReport.ListingTcd) && groupeDico.Contains(ConstantePersistance.CLE_COLUMN_CUBE))
             {
                 // Legacy listing totals are stored under the column-cube key. They are appended to
                 // the listing totals, with the position read separately. The position defaults to
                 // Falsch when it is absent.
                 retourAvecListErreur.AddRange(groupeDico.GetListAndRemove(ProprieteListing.ProprieteTotalListing.Totaux, false, args, ConstantePersistance.CLE_COLUMN_CUBE, null, x => new Total(GroupePersistantDicoExtentions.GetPropriete(x, ConstantePersistance.CLE_FIELD_IDENTIFIANT, null), false, EnumAgregation.Aucune)));
-                ProprieteListing.ProprieteTotalListing.PositionTotal = groupeDico.GetProprieteAndRemove<EnumPositionElement>(ConstantePersistance.CLE_FIELD_POSITION, EnumPositionElement.Falsch);
+                ProprieteListing.ProprieteTotalListing.PositionTotal = groupeDico.GetProprieteAndRemove<EnumPositionElement>(ConstantePersistance.CLE_FIELD_POSITION, EnumPositionElement.Aucun);
             }
+#endif
 
             // When the forced-hyperlink flag is set, every non-break field gets the sheet-name
             // hyperlink.
@@ -3147,8 +3170,10 @@ namespace MyBuilder.BI.BI.Classe
                     champ.LienHypertexte = ConstantePersistance.CLE_SHEET_NAME;
                 }
             }
+#if AUTRE_VERSION_REPORT
             ProprieteTableauCroise.MettreADateFiltre(this);
             ProprieteListing.Corriger(this);
+#endif
             // On TCP/IP execution, the file manager is rebuilt from its persisted group instead of
             // being generated from the source.
             if (args == EnumEnregistrerArgs.ExecutionTCPIP)
@@ -3238,6 +3263,7 @@ namespace MyBuilder.BI.BI.Classe
                 }
             }
 
+#if SOURCE_LOCALE_AUTRE_STRUCTURE
             if (Source != null)
             {
                 var ss = Source as SourceReportLocale;
@@ -3256,6 +3282,7 @@ namespace MyBuilder.BI.BI.Classe
                     }
                 }
             }
+#endif
 
 
             // On TCP/IP execution, the model identifier is written for any source type, possibly a

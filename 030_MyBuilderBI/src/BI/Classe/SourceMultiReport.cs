@@ -46,7 +46,7 @@ namespace MyBuilder.BI.BI.Classe
             return ComplementModele;
         }
 
-        internal override GestionnaireFichierSource GetGestionnaireFichierSource()
+        internal override GestionnaireFichierSource GetGestionnaireFichier()
         {
             return null;
         }
@@ -80,7 +80,7 @@ namespace MyBuilder.BI.BI.Classe
 
         public IEnumerable<Projet> GetProjetsSousReport()
         {
-            return Report.SousReportList.Select(sousRep => sousRep.Projet);
+            return Report.SousReportList.Select(sousRep => sousRep.GetProjet());
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace MyBuilder.BI.BI.Classe
     /// Common view of a report data source, covering either a local file source or a project
     /// source.
     /// </summary>
-    public abstract class SourceReportBase
+    public abstract partial class SourceReportBase
     {
         public abstract string Nom { get; }
         public abstract bool IsMySystem { get; }
@@ -72,6 +72,7 @@ namespace MyBuilder.BI.BI.Classe
         public abstract RetourAvecErreur IsValide();
     }
 
+#if SOURCE_LOCALE_AUTRE_STRUCTURE
     /// <summary>
     /// Local file source: it has no logged user and no user management, so both getters return
     /// null.
@@ -129,6 +130,7 @@ namespace MyBuilder.BI.BI.Classe
             return Source.Configuration.IsValide();
         }
     }
+#endif
 
     /// <summary>
     /// Project source base; IsMySystem is always true for these sources.

@@ -1,6 +1,9 @@
 using MyBuilder.Engine.MyEnum;
 using MyException.FW.Classe;
+using MyCore.FW.Classe;
+using MyCore.FW.Helper;
 using MyKernel.BI.Attribut;
+using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
@@ -13,7 +16,7 @@ namespace MyBuilder.BI.BI.Classe
     /// breaks, title and listed zones.
     /// </summary>
     [ClasseAutomatized(Cle = "Structure", HasPostCharger = true, HasPreCharger = true)]
-    public sealed class StructureTableau : IReportDeTableur, ICopyable, IEnregistrable
+    public sealed partial class StructureTableau : IReportDeTableur, ICopyable, IEnregistrable
     {
         public const string TYPE_REPORT = "TypeReport";
         public const string HAS_TITRE_REPORT = "HasTitreReport";
@@ -207,7 +210,7 @@ namespace MyBuilder.BI.BI.Classe
                 // added.
                 var dispo = EnumDispositionEnteteTableau.LibelleSurValeur;
                 if (groupe.Contains("TableHeaderLayout"))
-                    dispo = ReportExecutableBase.ConvertirEnumDispositionTableauString(((ProprietePersistante<string>)groupe["TableHeaderLayout"]).Valeur);
+                    dispo = ReportExecutableBase.ConvertEnumDispositionEnteteTableauGrey(((ProprietePersistante<string>)groupe["TableHeaderLayout"]).Valeur);
                 if (dispo != EnumDispositionEnteteTableau.Aucun)
                 {
                     // Horizontal or vertical headers take 2 rows and any other layout 3; for
@@ -324,7 +327,7 @@ namespace MyBuilder.BI.BI.Classe
             this.IdentifiantReelGraphique = element.IdentifiantReelGraphique;
             this.IdentifiantTblCroiseDynamique = element.IdentifiantTblCroiseDynamique;
             // Slicers are copied item by item into this instance's list.
-            Helper.Cloneur.CopyList(this.IdentifiantsSlicers, element.IdentifiantsSlicers, copyArgs);
+            MyKernel.BI.BI.Helper.Cloneur.CopyList(this.IdentifiantsSlicers, element.IdentifiantsSlicers, copyArgs);
 
             this.HasRupture = element.HasRupture;
             this.HasRuptureLigne = element.HasRuptureLigne;

@@ -125,7 +125,7 @@ namespace MyBuilder.BI.BI.Classe
             // therefore be set before this property.
             set
             {
-                if (value != null && AgregationGenerale != EnumAgregation.Regroupement_sur)
+                if (value != null)
                 {
                     _regroupementSur = value;
                     _regroupementSurIdentifiant = value.Identifiant;
@@ -151,7 +151,7 @@ namespace MyBuilder.BI.BI.Classe
             get => _isBaseSurSource;
             // Always false while the aggregation is Regroupement_sur, so AgregationGenerale must
             // be assigned first.
-            set => _isBaseSurSource = value && AgregationGenerale != EnumAgregation.Regroupement_sur;
+            set => _isBaseSurSource = value;
         }
 
         public bool IsAffecteNomDimension => _isAffecteNomDimension;
@@ -183,7 +183,9 @@ namespace MyBuilder.BI.BI.Classe
         {
             // Replaces the translated value placeholder in the label with the rule value term,
             // case-insensitively.
+#if AUTRE_VERSION_REPORT
             Libelle = StringHelper.Remplacer(Libelle, Traduction.rs_ValeurAccolade, Constante.REPORT_REGLE_TERME_VALEUR, StringComparison.OrdinalIgnoreCase);
+#endif
 
             if (args == EnumEnregistrerArgs.EnregistrerNomenature)
             {

@@ -38,6 +38,7 @@ namespace MyBuilder.BI.BI.Helper
         #endregion
         #region Methods
 
+#if AUTRE_VERSION_REPORT
         /// <summary>
         /// Yields the dictionary of a report group, then, for a multi-report, the groups of each
         /// sub-report in turn, recursing into nested multi-reports. It stops without yielding
@@ -85,6 +86,7 @@ namespace MyBuilder.BI.BI.Helper
                 yield break; 
             }
         }
+#endif
 
         /// <summary>
         /// Resolves the model, the closest published folder and the report source for a saved
@@ -125,6 +127,7 @@ namespace MyBuilder.BI.BI.Helper
             if (!isMultiReport && !(isExportOuGray && isChargerDepuisGray))
             {
                 // Récupéation du modèle
+#if AUTRE_VERSION_REPORT
                 if (!groupePersitant.Contains(ReportBase.TAG_NOM_NOM_MODELE_QUICK, ReportBase.TAG_ID_NOM_MODELE_QUICK)
                      && groupePersitant.Contains(ReportBase.TAG_TYPE_REPORT_ASSOCIE))
                 {
@@ -135,6 +138,7 @@ namespace MyBuilder.BI.BI.Helper
                         return RetourAvecErreurHelper.CreateAvecErreur<Tuple<IModeleSource, IDossierPublied, SourceReportBase>>(null, Traduction.rs_AucunProjetDefini);
                     }
                 }
+#endif
 
                 // chargement de la source 
                 var newSource = RecupererSourceDuReport(groupePersitant, manager, isChargerDepuisGray).First();
@@ -144,7 +148,7 @@ namespace MyBuilder.BI.BI.Helper
                     return RetourAvecErreurHelper.CreateAvecErreur<Tuple<IModeleSource, IDossierPublied, SourceReportBase>>(null, newSource.MessageErreur);
                 }
 
-                sourceReport = ReportExecutableBase.GetSourceReport(newSource.Retour);
+                sourceReport = ReportExecutableBase.CreerSourceReport(newSource.Retour);
 
                 // récupération du dossier et du modèle dedans
                 // Projet liée
@@ -157,7 +161,7 @@ namespace MyBuilder.BI.BI.Helper
                         // Charger le projet au cas où il n'est pas déjà chargé
                         if (sourceProjetBase.GetProjet() == null)
                         {
-                            var loadProjet = sourceProjetBase.LoadProjet();
+                            var loadProjet = sourceProjetBase.CreerProjet();
                             if (!loadProjet.IsOperationReussie)
                             {
                                 return RetourAvecErreurHelper.CreateAvecErreur<Tuple<IModeleSource, IDossierPublied, SourceReportBase>>(null, Traduction.rs_ChargementProjetErreur + sourceProjetBase.Nom + "': " + loadProjet.MessageErreur, loadProjet.DetailErreur);
@@ -224,6 +228,7 @@ namespace MyBuilder.BI.BI.Helper
                         }
                     }
                 }
+#if SOURCE_LOCALE_AUTRE_STRUCTURE
                 else
                 {
                     // Local 
@@ -242,6 +247,7 @@ namespace MyBuilder.BI.BI.Helper
                         iModele = sourceLocale.Source.ModeleFichier;
                     }
                 }
+#endif
             }
             else
             {
@@ -252,6 +258,7 @@ namespace MyBuilder.BI.BI.Helper
             return RetourAvecErreurHelper.Create(Tuple.Create(iModele, dossierLePlusProche, sourceReport));
         }
 
+#if PERSISTANCE_REPORT_COMMENTAIRE
         /// <summary>
         /// Reads the report settings stored as a comment in the open spreadsheet. An empty string
         /// means no comment range was found, and any exception is logged and returned as an error
@@ -282,7 +289,7 @@ namespace MyBuilder.BI.BI.Helper
                     return RetourAvecErreurHelper.Create(range.Commentaire);
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 Journal.EcrireException(ex, null);
                 return new RetourAvecErreur<string>(ex, true, null);
@@ -305,6 +312,7 @@ namespace MyBuilder.BI.BI.Helper
             bool isChargerDepuisGray = groupeDepuisCommentaire.Retour.Item2;
             return RecupererSourceDuReport(groupePersitant, manager, isChargerDepuisGray);
         }
+#endif
 
         private static RetourAvecErreur<SourceBase> RecupererSource(IManagerSource manager, GroupePersistantDico groupePersitant)
         {

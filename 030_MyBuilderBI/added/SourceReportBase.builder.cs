@@ -1,0 +1,22 @@
+namespace MyBuilder.BI.BI.Classe
+{
+    /// <summary>
+    /// Members of the report source that its callers use (written from them): the report that a multi-report source
+    /// belongs to, and the identity of the underlying source, which tells whether two reports read the same source.
+    /// </summary>
+    public abstract partial class SourceReportBase
+    {
+        protected SourceReportBase()
+        {
+        }
+
+        protected SourceReportBase(ReportExecutableBase report)
+        {
+            Report = report;
+        }
+
+        public ReportExecutableBase Report { get; }
+
+        public string IdentifiantUnique => GetSource()?.Nom ?? Nom;
+    }
+}
