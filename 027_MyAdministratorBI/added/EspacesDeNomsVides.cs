@@ -4,3 +4,5 @@ namespace MyAdministratorService.Abstraction { }
 namespace MyIdentityProvider.Service.Abstraction { }
 namespace MyKernel.BI.Securite.MyEnum { }
 namespace MyIdentity.BI.MyLicence.Abstraction.Interface { }
+namespace MyKernel.BI.MyManager.Dto_s { }
+namespace MyKernel.BI.BI.InitCopy { }

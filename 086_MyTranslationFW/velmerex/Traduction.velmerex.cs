@@ -7,5 +7,13 @@ namespace MyTranslation.FW
         /// nuancier, formaté avec son numéro).
         /// </summary>
         public static string rs_Color1Num => GetRessource(nameof(rs_Color1Num), string.Empty);
+
+        /// <summary>
+        /// Lus par leur nom dans les ressources de traduction (appelés par MyAdministrator.BI : le bilan d'un import de
+        /// groupes, formaté avec le nombre d'utilisateurs et la licence).
+        /// </summary>
+        public static string rs_XUtilisateursYSontEnAttenteActivation => GetRessource(nameof(rs_XUtilisateursYSontEnAttenteActivation), string.Empty);
+
+        public static string rs_XUtilisateursYOntEteDesactived => GetRessource(nameof(rs_XUtilisateursYOntEteDesactived), string.Empty);
     }
 }

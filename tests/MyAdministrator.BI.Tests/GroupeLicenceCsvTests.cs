@@ -19,7 +19,7 @@ namespace MyAdministrator.BI.Tests
         /// <summary>Reads the data rows of a CSV file as the licence-group import takes them: split on the semicolon, then normalised by the structure.</summary>
         private static List<List<string>> LireLignesImport(string chemin)
         {
-            List<List<string>> lignes = File.ReadAllLines(chemin).Skip(1).Select(l => l.Split(C.PointVirgule).ToList()).ToList();
+            List<List<string>> lignes = File.ReadAllLines(chemin).Skip(1).Select(l => l.Split(';').ToList()).ToList();
             Directory.Delete(Path.GetDirectoryName(chemin)!, true);
             lignes.ForEach(StructureGroupeLicence.Singleton.NormalizeValues);
             return lignes;
@@ -38,15 +38,15 @@ namespace MyAdministrator.BI.Tests
 
             string[] lues = File.ReadAllLines(chemin);
             Directory.Delete(Path.GetDirectoryName(chemin)!, true);
-            // ExportCsv joins the cells of a row with C.Saut: each cell stands on its own line.
-            Assert.Equal(StructureGroupeLicence.Singleton.GetStructure().Select(c => c.Libelle).Concat(["Ventes", "1", "0", "0", "0", "0", "1"]), lues);
+            // One line for the headers, one per group, the cells separated by the semicolon that the import splits on.
+            Assert.Equal([string.Join(';', StructureGroupeLicence.Singleton.GetStructure().Select(c => c.Libelle)), "Ventes;1;0;0;0;0;1"], lues);
         }
 
         [Fact]
         public void GroupeDeLicencesLuDepuisSonCsv()
         {
             string chemin = CheminTemporaire();
-            File.WriteAllLines(chemin, [string.Join(C.PointVirgule, StructureGroupeLicence.Singleton.GetStructure().Select(c => c.Libelle)), "  Ventes ;x;.;;True;false;X"]);
+            File.WriteAllLines(chemin, [string.Join(';', StructureGroupeLicence.Singleton.GetStructure().Select(c => c.Libelle)), "  Ventes ;x;.;;True;false;X"]);
 
             List<string> ligne = Assert.Single(LireLignesImport(chemin));
 

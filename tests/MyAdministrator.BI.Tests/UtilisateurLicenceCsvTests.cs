@@ -21,7 +21,7 @@ namespace MyAdministrator.BI.Tests
             using (FileStream flux = File.Create(chemin))
                 new ExportCsv<StructureUtilisateurLicence, UtilisateurSysteme>(StructureUtilisateurLicence.Singleton, [utilisateur]).Exporter(flux);
 
-            string[] valeurs = File.ReadAllLines(chemin).Skip(StructureUtilisateurLicence.Singleton.GetStructure().Count).ToArray();
+            string[] valeurs = File.ReadAllLines(chemin)[1].Split(';');
             File.Delete(chemin);
             // Login, name, first name, e-mail, no password, AD, active, then the licences: only the rented Viewer one (its group's).
             Assert.Equal(["ana", "Durand", "Ana", "ana@exemple.test", "", "0", "1", "0", "0", "0", "0", "1", "0", "0"], valeurs);

@@ -16,7 +16,7 @@ namespace MyAdministrator.BI.Classe;
 /// properties come only from InitialiserFrom.
 /// </summary>
 [ClasseAutomatized(Cle = "Account")]
-public sealed class ComptePresentation : IEnregistrable, ICopyable
+public sealed partial class ComptePresentation : IEnregistrable, ICopyable
 {
     private int _Id;
     private string _CleLicence;

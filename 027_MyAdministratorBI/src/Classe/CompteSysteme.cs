@@ -95,7 +95,7 @@ public sealed class CompteSysteme
         foreach (var userDto in usersDto)
         {
             var user = users.First(x => x.Id == userDto.Id);
-            var groupesOfUser = userDto.Groupes.Select(x => groupes.First(y => y.Id == x.Id)).Where(x => x is not UnknownUserSysteme);
+            var groupesOfUser = userDto.Groupes.Select(x => groupes.First(y => y.Id == x.Id)).Where(x => x is not null);
             user.Groupes.AddRange(groupesOfUser);
         }
 
@@ -103,7 +103,7 @@ public sealed class CompteSysteme
         foreach (var groupeDto in groupesDto)
         {
             var groupe = groupes.First(x => x.Id == groupeDto.Id);
-            var usersOfGroup = groupeDto.Users.Select(x => users.First(y => y.Id == x.Id)).Where(x => x is not UnknownUserSysteme);
+            var usersOfGroup = groupeDto.Users.Select(x => users.First(y => y.Id == x.Id)).Where(x => x is not null);
             groupe.Utilisateurs.AddRange(usersOfGroup);
         }
     }

@@ -339,7 +339,7 @@ namespace MyAdministrator.BI.Classe
         {
             // New users are added to the account in memory, so later lookups in the same import
             // find them.
-            account.Utilisateurs.Add(utilisateurSysteme);
+            if (!account.Utilisateurs.Contains(utilisateurSysteme)) account.Utilisateurs.Add(utilisateurSysteme); // ImportGroupeLicenceHelper, its caller, has already added it to the account
         }
 
         public override RetourAvecListErreur VerifierEtTransformerLignes(List<List<string>> lignes)
@@ -376,7 +376,7 @@ namespace MyAdministrator.BI.Classe
                 using var identityProviderClient = new ServiceIdentityProviderClient(_ConfigurationServeur, account.ConfigurationIdentityProvider, new ServiceIdentityProviderCallBackBouchon());
 
                 // Only failed existence checks are kept, and each one becomes an import error.
-                var resultExist = identityProviderClient.VerifierExistenceGroupes(listProcessedIdentityProvider).Where(o => !o.IsOperationReussie).ToList();
+                var resultExist = identityProviderClient.VerifierExistenceGroupes(listProcessedIdentityProvider).Erreurs.Where(o => !o.IsOperationReussie).ToList();
                 result.AddRange(resultExist);
                 // Groups are fetched only when every name exists in the provider. Otherwise
                 // identityProviderGroups keeps its previous value, which is an empty list on a
@@ -651,7 +651,9 @@ namespace MyAdministrator.BI.Classe
                 var licenceOwnerLight = new LicenceOwnerLight(groupeLicenceImport.GetCanRead(), groupeLicenceImport.GetCanWrite(), groupeLicenceImport.GetCanCreate(), groupeLicenceImport.GetCanDelete(), groupeLicenceImport.GetCanExport(), groupeLicenceImport.GetCanAdminister());
                 // viewMode is true because these rules are checked for a group, which selects the
                 // group wording of each message.
-                listMessageErreur.AddRangeErreur(BuildLicenceErrors(licenceOwnerLight, true).Select(msg => new RetourAvecErreur(false, msg)));
+                // The rules are those of LicenceRoleHelper, which applies each one only to a licence that is set (this
+                // class's own BuildLicenceErrors applied them all, so that any licence refused the line).
+                listMessageErreur.AddRangeErreur(LicenceRoleHelper.BuildLicenceErrors(licenceOwnerLight, true).Select(msg => new RetourAvecErreur(false, msg)));
             }
             return listMessageErreur.Build();
         }

@@ -35,7 +35,7 @@ namespace MyAdministrator.BI.Classe
         public override RetourAvecErreurEtWarning<(List<UtilisateurSysteme>, List<UtilisateurSysteme>, List<UtilisateurSysteme>, List<UtilisateurSysteme>, Dictionary<(EnumLicence, bool), int>)> Importer()
         {
             var utilisateurs = CreerUtilisateursLicence(_CompteSysteme.Id);
-            var resultUser = AsyncHelper.CallAndWait(() => _ServiceSerialisation.CreerUtilisateursLicenceAsync(utilisateurs));
+            var resultUser = AsyncHelper.CallAndWait(() => _ServiceSerialisation.CreerUtilisateursLicenceAsync(utilisateurs, _TypeImport != EnumTypeImport.Ajout, _CompteSysteme.ConfigurationIdentityProvider));
 
             if (!resultUser.IsOperationReussie)
             {
@@ -88,7 +88,7 @@ namespace MyAdministrator.BI.Classe
             bool isAD = ligne[StructureUtilisateurLicence.GetIsAdColumn().GetIndex()].Equals("Oui", StringComparison.OrdinalIgnoreCase);
 
             // ne peut pas importer d'utilisateur AD si le compte est GPAO
-            if (isAD && _CompteSysteme.ConfigurationIdentityProvider.Type == EnumIdentityProviderType.GPAO)
+            if (isAD && _CompteSysteme.ConfigurationIdentityProvider.Type == EnumIdentityProviderType.Aucun)
             {
                 var erreur = string.Format(Traduction.rs_UtilisateurWXYPourraPasEtreImportedCarADPasActivedPourCompteZ, prenom, nom, login, _CompteSysteme.Nom, indexLigne);
                 retour.AddErreur(new RetourAvecErreur(false, erreur));
@@ -124,10 +124,10 @@ namespace MyAdministrator.BI.Classe
                     cleKey = email;
                 }
 
-                retour.AddRangeErreur(LicenceRoleHelper.EstLicenceValide(licence, false).Select(s => new RetourAvecErreur(false, s)));
+                retour.AddRangeErreur(LicenceRoleHelper.BuildLicenceErrors(licence, false).Select(s => new RetourAvecErreur(false, s)));
             }
 
-            if (isAD && login != string.Empty && _CompteSysteme.ConfigurationIdentityProvider.Type != EnumIdentityProviderType.GPAO)
+            if (isAD && login != string.Empty && _CompteSysteme.ConfigurationIdentityProvider.Type != EnumIdentityProviderType.Aucun)
             {
                 // pour AD le login est la clef, et il faut vérifier l'existence
                 using (ServiceIdentityProviderClient serviceIdentityProviderClient = new ServiceIdentityProviderClient(_ConfigurationServeur, _CompteSysteme.ConfigurationIdentityProvider, new ServiceIdentityProviderCallBackBouchon(), null))
@@ -189,8 +189,8 @@ namespace MyAdministrator.BI.Classe
                 {
                     utilisateur.Categories.Add(new CategorieUserDTO
                     {
-                        Type = EnumLicence.Basic,
-                        Inside = EnumInside.InHouse,
+                        Type = EnumLicence.Manager,
+                        Inside = EnumInside.Non,
                         IsRent = false,
                         IsEnabled = true
                     });
@@ -200,8 +200,8 @@ namespace MyAdministrator.BI.Classe
                 {
                     utilisateur.Categories.Add(new CategorieUserDTO
                     {
-                        Type = EnumLicence.Standard,
-                        Inside = EnumInside.InHouse,
+                        Type = EnumLicence.Viewer,
+                        Inside = EnumInside.Non,
                         IsRent = false,
                         IsEnabled = true
                     });
@@ -211,8 +211,8 @@ namespace MyAdministrator.BI.Classe
                 {
                     utilisateur.Categories.Add(new CategorieUserDTO
                     {
-                        Type = EnumLicence.Advanced,
-                        Inside = EnumInside.InHouse,
+                        Type = EnumLicence.Center,
+                        Inside = EnumInside.Non,
                         IsRent = false,
                         IsEnabled = true
                     });
@@ -222,8 +222,8 @@ namespace MyAdministrator.BI.Classe
                 {
                     utilisateur.Categories.Add(new CategorieUserDTO
                     {
-                        Type = EnumLicence.Basic,
-                        Inside = EnumInside.InHouse,
+                        Type = EnumLicence.Manager,
+                        Inside = EnumInside.Non,
                         IsRent = true,
                         IsEnabled = true
                     });
@@ -233,8 +233,8 @@ namespace MyAdministrator.BI.Classe
                 {
                     utilisateur.Categories.Add(new CategorieUserDTO
                     {
-                        Type = EnumLicence.Standard,
-                        Inside = EnumInside.InHouse,
+                        Type = EnumLicence.Viewer,
+                        Inside = EnumInside.Non,
                         IsRent = true,
                         IsEnabled = true
                     });
@@ -244,8 +244,8 @@ namespace MyAdministrator.BI.Classe
                 {
                     utilisateur.Categories.Add(new CategorieUserDTO
                     {
-                        Type = EnumLicence.Advanced,
-                        Inside = EnumInside.InHouse,
+                        Type = EnumLicence.Center,
+                        Inside = EnumInside.Non,
                         IsRent = true,
                         IsEnabled = true
                     });

@@ -20,7 +20,7 @@ using System.Threading.Tasks;
 
 namespace MyAdministrator.BI.Classe
 {
-    public sealed class ServiceSerialisationClient : IDisposable
+    public sealed partial class ServiceSerialisationClient : IDisposable
     {
         private readonly string _serveurSpecifie;
         /// <summary>
@@ -73,7 +73,7 @@ namespace MyAdministrator.BI.Classe
                 // client, not as a network fault. The message names the central server product,
                 // the server given to the constructor and this client's version cut to three
                 // parts.
-                return new RetourAvecErreur(false, string.Format(MyTranslation.FW.Traduction.rs_ServeurTropAncien, MyIdentity.BI.MyEditeur.Editeur.GetNomProduit( MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyAdminServeurCentral, true, MyIdentity.BI.MyEditeur.MyEnum.EnumGamme.PerpetuelEvaluation), _serveurSpecifie, MyIdentity.BI.MyEditeur.Editeur.Version.ToString(3)), null);
+                return new RetourAvecErreur(false, string.Format(MyTranslation.FW.Traduction.rs_ServeurTropAncien, MyIdentity.BI.MyEditeur.Editeur.GetNomProduit( MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server, true, MyIdentity.BI.MyEditeur.MyEnum.EnumGamme.Aucun), _serveurSpecifie, MyIdentity.BI.MyEditeur.Editeur.Version.ToString(3)), null);
             }
             if (validerCompatibiliteVersion)
             {
@@ -1066,8 +1066,8 @@ namespace MyAdministrator.BI.Classe
             }
             catch
             {
-                string nomProduitCentral = MyIdentity.BI.MyEditeur.Editeur.GetNomProduit( MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyAdminServeurCentral, true, MyIdentity.BI.MyEditeur.MyEnum.EnumGamme.PerpetuelEvaluation);
-                string nomProduitClient = MyIdentity.BI.MyEditeur.Editeur.GetNomProduit(produit, true, MyIdentity.BI.MyEditeur.MyEnum.EnumGamme.PerpetuelEvaluation);
+                string nomProduitCentral = MyIdentity.BI.MyEditeur.Editeur.GetNomProduit( MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server, true, MyIdentity.BI.MyEditeur.MyEnum.EnumGamme.Aucun);
+                string nomProduitClient = MyIdentity.BI.MyEditeur.Editeur.GetNomProduit(produit, true, MyIdentity.BI.MyEditeur.MyEnum.EnumGamme.Aucun);
                 return new RetourAvecErreurEtWarning(EnumRetour.Information, string.Format(MyTranslation.FW.Traduction.rs_ClientTropAncien, nomProduitClient, nomProduitCentral, nomServeur,MyTranslation.FW.Traduction.rs_PlusRecente), string.Empty);
             }
         }

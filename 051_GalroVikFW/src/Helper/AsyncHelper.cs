@@ -7,7 +7,7 @@ namespace GalroVik.FW.Helper
     /// <summary>
     /// Classe d'aide pour gérer les async
     /// </summary>
-    public static class AsyncHelper
+    public static partial class AsyncHelper
     {
         private static Action _rafraichir;
 

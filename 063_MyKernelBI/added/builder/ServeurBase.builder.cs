@@ -9,7 +9,7 @@ namespace MyKernel.BI.BI.Classe
     /// Base d'un serveur de sources (written from its caller: 030's ServeurLocal): sa configuration, enregistrée sous
     /// "Configuration" et copiée avec lui.
     /// </summary>
-    public abstract class ServeurBase : IEnregistrable, ICopyable
+    public abstract partial class ServeurBase : IEnregistrable, ICopyable
     {
         private const string CleConfiguration = "Configuration";
 
