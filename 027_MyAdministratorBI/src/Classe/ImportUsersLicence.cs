@@ -85,7 +85,7 @@ namespace MyAdministrator.BI.Classe
             bool isActif = false;
             bool isProjectCreator = false;
 
-            bool isAD = ligne[StructureUtilisateurLicence.GetIsAdColumn().GetIndex()].Equals("Oui", StringComparison.OrdinalIgnoreCase);
+            bool isAD = ligne[StructureUtilisateurLicence.GetIsAdColumn().GetIndex()].Equals(bool.TrueString, StringComparison.OrdinalIgnoreCase); // a boolean column, normalised above ("Oui" never passed its check)
 
             // ne peut pas importer d'utilisateur AD si le compte est GPAO
             if (isAD && _CompteSysteme.ConfigurationIdentityProvider.Type == EnumIdentityProviderType.Aucun)
