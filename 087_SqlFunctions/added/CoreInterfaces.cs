@@ -66,7 +66,7 @@ namespace SqlFunctions
 
 	/// <summary>A node of a query plan that stands for a column (QueryNode and its kin): its table, names, expressions,
 	/// indexes and the join, nesting and aggregate facts about it.</summary>
-	internal interface ColumnNode
+	internal partial interface ColumnNode
 	{
 		EvdeFen.Sql.SqlTable GetTable2();
 

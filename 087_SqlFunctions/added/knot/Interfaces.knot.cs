@@ -119,13 +119,46 @@ namespace SqlFunctions
 		EvdeFen.Sql.ColumnInfo GetColumnInfo(int tableNo, int columnNo);
 
 		bool IsAggregate();
+
+		// The names that the callers call on a condition: those of ExpressionNode, which eight of the eleven
+		// implementers (ExpressionNode and its kin, ConditionalJoin, SortGroupClause, NotConditionNode) declare;
+		// QueryNode and ExpressionGroup map them to their own names (added/knot/ICondition.maps.cs).
+		ICondition GetParent();
+		ItemList<ChildNode> GetTerms();
+		ICondition[] GetChildren();
+		void ReplaceTerm(ChildNode oldTerm, ChildNode newTerm);
+		bool IsConstant();
+		string GetColumnAlias();
+		string GetSourceName();
+		string GetDisplayName();
+		void Visit(IQueryContext context);
+		IComparableValue ResolveResultType(IRow row);
+		IComparableValue ResolveTypeWith(IRow row);
+		IComparableValue GetResultType();
+		int GetDepth();
+		void SetPosition(int position);
+		void SetLength(int length);
+		void ApplyHint(IHint hint);
+		bool IsNested();
+		bool IsOrderedBy();
+		bool IsGrouped();
+		bool IsCorrelated();
+		bool IsOuterJoined();
+		bool IsWindowed();
+		bool IsDeterministic();
 	}
 
-	internal partial interface ChildNode
+	/// <summary>A term of a condition is a condition (every implementer is both, and callers pass terms as conditions).</summary>
+	internal partial interface ChildNode : ICondition
 	{
 		EvdeFen.Sql.ColumnInfo GetColumnInfo(int ordinal, int index);
 
 		bool IsAggregate();
+	}
+
+	/// <summary>A column node is a condition (QueryNode and FormulaColumnNode, its implementers, are both).</summary>
+	internal partial interface ColumnNode : ICondition
+	{
 	}
 }
 

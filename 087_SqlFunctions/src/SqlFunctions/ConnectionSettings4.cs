@@ -7,7 +7,8 @@ namespace SqlFunctions
 	{
         private string name;
 
-        private Type elementType;
+        // The Connect driver's data access (CreateAccess builds it): the queries and metadata go to the Connect server.
+        private Type elementType = typeof(BatchDataAccess);
 
         private Type dataType;
 

@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// <summary>
 	/// Base for column and literal nodes. Index fields start at -1, meaning not yet assigned.
 	/// </summary>
-	internal abstract class QueryNode : ColumnNode, ChildNode, ICondition, IAliasable, IComparableValue
+	internal abstract partial class QueryNode : ColumnNode, ChildNode, ICondition, IAliasable, IComparableValue
 	{ object IComparableValue.GetValue() { return this.GetValueData(); } void IComparableValue.StoreConverted(object v) { this.PropagateValue(v); } int IComparableValue.Compare(IComparableValue o, IQuerySettings s) { return this.CompareValue(o, s); } bool IComparableValue.IsEqualTo(IComparableValue o, IQuerySettings s) { return this.CompareValue(o, s) == 0; } bool IComparableValue.IsNull() { return this.IsEmpty(); } int IComparableValue.GetTypeCode() { return this.GetNewId(); } int IComparableValue.GetFormat() { return this.GetValueKind(); }
 		private ICondition parent;
 

@@ -227,7 +227,7 @@ namespace SqlFunctions
         }
     }
     
-    internal abstract class ExpressionGroup : TypeList, ChildNode, ICondition, IAliasable, IComparableValue, RowKey, IList<IComparableValue>, ICollection<IComparableValue>, IEnumerable<IComparableValue>, System.Collections.IEnumerable
+    internal abstract partial class ExpressionGroup : TypeList, ChildNode, ICondition, IAliasable, IComparableValue, RowKey, IList<IComparableValue>, ICollection<IComparableValue>, IEnumerable<IComparableValue>, System.Collections.IEnumerable
     { object IComparableValue.GetValue() { return this.GetNullValue(); } void IComparableValue.StoreConverted(object v) { this.Touch(v); } void IComparableValue.UpdateValue(object v) { this.Touch(v); } int IComparableValue.Compare(IComparableValue o, IQuerySettings s) { return this.CompareTo(o, s); } bool IComparableValue.IsEqualTo(IComparableValue o, IQuerySettings s) { return this.CompareTo(o, s) == 0; } bool IComparableValue.IsNull() { return this.IsUnknown(); } int IComparableValue.GetTypeCode() { return this.Ensure(); } int IComparableValue.GetFormat() { return this.GetSentinel(); }
         private static int instanceCount;
         private ICondition owner;
