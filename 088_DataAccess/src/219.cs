@@ -7,7 +7,7 @@ namespace DataAccess
   /// Base for layers that pass each IDataAccess call on to next. When a dispatcher is set, the call
   /// is instead wrapped in a private delegate bound to next and handed to the dispatcher.
   /// </summary>
-  internal abstract class ClusterDataAccessBase : IDataAccess
+  internal abstract partial class ClusterDataAccessBase : IDataAccess
   {
     /// <summary>
     /// Every forwarding method dereferences next, so it must be set before any call is made.
