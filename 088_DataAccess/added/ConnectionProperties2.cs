@@ -21,6 +21,9 @@ namespace DataAccess
 		void RemoveAttribute(string a);
 		void SetAttributes(System.Collections.Hashtable a);
 		void SetItems(System.Collections.ArrayList a);
+		string[] GetNamesMatching(string a);
+		void SetValueAt(string a, string b, int e);
+		void CopyFrom(ConnectionProperties2 a);
 
 		// The short names under which the OAuth and script code reach the same operations.
 		string dL(string a) { return GetValue(a); }
@@ -37,5 +40,15 @@ namespace DataAccess
 		void SetColumnIndex(ColumnIndex a) { SetAttributes(a); }
 		void dA(ObjectList a) { SetItems(a); }
 		void SetRow(ObjectList a) { SetItems(a); }
+		string GetProperty(string a) { return GetValue(a); }
+		void SetProperty(string a, string b) { SetValue(a, b); }
+		void cv(string a, ObjectList b) { SetValues(a, b); }
+		void SetIndexedProperty(string a, string b, int e) { SetValueAt(a, b, e); }
+		void Hj(string a, string b, int e) { SetValueAt(a, b, e); }
+		string[] GetKeys(string a) { return GetNamesMatching(a); }
+		string[] FindNames(string a) { return GetNamesMatching(a); }
+		string[] dj(string a) { return GetNamesMatching(a); }
+		void dI(ConnectionProperties2 a) { CopyFrom(a); }
+		System.Collections.ArrayList PI() { return GetItems(); }
 	}
 }

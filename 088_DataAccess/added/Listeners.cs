@@ -88,9 +88,31 @@ namespace DataAccess
 	{
 	}
 
-	/// <summary>The events of an HTTP request (status, headers, redirects, transfer, errors).</summary>
+	/// <summary>
+	/// The events of an HTTP request (HttpDownloader raises them), in the order in which its listeners list them:
+	/// connected (code, text), connection status (event, code, text), disconnected (code, text), end of a
+	/// transfer (direction: 0 the request, 1 the response), error (code, text), a response header (name, value),
+	/// a log line (level, text, kind), a redirect (location, accept flag), a cookie (name, value, expires,
+	/// domain, path, secure), the server certificate (certificate, subject, issuer, status, accept flag), the
+	/// TLS status (text), start of a transfer (direction), the response status line (version, code,
+	/// description) and a block of data (direction, bytes so far, length, data).
+	/// </summary>
 	internal interface IHttpContext
 	{
+		void uZ(int code, string text);
+		void QZ(string connectionEvent, int code, string text);
+		void WO(int code, string text);
+		void Pe(int direction);
+		void WX(int code, string text);
+		void WN(string name, string value);
+		void HO(int level, string text, string kind);
+		void Wy(string location, bool[] accept);
+		void XF(string name, string value, string expires, string domain, string path, bool secure);
+		void NI(byte[] certificate, string subject, string issuer, string status, bool[] accept);
+		void Pu(string text);
+		void PW(int direction);
+		void HX(string version, int code, string description);
+		void BW(int direction, long total, int length, byte[] data);
 	}
 }
 

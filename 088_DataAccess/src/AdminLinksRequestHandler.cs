@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 
 namespace DataAccess
 {
-	internal class AdminLinksRequestHandler : AnalyticsRequestHandler, CacheHandlerBase
+	internal partial class AdminLinksRequestHandler : AnalyticsRequestHandler, CacheHandlerBase
 	{
 		private DisposableRegistry stateStore = null;
 		public virtual string GetDefaultSuffix()

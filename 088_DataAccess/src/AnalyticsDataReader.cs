@@ -8,7 +8,7 @@ namespace DataAccess
 	/// hands them to a handler chosen by operation name. As the page handler it receives each
 	/// result row in ProcessPage, counts it against the LIMIT and carries the paging token forward.
 	/// </summary>
-	internal class AnalyticsDataReader : ProfileResolverBase, CacheHandlerBase, IPageHandler
+	internal partial class AnalyticsDataReader : ProfileResolverBase, CacheHandlerBase, IPageHandler
 	{
 		private SqlParser parser;
 		private AnalyticsRequestBuilder gas;

@@ -12,7 +12,7 @@ namespace DataAccess
 	/// rows. Its header and column lists are added to and never cleared, so each instance serves a
 	/// single request.
 	/// </summary>
-	internal class AnalyticsRequestHandler : IRowEmitter, IWriteSink, IHttpContext
+	internal partial class AnalyticsRequestHandler : IRowEmitter, IWriteSink, IHttpContext
 	{
 		public static string ManagementApiUrl = "https://www.googleapis.com/analytics/v3/management/";
 		public static string AdminApiUrl = "https://analyticsadmin.googleapis.com/v1alpha/";

@@ -9,7 +9,7 @@ namespace DataAccess {
 	/// Clears cached metadata tables on request. Every drop or delete failure is logged and
 	/// swallowed, so one bad table never stops the others from being cleared.
 	/// </summary>
-	internal sealed class CacheTableCleaner : CacheHandlerBase {
+	internal sealed partial class CacheTableCleaner : CacheHandlerBase {
 		private ProviderConnection connection;
 		private ILogger logger;
 

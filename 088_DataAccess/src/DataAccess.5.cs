@@ -1113,7 +1113,7 @@ internal class GoogleJwtOperation : CertificateValidator {
 	
 }
 
-internal class GooglePeopleProfile : CacheHandlerBase, IRowRemover {
+internal partial class GooglePeopleProfile : CacheHandlerBase, IRowRemover {
 	public string GetDescription() {
 		return null;
 	}
@@ -1158,7 +1158,7 @@ internal class GooglePeopleProfile : CacheHandlerBase, IRowRemover {
 	private string peopleApiUrl = "https://people.googleapis.com/v1/people/me?personFields=";
 }
 
-internal class GoogleCertProcedure : CacheHandlerBase {
+internal partial class GoogleCertProcedure : CacheHandlerBase {
 
 	public string GetDescription() {
 		return null;

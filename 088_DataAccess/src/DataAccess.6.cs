@@ -26,7 +26,7 @@ namespace DataAccess {
     }
 }
 namespace DataAccess {
-    class TimeoutLogSink : IHttpContext {
+    partial class TimeoutLogSink : IHttpContext {
         HttpRequest request;
         long deadline = -1;
         bool triggered;

@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 
 namespace DataAccess
 {
-	internal class GoalsRequestHandler : AnalyticsRequestHandler, CacheHandlerBase
+	internal partial class GoalsRequestHandler : AnalyticsRequestHandler, CacheHandlerBase
 	{
 		public virtual string GetDefaultSuffix()
 		{

@@ -4,7 +4,7 @@ namespace DataAccess
 	/// Reads the Google Signals settings of one GA4 property through the Analytics Data API and
 	/// returns the JSON as a single row.
 	/// </summary>
-	internal class GoogleSignalsSettingsOperation : ProfileResolverBase, CacheHandlerBase, IRowEmitter
+	internal partial class GoogleSignalsSettingsOperation : ProfileResolverBase, CacheHandlerBase, IRowEmitter
 	{
 
 		public string GetCaption() {

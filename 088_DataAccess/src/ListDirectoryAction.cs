@@ -6,7 +6,7 @@ namespace DataAccess {
 	/// Lists one directory level, or a whole tree when recurse is true. Each entry adds name,
 	/// fullname, extension, times, attributes, size and isdir, then a WP call.
 	/// </summary>
-	internal class ListDirectoryAction : CacheHandlerBase, IPageHandler {
+	internal partial class ListDirectoryAction : CacheHandlerBase, IPageHandler {
 		private CacheContext context;
 		private bool recurse;
 

@@ -4,7 +4,7 @@ using System;
 
 namespace DataAccess
 {
-	internal class MetadataRequestHandler : AnalyticsRequestHandler, CacheHandlerBase
+	internal partial class MetadataRequestHandler : AnalyticsRequestHandler, CacheHandlerBase
 	{
 		public virtual string GetDefaultSuffix()
 		{

@@ -4,7 +4,7 @@ namespace DataAccess {
     /*
      * Runs the OAuth access token or authorization URL request.
      */
-    class OAuthOperation : CacheHandlerBase, IPageHandler
+    partial class OAuthOperation : CacheHandlerBase, IPageHandler
     {
         protected internal CacheContext request;
         protected internal string operation;

@@ -4,7 +4,7 @@ namespace DataAccess {
     using EvdeFen.Sql;
     
     
-    internal class ProfileResolver : IPageHandler {
+    internal partial class ProfileResolver : IPageHandler {
         
         private string nextLink;
 

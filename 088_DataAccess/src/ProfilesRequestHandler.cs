@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 
 namespace DataAccess
 {
-	internal class ProfilesRequestHandler : AnalyticsRequestHandler, CacheHandlerBase
+	internal partial class ProfilesRequestHandler : AnalyticsRequestHandler, CacheHandlerBase
 	{
 		public virtual string GetDefaultSuffix()
 		{

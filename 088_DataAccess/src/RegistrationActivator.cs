@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 
 namespace DataAccess
 {
-	internal sealed class RegistrationActivator : CacheHandlerBase
+	internal sealed partial class RegistrationActivator : CacheHandlerBase
 	{
 		public string GetDescription()
 		{
