@@ -3,7 +3,7 @@ namespace DataAccess
 
 using ArrayList = System.Collections.ArrayList;
 
-internal class ObjectList2 : System.Collections.ArrayList
+internal partial class ObjectList2 : System.Collections.ArrayList
 {
 
 	public ObjectList2()
