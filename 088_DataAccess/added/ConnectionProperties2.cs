@@ -50,5 +50,15 @@ namespace DataAccess
 		string[] dj(string a) { return GetNamesMatching(a); }
 		void dI(ConnectionProperties2 a) { CopyFrom(a); }
 		System.Collections.ArrayList PI() { return GetItems(); }
+		void SetValues(ColumnIndex a) { SetAttributes(a); }
+		bool HasValues() { return GetNames().Length > 0; }
+
+		/// <summary>Removes the attributes whose names match the pattern.</summary>
+		void RemoveAll(string a)
+		{
+			foreach (string name in GetNamesMatching(a))
+				RemoveAttribute(name);
+		}
+		void RemoveProperties(string a) { RemoveAll(a); }
 	}
 }

@@ -9,7 +9,7 @@ namespace DataAccess
 	/// </summary>
 	internal partial class DateTimeValue
 	{
-		private readonly DateTime value;
+		private DateTime value;
 
 		public DateTimeValue(DateTime value)
 		{

@@ -728,7 +728,7 @@ namespace DataAccess {
             }
             if (this.orCount > 0 && this.andCount > 0 && filters.Size() > 1)
             {
-                DictionaryEnumerator enumerator = filters.GetKeys();
+                DictionaryEnumerator enumerator = filters.GetCursor();
                 while (enumerator.HasNext())
                 {
                     string key = (string)enumerator.Next();
@@ -764,7 +764,7 @@ namespace DataAccess {
             if (this.orCount > 0 || this.andCount > 0)
             {
                 string groupName = (this.orCount > 0) ? "orGroup" : "andGroup";
-                DictionaryEnumerator enumerator = filters.GetKeys();
+                DictionaryEnumerator enumerator = filters.GetCursor();
                 while (enumerator.HasNext())
                 {
                     string key = (string)enumerator.Next();
@@ -806,7 +806,7 @@ namespace DataAccess {
             }
             // Reached when no AND or OR link was counted, meaning one plain comparison. Only the
             // first value of the first key is written, at the root path.
-            string firstKey = (string)filters.GetKeys().Next();
+            string firstKey = (string)filters.GetCursor().Next();
             ItemList2<string> firstValues = filters.Get(firstKey);
             this.pathBuffer.Append("/json/");
             this.WriteFilter(firstValues.GetAt(0), isDimension);
