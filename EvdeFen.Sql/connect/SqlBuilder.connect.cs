@@ -116,7 +116,7 @@ namespace EvdeFen.Sql
 			}
 			else
 			{
-				return s.ToString();
+				return s is SqlSelectUnionStatement u ? u.Build(this) : s.ToString();
 			}
 			return sb.ToString();
 		}

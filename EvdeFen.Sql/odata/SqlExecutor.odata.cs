@@ -60,7 +60,7 @@ namespace EvdeFen.Sql
 			{
 				for (int i = 0; i < indexes.Length; i++)
 				{
-					int c = CompareValues(a[indexes[i]], b[indexes[i]]);
+					int c = SqlValue.Compare(SqlValue.FromObject(a[indexes[i]]), SqlValue.FromObject(b[indexes[i]]));
 					if (c != 0)
 					{
 						return order[i].IsAscending() ? c : -c;
@@ -90,12 +90,7 @@ namespace EvdeFen.Sql
 
 		private static string RowKey(object[] values)
 		{
-			StringBuilder sb = new StringBuilder();
-			foreach (object v in values)
-			{
-				sb.Append(v == DBNull.Value ? "\u0001" : Convert.ToString(v, CultureInfo.InvariantCulture)).Append('\u0000');
-			}
-			return sb.ToString();
+			return Key(System.Array.ConvertAll(values, SqlValue.FromObject));
 		}
 
 		/// <summary>The column of the union's result that ORDER BY names: by position (1 is the first) or by name.</summary>
@@ -110,20 +105,6 @@ namespace EvdeFen.Sql
 				return table.Columns[c.GetName()].Ordinal;
 			}
 			throw new SqlParseException("ORDER BY of a union must name a column of its result: " + e + ".");
-		}
-
-		/// <summary>Nulls first, then numbers by value and other values by their text.</summary>
-		private static int CompareValues(object a, object b)
-		{
-			if (a == DBNull.Value || b == DBNull.Value)
-			{
-				return (a == DBNull.Value ? 0 : 1) - (b == DBNull.Value ? 0 : 1);
-			}
-			if (a is IConvertible && b is IConvertible && !(a is string) && !(b is string))
-			{
-				return Convert.ToDouble(a, CultureInfo.InvariantCulture).CompareTo(Convert.ToDouble(b, CultureInfo.InvariantCulture));
-			}
-			return string.Compare(Convert.ToString(a, CultureInfo.InvariantCulture), Convert.ToString(b, CultureInfo.InvariantCulture), StringComparison.Ordinal);
 		}
 	}
 }

@@ -82,7 +82,12 @@ namespace EvdeFen.Sql
 
 		public override string ToString()
 		{
-			SqlBuilder b = SqlBuilder.CreateBuilder(dialectProcessor);
+			return Build(SqlBuilder.CreateBuilder(dialectProcessor));
+		}
+
+		/// <summary>The union as SQL, both queries and its ORDER BY/LIMIT/OFFSET written by the given builder (with its build options).</summary>
+		public string Build(SqlBuilder b)
+		{
 			StringBuilder sb = new StringBuilder(b.Build(left)).Append(' ').Append(GetOperatorText(unionType)).Append(' ').Append(b.Build(right));
 			for (int i = 0; i < orderBy.Count; i++)
 			{
@@ -130,6 +135,11 @@ namespace SqlFunctions
 			{
 				type = t.Equals("EXCEPT") ? UnionType.EXCEPT : UnionType.INTERSECT;
 			}
+			// A TOP of the next SELECT is its own (LIMIT after the last query belongs to the union).
+			int p = tokenizer.GetPosition();
+			tokenizer.NextToken();
+			bool top = tokenizer.NextToken().Equals("DISTINCT") ? tokenizer.NextToken().Equals("TOP") : tokenizer.GetCurrentToken().Equals("TOP");
+			tokenizer.Backtrack(p);
 			SqlQueryStatement rest = ParseQuery(tokenizer, dialect);
 			SqlSelectUnionStatement chain = rest as SqlSelectUnionStatement;
 			if (chain == null)
@@ -139,10 +149,10 @@ namespace SqlFunctions
 				u.SetRight(rest);
 				SqlSelectStatement last = (SqlSelectStatement)rest;
 				u.SetOrderBy(last.GetOrderBy());
-				u.SetLimitExpr(last.GetLimitExpr());
+				u.SetLimitExpr(top ? null : last.GetLimitExpr());
 				u.SetOffsetExpr(last.GetOffsetExpr());
 				last.SetOrderBy(new SqlCollection<SqlOrderSpec>());
-				last.SetLimitExpr(null);
+				last.SetLimitExpr(top ? last.GetLimitExpr() : null);
 				last.SetOffsetExpr(null);
 				return u;
 			}
