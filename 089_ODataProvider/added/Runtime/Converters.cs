@@ -36,6 +36,10 @@ namespace ODataProvider {
         public float GetValueAsFloat(object value, float defaultValue) { return Read(value, defaultValue, v => Convert.ToSingle(v, CultureInfo.InvariantCulture)); }
         public decimal GetValueAsDecimal(object value, decimal defaultValue) { return Read(value, defaultValue, v => Convert.ToDecimal(v, CultureInfo.InvariantCulture)); }
         public object GetValueAsObject(object value, object defaultValue) { return value == null || value is DBNull ? defaultValue : value; }
+        /// <summary>The value as one of ColumnInfo's data types (decimals rounded to scale); the format is not read.</summary>
+        public object GetValueAsObject(object value, int dataType, int scale, object format) {
+            return value == null || value is DBNull ? null : ConverterEngine.CultureFormatter.Convert(GetValueAsString(value, null), dataType, scale);
+        }
 
         public bool GetValueAsBoolean(object value, bool defaultValue) {
             if (value is string) return StringUtil.Tx((string)value, defaultValue);
@@ -134,6 +138,8 @@ namespace ODataProvider {
 
     internal static partial class SqlUtilities {
         /// <summary>The value a SQL value holds (null for a SQL NULL).</summary>
+        public static EvdeFen.Sql.SqlValue GetSqlValueFromObject(object value) { return EvdeFen.Sql.SqlValue.FromObject(value); }
+
         public static object GetObjectFromSqlValue(EvdeFen.Sql.SqlValue value) {
             return value == null || value.IsNull() ? null : value.GetValue();
         }

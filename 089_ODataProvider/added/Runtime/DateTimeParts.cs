@@ -16,6 +16,14 @@ namespace ODataProvider {
         /// <summary>The time of the ticks (100 ns since 0001-01-01).</summary>
         public DateTimeParts(long ticks) : this(new DateTime(ticks)) { }
 
+        /// <summary>From ticks, as SqlFunctions.DateValue reads them: Windows file ticks (UTC, made local) when asFileTicks is set.</summary>
+        public DateTimeParts(long ticks, bool asFileTicks) : this(asFileTicks ? DateTime.FromFileTimeUtc(ticks).ToLocalTime() : new DateTime(ticks)) { }
+
+        /// <summary>The engine's converter reads and gives dates as SqlFunctions.DateValue.</summary>
+        public static implicit operator SqlFunctions.DateValue(DateTimeParts p) { return p == null ? null : new SqlFunctions.DateValue(p.value); }
+
+        public static implicit operator DateTimeParts(SqlFunctions.DateValue v) { return v == null ? null : new DateTimeParts(v.GetTicks()); }
+
         public DateTimeParts(int year, int month, int day) : this(new DateTime(year, month, day)) {
             kind = 1;
         }
@@ -50,6 +58,7 @@ namespace ODataProvider {
         }
 
         public static DateTimeParts FromMilliseconds(long millis) { return H(millis, true); }
+        public static DateTimeParts FromMilliseconds(long millis, bool utc) { return H(millis, utc); }
 
         /// <summary>The time zone of the id (local when none is given).</summary>
         public static TimeZoneInfo SD(string id) { return string.IsNullOrEmpty(id) ? TimeZoneInfo.Local : TimeZoneInfo.FindSystemTimeZoneById(id); }
@@ -93,7 +102,7 @@ namespace ODataProvider {
         public void AddDays(int n) { value = value.AddDays(n); }
         public void AddHours(int n) { value = value.AddHours(n); }
         public void AddMinutes(int n) { value = value.AddMinutes(n); }
-        public void AddSeconds(int n) { value = value.AddSeconds(n); }
+        public void AddSeconds(long n) { value = value.AddSeconds(n); }
         public void AddMilliseconds(long n) { value = value.AddMilliseconds(n); }
 
         public DateTime ToDateTime() { return value; }

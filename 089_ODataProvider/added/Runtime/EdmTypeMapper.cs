@@ -4,6 +4,9 @@
 // EdmTypeMapper2.GetTypeCode; anything else is text (16).
 namespace ODataProvider {
     internal static class EdmTypeMapper {
+        /// <summary>The day that time-of-day values (kind 2) stand on: 1970-01-01, in ticks.</summary>
+        public static readonly long TimeBaseTicks = System.DateTime.UnixEpoch.Ticks;
+
         public static int m(string typeName) {
             if (string.IsNullOrEmpty(typeName)) return 16;
             if (typeName.StartsWith("Edm.", System.StringComparison.Ordinal)) return EdmTypeMapper2.GetTypeCode(typeName, true);

@@ -9,6 +9,14 @@ namespace ODataProvider {
     public static partial class StringUtil {
         /// <summary>The line end that the driver writes in its JSON texts.</summary>
         public static readonly string ijf = "\r\n";
+        public static readonly string NewLine = Environment.NewLine;
+
+        /// <summary>A file path or URI as an absolute URI (a path becomes file:///...).</summary>
+        public static string NormalizeUri(string uri) {
+            Uri u;
+            if (Uri.TryCreate(uri, UriKind.Absolute, out u)) return u.AbsoluteUri;
+            return new Uri(System.IO.Path.GetFullPath(uri)).AbsoluteUri;
+        }
 
         public static bool Nm(string s) { return string.IsNullOrEmpty(s); }
         public static bool IsNullOrEmpty(string s) { return string.IsNullOrEmpty(s); }
@@ -166,6 +174,8 @@ namespace ODataProvider {
         }
 
         public static int ToInt(string s, int defaultValue) { return Tk(s, defaultValue); }
+        /// <summary>The number written in the text (invariant), the default for no text; a text that is no number throws.</summary>
+        public static double ParseDouble(string s, double defaultValue) { return string.IsNullOrEmpty(s) ? defaultValue : double.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture); }
         public static int ParseInt(string s, int defaultValue) { return Tk(s, defaultValue); }
         public static int NG(string s) { return Tk(s, 0); }
 

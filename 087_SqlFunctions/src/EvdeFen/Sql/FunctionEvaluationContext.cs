@@ -3,7 +3,7 @@ namespace EvdeFen.Sql {
 	/// <summary>
 	/// Like FormulaEvaluationContext but without metadata, function lookup or row state.
 	/// </summary>
-	public abstract class FunctionEvaluationContext
+	public abstract partial class FunctionEvaluationContext
 	{
 		protected FunctionEvaluationContext()
 		{ }
