@@ -115,7 +115,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>A plain column of a table, qualified or not.</summary>
-	public class SqlGeneralColumn : SqlColumn
+	public partial class SqlGeneralColumn : SqlColumn
 	{
 		public SqlGeneralColumn(string name) : base(name, null) { }
 
@@ -328,7 +328,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>One key of ORDER BY: an expression and its direction.</summary>
-	public class SqlOrderSpec : ISqlCloneable
+	public partial class SqlOrderSpec : ISqlCloneable
 	{
 		private readonly SqlExpression expr;
 		private readonly SortOrder order;

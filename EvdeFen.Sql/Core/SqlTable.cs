@@ -186,6 +186,7 @@ namespace EvdeFen.Sql
 			t.crossApply = crossApply;
 			t.pivot = pivot;
 			t.functionValue = functionValue;
+			t.tableValues = tableValues;
 			return t;
 		}
 
@@ -258,7 +259,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>Builds a table reference step by step: its name, then its alias.</summary>
-	public class SqlTableBuilder
+	public partial class SqlTableBuilder
 	{
 		private readonly string catalog;
 		private readonly string schema;
@@ -280,7 +281,7 @@ namespace EvdeFen.Sql
 
 		public SqlTable Build()
 		{
-			return new SqlTable(catalog, schema, name, alias);
+			return Finish(new SqlTable(catalog, schema, name, alias));
 		}
 	}
 }

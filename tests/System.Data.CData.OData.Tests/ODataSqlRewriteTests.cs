@@ -63,4 +63,21 @@ public class ODataSqlRewriteTests
     {
         Assert.Equal(code, EdmTypeMapper2.GetTypeCode(edm, guid));
     }
+
+    [Fact]
+    public void UnCritereDeJointureDuWhereRejointLeOnDeSaJointure()
+    {
+        var parser = new SqlParser("SELECT p.Nom FROM Produits p INNER JOIN Categories c ON p.Actif = 1 WHERE p.CatId = c.Id AND p.Prix > 2");
+        new InnerJoinFlattener(null, new Collections.Generic.List<Exception>()).Rewrite(parser.GetStatement(), null);
+        var select = parser.GetSelect();
+
+        var jointure = select.GetTable().GetJoin();
+        Assert.Equal(JoinType.INNER, jointure.GetJoinType());
+        Assert.Equal("c", jointure.GetTable().GetAlias());
+        var on = Assert.IsType<SqlCondition>(jointure.GetCondition());
+        var lien = Assert.IsType<SqlCriteria>(on.GetRight());
+        Assert.Equal("CatId", ((SqlColumn)lien.GetLeft()).GetName());
+        var reste = Assert.IsType<SqlCriteria>(select.GetCriteria());
+        Assert.Equal("Prix", ((SqlColumn)reste.GetLeft()).GetName());
+    }
 }

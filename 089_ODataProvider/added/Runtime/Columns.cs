@@ -93,11 +93,20 @@ namespace ODataProvider {
 }
 
 namespace ODataProvider {
-    /// <summary>The base of the driver's expression matchers (TableQualifier, the table resolvers, ...).</summary>
-    internal abstract class ExpressionMatcherBase { }
+    /// <summary>
+    /// The base of the driver's expression matchers (TableQualifier, the table resolvers, ...) that
+    /// ExpressionRewriter.H applies: Matches says whether an expression (under its parent, null at the
+    /// top) is one to replace, Rewrite gives its replacement. Each matcher maps the pair to its own two
+    /// methods; by default nothing matches.
+    /// </summary>
+    internal abstract class ExpressionMatcherBase {
+        public virtual bool Matches(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return false; }
+
+        public virtual EvdeFen.Sql.SqlExpression Rewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return expression; }
+    }
 
     /// <summary>
-    /// Builds a column reference from a column (l), with the table it belongs to (P(table)) and an
+    /// Builds a column reference from a column (l: its name and table), with the table it belongs to (P(table)) and an
     /// alias (t, or K(alias, keepName)); P() gives the column.
     /// </summary>
     internal sealed class ColumnRefBuilder {
@@ -107,11 +116,18 @@ namespace ODataProvider {
 
         public ColumnRefBuilder l(EvdeFen.Sql.SqlExpression column) {
             name = column is EvdeFen.Sql.SqlColumn ? ((EvdeFen.Sql.SqlColumn)column).GetColumnName() : System.Convert.ToString(column);
+            table = column is EvdeFen.Sql.SqlColumn ? ((EvdeFen.Sql.SqlColumn)column).GetTable() : null;
             return this;
         }
 
         public ColumnRefBuilder P(EvdeFen.Sql.SqlTable table) {
             this.table = table;
+            return this;
+        }
+
+        /// <summary>The alias, written only when keep is set (an ORDER BY or GROUP BY key keeps none).</summary>
+        public ColumnRefBuilder K(string alias, bool keep) {
+            this.alias = keep ? alias : null;
             return this;
         }
 

@@ -21,6 +21,11 @@ namespace ODataProvider {
         public static string[] Split(string s, string separator) { return s == null ? new string[0] : s.Split(new string[] { separator }, StringSplitOptions.None); }
     }
 
+    /// <summary>The same errors under the name the rewriters use.</summary>
+    internal static class ErrorFactory3 {
+        public static ConnectorException A(string code, string format, params object[] args) { return ErrorFactory.N(code, format, args); }
+    }
+
     /// <summary>Builds the driver's errors and their messages (the format filled with its values).</summary>
     internal static class ErrorFactory {
         public static string m(string format, params object[] args) { return Format(format, args); }

@@ -14,6 +14,8 @@ namespace ODataProvider {
 			this.table = table;
 		}
 
+		public override bool Matches(SqlExpression e, SqlExpression p) { return MatchesColumn(e, p); }
+		public override SqlExpression Rewrite(SqlExpression e, SqlExpression p) { return RewriteColumn(e, p); }
 		public bool MatchesColumn(SqlExpression expression, SqlExpression parent)
 		{
 			// Matches general columns, except a wildcard directly inside COUNT, so COUNT(*) keeps

@@ -51,6 +51,8 @@ namespace ODataProvider {
         /// Only the "+" shape is checked. The operand types are not examined, so numeric additions
         /// pass this test as well.
         /// </summary>
+        public override bool Matches(SqlExpression e, SqlExpression p) { return IsConcatOperation(e, p); }
+        public override SqlExpression Rewrite(SqlExpression e, SqlExpression p) { return RewriteExpression(e, p); }
         public bool IsConcatOperation(SqlExpression expr, SqlExpression ctx) {
             return CollectOperands(expr, null);
         }
@@ -67,7 +69,7 @@ namespace ODataProvider {
             } else {
                 return false;
             }
-            if (f.GetOperator() != OperationType.PLUS) {
+            if (f.GetOperator() != SqlOperationType.PLUS) {
                 return false;
             }
             bool b1;

@@ -92,7 +92,7 @@ namespace ODataProvider {
             }
             select.SetOrderBy(orderBy);
         }
-        private static ITableMatch tableMatch = new TableMatcher(true);
+        private static ITableMatch tableMatch = new NestedTableMatcher(true);
         internal sealed class ClauseColumnResolver : ExpressionMatcherBase {
             private readonly SqlCollection<SqlTable> tables;
             private readonly SqlCollection<SqlColumn> columns;
@@ -109,6 +109,8 @@ namespace ODataProvider {
                 this.clause = clause;
                 return this;
             }
+            public override bool Matches(SqlExpression e, SqlExpression p) { return IsRewritable(e, p); }
+            public override SqlExpression Rewrite(SqlExpression e, SqlExpression p) { return ResolveColumn(e, p); }
             public bool IsRewritable (SqlExpression expression, SqlExpression parent) {
                 if (expression is SqlConditionExists) { return true; }
                 if (!(expression is SqlGeneralColumn) || ((SqlGeneralColumn)expression).GetTable() == null) { return false; }

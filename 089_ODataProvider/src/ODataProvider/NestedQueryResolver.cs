@@ -15,6 +15,8 @@ namespace ODataProvider {
 			this.table = table;
 		}
 
+		public override bool Matches(SqlExpression e, SqlExpression p) { return MatchesColumn(e, p); }
+		public override SqlExpression Rewrite(SqlExpression e, SqlExpression p) { return RewriteColumn(e, p); }
 		public bool MatchesColumn(SqlExpression expression, SqlExpression parent)
 		{
 			if (!(expression is SqlGeneralColumn))

@@ -13,6 +13,8 @@ namespace ODataProvider {
             this.table = table;
             return this;
         }
+        public override bool Matches(SqlExpression e, SqlExpression p) { return IsUnqualifiedColumn(e, p); }
+        public override SqlExpression Rewrite(SqlExpression e, SqlExpression p) { return QualifyColumn(e, p); }
         public bool IsUnqualifiedColumn (SqlExpression expression, SqlExpression parent) {
             return expression is SqlGeneralColumn ? ((SqlGeneralColumn)expression).GetTable() == null : false;
         }

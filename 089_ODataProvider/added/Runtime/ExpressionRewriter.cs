@@ -1,0 +1,126 @@
+using EvdeFen.Sql;
+
+namespace ODataProvider {
+    /// <summary>
+    /// The rewriters' tools over expressions, conditions and join chains (written from their callers):
+    /// H(expression or condition, parent, matcher) puts the matcher's replacement for every part it
+    /// matches (a matched part is not walked into); H(left, right, kind, outer, each, condition) joins
+    /// a table to the end of a join chain; B ANDs two conditions (either may be null); Q splits a WHERE
+    /// into the criteria that compare columns of two different tables and the other terms of its
+    /// AND chain; S puts a join in place of another in a table's chain.
+    /// </summary>
+    internal static class ExpressionRewriter {
+        public static SqlExpression H(SqlExpression expression, SqlExpression parent, ExpressionMatcherBase matcher) {
+            if (expression == null) {
+                return null;
+            }
+            if (matcher.Matches(expression, parent)) {
+                return matcher.Rewrite(expression, parent);
+            }
+            if (expression is SqlFormulaColumn) {
+                SqlFormulaColumn f = (SqlFormulaColumn)expression;
+                SqlCollection<SqlExpression> parameters = new SqlCollection<SqlExpression>();
+                bool changed = false;
+                foreach (SqlExpression p in f.GetParameters()) {
+                    SqlExpression r = H(p, expression, matcher);
+                    changed |= r != p;
+                    parameters.Add(r);
+                }
+                return changed ? new SqlFormulaColumn(f.GetColumnName(), f.GetAlias(), parameters, f.GetOverClause()) : expression;
+            }
+            if (expression is SqlOperationColumn) {
+                SqlOperationColumn c = (SqlOperationColumn)expression;
+                SqlExpression r = H(c.GetExpr(), expression, matcher);
+                return r != c.GetExpr() ? new SqlOperationColumn(c.GetAlias(), (SqlOperationExpression)r) : expression;
+            }
+            if (expression is SqlOperationExpression) {
+                SqlOperationExpression o = (SqlOperationExpression)expression;
+                SqlExpression left = H(o.GetLeft(), expression, matcher);
+                SqlExpression right = H(o.GetRight(), expression, matcher);
+                return left != o.GetLeft() || right != o.GetRight() ? new SqlOperationExpression(o.GetOperator(), left, right) : expression;
+            }
+            return expression;
+        }
+
+        public static SqlConditionNode H(SqlConditionNode node, SqlExpression parent, ExpressionMatcherBase matcher) {
+            if (node is SqlCondition) {
+                SqlCondition c = (SqlCondition)node;
+                SqlConditionNode left = H(c.GetLeft(), parent, matcher);
+                SqlConditionNode right = H(c.GetRight(), parent, matcher);
+                return left != c.GetLeft() || right != c.GetRight() ? new SqlCondition(left, c.GetLogicOp(), right) : node;
+            }
+            if (node is SqlConditionNot) {
+                SqlConditionNode inner = H(((SqlConditionNot)node).GetCondition(), parent, matcher);
+                return inner != ((SqlConditionNot)node).GetCondition() ? new SqlConditionNot(inner) : node;
+            }
+            if (node is SqlCriteria) {
+                SqlCriteria c = (SqlCriteria)node;
+                SqlExpression left = H(c.GetLeft(), null, matcher);
+                if (c.GetValues() != null) {
+                    SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
+                    bool changed = left != c.GetLeft();
+                    foreach (SqlExpression v in c.GetValues()) {
+                        SqlExpression r = H(v, null, matcher);
+                        changed |= r != v;
+                        values.Add(r);
+                    }
+                    return changed ? new SqlCriteria(left, c.GetOperator(), values) : node;
+                }
+                SqlExpression right = H(c.GetRight(), null, matcher);
+                return left != c.GetLeft() || right != c.GetRight() ? new SqlCriteria(left, c.GetOperator(), right) : node;
+            }
+            if (node is SqlConditionInSelect) {
+                SqlConditionInSelect c = (SqlConditionInSelect)node;
+                SqlExpression left = H(c.GetLeft(), null, matcher);
+                return left != c.GetLeft() ? new SqlConditionInSelect(left, c.GetRightQuery(), c.IsAll(), c.GetOperator()) : node;
+            }
+            return node;
+        }
+
+        /// <summary>A copy of the left table's chain with the right table joined at its end.</summary>
+        public static SqlTable H(SqlTable left, SqlTable right, JoinType type, bool outer, bool each, SqlConditionNode condition) {
+            SqlTable result = (SqlTable)left.Clone();
+            SqlTable last = result;
+            while (last.GetJoin() != null) {
+                last = last.GetJoin().GetTable();
+            }
+            last.SetJoin(new SqlJoin(type, right, condition, each, outer));
+            return result;
+        }
+
+        public static SqlConditionNode B(SqlConditionNode a, SqlConditionNode b) {
+            return a == null ? b : b == null ? a : new SqlCondition(a, SqlLogicalOperator.And, b);
+        }
+
+        public static void Q(SqlConditionNode where, SqlCollection<SqlCriteria> joinCriteria, SqlCollection<SqlConditionNode> others) {
+            if (where == null) {
+                return;
+            }
+            SqlCondition c = where as SqlCondition;
+            if (c != null && c.GetLogicOp() == SqlLogicalOperator.And) {
+                Q(c.GetLeft(), joinCriteria, others);
+                Q(c.GetRight(), joinCriteria, others);
+                return;
+            }
+            SqlCriteria criteria = where as SqlCriteria;
+            SqlColumn left = criteria == null ? null : criteria.GetLeft() as SqlColumn;
+            SqlColumn right = criteria == null ? null : criteria.GetRight() as SqlColumn;
+            if (left is SqlGeneralColumn && right is SqlGeneralColumn && left.GetTable() != null && right.GetTable() != null
+                && !string.Equals(left.GetTable().GetValueName(), right.GetTable().GetValueName(), System.StringComparison.OrdinalIgnoreCase)) {
+                joinCriteria.Add(criteria);
+            } else {
+                others.Add(where);
+            }
+        }
+
+        public static SqlTable S(SqlTable table, SqlJoin old, SqlJoin replacement) {
+            for (SqlTable t = table; t != null; t = t.GetJoin() == null ? null : t.GetJoin().GetTable()) {
+                if (t.GetJoin() == old) {
+                    t.SetJoin(replacement);
+                    break;
+                }
+            }
+            return table;
+        }
+    }
+}

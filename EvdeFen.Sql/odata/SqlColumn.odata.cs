@@ -1,0 +1,47 @@
+namespace EvdeFen.Sql
+{
+	/// <summary>
+	/// The value that a column is given (a column of a SET or VALUES list, or a named value of a select
+	/// list), which the drivers' rewriters carry over when they rename or requalify a column (089's
+	/// DuplicateAliasRenamer, 087/088 likewise); null for a column read from its table.
+	/// </summary>
+	public partial class SqlColumn
+	{
+		private SqlExpression valueExpr;
+
+		public SqlExpression GetValueExpr()
+		{
+			return valueExpr;
+		}
+
+		protected void SetValueExpr(SqlExpression e)
+		{
+			valueExpr = e;
+		}
+	}
+
+	public partial class SqlGeneralColumn
+	{
+		public SqlGeneralColumn(SqlTable table, string name, string alias, SqlExpression valueExpr) : this(table, name, alias)
+		{
+			SetValueExpr(valueExpr);
+		}
+	}
+
+	public partial class SqlFormulaColumn
+	{
+		public SqlFormulaColumn(string name, string alias, SqlCollection<SqlExpression> parameters, SqlOverClause overClause) : this(name, alias, parameters, alias != null, overClause)
+		{
+		}
+	}
+
+	public static partial class SqlQueryStatementExtensions
+	{
+		/// <summary>SELECT * (for a union, its first query), as SqlSelectStatement.IsAsteriskQuery.</summary>
+		public static bool IsAsteriskQuery(this SqlQueryStatement q)
+		{
+			SqlSelectUnionStatement u = q as SqlSelectUnionStatement;
+			return u != null ? u.GetLeft().IsAsteriskQuery() : q is SqlSelectStatement s && s.IsAsteriskQuery();
+		}
+	}
+}
