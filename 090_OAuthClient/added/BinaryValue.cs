@@ -14,5 +14,15 @@ namespace OAuthClient
 		public static void nyO(this Stream stream, byte[] bytes) { stream.Write(bytes, 0, bytes.Length); }
 
 		public static void nyK(this Stream stream) { stream.Close(); }
+
+		/// <summary>Writes count bytes of the buffer from offset.</summary>
+		public static void k(this Stream stream, byte[] buffer, int offset, int count) { stream.Write(buffer, offset, count); }
+
+		/// <summary>Reads into the buffer: the count read, -1 at the end.</summary>
+		public static int k(this Stream stream, byte[] buffer)
+		{
+			int read = stream.Read(buffer, 0, buffer.Length);
+			return read == 0 && buffer.Length > 0 ? -1 : read;
+		}
 	}
 }

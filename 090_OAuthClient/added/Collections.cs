@@ -162,6 +162,7 @@ namespace OAuthClient
 		}
 
 		public void Add(T item) { this.items.Add(item); }
+		public void Add(object item) { this.items.Add((T)item); }
 		/// <summary>Adds every item of the collection.</summary>
 		public void M(IEnumerable<T> source) { this.items.AddRange(source); }
 

@@ -30,29 +30,4 @@ namespace OAuthClient
 		/// <summary>The kind of the path: "file", "dir" or "unknown".</summary>
 		string Ge(string path, string mode);
 	}
-
-	/// <summary>An entry of a directory listing (IFileService.Td).</summary>
-	internal sealed class FileEntry
-	{
-		public string Name;
-		public string FullPath;
-		public string Type;
-		public string Created;
-		public string LastAccessed;
-		public string LastWritten;
-		public string Attributes;
-		public long Size;
-		public long LastModified;
-
-		// The short names that the script operations read.
-		public string B { get { return this.Name; } }
-		public string N { get { return this.FullPath; } }
-		public string V { get { return this.Type; } }
-		public string I { get { return this.Created; } }
-		public string q { get { return this.LastAccessed; } }
-		public string K { get { return this.LastWritten; } }
-		public string a { get { return this.Attributes; } }
-		public long Q { get { return this.Size; } }
-		public long n { get { return this.LastModified; } }
-	}
 }

@@ -140,7 +140,7 @@ namespace OAuthClient
 
 		public void g(object item) { this.Add(item); }
 		/// <summary>Adds every item of the other list.</summary>
-		public void S(ItemList2 other) { this.AddRange(other); }
+		public void S(ICollection other) { this.AddRange(other); }
 
 		public int D() { return this.Count; }
 		public int H() { return this.Count; }
@@ -156,6 +156,7 @@ namespace OAuthClient
 		public object GetItem(int index) { return this[index]; }
 		public object ItemAt(int index) { return this[index]; }
 		public object GetValue(int index) { return this[index]; }
+		public object ElementAt(int index) { return this[index]; }
 
 		/// <summary>Sets the item at the index.</summary>
 		public void S(int index, object item) { this[index] = item; }

@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// The cache keyword: either serves a fresh cached file or tees the script output into a new
 	/// cache file.
 	/// </summary>
-	internal sealed class CacheElement : KeywordBase
+	internal sealed partial class CacheElement : KeywordBase
 	{
 		private string elementName;
 		private CacheTeeStream teeStream;

@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// Buffers everything in memory and writes the file only on Close, so a partial write never
 	/// reaches disk.
 	/// </summary>
-	internal sealed class CacheFileWriter : BinaryValue
+	internal sealed class CacheFileWriter : OutputStreamBase
 	{
 		private MemoryBuffer buffer;
 		private string label;

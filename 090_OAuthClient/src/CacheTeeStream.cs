@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// Copies every write to the live output and to the cache writer; the output always gets the
 	/// bytes first.
 	/// </summary>
-	internal sealed class CacheTeeStream : BinaryValue
+	internal sealed class CacheTeeStream : OutputStreamBase
 	{
 		private ExecutionContext2 context;
 		private BinaryValue output;

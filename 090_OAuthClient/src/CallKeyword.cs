@@ -8,7 +8,7 @@ namespace OAuthClient {
 	/// applies paging and result caching, writes formatted output and runs the first, children,
 	/// last, else, catch and finally handlers around every row.
 	/// </summary>
-	internal sealed class CallKeyword : KeywordBase, IExecutable, ICompilable {
+	internal sealed partial class CallKeyword : KeywordBase, IExecutable, ICompilable {
 		private string keywordName;
 		protected internal string MetaOutputName;
 		protected internal string OutputName;

@@ -5,7 +5,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Passes each item to the callback in a writable wrapper; with no callback items are dropped.
 	/// </summary>
-	internal sealed class CallbackItemSink : ICompilable
+	internal sealed partial class CallbackItemSink : ICompilable
 	{
 		private MIRORELCallback callback;
 		public CallbackItemSink(MIRORELCallback callback)

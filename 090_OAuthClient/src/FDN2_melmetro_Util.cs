@@ -7,7 +7,7 @@ using System.Security.Permissions;
 using MelmeTro;
 namespace OAuthClient
 {
-	sealed class ColumnKey
+	sealed partial class ColumnKey
 	{
 		internal string Name;
 		internal string Alias;
@@ -29,7 +29,7 @@ namespace OAuthClient
 		{
 		}
 	}
-	sealed class FileEntry
+	sealed partial class FileEntry
 	{
 		public string Name;
 		public string FullPath;

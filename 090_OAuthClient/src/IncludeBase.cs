@@ -6,7 +6,7 @@ namespace OAuthClient {
     /// Loads an included script. The scheme prefix of the path chooses how: resource text, compiled
     /// class, database script, template, or a file or text supplied by the context.
     /// </summary>
-    class IncludeBase : OperationHandler, ICompilable {
+    partial class IncludeBase : OperationHandler, ICompilable {
         public IncludeBase(ExecutionContext2 ctx, string path, string encoding) {
             bool isResource = false;
             bool isCompiled = false;

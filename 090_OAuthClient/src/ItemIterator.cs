@@ -8,7 +8,7 @@ namespace OAuthClient {
 	/// Runs an operation, a named call or a script on a background thread, and buffers its output
 	/// items and errors in a queue that readers drain. state: 1 running, 2 aborting, 3 finished.
 	/// </summary>
-	internal sealed class ItemIterator : ICompilable
+	internal sealed partial class ItemIterator : ICompilable
 	{
 		private Thread worker;
 		private int state;

@@ -5,7 +5,7 @@ namespace OAuthClient {
     /// Copies attribute values from an input item to an output item according to a map string of
     /// name pairs.
     /// </summary>
-    internal sealed class MapKeyword : KeywordBase {
+    internal sealed partial class MapKeyword : KeywordBase {
         private string name;
         private ValueExpression fromExpression;
         private ValueExpression toExpression;

@@ -5,7 +5,7 @@ namespace OAuthClient {
     /// Runs one operation, given either by name (with a query string of parameters) or as an
     /// MIRORELOperation object.
     /// </summary>
-    sealed class OperationCall : OperationHandler, ICompilable {
+    sealed partial class OperationCall : OperationHandler, ICompilable {
         public OperationCall(string name) {
             opName = name;
             baseName = ResourceHelper.ParseQueryString(name, paramsMirorelPath);

@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace OAuthClient
 {
-	internal sealed class RestrictKeyword : KeywordBase, IExecutable
+	internal sealed partial class RestrictKeyword : KeywordBase, IExecutable
 	{
 		internal static KeywordInfo Descriptor = new KeywordInfo("restrict", "mirorel:restrict", "api:restrict", "arc:restrict", System.Array.Empty<string>());
 		private string keywordName;

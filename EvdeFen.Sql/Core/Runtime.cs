@@ -134,6 +134,12 @@ namespace SqlFunctions
 			return args == null || args.Length == 0 ? format : string.Format(format, args);
 		}
 
+		/// <summary>The engine's error of a code, its message formatted with the arguments.</summary>
+		internal static ProviderException ConvertRuntimeException(string code, string message, object[] args)
+		{
+			return new ProviderException(code, Format(message, args));
+		}
+
 		/// <summary>A path with its separators written as '/'.</summary>
 		internal static string L(string path)
 		{

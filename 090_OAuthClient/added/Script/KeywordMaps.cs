@@ -5,6 +5,7 @@ namespace OAuthClient
 
 	internal sealed partial class CatchNode { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Generate(builder); } }
 	internal sealed partial class ContinueNode { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Generate(builder); } }
+	internal sealed partial class CacheElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Accept(builder); } }
 	internal sealed partial class CaseKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Run(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } }
 	internal sealed partial class MatchKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Accept(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } }
 	internal sealed partial class ExecLastKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Accept(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } }
@@ -12,6 +13,13 @@ namespace OAuthClient
 	internal sealed partial class FirstElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); } }
 	internal partial class IfElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); } }
 	internal sealed partial class ImportElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); } }
+	internal sealed partial class CallKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Run(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } void IExecutable.nyz(ElementNode child) { this.AddChild(child); } void ICompilable.fz(ExecutionContext2 context, Item item) { this.Process(context, item); } }
+	internal sealed partial class MapKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Accept(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } }
+	internal sealed partial class RestrictKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Authorize(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.WriteCode(builder); } void IExecutable.nyz(ElementNode child) { this.AddChildBlock(child); } }
+	internal sealed partial class CallbackItemSink { void ICompilable.fz(ExecutionContext2 context, Item item) { this.HandleItem(context, item); } }
+	internal partial class IncludeBase { void ICompilable.fz(ExecutionContext2 context, Item item) { this.Forward(context, item); } }
+	internal sealed partial class ItemIterator { void ICompilable.fz(ExecutionContext2 context, Item item) { this.Deliver(context, item); } }
+	internal sealed partial class OperationCall { void ICompilable.fz(ExecutionContext2 context, Item item) { this.Forward(context, item); } }
 	internal sealed partial class FeedDeduplicator { void ICompilable.fz(ExecutionContext2 context, Item item) { this.AddItem(context, item); } }
 
 	internal sealed partial class MirorelScriptRunner
