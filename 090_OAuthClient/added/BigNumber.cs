@@ -182,6 +182,7 @@ namespace OAuthClient
 		public int GetCount() { return this.Count; }
 		public object Get(int index) { return this[index]; }
 		public object Y(int index) { return this[index]; }
+		public object ElementAt(int index) { return this[index]; }
 		public void AddAll(PathList other) { this.AddRange(other); }
 	}
 }

@@ -15,6 +15,9 @@ namespace OAuthClient
 
 		public static void nyK(this Stream stream) { stream.Close(); }
 
+		/// <summary>Writes one byte given as an int.</summary>
+		public static void WriteByte(this Stream stream, int value) { stream.WriteByte((byte)value); }
+
 		/// <summary>Writes count bytes of the buffer from offset.</summary>
 		public static void k(this Stream stream, byte[] buffer, int offset, int count) { stream.Write(buffer, offset, count); }
 

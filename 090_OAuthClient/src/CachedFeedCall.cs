@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// Replays a saved feed addressed by a rsbcache URL: memory URLs are looked up by the whole
 	/// URL, disk URLs are read back through a deduplicator.
 	/// </summary>
-	internal sealed class CachedFeedCall : OperationHandler
+	internal sealed partial class CachedFeedCall : OperationHandler
 	{
 		private string feedUrl;
 		private string pathSuffix = "";

@@ -2,7 +2,7 @@ namespace OAuthClient {
     using System;
     using MelmeTro;
 
-    internal sealed class ErrorLogger {
+    internal sealed partial class ErrorLogger {
         private bXQ sink;
 
         internal ErrorLogger(bXQ sink) {

@@ -85,7 +85,7 @@ namespace OAuthClient
 			return Messages.CreateException(LocalizedMessages.Instance, a, b, c);
 		}
 	}
-	sealed class FeatureFlags
+	sealed partial class FeatureFlags
 	{
 		public XmlNodeReader Nodes = new XmlNodeReader();
 		public HeaderCollection Headers = new HeaderCollection();
@@ -1150,7 +1150,7 @@ namespace OAuthClient
 			return (string)this.Load().k(a.ToLower());
 		}
 	}
-	sealed class CallOptions
+	sealed partial class CallOptions
 	{
 		public string Text1;
 		public string Text2;
@@ -1587,7 +1587,7 @@ namespace OAuthClient
 		{
 		}
 	}
-	sealed class BreakKeyword : KeywordBase
+	sealed partial class BreakKeyword : KeywordBase
 	{
 		private string name;
 		private ElementNode element;

@@ -293,7 +293,7 @@ namespace OAuthClient
         }
     }
 
-    internal sealed class FileFeedSource : OperationHandler
+    internal sealed partial class FileFeedSource : OperationHandler
     {
         private FeedParser parser;
         private string fileName = "";

@@ -5,7 +5,7 @@ namespace OAuthClient {
     /// Asks the DTe source for a type first and uses the bQW lookup when there is no source or it
     /// finds no type.
     /// </summary>
-    sealed class TypeResolver : bQL {
+    sealed partial class TypeResolver : bQL {
         private bQW fallback;
         private DTe typeSource;
 

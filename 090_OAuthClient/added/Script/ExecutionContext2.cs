@@ -148,8 +148,18 @@ namespace OAuthClient
 
 		public void E(string name, object value) { this.objects[name] = value; }
 
-		/// <summary>The receiver of the items given out.</summary>
-		public ICompilable q() { return this.receiver; }
+		/// <summary>The receiver of the items given out: the innermost call entered (En) that receives items, else the context's own.</summary>
+		public ICompilable q()
+		{
+			for (int i = this.calls.Count - 1; i >= 0; i--)
+			{
+				if (this.calls[i] is ICompilable)
+				{
+					return (ICompilable)this.calls[i];
+				}
+			}
+			return this.receiver;
+		}
 
 		/// <summary>The stack of script paths: k enters a script, t leaves it, a is the current one (null outside any).</summary>
 		internal sealed class ScriptPaths
@@ -163,14 +173,15 @@ namespace OAuthClient
 			public object a() { return this.paths.Count == 0 ? null : this.paths[this.paths.Count - 1]; }
 		}
 
-		/// <summary>Gives an item out to the receiver.</summary>
+		/// <summary>Gives an item out to the current receiver (q).</summary>
 		public void EG(Item item)
 		{
-			if (this.receiver == null)
+			ICompilable current = this.q();
+			if (current == null)
 			{
 				throw new MIRORELException("mirorel:push", "Callback can't be null.");
 			}
-			this.receiver.fz(this, item);
+			current.fz(this, item);
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace OAuthClient
 	internal sealed partial class CacheElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Accept(builder); } }
 	internal sealed partial class CaseKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Run(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } }
 	internal sealed partial class MatchKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Accept(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } }
-	internal sealed partial class ExecLastKeyword { void KeywordBase.nyp(ExecutionContext2 context) { this.Accept(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Emit(builder); } }
+	internal sealed partial class ExecLastKeyword { public void nyp(ExecutionContext2 context) { this.Accept(context); } public void nyI(CodeBuilderBase builder) { this.Emit(builder); } }
 	internal sealed partial class FinallyElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); } }
 	internal sealed partial class FirstElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); } }
 	internal partial class IfElement { void KeywordBase.nyp(ExecutionContext2 context) { this.Execute(context); } void KeywordBase.nyI(CodeBuilderBase builder) { this.Write(builder); } }
@@ -20,6 +20,10 @@ namespace OAuthClient
 	internal partial class IncludeBase { void ICompilable.fz(ExecutionContext2 context, Item item) { this.Forward(context, item); } }
 	internal sealed partial class ItemIterator { void ICompilable.fz(ExecutionContext2 context, Item item) { this.Deliver(context, item); } }
 	internal sealed partial class OperationCall { void ICompilable.fz(ExecutionContext2 context, Item item) { this.Forward(context, item); } }
+	internal sealed partial class OperationCall { void OperationHandler.Gd(ExecutionContext2 context, bool shareStreams) { this.Execute(context, shareStreams); } }
+	internal partial class IncludeBase { void OperationHandler.Gd(ExecutionContext2 context, bool shareStreams) { this.Execute(context, shareStreams); } }
+	internal sealed partial class CachedFeedCall { void OperationHandler.Gd(ExecutionContext2 context, bool shareStreams) { this.PlayCachedItems(context, shareStreams); } }
+	internal sealed partial class FileFeedSource { void OperationHandler.Gd(ExecutionContext2 context, bool shareStreams) { this.LoadFeed(context, shareStreams); } }
 	internal sealed partial class FeedDeduplicator { void ICompilable.fz(ExecutionContext2 context, Item item) { this.AddItem(context, item); } }
 
 	internal sealed partial class MirorelScriptRunner
