@@ -3,7 +3,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Simple mutable name/value pair; either field may be null.
 	/// </summary>
-	internal class NameValuePair
+	internal partial class NameValuePair
 	{
 		public string name;
 		public string value;
