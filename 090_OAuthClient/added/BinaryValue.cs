@@ -15,6 +15,8 @@ namespace OAuthClient
 
 		public static void nyK(this Stream stream) { stream.Close(); }
 
+		public static void nyR(this Stream stream) { stream.Flush(); }
+
 		/// <summary>Writes one byte given as an int.</summary>
 		public static void WriteByte(this Stream stream, int value) { stream.WriteByte((byte)value); }
 

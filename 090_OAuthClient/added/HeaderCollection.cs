@@ -25,6 +25,8 @@ namespace OAuthClient
 		public void add(string key, object value) { this[key] = value; }
 
 		public object k(string key) { return key == null ? null : this[key]; }
+		public object k(object key) { return key == null ? null : this[key]; }
+		public void t(object key, object value) { this[key] = value; }
 		public object Get(object key) { return key == null ? null : this[key]; }
 		public object get(string key) { return this.k(key); }
 		public object GetValue(string key) { return this.k(key); }

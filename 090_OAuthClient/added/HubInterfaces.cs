@@ -79,4 +79,12 @@ namespace OAuthClient
 	{
 		void WriteRange(byte[] buffer, int offset, int count);
 	}
+
+	/// <summary>The check of a server's certificate and the log of a secure exchange (HttpRequestSettings' trust store, NoOpSslValidator).</summary>
+	internal interface ILogWriter
+	{
+		void WriteLog(ILogger logger, byte[] data, object state, bool[] flags);
+
+		bool IsLogOpen();
+	}
 }

@@ -29,5 +29,8 @@ namespace OAuthClient
 
 		/// <summary>The kind of the path: "file", "dir" or "unknown".</summary>
 		string Ge(string path, string mode);
+
+		/// <summary>The text of a file (a script's source).</summary>
+		string nyC(string path);
 	}
 }

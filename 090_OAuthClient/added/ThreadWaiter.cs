@@ -1,3 +1,6 @@
+// ItemIterator names this class MonitorHelper.
+global using MonitorHelper = OAuthClient.ThreadWaiter;
+
 using System.Threading;
 
 namespace OAuthClient
@@ -24,5 +27,10 @@ namespace OAuthClient
 				Monitor.PulseAll(monitor);
 			}
 		}
+
+		public static void PulseAll(object monitor) { S(monitor); }
+
+		/// <summary>The running thread.</summary>
+		public static Thread CurrentThread() { return Thread.CurrentThread; }
 	}
 }

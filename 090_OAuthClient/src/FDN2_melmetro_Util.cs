@@ -236,7 +236,7 @@ namespace OAuthClient
 	/// Turns each RSS item or Atom entry into an item's attributes, passes it to the context, and
 	/// keeps the first error code and message.
 	/// </summary>
-	sealed class FeedParser : ScriptParserBase
+	sealed partial class FeedParser : ScriptParserBase
 	{
 		private string rootElementName;
 		private ExecutionContext2 context;

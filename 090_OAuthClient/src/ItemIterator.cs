@@ -33,7 +33,7 @@ namespace OAuthClient {
 		private ICompilable downstream;
 		private PagingPageHandler stateListener;
 		
-		private ItemIterator (ScriptContext scriptContext, string name, MIRORELItem item) {
+		internal ItemIterator (ScriptContext scriptContext, string name, MIRORELItem item) {
 			cancellation = new MIRORELCancellation();
 			context = CreateChildContext(scriptContext.GetExecution(), this, cancellation);
 			callType = 0;
@@ -41,7 +41,7 @@ namespace OAuthClient {
 			input = item;
 		}
 
-		private ItemIterator (ScriptContext scriptContext, MIRORELOperation op, MIRORELItem item) {
+		internal ItemIterator (ScriptContext scriptContext, MIRORELOperation op, MIRORELItem item) {
 			cancellation = new MIRORELCancellation();
 			context = CreateChildContext(scriptContext.GetExecution(), this, cancellation);
 			callType = 1;

@@ -792,7 +792,7 @@ internal sealed class ErrorCodeException:System.Exception{
     return this.Message;
   }
 }
-internal sealed class ScriptAttribute:AttributeBase {
+internal sealed partial class ScriptAttribute:AttributeBase {
   internal string localName;
   internal string namespaceUri;
   internal string prefix;

@@ -38,6 +38,43 @@ namespace OAuthClient
 
 		private readonly HeaderCollection parameters = new HeaderCollection();
 
+		/// <summary>The sources the run holds by name (a script's text or bytes given with the run instead of a file).</summary>
+		internal HeaderCollection Sources = new HeaderCollection();
+
+		/// <summary>The text held under the name, null when none.</summary>
+		public string u(string name)
+		{
+			object source = this.Sources.k(name);
+			if (source is byte[])
+			{
+				return StreamFactory.i((byte[])source);
+			}
+			if (source is System.IO.Stream)
+			{
+				using (System.IO.MemoryStream copy = new System.IO.MemoryStream())
+				{
+					((System.IO.Stream)source).CopyTo(copy);
+					return StreamFactory.i(copy.ToArray());
+				}
+			}
+			return source == null ? null : source.ToString();
+		}
+
+		/// <summary>The bytes held under the name as a stream, null when none.</summary>
+		public BinaryValue S(string name)
+		{
+			object source = this.Sources.k(name);
+			if (source is byte[])
+			{
+				return new System.IO.MemoryStream((byte[])source);
+			}
+			if (source is System.IO.Stream)
+			{
+				return (System.IO.Stream)source;
+			}
+			return source == null ? null : new System.IO.MemoryStream(StreamFactory.q(source.ToString()));
+		}
+
 		/// <summary>The stream written to.</summary>
 		public BinaryValue cw() { return this.jru; }
 		public BinaryValue Y() { return this.jru; }
@@ -71,6 +108,7 @@ namespace OAuthClient
 
 		/// <summary>A new empty item.</summary>
 		public Item NewItem() { return new Item(); }
+		public Item c() { return new Item(); }
 
 		/// <summary>The current output item.</summary>
 		public Item NewOutputItem() { return this.cd(); }
@@ -163,6 +201,54 @@ namespace OAuthClient
 		public void CallOperation(MIRORELOperation operation, Item input, ICompilable receiver, Item output, Item meta)
 		{
 			this.Run(new OperationCall(operation), input, receiver, output, meta);
+		}
+
+		public void D(MIRORELOperation operation, Item input, ICompilable receiver, Item output, Item meta) { this.CallOperation(operation, input, receiver, output, meta); }
+
+		/// <summary>
+		/// Runs a feed collector (with its input item, or empty without values) and gives back the items it kept
+		/// after the first, the header; without values the header's attributes are merged into the given one.
+		/// </summary>
+		public ItemList2 E(FeedDeduplicator collector, Item input, Item values, Item header)
+		{
+			ItemList2 result = new ItemList2();
+			collector.currentMode = FeedDeduplicator.ModeDefault;
+			try
+			{
+				collector.useLocalContext = input != null;
+				if (input != null)
+				{
+					this.ET(input);
+				}
+				if (values == null)
+				{
+					collector.ProcessEmpty(this);
+				}
+				else
+				{
+					collector.ProcessFeed(this, values);
+				}
+				ItemList2 entries = collector.GetItems();
+				if (entries != null)
+				{
+					if (entries.Count > 1 && values == null && header != null)
+					{
+						header.MergeFrom((Item)entries[0], true);
+					}
+					for (int k = 1; k < entries.Count; k++)
+					{
+						result.Add(entries[k]);
+					}
+				}
+			}
+			finally
+			{
+				if (input != null)
+				{
+					this.cn();
+				}
+			}
+			return result;
 		}
 
 		private void Run(OperationHandler handler, Item input, ICompilable receiver, Item output, Item meta)

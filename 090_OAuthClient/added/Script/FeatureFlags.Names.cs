@@ -5,8 +5,8 @@ namespace OAuthClient
 	/// The fields of FeatureFlags bear numbered names; 087's ResourceSettings clones the same fields in the same
 	/// order under readable names (ResourceName, IsCacheable, Handler, ContentType, Charset, ScriptText, TraceLog,
 	/// ..., UseEmbeddedResources, SearchPaths, IsScripted, ...), and the twin callers in 087 (MirorelUtils) read
-	/// TraceLog, IsScripted, UseEmbeddedResources, SearchPaths, Segments and Items where these read A, i, jlo, C, q
-	/// and jll. The members that no field of the clone list matches (the run mode o, the reuse of items m, the
+	/// TraceLog, IsScripted, UseEmbeddedResources, SearchPaths, DefaultDirectory, Segments and Items where these
+	/// read A, i, jlo, C, B, q and jll. The members that no field of the clone list matches (the run mode o, the reuse of items m, the
 	/// current user G, the TLS protocols c, the script named in the log P) are fields of their own.
 	/// </summary>
 	sealed partial class FeatureFlags
@@ -22,6 +22,9 @@ namespace OAuthClient
 
 		/// <summary>The folder searched for scripts (SearchPaths).</summary>
 		internal string C { get { return this.Text8; } set { this.Text8 = value; } }
+
+		/// <summary>The folder that "~/" paths start from (DefaultDirectory, read where 087's MirorelUtils reads it).</summary>
+		internal string B { get { return this.Text19; } set { this.Text19 = value; } }
 
 		/// <summary>The scripts being included, innermost on top (Segments).</summary>
 		internal XmlNodeReader q { get { return this.Nodes; } }
@@ -46,6 +49,9 @@ namespace OAuthClient
 		/// <summary>The script named in the log entries.</summary>
 		internal string P;
 
+		/// <summary>The folder searched first for an imported library.</summary>
+		internal string x;
+
 		/// <summary>A copy of the options: Clone's fields and the ones above.</summary>
 		public static FeatureFlags N(FeatureFlags options)
 		{
@@ -55,6 +61,7 @@ namespace OAuthClient
 			copy.G = options.G;
 			copy.c = options.c;
 			copy.P = options.P;
+			copy.x = options.x;
 			return copy;
 		}
 

@@ -64,3 +64,57 @@ namespace OAuthClient
 	// The keywords build their parent's keyword first under the name E (Create does nothing for a node that has one).
 	internal sealed partial class ContextRegistry { public static KeywordBase E(ElementNode node) { return Create(node); } }
 }
+
+namespace OAuthClient
+{
+	// The feed reader reads an attribute's value under the name D.
+	internal sealed partial class ScriptAttribute { internal string D { get { return this.attributeValue; } } }
+}
+
+namespace OAuthClient
+{
+	// The feed readers feed a FeedParser by chunks (q) and read its error code and message (S, l).
+	sealed partial class FeedParser
+	{
+		public void q(string text) { this.Parse(text); }
+
+		public string S() { return this.GetErrorCode(); }
+
+		public string l() { return this.GetErrorMessage(); }
+	}
+}
+
+namespace OAuthClient
+{
+	// ItemIterator is the iterator that ScriptContext.Iterate hands out (MIRORELIterator), under its own names; a sink
+	// of its items is told of each under the name Deliver.
+	internal sealed partial class ItemIterator : MelmeTro.MIRORELIterator
+	{
+		bool MelmeTro.MIRORELIterator.HasNext() { return this.TryWait(-1); }
+		bool MelmeTro.MIRORELIterator.HasNext(int waitTimeMS) { return this.TryWait(waitTimeMS); }
+		MelmeTro.MIRORELItem MelmeTro.MIRORELIterator.Next() { return this.NextItem(); }
+		MelmeTro.MIRORELItem MelmeTro.MIRORELIterator.Current() { return this.PeekItem(); }
+		void MelmeTro.MIRORELIterator.Push(MelmeTro.MIRORELContext ctx) { this.Read(ctx); }
+		void MelmeTro.MIRORELIterator.End() { this.AbortWithError(null); }
+		void MelmeTro.MIRORELIterator.End(MelmeTro.MIRORELException error) { this.AbortWithError(error); }
+		MelmeTro.MIRORELItem MelmeTro.MIRORELIterator.GetStatus() { return this.ToItem(); }
+
+		System.Collections.Generic.IEnumerator<MelmeTro.MIRORELItem> System.Collections.Generic.IEnumerable<MelmeTro.MIRORELItem>.GetEnumerator()
+		{
+			while (this.TryWait(-1))
+			{
+				yield return this.NextItem();
+			}
+		}
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+		{
+			return ((System.Collections.Generic.IEnumerable<MelmeTro.MIRORELItem>)this).GetEnumerator();
+		}
+	}
+
+	internal static class ItemSinkNames
+	{
+		public static void Deliver(this ICompilable sink, ExecutionContext2 source, Item item) { sink.fz(source, item); }
+	}
+}

@@ -24,12 +24,6 @@ namespace OAuthClient
 		void OnStateChanged(int state);
 	}
 
-	/// <summary>A test of a name in a directory (the directory and file filters of a listing).</summary>
-	internal interface bur
-	{
-		bool GX(PathSeparatorHolder directory, string name);
-	}
-
 	/// <summary>The types known to a run by name (TypeResolver): the type of a name and kind (5: a compiled script), and the import of a library under a namespace and prefix.</summary>
 	internal interface bQL
 	{
