@@ -176,13 +176,16 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The select of a value (mirorel:select value="..."): its case children (CaseKeyword) are tried in order and
-	/// the first that matches the value runs; an else child runs when none matches.
+	/// The select of a value (mirorel:select value="..." or attr="item.name", also "switch"; 087's SelectBlock): every
+	/// case child (CaseKeyword) that matches the value runs; when none matched, the default child (bsb), which the
+	/// select takes out of its children as it is built, runs. A break inside ends the select.
 	/// </summary>
-	internal sealed class ScopeRules : BlockKeyword
+	internal sealed class ScopeRules : BlockKeyword, IExecutable
 	{
-		internal static KeywordInfo U = new KeywordInfo("select", "mirorel:select", "api:select", "arc:select", System.Array.Empty<string>());
+		internal static KeywordInfo U = new KeywordInfo("select", "mirorel:select", "api:select", "arc:select", new string[] { "switch" });
 		private ValueExpression valueExpression;
+		private ValueExpression attrExpression;
+		private bsb defaultBlock;
 
 		public ScopeRules(ElementNode element) : base(element, U)
 		{
@@ -194,55 +197,6 @@ namespace OAuthClient
 				{
 					this.valueExpression = new ValueExpression(attribute.GetValue(), this.node);
 				}
-				else
-				{
-					throw new ScriptException(this.GetName(), "Unknown attribute " + attribute.GetLocalName() + ".", this.node);
-				}
-			}
-			if (this.valueExpression == null)
-			{
-				throw new ScriptException(this.GetName(), "Attribute value must be specified.", this.node);
-			}
-		}
-
-		protected override void Run(ExecutionContext2 context)
-		{
-			string value = this.valueExpression.B(context);
-			AttributeEnumerator children = this.node.E().j();
-			while (children.nwb())
-			{
-				object child = ((ElementNode)children.nwm()).Q;
-				if ((child is CaseKeyword && ((CaseKeyword)child).Matches(value, context)) || child is ElseKeyword)
-				{
-					((KeywordBase)child).Execute(context);
-					return;
-				}
-			}
-		}
-	}
-
-	/// <summary>
-	/// A loop over the values of an attribute (mirorel:foreach attr="item.name" or item="..." attr="name"): each value
-	/// runs the children with an input item whose _value and _index hold it; continue goes to the next value, break
-	/// ends the loop, and a finally child runs after the loop.
-	/// </summary>
-	internal sealed class ForEachElement : BlockKeyword, IExecutable
-	{
-		internal static KeywordInfo H = new KeywordInfo("foreach", "mirorel:foreach", "api:foreach", "arc:foreach", System.Array.Empty<string>());
-		private ValueExpression itemExpression;
-		private ValueExpression attrExpression;
-		private FinallyElement finallyBlock;
-
-		public ForEachElement(ElementNode element) : base(element, H)
-		{
-			AttributeEnumerator attributes = this.node.jpm.j();
-			while (attributes.nwb())
-			{
-				ScriptAttribute attribute = (ScriptAttribute)attributes.nwm();
-				if (StringHelper.i(attribute.GetLocalName(), "item"))
-				{
-					this.itemExpression = new ValueExpression(attribute.GetValue(), this.node);
-				}
 				else if (StringHelper.i(attribute.GetLocalName(), "attr"))
 				{
 					this.attrExpression = new ValueExpression(attribute.GetValue(), this.node);
@@ -252,65 +206,162 @@ namespace OAuthClient
 					throw new ScriptException(this.GetName(), "Unknown attribute " + attribute.GetLocalName() + ".", this.node);
 				}
 			}
-			if (this.attrExpression == null)
+			if (this.valueExpression == null && this.attrExpression == null)
 			{
-				throw new ScriptException(this.GetName(), "Attribute 'attr' must be specified for " + this.GetName() + ".", this.node);
+				throw new ScriptException(this.GetName(), "The parameter value OR attr must be specified for " + this.GetName() + ".", this.node);
+			}
+			if (this.valueExpression != null && this.attrExpression != null)
+			{
+				throw new ScriptException(this.GetName(), "Both value OR attr cannot be specified for " + this.GetName() + ".", this.node);
+			}
+		}
+
+		/// <summary>Takes the default child out of the children.</summary>
+		public void nyz(ElementNode child)
+		{
+			if (child.Q is bsb)
+			{
+				this.node.j(child);
+				this.defaultBlock = (bsb)child.Q;
+			}
+		}
+
+		private string Selection(ExecutionContext2 context)
+		{
+			if (this.valueExpression != null)
+			{
+				return this.valueExpression.B(context);
+			}
+			string attr = this.attrExpression.B(context);
+			int dot = attr.IndexOf('.');
+			if (dot != -1)
+			{
+				return context.B(attr.Substring(0, dot)).GetValue(attr.Substring(dot + 1));
+			}
+			return context.x().GetValue(attr);
+		}
+
+		protected override void Run(ExecutionContext2 context)
+		{
+			bool matched = false;
+			try
+			{
+				string value = this.Selection(context);
+				if (value != null)
+				{
+					AttributeEnumerator children = this.node.E().j();
+					while (children.nwb())
+					{
+						object child = ((ElementNode)children.nwm()).Q;
+						if (child is CaseKeyword && ((CaseKeyword)child).Matches(value, context))
+						{
+							matched = true;
+							((KeywordBase)child).Execute(context);
+						}
+					}
+				}
+				if (!matched && this.defaultBlock != null)
+				{
+					this.defaultBlock.Execute(context);
+				}
+			}
+			catch (BreakException)
+			{
+			}
+			catch (BreakException2)
+			{
+			}
+		}
+	}
+
+	/// <summary>The default branch of a select (mirorel:default; 087's DefaultBlock): it runs its children when no case of the select matched.</summary>
+	internal sealed class bsb : BlockKeyword
+	{
+		internal static KeywordInfo w = new KeywordInfo("default", "mirorel:default", "api:default", "arc:default", System.Array.Empty<string>());
+
+		public bsb(ElementNode element) : base(element, w)
+		{
+			ContextRegistry.E(element.H());
+			if (!ScopeRules.U.Matches(element.H().c()))
+			{
+				throw new ScriptException(this.GetName(), this.GetName() + " cannot be a child of " + element.H().r() + ".", element);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The try block (mirorel:try; ContextRegistry tests it where 087's KeywordFactory tests TryStatement, and the
+	/// catch and finally keywords accept it as their parent): its children run; an error goes to its catch children
+	/// (CatchNode) in order until one catches it, else it goes on; its finally child runs in any case. The catch and
+	/// finally children are taken out of its children as it is built.
+	/// </summary>
+	internal sealed class ForEachElement : BlockKeyword, IExecutable
+	{
+		internal static KeywordInfo H = new KeywordInfo("try", "mirorel:try", "api:try", "arc:try", System.Array.Empty<string>());
+		private readonly System.Collections.Generic.List<CatchNode> handlers = new System.Collections.Generic.List<CatchNode>();
+		private FinallyElement finallyElement;
+
+		public ForEachElement(ElementNode element) : base(element, H)
+		{
+			if (element.jpm != null && element.jpm.D() != 0)
+			{
+				throw new ScriptException(this.GetName(), this.GetName() + " should not have any attributes.", this.node);
 			}
 		}
 
 		public void nyz(ElementNode child)
 		{
-			if (child.Q is FinallyElement)
+			if (child.Q is CatchNode)
 			{
 				this.node.j(child);
-				this.finallyBlock = (FinallyElement)child.Q;
+				this.handlers.Add((CatchNode)child.Q);
+			}
+			else if (child.Q is FinallyElement)
+			{
+				if (this.finallyElement != null)
+				{
+					throw new ScriptException(KeywordInfo.W(this.GetName(), "script"), KeywordInfo.W(this.GetName(), "finally") + " can not be repeated within a " + KeywordInfo.W(this.GetName(), "script") + " section.", this.node);
+				}
+				this.finallyElement = (FinallyElement)child.Q;
+				this.node.j(child);
 			}
 		}
 
-		/// <summary>As in IfElement, "item.name" names an item and its attribute; a bare name is read from the item attribute or the current input.</summary>
 		protected override void Run(ExecutionContext2 context)
 		{
-			string attrName = this.attrExpression.B(context);
-			Item item = this.itemExpression != null ? context.ER(this.itemExpression.B(context)) : context.x();
-			int dotIndex = attrName.IndexOf('.');
-			if (dotIndex != -1)
-			{
-				item = context.ER(attrName.Substring(0, dotIndex));
-				attrName = attrName.Substring(dotIndex + 1);
-			}
 			try
 			{
-				int count = item == null ? 0 : item.CountAttributeValues(attrName);
-				for (int i = 0; i < count; i++)
-				{
-					Item current = new Item(attrName);
-					current.SetAttribute("_value", item.GetValueAt(attrName, i));
-					current.SetAttribute("_index", i.ToString());
-					context.ET(current);
-					try
-					{
-						this.RunChildren(context);
-					}
-					catch (BreakException)
-					{
-					}
-					catch (BreakException2)
-					{
-						break;
-					}
-					finally
-					{
-						context.cn();
-					}
-				}
+				this.RunChildren(context);
+			}
+			catch (MIRORELException ex)
+			{
+				this.Handle(ex, context);
+			}
+			catch (System.Exception ex)
+			{
+				this.Handle(new MIRORELException("system", ErrorCodeException.MessageOf(ex)), context);
 			}
 			finally
 			{
-				if (this.finallyBlock != null)
+				if (this.finallyElement != null)
 				{
-					this.finallyBlock.Execute(context);
+					this.finallyElement.Execute(context);
 				}
 			}
+		}
+
+		private void Handle(MIRORELException error, ExecutionContext2 context)
+		{
+			foreach (CatchNode handler in this.handlers)
+			{
+				handler.SetPendingException(error);
+				handler.Execute(context);
+				if (handler.IsCaught())
+				{
+					return;
+				}
+			}
+			throw error;
 		}
 	}
 
