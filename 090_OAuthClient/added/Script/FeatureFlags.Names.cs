@@ -20,6 +20,9 @@ namespace OAuthClient
 		/// <summary>The embedded resources are searched (UseEmbeddedResources).</summary>
 		internal bool jlo { get { return this.Flag4; } set { this.Flag4 = value; } }
 
+		/// <summary>The items given out are kept read-only: a pushed item is a copy (IsReadOnly).</summary>
+		internal bool ReadOnly { get { return this.Flag6; } }
+
 		/// <summary>The folder searched for scripts (SearchPaths).</summary>
 		internal string C { get { return this.Text8; } set { this.Text8 = value; } }
 

@@ -63,6 +63,18 @@ namespace OAuthClient
 					throw new ScriptException(this.GetName(), "Unknown attribute \"" + name + "\".", this.Element);
 				}
 			}
+			this.Initialize(item, attr, value, ns, copyFrom);
+		}
+
+		/// <summary>A set of the given parts without an element (the lines of a setm).</summary>
+		public ScriptValueBlock(string name, string item, string attr, string value, string ns, string copyFrom)
+		{
+			this.keywordName = name;
+			this.Initialize(item, attr, value, ns, copyFrom);
+		}
+
+		private void Initialize(string item, string attr, string value, string ns, string copyFrom)
+		{
 			if (item != null)
 			{
 				this.itemExpression = new ValueExpression(item, this.Element);
@@ -114,7 +126,7 @@ namespace OAuthClient
 			}
 		}
 
-		private void Apply(ExecutionContext2 context)
+		internal void Apply(ExecutionContext2 context)
 		{
 			Item target = this.itemExpression != null ? context.B(this.itemExpression.B(context)) : context.cd();
 			string attr = this.attrExpression == null ? null : this.attrExpression.B(context);
@@ -480,6 +492,437 @@ namespace OAuthClient
 			}
 			writer.Write("MIRORELThrowKeyWord.Exec(");
 			writer.WriteConstructorCall("MIRORELThrowKeyWord", this.GetName(), this.codeExpression, this.descriptionExpression, this.detailsExpression).Write(", ");
+			writer.WriteCurrentContext().Write(")").EndStatement();
+		}
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// Several sets at once (mirorel:setm item="..." ns="..."; 087's SetStatement): each line of its text is
+	/// name = value, the value bare, in double quotes or between triple quotes over several lines.
+	/// </summary>
+	internal sealed class bQv : KeywordBase
+	{
+		internal static KeywordInfo jup = new KeywordInfo("setm", "mirorel:setm", "api:setm", "arc:setm", System.Array.Empty<string>());
+		private string name;
+		private string itemName;
+		private string namespaceName;
+		private string code;
+		private ElementNode node;
+
+		public bQv(ElementNode element)
+		{
+			this.node = element;
+			this.name = jup.r(element);
+			this.code = element.n.ToString();
+			AttributeEnumerator attributes = this.node.jpm.j();
+			while (attributes.nwb())
+			{
+				ScriptAttribute attribute = (ScriptAttribute)attributes.nwm();
+				string attrName = attribute.GetLocalName();
+				if (attrName.Equals("item"))
+				{
+					this.itemName = attribute.GetValue();
+				}
+				else if (attrName.Equals("ns"))
+				{
+					this.namespaceName = attribute.GetValue();
+				}
+				else
+				{
+					throw new ScriptException(this.GetName(), "Unknown attribute \"" + attrName + "\".", this.node);
+				}
+			}
+		}
+
+		public string GetName()
+		{
+			return this.name;
+		}
+
+		public void nyp(ExecutionContext2 context)
+		{
+			context.Ev(this.node.A);
+			context.Y((KeywordBase)this);
+			try
+			{
+				System.Collections.Generic.List<ScriptValueBlock> sets = this.ParseSets();
+				try
+				{
+					foreach (ScriptValueBlock set in sets)
+					{
+						set.Apply(context);
+					}
+				}
+				catch (MelmeTro.MIRORELException ex)
+				{
+					throw new ScriptException(this.GetName(), "Failed to execute set code: \"" + this.code + "\". Error: " + ex.GetMessage(), this.node);
+				}
+			}
+			catch (MelmeTro.MIRORELException ex)
+			{
+				context.c((KeywordBase)this, ex);
+				throw;
+			}
+			finally
+			{
+				context.W(this);
+			}
+		}
+
+		private System.Collections.Generic.List<ScriptValueBlock> ParseSets()
+		{
+			System.Collections.Generic.List<ScriptValueBlock> result = new System.Collections.Generic.List<ScriptValueBlock>();
+			string separator = "\n";
+			string[] lines = this.code.Split(separator);
+			for (int i = 0; i < lines.Length; i++)
+			{
+				string line = lines[i];
+				if (string.IsNullOrEmpty(line))
+				{
+					continue;
+				}
+				int equals = line.IndexOf('=');
+				if (equals <= 0)
+				{
+					throw new ScriptException(this.GetName(), "Invalid set code: \"" + line + "\".", this.node);
+				}
+				string key = line.Substring(0, equals).Trim();
+				string value = line.Substring(equals + 1).Trim();
+				if (value.StartsWith("'''"))
+				{
+					value = value.Substring(3);
+					while (!value.EndsWith("'''") && i < lines.Length - 1)
+					{
+						value = value + separator + lines[++i];
+					}
+					if (value.EndsWith("'''"))
+					{
+						value = value.Substring(0, value.Length - 3);
+					}
+				}
+				else if (value.StartsWith("\""))
+				{
+					value = value.Substring(1);
+					if (value.EndsWith("\""))
+					{
+						value = value.Substring(0, value.Length - 1);
+					}
+				}
+				result.Add(new ScriptValueBlock(this.GetName(), this.itemName, key, value, this.namespaceName, null));
+			}
+			return result;
+		}
+
+		public void nyI(CodeBuilderBase builder)
+		{
+			builder.WriteSourceComment(this.node).WriteIndent();
+			foreach (ScriptValueBlock set in this.ParseSets())
+			{
+				set.nyI(builder);
+			}
+		}
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// Gives an item out of the script (mirorel:push item="..." meta="..." encoding="..."; 087's PushKeyword): the
+	/// named item or else the current output item goes to the context's own receiver, with the named meta item as
+	/// the current meta item meanwhile. When the run keeps its items read-only, a copy of the named item is pushed and
+	/// the item itself emptied.
+	/// </summary>
+	internal sealed class bQT : KeywordBase
+	{
+		internal static KeywordInfo n = new KeywordInfo("push", "mirorel:push", "api:push", "arc:push", System.Array.Empty<string>());
+		private string keywordName;
+		private ValueExpression encoding;
+		private ValueExpression description;
+		private ValueExpression title;
+		private ValueExpression meta;
+		private ValueExpression itemName;
+		private ElementNode element;
+
+		public bQT(ElementNode element)
+		{
+			this.element = element;
+			this.keywordName = n.r(element);
+			AttributeEnumerator attributes = this.element.jpm.j();
+			while (attributes.nwb())
+			{
+				ScriptAttribute attribute = (ScriptAttribute)attributes.nwm();
+				string name = attribute.GetLocalName();
+				string text = attribute.GetValue();
+				if (StringHelper.i(name, "item"))
+				{
+					this.itemName = new ValueExpression(text, this.element);
+				}
+				else if (StringHelper.i(name, "title"))
+				{
+					this.title = new ValueExpression(text, this.element);
+				}
+				else if (name.ToLower().StartsWith("desc"))
+				{
+					this.description = new ValueExpression(text, this.element);
+				}
+				else if (name.ToLower().StartsWith("meta"))
+				{
+					this.meta = new ValueExpression(text, this.element);
+				}
+				else if (name.ToLower().StartsWith("encod"))
+				{
+					this.encoding = new ValueExpression(text, this.element);
+				}
+				else
+				{
+					throw new ScriptException(this.GetKeywordName(), "Unknown attribute " + name + ".", this.element);
+				}
+			}
+		}
+
+		public string GetKeywordName()
+		{
+			return this.keywordName;
+		}
+
+		public void nyp(ExecutionContext2 context)
+		{
+			context.Ev(this.element.A);
+			context.Y((KeywordBase)this);
+			try
+			{
+				this.Push(context);
+			}
+			catch (MelmeTro.MIRORELException ex)
+			{
+				context.c((KeywordBase)this, ex);
+				throw;
+			}
+			finally
+			{
+				context.W(this);
+			}
+		}
+
+		private void Push(ExecutionContext2 context)
+		{
+			bool evdefen = this.encoding != null && this.encoding.B(context).ToLower().Equals("evdefen");
+			Item item;
+			if (this.itemName != null)
+			{
+				item = context.q(this.itemName.B(context));
+				if (item == null)
+				{
+					throw new ScriptException(this.GetKeywordName(), "No such item " + this.itemName.B(context), this.element);
+				}
+				if (context.jrm.ReadOnly && !FeatureFlags.IsFlagSet(40) && !FeatureFlags.IsFlagSet(41))
+				{
+					Item copy = Item.Duplicate(item, true);
+					item.RemoveAttributes("*");
+					item = copy;
+				}
+			}
+			else
+			{
+				item = context.cd();
+			}
+			if (evdefen)
+			{
+				item.AssignAttribute("_evdefen_description", "true");
+			}
+			Item metaItem = this.meta == null ? null : context.q(this.meta.B(context));
+			if (metaItem != null)
+			{
+				context.Eu(metaItem);
+			}
+			try
+			{
+				context.EM(item);
+			}
+			finally
+			{
+				if (metaItem != null)
+				{
+					context.cT();
+				}
+			}
+		}
+
+		public void nyI(CodeBuilderBase builder)
+		{
+			if (!(builder is DefaultCodeBuilder))
+			{
+				builder.ThrowNotSupported(this.GetKeywordName());
+				return;
+			}
+			DefaultCodeBuilder writer = (DefaultCodeBuilder)builder;
+			if (this.element != null)
+			{
+				writer.WriteSourceComment(this.element).WriteIndent();
+			}
+			writer.Write("MIRORELPushKeyWord.Exec(");
+			writer.WriteConstructorCall("MIRORELPushKeyWord", this.GetKeywordName(), this.itemName, this.title, this.description, this.meta, this.encoding);
+			ItemList2 children = this.element.E();
+			if (children.Count > 0)
+			{
+				writer.TruncateOutput(1).Write("/*@*/) {/*@*/").WriteIndent().Indent();
+				writer.Write("/*@*/protected void execChildren/*@*//*#, delegate#*/(MIRORELIntContext ").Write(writer.DeclareContext()).Write(") throws MIRORELException {").WriteIndent().Indent();
+				foreach (object child in children)
+				{
+					KeywordBase keyword = (KeywordBase)((ElementNode)child).Q;
+					if (keyword != null)
+					{
+						keyword.nyI(writer);
+					}
+				}
+				writer.Outdent().Write("}").WriteIndent();
+				writer.ReleaseContext();
+				writer.Outdent().Write("/*@*/}/*@*//*#)#*/");
+			}
+			else
+			{
+				writer.TruncateOutput(1).Write("/*#, null#*/)");
+			}
+			writer.Write(", ");
+			writer.WriteCurrentContext().Write(")").EndStatement();
+		}
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// Requires a setting (mirorel:validate item="..." attr="..." code="..." desc="...", also "assert"; 087's
+	/// ValidateStatement): the item must exist and, with an attribute (its "item." part, or of the item, or else of
+	/// the current input item), the attribute must hold a value that is not empty; otherwise the script stops with
+	/// the code and message given, or "The ... setting is required.".
+	/// </summary>
+	internal sealed class bXh : KeywordBase
+	{
+		internal static KeywordInfo d = new KeywordInfo("validate", "mirorel:validate", "api:validate", "arc:validate", new string[] { "assert" });
+		private string name;
+		private ValueExpression itemExpression;
+		private ValueExpression attrExpression;
+		private ValueExpression codeExpression;
+		private ValueExpression messageExpression;
+		private ElementNode sourceNode;
+
+		public bXh(ElementNode element)
+		{
+			this.sourceNode = element;
+			this.name = d.r(element);
+			AttributeEnumerator attributes = this.sourceNode.jpm.j();
+			while (attributes.nwb())
+			{
+				ScriptAttribute attribute = (ScriptAttribute)attributes.nwm();
+				string attrName = attribute.GetLocalName().ToLower();
+				string attrValue = attribute.GetValue();
+				if (attrName.Equals("item"))
+				{
+					this.itemExpression = new ValueExpression(attrValue, this.sourceNode);
+				}
+				else if (attrName.StartsWith("attr"))
+				{
+					this.attrExpression = new ValueExpression(attrValue, this.sourceNode);
+				}
+				else if (attrName.Equals("code"))
+				{
+					this.codeExpression = new ValueExpression(attrValue, this.sourceNode);
+				}
+				else if (attrName.StartsWith("desc") || attrName.StartsWith("mes"))
+				{
+					this.messageExpression = new ValueExpression(attrValue, this.sourceNode);
+				}
+				else
+				{
+					throw new ScriptException(this.GetName(), "Unknown attribute " + attrName + ".", this.sourceNode);
+				}
+			}
+			if (this.attrExpression == null && this.itemExpression == null)
+			{
+				throw new ScriptException(this.GetName(), "Attribute 'item' or 'attr' must be specified for " + this.GetName() + ".", this.sourceNode);
+			}
+		}
+
+		public string GetName()
+		{
+			return this.name;
+		}
+
+		public void nyp(ExecutionContext2 context)
+		{
+			context.Ev(this.sourceNode.A);
+			context.Y((KeywordBase)this);
+			try
+			{
+				this.Validate(context);
+			}
+			catch (MelmeTro.MIRORELException ex)
+			{
+				context.c((KeywordBase)this, ex);
+				throw;
+			}
+			finally
+			{
+				context.W(this);
+			}
+		}
+
+		private void Validate(ExecutionContext2 context)
+		{
+			string attrName = "";
+			string itemName = "";
+			Item item = null;
+			if (this.itemExpression != null)
+			{
+				itemName = this.itemExpression.B(context);
+				item = context.q(itemName);
+			}
+			if (this.attrExpression != null)
+			{
+				attrName = this.attrExpression.B(context);
+				int dot = attrName.IndexOf('.');
+				if (dot >= 0)
+				{
+					itemName = attrName.Substring(0, dot);
+					item = context.q(itemName);
+					attrName = attrName.Substring(dot + 1);
+				}
+				else if (this.itemExpression == null)
+				{
+					item = context.x();
+				}
+			}
+			bool valid = item != null;
+			if (valid && !ResourceHelper.IsNullOrEmpty(attrName))
+			{
+				valid = item.CountAttributeValues(attrName) > 0 && !ResourceHelper.IsNullOrEmpty(item.GetValue(attrName));
+			}
+			if (!valid)
+			{
+				string code = this.codeExpression != null ? this.codeExpression.B(context) : this.GetName();
+				string message = this.messageExpression != null ? this.messageExpression.B(context) : "The " + (ResourceHelper.IsNullOrEmpty(attrName) ? itemName : attrName) + " setting is required.";
+				throw new ScriptException(code, message, this.sourceNode);
+			}
+		}
+
+		public void nyI(CodeBuilderBase builder)
+		{
+			if (!(builder is DefaultCodeBuilder))
+			{
+				builder.ThrowNotSupported(this.GetName());
+				return;
+			}
+			DefaultCodeBuilder writer = (DefaultCodeBuilder)builder;
+			if (this.sourceNode != null)
+			{
+				writer.WriteSourceComment(this.sourceNode).WriteIndent();
+			}
+			writer.Write("MIRORELValidateKeyWord.Exec(");
+			writer.WriteConstructorCall("MIRORELValidateKeyWord", this.GetName(), this.itemExpression, this.attrExpression, this.codeExpression, this.messageExpression).Write(", ");
 			writer.WriteCurrentContext().Write(")").EndStatement();
 		}
 	}
