@@ -927,3 +927,127 @@ namespace OAuthClient
 		}
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// Copies a file into the output (mirorel:includec file="..."; 087's IncludeElement): a path with "~" is resolved
+	/// from the run's folder, another one from the folder of the script; without an output stream nothing is copied.
+	/// </summary>
+	internal sealed class bDu : KeywordBase
+	{
+		internal static KeywordInfo W = new KeywordInfo("includec", "mirorel:includec", "api:includec", "arc:includec", System.Array.Empty<string>());
+		private string name;
+		private ElementNode element;
+		private ValueExpression fileExpression;
+		private string basePath;
+
+		public bDu(ElementNode element)
+		{
+			this.element = element;
+			this.name = W.r(element);
+			this.basePath = this.element.jps == null ? null : this.element.jps.K;
+			AttributeEnumerator attributes = this.element.jpm.j();
+			while (attributes.nwb())
+			{
+				ScriptAttribute attribute = (ScriptAttribute)attributes.nwm();
+				string attrName = attribute.GetLocalName();
+				if (attrName.ToLower().StartsWith("file") || attrName.ToLower().StartsWith("document"))
+				{
+					this.fileExpression = new ValueExpression(attribute.GetValue(), this.element);
+				}
+				else
+				{
+					throw new ScriptException(this.GetName(), "Unknown attribute " + attrName + ".", this.element);
+				}
+			}
+		}
+
+		public string GetName()
+		{
+			return this.name;
+		}
+
+		public void nyp(ExecutionContext2 context)
+		{
+			context.Ev(this.element.A);
+			context.Y((KeywordBase)this);
+			try
+			{
+				this.IncludeFile(context);
+			}
+			catch (MelmeTro.MIRORELException ex)
+			{
+				context.c((KeywordBase)this, ex);
+				throw;
+			}
+			finally
+			{
+				context.W(this);
+			}
+		}
+
+		private void IncludeFile(ExecutionContext2 context)
+		{
+			BinaryValue output = context.cw();
+			if (output == null)
+			{
+				return;
+			}
+			string file = this.fileExpression.B(context);
+			try
+			{
+				if (file != null && !file.Equals(""))
+				{
+					if (file.IndexOf('~') != -1)
+					{
+						file = ResourceHelper.CombinePathWithBase(context, null, file);
+					}
+					else if (this.basePath != null)
+					{
+						file = ResourceHelper.CombinePathWithBase(context, System.IO.Path.GetDirectoryName(this.basePath), file);
+					}
+					BinaryValue input = null;
+					try
+					{
+						input = (BinaryValue)((MelmeTro.MIRORELFileService)new DefaultScriptLoader(context)).Open(file, "r", false);
+						byte[] buffer = new byte[10240];
+						int count;
+						while ((count = input.Read(buffer, 0, buffer.Length)) > 0)
+						{
+							output.Write(buffer, 0, count);
+						}
+					}
+					finally
+					{
+						if (input != null)
+						{
+							input.Close();
+						}
+					}
+				}
+			}
+			catch (System.Exception ex)
+			{
+				throw new ScriptException(this.GetName(), "Could not include file " + file + ". " + ErrorCodeException.MessageOf(ex), this.element);
+			}
+		}
+
+		public void nyI(CodeBuilderBase builder)
+		{
+			if (!(builder is DefaultCodeBuilder))
+			{
+				builder.ThrowNotSupported(this.GetName());
+				return;
+			}
+			DefaultCodeBuilder writer = (DefaultCodeBuilder)builder;
+			if (this.element != null)
+			{
+				writer.WriteSourceComment(this.element).WriteIndent();
+			}
+			writer.Write("MIRORELIncludecKeyWord.Exec(");
+			writer.WriteConstructorCall("MIRORELIncludecKeyWord", this.GetName(), this.fileExpression, "getWorkingDirectory()").Write(", ");
+			writer.WriteCurrentContext().Write(")").EndStatement();
+		}
+	}
+}
