@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// </summary>
 	internal sealed class ElementNode
 	{
-		private readonly ElementNode parent;
+		private ElementNode parent;
 		private readonly string namespaceUri;
 		private readonly string rawName;
 		private readonly string prefix;
@@ -49,6 +49,9 @@ namespace OAuthClient
 
 		/// <summary>The parent element, null for the root.</summary>
 		public ElementNode H() { return this.parent; }
+
+		/// <summary>Sets the parent (the root of an included script hung under the include element).</summary>
+		public void H(ElementNode parent) { this.parent = parent; }
 
 		/// <summary>The child elements, in document order.</summary>
 		public ItemList2 E() { return this.children; }

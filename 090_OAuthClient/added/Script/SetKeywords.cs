@@ -1051,3 +1051,215 @@ namespace OAuthClient
 		}
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// Runs another script in this run (mirorel:include file="..." resolvelocal="true" language="..."; 087's
+	/// IncludeTag): the script is found as an imported compiled script, else as a local file, and loaded once per
+	/// path; its root element is hung under the include element. With language="..." nothing runs: the file's text
+	/// is read by ReadContent. An include deeper than 200 levels (a script that includes itself) stops the run.
+	/// </summary>
+	internal sealed class bDI : KeywordBase
+	{
+		internal static KeywordInfo E = new KeywordInfo("include", "mirorel:include", "api:include", "arc:include", System.Array.Empty<string>());
+		private string tagName;
+		private ElementNode element;
+		private ValueExpression fileExpression;
+		private string language;
+		private string baseDirectory;
+		private readonly HeaderCollection cache = new HeaderCollection();
+
+		public bDI(ElementNode node)
+		{
+			this.element = node;
+			this.tagName = E.r(node);
+			this.baseDirectory = this.element.jps == null || this.element.jps.K == null ? null : System.IO.Path.GetDirectoryName(this.element.jps.K);
+			bool resolveLocal = false;
+			AttributeEnumerator attributes = this.element.jpm.j();
+			while (attributes.nwb())
+			{
+				ScriptAttribute attribute = (ScriptAttribute)attributes.nwm();
+				string name = attribute.GetLocalName();
+				string value = attribute.GetValue();
+				if (name.ToLower().StartsWith("file") || name.ToLower().StartsWith("document"))
+				{
+					this.fileExpression = new ValueExpression(value, this.element);
+				}
+				else if (name.StartsWith("resolvelocal"))
+				{
+					if (value.ToLower().Equals("true"))
+					{
+						resolveLocal = true;
+					}
+				}
+				else if (name.StartsWith("language"))
+				{
+					this.language = value;
+				}
+				else
+				{
+					throw new ScriptException(this.GetTagName(), "Unknown attribute " + name + ".", this.element);
+				}
+			}
+			if (this.language != null && (this.fileExpression == null || this.fileExpression.ToString().Equals("")))
+			{
+				throw new ScriptException(this.GetTagName(), "The file to be included must be specified when language is set.", this.element);
+			}
+			if (resolveLocal && this.language == null && this.fileExpression != null)
+			{
+				this.LoadInclude(null, this.fileExpression.ToString(), true);
+			}
+		}
+
+		public string GetTagName()
+		{
+			return this.tagName;
+		}
+
+		public string GetLanguage()
+		{
+			return this.language;
+		}
+
+		public void nyp(ExecutionContext2 context)
+		{
+			if (this.language != null)
+			{
+				return;
+			}
+			context.Ev(this.element.A);
+			context.Y((KeywordBase)this);
+			try
+			{
+				IScriptHandler loader = this.LoadInclude(context, this.fileExpression.B(context), false);
+				if (loader != null)
+				{
+					if (context.jrm.q.g() > 200)
+					{
+						throw new ScriptException(this.GetTagName(), "Unable to include file because scripts circular references.", this.element);
+					}
+					context.jrm.q.k(loader.nyA());
+					try
+					{
+						loader.nww(context);
+					}
+					finally
+					{
+						context.jrm.q.t();
+					}
+				}
+			}
+			catch (MelmeTro.MIRORELException ex)
+			{
+				context.c((KeywordBase)this, ex);
+				throw;
+			}
+			finally
+			{
+				context.W(this);
+			}
+		}
+
+		/// <summary>The text of the file of a language include, read once.</summary>
+		public string ReadContent()
+		{
+			string path = ResourceHelper.CombinePathWithBase(null, this.baseDirectory, this.fileExpression.ToString());
+			if (this.cache.ContainsKey(path))
+			{
+				return (string)this.cache.k(path);
+			}
+			string content;
+			try
+			{
+				content = ResourceHelper.GetScriptOutput(path);
+			}
+			catch (MelmeTro.MIRORELException ex)
+			{
+				throw new ScriptException(this.GetTagName(), "Unable to read the file specified in include." + ErrorCodeException.MessageOf(ex), this.element);
+			}
+			this.cache.t(path, content);
+			return content;
+		}
+
+		private IScriptHandler LoadInclude(ExecutionContext2 context, string path, bool resolveLocal)
+		{
+			try
+			{
+				string originalPath = path;
+				string cacheKey = path;
+				if (this.cache.ContainsKey(cacheKey))
+				{
+					return (IScriptHandler)this.cache.k(cacheKey);
+				}
+				if (path == null || path.Equals(""))
+				{
+					return null;
+				}
+				string baseDir = this.baseDirectory;
+				if (path.StartsWith("compiled://"))
+				{
+					path = path.Substring("compiled://".Length);
+				}
+				if (path.IndexOf('~') != -1)
+				{
+					originalPath = path = ResourceHelper.CombinePathWithBase(context, null, path);
+				}
+				else if (baseDir != null)
+				{
+					path = ResourceHelper.CombinePathWithBase(context, baseDir, path);
+				}
+				string fullPath = path;
+				string directory = resolveLocal ? baseDir : ResourceHelper.GetDirectoryPath(path);
+				IScriptHandler loader = null;
+				if (FeatureFlags.IsFlagSet(1) && context != null)
+				{
+					loader = ResourceHelper.OpenFileItem(context, fullPath, directory);
+				}
+				if (loader == null && context != null)
+				{
+					loader = ResourceHelper.TryImportItem(context, path, this.baseDirectory, originalPath);
+				}
+				if (loader == null && context != null)
+				{
+					loader = ResourceHelper.OpenFileItem(context, fullPath, directory);
+				}
+				if (loader == null)
+				{
+					MirorelScriptRunner runner = new MirorelScriptRunner(fullPath, directory);
+					runner.ParseFile();
+					loader = runner;
+				}
+				if (loader is MirorelScriptRunner && ((MirorelScriptRunner)loader).rootElement != null)
+				{
+					ElementNode root = ((MirorelScriptRunner)loader).rootElement;
+					this.element.x(root);
+					root.H(this.element);
+				}
+				this.cache.t(cacheKey, loader);
+				return loader;
+			}
+			catch (System.Exception ex)
+			{
+				throw new ScriptException(this.GetTagName(), "Could not include file " + path + ". " + ErrorCodeException.MessageOf(ex), this.element);
+			}
+		}
+
+		public void nyI(CodeBuilderBase builder)
+		{
+			if (!(builder is DefaultCodeBuilder))
+			{
+				builder.ThrowNotSupported(this.GetTagName());
+				return;
+			}
+			DefaultCodeBuilder writer = (DefaultCodeBuilder)builder;
+			if (this.element != null)
+			{
+				writer.WriteSourceComment(this.element).WriteIndent();
+			}
+			writer.Write("MIRORELIncludeKeyWord").Write(".Exec(");
+			writer.WriteConstructorCall("MIRORELIncludeKeyWord", this.GetTagName(), this.fileExpression, this.language, "getWorkingDirectory()").Write(", ");
+			writer.WriteCurrentContext().Write(")").EndStatement();
+		}
+	}
+}
