@@ -3,7 +3,7 @@ using System;
 using MyIdentity.BI.Service.Interface;
 using MyKernel.BI.BI.Classe;
 
-    internal sealed class SimpleLicenseSession : IDisposable
+    internal sealed partial class SimpleLicenseSession : IDisposable
     {
         #region Champ privé
         private readonly IUtilisateurLicenceSimple utilisateur;

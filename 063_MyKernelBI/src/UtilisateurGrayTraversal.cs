@@ -1,5 +1,5 @@
 /// <summary>
 /// Static and empty, so it holds no state and exposes nothing.
 /// </summary>
-internal static class UtilisateurGrayTraversal {
+internal static partial class UtilisateurGrayTraversal {
 }

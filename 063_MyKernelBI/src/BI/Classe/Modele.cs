@@ -968,7 +968,6 @@ namespace MyKernel.BI.BI.Classe
             return GetConnexionWebServiceParent();
         }
 
-#if PERSISTANCE_PROJET_CLIENT
         public IEnumerable<Modele> GetModeleChampQualite(SourceProjetBase sourceProjet)
         {
             foreach (Champ item in ChampDestinations.EnumererArbreChamp().OfType<Champ>().Where(c => c.IsQualite))
@@ -988,7 +987,6 @@ namespace MyKernel.BI.BI.Classe
                 yield return modele;
             }
         }
-#endif
 
         /// <summary>
         /// Si la source de champ qualité est geré par le moteur qui peut généré les formules champ sur le modèle sans aucun plus

@@ -486,7 +486,9 @@ namespace MyKernel.BI.BI.Classe
                 }
 
                 //Ajouter les utilisateurs des groupes actif ad de ce user
+#if GROUPES_ACTIFS_LDAP
                 Projet.GestionUtilisateurs.Groupes.Where(s => membresDesGroupesNonTrouves.Contains(s.Identifiant)).Where(s => s.IsAD && s.IsChargedFromLdap && s.IsActif).ForEach(s => s.Add(user));
+#endif
 
                 //Ajouter les membres des groupes
                 membresDesGroupesNonTrouves.Select(membreDuGroupe => Projet.GestionUtilisateurs.GetGroupeByIdentifiant(membreDuGroupe)).Where(s => s != null).ForEach(s => s.Add(user));
@@ -1021,7 +1023,7 @@ namespace MyKernel.BI.BI.Classe
                     }
                     else
                     {
-                        Projet = Fabrique<EnumProduit, Projet>.Fabriquer(product);
+                        Projet = MyCore.FW.Classe.Fabrique<EnumProduit, Projet>.Fabriquer(product);
                     }
                 }
 

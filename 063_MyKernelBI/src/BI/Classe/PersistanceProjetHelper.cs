@@ -115,10 +115,12 @@ namespace MyKernel.BI.BI.Classe
 				{
 					// Tokens are attached only when at least one database of the connection has
 					// its lookup table attached and loaded.
+#if TABLE_CORRESPONDANCE_RATTACHEE
 					if(connexionBaseDeDonnee.BaseDeDonnees.Any(x => x.IsRattacheTableCorrespondanceCharge))
 					{
 						connexionBaseDeDonnee.AttachCDataTokens(projet);
 					}
+#endif
 				}
 
 				// Après le chargement des métadata, on remet à jour les références aux modèles sources (si des colonne ont été rajoutées ou supprimées).
@@ -279,6 +281,7 @@ namespace MyKernel.BI.BI.Classe
                 bool isSidChanged = false;
                 string messageIdentityProvider = String.Empty;
                 string messageWarning = String.Empty;
+#if SYNCHRONISATION_LDAP
                 var utilisateursArecharger = gestionUtilisateur.Utilisateurs.Where(x => x.LdapVisibilite != LdapVisibilite.Local).ToList();
                 var groupesArecharger = gestionUtilisateur.Groupes.Where(x => x.LdapVisibilite != LdapVisibilite.Local).ToList();
                 if(utilisateursArecharger.Any() || groupesArecharger.Any())
@@ -383,11 +386,12 @@ namespace MyKernel.BI.BI.Classe
                         }
                     }
                 }
+#endif
 
                 // Licence-backed users are refreshed even when no non-local user or group exists.
                 // A licence that cannot be read sets IdUtilisateurLicence to -1 and does not stop
                 // the loop.
-                List<Utilisateur> utilisateursAModifierLicence = gestionUtilisateur.Utilisateurs.Where(x => x.IsChargerDepuisLicence).ToList();
+                List<Utilisateur> utilisateursAModifierLicence = gestionUtilisateur.Utilisateurs.Where(x => x.IsChargedFromLicence).ToList();
                 if(utilisateursAModifierLicence.Any())
                 {
                     using(SimpleLicenseSession licenceActor = new SimpleLicenseSession(configuration))

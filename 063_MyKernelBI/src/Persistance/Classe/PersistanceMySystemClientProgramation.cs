@@ -116,7 +116,6 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
         return programmations;
     }
 
-#if PERSISTANCE_PROJET_CLIENT
     public IRetourAvecErreur ChargerDiffusions(IProjetMessenger projet, BI.Classe.SourceProjetBase? provider)
     {
         RetourAvecErreur<GroupePersistantBinaire> retour = _ServicePersistanceMySystem.ChargerNomsDiffusions();
@@ -128,7 +127,6 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
         projet.ChargerMessenger(retour.Retour, provider?.PersistanceProjetOld);
         return RetourAvecErreur.OperationReussie;
     }
-#endif
 
     #endregion RELATIVE A LectureProgramation
 
