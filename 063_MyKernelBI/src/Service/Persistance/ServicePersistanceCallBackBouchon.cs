@@ -107,10 +107,12 @@ namespace MyKernel.BI.Service.Persistance
         {
             // Runs on a non-UI thread (see CallbackBehavior), so Prompt must be able to display
             // from there.
+#if PRODUIT_STUDIO
             if (bouchonProjetDC)
                 Prompt.ShowInformation(
                     string.Format(Traduction.rs_EnregistrerEtFermer,
                         Editeur.GetNomProduit(EnumProduit.MyStudio, true, EnumGamme.TelbeZa)));
+#endif
         }
 
         public void CallBack_AjouterDiffusion(ConteneurCollaboratifDataContractMessenger conteneur)
