@@ -15,9 +15,11 @@ namespace MyKernel.BI
             // The callback persistence factory is given a builder that creates a new
             // ServicePersistanceCallBackBouchon, constructed with false, each time it runs.
             FabriqueServicePersistanceMySystemCallBack.Initialiser(() => new ServicePersistanceCallBackBouchon(false));
+#if DRIVES_EN_LIGNE
             FabriqueDriveHelper.Add(EnumTypeDrive.GoogleDrive, DriveHelper.GetHelperReadOnly, DriveHelper.GetHelperReadWrite);
             FabriqueDriveHelper.Add(EnumTypeDrive.OneDriveGraph, OneDriveHelperGraph.GetHelperReadOnly, OneDriveHelperGraph.GetHelperReadWrite);
             FileHelper.Initialiser(DriveHelper.PublierInfoFile);
+#endif
 
             // Reading IsInitialized has no use for its value; the read is kept only to run that
             // class's static initialisation during startup.

@@ -12,8 +12,9 @@ namespace MyKernel.BI.Tests
     /// <summary>
     /// Une source fichier texte (CSV à en-tête) lue en enregistrements par l'exécution fichier du moteur
     /// (FileExecution : le récupérateur local FichierRetrieval, le lecteur TraitementTexte), et le test de connexion
-    /// d'un fichier absent. Le requêteur client (RequeteurClientTexte) passe le modèle par son groupe persistant, dont
-    /// la configuration ETL a ses clés cachées (StringCatalog) : il ne se recharge pas, d'où la lecture par l'exécution.
+    /// d'un fichier absent. Le requêteur client (RequeteurClientTexte) passe le modèle par son groupe persistant, qui ne
+    /// se recharge pas (son indicateur de licence commerciale chiffré par MyDES, les clés de sa configuration ETL sont
+    /// cachées) : d'où la lecture par l'exécution.
     /// </summary>
     public sealed class RequeteurTexteTests : IDisposable
     {
