@@ -1,0 +1,14 @@
+using Microsoft.Kiota.Abstractions.Authentication;
+
+/// <summary>
+/// Les pièces du fournisseur de jeton fixe que le snapshot n'a pas (écrites depuis ses appels) : le jeton gardé et
+/// lu, et les hôtes admis (tous, faute de liste donnée).
+/// </summary>
+internal sealed partial class StaticTokenProvider
+{
+    public AllowedHostsValidator AllowedHostsValidator { get; } = new AllowedHostsValidator();
+
+    private void cjc(string accessToken) => token = accessToken;
+
+    private string cjc() => token;
+}
