@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace MyMessenger.BI.BI.MyEnum
 {
-    public static class DonneeFichierHelper
+    public static partial class DonneeFichierHelper
     {
         /// <summary>
         /// Fixed order of file data options; callers that show or index them depend on this

@@ -4,7 +4,7 @@ using MyKernel.BI.BI.MyEnum;
 using MyTranslation.FW;
 
 namespace MyMessenger.BI.BI.MyEnum {
-    public static class DonneeFichierHelper {
+    public static partial class DonneeFichierHelper {
         /// <summary>
         /// Yields every value of EnumDonneeFichier, for lists that offer all choices.
         /// </summary>
