@@ -462,7 +462,7 @@ namespace MyKernel.Engine.Moteur
 #endif
 
             // Without a connection the SQL cannot be written for a specific engine, so a failed
-            // result with no SQL is returned.
+            // result with no SQL is returned (so too while MOTEUR_SQL is not defined, see README).
             return new RetourAvecErreur<string>(Traduction.rs_ErreurLorsGenerationRequeteSQL, false, null, null);
         }
         #endregion Génération requête SQL
