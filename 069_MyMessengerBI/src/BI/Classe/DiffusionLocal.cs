@@ -204,7 +204,6 @@ namespace MyMessenger.BI.BI.Classe
             return StringHelper.Remplacer(Identifiant, s.CLE_ID_DIFFUSION, s.CLE_ID_DIFFUSION_U, StringComparison.OrdinalIgnoreCase);
         }
 
-#if PERSISTANCE_PROJET_CLIENT
         /// <summary>
         /// Returns null for an unknown id type, for a licence that is neither in the project nor
         /// found on the server, and for any id that GetUtilisateurById cannot resolve.
@@ -247,9 +246,7 @@ namespace MyMessenger.BI.BI.Classe
 
             return null;
         }        
-#endif
         
-#if PERSISTANCE_PROJET_CLIENT
         /// <summary>
         /// Lookup order: project users, then project groups, then the identity provider (user
         /// first, then group). Returns null when projet is null or nothing matches.
@@ -263,7 +260,7 @@ namespace MyMessenger.BI.BI.Classe
                 // load ends the lookup with null.
                 if (!gestionUsers.IsCharged)
                 {
-                    if (!persistanceProjet.ChargerUtilisateursAvecGroupes(new List<string>() { id }, new List<string>(), false, false, true).IsOperationReussie)
+                    if (!persistanceProjet.ChargerUtilisateursAvecGroupes(new List<string>() { id }, new List<string>(), false, false, true, EnumEnregistrerArgs.Defaut, false).IsOperationReussie)
                         return null;
                 }
 
@@ -296,7 +293,6 @@ namespace MyMessenger.BI.BI.Classe
 
             return null;
         }
-#endif
 
         /// <summary>
         /// Groups are expanded into their users, and only licensed users are kept, each listed
@@ -378,7 +374,6 @@ namespace MyMessenger.BI.BI.Classe
             return null;
         }
 
-#if PERSISTANCE_PROJET_CLIENT
         public void ChargerCreateurExpediteur(IdDestinataireBase idCreateur, IdDestinataireBase idExpediteur, Projet projet, PersistanceProjetBase persistanceProjet)
         {
             // S'il n'y a pas d'expediteur mais qu'il y a un créateur, c'est que ce sont les memes
@@ -390,7 +385,6 @@ namespace MyMessenger.BI.BI.Classe
             Createur = GetUtilisateurByIdDestinateireBase(idCreateur, projet, persistanceProjet) as Utilisateur;
             Expediteur = GetUtilisateurByIdDestinateireBase(idExpediteur, projet, persistanceProjet) as Utilisateur;
         }
-#endif
 
         /// <summary>
         /// Vide la liste des destinataires
@@ -530,7 +524,6 @@ namespace MyMessenger.BI.BI.Classe
             throw new InterneException("");
         }
 
-#if PERSISTANCE_PROJET_CLIENT
         public void OwnerChargementFini(GroupePersistantDico groupe, EnumEnregistrerArgs args, Projet projet, PersistanceProjetBase persistanceProjet)
         {
             // Older data stores recipients as a plain list of strings; each string is resolved to
@@ -590,7 +583,7 @@ namespace MyMessenger.BI.BI.Classe
 
                         // Destinataires is compared by identifier, so loading twice or a user
                         // listed under two ids still adds one entry.
-                        if (!Destinataires.Exists(idDest => idDest.GetIdentifiant() == localUtilisateur.GetIdentifiant()))
+                        if (!Destinataires.Exists(idDest => idDest.GetIdentifiant() == localUtilisateur.Identifiant))
                         {
                             Destinataires.Add(new UtilisateurBaseHeritage(localUtilisateur));
                         }
@@ -618,7 +611,7 @@ namespace MyMessenger.BI.BI.Classe
                         // If the group is already a recipient, only its inheritance settings are
                         // refreshed from the stored id; otherwise a new recipient entry is built
                         // with those settings.
-                        var userAInserer = Destinataires.FirstOrDefault(dest => dest.GetIdentifiant() == localGroupe.GetIdentifiant());
+                        var userAInserer = Destinataires.FirstOrDefault(dest => dest.GetIdentifiant() == localGroupe.Identifiant);
                         if (userAInserer != null)
                         {
                             userAInserer.Heritage.Copy(item.Heritage, CopyArgs.Defaut);
@@ -642,9 +635,7 @@ namespace MyMessenger.BI.BI.Classe
                 ChargerCreateurExpediteur(IdCreateur, IdExpediteur, projet, persistanceProjet);
             }
         }
-#endif
 
-#if PERSISTANCE_PROJET_CLIENT
         private static IdDestinataireBase GetIdDestinataire(string userId, Projet projet, PersistanceProjetBase persistanceProjet)
         {
             UtilisateurBase user = GetUtilisateurById(userId, projet, persistanceProjet);
@@ -658,7 +649,6 @@ namespace MyMessenger.BI.BI.Classe
 
             return null;
         }
-#endif
 
         /// <summary>
         /// The id form follows the user kind, in this order: licence id first, then the Sid for
@@ -679,7 +669,6 @@ namespace MyMessenger.BI.BI.Classe
             return new IdDestinataireProjet() { Id = user.Identifiant };
         }
 
-#if PERSISTANCE_PROJET_CLIENT
         /// <summary>
         /// Charge les identifiants du créateur et de l'expéditeur de la diffusion
         /// </summary>
@@ -732,7 +721,6 @@ namespace MyMessenger.BI.BI.Classe
 
             return (createur, expediteur);
         }
-#endif
 
         private void SauvegarderCreateurExpediteur(GroupePersistantDico groupe)
         {

@@ -44,7 +44,7 @@ namespace MyMessenger.BI.Persistance.Classe
             get { return _ServicePersistanceMySystem; }
         }
 
-#if PERSISTANCE_PROJET_CLIENT
+#if PERSISTANCE_PROJET_MESSENGER
         /// <summary>
         /// Loads a project in a fixed order and stops at the first failed step, returning that
         /// step's error; later parts stay unloaded in that case.

@@ -162,7 +162,6 @@ public static class InterfacePersistanceMySystemClientLectureMessengerHelper
         }
     }
 
-#if PERSISTANCE_PROJET_CLIENT
     /// <summary>
     /// Loading happens once; IsCharged is set only after every level loads, so a failed load is
     /// tried again on the next call.
@@ -173,7 +172,7 @@ public static class InterfacePersistanceMySystemClientLectureMessengerHelper
         {
             string                cheminDossier = diffusionLocal.GetPathParent();
             // Each inheritance level is fetched by number and merged onto the same object.
-            RetourAvecErreur retour        = HeritageHelper.ChargerAvecHeritage(diffusionLocal, niveau => persistance.ServicePersistanceMySystem.ChargerDiffusion(diffusionLocal.Identifiant, diffusionLocal.Nom, cheminDossier, false, string.Empty, niveau), (d, g) => d.Charger(g, EnumEnregistrerArgs.Default, true), true);
+            RetourAvecErreur retour        = HeritageHelper.ChargerAvecHeritage(diffusionLocal, niveau => persistance.ServicePersistanceMySystem.ChargerDiffusion(diffusionLocal.Nom, cheminDossier, niveau), (d, g) => d.Charger(g, EnumEnregistrerArgs.Default, true), true);
 
             if (!retour.IsOperationReussie)
             {
@@ -185,7 +184,6 @@ public static class InterfacePersistanceMySystemClientLectureMessengerHelper
 
         return RetourAvecErreur.OperationReussie;
     }
-#endif
 
     public static IRetourAvecErreur SupprimerDiffusion(this IPersistanceMySystemClientLectureMessenger persistance,
                                                        DiffusionLocal aSupprimer, bool isSupprimerDonnees)
