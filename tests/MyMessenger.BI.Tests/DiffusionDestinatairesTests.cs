@@ -79,5 +79,20 @@ namespace MyMessenger.BI.Tests
             Assert.IsType<IdDestinataireProjet>(rechargee.IdDestinatairesUtilisateurs[1]);
             Assert.Equal(groupe.Identifiant, Assert.Single(rechargee.IdDestinatairesGroupes).IdGroupe);
         }
+
+        [Fact]
+        public void UnIdentifiantDeDestinataireSeResoutEnUtilisateurOuEnGroupeDuProjet()
+        {
+            var projet = new Projet(EnumProduit.Data);
+            // Les utilisateurs du projet sont chargés : la résolution ne passe pas par la persistance.
+            Assert.True(projet.GestionUtilisateurs.Charger(new GroupePersistantDico("Utilisateurs"), EnumEnregistrerArgs.Defaut, false).IsOperationReussie);
+            var direction = CreerUtilisateur(projet, "jdupont", 12);
+            var groupe = new UtilisateurGroupe(projet, projet.GestionUtilisateurs, "Commerciaux");
+            projet.GestionUtilisateurs.Groupes.Add(groupe);
+
+            Assert.Same(direction, DiffusionLocal.GetUtilisateurByIdDestinateireBase(new IdDestinataireProjet { Id = direction.Identifiant }, projet, null!));
+            Assert.Same(groupe, DiffusionLocal.GetUtilisateurById(groupe.Identifiant, projet, null!));
+            Assert.Null(DiffusionLocal.GetUtilisateurById("inconnu", null!, null!));
+        }
     }
 }
