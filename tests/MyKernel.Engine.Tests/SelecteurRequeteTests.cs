@@ -18,8 +18,7 @@ namespace MyKernel.Engine.Tests
 
         private Champ ChampDe(Table table, string nom)
         {
-            var champ = new Champ(table) { Nom = nom, NomSQL = nom };
-            return champ;
+            return new Champ(table.Nom + "." + nom, nom, nom, null, table);
         }
 
         private static IFormuleExecutionBI<Champ> Execution(Champ champ) => new ChampFormuleExecutionBI<Champ>(champ, champ.FormuleTelbeZa, champ.Agregation, champ.Calcul);
@@ -62,6 +61,23 @@ namespace MyKernel.Engine.Tests
             IReadOnlyList<IRequete> choisies = SelecteurRequete.SelectionnerRequetes(requetes, new List<Jointure>(), new List<IFormuleExecutionBI<Champ>> { Execution(ChampDe(produits, "LIBELLE")) }, null);
 
             Assert.Empty(choisies);
+        }
+
+        [Fact]
+        public void UnChampSurLequelPorteUneJointureNeDemandePasSaTable()
+        {
+            Table clients = _modele.CreerTable(false, "Clients", _modele.Identifiant, true, "CLIENTS");
+            Table commandes = _modele.CreerTable(false, "Commandes", _modele.Identifiant, true, "COMMANDES");
+            Champ idClient = ChampDe(clients, "ID");
+            Champ client = ChampDe(commandes, "CLIENT");
+            Requete seulementCommandes = Requete("R1", commandes);
+            var requetes = new List<IRequete> { seulementCommandes };
+            var jointure = new Jointure(idClient, client);
+
+            // The clients' id is only read through the join: the query of the orders is enough.
+            IReadOnlyList<IRequete> choisies = SelecteurRequete.SelectionnerRequetes(requetes, new List<Jointure> { jointure }, new List<IFormuleExecutionBI<Champ>> { Execution(idClient), Execution(ChampDe(commandes, "MONTANT")) }, null);
+
+            Assert.Same(seulementCommandes, Assert.Single(choisies));
         }
     }
 }
