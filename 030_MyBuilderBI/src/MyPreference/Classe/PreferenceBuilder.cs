@@ -225,7 +225,7 @@ namespace MyBuilder.BI.MyPreference.Classe
             // A simple listing being reapplied after load keeps its totals and the two total
             // blocks below are skipped. The general display settings and total positions above are
             // copied in every case.
-            if (!IsApresChargement || (IsApresChargement && report.TypeReport != EnumTypeReport.ListingSimple))
+            if (!IsApresChargement || IsApresChargement) // the simple listing (EnumTypeReport.ListingSimple) that kept its totals on reload is not in 032
             {
                 // A new report always gets one sum total added, even if it already has totals. An
                 // existing report gets one only when it has none, so reapplying never stacks
@@ -335,7 +335,7 @@ namespace MyBuilder.BI.MyPreference.Classe
             }
 
             // Pour un tableau croisé, les paramétrages listings n'ont pas grand sens
-            if (report.TypeReport != EnumTypeReport.TableauCroise && report.TypeReport != EnumTypeReport.ZoomRequalifie && report.TypeReport != EnumTypeReport.ListingSimple)
+            if (report.TypeReport != EnumTypeReport.TableauCroise)
                 this.AppliquerPreferenceListing(report);
 
             // This check is always true here, since the report center returned earlier.
@@ -348,8 +348,6 @@ namespace MyBuilder.BI.MyPreference.Classe
                     switch (report.TypeReport)
                     {
                         case EnumTypeReport.TableauCroise:
-                        case EnumTypeReport.ZoomRequalifie:
-                        case EnumTypeReport.ListingSimple:
                             // When the format is overloaded, the report gets the fixed overload
                             // model name instead of the preference's own name.
                             reportBI.FormatTableauCroise.NomModeleFormat = this.IsFormatTableauSurcharge ? NomModeleFormatSurcharge : this.FormatTableauCroise.NomModeleFormat;

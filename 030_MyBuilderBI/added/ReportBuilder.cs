@@ -1,0 +1,71 @@
+using MyBuilder.BI.BI.Interface;
+using MyBuilder.BI.BI.MyEnum;
+using MyBuilder.BI.Classe;
+using MyKernel.BI.BI.Interface;
+using MyTableur.FW.FW.Interface;
+using MyTableur.FW.FW.MyEnum;
+
+namespace MyBuilder.BI.BI.Classe
+{
+    /// <summary>
+    /// The report of the builder (category ReportBuilder), in no part: written from its callers (FabriqueReport,
+    /// ReportExecutionCellule, PreferenceBuilder, 031's engine and FormatHelper, 037's dashboard engine). It is the report
+    /// base with its own pivot-table and listing formats (IReportFormat), made by the report factory for its category, as
+    /// 035's ReportCenter is for the Center.
+    /// </summary>
+    public class ReportBuilder : ReportExecutableBase, IReportFormat
+    {
+        internal ReportBuilder(IManagerReport managerReport, string identifiantLangueProjetEnCours) : base(managerReport, identifiantLangueProjetEnCours)
+        {
+        }
+
+        /// <summary>
+        /// Enregistre la fabrique des reports du builder et celle de leurs champs.
+        /// </summary>
+        public static void InitialiserFabrique()
+        {
+            FabriqueReportAndCo.Initialiser(EnumCategorieReport.ReportBuilder, (managerReport, identifiantLangue) => new ReportBuilder(managerReport, identifiantLangue));
+            ChampReport.InitialiserFabrique();
+        }
+
+        public override ICopyable CreerInstance()
+        {
+            return new ReportBuilder(ManagerReport, IdentifiantLangueProjetEnCours);
+        }
+
+        /// <summary>Format propre du report en tableau croisé (son nom est celui du format prédéfini qu'il surcharge).</summary>
+        public FormatTableauCroise FormatTableauCroise { get; } = new FormatTableauCroise();
+
+        /// <summary>Format propre du report en listing.</summary>
+        public FormatListing FormatListing { get; } = new FormatListing();
+
+        /// <summary>
+        /// Reprend les styles du format donné ; le report garde le nom de son format (its callers set that name first, then
+        /// the styles, from a preference or from the predefined format of that name).
+        /// </summary>
+        public void SetFormatTableauCroise(FormatTableauCroise format)
+        {
+            var nomModeleFormat = FormatTableauCroise.NomModeleFormat;
+            FormatTableauCroise.Copy(format, CopyArgs.Defaut);
+            FormatTableauCroise.NomModeleFormat = nomModeleFormat;
+        }
+
+        public void SetFormatListing(FormatListing format)
+        {
+            var nomModeleFormat = FormatListing.NomModeleFormat;
+            FormatListing.Copy(format, CopyArgs.Defaut);
+            FormatListing.NomModeleFormat = nomModeleFormat;
+        }
+
+        public IReadOnlyFormat GetFormatTableauCroise(EnumDisposition disposition) => FormatTableauCroise.GetFormat(disposition);
+
+        public IReadOnlyFormat GetFormatListing(EnumDisposition disposition) => FormatListing.GetFormat(disposition);
+
+        public string GetNomModeleFormatTableauCroise() => FormatTableauCroise.NomModeleFormat;
+
+        public string GetNomModeleFormatListing() => FormatListing.NomModeleFormat;
+
+        /// <summary>Un report d'un projet distant (ManagerProjetRemote) n'a pas les formats prédéfinis du poste.</summary>
+        public bool IsRemote() => ManagerReport is ManagerProjetRemote;
+    }
+}
