@@ -14,7 +14,7 @@ namespace MyBuilder.BI
     /// Exposes a server-hosted project source to the report builder, mostly by forwarding to the
     /// source's persistence and configuration.
     /// </summary>
-    internal sealed class SourceReportProjetServeur : SourceReportProjetBase
+    internal sealed partial class SourceReportProjetServeur : SourceReportProjetBase
     {
         private readonly SourceProjetServeur
             source;
@@ -43,7 +43,7 @@ namespace MyBuilder.BI
             return null;
         }
 
-        internal override GestionnaireFichierSource GetGestionnaireFichierSource()
+        internal override GestionnaireFichierSource GetGestionnaireFichier()
         {
             return this.gestionnaireFichierSource;
         }

@@ -967,13 +967,13 @@ namespace MyBuilder.BI.BI.Classe
             {
                 return new SourceReportProjetClient(spc);
             }
+#endif
 
             var sps = source as SourceProjetServeur;
             if (sps != null)
             {
                 return new SourceReportProjetServeur(sps);
             }
-#endif
             throw new InterneException("Source non gérée");
         }
 

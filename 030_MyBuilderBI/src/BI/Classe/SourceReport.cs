@@ -149,9 +149,7 @@ namespace MyBuilder.BI.BI.Classe
 
         public abstract IReadOnlyList<DossierPublied> GetDossier();
         public abstract ConfigurationServeur GetConfigurationServeur();
-#if PERSISTANCE_PROJET_CLIENT
         public abstract PersistanceProjetBase GetPersistance();
-#endif
         public abstract string GetIdLangue();
 
         public abstract IRetourAvecErreur ChargerModeleEtConnexion(Modele modele);

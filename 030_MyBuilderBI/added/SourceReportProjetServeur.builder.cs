@@ -1,0 +1,25 @@
+using MyKernel.BI.BI.Interface;
+using MyKernel.BI.Moteur.Classe.Zoom;
+using MyKernel.BI.Securite.Classe;
+
+namespace MyBuilder.BI
+{
+    /// <summary>
+    /// The members of the report source that this server-side piece, written against another SourceReportBase, does not
+    /// have (written from the base's contract): a project hosted on the server has no logged user, as it has no model
+    /// complement, and its records are not zoomed from there (the zoom of a project source, ExecutionZoomMySystem, is in
+    /// no part).
+    /// </summary>
+    internal sealed partial class SourceReportProjetServeur
+    {
+        public override Utilisateur GetUtilisateurLogged()
+        {
+            return null;
+        }
+
+        public override ExecutionZoomBase GetExecutionZoom(IModeleSource modele)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}
