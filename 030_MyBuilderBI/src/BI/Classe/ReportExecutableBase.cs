@@ -3157,7 +3157,7 @@ namespace MyBuilder.BI.BI.Classe
                 // the listing totals, with the position read separately. The position defaults to
                 // Falsch when it is absent.
                 retourAvecListErreur.AddRange(groupeDico.GetListAndRemove(ProprieteListing.ProprieteTotalListing.Totaux, false, args, ConstantePersistance.CLE_COLUMN_CUBE, null, x => new Total(GroupePersistantDicoExtentions.GetPropriete(x, ConstantePersistance.CLE_FIELD_IDENTIFIANT, null), false, EnumAgregation.Aucune)));
-                ProprieteListing.ProprieteTotalListing.PositionTotal = groupeDico.GetProprieteAndRemove<EnumPositionElement>(ConstantePersistance.CLE_FIELD_POSITION, EnumPositionElement.Aucun);
+                ProprieteListing.ProprieteTotalListing.PositionTotal = groupeDico.GetProprieteAndRemove<EnumPositionElement>(ConstantePersistance.CLE_FIELD_POSITION, EnumPositionElement.Falsch);
             }
 #endif
 
