@@ -123,14 +123,13 @@ namespace MyBuilder.BI.BI.Classe
         {
             Configuration = configuration;
 
-            // Only ClassiqueV6 and Phenix structures get a file manager; Table sources keep
+            // Only file structures (Excel, text) get a file manager; XML/JSON web sources keep
             // Gestionnaire unset.
-            if (Configuration.TypeStructure.IsIn(EnumStructure.ClassiqueV6, EnumStructure.Phenix))
+            if (Configuration.TypeStructure.IsIn(EnumStructure.Excel, EnumStructure.Texte))
                 Gestionnaire = new GestionnaireFichierSource(new ManagerCheminFichier(Configuration));
 
-            // Throws through GetTypeModele for any structure other than ClassiqueV6, Phenix or
-            // Table.
-            ModeleFichier = new ModeleFichier(Nom, null, Configuration, GetTypeModele(Configuration.TypeStructure), m_isCreationPhysique: true);
+            // Throws through GetTypeModele for any structure it does not map.
+            ModeleFichier = new ModeleFichier(Nom, null, Configuration, GetTypeModele(Configuration.TypeStructure), true);
             ComplementModele = new ComplementModele(ModeleFichier);
         }
 
@@ -160,14 +159,14 @@ namespace MyBuilder.BI.BI.Classe
         {
             switch (structure)
             {
-                case EnumStructure.ClassiqueV6:
-                    return MyKernel.BI.BI.MyEnum.EnumTypeModele.ExcelV6;
+                case EnumStructure.Excel:
+                    return MyKernel.BI.BI.MyEnum.EnumTypeModele.Excel;
 
-                case EnumStructure.Phenix:
-                    return MyKernel.BI.BI.MyEnum.EnumTypeModele.Phenix;
+                case EnumStructure.Texte:
+                    return MyKernel.BI.BI.MyEnum.EnumTypeModele.Texte;
 
-                case EnumStructure.Table:
-                    return MyKernel.BI.BI.MyEnum.EnumTypeModele.Table;
+                case EnumStructure.XmlJson:
+                    return MyKernel.BI.BI.MyEnum.EnumTypeModele.WebService;
 
                 default:
                     throw new InterneException("Le type de structure n'est pas supporté");
@@ -205,7 +204,7 @@ namespace MyBuilder.BI.BI.Classe
         public void SetNom(string nouveauNom)
         {
             Nom = nouveauNom;
-            ComplementModele.Modele.Nom = nouveauNom;
+            ModeleFichier.Nom = nouveauNom;
         }
 
         private RetourAvecListErreur ChargerConfig(GroupePersistantDico p_groupe, EnumEnregistrerArgs args, bool isChargerDepuisGray)
@@ -237,12 +236,12 @@ namespace MyBuilder.BI.BI.Classe
             // access.
             Configuration.Charger(groupeConfiguration, EnumEnregistrerArgs.Xml, false);
 
-            if (Configuration.TypeStructure.IsIn(EnumStructure.ClassiqueV6, EnumStructure.Phenix))
+            if (Configuration.TypeStructure.IsIn(EnumStructure.Excel, EnumStructure.Texte))
                 Gestionnaire = new GestionnaireFichierSource(new ManagerCheminFichier(Configuration));
 
             // The model must be created after the configuration is loaded, as it depends on its
             // structure; then the saved "Model" data fills it.
-            ModeleFichier = new ModeleFichier(Nom, null, Configuration, GetTypeModele(Configuration.TypeStructure), m_isCreationPhysique: true);
+            ModeleFichier = new ModeleFichier(Nom, null, Configuration, GetTypeModele(Configuration.TypeStructure), true);
             ComplementModele = new ComplementModele(ModeleFichier);
 
             p_groupe.ChargerIEnregistrable(isChargerDepuisGray, args, ModeleFichier, "Model");
