@@ -123,8 +123,8 @@ namespace MyBuilder.BI.BI.Classe
         {
             Configuration = configuration;
 
-            // Only file structures (Excel, text) get a file manager; XML/JSON web sources keep
-            // Gestionnaire unset.
+            // File structures (Excel, text) get the file manager of this configuration here; the
+            // base constructor has already given every source one.
             if (Configuration.TypeStructure.IsIn(EnumStructure.Excel, EnumStructure.Texte))
                 Gestionnaire = new GestionnaireFichierSource(new ManagerCheminFichier(Configuration));
 
