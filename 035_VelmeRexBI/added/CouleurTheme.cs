@@ -80,5 +80,10 @@ namespace VelmeRex.BI.Classe.Theme
         public override bool Equals(object obj) => obj is CouleurTheme other && Equals(other);
 
         public override int GetHashCode() => HashCode.Combine(TypeCouleur, Numero, Couleur.ToArgb());
+
+        /// <summary>Two colours are equal by their kind, number and colour (Palette compares its trend colours so).</summary>
+        public static bool operator ==(CouleurTheme couleur1, CouleurTheme couleur2) => couleur1 is null ? couleur2 is null : couleur1.Equals(couleur2);
+
+        public static bool operator !=(CouleurTheme couleur1, CouleurTheme couleur2) => !(couleur1 == couleur2);
     }
 }
