@@ -59,6 +59,7 @@ namespace VelmeRex.BI.Classe.Theme
 			set { couleurBaisse = value; }
 		}
 
+#if MIGRATION_COULEURS_V5 // reads the V5 colours through GetCouleurThemeFromRGBProprietes and MigrationCouleursHelper, in no part
 		public void MigrerCouleursV5VersV6(GroupePersistantDico groupe)
 		{
 			var listCustomColorMap = groupe.GetGroupeListAndRemove("ListCustomColorMap");
@@ -85,6 +86,7 @@ namespace VelmeRex.BI.Classe.Theme
 			CouleurBaisse = loweringCustomColor.GetCouleurThemeFromRGBProprietes(CouleurBaisseDefaut, MigrationCouleursHelper.GetIdentifiantCouleurPalette);
 
 		}
+#endif
 
 		 
 		/// <summary>
