@@ -42,8 +42,8 @@ namespace VelmeRex.BI.Classe
         {
             // Both registrations use the same category: one overload supplies the parameterless
             // factory used when loading, the other builds an alert attached to a report field.
-            FabriqueAlerte.Initialiser(EnumCategorieTypeAlerte.Champ, () => new AlerteCenter());
-            FabriqueAlerte.Initialiser(EnumCategorieTypeAlerte.Champ, champ => new AlerteCenter(champ));
+            FabriqueAlerte.Initialiser(EnumCategorieTypeAlerte.AlerteReportCenter, () => new AlerteCenter());
+            FabriqueAlerte.Initialiser(EnumCategorieTypeAlerte.AlerteReportCenter, champ => new AlerteCenter(champ));
         }
 
         #endregion
@@ -155,8 +155,10 @@ namespace VelmeRex.BI.Classe
             // Legacy values are read as a colour index and wrapped as a trend-palette identifier;
             // when a key is absent the shared default is passed, so the property is not left
             // unset.
+#if MIGRATION_COULEURS_V5 // the old colour index is read through GetProprieteIEnregistrableOuDefaut, in no part
             CouleurTexte = groupe.GetProprieteIEnregistrableOuDefaut("ForegroundColorAlert", _CouleurTexteDefaut, c => new IdentifiantCouleur(EnumTypeCouleur.Tendance, c));
             CouleurFond = groupe.GetProprieteIEnregistrableOuDefaut("BackgroundColorAlert", _CouleurFondDefaut, c => new IdentifiantCouleur(EnumTypeCouleur.Tendance, c));
+#endif
         }
 
         #endregion

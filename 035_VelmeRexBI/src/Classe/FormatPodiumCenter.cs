@@ -105,8 +105,10 @@ namespace VelmeRex.BI.Classe
         {
             // A colour missing from the group falls back to the default; a stored value is rebuilt
             // as a complementary colour identifier.
+#if MIGRATION_COULEURS_V5 // the old colour index is read through ChargerCouleurNuancier, in no part
             this.CouleurRemplissage = groupe.ChargerCouleurNuancier("FillColorPodium", this._CouleurRemplissageParDefaut, i => new IdentifiantCouleur(i, EnumTypeCouleur.Complementaire));
             this.CouleurTexte = groupe.ChargerCouleurNuancier("TextColorPodium", this._CouleurTexteParDefaut, i => new IdentifiantCouleur(i, EnumTypeCouleur.Complementaire));
+#endif
         }
 
         #region IHeritable Membres

@@ -51,7 +51,7 @@ namespace VelmeRex.Engine.Moteur
             {
                 IAlerteCenter alerte = listValAlertes.Last<IAlerteCenter>();
                 NuancierAlerte nuancierFond = new NuancierAlerte(themeDashboard, NuancierAlerte.EnumTypeNuancierAlerte.Fond);
-                NuancierAlerte nuancierPolice = new NuancierAlerte(themeDashboard, NuancierAlerte.EnumTypeNuancierAlerte.Police);
+                NuancierAlerte nuancierPolice = new NuancierAlerte(themeDashboard, NuancierAlerte.EnumTypeNuancierAlerte.Texte);
                 return new ValeurAlerte(maValeur, alerte.GetCouleurFond(nuancierFond), alerte.GetCouleurTexte(nuancierPolice));
             }
 
