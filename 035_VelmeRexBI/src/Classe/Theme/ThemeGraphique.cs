@@ -2,7 +2,6 @@ using KellermanSoftware.CompareNetObjects;
 using VelmeRex.BI.Attribut.Enregistrement;
 using VelmeRex.BI.BI;
 using VelmeRex.BI.Classe.Theme.Nuancier;
-using VelmeRex.BI.Classe.Theme.Palette;
 using VelmeRex.BI.MyEnum;
 using VelmeRex.BI.MyEnum.Theme;
 using MyCore.FW.Helper;
@@ -61,6 +60,7 @@ namespace VelmeRex.BI.Classe.Theme
 		/// and the shade chart has custom source colours; otherwise the shade chart's own source
 		/// colours are used.
 		/// </summary>
+#if AUTRE_VERSION_VARIATION // takes NuancierGraphique and PaletteTelbeZa.GetCouleursVariation, whose variations are of another version (out)
 		public IEnumerable<CouleurTheme> GetCouleursGraphique(NuancierGraphique nuancierGraphique)
 		{
 			List<CouleurTheme> couleurPalette;
@@ -85,10 +85,13 @@ namespace VelmeRex.BI.Classe.Theme
 				.Select(c => c.GetCouleurTheme());
 		}
 
+#endif
+
 		/// <summary>
 		/// Moves the old custom colour map into the order list and removes it from the group, so it
 		/// is not read twice.
 		/// </summary>
+#if MIGRATION_COULEURS_V5 // reads the V5 colours through GetCouleurThemeFromRGBProprietes and MigrationCouleursHelper, in no part
 		public void MigrerCouleursV5VersV6(GroupePersistantDico groupe)
 		{
 			var listCustomColorMap = groupe.GetGroupeListAndRemove("ListCustomColorMap");
@@ -118,5 +121,6 @@ namespace VelmeRex.BI.Classe.Theme
 				}
 			}
 		}
+#endif
 	}
 }
