@@ -26,5 +26,59 @@ namespace SqlFunctions
 		{
 			this.state = state;
 		}
+
+		/// <summary>When the connection was made (Unix milliseconds): its idle timeout counts from there.</summary>
+		private readonly long createdAt = SystemHelpers.NowUnixMillis();
+
+		/// <summary>When its lifetime ends (Unix milliseconds), counted again at each acquire and release.</summary>
+		private long expiresAt;
+
+		private ConnectionPool pool;
+
+		public long GetCreatedAt()
+		{
+			return this.createdAt;
+		}
+
+		public long GetExpiresAt()
+		{
+			return this.expiresAt;
+		}
+
+		public void SetExpiresAt(long expiresAt)
+		{
+			this.expiresAt = expiresAt;
+		}
+
+		/// <summary>The pool that handed the connection out, to which it goes back on release.</summary>
+		public ConnectionPool GetPool()
+		{
+			return this.pool;
+		}
+
+		public void SetPool(ConnectionPool pool)
+		{
+			this.pool = pool;
+		}
+
+		/// <summary>The connection's properties by name, as the pool keeps them for its next connections.</summary>
+		public SynchronizedHashtable GetProperties()
+		{
+			SynchronizedHashtable result = new SynchronizedHashtable();
+			foreach (string name in this.ListConnectionPropertyNames())
+			{
+				result.Put(name, this.FindPropertyValue(name));
+			}
+			return result;
+		}
+
+		/// <summary>Sets each of the given properties (the options of the ADO.NET connection string).</summary>
+		public void SetProperties(SynchronizedHashtable properties)
+		{
+			foreach (System.Collections.DictionaryEntry entry in properties)
+			{
+				this.StoreProperty((string)entry.Key, entry.Value);
+			}
+		}
 	}
 }

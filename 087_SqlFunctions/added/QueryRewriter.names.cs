@@ -59,5 +59,37 @@ namespace SqlFunctions
 		{
 			return ParseConnectionString(connectionString);
 		}
+
+		/// <summary>The DbType of an engine type code (ToDbType, the short name its callers use).</summary>
+		public static System.Data.DbType m(int dataType)
+		{
+			return ToDbType(dataType);
+		}
+
+		/// <summary>The value that a WHERE condition gives a column: the other side of "column = value" (or of
+		/// "column LIKE pattern" when a pattern is allowed) found among the terms joined by AND; null when none
+		/// is found. A term under OR or NOT gives the column no one value and is not searched. The column name
+		/// is compared without case.</summary>
+		public static EvdeFen.Sql.SqlExpression m(EvdeFen.Sql.SqlConditionNode criteria, string column, bool allowPattern)
+		{
+			if (criteria is EvdeFen.Sql.SqlCondition condition)
+			{
+				if (condition.GetLogicOp() == EvdeFen.Sql.SqlLogicalOperator.Or)
+				{
+					return null;
+				}
+				return m(condition.GetLeft(), column, allowPattern) ?? m(condition.GetRight(), column, allowPattern);
+			}
+			if (criteria is EvdeFen.Sql.SqlCriteria comparison && comparison.GetLeft() is EvdeFen.Sql.SqlColumn left
+				&& string.Equals(left.GetColumnName(), column, System.StringComparison.OrdinalIgnoreCase))
+			{
+				EvdeFen.Sql.ComparisonType op = comparison.GetOperator();
+				if (op == EvdeFen.Sql.ComparisonType.EQUAL || (allowPattern && op == EvdeFen.Sql.ComparisonType.LIKE))
+				{
+					return comparison.GetRight();
+				}
+			}
+			return null;
+		}
 	}
 }

@@ -17,6 +17,15 @@ namespace SqlFunctions
 		// Names that the knot's callers (cache, replication, metadata and binlog code) use for helpers of this class.
 		public static bool AreEqual(string a, string b) { return EqualsIgnoreCase(a, b); }
 
+		/// <summary>Whether the text begins with the prefix, with or without case; a null text or prefix does not.</summary>
+		public static bool StartsWith(string s, string prefix, bool ignoreCase)
+		{
+			return s != null && prefix != null && s.StartsWith(prefix, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+		}
+
+		public static bool StartsWith(string s, string prefix) { return StartsWith(s, prefix, false); }
+
+
 		public static bool MatchesIgnoreCase(string a, string b) { return EqualsIgnoreCase(a, b); }
 
 		public static bool CaseSensitiveCompare(string a, string b) { return string.Equals(a, b, StringComparison.Ordinal); }

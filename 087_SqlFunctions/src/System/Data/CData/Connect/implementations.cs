@@ -596,7 +596,7 @@ namespace System.Data.CData.Connect
 	/// <summary>
 	/// Represents a parameter of a ConnectCommand.
 	/// </summary>
-	public class ConnectParameter: SqlFunctions.ParameterBase, ICloneable
+	public partial class ConnectParameter: SqlFunctions.ParameterBase, ICloneable
 	{
 		/// <summary>
 		/// Initializes a new instance of the ConnectParameter class.
@@ -682,7 +682,7 @@ namespace System.Data.CData.Connect
 		private ConnectParameter(string name)
 		{
 			this.parameterName = name;
-			this.parameterValue = null;
+			this.currentValue = null;
 			this.sourceColumn = null;
 			this.isNullable = true;
 			this.sourceVersion = DataRowVersion.Current;
@@ -711,7 +711,7 @@ namespace System.Data.CData.Connect
 			// between the original and the clone.
 			return new ConnectParameter(parameterName)
 			{
-				parameterValue = parameterValue,
+				currentValue = currentValue,
 				sourceColumn = sourceColumn,
 				isNullable = isNullable,
 				sourceVersion = sourceVersion,
