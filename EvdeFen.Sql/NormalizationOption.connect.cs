@@ -7,7 +7,7 @@ namespace EvdeFen.Sql
 	/// The set of query normalizations that a connection asks the engine for, by name (the
 	/// NormalizationOptions setting of the Connect driver, 087).
 	/// </summary>
-	public class NormalizationOption
+	public partial class NormalizationOption
 	{
 		public static readonly string[] DEFAULT_NORMALIZATIONS = new string[0];
 

@@ -185,7 +185,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface ContextLoader
+	internal partial interface ContextLoader
 	{
 	}
 

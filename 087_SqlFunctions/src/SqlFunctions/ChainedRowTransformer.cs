@@ -27,7 +27,7 @@ namespace SqlFunctions
       {
         while (items.MoveNext())
         {
-          items.get_Current().OnTransform(current);
+          items.Current.OnTransform(current);
           // When a listener changes nothing, the next one gets the same columns again.
           if (current.TransformedColumns != null)
           {

@@ -310,13 +310,13 @@ namespace SqlFunctions {
       /// early.
       /// </summary>
       private ItemList<IRow> Project(ItemList<IRow> source, bool emptyGroup) {
-         if (selectNodes.get_Count() == 0) {
+         if (selectNodes.Count == 0) {
             return source;
          }
          ItemList<IRow> projected = new ItemList<IRow>();
          using (ItemEnumerator2<IRow> rows = source.Iterator()) {
             while (rows.MoveNext()) {
-               IRow row = rows.get_Current();
+               IRow row = rows.Current;
                if (LimitReached()) {
                   break;
                }
@@ -325,8 +325,8 @@ namespace SqlFunctions {
                BooleanConstant state;
                // The nodes are walked from the end down to columnCount; grouped nodes are skipped
                // because the join condition is handled elsewhere.
-               for (int idx = selectNodes.get_Count() - 1; idx >= columnCount && accepted; idx--) {
-                  ICondition node = selectNodes.get_Item(idx);
+               for (int idx = selectNodes.Count - 1; idx >= columnCount && accepted; idx--) {
+                  ICondition node = selectNodes[idx];
                   if (node.IsGrouped()) {
                      continue;
                   }
@@ -393,7 +393,7 @@ namespace SqlFunctions {
                      done = true;
                      using (ItemEnumerator2<Object[]> pairs = chain.Iterator()) {
                         while (pairs.MoveNext()) {
-                           Object[] pair = pairs.get_Current();
+                           Object[] pair = pairs.Current;
                            BooleanConstant pairState;
                            do {
                               key = (IValueChain) pair[0];
@@ -434,7 +434,7 @@ namespace SqlFunctions {
       private BooleanConstant EvaluateNodes(IRow source, IRow target, ItemList<ICondition> nodes, int count, int position, IHint hint, IValueChain key, bool emptyGroup) {
          BooleanConstant state = BooleanConstant.False;
          for (int i = 0; i < count; i++) {
-            ICondition node = nodes.get_Item(i);
+            ICondition node = nodes[i];
             if (node.IsCorrelated()) {
                ((IResultHandler) node).Handle(hint.GetValue(key), i + position, emptyGroup);
             }
@@ -505,7 +505,7 @@ namespace SqlFunctions {
          } else {
             using (ItemEnumerator2<IRow> rows = leftRows.Iterator()) {
                while (rows.MoveNext()) {
-                  IRow left = rows.get_Current();
+                  IRow left = rows.Current;
                   GetResultRows().AddAll(FetchJoined(left, true));
                }
             }
@@ -563,7 +563,7 @@ namespace SqlFunctions {
          ItemEnumerator2<ICondition> nodes = selectNodes.Iterator();
          try {
             while (nodes.MoveNext()) {
-               ICondition node = nodes.get_Current();
+               ICondition node = nodes.Current;
                node.Visit(context);
                if (node.IsCorrelated()) {
                   handlerCount++;
@@ -592,7 +592,7 @@ namespace SqlFunctions {
             nodes = keyTail.Iterator();
             try {
                while (nodes.MoveNext()) {
-                  nodes.get_Current().SetPosition(position++);
+                  nodes.Current.SetPosition(position++);
                }
             } finally {
                if (nodes != null) {
@@ -605,7 +605,7 @@ namespace SqlFunctions {
             nodes = indexTail.Iterator();
             try {
                while (nodes.MoveNext()) {
-                  ICondition node = nodes.get_Current();
+                  ICondition node = nodes.Current;
                   node.SetPosition(position++);
                   if (node.IsCorrelated()) {
                      handlerCount++;
@@ -698,7 +698,7 @@ namespace SqlFunctions {
                }
                keys.Add(entry.GetKey());
                for (int i = 0; i < columnCount; i++) {
-                  ICondition node = selectNodes.get_Item(i);
+                  ICondition node = selectNodes[i];
                   if (node.IsCorrelated()) {
                      node.ResolveTypeWith(entry);
                   }
@@ -731,7 +731,7 @@ namespace SqlFunctions {
          try {
             using (ItemEnumerator2<IRow> rows = GetResultRows().Iterator()) {
                while (rows.MoveNext()) {
-                  IRow row = rows.get_Current();
+                  IRow row = rows.Current;
                   ExpressionGroup group = (ExpressionGroup) keyHead.ResolveTypeWith(row);
                   for (int count = keyTail.Size(), i = row.Count - 1; i >= 0 && count > 0; i--, count--) {
                      row.RemoveAt(i);
@@ -824,7 +824,7 @@ namespace SqlFunctions {
          }
          using (ItemEnumerator2<IRow> items = unmatchedLeft.Flatten().Iterator()) {
             while (items.MoveNext()) {
-               IRow left = items.get_Current();
+               IRow left = items.Current;
                rows.Add(CombineRows(left, null));
             }
          }
@@ -895,7 +895,7 @@ namespace SqlFunctions {
          HashSet<ChildNode> terms = new HashSet<ChildNode>();
          using (ItemEnumerator2<ChildNode> items = node.GetTerms().Iterator()) {
             while (items.MoveNext()) {
-               ChildNode term = items.get_Current();
+               ChildNode term = items.Current;
                terms.Add(term);
             }
          }
@@ -937,7 +937,7 @@ namespace SqlFunctions {
          if (joinTypes != null) {
             using (ItemEnumerator2<JoinType> items = joinTypes.Iterator()) {
                while (items.MoveNext()) {
-                  JoinType candidate = items.get_Current();
+                  JoinType candidate = items.Current;
                   if (joinType == candidate) {
                      return true;
                   }
@@ -981,7 +981,7 @@ namespace SqlFunctions {
       private void FindJoinCondition() {
          using (ItemEnumerator2<ICondition> items = context.GetColumns().Iterator()) {
             while (items.MoveNext()) {
-               ICondition node = items.get_Current();
+               ICondition node = items.Current;
                if (node.IsGrouped() && StringUtil.CompareNames(node.GetColumnAlias(), table.GetAlias()) == 0) {
                   joinCondition = node;
                   node.Visit(context);
@@ -1015,7 +1015,7 @@ namespace SqlFunctions {
       private void BindTableColumns(ItemList<ICondition> nodes) {
          using (ItemEnumerator2<ICondition> items = nodes.Iterator()) {
             while (items.MoveNext()) {
-               ICondition node = items.get_Current();
+               ICondition node = items.Current;
                ICondition parent = node.GetParent();
                while (parent != null) {
                   node = parent;

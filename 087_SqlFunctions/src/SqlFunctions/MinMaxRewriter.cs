@@ -67,7 +67,7 @@ namespace SqlFunctions {
 			SqlCollection<SqlColumn> cols = null;
 			using(var enumerator = unpushedColumns.i()) {
 				while(enumerator.MoveNext()) {
-					SqlFormulaColumn formulaCol = enumerator.get_Current();
+					SqlFormulaColumn formulaCol = enumerator.Current;
 					SqlCollection<SqlExpression> parameters = formulaCol.GetParameters();
 					// An empty parameter list also passes this check and fails at Get(0).
 					if(parameters == null || parameters.Size() > 1) {

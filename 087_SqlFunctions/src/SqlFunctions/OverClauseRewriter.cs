@@ -47,7 +47,7 @@ namespace SqlFunctions {
 			ItemList<SqlConditionNode> partitionConditions = new ItemList<SqlConditionNode>();
 			using(var enumerator = overColumns.i()) {
 				while(enumerator.MoveNext()) {
-					SqlFormulaColumn formulaCol = enumerator.get_Current();
+					SqlFormulaColumn formulaCol = enumerator.Current;
 					SqlOverClause overClause = formulaCol.GetOverClause();
 					SqlCollection<SqlExpression> partitionExprs = overClause.GetPartitionClause();
 					SqlCollection<SqlOrderSpec> orderSpecs = overClause.GetOrderClause();

@@ -2779,7 +2779,7 @@ namespace SqlFunctions
             }
             using (ItemEnumerator2<DataRow2> t = this.LoadConnectMetadata().i()) {
                 while (t.MoveNext()) {
-                    DataRow2 aa = t.get_Current();
+                    DataRow2 aa = t.Current;
                     string z = aa.UM("info:name");
                     if (z != null) {
                         z = StringUtil2.oI(z.ToLower(), "\\s+", "");
@@ -2811,7 +2811,7 @@ namespace SqlFunctions
             if (t != null) {
                 using (ItemEnumerator2<DataRow2> ac = t.i()) {
                     while (ac.MoveNext()) {
-                        DataRow2 ad = ac.get_Current();
+                        DataRow2 ad = ac.Current;
                         string ab = ad.UM("info:type");
                         if (!StringUtil2.ch("SUMMARY", ab)) {
                             z.Add(ad);
@@ -4556,7 +4556,7 @@ namespace SqlFunctions
                         ItemEnumerator2<TableInfo> aj = ah.f().i();
                         try {
                             while (aj.MoveNext()) {
-                                TableInfo ak = aj.get_Current();
+                                TableInfo ak = aj.Current;
                                 int al = ag.FindTableIndex(ak.GetCatalogName(), ak.GetSchemaName(), ak.GetTableName());
                                 if (al > -1) {
                                     if (!ai) {
@@ -4584,7 +4584,7 @@ namespace SqlFunctions
                         ItemEnumerator2<TableInfo> aj = ah.f().i();
                         try {
                             while (aj.MoveNext()) {
-                                TableInfo ak = aj.get_Current();
+                                TableInfo ak = aj.Current;
                                 int al = ag.FindTableIndex(ak.GetCatalogName(), ak.GetSchemaName(), ak.GetTableName());
                                 if (al > -1) {
                                     if (!ai) {
@@ -4924,7 +4924,7 @@ namespace SqlFunctions
                     if (this.forcedKeys != null) {
                         using (ItemEnumerator2<string> ae = this.forcedKeys.i()) {
                             while (ae.MoveNext()) {
-                                if (StringUtil2.ch(ae.get_Current(), ad)) {
+                                if (StringUtil2.ch(ae.Current, ad)) {
                                     // A forced key is written before the exclusion checks. If it
                                     // also passes those checks, it appears twice.
                                     this.AppendProperty(t, ad);

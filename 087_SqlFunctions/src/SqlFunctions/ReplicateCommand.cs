@@ -61,7 +61,7 @@ internal sealed class ReplicateCommand : SqlStatementExecutor {
  private static ReplicateSource FindSource(ItemList<ReplicateSource
   > a ,SqlTable b) { ItemEnumerator2<ReplicateSource
   > c = a.Iterate(); try {
-   while(c.MoveNext()) { ReplicateSource d = c.get_Current();
+   while(c.MoveNext()) { ReplicateSource d = c.Current;
    SqlTable e = d.SourceTable;
    // A null catalog or schema in the search table matches any value. Name comparisons ignore case.
    if(b.GetCatalog() == null || StringUtil2.EqualsIgnoreCase(b.GetCatalog(), e.GetCatalog())) {
@@ -296,7 +296,7 @@ CacheConnection a = Connection.GetCacheConnection(true);
  TableInfoCollection f = Connection.ListTables(null, null, null);
  ItemEnumerator2<TableInfo
   > g = f.GetList().Iterate(); try {
-  while(g.MoveNext()) { TableInfo h = g.get_Current();
+  while(g.MoveNext()) { TableInfo h = g.Current;
   SqlTable i = new SqlTable(d ? h.GetCatalogName() : null, e ? h.GetSchemaName() : null, h.GetTableName());
   if(!StringUtil2.IsNullOrEmpty(c)) { b.Add(CreatePrefixedSource(i, c));
   } else { b.Add(new TableReplicateSource(this, i)); }
@@ -309,7 +309,7 @@ CacheConnection a = Connection.GetCacheConnection(true);
  TableInfoCollection j = Connection.ListViews(null, null, null);
  ItemEnumerator2<TableInfo
   > k = j.GetList().Iterate(); try {
-  while(k.MoveNext()) { TableInfo l = k.get_Current();
+  while(k.MoveNext()) { TableInfo l = k.Current;
   SqlTable m = new SqlTable(d ? l.GetCatalogName() : null, e ? l.GetSchemaName() : null, l.GetTableName());
   if(!StringUtil2.IsNullOrEmpty(c)) { b.Add(CreatePrefixedSource(m, c));
   } else { b.Add(new TableReplicateSource(this, m)); }
@@ -350,7 +350,7 @@ CacheConnection a = Connection.GetCacheConnection(true);
    try {
    // State is reset before exclusions are applied, because ExcludeColumn edits the column list
    // that ResetState builds.
-   while(s.MoveNext()) { s.get_Current().ResetState(); } }
+   while(s.MoveNext()) { s.Current.ResetState(); } }
  finally {
    if(s != null) { ((IDisposable)s).Dispose();
  }

@@ -7,7 +7,7 @@ namespace SqlFunctions
   /// Builds a keyword tree from script markup by handling parser events. Text found between
   /// elements becomes print nodes.
   /// </summary>
-  sealed class ScriptRunner: IMarkupEventSink, ContextLoader
+  sealed partial class ScriptRunner: IMarkupEventSink, ContextLoader
   {
     private PrintKeyword currentPrint;
     private String errors;

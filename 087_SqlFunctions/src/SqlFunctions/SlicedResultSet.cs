@@ -36,7 +36,7 @@ namespace SqlFunctions
             {
                 while (e.MoveNext())
                 {
-                    SqlQueryStatement part = e.get_Current();
+                    SqlQueryStatement part = e.Current;
                     if (!qs.AddStatement(part))
                     {
                         qs = qs.SetNext(new SliceGroup(driver, hostcontext, qparams, paramBehavior, appX, executeSync, false));
@@ -469,7 +469,7 @@ namespace SqlFunctions
                     {
                         while (e2.MoveNext())
                         {
-                            System.Exception e = e2.get_Current();
+                            System.Exception e = e2.Current;
                             String em = e.Message;
                             e1.oS(em == null ? e.ToString() : em).oS("\n");
                         }

@@ -498,7 +498,7 @@ namespace SqlFunctions
 			{
 				while (enumerator.MoveNext())
 				{
-					DataRow2 row = enumerator.get_Current();
+					DataRow2 row = enumerator.Current;
 					if (this.MatchesCriteria(row, (SqlExpression)c, d))
 					{
 						result.Add(row);
@@ -606,7 +606,7 @@ namespace SqlFunctions
 				{
 					while (enumerator.MoveNext())
 					{
-						ColumnMap2 table = enumerator.get_Current();
+						ColumnMap2 table = enumerator.Current;
 						if (this.TableMatches(table.GetTable(), a))
 						{
 							return true;
@@ -620,7 +620,7 @@ namespace SqlFunctions
 				{
 					while (enumerator.MoveNext())
 					{
-						ColumnMap2 table = enumerator.get_Current();
+						ColumnMap2 table = enumerator.Current;
 						if (StringUtil2.ch(table.GetTable().GetName(), a.GetName()))
 						{
 							return true;
@@ -640,7 +640,7 @@ namespace SqlFunctions
 				{
 					while (enumerator.MoveNext())
 					{
-						ColumnMap2 table = enumerator.get_Current();
+						ColumnMap2 table = enumerator.Current;
 						if (this.TableMatches(table.GetTable(), a))
 						{
 							return table;
@@ -651,7 +651,7 @@ namespace SqlFunctions
 				{
 					while (enumerator.MoveNext())
 					{
-						ColumnMap2 table = enumerator.get_Current();
+						ColumnMap2 table = enumerator.Current;
 						if (StringUtil2.ch(table.GetTable().GetName(), a.GetName()))
 						{
 							return table;

@@ -106,7 +106,7 @@ namespace SqlFunctions
 			{
 				while (enumerator.MoveNext())
 				{
-					NormalizerBase normalizer = enumerator.get_Current();
+					NormalizerBase normalizer = enumerator.Current;
 					// NormalizerBase.Run decides through CanApply whether the step applies at all.
 					// A step that does not apply leaves the statement as it was, and the trace
 					// then prints the unchanged text.

@@ -312,7 +312,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    IAliasable aliasable = (IAliasable)enumerator.get_Current();
+                    IAliasable aliasable = (IAliasable)enumerator.Current;
                     if (aliasable.ContainsAttached(value))
                     {
                         return true;
@@ -331,7 +331,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    object item = enumerator.get_Current();
+                    object item = enumerator.Current;
                     if (this.ContainsMatch(item))
                     {
                         return true;
@@ -366,7 +366,7 @@ namespace SqlFunctions
                 {
                     // Identity, not equality, selects the item, so an equal but distinct node is
                     // not replaced.
-                    if ((object)enumerator.get_Current() == (object)oldNode)
+                    if ((object)enumerator.Current == (object)oldNode)
                     {
                         Remove((IComparableValue)oldNode);
                         f(num, (IComparableValue)newNode);
@@ -382,7 +382,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    if (!((ICondition)enumerator.get_Current()).IsConstant())
+                    if (!((ICondition)enumerator.Current).IsConstant())
                     {
                         return false;
                     }
@@ -431,7 +431,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    ((ChildNode)enumerator.get_Current()).Visit(context);
+                    ((ChildNode)enumerator.Current).Visit(context);
                 }
             }
         }
@@ -444,7 +444,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    IComparableValue value = ((ICondition)enumerator.get_Current()).ResolveResultType(row);
+                    IComparableValue value = ((ICondition)enumerator.Current).ResolveResultType(row);
                     result.AddItem(value);
                 }
             }
@@ -462,7 +462,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    IComparableValue current = enumerator.get_Current();
+                    IComparableValue current = enumerator.Current;
                     result.AddItem(((ChildNode)current).ResolveTypeWith(row));
                 }
             }
@@ -483,7 +483,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    if (!enumerator.get_Current().IsNull())
+                    if (!enumerator.Current.IsNull())
                     {
                         return false;
                     }
@@ -580,7 +580,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    IComparableValue current = enumerator.get_Current();
+                    IComparableValue current = enumerator.Current;
                     children.Add((ChildNode)current);
                 }
             }
@@ -639,7 +639,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    ICondition[] array = ((ICondition)enumerator.get_Current()).GetChildren();
+                    ICondition[] array = ((ICondition)enumerator.Current).GetChildren();
                     foreach (ICondition item in array)
                     {
                         nodes.Add(item);
@@ -872,7 +872,7 @@ namespace SqlFunctions
                     {
                         while (enumerator.MoveNext())
                         {
-                            IComparableValue current = enumerator.get_Current();
+                            IComparableValue current = enumerator.Current;
                             IComparableValue value = current;
                             if (current is IFrame)
                             {

@@ -269,7 +269,7 @@ namespace SqlFunctions
 			return column.Suffix;
 		}
 	}
-	internal sealed class RichTemplate : ContextLoader
+	internal sealed partial class RichTemplate : ContextLoader
 	{
 		public RichTemplate(string name, string content)
 		{
