@@ -2,7 +2,7 @@ using System;
 
 namespace DataAccess
 {
-	internal class JsonStream : JsonStreamCore, ICharSink, IChangeSink
+	internal partial class JsonStream : JsonStreamCore, ICharSink, IChangeSink
 	{
 		protected internal ColumnIndex ValueNameMap;
 		protected internal ColumnIndex NameElementMap;

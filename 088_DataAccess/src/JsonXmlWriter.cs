@@ -6,7 +6,7 @@ namespace DataAccess
 	/// Streams JSON into two flatteners: one for the schema section at ColumnPath and one for data
 	/// rows at RowPath, then pushes finished rows to the context.
 	/// </summary>
-	internal class JsonXmlWriter:JsonStreamCore, ICharSink, IChangeSink
+	internal partial class JsonXmlWriter:JsonStreamCore, ICharSink, IChangeSink
 	{
 		private const int ObjectToken = 0;
 		private const int ArrayToken = 1;
