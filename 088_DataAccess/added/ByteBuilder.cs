@@ -67,6 +67,8 @@ namespace DataAccess
 		public void S(byte[] a, int b, int c) { Write(a, b, c - b); }
 		public void AppendRange(byte[] a, int b, int c) { Write(a, b, c - b); }
 		public void l(string a) { C(Encoding.GetEncoding(charset).GetBytes(a)); }
+		/// <summary>Appends the text in the builder's charset (the digest texts of the HTTP authentication).</summary>
+		public ByteBuilder Append(string a) { l(a); return this; }
 
 		public int U() { return length; }
 		public int GetLength() { return length; }

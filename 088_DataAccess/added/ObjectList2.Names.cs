@@ -5,5 +5,7 @@ namespace DataAccess
 	{
 		public int C() { return Count; }
 		public object R(int index) { return this[index]; }
+		public int Size() { return Count; }
+		public object Get(int index) { return this[index]; }
 	}
 }

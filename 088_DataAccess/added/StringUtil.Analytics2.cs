@@ -46,5 +46,14 @@ namespace DataAccess
 				keys[i++] = (string)key;
 			return keys;
 		}
+
+		/// <summary>The attributes of a row whose names match the pattern, by their full names ("param:*" keeps "param:").</summary>
+		public static ColumnIndex SelectMatching(ConnectionProperties2 row, string pattern)
+		{
+			ColumnIndex values = new ColumnIndex();
+			foreach (string name in row.GetNamesMatching(pattern))
+				values.Put(name, row.GetValue(name));
+			return values;
+		}
 	}
 }

@@ -56,5 +56,21 @@ namespace DataAccess
         public void xm(string value) => SetJwtAlgorithm(value);
         public void xN(long value) => SetJwtTimestamp(value);
         public void xt(string value) => SetJwtScope(value);
+        public HttpRequestConfig HttpConfig() => GetRequestConfig();
+        public string SslCert() => GetSslCert();
+        public string FirewallServer() => GetFirewallServer();
+        public string FirewallType() => GetFirewallType();
+        public string FirewallUser() => GetFirewallUser();
+        public string FirewallPassword() => GetFirewallPassword();
+        public string FirewallPort() => GetFirewallPort();
+        public string ProxyAuto() => GetProxyAuto();
+        public string ProxySslType() => GetProxySslType();
+        public string ProxyServer() => GetProxyServer();
+        public string ProxyUser() => GetProxyUser();
+        public string ProxyPassword() => GetProxyPassword();
+        public string ProxyPort() => GetProxyPort();
+        public string RecordToFile() => GetRecordToFile();
+        public ColumnIndex SavedParameters() => GetParams();
+        public void SetSavedParameters(ColumnIndex value) => SetParams(value);
     }
 }
