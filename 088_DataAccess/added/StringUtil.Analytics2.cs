@@ -55,5 +55,41 @@ namespace DataAccess
 				values.Put(name, row.GetValue(name));
 			return values;
 		}
+
+		public static string FormatArgs(string format, string[] args) { return string.Format(format, (object[])args); }
+		public static string FormatBool(bool value) { return BoolToString(value); }
+		public static int ToIntOrDefault(string text, int defaultValue) { return ToInteger(text, defaultValue); }
+
+		private static readonly System.Random random = new System.Random();
+
+		/// <summary>A random number from 0 to below the bound.</summary>
+		public static int Random(int bound) { lock (random) return random.Next(bound); }
+
+		/// <summary>
+		/// The text escaped for a JSON string (quote, backslash, control characters); the callers write the
+		/// quotes themselves and pass false; true adds them.
+		/// </summary>
+		public static string EscapeJson(string text, bool quote)
+		{
+			System.Text.StringBuilder escaped = new System.Text.StringBuilder();
+			foreach (char c in text ?? "")
+			{
+				switch (c)
+				{
+					case '"': escaped.Append("\\\""); break;
+					case '\\': escaped.Append("\\\\"); break;
+					case '\n': escaped.Append("\\n"); break;
+					case '\r': escaped.Append("\\r"); break;
+					case '\t': escaped.Append("\\t"); break;
+					default:
+						if (c < ' ')
+							escaped.Append("\\u").Append(((int)c).ToString("x4"));
+						else
+							escaped.Append(c);
+						break;
+				}
+			}
+			return quote ? "\"" + escaped + "\"" : escaped.ToString();
+		}
 	}
 }

@@ -1,0 +1,161 @@
+namespace DataAccess
+{
+	// Interfaces that no part declares, written from their callers and their implementers: each member is one that
+	// the callers call and that every implementing class of the first commit already has, with the same signature.
+	/// <summary>Implemented by LogicalCondition, ComparisonCondition, ValueList, AliasedCondition, NotCondition, OrderByClause, AggregatedColumn, FunctionColumn, ExpressionColumnBase, FormulaColumnBase2, AliasedColumn.</summary>
+	internal partial interface BoundaryEvaluator
+	{
+		bool IsCorrelated();
+	}
+
+	/// <summary>Implemented by AliasedColumn.</summary>
+	internal partial interface BoundarySpec
+	{
+		void Assign(ColumnSource source);
+		ColumnSource CloneForCurrent();
+		int CompareTo(IRowItem other, IQueryContext context);
+		string GetColumnAlias();
+		string GetColumnName();
+		ExpressionCollection GetExpressionSet();
+		int GetIndex();
+		int GetLength();
+		EvdeFen.Sql.SqlExpression GetMainExpression();
+		int GetPosition();
+		ColumnProvider GetSource();
+		EvdeFen.Sql.SqlTable GetTable2();
+		string GetTableAlias();
+		object GetValue();
+		EvdeFen.Sql.SqlExpression GetValueExpression();
+		int GetValueIndex();
+		bool HasValueExpression();
+		bool IsNull();
+		void Resolve(IQueryContext context);
+		void SetParent(ColumnProvider parent);
+		void SetTable(EvdeFen.Sql.SqlTable newTable);
+	}
+
+	/// <summary>Implemented by RowCursor.</summary>
+	internal partial interface ColumnKey
+	{
+		void InsertRow(IRowItem row);
+		void SetDescending(bool value);
+	}
+
+	/// <summary>Implemented by FormulaColumnWrapper, QueryExpressionBase.</summary>
+	internal partial interface ColumnLink
+	{
+		void Bind(IRowItem item);
+		EvdeFen.Sql.ColumnInfo GetColumnInfo(int ordinal, int columnSize);
+		bool IsPseudo();
+	}
+
+	/// <summary>Implemented by FormulaColumnWrapper, QueryExpressionBase.</summary>
+	internal partial interface ColumnProvider
+	{
+		void Attach(ColumnLink original, ColumnLink copy);
+		ItemList2<ColumnLink> GetChildren();
+		string GetColumnAlias();
+		EvdeFen.Sql.ColumnInfo GetColumnInfo(int ordinal, int columnSize);
+		string GetName2();
+		int GetRowIndex();
+		string GetTableAlias();
+		bool IsCorrelated();
+		bool IsDistinctSource();
+		bool IsGrouped();
+		bool IsLimited();
+		bool IsOrdered();
+		bool IsOuterJoinSource();
+		bool IsRootSource();
+		bool IsUnion();
+		void SetPosition(int newPosition);
+	}
+
+	/// <summary>Implemented by FormulaColumnWrapper, QueryExpressionBase.</summary>
+	internal partial interface ColumnSource
+	{
+		ColumnSource CloneAt(int newIndex, ExpressionCollection collection);
+		string GetColumnName();
+		int GetIndex();
+		EvdeFen.Sql.SqlExpression GetMainExpression();
+		int GetPosition();
+		ColumnProvider GetSource();
+		EvdeFen.Sql.SqlTable GetTable2();
+		EvdeFen.Sql.SqlExpression GetValueExpression();
+		bool HasValueExpression();
+		bool IsParameter();
+		bool IsRootSource();
+		void Resolve(IQueryContext context);
+		void SetPosition(int newPosition);
+	}
+
+	/// <summary>Implemented by PartialPacketStream.</summary>
+	internal partial interface IByteWriter
+	{
+		void Finish(bool endOfData);
+		void Flush();
+		void Write(byte[] data, int length);
+	}
+
+	/// <summary>Implemented by ChannelProxy.</summary>
+	internal partial interface IChannelProxy
+	{
+		void Write(byte[] buffer, int offset, int count);
+	}
+
+	/// <summary>Implemented by FunctionColumn.</summary>
+	internal partial interface IColumnFlags
+	{
+		bool IsCountFunction();
+	}
+
+	/// <summary>Implemented by StreamTransport, HttpsTransport.</summary>
+	internal partial interface IDnsTransport
+	{
+		void CloseBase();
+		void ConnectBase();
+		void FlushBase();
+		bool IsActive();
+		void Send(byte[] message);
+		void SetActive(bool value);
+	}
+
+	/// <summary>Implemented by AliasedCondition, NotCondition.</summary>
+	internal partial interface IJoinCondition
+	{
+		EvdeFen.Sql.SqlJoin GetJoin();
+	}
+
+	/// <summary>Implemented by RowCursor.</summary>
+	internal partial interface IRowGroup
+	{
+		void AddRow(IRowList row);
+		void Clear();
+		IRowItem GetRowAt(int d);
+		IRowList ReadNext();
+		void ResetCursor();
+		int tG();
+	}
+
+	/// <summary>Implemented by ValueList.</summary>
+	internal partial interface IValueSink
+	{
+		int CompareRows(IValueSink other, IQueryContext context);
+		IRowItem GetAt(int d);
+		int GetCapacity();
+		IRowItem GetRowAt(int d);
+		void InsertRow(IRowItem item);
+		void SetDescending(bool value);
+	}
+
+	/// <summary>Implemented by ExpressionMap.</summary>
+	internal partial interface JoinResultSet
+	{
+		void AddIfAbsent(ColumnKey key, ColumnItem item);
+		void Clear();
+		System.Collections.Generic.ICollection<ColumnKey> GetKeys();
+		ColumnItem GetValueOrNull(ColumnKey key);
+		System.Collections.Generic.ICollection<ColumnItem> GetValues();
+		bool IsEmpty();
+		void RemoveKeys(ItemList2<ColumnKey> keys);
+	}
+}
