@@ -251,7 +251,7 @@ namespace DataAccess
 	/// Besides its own members, this interface takes on everything from BoundaryEvaluator and
 	/// IValueStore.
 	/// </summary>
-	internal interface IAggregateTarget : BoundaryEvaluator, IValueStore
+	internal partial interface IAggregateTarget : BoundaryEvaluator, IValueStore
 	{
 		IRowItem JoinRows(IRowList left, IRowList right, int index);
 		void InsertJoined(IRowList rows, int index);

@@ -158,4 +158,21 @@ namespace DataAccess
 		bool IsEmpty();
 		void RemoveKeys(ItemList2<ColumnKey> keys);
 	}
+
+	/// <summary>Implemented by ValueList, AliasedCondition, NotCondition, OrderByClause, FunctionColumn, ExpressionColumnBase, AliasedColumn.</summary>
+	internal partial interface CompositeNode
+	{
+		EvdeFen.Sql.ColumnInfo GetColumnInfo(int ordinal, int index);
+	}
+}
+
+namespace DataAccess
+{
+	// A member that callers call on IAggregateTarget of DataAccess.12.cs (now partial) and that its implementer has.
+
+	/// <summary>Implemented by AggregatedColumn.</summary>
+	internal partial interface IAggregateTarget
+	{
+		void ReplaceArgument(CompositeNode oldNode, CompositeNode newNode);
+	}
 }
