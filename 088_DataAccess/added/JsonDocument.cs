@@ -34,6 +34,19 @@ namespace DataAccess
 	/// have started, and GetCurrentEvent()/U() the kind of the value being read. Settings are "Name=value" texts
 	/// (SetOption/V) and are kept. Malformed input is a FormatException whose message begins "Invalid JSON".
 	/// </summary>
+	/// <summary>The receiver of a TextFilterBase's events: those of IChangeSink.</summary>
+	internal interface TextFilterSettings : IChangeSink
+	{
+	}
+
+	/// <summary>The JSON parser as the JSON readers derive from it (JsonReader) or make it for a file (UserViewReader).</summary>
+	internal class TextFilterBase : JsonDocument
+	{
+		public TextFilterBase(TextFilterSettings settings) : base(settings)
+		{
+		}
+	}
+
 	internal partial class JsonDocument
 	{
 		private sealed class Node
@@ -367,6 +380,32 @@ namespace DataAccess
 		public string i() { return current == null ? null : current.Name; }
 		public int Y() { return current == null ? 0 : current.Children.Count; }
 		public string x(int index) { return current.Children[index].Name; }
+
+		/// <summary>The path of the current node ("/json/a/[2]", array items from 1).</summary>
+		public string V()
+		{
+			if (current == null)
+				return "/json";
+			string path = "";
+			for (Node node = current; node.Parent != null; node = node.Parent)
+				path = "/" + (node.Name == "[" ? "[" + (node.Parent.Children.IndexOf(node) + 1) + "]" : node.Name) + path;
+			return "/json" + path;
+		}
+
+		/// <summary>Reads the text to parse from a file.</summary>
+		public void i(string file) { R(System.IO.File.ReadAllText(file)); }
+
+		public void Dispose() { Reset(); }
+
+		// The same operations under the names of the request validator and the OAuth reader.
+		public void Load(string json) { R(json); J(); }
+		public void SetPath(string path) { J(path); }
+		public string GetPath() { return V(); }
+		public string GetName() { return i(); }
+		public string GetValue() { return E(); }
+		public int GetChildCount() { return Y(); }
+		public string GetChildName(int index) { return x(index); }
+		public string GetChildValue(int index) { return current.Children[index].Text; }
 
 		/// <summary>The kind of the current node (document) or of the value being read (stream).</summary>
 		public int U() { return sink != null ? currentKind : current == null ? 5 : current.Kind; }

@@ -542,7 +542,7 @@ namespace DataAccess
 	/// Reads a view file written by UserViewWriter under the shared read lock. Nesting level 1 is
 	/// the root object, 2 a view and 3 its "query", whose text becomes the view's query.
 	/// </summary>
-	internal sealed class UserViewReader : ViewFileBase, TextFilterSettings, ICharBlockSink
+	internal sealed partial class UserViewReader : ViewFileBase, TextFilterSettings, ICharBlockSink
 	{
 		public UserViewReader(string filepath, EvdeFen.Sql.ILogger logger) : base(filepath, logger)
 		{
