@@ -293,7 +293,7 @@ namespace DataAccess
 		}
 
 		/// <summary>The value of a JSON string (its quotes removed, its escapes decoded).</summary>
-		private static string Unquote(string quoted)
+		internal static string Unquote(string quoted)
 		{
 			StringBuilder value = new StringBuilder();
 			for (int k = 1; k < quoted.Length - 1; k++)

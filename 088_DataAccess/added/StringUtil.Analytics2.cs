@@ -91,5 +91,16 @@ namespace DataAccess
 			}
 			return quote ? "\"" + escaped + "\"" : escaped.ToString();
 		}
+
+		/// <summary>
+		/// A JSON value's text as the value itself: a string between quotes loses them and has its escapes decoded
+		/// (when decode is set; else only the quotes go), any other text stays as it is.
+		/// </summary>
+		public static string Iv(string text, bool decode)
+		{
+			if (text == null || text.Length < 2 || text[0] != '"' || text[text.Length - 1] != '"')
+				return text;
+			return decode ? JsonDocument.Unquote(text) : text.Substring(1, text.Length - 2);
+		}
 	}
 }
