@@ -80,4 +80,22 @@ public class ODataSqlRewriteTests
         var reste = Assert.IsType<SqlCriteria>(select.GetCriteria());
         Assert.Equal("Prix", ((SqlColumn)reste.GetLeft()).GetName());
     }
+
+    [Fact]
+    public void UnExistsCorreleDevientUneSemiJointureEtUnExistsSansLienEstRefuse()
+    {
+        var parser = new SqlParser("SELECT p.Nom FROM Produits p WHERE EXISTS (SELECT c.Id FROM Categories c WHERE c.Id = p.CatId)");
+        new SemiJoinNormalizer(NormalizationOptions.SemiAntiJoinEXISTS, null, new Collections.Generic.List<Exception>()).Rewrite(parser.GetStatement(), null);
+        var select = parser.GetSelect();
+
+        var jointure = select.GetTable().GetJoin();
+        Assert.Equal(JoinType.LEFT_SEMI, jointure.GetJoinType());
+        Assert.Equal("Categories", jointure.GetTable().GetName());
+        Assert.IsType<SqlCriteria>(jointure.GetCondition());
+        Assert.Null(select.GetCriteria());
+
+        var sansLien = new SqlParser("SELECT p.Nom FROM Produits p WHERE EXISTS (SELECT c.Id FROM Categories c WHERE c.Actif = 1)");
+        var ex = Assert.ThrowsAny<ConnectorException>(() => new SemiJoinNormalizer(NormalizationOptions.SemiAntiJoinEXISTS, null, new Collections.Generic.List<Exception>()).Rewrite(sansLien.GetStatement(), null));
+        Assert.Contains("Normalization is not supported", ex.Message);
+    }
 }

@@ -8,6 +8,11 @@ namespace ODataProvider {
             return columns != null && columns.Exists(c => HasAggregate(c));
         }
 
+        /// <summary>Whether the FROM clause lists more than one table, which JoinTypeNormalizer joins.</summary>
+        public static bool H(SqlSelectStatement select) {
+            return select.GetTables().Count > 1;
+        }
+
         private static bool HasAggregate(SqlExpression e) {
             if (e is SqlFormulaColumn f) {
                 return f.IsAggregate() || f.GetParameters().Exists(p => HasAggregate(p));

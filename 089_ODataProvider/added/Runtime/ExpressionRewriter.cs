@@ -7,7 +7,8 @@ namespace ODataProvider {
     /// matches (a matched part is not walked into); H(left, right, kind, outer, each, condition) joins
     /// a table to the end of a join chain; B ANDs two conditions (either may be null); Q splits a WHERE
     /// into the criteria that compare columns of two different tables and the other terms of its
-    /// AND chain; S puts a join in place of another in a table's chain.
+    /// AND chain; S puts a join in place of another in a table's chain; A tells a correlated sub-query
+    /// condition.
     /// </summary>
     internal static class ExpressionRewriter {
         public static SqlExpression H(SqlExpression expression, SqlExpression parent, ExpressionMatcherBase matcher) {
@@ -86,6 +87,53 @@ namespace ODataProvider {
             }
             last.SetJoin(new SqlJoin(type, right, condition, each, outer));
             return result;
+        }
+
+        /// <summary>
+        /// Whether a sub-query's condition correlates it with the outer query: every qualified column
+        /// names a table of the scope (by alias, else name) and one names the first, the outer table.
+        /// </summary>
+        public static bool A(SqlConditionNode criteria, SqlCollection<SqlTable> scope) {
+            bool outer = false, known = true;
+            Columns(criteria, c => {
+                if (c.GetTable() == null) {
+                    return;
+                }
+                string name = c.GetTable().GetValueName();
+                bool inScope = scope.Exists(t => string.Equals(t.GetValueName(), name, System.StringComparison.OrdinalIgnoreCase));
+                known &= inScope;
+                outer |= scope.Count > 0 && string.Equals(scope[0].GetValueName(), name, System.StringComparison.OrdinalIgnoreCase);
+            });
+            return criteria != null && known && outer;
+        }
+
+        private static void Columns(SqlConditionNode node, System.Action<SqlColumn> each) {
+            if (node is SqlCondition) {
+                Columns(((SqlCondition)node).GetLeft(), each);
+                Columns(((SqlCondition)node).GetRight(), each);
+            } else if (node is SqlConditionNot) {
+                Columns(((SqlConditionNot)node).GetCondition(), each);
+            } else if (node is SqlCriteria) {
+                SqlCriteria c = (SqlCriteria)node;
+                Columns(c.GetLeft(), each);
+                Columns(c.GetRight(), each);
+                if (c.GetValues() != null) {
+                    c.GetValues().ForEach(v => Columns(v, each));
+                }
+            }
+        }
+
+        private static void Columns(SqlExpression e, System.Action<SqlColumn> each) {
+            if (e is SqlGeneralColumn) {
+                each((SqlColumn)e);
+            } else if (e is SqlFormulaColumn) {
+                ((SqlFormulaColumn)e).GetParameters().ForEach(p => Columns(p, each));
+            } else if (e is SqlOperationColumn) {
+                Columns(((SqlOperationColumn)e).GetExpr(), each);
+            } else if (e is SqlOperationExpression) {
+                Columns(((SqlOperationExpression)e).GetLeft(), each);
+                Columns(((SqlOperationExpression)e).GetRight(), each);
+            }
         }
 
         public static SqlConditionNode B(SqlConditionNode a, SqlConditionNode b) {

@@ -98,7 +98,7 @@ namespace ODataProvider
     /// <summary>
     /// Shared node used for every condition that simplifies to false.
     /// </summary>
-    private static SqlConditionNode FalseCondition = new SqlCriteria(null, ComparisonType.FALSE, null);
+    private static SqlConditionNode FalseCondition = new SqlCriteria(null, ComparisonType.FALSE, (SqlExpression)null);
 
     protected override SqlExpression Visit(SqlExpression expression)
     {
