@@ -98,4 +98,25 @@ public class ODataSqlRewriteTests
         var ex = Assert.ThrowsAny<ConnectorException>(() => new SemiJoinNormalizer(NormalizationOptions.SemiAntiJoinEXISTS, null, new Collections.Generic.List<Exception>()).Rewrite(sansLien.GetStatement(), null));
         Assert.Contains("Normalization is not supported", ex.Message);
     }
+
+    [Fact]
+    public void UneRequeteImbriqueeSeFondDansLaRequeteQuiLaLit()
+    {
+        var parser = new SqlParser("SELECT q.Nom FROM (SELECT Nom, Prix FROM Produits WHERE Prix > 2) q WHERE q.Nom = 'x'");
+        var erreurs = new Collections.Generic.List<Exception>();
+        new NestedQueryNormalizer(null, erreurs).Rewrite(parser.GetStatement(), null);
+        var select = parser.GetSelect();
+
+        Assert.Empty(erreurs);
+        Assert.Equal("Produits", select.GetTable().GetName());
+        Assert.False(select.GetTable().IsNestedQueryTable());
+        var et = Assert.IsType<SqlCondition>(select.GetCriteria());
+        Assert.Equal(SqlLogicalOperator.And, et.GetLogicOp());
+        var colonne = Assert.IsType<SqlGeneralColumn>(Assert.Single(select.GetColumns()));
+        Assert.Equal("Nom", colonne.GetName());
+        var sql = SqlBuilder.CreateBuilder().Build(parser.GetStatement());
+        Assert.StartsWith("SELECT \"q\".\"Nom\" FROM \"Produits\" AS \"q\" WHERE ", sql);
+        Assert.Contains("\"q\".\"Prix\" > 2", sql);
+        Assert.Contains("\"q\".\"Nom\" = 'x'", sql);
+    }
 }

@@ -4,7 +4,8 @@ namespace ODataProvider {
     /// <summary>
     /// The rewriters' tools over expressions, conditions and join chains (written from their callers):
     /// H(expression or condition, parent, matcher) puts the matcher's replacement for every part it
-    /// matches (a matched part is not walked into); H(left, right, kind, outer, each, condition) joins
+    /// matches (a matched part is not walked into; the parent of an operand is the formula, operation or
+    /// condition that holds it, null for the expression given); H(left, right, kind, outer, each, condition) joins
     /// a table to the end of a join chain; B ANDs two conditions (either may be null); Q splits a WHERE
     /// into the criteria that compare columns of two different tables and the other terms of its
     /// AND chain; S puts a join in place of another in a table's chain; A tells a correlated sub-query
@@ -17,6 +18,9 @@ namespace ODataProvider {
             }
             if (matcher.Matches(expression, parent)) {
                 return matcher.Rewrite(expression, parent);
+            }
+            if (expression is SqlConditionNode) {
+                return H((SqlConditionNode)expression, parent, matcher);
             }
             if (expression is SqlFormulaColumn) {
                 SqlFormulaColumn f = (SqlFormulaColumn)expression;
@@ -46,33 +50,33 @@ namespace ODataProvider {
         public static SqlConditionNode H(SqlConditionNode node, SqlExpression parent, ExpressionMatcherBase matcher) {
             if (node is SqlCondition) {
                 SqlCondition c = (SqlCondition)node;
-                SqlConditionNode left = H(c.GetLeft(), parent, matcher);
-                SqlConditionNode right = H(c.GetRight(), parent, matcher);
+                SqlConditionNode left = H(c.GetLeft(), node, matcher);
+                SqlConditionNode right = H(c.GetRight(), node, matcher);
                 return left != c.GetLeft() || right != c.GetRight() ? new SqlCondition(left, c.GetLogicOp(), right) : node;
             }
             if (node is SqlConditionNot) {
-                SqlConditionNode inner = H(((SqlConditionNot)node).GetCondition(), parent, matcher);
+                SqlConditionNode inner = H(((SqlConditionNot)node).GetCondition(), node, matcher);
                 return inner != ((SqlConditionNot)node).GetCondition() ? new SqlConditionNot(inner) : node;
             }
             if (node is SqlCriteria) {
                 SqlCriteria c = (SqlCriteria)node;
-                SqlExpression left = H(c.GetLeft(), null, matcher);
+                SqlExpression left = H(c.GetLeft(), node, matcher);
                 if (c.GetValues() != null) {
                     SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
                     bool changed = left != c.GetLeft();
                     foreach (SqlExpression v in c.GetValues()) {
-                        SqlExpression r = H(v, null, matcher);
+                        SqlExpression r = H(v, node, matcher);
                         changed |= r != v;
                         values.Add(r);
                     }
                     return changed ? new SqlCriteria(left, c.GetOperator(), values) : node;
                 }
-                SqlExpression right = H(c.GetRight(), null, matcher);
+                SqlExpression right = H(c.GetRight(), node, matcher);
                 return left != c.GetLeft() || right != c.GetRight() ? new SqlCriteria(left, c.GetOperator(), right) : node;
             }
             if (node is SqlConditionInSelect) {
                 SqlConditionInSelect c = (SqlConditionInSelect)node;
-                SqlExpression left = H(c.GetLeft(), null, matcher);
+                SqlExpression left = H(c.GetLeft(), node, matcher);
                 return left != c.GetLeft() ? new SqlConditionInSelect(left, c.GetRightQuery(), c.IsAll(), c.GetOperator()) : node;
             }
             return node;
