@@ -256,7 +256,13 @@ namespace OAuthClient
 						if (child is CaseKeyword && ((CaseKeyword)child).Matches(value, context))
 						{
 							matched = true;
-							((KeywordBase)child).Execute(context);
+							try
+							{
+								((KeywordBase)child).Execute(context);
+							}
+							catch (BreakException)
+							{
+							}
 						}
 					}
 				}
@@ -264,9 +270,6 @@ namespace OAuthClient
 				{
 					this.defaultBlock.Execute(context);
 				}
-			}
-			catch (BreakException)
-			{
 			}
 			catch (BreakException2)
 			{
