@@ -6,7 +6,7 @@ namespace OAuthClient {
     /// Defers to a compiled handler found by the class name derived from the path. GetLoaderSink
     /// and Load need Resolve to have run first, because handler is null until then.
     /// </summary>
-    internal sealed class FileInclude : IScriptHandler {
+    internal sealed partial class FileInclude : IScriptHandler {
         private string className;
         private string path;
         private string encoding;

@@ -118,3 +118,13 @@ namespace OAuthClient
 		public static void Deliver(this ICompilable sink, ExecutionContext2 source, Item item) { sink.fz(source, item); }
 	}
 }
+
+namespace OAuthClient
+{
+	// FileInclude (a compiled script found by its class name) is a runnable script under its own names.
+	internal sealed partial class FileInclude
+	{
+		RootDirective IScriptHandler.nyA() { return this.GetLoaderSink(); }
+		void IScriptHandler.nww(ExecutionContext2 context) { this.Load(context); }
+	}
+}

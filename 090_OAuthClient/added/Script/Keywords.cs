@@ -121,6 +121,25 @@ namespace OAuthClient
 			}
 		}
 
+		private string directory;
+		private string location;
+
+		/// <summary>The folder of the script (FileInclude.ApplyLocation).</summary>
+		public void k(string directory)
+		{
+			this.directory = directory;
+		}
+
+		/// <summary>The path of the script; its cache child reads its source from it.</summary>
+		public void c(string location)
+		{
+			this.location = location;
+			if (this.cache != null)
+			{
+				this.cache.SetSourceUrl(location);
+			}
+		}
+
 		/// <summary>The cache child of the script, null if it has none.</summary>
 		public CacheElement H()
 		{
