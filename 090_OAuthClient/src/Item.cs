@@ -9,7 +9,7 @@ namespace OAuthClient
     /// An item also has a set of extended or sub-items. Extensions generally
     /// contain related information like images associated with a product.
     /// </summary>
-    internal class Item
+    internal partial class Item
     {
         /// <summary>
         /// A pointer to the internal storage for this item when it is hashtable based.

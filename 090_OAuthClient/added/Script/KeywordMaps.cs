@@ -54,7 +54,11 @@ namespace OAuthClient
 		public bool P(string name) { return this.Matches(name); }
 		public static string W(string qualifiedName, string name) { return Qualify(qualifiedName, name); }
 		public static void H(ParseContext context) { RegisterPrefixes(context); }
+		public string j(string qualifiedName) { return this.KeywordFor(qualifiedName); }
 	}
+
+	// The restrict keyword reads an attribute's value of an item under the name B.
+	internal partial class Item { public string B(string name) { return this.GetValue(name); } }
 
 	internal sealed partial class ParameterValue { internal string v { get { return this.Value; } } }
 }
