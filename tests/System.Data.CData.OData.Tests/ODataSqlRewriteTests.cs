@@ -80,4 +80,43 @@ public class ODataSqlRewriteTests
         var reste = Assert.IsType<SqlCriteria>(select.GetCriteria());
         Assert.Equal("Prix", ((SqlColumn)reste.GetLeft()).GetName());
     }
+
+    [Fact]
+    public void UnExistsCorreleDevientUneSemiJointureEtUnExistsSansLienEstRefuse()
+    {
+        var parser = new SqlParser("SELECT p.Nom FROM Produits p WHERE EXISTS (SELECT c.Id FROM Categories c WHERE c.Id = p.CatId)");
+        new SemiJoinNormalizer(NormalizationOptions.SemiAntiJoinEXISTS, null, new Collections.Generic.List<Exception>()).Rewrite(parser.GetStatement(), null);
+        var select = parser.GetSelect();
+
+        var jointure = select.GetTable().GetJoin();
+        Assert.Equal(JoinType.LEFT_SEMI, jointure.GetJoinType());
+        Assert.Equal("Categories", jointure.GetTable().GetName());
+        Assert.IsType<SqlCriteria>(jointure.GetCondition());
+        Assert.Null(select.GetCriteria());
+
+        var sansLien = new SqlParser("SELECT p.Nom FROM Produits p WHERE EXISTS (SELECT c.Id FROM Categories c WHERE c.Actif = 1)");
+        var ex = Assert.ThrowsAny<ConnectorException>(() => new SemiJoinNormalizer(NormalizationOptions.SemiAntiJoinEXISTS, null, new Collections.Generic.List<Exception>()).Rewrite(sansLien.GetStatement(), null));
+        Assert.Contains("Normalization is not supported", ex.Message);
+    }
+
+    [Fact]
+    public void UneRequeteImbriqueeSeFondDansLaRequeteQuiLaLit()
+    {
+        var parser = new SqlParser("SELECT q.Nom FROM (SELECT Nom, Prix FROM Produits WHERE Prix > 2) q WHERE q.Nom = 'x'");
+        var erreurs = new Collections.Generic.List<Exception>();
+        new NestedQueryNormalizer(null, erreurs).Rewrite(parser.GetStatement(), null);
+        var select = parser.GetSelect();
+
+        Assert.Empty(erreurs);
+        Assert.Equal("Produits", select.GetTable().GetName());
+        Assert.False(select.GetTable().IsNestedQueryTable());
+        var et = Assert.IsType<SqlCondition>(select.GetCriteria());
+        Assert.Equal(SqlLogicalOperator.And, et.GetLogicOp());
+        var colonne = Assert.IsType<SqlGeneralColumn>(Assert.Single(select.GetColumns()));
+        Assert.Equal("Nom", colonne.GetName());
+        var sql = SqlBuilder.CreateBuilder().Build(parser.GetStatement());
+        Assert.StartsWith("SELECT \"q\".\"Nom\" FROM \"Produits\" AS \"q\" WHERE ", sql);
+        Assert.Contains("\"q\".\"Prix\" > 2", sql);
+        Assert.Contains("\"q\".\"Nom\" = 'x'", sql);
+    }
 }
