@@ -11,7 +11,7 @@ namespace MyKernel.BI.Tests
 {
     /// <summary>
     /// Une source fichier texte (CSV à en-tête) lue en enregistrements par l'exécution fichier du moteur
-    /// (FileExecution : le récupérateur local FichierRetrieval, le lecteur TraitementTexte), et le test de connexion
+    /// (FileExecution : le récupérateur local FichierRetrieval, le lecteur TraitementTexte), délimité ou à largeurs fixes, et le test de connexion
     /// d'un fichier absent. Le requêteur client (RequeteurClientTexte) passe le modèle par son groupe persistant, qui ne
     /// se recharge pas (son indicateur de licence commerciale chiffré par MyDES, les clés de sa configuration ETL sont
     /// cachées) : d'où la lecture par l'exécution.
@@ -34,11 +34,17 @@ namespace MyKernel.BI.Tests
         /// Le fichier est nommé relativement au dossier de données de la configuration locale, comme le serveur le
         /// résout.
         /// </summary>
-        private (FileExecution, ModeleFichier, List<Champ>) Execution(string chemin)
+        private (FileExecution, ModeleFichier, List<Champ>) Execution(string chemin, params int[] largeursFixes)
         {
             var configuration = new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Fichier);
             ((AccesLocal)configuration.AccesFichier).CheminFichier.StringToPath(chemin);
-            ((StructureTexte)configuration.StructureFichier).IsEntete = true;
+            var structure = (StructureTexte)configuration.StructureFichier;
+            structure.IsEntete = true;
+            if (largeursFixes.Length > 0)
+            {
+                structure.TypeFichier = EnumTypeFichier.Fixe;
+                structure.LargeurFixe.AddRange(largeursFixes);
+            }
             var modele = new ModeleFichier("Ventes", null, configuration, EnumTypeModele.Texte, false);
             var champs = new List<Champ>
             {
@@ -64,6 +70,20 @@ namespace MyKernel.BI.Tests
                 Assert.All(lignes, l => Assert.True(l.IsOperationReussie, l.MessageErreur));
                 Assert.Equal(new object[] { "Durand", "Martin; fils" }, lignes.Select(l => l.Retour[0]));
                 Assert.Equal(80m, Convert.ToDecimal(lignes[1].Retour[1]));
+            }
+        }
+
+        [Fact]
+        public void UnFichierALargeursFixesEstDecoupeAuxFinsDeColonnes()
+        {
+            File.WriteAllText(Path.Combine(_configuration.CheminDossierDonnee(), "ventes.txt"), "ClientMontant\nDurand120.5\nMartin80\n");
+            var (execution, modele, champs) = Execution("ventes.txt", 6);
+            using (execution)
+            {
+                var lignes = execution.LoadEnregistrements(modele, champs).Retour.ToList();
+
+                Assert.Equal(new object[] { "Durand", "Martin" }, lignes.Select(l => l.Retour[0]));
+                Assert.Equal(120.5m, Convert.ToDecimal(lignes[0].Retour[1]));
             }
         }
 
