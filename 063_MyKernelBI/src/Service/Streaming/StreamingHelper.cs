@@ -9,6 +9,7 @@ using GalroVik.FW.Helper;
 using MyIdentity.BI.MyEditeur;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Service.Streaming.Interface;
+using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
 
 namespace MyKernel.BI.Service.Streaming
@@ -101,9 +102,13 @@ namespace MyKernel.BI.Service.Streaming
                 IdentifiantConnexion identifiant = new IdentifiantConnexion();
                 identifiant.Charger(fichierDiffused.GbIdentifiant.ToGroupePersistantDico());
 
+#if DIFFUSION_PAR_DOSSIERS
                 return new MyMessageRetour(Impersonator.Impersonner(() => DupliquerRepertoire(fichierDiffused.NomDossierSource,
                         fichierDiffused.NomDossierDestination,
                         fichierDiffused.Emplacement), identifiant).Invoke());
+#else
+                throw new NotSupportedException(nameof(InfoFichierDiffused) + " : NomDossierSource, NomDossierDestination, Emplacement");
+#endif
             }
             catch (Exception ex)
             {
