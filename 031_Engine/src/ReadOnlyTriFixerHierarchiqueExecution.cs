@@ -12,8 +12,10 @@ using MyKernel.BI.BI.MyEnum;
 /// </summary>
 internal sealed class ChampTriDescriptor(IMyIndex<IChampTriAvecCalcul> x)
 {
+#if AUTRE_VERSION_REPORT
     private readonly bool TriParConcat = ((IReadOnlyChampTriHierarchique)x.Element).TypeTri == EnumTri.Concaténation;
     private readonly bool Compteur = ((ICalculBI)x.Element).Calcul == EnumCalcul.Évaluer;
+#endif
     private readonly EnumChamp type = ((IReadOnlyChampType)x.Element).Type;
 
     private readonly ITriSurIndicateur triSurIndicateur = x.Element.GetTriSurIndicateur();
