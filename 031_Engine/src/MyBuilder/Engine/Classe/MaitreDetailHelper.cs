@@ -14,11 +14,11 @@ public static partial class MaitreDetailHelper
     /// A link field yields its own link by alias; any other field yields every link whose details
     /// carry its alias.
     /// </summary>
-    public static IEnumerable<Liaison> GetLiaisonMaitreDetail(Report report, ChampReport champReport)
+    public static IEnumerable<Liaison> GetLiaisonMaitreDetail(ReportExecutableBase report, ChampReport champReport)
     {
         if (champReport.IsChampLiaison)
         {
-            var liaison = report.ProprieteMultiReport.Liaisons.FirstOrDefault(l => l.Alias == champReport.Alias);
+            var liaison = report.ProprieteMultiReport.Liaisons.FirstOrDefault(l => l.Nom == champReport.Nom);
             // Yields null when no link has the alias, so callers may receive one null element.
             yield return liaison;
         }
@@ -26,7 +26,7 @@ public static partial class MaitreDetailHelper
         {
             foreach (var liaison in report.ProprieteMultiReport.Liaisons)
             {
-                if (liaison.LiaisonDetails.Any(ld => ld.Alias == champReport.Alias))
+                if (liaison.LiaisonDetails.Any(ld => ld.Champ?.Nom == champReport.Nom))
                 {
                     yield return liaison;
                 }
