@@ -393,7 +393,7 @@ namespace MyBuilder.BI.BI.Classe
             {
                 if (Champ is { Owner: ReportExecutableBase report })
                 {
-                    // Only column fields that are both saved and active are counted, so hidden
+                    // Only column fields that are both visible and active are counted, so hidden
                     // fields do not shift positions.
                     return report.ChampColonnes.Count(x => x.IsVisible && x.IsActif);
                 }
@@ -407,7 +407,7 @@ namespace MyBuilder.BI.BI.Classe
             {
                 if (Champ is { Owner: ReportExecutableBase report })
                 {
-                    // Counts listing fields that are both saved and active.
+                    // Counts listing fields that are both visible and active.
                     return report.ChampListings.Count(x => x.IsVisible && x.IsActif);
                 }
                 return 0;

@@ -82,9 +82,9 @@ namespace MyBuilder.BI.BI.Classe
                 }
                 if (champDetail != null)
                 {
+#if AUTRE_VERSION_REPORT
                     // A FICTIF first field becomes FAIT when any linked field is FAIT; otherwise
                     // it stays FICTIF.
-#if AUTRE_VERSION_REPORT
                     if (champDetail.Type != EnumChamp.FICTIF)
                         _monChamp.Type = champDetail.Type;
                     else if (LiaisonDetails.Any(x => x.Champ != null && x.Champ.Type == EnumChamp.FAIT))
