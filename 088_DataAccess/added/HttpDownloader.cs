@@ -5,6 +5,11 @@ using System.Text;
 
 namespace DataAccess
 {
+	/// <summary>The options a ProxyRequestBuilder is made with: its constructor gives them to HttpDownloader as the listener (none by default).</summary>
+	internal interface ICodecOptions
+	{
+	}
+
 	/// <summary>
 	/// The HTTP client component (over System.Net.Http), as its callers use it: settings given as
 	/// "Name=value" texts (Config/pa: KeepAlive, PreserveConnection, EncodeURL, ...; "ResetTransferredData" clears

@@ -39,6 +39,11 @@ namespace DataAccess
 	{
 	}
 
+	/// <summary>The options a JsonReader is made with: its caller gives them as the parser's TextFilterSettings (every caller passes none).</summary>
+	internal interface ITextFilterOptions
+	{
+	}
+
 	/// <summary>The JSON parser as the JSON readers derive from it (JsonReader) or make it for a file (UserViewReader).</summary>
 	internal class TextFilterBase : JsonDocument
 	{
