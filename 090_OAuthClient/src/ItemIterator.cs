@@ -8,7 +8,7 @@ namespace OAuthClient {
 	/// Runs an operation, a named call or a script on a background thread, and buffers its output
 	/// items and errors in a queue that readers drain. state: 1 running, 2 aborting, 3 finished.
 	/// </summary>
-	internal sealed class ItemIterator : ICompilable
+	internal sealed partial class ItemIterator : ICompilable
 	{
 		private Thread worker;
 		private int state;
@@ -33,7 +33,7 @@ namespace OAuthClient {
 		private ICompilable downstream;
 		private PagingPageHandler stateListener;
 		
-		private ItemIterator (ScriptContext scriptContext, string name, MIRORELItem item) {
+		internal ItemIterator (ScriptContext scriptContext, string name, MIRORELItem item) {
 			cancellation = new MIRORELCancellation();
 			context = CreateChildContext(scriptContext.GetExecution(), this, cancellation);
 			callType = 0;
@@ -41,7 +41,7 @@ namespace OAuthClient {
 			input = item;
 		}
 
-		private ItemIterator (ScriptContext scriptContext, MIRORELOperation op, MIRORELItem item) {
+		internal ItemIterator (ScriptContext scriptContext, MIRORELOperation op, MIRORELItem item) {
 			cancellation = new MIRORELCancellation();
 			context = CreateChildContext(scriptContext.GetExecution(), this, cancellation);
 			callType = 1;

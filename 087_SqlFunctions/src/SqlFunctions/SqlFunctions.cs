@@ -227,7 +227,7 @@ namespace SqlFunctions
         }
     }
     
-    internal abstract class ExpressionGroup : TypeList, ChildNode, ICondition, IAliasable, IComparableValue, RowKey, IList<IComparableValue>, ICollection<IComparableValue>, IEnumerable<IComparableValue>, System.Collections.IEnumerable
+    internal abstract partial class ExpressionGroup : TypeList, ChildNode, ICondition, IAliasable, IComparableValue, RowKey, IList<IComparableValue>, ICollection<IComparableValue>, IEnumerable<IComparableValue>, System.Collections.IEnumerable
     { object IComparableValue.GetValue() { return this.GetNullValue(); } void IComparableValue.StoreConverted(object v) { this.Touch(v); } void IComparableValue.UpdateValue(object v) { this.Touch(v); } int IComparableValue.Compare(IComparableValue o, IQuerySettings s) { return this.CompareTo(o, s); } bool IComparableValue.IsEqualTo(IComparableValue o, IQuerySettings s) { return this.CompareTo(o, s) == 0; } bool IComparableValue.IsNull() { return this.IsUnknown(); } int IComparableValue.GetTypeCode() { return this.Ensure(); } int IComparableValue.GetFormat() { return this.GetSentinel(); }
         private static int instanceCount;
         private ICondition owner;
@@ -312,7 +312,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    IAliasable aliasable = (IAliasable)enumerator.get_Current();
+                    IAliasable aliasable = (IAliasable)enumerator.Current;
                     if (aliasable.ContainsAttached(value))
                     {
                         return true;
@@ -331,7 +331,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    object item = enumerator.get_Current();
+                    object item = enumerator.Current;
                     if (this.ContainsMatch(item))
                     {
                         return true;
@@ -366,7 +366,7 @@ namespace SqlFunctions
                 {
                     // Identity, not equality, selects the item, so an equal but distinct node is
                     // not replaced.
-                    if ((object)enumerator.get_Current() == (object)oldNode)
+                    if ((object)enumerator.Current == (object)oldNode)
                     {
                         Remove((IComparableValue)oldNode);
                         f(num, (IComparableValue)newNode);
@@ -382,7 +382,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    if (!((ICondition)enumerator.get_Current()).IsConstant())
+                    if (!((ICondition)enumerator.Current).IsConstant())
                     {
                         return false;
                     }
@@ -431,7 +431,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    ((ChildNode)enumerator.get_Current()).Visit(context);
+                    ((ChildNode)enumerator.Current).Visit(context);
                 }
             }
         }
@@ -444,7 +444,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    IComparableValue value = ((ICondition)enumerator.get_Current()).ResolveResultType(row);
+                    IComparableValue value = ((ICondition)enumerator.Current).ResolveResultType(row);
                     result.AddItem(value);
                 }
             }
@@ -462,7 +462,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    IComparableValue current = enumerator.get_Current();
+                    IComparableValue current = enumerator.Current;
                     result.AddItem(((ChildNode)current).ResolveTypeWith(row));
                 }
             }
@@ -483,7 +483,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    if (!enumerator.get_Current().IsNull())
+                    if (!enumerator.Current.IsNull())
                     {
                         return false;
                     }
@@ -580,7 +580,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    IComparableValue current = enumerator.get_Current();
+                    IComparableValue current = enumerator.Current;
                     children.Add((ChildNode)current);
                 }
             }
@@ -639,7 +639,7 @@ namespace SqlFunctions
             {
                 while (enumerator.MoveNext())
                 {
-                    ICondition[] array = ((ICondition)enumerator.get_Current()).GetChildren();
+                    ICondition[] array = ((ICondition)enumerator.Current).GetChildren();
                     foreach (ICondition item in array)
                     {
                         nodes.Add(item);
@@ -872,7 +872,7 @@ namespace SqlFunctions
                     {
                         while (enumerator.MoveNext())
                         {
-                            IComparableValue current = enumerator.get_Current();
+                            IComparableValue current = enumerator.Current;
                             IComparableValue value = current;
                             if (current is IFrame)
                             {
