@@ -3,10 +3,11 @@ namespace EvdeFen.Sql
 	public partial class SqlGeneralColumn
 	{
 		/// <summary>
-		/// A column with its value expression whose alias is kept only when hasAlias is set, as connect's five-argument
-		/// SqlFormulaColumn (088's rewriters requalify a column with its alias and value: LocalViewRewriter, ColumnBuilder).
+		/// A column with its alias and value expression (088's rewriters requalify a column this way: LocalViewRewriter,
+		/// ColumnBuilder). The flag is whether the alias was written as such (ColumnBuilder: "aliases set here are always
+		/// marked as quoted"; LocalViewRewriter passes HasAlias()); the core keeps no such mark, so it is not used.
 		/// </summary>
-		public SqlGeneralColumn(SqlTable table, string name, string alias, SqlExpression valueExpr, bool hasAlias) : this(table, name, hasAlias ? alias : null, valueExpr)
+		public SqlGeneralColumn(SqlTable table, string name, string alias, SqlExpression valueExpr, bool aliasWritten) : this(table, name, alias, valueExpr)
 		{
 		}
 	}
