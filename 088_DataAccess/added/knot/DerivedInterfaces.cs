@@ -5,6 +5,7 @@ namespace DataAccess
 	/// <summary>Implemented by LogicalCondition, ComparisonCondition, ValueList, AliasedCondition, NotCondition, OrderByClause, AggregatedColumn, FunctionColumn, ExpressionColumnBase, FormulaColumnBase2, AliasedColumn.</summary>
 	internal partial interface BoundaryEvaluator
 	{
+		EvdeFen.Sql.ColumnInfo GetColumnInfo(int position, int offset);
 		bool IsCorrelated();
 	}
 
@@ -73,6 +74,8 @@ namespace DataAccess
 	/// <summary>Implemented by FormulaColumnWrapper, QueryExpressionBase.</summary>
 	internal partial interface ColumnSource
 	{
+		void SetValueIndex(int newIndex);
+		int GetValueIndex();
 		ColumnSource CloneAt(int newIndex, ExpressionCollection collection);
 		string GetColumnName();
 		int GetIndex();
