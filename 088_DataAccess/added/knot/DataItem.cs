@@ -178,6 +178,9 @@ namespace DataAccess
 		public string rI(string attribute, bool lookup, int n) { return GetNthValue(attribute, lookup, n); }
 		public int sZ(string attribute, bool lookup) { return CountValues(attribute, lookup); }
 		public int x(string attribute) { return CountValues(attribute, true); }
+		public int g(string attribute) { return CountValues(attribute, true); }
+		public string U(string attribute) { return GetValue(attribute, true); }
+		public string U(string attribute, bool lookup) { return GetValue(attribute, lookup); }
 
 		/// <summary>The number of values at an attribute index (a slot holds one text, a list or nothing).</summary>
 		public int J(int index)
