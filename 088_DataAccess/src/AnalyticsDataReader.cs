@@ -270,7 +270,7 @@ namespace DataAccess
                     }
                     else
                     {
-                        String filter = gas.GetFilter();
+                        String filter = gas.GetFilterExpression();
                         if (filter.Length > 0)
                         {
                             // Drops a single trailing ";" or "," left by the filter builder. For

@@ -4,7 +4,7 @@ namespace DataAccess {
 /// <summary>
 /// One recorded comparison on a column taken from a query's WHERE clause.
 /// </summary>
-internal class ColumnFilter {
+internal partial class ColumnFilter {
 
 	private ColumnInfo columnInfo;
 	private string columnName;
