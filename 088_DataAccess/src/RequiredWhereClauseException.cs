@@ -9,7 +9,7 @@ namespace DataAccess
 	/// details list the column names separated by commas.
 	/// </summary>
 	[Serializable]
-	internal class RequiredWhereClauseException : ExecutionException
+	internal partial class RequiredWhereClauseException : ExecutionException
 	{
 		private static String JoinNames(String[] names) {
 			StringBuilder builder = new StringBuilder();
