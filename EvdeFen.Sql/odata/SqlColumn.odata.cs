@@ -22,6 +22,12 @@ namespace EvdeFen.Sql
 
 	public partial class SqlGeneralColumn
 	{
+		/// <summary>table.column (the table by its alias, else its name), or the column alone.</summary>
+		public string GetFullName()
+		{
+			return GetTable() == null ? GetName() : GetTable().GetValueName() + "." + GetName();
+		}
+
 		public SqlGeneralColumn(SqlTable table, string name, string alias, SqlExpression valueExpr) : this(table, name, alias)
 		{
 			SetValueExpr(valueExpr);

@@ -119,4 +119,29 @@ public class ODataSqlRewriteTests
         Assert.Contains("\"q\".\"Prix\" > 2", sql);
         Assert.Contains("\"q\".\"Nom\" = 'x'", sql);
     }
+
+    // The columns of Produits: Prix a double (8), Le a date-time (6).
+    private sealed class Colonnes : IDataMetadata
+    {
+        public ColumnInfo[] GetColumnMetadata(string catalog, string schema, string table) => new ColumnInfo[]
+        {
+            new MetaInfo(1, "", "", "", "Produits", "Prix", "Prix", 8, 0, 0, 0, 0, false, false, false, true, true, false, false, null, null, null),
+            new MetaInfo(2, "", "", "", "Produits", "Le", "Le", 6, 0, 0, 0, 0, false, false, false, true, true, false, false, null, null, null),
+        };
+        public TableInfo[] GetTableMetadata(string catalog, string schema, string table) => new TableInfo[0];
+        public TableInfo[] GetViewMetadata(string catalog, string schema, string table) => new TableInfo[0];
+    }
+
+    [Fact]
+    public void DeuxBornesDUneColonneSousUnEtGardentLaPlusEtroite()
+    {
+        var parser = new SqlParser("SELECT Nom FROM Produits WHERE Prix > 3 AND Prix >= 5.5 AND Le < '2024-03-01' AND Le < '2024-02-01'");
+        new RangeCriteriaCombiner(null, new Collections.Generic.List<Exception>(), parser.GetStatement()).Rewrite(parser.GetStatement(), new Colonnes());
+
+        var sql = SqlBuilder.CreateBuilder().Build(parser.GetStatement());
+        Assert.Contains("\"Prix\" >= 5.5", sql);
+        Assert.DoesNotContain("> 3", sql);
+        Assert.Contains("'2024-02-01'", sql);
+        Assert.DoesNotContain("'2024-03-01'", sql);
+    }
 }
