@@ -1,0 +1,31 @@
+using System;
+
+namespace ODataProvider {
+    /// <summary>Names compared as the driver compares them (K: equal ignoring case, null-safe) and P: no name.</summary>
+    internal static class NameComparer {
+        public static bool K(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+
+        public static bool P(string s) { return string.IsNullOrEmpty(s); }
+    }
+
+    /// <summary>The query engine's internal checks: a false condition is a fault of the driver.</summary>
+    internal static class Assertions {
+        public static void Check(bool condition) {
+            if (!condition) {
+                throw new InvalidOperationException("An internal check of the OData driver failed.");
+            }
+        }
+    }
+
+    /// <summary>The planner's debug trace (written to the debug listeners only).</summary>
+    internal static class DebugLog {
+        public static void d(string message) { System.Diagnostics.Debug.WriteLine(message); }
+    }
+
+    /// <summary>A request the service refused because the entity changed or the credentials went stale (401), which the OAuth layer retries.</summary>
+    internal class ConcurrencyException : ConnectorException {
+        public ConcurrencyException(string message, Exception inner) : base("ConcurrencyException", message, inner) { }
+
+        public ConcurrencyException(string code, string message) : base(code, message) { }
+    }
+}
