@@ -144,4 +144,15 @@ public class ODataSqlRewriteTests
         Assert.Contains("'2024-02-01'", sql);
         Assert.DoesNotContain("'2024-03-01'", sql);
     }
+
+    [Fact]
+    public void UnAliasRepeteDansLaListeEstNumerote()
+    {
+        var parser = new SqlParser("SELECT Nom AS x, Prix AS x, COUNT(*) AS n FROM Produits GROUP BY Nom, Prix");
+        new DuplicateAliasRenamer(null, new Collections.Generic.List<Exception>()).Rewrite(parser.GetStatement(), null);
+
+        var colonnes = parser.GetSelect().GetColumns();
+        Assert.Equal(new[] { "x", "x1", "n" }, new[] { colonnes[0].GetAlias(), colonnes[1].GetAlias(), colonnes[2].GetAlias() });
+        Assert.Equal("Prix", colonnes[1].GetName());
+    }
 }
