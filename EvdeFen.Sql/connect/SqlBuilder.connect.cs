@@ -290,10 +290,25 @@ namespace EvdeFen.Sql
 
 	public partial class SqlCriteria
 	{
-		/// <summary>The ESCAPE character of a LIKE, null when there is none (the parser reads none).</summary>
-		public string GetEscape()
+		private SqlExpression escape;
+
+		/// <summary>The ESCAPE expression of a LIKE, null when there is none (the parser reads none; the drivers'
+		/// rewriters carry it over from the comparison they rewrite).</summary>
+		public SqlExpression GetEscape()
 		{
-			return null;
+			return escape;
+		}
+
+		/// <summary>left op right with the operator word of a CUSTOM comparison and a LIKE's ESCAPE expression, as the
+		/// drivers' rewriters rebuild a comparison.</summary>
+		public SqlCriteria(SqlExpression left, ComparisonType op, string customOp, SqlExpression right, SqlExpression escape) : this(left, op, right)
+		{
+			this.customOp = customOp;
+			this.escape = escape;
+		}
+
+		public SqlCriteria(SqlExpression left, ComparisonType op, string customOp, SqlExpression right) : this(left, op, customOp, right, null)
+		{
 		}
 
 		private string customOp;

@@ -1,0 +1,11 @@
+namespace EvdeFen.Sql
+{
+	public partial class SqlGeneralColumn
+	{
+		/// <summary>A column of a table with its value, the alias kept only when hasAlias is set (as the drivers pass
+		/// the column's own HasAlias when they requalify it), like SqlFormulaColumn's hasAlias form.</summary>
+		public SqlGeneralColumn(SqlTable table, string name, string alias, SqlExpression valueExpr, bool hasAlias) : this(table, name, hasAlias ? alias : null, valueExpr)
+		{
+		}
+	}
+}

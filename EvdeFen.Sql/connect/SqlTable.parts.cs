@@ -1,0 +1,35 @@
+namespace EvdeFen.Sql
+{
+	public partial class SqlTable
+	{
+		/// <summary>A table with every part given, as the drivers' rewriters copy one with one part changed: the name
+		/// parts and alias, the join that follows it, the nested join or query it stands for, the values of a
+		/// table-valued function, CROSS APPLY and PIVOT (null for a part it does not have).</summary>
+		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join, SqlTable nestedJoin, SqlQueryStatement query, SqlTableValues tableValueFunction, SqlCrossApply crossApply, SqlPIVOT pivot) : this(catalog, schema, name, alias)
+		{
+			this.nestedJoin = nestedJoin;
+			this.query = query;
+			SetJoin(join);
+			SetCrossApply(crossApply);
+			SetPivot(pivot);
+			SetFunctionValueTable(tableValueFunction != null);
+			SetTableValueFunction(tableValueFunction);
+		}
+
+		/// <summary>The same without CROSS APPLY and PIVOT.</summary>
+		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join, SqlTable nestedJoin, SqlQueryStatement query, SqlTableValues tableValueFunction) : this(catalog, schema, name, alias, join, nestedJoin, query, tableValueFunction, null, null)
+		{
+		}
+
+		/// <summary>A named table with the join that follows it.</summary>
+		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join) : this(catalog, schema, name, alias, join, null, null, null, null, null)
+		{
+		}
+
+		/// <summary>The same with the name parts as GetParts gives them (catalog, schema, name); the name given
+		/// stands for the last part.</summary>
+		public SqlTable(string[] parts, string name, string alias, SqlJoin join, SqlTable nestedJoin, SqlQueryStatement query, SqlTableValues tableValueFunction, SqlCrossApply crossApply, SqlPIVOT pivot) : this(parts != null && parts.Length > 2 ? parts[parts.Length - 3] : null, parts != null && parts.Length > 1 ? parts[parts.Length - 2] : null, name, alias, join, nestedJoin, query, tableValueFunction, crossApply, pivot)
+		{
+		}
+	}
+}
