@@ -13,6 +13,7 @@ namespace SqlFunctions
 		public static ConnectException X(int code, string message, Exception inner) { return new ConnectException(code, message, inner); }
 		public static ConnectException CreateError(int code, string message) { return X(code, message); }
 		public static ConnectException CreateException(int code, string message, Exception inner) { return X(code, message, inner); }
+		public static ConnectException Create(int code, string message, Exception inner) { return X(code, message, inner); }
 		public static ConnectException FromCode(int code) { return X(code, null); }
 
 		/// <summary>The message text (kept as it is given).</summary>

@@ -60,6 +60,11 @@ namespace SqlFunctions
 			return ParseConnectionString(connectionString);
 		}
 
+		public static System.Data.DbType DbTypeFromCode(int dataType)
+		{
+			return ToDbType(dataType);
+		}
+
 		/// <summary>The DbType of an engine type code (ToDbType, the short name its callers use).</summary>
 		public static System.Data.DbType m(int dataType)
 		{

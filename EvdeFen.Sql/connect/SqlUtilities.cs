@@ -26,6 +26,18 @@ namespace EvdeFen.Sql
 			return new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName() + "#Temp");
 		}
 
+		/// <summary>The tables of a statement that the matcher accepts, in the form the matcher creates, as TableFinder
+		/// collects them (a nested query or join is walked when the matcher unwinds it).</summary>
+		public static SqlCollection<SqlTable> GetTables(SqlStatement statement, ITableMatch matcher)
+		{
+			SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
+			if (statement != null)
+			{
+				statement.Accept(new TableFinder(tables, matcher));
+			}
+			return tables;
+		}
+
 		/// <summary>The tables that a statement reads: the table of its FROM and those it joins, in order.</summary>
 		public static SqlCollection<SqlTable> GetSourceTables(SqlStatement statement)
 		{

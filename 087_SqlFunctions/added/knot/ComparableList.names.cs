@@ -25,5 +25,7 @@ namespace SqlFunctions
 		public void k(ItemList<LikePattern> patterns) { this.FilterBy(patterns); }
 
 		public ItemList<T> GetList() { return this.GetItemList(); }
+
+		public ItemList<T> GetItems() { return this.GetItemList(); }
 	}
 }

@@ -21,7 +21,7 @@ namespace SqlFunctions
 			{
 				return new SqlTable(a.GetCatalog(), a.GetSchema(), a.GetName(), a.GetAlias());
 			}
-			if (b == TablePartType.NestedJoinSource)
+			if (b == TablePartType.NestedJoin)
 			{
 				return new SqlTable(a.GetAlias(), a.GetNestedJoin());
 			}
@@ -40,12 +40,12 @@ namespace SqlFunctions
 		{
 			// Pivots and unaliased table-valued functions are always left out; unwindable nested
 			// joins are left out here because Unwind handles them.
-			return (b != TablePartType.NestedJoinSource || !this.unwindNestedJoins || !TableMatcher.IsUnwindableAlias(a.GetAlias())) && (b != TablePartType.Pivot && (!a.IsFunctionValueTable() || a.HasAlias()));
+			return (b != TablePartType.NestedJoin || !this.unwindNestedJoins || !TableMatcher.IsUnwindableAlias(a.GetAlias())) && (b != TablePartType.Pivot && (!a.IsFunctionValueTable() || a.HasAlias()));
 		}
 
 		public bool Unwind(SqlTable a, TablePartType b)
 		{
-			return b == TablePartType.NestedJoinSource && this.unwindNestedJoins && TableMatcher.IsUnwindableAlias(a.GetAlias());
+			return b == TablePartType.NestedJoin && this.unwindNestedJoins && TableMatcher.IsUnwindableAlias(a.GetAlias());
 		}
 
 		private static bool IsUnwindableAlias(string a)

@@ -572,7 +572,7 @@ namespace System.Data.CData.Connect {
                     // A DateTime is converted to UTC or to local time so that it matches the
                     // connection's GMT setting.
                     if (Connection != null) {
-                        bool isGmt = Connection.GetDataConnectionInternal().Settings.IsGmt;
+                        bool isGmt = Connection.GetDataConnectionInternal().Settings.ConvertDateTimeToGmt;
                         if (isGmt && d.Kind != DateTimeKind.Utc) {
                             d = d.ToUniversalTime();
                         }
