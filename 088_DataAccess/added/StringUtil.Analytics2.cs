@@ -46,5 +46,61 @@ namespace DataAccess
 				keys[i++] = (string)key;
 			return keys;
 		}
+
+		/// <summary>The attributes of a row whose names match the pattern, by their full names ("param:*" keeps "param:").</summary>
+		public static ColumnIndex SelectMatching(ConnectionProperties2 row, string pattern)
+		{
+			ColumnIndex values = new ColumnIndex();
+			foreach (string name in row.GetNamesMatching(pattern))
+				values.Put(name, row.GetValue(name));
+			return values;
+		}
+
+		public static string FormatArgs(string format, string[] args) { return string.Format(format, (object[])args); }
+		public static string FormatBool(bool value) { return BoolToString(value); }
+		public static int ToIntOrDefault(string text, int defaultValue) { return ToInteger(text, defaultValue); }
+
+		private static readonly System.Random random = new System.Random();
+
+		/// <summary>A random number from 0 to below the bound.</summary>
+		public static int Random(int bound) { lock (random) return random.Next(bound); }
+
+		/// <summary>
+		/// The text escaped for a JSON string (quote, backslash, control characters); the callers write the
+		/// quotes themselves and pass false; true adds them.
+		/// </summary>
+		public static string EscapeJson(string text, bool quote)
+		{
+			System.Text.StringBuilder escaped = new System.Text.StringBuilder();
+			foreach (char c in text ?? "")
+			{
+				switch (c)
+				{
+					case '"': escaped.Append("\\\""); break;
+					case '\\': escaped.Append("\\\\"); break;
+					case '\n': escaped.Append("\\n"); break;
+					case '\r': escaped.Append("\\r"); break;
+					case '\t': escaped.Append("\\t"); break;
+					default:
+						if (c < ' ')
+							escaped.Append("\\u").Append(((int)c).ToString("x4"));
+						else
+							escaped.Append(c);
+						break;
+				}
+			}
+			return quote ? "\"" + escaped + "\"" : escaped.ToString();
+		}
+
+		/// <summary>
+		/// A JSON value's text as the value itself: a string between quotes loses them and has its escapes decoded
+		/// (when decode is set; else only the quotes go), any other text stays as it is.
+		/// </summary>
+		public static string Iv(string text, bool decode)
+		{
+			if (text == null || text.Length < 2 || text[0] != '"' || text[text.Length - 1] != '"')
+				return text;
+			return decode ? JsonDocument.Unquote(text) : text.Substring(1, text.Length - 2);
+		}
 	}
 }

@@ -4,10 +4,12 @@ namespace ODataProvider {
     /// <summary>
     /// The rewriters' tools over expressions, conditions and join chains (written from their callers):
     /// H(expression or condition, parent, matcher) puts the matcher's replacement for every part it
-    /// matches (a matched part is not walked into); H(left, right, kind, outer, each, condition) joins
+    /// matches (a matched part is not walked into; the parent of an operand is the formula, operation or
+    /// condition that holds it, null for the expression given); H(left, right, kind, outer, each, condition) joins
     /// a table to the end of a join chain; B ANDs two conditions (either may be null); Q splits a WHERE
     /// into the criteria that compare columns of two different tables and the other terms of its
-    /// AND chain; S puts a join in place of another in a table's chain.
+    /// AND chain; S puts a join in place of another in a table's chain; A tells a correlated sub-query
+    /// condition.
     /// </summary>
     internal static class ExpressionRewriter {
         public static SqlExpression H(SqlExpression expression, SqlExpression parent, ExpressionMatcherBase matcher) {
@@ -16,6 +18,9 @@ namespace ODataProvider {
             }
             if (matcher.Matches(expression, parent)) {
                 return matcher.Rewrite(expression, parent);
+            }
+            if (expression is SqlConditionNode) {
+                return H((SqlConditionNode)expression, parent, matcher);
             }
             if (expression is SqlFormulaColumn) {
                 SqlFormulaColumn f = (SqlFormulaColumn)expression;
@@ -45,33 +50,33 @@ namespace ODataProvider {
         public static SqlConditionNode H(SqlConditionNode node, SqlExpression parent, ExpressionMatcherBase matcher) {
             if (node is SqlCondition) {
                 SqlCondition c = (SqlCondition)node;
-                SqlConditionNode left = H(c.GetLeft(), parent, matcher);
-                SqlConditionNode right = H(c.GetRight(), parent, matcher);
+                SqlConditionNode left = H(c.GetLeft(), node, matcher);
+                SqlConditionNode right = H(c.GetRight(), node, matcher);
                 return left != c.GetLeft() || right != c.GetRight() ? new SqlCondition(left, c.GetLogicOp(), right) : node;
             }
             if (node is SqlConditionNot) {
-                SqlConditionNode inner = H(((SqlConditionNot)node).GetCondition(), parent, matcher);
+                SqlConditionNode inner = H(((SqlConditionNot)node).GetCondition(), node, matcher);
                 return inner != ((SqlConditionNot)node).GetCondition() ? new SqlConditionNot(inner) : node;
             }
             if (node is SqlCriteria) {
                 SqlCriteria c = (SqlCriteria)node;
-                SqlExpression left = H(c.GetLeft(), null, matcher);
+                SqlExpression left = H(c.GetLeft(), node, matcher);
                 if (c.GetValues() != null) {
                     SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
                     bool changed = left != c.GetLeft();
                     foreach (SqlExpression v in c.GetValues()) {
-                        SqlExpression r = H(v, null, matcher);
+                        SqlExpression r = H(v, node, matcher);
                         changed |= r != v;
                         values.Add(r);
                     }
                     return changed ? new SqlCriteria(left, c.GetOperator(), values) : node;
                 }
-                SqlExpression right = H(c.GetRight(), null, matcher);
+                SqlExpression right = H(c.GetRight(), node, matcher);
                 return left != c.GetLeft() || right != c.GetRight() ? new SqlCriteria(left, c.GetOperator(), right) : node;
             }
             if (node is SqlConditionInSelect) {
                 SqlConditionInSelect c = (SqlConditionInSelect)node;
-                SqlExpression left = H(c.GetLeft(), null, matcher);
+                SqlExpression left = H(c.GetLeft(), node, matcher);
                 return left != c.GetLeft() ? new SqlConditionInSelect(left, c.GetRightQuery(), c.IsAll(), c.GetOperator()) : node;
             }
             return node;
@@ -86,6 +91,53 @@ namespace ODataProvider {
             }
             last.SetJoin(new SqlJoin(type, right, condition, each, outer));
             return result;
+        }
+
+        /// <summary>
+        /// Whether a sub-query's condition correlates it with the outer query: every qualified column
+        /// names a table of the scope (by alias, else name) and one names the first, the outer table.
+        /// </summary>
+        public static bool A(SqlConditionNode criteria, SqlCollection<SqlTable> scope) {
+            bool outer = false, known = true;
+            Columns(criteria, c => {
+                if (c.GetTable() == null) {
+                    return;
+                }
+                string name = c.GetTable().GetValueName();
+                bool inScope = scope.Exists(t => string.Equals(t.GetValueName(), name, System.StringComparison.OrdinalIgnoreCase));
+                known &= inScope;
+                outer |= scope.Count > 0 && string.Equals(scope[0].GetValueName(), name, System.StringComparison.OrdinalIgnoreCase);
+            });
+            return criteria != null && known && outer;
+        }
+
+        private static void Columns(SqlConditionNode node, System.Action<SqlColumn> each) {
+            if (node is SqlCondition) {
+                Columns(((SqlCondition)node).GetLeft(), each);
+                Columns(((SqlCondition)node).GetRight(), each);
+            } else if (node is SqlConditionNot) {
+                Columns(((SqlConditionNot)node).GetCondition(), each);
+            } else if (node is SqlCriteria) {
+                SqlCriteria c = (SqlCriteria)node;
+                Columns(c.GetLeft(), each);
+                Columns(c.GetRight(), each);
+                if (c.GetValues() != null) {
+                    c.GetValues().ForEach(v => Columns(v, each));
+                }
+            }
+        }
+
+        private static void Columns(SqlExpression e, System.Action<SqlColumn> each) {
+            if (e is SqlGeneralColumn) {
+                each((SqlColumn)e);
+            } else if (e is SqlFormulaColumn) {
+                ((SqlFormulaColumn)e).GetParameters().ForEach(p => Columns(p, each));
+            } else if (e is SqlOperationColumn) {
+                Columns(((SqlOperationColumn)e).GetExpr(), each);
+            } else if (e is SqlOperationExpression) {
+                Columns(((SqlOperationExpression)e).GetLeft(), each);
+                Columns(((SqlOperationExpression)e).GetRight(), each);
+            }
         }
 
         public static SqlConditionNode B(SqlConditionNode a, SqlConditionNode b) {
