@@ -155,4 +155,14 @@ public class ODataSqlRewriteTests
         Assert.Equal(new[] { "x", "x1", "n" }, new[] { colonnes[0].GetAlias(), colonnes[1].GetAlias(), colonnes[2].GetAlias() });
         Assert.Equal("Prix", colonnes[1].GetName());
     }
+
+    [Fact]
+    public void UneEtoileSeDevelopperEnColonnesDesTablesDuFrom()
+    {
+        var parser = new SqlParser("SELECT * FROM (SELECT Nom AS n, Prix AS p FROM Produits) q JOIN Produits r ON q.n = r.Nom");
+        new WildcardExpander(null, new Collections.Generic.List<Exception>(), true).Rewrite(parser.GetStatement(), new Colonnes());
+
+        var sql = SqlBuilder.CreateBuilder().Build(parser.GetStatement());
+        Assert.StartsWith("SELECT \"q\".\"n\", \"q\".\"p\", \"r\".\"Prix\", \"r\".\"Le\" FROM ", sql);
+    }
 }
