@@ -165,4 +165,16 @@ public class ODataSqlRewriteTests
         var sql = SqlBuilder.CreateBuilder().Build(parser.GetStatement());
         Assert.StartsWith("SELECT \"q\".\"n\", \"q\".\"p\", \"r\".\"Prix\", \"r\".\"Le\" FROM ", sql);
     }
+
+    [Fact]
+    public void UneJointureADroiteDevientUneJointureAGaucheInversee()
+    {
+        var parser = new SqlParser("SELECT p.Nom, c.Nom FROM Produits p RIGHT JOIN Categories c ON p.CatId = c.Id");
+        new RightJoinRewriter(null, new Collections.Generic.List<Exception>()).Rewrite(parser.GetStatement(), null);
+
+        var table = parser.GetSelect().GetTable();
+        Assert.Equal("Categories", table.GetName());
+        Assert.Equal(JoinType.LEFT, table.GetJoin().GetJoinType());
+        Assert.Equal("Produits", table.GetJoin().GetTable().GetName());
+    }
 }

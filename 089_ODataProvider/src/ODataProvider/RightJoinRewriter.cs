@@ -128,7 +128,7 @@ namespace ODataProvider {
                         newLeft = EvdeFen.Sql.SqlTable.CreateBuilder(joinTree.GetName()).SetQuery(joinTree.GetQuery()).SetAlias(joinTree.GetAlias()).Build();
                     } else if (joinTree.IsFunctionValueTable()) {
                         EvdeFen.Sql.SqlTableValues tableValues = joinTree.GetTableValueFunction();
-                        newLeft = EvdeFen.Sql.SqlTable.CreateBuilder(tableValues.GetName()).SetTableValueFunction(tableValues).Build();
+                        newLeft = EvdeFen.Sql.SqlTable.CreateBuilder(joinTree.GetName()).SetTableValueFunction(tableValues).Build();
                     } else {
                         newLeft = EvdeFen.Sql.SqlTable.CreateBuilder(joinTree.GetCatalog(), joinTree.GetSchema(), joinTree.GetName()).SetAlias(joinTree.GetAlias()).SetJoin(null).SetNestedJoin(joinTree.GetNestedJoin()).SetQuery(joinTree.GetQuery()).SetTableValueFunction(joinTree.GetTableValueFunction()).SetCrossApply(joinTree.GetCrossApply()).SetPivot(joinTree.GetPivot()).Build();
                     }
