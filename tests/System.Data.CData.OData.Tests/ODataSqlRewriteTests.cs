@@ -177,4 +177,14 @@ public class ODataSqlRewriteTests
         Assert.Equal(JoinType.LEFT, table.GetJoin().GetJoinType());
         Assert.Equal("Produits", table.GetJoin().GetTable().GetName());
     }
+
+    [Fact]
+    public void UnFiltreDuOnDUneJointureInternePasseAuWhere()
+    {
+        var parser = new SqlParser("SELECT Nom FROM Produits p INNER JOIN Categories c ON p.CatId = c.Id AND c.Actif = 1 WHERE p.Prix > 2");
+        new InnerJoinFlattener2(null, new Collections.Generic.List<Exception>()).Rewrite(parser.GetStatement(), null);
+
+        var sql = SqlBuilder.CreateBuilder().Build(parser.GetStatement());
+        Assert.Equal("SELECT \"p\".\"Nom\" FROM \"Produits\" AS \"p\" INNER JOIN \"Categories\" AS \"c\" ON \"p\".\"CatId\" = \"c\".\"Id\" WHERE (\"p\".\"Prix\" > 2 AND \"c\".\"Actif\" = 1)", sql);
+    }
 }

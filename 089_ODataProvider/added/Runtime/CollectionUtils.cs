@@ -8,6 +8,11 @@ namespace ODataProvider {
             return columns != null && columns.Exists(c => HasAggregate(c));
         }
 
+        /// <summary>Whether a table has no join to flatten (InnerJoinFlattener2 then leaves the statement as it is).</summary>
+        public static bool g(SqlJoin join) {
+            return join == null;
+        }
+
         /// <summary>Whether the FROM clause lists more than one table, which JoinTypeNormalizer joins.</summary>
         public static bool H(SqlSelectStatement select) {
             return select.GetTables().Count > 1;

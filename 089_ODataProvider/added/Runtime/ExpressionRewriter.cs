@@ -9,7 +9,7 @@ namespace ODataProvider {
     /// a table to the end of a join chain; B ANDs two conditions (either may be null); Q splits a WHERE
     /// into the criteria that compare columns of two different tables and the other terms of its
     /// AND chain; S puts a join in place of another in a table's chain; A tells a correlated sub-query
-    /// condition.
+    /// condition; H(condition) whether a join condition stays in its ON.
     /// </summary>
     internal static class ExpressionRewriter {
         public static SqlExpression H(SqlExpression expression, SqlExpression parent, ExpressionMatcherBase matcher) {
@@ -140,6 +140,18 @@ namespace ODataProvider {
             }
         }
 
+        /// <summary>Whether a join condition stays in its ON: none, or one criterion that compares columns of two tables (a filter goes to WHERE).</summary>
+        public static bool H(SqlConditionNode condition) {
+            return condition == null || IsJoinCriterion(condition as SqlCriteria);
+        }
+
+        private static bool IsJoinCriterion(SqlCriteria criteria) {
+            SqlColumn left = criteria == null ? null : criteria.GetLeft() as SqlColumn;
+            SqlColumn right = criteria == null ? null : criteria.GetRight() as SqlColumn;
+            return left is SqlGeneralColumn && right is SqlGeneralColumn && left.GetTable() != null && right.GetTable() != null
+                && !string.Equals(left.GetTable().GetValueName(), right.GetTable().GetValueName(), System.StringComparison.OrdinalIgnoreCase);
+        }
+
         public static SqlConditionNode B(SqlConditionNode a, SqlConditionNode b) {
             return a == null ? b : b == null ? a : new SqlCondition(a, SqlLogicalOperator.And, b);
         }
@@ -155,10 +167,7 @@ namespace ODataProvider {
                 return;
             }
             SqlCriteria criteria = where as SqlCriteria;
-            SqlColumn left = criteria == null ? null : criteria.GetLeft() as SqlColumn;
-            SqlColumn right = criteria == null ? null : criteria.GetRight() as SqlColumn;
-            if (left is SqlGeneralColumn && right is SqlGeneralColumn && left.GetTable() != null && right.GetTable() != null
-                && !string.Equals(left.GetTable().GetValueName(), right.GetTable().GetValueName(), System.StringComparison.OrdinalIgnoreCase)) {
+            if (IsJoinCriterion(criteria)) {
                 joinCriteria.Add(criteria);
             } else {
                 others.Add(where);
