@@ -43,10 +43,12 @@ namespace VelmeRex.BI.Classe.Theme.Nuancier
 		/// </summary>
 		public override IEnumerable<CouleurTheme> GetCouleursPaletteSources()
 		{
+#if AUTRE_VERSION_VARIATION // PaletteTelbeZa.GetCouleursVariation: variations of another version (out)
 			if (_variation.HasValue && isPaletteTelbeZa())
 			{
 				return PaletteTelbeZa.GetCouleursVariation(_variation.Value).ToList();
 			}
+#endif
 
 			return _Theme.GetCouleurs().ToList();
 		}
