@@ -135,7 +135,7 @@ namespace VelmeRex.BI.Helper
 namespace VelmeRex.BI.Mybi
 {
     /// <summary>
-    /// Keys of the Center report properties: each property key is its ProprieteAutomatized Cle, the class key its
+    /// Keys of the Center report properties (ProprieteListingCenter, ProprieteGraphiqueCenter): each property key is its ProprieteAutomatized Cle, the class key its
     /// ClasseAutomatized Cle; the copy message is the one of the DTOs' copies ({0} the source type, {1} the target type).
     /// </summary>
     internal static class Const
@@ -143,5 +143,27 @@ namespace VelmeRex.BI.Mybi
         public const string CleCenterListingProp = "CenterListingProp";
         public const string PropEnregCenterListgPopup_IsAfficherRecherche = "IsDisplaySearchPanel";
         public const string CopieCaPropertyDifferent = "Impossible de copier un object de type {0} dans un object {1}";
+        public const string CleCenterGraphicProp = "CenterGraphicProp";
+        public const string PropEnregCenterPopup_TypeGraphique = "GraphicType";
+        public const string PropEnregCenterPopup_IsCombine = "IsCombined";
+        public const string PropEnregCenterPopup_IsCombineCourbeAxeSecondaire = "IsCombinedLineSecondaryAxis";
+        public const string PropEnregCenterPopup_IsAfficherCible = "IsDisplayTargetValue";
+        public const string PropEnregCenterPopup_ValeurCible = "TargetValue";
+        public const string PropEnregCenterPopup_ValeurCibleCouleur = "TargetValueColor";
+        public const string PropEnregCenterPopup_IsEtiquetteFixe = "IsLabelFixed";
+        public const string PropEnregCenterPopup_IsEtiquetteAfficherPourcentage = "IsDisplayPercentLabel";
+        public const string PropEnregCenterPopup_IsInfoBulleAfficherLibelleValeur = "IsDisplayLabelValueToolTip";
+        public const string PropEnregCenterPopup_IsInfoBulleAfficherValeur = "IsDisplayValueToolTip";
+        public const string PropEnregCenterPopup_IsInfoBulleAfficherPourcentage = "IsDisplayPercentToolTip";
+        public const string PropEnregCenterPopup_PositionLegende = "LegendLocation";
+        public const string PropEnregCenterPopup_IsAfficherLibelleOrdonnees = "IsDisplayYAxisLabel";
+        public const string PropEnregCenterPopup_IsAfficherPoints = "IsDisplayPoints";
+        public const string PropEnregCenterPopup_AffichageLabelsAxeGraphique = "ChartArgumentAxisLabelsDisplay";
+        public const string PropEnregCenterPopup_OrientationLabelsAxeGraphique = "ChartArgumentAxisLabelsOrientation";
+        public const string PropEnregCenterPopup_TexteLongLabelsAxeGraphique = "ChartArgumentAxisLongLabels";
+        public const string PropEnregCenterPopup_ThemeGraphique = "ThemeChart";
+        public const string PropEnregCenterPopup_ThemeWaterfall = "ThemeWaterfall";
+        public const string PropEnregCenterPopup_EchelleAxePrincipal = "MainAxisRange";
+        public const string PropEnregCenterPopup_EchelleAxeSecondaire = "SecondaryAxisRange";
     }
 }

@@ -45,7 +45,7 @@ public sealed partial class ProprieteGraphiqueCenter : IPositionLegende, MyPersi
 		new CouleurCenter() { IndexCouleur = 2, Nuance = 100 },
 	};
 
-	[ProprieteAutomatized(Cle = "GraphicType", ValeurParDefaut = EnumTypeGraphiqueCenter.Lignes)]
+	[ProprieteAutomatized(Cle = "GraphicType", ValeurParDefaut = EnumTypeGraphiqueCenter.Courbe)]
 	public EnumTypeGraphiqueCenter TypeGraphique { get; set; }
 
 	[ProprieteAutomatized(Cle = "IsCombined", ValeurParDefaut = false)]
@@ -123,6 +123,7 @@ public sealed partial class ProprieteGraphiqueCenter : IPositionLegende, MyPersi
 
 		// The other properties are loaded first. On failure the method returns at once, and none
 		// of the chart properties below are read.
+#if AUTRE_VERSION_GRAPHIQUE // ChargerProprieteAutres and ChargerPropriete, the hooks around this loading, are pieces not in the snapshot
 		RetourAvecErreur r = ChargerProprieteAutres(groupe, args, isChargerDepuisGray);
 
 		if (!r.IsOperationReussie)
@@ -130,11 +131,12 @@ public sealed partial class ProprieteGraphiqueCenter : IPositionLegende, MyPersi
 			res.Add(r);
 			return res;
 		}
+#endif
 
 		// GetProprieteAndRemove takes each key out of the group, so ChargerPropriete at the end
 		// does not read these keys a second time. Each fallback value here must match the default
 		// used in InitProp and in Enregistrer.
-		TypeGraphique = groupe.GetProprieteAndRemove(Mybi.Const.PropEnregCenterPopup_TypeGraphique, null, EnumTypeGraphiqueCenter.Lignes, null);
+		TypeGraphique = groupe.GetProprieteAndRemove(Mybi.Const.PropEnregCenterPopup_TypeGraphique, null, EnumTypeGraphiqueCenter.Courbe, null);
 
 		IsGraphiqueCombined = groupe.GetProprieteAndRemove(Mybi.Const.PropEnregCenterPopup_IsCombine, null, false, null);
 
@@ -183,11 +185,13 @@ public sealed partial class ProprieteGraphiqueCenter : IPositionLegende, MyPersi
 		// Loads the properties the generated code handles, from whatever keys are still left in
 		// the group. Its errors are added to the result, but they do not undo the values already
 		// set.
+#if AUTRE_VERSION_GRAPHIQUE
 		RetourAvecListErreur retGray = ChargerPropriete(groupe, args, isChargerDepuisGray);
 		if (!retGray.IsOperationReussie)
 		{
 			res.AddRange(retGray);
 		}
+#endif
 
 		return res;
 	}
@@ -196,7 +200,7 @@ public sealed partial class ProprieteGraphiqueCenter : IPositionLegende, MyPersi
 	{
 		// The third argument is the default. It is the same one used in Charger and InitProp, so a
 		// change to it must be made in all three places.
-		groupe.AjouterValeur(TypeGraphique, Mybi.Const.PropEnregCenterPopup_TypeGraphique, EnumTypeGraphiqueCenter.Lignes);
+		groupe.AjouterValeur(TypeGraphique, Mybi.Const.PropEnregCenterPopup_TypeGraphique, EnumTypeGraphiqueCenter.Courbe);
 		groupe.AjouterValeur(IsGraphiqueCombined, Mybi.Const.PropEnregCenterPopup_IsCombine, false);
 		groupe.AjouterValeur(IsGraphiqueCombinedCourbeAxeSecondaire, Mybi.Const.PropEnregCenterPopup_IsCombineCourbeAxeSecondaire, false);
 		groupe.AjouterValeur(IsAfficherCible, Mybi.Const.PropEnregCenterPopup_IsAfficherCible, false);
@@ -269,7 +273,7 @@ public sealed partial class ProprieteGraphiqueCenter : IPositionLegende, MyPersi
 	/// </summary>
 	private void InitProp()
 	{
-		TypeGraphique = EnumTypeGraphiqueCenter.Lignes;
+		TypeGraphique = EnumTypeGraphiqueCenter.Courbe;
 		IsGraphiqueCombined = false;
 		IsGraphiqueCombinedCourbeAxeSecondaire = false;
 		IsAfficherCible = false;
