@@ -43,6 +43,19 @@ namespace MyAdministrator.BI.Tests
         }
 
         [Fact]
+        public void NomContenantLeSeparateurExporteEntreGuillemets()
+        {
+            string chemin = CheminTemporaire();
+
+            using (FileStream flux = File.Create(chemin))
+                new ExportCsv<StructureGroupeLicence, GroupeSysteme>(StructureGroupeLicence.Singleton, [new GroupeSysteme { Nom = "Nord;Sud" }]).Exporter(flux);
+
+            string[] lues = File.ReadAllLines(chemin);
+            Directory.Delete(Path.GetDirectoryName(chemin)!, true);
+            Assert.Equal("\"Nord;Sud\";0;0;0;0;0;0", lues[1]);
+        }
+
+        [Fact]
         public void GroupeDeLicencesLuDepuisSonCsv()
         {
             string chemin = CheminTemporaire();

@@ -68,7 +68,7 @@ public readonly struct ColonneCsv
         switch (Type)
         {
             case EnumChamp.Texte:
-                result = FormatValue((string)valeur, false);
+                result = (string)valeur; // ExportCsv, which writes it, wraps it for the CSV (wrapping it here too, its quotes became dots)
                 break;
             case EnumChamp.Booleen:
                 result = FormatValue((bool)valeur);
