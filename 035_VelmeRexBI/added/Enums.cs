@@ -22,4 +22,9 @@ namespace VelmeRex.BI.MyEnum
     public enum EnumSensSymbole
     {
     }
+
+    /// <summary>Kind of variation asked of a palette's colours (Palette.VariationCouleurs, which reads no argument); the callers name no member.</summary>
+    public enum EnumTypedeVariation
+    {
+    }
 }

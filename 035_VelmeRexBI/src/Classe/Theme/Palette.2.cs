@@ -11,7 +11,6 @@ namespace VelmeRex.BI.Classe.Theme
     /// Palette générique permettant facilement la variation
     /// pour un nombre variable de couleurs
     /// </summary>
-    [ClasseAutomatizedAttribute(Cle = "Palette", HasPostCharger = true)]
     public sealed partial class Palette : IPalette, IHeritable
     {
         #region IPalette

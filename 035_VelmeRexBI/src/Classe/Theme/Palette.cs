@@ -32,7 +32,7 @@ namespace VelmeRex.BI.Classe.Theme
     /// and it saves, loads, copies and compares itself.
     /// </summary>
     [ClasseAutomatized(Cle = nameof(Palette), HasPostCharger = true)]
-    public sealed class Palette : IPalette, ITheme, IIdentifiable, IEquatable<IPalette>, IEnregistrable, ICopyable, IHeritable
+    public sealed partial class Palette : IPalette, ITheme, IIdentifiable, IEquatable<IPalette>, IEnregistrable, ICopyable, IHeritable
     {
         /// <summary>
         /// Upper bound used by CreerAvecCouleursParDefaut. AddCouleur and AddCouleurs do not check
