@@ -307,9 +307,7 @@ namespace EvdeFen.Sql
 			this.escape = escape;
 		}
 
-		public SqlCriteria(SqlExpression left, ComparisonType op, string customOp, SqlExpression right) : this(left, op, customOp, right, null)
-		{
-		}
+		// The four-argument form (no ESCAPE) is in odata/SqlCriteria.odata.cs.
 
 		private string customOp;
 
