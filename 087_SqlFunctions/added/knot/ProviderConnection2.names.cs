@@ -27,5 +27,8 @@ namespace SqlFunctions
 		public string lB() { return this.GetLocation(); }
 
 		public bool IsOptionSet(EvdeFen.Sql.DbOptions option) { return this.GetBoolOptionFor(option, false); }
+
+		/// <summary>Whether the connection may run an operation of the given CacheOperations flag.</summary>
+		public bool CL(uint operation) { return this.HasPermission(operation); }
 	}
 }
