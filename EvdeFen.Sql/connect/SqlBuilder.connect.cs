@@ -307,7 +307,9 @@ namespace EvdeFen.Sql
 			this.escape = escape;
 		}
 
-		// The four-argument form (no ESCAPE) is in odata/SqlCriteria.odata.cs.
+		public SqlCriteria(SqlExpression left, ComparisonType op, string customOp, SqlExpression right) : this(left, op, customOp, right, null)
+		{
+		}
 
 		private string customOp;
 
