@@ -30,13 +30,13 @@ namespace DataAccess
 		/// <summary>The name as a case-insensitive item keeps it: lower case.</summary>
 		public static string b(string name)
 		{
-			return name == null ? null : name.ToLowerInvariant();
+			return StringUtil.aw(name);
 		}
 
 		/// <summary>Whether a text is null or empty.</summary>
 		public static bool o(string text)
 		{
-			return string.IsNullOrEmpty(text);
+			return StringUtil.IsNullOrEmpty(text);
 		}
 
 		/// <summary>The parts of an attribute name; null when the name is empty or has no name before '#'.</summary>

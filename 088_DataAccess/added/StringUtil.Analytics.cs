@@ -9,30 +9,17 @@ namespace DataAccess
 	internal static partial class StringUtil
 	{
 		/// <summary>The number in the text, or the default when it is none.</summary>
-		public static int ToInteger(string text, int defaultValue)
-		{
-			int value;
-			return text != null && int.TryParse(text.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
-		}
+		public static int ToInteger(string text, int defaultValue) { return Kh(text, defaultValue); }
 
 		public static int ToInt32(string text) { return ToInteger(text, 0); }
 
-		public static string FormatInt(int value) { return value.ToString(CultureInfo.InvariantCulture); }
+		public static string FormatInt(int value) { return ay(value); }
 
-		public static bool ContainsText(string text, string part, bool ignoreCase)
-		{
-			return text != null && part != null && text.IndexOf(part, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0;
-		}
+		public static bool ContainsText(string text, string part, bool ignoreCase) { return CQ(text, part, ignoreCase); }
 
-		public static bool StartsWithText(string text, string prefix, bool ignoreCase)
-		{
-			return text != null && prefix != null && text.StartsWith(prefix, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
-		}
+		public static bool StartsWithText(string text, string prefix, bool ignoreCase) { return CS(text, prefix, ignoreCase); }
 
-		public static bool EndsWithText(string text, string suffix, bool ignoreCase)
-		{
-			return text != null && suffix != null && text.EndsWith(suffix, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
-		}
+		public static bool EndsWithText(string text, string suffix, bool ignoreCase) { return CC(text, suffix, ignoreCase); }
 
 		/// <summary>A date text in the given format; a text that is no date ("today", "30daysAgo") stays as it is.</summary>
 		public static string FormatDate(string text, string format)
@@ -44,7 +31,7 @@ namespace DataAccess
 		}
 
 		/// <summary>The lower-case form under which names and keys are compared (the callers restore "daysAgo" after it).</summary>
-		public static string NormalizeName(string name) { return name == null ? null : name.ToLowerInvariant(); }
+		public static string NormalizeName(string name) { return aw(name); }
 
 		public static string NormalizeKey(string key) { return NormalizeName(key); }
 
@@ -78,7 +65,7 @@ namespace DataAccess
 
 		public static int IndexOf(string[] values, string value) { return values == null ? -1 : Array.IndexOf(values, value); }
 
-		public static string GetExceptionMessage(Exception error) { return error == null ? "" : error.Message; }
+		public static string GetExceptionMessage(Exception error) { return sw(error); }
 
 		/// <summary>Whether the text matches the pattern of '*', '?' and sets (WildcardMatcher, case-insensitive).</summary>
 		public static bool WildcardMatch(string pattern, string text, bool ignoreCase) { return WildcardMatcher.MatchesCore(text, pattern); }

@@ -4,31 +4,19 @@ namespace DataAccess
 {
 	internal static partial class StringUtil
 	{
-		public static bool Contains(string text, string part, bool ignoreCase) { return ContainsText(text, part, ignoreCase); }
+		public static bool Contains(string text, string part, bool ignoreCase) { return CQ(text, part, ignoreCase); }
 		public static bool StartsWith(string text, string prefix, bool ignoreCase) { return CS(text, prefix, ignoreCase); }
-		public static string DefaultIfEmpty(string text, string defaultValue) { return string.IsNullOrEmpty(text) ? defaultValue : text; }
-		public static string NullToEmpty(string text) { return text ?? ""; }
+		public static string DefaultIfEmpty(string text, string defaultValue) { return II(text, defaultValue); }
+		public static string NullToEmpty(string text) { return aB(text); }
 		public static string BoolToString(bool value) { return value ? "true" : "false"; }
 		public static int ToInt32OrDefault(string text, int defaultValue) { return ToInteger(text, defaultValue); }
 		public static string[] SplitTokens(string text, bool removeEmpty, string separator) { return SplitAndTrim(text, removeEmpty, separator); }
 		public static string[] SplitValues(string text, bool removeEmpty, string separator) { return SplitAndTrim(text, removeEmpty, separator); }
 		public static void CopyValues(ConnectionProperties2 source, ConnectionProperties2 target, bool flag) { QM(source, target, flag); }
 
-		public static string[] ToArray(ItemList2<string> items)
-		{
-			string[] values = new string[items.GetCount()];
-			for (int i = 0; i < values.Length; i++)
-				values[i] = items.GetAt(i);
-			return values;
-		}
+		public static string[] ToArray(ItemList2<string> items) { return items.ToArray(); }
 
-		public static string[] ToStringArray(ItemList<string> items)
-		{
-			string[] values = new string[items.GetCount()];
-			for (int i = 0; i < values.Length; i++)
-				values[i] = items.GetAt(i);
-			return values;
-		}
+		public static string[] ToStringArray(ItemList<string> items) { return (string[])items.ToArray(typeof(string)); }
 
 		public static bool ArrayContains(string[] values, string value, bool ignoreCase)
 		{
@@ -56,7 +44,7 @@ namespace DataAccess
 			return values;
 		}
 
-		public static string FormatArgs(string format, string[] args) { return string.Format(format, (object[])args); }
+		public static string FormatArgs(string format, string[] args) { return FormatString(format, args); }
 		public static string FormatBool(bool value) { return BoolToString(value); }
 		public static int ToIntOrDefault(string text, int defaultValue) { return ToInteger(text, defaultValue); }
 
@@ -71,25 +59,8 @@ namespace DataAccess
 		/// </summary>
 		public static string EscapeJson(string text, bool quote)
 		{
-			System.Text.StringBuilder escaped = new System.Text.StringBuilder();
-			foreach (char c in text ?? "")
-			{
-				switch (c)
-				{
-					case '"': escaped.Append("\\\""); break;
-					case '\\': escaped.Append("\\\\"); break;
-					case '\n': escaped.Append("\\n"); break;
-					case '\r': escaped.Append("\\r"); break;
-					case '\t': escaped.Append("\\t"); break;
-					default:
-						if (c < ' ')
-							escaped.Append("\\u").Append(((int)c).ToString("x4"));
-						else
-							escaped.Append(c);
-						break;
-				}
-			}
-			return quote ? "\"" + escaped + "\"" : escaped.ToString();
+			string escaped = JsonEscape(text);
+			return quote ? "\"" + escaped + "\"" : escaped;
 		}
 
 		/// <summary>

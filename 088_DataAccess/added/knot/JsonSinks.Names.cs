@@ -30,7 +30,7 @@ namespace DataAccess
 
 namespace DataAccess
 {
-	// UserViewReader (now partial) receives the parser's events through TextFilterSettings under its own names:
+	// UserViewReader receives the parser's events through TextFilterSettings under its own names:
 	// text, start and end of an element; the others, which it ignores, paired by shape in its order.
 	internal sealed partial class UserViewReader
 	{
