@@ -67,7 +67,7 @@ namespace DataAccess
 
 		public static string GetExceptionMessage(Exception error) { return sw(error); }
 
-		/// <summary>Whether the text matches the pattern of '*', '?' and sets (WildcardMatcher, case-insensitive).</summary>
-		public static bool WildcardMatch(string pattern, string text, bool ignoreCase) { return WildcardMatcher.MatchesCore(text, pattern); }
+		/// <summary>Whether the text matches the pattern of '*', '?' and sets (WildcardMatcher; ignoring case when asked).</summary>
+		public static bool WildcardMatch(string pattern, string text, bool ignoreCase) { return ignoreCase ? WildcardMatcher.Matches(text, pattern) : WildcardMatcher.MatchesCore(text, pattern); }
 	}
 }
