@@ -10,7 +10,7 @@ namespace DataAccess
 
 	public partial class KeyValueMap<TKey, TValue>
 	{
-		public TValue GetEntry(TKey key) { return (TValue)this[key]; }
+		public TValue GetEntry(TKey key) { return Get(key); }
 	}
 
 	internal partial class ItemList<T>
