@@ -18,7 +18,6 @@ namespace MyBuilder.Engine.Moteur.Tests
         [Fact]
         public void Lignes_TrieesSelonLOrdreFixeDeLArbre_PuisSelonCeluiDeLeurParent()
         {
-            ReportBuilder.InitialiserFabrique();
             var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
             var region = report.CreerChampReport(new Champ("C1", "REGION", "Region", null, null), EnumFonction.Ligne);
             var ville = report.CreerChampReport(new Champ("C2", "VILLE", "Ville", null, null), EnumFonction.Ligne);

@@ -13,7 +13,6 @@ namespace MyBuilder.Engine.Moteur.Tests
         [Fact]
         public void GetLiaisonMaitreDetail_UnChampOrdinaire_DonneLesLiaisonsDontUnDetailPorteSonNom()
         {
-            ReportBuilder.InitialiserFabrique();
             var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
             var client = report.CreerChampReport(new Champ("C1", "CLIENT", "Client", null, null), EnumFonction.Ligne);
             var produit = report.CreerChampReport(new Champ("C2", "PRODUIT", "Produit", null, null), EnumFonction.Ligne);

@@ -19,7 +19,7 @@ internal sealed partial class SimpleLicenseSession
     /// <summary>
     /// L'utilisateur de licence de cet identifiant (le même appel que GetLicenseById).
     /// </summary>
-    public RetourAvecErreur<UserLicenceDTO> GetUserLicence(int idUtilisateurLicence) => utilisateur.GetInformationUtilisateurFromLicence(idUtilisateurLicence);
+    public RetourAvecErreur<UserLicenceDTO> GetUserLicence(int idUtilisateurLicence) => GetLicenseById(idUtilisateurLicence);
 
     public RetourAvecErreur<List<UserLicenceDTO>> GetUsersLicenseByAccount(int idCompte) => utilisateur.GetUsersLicenseByAccount(idCompte);
 }

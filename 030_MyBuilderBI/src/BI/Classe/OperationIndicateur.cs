@@ -184,10 +184,8 @@ namespace MyBuilder.BI.BI.Classe
 
 		/// <summary>
 		/// Resolves the stored identifiers into field objects. With isDest the name is searched
-		/// among destination fields and the first one is kept (another version kept the first with an
-		/// EntityFieldOut, a member no part holds), or null if none; otherwise the field is looked
-		/// up by identifier. An empty identifier
-		/// leaves the current reference untouched.
+		/// among destination fields and the first one is kept, or null if none; otherwise the field
+		/// is looked up by identifier. An empty identifier leaves the current reference untouched.
 		/// </summary>
 		internal void ChargerChamp(IChampOwner owner, bool isDest)
 		{

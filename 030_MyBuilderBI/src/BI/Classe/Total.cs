@@ -121,8 +121,7 @@ namespace MyBuilder.BI.BI.Classe
             get => _regroupementSur;
 
             // A field is kept when not null; for null both the field and its identifier are
-            // cleared (another version also cleared them under its aggregation Regroupement_sur,
-            // which EnumAgregation does not hold).
+            // cleared.
             set
             {
                 if (value != null)
@@ -149,8 +148,6 @@ namespace MyBuilder.BI.BI.Classe
         public bool IsBaseSurSource
         {
             get => _isBaseSurSource;
-            // Another version kept it false under its aggregation Regroupement_sur, which
-            // EnumAgregation does not hold.
             set => _isBaseSurSource = value;
         }
 
@@ -215,8 +212,6 @@ namespace MyBuilder.BI.BI.Classe
             // Only the identifier is loaded; the field itself is resolved later by
             // InitialiserChampsOwner.
             _regroupementSurIdentifiant = groupe.GetProprieteAndRemove<string>(nameof(RegroupementSur), null, string.Empty);
-            // Read after AgregationGenerale, as the other version's Regroupement_sur rule in the
-            // setter needed.
             IsBaseSurSource = groupe.GetProprieteAndRemove<bool>(nameof(IsBaseSurSource), null, false);
 
             RetourAvecListErreur nouvelle = ChargerPrivPostNouvelleNomenatureSaisie(groupe, args);

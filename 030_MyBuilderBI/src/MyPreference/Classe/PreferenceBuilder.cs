@@ -225,7 +225,9 @@ namespace MyBuilder.BI.MyPreference.Classe
             // A simple listing being reapplied after load keeps its totals and the two total
             // blocks below are skipped. The general display settings and total positions above are
             // copied in every case.
-            if (!IsApresChargement || IsApresChargement) // the simple listing (EnumTypeReport.ListingSimple) that kept its totals on reload is not in 032
+#if AUTRE_VERSION_REPORT
+            if (!IsApresChargement || (IsApresChargement && report.TypeReport != EnumTypeReport.ListingSimple))
+#endif
             {
                 // A new report always gets one sum total added, even if it already has totals. An
                 // existing report gets one only when it has none, so reapplying never stacks

@@ -1,0 +1,15 @@
+using System.Runtime.CompilerServices;
+using MyBuilder.BI.BI.Classe;
+
+namespace MyBuilder.Engine.Moteur.Tests
+{
+    /// <summary>
+    /// Ce que le démarrage du programme renseigne, une fois pour l'assemblage de tests : la fabrique des reports du
+    /// builder refuse une seconde inscription de sa catégorie.
+    /// </summary>
+    internal static class Demarrage
+    {
+        [ModuleInitializer]
+        internal static void Initialiser() => ReportBuilder.InitialiserFabrique();
+    }
+}
