@@ -19,6 +19,5 @@ namespace MyBuilder.BI.BI.Classe
         public const string TAG_NOM_NOM_MODELE_QUICK = "TAG_NOM_NOM_MODELE_QUICK";
         public const string TAG_ID_NOM_MODELE_QUICK = "TAG_ID_NOM_MODELE_QUICK";
         public const string TAG_NOM_SERVEUR = "TAG_NOM_SERVEUR";
-        public const string TAG_TYPE_REPORT_ASSOCIE = "TAG_TYPE_REPORT_ASSOCIE";
     }
 }
