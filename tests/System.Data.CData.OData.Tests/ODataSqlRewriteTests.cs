@@ -119,4 +119,72 @@ public class ODataSqlRewriteTests
         Assert.Contains("\"q\".\"Prix\" > 2", sql);
         Assert.Contains("\"q\".\"Nom\" = 'x'", sql);
     }
+
+    // The columns of Produits: Prix a double (8), Le a date-time (6).
+    private sealed class Colonnes : IDataMetadata
+    {
+        public ColumnInfo[] GetColumnMetadata(string catalog, string schema, string table) => new ColumnInfo[]
+        {
+            new MetaInfo(1, "", "", "", "Produits", "Prix", "Prix", 8, 0, 0, 0, 0, false, false, false, true, true, false, false, null, null, null),
+            new MetaInfo(2, "", "", "", "Produits", "Le", "Le", 6, 0, 0, 0, 0, false, false, false, true, true, false, false, null, null, null),
+        };
+        public TableInfo[] GetTableMetadata(string catalog, string schema, string table) => new TableInfo[0];
+        public TableInfo[] GetViewMetadata(string catalog, string schema, string table) => new TableInfo[0];
+    }
+
+    [Fact]
+    public void DeuxBornesDUneColonneSousUnEtGardentLaPlusEtroite()
+    {
+        var parser = new SqlParser("SELECT Nom FROM Produits WHERE Prix > 3 AND Prix >= 5.5 AND Le < '2024-03-01' AND Le < '2024-02-01'");
+        new RangeCriteriaCombiner(null, new Collections.Generic.List<Exception>(), parser.GetStatement()).Rewrite(parser.GetStatement(), new Colonnes());
+
+        var sql = SqlBuilder.CreateBuilder().Build(parser.GetStatement());
+        Assert.Contains("\"Prix\" >= 5.5", sql);
+        Assert.DoesNotContain("> 3", sql);
+        Assert.Contains("'2024-02-01'", sql);
+        Assert.DoesNotContain("'2024-03-01'", sql);
+    }
+
+    [Fact]
+    public void UnAliasRepeteDansLaListeEstNumerote()
+    {
+        var parser = new SqlParser("SELECT Nom AS x, Prix AS x, COUNT(*) AS n FROM Produits GROUP BY Nom, Prix");
+        new DuplicateAliasRenamer(null, new Collections.Generic.List<Exception>()).Rewrite(parser.GetStatement(), null);
+
+        var colonnes = parser.GetSelect().GetColumns();
+        Assert.Equal(new[] { "x", "x1", "n" }, new[] { colonnes[0].GetAlias(), colonnes[1].GetAlias(), colonnes[2].GetAlias() });
+        Assert.Equal("Prix", colonnes[1].GetName());
+    }
+
+    [Fact]
+    public void UneEtoileSeDevelopperEnColonnesDesTablesDuFrom()
+    {
+        var parser = new SqlParser("SELECT * FROM (SELECT Nom AS n, Prix AS p FROM Produits) q JOIN Produits r ON q.n = r.Nom");
+        new WildcardExpander(null, new Collections.Generic.List<Exception>(), true).Rewrite(parser.GetStatement(), new Colonnes());
+
+        var sql = SqlBuilder.CreateBuilder().Build(parser.GetStatement());
+        Assert.StartsWith("SELECT \"q\".\"n\", \"q\".\"p\", \"r\".\"Prix\", \"r\".\"Le\" FROM ", sql);
+    }
+
+    [Fact]
+    public void UneJointureADroiteDevientUneJointureAGaucheInversee()
+    {
+        var parser = new SqlParser("SELECT p.Nom, c.Nom FROM Produits p RIGHT JOIN Categories c ON p.CatId = c.Id");
+        new RightJoinRewriter(null, new Collections.Generic.List<Exception>()).Rewrite(parser.GetStatement(), null);
+
+        var table = parser.GetSelect().GetTable();
+        Assert.Equal("Categories", table.GetName());
+        Assert.Equal(JoinType.LEFT, table.GetJoin().GetJoinType());
+        Assert.Equal("Produits", table.GetJoin().GetTable().GetName());
+    }
+
+    [Fact]
+    public void UnFiltreDuOnDUneJointureInternePasseAuWhere()
+    {
+        var parser = new SqlParser("SELECT Nom FROM Produits p INNER JOIN Categories c ON p.CatId = c.Id AND c.Actif = 1 WHERE p.Prix > 2");
+        new InnerJoinFlattener2(null, new Collections.Generic.List<Exception>()).Rewrite(parser.GetStatement(), null);
+
+        var sql = SqlBuilder.CreateBuilder().Build(parser.GetStatement());
+        Assert.Equal("SELECT \"p\".\"Nom\" FROM \"Produits\" AS \"p\" INNER JOIN \"Categories\" AS \"c\" ON \"p\".\"CatId\" = \"c\".\"Id\" WHERE (\"p\".\"Prix\" > 2 AND \"c\".\"Actif\" = 1)", sql);
+    }
 }
