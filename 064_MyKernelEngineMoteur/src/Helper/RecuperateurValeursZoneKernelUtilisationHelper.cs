@@ -38,6 +38,7 @@ namespace MyKernel.Engine.Moteur.Helper
             }
         }
 
+#if ENUM_CALCUL_SOMME
         /// <summary>
         /// Affecter les valeurs des zones à ses filtres
         /// </summary>
@@ -58,6 +59,7 @@ namespace MyKernel.Engine.Moteur.Helper
             }
         }
 
+#endif
         /// <summary>
         /// Affecter les valeurs des zones à ses filtres
         /// </summary>
@@ -113,8 +115,8 @@ namespace MyKernel.Engine.Moteur.Helper
                         else
                         {
                             // Both replacements run in turn on every non-empty string.
-                            valeur = valeur.ReplaceIsTout();
-                            valeur = valeur.ReplaceIsVide();
+                            valeur = ToutEmptyHelper.ReplaceIsTout(valeur);
+                            valeur = ToutEmptyHelper.ReplaceIsVide(valeur);
                             liste.Add(valeur);
                         }
                     }

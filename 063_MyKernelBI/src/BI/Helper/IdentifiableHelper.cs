@@ -7,7 +7,7 @@ namespace MyKernel.BI.BI.Helper
     /// <summary>
     /// Helpers pour IIdentifiable
     /// </summary>
-    public static class IdentifiableHelper
+    public static partial class IdentifiableHelper
     {
         /// <summary>
         /// Obtenir à partir d'un identifiant
