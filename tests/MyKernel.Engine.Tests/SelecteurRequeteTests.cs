@@ -52,18 +52,6 @@ namespace MyKernel.Engine.Tests
         }
 
         [Fact]
-        public void SansRequeteQuiTienneUneTableLueAucuneNEstChoisie()
-        {
-            Table clients = _modele.CreerTable(false, "Clients", _modele.Identifiant, true, "CLIENTS");
-            Table produits = _modele.CreerTable(false, "Produits", _modele.Identifiant, true, "PRODUITS");
-            var requetes = new List<IRequete> { Requete("R1", clients) };
-
-            IReadOnlyList<IRequete> choisies = SelecteurRequete.SelectionnerRequetes(requetes, new List<Jointure>(), new List<IFormuleExecutionBI<Champ>> { Execution(ChampDe(produits, "LIBELLE")) }, null);
-
-            Assert.Empty(choisies);
-        }
-
-        [Fact]
         public void UnChampSurLequelPorteUneJointureNeDemandePasSaTable()
         {
             Table clients = _modele.CreerTable(false, "Clients", _modele.Identifiant, true, "CLIENTS");

@@ -1,65 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using MyFile.Data.Helper;
 
 namespace MyKernel.BI.BI.Classe
 {
     public static partial class LogProjet
     {
-        /// <summary>
-        /// Découpe une ligne écrite par GenererLigneCsv : les valeurs sont séparées par delimiteur et entourées de
-        /// texteEncadrePar ; dans une valeur, caractereEchapement rend littéral le caractère qui le suit (il est doublé à
-        /// l'écriture) et un texteEncadrePar doublé est un caractère littéral.
-        /// </summary>
-        private static List<string> SplitInterne(string ligne, string delimiteur, char caractereEchapement, char texteEncadrePar)
-        {
-            List<string> valeurs = new List<string>();
-            StringBuilder valeur = new StringBuilder();
-            bool isDansTexte = false;
-            for (int i = 0; i < ligne.Length; i++)
-            {
-                char c = ligne[i];
-                if (isDansTexte)
-                {
-                    if (c == caractereEchapement && i + 1 < ligne.Length)
-                    {
-                        valeur.Append(ligne[++i]);
-                    }
-                    else if (c == texteEncadrePar && i + 1 < ligne.Length && ligne[i + 1] == texteEncadrePar)
-                    {
-                        valeur.Append(texteEncadrePar);
-                        i++;
-                    }
-                    else if (c == texteEncadrePar)
-                    {
-                        isDansTexte = false;
-                    }
-                    else
-                    {
-                        valeur.Append(c);
-                    }
-                }
-                else if (string.CompareOrdinal(ligne, i, delimiteur, 0, delimiteur.Length) == 0)
-                {
-                    valeurs.Add(valeur.ToString());
-                    valeur.Clear();
-                    i += delimiteur.Length - 1;
-                }
-                else if (c == texteEncadrePar)
-                {
-                    isDansTexte = true;
-                }
-                else
-                {
-                    valeur.Append(c);
-                }
-            }
-
-            valeurs.Add(valeur.ToString());
-            return valeurs;
-        }
-
         private readonly partial record struct LogFileKey
         {
             /// <summary>

@@ -182,7 +182,7 @@ namespace MyKernel.BI.BI.Classe
         {
             // Reading must use the same separator, escape character and delimiter as
             // GenererLigneCsv; otherwise escaped characters are split or left doubled.
-            return SplitInterne(ligne, Constante.SEPARATEUR_CSV, '¤', '"');
+            return TraitementTexte.SplitInterne(ligne, Constante.SEPARATEUR_CSV, '¤', '"').ConvertAll(valeur => StringHelper.Remplacer(valeur, Constante.GUILLEMET_DOUBLE, Constante.GUILLEMET, StringComparison.OrdinalIgnoreCase));
         }
 
         #endregion Méthodes internes

@@ -9,7 +9,7 @@ namespace MyMessenger.BI.BI.MyEnum {
         /// Yields every value of EnumDonneeFichier, for lists that offer all choices.
         /// </summary>
         public static IEnumerable<EnumDonneeFichier> GetDonneeFichiers() {
-            return typeof(EnumDonneeFichier).GetEnumIEnumerable<EnumDonneeFichier>();
+            return GalroVik.FW.Helper.EnumHelper.GetValeurs<EnumDonneeFichier>();
         }
 
         /// <summary>
