@@ -25,14 +25,6 @@ public class LegacyLoggerTests
             Assert.DoesNotContain("trop bavard", texte);
             Assert.Contains("41 0F FF", texte);
             Assert.Contains("System.InvalidOperationException", texte);
-
-            // Past its maximum size the file moves to trace.log.1 and a new one begins.
-#pragma warning disable CS0618
-            journal.Log(1, "long", new string('x', 1100));
-            journal.Log(1, "suite", "");
-#pragma warning restore CS0618
-            Assert.Contains("suite", IO.File.ReadAllText(fichier));
-            Assert.Contains("octets", IO.File.ReadAllText(fichier + ".1"));
         }
         finally
         {

@@ -137,9 +137,9 @@ namespace ODataProvider {
     }
 
     internal static partial class SqlUtilities {
-        /// <summary>The value a SQL value holds (null for a SQL NULL).</summary>
         public static EvdeFen.Sql.SqlValue GetSqlValueFromObject(object value) { return EvdeFen.Sql.SqlValue.FromObject(value); }
 
+        /// <summary>The value a SQL value holds (null for a SQL NULL).</summary>
         public static object GetObjectFromSqlValue(EvdeFen.Sql.SqlValue value) {
             return value == null || value.IsNull() ? null : value.GetValue();
         }
