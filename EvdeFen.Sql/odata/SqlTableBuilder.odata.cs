@@ -27,24 +27,8 @@ namespace EvdeFen.Sql
 
 		private SqlTable Finish(SqlTable t)
 		{
-			if (parts != null)
-			{
-				t = new SqlTable(parts.Length > 2 ? parts[parts.Length - 3] : null, parts.Length > 1 ? parts[parts.Length - 2] : null, parts.Length > 0 ? parts[parts.Length - 1] : t.GetName(), t.GetAlias());
-			}
-			if (query != null)
-			{
-				t = new SqlTable(query, t.GetAlias());
-			}
-			else if (nestedJoin != null)
-			{
-				t = new SqlTable(nestedJoin, t.GetAlias());
-			}
-			t.SetJoin(join);
-			t.SetCrossApply(crossApply);
-			t.SetPivot(pivot);
-			t.SetFunctionValueTable(tableValueFunction != null);
-			t.SetTableValueFunction(tableValueFunction);
-			return t;
+			bool nested = query != null || nestedJoin != null;
+			return new SqlTable(nested ? null : parts ?? t.GetParts(), nested ? null : parts != null && parts.Length > 0 ? parts[parts.Length - 1] : t.GetName(), t.GetAlias(), join, query == null ? nestedJoin : null, query, tableValueFunction, crossApply, pivot);
 		}
 	}
 
