@@ -37,4 +37,25 @@ public class SqlUnionTests
             .ExecuteQuery(new SqlParser("SELECT q.Ville FROM (SELECT Ville FROM Clients UNION ALL SELECT Ville FROM Fournisseurs) q"));
         Assert.Equal(5, imbrique.Rows.Count);
     }
+
+    [Fact]
+    public void UneUnionDeDatesLesTrieParDateEtLeTopResteASaRequete()
+    {
+        var commandes = new DataTable("Commandes");
+        commandes.Columns.Add("Le", typeof(DateTime));
+        commandes.Rows.Add(new DateTime(2024, 3, 1));
+        commandes.Rows.Add(new DateTime(2023, 12, 25));
+        var livraisons = new DataTable("Livraisons");
+        livraisons.Columns.Add("Le", typeof(DateTime));
+        livraisons.Rows.Add(new DateTime(2024, 1, 15));
+        livraisons.Rows.Add(new DateTime(2023, 12, 25));
+        var parser = new SqlParser("SELECT Le FROM Commandes UNION SELECT TOP 1 Le FROM Livraisons ORDER BY Le");
+
+        var union = Assert.IsType<SqlSelectUnionStatement>(parser.GetStatement());
+        Assert.Null(union.GetLimitExpr());
+        var result = new SqlExecutor(t => t.GetName() == "Commandes" ? commandes : livraisons, null).ExecuteQuery(parser);
+
+        Assert.Equal(new object[] { new DateTime(2023, 12, 25), new DateTime(2024, 1, 15), new DateTime(2024, 3, 1) },
+            new object[] { result.Rows[0][0], result.Rows[1][0], result.Rows[2][0] });
+    }
 }
