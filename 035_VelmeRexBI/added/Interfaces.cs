@@ -18,11 +18,10 @@ namespace VelmeRex.BI.Interface.Theme
 {
     using VelmeRex.BI.Classe.Theme;
 
-    /// <summary>A colour theme (the palettes): its colours and its three trend colours (Palette compares two palettes by them).</summary>
+    /// <summary>A colour theme (the palettes): its colours (Palette compares two palettes by them).</summary>
     public interface ITheme
     {
         IEnumerable<CouleurTheme> GetCouleurs();
-        IEnumerable<CouleurTheme> GetCouleursTendances();
     }
 
     /// <summary>The theme of a dashboard as the swatches (Nuancier*) read it; ThemeDashboard implements it.</summary>

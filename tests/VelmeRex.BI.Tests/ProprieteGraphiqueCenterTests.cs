@@ -3,6 +3,7 @@ using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using VelmeRex.BI.Classe;
 using VelmeRex.BI.Classe.Theme;
+using VelmeRex.BI.MyEnum;
 using VelmeRex.BI.MyEnum.Theme;
 using Xunit;
 
@@ -25,11 +26,13 @@ namespace VelmeRex.BI.Tests
         {
             var propriete = new ProprieteGraphiqueCenter { TypeGraphique = EnumTypeGraphiqueCenter.Barre, IsAfficherCible = true, ValeurCible = 42.5, IsAfficherPoints = true };
             propriete.ThemeWaterfall.CouleurHausse = new CouleurNuancier(EnumTypeCouleur.Palette, 4, 50);
+            propriete.ThemeGraphique.VariationPalette = EnumVariationPalette.Chaud;
 
             ProprieteGraphiqueCenter relue = Relire(propriete, out _);
 
             Assert.Equal((EnumTypeGraphiqueCenter.Barre, true, 42.5, true), (relue.TypeGraphique, relue.IsAfficherCible, relue.ValeurCible, relue.IsAfficherPoints));
             Assert.Equal(new CouleurNuancier(EnumTypeCouleur.Palette, 4, 50), relue.ThemeWaterfall.CouleurHausse);
+            Assert.Equal(EnumVariationPalette.Chaud, relue.ThemeGraphique.VariationPalette);
         }
 
         [Fact]

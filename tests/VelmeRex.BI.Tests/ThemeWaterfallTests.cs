@@ -6,7 +6,7 @@ using Xunit;
 
 namespace VelmeRex.BI.Tests
 {
-    /// <summary>The colours of a waterfall chart (ThemeWaterfall): saved and read back, the total never a complementary colour.</summary>
+    /// <summary>The colours of a waterfall chart (ThemeWaterfall): the total never read back as a complementary colour.</summary>
     public class ThemeWaterfallTests
     {
         private static ThemeWaterfall Relire(ThemeWaterfall theme)
@@ -16,19 +16,6 @@ namespace VelmeRex.BI.Tests
             var relu = new ThemeWaterfall();
             Assert.True(relu.Charger(groupe, EnumEnregistrerArgs.Defaut, false).IsOperationReussie);
             return relu;
-        }
-
-        [Fact]
-        public void CouleursDuWaterfallRelues()
-        {
-            var theme = new ThemeWaterfall();
-            theme.CouleurHausse = new CouleurNuancier(EnumTypeCouleur.Palette, 3, 60);
-
-            ThemeWaterfall relu = Relire(theme);
-
-            Assert.Equal(new CouleurNuancier(EnumTypeCouleur.Palette, 3, 60), relu.CouleurHausse);
-            Assert.Equal(ThemeWaterfall.CouleurTotalDefaut, relu.CouleurTotal);
-            Assert.Equal(ThemeWaterfall.CouleurBaisseDefaut, relu.CouleurBaisse);
         }
 
         [Fact]

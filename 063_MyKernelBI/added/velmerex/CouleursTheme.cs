@@ -4,7 +4,7 @@ namespace MyKernel.BI.Resources
 {
     /// <summary>
     /// Les couleurs par défaut des thèmes (written from their callers: 035's palettes, themes and swatches). Their values
-    /// are not in the snapshot: each is Color.Empty (no colour), except where the name gives it (BlancPur, Transparent).
+    /// are not in the snapshot: each is Color.Empty (no colour).
     /// </summary>
     public static class CouleursTheme
     {
@@ -15,7 +15,5 @@ namespace MyKernel.BI.Resources
         public static Color DefaultCouleurTendance2 => Color.Empty;
 
         public static Color DefaultCouleurTendance3 => Color.Empty;
-
-        public static Color DefaultCouleurBoutonAction => Color.Empty;
     }
 }
