@@ -4,7 +4,7 @@ namespace MyBuilder.BI.BI.Classe
     // snapshot, set by their constructors and ChangeOwner (written from their callers).
     public partial class ChampReport
     {
-        private ReportExecutableBase _ReportOwner;
+        protected ReportExecutableBase _ReportOwner;
     }
 
     public sealed partial class ProprieteMultiReport

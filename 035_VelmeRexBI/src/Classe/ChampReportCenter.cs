@@ -21,7 +21,10 @@ using MyPersistance.FW.Persistance.Interface;
 namespace VelmeRex.BI.Classe;
 
 [ClasseAutomatized(HasPostCharger = true)]
-public sealed class ChampReportCenter : ChampReport, IChampAlerte
+public sealed class ChampReportCenter : ChampReport
+#if CHAMP_ALERTE_AUTRE_VERSION
+    , IChampAlerte
+#endif
 {
     #region Champs
 
@@ -64,13 +67,13 @@ public sealed class ChampReportCenter : ChampReport, IChampAlerte
     /// </summary>
     public static void InitialiserFabriqueCenter()
     {
-        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampCenter, () => new ChampReportCenter());
-        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampCenter,
+        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampReportCenter, () => new ChampReportCenter());
+        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampReportCenter,
             reportOwner => new ChampReportCenter(reportOwner));
-        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampCenter,
-            (champ, reportOwner) => new ChampReportCenter(champ, reportOwner));
-        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampCenter,
-            (reportOwner, qualification) => new ChampReportCenter(reportOwner, qualification));
+        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampReportCenter,
+            (Champ champ, ReportExecutableBase reportOwner) => new ChampReportCenter(champ, reportOwner));
+        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampReportCenter,
+            (ReportExecutableBase reportOwner, EnumQualification qualification) => new ChampReportCenter(reportOwner, qualification));
     }
 
     /// <summary>
@@ -79,13 +82,13 @@ public sealed class ChampReportCenter : ChampReport, IChampAlerte
     /// </summary>
     public static void InitialiserFabriqueReport()
     {
-        FabriqueChampReport.Initialiser(EnumCategorieChampReport.Report, () => new ChampReportCenter());
-        FabriqueChampReport.Initialiser(EnumCategorieChampReport.Report,
+        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampReport, () => new ChampReportCenter());
+        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampReport,
             reportOwner => new ChampReportCenter(reportOwner));
-        FabriqueChampReport.Initialiser(EnumCategorieChampReport.Report,
-            (champ, reportOwner) => new ChampReportCenter(champ, reportOwner));
-        FabriqueChampReport.Initialiser(EnumCategorieChampReport.Report,
-            (reportOwner, qualification) => new ChampReportCenter(reportOwner, qualification));
+        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampReport,
+            (Champ champ, ReportExecutableBase reportOwner) => new ChampReportCenter(champ, reportOwner));
+        FabriqueChampReport.Initialiser(EnumCategorieChampReport.ChampReport,
+            (ReportExecutableBase reportOwner, EnumQualification qualification) => new ChampReportCenter(reportOwner, qualification));
     }
 
     #endregion
@@ -93,7 +96,7 @@ public sealed class ChampReportCenter : ChampReport, IChampAlerte
     #region Méthodes Publiques
 
     [ProprieteAutomatized(Cle = "PositionChartFieldReport",
-        ValeurParDefaut = EnumPositionIndicateurGraphique.Dynamique)]
+        ValeurParDefaut = default(EnumPositionIndicateurGraphique))]
     public EnumPositionIndicateurGraphique PositionIndicateurGraphiqueCenter
     {
         get => _positionIndicateurGraphique;
@@ -123,7 +126,7 @@ public sealed class ChampReportCenter : ChampReport, IChampAlerte
     #region
     public override EnumCategorieTypeAlerte GetCategorieTypeAlerte()
     {
-        return EnumCategorieTypeAlerte.Champ;
+        return EnumCategorieTypeAlerte.AlerteReportCenter;
     }
     #endregion
 
@@ -144,11 +147,13 @@ public sealed class ChampReportCenter : ChampReport, IChampAlerte
                 x.GetProprieteAndRemove<EnumRepresentationCarte>(nameof(ProprieteChampCarte.RepresentationCarte));
         }
 
+#if POSITION_AUTRE_VERSION
         //Ancien attribut sur les champs
         if (x.Contains("Histogramme") && x.GetProprieteAndRemove<bool>("Histogramme"))
         {
             PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.Fixe;
         }
+#endif
 
         return retour;
     }
@@ -178,7 +183,7 @@ public sealed class ChampReportCenter : ChampReport, IChampAlerte
         // A missing key falls back to Dynamique, which matches the default that Enregistrer omits.
         PositionIndicateurGraphiqueCenter =
             groupe.GetProprieteAndRemove(nameof(PositionIndicateurGraphiqueCenter),
-                EnumPositionIndicateurGraphique.Dynamique);
+                default(EnumPositionIndicateurGraphique));
 
         // Must agree with the condition in Enregistrer, otherwise the map block would be written
         // but not read, or read but never written.
@@ -204,7 +209,7 @@ public sealed class ChampReportCenter : ChampReport, IChampAlerte
         base.Enregistrer(groupe, args);
 
         groupe.AjouterValeur(PositionIndicateurGraphiqueCenter, nameof(PositionIndicateurGraphiqueCenter),
-            EnumPositionIndicateurGraphique.Dynamique);
+            default(EnumPositionIndicateurGraphique));
 
 
         if (_ReportOwner is not null && _ReportOwner.TypeReport.IsIn(EnumTypeReport.Carte))
@@ -234,13 +239,15 @@ public sealed class ChampReportCenter : ChampReport, IChampAlerte
     {
         base.Initialiser();
 
-        PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.Dynamique;
+        PositionIndicateurGraphiqueCenter = default(EnumPositionIndicateurGraphique);
         ProprieteChampCarte = new ProprieteChampCarte();
     }
 
 
     #endregion
 
+#if CHAMP_ALERTE_AUTRE_VERSION
     IReadOnlyCollection<IAlerteCenter> IChampAlerte.GetAlertesCenter() =>
         Alertes.OfType<IAlerteCenter>().ToList();
+#endif
 }
