@@ -1,0 +1,22 @@
+using MyException.FW.Classe;
+using MyKernel.BI.BI.Classe;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+
+namespace MyBuilder.BI.BI.Helper
+{
+    /// <summary>
+    /// The piece of ReportHelper.2.cs (GetSourceBase, GetSourcesEnfants) that no file holds (written from its callers).
+    /// </summary>
+    public static partial class ReportHelper
+    {
+        /// <summary>
+        /// Une source du même type que la source donnée, chargée depuis le groupe ; ses erreurs de chargement sont rendues avec elle.
+        /// </summary>
+        private static RetourAvecErreur<SourceBase> RemplirSourceBase(SourceBase pSource, GroupePersistantDico pGroupe)
+        {
+            var xSource = (SourceBase)pSource.CreerInstance();
+            return xSource.Charger(pGroupe, EnumEnregistrerArgs.Defaut, false).ToRetour(xSource);
+        }
+    }
+}
