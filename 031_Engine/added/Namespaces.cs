@@ -1,0 +1,2 @@
+// Namespaces that the part imports and that no part holds.
+namespace MyKernel.FW { }
