@@ -11,12 +11,11 @@ namespace MyBuilder.BI.BI.Helper
     public static partial class ReportHelper
     {
         /// <summary>
-        /// Une source du même type que la source donnée, chargée depuis le groupe ; ses erreurs de chargement sont rendues avec elle.
+        /// La source donnée, remplie depuis le groupe ; ses erreurs de chargement sont rendues avec elle.
         /// </summary>
         private static RetourAvecErreur<SourceBase> RemplirSourceBase(SourceBase pSource, GroupePersistantDico pGroupe)
         {
-            var xSource = (SourceBase)pSource.CreerInstance();
-            return xSource.Charger(pGroupe, EnumEnregistrerArgs.Defaut, false).ToRetour(xSource);
+            return pSource.Charger(pGroupe, EnumEnregistrerArgs.Defaut, false).ToRetour(pSource);
         }
     }
 }
