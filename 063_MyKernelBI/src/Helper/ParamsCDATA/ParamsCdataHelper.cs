@@ -32,7 +32,7 @@ public static partial class ParamsCdataHelper
             (!type.HasValue || p.Types.Contains(type.Value)) &&
             (string.IsNullOrWhiteSpace(search) || p.Description.Contains(search, StringComparison.OrdinalIgnoreCase) ||
              p.Detail.Contains(search, StringComparison.OrdinalIgnoreCase) ||
-             p.CleToString.Contains(search, StringComparison.OrdinalIgnoreCase)));
+             p.Cle.ToString().Contains(search, StringComparison.OrdinalIgnoreCase)));
     }
 
     /// <summary>
