@@ -2,6 +2,8 @@
 using GalroVik.FW.Helper;
 using GalroVik.FW.Interface;
 using GalroVik.FW.MyEnum;
+using MyException.FW.Interface;
+using System.CommandLine;
 
 namespace MyKernel.BI.Helper;
 
@@ -60,12 +62,12 @@ public sealed class MyMessageBoxCommandLine : IMessageBoxService
     {
         if (boutons.IsCancel())
         {
-            return EnumDialogResult.CANCEL;
+            return EnumDialogResult.Cancel;
         }
 
         if (boutons.IsNo())
-            return EnumDialogResult.NO;
-        return EnumDialogResult.OK;
+            return EnumDialogResult.No;
+        return EnumDialogResult.Ok;
     }
 
     public EnumDialogResult ShowMessageAvecMessageExplicite(string message, string messageExplicite,
@@ -140,25 +142,25 @@ public sealed class MyMessageBoxCommandLine : IMessageBoxService
         string filter, bool isVerifierSiFichierExiste, out string filename, string repertoireInitial)
     {
         filename = null;
-        return EnumDialogResult.CANCEL;
+        return EnumDialogResult.Cancel;
     }
 
     public EnumDialogResult ShowOpenFileDialog(string titre, string extension, string filter, bool isVerifierSiFichierExiste, out string filename, string repertoireInitial)
     {
         filename = null;
-        return EnumDialogResult.CANCEL;
+        return EnumDialogResult.Cancel;
     }
 
     public EnumDialogResult ShowFolderBrowserDialog(string titre, out string repertoire, string repertoireInitial)
     {
         repertoire = null;
-        return EnumDialogResult.CANCEL;
+        return EnumDialogResult.Cancel;
     }
 
     public EnumDialogResult ShowSelectionBox<T>(out T retour, string titre, string libelleSaisie, string libelleBoutonOk, int width, Func<T, string> getLibelle, T valeurParDefaut, params T[] values)
     {
         retour = default;
-        return EnumDialogResult.CANCEL;
+        return EnumDialogResult.Cancel;
     }
 
     /// <summary>
