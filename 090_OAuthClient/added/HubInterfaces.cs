@@ -87,4 +87,12 @@ namespace OAuthClient
 
 		bool IsLogOpen();
 	}
+
+	/// <summary>The receiver of joined paths (ErrorResponseParser: a response walked as joined paths).</summary>
+	internal interface IJoinSink
+	{
+		void SinkJoin(TextBuilder2 builder);
+
+		void SinkJoinNamed(TextBuilder2 builder, string name);
+	}
 }

@@ -42,6 +42,9 @@ namespace OAuthClient
 	{
 		/// <summary>True when the two texts are equal without regard to case.</summary>
 		public static bool i(string a, string b) { return string.Equals(a, b, System.StringComparison.OrdinalIgnoreCase); }
+
+		/// <summary>The part of a text from begin up to (not including) end.</summary>
+		public static string S(string text, int begin, int end) { return text.Substring(begin, end - begin); }
 	}
 
 	/// <summary>The names under which the configuration parser builds its text.</summary>

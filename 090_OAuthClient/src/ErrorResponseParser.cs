@@ -49,7 +49,7 @@ namespace OAuthClient
 			{
 				// Falls back to the code "500" when no error code path matched.
 				string code = ErrorResponseParser.DefaultErrorMessage;
-				TextBuilder message = new TextBuilder();
+				TextBuilder2 message = new TextBuilder2();
 				if (this.errorCodes.H() > 0)
 				{
 					code = this.errorCodes.P(0);
@@ -83,7 +83,7 @@ namespace OAuthClient
 			}
 			return result;
 		}
-		public void SinkJoin(TextBuilder path)
+		public void SinkJoin(TextBuilder2 path)
 		{
 			string text = path.ToString();
 			// Values are recorded only inside a scope that begins at the first path under
@@ -94,7 +94,7 @@ namespace OAuthClient
 				this.scopePath = text;
 			}
 		}
-		public void SinkJoinNamed(TextBuilder path, string value)
+		public void SinkJoinNamed(TextBuilder2 path, string value)
 		{
 			if (this.inScope)
 			{
