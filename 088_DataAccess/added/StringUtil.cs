@@ -163,9 +163,7 @@ namespace DataAccess
 
 		public static bool IsLike(string a, string b)
 		{
-			if (a == null || b == null) return false;
-			string pattern = "^" + System.Text.RegularExpressions.Regex.Escape(b).Replace("%", ".*").Replace("_", ".") + "$";
-			return System.Text.RegularExpressions.Regex.IsMatch(a, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+			return a != null && b != null && EvdeFen.Sql.SqlExecutor.Like(a, b);
 		}
 
 		public static byte[] sM(string a) { return Encoding.UTF8.GetBytes(a); }

@@ -37,8 +37,7 @@ namespace OAuthClient
 		/// <summary>True when a text matches a LIKE pattern: % any text, _ one character; case-insensitive.</summary>
 		public static bool Eu(string pattern, string text)
 		{
-			string rx = "^" + Regex.Escape(pattern).Replace("%", ".*").Replace("_", ".") + "$";
-			return Regex.IsMatch(text, rx, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			return EvdeFen.Sql.SqlExecutor.Like(text, pattern);
 		}
 	}
 }

@@ -40,7 +40,7 @@ namespace OAuthClient
 		public static string XmlEncode(string s) { return EE(s); }
 		public static string XmlDecode(string s)
 		{
-			return s == null ? null : s.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&");
+			return EU(s);
 		}
 
 		/// <summary>A text as a JSON string literal, quotes included.</summary>

@@ -531,7 +531,7 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>% matches any text, _ one character; case-insensitive.</summary>
-		private static bool Like(string text, string pattern)
+		public static bool Like(string text, string pattern)
 		{
 			string rx = "^" + Regex.Escape(pattern).Replace("%", ".*").Replace("_", ".") + "$";
 			return Regex.IsMatch(text, rx, RegexOptions.IgnoreCase | RegexOptions.Singleline);
