@@ -7,7 +7,7 @@ namespace EvdeFen.Sql
 	/// A parsed statement. Its main table, the dialect that parsed it and, for those that have
 	/// one, the condition of a WHERE clause.
 	/// </summary>
-	public abstract class SqlStatement : ISqlElement, ISqlCloneable
+	public abstract partial class SqlStatement : ISqlElement, ISqlCloneable
 	{
 		protected SqlTable table;
 		protected string tableName;

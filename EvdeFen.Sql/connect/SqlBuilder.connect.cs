@@ -11,6 +11,26 @@ namespace EvdeFen.Sql
 	{
 		private SqlStatement statement;
 
+		/// <summary>A builder for a dialect named by text ("Sqlite", "mysql", "oracle"; case ignored): its quotes and
+		/// parameters; any other name writes the default SQL form.</summary>
+		public static SqlBuilder CreateBuilder(string dialectName)
+		{
+			SqlBuilder b = new SqlBuilder(null);
+			if (string.Equals(dialectName, "Sqlite", StringComparison.OrdinalIgnoreCase))
+			{
+				b.options = RebuildOptions.SQLite;
+			}
+			else if (string.Equals(dialectName, MYSQL_DIALECT, StringComparison.OrdinalIgnoreCase))
+			{
+				b.options = RebuildOptions.MySQL;
+			}
+			else if (string.Equals(dialectName, ORACLE_DIALECT, StringComparison.OrdinalIgnoreCase))
+			{
+				b.options = RebuildOptions.Oracle;
+			}
+			return b;
+		}
+
 		public void SetStatement(SqlStatement s)
 		{
 			statement = s;
@@ -361,6 +381,15 @@ namespace EvdeFen.Sql
 
 	public partial class RebuildOptions
 	{
+		/// <summary>DB2: double-quoted identifiers, positional parameters, schema names, upper-case identifiers stored.</summary>
+		public static readonly RebuildOptions DB2 = new RebuildOptions("\"{0}\"", "?", false, true, true, false, false) { storesUpperCaseIdentifiers = true };
+
+		/// <summary>The options of a source's data provider (087's DataProvider passes an eighth flag, always false,
+		/// that no option reads).</summary>
+		public RebuildOptions(string identifierFormat, string parameterFormat, bool useDbPropertyComponents, bool separateAtAndColon, bool useSchemaName, bool concatAsFunction, bool trailingShiftPositions, bool unused) : this(identifierFormat, parameterFormat, useDbPropertyComponents, separateAtAndColon, useSchemaName, concatAsFunction, trailingShiftPositions)
+		{
+		}
+
 		private bool storesUpperCaseIdentifiers;
 		private bool storesLowercaseIdentifiers;
 		private bool useLimit = true;

@@ -2,6 +2,11 @@ namespace EvdeFen.Sql
 {
 	public partial class SqlTable
 	{
+		/// <summary>A nested join under an alias, the alias first (TableMatcher's order).</summary>
+		public SqlTable(string alias, SqlTable nestedJoin) : this(nestedJoin, alias)
+		{
+		}
+
 		/// <summary>A table with every part given, as the drivers' rewriters copy one with one part changed: the name
 		/// parts and alias, the join that follows it, the nested join or query it stands for, the values of a
 		/// table-valued function, CROSS APPLY and PIVOT (null for a part it does not have).</summary>

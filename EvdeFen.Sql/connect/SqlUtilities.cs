@@ -49,6 +49,29 @@ namespace EvdeFen.Sql
 			return tables;
 		}
 
+		/// <summary>The SQL type name of a column's type code (a System.Data.DbType value, as the drivers' ColumnInfo
+		/// holds it) for a column definition; a code without a type of its own is created as VARCHAR.</summary>
+		public static string GetSqlType(int dataType)
+		{
+			switch ((System.Data.DbType)dataType)
+			{
+				case System.Data.DbType.Int32: return "INT";
+				case System.Data.DbType.Int64: return "BIGINT";
+				case System.Data.DbType.Int16: return "SMALLINT";
+				case System.Data.DbType.Byte: return "TINYINT";
+				case System.Data.DbType.Boolean: return "BIT";
+				case System.Data.DbType.Single: return "FLOAT";
+				case System.Data.DbType.Double: return "DOUBLE";
+				case System.Data.DbType.Decimal: return "DECIMAL";
+				case System.Data.DbType.DateTime: return "TIMESTAMP";
+				case System.Data.DbType.Date: return "DATE";
+				case System.Data.DbType.Time: return "TIME";
+				case System.Data.DbType.Binary: return "BINARY";
+				case System.Data.DbType.Guid: return "UUID";
+				default: return "VARCHAR";
+			}
+		}
+
 		public static bool IsNoTable(string name)
 		{
 			return string.IsNullOrEmpty(name) || string.Equals(name, "dual", StringComparison.OrdinalIgnoreCase);

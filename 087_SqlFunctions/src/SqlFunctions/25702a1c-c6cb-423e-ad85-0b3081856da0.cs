@@ -176,7 +176,7 @@ namespace SqlFunctions
                     else
                     {
                         outcol = new SqlGeneralColumn(outcol.GetTable(), 
-                            targetName, outcol.GetValueExpr());
+                            targetName, null, outcol.GetValueExpr());
                     }
                 }
                 return outcol;

@@ -53,14 +53,14 @@ namespace SqlFunctions {
         if (_statement.GetColumns().IndexOf(column) > -1) {
           general = new SqlGeneralColumn(column.GetTable(), normalized, column.GetAlias(), column.GetValueExpr());
         } else {
-          general = new SqlGeneralColumn(column.GetTable(), normalized, column.GetValueExpr());
+          general = new SqlGeneralColumn(column.GetTable(), normalized, null, column.GetValueExpr());
         }
         return general;
       }
       if (column is SqlSubQueryColumn) {
         // Works on a clone, so the original subquery stays unchanged when nothing is modified.
         SqlQueryStatement query = (SqlQueryStatement) ((SqlSubQueryExpression) column.GetExpr()).GetQuery().Clone();
-        if (Modify(new SqlParser(query))) {
+        if (Modify(query)) {
           return new SqlSubQueryColumn(column.GetAlias(), new SqlSubQueryExpression(query));
         }
         return column;

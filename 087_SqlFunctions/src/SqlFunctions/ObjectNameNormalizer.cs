@@ -73,7 +73,7 @@ namespace SqlFunctions {
                 // The subquery is cloned and modified, and the column is replaced only when the
                 // modifier reports a change.
                 SqlQueryStatement q = (SqlQueryStatement) ((SqlSubQueryExpression) column.GetExpr()).GetQuery().Clone();
-                if(Modify(new SqlParser(q))) {
+                if(Modify(q)) {
                     column = new SqlSubQueryColumn(column.GetAlias(), new SqlSubQueryExpression(q));
                 }
             }
