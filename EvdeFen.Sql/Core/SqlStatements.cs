@@ -196,7 +196,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>UPDATE table SET column = value, ... [WHERE].</summary>
-	public class SqlUpdateStatement : SqlStatement
+	public partial class SqlUpdateStatement : SqlStatement
 	{
 		private SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
 		private SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
@@ -227,7 +227,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>DELETE FROM table [WHERE].</summary>
-	public class SqlDeleteStatement : SqlStatement
+	public partial class SqlDeleteStatement : SqlStatement
 	{
 		private SqlConditionNode criteria;
 

@@ -36,9 +36,138 @@ namespace EvdeFen.Sql
 			statement = s;
 		}
 
+		/// <summary>The statement, with the parts given to the builder (SetTable, SetColumns, SetValues, SetCriteria,
+		/// SetUpdateColumns, SetCreateColumns, SetLimitOrTop) in place of its own; the statement itself stays as it is.</summary>
 		public string Build()
 		{
-			return Build(statement);
+			SqlStatement s = statement;
+			if (s == null || !(partTable != null || columns != null || values != null || updateColumns != null || createColumns != null || criteriaSet || limitSet))
+			{
+				return Build(s);
+			}
+			s = (SqlStatement)s.Clone();
+			if (partTable != null)
+			{
+				s.SetTable(partTable);
+			}
+			if (criteriaSet)
+			{
+				s.SetCriteria(criteria);
+			}
+			if (columns != null && s is SqlSelectStatement select)
+			{
+				select.SetColumns(columns);
+			}
+			if (s is SqlInsertStatement insert)
+			{
+				if (columns != null)
+				{
+					insert.GetColumns().Clear();
+					insert.GetColumns().AddRange(columns);
+				}
+				if (values != null)
+				{
+					insert.GetValues().Clear();
+					foreach (SqlColumn c in values)
+					{
+						insert.GetValues().Add(c.GetValueExpr() ?? c);
+					}
+				}
+			}
+			if (updateColumns != null && s is SqlUpdateStatement update)
+			{
+				update.GetColumns().Clear();
+				update.GetValues().Clear();
+				foreach (SqlColumn c in updateColumns)
+				{
+					update.GetColumns().Add(c);
+					update.GetValues().Add(c.GetValueExpr() ?? new SqlValueExpression("?"));
+				}
+			}
+			if (createColumns != null && s is SqlCreateTableStatement create)
+			{
+				create.SetColumnDefinition(createColumns);
+			}
+			if (limitSet && s is SqlSelectStatement limited)
+			{
+				limited.SetLimitExpr(limit);
+				limited.SetOffsetExpr(offset);
+			}
+			return Build(s);
+		}
+
+		private SqlTable partTable;
+		private SqlCollection<SqlColumn> columns;
+		private SqlCollection<SqlColumn> values;
+		private SqlCollection<SqlColumn> updateColumns;
+		private SqlCollection<SqlColumnDefinition> createColumns;
+		private SqlConditionNode criteria;
+		private bool criteriaSet;
+		private SqlExpression limit;
+		private SqlExpression offset;
+		private bool limitSet;
+
+		/// <summary>The select list (or the columns of an INSERT) that Build() writes in place of the statement's own.</summary>
+		public void SetColumns(SqlCollection<SqlColumn> c)
+		{
+			columns = c;
+		}
+
+		public void SetTable(SqlTable t)
+		{
+			partTable = t;
+		}
+
+		/// <summary>The values of an INSERT: each column's value expression.</summary>
+		public void SetValues(SqlCollection<SqlColumn> v)
+		{
+			values = v;
+		}
+
+		/// <summary>The WHERE written in place of the statement's (null writes none).</summary>
+		public void SetCriteria(SqlConditionNode c)
+		{
+			criteria = c;
+			criteriaSet = true;
+		}
+
+		public void SetCreateStatement(SqlCreateTableStatement s)
+		{
+			statement = s;
+		}
+
+		public void SetCreateColumns(SqlCollection<SqlColumnDefinition> definitions)
+		{
+			createColumns = definitions;
+		}
+
+		public void SetUpdateStatement(SqlUpdateStatement s)
+		{
+			statement = s;
+		}
+
+		/// <summary>The SET list of an UPDATE: each column set to its value expression (a parameter marker when it has none).</summary>
+		public void SetUpdateColumns(SqlCollection<SqlColumn> c)
+		{
+			updateColumns = c;
+		}
+
+		/// <summary>The row limit (TOP or LIMIT, as the dialect writes it) and offset of a SELECT.</summary>
+		public void SetLimitOrTop(SqlExpression limitExpr, SqlExpression offsetExpr)
+		{
+			limit = limitExpr;
+			offset = offsetExpr;
+			limitSet = true;
+		}
+
+		public Dialect GetDialectProcessor()
+		{
+			return dialect;
+		}
+
+		public RebuildOptions GetBuildOptions()
+		{
+			return options;
 		}
 
 		public string Build(SqlStatement s)

@@ -31,3 +31,21 @@ namespace EvdeFen.Sql
 		}
 	}
 }
+
+namespace EvdeFen.Sql
+{
+	public partial class SqlOrderSpec
+	{
+		/// <summary>The name that an outer query sees for the sorted term: a column's alias, else its name; another
+		/// expression as the builder writes it.</summary>
+		public string GetResolvedColumnName()
+		{
+			SqlColumn column = expr as SqlColumn;
+			if (column != null)
+			{
+				return column.HasAlias() ? column.GetAlias() : column.GetColumnName();
+			}
+			return SqlBuilder.CreateBuilder().Build(expr);
+		}
+	}
+}

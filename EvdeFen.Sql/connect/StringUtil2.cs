@@ -8,6 +8,12 @@ namespace SqlFunctions
 	/// <summary>String helpers that the Connect driver's formatters and option readers call, from their callers.</summary>
 	public static partial class StringUtil2
 	{
+		/// <summary>A format with two values put in ({0}, {1}), as QG does with a list.</summary>
+		public static string QG(string format, string first, string second)
+		{
+			return QG(format, new string[] { first, second });
+		}
+
 		/// <summary>A name in capitals, as the registries of the script operations key them (the import resolvers' name gY).</summary>
 		public static string gY(string s)
 		{

@@ -1,0 +1,175 @@
+using System;
+
+namespace EvdeFen.Sql
+{
+	public partial class SqlStatement
+	{
+		private SqlCollection<SqlValueExpression> parameters = new SqlCollection<SqlValueExpression>();
+
+		/// <summary>The parameters that the statement was made with (a SELECT keeps its own list); rewriters that turn
+		/// literals into parameters add to it.</summary>
+		public SqlCollection<SqlValueExpression> GetParameterList()
+		{
+			SqlSelectStatement select = this as SqlSelectStatement;
+			return select != null ? select.GetParameterList() : parameters;
+		}
+
+		/// <summary>The column of the select list that a result column names: its alias, else its name, among the
+		/// columns of the table that the qualifier resolves to (any table without a qualifier); null when none.</summary>
+		public SqlColumn GetResolvedColumn(string qualifier, string name)
+		{
+			SqlTable wanted = string.IsNullOrEmpty(qualifier) ? null : GetResolvedTable(qualifier);
+			foreach (SqlColumn column in GetColumns())
+			{
+				string columnName = column.HasAlias() ? column.GetAlias() : column.GetColumnName();
+				if (!string.Equals(columnName, name, StringComparison.OrdinalIgnoreCase))
+				{
+					continue;
+				}
+				SqlTable table = column.GetTable();
+				if (wanted == null || table == null || GetResolvedTable(table.GetAlias() ?? table.GetName()) == wanted)
+				{
+					return column;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>The tables of the statement's WITH clause; the engine's parser reads no WITH, so a parsed statement has none (null).</summary>
+		public SqlCollection<SqlTable> GetWithClause()
+		{
+			return null;
+		}
+	}
+
+	public partial class SqlSelectStatement
+	{
+		public void SetParameterList(SqlCollection<SqlValueExpression> list)
+		{
+			parameterList = list ?? new SqlCollection<SqlValueExpression>();
+		}
+	}
+
+	/// <summary>UPDATE ... FROM: the tables of the FROM clause, and the SELECT that gives the rows to update when the
+	/// statement is made from one (the engine's parser reads neither: a parsed UPDATE has an empty FROM and no SELECT).</summary>
+	public partial class SqlUpdateStatement
+	{
+		private SqlCollection<SqlTable> fromClause = new SqlCollection<SqlTable>();
+		private SqlSelectStatement select;
+
+		public SqlCollection<SqlTable> GetFromClause()
+		{
+			return fromClause;
+		}
+
+		public SqlSelectStatement GetSelect()
+		{
+			return select;
+		}
+
+		public void SetSelect(SqlSelectStatement s)
+		{
+			select = s;
+		}
+	}
+
+	/// <summary>DELETE of the rows that a SELECT gives (the keys of a staging table).</summary>
+	public partial class SqlDeleteStatement
+	{
+		private SqlSelectStatement select;
+
+		public SqlSelectStatement GetSelect()
+		{
+			return select;
+		}
+
+		public void SetSelect(SqlSelectStatement s)
+		{
+			select = s;
+		}
+	}
+
+	/// <summary>
+	/// CROSS APPLY of a table-valued function (STRING_SPLIT, ...) under an alias, with the columns that its WITH clause
+	/// declares; the applies of a table follow one another. The engine's parser reads no CROSS APPLY: the drivers' rewriters make them.
+	/// </summary>
+	public partial class SqlCrossApply
+	{
+		private SqlFormulaColumn tableValuedFunction;
+		private string alias;
+		private SqlCollection<SqlColumnDefinition> columnDefinitions = new SqlCollection<SqlColumnDefinition>();
+
+		public SqlCrossApply(SqlFormulaColumn tableValuedFunction, string alias, SqlCollection<SqlColumnDefinition> columnDefinitions, SqlCrossApply next) : this(new SqlTable(alias) { pseudo = true })
+		{
+			this.tableValuedFunction = tableValuedFunction;
+			this.alias = alias;
+			this.columnDefinitions = columnDefinitions ?? new SqlCollection<SqlColumnDefinition>();
+			this.next = next;
+		}
+
+		public SqlFormulaColumn GetTableValuedFunction()
+		{
+			return tableValuedFunction;
+		}
+
+		public string GetAlias()
+		{
+			return alias ?? (pseudoTable == null ? null : pseudoTable.GetAlias() ?? pseudoTable.GetName());
+		}
+
+		public SqlCollection<SqlColumnDefinition> GetColumnDefinitions()
+		{
+			return columnDefinitions;
+		}
+
+		/// <summary>The WITH column of that name (case ignored), or null.</summary>
+		public SqlColumnDefinition GetColumnDef(string name)
+		{
+			foreach (SqlColumnDefinition definition in columnDefinitions)
+			{
+				if (string.Equals(definition.ColumnName, name, StringComparison.OrdinalIgnoreCase))
+				{
+					return definition;
+				}
+			}
+			return null;
+		}
+
+		public SqlColumnDefinition GetColumnDef(SqlColumn column)
+		{
+			return GetColumnDef(column.GetColumnName());
+		}
+
+		/// <summary>Whether the apply declares the column; with checkQualifier, a column qualified by a table must name
+		/// the apply's alias.</summary>
+		public bool DeclaresColumn(SqlColumn column, bool checkQualifier)
+		{
+			if (checkQualifier && column.GetTable() != null)
+			{
+				SqlTable table = column.GetTable();
+				if (!string.Equals(table.GetAlias() ?? table.GetName(), GetAlias(), StringComparison.OrdinalIgnoreCase))
+				{
+					return false;
+				}
+			}
+			return GetColumnDef(column) != null;
+		}
+	}
+
+	public partial class SqlTable
+	{
+		internal bool pseudo;
+
+		/// <summary>The table that a CROSS APPLY stands for (it has no source of its own).</summary>
+		public bool IsPseudoTable()
+		{
+			return pseudo;
+		}
+
+		/// <summary>The table that this one stands for: the table inside parentheses that join nothing, else itself.</summary>
+		public SqlTable Resolve()
+		{
+			return nestedJoin != null && nestedJoin.GetJoin() == null && alias == null ? nestedJoin.Resolve() : this;
+		}
+	}
+}
