@@ -54,4 +54,30 @@ public class RewriteTests
         Assert.True(matcher.TablesMatch(new SqlTable("o"), new SqlTable("Orders", "o")));
         Assert.False(matcher.TablesMatch(new SqlTable("Orders"), new SqlTable("Orders")));
     }
+
+    [Fact]
+    public void Les_noms_de_colonnes_perdent_leurs_voyelles_et_sont_tronques()
+    {
+        var parser = SqlParser.Parse("SELECT CustomerName, Amount FROM Orders");
+        var normalizer = new ColumnNameNormalizer();
+        normalizer.SetMaxNameLength(6);
+        normalizer.SetRemoveVowels(true);
+
+        normalizer.Modify(parser);
+
+        var columns = parser.GetStatement().GetColumns();
+        Assert.Equal("Cstmr", columns[0].GetColumnName());
+        Assert.Equal("mnt", columns[1].GetColumnName());
+    }
+
+    [Fact]
+    public void Un_nom_deja_pris_dans_la_table_recoit_un_suffixe_chiffre()
+    {
+        var table = new SqlTable("Orders");
+        var names = new TypedHashtable<string, string>();
+        names.Put((table.GetFullName() + "[CustomerId]").ToLowerInvariant(), "Cstmr");
+
+        Assert.Equal("Cstm0", ColumnNameNormalizer.Normalize(names, table, "CustomerName", 6, true));
+        Assert.Equal("Cstmr", ColumnNameNormalizer.Normalize(names, new SqlTable("Clients"), "CustomerName", 6, true));
+    }
 }
