@@ -38,6 +38,8 @@ namespace SqlFunctions
 
 		public static bool lA(this ItemEnumerator e) { return e.HasMore(); }
 		public static object lV(this ItemEnumerator e) { return e.Read(); }
+		public static bool MoveNext(this ItemEnumerator e) { return e.HasMore(); }
+		public static object GetCurrent(this ItemEnumerator e) { return e.Read(); }
 
 		public static void P(this JsonNode4 node, string indent, TextBuilder builder, bool pretty) { node.WriteTo(indent, builder, pretty); }
 

@@ -9,3 +9,27 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	public static partial class AliasHelper
+	{
+		/// <summary>A dotted table or procedure name read from the tokenizer ([catalog.][schema.]name), as ParseTableName reads it.</summary>
+		public static EvdeFen.Sql.SqlTable Y(EvdeFen.Sql.SqlTokenizer tokenizer)
+		{
+			return ParseTableName(tokenizer, null);
+		}
+	}
+}
+
+namespace SqlFunctions
+{
+	public static partial class AliasHelper
+	{
+		/// <summary>A table of a FROM clause (alias, nested query, joins) read with no dialect of its own.</summary>
+		public static EvdeFen.Sql.SqlTable ParseTable(EvdeFen.Sql.SqlTokenizer tokenizer)
+		{
+			return ParseTable(tokenizer, null);
+		}
+	}
+}

@@ -249,6 +249,15 @@ namespace EvdeFen.Sql
 				}
 				sb.Append(") VALUES (").Append(BuildList(ins.GetValues())).Append(')');
 			}
+			else if (s is SqlUpsertStatement ups)
+			{
+				sb.Append("UPSERT INTO ").Append(BuildTable(ups.GetTable())).Append(" (");
+				for (int i = 0; i < ups.GetColumns().Count; i++)
+				{
+					sb.Append(i > 0 ? ", " : "").Append(options.QuoteIdentifier(ups.GetColumns()[i].GetColumnName()));
+				}
+				sb.Append(')').Append(ups.GetSelect() != null ? " " + Build(ups.GetSelect()) : " VALUES (" + BuildList(ups.GetValues()) + ")");
+			}
 			else if (s is SqlUpdateStatement upd)
 			{
 				sb.Append("UPDATE ").Append(BuildTable(upd.GetTable())).Append(" SET ");

@@ -6,7 +6,7 @@ namespace SqlFunctions
     /// <summary>
     /// The connection's parser factory (ProviderConnection2.GetParserFactory): the executor of a statement, by the kind
     /// of statement that the engine's parser made of the text. The cache, replication and DDL statements go to their own
-    /// executors; INSERT, UPDATE and DELETE to the keyed commands; a SELECT, and any other statement, to the cached query
+    /// executors; UPSERT, INSERT, UPDATE and DELETE to the keyed commands; a SELECT, and any other statement, to the cached query
     /// that sends it to the data access. The kind of a text is System.Data.CommandType: only Text (1), which every caller
     /// passes, is read.
     /// </summary>
@@ -48,6 +48,10 @@ namespace SqlFunctions
             else if (statement is SqlAlterTableStatement)
             {
                 executor = new AlterTableHandler();
+            }
+            else if (statement is SqlUpsertStatement)
+            {
+                executor = new UpsertStatementHandler();
             }
             else if (statement is SqlInsertStatement)
             {
