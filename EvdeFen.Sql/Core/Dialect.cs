@@ -149,7 +149,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>One column of CREATE TABLE or ALTER TABLE: name, type, size and constraints.</summary>
-	public class SqlColumnDefinition : ISqlCloneable
+	public partial class SqlColumnDefinition : ISqlCloneable
 	{
 		public string ColumnName;
 		public string DataType;

@@ -28,10 +28,11 @@ namespace SqlFunctions
 {
 	public static partial class DialectUtilities
 	{
-		/// <summary>" name TYPE(size,scale) [NOT NULL] [PRIMARY KEY]" for ADD COLUMN, the name quoted by the options.</summary>
+		/// <summary>" name TYPE(size,scale) [COLLATE c] [NOT NULL] [PRIMARY KEY]" for ADD COLUMN, the name quoted by the options.</summary>
 		public static string BuildColumnDefinition(EvdeFen.Sql.SqlColumnDefinition column, EvdeFen.Sql.RebuildOptions options)
 		{
 			return " " + options.QuoteIdentifier(column.GetColumnName()) + " " + AppendDataType(column.DataType, column.ColumnSize, column.Scale)
+				+ (string.IsNullOrEmpty(column.COLLATE) ? "" : " COLLATE " + column.COLLATE)
 				+ (column.IsNullable ? "" : " NOT NULL") + (column.IsKey ? " PRIMARY KEY" : "");
 		}
 	}

@@ -140,6 +140,12 @@ namespace EvdeFen.Sql
 
 		public SqlCacheStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
 
+		private SqlCollection<SqlCacheOption> options = new SqlCollection<SqlCacheOption>();
+
+		/// <summary>The WITH options of the statement (name = value), as the cache and replication read them.</summary>
+		public SqlCollection<SqlCacheOption> GetOptions() { return options; }
+		public void SetOptions(SqlCollection<SqlCacheOption> o) { options = o ?? new SqlCollection<SqlCacheOption>(); }
+
 		public SqlStatement GetCacheStatement() { return cacheStatement; }
 		public void SetCacheStatement(SqlStatement statement) { cacheStatement = statement; }
 
@@ -204,6 +210,12 @@ namespace EvdeFen.Sql
 		private SqlCollection<SqlColumnDefinition> columnDefinitions = new SqlCollection<SqlColumnDefinition>();
 
 		public SqlReplicateStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
+
+		private SqlCollection<SqlCacheOption> options = new SqlCollection<SqlCacheOption>();
+
+		/// <summary>The WITH options of the statement (name = value), as the cache and replication read them.</summary>
+		public SqlCollection<SqlCacheOption> GetOptions() { return options; }
+		public void SetOptions(SqlCollection<SqlCacheOption> o) { options = o ?? new SqlCollection<SqlCacheOption>(); }
 
 		public SqlStatement GetCacheStatement() { return cacheStatement; }
 		public void SetCacheStatement(SqlStatement statement) { cacheStatement = statement; }

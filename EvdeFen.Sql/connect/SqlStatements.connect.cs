@@ -173,3 +173,58 @@ namespace EvdeFen.Sql
 		}
 	}
 }
+
+namespace EvdeFen.Sql
+{
+	public partial class SqlValue
+	{
+		/// <summary>The formats of a value with none of its source's: the date-time form of 088's twin (QueryParameter),
+		/// no date or time form of its own.</summary>
+		public static readonly SourceDataTimeFormats DEFAULTDATETIMEFORMATS = new SourceDataTimeFormats("yyyy-MM-dd HH:mm:ss", null, null);
+	}
+
+	public partial class SqlCriteria
+	{
+		/// <summary>The name on the left: a column's name, or a parameter's; null for another expression.</summary>
+		public string GetResolvedLeftName()
+		{
+			return ResolvedName(left);
+		}
+
+		public string GetResolvedRightName()
+		{
+			return ResolvedName(right);
+		}
+
+		public bool IsLeftParameter()
+		{
+			SqlValueExpression v = left as SqlValueExpression;
+			return v != null && v.IsParameter();
+		}
+
+		public bool IsRightParameter()
+		{
+			SqlValueExpression v = right as SqlValueExpression;
+			return v != null && v.IsParameter();
+		}
+
+		private static string ResolvedName(SqlExpression e)
+		{
+			SqlColumn column = e as SqlColumn;
+			if (column != null)
+			{
+				return column.GetColumnName();
+			}
+			SqlValueExpression value = e as SqlValueExpression;
+			return value != null && value.IsParameter() ? value.GetParameterName() : null;
+		}
+	}
+
+	public partial class SqlParser
+	{
+		public Dialect GetDialectProcessor()
+		{
+			return statement == null ? null : statement.GetDialectProcessor();
+		}
+	}
+}
