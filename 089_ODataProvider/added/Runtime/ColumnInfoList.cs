@@ -82,8 +82,22 @@ namespace ODataProvider {
 
         protected internal virtual string GetFieldValue(T item, string fieldName) { return GetDisplayName(item); }
 
-        /// <summary>Whether a filter keeps the item; the base keeps every item.</summary>
-        protected internal virtual bool ShouldInclude(T item, int filterType, string filterName, string filterValue) { return true; }
+        /// <summary>
+        /// Whether a filter keeps the item (087's ComparableList.MatchesCriteria): the value of the
+        /// column (the item's name when none is given) against the filter's text by its kind, see PGB;
+        /// the kinds that a list gives its own meaning (1001, 1002) keep no item here.
+        /// </summary>
+        protected internal virtual bool ShouldInclude(T item, int kind, string value, string column) {
+            if (kind == 0) return true;
+            if (kind < 1 || kind > 6) return false;
+            return PGB.Matches(kind, value, column == null ? GetDisplayName(item) : GetFieldValue(item, column));
+        }
+
+        /// <summary>Keeps the items that every filter of the list keeps (087's FilterBy).</summary>
+        public void S(ItemList2<PGB> filters) {
+            if (filters == null || filters.Count == 0) return;
+            O = new ItemList2<T>(O.FindAll(item => filters.TrueForAll(p => ShouldInclude(item, p.iwf, p.U, p.Column))).ToArray());
+        }
 
         // The extra information of the items, for the lists that hold it.
         public virtual string GetExtraInfo2(string name, string infoName) { return null; }

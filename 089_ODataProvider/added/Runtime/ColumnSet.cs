@@ -28,6 +28,26 @@ namespace ODataProvider {
         public string g(int i) { return columns[i].GetColumnName(); }
         public ColumnInfo[] N() { return columns.ToArray(); }
 
+        /// <summary>
+        /// Keeps the columns that every filter keeps (087's ColumnInfoCollection): 1001 the columns
+        /// not hidden, 1002 those that are not pseudo columns (an unreadable flag drops the column),
+        /// the other kinds on the catalog, schema, table or column name (see PGB).
+        /// </summary>
+        public void S(ItemList2<PGB> filters) {
+            if (filters == null || filters.Count == 0) return;
+            columns.RemoveAll(c => !filters.TrueForAll(p => Keeps(c, p)));
+        }
+
+        private static bool Keeps(ColumnInfo c, PGB p) {
+            if (p.iwf == 1001) return !c.GetIsHidden();
+            if (p.iwf == 1002) {
+                string flag = c.GetExtraInfo("IsPseudoColumn");
+                return flag == null || flag.Length == 0 || (bool.TryParse(flag, out bool pseudo) && !pseudo);
+            }
+            string text = p.Column == "CatalogName" ? c.GetCatalogName() : p.Column == "SchemaName" ? c.GetSchemaName() : p.Column == "TableName" ? c.GetTableName() : c.GetColumnName();
+            return PGB.Matches(p.iwf, p.U, text);
+        }
+
         public int d(string name, string alias) {
             for (int i = 0; i < columns.Count; i++) {
                 if (StringUtil.TL(columns[i].GetColumnName(), name)) return i;

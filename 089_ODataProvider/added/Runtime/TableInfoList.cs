@@ -26,6 +26,28 @@ namespace ODataProvider {
             return table == null ? null : table.GetTableName();
         }
 
+        /// <summary>
+        /// 1001 keeps the tables not hidden; a table name filter also keeps a table whose internal
+        /// name passes it (087's TableInfoCollection).
+        /// </summary>
+        protected internal override bool ShouldInclude(TableInfo table, int kind, string value, string column) {
+            if (kind == 1001) return !table.GetIsHidden();
+            if (column == "TableName") {
+                string internalName = table.GetExtraInfo("InternalTableName");
+                if (!string.IsNullOrEmpty(internalName) && PGB.Matches(kind, value, internalName)) return true;
+            }
+            return base.ShouldInclude(table, kind, value, column);
+        }
+
+        protected internal override string GetFieldValue(TableInfo table, string column) {
+            switch (column) {
+                case "CatalogName": return table.GetCatalogName();
+                case "SchemaName": return table.GetSchemaName();
+                case "TableType": return table.GetTableType();
+                default: return table.GetTableName();
+            }
+        }
+
         /// <summary>The tables as an array, in the list's order.</summary>
         public new TableInfo[] N() {
             return O.ToArray();
