@@ -1,14 +1,12 @@
 // The pieces of the driver's connection errors that no part holds, written from ConnectionErrors:
 // FilterRule, the error thrown for a failed connection (the HTTP status code as text and the
-// message); HostEndpoint, the host (v) and port (R, -1 when the URL gives none) of a service URL;
+// message; a ConnectorException, as ResponseMatcher gives it back, see FilterRule.Retry.cs); HostEndpoint, the host (v) and port (R, -1 when the URL gives none) of a service URL;
 // ErrorCodeException.K, the code that GetErrorCode also gives.
 using System;
 
 namespace ODataProvider {
-    internal partial class FilterRule : Exception {
-        private readonly string code;
-
-        public FilterRule(string code, string message) : base(message) { this.code = code; }
+    internal partial class FilterRule : ConnectorException {
+        public FilterRule(string code, string message) : base(code, message) { }
     }
 
     internal sealed class HostEndpoint {

@@ -11,7 +11,7 @@ namespace ODataProvider {
     /// option in only some of them leaves a name that is listed but can't be read, or read but
     /// never filled in.
     /// </summary>
-    sealed class ConnectionSettings : SettingsBase {
+    sealed partial class ConnectionSettings : SettingsBase {
         /// <summary>
         /// Sets every field to its default. The values here must match the ones in ResetProperty,
         /// or resetting one option gives a different value from resetting them all.
