@@ -79,7 +79,7 @@ namespace ODataProvider {
     }
 
     /// <summary>Writes values as text in a culture.</summary>
-    internal class ConverterEngine {
+    internal partial class ConverterEngine {
         public static readonly ConverterEngine CultureFormatter = new ConverterEngine();
 
         private CultureInfo culture = CultureInfo.InvariantCulture;
@@ -87,6 +87,8 @@ namespace ODataProvider {
         public void SetCulture(CultureInfo culture) { this.culture = culture ?? CultureInfo.InvariantCulture; }
 
         public string Format(object value) {
+            string text;
+            if (FormatSetting(value, out text)) return text;
             if (value is IFormattable) return ((IFormattable)value).ToString(null, culture);
             return System.Convert.ToString(value, culture);
         }
@@ -97,6 +99,12 @@ namespace ODataProvider {
         /// <summary>Text read back as a value of one of ColumnInfo's data types (decimals rounded to scale when it is given).</summary>
         public object Convert(string text, int dataType, int scale) {
             if (text == null) return null;
+            object parsed;
+            if (ParseSetting(text, dataType, scale, out parsed)) return parsed;
+            return ConvertPlain(text, dataType, scale);
+        }
+
+        private object ConvertPlain(string text, int dataType, int scale) {
             switch (dataType) {
                 case EvdeFen.Sql.ColumnInfo.DATA_TYPE_BOOLEAN: return bool.Parse(text);
                 case EvdeFen.Sql.ColumnInfo.DATA_TYPE_TINYINT: return byte.Parse(text, culture);

@@ -31,5 +31,40 @@ namespace ODataProvider {
             }
             return -1;
         }
+
+        // Written from InMemoryDataAccess, BatchOperationManager and CachedRowSource (ODataProvider.5.cs):
+        // a column is registered by name (u) or from a statement's column (v) when the table has none of
+        // that name, as text; H counts the columns, N gives them, W maps each name to its position (null
+        // until the key columns are set by P), C gives the key columns; f adds a row, o drops every row.
+        private ArgumentList positions;
+        private readonly ItemList2<string> keys = new ItemList2<string>();
+
+        public void u(string name) {
+            if (R(name) == -1) {
+                columns.Add(new EvdeFen.Sql.ColumnInfo(name, null));
+                if (positions != null) positions.S(name, columns.Count - 1);
+            }
+        }
+
+        public void v(EvdeFen.Sql.SqlColumn column) { u(column.GetColumnName()); }
+
+        public int H() { return columns.Count; }
+
+        public EvdeFen.Sql.ColumnInfo[] N() { return columns.ToArray(); }
+
+        public void P(ItemList2<string> keyNames) {
+            keys.Clear();
+            if (keyNames != null) keys.AddRange(keyNames);
+            positions = new ArgumentList();
+            for (int i = 0; i < columns.Count; i++) positions.S(columns[i].GetColumnName(), i);
+        }
+
+        public ArgumentList W() { return positions; }
+
+        public ItemList2<string> C() { return keys; }
+
+        public void f(DataRow2 row) { rows.Add(row); }
+
+        public void o() { rows.Clear(); }
     }
 }
