@@ -232,7 +232,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>CROSS APPLY of a table-valued expression: the table it yields and the next one.</summary>
-	public class SqlCrossApply
+	public partial class SqlCrossApply
 	{
 		private readonly SqlTable pseudoTable;
 		private SqlCrossApply next;

@@ -36,6 +36,12 @@ namespace EvdeFen.Sql
 
 	public partial class SqlFormulaColumn
 	{
+		/// <summary>The function's name as written (with its schema when one is given), as a CROSS APPLY names its table-valued function.</summary>
+		public string GetFullName()
+		{
+			return GetName();
+		}
+
 		public SqlFormulaColumn(string name, string alias, SqlCollection<SqlExpression> parameters, SqlOverClause overClause) : this(name, alias, parameters, alias != null, overClause)
 		{
 		}
