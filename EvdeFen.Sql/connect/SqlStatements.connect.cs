@@ -89,70 +89,21 @@ namespace EvdeFen.Sql
 		}
 	}
 
-	/// <summary>
-	/// CROSS APPLY of a table-valued function (STRING_SPLIT, ...) under an alias, with the columns that its WITH clause
-	/// declares; the applies of a table follow one another. The engine's parser reads no CROSS APPLY: the drivers' rewriters make them.
-	/// </summary>
+	/// <summary>CROSS APPLY as 087's rewriters make it (the rest of the model is EvdeFen.Sql/odata's): the table-valued
+	/// function under an alias, the WITH columns, and the applies that follow; its table is a pseudo table.</summary>
 	public partial class SqlCrossApply
 	{
-		private SqlFormulaColumn tableValuedFunction;
 		private string alias;
-		private SqlCollection<SqlColumnDefinition> columnDefinitions = new SqlCollection<SqlColumnDefinition>();
 
-		public SqlCrossApply(SqlFormulaColumn tableValuedFunction, string alias, SqlCollection<SqlColumnDefinition> columnDefinitions, SqlCrossApply next) : this(new SqlTable(alias) { pseudo = true })
+		public SqlCrossApply(SqlFormulaColumn tableValuedFunction, string alias, SqlCollection<SqlColumnDefinition> columnDefinitions, SqlCrossApply next) : this(new SqlTable(alias) { pseudo = true }, tableValuedFunction, columnDefinitions)
 		{
-			this.tableValuedFunction = tableValuedFunction;
 			this.alias = alias;
-			this.columnDefinitions = columnDefinitions ?? new SqlCollection<SqlColumnDefinition>();
 			this.next = next;
-		}
-
-		public SqlFormulaColumn GetTableValuedFunction()
-		{
-			return tableValuedFunction;
 		}
 
 		public string GetAlias()
 		{
 			return alias ?? (pseudoTable == null ? null : pseudoTable.GetAlias() ?? pseudoTable.GetName());
-		}
-
-		public SqlCollection<SqlColumnDefinition> GetColumnDefinitions()
-		{
-			return columnDefinitions;
-		}
-
-		/// <summary>The WITH column of that name (case ignored), or null.</summary>
-		public SqlColumnDefinition GetColumnDef(string name)
-		{
-			foreach (SqlColumnDefinition definition in columnDefinitions)
-			{
-				if (string.Equals(definition.ColumnName, name, StringComparison.OrdinalIgnoreCase))
-				{
-					return definition;
-				}
-			}
-			return null;
-		}
-
-		public SqlColumnDefinition GetColumnDef(SqlColumn column)
-		{
-			return GetColumnDef(column.GetColumnName());
-		}
-
-		/// <summary>Whether the apply declares the column; with checkQualifier, a column qualified by a table must name
-		/// the apply's alias.</summary>
-		public bool DeclaresColumn(SqlColumn column, bool checkQualifier)
-		{
-			if (checkQualifier && column.GetTable() != null)
-			{
-				SqlTable table = column.GetTable();
-				if (!string.Equals(table.GetAlias() ?? table.GetName(), GetAlias(), StringComparison.OrdinalIgnoreCase))
-				{
-					return false;
-				}
-			}
-			return GetColumnDef(column) != null;
 		}
 	}
 
