@@ -96,5 +96,31 @@ namespace SqlFunctions
 			}
 			return null;
 		}
+
+		/// <summary>The query parameter that a condition's value gives: the one of the collection that a parameter
+		/// expression names (names compared without their @, : or ? mark and without case; one of that name with no
+		/// value when the collection holds none), or a parameter holding a literal's value; null for no value.</summary>
+		public static EvdeFen.Sql.QueryParameter s(EvdeFen.Sql.QueryParameterCollection parameters, EvdeFen.Sql.SqlExpression value)
+		{
+			EvdeFen.Sql.SqlValueExpression v = value as EvdeFen.Sql.SqlValueExpression;
+			if (v == null)
+			{
+				return value == null ? null : new EvdeFen.Sql.QueryParameter("", value.Evaluate().GetValue());
+			}
+			if (!v.IsParameter())
+			{
+				return new EvdeFen.Sql.QueryParameter("", v.GetValue().GetValue());
+			}
+			string name = v.GetParameterName().TrimStart('@', ':', '?');
+			for (int i = 0; parameters != null && i < parameters.Size(); i++)
+			{
+				string other = parameters.Get(i).GetName();
+				if (other != null && string.Equals(other.TrimStart('@', ':', '?'), name, System.StringComparison.OrdinalIgnoreCase))
+				{
+					return parameters.Get(i);
+				}
+			}
+			return new EvdeFen.Sql.QueryParameter(v.GetParameterName(), null);
+		}
 	}
 }

@@ -8,6 +8,62 @@ namespace SqlFunctions
 	/// <summary>String helpers that the Connect driver's formatters and option readers call, from their callers.</summary>
 	public static partial class StringUtil2
 	{
+		/// <summary>Adds each of the items to the list, in order (none when there are none).</summary>
+		public static void SX(ItemList<string> list, string[] items)
+		{
+			if (items != null)
+			{
+				foreach (string item in items)
+				{
+					list.Add(item);
+				}
+			}
+		}
+
+		/// <summary>Deletes the file (e tells whether it exists).</summary>
+		public static void gg(string path)
+		{
+			System.IO.File.Delete(path);
+		}
+
+		/// <summary>The text with every match of the regular expression replaced.</summary>
+		public static string oI(string text, string pattern, string replacement)
+		{
+			return System.Text.RegularExpressions.Regex.Replace(text, pattern, replacement);
+		}
+
+		/// <summary>Whether the text matches a LIKE pattern as the metadata filters give it: % any text, _ one character,
+		/// \ takes the next character as it is; case ignored. No text matches.</summary>
+		public static bool Qu(string pattern, string text)
+		{
+			if (text == null || pattern == null)
+			{
+				return false;
+			}
+			System.Text.StringBuilder rx = new System.Text.StringBuilder("^");
+			for (int i = 0; i < pattern.Length; i++)
+			{
+				char c = pattern[i];
+				if (c == '\\' && i + 1 < pattern.Length)
+				{
+					rx.Append(System.Text.RegularExpressions.Regex.Escape(pattern[++i].ToString()));
+				}
+				else if (c == '%')
+				{
+					rx.Append(".*");
+				}
+				else if (c == '_')
+				{
+					rx.Append('.');
+				}
+				else
+				{
+					rx.Append(System.Text.RegularExpressions.Regex.Escape(c.ToString()));
+				}
+			}
+			return System.Text.RegularExpressions.Regex.IsMatch(text, rx.Append('$').ToString(), System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+		}
+
 		/// <summary>A format with two values put in ({0}, {1}), as QG does with a list.</summary>
 		public static string QG(string format, string first, string second)
 		{
