@@ -80,4 +80,16 @@ public class RewriteTests
         Assert.Equal("Cstm0", ColumnNameNormalizer.Normalize(names, table, "CustomerName", 6, true));
         Assert.Equal("Cstmr", ColumnNameNormalizer.Normalize(names, new SqlTable("Clients"), "CustomerName", 6, true));
     }
+
+    [Fact]
+    public void Une_colonne_du_cache_prend_sa_taille_de_la_precision_pour_un_decimal()
+    {
+        var prix = new ColumnInfo(-1, "", "", "", "", "Prix", "Prix", (int)System.Data.DbType.Decimal, 0, 0, 12, 2, false, false, false, true, true, false, false, null, null, null);
+        var nom = new ColumnInfo(-1, "", "", "", "", "Nom", "Nom", (int)System.Data.DbType.String, 0, 50, 0, 0, false, false, false, true, true, false, false, null, null, null);
+
+        var d = TableOperations2.ToColumnDefinition(prix);
+        Assert.Equal(("Prix", "DECIMAL", "12", "2"), (d.ColumnName, d.DataType, d.ColumnSize, d.Scale));
+        var n = TableOperations2.ToColumnDefinition(nom);
+        Assert.Equal(("VARCHAR", "50"), (n.DataType, n.ColumnSize));
+    }
 }

@@ -1,6 +1,7 @@
 using System;
 
 using EvdeFen.Sql;
+using SqlTextBuilder = SqlFunctions.TextBuilder;
 
 
 

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using EvdeFen.Sql;
+using SqlSortSpecification = EvdeFen.Sql.SqlOrderSpec;
+using SqlGeneralExpression = EvdeFen.Sql.SqlExpression;
+using SqlParameter = EvdeFen.Sql.SqlValueExpression;
 
 namespace SqlFunctions
 {
