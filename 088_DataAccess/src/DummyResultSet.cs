@@ -18,7 +18,7 @@ namespace DataAccess
 		// pure, plain, single column & row
 		private ColumnInfo[] metadata = new[]
 		{
-			MetaInfo.CreateFrom (AW.Q, "#dummy", "#dummy", "id", "id", new ColumnInfo("id", HJ.v, 0))
+			MetaInfo.CreateFrom (0, "#dummy", "#dummy", "id", "id", new ColumnInfo("id", ColumnInfo.DATA_TYPE_VARCHAR, 0))
 		};
 
 		/**

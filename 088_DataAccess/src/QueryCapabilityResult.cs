@@ -7,7 +7,7 @@ namespace DataAccess {
     /// Reports which parts of a query against a system table it cannot evaluate itself. The
     /// analysis runs once, in the constructor.
     /// </summary>
-    internal sealed class QueryCapabilityResult : IQueryEvaluationResult {
+    internal sealed partial class QueryCapabilityResult : IQueryEvaluationResult {
         /// <summary>
         /// The starting state is Partial, and UpdateResultInfo never replaces Partial or None with
         /// None, so within this class the state never changes from Partial.

@@ -2,7 +2,7 @@ namespace DataAccess {
 	using System;
 	using EvdeFen.Sql;
 
-internal class QueryEvaluationResult : IQueryEvaluationResult {
+internal partial class QueryEvaluationResult : IQueryEvaluationResult {
 
 		private ResultInfo result;
 
