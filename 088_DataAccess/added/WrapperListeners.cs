@@ -108,6 +108,11 @@ namespace DataAccess
 	{
 	}
 
+	/// <summary>Events of the key derivation settings PasswordSettings (no caller names them).</summary>
+	internal interface PasswordListener
+	{
+	}
+
 	/// <summary>Events of the channel component lUq (no caller names them).</summary>
 	internal interface lzJ
 	{

@@ -38,11 +38,6 @@ namespace DataAccess
 		protected internal override string Qj(SettingRequest request) => HandleOption(request);
 	}
 
-	internal partial class PasswordSettings
-	{
-		protected internal override string Qj(SettingRequest request) => GetSetOption(request);
-	}
-
 	internal partial class SecurityConfiguration
 	{
 		protected internal override string Qj(SettingRequest request) => ReadSetting(request);
