@@ -42,6 +42,12 @@ namespace DataAccess
 			return TextEncoding.GetString(data, 0, length);
 		}
 
+		/// <summary>Decodes the content from base64 in place (a token or parameter received in its text form).</summary>
+		public void o()
+		{
+			b(Convert.FromBase64String(f()));
+		}
+
 		/// <summary>Empties the buffer.</summary>
 		public void l()
 		{

@@ -33,11 +33,6 @@ namespace DataAccess
 		public override void yv(int code, string message) => ReportCode(code, message);
 	}
 
-	internal partial class NtlmAuthenticator
-	{
-		protected internal override string Qj(SettingRequest request) => HandleOption(request);
-	}
-
 	internal partial class SecurityConfiguration
 	{
 		protected internal override string Qj(SettingRequest request) => ReadSetting(request);
