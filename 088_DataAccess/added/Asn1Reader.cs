@@ -26,7 +26,7 @@ namespace DataAccess
 	/// Builds DER-encoded ASN.1: each call appends one tag-length-value to the buffer; k() wraps what was written so
 	/// far into one constructed value, and pF() gives the encoded node.
 	/// </summary>
-	internal sealed class Asn1Reader
+	internal sealed partial class Asn1Reader
 	{
 		private MemoryStream buffer = new MemoryStream();
 		private int contentOffset;

@@ -7,6 +7,8 @@ namespace DataAccess
 		/// <summary>Writes all the bytes.</summary>
 		public virtual void vr(byte[] a) { Write(a, 0, a.Length); }
 
+		public virtual void vr(int a) { WriteByte(a); }
+
 		/// <summary>Flushes what was written.</summary>
 		public virtual void LB() { Flush(); }
 
@@ -69,6 +71,8 @@ namespace DataAccess
 		{
 			return ((MemoryStream)InnerStream).ToArray();
 		}
+
+		public byte[] T() { return ToArray(); }
 	}
 }
 

@@ -2,7 +2,7 @@ using System.Text;
 
 namespace DataAccess
 {
-	internal class Asn1ObjectIdentifier : Asn1Element
+	internal partial class Asn1ObjectIdentifier : Asn1Element
 	{
 		public Asn1ObjectIdentifier()
 		{
