@@ -16,6 +16,11 @@ namespace OAuthClient
 		private DateTime value;
 		private int kind;
 
+		/// <summary>The current time.</summary>
+		public DateParser() : this(DateTime.Now)
+		{
+		}
+
 		public DateParser(DateTime value)
 		{
 			this.value = value;

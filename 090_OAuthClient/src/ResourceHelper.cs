@@ -330,20 +330,20 @@ namespace OAuthClient
 		{
 			if (context != null && context.cI().i)
 			{
-				return new CachedResourceHandler(context, path);
+				return new ScriptInclude(context, path);
 			}
 
-			return new DirectResourceHandler(context, path);
+			return new IncludeBase(context, path);
 		}
 
 		public static OperationHandler CreateHandlerWithName(ExecutionContext2 context, string url, string basePath)
 		{
 			if (context != null && context.cI().i)
 			{
-				return new CachedResourceHandler(context, url, basePath);
+				return new ScriptInclude(context, url, basePath);
 			}
 
-			return new DirectResourceHandler(context, url, basePath);
+			return new IncludeBase(context, url, basePath);
 		}
 
 		public static OperationHandler ResolveRequestHandler(ExecutionContext2 context, string basePath, string url)
@@ -428,7 +428,7 @@ namespace OAuthClient
 			}
 			else
 			{
-				handler = new GenericResource(url);
+				handler = new OperationCall(url);
 			}
 
 			return handler;
@@ -454,7 +454,7 @@ namespace OAuthClient
 				{
 					handler = context.Ec(className);
 
-					ItemImporter.H(context, handler, source, target);
+					FileInclude.ApplyLocation(context, handler, source, target);
 				}
 			}
 			catch (MelmeTro.MIRORELException)

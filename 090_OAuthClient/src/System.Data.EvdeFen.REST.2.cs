@@ -115,7 +115,7 @@ namespace OAuthClient
 
         public FeedDeduplicator(ExecutionContext2 context, string handlerName, MelmeTro.MIRORELOperation operation)
         {
-            this.handler = new GenericResource(operation);
+            this.handler = new OperationCall(operation);
         }
 
         /// <summary>

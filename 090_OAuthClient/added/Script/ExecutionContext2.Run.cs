@@ -153,6 +153,8 @@ namespace OAuthClient
 			child.O = input;
 			child.jru = output;
 			child.jrs = this.jrs;
+			child.Queue = this.Queue;
+			child.Settings = this.Settings;
 			if (meta != null)
 			{
 				child.Z().MergeFrom(meta, true);

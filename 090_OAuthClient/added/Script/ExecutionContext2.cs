@@ -40,6 +40,7 @@ namespace OAuthClient
 			this.outputs.Add(new Item("_out"));
 			this.metas.Add(new Item("_meta"));
 			this.items.t("_input", this.inputs[0]);
+			this.items.t("_mirorel", new SessionState(this));
 		}
 
 		private static Item Top(List<Item> stack)
