@@ -8,16 +8,22 @@ namespace System.Data.CData.REST.Tests;
 // A script of the engine (MirorelScriptRunner) run in a context of the host (FeedUrls): set, if with an expression, push.
 public class ScriptTests
 {
+    // Keeps the attributes of each item as it is given: the engine reuses its output item.
     private sealed class Recueil : MIRORELCallback
     {
-        public List<MIRORELItem> Items = new List<MIRORELItem>();
-        public void FireItem(MIRORELItem item) { Items.Add(item); }
+        public List<Dictionary<string, string>> Items = new List<Dictionary<string, string>>();
+        public void FireItem(MIRORELItem item)
+        {
+            Dictionary<string, string> valeurs = new Dictionary<string, string>();
+            foreach (string nom in item.ListAttrs()) { valeurs[nom] = item.GetAttr(nom); }
+            Items.Add(valeurs);
+        }
     }
 
-    private static List<MIRORELItem> Executer(string script)
+    private static List<Dictionary<string, string>> Executer(string script, string dossier = null)
     {
         Recueil recueil = new Recueil();
-        FeedUrls hote = new FeedUrls(IO.Path.GetTempPath(), null);
+        FeedUrls hote = new FeedUrls(dossier ?? IO.Path.GetTempPath(), null);
         ScriptContext contexte = (ScriptContext)hote.F(new ResultSink(recueil), null, null, null, 8);
         MirorelScriptRunner runner = new MirorelScriptRunner(null, "test.mirorel");
         runner.ParseSource("test.mirorel", null, script, null, null);
@@ -28,12 +34,12 @@ public class ScriptTests
     [Fact]
     public void Un_script_donne_les_items_que_sa_condition_laisse_passer()
     {
-        List<MIRORELItem> items = Executer(
+        List<Dictionary<string, string>> items = Executer(
             "<mirorel:set attr=\"nom\" value=\"a\"/>" +
             "<mirorel:if exp=\"3 * 2 == 6\"><mirorel:push/></mirorel:if>" +
             "<mirorel:if exp=\"1 > 2\"><mirorel:set attr=\"nom\" value=\"b\"/><mirorel:push/></mirorel:if>");
         Assert.Single(items);
-        Assert.Equal("a", items[0].GetAttr("nom"));
+        Assert.Equal("a", items[0]["nom"]);
     }
 
     [Fact]
@@ -48,5 +54,23 @@ public class ScriptTests
     {
         MIRORELException erreur = Assert.ThrowsAny<MIRORELException>(() => Executer("<mirorel:inconnu/>"));
         Assert.Contains("Could not recognize the keyword", erreur.Message);
+    }
+
+    [Fact]
+    public void Un_script_en_appelle_un_autre_par_son_fichier()
+    {
+        string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "rest-script-" + Guid.NewGuid().ToString("N"));
+        IO.Directory.CreateDirectory(dossier);
+        try
+        {
+            IO.File.WriteAllText(IO.Path.Combine(dossier, "lignes.mirorel"),
+                "<mirorel:set attr=\"ville\" value=\"Lyon\"/><mirorel:push/><mirorel:set attr=\"ville\" value=\"Nantes\"/><mirorel:push/>");
+            List<Dictionary<string, string>> items = Executer("<mirorel:call op=\"~/lignes.mirorel\"><mirorel:set attr=\"ville\" value=\"[ville]\"/><mirorel:push/></mirorel:call>", dossier);
+            Assert.Equal(new[] { "Lyon", "Nantes" }, items.ConvertAll(i => i.GetValueOrDefault("ville")));
+        }
+        finally
+        {
+            IO.Directory.Delete(dossier, true);
+        }
     }
 }
