@@ -236,9 +236,9 @@ internal sealed partial class RecordSortComparer : IComparer<object[]>, IEqualit
             {
                 // A field with no sort direction adds nothing to the order, and the next field
                 // breaks the tie.
-                case global::MyKernel.BI.BI.MyEnum.EnumTri.None:
+                case global::MyKernel.BI.BI.MyEnum.EnumTri.Aucun:
                     continue;
-                case global::MyKernel.BI.BI.MyEnum.EnumTri.Asc:
+                case global::MyKernel.BI.BI.MyEnum.EnumTri.Croissant:
                     num = global::MyKernel.BI.Execution.Helper.ChampTypeHelper.CompareTo(this.fieldTypes[i], x[i], y[i]);
                     break;
                 // Every direction other than None and Asc sorts descending, done by swapping the

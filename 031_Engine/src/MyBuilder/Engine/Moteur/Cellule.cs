@@ -761,7 +761,7 @@ namespace MyBuilder.Engine.Moteur
             // other span, including 0, goes through the depth search.
             if (builderSplit.Item3 != 1 || builderSplit.Item4 != 1)
             {
-                yield return (GetMultipleCellules(cellule, builderSplit.Item1, builderSplit.Item2, builderSplit.Item3, builderSplit.Item4), 0, 0);
+                yield return (GetMultipleCellules(cellule, builderSplit.Item1, builderSplit.Item2, builderSplit.Item3, builderSplit.Item4).SelectMany(x => x), 0, 0);
             }
             else
             {

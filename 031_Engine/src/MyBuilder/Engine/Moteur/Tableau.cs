@@ -10,7 +10,7 @@ using MyTableur.FW.FW.Classe;
 
 namespace MyBuilder.Engine.Moteur
 {
-    public sealed class Tableau : ICrossTabTotals<Cellule>
+    public sealed partial class Tableau : ICrossTabTotals<Cellule>
     {
         /// <summary>
         /// This flag is always true here.
