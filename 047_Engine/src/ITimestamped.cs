@@ -1,7 +1,7 @@
 /// <summary>
 /// For objects that go stale: stamp them, then ask whether the stamp has expired.
 /// </summary>
-internal interface ITimestamped
+internal partial interface ITimestamped
 {
     void SetTimestamp(DateTime horodatage);
 

@@ -52,7 +52,7 @@ internal sealed partial class DatabaseIterators
                         // database is treated as cumulative.
                         foreach (IReadOnlyBaseDeDonnee currentDatabase in il((ConnexionBaseDeDonnee)Connection))
                         {
-                            im(new MessageRessource(EnumMessageRessource.ETLEngine_56, (string[])null));
+                            im(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null));
                             // Databases of this type skip the connection check; their failures are
                             // counted after the insert attempt instead.
                             if (!(currentDatabase is BaseDeDonneeCDataBase))
@@ -66,7 +66,7 @@ internal sealed partial class DatabaseIterators
                                     // A failure is tolerated only when the connection is a
                                     // consolidation and the writer accepts errors.
                                     bool tolerated = ((ConnexionBaseDeDonnee)Connection).IsConsolidationDeConnexion && targetWriter.IsToleredErreurs();
-                                    il(new RetourAvecListErreur(new RetourAvecErreur(false, message, verification.DetailErreur, false, (string)null)), 0, EnumEtatProgression.AboutissantEchec, tolerated);
+                                    il(new RetourAvecListErreur(new RetourAvecErreur(false, message, verification.DetailErreur, false, (string)null)), 0, EnumEtatProgression.Erreur, tolerated);
                                     if (stopRequested)
                                     {
                                         return null;
@@ -82,7 +82,7 @@ internal sealed partial class DatabaseIterators
                             IRetourAvecErreur insertion = await DeleteAndInsertAsync(RecordCallback, currentDatabase, ConnectionId, tableIndex == 0);
                             if (!insertion.IsOperationReussie)
                             {
-                                il(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(insertion)), 0, EnumEtatProgression.AboutissantEchec, targetWriter.IsToleredErreurs());
+                                il(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(insertion)), 0, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
                                 if (stopRequested)
                                 {
                                     return null;
@@ -115,7 +115,7 @@ internal sealed partial class DatabaseIterators
                         IRetourAvecErreur insertion = await DeleteAndInsertAsync(RecordCallback, null, ConnectionId, true);
                         if (!insertion.IsOperationReussie)
                         {
-                            il(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(insertion)), 0, EnumEtatProgression.AboutissantEchec, targetWriter.IsToleredErreurs());
+                            il(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(insertion)), 0, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
                             if (stopRequested)
                             {
                                 return null;
@@ -131,7 +131,7 @@ internal sealed partial class DatabaseIterators
             catch (Exception ex)
             {
                 Journal.EcrireException(ex, (string)null);
-                il(new RetourAvecListErreur(ex, true, (string)null), 0, EnumEtatProgression.AboutissantEchec, targetWriter.IsToleredErreurs());
+                il(new RetourAvecListErreur(ex, true, (string)null), 0, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
                 if (stopRequested)
                 {
                     return null;
@@ -189,7 +189,7 @@ internal sealed partial class DatabaseIterators
                     {
                         // rowIndex is not reset between databases, so the reported position is
                         // cumulative across the whole run.
-                        il(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(ajout)), rowIndex, EnumEtatProgression.AboutissantEchec, targetWriter.IsToleredErreurs());
+                        il(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(ajout)), rowIndex, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
                         statistics.ss(statistics.ss() + 1);
                         // A row that failed on the target is offered to the mirror writer, when
                         // one is set, and its result is ignored.
@@ -199,13 +199,13 @@ internal sealed partial class DatabaseIterators
                     // The insertion counter also counts failed rows, so it is the number of rows
                     // processed.
                     statistics.sp(statistics.sp() + 1);
-                    il(new MessageRessource(EnumMessageRessource.ETLEngine_56, (string[])null), true);
+                    il(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null), true);
                     if (ada())
                     {
                         return new RetourAvecErreur(false, Traduction.rs_AnnulerETL, (string)null, false, (string)null);
                     }
                 }
-                im(new MessageRessource(EnumMessageRessource.ETLEngine_56, (string[])null));
+                im(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null));
             }
             return RetourAvecErreur.OperationReussie;
         }
@@ -235,9 +235,9 @@ internal sealed partial class DatabaseIterators
         // When aborted, no deletion is done, and the rows are still copied below.
         if (!isAborted)
         {
-            if (insertMode == EnumModeInsertion.Execution)
+            if (insertMode == EnumModeInsertion.MiseAJourLigneInsertion)
             {
-                il(new MessageRessource(EnumMessageRessource.ETLEngine_72, new string[] { tableName }));
+                il(new MessageRessource(EnumMessageRessource.SuppressionAncienEnregistrements, new string[] { tableName }));
                 // Execution mode prepares and then deletes rows in the target for every database,
                 // adding the deleted count to the counters.
                 RetourAvecErreur preparation = repository.PreparerSuppression(Database, ConnectionId);
@@ -252,9 +252,9 @@ internal sealed partial class DatabaseIterators
                 }
                 statistics.sq(statistics.sq() + suppression.Retour);
             }
-            else if (insertMode == EnumModeInsertion.Insertion & IsCumulative)
+            else if (insertMode == EnumModeInsertion.Cumul & IsCumulative)
             {
-                il(new MessageRessource(EnumMessageRessource.ETLEngine_72, new string[] { tableName }));
+                il(new MessageRessource(EnumMessageRessource.SuppressionAncienEnregistrements, new string[] { tableName }));
                 RetourAvecErreur<int> suppressionCumul = targetWriter.SupprimerEnregistrementsCumul(tableName);
                 if (!suppressionCumul.IsOperationReussie)
                 {
@@ -266,7 +266,7 @@ internal sealed partial class DatabaseIterators
 
         // Execution and insertion modes, or any aborted run, copy rows into the child table. Every
         // other mode updates the main table in place.
-        if (isAborted || insertMode.IsIn(new EnumModeInsertion[] { EnumModeInsertion.Execution, EnumModeInsertion.Insertion }))
+        if (isAborted || insertMode.IsIn(new EnumModeInsertion[] { EnumModeInsertion.MiseAJourLigneInsertion, EnumModeInsertion.Cumul }))
         {
             IRetourAvecErreur copie = await CopyRecordsAsync(childTableName, Database, ConnectionId);
             if (!copie.IsOperationReussie)
@@ -283,7 +283,7 @@ internal sealed partial class DatabaseIterators
                 return miseAJour;
             }
         }
-        il(new MessageRessource(EnumMessageRessource.ETLEngine_70, (string[])null));
+        il(new MessageRessource(EnumMessageRessource.ValidationTransaction, (string[])null));
         // The writer is finalised only after a successful copy or update; each early return skips
         // it.
         return targetWriter.Finaliser();
