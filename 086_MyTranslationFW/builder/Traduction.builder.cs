@@ -7,5 +7,10 @@ namespace MyTranslation.FW
         /// d'un report).
         /// </summary>
         public static string rs_ChargementProjetErreur => GetRessource(nameof(rs_ChargementProjetErreur), ResourceStrings.Cult());
+
+        /// <summary>
+        /// Lu par son nom (appelé par la persistance des reports de MyBuilder.BI : l'en-tête {0} d'un commentaire qu'elle ne lit pas).
+        /// </summary>
+        public static string rs_Erreur0 => GetRessource(nameof(rs_Erreur0), ResourceStrings.Cult());
     }
 }

@@ -17,7 +17,7 @@ namespace MyBuilder.BI.BI.Classe;
 /// Reads report definitions stored in cell comments and records the absolute address of each cell
 /// whose comment failed to load.
 /// </summary>
-public class CommentaireReader : ICommentaireReader
+public partial class CommentaireReader : ICommentaireReader
 {
     private readonly IList<string> _errorAdresse = new List<string>();
     private IRetourAvecErreur _error;

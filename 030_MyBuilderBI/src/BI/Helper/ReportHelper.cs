@@ -258,7 +258,6 @@ namespace MyBuilder.BI.BI.Helper
             return RetourAvecErreurHelper.Create(Tuple.Create(iModele, dossierLePlusProche, sourceReport));
         }
 
-#if PERSISTANCE_REPORT_COMMENTAIRE
         /// <summary>
         /// Reads the report settings stored as a comment in the open spreadsheet. An empty string
         /// means no comment range was found, and any exception is logged and returned as an error
@@ -312,7 +311,6 @@ namespace MyBuilder.BI.BI.Helper
             bool isChargerDepuisGray = groupeDepuisCommentaire.Retour.Item2;
             return RecupererSourceDuReport(groupePersitant, manager, isChargerDepuisGray);
         }
-#endif
 
         private static RetourAvecErreur<SourceBase> RecupererSource(IManagerSource manager, GroupePersistantDico groupePersitant)
         {

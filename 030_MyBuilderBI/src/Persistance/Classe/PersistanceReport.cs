@@ -66,14 +66,15 @@ namespace MyBuilder.BI.Persistance.Classe
                 bool isCommentaireTelbeZaV3 = ligneVersion.StartsWith(cCOMMENTAIRE_VERSION3, StringComparison.OrdinalIgnoreCase);
                 bool isCommentaireFormatV1 = ligneVersion.StartsWith(cCOMMENTAIRE_FORMAT_MRF_V1, StringComparison.OrdinalIgnoreCase);
                 bool isCommentaireTelbeZaV1 = ligneVersion.StartsWith(cCOMMENTAIRE_VERSION1, StringComparison.OrdinalIgnoreCase);
-                bool isCommentaireTelbeZaV2 = ligneVersion.StartsWith(cCOMMENTAIRE_VERSION2, StringComparison.OrdinalIgnoreCase);
+                bool isCommentaireTelbeZaV2 = ligneVersion.StartsWith(cCOMMENTAIRE_VERSION2, StringComparison.OrdinalIgnoreCase) || ligneVersion.StartsWith(cCOMMENTAIRE_VERSION4, StringComparison.OrdinalIgnoreCase);
 
                 // Only V5 and V3 headers set the report flag returned in Item2; V1, V2 and format
                 // V1 load the group but return false.
                 isCommentaireTelbeZa = isCommentaireTelbeZaStd || isCommentaireTelbeZaV3;
 
                 // V5 and format V1 bodies are compressed text; V3 and V1 bodies are plain text; V2
-                // bodies are a compressed binary tree.
+                // and V4 bodies are a compressed binary tree.
+#if COMMENTAIRE_TEXTE_AUTRE_VERSION
                 if (isCommentaireTelbeZaStd || isCommentaireFormatV1)
                 { // Chargement des stucture, on decompresse
                     AjouterDepuisCommentaire(groupe, MyPersistance.FW.Persistance.Helper.CompressionHelper.DecompresserToString(commentaire), true, false, false);
@@ -83,7 +84,9 @@ namespace MyBuilder.BI.Persistance.Classe
                     // Charge les infos du commentaire de la structure tableau
                     AjouterDepuisCommentaire(groupe, commentaire, true, false, false);
                 }
-                else if (isCommentaireTelbeZaV2)
+                else
+#endif
+                if (isCommentaireTelbeZaV2)
                 { // Decompression
                     try
                     {
@@ -149,7 +152,11 @@ namespace MyBuilder.BI.Persistance.Classe
                     // Remplace tous les caractères "\n" par des "\r\n"
                     commentaire = commentaire.Remplacer("\n", Environment.NewLine, StringComparison.OrdinalIgnoreCase);
                     // Charge les infos du commentaire de la structure tableau
+#if COMMENTAIRE_TEXTE_AUTRE_VERSION
                     AjouterDepuisCommentaire(groupe, commentaire, false, false, true);
+#else
+                    throw new InterneException(Traduction.rs_LeProduitNePeutPasLireLeCommentaire);
+#endif
                 }
                 else
                 {
@@ -280,17 +287,17 @@ namespace MyBuilder.BI.Persistance.Classe
         /// <returns></returns>
         public static bool IsCommentaireTelbeZa(string commentaire)
         {
-            // Recognises only the V5, V3, format V1, V1 and V2 prefixes. A V4 note written by
-            // GenererCommentaire is not matched here, and CreerGroupeDicoDepuisCommentaireStatic
-            // rejects it as unreadable.
+            // Recognises the V5, V3, format V1, V1, V2 and V4 prefixes (V4: the notes that GenererCommentaire writes).
             return commentaire.StartsWith(cCOMMENTAIRE_VERSION5, StringComparison.OrdinalIgnoreCase)
                 || commentaire.StartsWith(cCOMMENTAIRE_VERSION3, StringComparison.OrdinalIgnoreCase)
                 || commentaire.StartsWith(cCOMMENTAIRE_FORMAT_MRF_V1, StringComparison.OrdinalIgnoreCase)
                 || commentaire.StartsWith(cCOMMENTAIRE_VERSION1, StringComparison.OrdinalIgnoreCase)
-                || commentaire.StartsWith(cCOMMENTAIRE_VERSION2, StringComparison.OrdinalIgnoreCase);
+                || commentaire.StartsWith(cCOMMENTAIRE_VERSION2, StringComparison.OrdinalIgnoreCase)
+                || commentaire.StartsWith(cCOMMENTAIRE_VERSION4, StringComparison.OrdinalIgnoreCase);
         }
         #endregion Methode
     #region Méthodes statiques
+#if COMMENTAIRE_TEXTE_AUTRE_VERSION
         /// <summary>
         /// Parses the text of a note into groupe recursively. The three flags choose how the
         /// StringList splits lines, checked in this order: sub-report, format list, report, and
@@ -644,6 +651,7 @@ namespace MyBuilder.BI.Persistance.Classe
                 }
             }
         }
+#endif
     #endregion
     }
 }
