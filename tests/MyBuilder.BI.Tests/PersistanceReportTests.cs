@@ -1,6 +1,7 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.Persistance.Classe;
 using MyBuilder.BI.Persistance.Fabrique;
+using MyBuilder.BI.Persistance.Helper;
 using MyPersistance.FW.Persistance.Classe;
 using MyTranslation.FW;
 using Xunit;
@@ -27,11 +28,11 @@ namespace MyBuilder.BI.Tests
             var persistance = FabriquePersistanceReport.Fabriquer();
 
             string commentaire = persistance.GenererCommentaire(Structure());
-            var structure = new StructureTableau();
-            var retour = persistance.Charger(structure, commentaire);
+            var retour = FabriqueReport.CreerStructureTableauFromCommentaire(commentaire);
 
             Assert.True(retour.IsOperationReussie, retour.MessageErreur);
             Assert.True(PersistanceReport.IsCommentaireTelbeZa(commentaire));
+            var structure = retour.Retour;
             Assert.Equal(5, structure.NombreColonne);
             Assert.Equal(10, structure.NombreLigne);
             Assert.Equal("Ventes", structure.NomZone);
@@ -45,10 +46,26 @@ namespace MyBuilder.BI.Tests
             Assert.Empty(vide.Retour.Item1);
             Assert.False(vide.Retour.Item2);
 
-            var etranger = PersistanceReport.CreerGroupeDicoDepuisCommentaireStatic("Note de l'auteur\nà relire", false);
+            var etranger = FabriqueReport.CreerStructureTableauFromCommentaire("Note de l'auteur\nà relire");
             Assert.False(etranger.IsOperationReussie);
+            Assert.Null(etranger.Retour);
             Assert.Equal(Traduction.rs_LeProduitNePeutPasLireLeCommentaire, etranger.MessageErreur);
             Assert.False(PersistanceReport.IsCommentaireTelbeZa("Note de l'auteur\nà relire"));
+        }
+
+        [Fact]
+        public void DeuxCommentairesSontIdentiquesQuandIlsDecriventLeMemeGroupe()
+        {
+            var persistance = FabriquePersistanceReport.Fabriquer();
+            string commentaire = persistance.GenererCommentaire(Structure());
+            var autre = Structure();
+            autre.Remove("NbRow");
+            autre.AjouterValeur(11, "NbRow");
+
+            Assert.True(PersistanceReportHelper.IsCommentaireIdentique(commentaire, persistance.GenererCommentaire(Structure())));
+            Assert.False(PersistanceReportHelper.IsCommentaireIdentique(commentaire, persistance.GenererCommentaire(autre)));
+            // A comment that does not read is never identical, not even to itself.
+            Assert.False(PersistanceReportHelper.IsCommentaireIdentique("Note\nx", "Note\nx"));
         }
 
         [Fact]

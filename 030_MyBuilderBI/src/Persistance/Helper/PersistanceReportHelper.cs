@@ -16,7 +16,7 @@ namespace MyBuilder.BI.Persistance.Helper;
 /// Entry points for saving and loading reports as comment text, and for comparing two saved
 /// definitions.
 /// </summary>
-public static class PersistanceReportHelper
+public static partial class PersistanceReportHelper
 {
     #region Méthodes internes
 
@@ -58,6 +58,7 @@ public static class PersistanceReportHelper
     /// </summary>
     private static void RemovePropertySpecifique(GroupePersistantDico gp)
     {
+#if AUTRE_VERSION_REPORT
         //IsFiltreUtilisateur
         if (gp.Contains(Persistance.Constante.Constante.STRINGISFILTREUTILISATEUR))
         {
@@ -198,6 +199,7 @@ public static class PersistanceReportHelper
         {
             gp.Remove(Fabrique.ConstantePersistance.ConstanteProprieteCarteMonde.STRINGSTYLEREPRESENTATIONCARTE);
         }
+#endif
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ namespace MyBuilder.BI.Persistance.Interface;
 /// Reads and writes report definitions as comment text. Parsing returns the group together with a
 /// flag.
 /// </summary>
-public interface IPersistanceReport
+public partial interface IPersistanceReport
 {
     #region Fabrique
 
