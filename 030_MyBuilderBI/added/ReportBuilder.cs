@@ -67,5 +67,13 @@ namespace MyBuilder.BI.BI.Classe
 
         /// <summary>Un report d'un projet distant (ManagerProjetRemote) n'a pas les formats prédéfinis du poste.</summary>
         public bool IsRemote() => ManagerReport is ManagerProjetRemote;
+
+        /// <summary>
+        /// Les reports dont le report dépend (ceux d'un multi-report, lus par ReportExecutionCellule), chacun comme un
+        /// report chargé, sans cellule.
+        /// </summary>
+        public IEnumerable<ReportExecutionCellule> GetInfoReports() => IsMultiReport
+            ? SousReportList.OfType<ReportBuilder>().Select(sousReport => new ReportExecutionCellule(sousReport, null))
+            : Enumerable.Empty<ReportExecutionCellule>();
     }
 }

@@ -42,6 +42,18 @@ namespace MyBuilder.BI.BI.Helper
         }
 
         /// <summary>
+        /// Les groupes des sous-reports d'un report enregistré (ReportExecutionCellule les décrit sans charger le
+        /// report) : ceux que EnumererGroupChargerSousReport lit, laissés dans le groupe.
+        /// </summary>
+        internal static IEnumerable<GroupePersistantDico> GetListGroupeReportDepuisTableurBIV6(GroupePersistantDico groupeDico, bool isChargerDepuisGray)
+        {
+            for (var i = 0; groupeDico.GetDonnee(ConstantePersistance.CLE_SUB_REPORT + i.ToString(CultureInfo.InvariantCulture)) is GroupePersistantDico groupe; i++)
+            {
+                yield return groupe;
+            }
+        }
+
+        /// <summary>
         /// La source enregistrée dans le groupe d'un report (une seule).
         /// </summary>
         private static IEnumerable<RetourAvecErreur<SourceBase>> RecupererSourceDuReport(GroupePersistantDico groupePersitant, IManagerSource manager, bool isChargerDepuisGray)

@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.BI.Classe
 {
     using Engine.MyEnum;
-    using Helper;
+    using MyBuilder.BI.BI.Helper;
     using Interface;
     using MyCore.FW.Helper;
     using MyException.FW.Classe;
@@ -18,7 +18,7 @@ namespace MyBuilder.BI.BI.Classe
     /// persisted group read without loading; every accessor branches on IsCharged to pick one of
     /// the two.
     /// </summary>
-    public sealed class ReportExecutionCellule
+    public sealed partial class ReportExecutionCellule
     {
         private bool _isCharged;
 
@@ -73,7 +73,9 @@ namespace MyBuilder.BI.BI.Classe
             SetIsCharged(true);
         }
         
+#if AUTRE_VERSION_REPORT
         internal bool IsVisualReport() { return ReportExecutableBase.IsVisualReport(TypeReport(), TitreReport()); }
+#endif
         
         public string TitreReport()
         {
@@ -88,7 +90,7 @@ namespace MyBuilder.BI.BI.Classe
             if (IsCharged)
                 return ReportCharged.TypeReport;
             else
-                return GroupeReport.Item1.GetPropriete("Type", "TypeReport", EnumTypeReport.Aucun, StructureTableau.ConvertEnumTypeReportGrey);
+                return GroupeReport.Item1.GetPropriete("TypeReport", default(EnumTypeReport));
         }
 
         public bool IsMultiReport()
@@ -191,7 +193,7 @@ namespace MyBuilder.BI.BI.Classe
             if (IsCharged)
                 return Tuple.Create<IModeleSource, IDossierPublied, SourceReportBase>(ReportCharged.Modele, ReportCharged.DossierPublied, ReportCharged.Source);
 
-            return ReportHelper.GetModeleDossierSourceReportDepuisTableurBI(GroupeReport.Item1, manager, GroupeReport.Item2, null, isChargerModele);
+            return ReportHelper.RecupererSourceDuReport(GroupeReport.Item1, manager, GroupeReport.Item2, null, isChargerModele);
         }
     }
 }

@@ -67,7 +67,7 @@ namespace MyBuilder.BI.BI.Helper
                 }
                 else if(report.IsMultiReport())
                 {
-                    nom = Traduction.rs_MultiReport + " , " + report.LibelleSousReports(manager);
+                    nom = Traduction.rs_MultiReport + " , " + report.GetDescriptionDependenceReport(manager);
                 }
             }
             return nom;

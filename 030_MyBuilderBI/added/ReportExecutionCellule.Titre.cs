@@ -1,0 +1,13 @@
+namespace MyBuilder.BI.BI.Classe
+{
+    /// <summary>
+    /// Le titre d'un report en cellule, tel que LibelleReportHelper le lit (écrit depuis son appel).
+    /// </summary>
+    public sealed partial class ReportExecutionCellule
+    {
+        /// <summary>
+        /// Le report a un titre à lui (non vide) : son libellé est ce titre plutôt que celui de son type.
+        /// </summary>
+        public bool IsTitreReportPersonnalise() => !string.IsNullOrEmpty(TitreReport());
+    }
+}
