@@ -118,7 +118,8 @@ internal sealed partial class DatabaseIterators
         }
         else
         {
-            targetWriter.SupprimerTable(nomTable, targetWriter.IsSupporteClePrimaire());
+            // The table may be missing: its drop raises no error.
+            targetWriter.SupprimerTable(nomTable, false);
             creation = targetWriter.CreerTable(nomTable);
         }
 
