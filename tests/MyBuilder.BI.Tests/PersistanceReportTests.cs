@@ -1,4 +1,6 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.Classe;
+using MyKernel.BI.BI.Classe;
 using MyBuilder.BI.Persistance.Classe;
 using MyBuilder.BI.Persistance.Fabrique;
 using MyBuilder.BI.Persistance.Helper;
@@ -11,6 +13,8 @@ namespace MyBuilder.BI.Tests
     /// <summary>
     /// The persistence of a report's table structure in a sheet comment (PersistanceReport, read by CommentaireReader).
     /// </summary>
+    // The report factory is registered once per process: the classes that register it do not run in parallel.
+    [Collection("FabriqueReport")]
     public class PersistanceReportTests
     {
         private static GroupePersistantDico Structure()
@@ -23,19 +27,23 @@ namespace MyBuilder.BI.Tests
         }
 
         [Fact]
-        public void LaStructureEcriteDansUnCommentaireSeRelitDepuisCeCommentaire()
+        public void UnReportEtSaStructureEcritsDansLeCommentaireDUneFeuilleSeRelisent()
         {
-            var persistance = FabriquePersistanceReport.Fabriquer();
+            ReportBuilder.InitialiserFabrique();
+            var manager = new ManagerProjetRemote(new List<Modele>(), null);
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
+            var structure = new StructureTableau { NombreColonne = 3, NombreLigne = 7 };
 
-            string commentaire = persistance.GenererCommentaire(Structure());
-            var retour = FabriqueReport.CreerStructureTableauFromCommentaire(commentaire);
+            string commentaire = PersistanceReportHelper.CommentaireReport(structure, report);
+            var retour = FabriqueReport.CreerReportEtStructureTableauFromCommentaire(commentaire, manager, null);
 
-            Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+            // The report's own properties are written by the generated persistence (not in the snapshot); the table
+            // structure's are read back, and the report is built for the manager's category.
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
             Assert.True(PersistanceReport.IsCommentaireTelbeZa(commentaire));
-            var structure = retour.Retour;
-            Assert.Equal(5, structure.NombreColonne);
-            Assert.Equal(10, structure.NombreLigne);
-            Assert.Equal("Ventes", structure.NomZone);
+            Assert.IsType<ReportBuilder>(retour.Retour.Item2);
+            Assert.Equal(3, retour.Retour.Item1.NombreColonne);
+            Assert.Equal(7, retour.Retour.Item1.NombreLigne);
         }
 
         [Fact]

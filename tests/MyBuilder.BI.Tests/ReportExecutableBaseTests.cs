@@ -7,6 +7,8 @@ using Xunit;
 
 namespace MyBuilder.BI.Tests
 {
+    // The report factory is registered once per process: the classes that register it do not run in parallel.
+    [Collection("FabriqueReport")]
     public class ReportExecutableBaseTests
     {
         [Fact]
