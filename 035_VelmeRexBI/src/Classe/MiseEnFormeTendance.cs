@@ -104,7 +104,9 @@ namespace VelmeRex.BI.Classe
     {
       if (!groupe.Contains("SelectedColorChart"))
         return;
+#if MIGRATION_COULEURS_V5
       this.Couleur = groupe.GetProprieteAndRemove<CouleurNuancier, IdentifiantCouleur>("SelectedColorChart", this._CouleurParDefaut, (Func<int, IdentifiantCouleur>) (index => ClasseHelper.GetNewInstanceByType<IdentifiantCouleur>()));
+#endif
     }
 
     public ICopyable CreerInstance() => (ICopyable) new MiseEnFormeTendance();

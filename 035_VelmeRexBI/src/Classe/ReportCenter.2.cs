@@ -28,8 +28,7 @@ namespace VelmeRex.BI.Classe
     /// <summary>
     ///     Report supportant pour le moment l'exécution dans les objets métiers
     /// </summary>
-    [ClasseAutomatized(HasPreEnregistrer = true, HasPostCharger = true, HasPostInitialiser = true, HasPreCopy = true, CopyAccepteBase = typeof(ReportExecutableBase))]
-    public class ReportCenter
+    public partial class ReportCenter
         : ReportExecutableBase, IGenerateurIdentifiant<ReportCenter>, ISousReportKPI
     {
         /// <summary>

@@ -32,6 +32,7 @@ using MyKernel.BI.BI.Condition;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Execution.Helper;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
@@ -53,7 +54,7 @@ namespace VelmeRex.BI.Classe
 
 		public static void InitialiserFabriqueCenter()
 		{
-			FabriqueReportAndCo.Initialiser(EnumCategorieReport.Center,
+			FabriqueReportAndCo.Initialiser(EnumCategorieReport.ReportCenter,
 				(managerReport, identifiantLangue) => new ReportCenter(managerReport, identifiantLangue));
 		}
 
@@ -68,7 +69,7 @@ namespace VelmeRex.BI.Classe
 
 		public override ICopyable CreerInstance()
 		{
-			return new ReportCenter(ManagerReport, _IdentifiantLangueProjetEnCours);
+			return new ReportCenter(ManagerReport, IdentifiantLangueProjetEnCours);
 		}
 
 		//--------------------------------------------------------
@@ -177,6 +178,7 @@ namespace VelmeRex.BI.Classe
 			return this.FiltreHaving;
 		}
 
+#if DASHBOARD_CENTER
 		public ReportCenter Cloner(Dashboard dashboard)
 		{
 			ReportCenter report = this.Cloner<ReportCenter>();
@@ -191,12 +193,14 @@ namespace VelmeRex.BI.Classe
 			
 			return report;
 		}
+#endif
 
 		internal void AddRelatedReport(string idReport)
 		{
 			IdRelatedReports.Add(idReport);
 		}
 
+#if DASHBOARD_CENTER
 		public void OwnerChargementFini(Dashboard dashboard)
 		{
 			// Identifiers saved with the report are resolved once the owning dashboard has
@@ -218,6 +222,7 @@ namespace VelmeRex.BI.Classe
 				IdRelatedReports.Clear();
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Matches by reference first and then by identifier, so a clone that carries the same
@@ -238,6 +243,7 @@ namespace VelmeRex.BI.Classe
 			return FillRelatedReports;
 		}
 
+#if MAITRE_DETAIL_EVALUATION
 		public void AjouterReportAssocie(ReportCenter report)
 		{
 			// A report is added only if every association check succeeds. Adding the same instance
@@ -255,6 +261,7 @@ namespace VelmeRex.BI.Classe
 				FillRelatedReports.Add(report);
 			}
 		}
+#endif
 
 		public void RetirerReportAssocie(ReportCenter report)
 		{
@@ -266,6 +273,7 @@ namespace VelmeRex.BI.Classe
 			FillRelatedReports.Clear();
 		}
 
+#if DASHBOARD_CENTER
 		public void SetConditionsDuReport(Dashboard dashboard)
 		{
 			// Conditions are found from the condition's side: a condition report applies when this
@@ -324,7 +332,9 @@ namespace VelmeRex.BI.Classe
 				}
 			}
 		}
+#endif
 
+#if MASQUE_AUTRE_VERSION
 		/// <summary>
 		/// Reassigns masks after loading. A text mask on a date or hour field becomes a field mask
 		/// for discrete values and a date or hour numeric mask otherwise. Most other kinds are
@@ -392,6 +402,7 @@ namespace VelmeRex.BI.Classe
 					break;
 			}
 		}
+#endif
 
 		public Champ? GetChampCondition()
 		{
@@ -412,12 +423,14 @@ namespace VelmeRex.BI.Classe
 				
 				// This is an error when the project source no longer contains a model with the
 				// report's model identifier.
+#if PERSISTANCE_PROJET_CLIENT
 				if (Source is SourceReportProjetBuilder && DossierPublied is DossierPublied && Modele != null &&
 				    (((SourceReportProjetBuilder)Source).SourceProjet).Modeles
 				    .All(x => x.Id.Id != Modele.Identifiant))
 				{
 					return true;
 				}
+#endif
 				
 				return !IsMultiReport && Source is SourceMultiReport && Modele is ModeleMultiReport;
 			}
@@ -425,7 +438,7 @@ namespace VelmeRex.BI.Classe
 
 		public override EnumCategorieChampReport GetCategorieChampReport()
 		{
-			return EnumCategorieChampReport.Rapport;
+			return EnumCategorieChampReport.ChampReport;
 		}
 
 		private void PreEnregistrer(EnumEnregistrerArgs args)
@@ -437,10 +450,12 @@ namespace VelmeRex.BI.Classe
 
 		private RetourAvecListErreur PostCharger()
 		{
+#if MASQUE_AUTRE_VERSION
 			foreach (ChampReport champReport in GetChamps())
 			{
 				AdapterMasqueAffichage(champReport);
 			}
+#endif
 
 			if (TypeReport.IsIn(EnumTypeReport.Liste, EnumTypeReport.ListeDeroulante))
 			{

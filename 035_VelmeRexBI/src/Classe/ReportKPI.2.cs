@@ -27,8 +27,7 @@ namespace VelmeRex.BI.Classe
     /// <summary>
     ///     Report de KPI
     /// </summary>
-    [ClasseAutomatized(Cle = "ReportKPI", HasPostCharger = true, HasPreCharger=true, HasPostInitialiser = true)]
-    public sealed class ReportKPI : ReportCenter, IReportKPI
+    public sealed partial class ReportKPI : ReportCenter, IReportKPI
     {
         /// <summary>
         /// Permet d'énumérer de manière récursive tous les reports du RD, de ses SD et de ses TD

@@ -34,7 +34,7 @@ using MyTranslation.FW;
 namespace VelmeRex.BI.Classe
 {
     [ClasseAutomatized(Cle = ReportKPI.CLE_REPORT_KPI, HasPostCharger = true, HasPreCharger = true, HasPostInitialiser = true)]
-    public sealed class ReportKPI : ReportCenter, IReportKPI
+    public sealed partial class ReportKPI : ReportCenter, IReportKPI
     {
         #region Constructeurs
 
@@ -51,7 +51,7 @@ namespace VelmeRex.BI.Classe
 
         public override ICopyable CreerInstance()
         {
-            return new ReportKPI(ManagerReport, _IdentifiantLangueProjetEnCours);
+            return new ReportKPI(ManagerReport, IdentifiantLangueProjetEnCours);
         }
 
         #endregion
@@ -94,7 +94,7 @@ namespace VelmeRex.BI.Classe
         #endregion
 
         #region EnumCustom
-        [ProprieteAutomatized(Cle = "TypeReport", ValeurParDefaut = EnumTypeReport.KpiPresentation, IsToujoursEnregistrer = true, IsChargerSiPropExiste = true)]
+        [ProprieteAutomatized(Cle = "TypeReport", ValeurParDefaut = EnumTypeReport.KPI, IsToujoursEnregistrer = true, IsChargerSiPropExiste = true)]
         public override EnumTypeReport TypeReport { get; set; }
         #endregion
 
@@ -131,7 +131,7 @@ namespace VelmeRex.BI.Classe
         /// </summary>
         public IMyIndex<ChampReport> GetChampValeurPrincipale()
         {
-            return ReportPrincipal.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Item == null || (!i.Item.EstChampDeRemplissage() && i.Item.NomAgregat != null));
+            return ReportPrincipal.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || (!i.Element.EstChampDeRemplissage() && i.Element.NomAgregat != null));
         }
 
         public IMyIndex<IChampKPI> GetChampKPIValeurPrincipale()
@@ -146,13 +146,13 @@ namespace VelmeRex.BI.Classe
 
         public bool TryGetChampValeurSecondaire(out IMyIndex<IChampKPI> retour)
         {
-            retour = ReportSecondaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Item == null || (!i.Item.EstChampDeRemplissage() && i.Item.NomAgregat != null));
+            retour = ReportSecondaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || (!i.Element.EstChampDeRemplissage() && i.Element.NomAgregat != null));
             return retour != null;
         }
 
         public bool TryGetChampReportValeurSecondaire(out IMyIndex<ChampReport> retour)
         {
-            retour = ReportSecondaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Item == null || (!i.Item.EstChampDeRemplissage() && i.Item.NomAgregat != null));
+            retour = ReportSecondaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || (!i.Element.EstChampDeRemplissage() && i.Element.NomAgregat != null));
             return retour != null;
         }
 
@@ -163,13 +163,13 @@ namespace VelmeRex.BI.Classe
 
         public bool TryGetChampValeurTertiaire(out IMyIndex<IChampKPI> retour)
         {
-            retour = ReportTertiaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Item == null || (!i.Item.EstChampDeRemplissage() && i.Item.NomAgregat != null));
+            retour = ReportTertiaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || (!i.Element.EstChampDeRemplissage() && i.Element.NomAgregat != null));
             return retour != null;
         }
 
         public bool TryGetChampReportValeurTertiaire(out IMyIndex<ChampReport> retour)
         {
-            retour = ReportTertiaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Item == null || (!i.Item.EstChampDeRemplissage() && i.Item.NomAgregat != null));
+            retour = ReportTertiaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || (!i.Element.EstChampDeRemplissage() && i.Element.NomAgregat != null));
             return retour != null;
         }
 
@@ -240,12 +240,14 @@ namespace VelmeRex.BI.Classe
         /// Clone first, then point the clone's own tree at the given dashboard. ReportKPI derives
         /// from ReportCenter, so OfType keeps the tile itself as well as its sub-reports.
         /// </summary>
+#if DASHBOARD_CENTER
         public ReportKPI ClonerKPI(Dashboard dashboard)
         {
             var retour = this.Cloner();
             retour.GetReportEtSousReports().OfType<ReportCenter>().ForEach(r => r.DossierPublied = dashboard);
             return retour;
         }
+#endif
 
         /// <summary>
         /// Unlike the page filters, execution fills the filters of all three slots, whether or not
@@ -420,10 +422,12 @@ namespace VelmeRex.BI.Classe
         #region Methodes
         #region public
 
+#if CATEGORIE_CHAMP_KPI
         public override EnumCategorieChampReport GetCategorieChampReport()
         {
             return EnumCategorieChampReport.Kpi;
         }
+#endif
 
         internal void ModifierValeurChoixUiUnregisteredValues()
         {
@@ -442,6 +446,7 @@ namespace VelmeRex.BI.Classe
             }
         }
 
+#if MIGRATION_COULEURS_V5
         #region Coulour
 
         /// <summary>
@@ -537,6 +542,7 @@ namespace VelmeRex.BI.Classe
             }
         }
         #endregion
+#endif
 
         #region Définition des méthodes de sérialisation
 
@@ -639,7 +645,7 @@ namespace VelmeRex.BI.Classe
             ReportSecondaire = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, ManagerReport, string.Empty);
             ReportTertiaire = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, ManagerReport, string.Empty);
             ChoixAlerte = EnumChoixAlerte.IndicateurPrincipal;
-            TypeReport = EnumTypeReport.KpiPresentation;
+            TypeReport = EnumTypeReport.KPI;
             CouleurDeFond = new CouleurNuancier(EnumTypeCouleur.Complementaire, 0, 100);
             CouleursComplementairesCouleurDeFond = new List<CouleurTheme>();
 

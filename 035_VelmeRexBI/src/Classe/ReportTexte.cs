@@ -36,8 +36,8 @@ namespace VelmeRex.BI.Classe
 
         public static void InitialiserFabriqueTexte()
         {
-            FabriqueReportAndCo.Initialiser(EnumCategorieReport.Texte,
-                                            (managerReport, nomGetReport) => ReportHelper.GetReport(managerReport, nomGetReport));
+            FabriqueReportAndCo.Initialiser(EnumCategorieReport.ReportTexte,
+                                            (managerReport, nomGetReport) => new ReportTexte());
         }
 
 
@@ -54,7 +54,7 @@ namespace VelmeRex.BI.Classe
         }
 
 
-        [ProprieteAutomatizedAttribute(Cle = "TypeReport", ValeurParDefaut = EnumTypeReport.Texte, IsToujoursEnregistrer = true, IsChargerSiPropExiste = true)]
+        [ProprieteAutomatizedAttribute(Cle = "TypeReport", ValeurParDefaut = EnumTypeReport.Titre, IsToujoursEnregistrer = true, IsChargerSiPropExiste = true)]
         public override EnumTypeReport TypeReport { get; set; }
 
         [ProprieteAutomatizedAttribute(Cle = "HasTitreReport", ValeurParDefaut = false)]
@@ -107,8 +107,10 @@ namespace VelmeRex.BI.Classe
             if (!baseCharger.IsOperationReussie) { return baseCharger; }
             // Colour migration runs before the regular properties are read; if it fails, its
             // errors are returned and HTML, title format and colour keep their initialised values.
+#if MIGRATION_COULEURS_V5
             var retourAvecErreurBase = this.CustomChargerMigrationCouleurReport(groupe, args, isChargerDepuisGray);
             if (!retourAvecErreurBase.IsOperationReussie) { resultat.Add(retourAvecErreurBase); return resultat; }
+#endif
 
             // TypeReport is only overwritten when the key is present, so a group without it keeps
             // Texte from Initialiser.
@@ -178,7 +180,7 @@ namespace VelmeRex.BI.Classe
         protected override void Initialiser()
         {
             base.Initialiser();
-            this.TypeReport = EnumTypeReport.Texte;
+            this.TypeReport = EnumTypeReport.Titre;
             this.HasTitre = false;
             this.FormatTitre = new FormatTitre();
             this.TitreReport = new TexteFormule();

@@ -18,12 +18,13 @@ namespace VelmeRex.BI.Helper
 {
     public static class ReportCenterHelper
     {
+#if AUTRE_VERSION_CHAMP
         /// <summary>
         /// Builds a KPI report from an ordinary report. For a multi-report, the first sub-report
         /// supplies source, folder and model, so an empty sub-report list makes First() throw.
         /// Fields, thresholds, links and filters are copied only when isRemplacerChamp is true.
         /// </summary>
-        public static ReportKPI ConvertirReportEnKPI(ManagerProjetBuilderBase managerReport, ReportExecutableBase report, bool isRemplacerChamp)
+        public static ReportKPI ConvertirReportEnKPI(IManagerReport managerReport, ReportExecutableBase report, bool isRemplacerChamp)
         {
             bool isMultiReport = report.IsMultiReport;
             ReportExecutableBase firstReport = isMultiReport ? report.SousReportList.First() : report;
@@ -84,15 +85,16 @@ namespace VelmeRex.BI.Helper
 
             return reportKpi;
         }
+#endif
 
         /// <summary>
         /// Creates the KPI with its three translated parts, gives each a generated identifier, then
         /// attaches the source to the KPI itself.
         /// </summary>
-        private static ReportKPI CreerReportKpi(ManagerProjetBuilderBase managerReport, string identifiantLangue, SourceReportBase source, IDossierPublied dossier, IModeleSource modele)
+        private static ReportKPI CreerReportKpi(IManagerReport managerReport, string identifiantLangue, SourceReportBase source, IDossierPublied dossier, IModeleSource modele)
         {
             ReportKPI reportKpi = FabriqueReportAndCo.Fabriquer<ReportKPI>(managerReport, identifiantLangue, "");
-            reportKpi.TypeReport = EnumTypeReport.ReportKPI;
+            reportKpi.TypeReport = EnumTypeReport.KPI;
             reportKpi.ReportPrincipal.Nom = Traduction.rs_IndicateurPrincipal;
             reportKpi.ReportSecondaire.Nom = Traduction.rs_IndicateurDeComparaison;
             reportKpi.ReportTertiaire.Nom = Traduction.rs_IndicateurDeComparaison2;
@@ -112,7 +114,7 @@ namespace VelmeRex.BI.Helper
         {
             foreach (var report in reports)
             {
-                report.TypeReport = EnumTypeReport.ReportKPI;
+                report.TypeReport = EnumTypeReport.KPI;
                 report.DossierPublied = dossier;
                 report.Modele = modele;
                 report.AffecterSource(source);

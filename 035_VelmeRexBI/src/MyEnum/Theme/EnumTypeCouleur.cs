@@ -10,7 +10,7 @@ public enum EnumTypeCouleur
     Independante
 }
 
-public static class EnumTypeCouleurHelper
+public static partial class EnumTypeCouleurHelper
 {
     /// <summary>
     /// Translated label for a colour type; an undefined value throws.
