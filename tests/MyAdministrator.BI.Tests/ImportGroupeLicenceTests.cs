@@ -143,5 +143,42 @@ namespace MyAdministrator.BI.Tests
             Assert.False(retour.IsOperationReussie);
             Assert.Equal(3, retour.Erreurs.Count);
         }
+        [Fact]
+        public void GroupeNommeDeuxFoisAuxCassesPresEstSignaleUneFois()
+        {
+            FournisseurIdentite((nom, _) => nom switch
+            {
+                "VerifierExistenceGroupes" => new RetourAvecListErreur(),
+                "GetInfosGroupesByNoms" => new RetourAvecErreurIdentityProvider<List<InfoGroupeIdentityProvider>>([GroupeVentes], true),
+                _ => null
+            });
+            var (import, _, _) = Import((_, _) => null);
+
+            RetourAvecListErreur retour = import.VerifierEtTransformerLignes(LireCsv("Ventes;x;;;;;", "VENTES;;x;;;;", "ventes;;;x;;;"));
+
+            Assert.False(retour.IsOperationReussie);
+            // The second spelling met is the one named, once, however many times the group comes back.
+            Assert.Equal(string.Format(MyTranslation.FW.Traduction.rs_NomGroupeXApparaitPlusieursFoisDansFichierImported, "VENTES"), Assert.Single(retour.Erreurs).MessageErreur);
+        }
+
+        [Fact]
+        public void GroupeRefuseParLeServeurNEstNiAjouteNiLicencie()
+        {
+            var fournisseur = FournisseurIdentite((nom, _) => nom switch
+            {
+                "VerifierExistenceGroupes" => new RetourAvecListErreur(),
+                "GetInfosGroupesByNoms" => new RetourAvecErreurIdentityProvider<List<InfoGroupeIdentityProvider>>([GroupeVentes], true),
+                _ => null
+            });
+            var (import, compte, serveur) = Import((nom, _) => nom == "AjouterGroupe" ? new RetourAvecErreur<int>(0, false, "groupe refusé") : null);
+
+            Assert.True(import.VerifierEtTransformerLignes(LireCsv("Ventes;x;;;;;")).IsOperationReussie);
+            var retour = import.Importer();
+
+            Assert.Empty(compte.Groupes);
+            Assert.Equal(0, retour.Retour.Item5[(EnumLicence.Manager, true)]);
+            Assert.DoesNotContain(serveur.Appels, a => a.Nom == "ModifierLicenceGroupe");
+            Assert.DoesNotContain(fournisseur.Appels, a => a.Nom == "GetInfosUtilisateursBySidGroupe");
+        }
     }
 }
