@@ -21,7 +21,7 @@ namespace MyData.BI.Classe
     /// Objet représentant le projet en mémoire ou serialisé
     /// </summary>
     [ClasseAutomatized(Cle = "Project", HasPostCharger = true)]
-    public class ProjetData : Projet, IProjetProgrammation
+    public partial class ProjetData : Projet, IProjetProgrammation
     {
         #region Constructeurs
 

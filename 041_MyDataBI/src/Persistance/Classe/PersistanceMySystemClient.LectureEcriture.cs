@@ -34,6 +34,7 @@ using System.Collections;
 namespace MyData.BI.Persistance.Classe {
     public partial class PersistanceMySystemClientLectureEcriture : PersistanceMySystemClientProgramation
     {
+#if NOYAU_AUTRE_VERSION
         /// <summary>
         /// Swaps the duplicate's own tables (those without SousModele) for the origin's tables
         /// while keeping the removed tables' source fields.
@@ -149,6 +150,7 @@ namespace MyData.BI.Persistance.Classe {
                 }
             }
         }
+#endif
 
 
         /// <summary>
@@ -168,15 +170,15 @@ namespace MyData.BI.Persistance.Classe {
             {
                 if (aListChampDest.GetByNomSQL(aChampDestination.NomSQL) != null)
                 {
-                    aNomSQLCalculer = GenerateurNomSQL.GenererNomSQL(aChampDestination.NomSQL, aListNomSQL);
+                    aNomSQLCalculer = GenerateurNomSQL.GenererNomSQL(aChampDestination.NomSQL, aListNomSQL, -1);
                     // Every model using the origin is loaded, and its DW tables built on the
                     // origin are renamed to match.
                     foreach (var aModeleUtilisant in aProjetRef.GetModelesUtlisant(aModeleOrigine))
                     {
 
-                        ChargerModeleEtConnexion(aModeleUtilisant, false);
+                        ChargerModeleEtConnexion(aModeleUtilisant, false, true);
 
-                        aListTableDW = aModeleUtilisant.Tables.OfType<TableDW>().Where(x => x.SousModele == aModeleOrigine);
+                        aListTableDW = aModeleUtilisant.Tables.OfType<TableDW>().Where(x => x.ModeleSource == aModeleOrigine);
                         foreach (var aTable in aListTableDW)
                         {
                             // Dependent fields are matched by the old NomSQL. They must be renamed
@@ -198,12 +200,12 @@ namespace MyData.BI.Persistance.Classe {
                 {
                     // The new name is the old name followed by the translated override suffix,
                     // made unique against the duplicate's names.
-                    aNouveauNom = GenerateurNomSQL.NomUnique(aChampDestination.Nom + " " + MyTranslation.FW.Traduction.rs_Surcharge, aListNom);
+                    aNouveauNom = GenerateurNomSQL.NomUnique(aChampDestination.Nom + " " + MyTranslation.FW.Traduction.rs_Surcharge, aListNom, -1);
                     foreach (var aModeleUtilisant in aProjetRef.GetModelesUtlisant(aModeleOrigine))
                     {
-                        ChargerModeleEtConnexion(aModeleUtilisant, false);
+                        ChargerModeleEtConnexion(aModeleUtilisant, false, true);
 
-                        aListTableDW = aModeleUtilisant.Tables.OfType<TableDW>().Where(x => x.SousModele == aModeleOrigine);
+                        aListTableDW = aModeleUtilisant.Tables.OfType<TableDW>().Where(x => x.ModeleSource == aModeleOrigine);
                         foreach (var aTable in aListTableDW)
                         {
                             // The lookup uses the field's current NomSQL, which the block above
@@ -248,6 +250,7 @@ namespace MyData.BI.Persistance.Classe {
             }
         }
 
+#if NOYAU_AUTRE_VERSION
         private IRetourAvecErreur AjouterItemSousDossierSurServeurAvecVerificationProjet( ProjetData aProjetRef, ItemProjetBase aItemDupplique, Dossier aDossierParent, EnumLangue aLangue)
         {
             if (aItemDupplique.ItemProjetType == EnumItemProjetType.Modele)
@@ -299,7 +302,9 @@ namespace MyData.BI.Persistance.Classe {
             }
             return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
         }
+#endif
 
+#if NOYAU_AUTRE_VERSION
         private IRetourAvecErreur AjouterItemSurServeurAvecVerificationProjet(ProjetData aProjetRef, Modele aItemDupplique, EnumLangue aLangue)
         {
             var aConnexionBaseParent = aItemDupplique.GetConnexionBaseDeDonneeParent();
@@ -366,7 +371,9 @@ namespace MyData.BI.Persistance.Classe {
             }
             return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
         }
+#endif
 
+#if NOYAU_AUTRE_VERSION
         private IRetourAvecErreur EnvoyerModeleCommeModeleSurcharger(
             Modele aModeleOrigine,
             ProjetData aProjetRef,
@@ -484,5 +491,6 @@ namespace MyData.BI.Persistance.Classe {
 
             return ret;
         }
+#endif
     }
 }

@@ -21,6 +21,7 @@ namespace MyData.BI.Persistance.Classe
 
    public partial class PersistanceMySystemClientLectureEcriture : PersistanceMySystemClientProgramation
    {
+#if NOYAU_AUTRE_VERSION
       private IRetourAvecErreur ChargerProgrammeModele(Modele modele, ProjetData projet)
       {
          RetourAvecErreur<GroupePersistantBinaire> reponseChargement = _ServicePersistanceMySystem.ChargerModele(modele.GetPathDossier(), modele.Nom, 0);
@@ -66,7 +67,9 @@ namespace MyData.BI.Persistance.Classe
          // error.
          return reponseChargement;
       }
+#endif
 
+#if NOYAU_AUTRE_VERSION
       private static void NormaliserTablesSql(IEnumerable<Table> tables, ConnexionBaseDeDonnee connexion)
       {
          // Pour déterminer si nous allons remplacer des noms de table
@@ -101,7 +104,9 @@ namespace MyData.BI.Persistance.Classe
             }
          }
       }
+#endif
 
+#if NOYAU_AUTRE_VERSION
       private IRetourAvecErreur ChargerDictionnairesProjet(ProjetData projet)
       {
          List<ValeurDictionnaire> valeurDicos = new List<ValeurDictionnaire>();
@@ -130,6 +135,7 @@ namespace MyData.BI.Persistance.Classe
          projet.ImporterValeursDico(valeurDicos);
          return RetourAvecErreur.OperationReussie;
       }
+#endif
 
       private static void ReinitialiserZoom(Modele modele)
       {
@@ -220,6 +226,7 @@ namespace MyData.BI.Persistance.Classe
          return RetourAvecErreur.OperationReussie;
       }
 
+#if NOYAU_AUTRE_VERSION
       /// <inheritdoc/>
       protected RetourAvecErreur ImporterItemsProjet(ProjetData projet, IReadOnlyList<ItemProjetBase> itemsProjetAImporter, IEnumerable<TableCorrespondance> tableCorrespondancesAImporter, EnumLangue langueParDefaut)
       {
@@ -319,7 +326,9 @@ namespace MyData.BI.Persistance.Classe
 
          return RetourAvecErreur.OperationReussie;
       }
+#endif
 
+#if NOYAU_AUTRE_VERSION
       internal static List<ItemProjetBase> OrdonnerItemsProjet(IEnumerable<ItemProjetBase> items)
       {
          List<ItemProjetBase> itemProjets = items.EnumererArbreItemProjet().ToList();
@@ -353,5 +362,6 @@ namespace MyData.BI.Persistance.Classe
          items2.OfType<Dossier>().ForEach(x => x.Parent = items2.OfType<Dossier>().FirstOrDefault(y => y.Identifiant == x.ParentIdentifiant));
          return items2;
       }
+#endif
    }
 }

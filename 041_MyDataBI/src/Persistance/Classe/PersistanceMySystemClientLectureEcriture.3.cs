@@ -32,6 +32,7 @@ namespace MyData.BI.Persistance.Classe
 
 		#region Méthodes privées sauvegarder projet
 
+#if NOYAU_AUTRE_VERSION
 		private RetourAvecErreur MergeTableCorrespondances(ProjetData projet, IReadOnlyList<ItemProjetBase> listeAllItemProjet, IEnumerable<TableCorrespondance> listeTableCorrespondanceAEnregistrer)
 		{
 			foreach (TableCorrespondance tableCorrespondance in listeTableCorrespondanceAEnregistrer)
@@ -105,12 +106,14 @@ namespace MyData.BI.Persistance.Classe
 
 			return RetourAvecErreur.OperationReussie;
 		}
+#endif
 
 		private static void SynchronizeTableFields(Modele modele, TableDW tableDw, IEnumerable<ChampBase> champsRenommer)
 		{
 			ModeleHelper.SychroniserChampsTable(modele, tableDw, tableDw.Champs.ToList(), champsRenommer.ToList());
 		}
 
+#if NOYAU_AUTRE_VERSION
 		private static void ApplyModeleSource(Modele modele, TableDW table, Modele modeleSource)
 		{
 			table.SetLienModeleSource(modeleSource);
@@ -137,7 +140,9 @@ namespace MyData.BI.Persistance.Classe
 				}
 			}
 		}
+#endif
 
+#if NOYAU_AUTRE_VERSION
 		public RetourAvecErreur ImporterFichierSource(ConfigurationMySystemBase configuration, ModeleFichier modele, string nomProjet, string identifiantImport)
 		{
 			AccesLocal accesLocal = modele.Configuration.AccesFichier as AccesLocal;
@@ -206,6 +211,7 @@ namespace MyData.BI.Persistance.Classe
 
 			return RetourAvecErreur.OperationReussie;
 		}
+#endif
 		#endregion Méthodes privées sauvegarder projet
 
 		#region méthodes copier Projet
@@ -224,6 +230,7 @@ namespace MyData.BI.Persistance.Classe
 			}
 		}
 
+#if NOYAU_AUTRE_VERSION
 		private IRetourAvecErreur ImporterItemProjet(ProjetData projetSource, ItemProjetBase itemACopier, EnumLangue langue)
 		{
 			Dossier dossierParent = null;
@@ -301,7 +308,9 @@ namespace MyData.BI.Persistance.Classe
 
 			return ApplyItemProjet(projetSource, itemACopier, itemDestinationSys, dossierParent, langue);
 		}
+#endif
 
+#if NOYAU_AUTRE_VERSION
 		private IRetourAvecErreur ApplyItemProjet(ProjetData projetSource, ItemProjetBase itemSource, ItemProjetBase itemDestination, Dossier dossierParent, EnumLangue langue)
 		{
 			IRetourAvecErreur retour = RetourAvecErreur.OperationReussie;
@@ -345,7 +354,9 @@ namespace MyData.BI.Persistance.Classe
 
 			return retour;
 		}
+#endif
 
+#if NOYAU_AUTRE_VERSION
 		private IRetourAvecErreur ApplyDossier(ProjetData projetSource, Dossier dossierSource, Dossier dossierDestination, Dossier dossierParent, EnumLangue langue)
 		{
 			if (dossierDestination.Nom != dossierSource.Nom)
@@ -421,7 +432,9 @@ namespace MyData.BI.Persistance.Classe
 
 			return retour;
 		}
+#endif
 
+#if NOYAU_AUTRE_VERSION
 		/// <summary>
 		/// Modifie les paramètres du modèle (en cône en relation avec l'item modèle du paquet d'installation)
 		/// </summary>
@@ -479,6 +492,7 @@ namespace MyData.BI.Persistance.Classe
 			// validated.
 			return _ServicePersistanceMySystem.SupprimerModele(identifiantModeleDestinationSauvegarde, dossierParentSauvegarde?.Identifiant, cheminDossierParentSauvegarde, nomModeleDestinationSauvegarde, modeleDestination.InfoExtension.Heritage.GetNiveauHeritage(), this.Jeton, true);
 		}
+#endif
 
 		private static void CopyModeleKeepEtlFlag(Modele modeleSource, Modele modeleDestination)
 		{

@@ -12,6 +12,7 @@ namespace MyData.BI.Persistance.Classe
 {
     public partial class PersistanceMySystemClientLectureEcriture : PersistanceMySystemClientProgramation
     {
+#if NOYAU_AUTRE_VERSION
         /// <summary>
         /// Copies every setting of source into target when a model is imported over an existing
         /// one. Source is altered along the way: heritage levels of its rights and ETL settings are
@@ -301,7 +302,9 @@ namespace MyData.BI.Persistance.Classe
 
             target.InfoExtension.IsCreeParClient = false;
         }
+#endif
 
+#if NOYAU_AUTRE_VERSION
         /// <summary>
         /// Replaces the HAVING tree with a clone of the source tree. Filters already in target,
         /// except the one with no parent, are reinserted at the front of their former group, or at
@@ -379,7 +382,9 @@ namespace MyData.BI.Persistance.Classe
                 target.ReAffecterChampFiltre(filtre);
             }
         }
+#endif
 
+#if NOYAU_AUTRE_VERSION
         /// <summary>
         /// Synchronise l'arbre des filtres :
         /// 1. Synchronise aussi les filtres verrouillés qui sont des filtres tronqués.
@@ -455,5 +460,6 @@ namespace MyData.BI.Persistance.Classe
 
             return oldItem;
         }
+#endif
     }
 }

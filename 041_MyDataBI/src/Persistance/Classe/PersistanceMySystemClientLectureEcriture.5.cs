@@ -22,6 +22,7 @@ namespace MyData.BI.Persistance.Classe
 {
     public partial class PersistanceMySystemClientLectureEcriture : PersistanceMySystemClientProgramation
     {
+#if NOYAU_AUTRE_VERSION
         /// <summary>
         /// Rebuilds the links, virtual links and queries of modeleTemp from modele, keeping only
         /// what still resolves against modeleTemp's own tables and fields.
@@ -107,7 +108,9 @@ namespace MyData.BI.Persistance.Classe
                 }
             }
         }
+#endif
 
+#if NOYAU_AUTRE_VERSION
         private static void CopyModeleChamps(Modele modele, Modele modeleTemp)
         {
             // The client's own fields are captured before ChampDestinations is cleared further
@@ -276,5 +279,6 @@ namespace MyData.BI.Persistance.Classe
                 }
             }
         }
+#endif
     }
 }

@@ -69,10 +69,10 @@ namespace MyData.BI.Persistance.Classe
             // models are appended to the existing folder with the same name. If the load returns
             // null, nothing is iterated and the call still succeeds.
             foreach (var serDossiersPublied in retGroupeAPush.Retour
-                                                ?.ToGroupePersistantList()
+                                                .ToGroupePersistantList()
                                                 .OfType<GroupePersistantDico>())
             {
-                var dossiersPublied = new DossierPublied(projetNormal: projet);
+                var dossiersPublied = new DossierPublied(projet, null);
                 dossiersPublied.Charger(serDossiersPublied);
 
                 var identifiantModelesAGarderModeleDataWareHouse =
@@ -150,13 +150,14 @@ namespace MyData.BI.Persistance.Classe
 
         public IRetourAvecErreur RenommerETL(string idEtl, string ancienNom, string nouveauNom)
         {
-            return _ServicePersistanceMySystem.RenommerETL(ancienNom: ancienNom, nouveauNom: nouveauNom, idItem: idEtl);
+            return _ServicePersistanceMySystem.RenommerETL(ancienNom: ancienNom, nouveauNom: nouveauNom, identifiant: idEtl);
         }
 
         #endregion
 
         #region Méthodes "ItemProjetBase"
 
+#if NOYAU_AUTRE_VERSION
         public IRetourAvecErreur AjouterItemProjet(ItemProjetBase item)
         {
             var groupeAEnvoyer = new GroupePersistantDico(item.Cle);
@@ -173,9 +174,11 @@ namespace MyData.BI.Persistance.Classe
                                                        groupeAEnvoyer.ToGroupePersistantBinaire(),
                                                        GroupePersistantBinaire.Empty);
         }
+#endif
 
         #endregion
 
+#if NOYAU_AUTRE_VERSION
         /// <summary>
         /// For each web-service file model, every inheritance level is read back before the model
         /// is deleted, because the stored data is gone once SupprimerItemProjet succeeds. The model
@@ -273,6 +276,7 @@ namespace MyData.BI.Persistance.Classe
 
             return RetourAvecErreur.OperationReussie;
         }
+#endif
 
         #region GetIsFicherConfigPresent
         

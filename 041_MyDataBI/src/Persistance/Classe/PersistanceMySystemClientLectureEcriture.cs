@@ -68,6 +68,7 @@ namespace MyData.BI.Persistance.Classe
       return new PersistanceMySystemClientLectureEcriture(callBack, configuration, jeton, isInitialiser);
     }
 
+#if NOYAU_AUTRE_VERSION
     /// <summary>
     /// Saves in a fixed order: project tree, lookup tables, dictionary, translations, project info,
     /// then publications if they changed. The first failure returns immediately, so later steps are
@@ -121,7 +122,9 @@ namespace MyData.BI.Persistance.Classe
 
       return RetourAvecErreur.OperationReussie;
     }
+#endif
 
+#if NOYAU_AUTRE_VERSION
     public RetourAvecErreur EnregistrerDictionnaire(ProjetData projet)
     {
       var groupeDico = new GroupePersistantDico(projet.Cle);
@@ -138,13 +141,16 @@ namespace MyData.BI.Persistance.Classe
 
       return RetourAvecErreur.OperationReussie;
     }
+#endif
 
+#if NOYAU_AUTRE_VERSION
     private RetourAvecErreur EnregistrerInternationalisation(Projet projet)
     {
       var groupeInternat = new GroupePersistantDico(ServiceInternationalisationBase.Cle);
       projet.InternationalisationProjet.Enregistrer(groupeInternat, EnumEnregistrerArgs.EnregistrementTournage);
       return _ServicePersistanceMySystem.EnregistrerProjectInternationalisation(groupeInternat.ToGroupePersistantBinaire());
     }
+#endif
 
     public IRetourAvecErreur EnregistrerProjet(Projet projet, bool isForcerEnregistrement, bool isEnregistrerAncetre = false)
     {
@@ -289,7 +295,7 @@ namespace MyData.BI.Persistance.Classe
         // with inheritance level 3, passes 0, 1, 2 and 3 store levels 3, 2, 1 and 0.
         var niveau = niveauEnregistre <= 0 ? modele.InfoExtension.Heritage.GetNiveauHeritage() : modele.InfoExtension.Heritage.GetNiveauHeritage() - niveauEnregistre;
 
-        RetourAvecErreur ret = _ServicePersistanceMySystem.EnregistrerModele(new ItemPersistantBinaire(modele.Identifiant, modele.Nom, modele.GetPathDossier(false), modele.Parent?.Identifiant, modele.Enregistrer(args)), droit, niveau, isForcerAncestor ? EnumTypeStockageFichier.Text : EnumTypeStockageFichier.Binaire, 
+        RetourAvecErreur ret = _ServicePersistanceMySystem.EnregistrerModele(new ItemPersistantBinaire(modele.Identifiant, modele.Nom, modele.GetPathDossier(false), modele.Parent?.Identifiant, modele.Enregistrer(args)), droit, niveau, isForcerAncestor ? EnumTypeStockageFichier.XML : EnumTypeStockageFichier.Binaire, 
                                                                                Jeton, isEnregistrerAncetre);
         if (!ret.IsOperationReussie)
         {
@@ -340,6 +346,7 @@ namespace MyData.BI.Persistance.Classe
       return _ServicePersistanceMySystem.RenommerTableCorrespondance(table.Nom, nouveauNom, Jeton);
     }
 
+#if NOYAU_AUTRE_VERSION
     protected RetourAvecErreur EnregistrerTableCorrespondance(bool isPrevenirAutreUsers, TableCorrespondance table)
     {
       RetourAvecErreur ret = _ServicePersistanceMySystem.EnregistrerTableCorrespondance(isPrevenirAutreUsers, table.Nom, table.Enregistrer(EnumEnregistrerArgs.EnregistrementTournage), table.TypeStockageFichier, Jeton);
@@ -348,7 +355,9 @@ namespace MyData.BI.Persistance.Classe
       table.IsModified = false;
       return ret;
     }
+#endif
 
+#if NOYAU_AUTRE_VERSION
     public RetourAvecErreur AjouterTableCorrespondance(TableCorrespondance table)
     {
       var ret = _ServicePersistanceMySystem.AjouterTableCorrespondance(table.Nom, table.Enregistrer(EnumEnregistrerArgs.EnregistrementTournage), table.TypeStockageFichier, Jeton);
@@ -356,12 +365,14 @@ namespace MyData.BI.Persistance.Classe
       table.IsModified = false;
       return ret;
     }
+#endif
 
     public RetourAvecErreur SupprimerTableCorrespondance(TableCorrespondance table)
     {
       return _ServicePersistanceMySystem.SupprimerTableCorrespondance(table.Nom, Jeton);
     }
 
+#if NOYAU_AUTRE_VERSION
     /// <summary>
     /// Migration loads everything from the old format first and aborts only if that load fails
     /// outright. After that, each save step collects its errors and carries on, so one failing part
@@ -435,7 +446,9 @@ namespace MyData.BI.Persistance.Classe
 
       return ret;
     }
+#endif
 
+#if NOYAU_AUTRE_VERSION
     private List<RetourAvecErreur> EnregistrerToutesTablesCorrespondance(bool isPrevenirAutreUsers, ProjetData projet, bool enregistrerTousTables)
     {
       var retours = new List<RetourAvecErreur>();
@@ -455,7 +468,9 @@ namespace MyData.BI.Persistance.Classe
       }
       return retours;
     }
+#endif
 
+#if NOYAU_AUTRE_VERSION
     private IEnumerable<RetourAvecErreur> EnregistrerErreursProjet(ProjetData projet)
     {
       return new ConnexionMigrationProtocole(this)
@@ -463,7 +478,9 @@ namespace MyData.BI.Persistance.Classe
         Projet = projet,
       }.Execute();
     }
+#endif
 
+#if NOYAU_AUTRE_VERSION
     /// <summary>
     /// A failure to load a connection, a folder, a model with its connection, or the users aborts
     /// the migration. Other load failures are collected, and loading continues.
@@ -616,6 +633,7 @@ namespace MyData.BI.Persistance.Classe
       }
       return retourErreur;
     }
+#endif
 
   }
 }
