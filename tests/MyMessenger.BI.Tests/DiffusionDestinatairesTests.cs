@@ -59,6 +59,16 @@ namespace MyMessenger.BI.Tests
         }
 
         [Fact]
+        public void DiffusionFTPSansServeurNEstPasValide()
+        {
+            var diffusion = (DiffusionFTP)FabriqueDiffusion.Creer(MyKernel.BI.BI.MyEnum.EnumTypeDiffusion.ServeurFTP, "Ventes du mois", null);
+            diffusion.ListeFichierDiffused.Add(new FichierDiffused());
+
+            // Le fichier est là, mais aucun serveur FTP n'est désigné : la diffusion est refusée.
+            Assert.False(diffusion.IsValide().IsOperationReussie);
+        }
+
+        [Fact]
         public void DestinatairesEnregistresPuisRecharges()
         {
             var projet = new Projet(EnumProduit.Data);

@@ -124,7 +124,6 @@ namespace MyData.BI.Persistance.Classe
     }
 #endif
 
-#if NOYAU_AUTRE_VERSION
     public RetourAvecErreur EnregistrerDictionnaire(ProjetData projet)
     {
       var groupeDico = new GroupePersistantDico(projet.Cle);
@@ -141,7 +140,6 @@ namespace MyData.BI.Persistance.Classe
 
       return RetourAvecErreur.OperationReussie;
     }
-#endif
 
 #if NOYAU_AUTRE_VERSION
     private RetourAvecErreur EnregistrerInternationalisation(Projet projet)
