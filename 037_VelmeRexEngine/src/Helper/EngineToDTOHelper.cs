@@ -75,6 +75,7 @@ namespace VelmeRex.Engine.Helper
             };
         }
 
+#if CHAMP_ALERTE_AUTRE_VERSION
         /// <summary>
         /// Alerts apply only to the last chart series (index Count - 1), and only when
         /// isGererAlertes is set. An empty ResultChart gives an empty list.
@@ -99,7 +100,9 @@ namespace VelmeRex.Engine.Helper
 
             return new BI.Classe.DTO.ResultGenericDataDTO(champs, enregistrements);
         }
+#endif
 
+#if REPORT_CENTER
         public static BI.Classe.DTO.ResultEngineConditionDTO ToConditionDTO(ReportCenter condition, System.Collections.Generic.IEnumerable<Enregistrement> enregistrements, string requestId, bool afficherTout, BI.Classe.DTO.Enum.EnumSorter sorter, RecuperateurValeurs recuperateurValeurs, Utilisateur utilisateur)
         {
             // Uses the first visible field. First throws if none is visible. The index is the
@@ -143,7 +146,9 @@ namespace VelmeRex.Engine.Helper
 
             return new BI.Classe.DTO.ResultEngineConditionValeurParDefautDTO(new BI.Classe.DTO.ResultEngineChampDTO(champ.Element.Identifiant, champ.Element.Type), requestId, valeurParDefaut, isDynamic);
         }
+#endif
 
+#if CHAMP_ALERTE_AUTRE_VERSION
         public static BI.Classe.DTO.ResultMapDTO ToResultMapDTO(this ResultMap resultMap, string requestId)
         {
             // Map data is always converted without alerts and without a theme.
@@ -165,6 +170,7 @@ namespace VelmeRex.Engine.Helper
 
             return new BI.Classe.DTO.ResultMapDataDTO(resultatChart.Champs, resultatChart.Valeurs, resultatRegroupement);
         }
+#endif
 
         public static BI.Classe.DTO.ResultTextDTO ToResultTextDTO(this ResultText resultText, string requestId)
         {
@@ -179,7 +185,7 @@ namespace VelmeRex.Engine.Helper
         {
             var valeurs = enregistrement.Select(v => v).ToArray();
             var autreGroupe = enregistrement.DetailGroupeAutre?.Select(d => ToRecordDTO(d)).ToList();
-            return new BI.Classe.DTO.RecordDTO(valeurs) { GroupeAutre = autreGroupe };
+            return new BI.Classe.DTO.RecordDTO(valeurs, autreGroupe);
         }
     }
 }
