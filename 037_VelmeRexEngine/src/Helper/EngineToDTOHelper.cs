@@ -102,7 +102,7 @@ namespace VelmeRex.Engine.Helper
         }
 #endif
 
-#if REPORT_CENTER
+#if AUTRE_VERSION_CHAMP
         public static BI.Classe.DTO.ResultEngineConditionDTO ToConditionDTO(ReportCenter condition, System.Collections.Generic.IEnumerable<Enregistrement> enregistrements, string requestId, bool afficherTout, BI.Classe.DTO.Enum.EnumSorter sorter, RecuperateurValeurs recuperateurValeurs, Utilisateur utilisateur)
         {
             // Uses the first visible field. First throws if none is visible. The index is the

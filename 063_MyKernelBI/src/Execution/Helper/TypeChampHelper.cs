@@ -4,7 +4,7 @@ using MyKernel.BI.Moteur.MyEnum;
 
 namespace MyKernel.BI.Execution.Helper;
 
-public static class TypeChampHelper
+public static partial class TypeChampHelper
 {
     public static EnumChamp GetTypeChamp(this Champ champ, EnumTypeExecution execution)
     {

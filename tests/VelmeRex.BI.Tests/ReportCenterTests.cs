@@ -1,0 +1,52 @@
+using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.MyEnum;
+using MyBuilder.Engine.MyEnum;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using MyTableur.FW.FW.MyEnum;
+using VelmeRex.BI.Classe;
+using Xunit;
+
+namespace VelmeRex.BI.Tests
+{
+    /// <summary>
+    /// A report of a dashboard (ReportCenter), made by the report factory for its category: its title format, its
+    /// empty-detail choice and its condition settings are saved and read back (a listing saves no chart settings);
+    /// a report with neither source, published folder nor model is in error.
+    /// </summary>
+    public class ReportCenterTests
+    {
+        private static ReportCenter Creer(EnumTypeReport type)
+        {
+            ReportCenter.InitialiserFabriqueCenter();
+            var report = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
+            report.TypeReport = type;
+            return report;
+        }
+
+        [Fact]
+        public void RapportReluAvecSonTitreEtSonDetail()
+        {
+            var report = Creer(EnumTypeReport.Listing);
+            report.FormatTitre.AlignementHorizontal = EnumAlignementHorizontal.Centre;
+            report.IsDetailVide = false;
+            report.ProprieteConditionCenter.NbOccurencesVisibles = 7;
+            var groupe = new GroupePersistantDico(report.Cle);
+
+            report.Enregistrer(groupe, EnumEnregistrerArgs.Defaut);
+            Assert.False(groupe.Contains(report.ProprieteGraphiqueCenter.Cle));
+
+            var relu = Creer(EnumTypeReport.Listing);
+            Assert.True(relu.Charger(groupe, EnumEnregistrerArgs.Defaut, false).IsOperationReussie);
+            Assert.Equal(EnumAlignementHorizontal.Centre, relu.FormatTitre.AlignementHorizontal);
+            Assert.False(relu.IsDetailVide);
+            Assert.Equal(7, relu.ProprieteConditionCenter.NbOccurencesVisibles);
+        }
+
+        [Fact]
+        public void RapportSansSourceNiModeleEstEnErreur()
+        {
+            Assert.True(Creer(EnumTypeReport.TableauCroise).IsEnErreurModele);
+        }
+    }
+}
