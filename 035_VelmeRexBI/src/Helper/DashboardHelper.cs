@@ -23,6 +23,7 @@ namespace VelmeRex.BI.Helper
     /// </summary>
     public static partial class DashboardHelper
     {
+#if DASHBOARD_CENTER
         public static IEnumerable<TableCorrespondance> GetTableDeCorrespondanceUtilised(Dashboard dashboard, IReadOnlyTableCorrespondanceOwner projet)
         {
             // A set, so a table used by several reports or sub-reports appears once in the result.
@@ -40,6 +41,7 @@ namespace VelmeRex.BI.Helper
 
             return returnValue;
         }
+#endif
 
         internal static RetourAvecListErreur GetReportFromTabPersistantError(this List<CenterReportBaseDTO> reportsDto, GroupePersistantDico reportPersistantTab, string nomTablePersist, EnumEnregistrerArgs args)
         {
