@@ -65,7 +65,7 @@ namespace VelmeRex.BI.Classe
     /// The trend settings of a KPI sub-report (ReportCenter.TendanceKPI, saved under "Trend"): whether the indicator's
     /// label, variation, gap, completion rate and symbol are shown, and the formatting of a negative, zero and positive
     /// value, each coloured by default with the palette's trend colour of that sign (Palette: positive 0, neutral 1,
-    /// negative 2). Its keys are those of its DTO (TendanceDTO, MiseEnFormeDTO).
+    /// negative 2). Its keys and defaults (nothing shown) are those of its DTO (TendanceDTO, MiseEnFormeDTO).
     /// </summary>
     public sealed class TendanceKPI : ITendanceKPI, ICopyable, IEnregistrable
     {
@@ -98,7 +98,7 @@ namespace VelmeRex.BI.Classe
 
         private void Initialiser()
         {
-            IsAfficherLibelleIndicateur = true;
+            IsAfficherLibelleIndicateur = false;
             IsVariation = false;
             IsEcart = false;
             IsTauxCompletion = false;
@@ -112,7 +112,7 @@ namespace VelmeRex.BI.Classe
         {
             Initialiser();
             var retour = new RetourAvecListErreur();
-            IsAfficherLibelleIndicateur = groupe.GetProprieteAndRemove(CleLibelleIndicateur, null, true);
+            IsAfficherLibelleIndicateur = groupe.GetProprieteAndRemove(CleLibelleIndicateur, null, false);
             IsVariation = groupe.GetProprieteAndRemove(CleVariation, null, false);
             IsEcart = groupe.GetProprieteAndRemove(CleEcart, null, false);
             IsTauxCompletion = groupe.GetProprieteAndRemove(CleCompletion, null, false);
@@ -125,7 +125,7 @@ namespace VelmeRex.BI.Classe
 
         public void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
         {
-            groupe.AjouterValeur(IsAfficherLibelleIndicateur, CleLibelleIndicateur, true);
+            groupe.AjouterValeur(IsAfficherLibelleIndicateur, CleLibelleIndicateur, false);
             groupe.AjouterValeur(IsVariation, CleVariation, false);
             groupe.AjouterValeur(IsEcart, CleEcart, false);
             groupe.AjouterValeur(IsTauxCompletion, CleCompletion, false);
@@ -155,7 +155,7 @@ namespace VelmeRex.BI.Classe
     /// <summary>
     /// The format of a report's title (ReportCenter and ReportTexte save it under "TitleFormat"): its horizontal
     /// alignment, its colour in the title swatch (NuancierTitre) and whether the title is shown; its keys and defaults
-    /// are those of its DTO (FormatTitreDTO: left, shown), the colour by default the title swatch's first palette colour.
+    /// are those of its DTO (FormatTitreDTO: left, shown), the colour by default the title swatch's first colour (NuancierTitre: complementary 0).
     /// </summary>
     public sealed class FormatTitre : ICopyable, IEnregistrable
     {
@@ -179,7 +179,7 @@ namespace VelmeRex.BI.Classe
         private void Initialiser()
         {
             AlignementHorizontal = EnumAlignementHorizontal.Gauche;
-            Couleur = new CouleurNuancier(EnumTypeCouleur.Palette, 0);
+            Couleur = new CouleurNuancier(EnumTypeCouleur.Complementaire, 0);
             IsTitreActived = true;
         }
 
