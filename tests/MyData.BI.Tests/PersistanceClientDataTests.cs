@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using MyData.BI.Persistance.Classe;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Persistance.Classe;
+using MyKernel.BI.Persistance.MyEnum;
+using Xunit;
+
+namespace MyData.BI.Tests
+{
+    /// <summary>
+    /// Un programme ETL enregistré par la persistance cliente du produit Data (sur la persistance dossier de son projet).
+    /// </summary>
+    public sealed class PersistanceClientDataTests : IDisposable
+    {
+        private readonly string _dossier = Path.Combine(Path.GetTempPath(), "data-client-" + Guid.NewGuid().ToString("N"));
+
+        public PersistanceClientDataTests() => Directory.CreateDirectory(_dossier);
+
+        public void Dispose() => Directory.Delete(_dossier, true);
+
+        private PersistanceMySystemClientLectureEcriture Persistance() =>
+            PersistanceMySystemClientLectureEcriture.InstancierLectureEcriture(null,
+                new ConfigurationMySystemLocal(_dossier, EnumProduit.Data) { StockageMySystem = EnumStockageMySystem.Dossier },
+                new Jeton("Ventes", "admin", EnumProduit.Data), true);
+
+        [Fact]
+        public void ProgrammeEtlEnregistreNeGardeQueLesModelesEnvoyes()
+        {
+            var etl = new ProgrammeEtl("Chargement du soir");
+            etl.ModelesACharger.AddRange(new[] { "CLIENTS", "COMMANDES" });
+            etl.ModelesAEnlever.Add("ARCHIVES");
+            var clients = new Modele("Clients", null, false);
+            ((MyKernel.BI.BI.Interface.IIdentifiableModifiable)clients).SetIdentifiant("CLIENTS");
+
+            using var persistance = Persistance();
+            Assert.True(persistance.EnregistrerETL(etl, new List<ItemProjetBase> { clients }).IsOperationReussie);
+
+            // Seuls les modèles envoyés restent à charger ou à enlever.
+            Assert.Equal(new[] { "CLIENTS" }, etl.ModelesACharger);
+            Assert.Empty(etl.ModelesAEnlever);
+        }
+    }
+}
