@@ -12,7 +12,8 @@ using Xunit;
 namespace MyData.BI.Tests
 {
     /// <summary>
-    /// Un programme ETL enregistré par la persistance cliente du produit Data (sur la persistance dossier de son projet).
+    /// Un programme ETL enregistré par la persistance cliente du produit Data (sur la persistance dossier de son projet),
+    /// puis relu.
     /// </summary>
     public sealed class PersistanceClientDataTests : IDisposable
     {
@@ -42,6 +43,13 @@ namespace MyData.BI.Tests
             // Seuls les modèles envoyés restent à charger ou à enlever.
             Assert.Equal(new[] { "CLIENTS" }, etl.ModelesACharger);
             Assert.Empty(etl.ModelesAEnlever);
+
+            var relus = new List<ProgrammeEtl>();
+            var retour = persistance.ChargerETLs(relus);
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+            var relu = Assert.Single(relus);
+            Assert.Equal(etl.Identifiant, relu.Identifiant);
+            Assert.Equal(new[] { "CLIENTS" }, relu.ModelesACharger);
         }
     }
 }

@@ -140,7 +140,7 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
         {
             return RetourAvecErreur.OperationReussie;
         }
-        return HeritageHelper.ChargerAvecHeritage<BI.Classe.ProgrammeEtl>(aCharger, niveauH => _ServicePersistanceMySystem.ChargerETL(nom, chemin, niveauH));
+        return HeritageHelper.ChargerAvecHeritage<BI.Classe.ProgrammeEtl>(aCharger, niveauH => _ServicePersistanceMySystem.ChargerETL(chemin, nom, niveauH));
     }
 
     public IRetourAvecErreur ChargerETLs(List<BI.Classe.ProgrammeEtl> etlsARemplir)
