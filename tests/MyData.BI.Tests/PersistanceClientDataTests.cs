@@ -51,5 +51,22 @@ namespace MyData.BI.Tests
             Assert.Equal(etl.Identifiant, relu.Identifiant);
             Assert.Equal(new[] { "CLIENTS" }, relu.ModelesACharger);
         }
+
+        [Fact]
+        public void ProgrammeEtlSupprimeNEstPlusRelu()
+        {
+            var etl = new ProgrammeEtl("Chargement du soir");
+            using var persistance = Persistance();
+            Assert.True(persistance.EnregistrerETL(etl, null).IsOperationReussie);
+            var avant = new List<ProgrammeEtl>();
+            Assert.True(persistance.ChargerETLs(avant).IsOperationReussie);
+            Assert.Single(avant);
+
+            Assert.True(persistance.SupprimerETL(etl).IsOperationReussie);
+
+            var relus = new List<ProgrammeEtl>();
+            Assert.True(persistance.ChargerETLs(relus).IsOperationReussie);
+            Assert.Empty(relus);
+        }
     }
 }
