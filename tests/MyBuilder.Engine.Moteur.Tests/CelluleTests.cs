@@ -46,5 +46,22 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             Assert.Equal(new[] { "Lille", "Amiens", "Nice" }, tableau.GetTousLesEnregistrements().Select(e => e[0]));
         }
+
+        [Fact]
+        public void UneValeurPourUnTotalQueLaCelluleNaPasEstIgnoree_PourTousLesTotauxElleVaPartout()
+        {
+            var cellule = new Cellule(EnumTypeReport.TableauCroise, new Enregistrement(new object[] { 10m }));
+            var somme = new Total(EnumAgregation.Somme, true, false);
+            var moyenne = new Total(EnumAgregation.Moyenne, true, false);
+            cellule.SetValueForTotal(0, 20m, somme);
+
+            cellule.SetValueIfTotalExists(0, 30m, moyenne);
+            Assert.Null(cellule.GetValeur(0, moyenne));
+            Assert.Equal(20m, cellule.GetValeur(0, somme));
+
+            cellule.SetValueForAllTotals(0, 40m);
+            Assert.Equal(40m, cellule.GetValeur(0));
+            Assert.Equal(40m, cellule.GetValeur(0, somme));
+        }
     }
 }
