@@ -29,5 +29,21 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             Assert.Equal((ligne, colonne, regroupementLigne, regroupementColonne), profondeurs);
         }
+
+        [Fact]
+        public void UnRegroupementSurDeuxNiveauxRendLesCellulesDeChaqueProfondeur_UnSeulNiveauLaCelluleElleMeme()
+        {
+            var totale = new Cellule(EnumTypeReport.TableauCroise, null);
+            var nord = new Cellule(EnumTypeReport.TableauCroise, null, 1, 0, null, null);
+            var lille = new Cellule(EnumTypeReport.TableauCroise, null, 2, 0, null, null);
+            nord.AddCell(true, lille);
+            totale.AddCell(true, nord);
+
+            var (cellules, _, _) = Assert.Single(totale.EnumerateWithBounds((1, 0, 2, 1)));
+            Assert.Equal(new[] { nord, lille }, cellules);
+
+            var (seule, _, _) = Assert.Single(totale.EnumerateWithBounds((1, 0, 1, 1)));
+            Assert.Equal(new[] { totale }, seule);
+        }
     }
 }
