@@ -92,7 +92,7 @@ public static partial class MaitreDetailHelper
         {
             FiltreGroupe filtreGroup = new FiltreGroupe(GenerateurIdentifiant.GenererIdentifiant<FiltreBase>(reportMaitre, false, FiltreGroupe.IdentifiantParDefaut, true, null, 6), null)
             {
-                Operateur = EnumOperateurLogique.ET
+                Operateur = EnumOperateurLogique.And
             };
             dictionary.Add(where.Key, filtreGroup);
         }
@@ -196,7 +196,7 @@ public static partial class MaitreDetailHelper
     {
         switch (champFiltred.TypeAvecAgregation)
         {
-            case EnumChamp.MyDateTime:
+            case EnumChamp.DateHeure:
                 {
                     if (!DateTime.TryParse(valeur, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime result2))
                     {
@@ -205,7 +205,7 @@ public static partial class MaitreDetailHelper
 
                     return result2.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 }
-            case EnumChamp.MyDate:
+            case EnumChamp.Date:
                 {
                     if (!DateTime.TryParse(valeur, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime result))
                     {
@@ -214,7 +214,7 @@ public static partial class MaitreDetailHelper
 
                     return result.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 }
-            case EnumChamp.Time:
+            case EnumChamp.Heure:
                 {
                     if (!TimeSpan.TryParse(valeur, CultureInfo.CurrentCulture, out TimeSpan result3))
                     {

@@ -36,7 +36,7 @@ public static partial class GenerateurListeEnregistrementMultiReport
       {
          foreach (IFormuleExecutionBI<Champ> item in champsDestination)
          {
-            item.SetAgregation(EnumAgregation.Aucun);
+            item.SetAgregation(EnumAgregation.Aucune);
          }
       }
 

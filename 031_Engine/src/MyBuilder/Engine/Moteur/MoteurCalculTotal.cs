@@ -44,8 +44,8 @@ public static partial class MoteurCalculTotal
     /// </summary>
     internal static void ProcessReportTotal(IReportTotal x, Tableau y, IReadOnlyList<IMyIndex<IChampIndicateur>> indicateurs, IEnumerable<IMyIndex<IChampSousTotal>> lignes, IEnumerable<IMyIndex<IChampSousTotal>> colonnes, bool avecAucuneAgregationSsTotaux, bool calculerTotaux, Func<bool> arretProcessus)
     {
-        var lignesExecution = lignes.Select(ligne => ligne.Value).ToList();
-        var colonnesExecution = colonnes.Select(colonne => colonne.Value).ToList();
+        var lignesExecution = lignes.Select(ligne => ligne.Element).ToList();
+        var colonnesExecution = colonnes.Select(colonne => colonne.Element).ToList();
 
         if (arretProcessus())
             return;
@@ -146,7 +146,7 @@ public static partial class MoteurCalculTotal
                 // With AucuneAgregation the clone keeps each field's own aggregation. Otherwise
                 // every active field not flagged as a subtotal without aggregation takes the
                 // total's aggregation.
-                if (totalListing.AgregationGenerale != EnumAgregation.AucuneAgregation)
+                if (totalListing.AgregationGenerale != EnumAgregation.Aucune)
                 {
                     //--> on ne recalcule pas les agrégations quand les sous totaux carrefours sont sur None
                     foreach (var champListing in rapportTotalise.GetChampListings().GetActifs().Where(reportChamp => !reportChamp.IsSsTotalAvecAucuneAgregation()))
@@ -189,7 +189,7 @@ public static partial class MoteurCalculTotal
         var derniereColonne = colonnes.LastOrDefault();
         // A sort on an indicator of the last column needs the sort total first in the list, but
         // only when every row total is indicator-level.
-        if (derniereColonne != null && derniereColonne.HasTri && derniereColonne.TypeTri == EnumTri.SurIndicateur)
+        if (derniereColonne != null && derniereColonne.HasTri && derniereColonne.TypeTri == EnumTri.Indicateur)
         {
             if (totaux.All(total => total.IsTotalIndicateur))
                 totaux.Insert(0, Total.TotalTriSurIndicateur);
@@ -203,7 +203,7 @@ public static partial class MoteurCalculTotal
         var lignes = x.GetChampLignes().GetListActifs();
         var totaux = x.GetTotauxColonne().ToList<IReadOnlyTotal>();
         var derniereLigne = lignes.LastOrDefault();
-        if (derniereLigne != null && derniereLigne.HasTri && derniereLigne.TypeTri == EnumTri.SurIndicateur)
+        if (derniereLigne != null && derniereLigne.HasTri && derniereLigne.TypeTri == EnumTri.Indicateur)
         {
             if (totaux.All(total => total.IsTotalIndicateur))
                 totaux.Insert(0, Total.TotalTriSurIndicateur);
@@ -366,10 +366,10 @@ public static partial class MoteurCalculTotal
     /// </summary>
     private static bool IsTotalRecalculeSurSource(IReportTotal x, IReadOnlyTotal y)
     {
-        if (y.AgregationGenerale != EnumAgregation.AucuneAgregation && y.IsBaseSurSource)
+        if (y.AgregationGenerale != EnumAgregation.Aucune && y.IsBaseSurSource)
             return true;
 
-        if (y.AgregationGenerale == EnumAgregation.AucuneAgregation)
+        if (y.AgregationGenerale == EnumAgregation.Aucune)
         {
             switch (x.TypeReport)
             {
@@ -478,7 +478,7 @@ public static partial class MoteurCalculTotal
             if (!rapportsTotalises.ContainsKey(container))
             {
                 var rapportTotalise = rapport.Cloner();
-                if (total.AgregationGenerale != EnumAgregation.AucuneAgregation)
+                if (total.AgregationGenerale != EnumAgregation.Aucune)
                 {
                     foreach (var indicateur in rapportTotalise.GetChampIndicateurs().GetActifs())
                         indicateur.SetAgregation(total.AgregationGenerale);
@@ -803,23 +803,23 @@ public static partial class MoteurCalculTotal
                     }
                     break;
 
-                case EnumAgregation.Max:
+                case EnumAgregation.Maximum:
                     // The seed is the type's minimum so that any real value replaces it. Min below
                     // works the same way with the type's maximum.
                     valeurAgregee = valeurs.Aggregate(ChampTypeHelper.MinValue(typeChamp), (current, valeur) => ChampTypeHelper.Max(typeChamp, valeur, current));
                     break;
 
-                case EnumAgregation.Min:
+                case EnumAgregation.Minimum:
                     valeurAgregee = valeurs.Aggregate(ChampTypeHelper.MaxValue(typeChamp), (current, valeur) => ChampTypeHelper.Min(typeChamp, valeur, current));
                     break;
 
-                case EnumAgregation.Nombre:
+                case EnumAgregation.NombreDe:
                     // Nombre counts the non-null values collected, and NombreDistinct counts them
                     // after equality-based deduplication.
                     valeurAgregee = valeurs.Count;
                     break;
 
-                case EnumAgregation.NombreDistinct:
+                case EnumAgregation.NombreDeSansDoublon:
                     valeurAgregee = valeurs.Distinct().Count();
                     break;
 
@@ -845,9 +845,9 @@ public static partial class MoteurCalculTotal
 
         // With no total-level aggregation, the field's own aggregation applies, except that Nombre
         // becomes Somme. Counts taken from subgroups are added together rather than counted again.
-        if (axb == null || axb.AgregationGenerale == EnumAgregation.AucuneAgregation)
+        if (axb == null || axb.AgregationGenerale == EnumAgregation.Aucune)
         {
-            if (axa.Agregation != EnumAgregation.Nombre)
+            if (axa.Agregation != EnumAgregation.NombreDe)
                 return axa.Agregation;
 
             // Nombre is kept as is only for a final-report field whose values came through the
@@ -1128,12 +1128,12 @@ public static partial class MoteurCalculTotal
             case EnumAgregation.Somme:
             case EnumAgregation.Moyenne:
                 return ChampTypeHelper.Somme(typeChamp, x, y);
-            case EnumAgregation.Nombre:
-            case EnumAgregation.NombreDistinct:
+            case EnumAgregation.NombreDe:
+            case EnumAgregation.NombreDeSansDoublon:
                 return ChampTypeHelper.Somme(typeChamp, nombre, y);
-            case EnumAgregation.Max:
+            case EnumAgregation.Maximum:
                 return ChampTypeHelper.Max(typeChamp, y, x);
-            case EnumAgregation.Min:
+            case EnumAgregation.Minimum:
                 return ChampTypeHelper.Min(typeChamp, y, x);
             default:
                 throw new InterneException(IdStringCache.GetString(-1608180243));
@@ -1149,7 +1149,7 @@ public static partial class MoteurCalculTotal
     {
         if (x.Disposition == EnumDisposition.TableauCroiseDynamique)
         {
-            if (agregation.IsIn(new[] { EnumAgregation.Nombre, EnumAgregation.NombreDistinct }))
+            if (agregation.IsIn(new[] { EnumAgregation.NombreDe, EnumAgregation.NombreDeSansDoublon }))
             {
                 var valeur = x.GetValeur(index);
                 if (valeur != null)
@@ -1161,7 +1161,7 @@ public static partial class MoteurCalculTotal
             return x.GetValeur(index) != null ? 1 : 0;
         }
 
-        if (agregation == EnumAgregation.NombreDistinct)
+        if (agregation == EnumAgregation.NombreDeSansDoublon)
         {
             if (x.CelluleColonne != null && x.CelluleColonne.Count > 0)
                 return x.CelluleColonne.Distinct(cellule => cellule.Enregistrement.GetIsDupliqued(index).Item2).Sum(cellule => GetNombre(cellule, agregation, index));

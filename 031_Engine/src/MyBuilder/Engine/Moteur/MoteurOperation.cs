@@ -227,7 +227,7 @@ namespace MyBuilder.Engine.Moteur
                 {
                     switch (type)
                     {
-                        case EnumChamp.Int:
+                        case EnumChamp.Entier:
                             var nombreInt = (int)value;
                             var res = (decimal)(int)advValeur / nombreInt;
                             cell.SetValueForTotal(index, res, null);

@@ -27,7 +27,7 @@ namespace MyBuilder.Engine.Moteur
             differences.SetVariationDifference(new OperationIndicateur(() => EnumOperation.Difference));
 
             // determination des opperations par défaut pour les difference
-            if (differences.VariationDifference.GetOperation() != EnumOperation.Aucun)
+            if (differences.VariationDifference.GetOperation() != EnumOperation.Aucune)
             {
                 differences.IsDifference = true;
                 differences.VariationDifference.IsReferenceColonne = true;
@@ -47,7 +47,7 @@ namespace MyBuilder.Engine.Moteur
             report.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme, false)));
 
             // la position du "Total" en dernier dans les colonnes
-            report.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Fin;
+            report.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Pied;
         }
 
         internal static Tableau BuildWaterfallTable(Tableau tableau, ReportExecutableBase report)
