@@ -129,20 +129,20 @@ namespace MyBuilder.Engine.Moteur
 
 			if (!isExport)
 			{
-				if (report.GetColumnSparkline() == EnumPositionElement.Avant)
+				if (report.GetColumnSparkline() == EnumPositionElement.Tete)
 				{
 					offsetPrefixLargeurLibelle = 1;
 				}
-				if (report.GetRowSparkline() == EnumPositionElement.Avant)
+				if (report.GetRowSparkline() == EnumPositionElement.Tete)
 				{
 					offsetPrefixHauteurLibelle = 1;
 				}
 
-				if (report.GetColumnSparkline() == EnumPositionElement.Apres)
+				if (report.GetColumnSparkline() == EnumPositionElement.Pied)
 				{
 					offsetPrefixLargeurLibelleHeader = 1;
 				}
-				if (report.GetRowSparkline() == EnumPositionElement.Apres)
+				if (report.GetRowSparkline() == EnumPositionElement.Pied)
 				{
 					offsetPrefixHauteurLibelleHeader = 1;
 				}
@@ -172,7 +172,7 @@ namespace MyBuilder.Engine.Moteur
 				// entetes must therefore hold at least decalageVertical entries.
 				for (int x = 0; x < decalageVertical; x++)
 				{
-					sheetRupture[x, 0] = new CelluleTableur(report.GetFormat(EnumDisposition.GeneralIndicateur, fusionneurFormat), entetes[x].Nom, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Standard), EnumDisposition.GeneralIndicateur, null);
+					sheetRupture[x, 0] = new CelluleTableur(report.GetFormat(EnumDisposition.GeneralIndicateur, fusionneurFormat), entetes[x].Nom, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueStandard), EnumDisposition.GeneralIndicateur, null);
 				}
 			}
 
@@ -198,7 +198,7 @@ namespace MyBuilder.Engine.Moteur
 				{
 					// Row labels fill the last header row, starting one column in when the
 					// indicator header takes column 0.
-					resultatTableurAvecRupture[x + offsetPrefixHauteurEnteteIndicateurs, hauteurEntete - 1] = new CelluleTableur(report.GetFormat(EnumDisposition.LibelleIndicateur, fusionneurFormat), libelles[x], MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Texte), EnumDisposition.LibelleIndicateur, null);
+					resultatTableurAvecRupture[x + offsetPrefixHauteurEnteteIndicateurs, hauteurEntete - 1] = new CelluleTableur(report.GetFormat(EnumDisposition.LibelleIndicateur, fusionneurFormat), libelles[x], MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueTexte), EnumDisposition.LibelleIndicateur, null);
 				}
 			}
 
@@ -220,12 +220,12 @@ namespace MyBuilder.Engine.Moteur
 						// cell.
 						if (i >= offsetPrefixHauteurIndicateurs && i < libellesEntete.Count + offsetPrefixHauteurIndicateurs)
 						{
-							resultatTableurAvecRupture[i, 0] = new CelluleTableur(report.GetFormat(EnumDisposition.LibelleRupture, fusionneurFormat), autoriseAffichageLibelle ? libelleEnteteLigne : null, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Texte), EnumDisposition.LibelleRupture, null);
+							resultatTableurAvecRupture[i, 0] = new CelluleTableur(report.GetFormat(EnumDisposition.LibelleRupture, fusionneurFormat), autoriseAffichageLibelle ? libelleEnteteLigne : null, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueTexte), EnumDisposition.LibelleRupture, null);
 							autoriseAffichageLibelle = false;
 						}
 						else
 						{
-							resultatTableurAvecRupture[i, 0] = new CelluleTableur(null, null, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Standard), EnumDisposition.Vide, null);
+							resultatTableurAvecRupture[i, 0] = new CelluleTableur(null, null, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueStandard), EnumDisposition.Vide, null);
 						}
 					}
 				}
@@ -235,11 +235,11 @@ namespace MyBuilder.Engine.Moteur
 					{
 						if (i >= offsetPrefixHauteurIndicateurs && i < libellesEntete.Count + offsetPrefixHauteurIndicateurs)
 						{
-							resultatTableurAvecRupture[i, 0] = new CelluleTableur(report.GetFormat(EnumDisposition.LibelleRupture, fusionneurFormat), libellesEntete[i - offsetPrefixHauteurIndicateurs], MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Texte), EnumDisposition.LibelleRupture, null);
+							resultatTableurAvecRupture[i, 0] = new CelluleTableur(report.GetFormat(EnumDisposition.LibelleRupture, fusionneurFormat), libellesEntete[i - offsetPrefixHauteurIndicateurs], MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueTexte), EnumDisposition.LibelleRupture, null);
 						}
 						else
 						{
-							resultatTableurAvecRupture[i, 0] = new CelluleTableur(null, null, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Standard), EnumDisposition.Vide, null);
+							resultatTableurAvecRupture[i, 0] = new CelluleTableur(null, null, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueStandard), EnumDisposition.Vide, null);
 						}
 					}
 				}
@@ -297,7 +297,7 @@ namespace MyBuilder.Engine.Moteur
 
 					// A sparkline placed after the data stores negated counts, so the sign carries
 					// the direction in which the values are read from the sparkline cell.
-					if (report.GetRowSparkline() == EnumPositionElement.Avant)
+					if (report.GetRowSparkline() == EnumPositionElement.Tete)
 					{
 						sheetHeader[indexSparklineLigne, 0].NbValeursSparkline = sheetIndicateurs.Hauteur - offset - signeOffset;
 						sheetHeader[indexSparklineLigne, 0].NbValeursSparklineASauter = signeOffset;
@@ -336,7 +336,7 @@ namespace MyBuilder.Engine.Moteur
 						offset = report.GetColumnTotalCount();
 					}
 
-					if (report.GetColumnSparkline() == EnumPositionElement.Avant)
+					if (report.GetColumnSparkline() == EnumPositionElement.Tete)
 					{
 						sheetPrefixeLibelle[0, indexSparklineColonne].NbValeursSparkline = sheetIndicateurs.Largeur - offset - signeOffset;
 						sheetPrefixeLibelle[0, indexSparklineColonne].NbValeursSparklineASauter = signeOffset;
@@ -351,17 +351,17 @@ namespace MyBuilder.Engine.Moteur
 
 			if (sheetHeader != null && sheetPrefixeLibelle != null)
 			{
-				sheetPrefixeLibelle[0, report.GetRowSparkline() == EnumPositionElement.Avant ? sheetRupture.Hauteur : (resultat.Hauteur) - 1].SetFormat(report.GetFormat(EnumDisposition.LibelleOptionRupture, fusionneurFormat));
+				sheetPrefixeLibelle[0, report.GetRowSparkline() == EnumPositionElement.Tete ? sheetRupture.Hauteur : (resultat.Hauteur) - 1].SetFormat(report.GetFormat(EnumDisposition.LibelleOptionRupture, fusionneurFormat));
 			}
 
 			if (sheetHeader != null)
 			{
-				CopyTableauBlock(resultat, sheetHeader, 0, report.GetRowSparkline() == EnumPositionElement.Avant ? sheetRupture.Hauteur : resultat.Hauteur - 1);
+				CopyTableauBlock(resultat, sheetHeader, 0, report.GetRowSparkline() == EnumPositionElement.Tete ? sheetRupture.Hauteur : resultat.Hauteur - 1);
 			}
 
 			if (sheetPrefixeLibelle != null)
 			{
-				CopyTableauBlock(resultat, sheetPrefixeLibelle, report.GetColumnSparkline() == EnumPositionElement.Avant ? sheetRegroupement.Largeur : (resultat.Largeur) - 1, 0);
+				CopyTableauBlock(resultat, sheetPrefixeLibelle, report.GetColumnSparkline() == EnumPositionElement.Tete ? sheetRegroupement.Largeur : (resultat.Largeur) - 1, 0);
 			}
 		}
 

@@ -66,7 +66,7 @@ namespace MyBuilder.Engine.Moteur
                 {
                     if (tableau[a, b] == null)
                     {
-                        tableau[a, b] = new CelluleTableur(null, null, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Standard), null, null);
+                        tableau[a, b] = new CelluleTableur(null, null, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueStandard), null, null);
                     }
                 }
             }

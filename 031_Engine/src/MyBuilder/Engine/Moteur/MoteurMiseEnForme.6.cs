@@ -48,7 +48,7 @@ namespace MyBuilder.Engine.Moteur
 
             var formatEnteteDefinitif = format.GetFormat(dispositionDefautLigneEntete, fusionneurFormat);
 
-            var masqueLibelle = MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Texte);
+            var masqueLibelle = MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueTexte);
 
             if (format.IsIndicatorLabelShown() && isActivationBandeParPageActif)
             {
