@@ -38,3 +38,9 @@ namespace MyKernel.Engine.Metier.Moteur.Classe { }
 namespace MyKernel.Engine.Helper { }
 namespace MyKernel.BI.Classe.ClassAvecIdUpdatable { }
 namespace MyKernel.Engine.Metier.Interface { }
+// imported by src/MyBuilder/Engine/Processus/ProcessusTableau.cs
+namespace MyTableur.FW.MyException { }
+namespace MyKernel.BI.Execution.MyException { }
+namespace MyKernel.BI.Execution.MyEnum { }
+namespace MyPersistance.FW.FW.MyException { }
+namespace MyKernel.BI.Exceptions { }

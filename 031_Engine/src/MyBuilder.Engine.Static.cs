@@ -40,7 +40,7 @@ internal sealed class RowKeyComparer : IEqualityComparer<RecordKey>
     }
 }
 
-internal static class GroupRecords
+internal static partial class GroupRecords
 {
 }
 
@@ -101,7 +101,7 @@ internal sealed class ModelProvider : global::MyKernel.BI.BI.Interface.IFourniss
 /// Holds the records that share one break value, keyed by that value, together with a per-group
 /// cache of totals.
 /// </summary>
-internal readonly struct RuptureGroup : IRowSource, global::MyCore.FW.Interface.IMyKeyedItem<global::MyTableur.FW.FW.Classe.ValeurRupture>
+internal readonly partial struct RuptureGroup : IRowSource, global::MyCore.FW.Interface.IMyKeyedItem<global::MyTableur.FW.FW.Classe.ValeurRupture>
 {
     internal RuptureGroup(global::System.Collections.Generic.IReadOnlyList<global::MyKernel.BI.Execution.Classe.Enregistrement> records, global::MyTableur.FW.FW.Classe.ValeurRupture key, bool enabled)
     {
