@@ -28,6 +28,7 @@ namespace VelmeRex.BI.Classe
       this.Initialiser();
     }
 
+#if DASHBOARD_CENTER
     /// <summary>
     /// Each tab contributes only its identifier; the glossary entry stores references to tabs, not
     /// the tabs themselves. A null list throws here.
@@ -37,6 +38,7 @@ namespace VelmeRex.BI.Classe
     {
       onglets.ForEach((Action<Onglet>) (x => this.Onglets.Add(x.Identifiant)));
     }
+#endif
 
     [ProprieteAutomatized(Cle = "Description", ValeurParDefaut = "")]
     public string Description
