@@ -180,5 +180,22 @@ namespace MyAdministrator.BI.Tests
             Assert.DoesNotContain(serveur.Appels, a => a.Nom == "ModifierLicenceGroupe");
             Assert.DoesNotContain(fournisseur.Appels, a => a.Nom == "GetInfosUtilisateursBySidGroupe");
         }
+
+        [Fact]
+        public void FournisseurQuiNeRendPasLesGroupesEstSignale()
+        {
+            FournisseurIdentite((nom, _) => nom switch
+            {
+                "VerifierExistenceGroupes" => new RetourAvecListErreur(),
+                "GetInfosGroupesByNoms" => new RetourAvecErreurIdentityProvider<List<InfoGroupeIdentityProvider>>(false, "annuaire injoignable"),
+                _ => null
+            });
+            var (import, _, _) = Import((_, _) => null);
+
+            RetourAvecListErreur retour = import.VerifierEtTransformerLignes(LireCsv("Ventes;x;;;;;"));
+
+            Assert.False(retour.IsOperationReussie);
+            Assert.Equal("annuaire injoignable", Assert.Single(retour.Erreurs).MessageErreur);
+        }
     }
 }
