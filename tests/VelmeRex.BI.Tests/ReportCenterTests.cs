@@ -5,6 +5,7 @@ using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTableur.FW.FW.MyEnum;
 using VelmeRex.BI.Classe;
+using VelmeRex.BI.Helper;
 using Xunit;
 
 namespace VelmeRex.BI.Tests
@@ -47,6 +48,22 @@ namespace VelmeRex.BI.Tests
         public void RapportSansSourceNiModeleEstEnErreur()
         {
             Assert.True(Creer(EnumTypeReport.TableauCroise).IsEnErreurModele);
+        }
+
+        [Fact]
+        public void RapportsDUnKpiEnregistrentLeurTendance()
+        {
+            var principal = Creer(EnumTypeReport.Listing);
+            var comparaison = Creer(EnumTypeReport.Listing);
+            principal.TendanceKPI.IsVariation = true;
+
+            ReportCenterHelper.InitReportKpiList((SourceReportBase)null!, null!, null!, principal, comparaison);
+            var groupe = new GroupePersistantDico(principal.Cle);
+            principal.Enregistrer(groupe, EnumEnregistrerArgs.Defaut);
+
+            Assert.Equal((EnumTypeReport.KPI, EnumTypeReport.KPI), (principal.TypeReport, comparaison.TypeReport));
+            Assert.True(groupe.Contains("Trend"));
+            Assert.False(groupe.Contains(principal.ProprieteListingCenter.Cle));
         }
     }
 }
