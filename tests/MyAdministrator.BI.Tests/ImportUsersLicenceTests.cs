@@ -30,11 +30,11 @@ namespace MyAdministrator.BI.Tests
             return lignes;
         }
 
-        private static (ImportUsersLicence Import, Faux<ISerialisationSimple> Serveur, Faux<IServiceIdentityProviderSimple> Fournisseur) Import(EnumTypeImport type)
+        private static (ImportUsersLicence Import, Faux<ISerialisationSimple> Serveur, Faux<IServiceIdentityProviderSimple> Fournisseur) Import(EnumTypeImport type, RetourAvecErreur<string>? reponseServeur = null)
         {
             var (fournisseur, fauxFournisseur) = Faux<IServiceIdentityProviderSimple>.Creer((_, _) => null);
             FabriqueServiceIdentityProvider.Initialiser((_, _, _) => fournisseur);
-            var (serveur, fauxServeur) = Faux<ISerialisationSimple>.Creer((nom, _) => nom == "ImporterUtilisateurs" ? Task.FromResult(RetourAvecErreurHelper.Create("1 utilisateur importé")) : null);
+            var (serveur, fauxServeur) = Faux<ISerialisationSimple>.Creer((nom, _) => nom == "ImporterUtilisateurs" ? Task.FromResult(reponseServeur ?? RetourAvecErreurHelper.Create("1 utilisateur importé")) : null);
             FabriqueSerialisationSimple.Initialiser((_, _) => serveur);
             var configuration = new ConfigurationServeur("127.0.0.1");
             var compte = new CompteSysteme(new CompteSystemeDTO(3, "cle", "Compte", EnumEditionProduit.Starter, new ConfigurationIdentityProviderAucun(), false));
@@ -69,6 +69,18 @@ namespace MyAdministrator.BI.Tests
             Assert.False(retour.IsOperationReussie);
             Assert.Single(retour.Erreurs);
             Assert.Empty(fournisseur.Appels);
+        }
+
+        [Fact]
+        public void ImportRefuseParLeServeurRendSonErreur()
+        {
+            var (import, _, _) = Import(EnumTypeImport.Ajout, new RetourAvecErreur<string>(null!, false, "licences épuisées"));
+
+            Assert.True(import.VerifierEtTransformerLignes(LireCsv("ana;Durand;Ana;ana@exemple.test;;;x;x;;;;;;")).IsOperationReussie);
+            var retour = import.Importer();
+
+            Assert.False(retour.IsOperationReussie);
+            Assert.Equal("licences épuisées", retour.MessageErreur);
         }
     }
 }
