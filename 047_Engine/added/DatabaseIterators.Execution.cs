@@ -132,7 +132,7 @@ internal sealed partial class DatabaseIterators
         return true;
     }
 
-    /// <summary>The end of a run that touched no database.</summary>
+    /// <summary>The end of the run (also of one stopped before any database): it no longer runs, its subscribers are told.</summary>
     private void io()
     {
         isRunning = false;

@@ -1,10 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
+using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Helper;
+using MyBuilder.BI.Classe;
+using MyBuilder.BI.Persistance.Fabrique;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
+using MyTranslation.FW;
 using Xunit;
 
 namespace MyBuilder.BI.Tests
@@ -40,6 +44,28 @@ namespace MyBuilder.BI.Tests
             }
 
             Assert.Equal(new[] { "Ventes", "Achats" }, noms);
+        }
+
+        [Fact]
+        public void LeProjetDuReportSeLitDansLeCommentaireDeLaFeuille()
+        {
+            var ventes = new SourceProjetServeur(new ConfigurationMySystemLocal(EnumProduit.MySystem_4_0), "Ventes");
+            var manager = new ManagerProjetRemote(new List<Modele>(), new List<SourceBase> { ventes });
+            string Commentaire(string projet)
+            {
+                var groupe = new GroupePersistantDico("Report");
+                groupe.AjouterValeur(projet, ReportBase.TAG_NOM_NOM_MODELE_QUICK);
+                groupe.AjouterValeur("Dossier", ReportBase.TAG_NOM_DOSSIER);
+                return FabriquePersistanceReport.Fabriquer().GenererCommentaire(groupe);
+            }
+
+            Assert.Same(ventes, Assert.Single(ReportHelper.RecupererProjetDuReportEnCours(Commentaire("Ventes"), manager)).Retour);
+
+            // A project that the manager does not know, or a comment that does not read: one error.
+            var inconnu = Assert.Single(ReportHelper.RecupererProjetDuReportEnCours(Commentaire("Achats"), manager));
+            Assert.False(inconnu.IsOperationReussie);
+            Assert.Equal(string.Format(Traduction.rs_Projet0IntrouvableDansSource, "Achats"), inconnu.MessageErreur);
+            Assert.False(Assert.Single(ReportHelper.RecupererProjetDuReportEnCours("Note\nx", manager)).IsOperationReussie);
         }
     }
 }
