@@ -344,10 +344,12 @@ namespace MyBuilder.Engine.Processus
 				Tableau leTableau = null;
 				switch (_Report.TypeReport)
 				{
-					case EnumTypeReport.Report:
+					case EnumTypeReport.TableauCroise:
 					case EnumTypeReport.Waterfall:
+#if AUTRE_VERSION_REPORT
 					case EnumTypeReport.Radar:
 					case EnumTypeReport.BarreProgression:
+#endif
 					case EnumTypeReport.Jauge:
 						RetourAvecErreur<(List<MyGroupe>, List<MyGroupe>)> retourSommeGroupeParLigne = GroupRecords.GetGroupe(_Report, ligne.EnregistrementsPourPresentation, isViderReport, () => _IsAnnule);
 						if (!retourSommeGroupeParLigne.IsOperationReussie)
@@ -368,8 +370,8 @@ namespace MyBuilder.Engine.Processus
 						}
 						else
 						{
-							string messagePreference = string.Format(Traduction.rs_LesPreferencesDuX, Editeur.GetNomProduit(EnumProduit.MyBuilder, true));
-							string messageParametre = string.Format(Traduction.rs_LesParametresDuX, Editeur.GetNomProduit(EnumProduit.MyBuilderServeur, true));
+							string messagePreference = string.Format(Traduction.rs_LesPreferencesDuX, Editeur.GetNomProduit(EnumProduit.Builder, true));
+							string messageParametre = string.Format(Traduction.rs_LesParametresDuX, Editeur.GetNomProduit(EnumProduit.Server, true));
 							return new RetourAvecErreur<List<Tableau>>((Exception)null, false, string.Format(Traduction.rs_NbCellulesTropGrand, nbValeurs, tailleMaxCellule, (MyApplication.IsServeur ? messageParametre : messagePreference)));
 						}
 
@@ -383,8 +385,10 @@ namespace MyBuilder.Engine.Processus
 						break;
 
 					case EnumTypeReport.Listing:
+#if AUTRE_VERSION_REPORT
 					case EnumTypeReport.ConnecteurExcel:
 					case EnumTypeReport.ConnecteurPowerPoint:
+#endif
 						// A listing's size is estimated as the width of its first record times its
 						// record count. First() throws if a break group has no records.
 						nbValeurs += ligne.EnregistrementsPourPresentation.First().Taille * ligne.EnregistrementsPourPresentation.Count;
@@ -397,21 +401,24 @@ namespace MyBuilder.Engine.Processus
 						}
 						else
 						{
-							string messagePreference = string.Format(Traduction.rs_LesPreferencesDuX, Editeur.GetNomProduit(EnumProduit.MyBuilder, true));
-							string messageParametre = string.Format(Traduction.rs_LesParametresDuX, Editeur.GetNomProduit(EnumProduit.MyBuilderServeur, true));
+							string messagePreference = string.Format(Traduction.rs_LesPreferencesDuX, Editeur.GetNomProduit(EnumProduit.Builder, true));
+							string messageParametre = string.Format(Traduction.rs_LesParametresDuX, Editeur.GetNomProduit(EnumProduit.Server, true));
 							return new RetourAvecErreur<List<Tableau>>((Exception)null, false, string.Format(Traduction.rs_NbCellulesListing, nbValeurs, tailleMaxListing, (MyApplication.IsServeur ? messageParametre : messagePreference)));
 						}
 
 						break;
 
 					case EnumTypeReport.Carte:
+#if AUTRE_VERSION_REPORT
 					case EnumTypeReport.Compteur:
+#endif
 						RetourAvecErreur<Tableau> retourTableauCarte = GroupRecords.GetTableauTableur(_Report, (IRowSource)ligne, _Report.ProprieteJauge, () => _IsAnnule);
 						if (!retourTableauCarte.IsOperationReussie)
 							return retourTableauCarte.ToRetour<List<Tableau>>();
 						leTableau = retourTableauCarte.Retour;
 						break;
 
+#if AUTRE_VERSION_REPORT
 					case EnumTypeReport.Top:
 					case EnumTypeReport.Radialuminaire:
 					case EnumTypeReport.Heatmap:
@@ -421,6 +428,7 @@ namespace MyBuilder.Engine.Processus
 							return retourTableauPointage.ToRetour<List<Tableau>>();
 						leTableau = retourTableauPointage.Retour;
 						break;
+#endif
 				}
 				if (_IsAnnule)
 				{
