@@ -162,6 +162,25 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         [Fact]
+        public void UnTableauCroiseVideNAQueSaCelluleTotale()
+        {
+            var (_, modele, region, client, _) = Source();
+            var report = Report(modele, EnumTypeReport.TableauCroise);
+            report.ChampLignes.Add(ChampSur(report, region, EnumFonction.Ligne));
+            report.ChampColonnes.Add(ChampSur(report, client, EnumFonction.Colonne));
+            // Le report vidé : un seul enregistrement vide, comme ProcessusTableau le construit.
+            var groupe = new RuptureGroup(new List<Enregistrement> { new(2) }, ValeurRupture.Create(new object[0]), true);
+
+            var (lignes, colonnes) = GroupRecords.GetGroupe(report, groupe.EnregistrementsPourPresentation, true, () => false).Retour;
+            Tableau tableau = GroupRecords.GetTableauTableur(lignes, colonnes, report, groupe, () => false, false, null).Retour;
+
+            Assert.Empty(lignes);
+            Assert.Empty(colonnes);
+            Assert.Null(tableau.CelluleTotale.CelluleLigne);
+            Assert.Null(tableau.CelluleTotale.CelluleColonne);
+        }
+
+        [Fact]
         public void UnCalculAnnuleNeDonnePasDeTableau()
         {
             var report = Report(new Modele(), EnumTypeReport.TableauCroise);
