@@ -175,6 +175,8 @@ namespace MyAdministrator.BI.Tests
             Assert.True(import.VerifierEtTransformerLignes(LireCsv("Ventes;x;;;;;")).IsOperationReussie);
             var retour = import.Importer();
 
+            Assert.Equal(EnumRetour.Erreurs, retour.Resultat);
+            Assert.StartsWith(MyTranslation.FW.Traduction.rs_ImportGroupesADFailed, retour.Message);
             Assert.Empty(compte.Groupes);
             Assert.Equal(0, retour.Retour.Item5[(EnumLicence.Manager, true)]);
             Assert.DoesNotContain(serveur.Appels, a => a.Nom == "ModifierLicenceGroupe");

@@ -53,10 +53,11 @@ namespace MyAdministrator.BI.Classe
             var listeGroupeLicence = AsyncHelper.CallAndWait(() => ImportGroupesAsync(identityProviderGroups, groupeToCreate, groupeLicenceDTOs, listeGroupeCreated, true));
             // The fourth list is always empty here. The dictionary is the per-licence change
             // count.
-            return RetourAvecErreurEtWarningHelper.Create((listeGroupeLicence.Item1, listeGroupeLicence.Item2, listeGroupeLicence.Item3, new List<GroupeSysteme>(), listeGroupeLicence.Item4));
+            var retour = (listeGroupeLicence.Item1, listeGroupeLicence.Item2, listeGroupeLicence.Item3, new List<GroupeSysteme>(), listeGroupeLicence.Item4);
+            return listeGroupeLicence.Item5 == null ? RetourAvecErreurEtWarningHelper.Create(retour) : new RetourAvecErreurEtWarning<(List<GroupeSysteme>, List<GroupeSysteme>, List<GroupeSysteme>, List<GroupeSysteme>, Dictionary<(EnumLicence, bool), int>)>(retour, EnumRetour.Erreurs, listeGroupeLicence.Item5);
         }
 
-        private async Task<(List<GroupeSysteme>, List<GroupeSysteme>, List<GroupeSysteme>, Dictionary<(EnumLicence Type, bool ActiveOnStart), int> bilanLicencesModified)> ImportGroupesAsync(
+        private async Task<(List<GroupeSysteme>, List<GroupeSysteme>, List<GroupeSysteme>, Dictionary<(EnumLicence Type, bool ActiveOnStart), int> bilanLicencesModified, string erreur)> ImportGroupesAsync(
             IReadOnlyList<InfoGroupeIdentityProvider> groupeIdentityProviderListCreated, IReadOnlyList<InfoGroupeIdentityProvider> groupeCreated, IReadOnlyList<GroupeLicenceDTO> groupeLicenceDTOs, IReadOnlyList<GroupeSysteme> listeGroupeCreated, bool createIfNotExist)
         {
             var erreurs = new List<RetourAvecErreur<int>>();
@@ -162,7 +163,7 @@ namespace MyAdministrator.BI.Classe
             {
                 resultat += Environment.NewLine + MyTranslation.FW.Traduction.rs_AucuneLicenceImpactedParImportGroupes;
             }
-            return (listeGroupeModified, listeGroupeNewCreated, listeGroupeToSetLicenceActiveOnStart, bilanLicencesModified);
+            return (listeGroupeModified, listeGroupeNewCreated, listeGroupeToSetLicenceActiveOnStart, bilanLicencesModified, erreurs.Count > 0 ? resultat : null);
         }
 
         private async Task ApplyLicenceGroupAsync(GroupeLicenceDTO groupes, CategorieSysteme categorieSysteme, GroupeSysteme newGroupe, Dictionary<(EnumLicence type, bool Locatif), int> bilanLicencesModified, List<RetourAvecErreur<int>> erreurs)

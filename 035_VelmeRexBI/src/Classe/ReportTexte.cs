@@ -113,7 +113,7 @@ namespace VelmeRex.BI.Classe
 #endif
 
             // TypeReport is only overwritten when the key is present, so a group without it keeps
-            // Texte from Initialiser.
+            // Titre from Initialiser.
             if (groupe.Contains("TypeReport"))
             {
                 this.TypeReport = groupe.GetProprieteAndRemove<EnumTypeReport>("TypeReport", null, null);
