@@ -39,21 +39,6 @@ namespace VelmeRex.BI.Classe
 {
     using VelmeRex.BI.Interface;
 
-    /// <summary>
-    /// Where a KPI formatting (MiseEnFormeTendance.ApplicationMiseEnForme) applies, as the dashboard's KPI files name it:
-    /// not at all, on the card, on the text, on the standard display and the formatting together, or on the report's
-    /// own formatting. 032's EnumMiseEnFormeKPI (IndicateurPrincipal, Tendance, CouleurFond) names the part of a builder
-    /// KPI instead; this one, in the files' own namespace, is the one they read.
-    /// </summary>
-    public enum EnumMiseEnFormeKPI
-    {
-        NePasAppliquerMiseEnForme,
-        CarteSimple,
-        Texte,
-        StandardEtMiseEnForme,
-        MiseEnFormeReport
-    }
-
     /// <summary>Texts of the copy errors (MiseEnFormeTendance, Onglet, ItemGlossaire), those of the other copies of 035.</summary>
     internal static class Langue
     {

@@ -1,3 +1,4 @@
+using MyBuilder.Engine.MyEnum;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using VelmeRex.BI.Classe;

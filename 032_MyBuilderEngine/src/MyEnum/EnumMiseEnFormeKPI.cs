@@ -5,4 +5,9 @@ public enum EnumMiseEnFormeKPI
     IndicateurPrincipal,
     Tendance,
     CouleurFond,
+    NePasAppliquerMiseEnForme,
+    CarteSimple,
+    Texte,
+    StandardEtMiseEnForme,
+    MiseEnFormeReport,
 }
