@@ -7,5 +7,10 @@ namespace EvdeFen.Sql
 		public SqlGeneralColumn(SqlTable table, string name, string alias, SqlExpression valueExpr, bool hasAlias) : this(table, name, hasAlias ? alias : null, valueExpr)
 		{
 		}
+
+		/// <summary>A column of no table with its value and no alias (a column set to a value or a parameter).</summary>
+		public SqlGeneralColumn(string name, SqlExpression valueExpr) : this((SqlTable)null, name, (string)null, valueExpr)
+		{
+		}
 	}
 }

@@ -86,8 +86,9 @@ namespace SqlFunctions
 		void Clear();
 	}
 
-	/// <summary>A connection to the cache or replication database: statements, queries, transactions and column metadata.</summary>
-	internal partial interface CacheConnection
+	/// <summary>A connection to the cache or replication database: statements, queries, transactions and column metadata.
+	/// It is a data access (its implementer RealDbDataAccessBase is one, and every caller uses it as one).</summary>
+	internal partial interface CacheConnection : EvdeFen.Sql.IDataAccess
 	{
 		IDataStatement CreateStatement(SQLQuery sql);
 
@@ -156,8 +157,9 @@ namespace SqlFunctions
 		bool IsAggregate();
 	}
 
-	/// <summary>A column node is a condition (QueryNode and FormulaColumnNode, its implementers, are both).</summary>
-	internal partial interface ColumnNode : ICondition
+	/// <summary>A column node is a term of a condition (QueryNode and FormulaColumnNode, its implementers, are both; callers pass
+	/// column nodes as terms).</summary>
+	internal partial interface ColumnNode : ChildNode
 	{
 	}
 }
@@ -189,7 +191,8 @@ namespace SqlFunctions
 		string GetEntryType(string path, string options);
 	}
 
-	internal partial interface IStatementContext
+	// A statement context is a data statement (its implementer WrappedStatement is one; callers hand it to the data accesses).
+	internal partial interface IStatementContext : EvdeFen.Sql.IDataStatement
 	{
 		EvdeFen.Sql.SQLQuery GetQuery();
 		bool HasOperations();
@@ -204,7 +207,8 @@ namespace SqlFunctions
 		void RemoveKeys(ItemList<IValueChain> keys);
 	}
 
-	internal partial interface IPendingRow
+	// A pending row is a row (its implementer FlaggedRow is one; callers read it as one).
+	internal partial interface IPendingRow : IRow
 	{
 		bool IsFlagged();
 		IValueChain GetKey();

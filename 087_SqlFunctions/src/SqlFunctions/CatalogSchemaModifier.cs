@@ -32,7 +32,7 @@ internal class CatalogSchemaModifier : SqlModifier
 			{
 				return new SqlGeneralColumn(AdjustTable(generalColumn.GetTable()), generalColumn.GetColumnName(), generalColumn.GetAlias(), generalColumn.GetValueExpr());
 			}
-			return new SqlGeneralColumn(AdjustTable(generalColumn.GetTable()), generalColumn.GetColumnName(), generalColumn.GetValueExpr());
+			return new SqlGeneralColumn(AdjustTable(generalColumn.GetTable()), generalColumn.GetColumnName(), null, generalColumn.GetValueExpr());
 		}
 		return base.Visit(column);
 	}

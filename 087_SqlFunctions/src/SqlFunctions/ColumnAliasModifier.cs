@@ -177,7 +177,7 @@ namespace SqlFunctions {
       if (column.HasAlias()) {
         if (column is SqlGeneralColumn) {
           SqlGeneralColumn generalColumn = (SqlGeneralColumn) column;
-          sqlColumn = new SqlGeneralColumn(generalColumn.GetTable(), generalColumn.GetColumnName(), generalColumn.GetValueExpr());
+          sqlColumn = new SqlGeneralColumn(generalColumn.GetTable(), generalColumn.GetColumnName(), null, generalColumn.GetValueExpr());
         } else if (column is SqlConstantColumn) {
           sqlColumn = new SqlConstantColumn((SqlValueExpression) ((SqlConstantColumn) column).GetExpr());
         }
