@@ -797,7 +797,7 @@ namespace SqlFunctions
                 // minimal supplemental logging is YES.
                 if(resultSet.Next())
                 {
-                    if(StringUtil2.ch((string)resultSet.GetValue(0, DbType.String), "ARCHIVELOG") && StringUtil2.ch((string)resultSet.GetValue(1, DbType.String), "YES"))
+                    if(StringUtil2.ch((string)resultSet.GetValue(0, (int)DbType.String), "ARCHIVELOG") && StringUtil2.ch((string)resultSet.GetValue(1, (int)DbType.String), "YES"))
                     {
                         archiveLogEnabled = true;
                     }
@@ -828,7 +828,7 @@ namespace SqlFunctions
                     resultSet = ExecuteQuery(statement, parameters, 0);
 
                     // Only the first log group row is checked, and it must be ALL COLUMN LOGGING.
-                    if(resultSet.Next() && StringUtil2.ch((string)resultSet.GetValue(0, DbType.String), "ALL COLUMN LOGGING"))
+                    if(resultSet.Next() && StringUtil2.ch((string)resultSet.GetValue(0, (int)DbType.String), "ALL COLUMN LOGGING"))
                     {
                         return true;
                     }  
@@ -876,8 +876,8 @@ namespace SqlFunctions
             try
             {
                 QueryParameterCollection parameters = new QueryParameterCollection();
-                parameters.Add(new QueryParameter("@p1", DbType.String, tableName));
-                parameters.Add(new QueryParameter("@p2", DbType.String, "ENABLED"));
+                parameters.Add(new QueryParameter("@p1", (int)DbType.String, tableName));
+                parameters.Add(new QueryParameter("@p2", (int)DbType.String, "ENABLED"));
                 
                 SqlCriteria nameCriteria = new SqlCriteria(new SqlGeneralColumn("TABLE_NAME"), ComparisonType.EQUAL, new SqlValueExpression("@p1"));
                 SqlCriteria statusCriteria = new SqlCriteria(new SqlGeneralColumn("STATUS"), ComparisonType.EQUAL, new SqlValueExpression("@p2"));
@@ -899,7 +899,7 @@ namespace SqlFunctions
 
                 if(resultSet.Next())
                 {
-                    foundName = (string)resultSet.GetValue(0, DbType.String);
+                    foundName = (string)resultSet.GetValue(0, (int)DbType.String);
                 }
             }
             catch(System.Exception ex)
