@@ -18,6 +18,12 @@ namespace EvdeFen.Sql
 				SetTable(select.GetTable());
 				SetColumns(select.GetColumns());
 				SetCriteria(select.GetCriteria());
+				SetGroupBy(select.GetGroupBy());
+				SetHavingClause(select.GetHavingClause());
+				SetOrderBy(select.GetOrderBy());
+				SetLimitExpr(select.GetLimitExpr());
+				SetOffsetExpr(select.GetOffsetExpr());
+				SetDistinct(select.IsDistinct());
 			}
 		}
 
