@@ -32,6 +32,7 @@ using MyKernel.BI.BI.Condition;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Execution.Helper;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
@@ -53,14 +54,16 @@ namespace VelmeRex.BI.Classe
 
 		public static void InitialiserFabriqueCenter()
 		{
-			FabriqueReportAndCo.Initialiser(EnumCategorieReport.Center,
+			FabriqueReportAndCo.Initialiser(EnumCategorieReport.ReportCenter,
 				(managerReport, identifiantLangue) => new ReportCenter(managerReport, identifiantLangue));
 		}
 
 		public static void InitialiserFabriqueReportCenterEtDerivees()
 		{
 			InitialiserFabriqueCenter();
+#if REPORT_KPI
 			ReportKPI.InitialiserFabriqueKPI();
+#endif
 			ReportTexte.InitialiserFabriqueTexte();
 			ChampReportCenter.InitialiserFabriqueCenter();
 			AlerteCenter.InitialiseFabriqueCenter();
@@ -68,7 +71,7 @@ namespace VelmeRex.BI.Classe
 
 		public override ICopyable CreerInstance()
 		{
-			return new ReportCenter(ManagerReport, _IdentifiantLangueProjetEnCours);
+			return new ReportCenter(ManagerReport, IdentifiantLangueProjetEnCours);
 		}
 
 		//--------------------------------------------------------
@@ -177,6 +180,7 @@ namespace VelmeRex.BI.Classe
 			return this.FiltreHaving;
 		}
 
+#if DASHBOARD_CENTER
 		public ReportCenter Cloner(Dashboard dashboard)
 		{
 			ReportCenter report = this.Cloner<ReportCenter>();
@@ -191,12 +195,14 @@ namespace VelmeRex.BI.Classe
 			
 			return report;
 		}
+#endif
 
 		internal void AddRelatedReport(string idReport)
 		{
 			IdRelatedReports.Add(idReport);
 		}
 
+#if DASHBOARD_CENTER
 		public void OwnerChargementFini(Dashboard dashboard)
 		{
 			// Identifiers saved with the report are resolved once the owning dashboard has
@@ -218,6 +224,7 @@ namespace VelmeRex.BI.Classe
 				IdRelatedReports.Clear();
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Matches by reference first and then by identifier, so a clone that carries the same
@@ -238,6 +245,7 @@ namespace VelmeRex.BI.Classe
 			return FillRelatedReports;
 		}
 
+#if MAITRE_DETAIL_EVALUATION
 		public void AjouterReportAssocie(ReportCenter report)
 		{
 			// A report is added only if every association check succeeds. Adding the same instance
@@ -255,6 +263,7 @@ namespace VelmeRex.BI.Classe
 				FillRelatedReports.Add(report);
 			}
 		}
+#endif
 
 		public void RetirerReportAssocie(ReportCenter report)
 		{
@@ -266,6 +275,7 @@ namespace VelmeRex.BI.Classe
 			FillRelatedReports.Clear();
 		}
 
+#if DASHBOARD_CENTER
 		public void SetConditionsDuReport(Dashboard dashboard)
 		{
 			// Conditions are found from the condition's side: a condition report applies when this
@@ -324,7 +334,9 @@ namespace VelmeRex.BI.Classe
 				}
 			}
 		}
+#endif
 
+#if MASQUE_AUTRE_VERSION
 		/// <summary>
 		/// Reassigns masks after loading. A text mask on a date or hour field becomes a field mask
 		/// for discrete values and a date or hour numeric mask otherwise. Most other kinds are
@@ -392,6 +404,7 @@ namespace VelmeRex.BI.Classe
 					break;
 			}
 		}
+#endif
 
 		public Champ? GetChampCondition()
 		{
@@ -412,12 +425,14 @@ namespace VelmeRex.BI.Classe
 				
 				// This is an error when the project source no longer contains a model with the
 				// report's model identifier.
+#if PERSISTANCE_PROJET_CLIENT
 				if (Source is SourceReportProjetBuilder && DossierPublied is DossierPublied && Modele != null &&
 				    (((SourceReportProjetBuilder)Source).SourceProjet).Modeles
 				    .All(x => x.Id.Id != Modele.Identifiant))
 				{
 					return true;
 				}
+#endif
 				
 				return !IsMultiReport && Source is SourceMultiReport && Modele is ModeleMultiReport;
 			}
@@ -425,7 +440,7 @@ namespace VelmeRex.BI.Classe
 
 		public override EnumCategorieChampReport GetCategorieChampReport()
 		{
-			return EnumCategorieChampReport.Rapport;
+			return EnumCategorieChampReport.ChampReport;
 		}
 
 		private void PreEnregistrer(EnumEnregistrerArgs args)
@@ -437,10 +452,12 @@ namespace VelmeRex.BI.Classe
 
 		private RetourAvecListErreur PostCharger()
 		{
+#if MASQUE_AUTRE_VERSION
 			foreach (ChampReport champReport in GetChamps())
 			{
 				AdapterMasqueAffichage(champReport);
 			}
+#endif
 
 			if (TypeReport.IsIn(EnumTypeReport.Liste, EnumTypeReport.ListeDeroulante))
 			{
