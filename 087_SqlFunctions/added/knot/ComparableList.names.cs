@@ -27,5 +27,11 @@ namespace SqlFunctions
 		public ItemList<T> GetList() { return this.GetItemList(); }
 
 		public ItemList<T> GetItems() { return this.GetItemList(); }
+
+		public bool ContainsColumn(string name) { return this.ContainsName(name); }
+
+		protected internal int CompareStrings(string first, string second) { return this.CompareNames(first, second); }
+
+		public T GetColumnInfoAt(int index) { return this.GetItem(index); }
 	}
 }

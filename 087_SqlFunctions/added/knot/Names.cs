@@ -11,6 +11,22 @@ namespace SqlFunctions
 	{
 		/// <summary>The connection id that the cache's log lines start with.</summary>
 		public string Mt() { return this.GetUserConnectionId(); }
+
+		// The lock modes of LockTables (bits: MySQL and PostgreSQL write READ/SHARE for the first, WRITE/ACCESS EXCLUSIVE
+		// for the second); the metadata storages lock the tables they create for writing.
+		public static readonly int aki = 1;
+
+		public static readonly int akj = 2;
+
+		public static readonly int DefaultLockMode = akj;
+
+		// What CompareVersion tells of a change-tracking version: not usable (read the table again), within the tracked
+		// range (read the changes since), the current one (nothing to read).
+		public static readonly int akl = 0;
+
+		public static readonly int akk = 1;
+
+		public static readonly int akm = 2;
 	}
 }
 
