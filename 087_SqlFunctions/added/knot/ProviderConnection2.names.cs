@@ -23,6 +23,11 @@ namespace SqlFunctions
 
 		public CacheConnection GetCacheConnection(bool readOnly) { return this.CreateTransaction(readOnly); }
 
+		/// <summary>The tables and the views of the source as metadata lists (ReplicateCommand's names for GetTables/GetViews).</summary>
+		public TableInfoCollection ListTables(string catalog, string schema, string table) { return new TableInfoCollection(this.GetTables(catalog, schema, table)); }
+
+		public TableInfoCollection ListViews(string catalog, string schema, string table) { return new TableInfoCollection(this.GetViews(catalog, schema, table)); }
+
 		/// <summary>The folder of the schema files.</summary>
 		public string lB() { return this.GetLocation(); }
 
