@@ -161,6 +161,23 @@ namespace SqlFunctions
 	/// column nodes as terms).</summary>
 	internal partial interface ColumnNode : ChildNode
 	{
+		// The members of QueryNode, which every column node is (ColumnNode2 and FormulaColumnNode derive from it), that the
+		// planners call on a column node.
+		void BindTo(IQueryContext context);
+
+		void SetPseudo(bool pseudo);
+
+		TextBuilder WriteSql(TextBuilder builder);
+
+		void CopyFrom(ColumnNode other);
+
+		SelectPlanner.ColumnMap.ColumnEntry GetScope();
+
+		ColumnNode CloneWith(int nodeIndex, SelectPlanner.ColumnMap.ColumnEntry scope);
+
+		int GetValueKind();
+
+		void SetSourceIndex(int index);
 	}
 }
 

@@ -97,3 +97,25 @@ namespace SqlFunctions
 		public static string i { get { return MedianName; } }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The short names that the iterators and parsers use for DictionaryAccess's members, one line each (settled by
+	/// their arguments: a lock to notify or wait on, a dictionary to read, write or count).</summary>
+	internal sealed partial class DictionaryAccess
+	{
+		public static void NotifyAll(object a) { PulseAll(a); }
+
+		public static void n(object a) { PulseAll(a); }
+
+		public static void X(object a, int b) { Wait(a, b); }
+
+		public static object c(System.Collections.IDictionary a, object b) { return Get(a, b); }
+
+		public static void T(System.Collections.IDictionary a, object b, object d) { Set(a, b, d); }
+
+		public static int m(System.Collections.IDictionary a) { return Count(a); }
+
+		public static System.Threading.Thread G() { return CurrentThread(); }
+	}
+}

@@ -2,7 +2,7 @@ using SqlFunctions;
 using System;
 
 namespace SqlFunctions {
-internal sealed class DictionaryAccess {
+internal sealed partial class DictionaryAccess {
 	public static void CopyBytes(byte[] a, int b, byte[] d, int e, int f) {
 		System.Array.Copy((System.Array)a, b, (System.Array)d, e, f);
 	}
