@@ -92,4 +92,14 @@ public class RewriteTests
         var n = TableOperations2.ToColumnDefinition(nom);
         Assert.Equal(("VARCHAR", "50"), (n.DataType, n.ColumnSize));
     }
+
+    [Fact]
+    public void Une_liste_de_colonnes_donne_le_type_de_la_colonne_nommee_et_refuse_une_inconnue()
+    {
+        var resolver = new ColumnInfoResolver(new[] { new ColumnSpec("Total", 0, (int)System.Data.DbType.String) });
+
+        var info = resolver.ResolveColumn(new SqlTable("Ventes"), new SqlGeneralColumn("Montant", "Total"));
+        Assert.Equal(("Total", (int)System.Data.DbType.String), (info.GetColumnName(), info.GetDataType()));
+        Assert.Throws<Exception>(() => resolver.ResolveColumn(new SqlTable("Ventes"), new SqlGeneralColumn("Total", "Autre")));
+    }
 }
