@@ -8,6 +8,11 @@ namespace SqlFunctions
 			return d(text, pattern);
 		}
 
+		public static bool Matches(string text, string pattern)
+		{
+			return d(text, pattern);
+		}
+
 		public static bool d(string text, string pattern)
 		{
 			if (text == null || pattern == null)

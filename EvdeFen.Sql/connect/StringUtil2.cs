@@ -8,6 +8,18 @@ namespace SqlFunctions
 	/// <summary>String helpers that the Connect driver's formatters and option readers call, from their callers.</summary>
 	public static partial class StringUtil2
 	{
+		/// <summary>The text's UTF-8 bytes (the engine's text to bytes: log sizes, byte writers).</summary>
+		public static byte[] GetBytes(string text)
+		{
+			return System.Text.Encoding.UTF8.GetBytes(text ?? "");
+		}
+
+		/// <summary>The text with every occurrence of a value replaced (ordinal); null stays null.</summary>
+		public static string Replace(string text, string oldValue, string newValue)
+		{
+			return text == null || string.IsNullOrEmpty(oldValue) ? text : text.Replace(oldValue, newValue ?? "");
+		}
+
 		/// <summary>Adds each of the items to the list, in order (none when there are none).</summary>
 		public static void SX(ItemList<string> list, string[] items)
 		{

@@ -35,3 +35,11 @@ namespace SqlFunctions
 		public T GetColumnInfoAt(int index) { return this.GetItem(index); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal partial class TableInfoCollection
+	{
+		public EvdeFen.Sql.TableInfo GetTableAt(int index) { return this.GetAt(index); }
+	}
+}

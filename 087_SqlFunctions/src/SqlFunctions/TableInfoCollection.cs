@@ -5,7 +5,7 @@ namespace SqlFunctions {
 	/// Table metadata list. Entries compare by catalog, then schema, then table name; name lookups
 	/// key on the table name alone.
 	/// </summary>
-	internal class TableInfoCollection : ComparableList<TableInfo> {
+	internal partial class TableInfoCollection : ComparableList<TableInfo> {
 		public TableInfoCollection(TableInfo[] tables):base(tables) {
 		}
 
