@@ -119,3 +119,12 @@ namespace SqlFunctions
 		public static System.Threading.Thread G() { return CurrentThread(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The column node that a column reference holds (ValueHolder's item), under the name the planners call it by.</summary>
+	internal static class ColumnReferenceNames
+	{
+		public static ColumnNode GetNode(this ValueHolder<ColumnNode> reference) { return reference.GetItem(); }
+	}
+}

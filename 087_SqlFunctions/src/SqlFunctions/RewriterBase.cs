@@ -26,7 +26,7 @@ namespace SqlFunctions {
                     // Any reference to an unsupported item, contained or equal, marks this node as
                     // not simple. Its children are then searched with checking switched off, so
                     // their bare columns can still be pushed to the inner query.
-                    if (QueryPlan.FindReference(expression, item) != QueryPlan.ComparisonResult.None) {
+                    if (QueryPlan.FindReference(expression, item) != ComparisonResult.NotFound) {
                         isSimple = false;
                         break;
                     }
@@ -460,7 +460,7 @@ namespace SqlFunctions {
                             // An unsupported part inside an inner join's ON condition is moved to
                             // WHERE. This keeps the result the same only for inner joins, so outer
                             // joins are not split.
-                            if (QueryPlan.FindReference(condition, item) == QueryPlan.ComparisonResult.Contained) {
+                            if (QueryPlan.FindReference(condition, item) == ComparisonResult.Found) {
                                 if (join.GetJoinType() != JoinType.INNER) {
                                     pushable = false;
                                     break;
@@ -566,7 +566,7 @@ namespace SqlFunctions {
                     return new SqlConditionNode[] { left, right };
                 } else if (right == target) {
                     return new SqlConditionNode[] { right, left };
-                } else if (QueryPlan.FindReference(left, target) == QueryPlan.ComparisonResult.Contained) {
+                } else if (QueryPlan.FindReference(left, target) == ComparisonResult.Found) {
                     SqlConditionNode[] parts = SplitCondition(left, target);
                     if (parts == null) {
                         return null;
@@ -575,7 +575,7 @@ namespace SqlFunctions {
                         // meaning of a conjunction stays the same.
                         return new SqlConditionNode[] { parts[0], new SqlCondition(parts[1], SqlLogicalOperator.And, right) };
                     }
-                } else if (QueryPlan.FindReference(right, target) == QueryPlan.ComparisonResult.Contained) {
+                } else if (QueryPlan.FindReference(right, target) == ComparisonResult.Found) {
                     SqlConditionNode[] parts = SplitCondition(right, target);
                     if (parts == null) {
                         return null;
