@@ -6,7 +6,8 @@ namespace SqlFunctions
     /// The sizes of a column of an engine type code (the System.Data.DbType value that ColumnInfo holds), written after
     /// its twin in the REST driver (090's OdbcProviderServices.GetTypeSizing with GetMaxLength, GetNormalizedSize and
     /// GetNormalizedScale): i gives {length, size, scale}, the column size, precision and scale that ColumnInfo takes.
-    /// Only i is written: the other members that callers name (w, v, k, Y, gp, ...) are not settled by them.
+    /// Written: i, GetPrecision (the twin's GetNormalizedSize: the precision of a type from its length) and GetDefaultScale (the
+    /// twin's GetDefaultScale); the other members that callers name (w, v, k, Y, gp, ...) are not settled by them.
     /// </summary>
     internal static partial class DataTypeSizing
     {
@@ -29,6 +30,19 @@ namespace SqlFunctions
             }
             int scale = scaleText == null || scaleText.Length <= 0 ? NormalizedScale(dataType, -1) : int.Parse(scaleText);
             return new int[] { length, size, Math.Min(size, scale) };
+        }
+
+        /// <summary>The precision of a column of the type from its length (the integers lose their sign place; a length
+        /// out of the type's range gives the type's own precision, 255 for text).</summary>
+        public static int GetPrecision(int dataType, int length)
+        {
+            return NormalizedSize(dataType, length);
+        }
+
+        /// <summary>The scale of a type when none is given: 0 for the integers, booleans and dates, 6 for decimals, 3 for times.</summary>
+        public static int GetDefaultScale(int dataType)
+        {
+            return NormalizedScale(dataType, -1);
         }
 
         // The display width: a length in the type's range is kept, else its fixed width (time and datetime add the
