@@ -8,6 +8,17 @@ namespace SqlFunctions
 	/// <summary>String helpers that the Connect driver's formatters and option readers call, from their callers.</summary>
 	public static partial class StringUtil2
 	{
+		/// <summary>A number as the expression evaluator writes it: a whole number without decimals, another in its shortest
+		/// round-trip form (as 090's port of the evaluator, ExpressionText.FormatNumber).</summary>
+		public static string FormatNumber(double number)
+		{
+			if (number == System.Math.Floor(number) && System.Math.Abs(number) < 1e15)
+			{
+				return ((long)number).ToString(System.Globalization.CultureInfo.InvariantCulture);
+			}
+			return number.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+		}
+
 		/// <summary>The text's UTF-8 bytes (the engine's text to bytes: log sizes, byte writers).</summary>
 		public static byte[] GetBytes(string text)
 		{
