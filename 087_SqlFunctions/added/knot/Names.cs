@@ -38,6 +38,15 @@ namespace SqlFunctions
 		protected internal EvdeFen.Sql.ILogger log { get { return this.m_logger; } }
 
 		protected internal IDataContext conn { get { return this.m_context; } }
+
+		/// <summary>The catalog and schema that a metadata query names (GetQueryCatalog/GetQuerySchema, which nothing else calls):
+		/// the metadata storage keys its status rows by them.</summary>
+		protected internal string ProcCat(string catalog) { return this.GetQueryCatalog(catalog); }
+
+		protected internal string ProcSchema(string schema) { return this.GetQuerySchema(schema); }
+
+		/// <summary>The table types that a listing takes when it names none: all those of the connection.</summary>
+		protected internal ItemList<string> defaultTableTypes { get { return this.m_allTableTypes; } }
 	}
 
 	internal sealed partial class ExceptionFormatter
