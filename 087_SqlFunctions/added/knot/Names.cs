@@ -137,3 +137,12 @@ namespace SqlFunctions
 		public static ColumnNode GetNode(this ValueHolder<ColumnNode> reference) { return reference.GetItem(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal sealed partial class MetadataOptions
+	{
+		/// <summary>Whether the engine's own metadata names are written in upper case (the sys_ tables read it as c).</summary>
+		public bool c { get { return this.UpperCaseIdentifiers; } }
+	}
+}

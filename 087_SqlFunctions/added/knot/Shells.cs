@@ -38,6 +38,20 @@ namespace SqlFunctions
 	/// <summary>The key of a bucket of grouped rows.</summary>
 	internal interface KeyBucket
 	{
+		// The key values of a bucket of the keyed row buffer and its rows, as RowBucket, its implementer, holds them.
+		int Count { get; }
+
+		IComparableValue Get(int index);
+
+		int Size();
+
+		void Clear();
+
+		void ResetCursor();
+
+		IRow NextRow();
+
+		void AddRow(IRow row);
 	}
 
 	/// <summary>The receiver of the events of a markup (XML/JSON) stream.</summary>

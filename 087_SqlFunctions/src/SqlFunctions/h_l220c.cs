@@ -308,7 +308,7 @@ namespace SqlFunctions
             return result;
         }
     }
-    internal sealed class MetadataOptions
+    internal sealed partial class MetadataOptions
     {
         // Fields
         public bool ReportMetadataExceptions;
