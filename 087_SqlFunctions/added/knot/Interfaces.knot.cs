@@ -222,6 +222,8 @@ namespace SqlFunctions
 		void AddIfAbsent(IValueChain key, IPendingRow value);
 		bool IsEmpty();
 		void RemoveKeys(ItemList<IValueChain> keys);
+		// The pending rows it holds (NullKeyMap, its implementer, gives its map's values).
+		System.Collections.Generic.ICollection<IPendingRow> GetValues();
 	}
 
 	// A pending row is a row (its implementer FlaggedRow is one; callers read it as one).
