@@ -8,6 +8,30 @@ namespace SqlFunctions
 	/// <summary>String helpers that the Connect driver's formatters and option readers call, from their callers.</summary>
 	public static partial class StringUtil2
 	{
+		/// <summary>A size in bytes from its text: a number with an optional unit B, KB, MB or GB (1024 each), as a log's maximum
+		/// file size holds it ("100MB", "10 MB"); none (0, no limit) for an empty text. As 090's StringUtil2.q reads it.</summary>
+		public static long s(string size)
+		{
+			if (string.IsNullOrWhiteSpace(size))
+			{
+				return 0;
+			}
+			string text = size.Trim().ToUpperInvariant();
+			long unit = 1;
+			string[] units = { "KB", "MB", "GB", "B" };
+			long[] factors = { 1024L, 1024L * 1024, 1024L * 1024 * 1024, 1 };
+			for (int i = 0; i < units.Length; i++)
+			{
+				if (text.EndsWith(units[i], System.StringComparison.Ordinal))
+				{
+					unit = factors[i];
+					text = text.Substring(0, text.Length - units[i].Length).Trim();
+					break;
+				}
+			}
+			return (long)(double.Parse(text, System.Globalization.CultureInfo.InvariantCulture) * unit);
+		}
+
 		/// <summary>A number as the expression evaluator writes it: a whole number without decimals, another in its shortest
 		/// round-trip form (as 090's port of the evaluator, ExpressionText.FormatNumber).</summary>
 		public static string FormatNumber(double number)
