@@ -23,6 +23,8 @@ namespace SqlFunctions
 		void Visit(CodeBuilder builder) { this.WU(builder); }
 
 		void WriteCode(CodeBuilder builder) { this.WU(builder); }
+
+		void EmitCode(CodeBuilder builder) { this.WU(builder); }
 	}
 
 	/// <summary>The receiver of the rows and events that a script feed produces.</summary>
