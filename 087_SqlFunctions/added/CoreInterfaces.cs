@@ -317,7 +317,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IFeedBase
+	internal partial interface IFeedBase
 	{
 	}
 

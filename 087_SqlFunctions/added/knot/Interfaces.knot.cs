@@ -266,3 +266,19 @@ namespace SqlFunctions
 		System.String FormatAttributes(DataRow2 row, System.String[] parameters);
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The receiver of the items that a feed gives out: each item with the request it belongs to (ReportItem's
+	/// Process; PageSlot's OnRowSet, RenderKeyword's and ItemCollector's HandleItem, CacheTagHandler's HandleRequest,
+	/// FeedCollector's AddEntry, MirorelIterator's ProcessRecord and SettingsAccessor's StoreSettings, mapped in one line
+	/// each). Callers also name it ProcessRecord and xh.</summary>
+	internal partial interface IFeedBase
+	{
+		void Process(RequestContext context, AttributeItem item);
+
+		void ProcessRecord(RequestContext context, AttributeItem item) { this.Process(context, item); }
+
+		void xh(RequestContext context, AttributeItem item) { this.Process(context, item); }
+	}
+}

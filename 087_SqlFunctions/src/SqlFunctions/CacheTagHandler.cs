@@ -2,7 +2,7 @@ namespace SqlFunctions
 {
 	/// <summary>A MIRORELRootKeyWord that represents a CACHE loop in an MIROREL script.</summary>
 	internal sealed class CacheTagHandler : IFeedBase
-	{
+	{ void IFeedBase.Process(RequestContext context, AttributeItem item) { this.HandleRequest(context, item); }
 		private FeedSink sink;
 		public CacheTagHandler(FeedSink sink)
 		{

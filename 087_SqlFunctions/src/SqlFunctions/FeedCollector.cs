@@ -8,7 +8,7 @@ namespace SqlFunctions
   /// entries not already matched by guid (or link) in the loaded key list.
   /// </summary>
   sealed class FeedCollector: IFeedBase
-  {
+  { void IFeedBase.Process(RequestContext context, AttributeItem item) { this.AddEntry(context, item); }
     private ICallbackInvoker source;
     private ObjectList entries = new ObjectList();
     private ObjectList previousEntries = new ObjectList();

@@ -6,7 +6,7 @@ namespace SqlFunctions
 {
 	/// <summary>MIRORELIterator implementation.</summary>
 	internal sealed class MirorelIterator : IFeedBase
-	{
+	{ void IFeedBase.Process(RequestContext context, AttributeItem item) { this.ProcessRecord(context, item); }
 		private System.Threading.Thread worker;
 
 		/// <summary>

@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions
 {
 	internal sealed class SettingsAccessor : SettingsBase, IFeedBase
-	{
+	{ void IFeedBase.Process(RequestContext context, AttributeItem item) { this.StoreSettings(context, item); }
 		private static object syncRoot = new object();
 
 		private static TypedHashtable<string, AttributeItem> cache = new TypedHashtable<string, AttributeItem>();

@@ -13,7 +13,7 @@ namespace SqlFunctions
     protected internal object syncLock = new object();
 
     internal sealed class PageSlot : IFeedBase, IPageEventSink
-    {
+    { void IFeedBase.Process(RequestContext context, AttributeItem item) { this.OnRowSet(context, item); }
       private PrefetchingPageReader owner;
 
       public int state;

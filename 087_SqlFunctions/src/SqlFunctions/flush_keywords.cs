@@ -373,7 +373,7 @@ namespace SqlFunctions
 	}
 
 	internal sealed class RenderKeyword : BaseTag, ICondition2, IFeedBase
-	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
+	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); } void IFeedBase.Process(RequestContext context, AttributeItem item) { this.HandleItem(context, item); }
 		public RenderKeyword(ElementNode A_0)
 		{
 			this.element = A_0;
@@ -875,7 +875,7 @@ namespace SqlFunctions
 	}
 
 	internal sealed class ItemCollector : IFeedBase
-	{
+	{ void IFeedBase.Process(RequestContext context, AttributeItem item) { this.HandleItem(context, item); }
 		public ItemCollector(FeedSink A_0)
 		{
 			this.feedSink = A_0;
