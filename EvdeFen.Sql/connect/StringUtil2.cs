@@ -8,6 +8,53 @@ namespace SqlFunctions
 	/// <summary>String helpers that the Connect driver's formatters and option readers call, from their callers.</summary>
 	public static partial class StringUtil2
 	{
+		/// <summary>A size in bytes from its text: a number with an optional unit B, KB, MB or GB (1024 each), as a log's maximum
+		/// file size holds it ("100MB", "10 MB"); none (0, no limit) for an empty text. As 090's StringUtil2.q reads it.</summary>
+		public static long s(string size)
+		{
+			if (string.IsNullOrWhiteSpace(size))
+			{
+				return 0;
+			}
+			string text = size.Trim().ToUpperInvariant();
+			long unit = 1;
+			string[] units = { "KB", "MB", "GB", "B" };
+			long[] factors = { 1024L, 1024L * 1024, 1024L * 1024 * 1024, 1 };
+			for (int i = 0; i < units.Length; i++)
+			{
+				if (text.EndsWith(units[i], System.StringComparison.Ordinal))
+				{
+					unit = factors[i];
+					text = text.Substring(0, text.Length - units[i].Length).Trim();
+					break;
+				}
+			}
+			return (long)(double.Parse(text, System.Globalization.CultureInfo.InvariantCulture) * unit);
+		}
+
+		/// <summary>A number as the expression evaluator writes it: a whole number without decimals, another in its shortest
+		/// round-trip form (as 090's port of the evaluator, ExpressionText.FormatNumber).</summary>
+		public static string FormatNumber(double number)
+		{
+			if (number == System.Math.Floor(number) && System.Math.Abs(number) < 1e15)
+			{
+				return ((long)number).ToString(System.Globalization.CultureInfo.InvariantCulture);
+			}
+			return number.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>The text's UTF-8 bytes (the engine's text to bytes: log sizes, byte writers).</summary>
+		public static byte[] GetBytes(string text)
+		{
+			return System.Text.Encoding.UTF8.GetBytes(text ?? "");
+		}
+
+		/// <summary>The text with every occurrence of a value replaced (ordinal); null stays null.</summary>
+		public static string Replace(string text, string oldValue, string newValue)
+		{
+			return text == null || string.IsNullOrEmpty(oldValue) ? text : text.Replace(oldValue, newValue ?? "");
+		}
+
 		/// <summary>Adds each of the items to the list, in order (none when there are none).</summary>
 		public static void SX(ItemList<string> list, string[] items)
 		{

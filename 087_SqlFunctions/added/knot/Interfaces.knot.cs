@@ -86,8 +86,9 @@ namespace SqlFunctions
 		void Clear();
 	}
 
-	/// <summary>A connection to the cache or replication database: statements, queries, transactions and column metadata.</summary>
-	internal partial interface CacheConnection
+	/// <summary>A connection to the cache or replication database: statements, queries, transactions and column metadata.
+	/// It is a data access (its implementer RealDbDataAccessBase is one, and every caller uses it as one).</summary>
+	internal partial interface CacheConnection : EvdeFen.Sql.IDataAccess
 	{
 		IDataStatement CreateStatement(SQLQuery sql);
 
@@ -156,9 +157,27 @@ namespace SqlFunctions
 		bool IsAggregate();
 	}
 
-	/// <summary>A column node is a condition (QueryNode and FormulaColumnNode, its implementers, are both).</summary>
-	internal partial interface ColumnNode : ICondition
+	/// <summary>A column node is a term of a condition (QueryNode and FormulaColumnNode, its implementers, are both; callers pass
+	/// column nodes as terms).</summary>
+	internal partial interface ColumnNode : ChildNode
 	{
+		// The members of QueryNode, which every column node is (ColumnNode2 and FormulaColumnNode derive from it), that the
+		// planners call on a column node.
+		void BindTo(IQueryContext context);
+
+		void SetPseudo(bool pseudo);
+
+		TextBuilder WriteSql(TextBuilder builder);
+
+		void CopyFrom(ColumnNode other);
+
+		SelectPlanner.ColumnMap.ColumnEntry GetScope();
+
+		ColumnNode CloneWith(int nodeIndex, SelectPlanner.ColumnMap.ColumnEntry scope);
+
+		int GetValueKind();
+
+		void SetSourceIndex(int index);
 	}
 }
 
@@ -189,7 +208,8 @@ namespace SqlFunctions
 		string GetEntryType(string path, string options);
 	}
 
-	internal partial interface IStatementContext
+	// A statement context is a data statement (its implementer WrappedStatement is one; callers hand it to the data accesses).
+	internal partial interface IStatementContext : EvdeFen.Sql.IDataStatement
 	{
 		EvdeFen.Sql.SQLQuery GetQuery();
 		bool HasOperations();
@@ -202,9 +222,12 @@ namespace SqlFunctions
 		void AddIfAbsent(IValueChain key, IPendingRow value);
 		bool IsEmpty();
 		void RemoveKeys(ItemList<IValueChain> keys);
+		// The pending rows it holds (NullKeyMap, its implementer, gives its map's values).
+		System.Collections.Generic.ICollection<IPendingRow> GetValues();
 	}
 
-	internal partial interface IPendingRow
+	// A pending row is a row (its implementer FlaggedRow is one; callers read it as one).
+	internal partial interface IPendingRow : IRow
 	{
 		bool IsFlagged();
 		IValueChain GetKey();
@@ -241,5 +264,21 @@ namespace SqlFunctions
 	internal partial interface FunctionLoader
 	{
 		System.String FormatAttributes(DataRow2 row, System.String[] parameters);
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The receiver of the items that a feed gives out: each item with the request it belongs to (ReportItem's
+	/// Process; PageSlot's OnRowSet, RenderKeyword's and ItemCollector's HandleItem, CacheTagHandler's HandleRequest,
+	/// FeedCollector's AddEntry, MirorelIterator's ProcessRecord and SettingsAccessor's StoreSettings, mapped in one line
+	/// each). Callers also name it ProcessRecord and xh.</summary>
+	internal partial interface IFeedBase
+	{
+		void Process(RequestContext context, AttributeItem item);
+
+		void ProcessRecord(RequestContext context, AttributeItem item) { this.Process(context, item); }
+
+		void xh(RequestContext context, AttributeItem item) { this.Process(context, item); }
 	}
 }

@@ -23,6 +23,8 @@ namespace SqlFunctions
 		void Visit(CodeBuilder builder) { this.WU(builder); }
 
 		void WriteCode(CodeBuilder builder) { this.WU(builder); }
+
+		void EmitCode(CodeBuilder builder) { this.WU(builder); }
 	}
 
 	/// <summary>The receiver of the rows and events that a script feed produces.</summary>
@@ -38,6 +40,20 @@ namespace SqlFunctions
 	/// <summary>The key of a bucket of grouped rows.</summary>
 	internal interface KeyBucket
 	{
+		// The key values of a bucket of the keyed row buffer and its rows, as RowBucket, its implementer, holds them.
+		int Count { get; }
+
+		IComparableValue Get(int index);
+
+		int Size();
+
+		void Clear();
+
+		void ResetCursor();
+
+		IRow NextRow();
+
+		void AddRow(IRow row);
 	}
 
 	/// <summary>The receiver of the events of a markup (XML/JSON) stream.</summary>
