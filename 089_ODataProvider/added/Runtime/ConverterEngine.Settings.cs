@@ -35,6 +35,14 @@ namespace ODataProvider {
             return TimeZoneInfo.FindSystemTimeZoneById(name);
         }
 
+        /// <summary>The culture of a name: "Current" the machine's, none the invariant one (the client culture and the Culture property).</summary>
+        public static CultureInfo NE(string name) {
+            if (string.IsNullOrEmpty(name)) return CultureInfo.InvariantCulture;
+            return string.Equals(name, "Current", StringComparison.OrdinalIgnoreCase) ? CultureInfo.CurrentCulture : CultureInfo.GetCultureInfo(name);
+        }
+
+        public static CultureInfo Ny(string name) { return NE(name); }
+
         public void SetDateHandling(DateHandling value) { dateHandling = value; }
         public void SetDateTimeFormat(string value) { dateTimeFormat = value; }
         public void SetDateFormat(string value) { dateFormat = value; }

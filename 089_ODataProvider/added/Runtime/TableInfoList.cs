@@ -48,6 +48,24 @@ namespace ODataProvider {
             }
         }
 
+        /// <summary>Adds the tables of another list (087's AddCollection).</summary>
+        public void u(TableInfoList other) { O.AddRange(other.O); }
+
+        /// <summary>Puts table at position i.</summary>
+        public void d(int i, TableInfo table) { O[i] = table; }
+
+        /// <summary>The list's tables, in its order.</summary>
+        public ItemList2<TableInfo> S() { return O; }
+
+        /// <summary>The position of the first table of the catalog, schema and name (compared as Compare does), -1 when none (087's FindTableIndex).</summary>
+        public int N(string catalog, string schema, string table) {
+            for (int i = 0; i < O.Count; i++) {
+                TableInfo t = O[i];
+                if (t != null && f(catalog, t.GetCatalogName()) == 0 && f(schema, t.GetSchemaName()) == 0 && f(table, t.GetTableName()) == 0) return i;
+            }
+            return -1;
+        }
+
         /// <summary>The tables as an array, in the list's order.</summary>
         public new TableInfo[] N() {
             return O.ToArray();
