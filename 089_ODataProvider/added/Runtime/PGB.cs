@@ -28,14 +28,19 @@ namespace ODataProvider {
             var wild = new System.Collections.Generic.List<bool>();
             var literal = new System.Text.StringBuilder();
             bool escaped = false;
-            foreach (char c in value) {
-                if (c == '\\' && !escaped) { escaped = true; continue; }
+            for (int k = 0; k < value.Length; k++) {
+                char c = value[k];
+                // A backslash escapes the next character; it is dropped before %, _, ^, [, ] or \ only.
+                if (c == '\\' && !escaped && k + 1 < value.Length) {
+                    escaped = true;
+                    if ("%_^[]\\".IndexOf(value[k + 1]) < 0) { chars.Add(c); wild.Add(false); literal.Append(c); }
+                    continue;
+                }
                 chars.Add(c);
                 wild.Add(c == '%' && !escaped);
                 literal.Append(c);
                 escaped = false;
             }
-            if (escaped) { chars.Add('\\'); wild.Add(false); literal.Append('\\'); }
             string text = literal.ToString();
             int n = chars.Count;
             if (n == 0 || (n == 1 && wild[0])) return new PGB(0, null, null, column);
