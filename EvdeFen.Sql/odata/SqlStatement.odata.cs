@@ -1,0 +1,16 @@
+namespace EvdeFen.Sql
+{
+	public partial class SqlStatement
+	{
+		/// <summary>
+		/// The name of the table that a column's qualifier names (its alias or name, see GetResolvedTable),
+		/// the qualifier itself when no table of the statement has it (087's and 089's connections key
+		/// their column sets by this name).
+		/// </summary>
+		public string GetResolvedTableName(string qualifier)
+		{
+			SqlTable table = GetResolvedTable(qualifier);
+			return table != null && table.GetName() != null ? table.GetName() : qualifier;
+		}
+	}
+}
