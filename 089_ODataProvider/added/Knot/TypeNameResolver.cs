@@ -59,7 +59,7 @@ namespace ODataProvider {
         }
     }
 
-    internal static class TypeNameResolver {
+    internal static partial class TypeNameResolver {
         private const int S = ColumnInfo.DATA_TYPE_VARCHAR;
         private const int I = ColumnInfo.DATA_TYPE_INTEGER;
         private const int B = ColumnInfo.DATA_TYPE_BOOLEAN;
