@@ -3,7 +3,7 @@
 // for the type's default. 088 (ColumnSizing.a, its caller CursorColumnAccessor's twin) and 087 make the
 // same call, and the REST driver's OdbcProviderServices (090) holds the same tables: the integer types
 // count a sign place in their length, not in their size; a size out of the type's range takes its maximum.
-// The rest of TypeNameResolver waits with the connection knot (added/Knot/TypeNameResolver.cs).
+// K and Resolve give the size alone, the precision of a reported column. The rest of TypeNameResolver waits with the connection knot (added/Knot/TypeNameResolver.cs).
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -21,6 +21,14 @@ namespace ODataProvider {
             int scale = string.IsNullOrEmpty(scaleText) ? DefaultScale(dataType) : int.Parse(scaleText, System.Globalization.CultureInfo.InvariantCulture);
             return new int[] { length, size, System.Math.Min(size, scale) };
         }
+
+        /// <summary>
+        /// The precision of a column of the type and size that a database reports (Vertica's and Redshift's
+        /// K, SQL Server's Resolve; 087's DataTypeSizing.GetPrecision(type, size) at the same places).
+        /// </summary>
+        public static int K(int dataType, int size) { return Size(dataType, size); }
+
+        public static int Resolve(int dataType, int size) { return Size(dataType, size); }
 
         private static int Size(int dataType, int length) {
             int size = length;
