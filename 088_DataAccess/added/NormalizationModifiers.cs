@@ -1,0 +1,104 @@
+using EvdeFen.Sql;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The CriteriaWithNot rewrite (CriteriaNotStage of src/230.cs): NOT is pushed down to the comparisons by De Morgan's
+	/// laws (NOT (a AND b) is NOT a OR NOT b), a negated comparison takes the inverse operator (= and &lt;&gt;, &lt; and
+	/// &gt;=, &gt; and &lt;=, IN and NOT IN, IS and IS NOT), and NOT stays on what has no inverse (LIKE, EXISTS,
+	/// IN (SELECT ...)); a double NOT cancels. The engine's Connect twin is 087's NotPusher.
+	/// </summary>
+	internal sealed class CriteriaNotRewriter : SqlModifier
+	{
+		protected override SqlConditionNode Visit(SqlConditionNode condition)
+		{
+			return Push(condition);
+		}
+
+		private static SqlConditionNode Push(SqlConditionNode condition)
+		{
+			if (condition is SqlCondition)
+			{
+				SqlCondition logical = (SqlCondition)condition;
+				SqlExpression left = logical.GetLeft();
+				SqlExpression right = logical.GetRight();
+				return new SqlCondition(left is SqlConditionNode ? Push((SqlConditionNode)left) : left, logical.GetLogicOp(), right is SqlConditionNode ? Push((SqlConditionNode)right) : right);
+			}
+			if (condition is SqlConditionNot && ((SqlConditionNot)condition).GetCondition() is SqlConditionNode)
+			{
+				return Negate((SqlConditionNode)((SqlConditionNot)condition).GetCondition());
+			}
+			return condition;
+		}
+
+		private static SqlConditionNode Negate(SqlConditionNode condition)
+		{
+			if (condition is SqlConditionInSelect || condition is SqlConditionExists)
+			{
+				return new SqlConditionNot(condition);
+			}
+			if (condition is SqlCondition)
+			{
+				SqlCondition logical = (SqlCondition)condition;
+				SqlLogicalOperator inverse = logical.GetLogicOp() == SqlLogicalOperator.And ? SqlLogicalOperator.Or : SqlLogicalOperator.And;
+				return Push(new SqlCondition(new SqlConditionNot(logical.GetLeft()), inverse, new SqlConditionNot(logical.GetRight())));
+			}
+			if (condition is SqlConditionNot)
+			{
+				return Push((SqlConditionNode)((SqlConditionNot)condition).GetCondition());
+			}
+			SqlCriteria criteria = condition as SqlCriteria;
+			if (criteria == null)
+			{
+				return condition;
+			}
+			switch (criteria.GetOperator())
+			{
+				case ComparisonType.EQUAL: return new SqlCriteria(criteria.GetLeft(), ComparisonType.NOT_EQUAL, criteria.GetRight());
+				case ComparisonType.NOT_EQUAL: return new SqlCriteria(criteria.GetLeft(), ComparisonType.EQUAL, criteria.GetRight());
+				case ComparisonType.BIGGER_EQUAL: return new SqlCriteria(criteria.GetLeft(), ComparisonType.SMALLER, criteria.GetRight());
+				case ComparisonType.SMALLER: return new SqlCriteria(criteria.GetLeft(), ComparisonType.BIGGER_EQUAL, criteria.GetRight());
+				case ComparisonType.BIGGER: return new SqlCriteria(criteria.GetLeft(), ComparisonType.SMALLER_EQUAL, criteria.GetRight());
+				case ComparisonType.SMALLER_EQUAL: return new SqlCriteria(criteria.GetLeft(), ComparisonType.BIGGER, criteria.GetRight());
+				case ComparisonType.IN: return new SqlCriteria(criteria.GetLeft(), ComparisonType.NOT_IN, criteria.GetRight());
+				case ComparisonType.NOT_IN: return new SqlCriteria(criteria.GetLeft(), ComparisonType.IN, criteria.GetRight());
+				case ComparisonType.IS: return new SqlCriteria(criteria.GetLeft(), ComparisonType.IS_NOT, criteria.GetRight());
+				case ComparisonType.IS_NOT: return new SqlCriteria(criteria.GetLeft(), ComparisonType.IS, criteria.GetRight());
+				default: return new SqlConditionNot(criteria);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The FormulaAlias rewrite (FormulaAliasStage of src/230.cs): select columns without an alias that are constants,
+	/// operations or sub-queries are named "Column0", "Column1", ... in the order of the list; a system variable
+	/// (@@name) is named after itself without the "@@". The engine's Connect twin is 087's UnaliasedColumnNamer.
+	/// </summary>
+	internal sealed class FormulaAliasRewriter : SqlModifier
+	{
+		private int counter;
+
+		protected override SqlColumn Visit(SqlColumn column)
+		{
+			if (_clause != CLAUSE_TYPE.COLUMNS || column.GetAlias() != null)
+			{
+				return column;
+			}
+			if (column is SqlConstantColumn)
+			{
+				SqlValueExpression value = (SqlValueExpression)column.GetExpr();
+				string name = new SystemVariableRewriter().CanRewrite(column) ? value.GetParameterName().Substring(2) : "Column" + counter++;
+				return new SqlConstantColumn(name, value);
+			}
+			if (column is SqlOperationColumn)
+			{
+				return new SqlOperationColumn("Column" + counter++, (SqlOperationExpression)column.GetExpr());
+			}
+			if (column is SqlSubQueryColumn)
+			{
+				return new SqlSubQueryColumn("Column" + counter++, (SqlSubQueryExpression)column.GetExpr());
+			}
+			return column;
+		}
+	}
+}
