@@ -47,6 +47,7 @@ namespace DataAccess
 		public string createParams { get { return i; } set { i = value; } }
 		public string GenericTypeName { get { return C; } set { C = value; } }
 		public string GenericName { get { return C; } set { C = value; } }
+		public string LocalTypeName { get { return C; } set { C = value; } }
 		public string SourceType { get { return C; } set { C = value; } }
 		public string SqlTypeName { get { return C; } set { C = value; } }
 		public string BaseTypeName { get { return C; } set { C = value; } }

@@ -14,6 +14,16 @@ namespace DataAccess
 		{
 		}
 
+		/// <summary>With asFileTicks the ticks count from 1601 UTC (a file time) and give the local time; else as above (087's DateValue does the same).</summary>
+		public DateTimeValue(long ticks, bool asFileTicks) : this(asFileTicks ? DateTime.FromFileTimeUtc(ticks).ToLocalTime() : new DateTime(ticks))
+		{
+		}
+
+		/// <summary>As the two-argument form, labelled a local time or (forceLocal false) a UTC time without moving the clock.</summary>
+		public DateTimeValue(long ticks, bool asFileTicks, bool forceLocal) : this(DateTime.SpecifyKind(new DateTimeValue(ticks, asFileTicks).value, forceLocal ? DateTimeKind.Local : DateTimeKind.Utc))
+		{
+		}
+
 		public DateTimeValue(int year, int month, int day) : this(new DateTime(year, month, day))
 		{
 		}

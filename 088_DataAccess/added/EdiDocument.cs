@@ -3,7 +3,10 @@ using System.Collections.Generic;
 
 namespace DataAccess
 {
-	/// <summary>An attribute of a document node: its name, value, namespace URI and prefix.</summary>
+	/// <summary>
+	/// An attribute of a document node: its name, value, namespace URI and prefix. XmlTextParser makes its attributes
+	/// with the local name, namespace URI, prefix and value, in that order (the XML declaration's with "" for both).
+	/// </summary>
 	internal sealed class HtmlAttribute
 	{
 		private readonly string name;
@@ -11,11 +14,11 @@ namespace DataAccess
 		private string namespaceUri;
 		private readonly string prefix;
 
-		public HtmlAttribute(string name, string value) : this(name, value, "", "")
+		public HtmlAttribute(string name, string value) : this(name, "", "", value)
 		{
 		}
 
-		public HtmlAttribute(string name, string value, string namespaceUri, string prefix)
+		public HtmlAttribute(string name, string namespaceUri, string prefix, string value)
 		{
 			this.name = name;
 			this.value = value;
@@ -110,6 +113,7 @@ namespace DataAccess
 	{
 		public static bool IsNullOrEmpty(string s) { return string.IsNullOrEmpty(s); }
 		public static bool Y(string s) { return IsNullOrEmpty(s); }
+		public static bool equals(string a, string b) { return string.Equals(a, b, System.StringComparison.Ordinal); }
 
 		/// <summary>The parts of the text between the separators (empty parts kept).</summary>
 		public static string[] q(string text, char separator) { return text.Split(separator); }

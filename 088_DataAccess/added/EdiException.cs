@@ -30,6 +30,7 @@ namespace DataAccess
 		/// <summary>The code of an exception: its own for an EdiException, else 0.</summary>
 		public static int E(Exception ex) { EdiException edi = ex as EdiException; return edi == null ? 0 : edi.code; }
 		public static string J(Exception ex) { return ex == null ? "" : ex.Message; }
+		public static string FormatMessage(Exception ex) { return J(ex); }
 		public static string GetMessage(Exception ex) { return J(ex); }
 		/// <summary>Message with the code in front, as "[code] message" when there is a code.</summary>
 		public static string Describe(Exception ex) { int c = E(ex); return c == 0 ? J(ex) : "[" + c + "] " + J(ex); }

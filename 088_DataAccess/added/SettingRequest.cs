@@ -101,6 +101,9 @@ namespace DataAccess
 
 		public long R() { return long.Parse(p().Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture); }
 		public long GetLong() { return R(); }
+		public bool containsKey(string n) { return a(n); }
+		public bool fetchValue() { return S(); }
+		public int fetchInt() { return J(); }
 
 		public override string ToString()
 		{

@@ -12,6 +12,7 @@ namespace DataAccess
 		public static bool Gd(string a, string b) { return EqualsIgnoreCase(a, b); }
 		/// <summary>Text from index b to the end.</summary>
 		public static string GO(string a, int b) { return a.Substring(b); }
+		public static string Tail(string a, int b) { return GO(a, b); }
 		/// <summary>Text from index b up to index c (exclusive).</summary>
 		public static string o(string a, int b, int c) { return a.Substring(b, c - b); }
 		public static byte[] GetUtf8Bytes(string a) { return Encoding.UTF8.GetBytes(a); }

@@ -26,6 +26,10 @@ namespace DataAccess
 		public string Pw() { return Path.GetFullPath(path); }
 		public bool w() { return File.Exists(path) || Directory.Exists(path); }
 		public bool M() { if (!File.Exists(path)) return false; File.Delete(path); return true; }
+		public bool Delete() { return M(); }
+		public bool Exists() { return w(); }
+		public string GetName() { return Y(); }
+		public string GetFullPath() { return Pw(); }
 
 		/// <summary>The full path (same as Pw).</summary>
 		public string Pb() { return Pw(); }

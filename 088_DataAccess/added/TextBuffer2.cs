@@ -22,6 +22,7 @@ namespace DataAccess
 		/// <summary>The length of the text.</summary>
 		public int a() { return text.Length; }
 		public string getString() { return text.ToString(); }
+		public string GetText() { return text.ToString(); }
 
 		public override string ToString() { return text.ToString(); }
 	}

@@ -54,7 +54,7 @@ namespace DataAccess
             try
             {
                 string sql = "SELECT VERSION FROM PRODUCT_COMPONENT_VERSION WHERE PRODUCT LIKE 'Oracle%'";
-                dataStatement = CreateStatement(new SQLQuery(SqlParser.Parse(sql)));
+                dataStatement = CreateStatement(new SQLQuery(SqlParser.Parse(sql), 1));
                 resultSet = ExecuteQuery(dataStatement, null, 0);
                 if (resultSet.Next())
                 {
@@ -482,7 +482,7 @@ namespace DataAccess
             string sourceName = GetQuotedTableName(RealDbDataAccess.ShortenTableNameStatic(source, tableNameMaxSize));
             string sql = BuildMergeSql(targetName, sourceName, columnNames, keys);
             ReleaseTableAccess(target);
-            ExecuteSql(new SQLQuery(new SqlParser(sql)), null, 0);
+            ExecuteSql(new SQLQuery(new SqlParser(sql), 1), null, 0);
             PrepareTableAccess(target);
             TruncateTempTable(source);
         }
@@ -503,7 +503,7 @@ namespace DataAccess
                     if (StringUtil.EqualsIgnoreCase(index.first, sqlTable.GetName()) && !StringUtil.EqualsIgnoreCase("P", index.fourth))
                     {
                         Log(RealDbDataAccess.infoLogLevel, "Enable the '{0}' index.", new object[]{index.second});
-                        ExecuteSql(new SQLQuery(new SqlParser("ALTER INDEX " + index.second + " REBUILD")), null, 0);
+                        ExecuteSql(new SQLQuery(new SqlParser("ALTER INDEX " + index.second + " REBUILD"), 1), null, 0);
                         disabledIndexes.RemoveItem(i);
                     }
                 }
@@ -513,7 +513,7 @@ namespace DataAccess
                     if (StringUtil.EqualsIgnoreCase(constraint.first, sqlTable.GetName()) && StringUtil.EqualsIgnoreCase("P", constraint.fourth))
                     {
                         Log(RealDbDataAccess.infoLogLevel, "Enable the '{0}' primary key. ", new object[]{constraint.third});
-                        ExecuteSql(new SQLQuery(new SqlParser("ALTER TABLE " + GetQuotedTableName(sqlTable) + " ENABLE CONSTRAINT " + constraint.third)), null, 0);
+                        ExecuteSql(new SQLQuery(new SqlParser("ALTER TABLE " + GetQuotedTableName(sqlTable) + " ENABLE CONSTRAINT " + constraint.third), 1), null, 0);
                         disabledIndexes.RemoveItem(j);
                     }
                 }
@@ -582,12 +582,12 @@ namespace DataAccess
                         if (StringUtil.EqualsIgnoreCase("P", index.fourth))
                         {
                             Log(RealDbDataAccess.infoLogLevel, "Disable the '{0}' primary key. ", new object[]{index.third});
-                            ExecuteSql(new SQLQuery(new SqlParser("ALTER TABLE " + GetQuotedTableName(sqlTable) + " DISABLE CONSTRAINT " + index.third)), null, 0);
+                            ExecuteSql(new SQLQuery(new SqlParser("ALTER TABLE " + GetQuotedTableName(sqlTable) + " DISABLE CONSTRAINT " + index.third), 1), null, 0);
                         }
                         else
                         {
                             Log(RealDbDataAccess.infoLogLevel, "Disable the '{0}' index.", new object[]{index.second});
-                            ExecuteSql(new SQLQuery(new SqlParser("ALTER INDEX " + index.second + " UNUSABLE")), null, 0);
+                            ExecuteSql(new SQLQuery(new SqlParser("ALTER INDEX " + index.second + " UNUSABLE"), 1), null, 0);
                         }
                     }
                 }
@@ -809,7 +809,7 @@ namespace DataAccess
         private void DropTableIfExists(SqlTable table)
         {
             string qualifiedName = GetQuotedTableName(table);
-            SQLQuery sql = new SQLQuery(new SqlParser("BEGIN\n  EXECUTE IMMEDIATE 'TRUNCATE TABLE " + qualifiedName + "';  EXECUTE IMMEDIATE 'DROP TABLE " + qualifiedName + "';\n  EXCEPTION\n  WHEN OTHERS THEN\n  IF SQLCODE != -942 THEN\n    RAISE;\n  END IF;\nEND;"));
+            SQLQuery sql = new SQLQuery(new SqlParser("BEGIN\n  EXECUTE IMMEDIATE 'TRUNCATE TABLE " + qualifiedName + "';  EXECUTE IMMEDIATE 'DROP TABLE " + qualifiedName + "';\n  EXCEPTION\n  WHEN OTHERS THEN\n  IF SQLCODE != -942 THEN\n    RAISE;\n  END IF;\nEND;"), 1);
             ExecuteSql(sql, new QueryParameterCollection(), 0);
         }
 
@@ -820,7 +820,7 @@ namespace DataAccess
             {
                 try
                 {
-                    SQLQuery sql = new SQLQuery(new SqlParser("TRUNCATE TABLE " + qualifiedName));
+                    SQLQuery sql = new SQLQuery(new SqlParser("TRUNCATE TABLE " + qualifiedName), 1);
                     ExecuteSql(sql, null, 0);
                 }
                 catch (Exception e)
@@ -921,7 +921,7 @@ namespace DataAccess
             {
                 options.SyncSettings = GetStoreDateTimeFormat();
                 string sql = "SELECT LOG_MODE, SUPPLEMENTAL_LOG_DATA_ALL, SUPPLEMENTAL_LOG_DATA_MIN FROM V$DATABASE";
-                dataStatement = CreateStatement(new SQLQuery(SqlParser.Parse(sql)));
+                dataStatement = CreateStatement(new SQLQuery(SqlParser.Parse(sql), 1));
                 resultSet = ExecuteQuery(dataStatement, null, 0);
                 if (resultSet.Next() && StringUtil.EqualsIgnoreCase((string)resultSet.GetValue(0, 16), "ARCHIVELOG"))
                 {
@@ -938,7 +938,7 @@ namespace DataAccess
                 if (options.SyncSettings.Offset >= 12)
                 {
                     sql = "SELECT CDB FROM V$DATABASE";
-                    dataStatement = CreateStatement(new SQLQuery(SqlParser.Parse(sql)));
+                    dataStatement = CreateStatement(new SQLQuery(SqlParser.Parse(sql), 1));
                     resultSet = ExecuteQuery(dataStatement, null, 0);
                     if (resultSet.Next())
                     {
@@ -994,7 +994,7 @@ namespace DataAccess
                 QueryParameterCollection queryParameterCollection = new QueryParameterCollection();
                 queryParameterCollection.Add(new QueryParameter("@1", schema));
                 queryParameterCollection.Add(new QueryParameter("@2", tableName));
-                dataStatement = CreateStatement(new SQLQuery(SqlParser.Parse(sql2)));
+                dataStatement = CreateStatement(new SQLQuery(SqlParser.Parse(sql2), 1));
                 resultSet = ExecuteQuery(dataStatement, queryParameterCollection, 0);
                 while (resultSet.Next())
                 {
@@ -1058,7 +1058,7 @@ namespace DataAccess
                 ss.AddCondition(condition);
                 SqlBuilder instance = SqlBuilder.CreateBuilder();
                 instance.SetStatement(ss);
-                dataStatement = CreateStatement(new SQLQuery(SqlParser.Parse(instance.Build())));
+                dataStatement = CreateStatement(new SQLQuery(SqlParser.Parse(instance.Build()), 1));
                 resultSet = ExecuteQuery(dataStatement, qpc, 0);
                 if (resultSet.Next())
                 {

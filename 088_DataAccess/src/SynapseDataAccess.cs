@@ -144,7 +144,7 @@ namespace DataAccess
 
 				SqlBuilder localSqlBuilder = SqlBuilder.CreateBuilder();
 				localSqlBuilder.SetStatement(localSqlDropStatement);
-				SQLQuery localSQLQuery = new SQLQuery(SqlParser.Parse(localSqlBuilder.Build()));
+				SQLQuery localSQLQuery = new SQLQuery(SqlParser.Parse(localSqlBuilder.Build()), 1);
 
 				IDataStatement localIDataStatement = null;
 				IResultSet localIResultSet = null;
@@ -276,8 +276,8 @@ namespace DataAccess
 				localTextBuffer7.Append("MERGE INTO ").Append(str3).Append(" AS ").Append(str4).Append(" USING ").Append(" ").Append(str1).Append(" AS ").Append(str2);
 				localTextBuffer7.Append(" ON (").Append(localTextBuffer1.GetLength() > 0 ? localTextBuffer1 : localTextBuffer2).Append(")").Append(" WHEN NOT MATCHED THEN").Append(" INSERT (").Append(localTextBuffer4).Append(")").Append(" VALUES (").Append(localTextBuffer5).Append(");");
 
-				SQLQuery localSQLQuery1 = new SQLQuery(SqlParser.Parse(localTextBuffer6.ToString()));
-				SQLQuery localSQLQuery2 = new SQLQuery(SqlParser.Parse(localTextBuffer7.ToString()));
+				SQLQuery localSQLQuery1 = new SQLQuery(SqlParser.Parse(localTextBuffer6.ToString()), 1);
+				SQLQuery localSQLQuery2 = new SQLQuery(SqlParser.Parse(localTextBuffer7.ToString()), 1);
 
 				IDataStatement localIDataStatement1 = null;
 				IResultSet localIResultSet1 = null;
@@ -316,7 +316,7 @@ namespace DataAccess
 				// list would be empty.
 				localTextBuffer8.Append("MERGE INTO ").Append(str3).Append(" AS ").Append(str4).Append(" USING ").Append(" ").Append(str1).Append(" AS ").Append(str2).Append(" ON (").Append(localTextBuffer1.GetLength() > 0 ? localTextBuffer1 : localTextBuffer2).Append(")").Append(localTextBuffer3.GetLength() > 0 ? " WHEN MATCHED THEN UPDATE SET " + localTextBuffer3 : "").Append(" WHEN NOT MATCHED THEN").Append(" INSERT (").Append(localTextBuffer4).Append(")").Append(" VALUES (").Append(localTextBuffer5).Append(");");
 
-				SQLQuery localSQLQuery3 = new SQLQuery(SqlParser.Parse(localTextBuffer8.ToString()));
+				SQLQuery localSQLQuery3 = new SQLQuery(SqlParser.Parse(localTextBuffer8.ToString()), 1);
 
 				IDataStatement localIDataStatement2 = null;
 				IResultSet localIResultSet2 = null;

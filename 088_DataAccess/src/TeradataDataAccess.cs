@@ -41,7 +41,7 @@ namespace DataAccess
 				SqlParser localSqlParser = new SqlParser(StringUtil.Format("DROP TABLE {0} ALL", str1));
 				try
 				{
-					ExecuteUpdate(new SQLQuery(localSqlParser), null);
+					ExecuteUpdate(new SQLQuery(localSqlParser, 1), null);
 				}
 				catch (Exception localException1)
 				{
@@ -447,7 +447,7 @@ namespace DataAccess
 			// WHEN MATCHED is left out when every column is a match column.
 			localTextBuffer6.Append(" ON (").Append(localTextBuffer1.GetLength() > 0 ? localTextBuffer1 : localTextBuffer2).Append(")").Append(localTextBuffer3.GetLength() > 0 ? " WHEN MATCHED THEN UPDATE SET " + localTextBuffer3 : "").Append(" WHEN NOT MATCHED THEN").Append(" INSERT (").Append(localTextBuffer4).Append(")").Append(" VALUES (").Append(localTextBuffer5).Append(");");
 
-			SQLQuery localSQLQuery = new SQLQuery(SqlParser.Parse(localTextBuffer6.ToString()));
+			SQLQuery localSQLQuery = new SQLQuery(SqlParser.Parse(localTextBuffer6.ToString()), 1);
 
 			IDataStatement localIDataStatement = null;
 			IResultSet localIResultSet = null;
@@ -525,7 +525,7 @@ namespace DataAccess
 				SqlBuilder localSqlBuilder = SqlBuilder.CreateBuilder();
 				localSqlBuilder.SetStatement(localSqlAlterTableStatement);
 
-				SQLQuery localSQLQuery = new SQLQuery(SqlParser.Parse(localSqlBuilder.Build()));
+				SQLQuery localSQLQuery = new SQLQuery(SqlParser.Parse(localSqlBuilder.Build()), 1);
 				LogQuery(this.logger, 4, localSQLQuery.GetQuery(), null);
 
 				IDataStatement localIDataStatement = null;

@@ -29,6 +29,17 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void TheSelectedElementsAttributesAreRead()
+		{
+			XmlTextParser parser = Parse("<a><b type=\"Segment\" id='7'/></a>");
+
+			Assert.True(parser.SelectPath("/a/b"));
+			Assert.Equal("Segment", parser.GetAttributeValue("type"));
+			Assert.Equal("7", parser.GetAttributeValue("id"));
+			Assert.Equal("", parser.GetAttributeValue("missing"));
+		}
+
+		[Fact]
 		public void AMissingStepFindsNothingAndValidatePathThrows()
 		{
 			XmlTextParser parser = Parse("<a><b/></a>");
