@@ -7,7 +7,7 @@ namespace EvdeFen.Sql
 	/// A parsed statement. Its main table, the dialect that parsed it and, for those that have
 	/// one, the condition of a WHERE clause.
 	/// </summary>
-	public abstract class SqlStatement : ISqlElement, ISqlCloneable
+	public abstract partial class SqlStatement : ISqlElement, ISqlCloneable
 	{
 		protected SqlTable table;
 		protected string tableName;
@@ -196,7 +196,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>UPDATE table SET column = value, ... [WHERE].</summary>
-	public class SqlUpdateStatement : SqlStatement
+	public partial class SqlUpdateStatement : SqlStatement
 	{
 		private SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
 		private SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
@@ -227,7 +227,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>DELETE FROM table [WHERE].</summary>
-	public class SqlDeleteStatement : SqlStatement
+	public partial class SqlDeleteStatement : SqlStatement
 	{
 		private SqlConditionNode criteria;
 
