@@ -233,6 +233,11 @@ namespace DataAccess
 
 		public string GetText() { return f(); }
 		public void SetText(string text) { M(text); }
+		/// <summary>Whether the content is that text (exactly, or ignoring case).</summary>
+		public bool IsEqual(string text) { return f() == text; }
+		public bool EqualsIgnoreCase(string text) { return string.Equals(f(), text, StringComparison.OrdinalIgnoreCase); }
+		/// <summary>The ordinal order of two texts.</summary>
+		public static int Compare(string a, string b) { return string.CompareOrdinal(a, b); }
 		public void Append(string text) { x(text); }
 		public void AppendChar(char c) { V(c); }
 		public void Clear() { l(); }

@@ -52,6 +52,12 @@ namespace DataAccess
 		}
 
 		/// <summary>Whether the bytes end with the suffix.</summary>
+		/// <summary>Whether two byte arrays hold the same bytes (two nulls are equal).</summary>
+		public static bool AreEqual(byte[] a, byte[] b)
+		{
+			return a == null ? b == null : b != null && ((System.ReadOnlySpan<byte>)a).SequenceEqual(b);
+		}
+
 		public static bool n(byte[] data, byte[] suffix)
 		{
 			if (data.Length < suffix.Length) return false;
@@ -89,6 +95,26 @@ namespace DataAccess
 
 		/// <summary>Index of a byte sequence from index b, or -1; p looks only before index c.</summary>
 		public int i(byte[] a, int b) { return p(a, b, length); }
+		/// <summary>The index of the first occurrence of the bytes (-1 when absent).</summary>
+		public int o(byte[] a) { return i(a, 0); }
+		/// <summary>The byte at the index.</summary>
+		public int z(int a) { return data[a]; }
+		/// <summary>Whether the data starts with the prefix (as n tells whether it ends with a suffix).</summary>
+		public static bool o(byte[] data, byte[] prefix)
+		{
+			if (data == null || prefix == null || data.Length < prefix.Length)
+			{
+				return false;
+			}
+			for (int k = 0; k < prefix.Length; k++)
+			{
+				if (data[k] != prefix[k])
+				{
+					return false;
+				}
+			}
+			return true;
+		}
 		public int p(byte[] a, int b, int c)
 		{
 			int found = data.AsSpan(b, Math.Min(c, length) - b).IndexOf(a);

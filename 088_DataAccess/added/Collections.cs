@@ -9,6 +9,7 @@ namespace DataAccess
 		internal static long Y() { return UnixTimeMillis(); }
 		/// <summary>The current time in ticks (100 ns).</summary>
 		internal static long GetTicks() { return System.DateTime.Now.Ticks; }
+		internal static long CurrentTimeMillis() { return UnixTimeMillis(); }
 	}
 
 	public partial class ColumnIndex

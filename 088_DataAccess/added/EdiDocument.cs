@@ -113,6 +113,8 @@ namespace DataAccess
 	{
 		public static bool IsNullOrEmpty(string s) { return string.IsNullOrEmpty(s); }
 		public static bool Y(string s) { return IsNullOrEmpty(s); }
+		public static bool IsEmpty(string s) { return IsNullOrEmpty(s); }
+		public static bool EqualsIgnoreCase(string a, string b) { return string.Equals(a, b, System.StringComparison.OrdinalIgnoreCase); }
 		public static bool equals(string a, string b) { return string.Equals(a, b, System.StringComparison.Ordinal); }
 
 		/// <summary>The parts of the text between the separators (empty parts kept).</summary>

@@ -9,6 +9,7 @@ namespace DataAccess
 	{
 		public static readonly byte[] hmj = new byte[0];
 		public static readonly byte[] Empty = hmj;
+		public static readonly byte[] Value = hmj;
 		public static readonly byte[] EMPTY_BYTE_ARRAY = hmj;
 		public static readonly byte[] Terminator = new byte[] { 13 };
 		public static readonly byte[] CrLf = new byte[] { 13, 10 };

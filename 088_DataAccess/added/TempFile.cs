@@ -30,6 +30,18 @@ namespace DataAccess
 		public bool Exists() { return w(); }
 		public string GetName() { return Y(); }
 		public string GetFullPath() { return Pw(); }
+		public static char GetSeparator() { return PE(); }
+		/// <summary>A new empty file of a unique name in the folder (the temporary folder when none is given).</summary>
+		public static TempFile CreateTemp(string folder)
+		{
+			string file = Path.Combine(string.IsNullOrEmpty(folder) ? Path.GetTempPath() : folder, Path.GetRandomFileName());
+			File.WriteAllBytes(file, new byte[0]);
+			return new TempFile(file);
+		}
+		/// <summary>The file's length in bytes (0 when it is missing).</summary>
+		public long a() { return File.Exists(path) ? new FileInfo(path).Length : 0L; }
+		/// <summary>The file's last write time in milliseconds since 1970 (UTC).</summary>
+		public long E() { return new DateTimeOffset(File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds(); }
 
 		/// <summary>The full path (same as Pw).</summary>
 		public string Pb() { return Pw(); }
@@ -70,5 +82,11 @@ namespace DataAccess
 			catch (IOException) { return false; }
 			catch (System.UnauthorizedAccessException) { return false; }
 		}
+
+		/// <summary>Moves file a to b (the callers delete b first); an IOException when it cannot.</summary>
+		public static void MoveFile(TempFile a, TempFile b) { File.Move(a.Pw(), b.Pw()); }
+
+		/// <summary>Copies file a to b, replacing b.</summary>
+		public static void CopyFile(TempFile a, TempFile b) { File.Copy(a.Pw(), b.Pw(), true); }
 	}
 }
