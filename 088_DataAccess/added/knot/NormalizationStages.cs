@@ -87,4 +87,63 @@ namespace DataAccess
 			}
 		}
 	}
+
+	/// <summary>
+	/// The UniqueAlias rewrite (UniqueAliasStage of src/230.cs): select columns and formulas sharing an alias get the
+	/// number of the others appended, from the last one back, so three "a" become "a", "a1", "a2"; in each branch of a
+	/// union and in the nested queries first. The Connect twin is 087's DuplicateAliasRenamer.
+	/// </summary>
+	internal sealed class UniqueAliasRewriter : NormalizationStage
+	{
+		public UniqueAliasRewriter(NormalizationStage next, IList<Exception> errors) : base(next, errors)
+		{
+		}
+
+		public override void ExecuteStatement(SqlStatement statement, IDataMetadata metadata)
+		{
+			if (!(statement is SqlQueryStatement))
+			{
+				return;
+			}
+			if (statement is SqlSelectUnionStatement)
+			{
+				ExecuteStatement(((SqlSelectUnionStatement)statement).GetLeft(), metadata);
+				ExecuteStatement(((SqlSelectUnionStatement)statement).GetRight(), metadata);
+				return;
+			}
+			statement.Accept(new TableAliasVisitor(this, Errors, metadata));
+			SqlCollection<SqlColumn> columns = statement.GetColumns();
+			for (int i = columns.Size() - 1; i >= 0; i--)
+			{
+				SqlColumn column = columns.Get(i);
+				string alias = column.GetAlias();
+				if (column is SqlWildcardColumn || !(column is SqlGeneralColumn || column is SqlFormulaColumn) || alias == null)
+				{
+					continue;
+				}
+				int others = 0;
+				for (int k = 0; k < columns.Size(); k++)
+				{
+					if (k != i && alias.Equals(columns.Get(k).GetAlias()))
+					{
+						others++;
+					}
+				}
+				if (others == 0)
+				{
+					continue;
+				}
+				if (column is SqlGeneralColumn)
+				{
+					columns.Set(i, new SqlGeneralColumn(column.GetTable(), column.GetColumnName(), alias + others, column.GetValueExpr()));
+				}
+				else
+				{
+					SqlFormulaColumn formula = (SqlFormulaColumn)column;
+					columns.Set(i, new SqlFormulaColumn(column.GetColumnName(), alias + others, formula.GetParameters(), formula.GetOverClause()));
+				}
+			}
+			statement.SetColumns(columns);
+		}
+	}
 }
