@@ -101,4 +101,101 @@ namespace DataAccess
 			return column;
 		}
 	}
+
+	/// <summary>
+	/// The MinimizeCriteria rewrite of queries (MinimizeCriteriaStage of src/230.cs): the parts of a condition whose value
+	/// is known before execution are folded away. Under AND a true constant side leaves the other side and a false one
+	/// makes the whole condition false; under OR a true side makes it always true (no condition) and a false one leaves
+	/// the other side; NOT of a constant is folded; a comparison of two constants becomes its value. A WHERE or HAVING
+	/// that always holds is dropped, one that never holds becomes the FALSE comparison. Formula arguments are folded
+	/// too. The Connect twin is 087's ConditionSimplifier.
+	/// </summary>
+	internal sealed class CriteriaMinimizer : SqlModifier
+	{
+		private static readonly SqlConditionNode Never = new SqlCriteria((SqlExpression)null, ComparisonType.FALSE, (SqlExpression)null);
+
+		protected override SqlExpression Visit(SqlExpression expression)
+		{
+			return expression is SqlConditionNode ? Simplify(expression) : base.Visit(expression);
+		}
+
+		protected override SqlColumn Visit(SqlColumn column)
+		{
+			SqlFormulaColumn formula = column as SqlFormulaColumn;
+			if (formula == null)
+			{
+				return base.Visit(column);
+			}
+			SqlCollection<SqlExpression> parameters = new SqlCollection<SqlExpression>();
+			bool changed = false;
+			foreach (SqlExpression parameter in formula.GetParameters())
+			{
+				SqlExpression visited = Visit(parameter);
+				changed |= visited != parameter && visited != null;
+				parameters.Add(visited);
+			}
+			return changed ? new SqlFormulaColumn(formula.GetColumnName(), formula.GetAlias(), parameters, formula.HasAlias(), formula.GetOverClause()) : column;
+		}
+
+		protected override SqlConditionNode Visit(SqlConditionNode condition)
+		{
+			SqlExpression simplified = Simplify(condition);
+			if (simplified is SqlConditionNode)
+			{
+				return (SqlConditionNode)simplified;
+			}
+			return simplified != null && !simplified.Evaluate().GetValueAsBool(true) ? Never : null;
+		}
+
+		/// <summary>Null when the expression always holds; Never when it never does; else the (possibly new) expression.</summary>
+		private SqlExpression Simplify(SqlExpression expression)
+		{
+			if (expression is SqlCondition)
+			{
+				SqlCondition logical = (SqlCondition)expression;
+				SqlExpression left = logical.GetLeft();
+				SqlExpression right = logical.GetRight();
+				bool and = logical.GetLogicOp() == SqlLogicalOperator.And;
+				if (left.IsEvaluatable() || right.IsEvaluatable())
+				{
+					SqlExpression constant = left.IsEvaluatable() ? left : right;
+					SqlExpression other = left.IsEvaluatable() ? right : left;
+					if (and)
+					{
+						return constant.Evaluate().GetValueAsBool(true) ? Simplify(other) : Never;
+					}
+					return constant.Evaluate().GetValueAsBool(false) ? null : Simplify(other);
+				}
+				SqlExpression l = Simplify(left);
+				SqlExpression r = Simplify(right);
+				if (l != null && r != null)
+				{
+					return new SqlCondition(l, logical.GetLogicOp(), r);
+				}
+				return l ?? r;
+			}
+			if (expression is SqlConditionNot)
+			{
+				SqlExpression inner = ((SqlConditionNot)expression).GetCondition();
+				if (inner.IsEvaluatable())
+				{
+					return inner.Evaluate().GetValueAsBool(true) ? Never : null;
+				}
+				SqlExpression simplified = Simplify(inner);
+				return simplified != inner && simplified != null ? new SqlConditionNot(simplified) : expression;
+			}
+			if (expression is SqlCriteria)
+			{
+				SqlCriteria criteria = (SqlCriteria)expression;
+				SqlExpression left = Visit(criteria.GetLeft());
+				SqlExpression right = Visit(criteria.GetRight());
+				if (left != criteria.GetLeft() || right != criteria.GetRight())
+				{
+					criteria = new SqlCriteria(left, criteria.GetOperator(), right);
+				}
+				return criteria.IsEvaluatable() ? new SqlValueExpression(criteria.Evaluate()) : criteria;
+			}
+			return expression;
+		}
+	}
 }
