@@ -6,7 +6,7 @@ namespace DataAccess
 	/// Checks over parsed conditions, written from their callers (QueryAnalyzer): R accepts a single criteria that
 	/// compares two columns (the callers then read both sides as columns).
 	/// </summary>
-	internal static class CriteriaChecks
+	internal static partial class CriteriaChecks
 	{
 		public static bool R(SqlConditionNode condition)
 		{

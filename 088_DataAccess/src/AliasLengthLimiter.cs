@@ -66,7 +66,7 @@ namespace DataAccess
 	/// Detect columns in the GROUP BY/ORDER BY clause that match aliases in the
 	/// SELECT list.
 	/// </summary>
-	internal sealed class ClauseAliasResolver : NormalizationStage
+	internal sealed partial class ClauseAliasResolver : NormalizationStage
 	{
 		private readonly CLAUSE_TYPE clauseType;
 		private readonly AliasResolver aliasResolver;
@@ -147,7 +147,7 @@ namespace DataAccess
 			}
 		}
 
-		internal sealed class AliasResolver : ExpressionVisitorBase
+		internal sealed partial class AliasResolver : ExpressionVisitorBase
 		{
 			private SqlCollection<SqlColumn> aliasedColumns;
 			private readonly CLAUSE_TYPE clauseType;
@@ -205,7 +205,7 @@ namespace DataAccess
 	/// Detect columns in the GROUP BY/ORDER BY clause that match formula columns in the
 	/// SELECT list. Replace the corresponding column with an alias.
 	/// </summary>
-	internal sealed class ClauseFormulaResolver : NormalizationStage
+	internal sealed partial class ClauseFormulaResolver : NormalizationStage
 	{
 		private readonly CLAUSE_TYPE clauseType;
 		private readonly FormulaMatcher matcher = new FormulaMatcher();
@@ -281,7 +281,7 @@ namespace DataAccess
 			}
 		}
 
-		internal sealed class FormulaMatcher : ExpressionVisitorBase
+		internal sealed partial class FormulaMatcher : ExpressionVisitorBase
 		{
 			private SqlCollection<SqlColumn> aliasedColumns;
 			private ItemList2<string> formulas;

@@ -10,7 +10,7 @@ namespace DataAccess
   /// Qualifies unqualified column references with a table alias in the select list, join
   /// conditions, WHERE, GROUP BY, HAVING and ORDER BY.
   /// </summary>
-  internal sealed class ColumnQualifierRewriter : NormalizationStage
+  internal sealed partial class ColumnQualifierRewriter : NormalizationStage
   {
     private static readonly TableSourceFilter TableFilter;
 
@@ -202,7 +202,7 @@ namespace DataAccess
     /// Holds the state for one qualification pass. The first error is kept, and later errors do not
     /// replace it.
     /// </summary>
-    internal sealed class ResolutionContext : ExpressionVisitorBase
+    internal sealed partial class ResolutionContext : ExpressionVisitorBase
     {
       private SqlCollection<SqlTable> tables;
 
