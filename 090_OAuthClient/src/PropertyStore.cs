@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Named stores shared process-wide, created once per name.
 	/// </summary>
-	internal sealed class PropertyStore : IDataValueProvider
+	internal sealed partial class PropertyStore : IDataValueProvider
 	{
 		public static PropertyStore GetOrCreate(string name)
 		{

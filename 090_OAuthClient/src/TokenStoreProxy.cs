@@ -7,7 +7,7 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-  internal class TokenStoreProxy : IDataValueProvider
+  internal partial class TokenStoreProxy : IDataValueProvider
   {
     private MethodInvoker invoker = null;
     public TokenStoreProxy(object store)

@@ -33,4 +33,22 @@ public class TokenStoreTests
 
         Assert.Throws<Exception>(() => factory.GetStore("Inconnue;x").WriteToken("x", "t"));
     }
+
+    [Fact]
+    public void Le_driver_lit_et_ecrit_le_jeton_par_son_propre_acces_au_store()
+    {
+        var services = new Dictionary<string, Service> { ["Ventes"] = new Service { Identifiant = "Ventes", Token = "t1" } };
+        // The driver reaches the program's factory and store by their method names (TokenStoreFactory, TokenStoreProxy).
+        OAuthClient.IDataValueProvider store = new OAuthClient.TokenStoreFactory(new MyTokenStoreFactory(nom => services.TryGetValue(nom, out var s) ? s : null)).GetTokenStore("Ventes");
+
+        Assert.Equal("t1", OAuthClient.IDataValueProviderNames.ReadToken(store, "OAuthAccessToken"));
+        OAuthClient.IDataValueProviderNames.WriteToken(store, "OAuthAccessToken", "t2");
+        Assert.Equal("t2", services["Ventes"].Token);
+    }
+
+    [Fact]
+    public void Une_fabrique_qui_ne_donne_pas_de_store_est_refusee()
+    {
+        Assert.Throws<ArgumentException>(() => new OAuthClient.TokenStoreProxy(null));
+    }
 }
