@@ -54,4 +54,42 @@ public class RewriteTests
         Assert.True(matcher.TablesMatch(new SqlTable("o"), new SqlTable("Orders", "o")));
         Assert.False(matcher.TablesMatch(new SqlTable("Orders"), new SqlTable("Orders")));
     }
+
+    [Fact]
+    public void Les_noms_de_colonnes_perdent_leurs_voyelles_et_sont_tronques()
+    {
+        var parser = SqlParser.Parse("SELECT CustomerName, Amount FROM Orders");
+        var normalizer = new ColumnNameNormalizer();
+        normalizer.SetMaxNameLength(6);
+        normalizer.SetRemoveVowels(true);
+
+        normalizer.Modify(parser);
+
+        var columns = parser.GetStatement().GetColumns();
+        Assert.Equal("Cstmr", columns[0].GetColumnName());
+        Assert.Equal("mnt", columns[1].GetColumnName());
+    }
+
+    [Fact]
+    public void Un_nom_deja_pris_dans_la_table_recoit_un_suffixe_chiffre()
+    {
+        var table = new SqlTable("Orders");
+        var names = new TypedHashtable<string, string>();
+        names.Put((table.GetFullName() + "[CustomerId]").ToLowerInvariant(), "Cstmr");
+
+        Assert.Equal("Cstm0", ColumnNameNormalizer.Normalize(names, table, "CustomerName", 6, true));
+        Assert.Equal("Cstmr", ColumnNameNormalizer.Normalize(names, new SqlTable("Clients"), "CustomerName", 6, true));
+    }
+
+    [Fact]
+    public void Une_colonne_du_cache_prend_sa_taille_de_la_precision_pour_un_decimal()
+    {
+        var prix = new ColumnInfo(-1, "", "", "", "", "Prix", "Prix", (int)System.Data.DbType.Decimal, 0, 0, 12, 2, false, false, false, true, true, false, false, null, null, null);
+        var nom = new ColumnInfo(-1, "", "", "", "", "Nom", "Nom", (int)System.Data.DbType.String, 0, 50, 0, 0, false, false, false, true, true, false, false, null, null, null);
+
+        var d = TableOperations2.ToColumnDefinition(prix);
+        Assert.Equal(("Prix", "DECIMAL", "12", "2"), (d.ColumnName, d.DataType, d.ColumnSize, d.Scale));
+        var n = TableOperations2.ToColumnDefinition(nom);
+        Assert.Equal(("VARCHAR", "50"), (n.DataType, n.ColumnSize));
+    }
 }
