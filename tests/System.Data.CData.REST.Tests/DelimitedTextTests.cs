@@ -53,4 +53,18 @@ public class DelimitedTextTests
 
         Assert.Equal("7,x\r\n", Ecrire(options, Suppression("42"), Suppression("7")));
     }
+
+    [Fact]
+    public void Le_fichier_a_largeur_fixe_coupe_ou_complete_chaque_valeur_et_refuse_une_mise_a_jour()
+    {
+        IO.MemoryStream sortie = new IO.MemoryStream();
+        FixedLengthEncoder encodeur = new FixedLengthEncoder(new OutputStreamSink(sortie), Options("Charset", "UTF-8"), new[] { 3, 5 });
+
+        encodeur.Encode(Insertion("1", "Dupontel"));
+        encodeur.Finish();
+
+        Assert.Equal("1  Dupon\r\n", Text.Encoding.UTF8.GetString(sortie.ToArray()));
+        Assert.Throws<MIRORELException>(() => encodeur.Encode(WriteMutation.WriteMutationBuilder.Create().SetOperation(WriteMutation.MutationType.Update)
+            .SetColumnNames(Liste("Id")).SetValues(Liste("2")).Build()));
+    }
 }

@@ -73,4 +73,14 @@ public class ScriptTests
             IO.Directory.Delete(dossier, true);
         }
     }
+
+    [Fact]
+    public void Les_textes_se_comparent_et_se_filtrent_par_motif_dans_une_expression()
+    {
+        List<Dictionary<string, string>> items = Executer(
+            "<mirorel:set attr=\"v\" value=\"egal\"/><mirorel:if exp=\"'abc' == 'abc'\"><mirorel:push/></mirorel:if>" +
+            "<mirorel:set attr=\"v\" value=\"motif\"/><mirorel:if exp=\"'fichier.csv' =~ '*.csv'\"><mirorel:push/></mirorel:if>" +
+            "<mirorel:set attr=\"v\" value=\"different\"/><mirorel:if exp=\"'abc' == 'abd'\"><mirorel:push/></mirorel:if>");
+        Assert.Equal(new[] { "egal", "motif" }, items.ConvertAll(i => i["v"]));
+    }
 }
