@@ -169,6 +169,7 @@ namespace OAuthClient
 		public int H() { return this.items.Count; }
 		/// <summary>Removes the item; false when it is not there.</summary>
 		public bool H(T item) { return this.items.Remove(item); }
+		public bool Remove(T item) { return this.items.Remove(item); }
 		public int Size() { return this.items.Count; }
 		public int GetCount() { return this.items.Count; }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 
 namespace OAuthClient
@@ -64,36 +65,58 @@ namespace OAuthClient
 			return this.izg[index];
 		}
 
-		/// <summary>The item whose key is the name (case-insensitive); an unknown name raises the subclass's error.</summary>
+		/// <summary>The item whose key is the name (case-insensitive), through the name index; an unknown name raises the subclass's error.</summary>
 		public T N(string name)
 		{
-			foreach (T item in this.izg)
+			if (this.names == null)
 			{
-				if (string.Equals(this.GetKey(item), name, StringComparison.OrdinalIgnoreCase))
+				Dictionary<string, T> index = new Dictionary<string, T>(StringComparer.OrdinalIgnoreCase);
+				foreach (T item in this.izg)
 				{
-					return item;
+					string key = this.GetKey(item);
+					if (key != null && !index.ContainsKey(key))
+					{
+						index[key] = item;
+					}
 				}
+				this.names = index;
+			}
+			T found;
+			if (name != null && this.names.TryGetValue(name, out found))
+			{
+				return found;
 			}
 			this.ThrowInvalidName(name);
 			return default(T);
 		}
 
+		/// <summary>The items changed: the name index is made again on the next lookup.</summary>
+		public void W()
+		{
+			this.names = null;
+		}
+
+		private Dictionary<string, T> names;
+
 		/// <summary>Adds an item at the end.</summary>
 		public void u(T item)
 		{
 			this.izg.Add(item);
+			this.names = null;
 		}
 
 		/// <summary>Orders the items by the subclass's comparison.</summary>
 		public void Sort()
 		{
 			this.izg.Sort(this.Compare);
+			this.names = null;
 		}
 
 		/// <summary>Keeps only the items that the visibility rule of the kind accepts.</summary>
 		public void Filter(int kind, string catalog, string schema)
 		{
 			this.izg.RemoveAll(item => !this.JJ(item, kind, catalog, schema));
+			this.names = null;
 		}
 
 		/// <summary>Compares two names, case-insensitive, a null name first.</summary>

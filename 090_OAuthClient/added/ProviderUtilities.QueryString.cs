@@ -1,7 +1,10 @@
+using EvdeFen.Sql;
+using MelmeTro;
+using System;
 namespace OAuthClient
 {
 	// Copy of the query-string builders of src/ProviderUtilities.cs (BuildQueryString .. BuildQueryStringCore, the same
-	// code), which is out of the build: OperationParameters calls them. The copy goes when ProviderUtilities.cs builds.
+	// code), which is out of the build: OperationParameters calls them; and of BindParameters/FindParameterByName (below). The copy goes when ProviderUtilities.cs builds.
 	internal partial class ProviderUtilities
 	{
 		public static string BuildQueryString(ItemList<NameValuePair> list)
@@ -43,5 +46,47 @@ namespace OAuthClient
 			}
 			return sb.ToString();
 		}
-	}
+	
+		// Copy of BindParameters and FindParameterByName of src/ProviderUtilities.cs (the same code): BulkRowsManager
+		// binds the parameters of its INSERT with them.
+		public static void BindParameters(SqlParser sp, QueryParameterCollection qpc, SourceDataTimeFormats dts) {
+			if (sp == null || sp.GetStatement() == null) {
+				return;
+			}
+			SqlCollection<SqlValueExpression> lp = sp.GetStatement().GetParameterList();
+			if (lp != null) {
+				// Every parameter in the statement must resolve to a supplied value. The first
+				// unbound one aborts binding with an exception, and parameters bound earlier in
+				// the loop keep their new values.
+				foreach (SqlValueExpression pex in lp) {
+					if (pex.IsParameter()) {
+						QueryParameter param = FindParameterByName(qpc, pex.GetParameterName());
+						if (param == null) {
+							throw new MIRORELException("EvdeFenStatement",
+							        ErrorFactory.c("Unable to bind the parameter: {0}.", new object[]{pex.GetParameterName()}));
+						}
+
+						//bind the value
+						pex.UpdateValue(new SqlValue(param.GetDataType(), param.GetOriginalValue(), dts));
+					}
+				}
+			}
+		}
+
+		public static QueryParameter FindParameterByName(QueryParameterCollection coll, string name) {
+			// Null entries in the collection are skipped, not compared.
+			for (int i = 0; i < coll.Size(); i++) {
+				QueryParameter qp = coll.Get(i);
+				if (qp != null) {
+					// Strips a leading "@" from either side before comparing, so "@id" and "id"
+					// match each other.
+					int a = ((name.StartsWith("@")) ? 1 : 0);
+					String pname = qp.GetName();
+					int b = ((pname.StartsWith("@")) ? 1 : 0);
+					if (StringUtil2.S(name, a, pname, b)) return qp;
+				}
+			}
+			return null;
+		}
+}
 }

@@ -11,8 +11,6 @@ namespace OAuthClient
 	/// <summary>Makes the statements of a connection (IDataSession.GetSessionOptions).</summary>
 	internal abstract class StatementFactory { }
 
-	/// <summary>The cache session of a connection (IDataSession.OpenSession).</summary>
-	internal class CacheConnection2 { }
 
 	/// <summary>A provider statement ready to run on a connection.</summary>
 	internal abstract class AdoStatement { }
@@ -72,9 +70,4 @@ namespace OAuthClient
 
 namespace OAuthClient
 {
-	/// <summary>The open cache database session of a connection (CacheConnectionManager).</summary>
-	internal class SessionHandle { }
-
-	/// <summary>The store of the rows of a bulk operation (CacheConnectionManager, BulkRowsManager).</summary>
-	internal class BulkRowsStore { }
 }

@@ -171,11 +171,12 @@ namespace OAuthClient
 		public void g(int index, object item) { this.Insert(index, item); }
 		public void InsertElementAt(object item, int index) { this.Insert(index, item); }
 
-		public void H(int index) { this.RemoveAt(index); }
 		public void B(int index) { this.RemoveAt(index); }
 		public void RemoveElementAt(int index) { this.RemoveAt(index); }
 
-		/// <summary>Cuts the list to the given size, or fills it with nulls up to it.</summary>
+		/// <summary>Cuts the list to the given size, or fills it with nulls up to it (H: BulkRowsManager sizes a new row to its columns, ParameterList.Clear sizes it to 0).</summary>
+		public void H(int size) { this.SetSize(size); }
+
 		public void SetSize(int size)
 		{
 			if (size < this.Count)

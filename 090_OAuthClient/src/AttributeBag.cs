@@ -7,7 +7,7 @@ namespace OAuthClient
     /// Maps each attribute name to a slot index in a parallel value list. A slot holds a single
     /// string, an ItemList2 of strings for multi-valued attributes, or null.
     /// </summary>
-    internal sealed class AttributeBag
+    internal sealed partial class AttributeBag
     {
         private HeaderCollection keyIndex;
         private ItemList2 values;

@@ -10,7 +10,7 @@ namespace OAuthClient {
 	/// Holds the cache store and connections and chooses the cache file, provider and connection
 	/// string.
 	/// </summary>
-	internal class CacheConnectionManager {
+	internal partial class CacheConnectionManager {
         public String DefaultCacheFile = "cache.db";
 		private IConnection connection = null;
 		private SessionHandle session = null;

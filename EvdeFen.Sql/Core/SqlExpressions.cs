@@ -231,6 +231,9 @@ namespace EvdeFen.Sql
 			value = v ?? SqlValue.GetNullValueInstance();
 		}
 
+		/// <summary>Binds a parameter's value (the drivers' name for SetValue).</summary>
+		public void UpdateValue(SqlValue v) { SetValue(v); }
+
 		public override bool IsEvaluatable()
 		{
 			return true;
