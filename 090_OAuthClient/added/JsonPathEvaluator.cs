@@ -93,7 +93,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>A node that JsonPathEvaluator found.</summary>
-	internal class JsonPathResult
+	internal partial class JsonPathResult
 	{
 		private readonly JsonNode node;
 
