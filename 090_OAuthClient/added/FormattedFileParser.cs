@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -5,19 +6,24 @@ using System.Text.Json.Nodes;
 namespace OAuthClient
 {
 	/// <summary>
-	/// A JSON document read whole and walked by paths (/json/a/b/[n], JsonPathEvaluator's form), written from its
-	/// callers (OAuthJwtSettingsReader, CyberArkAuthenticator, CognitoAuthenticator): strict reading (u/SetStrict:
-	/// no trailing comma, no comment), the text (E/SetInput), the reading (x/Parse, a malformed text raises), whether
-	/// a path exists (OT/HasPath), the selection of a path (OU/SelectPath, a missing one raises) and the value there
-	/// (dp/GetValue: a string's text with its JSON escapes, which callers undo with StringUtil2.LV, else the JSON of
-	/// the node).
+	/// A JSON document read whole and walked by paths, written from its callers (OAuthJwtSettingsReader, Dev and its
+	/// JsonSource, CyberArkAuthenticator, CognitoAuthenticator): "/json" is the document, each further step a member
+	/// by name or an item by its position from 1 ("[2]", also ".[2]", which takes an object's second member), ".."
+	/// the parent; a path without a leading "/" starts at the selected node. Reading: strict (u/SetStrict: no trailing
+	/// comma, no comment), the text (E/SetInput) or a file (r), the reading (x/Parse, a malformed text raises), the
+	/// root selected (P). Walking: whether a path exists (OT/HasPath), its selection (OU/SelectPath, a missing one
+	/// raises), the selected node's path (dC, M), name (dX), kind (g: 0 object, 1 array, 2 string, 3 number,
+	/// 4 true/false, 5 null), number of children (S), a child's path (W, from 0) and value (dp/GetValue: a string's
+	/// text with its JSON escapes, which callers undo with StringUtil2.LV, null for a JSON null, else the JSON of the
+	/// node). B takes the reader's settings ("StringProcessingOptions=n").
 	/// </summary>
 	internal class FormattedFileParser
 	{
 		private bool strict;
 		private string input;
-		private JsonPathEvaluator document;
-		private JsonPathResult selected;
+		private JsonNode root;
+		private List<string> selected = new List<string>();
+		private int stringProcessingOptions;
 
 		public void u(bool value) { this.strict = value; }
 
@@ -26,6 +32,25 @@ namespace OAuthClient
 		public void E(string text) { this.input = text; }
 
 		public void SetInput(string text) { this.E(text); }
+
+		/// <summary>Takes the text of a file as the input.</summary>
+		public void r(string file) { this.E(File.ReadAllText(file)); }
+
+		/// <summary>A setting of the reader: StringProcessingOptions (a query gives it back); any other name is refused.</summary>
+		public string B(string text)
+		{
+			SettingReader setting = new SettingReader(text);
+			if (setting.a("StringProcessingOptions"))
+			{
+				if (setting.P())
+				{
+					return this.stringProcessingOptions.ToString();
+				}
+				this.stringProcessingOptions = setting.E();
+				return "";
+			}
+			throw new TimeParseException("Unknown setting: " + text + ".");
+		}
 
 		public void x()
 		{
@@ -36,40 +61,117 @@ namespace OAuthClient
 			};
 			try
 			{
-				JsonNode.Parse(this.input ?? "", null, options);
+				this.root = JsonNode.Parse(this.input ?? "", null, options);
 			}
 			catch (JsonException ex)
 			{
 				throw new TimeParseException(ex);
 			}
-			this.document = new JsonPathEvaluator(new StringReader(this.input), null);
-			this.document.r(true);
-			this.document.x(null);
-			this.selected = this.document.c("/json");
+			this.selected = new List<string>();
 		}
 
 		public void Parse() { this.x(); }
 
-		public bool OT(string path) { return this.document.c(path) != null; }
+		/// <summary>Selects the document's root.</summary>
+		public void P() { this.selected = new List<string>(); }
+
+		public bool OT(string path)
+		{
+			JsonNode node;
+			return this.Find(this.Resolve(path), out node);
+		}
 
 		public bool HasPath(string path) { return this.OT(path); }
 
 		public void OU(string path)
 		{
-			JsonPathResult found = this.document.c(path);
-			if (found == null)
+			List<string> steps = this.Resolve(path);
+			JsonNode node;
+			if (!this.Find(steps, out node))
 			{
 				throw new TimeParseException("The path " + path + " was not found.");
 			}
-			this.selected = found;
+			this.selected = steps;
 		}
 
 		public void SelectPath(string path) { this.OU(path); }
 
+		/// <summary>The path of the selected node.</summary>
+		public string dC()
+		{
+			return "/json" + (this.selected.Count == 0 ? "" : "/" + string.Join("/", this.selected));
+		}
+
+		public string M() { return this.dC(); }
+
+		/// <summary>The name of the selected node: its member name, its position ("[n]") or "json" for the root.</summary>
+		public string dX() { return this.selected.Count == 0 ? "json" : this.selected[this.selected.Count - 1]; }
+
+		public int g()
+		{
+			JsonNode node = this.Current();
+			if (node is JsonObject)
+			{
+				return 0;
+			}
+			if (node is JsonArray)
+			{
+				return 1;
+			}
+			if (node == null)
+			{
+				return 5;
+			}
+			switch (node.GetValueKind())
+			{
+				case JsonValueKind.String:
+					return 2;
+				case JsonValueKind.Number:
+					return 3;
+				case JsonValueKind.True:
+				case JsonValueKind.False:
+					return 4;
+				default:
+					return 5;
+			}
+		}
+
+		/// <summary>The number of the selected node's children (items of an array, members of an object).</summary>
+		public int S()
+		{
+			JsonNode node = this.Current();
+			return node is JsonArray ? ((JsonArray)node).Count : node is JsonObject ? ((JsonObject)node).Count : 0;
+		}
+
+		/// <summary>The path of the selected node's child at the index (from 0).</summary>
+		public string W(int index)
+		{
+			JsonNode node = this.Current();
+			string step = "[" + (index + 1) + "]";
+			if (node is JsonObject)
+			{
+				int i = 0;
+				foreach (KeyValuePair<string, JsonNode> member in (JsonObject)node)
+				{
+					if (i++ == index)
+					{
+						step = member.Key;
+						break;
+					}
+				}
+			}
+			return this.dC() + "/" + step;
+		}
+
 		public string dp()
 		{
-			string json = this.selected.Json();
-			if (json.Length >= 2 && json[0] == '"')
+			JsonNode node = this.Current();
+			if (node == null)
+			{
+				return null;
+			}
+			string json = node.ToJsonString();
+			if (node.GetValueKind() == JsonValueKind.String)
 			{
 				return json.Substring(1, json.Length - 2);
 			}
@@ -77,12 +179,87 @@ namespace OAuthClient
 		}
 
 		public string GetValue() { return this.dp(); }
-	}
 
-	/// <summary>The JSON of the node found, as it is written (a string with its quotes and escapes).</summary>
-	internal partial class JsonPathResult
-	{
-		public string Json() { return this.node == null ? "null" : this.node.ToJsonString(); }
+		private JsonNode Current()
+		{
+			JsonNode node;
+			this.Find(this.selected, out node);
+			return node;
+		}
+
+		private List<string> Resolve(string path)
+		{
+			List<string> steps = path.StartsWith("/") ? new List<string>() : new List<string>(this.selected);
+			bool first = path.StartsWith("/");
+			foreach (string raw in path.Split('/'))
+			{
+				string step = raw.StartsWith(".[") ? raw.Substring(1) : raw;
+				if (step.Length == 0 || step == ".")
+				{
+					continue;
+				}
+				if (first)
+				{
+					first = false;
+					if (step == "json")
+					{
+						continue;
+					}
+				}
+				if (step == "..")
+				{
+					if (steps.Count > 0)
+					{
+						steps.RemoveAt(steps.Count - 1);
+					}
+					continue;
+				}
+				steps.Add(step);
+			}
+			return steps;
+		}
+
+		private bool Find(List<string> steps, out JsonNode node)
+		{
+			node = this.root;
+			foreach (string step in steps)
+			{
+				if (step.StartsWith("[") && step.EndsWith("]"))
+				{
+					int position;
+					if (!int.TryParse(step.Substring(1, step.Length - 2), out position) || position < 1)
+					{
+						return false;
+					}
+					if (node is JsonArray && position <= ((JsonArray)node).Count)
+					{
+						node = ((JsonArray)node)[position - 1];
+						continue;
+					}
+					if (node is JsonObject && position <= ((JsonObject)node).Count)
+					{
+						int i = 0;
+						foreach (KeyValuePair<string, JsonNode> member in (JsonObject)node)
+						{
+							if (++i == position)
+							{
+								node = member.Value;
+								break;
+							}
+						}
+						continue;
+					}
+					return false;
+				}
+				JsonNode value;
+				if (!(node is JsonObject) || !((JsonObject)node).TryGetPropertyValue(step, out value))
+				{
+					return false;
+				}
+				node = value;
+			}
+			return true;
+		}
 	}
 
 	public static partial class StringUtil2
@@ -99,5 +276,26 @@ namespace OAuthClient
 
 		/// <summary>The text of a file.</summary>
 		public static string Z(string path) { return File.ReadAllText(path); }
+	}
+
+	/// <summary>
+	/// A document that XPath-like searches read (Dev's JsonSource, and DOMSearch's XPathReader and XmlDocumentReader,
+	/// which name the same two slots ResolveNamespace/LookupNamespace and MatchesFile/MatchesSource): the replacement of
+	/// a path or namespace prefix, and whether the document is the one of a URI.
+	/// </summary>
+	internal interface IXPathSource
+	{
+		string GetOverride(string path);
+
+		bool MatchesPath(string uri);
+	}
+
+	internal abstract partial class IConnection
+	{
+		/// <summary>Notes in the log an operation of a kind (OperationKinds: "diskio" before a local file is read or written).</summary>
+		public void D(string kind, string operation)
+		{
+			this.bU(kind + ": " + operation, 3);
+		}
 	}
 }

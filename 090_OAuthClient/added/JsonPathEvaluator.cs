@@ -93,7 +93,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>A node that JsonPathEvaluator found.</summary>
-	internal partial class JsonPathResult
+	internal class JsonPathResult
 	{
 		private readonly JsonNode node;
 
