@@ -21,9 +21,13 @@ namespace ODataProvider {
             this.a = root == null ? 1 : root.Verbosity;
         }
 
-        public bool IsEnabled(int level, ILogModule module) { return level <= a; }
+        public virtual bool IsEnabled(int level, ILogModule module) { return level <= a; }
 
-        public void Log(int level, ILogModule module, string message, params object[] args) {
+        /// <summary>Closes the logger: nothing more goes to its trace file (FilteredLogger, which logs to a
+        /// callback, drops its callback first; the connection closes its logger when it closes).</summary>
+        public virtual void zb() { m = null; }
+
+        public virtual void Log(int level, ILogModule module, string message, params object[] args) {
             if (!IsEnabled(level, module)) {
                 return;
             }

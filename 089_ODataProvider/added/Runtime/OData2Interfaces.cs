@@ -94,4 +94,10 @@ namespace ODataProvider {
       ODataProvider.ItemList2<string> GetNames();
       string GetNameAt(string name);
     }
+
+    /// <summary>The callback that FilteredLogger hands each log line to.</summary>
+    internal interface INameProvider
+    {
+      void GetName(string name);
+    }
 }
