@@ -1,3 +1,5 @@
+// The json operations (DomGetOperation2, DomSearchOperation3, CloseOperation) name the JSON handles class of src/Dev.cs after its file.
+global using Dev = OAuthClient.JsonHandles;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -281,13 +283,25 @@ namespace OAuthClient
 	/// <summary>
 	/// A document that XPath-like searches read (Dev's JsonSource, and DOMSearch's XPathReader and XmlDocumentReader,
 	/// which name the same two slots ResolveNamespace/LookupNamespace and MatchesFile/MatchesSource): the replacement of
-	/// a path or namespace prefix, and whether the document is the one of a URI.
+	/// a path or namespace prefix, whether the document is the one of a URI, the selected node's path and a selection.
 	/// </summary>
 	internal interface IXPathSource
 	{
 		string GetOverride(string path);
 
 		bool MatchesPath(string uri);
+
+		/// <summary>The path of the node selected (a search's results are relative to it).</summary>
+		string dC();
+
+		/// <summary>Selects the node of a path.</summary>
+		void OU(string path);
+	}
+
+	/// <summary>The search operations' name of the match slot (DomSearchOperation3: the source is reused when it is the document of the URI).</summary>
+	internal static class IXPathSourceNames
+	{
+		public static bool zR(this IXPathSource source, string uri) { return source.MatchesPath(uri); }
 	}
 
 	internal abstract partial class IConnection

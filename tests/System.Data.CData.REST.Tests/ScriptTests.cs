@@ -83,4 +83,31 @@ public class ScriptTests
             "<mirorel:set attr=\"v\" value=\"different\"/><mirorel:if exp=\"'abc' == 'abd'\"><mirorel:push/></mirorel:if>");
         Assert.Equal(new[] { "egal", "motif" }, items.ConvertAll(i => i["v"]));
     }
+
+    [Fact]
+    public void L_operation_json_get_donne_une_ligne_par_element_repete()
+    {
+        string fichier = IO.Path.Combine(IO.Path.GetTempPath(), "rest-json-" + Guid.NewGuid().ToString("N") + ".json");
+        IO.File.WriteAllText(fichier, "{\"commandes\":[{\"id\":1,\"client\":\"A\"},{\"id\":2,\"client\":\"B\"}]}");
+        try
+        {
+            Recueil recueil = new Recueil();
+            ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8);
+            Item entree = contexte.GetExecution().x();
+            entree.AssignAttribute("uri", fichier);
+            entree.AssignAttribute("repeatelement", "/json/commandes/");
+            entree.AssignAttribute("map:id", "id");
+            entree.AssignAttribute("map:client", "client");
+            contexte.SetObject("connection", new PooledConnection("test"));
+
+            new DomGetOperation2().Exec(contexte);
+
+            Assert.Equal(new[] { "1", "2" }, recueil.Items.ConvertAll(i => i["id"]));
+            Assert.Equal("B", recueil.Items[1]["client"]);
+        }
+        finally
+        {
+            IO.File.Delete(fichier);
+        }
+    }
 }
