@@ -110,4 +110,42 @@ public class ScriptTests
             IO.File.Delete(fichier);
         }
     }
+
+    // An operation that describes its inputs: ville required, pays with a default.
+    private sealed class Adresse : MIRORELOperation
+    {
+        public string Info() { return "<mirorel:info title=\"adresse\"><input name=\"ville\" required=\"true\"/><input name=\"pays\" default=\"FR\"/></mirorel:info>"; }
+
+        public void Exec(MIRORELContext contexte)
+        {
+            contexte.SetOutput("ville", contexte.GetInput("ville"));
+            contexte.SetOutput("pays", contexte.GetInput("pays"));
+            contexte.PushItem();
+        }
+    }
+
+    private static List<Dictionary<string, string>> Appeler(string ville)
+    {
+        Recueil recueil = new Recueil();
+        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8);
+        MIRORELItem entree = contexte.CreateItem();
+        if (ville != null) { entree.SetAttr("ville", ville); }
+        contexte.Call(new Adresse(), entree, recueil);
+        return recueil.Items;
+    }
+
+    [Fact]
+    public void Une_operation_recoit_ses_entrees_avec_leurs_valeurs_par_defaut()
+    {
+        List<Dictionary<string, string>> items = Appeler("Lyon");
+        Assert.Equal("Lyon", items[0]["ville"]);
+        Assert.Equal("FR", items[0]["pays"]);
+    }
+
+    [Fact]
+    public void Une_entree_requise_absente_est_refusee()
+    {
+        MIRORELException erreur = Assert.ThrowsAny<MIRORELException>(() => Appeler(null));
+        Assert.Contains("ville", erreur.Message);
+    }
 }
