@@ -90,6 +90,7 @@ namespace MyBuilder.Engine.Processus
 		/// </summary>
 		private void _SupprimerValeursInvalides(ReportExecutableBase x)
 		{
+#if AUTRE_VERSION_REPORT
 			foreach (ReportExecutableBase reportExecutableBase in x.GetReportEtSousReports())
 			{
 				reportExecutableBase.ChampLignes.RemoveAll(y => y.IdChampModele == 0);
@@ -104,6 +105,7 @@ namespace MyBuilder.Engine.Processus
 				reportExecutableBase.ChampInvites.RemoveAll(y => y.IdChampModele == 0);
 				reportExecutableBase.ChampRuptures.RemoveAll(y => y.IdChampModele == 0);
 			}
+#endif
 		}
 
 		private void _EnregistrerAuditUtilisationChampsModeles()
@@ -117,8 +119,10 @@ namespace MyBuilder.Engine.Processus
 				return;
 
 			// On sauvegarde les infos en mode mono thread.
+#if AUTRE_VERSION_REPORT
 			List<Champ> champsModelesUtilises = _Report.GetChampsModeleUtilised(_GestionUtilisateurs, _Utilisateur);
 			_Audit.EnregistrerAuditChampModele(_Report.Modele, champsModelesUtilises, _AuditParametresComplementaires);
+#endif
 		}
 
 		/// <summary>
@@ -131,6 +135,7 @@ namespace MyBuilder.Engine.Processus
 			{
 				// Field formulas are regenerated first only when the report is being updated,
 				// since the general formula generation depends on them.
+#if PIECE_MANQUANTE
 				if (isMAJReport)
 				{
 					// Recalcul des formules champs.
@@ -143,6 +148,7 @@ namespace MyBuilder.Engine.Processus
 				IRetourAvecErreur retourGeneration = GenerateurFormuleReportHelper.GenererToutesLesFormules_SansRemplirRecuperateur(_Report, recuperateur, _GestionUtilisateurs, _Utilisateur, _FiltreWherePourExecution, _FiltreWhereEnregistrementPourExecution, isAutoriserTableur, isZoneVideDonneAll, isFromCenter);
 				if (!retourGeneration.IsOperationReussie)
 					return new RetourAvecErreur<List<Tableau>>(retourGeneration);
+#endif
 
 				// Audit
 				_EnregistrerAuditUtilisationChampsModeles();
@@ -157,6 +163,7 @@ namespace MyBuilder.Engine.Processus
 			}
 		}
 
+#if PIECE_MANQUANTE
 		internal RetourAvecListErreurEtWarnings<IEnumerable<object[]>> GetZoomRows(EnumTableur enumTableur, DateTime? heure, RecuperateurValeurs recuperateur, IEnumerable<Tuple<int, int>> positionsSouris, IReadOnlyCollection<string> valeursRuptures, bool isZoomEnCours)
 		{
 			// Récupération du tableau (positions indices tableaux).
@@ -241,6 +248,7 @@ namespace MyBuilder.Engine.Processus
 
 			return new RetourAvecListErreurEtWarnings<IEnumerable<object[]>>(resultat, false);
 		}
+#endif
 
 		private RetourAvecErreur<List<Tableau>> _CreerSousTableau(bool isViderReport, RecuperateurValeurs recuperateur, bool isZoom, bool isZoneVideDonneAll, bool isAutoriserTableur)
 		{
@@ -259,7 +267,11 @@ namespace MyBuilder.Engine.Processus
 			{
 				// The empty report still needs one break value per Group field, all null, so later
 				// steps find the expected number of break columns.
+#if AUTRE_VERSION_REPORT
 				int size = _Report.ChampRuptures.Count(x => x.NatureAgregat == EnumNatureAgregatCube.Group);
+#else
+				int size = _Report.ChampRuptures.Count;
+#endif
 				object[] champs = Enumerable.Repeat<object>(null, size).ToArray();
 
 				// A single empty record sized to the report fields stands in for the data, so the
@@ -281,7 +293,9 @@ namespace MyBuilder.Engine.Processus
 			}
 
 			// Progress is reported at 40 once the query results are available.
+#if AUTRE_VERSION_REPORT
 			OnProgressionEvent(new ProgressionExecution(new MessageRessource(EnumMessageRessource.RechercheValeursChamps), 40));
+#endif
 
 			#endregion
 
@@ -297,11 +311,13 @@ namespace MyBuilder.Engine.Processus
 
 			// Each break field's name is replaced by its computed value. Running this twice would
 			// compute from the already replaced name.
+#if AUTRE_VERSION_REPORT
 			foreach (ChampReport champRupture in champsReport.Where(x => x.NatureAgregat == EnumNatureAgregatCube.Rupture))
 			{
 				object valeurRupture = champRupture.LibelleFormule.CalculerValeur(champRupture.Nom);
 				champRupture.Nom = valeurRupture.ToSecureString(Traduction.rs_Erreur);
 			}
+#endif
 
 			#endregion
 
@@ -377,10 +393,12 @@ namespace MyBuilder.Engine.Processus
 
 						// The waterfall table is built from the regular grouped table, so it must
 						// come after the cell-cap check and after grouping.
+#if PIECE_MANQUANTE
 						if (_Report.TypeReport == EnumTypeReport.Waterfall)
 						{
 							leTableau = MoteurWaterfall.BuildWaterfallTable(leTableau, _Report);
 						}
+#endif
 
 						break;
 
@@ -408,6 +426,7 @@ namespace MyBuilder.Engine.Processus
 
 						break;
 
+#if PIECE_MANQUANTE
 					case EnumTypeReport.Carte:
 #if AUTRE_VERSION_REPORT
 					case EnumTypeReport.Compteur:
@@ -417,6 +436,7 @@ namespace MyBuilder.Engine.Processus
 							return retourTableauCarte.ToRetour<List<Tableau>>();
 						leTableau = retourTableauCarte.Retour;
 						break;
+#endif
 
 #if AUTRE_VERSION_REPORT
 					case EnumTypeReport.Top:
