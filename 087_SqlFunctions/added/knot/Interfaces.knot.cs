@@ -42,6 +42,29 @@ namespace SqlFunctions
 	/// <summary>A cursor over the rows of a join (join, union and push-down readers): paging, rewinding and row collection.</summary>
 	internal partial interface IJoinCursor
 	{
+		// JoinCursor's own names (its only implementer) and the names the select builder and paged result call them by.
+		void SetNextCursor(IJoinCursor cursor);
+
+		IJoinResult AsJoinResult();
+
+		EvdeFen.Sql.ColumnInfo[] GetColumnMetadata();
+
+		int CountColumns();
+
+		void Open(IQueryContext queryContext, int nextAliasIndex, EvdeFen.Sql.ColumnInfo[] leftColumns) { this.Initialize(queryContext, nextAliasIndex, leftColumns); }
+
+		void SetNext(IJoinCursor cursor) { this.SetNextCursor(cursor); }
+
+		IJoinResult GetResult() { return this.AsJoinResult(); }
+
+		void Close(bool cascade) { this.ReleasePage(cascade); }
+
+		EvdeFen.Sql.ColumnInfo[] GetColumnInfos() { return this.GetColumnMetadata(); }
+
+		int GetColumnCount() { return this.CountColumns(); }
+
+		void AddNextPageWatcher(INextPageWatcher watcher) { this.WatchPages(watcher); }
+
 		bool TryAdvance(bool restart);
 
 		bool CanRewind();
