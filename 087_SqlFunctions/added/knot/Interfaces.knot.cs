@@ -245,8 +245,14 @@ namespace SqlFunctions
 		void AddIfAbsent(IValueChain key, IPendingRow value);
 		bool IsEmpty();
 		void RemoveKeys(ItemList<IValueChain> keys);
-		// The pending rows it holds (NullKeyMap, its implementer, gives its map's values).
+		// The keys and the pending rows it holds, one row by its key, and emptying it (NullKeyMap, its implementer, is a map).
 		System.Collections.Generic.ICollection<IPendingRow> GetValues();
+
+		System.Collections.Generic.ICollection<IValueChain> GetKeys();
+
+		IPendingRow GetValue(IValueChain key);
+
+		void Clear();
 	}
 
 	// A pending row is a row (its implementer FlaggedRow is one; callers read it as one).
