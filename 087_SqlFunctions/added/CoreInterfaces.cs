@@ -461,7 +461,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IValueChain : RowKey
+	internal partial interface IValueChain : RowKey
 	{
 	}
 

@@ -311,3 +311,17 @@ namespace SqlFunctions
 		void xh(RequestContext context, AttributeItem item) { this.Process(context, item); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>A key that expands into several links (ExpandableGroup, its implementer): the next link, from the first
+	/// when restart is set (the join cursor calls it Next), and a value added to the key.</summary>
+	internal partial interface IValueChain
+	{
+		IValueChain NextRow(bool restart);
+
+		void AddItem(IComparableValue item);
+
+		IValueChain Next(bool restart) { return this.NextRow(restart); }
+	}
+}
