@@ -238,6 +238,20 @@ namespace SqlFunctions
 		bool HasOperations();
 		void SetQueryPassThrough(bool b);
 		void SetTable(EvdeFen.Sql.SqlTable b);
+
+		// The operations applied to the rows and the target table (WrappedStatement, its implementer, calls them
+		// GetOperations/SetOperations and GetTable); the query context and the pushdown reader name them otherwise.
+		ConditionProcessor GetOperations();
+
+		void SetOperations(ConditionProcessor b);
+
+		EvdeFen.Sql.SqlTable GetTable();
+
+		ConditionProcessor GetConditionProcessor() { return this.GetOperations(); }
+
+		void hJ(ConditionProcessor b) { this.SetOperations(b); }
+
+		EvdeFen.Sql.SqlTable GetTargetTable() { return this.GetTable(); }
 	}
 
 	internal partial interface IHint
