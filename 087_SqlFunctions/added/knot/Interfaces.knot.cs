@@ -217,6 +217,9 @@ namespace SqlFunctions
 		void CreateDirectory(string path);
 		string GetFilePath(string path);
 		long GetFileSize(string path);
+
+		// The cache element's short name for opening a file (path, mode, truncate).
+		Stream hl(string path, string mode, bool truncate) { return this.OpenStream(path, mode, truncate); }
 	}
 
 	internal partial interface IDirectoryFileService
@@ -229,6 +232,11 @@ namespace SqlFunctions
 		void CreateDirectoryWithOptions(string path, string options);
 		CacheEntryInfo[] ListEntries(string path, string pattern, string type);
 		string GetEntryType(string path, string options);
+
+		// The cache element's short names: the kind of an entry ("dir" for a folder) and a folder's entries by pattern.
+		string KR(string path, string options) { return this.GetEntryType(path, options); }
+
+		CacheEntryInfo[] CV(string path, string pattern, string type) { return this.ListEntries(path, pattern, type); }
 	}
 
 	// A statement context is a data statement (its implementer WrappedStatement is one; callers hand it to the data accesses).
