@@ -189,7 +189,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface ICallbackInvoker
+	internal partial interface ICallbackInvoker
 	{
 	}
 

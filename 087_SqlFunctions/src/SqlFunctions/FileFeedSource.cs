@@ -8,7 +8,7 @@ namespace SqlFunctions
   /// Reads a feed file at basePath plus fileName and passes it to a FeedParser in chunks.
   /// </summary>
   sealed class FileFeedSource: ICallbackInvoker
-  {
+  { void ICallbackInvoker.Execute(RequestContext context, bool b) { this.Load(context, b); }
     private String basePath = "";
     private FeedParser parser;
     private String fileName = "";
