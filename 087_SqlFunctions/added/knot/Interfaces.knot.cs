@@ -296,6 +296,14 @@ namespace SqlFunctions
 	internal partial interface ILibraryResolver
 	{
 		TypeReference FindType(string name,int kind);
+
+		// A library imported under a namespace and alias (TypeLibraryResolver's RegisterImport), and the callers' short
+		// names of the two.
+		void RegisterImport(string library, string namespaceName, string alias);
+
+		void SR(string library, string namespaceName, string alias) { this.RegisterImport(library, namespaceName, alias); }
+
+		TypeReference Kg(string name, int kind) { return this.FindType(name, kind); }
 	}
 
 	internal partial interface IRowCounter
