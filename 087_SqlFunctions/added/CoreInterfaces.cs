@@ -420,7 +420,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IRequestListener
+	internal partial interface IRequestListener
 	{
 	}
 

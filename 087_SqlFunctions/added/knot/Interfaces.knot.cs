@@ -369,3 +369,15 @@ namespace SqlFunctions
 		void KJ(RequestContext context, bool b) { this.Execute(context, b); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>What a request tells its listener as it runs a script: a keyword entered (R) and left (X), from its NotifyEnter
+	/// and NotifyExit. No part holds a listener; the names are the request's.</summary>
+	internal partial interface IRequestListener
+	{
+		void R(RequestContext context, BaseTag tag);
+
+		void X(RequestContext context, BaseTag tag);
+	}
+}
