@@ -146,3 +146,12 @@ namespace SqlFunctions
 		public bool c { get { return this.UpperCaseIdentifiers; } }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal partial class RowSet
+	{
+		/// <summary>The number of rows in the set (its size; IsEmpty tests it for 0).</summary>
+		public int GetRowCount() { return this.GetSize(); }
+	}
+}

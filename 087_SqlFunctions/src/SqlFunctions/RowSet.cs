@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// Sorted set of row values for IN checks; it also poses as a value itself, but its value
 	/// members return fixed results and its setters do nothing.
 	/// </summary>
-	internal class RowSet : FunctionTable<IComparableValue, object>, IComparableValue
+	internal partial class RowSet : FunctionTable<IComparableValue, object>, IComparableValue
 	{ object IComparableValue.GetValue() { return this.GetSortKey(); } void IComparableValue.StoreConverted(object v) { this.SetTag(v); } void IComparableValue.UpdateValue(object v) { this.SetValue(v); } int IComparableValue.Compare(IComparableValue o, IQuerySettings s) { return this.CompareRows(o, s); } bool IComparableValue.IsEqualTo(IComparableValue o, IQuerySettings s) { return this.CompareRows(o, s) == 0; } bool IComparableValue.IsNull() { return this.IsEmpty(); } int IComparableValue.GetTypeCode() { return this.GetCount(); } int IComparableValue.GetFormat() { return this.GetSentinel(); }
 		private int mode;
 		private IQuerySettings settings;
