@@ -42,6 +42,29 @@ namespace SqlFunctions
 	/// <summary>A cursor over the rows of a join (join, union and push-down readers): paging, rewinding and row collection.</summary>
 	internal partial interface IJoinCursor
 	{
+		// JoinCursor's own names (its only implementer) and the names the select builder and paged result call them by.
+		void SetNextCursor(IJoinCursor cursor);
+
+		IJoinResult AsJoinResult();
+
+		EvdeFen.Sql.ColumnInfo[] GetColumnMetadata();
+
+		int CountColumns();
+
+		void Open(IQueryContext queryContext, int nextAliasIndex, EvdeFen.Sql.ColumnInfo[] leftColumns) { this.Initialize(queryContext, nextAliasIndex, leftColumns); }
+
+		void SetNext(IJoinCursor cursor) { this.SetNextCursor(cursor); }
+
+		IJoinResult GetResult() { return this.AsJoinResult(); }
+
+		void Close(bool cascade) { this.ReleasePage(cascade); }
+
+		EvdeFen.Sql.ColumnInfo[] GetColumnInfos() { return this.GetColumnMetadata(); }
+
+		int GetColumnCount() { return this.CountColumns(); }
+
+		void AddNextPageWatcher(INextPageWatcher watcher) { this.WatchPages(watcher); }
+
 		bool TryAdvance(bool restart);
 
 		bool CanRewind();
@@ -194,6 +217,9 @@ namespace SqlFunctions
 		void CreateDirectory(string path);
 		string GetFilePath(string path);
 		long GetFileSize(string path);
+
+		// The cache element's short name for opening a file (path, mode, truncate).
+		Stream hl(string path, string mode, bool truncate) { return this.OpenStream(path, mode, truncate); }
 	}
 
 	internal partial interface IDirectoryFileService
@@ -206,6 +232,11 @@ namespace SqlFunctions
 		void CreateDirectoryWithOptions(string path, string options);
 		CacheEntryInfo[] ListEntries(string path, string pattern, string type);
 		string GetEntryType(string path, string options);
+
+		// The cache element's short names: the kind of an entry ("dir" for a folder) and a folder's entries by pattern.
+		string KR(string path, string options) { return this.GetEntryType(path, options); }
+
+		CacheEntryInfo[] CV(string path, string pattern, string type) { return this.ListEntries(path, pattern, type); }
 	}
 
 	// A statement context is a data statement (its implementer WrappedStatement is one; callers hand it to the data accesses).
@@ -215,6 +246,20 @@ namespace SqlFunctions
 		bool HasOperations();
 		void SetQueryPassThrough(bool b);
 		void SetTable(EvdeFen.Sql.SqlTable b);
+
+		// The operations applied to the rows and the target table (WrappedStatement, its implementer, calls them
+		// GetOperations/SetOperations and GetTable); the query context and the pushdown reader name them otherwise.
+		ConditionProcessor GetOperations();
+
+		void SetOperations(ConditionProcessor b);
+
+		EvdeFen.Sql.SqlTable GetTable();
+
+		ConditionProcessor GetConditionProcessor() { return this.GetOperations(); }
+
+		void hJ(ConditionProcessor b) { this.SetOperations(b); }
+
+		EvdeFen.Sql.SqlTable GetTargetTable() { return this.GetTable(); }
 	}
 
 	internal partial interface IHint
@@ -222,8 +267,14 @@ namespace SqlFunctions
 		void AddIfAbsent(IValueChain key, IPendingRow value);
 		bool IsEmpty();
 		void RemoveKeys(ItemList<IValueChain> keys);
-		// The pending rows it holds (NullKeyMap, its implementer, gives its map's values).
+		// The keys and the pending rows it holds, one row by its key, and emptying it (NullKeyMap, its implementer, is a map).
 		System.Collections.Generic.ICollection<IPendingRow> GetValues();
+
+		System.Collections.Generic.ICollection<IValueChain> GetKeys();
+
+		IPendingRow GetValue(IValueChain key);
+
+		void Clear();
 	}
 
 	// A pending row is a row (its implementer FlaggedRow is one; callers read it as one).
@@ -245,6 +296,14 @@ namespace SqlFunctions
 	internal partial interface ILibraryResolver
 	{
 		TypeReference FindType(string name,int kind);
+
+		// A library imported under a namespace and alias (TypeLibraryResolver's RegisterImport), and the callers' short
+		// names of the two.
+		void RegisterImport(string library, string namespaceName, string alias);
+
+		void SR(string library, string namespaceName, string alias) { this.RegisterImport(library, namespaceName, alias); }
+
+		TypeReference Kg(string name, int kind) { return this.FindType(name, kind); }
 	}
 
 	internal partial interface IRowCounter
@@ -280,5 +339,45 @@ namespace SqlFunctions
 		void ProcessRecord(RequestContext context, AttributeItem item) { this.Process(context, item); }
 
 		void xh(RequestContext context, AttributeItem item) { this.Process(context, item); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>A key that expands into several links (ExpandableGroup, its implementer): the next link, from the first
+	/// when restart is set (the join cursor calls it Next), and a value added to the key.</summary>
+	internal partial interface IValueChain
+	{
+		IValueChain NextRow(bool restart);
+
+		void AddItem(IComparableValue item);
+
+		IValueChain Next(bool restart) { return this.NextRow(restart); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>A feed source or operation call that runs for a request (CachedFeedCall, ResourceOperation and OperationCall
+	/// call it Execute, FileFeedSource Load, mapped in one line); callers also name it Load and KJ.</summary>
+	internal partial interface ICallbackInvoker
+	{
+		void Execute(RequestContext context, bool b);
+
+		void Load(RequestContext context, bool b) { this.Execute(context, b); }
+
+		void KJ(RequestContext context, bool b) { this.Execute(context, b); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>What a request tells its listener as it runs a script: a keyword entered (R) and left (X), from its NotifyEnter
+	/// and NotifyExit. No part holds a listener; the names are the request's.</summary>
+	internal partial interface IRequestListener
+	{
+		void R(RequestContext context, BaseTag tag);
+
+		void X(RequestContext context, BaseTag tag);
 	}
 }
