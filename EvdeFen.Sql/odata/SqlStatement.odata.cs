@@ -4,8 +4,8 @@ namespace EvdeFen.Sql
 	{
 		/// <summary>
 		/// The name of the table that a column's qualifier names (its alias or name, see GetResolvedTable),
-		/// the qualifier itself when no table of the statement has it (087's and 089's connections key
-		/// their column sets by this name).
+		/// the qualifier itself when no table of the statement has it (089's ODataConnection2 keys
+		/// its column sets by this name).
 		/// </summary>
 		public string GetResolvedTableName(string qualifier)
 		{
