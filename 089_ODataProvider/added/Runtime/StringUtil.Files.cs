@@ -21,7 +21,7 @@ namespace ODataProvider {
 
         public static string Ty(string path) { return path == null ? null : Path.GetDirectoryName(path); }
 
-        public static bool TN(string path) { return path != null && (Directory.Exists(path) || File.Exists(path)); }
+        public static bool TN(string path) { return PathExists(path); }
 
         public static bool TE(string path) { return path != null && Directory.Exists(path); }
 
@@ -33,16 +33,13 @@ namespace ODataProvider {
 
         public static void TH(string path) { File.Delete(path); }
 
-        public static bool Tq(string text, bool defaultValue) {
-            bool value;
-            return text != null && bool.TryParse(text.Trim(), out value) ? value : defaultValue;
-        }
+        public static bool Tq(string text, bool defaultValue) { return Tx(text, defaultValue); }
 
         public static void rN<T>(ItemList2<T> list, T[] items) {
             if (items != null) list.AddRange(items);
         }
 
-        public static bool MatchesPrefix(string name, string prefix) { return name != null && name.StartsWith(prefix, StringComparison.Ordinal); }
+        public static bool MatchesPrefix(string name, string prefix) { return TN(name, prefix, false); }
 
         public static KeyEnumerator GetKeyEnumerator<K, V>(KeyValueMap<K, V> map) { return new KeyEnumerator(map.Keys); }
     }
