@@ -3,15 +3,10 @@ using MelmeTro;
 using System;
 namespace OAuthClient
 {
-	// Copy of the query-string builders of src/ProviderUtilities.cs (BuildQueryString .. BuildQueryStringCore, the same
-	// code), which is out of the build: OperationParameters calls them; and of BindParameters/FindParameterByName (below). The copy goes when ProviderUtilities.cs builds.
+	// Copy of the query-string builders of src/ProviderUtilities.cs (BuildEncodedQueryString .. BuildQueryStringCore, whose
+	// loop ends after its first line there), which is out of the build: OperationParameters calls them; and of BindParameters/FindParameterByName (below). The copy goes when ProviderUtilities.cs builds.
 	internal partial class ProviderUtilities
 	{
-		public static string BuildQueryString(ItemList<NameValuePair> list)
-		{
-			return BuildEncodedQueryString(list, true);
-		}
-
 		public static string BuildEncodedQueryString(ItemList<NameValuePair> list, bool escapeValues)
 		{
 			return BuildQueryStringWith(list, escapeValues, true);

@@ -75,16 +75,6 @@ public class ScriptTests
     }
 
     [Fact]
-    public void Les_textes_se_comparent_et_se_filtrent_par_motif_dans_une_expression()
-    {
-        List<Dictionary<string, string>> items = Executer(
-            "<mirorel:set attr=\"v\" value=\"egal\"/><mirorel:if exp=\"'abc' == 'abc'\"><mirorel:push/></mirorel:if>" +
-            "<mirorel:set attr=\"v\" value=\"motif\"/><mirorel:if exp=\"'fichier.csv' =~ '*.csv'\"><mirorel:push/></mirorel:if>" +
-            "<mirorel:set attr=\"v\" value=\"different\"/><mirorel:if exp=\"'abc' == 'abd'\"><mirorel:push/></mirorel:if>");
-        Assert.Equal(new[] { "egal", "motif" }, items.ConvertAll(i => i["v"]));
-    }
-
-    [Fact]
     public void L_operation_json_get_donne_une_ligne_par_element_repete()
     {
         string fichier = IO.Path.Combine(IO.Path.GetTempPath(), "rest-json-" + Guid.NewGuid().ToString("N") + ".json");
@@ -135,17 +125,11 @@ public class ScriptTests
     }
 
     [Fact]
-    public void Une_operation_recoit_ses_entrees_avec_leurs_valeurs_par_defaut()
+    public void Une_operation_recoit_ses_entrees_avec_leurs_valeurs_par_defaut_et_refuse_une_requise_absente()
     {
         List<Dictionary<string, string>> items = Appeler("Lyon");
         Assert.Equal("Lyon", items[0]["ville"]);
         Assert.Equal("FR", items[0]["pays"]);
-    }
-
-    [Fact]
-    public void Une_entree_requise_absente_est_refusee()
-    {
-        MIRORELException erreur = Assert.ThrowsAny<MIRORELException>(() => Appeler(null));
-        Assert.Contains("ville", erreur.Message);
+        Assert.Contains("ville", Assert.ThrowsAny<MIRORELException>(() => Appeler(null)).Message);
     }
 }

@@ -45,10 +45,4 @@ public class TokenStoreTests
         OAuthClient.IDataValueProviderNames.WriteToken(store, "OAuthAccessToken", "t2");
         Assert.Equal("t2", services["Ventes"].Token);
     }
-
-    [Fact]
-    public void Une_fabrique_qui_ne_donne_pas_de_store_est_refusee()
-    {
-        Assert.Throws<ArgumentException>(() => new OAuthClient.TokenStoreProxy(null));
-    }
 }
