@@ -21,12 +21,6 @@ namespace OAuthClient
 			this.done = length == 0;
 		}
 
-		/// <summary>True once the state machine asked for no more bytes.</summary>
-		public bool IsDone()
-		{
-			return this.done;
-		}
-
 		public abstract void ProcessChunk(byte[] data, int offset, int length);
 
 		/// <summary>Feeds bytes; each complete chunk goes to ProcessChunk; the bytes past the end of the reading are returned unread (their count).</summary>

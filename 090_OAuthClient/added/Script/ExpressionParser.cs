@@ -14,10 +14,6 @@ namespace OAuthClient
 		{
 			return ExpressionParser.Parse(expression, options);
 		}
-		public static ExpressionParser Parse(string expression)
-		{
-			return ExpressionParser.Parse(expression, 0);
-		}
 		public static ExpressionParser Parse(string expression, int options)
 		{
 			if (string.IsNullOrEmpty(expression))
