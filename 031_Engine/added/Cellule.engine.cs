@@ -135,11 +135,6 @@ namespace MyTableur.FW.FW.MyEnum
         /// </summary>
         internal static bool IsCelluleTotal(EnumDisposition disposition) =>
             disposition is EnumDisposition.Total or EnumDisposition.LigneTotal or EnumDisposition.ColonneTotal or EnumDisposition.ColonneTotale or EnumDisposition.TotauxCroise;
-
-        /// <summary>
-        /// Vrai quand la cellule a cette disposition (085 : une cellule n'en porte qu'une).
-        /// </summary>
-        internal static bool Has(EnumDisposition disposition, EnumDisposition valeur) => disposition.Has(valeur);
     }
 }
 

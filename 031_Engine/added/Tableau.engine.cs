@@ -6,9 +6,9 @@ namespace MyBuilder.Engine.Moteur
     public sealed partial class Tableau
     {
         /// <summary>
-        /// Indique si la profondeur « sparadrap » du tableau croisé prend le total en cours ; la construction qui le
-        /// décide n'est pas dans l'instantané, il reste faux tant qu'elle ne le pose pas.
+        /// Indique si la profondeur « sparadrap » du tableau croisé prend le total en cours : l'indicateur du tableau,
+        /// IsEnabled, toujours vrai ici (MoteurCalculTotal compte de même un axe vide pour un niveau).
         /// </summary>
-        public bool IsSparadrapProfondeurTableauCroisePrendTotal { get; internal set; }
+        public bool IsSparadrapProfondeurTableauCroisePrendTotal => IsEnabled;
     }
 }

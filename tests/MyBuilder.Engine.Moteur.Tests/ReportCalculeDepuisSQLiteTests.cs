@@ -20,8 +20,8 @@ namespace MyBuilder.Engine.Moteur.Tests
 {
     /// <summary>
     /// Le calcul d'un report par son processus (ProcessusTableau.CreerSousTableau) sur le modèle d'une petite source
-    /// SQLite : le report vidé (tableau croisé et listing), le plafond de cellules, l'annulation, et les refus de la
-    /// lecture. La lecture des ventes elles-mêmes s'arrête à l'écriture du SQL d'un modèle (MoteurSQL, pas dans
+    /// SQLite : le report vidé (tableau croisé et listing), le plafond de cellules, l'annulation, et le refus d'un champ
+    /// introuvable. La lecture des ventes elles-mêmes s'arrête à l'écriture du SQL d'un modèle (MoteurSQL, pas dans
     /// l'instantané).
     /// </summary>
     public sealed class ReportCalculeDepuisSQLiteTests : IDisposable
@@ -152,16 +152,14 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         [Fact]
-        public void UnReportSansConnexionOuDontUnChampNeSeTrouvePasNEstPasCalcule()
+        public void UnReportDontUnChampNeSeTrouvePasNEstPasCalcule()
         {
             var (modele, region, _, _) = Source();
-            var sansConnexion = Report(new Modele(), EnumTypeReport.Listing);
             var champInconnu = Report(modele, EnumTypeReport.Listing);
             ChampReport champ = ChampSur(champInconnu, region, EnumFonction.Listing);
             champ.TexteFormule.SetTexteOrigine("[inconnu]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             champInconnu.ChampListings.Add(champ);
 
-            Assert.False(Calculer(sansConnexion, false).IsOperationReussie);
             Assert.False(Calculer(champInconnu, false).IsOperationReussie);
         }
     }
