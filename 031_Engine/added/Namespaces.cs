@@ -16,7 +16,6 @@ namespace MyBuilder.BI.Metier.Rapport { }
 namespace MyBuilder.BI.Metier.RapportDict { }
 namespace MyBuilder.BI.Metier.Rubrique { }
 namespace MyBuilder.BI.Metier.Syntaxe { }
-namespace MyKernel.Engine.Moteur.Helper { }
 namespace MyKernel.BI.Engine.Interface.SourceReport { }
 namespace MyKernel.BI.Engine.Interface.Rapport { }
 namespace MyKernel.BI.BI.Classe.Interface { }

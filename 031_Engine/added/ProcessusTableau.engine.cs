@@ -30,7 +30,7 @@ using MyTranslation.FW;
 
 /// <summary>
 /// Les filtres où d'une exécution : ceux du modèle (droits de l'utilisateur) et du report, ou, sans utilisateur, les
-/// seuls filtres actifs du report, appliqués aux enregistrements lus.
+/// seuls filtres actifs du report (la lecture applique le premier, qui les contient déjà).
 /// </summary>
 internal static class FiltreDelegates
 {
