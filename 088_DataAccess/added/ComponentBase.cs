@@ -10,6 +10,8 @@ namespace DataAccess
 	{
 		protected readonly object owner;
 		protected readonly object context;
+		/// <summary>The component's lock: its state is read and changed under it, and its waiters are woken on it.</summary>
+		protected internal readonly object syncRoot = new object();
 
 		protected ComponentBase(object owner, object context)
 		{

@@ -12,6 +12,8 @@ namespace DataAccess
 		public static void h(IDictionary a, object key, object value) { a[key] = value; }
 
 		public static object Y(IDictionary a, object key) { return a[key]; }
+		/// <summary>Wakes the threads waiting on the lock object.</summary>
+		public static void Y(object syncRoot) { LockHelper.f(syncRoot); }
 		public static object Get(IDictionary a, object key) { return a[key]; }
 		public static void Set(IDictionary a, object key, object value) { a[key] = value; }
 		/// <summary>The number of entries.</summary>

@@ -16,6 +16,8 @@ namespace DataAccess
 		protected readonly object context;
 		private System.Text.Encoding encoding = System.Text.Encoding.UTF8;
 		private Exception pendingError;
+		/// <summary>The component's lock: its state is read and changed under it, and its waiters are woken on it.</summary>
+		protected internal readonly object syncRoot = new object();
 
 		public EmptyBytes(object context)
 		{
