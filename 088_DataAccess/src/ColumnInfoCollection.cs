@@ -7,7 +7,7 @@ namespace DataAccess
 	/// Column metadata looked up by index or by column name. Name lookups compare
 	/// case-insensitively, through the base class.
 	/// </summary>
-	internal class ColumnInfoCollection : SearchableCollection<ColumnInfo>
+	internal partial class ColumnInfoCollection : SearchableCollection<ColumnInfo>
 	{
 		public ColumnInfoCollection(ColumnInfo[] columns)
 			: base(columns)
