@@ -2,7 +2,7 @@ namespace DataAccess {
     /// <summary>
     /// Holds an offset and a limit for one page of rows.
     /// </summary>
-    internal class PageWindow {
+    internal partial class PageWindow {
         internal int Offset;
         internal int Limit;
         internal PageWindow(int offset, int limit) {
