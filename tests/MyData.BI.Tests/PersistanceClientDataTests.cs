@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using MyData.BI.Classe;
 using MyData.BI.Persistance.Classe;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
@@ -12,8 +13,8 @@ using Xunit;
 namespace MyData.BI.Tests
 {
     /// <summary>
-    /// Un programme ETL enregistré par la persistance cliente du produit Data (sur la persistance dossier de son projet),
-    /// puis relu.
+    /// La persistance cliente du produit Data (sur la persistance dossier de son projet) : ses programmes ETL et ses
+    /// dossiers publiés, enregistrés puis relus.
     /// </summary>
     public sealed class PersistanceClientDataTests : IDisposable
     {
@@ -67,6 +68,33 @@ namespace MyData.BI.Tests
             var relus = new List<ProgrammeEtl>();
             Assert.True(persistance.ChargerETLs(relus).IsOperationReussie);
             Assert.Empty(relus);
+        }
+
+        private static ProjetData ProjetAvecModele(string identifiant)
+        {
+            var projet = new ProjetData(EnumProduit.Data);
+            var modele = new Modele("Clients", projet, false);
+            ((MyKernel.BI.BI.Interface.IIdentifiableModifiable)modele).SetIdentifiant(identifiant);
+            projet.Liste.Add(modele);
+            return projet;
+        }
+
+        [Fact]
+        public void DossierPublieEnregistreEstImporteAvecSesModeles()
+        {
+            var projet = ProjetAvecModele("CLIENTS");
+            var publication = new DossierPublied(projet, "Publication");
+            publication.Modeles.Add(projet.GetModele("CLIENTS"));
+            using var persistance = Persistance();
+            Assert.True(persistance.EnregistrerModelManagement(new[] { publication }).IsOperationReussie);
+
+            // Un autre chargement du projet : le dossier publié retrouve son modèle par son identifiant.
+            var autre = ProjetAvecModele("CLIENTS");
+            Assert.True(persistance.ImporterDossiersPublied(autre).IsOperationReussie);
+
+            var importe = Assert.Single(autre.DossierPublies);
+            Assert.Equal("Publication", importe.Nom);
+            Assert.Same(autre.GetModele("CLIENTS"), Assert.Single(importe.Modeles));
         }
     }
 }
