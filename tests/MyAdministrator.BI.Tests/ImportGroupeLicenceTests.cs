@@ -175,10 +175,29 @@ namespace MyAdministrator.BI.Tests
             Assert.True(import.VerifierEtTransformerLignes(LireCsv("Ventes;x;;;;;")).IsOperationReussie);
             var retour = import.Importer();
 
+            Assert.Equal(EnumRetour.Erreurs, retour.Resultat);
+            Assert.StartsWith(MyTranslation.FW.Traduction.rs_ImportGroupesADFailed, retour.Message);
             Assert.Empty(compte.Groupes);
             Assert.Equal(0, retour.Retour.Item5[(EnumLicence.Manager, true)]);
             Assert.DoesNotContain(serveur.Appels, a => a.Nom == "ModifierLicenceGroupe");
             Assert.DoesNotContain(fournisseur.Appels, a => a.Nom == "GetInfosUtilisateursBySidGroupe");
+        }
+
+        [Fact]
+        public void FournisseurQuiNeRendPasLesGroupesEstSignale()
+        {
+            FournisseurIdentite((nom, _) => nom switch
+            {
+                "VerifierExistenceGroupes" => new RetourAvecListErreur(),
+                "GetInfosGroupesByNoms" => new RetourAvecErreurIdentityProvider<List<InfoGroupeIdentityProvider>>(false, "annuaire injoignable"),
+                _ => null
+            });
+            var (import, _, _) = Import((_, _) => null);
+
+            RetourAvecListErreur retour = import.VerifierEtTransformerLignes(LireCsv("Ventes;x;;;;;"));
+
+            Assert.False(retour.IsOperationReussie);
+            Assert.Equal("annuaire injoignable", Assert.Single(retour.Erreurs).MessageErreur);
         }
     }
 }

@@ -11,6 +11,22 @@ namespace SqlFunctions
 	{
 		/// <summary>The connection id that the cache's log lines start with.</summary>
 		public string Mt() { return this.GetUserConnectionId(); }
+
+		// The lock modes of LockTables (bits: MySQL and PostgreSQL write READ/SHARE for the first, WRITE/ACCESS EXCLUSIVE
+		// for the second); the metadata storages lock the tables they create for writing.
+		public static readonly int aki = 1;
+
+		public static readonly int akj = 2;
+
+		public static readonly int DefaultLockMode = akj;
+
+		// What CompareVersion tells of a change-tracking version: not usable (read the table again), within the tracked
+		// range (read the changes since), the current one (nothing to read).
+		public static readonly int akl = 0;
+
+		public static readonly int akk = 1;
+
+		public static readonly int akm = 2;
 	}
 }
 
@@ -22,6 +38,15 @@ namespace SqlFunctions
 		protected internal EvdeFen.Sql.ILogger log { get { return this.m_logger; } }
 
 		protected internal IDataContext conn { get { return this.m_context; } }
+
+		/// <summary>The catalog and schema that a metadata query names (GetQueryCatalog/GetQuerySchema, which nothing else calls):
+		/// the metadata storage keys its status rows by them.</summary>
+		protected internal string ProcCat(string catalog) { return this.GetQueryCatalog(catalog); }
+
+		protected internal string ProcSchema(string schema) { return this.GetQuerySchema(schema); }
+
+		/// <summary>The table types that a listing takes when it names none: all those of the connection.</summary>
+		protected internal ItemList<string> defaultTableTypes { get { return this.m_allTableTypes; } }
 	}
 
 	internal sealed partial class ExceptionFormatter
@@ -79,5 +104,45 @@ namespace SqlFunctions
 		public static string B { get { return MaxName; } }
 		public static string J { get { return SumName; } }
 		public static string i { get { return MedianName; } }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The short names that the iterators and parsers use for DictionaryAccess's members, one line each (settled by
+	/// their arguments: a lock to notify or wait on, a dictionary to read, write or count).</summary>
+	internal sealed partial class DictionaryAccess
+	{
+		public static void NotifyAll(object a) { PulseAll(a); }
+
+		public static void n(object a) { PulseAll(a); }
+
+		public static void X(object a, int b) { Wait(a, b); }
+
+		public static object c(System.Collections.IDictionary a, object b) { return Get(a, b); }
+
+		public static void T(System.Collections.IDictionary a, object b, object d) { Set(a, b, d); }
+
+		public static int m(System.Collections.IDictionary a) { return Count(a); }
+
+		public static System.Threading.Thread G() { return CurrentThread(); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The column node that a column reference holds (ValueHolder's item), under the name the planners call it by.</summary>
+	internal static class ColumnReferenceNames
+	{
+		public static ColumnNode GetNode(this ValueHolder<ColumnNode> reference) { return reference.GetItem(); }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal sealed partial class MetadataOptions
+	{
+		/// <summary>Whether the engine's own metadata names are written in upper case (the sys_ tables read it as c).</summary>
+		public bool c { get { return this.UpperCaseIdentifiers; } }
 	}
 }
