@@ -189,7 +189,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface ICallbackInvoker
+	internal partial interface ICallbackInvoker
 	{
 	}
 
@@ -420,7 +420,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IRequestListener
+	internal partial interface IRequestListener
 	{
 	}
 
@@ -461,7 +461,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IValueChain : RowKey
+	internal partial interface IValueChain : RowKey
 	{
 	}
 
