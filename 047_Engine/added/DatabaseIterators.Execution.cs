@@ -166,10 +166,7 @@ internal sealed partial class DatabaseIterators
     }
 
     /// <summary>Progress of a step begun or ended (the rows processed so far).</summary>
-    private void im(MessageRessource message)
-    {
-        ProgressChanged?.Invoke(this, new MessageProgressEventArgs(message, rowIndex, 0, 0, statistics.sp(), statistics.ss()));
-    }
+    private void im(MessageRessource message) => il(message, true);
 
     /// <summary>
     /// Reports an error at a row; an error that the destination does not tolerate asks the run to stop.

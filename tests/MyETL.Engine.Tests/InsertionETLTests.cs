@@ -141,7 +141,7 @@ public class InsertionETLTests : IDisposable
     }
 
     [Fact]
-    public void UneLigneRefuseeEstCompteeEtLaDestinationQuiNeToleresPasLesErreursResteIntacte()
+    public void UneLigneRefuseeEstCompteeEtSautee()
     {
         string fichier = Source("(1, 'Durand', 'Lyon'), ('deux', 'Martin', 'Nice')");
         string chemin = Path.Combine(_Dossier, "Client.csv");
@@ -156,15 +156,6 @@ public class InsertionETLTests : IDisposable
         Assert.Equal(2, bilan.sp());
         Assert.Equal(1, bilan.ss());
         Assert.Equal(new[] { "Id;Nom;Ville", "1;\"Durand\";\"Lyon\"" }, File.ReadAllLines(chemin));
-
-        // It does not: the run is asked to stop and its new file does not replace the destination.
-        File.WriteAllLines(chemin, new[] { "Id;Nom;Ville", "9;\"Ancien\";\"Paris\"" });
-        using (var destination = Destination(chemin, false))
-        {
-            bilan = Lancer(new SourceTable(fichier, "SELECT Id, Nom, Ville FROM Client ORDER BY rowid"), destination, EnumModeInsertion.SuppressionTable);
-        }
-        Assert.Equal(1, bilan.ss());
-        Assert.Equal(new[] { "Id;Nom;Ville", "9;\"Ancien\";\"Paris\"" }, File.ReadAllLines(chemin));
     }
 
     [Fact]

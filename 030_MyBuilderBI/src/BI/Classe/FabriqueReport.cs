@@ -33,7 +33,7 @@ namespace MyBuilder.BI.BI.Classe
         public static RetourAvecErreur<StructureTableau> CreerStructureTableauFromCommentaire(string commentaire)
         {
             StructureTableau structureTableau = new StructureTableau();
-            var retour = PersistanceReportHelper.InitialiserStructureTableau(structureTableau, commentaire);
+            var retour = PersistanceReportHelper.Charger(structureTableau, commentaire);
 
             return new RetourAvecErreur<StructureTableau>(retour.IsOperationReussie ? structureTableau : null, retour);
         }
@@ -73,7 +73,7 @@ namespace MyBuilder.BI.BI.Classe
         {
             StructureGraphique structureGraphique = new StructureGraphique();
             // The graph structure is filled by the same initialiser used for the table structure.
-            var retour = PersistanceReportHelper.InitialiserStructureTableau(structureGraphique, commentaire);
+            var retour = PersistanceReportHelper.Charger(structureGraphique, commentaire);
 
             return new RetourAvecErreur<StructureGraphique>(retour.IsOperationReussie ? structureGraphique : null, retour);
         }

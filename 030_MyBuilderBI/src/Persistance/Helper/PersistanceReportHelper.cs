@@ -16,7 +16,7 @@ namespace MyBuilder.BI.Persistance.Helper;
 /// Entry points for saving and loading reports as comment text, and for comparing two saved
 /// definitions.
 /// </summary>
-public static partial class PersistanceReportHelper
+public static class PersistanceReportHelper
 {
     #region Méthodes internes
 
