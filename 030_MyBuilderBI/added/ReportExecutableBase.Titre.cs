@@ -6,7 +6,7 @@ namespace MyBuilder.BI.BI.Classe
         /// Un report a un titre à afficher quand son type en porte un (written from its caller HasTitre(): every type but the
         /// title report itself, whose whole content is its text) et que le texte du titre n'est pas vide.
         /// </summary>
-        private static bool HasTitre(MyBuilder.Engine.MyEnum.EnumTypeReport typeReport, string titre)
+        internal static bool HasTitre(MyBuilder.Engine.MyEnum.EnumTypeReport typeReport, string titre)
         {
             return typeReport != MyBuilder.Engine.MyEnum.EnumTypeReport.Titre && !string.IsNullOrWhiteSpace(titre);
         }

@@ -6,8 +6,8 @@ namespace MyBuilder.BI.BI.Classe
     public sealed partial class ReportExecutionCellule
     {
         /// <summary>
-        /// Le report a un titre à lui (non vide) : son libellé est ce titre plutôt que celui de son type.
+        /// Le report a un titre à lui (la règle de ReportExecutableBase.HasTitre) : son libellé est ce titre plutôt que celui de son type.
         /// </summary>
-        public bool IsTitreReportPersonnalise() => !string.IsNullOrEmpty(TitreReport());
+        public bool IsTitreReportPersonnalise() => ReportExecutableBase.HasTitre(TypeReport(), TitreReport());
     }
 }
