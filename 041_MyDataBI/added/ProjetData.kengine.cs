@@ -18,16 +18,5 @@ namespace MyData.BI.Classe
         {
             return this.EnumererArbreModele().Where(m => m.ModelesUtilised.Contains(modele));
         }
-
-        /// <summary>
-        /// Les noms de table SQL que les modèles du projet à destination de l'entrepôt utilisent déjà.
-        /// </summary>
-        public List<string> GetNomTableSQLUtilised()
-        {
-            return this.EnumererArbreModele().Where(m => m.IsDestinationDW)
-                       .Select(m => m.ConfigurationETL.GetNomTableSQL())
-                       .Where(nom => !string.IsNullOrEmpty(nom))
-                       .ToList();
-        }
     }
 }
