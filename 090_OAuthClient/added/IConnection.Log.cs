@@ -24,9 +24,13 @@ namespace OAuthClient
 			}
 		}
 
-		/// <summary>Writes a line to the connection's log when its level is within the verbosity.</summary>
+		/// <summary>Writes a line to the connection's log when its level is within the verbosity; the log sink (j) hears it too.</summary>
 		public void bU(string message, int level)
 		{
+			if (this.logSink != null && level <= this.GetVerbosity())
+			{
+				this.logSink.SetKeyValue(message, level);
+			}
 			LogWriter writer = this.GetLogWriter();
 			if (writer != null)
 			{

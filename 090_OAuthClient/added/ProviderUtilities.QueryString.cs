@@ -4,7 +4,7 @@ using System;
 namespace OAuthClient
 {
 	// Copy of the query-string builders of src/ProviderUtilities.cs (BuildEncodedQueryString .. BuildQueryStringCore, whose
-	// loop ends after its first line there), which is out of the build: OperationParameters calls them; and of BindParameters/FindParameterByName (below). The copy goes when ProviderUtilities.cs builds.
+	// loop ends after its first line there), which is out of the build: OperationParameters calls them; and of BindParameters/FindParameterByName and ParseKeyValues/ParseKeyValuesExpanding (ConnectionPool.cs parses connection strings with them) (below). The copy goes when ProviderUtilities.cs builds.
 	internal partial class ProviderUtilities
 	{
 		public static string BuildEncodedQueryString(ItemList<NameValuePair> list, bool escapeValues)
@@ -83,5 +83,40 @@ namespace OAuthClient
 			}
 			return null;
 		}
-}
+
+		public static HeaderCollection ParseKeyValues (string param)
+		{
+			return ParseKeyValuesExpanding(param, false);
+		}
+
+		/// <param name="flattenOtherNamespace">If true, the value of an "other" entry is parsed again and its
+		///            pairs are exposed by their own names.</param>
+		public static HeaderCollection ParseKeyValuesExpanding (string param, bool flattenOtherNamespace)
+		{
+			// The first occurrence of a key wins, and later duplicates are ignored. A key with no
+			// value is stored as an empty string.
+			HeaderCollection h = new HeaderCollection ();
+			ConnectionStringParser r = new ConnectionStringParser (param);
+			ConnectionDescriptor x;
+			while ((x=r.ReadNextPair())!=null)
+			{
+				// Pairs taken from an "other" value are written with t without the duplicate check
+				// below.
+				if (flattenOtherNamespace && StringUtil2.kC("other", x.Value) && !StringUtil2.Tk(x.Kind))
+				{
+					HeaderCollection namespaced = ParseKeyValues(x.Kind);
+					AttributeEnumerator ne = namespaced.E();
+					while (ne.nwb()){
+						string paramname = (string)ne.nwm();
+						h.t(paramname, namespaced.k(paramname));
+					}
+				}
+				else if (x.Value!=null && !h.ContainsKey((object)x.Value))
+				{
+					h.t(x.Value, x.Kind==null ? "" : x.Kind);
+				}
+			}
+			return h;
+		}
+	}
 }

@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Process-wide pool registry keyed by connection string plus a hash of the extra properties.
 	/// </summary>
-	internal class ConnectionPool: IConnectionPool
+	internal partial class ConnectionPool: IConnectionPool
 	{
 		public static readonly string UseConnectionPoolingKey = "useconnectionpooling";
 

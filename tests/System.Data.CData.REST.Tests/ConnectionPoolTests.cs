@@ -41,3 +41,36 @@ public class ConnectionPoolTests
         Assert.True(seconde.H());
     }
 }
+
+// The driver's registry of pools (ConnectionPool): without UseConnectionPooling each acquire makes a connection of its
+// own from the connection string; with it, a connection given back is handed out again until its pool is cleared.
+public class ConnectionPoolRegistryTests
+{
+    [Fact]
+    public void Sans_pool_chaque_connexion_est_neuve_et_ouverte()
+    {
+        string cs = "Location=/tmp/rest2-pool-a;Format=JSON";
+        PooledConnection premiere = (PooledConnection)ConnectionPool.GetInstance().Acquire("REST", cs);
+        Assert.True(premiere.H());
+        Assert.Equal("JSON", premiere.GetConnectionProperty("Format"));
+        ConnectionPool.GetInstance().ReleaseConn(premiere);
+
+        Assert.NotSame(premiere, ConnectionPool.GetInstance().Acquire("REST", cs));
+        Assert.Null(ConnectionPool.GetInstance().FindPool(cs));
+    }
+
+    [Fact]
+    public void Avec_pool_la_connexion_rendue_est_redonnee_jusqu_au_vidage()
+    {
+        string cs = "Location=/tmp/rest2-pool-b;UseConnectionPooling=true";
+        ConnectionPool registre = ConnectionPool.GetInstance();
+        PooledConnection premiere = (PooledConnection)registre.Acquire("REST", cs);
+        registre.ReleaseConn(premiere);
+
+        Assert.Same(premiere, registre.Acquire("REST", cs));
+        Assert.NotNull(registre.FindPool(cs));
+
+        registre.ClearPool(cs);
+        Assert.Null(registre.FindPool(cs));
+    }
+}
