@@ -4,7 +4,8 @@
 // The short names are the callers': T the log handler, Q the custom logger, aii the transform
 // handler, y the pooled data connection, ail the connection string, aim the properties put on
 // the connection, ain the user's own properties; N refuses a change once open, u tests the
-// connection, H reads or sets a setting, B/D give the data connection and its statement factory.
+// connection, H reads or sets a setting, CommitTransaction/RollbackTransaction end the
+// transaction of the access the data connection runs on (RESTTransaction's calls), B/D give the data connection and its statement factory.
 // Not written yet (their callers are out): x, the last result and the schema collections, and l,
 // a statement of the factory (AdoStatement/StatementFactory.Tm are empty role types so far).
 using System;
@@ -139,6 +140,26 @@ namespace OAuthClient
 			}
 			this.settings[key] = config.Value;
 			return "";
+		}
+
+		/// <summary>Commits the transaction of the open data connection.</summary>
+		internal void CommitTransaction()
+		{
+			if (this.State != ConnectionState.Open)
+			{
+				throw RestErrorMessages.CreateRestExceptionWithMessage(201, "Cannot execute a command on a closed connection.");
+			}
+			this.y.Uf().CommitTransaction();
+		}
+
+		/// <summary>Rolls back the transaction of the open data connection.</summary>
+		internal void RollbackTransaction()
+		{
+			if (this.State != ConnectionState.Open)
+			{
+				throw RestErrorMessages.CreateRestExceptionWithMessage(201, "Cannot execute a command on a closed connection.");
+			}
+			this.y.Uf().RollbackTransaction();
 		}
 
 		/// <summary>The factory of the statements of the data connection, taken once.</summary>

@@ -2,8 +2,8 @@
 // (ConnectionPool.cs hands PooledConnections out as IDataConnection) and ProviderUtilities
 // (ApplyConnectionAttributes) take it: the catalog and schema are the connection's Catalog and
 // Schema properties; the metadata lists are those of the access the connection runs on (Uf);
-// an engine option is the one set through SS; the functions registered here are resolved for
-// every statement; the log goes to the connection's log (bU). The log sink j and the context
+// an engine option is the one set through SS; the functions registered here, then those of the
+// process (FunctionRegistry), are resolved for every statement; the log goes to the connection's log (bU). The log sink j and the context
 // values SB are the pool's names.
 using EvdeFen.Sql;
 
@@ -62,7 +62,7 @@ namespace OAuthClient
 			public IFunction Lookup(string name, int searchOption, string resolvesFunctionBehavior)
 			{
 				IFunction function;
-				return name != null && this.functions.TryGetValue(name, out function) ? function : null;
+				return name != null && this.functions.TryGetValue(name, out function) ? function : FunctionRegistry.Find(name);
 			}
 
 			public void Register(IFunction function) { this.functions[function.GetName()] = function; }

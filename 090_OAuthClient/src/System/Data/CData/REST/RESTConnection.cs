@@ -7,6 +7,7 @@ using System.Data.Common;
 using System.Security;
 using EvdeFen.Sql;
 using OAuthClient;
+using LicenseManager = OAuthClient.LicenseManager;
 
 namespace System.Data.CData.REST
 {
