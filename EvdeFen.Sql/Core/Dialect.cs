@@ -158,7 +158,7 @@ namespace EvdeFen.Sql
 		public bool IsKey;
 		public bool IsNullable = true;
 		public bool IsUnique;
-		public bool AutoIncrement;
+		public string AutoIncrement = "";
 		public SqlExpression DefaultValue;
 
 		public SqlColumnDefinition() { }

@@ -117,8 +117,8 @@ public class PostgreSQLDialectTests
     {
         var dialect = new PostgreSQLDialect();
 
-        Assert.Equal("\"id\" serial", dialect.BuildColumnDefinition(new SqlColumnDefinition("id") { DataType = "integer", AutoIncrement = true }));
+        Assert.Equal("\"id\" serial", dialect.BuildColumnDefinition(new SqlColumnDefinition("id") { DataType = "integer", AutoIncrement = "true" }));
         Assert.Equal("\"nom\" varchar(20)", dialect.BuildColumnDefinition(new SqlColumnDefinition("nom") { DataType = "varchar", ColumnSize = "20" }));
-        Assert.Throws<SqlFunctions.ProviderException>(() => dialect.BuildColumnDefinition(new SqlColumnDefinition("nom") { DataType = "varchar", AutoIncrement = true }));
+        Assert.Throws<SqlFunctions.ProviderException>(() => dialect.BuildColumnDefinition(new SqlColumnDefinition("nom") { DataType = "varchar", AutoIncrement = "true" }));
     }
 }

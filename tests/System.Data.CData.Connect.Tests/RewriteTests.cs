@@ -102,4 +102,14 @@ public class RewriteTests
         Assert.Equal(("Total", (int)System.Data.DbType.String), (info.GetColumnName(), info.GetDataType()));
         Assert.Throws<Exception>(() => resolver.ResolveColumn(new SqlTable("Ventes"), new SqlGeneralColumn("Total", "Autre")));
     }
+
+    [Fact]
+    public void Dialecte_ANSI_ecrit_l_auto_increment_donne_en_texte_apres_NOT_NULL()
+    {
+        var dialect = new AnsiIdentifierDialect();
+
+        Assert.Equal(" \"id\" integer NOT NULL GENERATED ALWAYS AS IDENTITY",
+            dialect.BuildColumnDefinition(new SqlColumnDefinition("id") { DataType = "integer", IsKey = true, AutoIncrement = "GENERATED ALWAYS AS IDENTITY" }));
+        Assert.Equal(" \"nom\" varchar(20)", dialect.BuildColumnDefinition(new SqlColumnDefinition("nom") { DataType = "varchar", ColumnSize = "20" }));
+    }
 }

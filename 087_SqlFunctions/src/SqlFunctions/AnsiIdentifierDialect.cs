@@ -68,7 +68,7 @@ namespace SqlFunctions
             TextBuilder col2 = new TextBuilder();
             col2.oS(" ").oS(buildOptions.QuoteIdentifierWithDot(EncodeIdentifier(column.ColumnName, quotes[0], quotes[1])));
             col2.oS(col != null && col.AlterOption == EvdeFen.Sql.SqlAlterOptions.ALTER_COLUMN ? " SET DATA TYPE": "");
-            col2.oS(" ").oS(EvdeFen.Sql.DialectUtilities.AppendDataType(column.DataType, column.ColumnSize, column.Scale));
+            col2.oS(" ").oS(DialectUtilities.AppendDataType(column.DataType, column.ColumnSize, column.Scale));
             if (!column.IsNullable || column.IsKey)
             {
                 col2.oS(" NOT NULL");
