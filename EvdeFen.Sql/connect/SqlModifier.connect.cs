@@ -2,6 +2,10 @@ namespace EvdeFen.Sql
 {
 	public abstract partial class SqlModifier
 	{
+		/// <summary>The statements that the one being walked is inside, the nearest last, each with the clause it is walked in
+		/// (empty for the statement given to Modify and for the sides of a union given to it).</summary>
+		protected readonly SqlModifierStatuses _statuses = new SqlModifierStatuses();
+
 		/// <summary>Visits a list of the clause being walked as a whole (087's modifiers drop or add columns there); the list
 		/// returned takes its place.</summary>
 		protected virtual SqlCollection<T> Visit<T>(SqlCollection<T> items)
@@ -27,6 +31,35 @@ namespace EvdeFen.Sql
 			columns.Clear();
 			columns.AddRange(kept);
 			return true;
+		}
+	}
+
+	/// <summary>An enclosing statement of the one a modifier walks, and the clause of it in which that one stands.</summary>
+	public sealed class SqlModifierStatus
+	{
+		public readonly SqlStatement Statement;
+		public readonly CLAUSE_TYPE Clause;
+
+		public SqlModifierStatus(SqlStatement statement, CLAUSE_TYPE clause)
+		{
+			Statement = statement;
+			Clause = clause;
+		}
+	}
+
+	/// <summary>SqlModifier's stack of enclosing statements.</summary>
+	public sealed class SqlModifierStatuses : System.Collections.Generic.Stack<SqlModifierStatus>
+	{
+		/// <summary>True when the statement being walked is inside no other.</summary>
+		public bool BreakIfNull()
+		{
+			return Count == 0;
+		}
+
+		/// <summary>The nearest enclosing statement.</summary>
+		public SqlModifierStatus Current()
+		{
+			return Peek();
 		}
 	}
 }

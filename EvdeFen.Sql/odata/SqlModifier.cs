@@ -14,12 +14,9 @@ namespace EvdeFen.Sql
 		protected CLAUSE_TYPE _clause = CLAUSE_TYPE.NONE;
 		protected SqlStatement _statement;
 
-		public void Modify(SqlParser parser)
+		public bool Modify(SqlParser parser)
 		{
-			if (parser.GetStatement() != null)
-			{
-				Modify(parser.GetStatement());
-			}
+			return parser.GetStatement() != null && Modify(parser.GetStatement());
 		}
 
 		/// <summary>Walks statement; true when a visit replaced part of it.</summary>
@@ -33,6 +30,7 @@ namespace EvdeFen.Sql
 			SqlStatement outerStatement = _statement;
 			CLAUSE_TYPE outerClause = _clause;
 			_statement = statement;
+			if (outerStatement != null) _statuses.Push(new SqlModifierStatus(outerStatement, outerClause));
 			bool modified = false;
 			try
 			{
@@ -99,6 +97,7 @@ namespace EvdeFen.Sql
 			}
 			finally
 			{
+				if (outerStatement != null) _statuses.Pop();
 				_statement = outerStatement;
 				_clause = outerClause;
 			}

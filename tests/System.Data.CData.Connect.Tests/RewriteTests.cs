@@ -112,4 +112,20 @@ public class RewriteTests
             dialect.BuildColumnDefinition(new SqlColumnDefinition("id") { DataType = "integer", IsKey = true, AutoIncrement = "GENERATED ALWAYS AS IDENTITY" }));
         Assert.Equal(" \"nom\" varchar(20)", dialect.BuildColumnDefinition(new SqlColumnDefinition("nom") { DataType = "varchar", ColumnSize = "20" }));
     }
+
+    [Fact]
+    public void HAVING_lit_l_alias_de_la_liste_mais_pas_dans_une_sous_requete()
+    {
+        var parser = new SqlParser("SELECT Region, COUNT(*) AS N FROM Ventes GROUP BY Region HAVING N > 1");
+        var select = (SqlSelectStatement)parser.GetStatement();
+
+        Assert.True(new HavingAliasModifier(select.GetColumns()).Modify(parser));
+        var having = Assert.IsType<SqlCriteria>(select.GetHavingClause());
+        Assert.Equal("COUNT", Assert.IsType<SqlFormulaColumn>(having.GetLeft()).GetColumnName());
+
+        var outer = new SqlParser("SELECT s.Region FROM (SELECT Region, COUNT(*) AS N FROM Ventes GROUP BY Region HAVING N > 1) s");
+        var inner = (SqlSelectStatement)outer.GetStatement().GetTable().GetQuery();
+        Assert.False(new HavingAliasModifier(inner.GetColumns()).Modify(outer));
+        Assert.IsType<SqlGeneralColumn>(((SqlCriteria)inner.GetHavingClause()).GetLeft());
+    }
 }
