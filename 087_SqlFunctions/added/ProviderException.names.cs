@@ -9,5 +9,8 @@ namespace SqlFunctions
 		public static string G(this ProviderException e) { return e.GetCode(); }
 
 		public static string P(this ProviderException e) { return e.Message; }
+
+		/// <summary>Attaches details to the exception (Localizer: the stack trace of its cause), as 088's twin's SetDetails.</summary>
+		public static void G(this ProviderException e, string details) { e.Data["Details"] = details; }
 	}
 }

@@ -421,5 +421,17 @@ namespace SqlFunctions
 		{
 			return System.IO.Path.Combine(folder ?? "", name);
 		}
+
+		/// <summary>The parts joined with the separator (CustomSqlDialect joins a table's quoted name parts with the dot).</summary>
+		public static string Sk(string separator, System.Collections.Generic.IEnumerable<string> parts)
+		{
+			return string.Join(separator, parts);
+		}
+
+		/// <summary>The stack trace of an exception (BulkTransferBase writes it after "StackTrace:").</summary>
+		public static string Qw(Exception e)
+		{
+			return e.StackTrace;
+		}
 	}
 }

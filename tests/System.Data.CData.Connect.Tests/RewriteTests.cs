@@ -128,4 +128,15 @@ public class RewriteTests
         Assert.False(new HavingAliasModifier(inner.GetColumns()).Modify(outer));
         Assert.IsType<SqlGeneralColumn>(((SqlCriteria)inner.GetHavingClause()).GetLeft());
     }
+
+    [Fact]
+    public void Dialecte_propre_renomme_une_table_aux_parties_citees_et_jointes_par_un_point()
+    {
+        var dialect = new CustomSqlDialect();
+        var alter = new SqlAlterTableStatement(dialect);
+        alter.SetTable(new SqlTable("ventes", "dbo", "t\"1"));
+        alter.SetAlterTableAction(new ReNameTableAction("t2"));
+
+        Assert.Equal("RENAME TABLE \"ventes\".\"dbo\".\"t\"\"1\" TO \"t2\"", dialect.Build(alter));
+    }
 }

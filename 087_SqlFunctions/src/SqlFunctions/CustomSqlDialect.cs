@@ -19,7 +19,7 @@ namespace SqlFunctions
         {
             if (statement is EvdeFen.Sql.SqlAlterTableStatement)
             {
-				EvdeFen.Sql.AlterTableAction action = ((EvdeFen.Sql.SqlAlterTableStatement)statement).GetAlterTableAction();
+				EvdeFen.Sql.AlterTableAction action = (EvdeFen.Sql.AlterTableAction)((EvdeFen.Sql.SqlAlterTableStatement)statement).GetAlterTableAction();
                 if (action is EvdeFen.Sql.ReNameTableAction)
                 {
 					EvdeFen.Sql.ReNameTableAction renameAction = (EvdeFen.Sql.ReNameTableAction) action;
@@ -42,7 +42,7 @@ namespace SqlFunctions
 		{
 			TextBuilder sql = new TextBuilder();
 			sql.oS(QuoteIdentifier(column.ColumnName));
-			sql.oS(" ").oS(EvdeFen.Sql.DialectUtilities.AppendDataType(column.DataType, column.ColumnSize, column.Scale));
+			sql.oS(" ").oS(DialectUtilities.AppendDataType(column.DataType, column.ColumnSize, column.Scale));
 			// A key column is always written NOT NULL, even if it is marked nullable.
 			if (!column.IsNullable || column.IsKey)
             {
