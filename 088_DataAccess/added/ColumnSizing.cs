@@ -5,7 +5,7 @@ namespace DataAccess
 	/// 6 timestamp, 7 decimal, 8 double, 10 smallint, 11 int, 12 bigint, 15 float, 16 varchar, 17 time), as the
 	/// metadata readers ask for them; the same tables as the REST driver's OdbcProviderServices (090) holds.
 	/// a gives {length, size, scale} from the length and scale texts (blank for the type's default);
-	/// q/GetPrecision/GetDefaultPrecision the precision-style size of a length; GetDefaultColumnSize the display
+	/// q the precision-style size of a length; GetDefaultColumnSize the display
 	/// length of the type; GetDefaultScale its default scale.
 	/// </summary>
 	internal static class ColumnSizing
@@ -28,10 +28,6 @@ namespace DataAccess
 			int scale = scaleText == null || scaleText.Length <= 0 ? GetDefaultScale(dataType) : int.Parse(scaleText, System.Globalization.CultureInfo.InvariantCulture);
 			return new int[] { length, size, System.Math.Min(size, scale) };
 		}
-
-		public static int GetPrecision(int dataType, int length) { return q(dataType, length); }
-
-		public static int GetDefaultPrecision(int dataType, int length) { return q(dataType, length); }
 
 		/// <summary>The precision-style size of a length: an in-range length is kept, else the type's maximum (the integer types drop their sign place first).</summary>
 		public static int q(int dataType, int length)

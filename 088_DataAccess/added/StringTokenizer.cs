@@ -4,7 +4,7 @@ namespace DataAccess
 	/// Reads the tokens of a text one by one, any of the delimiter characters separating them (runs of delimiters
 	/// give no empty tokens): f() tells whether a token is left, w() gives the next one.
 	/// </summary>
-	internal sealed class StringTokenizer
+	internal class StringTokenizer
 	{
 		private readonly string text;
 		private readonly string delimiters;

@@ -4,67 +4,12 @@ using System.Text;
 
 namespace DataAccess
 {
-	/// <summary>
-	/// Reads the tokens of a text one by one (a string tokenizer): any of the delimiter characters separates them,
-	/// runs of delimiters give no empty tokens, and with returnDelimiters each delimiter is a token of its own.
-	/// f()/HasMore tell whether a token is left, w()/Next give the next one. The delimiters default to white space.
-	/// </summary>
-	internal sealed class TokenReader
+	/// <summary>StringTokenizer under the name that XmlTextParser and EdiDocumentNode read a path with.</summary>
+	internal sealed class TokenReader : StringTokenizer
 	{
-		private readonly string text;
-		private readonly string delimiters;
-		private readonly bool returnDelimiters;
-		private int position;
-
-		public TokenReader(string text) : this(text, " \t\n\r\f", false)
+		public TokenReader(string text, string delimiters) : base(text, delimiters)
 		{
 		}
-
-		public TokenReader(string text, string delimiters) : this(text, delimiters, false)
-		{
-		}
-
-		public TokenReader(string text, string delimiters, bool returnDelimiters)
-		{
-			this.text = text ?? "";
-			this.delimiters = delimiters ?? "";
-			this.returnDelimiters = returnDelimiters;
-		}
-
-		public bool f()
-		{
-			if (!returnDelimiters)
-			{
-				while (position < text.Length && delimiters.IndexOf(text[position]) >= 0)
-				{
-					position++;
-				}
-			}
-			return position < text.Length;
-		}
-
-		public string w()
-		{
-			if (!f())
-			{
-				throw new InvalidOperationException("No more tokens.");
-			}
-			int start = position;
-			if (returnDelimiters && delimiters.IndexOf(text[position]) >= 0)
-			{
-				position++;
-				return text.Substring(start, 1);
-			}
-			while (position < text.Length && delimiters.IndexOf(text[position]) < 0)
-			{
-				position++;
-			}
-			return text.Substring(start, position - start);
-		}
-
-		public bool HasMore() { return f(); }
-
-		public string Next() { return w(); }
 	}
 
 	/// <summary>A buffered input stream over another stream (the callers read files through it).</summary>
