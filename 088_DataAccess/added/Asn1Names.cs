@@ -9,6 +9,6 @@ namespace DataAccess
 	internal static partial class StringUtil2
 	{
 		/// <summary>The text of a range of bytes (UTF-8).</summary>
-		public static string p(byte[] a, int b, int c) { return System.Text.Encoding.UTF8.GetString(a, b, c); }
+		public static string p(byte[] a, int b, int c) { return GetUtf8String(a, b, c); }
 	}
 }

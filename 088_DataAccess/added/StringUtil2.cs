@@ -13,10 +13,10 @@ namespace DataAccess
 		/// <summary>Text from index b to the end.</summary>
 		public static string GO(string a, int b) { return a.Substring(b); }
 		public static string Tail(string a, int b) { return GO(a, b); }
-		public static bool isEmpty(string a) { return string.IsNullOrEmpty(a); }
+		public static bool isEmpty(string a) { return IsEmpty(a); }
 		public static long ParseLong(string a) { return xK(a); }
 		/// <summary>The texts joined with the separator.</summary>
-		public static string Gk(string separator, string[] items) { return string.Join(separator, items); }
+		public static string Gk(string separator, string[] items) { return GT(items, separator); }
 		/// <summary>The integer of a text.</summary>
 		public static long xK(string a) { return long.Parse(a.Trim(), System.Globalization.CultureInfo.InvariantCulture); }
 		/// <summary>Text from index b up to index c (exclusive).</summary>
