@@ -237,7 +237,7 @@ namespace DataAccess
 		public bool IsEqual(string text) { return f() == text; }
 		public bool EqualsIgnoreCase(string text) { return string.Equals(f(), text, StringComparison.OrdinalIgnoreCase); }
 		/// <summary>The ordinal order of two texts.</summary>
-		public static int Compare(string a, string b) { return string.CompareOrdinal(a, b); }
+		public static int Compare(string a, string b) { return StringUtil3.Compare(a, b); }
 		public void Append(string text) { x(text); }
 		public void AppendChar(char c) { V(c); }
 		public void Clear() { l(); }

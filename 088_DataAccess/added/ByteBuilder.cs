@@ -51,13 +51,10 @@ namespace DataAccess
 			return -1;
 		}
 
-		/// <summary>Whether the bytes end with the suffix.</summary>
-		/// <summary>Whether two byte arrays hold the same bytes (two nulls are equal).</summary>
-		public static bool AreEqual(byte[] a, byte[] b)
-		{
-			return a == null ? b == null : b != null && ((System.ReadOnlySpan<byte>)a).SequenceEqual(b);
-		}
+		/// <summary>Whether two byte arrays hold the same bytes (StringUtil2.z).</summary>
+		public static bool AreEqual(byte[] a, byte[] b) { return StringUtil2.z(a, b); }
 
+		/// <summary>Whether the bytes end with the suffix.</summary>
 		public static bool n(byte[] data, byte[] suffix)
 		{
 			if (data.Length < suffix.Length) return false;
