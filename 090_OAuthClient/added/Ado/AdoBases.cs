@@ -6,7 +6,8 @@
 // the connection, ain the user's own properties; N refuses a change once open, u tests the
 // connection, H reads or sets a setting, CommitTransaction/RollbackTransaction end the
 // transaction of the access the data connection runs on (RESTTransaction's calls), B/D give the data connection and its statement factory.
-// Not written yet (their callers are out): x, the last result and the schema collections, and l,
+// x() gives the values of the last result. Not written yet (their callers are out): x(collection,
+// restrictions), the schema collections, and l,
 // a statement of the factory (AdoStatement/StatementFactory.Tm are empty role types so far).
 using System;
 using System.Collections;
@@ -140,6 +141,44 @@ namespace OAuthClient
 			}
 			this.settings[key] = config.Value;
 			return "";
+		}
+
+		/// <summary>
+		/// The values of the last row of the last results, by name (after 089's GetSchemaValues): a
+		/// name that appears once keeps its name, a repeated one gets "#1", "#2", ...; "p:name" is also
+		/// given as "name" when p is a namespace prefix of the row and the row has no "name" of its own.
+		/// Empty without a data connection or results.
+		/// </summary>
+		internal Hashtable x()
+		{
+			Hashtable result = new Hashtable();
+			ItemList<MelmeTro.MIRORELItem> rows = this.y == null ? null : this.y.GetEvaluationContext().LoadLastResults();
+			if (rows == null || rows.Count == 0)
+			{
+				return result;
+			}
+			MelmeTro.MIRORELItem last = rows[rows.Count - 1];
+			System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>(last.ListAttrs());
+			foreach (string name in names)
+			{
+				int separator = name.IndexOf(':');
+				string local = null;
+				if (separator > -1 && last.GetNamespace(name.Substring(0, separator)) != null)
+				{
+					local = name.Substring(separator + 1);
+				}
+				int count = last.GetAttrCount(name);
+				for (int i = 0; i < count; i++)
+				{
+					string suffix = count == 1 ? "" : "#" + (i + 1);
+					if (local != null && !names.Contains(local))
+					{
+						result.Add(local + suffix, last.GetAttr(name, i));
+					}
+					result.Add(name + suffix, last.GetAttr(name, i));
+				}
+			}
+			return result;
 		}
 
 		/// <summary>Commits the transaction of the open data connection.</summary>

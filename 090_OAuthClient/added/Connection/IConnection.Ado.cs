@@ -3,7 +3,8 @@
 // by default, as ProviderOperation reads it), an engine option as a flag bJ, a number property
 // with a fallback bb, the transactions W (isolation level) and u (begin) of the access the
 // connection runs on, the row limit Q (0: none), the schema definition Sn that the program
-// gives, and the process-wide token store factory g that the program sets.
+// gives, the process-wide token store factory g that the program sets, and the state of the
+// last results GetEvaluationContext (QueryResultState, as the hub's interface names it).
 using EvdeFen.Sql;
 
 namespace OAuthClient
@@ -12,6 +13,7 @@ namespace OAuthClient
 	{
 		private static TokenStoreFactory tokenStoreFactory;
 		private ISchemaProvider schemaDefinition;
+		private QueryResultState resultState;
 
 		/// <summary>The row limit of the connection; 0 sets none.</summary>
 		internal int Q;
@@ -39,6 +41,16 @@ namespace OAuthClient
 		public void Sn(ISchemaProvider definition) { this.schemaDefinition = definition; }
 
 		internal ISchemaProvider GetSchemaDefinition() { return this.schemaDefinition; }
+
+		/// <summary>The state of the connection's last results (made on first use).</summary>
+		public QueryResultState GetEvaluationContext()
+		{
+			if (this.resultState == null)
+			{
+				this.resultState = new QueryResultState(this);
+			}
+			return this.resultState;
+		}
 
 		/// <summary>Sets the token store factory of every connection of the process.</summary>
 		public static void g(TokenStoreFactory factory) { tokenStoreFactory = factory; }
