@@ -30,6 +30,9 @@ namespace OAuthClient
 			this.dbTypeSet = true;
 		}
 
+		/// <summary>The name as given (RESTCommand's j: "?" marks a positional parameter, "@" a named one).</summary>
+		internal string j() { return this.parameterName; }
+
 		internal ParameterDirection GetDirection() { return this.direction; }
 		internal void SetDirection(ParameterDirection value) { this.direction = value; }
 		internal bool GetIsNullable() { return this.isNullable; }
