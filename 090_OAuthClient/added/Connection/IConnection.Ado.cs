@@ -18,6 +18,9 @@ namespace OAuthClient
 		/// <summary>The row limit of the connection; 0 sets none.</summary>
 		internal int Q;
 
+		/// <summary>The factory of the statements that run on this connection (RESTCommand's name for GetSessionOptions).</summary>
+		public StatementFactory UX() { return this.GetSessionOptions(); }
+
 		public int gS() { return this.GetIntProperty("Timeout", 60); }
 
 		/// <summary>An engine option read as a flag ("true"/"false", "1"/"0", "yes"/"no"); the fallback when not set.</summary>
