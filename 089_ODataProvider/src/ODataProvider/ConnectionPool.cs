@@ -85,11 +85,14 @@ namespace ODataProvider
             }
             IDataConnection connection = new ConnectionWrapper(properties, DataConnection);
             ChangeCaptureAccess access;
+#if CACHE_AUTRES_PILOTES
             if (DefaultSourceAdapter.IsSupportedProvider(providerName))
             {
                 access = new DefaultSourceAdapter(connection);
             }
-            else if (OracleDatabaseMetadata.IsOracleProvider(providerName))
+            else
+#endif
+            if (OracleDatabaseMetadata.IsOracleProvider(providerName))
             {
                 if (!properties.ContainsKey("storesuppercaseidentifiers"))
                 {
@@ -98,22 +101,27 @@ namespace ODataProvider
                 }
                 access = new OracleDatabaseMetadata(connection, providerName);
             }
+#if CACHE_AUTRES_PILOTES
             else if (FlatFileAdapter.IsSupportedProvider(providerName))
             {
                 access = new FlatFileAdapter(connection);
             }
+#endif
             else if (DataAccessBase.IsSupportedProvider(providerName))
             {
                 access = new DataAccessBase(connection);
             }
+#if CACHE_AUTRES_PILOTES
             else if (CdcConnection.IsSupportedProvider(providerName))
             {
                 access = new CdcConnection(connection);
             }
+#endif
             else if (RedshiftDataAccess.IsRedshiftConnection(providerName))
             {
                 access = new RedshiftDataAccess(connection);
             }
+#if CACHE_AUTRES_PILOTES
             else if (ODataAdapter.IsSupportedProvider(providerName))
             {
                 access = new ODataAdapter(connection);
@@ -138,6 +146,7 @@ namespace ODataProvider
             {
                 access = new ElasticAdapter(connection);
             }
+#endif
             else if (StringUtil.MatchesPrefix(providerName, "System.Data.CData.Snowflake"))
             {
                 access = new SnowflakeDataAccess(connection);
@@ -146,6 +155,7 @@ namespace ODataProvider
             {
                 access = new SingleStoreProvider(connection);
             }
+#if CACHE_AUTRES_PILOTES
             else if (HubSpotAdapter.IsSupportedProvider(providerName))
             {
                 access = new HubSpotAdapter(connection);
@@ -158,10 +168,12 @@ namespace ODataProvider
             {
                 access = new JiraAdapter(connection);
             }
+#endif
             else if (OracleConnector.IsOracleOciProvider(providerName))
             {
                 access = new OracleConnector(connection);
             }
+#if CACHE_AUTRES_PILOTES
             else if (StripeAdapter.IsSupportedProvider(providerName))
             {
                 access = new StripeAdapter(connection);
@@ -170,10 +182,12 @@ namespace ODataProvider
             {
                 access = new ShopifyAdapter(connection);
             }
+#endif
             else if (DatabricksDataAccess.IsDatabricksName(providerName))
             {
                 access = new DatabricksDataAccess(connection);
             }
+#if CACHE_AUTRES_PILOTES
             else if (QuickBooksAdapter.IsSupportedProvider(providerName))
             {
                 access = new QuickBooksAdapter(connection);
@@ -182,6 +196,7 @@ namespace ODataProvider
             {
                 access = new DynamicsAdapter(connection);
             }
+#endif
             else if (VerticaDataAccess.IsVerticaProviderName(providerName))
             {
                 access = new VerticaDataAccess(connection);
@@ -190,6 +205,7 @@ namespace ODataProvider
             {
                 access = new SqlAnywhereProvider(connection);
             }
+#if CACHE_AUTRES_PILOTES
             else if (AvroAdapter.IsSupportedProvider(providerName))
             {
                 access = new AvroAdapter(connection);
@@ -198,14 +214,17 @@ namespace ODataProvider
             {
                 access = new OrcAdapter(connection);
             }
+#endif
             else if (AlloyDBDataAccess.IsAlloyDbName(providerName))
             {
                 access = new AlloyDBDataAccess(connection);
             }
+#if CACHE_AUTRES_PILOTES
             else if (ThriftAdapter.IsSupportedProvider(providerName))
             {
                 access = new ThriftAdapter(connection);
             }
+#endif
             else if (Dynamics365DataAccess.IsDynamics365Provider(providerName))
             {
                 access = new Dynamics365DataAccess(connection);
@@ -218,6 +237,7 @@ namespace ODataProvider
             {
                 access = new DriverDataAccess(connection);
             }
+#if CACHE_AUTRES_PILOTES
             else if (ParameterizedAdapter.IsSupportedProvider(providerName))
             {
                 access = new ParameterizedAdapter(connection, properties);
@@ -226,9 +246,14 @@ namespace ODataProvider
             {
                 access = LegacyAdapter.Create(connection);
             }
+#endif
             else
             {
+#if CACHE_AUTRES_PILOTES
                 access = new SqlDataAccessBase(connection);
+#else
+                throw new NotSupportedException(providerName);
+#endif
             }
             if (originalProvider != null)
             {

@@ -5,7 +5,7 @@ namespace ODataProvider
     /// <summary>
     /// Provides evaluation context features for FormulaColumn expressions.
     /// </summary>
-    class ProviderFormulaContext : EvdeFen.Sql.FormulaEvaluationContext
+    partial class ProviderFormulaContext : EvdeFen.Sql.FormulaEvaluationContext
     {
         private IDataConnection2 connection;
         private EvdeFen.Sql.SqlStatement formulastatement;
@@ -154,7 +154,7 @@ namespace ODataProvider
             return _acceptSourceDateTimeString;
         }
 
-        public override KeyValueMap<string, object> GetPreEvaluateValues()
+        public override SqlFunctions.TypedHashtable<string, object> GetPreEvaluateValues()
         {
             EnsurePreEvaluateValues();
 
@@ -178,7 +178,7 @@ namespace ODataProvider
                 try
                 {
                     EvdeFen.Sql.FunctionEvaluationContext source = new Pdf(connection, null);
-                    _preEvaluateValues = new KeyValueMap<string, object>();
+                    _preEvaluateValues = new SqlFunctions.TypedHashtable<string, object>();
 
                     _preEvaluateValues.N("CURRENT_TIMESTAMP", new CurrentTimestampFunction().Evaluate(source, null));
                     _preEvaluateValues.N("CURRENT_DATE", new CurrentDateFunction().Evaluate(source, null));

@@ -192,6 +192,8 @@ namespace EvdeFen.Sql
         /// Add new options after this member. Placing one earlier shifts the numeric value of every
         /// option that follows it.
         /// </summary>
-        ThrowsTokenStoreException
+        ThrowsTokenStoreException,
+        // the options of 089's later form, appended so that no value above moves
+        AllowAdvancedBatch, AllowQueryPassThroughForSP, CacheMetadataFunctions, CacheMetadataFunctionParameters, CustomizedSysSchemas, CustomizedOAuthSchemes, CustomizedServerOAuth, EnableScriptManagerValidation, UpdateOptimizationBehavior, DeleteOptimizationBehavior, DisplayJdbcDbUrlPattern, OAuthRefreshMinExpiresIn, PreferredTimeFormats, PreferNETTimeFormat, RebuildSPIntoCall, RebuildExecIntoCall, SourceLocalDatetimeStringFormat, SupportLocalDateTime, SupportsNegativePrecisionScale, UpdateQueryKeyColumnProvider, DeleteQueryKeyColumnProvider, UseStoredProcedureIdentifiers, ValidateStoredProcedure, ValidateUpdateColumns, ValidateColumnType, EnforceStoredProcedureOutputSchema, PageProviderFactory
     }
 }
