@@ -102,4 +102,41 @@ public class RewriteTests
         Assert.Equal(("Total", (int)System.Data.DbType.String), (info.GetColumnName(), info.GetDataType()));
         Assert.Throws<Exception>(() => resolver.ResolveColumn(new SqlTable("Ventes"), new SqlGeneralColumn("Total", "Autre")));
     }
+
+    [Fact]
+    public void Dialecte_ANSI_ecrit_l_auto_increment_donne_en_texte_apres_NOT_NULL()
+    {
+        var dialect = new AnsiIdentifierDialect();
+
+        Assert.Equal(" \"id\" integer NOT NULL GENERATED ALWAYS AS IDENTITY",
+            dialect.BuildColumnDefinition(new SqlColumnDefinition("id") { DataType = "integer", IsKey = true, AutoIncrement = "GENERATED ALWAYS AS IDENTITY" }));
+        Assert.Equal(" \"nom\" varchar(20)", dialect.BuildColumnDefinition(new SqlColumnDefinition("nom") { DataType = "varchar", ColumnSize = "20" }));
+    }
+
+    [Fact]
+    public void HAVING_lit_l_alias_de_la_liste_mais_pas_dans_une_sous_requete()
+    {
+        var parser = new SqlParser("SELECT Region, COUNT(*) AS N FROM Ventes GROUP BY Region HAVING N > 1");
+        var select = (SqlSelectStatement)parser.GetStatement();
+
+        Assert.True(new HavingAliasModifier(select.GetColumns()).Modify(parser));
+        var having = Assert.IsType<SqlCriteria>(select.GetHavingClause());
+        Assert.Equal("COUNT", Assert.IsType<SqlFormulaColumn>(having.GetLeft()).GetColumnName());
+
+        var outer = new SqlParser("SELECT s.Region FROM (SELECT Region, COUNT(*) AS N FROM Ventes GROUP BY Region HAVING N > 1) s");
+        var inner = (SqlSelectStatement)outer.GetStatement().GetTable().GetQuery();
+        Assert.False(new HavingAliasModifier(inner.GetColumns()).Modify(outer));
+        Assert.IsType<SqlGeneralColumn>(((SqlCriteria)inner.GetHavingClause()).GetLeft());
+    }
+
+    [Fact]
+    public void Dialecte_propre_renomme_une_table_aux_parties_citees_et_jointes_par_un_point()
+    {
+        var dialect = new CustomSqlDialect();
+        var alter = new SqlAlterTableStatement(dialect);
+        alter.SetTable(new SqlTable("ventes", "dbo", "t\"1"));
+        alter.SetAlterTableAction(new ReNameTableAction("t2"));
+
+        Assert.Equal("RENAME TABLE \"ventes\".\"dbo\".\"t\"\"1\" TO \"t2\"", dialect.Build(alter));
+    }
 }
