@@ -1,0 +1,9 @@
+namespace ODataProvider
+{
+    /// <summary>A connection to the cache database, as ConnectionPool makes and keeps it: a data access (every caller
+    /// connects, disconnects and reads it as one), as 087's CacheConnection is. Its implementer ChangeCaptureAccess
+    /// (087's RealDbDataAccessBase) is not written yet.</summary>
+    internal interface CacheConnection : EvdeFen.Sql.IDataAccess
+    {
+    }
+}
