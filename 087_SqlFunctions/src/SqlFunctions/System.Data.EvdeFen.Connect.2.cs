@@ -4,13 +4,13 @@ namespace SqlFunctions
     internal sealed class DecryptingStream : IDataStream
     {
         internal IDataStream Inner;
-        internal CipherKeys Keys;
+        internal ZipCryptoKeys Keys;
         internal long Crc;
         internal long ModifiedTime;
         public DecryptingStream(IDataStream inner, byte[] password, long crc, long modifiedTime)
         {
             Inner = inner;
-            this.Keys = new CipherKeys(password);
+            this.Keys = new ZipCryptoKeys(password);
             Crc = crc;
             ModifiedTime = modifiedTime;
             ReadHeader();

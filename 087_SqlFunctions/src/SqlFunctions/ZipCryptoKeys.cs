@@ -3,7 +3,7 @@ namespace SqlFunctions
 	/// <summary>
 	/// Key state of traditional PKWARE ZIP encryption.
 	/// </summary>
-	internal sealed class ZipCryptoKeys
+	internal sealed partial class ZipCryptoKeys
 	{
 		private uint key0 = 0u;
 
