@@ -61,5 +61,14 @@ namespace EvdeFen.Sql
 		{
 			return Peek();
 		}
+
+		/// <summary>The count of enclosing statements and the one at an index (0 the outermost, the nearest last), under the
+		/// names that 087's SqlFunctions.14.cs (i/Q), 088's (w/q) and 090's (P/u) LiteralParameterizer call.</summary>
+		public int i() { return Count; }
+		public int w() { return Count; }
+		public int P() { return Count; }
+		public SqlModifierStatus Q(int index) { return System.Linq.Enumerable.ElementAt(this, Count - 1 - index); }
+		public SqlModifierStatus q(int index) { return Q(index); }
+		public SqlModifierStatus u(int index) { return Q(index); }
 	}
 }

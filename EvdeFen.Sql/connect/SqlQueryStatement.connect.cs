@@ -65,6 +65,12 @@ namespace EvdeFen.Sql
 			this.parameterName = parameterName;
 		}
 
+		/// <summary>A named parameter bound to a value (a literal that LiteralParameterizer turns into a parameter).</summary>
+		public SqlValueExpression(string parameterName, SqlValue value) : this(value)
+		{
+			this.parameterName = parameterName;
+		}
+
 		public object GetParameterValue()
 		{
 			return value.GetValue();
