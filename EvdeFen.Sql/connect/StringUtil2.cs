@@ -433,5 +433,14 @@ namespace SqlFunctions
 		{
 			return e.StackTrace;
 		}
+
+		/// <summary>Waits on an object for a number of milliseconds (WorkerPool polls a thread's end every 20 ms this way).</summary>
+		public static void c(object o, int milliseconds)
+		{
+			lock (o)
+			{
+				System.Threading.Monitor.Wait(o, milliseconds);
+			}
+		}
 	}
 }
