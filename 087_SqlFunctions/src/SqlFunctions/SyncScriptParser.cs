@@ -7,7 +7,7 @@ namespace SqlFunctions
     /// <summary>
     /// Parses sync XML made of before / after row blocks into row changes.
     /// </summary>
-    internal class SyncScriptParser : XmlEventHandler
+    internal partial class SyncScriptParser : XmlEventHandler
     {
         private int state;
         private XmlTextParser parser;
