@@ -434,6 +434,13 @@ namespace SqlFunctions
 			return e.StackTrace;
 		}
 
+		/// <summary>An encoding name as Encoding.GetEncoding takes it: trimmed, UTF-8 when none is given (StreamDecoder; its twins
+		/// 088's TextDecoderSink call it StringUtil.NormalizeEncodingName, 089's StringUtil.CA).</summary>
+		public static string Qm(string encodingName)
+		{
+			return string.IsNullOrWhiteSpace(encodingName) ? "utf-8" : encodingName.Trim();
+		}
+
 		/// <summary>Waits on an object for a number of milliseconds (WorkerPool polls a thread's end every 20 ms this way).</summary>
 		public static void c(object o, int milliseconds)
 		{
