@@ -14,5 +14,23 @@ namespace SqlFunctions
 		{
 			return System.Text.Encoding.ASCII.GetBytes(text);
 		}
+
+		/// <summary>Whether a text is null or empty (JsonPathCursor tests a path so before reading its first character).</summary>
+		public static bool vp(string text)
+		{
+			return string.IsNullOrEmpty(text);
+		}
+
+		/// <summary>The text from begin to end, end excluded (JsonPathCursor cuts a path's segments so: ['a.b'] gives a.b).</summary>
+		public static string RR(string text, int begin, int end)
+		{
+			return text.Substring(begin, end - begin);
+		}
+
+		/// <summary>The text from begin to its end.</summary>
+		public static string Qs(string text, int begin)
+		{
+			return text.Substring(begin);
+		}
 	}
 }
