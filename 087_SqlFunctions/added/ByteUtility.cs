@@ -15,6 +15,12 @@ namespace SqlFunctions
 			return System.Text.Encoding.ASCII.GetBytes(text);
 		}
 
+		/// <summary>A copy of a byte array (CertificateAttributes keeps its payload apart from the caller's array); null stays null.</summary>
+		public static byte[] Copy(byte[] value)
+		{
+			return value == null ? null : (byte[])value.Clone();
+		}
+
 		/// <summary>Whether a text is null or empty (JsonPathCursor tests a path so before reading its first character).</summary>
 		public static bool vp(string text)
 		{
