@@ -14,5 +14,29 @@ namespace SqlFunctions
 		{
 			return System.Text.Encoding.ASCII.GetBytes(text);
 		}
+
+		/// <summary>A copy of a byte array (CertificateAttributes keeps its payload apart from the caller's array); null stays null.</summary>
+		public static byte[] Copy(byte[] value)
+		{
+			return value == null ? null : (byte[])value.Clone();
+		}
+
+		/// <summary>Whether a text is null or empty (JsonPathCursor tests a path so before reading its first character).</summary>
+		public static bool vp(string text)
+		{
+			return string.IsNullOrEmpty(text);
+		}
+
+		/// <summary>The text from begin to end, end excluded (JsonPathCursor cuts a path's segments so: ['a.b'] gives a.b).</summary>
+		public static string RR(string text, int begin, int end)
+		{
+			return text.Substring(begin, end - begin);
+		}
+
+		/// <summary>The text from begin to its end.</summary>
+		public static string Qs(string text, int begin)
+		{
+			return text.Substring(begin);
+		}
 	}
 }
