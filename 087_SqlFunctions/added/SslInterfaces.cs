@@ -2,7 +2,7 @@ using System;
 
 namespace SqlFunctions
 {
-	// Copies, as they stand, of sixteen interfaces of src/nsoftware/Sys/Internal/Public/ssl.cs (out of the build with the knot) that
+	// Copies, as they stand, of seventeen interfaces of src/nsoftware/Sys/Internal/Public/ssl.cs (out of the build with the knot) that
 	// name no type of the knot, so that the files implementing or calling them build; to delete when ssl.cs builds.
 	internal interface IValueReader
 	{
@@ -116,5 +116,9 @@ namespace SqlFunctions
 	{
 		string GetMessage();
 		void Report(IStateHolder state);
+	}
+	internal interface IStringCombiner
+	{
+		string Combine(string first, string second);
 	}
 }
