@@ -43,14 +43,16 @@ public class ConnectionPoolTests
 }
 
 // The driver's registry of pools (ConnectionPool): without UseConnectionPooling each acquire makes a connection of its
-// own from the connection string; with it, a connection given back is handed out again until its pool is cleared.
+// own from the connection string (not from the pool key, which hashes the extra properties onto it); with it, a connection given back is handed out again until its pool is cleared.
 public class ConnectionPoolRegistryTests
 {
     [Fact]
     public void Sans_pool_chaque_connexion_est_neuve_et_ouverte()
     {
         string cs = "Location=/tmp/rest2-pool-a;Format=JSON";
-        PooledConnection premiere = (PooledConnection)ConnectionPool.GetInstance().Acquire("REST", cs);
+        HeaderCollection proprietes = new HeaderCollection();
+        proprietes.t("culture", "fr-FR");
+        PooledConnection premiere = (PooledConnection)ConnectionPool.GetInstance().Acquire("REST", cs, proprietes);
         Assert.True(premiere.H());
         Assert.Equal("JSON", premiere.GetConnectionProperty("Format"));
         ConnectionPool.GetInstance().ReleaseConn(premiere);

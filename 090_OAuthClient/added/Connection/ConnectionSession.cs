@@ -8,8 +8,8 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// The pool and session side of the data connection, written from its callers (ConnectionPool2, PooledConnection,
-	/// BulkRowsManager, CacheConnectionManager, QueryResultState): the connection string (SO) and the engine options
-	/// text (SS, LL), the context values shared by the connections of a pool (ContextValues, q), the driver-config-only
+	/// BulkRowsManager, CacheConnectionManager, QueryResultState): the pool key (SO), the connection string with the engine options
+	/// named in it (SS, LL), the context values shared by the connections of a pool (ContextValues, q), the driver-config-only
 	/// mode (yH), the check of a connection taken from the pool (g), the schema folder (gf), the date formats (TL), and
 	/// the stores of the session: the bulk-row tables (Tb/GetBulkRowsManager), the cache manager with its in-memory
 	/// bulk store (Uh), which is also the access that the connection runs on (Uf), and the cache database's access (Lb).
@@ -26,24 +26,19 @@ namespace OAuthClient
 
 		public ConnectionMode yH() { return this.mode; }
 
-		/// <summary>Sets the connection's properties from a connection string.</summary>
-		public void SO(string connectionString)
+		/// <summary>The key of the pool the connection belongs to (ConnectionPool's: the connection string, with a hash of the extra properties); nothing in the driver reads it back, so it is not kept.</summary>
+		public void SO(string poolKey)
+		{
+		}
+
+		/// <summary>Sets the connection's properties from its connection string, and the engine options named there (names of DbOptions, without case).</summary>
+		public void SS(string connectionString)
 		{
 			DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
 			builder.ConnectionString = connectionString ?? "";
 			foreach (string key in builder.Keys)
 			{
 				this.SetConnectionProperty(key, Convert.ToString(builder[key]));
-			}
-		}
-
-		/// <summary>Sets the engine options given as "Option=value;..." (names of DbOptions, without case); unknown names are left out.</summary>
-		public void SS(string text)
-		{
-			DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
-			builder.ConnectionString = text ?? "";
-			foreach (string key in builder.Keys)
-			{
 				DbOptions option;
 				if (Enum.TryParse(key, true, out option))
 				{
