@@ -194,6 +194,6 @@ namespace EvdeFen.Sql
         /// </summary>
         ThrowsTokenStoreException,
         // the options of 089's later form, appended so that no value above moves
-        AllowAdvancedBatch, AllowQueryPassThroughForSP, CacheMetadataFunctions, CacheMetadataFunctionParameters, CustomizedSysSchemas, CustomizedOAuthSchemes, CustomizedServerOAuth, EnableScriptManagerValidation, UpdateOptimizationBehavior, DeleteOptimizationBehavior, DisplayJdbcDbUrlPattern, OAuthRefreshMinExpiresIn, PreferredTimeFormats, PreferNETTimeFormat, RebuildSPIntoCall, RebuildExecIntoCall, SourceLocalDatetimeStringFormat, SupportLocalDateTime, SupportsNegativePrecisionScale, UpdateQueryKeyColumnProvider, DeleteQueryKeyColumnProvider, UseStoredProcedureIdentifiers, ValidateStoredProcedure, ValidateUpdateColumns, ValidateColumnType, EnforceStoredProcedureOutputSchema, PageProviderFactory
+        AllowAdvancedBatch, AllowQueryPassThroughForSP, CacheMetadataFunctions, CacheMetadataFunctionParameters, CustomizedSysSchemas, CustomizedOAuthSchemes, CustomizedServerOAuth, EnableScriptManagerValidation, UpdateOptimizationBehavior, DeleteOptimizationBehavior, OAuthRefreshMinExpiresIn, PreferredTimeFormats, PreferNETTimeFormat, RebuildSPIntoCall, RebuildExecIntoCall, SupportsNegativePrecisionScale, UpdateQueryKeyColumnProvider, DeleteQueryKeyColumnProvider, UseStoredProcedureIdentifiers, ValidateStoredProcedure, ValidateUpdateColumns, ValidateColumnType, EnforceStoredProcedureOutputSchema, PageProviderFactory
     }
 }
