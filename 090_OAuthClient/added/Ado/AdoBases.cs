@@ -305,8 +305,5 @@ namespace OAuthClient
 	/// <summary>The base factory of the data provider.</summary>
 	public abstract partial class ProviderFactoryBase : DbProviderFactory
 	{
-		protected ProviderFactoryBase()
-		{
-		}
 	}
 }

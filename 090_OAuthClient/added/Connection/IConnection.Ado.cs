@@ -43,8 +43,6 @@ namespace OAuthClient
 		/// <summary>Sets the schema definition that the program gives (null removes it).</summary>
 		public void Sn(ISchemaProvider definition) { this.schemaDefinition = definition; }
 
-		internal ISchemaProvider GetSchemaDefinition() { return this.schemaDefinition; }
-
 		/// <summary>The state of the connection's last results (made on first use).</summary>
 		public QueryResultState GetEvaluationContext()
 		{
@@ -57,7 +55,5 @@ namespace OAuthClient
 
 		/// <summary>Sets the token store factory of every connection of the process.</summary>
 		public static void g(TokenStoreFactory factory) { tokenStoreFactory = factory; }
-
-		internal static TokenStoreFactory GetTokenStoreFactory() { return tokenStoreFactory; }
 	}
 }
