@@ -8,7 +8,6 @@ namespace OAuthClient
 		internal string Name = "";
 		/// <summary>The value, or null when the setting only reads.</summary>
 		internal string Value;
-		internal string Qualifier = "";
 
 		internal ConnectionConfig(string setting)
 		{
@@ -44,7 +43,6 @@ namespace OAuthClient
 				{
 					close = this.Name.Length;
 				}
-				this.Qualifier = this.Name.Substring(open + 1, close - open - 1).Trim();
 				this.Name = this.Name.Substring(0, open) + (close == this.Name.Length ? "" : this.Name.Substring(close + 1));
 			}
 		}
