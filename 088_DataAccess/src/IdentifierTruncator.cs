@@ -105,7 +105,7 @@ namespace DataAccess
                             (EvdeFen.Sql.SqlSubQueryExpression)node.GetExpr()
                                                             ).GetQuery().Clone();
 
-                if (Modify((EvdeFen.Sql.SqlStatement)stmt))
+                if (Modify(new EvdeFen.Sql.SqlParser((EvdeFen.Sql.SqlStatement)stmt)))
                 {
                     node = new EvdeFen.Sql.SqlSubQueryColumn(node.GetAlias(), new EvdeFen.Sql.SqlSubQueryExpression(stmt));
                 }

@@ -31,5 +31,19 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal(16, info.GetDataType());
 			Assert.Throws<Exception>(() => resolver.Resolve(null, new SqlGeneralColumn("users")));
 		}
+
+		[Fact]
+		public void ALiteralOfTheCriteriaBecomesANumberedParameterButIsNullStays()
+		{
+			SqlParser parser = new SqlParser("SELECT a FROM t WHERE a = 5 AND b IS NULL");
+
+			Assert.True(new LiteralParameterizer().Modify(parser));
+
+			SqlStatement statement = parser.GetStatement();
+			SqlValueExpression parameter = (SqlValueExpression)statement.GetParameterList().Get(0);
+			Assert.Equal(1, statement.GetParameterList().Size());
+			Assert.Equal("@1", parameter.GetParameterName());
+			Assert.Equal("5", parameter.Evaluate().GetValueAsString(null));
+		}
 	}
 }
