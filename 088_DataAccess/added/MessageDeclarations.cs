@@ -1,0 +1,14 @@
+namespace DataAccess
+{
+	/// <summary>The S/MIME (CMS) message component that CipherHandler and the AS2/OFTP sessions hold; the files in the build name
+	/// no member of it (its construction from a log adapter and lock, and its work, belong to files still out).</summary>
+	internal partial class CmsMessage
+	{
+	}
+
+	/// <summary>The definition of a keyword or element by its names (set: mirorel:set, api:set, arc:set), that the script
+	/// keywords declare and Segment holds its elements as; the files in the build name no member of it.</summary>
+	internal partial class ElementDefinition
+	{
+	}
+}
