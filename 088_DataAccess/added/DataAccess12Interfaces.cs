@@ -1,0 +1,47 @@
+namespace DataAccess
+{
+	// Copies, as they stand, of small interfaces of src/DataAccess.12.cs, which stays out with the knot, that name no type of
+	// the knot; the files that implement or call them build with these. Delete the copies when DataAccess.12.cs builds.
+
+	internal interface INameListSource
+	{
+		string[] GetNames();
+	}
+
+	internal interface IValueMapper
+	{
+		object MapValue(object value, ConnectionSettings settings);
+	}
+
+	internal interface IIdleHandler
+	{
+		void OnIdle(string message);
+		void ResumeIdle();
+	}
+
+	internal interface ITicket
+	{
+		void Cancel();
+	}
+
+	internal interface IHandlerRegistry
+	{
+		void RegisterHandler(string name, ITicket ticket);
+		ITicket FindHandler(string name);
+		void UnregisterHandler(string name);
+		void ClearHandlers();
+	}
+
+	internal interface IKeyResolver
+	{
+		string[] ResolveKeys(string catalog, string schema, string table);
+	}
+
+	internal interface ICharSink
+	{
+		void WriteChars(char[] buffer);
+		void WriteCharRange(char[] buffer, int offset, int count);
+		void FlushChars();
+		void CloseChars();
+	}
+}
