@@ -44,4 +44,17 @@ namespace DataAccess
 		void FlushChars();
 		void CloseChars();
 	}
+
+	internal interface IClock
+	{
+		void Start();
+		void Stop();
+		long GetElapsedTicks();
+	}
+
+	internal interface IByteLogger
+	{
+		void LogBytes(EvdeFen.Sql.ILogger logger, byte[] data, object source, bool[] flags);
+		bool IsEnabled();
+	}
 }
