@@ -57,4 +57,53 @@ namespace DataAccess
 		void LogBytes(EvdeFen.Sql.ILogger logger, byte[] data, object source, bool[] flags);
 		bool IsEnabled();
 	}
+
+	internal interface IBufferedLines
+	{
+		void SetLines(int index, string[] lines);
+		ILineCursor GetLineIterator();
+		void AppendIterator(ILineCursor cursor);
+		ILineReader GetLineSlice(int index);
+		bool HasLines();
+		void RemoveIterator(ILineCursor cursor);
+		void ResetLines();
+	}
+
+	internal interface ILineCursor : ILineReader
+	{
+		void MoveFirst();
+		void SetLineAt(int index, string line);
+		void ReplaceRange(int start, int end, string text);
+		bool MoveNext();
+		void ResetCursor();
+	}
+
+	internal interface ILineReader
+	{
+		string[] ReadLines();
+		int GetLineCount();
+		int GetCurrentLine();
+		string GetRange(int start, int end);
+		void SkipLine();
+	}
+
+	internal interface ITextFormatter
+	{
+		string Format(string text);
+	}
+
+	internal interface IPropertyStore
+	{
+		string GetProperty(string name);
+		void SetProperty(string name, string value);
+		void SetIntProperty(string name, int value);
+		void RemoveProperty(string name);
+		bool HasProperty(string name);
+	}
+
+
+	internal interface ISqlExecutor
+	{
+		void ExecuteFormat(string format, object[] args);
+	}
 }
