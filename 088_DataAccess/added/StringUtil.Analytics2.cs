@@ -6,6 +6,12 @@ namespace DataAccess
 	{
 		public static bool Contains(string text, string part, bool ignoreCase) { return CQ(text, part, ignoreCase); }
 		public static bool StartsWith(string text, string prefix, bool ignoreCase) { return CS(text, prefix, ignoreCase); }
+		public static bool EndsWith(string text, string suffix, bool ignoreCase) { return CC(text, suffix, ignoreCase); }
+		/// <summary>A name as keys are compared (SearchableCollection sorts by it).</summary>
+		public static string Normalize(string text) { return aw(text); }
+		/// <summary>The hexadecimal digits of bytes, lower case when asked (the HMAC formatters' hex output).</summary>
+		public static string ToHex(byte[] bytes, bool lowerCase) { string hex = Convert.ToHexString(bytes); return lowerCase ? hex.ToLowerInvariant() : hex; }
+		public static string AsString(object value) { return value == null ? null : value.ToString(); }
 		public static string DefaultIfEmpty(string text, string defaultValue) { return II(text, defaultValue); }
 		public static string NullToEmpty(string text) { return aB(text); }
 		public static string BoolToString(bool value) { return value ? "true" : "false"; }

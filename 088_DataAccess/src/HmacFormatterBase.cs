@@ -44,7 +44,7 @@ namespace DataAccess {
 				// With isBase64Encoded the key parameter is decoded to raw bytes; otherwise its
 				// UTF-8 bytes are the key.
 				if (isBase64Encoded) {
-					key = StringUtil.DecodeBase64(parameters[0]);
+					key = Convert.FromBase64String(parameters[0]);
 				}else {
 					key = Encoding.UTF8.GetBytes(parameters[0]);
 				}

@@ -1,0 +1,23 @@
+using DataAccess;
+using Xunit;
+
+namespace System.Data.CData.GoogleAnalytics.Tests
+{
+	/// <summary>The HMAC formatters (HmacFormatterBase.ComputeHmac).</summary>
+	public class HmacFormatterTests
+	{
+		[Fact]
+		public void Sha256GivesTheHexDigestWhenBase64IsOff()
+		{
+			string hash = new HmacSha256Formatter().Format("The quick brown fox jumps over the lazy dog", new[] { "key", "false" });
+
+			Assert.Equal("f7bc83f430538424b13298e6aa6fb143ef4d59a14946175997479dbc2d1a3cd8", hash);
+		}
+
+		[Fact]
+		public void AMissingKeyIsAnError()
+		{
+			Assert.Throws<ProviderException>(() => new HmacSha1Formatter().Format("abc", new string[0]));
+		}
+	}
+}
