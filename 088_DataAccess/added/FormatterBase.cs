@@ -7,7 +7,13 @@ namespace DataAccess
 	/// </summary>
 	internal interface IFormatter
 	{
-		string Evaluate(string[] values, string[] parameters);
+		// A formatter runs under one of three names (the array formatters' Invoke, ImplodeFormatter's Implode); each leads to the
+		// next, so the name a formatter declares is the one run.
+		string Evaluate(string[] values, string[] parameters) { return Invoke(values, parameters); }
+
+		string Invoke(string[] values, string[] parameters) { return Implode(values, parameters); }
+
+		string Implode(string[] values, string[] parameters) { return Evaluate(values, parameters); }
 	}
 
 	internal static class FormatterExtensions

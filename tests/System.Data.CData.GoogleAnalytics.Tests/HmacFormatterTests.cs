@@ -3,7 +3,7 @@ using Xunit;
 
 namespace System.Data.CData.GoogleAnalytics.Tests
 {
-	/// <summary>The HMAC formatters (HmacFormatterBase.ComputeHmac).</summary>
+	/// <summary>The script formatters: HMAC (HmacFormatterBase.ComputeHmac) and implode, run through IFormatter.</summary>
 	public class HmacFormatterTests
 	{
 		[Fact]
@@ -18,6 +18,15 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		public void AMissingKeyIsAnError()
 		{
 			Assert.Throws<ProviderException>(() => new HmacSha1Formatter().Format("abc", new string[0]));
+		}
+
+		[Fact]
+		public void ImplodeJoinsTheValuesAndAMissingAttributeIsAnError()
+		{
+			IFormatter implode = new ImplodeFormatter();
+
+			Assert.Equal("a,b", implode.Evaluate(new[] { "a", "b" }, new[] { "," }));
+			Assert.Throws<ProviderException>(() => implode.Evaluate(null, new[] { "," }));
 		}
 	}
 }
