@@ -113,6 +113,7 @@ namespace DataAccess
 		public static bool Matches(string a, string d) { return EqualsIgnoreCase(a, d); }
 		public static bool o(string a, string d) { return EqualsIgnoreCase(a, d); }
 		public static string Slice(string a, int d, int e) { return Range(a, d, e); }
+		public static string Slice(string a, int d) { return TailOf(a, d); }
 		public static string[] C(string a, string d) { return Split(a, d); }
 	}
 

@@ -12,6 +12,12 @@ namespace DataAccess
 		/// <summary>The hexadecimal digits of bytes, lower case when asked (the HMAC formatters' hex output).</summary>
 		public static string ToHex(byte[] bytes, bool lowerCase) { string hex = Convert.ToHexString(bytes); return lowerCase ? hex.ToLowerInvariant() : hex; }
 		public static string AsString(object value) { return value == null ? null : value.ToString(); }
+		/// <summary>Hash's names of ToHex and AsString (HmacFormatterBase writes the same hex output through those).</summary>
+		public static string Yq(byte[] bytes, bool lowerCase) { return ToHex(bytes, lowerCase); }
+		public static string Ma(object value) { return AsString(value); }
+		public static string IntToString(int value) { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+		/// <summary>A text matched literally inside a regular expression.</summary>
+		public static string EscapeRegex(string text) { return System.Text.RegularExpressions.Regex.Escape(text); }
 		public static string DefaultIfEmpty(string text, string defaultValue) { return II(text, defaultValue); }
 		public static string NullToEmpty(string text) { return aB(text); }
 		public static string BoolToString(bool value) { return value ? "true" : "false"; }

@@ -41,7 +41,7 @@ namespace DataAccess {
             var converter = context.GetConverter();
             // ADDITION always concatenates the string forms, whatever the operand types. For
             // example, 1 and 2 give "12".
-            if (operationType == SqlOperationType.ADDITION) {
+            if (operationType == SqlOperationType.PLUS) {
                 return converter.GetValueAsString(v1, "") + converter.GetValueAsString(v2, "");
                 }
 
