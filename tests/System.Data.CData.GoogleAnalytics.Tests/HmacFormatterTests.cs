@@ -28,5 +28,13 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal("a,b", implode.Evaluate(new[] { "a", "b" }, new[] { "," }));
 			Assert.Throws<ProviderException>(() => implode.Evaluate(null, new[] { "," }));
 		}
+
+		[Fact]
+		public void TheMathFunctionsReadNumbersAndRefuseOthers()
+		{
+			Assert.Equal("2.5", new AbsFunction2().Evaluate(new[] { "-2.5" }));
+			Assert.Throws<ProviderException>(() => new AbsFunction2().Evaluate(new[] { "abc" }));
+			Assert.Throws<ProviderException>(() => new Atan2Function2().Evaluate(new[] { "-1", "1" }));
+		}
 	}
 }
