@@ -106,4 +106,14 @@ namespace DataAccess
 	{
 		void ExecuteFormat(string format, object[] args);
 	}
+
+	internal interface IByteSink
+	{
+		void WriteBytes(byte[] buffer, int offset, int count);
+	}
+
+	internal interface ICharBlockSink
+	{
+		void WriteBlock(char[] buffer, int offset, int count);
+	}
 }

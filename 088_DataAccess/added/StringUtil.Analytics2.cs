@@ -16,6 +16,8 @@ namespace DataAccess
 		public static string Yq(byte[] bytes, bool lowerCase) { return ToHex(bytes, lowerCase); }
 		public static string Ma(object value) { return AsString(value); }
 		public static string IntToString(int value) { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+		/// <summary>A character set's name as the encodings are looked up (the text sinks): trimmed, UTF-8 when none is given.</summary>
+		public static string NormalizeEncodingName(string name) { return string.IsNullOrWhiteSpace(name) ? "utf-8" : name.Trim(); }
 		/// <summary>A text matched literally inside a regular expression.</summary>
 		public static string EscapeRegex(string text) { return System.Text.RegularExpressions.Regex.Escape(text); }
 		public static string DefaultIfEmpty(string text, string defaultValue) { return II(text, defaultValue); }
