@@ -36,9 +36,9 @@ namespace DataAccess
 
 		public virtual string Evaluate(string value, string[] parameters) { return Format(value, parameters); }
 
-		public virtual string Format(string value, string[] parameters) { return Invoke(value, parameters); }
+		public virtual string Format(string value, params string[] parameters) { return Invoke(value, parameters); }
 
-		public virtual string Invoke(string value, string[] parameters) { return Evaluate(value, parameters); }
+		public virtual string Invoke(string value, params string[] parameters) { return Evaluate(value, parameters); }
 	}
 }
 

@@ -36,5 +36,13 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Throws<ProviderException>(() => new AbsFunction2().Evaluate(new[] { "abc" }));
 			Assert.Throws<ProviderException>(() => new Atan2Function2().Evaluate(new[] { "-1", "1" }));
 		}
+
+		[Fact]
+		public void ContainsGivesOneOrZeroAndNeedsTwoArguments()
+		{
+			Assert.Equal("1", new ContainsFunction2().Evaluate(new[] { "analytics", "lyt" }));
+			Assert.Equal("0", new ContainsFunction2().Evaluate(new[] { "analytics", "LYT" }));
+			Assert.Throws<ProviderException>(() => new ContainsFunction2().Evaluate(new[] { "analytics" }));
+		}
 	}
 }
