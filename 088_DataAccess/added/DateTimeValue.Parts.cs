@@ -37,6 +37,12 @@ namespace DataAccess
 
 		public static DateTimeValue Parse(string text) { return new DateTimeValue(DateTime.Parse(text, CultureInfo.InvariantCulture)); }
 		public static DateTimeValue Y(string text) { return Parse(text); }
+		/// <summary>A date in the given .NET format, or read as any date when no format is given (DATEDIFF's input format).</summary>
+		public static DateTimeValue Parse(string text, string format)
+		{
+			return string.IsNullOrEmpty(format) ? Parse(text) : new DateTimeValue(DateTime.ParseExact(text, format, CultureInfo.InvariantCulture));
+		}
+		public int CompareTo(DateTimeValue other) { return ii(other); }
 
 		/// <summary>Below zero when this time is before the other, zero when equal, above zero when after.</summary>
 		public int ii(DateTimeValue other) { return value.CompareTo(other.value); }

@@ -16,6 +16,8 @@ namespace DataAccess
 		public static string Yq(byte[] bytes, bool lowerCase) { return ToHex(bytes, lowerCase); }
 		public static string Ma(object value) { return AsString(value); }
 		public static string IntToString(int value) { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+		/// <summary>A date read in the format (any date when none), or the fallback when the text is empty or no date (DATEDIFF).</summary>
+		public static DateTimeValue ParseDateTime(string text, DateTimeValue fallback, string format) { if (string.IsNullOrEmpty(text)) return fallback; try { return DateTimeValue.Parse(text, format); } catch (FormatException) { return fallback; } }
 		/// <summary>A character set's name as the encodings are looked up (the text sinks): trimmed, UTF-8 when none is given.</summary>
 		public static string NormalizeEncodingName(string name) { return string.IsNullOrWhiteSpace(name) ? "utf-8" : name.Trim(); }
 		/// <summary>A text matched literally inside a regular expression.</summary>

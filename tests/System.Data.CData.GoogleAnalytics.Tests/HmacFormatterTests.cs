@@ -44,5 +44,12 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal("0", new ContainsFunction2().Evaluate(new[] { "analytics", "LYT" }));
 			Assert.Throws<ProviderException>(() => new ContainsFunction2().Evaluate(new[] { "analytics" }));
 		}
+
+		[Fact]
+		public void DateDiffTellsWhichDateIsLaterInTheInputFormat()
+		{
+			Assert.Equal("1", new DateDiff().Invoke("02/01/2020", new[] { "01/01/2020", "dd/MM/yyyy" }));
+			Assert.Equal("-1", new DateDiff().Invoke("2019-12-31", new[] { "2020-01-01" }));
+		}
 	}
 }
