@@ -51,5 +51,12 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal("1", new DateDiff().Invoke("02/01/2020", new[] { "01/01/2020", "dd/MM/yyyy" }));
 			Assert.Equal("-1", new DateDiff().Invoke("2019-12-31", new[] { "2020-01-01" }));
 		}
+
+		[Fact]
+		public void DateAddMovesTheDateByTheIntervalAndRefusesAnUnknownOne()
+		{
+			Assert.Equal("2021-01-31 10:00", new DateAdd().Invoke("2020-01-31 10:00", new[] { "year", "1", "yyyy-MM-dd HH:mm" }));
+			Assert.Throws<ProviderException>(() => new DateAdd().Invoke("2020-01-31", new[] { "fortnight", "1" }));
+		}
 	}
 }
