@@ -29,6 +29,7 @@ namespace DataAccess
 		public int Y() { return GetCount(); }
 		public T S(int d) { return GetAt(d); }
 		public void a(int d) { DeleteAt(d); }
+		public void a(T d, int e) { InsertAt(d, e); }
 		public bool V(T d) { return RemoveItem(d); }
 		public void b(int d, T e) { SetItem(e, d); }
 		public int Size() { return GetCount(); }
