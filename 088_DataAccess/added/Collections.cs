@@ -29,6 +29,7 @@ namespace DataAccess
 		public int Y() { return GetCount(); }
 		public T S(int d) { return GetAt(d); }
 		public void a(int d) { DeleteAt(d); }
+		public void a(T d, int e) { InsertAt(d, e); }
 		public bool V(T d) { return RemoveItem(d); }
 		public void b(int d, T e) { SetItem(e, d); }
 		public int Size() { return GetCount(); }
@@ -113,6 +114,7 @@ namespace DataAccess
 		public static bool Matches(string a, string d) { return EqualsIgnoreCase(a, d); }
 		public static bool o(string a, string d) { return EqualsIgnoreCase(a, d); }
 		public static string Slice(string a, int d, int e) { return Range(a, d, e); }
+		public static string Slice(string a, int d) { return TailOf(a, d); }
 		public static string[] C(string a, string d) { return Split(a, d); }
 	}
 

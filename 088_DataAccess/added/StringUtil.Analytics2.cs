@@ -6,6 +6,22 @@ namespace DataAccess
 	{
 		public static bool Contains(string text, string part, bool ignoreCase) { return CQ(text, part, ignoreCase); }
 		public static bool StartsWith(string text, string prefix, bool ignoreCase) { return CS(text, prefix, ignoreCase); }
+		public static bool EndsWith(string text, string suffix, bool ignoreCase) { return CC(text, suffix, ignoreCase); }
+		/// <summary>A name as keys are compared (SearchableCollection sorts by it).</summary>
+		public static string Normalize(string text) { return aw(text); }
+		/// <summary>The hexadecimal digits of bytes, lower case when asked (the HMAC formatters' hex output).</summary>
+		public static string ToHex(byte[] bytes, bool lowerCase) { string hex = Convert.ToHexString(bytes); return lowerCase ? hex.ToLowerInvariant() : hex; }
+		public static string AsString(object value) { return value == null ? null : value.ToString(); }
+		/// <summary>Hash's names of ToHex and AsString (HmacFormatterBase writes the same hex output through those).</summary>
+		public static string Yq(byte[] bytes, bool lowerCase) { return ToHex(bytes, lowerCase); }
+		public static string Ma(object value) { return AsString(value); }
+		public static string IntToString(int value) { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+		/// <summary>A date read in the format (any date when none), or the fallback when the text is empty or no date (DATEDIFF).</summary>
+		public static DateTimeValue ParseDateTime(string text, DateTimeValue fallback, string format) { if (string.IsNullOrEmpty(text)) return fallback; try { return DateTimeValue.Parse(text, format); } catch (FormatException) { return fallback; } }
+		/// <summary>A character set's name as the encodings are looked up (the text sinks): trimmed, UTF-8 when none is given.</summary>
+		public static string NormalizeEncodingName(string name) { return string.IsNullOrWhiteSpace(name) ? "utf-8" : name.Trim(); }
+		/// <summary>A text matched literally inside a regular expression.</summary>
+		public static string EscapeRegex(string text) { return System.Text.RegularExpressions.Regex.Escape(text); }
 		public static string DefaultIfEmpty(string text, string defaultValue) { return II(text, defaultValue); }
 		public static string NullToEmpty(string text) { return aB(text); }
 		public static string BoolToString(bool value) { return value ? "true" : "false"; }

@@ -1,0 +1,119 @@
+namespace DataAccess
+{
+	// Copies, as they stand, of small interfaces of src/DataAccess.12.cs, which stays out with the knot, that name no type of
+	// the knot; the files that implement or call them build with these. Delete the copies when DataAccess.12.cs builds.
+
+	internal interface INameListSource
+	{
+		string[] GetNames();
+	}
+
+	internal interface IValueMapper
+	{
+		object MapValue(object value, ConnectionSettings settings);
+	}
+
+	internal interface IIdleHandler
+	{
+		void OnIdle(string message);
+		void ResumeIdle();
+	}
+
+	internal interface ITicket
+	{
+		void Cancel();
+	}
+
+	internal interface IHandlerRegistry
+	{
+		void RegisterHandler(string name, ITicket ticket);
+		ITicket FindHandler(string name);
+		void UnregisterHandler(string name);
+		void ClearHandlers();
+	}
+
+	internal interface IKeyResolver
+	{
+		string[] ResolveKeys(string catalog, string schema, string table);
+	}
+
+	internal interface ICharSink
+	{
+		void WriteChars(char[] buffer);
+		void WriteCharRange(char[] buffer, int offset, int count);
+		void FlushChars();
+		void CloseChars();
+	}
+
+	internal interface IClock
+	{
+		void Start();
+		void Stop();
+		long GetElapsedTicks();
+	}
+
+	internal interface IByteLogger
+	{
+		void LogBytes(EvdeFen.Sql.ILogger logger, byte[] data, object source, bool[] flags);
+		bool IsEnabled();
+	}
+
+	internal interface IBufferedLines
+	{
+		void SetLines(int index, string[] lines);
+		ILineCursor GetLineIterator();
+		void AppendIterator(ILineCursor cursor);
+		ILineReader GetLineSlice(int index);
+		bool HasLines();
+		void RemoveIterator(ILineCursor cursor);
+		void ResetLines();
+	}
+
+	internal interface ILineCursor : ILineReader
+	{
+		void MoveFirst();
+		void SetLineAt(int index, string line);
+		void ReplaceRange(int start, int end, string text);
+		bool MoveNext();
+		void ResetCursor();
+	}
+
+	internal interface ILineReader
+	{
+		string[] ReadLines();
+		int GetLineCount();
+		int GetCurrentLine();
+		string GetRange(int start, int end);
+		void SkipLine();
+	}
+
+	internal interface ITextFormatter
+	{
+		string Format(string text);
+	}
+
+	internal interface IPropertyStore
+	{
+		string GetProperty(string name);
+		void SetProperty(string name, string value);
+		void SetIntProperty(string name, int value);
+		void RemoveProperty(string name);
+		bool HasProperty(string name);
+	}
+
+
+	internal interface ISqlExecutor
+	{
+		void ExecuteFormat(string format, object[] args);
+	}
+
+	internal interface IByteSink
+	{
+		void WriteBytes(byte[] buffer, int offset, int count);
+	}
+
+	internal interface ICharBlockSink
+	{
+		void WriteBlock(char[] buffer, int offset, int count);
+	}
+}
