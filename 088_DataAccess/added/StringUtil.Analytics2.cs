@@ -10,12 +10,12 @@ namespace DataAccess
 		/// <summary>A name as keys are compared (SearchableCollection sorts by it).</summary>
 		public static string Normalize(string text) { return aw(text); }
 		/// <summary>The hexadecimal digits of bytes, lower case when asked (the HMAC formatters' hex output).</summary>
-		public static string ToHex(byte[] bytes, bool lowerCase) { string hex = Convert.ToHexString(bytes); return lowerCase ? hex.ToLowerInvariant() : hex; }
+		public static string ToHex(byte[] bytes, bool lowerCase) { string hex = ToHexString(bytes); return lowerCase ? hex : hex.ToUpperInvariant(); }
 		public static string AsString(object value) { return value == null ? null : value.ToString(); }
 		/// <summary>Hash's names of ToHex and AsString (HmacFormatterBase writes the same hex output through those).</summary>
 		public static string Yq(byte[] bytes, bool lowerCase) { return ToHex(bytes, lowerCase); }
 		public static string Ma(object value) { return AsString(value); }
-		public static string IntToString(int value) { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+		public static string IntToString(int value) { return ay(value); }
 		/// <summary>A date read in the format (any date when none), or the fallback when the text is empty or no date (DATEDIFF).</summary>
 		public static DateTimeValue ParseDateTime(string text, DateTimeValue fallback, string format) { if (string.IsNullOrEmpty(text)) return fallback; try { return DateTimeValue.Parse(text, format); } catch (FormatException) { return fallback; } }
 		/// <summary>A character set's name as the encodings are looked up (the text sinks): trimmed, UTF-8 when none is given.</summary>
