@@ -454,15 +454,13 @@ namespace MyKernel.Engine.Moteur
                 return new RetourAvecErreur<string>(Traduction.rs_ErreurLorsGenerationRequeteSQL, Traduction.rs_AucunChampPourSelectDansPreparation);
             }
 
-#if MOTEUR_SQL
             if (connexion != null)
             {
                 return new MoteurSQL(preparation, connexion, baseDeDonnee, filtreWhere, filtreHaving, execution).GenererSQL(isDistinct, isOrdonnerClePrimaire, isRequeteSource);
             }
-#endif
 
             // Without a connection the SQL cannot be written for a specific engine, so a failed
-            // result with no SQL is returned (so too while MOTEUR_SQL is not defined, see README).
+            // result with no SQL is returned.
             return new RetourAvecErreur<string>(Traduction.rs_ErreurLorsGenerationRequeteSQL, false, null, null);
         }
         #endregion Génération requête SQL

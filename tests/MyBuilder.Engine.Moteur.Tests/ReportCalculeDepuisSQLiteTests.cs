@@ -20,9 +20,9 @@ namespace MyBuilder.Engine.Moteur.Tests
 {
     /// <summary>
     /// Le calcul d'un report par son processus (ProcessusTableau.CreerSousTableau) sur le modèle d'une petite source
-    /// SQLite : le report vidé (tableau croisé et listing), le plafond de cellules, l'annulation, et le refus d'un champ
-    /// introuvable. La lecture des ventes elles-mêmes s'arrête à l'écriture du SQL d'un modèle (MoteurSQL, pas dans
-    /// l'instantané).
+    /// SQLite : les ventes lues par le SQL du modèle (MoteurSQL) et sommées dans le tableau croisé, le report vidé
+    /// (tableau croisé et listing), le plafond de cellules, l'annulation, le refus d'un champ introuvable et d'une formule
+    /// que le SQL devrait calculer.
     /// </summary>
     public sealed class ReportCalculeDepuisSQLiteTests : IDisposable
     {
@@ -49,13 +49,16 @@ namespace MyBuilder.Engine.Moteur.Tests
                 connexion.Open();
                 using var commande = connexion.CreateCommand();
                 commande.CommandText = "CREATE TABLE Vente (Id INTEGER PRIMARY KEY, Region TEXT, Client TEXT, Montant REAL);" +
-                                       "INSERT INTO Vente VALUES (1, 'Nord', 'Durand', 100), (2, 'Sud', 'Martin', 40);";
+                                       "INSERT INTO Vente VALUES (1, 'Nord', 'Durand', 100), (2, 'Sud', 'Martin', 40), (3, 'Nord', 'Martin', 35);";
                 commande.ExecuteNonQuery();
             }
             BaseDeDonnee baseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion("ventes", EnumConnexion.SQLite);
             baseDeDonnee.Parametre[Constantes.Fichier] = fichier;
             baseDeDonnee.Parametre[Constantes.Mdp] = string.Empty;
             var connexionBdd = new ConnexionBaseDeDonnee("Ventes", null) { ConnexionType = EnumConnexion.SQLite };
+            // La syntaxe SQL de la connexion, comme son chargement la renseigne.
+            connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimTableG] = connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimChampG] = "\"";
+            connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimTableD] = connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimChampD] = "\"";
             connexionBdd.BaseDeDonnees.Add(baseDeDonnee);
 
             var modele = new Modele { Parent = connexionBdd };
@@ -98,6 +101,21 @@ namespace MyBuilder.Engine.Moteur.Tests
 
         private static RetourAvecErreur<List<Tableau>> Calculer(ReportBuilder report, bool isViderReport, int maxAllowedMemory = -1, ProcessusTableau processus = null)
             => (processus ?? new ProcessusTableau(report, null, null, null, maxAllowedMemory, null, null)).CreerSousTableau(isViderReport, null, false, false, false);
+
+        [Fact]
+        public void UnTableauCroiseSommeLesVentesDeLaSource()
+        {
+            ReportBuilder report = TableauCroise();
+            int montant = report.GetChampsReport(true, true, true).IndexOf(report.ChampIndicateurs[0]);
+
+            RetourAvecErreur<List<Tableau>> retour = Calculer(report, false);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            Cellule totale = Assert.Single(retour.Retour).CelluleTotale;
+            Assert.Equal(175m, Convert.ToDecimal(totale.Enregistrement[montant]));
+            Assert.Equal(new[] { 135m, 40m }, totale.CelluleLigne.Select(x => Convert.ToDecimal(x.Enregistrement[montant])));
+            Assert.Equal(new[] { 100m, 75m }, totale.CelluleColonne.Select(x => Convert.ToDecimal(x.Enregistrement[montant])));
+        }
 
         [Fact]
         public void UnTableauCroiseVideNAQueSaCelluleTotale()

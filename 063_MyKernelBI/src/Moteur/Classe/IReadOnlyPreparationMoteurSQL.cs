@@ -8,7 +8,7 @@ namespace MyKernel.BI.Moteur.Classe
     /// Read-only preparation state for the SQL engine: the selected columns and the tables they
     /// come from.
     /// </summary>
-    public interface IReadOnlyPreparationMoteurSQL
+    public partial interface IReadOnlyPreparationMoteurSQL
     {
         IReadOnlyList<ChampMoteurSQL> ChampDansSelect { get; }
         IReadOnlyCollection<Table> Tables { get; }
