@@ -118,6 +118,36 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         [Fact]
+        public void LesVentesSontSommeesParLaRegionDeLaTableJointe()
+        {
+            // Une table Zone (Client, Region) jointe aux ventes par le client : la région vient de la table jointe.
+            var (modele, _, client, montant) = Source();
+            using (var connexion = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Path.Combine(_dossier, "ventes.db"), Pooling = false }.ConnectionString))
+            {
+                connexion.Open();
+                using var commande = connexion.CreateCommand();
+                commande.CommandText = "CREATE TABLE Zone (Client TEXT, Region TEXT); INSERT INTO Zone VALUES ('Durand', 'Est'), ('Martin', 'Ouest');";
+                commande.ExecuteNonQuery();
+            }
+            Table zone = modele.CreerTable(false, "Zone", modele.Identifiant, true, "ZONE");
+            var clientZone = new Champ("clientZone", "Client", "Client", null, zone) { Type = EnumChamp.Texte };
+            var regionZone = new Champ("regionZone", "Region", "Region", null, zone) { Type = EnumChamp.Texte };
+            zone.Champs.AddRange(new[] { clientZone, regionZone });
+            modele.Jointures.Add(new Jointure(client, clientZone));
+            var report = Report(modele, EnumTypeReport.TableauCroise);
+            report.ChampLignes.Add(ChampSur(report, regionZone, EnumFonction.Ligne));
+            ChampReport indicateur = ChampSur(report, montant, EnumFonction.Indicateur);
+            indicateur.Agregation = EnumAgregation.Somme;
+            report.ChampIndicateurs.Add(indicateur);
+            int index = report.GetChampsReport(true, true, true).IndexOf(indicateur);
+
+            RetourAvecErreur<List<Tableau>> retour = Calculer(report, false);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            Assert.Equal(new[] { 100m, 75m }, Assert.Single(retour.Retour).CelluleTotale.CelluleLigne.Select(x => Convert.ToDecimal(x.Enregistrement[index])));
+        }
+
+        [Fact]
         public void UnTableauCroiseVideNAQueSaCelluleTotale()
         {
             RetourAvecErreur<List<Tableau>> retour = Calculer(TableauCroise(), true);
