@@ -118,22 +118,24 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         [Fact]
-        public void LesVentesSontSommeesParLaRegionDeLaTableJointe()
+        public void LesVentesSontSommeesParLaRegionDUneTableJointeEnExterne()
         {
-            // Une table Zone (Client, Region) jointe aux ventes par le client : la région vient de la table jointe.
+            // Une table Zone (Client, Region) jointe aux ventes par le client, jointure externe qui garde les ventes
+            // (Droite) : la région vient de la table jointe, une vente sans zone reste, sans région.
             var (modele, _, client, montant) = Source();
             using (var connexion = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Path.Combine(_dossier, "ventes.db"), Pooling = false }.ConnectionString))
             {
                 connexion.Open();
                 using var commande = connexion.CreateCommand();
-                commande.CommandText = "CREATE TABLE Zone (Client TEXT, Region TEXT); INSERT INTO Zone VALUES ('Durand', 'Est'), ('Martin', 'Ouest');";
+                commande.CommandText = "CREATE TABLE Zone (Client TEXT, Region TEXT); INSERT INTO Zone VALUES ('Durand', 'Est'), ('Martin', 'Ouest');" +
+                                      "INSERT INTO Vente VALUES (4, 'Sud', 'Petit', 30);";
                 commande.ExecuteNonQuery();
             }
             Table zone = modele.CreerTable(false, "Zone", modele.Identifiant, true, "ZONE");
             var clientZone = new Champ("clientZone", "Client", "Client", null, zone) { Type = EnumChamp.Texte };
             var regionZone = new Champ("regionZone", "Region", "Region", null, zone) { Type = EnumChamp.Texte };
             zone.Champs.AddRange(new[] { clientZone, regionZone });
-            modele.Jointures.Add(new Jointure(client, clientZone));
+            modele.Jointures.Add(new Jointure(client, clientZone) { Type = EnumJointure.Droite });
             var report = Report(modele, EnumTypeReport.TableauCroise);
             report.ChampLignes.Add(ChampSur(report, regionZone, EnumFonction.Ligne));
             ChampReport indicateur = ChampSur(report, montant, EnumFonction.Indicateur);
@@ -144,7 +146,7 @@ namespace MyBuilder.Engine.Moteur.Tests
             RetourAvecErreur<List<Tableau>> retour = Calculer(report, false);
 
             Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
-            Assert.Equal(new[] { 100m, 75m }, Assert.Single(retour.Retour).CelluleTotale.CelluleLigne.Select(x => Convert.ToDecimal(x.Enregistrement[index])));
+            Assert.Equal(new[] { 30m, 75m, 100m }, Assert.Single(retour.Retour).CelluleTotale.CelluleLigne.Select(x => Convert.ToDecimal(x.Enregistrement[index])).Order());
         }
 
         [Fact]
