@@ -55,7 +55,7 @@ namespace MyKernel.BI.Moteur
         /// </summary>
         /// <param name="isDistinct">Supprime les lignes en double.</param>
         /// <param name="isOrdonnerClePrimaire">Ordonne par les colonnes clés primaires du select.</param>
-        /// <param name="isRequeteSource">Requête sur la source (les noms des champs sont ceux de la source).</param>
+        /// <param name="isRequeteSource">Requête sur la source ; les noms de colonne sont dans les deux cas ceux que GetNomSourceSQL donne pour l'exécution, le drapeau n'est pas lu autrement.</param>
         public RetourAvecErreur<string> GenererSQL(bool isDistinct, bool isOrdonnerClePrimaire, bool isRequeteSource)
         {
             // Un filtre que le noyau a choisi de calculer en SQL ne l'est pas en mémoire sur les champs lus : il est refusé.
