@@ -290,6 +290,21 @@ namespace OAuthClient
 		public AttributeEnumerator W() { return new AttributeEnumerator(this.map.Keys); }
 		public AttributeEnumerator GetKeys() { return this.W(); }
 		public AttributeEnumerator GetKeyEnumerator() { return this.W(); }
+
+		/// <summary>The entries as a Hashtable (a copy), as a command hands its context variables to its statement.</summary>
+		public static implicit operator Hashtable(VariableDictionary<TKey, TValue> dictionary)
+		{
+			if (dictionary == null)
+			{
+				return null;
+			}
+			Hashtable table = new Hashtable();
+			foreach (KeyValuePair<TKey, TValue> entry in dictionary.map)
+			{
+				table[entry.Key] = entry.Value;
+			}
+			return table;
+		}
 	}
 }
 

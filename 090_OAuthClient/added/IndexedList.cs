@@ -49,6 +49,9 @@ namespace OAuthClient
 				&& (schema == null || string.Equals(schema, this.GetField(item, "SchemaName"), StringComparison.OrdinalIgnoreCase));
 		}
 
+		/// <summary>The items (their count: yC).</summary>
+		public ItemList<T> o() { return this.izg; }
+
 		/// <summary>The number of items.</summary>
 		public int D()
 		{

@@ -219,7 +219,13 @@ namespace System.Data.CData.REST
 		/// <summary>The .NET type of the column's engine data type.</summary>
 		public override Type GetFieldType(int ordinal)
 		{
-			switch (this.columns[ordinal].GetDataType())
+			return FieldType(this.columns[ordinal].GetDataType());
+		}
+
+		/// <summary>The .NET type of an engine data type code.</summary>
+		internal static Type FieldType(int dataType)
+		{
+			switch (dataType)
 			{
 			case 1: return typeof(byte[]);
 			case 2: return typeof(byte);

@@ -8,13 +8,6 @@ namespace OAuthClient
 	/// <summary>A block of a stored stream (OpenBlock/StreamOpenAt).</summary>
 	internal class DataStream { }
 
-	/// <summary>Makes the statements of a connection (IDataSession.GetSessionOptions).</summary>
-	internal abstract class StatementFactory { }
-
-
-	/// <summary>A provider statement ready to run on a connection.</summary>
-	internal abstract class AdoStatement { }
-
 	internal interface IDataReceiver { }
 	internal interface ConnectionContract { }
 	internal interface DI { }

@@ -44,6 +44,7 @@ namespace OAuthClient
 		{
 		}
 	}
+	namespace Mirorel { // the script engine's message table, beside 4291.cs's of the same name
 	/// <summary>
 	/// Supplies Japanese text for the listed messages when the alternate culture is requested; any
 	/// other key or culture returns the English text unchanged.
@@ -84,6 +85,7 @@ namespace OAuthClient
 		{
 			return Messages.CreateException(LocalizedMessages.Instance, a, b, c);
 		}
+	}
 	}
 	sealed partial class FeatureFlags
 	{
@@ -1218,12 +1220,12 @@ namespace OAuthClient
 			bool flag = a.Length > 1;
 			if (flag)
 			{
-				throw LocalizedMessages.CreateException("mirorel:evaluation", "An array was accessed as a value. Use name# to get the count, or name#1 to reference a value.", new object[0]);
+				throw Mirorel.LocalizedMessages.CreateException("mirorel:evaluation", "An array was accessed as a value. Use name# to get the count, or name#1 to reference a value.", new object[0]);
 			}
 			bool flag2 = a.Length == 0 || a[0] == null;
 			if (flag2)
 			{
-				throw LocalizedMessages.CreateException("mirorel:evaluation", "The value of the attribute could not be accessed: The attribute does not exist.", new object[0]);
+				throw Mirorel.LocalizedMessages.CreateException("mirorel:evaluation", "The value of the attribute could not be accessed: The attribute does not exist.", new object[0]);
 			}
 			return a[0];
 		}

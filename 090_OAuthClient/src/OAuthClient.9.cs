@@ -709,7 +709,7 @@ namespace OAuthClient
     {
     }
 
-    class DataAccessFactory
+    partial class DataAccessFactory
     {
         public static VariableDictionary<string, System.Type> OperationTypes;
         public static VariableDictionary<string, System.Type> OverrideTypes;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace EvdeFen.Sql
 {
 	/// <summary>Checks and small builders over parsed statements that 087's rewriters share.</summary>
-	public static class SqlUtilities
+	public static partial class SqlUtilities
 	{
 		private static readonly string[] aggregates = { "COUNT", "COUNT_DISTINCT", "SUM", "AVG", "MIN", "MAX", "STDEV" };
 

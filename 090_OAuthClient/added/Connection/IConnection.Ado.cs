@@ -55,5 +55,37 @@ namespace OAuthClient
 
 		/// <summary>Sets the token store factory of every connection of the process.</summary>
 		public static void g(TokenStoreFactory factory) { tokenStoreFactory = factory; }
+
+		/// <summary>
+		/// The converter of provider-specific values that the readers of this connection use (087's
+		/// GetDataTypeExtension): the first access of the chain the connection runs on that is one, else none.
+		/// </summary>
+		public IDataTypeExtension gb()
+		{
+			for (IDataAccess access = this.Uf(); access != null; access = access.GetNext())
+			{
+				if (access is IDataTypeExtension)
+				{
+					return (IDataTypeExtension)access;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>The date settings of the connection: irh, dates given as parameters are converted to GMT (ConvertDatetimeToGMT).</summary>
+		internal DateSettings ips { get { return new DateSettings(this.GetBoolProperty("ConvertDatetimeToGMT", false)); } }
+
+		internal sealed class DateSettings
+		{
+			internal readonly bool irh;
+
+			internal DateSettings(bool toGmt) { this.irh = toGmt; }
+		}
+	}
+
+	/// <summary>The driver's time constants: h, the ticks of the day a time-only value stands on (1970-01-01, as 087's UnixEpochTicks).</summary>
+	internal static partial class TimeConstants
+	{
+		internal static readonly long h = 621355968000000000L;
 	}
 }

@@ -589,8 +589,8 @@ namespace System.Data.CData.REST
                 // executions; new ones are created only when a slot is empty.
                 global::EvdeFen.Sql.QueryParameter param = parameterCache.Get(queryParameterPos);
                 if (param == null) {
-                    if (postData is OAuthClient.BinaryValue) {
-                        param = new global::EvdeFen.Sql.QueryParameter(parameter.hh(), parameterType, parameterDirection, (OAuthClient.BinaryValue)postData, parameter.Size);
+                    if (postData is BinaryValue) {
+                        param = new global::EvdeFen.Sql.QueryParameter(parameter.hh(), parameterType, parameterDirection, (BinaryValue)postData, parameter.Size);
                     } else {
                         param = new global::EvdeFen.Sql.QueryParameter(parameter.hh(), parameterType, parameterDirection, postData);
                     }
@@ -601,8 +601,8 @@ namespace System.Data.CData.REST
                     param.SetName(parameter.hh());
                     param.SetDataType(parameterType);
                     param.SetDirection(parameterDirection);
-                    if (postData is OAuthClient.BinaryValue) {
-                        param.SetValue((OAuthClient.BinaryValue)postData, parameter.Size);
+                    if (postData is BinaryValue) {
+                        param.SetValue((BinaryValue)postData, parameter.Size);
                     } else {
                         param.SetValue(postData);
                     }
