@@ -29,8 +29,23 @@ namespace OAuthClient
 		/// <summary>The flags of the statement kind (087's FetchSize 6: an opened connection and a valid licence).</summary>
 		protected internal int flags = 6;
 
-		/// <summary>Runs the bound statement and gives its result; null when the statement kind has no handler.</summary>
-		protected internal abstract IResultSet OpenResultSet();
+		/// <summary>
+		/// Runs the bound statement and gives its result: the query runs through the connection's data access chain
+		/// (StatementBatch and MetadataStatement give their own).
+		/// </summary>
+		protected internal virtual IResultSet OpenResultSet()
+		{
+			IDataAccess access = this.irp.Uf();
+			if (this.statement == null)
+			{
+				this.statement = this.CreateStatement();
+			}
+			else
+			{
+				this.statement.SetQueryParameters(this.O);
+			}
+			return access.ExecuteQuery(this.statement, this.O, this.behavior);
+		}
 
 		/// <summary>Binds the table the parser names.</summary>
 		protected internal virtual void BindTable()
@@ -177,20 +192,6 @@ namespace OAuthClient
 		{
 			this.irp = connection;
 			this.w = parser;
-		}
-
-		protected internal override IResultSet OpenResultSet()
-		{
-			IDataAccess access = this.irp.Uf();
-			if (this.statement == null)
-			{
-				this.statement = this.CreateStatement();
-			}
-			else
-			{
-				this.statement.SetQueryParameters(this.O);
-			}
-			return access.ExecuteQuery(this.statement, this.O, this.behavior);
 		}
 	}
 
