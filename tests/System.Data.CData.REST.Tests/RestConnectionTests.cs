@@ -61,6 +61,15 @@ public class RestConnectionTests : IDisposable
     }
 
     [Fact]
+    public void Une_commande_sans_connexion_est_refusee()
+    {
+        using RESTCommand commande = new RESTCommand("SELECT id FROM ventes");
+
+        RESTException refus = Assert.Throws<RESTException>(() => commande.ExecuteReader());
+        Assert.Contains("You must specify a connection object before executing the command.", refus.Message);
+    }
+
+    [Fact]
     public void Un_sql_mal_forme_est_refuse_par_l_analyseur()
     {
         using RESTConnection connexion = Ouvrir();
