@@ -19,7 +19,7 @@ namespace OAuthClient
 	/// text with its JSON escapes, which callers undo with StringUtil2.LV, null for a JSON null, else the JSON of the
 	/// node). B takes the reader's settings ("StringProcessingOptions=n").
 	/// </summary>
-	internal class FormattedFileParser
+	internal partial class FormattedFileParser
 	{
 		private bool strict;
 		private string input;
@@ -50,6 +50,11 @@ namespace OAuthClient
 				}
 				this.stringProcessingOptions = setting.E();
 				return "";
+			}
+			string events = this.EventSetting(setting);
+			if (events != null)
+			{
+				return events;
 			}
 			throw new TimeParseException("Unknown setting: " + text + ".");
 		}

@@ -7,7 +7,7 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-  internal sealed class ExtraInfoParser
+  internal sealed partial class ExtraInfoParser
   {
     // Reused buffer for serialization
     private TextBuilder2 builder;
@@ -98,7 +98,7 @@ namespace OAuthClient
 
       return collector.GetRows();
     }
-    internal sealed class ResultCollector : IJsonHandler, IJsonHandler2
+    internal sealed partial class ResultCollector : IJsonHandler, IJsonHandler2
     {
       public ResultCollector()
       {

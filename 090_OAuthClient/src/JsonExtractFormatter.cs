@@ -9,7 +9,7 @@ namespace OAuthClient {
 	/// then walks the normalized path over that tree. The parse state lives in instance fields, so
 	/// one instance must not evaluate two calls at once.
 	/// </summary>
-	internal class JsonExtractFormatter : FunctionBase, MelmeTro.MIRORELFormatter, IJsonHandler, IJsonHandler2 {
+	internal partial class JsonExtractFormatter : FunctionBase, MelmeTro.MIRORELFormatter, IJsonHandler, IJsonHandler2 {
 		/// <summary>
 		/// Maps each raw jsonpath to its normalized slash form; shared by all instances and filled
 		/// under a lock.

@@ -28,9 +28,34 @@ public class JsonFunctionTests
     }
 
     [Fact]
+    public void JsonExtract_donne_la_valeur_du_chemin()
+    {
+        // JSON_EXTRACT reads the document through the JSON reader's events (JsonParser).
+        Assert.Equal("2.5", Call(new JsonExtractFormatter(), Commandes, "$.commandes[1].total"));
+        Assert.Null(Call(new JsonExtractFormatter(), "{\"commandes\":", "$.commandes"));
+    }
+
+    [Fact]
     public void JsonSum_refuse_un_appel_sans_parametre()
     {
         var e = Assert.Throws<MIRORELException>(() => Call(new JsonSumFormatter()));
         Assert.Contains("at least one parameter", e.Message);
+    }
+}
+
+// The extra information of a column or procedure kept as a JSON object (ExtraInfoParser): its name/value lines read
+// back through the JSON reader's events, a malformed text refused.
+public class ExtraInfoTests
+{
+    [Fact]
+    public void Les_paires_nom_valeur_sont_relues_dans_l_ordre()
+    {
+        Assert.Equal(new[] { "format", "yyyy-MM-dd", "note", "a \"b\"" }, new ExtraInfoParser().ParseLines("{\"format\":\"yyyy-MM-dd\",\"note\":\"a \\\"b\\\"\"}"));
+    }
+
+    [Fact]
+    public void Un_texte_mal_forme_est_refuse()
+    {
+        Assert.ThrowsAny<Exception>(() => new ExtraInfoParser().ParseLines("{\"format\":"));
     }
 }
