@@ -49,6 +49,28 @@ namespace OAuthClient
 	{
 		private IJsonHandler2 handler;
 		private bool fireEventsOnBrackets;
+		private readonly List<string> openNames = new List<string>();
+
+		/// <summary>
+		/// The name of the element open at a depth while the handler hears the events (0: the outermost; a member's name,
+		/// "{" or "[" for an object or array when brackets fire), "" beyond the open ones.
+		/// </summary>
+		public string NameAt(int depth) { return depth >= 0 && depth < this.openNames.Count ? this.openNames[depth] : ""; }
+
+		private void Start(string name)
+		{
+			this.openNames.Add(name);
+			this.handler.StartElement(name);
+		}
+
+		private void End(string name)
+		{
+			this.handler.EndElement(name);
+			if (this.openNames.Count > 0 && name.Length > 0)
+			{
+				this.openNames.RemoveAt(this.openNames.Count - 1);
+			}
+		}
 
 		public FormattedFileParser()
 		{
@@ -111,6 +133,7 @@ namespace OAuthClient
 			{
 				return;
 			}
+			this.openNames.Clear();
 			this.handler.StartDocument();
 			this.Fire(this.root, null);
 			this.handler.EndDocument();
@@ -120,14 +143,14 @@ namespace OAuthClient
 		{
 			if (name != null)
 			{
-				this.handler.StartElement(name);
+				this.Start(name);
 			}
 			if (node is JsonObject || node is JsonArray)
 			{
 				bool isObject = node is JsonObject;
 				if (this.fireEventsOnBrackets)
 				{
-					this.handler.StartElement(isObject ? "{" : "[");
+					this.Start(isObject ? "{" : "[");
 				}
 				if (isObject)
 				{
@@ -145,7 +168,7 @@ namespace OAuthClient
 				}
 				if (this.fireEventsOnBrackets)
 				{
-					this.handler.EndElement(isObject ? "}" : "]");
+					this.End(isObject ? "}" : "]");
 				}
 			}
 			else
@@ -153,12 +176,12 @@ namespace OAuthClient
 				this.handler.Characters(this.Token(node));
 				if (name == null)
 				{
-					this.handler.EndElement("");
+					this.End("");
 				}
 			}
 			if (name != null)
 			{
-				this.handler.EndElement(name);
+				this.End(name);
 			}
 		}
 
@@ -185,6 +208,9 @@ namespace OAuthClient
 
 	public static partial class StringUtil2
 	{
+		/// <summary>A markup or content type in the form it is compared in: trimmed, in lower case (null stays null).</summary>
+		public static string Normalize(string text) { return text == null ? null : text.Trim().ToLowerInvariant(); }
+
 		/// <summary>Appends the text JSON-escaped, in quotes when quoted (the writers of JSON members).</summary>
 		public static void Eo(string text, bool quoted, TextBuilder2 builder)
 		{

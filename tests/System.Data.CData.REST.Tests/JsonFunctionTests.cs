@@ -59,3 +59,14 @@ public class ExtraInfoTests
         Assert.ThrowsAny<Exception>(() => new ExtraInfoParser().ParseLines("{\"format\":"));
     }
 }
+
+// The path keys of the JSON stream readers (JsonStreamCore): a user path in slash, dot or JSONPath form becomes one key.
+public class JsonPathKeyTests
+{
+    [Fact]
+    public void Un_chemin_jsonpath_devient_une_cle_sous_json()
+    {
+        Assert.Equal("/json/items[%]/id", JsonStreamCore.ToPathKey("$.items[*].id"));
+        Assert.Equal(JsonStreamCore.ToPathKey("/json/items/id"), JsonStreamCore.ToPathKey("items.id"));
+    }
+}
