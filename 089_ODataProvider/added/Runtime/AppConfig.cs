@@ -6,7 +6,7 @@ namespace ODataProvider {
     /// connection has none of its own (sort the tables, exact table filters, parameter marker, ...).
     /// No part holds the provider definition that set them, so each option reads as its default.
     /// </summary>
-    internal static class AppConfig {
+    internal static partial class AppConfig {
         public static readonly DbOptionBuilder i = new DbOptionBuilder();
 
         public static DbOptionBuilder Instance {

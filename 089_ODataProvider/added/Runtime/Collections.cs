@@ -86,6 +86,7 @@ namespace ODataProvider {
         public T Get(int index) { return this[index]; }
         public T GetAt(int index) { return this[index]; }
         public T GetItem(int index) { return this[index]; }
+        public T GetRowAt(int index) { return this[index]; }
 
         public void C(int index, T value) { this[index] = value; }
         public void N(int index, T value) { Insert(index, value); }

@@ -6,7 +6,7 @@ using System;
 using System.Globalization;
 
 namespace ODataProvider {
-    internal class ValueConverter2 {
+    internal partial class ValueConverter2 {
         private static T Read<T>(object value, T defaultValue, Func<object, T> convert) {
             if (value == null || value is DBNull) return defaultValue;
             if (value is T) return (T)value;
@@ -38,7 +38,7 @@ namespace ODataProvider {
         public object GetValueAsObject(object value, object defaultValue) { return value == null || value is DBNull ? defaultValue : value; }
         /// <summary>The value as one of ColumnInfo's data types (decimals rounded to scale); the format is not read.</summary>
         public object GetValueAsObject(object value, int dataType, int scale, object format) {
-            return value == null || value is DBNull ? null : ConverterEngine.CultureFormatter.Convert(GetValueAsString(value, null), dataType, scale);
+            return value == null || value is DBNull ? null : (engine ?? ConverterEngine.CultureFormatter).Convert(GetValueAsString(value, null), dataType, scale);
         }
 
         public bool GetValueAsBoolean(object value, bool defaultValue) {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace ODataProvider {
     /// <summary>A map kept in key order by the comparer it is made with (function names, table names); a missing key reads as the default value.</summary>
-    public class FunctionMap<K, V> : SortedDictionary<K, V> {
+    public partial class FunctionMap<K, V> : SortedDictionary<K, V> {
         public FunctionMap() { }
 
         public FunctionMap(IComparer<K> comparer) : base(comparer) { }

@@ -643,7 +643,7 @@ namespace ODataProvider {
     }
   }
   
-  internal sealed class ValueComparer : EvdeFen.Sql.IValueComparer {
+  internal sealed partial class ValueComparer : EvdeFen.Sql.IValueComparer {
     private readonly ValueConverter2 converter;
     public ValueComparer(ConverterEngine engine) {
       converter = new ValueConverter2(engine);

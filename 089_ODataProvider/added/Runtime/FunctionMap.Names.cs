@@ -1,0 +1,17 @@
+// FunctionMap under the short names MetadataCache reads it by: VL(key), the value held (the default when
+// none), and OF(key, value), the value put in its place; Add2, IKeyedCache's put, as ComparerKeyedMap takes it.
+namespace ODataProvider {
+    public partial class FunctionMap<K, V> {
+        public V VL(K key) {
+            return Get(key);
+        }
+
+        public V OF(K key, V value) {
+            return Put(key, value);
+        }
+
+        public void Add2(K key, V value) {
+            this[key] = value;
+        }
+    }
+}
