@@ -38,5 +38,22 @@ namespace SqlFunctions
 		{
 			return text.Substring(begin);
 		}
+
+		/// <summary>A copy of count bytes of a byte array from offset (BCryptCipher halves an XTS key so).</summary>
+		public static byte[] SubArray(byte[] value, int offset, int count)
+		{
+			byte[] result = new byte[count];
+			System.Array.Copy(value, offset, result, 0, count);
+			return result;
+		}
+
+		/// <summary>The count low bytes of a value written little-endian at offset (an XTS tweak: the data unit number).</summary>
+		public static void WriteLong(long value, byte[] buffer, int offset, int count)
+		{
+			for (int index = 0; index < count; index++)
+			{
+				buffer[offset + index] = (byte)(value >> (8 * index));
+			}
+		}
 	}
 }

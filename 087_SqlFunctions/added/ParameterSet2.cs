@@ -20,5 +20,16 @@ namespace SqlFunctions
 			System.Buffer.BlockCopy(bytes, offset, data, length, count);
 			length += count;
 		}
+
+		/// <summary>The block's storage; its first GetLength() bytes are the data.</summary>
+		public byte[] GetBuffer()
+		{
+			return data;
+		}
+
+		public int GetLength()
+		{
+			return length;
+		}
 	}
 }

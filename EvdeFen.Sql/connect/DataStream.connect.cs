@@ -32,6 +32,8 @@ namespace SqlFunctions
 		// The names that the script keywords use for reading, writing and closing a stream.
 		public int O(byte[] buffer) { return this.ReadBuffer(buffer); }
 
+		public int a(byte[] buffer, int offset, int count) { return this.ReadInto(buffer, offset, count); }
+
 		public void e(byte[] buffer, int offset, int count) { this.WriteRange(buffer, offset, count); }
 
 		public void WI(byte[] buffer) { this.Write(buffer); }

@@ -8,7 +8,7 @@ namespace SqlFunctions
   /// little-endian; ReadUInt16BigEndian, ReadKind, ReadFlags, ReadTicks, ReadRatio and ReadScore
   /// decode big-endian.
   /// </summary>
-  internal abstract class LittleEndianReader : IValueReader
+  internal abstract partial class LittleEndianReader : IValueReader
   {
     /// <summary>
     /// Reads of up to this many bytes reuse one shared buffer, so an array returned by Fill is

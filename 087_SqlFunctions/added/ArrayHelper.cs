@@ -1,0 +1,20 @@
+namespace SqlFunctions
+{
+	/// <summary>Array helpers of the decoders. Written so far: the copy (overlapping ranges allowed) and the fill of a range.</summary>
+	internal static partial class ArrayHelper
+	{
+		public static void Copy(System.Array source, int sourceIndex, System.Array destination, int destinationIndex, int length)
+		{
+			System.Array.Copy(source, sourceIndex, destination, destinationIndex, length);
+		}
+	}
+
+	internal static class ArrayFiller
+	{
+		/// <summary>Sets the items from fromIndex up to toIndex (excluded) to value.</summary>
+		public static void Fill<T>(T[] array, int fromIndex, int toIndex, T value)
+		{
+			System.Array.Fill(array, value, fromIndex, toIndex - fromIndex);
+		}
+	}
+}
