@@ -33,8 +33,14 @@ namespace SqlFunctions
 		public static int CM<T>(this ItemList<T> list) { return list.ItemCount(); }
 		public static int GetCount<T>(this ItemList<T> list) { return list.ItemCount(); }
 		public static T hx<T>(this ItemList<T> list, int index) { return list.GetAt(index); }
+		public static void b<T>(this ItemList<T> list, int index, T item) { list.SetAt(index, item); }
 		public static ItemEnumerator2<T> i<T>(this ItemList<T> list) { return list.CreateEnumerator(); }
 		public static object f<T>(this ItemList<T> list, Type type) { return list.ToTypedArray(type); }
+		public static T[] ToArray<T>(this ItemList<T> list, Type type) { return list.ToTypedArray(type); }
+
+		/// <summary>The script engine's item and variable tables: a put (a) and a get (f) by name.</summary>
+		public static object a(this SynchronizedHashtable table, object key, object value) { return table.Put(key, value); }
+		public static object f(this SynchronizedHashtable table, object key) { return table.GetValue(key); }
 
 		public static bool lA(this ItemEnumerator e) { return e.HasMore(); }
 		public static object lV(this ItemEnumerator e) { return e.Read(); }
@@ -43,6 +49,7 @@ namespace SqlFunctions
 
 		public static void P(this JsonNode4 node, string indent, TextBuilder builder, bool pretty) { node.WriteTo(indent, builder, pretty); }
 
+		public static TValue hM<TKey, TValue>(this FunctionTable<TKey, TValue> table, TKey key) { return table.GetValue(key); }
 		public static void Jy<TKey, TValue>(this FunctionTable<TKey, TValue> table, TKey key, TValue value) { table.AddOrReplace(key, value); }
 	}
 }

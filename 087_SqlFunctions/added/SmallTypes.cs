@@ -37,9 +37,40 @@ namespace SqlFunctions
 	/// <summary>A failure of a statement on the server, with its code (retried by SqlWriteCommand, recorded by the executor).</summary>
 	internal class ExecutionError : ProviderException
 	{
+		private string path = "";
+		private string value = "";
+		private int maxRetries = -1;
+		private int waitMillis = -1;
+		private string matchMode = "EQUALS";
+
 		public ExecutionError(string code, string message) : base(code, message)
 		{
 		}
+
+		/// <summary>A retry rule of the connection settings (ErrorRetryPath, ErrorRetryValue, ...): the error it matches
+		/// and how the request is retried.</summary>
+		public ExecutionError(string code) : this(code, "")
+		{
+		}
+
+		/// <summary>The path of the error field in the answer (T) and the value that it must hold (e).</summary>
+		public void T(string errorPath) { this.path = errorPath; }
+
+		public void e(string errorValue) { this.value = errorValue; }
+
+		/// <summary>The retries allowed for this error, -1 when not set.</summary>
+		public void O(int retries) { this.maxRetries = retries; }
+
+		/// <summary>The wait before a retry in milliseconds (v sets, a reads): -1 when not set, then the retrying command
+		/// doubles its own wait.</summary>
+		public void v(int millis) { this.waitMillis = millis; }
+
+		public int a() { return this.waitMillis; }
+
+		/// <summary>How the value is matched: EQUALS or CONTAINS.</summary>
+		public void n(string mode) { this.matchMode = mode; }
+
+		public string n() { return this.matchMode; }
 	}
 
 	/// <summary>An HTTP or socket failure with its status code (i()): 301, 504, the WinSock codes of a broken connection.</summary>

@@ -257,12 +257,20 @@ namespace EvdeFen.Sql
 	/// <summary>MERGE INTO table USING source ON condition: updates matched rows and inserts the others.</summary>
 	public class SqlMergeStatement : SqlStatement
 	{
+		private SqlTable sourceTable;
+
 		public SqlMergeStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
+
+		/// <summary>The table or query after USING (null while none is given: the parser reads no MERGE yet).</summary>
+		public SqlTable GetSourceTable() { return sourceTable; }
+
+		public void SetSourceTable(SqlTable table) { sourceTable = table; }
 
 		public override object Clone()
 		{
 			SqlMergeStatement s = new SqlMergeStatement(dialectProcessor);
 			s.Copy(this);
+			s.sourceTable = sourceTable;
 			return s;
 		}
 	}

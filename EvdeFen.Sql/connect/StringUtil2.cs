@@ -449,5 +449,78 @@ namespace SqlFunctions
 				System.Threading.Monitor.Wait(o, milliseconds);
 			}
 		}
+	
+		/// <summary>Whether the array holds the value, case ignored (OAuthManager tests a grant type against the names it knows).</summary>
+		public static bool ContainsIgnoreCase(string[] array, string value)
+		{
+			if (array == null || value == null)
+			{
+				return false;
+			}
+			foreach (string item in array)
+			{
+				if (string.Equals(item, value, StringComparison.OrdinalIgnoreCase))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>The value, or the default when it is null or empty (an encoding name, UTF-8 when none is given).</summary>
+		public static string DefaultIfEmpty(string value, string defaultValue)
+		{
+			return string.IsNullOrEmpty(value) ? defaultValue : value;
+		}
+
+		/// <summary>The value, or the other when it is null (a table's owner, else the schema asked for).</summary>
+		public static string Coalesce(string value, string other)
+		{
+			return value ?? other;
+		}
+
+		public static bool Contains(string text, string part, bool ignoreCase)
+		{
+			return text != null && part != null && text.IndexOf(part, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0;
+		}
+
+		public static bool EndsWith(string text, string suffix, bool ignoreCase)
+		{
+			return text != null && suffix != null && text.EndsWith(suffix, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+		}
+
+		public static bool IsNullOrWhitespace(string text)
+		{
+			return string.IsNullOrWhiteSpace(text);
+		}
+
+		/// <summary>Whether the text is a non-empty run of digits (a JSON path's array index, as against a name in brackets).</summary>
+		public static bool IsNumeric(string text)
+		{
+			if (string.IsNullOrEmpty(text))
+			{
+				return false;
+			}
+			foreach (char c in text)
+			{
+				if (c < '0' || c > '9')
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		/// <summary>Every match of the regular expression replaced (a column name's '#' by '_').</summary>
+		public static string ReplaceAll(string text, string pattern, string replacement)
+		{
+			return System.Text.RegularExpressions.Regex.Replace(text, pattern, replacement);
+		}
+
+		/// <summary>The folder for temporary files (the binlog files that the server's dump writes).</summary>
+		public static string GetTempFolder()
+		{
+			return System.IO.Path.GetTempPath();
+		}
 	}
 }

@@ -14,6 +14,8 @@ namespace SqlFunctions
 
 		public T Y(int index) { return this.GetItem(index); }
 
+		public void n(int index, T item) { this.SetItem(index, item); }
+
 		public bool m(string name) { return this.ContainsName(name); }
 
 		public T X(string name) { return this.GetItemByName(name); }

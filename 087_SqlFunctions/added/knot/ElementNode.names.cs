@@ -28,5 +28,9 @@ namespace SqlFunctions
 		public string n() { return this.GetRawName(); }
 		public ElementNode GetChild(int index) { return this.GetChildAt(index); }
 		public void AddChild(ElementNode child) { this.AppendChild(child); }
+
+		/// <summary>A child that a keyword takes as one of its sections (else, catch, first, last): out of the node's
+		/// children, or kept out of them when it is appended later.</summary>
+		public void i(ElementNode child) { this.RemoveChild(child); }
 	}
 }

@@ -73,6 +73,8 @@ namespace SqlFunctions
 		/// <summary>The attribute's value and name under the names that the keywords and feed parsers use.</summary>
 		public string k() { return this.GetValue(); }
 
+		public string f() { return this.GetName(); }
+
 		internal string G { get { return this.name; } }
 
 		internal string ebq { get { return this.value; } }
@@ -153,5 +155,19 @@ namespace SqlFunctions
 	{
 		/// <summary>The number of rows in the set (its size; IsEmpty tests it for 0).</summary>
 		public int GetRowCount() { return this.GetSize(); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The mark stack of XPathBuilder (IntStack3 of SqlFunctions.9.cs): f(value) pushes, f() pops, P() is empty,
+	/// O() clears, d() counts.</summary>
+	internal static class IntStackNames
+	{
+		public static void f(this IntStack3 stack, int value) { stack.Push(value); }
+		public static int f(this IntStack3 stack) { return stack.Pop(); }
+		public static bool P(this IntStack3 stack) { return stack.IsEmpty(); }
+		public static void O(this IntStack3 stack) { stack.Clear(); }
+		public static int d(this IntStack3 stack) { return stack.GetCount(); }
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using EvdeFen.Sql;
+using StatementType = EvdeFen.Sql.StatementType;
 namespace SqlFunctions {
     /// <summary>
     /// Copies every row of a result set into a cache table through one prepared insert statement.

@@ -42,7 +42,7 @@ namespace SqlFunctions
                 // so that the column part is wrapped as COLUMN (...). Example: "ALTER TABLE t ADD
                 // c INT" becomes "ALTER TABLE t ADD COLUMN (c INT)". An ADD at position 0 is not
                 // rewritten.
-                if (alterTable.GetAlterTableAction().GetAlterOption() == 0)
+                if (((AlterTableAction)alterTable.GetAlterTableAction()).GetAlterOption() == 0)
                 {
                     string text = alterTable.ToString();
                     string upperText = text.ToUpper();

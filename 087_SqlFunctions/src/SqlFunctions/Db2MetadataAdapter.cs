@@ -3,6 +3,7 @@ using System.Data;
 using System.Reflection;
 using System.Text;
 using EvdeFen.Sql;
+using StatementType = EvdeFen.Sql.StatementType;
 
 namespace SqlFunctions {
     internal partial class Db2MetadataAdapter : RealDbDataAccessBase {

@@ -94,7 +94,7 @@ namespace SqlFunctions {
 		public override string BuildStatementText(SqlStatement q) {
 			if (q is SqlAlterTableStatement) {
 				SqlAlterTableStatement q2 = (SqlAlterTableStatement) q;
-				if (q2.GetAlterTableAction().GetAlterOption() == SqlAlterOptions.RENAME_TABLE) {
+				if (((AlterTableAction)q2.GetAlterTableAction()).GetAlterOption() == SqlAlterOptions.RENAME_TABLE) {
 					SqlTable r = q2.GetTable();
 					SqlTable r2 = ((ReNameTableAction) q2.GetAlterTableAction()).GetNameToTable();
 					// A rename target given without catalog and schema inherits them from the

@@ -1060,7 +1060,7 @@ namespace SqlFunctions {
 				break;
 			}
 			// For DROP COLUMN, only the column names are meant to be passed.
-			AddColumnDefinitions(parametersOp, alterTableAction.GetColumnDefinitions(), alterTable.GetAlterTableAction().GetAlterOption() == SqlAlterOptions.DROP_COLUMN);
+			AddColumnDefinitions(parametersOp, alterTableAction.GetColumnDefinitions(), ((AlterTableAction)alterTable.GetAlterTableAction()).GetAlterOption() == SqlAlterOptions.DROP_COLUMN);
 			bool flag = false;
 			if (connection.IsFeatureEnabled("alter")) {
 				flag = true;
