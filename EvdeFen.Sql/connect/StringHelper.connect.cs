@@ -7,5 +7,11 @@ namespace SqlFunctions
 		{
 			return e(s, start, end);
 		}
+
+		/// <summary>The parts of a text between the separators (a header's words, a path's steps, a list of methods).</summary>
+		internal static string[] j(string s, string separator)
+		{
+			return s.Split(separator);
+		}
 	}
 }

@@ -522,5 +522,17 @@ namespace SqlFunctions
 		{
 			return System.IO.Path.GetTempPath();
 		}
+	
+		/// <summary>Whether the text ends with the suffix (a file's extension, a cache key's table part), case ignored or not.</summary>
+		public static bool k(string text, string suffix, bool ignoreCase)
+		{
+			return EndsWith(text, suffix, ignoreCase);
+		}
+
+		/// <summary>A message or statement with its one argument in place of {0}.</summary>
+		public static string Qc(string format, object argument)
+		{
+			return string.Format(format, argument);
+		}
 	}
 }

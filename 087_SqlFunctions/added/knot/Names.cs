@@ -171,3 +171,12 @@ namespace SqlFunctions
 		public static int d(this IntStack3 stack) { return stack.GetCount(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The request context of a script operation (OperationContext.GetContext) under the name its callers use.</summary>
+	internal static class OperationContextNames
+	{
+		public static RequestContext n(this OperationContext context) { return context.GetContext(); }
+	}
+}

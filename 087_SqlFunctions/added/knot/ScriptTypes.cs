@@ -122,3 +122,39 @@ namespace SqlFunctions
 		STRING = System.Data.DbType.String
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The engine type codes (System.Data.DbType values, as DataType above) under the SQL type names that the
+	/// metadata functions switch on (MDTable's _EF_DATA_TYPE_).</summary>
+	internal enum SourceDataTypes
+	{
+		BigInt = System.Data.DbType.Int64,
+		Binary = System.Data.DbType.Binary,
+		Boolean = System.Data.DbType.Boolean,
+		TinyInt = System.Data.DbType.Byte,
+		Date = System.Data.DbType.Date,
+		Decimal = System.Data.DbType.Decimal,
+		Double = System.Data.DbType.Double,
+		Int = System.Data.DbType.Int32,
+		Float = System.Data.DbType.Single,
+		SmallInt = System.Data.DbType.Int16,
+		Time = System.Data.DbType.Time,
+		DateTime = System.Data.DbType.DateTime,
+		VarChar = System.Data.DbType.String,
+		Guid = System.Data.DbType.Guid
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The value that stands for SQL NULL in the rows that the batch, cache and statement code fill and read back
+	/// (j; Value is the same marker, compared by reference). Its other short names (a, s, elj, elk) are not settled by their
+	/// callers and are not written.</summary>
+	internal static partial class NullMarker
+	{
+		public static readonly object j = new object();
+
+		public static object Value { get { return j; } }
+	}
+}

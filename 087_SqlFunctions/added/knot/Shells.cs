@@ -240,10 +240,6 @@ namespace SqlFunctions
 		public int D { get { return this.Major; } }
 	}
 
-	internal class HttpContext
-	{
-	}
-
 	/// <summary>The cancellation of a running script operation, set when the iteration over its rows stops.</summary>
 	internal class CancelSignal
 	{
