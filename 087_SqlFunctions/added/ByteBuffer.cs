@@ -18,6 +18,14 @@ namespace SqlFunctions
 			return length;
 		}
 
+		/// <summary>A copy of the bytes held (a key component as the RSA parameters take it).</summary>
+		public byte[] e()
+		{
+			byte[] bytes = new byte[length];
+			Buffer.BlockCopy(data, 0, bytes, 0, length);
+			return bytes;
+		}
+
 		public string GetString()
 		{
 			return Encoding.UTF8.GetString(data, 0, length);

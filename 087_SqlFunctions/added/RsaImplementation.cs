@@ -1,0 +1,80 @@
+using System.Security.Cryptography;
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// The RSA algorithm that the crypto layer creates for "rsa" (RsaEngine casts it back): .NET's RSA, with the key import
+	/// (ImportKey) and the signature of a digest (SignHash: PKCS#1 v1.5, or PSS with MGF1 over the digest's own hash and a
+	/// salt as long as the digest, the only PSS form .NET gives; another MGF1 hash or salt length is refused).
+	/// </summary>
+	internal sealed class RsaImplementation : RSA
+	{
+		private readonly RSA inner = RSA.Create();
+
+		public RsaImplementation()
+		{
+			this.KeySizeValue = this.inner.KeySize;
+			this.LegalKeySizesValue = this.inner.LegalKeySizes;
+		}
+
+		public void ImportKey(RSAParameters parameters)
+		{
+			this.ImportParameters(parameters);
+		}
+
+		public byte[] SignHash(byte[] hash, string hashName, bool usePss, string mgfHashName, int saltLength)
+		{
+			HashAlgorithmName name = ToHashName(hashName);
+			if (usePss && (ToHashName(mgfHashName) != name || (saltLength >= 0 && saltLength != hash.Length)))
+			{
+				throw new AlgorithmException("RSA-PSS is supported with MGF1 over the signature's hash and a salt as long as the digest only.");
+			}
+			return this.inner.SignHash(hash, name, usePss ? RSASignaturePadding.Pss : RSASignaturePadding.Pkcs1);
+		}
+
+		private static HashAlgorithmName ToHashName(string hashName)
+		{
+			return new HashAlgorithmName((hashName ?? "").Replace("-", "").ToUpperInvariant());
+		}
+
+		public override RSAParameters ExportParameters(bool includePrivateParameters)
+		{
+			return this.inner.ExportParameters(includePrivateParameters);
+		}
+
+		public override void ImportParameters(RSAParameters parameters)
+		{
+			this.inner.ImportParameters(parameters);
+			this.KeySizeValue = this.inner.KeySize;
+		}
+
+		public override byte[] SignHash(byte[] hash, HashAlgorithmName hashAlgorithm, RSASignaturePadding padding)
+		{
+			return this.inner.SignHash(hash, hashAlgorithm, padding);
+		}
+
+		public override bool VerifyHash(byte[] hash, byte[] signature, HashAlgorithmName hashAlgorithm, RSASignaturePadding padding)
+		{
+			return this.inner.VerifyHash(hash, signature, hashAlgorithm, padding);
+		}
+
+		public override byte[] Encrypt(byte[] data, RSAEncryptionPadding padding)
+		{
+			return this.inner.Encrypt(data, padding);
+		}
+
+		public override byte[] Decrypt(byte[] data, RSAEncryptionPadding padding)
+		{
+			return this.inner.Decrypt(data, padding);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				this.inner.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+	}
+}
