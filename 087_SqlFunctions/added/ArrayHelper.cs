@@ -7,6 +7,12 @@ namespace SqlFunctions
 		{
 			System.Array.Copy(source, sourceIndex, destination, destinationIndex, length);
 		}
+
+		/// <summary>The copy under the name that the TLS layer calls.</summary>
+		public static void b(System.Array source, int sourceIndex, System.Array destination, int destinationIndex, int length)
+		{
+			System.Array.Copy(source, sourceIndex, destination, destinationIndex, length);
+		}
 	}
 
 	internal static class ArrayFiller

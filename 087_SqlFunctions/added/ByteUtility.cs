@@ -55,5 +55,17 @@ namespace SqlFunctions
 				buffer[offset + index] = (byte)(value >> (8 * index));
 			}
 		}
+	
+		/// <summary>Whether two texts are equal, case ignored (HTTP schemes and header values, HTML element names, TLS scheme names).</summary>
+		public static bool QK(string a, string b)
+		{
+			return string.Equals(a, b, System.StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>The bytes of a text in the default encoding, UTF-8 (vL gives ASCII, Qm a named encoding).</summary>
+		public static byte[] vf(string text)
+		{
+			return System.Text.Encoding.UTF8.GetBytes(text);
+		}
 	}
 }

@@ -50,3 +50,20 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The wildcard match under the name that the TLS layer calls to match a host name with a certificate's name
+	/// (the name lowered, the host name as given: DNS names match case ignored, as the third argument asks).</summary>
+	internal static class Jqg
+	{
+		public static bool v(string text, string pattern, bool ignoreCase)
+		{
+			if (ignoreCase && text != null && pattern != null)
+			{
+				return GlobMatcher.d(text.ToLowerInvariant(), pattern.ToLowerInvariant());
+			}
+			return GlobMatcher.d(text, pattern);
+		}
+	}
+}
