@@ -116,4 +116,27 @@ namespace DataAccess
 	{
 		void WriteBlock(char[] buffer, int offset, int count);
 	}
+
+	internal interface IStringResolver
+	{
+		string ResolveString(string key, string defaultValue);
+	}
+
+	internal interface IKeyNameProvider
+	{
+		ItemList2<string> GetKeyNames();
+		string GetKeyName(string key);
+	}
+
+	internal interface IColumnDescriptor
+	{
+		string GetColumnName();
+		ProviderHelpers.DataKind GetColumnType();
+		EvdeFen.Sql.ColumnInfo GetColumnInfo();
+		ItemList2<string> GetColumnValues();
+		void SetColumnName(string name);
+		void SetColumnType(ProviderHelpers.DataKind kind);
+		void SetColumnInfo(EvdeFen.Sql.ColumnInfo column);
+		void SetColumnValues(ItemList2<string> values);
+	}
 }

@@ -60,6 +60,12 @@ namespace DataAccess
 		public int GetMinute() { return value.Minute; }
 		public int GetSecond() { return value.Second; }
 		public int GetMillisecond() { return value.Millisecond; }
+		/// <summary>The zone offset in seconds: a local time's offset from UTC, none for a UTC or unlabelled time.</summary>
+		public int GetZoneOffsetSeconds() { return value.Kind == DateTimeKind.Local ? (int) TimeZoneInfo.Local.GetUtcOffset(value).TotalSeconds : 0; }
+		/// <summary>The day of the week, Sunday 0 to Saturday 6 (DAYNAME turns Sunday's 0 into its last index).</summary>
+		public int iY() { return (int) value.DayOfWeek; }
+		/// <summary>The day of the year, from 1.</summary>
+		public int ic() { return value.DayOfYear; }
 		public int iH() { return value.Hour; }
 		public int iP() { return value.Minute; }
 		public int im() { return value.Second; }

@@ -12,6 +12,9 @@ namespace DataAccess
 		/// <summary>The message of an error ("" for none).</summary>
 		public static string GetMessage(Exception a) { return sw(a); }
 		public static string GetErrorMessage(Exception a) { return sw(a); }
+		/// <summary>The details kept with a provider error raised over another error: its message (090's twin, StringUtil2.GetExceptionDetails).</summary>
+		public static string GetExceptionDetails(Exception a) { return sw(a); }
+		public static bool FileExists(string a) { return !string.IsNullOrEmpty(a) && File.Exists(a); }
 
 		/// <summary>The error with its type, message and stack trace.</summary>
 		public static string ExceptionToString(Exception a) { return a == null ? "" : a.ToString(); }

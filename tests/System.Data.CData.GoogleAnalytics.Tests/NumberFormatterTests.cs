@@ -1,0 +1,49 @@
+using DataAccess;
+using Xunit;
+
+namespace System.Data.CData.GoogleAnalytics.Tests
+{
+	/// <summary>The script's decimal formatters over BigNumber (DecimalHelper) and the date-part formatters.</summary>
+	public class NumberFormatterTests
+	{
+		[Fact]
+		public void CeilingRoundsTowardPositiveInfinity()
+		{
+			Assert.Equal("3", new Ceiling2().Invoke("2.1", new string[0]));
+			Assert.Equal("-2", new Ceiling2().Invoke("-2.1", new string[0]));
+		}
+
+		[Fact]
+		public void TheArrayAverageIsExactAndDropsTrailingZeros()
+		{
+			Assert.Equal("2.5", new ArrayAverage().Invoke(new[] { "1.50", "3.5" }, null));
+			Assert.Equal("0." + new string('3', 32), new ArrayAverage().Invoke(new[] { "1", "0", "0" }, null));
+		}
+
+		[Fact]
+		public void AddCountsAnEmptyValueAsZeroAndReadsExponents()
+		{
+			Assert.Equal("1", new Add2().Invoke("", null));
+			Assert.Equal("102.5", new Add2().Invoke("1E+2", new[] { "2.5" }));
+		}
+
+		[Fact]
+		public void TheModeIsTheMostFrequentValueByIndex()
+		{
+			Assert.Equal("3", new ArrayMode().Invoke(new[] { "1", "2", "2", "3", "3" }, new[] { "2" }));
+		}
+
+		[Fact]
+		public void TextThatIsNoNumberIsAnError()
+		{
+			Assert.Throws<TimeParseException>(() => DecimalHelper.ParseDecimal("abc", BigNumber.Zero));
+		}
+
+		[Fact]
+		public void DayNameAndDayOfYearReadTheDate()
+		{
+			Assert.Equal("Sunday", new DayOfWeekName().Evaluate("2026-12-13", new[] { "yyyy-MM-dd" }));
+			Assert.Equal("347", new DayOfYear().Evaluate("2026-12-13", new[] { "yyyy-MM-dd" }));
+		}
+	}
+}
