@@ -5,8 +5,15 @@ using MyException.FW.Classe;
 using MyException.FW.Interface;
 using MyKernel.BI.Service.Requeteur;
 using MyKernel.BI.Service.Requeteur.Interface;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Execution.Classe;
+using MyKernel.BI.Execution.Interface;
+using MyKernel.BI.Moteur.MyEnum;
+using RequeteurSQL = MyKernel.BI.Service.Requeteur.RequeteurSQL;
 
-internal sealed class SourceQueryRunner : ITimestamped
+internal sealed partial class SourceQueryRunner : ITimestamped
 {
     private readonly Modele modele;
     private readonly IReadOnlyList<Champ> champsDestination;
@@ -31,9 +38,9 @@ internal sealed class SourceQueryRunner : ITimestamped
         filtreWhere = modele.FiltreWhere;
         filtreHaving = modele.FiltreHaving;
         // Only InsertOnly and UpdateInsert build an insertion filter; otherwise it stays null.
-        if( ( modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.InsertOnly || modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.UpdateInsert ) )
+        if( ( modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.MiseAJourLigneInsertion || modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.InsertUpdate ) )
         {
-            filtreGroupeInsertion = new FiltreGroupe( "" );
+            filtreGroupeInsertion = new FiltreGroupe( "", null );
             modele.RemplirFiltreWherePourSelect( (FiltreGroupe)filtreGroupeInsertion, null, null, true, false );
         }
 
@@ -125,6 +132,7 @@ internal sealed class SourceQueryRunner : ITimestamped
     /// </summary>
     private async Task<IRetourAvecErreur> TesterConnexion( IdentifiantConnexion identifiantConnexion, IReadOnlyBaseDeDonnee baseDeDonnee )
     {
+#if REQUETEUR_HELPER
         if( modele.IsFichier )
         {
             var modeleFichier = (ModeleFichier)modele;
@@ -153,8 +161,9 @@ internal sealed class SourceQueryRunner : ITimestamped
 
             return await requeteur.TesterConnexion();
         }
+#endif
 
-        var connexion = modele.GetConnexionBaseDeDonneeModele( EnumTypeExecution.VisuEtExecution );
+        var connexion = modele.GetConnexionBaseDeDonneeModele( EnumTypeExecution.ETL );
         var connecteur = FabriqueConnecteur.GetConnecteur( new ParametresConnexion( connexion.ConnexionType, connexion.TimeOut )
             , baseDeDonnee.ReadOnlyParametre, baseDeDonnee.Nom );
         return RequeteurSQL.TesterConnexion( connexion.ConnexionType, connecteur );

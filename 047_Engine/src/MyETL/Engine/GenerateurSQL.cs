@@ -1,4 +1,15 @@
 using MyKernel.Engine.Moteur.Helper;
+using MyException.FW.Classe;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Execution.Interface;
+using MyKernel.BI.Moteur;
+using MyKernel.BI.Moteur.Classe;
+using MyKernel.BI.Moteur.MyEnum;
+using MyTranslation.FW;
+using MyKernel.BI.Execution.Helper;
+using MyKernel.Engine.Moteur.Classe;
 
 namespace MyETL.Engine;
 
@@ -12,12 +23,12 @@ public static class GenerateurSQL
         // and the blob flag are then ignored.
         if( !modele.IsTexteSQLDynamique ) return RetourAvecErreurHelper.Create( modele.TexteSQL );
 
-        var champsList = champs.Select( x => x.ToChamp() ).ToList();
+        var champsList = champs.Select( x => x.FormuleBI ).ToList();
         if( isGenererFormulesChampEtFiltres )
         {
             // Formulas and filters must be generated before variable values are collected, since
             // the collectors read what this step produces.
-            var retour = modele.GenererFormuleChampsEtFiltre( champsList, EnumTypeExecution.VisuEtExecution );
+            var retour = ExecutionHelper.GenererFormuleChampsEtFiltre( modele, champsList, EnumTypeExecution.ETL );
             if( !retour.IsOperationReussie )
                 return new RetourAvecErreur<string>( retour );
 
@@ -30,7 +41,7 @@ public static class GenerateurSQL
         }
 
         var preparationMoteur = new PreparationMoteurSQL( isMasquerValeurBlob );
-        PreparateurMoteurSQL.PreparerGenererListeEnregistrementSource( preparationMoteur, modele, modele, champs, groupeWhere, modele.FiltreHaving, true, EnumTypeExecution.VisuEtExecution );
+        PreparateurMoteurSQL.PreparerGenererListeEnregistrementSource( preparationMoteur, modele, modele, champs, groupeWhere, modele.FiltreHaving, true, EnumTypeExecution.ETL );
         // An empty table or select list would give SQL with no FROM or no columns, so it is
         // reported as an error instead of generated.
         if( preparationMoteur.Tables.Count == 0 )
@@ -38,16 +49,20 @@ public static class GenerateurSQL
         if( preparationMoteur.ChampDansSelect.Count == 0 )
             return new RetourAvecErreur<string>( Traduction.rs_ErreurLorsGenerationRequeteSQL, Traduction.rs_AucunChampPourSelectDansPreparation );
 
+#if MOTEUR_SQL
         var moteurSQl = new MoteurSQL( preparationMoteur, connexion, baseDeDonnee, groupeWhere
-            , modele.FiltreHaving, EnumTypeExecution.VisuEtExecution );
+            , modele.FiltreHaving, EnumTypeExecution.ETL );
         // The second flag is true only in UpdateInsert mode; the last argument is always true
         // here.
-        return moteurSQl.GenererSQL( modele.IsDistinct, modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.UpdateInsert, true );
+        return moteurSQl.GenererSQL( modele.IsDistinct, modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.InsertUpdate, true );
+#else
+        return new RetourAvecErreur<string>( Traduction.rs_ErreurLorsGenerationRequeteSQL, false, null, null );
+#endif
     }
     
     public static RetourAvecErreur<string> GetRequeteSQL( ModeleConso modeleConso, TableDW table )
     {
-        var retourPreparation = PreparateurMoteurSQL.PreparerGenererListeEnregistrementConso( modeleConso, table, EnumTypeExecution.VisuEtExecution );
+        var retourPreparation = PreparateurMoteurSQL.PreparerGenererListeEnregistrementConso( modeleConso, table, EnumTypeExecution.ETL );
         if( !retourPreparation.TryGetRetour( out var preparation ) ) return retourPreparation.ToRetour<string>();
 
         var modeleSource = table.ModeleSource;
@@ -84,10 +99,14 @@ public static class GenerateurSQL
         if( preparation.ChampDansSelect.Count == 0 )
             return new RetourAvecErreur<string>( Traduction.rs_ErreurLorsGenerationRequeteSQL, Traduction.rs_AucunChampPourSelectDansPreparation );
 
+#if MOTEUR_SQL
         var moteurSQl = new MoteurSQL( preparation, connexionSource, baseDeDonneesSource, filtreWhere
-            , filtreHaving, EnumTypeExecution.VisuEtExecution );
+            , filtreHaving, EnumTypeExecution.ETL );
 
         return moteurSQl.GenererSQL( modelePourGeneration.IsDistinct,
-            modelePourGeneration.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.UpdateInsert, true );
+            modelePourGeneration.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.InsertUpdate, true );
+#else
+        return new RetourAvecErreur<string>( Traduction.rs_ErreurLorsGenerationRequeteSQL, false, null, null );
+#endif
     }
 }

@@ -31,7 +31,7 @@ public static partial class GenerateurListeEnregistrementETL
     IFiltreGroupeExecution                             filtreGroupeHaving,
     ConfigurationServeur                               configuration)
   {
-    EnumTypeExecution typeExecutionSource = EnumTypeExecution.None;
+    EnumTypeExecution typeExecutionSource = EnumTypeExecution.ETL;
     var preparationSource = new PreparationMoteurSQL(false);
     PreparateurMoteurSQL.PreparerGenererListeEnregistrementSource(preparationSource, modeleSource, modeleSource, champUtilisesPourRequete, filtreSource, filtreGroupeHaving, true, typeExecutionSource);
 
@@ -55,11 +55,12 @@ public static partial class GenerateurListeEnregistrementETL
       false,
       true,
       true,
-      () => Ressources.ErreurETLGenerateurSourceBaseDeDonnee_Load,
+      () => false,
       timeout,
       TypeExecutionHelper.IsArreterSelectSiErreur(typeExecutionSource));
   }
 
+#if MODELE_CONSO_DELTA_CAPTURE
   /// <summary>
   /// Builds the consolidated records: one list per prepared source, assembled and calculated into
   /// the destination fields; when isRecupererQuePk is set, only the foreign-key columns are kept.
@@ -260,4 +261,5 @@ public static partial class GenerateurListeEnregistrementETL
 
     return RetourAvecErreurHelper.Create(deltaCapture.ComparerEnregistrementSourceEntrepot(raiseOnErreurQualite, resultListEnregistrementSource.Retour));
   }
+#endif
 }
