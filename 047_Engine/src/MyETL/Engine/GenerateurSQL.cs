@@ -49,15 +49,11 @@ public static class GenerateurSQL
         if( preparationMoteur.ChampDansSelect.Count == 0 )
             return new RetourAvecErreur<string>( Traduction.rs_ErreurLorsGenerationRequeteSQL, Traduction.rs_AucunChampPourSelectDansPreparation );
 
-#if MOTEUR_SQL
         var moteurSQl = new MoteurSQL( preparationMoteur, connexion, baseDeDonnee, groupeWhere
             , modele.FiltreHaving, EnumTypeExecution.ETL );
         // The second flag is true only in UpdateInsert mode; the last argument is always true
         // here.
         return moteurSQl.GenererSQL( modele.IsDistinct, modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.InsertUpdate, true );
-#else
-        return new RetourAvecErreur<string>( Traduction.rs_ErreurLorsGenerationRequeteSQL, false, null, null );
-#endif
     }
     
     public static RetourAvecErreur<string> GetRequeteSQL( ModeleConso modeleConso, TableDW table )
@@ -99,14 +95,10 @@ public static class GenerateurSQL
         if( preparation.ChampDansSelect.Count == 0 )
             return new RetourAvecErreur<string>( Traduction.rs_ErreurLorsGenerationRequeteSQL, Traduction.rs_AucunChampPourSelectDansPreparation );
 
-#if MOTEUR_SQL
         var moteurSQl = new MoteurSQL( preparation, connexionSource, baseDeDonneesSource, filtreWhere
             , filtreHaving, EnumTypeExecution.ETL );
 
         return moteurSQl.GenererSQL( modelePourGeneration.IsDistinct,
             modelePourGeneration.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.InsertUpdate, true );
-#else
-        return new RetourAvecErreur<string>( Traduction.rs_ErreurLorsGenerationRequeteSQL, false, null, null );
-#endif
     }
 }
