@@ -1,7 +1,10 @@
 using Microsoft.Data.Sqlite;
+using MyDatabase.Data.Config;
+using MyDatabase.Interface.MyEnum;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Execution.Interface;
@@ -17,13 +20,46 @@ public class InsertionETLTests : IDisposable
 {
     private readonly string _Dossier = Directory.CreateTempSubdirectory("etl-run-").FullName;
 
+    static InsertionETLTests()
+    {
+        // The connectors of 043, as the start registers them.
+        MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
+    }
+
     public void Dispose()
     {
         SqliteConnection.ClearAllPools();
         Directory.Delete(_Dossier, true);
     }
 
-    /// <summary>The model's source for the run: the rows of a SQLite table, read when the run asks for them, typed as its fields.</summary>
+    /// <summary>
+    /// The model of a run over the SQLite table Client: its fields are the table's columns, calculated in SQL (their
+    /// formulas interpreted by the kernel over the model), on a connection to the file.
+    /// </summary>
+    private static Modele Modele(string fichier)
+    {
+        BaseDeDonnee baseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion("source", EnumConnexion.SQLite);
+        baseDeDonnee.Parametre[Constantes.Fichier] = fichier;
+        baseDeDonnee.Parametre[Constantes.Mdp] = string.Empty;
+        var connexion = new ConnexionBaseDeDonnee("Source", null) { ConnexionType = EnumConnexion.SQLite };
+        connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimTableG] = connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimChampG] = "\"";
+        connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimTableD] = connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimChampD] = "\"";
+        connexion.BaseDeDonnees.Add(baseDeDonnee);
+
+        var modele = new Modele { Parent = connexion };
+        Table client = modele.CreerTable(false, "Client", modele.Identifiant, true, "Client");
+        foreach (Champ champ in Champs())
+        {
+            client.Champs.Add(new Champ("t" + champ.Identifiant, champ.Nom, champ.Nom, null, client) { Type = champ.Type });
+            var destination = new Champ(champ.Identifiant, champ.Nom, champ.Nom, null, modele) { Type = champ.Type, Calcul = EnumCalcul.SQL };
+            destination.TexteFormule.SetTexteOrigine("[t" + champ.Identifiant + "]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            destination.FormuleTelbeZa = MyKernel.BI.Execution.Interpreteur.Interpreter(destination.TexteFormule, true, new ContainerGenerateurIdentifiantChamp(modele), null, null, null, null).Retour;
+            modele.ChampDestinations.Add(destination);
+        }
+        return modele;
+    }
+
+    /// <summary>A source for the run: the rows of a SQLite table, read when the run asks for them, typed as its fields.</summary>
     private sealed class SourceTable : ITimestamped
     {
         private readonly string _Fichier;
@@ -97,25 +133,28 @@ public class InsertionETLTests : IDisposable
     private FileTableWriter Destination(string chemin, bool isErreurToleree) =>
         new(chemin, true, ";", "\"", new OptionRegionale(), Champs(), false, null, false, isErreurToleree, Path.Combine(_Dossier, "tmp"));
 
-    private static CompteurContainer Lancer(ITimestamped source, IDatawarehouseWriter destination, EnumModeInsertion mode)
+    private static CompteurContainer Lancer(ITimestamped source, IDatawarehouseWriter destination, EnumModeInsertion mode, ConnexionBase connexion = null)
     {
         var compteurs = new CompteurContainer();
         var run = new DatabaseIterators(source, destination, mode, compteurs);
-        // A source that is not a database (no connection): read once, written into the destination.
-        return run.InsertConnectionAsync(string.Empty, false, null, null, null).GetAwaiter().GetResult();
+        // Without a connection, a source that is not a database: read once, written into the destination; with a
+        // database connection, each of its databases tested, read and written.
+        return run.InsertConnectionAsync(string.Empty, false, connexion, null, null).GetAwaiter().GetResult();
     }
 
     [Fact]
     public void UnRunDeplaceLesLignesDeLaSourceDansSaDestination()
     {
-        var source = new SourceTable(Source("(1, 'Durand', 'Lyon'), (2, 'Martin', NULL)"), "SELECT Id, Nom, Ville FROM Client ORDER BY Id");
+        Modele modele = Modele(Source("(1, 'Durand', 'Lyon'), (2, 'Martin', NULL)"));
+        // The model's reader of the run, over the ETL's SQL reader.
+        var source = new SourceQueryRunner(modele, null, 0, false);
         string chemin = Path.Combine(_Dossier, "Client.csv");
         File.WriteAllLines(chemin, new[] { "Id;Nom;Ville", "9;\"Ancien\";\"Paris\"" });
 
         CompteurContainer bilan;
         using (var destination = Destination(chemin, false))
         {
-            bilan = Lancer(source, destination, EnumModeInsertion.SuppressionTable);
+            bilan = Lancer(source, destination, EnumModeInsertion.SuppressionTable, modele.GetConnexionBaseDeDonneeParent());
         }
 
         // SuppressionTable: the rows go into a new file that replaces the destination at the end of the run.
@@ -169,6 +208,26 @@ public class InsertionETLTests : IDisposable
         using (var destination = Destination(chemin, false))
         {
             bilan = Lancer(source, destination, EnumModeInsertion.SuppressionTable);
+        }
+
+        Assert.Null(bilan);
+        Assert.Equal(new[] { "Id;Nom;Ville", "9;\"Ancien\";\"Paris\"" }, File.ReadAllLines(chemin));
+    }
+
+    [Fact]
+    public void UneTableSourceAbsenteArreteLeRunSansToucherLaDestination()
+    {
+        // The model names a table that the source's database does not hold: its query fails when the run reads it.
+        string fichier = Source("(1, 'Durand', 'Lyon')");
+        Modele modele = Modele(fichier);
+        modele.Tables.Single().SetNomSQL("Absente");
+        string chemin = Path.Combine(_Dossier, "Client.csv");
+        File.WriteAllLines(chemin, new[] { "Id;Nom;Ville", "9;\"Ancien\";\"Paris\"" });
+
+        CompteurContainer bilan;
+        using (var destination = Destination(chemin, false))
+        {
+            bilan = Lancer(new SourceQueryRunner(modele, null, 0, false), destination, EnumModeInsertion.SuppressionTable, modele.GetConnexionBaseDeDonneeParent());
         }
 
         Assert.Null(bilan);
