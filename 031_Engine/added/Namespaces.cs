@@ -1,5 +1,7 @@
 // Namespaces that the part imports and that no part holds.
 namespace MyKernel.FW { }
+// imported by src/MyBuilder/Engine/Moteur/Helper/RecuperateurValeursZoneBuilderInitialisationHelper.cs
+namespace MyKernel.BI.Execution.BiFormule { }
 namespace MyBuilder.Engine.Moteur.Execution { }
 // imported by src/MyBuilder/Engine/Classe/CreationTableau.Enregistrements.cs
 namespace MyBuilder.BI.BI.Classe.EnteteTableau { }

@@ -92,6 +92,7 @@ namespace MyBuilder.Engine.Moteur.Helper
             {
                 // Only AVG and STDDEV_SAMP fields have their main formula scanned here. Other
                 // calculation types contribute only their label, fixed sort or threshold ranges.
+#if AUTRE_VERSION_REPORT
                 if (champReport.Calcul.IsIn( EnumCalcul.AVG, EnumCalcul.STDDEV_SAMP))
                 {
                     var resFormule = recuperateur.RemplirRecuperateurValeursZonesFromFormuleTelbeZa(tableur, cellule, champReport.FormuleTelbeZa, isReportCellule);
@@ -100,6 +101,7 @@ namespace MyBuilder.Engine.Moteur.Helper
                         return resFormule;
                     }
                 }
+#endif
                 if (champReport.GetFormuleLibelle() != null)
                 {
                     var resFormule = recuperateur.RemplirRecuperateurValeursZonesFromFormuleTelbeZa(tableur, cellule, champReport.GetFormuleLibelle(), isReportCellule);
@@ -125,7 +127,7 @@ namespace MyBuilder.Engine.Moteur.Helper
                     // literal. Substring(1) drops exactly one character, so the prefix is assumed
                     // to be one character long. For example, a one-character prefix followed by
                     // "Seuil" reads the range "Seuil".
-                    if (champReport.GetPodium().IsParLeBas && champReport.GetPodium().ValeurBasse.StartsWith(EngineConstante.PrefixeZone, StringComparison.OrdinalIgnoreCase))
+                    if (champReport.GetPodium().IsParLeBas && champReport.GetPodium().ValeurBasse.StartsWith(ConstanteEngine.PrefixeZone, StringComparison.OrdinalIgnoreCase))
                     {
                         // La valeur est la zone
                         var valeurBasse = champReport.GetPodium().ValeurBasse.Substring(1);
@@ -135,7 +137,7 @@ namespace MyBuilder.Engine.Moteur.Helper
                             return resFormule;
                         }
                     }
-                    if (champReport.GetPodium().IsParLeHaut && champReport.GetPodium().ValeurHaut.StartsWith(EngineConstante.PrefixeZone, StringComparison.OrdinalIgnoreCase))
+                    if (champReport.GetPodium().IsParLeHaut && champReport.GetPodium().ValeurHaut.StartsWith(ConstanteEngine.PrefixeZone, StringComparison.OrdinalIgnoreCase))
                     {
                         // La valeur est la zone
                         var valeurHaute = champReport.GetPodium().ValeurHaut.Substring(1);
@@ -165,7 +167,12 @@ namespace MyBuilder.Engine.Moteur.Helper
                     {
                         // Only sub-formulas whose return type is ZONE are read with empty text
                         // values dropped (isTexteSansEmpty).
-                        var resZone = recuperateur.RemplirRecuperateurValeursZonesInitialisation(tableur, cellule, isReportCellule, formuleZone.NomZone, ((FormuleBase)formuleZone).TypeRetour.IsIn(EnumChamp.ZONE));
+                        var resZone = recuperateur.RemplirRecuperateurValeursZonesInitialisation(tableur, cellule, isReportCellule, formuleZone.NomZone,
+#if AUTRE_VERSION_REPORT
+                            ((FormuleBase)formuleZone).TypeRetour.IsIn(EnumChamp.ZONE));
+#else
+                            false);
+#endif
                         if (resZone.IsOperationReussie == false)
                         {
                             return resZone;
