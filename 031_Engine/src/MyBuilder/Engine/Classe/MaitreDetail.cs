@@ -35,8 +35,13 @@ public static partial class MaitreDetailHelper
     /// </summary>
     public static void AppliquerFiltresMaitreDetail(ReportExecutableBase report, ReportExecutableBase reportDetail, Dictionary<ReportExecutableBase, FiltreGroupe> filtresWhere, Dictionary<ReportExecutableBase, FiltreGroupe> filtresHaving)
     {
+#if AUTRE_VERSION_REPORT
         ApplyDetailFilters(report, reportDetail, filtresWhere, (ReportExecutableBase z) => z.FiltreWhere ?? (z.FiltreWhere = FiltreGroupe.FiltrePourWhere));
         ApplyDetailFilters(report, reportDetail, filtresHaving, (ReportExecutableBase z) => z.FiltreHaving ?? (z.FiltreHaving = FiltreGroupe.FiltrePourHaving));
+#else
+        ApplyDetailFilters(report, reportDetail, filtresWhere, (ReportExecutableBase z) => z.FiltreWhere);
+        ApplyDetailFilters(report, reportDetail, filtresHaving, (ReportExecutableBase z) => z.FiltreHaving);
+#endif
     }
 
     private static void ApplyDetailFilters(ReportExecutableBase report, ReportExecutableBase reportDetail, Dictionary<ReportExecutableBase, FiltreGroupe> filtres, Func<ReportExecutableBase, FiltreGroupe> getGroupe)
@@ -50,25 +55,27 @@ public static partial class MaitreDetailHelper
             FiltreGroupe filtreGroup = filtres[filtreReport].Cloner();
             // Each AND and OR subgroup gets a new identifier with a random 4-character suffix. The
             // list is materialised first so renaming does not disturb the enumeration.
-            foreach (FiltreGroupe item in filtreGroup.Enumerer().OfType<FiltreGroupe>().Where((FiltreGroupe z) => z.NodeType == EnumNodeType.And).ToReadOnlyList())
+            foreach (FiltreGroupe item in filtreGroup.Enumerer().OfType<FiltreGroupe>().Where((FiltreGroupe z) => z.Operateur == EnumOperateurLogique.And).ToReadOnlyList())
             {
-                GenerateurIdentifiant.ModifierId<FiltreBase>(report, item, IdStringCache.ahf(-1608179821) + StringHelper.GenererChaineAleatoire(4), update: false);
+                GenerateurIdentifiant.ModifierId<FiltreBase>(report, item, IdStringCache.ahf(-1608179821) + StringHelper.GenererChaineAleatoire(4), isValiderUnicite: false);
             }
 
-            foreach (FiltreGroupe item2 in filtreGroup.Enumerer().OfType<FiltreGroupe>().Where((FiltreGroupe z) => z.NodeType == EnumNodeType.Or)
+            foreach (FiltreGroupe item2 in filtreGroup.Enumerer().OfType<FiltreGroupe>().Where((FiltreGroupe z) => z.Operateur == EnumOperateurLogique.Or)
                 .ToReadOnlyList())
             {
-                GenerateurIdentifiant.ModifierId<FiltreBase>(report, item2, IdStringCache.ahf(-1608179826) + StringHelper.GenererChaineAleatoire(4), update: false);
+                GenerateurIdentifiant.ModifierId<FiltreBase>(report, item2, IdStringCache.ahf(-1608179826) + StringHelper.GenererChaineAleatoire(4), isValiderUnicite: false);
             }
 
             FiltreGroupe groupe = getGroupe(reportDetail);
             // A placeholder filter on ChampPasDApplication is dropped so the real master filters
             // take its place.
+#if AUTRE_VERSION_REPORT
             FiltreBase? firstOrDefault = groupe.Enumerer().FirstOrDefault((FiltreBase z) => ((Filtre)z).Champ == FiltreBase.ChampPasDApplication);
             if (firstOrDefault != null)
             {
                 groupe.Liste.Remove(firstOrDefault);
             }
+#endif
 
             groupe.Liste.Add(filtreGroup);
             filtreGroup.Parent = groupe;
@@ -265,6 +272,7 @@ public static partial class MaitreDetailHelper
             if (champ.ChampSource != null)
             {
                 List<Tuple<Champ, ReportExecutableBase>> allChampsAscendant = new List<Tuple<Champ, ReportExecutableBase>>();
+#if AUTRE_VERSION_REPORT
                 foreach (Liaison liaison in CreateLiaisons(champ.ChampSource, report))
                 {
                     foreach (LiaisonDetail item in from s in liaison.LiaisonDetails
@@ -274,6 +282,7 @@ public static partial class MaitreDetailHelper
                         allChampsAscendant.AddRange(ResolveSourceChamps((ChampReport)item.Champ, item.Report));
                     }
                 }
+#endif
 
                 if (allChampsAscendant.Count > 0)
                 {
