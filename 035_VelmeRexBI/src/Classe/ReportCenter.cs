@@ -61,9 +61,7 @@ namespace VelmeRex.BI.Classe
 		public static void InitialiserFabriqueReportCenterEtDerivees()
 		{
 			InitialiserFabriqueCenter();
-#if REPORT_KPI
 			ReportKPI.InitialiserFabriqueKPI();
-#endif
 			ReportTexte.InitialiserFabriqueTexte();
 			ChampReportCenter.InitialiserFabriqueCenter();
 			AlerteCenter.InitialiseFabriqueCenter();

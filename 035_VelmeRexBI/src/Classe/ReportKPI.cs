@@ -24,6 +24,7 @@ using MyKernel.BI.Attribut;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.BI.MyEnum.Filtre;
 using MyKernel.BI.Resources;
 using MyKernel.BI.Securite.Classe;
@@ -131,7 +132,11 @@ namespace VelmeRex.BI.Classe
         /// </summary>
         public IMyIndex<ChampReport> GetChampValeurPrincipale()
         {
+#if AUTRE_VERSION_REPORT
             return ReportPrincipal.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || (!i.Element.EstChampDeRemplissage() && i.Element.NomAgregat != null));
+#else
+            return ReportPrincipal.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || i.Element.Agregation.IsAgreged());
+#endif
         }
 
         public IMyIndex<IChampKPI> GetChampKPIValeurPrincipale()
@@ -146,13 +151,21 @@ namespace VelmeRex.BI.Classe
 
         public bool TryGetChampValeurSecondaire(out IMyIndex<IChampKPI> retour)
         {
+#if AUTRE_VERSION_REPORT
             retour = ReportSecondaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || (!i.Element.EstChampDeRemplissage() && i.Element.NomAgregat != null));
+#else
+            retour = ReportSecondaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || i.Element.Agregation.IsAgreged());
+#endif
             return retour != null;
         }
 
         public bool TryGetChampReportValeurSecondaire(out IMyIndex<ChampReport> retour)
         {
+#if AUTRE_VERSION_REPORT
             retour = ReportSecondaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || (!i.Element.EstChampDeRemplissage() && i.Element.NomAgregat != null));
+#else
+            retour = ReportSecondaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || i.Element.Agregation.IsAgreged());
+#endif
             return retour != null;
         }
 
@@ -163,13 +176,21 @@ namespace VelmeRex.BI.Classe
 
         public bool TryGetChampValeurTertiaire(out IMyIndex<IChampKPI> retour)
         {
+#if AUTRE_VERSION_REPORT
             retour = ReportTertiaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || (!i.Element.EstChampDeRemplissage() && i.Element.NomAgregat != null));
+#else
+            retour = ReportTertiaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || i.Element.Agregation.IsAgreged());
+#endif
             return retour != null;
         }
 
         public bool TryGetChampReportValeurTertiaire(out IMyIndex<ChampReport> retour)
         {
+#if AUTRE_VERSION_REPORT
             retour = ReportTertiaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || (!i.Element.EstChampDeRemplissage() && i.Element.NomAgregat != null));
+#else
+            retour = ReportTertiaire.GetChampsReport(true, false, true).EnumererAvecIndex().FirstOrDefault(i => i.Element == null || i.Element.Agregation.IsAgreged());
+#endif
             return retour != null;
         }
 
@@ -399,7 +420,7 @@ namespace VelmeRex.BI.Classe
             }
             // Errors from all three slots are collected, so one bad slot does not stop the others
             // from loading.
-            return retour.Any() ? retour.ToRetourAvecErreur() : RetourAvecErreur.OperationReussie;
+            return retour.Erreurs.Any() ? retour.ToRetourAvecErreur() : RetourAvecErreur.OperationReussie;
         }
 
         private CouleurTheme CreerCouleurComplementaireParDefaut(GroupePersistantDico x)

@@ -87,7 +87,6 @@ namespace VelmeRex.BI.Helper
         }
 #endif
 
-#if REPORT_KPI
         /// <summary>
         /// Creates the KPI with its three translated parts, gives each a generated identifier, then
         /// attaches the source to the KPI itself.
@@ -106,7 +105,6 @@ namespace VelmeRex.BI.Helper
             reportKpi.AffecterSource(source);
             return reportKpi;
         }
-#endif
 
         /// <summary>
         /// Marks every given report as a KPI and points it at the same source, folder and model;
