@@ -27,6 +27,11 @@ namespace VelmeRex.BI.Classe.Theme
             Couleur = couleur;
         }
 
+        /// <summary>A colour given by its identifier (kind and number), as PaletteTelbeZa pins its trend colours.</summary>
+        public CouleurTheme(IdentifiantCouleur identifiant, Color couleur) : this(identifiant.TypeCouleur, identifiant.Numero, couleur)
+        {
+        }
+
         /// <summary>A named colour given by its HTML code (#RRGGBB), as the swatches list their default colours.</summary>
         public CouleurTheme(string codeHtml, string nom)
         {

@@ -83,7 +83,7 @@ namespace VelmeRex.BI.Classe
         [ProprieteAutomatized(Cle = "ColumnSpan", ValeurParDefaut = 1)]
         public int ColonneSpan { get; set; }
 
-        [ProprieteAutomatized(Cle = "ExportAuthorization", ValeurParDefaut = EnumAutorisationExport.Herited)]
+        [ProprieteAutomatized(Cle = "ExportAuthorization", ValeurParDefaut = EnumAutorisationExport.Defaut)]
         public EnumAutorisationExport AutorisationExport { get; set; }
 
         [ProprieteAutomatized(Cle = "IndexMobile", ValeurParDefaut = -1)]
@@ -261,7 +261,7 @@ namespace VelmeRex.BI.Classe
             ColonneSpan = groupe.GetProprieteAndRemove<int>("ColumnSpan", null, 1, null);
 
             AutorisationExport = groupe.GetProprieteAndRemove<EnumAutorisationExport>("ExportAuthorization", null,
-              EnumAutorisationExport.Herited, null);
+              EnumAutorisationExport.Defaut, null);
             IndexMobile = groupe.GetProprieteAndRemove<int>("IndexMobile", null, -1, null);
 
             RetourAvecListErreur retourParser =
@@ -288,7 +288,7 @@ namespace VelmeRex.BI.Classe
             groupe.AjouterValeur(Colonne, CLE_COLONNE, 0);
             groupe.AjouterValeur(LigneSpan, "RowSpan", 1);
             groupe.AjouterValeur(ColonneSpan, "ColumnSpan", 1);
-            groupe.AjouterValeur(AutorisationExport, "ExportAuthorization", EnumAutorisationExport.Herited);
+            groupe.AjouterValeur(AutorisationExport, "ExportAuthorization", EnumAutorisationExport.Defaut);
             groupe.AjouterValeur(IndexMobile, "IndexMobile", -1);
 
             EnregistrerProprieteDefautBloc(groupe, args);
@@ -334,7 +334,7 @@ namespace VelmeRex.BI.Classe
             Colonne = 0;
             LigneSpan = 1;
             ColonneSpan = 1;
-            AutorisationExport = EnumAutorisationExport.Herited;
+            AutorisationExport = EnumAutorisationExport.Defaut;
             IndexMobile = -1;
         }
 

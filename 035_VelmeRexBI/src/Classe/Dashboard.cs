@@ -30,7 +30,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
-using static VelmeRex.BI.Helper.AssociationReportCenter;
+// using static VelmeRex.BI.Helper.AssociationReportCenter; (in no part: its association kinds are read only by members of another version, under #if AUTRE_VERSION_DASHBOARD)
 
 namespace VelmeRex.BI.Classe
 {

@@ -6,7 +6,7 @@ namespace MyKernel.BI.Resources
     /// Les couleurs par défaut des thèmes (written from their callers: 035's palettes, themes and swatches). Their values
     /// are not in the snapshot: each is Color.Empty (no colour).
     /// </summary>
-    public static class CouleursTheme
+    public static partial class CouleursTheme
     {
         public static Color DefaultCouleurPalette => Color.Empty;
 

@@ -20,7 +20,7 @@ namespace VelmeRex.BI.Classe.Theme
 	/// </summary>
 	[ClasseAutomatized(Cle = "ColorId")]
 	[DebuggerDisplay("{TypeCouleur} - {_Numero}")]
-	public class IdentifiantCouleur : ICopyable, IEnregistrable
+	public partial class IdentifiantCouleur : ICopyable, IEnregistrable
 	{
 		#region Constructors
 

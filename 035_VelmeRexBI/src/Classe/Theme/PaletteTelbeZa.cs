@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 
 using VelmeRex.BI.Interface.Theme;
 using VelmeRex.BI.MyEnum;
@@ -115,6 +116,7 @@ namespace VelmeRex.BI.Classe.Theme
         /// </summary>
         public static IEnumerable<CouleurTheme> GetCouleursVariation(EnumVariationPalette variation)
         {
+#if AUTRE_VERSION_VARIATION
             foreach (Color c in PaletteTelbeZaV5.GetCouleurs())
             {
                 // A variation with no case here yields no colours at all.
@@ -138,6 +140,10 @@ namespace VelmeRex.BI.Classe.Theme
                     }
                 }
             }
+#else
+            // This version's swatches find a palette colour by its number (NuancierBase.GetCouleur): the V5 colours, numbered by position.
+            return variation == EnumVariationPalette.Defaut ? PaletteTelbeZaV5.GetCouleurs().Select((c, i) => new CouleurTheme(EnumTypeCouleur.Palette, i, c)).ToList() : [];
+#endif
         } 
 
         public IEnumerable<CouleurTheme> GetCouleursTendances()

@@ -52,7 +52,7 @@ namespace VelmeRex.BI.Classe.Theme
         public PalettesManager() : this(null)
         {
             // Runs after Init, so the default palette added here is the first entry of the list.
-            _palettes.Add(PaletteTelbeZa.CreerPaletteParDefaut());
+            _palettes.Add(PaletteTelbeZa.Creer());
         }
 
         #endregion
@@ -69,7 +69,7 @@ namespace VelmeRex.BI.Classe.Theme
         {
             get
             {
-                return this._palettes.FirstOrDefault(x => x.IsParDefaut());
+                return this._palettes.FirstOrDefault(x => x.IsPaletteTelbeZa);
             }
         }
 
@@ -151,9 +151,11 @@ namespace VelmeRex.BI.Classe.Theme
         private RetourAvecListErreur ChargerApres()
         {
             RetourAvecListErreur ret = new();
+#if AUTRE_VERSION_PALETTE
             if (this._heritee is null)
                 if (!this._palettes.Any(p => p.IsHeritable()))
                     this._palettes.Insert(0, PaletteTelbeZa.CreerPaletteParDefaut());
+#endif
             return ret;
         }
 

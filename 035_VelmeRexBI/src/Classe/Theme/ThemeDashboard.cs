@@ -26,7 +26,7 @@ namespace VelmeRex.BI.Classe.Theme
     /// Theme lié au dashboard
     /// </summary>
     [ClasseAutomatized(Cle = "ThemeDashboard", HasPreEnregistrer = true)]
-    public sealed class ThemeDashboard : IThemeDashboard
+    public sealed partial class ThemeDashboard : IThemeDashboard
     {
         #region FIELDS : DECLARATION
 

@@ -2,7 +2,7 @@ using KellermanSoftware.CompareNetObjects;
 using VelmeRex.BI.Attribut.Enregistrement;
 using VelmeRex.BI.BI;
 using VelmeRex.BI.Classe.Projet;
-using VelmeRex.BI.Classe.Theme.Palette;
+// using VelmeRex.BI.Classe.Theme.Palette; (a namespace of another version, where Palette is now a class)
 using VelmeRex.BI.Interface.Theme;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
@@ -113,13 +113,17 @@ namespace VelmeRex.BI.Classe.Theme
 		public void OwnerChargementFini(PalettesManager manager)
 		{
 			var palettes = manager.GetPalettes()
-				.Select(p => p.palette)
+				.Select(p => p.gradient)
 				.ToList();
 			var palette = IdentifiableHelper.GetByIdentifiant(palettes, PaletteId);
 			if (palette == null)
 			{
 				// If palette with passed id isn't found, use first palette
+#if AUTRE_VERSION_PALETTE
 				palette = palettes.First(p => !(p is DefaultPaletteTelbeZaEntity));
+#else
+				palette = palettes.First();
+#endif
 			}
 
 			PaletteSelectionnee = palette;

@@ -5,7 +5,7 @@ using MyPersistance.FW.Persistance.Interface;
 
 namespace VelmeRex.BI.Interface.Theme;
 
-public interface IPalette : ITheme, IIdentifiable, IEquatable<IPalette>, IEnregistrable, ICopyable
+public partial interface IPalette : ITheme, IIdentifiable, IEquatable<IPalette>, IEnregistrable, ICopyable
 {
     string Nom { get; }
     bool IsPaletteTelbeZa { get; }

@@ -1,0 +1,58 @@
+using System.Linq;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using VelmeRex.BI.Classe.Theme;
+using VelmeRex.BI.MyEnum.Theme;
+using Xunit;
+
+namespace VelmeRex.BI.Tests
+{
+    /// <summary>
+    /// The themes of a dashboard: the palette manager starts with the built-in palette, which the project theme takes;
+    /// a dashboard's theme saves the identifier of its chosen palette and, once its owner has loaded the palettes,
+    /// takes that palette again (without a choice, the project's); a project theme whose saved palette is gone takes
+    /// the first palette.
+    /// </summary>
+    public class ThemeDashboardTests
+    {
+        [Fact]
+        public void LeThemeRetrouveSaPaletteApresChargement()
+        {
+            var manager = new PalettesManager();
+            var marque = Palette.CreerAvecCouleursParDefaut("Marque");
+            manager.AddPalette(marque);
+            var projet = new ThemeProjet(manager);
+            var theme = new ThemeDashboard(projet);
+            theme.SetPaletteSelectionned(marque);
+            var groupeManager = new GroupePersistantDico(manager.Cle);
+            var groupeTheme = new GroupePersistantDico(theme.Cle);
+            manager.Enregistrer(groupeManager, EnumEnregistrerArgs.Defaut);
+            theme.Enregistrer(groupeTheme, EnumEnregistrerArgs.Defaut);
+
+            var manager2 = new PalettesManager();
+            Assert.True(manager2.Charger(groupeManager, EnumEnregistrerArgs.Defaut, false).IsOperationReussie);
+            var theme2 = new ThemeDashboard();
+            Assert.True(theme2.Charger(groupeTheme, EnumEnregistrerArgs.Defaut, false).IsOperationReussie);
+            theme2.OwnerChargementFini(manager2, projet);
+
+            Assert.Equal(marque.Identifiant, theme2.GetPaletteSelectionned().Identifiant);
+            Assert.Equal(marque.GetCouleurs().Count(), theme2.GetCouleurs().Count());
+            Assert.True(new ThemeDashboard(projet).GetPaletteSelectionned().IsPaletteTelbeZa);
+            Assert.All(projet.GetCouleurs().Select((c, i) => (c, i)), x => Assert.Equal((EnumTypeCouleur.Palette, x.i), (x.c.TypeCouleur, x.c.Numero)));
+        }
+
+        [Fact]
+        public void UnePaletteDisparueLaissePlaceALaPremiere()
+        {
+            var manager = new PalettesManager();
+            var groupe = new GroupePersistantDico("ThemeProject");
+            groupe.AjouterValeur("PaletteDisparue", "PaletteId");
+            var projet = new ThemeProjet(manager);
+
+            projet.Charger(groupe, EnumEnregistrerArgs.Defaut, false);
+            projet.OwnerChargementFini(manager);
+
+            Assert.Same(manager.GetPalettes().First().gradient, projet.GetPaletteSelectionned());
+        }
+    }
+}
