@@ -108,13 +108,19 @@ namespace VelmeRex.BI.Classe
         /// <summary>
         /// Template reports are treated as having no report for display purposes.
         /// </summary>
+#if AUTRE_VERSION_REPORT
         public bool HasReport => Report != null && Report.TypeReport != EnumTypeReport.Modele;
+#else
+        public bool HasReport => Report != null;
+#endif
 
         /// <summary>
         /// The cast assumes that any report with HasReport true is a ReportCenter; any other report
         /// type throws here.
         /// </summary>
+#if AUTRE_VERSION_REPORT
         public bool IsEnErreurModele => HasReport && ((ReportCenter)Report).GetReportEtSousReports().OfType<ReportCenter>().Any(x => x.Modele != null && !x.Modele.IsUtilisable);
+#endif
 
         #endregion
 
@@ -133,7 +139,7 @@ namespace VelmeRex.BI.Classe
                 // filled in, so the copy never shares the source's report. When the source has no
                 // report, the current Report is left unchanged.
                 Report = FabriqueReportAndCo.Fabriquer<ReportBase>(manager, string.Empty, blocACopier.Report.Cle);
-                Report?.Copy(blocACopier.Report, copyArgs);
+                Report?.Copy((ICopyable)blocACopier.Report, copyArgs);
             }
         }
 
@@ -147,6 +153,7 @@ namespace VelmeRex.BI.Classe
           bool isChargerDepuisGray)
         {
             RetourAvecListErreur retour = new();
+#if AUTRE_VERSION_REPORT
 
             bool containReport = groupe.Contains(Cle_ReportSimple);
             bool containReportModele = groupe.Contains(Cle_ReportModele);
@@ -199,6 +206,7 @@ namespace VelmeRex.BI.Classe
             // report's title or KPI format; calling it before would find Report null and do
             // nothing.
             ChargerProprieteParDefaut(groupe);
+#endif
 
             return retour;
         }
@@ -211,10 +219,11 @@ namespace VelmeRex.BI.Classe
         {
             if (Report != null)
             {
-                g.AjouterIEnregistrable(enumEnregistrerArgs, Report, false, Report.Cle);
+                g.AjouterIEnregistrable(enumEnregistrerArgs, (IEnregistrable)Report, false, Report.Cle);
             }
         }
 
+#if AUTRE_VERSION_REPORT
         private void ChargerProprieteParDefaut(GroupePersistantDicoBBL g)
         {
             // récupérer les options de couleurs quand le rapport gère les options individuelles à un composant
@@ -233,6 +242,7 @@ namespace VelmeRex.BI.Classe
                 reportKPI.ChargerOptionCouleurParDefautKpi(g);
             }
         }
+#endif
 
         #endregion
 

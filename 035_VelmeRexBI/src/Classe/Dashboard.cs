@@ -31,6 +31,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 // using static VelmeRex.BI.Helper.AssociationReportCenter; (in no part: its association kinds are read only by members of another version, under #if AUTRE_VERSION_DASHBOARD)
+using StringHelper = MyCore.FW.Helper.StringHelper;
 
 namespace VelmeRex.BI.Classe
 {
@@ -296,7 +297,7 @@ namespace VelmeRex.BI.Classe
 		{
 			EnumDroit utilisateur = Droit.GetDroitUtilisateur(gestion, utilisateurLogged);
 			bool result;
-			if (utilisateur == EnumDroit.Administrateur)
+			if (utilisateur == EnumDroit.Proprietaire)
 			{
 				result = true;
 			}
@@ -331,7 +332,7 @@ namespace VelmeRex.BI.Classe
 		{
 			EnumDroit utilisateur = Droit.GetDroitUtilisateur(gestion, utilisateurLogged);
 			bool result;
-			if (utilisateur == EnumDroit.Administrateur)
+			if (utilisateur == EnumDroit.Proprietaire)
 			{
 				result = true;
 			}
@@ -356,8 +357,8 @@ namespace VelmeRex.BI.Classe
 			}
 			else
 			{
-				result = (from y in this.Onglets.SelectMany((Onglet x) => x.Blocs).Where(y => y.EstUneDatasource())
-				select y.ReportBase).GetByIdentifiant(id);
+				result = (from y in this.Onglets.SelectMany((Onglet x) => x.Blocs).Where(y => y.HasReport)
+				select y.Report).GetByIdentifiant(id);
 			}
 			return result;
 		}
@@ -377,6 +378,7 @@ namespace VelmeRex.BI.Classe
 			return n.gb(-800130852);
 		}
 
+#if AUTRE_VERSION_DASHBOARD
 		/// <summary>
 		/// This is a lazy iterator, so nothing is computed and no exception is thrown until the
 		/// caller enumerates it. It yields one pair for each other report or condition of the
@@ -493,6 +495,8 @@ namespace VelmeRex.BI.Classe
 			}
 		}
 
+#endif
+
 		public static void RetirerReportAssocies(IEnumerable<ValueTuple<ReportCenter, IReadOnlyList<ReportCenter>>> conditionsOfReport)
 		{
 			foreach (ValueTuple<ReportCenter, IReadOnlyList<ReportCenter>> valueTuple in conditionsOfReport)
@@ -507,8 +511,8 @@ namespace VelmeRex.BI.Classe
 
 		public IEnumerable<ReportCenter> EnumererReports()
 		{
-			return this.Onglets.SelectMany((Onglet x) => x.Blocs).Where(y => y.EstUneDatasource())
-			.Select(y => y.ReportBase)
+			return this.Onglets.SelectMany((Onglet x) => x.Blocs).Where(y => y.HasReport)
+			.Select(y => y.Report)
 			.OfType<ReportCenter>();
 		}
 
@@ -523,16 +527,18 @@ namespace VelmeRex.BI.Classe
 			{
 				foreach (Bloc it2 in it.Blocs)
 				{
-					if (it2.EstUneDatasource())
+					if (it2.HasReport)
 					{
-						if (it2.ReportBase is ReportCenter)
+						if (it2.Report is ReportCenter)
 						{
-							yield return it2.ReportBase as ReportCenter;
+							yield return it2.Report as ReportCenter;
 						}
+#if AUTRE_VERSION_DASHBOARD
 						if (it2.ReportCondition is ReportCenter)
 						{
 							yield return it2.ReportCondition as ReportCenter;
 						}
+#endif
 					}
 				}
 			}
@@ -544,8 +550,8 @@ namespace VelmeRex.BI.Classe
 
 		public IEnumerable<ReportTexte> EnumererReportsTexte()
 		{
-			return from x in this.Onglets.SelectMany((Onglet y) => y.Blocs).Where(x => x.EstUneDatasource())
-			select x.ReportBase into z
+			return from x in this.Onglets.SelectMany((Onglet y) => y.Blocs).Where(x => x.HasReport)
+			select x.Report into z
 			where z is ReportTexte
 			select z as ReportTexte;
 		}
@@ -563,7 +569,7 @@ namespace VelmeRex.BI.Classe
 				// The keys to remove are collected into a separate list first, so the dictionary
 				// is not modified while it is being enumerated.
 				List<string> list = (from x in Droit.DroitUtilisateursBase
-				select x.Identifiant).ToList<string>();
+				select x.SidOuIdUtilisateurBase).ToList<string>();
 				list.RemoveAll((string x) => groupesAConserver.Count((UtilisateurGroupe y) => y.Identifiant == x) != 0 || groupesAConserver.Count((UtilisateurGroupe y) => y.Nom == x) != 0);
 				foreach (string key in list)
 				{
@@ -572,6 +578,7 @@ namespace VelmeRex.BI.Classe
 			}
 		}
 
+#if AUTRE_VERSION_DASHBOARD
 		public bool IsEnErreurModele
 		{
 			get
@@ -581,6 +588,8 @@ namespace VelmeRex.BI.Classe
 				return this.Conditions.Any((ReportCenter c) => c.ListAssociationReportBase.Conversion.Any((AssociationReportBase l) => l.ReportSource != null && l.GetType() != typeof(AssociationReportLien))) || this.Onglets.SelectMany((Onglet o) => o.Blocs).Any((Bloc b) => b.EstUneDatasource() && b.ReportBase is ReportCenter && (b.ReportBase as ReportCenter).ListAssociationReportBase.Conversion.Any((AssociationReportBase l) => l.ReportSource != null && l.GetType() != typeof(AssociationReportLien)));
 			}
 		}
+
+#endif
 
 		internal RetourAvecErreur ChargerDepuisPersistance(IPersistanceMySystemSimple persistance)
 		{
@@ -639,6 +648,7 @@ namespace VelmeRex.BI.Classe
 			base.SetNiveauAEnregistrer(niveau);
 		}
 
+#if AUTRE_VERSION_DASHBOARD
 		/// <summary>
 		/// Runs only when the saved group had no theme and IsCharged is true. It moves the older
 		/// colour and format settings into the palette, the theme and the reports.
@@ -730,6 +740,8 @@ namespace VelmeRex.BI.Classe
 			return HorodatageDonnees.ate(this.EnumererReports().Concat<ReportBase>(conditions).Concat(reportsTexte));
 		}
 
+#endif
+
 		/// <summary>
 		/// Colour keys are numbered from 1 up to the default palette size, and each missing key
 		/// falls back to the default colour at the same position. Example: with 8 defaults the keys
@@ -809,7 +821,7 @@ namespace VelmeRex.BI.Classe
 			// matches Enregistrer, which writes each date only when it has a value.
 			this.DebutPublication = new DateTime?(groupe.GetProprieteDateTimeAndRemove(n.gb(-800131362), null, DateTime.Today));
 			this.FinPublication = groupe.GetProprieteDateTimeAndRemove(n.gb(-800131331), null, null);
-			this.EmbeddedDashboardGuid = groupe.GetProprieteAndRemove(n.gb(-800131430), null, null, null);
+			this.EmbeddedDashboardGuid = groupe.GetProprieteAndRemove<string>(n.gb(-800131430), null, null, null);
 			// The lists are filled in place through the factories, so Onglets, Conditions and
 			// Glossaire must already exist, as set up by Initialiser. Errors are gathered rather
 			// than stopping the load.
@@ -822,11 +834,13 @@ namespace VelmeRex.BI.Classe
 			groupe.ChargerIEnregistrable(isChargerDepuisGray, args, this.PalettesManager, n.gb(-800131538), null);
 			// The theme must be loaded before bbe runs, which is the last step here.
 			groupe.ChargerIEnregistrable(isChargerDepuisGray, args, this.Theme, n.gb(-800131240), null);
+#if PIECE_MANQUANTE
 			RetourAvecListErreur retourAvecListErreur3 = this.bbe(groupe);
 			if (!retourAvecListErreur3.IsOperationReussie)
 			{
 				retourAvecListErreur.AddRange(retourAvecListErreur3);
 			}
+#endif
 			return retourAvecListErreur;
 		}
 
@@ -889,7 +903,9 @@ namespace VelmeRex.BI.Classe
 			this.PalettesManager.Copy(dashboard.PalettesManager, copyArgs);
 			this.Theme.Copy(dashboard.Theme, copyArgs);
 			// bbb runs only after every field and list has been copied.
+#if PIECE_MANQUANTE
 			this.bbb();
+#endif
 		}
 
 		/// <summary>

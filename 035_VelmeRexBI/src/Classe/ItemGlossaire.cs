@@ -28,7 +28,6 @@ namespace VelmeRex.BI.Classe
       this.Initialiser();
     }
 
-#if DASHBOARD_CENTER
     /// <summary>
     /// Each tab contributes only its identifier; the glossary entry stores references to tabs, not
     /// the tabs themselves. A null list throws here.
@@ -38,7 +37,6 @@ namespace VelmeRex.BI.Classe
     {
       onglets.ForEach((Action<Onglet>) (x => this.Onglets.Add(x.Identifiant)));
     }
-#endif
 
     [ProprieteAutomatized(Cle = "Description", ValeurParDefaut = "")]
     public string Description

@@ -107,7 +107,7 @@ namespace VelmeRex.BI.Classe
       this.Colonnes = groupe.GetProprieteAndRemove<int>("Columns", defaultValue: 12);
       // Each stored report is built with this tab's manager before it is loaded, and errors from
       // the reports are gathered, not thrown.
-      avecListErreur.AddRange((IEnumerable<RetourAvecErreur>) groupe.GetListAndRemove<Bloc>(this.Blocs, isChargerDepuisGray, args, "Reports", (Func<GroupePersistantDico, Bloc>) (x => new Bloc(this._Manager))));
+      avecListErreur.AddRange(groupe.GetListAndRemove<Bloc>(this.Blocs, isChargerDepuisGray, args, "Reports", (Func<GroupePersistantDico, Bloc>) (x => new Bloc(this._Manager))));
       this.InformationHTML = groupe.GetProprieteAndRemove<string>("InformationHTML", defaultValue: (string) null);
       return avecListErreur;
     }

@@ -19,7 +19,7 @@ namespace VelmeRex.BI.Classe
   /// palettes must be loaded before the theme.
   /// </summary>
   [ClasseAutomatized(Cle = "Project", HasPostCharger = true)]
-  public class ProjetPage : Projet, IGenerateurIdentifiant<DashboardBase>, ICopyable, IEnregistrable
+  public class ProjetPage : MyKernel.BI.BI.Classe.Projet, IGenerateurIdentifiant<DashboardBase>, ICopyable, IEnregistrable
   {
     private readonly List<DashboardBase> _Dashboards = new List<DashboardBase>();
     private PalettesManager _PalettesManager;
@@ -57,7 +57,7 @@ namespace VelmeRex.BI.Classe
     /// </summary>
     public DashboardBase GetByIdentifiant(string id, DashboardBase type) => this._Dashboards.EnumererDashboardBase().GetByIdentifiant<DashboardBase>(id);
 
-    public DashboardBase GetByNomComplet(string nomComplet) => this._Dashboards.EnumererDashboardBase().FirstOrDefault<DashboardBase>((Func<DashboardBase, bool>) (x => x.GetNomComplet() == nomComplet));
+    public DashboardBase GetByNomComplet(string nomComplet) => this._Dashboards.EnumererDashboardBase().FirstOrDefault<DashboardBase>((Func<DashboardBase, bool>) (x => x.NomComplet == nomComplet));
 
     /// <summary>
     /// Identifier match wins; the full name is tried only when no identifier matches.

@@ -252,7 +252,7 @@ namespace VelmeRex.BI.Classe
                 return new List<Zone>();
             }
 
-            return _page.Conditions.Select(x => new Zone { Nom = x.NomZone });
+            return _page.Conditions.Select(x => new Zone { Nom = x.NomZoneReport });
         }
 
 

@@ -1,0 +1,92 @@
+using System.Linq;
+using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.MyEnum;
+using MyCore.FW.Classe;
+using MyKernel.BI.BI.Interface;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using VelmeRex.BI.Classe;
+using VelmeRex.BI.Classe.Theme;
+using VelmeRex.BI.MyEnum;
+using Xunit;
+
+namespace VelmeRex.BI.Tests
+{
+    /// <summary>
+    /// A dashboard (Dashboard) and its tabs and blocks: its reports are those of the blocks that hold one, tab by tab,
+    /// then its own conditions; a tab saves its blocks with their place in the grid and their export setting and reads
+    /// them back; the spreadsheet over a dashboard names its conditions' zones; a block refuses a copy from another kind of element.
+    /// </summary>
+    public class DashboardTests
+    {
+        private static Dashboard Creer()
+        {
+            ReportCenter.InitialiserFabriqueReportCenterEtDerivees();
+            var palettes = new PalettesManager();
+            return new Dashboard("Ventes", null, null, palettes, new ThemeProjet(palettes));
+        }
+
+        private static Bloc Bloc(ReportBase report, int ligne, int colonne) => new Bloc(null) { Report = report, Ligne = ligne, Colonne = colonne };
+
+        [Fact]
+        public void LesRapportsSontCeuxDesBlocsPuisLesConditions()
+        {
+            var dashboard = Creer();
+            var rapport = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
+            var kpi = FabriqueReportAndCo.Fabriquer<ReportKPI>(EnumCategorieReport.ReportKPI, null, string.Empty);
+            var texte = FabriqueReportAndCo.Fabriquer<ReportTexte>(EnumCategorieReport.ReportTexte, null, string.Empty);
+            var condition = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
+            var onglet1 = new Onglet(null, dashboard);
+            onglet1.Blocs.AddRange([Bloc(rapport, 0, 0), Bloc(null, 0, 1), Bloc(texte, 1, 0)]);
+            var onglet2 = new Onglet(null, dashboard);
+            onglet2.Blocs.Add(Bloc(kpi, 0, 0));
+            dashboard.Onglets.AddRange([onglet1, onglet2]);
+            dashboard.Conditions.Add(condition);
+
+            Assert.Equal(new ReportCenter[] { rapport, kpi }, dashboard.EnumererReports().ToArray());
+            Assert.Equal(new ReportCenter[] { rapport, kpi, condition }, dashboard.EnumererReportsEtConditions().ToArray());
+            Assert.Equal(new[] { texte }, dashboard.EnumererReportsTexte().ToArray());
+        }
+
+        [Fact]
+        public void OngletReluAvecLaPlaceDeSesBlocs()
+        {
+            var dashboard = Creer();
+            var onglet = new Onglet(null, dashboard) { Nom = "Synthèse", Colonnes = 6 };
+            var bloc = Bloc(null, 2, 3);
+            bloc.LigneSpan = 2;
+            bloc.AutorisationExport = EnumAutorisationExport.Interdit;
+            onglet.Blocs.AddRange([Bloc(null, 0, 0), bloc]);
+            var groupe = new GroupePersistantDico(onglet.Cle);
+
+            onglet.Enregistrer(groupe, EnumEnregistrerArgs.Defaut);
+
+            var relu = new Onglet(null, dashboard);
+            Assert.True(relu.Charger(groupe, EnumEnregistrerArgs.Defaut, false).IsOperationReussie);
+            Assert.Equal((onglet.Identifiant, "Synthèse", 6), (relu.Identifiant, relu.Nom, relu.Colonnes));
+            Assert.Equal([(0, 0, 1), (2, 3, 2)], relu.Blocs.Select(b => (b.Ligne, b.Colonne, b.LigneSpan)));
+            Assert.Equal(203, relu.Blocs[1].IndexMobileCalculed);
+            Assert.Equal(EnumAutorisationExport.Interdit, relu.Blocs[1].AutorisationExport);
+        }
+
+        [Fact]
+        public void LeTableurDUnTableauDeBordNommeSesConditions()
+        {
+            var dashboard = Creer();
+            var condition = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
+            condition.ProprieteGenerale.NomZoneReport = "Region";
+            dashboard.Conditions.Add(condition);
+
+            Assert.Equal(["Region"], new TableurPage(dashboard).GetZones().Select(z => z.Nom));
+            Assert.Empty(new TableurPage(null).GetZones());
+        }
+
+        [Fact]
+        public void UnBlocRefuseLaCopieDUnOnglet()
+        {
+            var dashboard = Creer();
+
+            Assert.Throws<InterneException>(() => new Bloc(null).Copy(new Onglet(null, dashboard), CopyArgs.Defaut));
+        }
+    }
+}
