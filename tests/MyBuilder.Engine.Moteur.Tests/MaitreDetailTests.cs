@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
@@ -49,6 +50,23 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             var groupeEt = Assert.IsType<FiltreGroupe>(Assert.Single(where.Liste));
             Assert.Empty(groupeEt.Liste);
+        }
+
+        [Fact]
+        public void UneDateDeLaLigneMaitre_EstEcriteSansCulture()
+        {
+            var champ = new Champ("C1", "JOUR", "Jour", null, null) { Type = EnumChamp.Date };
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            try
+            {
+                Assert.Equal("2026-12-13", MaitreDetailHelper.FormaterValeurFiltre("13/12/2026", champ));
+                Assert.Equal("pas une date", MaitreDetailHelper.FormaterValeurFiltre("pas une date", champ));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }
