@@ -68,5 +68,24 @@ namespace MyBuilder.Engine.Moteur.Tests
                 CultureInfo.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void LesFiltresDuMaitre_SontCopiesDansLeDetailQuiRetientSesChampsMaitres()
+        {
+            var (maitre, client) = ReportAvecUnChampClient();
+            var (detail, _) = ReportAvecUnChampClient();
+            var filtresMaitre = new FiltreGroupe("OR-MAITRE", null);
+            filtresMaitre.Liste.Add(new FiltreReport(maitre, "F1", filtresMaitre) { Champ = client });
+            var filtresWhere = new Dictionary<ReportExecutableBase, FiltreGroupe> { [detail] = filtresMaitre };
+
+            MaitreDetailHelper.AppliquerFiltresMaitreDetail(maitre, detail, filtresWhere, new Dictionary<ReportExecutableBase, FiltreGroupe>());
+
+            var copie = Assert.IsType<FiltreGroupe>(Assert.Single(detail.FiltreWhere.Liste));
+            Assert.NotSame(filtresMaitre, copie);
+            Assert.Same(detail.FiltreWhere, copie.Parent);
+            Assert.Single(filtresMaitre.Liste);
+            Assert.Equal(new[] { client }, detail.ChampMaitre);
+            Assert.Empty(detail.FiltreHaving.Liste);
+        }
     }
 }
