@@ -6,3 +6,13 @@ namespace MyKernel.BI.Securite.MyEnum { }
 namespace MyIdentity.BI.MyLicence.Abstraction.Interface { }
 namespace MyKernel.BI.MyManager.Dto_s { }
 namespace MyKernel.BI.BI.InitCopy { }
+namespace MyKernel.BI.BI.Projet { }
+namespace MyKernel.BI.DynamiqueObjet { }
+namespace MyKernel.BI.Licence.Classe { }
+namespace MyKernel.BI.MyCore { }
+namespace MyKernel.BI.MyLicence { }
+namespace MyKernel.BI.Performance.Enumerators { }
+namespace MyKernel.BI.Projet { }
+namespace MyKernel.BI.Resources.Helper { }
+namespace MyPersistanceCenter.Interface.Services { }
+namespace VelmeRex.BI.Enum { }

@@ -37,7 +37,7 @@ namespace MyAdministrator.BI.Classe
 
             // The page project always uses the MyAdministrator product, whatever product this
             // project was built with.
-            this._projetPage = new ProjetPage(EnumProduit.MyAdministrator);
+            this._projetPage = new ProjetPage(EnumProduit.Administrator);
 
             this._emailErreurParDefaut = new EmailInformation();
 

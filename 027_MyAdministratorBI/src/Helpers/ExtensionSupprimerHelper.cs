@@ -31,8 +31,12 @@ namespace MyAdministrator.BI.Helpers
             extensionASupprimer.ListeDiffusionASupprimed       = GetListeDuffusionASupprimer(projetAdministrator, projetExtension);
             extensionASupprimer.ListeEtlASupprimed             = GetListeEtlASupprimer(projetAdministrator, projetExtension);
             extensionASupprimer.ListeProgrammationsASupprimed  = GetListeProgrammationsASupprimer(projetAdministrator, projetExtension);
+#if AUTRE_VERSION_PROJET
             extensionASupprimer.ListeGroupesASupprimed         = GetListeUtilisateurGroupesASupprimer(projetAdministrator, projetExtension);
+#endif
+#if AUTRE_VERSION_PROJET
             extensionASupprimer.ListeAttributsASupprimed       = GetListeAttributsASupprimer(projetAdministrator, projetExtension);
+#endif
         }
 
         /// <summary>
@@ -43,13 +47,15 @@ namespace MyAdministrator.BI.Helpers
         {
             // This overload matches on the product key alone, so every item carrying that key is
             // selected, even one that has no counterpart in an extension project.
-            extensionASupprimer.ListeModelesASupprimed         = ItemProjetHelper.EnumererArbreModele(projetAdministrator.Liste).Where(modele => string.Equals(modele.ClefProduit, cleProduit)).ToList();
-            extensionASupprimer.ListeDashboardASupprimed       = projetAdministrator.ProjetPage.Dashboards.EnumererDashboards().Where(dashboard => string.Equals(dashboard.ClefProduit, cleProduit)).ToList();
-            extensionASupprimer.ListeDiffusionASupprimed       = projetAdministrator.ProjetMessenger.Diffusions.EnumererDiffusionOfType<DiffusionCenterBE>().Where(diffusion => string.Equals(diffusion.ClefProduit, cleProduit)).ToList();
-            extensionASupprimer.ListeEtlASupprimed             = projetAdministrator.ProgrammesETLs.Where(etl => string.Equals(etl.ClefProduit, cleProduit)).ToList();
-            extensionASupprimer.ListeProgrammationsASupprimed  = projetAdministrator.Programmations.Where(prg => string.Equals(prg.ClefProduit, cleProduit)).ToList();
-            extensionASupprimer.ListeGroupesASupprimed         = projetAdministrator.GestionUtilisateurs.Groupes.Where(gr => string.Equals(gr.ClefProduit, cleProduit)).ToList();
-            extensionASupprimer.ListeAttributsASupprimed       = projetAdministrator.Attributs.Where(att => string.Equals(att.ClefProduit, cleProduit)).ToList();
+            extensionASupprimer.ListeModelesASupprimed         = ItemProjetHelper.EnumererArbreModele(projetAdministrator.Liste).Where(modele => string.Equals(modele.InfoExtension?.CleProduit, cleProduit)).ToList();
+            extensionASupprimer.ListeDashboardASupprimed       = projetAdministrator.ProjetPage.Dashboards.EnumererDashboards().Where(dashboard => string.Equals(dashboard.InfoExtension?.CleProduit, cleProduit)).ToList();
+            extensionASupprimer.ListeDiffusionASupprimed       = projetAdministrator.ProjetMessenger.Diffusions.EnumererDiffusionOfType<DiffusionCenterBE>().Where(diffusion => string.Equals(diffusion.InfoExtension?.CleProduit, cleProduit)).ToList();
+            extensionASupprimer.ListeEtlASupprimed             = projetAdministrator.ProgrammesETLs.Where(etl => string.Equals(etl.InfoExtension?.CleProduit, cleProduit)).ToList();
+            extensionASupprimer.ListeProgrammationsASupprimed  = projetAdministrator.Programmations.Where(prg => string.Equals(prg.InfoExtension?.CleProduit, cleProduit)).ToList();
+            extensionASupprimer.ListeGroupesASupprimed         = projetAdministrator.GestionUtilisateurs.Groupes.Where(gr => string.Equals(gr.InfoExtension?.CleProduit, cleProduit)).ToList();
+#if AUTRE_VERSION_PROJET
+            extensionASupprimer.ListeAttributsASupprimed       = projetAdministrator.Attributs.Where(att => string.Equals(att.InfoExtension?.CleProduit, cleProduit)).ToList();
+#endif
         }
 
         /// <summary>
@@ -65,7 +71,7 @@ namespace MyAdministrator.BI.Helpers
 
             // Filters by product key first, then by identifier. An empty extension tree gives an
             // empty result.
-            return ItemProjetHelper.EnumererArbreModele(projetAdministrator.Liste).Where(modele => string.Equals(modele.ClefProduit, projetExtension.ClefPrduit)).Where(modele => listeModeles.Any(modele1 => string.Equals(modele1.Identifiant, modele.Identifiant, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
+            return ItemProjetHelper.EnumererArbreModele(projetAdministrator.Liste).Where(modele => string.Equals(modele.InfoExtension?.CleProduit, projetExtension.CleProduit)).Where(modele => listeModeles.Any(modele1 => string.Equals(modele1.Identifiant, modele.Identifiant, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
         }
 
         /// <summary>
@@ -78,7 +84,7 @@ namespace MyAdministrator.BI.Helpers
             // The extension's dashboards are materialised once for the same reason as the models.
             List<Dashboard> listeDashboards = projetExtension.ListeDashboards.EnumererDashboards().ToList();
 
-            return projetAdministrator.ProjetPage.Dashboards.EnumererDashboards().Where(dashboard => string.Equals(dashboard.ClefProduit, projetExtension.ClefPrduit)).Where(dashboard => listeDashboards.Any(dashboard1 => string.Equals(dashboard1.Identifiant, dashboard.Identifiant, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
+            return projetAdministrator.ProjetPage.Dashboards.EnumererDashboards().Where(dashboard => string.Equals(dashboard.InfoExtension?.CleProduit, projetExtension.CleProduit)).Where(dashboard => listeDashboards.Any(dashboard1 => string.Equals(dashboard1.Identifiant, dashboard.Identifiant, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
         }
 
         /// <summary>
@@ -92,7 +98,7 @@ namespace MyAdministrator.BI.Helpers
             // local diffusions by name rather than identifier.
             List<DiffusionLocal> listeDiffusions = projetExtension.ListeDiffusions.EnumererDiffusion().ToList();
 
-            return projetAdministrator.ProjetMessenger.Diffusions.EnumererDiffusionOfType<DiffusionCenterBE>().Where(diffusion => string.Equals(diffusion.ClefProduit, projetExtension.ClefPrduit)).Where(diffusion => listeDiffusions.Any(diffusion1 => string.Equals(diffusion1.Nom, diffusion.Nom, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
+            return projetAdministrator.ProjetMessenger.Diffusions.EnumererDiffusionOfType<DiffusionCenterBE>().Where(diffusion => string.Equals(diffusion.InfoExtension?.CleProduit, projetExtension.CleProduit)).Where(diffusion => listeDiffusions.Any(diffusion1 => string.Equals(diffusion1.Nom, diffusion.Nom, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
         }
 
         /// <summary>
@@ -102,9 +108,9 @@ namespace MyAdministrator.BI.Helpers
         /// <param name="projetExtension">Le projet extension souche</param>
         private static List<ProgrammeEtl> GetListeEtlASupprimer(ProjetAdministrator projetAdministrator, ProjetExtension projetExtension)
         {
-            // Matched by name. projetExtension.ListeETLS is enumerated again for each candidate
+            // Matched by name. projetExtension.ListeETL is enumerated again for each candidate
             // ETL.
-            return projetAdministrator.ProgrammesETLs.Where(etl => string.Equals(etl.ClefProduit, projetExtension.ClefPrduit)).Where(etl => projetExtension.ListeETLS.Any(etl1 => string.Equals(etl1.Nom, etl.Nom, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
+            return projetAdministrator.ProgrammesETLs.Where(etl => string.Equals(etl.InfoExtension?.CleProduit, projetExtension.CleProduit)).Where(etl => projetExtension.ListeETL.Any(etl1 => string.Equals(etl1.Nom, etl.Nom, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
         }
 
         /// <summary>
@@ -114,9 +120,10 @@ namespace MyAdministrator.BI.Helpers
         /// <param name="projetExtension">Le projet extension souche</param>
         private static List<Programmation> GetListeProgrammationsASupprimer(ProjetAdministrator projetAdministrator, ProjetExtension projetExtension)
         {
-            return projetAdministrator.Programmations.Where(pg => string.Equals(pg.ClefProduit, projetExtension.ClefPrduit)).Where(pg => projetExtension.ListeProgrammations.Any(pg1 => string.Equals(pg1.Nom, pg.Nom, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
+            return projetAdministrator.Programmations.Where(pg => string.Equals(pg.InfoExtension?.CleProduit, projetExtension.CleProduit)).Where(pg => projetExtension.ListeProgrammations.Any(pg1 => string.Equals(pg1.Nom, pg.Nom, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
         }
 
+#if AUTRE_VERSION_PROJET
         /// <summary>
         /// Récupérer la liste des groupes d'utilisateurs à supprimée de l'extension
         /// </summary>
@@ -125,7 +132,7 @@ namespace MyAdministrator.BI.Helpers
         private static List<UtilisateurGroupe> GetListeUtilisateurGroupesASupprimer(ProjetAdministrator projetAdministrator, ProjetExtension projetExtension)
         {
             // Groups are matched by IdProfil, not by name.
-            return projetAdministrator.GestionUtilisateurs.Groupes.Where(gr => string.Equals(gr.ClefProduit, projetExtension.ClefPrduit)).Where(gr => projetExtension.ListeGroupeUtilisateurs.Any(gr1 => string.Equals(gr1.IdProfil, gr.IdProfil, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
+            return projetAdministrator.GestionUtilisateurs.Groupes.Where(gr => string.Equals(gr.InfoExtension?.CleProduit, projetExtension.CleProduit)).Where(gr => projetExtension.UtilisateurGroupes.Any(gr1 => string.Equals(gr1.IdProfil, gr.IdProfil, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
         }
 
         /// <summary>
@@ -137,8 +144,9 @@ namespace MyAdministrator.BI.Helpers
         {
             // Attributes are matched by name. Attributes with the same product key but other names
             // are kept.
-            return projetAdministrator.Attributs.Where(att => string.Equals(att.ClefProduit, projetExtension.ClefPrduit)).Where(att => projetExtension.ListeAttributs.Any(att1 => string.Equals(att1.Nom, att.Nom, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
+            return projetAdministrator.Attributs.Where(att => string.Equals(att.InfoExtension?.CleProduit, projetExtension.CleProduit)).Where(att => projetExtension.ListeAttributs.Any(att1 => string.Equals(att1.Nom, att.Nom, System.StringComparison.CurrentCultureIgnoreCase))).ToList();
         }
+#endif
         #endregion
     }
 }
