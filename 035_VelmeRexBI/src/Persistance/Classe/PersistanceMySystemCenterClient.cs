@@ -90,7 +90,7 @@ public sealed class PersistanceMySystemCenterClient : PersistanceMySystemClientL
     {
         // Sends each dashboard's full identifier and name with its version so the server can
         // report which ones changed.
-        return await _ServicePersistanceMySystem.GetDashboardsModifiedAsync(dashboardsAVerifier.Select(d => (d.IdentifiantEtNomComplet, d.IdVersion)));
+        return await _ServicePersistanceMySystem.GetDashboardsModifiedAsync(dashboardsAVerifier.Select(d => (d.Identifiant, d.IdVersion)));
     }
 
     public Task<RetourAvecErreur> ViderCacheProjetAsync()

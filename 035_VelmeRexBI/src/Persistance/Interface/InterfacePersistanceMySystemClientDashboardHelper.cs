@@ -20,6 +20,7 @@ namespace VelmeRex.BI.Persistance.Interface;
 /// </summary>
 public static class InterfacePersistanceMySystemClientDashboardHelper
 {
+#if AUTRE_VERSION_PERSISTANCE
     /// <summary>
     /// Charger le contenu du projet
     /// </summary>
@@ -173,6 +174,7 @@ public static class InterfacePersistanceMySystemClientDashboardHelper
                 dossier.Liste.Add(dashboard);
             }
     }
+#endif
     /// <summary>
     /// Charger le dashboard
     /// </summary>
@@ -185,7 +187,7 @@ public static class InterfacePersistanceMySystemClientDashboardHelper
         // IsCharged false so the next call retries.
         if (!dashboard.IsCharged || isForcer)
         {
-            var retour = dashboard.ChargerDashboard(persistance.ServicePersistanceMySystem);
+            var retour = dashboard.ChargerDepuisPersistance(persistance.ServicePersistanceMySystem);
 
             if (retour.IsOperationReussie)
                 dashboard.IsCharged = true;
@@ -223,7 +225,10 @@ public static class InterfacePersistanceMySystemClientDashboardHelper
 
             var retour = persistance.ServicePersistanceMySystem.EnregistrerDashboardLocal(new ItemPersistantBinaire(dashboard.Identifiant, dashboard.Nom, dashboard.GetPathDossierParent(), dashboard.Parent?.Identifiant, dashboard.Enregistrer(args))
                 , niveauOriginal
-                , isJetonNecessaire ? EnumTypeStockageFichier.Extension : EnumTypeStockageFichier.Local);
+#if AUTRE_VERSION_PERSISTANCE
+                , isJetonNecessaire ? EnumTypeStockageFichier.Extension : EnumTypeStockageFichier.Local
+#endif
+                );
             if (!retour.IsOperationReussie)
                 return retour;
 
@@ -269,8 +274,12 @@ public static class InterfacePersistanceMySystemClientDashboardHelper
             // Unlike EnregistrerDashboardLocal, the storage type comes before the level in this
             // call.
             var retour = persistance.ServicePersistanceMySystem.EnregistrerDashboardDossier(new ItemPersistantBinaire(dashboard.Identifiant, dashboard.Nom, dashboard.GetPathDossierParent(), retourIdParent, dashboard.Enregistrer(args))
+#if AUTRE_VERSION_PERSISTANCE
                 , isJetonNecessaire ? EnumTypeStockageFichier.Extension : EnumTypeStockageFichier.Local
                 , niveauOriginal);
+#else
+                , niveauHeritage: niveauOriginal);
+#endif
             if (!retour.IsOperationReussie)
                 return retour;
 
