@@ -30,8 +30,10 @@ namespace VelmeRex.BI.Helper
             
             // The detail-of check applies only to ordinary associations; a condition master is
             // instead checked for a source field below.
+#if PIECE_MANQUANTE
             if (!isCondition && !EstDetailDe(detail, maitre))
                 yield return new RetourAvecErreur(false, Traduction.rs_RapportMaitreRapportSelectionnedNePeutEtreDetail);
+#endif
             
             // A missing condition field and a field without a source, such as a computed one, both
             // fail here.
@@ -64,12 +66,15 @@ namespace VelmeRex.BI.Helper
                 {
                     yield return detail;
 
+#if PIECE_MANQUANTE
                     foreach (ReportCenter sousDetail in GetReportAssociesRecursif(detail))
                         yield return sousDetail;
+#endif
                 }
             }
         }
 
+#if AUTRE_VERSION_DASHBOARD
         /// <summary>
         /// Retourne le report en entrée si il est report en association d'un autre
         /// </summary>
@@ -124,6 +129,7 @@ namespace VelmeRex.BI.Helper
                 }
             }
         }
+#endif
         #endregion
     }
 }
