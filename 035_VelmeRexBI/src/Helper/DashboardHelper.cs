@@ -23,7 +23,6 @@ namespace VelmeRex.BI.Helper
     /// </summary>
     public static partial class DashboardHelper
     {
-#if DASHBOARD_CENTER
         public static IEnumerable<TableCorrespondance> GetTableDeCorrespondanceUtilised(Dashboard dashboard, IReadOnlyTableCorrespondanceOwner projet)
         {
             // A set, so a table used by several reports or sub-reports appears once in the result.
@@ -32,16 +31,15 @@ namespace VelmeRex.BI.Helper
             {
                 // Fields of the report and all its sub-reports are pooled, so tables used only by
                 // a sub-report are counted too.
-                List<ChampBase> allChamps = report.GetReportEtSousReports().SelectMany(r => r.Champs).ToList();
+                List<ChampBase> allChamps = report.GetReportEtSousReports().SelectMany(r => r.GetChamps()).ToList<ChampBase>();
                 // A report without a model is treated as not translatable to SQL.
-                bool isTranslatedInSQL = report.Modele?.IsTraductionSQLPossible(EnumTypeExecution.Production) ?? false;
+                bool isTranslatedInSQL = report.Modele?.IsTraductionSQLPossible(EnumTypeExecution.Report) ?? false;
                 IEnumerable<TableCorrespondance> reportUtilisedTableCorresponandance = MyKernel.BI.BI.Helper.TableDeCorrespondanceHelper.GetTableDeCorrespondanceUtilised(report, allChamps, isTranslatedInSQL, projet);
                 returnValue.AddRange(reportUtilisedTableCorresponandance);
             }
 
             return returnValue;
         }
-#endif
 
         internal static RetourAvecListErreur GetReportFromTabPersistantError(this List<CenterReportBaseDTO> reportsDto, GroupePersistantDico reportPersistantTab, string nomTablePersist, EnumEnregistrerArgs args)
         {
