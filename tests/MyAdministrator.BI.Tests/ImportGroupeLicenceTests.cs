@@ -184,6 +184,34 @@ namespace MyAdministrator.BI.Tests
         }
 
         [Fact]
+        public void LicenceRefuseeParLeServeurLaisseLeGroupeSansLicenceNiMembres()
+        {
+            var fournisseur = FournisseurIdentite((nom, _) => nom switch
+            {
+                "VerifierExistenceGroupes" => new RetourAvecListErreur(),
+                "GetInfosGroupesByNoms" => new RetourAvecErreurIdentityProvider<List<InfoGroupeIdentityProvider>>([GroupeVentes], true),
+                _ => null
+            });
+            var (import, compte, _) = Import((nom, _) => nom switch
+            {
+                "AjouterGroupe" => RetourAvecErreurHelper.Create(7),
+                "ModifierLicenceGroupe" => new RetourAvecErreur(false, "licence refusée"),
+                _ => null
+            });
+
+            Assert.True(import.VerifierEtTransformerLignes(LireCsv("Ventes;x;;;;;")).IsOperationReussie);
+            var retour = import.Importer();
+
+            // The group was created before the licence was asked for: it stays in the account, without the licence.
+            Assert.Equal(EnumRetour.Erreurs, retour.Resultat);
+            GroupeSysteme groupe = Assert.Single(compte.Groupes);
+            Assert.Equal(7, groupe.Id);
+            Assert.Empty(groupe.Categories);
+            Assert.Equal(0, retour.Retour.Item5[(EnumLicence.Manager, true)]);
+            Assert.DoesNotContain(fournisseur.Appels, a => a.Nom == "GetInfosUtilisateursBySidGroupe");
+        }
+
+        [Fact]
         public void FournisseurQuiNeRendPasLesGroupesEstSignale()
         {
             FournisseurIdentite((nom, _) => nom switch
