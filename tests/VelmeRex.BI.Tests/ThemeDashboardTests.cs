@@ -11,7 +11,7 @@ namespace VelmeRex.BI.Tests
     /// The themes of a dashboard: the palette manager starts with the built-in palette, which the project theme takes;
     /// a dashboard's theme saves the identifier of its chosen palette and, once its owner has loaded the palettes,
     /// takes that palette again (without a choice, the project's); a project theme whose saved palette is gone takes
-    /// the first palette.
+    /// the first palette; a saved palette of an unknown kind stops the palette manager's loading.
     /// </summary>
     public class ThemeDashboardTests
     {
@@ -39,6 +39,15 @@ namespace VelmeRex.BI.Tests
             Assert.Equal(marque.GetCouleurs().Count(), theme2.GetCouleurs().Count());
             Assert.True(new ThemeDashboard(projet).GetPaletteSelectionned().IsPaletteTelbeZa);
             Assert.All(projet.GetCouleurs().Select((c, i) => (c, i)), x => Assert.Equal((EnumTypeCouleur.Palette, x.i), (x.c.TypeCouleur, x.c.Numero)));
+        }
+
+        [Fact]
+        public void UnePaletteDUnGenreInconnuArreteLeChargement()
+        {
+            var groupe = new GroupePersistantDico("PalettesManager");
+            groupe.AjouterGroupeList("Palettes").AjouterGroupe("PaletteInconnue");
+
+            Assert.Throws<MyCore.FW.Classe.InterneException>(() => new PalettesManager().Charger(groupe, EnumEnregistrerArgs.Defaut, false));
         }
 
         [Fact]
