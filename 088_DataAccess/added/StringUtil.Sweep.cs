@@ -23,11 +23,23 @@ namespace DataAccess
 		/// <summary>Whether the name matches the LIKE pattern of a metadata filter (IsLike with the pattern first).</summary>
 		public static bool aj(string pattern, string text) { return IsLike(text, pattern); }
 
+		/// <summary>Whether a column definition's default value is missing (a given expression is never empty, as 087's StringUtil2.ge reads it).</summary>
+		public static bool IsNullOrEmpty(EvdeFen.Sql.SqlExpression a) { return a == null; }
+
 		/// <summary>A whole number's text as an int (0 when it is none: ToInt with that default).</summary>
 		public static int ToInt(string text) { return ToInt(text, 0); }
 
 		/// <summary>The text escaped for a JSON string and written to the buffer, between quotes when quote is set (EscapeJson).</summary>
 		public static void Cd(string text, bool quote, TextBuffer buffer) { buffer.Append(EscapeJson(text, quote)); }
+
+		/// <summary>The text as a JSON string, escaped and between quotes (SyncBlockParser writes "name":{ with it).</summary>
+		public static string aC(string text) { return EscapeJson(text, true); }
+
+		/// <summary>The line separator of the texts the driver writes (sync blocks, expression error messages).</summary>
+		public static readonly string ioe = Environment.NewLine;
+
+		/// <summary>The text, or its substitute when it is empty (II: the JSON markup's prefix, by default "json").</summary>
+		public static string Substitute(string text, string substitute) { return II(text, substitute); }
 
 		/// <summary>The text escaped for XML content or an attribute value (&amp;, &lt;, &gt;, quotes).</summary>
 		public static string aL(string text) { return System.Security.SecurityElement.Escape(text); }

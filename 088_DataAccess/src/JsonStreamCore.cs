@@ -220,7 +220,7 @@ namespace DataAccess
 				}
 			}
 			ColumnIndex retVal = new ColumnIndex(suggestedMapSize);
-			DictionaryEnumerator iterator = values.Keys();
+			DictionaryEnumerator iterator = values.GetKeys();
 			while (iterator.HasNext())
 			{
 				string key = (string)iterator.Next();

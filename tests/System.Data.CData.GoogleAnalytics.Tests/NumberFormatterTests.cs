@@ -45,5 +45,14 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal("Sunday", new DayOfWeekName().Evaluate("2026-12-13", new[] { "yyyy-MM-dd" }));
 			Assert.Equal("347", new DayOfYear().Evaluate("2026-12-13", new[] { "yyyy-MM-dd" }));
 		}
+
+		[Fact]
+		public void AnExpressionIsEvaluatedAndABadOneShowsWhereItFails()
+		{
+			Assert.Equal("7", new MathExpression().Evaluate(null, new[] { "1+2*3" }));
+
+			TimeParseException error = Assert.Throws<TimeParseException>(() => new MathExpression().Evaluate(null, new[] { "1+*3" }));
+			Assert.StartsWith("Invalid expression syntax.", error.Message);
+		}
 	}
 }
