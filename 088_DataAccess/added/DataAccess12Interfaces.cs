@@ -139,4 +139,30 @@ namespace DataAccess
 		void SetColumnInfo(EvdeFen.Sql.ColumnInfo column);
 		void SetColumnValues(ItemList2<string> values);
 	}
+
+	/// <summary>
+	/// ISessionAccess extends CData.Sql.IDataAccess and exposes the DbTransaction in use, which may
+	/// be null when none is active.
+	/// </summary>
+	internal interface ISessionAccess : EvdeFen.Sql.IDataAccess
+	{
+		ColumnIndex GetMetadata();
+		ProviderCapabilities GetCache();
+		string GetUserName();
+		string GetServerName();
+		ITableBuilder CreateTableBuilder(ConnectionSettings settings);
+		void SetContext(object context);
+		void SetTimeout(int timeout);
+		System.Data.Common.DbTransaction GetTransaction();
+	}
+
+	internal interface ITableBuilder
+	{
+		void SetTransaction(System.Data.Common.DbTransaction transaction);
+		void AddTable(EvdeFen.Sql.SqlTable table);
+		void SetColumns(EvdeFen.Sql.ColumnInfo[] columns);
+		string GetTableName();
+		void LoadTable(System.Data.DataTable table);
+		void ClearTable();
+	}
 }

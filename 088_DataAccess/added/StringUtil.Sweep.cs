@@ -41,6 +41,36 @@ namespace DataAccess
 		/// <summary>The text, or its substitute when it is empty (II: the JSON markup's prefix, by default "json").</summary>
 		public static string Substitute(string text, string substitute) { return II(text, substitute); }
 
+		/// <summary>
+		/// The values joined with the separator; a value that is itself a list gives its own values in place. With quote each
+		/// value stands in double quotes; with skipEmpty empty values are left out (090's twin, StringUtil2.Ec, called the same way
+		/// by the same XPATHFLATTEN formatter).
+		/// </summary>
+		public static string bP(System.Collections.ICollection values, string separator, bool quote, bool skipEmpty)
+		{
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			bool first = true;
+			bP(text, values, separator, quote, skipEmpty, ref first);
+			return text.ToString();
+		}
+
+		private static void bP(System.Text.StringBuilder text, System.Collections.ICollection values, string separator, bool quote, bool skipEmpty, ref bool first)
+		{
+			foreach (object value in values)
+			{
+				if (value is System.Collections.ICollection inner && !(value is string))
+				{
+					bP(text, inner, separator, quote, skipEmpty, ref first);
+					continue;
+				}
+				string item = Convert.ToString(value, CultureInfo.InvariantCulture) ?? "";
+				if (skipEmpty && item.Length == 0) continue;
+				if (!first) text.Append(separator);
+				first = false;
+				text.Append(quote ? "\"" + item + "\"" : item);
+			}
+		}
+
 		/// <summary>The text escaped for XML content or an attribute value (&amp;, &lt;, &gt;, quotes).</summary>
 		public static string aL(string text) { return System.Security.SecurityElement.Escape(text); }
 

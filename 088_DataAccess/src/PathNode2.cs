@@ -214,7 +214,7 @@ namespace DataAccess
 			{
 				this.childNames.Clear();
 				this.childNames = null;
-				using (IEnumerator enumerator = this.children.GetEnumerator())
+				IEnumerator enumerator = this.children.GetEnumerator();
 				{
 					while (enumerator.MoveNext())
 					{

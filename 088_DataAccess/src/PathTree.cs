@@ -239,7 +239,7 @@ namespace DataAccess
 			this.current = null;
 			if (this.children != null)
 			{
-				using (IEnumerator enumerator = this.children.GetEnumerator())
+				IEnumerator enumerator = this.children.GetEnumerator();
 				{
 					while (enumerator.MoveNext())
 					{

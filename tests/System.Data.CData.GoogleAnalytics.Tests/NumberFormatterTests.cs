@@ -47,6 +47,14 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void YearAndTrimRunTheirFormattersAndNeedOneArgument()
+		{
+			Assert.Equal("2026", new Year().Evaluate(new[] { "2026-12-13" }));
+			Assert.Equal("a b", new Trim().Evaluate(new[] { "  a b " }));
+			Assert.Throws<ProviderException>(() => new Year().Evaluate(new string[0]));
+		}
+
+		[Fact]
 		public void AnExpressionIsEvaluatedAndABadOneShowsWhereItFails()
 		{
 			Assert.Equal("7", new MathExpression().Evaluate(null, new[] { "1+2*3" }));
