@@ -165,4 +165,18 @@ namespace DataAccess
 		void LoadTable(System.Data.DataTable table);
 		void ClearTable();
 	}
+
+	/// <summary>
+	/// Count is the only length information for Items. Nothing ties the two together, so a reader
+	/// must trust Count and must not read past it.
+	/// </summary>
+	internal struct DetailInfo
+	{
+		public uint Count;
+		/// <summary>
+		/// This is a pointer to pointers to signed bytes, i.e. a native array of C-style byte
+		/// strings. Each element may independently be null.
+		/// </summary>
+		public unsafe sbyte** Items;
+	}
 }
