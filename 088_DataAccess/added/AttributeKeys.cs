@@ -33,6 +33,12 @@ namespace DataAccess
 			return StringUtil.aw(name);
 		}
 
+		/// <summary>Whether an attribute name matches the pattern of '*' and '?' (AttributeAdapter lists the names so; case is ignored, as item names are).</summary>
+		public static bool Cm(string name, string pattern)
+		{
+			return StringUtil.WildcardMatch(pattern, name, true);
+		}
+
 		/// <summary>Whether a text is null or empty.</summary>
 		public static bool o(string text)
 		{

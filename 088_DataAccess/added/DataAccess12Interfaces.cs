@@ -179,4 +179,94 @@ namespace DataAccess
 		/// </summary>
 		public unsafe sbyte** Items;
 	}
+
+	internal interface IDocumentContext
+	{
+		string ReadTitle();
+		ITextReader OpenSection();
+		ITextWriter GetCursor();
+		IMetaReader GetStyleInfo();
+		string ReadBody();
+		bool HasContent();
+		bool HasKey(string key);
+		string GetValue(string key);
+		object GetObject(string key);
+		void SetObject(string key, object value);
+		DataItem LookupRecord(string key, ExecutionContext context);
+	}
+
+	internal partial interface ITextReader
+	{
+		bool AtEnd();
+		bool StartsWith(string text);
+		string ReadLine();
+		string[] ReadAllLines();
+		string ReadUntil(string delimiter);
+		string PeekText();
+		string[] ReadTokens();
+		string ReadQuoted(string quote);
+		string ReadWord();
+		string ReadRest();
+		string ReadValue();
+		string SkipTo(string text);
+		string[] ReadFields();
+		int ReadInt();
+		string ReadOptionalText();
+		string ReadDigits();
+		string ReadAhead();
+		string[] SplitText(string separator);
+		string ReadIdentifier();
+		StreamWrapper GetPosition();
+		string ReadAfter(string text);
+		string[] ReadHeaders();
+		string[] ReadBefore(string text);
+		string ReadDelimited(string delimiter);
+		string ReadCaptured(string pattern);
+		string[] ReadLines();
+		string[] ReadLabels();
+		string ReadMarker();
+		string ReadJoined();
+		string ReadEscaped();
+	}
+
+	internal interface ITextWriter
+	{
+		void WriteAttribute(string name, string value);
+		void WriteElement(string name, string value);
+		void EndElement();
+		void WriteIndented(int indent, string text);
+		bool IsOpen();
+		void WriteCount(int count);
+		int GetDepth();
+		void WriteName(string name);
+		void WriteText(string text);
+		void WriteComment(string text);
+		void WriteBytes(byte[] buffer, int offset, int count);
+		void SetIndent(bool indent);
+		string GetOutput();
+	}
+
+	internal interface IMetaReader
+	{
+		string[] GetNames();
+		string GetMeta(string name);
+		void SetMeta(string name, string value);
+	}
+
+	internal interface IQueryHandler
+	{
+		void HandleQuery(ExecutionContext context);
+		void HandleCommand(CodeEmitter emitter);
+		string GetHandlerName();
+	}
+
+	internal interface IResultApplier
+	{
+		void ApplyResult(ExecutionContext context, DataItem item);
+	}
+
+	internal interface IProgressListener
+	{
+		void ReportProgress(string message, int percent);
+	}
 }

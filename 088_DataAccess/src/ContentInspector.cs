@@ -5,7 +5,7 @@ namespace DataAccess
 /// Wraps a path that may name a file, a directory or nothing. A null fileInfo marks an empty or
 /// unparseable path.
 /// </summary>
-internal class ContentInspector
+internal partial class ContentInspector
 {
 
 	private System.IO.FileNotFoundException notFoundError;

@@ -505,7 +505,7 @@ namespace DataAccess
 		DataItem LookupRecord(string key, ExecutionContext context);
 	}
 
-	internal interface ITextReader
+	internal partial interface ITextReader
 	{
 		bool AtEnd();
 		bool StartsWith(string text);
