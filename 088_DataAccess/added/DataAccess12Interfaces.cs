@@ -269,4 +269,31 @@ namespace DataAccess
 	{
 		void ReportProgress(string message, int percent);
 	}
+
+	internal interface IContext
+	{
+		object GetState();
+		void SetState(object state);
+	}
+
+	internal interface IStatementVisitor
+	{
+		string GetStatementText();
+		void VisitStatement(IContext context);
+	}
+
+	internal interface ITransactionObserver
+	{
+		void OnBegin(IContext context);
+		void OnCommit(IContext context);
+		void OnRollback(IContext context);
+		void OnStatementStart(IContext context, IStatementVisitor statement);
+		void OnStatementEnd(IContext context, IStatementVisitor statement);
+		void OnStatementFailed(IContext context, IStatementVisitor statement, System.Exception exception);
+	}
+
+	internal interface INameProvider
+	{
+		void SetName(string name);
+	}
 }

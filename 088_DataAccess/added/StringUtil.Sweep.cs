@@ -29,6 +29,37 @@ namespace DataAccess
 		/// <summary>The parts of the text between the separator characters (Split on a text separator, for one character).</summary>
 		public static string[] Split(string text, char separator) { return Split(text, separator.ToString()); }
 
+		/// <summary>A wait of some milliseconds on the object (LockHelper.Wait; 087's twin StringUtil2.c: WorkerPool polls a thread so).</summary>
+		public static void a(object syncRoot, int milliseconds) { LockHelper.Wait(syncRoot, milliseconds); }
+
+		/// <summary>
+		/// The line with its arguments put in (Format): LoggerAdapter's and StreamLogger's name, as 089's FilteredLogger calls its
+		/// twin StringUtil.TZ; the flag, true at every call, is not settled by them and not read.
+		/// </summary>
+		public static string Ct(string format, bool flag, object[] args) { return Format(format, args); }
+
+		/// <summary>
+		/// A size in bytes from its text: a number with an optional unit B, KB, MB or GB (1024 each), as a log file's size limit
+		/// is written ("100MB", "10 MB"; LogHandle's, as 090's twin StringUtil2.q reads MaxLogFileSize).
+		/// </summary>
+		public static long J(string size)
+		{
+			string text = size.Trim().ToUpperInvariant();
+			long unit = 1;
+			string[] units = { "KB", "MB", "GB", "B" };
+			long[] factors = { 1024L, 1024L * 1024, 1024L * 1024 * 1024, 1 };
+			for (int i = 0; i < units.Length; i++)
+			{
+				if (text.EndsWith(units[i]))
+				{
+					unit = factors[i];
+					text = text.Substring(0, text.Length - units[i].Length).Trim();
+					break;
+				}
+			}
+			return (long) (double.Parse(text, CultureInfo.InvariantCulture) * unit);
+		}
+
 		/// <summary>A whole number's text as an int (0 when it is none: ToInt with that default).</summary>
 		public static int ToInt(string text) { return ToInt(text, 0); }
 
