@@ -61,6 +61,26 @@ public class RestConnectionTests : IDisposable
     }
 
     [Fact]
+    public void Les_parametres_d_un_texte_sql_sont_derives_sans_repetition()
+    {
+        using RESTConnection connexion = Ouvrir();
+        using RESTCommand commande = new RESTCommand("SELECT id FROM ventes WHERE montant > @min AND (region = @region OR montant < @min) ORDER BY id", connexion);
+
+        RESTCommandBuilder.DeriveParameters(commande);
+
+        Assert.Equal(new[] { "@min", "@region" }, commande.Parameters.Cast<RESTParameter>().Select(p => p.ParameterName));
+    }
+
+    [Fact]
+    public void Le_constructeur_de_commandes_cite_les_noms_entre_crochets()
+    {
+        RESTCommandBuilder constructeur = new RESTCommandBuilder();
+
+        Assert.Equal("[a\\]b]", constructeur.QuoteIdentifier("a]b"));
+        Assert.Equal("a]b", constructeur.UnquoteIdentifier("[a\\]b]"));
+    }
+
+    [Fact]
     public void Une_commande_sans_connexion_est_refusee()
     {
         using RESTCommand commande = new RESTCommand("SELECT id FROM ventes");
