@@ -75,6 +75,7 @@ namespace OAuthClient
 				throw new TimeParseException(ex);
 			}
 			this.selected = new List<string>();
+			this.FireEvents();
 		}
 
 		public void Parse() { this.x(); }
@@ -116,7 +117,7 @@ namespace OAuthClient
 
 		public int g()
 		{
-			JsonNode node = this.Current();
+			JsonNode node = this.firing ? this.eventNode : this.Current();
 			if (node is JsonObject)
 			{
 				return 0;

@@ -27,3 +27,17 @@ namespace OAuthClient
 		}
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>JsonStreamRow's names of the events (the class got the word partial); a malformed text is raised to it by x, so its OnEntity, which ignores the notice, hears none.</summary>
+	internal partial class JsonStreamRow
+	{
+		void IJsonHandler2.StartDocument() { this.OnStartDocument(); }
+		void IJsonHandler2.EndDocument() { this.OnEndDocument(); }
+		void IJsonHandler2.StartElement(string name) { this.OnElementStart(name); }
+		void IJsonHandler2.EndElement(string name) { this.OnElementEnd(name); }
+		void IJsonHandler2.Characters(string text) { this.OnText(text); }
+		void IJsonHandler2.Error(int code, string message) { this.OnEntity(code, message); }
+	}
+}

@@ -3,9 +3,9 @@
 // (Xor.cs reads a token answer with JsonParser's B/E/x/OU/dp, FormattedFileParser's names), so JsonParser is the
 // reader made with a handler. The reader tells its handler of the document as elements: the start and end of the
 // document, a member by its name (start, value, end), an item of an array by its value and an end without a name,
-// and, with FireEventsOnBrackets, each object and array by "{" ... "}" and "[" ... "]"; a value is its JSON token,
-// its quotes taken off with StringProcessingOptions bit 1 and its escapes undone with bit 2 (3: the plain text). A
-// malformed text is told to the handler (its position and the message) instead of raised.
+// and, with FireEventsOnBrackets, each object and array by "{" ... "}" and "[" ... "]"; a string value comes without
+// its quotes, its escapes undone with StringProcessingOptions bit 2 (3: the plain text). D tells a malformed text to
+// the handler (its position and the message); x raises it.
 using System.Collections.Generic;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -49,7 +49,12 @@ namespace OAuthClient
 	{
 		private IJsonHandler2 handler;
 		private bool fireEventsOnBrackets;
+		private bool endBeforeStackUpdate;
+		private bool firing;
+		private JsonNode eventNode;
 		private readonly List<string> openNames = new List<string>();
+		private readonly List<int> itemCounts = new List<int>();
+		private readonly System.Text.StringBuilder pending = new System.Text.StringBuilder();
 
 		/// <summary>
 		/// The name of the element open at a depth while the handler hears the events (0: the outermost; a member's name,
@@ -59,16 +64,31 @@ namespace OAuthClient
 
 		private void Start(string name)
 		{
+			if (this.itemCounts.Count > 0)
+			{
+				this.itemCounts[this.itemCounts.Count - 1]++;
+			}
 			this.openNames.Add(name);
+			this.itemCounts.Add(0);
 			this.handler.StartElement(name);
 		}
 
+		/// <summary>The end of an element: told before the element leaves the stack with FireEndElementBeforeStackUpdate, after it otherwise.</summary>
 		private void End(string name)
 		{
-			this.handler.EndElement(name);
-			if (this.openNames.Count > 0 && name.Length > 0)
+			bool open = this.openNames.Count > 0 && name.Length > 0;
+			if (this.endBeforeStackUpdate || !open)
+			{
+				this.handler.EndElement(name);
+			}
+			if (open)
 			{
 				this.openNames.RemoveAt(this.openNames.Count - 1);
+				this.itemCounts.RemoveAt(this.itemCounts.Count - 1);
+				if (!this.endBeforeStackUpdate)
+				{
+					this.handler.EndElement(name);
+				}
 			}
 		}
 
@@ -92,7 +112,11 @@ namespace OAuthClient
 			this.selected = new List<string>();
 		}
 
-		/// <summary>The settings of the event mode: FireEventsOnBrackets (a flag) and CacheContent (kept for the callers; the document is always kept).</summary>
+		/// <summary>
+		/// The settings of the event mode: FireEventsOnBrackets and FireEndElementBeforeStackUpdate (flags); CacheContent,
+		/// TrackNameStackIndexes, Charset and InputFormat are taken as they stand (the document is always kept, names and
+		/// item counts are always tracked, the text is read as characters, as JSON).
+		/// </summary>
 		private string EventSetting(SettingReader setting)
 		{
 			if (setting.a("FireEventsOnBrackets"))
@@ -104,9 +128,18 @@ namespace OAuthClient
 				this.fireEventsOnBrackets = setting.l();
 				return "";
 			}
-			if (setting.a("CacheContent"))
+			if (setting.a("FireEndElementBeforeStackUpdate"))
 			{
-				return setting.P() ? "True" : "";
+				if (setting.P())
+				{
+					return this.endBeforeStackUpdate ? "True" : "False";
+				}
+				this.endBeforeStackUpdate = setting.l();
+				return "";
+			}
+			if (setting.a("CacheContent") || setting.a("TrackNameStackIndexes") || setting.a("Charset") || setting.a("InputFormat"))
+			{
+				return "";
 			}
 			return null;
 		}
@@ -127,20 +160,66 @@ namespace OAuthClient
 				}
 				JsonException cause = ex.InnerException as JsonException;
 				this.handler.Error(cause == null || cause.BytePositionInLine == null ? 0 : (int)cause.BytePositionInLine.Value, ex.Message);
+			}
+		}
+
+		/// <summary>
+		/// Feeds a part of the text (the stream readers' chunks): the parts are gathered and, once they make a whole
+		/// document, it is read and its events told; the gathering then starts again.
+		/// </summary>
+		public void c(char[] buffer, int offset, int count)
+		{
+			this.pending.Append(buffer, offset, count);
+			string text = this.pending.ToString();
+			try
+			{
+				using (JsonDocument.Parse(text, new JsonDocumentOptions { AllowTrailingCommas = !this.strict, CommentHandling = this.strict ? JsonCommentHandling.Disallow : JsonCommentHandling.Skip }))
+				{
+				}
+			}
+			catch (JsonException)
+			{
 				return;
 			}
+			this.pending.Clear();
+			this.E(text);
+			this.x();
+		}
+
+		/// <summary>The number of elements open while the handler hears the events (H; the current one is at H() - 1).</summary>
+		public int H() { return this.openNames.Count; }
+
+		/// <summary>The number of items started so far inside the element open at a depth (an array's items, an object's members).</summary>
+		public int q(int depth) { return depth >= 0 && depth < this.itemCounts.Count ? this.itemCounts[depth] : 0; }
+
+		/// <summary>The name of the element open at a depth (NameAt under the stream readers' other name).</summary>
+		public string V(int depth) { return this.NameAt(depth); }
+
+		private void FireEvents()
+		{
 			if (this.handler == null)
 			{
 				return;
 			}
 			this.openNames.Clear();
-			this.handler.StartDocument();
-			this.Fire(this.root, null);
-			this.handler.EndDocument();
+			this.itemCounts.Clear();
+			this.firing = true;
+			try
+			{
+				this.handler.StartDocument();
+				this.Fire(this.root, null);
+				this.handler.EndDocument();
+			}
+			finally
+			{
+				this.firing = false;
+				this.eventNode = null;
+			}
 		}
 
 		private void Fire(JsonNode node, string name)
 		{
+			this.eventNode = node;
 			if (name != null)
 			{
 				this.Start(name);
@@ -168,11 +247,17 @@ namespace OAuthClient
 				}
 				if (this.fireEventsOnBrackets)
 				{
+					this.eventNode = node;
 					this.End(isObject ? "}" : "]");
 				}
 			}
 			else
 			{
+				if (name == null && this.itemCounts.Count > 0)
+				{
+					this.itemCounts[this.itemCounts.Count - 1]++;
+				}
+				this.eventNode = node;
 				this.handler.Characters(this.Token(node));
 				if (name == null)
 				{
@@ -181,11 +266,16 @@ namespace OAuthClient
 			}
 			if (name != null)
 			{
+				this.eventNode = node;
 				this.End(name);
 			}
 		}
 
-		/// <summary>A value's JSON token, its quotes off with StringProcessingOptions bit 1, its escapes undone with bit 2.</summary>
+		/// <summary>
+		/// A value's text: a string without its quotes, its JSON escapes kept (as dp gives it; the stream readers undo
+		/// them with StringUtil2.LV) or undone with StringProcessingOptions bit 2 (3: the plain text); null as "null";
+		/// any other value as its JSON token.
+		/// </summary>
 		private string Token(JsonNode node)
 		{
 			if (node == null)
@@ -197,12 +287,7 @@ namespace OAuthClient
 			{
 				return json;
 			}
-			if ((this.stringProcessingOptions & 2) != 0)
-			{
-				string plain = node.GetValue<string>();
-				return (this.stringProcessingOptions & 1) != 0 ? plain : "\"" + plain + "\"";
-			}
-			return (this.stringProcessingOptions & 1) != 0 ? json.Substring(1, json.Length - 2) : json;
+			return (this.stringProcessingOptions & 2) != 0 ? node.GetValue<string>() : json.Substring(1, json.Length - 2);
 		}
 	}
 

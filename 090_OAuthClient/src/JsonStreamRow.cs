@@ -10,7 +10,7 @@ namespace OAuthClient
 	/// Row/column reader: one array supplies column names (the column name vector) and other arrays
 	/// supply the values, which are matched to those names by position.
 	/// </summary>
-	internal class JsonStreamRow : JsonStreamCore, ITextWriter, IJsonHandler2
+	internal partial class JsonStreamRow : JsonStreamCore, ITextWriter, IJsonHandler2
 	{
 		protected internal string RowElement;
 

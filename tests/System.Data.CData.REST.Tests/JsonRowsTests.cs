@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Linq;
+using MelmeTro;
+using OAuthClient;
+using Xunit;
+using IO = System.IO;
+
+namespace System.Data.CData.REST.Tests;
+
+// The JSONROWS reader (JsonStreamRow over the JSON reader's events): the names of a column vector name the values of
+// each row vector; a reader without a row element or column names is refused.
+public class JsonRowsTests
+{
+    private sealed class Recueil : MIRORELCallback
+    {
+        public readonly List<Dictionary<string, string>> Items = new List<Dictionary<string, string>>();
+
+        public void FireItem(MIRORELItem item)
+        {
+            Dictionary<string, string> valeurs = new Dictionary<string, string>();
+            foreach (string nom in item.ListAttrs())
+            {
+                valeurs[nom] = item.GetAttr(nom);
+            }
+            Items.Add(valeurs);
+        }
+    }
+
+    private static ScriptContext Contexte(Recueil recueil)
+    {
+        return (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8);
+    }
+
+    [Fact]
+    public void Les_noms_des_colonnes_nomment_les_valeurs_de_chaque_ligne()
+    {
+        Recueil recueil = new Recueil();
+        JsonStreamRow lecteur = new JsonStreamRow(Contexte(recueil));
+        lecteur.SetRowElement("/json/columns");
+        lecteur.SetColumnNameVector("/json/columns/name");
+        lecteur.SetColumnRepeatElement("/json/rows/%");
+        lecteur.SetValuePath("/json/rows");
+        lecteur.Initialize();
+
+        lecteur.ParseText("{\"columns\":[{\"name\":\"id\"},{\"name\":\"nom\"}],\"rows\":[[1,\"A\"],[2,\"B \\\"b\\\"\"]]}");
+
+        List<Dictionary<string, string>> lignes = recueil.Items.Where(i => i.ContainsKey("id")).ToList();
+        Assert.Equal(new[] { "1", "2" }, lignes.Select(l => l["id"]));
+        Assert.Equal(new[] { "A", "B \"b\"" }, lignes.Select(l => l["nom"]));
+    }
+
+    [Fact]
+    public void Un_lecteur_sans_colonnes_est_refuse()
+    {
+        JsonStreamRow lecteur = new JsonStreamRow(Contexte(new Recueil()));
+
+        Assert.Throws<MIRORELException>(() => lecteur.Initialize());
+    }
+}
