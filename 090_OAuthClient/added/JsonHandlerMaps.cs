@@ -41,3 +41,17 @@ namespace OAuthClient
 		void IJsonHandler2.Error(int code, string message) { this.OnEntity(code, message); }
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>JsonStream's names of the events (src/jsonstream.cs; the class got the word partial): a value's text is its SetStringValue.</summary>
+	internal partial class JsonStream
+	{
+		void IJsonHandler2.StartDocument() { this.HandleStartDocument(); }
+		void IJsonHandler2.EndDocument() { this.HandleEndDocument(); }
+		void IJsonHandler2.StartElement(string name) { this.HandleStartElement(name); }
+		void IJsonHandler2.EndElement(string name) { this.HandleEndElement(name); }
+		void IJsonHandler2.Characters(string text) { this.SetStringValue(text); }
+		void IJsonHandler2.Error(int code, string message) { this.HandleError(code, message); }
+	}
+}

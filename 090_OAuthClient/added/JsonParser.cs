@@ -195,6 +195,22 @@ namespace OAuthClient
 		/// <summary>The name of the element open at a depth (NameAt under the stream readers' other name).</summary>
 		public string V(int depth) { return this.NameAt(depth); }
 
+		// The readable names under which jsonstream.cs calls the same members.
+		public string Config(string setting) { return this.B(setting); }
+
+		public int Depth() { return this.H(); }
+
+		public int GetValueType() { return this.g(); }
+
+		public int IndexAt(int depth) { return this.q(depth); }
+
+		public void ParsePart(char[] buffer, int offset, int count) { this.c(buffer, offset, count); }
+
+		public void Reset() { this.B(); }
+
+		/// <summary>Whether the document is also kept for paths; it always is (the events are told from it).</summary>
+		public void SetBuildDom(bool build) { }
+
 		private void FireEvents()
 		{
 			if (this.handler == null)
@@ -293,6 +309,20 @@ namespace OAuthClient
 
 	public static partial class StringUtil2
 	{
+		/// <summary>A JSON string's text with its escapes undone (json false leaves it as it is).</summary>
+		public static string Unescape(string text, bool json) { return LV(text, json); }
+
+		/// <summary>Whether a text matches a LIKE pattern: "%" any run, "_" one character.</summary>
+		public static bool Like(string pattern, string text, bool ignoreCase)
+		{
+			if (pattern == null || text == null)
+			{
+				return false;
+			}
+			string regex = "^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace("%", ".*").Replace("_", ".") + "$";
+			return System.Text.RegularExpressions.Regex.IsMatch(text, regex, ignoreCase ? System.Text.RegularExpressions.RegexOptions.IgnoreCase : System.Text.RegularExpressions.RegexOptions.None);
+		}
+
 		/// <summary>A markup or content type in the form it is compared in: trimmed, in lower case (null stays null).</summary>
 		public static string Normalize(string text) { return text == null ? null : text.Trim().ToLowerInvariant(); }
 

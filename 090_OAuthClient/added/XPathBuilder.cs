@@ -9,6 +9,7 @@ namespace OAuthClient
 	{
 		private readonly TextBuilder2 path = new TextBuilder2("/json");
 		private readonly StringInterner interner;
+		private bool escape;
 
 		public XPathBuilder(StringInterner interner)
 		{
@@ -18,10 +19,28 @@ namespace OAuthClient
 		/// <summary>The text of the path as it is built (the readers keep it as their element keys).</summary>
 		public TextBuilder2 GetBuilder() { return this.path; }
 
-		/// <summary>Adds an element's name as the last step.</summary>
+		/// <summary>Adds an element's name as the last step (with SetEscape, a "/" in the name is written "\/" so the step stays one).</summary>
 		public void AppendName(string name)
 		{
-			this.path.nwd('/').nwd(name);
+			this.path.nwd('/').nwd(this.escape ? name.Replace("/", "\\/") : name);
+		}
+
+		public void SetEscape(bool value) { this.escape = value; }
+
+		/// <summary>The length of the path's text.</summary>
+		public int Length() { return this.path.t(); }
+
+		/// <summary>Puts a path (a configured row path) in place of the one built.</summary>
+		public void SetPath(string value)
+		{
+			this.path.t(0);
+			this.path.nwd(value);
+		}
+
+		/// <summary>Whether the path built ends with the path given, in any case.</summary>
+		public bool EndsWithPath(string value)
+		{
+			return value != null && this.path.ToString().EndsWith(value, System.StringComparison.OrdinalIgnoreCase);
 		}
 
 		/// <summary>Takes off the last step (the element that ends).</summary>
@@ -43,6 +62,33 @@ namespace OAuthClient
 		public static bool i(string left, string right)
 		{
 			return left == null ? right == null : string.Equals(left, right, System.StringComparison.OrdinalIgnoreCase);
+		}
+
+		public static bool SamePath(string left, string right) { return i(left, right); }
+
+		/// <summary>Whether a path is one of the markers, or matches one whose "%" steps take any name.</summary>
+		public static bool MatchesAny(PathList markers, string path)
+		{
+			foreach (object marker in markers)
+			{
+				if (i((string)marker, path) || g(path, (string)marker, true))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>Whether the last step of a path is an index ("...]"; with escape, a "]" written "\\]" is part of a name).</summary>
+		public static bool EndsWithIndex(string path, bool escape)
+		{
+			return path != null && path.EndsWith("]") && !(escape && path.EndsWith("\\]"));
+		}
+
+		/// <summary>Whether a path matches a pattern whose "%" steps take any name, in any case.</summary>
+		public static bool MatchesWildcard(string path, string pattern, bool escape)
+		{
+			return g(path, pattern, true);
 		}
 
 		/// <summary>Whether a path matches a pattern step by step, a "%" step taking any one name.</summary>

@@ -5,7 +5,7 @@ using MelmeTro;
 
 namespace OAuthClient
 {
-  internal class JsonStream : JsonStreamCore, ITextWriter, IJsonHandler2
+  internal partial class JsonStream : JsonStreamCore, ITextWriter, IJsonHandler2
   {
     public static int StringMode;
     public static int NumberMode;

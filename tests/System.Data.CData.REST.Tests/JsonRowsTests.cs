@@ -57,3 +57,39 @@ public class JsonRowsTests
         Assert.Throws<MIRORELException>(() => lecteur.Initialize());
     }
 }
+
+// The JSON stream reader (JsonStream, src/jsonstream.cs, over the JSON reader's events): one item per element of the
+// repeated path, with its members as attributes, a string's escapes undone, an array member as several values.
+public class JsonStreamTests
+{
+    private sealed class Recueil : IContextReceiver
+    {
+        public readonly List<Dictionary<string, List<string>>> Items = new List<Dictionary<string, List<string>>>();
+
+        public void SinkContext(MIRORELContext contexte)
+        {
+            MIRORELItem sortie = contexte.GetOutputItem();
+            Dictionary<string, List<string>> valeurs = new Dictionary<string, List<string>>();
+            foreach (string nom in sortie.ListAttrs())
+            {
+                valeurs[nom] = Enumerable.Range(0, sortie.GetAttrCount(nom)).Select(i => sortie.GetAttr(nom, i)).ToList();
+            }
+            Items.Add(valeurs);
+        }
+    }
+
+    [Fact]
+    public void Chaque_element_repete_donne_un_item()
+    {
+        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(null), null, null, null, 8);
+        JsonStream lecteur = new JsonStream(contexte);
+        Recueil recueil = new Recueil();
+        lecteur.SetItemSink(recueil);
+
+        lecteur.ParseWithPath("{\"meta\":{\"n\":2},\"items\":[{\"id\":1,\"nom\":\"A\",\"tags\":[\"x\",\"y\"]},{\"id\":2,\"nom\":\"B \\\"b\\\"\"}]}", "/json/items");
+
+        Assert.Equal(new[] { "1", "2" }, recueil.Items.Select(i => i["id"][0]));
+        Assert.Equal(new[] { "A", "B \"b\"" }, recueil.Items.Select(i => i["nom"][0]));
+        Assert.Equal(new[] { "x", "y" }, recueil.Items[0]["tags"]);
+    }
+}
