@@ -3,7 +3,8 @@
 // (Xor.cs reads a token answer with JsonParser's B/E/x/OU/dp, FormattedFileParser's names), so JsonParser is the
 // reader made with a handler. The reader tells its handler of the document as elements: the start and end of the
 // document, a member by its name (start, value, end), an item of an array by its value and an end without a name,
-// and, with FireEventsOnBrackets, each object and array by "{" ... "}" and "[" ... "]"; a string value comes without
+// and, with FireEventsOnBrackets, the document as an element named json (the stream readers' paths start at /json) and
+// each object and array by "{" ... "}" and "[" ... "]"; a string value comes without
 // its quotes, its escapes undone with StringProcessingOptions bit 2 (3: the plain text). D tells a malformed text to
 // the handler (its position and the message); x raises it.
 using System.Collections.Generic;
@@ -223,7 +224,7 @@ namespace OAuthClient
 			try
 			{
 				this.handler.StartDocument();
-				this.Fire(this.root, null);
+				this.Fire(this.root, this.fireEventsOnBrackets ? "json" : null);
 				this.handler.EndDocument();
 			}
 			finally

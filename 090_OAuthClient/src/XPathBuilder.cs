@@ -1,7 +1,7 @@
 namespace OAuthClient
 {
 	/// <summary> class to handle XPath building.</summary>
-	internal class XPathBuilder
+	internal partial class XPathBuilder
 	{
 		
 		private StringInterner interner;
