@@ -53,5 +53,9 @@ namespace OAuthClient
 		void IJsonHandler2.EndElement(string name) { this.HandleEndElement(name); }
 		void IJsonHandler2.Characters(string text) { this.SetStringValue(text); }
 		void IJsonHandler2.Error(int code, string message) { this.HandleError(code, message); }
+
+		// JsonStreamFlatten's names of the element name of the current element and of the one at a depth.
+		protected internal string el(string name) { return this.ResolveElementName(name); }
+		protected internal string E(int depth, string name) { return this.GetElementName(depth, name); }
 	}
 }

@@ -3,7 +3,7 @@ namespace OAuthClient
 	/// <summary>
 	/// The names under which the JSON stream readers call src/XPathBuilder.cs's comparisons (the class got the word partial):
 	/// JsonStreamRow's i and jsonstream.cs's SamePath are PathEquals, g and MatchesWildcard are SameDepth (a LIKE match
-	/// that keeps the number of steps), MatchesAny is ContainsPath, EndsWithIndex is EndsWithMarker.
+	/// that keeps the number of steps), MatchesAny and q are ContainsPath, EndsWithIndex is EndsWithMarker.
 	/// </summary>
 	internal partial class XPathBuilder
 	{
@@ -16,6 +16,8 @@ namespace OAuthClient
 		public static bool MatchesWildcard(string path, string pattern, bool escape) { return SameDepth(path, pattern, escape); }
 
 		public static bool MatchesAny(PathList paths, string path) { return ContainsPath(paths, path); }
+
+		public static bool q(PathList paths, string path) { return ContainsPath(paths, path); }
 
 		public static bool EndsWithIndex(string path, bool escape) { return EndsWithMarker(path, escape); }
 	}

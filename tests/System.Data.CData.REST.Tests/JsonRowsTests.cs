@@ -92,4 +92,19 @@ public class JsonStreamTests
         Assert.Equal(new[] { "A", "B \"b\"" }, recueil.Items.Select(i => i["nom"][0]));
         Assert.Equal(new[] { "x", "y" }, recueil.Items[0]["tags"]);
     }
+
+    [Fact]
+    public void Le_lecteur_aplati_donne_une_colonne_par_membre_d_un_objet_imbrique()
+    {
+        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(null), null, null, null, 8);
+        JsonStreamFlatten lecteur = new JsonStreamFlatten(contexte);
+        Recueil recueil = new Recueil();
+        lecteur.SetItemSink(recueil);
+
+        lecteur.ParseWithPath("{\"items\":[{\"id\":1,\"adresse\":{\"ville\":\"Lyon\",\"cp\":\"69001\"}},{\"id\":2}]}", "/json/items");
+
+        Assert.Equal(new[] { "1", "2" }, recueil.Items.Select(i => i["id"][0]));
+        Assert.Equal(new[] { "Lyon" }, recueil.Items[0]["adresse.ville"]);
+        Assert.Equal(new[] { "69001" }, recueil.Items[0]["adresse.cp"]);
+    }
 }
