@@ -59,3 +59,17 @@ namespace OAuthClient
 		protected internal string E(int depth, string name) { return this.GetElementName(depth, name); }
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>JsonItemParser's names of the events (the class got the word partial): OpenToken/CloseToken, AppendText; its OnMarkup, which ignores it, hears a malformed text.</summary>
+	internal partial class JsonItemParser
+	{
+		void IJsonHandler2.StartDocument() { this.OnDocumentStart(); }
+		void IJsonHandler2.EndDocument() { this.OnDocumentEnd(); }
+		void IJsonHandler2.StartElement(string name) { this.OpenToken(name); }
+		void IJsonHandler2.EndElement(string name) { this.CloseToken(name); }
+		void IJsonHandler2.Characters(string text) { this.AppendText(text); }
+		void IJsonHandler2.Error(int code, string message) { this.OnMarkup(code, message); }
+	}
+}

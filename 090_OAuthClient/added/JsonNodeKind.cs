@@ -139,6 +139,9 @@ namespace OAuthClient
 		/// <summary>The name that marks a key empty on purpose; it is written as "".</summary>
 		public static string Value = "~empty~";
 
+		/// <summary>The same marker under the name JsonItemParser reads it by.</summary>
+		public static string Q { get { return Value; } }
+
 		public EmptyMarker(int kind) : this(kind, null, null, iai) { }
 
 		public EmptyMarker(int kind, string name) : this(kind, name, null, iai) { }

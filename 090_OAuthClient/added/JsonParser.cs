@@ -310,6 +310,45 @@ namespace OAuthClient
 
 	public static partial class StringUtil2
 	{
+		/// <summary>
+		/// A key as an XML name (the readers write their items' attributes as name="value"): a character that may not stand in
+		/// a name becomes "_", and a name that does not begin with a letter or "_" gets "_" in front; an empty key gives "_".
+		/// </summary>
+		public static string Ed(string name)
+		{
+			if (string.IsNullOrEmpty(name))
+			{
+				return "_";
+			}
+			System.Text.StringBuilder result = new System.Text.StringBuilder(name.Length + 1);
+			foreach (char c in name)
+			{
+				result.Append(char.IsLetterOrDigit(c) || c == '_' || c == '-' || c == '.' || c == ':' ? c : '_');
+			}
+			if (!(char.IsLetter(result[0]) || result[0] == '_'))
+			{
+				result.Insert(0, '_');
+			}
+			return result.ToString();
+		}
+
+		/// <summary>Whether a text is a whole number (digits only, an index of a path).</summary>
+		public static bool cp(string text)
+		{
+			if (string.IsNullOrEmpty(text))
+			{
+				return false;
+			}
+			foreach (char c in text)
+			{
+				if (c < '0' || c > '9')
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
 		/// <summary>A JSON string's text with its escapes undone (json false leaves it as it is).</summary>
 		public static string Unescape(string text, bool json) { return LV(text, json); }
 

@@ -1,7 +1,7 @@
 using MelmeTro;
 namespace OAuthClient
 {
-	internal class JsonItemParser : IJsonHandler2, ITextWriter
+	internal partial class JsonItemParser : IJsonHandler2, ITextWriter
 	{
 		public JsonItemParser(MIRORELContext context)
 		{

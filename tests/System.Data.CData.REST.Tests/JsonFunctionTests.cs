@@ -70,3 +70,29 @@ public class JsonPathKeyTests
         Assert.Equal(JsonStreamCore.ToPathKey("/json/items/id"), JsonStreamCore.ToPathKey("items.id"));
     }
 }
+
+// The JSON body writer of the requests (JsonPathWriter): values put at paths make one JSON text (strings escaped, a
+// number's group separators dropped, booleans in lower case, missing array items as null); a path whose index is not
+// a number is refused.
+public class JsonPathWriterTests
+{
+    [Fact]
+    public void Les_valeurs_aux_chemins_font_un_texte_json()
+    {
+        JsonPathWriter ecrivain = new JsonPathWriter();
+        ecrivain.SetKeepEmpty(false);
+        ecrivain.AddPathWithType("/json/nom", "A \"b\"", JsonNodeKind<EmptyMarker>.F);
+        ecrivain.AddPathWithType("/json/age", "1,234", JsonNodeKind<EmptyMarker>.iaj);
+        ecrivain.AddPathWithType("/json/adresse/ville", "Lyon", JsonNodeKind<EmptyMarker>.F);
+        ecrivain.AddPathWithType("/json/tags[1]", "y", JsonNodeKind<EmptyMarker>.F);
+        ecrivain.AddPathWithType("/json/ok", "True", JsonNodeKind<EmptyMarker>.m);
+
+        Assert.Equal("{\"nom\":\"A \\\"b\\\"\",\"age\":1234,\"adresse\":{\"ville\":\"Lyon\"},\"tags\":[null,\"y\"],\"ok\":true}", ecrivain.ToString());
+    }
+
+    [Fact]
+    public void Un_index_qui_n_est_pas_un_nombre_est_refuse()
+    {
+        Assert.Throws<TimeParseException>(() => new JsonPathWriter().AddPathWithType("/json/tags[x]", "y", JsonNodeKind<EmptyMarker>.F));
+    }
+}

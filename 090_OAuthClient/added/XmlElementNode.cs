@@ -1,0 +1,234 @@
+// Ported from 088's XmlElementNode (src/XmlElementNode.cs, DataAccess), the element of the XML that XmlItemWriter builds; no part
+// of 090 holds it (its JSON twin is EmptyMarker, whose empty-name marker it shares).
+using System;
+using System.Collections.Generic;
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// A simple element node with parallel name and value lists for attributes, and an ordered list
+	/// of children.
+	/// </summary>
+	internal  class XmlElementNode
+	{
+		public XmlElementNode(string name) : this(name, null, null, null, true)
+		{
+		}
+
+		public XmlElementNode(string name, string text) : this(name, text, null, null, true)
+		{
+		}
+
+		public XmlElementNode(string name, string text, string attributeName, List<XmlElementNode> children, bool escapeText)
+		{
+			this.SetName(name);
+			if (this.attributeNames == null)
+			{
+				this.attributeNames = new List<string>();
+				this.attributeValues = new List<string>();
+			}
+			// When an attribute name is given, the text argument becomes that attribute's value
+			// and the element text is left empty.
+			if (!StringUtil2.Tk(attributeName))
+			{
+				this.attributeNames.Add(attributeName);
+				this.attributeValues.Add(text);
+				this.SetText("");
+			}
+			else
+			{
+				this.SetText(text);
+			}
+			this.escapeText = escapeText;
+			if (children == null)
+			{
+				this.children = new List<XmlElementNode>();
+			}
+			else
+			{
+				this.children = children;
+			}
+		}
+
+		public string GetName()
+		{
+			return this.name;
+		}
+
+		public void SetName(string name)
+		{
+			if (StringUtil2.Tk(name))
+			{
+				throw new MelmeTro.MIRORELException("XmlNode Error", "You must specify an element name.");
+			}
+			this.name = name;
+		}
+
+		public string GetText()
+		{
+			return this.text;
+		}
+
+		public string GetEscapedText()
+		{
+			if (StringUtil2.Tk(this.text))
+			{
+				return this.text;
+			}
+			return StringUtil2.EE(this.text);
+		}
+
+		public void SetText(string text)
+		{
+			// Null or empty text is stored as "", so GetText never returns null.
+			if (StringUtil2.Tk(text))
+			{
+				this.text = "";
+				return;
+			}
+			this.text = text;
+		}
+
+		public void SetEscapeText(bool escapeText)
+		{
+			this.escapeText = escapeText;
+		}
+
+		public List<string> GetAttributes()
+		{
+			return this.attributeNames;
+		}
+
+		public void SetParent(XmlElementNode parent)
+		{
+			this.parent = parent;
+		}
+
+		public XmlElementNode GetParent()
+		{
+			return this.parent;
+		}
+
+		public List<XmlElementNode> GetChildren()
+		{
+			return this.children;
+		}
+
+		public XmlElementNode GetChild(int index)
+		{
+			return this.children[index];
+		}
+
+		public void AddChild(XmlElementNode child)
+		{
+			this.GetChildren().Add(child);
+		}
+
+		public void ClearChildren()
+		{
+			this.GetChildren().Clear();
+		}
+
+		public void AddAttribute(string name, string value)
+		{
+			if (!StringUtil2.Tk(name))
+			{
+				this.attributeNames.Add(name);
+				this.attributeValues.Add(value);
+			}
+		}
+
+		public void Reset()
+		{
+			this.name = "";
+			this.text = "";
+			this.attributeNames.Clear();
+			this.attributeValues.Clear();
+			this.parent = null;
+			this.children.Clear();
+			this.escapeText = false;
+		}
+
+		public void Write(string indent, TextBuilder2 output)
+		{
+			this.WriteNode(indent, output, true);
+		}
+
+		public void WriteNode(string indent, TextBuilder2 output, bool pretty)
+		{
+			// In pretty mode a line break is added before each node except the first one in the
+			// buffer.
+			if (pretty && output.t() > 0)
+			{
+				output.Append("\r\n");
+			}
+			output.Append(indent).Append("<");
+			// A node named EmptyMarker.Value is written as a bare "<>" with no tag name.
+			if (!this.GetName().Equals(EmptyMarker.Value))
+			{
+				output.Append(this.GetName());
+			}
+			for (int i = 0; i < this.GetAttributes().Count; i++)
+			{
+				string attributeName = this.attributeNames[i];
+				string attributeValue = this.attributeValues[i];
+				// Attribute values are escaped only when they are non-empty. A null value appends
+				// nothing, which gives attr="".
+				if (!StringUtil2.Tk(attributeValue))
+				{
+					attributeValue = StringUtil2.EE(attributeValue);
+				}
+				output.Append(" ").Append(attributeName).Append("=");
+				output.Append("\"").Append(attributeValue).Append("\"");
+			}
+			output.Append(">");
+			// When a node has children its own text is not written.
+			if (this.GetChildren().Count > 0)
+			{
+				for (int childIndex = 0; childIndex < this.GetChildren().Count; childIndex++)
+				{
+					if (!pretty)
+					{
+						this.GetChild(childIndex).WriteNode("", output, pretty);
+					}
+					else
+					{
+						this.GetChild(childIndex).WriteNode(indent + "  ", output, pretty);
+					}
+				}
+				if (pretty)
+				{
+					output.Append("\r\n");
+				}
+				output.Append(indent).Append("</");
+				if (!this.GetName().Equals(EmptyMarker.Value))
+				{
+					output.Append(this.GetName());
+				}
+				output.Append(">");
+				return;
+			}
+			if (this.escapeText)
+			{
+				output.Append(this.GetEscapedText());
+			}
+			else
+			{
+				output.Append(this.GetText());
+			}
+			output.Append("</");
+			if (!this.GetName().Equals(EmptyMarker.Value))
+			{
+				output.Append(this.GetName());
+			}
+			output.Append(">");
+		}
+		private string name;
+		private string text;
+		private List<string> attributeNames;
+		private List<string> attributeValues;
+		private XmlElementNode parent;
+		private List<XmlElementNode> children;
+		private bool escapeText;
+	}
+}
