@@ -13,7 +13,8 @@ using Xunit;
 namespace VelmeRex.BI.Tests
 {
     /// <summary>
-    /// A dashboard (Dashboard) and its tabs and blocks: its reports are those of the blocks that hold one, tab by tab,
+    /// A dashboard (Dashboard) and its tabs and blocks: a reader opens it only within its publication window, its owner
+    /// (the administrators' group) always, and only the owner edits it; its reports are those of the blocks that hold one, tab by tab,
     /// then its own conditions; a tab saves its blocks with their place in the grid and their export setting and reads
     /// them back; the spreadsheet over a dashboard names its conditions' zones; a block refuses a copy from another kind of element.
     /// </summary>
@@ -79,6 +80,32 @@ namespace VelmeRex.BI.Tests
 
             Assert.Equal(["Region"], new TableurPage(dashboard).GetZones().Select(z => z.Nom));
             Assert.Empty(new TableurPage(null).GetZones());
+        }
+
+        [Fact]
+        public void UnLecteurNOuvreLeTableauDeBordQuePendantSaPublication()
+        {
+            var projet = new MyKernel.BI.BI.Classe.Projet(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Center);
+            var gestion = projet.GestionUtilisateurs;
+            var lecteur = new MyKernel.BI.Securite.Classe.Utilisateur(projet, gestion, "lecteur");
+            gestion.AjouterUtilisateurAGestionEtGroupeBase(lecteur);
+            var admin = new MyKernel.BI.Securite.Classe.Utilisateur(projet, gestion, "admin");
+            gestion.AjouterUtilisateurAGestionEtGroupeBase(admin);
+            var groupeAdmin = new MyKernel.BI.Securite.Classe.UtilisateurGroupe(projet, gestion, MyKernel.BI.Securite.Classe.UtilisateurGroupe.NomDuGroupeAdmin);
+            gestion.Groupes.Add(groupeAdmin);
+            groupeAdmin.Add(admin);
+            var dashboard = Creer();
+            dashboard.Droit.AccesPublic = MyKernel.BI.BI.MyEnum.EnumDroit.Lecture;
+
+            Assert.True(dashboard.IsPubliable(gestion, lecteur));
+            Assert.False(dashboard.IsModifiable(gestion, lecteur));
+            dashboard.DebutPublication = System.DateTime.Today.AddDays(1);
+            Assert.False(dashboard.IsPubliable(gestion, lecteur));
+            Assert.True(dashboard.IsPubliable(gestion, admin));
+            dashboard.DebutPublication = null;
+            dashboard.FinPublication = System.DateTime.Today.AddDays(-1);
+            Assert.False(dashboard.IsPubliable(gestion, lecteur));
+            Assert.True(dashboard.IsModifiable(gestion, admin));
         }
 
         [Fact]
