@@ -14,7 +14,7 @@ namespace VelmeRex.BI.Tests
 {
     /// <summary>
     /// A dashboard (Dashboard) and its tabs and blocks: a reader opens it only within its publication window, its owner
-    /// (the administrators' group) always, and only the owner edits it; its reports are those of the blocks that hold one, tab by tab,
+    /// (the administrators' group) always, and only the owner edits it; a block exports as its own setting says, by default as the dashboard does; its reports are those of the blocks that hold one, tab by tab,
     /// then its own conditions; a tab saves its blocks with their place in the grid and their export setting and reads
     /// them back; the spreadsheet over a dashboard names its conditions' zones; a block refuses a copy from another kind of element.
     /// </summary>
@@ -106,6 +106,19 @@ namespace VelmeRex.BI.Tests
             dashboard.FinPublication = System.DateTime.Today.AddDays(-1);
             Assert.False(dashboard.IsPubliable(gestion, lecteur));
             Assert.True(dashboard.IsModifiable(gestion, admin));
+        }
+
+        [Fact]
+        public void UnBlocExporteSelonSonReglageOuCeluiDuTableauDeBord()
+        {
+            var dashboard = Creer();
+            var bloc = new Bloc(null);
+
+            Assert.Equal(EnumAutorisationExport.Defaut, bloc.AutorisationExport);
+            Assert.False(bloc.AutorisationExport.IsExportAutorised(dashboard));
+            dashboard.IsExportAutorised = true;
+            Assert.True(bloc.AutorisationExport.IsExportAutorised(dashboard));
+            Assert.False(EnumAutorisationExport.Interdit.IsExportAutorised(dashboard));
         }
 
         [Fact]
