@@ -21,8 +21,7 @@ namespace MyBuilder.Engine.Moteur.Tests
     /// <summary>
     /// Le calcul d'un report par son processus (ProcessusTableau.CreerSousTableau) sur le modèle d'une petite source
     /// SQLite : les ventes lues par le SQL du modèle (MoteurSQL) et sommées dans le tableau croisé, le report vidé
-    /// (tableau croisé et listing), le plafond de cellules, l'annulation, le refus d'un champ introuvable et d'une formule
-    /// que le SQL devrait calculer.
+    /// (tableau croisé et listing), le plafond de cellules, l'annulation et le refus d'un champ introuvable.
     /// </summary>
     public sealed class ReportCalculeDepuisSQLiteTests : IDisposable
     {

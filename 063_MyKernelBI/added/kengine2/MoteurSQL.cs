@@ -23,7 +23,7 @@ namespace MyKernel.BI.Moteur
     /// requête ne porte donc aucune valeur. Une formule ou un filtre à traduire en SQL (InterpreteurSQL, hors build) est
     /// refusé.
     /// </summary>
-    public sealed partial class MoteurSQL : ITableAliasProvider
+    public sealed partial class MoteurSQL
     {
         private readonly IReadOnlyPreparationMoteurSQL _preparation;
         private readonly IReadOnlyConnexion _executionBDDInfoSource;
@@ -47,8 +47,6 @@ namespace MyKernel.BI.Moteur
                 _tablesAliasSQL[table] = "T" + (_tablesAliasSQL.Count + 1);
             }
         }
-
-        public IReadOnlyDictionary<Table, string> TablesAliasSQL => _tablesAliasSQL;
 
         /// <summary>
         /// La requête de la préparation.
@@ -119,8 +117,6 @@ namespace MyKernel.BI.Moteur
 
             switch (champ)
             {
-                case ChampDestMoteurSQL champDest:
-                    return GetColonneSQL(champDest._GetChamp(), champSelect);
                 case Champ { ChampSource: not null } champAvecSource when champ.Calcul != EnumCalcul.SQL:
                     return GetColonneSQL(champAvecSource.ChampSource, champSelect);
                 case { FormuleTelbeZa: FormuleChamp formuleChamp } when formuleChamp.Champ != null && formuleChamp.Champ != champ:
@@ -208,19 +204,9 @@ namespace MyKernel.BI.Moteur
                 return new RetourAvecErreur<string>(Traduction.rs_ErreurLorsGenerationRequeteSQL, string.Format(Traduction.rs_FormuleIncompatibleSQL, jointure.Champ1.Nom + " / " + jointure.Champ2.Nom));
             }
 
-            string? operateur = jointure.Operateur switch
-            {
-                EnumOperateur.EgalA => "=",
-                EnumOperateur.SuperieurStrictA => ">",
-                EnumOperateur.InferieurStrictA => "<",
-                EnumOperateur.SuperieurEgalA => ">=",
-                EnumOperateur.InferieurEgalA => "<=",
-                EnumOperateur.DifferentDe => "<>",
-                _ => null
-            };
             RetourAvecErreur<string> colonne1 = GetColonneSQL(jointure.Champ1, jointure.Champ1);
             RetourAvecErreur<string> colonne2 = GetColonneSQL(jointure.Champ2, jointure.Champ2);
-            return !colonne1.IsOperationReussie ? colonne1 : !colonne2.IsOperationReussie ? colonne2 : RetourAvecErreurHelper.Create(colonne1.Retour + " " + operateur + " " + colonne2.Retour);
+            return !colonne1.IsOperationReussie ? colonne1 : !colonne2.IsOperationReussie ? colonne2 : RetourAvecErreurHelper.Create(colonne1.Retour + " " + jointure.Operateur.GetLibelle(true, true) + " " + colonne2.Retour);
         }
     }
 }
