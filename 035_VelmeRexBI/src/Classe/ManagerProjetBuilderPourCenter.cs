@@ -35,8 +35,8 @@ namespace VelmeRex.BI.Classe
     public EnumCategorieReport GetEnumCategorieReport(string cle)
     {
       if (cle == "PieChart")
-        return EnumCategorieReport.Repartition;
-      return cle == "Heatmap" ? EnumCategorieReport.Correlation : EnumCategorieReport.Evolution;
+        return EnumCategorieReport.ReportCenter;
+      return cle == "Heatmap" ? EnumCategorieReport.ReportCenter : EnumCategorieReport.ReportCenter;
     }
   }
 }
