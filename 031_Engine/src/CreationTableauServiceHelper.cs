@@ -60,10 +60,13 @@ internal readonly partial struct TableurFieldSpec
         this._isValeurAffichee = isValeurAffichee;
         // The field list is derived once, at construction, from the display value without
         // position. The struct is readonly, so it never changes afterwards.
+#if AUTRE_VERSION_REPORT
         this._valeurs = RegexHelper.GetChampPourTableur(GetValeurAffichageNoPosition());
+#endif
     }
 }
 
+#if AUTRE_VERSION_REPORT
 internal sealed partial class CelluleComparer : IComparer<Cellule>
 {
     private readonly List<Func<object, object, IItemTriIndicateur, int>> _funcTraitementType;
@@ -134,6 +137,7 @@ internal sealed partial class CelluleComparer : IComparer<Cellule>
         return TriParValeurRupture(obj, obj2, this._cleProprePlatHierarchiqueEnregistrement.GetTriStyleAsciiIndice(), this._cleProprePlatHierarchiqueEnregistrement.IsTriHierarchiqueStyleAscii());
     }
 }
+#endif
 
 internal readonly struct TableauRuptureLayout
 {

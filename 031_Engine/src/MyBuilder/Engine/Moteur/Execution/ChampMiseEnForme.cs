@@ -29,7 +29,11 @@ public sealed class ChampMiseEnForme(Engine.Execution.IChampMiseEnForme champ, i
    /// The formula is converted only when the calculation is Formule; every other calculation leaves
    /// this null, so callers must null-check GetFormulaDisplay.
    /// </summary>
+#if AUTRE_VERSION_REPORT
    private readonly TableurFieldSpec? _resultatFormule = champ.Calcul == EnumCalcul.Formule ? new TableurFieldSpec(FormulaConversions.ConvertFormula(champ.FormuleTelbeZa).Retour, champ.IsAfficherZero, champ.IsAfficherVide) : null;
+#else
+   private readonly TableurFieldSpec? _resultatFormule = null;
+#endif
    private readonly int ordreMiseEnForme = ordre;
    private readonly int indexTri = champ.IndexTri;
    private readonly EnumTri typeTri = champ.TypeTri;
