@@ -12,7 +12,7 @@ namespace MyKernel.BI.BI.Classe
     public partial class Filtre
     {
         /// <summary>Instance partagée, créée une fois par le constructeur statique.</summary>
-        internal static Filtre FiltrePourGetByIdentifiant;
+        public static Filtre FiltrePourGetByIdentifiant;
 
         /// <summary>
         /// Charge dans le groupe les filtres d'une liste enregistrée : un groupe de filtres pour chaque entrée de la clé
