@@ -60,7 +60,7 @@ internal readonly partial struct TableurFieldSpec
         this._isValeurAffichee = isValeurAffichee;
         // The field list is derived once, at construction, from the display value without
         // position. The struct is readonly, so it never changes afterwards.
-#if AUTRE_VERSION_REPORT
+#if PIECE_MANQUANTE
         this._valeurs = RegexHelper.GetChampPourTableur(GetValeurAffichageNoPosition());
 #endif
     }

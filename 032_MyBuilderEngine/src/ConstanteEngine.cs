@@ -3,7 +3,7 @@ namespace MyBuilder.Engine;
 /// <summary>
 /// Holds constants shared by the engine.
 /// </summary>
-public static partial class ConstanteEngine
+public static class ConstanteEngine
 {
     /// <summary>
     /// This placeholder in a hyperlink template is replaced by the cell value.

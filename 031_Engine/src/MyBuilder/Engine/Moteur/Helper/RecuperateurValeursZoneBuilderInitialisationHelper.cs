@@ -127,7 +127,7 @@ namespace MyBuilder.Engine.Moteur.Helper
                     // literal. Substring(1) drops exactly one character, so the prefix is assumed
                     // to be one character long. For example, a one-character prefix followed by
                     // "Seuil" reads the range "Seuil".
-                    if (champReport.GetPodium().IsParLeBas && champReport.GetPodium().ValeurBasse.StartsWith(ConstanteEngine.PrefixeZone, StringComparison.OrdinalIgnoreCase))
+                    if (champReport.GetPodium().IsParLeBas && champReport.GetPodium().ValeurBasse.StartsWith(MyKernel.WV.Classe.ConstanteGenerique.StringSigneParam, StringComparison.OrdinalIgnoreCase))
                     {
                         // La valeur est la zone
                         var valeurBasse = champReport.GetPodium().ValeurBasse.Substring(1);
@@ -137,7 +137,7 @@ namespace MyBuilder.Engine.Moteur.Helper
                             return resFormule;
                         }
                     }
-                    if (champReport.GetPodium().IsParLeHaut && champReport.GetPodium().ValeurHaut.StartsWith(ConstanteEngine.PrefixeZone, StringComparison.OrdinalIgnoreCase))
+                    if (champReport.GetPodium().IsParLeHaut && champReport.GetPodium().ValeurHaut.StartsWith(MyKernel.WV.Classe.ConstanteGenerique.StringSigneParam, StringComparison.OrdinalIgnoreCase))
                     {
                         // La valeur est la zone
                         var valeurHaute = champReport.GetPodium().ValeurHaut.Substring(1);
