@@ -3,3 +3,6 @@
 // POP (AdoConnection, SchemaTableSource, ODataConnection2): ProviderFormulaContext, the formula context
 // of a statement over a source's columns (connection, statement, metadata; SetOption).
 global using POP = ODataProvider.ProviderFormulaContext;
+// SystemFunctionBase (RowCountFunction, @@ROWCOUNT): SqlFunctionBase, whose constructor (name, return type,
+// least and most arguments) it calls and whose Evaluate it overrides.
+global using SystemFunctionBase = ODataProvider.SqlFunctionBase;

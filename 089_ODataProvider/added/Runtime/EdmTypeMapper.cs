@@ -3,7 +3,7 @@
 // EdmTypeMapper2.GetSimpleTypeName, takes the usual SQL spellings too and reads Edm names through
 // EdmTypeMapper2.GetTypeCode; anything else is text (16).
 namespace ODataProvider {
-    internal static class EdmTypeMapper {
+    internal static partial class EdmTypeMapper {
         /// <summary>The day that time-of-day values (kind 2) stand on: 1970-01-01, in ticks.</summary>
         public static readonly long TimeBaseTicks = System.DateTime.UnixEpoch.Ticks;
 

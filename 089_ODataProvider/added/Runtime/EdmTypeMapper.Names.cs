@@ -1,0 +1,15 @@
+// EdmTypeMapper's N(code), the type name of one of the engine's type codes (the inverse of m(name), as the
+// "Failed to convert" messages and the DataTypeName values of the procedure and query listings print it:
+// EdmTypeMapper2.GetSimpleTypeName), and m(catalog, schema, table), whether a table is one of the driver's
+// metadata tables, the sys_* tables that SystemTableFactory makes and MetadataConnection serves.
+namespace ODataProvider {
+    internal static partial class EdmTypeMapper {
+        public static string N(int dataType) {
+            return EdmTypeMapper2.GetSimpleTypeName(dataType);
+        }
+
+        public static bool m(string catalog, string schema, string table) {
+            return table != null && table.StartsWith("sys_", System.StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}
