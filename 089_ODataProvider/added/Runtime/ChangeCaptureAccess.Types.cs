@@ -1,0 +1,34 @@
+// The type helpers of ChangeCaptureAccess that SqlTableHelper.ToColumnDefinition (b185076_19_QX.cs) calls,
+// settled by its readable twin in 087 (TableOperations2.ToColumnDefinition with TableOperations.
+// PromoteUnsignedType): g(type, unsigned), the type that holds an unsigned value of the type (TINYINT in a
+// SMALLINT, SMALLINT in an INTEGER, INTEGER in a BIGINT; the type itself when it is signed), and KL(type), the
+// SQL type name of a column definition (the engine's SqlUtilities.GetSqlType). StringUtil.NV, an option value
+// without the quotes around it, is ReplicationOptions' StringUtil2.og in 087's twin of ParseOptionsInto.
+namespace ODataProvider {
+    internal partial class ChangeCaptureAccess {
+        public static int g(int dataType, bool isUnsigned) {
+            if (!isUnsigned) {
+                return dataType;
+            }
+            switch (dataType) {
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_TINYINT: return EvdeFen.Sql.ColumnInfo.DATA_TYPE_SMALLINT;
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_SMALLINT: return EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER;
+                case EvdeFen.Sql.ColumnInfo.DATA_TYPE_INTEGER: return EvdeFen.Sql.ColumnInfo.DATA_TYPE_BIGINT;
+                default: return dataType;
+            }
+        }
+
+        public static string KL(int dataType) {
+            return EvdeFen.Sql.SqlUtilities.GetSqlType(dataType);
+        }
+    }
+
+    public static partial class StringUtil {
+        public static string NV(string value) {
+            if (value != null && value.Length >= 2 && (value[0] == '"' || value[0] == '\'') && value[value.Length - 1] == value[0]) {
+                return value.Substring(1, value.Length - 2);
+            }
+            return value;
+        }
+    }
+}
