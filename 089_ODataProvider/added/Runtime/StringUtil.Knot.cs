@@ -2,7 +2,9 @@
 // do not hold, each settled by its call: d(folder, name, flag), the folder of a schema inside the location
 // folder (GetResolvedLocation; the flag, false at its one call, is not settled and not read); Nk(types), the
 // table types asked for as a set by upper-case name (null when none is asked, which reads as every type); and
-// TA(separator, values, flag), the values joined by the separator (the flag, true at its calls, is not read).
+// TA(separator, values, flag), the values joined by the separator (the flag, true at its calls, is not read);
+// H(count), the first lines of the current call stack that a failed statement logs (088's GetCallStacks at the
+// same place).
 using System.Collections.Generic;
 
 namespace ODataProvider {
@@ -26,6 +28,14 @@ namespace ODataProvider {
 
         public static string TA(string separator, string[] values, bool flag) {
             return values == null ? null : string.Join(separator, values);
+        }
+
+        public static string[] H(int count) {
+            string[] frames = new System.Diagnostics.StackTrace(1, false).ToString().Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
+            if (frames.Length > count) {
+                System.Array.Resize(ref frames, count);
+            }
+            return frames;
         }
     }
 }
