@@ -4,7 +4,8 @@
 // ADO.NET connection of the provider named by "providername" (else "cacheprovider") over "connectionstring"
 // (else "cacheconnection"), opened by Connect, with its transactions, its tables and columns read through
 // the connection's GetSchema collections, and its statements run as commands whose rows are read into an
-// InMemoryResultSet. The subclasses' own hooks, named otherwise in each of them, are not written yet.
+// InMemoryResultSet; MI, the connection id of the log lines, and Mh, the open transaction. The subclasses' own
+// hooks, named otherwise in each of them, are not written yet.
 using System;
 using System.Data;
 using System.Data.Common;
@@ -219,6 +220,12 @@ namespace ODataProvider {
             return columns.ToArray();
         }
 
+        /// <summary>The columns of a table, only the named one when a column is given (the later form of IDataAccess that the cache data accesses override).</summary>
+        public virtual ColumnInfo[] GetColumns(string catalog, string schema, string table, string column) {
+            ColumnInfo[] columns = GetColumns(catalog, schema, table);
+            return column == null ? columns : Array.FindAll(columns, c => string.Equals(c.GetColumnName(), column, StringComparison.OrdinalIgnoreCase));
+        }
+
         public virtual PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table) {
             return new PrimaryKeyInfo[0];
         }
@@ -305,6 +312,17 @@ namespace ODataProvider {
             if (cacheStatement != null && cacheStatement.Command != null) {
                 cacheStatement.Command.Cancel();
             }
+        }
+
+        /// <summary>The connection id that the cache's log lines name (087's twin: Mt, GetUserConnectionId): the connection's userconnectionid, else empty.</summary>
+        public string MI() {
+            string id = DataConnection == null ? null : DataConnection.GetConnectionProperty("userconnectionid");
+            return id ?? "";
+        }
+
+        /// <summary>The open transaction, null when none (087's GetTransaction): the writers begin one only when none is open.</summary>
+        public DbTransaction Mh() {
+            return transaction;
         }
 
         public void EnsureConnected() {
