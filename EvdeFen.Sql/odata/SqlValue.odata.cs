@@ -42,3 +42,39 @@ namespace EvdeFen.Sql
 		}
 	}
 }
+
+namespace EvdeFen.Sql
+{
+	/// <summary>
+	/// A parameter value as text (089's batch writers and in-memory tables write parameter values so): the
+	/// given text for null, dates with the source's date-time format and times of day with its time format
+	/// (ISO 8601 when it holds none), other values in the given culture.
+	/// </summary>
+	public partial class SqlValue
+	{
+		public static string GetValueAsString(object value, string nullValue, SourceDataTimeFormats formats, CultureInfo culture)
+		{
+			if (value == null || value is DBNull)
+			{
+				return nullValue;
+			}
+			if (value is SqlFunctions.DateValue)
+			{
+				value = new DateTime(((SqlFunctions.DateValue)value).GetTicks());
+			}
+			if (value is DateTime)
+			{
+				DateTime date = (DateTime)value;
+				string format = formats == null ? null : formats.DateTimeFormat;
+				return date.ToString(string.IsNullOrEmpty(format) ? "yyyy-MM-dd'T'HH:mm:ss.fff" : format, CultureInfo.InvariantCulture);
+			}
+			if (value is TimeSpan)
+			{
+				string format = formats == null ? null : formats.TimeFormat;
+				return string.IsNullOrEmpty(format) ? ((TimeSpan)value).ToString("c", CultureInfo.InvariantCulture) : new DateTime(((TimeSpan)value).Ticks).ToString(format, CultureInfo.InvariantCulture);
+			}
+			IFormattable formattable = value as IFormattable;
+			return formattable != null ? formattable.ToString(null, culture ?? CultureInfo.InvariantCulture) : value.ToString();
+		}
+	}
+}
