@@ -4,7 +4,8 @@
 // table types asked for as a set by upper-case name (null when none is asked, which reads as every type); and
 // TA(separator, values, flag), the values joined by the separator (the flag, true at its calls, is not read);
 // H(count), the first lines of the current call stack that a failed statement logs (088's GetCallStacks at the
-// same place); Sort(names), the names in order (ConnectionPool's cache key, whose properties 088's twin
+// same place); DefaultIfEmpty(value, default) (Tf under ConnectionWrapper's name), Tr(text, default) (a number
+// read in the invariant culture, OAuthManager's refresh percentage); Sort(names), the names in order (ConnectionPool's cache key, whose properties 088's twin
 // ConnectionFactory.BuildCacheKey also takes in that order, not in the order they were set).
 using System.Collections.Generic;
 
@@ -43,6 +44,14 @@ namespace ODataProvider {
             string[] sorted = (string[])names.Clone();
             System.Array.Sort(sorted, System.StringComparer.Ordinal);
             return sorted;
+        }
+
+        public static string DefaultIfEmpty(string value, string defaultValue) {
+            return Tf(value, defaultValue);
+        }
+
+        public static double Tr(string text, double defaultValue) {
+            return P(text, defaultValue, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }

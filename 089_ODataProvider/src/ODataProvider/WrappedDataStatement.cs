@@ -7,7 +7,7 @@ namespace ODataProvider {
     /// variables. Connection, timeout, pass-through and context variables are forwarded to the
     /// inner statement.
     /// </summary>
-    internal sealed class WrappedDataStatement : ExecutionRequest, EvdeFen.Sql.IDataStatement, EvdeFen.Sql.ISubStatementSupport {
+    internal sealed partial class WrappedDataStatement : ExecutionRequest, EvdeFen.Sql.IDataStatement, EvdeFen.Sql.ISubStatementSupport {
         private EvdeFen.Sql.IDataStatement inner;
         private EvdeFen.Sql.SQLQuery query;
         private EvdeFen.Sql.SqlTable table;
