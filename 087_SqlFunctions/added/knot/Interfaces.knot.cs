@@ -92,7 +92,8 @@ namespace SqlFunctions
 		String BuildFilterSql();
 	}
 
-	internal partial interface IRow
+	/// <summary>A row of values (TypeList, RowValueRef, RowBucket, FlaggedRow): every implementer is a list of its values.</summary>
+	internal partial interface IRow : System.Collections.Generic.IList<IComparableValue>
 	{
 		void AddItem(IComparableValue value);
 
@@ -379,5 +380,14 @@ namespace SqlFunctions
 		void R(RequestContext context, BaseTag tag);
 
 		void X(RequestContext context, BaseTag tag);
+	}
+}
+
+namespace SqlFunctions
+{
+	internal static class RowNames
+	{
+		/// <summary>The value at a column index of the row (QueryNode reads a plain column's value so).</summary>
+		public static IComparableValue GetValueAt(this IRow row, int index) { return row[index]; }
 	}
 }
