@@ -534,5 +534,34 @@ namespace SqlFunctions
 		{
 			return string.Format(format, argument);
 		}
+	
+		/// <summary>The items of a comma-separated list (status codes, error names, URL parameters), trimmed when asked.</summary>
+		public static string[] SQ(string list, bool trim)
+		{
+			return Split(list, trim, ",");
+		}
+
+		/// <summary>The exception of the type among the exception and its causes, or null (a transient error or a retry rule
+		/// behind a provider error).</summary>
+		public static Exception QW(Exception e, Type type)
+		{
+			for (; e != null; e = e.InnerException)
+			{
+				if (type.IsInstanceOfType(e))
+				{
+					return e;
+				}
+			}
+			return null;
+		}
+	
+		/// <summary>A message with its values in place of {0}, {1}, ... (the metadata calls that a provider logs).</summary>
+		public static string QG(string format, string first, params string[] rest)
+		{
+			string[] values = new string[rest.Length + 1];
+			values[0] = first;
+			rest.CopyTo(values, 1);
+			return QG(format, values);
+		}
 	}
 }
