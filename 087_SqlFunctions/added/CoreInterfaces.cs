@@ -345,10 +345,6 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IJsonNavigator
-	{
-	}
-
 	internal interface IJsonParserHandler
 	{
 	}

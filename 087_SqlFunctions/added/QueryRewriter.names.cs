@@ -122,5 +122,44 @@ namespace SqlFunctions
 			}
 			return new EvdeFen.Sql.QueryParameter(v.GetParameterName(), null);
 		}
+	
+		/// <summary>The parameter of the collection that a name gives (names compared without their @, : or ? mark and
+		/// without case, as s does), or null when the collection holds none of that name.</summary>
+		public static EvdeFen.Sql.QueryParameter FindParameter(EvdeFen.Sql.QueryParameterCollection parameters, string name)
+		{
+			string wanted = name == null ? null : name.TrimStart('@', ':', '?');
+			for (int i = 0; wanted != null && parameters != null && i < parameters.Size(); i++)
+			{
+				string other = parameters.Get(i).GetName();
+				if (other != null && string.Equals(other.TrimStart('@', ':', '?'), wanted, System.StringComparison.OrdinalIgnoreCase))
+				{
+					return parameters.Get(i);
+				}
+			}
+			return null;
+		}
+
+		public static EvdeFen.Sql.QueryParameter Q(EvdeFen.Sql.QueryParameterCollection parameters, string name)
+		{
+			return FindParameter(parameters, name);
+		}
+
+		/// <summary>The DbType of a .NET type (a result column's type), the engine's type code.</summary>
+		public static System.Data.DbType GetDbType(System.Type type)
+		{
+			return DbTypeFromType(type);
+		}
+
+		/// <summary>The SQL type name of a DbType, as a cache table's column definition writes it.</summary>
+		public static string GetTypeName(System.Data.DbType type)
+		{
+			return EvdeFen.Sql.SqlUtilities.GetSqlType((int)type);
+		}
+
+		/// <summary>The kind of constant that a column's type code holds.</summary>
+		public static EvdeFen.Sql.SqlValueType GetValueType(int dataType)
+		{
+			return EvdeFen.Sql.SqlValue.FromDbType(dataType);
+		}
 	}
 }

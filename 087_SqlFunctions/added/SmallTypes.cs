@@ -53,10 +53,15 @@ namespace SqlFunctions
 		{
 		}
 
-		/// <summary>The path of the error field in the answer (T) and the value that it must hold (e).</summary>
+		/// <summary>The path of the error field in the answer (T sets, H reads) and the value that it must hold (e sets,
+		/// n reads: ResponseParser compares the field's value with it).</summary>
 		public void T(string errorPath) { this.path = errorPath; }
 
+		public string H() { return this.path; }
+
 		public void e(string errorValue) { this.value = errorValue; }
+
+		public string n() { return this.value; }
 
 		/// <summary>The retries allowed for this error, -1 when not set.</summary>
 		public void O(int retries) { this.maxRetries = retries; }
@@ -67,10 +72,10 @@ namespace SqlFunctions
 
 		public int a() { return this.waitMillis; }
 
-		/// <summary>How the value is matched: EQUALS or CONTAINS.</summary>
+		/// <summary>How the value is matched: EQUALS or CONTAINS (n sets, X reads).</summary>
 		public void n(string mode) { this.matchMode = mode; }
 
-		public string n() { return this.matchMode; }
+		public string X() { return this.matchMode; }
 	}
 
 	/// <summary>An HTTP or socket failure with its status code (i()): 301, 504, the WinSock codes of a broken connection.</summary>

@@ -147,12 +147,6 @@ namespace SqlFunctions
 		}
 	}
 
-	internal class JsonNavigator
-	{
-		public JsonNavigator() { }
-		public JsonNavigator(IJsonParserHandler handler) { }
-	}
-
 	internal class XmlNavigator
 	{
 		public XmlNavigator() { }
