@@ -147,13 +147,6 @@ namespace SqlFunctions
 		}
 	}
 
-	internal class XmlNavigator
-	{
-		public XmlNavigator() { }
-		public XmlNavigator(object owner) { }
-		public XmlNavigator(object owner, object context) { }
-	}
-
 	internal class RequestExecutor
 	{
 		public RequestExecutor(object client) { }
