@@ -233,4 +233,23 @@ public class InsertionETLTests : IDisposable
         Assert.Null(bilan);
         Assert.Equal(new[] { "Id;Nom;Ville", "9;\"Ancien\";\"Paris\"" }, File.ReadAllLines(chemin));
     }
+
+    [Fact]
+    public void LeTexteSQLPropreAuModeleEstCeQueLeRunLit()
+    {
+        Modele modele = Modele(Source("(1, 'Durand', 'Lyon'), (2, 'Martin', NULL), (3, 'Petit', 'Nantes')"));
+        // A model whose SQL is given as text, not written from its fields: the text is read as it stands.
+        modele.IsTexteSQLDynamique = false;
+        modele.TexteSQL = "SELECT Id, Nom, Ville FROM Client WHERE Ville IS NOT NULL ORDER BY Id DESC";
+        string chemin = Path.Combine(_Dossier, "Client.csv");
+        File.WriteAllLines(chemin, new[] { "Id;Nom;Ville" });
+
+        using (var destination = Destination(chemin, false))
+        {
+            Lancer(new SourceQueryRunner(modele, null, 0, false), destination, EnumModeInsertion.SuppressionTable, modele.GetConnexionBaseDeDonneeParent());
+        }
+
+        Assert.Equal(new[] { "Id;Nom;Ville", "3;\"Petit\";\"Nantes\"", "1;\"Durand\";\"Lyon\"" }, File.ReadAllLines(chemin));
+    }
 }
+
