@@ -101,6 +101,7 @@ public static class LanceurETL
     /// </summary>
     private static IRetourAvecErreur ChargerTableReferentielTechnique(Projet projet, SourceProjetBase provider, IReadOnlyList<Modele> modelesToSend)
     {
+#if REQUETEUR_WEB_SERVICE
         ConfigurationServeur? config = (provider as SourceProjetClient)?.Configuration;
 
         foreach (ModeleFichier modele in modelesToSend.OfType<ModeleFichier>().Where(x => x.IsDatasource))
@@ -146,6 +147,7 @@ public static class LanceurETL
                 }
             }
         }
+#endif
 
         return RetourAvecErreur.OperationReussie;
     }
@@ -264,7 +266,7 @@ public static class LanceurETL
             if (modele.ConfigurationETL.DestinationETL.DestinationType == EnumDestinationType.CSV)
             {
                 DestinationETLCSV destinationCSV = (DestinationETLCSV)modele.ConfigurationETL.DestinationETL;
-                if (destinationCSV.GestionFichierExistant == EnumFichierExistant.Archiver)
+                if (destinationCSV.GestionFichierExistant == EnumFichierExistant.Deplacer)
                 {
                     // When an existing CSV file is to be archived, the archive path is resolved
                     // once here with the current time, so the run uses a fixed name rather than
@@ -344,9 +346,15 @@ public static class LanceurETL
 
             // The logged user exists only for a client project source; for other sources a null
             // user is passed to attribute filling.
+#if PERSISTANCE_PROJET_CLIENT
             ClasseSystemUtilisateur? utilisateur = (provider as SourceProjetClient)?.UtilisateurLogged;
+#else
+            ClasseSystemUtilisateur? utilisateur = null;
+#endif
             RecuperateurValeursAttributsInitialisationHelper.RemplirRecuperateurValeursAttributs(recuperateurValeur, utilisateur, champs, modele.FiltreWhere, modele.FiltreHaving);
+#if RECUPERATEUR_ATTRIBUTS_UTILISATION
             RecuperateurValeursAttributsUtilisationHelper.AffecterValeursAttributs(recuperateurValeur, modele.FiltreWhere, modele.FiltreHaving, champs);
+#endif
         }
 
         foreach (TableCorrespondance tableCorrespondance in recuperateurValeur.ReadOnlyTablesCorrespondance)
