@@ -251,5 +251,23 @@ public class InsertionETLTests : IDisposable
 
         Assert.Equal(new[] { "Id;Nom;Ville", "3;\"Petit\";\"Nantes\"", "1;\"Durand\";\"Lyon\"" }, File.ReadAllLines(chemin));
     }
+
+    [Fact]
+    public void UneBaseInjoignableArreteLeRunAvantSaLecture()
+    {
+        // The database's file stands in a folder that does not exist: the reader's connection test fails.
+        Modele modele = Modele(Path.Combine(_Dossier, "absent", "source.db"));
+        string chemin = Path.Combine(_Dossier, "Client.csv");
+        File.WriteAllLines(chemin, new[] { "Id;Nom;Ville", "9;\"Ancien\";\"Paris\"" });
+
+        CompteurContainer bilan;
+        using (var destination = Destination(chemin, false))
+        {
+            bilan = Lancer(new SourceQueryRunner(modele, null, 0, false), destination, EnumModeInsertion.SuppressionTable, modele.GetConnexionBaseDeDonneeParent());
+        }
+
+        Assert.Null(bilan);
+        Assert.Equal(new[] { "Id;Nom;Ville", "9;\"Ancien\";\"Paris\"" }, File.ReadAllLines(chemin));
+    }
 }
 
