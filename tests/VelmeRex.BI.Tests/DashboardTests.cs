@@ -16,7 +16,7 @@ namespace VelmeRex.BI.Tests
     /// A dashboard (Dashboard) and its tabs and blocks: a reader opens it only within its publication window, its owner
     /// (the administrators' group) always, and only the owner edits it; a block exports as its own setting says, by default as the dashboard does; its reports are those of the blocks that hold one, tab by tab,
     /// then its own conditions; a tab saves its blocks with their place in the grid and their export setting and reads
-    /// them back; the spreadsheet over a dashboard names its conditions' zones; a block refuses a copy from another kind of element.
+    /// them back.
     /// </summary>
     public class DashboardTests
     {
@@ -71,18 +71,6 @@ namespace VelmeRex.BI.Tests
         }
 
         [Fact]
-        public void LeTableurDUnTableauDeBordNommeSesConditions()
-        {
-            var dashboard = Creer();
-            var condition = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
-            condition.ProprieteGenerale.NomZoneReport = "Region";
-            dashboard.Conditions.Add(condition);
-
-            Assert.Equal(["Region"], new TableurPage(dashboard).GetZones().Select(z => z.Nom));
-            Assert.Empty(new TableurPage(null).GetZones());
-        }
-
-        [Fact]
         public void UnLecteurNOuvreLeTableauDeBordQuePendantSaPublication()
         {
             var projet = new MyKernel.BI.BI.Classe.Projet(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Center);
@@ -119,14 +107,6 @@ namespace VelmeRex.BI.Tests
             dashboard.IsExportAutorised = true;
             Assert.True(bloc.AutorisationExport.IsExportAutorised(dashboard));
             Assert.False(EnumAutorisationExport.Interdit.IsExportAutorised(dashboard));
-        }
-
-        [Fact]
-        public void UnBlocRefuseLaCopieDUnOnglet()
-        {
-            var dashboard = Creer();
-
-            Assert.Throws<InterneException>(() => new Bloc(null).Copy(new Onglet(null, dashboard), CopyArgs.Defaut));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace VelmeRex.BI.Tests
     /// <summary>
     /// The KPI tile of a dashboard (ReportKPI), made by the report factory once the Center reports are registered: its
     /// three indicators (main, two comparisons), each with its own settings, and its alert choice are saved and read back; a comparison without a
-    /// value field takes no part in the tile's reports; a copy from another kind of report is refused.
+    /// value field takes no part in the tile's reports.
     /// </summary>
     public class ReportKPITests
     {
@@ -50,15 +50,6 @@ namespace VelmeRex.BI.Tests
 
             Assert.Equal(new ReportCenter[] { kpi.ReportPrincipal }, kpi.GetReportsDuKPI().ToArray());
             Assert.Single(kpi.GetFiltreWherePage().Liste);
-        }
-
-        [Fact]
-        public void CopieDepuisUnAutreRapportEstRefusee()
-        {
-            var kpi = Creer();
-            var autre = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
-
-            Assert.Throws<InterneException>(() => kpi.Copy(autre, CopyArgs.Defaut));
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Linq;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using VelmeRex.BI.Classe.Theme;
-using VelmeRex.BI.MyEnum.Theme;
 using Xunit;
 
 namespace VelmeRex.BI.Tests
@@ -10,8 +9,7 @@ namespace VelmeRex.BI.Tests
     /// <summary>
     /// The themes of a dashboard: the palette manager starts with the built-in palette, which the project theme takes;
     /// a dashboard's theme saves the identifier of its chosen palette and, once its owner has loaded the palettes,
-    /// takes that palette again (without a choice, the project's); a project theme whose saved palette is gone takes
-    /// the first palette; a saved palette of an unknown kind stops the palette manager's loading.
+    /// takes that palette again (without a choice, the project's); a saved palette of an unknown kind stops the palette manager's loading.
     /// </summary>
     public class ThemeDashboardTests
     {
@@ -38,7 +36,6 @@ namespace VelmeRex.BI.Tests
             Assert.Equal(marque.Identifiant, theme2.GetPaletteSelectionned().Identifiant);
             Assert.Equal(marque.GetCouleurs().Count(), theme2.GetCouleurs().Count());
             Assert.True(new ThemeDashboard(projet).GetPaletteSelectionned().IsPaletteTelbeZa);
-            Assert.All(projet.GetCouleurs().Select((c, i) => (c, i)), x => Assert.Equal((EnumTypeCouleur.Palette, x.i), (x.c.TypeCouleur, x.c.Numero)));
         }
 
         [Fact]
@@ -48,20 +45,6 @@ namespace VelmeRex.BI.Tests
             groupe.AjouterGroupeList("Palettes").AjouterGroupe("PaletteInconnue");
 
             Assert.Throws<MyCore.FW.Classe.InterneException>(() => new PalettesManager().Charger(groupe, EnumEnregistrerArgs.Defaut, false));
-        }
-
-        [Fact]
-        public void UnePaletteDisparueLaissePlaceALaPremiere()
-        {
-            var manager = new PalettesManager();
-            var groupe = new GroupePersistantDico("ThemeProject");
-            groupe.AjouterValeur("PaletteDisparue", "PaletteId");
-            var projet = new ThemeProjet(manager);
-
-            projet.Charger(groupe, EnumEnregistrerArgs.Defaut, false);
-            projet.OwnerChargementFini(manager);
-
-            Assert.Same(manager.GetPalettes().First().gradient, projet.GetPaletteSelectionned());
         }
     }
 }

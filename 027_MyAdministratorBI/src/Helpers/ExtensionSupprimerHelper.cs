@@ -33,8 +33,6 @@ namespace MyAdministrator.BI.Helpers
             extensionASupprimer.ListeProgrammationsASupprimed  = GetListeProgrammationsASupprimer(projetAdministrator, projetExtension);
 #if AUTRE_VERSION_PROJET
             extensionASupprimer.ListeGroupesASupprimed         = GetListeUtilisateurGroupesASupprimer(projetAdministrator, projetExtension);
-#endif
-#if AUTRE_VERSION_PROJET
             extensionASupprimer.ListeAttributsASupprimed       = GetListeAttributsASupprimer(projetAdministrator, projetExtension);
 #endif
         }

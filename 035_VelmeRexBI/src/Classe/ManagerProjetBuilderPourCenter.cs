@@ -29,8 +29,8 @@ namespace VelmeRex.BI.Classe
     }
 
     /// <summary>
-    /// Only "PieChart" and "Heatmap" get their own categories; every other key, including null or
-    /// an unknown key, falls to Evolution.
+    /// Every key, "PieChart" and "Heatmap" too, gives ReportCenter: the Center's charts are all
+    /// Center reports.
     /// </summary>
     public EnumCategorieReport GetEnumCategorieReport(string cle)
     {
