@@ -65,13 +65,19 @@ namespace OAuthClient
 
 		private void Start(string name)
 		{
-			if (this.itemCounts.Count > 0)
-			{
-				this.itemCounts[this.itemCounts.Count - 1]++;
-			}
+			this.CountItem();
 			this.openNames.Add(name);
 			this.itemCounts.Add(0);
 			this.handler.StartElement(name);
+		}
+
+		/// <summary>An item starts inside the element open last: counted when that element is an array ("[").</summary>
+		private void CountItem()
+		{
+			if (this.openNames.Count > 0 && this.openNames[this.openNames.Count - 1] == "[")
+			{
+				this.itemCounts[this.itemCounts.Count - 1]++;
+			}
 		}
 
 		/// <summary>The end of an element: told before the element leaves the stack with FireEndElementBeforeStackUpdate, after it otherwise.</summary>
@@ -190,7 +196,7 @@ namespace OAuthClient
 		/// <summary>The number of elements open while the handler hears the events (H; the current one is at H() - 1).</summary>
 		public int H() { return this.openNames.Count; }
 
-		/// <summary>The number of items started so far inside the element open at a depth (an array's items, an object's members).</summary>
+		/// <summary>The position (from 1) of the current item of the array open at a depth; 0 when the element there is no array or has no item yet.</summary>
 		public int q(int depth) { return depth >= 0 && depth < this.itemCounts.Count ? this.itemCounts[depth] : 0; }
 
 		/// <summary>The name of the element open at a depth (NameAt under the stream readers' other name).</summary>
@@ -270,9 +276,9 @@ namespace OAuthClient
 			}
 			else
 			{
-				if (name == null && this.itemCounts.Count > 0)
+				if (name == null)
 				{
-					this.itemCounts[this.itemCounts.Count - 1]++;
+					this.CountItem();
 				}
 				this.eventNode = node;
 				this.handler.Characters(this.Token(node));

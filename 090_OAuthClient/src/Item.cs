@@ -917,7 +917,7 @@ namespace OAuthClient
                 if (key == null || key.HasIndex || key.IsPattern) {
                     throw new MelmeTro.MIRORELException("mirorel:item", "Invalid attribute name: '" + name + "'.");
                 }
-                this.AssignAttributeValues(key.Name, values);
+                this.AssignAttributeValues(key.StorageName, values);
             }
             else {
                 this.AssignAttributeValues(name, values);

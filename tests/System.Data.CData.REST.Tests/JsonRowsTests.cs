@@ -108,3 +108,33 @@ public class JsonStreamTests
         Assert.Equal(new[] { "69001" }, recueil.Items[0]["adresse.cp"]);
     }
 }
+
+// The JSON item parser (JsonItemParser over the JSON reader's events): one item per element of the repeated path, a
+// nested object's members as "adresse_ville", an array of values as several values of one attribute.
+public class JsonItemParserTests
+{
+    private sealed class Recueil : MIRORELCallback
+    {
+        public readonly List<Dictionary<string, List<string>>> Items = new List<Dictionary<string, List<string>>>();
+
+        // The parser hands out one output item, cleared for each row: its values are copied as they come.
+        public void FireItem(MIRORELItem item)
+        {
+            Items.Add(item.ListAttrs().ToDictionary(n => n, n => Enumerable.Range(0, item.GetAttrCount(n)).Select(i => item.GetAttr(n, i)).ToList()));
+        }
+    }
+
+    [Fact]
+    public void Chaque_element_repete_donne_un_item_avec_ses_membres()
+    {
+        Recueil recueil = new Recueil();
+        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8);
+
+        new JsonItemParser(contexte).ParseAtPath("{\"items\":[{\"id\":1,\"adresse\":{\"ville\":\"Lyon\"},\"tags\":[\"x\",\"y\"]},{\"id\":2,\"nom\":\"B \\\"b\\\"\"}]}", "/json/items");
+
+        Assert.Equal(new[] { "1", "2" }, recueil.Items.Select(i => i["id"][0]));
+        Assert.Equal(new[] { "Lyon" }, recueil.Items[0]["adresse_ville"]);
+        Assert.Equal(new[] { "x", "y" }, recueil.Items[0]["tags"]);
+        Assert.Equal(new[] { "B \"b\"" }, recueil.Items[1]["nom"]);
+    }
+}
