@@ -147,19 +147,6 @@ namespace SqlFunctions
 		}
 	}
 
-	internal class JsonNavigator
-	{
-		public JsonNavigator() { }
-		public JsonNavigator(IJsonParserHandler handler) { }
-	}
-
-	internal class XmlNavigator
-	{
-		public XmlNavigator() { }
-		public XmlNavigator(object owner) { }
-		public XmlNavigator(object owner, object context) { }
-	}
-
 	internal class RequestExecutor
 	{
 		public RequestExecutor(object client) { }
