@@ -78,3 +78,15 @@ namespace EvdeFen.Sql
 		}
 	}
 }
+
+namespace EvdeFen.Sql
+{
+	/// <summary>The empty text as a value (089's batch manager writes it back for an empty-string result), as GetNullValueInstance gives NULL.</summary>
+	public partial class SqlValue
+	{
+		public static SqlValue GetEmptyStringInstance()
+		{
+			return new SqlValue(SqlValueType.STRING, "");
+		}
+	}
+}
