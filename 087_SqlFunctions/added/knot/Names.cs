@@ -180,3 +180,15 @@ namespace SqlFunctions
 		public static RequestContext n(this OperationContext context) { return context.GetContext(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal abstract partial class MetadataTable
+	{
+		internal sealed partial class FilterResult
+		{
+			/// <summary>The exact value that a metadata filter asks for (the other callers' name for exactValue; pattern holds a LIKE).</summary>
+			public string J { get { return this.exactValue; } set { this.exactValue = value; } }
+		}
+	}
+}

@@ -314,7 +314,7 @@ namespace SqlFunctions
         public bool ReportMetadataExceptions;
         public bool UpperCaseIdentifiers;
     }
-    internal abstract class MetadataTable
+    internal abstract partial class MetadataTable
     {
         protected internal MetadataTable(string tableName)
         {
@@ -675,7 +675,7 @@ namespace SqlFunctions
         protected internal SynchronizedHashtable columnIndex;
         protected internal MetadataOptions options;
 
-        internal sealed class FilterResult
+        internal sealed partial class FilterResult
         {
             // Methods
             public FilterResult()
