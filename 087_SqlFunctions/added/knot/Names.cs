@@ -9,8 +9,14 @@ namespace SqlFunctions
 
 	internal abstract partial class RealDbDataAccessBase
 	{
-		/// <summary>The connection id that the cache's log lines start with.</summary>
+		/// <summary>The connection id that the cache's log lines start with ("[id|Q-Id]"), under the names the data accesses call.</summary>
 		public string Mt() { return this.GetUserConnectionId(); }
+
+		public string GetConnectionTag() { return this.GetUserConnectionId(); }
+
+		public string GetLogId() { return this.GetUserConnectionId(); }
+
+		public string GetLogSource() { return this.GetUserConnectionId(); }
 
 		// The lock modes of LockTables (bits: MySQL and PostgreSQL write READ/SHARE for the first, WRITE/ACCESS EXCLUSIVE
 		// for the second); the metadata storages lock the tables they create for writing.

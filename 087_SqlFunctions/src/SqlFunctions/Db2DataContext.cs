@@ -162,7 +162,7 @@ namespace SqlFunctions
       EnsureConnected();
 
       LogQuery(string.Format("Invoking getPrimaryKeys({0}, {1}, {2})", catalog, schema, tableName), DebugLogLevel);
-      return ReadCDataPrimaryKeys(catalog, schema, tableName);
+      return ReadEvdeFenPrimaryKeys(catalog, schema, tableName);
     }
 
     public override ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string tableName, int constraintType)
@@ -170,7 +170,7 @@ namespace SqlFunctions
       EnsureConnected();
 
       LogQuery(string.Format("Invoking getForeignKeys({0}, {1}, {2}, {3})", catalog, schema, tableName, constraintType), DebugLogLevel);
-      return ReadCDataForeignKeys(catalog, schema, tableName, constraintType);
+      return ReadEvdeFenForeignKeys(catalog, schema, tableName, constraintType);
     }
 
     public override ValidationResult ApplyColumnTypeChanges(IResultSet resultSet, SqlTable table, ParseOptions options)

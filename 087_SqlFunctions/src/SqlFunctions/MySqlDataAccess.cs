@@ -137,7 +137,7 @@ namespace SqlFunctions
 				schema,
 				table
 			}), RealDbDataAccessBase.DebugLogLevel);
-			return this.ReadCDataPrimaryKeys(catalog, schema, table);
+			return this.ReadEvdeFenPrimaryKeys(catalog, schema, table);
 		}
 
 		public override ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int foreignKeyType)
@@ -150,7 +150,7 @@ namespace SqlFunctions
 				table,
 				foreignKeyType.ToString()
 			}), RealDbDataAccessBase.DebugLogLevel);
-			return this.ReadCDataForeignKeys(catalog, schema, table, foreignKeyType);
+			return this.ReadEvdeFenForeignKeys(catalog, schema, table, foreignKeyType);
 		}
 
 		public override ValidationResult ApplyColumnTypeChanges(IResultSet resultSet, SqlTable table, ParseOptions options)

@@ -40,7 +40,7 @@ namespace SqlFunctions
         {
             EnsureConnected();
             LogQuery(StringUtil2.QG("Invoking getColumns({0}, {1}, {2})", new string[] {catalog, schema, table}), RealDbDataAccessBase.DebugLogLevel);
-            return ReadCDataColumns(catalog, schema, table);
+            return ReadEvdeFenColumns(catalog, schema, table);
         }
 
         protected internal override DataProvider CreateDialect(string name, string connectionString, TypedHashtable<string, string> properties) 

@@ -99,7 +99,7 @@ namespace SqlFunctions {
 			ab = RebuildOptions.GetStoresLowercaseIdentifiers() ? StringUtil2.gx(ab) : ab;
 			LogQuery(StringUtil2.QG("Invoking getColumns({0}, {1}, {2})", new string[]{b, aa, ab}), RealDbDataAccessBase.DebugLogLevel);
 
-			return ReadCDataColumns(b, aa, ab);
+			return ReadEvdeFenColumns(b, aa, ab);
 		}
 		public override PrimaryKeyInfo[] GetPrimaryKeys(string b, string aa, string ab) { // #PostgreSQL@"Obtains the list of the primary key column information of the specified table."
 			EnsureConnected();
@@ -109,7 +109,7 @@ namespace SqlFunctions {
 			ab = RebuildOptions.GetStoresLowercaseIdentifiers() ? StringUtil2.gx(ab) : ab;
 			LogQuery(StringUtil2.QG("Invoking getPrimaryKeys({0}, {1}, {2})", new string[]{b, aa, ab}), RealDbDataAccessBase.DebugLogLevel);
 
-			return ReadCDataPrimaryKeys(b, aa, ab);
+			return ReadEvdeFenPrimaryKeys(b, aa, ab);
 		}
 		public override ForeignKeyInfo[] GetForeignKeys(string b, string aa, string ab, int ac) { // #PostgreSQL@"Obtains the list of the foreign key column information of the specified table."
 			EnsureConnected();
@@ -119,7 +119,7 @@ namespace SqlFunctions {
 			ab = RebuildOptions.GetStoresLowercaseIdentifiers() ? StringUtil2.gx(ab) : ab;
 			LogQuery(StringUtil2.QG("Invoking getForeignKeys({0}, {1}, {2}, {3})", new string[]{b, aa, ab, ac + ""}), RealDbDataAccessBase.DebugLogLevel);
 
-			return ReadCDataForeignKeys(b, aa, ab, ac);
+			return ReadEvdeFenForeignKeys(b, aa, ab, ac);
 		}
 		/// <summary>
 		/// Options are cloned so clearing validation flag 32 does not change the caller's options.

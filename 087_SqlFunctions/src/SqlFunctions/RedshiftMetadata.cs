@@ -127,7 +127,7 @@ namespace SqlFunctions {
 				table = StringUtil2.ToLower(table);
 			}
 			LogQuery(StringUtil2.Format("Invoking getColumns({0}, {1}, {2})", new string[]{catalog, schema, table}), RealDbDataAccessBase.DebugLogLevel);
-			return ReadCDataColumns(catalog, schema, table);
+			return ReadEvdeFenColumns(catalog, schema, table);
 		}
 
 		public override IndexInfo[] GetIndexes(string catalog, string schema, string table) {
@@ -155,7 +155,7 @@ namespace SqlFunctions {
 				table = StringUtil2.ToLower(table);
 			}
 			LogQuery(StringUtil2.Format("Invoking getPrimaryKeys({0}, {1}, {2})", new string[]{catalog, schema, table}), RealDbDataAccessBase.DebugLogLevel);
-			return ReadCDataPrimaryKeys(catalog, schema, table);
+			return ReadEvdeFenPrimaryKeys(catalog, schema, table);
 		}
 
 		public override ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int keyType) {
@@ -170,7 +170,7 @@ namespace SqlFunctions {
 				table = StringUtil2.ToLower(table);
 			}
 			LogQuery(StringUtil2.Format("Invoking getForeignKeys({0}, {1}, {2}, {3})", new string[]{catalog, schema, table, string.Concat((object)keyType)}), RealDbDataAccessBase.DebugLogLevel);
-			return ReadCDataForeignKeys(catalog, schema, table, keyType);
+			return ReadEvdeFenForeignKeys(catalog, schema, table, keyType);
 		}
 
 		public override SqlTable TruncateTableName(SqlTable table, bool nameOnly) {

@@ -51,7 +51,7 @@ namespace SqlFunctions {
 		public override ColumnInfo[] GetColumns(string catalog, string schema, string table) {
 			EnsureConnected();
 			LogQuery(StringUtil2.Format("Invoking getColumns({0}, {1}, {2})", new string[] {catalog, schema, table}), DebugLogLevel);
-			return ReadCDataColumns(catalog, schema, table);
+			return ReadEvdeFenColumns(catalog, schema, table);
 		}
 
 		public override TableInfo[] GetTables(string catalog, string schema, string table, string[] types) {
@@ -109,13 +109,13 @@ namespace SqlFunctions {
 		public override PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table) {
 			EnsureConnected();
 			LogQuery(StringUtil2.Format("Invoking getPrimaryKeys({0}, {1}, {2})", new string[] {catalog, schema, table}), DebugLogLevel);
-			return ReadCDataPrimaryKeys(catalog, schema, table);
+			return ReadEvdeFenPrimaryKeys(catalog, schema, table);
 		}
 
 		public override ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int keyType) {
 			EnsureConnected();
 			LogQuery(StringUtil2.Format("Invoking getForeignKeys({0}, {1}, {2}, {3})", new string[] {catalog, schema, table, "" + keyType}), DebugLogLevel);
-			return ReadCDataForeignKeys(catalog, schema, table, keyType);
+			return ReadEvdeFenForeignKeys(catalog, schema, table, keyType);
 		}
 
 		protected internal override string GetProviderName() {
