@@ -951,6 +951,7 @@ namespace SqlFunctions
 		EvdeFen.Sql.IFormulaBuilder GetFormulaBuilder();
 		object CreateInstance(Type type);
 		void LogMessage(string message, int level, string category, string detail);
+		void RegisterFunction(EvdeFen.Sql.IFunction function);
 		void Reset();
 		void RegisterAlias(string catalog, string schema, string alias);
 		TypedHashtable<string, ColumnInfoCollection> Prepare(EvdeFen.Sql.SqlStatement statement);
