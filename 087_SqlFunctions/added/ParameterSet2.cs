@@ -31,5 +31,10 @@ namespace SqlFunctions
 		{
 			return length;
 		}
+
+		public void Clear()
+		{
+			length = 0;
+		}
 	}
 }

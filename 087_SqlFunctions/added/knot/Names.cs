@@ -198,3 +198,12 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The script trace's error entry (ErrorLogger.LogError) under the name that the cache keywords call.</summary>
+	internal static class ErrorLoggerNames
+	{
+		public static void i(this ErrorLogger logger, string message, System.Exception ex) { logger.LogError(message, ex); }
+	}
+}
