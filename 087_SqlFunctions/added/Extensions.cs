@@ -38,6 +38,10 @@ namespace SqlFunctions
 		public static object f<T>(this ItemList<T> list, Type type) { return list.ToTypedArray(type); }
 		public static T[] ToArray<T>(this ItemList<T> list, Type type) { return list.ToTypedArray(type); }
 
+		/// <summary>A typed list's count (L) and item at an index (H), as the JSON nodes' children are read.</summary>
+		public static int L<T>(this TypedList<T> list) { return list.GetCount(); }
+		public static T H<T>(this TypedList<T> list, int index) { return (T)list[index]; }
+
 		/// <summary>The script engine's item and variable tables: a put (a) and a get (f) by name.</summary>
 		public static object a(this SynchronizedHashtable table, object key, object value) { return table.Put(key, value); }
 		public static object f(this SynchronizedHashtable table, object key) { return table.GetValue(key); }
