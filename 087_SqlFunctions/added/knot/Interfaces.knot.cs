@@ -95,6 +95,10 @@ namespace SqlFunctions
 	/// <summary>A row of values (TypeList, RowValueRef, RowBucket, FlaggedRow): every implementer is a list of its values.</summary>
 	internal partial interface IRow : System.Collections.Generic.IList<IComparableValue>
 	{
+		/// <summary>The value at a column index (the callers' short name; a member of the interface, so that a row held as a
+		/// TypeList keeps ItemList's hx).</summary>
+		IComparableValue hx(int index) { return this[index]; }
+
 		void AddItem(IComparableValue value);
 
 		int ComputeHash();
