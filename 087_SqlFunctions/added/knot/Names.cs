@@ -143,6 +143,8 @@ namespace SqlFunctions
 	internal static class ColumnReferenceNames
 	{
 		public static ColumnNode GetNode(this ValueHolder<ColumnNode> reference) { return reference.GetItem(); }
+
+		public static ColumnNode b(this ColumnReference reference) { return reference.GetItem(); }
 	}
 }
 
