@@ -9,8 +9,14 @@ namespace SqlFunctions
 
 	internal abstract partial class RealDbDataAccessBase
 	{
-		/// <summary>The connection id that the cache's log lines start with.</summary>
+		/// <summary>The connection id that the cache's log lines start with ("[id|Q-Id]"), under the names the data accesses call.</summary>
 		public string Mt() { return this.GetUserConnectionId(); }
+
+		public string GetConnectionTag() { return this.GetUserConnectionId(); }
+
+		public string GetLogId() { return this.GetUserConnectionId(); }
+
+		public string GetLogSource() { return this.GetUserConnectionId(); }
 
 		// The lock modes of LockTables (bits: MySQL and PostgreSQL write READ/SHARE for the first, WRITE/ACCESS EXCLUSIVE
 		// for the second); the metadata storages lock the tables they create for writing.
@@ -137,6 +143,8 @@ namespace SqlFunctions
 	internal static class ColumnReferenceNames
 	{
 		public static ColumnNode GetNode(this ValueHolder<ColumnNode> reference) { return reference.GetItem(); }
+
+		public static ColumnNode b(this ColumnReference reference) { return reference.GetItem(); }
 	}
 }
 
@@ -178,5 +186,26 @@ namespace SqlFunctions
 	internal static class OperationContextNames
 	{
 		public static RequestContext n(this OperationContext context) { return context.GetContext(); }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal abstract partial class MetadataTable
+	{
+		internal sealed partial class FilterResult
+		{
+			/// <summary>The exact value that a metadata filter asks for (the other callers' name for exactValue; pattern holds a LIKE).</summary>
+			public string J { get { return this.exactValue; } set { this.exactValue = value; } }
+		}
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The script trace's error entry (ErrorLogger.LogError) under the name that the cache keywords call.</summary>
+	internal static class ErrorLoggerNames
+	{
+		public static void i(this ErrorLogger logger, string message, System.Exception ex) { logger.LogError(message, ex); }
 	}
 }
