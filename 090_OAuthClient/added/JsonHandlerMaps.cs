@@ -27,3 +27,35 @@ namespace OAuthClient
 		}
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>JsonStreamRow's names of the events (the class got the word partial); a malformed text is raised to it by x, so its OnEntity, which ignores the notice, hears none.</summary>
+	internal partial class JsonStreamRow
+	{
+		void IJsonHandler2.StartDocument() { this.OnStartDocument(); }
+		void IJsonHandler2.EndDocument() { this.OnEndDocument(); }
+		void IJsonHandler2.StartElement(string name) { this.OnElementStart(name); }
+		void IJsonHandler2.EndElement(string name) { this.OnElementEnd(name); }
+		void IJsonHandler2.Characters(string text) { this.OnText(text); }
+		void IJsonHandler2.Error(int code, string message) { this.OnEntity(code, message); }
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>JsonStream's names of the events (src/jsonstream.cs; the class got the word partial): a value's text is its SetStringValue.</summary>
+	internal partial class JsonStream
+	{
+		void IJsonHandler2.StartDocument() { this.HandleStartDocument(); }
+		void IJsonHandler2.EndDocument() { this.HandleEndDocument(); }
+		void IJsonHandler2.StartElement(string name) { this.HandleStartElement(name); }
+		void IJsonHandler2.EndElement(string name) { this.HandleEndElement(name); }
+		void IJsonHandler2.Characters(string text) { this.SetStringValue(text); }
+		void IJsonHandler2.Error(int code, string message) { this.HandleError(code, message); }
+
+		// JsonStreamFlatten's names of the element name of the current element and of the one at a depth.
+		protected internal string el(string name) { return this.ResolveElementName(name); }
+		protected internal string E(int depth, string name) { return this.GetElementName(depth, name); }
+	}
+}
