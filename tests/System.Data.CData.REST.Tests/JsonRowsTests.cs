@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using System.Linq;
+using MelmeTro;
+using OAuthClient;
+using Xunit;
+using IO = System.IO;
+
+namespace System.Data.CData.REST.Tests;
+
+// The JSONROWS reader (JsonStreamRow over the JSON reader's events): the names of a column vector name the values of
+// each row vector; a reader without a row element or column names is refused.
+public class JsonRowsTests
+{
+    private sealed class Recueil : MIRORELCallback
+    {
+        public readonly List<Dictionary<string, string>> Items = new List<Dictionary<string, string>>();
+
+        public void FireItem(MIRORELItem item)
+        {
+            Dictionary<string, string> valeurs = new Dictionary<string, string>();
+            foreach (string nom in item.ListAttrs())
+            {
+                valeurs[nom] = item.GetAttr(nom);
+            }
+            Items.Add(valeurs);
+        }
+    }
+
+    private static ScriptContext Contexte(Recueil recueil)
+    {
+        return (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8);
+    }
+
+    [Fact]
+    public void Les_noms_des_colonnes_nomment_les_valeurs_de_chaque_ligne()
+    {
+        Recueil recueil = new Recueil();
+        JsonStreamRow lecteur = new JsonStreamRow(Contexte(recueil));
+        lecteur.SetRowElement("/json/columns");
+        lecteur.SetColumnNameVector("/json/columns/name");
+        lecteur.SetColumnRepeatElement("/json/rows/%");
+        lecteur.SetValuePath("/json/rows");
+        lecteur.Initialize();
+
+        lecteur.ParseText("{\"columns\":[{\"name\":\"id\"},{\"name\":\"nom\"}],\"rows\":[[1,\"A\"],[2,\"B \\\"b\\\"\"]]}");
+
+        List<Dictionary<string, string>> lignes = recueil.Items.Where(i => i.ContainsKey("id")).ToList();
+        Assert.Equal(new[] { "1", "2" }, lignes.Select(l => l["id"]));
+        Assert.Equal(new[] { "A", "B \"b\"" }, lignes.Select(l => l["nom"]));
+    }
+
+    [Fact]
+    public void Un_lecteur_sans_colonnes_est_refuse()
+    {
+        JsonStreamRow lecteur = new JsonStreamRow(Contexte(new Recueil()));
+
+        Assert.Throws<MIRORELException>(() => lecteur.Initialize());
+    }
+}
+
+// The JSON stream reader (JsonStream, src/jsonstream.cs, over the JSON reader's events): one item per element of the
+// repeated path, with its members as attributes, a string's escapes undone, an array member as several values.
+public class JsonStreamTests
+{
+    private sealed class Recueil : IContextReceiver
+    {
+        public readonly List<Dictionary<string, List<string>>> Items = new List<Dictionary<string, List<string>>>();
+
+        public void SinkContext(MIRORELContext contexte)
+        {
+            MIRORELItem sortie = contexte.GetOutputItem();
+            Dictionary<string, List<string>> valeurs = new Dictionary<string, List<string>>();
+            foreach (string nom in sortie.ListAttrs())
+            {
+                valeurs[nom] = Enumerable.Range(0, sortie.GetAttrCount(nom)).Select(i => sortie.GetAttr(nom, i)).ToList();
+            }
+            Items.Add(valeurs);
+        }
+    }
+
+    [Fact]
+    public void Chaque_element_repete_donne_un_item()
+    {
+        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(null), null, null, null, 8);
+        JsonStream lecteur = new JsonStream(contexte);
+        Recueil recueil = new Recueil();
+        lecteur.SetItemSink(recueil);
+
+        lecteur.ParseWithPath("{\"meta\":{\"n\":2},\"items\":[{\"id\":1,\"nom\":\"A\",\"tags\":[\"x\",\"y\"]},{\"id\":2,\"nom\":\"B \\\"b\\\"\"}]}", "/json/items");
+
+        Assert.Equal(new[] { "1", "2" }, recueil.Items.Select(i => i["id"][0]));
+        Assert.Equal(new[] { "A", "B \"b\"" }, recueil.Items.Select(i => i["nom"][0]));
+        Assert.Equal(new[] { "x", "y" }, recueil.Items[0]["tags"]);
+    }
+
+    [Fact]
+    public void Le_lecteur_aplati_donne_une_colonne_par_membre_d_un_objet_imbrique()
+    {
+        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(null), null, null, null, 8);
+        JsonStreamFlatten lecteur = new JsonStreamFlatten(contexte);
+        Recueil recueil = new Recueil();
+        lecteur.SetItemSink(recueil);
+
+        lecteur.ParseWithPath("{\"items\":[{\"id\":1,\"adresse\":{\"ville\":\"Lyon\",\"cp\":\"69001\"}},{\"id\":2}]}", "/json/items");
+
+        Assert.Equal(new[] { "1", "2" }, recueil.Items.Select(i => i["id"][0]));
+        Assert.Equal(new[] { "Lyon" }, recueil.Items[0]["adresse.ville"]);
+        Assert.Equal(new[] { "69001" }, recueil.Items[0]["adresse.cp"]);
+    }
+}
+
+// The JSON item parser (JsonItemParser over the JSON reader's events): one item per element of the repeated path, a
+// nested object's members as "adresse_ville", an array of values as several values of one attribute.
+public class JsonItemParserTests
+{
+    private sealed class Recueil : MIRORELCallback
+    {
+        public readonly List<Dictionary<string, List<string>>> Items = new List<Dictionary<string, List<string>>>();
+
+        // The parser hands out one output item, cleared for each row: its values are copied as they come.
+        public void FireItem(MIRORELItem item)
+        {
+            Items.Add(item.ListAttrs().ToDictionary(n => n, n => Enumerable.Range(0, item.GetAttrCount(n)).Select(i => item.GetAttr(n, i)).ToList()));
+        }
+    }
+
+    [Fact]
+    public void Chaque_element_repete_donne_un_item_avec_ses_membres()
+    {
+        Recueil recueil = new Recueil();
+        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8);
+
+        new JsonItemParser(contexte).ParseAtPath("{\"items\":[{\"id\":1,\"adresse\":{\"ville\":\"Lyon\"},\"tags\":[\"x\",\"y\"]},{\"id\":2,\"nom\":\"B \\\"b\\\"\"}]}", "/json/items");
+
+        Assert.Equal(new[] { "1", "2" }, recueil.Items.Select(i => i["id"][0]));
+        Assert.Equal(new[] { "Lyon" }, recueil.Items[0]["adresse_ville"]);
+        Assert.Equal(new[] { "x", "y" }, recueil.Items[0]["tags"]);
+        Assert.Equal(new[] { "B \"b\"" }, recueil.Items[1]["nom"]);
+    }
+}
