@@ -3,7 +3,7 @@
 // PromoteUnsignedType): g(type, unsigned), the type that holds an unsigned value of the type (TINYINT in a
 // SMALLINT, SMALLINT in an INTEGER, INTEGER in a BIGINT; the type itself when it is signed), and KL(type), the
 // SQL type name of a column definition (the engine's SqlUtilities.GetSqlType). StringUtil.NV, an option value
-// without the quotes around it, is ReplicationOptions' StringUtil2.og in 087's twin of ParseOptionsInto.
+// without the quotes around it, is the engine's StringUtil2.og, which 087's twin of ParseOptionsInto calls.
 namespace ODataProvider {
     internal partial class ChangeCaptureAccess {
         public static int g(int dataType, bool isUnsigned) {
@@ -25,10 +25,7 @@ namespace ODataProvider {
 
     public static partial class StringUtil {
         public static string NV(string value) {
-            if (value != null && value.Length >= 2 && (value[0] == '"' || value[0] == '\'') && value[value.Length - 1] == value[0]) {
-                return value.Substring(1, value.Length - 2);
-            }
-            return value;
+            return SqlFunctions.StringUtil2.og(value);
         }
     }
 }
