@@ -138,3 +138,45 @@ public class JsonItemParserTests
         Assert.Equal(new[] { "B \"b\"" }, recueil.Items[1]["nom"]);
     }
 }
+
+// The XML stream reader (XmlStream over StreamClient): one item per element of the repeated path, with its attributes
+// and its children's decoded text; a text that is not XML is refused.
+public class XmlStreamTests
+{
+    private sealed class Recueil : MIRORELCallback
+    {
+        public readonly List<Dictionary<string, string>> Items = new List<Dictionary<string, string>>();
+
+        public void FireItem(MIRORELItem item)
+        {
+            Items.Add(item.ListAttrs().ToDictionary(n => n, n => item.GetAttr(n)));
+        }
+    }
+
+    private static XmlStream Lecteur(Recueil recueil)
+    {
+        XmlStream lecteur = new XmlStream((ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8));
+        lecteur.Initialize("/commandes/commande");
+        return lecteur;
+    }
+
+    [Fact]
+    public void Chaque_element_repete_donne_un_item()
+    {
+        Recueil recueil = new Recueil();
+        XmlStream lecteur = Lecteur(recueil);
+
+        lecteur.WriteText("<commandes><commande id=\"1\"><client>A &amp; B</client><total>10</total></commande><commande id=\"2\"><client>C</client></commande></commandes>");
+        lecteur.FlushPending();
+
+        Assert.Equal(new[] { "1", "2" }, recueil.Items.Select(i => i["id"]));
+        Assert.Equal(new[] { "A & B", "C" }, recueil.Items.Select(i => i["client"]));
+        Assert.Equal("10", recueil.Items[0]["total"]);
+    }
+
+    [Fact]
+    public void Un_texte_qui_n_est_pas_du_xml_est_refuse()
+    {
+        Assert.Throws<MIRORELException>(() => Lecteur(new Recueil()).WriteText("<commandes><commande></client></commandes>"));
+    }
+}
