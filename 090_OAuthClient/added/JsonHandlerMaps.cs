@@ -73,3 +73,19 @@ namespace OAuthClient
 		void IJsonHandler2.Error(int code, string message) { this.OnMarkup(code, message); }
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// The XML item writer's names of the XML reader's events (src/IContentSink.cs; the class got the word partial): wO the
+	/// start of an element (its name as written, a self-closing element as a null value), wd its end, Oh its text; its
+	/// notice of the document's end is one of its five empty notices (OC, Op, OI, Oe, OX), none of which does anything.
+	/// </summary>
+	internal partial class IContentSink
+	{
+		void IParserHost.OnStartElement(string namespaceUri, string qualifiedName, string elementName, bool isEmpty) { this.wO(namespaceUri, qualifiedName, qualifiedName, isEmpty); }
+		void IParserHost.OnEndElement(string namespaceUri, string qualifiedName, string elementName, bool isEmpty) { this.wd(namespaceUri, qualifiedName, qualifiedName, isEmpty); }
+		void IParserHost.OnCharacters(string text) { this.Oh(text); }
+		void IParserHost.OnEndDocument(string text) { this.Oe(text); }
+	}
+}

@@ -318,13 +318,13 @@ namespace OAuthClient
 	{
 		/// <summary>
 		/// A key as an XML name (the readers write their items' attributes as name="value"): a character that may not stand in
-		/// a name becomes "_", and a name that does not begin with a letter or "_" gets "_" in front; an empty key gives "_".
+		/// a name becomes "_", and a name that does not begin with a letter or "_" gets "_" in front; an empty key stays empty.
 		/// </summary>
 		public static string Ed(string name)
 		{
 			if (string.IsNullOrEmpty(name))
 			{
-				return "_";
+				return name;
 			}
 			System.Text.StringBuilder result = new System.Text.StringBuilder(name.Length + 1);
 			foreach (char c in name)

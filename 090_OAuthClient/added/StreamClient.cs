@@ -1,8 +1,9 @@
 // The XML reader of the stream readers, written from its callers (XmlStream, XmlPathBase; FeedConfigReader, DOMSearch's
 // XPathReader, CredentialRequestBase and AmazonAdoUtilsV2 name more of it and wait on other types): the XML twin of the
 // JSON reader (FormattedFileParser). It is fed text (Append) or characters (WriteChars); once the parts make a whole
-// document it reads it and tells its host (IParserHost) of each element's start (with its attributes, read by
-// GetHeaderCount/GetHeaderName/GetHeaderData while the start is told) and end, of its text, and of the end of the
+// document it reads it and tells its host (IParserHost) of each element's start (with its attributes but the namespace
+// declarations, read by GetHeaderCount and by index GetHeaderName (local name), GetHeaderValue (prefix) and GetHeaderData
+// (value) while the start is told) and end, of its text, and of the end of the
 // document; Clear forgets what was fed. Resolve takes the settings "name=value": PreserveWhitespace (whitespace-only
 // text is told only with it), the others (CacheContent, Charset, StringProcessingOptions, DisableEvalEntityEvent) as
 // they stand: the text is read as characters and given decoded.
@@ -29,7 +30,7 @@ namespace OAuthClient
 	{
 		private readonly IParserHost host;
 		private readonly StringBuilder pending = new StringBuilder();
-		private readonly List<KeyValuePair<string, string>> attributes = new List<KeyValuePair<string, string>>();
+		private readonly List<string[]> attributes = new List<string[]>();
 		private bool preserveWhitespace;
 		private bool blocking;
 		private bool compression;
@@ -86,9 +87,17 @@ namespace OAuthClient
 		/// <summary>The number of attributes of the element whose start is being told.</summary>
 		public int GetHeaderCount() { return this.attributes.Count; }
 
-		public string GetHeaderName(int index) { return this.attributes[index].Key; }
+		/// <summary>An attribute's local name.</summary>
+		public string GetHeaderName(int index) { return this.attributes[index][0]; }
 
-		public string GetHeaderData(int index) { return this.attributes[index].Value; }
+		/// <summary>An attribute's namespace prefix ("" without one).</summary>
+		public string GetHeaderValue(int index) { return this.attributes[index][1]; }
+
+		/// <summary>An attribute's value.</summary>
+		public string GetHeaderData(int index) { return this.attributes[index][2]; }
+
+		/// <summary>Frees what the reader holds (what was fed).</summary>
+		public void Dispose() { this.Clear(); }
 
 		/// <summary>Reads the fed text when it makes a whole document (the gathering then starts again); a part waits for the rest.</summary>
 		private void ReadIfWhole()
@@ -142,7 +151,10 @@ namespace OAuthClient
 						{
 							do
 							{
-								this.attributes.Add(new KeyValuePair<string, string>(reader.Name, reader.Value));
+								if (reader.Prefix != "xmlns" && reader.Name != "xmlns")
+								{
+									this.attributes.Add(new[] { reader.LocalName, reader.Prefix, reader.Value });
+								}
 							}
 							while (reader.MoveToNextAttribute());
 							reader.MoveToElement();

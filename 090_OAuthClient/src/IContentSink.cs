@@ -1,7 +1,7 @@
 using System;
 
 namespace OAuthClient {
-	internal class IContentSink : IParserHost, ITextWriter {
+	internal partial class IContentSink : IParserHost, ITextWriter {
 		private string contentType;
 		private HeaderCollection columnMap;
 		private HeaderCollection extraColumnMap;

@@ -175,6 +175,18 @@ public class XmlStreamTests
     }
 
     [Fact]
+    public void L_ecrivain_d_items_xml_donne_les_enfants_de_chaque_element_repete()
+    {
+        Recueil recueil = new Recueil();
+        IContentSink ecrivain = new IContentSink((ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8));
+
+        ecrivain.Parse("<commandes><commande id=\"1\"><client>A &amp; B</client><total>10</total></commande><commande id=\"2\"><client>C</client></commande></commandes>", "/commandes/commande");
+
+        Assert.Equal(new[] { "A & B", "C" }, recueil.Items.Select(i => i["client"]));
+        Assert.Equal("10", recueil.Items[0]["total"]);
+    }
+
+    [Fact]
     public void Un_texte_qui_n_est_pas_du_xml_est_refuse()
     {
         Assert.Throws<MIRORELException>(() => Lecteur(new Recueil()).WriteText("<commandes><commande></client></commandes>"));
