@@ -17,12 +17,6 @@ namespace DataAccess
 			return new DateTimeValue(ticks, true);
 		}
 
-		/// <summary>The text with every match of the regular expression replaced (RegexReplace under its callers' name).</summary>
-		public static string CL(string text, string pattern, string replacement) { return RegexReplace(text, pattern, replacement); }
-
-		/// <summary>Whether the name matches the LIKE pattern of a metadata filter (IsLike with the pattern first).</summary>
-		public static bool aj(string pattern, string text) { return IsLike(text, pattern); }
-
 		/// <summary>Whether a column definition's default value is missing (a given expression is never empty, as 087's StringUtil2.ge reads it).</summary>
 		public static bool IsNullOrEmpty(EvdeFen.Sql.SqlExpression a) { return a == null; }
 
@@ -107,11 +101,5 @@ namespace DataAccess
 
 		/// <summary>The text escaped for XML content or an attribute value (&amp;, &lt;, &gt;, quotes).</summary>
 		public static string aL(string text) { return System.Security.SecurityElement.Escape(text); }
-
-		/// <summary>Base64 text decoded to its bytes.</summary>
-		public static byte[] Me(string text) { return Convert.FromBase64String(text); }
-
-		/// <summary>Hexadecimal text, given as its ASCII bytes, decoded to the bytes it spells.</summary>
-		public static byte[] MM(byte[] hex) { return Convert.FromHexString(System.Text.Encoding.ASCII.GetString(hex)); }
 	}
 }

@@ -39,7 +39,7 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		[Fact]
 		public void OpeningAMissingFileIsAnIOException()
 		{
-			Assert.ThrowsAny<IOException>(() => new FileReadStream(Path.Combine(Path.GetTempPath(), "ga3-missing-" + Guid.NewGuid().ToString("N"))));
+			Assert.Throws<IOException>(() => new FileReadStream(Path.Combine(Path.GetTempPath(), "ga3-missing-" + Guid.NewGuid().ToString("N"))));
 		}
 	}
 }

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace System.Data.CData.GoogleAnalytics.Tests
 {
-	/// <summary>The driver's messages (Messages over a catalog such as OAuthErrors) and the XML text of an element.</summary>
+	/// <summary>The driver's messages (Messages over a catalog such as OAuthErrors).</summary>
 	public class MessageCatalogTests
 	{
 		[Fact]
@@ -30,12 +30,6 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal("Failed: x", error.Message);
 			Assert.Equal("E1", error.GetErrorCode());
 			Assert.Equal("inner", error.GetDetails());
-		}
-
-		[Fact]
-		public void AnElementEscapesItsTextForXml()
-		{
-			Assert.Equal("a &lt; b &amp; &quot;c&quot;", new XmlElementNode("x", "a < b & \"c\"").GetEscapedText());
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		[Fact]
 		public void AnEntryWithoutAnEqualsSignIsRefused()
 		{
-			Assert.ThrowsAny<Exception>(() => PseudoColumnFilter.Parse("Ventes"));
+			Assert.Throws<ProviderException>(() => PseudoColumnFilter.Parse("Ventes"));
 		}
 	}
 }
