@@ -339,38 +339,19 @@ namespace OAuthClient
 		}
 
 		/// <summary>Whether a text is a whole number (digits only, an index of a path).</summary>
-		public static bool cp(string text)
-		{
-			if (string.IsNullOrEmpty(text))
-			{
-				return false;
-			}
-			foreach (char c in text)
-			{
-				if (c < '0' || c > '9')
-				{
-					return false;
-				}
-			}
-			return true;
-		}
+		public static bool cp(string text) { return IsDigits(text); }
 
 		/// <summary>A JSON string's text with its escapes undone (json false leaves it as it is).</summary>
 		public static string Unescape(string text, bool json) { return LV(text, json); }
 
-		/// <summary>Whether a text matches a LIKE pattern: "%" any run, "_" one character.</summary>
+		/// <summary>Whether a text matches a LIKE pattern: "%" any run, "_" one character (the engine's LIKE, without case, as its one caller asks).</summary>
 		public static bool Like(string pattern, string text, bool ignoreCase)
 		{
-			if (pattern == null || text == null)
-			{
-				return false;
-			}
-			string regex = "^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace("%", ".*").Replace("_", ".") + "$";
-			return System.Text.RegularExpressions.Regex.IsMatch(text, regex, ignoreCase ? System.Text.RegularExpressions.RegexOptions.IgnoreCase : System.Text.RegularExpressions.RegexOptions.None);
+			return pattern != null && text != null && EvdeFen.Sql.SqlExecutor.Like(text, pattern);
 		}
 
 		/// <summary>A markup or content type in the form it is compared in: trimmed, in lower case (null stays null).</summary>
-		public static string Normalize(string text) { return text == null ? null : text.Trim().ToLowerInvariant(); }
+		public static string Normalize(string text) { return NormalizeKey(text); }
 
 		/// <summary>Appends the text JSON-escaped, in quotes when quoted (the writers of JSON members).</summary>
 		public static void Eo(string text, bool quoted, TextBuilder2 builder)

@@ -1,6 +1,6 @@
 // Copy of src/_Dddg.cs's ProcedureParameterList (the parameters of a stored procedure), which RESTCommand and
-// ProcedureStatement name; to delete when src/_Dddg.cs builds. GetAllParameters is left out: it gives EmptyArrays.S(),
-// a helper that no part holds and whose result its callers do not settle.
+// ProcedureStatement name; to delete when src/_Dddg.cs builds. Only the members that the build calls are kept (GetAllParameters, which gives EmptyArrays.S(),
+// a helper that no part holds, is among those left out).
 using MelmeTro;
 
 namespace OAuthClient
@@ -10,46 +10,9 @@ namespace OAuthClient
 		/// <summary>
 		/// 构造函数
 		/// </summary>
-		public ProcedureParameterList() : base(new EvdeFen.Sql.SpParameterInfo[0])
-		{
-		}
-
-		/// <summary>
-		/// 构造函数
-		/// </summary>
 		/// <param name="parameters"></param>
 		public ProcedureParameterList(EvdeFen.Sql.SpParameterInfo[] parameters) : base(parameters)
 		{
-		}
-
-		/// <summary>
-		/// 返回 SpParameterInfo
-		/// </summary>
-		/// <param name="index"></param>
-		/// <returns></returns>
-		public EvdeFen.Sql.SpParameterInfo GetParameterInfo(int index)
-		{
-			return base.S(index);
-		}
-
-		/// <summary>
-		/// 返回 目录 名
-		/// </summary>
-		/// <param name="index"></param>
-		/// <returns></returns>
-		public string GetCatalogNameAt(int index)
-		{
-			return base.S(index).GetCatalogName();
-		}
-
-		/// <summary>
-		/// 返回 模式 名
-		/// </summary>
-		/// <param name="index"></param>
-		/// <returns></returns>
-		public string GetSchemaNameAt(int index)
-		{
-			return base.S(index).GetSchemaName();
 		}
 
 		/// <summary>
@@ -60,96 +23,6 @@ namespace OAuthClient
 		public string GetProcedureNameAt(int index)
 		{
 			return base.S(index).GetProcedureName();
-		}
-
-		/// <summary>
-		/// 返回 参数 名
-		/// </summary>
-		/// <param name="index"></param>
-		/// <returns></returns>
-		public string GetParameterNameAt(int index)
-		{
-			return base.S(index).GetParameterName();
-		}
-
-		/// <summary>
-		/// 返回 EvdeFen.Sql 的 数据类型
-		/// </summary>
-		/// <param name="index"></param>
-		/// <returns></returns>
-		public int GetDataTypeAt(int index)
-		{
-			return base.S(index).GetDataType();
-		}
-
-		/// <summary>
-		/// 返回 长度
-		/// </summary>
-		/// <param name="index"></param>
-		/// <returns></returns>
-		public int GetColumnSizeAt(int index)
-		{
-			return base.S(index).GetColumnSize();
-		}
-
-		/// <summary>
-		/// 返回 方向
-		/// </summary>
-		/// <param name="index"></param>
-		/// <returns></returns>
-		public int GetParamTypeAt(int index)
-		{
-			return base.S(index).GetParamType();
-		}
-
-		/// <summary>
-		/// 返回 序号
-		/// </summary>
-		/// <param name="index"></param>
-		/// <returns></returns>
-		public int GetOrdinalAt(int index)
-		{
-			return base.S(index).GetOrdinal();
-		}
-
-		/// <summary>
-		/// 获得指定 名 的值
-		/// </summary>
-		/// <param name="index"></param>
-		/// <returns></returns>
-		public string GetExtraInfoByIndex(int index, string name)
-		{
-			return base.S(index).GetExtraInfo(name);
-		}
-
-		/// <summary>
-		/// 获得指定 名 的值
-		/// </summary>
-		/// <param name="parameterName"></param>
-		/// <returns></returns>
-		public string GetExtraInfoByName(string parameterName, string name)
-		{
-			return this.N(parameterName).GetExtraInfo(name);
-		}
-
-		/// <summary>
-		/// 获得在索引中的指定参数对应的 名 名字的列表
-		/// </summary>
-		/// <param name="index"></param>
-		/// <returns></returns>
-		public string[] ListExtraInfoNamesByIndex(int index, string name)
-		{
-			return base.S(index).ListExtraInfoNames();
-		}
-
-		/// <summary>
-		/// 获得指定名称索引中对应的存储过程参数的值名的名字列表
-		/// </summary>
-		/// <param name="parameterName"></param>
-		/// <returns></returns>
-		public string[] ListExtraInfoNamesByName(string parameterName)
-		{
-			return this.N(parameterName).ListExtraInfoNames();
 		}
 
 		/// <summary>
@@ -207,47 +80,6 @@ namespace OAuthClient
 			}
 			// Unknown field names fall back to the procedure name.
 			return parameter.GetProcedureName();
-		}
-
-		/// <summary>
-		/// 查找参数位置
-		/// </summary>
-		/// <param name="parameterName"></param>
-		/// <returns></returns>
-		public int FindParameterIndex(string parameterName)
-		{
-			return this.FindParameterIndexIn(null, parameterName);
-		}
-
-		/// <summary>
-		/// 查找存储过程中指定参数位置
-		/// </summary>
-		/// <param name="procedureName"></param>
-		/// <param name="parameterName"></param>
-		/// <returns></returns>
-		public int FindParameterIndexIn(string procedureName, string parameterName)
-		{
-			try
-			{
-				for (int i = 0; i < base.D(); i++)
-				{
-					EvdeFen.Sql.SpParameterInfo spParameterInfo = base.S(i);
-					if (StringUtil2.Tk(procedureName) || StringHelper.i(procedureName, spParameterInfo.GetProcedureName()))
-					{
-						if (parameterName != null)
-						{
-							if (StringHelper.i(parameterName, spParameterInfo.GetParameterName()))
-							{
-								return i;
-							}
-						}
-					}
-				}
-			}
-			catch (Exception)
-			{
-			}
-			return -1;
 		}
 
 		protected internal override string GetKey(EvdeFen.Sql.SpParameterInfo parameter) { return GetParameterKey(parameter); }

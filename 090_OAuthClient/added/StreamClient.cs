@@ -35,10 +35,6 @@ namespace OAuthClient
 		private bool blocking;
 		private bool compression;
 
-		public StreamClient()
-		{
-		}
-
 		public StreamClient(IParserHost host)
 		{
 			this.host = host;

@@ -11,10 +11,6 @@ namespace OAuthClient
 	/// </summary>
 	internal  class XmlElementNode
 	{
-		public XmlElementNode(string name) : this(name, null, null, null, true)
-		{
-		}
-
 		public XmlElementNode(string name, string text) : this(name, text, null, null, true)
 		{
 		}
@@ -99,16 +95,6 @@ namespace OAuthClient
 			return this.attributeNames;
 		}
 
-		public void SetParent(XmlElementNode parent)
-		{
-			this.parent = parent;
-		}
-
-		public XmlElementNode GetParent()
-		{
-			return this.parent;
-		}
-
 		public List<XmlElementNode> GetChildren()
 		{
 			return this.children;
@@ -136,17 +122,6 @@ namespace OAuthClient
 				this.attributeNames.Add(name);
 				this.attributeValues.Add(value);
 			}
-		}
-
-		public void Reset()
-		{
-			this.name = "";
-			this.text = "";
-			this.attributeNames.Clear();
-			this.attributeValues.Clear();
-			this.parent = null;
-			this.children.Clear();
-			this.escapeText = false;
 		}
 
 		public void Write(string indent, TextBuilder2 output)
@@ -227,7 +202,6 @@ namespace OAuthClient
 		private string text;
 		private List<string> attributeNames;
 		private List<string> attributeValues;
-		private XmlElementNode parent;
 		private List<XmlElementNode> children;
 		private bool escapeText;
 	}

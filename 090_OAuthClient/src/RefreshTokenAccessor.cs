@@ -7,7 +7,7 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-  internal partial class RefreshTokenAccessor : TokenAccessorBase
+  internal class RefreshTokenAccessor : TokenAccessorBase
   {
     private static Type dictionaryType = typeof(System.Collections.IDictionary);
 
