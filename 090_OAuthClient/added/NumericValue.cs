@@ -1,5 +1,5 @@
 // Copy of src/SharePoint_Online_List.cs's NumericValue (a decimal number of any size: unscaled digits, scale, sign),
-// which the public CDataBigDecimal wraps; to delete when that file builds.
+// which the public CDataBigDecimal wraps, with the members that it calls; to delete when that file builds.
 namespace OAuthClient {
     public class NumericValue {
         public static int GeneralFormat = 0;
@@ -37,46 +37,6 @@ namespace OAuthClient {
         }
         public bool IsPositive() {
             return positive;
-        }
-        public decimal ToDecimal(int precision) {
-            if (precision <= 0) {
-                return decimal.Zero;
-            }
-            if (GetPrecision() > precision) {
-                string integerPart, fractionPart;
-                string digits = GetDigits();
-                int pointPosition = digits.Length + GetScale();
-                if (pointPosition <= 0) {
-                    integerPart = "0";
-                    if (precision <= -pointPosition) {
-                        fractionPart = "0";
-                    } else if (precision >= digits.Length + -pointPosition) {
-                        fractionPart = Zeros(-pointPosition) + digits;
-                    } else {
-                        fractionPart = Zeros(-pointPosition) + StringHelper.Substring(digits, 0, precision - -pointPosition);
-                    }
-                } else if (pointPosition >= digits.Length) {
-                    fractionPart = "0";
-                    if (precision <= digits.Length) {
-                        integerPart = digits.Length == precision ? digits : StringHelper.Substring(digits, 0, precision);
-                    } else if (precision >= pointPosition) {
-                        integerPart = pointPosition == digits.Length ? digits : digits + Zeros(pointPosition - digits.Length);
-                    } else {
-                        integerPart = digits + Zeros(precision - digits.Length);
-                    }
-                } else if (precision <= pointPosition) {
-                    integerPart = StringHelper.Substring(digits, 0, pointPosition == precision ? pointPosition : precision);
-                    fractionPart = "0";
-                } else if (precision >= digits.Length) {
-                    integerPart = StringHelper.Substring(digits, 0, pointPosition);
-                    fractionPart = StringHelper.Substring(digits, pointPosition, digits.Length);
-                } else {
-                    integerPart = StringHelper.Substring(digits, 0, pointPosition);
-                    fractionPart = StringHelper.Substring(digits, pointPosition, precision);
-                }
-                return decimal.Parse((IsPositive() ? "" : "-") + integerPart + "." + fractionPart, System.Globalization.CultureInfo.InvariantCulture);
-            }
-            return decimal.Parse(ToString(), System.Globalization.NumberStyles.Any);
         }
         public string FormatNumber(int format) {
             string digits = GetDigits();
