@@ -13,7 +13,8 @@ namespace System.Data.CData.REST.Tests;
 // Item 8 of the issue: the REST driver on a local JSON file through RESTConnection. The connection opens and gives its
 // schema collections; a SELECT is refused by the licence check, which stays in force (no key is made); bad SQL is
 // refused by the parser before it. Behind the licence the engine's own entry points run the query: the rows of the
-// file read by the driver's json get operation, queried by the engine (WHERE/ORDER BY, GROUP BY sums).
+// file read by the driver's json get operation, queried by the engine (WHERE/ORDER BY; the engine's other clauses are
+// tested in EvdeFen.Sql.Tests).
 public class RestConnectionTests : IDisposable
 {
     private readonly string fichier = IO.Path.Combine(IO.Path.GetTempPath(), "rest3-ventes-" + Guid.NewGuid().ToString("N") + ".json");
@@ -135,15 +136,6 @@ public class RestConnectionTests : IDisposable
         DataTable resultat = Executer("SELECT id, montant FROM ventes WHERE montant > 5 ORDER BY montant DESC");
 
         Assert.Equal(new[] { 4L, 1L, 3L }, resultat.Rows.Cast<DataRow>().Select(r => (long)r["id"]));
-    }
-
-    [Fact]
-    public void Derriere_la_licence_le_moteur_somme_par_groupe()
-    {
-        DataTable resultat = Executer("SELECT region, SUM(montant) AS total FROM ventes GROUP BY region ORDER BY region");
-
-        Assert.Equal(new[] { "Est", "Nord", "Sud" }, resultat.Rows.Cast<DataRow>().Select(r => (string)r["region"]));
-        Assert.Equal(18.0, (double)resultat.Rows[1]["total"]);
     }
 
     // The receiver of the items that an operation pushes.
