@@ -36,7 +36,8 @@ namespace OAuthClient
 
 		/// <summary>
 		/// The collection by name (any case) with at most as many restrictions as it takes: catalog, schema, name, then
-		/// the column, index or type; a missing or null restriction keeps everything.
+		/// the column, index or type (ProcedureParameters with one restriction: the procedure's name); a missing or null
+		/// restriction keeps everything.
 		/// </summary>
 		internal DataTable x(string collection, string[] restrictions)
 		{
@@ -52,6 +53,11 @@ namespace OAuthClient
 			}
 			string[] r = new string[5];
 			Array.Copy(restrictions, r, restrictions.Length);
+			if (found[0] == "ProcedureParameters" && restrictions.Length == 1)
+			{
+				// One restriction is the procedure's name (RESTCommand.FillDeriveParameters), as 089's GetProcedureParameters reads it.
+				r = new string[] { null, null, restrictions[0], null, null };
+			}
 			IConnection connection = this.B();
 			DataTable table = new DataTable(found[0]);
 			switch (found[0])
