@@ -209,3 +209,33 @@ namespace SqlFunctions
 		public static void i(this ErrorLogger logger, string message, System.Exception ex) { logger.LogError(message, ex); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the call and try keywords use for a catch block (ExceptionHandler): X gives it the error,
+	/// Run runs it, c tells whether it caught the error, EmitCode writes its code.</summary>
+	internal static class ExceptionHandlerNames
+	{
+		public static void X(this ExceptionHandler handler, ProviderException error) { handler.SetPendingError(error); }
+
+		public static void Run(this ExceptionHandler handler, RequestContext context) { handler.Execute(context); }
+
+		public static bool c(this ExceptionHandler handler) { return handler.IsCaught(); }
+
+		public static void EmitCode(this ExceptionHandler handler, CodeBuilder builder) { handler.Emit(builder); }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal sealed partial class ExceptionHandler
+	{
+		/// <summary>The catch keyword's descriptor under the name KeywordFactory tests it by.</summary>
+		internal static KeywordDescriptor y { get { return Keyword; } }
+
+		/// <summary>The keyword's run and code steps (BaseTag), as the other keywords map theirs.</summary>
+		public void WN(RequestContext context) { this.Execute(context); }
+
+		public void WU(CodeBuilder builder) { this.Emit(builder); }
+	}
+}

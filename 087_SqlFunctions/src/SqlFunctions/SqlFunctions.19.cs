@@ -4,7 +4,7 @@ namespace SqlFunctions
 	/// The catch keyword. When the pending error's code matches the code pattern, it exposes the
 	/// error as an input item and runs its children with that item on top of the input stack.
 	/// </summary>
-	internal sealed class ExceptionHandler : BaseTag
+	internal sealed partial class ExceptionHandler : BaseTag
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Emit(builder); }
 		private string keywordName;
 
