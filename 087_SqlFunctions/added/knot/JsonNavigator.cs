@@ -35,6 +35,7 @@ namespace SqlFunctions
 		private string inputFile;
 		private Node root;
 		protected internal Node current;
+		private bool buildDom = true;
 
 		public IJsonNavigator()
 		{
@@ -82,7 +83,7 @@ namespace SqlFunctions
 			{
 				using (JsonDocument document = JsonDocument.Parse(text))
 				{
-					this.root = Build(document.RootElement, "json", "/json", null);
+					this.root = this.buildDom ? Build(document.RootElement, "json", "/json", null) : null;
 				}
 			}
 			catch (JsonException e)
@@ -93,6 +94,12 @@ namespace SqlFunctions
 		}
 
 		public void w() { this.Parse(); }
+
+		/// <summary>Whether Parse keeps the tree to navigate (true at first); the readers that only hear the events turn it off.</summary>
+		public void SetBuildDom(bool build)
+		{
+			this.buildDom = build;
+		}
 
 		private static Node Build(JsonElement element, string name, string path, Node parent)
 		{
@@ -298,7 +305,7 @@ namespace SqlFunctions
 	/// <summary>
 	/// The JSON reader as the functions, token stores and tests use it: G(text) reads a text (the path setter of
 	/// IJsonNavigator, which the callers reach through a cast, is hidden), d(path) and H(path) whether a path reaches a node,
-	/// H() the current node's XPath, c(i) and r(i) the name and JSON text of its i-th child (from 0).
+	/// H() the current node's XPath, c(i) and r(i) the name and JSON text of its i-th child (from 0), e(build) SetBuildDom.
 	/// </summary>
 	internal class JsonNavigator : IJsonNavigator
 	{
@@ -315,6 +322,8 @@ namespace SqlFunctions
 			this.SetInput(text);
 			this.Parse();
 		}
+
+		public void e(bool build) { this.SetBuildDom(build); }
 
 		public bool d(string path) { return this.HasPath(path); }
 
