@@ -239,3 +239,17 @@ namespace SqlFunctions
 		public void WU(CodeBuilder builder) { this.Emit(builder); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the cache streams use for ByteBuilder: e its bytes, c appends bytes, u appends one byte (a
+	/// stream's WriteByte).</summary>
+	internal static class ByteBuilderNames
+	{
+		public static byte[] e(this ByteBuilder builder) { return builder.ToArray(); }
+
+		public static ByteBuilder c(this ByteBuilder builder, byte[] bytes) { return builder.Append(bytes); }
+
+		public static ByteBuilder u(this ByteBuilder builder, int value) { return builder.Append(new byte[] { (byte)value }); }
+	}
+}

@@ -180,6 +180,18 @@ namespace SqlFunctions
 			return this.mutex;
 		}
 
+		/// <summary>Takes the session (waits for the mutex), as a reader of the saved views does before reading the file.</summary>
+		public void f()
+		{
+			this.mutex.WaitOne();
+		}
+
+		/// <summary>Gives the session back.</summary>
+		public void b()
+		{
+			this.mutex.ReleaseMutex();
+		}
+
 		/// <summary>Waits for the lock; a lock that its holder left without releasing is taken over.</summary>
 		public void OpenConnection()
 		{
