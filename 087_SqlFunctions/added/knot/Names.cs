@@ -253,3 +253,16 @@ namespace SqlFunctions
 		public static ByteBuilder u(this ByteBuilder builder, int value) { return builder.Append(new byte[] { (byte)value }); }
 	}
 }
+
+namespace SqlFunctions
+{
+	abstract partial class ExpressionParser
+	{
+		/// <summary>The names that the script expressions use: j parses, m parses with options, P evaluates with parameters.</summary>
+		public static ExpressionParser j(string expression) { return Parse(expression); }
+
+		public static ExpressionParser m(string expression, int options) { return Parse(expression, options); }
+
+		public string P(string[] parameters) { return this.Evaluate(parameters); }
+	}
+}

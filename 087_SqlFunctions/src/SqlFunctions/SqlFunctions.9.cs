@@ -409,7 +409,7 @@ namespace SqlFunctions
 		public static TextEncoding Ascii = new TextEncoding("ASCII");
 		public static TextEncoding ShiftJis = new TextEncoding("932");
 	}
-	abstract class ExpressionParser
+	abstract partial class ExpressionParser
 	{
 		public static ExpressionParser Parse(string expression)
 		{
