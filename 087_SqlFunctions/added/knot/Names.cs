@@ -266,3 +266,19 @@ namespace SqlFunctions
 		public string P(string[] parameters) { return this.Evaluate(parameters); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the request, telemetry and JAR readers use for ByteWriter: u appends bytes, w appends count bytes
+	/// from an offset (a channel's write), Y its bytes, e its length.</summary>
+	internal static class ByteWriterNames
+	{
+		public static ByteWriter u(this ByteWriter writer, byte[] bytes) { return writer.Append(bytes); }
+
+		public static ByteWriter w(this ByteWriter writer, byte[] bytes, int offset, int count) { return writer.Append(bytes, offset, offset + count); }
+
+		public static byte[] Y(this ByteWriter writer) { return writer.ToArray(); }
+
+		public static int e(this ByteWriter writer) { return writer.GetLength(); }
+	}
+}
