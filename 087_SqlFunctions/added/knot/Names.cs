@@ -282,3 +282,17 @@ namespace SqlFunctions
 		public static int e(this ByteWriter writer) { return writer.GetLength(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the batch and cache code use for the connection's CacheManager: k its cache database (the
+	/// VirtualDataAccess that TEMP tables and batches go to), G the cache provider and w the cache connection string.</summary>
+	internal static class CacheManagerNames
+	{
+		public static VirtualDataAccess k(this CacheManager manager) { return manager.GetCacheDatabase(); }
+
+		public static string G(this CacheManager manager) { return manager.GetCacheProvider(); }
+
+		public static string w(this CacheManager manager) { return manager.GetCacheConnectionString(); }
+	}
+}
