@@ -4,6 +4,9 @@ namespace SqlFunctions
 	{
 		public static byte[] b(byte[] data) { return CopyOf(data); }
 
+		/// <summary>The Base64 text of bytes (the script's base64 encoding of a text).</summary>
+		public static string Q(byte[] data) { return System.Convert.ToBase64String(data); }
+
 		// The names that the script keywords and the markup parser use.
 		public static char c(TextBuilder text, int index) { return CharAt(text, index); }
 
