@@ -209,3 +209,90 @@ namespace SqlFunctions
 		public static void i(this ErrorLogger logger, string message, System.Exception ex) { logger.LogError(message, ex); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the call and try keywords use for a catch block (ExceptionHandler): X gives it the error,
+	/// Run runs it, c tells whether it caught the error, EmitCode writes its code.</summary>
+	internal static class ExceptionHandlerNames
+	{
+		public static void X(this ExceptionHandler handler, ProviderException error) { handler.SetPendingError(error); }
+
+		public static void Run(this ExceptionHandler handler, RequestContext context) { handler.Execute(context); }
+
+		public static bool c(this ExceptionHandler handler) { return handler.IsCaught(); }
+
+		public static void EmitCode(this ExceptionHandler handler, CodeBuilder builder) { handler.Emit(builder); }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal sealed partial class ExceptionHandler
+	{
+		/// <summary>The catch keyword's descriptor under the name KeywordFactory tests it by.</summary>
+		internal static KeywordDescriptor y { get { return Keyword; } }
+
+		/// <summary>The keyword's run and code steps (BaseTag), as the other keywords map theirs.</summary>
+		public void WN(RequestContext context) { this.Execute(context); }
+
+		public void WU(CodeBuilder builder) { this.Emit(builder); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the cache streams use for ByteBuilder: e its bytes, c appends bytes, u appends one byte (a
+	/// stream's WriteByte).</summary>
+	internal static class ByteBuilderNames
+	{
+		public static byte[] e(this ByteBuilder builder) { return builder.ToArray(); }
+
+		public static ByteBuilder c(this ByteBuilder builder, byte[] bytes) { return builder.Append(bytes); }
+
+		public static ByteBuilder u(this ByteBuilder builder, int value) { return builder.Append(new byte[] { (byte)value }); }
+	}
+}
+
+namespace SqlFunctions
+{
+	abstract partial class ExpressionParser
+	{
+		/// <summary>The names that the script expressions use: j parses, m parses with options, P evaluates with parameters.</summary>
+		public static ExpressionParser j(string expression) { return Parse(expression); }
+
+		public static ExpressionParser m(string expression, int options) { return Parse(expression, options); }
+
+		public string P(string[] parameters) { return this.Evaluate(parameters); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the request, telemetry and JAR readers use for ByteWriter: u appends bytes, w appends count bytes
+	/// from an offset (a channel's write), Y its bytes, e its length.</summary>
+	internal static class ByteWriterNames
+	{
+		public static ByteWriter u(this ByteWriter writer, byte[] bytes) { return writer.Append(bytes); }
+
+		public static ByteWriter w(this ByteWriter writer, byte[] bytes, int offset, int count) { return writer.Append(bytes, offset, offset + count); }
+
+		public static byte[] Y(this ByteWriter writer) { return writer.ToArray(); }
+
+		public static int e(this ByteWriter writer) { return writer.GetLength(); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the batch and cache code use for the connection's CacheManager: k its cache database (the
+	/// VirtualDataAccess that TEMP tables and batches go to), G the cache provider and w the cache connection string.</summary>
+	internal static class CacheManagerNames
+	{
+		public static VirtualDataAccess k(this CacheManager manager) { return manager.GetCacheDatabase(); }
+
+		public static string G(this CacheManager manager) { return manager.GetCacheProvider(); }
+
+		public static string w(this CacheManager manager) { return manager.GetCacheConnectionString(); }
+	}
+}
