@@ -2,29 +2,22 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// The base of the driver's toolkit components (the delimited writer, the JSON stream parser, the MIME parser, the UDP
-	/// channel): the owner given at construction, the text encoding (SetEncoding by name, UTF-8 first), the settings given
+	/// channel): the text encoding (SetEncoding by name, UTF-8 first), the settings given
 	/// as "Name=Value" or "Name" (Config) that each kind handles in HandleConfig, a query giving the current value and a set
 	/// giving "", and the messages a component reports (OnMessage). The base handles no setting of its own yet: no caller
 	/// names one.
 	/// </summary>
 	internal abstract class JsonReaderBase
 	{
-		protected readonly object owner;
 		private System.Text.Encoding encoding = System.Text.Encoding.UTF8;
 
 		protected JsonReaderBase(object owner)
 		{
-			this.owner = owner;
 		}
 
 		public void SetEncoding(string name)
 		{
 			this.encoding = System.Text.Encoding.GetEncoding(name);
-		}
-
-		public System.Text.Encoding GetEncoding()
-		{
-			return this.encoding;
 		}
 
 		public string Config(string setting)

@@ -48,26 +48,6 @@ namespace SqlFunctions
 			this.KeySizeValue = this.inner.KeySize;
 		}
 
-		public override byte[] SignHash(byte[] hash, HashAlgorithmName hashAlgorithm, RSASignaturePadding padding)
-		{
-			return this.inner.SignHash(hash, hashAlgorithm, padding);
-		}
-
-		public override bool VerifyHash(byte[] hash, byte[] signature, HashAlgorithmName hashAlgorithm, RSASignaturePadding padding)
-		{
-			return this.inner.VerifyHash(hash, signature, hashAlgorithm, padding);
-		}
-
-		public override byte[] Encrypt(byte[] data, RSAEncryptionPadding padding)
-		{
-			return this.inner.Encrypt(data, padding);
-		}
-
-		public override byte[] Decrypt(byte[] data, RSAEncryptionPadding padding)
-		{
-			return this.inner.Decrypt(data, padding);
-		}
-
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing)

@@ -453,24 +453,13 @@ namespace SqlFunctions
 		/// <summary>Whether the array holds the value, case ignored (OAuthManager tests a grant type against the names it knows).</summary>
 		public static bool ContainsIgnoreCase(string[] array, string value)
 		{
-			if (array == null || value == null)
-			{
-				return false;
-			}
-			foreach (string item in array)
-			{
-				if (string.Equals(item, value, StringComparison.OrdinalIgnoreCase))
-				{
-					return true;
-				}
-			}
-			return false;
+			return value != null && IndexOfIgnoreCase(array, value) > -1;
 		}
 
 		/// <summary>The value, or the default when it is null or empty (an encoding name, UTF-8 when none is given).</summary>
 		public static string DefaultIfEmpty(string value, string defaultValue)
 		{
-			return string.IsNullOrEmpty(value) ? defaultValue : value;
+			return ValueOrDefault(value, defaultValue);
 		}
 
 		/// <summary>The value, or the other when it is null (a table's owner, else the schema asked for).</summary>
@@ -481,7 +470,7 @@ namespace SqlFunctions
 
 		public static bool Contains(string text, string part, bool ignoreCase)
 		{
-			return text != null && part != null && text.IndexOf(part, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0;
+			return Q(text, part, ignoreCase);
 		}
 
 		public static bool EndsWith(string text, string suffix, bool ignoreCase)
@@ -514,7 +503,7 @@ namespace SqlFunctions
 		/// <summary>Every match of the regular expression replaced (a column name's '#' by '_').</summary>
 		public static string ReplaceAll(string text, string pattern, string replacement)
 		{
-			return System.Text.RegularExpressions.Regex.Replace(text, pattern, replacement);
+			return oI(text, pattern, replacement);
 		}
 
 		/// <summary>The folder for temporary files (the binlog files that the server's dump writes).</summary>

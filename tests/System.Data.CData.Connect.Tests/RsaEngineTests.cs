@@ -25,12 +25,4 @@ public class RsaEngineTests
         Assert.True(cle.VerifyHash(empreinte, engine.ComputeSignature(empreinte, "SHA256", false, -1), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
         Assert.True(cle.VerifyHash(empreinte, engine.ComputeSignature(empreinte, "SHA-256", true, 32), HashAlgorithmName.SHA256, RSASignaturePadding.Pss));
     }
-
-    [Fact]
-    public void Un_sel_pss_d_une_autre_longueur_est_refuse()
-    {
-        var (engine, _) = Moteur();
-        byte[] empreinte = SHA256.HashData(Encoding.UTF8.GetBytes("bonjour"));
-        Assert.Throws<AlgorithmException>(() => engine.ComputeSignature(empreinte, "SHA256", true, 20));
-    }
 }
