@@ -66,7 +66,7 @@ namespace SqlFunctions
 			}
 			if (start > 0)
 			{
-				parameters.Modulus = ByteUtility.SubArray(parameters.Modulus, start, parameters.Modulus.Length - start);
+				parameters.Modulus = ByteCodec.CopyRange(parameters.Modulus, start, parameters.Modulus.Length - start);
 			}
 			int size = parameters.Modulus.Length;
 			int half = (size + 1) / 2;

@@ -42,9 +42,7 @@ namespace SqlFunctions
 		/// <summary>A copy of count bytes of a byte array from offset (BCryptCipher halves an XTS key so).</summary>
 		public static byte[] SubArray(byte[] value, int offset, int count)
 		{
-			byte[] result = new byte[count];
-			System.Array.Copy(value, offset, result, 0, count);
-			return result;
+			return ByteCodec.CopyRange(value, offset, count);
 		}
 
 		/// <summary>The count low bytes of a value written little-endian at offset (an XTS tweak: the data unit number).</summary>

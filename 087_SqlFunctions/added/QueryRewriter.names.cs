@@ -111,20 +111,11 @@ namespace SqlFunctions
 			{
 				return new EvdeFen.Sql.QueryParameter("", v.GetValue().GetValue());
 			}
-			string name = v.GetParameterName().TrimStart('@', ':', '?');
-			for (int i = 0; parameters != null && i < parameters.Size(); i++)
-			{
-				string other = parameters.Get(i).GetName();
-				if (other != null && string.Equals(other.TrimStart('@', ':', '?'), name, System.StringComparison.OrdinalIgnoreCase))
-				{
-					return parameters.Get(i);
-				}
-			}
-			return new EvdeFen.Sql.QueryParameter(v.GetParameterName(), null);
+			return FindParameter(parameters, v.GetParameterName()) ?? new EvdeFen.Sql.QueryParameter(v.GetParameterName(), null);
 		}
 	
 		/// <summary>The parameter of the collection that a name gives (names compared without their @, : or ? mark and
-		/// without case, as s does), or null when the collection holds none of that name.</summary>
+		/// without case; s finds a condition's parameter so), or null when the collection holds none of that name.</summary>
 		public static EvdeFen.Sql.QueryParameter FindParameter(EvdeFen.Sql.QueryParameterCollection parameters, string name)
 		{
 			string wanted = name == null ? null : name.TrimStart('@', ':', '?');
