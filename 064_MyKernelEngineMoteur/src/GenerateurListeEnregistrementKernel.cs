@@ -311,8 +311,7 @@ namespace MyKernel.Engine.Moteur
                     // champsANePasCalculer; a null list excludes nothing.
                     bool isCalculer = champsANePasCalculer == null || champsANePasCalculer.All(chp1 => !ReferenceEquals(chp1, chp));
 
-                    bool isUtilisé = chp.FormuleTelbeZa != null && chp.FormuleTelbeZa.EnumererFormulesChamp().Select(c => c.Champ).Any(c => c != null);
-                    ChampCalculateur? c = new ChampCalculateur(chp, chp.FormuleBI, isCalculer, isUtilisé, chp.Name);
+                    ChampCalculateur? c = new ChampCalculateur(chp, chp.FormuleBI, isCalculer, chp.Name);
                     champs1.Add(c);
                 }
 
@@ -345,7 +344,7 @@ namespace MyKernel.Engine.Moteur
             // so it sees aggregated values.
             if (calculateurHaving != null && filtreHaving != null)
             {
-                List<ChampCalculateur> champsPourHaving = champsAvecLesChampsDuFiltreDansLesFormules.ToList().Select(c => new ChampCalculateur(c, c.FormuleBI, false, false, c.Name)).ToList();
+                List<ChampCalculateur> champsPourHaving = champsAvecLesChampsDuFiltreDansLesFormules.ToList().Select(c => new ChampCalculateur(c, c.FormuleBI, false, c.Name)).ToList();
                 retourEnregistrement = calculateurHaving.CalculerEtFiltrer(retourEnregistrement, champsPourHaving, filtreHaving, true, isRemonterProblemeFiltre, true);
             }
 

@@ -33,8 +33,8 @@ public class InsertionETLTests : IDisposable
     }
 
     /// <summary>
-    /// The model of a run over the SQLite table Client: its fields are the table's columns, calculated in SQL (their
-    /// formulas interpreted by the kernel over the model), on a connection to the file.
+    /// The model of a run over the SQLite table Client: its fields are the table's columns, calculated in SQL, Nom in
+    /// memory (their formulas interpreted by the kernel over the model), on a connection to the file.
     /// </summary>
     private static Modele Modele(string fichier)
     {
@@ -51,7 +51,7 @@ public class InsertionETLTests : IDisposable
         foreach (Champ champ in Champs())
         {
             client.Champs.Add(new Champ("t" + champ.Identifiant, champ.Nom, champ.Nom, null, client) { Type = champ.Type });
-            var destination = new Champ(champ.Identifiant, champ.Nom, champ.Nom, null, modele) { Type = champ.Type, Calcul = EnumCalcul.SQL };
+            var destination = new Champ(champ.Identifiant, champ.Nom, champ.Nom, null, modele) { Type = champ.Type, Calcul = champ.Nom == "Nom" ? EnumCalcul.Interne : EnumCalcul.SQL };
             destination.TexteFormule.SetTexteOrigine("[t" + champ.Identifiant + "]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             destination.FormuleTelbeZa = MyKernel.BI.Execution.Interpreteur.Interpreter(destination.TexteFormule, true, new ContainerGenerateurIdentifiantChamp(modele), null, null, null, null).Retour;
             modele.ChampDestinations.Add(destination);

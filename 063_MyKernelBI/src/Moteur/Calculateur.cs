@@ -85,10 +85,13 @@ namespace MyKernel.BI.Moteur
             // Indexes are assigned before enumeration. A field already registered keeps its first
             // index and its current computed flag.
             InitialiserChamps(champs, false);
+            // Calculated again for each record; the fields that InitialiserQualite marks calculated keep their flag.
+            var champsACalculer = champsCalcules.Where(c => !c.IsCalcule()).ToList();
             var formule = CreerFormuleFiltre(filtre,isRemonterProblemeFiltre);
             foreach (var enregistrement in enregistrements)
             {
                 currentNiveau++;
+                champsACalculer.ForEach(c => c.SetIsCalcule(false));
                 // Must be set before the filter formula runs, because GetValueFor reads the
                 // current record.
                 currentRetour = enregistrement;
@@ -129,7 +132,7 @@ namespace MyKernel.BI.Moteur
         }
 
         /// <summary>
-        /// Each field is computed at most once, because the IsCalcule flag guards it. Ignored
+        /// Each field is computed at most once per record, because the IsCalcule flag guards it. Ignored
         /// fields are marked as computed without being evaluated.
         /// </summary>
         private void CalculerChamp(ChampCalculateur champ,RetourAvecListErreur<Enregistrement> enregistrementCalcul)
