@@ -8,7 +8,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Handles batched insert, update, upsert and delete statements by staging their rows in memory tables.
 	/// </summary>
-	internal class SqlBatchManager : IBatchOperationMgr, IBatchRunner, BatchPreparable, IBatchSink {
+	internal partial class SqlBatchManager : IBatchOperationMgr, IBatchRunner, BatchPreparable, IBatchSink {
 		/// <summary>
 		/// The connection this instance is associated with.
 		/// </summary>

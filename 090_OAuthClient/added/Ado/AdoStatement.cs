@@ -13,7 +13,7 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-	internal abstract class AdoStatement
+	internal abstract partial class AdoStatement
 	{
 		protected internal IConnection irp;
 		protected internal SqlParser w;

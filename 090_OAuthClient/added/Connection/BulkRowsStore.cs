@@ -11,7 +11,7 @@ namespace OAuthClient
 	/// its tables and their columns; it runs no SQL of its own: its tables are written and read through their
 	/// ColumnSets, and the next access of the chain, if any, takes the rest.
 	/// </summary>
-	internal sealed class BulkRowsStore : IDataAccess, ITableLookup
+	internal sealed partial class BulkRowsStore : IDataAccess, ITableLookup
 	{
 		private readonly IConnection connection;
 		private readonly IDataAccess next;

@@ -75,7 +75,7 @@ namespace OAuthClient
 		/// <summary>The date settings of the connection: irh, dates given as parameters are converted to GMT (ConvertDatetimeToGMT).</summary>
 		internal DateSettings ips { get { return new DateSettings(this.GetBoolProperty("ConvertDatetimeToGMT", false)); } }
 
-		internal sealed class DateSettings
+		internal sealed partial class DateSettings
 		{
 			internal readonly bool irh;
 

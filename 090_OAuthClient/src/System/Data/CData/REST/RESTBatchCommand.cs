@@ -166,11 +166,11 @@ namespace System.Data.CData.REST
 			}
 			else if (paramValue is Byte[])
 			{
-				paramValue = new BinaryValue(new MemoryStream((byte[])paramValue));
+				paramValue = new MemoryStream((byte[])paramValue);
 			}
 			else if (paramValue is Stream)
 			{
-				paramValue = new BinaryValue((Stream)paramValue);
+				paramValue = (BinaryValue)paramValue;
 			}
 			else if (paramValue == DBNull.Value)
 			{
