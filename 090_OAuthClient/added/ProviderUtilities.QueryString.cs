@@ -4,7 +4,7 @@ using System;
 namespace OAuthClient
 {
 	// Copy of the query-string builders of src/ProviderUtilities.cs (BuildEncodedQueryString .. BuildQueryStringCore, whose
-	// loop ends after its first line there), which is out of the build: OperationParameters calls them; and of BindParameters/FindParameterByName and ParseKeyValues/ParseKeyValuesExpanding (ConnectionPool.cs parses connection strings with them) (below). The copy goes when ProviderUtilities.cs builds.
+	// loop ends after its first line there), which is out of the build: OperationParameters calls them; and of BindParameters/FindParameterByName and ParseKeyValues/ParseKeyValuesExpanding (ConnectionPool.cs parses connection strings with them) (below), and of FindParameterFor (src/_Dddg.cs binds its statements with it). The copy goes when ProviderUtilities.cs builds.
 	internal partial class ProviderUtilities
 	{
 		public static string BuildEncodedQueryString(ItemList<NameValuePair> list, bool escapeValues)
@@ -67,6 +67,28 @@ namespace OAuthClient
 				}
 			}
 		}
+
+		// Copy of FindParameterFor of src/ProviderUtilities.cs (the same code): BatchOperationManager (src/_Dddg.cs) binds
+		// the parameter columns of its statements with it.
+		public static QueryParameter FindParameterFor (QueryParameterCollection qpc, SqlValueExpression left)
+		{
+			int cnt = (qpc == null ? 0 : qpc.Size ());
+
+			for (int i = 0; i < cnt; i++) {
+				QueryParameter ee = qpc.Get (i);
+
+				String parameterName = left.GetParameterName ();
+				//strip off the @ for compatibility
+				if (parameterName.Length > 1 && '@' == parameterName [0]) {
+					if (StringUtil2.S (parameterName, 1, ee.GetName (), 0))
+						return ee;
+				} else if (StringUtil2.S (parameterName, 0, ee.GetName (), 0))
+					return ee;
+			}
+
+			return null;
+		}
+
 
 		public static QueryParameter FindParameterByName(QueryParameterCollection coll, string name) {
 			// Null entries in the collection are skipped, not compared.

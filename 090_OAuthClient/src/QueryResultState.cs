@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace OAuthClient
 {
-	internal class QueryResultState
+	internal partial class QueryResultState
 	{
 		private IConnection connection;
 

@@ -118,7 +118,7 @@ namespace OAuthClient
 		/// <returns></returns>
 		public EvdeFen.Sql.SchemaInfo[] GetAllSchemas()
 		{
-			return (EvdeFen.Sql.SchemaInfo[])EmptyArrays.S();
+			return (EvdeFen.Sql.SchemaInfo[])System.Array.Empty<EvdeFen.Sql.SchemaInfo>();
 		}
 
 		/// <summary>
@@ -454,7 +454,7 @@ namespace OAuthClient
 							}
 							// The literal column is replaced at the same position i. This keeps
 							// the column order equal to the order of the original statement.
-							copy.GetColumns().Set(i, new EvdeFen.Sql.SqlGeneralColumn(sqlColumn.GetColumnName(), sqlColumn.GetAlias(), new EvdeFen.Sql.SqlValueExpression(newValue)));
+							copy.GetColumns().Set(i, new EvdeFen.Sql.SqlGeneralColumn(null, sqlColumn.GetColumnName(), sqlColumn.GetAlias(), new EvdeFen.Sql.SqlValueExpression(newValue)));
 						}
 					}
 				}
@@ -988,7 +988,7 @@ namespace OAuthClient
 		/// <returns></returns>
 		public EvdeFen.Sql.SpInfo[] GetAllProcedures()
 		{
-			return (EvdeFen.Sql.SpInfo[])EmptyArrays.S();
+			return (EvdeFen.Sql.SpInfo[])System.Array.Empty<EvdeFen.Sql.SpInfo>();
 		}
 
 		public string[] ListExtraInfoNamesByIndex(int index, string name)
@@ -1575,7 +1575,7 @@ namespace OAuthClient
 		/// <returns></returns>
 		public EvdeFen.Sql.SpParameterInfo[] GetAllParameters()
 		{
-			return (EvdeFen.Sql.SpParameterInfo[])EmptyArrays.S();
+			return (EvdeFen.Sql.SpParameterInfo[])System.Array.Empty<EvdeFen.Sql.SpParameterInfo>();
 		}
 
 		protected internal override string GetKey(EvdeFen.Sql.SpParameterInfo parameter) { return GetParameterKey(parameter); }

@@ -72,13 +72,18 @@ namespace OAuthClient
 
 		/// <summary>
 		/// The manager of a batch of the statement (087's CreateBatchOperation): a read-only data source
-		/// refuses it; the rows are staged in the memory tables of the connection's bulk store.
+		/// refuses it; in "General" batch mode the statements run one by one (BatchOperationManager), else
+		/// the rows are staged in the memory tables of the connection's bulk store (SqlBatchManager).
 		/// </summary>
 		public IBatchOperationMgr CreateBatchOperationMgr(SqlStatement statement)
 		{
 			if (this.GetBoolProperty("readonly", false))
 			{
 				throw RestErrorMessages.CreateRestExceptionWithMessage(500, "The read-only data source supports only SELECT queries.");
+			}
+			if (string.Equals(System.Convert.ToString(this.LL(DbOptions.BatchOperationMode)), "General", System.StringComparison.OrdinalIgnoreCase))
+			{
+				return new BatchOperationManager(this);
 			}
 			return new SqlBatchManager(this);
 		}

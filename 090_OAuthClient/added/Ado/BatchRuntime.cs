@@ -195,6 +195,61 @@ namespace OAuthClient
 	{
 	}
 
+	/// <summary>The statements of each kind that BatchOperationManager (src/_Dddg.cs) runs: bound by their caller like SelectQueryExecutor.</summary>
+	internal class InsertExecutor : AdoStatement
+	{
+	}
+
+	internal class UpdateExecutor : AdoStatement
+	{
+	}
+
+	internal class DeleteExecutor : AdoStatement
+	{
+	}
+
+	internal class UpsertExecutor : AdoStatement
+	{
+	}
+
+	/// <summary>The first form of IBatchOperationMgr and BatchPreparable's ResetLoadState (its ResetState) for the general manager.</summary>
+	internal partial class BatchOperationManager
+	{
+		public void AddBatch(SqlParser parser) { this.AddBatch(null, parser); }
+
+		public void AddBatch(SqlParser parser, QueryParameterCollection parameters) { this.AddBatch(null, parser, parameters); }
+
+		public void ResetLoadState() { this.ResetState(); }
+	}
+
+	internal partial class QueryResultState
+	{
+		/// <summary>The rows the last statement gave back (LoadLastResults).</summary>
+		public ItemList<MIRORELItem> B() { return this.LoadLastResults(); }
+	}
+
+	internal static class StatementColumns
+	{
+		/// <summary>
+		/// Sets the columns of a statement: an INSERT's or UPDATE's list is filled again in place (EvdeFen.Sql gives
+		/// them no setter), a query's goes to EvdeFen.Sql's SetColumns.
+		/// </summary>
+		public static void SetColumns(this SqlStatement statement, SqlCollection<SqlColumn> columns)
+		{
+			if (statement is SqlInsertStatement || statement is SqlUpdateStatement)
+			{
+				SqlCollection<SqlColumn> own = statement.GetColumns();
+				own.Clear();
+				for (int i = 0; i < columns.Size(); i++)
+				{
+					own.Add(columns.Get(i));
+				}
+				return;
+			}
+			SqlQueryStatementExtensions.SetColumns(statement, columns);
+		}
+	}
+
 	internal abstract partial class AdoStatement
 	{
 		// The batch id (V), the two flags S and W and the rows flag Y that SqlBatchManager sets on the
@@ -227,6 +282,9 @@ namespace OAuthClient
 
 		/// <summary>Rolls back the access the connection runs on.</summary>
 		public void Z() { this.Uf().RollbackTransaction(); }
+
+		/// <summary>The state of the last results.</summary>
+		public QueryResultState Up() { return this.GetEvaluationContext(); }
 
 		public void O(int level, LogCategory category, string format, params object[] args) { this.Log(level, category, format, args); }
 
