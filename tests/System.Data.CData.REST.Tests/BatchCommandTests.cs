@@ -4,8 +4,8 @@ using IO = System.IO;
 
 namespace System.Data.CData.REST.Tests;
 
-// A batch of inserts through RESTBatchCommand: its rows are grouped and staged, and the batch is refused by the licence
-// check before it runs (the check stays in force: no key is made).
+// A batch of inserts through RESTBatchCommand: its rows are grouped, and the batch is refused by the licence check before
+// they are staged or run (the check stays in force: no key is made).
 public class BatchCommandTests : IDisposable
 {
     private readonly string fichier = IO.Path.Combine(IO.Path.GetTempPath(), "r5-ventes-" + Guid.NewGuid().ToString("N") + ".json");

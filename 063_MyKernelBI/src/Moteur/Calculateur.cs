@@ -85,13 +85,12 @@ namespace MyKernel.BI.Moteur
             // Indexes are assigned before enumeration. A field already registered keeps its first
             // index and its current computed flag.
             InitialiserChamps(champs, false);
-            // Calculated again for each record; the fields that InitialiserQualite marks calculated keep their flag.
-            var champsACalculer = champsCalcules.Where(c => !c.IsCalcule()).ToList();
             var formule = CreerFormuleFiltre(filtre,isRemonterProblemeFiltre);
             foreach (var enregistrement in enregistrements)
             {
                 currentNiveau++;
-                champsACalculer.ForEach(c => c.SetIsCalcule(false));
+                // The fields are calculated again for each record (those InitialiserQualite registered alone keep their flag).
+                foreach (var champ in champs) champ.SetIsCalcule(false);
                 // Must be set before the filter formula runs, because GetValueFor reads the
                 // current record.
                 currentRetour = enregistrement;
