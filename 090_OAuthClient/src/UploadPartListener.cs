@@ -4,7 +4,7 @@ namespace OAuthClient {
 	/// <summary>
 	/// Counts finished parts, failed ones included; only the last error is kept.
 	/// </summary>
-	internal sealed class UploadPartListener : IJobListener {
+	internal sealed partial class UploadPartListener : IJobListener {
 		private System.Exception error;
 		private int completedCount;
 		

@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// Counts finished jobs for the uploader's wait loop; failures count as finished too, so the
 	/// wait always ends.
 	/// </summary>
-	internal sealed class UploadSessionTracker : IJobListener
+	internal sealed partial class UploadSessionTracker : IJobListener
 	{
 		private Exception failure;
 
