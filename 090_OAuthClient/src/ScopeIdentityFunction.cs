@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// Returns the first key column's value from the first row of the last result of the most
 	/// recently touched table.
 	/// </summary>
-	internal sealed class ScopeIdentityFunction: FunctionBase
+	internal sealed class ScopeIdentityFunction: SqlFunctionBase
 	{
 		public ScopeIdentityFunction()
 			: base("SCOPE_IDENTITY", 16, 0, 0)
