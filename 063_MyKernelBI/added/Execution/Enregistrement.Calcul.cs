@@ -10,8 +10,13 @@ namespace MyKernel.BI.Execution.Classe
         public IReadOnlyList<object> Valeurs => table;
 
         /// <summary>
-        /// Efface la valeur calculée à cette position pour qu'elle soit calculée de nouveau.
+        /// Efface le marqueur de doublon de cette position pour qu'il soit calculé de nouveau ; la valeur reste, car un
+        /// champ SQL ou tableur (ceux que le filtre where réinitialise) n'est pas relu par le calcul.
         /// </summary>
-        internal void ReinitialiserRetour(int index) => table[index] = null;
+        internal void ReinitialiserRetour(int index)
+        {
+            if (duplicatedFlags != null)
+                SetDuplicatedState(index, (false, 0));
+        }
     }
 }
