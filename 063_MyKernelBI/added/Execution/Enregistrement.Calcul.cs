@@ -10,13 +10,11 @@ namespace MyKernel.BI.Execution.Classe
         public IReadOnlyList<object> Valeurs => table;
 
         /// <summary>
-        /// Efface le marqueur de doublon de cette position pour qu'il soit calculé de nouveau ; la valeur reste, car un
-        /// champ SQL ou tableur (ceux que le filtre where réinitialise) n'est pas relu par le calcul.
+        /// Position d'un champ SQL ou tableur que le filtre where a lu (son seul appelant) : rien n'est effacé, la valeur lue
+        /// reste, car le calcul utilise ces valeurs telles qu'elles sont dans l'enregistrement et ne les relit pas.
         /// </summary>
         internal void ReinitialiserRetour(int index)
         {
-            if (duplicatedFlags != null)
-                SetDuplicatedState(index, (false, 0));
         }
     }
 }
