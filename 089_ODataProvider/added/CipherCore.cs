@@ -1,36 +1,17 @@
-using System.Runtime.CompilerServices;
-using Org.BouncyCastle.Crypto.Engines;
-using Org.BouncyCastle.Crypto.Parameters;
+using EvdeFen.Sql;
 
 namespace ODataProvider
 {
 	/// <summary>
-	/// Blowfish under the names the transforms call (FeedbackCipherTransform, ModeCipherTransform), handed to
-	/// BouncyCastle's BlowfishEngine, after 087's EF: ExpandKey keys an engine each way for the transform whose P-array is p
-	/// (the engines hold the subkeys and S-boxes), Encipher enciphers a block of 8 bytes in place, Decipher deciphers it.
+	/// Blowfish under the names the transforms call: ExpandKey keys, Encipher enciphers a block of 8 bytes in place, Decipher deciphers it
+	/// (EvdeFen.Sql's BlowfishEngines, over BouncyCastle's BlowfishEngine).
 	/// </summary>
 	internal static class CipherCore
 	{
-		private static readonly ConditionalWeakTable<uint[], BlowfishEngine[]> engines = new ConditionalWeakTable<uint[], BlowfishEngine[]>();
+		public static void ExpandKey(byte[] key, uint[] p, uint[] s0, uint[] s1, uint[] s2, uint[] s3) => BlowfishEngines.Key(key, p);
 
-		public static void ExpandKey(byte[] key, uint[] p, uint[] s0, uint[] s1, uint[] s2, uint[] s3)
-		{
-			BlowfishEngine encrypting = new BlowfishEngine(), decrypting = new BlowfishEngine();
-			encrypting.Init(true, new KeyParameter(key));
-			decrypting.Init(false, new KeyParameter(key));
-			engines.AddOrUpdate(p, new[] { encrypting, decrypting });
-		}
+		public static void Encipher(byte[] block, uint[] p, uint[] s0, uint[] s1, uint[] s2, uint[] s3) => BlowfishEngines.Encipher(block, p);
 
-		public static void Encipher(byte[] block, uint[] p, uint[] s0, uint[] s1, uint[] s2, uint[] s3)
-		{
-			engines.TryGetValue(p, out BlowfishEngine[] pair);
-			pair[0].ProcessBlock(block, 0, block, 0);
-		}
-
-		public static void Decipher(byte[] block, uint[] p, uint[] s0, uint[] s1, uint[] s2, uint[] s3)
-		{
-			engines.TryGetValue(p, out BlowfishEngine[] pair);
-			pair[1].ProcessBlock(block, 0, block, 0);
-		}
+		public static void Decipher(byte[] block, uint[] p, uint[] s0, uint[] s1, uint[] s2, uint[] s3) => BlowfishEngines.Decipher(block, p);
 	}
 }
