@@ -146,6 +146,70 @@ namespace SqlFunctions
 		int GetPropCount(string key) { return this.GetCount(key); }
 
 		string[] IterProps(string pattern) { return this.GetNames(pattern); }
+
+		// The row as the data accesses, the JSON readers and the commands fill it (MirorelItemAdapter's members): a row held
+		// by position (SetDirty(true): its values as one list, SetValues, with the column indexes by name, SetAttributes),
+		// or by name. Callers name these UF/SetFlattened/SetNewRowMode, UN/SetColumnIndexes, UU, gR, BA (by position?),
+		// BZ (the column indexes), BV/UK/GetMatchingKeys (the names, all or those matching a pattern), GetValue/SetValue/
+		// PutValue (a value by name), PutList/pg (the values of a name), UD/SetTableName (the row's schema, SetContext) and
+		// Ut/SetChild (the values of another row taken over, CopyFrom), as the pairs in JsonBase and SqlFunctions.7 show.
+		void SetDirty(bool vectorBased);
+
+		bool IsRecord();
+
+		System.Collections.Hashtable GetAttributes();
+
+		void SetAttributes(System.Collections.Hashtable indexes);
+
+		System.Collections.ArrayList GetValueList();
+
+		void SetValues(System.Collections.ArrayList values);
+
+		void SetContext(string schemaName);
+
+		void CopyFrom(DataRow2 source);
+
+		void UF(bool vectorBased) { this.SetDirty(vectorBased); }
+
+		void SetFlattened(bool vectorBased) { this.SetDirty(vectorBased); }
+
+		void SetNewRowMode(bool vectorBased) { this.SetDirty(vectorBased); }
+
+		void UN(System.Collections.Hashtable indexes) { this.SetAttributes(indexes); }
+
+		void SetColumnIndexes(System.Collections.Hashtable indexes) { this.SetAttributes(indexes); }
+
+		void UU(System.Collections.ArrayList values) { this.SetValues(values); }
+
+		System.Collections.ArrayList gR() { return this.GetValueList(); }
+
+		bool BA() { return this.IsRecord(); }
+
+		System.Collections.Hashtable BZ() { return this.GetAttributes(); }
+
+		string[] BV() { return this.GetNames(); }
+
+		string[] UK(string pattern) { return this.GetNames(pattern); }
+
+		string[] GetMatchingKeys(string pattern) { return this.GetNames(pattern); }
+
+		string GetValue(string key) { return this.GetString(key); }
+
+		void SetValue(string key, string value) { this.SetText(key, value); }
+
+		void PutValue(string key, string value) { this.SetText(key, value); }
+
+		void PutList(string key, ObjectList values) { this.SetValues(key, values); }
+
+		void pg(string key, ObjectList values) { this.SetValues(key, values); }
+
+		void UD(string schemaName) { this.SetContext(schemaName); }
+
+		void SetTableName(string schemaName) { this.SetContext(schemaName); }
+
+		void Ut(DataRow2 source) { this.CopyFrom(source); }
+
+		void SetChild(DataRow2 source) { this.CopyFrom(source); }
 	}
 
 	/// <summary>The context of a script operation (OperationContext): its named properties, as text or as objects. Callers
@@ -171,6 +235,37 @@ namespace SqlFunctions
 		object GetObject(string name) { return this.GetRawProperty(name); }
 
 		void pM(string name, object value) { this.SetRawProperty(name, value); }
+
+		// The operation's items (OperationContext): a new writable item (Bq), the input (BB), the output (BI), the scratch
+		// item that a pushed row is filled in (Bg, GetRow), its push to the caller's callback (BW, CommitRow: Publish, which
+		// clears the scratch), and the query of another operation with an input and an output item (ho).
+		DataRow2 CreateItem();
+
+		DataRow2 GetInputItem();
+
+		DataRow2 GetOutputItem();
+
+		DataRow2 GetScratchItem();
+
+		void Publish();
+
+		DataRow2[] QueryItemsWithInput(string operation, DataRow2 inputItem, DataRow2 outputItem);
+
+		DataRow2 Bq() { return this.CreateItem(); }
+
+		DataRow2 BB() { return this.GetInputItem(); }
+
+		DataRow2 BI() { return this.GetOutputItem(); }
+
+		DataRow2 Bg() { return this.GetScratchItem(); }
+
+		DataRow2 GetRow() { return this.GetScratchItem(); }
+
+		void BW() { this.Publish(); }
+
+		void CommitRow() { this.Publish(); }
+
+		DataRow2[] ho(string operation, DataRow2 inputItem, DataRow2 outputItem) { return this.QueryItemsWithInput(operation, inputItem, outputItem); }
 	}
 
 	internal interface OperationBase

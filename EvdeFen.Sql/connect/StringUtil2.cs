@@ -552,5 +552,47 @@ namespace SqlFunctions
 			rest.CopyTo(values, 1);
 			return QG(format, values);
 		}
-	}
+	
+		/// <summary>A JSON string's text with its escapes decoded (\", \\, \/, \b, \f, \n, \r, \t, \uXXXX): the JSON readers
+		/// take a scalar token's quotes off and give its value so; a text without a backslash is given as it is.</summary>
+		public static string oh(string s)
+		{
+			if (s == null || s.IndexOf('\\') < 0)
+			{
+				return s;
+			}
+			StringBuilder b = new StringBuilder(s.Length);
+			for (int i = 0; i < s.Length; i++)
+			{
+				char c = s[i];
+				if (c != '\\' || i + 1 >= s.Length)
+				{
+					b.Append(c);
+					continue;
+				}
+				char n = s[++i];
+				switch (n)
+				{
+					case 'b': b.Append('\b'); break;
+					case 'f': b.Append('\f'); break;
+					case 'n': b.Append('\n'); break;
+					case 'r': b.Append('\r'); break;
+					case 't': b.Append('\t'); break;
+					case 'u':
+						if (i + 4 < s.Length && int.TryParse(s.Substring(i + 1, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int code))
+						{
+							b.Append((char)code);
+							i += 4;
+						}
+						else
+						{
+							b.Append('\\').Append(n);
+						}
+						break;
+					default: b.Append(n); break;
+				}
+			}
+			return b.ToString();
+		}
+}
 }

@@ -1,7 +1,7 @@
 using System;
 
 namespace SqlFunctions {
-	internal sealed class ResourceSettings {
+	internal sealed partial class ResourceSettings {
 		/// <summary>
 		/// Content is passed through ByteCodec.b, while Segments, Properties and Items are refilled
 		/// entry by entry. SearchPaths and Handler are shared references.

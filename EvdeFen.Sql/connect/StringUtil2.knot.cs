@@ -1,0 +1,215 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// String, path and encoding helpers that the Connect driver's knot calls, each from its callers: the UTF-8 text of
+	/// bytes and back (Qh/Decode, QQ/ToBytes/StringToBytes: token salts, decrypted passwords, request bodies), Base64 of a
+	/// text and back (oI/oN: the base64encode/base64decode formatters, "Basic " credentials), the URL encoding of a name and
+	/// its decoding (gz: "ensure URI-encoded names" of request values and output columns; gf: the values of a token answer
+	/// "access_token=..."), the scheme of a location (Qe: "file", "http"), a location as a full path (QB; gQ the folder a
+	/// location names, QD a path taken from the application's folder when relative), a folder made (m) and tested (go), a
+	/// SQL LIKE pattern as the glob that GlobMatcher reads (gc: % any run, _ one character), a leading character taken off
+	/// (Se: "@id" and "id" look up the same procedure parameter), an integer text (gP, IsInteger), the readable helpers
+	/// whose names say their work (SameText, ParseLong, NullToEmpty, DefaultIfNull, TrimChar, ToFloat, ToShort, ToLowerKey,
+	/// FormatOne, FormatMessage, RemoveDuplicates, Base64UrlEncode(String), UrlEncode, Now, AddSeconds, Compare, GetOSName).
+	/// </summary>
+	public static partial class StringUtil2
+	{
+		public static string Qh(byte[] bytes) { return bytes == null ? null : Encoding.UTF8.GetString(bytes); }
+
+		public static string Decode(byte[] bytes) { return Qh(bytes); }
+
+		public static byte[] QQ(string text) { return text == null ? null : Encoding.UTF8.GetBytes(text); }
+
+		public static byte[] ToBytes(string text) { return QQ(text); }
+
+		public static byte[] StringToBytes(string text) { return QQ(text); }
+
+		public static string oI(string text) { return text == null ? null : Convert.ToBase64String(Encoding.UTF8.GetBytes(text)); }
+
+		public static string oN(string base64) { return base64 == null ? null : Encoding.UTF8.GetString(Convert.FromBase64String(base64.Trim())); }
+
+		public static string gz(string name) { return name == null ? null : Uri.EscapeDataString(name); }
+
+		public static string UrlEncode(string text) { return gz(text); }
+
+		public static string gf(string text) { return text == null ? null : Uri.UnescapeDataString(text.Replace('+', ' ')); }
+
+		/// <summary>The scheme of a location ("file", "http", "https", ...), "" for a plain path.</summary>
+		public static string Qe(string location)
+		{
+			if (string.IsNullOrEmpty(location))
+			{
+				return "";
+			}
+			int colon = location.IndexOf("://", StringComparison.Ordinal);
+			if (colon <= 1)
+			{
+				return location.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? "file" : "";
+			}
+			return location.Substring(0, colon).ToLowerInvariant();
+		}
+
+		/// <summary>A location as a full path: environment variables and a leading "~" (the user's folder) expanded; null for
+		/// none; a URL is left as it is.</summary>
+		public static string QB(string location)
+		{
+			if (string.IsNullOrEmpty(location))
+			{
+				return location;
+			}
+			if (location.IndexOf("://", StringComparison.Ordinal) > 1)
+			{
+				return location;
+			}
+			string path = Environment.ExpandEnvironmentVariables(location);
+			if (path.StartsWith("~", StringComparison.Ordinal))
+			{
+				path = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + path.Substring(1);
+			}
+			return Path.GetFullPath(path);
+		}
+
+		/// <summary>The folder that a location names: the location itself when it is a folder or has no extension, else the
+		/// file's folder; "" for none.</summary>
+		public static string gQ(string location)
+		{
+			if (string.IsNullOrEmpty(location))
+			{
+				return "";
+			}
+			string path = QB(location);
+			if (Directory.Exists(path) || !Path.HasExtension(path))
+			{
+				return path;
+			}
+			return Path.GetDirectoryName(path) ?? "";
+		}
+
+		/// <summary>A path taken from the application's folder when it is relative (a file name next to the assembly, a
+		/// location given without a folder); the file flag tells a file from a folder, whose full path ends without a
+		/// separator.</summary>
+		public static string QD(string path, bool isFile)
+		{
+			if (string.IsNullOrEmpty(path))
+			{
+				return path;
+			}
+			string full = Path.IsPathRooted(path) ? path : Path.Combine(AppContext.BaseDirectory, path);
+			return isFile ? full : full.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+		}
+
+		/// <summary>Creates the folder (and its parents).</summary>
+		public static void m(string folder) { Directory.CreateDirectory(folder); }
+
+		public static bool go(string folder) { return !string.IsNullOrEmpty(folder) && Directory.Exists(folder); }
+
+		/// <summary>A SQL LIKE pattern as a glob: % any run of characters, _ one character; the glob's own * and ? taken literally
+		/// are escaped with a backslash.</summary>
+		public static string gc(string like)
+		{
+			if (like == null)
+			{
+				return null;
+			}
+			StringBuilder b = new StringBuilder(like.Length);
+			foreach (char c in like)
+			{
+				switch (c)
+				{
+					case '%': b.Append('*'); break;
+					case '_': b.Append('?'); break;
+					case '*':
+					case '?':
+					case '[':
+					case '\\': b.Append('\\').Append(c); break;
+					default: b.Append(c); break;
+				}
+			}
+			return b.ToString();
+		}
+
+		public static string Se(string text, char c) { return text == null ? null : text.TrimStart(c); }
+
+		public static string TrimChar(string text, char c) { return text == null ? null : text.Trim(c); }
+
+		public static bool gP(string text) { return IsInteger(text); }
+
+		public static bool IsInteger(string text) { int value; return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value); }
+
+		public static bool SameText(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+
+		public static long ParseLong(string text, long defaultValue)
+		{
+			long value;
+			return long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+		}
+
+		public static float ToFloat(string text, float defaultValue)
+		{
+			float value;
+			return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+		}
+
+		public static short ToShort(string text, int defaultValue)
+		{
+			short value;
+			return short.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : (short)defaultValue;
+		}
+
+		public static string NullToEmpty(string text) { return text ?? ""; }
+
+		public static string DefaultIfNull(string text, string defaultValue) { return text ?? defaultValue; }
+
+		public static string ToLowerKey(string name) { return name == null ? null : name.ToLowerInvariant(); }
+
+		public static string FormatOne(string format, string value) { return string.Format(CultureInfo.InvariantCulture, format, value); }
+
+		public static string FormatMessage(string format, string[] values) { return string.Format(CultureInfo.InvariantCulture, format, values); }
+
+		public static string FormatArray(string format, string[] values) { return FormatMessage(format, values); }
+
+		/// <summary>The texts without the repeats, in their first order.</summary>
+		public static string[] RemoveDuplicates(string[] values)
+		{
+			System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
+			foreach (string v in values)
+			{
+				if (!list.Contains(v))
+				{
+					list.Add(v);
+				}
+			}
+			return list.ToArray();
+		}
+
+		public static string Base64UrlEncode(byte[] bytes) { return Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_'); }
+
+		public static string Base64UrlEncodeString(string text) { return Base64UrlEncode(Encoding.UTF8.GetBytes(text)); }
+
+		public static DateTime Now() { return DateTime.Now; }
+
+		public static DateTime AddSeconds(DateTime time, int seconds) { return time.AddSeconds(seconds); }
+
+		/// <summary>-1, 0 or 1 as the first time is before, at or after the second.</summary>
+		public static int Compare(DateTime a, DateTime b) { return Math.Sign(a.CompareTo(b)); }
+
+		public static bool IsAfter(DateTime a, DateTime b) { return a > b; }
+
+		public static bool IsBefore(DateTime a, DateTime b) { return a < b; }
+
+		/// <summary>The operating system's name, as the OAuth browser launch tells Windows, Mac and Linux apart.</summary>
+		public static string GetOSName()
+		{
+			if (OperatingSystem.IsWindows())
+			{
+				return "Windows";
+			}
+			return OperatingSystem.IsMacOS() ? "Mac" : "Linux";
+		}
+	}
+}
