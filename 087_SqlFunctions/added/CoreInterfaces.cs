@@ -436,11 +436,34 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>The events of the JSON reader (IJsonNavigator) while it reads a text, in document order: the document's start
+	/// and end, an element's start and end (the top value is the element "json", an object member its name, and with
+	/// FireEventsOnBrackets the brackets "{", "[" and "}", "]" of objects and arrays; a scalar item of an array has no start and
+	/// ends as ""), a scalar's text (Characters), comments, whitespace and a warning with its code. Each implementer calls
+	/// them by its own names (JsonBase HandleStartToken/HandleEndToken/AppendValue, JsonStream ProcessStartElement/
+	/// ProcessEndElement/ProcessValue, JsonExtractFunction2 StartValue/EndValue/SetScalarValue, ...) and maps them in one line
+	/// each.</summary>
 	internal interface IJsonHandler
 	{
+		void StartDocument();
+
+		void EndDocument();
+
+		void StartElement(string name);
+
+		void EndElement(string name);
+
+		void Characters(string text);
+
+		void Comment(string text);
+
+		void IgnorableWhitespace(string text);
+
+		void Error(int code, string description);
 	}
 
-	internal interface IJsonParserHandler
+	/// <summary>The handler that JsonNavigator's constructor takes (the JSON functions and the metadata reader): the same events.</summary>
+	internal interface IJsonParserHandler : IJsonHandler
 	{
 	}
 

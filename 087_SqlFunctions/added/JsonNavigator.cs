@@ -11,11 +11,11 @@ namespace SqlFunctions
 	/// or a JSONPath ("$" the top value, ".name" a member, ".[i]" or "[i]" the i-th child counted from 0). The node reached
 	/// gives its kind (s: 0 object, 1 array, 2 string, 3 number, 4 boolean, 5 null, as the callers test them), name (f),
 	/// number of children (X) and value (O: the JSON text; a string's quotes are taken off with StringProcessingOptions
-	/// bit 1 and its escapes decoded with bit 2). The events that a handler given to the constructor receives while a
-	/// text is read (JsonBase, JsonStream, UserDefinedViewReader: StartElement/EndElement/characters and the name stack
-	/// GetNameAt/GetIndexAt/GetStackSize) are not written yet.
+	/// bit 1 and its escapes decoded with bit 2). A handler given to the constructor (IJsonHandler) hears the text as it
+	/// is read (Events.cs part below): the whole input at Parse, or pieces given to Parse(buffer, offset, length), each
+	/// complete object or array as soon as its last bracket has come.
 	/// </summary>
-	internal class IJsonNavigator : IDisposable
+	internal partial class IJsonNavigator : IDisposable
 	{
 		/// <summary>A node of the parsed tree: its name (the member name, "json" for the top value, "" for an array item),
 		/// kind, JSON text, children and XPath.</summary>
@@ -84,6 +84,7 @@ namespace SqlFunctions
 				using (JsonDocument document = JsonDocument.Parse(text))
 				{
 					this.root = this.buildDom ? Build(document.RootElement, "json", "/json", null) : null;
+					this.FireDocument(document.RootElement);
 				}
 			}
 			catch (JsonException e)
@@ -270,7 +271,8 @@ namespace SqlFunctions
 			return null;
 		}
 
-		public int s() { return this.current.Type; }
+		/// <summary>The kind of the current node, or while the events are heard, of the token read (GetTokenType).</summary>
+		public int s() { return this.firing || this.current == null ? this.tokenType : this.current.Type; }
 
 		public string f() { return this.current.Name; }
 
@@ -334,5 +336,258 @@ namespace SqlFunctions
 		public string c(int index) { return this.current.Children[index].Name; }
 
 		public string r(int index) { return this.current.Children[index].Raw; }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// The reader's events (IJsonHandler of the handler given to the constructor), in document order: the document's start,
+	/// the top value as the element "json", each object member as an element of its name, with FireEventsOnBrackets=True the
+	/// brackets of objects and arrays as elements "{" ... "}" and "[" ... "]", a scalar's text (Characters, shaped by
+	/// StringProcessingOptions as O gives it), a scalar item of an array as its text and the end of an element "" (it has no
+	/// start: JsonExtractFunction2 adds it to its array there, and JsonStream reads its position from the array's entry),
+	/// then the document's end. The name stack (TrackNameStackIndexes) holds the elements being read, innermost last:
+	/// GetStackSize, GetNameAt(i) (a name, "{" or "["), GetIndexAt(i) (the position, from 0, of the child of entry i being
+	/// read: an array's item, an object's member); an element's end is heard before its entry leaves the stack with
+	/// FireEndElementBeforeStackUpdate=True, after it otherwise. GetTokenType (s) tells the kind of the token read: 0 object,
+	/// 1 array, 2 string, 3 number, 4 boolean, 5 null.
+	/// </summary>
+	internal partial class IJsonNavigator
+	{
+		private sealed class StackEntry
+		{
+			public string Name;
+			public int Children;
+		}
+
+		private readonly List<StackEntry> stack = new List<StackEntry>();
+		private readonly System.Text.StringBuilder pending = new System.Text.StringBuilder();
+		private int pendingDepth;
+		private bool pendingInString;
+		private bool pendingEscape;
+		private bool pendingStarted;
+		private int tokenType = -1;
+		private bool firing;
+
+		public int GetTokenType() { return this.tokenType; }
+
+		public int GetStackSize() { return this.stack.Count; }
+
+		public string GetNameAt(int index) { return index >= 0 && index < this.stack.Count ? this.stack[index].Name : ""; }
+
+		public int GetIndexAt(int index) { return index >= 0 && index < this.stack.Count ? this.stack[index].Children - 1 : -1; }
+
+		public int v() { return this.GetStackSize(); }
+
+		public string L(int index) { return this.GetNameAt(index); }
+
+		public int f(int index) { return this.GetIndexAt(index); }
+
+		/// <summary>Reads a piece of the text: each object or array that it completes is read and heard at once; the rest waits
+		/// for the next piece.</summary>
+		public void Parse(char[] buffer, int offset, int length)
+		{
+			for (int i = offset; i < offset + length; i++)
+			{
+				char c = buffer[i];
+				if (!this.pendingStarted)
+				{
+					if (char.IsWhiteSpace(c))
+					{
+						continue;
+					}
+					this.pendingStarted = true;
+				}
+				this.pending.Append(c);
+				if (this.pendingInString)
+				{
+					this.pendingEscape = !this.pendingEscape && c == '\\';
+					if (!this.pendingEscape && c == '"')
+					{
+						this.pendingInString = false;
+					}
+					continue;
+				}
+				if (c == '"')
+				{
+					this.pendingInString = true;
+				}
+				else if (c == '{' || c == '[')
+				{
+					this.pendingDepth++;
+				}
+				else if ((c == '}' || c == ']') && --this.pendingDepth == 0)
+				{
+					string text = this.pending.ToString();
+					this.pending.Clear();
+					this.pendingStarted = false;
+					this.SetInput(text);
+					this.Parse();
+				}
+			}
+		}
+
+		public void L(char[] buffer, int offset, int length) { this.Parse(buffer, offset, length); }
+
+		/// <summary>Forgets the input, the settings, the tree and the piece read so far.</summary>
+		public void Reset()
+		{
+			this.settings.Clear();
+			this.inputText = null;
+			this.inputFile = null;
+			this.root = null;
+			this.current = null;
+			this.stack.Clear();
+			this.pending.Clear();
+			this.pendingDepth = 0;
+			this.pendingInString = false;
+			this.pendingEscape = false;
+			this.pendingStarted = false;
+			this.tokenType = -1;
+		}
+
+		public void k() { this.Reset(); }
+
+		private bool IsSet(string name)
+		{
+			string value;
+			return this.settings.TryGetValue(name, out value) && string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
+		}
+
+		private void FireDocument(JsonElement top)
+		{
+			IJsonHandler events = this.handler as IJsonHandler;
+			if (events == null)
+			{
+				return;
+			}
+			this.firing = true;
+			try
+			{
+				this.stack.Clear();
+				events.StartDocument();
+				this.FireElement(events, top, "json", false, this.IsSet("FireEventsOnBrackets"));
+				events.EndDocument();
+			}
+			finally
+			{
+				this.firing = false;
+			}
+		}
+
+		private static int KindOf(JsonElement element)
+		{
+			switch (element.ValueKind)
+			{
+				case JsonValueKind.Object: return 0;
+				case JsonValueKind.Array: return 1;
+				case JsonValueKind.String: return 2;
+				case JsonValueKind.Number: return 3;
+				case JsonValueKind.True:
+				case JsonValueKind.False: return 4;
+				default: return 5;
+			}
+		}
+
+		private void Push(string name)
+		{
+			if (this.stack.Count > 0)
+			{
+				this.stack[this.stack.Count - 1].Children++;
+			}
+			this.stack.Add(new StackEntry { Name = name });
+		}
+
+		private void Pop()
+		{
+			this.stack.RemoveAt(this.stack.Count - 1);
+		}
+
+		private void Start(IJsonHandler events, string name, int kind)
+		{
+			this.Push(name);
+			this.tokenType = kind;
+			events.StartElement(name);
+		}
+
+		private void End(IJsonHandler events, string name, int kind)
+		{
+			this.tokenType = kind;
+			if (this.IsSet("FireEndElementBeforeStackUpdate"))
+			{
+				events.EndElement(name);
+				this.Pop();
+			}
+			else
+			{
+				this.Pop();
+				events.EndElement(name);
+			}
+		}
+
+		private void FireElement(IJsonHandler events, JsonElement element, string name, bool arrayItem, bool brackets)
+		{
+			int kind = KindOf(element);
+			if (arrayItem && kind > 1)
+			{
+				if (this.stack.Count > 0)
+				{
+					this.stack[this.stack.Count - 1].Children++;
+				}
+				this.tokenType = kind;
+				events.Characters(this.Text(new Node { Type = kind, Raw = element.GetRawText() }));
+				this.tokenType = kind;
+				events.EndElement("");
+				return;
+			}
+			if (!arrayItem)
+			{
+				this.Start(events, name, kind);
+			}
+			else if (!brackets && this.stack.Count > 0)
+			{
+				this.stack[this.stack.Count - 1].Children++;
+			}
+			if (kind == 0)
+			{
+				if (brackets)
+				{
+					this.Start(events, "{", 0);
+				}
+				foreach (JsonProperty member in element.EnumerateObject())
+				{
+					this.FireElement(events, member.Value, member.Name, false, brackets);
+				}
+				if (brackets)
+				{
+					this.End(events, "}", 0);
+				}
+			}
+			else if (kind == 1)
+			{
+				if (brackets)
+				{
+					this.Start(events, "[", 1);
+				}
+				foreach (JsonElement item in element.EnumerateArray())
+				{
+					this.FireElement(events, item, "", true, brackets);
+				}
+				if (brackets)
+				{
+					this.End(events, "]", 1);
+				}
+			}
+			else
+			{
+				this.tokenType = kind;
+				events.Characters(this.Text(new Node { Type = kind, Raw = element.GetRawText() }));
+			}
+			if (!arrayItem)
+			{
+				this.End(events, name, kind);
+			}
+		}
 	}
 }

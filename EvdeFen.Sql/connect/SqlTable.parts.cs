@@ -36,5 +36,16 @@ namespace EvdeFen.Sql
 		public SqlTable(string[] parts, string name, string alias, SqlJoin join, SqlTable nestedJoin, SqlQueryStatement query, SqlTableValues tableValueFunction, SqlCrossApply crossApply, SqlPIVOT pivot) : this(parts != null && parts.Length > 2 ? parts[parts.Length - 3] : null, parts != null && parts.Length > 1 ? parts[parts.Length - 2] : null, name, alias, join, nestedJoin, query, tableValueFunction, crossApply, pivot)
 		{
 		}
-	}
+	
+		/// <summary>A derived table (a query standing as a table) under a name and an alias, as the rewriters wrap an inner
+		/// query that keeps the outer table's name.</summary>
+		public SqlTable(SqlQueryStatement query, string name, string alias) : this(null, null, name, alias, null, null, query, null)
+		{
+		}
+
+		/// <summary>The table of a table-valued function's values.</summary>
+		public SqlTable(SqlTableValues tableValueFunction) : this(null, null, null, null, null, null, null, tableValueFunction)
+		{
+		}
+}
 }

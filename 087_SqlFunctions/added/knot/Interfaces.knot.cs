@@ -37,6 +37,62 @@ namespace SqlFunctions
 		ConnectionTypeConverter Ch(bool bMasterGateway) { return this.GetFormatter(bMasterGateway); }
 
 		ConditionProcessor SS() { return this.GetOptions(); }
+
+		// QueryContext's other members (its only implementer), under the names the planners, readers and conditions call,
+		// each told by the type the caller takes: the key comparer of column references (St), the query plan (SC), the
+		// connection (SJ), the parameters (Sy) and one by name (GetParameter), the target table (Sp), the statement that a
+		// pushed-down query is compiled from (SR), the column metadata cache that conditions conjoin with (SM), the plan's
+		// execution settings (GetExecSettings) and the value formatter (GetConverter).
+		ExecutionCache GetExecutor();
+
+		QueryPlan GetContext();
+
+		QueryParameterCollection GetParameters();
+
+		SqlTable GetTable();
+
+		ColumnMetaCache GetConfig();
+
+		ExecSettings GetProvider();
+
+		QueryParameter FindParameter(string name);
+
+		ExecutionCache St() { return this.GetExecutor(); }
+
+		QueryPlan SC() { return this.GetContext(); }
+
+		IDataContext SJ() { return this.GetConnection(); }
+
+		QueryParameterCollection Sy() { return this.GetParameters(); }
+
+		SqlTable Sp() { return this.GetTable(); }
+
+		IDataStatement SR() { return this.GetStatement(); }
+
+		ColumnMetaCache SM() { return this.GetConfig(); }
+
+		ExecSettings GetExecSettings() { return this.GetProvider(); }
+
+		QueryParameter GetParameter(string name) { return this.FindParameter(name); }
+
+		ConnectionTypeConverter GetConverter(bool bMasterGateway) { return this.GetFormatter(bMasterGateway); }
+
+		// The third argument of DataValue2 and LiteralValue (useMirorelTime), under the names its callers give it.
+		bool IsStrict() { return this.IsMirorelTimeEnabled(); }
+
+		bool GetValueFormat() { return this.IsMirorelTimeEnabled(); }
+
+		bool UseUtcDates() { return this.IsMirorelTimeEnabled(); }
+
+		/// <summary>The row limit with its option bits (FlagHelpers.HasOption2/8 read them), as the query was given it.</summary>
+		int GetFlags();
+
+		int GetQueryFlags() { return this.GetFlags(); }
+	}
+
+	internal partial class QueryContext
+	{
+		public int GetFlags() { return this.rowLimit; }
 	}
 
 	/// <summary>A cursor over the rows of a join (join, union and push-down readers): paging, rewinding and row collection.</summary>

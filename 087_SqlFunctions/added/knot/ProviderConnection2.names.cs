@@ -35,5 +35,64 @@ namespace SqlFunctions
 
 		/// <summary>Whether the connection may run an operation of the given CacheOperations flag.</summary>
 		public bool CL(uint operation) { return this.HasPermission(operation); }
-	}
+	
+		// More names that the commands, OAuth and metadata code call, each told by its arguments and result: a connection
+		// property set (a), an integer property with its default (yq) and an integer option (yE), a text option with its
+		// default (yo), the options as a list (Cf), the batch of a statement (Ca) and its bulk keywords (Cj), the column types'
+		// descriptor (GetDataTypeDescriptor), upper-case identifiers (lF, IsUpperCaseMetadata), the token store (m), the
+		// time-out in seconds (vo), an error logged at a level (yA), an operation allowed (IsOperationAllowed), the tables of a
+		// name (Ct).
+		public void a(string name, string value) { this.SetConnectionProperty(name, value); }
+
+		public int yq(string name, int defaultValue) { return this.GetIntOption(name, defaultValue); }
+
+		public int yE(EvdeFen.Sql.DbOptions option, int defaultValue) { return this.GetIntOptionFor(option, defaultValue); }
+
+		public string yo(EvdeFen.Sql.DbOptions option, string defaultValue) { return this.GetStringOption(option, defaultValue); }
+
+		public string[] Cf(EvdeFen.Sql.DbOptions option) { return this.GetOptionStringArray(option); }
+
+		public EvdeFen.Sql.IBatchOperationMgr Ca(EvdeFen.Sql.SqlStatement statement) { return this.CreateBatchOperation(statement); }
+
+		public string[] Cj(EvdeFen.Sql.SqlStatement statement) { return this.GetBulkOperationKeywords(statement); }
+
+		public DataTypeDescriptor GetDataTypeDescriptor() { return this.GetMetadataAdapter(); }
+
+		public bool lF() { return this.IsUpperCaseIdentifiers(); }
+
+		public bool IsUpperCaseMetadata() { return this.IsUpperCaseIdentifiers(); }
+
+		public IConfigStore m() { return this.GetTokenStore(); }
+
+		public int vo() { return this.GetTimeoutSeconds(); }
+
+		public void yA(System.Exception ex, int level) { this.LogException(ex, level); }
+
+		public bool IsOperationAllowed(uint operation) { return this.HasPermission(operation); }
+
+		public TableInfoCollection Ct(string catalog, string schema, string table) { return this.GetTableList(catalog, schema, table); }
+
+		/// <summary>Query passthrough: the statement goes to the source as it is, without variable binding or rewrites (and a
+		/// read-only source then takes any statement).</summary>
+		public bool vT() { return this.IsPassthroughEnabled(); }
+
+		public SourceDataTimeFormats xM() { return this.GetTimeFormats(); }
+
+		public string vh() { return this.GetLocation(); }
+
+		protected internal sealed partial class ConnectionSettings
+		{
+			// The cached column sizes under the names of ComputeColumnSizes, whose variables tell them.
+			public int? o { get { return this.DefaultColumnSize; } }
+			public int? p { get { return this.BooleanColumnSize; } }
+			public int? A { get { return this.DateTimeColumnSize; } }
+			public int? b { get { return this.DateColumnSize; } }
+			public int? diq { get { return this.TimeColumnSize; } }
+			public int? dip { get { return this.DefaultDecimalPrecision; } }
+			public int? D { get { return this.DefaultDecimalScale; } }
+			public int? l { get { return this.DefaultTimestampScale; } }
+			public int? N { get { return this.MaxPrecision; } }
+			public int? I { get { return this.MaxKeyColumnSize; } }
+		}
+}
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SqlFunctions
 {
-	internal class ComparerBackedMap<TKey, TValue> : FunctionTable<TKey, TValue>, IRowIndex<TKey, TValue> where TKey : RowKey
+	internal partial class ComparerBackedMap<TKey, TValue> : FunctionTable<TKey, TValue>, IRowIndex<TKey, TValue> where TKey : RowKey
 	{
 		public sealed class KeyComparer : IComparer<TKey>
 		{

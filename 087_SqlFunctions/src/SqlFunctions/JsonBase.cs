@@ -6,7 +6,7 @@ namespace SqlFunctions
 	///<summary>
 	/// Base class for JSON providers
 	///</summary>
-	internal class JsonBase : IJsonHandler, ITextWriter
+	internal partial class JsonBase : IJsonHandler, ITextWriter
 	{
 		/// <summary>Indicates that nested documents are written as XML.</summary>
 		public static string XmlFormatName = "xml";

@@ -2,7 +2,7 @@ using System;
 using EvdeFen.Sql;
 
 namespace SqlFunctions {
-internal class JsonExtractFunction:SqlFunctionBase, IJsonParserHandler, IJsonHandler {
+internal partial class JsonExtractFunction:SqlFunctionBase, IJsonParserHandler, IJsonHandler {
 private JsonNavigator navigator=null;
 private string path;
 private JsonNode3 root;

@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// callbacks, then walks that tree. The parse state lives in instance fields, so one instance
 	/// must not run two extractions at once.
 	/// </summary>
-	internal class JsonExtractFunction2 : FunctionBase, TableLoader, IJsonParserHandler, IJsonHandler
+	internal partial class JsonExtractFunction2 : FunctionBase, TableLoader, IJsonParserHandler, IJsonHandler
 	{
 		/// <summary>
 		/// Shared by all instances and keyed by the raw path text. Nothing here removes entries.

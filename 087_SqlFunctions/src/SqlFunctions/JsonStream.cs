@@ -8,7 +8,7 @@ namespace SqlFunctions
 	/// thrown on the next Write or FlushPending, because throwing from inside the parser would
 	/// leave it mid-token.
 	/// </summary>
-	internal class JsonStream : JsonStreamBase, ITextWriter, IJsonHandler
+	internal partial class JsonStream : JsonStreamBase, ITextWriter, IJsonHandler
 	{
 		public static int DefaultStartState = OutputNodeBuilder.MergeReplace;
 		public static int DefaultEndState = OutputNodeBuilder.MergeConcat;

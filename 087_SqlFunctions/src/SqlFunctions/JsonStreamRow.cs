@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// Reads tables laid out as a header row followed by data rows. Header values at ColumnRootPath
 	/// become the column names, and later rows write values by position into those columns.
 	/// </summary>
-	internal class JsonStreamRow : JsonStreamBase, ITextWriter, IJsonHandler
+	internal partial class JsonStreamRow : JsonStreamBase, ITextWriter, IJsonHandler
 	{
 		public static string ColumnNameKey = "columnname";
 		public static int RowStartState = 0;

@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	internal sealed class ExtraInfoFormatter
+	internal sealed partial class ExtraInfoFormatter
 	{
 		private JsonNavigator parser;
 		private TextBuilder builder;
@@ -75,7 +75,7 @@ namespace SqlFunctions
 			return b.GetNames();
 		}
 
-        internal sealed class TokenCollector : IJsonParserHandler, IJsonHandler {
+        internal sealed partial class TokenCollector : IJsonParserHandler, IJsonHandler {
             private System.Exception error;
             private TextBuilder valueBuffer;
             private string currentName;

@@ -277,7 +277,7 @@ namespace SqlFunctions
 				// The table name is passed to the source only when exact table filtering is
 				// supported or a pseudo table provider is configured. Otherwise every table in the
 				// schema is fetched and cached under a null table key.
-				bool exactFilter = ConfigHost.ConfigSource.GetConfigAsBoolean(DbOptions.SupportsMetadataTableExactFilter, defaultValue: false);
+				bool exactFilter = ConfigHost.ConfigSource.GetConfigAsBoolean(DbOptions.SupportsMetadataTableExactFilter, nullValue: false);
 				bool hasPseudoTables = ConfigHost.ConfigSource.GetConfigAsObject(DbOptions.PseudoTableProvider) != null;
 				if (exactFilter | hasPseudoTables)
 				{
@@ -1096,7 +1096,7 @@ namespace SqlFunctions
 				string text = catalog;
 				string text2 = schema;
 				string text3 = null;
-				bool flag = ConfigHost.ConfigSource.GetConfigAsBoolean(DbOptions.SupportsMetadataTableExactFilter, defaultValue: false);
+				bool flag = ConfigHost.ConfigSource.GetConfigAsBoolean(DbOptions.SupportsMetadataTableExactFilter, nullValue: false);
 				bool flag2 = ConfigHost.ConfigSource.GetConfigAsObject(DbOptions.PseudoTableProvider) != null;
 				if (flag || flag2)
 				{

@@ -100,7 +100,7 @@ namespace SqlFunctions {
 			innerStatement.SetColumns(cols);
 			// MIN sorts ascending and MAX descending so the first row holds the answer; the outer
 			// aggregate keeps empty-table results as NULL.
-			SqlOrderSpec order = new SqlOrderSpec(new SqlGeneralColumn((SqlTable)table.Clone(), colRef.GetColumnName()), isMin ? SortOrder.ASCENDING : SortOrder.DESCENDING, true, false);
+			SqlOrderSpec order = new SqlOrderSpec(new SqlGeneralColumn((SqlTable)table.Clone(), colRef.GetColumnName()), isMin ? SortOrder.Asc : SortOrder.Desc, true, false);
 			SqlCollection<SqlOrderSpec> orderList = new SqlCollection<SqlOrderSpec>();
 			orderList.Add(order);
 			innerStatement.SetOrderBy(orderList);

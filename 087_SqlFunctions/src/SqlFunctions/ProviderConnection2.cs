@@ -4707,7 +4707,7 @@ namespace SqlFunctions
         /// Settings read from the connection properties and cached. StoreProperty and
         /// LoadDynamicProperties clear the cache, and the next read loads it again.
         /// </summary>
-        protected internal sealed class ConnectionSettings {
+        protected internal sealed partial class ConnectionSettings {
             public int? DefaultColumnSize = null;
             public int? DefaultDecimalPrecision = null;
             public int? DefaultDecimalScale = null;

@@ -156,7 +156,7 @@ namespace SqlFunctions
 			return null;
 		}
 	}
-	internal class QueryContext:IQuerySettings
+	internal partial class QueryContext:IQuerySettings
 	{
 		public static void WriteLog(int severity, string message, ILogger logger)
 		{

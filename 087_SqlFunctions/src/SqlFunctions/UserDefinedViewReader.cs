@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// Reads a saved-views file into parallel lists of view names and query texts, walked with
 	/// MoveNext from a start of -1.
 	/// </summary>
-	sealed class UserDefinedViewReader : ViewReaderBase, IJsonHandler, ICharWriter
+	sealed partial class UserDefinedViewReader : ViewReaderBase, IJsonHandler, ICharWriter
 	{
 		int depth;
 		IJsonNavigator navigator;

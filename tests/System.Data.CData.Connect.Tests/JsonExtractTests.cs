@@ -1,0 +1,32 @@
+using SqlFunctions;
+using Xunit;
+
+namespace System.Data.CData.Connect.Tests;
+
+// JSON_EXTRACT (JsonExtractFunction2): the JSON reader's events build its tree, which the JSONPath walks.
+public class JsonExtractTests
+{
+    private static string Extract(string json, string path)
+    {
+        return new JsonExtractFunction2().Invoke(new[] { json, path });
+    }
+
+    [Fact]
+    public void Json_extract_donne_la_valeur_du_chemin()
+    {
+        const string json = "{\"a\":{\"b\":[1,2],\"n\":\"x\\\"y\"},\"c\":[{\"d\":3},{\"d\":4}]}";
+        Assert.Equal("x\"y", Extract(json, "$.a.n"));
+        Assert.Equal("1,2", Extract(json, "$.a.b"));
+        Assert.Equal("2", Extract(json, "$.a.b[1]"));
+        Assert.Equal("3,4", Extract(json, "$.c.d"));
+        Assert.Equal("{\"d\":4}", Extract(json, "$.c[last()]"));
+    }
+
+    [Fact]
+    public void Json_extract_sans_noeud_ou_sans_json()
+    {
+        Assert.Null(Extract("{\"a\":1}", "$.b"));
+        Assert.Null(new JsonExtractFunction2().Invoke(new string[] { null, "$.a" }));
+        Assert.Throws<ProviderException>(() => new JsonExtractFunction2().Invoke(new[] { "{}" }));
+    }
+}
