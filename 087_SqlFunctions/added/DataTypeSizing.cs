@@ -6,8 +6,10 @@ namespace SqlFunctions
     /// The sizes of a column of an engine type code (the System.Data.DbType value that ColumnInfo holds), written after
     /// its twin in the REST driver (090's OdbcProviderServices.GetTypeSizing with GetMaxLength, GetNormalizedSize and
     /// GetNormalizedScale): i gives {length, size, scale}, the column size, precision and scale that ColumnInfo takes.
-    /// Written: i, GetPrecision (the twin's GetNormalizedSize: the precision of a type from its length) and GetDefaultScale (the
-    /// twin's GetDefaultScale); the other members that callers name (w, v, k, Y, gp, ...) are not settled by them.
+    /// Written: i, GetPrecision (the twin's GetNormalizedSize: the precision of a type from its length; callers also name it
+    /// GetDisplaySize, w and G, where they give it a type and a size), GetDefaultScale (the twin's GetDefaultScale; GetScale, gS) and
+    /// GetColumnSize (gC: the display width of i's blank length); the other members that callers name (v, k, Y, gp, ...) are
+    /// not settled by them.
     /// </summary>
     internal static partial class DataTypeSizing
     {
@@ -44,6 +46,27 @@ namespace SqlFunctions
         {
             return NormalizedScale(dataType, -1);
         }
+
+        /// <summary>The column size of a type when none is given (its display width: 2000 for text), the first size that
+        /// the computed columns, the aggregates and CAST take (gC).</summary>
+        public static int GetColumnSize(int dataType)
+        {
+            return MaxLength(dataType, -1, -1);
+        }
+
+        public static int gC(int dataType) { return GetColumnSize(dataType); }
+
+        public static int GetScale(int dataType) { return GetDefaultScale(dataType); }
+
+        public static int gS(int dataType) { return GetDefaultScale(dataType); }
+
+        /// <summary>The precision that a column of the type and size gets (the metadata readers' ColumnInfo take it after the
+        /// size: GetDisplaySize, w; the aggregates: G).</summary>
+        public static int GetDisplaySize(int dataType, int columnSize) { return GetPrecision(dataType, columnSize); }
+
+        public static int w(int dataType, int columnSize) { return GetPrecision(dataType, columnSize); }
+
+        public static int G(int dataType, int columnSize) { return GetPrecision(dataType, columnSize); }
 
         // The display width: a length in the type's range is kept, else its fixed width (time and datetime add the
         // fraction digits and their point).

@@ -325,8 +325,6 @@ namespace SqlFunctions
 			this.Parse();
 		}
 
-		public void e(bool build) { this.SetBuildDom(build); }
-
 		public bool d(string path) { return this.HasPath(path); }
 
 		public bool H(string path) { return this.HasPath(path); }
@@ -371,6 +369,8 @@ namespace SqlFunctions
 		private bool firing;
 
 		public int GetTokenType() { return this.tokenType; }
+
+		public void e(bool build) { this.SetBuildDom(build); }
 
 		public int GetStackSize() { return this.stack.Count; }
 

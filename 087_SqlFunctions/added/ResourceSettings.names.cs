@@ -10,7 +10,8 @@ namespace SqlFunctions
 	/// the script named in the log and the _rsbfile parameter is ResourceName (N); the items given out are kept read-only,
 	/// so a pushed or kept item is a copy (u, IsReadOnly); the input of a script is cut down to the attributes that
 	/// its info validated (c, IsValidated, on by default). The members that no field of the clone list matches are fields
-	/// of their own, as in 090: the auth token that the calls run as (dzk), the TLS protocols of the calls (y, -1 the
+	/// of their own, as in 090, but the auth token that the calls run as (dzk), which the restrict keyword reads as the clone's
+	/// Description: the TLS protocols of the calls (y, -1 the
 	/// default), the folder searched first for an imported library (dzj), the output format and its options that the
 	/// context item sets (OutputFormat, read as dzc in info mode: iqy or wsdl; OutputFormatOptions), the application's
 	/// name, serial number, root and binary folders that the about and connection items give (set by a host: none here).
@@ -35,7 +36,7 @@ namespace SqlFunctions
 
 		internal bool c { get { return this.IsValidated; } set { this.IsValidated = value; } }
 
-		internal string dzk;
+		internal string dzk { get { return this.Description; } set { this.Description = value; } }
 
 		internal int y = -1;
 

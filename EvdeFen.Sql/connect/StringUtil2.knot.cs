@@ -211,5 +211,52 @@ namespace SqlFunctions
 			}
 			return OperatingSystem.IsMacOS() ? "Mac" : "Linux";
 		}
-	}
+	
+		/// <summary>A JSON string token's value: its quotes taken off when asked (and when it has them) and its escapes decoded;
+		/// the JSON readers give a string value so unless they keep raw values.</summary>
+		public static string cX(string token, bool unquote)
+		{
+			if (token != null && unquote && token.Length >= 2 && token[0] == '"' && token[token.Length - 1] == '"')
+			{
+				token = token.Substring(1, token.Length - 2);
+			}
+			return oh(token);
+		}
+
+		public static string Unescape(string token, bool unquote) { return cX(token, unquote); }
+
+		/// <summary>Whether two names (paths) are the same, in any case when asked.</summary>
+		public static bool os(string a, string b, bool ignoreCase) { return string.Equals(a, b, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal); }
+
+		public static string EscapeJson(string text, bool asciiOnly) { return ce(text, asciiOnly); }
+
+		/// <summary>The texts joined by the separator, empty ones left out when asked (Join's order of arguments).</summary>
+		public static string oa(string separator, string[] values, bool skipEmpty) { return Join(separator, values, skipEmpty); }
+
+		/// <summary>Whether a path is absolute (a relative log file or library is taken from the working folder).</summary>
+		public static bool gA(string path) { return !string.IsNullOrEmpty(path) && Path.IsPathRooted(path); }
+
+		/// <summary>The file name of a path ("" for a folder entry "dir/").</summary>
+		public static string gh(string path) { return path == null ? null : Path.GetFileName(path.Replace('\\', '/')); }
+
+		public static string v(string path) { return gh(path); }
+
+		/// <summary>The text without its padding (Firebird's system tables give their names in space-padded CHAR columns).</summary>
+		public static string oe(string text) { return text == null ? null : text.Trim(); }
+
+		/// <summary>The text without its leading blanks (LTRIM).</summary>
+		public static string oD(string text) { return text == null ? null : text.TrimStart(); }
+
+		/// <summary>Waits on the lock's monitor (the caller holds the lock) for the time given, in milliseconds.</summary>
+		public static bool Wait(object monitor, int milliseconds, bool exitContext) { return System.Threading.Monitor.Wait(monitor, milliseconds, exitContext); }
+
+		/// <summary>Whether the name is one of the names, in any case (a user among the users a script allows).</summary>
+		public static bool cD(string name, string[] names) { return names != null && ContainsIgnoreCase(names, name); }
+
+		/// <summary>The texts as a list.</summary>
+		public static ItemList<string> oz(string[] values) { return values == null ? null : new ItemList<string>(values); }
+
+		/// <summary>A value as text (null for none).</summary>
+		public static string gl(object value) { return value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture); }
+}
 }

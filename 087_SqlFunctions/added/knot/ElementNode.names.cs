@@ -26,6 +26,10 @@ namespace SqlFunctions
 		public int v() { return this.GetChildCount(); }
 		public string u() { return this.GetPath(); }
 		public string n() { return this.GetRawName(); }
+
+		/// <summary>The name as written, with its prefix (the keyword factory checks its scheme, "mirorel:", and names it in its
+		/// error; the feed parser splits it at the colon).</summary>
+		public string T() { return this.GetRawName(); }
 		public ElementNode GetChild(int index) { return this.GetChildAt(index); }
 		public void AddChild(ElementNode child) { this.AppendChild(child); }
 

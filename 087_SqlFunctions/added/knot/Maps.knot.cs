@@ -8,6 +8,9 @@ namespace SqlFunctions
 
 		/// <summary>The names' order that the subclasses' CompareItems sort by (CompareNames).</summary>
 		protected internal int r(string first, string second) { return this.CompareNames(first, second); }
+
+		/// <summary>Whether the list is empty (a statement builds its select list only from a list that is not).</summary>
+		public bool r() { return this.GetCount() == 0; }
 	}
 
 	internal partial class ComparerBackedMap<TKey, TValue>

@@ -82,7 +82,7 @@ namespace SqlFunctions
 				{
 					while (it.MoveNext())
 					{
-						string val = it.get_Current();
+						string val = it.Current;
 						string path = JsonStreamBase.NormalizePath(val, LowerCaseNames);
 						// The check is "> 0", not ">= 0", so a path that begins with the marker
 						// stays an element path. Normalized paths begin with "/json", so this case

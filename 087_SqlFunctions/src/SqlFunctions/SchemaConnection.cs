@@ -1046,7 +1046,7 @@ namespace SqlFunctions {
 			SynchronizedHashtable parametersOp = new SynchronizedHashtable();
 			parametersOp.Put("table", alterTable.GetTableName());
 			parametersOp.Put("query", sqlParser.GetOriginal());
-			AlterTableAction alterTableAction = alterTable.GetAlterTableAction();
+			AlterTableAction alterTableAction = (AlterTableAction)alterTable.GetAlterTableAction();
 			// Any alter option not listed here leaves "alteroption" unset.
 			switch (alterTableAction.GetAlterOption()) {
 			case SqlAlterOptions.ADD_COLUMN:
