@@ -15,6 +15,7 @@ namespace SqlFunctions
 		public static int Y { get { return NodeKind.ValueNull; } }
 
 		public string X() { return this.GetName(); }
+		public void Bg(string name) { this.SetName(name); }
 		public int k() { return this.GetNodeType(); }
 		public void BB(int type) { this.SetNodeType(type); }
 		public string H() { return this.GetValue(); }
@@ -28,5 +29,16 @@ namespace SqlFunctions
 		public TNode e() { return this.GetParent(); }
 		public void BU(TNode parent) { this.SetParent(parent); }
 		public void Bo(char quote) { this.SetQuoteChar(quote); }
+	}
+}
+
+namespace SqlFunctions
+{
+	partial class JsonNode3
+	{
+		/// <summary>The placeholder name of an empty key (EmptyName), under the names of the JSON readers and the XML writer.</summary>
+		public static string G { get { return EmptyName; } }
+
+		public static string DefaultName { get { return EmptyName; } }
 	}
 }

@@ -258,5 +258,13 @@ namespace SqlFunctions
 
 		/// <summary>A value as text (null for none).</summary>
 		public static string gl(object value) { return value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture); }
+
+		/// <summary>The keys of a table read one by one (GetKeyEnumerator's other names: the alias keyword's aliases, the batch
+		/// operations by statement type, the markup parser's name table).</summary>
+		public static ItemEnumerator QY<K, V>(TypedHashtable<K, V> table) { return GetKeyEnumerator(table); }
+
+		public static ItemEnumerator QT<K, V>(TypedHashtable<K, V> table) { return GetKeyEnumerator(table); }
+
+		public static ItemEnumerator QI(System.Collections.Hashtable table) { return new CollectionReader(table.Keys); }
 }
 }

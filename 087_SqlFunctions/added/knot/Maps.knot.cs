@@ -19,3 +19,60 @@ namespace SqlFunctions
 		protected TValue Lookup(TKey key) { return base.GetValue(key); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the commands and the failover controller call on an engine connection (IDataContext): the
+	/// metadata log line ("[id|Q-Id]\t[MDUL|SbMDUL] message", ProviderConnection2.WriteMetaLog's form, written through the
+	/// interface's LogMessage; WriteLog is its other name), an error logged by the engine connection behind it
+	/// (GetEngineMode), the source's date and time formats (xM) and an option's value (pN).</summary>
+	internal static class DataContextNames
+	{
+		public static void WriteMetaLog(this IDataContext context, string message, int level) { context.LogMessage(message, level, "MDUL", "SbMDUL"); }
+
+		public static void WriteLog(this IDataContext context, string message, int level) { context.WriteMetaLog(message, level); }
+
+		public static void LogException(this IDataContext context, System.Exception exception, int level)
+		{
+			ProviderConnection2 engine = context.GetEngineMode();
+			if (engine != null)
+			{
+				engine.LogException(exception, level);
+			}
+		}
+
+		public static EvdeFen.Sql.SourceDataTimeFormats xM(this IDataContext context) { return context.GetTimeFormats(); }
+
+		public static object pN(this IDataContext context, EvdeFen.Sql.DbOptions option) { return context.GetOption(option); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>ColumnNode's names in the conditions and the distinct operator: its column name (CD: "*" for all), its table
+	/// (CK: whose alias the column equivalences compare), the expression it stands for (CF: the criteria's literal or column
+	/// expression, the left side of a WHERE term) and its order against another value (K, CompareValue, which both
+	/// implementers hold).</summary>
+	internal partial interface ColumnNode
+	{
+		int CompareValue(IComparableValue other, IQuerySettings settings);
+
+		string CD() { return this.GetColumnName(); }
+
+		EvdeFen.Sql.SqlTable CK() { return this.GetTable2(); }
+
+		EvdeFen.Sql.SqlExpression CF() { return this.GetOriginalExpression(); }
+
+		int K(ColumnNode other, IQuerySettings settings) { return this.CompareValue((IComparableValue)other, settings); }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal partial class ConnectionSettings
+	{
+		/// <summary>Query passthrough (the statement's own preparation, its table-valued-function route and the asterisk
+		/// expansion are skipped when it is on).</summary>
+		public bool qx() { return this.QueryPassthrough(); }
+	}
+}

@@ -14,7 +14,7 @@ namespace SqlFunctions
 	/// i-th). The events that an owner given to the constructor receives while a text is read (XmlStreamProcessor,
 	/// NavigatorBase, EvdeFen.Connect.2.cs) are not written yet.
 	/// </summary>
-	internal class XmlNavigator
+	internal partial class XmlNavigator
 	{
 		private readonly object owner;
 		private readonly Dictionary<string, string> settings = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
@@ -184,5 +184,74 @@ namespace SqlFunctions
 		public string f(int index) { return Elements(this.current)[index].LocalName; }
 
 		public string ta(int index) { return OwnText(Elements(this.current)[index]); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// The names that NavigatorBase (the HTTP response reader) and ResponseParser give the XML reader: the input set (SetInput)
+	/// and read (Parse), forgotten with the settings (Reset), the current path read and set (GetXPath, SetXPath), a path tried
+	/// (TrySetXPath: moves there when it exists) or tested without moving (Matches, ts), the current element's name as written
+	/// (GetElement), its own text (GetText), its number of child elements (GetChildCount), its markup (GetSubTree) and an
+	/// attribute's value by name (tQ: "" when it has none). The reader always keeps its tree: SetBuildDom only records the wish.
+	/// </summary>
+	internal partial class XmlNavigator : System.IDisposable
+	{
+		private string input;
+		private bool buildDom = true;
+
+		public void SetInput(string text) { this.input = text; }
+
+		public void Parse() { this.tG(this.input ?? ""); }
+
+		public void Reset()
+		{
+			this.settings.Clear();
+			this.input = null;
+			this.document = null;
+			this.current = null;
+			this.currentPath = "/";
+		}
+
+		public void SetBuildDom(bool build) { this.buildDom = build; }
+
+		public string GetXPath() { return this.Y(); }
+
+		public void SetXPath(string path) { this.tv(path); }
+
+		public bool Matches(string path) { return this.document != null && Resolve(this.document, path) != null; }
+
+		public bool ts(string path) { return this.Matches(path); }
+
+		public bool TrySetXPath(string path)
+		{
+			if (!this.Matches(path))
+			{
+				return false;
+			}
+			this.tv(path);
+			return true;
+		}
+
+		public string GetElement() { return this.current is XmlElement ? this.current.Name : ""; }
+
+		public string GetText() { return this.c(); }
+
+		public int GetChildCount() { return this.P(); }
+
+		public string GetSubTree() { return this.current == null ? "" : this.current.OuterXml; }
+
+		public string tQ(string name)
+		{
+			XmlElement element = this.current as XmlElement;
+			return element == null ? "" : element.GetAttribute(name);
+		}
+
+		public void Dispose()
+		{
+			this.document = null;
+			this.current = null;
+		}
 	}
 }

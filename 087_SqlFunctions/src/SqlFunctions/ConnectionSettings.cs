@@ -7,7 +7,7 @@ namespace SqlFunctions
     /// Reads each setting once on first use and keeps it. Values that cannot be parsed fall back to
     /// defaults.
     /// </summary>
-    internal class ConnectionSettings
+    internal partial class ConnectionSettings
     {
         private IDataContext context;
 

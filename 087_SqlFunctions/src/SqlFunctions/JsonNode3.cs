@@ -4,7 +4,7 @@ namespace SqlFunctions {
 	/// Concrete node for JsonNodeKind; it supplies the deep copy the base constructor uses when it
 	/// is given a child list.
 	/// </summary>
-	class JsonNode3 : JsonNodeKind<JsonNode3> {
+	partial class JsonNode3 : JsonNodeKind<JsonNode3> {
 		
 		public JsonNode3()
 			: this(NodeValue, null, null, ValueRaw)
