@@ -432,8 +432,12 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>The rows that a join produced (JoinCursor, its only implementer: GetResultRows; callers say GetRows).</summary>
 	internal interface IJoinResult
 	{
+		ItemList<IRow> GetResultRows();
+
+		ItemList<IRow> GetRows() { return this.GetResultRows(); }
 	}
 
 	/// <summary>The events of the JSON reader (IJsonNavigator) while it reads a text, in document order: the document's start

@@ -13,6 +13,57 @@ namespace SqlFunctions
 			return d(text, pattern);
 		}
 
+		/// <summary>The same match for a pattern that escapes its own characters with a backslash (StringUtil2.gc turns a SQL LIKE
+		/// pattern into one: its '*', '?', '[' and '\\' taken literally): a backslash makes the next character match itself.</summary>
+		public static bool H(string text, string pattern)
+		{
+			if (text == null || pattern == null)
+			{
+				return false;
+			}
+			return Match(text, 0, pattern, 0);
+		}
+
+		private static bool Match(string text, int t, string pattern, int p)
+		{
+			while (p < pattern.Length)
+			{
+				char c = pattern[p];
+				if (c == '*')
+				{
+					for (int k = t; k <= text.Length; k++)
+					{
+						if (Match(text, k, pattern, p + 1))
+						{
+							return true;
+						}
+					}
+					return false;
+				}
+				if (c == '\\' && p + 1 < pattern.Length)
+				{
+					c = pattern[++p];
+				}
+				else if (c == '?')
+				{
+					if (t >= text.Length)
+					{
+						return false;
+					}
+					t++;
+					p++;
+					continue;
+				}
+				if (t >= text.Length || text[t] != c)
+				{
+					return false;
+				}
+				t++;
+				p++;
+			}
+			return t == text.Length;
+		}
+
 		public static bool d(string text, string pattern)
 		{
 			if (text == null || pattern == null)

@@ -12,7 +12,7 @@ namespace SqlFunctions
 	/// its decoding (gz: "ensure URI-encoded names" of request values and output columns; gf: the values of a token answer
 	/// "access_token=..."), the scheme of a location (Qe: "file", "http"), a location as a full path (QB; gQ the folder a
 	/// location names, QD a path taken from the application's folder when relative), a folder made (m) and tested (go), a
-	/// SQL LIKE pattern as the glob that GlobMatcher reads (gc: % any run, _ one character), a leading character taken off
+	/// SQL LIKE pattern as the glob that GlobMatcher.H reads (gc: % any run, _ one character, the glob's own characters escaped), a leading character taken off
 	/// (Se: "@id" and "id" look up the same procedure parameter), an integer text (gP, IsInteger), the readable helpers
 	/// whose names say their work (SameText, ParseLong, NullToEmpty, DefaultIfNull, TrimChar, ToFloat, ToShort, ToLowerKey,
 	/// FormatOne, FormatMessage, RemoveDuplicates, Base64UrlEncode(String), UrlEncode, Now, AddSeconds, Compare, GetOSName).
@@ -266,5 +266,37 @@ namespace SqlFunctions
 		public static ItemEnumerator QT<K, V>(TypedHashtable<K, V> table) { return GetKeyEnumerator(table); }
 
 		public static ItemEnumerator QI(System.Collections.Hashtable table) { return new CollectionReader(table.Keys); }
+
+		/// <summary>Waits on the lock's monitor (the lock file's retry), as Wait.</summary>
+		public static bool G(object monitor, int milliseconds, bool exitContext) { return Wait(monitor, milliseconds, exitContext); }
+
+		/// <summary>Whether the rest of a text from an offset equals the rest of another from its offset, in any case (a parameter
+		/// name with or without its marker against a procedure parameter's name).</summary>
+		public static bool e(string text, int offset, string other, int otherOffset)
+		{
+			if (text == null || other == null || offset > text.Length || otherOffset > other.Length)
+			{
+				return false;
+			}
+			return string.Compare(text, offset, other, otherOffset, System.Math.Max(text.Length - offset, other.Length - otherOffset), StringComparison.OrdinalIgnoreCase) == 0;
+		}
+
+		public static bool EqualsFrom(string text, int offset, string other, int otherOffset) { return e(text, offset, other, otherOffset); }
+
+		/// <summary>The text of a file in the named encoding.</summary>
+		public static string u(string path, string encoding) { return File.ReadAllText(path, Encoding.GetEncoding(encoding)); }
+
+		/// <summary>Writes a text to a file, after what it holds when asked (the recorded HTTP exchanges of a test file).</summary>
+		public static void u(string text, string path, bool append)
+		{
+			if (append)
+			{
+				File.AppendAllText(path, text);
+			}
+			else
+			{
+				File.WriteAllText(path, text);
+			}
+		}
 }
 }

@@ -76,3 +76,45 @@ namespace SqlFunctions
 		public bool qx() { return this.QueryPassthrough(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal partial class XmlStreamCore
+	{
+		public sealed partial class ElementStack
+		{
+			/// <summary>The names that the XML stream writer (SqlFunctions.8) gives the repeat stack where XmlStreamAggregate
+			/// calls CountAt(Depth() - 2) and CurrentCount(): BV the count at a depth, e the depth, Y the current count.</summary>
+			public int BV(int depth) { return this.CountAt(depth); }
+
+			public int e() { return this.Depth(); }
+
+			public int Y() { return this.CurrentCount(); }
+		}
+	}
+}
+
+namespace SqlFunctions
+{
+	internal partial class RowSet
+	{
+		/// <summary>The set's own names for its table: a key put with its value (the shared marker), its number of keys.</summary>
+		public void Insert(IComparableValue key, object value) { this.AddOrReplace(key, value); }
+
+		public int GetSize() { return this.Count; }
+	}
+
+	internal partial class TableInfoCollection
+	{
+		/// <summary>The tables as a list (the loaded tables are then read one by one).</summary>
+		public ItemList<EvdeFen.Sql.TableInfo> f() { return this.GetItemList(); }
+	}
+}
+
+namespace SqlFunctions
+{
+	partial class StringUtil
+	{
+		public static bool e(string text, int offset, string other, int otherOffset) { return StringUtil2.e(text, offset, other, otherOffset); }
+	}
+}

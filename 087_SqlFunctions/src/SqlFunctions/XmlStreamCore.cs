@@ -5,7 +5,7 @@ namespace SqlFunctions {
     /// Base state shared by the XML stream processors: the deferred error, path normalising, and
     /// copying of mapping tables.
     /// </summary>
-    internal class XmlStreamCore {
+    internal partial class XmlStreamCore {
         protected internal string xmlText;
         public System.Exception PendingException;
         public void ThrowIfError() {
@@ -113,7 +113,7 @@ namespace SqlFunctions {
         /// removes the seen-name lists one level deeper, so the counts start again for each new
         /// parent.
         /// </summary>
-        public sealed class ElementStack {
+        public sealed partial class ElementStack {
             private string[] names = new string[16];
             private int[] counts = new int[16];
             private ParentList[] seenNames = new ParentList[16];
