@@ -15,5 +15,7 @@ namespace SqlFunctions
 
 		/// <summary>The details attached to the exception (a script's error item keeps them as "_details"), null when none.</summary>
 		public static string Q(this ProviderException e) { return e.Data["Details"] as string; }
+
+		public static void SetDetails(this ProviderException e, string details) { e.G(details); }
 	}
 }

@@ -118,3 +118,19 @@ namespace SqlFunctions
 		public static bool e(string text, int offset, string other, int otherOffset) { return StringUtil2.e(text, offset, other, otherOffset); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The join plan's own names for its table of OR groups by column reference: a group put (Jy) and read (hM,
+	/// GetGroups), the number of columns (GetGroupCount).</summary>
+	internal partial class JoinPlan
+	{
+		public void Jy(ColumnReference column, OrGroup group) { this.AddOrReplace(column, group); }
+
+		public OrGroup hM(ColumnReference column) { return this.GetValue(column); }
+
+		public OrGroup GetGroups(ColumnReference column) { return this.GetValue(column); }
+
+		public int GetGroupCount() { return this.Count; }
+	}
+}

@@ -222,6 +222,10 @@ namespace SqlFunctions
 
 		public static bool c(this ExceptionHandler handler) { return handler.IsCaught(); }
 
+		public static void SetException(this ExceptionHandler handler, ProviderException error) { handler.SetPendingError(error); }
+
+		public static bool IsHandled(this ExceptionHandler handler) { return handler.IsCaught(); }
+
 		public static void EmitCode(this ExceptionHandler handler, CodeBuilder builder) { handler.Emit(builder); }
 	}
 }

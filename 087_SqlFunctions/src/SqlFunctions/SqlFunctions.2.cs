@@ -904,7 +904,7 @@ namespace SqlFunctions {
 		return plan;
 	}
 	}
-	internal class JoinPlan : FunctionTable<ColumnReference, OrGroup> {
+	internal partial class JoinPlan : FunctionTable<ColumnReference, OrGroup> {
 	private IQuerySettings settings;
 	public JoinPlan(ColumnReference column, OrGroup group, IQuerySettings settings) : base((IComparer<ColumnReference>)settings.St()) {
 		Jy(column, group);
