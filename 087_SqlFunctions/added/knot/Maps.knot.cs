@@ -116,6 +116,8 @@ namespace SqlFunctions
 	partial class StringUtil
 	{
 		public static bool e(string text, int offset, string other, int otherOffset) { return StringUtil2.e(text, offset, other, otherOffset); }
+
+		public static string gl(object value) { return StringUtil2.gl(value); }
 	}
 }
 

@@ -76,7 +76,7 @@ namespace SqlFunctions
 		/// read-only source then takes any statement).</summary>
 		public bool vT() { return this.IsPassthroughEnabled(); }
 
-		public SourceDataTimeFormats xM() { return this.GetTimeFormats(); }
+		public EvdeFen.Sql.SourceDataTimeFormats xM() { return this.GetTimeFormats(); }
 
 		public string vh() { return this.GetLocation(); }
 
