@@ -298,5 +298,25 @@ namespace SqlFunctions
 				File.WriteAllText(path, text);
 			}
 		}
+
+		/// <summary>The stack trace of an error for a log line ("" for none).</summary>
+		public static string GetStackTrace(Exception ex) { return ex == null ? "" : ex.StackTrace ?? ""; }
+
+		/// <summary>A text split on a separator, each part trimmed when asked (a comma-separated list, an attribute name and its
+		/// index after '#'), as SQ does for commas.</summary>
+		public static string[] SplitByString(string text, bool trim, string separator)
+		{
+			string[] parts = (text ?? "").Split(new string[] { separator }, StringSplitOptions.None);
+			if (trim)
+			{
+				for (int i = 0; i < parts.Length; i++)
+				{
+					parts[i] = parts[i].Trim();
+				}
+			}
+			return parts;
+		}
+
+		public static string[] SplitBy(string text, bool trim, char separator) { return SplitByString(text, trim, separator.ToString()); }
 }
 }

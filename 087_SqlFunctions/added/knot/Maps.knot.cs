@@ -136,3 +136,12 @@ namespace SqlFunctions
 		public int GetGroupCount() { return this.Count; }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal partial class ColumnInfoCollection
+	{
+		/// <summary>Whether the list holds a column of that name (of any table), as GetColumnByName reads it after.</summary>
+		public bool HasColumn(string column) { return this.GetColumnByName(column) != null; }
+	}
+}

@@ -6,7 +6,7 @@ namespace SqlFunctions
     /// Column metadata list with lookup by index and by name, qualified lookup, filtering and
     /// ordering by catalog, schema, table and column.
     /// </summary>
-    internal class ColumnInfoCollection : ComparableList<EvdeFen.Sql.ColumnInfo>
+    internal partial class ColumnInfoCollection : ComparableList<EvdeFen.Sql.ColumnInfo>
     {
     public ColumnInfoCollection(EvdeFen.Sql.ColumnInfo[] columns)
       : base(columns)
