@@ -11,14 +11,6 @@ namespace SqlFunctions
 		And
 	}
 
-	/// <summary>How the type converter reads dates of the source: as before, as the source writes them, or as local time.</summary>
-	internal enum DateHandling
-	{
-		Legacy,
-		Source,
-		Local
-	}
-
 	/// <summary>The outcome of looking a name or value up in a plan or list.</summary>
 	internal enum ComparisonResult
 	{

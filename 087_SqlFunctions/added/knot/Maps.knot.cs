@@ -145,3 +145,21 @@ namespace SqlFunctions
 		public bool HasColumn(string column) { return this.GetColumnByName(column) != null; }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal partial class ConnectionTypeConverter
+	{
+		/// <summary>How the type converter reads dates of the source: as before, as the source writes them, or as local time.
+		/// ProviderConnection names the first two mX (its server rules, set up as CreateLegacy sets a converter up: no preferred
+		/// formats) and Cp (its naming rules, set up as CreateFromOptions does).</summary>
+		internal enum DateHandling
+		{
+			Legacy,
+			Source,
+			Local,
+			mX = Legacy,
+			Cp = Source
+		}
+	}
+}

@@ -216,12 +216,37 @@ namespace SqlFunctions
 		public NativeRequest(object owner, object listener) { }
 	}
 
-	internal class BulkCopier
+	/// <summary>A bulk copy into a table of the cache database, as the bulk and temp-table strategies use it when the data
+	/// access gives one (CreateCacheResult): its target table (C; b its name in the log line), its column mappings (m), the
+	/// transaction it joins (n) and the rows written (B). No data access of the snapshot gives one (the base and SQL Server
+	/// give null, and the strategies then insert row by row), so it stands here as the contract they call.</summary>
+	internal abstract class BulkCopier
 	{
+		public abstract void C(EvdeFen.Sql.SqlTable table);
+
+		public abstract string b();
+
+		public abstract void m(EvdeFen.Sql.ColumnInfo[] columns);
+
+		public abstract void n(System.Data.Common.DbTransaction transaction);
+
+		public abstract void B(System.Data.DataTable rows);
 	}
 
+	/// <summary>Which metadata the metadata cache keeps (MetadataTableCache.GetCacheConfig, from the connection's cache
+	/// options by CacheMetadataKind): catalogs W and schemas l (one switch), tables t and q (one switch; GetTables reads t),
+	/// columns S, procedures U, procedure parameters m, indexes d, foreign keys j.</summary>
 	internal class yVI
 	{
+		public bool W;
+		public bool l;
+		public bool q;
+		public bool t;
+		public bool S;
+		public bool U;
+		public bool m;
+		public bool d;
+		public bool j;
 	}
 
 	/// <summary>The version of the cache or replication database server (major.minor); D is the callers' name for Major.</summary>
