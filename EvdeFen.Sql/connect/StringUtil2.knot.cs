@@ -236,10 +236,20 @@ namespace SqlFunctions
 		/// <summary>Whether a path is absolute (a relative log file or library is taken from the working folder).</summary>
 		public static bool gA(string path) { return !string.IsNullOrEmpty(path) && Path.IsPathRooted(path); }
 
-		/// <summary>The file name of a path ("" for a folder entry "dir/").</summary>
-		public static string gh(string path) { return path == null ? null : Path.GetFileName(path.Replace('\\', '/')); }
+		/// <summary>The folder part of an archive entry's path ("" for an entry at the root; "META-INF" for
+		/// "META-INF/MANIFEST.MF"), as the profile reader tells its root scripts from its signature files.</summary>
+		public static string gh(string path)
+		{
+			if (path == null)
+			{
+				return null;
+			}
+			int slash = Math.Max(path.LastIndexOf('/'), path.LastIndexOf('\\'));
+			return slash < 0 ? "" : path.Substring(0, slash);
+		}
 
-		public static string v(string path) { return gh(path); }
+		/// <summary>The file name of a path (a profile's file name, whose extension the caller takes off).</summary>
+		public static string v(string path) { return path == null ? null : Path.GetFileName(path.Replace('\\', '/')); }
 
 		/// <summary>The text without its padding (Firebird's system tables give their names in space-padded CHAR columns).</summary>
 		public static string oe(string text) { return text == null ? null : text.Trim(); }
