@@ -29,4 +29,11 @@ public class JsonExtractTests
         Assert.Null(new JsonExtractFunction2().Invoke(new string[] { null, "$.a" }));
         Assert.Throws<ProviderException>(() => new JsonExtractFunction2().Invoke(new[] { "{}" }));
     }
+
+    [Fact]
+    public void Json_extract_refuse_un_texte_qui_n_est_pas_du_json_et_ignore_un_index_invalide()
+    {
+        Assert.Throws<CngException>(() => Extract("{\"a\":", "$.a"));
+        Assert.Null(Extract("{\"a\":[1,2]}", "$.a[5]"));
+    }
 }
