@@ -328,5 +328,19 @@ namespace SqlFunctions
 		}
 
 		public static string[] SplitBy(string text, bool trim, char separator) { return SplitByString(text, trim, separator.ToString()); }
+
+		public static string TrimText(string text) { return text == null ? null : text.Trim(); }
+
+		public static string GetFileName(string path) { return path == null ? null : Path.GetFileName(path); }
+
+		/// <summary>The files of a folder that match a wildcard pattern (the log's backups), none when the folder is missing.</summary>
+		public static string[] ListFiles(string folder, string pattern)
+		{
+			if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder))
+			{
+				return null;
+			}
+			return Directory.GetFiles(folder, pattern);
+		}
 }
 }
