@@ -129,24 +129,6 @@ namespace SqlFunctions
 
 	/// <summary>The description of a script's operation (its info element): name, description, operation name, methods,
 	/// properties, other attributes, inputs and outputs.</summary>
-	internal class CommandResult
-	{
-		public string Name;
-		public string Description;
-		public string OperationName;
-		public string Methods;
-		public string Properties;
-		public SynchronizedHashtable OtherAttributes;
-		public ObjectList Inputs = new ObjectList();
-		public ObjectList Outputs = new ObjectList();
-
-		/// <summary>The info of the script name, read from source (a script file or the kind of built-in script).</summary>
-		public CommandResult(string name, string source)
-		{
-			this.Name = name;
-		}
-	}
-
 	internal class RequestExecutor
 	{
 		public RequestExecutor(object client) { }
