@@ -163,3 +163,24 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The cache connection's options (its ProviderOptions, ConfigureSettings: the key connection properties, the
+	/// allowed operations, whether it is a store of its own) and connection properties under the names of the cache status
+	/// code.</summary>
+	internal partial interface CacheConnection
+	{
+		SynchronizedHashtable GetConnectionProperties();
+
+		ProviderOptions GetOptions() { return this.ConfigureSettings(); }
+
+		SynchronizedHashtable GetProperties() { return this.GetConnectionProperties(); }
+	}
+
+	internal sealed partial class ProviderOptions
+	{
+		/// <summary>Whether the back end keeps transactions (the metadata storage refuses one that does not).</summary>
+		public bool SupportsTransaction { get { return this.UseTransactions; } }
+	}
+}

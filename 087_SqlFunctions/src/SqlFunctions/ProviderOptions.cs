@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	internal sealed class ProviderOptions
+	internal sealed partial class ProviderOptions
 	{
 		public static int ModeDefault = 0;
 
