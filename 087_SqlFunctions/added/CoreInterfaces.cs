@@ -483,8 +483,59 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>The events of the markup parser (MarkupParser2, whose OnCharacters, OnNamespaceDeclaration, ... wrappers name
+	/// them and call them by their short names): text, a whitespace block, namespace declarations and their end, an entity
+	/// reference (the sink may replace its value), start and end tags, the XML declaration, comments, other declarations
+	/// (&lt;!EVDEFEN ...&gt;), the document type and errors. ScriptRunner and FeedParser map them to their own handlers.</summary>
 	internal interface IMarkupEventSink
 	{
+		void Characters(string text);
+
+		void NamespaceDeclaration(string prefix, string uri);
+
+		void NamespaceEnd(string uri);
+
+		void TextNode(string text);
+
+		void EntityReference(string name, string[] value);
+
+		void StartTag(string namespaceUri, string localName, string rawName, bool isEmpty);
+
+		void EndTag(string namespaceUri, string localName, string rawName, bool isEmpty);
+
+		void XmlDeclaration(string text);
+
+		void Comment(string text);
+
+		void Declaration(string name, string text);
+
+		void DocType(string text);
+
+		void Error(int code, string message);
+
+		void Wp(string text) { this.Characters(text); }
+
+		void xl(string prefix, string uri) { this.NamespaceDeclaration(prefix, uri); }
+
+		void Wx(string uri) { this.NamespaceEnd(uri); }
+
+		void WK(string text) { this.TextNode(text); }
+
+		void xW(string name, string[] value) { this.EntityReference(name, value); }
+
+		void yE(string namespaceUri, string localName, string rawName, bool isEmpty) { this.StartTag(namespaceUri, localName, rawName, isEmpty); }
+
+		void yl(string namespaceUri, string localName, string rawName, bool isEmpty) { this.EndTag(namespaceUri, localName, rawName, isEmpty); }
+
+		void Wt(string text) { this.XmlDeclaration(text); }
+
+		void WM(string text) { this.Comment(text); }
+
+		void xo(string name, string text) { this.Declaration(name, text); }
+
+		void WD(string text) { this.DocType(text); }
+
+		void xq(int code, string message) { this.Error(code, message); }
 	}
 
 	internal interface IMimeListener

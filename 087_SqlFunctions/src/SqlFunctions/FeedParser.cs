@@ -4,7 +4,7 @@ namespace SqlFunctions {
 /// output and is handed to the request callback, while other children of the channel or feed root
 /// go into the current data.
 /// </summary>
-internal sealed class FeedParser : IMarkupEventSink {
+internal sealed partial class FeedParser : IMarkupEventSink {
  private string rootName=null;
  private RequestContext context;
  private bool stopped=false;
