@@ -184,3 +184,22 @@ namespace SqlFunctions
 		public bool SupportsTransaction { get { return this.UseTransactions; } }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>What the script runner records on the markup parser when it parses a script (ParseScript(directory, file name,
+	/// text, ...)), under the names of the keywords and errors that read it from an element: the script's file name A (kept in
+	/// StringDataLabel; an error names its "File:"), its folder ecr (kept in PendingText: the working directory of an
+	/// include), the line offset of the script text in the parsed document ecq (ExtraCounter: an error's line is the
+	/// element's line less it), and the markup between two offsets i (GetCachedContent).</summary>
+	internal sealed partial class MarkupParser2
+	{
+		internal string A { get { return this.StringDataLabel; } }
+
+		internal string ecr { get { return this.PendingText; } }
+
+		internal int ecq { get { return this.ExtraCounter; } }
+
+		public string i(int start, int end) { return this.GetCachedContent(start, end); }
+	}
+}

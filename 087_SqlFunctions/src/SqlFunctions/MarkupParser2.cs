@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions
 {
 	/// @exclude 
-	internal sealed class MarkupParser2 : MarkupReaderBase
+	internal sealed partial class MarkupParser2 : MarkupReaderBase
 	{
 		/// <summary>
 		/// Current state of the character state machine. 0 is character data and 8 is whitespace
