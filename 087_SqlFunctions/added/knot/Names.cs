@@ -53,6 +53,12 @@ namespace SqlFunctions
 
 		/// <summary>The table types that a listing takes when it names none: all those of the connection.</summary>
 		protected internal ItemList<string> defaultTableTypes { get { return this.m_allTableTypes; } }
+
+		/// <summary>Whether the connection shows more than one catalog (schema): when it does not, a metadata storage keeps only
+		/// the rows of the catalog (schema) asked for.</summary>
+		protected internal bool showCatalogHierarchy { get { return this.m_supportsMultipleCatalogs; } }
+
+		protected internal bool showSchemaHierarchy { get { return this.m_supportsMultipleSchemas; } }
 	}
 
 	internal sealed partial class ExceptionFormatter
