@@ -236,9 +236,9 @@ namespace SqlFunctions
 
 		void pM(string name, object value) { this.SetRawProperty(name, value); }
 
-		// The operation's items (OperationContext): a new writable item (Bq), the input (BB), the output (BI), the scratch
-		// item that a pushed row is filled in (Bg, GetRow), its push to the caller's callback (BW, CommitRow: Publish, which
-		// clears the scratch), and the query of another operation with an input and an output item (ho).
+		// The operation's items (OperationContext): a new writable item (Bq, CreateRow), the input (BB), the output (BI), the
+		// scratch item that a pushed row is filled in (Bg, GetRow), its push to the caller's callback (BW, CommitRow, EmitRow:
+		// Publish, which clears the scratch), and the query of another operation with an input and an output item (ho).
 		DataRow2 CreateItem();
 
 		DataRow2 GetInputItem();
@@ -264,6 +264,14 @@ namespace SqlFunctions
 		void BW() { this.Publish(); }
 
 		void CommitRow() { this.Publish(); }
+
+		void EmitRow() { this.Publish(); }
+
+		/// <summary>A new item that a paged reader hands to its sink instead of the scratch item (JsonBase).</summary>
+		DataRow2 CreateRow() { return this.CreateItem(); }
+
+		/// <summary>A value of the scratch item (SetProperty), which the next push carries ("@affectedrows").</summary>
+		void SetValue(string name, string value) { this.SetProperty(name, value); }
 
 		DataRow2[] ho(string operation, DataRow2 inputItem, DataRow2 outputItem) { return this.QueryItemsWithInput(operation, inputItem, outputItem); }
 	}
