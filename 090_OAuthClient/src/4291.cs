@@ -452,7 +452,7 @@ namespace OAuthClient {
 								this.pageParamName = StringUtil2.LE(uri, true);
 							}
 						}
-						if (!this.nextPageValue.StartsWith(this.pageParamName) && !StringUtil2.Ef(this.nextPageValue, "", true) && !StringUtil2.Ef(this.nextPageValue, "", true)) {
+						if (!this.nextPageValue.StartsWith(this.pageParamName) && !StringUtil2.Ef(this.nextPageValue, "http://", true) && !StringUtil2.Ef(this.nextPageValue, "https://", true)) {
 							try {
 								this.nextPageValue = StringUtil2.kh(this.pageParamName, this.nextPageValue);
 							} catch (Exception) {

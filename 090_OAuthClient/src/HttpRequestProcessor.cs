@@ -4,7 +4,7 @@ using System.Text;
 
 namespace OAuthClient
 {
-internal	class HttpRequestProcessor	{
+internal	partial class HttpRequestProcessor	{
 	private ValidationRecorder recorder;
 	private OfflineTransport offlineTransport;
 	private string offlineContentType;

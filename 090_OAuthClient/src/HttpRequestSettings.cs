@@ -1107,9 +1107,9 @@ namespace OAuthClient
         {
             if (!StringUtil2.IsNullOrEmpty(server))
             {
-                if (StringUtil2.StartsWith(server, "", true))
+                if (StringUtil2.StartsWith(server, "http://", true))
                     throw ErrorFactory.Create("HttpException", "The ProxyServer property is invalid. Please remove http:// from the value.", Array.Empty<object>());
-                if (StringUtil2.StartsWith(server, "", true))
+                if (StringUtil2.StartsWith(server, "https://", true))
                     throw ErrorFactory.Create("HttpException", "The ProxyServer property is invalid. Please remove https:// from the value.", Array.Empty<object>());
                 if (StringUtil2.Contains(server, ":", true) && StringUtil2.IsNumeric(StringHelper.Substring(server, server.LastIndexOf(":") + 1)))
                     throw ErrorFactory.Create("HttpException", "The ProxyServer property is invalid. Please remove the port from the value.", Array.Empty<object>());

@@ -1,5 +1,5 @@
 namespace OAuthClient{
-internal class TestOptions {
+internal partial class TestOptions {
 public System.Nullable<bool> OptionalFlag;
 public System.Nullable<bool> OptionalFlagTwo;
 public bool CheckStatusCode;

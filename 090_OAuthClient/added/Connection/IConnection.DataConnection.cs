@@ -72,13 +72,15 @@ namespace OAuthClient
 		}
 
 		/// <summary>The engine's log of the connection: each line goes to the connection's log (bU), within its verbosity.</summary>
-		private sealed class ConnectionLogger : ILogger
+		private sealed class ConnectionLogger : ILogger, LogLevelSource
 		{
 			private readonly IConnection connection;
 
 			internal ConnectionLogger(IConnection connection) { this.connection = connection; }
 
 			public string Name() { return "Connection"; }
+
+			public int B() { return this.connection.GetVerbosity(); }
 
 			public void Build(System.Text.StringBuilder s) { s.Append(this.Name()); }
 

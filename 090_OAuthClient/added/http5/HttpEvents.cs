@@ -1,0 +1,213 @@
+using System.IO;
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// The listener of an HTTP exchange (held by no part; its members are the names HttpRequestProcessor calls on its
+	/// listener and HttpRequestHandler implements): AT connected (code, text), Uw connection status (event, code, text),
+	/// AK disconnected, Am an error, Ab a response header, Ub a log line (level, message, type), AR a redirect
+	/// (location, accept), ne a cookie (name, value, expires, domain, path, secure), UJ the status line (version,
+	/// code, text), dK/dL the start and end of a body (0 request, 1 response), wv its data (direction, bytes so far,
+	/// percent, chunk), dT an SSL status, mp the server certificate (encoded, subject, issuer, status, accept).
+	/// </summary>
+	internal interface IOutputStream
+	{
+		void AT(int code, string text);
+
+		void Uw(string name, int code, string text);
+
+		void AK(int code, string text);
+
+		void Am(int code, string text);
+
+		void Ab(string name, string value);
+
+		void Ub(int level, string message, string type);
+
+		void AR(string location, bool[] accept);
+
+		void ne(string name, string value, string expires, string domain, string path, bool secure);
+
+		void UJ(string version, int code, string text);
+
+		void dK(int direction);
+
+		void dL(int direction);
+
+		void wv(int direction, long bytesTransferred, int percentDone, byte[] data);
+
+		void dT(string message);
+
+		void mp(byte[] certificate, string subject, string issuer, string status, bool[] accept);
+	}
+
+	/// <summary>
+	/// What an HTTP request's callback is taken as (DataLakeRequest.Send, the storages): no member is called through
+	/// it; its implementers are also IOutputStream listeners.
+	/// </summary>
+	internal interface IResponseCallback
+	{
+	}
+
+	/// <summary>
+	/// The engine's listener inside HttpRequestProcessor: each event of the exchange goes to the processor's Notify
+	/// member of the same moment (its logs, status checks, cookies, headers and its own listeners). k sets the retry
+	/// deadline (milliseconds of BufferCopy.V) and Y tells whether it has passed, when the processor gives up the
+	/// connection after a failure.
+	/// </summary>
+	internal sealed class EventBridge : IOutputStream
+	{
+		private readonly HttpRequestProcessor processor;
+		private long deadline;
+
+		public EventBridge(HttpRequestProcessor processor)
+		{
+			this.processor = processor;
+		}
+
+		public void k(long value) { deadline = value; }
+
+		public bool Y() { return deadline > 0 && BufferCopy.V() > deadline; }
+
+		public void AT(int code, string text) { processor.NotifyStatusReceived(code, text); }
+
+		public void Uw(string name, int code, string text) { processor.NotifyResponseStart(name, code, text); }
+
+		public void AK(int code, string text) { processor.NotifyStatusError(code, text); }
+
+		public void Am(int code, string text) { processor.NotifyFailure(code, text); }
+
+		public void Ab(string name, string value) { processor.NotifyHeader(name, value); }
+
+		public void Ub(int level, string message, string type) { processor.LogKerberos(level, message, type); }
+
+		public void AR(string location, bool[] accept) { processor.NotifyRedirect(location, accept); }
+
+		public void ne(string name, string value, string expires, string domain, string path, bool secure) { processor.NotifyCookie(name, value, expires, domain, path, secure); }
+
+		public void UJ(string version, int code, string text) { processor.NotifyResponseReceived(version, code, text); }
+
+		public void dK(int direction) { processor.NotifyRequestStage(direction); }
+
+		public void dL(int direction) { processor.NotifyResponseEnd(direction); }
+
+		public void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { processor.NotifyData(direction, bytesTransferred, percentDone, data); }
+
+		public void dT(string message) { processor.NotifyAction(message); }
+
+		public void mp(byte[] certificate, string subject, string issuer, string status, bool[] accept) { processor.ProcessResponse(certificate, subject, issuer, status, accept); }
+	}
+
+	/// <summary>
+	/// The base of EventAdapter and ReceiverAdapter (held by no part, written from their callers): a request run on an
+	/// HttpRequestProcessor with the handler attached as its listener, the response body gathered and given back as
+	/// text in the response's charset (UTF-8 if it names none). Y posts, x gets, c and Send run the method named.
+	/// Each listener event is one overridable member under both the IDataCommands and the IOutputStream names; only
+	/// DataChunk keeps anything (the response's bytes).
+	/// </summary>
+	internal abstract class ProtocolHandler : IDataCommands, IOutputStream
+	{
+		private MemoryStream body = new MemoryStream();
+
+		protected internal abstract void Attach(HttpRequestProcessor processor);
+
+		protected internal abstract void Detach(HttpRequestProcessor processor);
+
+		public string Y(HttpRequestProcessor processor) { return this.c(processor, "POST"); }
+
+		public string x(HttpRequestProcessor processor) { return this.c(processor, "GET"); }
+
+		public string Send(HttpRequestProcessor processor, string method) { return this.c(processor, method); }
+
+		public string c(HttpRequestProcessor processor, string method)
+		{
+			body = new MemoryStream();
+			this.Attach(processor);
+			try
+			{
+				processor.SendRequest(method.ToLowerInvariant());
+			}
+			finally
+			{
+				this.Detach(processor);
+			}
+			string charset = "utf-8";
+			string type = processor.GetContentType();
+			int at = type == null ? -1 : type.ToLowerInvariant().IndexOf("charset=");
+			if (at >= 0)
+			{
+				charset = type.Substring(at + 8).Split(';')[0].Trim().Trim('"');
+			}
+			try
+			{
+				return StringUtil2.uy(body.ToArray(), charset);
+			}
+			catch (System.ArgumentException)
+			{
+				return StringUtil2.uy(body.ToArray(), "utf-8");
+			}
+		}
+
+		public virtual void DataChunk(int direction, byte[] data, int offset, int count)
+		{
+			if (direction == 1)
+			{
+				body.Write(data, offset, count);
+			}
+		}
+
+		public virtual void DataStatus(int code, string description) { }
+
+		public virtual void DataScheduleAt(string name, int code, string value) { }
+
+		public virtual void DataNote(int code, string description) { }
+
+		public virtual void DataState(int code, string description) { }
+
+		public virtual void DataPair(string name, string value) { }
+
+		public virtual void DataTriple(int code, string name, string value) { }
+
+		public virtual void DataFlags(string name, bool[] flags) { }
+
+		public virtual void DataRecord(string name, string path, string type, string owner, string value, bool flag) { }
+
+		public virtual void DataBlock(byte[] certificate, string subject, string issuer, string status, bool[] accept) { }
+
+		public virtual void DataRemove(string name) { }
+
+		public virtual void DataRetry(int code) { }
+
+		public virtual void DataCancel(int code) { }
+
+		public virtual void DataLookup(string name, int code, string value) { }
+
+		public void AT(int code, string text) { this.DataStatus(code, text); }
+
+		public void Uw(string name, int code, string text) { this.DataScheduleAt(name, code, text); }
+
+		public void AK(int code, string text) { this.DataNote(code, text); }
+
+		public void Am(int code, string text) { this.DataState(code, text); }
+
+		public void Ab(string name, string value) { this.DataPair(name, value); }
+
+		public void Ub(int level, string message, string type) { this.DataTriple(level, message, type); }
+
+		public void AR(string location, bool[] accept) { this.DataFlags(location, accept); }
+
+		public void ne(string name, string value, string expires, string domain, string path, bool secure) { this.DataRecord(name, value, expires, domain, path, secure); }
+
+		public void UJ(string version, int code, string text) { this.DataLookup(version, code, text); }
+
+		public void dK(int direction) { this.DataRetry(direction); }
+
+		public void dL(int direction) { this.DataCancel(direction); }
+
+		public virtual void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { this.DataChunk(direction, data, 0, data.Length); }
+
+		public void dT(string message) { this.DataRemove(message); }
+
+		public void mp(byte[] certificate, string subject, string issuer, string status, bool[] accept) { this.DataBlock(certificate, subject, issuer, status, accept); }
+	}
+}

@@ -1,0 +1,26 @@
+namespace OAuthClient
+{
+	/// <summary>The short names that HttpRequestProcessor's callers use, one line each.</summary>
+	internal partial class HttpRequestProcessor
+	{
+		public void P(string body) { this.SetRequestBody(body); }
+
+		public void B(IOutputStream output) { this.SetListener(output); }
+
+		public void l(IDataCommands commands) { this.SetAlternateListener(commands); }
+
+		public void D(string name, string value) { this.AddFormField(name, value); }
+
+		public void V(string method) { this.SendRequest(method); }
+
+		public void Y() { this.CloseResources(); }
+
+		public int ka() { return this.GetStatusCode(); }
+	}
+
+	/// <summary>The request headers as recorded in a test entry (ValidationRecorder's t).</summary>
+	internal partial class TestOptions
+	{
+		public string t;
+	}
+}

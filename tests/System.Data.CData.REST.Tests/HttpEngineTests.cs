@@ -1,0 +1,92 @@
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using MelmeTro;
+using OAuthClient;
+using Xunit;
+
+namespace System.Data.CData.REST.Tests;
+
+// A request of the driver's HTTP chain (HttpRequestProcessor, its settings and EventAdapter over the engine HttpExchange),
+// answered by a loopback HttpListener made here.
+public class HttpEngineTests
+{
+    private sealed class Serveur : IDisposable
+    {
+        private readonly HttpListener ecoute = new HttpListener();
+        private readonly Task boucle;
+        public readonly string Url;
+        public string MethodeRecue;
+        public string CorpsRecu;
+        public string TypeRecu;
+
+        public Serveur(int statut, string typeContenu, string reponse)
+        {
+            for (int essai = 0; ; essai++)
+            {
+                int port = 20000 + Random.Shared.Next(20000);
+                Url = "http://127.0.0.1:" + port + "/";
+                ecoute.Prefixes.Clear();
+                ecoute.Prefixes.Add(Url);
+                try { ecoute.Start(); break; }
+                catch (HttpListenerException) when (essai < 20) { }
+            }
+            boucle = Task.Run(() =>
+            {
+                var contexte = ecoute.GetContext();
+                MethodeRecue = contexte.Request.HttpMethod;
+                TypeRecu = contexte.Request.ContentType;
+                using (var lecteur = new IO.StreamReader(contexte.Request.InputStream)) CorpsRecu = lecteur.ReadToEnd();
+                byte[] octets = Encoding.UTF8.GetBytes(reponse);
+                contexte.Response.StatusCode = statut;
+                contexte.Response.ContentType = typeContenu;
+                contexte.Response.ContentLength64 = octets.Length;
+                contexte.Response.OutputStream.Write(octets, 0, octets.Length);
+                contexte.Response.Close();
+            });
+        }
+
+        public void Dispose()
+        {
+            boucle.Wait(5000);
+            ecoute.Close();
+        }
+    }
+
+    [Fact]
+    public void Un_post_envoie_le_corps_et_rend_le_texte_de_la_reponse()
+    {
+        using var serveur = new Serveur(200, "application/json; charset=utf-8", "{\"nom\":\"Élodie\"}");
+        var reglages = new HttpRequestSettings();
+        reglages.SetUrl(serveur.Url + "personnes");
+        reglages.SetContentType("application/json");
+        var requete = new HttpRequestProcessor(reglages, false);
+        requete.P("{\"id\":7}");
+
+        string texte = new EventAdapter().Y(requete);
+
+        Assert.Equal("{\"nom\":\"Élodie\"}", texte);
+        Assert.Equal("POST", serveur.MethodeRecue);
+        Assert.Equal("{\"id\":7}", serveur.CorpsRecu);
+        Assert.Equal("application/json", serveur.TypeRecu);
+        Assert.Equal(200, requete.GetStatusCode());
+        Assert.Equal("application/json; charset=utf-8", requete.GetContentType());
+    }
+
+    [Fact]
+    public void Une_reponse_en_erreur_donne_son_code_et_le_message_lu_au_chemin_d_erreur()
+    {
+        using var serveur = new Serveur(404, "application/json", "{\"error\":{\"code\":\"E12\",\"message\":\"Client absent\"}}");
+        var reglages = new HttpRequestSettings();
+        reglages.SetUrl(serveur.Url + "clients/9");
+        reglages.AddErrorCodePath("/json/error/code");
+        reglages.AddErrorMessagePath("/json/error/message");
+        var requete = new HttpRequestProcessor(reglages, false);
+
+        var erreur = Assert.ThrowsAny<MIRORELException>(() => new EventAdapter().x(requete));
+
+        Assert.Equal("404", erreur.GetCode());
+        Assert.Equal("[E12] Client absent.", erreur.Message.Trim());
+    }
+}
