@@ -1,6 +1,6 @@
 // The components that SslConfigurator (src/OAuthClient.5.cs) tests a component against, to set its config, its accepted server
 // certificate or its certificate store, and that no part of this build holds (the library's other protocol and
-// crypto components, 97 names: a type test against any of them is false here). GzipArchiveReader and TarArchiveReader
+// crypto components, 93 names: a type test against any of them is false here). GzipArchiveReader and TarArchiveReader
 // stand in src/ArchiveAwareOperation.cs, which is out: their two aliases go when it builds.
 global using DmD = OAuthClient.AbsentComponent;
 global using OptionsAdapter = OAuthClient.AbsentComponent;
@@ -8,7 +8,6 @@ global using DLu = OAuthClient.AbsentComponent;
 global using ApiClientBase = OAuthClient.AbsentComponent;
 global using DuZ = OAuthClient.AbsentComponent;
 global using DmC = OAuthClient.AbsentComponent;
-global using BlockCipher = OAuthClient.AbsentComponent;
 global using DGk = OAuthClient.AbsentComponent;
 global using DGC = OAuthClient.AbsentComponent;
 global using DGv = OAuthClient.AbsentComponent;
@@ -30,13 +29,11 @@ global using DataAdapter = OAuthClient.AbsentComponent;
 global using ChannelAdapter = OAuthClient.AbsentComponent;
 global using SignalAdapter = OAuthClient.AbsentComponent;
 global using FileAdapter = OAuthClient.AbsentComponent;
-global using BufferAdapter = OAuthClient.AbsentComponent;
 global using ListAdapter = OAuthClient.AbsentComponent;
 global using ValueAdapter = OAuthClient.AbsentComponent;
 global using Duv = OAuthClient.AbsentComponent;
 global using DIh = OAuthClient.AbsentComponent;
 global using GzipArchiveReader = OAuthClient.AbsentComponent;
-global using HmacSigner = OAuthClient.AbsentComponent;
 global using DIG = OAuthClient.AbsentComponent;
 global using DIu = OAuthClient.AbsentComponent;
 global using DIm = OAuthClient.AbsentComponent;
@@ -49,7 +46,6 @@ global using MultipartReader = OAuthClient.AbsentComponent;
 global using DmG = OAuthClient.AbsentComponent;
 global using Dmu = OAuthClient.AbsentComponent;
 global using Dmm = OAuthClient.AbsentComponent;
-global using DmW = OAuthClient.AbsentComponent;
 global using DmT = OAuthClient.AbsentComponent;
 global using Dmo = OAuthClient.AbsentComponent;
 global using Dmk = OAuthClient.AbsentComponent;

@@ -211,3 +211,12 @@ namespace OAuthClient
 		public void mp(byte[] certificate, string subject, string issuer, string status, bool[] accept) { this.DataBlock(certificate, subject, issuer, status, accept); }
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>A sign-in service's client (Okta, AD FS, PingFederate, OneLogin, CyberArk, Crowd, the SAML builder): the authorization value (an assertion or token) it obtains.</summary>
+	internal interface AuthenticatorBase
+	{
+		string GetAuthorizationValue(MelmeTro.MIRORELContext context);
+	}
+}
