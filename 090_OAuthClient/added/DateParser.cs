@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// A date and time value of the provider (kept in UTC ticks) with its kind: date-time (0), date (1)
 	/// or time (2). Reads, formats and shifts dates for the SQL functions, formatters and requests.
 	/// </summary>
-	public class DateParser
+	public partial class DateParser
 	{
 		public const int KindDateTime = 0;
 		public const int KindDate = 1;

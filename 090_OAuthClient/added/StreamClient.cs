@@ -26,9 +26,9 @@ namespace OAuthClient
 		void OnEndDocument(string text);
 	}
 
-	internal class StreamClient
+	internal partial class StreamClient
 	{
-		private readonly IParserHost host;
+		private IParserHost host;
 		private readonly StringBuilder pending = new StringBuilder();
 		private readonly List<string[]> attributes = new List<string[]>();
 		private bool preserveWhitespace;
@@ -118,6 +118,7 @@ namespace OAuthClient
 				throw new MelmeTro.MIRORELException("XmlParser", "Invalid XML: " + ex.Message);
 			}
 			this.pending.Clear();
+			this.whole = text;
 			if (this.host != null)
 			{
 				this.Tell(text);

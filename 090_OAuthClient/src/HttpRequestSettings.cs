@@ -5,7 +5,7 @@ namespace OAuthClient
     using EvdeFen.Sql;
     using MelmeTro;
 
-    internal class HttpRequestSettings
+    internal partial class HttpRequestSettings
     {
         private BinaryValue requestBody;
         private BinaryValue fallbackBody;

@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// Listener for the streaming HTML parser that captures the value attribute of the input
 	/// element named SAMLResponse.
 	/// </summary>
-	internal sealed class SamlResponseScraper : IParserHost
+	internal sealed partial class SamlResponseScraper : IParserHost
 	{
 		/// <summary>
 		/// Parses the whole page in one non-blocking pass; throws when no SAMLResponse input was

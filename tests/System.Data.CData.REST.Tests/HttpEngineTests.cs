@@ -12,6 +12,7 @@ namespace System.Data.CData.REST.Tests;
 // answered by a loopback HttpListener made here.
 public class HttpEngineTests
 {
+    // Answers the given number of requests in turn: each answer is (status, content type, body, Location header or null).
     private sealed class Serveur : IDisposable
     {
         private readonly HttpListener ecoute = new HttpListener();
@@ -20,8 +21,11 @@ public class HttpEngineTests
         public string MethodeRecue;
         public string CorpsRecu;
         public string TypeRecu;
+        public readonly System.Collections.Generic.List<string> Chemins = new();
 
-        public Serveur(int statut, string typeContenu, string reponse)
+        public Serveur(int statut, string typeContenu, string reponse) : this((statut, typeContenu, reponse, null)) { }
+
+        public Serveur(params (int statut, string type, string corps, string lieu)[] reponses)
         {
             for (int essai = 0; ; essai++)
             {
@@ -34,16 +38,21 @@ public class HttpEngineTests
             }
             boucle = Task.Run(() =>
             {
-                var contexte = ecoute.GetContext();
-                MethodeRecue = contexte.Request.HttpMethod;
-                TypeRecu = contexte.Request.ContentType;
-                using (var lecteur = new IO.StreamReader(contexte.Request.InputStream)) CorpsRecu = lecteur.ReadToEnd();
-                byte[] octets = Encoding.UTF8.GetBytes(reponse);
-                contexte.Response.StatusCode = statut;
-                contexte.Response.ContentType = typeContenu;
-                contexte.Response.ContentLength64 = octets.Length;
-                contexte.Response.OutputStream.Write(octets, 0, octets.Length);
-                contexte.Response.Close();
+                foreach (var r in reponses)
+                {
+                    var contexte = ecoute.GetContext();
+                    Chemins.Add(contexte.Request.Url.AbsolutePath);
+                    MethodeRecue = contexte.Request.HttpMethod;
+                    TypeRecu = contexte.Request.ContentType;
+                    using (var lecteur = new IO.StreamReader(contexte.Request.InputStream)) CorpsRecu = lecteur.ReadToEnd();
+                    byte[] octets = Encoding.UTF8.GetBytes(r.corps);
+                    contexte.Response.StatusCode = r.statut;
+                    contexte.Response.ContentType = r.type;
+                    if (r.lieu != null) contexte.Response.RedirectLocation = r.lieu;
+                    contexte.Response.ContentLength64 = octets.Length;
+                    contexte.Response.OutputStream.Write(octets, 0, octets.Length);
+                    contexte.Response.Close();
+                }
             });
         }
 
@@ -88,5 +97,35 @@ public class HttpEngineTests
 
         Assert.Equal("404", erreur.GetCode());
         Assert.Equal("[E12] Client absent.", erreur.Message.Trim());
+    }
+
+    [Fact]
+    public void Une_redirection_est_suivie_quand_les_reglages_le_demandent()
+    {
+        using var serveur = new Serveur((302, "text/plain", "", "/nouveau"), (200, "text/plain", "arrivé", null));
+        var reglages = new HttpRequestSettings();
+        reglages.SetUrl(serveur.Url + "ancien");
+        reglages.SetFollowRedirects(1);
+        var requete = new HttpRequestProcessor(reglages, false);
+
+        string texte = new EventAdapter().x(requete);
+
+        Assert.Equal("arrivé", texte);
+        Assert.Equal(new[] { "/ancien", "/nouveau" }, serveur.Chemins);
+    }
+
+    [Fact]
+    public void Un_statut_a_reessayer_donne_l_erreur_de_reprise_avec_son_code()
+    {
+        using var serveur = new Serveur(503, "text/plain", "occupé");
+        var reglages = new HttpRequestSettings();
+        reglages.SetUrl(serveur.Url + "file");
+        reglages.SetRetryStatusCodes(new[] { 503 });
+        var requete = new HttpRequestProcessor(reglages, false);
+
+        var erreur = Assert.Throws<FilterCondition>(() => new EventAdapter().x(requete));
+
+        Assert.Equal("503", erreur.GetCode());
+        Assert.Contains("Code: 503", erreur.Message);
     }
 }
