@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// datetime, binary default and maximum), the key column limit, and the type rules that the subclass gives.
 	/// d is the rules without a connection.
 	/// </summary>
-	internal abstract class ColumnSizeBase
+	internal abstract partial class ColumnSizeBase
 	{
 		protected internal static ColumnSizeBase d;
 

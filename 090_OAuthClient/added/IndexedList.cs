@@ -108,6 +108,12 @@ namespace OAuthClient
 			this.names = null;
 		}
 
+		/// <summary>Orders the items (the callers' name of Sort).</summary>
+		public void u()
+		{
+			this.Sort();
+		}
+
 		/// <summary>Orders the items by the subclass's comparison.</summary>
 		public void Sort()
 		{

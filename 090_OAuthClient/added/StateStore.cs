@@ -17,6 +17,9 @@ namespace OAuthClient
 
 		public void fd(string key, object value) { this.values[key] = value; }
 
+		/// <summary>Drops every value (a reset page provider forgets its iterators and tokens).</summary>
+		public void nmh() { this.values.Clear(); }
+
 		public object Get(string key) { return this.nmz(key); }
 
 		public void Put(string key, object value) { this.fd(key, value); }

@@ -8,7 +8,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Hands out pages that an AsyncPageFetcher fills into its buffer on a background thread.
 	/// </summary>
-	internal sealed class AsyncBufferedPageReader : CursorPageSource, PageProvider2
+	internal sealed partial class AsyncBufferedPageReader : CursorPageSource, PageProvider2
 	{
 		private AsyncPageFetcher fetcher;
 		private Xjo pageBuffer;

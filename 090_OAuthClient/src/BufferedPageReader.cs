@@ -9,7 +9,7 @@ namespace OAuthClient
 	/// Reads pages through a SyncPageProvider into a bounded page buffer and hands them out from
 	/// that buffer.
 	/// </summary>
-	internal sealed class BufferedPageReader : CursorPageSource, PageProvider2
+	internal sealed partial class BufferedPageReader : CursorPageSource, PageProvider2
 	{
 		private bool firstPage           = true;
 		private XLA pageBuffer;

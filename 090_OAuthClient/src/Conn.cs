@@ -997,13 +997,13 @@ namespace OAuthClient
             if ((flags & ExecutionFlags.Standard) > 0)
             {
                 MelmeTro.MIRORELContext context = this.GetRequestContext().CreateContext(binder, (ResultCollector)null);
-                return new ThreadedPageProvider(this, this.connection, context, binder.GetStatement(), binder.GetQuery(), binder.GetParameters(), binder.GetResource(), binder.GetProperties());
+                return new ThreadedPageProvider(this, this.connection, context, binder.GetProperties(), binder.GetStatement(), binder.GetQuery(), binder.GetResource(), binder.GetBehavior());
             }
             else
             {
                 ResultCollector collector = new ResultCollector();
                 MelmeTro.MIRORELContext context = this.GetRequestContext().CreateContext(binder, collector);
-                return new SyncPageProvider(this, this.connection, context, binder.GetStatement(), binder.GetQuery(), binder.GetParameters(), binder.GetResource(), binder.GetProperties());
+                return new SyncPageProvider(this, this.connection, context, binder.GetProperties(), binder.GetStatement(), binder.GetQuery(), binder.GetResource(), binder.GetBehavior());
             }
         }
 
@@ -1022,7 +1022,7 @@ namespace OAuthClient
                 if (pageProviderFactory != null)
                 {
                     MelmeTro.MIRORELContext qContext = this.GetRequestContext().CreateContext(queryArgs, new ResultCollector());
-                    return pageProviderFactory.CreatePageProvider(this, this.connection, qContext, queryArgs.GetStatement(), queryArgs.GetQuery(), queryArgs.GetParameters(), queryArgs.GetResource(), queryArgs.GetProperties());
+                    return pageProviderFactory.CreatePageProvider(this, this.connection, qContext, queryArgs.GetProperties(), queryArgs.GetStatement(), queryArgs.GetQuery(), queryArgs.GetResource(), queryArgs.GetBehavior());
                 }
             }
             catch (Exception)
@@ -1039,7 +1039,7 @@ namespace OAuthClient
                 // Lazy page fetching is needed regardless of the PagingMode in order to break a MIRORELContext into multiple pages.
                 ResultCollector collector = new ResultCollector();
                 MelmeTro.MIRORELContext context = this.GetRequestContext().CreateContext(queryArgs, collector);
-                return new BufferedPageReader(this, this.connection, context, queryArgs.GetStatement(), queryArgs.GetQuery(), queryArgs.GetParameters(), queryArgs.GetResource(), queryArgs.GetProperties());
+                return new BufferedPageReader(this, this.connection, context, queryArgs.GetProperties(), queryArgs.GetStatement(), queryArgs.GetQuery(), queryArgs.GetResource(), queryArgs.GetBehavior());
             }
             else if ((ExecutionFlags.ClientPaging & flags) > 0)
             {
@@ -1047,7 +1047,7 @@ namespace OAuthClient
                 // provider for the pages after it.
                 PageProvider first = (PageProvider)this.CreateResultSet(ExecutionFlags.None, queryArgs);
                 MelmeTro.MIRORELContext context = this.GetRequestContext().CreateContext(queryArgs, null);
-                PageProvider second = new ThreadedPageProvider(this, this.connection, context, queryArgs.GetStatement(), queryArgs.GetQuery(), queryArgs.GetParameters(), queryArgs.GetResource(), queryArgs.GetProperties());
+                PageProvider second = new ThreadedPageProvider(this, this.connection, context, queryArgs.GetProperties(), queryArgs.GetStatement(), queryArgs.GetQuery(), queryArgs.GetResource(), queryArgs.GetBehavior());
                 return new PagedResultReader(this.connection, first, second);
             }
             else if ((ExecutionFlags.Sequential & flags) > 0)
@@ -1058,11 +1058,11 @@ namespace OAuthClient
                 // are read ahead asynchronously.
                 if (ProviderUtilities.IsStoredProcedureQuery(query, this.connection))
                 {
-                    return new SyncPageProvider(this, this.connection, context, queryArgs.GetStatement(), queryArgs.GetQuery(), queryArgs.GetParameters(), queryArgs.GetResource(), queryArgs.GetProperties());
+                    return new SyncPageProvider(this, this.connection, context, queryArgs.GetProperties(), queryArgs.GetStatement(), queryArgs.GetQuery(), queryArgs.GetResource(), queryArgs.GetBehavior());
                 }
                 else
                 {
-                    return new AsyncBufferedPageReader(this, this.connection, context, queryArgs.GetStatement(), queryArgs.GetQuery(), queryArgs.GetParameters(), queryArgs.GetResource(), queryArgs.GetProperties());
+                    return new AsyncBufferedPageReader(this, this.connection, context, queryArgs.GetProperties(), queryArgs.GetStatement(), queryArgs.GetQuery(), queryArgs.GetResource(), queryArgs.GetBehavior());
                 }
             }
             else

@@ -12,7 +12,7 @@ namespace OAuthClient
 	/// Each option is read from the session once, on first use, and cached for the life of this
 	/// object, so later changes to the connection properties are not seen.
 	/// </summary>
-	internal class ConnectionOptions
+	internal partial class ConnectionOptions
 	{
 		private IDataSession session;
 		private int? verbosity = null;

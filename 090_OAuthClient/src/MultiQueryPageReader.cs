@@ -8,7 +8,7 @@ namespace OAuthClient
 	/// Reads several queries in turn as one result, moving to the next query when one runs out of
 	/// pages.
 	/// </summary>
-	internal sealed class MultiQueryPageReader : PageProvider2, IPageRequest, ITextSink
+	internal sealed partial class MultiQueryPageReader : PageProvider2, IPageRequest, ITextSink
 	{
 		private int queryIndex;
 		private IDataStatement statement;

@@ -1,6 +1,6 @@
 namespace OAuthClient
 {
-	internal sealed class PagedResultReader : PageProvider2, IPageRequest, ITextSink
+	internal sealed partial class PagedResultReader : PageProvider2, IPageRequest, ITextSink
 	{
 		private static readonly string PagePrefix = "CLIENTPAGE=";
 

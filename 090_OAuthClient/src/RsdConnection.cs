@@ -1350,7 +1350,7 @@ namespace OAuthClient
 			HeaderCollection reqParams = new HeaderCollection();
 			reqParams.t("table", stmt.GetTableName());
 			reqParams.t("query", sqlparser.GetOriginal());
-			EvdeFen.Sql.AlterTableAction action = stmt.GetAlterTableAction();
+			EvdeFen.Sql.AlterTableAction action = (EvdeFen.Sql.AlterTableAction)stmt.GetAlterTableAction();
 			switch (action.GetAlterOption())
 			{
 				case EvdeFen.Sql.SqlAlterOptions.ADD_COLUMN:
@@ -1425,7 +1425,7 @@ namespace OAuthClient
 					columnsize.Add(column.ColumnSize);
 					scale.Add(column.Scale);
 					isnullable.Add(column.IsNullable ? "true" : "false");
-					columndefault.Add(column.DefaultValue);
+					columndefault.Add(column.DefaultValue == null ? null : column.DefaultValue.Evaluate().GetValueAsString(null));
 					autoincrement.Add(column.AutoIncrement);
 				}
 

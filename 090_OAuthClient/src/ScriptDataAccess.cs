@@ -444,7 +444,7 @@ namespace OAuthClient {
 				// to the inner layer.
 				if ((StringUtil2.kC("rsd", tScriptType)) && (StringUtil2.Tk(tScriptInfo.GetAttr("mirorel:methods")))) {
 					try {
-						VariableDictionary<string, object> settings = tEvalQuery.GetSettings();
+						SqlFunctions.TypedHashtable<string, object> settings = tEvalQuery.GetSettings();
 						foreach (string attr in tScriptInfo.ListAttrs("set:*")) {
 							string attrName = attr;
 							// The prefix is dropped from the attribute name, so "set:pagesize" is
@@ -589,7 +589,7 @@ namespace OAuthClient {
 		}
 		private MIRORELItem GetScriptInfo(SQLQuery query) {
 			MIRORELItem tScriptInfo = null;
-			VariableDictionary<string, object> settings = query.GetSettings();
+			SqlFunctions.TypedHashtable<string, object> settings = query.GetSettings();
 			// The resolved script info is cached in the query settings under "@scriptinfo", so
 			// later calls for the same query skip the file lookup. A cached value is used as is.
 			if ((settings != null) && settings.ContainsKey("@scriptinfo")) {
@@ -625,7 +625,7 @@ namespace OAuthClient {
 					tScriptInfo.SetAttr("info:scriptname", actualFileName);
 					tScriptInfo.SetAttr("info:scripttype", isSummaryTypeCheck ? "rsd" : "mirorel");
 					if (settings == null) {
-						settings = new VariableDictionary<string, object>();
+						settings = new SqlFunctions.TypedHashtable<string, object>();
 						query.SetSettings(settings);
 					}
 					settings.S("@scriptinfo", tScriptInfo);

@@ -10,7 +10,7 @@ namespace OAuthClient
 	/// Pages are fetched by up to MaxThreads slots used as a ring; a background worker dispatches
 	/// queued next-page tokens to slots while FetchPage reads them in order by readIndex.
 	/// </summary>
-	internal sealed class ThreadedPageProvider : PageProvider
+	internal sealed partial class ThreadedPageProvider : PageProvider
 	{
 		protected internal int         MaxThreads;
 		private ThreadedPageProvider.PageSlot[] slots;
@@ -26,7 +26,7 @@ namespace OAuthClient
 
 		private Thread workerThread;
 
-		internal sealed class PageSlot : ICompilable, PagingPageHandler
+		internal sealed partial class PageSlot : ICompilable, PagingPageHandler
 		{
 			private ThreadedPageProvider owner;
 			/// <summary>

@@ -145,7 +145,7 @@ namespace OAuthClient
     }
   }
 
-  internal class ProcessLock
+  internal partial class ProcessLock
   { 
     private int mode;
     private FileLock fileLock;

@@ -196,7 +196,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>A stored procedure by name (CommandType.StoredProcedure): runs as EXEC name; q gives its parameters.</summary>
-	internal class ProcedureStatement : QueryStatement
+	internal partial class ProcedureStatement : QueryStatement
 	{
 		private readonly string procedure;
 		private ProcedureParameterList parameters;

@@ -98,15 +98,15 @@ namespace OAuthClient
 			return this.cache;
 		}
 
-		/// <summary>The access the connection runs on: its in-memory bulk store.</summary>
-		public IDataAccess Uf() { return this.Uh().P(); }
+		/// <summary>The access the connection runs on: its data access chain (GetDataAccess).</summary>
+		public IDataAccess Uf() { return this.GetDataAccess(); }
 
 		/// <summary>The access of the cache database, null when the connection has none (no cache database is opened here): #CACHE tables then go to the bulk store.</summary>
 		public IDataAccess Lb(bool create) { return null; }
 	}
 
 	/// <summary>The driver-config-only mode of a connection: the connection is not opened against the source (Y, set by nmK).</summary>
-	internal sealed class ConnectionMode
+	internal sealed partial class ConnectionMode
 	{
 		private bool configOnly;
 

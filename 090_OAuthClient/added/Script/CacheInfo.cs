@@ -12,7 +12,7 @@ namespace OAuthClient
 	/// from the given ones (H: defaults put in, a missing required input or a value out of the eligible ones
 	/// refused) and describes the operation in "info" mode (P).
 	/// </summary>
-	internal sealed class CacheInfo
+	internal sealed partial class CacheInfo
 	{
 		private readonly string name;
 		private readonly List<Parameter> inputs = new List<Parameter>();
@@ -37,6 +37,7 @@ namespace OAuthClient
 			if (node != null)
 			{
 				this.Read(node);
+				this.ReadTable(node);
 			}
 		}
 

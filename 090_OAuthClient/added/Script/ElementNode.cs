@@ -59,6 +59,9 @@ namespace OAuthClient
 		/// <summary>The number of child elements.</summary>
 		public int l() { return this.children.Count; }
 
+		/// <summary>The child element at a position.</summary>
+		public ElementNode l(int index) { return (ElementNode)this.children[index]; }
+
 		/// <summary>Appends a child element, and detaches one.</summary>
 		public void x(ElementNode child) { this.children.Add(child); }
 

@@ -64,7 +64,7 @@ namespace OAuthClient
 	/// null when the driver embeds none, and x(name) the text of a script, null when it is not in the set. No part
 	/// holds embedded scripts of the REST driver, so its set is empty (r() gives null) and scripts come from files.
 	/// </summary>
-	internal sealed class ResourceProvider
+	internal sealed partial class ResourceProvider
 	{
 		private static ResourceProvider current;
 		private readonly HeaderCollection scripts = new HeaderCollection();

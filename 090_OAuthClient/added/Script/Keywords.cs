@@ -149,6 +149,10 @@ namespace OAuthClient
 		/// <summary>The info of the script, null if it has no info child.</summary>
 		public CacheInfo g()
 		{
+			if (this.info == null && this.node.l() == 1 && this.node.l(0).Q is RootDirective)
+			{
+				return ((RootDirective)this.node.l(0).Q).g();
+			}
 			return this.info == null ? null : this.info.GetInfo();
 		}
 	}

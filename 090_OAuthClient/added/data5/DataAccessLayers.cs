@@ -1,0 +1,256 @@
+using System;
+using System.Data;
+using System.Globalization;
+using EvdeFen.Sql;
+using MelmeTro;
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// The data access chain of a connection, as DataAccessFactory.CreateDataAccess of src/OAuthClient.9.cs builds it
+	/// (a copy, to delete when that file builds: it waits on the HTTP engine's SharePointOnlineClient, ServiceContext and
+	/// HttpRequestSettings and on the operation types its static constructor registers): the script connection
+	/// (RsdConnection), the scripts of the Location folder (ScriptDataAccess), the OAuth layer (LoggingDataAccess), the
+	/// enhanced SQL layer when asked for, and the cache layer outermost. The OAuthPKCE line of the original
+	/// (((OAuthHandler)access).SetInitiateMode(4)) is left out with OAuthHandler (src/SharePoint_Online_List.cs, out).
+	/// </summary>
+	internal partial class DataAccessFactory
+	{
+		public static IDataAccess CreateDataAccess(IDataConnection connection, DataAccessOptions options)
+		{
+			IDataAccess access = new RsdConnection(connection, null);
+			access = new ScriptDataAccess(connection, access);
+			access = new LoggingDataAccess(connection, access);
+			if (options == DataAccessOptions.EnhancedQuery)
+			{
+				access = new EnhancedQueryAccess(connection, access);
+			}
+			access = new CachingDataAccess(connection, access);
+			return access;
+		}
+	}
+
+	/// <summary>
+	/// The OAuth layer of the chain (after 087's RetryingDataAccess2, which authenticates before each call and retries a
+	/// call that failed on an expired token): every call goes to the next access after the authentication of its kind
+	/// (i). The OAuth handler that gets and refreshes tokens, OAuthHandler of src/SharePoint_Online_List.cs, is out of
+	/// the build (it waits on the AMQP ChannelState of its RefreshScheduler), so a connection whose AuthScheme is an
+	/// OAuth one is refused at its first call; other schemes need no token. Xg drops the tokens held: none here.
+	/// </summary>
+	internal sealed class LoggingDataAccess : ProxyIDataAccess
+	{
+		private static readonly string[] oauthSchemes = { "azuread", "azureadpkce", "awsazuread", "azuremsi", "azurepassword", "oauth", "oauth2", "oauthclient", "oauthimplicit", "oauthjwt", "oauthpassword", "oauthpkce", "oauthsaml1", "oauthsaml2", "pkce", "gcpinstanceaccount", "azureserviceprincipal", "azureserviceprincipalcert", "azureadopenid", "sharepointoauth", "genericoauth", "genericoauthclient", "gcpserviceaccount", "companylevelauth" };
+
+		public LoggingDataAccess(IDataConnection connection, IDataAccess next) : base(connection, next)
+		{
+		}
+
+		/// <summary>Authenticates for a call of the kind (Schema needs none).</summary>
+		public void i(AccessKind kind)
+		{
+			if (kind == AccessKind.Schema || this._connObj == null)
+			{
+				return;
+			}
+			string scheme = this._connObj.GetConnectionProperty("AuthScheme");
+			if (!string.IsNullOrEmpty(scheme) && Array.IndexOf(oauthSchemes, scheme.ToLowerInvariant()) >= 0)
+			{
+				throw new MIRORELException("OAuth", "The OAuth authentication scheme '" + scheme + "' is not available: the OAuth handler is not part of this build.");
+			}
+		}
+
+		/// <summary>Drops the tokens held before a new authentication: none are held here.</summary>
+		public void Xg()
+		{
+		}
+
+		public override CatalogInfo[] GetCatalogs() { this.i(AccessKind.Metadata); return base.GetCatalogs(); }
+
+		public override SchemaInfo[] GetSchemas(string catalog) { this.i(AccessKind.Metadata); return base.GetSchemas(catalog); }
+
+		public override TableInfo[] GetTables(string catalog, string schema, string table, string[] types) { this.i(AccessKind.Metadata); return base.GetTables(catalog, schema, table, types); }
+
+		public override ColumnInfo[] GetColumns(string catalog, string schema, string table) { this.i(AccessKind.Metadata); return base.GetColumns(catalog, schema, table); }
+
+		public override ColumnInfo[] GetColumns(string catalog, string schema, string table, string column) { this.i(AccessKind.Metadata); return base.GetColumns(catalog, schema, table, column); }
+
+		public override SpInfo[] GetProcedures(string catalog, string schema, string procedure) { this.i(AccessKind.Metadata); return base.GetProcedures(catalog, schema, procedure); }
+
+		public override SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure) { this.i(AccessKind.Metadata); return base.GetProcedureParameters(catalog, schema, procedure); }
+
+		public override IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior) { this.i(AccessKind.Query); return base.ExecuteQuery(statement, parameters, behavior); }
+
+		public override void TestConnection() { this.i(AccessKind.Open); base.TestConnection(); }
+
+		public override void Connect() { this.i(AccessKind.Open); base.Connect(); }
+	}
+
+	/// <summary>
+	/// The enhanced SQL layer: a SELECT runs in the engine (EvdeFen.Sql's SqlExecutor: WHERE, joins, GROUP BY with
+	/// aggregates, HAVING, ORDER BY, DISTINCT, LIMIT) over the rows of each table it names, which the next access gives
+	/// for a SELECT * of the table; other statements go to the next access as they are.
+	/// </summary>
+	internal sealed class EnhancedQueryAccess : ProxyIDataAccess
+	{
+		public EnhancedQueryAccess(IDataConnection connection, IDataAccess next) : base(connection, next)
+		{
+		}
+
+		public override IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior)
+		{
+			SQLQuery query = statement.GetQuery();
+			SqlParser parser = query == null ? null : query.GetQuery();
+			if (parser == null || parser.GetStatementType() != EvdeFen.Sql.StatementType.SELECT || query.GetCommandType() == 4 || parser.IsStoredProcedure())
+			{
+				return base.ExecuteQuery(statement, parameters, behavior);
+			}
+			SqlExecutor executor = new SqlExecutor(table => this.ReadTable(table), parameters);
+			return new DataTableResultSet(executor.ExecuteQuery(parser));
+		}
+
+		/// <summary>The rows of a table as the next access gives them for a SELECT * of it.</summary>
+		private DataTable ReadTable(SqlTable table)
+		{
+			SQLQuery all = new SQLQuery(SqlParser.Parse("SELECT * FROM [" + table.GetName() + "]"), 1);
+			IDataStatement statement = this._next.CreateStatement(all);
+			IResultSet rows = this._next.ExecuteQuery(statement, new QueryParameterCollection(), 0);
+			DataTable read = new DataTable(table.GetName());
+			try
+			{
+				ColumnInfo[] columns = rows.GetMetadata() ?? new ColumnInfo[0];
+				foreach (ColumnInfo column in columns)
+				{
+					read.Columns.Add(column.GetColumnName(), DataTableResultSet.ClrType(column.GetDataType()));
+				}
+				while (rows.Next())
+				{
+					DataRow row = read.NewRow();
+					for (int i = 0; i < columns.Length; i++)
+					{
+						object value = rows.GetValue(i);
+						row[i] = value == null ? DBNull.Value : Convert.ChangeType(value, read.Columns[i].DataType, CultureInfo.InvariantCulture);
+					}
+					read.Rows.Add(row);
+				}
+			}
+			finally
+			{
+				rows.Close();
+			}
+			return read;
+		}
+	}
+
+	/// <summary>
+	/// The cache layer, outermost: with a cache database (AutoCache, CacheLocation) it would serve the cached tables; no
+	/// cache database is opened here (IConnection.Lb gives none), so the #Cache tables are the connection's in-memory
+	/// tables (its bulk store) and every other call goes to the next access.
+	/// </summary>
+	internal sealed class CachingDataAccess : ProxyIDataAccess
+	{
+		public CachingDataAccess(IDataConnection connection, IDataAccess next) : base(connection, next)
+		{
+		}
+
+		public override IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior)
+		{
+			SQLQuery query = statement.GetQuery();
+			SqlStatement sql = query == null || query.GetQuery() == null ? null : query.GetQuery().GetStatement();
+			if (sql != null && sql.GetTable() != null && SqlUtilities.IsCacheTable(sql.GetTable().GetName()) && this._connObj is IConnection)
+			{
+				return ((IConnection)this._connObj).Uh().P().ExecuteQuery(statement, parameters, behavior);
+			}
+			return base.ExecuteQuery(statement, parameters, behavior);
+		}
+	}
+
+	/// <summary>The rows of a table the engine computed, as the engine's result set (the columns typed by the DbType code of their .NET type).</summary>
+	internal sealed class DataTableResultSet : ResultSetBase
+	{
+		private readonly DataTable table;
+		private readonly ColumnInfo[] columns;
+		private int row = -1;
+
+		public DataTableResultSet(DataTable table)
+		{
+			this.table = table;
+			this.columns = new ColumnInfo[table.Columns.Count];
+			for (int i = 0; i < this.columns.Length; i++)
+			{
+				DataColumn column = table.Columns[i];
+				int type = TypeCode(column.DataType);
+				this.columns[i] = new ColumnInfo(i, null, null, table.TableName, column.ColumnName, type, 0, ColumnSizeBase.Rules().GetColumnSize(type, -1, false), 0, 0, false, false, false, true, true, false, false, null, null, null);
+			}
+		}
+
+		public override int GetRow() { return this.row; }
+
+		public override bool Next() { return ++this.row < this.table.Rows.Count; }
+
+		public override bool Previous() { return --this.row >= 0; }
+
+		public override bool Absolute(int row)
+		{
+			this.row = row;
+			return row >= 0 && row < this.table.Rows.Count;
+		}
+
+		public override void Close() { }
+
+		public override ColumnInfo[] GetMetadata() { return this.columns; }
+
+		public override object GetValue(int column)
+		{
+			object value = this.table.Rows[this.row][column];
+			return value is DBNull ? null : value;
+		}
+
+		public override object GetValue(int column, int dataType) { return this.GetValue(column); }
+
+		public override int GetColumnCount() { return this.columns.Length; }
+
+		public override int GetRowsAffected() { return -1; }
+
+		public override void AddNextPageWatcher(INextPageWatcher watcher) { }
+
+		/// <summary>The DbType code of a .NET type (String for one not known).</summary>
+		internal static int TypeCode(Type type)
+		{
+			if (type == typeof(int)) return (int)DbType.Int32;
+			if (type == typeof(long)) return (int)DbType.Int64;
+			if (type == typeof(short)) return (int)DbType.Int16;
+			if (type == typeof(byte)) return (int)DbType.Byte;
+			if (type == typeof(bool)) return (int)DbType.Boolean;
+			if (type == typeof(float)) return (int)DbType.Single;
+			if (type == typeof(double)) return (int)DbType.Double;
+			if (type == typeof(decimal)) return (int)DbType.Decimal;
+			if (type == typeof(DateTime)) return (int)DbType.DateTime;
+			if (type == typeof(TimeSpan)) return (int)DbType.Time;
+			if (type == typeof(byte[])) return (int)DbType.Binary;
+			if (type == typeof(Guid)) return (int)DbType.Guid;
+			return (int)DbType.String;
+		}
+
+		/// <summary>The .NET type of a DbType code (string for one not known).</summary>
+		internal static Type ClrType(int type)
+		{
+			switch (type)
+			{
+				case (int)DbType.Int32: return typeof(int);
+				case (int)DbType.Int64: return typeof(long);
+				case (int)DbType.Int16: return typeof(short);
+				case (int)DbType.Byte: return typeof(byte);
+				case (int)DbType.Boolean: return typeof(bool);
+				case (int)DbType.Single: return typeof(float);
+				case (int)DbType.Double: return typeof(double);
+				case (int)DbType.Decimal: return typeof(decimal);
+				case (int)DbType.DateTime:
+				case (int)DbType.Date: return typeof(DateTime);
+				case (int)DbType.Time: return typeof(TimeSpan);
+				case (int)DbType.Binary: return typeof(byte[]);
+				case (int)DbType.Guid: return typeof(Guid);
+			}
+			return typeof(string);
+		}
+	}
+}
