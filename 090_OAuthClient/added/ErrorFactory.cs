@@ -5,7 +5,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>Formats the provider's messages and builds its script errors.</summary>
-	internal static class ErrorFactory
+	internal static partial class ErrorFactory
 	{
 		/// <summary>The message with {0}, {1}, ... replaced by the arguments.</summary>
 		public static string c(string message, params object[] args)

@@ -4,6 +4,7 @@ using System.Data;
 using System.Globalization;
 using EvdeFen.Sql;
 using MelmeTro;
+using StatementType = EvdeFen.Sql.StatementType;
 namespace OAuthClient
 {
 	internal partial class ProviderUtilities
@@ -2189,7 +2190,7 @@ namespace OAuthClient
 				// Only http and https URLs are accepted, compared without regard to case. An empty
 				// URL leaves the URL unset.
 				if (!url.ToLower().StartsWith("http://") && !url.ToLower().StartsWith("https://")) {
-					throw global::ErrorFactory.S("HttpException", global::ErrorFactory.H, new object[0]);
+					throw ErrorFactory.S("HttpException", ErrorFactory.H, new object[0]);
 				}
 				requestSettings.SetUrl(url);
 			}

@@ -26,10 +26,15 @@ namespace OAuthClient
 
 		public ConnectionMode yH() { return this.mode; }
 
-		/// <summary>The key of the pool the connection belongs to (ConnectionPool's: the connection string, with a hash of the extra properties); nothing in the driver reads it back, so it is not kept.</summary>
+		/// <summary>The key of the pool the connection belongs to (ConnectionPool's: the connection string, with a hash of the extra properties); yP reads it back (ProviderUtilities passes it to the HTTP requests).</summary>
 		public void SO(string poolKey)
 		{
+			this.poolKey = poolKey;
 		}
+
+		private string poolKey;
+
+		public string yP() { return this.poolKey; }
 
 		/// <summary>Sets the connection's properties from its connection string, and the engine options named there (names of DbOptions, without case).</summary>
 		public void SS(string connectionString)
