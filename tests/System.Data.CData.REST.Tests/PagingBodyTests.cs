@@ -1,0 +1,73 @@
+using MelmeTro;
+using OAuthClient;
+using Xunit;
+
+namespace System.Data.CData.REST.Tests;
+
+// The paging of a REST script (ResponsePager of 4291.cs), the JSON body edits it rests on (JsonBodyEditor) and the
+// DynamoDB messages of 4291.cs, through the first commit's code on items made here.
+public class PagingBodyTests
+{
+    [Fact]
+    public void Un_decalage_par_page_passe_son_parametre_et_annonce_la_page_suivante_apres_une_page_pleine()
+    {
+        MIRORELItem script = ItemFactory.CreateEmptyItem();
+        script.SetAttr("pageoffsetparam", "decalage");
+        script.SetAttr("pagesize", "2");
+        var pager = new ResponsePager(script, 0, 0);
+
+        MIRORELItem requete = ItemFactory.CreateEmptyItem();
+        pager.ApplyNextPageInput(requete);
+        Assert.Equal("decalage", requete.GetAttr("paramname"));
+        Assert.Equal("0", requete.GetAttr("paramvalue"));
+
+        MIRORELItem ligne = ItemFactory.CreateEmptyItem();
+        pager.AdvanceOffset(ligne);
+        Assert.True(string.IsNullOrEmpty(ligne.GetAttr("rows@next")));
+        pager.AdvanceOffset(ligne);
+        Assert.Equal("2", ligne.GetAttr("rows@next"));
+        Assert.True(pager.HasNextPage(ligne));
+    }
+
+    [Fact]
+    public void Un_decalage_sans_taille_de_page_est_refuse()
+    {
+        MIRORELItem script = ItemFactory.CreateEmptyItem();
+        script.SetAttr("pageoffsetparam", "decalage");
+
+        var erreur = Assert.Throws<MIRORELException>(() => new ResponsePager(script, 0, 0));
+
+        Assert.Contains("pagesize must be set", erreur.Message);
+    }
+
+    [Fact]
+    public void Un_jeton_de_page_dans_le_corps_json_s_ajoute_aux_membres_deja_la()
+    {
+        MIRORELItem requete = ItemFactory.CreateEmptyItem();
+        requete.SetAttr("ContentType", "application/json");
+        requete.SetAttr("data", "{\"filtre\":\"actif\"}");
+
+        JsonBodyEditor.SetJsonValue(requete, "/json/jeton", "abc", JsonNodeKind<EmptyMarker>.F);
+
+        var corps = Text.Json.Nodes.JsonNode.Parse(requete.GetAttr("data"));
+        Assert.Equal("actif", (string)corps["filtre"]);
+        Assert.Equal("abc", (string)corps["jeton"]);
+    }
+
+    [Fact]
+    public void Un_corps_qui_n_est_pas_json_ne_se_modifie_pas()
+    {
+        MIRORELItem requete = ItemFactory.CreateEmptyItem();
+        requete.SetAttr("ContentType", "application/xml");
+        requete.SetAttr("data", "<a/>");
+
+        Assert.Throws<MIRORELException>(() => JsonBodyEditor.SetJsonValue(requete, "/json/jeton", "abc", JsonNodeKind<EmptyMarker>.F));
+    }
+
+    [Fact]
+    public void Les_messages_dynamodb_se_traduisent_dans_la_culture_de_remplacement()
+    {
+        Assert.Equal("項目が見つかりませんでした。", LocalizedMessages.Instance.MatchText(Messages.AlternateCulture, "No items found."));
+        Assert.Equal("No items found.", LocalizedMessages.Instance.MatchText("en", "No items found."));
+    }
+}
