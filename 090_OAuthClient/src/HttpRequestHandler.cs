@@ -8,7 +8,7 @@ namespace OAuthClient
   /// Runs an HTTP request, keeps the first response bytes for error reporting, and decodes the body
   /// into text using the charset the response declares.
   /// </summary>
-  internal class HttpRequestHandler : IResponseCallback, IOutputStream, ICharWriter
+  internal partial class HttpRequestHandler : IResponseCallback, IOutputStream, ICharWriter
   {
     protected internal HttpRequestProcessor request;
     protected internal HttpRequestSettings connection;

@@ -220,3 +220,16 @@ namespace OAuthClient
 		string GetAuthorizationValue(MelmeTro.MIRORELContext context);
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>HttpRequestHandler's names for three of the listener's events (header, status line, data), one line each.</summary>
+	internal partial class HttpRequestHandler
+	{
+		public void Ab(string name, string value) { this.OnHeader(name, value); }
+
+		public void UJ(string version, int code, string text) { this.OnStatus(version, code, text); }
+
+		public void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { this.OnData(direction, bytesTransferred, percentDone, data); }
+	}
+}

@@ -16,6 +16,9 @@ namespace OAuthClient
 		public void Y() { this.CloseResources(); }
 
 		public int ka() { return this.GetStatusCode(); }
+
+		/// <summary>Drops the listeners and gives the connection back (the callers close a download or a request stream with it).</summary>
+		public void j() { this.ClearState(); }
 	}
 
 	/// <summary>The request headers as recorded in a test entry (ValidationRecorder's t).</summary>
