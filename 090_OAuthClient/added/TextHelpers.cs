@@ -96,7 +96,8 @@ namespace OAuthClient
 		public static string g(TextBuilder2 builder, int start) { return S(builder.ToString(), start); }
 		public static string Substring(TextBuilder2 builder, int start, int end) { return g(builder, start, end); }
 
-		public static bool i(string a, string b) { return string.Equals(a, b, StringComparison.Ordinal); }
+		/// <summary>Equal texts without regard to case (TypeDetector: "true or false in any case"; 087's twins compare with EqualsIgnoreCase).</summary>
+		public static bool i(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
 		public static bool AreEqual(string a, string b) { return i(a, b); }
 		public static bool EqualsText(string a, string b) { return i(a, b); }
 		public static bool EqualsIgnoreCase(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }

@@ -10,29 +10,54 @@ using IO = System.IO;
 
 namespace System.Data.CData.REST.Tests;
 
-// Item 8 of the issue: the REST driver on a local JSON file through RESTConnection. The connection opens and gives its
-// schema collections; a SELECT is refused by the licence check, which stays in force (no key is made); bad SQL is
-// refused by the parser before it. Behind the licence the engine's own entry points run the query: the rows of the
-// file read by the driver's json get operation, queried by the engine (WHERE/ORDER BY; the engine's other clauses are
-// tested in EvdeFen.Sql.Tests).
+// Item 8 of the issue: the REST driver on a local JSON file through RESTConnection. The connection's Location holds the
+// file's schema (a .rsd script: its info block lists the table's columns, its GET script reads the file with the
+// driver's json get operation). The connection opens and gives the tables and columns of that schema through GetSchema
+// (the first commit's data access chain: ScriptDataAccess over RsdConnection); a SELECT is refused by the licence check,
+// which stays in force (no key is made); bad SQL is refused by the parser before it. Behind the licence the tests begin
+// at the connection's data access chain (IConnection.Uf, the entry point that RESTCommand runs a statement on): the
+// enhanced SQL layer runs WHERE/ORDER BY and GROUP BY in the engine over the rows that the schema's script reads.
 public class RestConnectionTests : IDisposable
 {
-    private readonly string fichier = IO.Path.Combine(IO.Path.GetTempPath(), "rest3-ventes-" + Guid.NewGuid().ToString("N") + ".json");
+    private readonly string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "restdata5-ventes-" + Guid.NewGuid().ToString("N"));
+    private readonly string fichier;
 
     public RestConnectionTests()
     {
+        IO.Directory.CreateDirectory(dossier);
+        fichier = IO.Path.Combine(dossier, "ventes.json");
         IO.File.WriteAllText(fichier, "{\"ventes\":[{\"id\":1,\"region\":\"Nord\",\"montant\":10.5},{\"id\":2,\"region\":\"Sud\",\"montant\":4},"
             + "{\"id\":3,\"region\":\"Nord\",\"montant\":7.5},{\"id\":4,\"region\":\"Est\",\"montant\":20}]}");
+        // The schema of the file, as the driver writes one (CreateSchemaOperation3: api:info with attr entries, a GET
+        // script calling a get operation); the json get operation here is the DOM reader that the build holds.
+        IO.File.WriteAllText(IO.Path.Combine(dossier, "ventes.rsd"),
+            "<api:script xmlns:api=\"http://www.melmetro.com/ns?MirorelOps/v2/\" xmlns:other=\"http://www.melmetro.com/ns?MirorelOps/v2/other\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\r\n"
+            + "  <api:info title=\"ventes\" desc=\"Les ventes du fichier.\" other:version=\"20\">\r\n"
+            + "    <attr name=\"id\" xs:type=\"integer\" key=\"true\" other:xPath=\"/json/ventes/id\" />\r\n"
+            + "    <attr name=\"region\" xs:type=\"string\" other:xPath=\"/json/ventes/region\" />\r\n"
+            + "    <attr name=\"montant\" xs:type=\"double\" other:xPath=\"/json/ventes/montant\" />\r\n"
+            + "  </api:info>\r\n"
+            + "  <api:set item=\"_input\" attr=\"uri\" value=\"" + fichier + "\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"repeatelement\" value=\"/json/ventes/\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"map:id\" value=\"id\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"map:region\" value=\"region\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"map:montant\" value=\"montant\" />\r\n"
+            + "  <api:script method=\"GET\">\r\n"
+            + "    <api:call op=\"OAuthClient.DomGetOperation2\">\r\n"
+            + "      <api:push/>\r\n"
+            + "    </api:call>\r\n"
+            + "  </api:script>\r\n"
+            + "</api:script>\r\n");
     }
 
     public void Dispose()
     {
-        IO.File.Delete(fichier);
+        IO.Directory.Delete(dossier, true);
     }
 
     private RESTConnection Ouvrir()
     {
-        RESTConnection connexion = new RESTConnection("URI=" + fichier + ";Format=JSON");
+        RESTConnection connexion = new RESTConnection("URI=" + fichier + ";Format=JSON;Location=" + dossier);
         connexion.Open();
         return connexion;
     }
@@ -47,6 +72,10 @@ public class RestConnectionTests : IDisposable
         Assert.Contains(collections.Rows.Cast<DataRow>(), r => (string)r["CollectionName"] == "Tables");
         DataTable tables = connexion.GetSchema("Tables", new[] { null, null, "ventes" });
         Assert.Equal(new[] { "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", "TABLE_TYPE", "DESCRIPTION" }, tables.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+        Assert.Equal(("ventes", "VIEW", "Les ventes du fichier."), ((string)tables.Rows[0]["TABLE_NAME"], (string)tables.Rows[0]["TABLE_TYPE"], (string)tables.Rows[0]["DESCRIPTION"]));
+        DataTable colonnes = connexion.GetSchema("Columns", new[] { null, null, "ventes" });
+        Assert.Equal(new[] { "id", "region", "montant" }, colonnes.Rows.Cast<DataRow>().Select(r => (string)r["COLUMN_NAME"]));
+        Assert.Equal(new[] { "Int32", "String", "Double" }, colonnes.Rows.Cast<DataRow>().Select(r => r["DATA_TYPE"].ToString()));
         Assert.Throws<RESTException>(() => connexion.GetSchema("Users"));
         Assert.Throws<RESTException>(() => connexion.GetSchema("Tables", new[] { "a", "b", "c", "d", "e" }));
     }
@@ -99,35 +128,24 @@ public class RestConnectionTests : IDisposable
         Assert.Throws<SqlParseException>(() => commande.ExecuteReader());
     }
 
-    // The rows of the file as the driver's json get operation gives them, in a table of the engine.
-    private DataTable LireVentes()
-    {
-        Recueil recueil = new Recueil();
-        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8);
-        Item entree = contexte.GetExecution().x();
-        entree.AssignAttribute("uri", fichier);
-        entree.AssignAttribute("repeatelement", "/json/ventes/");
-        entree.AssignAttribute("map:id", "id");
-        entree.AssignAttribute("map:region", "region");
-        entree.AssignAttribute("map:montant", "montant");
-        contexte.SetObject("connection", new PooledConnection("test"));
-        new DomGetOperation2().Exec(contexte);
-
-        DataTable ventes = new DataTable("ventes");
-        ventes.Columns.Add("id", typeof(long));
-        ventes.Columns.Add("region", typeof(string));
-        ventes.Columns.Add("montant", typeof(double));
-        foreach (Dictionary<string, string> ligne in recueil.Items)
-        {
-            ventes.Rows.Add(long.Parse(ligne["id"]), ligne["region"], double.Parse(ligne["montant"], Globalization.CultureInfo.InvariantCulture));
-        }
-        return ventes;
-    }
-
+    // A query run on the connection's data access chain, as RESTCommand runs it past the licence check.
     private DataTable Executer(string sql)
     {
-        DataTable ventes = LireVentes();
-        return new SqlExecutor(t => string.Equals(t.GetName(), "ventes", StringComparison.OrdinalIgnoreCase) ? ventes : null, null).ExecuteQuery(new SqlParser(sql));
+        using RESTConnection connexion = Ouvrir();
+        IDataAccess chaine = connexion.B().Uf();
+        SQLQuery requete = new SQLQuery(SqlParser.Parse(sql), 1);
+        IResultSet lignes = chaine.ExecuteQuery(chaine.CreateStatement(requete), new QueryParameterCollection(), 0);
+        DataTable resultat = new DataTable();
+        foreach (ColumnInfo colonne in lignes.GetMetadata())
+        {
+            resultat.Columns.Add(colonne.GetColumnName(), typeof(object));
+        }
+        while (lignes.Next())
+        {
+            resultat.Rows.Add(Enumerable.Range(0, resultat.Columns.Count).Select(i => lignes.GetValue(i)).ToArray());
+        }
+        lignes.Close();
+        return resultat;
     }
 
     [Fact]
@@ -135,22 +153,16 @@ public class RestConnectionTests : IDisposable
     {
         DataTable resultat = Executer("SELECT id, montant FROM ventes WHERE montant > 5 ORDER BY montant DESC");
 
-        Assert.Equal(new[] { 4L, 1L, 3L }, resultat.Rows.Cast<DataRow>().Select(r => (long)r["id"]));
+        Assert.Equal(new object[] { 4, 1, 3 }, resultat.Rows.Cast<DataRow>().Select(r => r["id"]));
+        Assert.Equal(new object[] { 20.0, 10.5, 7.5 }, resultat.Rows.Cast<DataRow>().Select(r => r["montant"]));
     }
 
-    // The receiver of the items that an operation pushes.
-    private sealed class Recueil : MIRORELCallback
+    [Fact]
+    public void Derriere_la_licence_un_group_by_donne_la_somme_de_chaque_groupe()
     {
-        public readonly List<Dictionary<string, string>> Items = new List<Dictionary<string, string>>();
+        DataTable resultat = Executer("SELECT region, SUM(montant) AS total FROM ventes GROUP BY region ORDER BY region");
 
-        public void FireItem(MIRORELItem item)
-        {
-            Dictionary<string, string> valeurs = new Dictionary<string, string>();
-            foreach (string nom in item.ListAttrs())
-            {
-                valeurs[nom] = item.GetAttr(nom);
-            }
-            Items.Add(valeurs);
-        }
+        Assert.Equal(new object[] { "Est", "Nord", "Sud" }, resultat.Rows.Cast<DataRow>().Select(r => r["region"]));
+        Assert.Equal(new object[] { 20.0, 18.0, 4.0 }, resultat.Rows.Cast<DataRow>().Select(r => r["total"]));
     }
 }

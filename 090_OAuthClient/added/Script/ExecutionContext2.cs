@@ -28,7 +28,7 @@ namespace OAuthClient
 
 		/// <summary>The paths of the scripts being run, the innermost last.</summary>
 		internal readonly ScriptPaths U = new ScriptPaths();
-		private readonly ICompilable receiver;
+		private ICompilable receiver;
 		private int line = -1;
 		private KeywordBase failedKeyword;
 		private int failedLine = -1;

@@ -153,7 +153,7 @@ namespace OAuthClient
 		}
 	}
 
-	/// <summary>The receiver of a host context's items (087's ItemCollector): each item goes to the callback in a writable wrapper; without a callback they are dropped.</summary>
+	/// <summary>The receiver of a host context's items (087's ItemCollector): a copy of each item goes to the callback in a writable wrapper; without a callback they are dropped.</summary>
 	internal sealed class ResultSink : ICompilable
 	{
 		private readonly MIRORELCallback callback;
@@ -167,7 +167,21 @@ namespace OAuthClient
 		{
 			if (this.callback != null)
 			{
-				ItemWrapper wrapper = new ItemWrapper(item);
+				// The item is kept as a copy, since the run clears and reuses it (087's ItemCollector): in a read-only run
+				// it is moved into its copy.
+				Item copy;
+				if (context.jrm.ReadOnly)
+				{
+					copy = Item.Duplicate(item, false);
+					item.RemoveAttributes("*");
+				}
+				else
+				{
+					copy = new Item();
+					copy.SetVectorBased(item.IsVectorBased());
+					copy.MergeFrom(item, false);
+				}
+				ItemWrapper wrapper = new ItemWrapper(copy);
 				wrapper.SetWritable(true);
 				this.callback.FireItem(wrapper);
 			}

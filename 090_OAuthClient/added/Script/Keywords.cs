@@ -153,7 +153,28 @@ namespace OAuthClient
 			{
 				return ((RootDirective)this.node.l(0).Q).g();
 			}
-			return this.info == null ? null : this.info.GetInfo();
+			if (this.info == null)
+			{
+				return null;
+			}
+			CacheInfo described = this.info.GetInfo();
+			if (string.IsNullOrEmpty(described.jrb))
+			{
+				// Without methods of its own, the info lists those of the scripts inside (087's ScriptBlock.GetInfo).
+				System.Collections.Generic.List<string> methods = new System.Collections.Generic.List<string>();
+				foreach (ElementNode child in this.node.E())
+				{
+					foreach (ScriptAttribute attribute in child.Q is RootDirective ? child.jpm : new ItemList2())
+					{
+						if (attribute.GetLocalName().ToLower() == "method" && attribute.GetValue().Length > 0)
+						{
+							methods.Add(attribute.GetValue().ToLower());
+						}
+					}
+				}
+				described.jrb = string.Join(", ", methods);
+			}
+			return described;
 		}
 	}
 
@@ -168,6 +189,8 @@ namespace OAuthClient
 
 		public AttributeRules(ElementNode element) : base(element, C)
 		{
+			// The script it describes is built first, so that it hears of its info (087's InfoCommand).
+			ContextRegistry.E(element.H());
 		}
 
 		public CacheInfo GetInfo()

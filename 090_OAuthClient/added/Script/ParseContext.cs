@@ -366,7 +366,12 @@ namespace OAuthClient
 				this.d.x(node);
 			}
 			this.d = node;
-			this.handler.Ln(node.j(), node.c(), rawName, empty);
+			// Markup that is not a keyword (the attr, input and output entries of an info block) stays in the tree for
+			// the keyword that reads it; the runner is told only of keywords.
+			if (KeywordInfo.IsScriptKeyword(rawName))
+			{
+				this.handler.Ln(node.j(), node.c(), rawName, empty);
+			}
 			if (empty)
 			{
 				CloseCurrent(true);
@@ -385,7 +390,10 @@ namespace OAuthClient
 		private void CloseCurrent(bool empty)
 		{
 			ElementNode node = this.d;
-			this.handler.LQ(node.j(), node.c(), node.r(), empty);
+			if (KeywordInfo.IsScriptKeyword(node.r()))
+			{
+				this.handler.LQ(node.j(), node.c(), node.r(), empty);
+			}
 			Dictionary<string, string> scope = this.scopes[this.scopes.Count - 1];
 			this.scopes.RemoveAt(this.scopes.Count - 1);
 			foreach (KeyValuePair<string, string> declared in scope)

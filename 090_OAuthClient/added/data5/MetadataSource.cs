@@ -52,6 +52,10 @@ namespace OAuthClient
 				}
 			}
 			MIRORELContext context = this.host.F(collector == null ? null : new ResultSink(collector), null, null, null, 8);
+			// Runs of the chain are scripted and keep the items they give out read-only (087's BuildRequest).
+			FeatureFlags options = ((ScriptContext)context).GetExecution().jrm;
+			options.i = true;
+			options.Flag6 = true;
 			context.SetObject("connection", this.connection);
 			context.SetObject("dataaccess", this.dataAccess);
 			context.SetObject("logger", this.connection.GetLogger());

@@ -20,9 +20,9 @@ namespace OAuthClient
 		public ItemList<MIRORELItem> u() { return this.items; }
 	}
 
-	/// <summary>The receiver of the items that a request collects, attached after the context was made (087's InsertCallback): the innermost receiver of the run.</summary>
+	/// <summary>The receiver of the items that a request collects, attached after the context was made (087's InsertCallback, at the bottom of the callback stack): the context's own receiver, which pushed items reach past the calls entered (EM).</summary>
 	internal sealed partial class ExecutionContext2
 	{
-		public void Eo(ICompilable receiver) { this.En(receiver); }
+		public void Eo(ICompilable receiver) { this.receiver = receiver; }
 	}
 }
