@@ -6,7 +6,7 @@ namespace DataAccess
 	/// Option set for copying source data into a cache database. Parse builds one from a connection
 	/// string and its options list, and ToString writes the options back as a comma-separated list.
 	/// </summary>
-	internal class CacheSettings
+	internal partial class CacheSettings
 	{
 		public bool AutoCommit;
 
