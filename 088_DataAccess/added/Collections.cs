@@ -130,5 +130,6 @@ namespace DataAccess
 	{
 		public static U T<U>(this ItemList<U> a, int d) { return a.TakeAt(d); }
 		public static U[] T<U>(this ItemList2<U> a) { return a.ToArray(); }
+		public static U[] T<U>(this ItemList2<U> a, System.Type d) { return a.ToArray(d); }
 	}
 }

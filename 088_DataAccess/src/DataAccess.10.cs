@@ -158,7 +158,7 @@ namespace DataAccess {
           return parser.GetExec().GetTableName();
         }
         if (query.GetSettings() != null && query.GetSettings().ContainsKey("SpName")) {
-          SqlTable spTable = (SqlTable)query.GetSettings().J("SpName");
+          SqlTable spTable = (SqlTable)query.GetSettings().Get("SpName");
           if (spTable.GetParts().Length >= 3) {
             return spTable.GetName();
           }

@@ -3,7 +3,6 @@ using EvdeFen.Sql;
 
 namespace DataAccess
 {
-    using CData;
 
     internal class Db2Provider : RealDbDataAccess
     {

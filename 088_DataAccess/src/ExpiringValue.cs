@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 using EvdeFen.Sql.Exceptions;
 
 namespace DataAccess {
-	internal sealed class ExpiringValue {
+	internal sealed partial class ExpiringValue {
 		public long timestamp;
 		public Object value;
 

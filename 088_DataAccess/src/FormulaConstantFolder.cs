@@ -140,7 +140,7 @@ namespace DataAccess
                         // one exists, instead of evaluating it again.
                         if (fColumn.GetParameters().Size() == 0 && this._Context().GetPreEvaluateValues().ContainsKey(fColumn.GetColumnName()))
                         {
-                            rValue = this._Context().GetPreEvaluateValues().J(fColumn.GetColumnName());
+                            rValue = this._Context().GetPreEvaluateValues().Get(fColumn.GetColumnName());
                         }
                     }
                     if (rValue == null)

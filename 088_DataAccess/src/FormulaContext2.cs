@@ -156,13 +156,13 @@ namespace DataAccess
         {
           EvdeFen.Sql.FunctionEvaluationContext ctx = new FormulaContext(m_conn, null);
           _preEvaluateValues = new KeyValueMap<string, object>();
-          _preEvaluateValues.x("CURRENT_TIMESTAMP", new CurrentTimestampFunction().Evaluate(ctx, null));
-          _preEvaluateValues.x("CURRENT_DATE", new CurrentDateFunction().Evaluate(ctx, null));
-          _preEvaluateValues.x("CURRENT_TIME", new CurrentTimeFunction().Evaluate(ctx, null));
-          _preEvaluateValues.x("SYSDATETIME", new bW().Evaluate(ctx, null));
-          _preEvaluateValues.x("SYSUTCDATETIME", new bq().Evaluate(ctx, null));
-          _preEvaluateValues.x("GETDATE", new Xc().Evaluate(ctx, null));
-          _preEvaluateValues.x("GETUTCDATE", new XR().Evaluate(ctx, null));
+          _preEvaluateValues.Put("CURRENT_TIMESTAMP", new CurrentTimestampFunction().Evaluate(ctx, null));
+          _preEvaluateValues.Put("CURRENT_DATE", new CurrentDateFunction().Evaluate(ctx, null));
+          _preEvaluateValues.Put("CURRENT_TIME", new CurrentTimeFunction().Evaluate(ctx, null));
+          _preEvaluateValues.Put("SYSDATETIME", new bW().Evaluate(ctx, null));
+          _preEvaluateValues.Put("SYSUTCDATETIME", new bq().Evaluate(ctx, null));
+          _preEvaluateValues.Put("GETDATE", new Xc().Evaluate(ctx, null));
+          _preEvaluateValues.Put("GETUTCDATE", new XR().Evaluate(ctx, null));
         }
         catch (System.Exception)
         {

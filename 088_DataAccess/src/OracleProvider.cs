@@ -1,5 +1,4 @@
 using System;
-using CData;
 using EvdeFen.Sql;
 
 namespace DataAccess

@@ -108,7 +108,7 @@ namespace DataAccess
 					EvdeFen.Sql.SqlTable sqlTable = null;
 					if (query.GetQuery().GetStatement() == null)
 					{
-						sqlTable = (EvdeFen.Sql.SqlTable)query.GetSettings().J("SpName");
+						sqlTable = (EvdeFen.Sql.SqlTable)query.GetSettings().Get("SpName");
 					}
 					else
 					{

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 
-using CData = System.Data.CData;
+using CData = EvdeFen;
 using DataAccess;
 namespace DataAccess {
 internal abstract class QueryExecutionBase : QueryExecutor {

@@ -1,5 +1,5 @@
 using System;
-using CData = System.Data.CData;
+using CData = EvdeFen;
 using DataAccess;
 namespace DataAccess {
 internal class QueryExecutor3 : QueryExecutionBase {

@@ -255,7 +255,7 @@ namespace DataAccess
 			}
 			try
 			{
-				return (SqlTable)sqlQuery.GetSettings().J("SpName");
+				return (SqlTable)sqlQuery.GetSettings().Get("SpName");
 			}
 			catch (Exception)
 			{

@@ -8,7 +8,7 @@ namespace DataAccess
 	/// List of metadata items with sorting, attribute filters and a lazy, case-insensitive key
 	/// index.
 	/// </summary>
-	internal abstract class SearchableCollection<TItem>
+	internal abstract partial class SearchableCollection<TItem>
 	{
 	    protected internal ItemList2<TItem> items;
 	    /// <summary>

@@ -348,7 +348,7 @@ namespace DataAccess
     /// change the pipeline. Attach must be called before Execute, because Host and SourceFormats
     /// come from the connection.
     /// </summary>
-    internal abstract class QueryExecutor
+    internal abstract partial class QueryExecutor
     {
         protected internal ProviderConnection Connection;
         protected internal IConnectionHost Host;

@@ -114,8 +114,8 @@ namespace DataAccess
                 // always have a map to go into.
                 KeyValueMap<string, Object> originalSettings = Statement.GetQuery().GetSettings();
                 Statement.GetQuery().SetSettings(originalSettings == null ? new KeyValueMap<string, Object>() : originalSettings);
-                Statement.GetQuery().GetSettings().x("SpName", GetProcedureTable());
-                Statement.GetQuery().GetSettings().x("DataMetadata", GetMetadata());
+                Statement.GetQuery().GetSettings().Put("SpName", GetProcedureTable());
+                Statement.GetQuery().GetSettings().Put("DataMetadata", GetMetadata());
                 // A null result is treated as the procedure not being found, and an error is
                 // raised instead of returning null.
                 irs = da.ExecuteQuery(Statement, iva, GetTimeout());

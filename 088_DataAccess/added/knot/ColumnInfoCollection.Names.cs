@@ -11,7 +11,6 @@ namespace DataAccess
 		public bool z(int index) { return IsKey(index); }
 		public string g(int index) { return GetColumnAlias(index); }
 		public string E(int index) { return GetColumnName(index); }
-		public void f(EvdeFen.Sql.ColumnInfo column) { Append(column); }
 		public void R(EvdeFen.Sql.ColumnInfo column) { RemoveItem(column); }
 		public int i(EvdeFen.Sql.ColumnInfo column) { return IndexOf(column); }
 		public void w(int index, EvdeFen.Sql.ColumnInfo column) { SetItem(index, column); }

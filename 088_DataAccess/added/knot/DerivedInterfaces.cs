@@ -162,8 +162,9 @@ namespace DataAccess
 		void RemoveKeys(ItemList2<ColumnKey> keys);
 	}
 
-	/// <summary>Implemented by ValueList, AliasedCondition, NotCondition, OrderByClause, FunctionColumn, ExpressionColumnBase, AliasedColumn.</summary>
-	internal partial interface CompositeNode
+	/// <summary>Implemented by ValueList, AliasedCondition, NotCondition, OrderByClause, FunctionColumn, ExpressionColumnBase, AliasedColumn,
+	/// each of which is also a BoundaryEvaluator: the callers hand a CompositeNode where a BoundaryEvaluator is taken, so it is one.</summary>
+	internal partial interface CompositeNode : BoundaryEvaluator
 	{
 		EvdeFen.Sql.ColumnInfo GetColumnInfo(int ordinal, int index);
 	}

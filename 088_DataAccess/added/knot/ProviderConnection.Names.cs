@@ -12,7 +12,7 @@ namespace DataAccess
     public string[] yX(EvdeFen.Sql.DbOptions option, string[] defaultValue) => GetListOption(option, defaultValue);
     public string[] Aq(EvdeFen.Sql.DbOptions option) => GetDbOptionStringArray(option);
     public bool Nd(string name, bool defaultValue) => GetBoolSetting(name, defaultValue);
-    public uint ii() => GetConnectionId();
+    public string ii() => GetUserConnectionId();
     public string ib() => GetLocationPath();
     // Matched at the same call in a sibling file or 087's twin: at0yz's Sd(SysConnectionPropsFlag) is
     // CacheQueryStatement's HasPermission of it; the replicator's D/S list tables then views as 087's

@@ -11,5 +11,34 @@ namespace DataAccess
     protected internal void n(string message, int level) => Log(message, level);
     public static int api => verboseLogLevel;
     public static int infoLogLevel => verboseLogLevel;
+    // The back-ends' short names of its connection and log lines: app is the data connection (they read its
+    // "providername" and "Verbosity" properties as this class reads dataConnection's), i a log line with its module
+    // (WriteLog's shape; the sibling back-ends call the same lines through LogWithModule/LogMessage), l a
+    // formatted line (LogFormat's shape). o runs a statement whose result is not needed, as 087's twin
+    // ExecuteNonQuery(query, parameters, behavior) at the same calls: the statement and its result are closed.
+    protected internal EvdeFen.Sql.IDataConnection app { get { return dataConnection; } }
+    protected internal void i(int level, EvdeFen.Sql.ILogModule module, string format, params object[] args) => WriteLog(level, module, format, args);
+    protected internal void l(int level, string format, params object[] args) => LogFormat(level, format, args);
+    protected internal void o(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters, int behavior)
+    {
+      EvdeFen.Sql.IDataStatement statement = null;
+      EvdeFen.Sql.IResultSet result = null;
+      try
+      {
+        statement = CreateStatement(query);
+        result = ExecuteQuery(statement, parameters, behavior);
+      }
+      finally
+      {
+        if (result != null)
+        {
+          result.Close();
+        }
+        if (statement != null)
+        {
+          statement.Close();
+        }
+      }
+    }
   }
 }
