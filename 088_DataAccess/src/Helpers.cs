@@ -43,7 +43,7 @@ namespace DataAccess
     /// Shared base for formula columns. It holds the name, the parent node, cached metadata, an
     /// optional override value and the identity references that Contains2 checks.
     /// </summary>
-    internal abstract class FormulaColumnBase2 : TypedValue, BoundaryEvaluator, IValueStore
+    internal abstract partial class FormulaColumnBase2 : TypedValue, BoundaryEvaluator, IValueStore
     {
         private BoundaryEvaluator parent;
         private string name;

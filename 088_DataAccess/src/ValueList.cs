@@ -5,7 +5,7 @@ namespace DataAccess {
 	/// <summary>
 	/// List-valued expression whose items are evaluated, compared and hashed in order.
 	/// </summary>
-	internal abstract class ValueList : ExpressionList, CompositeNode, BoundaryEvaluator, IValueStore, IRowItem, IValueSink {
+	internal abstract partial class ValueList : ExpressionList, CompositeNode, BoundaryEvaluator, IValueStore, IRowItem, IValueSink {
 		/// <summary>
 		/// Shared counter giving each list its own id; it is not synchronised.
 		/// </summary>
