@@ -5,7 +5,7 @@
 using System.Collections.Generic;
 
 namespace ODataProvider {
-    internal static class ProviderInfo {
+    internal static partial class ProviderInfo {
         public const string ProductName = "OData";
         public const string ProviderName = "OData";
 

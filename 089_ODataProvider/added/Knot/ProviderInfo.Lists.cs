@@ -1,0 +1,64 @@
+// The lists of the provider's resource that the connection reads through ProviderInfo, written from
+// their callers as 087's ConnectionDefaults (the same lists under its names: d/k/w/L, f() the SQL
+// capabilities, f(category) the connection properties, e() the usage reporter, H() FIPS mode). No
+// part holds that resource: every list is empty, the capabilities are no text, the connection
+// properties of a platform (K(platform)) are a cursor without rows and no usage reporter is set, so
+// no property name is taken as sensitive, masked or logged by these lists.
+using EvdeFen.Sql;
+
+namespace ODataProvider {
+    internal static partial class ProviderInfo {
+        private static readonly string[] None = new string[0];
+        private static bool fipsMode;
+
+        /// <summary>The connection-key (sensitive) properties.</summary>
+        public static string[] K() { return None; }
+
+        /// <summary>The properties whose values are masked.</summary>
+        public static string[] i() { return None; }
+
+        /// <summary>The properties that are logged.</summary>
+        public static string[] P() { return None; }
+
+        /// <summary>The properties whose values are hidden in the log.</summary>
+        public static string[] l() { return None; }
+
+        /// <summary>The reserved words (also the operators that sys_sqlinfo lists).</summary>
+        public static string[] y() { return None; }
+
+        /// <summary>The SQL capabilities, comma separated.</summary>
+        public static string t() { return ""; }
+
+        /// <summary>The connection properties of a platform (ado, ...), one row each.</summary>
+        public static PropertyCursor K(string platform) { return new PropertyCursor(new string[0][]); }
+
+        /// <summary>The usage reporter; none is set.</summary>
+        public static ITelemetryReporter N() { return null; }
+
+        /// <summary>Turns FIPS mode on (EnableFIPSMode).</summary>
+        public static void B() { fipsMode = true; }
+
+        public static bool IsFipsMode() { return fipsMode; }
+    }
+
+    /// <summary>Reads rows of fields: S() moves to the next row, S(field) gives a field of the current row.</summary>
+    internal sealed class PropertyCursor {
+        private readonly string[][] rows;
+        private int index = -1;
+
+        public PropertyCursor(string[][] rows) { this.rows = rows; }
+
+        public bool S() { return ++index < rows.Length; }
+
+        public string S(int field) {
+            string[] row = rows[index];
+            return field < row.Length ? row[field] : null;
+        }
+    }
+
+    /// <summary>Counts what a connection does (its kind of event, how many).</summary>
+    internal interface ITelemetryReporter {
+        void Q(IDataConnection2 connection, int kind, int count);
+        void l(IDataConnection connection, int kind);
+    }
+}
