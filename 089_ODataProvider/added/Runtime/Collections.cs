@@ -71,7 +71,7 @@ namespace ODataProvider {
     }
 
     /// <summary>The driver's growable list.</summary>
-    public class ItemList2<T> : List<T> {
+    public partial class ItemList2<T> : List<T> {
         public ItemList2() { }
 
         public ItemList2(int capacity) : base(capacity) { }
@@ -191,7 +191,7 @@ namespace ODataProvider {
     }
 
     /// <summary>A map in the manner of a hashtable: a missing key reads as the default value.</summary>
-    public class KeyValueMap<K, V> : Dictionary<K, V> {
+    public partial class KeyValueMap<K, V> : Dictionary<K, V> {
         public V N(K key) { return Get(key); }
         public V N(K key, V value) { return Put(key, value); }
 

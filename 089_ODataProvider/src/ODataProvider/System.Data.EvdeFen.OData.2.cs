@@ -979,7 +979,7 @@ namespace ODataProvider
   }
   internal interface IJoinFactory
   {
-    ODataProvider.IRequestBody CreateJoin(ODataProvider.ODataConnection2 connection, EvdeFen.Sql.ColumnInfo column, ODataProvider.DataRow2 row);
+    IRequestBody CreateJoin(ODataProvider.ODataConnection2 connection, EvdeFen.Sql.ColumnInfo column, ODataProvider.DataRow2 row);
   }
   internal interface IConnectionOpener
   {
@@ -1292,7 +1292,7 @@ namespace ODataProvider
     string GetGroup();
     string[] GetCodesFor(string name);
     string GetExtra();
-    ODataProvider.IRequestBody GetOwner();
+    IRequestBody GetOwner();
     string GetMetaFor(string name);
     string[] GetNames();
     string[] GetVersionFor(string name);

@@ -1,0 +1,25 @@
+// Helpers of the query expressions, written from their callers: ColumnResolver.B, whether a function
+// name is an aggregate (the aggregates that the driver's FunctionResolver makes: SUM, AVG, MIN, MAX,
+// COUNT, COUNT_BIG, STRING_AGG; EvdeFen.ADO.NET.OData.cs calls it IsAggregateFunction), and
+// ReferenceMarker, the mark of a column reference that QueryExpressionBase tests for (no member is
+// called on it); BracketEscaper, an identifier put between brackets with its closing bracket doubled
+// (mZ for [ ], S for the given pair), as 088 escapes the names it brackets.
+namespace ODataProvider {
+    internal static class ColumnResolver {
+        internal interface ReferenceMarker { }
+
+        private static readonly string[] Aggregates = { "SUM", "AVG", "MIN", "MAX", "COUNT", "COUNT_BIG", "STRING_AGG" };
+
+        public static bool B(string functionName) {
+            return functionName != null && System.Array.IndexOf(Aggregates, functionName.ToUpperInvariant()) >= 0;
+        }
+    }
+
+    internal static class BracketEscaper {
+        public static string mZ(string name) { return S(name, "[", "]"); }
+
+        public static string S(string name, string open, string close) {
+            return name == null ? null : name.Replace(close, close + close);
+        }
+    }
+}
