@@ -128,7 +128,8 @@ namespace ODataProvider {
         public void m(T value, int index) { this[index] = value; }
         public void S(int index, T value) { this[index] = value; }
         public void R(T value, int index) { Insert(index, value); }
-        public void H(int index) { RemoveAt(index); }
+        /// <summary>Removes the item at index and gives it back (a queue taken from the front).</summary>
+        public T H(int index) { T item = this[index]; RemoveAt(index); return item; }
         public void X(int index) { RemoveAt(index); }
 
         /// <summary>Cuts the list to size items.</summary>

@@ -10,7 +10,7 @@
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal sealed class ColumnSet : ColumnInfoList<ColumnInfo> {
+    internal sealed partial class ColumnSet : ColumnInfoList<ColumnInfo> {
         private ItemList2<ColumnInfo> columns { get { return O; } }
 
         public ColumnSet() { }

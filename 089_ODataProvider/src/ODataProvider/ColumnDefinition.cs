@@ -1,6 +1,6 @@
 namespace ODataProvider
 {
-    internal class ColumnDefinition
+    internal partial class ColumnDefinition
     {
         public string Name;
 

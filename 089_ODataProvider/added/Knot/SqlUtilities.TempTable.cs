@@ -1,0 +1,7 @@
+// SqlUtilities.BuildTempTable, the staging table of a table that the batch INSERT and UPDATE fill and
+// read back (the driver's SqlUtilities shadows the engine's in its files): the engine's.
+namespace ODataProvider {
+    internal static partial class SqlUtilities {
+        public static EvdeFen.Sql.SqlTable BuildTempTable(EvdeFen.Sql.SqlTable table) { return EvdeFen.Sql.SqlUtilities.BuildTempTable(table); }
+    }
+}
