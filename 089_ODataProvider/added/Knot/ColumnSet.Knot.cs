@@ -13,3 +13,10 @@ namespace ODataProvider {
         }
     }
 }
+
+namespace ODataProvider {
+    internal abstract partial class ColumnInfoList<T> {
+        /// <summary>The item at index (as GetItem), which the sys_tablecolumns listing reads its columns by.</summary>
+        public T Get(int index) { return GetItem(index); }
+    }
+}

@@ -23,9 +23,17 @@ namespace ODataProvider {
     }
 
     /// <summary>A request the service refused because the entity changed or the credentials went stale (401), which the OAuth layer retries.</summary>
-    internal class ConcurrencyException : ConnectorException {
+    internal class ConcurrencyException : TransientException {
         public ConcurrencyException(string message, Exception inner) : base("ConcurrencyException", message, inner) { }
 
         public ConcurrencyException(string code, string message) : base(code, message) { }
+    }
+
+    /// <summary>An error that a retry may clear (the retrying executors of rds240z-classes.cs look for it
+    /// among an error's causes); a concurrency failure is one.</summary>
+    internal class TransientException : ConnectorException {
+        public TransientException(string code, string message) : base(code, message) { }
+
+        public TransientException(string code, string message, Exception inner) : base(code, message, inner) { }
     }
 }

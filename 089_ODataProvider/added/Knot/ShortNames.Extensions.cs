@@ -2,7 +2,10 @@
 // each settled by its arguments and what it gives: BulkRowsManager.S(name), the data access of a
 // temporary table (GetDataAccessByName), and S(), the columns of LastResultInfo (GetResultColumns);
 // ContentInspector.f, whether the inspected file exists (the runtime-settings file, whose absence fails
-// the open).
+// the open); AccessMode.E and v, the mode name of an insert and of an update (BatchWriteValidator reads
+// the null and empty value modes of operation 1, INSERT, and 2, UPDATE, as IGNOREININSERT, ...); and
+// FilterRule.m(), the wait a retry rule sets; CacheSettings.f, the in-memory database of the connection's
+// temporary tables (GetDatabase), which the batch manager writes to.
 namespace ODataProvider {
     internal static class ShortNameExtensions {
         public static EvdeFen.Sql.IDataAccess S(this BulkRowsManager manager, string name) { return manager.GetDataAccessByName(name); }
@@ -10,5 +13,18 @@ namespace ODataProvider {
         public static ItemList2<EvdeFen.Sql.ColumnInfo> S(this BulkRowsManager manager) { return manager.GetResultColumns(); }
 
         public static bool f(this ContentInspector inspector) { return inspector.Exists(); }
+
+        public static string E(this AccessMode mode) { return mode.GetInsertModeName(); }
+
+        public static InMemoryDataAccess f(this CacheSettings settings) { return settings.GetDatabase(); }
+
+        public static string v(this AccessMode mode) { return mode.GetUpdateModeName(); }
+    }
+}
+
+namespace ODataProvider {
+    internal partial class FilterRule {
+        /// <summary>The wait before a retry that the rule sets (A(int)), -1 when unset: the retrying executors wait that long.</summary>
+        public int m() { return waitTime; }
     }
 }

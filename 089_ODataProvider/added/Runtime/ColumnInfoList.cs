@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 
 namespace ODataProvider {
-    internal abstract class ColumnInfoList<T> : IComparer<T> where T : class {
+    internal abstract partial class ColumnInfoList<T> : IComparer<T> where T : class {
         protected internal ItemList2<T> O;
 
         protected ColumnInfoList() : this(new T[0]) {

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Text;
 
 namespace ODataProvider {
-    public class DataRow2 {
+    public partial class DataRow2 {
         private readonly List<string> names = new List<string>();
         private readonly Dictionary<string, List<string>> fields = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         private ObjectList values;
