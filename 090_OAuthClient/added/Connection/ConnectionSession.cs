@@ -26,10 +26,15 @@ namespace OAuthClient
 
 		public ConnectionMode yH() { return this.mode; }
 
-		/// <summary>The key of the pool the connection belongs to (ConnectionPool's: the connection string, with a hash of the extra properties); nothing in the driver reads it back, so it is not kept.</summary>
+		/// <summary>The key of the pool the connection belongs to (ConnectionPool's: the connection string, with a hash of the extra properties); yP reads it back (ProviderUtilities passes it to the HTTP requests).</summary>
 		public void SO(string poolKey)
 		{
+			this.poolKey = poolKey;
 		}
+
+		private string poolKey;
+
+		public string yP() { return this.poolKey; }
 
 		/// <summary>Sets the connection's properties from its connection string, and the engine options named there (names of DbOptions, without case).</summary>
 		public void SS(string connectionString)
@@ -98,15 +103,15 @@ namespace OAuthClient
 			return this.cache;
 		}
 
-		/// <summary>The access the connection runs on: its in-memory bulk store.</summary>
-		public IDataAccess Uf() { return this.Uh().P(); }
+		/// <summary>The access the connection runs on: its data access chain (GetDataAccess).</summary>
+		public IDataAccess Uf() { return this.GetDataAccess(); }
 
 		/// <summary>The access of the cache database, null when the connection has none (no cache database is opened here): #CACHE tables then go to the bulk store.</summary>
 		public IDataAccess Lb(bool create) { return null; }
 	}
 
 	/// <summary>The driver-config-only mode of a connection: the connection is not opened against the source (Y, set by nmK).</summary>
-	internal sealed class ConnectionMode
+	internal sealed partial class ConnectionMode
 	{
 		private bool configOnly;
 
