@@ -342,5 +342,22 @@ namespace SqlFunctions
 			}
 			return Directory.GetFiles(folder, pattern);
 		}
+
+		/// <summary>A text escaped for XML (&amp;, &lt;, &gt;, quotes): the XML writers' attribute values and text.</summary>
+		public static string oo(string text) { return text == null ? null : System.Security.SecurityElement.Escape(text); }
+
+		/// <summary>The files of a folder that match a wildcard pattern, none (an empty list) when the folder is missing (the
+		/// folder of the provider's assemblies is found by its *.dll files).</summary>
+		public static string[] P(string folder, string pattern) { return ListFiles(folder, pattern) ?? new string[0]; }
+
+		/// <summary>A random token: a random 64-bit value in 16 hexadecimal digits (from a cryptographic source); five
+		/// of them make a PKCE code verifier (43 to 128 unreserved characters), one an OAuth 1.0 nonce (Y).</summary>
+		public static string RandomToken()
+		{
+			byte[] bytes = System.Security.Cryptography.RandomNumberGenerator.GetBytes(8);
+			return BitConverter.ToUInt64(bytes, 0).ToString("x16", CultureInfo.InvariantCulture);
+		}
+
+		public static string Y() { return RandomToken(); }
 }
 }
