@@ -20,5 +20,19 @@ namespace SqlFunctions
 			}
 			return false;
 		}
-	}
+	
+		/// <summary>The names of a table's primary-key columns in their key order (the connection's primary keys of the table),
+		/// as the replication picks its key column among them; the logger that the callers give is not used here.</summary>
+		public static string[] GetKeyColumns(ProviderConnection2 connection, EvdeFen.Sql.SqlTable table, EvdeFen.Sql.ILogger logger)
+		{
+			EvdeFen.Sql.PrimaryKeyInfo[] keys = connection.GetPrimaryKeys(table.GetCatalog(), table.GetSchema(), table.GetName());
+			if (keys == null)
+			{
+				return new string[0];
+			}
+			System.Collections.Generic.List<EvdeFen.Sql.PrimaryKeyInfo> sorted = new System.Collections.Generic.List<EvdeFen.Sql.PrimaryKeyInfo>(keys);
+			sorted.Sort((x, y) => x.GetKeySeq().CompareTo(y.GetKeySeq()));
+			return sorted.ConvertAll(k => k.GetColumnName()).ToArray();
+		}
+}
 }
