@@ -8,8 +8,9 @@ namespace SqlFunctions
     /// GetNormalizedScale): i gives {length, size, scale}, the column size, precision and scale that ColumnInfo takes.
     /// Written: i, GetPrecision (the twin's GetNormalizedSize: the precision of a type from its length; callers also name it
     /// GetDisplaySize, w and G, where they give it a type and a size), GetDefaultScale (the twin's GetDefaultScale; GetScale, gS) and
-    /// GetColumnSize (gC: the display width of i's blank length); the other members that callers name (v, k, Y, gp, ...) are
-    /// not settled by them.
+    /// GetColumnSize (gC: the display width of i's blank length); v, Y and k (the scale, column size and display size steps, as
+    /// ComputeColumnSizes runs them); the other members that callers name (gp, gh, the metadata columns' short names) are not
+    /// settled by them.
     /// </summary>
     internal static partial class DataTypeSizing
     {
@@ -67,6 +68,16 @@ namespace SqlFunctions
         public static int w(int dataType, int columnSize) { return GetPrecision(dataType, columnSize); }
 
         public static int G(int dataType, int columnSize) { return GetPrecision(dataType, columnSize); }
+
+        // The three steps of the twin's GetTypeSizing under the names of SqlMetadataHelpers.ComputeColumnSizes, which runs
+        // them in the same order on a column's size: the scale of the type (v: a scale out of the type's range gives its
+        // own), the column size (Y: MaxLength, a size in the type's range kept, else its width with the scale's digits),
+        // and the display size (k: the precision of the type and size).
+        public static int v(int dataType, int scale) { return NormalizedScale(dataType, scale); }
+
+        public static int Y(int dataType, int columnSize, int scale) { return MaxLength(dataType, columnSize, scale); }
+
+        public static int k(int dataType, int columnSize) { return NormalizedSize(dataType, columnSize); }
 
         // The display width: a length in the type's range is kept, else its fixed width (time and datetime add the
         // fraction digits and their point).
