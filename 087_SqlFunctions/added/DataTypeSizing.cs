@@ -79,6 +79,32 @@ namespace SqlFunctions
 
         public static int k(int dataType, int columnSize) { return NormalizedSize(dataType, columnSize); }
 
+        /// <summary>The .NET type of an engine type code (the data reader's field types, the DataTypes collection's DataType
+        /// column, a type named by its code), as ConnectDataReader.GetFieldType gives them.</summary>
+        public static Type gh(int dataType)
+        {
+            switch (dataType)
+            {
+                case 1: return typeof(byte[]);
+                case 2: return typeof(byte);
+                case 3: return typeof(bool);
+                case 5:
+                case 6: return typeof(DateTime);
+                case 7:
+                case 21: return typeof(decimal);
+                case 8: return typeof(double);
+                case 9: return typeof(Guid);
+                case 10: return typeof(short);
+                case 11: return typeof(int);
+                case 12: return typeof(long);
+                case 15: return typeof(float);
+                case 17: return typeof(TimeSpan);
+                case 16:
+                case 23: return typeof(string);
+                default: return typeof(object);
+            }
+        }
+
         // The display width: a length in the type's range is kept, else its fixed width (time and datetime add the
         // fraction digits and their point).
         private static int MaxLength(int type, int length, int scale)

@@ -203,3 +203,13 @@ namespace SqlFunctions
 		public string i(int start, int end) { return this.GetCachedContent(start, end); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal static partial class DataTypeSizing
+	{
+		/// <summary>The SQL type name of a type code (the DataTypes collection's TypeName, a procedure parameter's type name:
+		/// RedshiftMetadata passes RealDbDataAccessBase.GetTypeNameByCode where ResultReader passes gp).</summary>
+		public static string gp(int dataType) { return RealDbDataAccessBase.GetTypeNameByCode(dataType); }
+	}
+}
