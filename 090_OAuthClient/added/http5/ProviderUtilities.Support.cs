@@ -5,8 +5,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// The execution modes of a statement, the bits of its CommandBehavior: schema only (H), key info (g), a single row
-	/// (F), read sequentially (IsCacheable). Copy of added/data5/ProviderUtilities.Chain.cs's, which is out of the build
-	/// with the other copies of ProviderUtilities' members that it holds, now that src/ProviderUtilities.cs builds.
+	/// (F), read sequentially (IsCacheable): ProviderUtilities' logs and the page readers test a mode with them.
 	/// </summary>
 	internal static class ExecutionModes
 	{
