@@ -2,7 +2,7 @@ using System;
 using MelmeTro;
 
 namespace OAuthClient {
-	internal class PagedQueryOperation : MIRORELOperation, IItemReceiver, MIRORELCallback, IResponseCallback, IOutputStream {
+	internal partial class PagedQueryOperation : MIRORELOperation, IItemReceiver, MIRORELCallback, IResponseCallback, IOutputStream {
 		private string requestUrl = "";
 
 		private int limit = -1;

@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Decodes data chunks and writes the characters to textWriter; all other events are ignored.
 	/// </summary>
-	class ResponseCollector : IResponseCallback, IOutputStream, ICharWriter
+	partial class ResponseCollector : IResponseCallback, IOutputStream, ICharWriter
 	{
 		private ITextWriter textWriter;
 		private StreamDecoder decoder;

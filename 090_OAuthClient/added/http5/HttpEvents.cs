@@ -233,3 +233,78 @@ namespace OAuthClient
 		public void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { this.OnData(direction, bytesTransferred, percentDone, data); }
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// ResponseCollector's names for the listener's events, one line each. Its implementers list the events in the
+	/// same order as HttpRequestHandler (connected, connection status, disconnected, end of a body, error, header,
+	/// log, redirect, cookie, ...), and RequestBase's bodies tell the two one-number events apart: OnStateChanged(1)
+	/// finishes the response (the end of a body, dL), OnFinish resets the response buffer (its start, dK).
+	/// </summary>
+	partial class ResponseCollector
+	{
+		public void AT(int code, string text) { this.OnStatusLine(code, text); }
+
+		public void Uw(string name, int code, string text) { this.OnStartElement(name, code, text); }
+
+		public void AK(int code, string text) { this.OnInfo(code, text); }
+
+		public void dL(int direction) { this.OnStateChanged(direction); }
+
+		public void Am(int code, string text) { this.OnWarning(code, text); }
+
+		public void Ab(string name, string value) { this.OnHeader(name, value); }
+
+		public void Ub(int level, string message, string type) { this.OnNotify(level, message, type); }
+
+		public void AR(string location, bool[] accept) { this.OnValues(location, accept); }
+
+		public void ne(string name, string value, string expires, string domain, string path, bool secure) { this.OnFieldData(name, value, expires, domain, path, secure); }
+
+		public void mp(byte[] certificate, string subject, string issuer, string status, bool[] accept) { this.OnBinaryPart(certificate, subject, issuer, status, accept); }
+
+		public void dT(string message) { this.OnText(message); }
+
+		public void dK(int direction) { this.OnFinish(direction); }
+
+		public void UJ(string version, int code, string text) { this.OnProgress(version, code, text); }
+
+		public void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { this.OnData(direction, bytesTransferred, percentDone, data); }
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>PagedQueryOperation's names for the listener's events (in the order ResponseCollector lists them), one line each.</summary>
+	internal partial class PagedQueryOperation
+	{
+		public void AT(int code, string text) { this.OnStatusMessage(code, text); }
+
+		public void Uw(string name, int code, string text) { this.OnInfoLine(name, code, text); }
+
+		public void AK(int code, string text) { this.OnWarning(code, text); }
+
+		public void dL(int direction) { this.OnStatusCode(direction); }
+
+		public void Am(int code, string text) { this.OnErrorMessage(code, text); }
+
+		public void Ab(string name, string value) { this.OnHeaderReceived(name, value); }
+
+		public void Ub(int level, string message, string type) { this.OnNotice(level, message, type); }
+
+		public void AR(string location, bool[] accept) { this.OnFlags(location, accept); }
+
+		public void ne(string name, string value, string expires, string domain, string path, bool secure) { this.OnRecordField(name, value, expires, domain, path, secure); }
+
+		public void mp(byte[] certificate, string subject, string issuer, string status, bool[] accept) { this.OnBinaryChunk(certificate, subject, issuer, status, accept); }
+
+		public void dT(string message) { this.OnText(message); }
+
+		public void dK(int direction) { this.OnCount(direction); }
+
+		public void UJ(string version, int code, string text) { this.OnNamedValue(version, code, text); }
+
+		public void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { this.OnDataChunk(direction, bytesTransferred, percentDone, data); }
+	}
+}
