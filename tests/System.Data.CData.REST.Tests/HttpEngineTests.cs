@@ -21,6 +21,7 @@ public class HttpEngineTests
         public string MethodeRecue;
         public string CorpsRecu;
         public string TypeRecu;
+        public string AutorisationRecue;
         public readonly System.Collections.Generic.List<string> Chemins = new();
 
         public Serveur(int statut, string typeContenu, string reponse) : this((statut, typeContenu, reponse, null)) { }
@@ -44,6 +45,7 @@ public class HttpEngineTests
                     Chemins.Add(contexte.Request.Url.AbsolutePath);
                     MethodeRecue = contexte.Request.HttpMethod;
                     TypeRecu = contexte.Request.ContentType;
+                    AutorisationRecue = contexte.Request.Headers["Authorization"];
                     using (var lecteur = new IO.StreamReader(contexte.Request.InputStream)) CorpsRecu = lecteur.ReadToEnd();
                     byte[] octets = Encoding.UTF8.GetBytes(r.corps);
                     contexte.Response.StatusCode = r.statut;
@@ -127,5 +129,24 @@ public class HttpEngineTests
 
         Assert.Equal("503", erreur.GetCode());
         Assert.Contains("Code: 503", erreur.Message);
+    }
+
+    [Fact]
+    public void L_utilisateur_en_schema_basic_part_dans_l_entete_et_l_erreur_xml_se_lit_a_son_chemin()
+    {
+        using var serveur = new Serveur(403, "application/xml", "<Erreur><Code>Refus</Code><Message>Acces refuse</Message></Erreur>");
+        var reglages = new HttpRequestSettings();
+        reglages.SetUrl(serveur.Url + "prive");
+        reglages.SetAuthScheme("basic");
+        reglages.SetUser("ana");
+        reglages.SetPassword("s3cret");
+        reglages.AddErrorMessagePath("/Erreur/Message");
+        var requete = new HttpRequestProcessor(reglages, false);
+
+        var erreur = Assert.ThrowsAny<MIRORELException>(() => new EventAdapter().x(requete));
+
+        Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("ana:s3cret")), serveur.AutorisationRecue);
+        Assert.Equal("403", erreur.GetCode());
+        Assert.Equal("Acces refuse.", erreur.Message.Trim());
     }
 }
