@@ -229,3 +229,17 @@ namespace OAuthClient
 		public void OnEndDocument(string text) { }
 	}
 }
+
+namespace OAuthClient
+{
+	public static partial class StringUtil2
+	{
+		/// <summary>The values given, as a list.</summary>
+		public static ItemList<string> Uq(params string[] values)
+		{
+			ItemList<string> list = new ItemList<string>();
+			list.AddRange(values);
+			return list;
+		}
+	}
+}

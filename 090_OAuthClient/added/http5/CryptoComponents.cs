@@ -23,6 +23,16 @@ namespace OAuthClient
 
 		public void g(string name) { algorithm = name ?? "SHA1"; }
 
+		/// <summary>The algorithm by code: 13, the one code a caller gives (AzureStorageRequest, for Azure's shared key), is HMAC-SHA256; others are refused.</summary>
+		public void S(int code)
+		{
+			if (code != 13)
+			{
+				throw new CryptographicException("The hash algorithm code " + code + " is not supported.");
+			}
+			algorithm = "HmacSHA256";
+		}
+
 		public void H(byte[] value) { key = value; }
 
 		public void c(byte[] value) { input = value ?? new byte[0]; }

@@ -101,7 +101,8 @@ namespace OAuthClient
 	/// <summary>
 	/// The base of EventAdapter and ReceiverAdapter (held by no part, written from their callers): a request run on an
 	/// HttpRequestProcessor with the handler attached as its listener, the response body gathered and given back as
-	/// text in the response's charset (UTF-8 if it names none). Y posts, x gets, c and Send run the method named.
+	/// text in the response's charset (UTF-8 if it names none). Y posts, x gets, c, D and Send run the method named; H and g
+	/// give the body received so far as text and bytes (a handler set as a processor's listener gathers it too).
 	/// Each listener event is one overridable member under both the IDataCommands and the IOutputStream names; only
 	/// DataChunk keeps anything (the response's bytes).
 	/// </summary>
@@ -119,6 +120,26 @@ namespace OAuthClient
 
 		public string Send(HttpRequestProcessor processor, string method) { return this.c(processor, method); }
 
+		public string D(HttpRequestProcessor processor, string method) { return this.c(processor, method); }
+
+		/// <summary>The body received so far as text, in the last response's charset (UTF-8 if none is known).</summary>
+		public string H()
+		{
+			try
+			{
+				return StringUtil2.uy(body.ToArray(), charset);
+			}
+			catch (System.ArgumentException)
+			{
+				return StringUtil2.uy(body.ToArray(), "utf-8");
+			}
+		}
+
+		/// <summary>The body received so far as bytes.</summary>
+		public byte[] g() { return body.ToArray(); }
+
+		private string charset = "utf-8";
+
 		public string c(HttpRequestProcessor processor, string method)
 		{
 			body = new MemoryStream();
@@ -131,21 +152,14 @@ namespace OAuthClient
 			{
 				this.Detach(processor);
 			}
-			string charset = "utf-8";
+			charset = "utf-8";
 			string type = processor.GetContentType();
 			int at = type == null ? -1 : type.ToLowerInvariant().IndexOf("charset=");
 			if (at >= 0)
 			{
 				charset = type.Substring(at + 8).Split(';')[0].Trim().Trim('"');
 			}
-			try
-			{
-				return StringUtil2.uy(body.ToArray(), charset);
-			}
-			catch (System.ArgumentException)
-			{
-				return StringUtil2.uy(body.ToArray(), "utf-8");
-			}
+			return this.H();
 		}
 
 		public virtual void DataChunk(int direction, byte[] data, int offset, int count)

@@ -17,6 +17,28 @@ namespace OAuthClient
 
 		public int ka() { return this.GetStatusCode(); }
 
+		public void a() { this.Post(); }
+
+		public void H() { this.Put(); }
+
+		public void q(byte[] data) { this.SetBodyBytes(data); }
+
+		public void t(string name, byte[] value) { this.AddFormBytes(name, value); }
+
+		public string ks() { return this.GetRequestBody(); }
+
+		public HeaderCollection N() { return this.GetCookies(); }
+
+		public HeaderCollection i() { return this.GetResponseHeaders(); }
+
+		/// <summary>The server certificate's issuer and subject (GetResponseUrl and GetResponseCharset give them).</summary>
+		public string W() { return this.GetResponseUrl(); }
+
+		public string F() { return this.GetResponseCharset(); }
+
+		/// <summary>The status code as text.</summary>
+		public string kk() { return this.GetStatusCode().ToString(); }
+
 		/// <summary>Drops the listeners and gives the connection back (the callers close a download or a request stream with it).</summary>
 		public void j() { this.ClearState(); }
 	}

@@ -160,6 +160,8 @@ namespace OAuthClient
 		/// <summary>The columns of the tables that match (the options' flags are not told by the callers).</summary>
 		public static ColumnInfo[] V(this IConnection connection, string catalog, string schema, string table, ColumnQueryOptions options) { return connection.GetColumns(catalog, schema, table); }
 
+		public static ColumnInfo[] GetColumns(this IConnection connection, string catalog, string schema, string table, ColumnQueryOptions options) { return connection.V(catalog, schema, table, options); }
+
 		/// <summary>The tables that match, with the views when asked.</summary>
 		public static InternalTableResolver r(this IConnection connection, string catalog, string schema, string table, bool withViews)
 		{
