@@ -71,7 +71,7 @@ namespace ODataProvider {
     }
 
     /// <summary>The driver's growable list.</summary>
-    public class ItemList2<T> : List<T> {
+    public partial class ItemList2<T> : List<T> {
         public ItemList2() { }
 
         public ItemList2(int capacity) : base(capacity) { }
@@ -128,7 +128,8 @@ namespace ODataProvider {
         public void m(T value, int index) { this[index] = value; }
         public void S(int index, T value) { this[index] = value; }
         public void R(T value, int index) { Insert(index, value); }
-        public void H(int index) { RemoveAt(index); }
+        /// <summary>Removes the item at index and gives it back (a queue taken from the front).</summary>
+        public T H(int index) { T item = this[index]; RemoveAt(index); return item; }
         public void X(int index) { RemoveAt(index); }
 
         /// <summary>Cuts the list to size items.</summary>
@@ -191,7 +192,7 @@ namespace ODataProvider {
     }
 
     /// <summary>A map in the manner of a hashtable: a missing key reads as the default value.</summary>
-    public class KeyValueMap<K, V> : Dictionary<K, V> {
+    public partial class KeyValueMap<K, V> : Dictionary<K, V> {
         public V N(K key) { return Get(key); }
         public V N(K key, V value) { return Put(key, value); }
 
