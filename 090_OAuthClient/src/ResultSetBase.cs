@@ -6,7 +6,7 @@ namespace OAuthClient
     /// Wraps an inner result set and reports one usage unit per row read, unless the session option
     /// DisableTelemetry is true or no license object is given.
     /// </summary>
-    internal class TelemetryResultSet : ResultSetBase, IBinaryColumnSource
+    internal partial class TelemetryResultSet : ResultSetBase, IBinaryColumnSource
     {
         protected internal IDataSession requestContext;
         protected internal ProviderLicense telemetry;
