@@ -216,6 +216,39 @@ namespace OAuthClient
 			return new SpParameterInfo(ordinal, "[" + catalog + "][" + schema + "][" + procedure + "][@" + name + "]", catalog, schema, procedure, name, kind, type, sizes.ColumnSize, sizes.Precision, sizes.Scale, nullable, required, nbR(type), description, extraInfo);
 		}
 
+		/// <summary>The qualified name of a column, "[table][column]" with the aliases when they are set (087's ColumnQualifiedName).</summary>
+		public static string nbJ(ColumnInfo column)
+		{
+			string table = string.IsNullOrEmpty(column.GetTableAlias()) ? column.GetTableName() : column.GetTableAlias();
+			string name = string.IsNullOrEmpty(column.GetColumnAlias()) ? column.GetColumnName() : column.GetColumnAlias();
+			return "[" + table + "][" + name + "]";
+		}
+
+		/// <summary>True for a type name of the driver's table (087's IsKnownTypeName).</summary>
+		public static bool nbv(string typeName)
+		{
+			if (string.IsNullOrEmpty(typeName))
+			{
+				return false;
+			}
+			foreach (string known in new[] { "string", "tinyint", "int", "integer", "int32", "long", "int64", "bigint", "short", "int16", "bool", "boolean", "float", "real", "double", "decimal", "numeric", "datetime", "timestamp", "date", "time", "timespan", "binary", "varbinary", "longvarbinary", "uuid" })
+			{
+				if (string.Equals(known, typeName, StringComparison.OrdinalIgnoreCase))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>The column size, precision and scale of a type from the texts given (087's ComputeColumnSizes), by the connection's size rules.</summary>
+		public static int[] l(IDataConnection connection, int type, string columnSize, string precision, string scale, bool key)
+		{
+			ColumnSizeBase rules = connection is IConnection ? ((IConnection)connection).ya() : ColumnSizeBase.Rules();
+			ResultDataType sizes = rules.k(type, Number(columnSize, -1), precision, scale, key);
+			return new int[] { sizes.ColumnSize, sizes.Precision, sizes.Scale };
+		}
+
 		private static int Number(string text, int fallback)
 		{
 			int value;
