@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Builds MIRORELExceptions through Messages, with this instance supplying the message text.
 	/// </summary>
-	class ConnectionErrorFactory : ITextMatcher
+	partial class ConnectionErrorFactory : ITextMatcher
 	{
 
 		public static ConnectionErrorFactory Instance = new ConnectionErrorFactory();

@@ -7,7 +7,7 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-    internal class OAuthSignatureBuilder
+    internal partial class OAuthSignatureBuilder
     {
         public static string GetAuthorizationUrl(OAuthSettings settings, MIRORELContext context, bool internalCall)
         {
