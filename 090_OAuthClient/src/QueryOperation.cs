@@ -48,7 +48,7 @@ namespace OAuthClient
 
         query = new SQLQuery(parser, parser.GetStatement() == null ? 4 : 1, queryId);
 
-        VariableDictionary<string, object> settings = new VariableDictionary<string, object>();
+        SqlFunctions.TypedHashtable<string, object> settings = new SqlFunctions.TypedHashtable<string, object>();
         query.SetSettings(settings);
         foreach (string name in input.ListAttrs())
         {

@@ -6,7 +6,7 @@ namespace OAuthClient
   /// <summary>
   /// Splits SELECTs with long key lists into several queries, each with a subset of the keys.
   /// </summary>
-  internal abstract class SharePointQueryRewriter : QueryRewriterBase
+  internal abstract partial class SharePointQueryRewriter : QueryRewriterBase
   {
     protected internal IDataConnection Connection;
     protected internal string TableName;

@@ -192,3 +192,18 @@ namespace OAuthClient
 		public static uint TQ(this IDataSession session) { return session.GetSessionId(); }
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>The SharePoint slicer's name for the slicer's call (src/SharePointQueryRewriter.cs got the word partial).</summary>
+	internal abstract partial class SharePointQueryRewriter
+	{
+		public override EvdeFen.Sql.SQLQuery[] Slice(IConnection connection, EvdeFen.Sql.SQLQuery query) { return this.RewriteQuery(connection, query); }
+	}
+
+	internal static class ChainParserExtensions
+	{
+		/// <summary>A copy of the parsed statement that the caller may change (Clone).</summary>
+		public static EvdeFen.Sql.SqlParser CloneInternal(this EvdeFen.Sql.SqlParser parser) { return (EvdeFen.Sql.SqlParser)parser.Clone(); }
+	}
+}
