@@ -71,3 +71,20 @@ public class PagingBodyTests
         Assert.Equal("No items found.", LocalizedMessages.Instance.MatchText("en", "No items found."));
     }
 }
+
+// The JSON body that the Box operations build from paths (XPathTreeBuilder over JsonValueType).
+public class JsonTreeBodyTests
+{
+    [Fact]
+    public void Des_chemins_font_un_objet_json_avec_ses_objets_imbriques()
+    {
+        var corps = new XPathTreeBuilder();
+        corps.AddPath("/json/parent/id", "42", JsonValueType.v);
+        corps.AddPath("/json/name", "Copie \"2\"", JsonValueType.v);
+
+        var json = Text.Json.Nodes.JsonNode.Parse(corps.ToString());
+
+        Assert.Equal("42", (string)json["parent"]["id"]);
+        Assert.Equal("Copie \"2\"", (string)json["name"]);
+    }
+}
