@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// Signs in through the password and MFA challenge flow, caches the session cookie in the
 	/// connection state store, then fetches the SAML response page.
 	/// </summary>
-	internal class CyberArkAuthenticator : AuthenticatorBase
+	internal partial class CyberArkAuthenticator : AuthenticatorBase
 	{
 		private IConnection connection;
 		private CyberArkSession session;

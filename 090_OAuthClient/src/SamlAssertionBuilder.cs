@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// Runs the token exchange and wraps the returned bare SAML assertion in a base64
 	/// samlp:Response envelope.
 	/// </summary>
-	internal class SamlAssertionBuilder : AuthenticatorBase, MelmeTro.MIRORELCallback
+	internal partial class SamlAssertionBuilder : AuthenticatorBase, MelmeTro.MIRORELCallback
 	{
 		private string accessToken;
 		private string refreshToken;

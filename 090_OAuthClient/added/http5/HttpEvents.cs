@@ -106,7 +106,7 @@ namespace OAuthClient
 	/// Each listener event is one overridable member under both the IDataCommands and the IOutputStream names; only
 	/// DataChunk keeps anything (the response's bytes).
 	/// </summary>
-	internal abstract class ProtocolHandler : IDataCommands, IOutputStream
+	internal abstract partial class ProtocolHandler : IDataCommands, IOutputStream
 	{
 		private MemoryStream body = new MemoryStream();
 
@@ -320,5 +320,14 @@ namespace OAuthClient
 		public void UJ(string version, int code, string text) { this.OnNamedValue(version, code, text); }
 
 		public void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { this.OnDataChunk(direction, bytesTransferred, percentDone, data); }
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>CyberArk's name for the sign-in's authorization value (Authenticate).</summary>
+	internal partial class CyberArkAuthenticator
+	{
+		public string GetAuthorizationValue(MelmeTro.MIRORELContext context) { return this.Authenticate(context); }
 	}
 }
