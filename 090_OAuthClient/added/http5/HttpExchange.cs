@@ -80,6 +80,7 @@ namespace OAuthClient
 		private HttpClient client;
 		private bool busy;
 		private CancellationTokenSource cancel;
+		private bool interrupted;
 
 		public HttpExchange()
 		{
@@ -402,6 +403,7 @@ namespace OAuthClient
 			CancellationTokenSource running = cancel;
 			if (running != null)
 			{
+				interrupted = true;
 				try
 				{
 					running.Cancel();
@@ -542,6 +544,7 @@ namespace OAuthClient
 				url = target;
 			}
 			busy = true;
+			interrupted = false;
 			cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
 			try
 			{
@@ -550,7 +553,7 @@ namespace OAuthClient
 			catch (OperationCanceledException ex)
 			{
 				ResetClient();
-				string message = timeout > 0 && cancel.IsCancellationRequested ? "Timeout" : "Interrupted";
+				string message = interrupted ? "Interrupted" : "Timeout";
 				if (listener != null)
 				{
 					listener.Am(301, message);
