@@ -116,5 +116,90 @@ namespace SqlFunctions
 	partial class StringUtil
 	{
 		public static bool e(string text, int offset, string other, int otherOffset) { return StringUtil2.e(text, offset, other, otherOffset); }
+
+		public static string gl(object value) { return StringUtil2.gl(value); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The join plan's own names for its table of OR groups by column reference: a group put (Jy) and read (hM,
+	/// GetGroups), the number of columns (GetGroupCount).</summary>
+	internal partial class JoinPlan
+	{
+		public void Jy(ColumnReference column, OrGroup group) { this.AddOrReplace(column, group); }
+
+		public OrGroup hM(ColumnReference column) { return this.GetValue(column); }
+
+		public OrGroup GetGroups(ColumnReference column) { return this.GetValue(column); }
+
+		public int GetGroupCount() { return this.Count; }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal partial class ColumnInfoCollection
+	{
+		/// <summary>Whether the list holds a column of that name (of any table), as GetColumnByName reads it after.</summary>
+		public bool HasColumn(string column) { return this.GetColumnByName(column) != null; }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal partial class ConnectionTypeConverter
+	{
+		/// <summary>How the type converter reads dates of the source: as before, as the source writes them, or as local time.
+		/// ProviderConnection names the first two mX (its server rules, set up as CreateLegacy sets a converter up: no preferred
+		/// formats) and Cp (its naming rules, set up as CreateFromOptions does).</summary>
+		internal enum DateHandling
+		{
+			Legacy,
+			Source,
+			Local,
+			mX = Legacy,
+			Cp = Source
+		}
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The cache connection's options (its ProviderOptions, ConfigureSettings: the key connection properties, the
+	/// allowed operations, whether it is a store of its own) and connection properties under the names of the cache status
+	/// code.</summary>
+	internal partial interface CacheConnection
+	{
+		SynchronizedHashtable GetConnectionProperties();
+
+		ProviderOptions GetOptions() { return this.ConfigureSettings(); }
+
+		SynchronizedHashtable GetProperties() { return this.GetConnectionProperties(); }
+	}
+
+	internal sealed partial class ProviderOptions
+	{
+		/// <summary>Whether the back end keeps transactions (the metadata storage refuses one that does not).</summary>
+		public bool SupportsTransaction { get { return this.UseTransactions; } }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>What the script runner records on the markup parser when it parses a script (ParseScript(directory, file name,
+	/// text, ...)), under the names of the keywords and errors that read it from an element: the script's file name A (kept in
+	/// StringDataLabel; an error names its "File:"), its folder ecr (kept in PendingText: the working directory of an
+	/// include), the line offset of the script text in the parsed document ecq (ExtraCounter: an error's line is the
+	/// element's line less it), and the markup between two offsets i (GetCachedContent).</summary>
+	internal sealed partial class MarkupParser2
+	{
+		internal string A { get { return this.StringDataLabel; } }
+
+		internal string ecr { get { return this.PendingText; } }
+
+		internal int ecq { get { return this.ExtraCounter; } }
+
+		public string i(int start, int end) { return this.GetCachedContent(start, end); }
 	}
 }
