@@ -116,6 +116,8 @@ namespace DataAccess
 		public static string Slice(string a, int d, int e) { return Range(a, d, e); }
 		public static string Slice(string a, int d) { return TailOf(a, d); }
 		public static string[] C(string a, string d) { return Split(a, d); }
+		/// <summary>The character at an index of a buffer, as a one-character text (JwtAssertionBuilder compares it with "," and "}").</summary>
+		public static string CharAt(TextBuffer a, int d) { return SliceText(a, d, d + 1); }
 	}
 
 	public partial class TextBuffer
@@ -131,5 +133,14 @@ namespace DataAccess
 		public static U T<U>(this ItemList<U> a, int d) { return a.TakeAt(d); }
 		public static U[] T<U>(this ItemList2<U> a) { return a.ToArray(); }
 		public static U[] T<U>(this ItemList2<U> a, System.Type d) { return a.ToArray(d); }
+	}
+}
+
+namespace DataAccess
+{
+	public partial class ItemEnumerator<T>
+	{
+		/// <summary>The disposal that callers make by name in a finally block (the same as the using statements' one).</summary>
+		public void Dispose() { ((System.IDisposable)this).Dispose(); }
 	}
 }

@@ -93,6 +93,8 @@ namespace DataAccess
 
 		/// <summary>The base64url form (RFC 4648, no padding) of the text's UTF-8 bytes.</summary>
 		public static string EncodeBase64Url(string a) { return Convert.ToBase64String(Encoding.UTF8.GetBytes(a)).TrimEnd('=').Replace('+', '-').Replace('/', '_'); }
+		/// <summary>Bytes (a JWT signature) in base64url without padding.</summary>
+		public static string EncodeBase64Url(byte[] a) { return Convert.ToBase64String(a).TrimEnd('=').Replace('+', '-').Replace('/', '_'); }
 
 		public static string ToHexString(byte[] a) { return Convert.ToHexStringLower(a); }
 

@@ -7,7 +7,7 @@ namespace DataAccess
 	/// Base for aggregate and window functions. Each takes exactly one argument, requires grouping,
 	/// reports itself server-side, and its Evaluate returns null.
 	/// </summary>
-	internal abstract class FunctionNames : FunctionBase
+	internal abstract partial class FunctionNames : FunctionBase
 	{
 		public static string AverageName = "AVG";
 

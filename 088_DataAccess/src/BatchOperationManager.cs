@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 
 namespace DataAccess
 {
-	internal class BatchOperationManager : IBatchOperationMgr, IPageSizer, IParserState
+	internal partial class BatchOperationManager : IBatchOperationMgr, IPageSizer, IParserState
 	{
 		private ProviderConnection connection;
 

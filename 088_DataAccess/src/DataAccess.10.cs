@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using EvdeFen.Sql;
 namespace DataAccess {
-  internal abstract class DataAccessBase : IDataAccess, INextPageWatcher {
+  internal abstract partial class DataAccessBase : IDataAccess, INextPageWatcher {
     public abstract bool GetAutoCommit();
     public abstract void SetAutoCommit(bool p0);
     public abstract void BeginTransaction();

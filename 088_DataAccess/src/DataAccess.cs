@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 using System.Linq;
 
 namespace DataAccess {
-    internal sealed class NullDataAccess : EvdeFen.Sql.IDataAccess {
+    internal sealed partial class NullDataAccess : EvdeFen.Sql.IDataAccess {
         public EvdeFen.Sql.IDataAccess GetNext(
             ) {
             return null;

@@ -307,7 +307,7 @@ public partial class ItemList2<T> : System.Collections.Generic.IEnumerable<T>, S
 /// Index-based enumerator. Current is default before the first MoveNext and keeps the last item
 /// after the end.
 /// </summary>
-public class ItemEnumerator<T> : System.Collections.Generic.IEnumerator<T>, System.Collections.IEnumerator, System.IDisposable
+public partial class ItemEnumerator<T> : System.Collections.Generic.IEnumerator<T>, System.Collections.IEnumerator, System.IDisposable
 {
 
 	private ItemList2<T> list;

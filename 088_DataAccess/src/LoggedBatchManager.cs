@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// Wraps the first batch manager found in the connection's access chain. If none is found, adding
 /// is a no-op, counts are 0, errors are null and executing returns an empty array.
 /// </summary>
-internal class LoggedBatchManager : IBatchOperationMgr
+internal partial class LoggedBatchManager : IBatchOperationMgr
 {
     private ProviderConnection connection;
     /// <summary>

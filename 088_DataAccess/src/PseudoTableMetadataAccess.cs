@@ -8,7 +8,7 @@ namespace DataAccess
 	/// Serves temporary tables from memory and forwards transactions, catalog metadata and
 	/// statement preparation to the next access layer, if there is one.
 	/// </summary>
-	class PseudoTableMetadataAccess : IDataAccess, ITableRouter
+	partial class PseudoTableMetadataAccess : IDataAccess, ITableRouter
 	{
 		/// <summary>
 		/// Holds table definitions in insertion order. Add does not check for duplicates, so

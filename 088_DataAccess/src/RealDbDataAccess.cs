@@ -4907,7 +4907,7 @@ namespace DataAccess {
     /// Collects rows for a single INSERT statement into a DataTable and sends them all in one
     /// adapter update. Every row must use the same SQL text and the same parameter names.
     /// </summary>
-    internal sealed class BatchOperationManager : IBatchOperationMgr
+    internal sealed partial class BatchOperationManager : IBatchOperationMgr
     {
       private RealDbDataAccess owner;
       private ILogger logger;

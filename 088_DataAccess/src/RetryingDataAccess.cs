@@ -5,7 +5,7 @@ namespace DataAccess {
     /// the inner layer, and a failure caused by an expired token marks the token for refresh and
     /// repeats the whole call. With no inner layer, calls do nothing and return defaults.
     /// </summary>
-    internal sealed class RetryingDataAccess : OAuthTokenManager, IDataAccess, INextPageWatcher, IRelationalDataAccess {
+    internal sealed partial class RetryingDataAccess : OAuthTokenManager, IDataAccess, INextPageWatcher, IRelationalDataAccess {
         private IDataAccess inner;
         public RetryingDataAccess(IDataConnection connection, IDataAccess next) : base(connection) {
             inner = next;

@@ -31,6 +31,8 @@ namespace DataAccess
 		void I(IQueryContext context);
 		void A(int position);
 		ItemList2<CompositeNode> Z();
+		/// <summary>The first flag (087's IsNested), whose short name no caller shows.</summary>
+		bool IsConstant();
 
 		// FormulaColumnBase2's names, which its callers also use on the interface (the other families answer them
 		// through their own names above).
@@ -96,5 +98,7 @@ namespace DataAccess
 		public ItemList2<CompositeNode> Z() => GetChildren();
 		// Its own IsCorrelated is the fourth flag (XN); the interface's is FormulaColumnBase2's, the second (XG).
 		bool BoundaryEvaluator.IsCorrelated() => XG();
+		// Its own IsConstant is the constant test (XO); the interface's is the first flag, its IsGrouped.
+		bool BoundaryEvaluator.IsConstant() => IsGrouped();
 	}
 }

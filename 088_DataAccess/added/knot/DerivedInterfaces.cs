@@ -9,8 +9,9 @@ namespace DataAccess
 		bool IsCorrelated();
 	}
 
-	/// <summary>Implemented by AliasedColumn.</summary>
-	internal partial interface BoundarySpec
+	/// <summary>Implemented by AliasedColumn, also a BoundaryEvaluator: the callers ask a BoundarySpec the expression nodes'
+	/// questions (parent, flags), so it is one.</summary>
+	internal partial interface BoundarySpec : BoundaryEvaluator
 	{
 		void Assign(ColumnSource source);
 		ColumnSource CloneForCurrent();
