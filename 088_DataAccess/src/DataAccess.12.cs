@@ -623,7 +623,7 @@ namespace DataAccess
 	/// This is the widest contract in the file. It is both a data connection and an error sink, so
 	/// anything that logs through IErrorSink can be handed the host directly.
 	/// </summary>
-	internal interface IConnectionHost : EvdeFen.Sql.IDataConnection, IErrorSink
+	internal partial interface IConnectionHost : EvdeFen.Sql.IDataConnection, IErrorSink
 	{
 		EvdeFen.Sql.IDataAccess GetPrimaryAccess();
 		EvdeFen.Sql.IDataAccess GetSecondaryAccess();

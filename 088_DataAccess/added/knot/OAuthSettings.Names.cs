@@ -7,6 +7,11 @@ namespace DataAccess
     /// </summary>
     partial class OAuthSettings
     {
+        // The callback page's titles, its wait in seconds and whether the redirect_uri goes with the request.
+        public string SuccessTitle() => GetSuccessMessage();
+        public string FailureTitle() => GetFailureMessage();
+        public int Timeout() => GetWebServerTimeout();
+        public bool UseRedirectUri() => GetIncludeCallbackUrl();
         public string GrantType() => GetGrantType();
         public string ClientId() => GetClientId();
         public string ClientSecret() => GetClientSecret();
