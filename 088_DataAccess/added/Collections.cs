@@ -36,10 +36,25 @@ namespace DataAccess
 		public T Get(int d) { return GetAt(d); }
 		public T GetItem(int d) { return GetAt(d); }
 		public void Set(T e, int d) { SetItem(e, d); }
+		/// <summary>The item at an index as text (the request validator's URL parameters).</summary>
+		public string GetString(int d) { return GetAt(d) as string; }
 	}
 
 	public partial class ItemList2<T>
 	{
+		/// <summary>The items that are of the given type, in order (SelectBinder walks a node's children that are nodes).</summary>
+		public ItemList2<T> FilterByType(System.Type type)
+		{
+			ItemList2<T> result = new ItemList2<T>();
+			for (int i = 0; i < GetCount(); i++)
+			{
+				if (type.IsInstanceOfType(GetAt(i)))
+				{
+					result.Add(GetAt(i));
+				}
+			}
+			return result;
+		}
 		public int tG() { return GetCount(); }
 		public int Size() { return GetCount(); }
 		public T yG(int d) { return GetAt(d); }
@@ -118,6 +133,7 @@ namespace DataAccess
 		public static string[] C(string a, string d) { return Split(a, d); }
 		/// <summary>The character at an index of a buffer, as a one-character text (JwtAssertionBuilder compares it with "," and "}").</summary>
 		public static string CharAt(TextBuffer a, int d) { return SliceText(a, d, d + 1); }
+		public static bool StartsWith(string a, string d) { return a != null && a.StartsWith(d, System.StringComparison.Ordinal); }
 	}
 
 	public partial class TextBuffer

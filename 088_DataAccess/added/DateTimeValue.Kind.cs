@@ -21,6 +21,22 @@ namespace DataAccess
 		public int GetKind() { return kind; }
 		public int GetValueType() { return kind; }
 		public int GetDataType() { return kind; }
+		/// <summary>Sets the kind (CreateTimeOfDay and the parsers set 1, 2 or 0 after building the value).</summary>
+		public void ic(int k) { kind = k; }
+
+		/// <summary>Whole days added to a time of day (26 hours are 02:00 and one day: q and SetDayOffset at the same step).</summary>
+		public void q(int days) { value = value.AddDays(days); }
+		public void SetDayOffset(int days) { q(days); }
+		/// <summary>Hours added in place ("pm" adds 12).</summary>
+		public void V(int hours) { value = value.AddHours(hours); }
+		/// <summary>Milliseconds added in place (the timestamp scale drops the excess ones).</summary>
+		public void E(int milliseconds) { value = value.AddMilliseconds(milliseconds); }
+		/// <summary>The value in milliseconds since the Unix epoch (the metadata cache's expiry adds 1,800,000 to it: 30 minutes).</summary>
+		public long ir() { return new DateTimeOffset(value).ToUnixTimeMilliseconds(); }
+		/// <summary>Whether two timestamps are the same instant (the cache check compares a source row's with the cache's).</summary>
+		public bool Matches(DateTimeValue other) { return other != null && value.Ticks == other.value.Ticks; }
+		/// <summary>A value parsed exactly in a .NET format.</summary>
+		public static DateTimeValue i(string text, string format) { return Parse(text, format); }
 
 		public int iE() { return value.Millisecond; }
 		public DateTime iN() { return value; }

@@ -41,5 +41,7 @@ namespace DataAccess
 	{
 		/// <summary>XOr on the DateTime that U() gives.</summary>
 		public static string XOr(this DateTime a, string format) { return new DateTimeValue(a).XOr(format); }
+		/// <summary>The time in milliseconds since the Unix epoch, as DateTimeValue.ir (the metadata cache compares the two).</summary>
+		public static long ir(this DateTime a) { return new DateTimeValue(a).ir(); }
 	}
 }

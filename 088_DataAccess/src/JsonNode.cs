@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// Concrete node type whose copies recurse through all children.
 	/// </summary>
-	class JsonNode : JsonNodeBase<JsonNode>
+	partial class JsonNode : JsonNodeBase<JsonNode>
 	{
 		/// <summary>
 		/// Name that stands in for an empty JSON key; JsonElement writes it as "".

@@ -14,5 +14,13 @@ namespace DataAccess
 		public void R(EvdeFen.Sql.ColumnInfo column) { RemoveItem(column); }
 		public int i(EvdeFen.Sql.ColumnInfo column) { return IndexOf(column); }
 		public void w(int index, EvdeFen.Sql.ColumnInfo column) { SetItem(index, column); }
+		// The column tests of the pseudo-column check, the flashback reader and the literal rewriter: whether a column of
+		// that name is there, its position, its type code (the literal rewriter reformats the numbers of two codes), the name
+		// at a position.
+		public bool HasColumn(string columnName) { return ContainsKey(columnName); }
+		public bool g(string columnName) { return ContainsKey(columnName); }
+		public int GetColumnOrdinal(string columnName, string columnAlias) { return IndexOfColumn(columnName, columnAlias); }
+		public int h(string columnName) { return GetDataType(columnName); }
+		public string GetNameAt(int index) { return GetColumnName(index); }
 	}
 }
