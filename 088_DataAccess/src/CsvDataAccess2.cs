@@ -6,7 +6,7 @@ namespace DataAccess {
     /// <summary>
     /// CSV database driver.
     /// </summary>
-    class CsvDataAccess2 : IDataAccess {
+    partial class CsvDataAccess2 : IDataAccess {
         /// <summary>
         /// Lock object for thread safety
         /// </summary>

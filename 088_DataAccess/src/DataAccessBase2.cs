@@ -8,7 +8,7 @@ namespace DataAccess
     /// Metadata and execution base for the provider. Transactions are no-ops and auto-commit always
     /// reads false. Connect and GetColumns can also write schema files.
     /// </summary>
-    internal abstract class DataAccessBase2 : IDataAccess {
+    internal abstract partial class DataAccessBase2 : IDataAccess {
         /// <summary>
         /// Guards against re-entry: schema generation calls GetTables and scripts that may come
         /// back into Connect or GetColumns, which must then skip generating.

@@ -9,7 +9,7 @@ namespace DataAccess
     /// and a second failure goes to the caller. Without a cluster connection, calls pass straight
     /// through.
     /// </summary>
-    internal class FailoverDataAccess : IDataAccess, IRelationalDataAccess, IRefresher
+    internal partial class FailoverDataAccess : IDataAccess, IRelationalDataAccess, IRefresher
     {
         private IDataAccess inner;
         private ClusterDataConnection connection;

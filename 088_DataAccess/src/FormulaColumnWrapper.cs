@@ -117,7 +117,7 @@ namespace DataAccess
 }
 namespace DataAccess
 {
-  internal abstract class QueryExpressionBase : ColumnSource, ColumnLink, ColumnProvider, IValueStore, IRowItem
+  internal abstract partial class QueryExpressionBase : ColumnSource, ColumnLink, ColumnProvider, IValueStore, IRowItem
   {
     // Fields
     public static string ConstantMarker = "@Const@";

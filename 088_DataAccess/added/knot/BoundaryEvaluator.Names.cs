@@ -101,4 +101,36 @@ namespace DataAccess
 		// Its own IsConstant is the constant test (XO); the interface's is the first flag, its IsGrouped.
 		bool BoundaryEvaluator.IsConstant() => IsGrouped();
 	}
+	/// <summary>
+	/// The column nodes (QueryExpressionBase, FormulaColumnWrapper.cs's ColumnProvider family, now the same interface) map
+	/// them as 087's QueryNode map does for its twin (`087_SqlFunctions/added/knot/ICondition.maps.cs`): the constant
+	/// test is whether a value expression stands for the column, XK its value (LoadValue, 087's ResolveValue), F the row's
+	/// cell at its column (FindValue, 087's GetRowValue, read at the row index that A sets, as 087's SetColumnIndex), Xs its
+	/// name, I its binding (Resolve, 087's BindTo), Z its links, Xr its sources, Xj its parent source; the sort hint does
+	/// nothing for a column (its Accept and 087's ApplyOptions are empty); and it takes every flag of the query from its
+	/// parent, as 087's map decides. Its own flag names (IsRootSource, IsOuterJoinSource, ...) and its SetPosition, which
+	/// stores the position on its parent (087's SetResultIndex, the SetLength of the other nodes), are not paired yet.
+	/// </summary>
+	internal abstract partial class QueryExpressionBase
+	{
+		public bool XO() => HasValueExpression();
+		public IRowItem XK(IRowList rows) => LoadValue(rows);
+		public IRowItem F(IRowList rows) => FindValue(rows);
+		public string Xs() => GetName2();
+		public void I(IQueryContext context) => Resolve(context);
+		public void A(int position) => SetRowIndex(position);
+		public ItemList2<CompositeNode> Z() => GetChildren();
+		public BoundaryEvaluator[] Xr() => GetSources();
+		public EvdeFen.Sql.ColumnInfo Q(int ordinal, int index) => GetColumnInfo(ordinal, index);
+		public BoundaryEvaluator Xj() => GetSource();
+		public void XQ(JoinResultSet resultSet) { }
+		public bool IsConstant() => Xj() != null && Xj().IsConstant();
+		public bool XG() => Xj() != null && Xj().XG();
+		public bool XI() => Xj() != null && Xj().XI();
+		public bool XN() => Xj() != null && Xj().XN();
+		public bool Xm() => Xj() != null && Xj().Xm();
+		public bool XF() => Xj() != null && Xj().XF();
+		public bool XA() => Xj() != null && Xj().XA();
+		public bool XP() => Xj() != null && Xj().XP();
+	}
 }

@@ -34,6 +34,13 @@ namespace DataAccess
 		void Resolve(IQueryContext context);
 		void SetParent(ColumnProvider parent);
 		void SetTable(EvdeFen.Sql.SqlTable newTable);
+		// The members FormulaColumnWrapper.cs calls on a ColumnSource, the same interface: its implementers, the column
+		// nodes, all have them.
+		void SetValueIndex(int newIndex);
+		ColumnSource CloneAt(int newIndex, ExpressionCollection collection);
+		bool IsParameter();
+		bool IsRootSource();
+		void SetPosition(int newPosition);
 	}
 
 	/// <summary>Implemented by RowCursor.</summary>
@@ -41,55 +48,6 @@ namespace DataAccess
 	{
 		void InsertRow(IRowItem row);
 		void SetDescending(bool value);
-	}
-
-	/// <summary>Implemented by FormulaColumnWrapper, QueryExpressionBase.</summary>
-	internal partial interface ColumnLink
-	{
-		void Bind(IRowItem item);
-		EvdeFen.Sql.ColumnInfo GetColumnInfo(int ordinal, int columnSize);
-		bool IsPseudo();
-	}
-
-	/// <summary>Implemented by FormulaColumnWrapper, QueryExpressionBase.</summary>
-	internal partial interface ColumnProvider
-	{
-		void Attach(ColumnLink original, ColumnLink copy);
-		ItemList2<ColumnLink> GetChildren();
-		string GetColumnAlias();
-		EvdeFen.Sql.ColumnInfo GetColumnInfo(int ordinal, int columnSize);
-		string GetName2();
-		int GetRowIndex();
-		string GetTableAlias();
-		bool IsCorrelated();
-		bool IsDistinctSource();
-		bool IsGrouped();
-		bool IsLimited();
-		bool IsOrdered();
-		bool IsOuterJoinSource();
-		bool IsRootSource();
-		bool IsUnion();
-		void SetPosition(int newPosition);
-	}
-
-	/// <summary>Implemented by FormulaColumnWrapper, QueryExpressionBase.</summary>
-	internal partial interface ColumnSource
-	{
-		void SetValueIndex(int newIndex);
-		int GetValueIndex();
-		ColumnSource CloneAt(int newIndex, ExpressionCollection collection);
-		string GetColumnName();
-		int GetIndex();
-		EvdeFen.Sql.SqlExpression GetMainExpression();
-		int GetPosition();
-		ColumnProvider GetSource();
-		EvdeFen.Sql.SqlTable GetTable2();
-		EvdeFen.Sql.SqlExpression GetValueExpression();
-		bool HasValueExpression();
-		bool IsParameter();
-		bool IsRootSource();
-		void Resolve(IQueryContext context);
-		void SetPosition(int newPosition);
 	}
 
 	/// <summary>Implemented by PartialPacketStream.</summary>
