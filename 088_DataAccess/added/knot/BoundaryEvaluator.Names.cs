@@ -132,5 +132,7 @@ namespace DataAccess
 		public bool XF() => Xj() != null && Xj().XF();
 		public bool XA() => Xj() != null && Xj().XA();
 		public bool XP() => Xj() != null && Xj().XP();
+		// Its own IsCorrelated is one of its unpaired flags; the interface's (the second flag) is its parent's too.
+		bool BoundaryEvaluator.IsCorrelated() => XG();
 	}
 }

@@ -19,6 +19,8 @@ namespace DataAccess
     protected internal EvdeFen.Sql.IDataConnection app { get { return dataConnection; } }
     protected internal void i(int level, EvdeFen.Sql.ILogModule module, string format, params object[] args) => WriteLog(level, module, format, args);
     protected internal void l(int level, string format, params object[] args) => LogFormat(level, format, args);
+    // The back-ends' Log of a level, a format and its arguments (LogFormat's shape; Log(message, level) is the other form).
+    public void Log(int level, string format, params object[] args) => LogFormat(level, format, args);
     protected internal void o(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters, int behavior)
     {
       EvdeFen.Sql.IDataStatement statement = null;
