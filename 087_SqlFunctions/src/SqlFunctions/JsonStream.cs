@@ -8,7 +8,7 @@ namespace SqlFunctions
 	/// thrown on the next Write or FlushPending, because throwing from inside the parser would
 	/// leave it mid-token.
 	/// </summary>
-	internal class JsonStream : JsonStreamBase, ITextWriter, IJsonHandler
+	internal partial class JsonStream : JsonStreamBase, ITextWriter, IJsonHandler
 	{
 		public static int DefaultStartState = OutputNodeBuilder.MergeReplace;
 		public static int DefaultEndState = OutputNodeBuilder.MergeConcat;
@@ -82,7 +82,7 @@ namespace SqlFunctions
 				{
 					while (it.MoveNext())
 					{
-						string val = it.get_Current();
+						string val = it.Current;
 						string path = JsonStreamBase.NormalizePath(val, LowerCaseNames);
 						// The check is "> 0", not ">= 0", so a path that begins with the marker
 						// stays an element path. Normalized paths begin with "/json", so this case
