@@ -21,6 +21,10 @@ namespace DataAccess
     protected internal void l(int level, string format, params object[] args) => LogFormat(level, format, args);
     // The back-ends' Log of a level, a format and its arguments (LogFormat's shape; Log(message, level) is the other form).
     public void Log(int level, string format, params object[] args) => LogFormat(level, format, args);
+    // Oracle's and Synapse's names: WriteLog of a message and its level (Log's shape), ExecuteQuery without a
+    // behaviour (the other calls of the back-ends pass 0).
+    public void WriteLog(string message, int level) => Log(message, level);
+    public EvdeFen.Sql.IResultSet ExecuteQuery(EvdeFen.Sql.IDataStatement statement, EvdeFen.Sql.QueryParameterCollection parameters) => ExecuteQuery(statement, parameters, 0);
     protected internal void o(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters, int behavior)
     {
       EvdeFen.Sql.IDataStatement statement = null;
