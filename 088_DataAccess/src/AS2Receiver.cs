@@ -9,7 +9,7 @@ using System.Security.Cryptography;
 
 namespace DataAccess
 {
-	internal class AS2Receiver : ConnectionBase, IConfigurableComponent, ICallbackSink, IEbmsSettings, IEventSink2, IProtocolContext
+	internal partial class AS2Receiver : ConnectionBase, IConfigurableComponent, ICallbackSink, IEbmsSettings, IEventSink2, IProtocolContext
 	{
 		private bool requireSign;
 

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 namespace DataAccess{
-  internal class As2Sender:ComponentBase, IEbmsSettings, IEventSink2, IProtocolContext{
+  internal partial class As2Sender:ComponentBase, IEbmsSettings, IEventSink2, IProtocolContext{
     protected internal byte[] OriginalMic;
     protected internal GisbReceipt ReceivedMessage;
     private bool logHeadersToSeparateFile;

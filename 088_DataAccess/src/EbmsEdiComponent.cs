@@ -5,7 +5,7 @@ using System.IO;
 namespace DataAccess {
 #region Internal Interfaces
 #pragma warning disable 108
-  internal abstract class EbmsEdiComponent : ComponentBase, IEbmsSettings, IEbmsEngine {
+  internal abstract partial class EbmsEdiComponent : ComponentBase, IEbmsSettings, IEbmsEngine {
     #region Fields
     // Protected Internal
     protected internal int ReceiveMode;
