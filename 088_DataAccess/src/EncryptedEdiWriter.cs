@@ -8,7 +8,7 @@ namespace DataAccess
     /// Holds options and log routing for sending documents encrypted and signed; events go to the
     /// error and log sinks given at construction.
     /// </summary>
-    internal sealed class EncryptedEdiWriter : ConnectionBase, IEbmsSettings, IEdiLogSink
+    internal sealed partial class EncryptedEdiWriter : ConnectionBase, IEbmsSettings, IEdiLogSink
     {
         protected internal LogFileWriter logWriter;
         private IEdiErrorSink errorSink;

@@ -6,7 +6,7 @@ namespace DataAccess {
   /// Posts EDI payloads as multipart/form-data, optionally OpenPGP signed and encrypted, logs the
   /// exchange and parses the partner's receipt for status and transaction id.
   /// </summary>
-  internal sealed class GisbSender : ComponentBase, IEbmsSettings, IEdiLogSink
+  internal sealed partial class GisbSender : ComponentBase, IEbmsSettings, IEdiLogSink
 {
 	/// <summary>
 	/// The owner receives events and log notifications only when it implements the matching sink
