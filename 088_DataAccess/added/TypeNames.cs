@@ -50,14 +50,15 @@ namespace DataAccess
 		public static string GetName(int typeCode) { return f(typeCode); }
 
 		/// <summary>
-		/// The code of a type name: null gives 13 (String), "DATA_TYPE_NOT_SPECIFIED" -99; an "xs:" prefix is dropped, a
-		/// "System." prefix dropped and the rest lower-cased; "binary..." names are Binary; unknown names String.
+		/// The code of a type name: null gives 13 (Object), "DATA_TYPE_NOT_SPECIFIED" -99; an "xs:" prefix is dropped, a
+		/// "System." prefix dropped and the rest lower-cased; the names are compared as written (087's twin); "binary..."
+		/// names are Binary; unknown names String.
 		/// </summary>
 		public static int a(string typeName)
 		{
 			if (typeName == null)
 			{
-				return (int)DbType.String;
+				return (int)DbType.Object;
 			}
 			if (typeName.StartsWith("xs:"))
 			{
@@ -67,7 +68,7 @@ namespace DataAccess
 			{
 				typeName = typeName.Substring(7).ToLower();
 			}
-			switch (typeName.ToLowerInvariant())
+			switch (typeName)
 			{
 				case "string": case "longvarchar": return (int)DbType.String;
 				case "int": case "integer": case "int32": return (int)DbType.Int32;
@@ -83,7 +84,7 @@ namespace DataAccess
 				case "time": case "timespan": return (int)DbType.Time;
 				case "binary": case "varbinary": case "longvarbinary": return (int)DbType.Binary;
 				case "uuid": return (int)DbType.Guid;
-				case "data_type_not_specified": return -99;
+				case "DATA_TYPE_NOT_SPECIFIED": return -99;
 			}
 			return o(typeName) > 0 ? (int)DbType.Binary : (int)DbType.String;
 		}
@@ -91,7 +92,7 @@ namespace DataAccess
 		/// <summary>The binary kind of a "binary..." type name longer than "binary": RAW 2, STREAM 3, any other 1; else 0.</summary>
 		public static int o(string typeName)
 		{
-			if (typeName.Length > 6 && string.Compare("binary", 0, typeName, 0, 6, System.StringComparison.OrdinalIgnoreCase) == 0)
+			if (typeName.Length > 6 && string.CompareOrdinal("binary", 0, typeName, 0, 6) == 0)
 			{
 				if (typeName.Length > 7)
 				{
