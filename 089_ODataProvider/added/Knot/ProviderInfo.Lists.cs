@@ -20,6 +20,9 @@ namespace ODataProvider {
         /// <summary>The properties that are logged.</summary>
         public static string[] P() { return None; }
 
+        /// <summary>The credential (OAuth) properties, masked when InitiateOAuth is OFF (087's L()).</summary>
+        public static string[] j() { return None; }
+
         /// <summary>The properties whose values are hidden in the log.</summary>
         public static string[] l() { return None; }
 

@@ -84,7 +84,7 @@ namespace ODataProvider
                         while (enumerator.MoveNext())
                         {
                             object current = enumerator.get_Current();
-                            if (PushdownAnalyzer.FindReferenceMatch(expression, current) != PushdownAnalyzer.MatchResult.None)
+                            if (PushdownAnalyzer.FindReferenceMatch(expression, current) != MatchResult.None)
                             {
                                 serverSide = false;
                                 break;
