@@ -5,7 +5,9 @@
 // the open); AccessMode.E and v, the mode name of an insert and of an update (BatchWriteValidator reads
 // the null and empty value modes of operation 1, INSERT, and 2, UPDATE, as IGNOREININSERT, ...); and
 // FilterRule.m(), the wait a retry rule sets; CacheSettings.f, the in-memory database of the connection's
-// temporary tables (GetDatabase), which the batch manager writes to.
+// temporary tables (GetDatabase), which the batch manager writes to; TempTableStore.i, the count of the
+// rows a temporary table holds (a batch table without rows is skipped); ValueConverter2.t, a value as a
+// date (GetValueAsMIRORELDateTime, the converter's one member of that signature: null when it is none).
 namespace ODataProvider {
     internal static class ShortNameExtensions {
         public static EvdeFen.Sql.IDataAccess S(this BulkRowsManager manager, string name) { return manager.GetDataAccessByName(name); }
@@ -17,6 +19,10 @@ namespace ODataProvider {
         public static string E(this AccessMode mode) { return mode.GetInsertModeName(); }
 
         public static InMemoryDataAccess f(this CacheSettings settings) { return settings.GetDatabase(); }
+
+        public static int i(this TempTableStore store) { return store.m().Count; }
+
+        public static DateTimeParts t(this ValueConverter2 converter, object value, DateTimeParts defaultValue) { return converter.GetValueAsMIRORELDateTime(value, defaultValue); }
 
         public static string v(this AccessMode mode) { return mode.GetUpdateModeName(); }
     }
