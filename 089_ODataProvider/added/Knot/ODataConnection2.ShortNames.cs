@@ -6,8 +6,13 @@
 // ej the batch manager of a statement, mD its bulk operation modes, QA the precision calculator
 // (GetStateManager), me a permission bit (HasPermission, which other statements call by that name) and
 // Jb the converter that writes values for the connection (GetPrimaryAccess: InsertCommand writes its
-// literals with it). On the session (IDataConnection2), FF is GetOption, JJ the date-time formats and FU
-// the service of a type (GetTypeValue).
+// literals with it); GetDbOptionBool a boolean option with its default (GetBoolOption), FV the
+// connection to the cache database (GetTransaction(create): the replication takes one made anew, then
+// the connection's own), QY the transform events the replication hands on (GetTransformEvents), D a line
+// logged at a level in a module (ExecuteWithArgs, the text as it is: the DDL statements log a failed cache
+// reset with it). On the
+// session (IDataConnection2), FF is GetOption, JJ the date-time formats and FU the service of a type
+// (GetTypeValue).
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -37,6 +42,14 @@ namespace ODataProvider {
         public bool me(uint permission) { return HasPermission(permission); }
 
         public ConverterEngine Jb() { return GetPrimaryAccess(); }
+
+        public bool GetDbOptionBool(DbOptions option, bool defaultValue) { return GetBoolOption(option, defaultValue); }
+
+        public CacheConnection FV(bool create) { return GetTransaction(create); }
+
+        public ITransformEvents QY() { return GetTransformEvents(); }
+
+        public void D(int level, LogModules module, string message) { ExecuteWithArgs(level, module, "{0}", message); }
     }
 
     internal static class DataConnection2Names {
