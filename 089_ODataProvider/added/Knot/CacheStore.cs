@@ -8,7 +8,7 @@
 // catalog entry global::CacheEntry: its scope a, C(tables, types, scope) and N(procedures, scope) as
 // RequestLoad and SetStateFor, C(functions, scope) the same for the functions, which 089 caches beside
 // the procedures. A list is only answered once it is Full, 089's last scope (087's Complete); the
-// tables of every type are answered without the catalog and schema checks once CacheOptions.jaz is Full.
+// tables of every type are answered without the catalog and schema checks once MetadataCacheOptions.jaz is Full.
 using System;
 using System.Collections;
 using System.Collections.Specialized;
@@ -18,10 +18,10 @@ namespace ODataProvider {
     internal sealed class CacheStore {
         public CacheScope jaw = CacheScope.None;
         private long loadTick = -1L;
-        private readonly CacheOptions options;
+        private readonly MetadataCacheOptions options;
         private OrderedDictionary catalogs = new OrderedDictionary();
 
-        public CacheStore(CacheOptions options) {
+        public CacheStore(MetadataCacheOptions options) {
             this.options = options;
         }
 
@@ -138,7 +138,7 @@ namespace ODataProvider {
         private CacheScope procedureState = CacheScope.None;
         private CacheScope functionState = CacheScope.None;
 
-        internal SchemaCacheNode(SchemaInfo schemaInfo, CacheOptions options) {
+        internal SchemaCacheNode(SchemaInfo schemaInfo, MetadataCacheOptions options) {
             this.schemaInfo = schemaInfo;
             if (options.s != null) {
                 foreach (string type in options.s.GetTableTypes()) tableTypes.Add(type.ToUpper(), new TableTypeCacheNode());
@@ -246,10 +246,10 @@ namespace ODataProvider {
 internal sealed class CacheEntry {
     public EvdeFen.Sql.CacheScope a = EvdeFen.Sql.CacheScope.None;
     private readonly EvdeFen.Sql.CatalogInfo catalogInfo;
-    private readonly ODataProvider.CacheOptions options;
+    private readonly ODataProvider.MetadataCacheOptions options;
     private System.Collections.Specialized.OrderedDictionary schemas = new System.Collections.Specialized.OrderedDictionary();
 
-    public CacheEntry(EvdeFen.Sql.CatalogInfo catalogInfo, ODataProvider.CacheOptions options) {
+    public CacheEntry(EvdeFen.Sql.CatalogInfo catalogInfo, ODataProvider.MetadataCacheOptions options) {
         this.catalogInfo = catalogInfo;
         this.options = options;
     }

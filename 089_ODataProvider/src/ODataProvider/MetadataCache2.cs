@@ -26,7 +26,7 @@ namespace ODataProvider
         private KeyValueMap<string, CacheEntry> exportedForeignKeys = new KeyValueMap<string, CacheEntry>();
         private KeyValueMap<string, CacheEntry> importedForeignKeys = new KeyValueMap<string, CacheEntry>();
         private bool hasAllColumns;
-        private CacheOptions options;
+        private MetadataCacheOptions options;
         private int refCount;
         private int openVersion;
         public MetadataCache2(ODataConnection2 _cxn, int _openVersion)
@@ -35,7 +35,7 @@ namespace ODataProvider
             defaultSchema = _cxn.GetSchemaName();
             openVersion = _openVersion;
             refCount = 1;
-            options = new CacheOptions();
+            options = new MetadataCacheOptions();
             options.s = _cxn.GetTableTypeExtension();
             options.a = (string[]) _cxn.GetDbOption(EvdeFen.Sql.DbOptions.QueryFullMetadata);
             options.w = _cxn.GetBoolOption(EvdeFen.Sql.DbOptions.SupportsMultipleSchemas, false);
@@ -49,7 +49,7 @@ namespace ODataProvider
             defaultSchema = _cxn.GetSchemaName();
             openVersion = _openVersion;
             refCount = 1;
-            options = new CacheOptions();
+            options = new MetadataCacheOptions();
             options.s = _cxn.GetTableTypeExtension();
             options.a = (string[]) _cxn.GetDbOption(EvdeFen.Sql.DbOptions.QueryFullMetadata);
             options.w = _cxn.GetBoolOption(EvdeFen.Sql.DbOptions.SupportsMultipleSchemas, false);
