@@ -10,7 +10,8 @@
 // connection to the cache database (GetTransaction(create): the replication takes one made anew, then
 // the connection's own), QY the transform events the replication hands on (GetTransformEvents), D a line
 // logged at a level in a module (ExecuteWithArgs, the text as it is: the DDL statements log a failed cache
-// reset with it). On the
+// reset with it), y and g the tables and the views of a catalog, schema and name (GetTableInfoList and
+// GetViewInfoList: the replication of all tables reads them "to find all tables" and "all views"). On the
 // session (IDataConnection2), FF is GetOption, JJ the date-time formats and FU the service of a type
 // (GetTypeValue).
 using EvdeFen.Sql;
@@ -50,6 +51,10 @@ namespace ODataProvider {
         public ITransformEvents QY() { return GetTransformEvents(); }
 
         public void D(int level, LogModules module, string message) { ExecuteWithArgs(level, module, "{0}", message); }
+
+        public TableInfoList y(string catalog, string schema, string table) { return GetTableInfoList(catalog, schema, table); }
+
+        public TableInfoList g(string catalog, string schema, string table) { return GetViewInfoList(catalog, schema, table); }
     }
 
     internal static class DataConnection2Names {

@@ -19,6 +19,9 @@ namespace ODataProvider {
             return Create(connection, options, SqlParser.Parse(sql));
         }
 
+        /// <summary>CreateParser under the name the batch manager, the cache statement and the updategram call it by.</summary>
+        public StatementBase JV(ODataConnection2 connection, int options, string sql) { return CreateParser(connection, options, sql); }
+
         public StatementBase CreateParserWith(ODataConnection2 connection, SqlParser parser) {
             return Create(connection, (int)System.Data.CommandType.Text, parser);
         }

@@ -7,7 +7,9 @@
 // FilterRule.m(), the wait a retry rule sets; CacheSettings.f, the in-memory database of the connection's
 // temporary tables (GetDatabase), which the batch manager writes to; TempTableStore.i, the count of the
 // rows a temporary table holds (a batch table without rows is skipped); ValueConverter2.t, a value as a
-// date (GetValueAsMIRORELDateTime, the converter's one member of that signature: null when it is none).
+// date (GetValueAsMIRORELDateTime, the converter's one member of that signature: null when it is none);
+// StoredProcedureParameterCollection.Size and AddParameter, the count and the adding of a parameter (its
+// list's t and g, as its own GetParameterAt is f).
 namespace ODataProvider {
     internal static class ShortNameExtensions {
         public static EvdeFen.Sql.IDataAccess S(this BulkRowsManager manager, string name) { return manager.GetDataAccessByName(name); }
@@ -21,6 +23,10 @@ namespace ODataProvider {
         public static InMemoryDataAccess f(this CacheSettings settings) { return settings.GetDatabase(); }
 
         public static int i(this TempTableStore store) { return store.m().Count; }
+
+        public static int Size(this StoredProcedureParameterCollection parameters) { return parameters.t(); }
+
+        public static void AddParameter(this StoredProcedureParameterCollection parameters, EvdeFen.Sql.SpParameterInfo parameter) { parameters.g(parameter); }
 
         public static DateTimeParts t(this ValueConverter2 converter, object value, DateTimeParts defaultValue) { return converter.GetValueAsMIRORELDateTime(value, defaultValue); }
 
