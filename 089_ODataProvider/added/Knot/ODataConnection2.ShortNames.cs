@@ -11,7 +11,11 @@
 // the connection's own), QY the transform events the replication hands on (GetTransformEvents), D a line
 // logged at a level in a module (ExecuteWithArgs, the text as it is: the DDL statements log a failed cache
 // reset with it), y and g the tables and the views of a catalog, schema and name (GetTableInfoList and
-// GetViewInfoList: the replication of all tables reads them "to find all tables" and "all views"). On the
+// GetViewInfoList: the replication of all tables reads them "to find all tables" and "all views"), N() the
+// connection's id that the log modules are tagged with (LogModules.H, as ExecuteWithArgs tags them), JM()
+// the server name the replication options are read from (ODataConnection2 itself reads them so), and
+// the readable names that ProcedureStatement calls: Log (ExecuteWithArgs), SupportsFeature (HasPermission)
+// and GetTimeFormats (GetDateTimeFormats). On the
 // session (IDataConnection2), FF is GetOption, JJ the date-time formats and FU the service of a type
 // (GetTypeValue).
 using EvdeFen.Sql;
@@ -53,6 +57,16 @@ namespace ODataProvider {
         public void D(int level, LogModules module, string message) { ExecuteWithArgs(level, module, "{0}", message); }
 
         public TableInfoList y(string catalog, string schema, string table) { return GetTableInfoList(catalog, schema, table); }
+
+        public string N() { return GetUserConnectionId(); }
+
+        public string JM() { return GetServerName(); }
+
+        public void Log(int level, LogModules module, string format, params object[] args) { ExecuteWithArgs(level, module, format, args); }
+
+        public bool SupportsFeature(uint permission) { return HasPermission(permission); }
+
+        public SourceDataTimeFormats GetTimeFormats() { return GetDateTimeFormats(); }
 
         public TableInfoList g(string catalog, string schema, string table) { return GetViewInfoList(catalog, schema, table); }
     }
