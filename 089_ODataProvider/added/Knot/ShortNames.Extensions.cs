@@ -40,3 +40,10 @@ namespace ODataProvider {
         public int m() { return waitTime; }
     }
 }
+
+namespace ODataProvider {
+    /// <summary>A result that knows how many rows it holds (PagedResultSet2; SubQueryValueSet counts a page's rows by it).</summary>
+    internal interface IRowCounted {
+        int GetRowCount();
+    }
+}
