@@ -2,7 +2,10 @@
 // CrossApplyResultSet, MetadataResultSet, PagingResultSet), written from their callers after 087's readable
 // twin PagedResultSetBase: the closed flag U, the connection M and its logger A, the columns K, the readers' converters p
 // built by N() once the columns are set (one reading converter of the connection per column, whose JG turns
-// a source text into a value of the asked type and scale), and the paging calls handed to the inner result.
+// a source text into a value of the asked type and scale), and the paging calls handed to the inner result;
+// jek, whether values are kept out of conversion errors (HideCustomerDataInExceptions, 087's
+// hideCustomerData), and v(type), whether a conversion failure of a type reads as null rather than
+// failing (the types IgnoreTypeErrors lists by name, "*" for all; 087's IsColumnSelected).
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -13,9 +16,37 @@ namespace ODataProvider {
         protected internal ConverterEngine[] p;
         protected internal bool U;
 
+        protected internal bool jek;
+        private int[] ignoredTypes;
+
         protected internal BatchResultSetBase(IDataConnection2 connection, IResultSet inner) : base(inner) {
             M = connection;
             A = connection is ODataConnection2 ? ((ODataConnection2)connection).GetLogger() : null;
+            jek = connection.GetBoolProperty("HideCustomerDataInExceptions", false);
+            try {
+                ParseIgnoredTypes(connection.GetConnectionProperty("ignoretypeerrors"));
+            }
+            catch (System.Exception) {
+            }
+        }
+
+        private void ParseIgnoredTypes(string filter) {
+            ignoredTypes = null;
+            if (string.IsNullOrEmpty(filter)) return;
+            string[] names = filter.Split(',');
+            ignoredTypes = new int[names.Length];
+            for (int i = 0; i < names.Length; i++) {
+                if (names[i].Equals("*")) {
+                    ignoredTypes = new int[0];
+                    return;
+                }
+                ignoredTypes[i] = EdmTypeMapper.m(names[i]);
+            }
+        }
+
+        protected internal bool v(int dataType) {
+            if (ignoredTypes == null) return false;
+            return ignoredTypes.Length == 0 || System.Array.IndexOf(ignoredTypes, dataType) >= 0;
         }
 
         /// <summary>Builds the converters of the columns; K must be set before.</summary>
