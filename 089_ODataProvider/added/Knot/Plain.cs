@@ -29,6 +29,12 @@ namespace ODataProvider {
         public ConcurrencyException(string code, string message) : base(code, message) { }
     }
 
+    /// <summary>A value that a result does not hold (the bulk rows' readers read it as no value); no file of
+    /// the first commit throws it, the readers only catch it.</summary>
+    internal class ValueMissingException : ConnectorException {
+        public ValueMissingException(string message) : base("", message) { }
+    }
+
     /// <summary>An error that a retry may clear (the retrying executors of rds240z-classes.cs look for it
     /// among an error's causes); a concurrency failure is one.</summary>
     internal class TransientException : ConnectorException {
