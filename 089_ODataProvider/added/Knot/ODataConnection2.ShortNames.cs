@@ -15,7 +15,8 @@
 // connection's id that the log modules are tagged with (LogModules.H, as ExecuteWithArgs tags them), JM()
 // the server name the replication options are read from (ODataConnection2 itself reads them so), and
 // the readable names that ProcedureStatement calls: Log (ExecuteWithArgs), SupportsFeature (HasPermission)
-// and GetTimeFormats (GetDateTimeFormats). On the
+// and GetTimeFormats (GetDateTimeFormats); f the primary keys of a table (GetPrimaryKeys) and d its
+// column set (GetColumnSetFiltered), as the replication reads them. On the
 // session (IDataConnection2), FF is GetOption, JJ the date-time formats and FU the service of a type
 // (GetTypeValue).
 using EvdeFen.Sql;
@@ -59,6 +60,10 @@ namespace ODataProvider {
         public TableInfoList y(string catalog, string schema, string table) { return GetTableInfoList(catalog, schema, table); }
 
         public string N() { return GetUserConnectionId(); }
+
+        public PrimaryKeyInfo[] f(string catalog, string schema, string table) { return GetPrimaryKeys(catalog, schema, table); }
+
+        public ColumnSet d(string catalog, string schema, string table, bool filtered) { return GetColumnSetFiltered(catalog, schema, table, filtered); }
 
         public string JM() { return GetServerName(); }
 
