@@ -9,7 +9,8 @@
 // rows a temporary table holds (a batch table without rows is skipped); ValueConverter2.t, a value as a
 // date (GetValueAsMIRORELDateTime, the converter's one member of that signature: null when it is none);
 // StoredProcedureParameterCollection.Size and AddParameter, the count and the adding of a parameter (its
-// list's t and g, as its own GetParameterAt is f).
+// list's t and g, as its own GetParameterAt is f); QueryState.g(table, parser, result), the result a
+// query leaves for LastResultInfo (SetResultSources; 088's QueryExecutor3 records it at the same step).
 namespace ODataProvider {
     internal static class ShortNameExtensions {
         public static EvdeFen.Sql.IDataAccess S(this BulkRowsManager manager, string name) { return manager.GetDataAccessByName(name); }
@@ -23,6 +24,8 @@ namespace ODataProvider {
         public static InMemoryDataAccess f(this CacheSettings settings) { return settings.GetDatabase(); }
 
         public static int i(this TempTableStore store) { return store.m().Count; }
+
+        public static void g(this QueryState state, EvdeFen.Sql.SqlTable table, EvdeFen.Sql.SqlParser parser, EvdeFen.Sql.IResultSet result) { state.SetResultSources(table, parser, result); }
 
         public static int Size(this StoredProcedureParameterCollection parameters) { return parameters.t(); }
 
