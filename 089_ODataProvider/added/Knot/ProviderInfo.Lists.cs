@@ -44,7 +44,8 @@ namespace ODataProvider {
         public static bool IsFipsMode() { return fipsMode; }
     }
 
-    /// <summary>Reads rows of fields: S() moves to the next row, S(field) gives a field of the current row.</summary>
+    /// <summary>Reads rows of fields: S() moves to the next row, S(field) gives a field of the current row, u() whether the
+    /// current property is visible (not hidden: field 6, which GetProviderInfos reads as the hidden flag).</summary>
     internal sealed class PropertyCursor {
         private readonly string[][] rows;
         private int index = -1;
@@ -57,6 +58,8 @@ namespace ODataProvider {
             string[] row = rows[index];
             return field < row.Length ? row[field] : null;
         }
+
+        public bool u() { return !"true".Equals(S(6), System.StringComparison.OrdinalIgnoreCase); }
     }
 
     /// <summary>Counts what a connection does (its kind of event, how many).</summary>
