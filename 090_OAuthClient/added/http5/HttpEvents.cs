@@ -101,11 +101,12 @@ namespace OAuthClient
 	/// <summary>
 	/// The base of EventAdapter and ReceiverAdapter (held by no part, written from their callers): a request run on an
 	/// HttpRequestProcessor with the handler attached as its listener, the response body gathered and given back as
-	/// text in the response's charset (UTF-8 if it names none). Y posts, x gets, c and Send run the method named.
+	/// text in the response's charset (UTF-8 if it names none). Y posts, x gets, c, D and Send run the method named; H and g
+	/// give the body received so far as text and bytes (a handler set as a processor's listener gathers it too).
 	/// Each listener event is one overridable member under both the IDataCommands and the IOutputStream names; only
 	/// DataChunk keeps anything (the response's bytes).
 	/// </summary>
-	internal abstract class ProtocolHandler : IDataCommands, IOutputStream
+	internal abstract partial class ProtocolHandler : IDataCommands, IOutputStream
 	{
 		private MemoryStream body = new MemoryStream();
 
@@ -119,6 +120,26 @@ namespace OAuthClient
 
 		public string Send(HttpRequestProcessor processor, string method) { return this.c(processor, method); }
 
+		public string D(HttpRequestProcessor processor, string method) { return this.c(processor, method); }
+
+		/// <summary>The body received so far as text, in the last response's charset (UTF-8 if none is known).</summary>
+		public string H()
+		{
+			try
+			{
+				return StringUtil2.uy(body.ToArray(), charset);
+			}
+			catch (System.ArgumentException)
+			{
+				return StringUtil2.uy(body.ToArray(), "utf-8");
+			}
+		}
+
+		/// <summary>The body received so far as bytes.</summary>
+		public byte[] g() { return body.ToArray(); }
+
+		private string charset = "utf-8";
+
 		public string c(HttpRequestProcessor processor, string method)
 		{
 			body = new MemoryStream();
@@ -131,21 +152,14 @@ namespace OAuthClient
 			{
 				this.Detach(processor);
 			}
-			string charset = "utf-8";
+			charset = "utf-8";
 			string type = processor.GetContentType();
 			int at = type == null ? -1 : type.ToLowerInvariant().IndexOf("charset=");
 			if (at >= 0)
 			{
 				charset = type.Substring(at + 8).Split(';')[0].Trim().Trim('"');
 			}
-			try
-			{
-				return StringUtil2.uy(body.ToArray(), charset);
-			}
-			catch (System.ArgumentException)
-			{
-				return StringUtil2.uy(body.ToArray(), "utf-8");
-			}
+			return this.H();
 		}
 
 		public virtual void DataChunk(int direction, byte[] data, int offset, int count)
@@ -231,5 +245,89 @@ namespace OAuthClient
 		public void UJ(string version, int code, string text) { this.OnStatus(version, code, text); }
 
 		public void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { this.OnData(direction, bytesTransferred, percentDone, data); }
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// ResponseCollector's names for the listener's events, one line each. Its implementers list the events in the
+	/// same order as HttpRequestHandler (connected, connection status, disconnected, end of a body, error, header,
+	/// log, redirect, cookie, ...), and RequestBase's bodies tell the two one-number events apart: OnStateChanged(1)
+	/// finishes the response (the end of a body, dL), OnFinish resets the response buffer (its start, dK).
+	/// </summary>
+	partial class ResponseCollector
+	{
+		public void AT(int code, string text) { this.OnStatusLine(code, text); }
+
+		public void Uw(string name, int code, string text) { this.OnStartElement(name, code, text); }
+
+		public void AK(int code, string text) { this.OnInfo(code, text); }
+
+		public void dL(int direction) { this.OnStateChanged(direction); }
+
+		public void Am(int code, string text) { this.OnWarning(code, text); }
+
+		public void Ab(string name, string value) { this.OnHeader(name, value); }
+
+		public void Ub(int level, string message, string type) { this.OnNotify(level, message, type); }
+
+		public void AR(string location, bool[] accept) { this.OnValues(location, accept); }
+
+		public void ne(string name, string value, string expires, string domain, string path, bool secure) { this.OnFieldData(name, value, expires, domain, path, secure); }
+
+		public void mp(byte[] certificate, string subject, string issuer, string status, bool[] accept) { this.OnBinaryPart(certificate, subject, issuer, status, accept); }
+
+		public void dT(string message) { this.OnText(message); }
+
+		public void dK(int direction) { this.OnFinish(direction); }
+
+		public void UJ(string version, int code, string text) { this.OnProgress(version, code, text); }
+
+		public void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { this.OnData(direction, bytesTransferred, percentDone, data); }
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>PagedQueryOperation's names for the listener's events (in the order ResponseCollector lists them), one line each.</summary>
+	internal partial class PagedQueryOperation
+	{
+		public void AT(int code, string text) { this.OnStatusMessage(code, text); }
+
+		public void Uw(string name, int code, string text) { this.OnInfoLine(name, code, text); }
+
+		public void AK(int code, string text) { this.OnWarning(code, text); }
+
+		public void dL(int direction) { this.OnStatusCode(direction); }
+
+		public void Am(int code, string text) { this.OnErrorMessage(code, text); }
+
+		public void Ab(string name, string value) { this.OnHeaderReceived(name, value); }
+
+		public void Ub(int level, string message, string type) { this.OnNotice(level, message, type); }
+
+		public void AR(string location, bool[] accept) { this.OnFlags(location, accept); }
+
+		public void ne(string name, string value, string expires, string domain, string path, bool secure) { this.OnRecordField(name, value, expires, domain, path, secure); }
+
+		public void mp(byte[] certificate, string subject, string issuer, string status, bool[] accept) { this.OnBinaryChunk(certificate, subject, issuer, status, accept); }
+
+		public void dT(string message) { this.OnText(message); }
+
+		public void dK(int direction) { this.OnCount(direction); }
+
+		public void UJ(string version, int code, string text) { this.OnNamedValue(version, code, text); }
+
+		public void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { this.OnDataChunk(direction, bytesTransferred, percentDone, data); }
+	}
+}
+
+namespace OAuthClient
+{
+	/// <summary>CyberArk's name for the sign-in's authorization value (Authenticate).</summary>
+	internal partial class CyberArkAuthenticator
+	{
+		public string GetAuthorizationValue(MelmeTro.MIRORELContext context) { return this.Authenticate(context); }
 	}
 }
