@@ -302,7 +302,7 @@ namespace EvdeFen.Sql
 	/// extension type that the source marks it with.</summary>
 	public class SqlColumnMeta
 	{
-		private readonly ColumnInfo info;
+		private ColumnInfo info;
 		public string OriginalName;
 		public string ExtensionType;
 
@@ -314,6 +314,12 @@ namespace EvdeFen.Sql
 		public ColumnInfo GetInfo()
 		{
 			return info;
+		}
+
+		/// <summary>Replaces the column's metadata (a column marked as a pseudo column gets a rebuilt info).</summary>
+		public void SetInfo(ColumnInfo info)
+		{
+			this.info = info;
 		}
 	}
 
