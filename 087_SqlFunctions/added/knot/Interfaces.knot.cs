@@ -281,6 +281,10 @@ namespace SqlFunctions
 
 		// The cache element's short name for opening a file (path, mode, truncate).
 		Stream hl(string path, string mode, bool truncate) { return this.OpenStream(path, mode, truncate); }
+
+		/// <summary>A file's last-modified time in Unix milliseconds: what the file services' GetFileSize gives (as its remark
+		/// says), under the cache element's name.</summary>
+		long US(string path) { return this.GetFileSize(path); }
 	}
 
 	internal partial interface IDirectoryFileService
@@ -293,6 +297,10 @@ namespace SqlFunctions
 		void CreateDirectoryWithOptions(string path, string options);
 		CacheEntryInfo[] ListEntries(string path, string pattern, string type);
 		string GetEntryType(string path, string options);
+
+		long GetFileSize(string path);
+
+		long US(string path) { return this.GetFileSize(path); }
 
 		// The cache element's short names: the kind of an entry ("dir" for a folder) and a folder's entries by pattern.
 		string KR(string path, string options) { return this.GetEntryType(path, options); }
