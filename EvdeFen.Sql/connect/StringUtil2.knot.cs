@@ -167,6 +167,11 @@ namespace SqlFunctions
 
 		public static string ToLowerKey(string name) { return name == null ? null : name.ToLowerInvariant(); }
 
+		/// <summary>A table or column name in the form under which names are compared and keyed, lower case (a view's
+		/// columns when the connection normalizes names, the tables of an update's WHERE filter; 088's StringUtil has the
+		/// same).</summary>
+		public static string NormalizeName(string name) { return ToLowerKey(name); }
+
 		public static string FormatOne(string format, string value) { return string.Format(CultureInfo.InvariantCulture, format, value); }
 
 		public static string FormatMessage(string format, string[] values) { return string.Format(CultureInfo.InvariantCulture, format, values); }

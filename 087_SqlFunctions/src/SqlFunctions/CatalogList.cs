@@ -19,7 +19,7 @@ namespace SqlFunctions
 
         public EvdeFen.Sql.CatalogInfo[] ToArray()
         {
-            return EmptyArrays.n();
+            return this.items.ToArray();
         }
 
         public int IndexOfCatalog(string name)

@@ -11,7 +11,7 @@ namespace SqlFunctions
 
 		public EvdeFen.Sql.IndexInfo[] b()
 		{
-			return EmptyArrays.n();
+			return this.items.ToArray();
 		}
 
 		/// <summary>

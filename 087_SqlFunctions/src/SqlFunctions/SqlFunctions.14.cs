@@ -1201,7 +1201,7 @@ namespace SqlFunctions
 
     public PrimaryKeyInfo[] GetPrimaryKeys()
     {
-      return EmptyArrays.n();
+      return this.items.ToArray();
     }
 
     public override int CompareItems(PrimaryKeyInfo left, PrimaryKeyInfo right) { return Compare(left, right); }

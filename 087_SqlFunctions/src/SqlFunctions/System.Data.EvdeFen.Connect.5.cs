@@ -85,7 +85,7 @@ namespace SqlFunctions
 		}
 		public SchemaInfo[] GetAllSchemas()
 		{
-			return EmptyArrays.n<SchemaInfo>();
+			return this.items.ToArray();
 		}
 		/// <summary>
 		/// Catalog and schema must both match. An entry that throws while being read is skipped,
@@ -811,7 +811,7 @@ namespace SqlFunctions
 		}
 		public SpInfo[] GetAllProcedures()
 		{
-			return EmptyArrays.n<SpInfo>();
+			return this.items.ToArray();
 		}
 		public override string GetExtraInfo(int index, string name) { return GetExtraInfo7(index, name); }
 		public string GetExtraInfo7(int index, string name)
@@ -1203,7 +1203,7 @@ namespace SqlFunctions
 		}
 		public SpParameterInfo[] GetAllParameters()
 		{
-			return EmptyArrays.n<SpParameterInfo>();
+			return this.items.ToArray();
 		}
 
 		protected internal override string GetItemName(SpParameterInfo item) { return GetKey(item); }

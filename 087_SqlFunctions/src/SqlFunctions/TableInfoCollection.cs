@@ -21,7 +21,7 @@ namespace SqlFunctions {
 		}
 
 		public TableInfo[] GetAll() {
-			return (TableInfo[])EmptyArrays.n();
+			return (TableInfo[])this.items.ToArray();
 		}
 
 		/// <summary>
