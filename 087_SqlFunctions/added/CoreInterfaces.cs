@@ -111,7 +111,7 @@ namespace SqlFunctions
 
 	/// <summary>An item of a script (MirorelItemAdapter over an AttributeItem): values by name or position, their counts,
 	/// names, and settable text. Callers also use the short names and the property names mapped below.</summary>
-	internal interface DataRow2
+	internal interface DataRow2 : INamedText
 	{
 		string GetString(string key);
 
@@ -124,8 +124,6 @@ namespace SqlFunctions
 		string[] GetNames();
 
 		string[] GetNames(string childTag);
-
-		void SetText(string key, string value);
 
 		void SetValues(string key, ObjectList value);
 

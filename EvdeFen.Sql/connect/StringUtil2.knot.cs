@@ -172,6 +172,14 @@ namespace SqlFunctions
 		/// same).</summary>
 		public static string NormalizeName(string name) { return ToLowerKey(name); }
 
+		/// <summary>A value set on a row under a key only when it is some text (OAuthHelper copies the connection's OAuth
+		/// settings to the names the OAuth component reads, leaving out those not given).</summary>
+		public static void SetIfNotEmpty(INamedText row, string key, string value)
+		{
+			if (!string.IsNullOrEmpty(value))
+				row.SetText(key, value);
+		}
+
 		public static string FormatOne(string format, string value) { return string.Format(CultureInfo.InvariantCulture, format, value); }
 
 		public static string FormatMessage(string format, string[] values) { return string.Format(CultureInfo.InvariantCulture, format, values); }
@@ -365,4 +373,13 @@ namespace SqlFunctions
 
 		public static string Y() { return RandomToken(); }
 }
+}
+
+namespace SqlFunctions
+{
+	/// <summary>Something that holds text under a name (087's rows, DataRow2, are).</summary>
+	public interface INamedText
+	{
+		void SetText(string key, string value);
+	}
 }
