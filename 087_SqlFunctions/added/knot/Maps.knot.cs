@@ -213,3 +213,45 @@ namespace SqlFunctions
 		public static string gp(int dataType) { return RealDbDataAccessBase.GetTypeNameByCode(dataType); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal abstract partial class RealDbDataAccessBase
+	{
+		/// <summary>The five texts as the MySQL and DB2 metadata read a foreign key into them (GetForeignColumns,
+		/// GetForeignKeyInfo: the column, then the referenced catalog, schema, table and column, in the constructor's
+		/// order), under the names their column builders read them by (D, s, T, g and Q in MySqlDataAccess).</summary>
+		public sealed partial class DataSourceDescriptor
+		{
+			public string ColumnName { get { return this.Name; } }
+
+			public string ReferencedCatalog { get { return this.Description; } }
+
+			public string ReferencedSchema { get { return this.ProviderName; } }
+
+			public string ReferencedTable { get { return this.AssemblyName; } }
+
+			public string ReferencedColumn { get { return this.FactoryType; } }
+
+			public string D { get { return this.ColumnName; } }
+
+			public string s { get { return this.ReferencedCatalog; } }
+
+			public string T { get { return this.ReferencedSchema; } }
+
+			public string g { get { return this.ReferencedTable; } }
+
+			public string Q { get { return this.ReferencedColumn; } }
+		}
+	}
+}
+
+namespace SqlFunctions
+{
+	internal partial class ProviderConnection2
+	{
+		/// <summary>The row transformer that REPLICATE hands its cache executor: the ADO.NET connection that set itself on
+		/// this one (SetSessionState) when it has a transform handler, or none.</summary>
+		public ITransformListener GetRowTransformer() { return this.GetSessionState(); }
+	}
+}

@@ -5212,7 +5212,7 @@ namespace SqlFunctions
 		{
 		}
 
-		public sealed class DataSourceDescriptor
+		public sealed partial class DataSourceDescriptor
 		{
 			public string Name;
 
