@@ -607,8 +607,15 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>Rows kept by a key in the key's order (JoinCursor's grouped rows: a row put under a key that is there
+	/// replaces it, the rows read back in key order, the index emptied after).</summary>
 	internal interface IRowIndex<T, U>
 	{
+		void Put(T key, U value);
+
+		System.Collections.Generic.ICollection<U> GetValues();
+
+		void Clear();
 	}
 
 	internal interface IScriptHost
@@ -742,9 +749,15 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The key of a grouped row: it orders itself against another key under the query's settings.</summary>
-	internal interface RowKey
+	/// <summary>A row's key, a value itself (ExpressionGroup, a TypeList: the key's shell takes the values of a row one by one, AddItem;
+	/// equal keys of an ungrouped query keep their rows' order by GetMinimum, the first source row).</summary>
+	internal interface RowKey : IComparableValue
 	{
 		int CompareRow(RowKey other, IQuerySettings settings);
+
+		void AddItem(IComparableValue value);
+
+		int GetMinimum();
 	}
 
 	internal interface MatchValue
