@@ -14,6 +14,8 @@ namespace SqlFunctions
 	{
 		public ItemList<ChildNode> GetTerms() { return this.GetLinks(); }
 
+		public bool IsEquivalentTo(ICondition other, IQueryContext context) { return this.IsEquivalent(other, context); }
+
 		public void ReplaceTerm(ChildNode oldTerm, ChildNode newTerm) { this.Link(oldTerm, newTerm); }
 
 		public ICondition[] GetChildren() { return this.AsArray(); }
@@ -63,6 +65,8 @@ namespace SqlFunctions
 	internal abstract partial class ExpressionGroup
 	{
 		public ICondition GetParent() { return this.GetOwner(); }
+
+		public bool IsEquivalentTo(ICondition other, IQueryContext context) { return this.MatchesNode(other, context); }
 
 		public ItemList<ChildNode> GetTerms() { return this.GetChildren(); }
 

@@ -231,10 +231,19 @@ namespace SqlFunctions
 		bool IsOuterJoined();
 		bool IsWindowed();
 		bool IsDeterministic();
+
+		/// <summary>Whether another condition stands for the same thing (ExpressionNode's IsEquivalentTo, QueryNode's
+		/// IsEquivalent, ExpressionGroup's MatchesNode); callers also name it IsEquivalent and x.</summary>
+		bool IsEquivalentTo(ICondition other, IQueryContext context);
+
+		bool IsEquivalent(ICondition other, IQueryContext context) { return this.IsEquivalentTo(other, context); }
+
+		bool x(ICondition other, IQueryContext context) { return this.IsEquivalentTo(other, context); }
 	}
 
-	/// <summary>A term of a condition is a condition (every implementer is both, and callers pass terms as conditions).</summary>
-	internal partial interface ChildNode : ICondition
+	/// <summary>A term of a condition is a condition and a value (every implementer is all three; callers pass terms as conditions,
+	/// and WindowColumn reads a constant term's value, IsEmpty/GetValueData).</summary>
+	internal partial interface ChildNode : ICondition, IComparableValue
 	{
 		EvdeFen.Sql.ColumnInfo GetColumnInfo(int ordinal, int index);
 
