@@ -30,11 +30,11 @@ namespace SqlFunctions
 
 		public bool IsGrouped() { return this.GetParent() != null && this.GetParent().IsGrouped(); }
 
-		public bool IsCorrelated() { return this.GetParent() != null && this.GetParent().IsCorrelated(); }
+		public bool IsCorrelated() { return this.HasWhere(); }
 
-		public bool IsOuterJoined() { return this.GetParent() != null && this.GetParent().IsOuterJoined(); }
+		public bool IsOuterJoined() { return this.IsJoined(); }
 
-		public bool IsWindowed() { return this.GetParent() != null && this.GetParent().IsWindowed(); }
+		public bool IsWindowed() { return this.HasOuterJoin(); }
 
 		public bool IsDeterministic() { return this.GetParent() != null && this.GetParent().IsDeterministic(); }
 

@@ -238,6 +238,16 @@ namespace SqlFunctions
 
 		bool IsEquivalent(ICondition other, IQueryContext context) { return this.IsEquivalentTo(other, context); }
 
+		/// <summary>QueryNode's names of three flags (QueryNode asks its parent under them): HasWhere, inside an aggregate
+		/// (AggregateNode's IsCorrelated is true; "Cannot use an aggregate in GROUP BY clause"), IsJoined, in the GROUP BY
+		/// (SortGroupClause's IsOuterJoined is its GROUP BY; the planner's group nodes), HasOuterJoin, in the ORDER BY
+		/// (SortGroupClause's IsWindowed is its ORDER BY; the planner's order nodes and ORDER BY positions).</summary>
+		bool HasWhere() { return this.IsCorrelated(); }
+
+		bool IsJoined() { return this.IsOuterJoined(); }
+
+		bool HasOuterJoin() { return this.IsWindowed(); }
+
 		bool x(ICondition other, IQueryContext context) { return this.IsEquivalentTo(other, context); }
 	}
 
