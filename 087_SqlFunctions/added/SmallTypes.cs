@@ -72,6 +72,9 @@ namespace SqlFunctions
 
 		public int a() { return this.waitMillis; }
 
+		/// <summary>The same wait as SqlWriteCommand reads it: a positive one replaces its delay, a negative one doubles it.</summary>
+		public int GetRetryAfter() { return this.a(); }
+
 		/// <summary>How the value is matched: EQUALS or CONTAINS (n sets, X reads).</summary>
 		public void n(string mode) { this.matchMode = mode; }
 
