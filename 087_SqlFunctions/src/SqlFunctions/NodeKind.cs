@@ -3,7 +3,7 @@ namespace SqlFunctions {
 	/// Node kinds sit at 100 to 102 and value kinds at 0 to 6, so one int field can carry either
 	/// range without overlap.
 	/// </summary>
-	class NodeKind {
+	partial class NodeKind {
 		public NodeKind()
 		{
 		}
