@@ -5,8 +5,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// The execution modes of a statement, the bits of its CommandBehavior: schema only (H), key info (g), a single row
-	/// (F), read sequentially (IsCacheable). Copy of added/data5/ProviderUtilities.Chain.cs's, which is out of the build
-	/// with the other copies of ProviderUtilities' members that it holds, now that src/ProviderUtilities.cs builds.
+	/// (F), read sequentially (IsCacheable): ProviderUtilities' logs and the page readers test a mode with them.
 	/// </summary>
 	internal static class ExecutionModes
 	{
@@ -160,6 +159,8 @@ namespace OAuthClient
 
 		/// <summary>The columns of the tables that match (the options' flags are not told by the callers).</summary>
 		public static ColumnInfo[] V(this IConnection connection, string catalog, string schema, string table, ColumnQueryOptions options) { return connection.GetColumns(catalog, schema, table); }
+
+		public static ColumnInfo[] GetColumns(this IConnection connection, string catalog, string schema, string table, ColumnQueryOptions options) { return connection.V(catalog, schema, table, options); }
 
 		/// <summary>The tables that match, with the views when asked.</summary>
 		public static InternalTableResolver r(this IConnection connection, string catalog, string schema, string table, bool withViews)
