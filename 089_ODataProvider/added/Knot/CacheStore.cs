@@ -42,6 +42,14 @@ namespace ODataProvider {
             map.Add(key, value);
         }
 
+        /// <summary>Drops the entry of name (every entry when null; a name the map does not hold only when always):
+        /// the scope becomes None when all go, else Partial.</summary>
+        internal static void Drop(ref OrderedDictionary map, ref CacheScope scope, string name, bool always) {
+            if (name != null && !always && !map.Contains(Key(name))) return;
+            map = name == null ? new OrderedDictionary() : Without(map, Key(name));
+            scope = name == null ? CacheScope.None : CacheScope.Partial;
+        }
+
         internal static ItemList2<T> Values<T>(OrderedDictionary map) {
             ItemList2<T> list = new ItemList2<T>();
             lock (map) {
@@ -52,16 +60,7 @@ namespace ODataProvider {
 
         /// <summary>Drops what a change makes stale: a catalog (all of them when null), else what the catalog's schemas hold.</summary>
         public void t(CacheKind kind, string catalog, string schema, string name) {
-            if (kind == CacheKind.Catalogs) {
-                if (catalog == null) {
-                    catalogs = new OrderedDictionary();
-                    jaw = CacheScope.None;
-                }
-                else if (catalogs.Contains(Key(catalog))) {
-                    catalogs = Without(catalogs, Key(catalog));
-                    jaw = CacheScope.Partial;
-                }
-            }
+            if (kind == CacheKind.Catalogs) Drop(ref catalogs, ref jaw, catalog, false);
             else if (catalog != null) {
                 A(catalog).Dispatch(kind, schema, name);
             }
@@ -133,10 +132,8 @@ namespace ODataProvider {
     internal sealed class SchemaCacheNode {
         private readonly SchemaInfo schemaInfo;
         private readonly OrderedDictionary tableTypes = new OrderedDictionary();
-        private OrderedDictionary procedures = new OrderedDictionary();
-        private OrderedDictionary functions = new OrderedDictionary();
-        private CacheScope procedureState = CacheScope.None;
-        private CacheScope functionState = CacheScope.None;
+        private readonly TableTypeCacheNode procedures = new TableTypeCacheNode();
+        private readonly TableTypeCacheNode functions = new TableTypeCacheNode();
 
         internal SchemaCacheNode(SchemaInfo schemaInfo, MetadataCacheOptions options) {
             this.schemaInfo = schemaInfo;
@@ -148,13 +145,9 @@ namespace ODataProvider {
 
         public SchemaInfo GetSchemaInfo() { return schemaInfo; }
 
-        /// <summary>The entries of a map, or null when the list is not Full and cannot be trusted.</summary>
-        internal static ItemList2<object> Collect(CacheScope scope, string name, OrderedDictionary map) {
-            ItemList2<object> list = new ItemList2<object>();
-            if (name == null) list.AddRange(CacheStore.Values<object>(map));
-            else if (map.Contains(CacheStore.Key(name))) list.Add(map[CacheStore.Key(name)]);
-            if (scope != CacheScope.Full && (name == null || list.Count == 0)) return null;
-            return list;
+        /// <summary>The node of the procedures or of the functions; none for other kinds.</summary>
+        private TableTypeCacheNode Routines(CacheKind kind) {
+            return kind == CacheKind.Procedures ? procedures : kind == CacheKind.Functions ? functions : null;
         }
 
         /// <summary>A table change clears the TABLE type, a view change the VIEW type, a procedure or function change its list.</summary>
@@ -163,14 +156,7 @@ namespace ODataProvider {
                 string type = kind == CacheKind.Tables ? "TABLE" : "VIEW";
                 if (tableTypes.Contains(type)) ((TableTypeCacheNode)tableTypes[type]).Drop(name);
             }
-            else if (kind == CacheKind.Procedures) {
-                procedures = name == null ? new OrderedDictionary() : CacheStore.Without(procedures, CacheStore.Key(name));
-                procedureState = name == null ? CacheScope.None : CacheScope.Partial;
-            }
-            else if (kind == CacheKind.Functions) {
-                functions = name == null ? new OrderedDictionary() : CacheStore.Without(functions, CacheStore.Key(name));
-                functionState = name == null ? CacheScope.None : CacheScope.Partial;
-            }
+            else if (Routines(kind) != null) Routines(kind).Drop(name);
         }
 
         /// <summary>Sets the scope of the given table types (all when null), or of the procedures or functions; Full stays.</summary>
@@ -180,8 +166,7 @@ namespace ODataProvider {
                     if (node.state != CacheScope.Full) node.state = scope;
                 }
             }
-            else if (kind == CacheKind.Procedures && procedureState != CacheScope.Full) procedureState = scope;
-            else if (kind == CacheKind.Functions && functionState != CacheScope.Full) functionState = scope;
+            else if (Routines(kind) != null && Routines(kind).state != CacheScope.Full) Routines(kind).state = scope;
         }
 
         /// <summary>Files a table under its type (TABLE when it has none), or a procedure or function by name.</summary>
@@ -191,13 +176,11 @@ namespace ODataProvider {
                 type = type == null ? "TABLE" : type.ToUpper();
                 ((TableTypeCacheNode)tableTypes[type]).Add(name, entry);
             }
-            else if (kind == CacheKind.Procedures) CacheStore.Put(procedures, CacheStore.Key(name), entry);
-            else if (kind == CacheKind.Functions) CacheStore.Put(functions, CacheStore.Key(name), entry);
+            else if (Routines(kind) != null) Routines(kind).Add(name, entry);
         }
 
         public ItemList2<object> Query(CacheKind kind, string name, string[] types) {
-            if (kind == CacheKind.Procedures) return Collect(procedureState, name, procedures);
-            if (kind == CacheKind.Functions) return Collect(functionState, name, functions);
+            if (Routines(kind) != null) return Routines(kind).Collect(name);
             if (kind != CacheKind.Tables) return null;
             ItemList2<object> list = new ItemList2<object>();
             ItemList2<string> keys = new ItemList2<string>();
@@ -226,19 +209,23 @@ namespace ODataProvider {
         }
     }
 
-    /// <summary>The entries of one table type (tables, views, ...) by upper-cased name, with their scope.</summary>
+    /// <summary>The entries of one table type (tables, views, ...), or a schema's procedures or functions, by upper-cased name, with their scope.</summary>
     internal sealed class TableTypeCacheNode {
         public CacheScope state = CacheScope.None;
         private OrderedDictionary entries = new OrderedDictionary();
 
         public void Add(string name, object entry) { CacheStore.Put(entries, CacheStore.Key(name), entry); }
 
-        public ItemList2<object> Collect(string name) { return SchemaCacheNode.Collect(state, name, entries); }
-
-        public void Drop(string name) {
-            entries = name == null ? new OrderedDictionary() : CacheStore.Without(entries, CacheStore.Key(name));
-            state = name == null ? CacheScope.None : CacheScope.Partial;
+        /// <summary>The entries (the one of name), or null when the list is not Full and cannot be trusted.</summary>
+        public ItemList2<object> Collect(string name) {
+            ItemList2<object> list = new ItemList2<object>();
+            if (name == null) list.AddRange(CacheStore.Values<object>(entries));
+            else if (entries.Contains(CacheStore.Key(name))) list.Add(entries[CacheStore.Key(name)]);
+            if (state != CacheScope.Full && (name == null || list.Count == 0)) return null;
+            return list;
         }
+
+        public void Drop(string name) { CacheStore.Drop(ref entries, ref state, name, true); }
     }
 }
 
@@ -258,16 +245,7 @@ internal sealed class CacheEntry {
 
     /// <summary>A schema change drops the schema (all of them when null); other changes go to the schema named, or to all.</summary>
     public void Dispatch(ODataProvider.CacheKind kind, string schema, string name) {
-        if (kind == ODataProvider.CacheKind.Schemas) {
-            if (schema == null) {
-                schemas = new System.Collections.Specialized.OrderedDictionary();
-                a = EvdeFen.Sql.CacheScope.None;
-            }
-            else if (schemas.Contains(ODataProvider.CacheStore.Key(schema))) {
-                schemas = ODataProvider.CacheStore.Without(schemas, ODataProvider.CacheStore.Key(schema));
-                a = EvdeFen.Sql.CacheScope.Partial;
-            }
-        }
+        if (kind == ODataProvider.CacheKind.Schemas) ODataProvider.CacheStore.Drop(ref schemas, ref a, schema, false);
         else if (schema != null) {
             Find(schema).Dispatch(kind, name);
         }

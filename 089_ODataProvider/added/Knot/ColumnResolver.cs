@@ -2,8 +2,8 @@
 // name is an aggregate (the aggregates that the driver's FunctionResolver makes: SUM, AVG, MIN, MAX,
 // COUNT, COUNT_BIG, STRING_AGG; EvdeFen.ADO.NET.OData.cs calls it IsAggregateFunction), and
 // ReferenceMarker, the mark of a column reference that QueryExpressionBase tests for (no member is
-// called on it); BracketEscaper, an identifier put between brackets with its closing bracket doubled
-// (mZ for [ ], S for the given pair), as 088 escapes the names it brackets.
+// called on it); BracketEscaper, an identifier as it stands between brackets, its closing bracket doubled
+// (mZ for [ ], S for the given pair; the callers add the brackets), the engine's QuoteHelper uV/d.
 namespace ODataProvider {
     internal static class ColumnResolver {
         internal interface ReferenceMarker { }
@@ -16,10 +16,8 @@ namespace ODataProvider {
     }
 
     internal static class BracketEscaper {
-        public static string mZ(string name) { return S(name, "[", "]"); }
+        public static string mZ(string name) { return SqlFunctions.QuoteHelper.uV(name); }
 
-        public static string S(string name, string open, string close) {
-            return name == null ? null : name.Replace(close, close + close);
-        }
+        public static string S(string name, string open, string close) { return SqlFunctions.QuoteHelper.d(name, open, close); }
     }
 }

@@ -2,10 +2,9 @@
 // their callers after the readable twin, 088's ProviderHelpers (BindParameters, ComputeHash): each
 // parameter that the statement names takes the value of the collection's parameter of that name, in
 // the source's date formats, and a name the collection does not hold stops the binding (those bound
-// before keep their values); the digest's algorithm is named as the caller gives it (MD5, SHA-1,
-// SHA-256, ...).
+// before keep their values); the digest is the driver's ComputeHash, by the algorithm's name as the
+// caller gives it (MD5, SHA-1, SHA-256, ...).
 using System;
-using System.Security.Cryptography;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -24,21 +23,6 @@ namespace ODataProvider {
             }
         }
 
-        public static byte[] eB(string algorithm, byte[] data) {
-            using (HashAlgorithm digest = Digest(algorithm)) {
-                return digest.ComputeHash(data);
-            }
-        }
-
-        private static HashAlgorithm Digest(string algorithm) {
-            switch (algorithm.Replace("-", "").ToUpperInvariant()) {
-                case "MD5": return MD5.Create();
-                case "SHA1": return SHA1.Create();
-                case "SHA256": return SHA256.Create();
-                case "SHA384": return SHA384.Create();
-                case "SHA512": return SHA512.Create();
-                default: throw new CryptographicException("Unknown hash algorithm: " + algorithm);
-            }
-        }
+        public static byte[] eB(string algorithm, byte[] data) { return ComputeHash(algorithm, data); }
     }
 }

@@ -1,21 +1,28 @@
 // The lists of the provider's resource that the connection reads through ProviderInfo, written from
 // their callers as 087's ConnectionDefaults (the same lists under its names: d/k/w/L, f() the SQL
 // capabilities, f(category) the connection properties, e() the usage reporter, H() FIPS mode). No
-// part holds that resource: every list is empty, the capabilities are no text, the connection
-// properties of a platform (K(platform)) are a cursor without rows and no usage reporter is set, so
-// no property name is taken as sensitive, masked or logged by these lists.
+// part holds that resource: the sensitive, masked and hidden-in-log lists (K, i, l) are the properties
+// that ODataConnectionStringBuilder marks [PasswordPropertyText(true)] (FirewallPassword, Password,
+// ProxyPassword, SSLClientCertPassword; 088's ProviderSettings names its password keys so); the other
+// lists are empty, the capabilities are no text, the connection properties of a platform (K(platform))
+// are a cursor without rows and no usage reporter is set.
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
     internal static partial class ProviderInfo {
         private static readonly string[] None = new string[0];
         private static bool fipsMode;
+        private static readonly string[] Passwords = typeof(System.Data.CData.OData.ODataConnectionStringBuilder).GetProperties()
+            .Where(p => p.GetCustomAttribute<PasswordPropertyTextAttribute>()?.Password == true).Select(p => p.Name).ToArray();
 
         /// <summary>The connection-key (sensitive) properties.</summary>
-        public static string[] K() { return None; }
+        public static string[] K() { return Passwords; }
 
         /// <summary>The properties whose values are masked.</summary>
-        public static string[] i() { return None; }
+        public static string[] i() { return Passwords; }
 
         /// <summary>The properties that are logged.</summary>
         public static string[] P() { return None; }
@@ -24,7 +31,7 @@ namespace ODataProvider {
         public static string[] j() { return None; }
 
         /// <summary>The properties whose values are hidden in the log.</summary>
-        public static string[] l() { return None; }
+        public static string[] l() { return Passwords; }
 
         /// <summary>The reserved words (also the operators that sys_sqlinfo lists).</summary>
         public static string[] y() { return None; }
