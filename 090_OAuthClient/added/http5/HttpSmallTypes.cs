@@ -7,6 +7,10 @@ namespace OAuthClient
 	internal class ByteSink : MemoryStream
 	{
 		public byte[] P() { return this.ToArray(); }
+
+		/// <summary>ByteStreamWriter's names: the count of the bytes written, and the emptying of the sink.</summary>
+		public new long Length() { return base.Length; }
+		public void Clear() { this.SetLength(0); }
 	}
 
 	/// <summary>A file opened for reading as the provider's byte stream (BinaryValue): a file attached to a request.</summary>
