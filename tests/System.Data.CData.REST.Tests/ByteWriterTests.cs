@@ -30,3 +30,32 @@ public class ByteWriterTests
         Assert.IsType<ArgumentException>(erreur.InnerException, exactMatch: false);
     }
 }
+
+// CyberArk's cookie text (CookieInfo) and the PKCE verifier's URL-safe base 64 of the OAuth chain.
+public class CookieAndPkceTests
+{
+    [Fact]
+    public void Un_cookie_donne_sa_valeur_et_son_expiration()
+    {
+        var cookie = CookieInfo.Parse("CASTGC=TGT-42-abc; Path=/cas; Expires=Mon, 14 Dec 2026 03:00:00 GMT; Secure");
+        Assert.Equal("TGT-42-abc", cookie.GetValue());
+        Assert.Equal("Mon, 14 Dec 2026 03:00:00 GMT", cookie.GetExpires());
+
+        var sansExpiration = CookieInfo.Parse("id=7");
+        Assert.Equal("7", sansExpiration.GetValue());
+        Assert.Null(sansExpiration.GetExpires());
+        Assert.Null(CookieInfo.Parse(""));
+    }
+
+    [Fact]
+    public void Le_verificateur_pkce_est_en_base64_url_sans_remplissage()
+    {
+        Assert.Equal(new string('A', 43), PkceHelper.GenerateCodeVerifier(true));
+        string aleatoire = PkceHelper.GenerateCodeVerifier(false);
+        Assert.Equal(43, aleatoire.Length);
+        Assert.DoesNotContain('=', aleatoire);
+        Assert.DoesNotContain('+', aleatoire);
+        Assert.DoesNotContain('/', aleatoire);
+        Assert.Equal("-__8", PkceHelper.Base64Url(new byte[] { 0xFB, 0xFF, 0xFC }));
+    }
+}
