@@ -9,7 +9,7 @@ namespace OAuthClient
     /// Builds SOAP requests, sends them over HTTP and passes the response
     /// data on to the XML parser.
     /// </summary>
-	internal class SoapRequest : IContextReceiver, ICharWriter, IResponseCallback, IOutputStream
+	internal partial class SoapRequest : IContextReceiver, ICharWriter, IResponseCallback, IOutputStream
 	{
 		private int paramCount;
 
