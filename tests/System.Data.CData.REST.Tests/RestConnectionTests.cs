@@ -158,6 +158,14 @@ public class RestConnectionTests : IDisposable
     }
 
     [Fact]
+    public void Derriere_la_licence_une_table_sans_schema_est_refusee()
+    {
+        MIRORELException refus = Assert.Throws<MIRORELException>(() => Executer("SELECT id FROM clients"));
+
+        Assert.Contains("<clients> is not a valid table.", refus.Message);
+    }
+
+    [Fact]
     public void Derriere_la_licence_un_group_by_donne_la_somme_de_chaque_groupe()
     {
         DataTable resultat = Executer("SELECT region, SUM(montant) AS total FROM ventes GROUP BY region ORDER BY region");
