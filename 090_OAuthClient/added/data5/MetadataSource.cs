@@ -123,7 +123,8 @@ namespace OAuthClient
 			{
 				return null;
 			}
-			if ((sources & ith) > 0)
+			// Without a Location (and for a relative name) there is no folder to look in: the process's working folder is not one.
+			if ((sources & ith) > 0 && Path.IsPathRooted(found.Directory ?? ""))
 			{
 				string path = Path.Combine(found.Directory, found.FileName);
 				if (File.Exists(path))
