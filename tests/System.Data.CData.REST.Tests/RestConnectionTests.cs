@@ -81,6 +81,24 @@ public class RestConnectionTests : IDisposable
     }
 
     [Fact]
+    public void CreateSchema_ecrit_le_schema_d_une_table_que_la_connexion_liste_ensuite()
+    {
+        using RESTConnection connexion = Ouvrir();
+        ScriptContext contexte = (ScriptContext)new FeedUrls(dossier, null).F(new ResultSink(null), null, null, null, 8);
+        Item entree = contexte.GetExecution().x();
+        entree.AssignAttribute("tablename", "ventes");
+        entree.AssignAttribute("filename", IO.Path.Combine(dossier, "copie"));
+        entree.AssignAttribute("getop", "OAuthClient.DomGetOperation2");
+        contexte.SetObject("connection", connexion.B());
+
+        new CreateSchemaOperation3().Exec(contexte);
+
+        Assert.Contains("<api:script method=\"GET\">", IO.File.ReadAllText(IO.Path.Combine(dossier, "copie.rsd")));
+        DataTable colonnes = connexion.GetSchema("Columns", new[] { null, null, "copie" });
+        Assert.Equal(new[] { "id", "region", "montant" }, colonnes.Rows.Cast<DataRow>().Select(r => (string)r["COLUMN_NAME"]));
+    }
+
+    [Fact]
     public void Un_select_est_refuse_sans_cle_de_licence()
     {
         using RESTConnection connexion = Ouvrir();

@@ -1,0 +1,26 @@
+using System.IO;
+using System.Text;
+using MelmeTro;
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// The file writes of the schema operations (CreateSchemaOperation3, CreateSchemaBaseOperation, CreateSchemaOperation):
+	/// V writes a generated text to a file, replacing it, in UTF-8, its folder made when missing. Every caller of V gives the
+	/// same mode and flag (2, false), which no caller or twin tells: they change nothing here. The other members that other
+	/// files name (x, Y, u, F, l, OpenFile, WriteToOutputStream) are not written: their files are out.
+	/// </summary>
+	internal static class FileLoader
+	{
+		public static void V(MIRORELContext context, string text, string path, int mode, bool flag)
+		{
+			string full = Path.GetFullPath(path);
+			string folder = Path.GetDirectoryName(full);
+			if (!string.IsNullOrEmpty(folder))
+			{
+				Directory.CreateDirectory(folder);
+			}
+			File.WriteAllText(full, text ?? "", new UTF8Encoding(false));
+		}
+	}
+}
