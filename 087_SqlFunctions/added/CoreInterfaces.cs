@@ -111,7 +111,7 @@ namespace SqlFunctions
 
 	/// <summary>An item of a script (MirorelItemAdapter over an AttributeItem): values by name or position, their counts,
 	/// names, and settable text. Callers also use the short names and the property names mapped below.</summary>
-	internal interface DataRow2
+	internal interface DataRow2 : INamedText
 	{
 		string GetString(string key);
 
@@ -124,8 +124,6 @@ namespace SqlFunctions
 		string[] GetNames();
 
 		string[] GetNames(string childTag);
-
-		void SetText(string key, string value);
 
 		void SetValues(string key, ObjectList value);
 
@@ -609,8 +607,15 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>Rows kept by a key in the key's order (JoinCursor's grouped rows: a row put under a key that is there
+	/// replaces it, the rows read back in key order, the index emptied after).</summary>
 	internal interface IRowIndex<T, U>
 	{
+		void Put(T key, U value);
+
+		System.Collections.Generic.ICollection<U> GetValues();
+
+		void Clear();
 	}
 
 	internal interface IScriptHost
@@ -744,9 +749,15 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The key of a grouped row: it orders itself against another key under the query's settings.</summary>
-	internal interface RowKey
+	/// <summary>A row's key, a value itself (ExpressionGroup, a TypeList: the key's shell takes the values of a row one by one, AddItem;
+	/// equal keys of an ungrouped query keep their rows' order by GetMinimum, the first source row).</summary>
+	internal interface RowKey : IComparableValue
 	{
 		int CompareRow(RowKey other, IQuerySettings settings);
+
+		void AddItem(IComparableValue value);
+
+		int GetMinimum();
 	}
 
 	internal interface MatchValue

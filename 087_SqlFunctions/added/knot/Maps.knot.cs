@@ -32,6 +32,9 @@ namespace SqlFunctions
 
 		public static void WriteLog(this IDataContext context, string message, int level) { context.WriteMetaLog(message, level); }
 
+		/// <summary>The same line through a host held as IProviderHost (CacheChecker's; every host is an engine connection).</summary>
+		public static void WriteMetaLog(this IProviderHost host, string message, int level) { ((IDataContext)host).WriteMetaLog(message, level); }
+
 		public static void LogException(this IDataContext context, System.Exception exception, int level)
 		{
 			ProviderConnection2 engine = context.GetEngineMode();
@@ -201,5 +204,57 @@ namespace SqlFunctions
 		internal int ecq { get { return this.ExtraCounter; } }
 
 		public string i(int start, int end) { return this.GetCachedContent(start, end); }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal static partial class DataTypeSizing
+	{
+		/// <summary>The SQL type name of a type code (the DataTypes collection's TypeName, a procedure parameter's type name:
+		/// RedshiftMetadata passes RealDbDataAccessBase.GetTypeNameByCode where ResultReader passes gp).</summary>
+		public static string gp(int dataType) { return RealDbDataAccessBase.GetTypeNameByCode(dataType); }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal abstract partial class RealDbDataAccessBase
+	{
+		/// <summary>The five texts as the MySQL and DB2 metadata read a foreign key into them (GetForeignColumns,
+		/// GetForeignKeyInfo: the column, then the referenced catalog, schema, table and column, in the constructor's
+		/// order), under the names their column builders read them by (D, s, T, g and Q in MySqlDataAccess).</summary>
+		public sealed partial class DataSourceDescriptor
+		{
+			public string ColumnName { get { return this.Name; } }
+
+			public string ReferencedCatalog { get { return this.Description; } }
+
+			public string ReferencedSchema { get { return this.ProviderName; } }
+
+			public string ReferencedTable { get { return this.AssemblyName; } }
+
+			public string ReferencedColumn { get { return this.FactoryType; } }
+
+			public string D { get { return this.ColumnName; } }
+
+			public string s { get { return this.ReferencedCatalog; } }
+
+			public string T { get { return this.ReferencedSchema; } }
+
+			public string g { get { return this.ReferencedTable; } }
+
+			public string Q { get { return this.ReferencedColumn; } }
+		}
+	}
+}
+
+namespace SqlFunctions
+{
+	internal partial class ProviderConnection2
+	{
+		/// <summary>The row transformer that REPLICATE hands its cache executor: the ADO.NET connection that set itself on
+		/// this one (SetSessionState) when it has a transform handler, or none.</summary>
+		public ITransformListener GetRowTransformer() { return this.GetSessionState(); }
 	}
 }
