@@ -8,7 +8,7 @@ namespace DataAccess
 	/// 088: ported from 087's readable twin SqlMetadataHelpers, whose members its callers call at the same places
 	/// (f/GetTypeName/GetName CodeToTypeName in the same messages and type listings, a TypeNameToCode after CAST's
 	/// normalisation, o GetBinaryTypeCode of a schema column, M GetBaseTableName, k IsConnectionSystemTable and
-	/// IsSystemTable, i IsKnownSystemTable, g IsDualTable, O EmptyForeignKeys, jfs/BaseTimeTicks UnixEpochTicks).
+	/// IsSystemTable, i IsKnownSystemTable, g IsDualTable, O EmptyForeignKeys, jfs/BaseTimeTicks UnixEpochTicks, F CreateColumn).
 	/// The type codes are the engine's, System.Data.DbType's values.
 	/// </summary>
 	internal static class TypeNames
@@ -87,6 +87,41 @@ namespace DataAccess
 				case "DATA_TYPE_NOT_SPECIFIED": return -99;
 			}
 			return o(typeName) > 0 ? (int)DbType.Binary : (int)DbType.String;
+		}
+
+		/// <summary>
+		/// A column's metadata from its texts, as 087's SqlMetadataHelpers.CreateColumn builds it at the same calls (the
+		/// procedure parameters listed as columns): the type code of the type name, its binary kind, the sizes of its
+		/// length and scale texts; a text key (or typed) column is held to MaxKeyColumnSize, else to 255; the flags read
+		/// from the texts as the twin reads them, the arguments handed to ColumnInfo in the twin's order.
+		/// </summary>
+		public static ColumnInfo F(string catalog, string schema, string table, string name, string columnSize, int ordinal, string dataType, bool key, bool nonNullable, string precision, string scale, string typeName, string description, bool isReadonly, string references, bool version)
+		{
+			int typeCode = a(dataType);
+			int binaryKind = o(dataType);
+			int[] sizes = ColumnSizing.a(typeCode, columnSize, description);
+			int size = sizes[0];
+			int precisionSize = sizes[1];
+			int scaleSize = sizes[2];
+			if (key && (int)DbType.String == typeCode)
+			{
+				int maxKeySize = AppConfig.l.GetConfigAsInteger(DbOptions.MaxKeyColumnSize);
+				if (maxKeySize > 0)
+				{
+					size = System.Math.Min(maxKeySize, size);
+				}
+				else
+				{
+					size = System.Math.Min(255, size);
+					if (precisionSize > size)
+					{
+						precisionSize = size;
+					}
+				}
+			}
+			bool keyable = precision != null ? StringUtil.ParseBool(precision, false) : !key;
+			bool updateable = references != null ? StringUtil.ParseBool(references, false) : key && nonNullable;
+			return new ColumnInfo(ordinal, catalog, schema, table, table, name, name, typeCode, binaryKind, size, precisionSize, scaleSize, isReadonly, updateable, version, keyable, nonNullable, key, false, scale, null, (System.Collections.Hashtable)null);
 		}
 
 		/// <summary>The binary kind of a "binary..." type name longer than "binary": RAW 2, STREAM 3, any other 1; else 0.</summary>
