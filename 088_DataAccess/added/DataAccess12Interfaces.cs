@@ -296,4 +296,12 @@ namespace DataAccess
 	{
 		void SetName(string name);
 	}
+
+	internal interface IPathWriter
+	{
+		void WritePath(string path);
+		void ClearPath();
+		void AppendPath(string path);
+		void TrimPath(string path);
+	}
 }
