@@ -46,6 +46,11 @@ namespace DataAccess
 		{
 			return (forceUtc ? value.ToUniversalTime() : value).ToString(format, culture);
 		}
+		/// <summary>
+		/// The value formatted with the invariant culture, in UTC when asked (087's DateValue.FormatInvariant): the casts of
+		/// a cache write format a date in the options' date-time format and their StoreGmtDateTime switch.
+		/// </summary>
+		public string V(string format, bool forceUtc) { return D(format, forceUtc, CultureInfo.InvariantCulture); }
 
 		/// <summary>The value moved from the given offset to the local one (the local offset now, as 087's ShiftByOffset).</summary>
 		public DateTimeValue o(int hours, int minutes, int seconds)
