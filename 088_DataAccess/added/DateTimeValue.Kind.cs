@@ -33,6 +33,38 @@ namespace DataAccess
 		public void E(int milliseconds) { value = value.AddMilliseconds(milliseconds); }
 		/// <summary>The value in milliseconds since the Unix epoch (the metadata cache's expiry adds 1,800,000 to it: 30 minutes).</summary>
 		public long ir() { return new DateTimeOffset(value).ToUnixTimeMilliseconds(); }
+		/// <summary>
+		/// The difference from another value in an interval (087's DateValue.DifferenceIn, the same codes: 0 days, 1 hours,
+		/// 2 minutes, 3 seconds, 4 milliseconds, truncated toward zero; 5 week boundaries crossed, 6 months, 7 quarters and
+		/// 8 years counted on the calendar); another code is refused.
+		/// </summary>
+		public long q(DateTimeValue other, int interval)
+		{
+			TimeSpan span = value.Subtract(other.value);
+			switch (interval)
+			{
+				case 8: return value.Year - other.value.Year;
+				case 7: return ((value.Month - 1) / 3 - (other.value.Month - 1) / 3) + (value.Year - other.value.Year) * 4;
+				case 6: return (value.Month - other.value.Month) + (value.Year - other.value.Year) * 12;
+				case 5:
+					if (span.TotalDays > 0 && (int)value.DayOfWeek < (int)other.value.DayOfWeek)
+					{
+						return (long)span.TotalDays / 7 + 1;
+					}
+					if (span.TotalDays < 0 && (int)value.DayOfWeek > (int)other.value.DayOfWeek)
+					{
+						return (long)span.TotalDays / 7 - 1;
+					}
+					return (long)span.TotalDays / 7;
+				case 0: return (long)span.TotalDays;
+				case 1: return (long)span.TotalHours;
+				case 2: return (long)span.TotalMinutes;
+				case 3: return (long)span.TotalSeconds;
+				case 4: return (long)span.TotalMilliseconds;
+			}
+			throw new ProviderException("", "An unsupported interval type was specified.");
+		}
+
 		/// <summary>Whether two timestamps are the same instant (the cache check compares a source row's with the cache's).</summary>
 		public bool Matches(DateTimeValue other) { return other != null && value.Ticks == other.value.Ticks; }
 		/// <summary>A value parsed exactly in a .NET format.</summary>

@@ -6,7 +6,7 @@ namespace DataAccess
 	// The parts of a DateTimeValue under the names that the engine's conversions and functions call.
 	internal partial class DateTimeValue
 	{
-		/// <summary>A .NET time is a DateTimeValue (DateTimeValue.U() hands the current time to both forms).</summary>
+		/// <summary>A .NET time is a DateTimeValue.</summary>
 		public static implicit operator DateTimeValue(DateTime a) { return new DateTimeValue(a); }
 
 		/// <summary>A time of so many ticks (100 ns) since 0001-01-01.</summary>

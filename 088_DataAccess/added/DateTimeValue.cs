@@ -21,7 +21,8 @@ namespace DataAccess
 		{
 		}
 
-		public static DateTime U() { return DateTime.Now; }
+		/// <summary>The current local time (DATEDIFF keeps it in a variable it later sets to another DateTimeValue).</summary>
+		public static DateTimeValue U() { return new DateTimeValue(DateTime.Now); }
 
 		/// <summary>A value of the current time (of the same kind of clock).</summary>
 		public virtual DateTimeValue Refresh() { return new DateTimeValue(DateTime.Now); }
@@ -41,7 +42,5 @@ namespace DataAccess
 	{
 		/// <summary>XOr on the DateTime that U() gives.</summary>
 		public static string XOr(this DateTime a, string format) { return new DateTimeValue(a).XOr(format); }
-		/// <summary>The time in milliseconds since the Unix epoch, as DateTimeValue.ir (the metadata cache compares the two).</summary>
-		public static long ir(this DateTime a) { return new DateTimeValue(a).ir(); }
 	}
 }

@@ -26,6 +26,8 @@ namespace DataAccess
 		public static bool IsNumeric(string text) { return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out _); }
 		public static bool Exists(string path) { return File.Exists(path) || Directory.Exists(path); }
 		public static bool IsDirectory(string path) { return Directory.Exists(path); }
+		/// <summary>A number as text (DATEDIFF's result, a tracked table's version).</summary>
+		public static string ae(long value) { return value.ToString(CultureInfo.InvariantCulture); }
 	}
 
 	internal static partial class StringUtil2
