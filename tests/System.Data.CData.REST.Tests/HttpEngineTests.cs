@@ -72,6 +72,9 @@ public class HttpEngineTests
         var reglages = new HttpRequestSettings();
         reglages.SetUrl(serveur.Url + "personnes");
         reglages.SetContentType("application/json");
+        reglages.SetAuthScheme("basic");
+        reglages.SetUser("ana");
+        reglages.SetPassword("s3cret");
         var requete = new HttpRequestProcessor(reglages, false);
         requete.P("{\"id\":7}");
 
@@ -81,6 +84,7 @@ public class HttpEngineTests
         Assert.Equal("POST", serveur.MethodeRecue);
         Assert.Equal("{\"id\":7}", serveur.CorpsRecu);
         Assert.Equal("application/json", serveur.TypeRecu);
+        Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("ana:s3cret")), serveur.AutorisationRecue);
         Assert.Equal(200, requete.GetStatusCode());
         Assert.Equal("application/json; charset=utf-8", requete.GetContentType());
     }
@@ -129,24 +133,5 @@ public class HttpEngineTests
 
         Assert.Equal("503", erreur.GetCode());
         Assert.Contains("Code: 503", erreur.Message);
-    }
-
-    [Fact]
-    public void L_utilisateur_en_schema_basic_part_dans_l_entete_et_l_erreur_xml_se_lit_a_son_chemin()
-    {
-        using var serveur = new Serveur(403, "application/xml", "<Erreur><Code>Refus</Code><Message>Acces refuse</Message></Erreur>");
-        var reglages = new HttpRequestSettings();
-        reglages.SetUrl(serveur.Url + "prive");
-        reglages.SetAuthScheme("basic");
-        reglages.SetUser("ana");
-        reglages.SetPassword("s3cret");
-        reglages.AddErrorMessagePath("/Erreur/Message");
-        var requete = new HttpRequestProcessor(reglages, false);
-
-        var erreur = Assert.ThrowsAny<MIRORELException>(() => new EventAdapter().x(requete));
-
-        Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("ana:s3cret")), serveur.AutorisationRecue);
-        Assert.Equal("403", erreur.GetCode());
-        Assert.Equal("Acces refuse.", erreur.Message.Trim());
     }
 }

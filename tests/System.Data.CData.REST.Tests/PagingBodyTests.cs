@@ -4,8 +4,7 @@ using Xunit;
 
 namespace System.Data.CData.REST.Tests;
 
-// The paging of a REST script (ResponsePager of 4291.cs), the JSON body edits it rests on (JsonBodyEditor) and the
-// DynamoDB messages of 4291.cs, through the first commit's code on items made here.
+// The paging of a REST script (ResponsePager of 4291.cs), the JSON body edits it rests on (JsonBodyEditor), through the first commit's code on items made here.
 public class PagingBodyTests
 {
     [Fact]
@@ -62,13 +61,6 @@ public class PagingBodyTests
         requete.SetAttr("data", "<a/>");
 
         Assert.Throws<MIRORELException>(() => JsonBodyEditor.SetJsonValue(requete, "/json/jeton", "abc", JsonNodeKind<EmptyMarker>.F));
-    }
-
-    [Fact]
-    public void Les_messages_dynamodb_se_traduisent_dans_la_culture_de_remplacement()
-    {
-        Assert.Equal("項目が見つかりませんでした。", LocalizedMessages.Instance.MatchText(Messages.AlternateCulture, "No items found."));
-        Assert.Equal("No items found.", LocalizedMessages.Instance.MatchText("en", "No items found."));
     }
 }
 

@@ -296,14 +296,14 @@ namespace OAuthClient
 			{
 				all.AddRange(ParseForm(url.Substring(question + 1)));
 			}
-			all.Sort((a, b) => { int c = string.CompareOrdinal(Encode(a.Key), Encode(b.Key)); return c != 0 ? c : string.CompareOrdinal(Encode(a.Value), Encode(b.Value)); });
+			all.Sort((a, b) => { int c = string.CompareOrdinal(StringUtil2.Tq(a.Key), StringUtil2.Tq(b.Key)); return c != 0 ? c : string.CompareOrdinal(StringUtil2.Tq(a.Value), StringUtil2.Tq(b.Value)); });
 			StringBuilder normalized = new StringBuilder();
 			foreach (KeyValuePair<string, string> pair in all)
 			{
-				normalized.Append(normalized.Length == 0 ? "" : "&").Append(Encode(pair.Key)).Append('=').Append(Encode(pair.Value));
+				normalized.Append(normalized.Length == 0 ? "" : "&").Append(StringUtil2.Tq(pair.Key)).Append('=').Append(StringUtil2.Tq(pair.Value));
 			}
-			string baseString = method + "&" + Encode(baseUrl) + "&" + Encode(normalized.ToString());
-			string key = Encode(clientSecret) + "&" + Encode(secret ?? "");
+			string baseString = method + "&" + StringUtil2.Tq(baseUrl) + "&" + StringUtil2.Tq(normalized.ToString());
+			string key = StringUtil2.Tq(clientSecret) + "&" + StringUtil2.Tq(secret ?? "");
 			string signature;
 			switch (signatureMethod.ToUpperInvariant())
 			{
@@ -322,9 +322,9 @@ namespace OAuthClient
 			StringBuilder header = new StringBuilder();
 			foreach (KeyValuePair<string, string> pair in oauth)
 			{
-				header.Append(Encode(pair.Key)).Append("=\"").Append(Encode(pair.Value)).Append("\", ");
+				header.Append(StringUtil2.Tq(pair.Key)).Append("=\"").Append(StringUtil2.Tq(pair.Value)).Append("\", ");
 			}
-			header.Append("oauth_signature=\"").Append(Encode(signature)).Append('"');
+			header.Append("oauth_signature=\"").Append(StringUtil2.Tq(signature)).Append('"');
 			return header.ToString();
 		}
 
@@ -432,12 +432,9 @@ namespace OAuthClient
 			StringBuilder text = new StringBuilder();
 			foreach (KeyValuePair<string, string> pair in pairs)
 			{
-				text.Append(text.Length == 0 ? "" : "&").Append(Encode(pair.Key)).Append('=').Append(Encode(pair.Value));
+				text.Append(text.Length == 0 ? "" : "&").Append(StringUtil2.Tq(pair.Key)).Append('=').Append(StringUtil2.Tq(pair.Value));
 			}
 			return text.ToString();
 		}
-
-		/// <summary>Percent-encoding of RFC 3986 (what OAuth 1.0 signs).</summary>
-		private static string Encode(string value) { return Uri.EscapeDataString(value ?? ""); }
 	}
 }

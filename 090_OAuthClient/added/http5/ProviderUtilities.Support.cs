@@ -152,8 +152,15 @@ namespace OAuthClient
 	/// <summary>ProviderUtilities' names for the connection, its tables, statements and values.</summary>
 	internal static class ProviderUtilitiesNames
 	{
-		/// <summary>The connection's driver profile (the Profile property's settings): this build reads none, so yt gives none and gL no settings.</summary>
-		public static object yt(this IConnection connection) { return null; }
+		/// <summary>The connection's driver profile (the Profile property's settings): this build reads none, so yt gives none and gL no settings; a Profile the user sets is refused.</summary>
+		public static object yt(this IConnection connection)
+		{
+			if (!StringUtil2.Tk(connection.GetConnectionProperty("Profile")))
+			{
+				throw new MelmeTro.MIRORELException("Profile", "The Profile connection property is not available: driver profiles are not part of this build.");
+			}
+			return null;
+		}
 
 		public static VariableDictionary<string, string> gL(this IConnection connection) { return new VariableDictionary<string, string>(); }
 
