@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// Base of the response readers. The request side passes Content-Type to WriteString and
 	/// decoded text to WriteChars, then calls Finish.
 	/// </summary>
-	abstract class CsvOperationBase2
+	abstract partial class CsvOperationBase2
 	{
 
 		public MelmeTro.MIRORELContext context;

@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace OAuthClient
 {
-	class PipelineHelpers
+	partial class PipelineHelpers
 	{
 		/// <summary>
 		/// Holder kept in the connection's StateStore, so the value under a key can be replaced in
