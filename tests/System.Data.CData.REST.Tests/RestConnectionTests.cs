@@ -81,6 +81,24 @@ public class RestConnectionTests : IDisposable
     }
 
     [Fact]
+    public void CreateSchema_ecrit_le_schema_d_une_table_que_la_connexion_liste_ensuite()
+    {
+        using RESTConnection connexion = Ouvrir();
+        ScriptContext contexte = (ScriptContext)new FeedUrls(dossier, null).F(new ResultSink(null), null, null, null, 8);
+        Item entree = contexte.GetExecution().x();
+        entree.AssignAttribute("tablename", "ventes");
+        entree.AssignAttribute("filename", IO.Path.Combine(dossier, "copie"));
+        entree.AssignAttribute("getop", "OAuthClient.DomGetOperation2");
+        contexte.SetObject("connection", connexion.B());
+
+        new CreateSchemaOperation3().Exec(contexte);
+
+        Assert.Contains("<api:script method=\"GET\">", IO.File.ReadAllText(IO.Path.Combine(dossier, "copie.rsd")));
+        DataTable colonnes = connexion.GetSchema("Columns", new[] { null, null, "copie" });
+        Assert.Equal(new[] { "id", "region", "montant" }, colonnes.Rows.Cast<DataRow>().Select(r => (string)r["COLUMN_NAME"]));
+    }
+
+    [Fact]
     public void Un_select_est_refuse_sans_cle_de_licence()
     {
         using RESTConnection connexion = Ouvrir();
@@ -155,6 +173,14 @@ public class RestConnectionTests : IDisposable
 
         Assert.Equal(new object[] { 4, 1, 3 }, resultat.Rows.Cast<DataRow>().Select(r => r["id"]));
         Assert.Equal(new object[] { 20.0, 10.5, 7.5 }, resultat.Rows.Cast<DataRow>().Select(r => r["montant"]));
+    }
+
+    [Fact]
+    public void Derriere_la_licence_une_table_sans_schema_est_refusee()
+    {
+        MIRORELException refus = Assert.Throws<MIRORELException>(() => Executer("SELECT id FROM clients"));
+
+        Assert.Contains("<clients> is not a valid table.", refus.Message);
     }
 
     [Fact]
