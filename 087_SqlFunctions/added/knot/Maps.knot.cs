@@ -256,5 +256,9 @@ namespace SqlFunctions
 		/// <summary>The row transformer that REPLICATE hands its cache executor: the ADO.NET connection that set itself on
 		/// this one (SetSessionState) when it has a transform handler, or none.</summary>
 		public ITransformListener GetRowTransformer() { return this.GetSessionState(); }
+
+		/// <summary>The connection's cache options (the CacheOptions property, "Cache Options" of the Caching group), the
+		/// first layer of REPLICATE's options.</summary>
+		public string GetCacheOptions() { return this.GetConnectionProperty("CacheOptions"); }
 	}
 }
