@@ -224,6 +224,9 @@ namespace SqlFunctions
 		/// <summary>The five texts as the MySQL and DB2 metadata read a foreign key into them (GetForeignColumns,
 		/// GetForeignKeyInfo: the column, then the referenced catalog, schema, table and column, in the constructor's
 		/// order), under the names their column builders read them by (D, s, T, g and Q in MySqlDataAccess).</summary>
+		/// <summary>A data access as a bulk transfer: its ApplyColumnTypeChanges (BulkTransfer's Transfer).</summary>
+		public ValidationResult Transfer(EvdeFen.Sql.IResultSet rows, EvdeFen.Sql.SqlTable table, ParseOptions options) { return this.ApplyColumnTypeChanges(rows, table, options); }
+
 		public sealed partial class DataSourceDescriptor
 		{
 			public string ColumnName { get { return this.Name; } }

@@ -37,9 +37,17 @@ namespace SqlFunctions
 		void Nq(DataRow2 item) { this.AddStatement(item); }
 	}
 
-	/// <summary>A bulk transfer of rows into a cache or replication table.</summary>
+	/// <summary>A bulk transfer of rows into a cache or replication table: the rows of a result written to a table under
+	/// the parse options, with the result of the transfer (BulkCacheWriter's Transfer; a data access is one through its
+	/// ApplyColumnTypeChanges, which chooses the mode and hands the rows to its bulk writer under that name; the cache
+	/// executor names it V).</summary>
 	internal interface BulkTransfer
 	{
+		ValidationResult Transfer(IResultSet rows, SqlTable table, ParseOptions options);
+
+		ValidationResult ApplyColumnTypeChanges(IResultSet rows, SqlTable table, ParseOptions options) { return this.Transfer(rows, table, options); }
+
+		ValidationResult V(IResultSet rows, SqlTable table, ParseOptions options) { return this.Transfer(rows, table, options); }
 	}
 
 	/// <summary>The key of a bucket of grouped rows.</summary>
