@@ -651,8 +651,16 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>The log of a signature verification (SignedMessageVerifier): its level W (a message of a level up to it
+	/// is written; 2 lists the certificates and signers, 3 traces), whether it is on (O), and a line at a level under a
+	/// category (a).</summary>
 	internal interface IVerificationLogger
 	{
+		int W();
+
+		bool O();
+
+		void a(int level, string message, string category);
 	}
 
 	internal interface IZipEntryWriter
