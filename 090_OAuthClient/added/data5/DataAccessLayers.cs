@@ -120,7 +120,7 @@ namespace OAuthClient
 				ColumnInfo[] columns = rows.GetMetadata() ?? new ColumnInfo[0];
 				foreach (ColumnInfo column in columns)
 				{
-					read.Columns.Add(column.GetColumnName(), DataTableResultSet.ClrType(column.GetDataType()));
+					read.Columns.Add(column.GetColumnName(), System.Data.CData.REST.RESTDataReader.FieldType(column.GetDataType()));
 				}
 				while (rows.Next())
 				{
@@ -178,7 +178,7 @@ namespace OAuthClient
 			for (int i = 0; i < this.columns.Length; i++)
 			{
 				DataColumn column = table.Columns[i];
-				int type = TypeCode(column.DataType);
+				int type = (int)ProviderUtilities.ToDbType(column.DataType);
 				this.columns[i] = new ColumnInfo(i, null, null, table.TableName, column.ColumnName, type, 0, ColumnSizeBase.Rules().GetColumnSize(type, -1, false), 0, 0, false, false, false, true, true, false, false, null, null, null);
 			}
 		}
@@ -212,45 +212,5 @@ namespace OAuthClient
 		public override int GetRowsAffected() { return -1; }
 
 		public override void AddNextPageWatcher(INextPageWatcher watcher) { }
-
-		/// <summary>The DbType code of a .NET type (String for one not known).</summary>
-		internal static int TypeCode(Type type)
-		{
-			if (type == typeof(int)) return (int)DbType.Int32;
-			if (type == typeof(long)) return (int)DbType.Int64;
-			if (type == typeof(short)) return (int)DbType.Int16;
-			if (type == typeof(byte)) return (int)DbType.Byte;
-			if (type == typeof(bool)) return (int)DbType.Boolean;
-			if (type == typeof(float)) return (int)DbType.Single;
-			if (type == typeof(double)) return (int)DbType.Double;
-			if (type == typeof(decimal)) return (int)DbType.Decimal;
-			if (type == typeof(DateTime)) return (int)DbType.DateTime;
-			if (type == typeof(TimeSpan)) return (int)DbType.Time;
-			if (type == typeof(byte[])) return (int)DbType.Binary;
-			if (type == typeof(Guid)) return (int)DbType.Guid;
-			return (int)DbType.String;
-		}
-
-		/// <summary>The .NET type of a DbType code (string for one not known).</summary>
-		internal static Type ClrType(int type)
-		{
-			switch (type)
-			{
-				case (int)DbType.Int32: return typeof(int);
-				case (int)DbType.Int64: return typeof(long);
-				case (int)DbType.Int16: return typeof(short);
-				case (int)DbType.Byte: return typeof(byte);
-				case (int)DbType.Boolean: return typeof(bool);
-				case (int)DbType.Single: return typeof(float);
-				case (int)DbType.Double: return typeof(double);
-				case (int)DbType.Decimal: return typeof(decimal);
-				case (int)DbType.DateTime:
-				case (int)DbType.Date: return typeof(DateTime);
-				case (int)DbType.Time: return typeof(TimeSpan);
-				case (int)DbType.Binary: return typeof(byte[]);
-				case (int)DbType.Guid: return typeof(Guid);
-			}
-			return typeof(string);
-		}
 	}
 }

@@ -1,6 +1,6 @@
 // Copy of PageProvider and ProviderException of src/mscoree.d.dll.cs: PageProvider is the base of the page providers of the data access chain (SyncPageProvider,
-// ThreadedPageProvider, AsyncPageFetcher): that file stays out (its encryptors name KeyProvider and CryptoHelper, whose
-// formats no caller or twin tells). The copy goes when mscoree.d.dll.cs builds.
+// ThreadedPageProvider, AsyncPageFetcher): that file stays out (its encryptors name KeyProvider, which no part holds and
+// whose format no caller or twin tells). The copy goes when mscoree.d.dll.cs builds.
 namespace OAuthClient {
     using System;
 
