@@ -111,7 +111,7 @@ namespace SqlFunctions
 
 	/// <summary>An item of a script (MirorelItemAdapter over an AttributeItem): values by name or position, their counts,
 	/// names, and settable text. Callers also use the short names and the property names mapped below.</summary>
-	internal interface DataRow2
+	internal interface DataRow2 : INamedText
 	{
 		string GetString(string key);
 
@@ -124,8 +124,6 @@ namespace SqlFunctions
 		string[] GetNames();
 
 		string[] GetNames(string childTag);
-
-		void SetText(string key, string value);
 
 		void SetValues(string key, ObjectList value);
 
@@ -236,9 +234,9 @@ namespace SqlFunctions
 
 		void pM(string name, object value) { this.SetRawProperty(name, value); }
 
-		// The operation's items (OperationContext): a new writable item (Bq), the input (BB), the output (BI), the scratch
-		// item that a pushed row is filled in (Bg, GetRow), its push to the caller's callback (BW, CommitRow: Publish, which
-		// clears the scratch), and the query of another operation with an input and an output item (ho).
+		// The operation's items (OperationContext): a new writable item (Bq, CreateRow), the input (BB), the output (BI), the
+		// scratch item that a pushed row is filled in (Bg, GetRow), its push to the caller's callback (BW, CommitRow, EmitRow:
+		// Publish, which clears the scratch), and the query of another operation with an input and an output item (ho).
 		DataRow2 CreateItem();
 
 		DataRow2 GetInputItem();
@@ -264,6 +262,14 @@ namespace SqlFunctions
 		void BW() { this.Publish(); }
 
 		void CommitRow() { this.Publish(); }
+
+		void EmitRow() { this.Publish(); }
+
+		/// <summary>A new item that a paged reader hands to its sink instead of the scratch item (JsonBase).</summary>
+		DataRow2 CreateRow() { return this.CreateItem(); }
+
+		/// <summary>A value of the scratch item (SetProperty), which the next push carries ("@affectedrows").</summary>
+		void SetValue(string name, string value) { this.SetProperty(name, value); }
 
 		DataRow2[] ho(string operation, DataRow2 inputItem, DataRow2 outputItem) { return this.QueryItemsWithInput(operation, inputItem, outputItem); }
 	}
@@ -483,8 +489,59 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>The events of the markup parser (MarkupParser2, whose OnCharacters, OnNamespaceDeclaration, ... wrappers name
+	/// them and call them by their short names): text, a whitespace block, namespace declarations and their end, an entity
+	/// reference (the sink may replace its value), start and end tags, the XML declaration, comments, other declarations
+	/// (&lt;!EVDEFEN ...&gt;), the document type and errors. ScriptRunner and FeedParser map them to their own handlers.</summary>
 	internal interface IMarkupEventSink
 	{
+		void Characters(string text);
+
+		void NamespaceDeclaration(string prefix, string uri);
+
+		void NamespaceEnd(string uri);
+
+		void TextNode(string text);
+
+		void EntityReference(string name, string[] value);
+
+		void StartTag(string namespaceUri, string localName, string rawName, bool isEmpty);
+
+		void EndTag(string namespaceUri, string localName, string rawName, bool isEmpty);
+
+		void XmlDeclaration(string text);
+
+		void Comment(string text);
+
+		void Declaration(string name, string text);
+
+		void DocType(string text);
+
+		void Error(int code, string message);
+
+		void Wp(string text) { this.Characters(text); }
+
+		void xl(string prefix, string uri) { this.NamespaceDeclaration(prefix, uri); }
+
+		void Wx(string uri) { this.NamespaceEnd(uri); }
+
+		void WK(string text) { this.TextNode(text); }
+
+		void xW(string name, string[] value) { this.EntityReference(name, value); }
+
+		void yE(string namespaceUri, string localName, string rawName, bool isEmpty) { this.StartTag(namespaceUri, localName, rawName, isEmpty); }
+
+		void yl(string namespaceUri, string localName, string rawName, bool isEmpty) { this.EndTag(namespaceUri, localName, rawName, isEmpty); }
+
+		void Wt(string text) { this.XmlDeclaration(text); }
+
+		void WM(string text) { this.Comment(text); }
+
+		void xo(string name, string text) { this.Declaration(name, text); }
+
+		void WD(string text) { this.DocType(text); }
+
+		void xq(int code, string message) { this.Error(code, message); }
 	}
 
 	internal interface IMimeListener
@@ -550,8 +607,15 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>Rows kept by a key in the key's order (JoinCursor's grouped rows: a row put under a key that is there
+	/// replaces it, the rows read back in key order, the index emptied after).</summary>
 	internal interface IRowIndex<T, U>
 	{
+		void Put(T key, U value);
+
+		System.Collections.Generic.ICollection<U> GetValues();
+
+		void Clear();
 	}
 
 	internal interface IScriptHost
@@ -685,9 +749,15 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The key of a grouped row: it orders itself against another key under the query's settings.</summary>
-	internal interface RowKey
+	/// <summary>A row's key, a value itself (ExpressionGroup, a TypeList: the key's shell takes the values of a row one by one, AddItem;
+	/// equal keys of an ungrouped query keep their rows' order by GetMinimum, the first source row).</summary>
+	internal interface RowKey : IComparableValue
 	{
 		int CompareRow(RowKey other, IQuerySettings settings);
+
+		void AddItem(IComparableValue value);
+
+		int GetMinimum();
 	}
 
 	internal interface MatchValue

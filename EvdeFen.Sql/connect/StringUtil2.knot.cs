@@ -167,6 +167,19 @@ namespace SqlFunctions
 
 		public static string ToLowerKey(string name) { return name == null ? null : name.ToLowerInvariant(); }
 
+		/// <summary>A table or column name in the form under which names are compared and keyed, lower case (a view's
+		/// columns when the connection normalizes names, the tables of an update's WHERE filter; 088's StringUtil has the
+		/// same).</summary>
+		public static string NormalizeName(string name) { return ToLowerKey(name); }
+
+		/// <summary>A value set on a row under a key only when it is some text (OAuthHelper copies the connection's OAuth
+		/// settings to the names the OAuth component reads, leaving out those not given).</summary>
+		public static void SetIfNotEmpty(INamedText row, string key, string value)
+		{
+			if (!string.IsNullOrEmpty(value))
+				row.SetText(key, value);
+		}
+
 		public static string FormatOne(string format, string value) { return string.Format(CultureInfo.InvariantCulture, format, value); }
 
 		public static string FormatMessage(string format, string[] values) { return string.Format(CultureInfo.InvariantCulture, format, values); }
@@ -236,10 +249,20 @@ namespace SqlFunctions
 		/// <summary>Whether a path is absolute (a relative log file or library is taken from the working folder).</summary>
 		public static bool gA(string path) { return !string.IsNullOrEmpty(path) && Path.IsPathRooted(path); }
 
-		/// <summary>The file name of a path ("" for a folder entry "dir/").</summary>
-		public static string gh(string path) { return path == null ? null : Path.GetFileName(path.Replace('\\', '/')); }
+		/// <summary>The folder part of an archive entry's path ("" for an entry at the root; "META-INF" for
+		/// "META-INF/MANIFEST.MF"), as the profile reader tells its root scripts from its signature files.</summary>
+		public static string gh(string path)
+		{
+			if (path == null)
+			{
+				return null;
+			}
+			int slash = Math.Max(path.LastIndexOf('/'), path.LastIndexOf('\\'));
+			return slash < 0 ? "" : path.Substring(0, slash);
+		}
 
-		public static string v(string path) { return gh(path); }
+		/// <summary>The file name of a path (a profile's file name, whose extension the caller takes off).</summary>
+		public static string v(string path) { return path == null ? null : Path.GetFileName(path.Replace('\\', '/')); }
 
 		/// <summary>The text without its padding (Firebird's system tables give their names in space-padded CHAR columns).</summary>
 		public static string oe(string text) { return text == null ? null : text.Trim(); }
@@ -298,5 +321,65 @@ namespace SqlFunctions
 				File.WriteAllText(path, text);
 			}
 		}
+
+		/// <summary>The stack trace of an error for a log line ("" for none).</summary>
+		public static string GetStackTrace(Exception ex) { return ex == null ? "" : ex.StackTrace ?? ""; }
+
+		/// <summary>A text split on a separator, each part trimmed when asked (a comma-separated list, an attribute name and its
+		/// index after '#'), as SQ does for commas.</summary>
+		public static string[] SplitByString(string text, bool trim, string separator)
+		{
+			string[] parts = (text ?? "").Split(new string[] { separator }, StringSplitOptions.None);
+			if (trim)
+			{
+				for (int i = 0; i < parts.Length; i++)
+				{
+					parts[i] = parts[i].Trim();
+				}
+			}
+			return parts;
+		}
+
+		public static string[] SplitBy(string text, bool trim, char separator) { return SplitByString(text, trim, separator.ToString()); }
+
+		public static string TrimText(string text) { return text == null ? null : text.Trim(); }
+
+		public static string GetFileName(string path) { return path == null ? null : Path.GetFileName(path); }
+
+		/// <summary>The files of a folder that match a wildcard pattern (the log's backups), none when the folder is missing.</summary>
+		public static string[] ListFiles(string folder, string pattern)
+		{
+			if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder))
+			{
+				return null;
+			}
+			return Directory.GetFiles(folder, pattern);
+		}
+
+		/// <summary>A text escaped for XML (&amp;, &lt;, &gt;, quotes): the XML writers' attribute values and text.</summary>
+		public static string oo(string text) { return text == null ? null : System.Security.SecurityElement.Escape(text); }
+
+		/// <summary>The files of a folder that match a wildcard pattern, none (an empty list) when the folder is missing (the
+		/// folder of the provider's assemblies is found by its *.dll files).</summary>
+		public static string[] P(string folder, string pattern) { return ListFiles(folder, pattern) ?? new string[0]; }
+
+		/// <summary>A random token: a random 64-bit value in 16 hexadecimal digits (from a cryptographic source); five
+		/// of them make a PKCE code verifier (43 to 128 unreserved characters), one an OAuth 1.0 nonce (Y).</summary>
+		public static string RandomToken()
+		{
+			byte[] bytes = System.Security.Cryptography.RandomNumberGenerator.GetBytes(8);
+			return BitConverter.ToUInt64(bytes, 0).ToString("x16", CultureInfo.InvariantCulture);
+		}
+
+		public static string Y() { return RandomToken(); }
 }
+}
+
+namespace SqlFunctions
+{
+	/// <summary>Something that holds text under a name (087's rows, DataRow2, are).</summary>
+	public interface INamedText
+	{
+		void SetText(string key, string value);
+	}
 }

@@ -231,10 +231,19 @@ namespace SqlFunctions
 		bool IsOuterJoined();
 		bool IsWindowed();
 		bool IsDeterministic();
+
+		/// <summary>Whether another condition stands for the same thing (ExpressionNode's IsEquivalentTo, QueryNode's
+		/// IsEquivalent, ExpressionGroup's MatchesNode); callers also name it IsEquivalent and x.</summary>
+		bool IsEquivalentTo(ICondition other, IQueryContext context);
+
+		bool IsEquivalent(ICondition other, IQueryContext context) { return this.IsEquivalentTo(other, context); }
+
+		bool x(ICondition other, IQueryContext context) { return this.IsEquivalentTo(other, context); }
 	}
 
-	/// <summary>A term of a condition is a condition (every implementer is both, and callers pass terms as conditions).</summary>
-	internal partial interface ChildNode : ICondition
+	/// <summary>A term of a condition is a condition and a value (every implementer is all three; callers pass terms as conditions,
+	/// and WindowColumn reads a constant term's value, IsEmpty/GetValueData).</summary>
+	internal partial interface ChildNode : ICondition, IComparableValue
 	{
 		EvdeFen.Sql.ColumnInfo GetColumnInfo(int ordinal, int index);
 
@@ -281,6 +290,10 @@ namespace SqlFunctions
 
 		// The cache element's short name for opening a file (path, mode, truncate).
 		Stream hl(string path, string mode, bool truncate) { return this.OpenStream(path, mode, truncate); }
+
+		/// <summary>A file's last-modified time in Unix milliseconds: what the file services' GetFileSize gives (as its remark
+		/// says), under the cache element's name.</summary>
+		long US(string path) { return this.GetFileSize(path); }
 	}
 
 	internal partial interface IDirectoryFileService
@@ -293,6 +306,10 @@ namespace SqlFunctions
 		void CreateDirectoryWithOptions(string path, string options);
 		CacheEntryInfo[] ListEntries(string path, string pattern, string type);
 		string GetEntryType(string path, string options);
+
+		long GetFileSize(string path);
+
+		long US(string path) { return this.GetFileSize(path); }
 
 		// The cache element's short names: the kind of an entry ("dir" for a folder) and a folder's entries by pattern.
 		string KR(string path, string options) { return this.GetEntryType(path, options); }

@@ -1,27 +1,37 @@
 // The lists of the provider's resource that the connection reads through ProviderInfo, written from
 // their callers as 087's ConnectionDefaults (the same lists under its names: d/k/w/L, f() the SQL
 // capabilities, f(category) the connection properties, e() the usage reporter, H() FIPS mode). No
-// part holds that resource: every list is empty, the capabilities are no text, the connection
-// properties of a platform (K(platform)) are a cursor without rows and no usage reporter is set, so
-// no property name is taken as sensitive, masked or logged by these lists.
+// part holds that resource: the sensitive, masked and hidden-in-log lists (K, i, l) are the properties
+// that ODataConnectionStringBuilder marks [PasswordPropertyText(true)] (FirewallPassword, Password,
+// ProxyPassword, SSLClientCertPassword; 088's ProviderSettings names its password keys so); the other
+// lists are empty, the capabilities are no text, the connection properties of a platform (K(platform))
+// are a cursor without rows and no usage reporter is set.
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
     internal static partial class ProviderInfo {
         private static readonly string[] None = new string[0];
         private static bool fipsMode;
+        private static readonly string[] Passwords = typeof(System.Data.CData.OData.ODataConnectionStringBuilder).GetProperties()
+            .Where(p => p.GetCustomAttribute<PasswordPropertyTextAttribute>()?.Password == true).Select(p => p.Name).ToArray();
 
         /// <summary>The connection-key (sensitive) properties.</summary>
-        public static string[] K() { return None; }
+        public static string[] K() { return Passwords; }
 
         /// <summary>The properties whose values are masked.</summary>
-        public static string[] i() { return None; }
+        public static string[] i() { return Passwords; }
 
         /// <summary>The properties that are logged.</summary>
         public static string[] P() { return None; }
 
+        /// <summary>The credential (OAuth) properties, masked when InitiateOAuth is OFF (087's L()).</summary>
+        public static string[] j() { return None; }
+
         /// <summary>The properties whose values are hidden in the log.</summary>
-        public static string[] l() { return None; }
+        public static string[] l() { return Passwords; }
 
         /// <summary>The reserved words (also the operators that sys_sqlinfo lists).</summary>
         public static string[] y() { return None; }
@@ -41,7 +51,8 @@ namespace ODataProvider {
         public static bool IsFipsMode() { return fipsMode; }
     }
 
-    /// <summary>Reads rows of fields: S() moves to the next row, S(field) gives a field of the current row.</summary>
+    /// <summary>Reads rows of fields: S() moves to the next row, S(field) gives a field of the current row, u() whether the
+    /// current property is visible (not hidden: field 6, which GetProviderInfos reads as the hidden flag).</summary>
     internal sealed class PropertyCursor {
         private readonly string[][] rows;
         private int index = -1;
@@ -54,6 +65,8 @@ namespace ODataProvider {
             string[] row = rows[index];
             return field < row.Length ? row[field] : null;
         }
+
+        public bool u() { return !"true".Equals(S(6), System.StringComparison.OrdinalIgnoreCase); }
     }
 
     /// <summary>Counts what a connection does (its kind of event, how many).</summary>
