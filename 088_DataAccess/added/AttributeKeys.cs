@@ -21,11 +21,6 @@ namespace DataAccess
 	/// <summary>The helpers of attribute names that the items call (AttributeKeys is partial for the others).</summary>
 	internal static partial class AttributeKeys
 	{
-		/// <summary>Whether the text is an integer (the enum keyword's range "1..10" counts by numbers, "a..e" by letters).</summary>
-		public static bool oU(string text) { return int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out _); }
-		/// <summary>The integer of the text (a range's bound once oU has said it is one).</summary>
-		public static int x(string text) { return int.Parse(text, System.Globalization.CultureInfo.InvariantCulture); }
-
 		/// <summary>The attribute names of an item's name map, one after the other.</summary>
 		public static DictionaryEnumerator @or(ColumnIndex names)
 		{

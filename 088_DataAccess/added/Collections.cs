@@ -36,25 +36,10 @@ namespace DataAccess
 		public T Get(int d) { return GetAt(d); }
 		public T GetItem(int d) { return GetAt(d); }
 		public void Set(T e, int d) { SetItem(e, d); }
-		/// <summary>The item at an index as text (the request validator's URL parameters).</summary>
-		public string GetString(int d) { return GetAt(d) as string; }
 	}
 
 	public partial class ItemList2<T>
 	{
-		/// <summary>The items that are of the given type, in order (SelectBinder walks a node's children that are nodes).</summary>
-		public ItemList2<T> FilterByType(System.Type type)
-		{
-			ItemList2<T> result = new ItemList2<T>();
-			for (int i = 0; i < GetCount(); i++)
-			{
-				if (type.IsInstanceOfType(GetAt(i)))
-				{
-					result.Add(GetAt(i));
-				}
-			}
-			return result;
-		}
 		public int tG() { return GetCount(); }
 		public int Size() { return GetCount(); }
 		public T yG(int d) { return GetAt(d); }
@@ -131,9 +116,6 @@ namespace DataAccess
 		public static string Slice(string a, int d, int e) { return Range(a, d, e); }
 		public static string Slice(string a, int d) { return TailOf(a, d); }
 		public static string[] C(string a, string d) { return Split(a, d); }
-		/// <summary>The character at an index of a buffer, as a one-character text (JwtAssertionBuilder compares it with "," and "}").</summary>
-		public static string CharAt(TextBuffer a, int d) { return SliceText(a, d, d + 1); }
-		public static bool StartsWith(string a, string d) { return a != null && a.StartsWith(d, System.StringComparison.Ordinal); }
 	}
 
 	public partial class TextBuffer
@@ -144,19 +126,9 @@ namespace DataAccess
 	}
 
 	// T is the lists' type parameter, so the members named T are extensions.
-	internal static class ListExtensions
+	internal static partial class ListExtensions
 	{
 		public static U T<U>(this ItemList<U> a, int d) { return a.TakeAt(d); }
 		public static U[] T<U>(this ItemList2<U> a) { return a.ToArray(); }
-		public static U[] T<U>(this ItemList2<U> a, System.Type d) { return a.ToArray(d); }
-	}
-}
-
-namespace DataAccess
-{
-	public partial class ItemEnumerator<T>
-	{
-		/// <summary>The disposal that callers make by name in a finally block (the same as the using statements' one).</summary>
-		public void Dispose() { ((System.IDisposable)this).Dispose(); }
 	}
 }

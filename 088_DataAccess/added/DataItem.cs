@@ -181,10 +181,6 @@ namespace DataAccess
 		public int g(string attribute) { return CountValues(attribute, true); }
 		public string U(string attribute) { return GetValue(attribute, true); }
 		public string U(string attribute, bool lookup) { return GetValue(attribute, lookup); }
-		/// <summary>A value of the item by name (the feed processors compare items by rss:guid and rss:link).</summary>
-		public string V(string attribute, bool lookup) { return GetValue(attribute, lookup); }
-		/// <summary>Sets an attribute's value (the enum loop sets _attr, _value and _index on each turn).</summary>
-		public void jN(string attribute, string value) { SetValue(attribute, value); }
 
 		/// <summary>The number of values at an attribute index (a slot holds one text, a list or nothing).</summary>
 		public int J(int index)

@@ -92,7 +92,7 @@ namespace DataAccess
 		public static string Mn(byte[] a) { return Convert.ToBase64String(a); }
 
 		/// <summary>The base64url form (RFC 4648, no padding) of the text's UTF-8 bytes.</summary>
-		public static string EncodeBase64Url(string a) { return Convert.ToBase64String(Encoding.UTF8.GetBytes(a)).TrimEnd('=').Replace('+', '-').Replace('/', '_'); }
+		public static string EncodeBase64Url(string a) { return EncodeBase64Url(Encoding.UTF8.GetBytes(a)); }
 		/// <summary>Bytes (a JWT signature) in base64url without padding.</summary>
 		public static string EncodeBase64Url(byte[] a) { return Convert.ToBase64String(a).TrimEnd('=').Replace('+', '-').Replace('/', '_'); }
 

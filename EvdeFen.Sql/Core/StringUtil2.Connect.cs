@@ -10,7 +10,7 @@ namespace SqlFunctions
 		public static readonly string deb = "\n";
 
 		public static bool EqualsIgnoreCase(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
-		public static bool w(string a, string b, bool ignoreCase) { return string.Equals(a, b, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal); }
+		public static bool w(string a, string b, bool ignoreCase) { return a != null && b != null && a.StartsWith(b, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal); }
 		public static bool cS(string s, bool defaultValue) { return ToBool(s, defaultValue); }
 		public static string GetFunctionName(object function) { return Qx(function); }
 		public static string GetFormatterName(object formatter) { return Qx(formatter); }

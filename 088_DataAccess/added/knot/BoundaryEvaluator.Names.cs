@@ -8,8 +8,7 @@ namespace DataAccess
 	/// ICondition's names (JoinCursor: IsGrouped XI, ResolveResultType XK, IsOuterJoined Xm, IsWindowed XF, ApplyHint XQ,
 	/// IsCorrelated XN, IsDeterministic XA, GetColumnAlias Xy; QueryPlanner: IsAggregate XX, HasCorrelation XG), and
 	/// FormulaColumnBase2 declares its members in the order of 087's ExpressionNode (the conditions override the same
-	/// flags as 087's Critaria, the functions as AggregateNode, the ORDER BY clause as SortGroupClause). AliasedColumn,
-	/// whose base QueryExpressionBase is a ColumnProvider, does not map them yet.
+	/// flags as 087's Critaria, the functions as AggregateNode, the ORDER BY clause as SortGroupClause).
 	/// </summary>
 	internal partial interface BoundaryEvaluator
 	{

@@ -7,8 +7,8 @@ namespace DataAccess
 	/// The metadata helpers of the driver (type names and codes, the sys_ tables, the table kinds), held by no part of
 	/// 088: ported from 087's readable twin SqlMetadataHelpers, whose members its callers call at the same places
 	/// (f/GetTypeName/GetName CodeToTypeName in the same messages and type listings, a TypeNameToCode after CAST's
-	/// normalisation, o GetBinaryTypeCode of a schema column, M GetBaseTableName, k IsConnectionSystemTable and
-	/// IsSystemTable, i IsKnownSystemTable, g IsDualTable, O EmptyForeignKeys, jfs/BaseTimeTicks UnixEpochTicks, F CreateColumn).
+	/// normalisation, o GetBinaryTypeCode of a schema column, M GetBaseTableName, k IsConnectionSystemTable (088's schema
+	/// GoogleAnalytics where 087's has Connect) and IsSystemTable, i IsKnownSystemTable, g IsDualTable, O EmptyForeignKeys, jfs/BaseTimeTicks UnixEpochTicks, F CreateColumn).
 	/// The type codes are the engine's, System.Data.DbType's values.
 	/// </summary>
 	internal static class TypeNames
@@ -195,12 +195,12 @@ namespace DataAccess
 			return false;
 		}
 
-		/// <summary>A known sys_ table whose catalog is empty or "EvdeFen" and whose schema is empty or "Connect".</summary>
+		/// <summary>A known sys_ table whose catalog is empty or "EvdeFen" and whose schema is empty or "GoogleAnalytics".</summary>
 		public static bool k(string catalog, string schema, string tableName)
 		{
 			return tableName != null && tableName.StartsWith("sys_", System.StringComparison.OrdinalIgnoreCase) && i(tableName)
 				&& (string.IsNullOrEmpty(catalog) || string.Equals(catalog, "EvdeFen", System.StringComparison.OrdinalIgnoreCase))
-				&& (string.IsNullOrEmpty(schema) || string.Equals(schema, "Connect", System.StringComparison.OrdinalIgnoreCase));
+				&& (string.IsNullOrEmpty(schema) || string.Equals(schema, "GoogleAnalytics", System.StringComparison.OrdinalIgnoreCase));
 		}
 
 		/// <summary>Whether the name is exactly one of the sys_ tables (case ignored).</summary>
