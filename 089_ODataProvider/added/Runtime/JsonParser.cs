@@ -7,10 +7,10 @@
 // compared without case as JsonPathReader counts them. d() is the node's kind (0 object, 1 array, 2 string, 3 number,
 // 4 true/false, 5 null), A() its JSON text (a string with its quotes), N() its number of children, y(n) the name of the
 // n-th (from 0; an array's items are named "["). As events (a handler given to the constructor or by o): the filter
-// (IFeedFilter) hears the document's start and end, each member by its name (start, value, end), an array's item by
+// (IFeedFilter) hears the document's start and end (Fp, Fk), each member by its name (start, value, end), an array's item by
 // its value and an end without a name, and, with FireEventsOnBrackets, the document as "json" and each object and
 // array by "{" ... "}" and "[" ... "]"; a string value comes without its quotes, its escapes undone with
-// StringProcessingOptions bit 2. A malformed text is told to the filter (Error), or raised without one.
+// StringProcessingOptions bit 2. A malformed text is told to the filter (SetError), or raised without one.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,14 +25,22 @@ namespace ODataProvider {
     internal interface IParserCallbacks : TextSinkOptions {
     }
 
-    /// <summary>The events of a JSON text read as elements.</summary>
+    /// <summary>
+    /// The notices of a text read as elements, under the names of its first-commit implementers (MetadataFormatter's
+    /// ResultCollector; Log.cs's Wal2JsonParser names the same eight in the same order OnDocumentStart, ...): Fp the
+    /// document's start, Fk its end, BeginRow(name) an element's start, EndRow(name) its end, AppendText(text) its
+    /// text, SetError(position, message) a malformed text; br and bV (Wal2JsonParser's OnWhitespace and OnComment) are
+    /// not raised by the JSON reader, whose events tell no whitespace and no comment.
+    /// </summary>
     internal interface IFeedFilter {
-        void StartDocument();
-        void EndDocument();
-        void StartElement(string name);
-        void EndElement(string name);
-        void Characters(string text);
-        void Error(int position, string message);
+        void AppendText(string text);
+        void Fk();
+        void EndRow(string name);
+        void SetError(int code, string message);
+        void br(string text);
+        void bV(string text);
+        void Fp();
+        void BeginRow(string name);
     }
 
     internal class JsonParser {
@@ -116,7 +124,7 @@ namespace ODataProvider {
                 if (filter == null) {
                     throw;
                 }
-                filter.Error(position, ex.Message);
+                filter.SetError(position, ex.Message);
             }
         }
 
@@ -147,34 +155,34 @@ namespace ODataProvider {
                 root = current = read;
             }
             if (filter != null) {
-                filter.StartDocument();
+                filter.Fp();
                 Fire(read, fireEventsOnBrackets ? "json" : null);
-                filter.EndDocument();
+                filter.Fk();
             }
         }
 
         private void Fire(Node node, string name) {
             if (name != null) {
-                filter.StartElement(name);
+                filter.BeginRow(name);
             }
             if (node.Kind <= 1) {
                 if (fireEventsOnBrackets) {
-                    filter.StartElement(node.Kind == 0 ? "{" : "[");
+                    filter.BeginRow(node.Kind == 0 ? "{" : "[");
                 }
                 foreach (Node child in node.Children) {
                     Fire(child, node.Kind == 0 ? child.Name : null);
                 }
                 if (fireEventsOnBrackets) {
-                    filter.EndElement(node.Kind == 0 ? "}" : "]");
+                    filter.EndRow(node.Kind == 0 ? "}" : "]");
                 }
             } else {
-                filter.Characters(node.Kind != 2 ? node.Text : (stringProcessingOptions & 2) != 0 ? Unquote(node.Text) : node.Text.Substring(1, node.Text.Length - 2));
+                filter.AppendText(node.Kind != 2 ? node.Text : (stringProcessingOptions & 2) != 0 ? Unquote(node.Text) : node.Text.Substring(1, node.Text.Length - 2));
                 if (name == null) {
-                    filter.EndElement("");
+                    filter.EndRow("");
                 }
             }
             if (name != null) {
-                filter.EndElement(name);
+                filter.EndRow(name);
             }
         }
 
