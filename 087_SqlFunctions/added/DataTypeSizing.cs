@@ -8,7 +8,8 @@ namespace SqlFunctions
     /// GetNormalizedScale): i gives {length, size, scale}, the column size, precision and scale that ColumnInfo takes.
     /// Written: i, GetPrecision (the twin's GetNormalizedSize: the precision of a type from its length; callers also name it
     /// GetDisplaySize, w and G, where they give it a type and a size), GetDefaultScale (the twin's GetDefaultScale; GetScale, gS) and
-    /// GetColumnSize (gC: the display width of i's blank length); v, Y and k (the scale, column size and display size steps, as
+    /// GetColumnSize (gC: the display width of i's blank length; it and the other names, for the knot only, in
+    /// added/knot/DataTypeSizing.names.cs); v, Y and k (the scale, column size and display size steps, as
     /// ComputeColumnSizes runs them); the other members that callers name (gp, gh, the metadata columns' short names) are not
     /// settled by them.
     /// </summary>
@@ -47,27 +48,6 @@ namespace SqlFunctions
         {
             return NormalizedScale(dataType, -1);
         }
-
-        /// <summary>The column size of a type when none is given (its display width: 2000 for text), the first size that
-        /// the computed columns, the aggregates and CAST take (gC).</summary>
-        public static int GetColumnSize(int dataType)
-        {
-            return MaxLength(dataType, -1, -1);
-        }
-
-        public static int gC(int dataType) { return GetColumnSize(dataType); }
-
-        public static int GetScale(int dataType) { return GetDefaultScale(dataType); }
-
-        public static int gS(int dataType) { return GetDefaultScale(dataType); }
-
-        /// <summary>The precision that a column of the type and size gets (the metadata readers' ColumnInfo take it after the
-        /// size: GetDisplaySize, w; the aggregates: G).</summary>
-        public static int GetDisplaySize(int dataType, int columnSize) { return GetPrecision(dataType, columnSize); }
-
-        public static int w(int dataType, int columnSize) { return GetPrecision(dataType, columnSize); }
-
-        public static int G(int dataType, int columnSize) { return GetPrecision(dataType, columnSize); }
 
         // The three steps of the twin's GetTypeSizing under the names of SqlMetadataHelpers.ComputeColumnSizes, which runs
         // them in the same order on a column's size: the scale of the type (v: a scale out of the type's range gives its

@@ -14,54 +14,10 @@ namespace SqlFunctions
 		}
 
 		/// <summary>The same match for a pattern that escapes its own characters with a backslash (StringUtil2.gc turns a SQL LIKE
-		/// pattern into one: its '*', '?', '[' and '\\' taken literally): a backslash makes the next character match itself.</summary>
+		/// pattern into one: its '*', '?', '[' and '\\' taken literally): d reads a backslash as "the next character, itself".</summary>
 		public static bool H(string text, string pattern)
 		{
-			if (text == null || pattern == null)
-			{
-				return false;
-			}
-			return Match(text, 0, pattern, 0);
-		}
-
-		private static bool Match(string text, int t, string pattern, int p)
-		{
-			while (p < pattern.Length)
-			{
-				char c = pattern[p];
-				if (c == '*')
-				{
-					for (int k = t; k <= text.Length; k++)
-					{
-						if (Match(text, k, pattern, p + 1))
-						{
-							return true;
-						}
-					}
-					return false;
-				}
-				if (c == '\\' && p + 1 < pattern.Length)
-				{
-					c = pattern[++p];
-				}
-				else if (c == '?')
-				{
-					if (t >= text.Length)
-					{
-						return false;
-					}
-					t++;
-					p++;
-					continue;
-				}
-				if (t >= text.Length || text[t] != c)
-				{
-					return false;
-				}
-				t++;
-				p++;
-			}
-			return t == text.Length;
+			return d(text, pattern);
 		}
 
 		public static bool d(string text, string pattern)
@@ -73,10 +29,11 @@ namespace SqlFunctions
 			int t = 0, p = 0, star = -1, mark = 0;
 			while (t < text.Length)
 			{
-				if (p < pattern.Length && (pattern[p] == '?' || pattern[p] == text[t]))
+				bool escaped = p + 1 < pattern.Length && pattern[p] == '\\';
+				if (p < pattern.Length && (escaped ? pattern[p + 1] == text[t] : pattern[p] == '?' || pattern[p] == text[t]))
 				{
 					t++;
-					p++;
+					p += escaped ? 2 : 1;
 				}
 				else if (p < pattern.Length && pattern[p] == '*')
 				{

@@ -104,37 +104,22 @@ namespace SqlFunctions
 
 		private static Node Build(JsonElement element, string name, string path, Node parent)
 		{
-			Node node = new Node { Name = name, Path = path, Parent = parent, Raw = element.GetRawText() };
+			Node node = new Node { Name = name, Path = path, Parent = parent, Raw = element.GetRawText(), Type = KindOf(element) };
 			switch (element.ValueKind)
 			{
 				case JsonValueKind.Object:
-					node.Type = 0;
 					foreach (JsonProperty property in element.EnumerateObject())
 					{
 						node.Children.Add(Build(property.Value, property.Name, path + "/" + property.Name, node));
 					}
 					break;
 				case JsonValueKind.Array:
-					node.Type = 1;
 					int index = 0;
 					foreach (JsonElement item in element.EnumerateArray())
 					{
 						index++;
 						node.Children.Add(Build(item, "", path + "/[" + index + "]", node));
 					}
-					break;
-				case JsonValueKind.String:
-					node.Type = 2;
-					break;
-				case JsonValueKind.Number:
-					node.Type = 3;
-					break;
-				case JsonValueKind.True:
-				case JsonValueKind.False:
-					node.Type = 4;
-					break;
-				default:
-					node.Type = 5;
 					break;
 			}
 			return node;

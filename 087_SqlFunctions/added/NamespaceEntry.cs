@@ -4,11 +4,5 @@ namespace SqlFunctions
 	{
 		/// <summary>The key that LayeredList looks a declaration up by: its prefix.</summary>
 		public string GetKey() { return GetPrefix(); }
-
-		/// <summary>The URI and the prefix of the declaration under the markup parser's names (the end of a namespace is told by
-		/// its URI; a prefix is looked up among the declarations).</summary>
-		public string G() { return GetUri(); }
-
-		public string c() { return GetPrefix(); }
 	}
 }

@@ -12,10 +12,5 @@ namespace SqlFunctions
 
 		/// <summary>Attaches details to the exception (Localizer: the stack trace of its cause), as 088's twin's SetDetails.</summary>
 		public static void G(this ProviderException e, string details) { e.Data["Details"] = details; }
-
-		/// <summary>The details attached to the exception (a script's error item keeps them as "_details"), null when none.</summary>
-		public static string Q(this ProviderException e) { return e.Data["Details"] as string; }
-
-		public static void SetDetails(this ProviderException e, string details) { e.G(details); }
 	}
 }

@@ -179,27 +179,3 @@ namespace EvdeFen.Sql
 		}
 	}
 }
-
-namespace EvdeFen.Sql
-{
-	// The statements as the drivers' strategies build them by hand, with no dialect (the builder's default writing).
-	public partial class SqlInsertStatement
-	{
-		public SqlInsertStatement() : this((Dialect)null) { }
-	}
-
-	public partial class SqlUpdateStatement
-	{
-		public SqlUpdateStatement() : this((Dialect)null) { }
-	}
-
-	public partial class SqlDeleteStatement
-	{
-		public SqlDeleteStatement() : this((Dialect)null) { }
-	}
-
-	public partial class SqlSelectStatement
-	{
-		public SqlSelectStatement() : this((Dialect)null) { }
-	}
-}

@@ -14,18 +14,6 @@ namespace SqlFunctions
 
 		internal static string Substring(TextBuilder s, int start) { return Substring(s.ToString(), start); }
 
-		/// <summary>The text from start up to (not including) end, both kept within the text (a name cut to a length).</summary>
-		internal static string SafeSubstring(string s, int start, int end)
-		{
-			if (s == null)
-			{
-				return null;
-			}
-			start = System.Math.Max(0, System.Math.Min(start, s.Length));
-			end = System.Math.Max(start, System.Math.Min(end, s.Length));
-			return s.Substring(start, end - start);
-		}
-
 		internal static string[] j(string s, string separator)
 		{
 			return s.Split(separator);

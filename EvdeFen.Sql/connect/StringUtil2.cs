@@ -596,3 +596,12 @@ namespace SqlFunctions
 		}
 }
 }
+
+namespace SqlFunctions
+{
+	/// <summary>Something that holds text under a name (087's rows, DataRow2, are).</summary>
+	public interface INamedText
+	{
+		void SetText(string key, string value);
+	}
+}

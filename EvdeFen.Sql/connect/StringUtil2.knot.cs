@@ -16,6 +16,8 @@ namespace SqlFunctions
 	/// (Se: "@id" and "id" look up the same procedure parameter), an integer text (gP, IsInteger), the readable helpers
 	/// whose names say their work (SameText, ParseLong, NullToEmpty, DefaultIfNull, TrimChar, ToFloat, ToShort, ToLowerKey,
 	/// FormatOne, FormatMessage, RemoveDuplicates, Base64UrlEncode(String), UrlEncode, Now, AddSeconds, Compare, GetOSName).
+	/// Out of the build (EvdeFen.Sql.csproj) until those 087 files build, with SafeSubstring and the parameterless statement
+	/// constructors below; 087's knot trial builds EvdeFen.Sql with -p:KnotTrial=true to take them in.
 	/// </summary>
 	public static partial class StringUtil2
 	{
@@ -277,8 +279,8 @@ namespace SqlFunctions
 		/// <summary>The text without its leading blanks (LTRIM).</summary>
 		public static string oD(string text) { return text == null ? null : text.TrimStart(); }
 
-		/// <summary>Waits on the lock's monitor (the caller holds the lock) for the time given, in milliseconds.</summary>
-		public static bool Wait(object monitor, int milliseconds, bool exitContext) { return System.Threading.Monitor.Wait(monitor, milliseconds, exitContext); }
+		/// <summary>Waits on the lock's monitor (taking the lock, as c) for the time given, in milliseconds.</summary>
+		public static bool Wait(object monitor, int milliseconds, bool exitContext) { c(monitor, milliseconds); return true; }
 
 		/// <summary>Whether the name is one of the names, in any case (a user among the users a script allows).</summary>
 		public static bool cD(string name, string[] names) { return names != null && ContainsIgnoreCase(names, name); }
@@ -384,9 +386,42 @@ namespace SqlFunctions
 
 namespace SqlFunctions
 {
-	/// <summary>Something that holds text under a name (087's rows, DataRow2, are).</summary>
-	public interface INamedText
+	internal partial class StringHelper
 	{
-		void SetText(string key, string value);
+		/// <summary>The text from start up to (not including) end, both kept within the text (a name cut to a length).</summary>
+		internal static string SafeSubstring(string s, int start, int end)
+		{
+			if (s == null)
+			{
+				return null;
+			}
+			start = System.Math.Max(0, System.Math.Min(start, s.Length));
+			end = System.Math.Max(start, System.Math.Min(end, s.Length));
+			return s.Substring(start, end - start);
+		}
+	}
+}
+
+namespace EvdeFen.Sql
+{
+	// The statements as the drivers' strategies build them by hand, with no dialect (the builder's default writing).
+	public partial class SqlInsertStatement
+	{
+		public SqlInsertStatement() : this((Dialect)null) { }
+	}
+
+	public partial class SqlUpdateStatement
+	{
+		public SqlUpdateStatement() : this((Dialect)null) { }
+	}
+
+	public partial class SqlDeleteStatement
+	{
+		public SqlDeleteStatement() : this((Dialect)null) { }
+	}
+
+	public partial class SqlSelectStatement
+	{
+		public SqlSelectStatement() : this((Dialect)null) { }
 	}
 }

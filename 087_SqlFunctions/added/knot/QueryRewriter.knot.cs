@@ -34,5 +34,27 @@ namespace SqlFunctions
 			sorted.Sort((x, y) => x.GetKeySeq().CompareTo(y.GetKeySeq()));
 			return sorted.ConvertAll(k => k.GetColumnName()).ToArray();
 		}
+
+		/// <summary>The same under the name the connections call when they read a connection string or a property bag.</summary>
+		public static SynchronizedHashtable e(string connectionString)
+		{
+			return ParseConnectionString(connectionString);
+		}
+
+		/// <summary>The permission flag of an operation name of ProviderPermissions (CacheOperations' names and flags: "all",
+		/// "ddl", "insert", ... "diskio"); the default for a name it does not know.</summary>
+		public static uint MM(string name, uint defaultFlag)
+		{
+			string[] names = { CacheOperations.AllOperationsName, CacheOperations.DdlOperationName, CacheOperations.InsertOperationName, CacheOperations.UpdateOperationName, CacheOperations.UpsertOperationName, CacheOperations.DeleteOperationName, CacheOperations.ExecuteOperationName, CacheOperations.ReplicateOperationName, CacheOperations.CacheOperationName, CacheOperations.SysConnectionPropsName, CacheOperations.SelectIntoName, CacheOperations.LoggingToFileName, CacheOperations.CreateSchemaName, CacheOperations.LocalViewDdlName, CacheOperations.DiskIoName };
+			uint[] flags = { CacheOperations.AllFlags, CacheOperations.DdlFlag, CacheOperations.InsertFlag, CacheOperations.UpdateFlag, CacheOperations.UpsertFlag, CacheOperations.DeleteFlag, CacheOperations.ExecuteFlag, CacheOperations.ReplicateFlag, CacheOperations.CacheFlag, CacheOperations.SysConnectionPropsFlag, CacheOperations.SelectIntoFlag, CacheOperations.LoggingToFileFlag, CacheOperations.CreateSchemaFlag, CacheOperations.LocalViewDdlFlag, CacheOperations.DiskIoFlag };
+			for (int i = 0; i < names.Length; i++)
+			{
+				if (string.Equals(names[i], name, System.StringComparison.OrdinalIgnoreCase))
+				{
+					return flags[i];
+				}
+			}
+			return defaultFlag;
+		}
 }
 }
