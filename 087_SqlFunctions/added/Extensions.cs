@@ -13,8 +13,6 @@ namespace SqlFunctions
 		public static void r(this ObjectStack s, object item) { s.Push(item); }
 		public static object O(this ObjectStack s) { return s.Pop(); }
 		public static object H(this ObjectStack s) { return s.Peek(); }
-		// ObjectStack holds two readers of an entry by index from the bottom, GetAt and ElementAt: T is the first, G the second.
-		public static object G(this ObjectStack s, int index) { return s.ElementAt(index); }
 		public static ItemEnumerator k(this ObjectList list) { return list.CreateReader(); }
 		public static bool HasMoreElements(this ItemEnumerator e) { return e.HasMore(); }
 		public static object NextElement(this ItemEnumerator e) { return e.Read(); }

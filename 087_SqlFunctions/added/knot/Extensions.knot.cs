@@ -1,0 +1,9 @@
+namespace SqlFunctions
+{
+	/// <summary>Short names of the engine's collections that only files out of the build call (CollectionCalls holds the rest).</summary>
+	internal static class CollectionKnotCalls
+	{
+		// ObjectStack holds two readers of an entry by index from the bottom, GetAt and ElementAt: T is the first, G the second.
+		public static object G(this ObjectStack s, int index) { return s.ElementAt(index); }
+	}
+}
