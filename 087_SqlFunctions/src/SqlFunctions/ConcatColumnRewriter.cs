@@ -76,7 +76,7 @@ namespace SqlFunctions
 			}
 			// Any operator other than OPERATOR_OR anywhere in a nested operation makes the whole
 			// tree fail, so mixed arithmetic is never turned into CONCAT.
-			if (sqlOperationExpression.GetOperator() != EvdeFen.Sql.OperatorType.OPERATOR_OR)
+			if (sqlOperationExpression.GetOperator() != EvdeFen.Sql.SqlOperationType.CONCAT)
 			{
 				return false;
 			}

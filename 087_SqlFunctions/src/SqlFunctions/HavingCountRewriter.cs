@@ -36,7 +36,7 @@ namespace SqlFunctions {
 		/// </summary>
 		private bool IsNumericLiteral(SqlExpression expr, bool requireOne) {
 			SqlValue value = expr.Evaluate();
-			if (value != null && value.GetDataType() == SqlValueType.NUMBER) {
+			if (value != null && value.GetValueType() == SqlValueType.NUMBER) {
 				if(!requireOne || value.GetValueAsInt(-1000) == 1) {
 					return true;
 				}
