@@ -669,7 +669,7 @@ namespace SqlFunctions
 	/// <summary>The key of a grouped row: it orders itself against another key under the query's settings.</summary>
 	/// <summary>A row's key, a value itself (ExpressionGroup, a TypeList: the key's shell takes the values of a row one by one, AddItem;
 	/// equal keys of an ungrouped query keep their rows' order by GetMinimum, the first source row).</summary>
-	internal interface RowKey : IComparableValue
+	internal partial interface RowKey : IComparableValue
 	{
 		int CompareRow(RowKey other, IQuerySettings settings);
 

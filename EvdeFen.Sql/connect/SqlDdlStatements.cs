@@ -255,7 +255,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>MERGE INTO table USING source ON condition: updates matched rows and inserts the others.</summary>
-	public class SqlMergeStatement : SqlStatement
+	public partial class SqlMergeStatement : SqlStatement
 	{
 		private SqlTable sourceTable;
 
@@ -271,8 +271,12 @@ namespace EvdeFen.Sql
 			SqlMergeStatement s = new SqlMergeStatement(dialectProcessor);
 			s.Copy(this);
 			s.sourceTable = sourceTable;
+			CopyMergeParts(s);
 			return s;
 		}
+
+		/// <summary>The merge's other parts copied into its clone (its actions, where the knot's piece holds them).</summary>
+		partial void CopyMergeParts(SqlMergeStatement clone);
 	}
 
 	/// <summary>A VALUES table: its column names and its rows of values.</summary>

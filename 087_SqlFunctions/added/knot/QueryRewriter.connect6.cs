@@ -8,7 +8,7 @@ namespace SqlFunctions
 	/// CustomizedDefaultSchemaName names another), an environment variable (X), the pass-through and stored-procedure tests
 	/// of a query (CanRewrite/CanPushDown/Ml, HasClientSideParts/z), the statements that carry a SELECT (Lu), the query's
 	/// columns that the connection's extension columns already give taken off (b), the parameters bound to a parsed query
-	/// (ResolveVariables, s: an unbound one stops the binding), the executing and executed log lines (LogQuery, LogStatementTime/c, FormatForLog), the values a condition gives a column (k), a table's key columns as its index (b/4), an index's name
+	/// (ResolveVariables, s: an unbound one stops the binding), the executing and executed log lines (LogQuery, LogStatementTime/c, FormatForLog), the values a condition gives a column (k), a table's key columns as its index (b/4), a page's log line (L) and a table's columns (X/4), an index's name
 	/// (v, LB), random bytes (LK) and the file protection of a connection (LY, LW).
 	/// </summary>
 	internal static partial class QueryRewriter
@@ -298,6 +298,39 @@ namespace SqlFunctions
 				}
 			}
 			return indexes.ToArray();
+		}
+
+		/// <summary>The "Page successful" line of a paged read: the rows of the page, the time since start (ms) and the
+		/// token of the next page when there is one.</summary>
+		public static void L(IDataContext connection, string nextPage, long count, long start)
+		{
+			TextBuilder message = new TextBuilder();
+			message.Append(LocalizedMessages2.Format("Page successful: {0} results ({1} ms)", new object[] { count, SystemHelpers.NowUnixMillis() - start }));
+			if (nextPage != null)
+			{
+				message.Append(" ").Append(LocalizedMessages2.Format("NextPage: [{0}]", new object[] { nextPage }));
+			}
+			connection.LogMessage(message.ToString(), 2, "EXEC", "Page  ");
+		}
+
+		/// <summary>The columns of a table; a table that gives none is refused ("A table could not be found"), a failure
+		/// of the connection is wrapped with its message.</summary>
+		public static ColumnInfoCollection X(IDataConnection connection, string catalog, string schema, string table)
+		{
+			ColumnInfo[] columns;
+			try
+			{
+				columns = connection.GetColumns(catalog, schema, table);
+			}
+			catch (System.Exception ex)
+			{
+				throw new ProviderException("ListColumns", ex.Message, ex);
+			}
+			if (columns == null || columns.Length == 0)
+			{
+				throw ErrorFactory2.CreateException("ListColumns", "A table could not be found that matches {0}.", new object[] { table });
+			}
+			return new ColumnInfoCollection(columns);
 		}
 	}
 }

@@ -153,6 +153,8 @@ namespace SqlFunctions
 	{
 		private readonly System.Threading.Mutex mutex;
 
+		private readonly string name;
+
 		public ReaderSession(int mode, string key)
 		{
 			if (mode == 1)
@@ -162,7 +164,8 @@ namespace SqlFunctions
 				{
 					name.Append(char.IsLetterOrDigit(c) ? c : '_');
 				}
-				this.mutex = new System.Threading.Mutex(false, name.ToString());
+				this.name = name.ToString();
+				this.mutex = new System.Threading.Mutex(false, this.name);
 			}
 			else
 			{
@@ -202,6 +205,25 @@ namespace SqlFunctions
 		public void CloseConnection()
 		{
 			this.mutex.ReleaseMutex();
+		}
+
+		/// <summary>The system-wide name of a session shared between processes (mode 1), null for one of this process only:
+		/// the schema generation keys a connection's session by its file lock location when the shared one is named.</summary>
+		public string e()
+		{
+			return this.name;
+		}
+
+		/// <summary>Takes the session for writing (BeginWrite, the schema generation), as OpenConnection does.</summary>
+		public void L()
+		{
+			this.OpenConnection();
+		}
+
+		/// <summary>Gives the session back after writing.</summary>
+		public void X()
+		{
+			this.CloseConnection();
 		}
 	}
 

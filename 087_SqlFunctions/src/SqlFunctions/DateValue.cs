@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace SqlFunctions
 {
-    public class DateValue
+    public partial class DateValue
     {
         /// <summary>
         /// Interval codes for DifferenceIn. Their values must match the switch cases there.

@@ -132,7 +132,7 @@ namespace SqlFunctions {
                 functions.Jy("CHAR_LENGTH", new CharLengthFunction());
                 functions.Jy("OCTET_LENGTH", new OctetLengthFunction());
                 functions.Jy("DATE_FORMAT", new DateFormatFunction());
-                functions.Jy("TRUNC", new TruncFunction());
+                functions.Jy("TRUNC", new TruncateFunction());
                 functions.Jy("DATE_TRUNC", new DateTruncFunction());
                 functions.Jy("DATE_TRUNC2", new DateTrunc2Function());
                 functions.Jy("DATE", new DateFunction());

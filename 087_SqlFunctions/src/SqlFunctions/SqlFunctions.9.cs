@@ -1313,7 +1313,7 @@ namespace SqlFunctions
 		private int options;
 	}
 
-	class ExpressionException : Exception
+	partial class ExpressionException : Exception
 	{
 		public ExpressionException(int position, string message) : base(message)
 		{
