@@ -348,7 +348,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface IErrorSink
+	internal partial interface IErrorSink
 	{
 	}
 

@@ -13,5 +13,11 @@ namespace SqlFunctions
 		public static LogChannel GetRotating(String target, int level, String maxSize, int fileCount) { return Acquire(target, level, maxSize, fileCount); }
 
 		public static LogChannel Get(String target) { return Find(target); }
+
+		/// <summary>The same two under the short names of the connection (T: a rolling log file, as 088's twin calls
+		/// LogHandle.Acquire) and of the certificate log lines (w: the channel of a log id).</summary>
+		public static LogChannel T(String target, int level, String maxSize, int fileCount) { return Acquire(target, level, maxSize, fileCount); }
+
+		public static LogChannel w(String target) { return Find(target); }
 	}
 }

@@ -109,5 +109,18 @@ namespace SqlFunctions
 			}
 			return parts.ToArray();
 		}
+
+		/// <summary>All the bytes left in a stream, read to its end (a script value held as a stream, read as text).</summary>
+		public static byte[] k(DataStream stream)
+		{
+			System.IO.MemoryStream all = new System.IO.MemoryStream();
+			byte[] buffer = new byte[8192];
+			int read;
+			while ((read = stream.ReadInto(buffer, 0, buffer.Length)) > 0)
+			{
+				all.Write(buffer, 0, read);
+			}
+			return all.ToArray();
+		}
 	}
 }

@@ -18,6 +18,13 @@ namespace SqlFunctions
 
 		public string GetLogSource() { return this.GetUserConnectionId(); }
 
+		public string GetSessionId() { return this.GetUserConnectionId(); }
+
+		public string GetDisplayName() { return this.GetUserConnectionId(); }
+
+		/// <summary>The conversion flag that a bulk copy into the cache adds (ConversionFlag4), as 088's twin names it flagFour.</summary>
+		public static int akb { get { return ConversionFlag4; } }
+
 		// The lock modes of LockTables (bits: MySQL and PostgreSQL write READ/SHARE for the first, WRITE/ACCESS EXCLUSIVE
 		// for the second); the metadata storages lock the tables they create for writing.
 		public static readonly int aki = 1;
@@ -25,6 +32,11 @@ namespace SqlFunctions
 		public static readonly int akj = 2;
 
 		public static readonly int DefaultLockMode = akj;
+
+		/// <summary>SQL Server's names for the lock modes above: HOLDLOCK for the shared one, TABLOCKX for the exclusive one.</summary>
+		public static readonly int SharedLockFlag = aki;
+
+		public static readonly int ExclusiveLockFlag = akj;
 
 		// What CompareVersion tells of a change-tracking version: not usable (read the table again), within the tracked
 		// range (read the changes since), the current one (nothing to read).

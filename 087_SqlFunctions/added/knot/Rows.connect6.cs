@@ -24,3 +24,86 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The rows of a schema or script file (X, the connection's name when it reads sys_connect.rsd).</summary>
+	internal abstract partial class DataAccessBase
+	{
+		public ItemList<DataRow2> X(string name, bool isScript)
+		{
+			return this.ReadFileRows(name, isScript);
+		}
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the script data accesses use for the builder of a script call's input values (088's twin,
+	/// StatementValueCollector, calls them SetSkipEmptyValues and BuildValues): SetForceServerSide drops empty values
+	/// (the branch without RequiresInputArgs), Process and a build the values.</summary>
+	internal partial class ArgumentBuilder
+	{
+		public void SetForceServerSide(bool skip)
+		{
+			this.SetSkipEmptyValues(skip);
+		}
+
+		public SynchronizedHashtable Process(EvdeFen.Sql.SQLQuery sqlQuery, EvdeFen.Sql.QueryParameterCollection parameters)
+		{
+			return this.BuildValues(sqlQuery, parameters);
+		}
+
+		public SynchronizedHashtable a(EvdeFen.Sql.SQLQuery sqlQuery, EvdeFen.Sql.QueryParameterCollection parameters)
+		{
+			return this.BuildValues(sqlQuery, parameters);
+		}
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The connection's names for the metadata cache's invalidation: j one kind of entry of a table
+	/// (RemoveCacheEntry), WS all of the connection's cache (ClearConnectionCache).</summary>
+	internal partial class MetadataTableCache
+	{
+		public void j(CacheMetadataKind queryType, string catalog, string schemaName, string tableName)
+		{
+			this.RemoveCacheEntry(queryType, catalog, schemaName, tableName);
+		}
+
+		public void WS()
+		{
+			this.ClearConnectionCache();
+		}
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>An error sink of a script run ("log.service"; ErrorReporter): an error and a status message reported to the
+	/// run's log; Report is the settings' name for ReportError.</summary>
+	internal partial interface IErrorSink
+	{
+		void ReportError(System.Exception error);
+
+		void ReportError(string message);
+
+		void LogMessage(string level, string message);
+
+		void Report(System.Exception error) { this.ReportError(error); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The value of a text read as a type code, under the short name that the date literals call (CAST reads a
+	/// date's text as ConvertValue(text, 6, 0)).</summary>
+	internal partial class ConnectionTypeConverter
+	{
+		public object i(string data, int type, int scale)
+		{
+			return this.ConvertValue(data, type, scale);
+		}
+	}
+}

@@ -29,7 +29,7 @@ namespace SqlFunctions
         }
     }
 
-    internal class ArgumentBuilder
+    internal partial class ArgumentBuilder
     {
 
         private ProviderConnection2 connection;

@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// Data access layer that answers metadata calls from a shared per-connection cache and passes
 	/// misses, and all non-metadata calls, on to m_next.
 	/// </summary>
-	internal class MetadataTableCache : EvdeFen.Sql.IDataAccess, EvdeFen.Sql.ISupportClose
+	internal partial class MetadataTableCache : EvdeFen.Sql.IDataAccess, EvdeFen.Sql.ISupportClose
 	{
 		/// <summary>
 		/// The metadata query timeout to use on this connection

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 namespace SqlFunctions
 {
-    internal abstract class DataAccessBase : EvdeFen.Sql.IDataAccess, EvdeFen.Sql.INextPageWatcher
+    internal abstract partial class DataAccessBase : EvdeFen.Sql.IDataAccess, EvdeFen.Sql.INextPageWatcher
     {
         private ItemList<string> ignoredTypes;
         private ScriptRegistry scriptRegistry;
