@@ -133,3 +133,17 @@ namespace EvdeFen.Sql
 		}
 	}
 }
+
+namespace EvdeFen.Sql
+{
+	public partial class SqlValueExpression
+	{
+		/// <summary>A copy of the expression under another parameter name (a stored procedure's parameters bound by name).</summary>
+		public SqlValueExpression Clone(string parameterName)
+		{
+			SqlValueExpression copy = (SqlValueExpression)this.Clone();
+			copy.parameterName = parameterName;
+			return copy;
+		}
+	}
+}

@@ -7,6 +7,27 @@ namespace SqlFunctions
 
 		public bool Cu(EvdeFen.Sql.DbOptions option) { return this.GetBoolOptionFor(option, false); }
 
+		/// <summary>The connection's cache manager (its only getter of one), whose k is the cache database.</summary>
+		public CacheManager MI() { return this.GetBatchScheduler(); }
+
+		/// <summary>The connection's two converters as the value converters take them (ValueConverter2's GetSource and
+		/// GetFormatter): xC the one that parses raw text (GetNamingRules), xS the one that renders values as text
+		/// (GetCaseRules).</summary>
+		public ConnectionTypeConverter xC() { return this.GetNamingRules(); }
+
+		public ConnectionTypeConverter xS() { return this.GetCaseRules(); }
+
+		/// <summary>The tables (H, with the table flags) and views (w, with the view flags) of a location, and the columns
+		/// of a table read with the given flags (T) or with the pattern filter flag (GetColumns/4: GetColumnListFiltered,
+		/// the connection's only member of that form).</summary>
+		public EvdeFen.Sql.TableInfo[] H(string catalog, string schema, string table, ExecutionFlags flags) { return this.GetTableTypeInfos(catalog, schema, table, flags); }
+
+		public EvdeFen.Sql.TableInfo[] w(string catalog, string schema, string table, ExecutionFlags flags) { return this.GetViewTypeInfos(catalog, schema, table, flags); }
+
+		public EvdeFen.Sql.ColumnInfo[] T(string catalog, string schema, string table, TransactionFlags flags) { return this.QueryColumns(catalog, schema, table, flags); }
+
+		public ColumnInfoCollection GetColumns(string catalog, string schema, string table, bool filter) { return this.GetColumnListFiltered(catalog, schema, table, filter); }
+
 		public bool yI(string name, bool defaultValue) { return this.GetBoolOption(name, defaultValue); }
 
 		public string CY(EvdeFen.Sql.DbOptions option) { return this.GetStringOption(option, null); }

@@ -107,3 +107,20 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The caches' short names for a lookup that tells a miss (Y, TryGet) and for keeping a value (X, Put).</summary>
+	partial class BoundedCache<TKey, TValue>
+	{
+		public bool Y(TKey key, TValue[] result)
+		{
+			return this.TryGet(key, result);
+		}
+
+		public void X(TKey key, TValue value)
+		{
+			this.Put(key, value);
+		}
+	}
+}

@@ -315,8 +315,31 @@ namespace SqlFunctions
 		public AppConstants(string name, string path, object dataSource, int mode) { }
 	}
 
+	/// <summary>The XML cursor of the XML column reader (SqlOrz's XmlColumnReader), from that reader's calls, over the
+	/// knot's XmlNavigator: i keeps the tree (SetBuildDom), X gives the text, b reads it; r moves to a path (refused when it
+	/// reaches none), P is the current path, H the current element's own text; j, d and f are the number, the names and the
+	/// values of its attributes.</summary>
 	internal class XmlPathCursor
 	{
+		private readonly XmlNavigator navigator = new XmlNavigator();
+
+		public void i(bool buildDom) { this.navigator.SetBuildDom(buildDom); }
+
+		public void X(string text) { this.navigator.SetInput(text); }
+
+		public void b() { this.navigator.Parse(); }
+
+		public void r(string path) { this.navigator.tv(path); }
+
+		public string P() { return this.navigator.Y(); }
+
+		public string H() { return this.navigator.c(); }
+
+		public int j() { return this.navigator.b(); }
+
+		public string d(int index) { return this.navigator.k(index); }
+
+		public string f(int index) { return this.navigator.L(index); }
 	}
 
 	internal class ServiceResolver

@@ -13,6 +13,12 @@ namespace SqlFunctions
 			return this.ConvertValue(value.ToString(), this.column.GetDataType(), this.column.GetScale());
 		}
 
+		/// <summary>A raw text in a column type, under the result sets' short name.</summary>
+		public object Cx(string value, int targetType, int scale)
+		{
+			return this.ConvertValue(value, targetType, scale);
+		}
+
 		public object yC(object value, ParseOptions options)
 		{
 			return this.ConvertValue(value, options);

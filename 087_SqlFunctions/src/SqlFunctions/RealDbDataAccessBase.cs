@@ -2615,7 +2615,7 @@ namespace SqlFunctions
 			WriteLog(level, "[" + this.GetUserConnectionId() + "|Q-Id]\t", "[RealDB:" + this.GetProviderName() + "] " + message, null);
 		}
 
-		public void LogMessage(int level, string message, string[] args)
+		public void LogMessage(int level, string message, params string[] args)
 		{
 			RealDbDataAccessBase realDBDataAccess = GetParent();
 			if (realDBDataAccess != null)

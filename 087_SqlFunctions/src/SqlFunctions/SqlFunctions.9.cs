@@ -1387,7 +1387,7 @@ namespace SqlFunctions
 		private int count;
 	}
 
-	class BoundedCache<TKey, TValue>
+	partial class BoundedCache<TKey, TValue>
 	{
 		public BoundedCache() : this(20)
 		{
