@@ -124,3 +124,12 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	internal partial class StringHelper
+	{
+		/// <summary>The text of a buffer from a place to its end (the code builder tests its last indent).</summary>
+		internal static string i(TextBuilder s, int start) { return Substring(s, start); }
+	}
+}

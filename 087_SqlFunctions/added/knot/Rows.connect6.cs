@@ -124,3 +124,53 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The markup parser's short names for a pattern's matches (AttributeRegex.T: Match) and for walking them
+	/// (lW HasMatch, j a group's text, lo the next match).</summary>
+	internal sealed partial class AttributeRegex
+	{
+		public PatternMatch T(string text) { return this.Match(text); }
+	}
+
+	internal sealed partial class PatternMatch
+	{
+		public bool lW() { return this.HasMatch(); }
+
+		public string j(int group) { return this.Group(group); }
+
+		public bool lo() { return this.NextMatch(); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The names that the script views and the schema provider use for binding a script object's methods to
+	/// slots (DefineMethod, H: Bind) and calling one (c: Invoke).</summary>
+	partial class MethodBinder
+	{
+		public void DefineMethod(int index, string methodName, params System.Type[] parameterTypes) { this.Bind(index, methodName, parameterTypes); }
+
+		public void H(int index, string methodName, params System.Type[] parameterTypes) { this.Bind(index, methodName, parameterTypes); }
+
+		protected internal object c(int index, params object[] arguments) { return this.Invoke(index, arguments); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The place before the first row, under the names the readers rewind to (Absolute takes no other).</summary>
+	internal partial class ResultSetReader2
+	{
+		public static int BeforeFirstRow { get { return BeforeFirst; } }
+
+		public static int age { get { return BeforeFirst; } }
+	}
+
+	/// <summary>The statement's parameters, under the name the replication passes them on with.</summary>
+	internal abstract partial class SqlStatementExecutor
+	{
+		public EvdeFen.Sql.QueryParameterCollection GetQueryParameters() { return this.GetParameters(); }
+	}
+}

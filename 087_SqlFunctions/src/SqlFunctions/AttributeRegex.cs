@@ -2,7 +2,7 @@ using SqlFunctions;
 using System.Text.RegularExpressions;
 
 namespace SqlFunctions {
-internal sealed class AttributeRegex {
+internal sealed partial class AttributeRegex {
 	private RegexOptions options;
 	private string pattern = "";
 

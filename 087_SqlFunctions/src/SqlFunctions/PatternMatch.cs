@@ -3,7 +3,7 @@ using System;
 using System.Text.RegularExpressions;
 
 namespace SqlFunctions {
-internal sealed class PatternMatch {
+internal sealed partial class PatternMatch {
 	private MatchCollection matches;
 	private int index;
 	private Match current;

@@ -707,7 +707,7 @@ namespace SqlFunctions
 			return (function == null) ? "" : function.GetName();
 		}
 	}
-	internal class ResultSetReader2:IResultSet, IPagedCursor
+	internal partial class ResultSetReader2:IResultSet, IPagedCursor
 	{
 		public static int BeforeFirst = -1;
 		IJoinCursor cursor;

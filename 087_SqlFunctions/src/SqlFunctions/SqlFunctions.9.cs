@@ -1497,7 +1497,7 @@ namespace SqlFunctions
 		}
 	}
 
-	class MethodBinder
+	partial class MethodBinder
 	{
 		public static Type StringType = typeof(string);
 

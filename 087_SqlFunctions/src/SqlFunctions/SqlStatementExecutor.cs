@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// <summary>
 	/// Statement object base class.
 	/// </summary>
-	internal abstract class SqlStatementExecutor
+	internal abstract partial class SqlStatementExecutor
 	{
 		protected internal ProviderConnection2 Connection;
 
