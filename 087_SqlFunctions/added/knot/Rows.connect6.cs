@@ -174,3 +174,30 @@ namespace SqlFunctions
 		public EvdeFen.Sql.QueryParameterCollection GetQueryParameters() { return this.GetParameters(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The number of mapped columns (CountKeys; 088's twin of the criteria mapping calls it GetCount).</summary>
+	internal partial class ColumnMap
+	{
+		public int G() { return this.CountKeys(); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The next link of the chain (GetInner), under the name the select planner reads its parent planner by.</summary>
+	internal abstract partial class ForwardingVisitor<TContext>
+	{
+		protected IChainLink<TContext> hM() { return this.GetInner(); }
+	}
+
+	internal partial class SelectPlanner
+	{
+		/// <summary>The entry of a column key (the table's GetValue, as CollectionCalls.hM reads any FunctionTable).</summary>
+		public sealed partial class ColumnMap
+		{
+			private ColumnEntry hM(string key) { return this.GetValue(key); }
+		}
+	}
+}

@@ -1080,7 +1080,7 @@ namespace SqlFunctions
             EvdeFen.Sql.SqlExpression[] expressions = lists;
             EvdeFen.Sql.SqlExpressionList valueList = new EvdeFen.Sql.SqlExpressionList(expressions);
             EvdeFen.Sql.SqlCriteria criteria = new EvdeFen.Sql.SqlCriteria(new EvdeFen.Sql.SqlExpressionList(targets), EvdeFen.Sql.ComparisonType.IN, valueList);
-            filters.Add(new FilterCondition(pushed, EvdeFen.Sql.SqlBuilder.CreateBuilder().BuildCriteria(criteria), result, true));
+            filters.Add(new FilterCondition(pushed, EvdeFen.Sql.SqlBuilder.CreateBuilder().BuildCriteria(criteria), result, true, null));
         }
 
         private FilterGroup BuildExpandedFilter(ExpansionPlan plan, EvdeFen.Sql.SqlExpression[] targets, ItemList<ItemList<EvdeFen.Sql.SqlExpression>> rows, bool pushed, System.Nullable<bool> result)
@@ -1133,7 +1133,7 @@ namespace SqlFunctions
                             EvdeFen.Sql.SqlCriteria equality = new EvdeFen.Sql.SqlCriteria(targets[index], EvdeFen.Sql.ComparisonType.EQUAL, value);
                             condition = new EvdeFen.Sql.SqlCondition(condition, EvdeFen.Sql.SqlLogicalOperator.And, equality);
                         }
-                        filters.Add(new FilterCondition(pushed, EvdeFen.Sql.SqlBuilder.CreateBuilder().BuildCriteria(condition), result, true));
+                        filters.Add(new FilterCondition(pushed, EvdeFen.Sql.SqlBuilder.CreateBuilder().BuildCriteria(condition), result, true, null));
                     }
                 }
             }
@@ -1197,7 +1197,7 @@ namespace SqlFunctions
         private bool filterable;
     }
 
-    internal class ColumnMap : FunctionTable<ColumnNode, ColumnNode>
+    internal partial class ColumnMap : FunctionTable<ColumnNode, ColumnNode>
     {
         public ColumnMap() : base(comparer)
         {

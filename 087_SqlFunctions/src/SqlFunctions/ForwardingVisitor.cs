@@ -6,7 +6,7 @@ namespace SqlFunctions
     /// <summary>
     /// Carries out calls toward subsequent connector element
     /// </summary>
-    internal abstract class ForwardingVisitor<TContext> : IChainLink<TContext>
+    internal abstract partial class ForwardingVisitor<TContext> : IChainLink<TContext>
     {
         protected abstract void VisitCore<TResult>(ResultVisitor<TResult, TContext> action);
 

@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-    internal class SelectPlanner : JoinSource<IQuerySettings>
+    internal partial class SelectPlanner : JoinSource<IQuerySettings>
     {
         private IDataSession session;
         private bool hasExtraOrdering;
@@ -328,7 +328,7 @@ namespace SqlFunctions
                     {
                         throw new Exception("Cannot perform an aggregate function on an expression containing an aggregate");
                     }
-                    node = name.StartsWith("_@@@PIVOT_AGGREGATION@@@_") ? (ChildNode)new PivotAggregateColumn(formula, parent) : new AggregateColumn(formula, parent);
+                    node = name.StartsWith("_@@@PIVOT_AGGREGATION@@@_") ? (ChildNode)new PivotAggregateColumn(formula, parent) : new AggregateNode(formula, parent);
                 }
                 else if (StringUtil.NamesEqual(name, "_@@@UNPIVOT@@@_"))
                 {
@@ -1290,7 +1290,7 @@ namespace SqlFunctions
         /// holds every node that refers to that column. The derived per-table grouping is cached
         /// and dropped whenever an entry is removed.
         /// </summary>
-        public sealed class ColumnMap : FunctionTable<string, ColumnMap.ColumnEntry>
+        public sealed partial class ColumnMap : FunctionTable<string, ColumnMap.ColumnEntry>
         {
             private FunctionTable<string, SourceNode> groups;
             private int nextRank = -1;
