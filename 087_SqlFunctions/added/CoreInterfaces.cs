@@ -678,7 +678,7 @@ namespace SqlFunctions
 		int GetMinimum();
 	}
 
-	internal interface MatchValue
+	internal partial interface MatchValue
 	{
 	}
 

@@ -110,6 +110,13 @@ namespace SqlFunctions
 			return parts.ToArray();
 		}
 
+		/// <summary>A boolean setting's text, the default when it reads as none (088's twin of the DB2 column reader calls
+		/// ParseBool(text, default)).</summary>
+		public static bool Cast(string text, bool defaultValue)
+		{
+			return ToBoolean(text, defaultValue);
+		}
+
 		/// <summary>All the bytes left in a stream, read to its end (a script value held as a stream, read as text).</summary>
 		public static byte[] k(DataStream stream)
 		{

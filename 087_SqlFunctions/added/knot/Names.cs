@@ -78,6 +78,11 @@ namespace SqlFunctions
 		public static string H(System.Exception ex) { return GetMessage(ex); }
 
 		public static string Format(System.Exception ex) { return GetMessage(ex); }
+
+		/// <summary>A result's code and text as a markup reader reports them (GetErrorCode, GetErrorMessage).</summary>
+		public int GetCode() { return this.GetErrorCode(); }
+
+		public string GetText() { return this.GetErrorMessage(); }
 	}
 
 	partial class StringUtil
@@ -109,6 +114,9 @@ namespace SqlFunctions
 		public int X() { return this.GetCount(); }
 
 		public object k(int index) { return this.ItemAt(index); }
+
+		/// <summary>The parents of another item added (AddItems), as a copy of an item takes its source's.</summary>
+		public void b(System.Collections.ICollection values) { this.AddItems(values); }
 	}
 }
 

@@ -201,3 +201,34 @@ namespace SqlFunctions
 		}
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>An object list's number of items (P: "any attribute" of a keyword element) and its item at a place
+	/// (GetRaw: a record's value by its column index).</summary>
+	internal static class ObjectListCalls
+	{
+		public static int P(this ObjectList list) { return list.Count; }
+
+		public static object GetRaw(this ObjectList list, int index) { return list[index]; }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>A row that stands as one value of a join's match (RowValueRef, its only implementer): its values added one
+	/// by one, the whole compared as a value (the result set's row of NULLs is returned as one).</summary>
+	internal partial interface MatchValue : IComparableValue
+	{
+		void AddItem(IComparableValue value);
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The place of a text in a buffer (IndexOf2), under the script runner's name for it.</summary>
+	internal static class TextBuilderCalls
+	{
+		public static int e(this TextBuilder b, string value) { return b.IndexOf2(value); }
+	}
+}
