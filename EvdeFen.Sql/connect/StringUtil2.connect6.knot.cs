@@ -140,3 +140,13 @@ namespace SqlFunctions
 		internal static string i(TextBuilder s, int start) { return Substring(s, start); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal partial class ScriptRegistry
+	{
+		/// <summary>Whether the registry holds a script of that name (HasScript), as the schema connection asks before
+		/// it looks for the file.</summary>
+		public bool T(String name) { return this.HasScript(name); }
+	}
+}

@@ -36,5 +36,8 @@ namespace SqlFunctions
 		/// <summary>A child that a keyword takes as one of its sections (else, catch, first, last): out of the node's
 		/// children, or kept out of them when it is appended later.</summary>
 		public void i(ElementNode child) { this.RemoveChild(child); }
+
+		/// <summary>The element's text (a context node's value when its value attribute gives none).</summary>
+		public string hT() { return this.GetText(); }
 	}
 }

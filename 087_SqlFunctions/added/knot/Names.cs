@@ -104,6 +104,9 @@ namespace SqlFunctions
 
 		public string f() { return this.GetName(); }
 
+		/// <summary>The attribute's prefix ("other" for the other:name attributes that the info keyword keeps).</summary>
+		public string Q() { return this.GetPrefix(); }
+
 		internal string G { get { return this.name; } }
 
 		internal string ebq { get { return this.value; } }

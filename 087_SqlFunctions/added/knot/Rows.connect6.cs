@@ -232,3 +232,35 @@ namespace SqlFunctions
 		public static int e(this TextBuilder b, string value) { return b.IndexOf2(value); }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>The INSERT (r) and UPDATE (s) mode names that the batch flags read, as InsertCommand asks for statement
+	/// type 1 and KeyedUpdateCommand for 2.</summary>
+	internal sealed partial class NullHandlingMode
+	{
+		public string r() { return this.InsertModeName(); }
+
+		public string s() { return this.UpdateModeName(); }
+	}
+
+	/// <summary>The dispatcher's loop (Run), under the name its worker thread starts.</summary>
+	abstract partial class LogDispatcher
+	{
+		public void O() { this.Run(); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>ConnectionProperties' item names (CoreInterfaces.knot.cs) on the class itself, for the callers that hold an
+	/// OperationContext: its input item (BB), its scratch item (Bg) and the publishing of its output (BW).</summary>
+	internal sealed partial class OperationContext
+	{
+		public DataRow2 BB() { return this.GetInputItem(); }
+
+		public DataRow2 Bg() { return this.GetScratchItem(); }
+
+		public void BW() { this.Publish(); }
+	}
+}

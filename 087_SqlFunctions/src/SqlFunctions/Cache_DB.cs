@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 
 namespace SqlFunctions {
-    internal class ScriptRegistry{
+    internal partial class ScriptRegistry{
         private static TypedHashtable<String, TypedHashtable<String, String>> scriptSets;
         /// <summary>
         /// All script sets are built once when the class is first used; every instance then shares

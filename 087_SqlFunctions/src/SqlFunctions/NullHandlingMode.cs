@@ -4,7 +4,7 @@ namespace SqlFunctions
 	/// Packs one choice per category into a bit field: READ in bits 16-23, UPDATE in bits 8-15,
 	/// INSERT in bits 0-7.
 	/// </summary>
-	internal sealed class NullHandlingMode
+	internal sealed partial class NullHandlingMode
 	{
 		private static TypedHashtable<string, int> nameToMode;
 

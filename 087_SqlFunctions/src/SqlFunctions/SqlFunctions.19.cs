@@ -391,7 +391,7 @@ namespace SqlFunctions
 	/// Gives scripts access to the request: calling operations, reading input, and pushing results
 	/// through the callback.
 	/// </summary>
-	internal sealed class OperationContext : ConnectionProperties
+	internal sealed partial class OperationContext : ConnectionProperties
 	{
 		private IFeedBase callback;
 

@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading;
 namespace SqlFunctions
 {
-	abstract class LogDispatcher
+	abstract partial class LogDispatcher
 	{
 		public LogDispatcher(string name, string target, ObjectList queue)
 		{
