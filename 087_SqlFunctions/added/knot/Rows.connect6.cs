@@ -264,3 +264,27 @@ namespace SqlFunctions
 		public void BW() { this.Publish(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	// The keyword factory's names for the descriptor (the keyword's names) of four keywords, each its class's only one.
+	internal sealed partial class ReturnKeyword
+	{
+		internal static KeywordDescriptor Y { get { return Keyword; } }
+	}
+
+	internal sealed partial class SwitchKeyword
+	{
+		internal static KeywordDescriptor P { get { return Keyword; } }
+	}
+
+	internal sealed partial class ChildElement
+	{
+		internal static KeywordDescriptor E { get { return Descriptor; } }
+	}
+
+	internal sealed partial class DefaultBlock
+	{
+		internal static KeywordDescriptor H { get { return Descriptor; } }
+	}
+}

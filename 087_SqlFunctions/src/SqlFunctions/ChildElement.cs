@@ -2,7 +2,7 @@ using SqlFunctions;
 using System;
 
 namespace SqlFunctions {
-internal sealed class ChildElement : BaseTag { void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.WriteCode(builder); }
+internal sealed partial class ChildElement : BaseTag { void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.WriteCode(builder); }
 	private string keywordName;
 	private ElementNode element;
 

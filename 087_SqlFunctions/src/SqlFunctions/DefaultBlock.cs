@@ -2,7 +2,7 @@ using SqlFunctions;
 using System;
 
 namespace SqlFunctions {
-internal sealed class DefaultBlock : BaseTag { public void WN(RequestContext context) { this.Run(context); } public void WU(CodeBuilder builder) { this.WriteCode(builder); }
+internal sealed partial class DefaultBlock : BaseTag { public void WN(RequestContext context) { this.Run(context); } public void WU(CodeBuilder builder) { this.WriteCode(builder); }
 	private String keywordName;
 	private ElementNode element;
 

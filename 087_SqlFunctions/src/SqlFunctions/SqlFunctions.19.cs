@@ -246,7 +246,7 @@ namespace SqlFunctions
 	/// <summary>
 	/// The check keyword: its children run only when the check passes.
 	/// </summary>
-	internal sealed class ReturnKeyword : ConditionalElement
+	internal sealed partial class ReturnKeyword : ConditionalElement
 	{
 		private string keywordName;
 
@@ -932,7 +932,7 @@ namespace SqlFunctions
 		}
 	}
 
-	internal sealed class SwitchKeyword : BaseTag
+	internal sealed partial class SwitchKeyword : BaseTag
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Emit(builder); }
 		private string keywordName;
 
