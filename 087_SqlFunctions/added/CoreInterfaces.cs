@@ -272,7 +272,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface ICondition2
+	internal partial interface ICondition2
 	{
 	}
 

@@ -28,6 +28,9 @@ namespace SqlFunctions
 
 		public ItemList<T> GetList() { return this.GetItemList(); }
 
+		/// <summary>The list's items, under the name its subclasses (the foreign-key and hashtable comparers) read them by.</summary>
+		protected internal ItemList<T> doy { get { return this.items; } }
+
 		public ItemList<T> GetItems() { return this.GetItemList(); }
 
 		public bool ContainsColumn(string name) { return this.ContainsName(name); }

@@ -288,3 +288,53 @@ namespace SqlFunctions
 		internal static KeywordDescriptor H { get { return Descriptor; } }
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>A keyword with sections (else, catch, first, last): the keyword factory hands it each child section element
+	/// as it builds it (AttachElse), and each keyword takes it under its own name.</summary>
+	internal partial interface ICondition2
+	{
+		void AttachElse(ElementNode node);
+	}
+
+	internal sealed partial class EnumerateKeyword
+	{
+		public void AttachElse(ElementNode node) { this.LinkHandler(node); }
+	}
+
+	internal sealed partial class RenderKeyword
+	{
+		public void AttachElse(ElementNode node) { this.AddChildScript(node); }
+	}
+
+	internal sealed partial class RestrictKeyword
+	{
+		public void AttachElse(ElementNode node) { this.AddChildScript(node); }
+	}
+
+	internal sealed partial class ScriptBlock
+	{
+		public void AttachElse(ElementNode node) { this.AddChild(node); }
+	}
+
+	internal sealed partial class TryStatement
+	{
+		public void AttachElse(ElementNode node) { this.AddChild(node); }
+	}
+
+	internal sealed partial class SelectBlock
+	{
+		public void AttachElse(ElementNode node) { this.AddChild(node); }
+	}
+
+	internal sealed partial class CallKeyword
+	{
+		public void AttachElse(ElementNode node) { this.AddChild(node); }
+	}
+
+	partial class ConditionalElement
+	{
+		public void AttachElse(ElementNode node) { this.AddChild(node); }
+	}
+}

@@ -9,7 +9,7 @@ namespace SqlFunctions {
 	/// Script keyword that resolves a named operation, runs its first, per-record, last, else and
 	/// error sections around each result, and can page, cache or template-format the results.
 	/// </summary>
-	internal sealed class CallKeyword : SqlFunctions.BaseTag, SqlFunctions.ICondition2, SqlFunctions.IFeedBase { void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.EmitCode(builder); }
+	internal sealed partial class CallKeyword : SqlFunctions.BaseTag, SqlFunctions.ICondition2, SqlFunctions.IFeedBase { void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.EmitCode(builder); }
 		internal static SqlFunctions.KeywordDescriptor Descriptor;
 		static CallKeyword()  {
 			Descriptor = new SqlFunctions.KeywordDescriptor("call", "mirorel:call", "api:call", "arc:call", new string[0]);

@@ -6,7 +6,7 @@ namespace SqlFunctions
   /// Base of the conditional tags. Subclasses fix Operator and restrict which attributes are
   /// accepted.
   /// </summary>
-  class ConditionalElement: BaseTag,ICondition2
+  partial class ConditionalElement: BaseTag,ICondition2
   { void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Visit(builder); }
     internal static KeywordDescriptor ElementKind = new KeywordDescriptor("if","mirorel:if","api:if","arc:if",new string[]{});
 

@@ -3,7 +3,7 @@ using SqlFunctions;
 namespace SqlFunctions
 {
 	/// <summary> EnumerateKeyword iterates through the values of an attribute, the attributes of an item, a list or a range.</summary>
-	internal sealed class EnumerateKeyword : BaseTag, ICondition2
+	internal sealed partial class EnumerateKeyword : BaseTag, ICondition2
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.EmitCode(builder); }
 		internal static KeywordDescriptor keywordInfo = new KeywordDescriptor("enum", "mirorel:enum", "api:enum", "arc:enum", new string[] {});
 

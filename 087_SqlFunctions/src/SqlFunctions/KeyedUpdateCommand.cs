@@ -167,7 +167,7 @@ namespace SqlFunctions
 			IQueryEvaluationResult canExecuteCUD = Connection.GetQueryEvaluation().CanExecuteCUD(new SQLQuery(Parser, ParseMode, null, null));
 			// A statement the evaluator cannot run as a create, update or delete is left to run as
 			// parsed.
-			if (canExecuteCUD.GetResultInfo() == QueryEvaluationResultInfo.CanNotExecute)
+			if (canExecuteCUD.GetResultInfo() == ResultInfo.None)
 				return 0;
 
 			SqlUpdateStatement update = Parser.GetUpdate();

@@ -2,7 +2,7 @@ using System;
 
 namespace SqlFunctions
 {
-	internal sealed class TryStatement : BaseTag, ICondition2
+	internal sealed partial class TryStatement : BaseTag, ICondition2
 	{ void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.Emit(builder); }
 		private string name;
 

@@ -372,7 +372,7 @@ namespace SqlFunctions
 		private ElementNode element;
 	}
 
-	internal sealed class RenderKeyword : BaseTag, ICondition2, IFeedBase
+	internal sealed partial class RenderKeyword : BaseTag, ICondition2, IFeedBase
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); } void IFeedBase.Process(RequestContext context, AttributeItem item) { this.HandleItem(context, item); }
 		public RenderKeyword(ElementNode A_0)
 		{
@@ -964,7 +964,7 @@ namespace SqlFunctions
 		private CommandResult commandResult;
 	}
 
-	internal sealed class RestrictKeyword : BaseTag, ICondition2
+	internal sealed partial class RestrictKeyword : BaseTag, ICondition2
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
 		public RestrictKeyword(ElementNode A_0)
 		{

@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions {
 // KEYWORD
 
-internal sealed class ScriptBlock : BaseTag, ICondition2 { void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.WriteCode(builder); }
+internal sealed partial class ScriptBlock : BaseTag, ICondition2 { void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.WriteCode(builder); }
 
   internal static KeywordDescriptor ScriptKeyword =
           new KeywordDescriptor("script", "mirorel:script", "api:script", "arc:script");

@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions {
 // KEYWORD
 
-internal sealed class SelectBlock : BaseTag, ICondition2 { void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.WriteCode(builder); }
+internal sealed partial class SelectBlock : BaseTag, ICondition2 { void BaseTag.WN(RequestContext context) { this.Run(context); } void BaseTag.WU(CodeBuilder builder) { this.WriteCode(builder); }
 
   internal static KeywordDescriptor SelectKeyword =
           new KeywordDescriptor("select", "mirorel:select", "api:select", "arc:select", "switch");
