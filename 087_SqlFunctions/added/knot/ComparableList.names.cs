@@ -28,6 +28,9 @@ namespace SqlFunctions
 
 		public ItemList<T> GetList() { return this.GetItemList(); }
 
+		/// <summary>The items sorted by the list's comparison (Sort), as the metadata lists and the hashtable comparer ask.</summary>
+		public void i() { this.Sort(); }
+
 		/// <summary>The list's items, under the name its subclasses (the foreign-key and hashtable comparers) read them by.</summary>
 		protected internal ItemList<T> doy { get { return this.items; } }
 
