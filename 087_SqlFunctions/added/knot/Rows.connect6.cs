@@ -190,6 +190,9 @@ namespace SqlFunctions
 	internal abstract partial class ForwardingVisitor<TContext>
 	{
 		protected IChainLink<TContext> hM() { return this.GetInner(); }
+
+		/// <summary>A visitor run over the chain (Visit), under the name the result builder gives its binder and builder.</summary>
+		public void Accept<TResult>(ResultVisitor<TResult, TContext> action) { this.Visit(action); }
 	}
 
 	internal partial class SelectPlanner
@@ -336,5 +339,49 @@ namespace SqlFunctions
 	partial class ConditionalElement
 	{
 		public void AttachElse(ElementNode node) { this.AddChild(node); }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal partial interface IRow
+	{
+		/// <summary>The value at a place of the row (its item).</summary>
+		IComparableValue Get(int index) { return this[index]; }
+
+		/// <summary>The values of another row appended (a join row made of its left and right rows).</summary>
+		void AddRange(IRow values)
+		{
+			foreach (IComparableValue value in values)
+			{
+				this.AddItem(value);
+			}
+		}
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The paged result's names for JoinCursor's (its only implementer) page fetch (FetchNext: TryFetchPage, from the
+	/// start on the first fetch) and its statistics (GetWatchers: GetStatistics).</summary>
+	internal partial interface IJoinCursor
+	{
+		bool TryFetchPage(bool restart);
+
+		bool FetchNext(bool restart) { return this.TryFetchPage(restart); }
+
+		IRowCounter GetWatchers() { return this.GetStatistics(); }
+	}
+}
+
+namespace SqlFunctions
+{
+	/// <summary>The evaluator's short name f for its two setters, told apart by their arguments: the statement's original
+	/// table, parser and result (SetStatement) and the current result set of a batch (SetResults).</summary>
+	internal partial class ResultContext
+	{
+		public void f(EvdeFen.Sql.SqlTable originalTable, EvdeFen.Sql.SqlParser originalParser, EvdeFen.Sql.IResultSet originalResult) { this.SetStatement(originalTable, originalParser, originalResult); }
+
+		public void f(EvdeFen.Sql.SqlTable currentTable, string query, ItemList<DataRow2> result, int offset) { this.SetResults(currentTable, query, result, offset); }
 	}
 }

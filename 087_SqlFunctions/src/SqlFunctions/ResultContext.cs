@@ -10,7 +10,7 @@ namespace SqlFunctions
     /// <summary>
     /// This class represents the result set.
     /// </summary>
-    internal class ResultContext
+    internal partial class ResultContext
     {
         /// <summary>
         /// Connection reference.
