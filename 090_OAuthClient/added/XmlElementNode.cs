@@ -9,7 +9,7 @@ namespace OAuthClient
 	/// A simple element node with parallel name and value lists for attributes, and an ordered list
 	/// of children.
 	/// </summary>
-	internal  class XmlElementNode
+	internal partial class XmlElementNode
 	{
 		public XmlElementNode(string name, string text) : this(name, text, null, null, true)
 		{

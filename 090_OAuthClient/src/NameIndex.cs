@@ -7,8 +7,8 @@ namespace OAuthClient
 	{
 		public readonly int[] Codes;
 		public readonly string[] Names;
-		public readonly KeyValueMap<string, int> NameToIndex;
-		public NameIndex(int[] codes, string[] names, KeyValueMap<string, int> nameToIndex)
+		public readonly VariableDictionary<string, int> NameToIndex;
+		public NameIndex(int[] codes, string[] names, VariableDictionary<string, int> nameToIndex)
 		{
 			this.Codes = codes;
 			this.Names = names;

@@ -5,7 +5,7 @@ namespace OAuthClient
 	/// Registers itself with the processor on Attach and clears that registration on Detach. Each
 	/// block of received data goes on to the base DataChunk as a whole, starting at offset 0.
 	/// </summary>
-	internal class ReceiverAdapter : ProtocolHandler, IResponseCallback, IOutputStream
+	internal partial class ReceiverAdapter : ProtocolHandler, IResponseCallback, IOutputStream
 	{
 		protected internal override void Attach(HttpRequestProcessor paramProcessor)
 		{

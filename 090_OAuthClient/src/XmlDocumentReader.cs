@@ -6,7 +6,7 @@ namespace OAuthClient
     /// A document reader that also remembers its source string, so callers can reuse it for the
     /// same uri or text.
     /// </summary>
-    internal sealed class XmlDocumentReader : StreamClient, IXPathSource {
+    internal sealed partial class XmlDocumentReader : StreamClient, IXPathSource {
       private string source;
       public XmlDocumentReader(string b) {
         source = b;

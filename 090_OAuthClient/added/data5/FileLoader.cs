@@ -7,10 +7,11 @@ namespace OAuthClient
 	/// <summary>
 	/// The file writes of the schema operations (CreateSchemaOperation3, CreateSchemaBaseOperation, CreateSchemaOperation):
 	/// V writes a generated text to a file, replacing it, in UTF-8, its folder made when missing. Every caller of V gives the
-	/// same mode and flag (2, false), which no caller or twin tells: they change nothing here. The other members that other
-	/// files name (x, Y, u, F, l, OpenFile, WriteToOutputStream) are not written: their files are out.
+	/// same mode and flag (2, false), which no caller or twin tells: they change nothing here. l opens a file to read it (the
+	/// Box upload's content, BoxhcExecuter.cs), with the same mode 2. The other members that other files name (x, Y, u, F,
+	/// OpenFile, WriteToOutputStream) are not written: their files are out.
 	/// </summary>
-	internal static class FileLoader
+	internal static partial class FileLoader
 	{
 		public static void V(MIRORELContext context, string text, string path, int mode, bool flag)
 		{
@@ -21,6 +22,11 @@ namespace OAuthClient
 				Directory.CreateDirectory(folder);
 			}
 			File.WriteAllText(full, text ?? "", new UTF8Encoding(false));
+		}
+
+		public static Stream l(MIRORELContext context, string path, int mode)
+		{
+			return File.OpenRead(Path.GetFullPath(path));
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace OAuthClient
 	/// message, carrying the rule's retry count and wait. a gives the error of a status that is worth a retry (429,
 	/// 502, 503, 504, 524), F the message gathered.
 	/// </summary>
-	internal class ErrorHandler
+	internal partial class ErrorHandler
 	{
 		private readonly ItemQueue<string> codePaths;
 		private readonly ItemQueue<string> messagePaths;
