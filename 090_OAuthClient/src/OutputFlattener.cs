@@ -3,7 +3,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Flattens hierarchical data into rows of column values.
 	/// </summary>
-	internal class OutputFlattener
+	internal partial class OutputFlattener
 	{
 		/*
 		* A flag that tells whether to output colunm names/attribute names in lower

@@ -7,7 +7,7 @@ namespace OAuthClient {
 /// rows in batches, so one row's values can come from its attributes, nested children and repeated
 /// siblings.
 /// </summary>
-internal class XmlStreamFlatten : XmlStream {
+internal partial class XmlStreamFlatten : XmlStream {
     #region Class Variables
 
     /// <summary>

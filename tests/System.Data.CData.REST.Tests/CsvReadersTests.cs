@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Linq;
+using MelmeTro;
+using OAuthClient;
+using Xunit;
+using IO = System.IO;
+
+namespace System.Data.CData.REST.Tests;
+
+// The response readers of the CSV operations' cluster: the buffering XML reader (XmlStreamFlatten over its path tree)
+// gives one item per repeated element, a child repeated inside it joined on one column, each repeat as its XML (as
+// 088's FlattenedXmlWriter, its twin, joins them); the column type detector (TypeDetector) types a column of dates by its formats, and refuses a text that
+// matches none of them when its parsing is strict.
+public class CsvReadersTests
+{
+    private sealed class Recueil : MIRORELCallback
+    {
+        public readonly List<Dictionary<string, string>> Items = new List<Dictionary<string, string>>();
+
+        public void FireItem(MIRORELItem item)
+        {
+            Items.Add(item.ListAttrs().ToDictionary(n => n, n => item.GetAttr(n)));
+        }
+    }
+
+    [Fact]
+    public void Le_lecteur_xml_tamponne_joint_les_enfants_repetes_de_chaque_ligne()
+    {
+        Recueil recueil = new Recueil();
+        XmlStreamFlatten lecteur = new XmlStreamFlatten((ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8));
+        lecteur.Initialize("/commandes/commande");
+
+        lecteur.WriteText("<commandes><commande id=\"1\"><client>A</client><article>x</article><article>y</article></commande>"
+            + "<commande id=\"2\"><client>B</client><article>z</article></commande></commandes>");
+        lecteur.FlushPending();
+
+        List<Dictionary<string, string>> lignes = recueil.Items.Where(i => i.Keys.Any(k => k.EndsWith("client"))).ToList();
+        Assert.Equal(2, lignes.Count);
+        Assert.Equal(new[] { "A", "B" }, lignes.Select(l => l.First(p => p.Key.EndsWith("client")).Value));
+        Assert.Equal("<article>x</article>\r\n<article>y</article>", lignes[0].First(p => p.Key.EndsWith("article")).Value);
+    }
+
+    [Fact]
+    public void Le_detecteur_de_types_lit_les_dates_avec_les_formats_de_la_colonne()
+    {
+        TypeDetectionOptions options = new TypeDetectionOptions { DateFormats = new[] { "dd/MM/yyyy", "dd/MM/yyyy HH:mm" } };
+        TypeDetector dates = new TypeDetector("jour", options);
+        dates.InferType("05/01/2024");
+        dates.InferType("31/12/2023");
+        TypeDetector horodatages = new TypeDetector("moment", options);
+        horodatages.InferType("05/01/2024 10:30");
+
+        Assert.Equal("date", dates.GetTypeName());
+        Assert.Equal("datetime", horodatages.GetTypeName());
+    }
+
+    [Fact]
+    public void Une_date_hors_des_formats_est_refusee_en_lecture_stricte()
+    {
+        Assert.Throws<FormatException>(() => DateParser.Y("2024-01-05", new[] { "dd/MM/yyyy" }, false, true, true, Globalization.CultureInfo.InvariantCulture, true, true, true));
+        Assert.Equal(2024, DateParser.Y("2024-01-05", new[] { "dd/MM/yyyy" }, false, true, true, Globalization.CultureInfo.InvariantCulture, true, true, false).k());
+    }
+}
