@@ -291,7 +291,7 @@ namespace OAuthClient
 	/// which name the same two slots ResolveNamespace/LookupNamespace and MatchesFile/MatchesSource): the replacement of
 	/// a path or namespace prefix, whether the document is the one of a URI, the selected node's path and a selection.
 	/// </summary>
-	internal interface IXPathSource
+	internal partial interface IXPathSource
 	{
 		string GetOverride(string path);
 

@@ -41,7 +41,7 @@ namespace OAuthClient
 	internal class ContextHolder { }
 
 	/// <summary>The base of the text writer handles (XmlWriterHandle).</summary>
-	internal class TextSession { }
+	internal partial class TextSession { }
 
 	/// <summary>A map of keys to values: N reads (default when absent), S writes.</summary>
 	internal class KeyValueMap<TKey, TValue>

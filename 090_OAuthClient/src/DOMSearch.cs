@@ -256,7 +256,7 @@ namespace OAuthClient
 		}
 	}
 
-    class XPathReader : StreamClient, IXPathSource
+    partial class XPathReader : StreamClient, IXPathSource
 	{
 		protected internal string filePath;
 

@@ -206,7 +206,7 @@ namespace OAuthClient {
         }
 
     }
-    internal sealed class JsonSource : FormattedFileParser, IXPathSource {
+    internal sealed partial class JsonSource : FormattedFileParser, IXPathSource {
         protected internal string source;
 
         public JsonSource(string source) {
