@@ -22,6 +22,10 @@ namespace OAuthClient
 			this.file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 		}
 
+		public BinaryInputStream(PathSeparatorHolder file) : this(file.k())
+		{
+		}
+
 		public override bool CanRead { get { return true; } }
 		public override bool CanSeek { get { return this.file.CanSeek; } }
 		public override bool CanWrite { get { return false; } }

@@ -371,7 +371,7 @@ namespace OAuthClient
         /// Splits the listing into queries, runs them on a job queue and merges all results into
         /// one list.
         /// </summary>
-        private sealed class ParallelResourceLister : IJobListener
+        private sealed partial class ParallelResourceLister : IJobListener
         {
             private readonly IDataConnection connection;
 

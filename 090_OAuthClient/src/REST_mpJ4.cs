@@ -929,7 +929,7 @@ namespace OAuthClient
 		}
 	}
 
-	internal abstract class CallbackSinkBase : IRecordSink, IStreamSink, IFileSink, IScheduler, IResponseCallback, IOutputStream, IBinarySink, IHttpCallbacks, IDriverLogSink, IDetailSink, INoticeSink, IEncoderListener
+	internal abstract partial class CallbackSinkBase : IRecordSink, IStreamSink, IFileSink, IScheduler, IResponseCallback, IOutputStream, IBinarySink, IHttpCallbacks, IDriverLogSink, IDetailSink, INoticeSink, IEncoderListener
 	{
 		public virtual void OnFullRecord(string first, string second, int code, string third, long size, string fourth, string fifth, string sixth, string seventh, bool flag, bool option, int count)
 		{

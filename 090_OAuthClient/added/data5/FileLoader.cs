@@ -10,7 +10,7 @@ namespace OAuthClient
 	/// same mode and flag (2, false), which no caller or twin tells: they change nothing here. The other members that other
 	/// files name (x, Y, u, F, l, OpenFile, WriteToOutputStream) are not written: their files are out.
 	/// </summary>
-	internal static class FileLoader
+	internal static partial class FileLoader
 	{
 		public static void V(MIRORELContext context, string text, string path, int mode, bool flag)
 		{

@@ -89,7 +89,6 @@ global using Djo = OAuthClient.AbsentComponent;
 global using Djk = OAuthClient.AbsentComponent;
 global using DjC = OAuthClient.AbsentComponent;
 global using Djv = OAuthClient.AbsentComponent;
-global using ProtocolClient = OAuthClient.AbsentComponent;
 global using ConnectionMonitor = OAuthClient.AbsentComponent;
 global using XmppClient = OAuthClient.AbsentComponent;
 global using UploadClient = OAuthClient.AbsentComponent;

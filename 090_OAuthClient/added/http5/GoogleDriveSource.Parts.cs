@@ -1,0 +1,28 @@
+namespace OAuthClient
+{
+	/// <summary>
+	/// GoogleDriveSource's pieces that no part holds: DriveFolderMode, how the folder to list is found (its four values are
+	/// the ones InitializeFolderMode and ListFolder set and test: the id still to be found from the path, a shared drive's
+	/// user, the user's own drive, the files shared with the user), and the parallel lister's names for JobQueue's
+	/// events (OnTaskStart, OnTaskDone, OnTaskFailed), one line each.
+	/// </summary>
+	internal sealed partial class GoogleDriveSource
+	{
+		internal enum DriveFolderMode
+		{
+			FIND_FOLDER_ID,
+			SHARED_DRIVE_USER,
+			GOOGLE_DRIVE_USER,
+			GOOGLE_DRIVE_USER_SHARED
+		}
+
+		private sealed partial class ParallelResourceLister
+		{
+			void IJobListener.OnJobStarted(System.Threading.ExecutionContext context, IRowSourceNamed job) { this.OnTaskStart(context, job); }
+
+			void IJobListener.OnJobCompleted(System.Threading.ExecutionContext context, IRowSourceNamed job) { this.OnTaskDone(context, job); }
+
+			void IJobListener.OnJobFailed(System.Threading.ExecutionContext context, IRowSourceNamed job, System.Exception error) { this.OnTaskFailed(context, job, error); }
+		}
+	}
+}

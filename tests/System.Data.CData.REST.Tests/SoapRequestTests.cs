@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+using MelmeTro;
+using OAuthClient;
+using Xunit;
+
+namespace System.Data.CData.REST.Tests;
+
+// A SOAP call of the driver's SOAP chain (SoapRequest, set up by RequestDispatcher from the script's input item), answered
+// by a loopback HttpListener made here.
+public class SoapRequestTests
+{
+    private sealed class Serveur : IDisposable
+    {
+        private readonly HttpListener ecoute = new HttpListener();
+        private readonly Task boucle;
+        public readonly string Url;
+        public string CorpsRecu;
+        public string ActionRecue;
+
+        public Serveur(int statut, string reponse)
+        {
+            for (int essai = 0; ; essai++)
+            {
+                Url = "http://127.0.0.1:" + (20000 + Random.Shared.Next(20000)) + "/";
+                ecoute.Prefixes.Clear();
+                ecoute.Prefixes.Add(Url);
+                try { ecoute.Start(); break; }
+                catch (HttpListenerException) when (essai < 20) { }
+            }
+            boucle = Task.Run(() =>
+            {
+                var contexte = ecoute.GetContext();
+                ActionRecue = contexte.Request.Headers["SOAPAction"];
+                using (var lecteur = new IO.StreamReader(contexte.Request.InputStream)) CorpsRecu = lecteur.ReadToEnd();
+                byte[] octets = Encoding.UTF8.GetBytes(reponse);
+                contexte.Response.StatusCode = statut;
+                contexte.Response.ContentType = "text/xml; charset=utf-8";
+                contexte.Response.ContentLength64 = octets.Length;
+                contexte.Response.OutputStream.Write(octets, 0, octets.Length);
+                contexte.Response.Close();
+            });
+        }
+
+        public void Dispose()
+        {
+            boucle.Wait(5000);
+            ecoute.Close();
+        }
+    }
+
+    // Keeps the attributes of each item that the response's path gives.
+    private sealed class Recepteur : IContextReceiver
+    {
+        public readonly List<string> Titres = new();
+
+        public void SinkContext(MIRORELContext contexte)
+        {
+            Titres.Add(contexte.GetOutputItem().GetAttr("title"));
+        }
+    }
+
+    private static SoapRequest Requete(string url, Recepteur recepteur)
+    {
+        var entree = new Item("_input");
+        entree.SetAttribute("url", url + "_vti_bin/Lists.asmx");
+        entree.SetAttribute("usehttpkeepalive", "false");
+        SoapRequest requete = new SharePointOnlineClient(null);
+        RequestDispatcher.j(new ScriptContext(new ExecutionContext2(null, entree)), requete);
+        requete.RunRequest();
+        requete.SetMethodName("GetList");
+        requete.SetMethodUri("http://schemas.microsoft.com/sharepoint/soap/");
+        requete.SetSoapAction("http://schemas.microsoft.com/sharepoint/soap/GetList");
+        requete.AddParam("listName", "Clients");
+        requete.SetParentRequest(recepteur);
+        requete.AddPath("/Envelope/Body/GetListResponse/GetListResult/List");
+        return requete;
+    }
+
+    [Fact]
+    public void Un_appel_poste_l_enveloppe_et_rend_les_elements_de_la_reponse()
+    {
+        using var serveur = new Serveur(200,
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+            "<GetListResponse xmlns=\"http://schemas.microsoft.com/sharepoint/soap/\"><GetListResult><List Title=\"Clients\" ID=\"{7}\"/>" +
+            "</GetListResult></GetListResponse></soap:Body></soap:Envelope>");
+        var recepteur = new Recepteur();
+        Requete(serveur.Url, recepteur).Post();
+        serveur.Dispose();
+
+        Assert.Equal("http://schemas.microsoft.com/sharepoint/soap/GetList", serveur.ActionRecue);
+        Assert.Contains("<m:GetList xmlns:m=\"http://schemas.microsoft.com/sharepoint/soap/\">", serveur.CorpsRecu);
+        Assert.Contains("<listName>Clients</listName>", serveur.CorpsRecu);
+        Assert.Equal(new[] { "Clients" }, recepteur.Titres);
+    }
+
+    [Fact]
+    public void Une_faute_SOAP_devient_une_erreur_a_son_code_et_son_message()
+    {
+        using var serveur = new Serveur(500,
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+            "<soap:Fault><faultcode>soap:Server</faultcode><faultstring>Exception of type SoapServerException was thrown.</faultstring>" +
+            "<detail><errorstring xmlns=\"http://schemas.microsoft.com/sharepoint/soap/\">List does not exist.</errorstring></detail>" +
+            "</soap:Fault></soap:Body></soap:Envelope>");
+        var e = Assert.ThrowsAny<MIRORELException>(() => Requete(serveur.Url, new Recepteur()).Post());
+        Assert.Contains("List does not exist.", e.Message);
+    }
+}
