@@ -50,6 +50,10 @@ namespace OAuthClient
 		public string Resolve(string setting)
 		{
 			SettingReader reader = new SettingReader(setting);
+			if (reader.a("XContents") && reader.P())
+			{
+				return this.selected == null ? "" : this.selected.InnerXml;
+			}
 			if (reader.a("PreserveWhitespace"))
 			{
 				if (reader.P())

@@ -1,6 +1,6 @@
 namespace OAuthClient
 {
-    internal class AddDocument : MelmeTro.MIRORELOperation, IBinarySink
+    internal partial class AddDocument : MelmeTro.MIRORELOperation, IBinarySink
     {
         private MelmeTro.MIRORELContext context;
 

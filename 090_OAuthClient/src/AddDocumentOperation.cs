@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace OAuthClient
 {
-	internal class AddDocumentOperation : MIRORELOperation, IBinarySink
+	internal partial class AddDocumentOperation : MIRORELOperation, IBinarySink
 	{
 		MIRORELContext context;
 		public void Exec(MelmeTro.MIRORELContext mirorelContext)

@@ -1,6 +1,6 @@
 namespace OAuthClient
 {
-    internal class CheckOutDocument : MelmeTro.MIRORELOperation, IBinarySink
+    internal partial class CheckOutDocument : MelmeTro.MIRORELOperation, IBinarySink
     {
         private MelmeTro.MIRORELContext context;
 

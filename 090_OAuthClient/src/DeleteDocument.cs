@@ -1,6 +1,6 @@
 namespace OAuthClient
 {
-    internal class DeleteDocument : MelmeTro.MIRORELOperation, IBinarySink
+    internal partial class DeleteDocument : MelmeTro.MIRORELOperation, IBinarySink
     {
         private MelmeTro.MIRORELContext context;
 

@@ -1,6 +1,6 @@
 namespace OAuthClient
 {
-    internal class DiscardCheckOut : MelmeTro.MIRORELOperation, IBinarySink
+    internal partial class DiscardCheckOut : MelmeTro.MIRORELOperation, IBinarySink
     {
         private MelmeTro.MIRORELContext context;
 

@@ -5,7 +5,7 @@ namespace OAuthClient {
 	/// <summary>
 	/// Returns the versions of a file in a document library.
 	/// </summary>
-	internal class GetFileVersions : MIRORELOperation, IBinarySink {
+	internal partial class GetFileVersions : MIRORELOperation, IBinarySink {
        
 		private MIRORELContext context;
 

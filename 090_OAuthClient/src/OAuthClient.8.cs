@@ -317,7 +317,7 @@ namespace OAuthClient
                 throw new SoapException(908, "The remote filename you provided is invalid.");
             this.RunRequest();
             this.SetRetryCount(1);
-            SetCustomHandler(base.GetCallback());
+            base.SetDataLimitText(base.GetCallback());
             SendRequest(GetPassword());
             GetContentType();
             AddSecurityCookies();

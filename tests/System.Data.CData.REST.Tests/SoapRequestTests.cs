@@ -8,8 +8,8 @@ using Xunit;
 
 namespace System.Data.CData.REST.Tests;
 
-// A SOAP call of the driver's SOAP chain (SoapRequest, set up by RequestDispatcher from the script's input item), answered
-// by a loopback HttpListener made here.
+// A SOAP call of the driver's SOAP chain (SoapRequest, set up by RequestDispatcher from the script's input item), and a
+// SharePoint operation over it (DeleteList through ListManagementClient), answered by a loopback HttpListener made here.
 public class SoapRequestTests
 {
     private sealed class Serveur : IDisposable
@@ -19,6 +19,8 @@ public class SoapRequestTests
         public readonly string Url;
         public string CorpsRecu;
         public string ActionRecue;
+        public string CheminRecu;
+        public string AutorisationRecue;
 
         public Serveur(int statut, string reponse)
         {
@@ -34,6 +36,8 @@ public class SoapRequestTests
             {
                 var contexte = ecoute.GetContext();
                 ActionRecue = contexte.Request.Headers["SOAPAction"];
+                CheminRecu = contexte.Request.Url.AbsolutePath;
+                AutorisationRecue = contexte.Request.Headers["Authorization"];
                 using (var lecteur = new IO.StreamReader(contexte.Request.InputStream)) CorpsRecu = lecteur.ReadToEnd();
                 byte[] octets = Encoding.UTF8.GetBytes(reponse);
                 contexte.Response.StatusCode = statut;
@@ -106,5 +110,51 @@ public class SoapRequestTests
             "</soap:Fault></soap:Body></soap:Envelope>");
         var e = Assert.ThrowsAny<MIRORELException>(() => Requete(serveur.Url, new Recepteur()).Post());
         Assert.Contains("List does not exist.", e.Message);
+    }
+
+    // Keeps the items that an operation pushes.
+    private sealed class Sortie : ICompilable
+    {
+        public readonly List<Item> Lignes = new();
+
+        public void fz(ExecutionContext2 contexte, Item ligne) { Lignes.Add(Item.Duplicate(ligne, true)); }
+    }
+
+    private static (ScriptContext, Sortie) ContexteSharePoint(string url, string liste)
+    {
+        var entree = new Item("_input");
+        entree.SetAttribute("url", url);
+        entree.SetAttribute("user", "ana");
+        entree.SetAttribute("password", "s3cret");
+        entree.SetAttribute("authscheme", "basic");
+        entree.SetAttribute("usehttpkeepalive", "false");
+        if (liste != null) entree.SetAttribute("list", liste);
+        var sortie = new Sortie();
+        return (new ScriptContext(new ExecutionContext2(sortie, entree)), sortie);
+    }
+
+    [Fact]
+    public void DeleteList_appelle_le_service_Lists_du_site_et_rend_le_succes()
+    {
+        using var serveur = new Serveur(200,
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+            "<DeleteListResponse xmlns=\"http://schemas.microsoft.com/sharepoint/soap/\" /></soap:Body></soap:Envelope>");
+        var (contexte, sortie) = ContexteSharePoint(serveur.Url + "sites/ventes", "Clients");
+        new DeleteList().Exec(contexte);
+        serveur.Dispose();
+
+        Assert.Equal("/sites/ventes/_vti_bin/Lists.asmx", serveur.CheminRecu);
+        Assert.Equal("http://schemas.microsoft.com/sharepoint/soap/DeleteList", serveur.ActionRecue);
+        Assert.Contains("<listName>Clients</listName>", serveur.CorpsRecu);
+        Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("ana:s3cret")), serveur.AutorisationRecue);
+        Assert.Equal("true", Assert.Single(sortie.Lignes).GetValue("Success"));
+    }
+
+    [Fact]
+    public void Une_operation_SharePoint_refuse_une_entree_requise_absente()
+    {
+        var (contexte, _) = ContexteSharePoint("http://127.0.0.1:9/", null);
+        var e = Assert.Throws<MIRORELException>(() => new DeleteList().Exec(contexte));
+        Assert.Contains("list", e.Message);
     }
 }

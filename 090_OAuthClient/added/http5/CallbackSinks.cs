@@ -1,62 +1,6 @@
 namespace OAuthClient
 {
 	/// <summary>
-	/// The listener interfaces that CallbackSinkBase (src/REST_mpJ4.cs) implements and no part holds, written from their
-	/// callers: each protocol client calls its listener by the event's short name (Ub a log line: level, message, type;
-	/// dK the start of a body), as IOutputStream does for the HTTP engine. A member no caller names is not written.
-	/// </summary>
-	internal interface IDetailSink
-	{
-		void Ub(int level, string message, string details);
-
-		void dK(int direction);
-	}
-
-	/// <summary>The log listener of the Azure file client (AzureFileClient.OnLog).</summary>
-	internal interface INoticeSink
-	{
-		void Ub(int level, string message, string section);
-	}
-
-	/// <summary>The log listener of the S3 client (S3Connection.Log3).</summary>
-	internal interface IHttpCallbacks
-	{
-		void Ub(int level, string message, string details);
-	}
-
-	/// <summary>
-	/// The SharePoint SOAP client's listener (SharePointClient.NotifyListItem/NotifyVersion): a document of a listing
-	/// (name, reference, created, modified, author, checked out by, version, folder) and a version of a document
-	/// (comments, created by, created, size, URL, version).
-	/// </summary>
-	internal interface IBinarySink
-	{
-		void OnListItem(string fileName, string fileRef, string created, string modified, string author, string checkedOutBy, string version, bool isFolder);
-
-		void OnVersion(string comments, string createdBy, string created, long size, string url, string version);
-	}
-
-	/// <summary>What the S3 client is given as its log listener (ConnectionBase.N): no member is called through it.</summary>
-	internal interface IDriverLogSink
-	{
-	}
-
-	/// <summary>No caller names a member of it.</summary>
-	internal interface IStreamSink
-	{
-	}
-
-	/// <summary>No caller names a member of it.</summary>
-	internal interface IFileSink
-	{
-	}
-
-	/// <summary>The listener of the data encoder (DataEncoder2, held by no part): no member is called through it.</summary>
-	internal interface IEncoderListener
-	{
-	}
-
-	/// <summary>
 	/// CallbackSinkBase under its callers' names, one line each. The HTTP engine's events (IOutputStream) go to the
 	/// members that HttpResponseHandler overrides for them, as its comments name them: a body's data (wv) to ScheduleChunk,
 	/// the start of a body (dK) to ScheduleRetry, its end (dL) to ScheduleCancel, the status line (UJ) to OnTextIndexText,

@@ -8,22 +8,114 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// The set-up and error steps that the SharePoint SOAP operations run around their client (held by no part, written
-	/// from its callers; the operations name each step twice, short and readable: UpdateListItems.cs and its twin
-	/// UpdateListItems2.cs call j as setLibProperties). j gives the client the script's context and the HTTP settings read
-	/// from the context's input item, as SharePointSoapSession's constructor does for its own client; a raises an error
-	/// of the request into the script. Only the steps that built code calls are written.
+	/// from its callers). The operations name each step twice, short and readable (UpdateListItems.cs and its twin
+	/// UpdateListItems2.cs, DownloadDocumentOperation.cs): j setLibProperties/ConfigureClient gives the client the script's
+	/// context and the HTTP settings read from the context's input item, as SharePointSoapSession's constructor does for
+	/// its own client, and a SharePoint client the site URL, user and password of those settings, as SharePointSoapStorage
+	/// gives its client the connection's (SetServerUrl, SetUsername, SetMethodName: the client's calls put its own user and
+	/// password back on the request before each call, and post to the site URL followed by the service's path; the
+	/// authentication scheme stays the settings'); Y checkRequiredInputParameter/RequireInput (N in AddUserToGroupOperation, whose twin AddUserToGroup
+	/// says Y) refuses an operation whose input is missing; V GetInputOrDefault an input or its default; a
+	/// processWebServiceError/HandleError releases the client of a failed call (k is not reached then); o
+	/// RaiseError/returnAffectedRows raises a SOAP error into the script with its code (UpdateListItems2 skips it for the
+	/// per-item error 909 of a batch that goes on after errors); k releaseWebServiceObj/ReportResult releases the client
+	/// once the call is done; the two-argument a raises an error of the request itself (SoapRequest.RunRequest).
 	/// </summary>
-	internal static class RequestDispatcher
+	internal static partial class RequestDispatcher
 	{
 		public static void j(MIRORELContext context, SoapRequest client)
 		{
 			client.SetContext(context);
-			client.SetHttpSettings(client.CreateHttpSettings());
+			HttpRequestSettings settings = client.CreateHttpSettings();
+			client.SetHttpSettings(settings);
+			SharePointOnlineClient sharePoint = client as SharePointOnlineClient;
+			if (sharePoint != null)
+			{
+				if (!StringUtil2.Tk(settings.GetUrl()))
+				{
+					sharePoint.SetServerUrl(settings.GetUrl());
+				}
+				sharePoint.SetUsername(settings.GetUser());
+				sharePoint.SetMethodName(settings.GetPassword());
+			}
 		}
+
+		public static void setLibProperties(MIRORELContext context, SoapRequest client) { j(context, client); }
+
+		public static void ConfigureClient(MIRORELContext context, SoapRequest client) { j(context, client); }
+
+		public static void Y(string name, MIRORELContext context)
+		{
+			if (StringUtil2.Tk(context.GetInput(name)))
+			{
+				throw new MIRORELException("SharePointException", "The input " + name + " is required.");
+			}
+		}
+
+		public static void N(string name, MIRORELContext context) { Y(name, context); }
+
+		public static void checkRequiredInputParameter(string name, MIRORELContext context) { Y(name, context); }
+
+		public static void RequireInput(string name, MIRORELContext context) { Y(name, context); }
+
+		public static string V(string name, MIRORELContext context, string defaultValue)
+		{
+			string value = context.GetInput(name);
+			return StringUtil2.Tk(value) ? defaultValue : value;
+		}
+
+		public static string GetInputOrDefault(string name, MIRORELContext context, string defaultValue) { return V(name, context, defaultValue); }
+
+		public static void a(MIRORELContext context, SoapRequest client, Exception error)
+		{
+			client.Dispose();
+		}
+
+		public static void processWebServiceError(MIRORELContext context, SoapRequest client, Exception error) { a(context, client, error); }
+
+		public static void HandleError(MIRORELContext context, SoapRequest client, Exception error) { a(context, client, error); }
+
+		public static void o(MIRORELContext context, Exception error)
+		{
+			if (error is MIRORELException)
+			{
+				throw (MIRORELException)error;
+			}
+			string code = error is SoapException ? ((SoapException)error).GetErrorCode().ToString() : "500";
+			throw new MIRORELException(code, error.Message);
+		}
+
+		public static void returnAffectedRows(MIRORELContext context, Exception error) { o(context, error); }
+
+		public static void RaiseError(MIRORELContext context, Exception error) { o(context, error); }
+
+		public static void k(MIRORELContext context, SoapRequest client)
+		{
+			client.Dispose();
+		}
+
+		public static void releaseWebServiceObj(MIRORELContext context, SoapRequest client) { k(context, client); }
+
+		public static void ReportResult(MIRORELContext context, SoapRequest client) { k(context, client); }
 
 		public static void a(MIRORELContext context, MIRORELException error)
 		{
 			throw error;
+		}
+	}
+
+	/// <summary>
+	/// An error of an operation with its SQL state (GetRoleName, GetAttachments, GetViews: "07007" when an input that
+	/// the operation needs is missing), after 089's QueryException (state, message, details): raised into the script
+	/// as a MIRORELException with the message as its code and the details as its text.
+	/// </summary>
+	internal class uf : MIRORELException
+	{
+		private readonly string sqlState;
+
+		public uf(string sqlState, string message, string details) : base(message, details)
+		{
+			this.sqlState = sqlState;
 		}
 	}
 
@@ -145,6 +237,19 @@ namespace OAuthClient
 	/// <summary>The text helpers of the SOAP chain.</summary>
 	public static partial class StringUtil2
 	{
+		/// <summary>
+		/// Readies the platform's HTTP client for a context (called when V() holds, before the client is told
+		/// UsePlatformHTTPClient=true; its readable names in the twins are useWebRequest and InitializePlatform): the engine of
+		/// this build (HttpExchange) always runs over .NET's HttpClient, so there is nothing more to set up.
+		/// </summary>
+		internal static void Eh(MIRORELContext context, object settings)
+		{
+		}
+
+		internal static void useWebRequest(MIRORELContext context, object settings) { Eh(context, settings); }
+
+		internal static void InitializePlatform(MIRORELContext context, object settings) { Eh(context, settings); }
+
 		/// <summary>The file name of a path or URL (after its last '/' or '\'), as SoapRequest names a download after its remote file.</summary>
 		public static string c(string path)
 		{
