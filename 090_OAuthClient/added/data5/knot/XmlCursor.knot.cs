@@ -173,22 +173,6 @@ namespace OAuthClient
 		}
 	}
 
-	/// <summary>ListViewRequest's reading of a list of names: the tokens between the separators, one after the other.</summary>
-	internal sealed class StringTokenizer
-	{
-		private readonly string[] tokens;
-		private int next;
-
-		public StringTokenizer(string text, string separators)
-		{
-			this.tokens = (text ?? "").Split(separators.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
-		}
-
-		public bool HasMoreTokens() { return this.next < this.tokens.Length; }
-
-		public string NextToken() { return this.tokens[this.next++]; }
-	}
-
 	/// <summary>
 	/// FederatedAuth's sign-in (src/OAuthClient.9.cs): GetHostPart the host of a site's URL (the URL is then rebuilt as
 	/// https plus the host), DecodeValue a cookie's name or value percent-decoded, GetNote the XML of the element selected
