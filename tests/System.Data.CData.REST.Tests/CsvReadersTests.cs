@@ -10,7 +10,8 @@ namespace System.Data.CData.REST.Tests;
 // The response readers of the CSV operations' cluster: the buffering XML reader (XmlStreamFlatten over its path tree)
 // gives one item per repeated element, a child repeated inside it joined on one column, each repeat as its XML (as
 // 088's FlattenedXmlWriter, its twin, joins them); the column type detector (TypeDetector) types a column of dates by its formats, and refuses a text that
-// matches none of them when its parsing is strict.
+// matches none of them when its parsing is strict; the name/value table reader (XmlStreamTable) makes a row of each
+// row element, the value after a name element going to the column of that name.
 public class CsvReadersTests
 {
     private sealed class Recueil : MIRORELCallback
@@ -59,5 +60,23 @@ public class CsvReadersTests
     {
         Assert.Throws<FormatException>(() => DateParser.Y("2024-01-05", new[] { "dd/MM/yyyy" }, false, true, true, Globalization.CultureInfo.InvariantCulture, true, true, true));
         Assert.Equal(2024, DateParser.Y("2024-01-05", new[] { "dd/MM/yyyy" }, false, true, true, Globalization.CultureInfo.InvariantCulture, true, true, false).k());
+    }
+
+    [Fact]
+    public void La_table_xml_met_chaque_valeur_dans_la_colonne_de_son_nom()
+    {
+        Recueil recueil = new Recueil();
+        XmlStreamTable lecteur = new XmlStreamTable((ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8));
+        lecteur.SetRowPath("/lignes/ligne");
+        lecteur.SetColumnNamePath("/lignes/ligne/champ/nom");
+        lecteur.SetColumnValuePath("/lignes/ligne/champ/valeur");
+        lecteur.Open();
+
+        lecteur.ParseXml("<lignes><ligne><champ><nom>ville</nom><valeur>Lyon</valeur></champ><champ><nom>code</nom><valeur>69</valeur></champ></ligne>"
+            + "<ligne><champ><nom>ville</nom><valeur>Nice</valeur></champ></ligne></lignes>");
+        lecteur.CloseText();
+
+        Assert.Equal(new[] { "Lyon", "Nice" }, recueil.Items.Where(i => i.ContainsKey("ville")).Select(i => i["ville"]));
+        Assert.Equal("69", recueil.Items.First(i => i.ContainsKey("ville"))["code"]);
     }
 }
