@@ -3,7 +3,7 @@ global using Dev = OAuthClient.JsonHandles;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
-using System.Text.Json.Nodes;
+using EvdeFen.Sql;
 
 namespace OAuthClient
 {
@@ -21,9 +21,9 @@ namespace OAuthClient
 	/// </summary>
 	internal partial class FormattedFileParser
 	{
+		private readonly JsonTree tree = new JsonTree();
 		private bool strict;
 		private string input;
-		private JsonNode root;
 		private List<string> selected = new List<string>();
 		private int stringProcessingOptions;
 
@@ -61,18 +61,14 @@ namespace OAuthClient
 
 		public void x()
 		{
-			JsonDocumentOptions options = new JsonDocumentOptions
-			{
-				AllowTrailingCommas = !this.strict,
-				CommentHandling = this.strict ? JsonCommentHandling.Disallow : JsonCommentHandling.Skip
-			};
+			this.tree.Lenient = !this.strict;
 			try
 			{
-				this.root = JsonNode.Parse(this.input ?? "", null, options);
+				this.tree.Read(this.input);
 			}
-			catch (JsonException ex)
+			catch (System.FormatException ex)
 			{
-				throw new TimeParseException(ex);
+				throw new TimeParseException(ex.InnerException);
 			}
 			this.selected = new List<string>();
 			this.FireEvents();
@@ -83,19 +79,14 @@ namespace OAuthClient
 		/// <summary>Selects the document's root.</summary>
 		public void P() { this.selected = new List<string>(); }
 
-		public bool OT(string path)
-		{
-			JsonNode node;
-			return this.Find(this.Resolve(path), out node);
-		}
+		public bool OT(string path) { return this.Node(this.Resolve(path)) != null; }
 
 		public bool HasPath(string path) { return this.OT(path); }
 
 		public void OU(string path)
 		{
 			List<string> steps = this.Resolve(path);
-			JsonNode node;
-			if (!this.Find(steps, out node))
+			if (this.Node(steps) == null)
 			{
 				throw new TimeParseException("The path " + path + " was not found.");
 			}
@@ -117,83 +108,31 @@ namespace OAuthClient
 
 		public int g()
 		{
-			JsonNode node = this.firing ? this.eventNode : this.Current();
-			if (node is JsonObject)
-			{
-				return 0;
-			}
-			if (node is JsonArray)
-			{
-				return 1;
-			}
-			if (node == null)
-			{
-				return 5;
-			}
-			switch (node.GetValueKind())
-			{
-				case JsonValueKind.String:
-					return 2;
-				case JsonValueKind.Number:
-					return 3;
-				case JsonValueKind.True:
-				case JsonValueKind.False:
-					return 4;
-				default:
-					return 5;
-			}
+			JsonTree.Node node = this.tree.Firing ? this.tree.EventNode : this.Node(this.selected);
+			return node == null ? 5 : node.Kind;
 		}
 
 		/// <summary>The number of the selected node's children (items of an array, members of an object).</summary>
 		public int S()
 		{
-			JsonNode node = this.Current();
-			return node is JsonArray ? ((JsonArray)node).Count : node is JsonObject ? ((JsonObject)node).Count : 0;
+			JsonTree.Node node = this.Node(this.selected);
+			return node == null ? 0 : node.Children.Count;
 		}
 
 		/// <summary>The path of the selected node's child at the index (from 0).</summary>
 		public string W(int index)
 		{
-			JsonNode node = this.Current();
-			string step = "[" + (index + 1) + "]";
-			if (node is JsonObject)
-			{
-				int i = 0;
-				foreach (KeyValuePair<string, JsonNode> member in (JsonObject)node)
-				{
-					if (i++ == index)
-					{
-						step = member.Key;
-						break;
-					}
-				}
-			}
-			return this.dC() + "/" + step;
+			JsonTree.Node node = this.Node(this.selected);
+			return this.dC() + "/" + (node != null && node.Kind == 0 && index < node.Children.Count ? node.Children[index].Name : "[" + (index + 1) + "]");
 		}
 
 		public string dp()
 		{
-			JsonNode node = this.Current();
-			if (node == null)
-			{
-				return null;
-			}
-			string json = node.ToJsonString();
-			if (node.GetValueKind() == JsonValueKind.String)
-			{
-				return json.Substring(1, json.Length - 2);
-			}
-			return json;
+			JsonTree.Node node = this.Node(this.selected);
+			return node == null ? null : JsonTree.Value(node, 5);
 		}
 
 		public string GetValue() { return this.dp(); }
-
-		private JsonNode Current()
-		{
-			JsonNode node;
-			this.Find(this.selected, out node);
-			return node;
-		}
 
 		private List<string> Resolve(string path)
 		{
@@ -227,47 +166,8 @@ namespace OAuthClient
 			return steps;
 		}
 
-		private bool Find(List<string> steps, out JsonNode node)
-		{
-			node = this.root;
-			foreach (string step in steps)
-			{
-				if (step.StartsWith("[") && step.EndsWith("]"))
-				{
-					int position;
-					if (!int.TryParse(step.Substring(1, step.Length - 2), out position) || position < 1)
-					{
-						return false;
-					}
-					if (node is JsonArray && position <= ((JsonArray)node).Count)
-					{
-						node = ((JsonArray)node)[position - 1];
-						continue;
-					}
-					if (node is JsonObject && position <= ((JsonObject)node).Count)
-					{
-						int i = 0;
-						foreach (KeyValuePair<string, JsonNode> member in (JsonObject)node)
-						{
-							if (++i == position)
-							{
-								node = member.Value;
-								break;
-							}
-						}
-						continue;
-					}
-					return false;
-				}
-				JsonNode value;
-				if (!(node is JsonObject) || !((JsonObject)node).TryGetPropertyValue(step, out value))
-				{
-					return false;
-				}
-				node = value;
-			}
-			return true;
-		}
+		/// <summary>The node of the steps from the root (a step "[n]" is the n-th child, from 1, of an array or object).</summary>
+		private JsonTree.Node Node(List<string> steps) { return this.tree.Find(null, "/json/" + string.Join("/", steps)); }
 	}
 
 	public static partial class StringUtil2

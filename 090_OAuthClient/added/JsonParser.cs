@@ -9,7 +9,7 @@
 // the handler (its position and the message); x raises it.
 using System.Collections.Generic;
 using System.Text.Json;
-using System.Text.Json.Nodes;
+using EvdeFen.Sql;
 
 namespace OAuthClient
 {
@@ -46,58 +46,16 @@ namespace OAuthClient
 		}
 	}
 
+	/// <summary>The event mode over EvdeFen.Sql's JsonTree: its stack, its settings and its events, under the stream readers' names.</summary>
 	internal partial class FormattedFileParser
 	{
 		private IJsonHandler2 handler;
-		private bool fireEventsOnBrackets;
-		private bool endBeforeStackUpdate;
-		private bool firing;
-		private JsonNode eventNode;
-		private readonly List<string> openNames = new List<string>();
-		private readonly List<int> itemCounts = new List<int>();
-		private readonly System.Text.StringBuilder pending = new System.Text.StringBuilder();
 
 		/// <summary>
 		/// The name of the element open at a depth while the handler hears the events (0: the outermost; a member's name,
 		/// "{" or "[" for an object or array when brackets fire), "" beyond the open ones.
 		/// </summary>
-		public string NameAt(int depth) { return depth >= 0 && depth < this.openNames.Count ? this.openNames[depth] : ""; }
-
-		private void Start(string name)
-		{
-			this.CountItem();
-			this.openNames.Add(name);
-			this.itemCounts.Add(0);
-			this.handler.StartElement(name);
-		}
-
-		/// <summary>An item starts inside the element open last: counted when that element is an array ("[").</summary>
-		private void CountItem()
-		{
-			if (this.openNames.Count > 0 && this.openNames[this.openNames.Count - 1] == "[")
-			{
-				this.itemCounts[this.itemCounts.Count - 1]++;
-			}
-		}
-
-		/// <summary>The end of an element: told before the element leaves the stack with FireEndElementBeforeStackUpdate, after it otherwise.</summary>
-		private void End(string name)
-		{
-			bool open = this.openNames.Count > 0 && name.Length > 0;
-			if (this.endBeforeStackUpdate || !open)
-			{
-				this.handler.EndElement(name);
-			}
-			if (open)
-			{
-				this.openNames.RemoveAt(this.openNames.Count - 1);
-				this.itemCounts.RemoveAt(this.itemCounts.Count - 1);
-				if (!this.endBeforeStackUpdate)
-				{
-					this.handler.EndElement(name);
-				}
-			}
-		}
+		public string NameAt(int depth) { return this.tree.NameAt(depth); }
 
 		public FormattedFileParser()
 		{
@@ -115,7 +73,7 @@ namespace OAuthClient
 		public void B()
 		{
 			this.input = null;
-			this.root = null;
+			this.tree.Reset();
 			this.selected = new List<string>();
 		}
 
@@ -126,29 +84,24 @@ namespace OAuthClient
 		/// </summary>
 		private string EventSetting(SettingReader setting)
 		{
-			if (setting.a("FireEventsOnBrackets"))
+			bool brackets = setting.a("FireEventsOnBrackets");
+			if (brackets || setting.a("FireEndElementBeforeStackUpdate"))
 			{
 				if (setting.P())
 				{
-					return this.fireEventsOnBrackets ? "True" : "False";
+					return (brackets ? this.tree.Brackets : this.tree.EndBeforePop) ? "True" : "False";
 				}
-				this.fireEventsOnBrackets = setting.l();
-				return "";
-			}
-			if (setting.a("FireEndElementBeforeStackUpdate"))
-			{
-				if (setting.P())
+				if (brackets)
 				{
-					return this.endBeforeStackUpdate ? "True" : "False";
+					this.tree.Brackets = setting.l();
 				}
-				this.endBeforeStackUpdate = setting.l();
+				else
+				{
+					this.tree.EndBeforePop = setting.l();
+				}
 				return "";
 			}
-			if (setting.a("CacheContent") || setting.a("TrackNameStackIndexes") || setting.a("Charset") || setting.a("InputFormat"))
-			{
-				return "";
-			}
-			return null;
+			return setting.a("CacheContent") || setting.a("TrackNameStackIndexes") || setting.a("Charset") || setting.a("InputFormat") ? "" : null;
 		}
 
 		/// <summary>Reads the text and tells the handler of its document; a malformed text is told to the handler, or raised without one.</summary>
@@ -170,34 +123,14 @@ namespace OAuthClient
 			}
 		}
 
-		/// <summary>
-		/// Feeds a part of the text (the stream readers' chunks): the parts are gathered and, once they make a whole
-		/// document, it is read and its events told; the gathering then starts again.
-		/// </summary>
-		public void c(char[] buffer, int offset, int count)
-		{
-			this.pending.Append(buffer, offset, count);
-			string text = this.pending.ToString();
-			try
-			{
-				using (JsonDocument.Parse(text, new JsonDocumentOptions { AllowTrailingCommas = !this.strict, CommentHandling = this.strict ? JsonCommentHandling.Disallow : JsonCommentHandling.Skip }))
-				{
-				}
-			}
-			catch (JsonException)
-			{
-				return;
-			}
-			this.pending.Clear();
-			this.E(text);
-			this.x();
-		}
+		/// <summary>Feeds a part of the text (the stream readers' chunks): each whole document that the parts make is read and its events told.</summary>
+		public void c(char[] buffer, int offset, int count) { this.tree.Feed(new string(buffer, offset, count), whole => { this.E(whole); this.x(); }); }
 
 		/// <summary>The number of elements open while the handler hears the events (H; the current one is at H() - 1).</summary>
-		public int H() { return this.openNames.Count; }
+		public int H() { return this.tree.Depth; }
 
 		/// <summary>The position (from 1) of the current item of the array open at a depth; 0 when the element there is no array or has no item yet.</summary>
-		public int q(int depth) { return depth >= 0 && depth < this.itemCounts.Count ? this.itemCounts[depth] : 0; }
+		public int q(int depth) { return this.NameAt(depth) == "[" ? this.tree.CountAt(depth) : 0; }
 
 		/// <summary>The name of the element open at a depth (NameAt under the stream readers' other name).</summary>
 		public string V(int depth) { return this.NameAt(depth); }
@@ -218,99 +151,19 @@ namespace OAuthClient
 		/// <summary>Whether the document is also kept for paths; it always is (the events are told from it).</summary>
 		public void SetBuildDom(bool build) { }
 
+		/// <summary>
+		/// Tells the handler of the document read: with FireEventsOnBrackets the document as the element json; a string
+		/// value without its quotes, its JSON escapes kept (the stream readers undo them with StringUtil2.LV) or undone with
+		/// StringProcessingOptions bit 2; any other value as its JSON text.
+		/// </summary>
 		private void FireEvents()
 		{
-			if (this.handler == null)
+			if (this.handler != null)
 			{
-				return;
+				this.tree.TextOptions = this.stringProcessingOptions | 1;
+				this.tree.RootName = this.tree.Brackets ? "json" : null;
+				this.tree.Fire(this.handler.StartDocument, this.handler.EndDocument, this.handler.StartElement, this.handler.EndElement, this.handler.Characters);
 			}
-			this.openNames.Clear();
-			this.itemCounts.Clear();
-			this.firing = true;
-			try
-			{
-				this.handler.StartDocument();
-				this.Fire(this.root, this.fireEventsOnBrackets ? "json" : null);
-				this.handler.EndDocument();
-			}
-			finally
-			{
-				this.firing = false;
-				this.eventNode = null;
-			}
-		}
-
-		private void Fire(JsonNode node, string name)
-		{
-			this.eventNode = node;
-			if (name != null)
-			{
-				this.Start(name);
-			}
-			if (node is JsonObject || node is JsonArray)
-			{
-				bool isObject = node is JsonObject;
-				if (this.fireEventsOnBrackets)
-				{
-					this.Start(isObject ? "{" : "[");
-				}
-				if (isObject)
-				{
-					foreach (KeyValuePair<string, JsonNode> member in (JsonObject)node)
-					{
-						this.Fire(member.Value, member.Key);
-					}
-				}
-				else
-				{
-					foreach (JsonNode item in (JsonArray)node)
-					{
-						this.Fire(item, null);
-					}
-				}
-				if (this.fireEventsOnBrackets)
-				{
-					this.eventNode = node;
-					this.End(isObject ? "}" : "]");
-				}
-			}
-			else
-			{
-				if (name == null)
-				{
-					this.CountItem();
-				}
-				this.eventNode = node;
-				this.handler.Characters(this.Token(node));
-				if (name == null)
-				{
-					this.End("");
-				}
-			}
-			if (name != null)
-			{
-				this.eventNode = node;
-				this.End(name);
-			}
-		}
-
-		/// <summary>
-		/// A value's text: a string without its quotes, its JSON escapes kept (as dp gives it; the stream readers undo
-		/// them with StringUtil2.LV) or undone with StringProcessingOptions bit 2 (3: the plain text); null as "null";
-		/// any other value as its JSON token.
-		/// </summary>
-		private string Token(JsonNode node)
-		{
-			if (node == null)
-			{
-				return "null";
-			}
-			string json = node.ToJsonString();
-			if (node.GetValueKind() != JsonValueKind.String)
-			{
-				return json;
-			}
-			return (this.stringProcessingOptions & 2) != 0 ? node.GetValue<string>() : json.Substring(1, json.Length - 2);
 		}
 	}
 
