@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Text.Json;
+using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
@@ -17,24 +17,12 @@ namespace SqlFunctions
 	/// </summary>
 	internal partial class IJsonNavigator : IDisposable
 	{
-		/// <summary>A node of the parsed tree: its name (the member name, "json" for the top value, "" for an array item),
-		/// kind, JSON text, children and XPath.</summary>
-		protected internal sealed class Node
-		{
-			public string Name;
-			public int Type;
-			public string Raw;
-			public string Path;
-			public Node Parent;
-			public readonly List<Node> Children = new List<Node>();
-		}
-
 		protected readonly object handler;
 		private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		private string inputText;
 		private string inputFile;
-		private Node root;
-		protected internal Node current;
+		/// <summary>The document read (EvdeFen.Sql's JsonTree; the top value is the element "json").</summary>
+		protected internal readonly JsonTree tree = new JsonTree { RootName = "json" };
 		private bool buildDom = true;
 
 		public IJsonNavigator()
@@ -78,20 +66,19 @@ namespace SqlFunctions
 		/// <summary>Reads the input into the tree; the top value is the current node. A text that is no JSON is refused.</summary>
 		public void Parse()
 		{
-			string text = this.inputText ?? (this.inputFile != null ? System.IO.File.ReadAllText(this.inputFile) : "");
 			try
 			{
-				using (JsonDocument document = JsonDocument.Parse(text))
-				{
-					this.root = this.buildDom ? Build(document.RootElement, "json", "/json", null) : null;
-					this.FireDocument(document.RootElement);
-				}
+				this.tree.Read(this.inputText ?? (this.inputFile != null ? System.IO.File.ReadAllText(this.inputFile) : ""));
 			}
-			catch (JsonException e)
+			catch (FormatException e)
 			{
-				throw new CngException(e);
+				throw new CngException(e.InnerException);
 			}
-			this.current = this.root;
+			this.FireDocument();
+			if (!this.buildDom)
+			{
+				this.tree.Root = this.tree.Current = null;
+			}
 		}
 
 		public void w() { this.Parse(); }
@@ -102,50 +89,21 @@ namespace SqlFunctions
 			this.buildDom = build;
 		}
 
-		private static Node Build(JsonElement element, string name, string path, Node parent)
-		{
-			Node node = new Node { Name = name, Path = path, Parent = parent, Raw = element.GetRawText(), Type = KindOf(element) };
-			switch (element.ValueKind)
-			{
-				case JsonValueKind.Object:
-					foreach (JsonProperty property in element.EnumerateObject())
-					{
-						node.Children.Add(Build(property.Value, property.Name, path + "/" + property.Name, node));
-					}
-					break;
-				case JsonValueKind.Array:
-					int index = 0;
-					foreach (JsonElement item in element.EnumerateArray())
-					{
-						index++;
-						node.Children.Add(Build(item, "", path + "/[" + index + "]", node));
-					}
-					break;
-			}
-			return node;
-		}
+		/// <summary>A node's text, shaped by StringProcessingOptions (bit 1 a string's quotes off, bit 2 its escapes decoded too).</summary>
+		protected internal string Text(JsonTree.Node node) { return JsonTree.Value(node, this.Options()); }
 
-		protected internal string Text(Node node)
+		private int Options()
 		{
-			if (node.Type != 2)
-			{
-				return node.Raw;
-			}
 			string value;
 			int options;
 			this.settings.TryGetValue("StringProcessingOptions", out value);
 			int.TryParse(value, out options);
-			if ((options & 2) != 0)
-			{
-				return JsonSerializer.Deserialize<string>(node.Raw);
-			}
-			return (options & 1) != 0 ? node.Raw.Substring(1, node.Raw.Length - 2) : node.Raw;
+			return options & 3;
 		}
 
 		public void Dispose()
 		{
-			this.root = null;
-			this.current = null;
+			this.tree.Root = this.tree.Current = null;
 		}
 	}
 
@@ -190,17 +148,7 @@ namespace SqlFunctions
 	/// </summary>
 	internal partial class IJsonNavigator
 	{
-		private sealed class StackEntry
-		{
-			public string Name;
-			public int Children;
-		}
-
-		private readonly List<StackEntry> stack = new List<StackEntry>();
-		private int tokenType = -1;
-		private bool firing;
-
-		public int GetTokenType() { return this.tokenType; }
+		public int GetTokenType() { return this.tree.EventNode == null ? -1 : this.tree.EventNode.Kind; }
 
 		public void e(bool build) { this.SetBuildDom(build); }
 
@@ -210,138 +158,15 @@ namespace SqlFunctions
 			return this.settings.TryGetValue(name, out value) && string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
 		}
 
-		private void FireDocument(JsonElement top)
+		private void FireDocument()
 		{
 			IJsonHandler events = this.handler as IJsonHandler;
-			if (events == null)
+			if (events != null)
 			{
-				return;
-			}
-			this.firing = true;
-			try
-			{
-				this.stack.Clear();
-				events.StartDocument();
-				this.FireElement(events, top, "json", false, this.IsSet("FireEventsOnBrackets"));
-				events.EndDocument();
-			}
-			finally
-			{
-				this.firing = false;
-			}
-		}
-
-		private static int KindOf(JsonElement element)
-		{
-			switch (element.ValueKind)
-			{
-				case JsonValueKind.Object: return 0;
-				case JsonValueKind.Array: return 1;
-				case JsonValueKind.String: return 2;
-				case JsonValueKind.Number: return 3;
-				case JsonValueKind.True:
-				case JsonValueKind.False: return 4;
-				default: return 5;
-			}
-		}
-
-		private void Push(string name)
-		{
-			if (this.stack.Count > 0)
-			{
-				this.stack[this.stack.Count - 1].Children++;
-			}
-			this.stack.Add(new StackEntry { Name = name });
-		}
-
-		private void Pop()
-		{
-			this.stack.RemoveAt(this.stack.Count - 1);
-		}
-
-		private void Start(IJsonHandler events, string name, int kind)
-		{
-			this.Push(name);
-			this.tokenType = kind;
-			events.StartElement(name);
-		}
-
-		private void End(IJsonHandler events, string name, int kind)
-		{
-			this.tokenType = kind;
-			if (this.IsSet("FireEndElementBeforeStackUpdate"))
-			{
-				events.EndElement(name);
-				this.Pop();
-			}
-			else
-			{
-				this.Pop();
-				events.EndElement(name);
-			}
-		}
-
-		private void FireElement(IJsonHandler events, JsonElement element, string name, bool arrayItem, bool brackets)
-		{
-			int kind = KindOf(element);
-			if (arrayItem && kind > 1)
-			{
-				if (this.stack.Count > 0)
-				{
-					this.stack[this.stack.Count - 1].Children++;
-				}
-				this.tokenType = kind;
-				events.Characters(this.Text(new Node { Type = kind, Raw = element.GetRawText() }));
-				this.tokenType = kind;
-				events.EndElement("");
-				return;
-			}
-			if (!arrayItem)
-			{
-				this.Start(events, name, kind);
-			}
-			else if (!brackets && this.stack.Count > 0)
-			{
-				this.stack[this.stack.Count - 1].Children++;
-			}
-			if (kind == 0)
-			{
-				if (brackets)
-				{
-					this.Start(events, "{", 0);
-				}
-				foreach (JsonProperty member in element.EnumerateObject())
-				{
-					this.FireElement(events, member.Value, member.Name, false, brackets);
-				}
-				if (brackets)
-				{
-					this.End(events, "}", 0);
-				}
-			}
-			else if (kind == 1)
-			{
-				if (brackets)
-				{
-					this.Start(events, "[", 1);
-				}
-				foreach (JsonElement item in element.EnumerateArray())
-				{
-					this.FireElement(events, item, "", true, brackets);
-				}
-				if (brackets)
-				{
-					this.End(events, "]", 1);
-				}
-			}
-			else
-			{
-				this.tokenType = kind;
-				events.Characters(this.Text(new Node { Type = kind, Raw = element.GetRawText() }));
-			}
-			if (!arrayItem)
-			{
-				this.End(events, name, kind);
+				this.tree.Brackets = this.IsSet("FireEventsOnBrackets");
+				this.tree.EndBeforePop = this.IsSet("FireEndElementBeforeStackUpdate");
+				this.tree.TextOptions = this.Options();
+				this.tree.Fire(events.StartDocument, events.EndDocument, events.StartElement, events.EndElement, events.Characters);
 			}
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
+using EvdeFen.Sql;
 
 namespace DataAccess
 {
@@ -52,30 +53,15 @@ namespace DataAccess
 		}
 	}
 
+	/// <summary>The JSON parser over EvdeFen.Sql's JsonTree, under its callers' names.</summary>
 	internal partial class JsonDocument
 	{
-		private sealed class Node
-		{
-			public int Kind;
-			public string Name;
-			public string Text;
-			public Node Parent;
-			public readonly List<Node> Children = new List<Node>();
-		}
-
+		private readonly JsonTree tree = new JsonTree { RootName = "json", ItemName = "[", EndBeforePop = true, TextOptions = 6 };
 		private readonly IChangeSink sink;
 		private readonly Dictionary<string, string> options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-		private readonly StringBuilder pending = new StringBuilder();
-		private readonly List<string> names = new List<string>();
-		private readonly List<int> started = new List<int>();
 		private bool buildDom;
 		private bool emptyElement;
 		private string input = "";
-		private Node root;
-		private Node current;
-		private int currentKind = 5;
-		private string text;
-		private int position;
 
 		public JsonDocument()
 		{
@@ -104,11 +90,8 @@ namespace DataAccess
 		public void Reset()
 		{
 			options.Clear();
-			pending.Clear();
-			names.Clear();
-			started.Clear();
+			tree.Reset();
 			input = "";
-			root = current = null;
 		}
 
 		/// <summary>Parses the text given by R or SetLocation.</summary>
@@ -120,184 +103,18 @@ namespace DataAccess
 		public void Scan() { J(); }
 
 		/// <summary>Takes a piece of the text; once the pieces hold a whole value it is parsed.</summary>
-		public void Scan(char[] chars, int offset, int length)
-		{
-			pending.Append(chars, offset, length);
-			if (IsComplete(pending))
-			{
-				string whole = pending.ToString();
-				pending.Clear();
-				Parse(whole);
-			}
-		}
+		public void Scan(char[] chars, int offset, int length) { tree.Feed(new string(chars, offset, length), Parse); }
 
 		public void o(char[] chars, int offset, int length) { Scan(chars, offset, length); }
 
-		private static bool IsComplete(StringBuilder json)
-		{
-			int depth = 0;
-			bool inString = false, started = false;
-			for (int k = 0; k < json.Length; k++)
-			{
-				char c = json[k];
-				if (inString)
-				{
-					if (c == '\\') k++;
-					else if (c == '"') inString = false;
-				}
-				else if (c == '"') { inString = true; started = true; }
-				else if (c == '{' || c == '[') { depth++; started = true; }
-				else if (c == '}' || c == ']') depth--;
-			}
-			return started && depth == 0 && !inString;
-		}
-
 		private void Parse(string json)
 		{
-			text = json;
-			position = 0;
-			names.Clear();
-			started.Clear();
-			SkipSpace();
-			root = ReadValue("json", null);
-			SkipSpace();
-			if (position < text.Length)
-				throw Invalid("unexpected text after the value");
-			current = root;
+			tree.Read(json);
 			if (sink != null)
-			{
-				sink.OnDocumentStart();
-				Fire(root);
-				sink.OnDocumentEnd();
-			}
+				tree.Fire(sink.OnDocumentStart, sink.OnDocumentEnd, sink.OnStartToken, sink.OnEndToken, sink.OnValue);
 		}
 
-		private void Fire(Node node)
-		{
-			if (started.Count > 0)
-				started[started.Count - 1]++;
-			names.Add(node.Name);
-			started.Add(0);
-			currentKind = node.Kind;
-			sink.OnStartToken(node.Name);
-			if (node.Kind >= 2)
-			{
-				currentKind = node.Kind;
-				sink.OnValue(node.Kind == 2 ? Unquote(node.Text) : node.Kind == 5 ? null : node.Text);
-			}
-			foreach (Node child in node.Children)
-				Fire(child);
-			currentKind = node.Kind;
-			sink.OnEndToken(node.Name);
-			names.RemoveAt(names.Count - 1);
-			started.RemoveAt(started.Count - 1);
-		}
-
-		private Exception Invalid(string what)
-		{
-			return new FormatException("Invalid JSON: " + what + " at position " + position + ".");
-		}
-
-		private void SkipSpace()
-		{
-			while (position < text.Length && char.IsWhiteSpace(text[position]))
-				position++;
-		}
-
-		private Node ReadValue(string name, Node parent)
-		{
-			if (position >= text.Length)
-				throw Invalid("unexpected end");
-			Node node = new Node { Name = name, Parent = parent };
-			int start = position;
-			char c = text[position];
-			if (c == '{')
-			{
-				node.Kind = 0;
-				position++;
-				SkipSpace();
-				if (position < text.Length && text[position] == '}')
-					position++;
-				else
-				{
-					while (true)
-					{
-						SkipSpace();
-						if (position >= text.Length || text[position] != '"')
-							throw Invalid("a member name was expected");
-						int nameStart = position;
-						SkipString();
-						string member = Unquote(text.Substring(nameStart, position - nameStart));
-						SkipSpace();
-						if (position >= text.Length || text[position] != ':')
-							throw Invalid("':' was expected");
-						position++;
-						SkipSpace();
-						node.Children.Add(ReadValue(member, node));
-						SkipSpace();
-						if (position < text.Length && text[position] == ',') { position++; continue; }
-						if (position < text.Length && text[position] == '}') { position++; break; }
-						throw Invalid("',' or '}' was expected");
-					}
-				}
-			}
-			else if (c == '[')
-			{
-				node.Kind = 1;
-				position++;
-				SkipSpace();
-				if (position < text.Length && text[position] == ']')
-					position++;
-				else
-				{
-					while (true)
-					{
-						SkipSpace();
-						node.Children.Add(ReadValue("[", node));
-						SkipSpace();
-						if (position < text.Length && text[position] == ',') { position++; continue; }
-						if (position < text.Length && text[position] == ']') { position++; break; }
-						throw Invalid("',' or ']' was expected");
-					}
-				}
-			}
-			else if (c == '"')
-			{
-				node.Kind = 2;
-				SkipString();
-			}
-			else if (c == 't' || c == 'f' || c == 'n')
-			{
-				string word = c == 't' ? "true" : c == 'f' ? "false" : "null";
-				if (string.CompareOrdinal(text, position, word, 0, word.Length) != 0)
-					throw Invalid("unknown word");
-				position += word.Length;
-				node.Kind = c == 'n' ? 5 : 4;
-			}
-			else if (c == '-' || char.IsDigit(c))
-			{
-				position++;
-				while (position < text.Length && ("+-.eE".IndexOf(text[position]) >= 0 || char.IsDigit(text[position])))
-					position++;
-				node.Kind = 3;
-			}
-			else
-				throw Invalid("unexpected character '" + c + "'");
-			node.Text = text.Substring(start, position - start);
-			return node;
-		}
-
-		private void SkipString()
-		{
-			position++;
-			while (position < text.Length && text[position] != '"')
-				position += text[position] == '\\' ? 2 : 1;
-			if (position >= text.Length)
-				throw Invalid("unterminated string");
-			position++;
-		}
-
-		/// <summary>The value of a JSON string (its quotes removed, its escapes decoded).</summary>
+		/// <summary>The value of a JSON string (its quotes removed, its escapes decoded; a malformed \u escape is refused, where the tree's StringUtil2.oh keeps it as text).</summary>
 		internal static string Unquote(string quoted)
 		{
 			StringBuilder value = new StringBuilder();
@@ -324,78 +141,36 @@ namespace DataAccess
 			return value.ToString();
 		}
 
-		// The document side.
+		// The document side: "$" paths, any other read as "/json/..." XPaths.
 
-		private Node Find(string path)
+		private JsonTree.Node Find(string path)
 		{
-			if (root == null)
-				return null;
-			if (path == null || path.Length == 0 || path == "$" || path == "/json" || path == "/json/")
-				return root;
-			Node node = root;
-			bool jsonPath = path.StartsWith("$");
-			string rest = jsonPath ? path.Substring(1) : path.StartsWith("/json") ? path.Substring(5) : path;
-			foreach (string step in rest.Split(jsonPath ? '.' : '/'))
-			{
-				if (step.Length == 0)
-					continue;
-				if (step.StartsWith("[") && step.EndsWith("]"))
-				{
-					int index;
-					if (node.Kind != 1 || !int.TryParse(step.Substring(1, step.Length - 2), out index))
-						return null;
-					if (!jsonPath)
-						index--;
-					if (index < 0 || index >= node.Children.Count)
-						return null;
-					node = node.Children[index];
-				}
-				else
-				{
-					Node next = null;
-					foreach (Node child in node.Children)
-						if (child.Name == step) { next = child; break; }
-					if (next == null)
-						return null;
-					node = next;
-				}
-			}
-			return node;
+			return tree.Find(tree.Root, path == null || path.StartsWith("$") ? path ?? "" : "/" + path);
 		}
 
 		public void J(string path)
 		{
-			Node node = Find(path);
-			if (node == null)
+			if (!T(path))
 				throw new FormatException("The path " + path + " does not exist in the JSON document.");
-			current = node;
 		}
 
 		public bool T(string path)
 		{
-			Node node = Find(path);
+			JsonTree.Node node = Find(path);
 			if (node != null)
-				current = node;
+				tree.Current = node;
 			return node != null;
 		}
 
 		public bool a(string path) { return Find(path) != null; }
 
-		public string E() { return current == null ? null : current.Text; }
-		public string i() { return current == null ? null : current.Name; }
-		public int Y() { return current == null ? 0 : current.Children.Count; }
-		public string x(int index) { return current.Children[index].Name; }
+		public string E() { return tree.Current == null ? null : tree.Current.Text; }
+		public string i() { return tree.Current == null ? null : tree.Current.Name; }
+		public int Y() { return tree.Current == null ? 0 : tree.Current.Children.Count; }
+		public string x(int index) { return tree.Current.Children[index].Name; }
 
 		/// <summary>The path of the current node ("/json/a/[2]", array items from 1).</summary>
-		public string V()
-		{
-			if (current == null)
-				return "/json";
-			string path = "";
-			for (Node node = current; node.Parent != null; node = node.Parent)
-				path = "/" + (node.Name == "[" ? "[" + (node.Parent.Children.IndexOf(node) + 1) + "]" : node.Name) + path;
-			return "/json" + path;
-		}
+		public string V() { return tree.Current == null ? "/json" : tree.Current.Path; }
 
 		/// <summary>Reads the text to parse from a file.</summary>
 		public void i(string file) { R(System.IO.File.ReadAllText(file)); }
@@ -410,18 +185,18 @@ namespace DataAccess
 		public string GetValue() { return E(); }
 		public int GetChildCount() { return Y(); }
 		public string GetChildName(int index) { return x(index); }
-		public string GetChildValue(int index) { return current.Children[index].Text; }
+		public string GetChildValue(int index) { return tree.Current.Children[index].Text; }
 
 		/// <summary>The kind of the current node (document) or of the value being read (stream).</summary>
-		public int U() { return sink != null ? currentKind : current == null ? 5 : current.Kind; }
-		public int GetCurrentEvent() { return currentKind; }
+		public int U() { return sink != null ? GetCurrentEvent() : tree.Current == null ? 5 : tree.Current.Kind; }
+		public int GetCurrentEvent() { return tree.EventNode == null ? 5 : tree.EventNode.Kind; }
 
 		// The stream side.
-		public int GetStackSize() { return names.Count; }
+		public int GetStackSize() { return tree.Depth; }
 		public int x() { return GetStackSize(); }
-		public string GetChildLocation(int level) { return names[level]; }
+		public string GetChildLocation(int level) { return tree.NameAt(level); }
 		public string S(int level) { return GetChildLocation(level); }
-		public int GetSizeOfLastStarted(int level) { return started[level]; }
+		public int GetSizeOfLastStarted(int level) { return tree.CountAt(level); }
 		public int w(int level) { return GetSizeOfLastStarted(level); }
 	}
 }

@@ -195,8 +195,8 @@ namespace EvdeFen.Sql
 		/// <summary>The name of the element open at a depth ("" beyond them).</summary>
 		public string NameAt(int index) { return index >= 0 && index < this.names.Count ? this.names[index] : ""; }
 
-		/// <summary>The number of the children of the element open at a depth that have started (-1 beyond them).</summary>
-		public int CountAt(int index) { return index >= 0 && index < this.counts.Count ? this.counts[index] : -1; }
+		/// <summary>The number of the children of the element open at a depth that have started (0 beyond them).</summary>
+		public int CountAt(int index) { return index >= 0 && index < this.counts.Count ? this.counts[index] : 0; }
 
 		/// <summary>Tells the tree's document: its start, each element's start and end and a value's text (Value with TextOptions), its end.</summary>
 		public void Fire(Action startDocument, Action endDocument, Action<string> startElement, Action<string> endElement, Action<string> characters)

@@ -1,6 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Text.Json;
+using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
@@ -8,21 +6,15 @@ namespace SqlFunctions
 	/// holds the rest): only files out of the build call them (JsonExtractFunction2, in the build, hears the events only).</summary>
 	internal partial class IJsonNavigator
 	{
-		private readonly System.Text.StringBuilder pending = new System.Text.StringBuilder();
-		private int pendingDepth;
-		private bool pendingInString;
-		private bool pendingEscape;
-		private bool pendingStarted;
-
 		/// <summary>Moves to the node of the path; a path that reaches none is refused.</summary>
 		public void G(string path)
 		{
-			Node node = this.Resolve(path);
+			JsonTree.Node node = this.Resolve(path);
 			if (node == null)
 			{
 				throw new CngException("The path " + path + " does not exist in the document.");
 			}
-			this.current = node;
+			this.tree.Current = node;
 		}
 
 		/// <summary>Whether the path reaches a node (the current node stays).</summary>
@@ -31,134 +23,29 @@ namespace SqlFunctions
 			return this.Resolve(path) != null;
 		}
 
-		protected internal Node Resolve(string path)
+		/// <summary>A "$" JSONPath, or an XPath from the top value ("/" in front or not).</summary>
+		protected internal JsonTree.Node Resolve(string path)
 		{
-			if (this.root == null || path == null)
-			{
-				return null;
-			}
-			path = path.Trim();
-			return path.StartsWith("$") ? ResolveJsonPath(this.root, path.Substring(1)) : ResolveXPath(this.root, path);
+			return path == null ? null : this.tree.Find(null, path.Trim().StartsWith("$") ? path : "/" + path);
 		}
 
-		private static Node ResolveXPath(Node root, string path)
-		{
-			Node node = root;
-			bool first = true;
-			foreach (string part in path.Split('/'))
-			{
-				string step = part.Trim();
-				if (step.Length == 0)
-				{
-					continue;
-				}
-				if (first && node == root && step == "json")
-				{
-					first = false;
-					continue;
-				}
-				first = false;
-				node = step == ".." ? node.Parent : Step(node, step, 1);
-				if (node == null)
-				{
-					return null;
-				}
-			}
-			return node;
-		}
-
-		private static Node ResolveJsonPath(Node root, string path)
-		{
-			Node node = root;
-			int position = 0;
-			while (node != null && position < path.Length)
-			{
-				char c = path[position];
-				if (c == '.')
-				{
-					position++;
-					continue;
-				}
-				int end;
-				if (c == '[')
-				{
-					end = path.IndexOf(']', position);
-					if (end < 0)
-					{
-						return null;
-					}
-					string inside = path.Substring(position + 1, end - position - 1).Trim();
-					node = inside.StartsWith("'") || inside.StartsWith("\"") ? Member(node, inside.Trim('\'', '"')) : Step(node, "[" + inside + "]", 0);
-					position = end + 1;
-					continue;
-				}
-				end = position;
-				while (end < path.Length && path[end] != '.' && path[end] != '[')
-				{
-					end++;
-				}
-				node = Member(node, path.Substring(position, end - position));
-				position = end;
-			}
-			return node;
-		}
-
-		/// <summary>One step: "[n]" the n-th child (counted from origin), "name" the first member of that name, "name[n]" the
-		/// n-th child of that name.</summary>
-		private static Node Step(Node node, string step, int origin)
-		{
-			int bracket = step.IndexOf('[');
-			if (bracket < 0)
-			{
-				return Member(node, step);
-			}
-			int index;
-			if (!step.EndsWith("]") || !int.TryParse(step.Substring(bracket + 1, step.Length - bracket - 2), out index))
-			{
-				return null;
-			}
-			index -= origin;
-			if (bracket == 0)
-			{
-				return index >= 0 && index < node.Children.Count ? node.Children[index] : null;
-			}
-			string name = step.Substring(0, bracket);
-			foreach (Node child in node.Children)
-			{
-				if (child.Name == name && index-- == 0)
-				{
-					return child;
-				}
-			}
-			return null;
-		}
-
-		private static Node Member(Node node, string name)
-		{
-			foreach (Node child in node.Children)
-			{
-				if (child.Name == name)
-				{
-					return child;
-				}
-			}
-			return null;
-		}
+		/// <summary>A node's name: a member's, "json" for the top value, "" for an array item.</summary>
+		protected internal static string Name(JsonTree.Node node) { return node.Parent != null && node.Parent.Kind == 1 ? "" : node.Name; }
 
 		/// <summary>The kind of the current node, or while the events are heard, of the token read (GetTokenType).</summary>
-		public int s() { return this.firing || this.current == null ? this.tokenType : this.current.Type; }
+		public int s() { return this.tree.Firing || this.tree.Current == null ? this.GetTokenType() : this.tree.Current.Kind; }
 
-		public string f() { return this.current.Name; }
+		public string f() { return Name(this.tree.Current); }
 
-		public int X() { return this.current.Children.Count; }
+		public int X() { return this.tree.Current.Children.Count; }
 
-		public string O() { return this.Text(this.current); }
+		public string O() { return this.Text(this.tree.Current); }
 
-		public int GetStackSize() { return this.stack.Count; }
+		public int GetStackSize() { return this.tree.Depth; }
 
-		public string GetNameAt(int index) { return index >= 0 && index < this.stack.Count ? this.stack[index].Name : ""; }
+		public string GetNameAt(int index) { return this.tree.NameAt(index); }
 
-		public int GetIndexAt(int index) { return index >= 0 && index < this.stack.Count ? this.stack[index].Children - 1 : -1; }
+		public int GetIndexAt(int index) { return this.tree.CountAt(index) - 1; }
 
 		public int v() { return this.GetStackSize(); }
 
@@ -166,48 +53,10 @@ namespace SqlFunctions
 
 		public int f(int index) { return this.GetIndexAt(index); }
 
-		/// <summary>Reads a piece of the text: each object or array that it completes is read and heard at once; the rest waits
-		/// for the next piece.</summary>
+		/// <summary>Reads a piece of the text: each value that it completes is read and heard at once; the rest waits for the next piece.</summary>
 		public void Parse(char[] buffer, int offset, int length)
 		{
-			for (int i = offset; i < offset + length; i++)
-			{
-				char c = buffer[i];
-				if (!this.pendingStarted)
-				{
-					if (char.IsWhiteSpace(c))
-					{
-						continue;
-					}
-					this.pendingStarted = true;
-				}
-				this.pending.Append(c);
-				if (this.pendingInString)
-				{
-					this.pendingEscape = !this.pendingEscape && c == '\\';
-					if (!this.pendingEscape && c == '"')
-					{
-						this.pendingInString = false;
-					}
-					continue;
-				}
-				if (c == '"')
-				{
-					this.pendingInString = true;
-				}
-				else if (c == '{' || c == '[')
-				{
-					this.pendingDepth++;
-				}
-				else if ((c == '}' || c == ']') && --this.pendingDepth == 0)
-				{
-					string text = this.pending.ToString();
-					this.pending.Clear();
-					this.pendingStarted = false;
-					this.SetInput(text);
-					this.Parse();
-				}
-			}
+			this.tree.Feed(new string(buffer, offset, length), text => { this.SetInput(text); this.Parse(); });
 		}
 
 		public void L(char[] buffer, int offset, int length) { this.Parse(buffer, offset, length); }
@@ -218,15 +67,7 @@ namespace SqlFunctions
 			this.settings.Clear();
 			this.inputText = null;
 			this.inputFile = null;
-			this.root = null;
-			this.current = null;
-			this.stack.Clear();
-			this.pending.Clear();
-			this.pendingDepth = 0;
-			this.pendingInString = false;
-			this.pendingEscape = false;
-			this.pendingStarted = false;
-			this.tokenType = -1;
+			this.tree.Reset();
 		}
 
 		public void k() { this.Reset(); }
@@ -238,10 +79,10 @@ namespace SqlFunctions
 
 		public bool H(string path) { return this.HasPath(path); }
 
-		public string H() { return this.current.Path; }
+		public string H() { return this.tree.Current.Path; }
 
-		public string c(int index) { return this.current.Children[index].Name; }
+		public string c(int index) { return Name(this.tree.Current.Children[index]); }
 
-		public string r(int index) { return this.current.Children[index].Raw; }
+		public string r(int index) { return this.tree.Current.Children[index].Text; }
 	}
 }
