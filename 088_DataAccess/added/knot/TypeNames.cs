@@ -20,74 +20,16 @@ namespace DataAccess
 		public static ForeignKeyInfo[] O = new ForeignKeyInfo[0];
 
 		private static readonly string[] SystemTablesByPrefix = { "sys_catalogs", "sys_schemas", "sys_tables", "sys_tablecolumns", "sys_procedures", "sys_procedureparameters", "sys_keycolumns" };
-		private static readonly string[] KnownSystemTables = { "sys_catalogs", "sys_schemas", "sys_tables", "sys_tablecolumns", "sys_procedures", "sys_procedureparameters", "sys_keycolumns", "sys_primarykeys", "sys_foreignkeys", "sys_connection_props", "sys_connection_properties", "sys_sqlinfo", "sys_querystats", "sys_syncstatus", "sys_options", "sys_identity", "sys_indexes", "sys_schema_files", "sys_connection_hierarchy", "sys_call", "sys_sps", "sys_spparams", "sys_data", "sys_transaction", "sys_connect", "sys_disconnect", "sys_information", "sys_tableTypes", "sys_resultset_close", "sys_extensionColumns" };
 
 		/// <summary>One name per type code ("int" for Int32); an unknown code gives "string".</summary>
-		public static string f(int typeCode)
-		{
-			switch ((DbType)typeCode)
-			{
-				case DbType.String: return "string";
-				case DbType.Byte: return "tinyint";
-				case DbType.Int32: return "int";
-				case DbType.Int64: return "long";
-				case DbType.Int16: return "short";
-				case DbType.Boolean: return "bool";
-				case DbType.Single: return "float";
-				case DbType.Double: return "double";
-				case DbType.Decimal: return "decimal";
-				case DbType.DateTime: return "datetime";
-				case DbType.Date: return "date";
-				case DbType.Time: return "time";
-				case DbType.Binary: return "binary";
-				case DbType.Guid: return "uuid";
-			}
-			return "string";
-		}
+		public static string f(int typeCode) { return SqlTypeTable.CodeToTypeName(typeCode); }
 
 		public static string GetTypeName(int typeCode) { return f(typeCode); }
 
 		public static string GetName(int typeCode) { return f(typeCode); }
 
-		/// <summary>
-		/// The code of a type name: null gives 13 (Object), "DATA_TYPE_NOT_SPECIFIED" -99; an "xs:" prefix is dropped, a
-		/// "System." prefix dropped and the rest lower-cased; the names are compared as written (087's twin); "binary..."
-		/// names are Binary; unknown names String.
-		/// </summary>
-		public static int a(string typeName)
-		{
-			if (typeName == null)
-			{
-				return (int)DbType.Object;
-			}
-			if (typeName.StartsWith("xs:"))
-			{
-				typeName = typeName.Substring(3);
-			}
-			else if (typeName.StartsWith("System."))
-			{
-				typeName = typeName.Substring(7).ToLower();
-			}
-			switch (typeName)
-			{
-				case "string": case "longvarchar": return (int)DbType.String;
-				case "int": case "integer": case "int32": return (int)DbType.Int32;
-				case "long": case "int64": case "bigint": return (int)DbType.Int64;
-				case "short": case "int16": case "smallint": return (int)DbType.Int16;
-				case "tinyint": return (int)DbType.Byte;
-				case "bool": case "boolean": return (int)DbType.Boolean;
-				case "float": case "real": return (int)DbType.Single;
-				case "double": return (int)DbType.Double;
-				case "decimal": case "numeric": return (int)DbType.Decimal;
-				case "datetime": case "timestamp": return (int)DbType.DateTime;
-				case "date": return (int)DbType.Date;
-				case "time": case "timespan": return (int)DbType.Time;
-				case "binary": case "varbinary": case "longvarbinary": return (int)DbType.Binary;
-				case "uuid": return (int)DbType.Guid;
-				case "DATA_TYPE_NOT_SPECIFIED": return -99;
-			}
-			return o(typeName) > 0 ? (int)DbType.Binary : (int)DbType.String;
-		}
+		/// <summary>The code of a type name, names compared as written (087's twin): SqlTypeTable's.</summary>
+		public static int a(string typeName) { return SqlTypeTable.TypeNameToCode(typeName, false); }
 
 		/// <summary>
 		/// A column's metadata from its texts, as 087's SqlMetadataHelpers.CreateColumn builds it at the same calls (the
@@ -125,44 +67,10 @@ namespace DataAccess
 		}
 
 		/// <summary>The binary kind of a "binary..." type name longer than "binary": RAW 2, STREAM 3, any other 1; else 0.</summary>
-		public static int o(string typeName)
-		{
-			if (typeName.Length > 6 && string.CompareOrdinal("binary", 0, typeName, 0, 6) == 0)
-			{
-				if (typeName.Length > 7)
-				{
-					string kind = typeName.Substring(7).ToUpper();
-					if (kind.Equals("RAW"))
-					{
-						return 2;
-					}
-					if (kind.Equals("STREAM"))
-					{
-						return 3;
-					}
-				}
-				return 1;
-			}
-			return 0;
-		}
+		public static int o(string typeName) { return SqlTypeTable.BinaryKind(typeName, false); }
 
 		/// <summary>The table name without its "#Cache", "#Deleted" or "#Temp" suffix.</summary>
-		public static string M(string tableName)
-		{
-			if (SqlUtilities.IsCacheTable(tableName))
-			{
-				return tableName.Substring(0, tableName.Length - "#Cache".Length);
-			}
-			if (SqlUtilities.IsDeletedTable(tableName))
-			{
-				return tableName.Substring(0, tableName.Length - "#Deleted".Length);
-			}
-			if (SqlUtilities.IsTempTable(tableName))
-			{
-				return tableName.Substring(0, tableName.Length - "#Temp".Length);
-			}
-			return tableName;
-		}
+		public static string M(string tableName) { return SqlTypeTable.BaseTableName(tableName); }
 
 		/// <summary>Whether the name is one of the driver's sys_ tables or procedures (the listing ones by prefix).</summary>
 		public static bool k(string tableName)
@@ -204,17 +112,7 @@ namespace DataAccess
 		}
 
 		/// <summary>Whether the name is exactly one of the sys_ tables (case ignored).</summary>
-		public static bool i(string name)
-		{
-			foreach (string table in KnownSystemTables)
-			{
-				if (string.Equals(table, name, System.StringComparison.OrdinalIgnoreCase))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
+		public static bool i(string name) { return SqlTypeTable.IsKnownSystemTable(name); }
 
 		/// <summary>The placeholder table DUAL.</summary>
 		public static bool g(string catalog, string schema, string tableName)

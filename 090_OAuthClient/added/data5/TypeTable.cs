@@ -22,138 +22,28 @@ namespace OAuthClient
 	/// </summary>
 	internal static partial class TimeConstants
 	{
-		/// <summary>The type code of a type name ("xs:" and "System." dropped); String for a name not known, Object (13) for none.</summary>
-		public static int nbU(string typeName)
-		{
-			if (typeName == null)
-			{
-				return 13;
-			}
-			if (typeName.StartsWith("xs:"))
-			{
-				typeName = typeName.Substring(3);
-			}
-			else if (typeName.StartsWith("System."))
-			{
-				typeName = typeName.Substring(7).ToLower();
-			}
-			switch (typeName.ToLower())
-			{
-				case "string":
-				case "longvarchar":
-					return (int)DbType.String;
-				case "int":
-				case "integer":
-				case "int32":
-					return (int)DbType.Int32;
-				case "long":
-				case "int64":
-				case "bigint":
-					return (int)DbType.Int64;
-				case "short":
-				case "int16":
-				case "smallint":
-					return (int)DbType.Int16;
-				case "tinyint":
-					return (int)DbType.Byte;
-				case "bool":
-				case "boolean":
-					return (int)DbType.Boolean;
-				case "float":
-				case "real":
-					return (int)DbType.Single;
-				case "double":
-					return (int)DbType.Double;
-				case "decimal":
-				case "numeric":
-					return (int)DbType.Decimal;
-				case "datetime":
-				case "timestamp":
-					return (int)DbType.DateTime;
-				case "date":
-					return (int)DbType.Date;
-				case "time":
-				case "timespan":
-					return (int)DbType.Time;
-				case "binary":
-				case "varbinary":
-				case "longvarbinary":
-					return (int)DbType.Binary;
-				case "uuid":
-					return (int)DbType.Guid;
-				case "data_type_not_specified":
-					return -99;
-			}
-			return nbL(typeName) > 0 ? (int)DbType.Binary : (int)DbType.String;
-		}
+		/// <summary>The type code of a type name ("xs:" and "System." dropped, names without case); String for a name not known, Object (13) for none.</summary>
+		public static int nbU(string typeName) { return SqlTypeTable.TypeNameToCode(typeName, true); }
 
 		/// <summary>The binary kind of a type name: 0 not binary ("binary" alone too), 2 binary:raw, 3 binary:stream, 1 any other binary:...</summary>
-		public static int nbL(string typeName)
-		{
-			if (typeName.Length > 6 && string.Compare(typeName, 0, "binary", 0, 6, StringComparison.OrdinalIgnoreCase) == 0)
-			{
-				if (typeName.Length > 7)
-				{
-					string kind = typeName.Substring(7).ToUpper();
-					return kind == "RAW" ? 2 : kind == "STREAM" ? 3 : 1;
-				}
-				return 1;
-			}
-			return 0;
-		}
+		public static int nbL(string typeName) { return SqlTypeTable.BinaryKind(typeName, true); }
 
 		/// <summary>The name of a type code ("string" for a code not known).</summary>
-		public static string nbR(int type)
-		{
-			switch (type)
-			{
-				case (int)DbType.Byte: return "tinyint";
-				case (int)DbType.Int32: return "int";
-				case (int)DbType.Int64: return "long";
-				case (int)DbType.Int16: return "short";
-				case (int)DbType.Boolean: return "bool";
-				case (int)DbType.Single: return "float";
-				case (int)DbType.Double: return "double";
-				case (int)DbType.Decimal: return "decimal";
-				case (int)DbType.DateTime: return "datetime";
-				case (int)DbType.Date: return "date";
-				case (int)DbType.Time: return "time";
-				case (int)DbType.Binary: return "binary";
-				case (int)DbType.Guid: return "uuid";
-			}
-			return "string";
-		}
+		public static string nbR(int type) { return SqlTypeTable.CodeToTypeName(type); }
 
 		public static string GetTypeName(int type) { return nbR(type); }
-
-		private static readonly string[] systemTables = { "sys_catalogs", "sys_schemas", "sys_tables", "sys_tablecolumns", "sys_procedures", "sys_procedureparameters", "sys_keycolumns", "sys_primarykeys", "sys_foreignkeys", "sys_connection_props", "sys_connection_properties", "sys_sqlinfo", "sys_querystats", "sys_syncstatus", "sys_options", "sys_identity", "sys_indexes", "sys_schema_files", "sys_connection_hierarchy", "sys_call", "sys_sps", "sys_spparams", "sys_data", "sys_transaction", "sys_connect", "sys_disconnect", "sys_information", "sys_tabletypes", "sys_resultset_close", "sys_extensioncolumns" };
 
 		/// <summary>A system table or script of the driver (sys_tables, sys_tables.rsd, ...).</summary>
 		public static bool IsSystemTable(string name)
 		{
-			if (name == null || !name.StartsWith("sys_", StringComparison.OrdinalIgnoreCase))
-			{
-				return false;
-			}
-			string bare = Path.GetFileNameWithoutExtension(name);
-			return Array.IndexOf(systemTables, bare.ToLower()) >= 0;
+			return name != null && name.StartsWith("sys_", StringComparison.OrdinalIgnoreCase) && SqlTypeTable.IsKnownSystemTable(Path.GetFileNameWithoutExtension(name));
 		}
 
 		/// <summary>True when the name is a system table's or script's of the driver (its own procedures' scripts are looked up among the embedded ones first).</summary>
 		public static bool nbf(string name) { return IsSystemTable(name); }
 
 		/// <summary>The table's name without its #Cache, #Deleted or #Temp suffix.</summary>
-		public static string nbs(string table)
-		{
-			foreach (string suffix in new[] { "#Cache", "#Deleted", "#Temp" })
-			{
-				if (table != null && table.EndsWith(suffix, StringComparison.OrdinalIgnoreCase))
-				{
-					return table.Substring(0, table.Length - suffix.Length);
-				}
-			}
-			return table;
-		}
+		public static string nbs(string table) { return SqlTypeTable.BaseTableName(table); }
 
 		/// <summary>Where a table's data comes from: its own script (Exists: the table's .rsd in the Location folder or among the embedded scripts), else sys_tablecolumns, else sys_data.</summary>
 		public static FileCheckResult r(string location, ResourceProvider scripts, string table)
