@@ -68,7 +68,7 @@ namespace OAuthClient
 			}
 			catch (System.FormatException ex)
 			{
-				throw new TimeParseException(ex.InnerException);
+				throw new TimeParseException(ex);
 			}
 			this.selected = new List<string>();
 			this.FireEvents();

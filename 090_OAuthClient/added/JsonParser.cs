@@ -118,7 +118,7 @@ namespace OAuthClient
 				{
 					throw;
 				}
-				JsonException cause = ex.InnerException as JsonException;
+				JsonException cause = ex.InnerException == null ? null : ex.InnerException.InnerException as JsonException;
 				this.handler.Error(cause == null || cause.BytePositionInLine == null ? 0 : (int)cause.BytePositionInLine.Value, ex.Message);
 			}
 		}
