@@ -22,7 +22,7 @@ namespace SqlFunctions
 		private string inputText;
 		private string inputFile;
 		/// <summary>The document read (EvdeFen.Sql's JsonTree; the top value is the element "json").</summary>
-		protected internal readonly JsonTree tree = new JsonTree { RootName = "json" };
+		protected internal readonly JsonTree tree = new JsonTree { RootName = "json", MembersByPosition = true };
 		private bool buildDom = true;
 
 		public IJsonNavigator()

@@ -17,11 +17,11 @@ namespace OAuthClient
 	/// raises), the selected node's path (dC, M), name (dX), kind (g: 0 object, 1 array, 2 string, 3 number,
 	/// 4 true/false, 5 null), number of children (S), a child's path (W, from 0) and value (dp/GetValue: a string's
 	/// text with its JSON escapes, which callers undo with StringUtil2.LV, null for a JSON null, else the JSON of the
-	/// node). B takes the reader's settings ("StringProcessingOptions=n").
+	/// node as written). B takes the reader's settings ("StringProcessingOptions=n"). The document is EvdeFen.Sql's JsonTree.
 	/// </summary>
 	internal partial class FormattedFileParser
 	{
-		private readonly JsonTree tree = new JsonTree();
+		private readonly JsonTree tree = new JsonTree { MembersByPosition = true };
 		private bool strict;
 		private string input;
 		private List<string> selected = new List<string>();

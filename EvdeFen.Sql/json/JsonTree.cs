@@ -33,8 +33,9 @@ namespace EvdeFen.Sql
 		public Node Root;
 		public Node Current;
 		public bool Lenient;
-		/// <summary>Paths compare names without case.</summary>
+		/// <summary>Paths compare names without case; "[n]" also takes an object's n-th member (else only an array's item).</summary>
 		public bool AnyCase;
+		public bool MembersByPosition;
 
 		/// <summary>The events: the top value's element name (null: none), an array item's (null: none, a scalar item ends with ""), the brackets of objects and arrays as elements, an element's end told before it leaves the stack, the form of a value's text (Value).</summary>
 		public string RootName;
@@ -240,9 +241,9 @@ namespace EvdeFen.Sql
 				{
 					this.Element(child, node.Kind == 0 ? child.Name : this.ItemName);
 				}
-				this.EventNode = node;
 				if (this.Brackets)
 				{
+					this.EventNode = node;
 					this.Close(node.Kind == 0 ? "}" : "]");
 				}
 			}
@@ -258,9 +259,9 @@ namespace EvdeFen.Sql
 					this.end("");
 				}
 			}
-			this.EventNode = node;
 			if (name != null)
 			{
+				this.EventNode = node;
 				this.Close(name);
 			}
 		}
@@ -356,7 +357,7 @@ namespace EvdeFen.Sql
 			}
 			if (bracket == 0)
 			{
-				return Child(node.Children, xpath ? index - 1 : index);
+				return this.Item(node, xpath ? index - 1 : index);
 			}
 			string name = step.Substring(0, bracket);
 			if (xpath || this.Named(node, name, 1) != null)
@@ -364,7 +365,12 @@ namespace EvdeFen.Sql
 				return this.Named(node, name, index - 1);
 			}
 			node = this.Named(node, name, 0);
-			return node == null ? null : Child(node.Children, index);
+			return node == null ? null : this.Item(node, index);
+		}
+
+		private Node Item(Node node, int index)
+		{
+			return node.Kind == 1 || this.MembersByPosition ? Child(node.Children, index) : null;
 		}
 
 		/// <summary>The n-th member (from 0) of a name.</summary>
