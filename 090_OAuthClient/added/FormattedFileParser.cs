@@ -17,7 +17,7 @@ namespace OAuthClient
 	/// raises), the selected node's path (dC, M), name (dX), kind (g: 0 object, 1 array, 2 string, 3 number,
 	/// 4 true/false, 5 null), number of children (S), a child's path (W, from 0) and value (dp/GetValue: a string's
 	/// text with its JSON escapes, which callers undo with StringUtil2.LV, null for a JSON null, else the JSON of the
-	/// node as written). B takes the reader's settings ("StringProcessingOptions=n"). The document is EvdeFen.Sql's JsonTree.
+	/// node, written anew without blanks). B takes the reader's settings ("StringProcessingOptions=n"). The document is EvdeFen.Sql's JsonTree.
 	/// </summary>
 	internal partial class FormattedFileParser
 	{
@@ -129,7 +129,8 @@ namespace OAuthClient
 		public string dp()
 		{
 			JsonTree.Node node = this.Node(this.selected);
-			return node == null ? null : JsonTree.Value(node, 5);
+			string json = node == null || node.Kind == 5 ? null : System.Text.Json.Nodes.JsonNode.Parse(node.Text).ToJsonString();
+			return json != null && node.Kind == 2 ? json.Substring(1, json.Length - 2) : json;
 		}
 
 		public string GetValue() { return this.dp(); }

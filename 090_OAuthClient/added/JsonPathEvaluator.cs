@@ -7,7 +7,8 @@ namespace OAuthClient
 	/// <summary>
 	/// Reads a JSON document by paths of the form /json/a/b/[2]/c, as the JSON_* formatters build them:
 	/// "json" names the document, each name a member of an object, [n] an item of an array (from 0 or,
-	/// by default, from 1, as in XPath). Empty steps are skipped. The document is EvdeFen.Sql's JsonTree.
+	/// by default, from 1, as in XPath). Empty steps are skipped; a JSON null is found as nothing. The document is
+	/// EvdeFen.Sql's JsonTree.
 	/// </summary>
 	internal class JsonPathEvaluator
 	{
@@ -39,6 +40,7 @@ namespace OAuthClient
 			lock (this.syncRoot)
 			{
 				JsonTree.Node node = this.document.Find(null, "/" + (this.zeroBased ? Regex.Replace(path, @"\[(\d+)\]", m => "[" + (int.Parse(m.Groups[1].Value) + 1) + "]") : path));
+				node = node == null || node.Kind == 5 ? null : node;
 				if (node == null && !this.missingAsNull)
 				{
 					throw new TimeParseException("The path " + path + " was not found.");
@@ -61,7 +63,7 @@ namespace OAuthClient
 		/// <summary>The number of items: those of an array, else one.</summary>
 		public int t() { return this.node.Kind == 1 ? this.node.Children.Count : 1; }
 
-		/// <summary>The text of the node: a string or number as it stands, null for a JSON null, else its JSON.</summary>
-		public string B() { return JsonTree.Value(this.node, 7); }
+		/// <summary>The text of the node: a string or number as it stands, else its JSON written without blanks.</summary>
+		public string B() { return this.node.Kind <= 1 ? System.Text.Json.Nodes.JsonNode.Parse(this.node.Text).ToJsonString() : JsonTree.Value(this.node, 3); }
 	}
 }
