@@ -8,7 +8,8 @@ namespace SqlFunctions
 	/// The JSON reader of the driver's scripts, functions and token stores, its document part: the input (SetInput/i a text,
 	/// u a file), its settings (Config/m "Name=Value"), the parse (Parse/w) into a tree, and the navigation by path (G):
 	/// an XPath ("/" or "/json" the top value, "/json/name" a member, "/[n]" the n-th child counted from 1, ".." the parent)
-	/// or a JSONPath ("$" the top value, ".name" a member, ".[i]" or "[i]" the i-th child counted from 0). The node reached
+	/// or a JSONPath ("$" the top value, ".name" a member, ".[i]" or "[i]" the i-th child counted from 0); a path that starts
+	/// with neither is an XPath from the current node. The node reached
 	/// gives its kind (s: 0 object, 1 array, 2 string, 3 number, 4 boolean, 5 null, as the callers test them), name (f),
 	/// number of children (X) and value (O: the JSON text; a string's quotes are taken off with StringProcessingOptions
 	/// bit 1 and its escapes decoded with bit 2). A handler given to the constructor (IJsonHandler) hears the text as it
@@ -109,7 +110,7 @@ namespace SqlFunctions
 
 	/// <summary>
 	/// The JSON reader as the functions, token stores and tests use it: G(text) reads a text (the path setter of
-	/// IJsonNavigator, which the callers reach through a cast, is hidden), d(path) and H(path) whether a path reaches a node,
+	/// IJsonNavigator, which the callers reach through a cast, is hidden), d(path) and H(path) whether a path reaches a node (d also moves to it),
 	/// H() the current node's XPath, c(i) and r(i) the name and JSON text of its i-th child (from 0), e(build) SetBuildDom
 	/// (the navigation, the name stack getters, the piecewise Parse and Reset are in added/knot/JsonNavigator.tree.cs: only the
 	/// knot calls them).

@@ -46,7 +46,7 @@ namespace DataAccess
 	}
 
 	/// <summary>The JSON parser as the JSON readers derive from it (JsonReader) or make it for a file (UserViewReader).</summary>
-	internal class TextFilterBase : JsonDocument
+	internal partial class TextFilterBase : JsonDocument
 	{
 		public TextFilterBase(TextFilterSettings settings) : base(settings)
 		{

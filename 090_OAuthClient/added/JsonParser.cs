@@ -34,7 +34,7 @@ namespace OAuthClient
 		void Error(int position, string message);
 	}
 
-	internal class JsonParser : FormattedFileParser
+	internal partial class JsonParser : FormattedFileParser
 	{
 		public JsonParser()
 		{

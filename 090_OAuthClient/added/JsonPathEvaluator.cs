@@ -10,7 +10,7 @@ namespace OAuthClient
 	/// by default, from 1, as in XPath). Empty steps are skipped; a JSON null is found as nothing. The document is
 	/// EvdeFen.Sql's JsonTree.
 	/// </summary>
-	internal class JsonPathEvaluator
+	internal partial class JsonPathEvaluator
 	{
 		private readonly TextReader source;
 		private readonly object syncRoot;
@@ -51,7 +51,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>A node that JsonPathEvaluator found.</summary>
-	internal class JsonPathResult
+	internal partial class JsonPathResult
 	{
 		private readonly JsonTree.Node node;
 

@@ -302,8 +302,8 @@ namespace EvdeFen.Sql
 		/// The node of a path, or null. "$" starts at the root and reads JSONPath steps after it, parted by "." ("name" or
 		/// "['name']" a member, "[i]" the item i from 0, "name[i]" the item i of the member, or, of a name that stands more
 		/// than once, its i-th from 1); "/" starts at the root and reads XPath steps parted by "/" (a first "json" is the
-		/// root itself, "name", "[n]" the n-th child from 1, "name[n]" the n-th of that name from 1, ".." the parent); any
-		/// other path reads JSONPath steps from the node given.
+		/// root itself, "name", "[n]" the n-th child from 1, "name[n]" the n-th of that name from 1, "." the node, ".." the
+		/// parent); any other path reads from the node given, XPath steps when it holds a "/" or is "..", else JSONPath steps.
 		/// </summary>
 		public Node Find(Node from, string path)
 		{
@@ -312,14 +312,14 @@ namespace EvdeFen.Sql
 				return null;
 			}
 			path = path.Trim();
-			bool xpath = path.StartsWith("/");
-			Node node = xpath || path.StartsWith("$") ? this.Root : from;
+			bool xpath = !path.StartsWith("$") && (path.Contains("/") || path == "..");
+			Node node = path.StartsWith("/") || path.StartsWith("$") ? this.Root : from;
 			string[] steps = xpath ? path.Split('/') : path.TrimStart('$').Replace("][", "].[").Split('.');
-			bool first = xpath;
+			bool first = path.StartsWith("/");
 			foreach (string part in steps)
 			{
 				string step = part.Trim();
-				if (step.Length == 0)
+				if (step.Length == 0 || xpath && step == ".")
 				{
 					continue;
 				}

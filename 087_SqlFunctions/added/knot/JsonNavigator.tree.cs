@@ -23,10 +23,19 @@ namespace SqlFunctions
 			return this.Resolve(path) != null;
 		}
 
-		/// <summary>A "$" JSONPath, or an XPath from the top value ("/" in front or not).</summary>
+		/// <summary>A "$" JSONPath or a "/" XPath from the top value, any other path an XPath from the current node (SqlOrz reads a
+		/// row's fields by name, then goes back by "..").</summary>
 		protected internal JsonTree.Node Resolve(string path)
 		{
-			return path == null ? null : this.tree.Find(null, path.Trim().StartsWith("$") ? path : "/" + path);
+			return path == null ? null : this.tree.Find(this.tree.Current, path.Trim().StartsWith("$") || path.Trim().StartsWith("/") ? path : "./" + path);
+		}
+
+		/// <summary>Moves to the node of the path when it reaches one, and tells whether it does.</summary>
+		public bool d(string path)
+		{
+			JsonTree.Node node = this.Resolve(path);
+			this.tree.Current = node ?? this.tree.Current;
+			return node != null;
 		}
 
 		/// <summary>A node's name: a member's, "json" for the top value, "" for an array item.</summary>
@@ -75,8 +84,6 @@ namespace SqlFunctions
 
 	internal partial class JsonNavigator
 	{
-		public bool d(string path) { return this.HasPath(path); }
-
 		public bool H(string path) { return this.HasPath(path); }
 
 		public string H() { return this.tree.Current.Path; }

@@ -42,7 +42,7 @@ namespace ODataProvider {
         void BeginRow(string name);
     }
 
-    internal class JsonParser {
+    internal partial class JsonParser {
         private readonly JsonTree tree = new JsonTree { AnyCase = true };
         private IFeedFilter filter;
         private bool buildDom;
@@ -62,8 +62,8 @@ namespace ODataProvider {
         public void X(bool dom) { buildDom = dom; }
 
         /// <summary>
-        /// A "Name=Value" setting: FireEventsOnBrackets and StringProcessingOptions are kept; CacheContent is taken as
-        /// it stands (the text read is always dropped once told).
+        /// A "Name=Value" setting: FireEventsOnBrackets, FireEndElementBeforeStackUpdate and StringProcessingOptions are
+        /// kept; CacheContent is taken as it stands (the text read is always dropped once told).
         /// </summary>
         public string N(string setting) {
             int eq = setting.IndexOf('=');
@@ -74,6 +74,8 @@ namespace ODataProvider {
                     return tree.Brackets ? "True" : "False";
                 }
                 tree.Brackets = string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
+            } else if (string.Equals(name, "FireEndElementBeforeStackUpdate", StringComparison.OrdinalIgnoreCase)) {
+                tree.EndBeforePop = string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
             } else if (string.Equals(name, "StringProcessingOptions", StringComparison.OrdinalIgnoreCase)) {
                 if (value == null) {
                     return stringProcessingOptions.ToString(CultureInfo.InvariantCulture);
