@@ -605,7 +605,7 @@ namespace ODataProvider
     /// <summary>
     ///   Parses the JSON documents produced by the wal2json plugin.
     /// </summary>
-    internal class Wal2JsonParser : ChangeLogParser, IParserCallbacks, IFeedFilter
+    internal partial class Wal2JsonParser : ChangeLogParser, IParserCallbacks, IFeedFilter
     {
         private Queue<ChangeRecord> records;
 

@@ -459,16 +459,16 @@ namespace ODataProvider
 			Columns	= new EvdeFen.Sql.ColumnInfo[ColumnOffset + ColumnDefinitions.Length];
 
 			// This column is built directly as a MetaInfo instead of through CreateStringColumn.
-			// When NameSettings.e is set, every catalog, schema, table and column name goes
+			// When Options.UpperCaseIdentifiers is set, every catalog, schema, table and column name goes
 			// through StringUtil.Nx.
 			Columns[NameColumn]		=	new EvdeFen.Sql.MetaInfo(
 			                NameColumn,
-			                NameSettings.e? StringUtil.Nx("CData"): "CData",
-			                NameSettings.e? StringUtil.Nx("OData"): "OData",
-			                NameSettings.e? StringUtil.Nx(TableName): TableName,
-			                NameSettings.e? StringUtil.Nx(TableName): TableName,
-			                NameSettings.e ? StringUtil.Nx("Name") : "Name",
-			                NameSettings.e ? StringUtil.Nx("Name") : "Name",
+			                Options.UpperCaseIdentifiers? StringUtil.Nx("CData"): "CData",
+			                Options.UpperCaseIdentifiers? StringUtil.Nx("OData"): "OData",
+			                Options.UpperCaseIdentifiers? StringUtil.Nx(TableName): TableName,
+			                Options.UpperCaseIdentifiers? StringUtil.Nx(TableName): TableName,
+			                Options.UpperCaseIdentifiers ? StringUtil.Nx("Name") : "Name",
+			                Options.UpperCaseIdentifiers ? StringUtil.Nx("Name") : "Name",
 			                16,
 			                0,
 			                50,
@@ -477,12 +477,12 @@ namespace ODataProvider
 
 			Columns[TypeColumn]		=	new EvdeFen.Sql.MetaInfo(
 			                TypeColumn,
-			                NameSettings.e? StringUtil.Nx("CData"): "CData",
-			                NameSettings.e? StringUtil.Nx("OData"): "OData",
-			                NameSettings.e? StringUtil.Nx(TableName): TableName,
-			                NameSettings.e? StringUtil.Nx(TableName): TableName,
-			                NameSettings.e? StringUtil.Nx("Type"): "Type",
-			                NameSettings.e? StringUtil.Nx("Type"): "Type",
+			                Options.UpperCaseIdentifiers? StringUtil.Nx("CData"): "CData",
+			                Options.UpperCaseIdentifiers? StringUtil.Nx("OData"): "OData",
+			                Options.UpperCaseIdentifiers? StringUtil.Nx(TableName): TableName,
+			                Options.UpperCaseIdentifiers? StringUtil.Nx(TableName): TableName,
+			                Options.UpperCaseIdentifiers? StringUtil.Nx("Type"): "Type",
+			                Options.UpperCaseIdentifiers? StringUtil.Nx("Type"): "Type",
 			                16,
 			                0,
 			                50,

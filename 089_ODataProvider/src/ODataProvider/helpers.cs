@@ -964,7 +964,7 @@ namespace ODataProvider {
 	/// Reads a JSON object of views in the form {"name":{"query":"..."}}. Depth 2 closes a view
 	/// name and depth 3 closes its query.
 	/// </summary>
-	internal sealed class ViewReader : ViewFile, IFeedFilter, ICharWriter {
+	internal sealed partial class ViewReader : ViewFile, IFeedFilter, ICharWriter {
 		public ViewReader(string file, EvdeFen.Sql.ILogger logger) : base(file, logger) {
 			base.path = file;
 		}
