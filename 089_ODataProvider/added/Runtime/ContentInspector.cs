@@ -20,6 +20,9 @@ namespace ODataProvider {
 
         public bool Exists() { return file.Exists || Directory.Exists(file.FullName); }
 
+        /// <summary>Whether the file exists, under the name ResponseValidation and the runtime-settings check call it.</summary>
+        public bool f() { return Exists(); }
+
         public bool IsFile() { return file.Exists; }
 
         public long GetLength() { return file.Length; }
