@@ -166,7 +166,8 @@ namespace ODataProvider {
         public static bool ToBool(string s, bool defaultValue) { return Tx(s, defaultValue); }
         public static bool ToBoolean(string s, bool defaultValue) { return Tx(s, defaultValue); }
         public static bool ParseBool(string s, bool defaultValue) { return Tx(s, defaultValue); }
-        public static bool Nb(string s, bool defaultValue) { return Tx(s, defaultValue); }
+        /// <summary>A comma list as its items (trimmed when trim is set): AggregationFormulas, RequestConfig's status codes, ...</summary>
+        public static string[] Nb(string s, bool trim) { return TO(s, trim, ","); }
 
         public static string Nb(bool value) { return value ? "true" : "false"; }
 
