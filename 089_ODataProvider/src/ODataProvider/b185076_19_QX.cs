@@ -7,7 +7,7 @@ namespace ODataProvider
     /// list nested under one of its keys, and optional overrides, with defaults filling any gap.
     /// ToString writes them back in option-list form.
     /// </summary>
-    class ReplicationOptions
+    partial class ReplicationOptions
     {
         public static readonly string CommonMode;
         public static readonly string DeltaSnapshotMode;
