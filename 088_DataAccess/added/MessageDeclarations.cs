@@ -6,9 +6,16 @@ namespace DataAccess
 	{
 	}
 
-	/// <summary>The definition of a keyword or element by its names (set: mirorel:set, api:set, arc:set), that the script
-	/// keywords declare and Segment holds its elements as; the files in the build name no member of it.</summary>
+	/// <summary>The definition of a keyword by its names (set: mirorel:set, api:set, arc:set), that the script keywords
+	/// declare; the files in the build name no member of it.</summary>
 	internal partial class ElementDefinition
+	{
+	}
+
+	/// <summary>An element of an EDI segment definition, that Segment holds its elements as (SchemaBuilder reads it); the
+	/// files in the build name no member of it. The first commit names it ElementDefinition in Segment.cs and
+	/// SchemaBuilder.cs, the name of the script keywords' definition, and was renamed there.</summary>
+	internal partial class EdiElementDefinition
 	{
 	}
 }

@@ -2734,7 +2734,7 @@ namespace DataAccess
 						ObjectList3 parts = mimeParser.GetParts();
 						if (parts.Count > 0)
 						{
-							ParseNode firstPart = (ParseNode)parts[0];
+							MimeBodyPart firstPart = (MimeBodyPart)parts[0];
 							parts.RemoveAt(0);
 							ediData.SetContentType(firstPart.GetContentType());
 							ediFileName = Path.Combine(incomingDirectory, firstPart.GetFileName());
@@ -3073,7 +3073,7 @@ namespace DataAccess
 			int messageKind = 0;
 			for (int i = 0; i < parts.Count; i++)
 			{
-				ParseNode part = (ParseNode)parts[i];
+				MimeBodyPart part = (MimeBodyPart)parts[i];
 				if (part.GetContentType().IndexOf("application/ediint-cert-exchange+xml", StringComparison.Ordinal) >= 0)
 				{
 					messageKind = certExchange.ParseMessage(StringUtil2.BytesToString(part.GetData()));
@@ -3082,7 +3082,7 @@ namespace DataAccess
 			}
 			for (int i = 0; i < parts.Count; i++)
 			{
-				ParseNode certPart = (ParseNode)parts[i];
+				MimeBodyPart certPart = (MimeBodyPart)parts[i];
 				if (!(certPart.GetContentType().IndexOf("application/pkcs7-mime", StringComparison.Ordinal) >= 0) || certPart.GetTypeParams().IndexOf("certs-only", StringComparison.Ordinal) < 0)
 				{
 					continue;
@@ -3812,7 +3812,7 @@ namespace DataAccess
 						continue;
 					}
 					string attachmentPath = reportDirectory + upload.Name + ".uld";
-					File.Move(((ParseNode)mimeParser.GetParts().Get(i - 1)).GetTextContent(), attachmentPath);
+					File.Move(((MimeBodyPart)mimeParser.GetParts().Get(i - 1)).GetTextContent(), attachmentPath);
 				}
 			}
 			if (ShouldReport(instructions.DecryptionReport, succeeded) && !encryptionType.Equals(""))
@@ -3842,7 +3842,7 @@ namespace DataAccess
 					continue;
 				}
 				string expectedName = (string)inSituFile.ExpectedFileNames[k];
-				string receivedName = ((k != 0) ? ((ParseNode)mimeParser.GetParts().Get(k - 1)).GetFileName().Trim('"', ' ') : ediFileName.ToString().Trim('"', ' '));
+				string receivedName = ((k != 0) ? ((MimeBodyPart)mimeParser.GetParts().Get(k - 1)).GetFileName().Trim('"', ' ') : ediFileName.ToString().Trim('"', ' '));
 				bool matches = expectedName.Equals(receivedName);
 				string reportPath = reportDirectory + fileNameReport.Name + (matches ? "_P" : "_N") + ".sts";
 				WriteTextFile(reportPath, matches ? "" : ("Expected " + expectedName + "; received " + receivedName));

@@ -1262,7 +1262,7 @@ namespace DataAccess{
         parts.Clear();
         parts.Add(mainPart);
         for(int i=0; i<attachments.Count; i++){
-          ParseNode attachment=(ParseNode)attachments[i];
+          MimeBodyPart attachment=(MimeBodyPart)attachments[i];
           MimeEntity part=new MimeEntity();
           if(attachment.GetTransferEncoding()!=null){
             part.InitSource(attachment.GetTransferEncoding());

@@ -506,7 +506,7 @@ namespace DataAccess
 				{
 					for (int index = 1; index < currentTest.G.Count; index++)
 					{
-						ParseNode attachment = new ParseNode(EnsureWithinDirectory(PayloadDirectory, PayloadDirectory + (string)currentTest.G[index]));
+						MimeBodyPart attachment = new MimeBodyPart(EnsureWithinDirectory(PayloadDirectory, PayloadDirectory + (string)currentTest.G[index]));
 						sender.GetAttachmentList().Add(attachment);
 					}
 				}

@@ -12,7 +12,7 @@ namespace DataAccess
         protected override internal MimeEntity CreateNewPart()
         {
             // Every new part gets this message as owner, with the flag off.
-            return new ParseNode(false, (MultipartMessage)this);
+            return new MimeBodyPart(false, (MultipartMessage)this);
         }
     }
 }

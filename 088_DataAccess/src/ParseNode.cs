@@ -4,15 +4,15 @@ namespace DataAccess
     /// A MIME entity whose header text is loaded last, after the file name and content type are
     /// set.
     /// </summary>
-    internal sealed class ParseNode : MimeEntity
+    internal sealed class MimeBodyPart : MimeEntity
     {
-        public ParseNode(bool d, MultipartMessage g) : base(d, g) { }
+        public MimeBodyPart(bool d, MultipartMessage g) : base(d, g) { }
 
-        public ParseNode() : this("", "", "") { }
+        public MimeBodyPart() : this("", "", "") { }
 
-        public ParseNode(string d) : this(d, "", "") { }
+        public MimeBodyPart(string d) : this(d, "", "") { }
 
-        public ParseNode(string d, string g, string h)
+        public MimeBodyPart(string d, string g, string h)
         {
             SetFileName(d);
             // An empty content type is not passed on, so the base default stays in place.

@@ -108,7 +108,7 @@ namespace DataAccess
         /// </summary>
         private void AddElements(EdiSegmentDefinition segment, Segment definition)
         {
-            ElementDefinition element;
+            EdiElementDefinition element;
             ElementRuleBase rule = null;
             for (int index = 0; index < definition.ElementCount(); index++)
             {
@@ -126,10 +126,10 @@ namespace DataAccess
         /// Composites nest recursively, and repeated children are expanded the same way as at
         /// segment level.
         /// </summary>
-        private ComplexElementGroup BuildComposite(ElementDefinition definition)
+        private ComplexElementGroup BuildComposite(EdiElementDefinition definition)
         {
             ComplexElementGroup group = new ComplexElementGroup();
-            ElementDefinition child;
+            EdiElementDefinition child;
             for (int index = 0; index < definition.ChildCount(); index++)
             {
                 child = definition.GetChild(index);
@@ -149,7 +149,7 @@ namespace DataAccess
             return group;
         }
 
-        private SimpleDataElement BuildSimple(ElementDefinition definition)
+        private SimpleDataElement BuildSimple(EdiElementDefinition definition)
         {
             SimpleDataElement element = new SimpleDataElement();
             element.SetValue(definition.GetValue());

@@ -41,12 +41,12 @@ namespace DataAccess
             return elements.Count;
         }
 
-        public ElementDefinition GetElement(int index)
+        public EdiElementDefinition GetElement(int index)
         {
-            return (ElementDefinition)elements[index];
+            return (EdiElementDefinition)elements[index];
         }
 
-        public void AddElement(ElementDefinition element)
+        public void AddElement(EdiElementDefinition element)
         {
             elements.Add(element);
         }
