@@ -3,9 +3,9 @@ namespace DataAccess
 	/// <summary>
 	/// An element of a parsed script (MirorelScriptRunner builds the tree through its ScriptParser; the keywords of
 	/// ScriptElement, EnumerateNode, RssFeedProcessor, ElseNode, SetElement and Values.cs read it): its names, its
-	/// attributes (X) and namespace declarations (L), its parent (x()) and children (l()), its text (jvb, D()), the
-	/// parser that read it (jvf), where it stands, and the keyword made of it (jve). 090's twin is ElementNode
-	/// (090_OAuthClient/added/Script), member for member: x() H(), x(child) x, a(child) j, l() E(), w() c(), Y() r(), X jpm, L jpn,
+	/// attributes (X) and namespace declarations, its parent (x()) and children (l()), its text (jvb, D()), the
+	/// parser that read it (jvf), its line (L: the keywords note it as the line being run), and the keyword made of it (jve). 090's twin is ElementNode
+	/// (090_OAuthClient/added/Script), member for member: x() H(), x(child) x, a(child) j, l() E(), w() c(), Y() r(), X jpm, L A,
 	/// jvf jps, jvb n, jve Q. RelationalDataAccess reads the same tree under plain names (GetChild, GetChildCount,
 	/// Element, Attributes). The first commit's src/ParseNode.cs, a MIME part, is MimeBodyPart since this class
 	/// took the name its script callers give it.
@@ -22,13 +22,13 @@ namespace DataAccess
 		/// <summary>The attributes (AttributeEntry).</summary>
 		internal ObjectList X;
 		/// <summary>The namespace declarations of the element.</summary>
-		internal ObjectList L;
+		internal ObjectList Namespaces;
 		internal int IncludeDepth;
 		internal int IncludeCount;
 		/// <summary>The parser that read the element.</summary>
 		internal ScriptParser jvf;
 		/// <summary>The line of the element in the source.</summary>
-		internal int Line;
+		internal int L;
 		/// <summary>The text of the element.</summary>
 		internal TextBuffer jvb = new TextBuffer();
 		/// <summary>The keyword (or other object) made of the element.</summary>
@@ -42,11 +42,11 @@ namespace DataAccess
 			this.prefix = prefix ?? "";
 			this.localName = localName;
 			this.X = attributes ?? new ObjectList();
-			this.L = namespaces ?? new ObjectList();
+			this.Namespaces = namespaces ?? new ObjectList();
 			this.IncludeDepth = includeDepth;
 			this.IncludeCount = includeCount;
 			this.jvf = parser;
-			this.Line = line;
+			this.L = line;
 		}
 
 		/// <summary>The parent element, null for the root.</summary>

@@ -1,0 +1,218 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// StringUtil's helpers under the names that the knot's files call, each from its callers (the readable twins are 087's
+	/// StringUtil2 in EvdeFen.Sql/connect/StringUtil2.knot.cs): the scheme of a location (in: "file", "http"; 087's Qe), a
+	/// location as a full path (ie; 087's QB), a path taken from the application's folder when relative (as(path, isFile);
+	/// 087's QD), a folder made (U), a SQL LIKE pattern as the glob that WildcardMatcher reads (aG, GetValueAsPattern; 087's
+	/// gc), the error or inner error of a type (aG(error, type): the retry causes), URL decoding (ad, Decode) and encoding
+	/// (Encode: the OAuth state), UTF-8 text and bytes (sx: the key and secret of the OAuth decoding), Base64 (Me and the
+	/// Base64* names), hexadecimal (Ms: the LSN and type texts of CDC, MM: HEXTEXT binary data), a comma list split and
+	/// trimmed (YI), a file's last write in Unix milliseconds (M(path): the token store's lock), its deletion (x(path)), its
+	/// text ("" when missing: q, ReadFile), the platform's name (M()), list and array copies (ML, MO, Yo), a regular
+	/// expression replaced (CL, ReplaceAll), a value as text (as(value)), a formatter's name in its documentation (Id(formatter),
+	/// iH), a name matched with a wildcard pattern of '*' and '?' (aj: the metadata filters, the certificate rules, the XML
+	/// wildcard paths), and the readable names.
+	/// </summary>
+	internal static partial class StringUtil
+	{
+		public static string @as(object value) { return AsString(value); }
+
+		public static string @as(string path, bool isFile)
+		{
+			if (string.IsNullOrEmpty(path))
+			{
+				return path;
+			}
+			string full = Path.IsPathRooted(path) ? path : Path.Combine(AppContext.BaseDirectory, path);
+			return isFile ? full : full.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+		}
+
+		/// <summary>The scheme of a location ("file", "http", "https", ...), "" for a plain path.</summary>
+		public static string @in(string location)
+		{
+			if (string.IsNullOrEmpty(location))
+			{
+				return "";
+			}
+			int colon = location.IndexOf("://", StringComparison.Ordinal);
+			if (colon <= 1)
+			{
+				return location.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? "file" : "";
+			}
+			return location.Substring(0, colon).ToLowerInvariant();
+		}
+
+		/// <summary>A location as a full path: environment variables and a leading "~" (the user's folder) expanded; a URL stays.</summary>
+		public static string ie(string location)
+		{
+			if (string.IsNullOrEmpty(location) || location.IndexOf("://", StringComparison.Ordinal) > 1)
+			{
+				return location;
+			}
+			string path = Environment.ExpandEnvironmentVariables(location);
+			if (path.StartsWith("~", StringComparison.Ordinal))
+			{
+				path = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + path.Substring(1);
+			}
+			return Path.GetFullPath(path);
+		}
+
+		public static void U(string folder) { Directory.CreateDirectory(folder); }
+
+		/// <summary>A SQL LIKE pattern as a glob: % any run of characters, _ one character; the glob's own characters escaped.</summary>
+		public static string aG(string like)
+		{
+			if (like == null)
+			{
+				return null;
+			}
+			StringBuilder glob = new StringBuilder(like.Length);
+			foreach (char c in like)
+			{
+				switch (c)
+				{
+				case '%':
+					glob.Append('*');
+					break;
+				case '_':
+					glob.Append('?');
+					break;
+				case '*':
+				case '?':
+				case '[':
+				case '\\':
+					glob.Append('\\').Append(c);
+					break;
+				default:
+					glob.Append(c);
+					break;
+				}
+			}
+			return glob.ToString();
+		}
+
+		public static string GetValueAsPattern(string like) { return aG(like); }
+
+		/// <summary>The error itself or its first inner error of the type; null for none.</summary>
+		public static Exception aG(Exception error, Type type)
+		{
+			for (Exception e = error; e != null; e = e.InnerException)
+			{
+				if (type.IsInstanceOfType(e))
+				{
+					return e;
+				}
+			}
+			return null;
+		}
+
+		public static string ad(string text) { return UrlDecode(text); }
+
+		public static string Decode(string text) { return UrlDecode(text); }
+
+		public static string Encode(string text) { return UrlEncode(text); }
+
+		public static byte[] sx(string text) { return text == null ? null : Encoding.UTF8.GetBytes(text); }
+
+		public static string sx(byte[] bytes) { return bytes == null ? null : Encoding.UTF8.GetString(bytes); }
+
+		public static byte[] Me(string base64) { return StringUtil2.FromBase64(base64); }
+
+		public static byte[] Base64DecodeBytes(string base64) { return StringUtil2.FromBase64(base64); }
+
+		public static string Base64DecodeString(string base64) { return DecodeBase64(base64); }
+
+		public static string Base64EncodeBytes(byte[] bytes) { return EncodeBase64(bytes); }
+
+		public static string Base64EncodeString(string text) { return EncodeBase64(text); }
+
+		public static string BytesToString(byte[] bytes) { return StringUtil2.FromBytes(bytes); }
+
+		public static string Ms(byte[] bytes) { return ToHexString(bytes); }
+
+		/// <summary>The bytes that hexadecimal text (given as its single-byte characters) stands for.</summary>
+		public static byte[] MM(byte[] hexText) { return StringUtil2.FromHex(Encoding.ASCII.GetString(hexText)); }
+
+		/// <summary>The items of a comma list, each trimmed when asked; none for no text.</summary>
+		public static string[] YI(string text, bool trim)
+		{
+			if (string.IsNullOrEmpty(text))
+			{
+				return new string[0];
+			}
+			string[] items = text.Split(',');
+			for (int index = 0; trim && index < items.Length; index++)
+			{
+				items[index] = items[index].Trim();
+			}
+			return items;
+		}
+
+		/// <summary>When the file was last written, in Unix milliseconds; 0 for no file.</summary>
+		public static long M(string path)
+		{
+			return File.Exists(path) ? new DateTimeOffset(File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds() : 0;
+		}
+
+		public static string M() { return GetPlatformName(); }
+
+		public static void x(string path)
+		{
+			if (File.Exists(path))
+			{
+				File.Delete(path);
+			}
+		}
+
+		/// <summary>The text of a file in the character set (UTF-8 when none is named), "" when there is no file.</summary>
+		public static string q(string charset, string path)
+		{
+			if (!File.Exists(path))
+			{
+				return "";
+			}
+			return File.ReadAllText(path, string.IsNullOrEmpty(charset) ? Encoding.UTF8 : Encoding.GetEncoding(charset));
+		}
+
+		public static string ReadFile(string path, string charset) { return q(charset, path); }
+
+		public static string[] ML(System.Collections.Generic.ICollection<string> items)
+		{
+			string[] array = new string[items.Count];
+			items.CopyTo(array, 0);
+			return array;
+		}
+
+		public static ItemList2<string> MO(string[] items)
+		{
+			ItemList2<string> list = new ItemList2<string>();
+			Yo<string>(list, items);
+			return list;
+		}
+
+		public static void Yo<T>(System.Collections.Generic.ICollection<T> list, T[] items)
+		{
+			for (int index = 0; items != null && index < items.Length; index++)
+			{
+				list.Add(items[index]);
+			}
+		}
+
+		public static string Id(object formatter) { return iH(formatter); }
+
+		public static bool aj(string pattern, string name) { return WildcardMatch(pattern, name, true); }
+
+		public static bool IsEqual(string a, string b) { return string.Equals(a, b); }
+
+		public static double ToDouble(string text, double fallback) { return Kq(text, fallback); }
+
+		public static string CL(string text, string pattern, string replacement) { return RegexReplace(text, pattern, replacement); }
+
+		public static string ReplaceAll(string text, string pattern, string replacement) { return RegexReplace(text, pattern, replacement); }
+	}
+}
