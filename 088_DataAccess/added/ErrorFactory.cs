@@ -9,7 +9,7 @@ namespace DataAccess
 	/// {1}, ... are replaced by the arguments; a/Format/FormatMessage and the one-argument Y give the message alone;
 	/// Report writes a warning of a part to the trace listeners.
 	/// </summary>
-	internal static class ErrorFactory
+	internal static partial class ErrorFactory
 	{
 		public static string a(string message, params object[] args)
 		{

@@ -231,7 +231,7 @@ namespace DataAccess
     /// Common base for SQL functions. It stores the name, result type and argument-count range. A
     /// result type of -99 means the type is derived from the arguments in Prepare.
     /// </summary>
-    internal abstract class FunctionBase : IFunction
+    internal abstract partial class FunctionBase : IFunction
     {
         private readonly string functionName;
         private readonly int returnType;
@@ -414,7 +414,7 @@ namespace DataAccess
     ///
     /// Function which returns the last autoinserted value. 
     ///
-    internal sealed class ScopeIdentityFunction : global::FunctionBase
+    internal sealed class ScopeIdentityFunction : FunctionBase
     {
         public ScopeIdentityFunction()
             : base("SCOPE_IDENTITY", (int)SqlValueType.STRING, 0, 0)
@@ -464,7 +464,7 @@ namespace DataAccess
     ///
     /// Function which returns the first obejct which is resolved by the evaluting condition in CASE function
     ///
-    internal sealed class CaseFunction : global::FunctionBase
+    internal sealed class CaseFunction : FunctionBase
     {
         private bool isServerSide;
 
@@ -657,7 +657,7 @@ namespace DataAccess
     ///
     /// Function which returns the object when the first object is not null. Otherwise, it returns the second one.
     ///
-    internal sealed class IsNullFunction : global::FunctionBase
+    internal sealed class IsNullFunction : FunctionBase
     {
         private bool isServerSide;
         public IsNullFunction() : this(false) { }

@@ -16,7 +16,10 @@ namespace DataAccess
 	/// text ("" when missing: q, ReadFile), the platform's name (M()), list and array copies (ML, MO, Yo), a regular
 	/// expression replaced (CL, ReplaceAll), a value as text (as(value)), a formatter's name in its documentation (Id(formatter),
 	/// iH), a name matched with a wildcard pattern of '*' and '?' (aj: the metadata filters, the certificate rules, the XML
-	/// wildcard paths), and the readable names.
+	/// wildcard paths), a wait on a lock's monitor (S(monitor, milliseconds, exitContext): the token stores' lock file retry;
+	/// 087's StringUtil2.Wait), the position of a name among names in any case (Is: the QueryFullMetadata option), the
+	/// PKCE verifier's random pieces (RandomString: ten letters or digits, as the fixed verifier is five times ten
+	/// characters), and the readable names.
 	/// </summary>
 	internal static partial class StringUtil
 	{
@@ -210,6 +213,50 @@ namespace DataAccess
 		public static bool IsEqual(string a, string b) { return string.Equals(a, b); }
 
 		public static double ToDouble(string text, double fallback) { return Kq(text, fallback); }
+
+		/// <summary>Waits on the monitor of the lock (taking it) for the time given, in milliseconds.</summary>
+		public static bool S(object monitor, int milliseconds, bool exitContext)
+		{
+			lock (monitor)
+			{
+				System.Threading.Monitor.Wait(monitor, milliseconds);
+			}
+			return true;
+		}
+
+		public static int Is(string[] names, string name)
+		{
+			for (int index = 0; names != null && index < names.Length; index++)
+			{
+				if (EqualsIgnoreCase(names[index], name))
+				{
+					return index;
+				}
+			}
+			return -1;
+		}
+
+		public static string Join(string separator, string[] values) { return Ya(separator, values); }
+
+		/// <summary>Whether the rest of a from ao equals the rest of b from bo, in any case ("@id" from 1 and "id").</summary>
+		public static bool RegionMatches(string a, int ao, string b, int bo) { return C(a, ao, b, bo); }
+
+		/// <summary>Whether length characters of a from ao equal those of b from bo.</summary>
+		public static bool RegionMatches(string a, int ao, string b, int bo, int length)
+		{
+			return ao >= 0 && bo >= 0 && ao + length <= a.Length && bo + length <= b.Length && string.CompareOrdinal(a, ao, b, bo, length) == 0;
+		}
+
+		public static string RandomString()
+		{
+			const string characters = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+			char[] text = new char[10];
+			for (int index = 0; index < text.Length; index++)
+			{
+				text[index] = characters[System.Security.Cryptography.RandomNumberGenerator.GetInt32(characters.Length)];
+			}
+			return new string(text);
+		}
 
 		public static string CL(string text, string pattern, string replacement) { return RegexReplace(text, pattern, replacement); }
 
