@@ -8,7 +8,7 @@ namespace DataAccess
 	/// <summary>
 	/// Both targets start disabled, and nothing in this class turns them on.
 	/// </summary>
-	internal class TraceLog
+	internal partial class TraceLog
 	{
 		private static ISqlExecutor executor = null;
 		private static bool consoleEnabled = false;
