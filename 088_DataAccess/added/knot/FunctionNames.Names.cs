@@ -19,5 +19,9 @@ namespace DataAccess
 		public static string RowNumber => RowNumberName;
 		public static string Ntile => NTileName;
 		public static string PercentRank => PercentRankName;
+
+		// COUNT under the short name that the pivot rewrite compares a value column's function with (SelectRewriter2's
+		// separate COUNT aggregation tag).
+		public static new string n => CountName;
 	}
 }
