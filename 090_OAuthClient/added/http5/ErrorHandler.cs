@@ -48,10 +48,20 @@ namespace OAuthClient
 			rules = settings.GetRetryRules();
 		}
 
+		private bool allTexts;
 		private int statusCode;
 
 		/// <summary>The status code of the answer: the error code (M) when the answer names none.</summary>
 		public void k(int code) { statusCode = code; }
+
+		/// <summary>
+		/// Whether a message path that selects a JSON object or array gives all its texts (true) or its first one (false,
+		/// the default): the flag of 087's twin ResponseParser (mClearErrSet), which picks StypeMessage or UnStypeMessage.
+		/// </summary>
+		public void Y(bool value) { allTexts = value; }
+
+		/// <summary>Reads a whole answer (r over all its bytes).</summary>
+		public FilterCondition j(byte[] data) { return this.r(data, 0, data.Length); }
 
 		/// <summary>The error code read from the answer, else the status code given by k.</summary>
 		public string M() { return StringUtil2.Tk(errorCode) ? statusCode.ToString() : errorCode; }
@@ -138,11 +148,33 @@ namespace OAuthClient
 				if (reader.OT(path))
 				{
 					reader.OU(path);
-					string value = reader.g() == 0 || reader.g() == 1 ? FirstText(reader) : reader.dp();
+					string value = reader.g() == 0 || reader.g() == 1 ? (allTexts ? AllTexts(reader) : FirstText(reader)) : reader.dp();
 					this.AddMessage(value);
 				}
 			}
 			return this.Result(matched);
+		}
+
+		/// <summary>Every text under the selected object or array (depth first), each followed by a space (087's ResponseParser.StypeMessage).</summary>
+		private static string AllTexts(FormattedFileParser reader)
+		{
+			string parent = reader.dC();
+			StringBuilder texts = new StringBuilder();
+			int count = reader.S();
+			for (int i = 0; i < count; i++)
+			{
+				reader.OU(reader.W(i));
+				if (reader.g() == 0 || reader.g() == 1)
+				{
+					texts.Append(AllTexts(reader));
+				}
+				else if (!StringUtil2.Tk(reader.dp()))
+				{
+					texts.Append(reader.dp()).Append(' ');
+				}
+				reader.OU(parent);
+			}
+			return texts.ToString();
 		}
 
 		/// <summary>The first text under the selected object or array (depth first).</summary>
