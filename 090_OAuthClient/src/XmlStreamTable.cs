@@ -7,7 +7,7 @@ namespace OAuthClient {
   /// Turns name/value pairs into columns: each row element becomes a row, and the value that
   /// follows a name element goes into the column with that name.
   /// </summary>
-  internal class XmlStreamTable : XmlPathBase, ITextWriter, IParserHost {
+  internal partial class XmlStreamTable : XmlPathBase, ITextWriter, IParserHost {
 
     #region Public Constructors
 
