@@ -284,6 +284,9 @@ namespace SqlFunctions
 		public static ByteBuilder c(this ByteBuilder builder, byte[] bytes) { return builder.Append(bytes); }
 
 		public static ByteBuilder u(this ByteBuilder builder, int value) { return builder.Append(new byte[] { (byte)value }); }
+
+		/// <summary>A range of a buffer appended (the profile loader's read loop).</summary>
+		public static ByteBuilder a(this ByteBuilder builder, byte[] bytes, int offset, int length) { return builder.Append(bytes, offset, length); }
 	}
 }
 

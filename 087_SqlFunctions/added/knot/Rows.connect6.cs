@@ -385,3 +385,12 @@ namespace SqlFunctions
 		public void f(EvdeFen.Sql.SqlTable currentTable, string query, ItemList<DataRow2> result, int offset) { this.SetResults(currentTable, query, result, offset); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal partial interface DataRow2
+	{
+		/// <summary>The value of a name at a place, for a name that holds several (GetPropCount of them).</summary>
+		string GetProp(string key, int position) { return this.GetStringAt(key, position); }
+	}
+}
