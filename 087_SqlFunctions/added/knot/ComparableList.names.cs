@@ -31,6 +31,9 @@ namespace SqlFunctions
 		/// <summary>The items sorted by the list's comparison (Sort), as the metadata lists and the hashtable comparer ask.</summary>
 		public void i() { this.Sort(); }
 
+		/// <summary>The items of another list added (AddCollection), as the table list takes the configured tables.</summary>
+		public void b(ComparableList<T> other) { this.AddCollection(other); }
+
 		/// <summary>The list's items, under the name its subclasses (the foreign-key and hashtable comparers) read them by.</summary>
 		protected internal ItemList<T> doy { get { return this.items; } }
 
