@@ -7,7 +7,7 @@ namespace OAuthClient {
   /// Adds generated id columns while streaming rows. Counter slot 0 numbers documents, and each
   /// further slot counts one row path.
   /// </summary>
-  internal class RelationalXmlBuilder : XmlStreamAggregate
+  internal partial class RelationalXmlBuilder : XmlStreamAggregate
   {
     private string baseName;
     private bool includeIds = true;
