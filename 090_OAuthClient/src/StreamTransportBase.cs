@@ -4,7 +4,7 @@ namespace OAuthClient
 	/// The default or raw response parser. Echoes the raw
 	/// response back as-is.
 	/// </summary>
-	class StreamTransportBase : CsvOperationBase2
+	partial class StreamTransportBase : CsvOperationBase2
 	{
 		private readonly StreamTransportBase.EncodingOption encodingOption;
 		private readonly string responseAttr;

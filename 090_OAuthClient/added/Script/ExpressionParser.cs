@@ -917,7 +917,7 @@ namespace OAuthClient
 		private int options;
 	}
 
-	class ExpressionException : Exception
+	partial class ExpressionException : Exception
 	{
 		public ExpressionException(int position, string message) : base(message)
 		{
