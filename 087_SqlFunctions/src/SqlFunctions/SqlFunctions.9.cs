@@ -1313,7 +1313,7 @@ namespace SqlFunctions
 		private int options;
 	}
 
-	class ExpressionException : Exception
+	partial class ExpressionException : Exception
 	{
 		public ExpressionException(int position, string message) : base(message)
 		{
@@ -1387,7 +1387,7 @@ namespace SqlFunctions
 		private int count;
 	}
 
-	class BoundedCache<TKey, TValue>
+	partial class BoundedCache<TKey, TValue>
 	{
 		public BoundedCache() : this(20)
 		{
@@ -1497,7 +1497,7 @@ namespace SqlFunctions
 		}
 	}
 
-	class MethodBinder
+	partial class MethodBinder
 	{
 		public static Type StringType = typeof(string);
 
