@@ -1,6 +1,6 @@
 // The components that SslConfigurator (src/OAuthClient.5.cs) tests a component against, to set its config, its accepted server
 // certificate or its certificate store, and that no part of this build holds (the library's other protocol and
-// crypto components, 92 names: a type test against any of them is false here). GzipArchiveReader and TarArchiveReader
+// crypto components, 91 names: a type test against any of them is false here). GzipArchiveReader and TarArchiveReader
 // stand in src/ArchiveAwareOperation.cs, which is out: their two aliases go when it builds.
 global using DmD = OAuthClient.AbsentComponent;
 global using OptionsAdapter = OAuthClient.AbsentComponent;
@@ -54,7 +54,6 @@ global using DmZ = OAuthClient.AbsentComponent;
 global using DAh = OAuthClient.AbsentComponent;
 global using DAD = OAuthClient.AbsentComponent;
 global using DAX = OAuthClient.AbsentComponent;
-global using RsaSigner = OAuthClient.AbsentComponent;
 global using DAu = OAuthClient.AbsentComponent;
 global using DAm = OAuthClient.AbsentComponent;
 global using DAW = OAuthClient.AbsentComponent;

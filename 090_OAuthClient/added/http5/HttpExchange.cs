@@ -219,7 +219,7 @@ namespace OAuthClient
 			ResetClient();
 		}
 
-		private static X509Certificate2 LoadCertificate(int storeType, string store, string storePassword, string subject)
+		internal static X509Certificate2 LoadCertificate(int storeType, string store, string storePassword, string subject)
 		{
 			if (storeType == 99)
 			{
