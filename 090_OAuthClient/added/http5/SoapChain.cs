@@ -14,8 +14,8 @@ namespace OAuthClient
 	/// its own client, and a SharePoint client the site URL, user and password of those settings, as SharePointSoapStorage
 	/// gives its client the connection's (SetServerUrl, SetUsername, SetMethodName: the client's calls put its own user and
 	/// password back on the request before each call, and post to the site URL followed by the service's path; the
-	/// authentication scheme stays the settings'); Y checkRequiredInputParameter/RequireInput (N in AddUserToGroupOperation, whose twin AddUserToGroup
-	/// says Y) refuses an operation whose input is missing; V GetInputOrDefault an input or its default; a
+	/// authentication scheme stays the settings'; values the client already holds, set by its owner or by an earlier call of
+	/// j, stay); Y checkRequiredInputParameter/RequireInput refuses an operation whose input is missing; V GetInputOrDefault an input or its default; a
 	/// processWebServiceError/HandleError releases the client of a failed call (k is not reached then); o
 	/// RaiseError/returnAffectedRows raises a SOAP error into the script with its code (UpdateListItems2 skips it for the
 	/// per-item error 909 of a batch that goes on after errors); k releaseWebServiceObj/ReportResult releases the client
@@ -31,12 +31,15 @@ namespace OAuthClient
 			SharePointOnlineClient sharePoint = client as SharePointOnlineClient;
 			if (sharePoint != null)
 			{
-				if (!StringUtil2.Tk(settings.GetUrl()))
+				if (sharePoint.ServerUrl.GetLength() == 0 && !StringUtil2.Tk(settings.GetUrl()))
 				{
 					sharePoint.SetServerUrl(settings.GetUrl());
 				}
-				sharePoint.SetUsername(settings.GetUser());
-				sharePoint.SetMethodName(settings.GetPassword());
+				if (sharePoint.Username.GetLength() == 0 && sharePoint.Password.GetLength() == 0)
+				{
+					sharePoint.SetUsername(settings.GetUser());
+					sharePoint.SetMethodName(settings.GetPassword());
+				}
 			}
 		}
 
@@ -51,8 +54,6 @@ namespace OAuthClient
 				throw new MIRORELException("SharePointException", "The input " + name + " is required.");
 			}
 		}
-
-		public static void N(string name, MIRORELContext context) { Y(name, context); }
 
 		public static void checkRequiredInputParameter(string name, MIRORELContext context) { Y(name, context); }
 
