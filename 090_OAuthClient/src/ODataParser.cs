@@ -8,7 +8,7 @@ namespace OAuthClient
 	/// State machine over JSON events that builds ODataEntry objects and passes each finished one
 	/// to the visitor; states are kept on a stack, one per open element.
 	/// </summary>
-	internal class ODataParser
+	internal partial class ODataParser
 	{
 		private XmlNodeReader stateStack;
 		private JsonParser parser;
@@ -281,7 +281,7 @@ namespace OAuthClient
 			errorMessage = "";
 		}
 
-		private sealed class ParserListener: IJsonHandler, IJsonHandler2
+		private sealed partial class ParserListener: IJsonHandler, IJsonHandler2
 		{
 			private ODataParser owner;
 

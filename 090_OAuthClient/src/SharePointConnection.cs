@@ -11,7 +11,7 @@ namespace OAuthClient {
 /// Holds the site settings for one connection and receives response data as the output stream of
 /// its own requests; parsed chunks go to ResultSink.
 /// </summary>
-internal class SharePointConnection : IResponseCallback, IOutputStream {
+internal partial class SharePointConnection : IResponseCallback, IOutputStream {
   protected internal MIRORELContext Context ;
   protected internal ODataParser ResultSink ;
   string siteUrl ;

@@ -120,7 +120,7 @@ public class SoapRequestTests
         public void fz(ExecutionContext2 contexte, Item ligne) { Lignes.Add(Item.Duplicate(ligne, true)); }
     }
 
-    private static (ScriptContext, Sortie) ContexteSharePoint(string url, string liste)
+    private static (ScriptContext, Sortie) ContexteSharePoint(string url, string liste, params (string nom, string valeur)[] autres)
     {
         var entree = new Item("_input");
         entree.SetAttribute("url", url);
@@ -129,6 +129,7 @@ public class SoapRequestTests
         entree.SetAttribute("authscheme", "basic");
         entree.SetAttribute("usehttpkeepalive", "false");
         if (liste != null) entree.SetAttribute("list", liste);
+        foreach (var (nom, valeur) in autres) entree.SetAttribute(nom, valeur);
         var sortie = new Sortie();
         return (new ScriptContext(new ExecutionContext2(sortie, entree)), sortie);
     }

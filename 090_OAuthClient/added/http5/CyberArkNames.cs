@@ -2,14 +2,20 @@ using System;
 
 namespace OAuthClient
 {
-	/// <summary>A cookie read from its Set-Cookie text ("name=value; expires=...; path=..."): its value and its expiry text (null when it names none).</summary>
+	/// <summary>
+	/// A cookie read from its Set-Cookie text ("name=value; expires=...; path=..."): its name, its value and its expiry text
+	/// (null when it names none). SharePointConnection reads a connection's cookie text with Y and puts k (name) and u
+	/// (value) on the request.
+	/// </summary>
 	internal sealed class CookieInfo
 	{
+		private readonly string name;
 		private readonly string value;
 		private readonly string expires;
 
-		private CookieInfo(string value, string expires)
+		private CookieInfo(string name, string value, string expires)
 		{
+			this.name = name;
 			this.value = value;
 			this.expires = expires;
 		}
@@ -23,6 +29,7 @@ namespace OAuthClient
 			}
 			string[] parts = text.Split(';');
 			int eq = parts[0].IndexOf('=');
+			string name = (eq < 0 ? parts[0] : parts[0].Substring(0, eq)).Trim();
 			string value = eq < 0 ? "" : parts[0].Substring(eq + 1).Trim();
 			string expires = null;
 			for (int i = 1; i < parts.Length; i++)
@@ -33,8 +40,14 @@ namespace OAuthClient
 					expires = part.Substring(8).Trim();
 				}
 			}
-			return new CookieInfo(value, expires);
+			return new CookieInfo(name, value, expires);
 		}
+
+		public static CookieInfo Y(string text) { return Parse(text); }
+
+		public string k() { return name; }
+
+		public string u() { return value; }
 
 		public string GetValue() { return value; }
 
