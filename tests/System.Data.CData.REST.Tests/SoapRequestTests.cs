@@ -21,6 +21,7 @@ public class SoapRequestTests
         public string ActionRecue;
         public string CheminRecu;
         public string AutorisationRecue;
+        public string AcceptRecu;
 
         public Serveur(int statut, string reponse)
         {
@@ -37,6 +38,7 @@ public class SoapRequestTests
                 var contexte = ecoute.GetContext();
                 ActionRecue = contexte.Request.Headers["SOAPAction"];
                 CheminRecu = contexte.Request.Url.AbsolutePath;
+                AcceptRecu = contexte.Request.Headers["Accept"];
                 AutorisationRecue = contexte.Request.Headers["Authorization"];
                 using (var lecteur = new IO.StreamReader(contexte.Request.InputStream)) CorpsRecu = lecteur.ReadToEnd();
                 byte[] octets = Encoding.UTF8.GetBytes(reponse);
@@ -157,5 +159,20 @@ public class SoapRequestTests
         var (contexte, _) = ContexteSharePoint("http://127.0.0.1:9/", null);
         var e = Assert.Throws<MIRORELException>(() => new DeleteList().Exec(contexte));
         Assert.Contains("list", e.Message);
+    }
+
+    [Fact]
+    public void GetRoleDefinitions_demande_les_roles_d_un_principal_a_l_API_REST_du_site()
+    {
+        using var serveur = new Serveur(200, "{\"d\":{\"results\":[]}}");
+        var (contexte, _) = ContexteSharePoint(serveur.Url, null, ("SiteURL", serveur.Url + "sites/ventes/"),
+            ("listname", "Clients VIP"), ("principalId", "7"));
+        new GetRoleDefinitions().Exec(contexte);
+        serveur.Dispose();
+
+        Assert.Equal("/sites/ventes/_api/web/lists/getbytitle('Clients%20VIP')/roleassignments/getbyprincipalid(7)/RoleDefinitionBindings",
+            Uri.UnescapeDataString(serveur.CheminRecu).Replace(" ", "%20"));
+        Assert.Equal("application/json; odata=verbose", serveur.AcceptRecu);
+        Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("ana:s3cret")), serveur.AutorisationRecue);
     }
 }
