@@ -23,18 +23,6 @@ namespace DataAccess
 		void OnDocumentEnd();
 	}
 
-	/// <summary>
-	/// A JSON parser, as its callers use it in two ways. As a document (b(true), R the text, J() to parse): J(path)
-	/// moves to a node by "/json/a/b" or "/json/a/[n]" (n from 1) or "$.a.[n]" (n from 0), T(path) does so when
-	/// the node exists, a(path) tells whether it exists; U() is the node's kind (0 object, 1 array, 2 string,
-	/// 3 number, 4 true/false, 5 null), E() its JSON text (a string with its quotes), i() its name, Y() the number
-	/// of its children and x(n) the name of the n-th (from 0). As a stream (constructed with its IChangeSink, the
-	/// text given by SetLocation and Scan(), or in pieces by Scan/o(chars, offset, length), parsed once the text
-	/// holds a whole value): the events go to the sink while GetStackSize()/x() is the depth of the open elements,
-	/// GetChildLocation/S(level) the name at a level, GetSizeOfLastStarted/w(level) how many children of that level
-	/// have started, and GetCurrentEvent()/U() the kind of the value being read. Settings are "Name=value" texts
-	/// (SetOption/V) and are kept. Malformed input is a FormatException whose message begins "Invalid JSON".
-	/// </summary>
 	/// <summary>The receiver of a TextFilterBase's events: those of IChangeSink.</summary>
 	internal interface TextFilterSettings : IChangeSink
 	{
@@ -53,7 +41,19 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>The JSON parser over EvdeFen.Sql's JsonTree, under its callers' names.</summary>
+	/// <summary>
+	/// A JSON parser, as its callers use it in two ways. As a document (b(true), R the text, J() to parse): J(path)
+	/// moves to a node by "/json/a/b" or "/json/a/[n]" (n from 1) or "$.a.[n]" (n from 0), T(path) does so when
+	/// the node exists, a(path) tells whether it exists; U() is the node's kind (0 object, 1 array, 2 string,
+	/// 3 number, 4 true/false, 5 null), E() its JSON text (a string with its quotes), i() its name, Y() the number
+	/// of its children and x(n) the name of the n-th (from 0). As a stream (constructed with its IChangeSink, the
+	/// text given by SetLocation and Scan(), or in pieces by Scan/o(chars, offset, length), parsed once the text
+	/// holds a whole value): the events go to the sink while GetStackSize()/x() is the depth of the open elements,
+	/// GetChildLocation/S(level) the name at a level, GetSizeOfLastStarted/w(level) how many children of that level
+	/// have started, and GetCurrentEvent()/U() the kind of the value being read. Settings are "Name=value" texts
+	/// (SetOption/V) and are kept. Malformed input is a FormatException whose message begins "Invalid JSON". The
+	/// document is EvdeFen.Sql's JsonTree.
+	/// </summary>
 	internal partial class JsonDocument
 	{
 		private readonly JsonTree tree = new JsonTree { RootName = "json", ItemName = "[", EndBeforePop = true, TextOptions = 6 };
