@@ -14,7 +14,7 @@ namespace OAuthClient
 	/// message, carrying the rule's retry count and wait. a gives the error of a status that is worth a retry (429,
 	/// 502, 503, 504, 524), F the message gathered.
 	/// </summary>
-	internal class ErrorHandler
+	internal partial class ErrorHandler
 	{
 		private readonly ItemQueue<string> codePaths;
 		private readonly ItemQueue<string> messagePaths;
@@ -47,6 +47,14 @@ namespace OAuthClient
 			messagePaths = settings.GetErrorMessagePaths();
 			rules = settings.GetRetryRules();
 		}
+
+		private int statusCode;
+
+		/// <summary>The status code of the answer: the error code (M) when the answer names none.</summary>
+		public void k(int code) { statusCode = code; }
+
+		/// <summary>The error code read from the answer, else the status code given by k.</summary>
+		public string M() { return StringUtil2.Tk(errorCode) ? statusCode.ToString() : errorCode; }
 
 		/// <summary>The message gathered from the answer.</summary>
 		public string F()
