@@ -19,9 +19,16 @@ namespace EvdeFen.Sql
 		{
 			public int Kind;
 			public string Name;
-			public string Text;
 			public Node Parent;
 			public readonly List<Node> Children = new List<Node>();
+			internal JsonElement Element;
+			private string text;
+
+			/// <summary>The node's JSON text as written (a string with its quotes), taken when first asked for.</summary>
+			public string Text
+			{
+				get { return this.text ?? (this.text = this.Element.GetRawText()); }
+			}
 
 			/// <summary>The XPath of the node: "/json", then a member's name or an item's "[n]" (from 1).</summary>
 			public string Path
@@ -65,7 +72,7 @@ namespace EvdeFen.Sql
 			{
 				using (JsonDocument document = JsonDocument.Parse(json ?? "", options))
 				{
-					this.Root = this.Current = Build(document.RootElement, "json", null);
+					this.Root = this.Current = Build(document.RootElement.Clone(), "json", null);
 				}
 			}
 			catch (JsonException e)
@@ -77,7 +84,7 @@ namespace EvdeFen.Sql
 
 		private static Node Build(JsonElement element, string name, Node parent)
 		{
-			Node node = new Node { Name = name, Parent = parent, Text = element.GetRawText() };
+			Node node = new Node { Name = name, Parent = parent, Element = element };
 			switch (element.ValueKind)
 			{
 				case JsonValueKind.Object:
@@ -113,7 +120,8 @@ namespace EvdeFen.Sql
 			{
 				return node.Text;
 			}
-			string inner = node.Text.Substring(1, node.Text.Length - 2);
+			string json = node.Text;
+			string inner = json.Substring(1, json.Length - 2);
 			return (options & 2) != 0 ? SqlFunctions.StringUtil2.oh(inner) : inner;
 		}
 
