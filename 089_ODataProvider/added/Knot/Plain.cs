@@ -20,6 +20,10 @@ namespace ODataProvider {
     /// <summary>The planner's debug trace (written to the debug listeners only).</summary>
     internal static class DebugLog {
         public static void d(string message) { System.Diagnostics.Debug.WriteLine(message); }
+
+        /// <summary>Whether the debug trace is heard (aax, as EvdeFen.ADO.NET.OData.cs calls it Enabled): its lines go
+        /// to the debugger's output, so only while one is attached.</summary>
+        public static bool aax { get { return System.Diagnostics.Debugger.IsAttached; } }
     }
 
     /// <summary>A request the service refused because the entity changed or the credentials went stale (401), which the OAuth layer retries.</summary>
