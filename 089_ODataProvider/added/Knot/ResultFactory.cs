@@ -2,7 +2,7 @@
 // connection and nothing to start from (null, cast to IAsyncExecutionHandler or IPropertyRetriever, names no
 // part holds and no caller reaches a member of: markers here), written from its callers after 087's readable
 // twin ResultSetBuilder: H(count), a result of that many affected rows; H(columns, rows) (also Create), the
-// given rows under the given columns; H(formulas, resolver, statement, aliases), the result so far read
+// given rows under the given columns, f(columns, row) one row; H(formulas, resolver, statement, aliases), the result so far read
 // through the statement's columns (WrapperResultSet); W() (also ToResultSet), the result.
 using EvdeFen.Sql;
 
@@ -39,6 +39,13 @@ namespace ODataProvider {
         }
 
         public ResultFactory Create(ColumnInfo[] columns, ItemList<ObjectList> rows) {
+            return H(columns, rows);
+        }
+
+        /// <summary>One row under the given columns (087's ApplySingleProjection; SchemaTableSource's DUAL row).</summary>
+        public ResultFactory f(ColumnInfo[] columns, ObjectList row) {
+            ItemList<ObjectList> rows = new ItemList<ObjectList>();
+            rows.Add(row);
             return H(columns, rows);
         }
 
