@@ -153,6 +153,8 @@ namespace SqlFunctions
 	{
 		private readonly System.Threading.Mutex mutex;
 
+		private readonly string name;
+
 		public ReaderSession(int mode, string key)
 		{
 			if (mode == 1)
@@ -162,7 +164,8 @@ namespace SqlFunctions
 				{
 					name.Append(char.IsLetterOrDigit(c) ? c : '_');
 				}
-				this.mutex = new System.Threading.Mutex(false, name.ToString());
+				this.name = name.ToString();
+				this.mutex = new System.Threading.Mutex(false, this.name);
 			}
 			else
 			{
@@ -202,6 +205,25 @@ namespace SqlFunctions
 		public void CloseConnection()
 		{
 			this.mutex.ReleaseMutex();
+		}
+
+		/// <summary>The system-wide name of a session shared between processes (mode 1), null for one of this process only:
+		/// the schema generation keys a connection's session by its file lock location when the shared one is named.</summary>
+		public string e()
+		{
+			return this.name;
+		}
+
+		/// <summary>Takes the session for writing (BeginWrite, the schema generation), as OpenConnection does.</summary>
+		public void L()
+		{
+			this.OpenConnection();
+		}
+
+		/// <summary>Gives the session back after writing.</summary>
+		public void X()
+		{
+			this.CloseConnection();
 		}
 	}
 
@@ -293,8 +315,31 @@ namespace SqlFunctions
 		public AppConstants(string name, string path, object dataSource, int mode) { }
 	}
 
+	/// <summary>The XML cursor of the XML column reader (SqlOrz's XmlColumnReader), from that reader's calls, over the
+	/// knot's XmlNavigator: i keeps the tree (SetBuildDom), X gives the text, b reads it; r moves to a path (refused when it
+	/// reaches none), P is the current path, H the current element's own text; j, d and f are the number, the names and the
+	/// values of its attributes.</summary>
 	internal class XmlPathCursor
 	{
+		private readonly XmlNavigator navigator = new XmlNavigator();
+
+		public void i(bool buildDom) { this.navigator.SetBuildDom(buildDom); }
+
+		public void X(string text) { this.navigator.SetInput(text); }
+
+		public void b() { this.navigator.Parse(); }
+
+		public void r(string path) { this.navigator.tv(path); }
+
+		public string P() { return this.navigator.Y(); }
+
+		public string H() { return this.navigator.c(); }
+
+		public int j() { return this.navigator.b(); }
+
+		public string d(int index) { return this.navigator.k(index); }
+
+		public string f(int index) { return this.navigator.L(index); }
 	}
 
 	internal class ServiceResolver
