@@ -13,14 +13,6 @@ namespace ODataProvider
 
 namespace ODataProvider
 {
-    internal sealed partial class NullDataAccess
-    {
-        public EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table)
-        {
-            return GetColumns(catalog, schema, table, null);
-        }
-    }
-
     internal partial class CsvDataAccess
     {
         public EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table)
@@ -30,14 +22,6 @@ namespace ODataProvider
     }
 
     internal sealed partial class RetryingDataAccess
-    {
-        public EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table)
-        {
-            return GetColumns(catalog, schema, table, null);
-        }
-    }
-
-    internal sealed partial class DelegatingDataAccess
     {
         public EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table)
         {
