@@ -5,7 +5,7 @@
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal sealed class CatalogList : ColumnInfoList<CatalogInfo> {
+    internal sealed partial class CatalogList : ColumnInfoList<CatalogInfo> {
         public CatalogList(CatalogInfo[] catalogs) : base(catalogs ?? new CatalogInfo[0]) {
         }
 
