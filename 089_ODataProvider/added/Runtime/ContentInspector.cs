@@ -7,7 +7,7 @@ namespace ODataProvider {
     /// calls): whether it exists and is a file, its length and its last change in milliseconds since
     /// 1970-01-01 UTC. Only file URIs are read; another scheme is refused when the inspector is made.
     /// </summary>
-    internal class ContentInspector {
+    internal partial class ContentInspector {
         private readonly FileInfo file;
 
         public ContentInspector(string uri) {
