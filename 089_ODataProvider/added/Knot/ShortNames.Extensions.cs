@@ -1,7 +1,7 @@
 // Short names that the knot's files call on classes which declare the member under a readable name,
 // each settled by its arguments and what it gives: BulkRowsManager.S(name), the data access of a
 // temporary table (GetDataAccessByName), and S(), the columns of LastResultInfo (GetResultColumns);
-// (ContentInspector.f, whether the inspected file exists, is its own member now); AccessMode.E and v, the mode name of an insert and of an update (BatchWriteValidator reads
+// AccessMode.E and v, the mode name of an insert and of an update (BatchWriteValidator reads
 // the null and empty value modes of operation 1, INSERT, and 2, UPDATE, as IGNOREININSERT, ...); and
 // FilterRule.m(), the wait a retry rule sets; CacheSettings.f, the in-memory database of the connection's
 // temporary tables (GetDatabase), which the batch manager writes to; TempTableStore.i, the count of the

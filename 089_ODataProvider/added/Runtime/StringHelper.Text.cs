@@ -3,9 +3,9 @@
 // start up to end (not included), Sy(text, start) those from start on, WT(text) the text's UTF-8 bytes.
 namespace ODataProvider {
     internal static partial class StringHelper {
-        public static string Mc(string text, int start, int end) { return text.Substring(start, end - start); }
+        public static string Mc(string text, int start, int end) { return StringUtil2.d(text, start, end); }
 
-        public static string Sy(string text, int start) { return text.Substring(start); }
+        public static string Sy(string text, int start) { return StringUtil2.d(text, start); }
 
         public static byte[] WT(string text) { return WM(text); }
     }

@@ -1,19 +1,7 @@
-// A growing buffer of bytes, written from its callers (the profile archive reader and the manifest
-// parser of MelmeTro.COREOPS.JarProfile.cs, the response buffers): i appends an array, y a byte, zc
-// gives the count, zq the bytes held (a copy), zJ empties it; kept in the driver's ByteBuffer.
+// A growing buffer of bytes (ResponseValidation.cs declares one); its members, called only by files of the
+// connection knot, are in added/Knot/ValueList.Bytes.cs.
 
 namespace ODataProvider {
-    internal sealed class ValueList {
-        private readonly ByteBuffer bytes = new ByteBuffer();
-
-        public void i(byte[] data) { bytes.H(data); }
-
-        public void y(byte value) { bytes.Ma(new[] { value }, 0, 1); }
-
-        public int zc() { return bytes.E(); }
-
-        public byte[] zq() { return bytes.K(); }
-
-        public void zJ() { bytes.i(); }
+    internal sealed partial class ValueList {
     }
 }
