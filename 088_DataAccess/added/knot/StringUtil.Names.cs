@@ -10,8 +10,8 @@ namespace DataAccess
 	/// location as a full path (ie; 087's QB), a path taken from the application's folder when relative (as(path, isFile);
 	/// 087's QD), a folder made (U), a SQL LIKE pattern as the glob that WildcardMatcher reads (aG, GetValueAsPattern; 087's
 	/// gc), the error or inner error of a type (aG(error, type): the retry causes), URL decoding (ad, Decode) and encoding
-	/// (Encode: the OAuth state), UTF-8 text and bytes (sx: the key and secret of the OAuth decoding), Base64 (Me and the
-	/// Base64* names), hexadecimal (Ms: the LSN and type texts of CDC, MM: HEXTEXT binary data), a comma list split and
+	/// (Encode: the OAuth state), UTF-8 text and bytes (sx: the key and secret of the OAuth decoding), Base64 (the
+	/// Base64* names), hexadecimal (Ms: the LSN and type texts of CDC), a comma list split and
 	/// trimmed (YI), a file's last write in Unix milliseconds (M(path): the token store's lock), its deletion (x(path)), its
 	/// text ("" when missing: q, ReadFile), the platform's name (M()), list and array copies (ML, MO, Yo), a regular
 	/// expression replaced (CL, ReplaceAll), a value as text (as(value)), a formatter's name in its documentation (Id(formatter),
@@ -124,8 +124,6 @@ namespace DataAccess
 
 		public static string sx(byte[] bytes) { return bytes == null ? null : Encoding.UTF8.GetString(bytes); }
 
-		public static byte[] Me(string base64) { return StringUtil2.FromBase64(base64); }
-
 		public static byte[] Base64DecodeBytes(string base64) { return StringUtil2.FromBase64(base64); }
 
 		public static string Base64DecodeString(string base64) { return DecodeBase64(base64); }
@@ -137,9 +135,6 @@ namespace DataAccess
 		public static string BytesToString(byte[] bytes) { return StringUtil2.FromBytes(bytes); }
 
 		public static string Ms(byte[] bytes) { return ToHexString(bytes); }
-
-		/// <summary>The bytes that hexadecimal text (given as its single-byte characters) stands for.</summary>
-		public static byte[] MM(byte[] hexText) { return StringUtil2.FromHex(Encoding.ASCII.GetString(hexText)); }
 
 		/// <summary>The items of a comma list, each trimmed when asked; none for no text.</summary>
 		public static string[] YI(string text, bool trim)

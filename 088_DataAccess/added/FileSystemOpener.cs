@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The file service of the script operations ("file.service") over the local file system: the local twin of
+	/// HttpFileSystem (src/DataAccess.5.cs), which serves the same IServiceLocator over HTTP. A mode holds 'r' to read,
+	/// 'w' to write, '+' to append and 'f' to force (the missing folders of a file written are made); a write without append
+	/// replaces the file when asked (truncate). The operations
+	/// (ReadFileAction, WriteFileAction, ReadLineAction, MoveAction, ...) cast the context's "file.service" to it.
+	/// </summary>
+	internal partial class FileSystemOpener : IServiceLocator
+	{
+		public Stream OpenStream(string path, string mode, bool truncate)
+		{
+			bool append = mode.IndexOf('+') >= 0;
+			bool write = append || mode.IndexOf('w') >= 0;
+			if (!write)
+			{
+				return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+			}
+			if (mode.IndexOf('f') >= 0)
+			{
+				string folder = Path.GetDirectoryName(Path.GetFullPath(path));
+				if (!string.IsNullOrEmpty(folder))
+				{
+					Directory.CreateDirectory(folder);
+				}
+			}
+			FileMode fileMode = append ? FileMode.Append : (truncate ? FileMode.Create : FileMode.OpenOrCreate);
+			FileAccess access = !append && mode.IndexOf('r') >= 0 ? FileAccess.ReadWrite : FileAccess.Write;
+			return new FileStream(path, fileMode, access, FileShare.Read);
+		}
+
+		public Stream OpenWriteStream(string path, string mode, bool truncate)
+		{
+			return OpenStream(path, mode + "w", truncate);
+		}
+
+		public void MoveFile(string source, string destination)
+		{
+			File.Move(source, destination);
+		}
+
+		public void DeleteFile(string path)
+		{
+			File.Delete(path);
+		}
+
+		public void CreateDirectory(string path)
+		{
+			Directory.CreateDirectory(path);
+		}
+
+		public string GetFileName(string path)
+		{
+			return Path.GetFileName(path);
+		}
+
+		/// <summary>When the file was last written, in Unix milliseconds.</summary>
+		public long GetLastModified2(string path)
+		{
+			return new DateTimeOffset(File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds();
+		}
+	}
+
+	/// <summary>The file service's names that the file operations call: du the name of a file (for their messages), HL a
+	/// stream to read and Hs one to write (OpenStream and OpenWriteStream, with the same arguments).</summary>
+	internal static class ServiceLocatorNames
+	{
+		public static string du(this IServiceLocator service, string path) { return service.GetFileName(path); }
+
+		public static Stream HL(this IServiceLocator service, string path, string mode, bool truncate) { return service.OpenStream(path, mode, truncate); }
+
+		public static Stream Hs(this IServiceLocator service, string path, string mode, bool truncate) { return service.OpenWriteStream(path, mode, truncate); }
+	}
+}
