@@ -27,7 +27,7 @@ namespace DataAccess
 	}
 
 	/// <summary>The text of a syntax error with its arguments put in (hDA.n).</summary>
-	internal static class SqlErrors
+	internal static partial class SqlErrors
 	{
 		public static string w(string text, params object[] args) { return hDA.n(text, args); }
 	}
