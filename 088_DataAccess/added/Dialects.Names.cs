@@ -9,7 +9,7 @@ namespace DataAccess
 	// and token kind 0. DialectUtilities is the engine's (SqlFunctions), as 087's dialects import it.
 
 	/// <summary>An identifier with the close quote of the rebuild options doubled (QuoteHelper.j).</summary>
-	internal static class IdentifierQuoter
+	internal static partial class IdentifierQuoter
 	{
 		public static string J(string name, RebuildOptions options) { return QuoteHelper.j(name, options); }
 	}

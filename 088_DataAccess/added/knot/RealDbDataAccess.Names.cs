@@ -9,6 +9,8 @@ namespace DataAccess
   internal abstract partial class RealDbDataAccess
   {
     protected internal void n(string message, int level) => Log(message, level);
+    // MySqlDataAccess's name of the same log line.
+    protected internal void LogMessage(string message, int level) => Log(message, level);
     public static int api => verboseLogLevel;
     public static int infoLogLevel => verboseLogLevel;
     // The back-ends' short names of its connection and log lines: app is the data connection (they read its

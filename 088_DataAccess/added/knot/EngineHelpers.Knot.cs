@@ -1,0 +1,26 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// The engine's errors by code ("SqlException", "Column Ambiguous Exception", ...) with their message's arguments put
+	/// in, as the rewriters and the table-valued functions throw them: ErrorFactory.Y under the name they call.
+	/// </summary>
+	internal static partial class SqlErrors
+	{
+		public static ProviderException a(string code, string message, params object[] args) { return ErrorFactory.Y(code, message, args); }
+	}
+}
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The quoting helpers under the names the knot's rewriters and back-ends call: i a name escaped for the quotes it is put
+	/// between (a close quote doubled: AppendQuoted and the UPDATE key clause put it in [ ]), Unquote a name without the
+	/// rebuild options' quotes; 087's QuoteHelper.d and QuoteHelper.Unquote.
+	/// </summary>
+	internal static partial class IdentifierQuoter
+	{
+		public static string i(string name, string open, string close) { return SqlFunctions.QuoteHelper.d(name, open, close); }
+
+		public static string Unquote(string name, EvdeFen.Sql.RebuildOptions options) { return SqlFunctions.QuoteHelper.Unquote(name, options); }
+	}
+}
