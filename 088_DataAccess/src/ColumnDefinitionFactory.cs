@@ -8,7 +8,7 @@ namespace DataAccess
 	/// Helpers for cache table DDL: checking whether a table exists, dropping and renaming tables,
 	/// and mapping column metadata to column definitions.
 	/// </summary>
-	internal class ColumnDefinitionFactory
+	internal partial class ColumnDefinitionFactory
 	{
 		/// <summary>
 		/// A builder shared by all callers, created lazily and without locking.

@@ -24,3 +24,25 @@ namespace DataAccess
 		public static string Unquote(string name, EvdeFen.Sql.RebuildOptions options) { return SqlFunctions.QuoteHelper.Unquote(name, options); }
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The cache's column definitions and table test under the names the cache writers call (CacheTableSynchronizer,
+	/// TableHelper, KafkaAccess, TeradataDataAccess; DataStatementBase, BulkRowsTable; SyncStatusManager): b,
+	/// ToColumnDefinition and CreateDefinition CreateColumnDefinition (a column's definition from its metadata), U
+	/// TableExists, o RenameTable ("rename the actual table") (src/ColumnDefinitionFactory.cs, now partial).
+	/// </summary>
+	internal partial class ColumnDefinitionFactory
+	{
+		public static EvdeFen.Sql.SqlColumnDefinition b(EvdeFen.Sql.ColumnInfo column) { return CreateColumnDefinition(column); }
+
+		public static EvdeFen.Sql.SqlColumnDefinition ToColumnDefinition(EvdeFen.Sql.ColumnInfo column) { return CreateColumnDefinition(column); }
+
+		public static EvdeFen.Sql.SqlColumnDefinition CreateDefinition(EvdeFen.Sql.ColumnInfo column) { return CreateColumnDefinition(column); }
+
+		public static bool U(EvdeFen.Sql.IDataAccess dataAccess, EvdeFen.Sql.SqlTable table) { return TableExists(dataAccess, table); }
+
+		public static void o(EvdeFen.Sql.IDataAccess dataAccess, EvdeFen.Sql.SqlTable table, EvdeFen.Sql.SqlTable newTable) { RenameTable(dataAccess, table, newTable); }
+	}
+}

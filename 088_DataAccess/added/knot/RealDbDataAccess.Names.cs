@@ -9,8 +9,9 @@ namespace DataAccess
   internal abstract partial class RealDbDataAccess
   {
     protected internal void n(string message, int level) => Log(message, level);
-    // MySqlDataAccess's name of the same log line.
+    // MySqlDataAccess's and SqliteProvider's name of the same log lines (a message and its level; a level, module and format).
     protected internal void LogMessage(string message, int level) => Log(message, level);
+    protected internal void LogMessage(int level, EvdeFen.Sql.ILogModule module, string format, params object[] args) => WriteLog(level, module, format, args);
     public static int api => verboseLogLevel;
     public static int infoLogLevel => verboseLogLevel;
     // The back-ends' short names of its connection and log lines: app is the data connection (they read its
