@@ -6,7 +6,7 @@ namespace DataAccess
   /// Starts from an empty array. Compare treats every pair as equal, and GetKey returns null for
   /// every item.
   /// </summary>
-  internal class ForeignKeyCollector : SearchableCollection<ForeignKeyInfo>
+  internal partial class ForeignKeyCollector : SearchableCollection<ForeignKeyInfo>
   {
     public ForeignKeyCollector()
       : base(new ForeignKeyInfo[0])

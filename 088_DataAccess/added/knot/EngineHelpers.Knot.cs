@@ -46,3 +46,12 @@ namespace DataAccess
 		public static void o(EvdeFen.Sql.IDataAccess dataAccess, EvdeFen.Sql.SqlTable table, EvdeFen.Sql.SqlTable newTable) { RenameTable(dataAccess, table, newTable); }
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>The collected foreign keys under the name ProviderConnection reads them by (J: GetItems; src/ForeignKeyCollector.cs, now partial).</summary>
+	internal partial class ForeignKeyCollector
+	{
+		public EvdeFen.Sql.ForeignKeyInfo[] J() { return GetItems(); }
+	}
+}
