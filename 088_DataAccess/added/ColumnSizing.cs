@@ -8,7 +8,7 @@ namespace DataAccess
 	/// q the precision-style size of a length; GetDefaultColumnSize the display
 	/// length of the type; GetDefaultScale its default scale.
 	/// </summary>
-	internal static class ColumnSizing
+	internal static partial class ColumnSizing
 	{
 		/// <summary>
 		/// The .NET type of a type code (a DataColumn's type, a converter's target): the inverse of ProviderHelpers.ToDbType,

@@ -55,3 +55,20 @@ namespace DataAccess
 		public EvdeFen.Sql.ForeignKeyInfo[] J() { return GetItems(); }
 	}
 }
+
+namespace DataAccess
+{
+	// The clock's and the sizes' names that the statements, the request validator and SQL Server's metadata call:
+	// UtcMillis the time in Unix milliseconds (UnixTimeMillis), ArrayCopy a range of an array copied (CopyArray),
+	// GetPrecision the precision-style size of a length (q, as GetDefaultPrecision).
+	internal sealed partial class Clock
+	{
+		internal static long UtcMillis() { return UnixTimeMillis(); }
+		internal static void ArrayCopy(System.Array source, int sourceIndex, System.Array target, int targetIndex, int length) { CopyArray(source, sourceIndex, target, targetIndex, length); }
+	}
+
+	internal static partial class ColumnSizing
+	{
+		public static int GetPrecision(int dataType, int length) { return q(dataType, length); }
+	}
+}
