@@ -253,6 +253,18 @@ namespace DataAccess
 			return new string(text);
 		}
 
+		/// <summary>The stack trace of an error (RowWriterBase's failure message): GetStackTrace.</summary>
+		public static string sn(Exception error) { return GetStackTrace(error); }
+
+		/// <summary>A new instance of a type (a cache handler named by its type).</summary>
+		public static object iJ(Type type) { return Activator.CreateInstance(type); }
+
+		/// <summary>Whether length characters of a from ao equal those of b from bo in any case (the "GMT" of a time zone).</summary>
+		public static bool f(string a, int ao, string b, int bo, int length)
+		{
+			return ao >= 0 && bo >= 0 && ao + length <= a.Length && bo + length <= b.Length && string.Compare(a, ao, b, bo, length, StringComparison.OrdinalIgnoreCase) == 0;
+		}
+
 		public static string CL(string text, string pattern, string replacement) { return RegexReplace(text, pattern, replacement); }
 
 		public static string ReplaceAll(string text, string pattern, string replacement) { return RegexReplace(text, pattern, replacement); }
