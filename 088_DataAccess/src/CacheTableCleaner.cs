@@ -90,7 +90,7 @@ namespace DataAccess {
 				// every row in the table is deleted.
 				if (!StringUtil.IsNullOrEmpty(condColumn) && !StringUtil.IsNullOrEmpty(condValue)) {
 					sb.Append(" WHERE ").Append("[").Append(condColumn).Append("] = @p1");
-					parameters.Add(new QueryParameter("p1", DbType.String, condValue));
+					parameters.Add(new QueryParameter("p1", (int)DbType.String, condValue));
 				}
 				statement = dataAccess.CreateStatement(new SQLQuery(SqlParser.Parse(sb.ToString()), 1));
 				resultSet = dataAccess.ExecuteQuery(statement, parameters, 0);
