@@ -246,7 +246,7 @@ namespace SqlFunctions
 	/// <summary>
 	/// The check keyword: its children run only when the check passes.
 	/// </summary>
-	internal sealed class ReturnKeyword : ConditionalElement
+	internal sealed partial class ReturnKeyword : ConditionalElement
 	{
 		private string keywordName;
 
@@ -391,7 +391,7 @@ namespace SqlFunctions
 	/// Gives scripts access to the request: calling operations, reading input, and pushing results
 	/// through the callback.
 	/// </summary>
-	internal sealed class OperationContext : ConnectionProperties
+	internal sealed partial class OperationContext : ConnectionProperties
 	{
 		private IFeedBase callback;
 
@@ -932,7 +932,7 @@ namespace SqlFunctions
 		}
 	}
 
-	internal sealed class SwitchKeyword : BaseTag
+	internal sealed partial class SwitchKeyword : BaseTag
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.Emit(builder); }
 		private string keywordName;
 
