@@ -304,4 +304,19 @@ namespace DataAccess
 		void AppendPath(string path);
 		void TrimPath(string path);
 	}
+
+	/// <summary>
+	/// Every storage provider is also an IServiceLocator.
+	/// </summary>
+	internal interface IStorageProvider : IServiceLocator
+	{
+		void WriteRecord(string table, string key, string value);
+		void RemoveRecord(string table, string key);
+		void UpdateRecord(string table, string key);
+		StoredRecord[] FetchRecords(string table, string key, string filter);
+		bool RecordExists(string table, string key);
+		string ReadValue(string table, string key);
+		string ReadName(string key);
+		void InsertRecord(string table, string key, string value);
+	}
 }

@@ -10,7 +10,7 @@ namespace DataAccess
 	/// replaces the file when asked (truncate). The operations
 	/// (ReadFileAction, WriteFileAction, ReadLineAction, MoveAction, ...) cast the context's "file.service" to it.
 	/// </summary>
-	internal partial class FileSystemOpener : IServiceLocator
+	internal partial class FileSystemOpener : IStorageProvider
 	{
 		public Stream OpenStream(string path, string mode, bool truncate)
 		{
@@ -56,6 +56,80 @@ namespace DataAccess
 		public string GetFileName(string path)
 		{
 			return Path.GetFileName(path);
+		}
+
+		public bool RecordExists(string path, string key)
+		{
+			return File.Exists(path) || Directory.Exists(path);
+		}
+
+		public string ReadValue(string path, string key)
+		{
+			return Directory.Exists(path) ? "dir" : (File.Exists(path) ? "file" : "");
+		}
+
+		public void UpdateRecord(string path, string flags)
+		{
+			string parent = Path.GetDirectoryName(Path.GetFullPath(path));
+			if ((flags == null || flags.IndexOf('f') < 0) && !string.IsNullOrEmpty(parent) && !Directory.Exists(parent))
+			{
+				throw new DirectoryNotFoundException("The folder \"" + parent + "\" does not exist.");
+			}
+			Directory.CreateDirectory(path);
+		}
+
+		public void RemoveRecord(string path, string key)
+		{
+			if (Directory.Exists(path))
+			{
+				Directory.Delete(path);
+			}
+			else
+			{
+				File.Delete(path);
+			}
+		}
+
+		public void WriteRecord(string source, string destination, string flags)
+		{
+			if (Directory.Exists(source))
+			{
+				Directory.Move(source, destination);
+			}
+			else
+			{
+				File.Move(source, destination, flags != null && flags.IndexOf('f') >= 0);
+			}
+		}
+
+		public void InsertRecord(string source, string destination, string flags)
+		{
+			File.Copy(source, destination, flags != null && flags.IndexOf('f') >= 0);
+		}
+
+		public StoredRecord[] FetchRecords(string folder, string pattern, string kind)
+		{
+			System.Collections.Generic.List<StoredRecord> entries = new System.Collections.Generic.List<StoredRecord>();
+			if (kind != "dir")
+			{
+				foreach (string file in Directory.GetFiles(folder, pattern))
+				{
+					entries.Add(new StoredRecord(Path.GetFileName(file), "file", file));
+				}
+			}
+			if (kind != "file")
+			{
+				foreach (string directory in Directory.GetDirectories(folder, pattern))
+				{
+					entries.Add(new StoredRecord(Path.GetFileName(directory), "dir", directory));
+				}
+			}
+			return entries.ToArray();
+		}
+
+		public string ReadName(string key)
+		{
+			throw new NotSupportedException("ReadName() not supported for local file access");
 		}
 
 		/// <summary>When the file was last written, in Unix milliseconds.</summary>

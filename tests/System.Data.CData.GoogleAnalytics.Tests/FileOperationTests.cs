@@ -108,5 +108,85 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Throws<ProviderException>(() => new WriteFileAction().Execute(context));
 			Assert.False(File.Exists(path));
 		}
+
+		[Fact]
+		public void AFolderIsMovedWithItsFilesAndTheSourceRemoved()
+		{
+			string folder = NewFolder();
+			try
+			{
+				string source = Path.Combine(folder, "in");
+				Directory.CreateDirectory(Path.Combine(source, "sub"));
+				File.WriteAllText(Path.Combine(source, "a.txt"), "a");
+				File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "b");
+				string destination = Path.Combine(folder, "out", "moved");
+
+				new MoveAction().Execute(new OperationContext().With("source", source).With("destination", destination).With("force", "true"));
+
+				Assert.False(Directory.Exists(source));
+				Assert.Equal("a", File.ReadAllText(Path.Combine(destination, "a.txt")));
+				Assert.Equal("b", File.ReadAllText(Path.Combine(destination, "sub", "b.txt")));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void MovingAMissingSourceFails()
+		{
+			string folder = NewFolder();
+			OperationContext context = new OperationContext().With("source", Path.Combine(folder, "none.txt")).With("destination", Path.Combine(folder, "x.txt")).With("force", "false");
+
+			Assert.Throws<ProviderException>(() => new MoveAction().Execute(context));
+		}
+
+		[Fact]
+		public void AFolderIsMadeWithItsParentsOnlyWhenForced()
+		{
+			string folder = NewFolder();
+			try
+			{
+				string path = Path.Combine(folder, "a", "b");
+				Assert.Throws<ProviderException>(() => new CreateDirectoryAction().Execute(new OperationContext().With("path", path).With("force", "false")));
+				Assert.False(Directory.Exists(path));
+
+				OperationContext forced = new OperationContext().With("path", path).With("force", "true");
+				new CreateDirectoryAction().Execute(forced);
+
+				Assert.True(Directory.Exists(path));
+				Assert.Equal(path, forced.Outputs["path"]);
+			}
+			finally
+			{
+				if (Directory.Exists(folder))
+				{
+					Directory.Delete(folder, true);
+				}
+			}
+		}
+
+		[Fact]
+		public void LinesAreReadOneByOneWithTheirNumbers()
+		{
+			string folder = NewFolder();
+			Directory.CreateDirectory(folder);
+			try
+			{
+				string path = Path.Combine(folder, "lines.txt");
+				File.WriteAllText(path, "first;second;third");
+				OperationContext context = new OperationContext().With("file", path).With("encoding", "utf-8").With("separator", ";");
+
+				new ReadLineAction().Execute(context);
+
+				Assert.Equal("third", context.Outputs["data"]);
+				Assert.Equal("3", context.Outputs["line"]);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
 	}
 }
