@@ -180,7 +180,7 @@ namespace DataAccess {
         {
             // Subdirectories are created even when recurse is false, but their contents are copied
             // only when it is true.
-            foreach (FileEntry entry in fileService.FetchRecords(source, "*", "all"))
+            foreach (StoredRecord entry in fileService.FetchRecords(source, "*", "all"))
             {
                 string target = AttributeKeys.CombinePath(destination, entry.Name);
                 if (entry.Type.Equals("dir"))

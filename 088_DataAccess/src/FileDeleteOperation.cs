@@ -83,7 +83,7 @@ namespace DataAccess {
                 // Files go first, then each subdirectory is emptied recursively, and the
                 // then-empty subdirectories are removed.
                 this.DeleteEntries(files.FetchRecords(directory, "*", "file"));
-                foreach (FileEntry entry in files.FetchRecords(directory, "*", "dir"))
+                foreach (StoredRecord entry in files.FetchRecords(directory, "*", "dir"))
                 {
                     DeleteContents(entry.Path);
                 }
@@ -95,12 +95,12 @@ namespace DataAccess {
             }
         }
 
-        private void DeleteEntries(FileEntry[] entries)
+        private void DeleteEntries(StoredRecord[] entries)
         {
             IStorageProvider files = (FileSystemOpener)context.GetService("file.service");
             for (int index = 0; index < entries.Length; index++)
             {
-                FileEntry entry = entries[index];
+                StoredRecord entry = entries[index];
                 bool isDirectory = entry.Type.Equals("dir");
                 try
                 {

@@ -188,5 +188,41 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 				Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void AFolderIsCopiedWithTheFilesOfItsMaskAndThenDeleted()
+		{
+			string folder = NewFolder();
+			try
+			{
+				string source = Path.Combine(folder, "in");
+				Directory.CreateDirectory(Path.Combine(source, "sub"));
+				File.WriteAllText(Path.Combine(source, "a.txt"), "a");
+				File.WriteAllText(Path.Combine(source, "b.csv"), "b");
+				File.WriteAllText(Path.Combine(source, "sub", "c.txt"), "c");
+				string destination = Path.Combine(folder, "copy");
+				Directory.CreateDirectory(destination);
+
+				new FileCopyOperation().Execute(new OperationContext().With("source", source).With("destination", destination).With("force", "false").With("recurse", "true").With("mask", "*.txt"));
+				new FileDeleteOperation().Execute(new OperationContext().With("file", source));
+
+				Assert.True(File.Exists(Path.Combine(destination, "a.txt")));
+				Assert.False(File.Exists(Path.Combine(destination, "b.csv")));
+				Assert.Equal("c", File.ReadAllText(Path.Combine(destination, "sub", "c.txt")));
+				Assert.False(Directory.Exists(source));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void DeletingAMissingFileFails()
+		{
+			OperationContext context = new OperationContext().With("file", Path.Combine(NewFolder(), "none.txt"));
+
+			Assert.Throws<ProviderException>(() => new FileDeleteOperation().Execute(context));
+		}
 	}
 }
