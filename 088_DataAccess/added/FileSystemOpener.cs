@@ -110,18 +110,22 @@ namespace DataAccess
 		public StoredRecord[] FetchRecords(string folder, string pattern, string kind)
 		{
 			System.Collections.Generic.List<StoredRecord> entries = new System.Collections.Generic.List<StoredRecord>();
+			if (string.IsNullOrEmpty(pattern))
+			{
+				pattern = "*";
+			}
 			if (kind != "dir")
 			{
-				foreach (string file in Directory.GetFiles(folder, pattern))
+				foreach (FileInfo file in new DirectoryInfo(folder).GetFiles(pattern))
 				{
-					entries.Add(new StoredRecord(Path.GetFileName(file), "file", file));
+					entries.Add(new StoredRecord(file));
 				}
 			}
 			if (kind != "file")
 			{
-				foreach (string directory in Directory.GetDirectories(folder, pattern))
+				foreach (DirectoryInfo directory in new DirectoryInfo(folder).GetDirectories(pattern))
 				{
-					entries.Add(new StoredRecord(Path.GetFileName(directory), "dir", directory));
+					entries.Add(new StoredRecord(directory));
 				}
 			}
 			return entries.ToArray();

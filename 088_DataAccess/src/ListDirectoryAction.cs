@@ -97,7 +97,7 @@ namespace DataAccess {
 			}
 		}
 
-		private void EmitEntries(FileEntry[] entries) {
+		private void EmitEntries(StoredRecord[] entries) {
 			if (entries == null) { return; }
 			for (int i = 0; i < entries.Length; i++) {
 				context.WA("name", entries[i].o);

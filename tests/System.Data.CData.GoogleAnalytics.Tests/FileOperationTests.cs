@@ -32,7 +32,8 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			public void SetObject(string name, object value) { objects[name] = value; }
 			public void Invoke(CacheHandlerBase handler, ConnectionProperties2 input) { }
 			public void InvokeWithPaging(CacheHandlerBase handler, ConnectionProperties2 input, IPageHandler receiver) { }
-			public void WriteLog(string name, string message) { }
+			public readonly List<string> Logs = new List<string>();
+			public void WriteLog(string name, string message) { Logs.Add(name); }
 			public string ResolvePath(string path) { return path; }
 			public void Save() { }
 			public void FlushResults() { }
@@ -223,6 +224,47 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			OperationContext context = new OperationContext().With("file", Path.Combine(NewFolder(), "none.txt"));
 
 			Assert.Throws<ProviderException>(() => new FileDeleteOperation().Execute(context));
+		}
+
+		[Fact]
+		public void AFolderIsListedFilesFirstWithTheLastEntrysDetails()
+		{
+			string folder = NewFolder();
+			Directory.CreateDirectory(Path.Combine(folder, "sub"));
+			try
+			{
+				File.WriteAllText(Path.Combine(folder, "a.txt"), "abc");
+				OperationContext context = new OperationContext().With("path", folder).With("recurse", "false");
+
+				new ListDirectoryAction().Execute(context);
+
+				Assert.Equal(new[] { Path.Combine(folder, "a.txt"), Path.Combine(folder, "sub") }, context.Logs);
+				Assert.Equal("sub", context.Outputs["name"]);
+				Assert.Equal("true", context.Outputs["isdir"]);
+				Assert.Equal("0", context.Outputs["size"]);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void ListingAFileIsRefused()
+		{
+			string folder = NewFolder();
+			Directory.CreateDirectory(folder);
+			try
+			{
+				string path = Path.Combine(folder, "a.txt");
+				File.WriteAllText(path, "x");
+
+				Assert.Throws<ProviderException>(() => new ListDirectoryAction().Execute(new OperationContext().With("path", path)));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
 		}
 	}
 }

@@ -13,7 +13,6 @@ namespace DataAccess
 	internal partial class GoogleCertProcedure { void CacheHandlerBase.Execute(CacheContext context) { RunCertProcedure(context); } }
 	internal partial class GoalsRequestHandler { void CacheHandlerBase.Execute(CacheContext context) { SendGoalsRequest(context); } }
 	internal partial class GoogleSignalsSettingsOperation { void CacheHandlerBase.Execute(CacheContext context) { ExecuteQuery(context); } }
-	internal partial class ListDirectoryAction { void IPageHandler.AddItem(ConnectionProperties2 item) { Complete(item); } }
 	internal partial class MetadataRequestHandler { void CacheHandlerBase.Execute(CacheContext context) { SendMetadataRequest(context); } }
 	partial class OAuthOperation { void IPageHandler.AddItem(ConnectionProperties2 item) { HandleItem(item); } }
 	internal partial class ProfileResolver { void IPageHandler.AddItem(ConnectionProperties2 item) { CollectProfile(item); } }
