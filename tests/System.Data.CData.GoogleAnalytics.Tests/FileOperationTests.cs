@@ -32,7 +32,8 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			public void SetObject(string name, object value) { objects[name] = value; }
 			public void Invoke(CacheHandlerBase handler, ConnectionProperties2 input) { }
 			public void InvokeWithPaging(CacheHandlerBase handler, ConnectionProperties2 input, IPageHandler receiver) { }
-			public void WriteLog(string name, string message) { }
+			public readonly List<string> Logs = new List<string>();
+			public void WriteLog(string name, string message) { Logs.Add(name); }
 			public string ResolvePath(string path) { return path; }
 			public void Save() { }
 			public void FlushResults() { }
@@ -107,6 +108,163 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 
 			Assert.Throws<ProviderException>(() => new WriteFileAction().Execute(context));
 			Assert.False(File.Exists(path));
+		}
+
+		[Fact]
+		public void AFolderIsMovedWithItsFilesAndTheSourceRemoved()
+		{
+			string folder = NewFolder();
+			try
+			{
+				string source = Path.Combine(folder, "in");
+				Directory.CreateDirectory(Path.Combine(source, "sub"));
+				File.WriteAllText(Path.Combine(source, "a.txt"), "a");
+				File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "b");
+				string destination = Path.Combine(folder, "out", "moved");
+
+				new MoveAction().Execute(new OperationContext().With("source", source).With("destination", destination).With("force", "true"));
+
+				Assert.False(Directory.Exists(source));
+				Assert.Equal("a", File.ReadAllText(Path.Combine(destination, "a.txt")));
+				Assert.Equal("b", File.ReadAllText(Path.Combine(destination, "sub", "b.txt")));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void MovingAMissingSourceFails()
+		{
+			string folder = NewFolder();
+			OperationContext context = new OperationContext().With("source", Path.Combine(folder, "none.txt")).With("destination", Path.Combine(folder, "x.txt")).With("force", "false");
+
+			Assert.Throws<ProviderException>(() => new MoveAction().Execute(context));
+		}
+
+		[Fact]
+		public void AFolderIsMadeWithItsParentsOnlyWhenForced()
+		{
+			string folder = NewFolder();
+			try
+			{
+				string path = Path.Combine(folder, "a", "b");
+				Assert.Throws<ProviderException>(() => new CreateDirectoryAction().Execute(new OperationContext().With("path", path).With("force", "false")));
+				Assert.False(Directory.Exists(path));
+
+				OperationContext forced = new OperationContext().With("path", path).With("force", "true");
+				new CreateDirectoryAction().Execute(forced);
+
+				Assert.True(Directory.Exists(path));
+				Assert.Equal(path, forced.Outputs["path"]);
+			}
+			finally
+			{
+				if (Directory.Exists(folder))
+				{
+					Directory.Delete(folder, true);
+				}
+			}
+		}
+
+		[Fact]
+		public void LinesAreReadOneByOneWithTheirNumbers()
+		{
+			string folder = NewFolder();
+			Directory.CreateDirectory(folder);
+			try
+			{
+				string path = Path.Combine(folder, "lines.txt");
+				File.WriteAllText(path, "first;second;third");
+				OperationContext context = new OperationContext().With("file", path).With("encoding", "utf-8").With("separator", ";");
+
+				new ReadLineAction().Execute(context);
+
+				Assert.Equal("third", context.Outputs["data"]);
+				Assert.Equal("3", context.Outputs["line"]);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void AFolderIsCopiedWithTheFilesOfItsMaskAndThenDeleted()
+		{
+			string folder = NewFolder();
+			try
+			{
+				string source = Path.Combine(folder, "in");
+				Directory.CreateDirectory(Path.Combine(source, "sub"));
+				File.WriteAllText(Path.Combine(source, "a.txt"), "a");
+				File.WriteAllText(Path.Combine(source, "b.csv"), "b");
+				File.WriteAllText(Path.Combine(source, "sub", "c.txt"), "c");
+				string destination = Path.Combine(folder, "copy");
+				Directory.CreateDirectory(destination);
+
+				new FileCopyOperation().Execute(new OperationContext().With("source", source).With("destination", destination).With("force", "false").With("recurse", "true").With("mask", "*.txt"));
+				new FileDeleteOperation().Execute(new OperationContext().With("file", source));
+
+				Assert.True(File.Exists(Path.Combine(destination, "a.txt")));
+				Assert.False(File.Exists(Path.Combine(destination, "b.csv")));
+				Assert.Equal("c", File.ReadAllText(Path.Combine(destination, "sub", "c.txt")));
+				Assert.False(Directory.Exists(source));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void DeletingAMissingFileFails()
+		{
+			OperationContext context = new OperationContext().With("file", Path.Combine(NewFolder(), "none.txt"));
+
+			Assert.Throws<ProviderException>(() => new FileDeleteOperation().Execute(context));
+		}
+
+		[Fact]
+		public void AFolderIsListedFilesFirstWithTheLastEntrysDetails()
+		{
+			string folder = NewFolder();
+			Directory.CreateDirectory(Path.Combine(folder, "sub"));
+			try
+			{
+				File.WriteAllText(Path.Combine(folder, "a.txt"), "abc");
+				OperationContext context = new OperationContext().With("path", folder).With("recurse", "false");
+
+				new ListDirectoryAction().Execute(context);
+
+				Assert.Equal(new[] { Path.Combine(folder, "a.txt"), Path.Combine(folder, "sub") }, context.Logs);
+				Assert.Equal("sub", context.Outputs["name"]);
+				Assert.Equal("true", context.Outputs["isdir"]);
+				Assert.Equal("0", context.Outputs["size"]);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void ListingAFileIsRefused()
+		{
+			string folder = NewFolder();
+			Directory.CreateDirectory(folder);
+			try
+			{
+				string path = Path.Combine(folder, "a.txt");
+				File.WriteAllText(path, "x");
+
+				Assert.Throws<ProviderException>(() => new ListDirectoryAction().Execute(new OperationContext().With("path", path)));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
 		}
 	}
 }
