@@ -164,8 +164,11 @@ public class SoapRequestTests
     [Fact]
     public void GetRoleDefinitions_demande_les_roles_d_un_principal_a_l_API_REST_du_site()
     {
-        using var serveur = new Serveur(200, "{\"d\":{\"results\":[]}}");
-        var (contexte, _) = ContexteSharePoint(serveur.Url, null, ("SiteURL", serveur.Url + "sites/ventes/"),
+        using var serveur = new Serveur(200,
+            "{\"d\":{\"results\":[{\"__metadata\":{\"id\":\"r1\",\"uri\":\"http://x/r1\",\"type\":\"SP.RoleDefinition\"}," +
+            "\"BasePermissions\":{\"__metadata\":{\"type\":\"SP.BasePermissions\"},\"High\":\"2147483647\",\"Low\":\"4294967295\"}," +
+            "\"Description\":\"Has full control.\",\"Id\":1073741829,\"Name\":\"Full Control\"}]}}");
+        var (contexte, sortie) = ContexteSharePoint(serveur.Url, null, ("SiteURL", serveur.Url + "sites/ventes/"),
             ("listname", "Clients VIP"), ("principalId", "7"));
         new GetRoleDefinitions().Exec(contexte);
         serveur.Dispose();
@@ -174,5 +177,8 @@ public class SoapRequestTests
             Uri.UnescapeDataString(serveur.CheminRecu).Replace(" ", "%20"));
         Assert.Equal("application/json; odata=verbose", serveur.AcceptRecu);
         Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("ana:s3cret")), serveur.AutorisationRecue);
+        var role = Assert.Single(sortie.Lignes);
+        Assert.Equal(("Full Control", "1073741829", "2147483647", "SP.RoleDefinition"),
+            (role.GetValue("name"), role.GetValue("id"), role.GetValue("PermissionHigh"), role.GetValue("type")));
     }
 }

@@ -37,18 +37,57 @@ namespace OAuthClient
 		public void wv(int direction, long bytesTransferred, int percentDone, byte[] data) { this.OnChunkReceived(direction, bytesTransferred, percentDone, data); }
 	}
 
-	/// <summary>ODataParser's names for the JSON reader's events (src/ODataParser.cs: `partial` on the class and its listener), one line each; a malformed text goes to its (int, text) handler.</summary>
+	/// <summary>
+	/// ODataParser's reading of the JSON reader's events (src/ODataParser.cs: `partial` on the class and its listener). Its
+	/// states expect the document as elements: the root "json", each member by its name, each item of an array as an element
+	/// of its own (d, results, an entry, its members). The reader tells that form with FireEventsOnBrackets (Feed sets it),
+	/// where each object and array also comes as an element "{" or "[": the map drops those, except an object that is an
+	/// item of an array, which it passes on as the item's element; a plain value in an array (told as its value and an
+	/// end without a name) is passed on as an element of its own. A malformed text goes to its (int, text) handler.
+	/// </summary>
 	internal partial class ODataParser
 	{
 		private sealed partial class ParserListener
 		{
-			void IJsonHandler2.StartDocument() { this.OnStartDocument(); }
+			private readonly System.Collections.Generic.List<string> raw = new System.Collections.Generic.List<string>();
+
+			private bool InArray() { return raw.Count > 0 && raw[raw.Count - 1] == "["; }
+
+			void IJsonHandler2.StartDocument() { raw.Clear(); this.OnStartDocument(); }
 
 			void IJsonHandler2.EndDocument() { this.OnEndDocument(); }
 
-			void IJsonHandler2.StartElement(string name) { this.OnElementStart(name); }
+			void IJsonHandler2.StartElement(string name)
+			{
+				bool item = name == "{" && InArray();
+				raw.Add(item ? "{item" : name);
+				if (item || (name != "{" && name != "["))
+				{
+					this.OnElementStart(name);
+				}
+			}
 
-			void IJsonHandler2.EndElement(string name) { this.OnElementEnd(name); }
+			void IJsonHandler2.EndElement(string name)
+			{
+				if (string.IsNullOrEmpty(name))
+				{
+					if (InArray())
+					{
+						this.OnElementStart("");
+						this.OnElementEnd("");
+					}
+					return;
+				}
+				string start = raw.Count > 0 ? raw[raw.Count - 1] : null;
+				if (raw.Count > 0)
+				{
+					raw.RemoveAt(raw.Count - 1);
+				}
+				if (start == "{item" || (start != "{" && start != "["))
+				{
+					this.OnElementEnd(name);
+				}
+			}
 
 			void IJsonHandler2.Characters(string text) { this.AppendText(text); }
 
@@ -57,15 +96,17 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The JSON reader fed by parts (ODataParser.ParseXml, as SharePointConnection receives the answer): Feed gathers a part
-	/// and reads the document once the parts make a whole one (JsonParser.c); Finish ends a part, after which nothing more
-	/// is to be done (a document still incomplete waits for the next part).
+	/// The JSON reader fed by parts (ODataParser.ParseXml, as SharePointConnection receives the answer): Feed reads in the
+	/// element form (FireEventsOnBrackets), gathers a part and reads the document once the parts make a whole one
+	/// (JsonParser.c); Finish ends a part, after which nothing more is to be done (a document still incomplete waits for the
+	/// next part).
 	/// </summary>
 	internal static class JsonParserParts
 	{
 		public static void Feed(this JsonParser parser, string text)
 		{
 			string part = text ?? "";
+			parser.Config("FireEventsOnBrackets=true");
 			parser.c(part.ToCharArray(), 0, part.Length);
 		}
 
