@@ -272,7 +272,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface ICondition2
+	internal partial interface ICondition2
 	{
 	}
 
@@ -678,7 +678,7 @@ namespace SqlFunctions
 		int GetMinimum();
 	}
 
-	internal interface MatchValue
+	internal partial interface MatchValue
 	{
 	}
 

@@ -110,6 +110,13 @@ namespace SqlFunctions
 			return parts.ToArray();
 		}
 
+		/// <summary>A boolean setting's text, the default when it reads as none (088's twin of the DB2 column reader calls
+		/// ParseBool(text, default)).</summary>
+		public static bool Cast(string text, bool defaultValue)
+		{
+			return ToBoolean(text, defaultValue);
+		}
+
 		/// <summary>All the bytes left in a stream, read to its end (a script value held as a stream, read as text).</summary>
 		public static byte[] k(DataStream stream)
 		{
@@ -131,5 +138,15 @@ namespace SqlFunctions
 	{
 		/// <summary>The text of a buffer from a place to its end (the code builder tests its last indent).</summary>
 		internal static string i(TextBuilder s, int start) { return Substring(s, start); }
+	}
+}
+
+namespace SqlFunctions
+{
+	internal partial class ScriptRegistry
+	{
+		/// <summary>Whether the registry holds a script of that name (HasScript), as the schema connection asks before
+		/// it looks for the file.</summary>
+		public bool T(String name) { return this.HasScript(name); }
 	}
 }
