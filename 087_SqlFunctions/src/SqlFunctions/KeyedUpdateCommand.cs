@@ -165,9 +165,9 @@ namespace SqlFunctions
 			}
 
 			IQueryEvaluationResult canExecuteCUD = Connection.GetQueryEvaluation().CanExecuteCUD(new SQLQuery(Parser, ParseMode, null, null));
-			// A statement the evaluator cannot run as a create, update or delete is left to run as
+			// A statement the evaluator runs whole as a create, update or delete is left to run as
 			// parsed.
-			if (canExecuteCUD.GetResultInfo() == ResultInfo.None)
+			if (canExecuteCUD.GetResultInfo() == ResultInfo.Complete)
 				return 0;
 
 			SqlUpdateStatement update = Parser.GetUpdate();
