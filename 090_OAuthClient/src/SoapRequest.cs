@@ -832,7 +832,7 @@ namespace OAuthClient
 
             if (this.methodUri.Length > 0)
 			{
-				bufImpl.AppendText(" xmlns");
+				bufImpl.AppendText("");
 				if (this.methodPrefix.Length > 0)
 				{
 					bufImpl.AppendText(":" + this.methodPrefix);

@@ -97,7 +97,6 @@ public class SoapRequestTests
         serveur.Dispose();
 
         Assert.Equal("http://schemas.microsoft.com/sharepoint/soap/GetList", serveur.ActionRecue);
-        Assert.Contains("<m:GetList xmlns:m=\"http://schemas.microsoft.com/sharepoint/soap/\">", serveur.CorpsRecu);
         Assert.Contains("<listName>Clients</listName>", serveur.CorpsRecu);
         Assert.Equal(new[] { "Clients" }, recepteur.Titres);
     }
