@@ -11,7 +11,8 @@ namespace System.Data.CData.REST.Tests;
 // gives one item per repeated element, a child repeated inside it joined on one column, each repeat as its XML (as
 // 088's FlattenedXmlWriter, its twin, joins them); the column type detector (TypeDetector) types a column of dates by its formats, and refuses a text that
 // matches none of them when its parsing is strict; the name/value table reader (XmlStreamTable) makes a row of each
-// row element, the value after a name element going to the column of that name.
+// row element, the value after a name element going to the column of that name; the relational reader
+// (RelationalXmlBuilder) numbers the rows in their id column.
 public class CsvReadersTests
 {
     private sealed class Recueil : MIRORELCallback
@@ -78,5 +79,21 @@ public class CsvReadersTests
 
         Assert.Equal(new[] { "Lyon", "Nice" }, recueil.Items.Where(i => i.ContainsKey("ville")).Select(i => i["ville"]));
         Assert.Equal("69", recueil.Items.First(i => i.ContainsKey("ville"))["code"]);
+    }
+
+    [Fact]
+    public void Le_lecteur_relationnel_numerote_les_lignes()
+    {
+        Recueil recueil = new Recueil();
+        RelationalXmlBuilder lecteur = new RelationalXmlBuilder((ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8));
+        lecteur.SetOutputMode("RELATIONAL");
+        lecteur.Initialize("/commandes/commande");
+        lecteur.SetPredicates(new HeaderCollection());
+
+        lecteur.WriteText("<commandes><commande><client>A</client></commande><commande><client>B</client></commande></commandes>");
+        lecteur.FlushPending();
+
+        Assert.Equal(new[] { "1", "2" }, recueil.Items.Select(i => i["_id"]));
+        Assert.Equal(new[] { "A", "B" }, recueil.Items.Select(i => i["client"]));
     }
 }
