@@ -129,7 +129,7 @@ namespace OAuthClient
 		public string dp()
 		{
 			JsonTree.Node node = this.Node(this.selected);
-			string json = node == null || node.Kind == 5 ? null : System.Text.Json.Nodes.JsonNode.Parse(node.Text).ToJsonString();
+			string json = node == null || node.Kind == 5 ? null : System.Text.Json.Nodes.JsonNode.Parse(node.Text, null, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip }).ToJsonString();
 			return json != null && node.Kind == 2 ? json.Substring(1, json.Length - 2) : json;
 		}
 
@@ -176,11 +176,7 @@ namespace OAuthClient
 		/// <summary>The text of a JSON string without its escapes (\", \\, \n, \uXXXX, ...); json false leaves it as it is.</summary>
 		public static string LV(string text, bool json)
 		{
-			if (!json || text == null || text.IndexOf('\\') < 0)
-			{
-				return text;
-			}
-			return JsonSerializer.Deserialize<string>("\"" + text + "\"");
+			return json ? SqlFunctions.StringUtil2.oh(text) : text;
 		}
 
 		/// <summary>The text of a file.</summary>

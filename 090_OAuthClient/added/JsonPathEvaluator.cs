@@ -64,6 +64,6 @@ namespace OAuthClient
 		public int t() { return this.node.Kind == 1 ? this.node.Children.Count : 1; }
 
 		/// <summary>The text of the node: a string or number as it stands, else its JSON written without blanks.</summary>
-		public string B() { return this.node.Kind <= 1 ? System.Text.Json.Nodes.JsonNode.Parse(this.node.Text).ToJsonString() : JsonTree.Value(this.node, 3); }
+		public string B() { return this.node.Kind <= 1 ? System.Text.Json.Nodes.JsonNode.Parse(this.node.Text, null, new System.Text.Json.JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = System.Text.Json.JsonCommentHandling.Skip }).ToJsonString() : JsonTree.Value(this.node, 3); }
 	}
 }

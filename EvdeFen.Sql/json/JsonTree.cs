@@ -7,7 +7,7 @@ namespace EvdeFen.Sql
 {
 	/// <summary>
 	/// The drivers' JSON reader, once for 087-090 (each driver's reader maps onto it under its callers' names): the text read
-	/// whole (Read; Lenient takes trailing commas and comments) or fed in pieces (Feed: each top-level value is handed on once
+	/// whole (Read; Lenient takes trailing commas and comments, in which Feed counts no bracket or quote) or fed in pieces (Feed: each top-level value is handed on once
 	/// its last bracket or closing quote has come; Flush gives what is left), the document kept as a tree (Root, Current) of
 	/// nodes (kind 0 object, 1 array, 2 string, 3 number, 4 true/false, 5 null; name, "[" for an array's item; JSON text;
 	/// children; parent), walked by paths (Find), and told as events (Fire) with the stack of the open elements. A malformed
@@ -63,6 +63,9 @@ namespace EvdeFen.Sql
 		private int depth;
 		private bool inString;
 		private bool escape;
+		/// <summary>Lenient: 1 in a line comment, 2 in a block comment, 3 there after a '*'; slash, a '/' just read outside them.</summary>
+		private int comment;
+		private bool slash;
 
 		/// <summary>Reads a whole text into the tree; its top value is the current node.</summary>
 		public Node Read(string json)
@@ -138,7 +141,13 @@ namespace EvdeFen.Sql
 					continue;
 				}
 				this.pending.Append(c);
-				if (this.inString)
+				bool afterSlash = this.slash;
+				this.slash = false;
+				if (this.comment != 0)
+				{
+					this.comment = this.comment == 1 ? (c == '\n' ? 0 : 1) : this.comment == 3 && c == '/' ? 0 : c == '*' ? 3 : 2;
+				}
+				else if (this.inString)
 				{
 					if (this.escape)
 					{
@@ -153,6 +162,14 @@ namespace EvdeFen.Sql
 						this.inString = false;
 						this.Complete(this.depth == 0, read);
 					}
+				}
+				else if (this.Lenient && afterSlash && (c == '/' || c == '*'))
+				{
+					this.comment = c == '/' ? 1 : 2;
+				}
+				else if (c == '/')
+				{
+					this.slash = true;
 				}
 				else if (c == '"')
 				{
@@ -183,7 +200,8 @@ namespace EvdeFen.Sql
 			string rest = this.pending.ToString();
 			this.pending.Clear();
 			this.depth = 0;
-			this.inString = this.escape = false;
+			this.inString = this.escape = this.slash = false;
+			this.comment = 0;
 			return rest;
 		}
 

@@ -4,6 +4,7 @@ namespace ODataProvider {
     internal partial class JsonParser {
         public JsonParser(IFeedFilter handler) {
             filter = handler;
+            elements = true;
         }
     }
 }
