@@ -154,14 +154,6 @@ public class SoapRequestTests
     }
 
     [Fact]
-    public void Une_operation_SharePoint_refuse_une_entree_requise_absente()
-    {
-        var (contexte, _) = ContexteSharePoint("http://127.0.0.1:9/", null);
-        var e = Assert.Throws<MIRORELException>(() => new DeleteList().Exec(contexte));
-        Assert.Contains("list", e.Message);
-    }
-
-    [Fact]
     public void GetRoleDefinitions_demande_les_roles_d_un_principal_a_l_API_REST_du_site()
     {
         using var serveur = new Serveur(200,

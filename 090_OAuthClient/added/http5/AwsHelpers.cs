@@ -9,7 +9,7 @@ namespace OAuthClient
 	/// <summary>
 	/// StreamClient read as a document (CredentialRequestBase, AmazonAdoUtilsV2, PingFederateAuthenticator): made
 	/// without a host, fed (Append) a whole document, which it keeps; Contains tells whether a path exists, SetTitle
-	/// selects it, GetHint gives the selected element's text, GetAttributeCount the number of its child elements,
+	/// selects it, GetHint gives the selected element's text, GetNote its XML, GetAttributeCount the number of its child elements,
 	/// and GetHeaderCount/GetHeaderName/GetHeaderData its attributes. A path is "/step/step..." from the document:
 	/// a step with a prefix ("samlp:Response") matches the element's qualified name, one without its local name;
 	/// "[n]" is the n-th child element (from 1), "name[n]" the n-th child of that name.
@@ -47,6 +47,8 @@ namespace OAuthClient
 		private XmlElement selected;
 
 		public string GetHint() { return this.selected == null ? "" : this.selected.InnerText; }
+
+		public string GetNote() { return this.selected == null ? "" : this.selected.OuterXml; }
 
 		public int GetAttributeCount()
 		{

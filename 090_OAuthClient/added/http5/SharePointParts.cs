@@ -130,6 +130,6 @@ namespace OAuthClient
 	public static partial class StringUtil2
 	{
 		/// <summary>A reply of the RPC service (author.dll) with its HTML entities decoded, before its status and msg lines are read.</summary>
-		public static string Decode(string text) { return WebUtility.HtmlDecode(text); }
+		public static string Decode(string text) { return HtmlDecode(text); }
 	}
 }

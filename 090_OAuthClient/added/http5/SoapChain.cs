@@ -55,15 +55,9 @@ namespace OAuthClient
 			}
 		}
 
-		public static void checkRequiredInputParameter(string name, MIRORELContext context) { Y(name, context); }
-
 		public static void RequireInput(string name, MIRORELContext context) { Y(name, context); }
 
-		public static string V(string name, MIRORELContext context, string defaultValue)
-		{
-			string value = context.GetInput(name);
-			return StringUtil2.Tk(value) ? defaultValue : value;
-		}
+		public static string V(string name, MIRORELContext context, string defaultValue) { return StringUtil2.kq(context.GetInput(name), defaultValue); }
 
 		public static string GetInputOrDefault(string name, MIRORELContext context, string defaultValue) { return V(name, context, defaultValue); }
 
@@ -173,58 +167,29 @@ namespace OAuthClient
 
 	/// <summary>
 	/// The XML document reader that SharePointOnlineClient reads a security token service's answer with (held by no part,
-	/// written from that caller): SetHost gives the text, Execute reads it (SetEnabled keeps the document), HasValue tells
-	/// whether an element stands at a path "/Envelope/Body/..." of local names (the prefixes of the answer are ignored),
-	/// SetKey selects it and GetLastResponse gives the selected element as XML, which the caller puts into its next
-	/// envelope. Lookup is SslConfigurator's configuration call: this reader has no configuration setting and refuses it.
+	/// written from that caller), a StreamClient read as a document: SetHost gives the text, Execute reads it (SetEnabled
+	/// keeps the document), HasValue tells whether an element stands at a path "/Envelope/Body/..." of local names, SetKey
+	/// selects it and GetLastResponse gives the selected element as XML, which the caller puts into its next envelope.
+	/// Lookup is SslConfigurator's configuration call: this reader has no configuration setting and refuses it.
 	/// </summary>
-	internal sealed class ProtocolClient
+	internal sealed class ProtocolClient : StreamClient
 	{
 		private bool enabled;
 		private string text = "";
-		private XmlDocument document;
-		private XmlNode selected;
 
 		public void SetEnabled(bool value) { enabled = value; }
 
 		public void SetHost(string value) { text = value ?? ""; }
 
-		public void Execute()
-		{
-			XmlDocument read = new XmlDocument();
-			read.LoadXml(text);
-			document = enabled ? read : null;
-			selected = null;
-		}
+		public void Execute() { this.Clear(); this.Append(enabled ? text : ""); }
 
-		public bool HasValue(string path) { return this.Find(path) != null; }
+		public bool HasValue(string path) { return enabled && this.Contains(path); }
 
-		public void SetKey(string path)
-		{
-			selected = this.Find(path);
-			if (selected == null)
-			{
-				throw new MIRORELException("XPath", "The path " + path + " was not found.");
-			}
-		}
+		public void SetKey(string path) { this.SetTitle(path); }
 
-		public string GetLastResponse() { return selected == null ? "" : selected.OuterXml; }
+		public string GetLastResponse() { return this.GetNote(); }
 
 		public string Lookup(string setting) { throw new NotSupportedException("Unknown configuration setting: " + setting); }
-
-		private XmlNode Find(string path)
-		{
-			if (document == null || StringUtil2.Tk(path))
-			{
-				return null;
-			}
-			StringBuilder xpath = new StringBuilder();
-			foreach (string step in path.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-			{
-				xpath.Append("/*[local-name()='").Append(step.Replace("'", "")).Append("']");
-			}
-			return xpath.Length == 0 ? document.DocumentElement : document.SelectSingleNode(xpath.ToString());
-		}
 	}
 
 	/// <summary>SoapRequest's names for the processor: kj the answer's content type (as QoF and BatchCopyFiles read it), kL closes it.</summary>

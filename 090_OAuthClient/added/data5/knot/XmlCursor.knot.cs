@@ -192,11 +192,6 @@ namespace OAuthClient
 		}
 	}
 
-	internal partial class StreamClient
-	{
-		public string GetNote() { return this.selected == null ? "" : this.selected.OuterXml; }
-	}
-
 	internal partial class HttpRequestProcessor
 	{
 		public void Send() { this.SendRequest("post"); }
