@@ -186,6 +186,9 @@ namespace OAuthClient
 		/// <summary>The table of the name (without case); an unknown name raises the list's error.</summary>
 		public static TableInfo r(this InternalTableResolver tables, string name) { return tables.N(name); }
 
+		/// <summary>An extra information of the table of the name (SharePointOperationBase: its "internaltablename").</summary>
+		public static string fQ(this InternalTableResolver tables, string name, string info) { return tables.N(name).GetExtraInfo(info); }
+
 		/// <summary>Keeps the tables that the kind shows: 1001 drops the hidden ones; another kind keeps those of the catalog.</summary>
 		public static void F(this InternalTableResolver tables, int kind, string catalog)
 		{

@@ -1,11 +1,5 @@
 namespace OAuthClient
 {
-	/// <summary>The readable name of RequestDispatcher.Y that only out-of-build operations call (UpdateListItems2, UploadFile, ...); it goes in with them.</summary>
-	internal static partial class RequestDispatcher
-	{
-		public static void checkRequiredInputParameter(string name, MelmeTro.MIRORELContext context) { Y(name, context); }
-	}
-
 	/// <summary>The SharePoint document operations' names for the SOAP client's listing and version events (IBinarySink), one line each (each file got the word partial); these go in with their files, which wait on RequestDispatcher's file location (o with three texts, ParseFileLocation), held by no part.</summary>
 	internal partial class AddDocument
 	{

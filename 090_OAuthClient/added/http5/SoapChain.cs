@@ -55,11 +55,58 @@ namespace OAuthClient
 			}
 		}
 
+		public static void checkRequiredInputParameter(string name, MIRORELContext context) { Y(name, context); }
+
 		public static void RequireInput(string name, MIRORELContext context) { Y(name, context); }
 
 		public static string V(string name, MIRORELContext context, string defaultValue) { return StringUtil2.kq(context.GetInput(name), defaultValue); }
 
 		public static string GetInputOrDefault(string name, MIRORELContext context, string defaultValue) { return V(name, context, defaultValue); }
+
+		/// <summary>
+		/// An item value as a list operation sends it (UpdateListItems2 spells it out for a single item and calls
+		/// processEscapeChar for a batch): XML-encoded, a datetime normalized, a boolean 1 or 0 (0 when it does not parse).
+		/// </summary>
+		public static string H(string value, string format)
+		{
+			string text = StringUtil2.Tk(value) ? "" : StringUtil2.xmlEncode(value);
+			string type = StringUtil2.kq(format, "String").ToLower();
+			if (type == "datetime" && text.Length > 0)
+			{
+				return normalizeDateTimeString(text);
+			}
+			return type == "boolean" ? (StringUtil2.getBooleanSafe(text, false) ? "1" : "0") : text;
+		}
+
+		public static string processEscapeChar(string value, string format) { return H(value, format); }
+
+		/// <summary>SharePoint's list template types (SPListTemplateType), number=name.</summary>
+		private static readonly string[] ListTemplates = ("100=GenericList,101=DocumentLibrary,102=Survey,103=Links,104=Announcements,105=Contacts,106=Events,107=Tasks,"
+			+ "108=DiscussionBoard,109=PictureLibrary,110=DataSources,111=WebTemplateCatalog,112=UserInformation,113=WebPartCatalog,114=ListTemplateCatalog,"
+			+ "115=XMLForm,116=MasterPageCatalog,117=NoCodeWorkflows,118=WorkflowProcess,119=WebPageLibrary,120=CustomGrid,121=SolutionCatalog,"
+			+ "122=NoCodePublic,123=ThemeCatalog,130=DataConnectionLibrary,140=WorkflowHistory,150=GanttTasks,200=Meetings,201=Agenda,202=MeetingUser,"
+			+ "204=Decision,207=MeetingObjective,210=TextBox,211=ThingsToBring,212=HomePageLibrary,301=Posts,302=Comments,303=Categories,402=Facility,"
+			+ "403=Whereabouts,404=CallTrack,405=Circulation,420=Timecard,421=Holidays,499=IMEDic,600=ExternalList,1100=IssueTracking,1200=AdminTasks").Split(',');
+
+		/// <summary>The name of a list's server template number (GetLists' BaseTemplate, matched against its listtype); null for an unknown number.</summary>
+		public static string M(string serverTemplate)
+		{
+			foreach (string entry in ListTemplates)
+			{
+				if (entry.StartsWith(serverTemplate + "=", StringComparison.Ordinal))
+				{
+					return entry.Substring(serverTemplate.Length + 1);
+				}
+			}
+			return null;
+		}
+
+		/// <summary>A date and time as SharePoint's ISO 8601 text (UTC, a value without zone taken as UTC); a text that does not parse stays.</summary>
+		public static string normalizeDateTimeString(string value)
+		{
+			DateTime parsed;
+			return DateTime.TryParse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal, out parsed) ? parsed.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", System.Globalization.CultureInfo.InvariantCulture) : value;
+		}
 
 		public static void a(MIRORELContext context, SoapRequest client, Exception error)
 		{
