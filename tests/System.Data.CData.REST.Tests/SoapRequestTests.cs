@@ -154,6 +154,23 @@ public class SoapRequestTests
     }
 
     [Fact]
+    public void GetLists_ne_rend_que_les_listes_du_type_demande_avec_leur_modele()
+    {
+        using var serveur = new Serveur(200,
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+            "<GetListCollectionResponse xmlns=\"http://schemas.microsoft.com/sharepoint/soap/\"><GetListCollectionResult><Lists>" +
+            "<List Title=\"Clients\" ServerTemplate=\"100\" DefaultViewUrl=\"/Lists/Clients/AllItems.aspx\" />" +
+            "<List Title=\"Contrats\" ServerTemplate=\"101\" DefaultViewUrl=\"/Contrats/Forms/AllItems.aspx\" />" +
+            "</Lists></GetListCollectionResult></GetListCollectionResponse></soap:Body></soap:Envelope>");
+        var (contexte, sortie) = ContexteSharePoint(serveur.Url + "sites/ventes", null, ("listtype", "DocumentLibrary"));
+        new GetLists().Exec(contexte);
+
+        var ligne = Assert.Single(sortie.Lignes);
+        Assert.Equal("DocumentLibrary", ligne.GetValue("BaseTemplate"));
+        Assert.Equal("/Contrats/Forms/AllItems.aspx", ligne.GetValue("url"));
+    }
+
+    [Fact]
     public void GetRoleDefinitions_demande_les_roles_d_un_principal_a_l_API_REST_du_site()
     {
         using var serveur = new Serveur(200,
