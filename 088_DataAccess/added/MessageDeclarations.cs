@@ -13,8 +13,7 @@ namespace DataAccess
 	}
 
 	/// <summary>An element of an EDI segment definition, that Segment holds its elements as (SchemaBuilder reads it); the
-	/// files in the build name no member of it. The first commit names it ElementDefinition in Segment.cs and
-	/// SchemaBuilder.cs, the name of the script keywords' definition, and was renamed there.</summary>
+	/// files in the build name no member of it.</summary>
 	internal partial class EdiElementDefinition
 	{
 	}

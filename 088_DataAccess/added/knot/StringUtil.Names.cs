@@ -102,17 +102,7 @@ namespace DataAccess
 		public static string GetValueAsPattern(string like) { return aG(like); }
 
 		/// <summary>The error itself or its first inner error of the type; null for none.</summary>
-		public static Exception aG(Exception error, Type type)
-		{
-			for (Exception e = error; e != null; e = e.InnerException)
-			{
-				if (type.IsInstanceOfType(e))
-				{
-					return e;
-				}
-			}
-			return null;
-		}
+		public static Exception aG(Exception error, Type type) { return SqlFunctions.StringUtil2.QW(error, type); }
 
 		public static string ad(string text) { return UrlDecode(text); }
 
@@ -137,19 +127,7 @@ namespace DataAccess
 		public static string Ms(byte[] bytes) { return ToHexString(bytes); }
 
 		/// <summary>The items of a comma list, each trimmed when asked; none for no text.</summary>
-		public static string[] YI(string text, bool trim)
-		{
-			if (string.IsNullOrEmpty(text))
-			{
-				return new string[0];
-			}
-			string[] items = text.Split(',');
-			for (int index = 0; trim && index < items.Length; index++)
-			{
-				items[index] = items[index].Trim();
-			}
-			return items;
-		}
+		public static string[] YI(string text, bool trim) { return string.IsNullOrEmpty(text) ? new string[0] : SqlFunctions.StringUtil2.SQ(text, trim); }
 
 		/// <summary>When the file was last written, in Unix milliseconds; 0 for no file.</summary>
 		public static long M(string path)
@@ -210,14 +188,7 @@ namespace DataAccess
 		public static double ToDouble(string text, double fallback) { return Kq(text, fallback); }
 
 		/// <summary>Waits on the monitor of the lock (taking it) for the time given, in milliseconds.</summary>
-		public static bool S(object monitor, int milliseconds, bool exitContext)
-		{
-			lock (monitor)
-			{
-				System.Threading.Monitor.Wait(monitor, milliseconds);
-			}
-			return true;
-		}
+		public static bool S(object monitor, int milliseconds, bool exitContext) { SqlFunctions.StringUtil2.c(monitor, milliseconds); return true; }
 
 		public static int Is(string[] names, string name)
 		{
