@@ -15,7 +15,7 @@ namespace DataAccess
 	internal static partial class AttributeKeys
 	{
 		/// <summary>A name in a folder (FileCopyOperation's target of each entry).</summary>
-		public static string CombinePath(string folder, string name) { return System.IO.Path.Combine(folder, name); }
+		public static string CombinePath(string folder, string name) { return StringUtil.CombinePath(folder, name); }
 
 		/// <summary>Whether a file name matches a mask of '*' and '?' (FileCopyOperation's file mask).</summary>
 		public static bool MatchesMask(string name, string mask) { return StringUtil.WildcardMatch(mask, name, true); }

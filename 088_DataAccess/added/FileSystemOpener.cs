@@ -12,6 +12,13 @@ namespace DataAccess
 	/// </summary>
 	internal partial class FileSystemOpener : IStorageProvider
 	{
+		internal CacheContext Context;
+
+		public FileSystemOpener(CacheContext context)
+		{
+			Context = context;
+		}
+
 		public Stream OpenStream(string path, string mode, bool truncate)
 		{
 			bool append = mode.IndexOf('+') >= 0;
@@ -65,7 +72,7 @@ namespace DataAccess
 
 		public string ReadValue(string path, string key)
 		{
-			return Directory.Exists(path) ? "dir" : (File.Exists(path) ? "file" : "");
+			return Directory.Exists(path) ? "dir" : (File.Exists(path) ? "file" : "unknown");
 		}
 
 		public void UpdateRecord(string path, string flags)
@@ -98,12 +105,13 @@ namespace DataAccess
 			}
 			else
 			{
-				File.Move(source, destination, flags != null && flags.IndexOf('f') >= 0);
+				File.Move(source, destination);
 			}
 		}
 
 		public void InsertRecord(string source, string destination, string flags)
 		{
+			if (Directory.Exists(destination)) destination = Path.Combine(destination, Path.GetFileName(source));
 			File.Copy(source, destination, flags != null && flags.IndexOf('f') >= 0);
 		}
 
@@ -133,7 +141,7 @@ namespace DataAccess
 
 		public string ReadName(string key)
 		{
-			throw new NotSupportedException("ReadName() not supported for local file access");
+			return File.Exists(key) ? Path.GetFullPath(Path.GetDirectoryName(key)) : key;
 		}
 
 		/// <summary>When the file was last written, in Unix milliseconds.</summary>

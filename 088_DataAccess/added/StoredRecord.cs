@@ -43,7 +43,7 @@ namespace DataAccess
 			f = new DateTimeValue(entry.CreationTime).Format("s");
 			L = new DateTimeValue(entry.LastAccessTime).Format("s");
 			J = new DateTimeValue(entry.LastWriteTime).Format("s");
-			b = entry.Attributes.ToString();
+			b = "IsReadOnly:" + ((entry.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly) + " IsHidden:" + ((entry.Attributes & FileAttributes.Hidden) == FileAttributes.Hidden) + " IsArchive:" + ((entry.Attributes & FileAttributes.Archive) == FileAttributes.Archive) + " IsSystem:" + ((entry.Attributes & FileAttributes.System) == FileAttributes.System);
 			c = entry is FileInfo ? ((FileInfo)entry).Length : 0;
 			e = new DateTimeOffset(entry.LastWriteTimeUtc).ToUnixTimeMilliseconds();
 		}

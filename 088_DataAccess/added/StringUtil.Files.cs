@@ -8,7 +8,7 @@ namespace DataAccess
 		public static byte[] Me(string base64) { return StringUtil2.FromBase64(base64); }
 
 		/// <summary>The bytes that hexadecimal text (given as its single-byte characters) stands for (the HEX encoding).</summary>
-		public static byte[] MM(byte[] hexText) { return StringUtil2.FromHex(System.Text.Encoding.ASCII.GetString(hexText)); }
+		public static byte[] MM(byte[] hexText) { return StringUtil2.xj(hexText); }
 
 		/// <summary>The bytes of a file read through the operation's file service ("file.service": ReadFileAction's content).</summary>
 		public static byte[] p(CacheContext request, string path)

@@ -14,7 +14,7 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		{
 			private readonly Dictionary<string, string> inputs = new Dictionary<string, string>();
 			public readonly Dictionary<string, string> Outputs = new Dictionary<string, string>();
-			private readonly Dictionary<string, object> objects = new Dictionary<string, object> { { "file.service", new FileSystemOpener() } };
+			private readonly Dictionary<string, object> objects = new Dictionary<string, object> { { "file.service", new FileSystemOpener(null) } };
 
 			public OperationContext With(string name, string value) { inputs[name] = value; return this; }
 
@@ -205,11 +205,13 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 				Directory.CreateDirectory(destination);
 
 				new FileCopyOperation().Execute(new OperationContext().With("source", source).With("destination", destination).With("force", "false").With("recurse", "true").With("mask", "*.txt"));
+				new FileCopyOperation().Execute(new OperationContext().With("source", Path.Combine(source, "b.csv")).With("destination", Path.Combine(destination, "sub")).With("force", "false"));
 				new FileDeleteOperation().Execute(new OperationContext().With("file", source));
 
 				Assert.True(File.Exists(Path.Combine(destination, "a.txt")));
 				Assert.False(File.Exists(Path.Combine(destination, "b.csv")));
 				Assert.Equal("c", File.ReadAllText(Path.Combine(destination, "sub", "c.txt")));
+				Assert.Equal("b", File.ReadAllText(Path.Combine(destination, "sub", "b.csv")));
 				Assert.False(Directory.Exists(source));
 			}
 			finally

@@ -1,5 +1,3 @@
-using System.Security.Cryptography;
-
 namespace DataAccess
 {
 	/// <summary>
@@ -10,23 +8,6 @@ namespace DataAccess
 	/// </summary>
 	internal static class CryptoHashing
 	{
-		public static byte[] ComputeHash(string algorithm, byte[] data)
-		{
-			switch ((algorithm ?? "").Replace("-", "").ToUpperInvariant())
-			{
-			case "SHA1":
-				return SHA1.HashData(data);
-			case "SHA256":
-				return SHA256.HashData(data);
-			case "SHA384":
-				return SHA384.HashData(data);
-			case "SHA512":
-				return SHA512.HashData(data);
-			case "MD5":
-				return MD5.HashData(data);
-			default:
-				throw new ProviderException("hash", "Unknown digest algorithm: " + algorithm);
-			}
-		}
+		public static byte[] ComputeHash(string algorithm, byte[] data) { return CryptoFactory.Le(algorithm, data); }
 	}
 }

@@ -231,10 +231,7 @@ namespace DataAccess
 		public static object iJ(Type type) { return Activator.CreateInstance(type); }
 
 		/// <summary>Whether length characters of a from ao equal those of b from bo in any case (the "GMT" of a time zone).</summary>
-		public static bool f(string a, int ao, string b, int bo, int length)
-		{
-			return ao >= 0 && bo >= 0 && ao + length <= a.Length && bo + length <= b.Length && string.Compare(a, ao, b, bo, length, StringComparison.OrdinalIgnoreCase) == 0;
-		}
+		public static bool f(string a, int ao, string b, int bo, int length) { return SqlFunctions.StringUtil2.P(a, ao, b, bo, length); }
 
 		public static string CL(string text, string pattern, string replacement) { return RegexReplace(text, pattern, replacement); }
 
