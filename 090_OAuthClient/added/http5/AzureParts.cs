@@ -1,5 +1,6 @@
-// SamlAssertionHelper below is a stand-in for the WS-Trust sign-in service of a federated Azure AD user (sign-in services are
-// not rebuilt); the rest of this file is written from its callers and does its work.
+// SamlAssertionHelper below is a plain stand-in pending FederatedAuth (src/OAuthClient.9.cs, out of the build), the product's
+// own WS-Trust sign-in: it answers no assertion, so the password grant goes on. The rest of this file is written from its
+// callers and does its work.
 using System;
 using System.Security.Cryptography.X509Certificates;
 using EvdeFen.Sql;
@@ -11,19 +12,18 @@ namespace OAuthClient
 	/// The certificate of a JWT sign-in (AzureAuthBase.BuildJwtCertificate, held by no part, written from that caller):
 	/// LoadCertificate reads it from the store of the connection's OAuthJWTCertType (the store codes HttpExchange reads
 	/// client certificates with: user or machine store, PFX file or blob, PEM file or text), GetThumbprint gives its SHA-1
-	/// thumbprint in hexadecimal, which the caller turns into the JWT's x5t. SetMode (2 from its caller) is kept: no
-	/// member reads it. Op is SslConfigurator's configuration call: this signer has no configuration setting and refuses it.
+	/// thumbprint in hexadecimal, which the caller turns into the JWT's x5t. SetMode (2 from its caller) is not kept:
+	/// no member reads it. Op is SslConfigurator's configuration call: this signer has no configuration setting and refuses it.
 	/// </summary>
 	internal sealed class RsaSigner
 	{
 		private X509Certificate2 certificate;
-		private int mode;
 
 		public RsaSigner(object owner, object context)
 		{
 		}
 
-		public void SetMode(int value) { mode = value; }
+		public void SetMode(int value) { }
 
 		public void LoadCertificate(int storeType, string store, string password, string subject)
 		{
@@ -43,10 +43,9 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// Stand-in for the WS-Trust sign-in of a federated Azure AD user (the AzurePassword and SAML_1 grants: an assertion
-	/// from the user's identity provider, held by no part). Sign-in services are not rebuilt here: no assertion is
-	/// obtained, so AzureAuthBase goes on with the password grant and AzureAuthOperation refuses the SAML_1 grant with its
-	/// own error ("Failed to get ws-trust assertion.").
+	/// A plain stand-in pending FederatedAuth (src/OAuthClient.9.cs, out of the build: the product's own WS-Trust sign-in of a
+	/// federated user, the AzurePassword and SAML_1 grants): it answers no assertion, so AzureAuthBase goes on with the password
+	/// grant and AzureAuthOperation refuses the SAML_1 grant with its own error ("Failed to get ws-trust assertion.").
 	/// </summary>
 	internal static class SamlAssertionHelper
 	{
@@ -90,21 +89,10 @@ namespace OAuthClient
 		}
 
 		/// <summary>The host of a URL ("https://graph.microsoft.com/User.Read" gives graph.microsoft.com).</summary>
-		public static string GetHost(string url) { return new Uri(url).Host; }
+		public static string GetHost(string url) { return LE(url, false); }
 
-		/// <summary>A text cut at a separator, each part trimmed with the flag.</summary>
-		public static string[] Split(string text, bool trim, char separator)
-		{
-			string[] parts = (text ?? "").Split(separator);
-			if (trim)
-			{
-				for (int i = 0; i < parts.Length; i++)
-				{
-					parts[i] = parts[i].Trim();
-				}
-			}
-			return parts;
-		}
+		/// <summary>A text cut at a separator, each part trimmed with the flag (D; an empty Scope is never cut: AzureAdOAuth tests it first).</summary>
+		public static string[] Split(string text, bool trim, char separator) { return D(text, trim, separator, false); }
 	}
 
 	/// <summary>The JSON document names of the managed identity token read (ManagedIdentityTokenOperation): the JSON reader's document walk under them.</summary>
@@ -117,7 +105,5 @@ namespace OAuthClient
 		}
 
 		public static void SetXPath(this JsonParser parser, string path) { parser.OU(path); }
-
-		public static string GetValue(this JsonParser parser) { return parser.dp(); }
 	}
 }
