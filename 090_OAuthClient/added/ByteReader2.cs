@@ -4,7 +4,7 @@ namespace OAuthClient
 	/// A sequential reader of bytes with a mark (ByteBufferReader), and the readers of integers stored in a byte
 	/// array: little-endian as a MySQL binary log writes them (s, b, r), big-endian as its DECIMAL digit groups (g, P, d).
 	/// </summary>
-	internal abstract class ByteReader2
+	internal abstract partial class ByteReader2
 	{
 		public abstract void Mark();
 		public abstract void Reset();

@@ -42,23 +42,6 @@ namespace OAuthClient
 
 	/// <summary>The base of the text writer handles (XmlWriterHandle).</summary>
 	internal partial class TextSession { }
-
-	/// <summary>A map of keys to values: N reads (default when absent), S writes.</summary>
-	internal class KeyValueMap<TKey, TValue>
-	{
-		private readonly System.Collections.Generic.Dictionary<TKey, TValue> map = new System.Collections.Generic.Dictionary<TKey, TValue>();
-
-		public TValue N(TKey key)
-		{
-			TValue value;
-			return this.map.TryGetValue(key, out value) ? value : default(TValue);
-		}
-
-		public void S(TKey key, TValue value)
-		{
-			this.map[key] = value;
-		}
-	}
 }
 
 namespace OAuthClient

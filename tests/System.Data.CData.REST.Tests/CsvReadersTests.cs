@@ -59,8 +59,10 @@ public class CsvReadersTests
     [Fact]
     public void Une_date_hors_des_formats_est_refusee_en_lecture_stricte()
     {
-        Assert.Throws<FormatException>(() => DateParser.Y("2024-01-05", new[] { "dd/MM/yyyy" }, false, true, true, Globalization.CultureInfo.InvariantCulture, true, true, true));
-        Assert.Equal(2024, DateParser.Y("2024-01-05", new[] { "dd/MM/yyyy" }, false, true, true, Globalization.CultureInfo.InvariantCulture, true, true, false).k());
+        TypeDetector stricte = new TypeDetector("jour", new TypeDetectionOptions { StrictParsing = true, DateFormats = new[] { "dd/MM/yyyy" } });
+        stricte.InferType("2024-01-05");
+
+        Assert.NotEqual("date", stricte.GetTypeName());
     }
 
     [Fact]

@@ -9,7 +9,7 @@ namespace OAuthClient
 		/// A date read with the given formats, as TypeDetector reads a column's texts (its only caller; TimeValue's
 		/// ParseWithFormats in common.cs reads times the same way): the first format that the text matches exactly in the
 		/// culture (a format may also name a number's form, as TypeDetector's unixFormats list them: UNIX seconds, UNIXMILIS milliseconds, TICKS .NET ticks, FILETICKS a file time; UNIX_17, which nothing explains, matches no text); when none matches, a strict reading
-		/// refuses the text (FormatException), else the text is read in the culture's usual forms. The six flags that the
+		/// refuses the text (FormatException), else the text is read in the culture's usual forms. The five flags that the
 		/// caller passes as constants (false, true, true, true, true) are told by no caller or twin; they change nothing.
 		/// </summary>
 		public static DateParser Y(string text, string[] formats, bool flag1, bool flag2, bool flag3, CultureInfo culture, bool flag4, bool flag5, bool strict)

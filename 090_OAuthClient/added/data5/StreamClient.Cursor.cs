@@ -6,8 +6,8 @@ namespace OAuthClient
 	/// StreamClient's cursor over the document it read, as the XPath walker of the XML DOM operations moves it
 	/// (XPathHelper of src/OAuthClient.9.cs, XmlHandles.SelectNodePaths): a path is absolute ("/a/b[2]/[1]/", from the
 	/// document) or relative to the element selected ("[2]", "name", ".." its parent, "." itself); "/" is the document.
-	/// GetSender gives the path selected (as it was resolved, a trailing "/" kept), CursorContains tells whether a path
-	/// names an element, CursorSelect selects it (StreamClient.SetTitle) or the document for "/".
+	/// GetSender gives the path selected (as it was resolved, a trailing "/" kept), CursorSelect selects the element a
+	/// path names (StreamClient.SetTitle) or the document for "/".
 	/// </summary>
 	internal partial class StreamClient
 	{
@@ -35,12 +35,6 @@ namespace OAuthClient
 			}
 			string resolved = "/" + string.Join("/", steps);
 			return steps.Count > 0 && full.EndsWith("/") ? resolved + "/" : resolved;
-		}
-
-		internal bool CursorContains(string path)
-		{
-			string resolved = this.ResolveCursorPath(path);
-			return resolved == "/" ? this.whole != null : this.Contains(resolved);
 		}
 
 		internal void CursorSelect(string path)

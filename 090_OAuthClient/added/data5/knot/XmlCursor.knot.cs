@@ -30,10 +30,17 @@ namespace OAuthClient
 	/// <summary>
 	/// The document side of the XML handles: Remove reads the document of a local file (XmlHandles and DOMSearch open a
 	/// reader on a URI with it), Reset puts the cursor back on the document; GetTitle the selected element's name
-	/// (qualified, as XPathHelper compares a step's name), GetAttribute one of its attributes by name.
+	/// (qualified, as XPathHelper compares a step's name), GetAttribute one of its attributes by name, CursorContains
+	/// whether a path (resolved as CursorSelect resolves it) names an element.
 	/// </summary>
 	internal partial class StreamClient
 	{
+		internal bool CursorContains(string path)
+		{
+			string resolved = this.ResolveCursorPath(path);
+			return resolved == "/" ? this.whole != null : this.Contains(resolved);
+		}
+
 		public void Remove(string uri)
 		{
 			this.Append(File.ReadAllText(uri));
