@@ -14,7 +14,7 @@ namespace OAuthClient
 	{
 		public XmlItemWriter()
 		{
-			this.elements = new List<XmlElementNode>();
+			this.elements = new List<XmlWriterNode>();
 		}
 
 		public void WriteXPath(string xpath, string value)
@@ -47,7 +47,7 @@ namespace OAuthClient
 							int count = 0;
 							for (int j = 0; j < this.elements.Count; j++)
 							{
-								XmlElementNode node = this.elements[j];
+								XmlWriterNode node = this.elements[j];
 								if (this.rowMode && node.GetChildren().Count > 0 && node.GetChild(0).GetName().Equals("Row"))
 								{
 									this.current = node;
@@ -68,12 +68,12 @@ namespace OAuthClient
 							// with no "a" yet adds two empty "a" elements first.
 							while (!this.rowMode && count < index)
 							{
-								this.elements.Add(new XmlElementNode(id, "", "", null, escapeText));
+								this.elements.Add(new XmlWriterNode(id, "", "", null, escapeText));
 								count++;
 							}
 							if (this.current == null)
 							{
-								this.current = new XmlElementNode(id, value, text, null, escapeText);
+								this.current = new XmlWriterNode(id, value, text, null, escapeText);
 								this.elements.Add(this.current);
 							}
 							else if (!StringUtil2.Tk(text))
@@ -82,7 +82,7 @@ namespace OAuthClient
 							}
 							else if (this.rowMode && index > 0 && this.current.GetChild(0).GetName().Equals("Row"))
 							{
-								XmlElementNode row = new XmlElementNode("Row", value, text, null, escapeText);
+								XmlWriterNode row = new XmlWriterNode("Row", value, text, null, escapeText);
 								this.current.AddChild(row);
 								this.current = row;
 							}
@@ -110,10 +110,10 @@ namespace OAuthClient
 								{
 									for (int j = 0; j < this.elements.Count; j++)
 									{
-										XmlElementNode node = this.elements[j];
+										XmlWriterNode node = this.elements[j];
 										if (node.GetName().Equals(this.current.GetName()))
 										{
-											XmlElementNode row = new XmlElementNode("Row", node.GetText());
+											XmlWriterNode row = new XmlWriterNode("Row", node.GetText());
 											this.elements[0].AddChild(row);
 											matches++;
 										}
@@ -124,11 +124,11 @@ namespace OAuthClient
 								// becomes the element at the requested index.
 								while (matches < index - 1)
 								{
-									XmlElementNode filler = new XmlElementNode(id, "", "", null, escapeText);
+									XmlWriterNode filler = new XmlWriterNode(id, "", "", null, escapeText);
 									this.current.AddChild(filler);
 									matches++;
 								}
-								XmlElementNode child = new XmlElementNode(id, StringUtil2.Tk(text) ? value : "", null, null, escapeText);
+								XmlWriterNode child = new XmlWriterNode(id, StringUtil2.Tk(text) ? value : "", null, null, escapeText);
 								child.AddAttribute(text, !StringUtil2.Tk(text) ? value : "");
 								this.current.AddChild(child);
 								this.current = child;
@@ -157,7 +157,7 @@ namespace OAuthClient
 							{
 								if (this.rowMode && id.Equals("Row"))
 								{
-									XmlElementNode row = new XmlElementNode(id, value, text, null, escapeText);
+									XmlWriterNode row = new XmlWriterNode(id, value, text, null, escapeText);
 									this.current.AddChild(row);
 									if (i != steps.Length - 1)
 									{
@@ -167,7 +167,7 @@ namespace OAuthClient
 								else if (this.rowMode && index > 0 && this.current.GetChild(0).GetChildren().Count > 0 && this.current.GetChild(0).GetChild(0).GetName().Equals("Row"))
 								{
 									this.current = this.current.GetChild(lastMatch);
-									XmlElementNode row = new XmlElementNode("Row", value, text, null, escapeText);
+									XmlWriterNode row = new XmlWriterNode("Row", value, text, null, escapeText);
 									this.current.AddChild(row);
 									this.current = row;
 								}
@@ -175,11 +175,11 @@ namespace OAuthClient
 								{
 									while (matches < index - 1)
 									{
-										XmlElementNode filler = new XmlElementNode(id, "", "", null, escapeText);
+										XmlWriterNode filler = new XmlWriterNode(id, "", "", null, escapeText);
 										this.current.AddChild(filler);
 										matches++;
 									}
-									XmlElementNode child = new XmlElementNode(id, value, text, null, escapeText);
+									XmlWriterNode child = new XmlWriterNode(id, value, text, null, escapeText);
 									this.current.AddChild(child);
 									this.current = child;
 								}
@@ -291,9 +291,9 @@ namespace OAuthClient
 			return this.output.ToString();
 		}
 
-		private List<XmlElementNode> elements;
+		private List<XmlWriterNode> elements;
 
-		private XmlElementNode current;
+		private XmlWriterNode current;
 
 		private bool includeDeclaration = true;
 

@@ -1,12 +1,11 @@
 // The path tree that XmlStreamFlatten buffers an XML answer in before it writes rows (ported from its readable twin,
 // 088's PathTree and PathNode2 of FlattenedXmlWriter, under the short names XmlStreamFlatten calls): 090's first commit
-// names the tree XmlElementNode and its element occurrences NodeInfo. The element writer that added/XmlElementNode.cs
-// holds (088's XmlElementNode, for XmlItemWriter and GroupTracker) is another role of the same name; the tree's members
-// below share no signature with it. A repeated element's text is kept as an XML fragment through GroupTracker (090's
+// names the tree XmlElementNode and its element occurrences NodeInfo (088's element writer of the same name is
+// added/XmlWriterNode.cs here). A repeated element's text is kept as an XML fragment through GroupTracker (090's
 // port of 088's ElementCursor).
 namespace OAuthClient
 {
-	internal partial class XmlElementNode
+	internal class XmlElementNode
 	{
 		/// <summary>A path seen once so far (Initial).</summary>
 		public static readonly int ihg = 0;

@@ -16,7 +16,7 @@ namespace OAuthClient
 	{
 		private readonly string name = "";
 		private readonly bool pretty = true;
-		private readonly List<XmlElementNode> path = new List<XmlElementNode>();
+		private readonly List<XmlWriterNode> path = new List<XmlWriterNode>();
 		private bool empty = true;
 
 		public GroupTracker(string name, bool pretty)
@@ -25,7 +25,7 @@ namespace OAuthClient
 			this.pretty = pretty;
 		}
 
-		private XmlElementNode Current { get { return this.path.Count == 0 ? null : this.path[this.path.Count - 1]; } }
+		private XmlWriterNode Current { get { return this.path.Count == 0 ? null : this.path[this.path.Count - 1]; } }
 
 		/// <summary>The path the fragment was opened for (GetName).</summary>
 		public string V() { return this.name; }
@@ -36,7 +36,7 @@ namespace OAuthClient
 		public override string ToString()
 		{
 			TextBuilder2 buffer = new TextBuilder2();
-			XmlElementNode current = this.Current;
+			XmlWriterNode current = this.Current;
 			if (current != null)
 			{
 				// 088 passes its text-escaping flag as WriteNode's third argument, which is the line-break flag.
@@ -61,8 +61,8 @@ namespace OAuthClient
 		/// <summary>AddChild: a child element under the current one, which it becomes.</summary>
 		public void j(string elementName)
 		{
-			XmlElementNode node = new XmlElementNode(StripPrefix(elementName), null);
-			XmlElementNode current = this.Current;
+			XmlWriterNode node = new XmlWriterNode(StripPrefix(elementName), null);
+			XmlWriterNode current = this.Current;
 			if (current == null)
 			{
 				this.empty = false;
@@ -88,7 +88,7 @@ namespace OAuthClient
 		/// <summary>AddAttribute on the current element.</summary>
 		public void c(string attributeName, string value)
 		{
-			XmlElementNode current = this.Current;
+			XmlWriterNode current = this.Current;
 			if (current != null)
 			{
 				current.AddAttribute(StripPrefix(attributeName), value);
@@ -98,7 +98,7 @@ namespace OAuthClient
 		/// <summary>The current element's text (088's ClearAttribute, which sets it).</summary>
 		public void t(string text)
 		{
-			XmlElementNode current = this.Current;
+			XmlWriterNode current = this.Current;
 			if (current != null)
 			{
 				current.SetText(text);

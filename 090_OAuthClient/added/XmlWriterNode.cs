@@ -1,5 +1,5 @@
-// Ported from 088's XmlElementNode (src/XmlElementNode.cs, DataAccess), the element of the XML that XmlItemWriter builds; no part
-// of 090 holds it (its JSON twin is EmptyMarker, whose empty-name marker it shares).
+// Ported from 088's XmlElementNode (src/XmlElementNode.cs, DataAccess) under a name of its own (090's XmlElementNode is the path
+// tree of XmlStreamFlatten), the element of the XML that XmlItemWriter builds (its JSON twin is EmptyMarker, whose empty-name marker it shares).
 using System;
 using System.Collections.Generic;
 
@@ -9,13 +9,13 @@ namespace OAuthClient
 	/// A simple element node with parallel name and value lists for attributes, and an ordered list
 	/// of children.
 	/// </summary>
-	internal partial class XmlElementNode
+	internal class XmlWriterNode
 	{
-		public XmlElementNode(string name, string text) : this(name, text, null, null, true)
+		public XmlWriterNode(string name, string text) : this(name, text, null, null, true)
 		{
 		}
 
-		public XmlElementNode(string name, string text, string attributeName, List<XmlElementNode> children, bool escapeText)
+		public XmlWriterNode(string name, string text, string attributeName, List<XmlWriterNode> children, bool escapeText)
 		{
 			this.SetName(name);
 			if (this.attributeNames == null)
@@ -38,7 +38,7 @@ namespace OAuthClient
 			this.escapeText = escapeText;
 			if (children == null)
 			{
-				this.children = new List<XmlElementNode>();
+				this.children = new List<XmlWriterNode>();
 			}
 			else
 			{
@@ -95,17 +95,17 @@ namespace OAuthClient
 			return this.attributeNames;
 		}
 
-		public List<XmlElementNode> GetChildren()
+		public List<XmlWriterNode> GetChildren()
 		{
 			return this.children;
 		}
 
-		public XmlElementNode GetChild(int index)
+		public XmlWriterNode GetChild(int index)
 		{
 			return this.children[index];
 		}
 
-		public void AddChild(XmlElementNode child)
+		public void AddChild(XmlWriterNode child)
 		{
 			this.GetChildren().Add(child);
 		}
@@ -202,7 +202,7 @@ namespace OAuthClient
 		private string text;
 		private List<string> attributeNames;
 		private List<string> attributeValues;
-		private List<XmlElementNode> children;
+		private List<XmlWriterNode> children;
 		private bool escapeText;
 	}
 }
