@@ -6,7 +6,7 @@ namespace EvdeFen.Sql
 	/// CALL procedure (arguments): the procedure as the statement's table, each argument read as a value; the parameters
 	/// among them ("?", @name) make the statement's parameter list, in order. 087's ExecSP builds one for its call.
 	/// </summary>
-	public class SqlCallSPStatement : SqlStatement
+	public partial class SqlCallSPStatement : SqlStatement
 	{
 		private SqlCollection<SqlExpression> arguments = new SqlCollection<SqlExpression>();
 

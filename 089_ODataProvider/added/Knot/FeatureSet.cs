@@ -1,6 +1,6 @@
 // FeatureSet, the connection's settings that a statement reads once and keeps (ODataConnection2.GetCommandState,
 // StatementBase.Features), written from its callers after 088's readable twin ConnectionSettings4, whose calls
-// stand at the same places of 088's statement: N() the log verbosity (1 when unset or not a number), C() the
+// stand at the same places of 088's statement: N() the log verbosity (1 when unset or not a number), C() and j() the
 // QueryPassthrough setting (under the name the provider's QueryPassthroughAlternativeName option gives), d()
 // whether telemetry is disabled (DisableTelemetry, else the environment variable of that name), f() whether the
 // provider is a real database (the provider setting RealDB), P() UpperCaseIdentifiers.
@@ -31,6 +31,8 @@ namespace ODataProvider {
             }
             return queryPassthrough.Value;
         }
+
+        public bool j() { return C(); }
 
         public bool d() {
             if (!telemetryDisabled.HasValue) {

@@ -59,16 +59,16 @@ internal class UpdateCommand : InsertCommand {
     		});
     		// Column checks run only when the option list is non-empty. The default list checks
     		// read-only columns.
-    		if (!this.ParentConnection.GetConnectionOptions().j() && columns != null && columns.Length != 0) {
+    		if (!this.ParentConnection.GetCommandState().j() && columns != null && columns.Length != 0) {
     		    this.GetResolvedSources();
     		    UpdateCommand.ValidateUpdateColumns(this.ParentConnection, this.Parser.GetUpdate(), this.ResolvedSources, columns);
     		}
-    		if (!this.ParentConnection.GetConnectionOptions().j() && this.TrackPerformance) {
+    		if (!this.ParentConnection.GetCommandState().j() && this.TrackPerformance) {
     		    this.IsCancelRequested();
     		}
     		// Literal type checks apply only when the statement carries no parameters, since
     		// parameter values are not in the parsed text.
-    		if (!this.ParentConnection.GetConnectionOptions().j() && this.ParentConnection.GetBoolOption(DbOptions.ValidateColumnType, false) && this.Parameters != null && this.Parameters.Size() == 0) {
+    		if (!this.ParentConnection.GetCommandState().j() && this.ParentConnection.GetBoolOption(DbOptions.ValidateColumnType, false) && this.Parameters != null && this.Parameters.Size() == 0) {
     		    InsertCommand.ValidateValueTypes(this.Parser.GetUpdate(), this.GetColumnInfo(this.GetMetadata()));
     		}
     		// With non-key WHERE columns disallowed, the criteria is rewritten and the method

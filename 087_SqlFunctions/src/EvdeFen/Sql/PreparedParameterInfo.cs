@@ -3,7 +3,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// PreparedParameterInfo has details of the parameters of the prepared statement after the preparation have been performed.
 	/// </summary>
-	public sealed class PreparedParameterInfo
+	public sealed partial class PreparedParameterInfo
 	{
 		public readonly string Name;
 		public readonly int DataType;
