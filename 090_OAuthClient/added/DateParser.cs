@@ -31,6 +31,12 @@ namespace OAuthClient
 			this.value = new DateTime(ticks, DateTimeKind.Utc);
 		}
 
+		/// <summary>A value from ticks, or from file time (100 ns since 1601 UTC) with fileTicks.</summary>
+		public DateParser(long ticks, bool fileTicks)
+		{
+			this.value = fileTicks ? DateTime.FromFileTimeUtc(ticks) : new DateTime(ticks, DateTimeKind.Utc);
+		}
+
 		/// <summary>A value from ticks; with local, the ticks are local time and are turned into UTC.</summary>
 		public DateParser(long ticks, bool local, bool dateOnly)
 		{

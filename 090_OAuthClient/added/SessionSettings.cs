@@ -30,6 +30,10 @@ namespace OAuthClient
 			{
 				return (string)value;
 			}
+			if (value is DateParser && this.FormatOf((DateParser)value) != null)
+			{
+				return this.Y(value, this.FormatOf((DateParser)value));
+			}
 			if (value is bool)
 			{
 				return (bool)value ? "true" : "false";

@@ -9,7 +9,7 @@ namespace OAuthClient
 	/// k is the decode table's mark of a byte without a character (U+FFFD, as Jis0201Encoding's table holds it), h the
 	/// mark of a row or character without a byte (U+FFFD too: never a byte nor a block start).
 	/// </summary>
-	internal static class EncodingTables
+	internal static partial class EncodingTables
 	{
 		public const char k = '\uFFFD';
 
