@@ -46,7 +46,7 @@ namespace EvdeFen.Sql
 				CollectParameters(select.GetLimitExpr(), parameters);
 				CollectParameters(select.GetOffsetExpr(), parameters);
 			}
-			SqlCollection<SqlExpression> values = statement is SqlInsertStatement ? ((SqlInsertStatement)statement).GetValues()
+			IEnumerable<SqlExpression> values = statement is SqlInsertStatement ? ((SqlInsertStatement)statement).GetValues().SelectMany(row => row)
 				: statement is SqlUpdateStatement ? ((SqlUpdateStatement)statement).GetValues() : null;
 			if (values != null)
 			{

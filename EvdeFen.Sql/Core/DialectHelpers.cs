@@ -8,8 +8,21 @@ namespace EvdeFen.Sql
 	public class SqlAlterTableStatement : SqlStatement
 	{
 		private AlterAction action;
+		private bool ifExists;
 
 		public SqlAlterTableStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
+
+		/// <summary>ALTER TABLE [IF EXISTS] with its action, put together in code (the drivers' cache writers).</summary>
+		public SqlAlterTableStatement(bool ifExists, AlterAction action) : base(null)
+		{
+			this.ifExists = ifExists;
+			this.action = action;
+		}
+
+		public bool HasIfExists()
+		{
+			return ifExists;
+		}
 
 		public AlterAction GetAlterTableAction()
 		{
@@ -26,6 +39,7 @@ namespace EvdeFen.Sql
 			SqlAlterTableStatement s = new SqlAlterTableStatement(dialectProcessor);
 			s.Copy(this);
 			s.action = action;
+			s.ifExists = ifExists;
 			return s;
 		}
 	}

@@ -200,6 +200,8 @@ namespace EvdeFen.Sql
 
 		public SqlExpression GetLeft() { return left; }
 		public SqlQueryStatement GetRightQuery() { return rightQuery; }
+		/// <summary>The right side as an expression: the sub-query.</summary>
+		public SqlExpression GetRight() { return new SqlSubQueryExpression(rightQuery); }
 		public bool IsAll() { return all; }
 		public ComparisonType GetOperator() { return op; }
 

@@ -79,14 +79,17 @@ namespace EvdeFen.Sql
 		private int Insert(SqlInsertStatement s)
 		{
 			DataTable table = Table(s.GetTable());
-			DataRow row = table.NewRow();
-			for (int i = 0; i < s.GetValues().Count; i++)
+			foreach (SqlExpression[] values in s.GetValues())
 			{
-				DataColumn column = s.GetColumns().Count > 0 ? Column(table, s.GetColumns()[i].GetName()) : table.Columns[i];
-				row[column] = ToColumnValue(Eval(s.GetValues()[i], null), column);
+				DataRow row = table.NewRow();
+				for (int i = 0; i < values.Length; i++)
+				{
+					DataColumn column = s.GetColumns().Count > 0 ? Column(table, s.GetColumns()[i].GetName()) : table.Columns[i];
+					row[column] = ToColumnValue(Eval(values[i], null), column);
+				}
+				table.Rows.Add(row);
 			}
-			table.Rows.Add(row);
-			return 1;
+			return s.GetValues().Count;
 		}
 
 		private int Update(SqlUpdateStatement s)

@@ -98,17 +98,23 @@ namespace EvdeFen.Sql
 				tokenizer.EnsureNextToken(")");
 			}
 			tokenizer.EnsureNextToken("VALUES");
-			tokenizer.EnsureNextToken("(");
 			do
 			{
-				s.GetValues().Add(AliasHelper.ParseValue(tokenizer, s));
+				tokenizer.EnsureNextToken("(");
+				List<SqlExpression> row = new List<SqlExpression>();
+				do
+				{
+					row.Add(AliasHelper.ParseValue(tokenizer, s));
+				}
+				while (Comma(tokenizer));
+				tokenizer.EnsureNextToken(")");
+				if (s.GetColumns().Count > 0 && s.GetColumns().Count != row.Count)
+				{
+					throw tokenizer.MalformedSql("The number of columns does not match the number of values.");
+				}
+				s.GetValues().Add(row.ToArray());
 			}
 			while (Comma(tokenizer));
-			tokenizer.EnsureNextToken(")");
-			if (s.GetColumns().Count > 0 && s.GetColumns().Count != s.GetValues().Count)
-			{
-				throw tokenizer.MalformedSql("The number of columns does not match the number of values.");
-			}
 			return s;
 		}
 

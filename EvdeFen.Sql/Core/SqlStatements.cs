@@ -168,16 +168,16 @@ namespace EvdeFen.Sql
 		}
 	}
 
-	/// <summary>INSERT INTO table (columns) VALUES (values).</summary>
+	/// <summary>INSERT INTO table (columns) VALUES (values), (values), ...: one array of values per row.</summary>
 	public partial class SqlInsertStatement : SqlStatement
 	{
 		private SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
-		private SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
+		private SqlCollection<SqlExpression[]> values = new SqlCollection<SqlExpression[]>();
 
 		public SqlInsertStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
 
 		public override SqlCollection<SqlColumn> GetColumns() { return columns; }
-		public SqlCollection<SqlExpression> GetValues() { return values; }
+		public SqlCollection<SqlExpression[]> GetValues() { return values; }
 
 		public override object Clone()
 		{
@@ -191,7 +191,7 @@ namespace EvdeFen.Sql
 			base.Copy(obj);
 			SqlInsertStatement s = (SqlInsertStatement)obj;
 			columns = (SqlCollection<SqlColumn>)s.columns.Clone();
-			values = (SqlCollection<SqlExpression>)s.values.Clone();
+			values = new SqlCollection<SqlExpression[]>(s.values.ConvertAll(row => System.Array.ConvertAll(row, e => (SqlExpression)e.Clone())));
 		}
 	}
 

@@ -68,10 +68,7 @@ namespace EvdeFen.Sql
 				if (values != null)
 				{
 					insert.GetValues().Clear();
-					foreach (SqlColumn c in values)
-					{
-						insert.GetValues().Add(c.GetValueExpr() ?? c);
-					}
+					insert.GetValues().Add(values.ConvertAll(c => c.GetValueExpr() ?? c).ToArray());
 				}
 			}
 			if (updateColumns != null && s is SqlUpdateStatement update)
@@ -247,7 +244,7 @@ namespace EvdeFen.Sql
 				{
 					sb.Append(i > 0 ? ", " : "").Append(options.QuoteIdentifier(ins.GetColumns()[i].GetColumnName()));
 				}
-				sb.Append(") VALUES (").Append(BuildList(ins.GetValues())).Append(')');
+				sb.Append(") VALUES ").Append(string.Join(", ", ins.GetValues().ConvertAll(row => "(" + BuildList(new SqlCollection<SqlExpression>(row)) + ")")));
 			}
 			else if (s is SqlUpsertStatement ups)
 			{

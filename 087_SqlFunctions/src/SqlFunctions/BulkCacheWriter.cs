@@ -1189,10 +1189,10 @@ namespace SqlFunctions
                 throw new Exception("Lack of the table name or the column information for changing column name.");
             }
 
-            SqlColumn w = new SqlGeneralColumn(g.GetColumnName());
+            SqlGeneralColumn w = new SqlGeneralColumn(g.GetColumnName());
             // Create the alter column change name action.
 
-            SqlColumn l = new SqlGeneralColumn(j.GetColumnAlias());
+            SqlGeneralColumn l = new SqlGeneralColumn(j.GetColumnAlias());
 
             ReNameColumnAction n = new ReNameColumnAction(w, l);
 
