@@ -522,7 +522,7 @@ namespace SqlFunctions {
 				sb.oS("SELECT MIN(versions_startscn) AS MINIMUM_VERSION, MAX(versions_startscn) AS CURRENT_VERSION FROM ");
 				sb.oS(pjVar.TableName);
 				sb.oS(" versions between SCN MINVALUE AND MAXVALUE");
-				SqlPassThroughStatement sqlPassThroughStatement = new SqlPassThroughStatement(new SqlTokenizer(sb.ToString()));
+				SqlPassThroughStatement sqlPassThroughStatement = new SqlPassThroughStatement(new SqlTokenizer(sb.ToString()), null);
 				SqlBuilder sqlBuilder = SqlBuilder.CreateBuilder();
 				sqlBuilder.SetStatement(sqlPassThroughStatement);
 				iDataStatement = dataAccess.CreateStatement(new SQLQuery(SqlParser.Parse(sqlBuilder.Build()), 1));

@@ -428,7 +428,7 @@ namespace SqlFunctions
 					SqlExpression right = sqlCriteria.GetRight();
 					if (right is SqlExpressionList)
 					{
-						foreach (var sqlValueExpression in ((SqlExpressionList)right).GetExprList())
+						foreach (SqlValueExpression sqlValueExpression in ((SqlExpressionList)right).GetExprList())
 						{
 							var row = SessionFactory.CreateSession();
 							row.pU(sqlGeneralColumn.GetColumnName(), sqlValueExpression.GetParameterValueAsString());
