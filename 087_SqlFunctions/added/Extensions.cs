@@ -35,7 +35,7 @@ namespace SqlFunctions
 		public static T hx<T>(this ItemList<T> list, int index) { return list.GetAt(index); }
 		public static void b<T>(this ItemList<T> list, int index, T item) { list.SetAt(index, item); }
 		public static ItemEnumerator2<T> i<T>(this ItemList<T> list) { return list.CreateEnumerator(); }
-		public static object f<T>(this ItemList<T> list, Type type) { return list.ToTypedArray(type); }
+		public static T[] f<T>(this ItemList<T> list, Type type) { return list.ToTypedArray(type); }
 		public static T[] ToArray<T>(this ItemList<T> list, Type type) { return list.ToTypedArray(type); }
 
 		/// <summary>A typed list's count (L) and item at an index (H), as the JSON nodes' children are read.</summary>
