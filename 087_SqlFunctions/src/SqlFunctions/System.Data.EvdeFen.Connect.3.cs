@@ -886,7 +886,7 @@ namespace SqlFunctions
 			if (schemaCache == null)
 			{
 				TypedHashtable<string, ColumnInfoCollection> tables = new TypedHashtable<string, ColumnInfoCollection>();
-				EvdeFen.Sql.SqlTable[] sourceTables = EvdeFen.Sql.SqlUtilities.GetSourceTables(Parser.GetStatement());
+				EvdeFen.Sql.SqlTable[] sourceTables = EvdeFen.Sql.SqlUtilities.GetSourceTables(Parser.GetStatement()).ToArray();
 				EvdeFen.Sql.SqlTable[] array = sourceTables;
 				foreach (EvdeFen.Sql.SqlTable sqlTable in array)
 				{
