@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using EvdeFen.Sql;
+using SqlFunctionExpression = EvdeFen.Sql.SqlFormulaColumn;
 
 #pragma warning disable 1591
 namespace SqlFunctions
