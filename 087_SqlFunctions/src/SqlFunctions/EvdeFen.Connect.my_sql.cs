@@ -479,7 +479,7 @@ namespace SqlFunctions {
 				SqlCriteria right = new SqlCriteria(new SqlGeneralColumn("STATUS"), ComparisonType.EQUAL, new SqlValueExpression("@p2"));
 				SqlCondition conditnode = new SqlCondition(left, SqlLogicalOperator.And, right);
 				SqlCollection<SqlColumn> sqlCollection = new SqlCollection<SqlColumn>();
-				sqlCollection.Add(new SqlGeneralColumn("TABLE_NAME", "TABLE_NAME", null));
+				sqlCollection.Add(new SqlGeneralColumn("TABLE_NAME", "TABLE_NAME"));
 				SqlSelectStatement sqlSelectStatement = new SqlSelectStatement();
 				sqlSelectStatement.SetTable(new SqlTable("", "", "DBA_FLASHBACK_ARCHIVE_TABLES"));
 				sqlSelectStatement.SetColumns(sqlCollection);
@@ -522,7 +522,7 @@ namespace SqlFunctions {
 				sb.oS("SELECT MIN(versions_startscn) AS MINIMUM_VERSION, MAX(versions_startscn) AS CURRENT_VERSION FROM ");
 				sb.oS(pjVar.TableName);
 				sb.oS(" versions between SCN MINVALUE AND MAXVALUE");
-				SqlPassThroughStatement sqlPassThroughStatement = new SqlPassThroughStatement(new SqlTokenizer(sb.ToString()));
+				SqlPassThroughStatement sqlPassThroughStatement = new SqlPassThroughStatement(new SqlTokenizer(sb.ToString()), null);
 				SqlBuilder sqlBuilder = SqlBuilder.CreateBuilder();
 				sqlBuilder.SetStatement(sqlPassThroughStatement);
 				iDataStatement = dataAccess.CreateStatement(new SQLQuery(SqlParser.Parse(sqlBuilder.Build()), 1));
