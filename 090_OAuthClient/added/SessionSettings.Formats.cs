@@ -15,8 +15,6 @@ namespace OAuthClient
 
 		private string timeFormat;
 
-		private bool reportGmtTime;
-
 		/// <summary>A copy whose formats can be changed without touching the session's shared one.</summary>
 		public SessionSettings r()
 		{
@@ -32,8 +30,8 @@ namespace OAuthClient
 		/// <summary>The format of time values.</summary>
 		public void hZ(string value) { this.timeFormat = value; }
 
-		/// <summary>True to report times as GMT (kept; the reader x reads every value as UTC).</summary>
-		public void o(bool value) { this.reportGmtTime = value; }
+		/// <summary>True to report times as GMT: the reader x reads every value as UTC, so nothing changes.</summary>
+		public void o(bool value) { }
 
 		/// <summary>The ticks of the day a time of day is placed on: the Unix epoch.</summary>
 		public long P() { return DateTime.UnixEpoch.Ticks; }

@@ -19,9 +19,10 @@ namespace EvdeFen.Sql
 			this.action = action;
 		}
 
+		/// <summary>True when the statement or its action is conditional (IF EXISTS).</summary>
 		public bool HasIfExists()
 		{
-			return ifExists;
+			return ifExists || (action is AlterTableAction a && a.HasIfExistsForColumn());
 		}
 
 		public AlterAction GetAlterTableAction()
@@ -50,10 +51,10 @@ namespace EvdeFen.Sql
 		private readonly SqlGeneralColumn src;
 		private readonly SqlGeneralColumn to;
 
-		public ReNameColumnAction(SqlGeneralColumn src, SqlGeneralColumn to) : base(SqlAlterOptions.RENAME_COLUMN)
+		public ReNameColumnAction(SqlColumn src, SqlColumn to) : base(SqlAlterOptions.RENAME_COLUMN)
 		{
-			this.src = src;
-			this.to = to;
+			this.src = (SqlGeneralColumn)src;
+			this.to = (SqlGeneralColumn)to;
 		}
 
 		public SqlGeneralColumn GetSrcColumn()

@@ -183,7 +183,7 @@ namespace EvdeFen.Sql
 namespace EvdeFen.Sql
 {
 	/// <summary>left [NOT] IN (SELECT ...), or left op ALL/ANY (SELECT ...).</summary>
-	public class SqlConditionInSelect : SqlConditionNode
+	public partial class SqlConditionInSelect : SqlConditionNode
 	{
 		private readonly SqlExpression left;
 		private readonly SqlQueryStatement rightQuery;
@@ -200,8 +200,6 @@ namespace EvdeFen.Sql
 
 		public SqlExpression GetLeft() { return left; }
 		public SqlQueryStatement GetRightQuery() { return rightQuery; }
-		/// <summary>The right side as an expression: the sub-query.</summary>
-		public SqlExpression GetRight() { return new SqlSubQueryExpression(rightQuery); }
 		public bool IsAll() { return all; }
 		public ComparisonType GetOperator() { return op; }
 

@@ -119,7 +119,7 @@ namespace EvdeFen.Sql
 	{
 		public SqlGeneralColumn(string name) : base(name, null) { }
 
-		public SqlGeneralColumn(SqlTable table, string name) : this(table, name, null) { }
+		public SqlGeneralColumn(SqlTable table, string name) : this(table, name, (string)null) { }
 
 		public SqlGeneralColumn(SqlTable table, string name, string alias) : base(name, alias)
 		{

@@ -75,26 +75,12 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>DROP TABLE|VIEW|LOCAL VIEW [IF EXISTS] name.</summary>
-	public class SqlDropStatement : SqlStatement
+	public partial class SqlDropStatement : SqlStatement
 	{
 		private string targetType = "TABLE";
 		private bool dropIfExist;
 
 		public SqlDropStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
-
-		/// <summary>DROP TABLE|VIEW [IF EXISTS] name read from the tokenizer (the statement that 087's data accesses write as text).</summary>
-		public SqlDropStatement(SqlTokenizer tokenizer, Dialect dialectProcessor) : base(dialectProcessor)
-		{
-			tokenizer.EnsureNextToken("DROP");
-			targetType = tokenizer.NextToken().Value.ToUpperInvariant();
-			if (tokenizer.LookaheadToken2().Equals("IF"))
-			{
-				tokenizer.NextToken();
-				tokenizer.EnsureNextToken("EXISTS");
-				dropIfExist = true;
-			}
-			SetTable(SqlFunctions.AliasHelper.ParseTableName(tokenizer, dialectProcessor));
-		}
 
 		/// <summary>What is dropped: TABLE, VIEW or LOCAL VIEW.</summary>
 		public string DropTargetType()

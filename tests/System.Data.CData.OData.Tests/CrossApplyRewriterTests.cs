@@ -13,7 +13,7 @@ public class CrossApplyRewriterTests
     {
         var parser = new SqlParser("SELECT Id, Etiquette FROM Produits WHERE Etiquette = 'a' AND Id > 2");
         var arguments = new SqlCollection<SqlExpression>();
-        arguments.Add(new SqlGeneralColumn(null, "Etiquettes", null));
+        arguments.Add(new SqlGeneralColumn((SqlTable)null, "Etiquettes"));
         arguments.Add(new SqlValueExpression(SqlValueType.STRING, "/"));
         var colonnes = new SqlCollection<SqlColumnDefinition>();
         colonnes.Add(new SqlColumnDefinition("Etiquette"));

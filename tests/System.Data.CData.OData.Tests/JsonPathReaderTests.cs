@@ -28,7 +28,7 @@ public class JsonPathReaderTests
     public void ChaqueElementDuTableauEtChaqueNomRepeteDonnentUneLigne()
     {
         var arguments = new SqlCollection<SqlExpression>();
-        arguments.Add(new SqlGeneralColumn(null, "Contenu", null));
+        arguments.Add(new SqlGeneralColumn((SqlTable)null, "Contenu"));
         arguments.Add(new SqlValueExpression(SqlValueType.STRING, "$"));
         var colonnes = new SqlCollection<SqlColumnDefinition>();
         colonnes.Add(new SqlColumnDefinition("nom"));

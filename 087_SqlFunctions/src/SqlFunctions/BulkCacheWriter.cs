@@ -1189,10 +1189,10 @@ namespace SqlFunctions
                 throw new Exception("Lack of the table name or the column information for changing column name.");
             }
 
-            SqlGeneralColumn w = new SqlGeneralColumn(g.GetColumnName());
+            SqlColumn w = new SqlGeneralColumn(g.GetColumnName());
             // Create the alter column change name action.
 
-            SqlGeneralColumn l = new SqlGeneralColumn(j.GetColumnAlias());
+            SqlColumn l = new SqlGeneralColumn(j.GetColumnAlias());
 
             ReNameColumnAction n = new ReNameColumnAction(w, l);
 

@@ -247,7 +247,7 @@ namespace SqlFunctions
 				parameters.Add(new QueryParameter("@p1", 11, info.ObjectId));
 				SqlCriteria criteria = new SqlCriteria(new SqlGeneralColumn("object_id"), ComparisonType.EQUAL, new SqlValueExpression("@p1"));
 				SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
-				columns.Add(new SqlGeneralColumn("min_valid_version", "MINIMUM_VERSION"));
+				columns.Add(new SqlGeneralColumn("min_valid_version", "MINIMUM_VERSION", null));
 				columns.Add(new SqlFormulaColumn("CHANGE_TRACKING_CURRENT_VERSION", "CURRENT_VERSION", new SqlCollection<SqlExpression>()));
 				SqlSelectStatement select = new SqlSelectStatement(null);
 				select.SetTable(new SqlTable("", "sys", "change_tracking_tables"));

@@ -479,7 +479,7 @@ namespace SqlFunctions {
 				SqlCriteria right = new SqlCriteria(new SqlGeneralColumn("STATUS"), ComparisonType.EQUAL, new SqlValueExpression("@p2"));
 				SqlCondition conditnode = new SqlCondition(left, SqlLogicalOperator.And, right);
 				SqlCollection<SqlColumn> sqlCollection = new SqlCollection<SqlColumn>();
-				sqlCollection.Add(new SqlGeneralColumn("TABLE_NAME", "TABLE_NAME"));
+				sqlCollection.Add(new SqlGeneralColumn("TABLE_NAME", "TABLE_NAME", null));
 				SqlSelectStatement sqlSelectStatement = new SqlSelectStatement();
 				sqlSelectStatement.SetTable(new SqlTable("", "", "DBA_FLASHBACK_ARCHIVE_TABLES"));
 				sqlSelectStatement.SetColumns(sqlCollection);

@@ -1124,7 +1124,7 @@ namespace SqlFunctions
 						}
 						else
 						{
-							column = new SqlGeneralColumn(sqlTable, column.GetColumnName(), null, column.GetValueExpr());
+							column = new SqlGeneralColumn(sqlTable, column.GetColumnName(), column.GetValueExpr());
 						}
 					}
 				}

@@ -22,7 +22,7 @@ namespace SqlFunctions {
           } else if (column.HasAlias()) {
             column = new SqlGeneralColumn(table, column.GetColumnName(), column.GetAlias(), column.GetValueExpr());
           } else {
-            column = new SqlGeneralColumn(table, column.GetColumnName(), null, column.GetValueExpr());
+            column = new SqlGeneralColumn(table, column.GetColumnName(), column.GetValueExpr());
           }
         }
       } else if (column is SqlFormulaColumn) {

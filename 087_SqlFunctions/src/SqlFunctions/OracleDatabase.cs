@@ -885,7 +885,7 @@ namespace SqlFunctions
                 SqlCondition condition = new SqlCondition(nameCriteria, SqlLogicalOperator.And, statusCriteria);
                 
                 SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
-                columns.Add(new SqlGeneralColumn("TABLE_NAME", "TABLE_NAME"));
+                columns.Add(new SqlGeneralColumn("TABLE_NAME", "TABLE_NAME", null));
                 
                 SqlSelectStatement select = new SqlSelectStatement(null);
                 select.SetTable(new SqlTable("", "", "DBA_FLASHBACK_ARCHIVE_TABLES"));

@@ -328,7 +328,7 @@ namespace SqlFunctions
 				}
 				else
 				{
-					result = new EvdeFen.Sql.SqlGeneralColumn(column.GetTable(), column.GetColumnName(), null, (EvdeFen.Sql.SqlExpression)new EvdeFen.Sql.SqlValueExpression("@" + paramName));
+					result = new EvdeFen.Sql.SqlGeneralColumn(column.GetTable(), column.GetColumnName(), (EvdeFen.Sql.SqlExpression)new EvdeFen.Sql.SqlValueExpression("@" + paramName));
 				}
 				// The name is recorded before the next column is visited, so two literals in one
 				// select list never share a parameter name.

@@ -1115,7 +1115,7 @@ namespace SqlFunctions
           SqlExpression valueExpr = sqlGeneralColumn.GetValueExpr();
           if (valueExpr != null && valueExpr is SqlFormulaColumn)
           {
-            return new SqlGeneralColumn(sqlGeneralColumn.GetTable(), sqlGeneralColumn.GetColumnName(), null, Visit(valueExpr));
+            return new SqlGeneralColumn(sqlGeneralColumn.GetTable(), sqlGeneralColumn.GetColumnName(), Visit(valueExpr));
           }
         }
         else if (column is SqlFormulaColumn || column is SqlOperationColumn)

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using EvdeFen.Sql;
-using SqlFunctionExpression = EvdeFen.Sql.SqlFormulaColumn;
 
 #pragma warning disable 1591
 namespace SqlFunctions

@@ -362,7 +362,7 @@ namespace SqlFunctions
 							}
 							// The replacement is set at index x in the clone. That index holds
 							// only while no earlier column has been removed from the clone.
-							sqlStatement2.GetColumns().Set(x, new SqlGeneralColumn(null, sqlColumn.GetColumnName(), sqlColumn.GetAlias(), new SqlValueExpression(sqlValue)));
+							sqlStatement2.GetColumns().Set(x, new SqlGeneralColumn(sqlColumn.GetColumnName(), sqlColumn.GetAlias(), new SqlValueExpression(sqlValue)));
 						}
 					}
 				}

@@ -6,27 +6,15 @@ namespace OAuthClient
 	/// in a character set (StringDecoder.E, 087's LittleEndianReader.DecodeString), and a FLOAT or DOUBLE column's
 	/// little-endian value (ByteReader2.V and A, 087's ToSingle and ToDouble).
 	/// </summary>
-	internal class KeyValueMap<TKey, TValue>
+	internal class KeyValueMap<TKey, TValue> : VariableDictionary<TKey, TValue>
 	{
-		private readonly System.Collections.Generic.Dictionary<TKey, TValue> map = new System.Collections.Generic.Dictionary<TKey, TValue>();
-
-		public TValue N(TKey key)
-		{
-			TValue value;
-			return this.map.TryGetValue(key, out value) ? value : default(TValue);
-		}
-
-		public void S(TKey key, TValue value)
-		{
-			this.map[key] = value;
-		}
 	}
 
 	internal static partial class StringDecoder
 	{
 		public static string E(byte[] bytes, int offset, int length, string charset)
 		{
-			return System.Text.Encoding.GetEncoding(charset).GetString(bytes, offset, length);
+			return StringUtil2.EJ(bytes, offset, length, charset);
 		}
 	}
 

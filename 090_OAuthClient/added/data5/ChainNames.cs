@@ -181,13 +181,6 @@ namespace OAuthClient
 			return names;
 		}
 
-		/// <summary>True when the ALTER TABLE action is conditional (IF EXISTS).</summary>
-		public static bool HasIfExists(this EvdeFen.Sql.SqlAlterTableStatement statement)
-		{
-			EvdeFen.Sql.AlterTableAction action = statement.GetAlterTableAction() as EvdeFen.Sql.AlterTableAction;
-			return action != null && action.HasIfExistsForColumn();
-		}
-
 		/// <summary>The operations the session allows (its GetSessionId, as the hub names it).</summary>
 		public static uint TQ(this IDataSession session) { return session.GetSessionId(); }
 	}
