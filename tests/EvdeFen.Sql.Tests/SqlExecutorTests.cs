@@ -73,13 +73,14 @@ public class SqlExecutorTests
         var ventes = Ventes();
         var exec = Executor(ventes);
 
-        Assert.Equal(1, exec.ExecuteUpdate(new SqlParser("INSERT INTO Ventes (Id, Region, Montant) VALUES (5, 'Ouest', 1.5)")));
+        Assert.Equal(2, exec.ExecuteUpdate(new SqlParser("INSERT INTO Ventes (Id, Region, Montant) VALUES (5, 'Ouest', 1.5), (6, 'Ouest', 2)")));
         Assert.Equal(2, exec.ExecuteUpdate(new SqlParser("UPDATE Ventes SET Montant = Montant * 2 WHERE Region = 'Nord'")));
         Assert.Equal(1, exec.ExecuteUpdate(new SqlParser("DELETE FROM Ventes WHERE Region LIKE 'S%'")));
 
-        Assert.Equal(4, ventes.Rows.Count);
+        Assert.Equal(5, ventes.Rows.Count);
         Assert.Equal(21.0, (double)ventes.Select("Id = 1")[0]["Montant"]);
         Assert.Equal("Ouest", ventes.Select("Id = 5")[0]["Region"]);
+        Assert.Equal(2.0, (double)ventes.Select("Id = 6")[0]["Montant"]);
     }
 
     [Theory]
