@@ -14,13 +14,18 @@ namespace SqlFunctions
 		}
 
 		/// <summary>The same match for a pattern that escapes its own characters with a backslash (StringUtil2.gc turns a SQL LIKE
-		/// pattern into one: its '*', '?', '[' and '\\' taken literally): d reads a backslash as "the next character, itself".</summary>
+		/// pattern into one: its '*', '?', '[' and '\\' taken literally): a backslash reads as "the next character, itself".</summary>
 		public static bool H(string text, string pattern)
 		{
-			return d(text, pattern);
+			return d(text, pattern, true);
 		}
 
 		public static bool d(string text, string pattern)
+		{
+			return d(text, pattern, false);
+		}
+
+		private static bool d(string text, string pattern, bool escapes)
 		{
 			if (text == null || pattern == null)
 			{
@@ -29,7 +34,7 @@ namespace SqlFunctions
 			int t = 0, p = 0, star = -1, mark = 0;
 			while (t < text.Length)
 			{
-				bool escaped = p + 1 < pattern.Length && pattern[p] == '\\';
+				bool escaped = escapes && p + 1 < pattern.Length && pattern[p] == '\\';
 				if (p < pattern.Length && (escaped ? pattern[p + 1] == text[t] : pattern[p] == '?' || pattern[p] == text[t]))
 				{
 					t++;
