@@ -9,13 +9,13 @@ namespace OAuthClient
 	{
 		public string S(HttpRequestProcessor processor, string method, string charset)
 		{
-			this.c(processor, method);
+			this.Run(processor, method);
 			return StringUtil2.uy(this.g(), charset);
 		}
 
 		public new byte[] D(HttpRequestProcessor processor, string method)
 		{
-			this.c(processor, method);
+			this.Run(processor, method);
 			return this.g();
 		}
 	}

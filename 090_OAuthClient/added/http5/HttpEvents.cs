@@ -142,6 +142,13 @@ namespace OAuthClient
 
 		public string c(HttpRequestProcessor processor, string method)
 		{
+			this.Run(processor, method);
+			return this.H();
+		}
+
+		/// <summary>Sends the request, keeping its body and the charset its content type names.</summary>
+		internal void Run(HttpRequestProcessor processor, string method)
+		{
 			body = new MemoryStream();
 			this.Attach(processor);
 			try
@@ -159,7 +166,6 @@ namespace OAuthClient
 			{
 				charset = type.Substring(at + 8).Split(';')[0].Trim().Trim('"');
 			}
-			return this.H();
 		}
 
 		public virtual void DataChunk(int direction, byte[] data, int offset, int count)
