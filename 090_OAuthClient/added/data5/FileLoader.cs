@@ -15,13 +15,7 @@ namespace OAuthClient
 	{
 		public static void V(MIRORELContext context, string text, string path, int mode, bool flag)
 		{
-			string full = Path.GetFullPath(path);
-			string folder = Path.GetDirectoryName(full);
-			if (!string.IsNullOrEmpty(folder))
-			{
-				Directory.CreateDirectory(folder);
-			}
-			File.WriteAllText(full, text ?? "", new UTF8Encoding(false));
+			D(context, new UTF8Encoding(false).GetBytes(text ?? ""), path, mode);
 		}
 
 		public static Stream l(MIRORELContext context, string path, int mode)

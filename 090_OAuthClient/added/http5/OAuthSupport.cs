@@ -61,7 +61,7 @@ namespace OAuthClient
 			return GetChallengeMethod(settings) == "plain" ? verifier : Base64Url(SHA256.HashData(Encoding.ASCII.GetBytes(verifier ?? "")));
 		}
 
-		internal static string Base64Url(byte[] data) { return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_'); }
+		internal static string Base64Url(byte[] data) { return StringUtil2.ToBase64Url(Convert.ToBase64String(data)); }
 	}
 
 	/// <summary>
