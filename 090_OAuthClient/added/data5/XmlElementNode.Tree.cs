@@ -154,16 +154,7 @@ namespace OAuthClient
 			{
 				this.current.PushElement(this.current.Y(), this.escapeTree);
 				this.current.SetElementName(this.current.l());
-				if (this.current.q())
-				{
-					string[] names = this.current.E().ToArray();
-					string[] values = this.current.M().ToArray();
-					this.current.ClearNames();
-					for (int i = 0; i < names.Length; i++)
-					{
-						this.current.AddNameValue(names[i], values[i]);
-					}
-				}
+				this.current.ReplayAttributes();
 			}
 			this.current.SetElementName(name);
 			// Every ancestor's fragment also gets the new element, so each level can give its whole subtree.
@@ -251,16 +242,7 @@ namespace OAuthClient
 					node.PushElement(path, this.escapeTree);
 					node.SetElementName(node.l());
 					node.AddContent(text);
-					if (node.q())
-					{
-						string[] names = node.E().ToArray();
-						string[] values = node.M().ToArray();
-						node.ClearNames();
-						for (int j = 0; j < names.Length; j++)
-						{
-							node.AddNameValue(names[j], values[j]);
-						}
-					}
+					node.ReplayAttributes();
 					node.MoveElementUp();
 					return true;
 				}
@@ -295,6 +277,21 @@ namespace OAuthClient
 		{
 			this.name = path;
 			this.value = name;
+		}
+
+		/// <summary>The attributes so far written again into the fragment that was just opened.</summary>
+		internal void ReplayAttributes()
+		{
+			if (this.q())
+			{
+				string[] names = this.E().ToArray();
+				string[] values = this.M().ToArray();
+				this.ClearNames();
+				for (int i = 0; i < names.Length; i++)
+				{
+					this.AddNameValue(names[i], values[i]);
+				}
+			}
 		}
 
 		/// <summary>GetName: the element's path.</summary>
