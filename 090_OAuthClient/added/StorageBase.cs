@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// aborts the transfer, deletes (or checks) an item, copies, moves, uploads and closes. Each storage names these eight
 	/// calls in its own words (see StorageMaps.cs); callers reach them under any of those names.
 	/// </summary>
-	internal abstract class StorageBase : IStorage
+	internal abstract partial class StorageBase : IStorage
 	{
 		protected abstract void DoDownload(StorageItem item);
 		protected abstract FilteredNodeList DoList(StorageItem item);

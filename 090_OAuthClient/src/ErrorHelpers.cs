@@ -6,7 +6,7 @@ namespace OAuthClient
    /// <summary>
    /// Utility functions for dealing with common operations/exception handling. 
    /// </summary>
-   internal sealed class ErrorHelpers
+   internal sealed partial class ErrorHelpers
    {
       /// <summary> 
       /// Converts the exception into an HTTP error when the response allows it 
@@ -96,7 +96,7 @@ namespace OAuthClient
       private static void handleMDException(System.Exception ex, string msg) 
       { 
          string[] valid_messages = new string[]{ "Cannot conclude ssl handshake", "Socket is closed" }; 
-         ErrorFormatter2.H(ex, null, msg, 500, "ERROR", true, valid_messages);
+         ErrorFormatter.H(ex, null, msg, 500, "ERROR", true, valid_messages);
          
          FilterCondition http_ex = generateHTTPException(ex);
 

@@ -3,9 +3,6 @@
 // crypto components, 91 names: a type test against any of them is false here). GzipArchiveReader and TarArchiveReader
 // stand in src/ArchiveAwareOperation.cs, which is out: their two aliases go when it builds.
 global using DmD = OAuthClient.AbsentComponent;
-global using OptionsAdapter = OAuthClient.AbsentComponent;
-global using DLu = OAuthClient.AbsentComponent;
-global using ApiClientBase = OAuthClient.AbsentComponent;
 global using DuZ = OAuthClient.AbsentComponent;
 global using DmC = OAuthClient.AbsentComponent;
 global using DGk = OAuthClient.AbsentComponent;
@@ -33,7 +30,6 @@ global using ListAdapter = OAuthClient.AbsentComponent;
 global using ValueAdapter = OAuthClient.AbsentComponent;
 global using Duv = OAuthClient.AbsentComponent;
 global using DIh = OAuthClient.AbsentComponent;
-global using GzipArchiveReader = OAuthClient.AbsentComponent;
 global using DIG = OAuthClient.AbsentComponent;
 global using DIu = OAuthClient.AbsentComponent;
 global using DIm = OAuthClient.AbsentComponent;
@@ -60,7 +56,6 @@ global using DAW = OAuthClient.AbsentComponent;
 global using DAT = OAuthClient.AbsentComponent;
 global using DAo = OAuthClient.AbsentComponent;
 global using DAk = OAuthClient.AbsentComponent;
-global using DAC = OAuthClient.AbsentComponent;
 global using DAv = OAuthClient.AbsentComponent;
 global using DAZ = OAuthClient.AbsentComponent;
 global using DWh = OAuthClient.AbsentComponent;
@@ -76,7 +71,6 @@ global using DWk = OAuthClient.AbsentComponent;
 global using DWC = OAuthClient.AbsentComponent;
 global using DWv = OAuthClient.AbsentComponent;
 global using DWZ = OAuthClient.AbsentComponent;
-global using TarArchiveReader = OAuthClient.AbsentComponent;
 global using DjD = OAuthClient.AbsentComponent;
 global using DjX = OAuthClient.AbsentComponent;
 global using DjG = OAuthClient.AbsentComponent;
@@ -91,7 +85,6 @@ global using Djv = OAuthClient.AbsentComponent;
 global using ConnectionMonitor = OAuthClient.AbsentComponent;
 global using XmppClient = OAuthClient.AbsentComponent;
 global using UploadClient = OAuthClient.AbsentComponent;
-global using ArchiveWriter = OAuthClient.AbsentComponent;
 global using DataEncoder2 = OAuthClient.AbsentComponent;
 
 namespace OAuthClient

@@ -48,7 +48,7 @@ namespace OAuthClient
 		private string signatureMethod = "HMAC-SHA1", grantType = "", codeVerifier = "", codeChallenge = "", codeChallengeMethod = "";
 		private string jwtAssertion = "", jwtAssertionName = "", postData = "", contentType = "", otherOptions = "", logFile = "";
 		private string verbosity = "", pendingValue = "", rawData = "", rawResponse = "", responseData = "", errorMessage = "", responseHeaders = "";
-		private string responseBody = "", responseText = "";
+		private string responseText = "";
 		private bool refreshing, includeCallbackUrl = true, hideRequestFromLog, useJwt, useJwtCertStore, enabled = true;
 
 		public OAuthComponent(HttpRequestSettings transport)
@@ -96,7 +96,7 @@ namespace OAuthClient
 		public string GetResponseHeaders() { return responseHeaders; }
 		public string GetToken() { return token; }
 		public string GetTokenSecret() { return tokenSecret; }
-		public string GetResponseBody() { return responseBody; }
+		public string GetResponseBody() { return responseText; }
 		public string GetResponseText() { return responseText; }
 		public ItemList<NameValuePair2> GetParams() { return responseParams; }
 		public int GetParamCount() { return responseParams.Count; }
@@ -237,7 +237,7 @@ namespace OAuthClient
 			string authorization = null;
 			if (useBasicAuth)
 			{
-				authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(clientId + ":" + clientSecret));
+				authorization = "Basic " + StringUtil2.Base64Encode(clientId + ":" + clientSecret);
 			}
 			else if (includeCredentials)
 			{
@@ -297,12 +297,7 @@ namespace OAuthClient
 				all.AddRange(ParseForm(url.Substring(question + 1)));
 			}
 			all.Sort((a, b) => { int c = string.CompareOrdinal(StringUtil2.Tq(a.Key), StringUtil2.Tq(b.Key)); return c != 0 ? c : string.CompareOrdinal(StringUtil2.Tq(a.Value), StringUtil2.Tq(b.Value)); });
-			StringBuilder normalized = new StringBuilder();
-			foreach (KeyValuePair<string, string> pair in all)
-			{
-				normalized.Append(normalized.Length == 0 ? "" : "&").Append(StringUtil2.Tq(pair.Key)).Append('=').Append(StringUtil2.Tq(pair.Value));
-			}
-			string baseString = method + "&" + StringUtil2.Tq(baseUrl) + "&" + StringUtil2.Tq(normalized.ToString());
+			string baseString = method + "&" + StringUtil2.Tq(baseUrl) + "&" + StringUtil2.Tq(FormEncode(all));
 			string key = StringUtil2.Tq(clientSecret) + "&" + StringUtil2.Tq(secret ?? "");
 			string signature;
 			switch (signatureMethod.ToUpperInvariant())
@@ -351,7 +346,6 @@ namespace OAuthClient
 			try
 			{
 				responseText = new EventAdapter().Y(request);
-				responseBody = responseText;
 			}
 			finally
 			{
@@ -420,8 +414,8 @@ namespace OAuthClient
 			foreach (string part in (text ?? "").Split('&', StringSplitOptions.RemoveEmptyEntries))
 			{
 				int eq = part.IndexOf('=');
-				string name = Uri.UnescapeDataString((eq < 0 ? part : part.Substring(0, eq)).Replace('+', ' '));
-				string value = eq < 0 ? "" : Uri.UnescapeDataString(part.Substring(eq + 1).Replace('+', ' '));
+				string name = StringUtil2.Tx(eq < 0 ? part : part.Substring(0, eq));
+				string value = eq < 0 ? "" : StringUtil2.Tx(part.Substring(eq + 1));
 				pairs.Add(new KeyValuePair<string, string>(name, value));
 			}
 			return pairs;

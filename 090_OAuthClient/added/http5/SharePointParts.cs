@@ -54,8 +54,8 @@ namespace OAuthClient
 	/// A column of a list that ListManagementClient adds, changes or deletes (UpdateList's Method elements), written from
 	/// its callers: the column operations (AddListColumnsOperation, UpdateListColumn, DeleteListColumn) call the
 	/// client's setters with the inputs they name, so SetDescription takes the column type, SetRequired PrimaryKey,
-	/// SetHidden ReadOnly, SetReadOnly Required, SetOrder MaxLength, SetDefault DefaultValue and SetChoice the action
-	/// (0 new, 1 delete, 2 update, as BuildFieldsXml reads GetAction). ColumnHidden is set on its own, and
+	/// SetHidden ReadOnly and SetChoice the action (0 new, 1 delete, 2 update, as BuildFieldsXml reads GetAction);
+	/// SetReadOnly (Required), SetOrder (MaxLength) and SetDefault (DefaultValue) keep nothing, since nothing reads them. ColumnHidden is set on its own, and
 	/// BuildFieldsXml writes Hidden="FALSE" only once it was set. No caller gives a column's raw XML or its base-type
 	/// flag: the column is written from its attributes.
 	/// </summary>
@@ -63,33 +63,28 @@ namespace OAuthClient
 	{
 		private string name = "";
 		private string displayName = "";
-		private string defaultValue = "";
 		private string fieldType = "";
-		private int maxLength;
 		private bool primaryKey;
 		private bool readOnly;
-		private bool required;
 		private int action;
 		private bool columnHidden;
 		private bool hiddenSet;
-		private string rawXml = "";
-		private bool fromBaseType;
 
 		public void SetName(string value) { name = value ?? ""; }
 
 		public void SetDisplayName(string value) { displayName = value ?? ""; }
 
-		public void SetDefault(string value) { defaultValue = value ?? ""; }
+		public void SetDefault(string value) { }
 
 		public void SetDescription(string value) { fieldType = value ?? ""; }
 
-		public void SetOrder(int value) { maxLength = value; }
+		public void SetOrder(int value) { }
 
 		public void SetRequired(bool value) { primaryKey = value; }
 
 		public void SetHidden(bool value) { readOnly = value; }
 
-		public void SetReadOnly(bool value) { required = value; }
+		public void SetReadOnly(bool value) { }
 
 		public void SetChoice(int value) { action = value; }
 
@@ -111,11 +106,11 @@ namespace OAuthClient
 
 		public bool IsHiddenSet() { return hiddenSet; }
 
-		public bool UsesAttributes() { return rawXml.Length == 0; }
+		public bool UsesAttributes() { return true; }
 
-		public string GetRawXml() { return rawXml; }
+		public string GetRawXml() { return ""; }
 
-		public bool IsFromBaseType() { return fromBaseType; }
+		public bool IsFromBaseType() { return false; }
 	}
 
 	/// <summary>ListManagementClient's reader of a column's XML: made with no host and its owner (not kept: no member reads it).</summary>

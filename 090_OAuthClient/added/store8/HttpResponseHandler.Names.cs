@@ -1,0 +1,22 @@
+using System;
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// HttpResponseHandler under the storages' names: E the body bytes received (GetHeaders: RetryingStorage's progress),
+	/// W the local file stream (setLocalDisk), SetStorage the storage to cancel (setParent), kkg the first error
+	/// (PendingException), kkf the cancelled flag (no retry once cancelled).
+	/// </summary>
+	internal partial class HttpResponseHandler
+	{
+		public long E() { return this.GetHeaders(); }
+
+		public void W(IDataStream stream) { this.setLocalDisk(stream); }
+
+		public void SetStorage(StorageBase storage) { this.setParent(storage); }
+
+		public Exception kkg { get { return this.PendingException; } set { this.PendingException = value; } }
+
+		public bool kkf { get { return this.m_is_cancelled; } }
+	}
+}
