@@ -213,7 +213,7 @@ namespace OAuthClient
 				File.Delete(path);
 			}
 		}
-		public static void ch(string path) { DeleteFile(path); }
+		public static bool ch(string path) { DeleteFile(path); return true; }
 		public static void DeleteDirectory(string path)
 		{
 			if (Directory.Exists(path))

@@ -27,7 +27,7 @@ namespace OAuthClient {
         
         public void DownloadFile(StorageItem item) {
             OperationParameters parameters = new OperationParameters();
-            parameters.LoadFrom(this.context.GetContext(), OperationNames.OperationKind.Download);
+            parameters.LoadFrom(this.context.GetContext(), OperationNames.OperationKind.Open);
             parameters.SetBaseUrl(this.baseUrl);
             parameters.SetPath(item.l());
             parameters.AddParameters(new string[0], new string[0]);

@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Provides a hierarchy of predefined tags for Logging.
 	/// </summary>
-	internal class LogCategory : EvdeFen.Sql.ILogModule
+	internal partial class LogCategory : EvdeFen.Sql.ILogModule
 	{
 		/// <summary>
 		/// name and subName are fixed at construction; the With* methods only vary identifier,

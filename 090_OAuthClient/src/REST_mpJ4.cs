@@ -276,7 +276,7 @@ namespace OAuthClient
 				basePath += '/';
 			}
 
-			conn.GetContext().Call(new GetOperation2(OperationNames.OperationKind.ListFiles), props, this);
+			conn.GetContext().Call(new GetOperation2(OperationNames.OperationKind.ListStatus), props, this);
 
 			return fileList;
 		}

@@ -306,7 +306,7 @@ OAuthClient.ProviderUtilities.CheckAccess((OAuthClient.IDataSession)connection, 
 // A remote schema is downloaded to a temp file, which is parsed later by LoadSchema and then
 // deleted.
 tempFile = OAuthClient.PathSeparatorHolder.CreateTemp("schema", ".ini.tmp");
-stream = new OAuthClient.OutputStreamSink((System.IO.Stream)(OAuthClient.BinaryValue)new OAuthClient.TempFileStream(tempFile));
+stream = new OAuthClient.OutputStreamSink((System.IO.Stream)(BinaryValue)new OAuthClient.TempFileStream(tempFile));
 connectionContext.SetOutputStream(stream);
 storage = OAuthClient.ConnectionFactory.GetInstance().CreateStorage(connectionContext);
 storage.Process(new OAuthClient.StorageItem(connectionContext.GetConnectionType(), connectionContext.GetPath()));

@@ -62,8 +62,8 @@ namespace OAuthClient {
                 } else if (Contains(AzureDataLakeStorageProvider.GetSupportedTypes(), type)) {
                    provider = new AzureDataLakeStorageProvider(context, handler);
                    storage = new DepthFilteringStorage(provider, context);
-                } else if (Contains(SharePointStorage.GetSupportedTypes(), type)) {
-                   provider = new SharePointStorage(context, handler);
+                } else if (Contains(SharePointSoapStorage.GetSupportedTypes(), type)) {
+                   provider = new SharePointSoapStorage(context, handler);
                    storage = new RecursiveListingProvider(provider, context);
                 } else if (Contains(OAuthOperations.GetSupportedTypes(), type)) {
                    provider = new OAuthOperations(context, handler);

@@ -38,7 +38,6 @@ global using JarArchiveReader = OAuthClient.AbsentComponent;
 global using DIv = OAuthClient.AbsentComponent;
 global using DIZ = OAuthClient.AbsentComponent;
 global using Dmh = OAuthClient.AbsentComponent;
-global using MultipartReader = OAuthClient.AbsentComponent;
 global using DmG = OAuthClient.AbsentComponent;
 global using Dmu = OAuthClient.AbsentComponent;
 global using Dmm = OAuthClient.AbsentComponent;
@@ -85,7 +84,6 @@ global using Djv = OAuthClient.AbsentComponent;
 global using ConnectionMonitor = OAuthClient.AbsentComponent;
 global using XmppClient = OAuthClient.AbsentComponent;
 global using UploadClient = OAuthClient.AbsentComponent;
-global using DataEncoder2 = OAuthClient.AbsentComponent;
 
 namespace OAuthClient
 {

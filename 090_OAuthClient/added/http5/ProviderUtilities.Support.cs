@@ -224,7 +224,7 @@ namespace OAuthClient
 	public static partial class StringUtil2
 	{
 		/// <summary>An array as a list to walk.</summary>
-		public static System.Collections.Generic.IList<string> wE(string[] values) { return values ?? new string[0]; }
+		public static string[] wE(string[] values) { return values ?? new string[0]; }
 
 		/// <summary>A list's items as an array.</summary>
 		public static string[] UZ(ItemList<string> values) { return values.ToArray(); }

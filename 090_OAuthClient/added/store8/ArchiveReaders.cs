@@ -88,6 +88,20 @@ namespace OAuthClient
 /// <summary>The tar component (ArchiveAwareOperation's TarArchiveReader): a tar file, gzipped or not, its entries listed and one extracted by name, over System.Formats.Tar.</summary>
 internal class TarArchiveReader
 {
+	private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+	/// <summary>Reads or sets a configuration setting, as SslConfigurator asks of every component.</summary>
+	public string j(string setting)
+	{
+		int eq = (setting ?? "").IndexOf('=');
+		if (eq < 0)
+		{
+			string value;
+			return settings.TryGetValue((setting ?? "").Trim(), out value) ? value : "";
+		}
+		settings[setting.Substring(0, eq).Trim()] = setting.Substring(eq + 1);
+		return "";
+	}
 	private string path;
 	private bool gzipped;
 	private string extractionFolder = "";
@@ -157,6 +171,20 @@ internal class TarArchiveReader
 /// <summary>The gzip component (ArchiveAwareOperation's GzipArchiveReader): a gzip file's original name (its header's, else the file's name without .gz/.gzip) and its content decompressed into the extraction folder under that name.</summary>
 internal class GzipArchiveReader
 {
+	private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+	/// <summary>Reads or sets a configuration setting, as SslConfigurator asks of every component.</summary>
+	public string g(string setting)
+	{
+		int eq = (setting ?? "").IndexOf('=');
+		if (eq < 0)
+		{
+			string value;
+			return settings.TryGetValue((setting ?? "").Trim(), out value) ? value : "";
+		}
+		settings[setting.Substring(0, eq).Trim()] = setting.Substring(eq + 1);
+		return "";
+	}
 	private string path;
 	private string extractionFolder = "";
 	private string originalName = "";

@@ -20,3 +20,19 @@ namespace OAuthClient
 		public bool kkf { get { return this.m_is_cancelled; } }
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>More of HttpResponseHandler's names: SetOutput the local file stream (setLocalDisk), N whether a completed transfer closes the response (setCloseOnComplete: a ranged download keeps it open), SetGzipEncoded the gzip flag of the body FileReader reads.</summary>
+	internal partial class HttpResponseHandler
+	{
+		private bool gzipEncoded;
+
+		public void SetOutput(IDataStream stream) { this.setLocalDisk(stream); }
+
+		public void N(bool closeOnComplete) { this.setCloseOnComplete(closeOnComplete); }
+
+		/// <summary>Whether the body read is a gzip file (FileReader: a .gz path); kept, no event of the handler reads it.</summary>
+		public void SetGzipEncoded(bool value) { gzipEncoded = value; }
+	}
+}

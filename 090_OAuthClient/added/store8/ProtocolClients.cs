@@ -60,38 +60,69 @@ namespace OAuthClient
 		public void LoadCertificateFile(string path) { serverCertificate = System.IO.File.ReadAllBytes(path); }
 		public void SetServerCertificate(int type, string store, string password, string subject) { serverCertType = type; serverCertStore = store ?? ""; serverCertPassword = password ?? ""; serverCertSubject = subject ?? ""; }
 		public void SetSslMode(int mode) { sslMode = mode; }
+
+		/// <summary>The listener of the transfers (the storage's response handler).</summary>
+		protected object transferListener;
+
+		protected int timeoutSeconds = 60;
+
+		/// <summary>
+		/// Tells the listener of a download: its start (OnIndexText), each chunk (OnBinaryBlockRecord, which the response
+		/// handler writes to its local file or converters) and its end (OnCodedPair, direction 1), as HttpResponseHandler
+		/// reads these events; the transfer stops at the TransferredDataLimit setting when AllowTransferEventOnly is not
+		/// set, and when the listener cancels.
+		/// </summary>
+		protected void TransferDown(System.IO.Stream body, string container, string name, long length)
+		{
+			CallbackSinkBase sink = transferListener as CallbackSinkBase;
+			if (sink != null)
+			{
+				sink.OnIndexText(1, container, name);
+			}
+			byte[] buffer = new byte[16384];
+			long total = 0;
+			int read;
+			bool[] cancel = new bool[1];
+			while ((read = body.Read(buffer, 0, buffer.Length)) > 0)
+			{
+				byte[] chunk = new byte[read];
+				Array.Copy(buffer, chunk, read);
+				total += read;
+				if (sink != null)
+				{
+					sink.OnBinaryBlockRecord(1, container, name, total, length > 0 ? (int)(total * 100 / length) : 0, chunk, cancel);
+					if (cancel[0])
+					{
+						break;
+					}
+				}
+			}
+			if (sink != null)
+			{
+				sink.OnCodedPair(1, container, name);
+			}
+		}
+
+		/// <summary>The proxy of the requests, null when none is set.</summary>
+		protected System.Net.IWebProxy Proxy()
+		{
+			if (StringUtil2.Tk(proxyServer))
+			{
+				return proxyAutoDetect ? System.Net.WebRequest.DefaultWebProxy : null;
+			}
+			System.Net.WebProxy proxy = new System.Net.WebProxy(proxyServer, proxyPort == 0 ? 80 : proxyPort);
+			if (!StringUtil2.Tk(proxyUser))
+			{
+				proxy.Credentials = new System.Net.NetworkCredential(proxyUser, proxyPassword);
+			}
+			return proxy;
+		}
 	}
 
-	internal partial class OptionsAdapter : FileSessionBase
-	{
-		public virtual void OnOptionValueReceived(int code, string message) { }
-		public virtual void OnOptionBlockReceived(byte[] certificate, string subject, string issuer, string status, bool[] accept) { }
-	}
 
-	internal partial class DAC : FileSessionBase
-	{
-		public virtual void Log2(int level, string message, string details) { }
-		public virtual void MarkComplete(byte[] data, string errorMessage, string property, string filePath, string remotePath, string localPath, bool[] flags) { }
-	}
 
-	internal partial class DLu : ProtocolClientBase
-	{
-		public virtual void nO(int level, string message, string details) { }
-		public virtual void Le(int status) { }
-		public virtual void K(byte[] certificate, string subject, string issuer, string status, bool[] accept) { }
-	}
 
-	internal partial class ApiClientBase : ProtocolClientBase
-	{
-		public virtual void OnLog(int level, string message, string section) { }
-		public virtual void VerifyCertificate(byte[] certificate, string host, string subject, string issuer, bool[] accepted) { }
-	}
 
-	internal partial class ConnectionBase : ProtocolClientBase
-	{
-		public virtual void Log3(int level, string message, string details) { }
-		public virtual void WriteData(byte[] data, string errorCode, string errorMessage, string property, bool[] flags) { }
-	}
 }
 
 namespace OAuthClient
@@ -117,10 +148,31 @@ namespace OAuthClient
 		public int GetEntryCount() { return entries.Count; }
 		public string GetEntryName(int index) { return entries[index].Name; }
 		public bool IsDirectory(int index) { return entries[index].Folder; }
-		public void Reset() { entries.Clear(); remoteFile = ""; }
-		public virtual void Abort() { }
-		public virtual void Dispose() { }
-		public virtual void Finish() { }
-		public virtual void BeginListing() { }
+		/// <summary>The download of the current file into the download sink or the listener's transfer events (ConnectionSettings2.UploadFile's last step).</summary>
+		public abstract void Finish();
+		/// <summary>The upload of the upload sink to the current file (FtpStorage.Upload's last step).</summary>
+		public abstract void Reset();
+		public abstract void Abort();
+		public abstract void Dispose();
+
+		protected System.IO.Stream downloadSink;
+		protected System.IO.Stream uploadSource;
+
+		/// <summary>The remote path of the current folder and file.</summary>
+		protected string RemotePath()
+		{
+			return (remoteFolder.EndsWith("/") ? remoteFolder : remoteFolder + "/") + remoteFile;
+		}
+
+		/// <summary>Writes a downloaded file to the download sink when one is set, else tells it to the listener.</summary>
+		protected void Deliver(System.IO.Stream body, long length)
+		{
+			if (downloadSink != null)
+			{
+				body.CopyTo(downloadSink);
+				return;
+			}
+			TransferDown(body, remoteFolder, remoteFile, length);
+		}
 	}
 }

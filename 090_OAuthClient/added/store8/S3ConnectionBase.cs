@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Amazon.Runtime;
+using Amazon.S3;
+using Amazon.S3.Model;
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// The S3 client base of S3Connection (held by no part), over the AWS SDK's AmazonS3Client, under the names
+	/// S3Connection, S3RequestConfigurator, S3Storage, ConcurrentUploadManager and UploadPartJob call: the keys (r access,
+	/// rQ secret, "SessionToken" setting), the service (rd: 0 Amazon, 3 Google Cloud Storage, 7 an S3-compatible store and
+	/// 255 a custom one at the "URL" setting, 8 Oracle Cloud at its "OracleNamespace"), the region (rs), SSL (rG), virtual
+	/// hosting (rJ), the bucket (o), the time-out (rV), the proxy (N clears it, ro/rH/dp/dX) and firewall (dR clears it or
+	/// sets its type, D its type, dv/ds/df/dA), the object calls: a download into the listener's transfer events (rU, with
+	/// the range rb), a listing by prefix page by page (k, hj, W the next marker, j/Z/F the objects and their times), an
+	/// existence check (rx: the object's metadata), a copy in the bucket (c), an upload (ra the content, P its type, ri),
+	/// a multipart upload (rc starts it, c(data) and E send a part, a completes it with the parts listed) and hu/Dispose.
+	/// The canned ACL (H), the encryption password (V), the local host (a), the redirects (x) and the proxy SSL type (dC)
+	/// are kept; the SDK's requests take the ACL, and none of the others is read by a call the storages make.
+	/// </summary>
+	internal partial class ConnectionBase : ProtocolClientBase
+	{
+		private string accessKey = "", secretKey = "", bucket = "", region = "", range = "", otherHeaders = "", contentType = "";
+		private string encryptionPassword = "", localHost = "", prefix = "", marker = "";
+		private int serviceProvider, acl = 4, followRedirects, proxySslType;
+		private bool useSsl = true, virtualHosting = true;
+		private Stream uploadSource;
+		private byte[] partData;
+		private readonly List<S3Object> objects = new List<S3Object>();
+		private readonly List<string> prefixes = new List<string>();
+		private AmazonS3Client client;
+
+		public virtual void Log3(int level, string message, string details) { }
+		public virtual void WriteData(byte[] data, string errorCode, string errorMessage, string property, bool[] flags) { }
+
+		public string dd(string setting) { return AddOption(setting); }
+		public void r(string value) { accessKey = value ?? ""; }
+		public void rQ(string value) { secretKey = value ?? ""; }
+		public void rd(int provider) { serviceProvider = provider; }
+		public void rs(string value) { region = value ?? ""; }
+		public void rG(bool ssl) { useSsl = ssl; }
+		public void rJ(bool value) { virtualHosting = value; }
+		public void rV(int seconds) { timeoutSeconds = seconds; }
+		public void o(string value) { bucket = value ?? ""; }
+		public string o() { return otherHeaders; }
+		public void rN(string headers) { otherHeaders = headers ?? ""; }
+		public void V(string password) { encryptionPassword = password ?? ""; }
+		public void N(IDriverLogSink listener) { transferListener = listener; }
+		public void N() { SetProxy("", 0); proxyUser = proxyPassword = ""; }
+		public void ro(string server) { proxyServer = server ?? ""; }
+		public void rH(int port) { proxyPort = port; }
+		public void dp(string user) { proxyUser = user ?? ""; }
+		public void dX(string password) { proxyPassword = password ?? ""; }
+		public void dC(int type) { proxySslType = type; }
+		public void dR() { ClearFirewall(); }
+		public void dR(int type) { SetFirewallType(type); }
+		public int D() { return firewallType; }
+		public void dv(string host) { SetFirewallHost(host); }
+		public void ds(int port) { SetFirewallPort(port); }
+		public void df(string user) { SetFirewallUser(user); }
+		public void dA(string password) { SetFirewallPassword(password); }
+		public void dI(string file) { LoadCertificateFile(file); }
+		public void dI(byte[] certificate) { LoadCertificateBytes(certificate); }
+		public void a(string host) { localHost = host ?? ""; }
+		public void x(int value) { followRedirects = value; }
+		public void H(int cannedAcl) { acl = cannedAcl; }
+		public void rb(string value) { range = value ?? ""; }
+		public void k(string value) { prefix = value ?? ""; objects.Clear(); prefixes.Clear(); marker = ""; }
+		public void ra(Stream content) { uploadSource = content; }
+		public void P(string value) { contentType = value ?? ""; }
+		public void c(byte[] data) { partData = data; }
+
+		private AmazonS3Client Client()
+		{
+			if (client != null)
+			{
+				return client;
+			}
+			AmazonS3Config config = new AmazonS3Config();
+			string url = Option("URL", "");
+			if (serviceProvider == 3)
+			{
+				url = "https://storage.googleapis.com";
+			}
+			else if (serviceProvider == 8)
+			{
+				url = "https://" + Option("OracleNamespace", "") + ".compat.objectstorage." + (StringUtil2.Tk(region) ? "us-ashburn-1" : region) + ".oraclecloud.com";
+			}
+			if ((serviceProvider == 255 || serviceProvider == 7 || serviceProvider == 3 || serviceProvider == 8) && !StringUtil2.Tk(url))
+			{
+				config.ServiceURL = url;
+				config.ForcePathStyle = !virtualHosting;
+				if (!StringUtil2.Tk(region))
+				{
+					config.AuthenticationRegion = region;
+				}
+			}
+			else if (!StringUtil2.Tk(region))
+			{
+				config.RegionEndpoint = Amazon.RegionEndpoint.GetBySystemName(region);
+			}
+			config.UseHttp = !useSsl;
+			config.Timeout = TimeSpan.FromSeconds(timeoutSeconds <= 0 ? 60 : timeoutSeconds);
+			System.Net.IWebProxy proxy = Proxy();
+			if (proxy != null)
+			{
+				config.SetWebProxy(proxy);
+			}
+			string token = Option("SessionToken", "");
+			AWSCredentials credentials = StringUtil2.Tk(token) ? new BasicAWSCredentials(accessKey, secretKey) : new SessionAWSCredentials(accessKey, secretKey, token);
+			client = new AmazonS3Client(credentials, config);
+			return client;
+		}
+
+		private static T Run<T>(System.Threading.Tasks.Task<T> call)
+		{
+			try
+			{
+				return call.GetAwaiter().GetResult();
+			}
+			catch (AmazonS3Exception ex)
+			{
+				throw new MelmeTro.MIRORELException(((int)ex.StatusCode).ToString(), "HTTP protocol error. " + (int)ex.StatusCode + " " + ex.Message, ex);
+			}
+		}
+
+		private S3CannedACL CannedAcl()
+		{
+			switch (acl)
+			{
+				case 0: return S3CannedACL.Private;
+				case 1: return S3CannedACL.PublicRead;
+				case 2: return S3CannedACL.PublicReadWrite;
+				case 3: return S3CannedACL.AuthenticatedRead;
+				default: return null;
+			}
+		}
+
+		/// <summary>Reads an object into the listener's transfer events (the range "bytes=a-b" or "a-b" when set).</summary>
+		public void rU(string path)
+		{
+			GetObjectRequest request = new GetObjectRequest { BucketName = bucket, Key = path };
+			if (!StringUtil2.Tk(range))
+			{
+				string[] bounds = range.Replace("bytes=", "").Split('-');
+				request.ByteRange = bounds.Length > 1 && bounds[1].Length > 0 ? new ByteRange(long.Parse(bounds[0]), long.Parse(bounds[1])) : new ByteRange("bytes=" + bounds[0] + "-");
+			}
+			using (GetObjectResponse response = Run(Client().GetObjectAsync(request)))
+			{
+				TransferDown(response.ResponseStream, bucket, path, response.ContentLength);
+			}
+		}
+
+		/// <summary>Lists the next page of objects and folders under the prefix ("/" delimited).</summary>
+		public void hj()
+		{
+			ListObjectsV2Request request = new ListObjectsV2Request { BucketName = bucket, Prefix = prefix, Delimiter = "/" };
+			if (!StringUtil2.Tk(marker))
+			{
+				request.ContinuationToken = marker;
+			}
+			ListObjectsV2Response response = Run(Client().ListObjectsV2Async(request));
+			if (response.S3Objects != null)
+			{
+				objects.AddRange(response.S3Objects);
+			}
+			if (response.CommonPrefixes != null)
+			{
+				foreach (string folder in response.CommonPrefixes)
+				{
+					objects.Add(new S3Object { Key = folder });
+				}
+			}
+			marker = response.IsTruncated == true ? response.NextContinuationToken : "";
+		}
+
+		public string W() { return marker; }
+		public int j() { return objects.Count; }
+		public string Z(int index) { return objects[index].Key; }
+		public string F(int index) { return objects[index].LastModified.HasValue ? objects[index].LastModified.Value.ToUniversalTime().ToString("o") : ""; }
+
+		/// <summary>Raises an error when the object is not there (its metadata is read).</summary>
+		public void rx(string path) { Run(Client().GetObjectMetadataAsync(bucket, path)); }
+
+		/// <summary>Copies an object of the bucket (a target bucket when given) to a key.</summary>
+		public void c(string source, string targetBucket, string target)
+		{
+			CopyObjectRequest request = new CopyObjectRequest { SourceBucket = bucket, SourceKey = source, DestinationBucket = StringUtil2.Tk(targetBucket) ? bucket : targetBucket, DestinationKey = target };
+			Run(Client().CopyObjectAsync(request));
+		}
+
+		/// <summary>Uploads the content set by ra to a key, with its content type and the canned ACL.</summary>
+		public void ri(string path)
+		{
+			PutObjectRequest request = new PutObjectRequest { BucketName = bucket, Key = path, InputStream = uploadSource, AutoCloseStream = false };
+			if (!StringUtil2.Tk(contentType)) { request.ContentType = contentType; }
+			if (CannedAcl() != null) { request.CannedACL = CannedAcl(); }
+			if (StringUtil2.kd(Option("UseServerSideEncryption", "false"), false)) { request.ServerSideEncryptionMethod = ServerSideEncryptionMethod.AES256; }
+			Run(Client().PutObjectAsync(request));
+		}
+
+		/// <summary>Starts a multipart upload of a key and gives its upload id.</summary>
+		public string rc(string path)
+		{
+			InitiateMultipartUploadRequest request = new InitiateMultipartUploadRequest { BucketName = bucket, Key = path };
+			if (!StringUtil2.Tk(contentType)) { request.ContentType = contentType; }
+			return Run(Client().InitiateMultipartUploadAsync(request)).UploadId;
+		}
+
+		/// <summary>Sends the part set by c(data) as the given part of a multipart upload.</summary>
+		public void E(string path, int partNumber, string uploadId)
+		{
+			using (MemoryStream data = new MemoryStream(partData ?? new byte[0]))
+			{
+				Run(Client().UploadPartAsync(new UploadPartRequest { BucketName = bucket, Key = path, UploadId = uploadId, PartNumber = partNumber, InputStream = data }));
+			}
+		}
+
+		/// <summary>Completes a multipart upload with the parts the store holds for it.</summary>
+		public void a(string path, string uploadId)
+		{
+			ListPartsResponse parts = Run(Client().ListPartsAsync(new ListPartsRequest { BucketName = bucket, Key = path, UploadId = uploadId }));
+			CompleteMultipartUploadRequest request = new CompleteMultipartUploadRequest { BucketName = bucket, Key = path, UploadId = uploadId };
+			foreach (PartDetail part in parts.Parts ?? new List<PartDetail>())
+			{
+				request.PartETags.Add(new PartETag(part.PartNumber ?? 0, part.ETag));
+			}
+			Run(Client().CompleteMultipartUploadAsync(request));
+		}
+
+		/// <summary>Stops the transfers: the client is let go.</summary>
+		public void hu() { Dispose(); }
+
+		public void Dispose()
+		{
+			if (client != null)
+			{
+				client.Dispose();
+				client = null;
+			}
+		}
+	}
+}
