@@ -3,7 +3,7 @@ namespace OAuthClient
 	/// <summary>
 	/// JSON reader backed by JsonItemParser. Repeat paths and mappings come from LoadSettings.
 	/// </summary>
-	class HttpTransport : CsvOperationBase2
+	partial class HttpTransport : CsvOperationBase2
 	{
 		public JsonItemParser recordWriter = null;
 

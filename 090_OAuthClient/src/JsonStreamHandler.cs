@@ -1,6 +1,6 @@
 namespace OAuthClient
 {
-	class JsonStreamHandler : CsvOperationBase2
+	partial class JsonStreamHandler : CsvOperationBase2
 	{
 		public JsonStream resultBuilder = null;
 

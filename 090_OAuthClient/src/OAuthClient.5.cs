@@ -156,7 +156,7 @@ public bool IsLogOpen( ){
 return false;}
 public static NoOpSslValidator Instance=new NoOpSslValidator( );
 }
-internal class CertificateValidator {
+internal partial class CertificateValidator {
 protected internal MelmeTro.MIRORELContext context ;
 protected internal byte[] lastCertificate ;
 public object state;

@@ -8,7 +8,7 @@ namespace OAuthClient {
         public DropboxRequestHandler(MelmeTro.MIRORELContext b) : base(b) {
         }
 
-        public override void OK() {
+        public override void ApplyContentType() {
             if (StringUtil2.kd(A.GetInput("canImpersonate"), false)) {
                 if (StringUtil2.kC(A.GetInputItem().GetAttr("ImpersonateUserMode"), "admin")) {
                     if (StringUtil2.kd(A.GetInput("supportsAdminMode"), false)) {
@@ -54,7 +54,7 @@ namespace OAuthClient {
             return b;
         }
 
-        public override void ze(System.Exception b) {
+        public override void ThrowOnError(System.Exception b) {
             if (b != null) {
                 string d = E();
                 if (d.Contains("not_found") || d.Contains("invalid_file")) {
@@ -70,7 +70,7 @@ namespace OAuthClient {
                     throw DropboxErrorMessages.CreateException(string.Concat(this.v.ka()), d);
                 }
             }
-            base.ze(b);
+            base.ThrowOnError(b);
         }
     }
 
@@ -121,9 +121,9 @@ namespace OAuthClient {
         private string asyncJobId = "";
     }
 
-    internal class DropboxTokenRequest : Qyr {
+    internal class DropboxTokenRequest : OAuthGetTokensOperation {
 
-        public override void sK(MelmeTro.MIRORELContext a, OAuthSettings b) {
+        public override void PrepareState(MelmeTro.MIRORELContext a, OAuthSettings b) {
             if (StringUtil2.kC(a.GetInput("AuthMode"), "APP")) {
                 b.TokenParams().t("token_access_type", "offline");
             }
@@ -133,9 +133,9 @@ namespace OAuthClient {
         }
     }
 
-    internal class OfflineTokenHandler : QyZ {
+    internal class OfflineTokenHandler : OAuthGetAuthorizationUrlOperation {
 
-        public override void sR(MelmeTro.MIRORELContext a, OAuthSettings b) {
+        public override void PrepareState(MelmeTro.MIRORELContext a, OAuthSettings b) {
             b.TokenParams().t("token_access_type", "offline");
         }
     }
@@ -249,9 +249,9 @@ namespace OAuthClient {
         private IConnection connection;
     }
 
-    internal class JsonRequestHandler : Qhu {
+    internal class JsonRequestHandler : OAuthRefreshTokenOperation {
 
-        public override void sv(MelmeTro.MIRORELContext a, OAuthSettings b) {
+        public override void PrepareState(MelmeTro.MIRORELContext a, OAuthSettings b) {
             HttpRequestSettings c = new HttpRequestSettings(a.GetInputItem(), ProviderUtilities.GetLogger(a));
             c.SetAccept("application/json");
             b.Transport(c);
@@ -547,7 +547,7 @@ namespace OAuthClient {
             return base.CreateTransport();
         }
 
-        public override void Ab(string b, string d) {
+        public override void OnHeader(string b, string d) {
             try {
                 if (StringUtil2.kC(b, "content-type")) {
                     hiv = CreateTransportFor(d);
@@ -556,7 +556,7 @@ namespace OAuthClient {
             catch (MelmeTro.MIRORELException e) {
                 hiw = e;
             }
-            base.Ab(b, d);
+            base.OnHeader(b, d);
         }
 
         private CsvOperationBase2 CreateTransportFor(string b) {
@@ -572,8 +572,8 @@ namespace OAuthClient {
                 e.WriteValue(this);
                 return e;
             }
-            Qhs jsonTransport;
-            jsonTransport = new Qhs(A);
+            JsonStreamHandler jsonTransport;
+            jsonTransport = new JsonStreamHandler(A);
             SetNextPagePath(jsonTransport, "/json/next_url");
             jsonTransport.WriteRow();
             return jsonTransport;
@@ -584,8 +584,8 @@ namespace OAuthClient {
                 if (b is BufferedOperation) {
                     ((BufferedOperation)b).writer.rK(d);
                 }
-                else if (b is Qhs) {
-                    ((Qhs)b).H.D(d);
+                else if (b is JsonStreamHandler) {
+                    ((JsonStreamHandler)b).H.D(d);
                 }
 
             }
@@ -594,7 +594,7 @@ namespace OAuthClient {
             }
         }
 
-        public override void OR() {
+        public override void ApplyAuthorization() {
             if (!StringUtil2.Tk(A.GetInput("token"))) {
                 Q.SetAuthorization("Bearer " + A.GetInput("token"));
             }
@@ -609,7 +609,7 @@ namespace OAuthClient {
             }
         }
 
-        public override void OK() {
+        public override void ApplyContentType() {
             if (StringUtil2.kd(A.GetInput("isJobs"), false)) {
                 Q.SetContentType("application/json");
             }
@@ -618,12 +618,12 @@ namespace OAuthClient {
             }
         }
 
-        public override void ze(System.Exception b) {
+        public override void ThrowOnError(System.Exception b) {
             if (this.v.ka() == 404) {
                 throw new InternalException("The resource you tried to select was not found");
             }
             else if (b != null && !StringUtil2.wZ(b).Contains("Interrupted")) {
-                base.ze(b);
+                base.ThrowOnError(b);
             }
         }
     }
