@@ -60,12 +60,6 @@ namespace OAuthClient
 		public static SqlTable k(SqlTokenizer tokenizer) { return SqlFunctions.AliasHelper.ParseTableName(tokenizer, null); }
 	}
 
-	internal partial class DataAccessFactory
-	{
-		/// <summary>The engine options of the process under the name ProviderUtilities gives them (GlobalConfig).</summary>
-		public static DbOptionBuilder OptionBuilder { get { return GlobalConfig; } }
-	}
-
 	/// <summary>
 	/// The key names of the driver's metadata (ported from 087's SqlMetadataHelpers: BuildPrimaryKeyName,
 	/// BuildForeignKeyName, EmptyForeignKeys): d no foreign keys; l a primary key's name "PK[_catalog][_schema]_table_column";

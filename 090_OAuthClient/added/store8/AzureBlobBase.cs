@@ -217,6 +217,42 @@ namespace OAuthClient
 			}
 		}
 
+		private string leaseId;
+
+		/// <summary>
+		/// A lease on a blob before its deletion (Relocate: action 0, no proposed id, 15 seconds, the shortest lease): the
+		/// values fit Azure's lease call, so action 0 acquires one for the duration and keeps its id for the delete; no
+		/// caller asks another action.
+		/// </summary>
+		public void S(string blob, int action, string proposedId, int seconds)
+		{
+			if (action != 0)
+			{
+				throw new MelmeTro.MIRORELException("", "The lease action " + action + " is not supported.");
+			}
+			BlobLeaseClient lease = Container().GetBlobClient(blob).GetBlobLeaseClient(StringUtil2.Tk(proposedId) ? null : proposedId);
+			leaseId = Run(() => lease.Acquire(TimeSpan.FromSeconds(seconds))).LeaseId;
+		}
+
+		/// <summary>Deletes a blob (its snapshots too unless the option is 1: the blob alone), under the lease acquired when there is one (088's twin BlobFileSystem.DeleteFile makes the same two-argument call).</summary>
+		public void g(string blob, int option)
+		{
+			BlobRequestConditions conditions = StringUtil2.Tk(leaseId) ? null : new BlobRequestConditions { LeaseId = leaseId };
+			try
+			{
+				Response response = Container().GetBlobClient(blob).Delete(option == 1 ? DeleteSnapshotsOption.None : DeleteSnapshotsOption.IncludeSnapshots, conditions);
+				statusLine = "HTTP/1.1 " + response.Status + " " + response.ReasonPhrase;
+			}
+			catch (RequestFailedException ex)
+			{
+				throw new MelmeTro.MIRORELException(ex.Status.ToString(), "HTTP protocol error. " + ex.Status + " " + ex.Message, ex);
+			}
+			finally
+			{
+				leaseId = null;
+			}
+		}
+
 		public void Dispose() { }
 	}
 }
