@@ -26,5 +26,10 @@ namespace OAuthClient
 		public void Finish() { DoClose(); }
 		public void Release() { DoClose(); }
 		public void On() { DoClose(); }
+
+		// The names ReflectiveStorage finds on the storage it wraps (by reflection, its own names: Exists at the fourth
+		// place, Cancel at the last): the wrapped storages of ConnectionFactory's chain name those calls otherwise.
+		public bool Exists(StorageItem item) { return DoDelete(item); }
+		public void Cancel() { DoClose(); }
 	}
 }
