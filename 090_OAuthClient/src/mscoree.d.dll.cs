@@ -810,6 +810,7 @@ namespace OAuthClient {
             this.cipher.u(this.key);
             this.cipher.N(this.iv);
             this.cipher.j(bytes);
+            this.cipher.P();
             return OAuthClient.StringUtil2.EL(this.cipher.c());
         }
         

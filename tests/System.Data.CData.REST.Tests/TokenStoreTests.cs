@@ -45,4 +45,22 @@ public class TokenStoreTests
         OAuthClient.IDataValueProviderNames.WriteToken(store, "OAuthAccessToken", "t2");
         Assert.Equal("t2", services["Ventes"].Token);
     }
+
+    // The encryptor of the stored OAuth settings, chosen by its method name (Encryptor.Create): AES256PKNEW takes a key of
+    // 32 bytes or more in Base64 as it is, any other key as AES256PK does (derived); an unknown name gives none.
+    [Fact]
+    public void L_encrypteur_choisi_par_son_nom_rend_le_texte_chiffre()
+    {
+        string cle = Convert.ToBase64String(Text.Encoding.ASCII.GetBytes("0123456789abcdef0123456789abcdef"));
+        OAuthClient.Encryptor nouveau = OAuthClient.Encryptor.Create("AES256PKNEW", cle);
+        OAuthClient.Encryptor derive = OAuthClient.Encryptor.Create("AES256PKNEW", "courte");
+
+        string chiffre = nouveau.EncryptText("jeton d'accès");
+        Assert.NotEqual("jeton d'accès", chiffre);
+        Assert.Equal("jeton d'accès", OAuthClient.Encryptor.Create("AES256PKNEW", cle).DecryptText(chiffre));
+        Assert.Equal("AES256PKNEW", nouveau.GetAlgorithmName());
+        Assert.Equal("AES256PK", derive.GetAlgorithmName());
+        Assert.Equal("jeton", OAuthClient.Encryptor.Create("AES256PK", "courte").DecryptText(derive.EncryptText("jeton")));
+        Assert.Null(OAuthClient.Encryptor.Create("AES128", cle));
+    }
 }

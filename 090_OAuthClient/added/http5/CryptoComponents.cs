@@ -113,7 +113,7 @@ namespace OAuthClient
 	/// electronic codebook (1) with PKCS #7 padding (0); the other codes are not told by the callers and are refused.
 	/// V takes a config setting and gives none back.
 	/// </summary>
-	internal sealed class BlockCipher
+	internal sealed partial class BlockCipher
 	{
 		private byte[] key;
 		private byte[] input = new byte[0];
@@ -147,7 +147,7 @@ namespace OAuthClient
 		{
 			if (mode != 1 || padding != 0)
 			{
-				throw new CryptographicException("Only the electronic codebook mode with PKCS #7 padding is supported.");
+				return this.RunCodes(encrypt);
 			}
 			using (Aes aes = Aes.Create())
 			{
