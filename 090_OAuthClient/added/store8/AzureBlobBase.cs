@@ -37,6 +37,8 @@ namespace OAuthClient
 		public virtual void Le(int status) { }
 		public virtual void K(byte[] certificate, string subject, string issuer, string status, bool[] accept) { }
 
+		protected override void OnServerCertificate(byte[] certificate, string subject, string issuer, string status, bool[] accept) { K(certificate, subject, issuer, status, accept); }
+
 		/// <summary>A setting, or the listing's PrefixCount and Prefix[n], or the last answer's StatusLine.</summary>
 		public string dd(string setting)
 		{
@@ -79,11 +81,7 @@ namespace OAuthClient
 			Uri service = new Uri("https://" + account + ".blob" + Option("Endpoint", ".core.windows.net"));
 			BlobClientOptions options = new BlobClientOptions();
 			options.Retry.NetworkTimeout = TimeSpan.FromSeconds(timeoutSeconds <= 0 ? 60 : timeoutSeconds);
-			System.Net.IWebProxy proxy = Proxy();
-			if (proxy != null)
-			{
-				options.Transport = new Azure.Core.Pipeline.HttpClientTransport(new System.Net.Http.HttpClientHandler { Proxy = proxy });
-			}
+			options.Transport = new Azure.Core.Pipeline.HttpClientTransport(new System.Net.Http.HttpClient(CreateHandler()));
 			BlobServiceClient client;
 			string signature = Option("SharedAccessSignature", "");
 			if (!StringUtil2.Tk(accessKey))

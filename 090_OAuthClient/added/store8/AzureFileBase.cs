@@ -24,6 +24,8 @@ namespace OAuthClient
 		public virtual void OnLog(int level, string message, string section) { }
 		public virtual void VerifyCertificate(byte[] certificate, string host, string subject, string issuer, bool[] accepted) { }
 
+		protected override void OnServerCertificate(byte[] certificate, string subject, string issuer, string status, bool[] accept) { VerifyCertificate(certificate, subject, issuer, status, accept); }
+
 		public string dd(string setting) { return AddOption(setting); }
 		public void dI(string file) { LoadCertificateFile(file); }
 		public void wA(int type, string store, string password, string subject) { SetServerCertificate(type, store, password, subject); }
@@ -39,11 +41,7 @@ namespace OAuthClient
 			Uri service = new Uri("https://" + account + ".file" + Option("Endpoint", ".core.windows.net"));
 			ShareClientOptions options = new ShareClientOptions();
 			options.Retry.NetworkTimeout = TimeSpan.FromSeconds(timeoutSeconds <= 0 ? 60 : timeoutSeconds);
-			System.Net.IWebProxy proxy = Proxy();
-			if (proxy != null)
-			{
-				options.Transport = new Azure.Core.Pipeline.HttpClientTransport(new System.Net.Http.HttpClientHandler { Proxy = proxy });
-			}
+			options.Transport = new Azure.Core.Pipeline.HttpClientTransport(new System.Net.Http.HttpClient(CreateHandler()));
 			ShareServiceClient client = !StringUtil2.Tk(accessKey)
 				? new ShareServiceClient(service, new StorageSharedKeyCredential(account, accessKey), options)
 				: new ShareServiceClient(service, new AzureSasCredential(Option("SharedAccessSignature", "")), options);

@@ -11,7 +11,8 @@ namespace OAuthClient
 	/// The FTP/FTPS client base of FtpClient (held by no part), over FluentFTP, under the names FtpClient and FtpStorage
 	/// call: SetAddress the host, SetPort, SetCharset the user and SetHost the password (the names FtpClient gives them),
 	/// SetTimeout, SetRetries, SetEnabled, SetMode (3 plain FTP, 0 TLS when the server offers it) or SetModeByName
-	/// (Automatic, Explicit, Implicit, None), SetListener; Stop lists the current folder (FtpClient's BeginListing),
+	/// (Automatic, Explicit, Implicit, None), SetListener, the firewall and client certificate of the base, the server
+	/// certificate judged by OnOptionBlockReceived; Stop lists the current folder (FtpClient's BeginListing),
 	/// Finish downloads the current file, Reset uploads the upload source to it (AttachStream/AttachStreamAsync set the
 	/// download sink and the upload source), Apply deletes a file, AttachFile a folder, Authenticate makes a folder,
 	/// GetAddress/GetHost the current folder and file, Abort/Dispose disconnect.
@@ -52,20 +53,44 @@ namespace OAuthClient
 			{
 				return client;
 			}
-			client = new FluentClient(host, user, password, port);
+			if (!enabled)
+			{
+				throw new MelmeTro.MIRORELException("FTP", "The FTP client is not enabled.");
+			}
+			client = NewClient();
 			client.Config.EncryptionMode = mode;
 			client.Config.RetryAttempts = Math.Max(1, retries);
 			client.Config.ConnectTimeout = client.Config.ReadTimeout = client.Config.DataConnectionReadTimeout = (timeoutSeconds <= 0 ? 60 : timeoutSeconds) * 1000;
-			bool acceptAny = StringUtil2.kd(Option("AcceptAnyServerCert", "false"), false);
-			client.ValidateCertificate += (control, e) =>
+			System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = ClientCertificate();
+			if (certificate != null)
 			{
-				bool[] accept = new bool[] { acceptAny || e.PolicyErrors == System.Net.Security.SslPolicyErrors.None };
-				OnOptionBlockReceived(e.Certificate.GetRawCertData(), e.Certificate.Subject, e.Certificate.Issuer, e.PolicyErrors.ToString(), accept);
-				e.Accept = accept[0];
-			};
+				client.Config.ClientCertificates.Add(certificate);
+			}
+			client.ValidateCertificate += (control, e) => { e.Accept = AcceptServer(e.Certificate, e.PolicyErrors); };
 			client.Connect();
 			return client;
 		}
+
+		/// <summary>The FTP client, through the firewall when one is set (a tunnel as an HTTP proxy, SOCKS4 or SOCKS5).</summary>
+		private FluentClient NewClient()
+		{
+			if (StringUtil2.Tk(firewallHost) || firewallType == 0)
+			{
+				return new FluentClient(host, user, password, port);
+			}
+			FtpProxyProfile profile = new FtpProxyProfile
+			{
+				ProxyHost = firewallHost,
+				ProxyPort = firewallPort > 0 ? firewallPort : firewallType == 1 ? 80 : 1080,
+				ProxyCredentials = StringUtil2.Tk(firewallUser) ? null : new System.Net.NetworkCredential(firewallUser, firewallPassword),
+				FtpHost = host,
+				FtpPort = port,
+				FtpCredentials = new System.Net.NetworkCredential(user, password)
+			};
+			return firewallType == 2 ? new FluentFTP.Proxy.SyncProxy.FtpClientSocks4Proxy(profile) : firewallType == 3 ? new FluentFTP.Proxy.SyncProxy.FtpClientSocks5Proxy(profile) : new FluentFTP.Proxy.SyncProxy.FtpClientHttp11Proxy(profile);
+		}
+
+		protected override void OnServerCertificate(byte[] certificate, string subject, string issuer, string status, bool[] accept) { OnOptionBlockReceived(certificate, subject, issuer, status, accept); }
 
 		/// <summary>Lists the current folder (FtpClient.BeginListing).</summary>
 		public void Stop()
@@ -121,7 +146,8 @@ namespace OAuthClient
 	/// <summary>
 	/// The SFTP client base of SftpConnection (held by no part), over SSH.NET, under the names SftpConnection and
 	/// SftpStorage call: c the host, H the port, x the user, P the password, E a client key (its file or text, with its
-	/// password), B the time-out, S the listener, l the download sink, W the upload source, M (set true, kept); the
+	/// password), B the time-out, S the listener, l the download sink, W the upload source, M (set true: no call tells what
+	/// it switches); the server's host key judged by MarkComplete (SftpConnection accepts every key); the
 	/// listing of the current folder (BeginListing; g the entries' change times), the download of the current file
 	/// (Finish), j a path's check (its attributes are read), On the remote file and df its upload, ds the disconnection.
 	/// </summary>
@@ -129,14 +155,14 @@ namespace OAuthClient
 	{
 		private string host = "", user = "", password = "", keyText = "", keyPassword = "";
 		private int port = 22;
-		private bool flag;
 		private SftpClient client;
 
 		public virtual void Log2(int level, string message, string details) { }
 		public virtual void MarkComplete(byte[] data, string errorMessage, string property, string filePath, string remotePath, string localPath, bool[] flags) { }
 
 		public string dd(string setting) { return AddOption(setting); }
-		public void M(bool value) { flag = value; }
+		/// <summary>Set true by SftpConnection before anything else; no call tells what it switches, so it changes nothing.</summary>
+		public void M(bool value) { }
 		public void c(string value) { host = value ?? ""; }
 		public void H(int value) { port = value; }
 		public void x(string value) { user = value ?? ""; }
@@ -161,9 +187,17 @@ namespace OAuthClient
 				methods.Add(new PrivateKeyAuthenticationMethod(user, key));
 			}
 			methods.Add(new PasswordAuthenticationMethod(user, password));
-			ConnectionInfo info = new ConnectionInfo(host, port, user, methods.ToArray());
+			ConnectionInfo info = StringUtil2.Tk(firewallHost) || firewallType == 0
+				? new ConnectionInfo(host, port, user, methods.ToArray())
+				: new ConnectionInfo(host, port, user, firewallType == 2 ? ProxyTypes.Socks4 : firewallType == 3 ? ProxyTypes.Socks5 : ProxyTypes.Http, firewallHost, firewallPort > 0 ? firewallPort : firewallType == 1 ? 80 : 1080, firewallUser, firewallPassword, methods.ToArray());
 			info.Timeout = TimeSpan.FromSeconds(timeoutSeconds <= 0 ? 60 : timeoutSeconds);
 			client = new SftpClient(info);
+			client.HostKeyReceived += (sender, e) =>
+			{
+				bool[] accept = new bool[] { false };
+				MarkComplete(e.HostKey, "", "", e.HostKeyName, host, "", accept);
+				e.CanTrust = accept[0];
+			};
 			client.Connect();
 			return client;
 		}

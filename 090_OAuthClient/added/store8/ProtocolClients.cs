@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 
 namespace OAuthClient
 {
@@ -14,12 +16,13 @@ namespace OAuthClient
 		protected string firewallHost = "", firewallUser = "", firewallPassword = "";
 		protected int firewallPort, firewallType;
 		protected string proxyServer = "", proxyAuthScheme = "", proxyUser = "", proxyPassword = "";
-		protected int proxyPort, proxyType;
+		protected int proxyPort;
 		protected bool proxyAutoDetect;
-		protected int clientCertType, serverCertType, sslMode;
-		protected string clientCertStore = "", clientCertPassword = "", clientCertSubject = "";
-		protected string serverCertStore = "", serverCertPassword = "", serverCertSubject = "";
-		protected byte[] serverCertificate;
+		protected string localHost = "";
+		protected bool followRedirects = true;
+		private int clientCertType;
+		private string clientCertStore = "", clientCertPassword = "", clientCertSubject = "";
+		private byte[] serverCertificate;
 
 		/// <summary>A setting "Name=value" kept (a name alone is read back: its value, empty when not set).</summary>
 		public string AddOption(string option)
@@ -46,20 +49,26 @@ namespace OAuthClient
 		public void SetFirewallPort(int port) { firewallPort = port; }
 		public void SetFirewallUser(string user) { firewallUser = user ?? ""; }
 		public void SetFirewallPassword(string password) { firewallPassword = password ?? ""; }
+		/// <summary>0 none, 1 tunnel, 2 SOCKS4, 3 SOCKS5 (ConnectionSettings2.ConfigureFirewall).</summary>
 		public void SetFirewallType(int type) { firewallType = type; }
 
 		public void SetProxy(string server, int port) { proxyServer = server ?? ""; proxyPort = port; }
+		/// <summary>The proxy's scheme: NONE sends no credentials; the others send the user and password, which .NET's proxy answers Basic, Digest, NTLM and Negotiate with.</summary>
 		public void SetProxyAuthScheme(string scheme) { proxyAuthScheme = scheme ?? ""; }
 		public void SetProxyUser(string user) { proxyUser = user ?? ""; }
 		public void SetProxyPassword(string password) { proxyPassword = password ?? ""; }
-		public void SetProxyType(int type) { proxyType = type; }
+		/// <summary>The SSL type of the proxy (auto, always, never, tunnel): .NET's proxy tunnels https requests itself, so it changes nothing.</summary>
+		public void SetProxyType(int type) { }
 		public void SetProxyAutoDetect(bool autoDetect) { proxyAutoDetect = autoDetect; }
 
+		/// <summary>The client certificate of the TLS connections, from a store, a file or a blob (HttpExchange's store types).</summary>
 		public void SetClientCertificate(int type, string store, string password, string subject) { clientCertType = type; clientCertStore = store ?? ""; clientCertPassword = password ?? ""; clientCertSubject = subject ?? ""; }
-		public void LoadCertificateBytes(byte[] certificate) { serverCertificate = certificate; }
-		public void LoadCertificateFile(string path) { serverCertificate = System.IO.File.ReadAllBytes(path); }
-		public void SetServerCertificate(int type, string store, string password, string subject) { serverCertType = type; serverCertStore = store ?? ""; serverCertPassword = password ?? ""; serverCertSubject = subject ?? ""; }
-		public void SetSslMode(int mode) { sslMode = mode; }
+		/// <summary>A server certificate accepted besides the system's trust.</summary>
+		public void LoadCertificateBytes(byte[] certificate) { serverCertificate = X509CertificateLoader.LoadCertificate(certificate).RawData; }
+		public void LoadCertificateFile(string path) { serverCertificate = X509CertificateLoader.LoadCertificateFromFile(path).RawData; }
+		public void SetServerCertificate(int type, string store, string password, string subject) { serverCertificate = HttpExchange.LoadCertificate(type, store, password, subject).RawData; }
+		/// <summary>The TLS mode of the HTTP clients: https is the service URL's, so it changes nothing (the FTP client has its own).</summary>
+		public void SetSslMode(int mode) { }
 
 		/// <summary>The listener of the transfers (the storage's response handler).</summary>
 		protected object transferListener;
@@ -69,8 +78,7 @@ namespace OAuthClient
 		/// <summary>
 		/// Tells the listener of a download: its start (OnIndexText), each chunk (OnBinaryBlockRecord, which the response
 		/// handler writes to its local file or converters) and its end (OnCodedPair, direction 1), as HttpResponseHandler
-		/// reads these events; the transfer stops at the TransferredDataLimit setting when AllowTransferEventOnly is not
-		/// set, and when the listener cancels.
+		/// reads these events; the transfer stops when the listener cancels.
 		/// </summary>
 		protected void TransferDown(System.IO.Stream body, string container, string name, long length)
 		{
@@ -103,26 +111,92 @@ namespace OAuthClient
 			}
 		}
 
-		/// <summary>The proxy of the requests, null when none is set.</summary>
+		/// <summary>The proxy of the requests: the firewall when one is set (a tunnel as an HTTP proxy, SOCKS4 or SOCKS5), else the proxy server, else the system's when asked, else none.</summary>
 		protected System.Net.IWebProxy Proxy()
 		{
+			if (!StringUtil2.Tk(firewallHost) && firewallType != 0)
+			{
+				string kind = firewallType == 2 ? "socks4" : firewallType == 3 ? "socks5" : "http";
+				System.Net.WebProxy firewall = new System.Net.WebProxy(new Uri(kind + "://" + firewallHost + ":" + (firewallPort > 0 ? firewallPort : firewallType == 1 ? 80 : 1080)));
+				if (!StringUtil2.Tk(firewallUser))
+				{
+					firewall.Credentials = new System.Net.NetworkCredential(firewallUser, firewallPassword);
+				}
+				return firewall;
+			}
 			if (StringUtil2.Tk(proxyServer))
 			{
 				return proxyAutoDetect ? System.Net.WebRequest.DefaultWebProxy : null;
 			}
 			System.Net.WebProxy proxy = new System.Net.WebProxy(proxyServer, proxyPort == 0 ? 80 : proxyPort);
-			if (!StringUtil2.Tk(proxyUser))
+			if (!StringUtil2.Tk(proxyUser) && !string.Equals(proxyAuthScheme, "NONE", StringComparison.OrdinalIgnoreCase))
 			{
 				proxy.Credentials = new System.Net.NetworkCredential(proxyUser, proxyPassword);
 			}
 			return proxy;
 		}
+
+		/// <summary>The client certificate set, null when none.</summary>
+		protected X509Certificate2 ClientCertificate()
+		{
+			return StringUtil2.Tk(clientCertStore) ? null : HttpExchange.LoadCertificate(clientCertType, clientCertStore, clientCertPassword, clientCertSubject);
+		}
+
+		/// <summary>
+		/// Whether a server certificate is accepted: the system's verdict, the AcceptAnyServerCert setting or the certificate
+		/// set, then the client's own certificate event (its CertificateChecker, which reads SSLServerCert) judges.
+		/// </summary>
+		protected bool AcceptServer(X509Certificate certificate, SslPolicyErrors errors)
+		{
+			if (certificate == null)
+			{
+				return false;
+			}
+			byte[] raw = certificate.GetRawCertData();
+			bool[] accept = new bool[] { errors == SslPolicyErrors.None || StringUtil2.kd(Option("AcceptAnyServerCert", "false"), false) || (serverCertificate != null && raw.AsSpan().SequenceEqual(serverCertificate)) };
+			OnServerCertificate(raw, certificate.Subject, certificate.Issuer, errors.ToString(), accept);
+			return accept[0];
+		}
+
+		/// <summary>The client's certificate event (each base calls its own override under the client's name).</summary>
+		protected virtual void OnServerCertificate(byte[] certificate, string subject, string issuer, string status, bool[] accept) { }
+
+		/// <summary>The HTTP handler of the cloud clients: the proxy or firewall, the client certificate, the server certificate's check, the local address and the redirects.</summary>
+		protected System.Net.Http.SocketsHttpHandler CreateHandler()
+		{
+			System.Net.Http.SocketsHttpHandler handler = new System.Net.Http.SocketsHttpHandler();
+			handler.AllowAutoRedirect = followRedirects;
+			System.Net.IWebProxy proxy = Proxy();
+			handler.UseProxy = proxy != null;
+			handler.Proxy = proxy;
+			X509Certificate2 client = ClientCertificate();
+			if (client != null)
+			{
+				handler.SslOptions.ClientCertificates = new X509CertificateCollection { client };
+			}
+			handler.SslOptions.RemoteCertificateValidationCallback = (sender, certificate, chain, errors) => AcceptServer(certificate, errors);
+			if (!StringUtil2.Tk(localHost))
+			{
+				string local = localHost;
+				handler.ConnectCallback = async (context, token) =>
+				{
+					System.Net.Sockets.Socket socket = new System.Net.Sockets.Socket(System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+					try
+					{
+						socket.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(local), 0));
+						await socket.ConnectAsync(context.DnsEndPoint, token).ConfigureAwait(false);
+						return new System.Net.Sockets.NetworkStream(socket, true);
+					}
+					catch
+					{
+						socket.Dispose();
+						throw;
+					}
+				};
+			}
+			return handler;
+		}
 	}
-
-
-
-
-
 }
 
 namespace OAuthClient

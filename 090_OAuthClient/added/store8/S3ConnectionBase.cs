@@ -17,14 +17,15 @@ namespace OAuthClient
 	/// the range rb), a listing by prefix page by page (k, hj, W the next marker, j/Z/F the objects and their times), an
 	/// existence check (rx: the object's metadata), a copy in the bucket (c), an upload (ra the content, P its type, ri),
 	/// a multipart upload (rc starts it, c(data) and E send a part, a completes it with the parts listed) and hu/Dispose.
-	/// The canned ACL (H), the encryption password (V), the local host (a), the redirects (x) and the proxy SSL type (dC)
-	/// are kept; the SDK's requests take the ACL, and none of the others is read by a call the storages make.
+	/// The canned ACL (H) goes with the uploads, the local host (a) and the redirects (x) with the HTTP handler; the
+	/// proxy SSL type (dC) changes nothing and a client-side encryption password (V) is refused. A server certificate is
+	/// judged by WriteData, S3Connection's certificate event.
 	/// </summary>
 	internal partial class ConnectionBase : ProtocolClientBase
 	{
 		private string accessKey = "", secretKey = "", bucket = "", region = "", range = "", otherHeaders = "", contentType = "";
-		private string encryptionPassword = "", localHost = "", prefix = "", marker = "";
-		private int serviceProvider, acl = 4, followRedirects, proxySslType;
+		private string prefix = "", marker = "";
+		private int serviceProvider, acl = 4;
 		private bool useSsl = true, virtualHosting = true;
 		private Stream uploadSource;
 		private byte[] partData;
@@ -34,6 +35,16 @@ namespace OAuthClient
 
 		public virtual void Log3(int level, string message, string details) { }
 		public virtual void WriteData(byte[] data, string errorCode, string errorMessage, string property, bool[] flags) { }
+
+		protected override void OnServerCertificate(byte[] certificate, string subject, string issuer, string status, bool[] accept) { WriteData(certificate, subject, issuer, status, accept); }
+
+		/// <summary>The SDK's HTTP client over the client's handler (proxy or firewall, certificates, local address, redirects).</summary>
+		private sealed class HandlerFactory : HttpClientFactory
+		{
+			private readonly ConnectionBase owner;
+			public HandlerFactory(ConnectionBase owner) { this.owner = owner; }
+			public override System.Net.Http.HttpClient CreateHttpClient(IClientConfig clientConfig) { return new System.Net.Http.HttpClient(owner.CreateHandler()); }
+		}
 
 		public string dd(string setting) { return AddOption(setting); }
 		public void r(string value) { accessKey = value ?? ""; }
@@ -46,14 +57,16 @@ namespace OAuthClient
 		public void o(string value) { bucket = value ?? ""; }
 		public string o() { return otherHeaders; }
 		public void rN(string headers) { otherHeaders = headers ?? ""; }
-		public void V(string password) { encryptionPassword = password ?? ""; }
+		/// <summary>The client-side encryption of the objects with a password: its format is told by no caller, so it is refused.</summary>
+		public void V(string password) { throw new MelmeTro.MIRORELException("S3", "The EncryptionPassword of the S3 client is not supported."); }
 		public void N(IDriverLogSink listener) { transferListener = listener; }
 		public void N() { SetProxy("", 0); proxyUser = proxyPassword = ""; }
 		public void ro(string server) { proxyServer = server ?? ""; }
 		public void rH(int port) { proxyPort = port; }
 		public void dp(string user) { proxyUser = user ?? ""; }
 		public void dX(string password) { proxyPassword = password ?? ""; }
-		public void dC(int type) { proxySslType = type; }
+		/// <summary>The proxy's SSL type (SetProxyType's): .NET's proxy tunnels https requests itself, so it changes nothing.</summary>
+		public void dC(int type) { SetProxyType(type); }
 		public void dR() { ClearFirewall(); }
 		public void dR(int type) { SetFirewallType(type); }
 		public int D() { return firewallType; }
@@ -64,7 +77,7 @@ namespace OAuthClient
 		public void dI(string file) { LoadCertificateFile(file); }
 		public void dI(byte[] certificate) { LoadCertificateBytes(certificate); }
 		public void a(string host) { localHost = host ?? ""; }
-		public void x(int value) { followRedirects = value; }
+		public void x(int value) { followRedirects = value != 0; }
 		public void H(int cannedAcl) { acl = cannedAcl; }
 		public void rb(string value) { range = value ?? ""; }
 		public void k(string value) { prefix = value ?? ""; objects.Clear(); prefixes.Clear(); marker = ""; }
@@ -103,11 +116,7 @@ namespace OAuthClient
 			}
 			config.UseHttp = !useSsl;
 			config.Timeout = TimeSpan.FromSeconds(timeoutSeconds <= 0 ? 60 : timeoutSeconds);
-			System.Net.IWebProxy proxy = Proxy();
-			if (proxy != null)
-			{
-				config.SetWebProxy(proxy);
-			}
+			config.HttpClientFactory = new HandlerFactory(this);
 			string token = Option("SessionToken", "");
 			AWSCredentials credentials = StringUtil2.Tk(token) ? new BasicAWSCredentials(accessKey, secretKey) : new SessionAWSCredentials(accessKey, secretKey, token);
 			client = new AmazonS3Client(credentials, config);
