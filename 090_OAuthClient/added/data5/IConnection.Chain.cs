@@ -124,7 +124,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>A list of tables, ordered by catalog, schema and name, found by name (x) and filtered by kind (F).</summary>
-	internal sealed class InternalTableResolver : IndexedList<TableInfo>
+	internal sealed partial class InternalTableResolver : IndexedList<TableInfo>
 	{
 		public InternalTableResolver() : base(new TableInfo[0])
 		{
