@@ -1,41 +1,10 @@
 namespace SqlFunctions
 {
 	/// <summary>A value that the engine compares, adds and converts under the query's settings (DataValue, and the query
-	/// nodes, row sets and row values that stand for one, which map these members to their own names in one line): its
-	/// value, its type and format codes, and nullness. Callers also use the other names mapped below.</summary>
-	internal interface IComparableValue
+	/// nodes, row sets and row values that stand for one). Its members, which only files out of the build call, are in
+	/// added/knot/CoreInterfaces.knot.cs.</summary>
+	internal partial interface IComparableValue
 	{
-		int GetFormat();
-
-		int GetTypeCode();
-
-		object GetValue();
-
-		void UpdateValue(object value);
-
-		void StoreConverted(object value);
-
-		bool IsEqualTo(IComparableValue other, IQuerySettings settings);
-
-		bool IsNull();
-
-		int Compare(IComparableValue other, IQuerySettings settings);
-
-		object GetValueData() { return this.GetValue(); }
-
-		object GetSortKey() { return this.GetValue(); }
-
-		void PropagateValue(object value) { this.StoreConverted(value); }
-
-		int CompareValue(IComparableValue other, IQuerySettings settings) { return this.Compare(other, settings); }
-
-		int CompareRows(IComparableValue other, IQuerySettings settings) { return this.Compare(other, settings); }
-
-		bool IsEmpty() { return this.IsNull(); }
-
-		int GetNewId() { return this.GetTypeCode(); }
-
-		int GetValueKind() { return this.GetFormat(); }
 	}
 
 	internal partial interface IQuerySettings
@@ -52,207 +21,9 @@ namespace SqlFunctions
 		int GetDepth();
 	}
 
-	internal partial interface ICondition
-	{
-	}
-
-	internal partial interface ChildNode
-	{
-	}
-
-	internal interface IAliasable
-	{
-	}
-
-	/// <summary>A node of a query plan that stands for a column (QueryNode and its kin): its table, names, expressions,
-	/// indexes and the join, nesting and aggregate facts about it.</summary>
-	internal partial interface ColumnNode
-	{
-		EvdeFen.Sql.SqlTable GetTable2();
-
-		void SetTable(EvdeFen.Sql.SqlTable table);
-
-		string GetColumnName();
-
-		string GetAlias4();
-
-		bool IsAggregate();
-
-		bool IsPseudo();
-
-		bool IsParameter();
-
-		bool IsFormulaColumn();
-
-		bool IsNested();
-
-		bool IsJoined();
-
-		bool HasWhere();
-
-		bool HasCorrelation();
-
-		bool HasOuterJoin();
-
-		EvdeFen.Sql.SqlExpression GetOriginalExpression();
-
-		EvdeFen.Sql.SqlExpression GetEvaluatedExpression();
-
-		int GetNodeIndex();
-
-		int GetSourceIndex();
-
-		ColumnNode Duplicate();
-
-		void AttachColumn(int index, EvdeFen.Sql.ColumnInfo info);
-
-		void SetParent(ICondition parent);
-	}
-
-	/// <summary>An item of a script (MirorelItemAdapter over an AttributeItem): values by name or position, their counts,
-	/// names, and settable text. Callers also use the short names and the property names mapped below.</summary>
+	/// <summary>An item of a script (MirorelItemAdapter over an AttributeItem). Its members, which only files out of the
+	/// build call, are in added/knot/CoreInterfaces.knot.cs.</summary>
 	internal partial interface DataRow2 : INamedText
-	{
-		string GetString(string key);
-
-		string GetString(int index);
-
-		string GetStringAt(string key, int position);
-
-		int GetCount(string key);
-
-		string[] GetNames();
-
-		string[] GetNames(string childTag);
-
-		void SetValues(string key, ObjectList value);
-
-		string UM(string key) { return this.GetString(key); }
-
-		string UM(int index) { return this.GetString(index); }
-
-		int Ux(string key) { return this.GetCount(key); }
-
-		string pN(string key, int position) { return this.GetStringAt(key, position); }
-
-		void pU(string key, string value) { this.SetText(key, value); }
-
-		string GetProp(string key) { return this.GetString(key); }
-
-		void SetProp(string key, string value) { this.SetText(key, value); }
-
-		int GetPropCount(string key) { return this.GetCount(key); }
-
-		string[] IterProps(string pattern) { return this.GetNames(pattern); }
-
-		// The row as the data accesses, the JSON readers and the commands fill it (MirorelItemAdapter's members): a row held
-		// by position (SetDirty(true): its values as one list, SetValues, with the column indexes by name, SetAttributes),
-		// or by name. Callers name these UF/SetFlattened/SetNewRowMode, UN/SetColumnIndexes, UU, gR, BA (by position?),
-		// BZ (the column indexes), BV/UK/GetMatchingKeys (the names, all or those matching a pattern), GetValue/SetValue/
-		// PutValue (a value by name), PutList/pg (the values of a name), UD/SetTableName (the row's schema, SetContext) and
-		// Ut/SetChild (the values of another row taken over, CopyFrom), as the pairs in JsonBase and SqlFunctions.7 show.
-		void SetDirty(bool vectorBased);
-
-		bool IsRecord();
-
-		System.Collections.Hashtable GetAttributes();
-
-		void SetAttributes(System.Collections.Hashtable indexes);
-
-		System.Collections.ArrayList GetValueList();
-
-		void SetValues(System.Collections.ArrayList values);
-
-		void SetContext(string schemaName);
-
-		void CopyFrom(DataRow2 source);
-	}
-
-	/// <summary>The context of a script operation (OperationContext): its named properties, as text or as objects. Callers
-	/// also use the short names mapped below.</summary>
-	internal partial interface ConnectionProperties
-	{
-		string GetStringProperty(string name);
-
-		void SetProperty(string name, string value);
-
-		object GetRawProperty(string name);
-
-		void SetRawProperty(string name, object value);
-
-		string No(string name) { return this.GetStringProperty(name); }
-
-		string GetProperty(string name) { return this.GetStringProperty(name); }
-
-		void py(string name, string value) { this.SetProperty(name, value); }
-
-		object UR(string name) { return this.GetRawProperty(name); }
-
-		object GetObject(string name) { return this.GetRawProperty(name); }
-
-		void pM(string name, object value) { this.SetRawProperty(name, value); }
-
-		// The operation's items (OperationContext): a new writable item (Bq, CreateRow), the input (BB), the output (BI), the
-		// scratch item that a pushed row is filled in (Bg, GetRow), its push to the caller's callback (BW, CommitRow, EmitRow:
-		// Publish, which clears the scratch), and the query of another operation with an input and an output item (ho).
-		DataRow2 CreateItem();
-
-		DataRow2 GetInputItem();
-
-		DataRow2 GetOutputItem();
-
-		DataRow2 GetScratchItem();
-
-		void Publish();
-
-		DataRow2[] QueryItemsWithInput(string operation, DataRow2 inputItem, DataRow2 outputItem);
-	}
-
-	internal interface OperationBase
-	{
-	}
-
-	internal partial interface FunctionLoader
-	{
-	}
-
-	internal partial interface Formatter
-	{
-	}
-
-	internal partial interface ContextLoader
-	{
-	}
-
-	internal partial interface ICallbackInvoker
-	{
-	}
-
-	internal interface IProviderHost
-	{
-	}
-
-	internal partial interface IStatementContext
-	{
-	}
-
-	internal partial interface IJoinCursor
-	{
-	}
-
-	internal partial interface SourceNode
-	{
-	}
-
-	internal partial interface CacheConnection
-	{
-	}
-
-	internal interface IArchiveStream
-	{
-	}
-
-	internal interface ICallbackHandler
 	{
 	}
 
@@ -264,27 +35,7 @@ namespace SqlFunctions
 		void Visit<TResult>(ResultVisitor<TResult, T> action);
 	}
 
-	internal interface IClientHelloCallback
-	{
-	}
-
-	internal interface ICompressionSettings
-	{
-	}
-
-	internal partial interface ICondition2
-	{
-	}
-
-	internal interface IConnectionInfo
-	{
-	}
-
 	internal interface IDataListener
-	{
-	}
-
-	internal interface IDataSink
 	{
 	}
 
@@ -340,46 +91,6 @@ namespace SqlFunctions
 	{
 	}
 
-	internal partial interface IDirectoryFileService
-	{
-	}
-
-	internal interface IErrorCallback
-	{
-	}
-
-	internal partial interface IErrorSink
-	{
-	}
-
-	internal partial interface IFeedBase
-	{
-	}
-
-	internal partial interface IFileService
-	{
-	}
-
-	internal interface IFrame
-	{
-	}
-
-	internal partial interface IHint
-	{
-	}
-
-	internal interface IHttpCallbacks
-	{
-	}
-
-	/// <summary>The rows that a join produced (JoinCursor, its only implementer: GetResultRows; callers say GetRows).</summary>
-	internal interface IJoinResult
-	{
-		ItemList<IRow> GetResultRows();
-
-		ItemList<IRow> GetRows() { return this.GetResultRows(); }
-	}
-
 	/// <summary>The events of the JSON reader (IJsonNavigator) while it reads a text, in document order: the document's start
 	/// and end, an element's start and end (the top value is the element "json", an object member its name, and with
 	/// FireEventsOnBrackets the brackets "{", "[" and "}", "]" of objects and arrays; a scalar item of an array has no start and
@@ -415,129 +126,17 @@ namespace SqlFunctions
 	{
 	}
 
-	internal interface ILogSink
-	{
-	}
-
-	internal interface IMarkup
-	{
-	}
-
-	/// <summary>The events of the markup parser (MarkupParser2, whose OnCharacters, OnNamespaceDeclaration, ... wrappers name
-	/// them and call them by their short names): text, a whitespace block, namespace declarations and their end, an entity
-	/// reference (the sink may replace its value), start and end tags, the XML declaration, comments, other declarations
-	/// (&lt;!EVDEFEN ...&gt;), the document type and errors. ScriptRunner and FeedParser map them to their own handlers.</summary>
-	internal partial interface IMarkupEventSink
-	{
-		void Characters(string text);
-
-		void NamespaceDeclaration(string prefix, string uri);
-
-		void NamespaceEnd(string uri);
-
-		void TextNode(string text);
-
-		void EntityReference(string name, string[] value);
-
-		void StartTag(string namespaceUri, string localName, string rawName, bool isEmpty);
-
-		void EndTag(string namespaceUri, string localName, string rawName, bool isEmpty);
-
-		void XmlDeclaration(string text);
-
-		void Comment(string text);
-
-		void Declaration(string name, string text);
-
-		void DocType(string text);
-
-		void Error(int code, string message);
-	}
-
-	internal interface IMimeListener
-	{
-	}
-
-	/// <summary>A configuration setting handed to a reader's ReadOption: its name (O tests it), whether it is read (X) or
-	/// set, and the value to set as text (s) or as a flag (r).</summary>
-	internal interface IOptionReader
-	{
-		string GetName();
-
-		bool O(string name);
-
-		bool X();
-
-		string s();
-
-		bool r();
-	}
-
-	internal interface IPacket
-	{
-	}
-
-	internal interface IPageEventSink
-	{
-	}
-
-	internal interface IPageProvider
-	{
-	}
-
-	internal interface IPagedCursor
-	{
-	}
-
 	internal partial interface IPendingRow
-	{
-	}
-
-	internal interface IPipeline
-	{
-	}
-
-	internal interface IProgressListener
-	{
-	}
-
-	internal interface IReplicator
-	{
-	}
-
-	internal partial interface IRequestListener
-	{
-	}
-
-	internal interface IResponseSink
-	{
-	}
-
-	internal partial interface IRowCounter
 	{
 	}
 
 	/// <summary>Rows kept by a key in the key's order (JoinCursor's grouped rows: a row put under a key that is there
 	/// replaces it, the rows read back in key order, the index emptied after).</summary>
-	internal interface IRowIndex<T, U>
+	internal partial interface IRowIndex<T, U>
 	{
 		void Put(T key, U value);
 
 		System.Collections.Generic.ICollection<U> GetValues();
-
-		void Clear();
-	}
-
-	internal interface IScriptHost
-	{
-	}
-
-	internal interface ISessionStore
-	{
-	}
-
-	internal interface ISocketConnection
-	{
 	}
 
 	internal interface IStatementRewriter
@@ -545,35 +144,7 @@ namespace SqlFunctions
 		void Apply(EvdeFen.Sql.SqlStatement statement, EvdeFen.Sql.IDataMetadata metaData);
 	}
 
-	internal interface ISwitchNotifier
-	{
-	}
-
-	internal interface ITransferEvents
-	{
-	}
-
 	internal partial interface IValueChain : RowKey
-	{
-	}
-
-	internal interface IVerificationListener
-	{
-	}
-
-	/// <summary>The log of a signature verification (SignedMessageVerifier): its level W (a message of a level up to it
-	/// is written; 2 lists the certificates and signers, 3 traces), whether it is on (O), and a line at a level under a
-	/// category (a).</summary>
-	internal interface IVerificationLogger
-	{
-		int W();
-
-		bool O();
-
-		void a(int level, string message, string category);
-	}
-
-	internal interface IZipEntryWriter
 	{
 	}
 
@@ -598,11 +169,8 @@ namespace SqlFunctions
 	}
 
 	/// <summary>A walk over a chain of joined sources that yields one result (ResultDispatcher, JoinSource).</summary>
-	internal interface ResultVisitor<TResult, TContext>
+	internal partial interface ResultVisitor<TResult, TContext>
 	{
-		TResult Resolve(IChainLink<TContext> link, TContext context);
-
-		TResult GetContext();
 	}
 
 	/// <summary>How DefaultHolder combines its conditions.</summary>
@@ -666,20 +234,11 @@ namespace SqlFunctions
 		short j();
 	}
 
-	/// <summary>The key of a grouped row: it orders itself against another key under the query's settings.</summary>
-	/// <summary>A row's key, a value itself (ExpressionGroup, a TypeList: the key's shell takes the values of a row one by one, AddItem;
-	/// equal keys of an ungrouped query keep their rows' order by GetMinimum, the first source row).</summary>
+	/// <summary>The key of a grouped row, a value itself (ExpressionGroup, a TypeList): it orders itself against another key
+	/// under the query's settings.</summary>
 	internal partial interface RowKey : IComparableValue
 	{
 		int CompareRow(RowKey other, IQuerySettings settings);
-
-		void AddItem(IComparableValue value);
-
-		int GetMinimum();
-	}
-
-	internal partial interface MatchValue
-	{
 	}
 
 	/// <summary>A rule that rewrites a column of a query (IIF, IF, COALESCE, NULLIF, system variables) when it applies.</summary>

@@ -304,7 +304,7 @@ namespace EvdeFen.Sql
 
 	/// <summary>What a result column knows of its source: the column's metadata, its name before aliasing and the
 	/// extension type that the source marks it with.</summary>
-	public class SqlColumnMeta
+	public partial class SqlColumnMeta
 	{
 		private ColumnInfo info;
 		public string OriginalName;
@@ -318,12 +318,6 @@ namespace EvdeFen.Sql
 		public ColumnInfo GetInfo()
 		{
 			return info;
-		}
-
-		/// <summary>Replaces the column's metadata (a column marked as a pseudo column gets a rebuilt info).</summary>
-		public void SetInfo(ColumnInfo info)
-		{
-			this.info = info;
 		}
 	}
 

@@ -21,31 +21,11 @@ namespace EvdeFen.Sql
 			SetTableValueFunction(tableValueFunction);
 		}
 
-		/// <summary>The same without CROSS APPLY and PIVOT.</summary>
-		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join, SqlTable nestedJoin, SqlQueryStatement query, SqlTableValues tableValueFunction) : this(catalog, schema, name, alias, join, nestedJoin, query, tableValueFunction, null, null)
-		{
-		}
-
-		/// <summary>A named table with the join that follows it.</summary>
-		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join) : this(catalog, schema, name, alias, join, null, null, null, null, null)
-		{
-		}
-
 		/// <summary>The same with the name parts as GetParts gives them (catalog, schema, name); the name given
 		/// stands for the last part.</summary>
 		public SqlTable(string[] parts, string name, string alias, SqlJoin join, SqlTable nestedJoin, SqlQueryStatement query, SqlTableValues tableValueFunction, SqlCrossApply crossApply, SqlPIVOT pivot) : this(parts != null && parts.Length > 2 ? parts[parts.Length - 3] : null, parts != null && parts.Length > 1 ? parts[parts.Length - 2] : null, name, alias, join, nestedJoin, query, tableValueFunction, crossApply, pivot)
 		{
 		}
 	
-		/// <summary>A derived table (a query standing as a table) under a name and an alias, as the rewriters wrap an inner
-		/// query that keeps the outer table's name.</summary>
-		public SqlTable(SqlQueryStatement query, string name, string alias) : this(null, null, name, alias, null, null, query, null)
-		{
-		}
-
-		/// <summary>The table of a table-valued function's values.</summary>
-		public SqlTable(SqlTableValues tableValueFunction) : this(null, null, null, null, null, null, null, tableValueFunction)
-		{
-		}
 }
 }

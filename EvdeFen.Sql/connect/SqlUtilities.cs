@@ -8,19 +8,7 @@ namespace EvdeFen.Sql
 	{
 		private static readonly string[] aggregates = { "COUNT", "COUNT_DISTINCT", "SUM", "AVG", "MIN", "MAX", "STDEV" };
 
-		/// <summary>A statement without a real table (no FROM, or FROM DUAL).</summary>
 		/// <summary>The value that a constant holds (null for SQL NULL).</summary>
-		/// <summary>The parameters of a statement into any list (CollectParameters into a List, then added in their order).</summary>
-		public static void CollectParameters(SqlStatement statement, System.Collections.Generic.IList<QueryParameter> parameters)
-		{
-			System.Collections.Generic.List<QueryParameter> found = new System.Collections.Generic.List<QueryParameter>();
-			CollectParameters(statement, found);
-			foreach (QueryParameter parameter in found)
-			{
-				parameters.Add(parameter);
-			}
-		}
-
 		public static object GetObjectFromSqlValue(SqlValue value)
 		{
 			return value == null || value.IsNull() ? null : value.GetValue();
@@ -83,6 +71,7 @@ namespace EvdeFen.Sql
 			}
 		}
 
+		/// <summary>A statement without a real table (no FROM, or FROM DUAL).</summary>
 		public static bool IsNoTable(string name)
 		{
 			return string.IsNullOrEmpty(name) || string.Equals(name, "dual", StringComparison.OrdinalIgnoreCase);

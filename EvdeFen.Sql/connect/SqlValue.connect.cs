@@ -23,9 +23,6 @@ namespace EvdeFen.Sql
 		/// <summary>A value whose type 087 gives as a System.Data.DbType code (the column and parameter types).</summary>
 		public SqlValue(int dataType, object value, SourceDataTimeFormats formats) : this(FromDbType(dataType), value, formats) { }
 
-		/// <summary>The same without the source's formats (a value of a row compared or passed on by the query engine).</summary>
-		public SqlValue(int dataType, object value) : this(dataType, value, null) { }
-
 		/// <summary>The kind of constant that a DbType code holds.</summary>
 		public static SqlValueType FromDbType(int dataType)
 		{

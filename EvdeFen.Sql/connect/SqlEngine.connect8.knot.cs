@@ -1,0 +1,59 @@
+namespace EvdeFen.Sql
+{
+	/// <summary>SqlTable's constructors that only files out of the build call (for the knot).</summary>
+	public partial class SqlTable
+	{
+		/// <summary>The same without CROSS APPLY and PIVOT.</summary>
+		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join, SqlTable nestedJoin, SqlQueryStatement query, SqlTableValues tableValueFunction) : this(catalog, schema, name, alias, join, nestedJoin, query, tableValueFunction, null, null)
+		{
+		}
+
+		/// <summary>A named table with the join that follows it.</summary>
+		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join) : this(catalog, schema, name, alias, join, null, null, null, null, null)
+		{
+		}
+
+		/// <summary>A derived table (a query standing as a table) under a name and an alias, as the rewriters wrap an inner
+		/// query that keeps the outer table's name.</summary>
+		public SqlTable(SqlQueryStatement query, string name, string alias) : this(null, null, name, alias, null, null, query, null)
+		{
+		}
+
+		/// <summary>The table of a table-valued function's values.</summary>
+		public SqlTable(SqlTableValues tableValueFunction) : this(null, null, null, null, null, null, null, tableValueFunction)
+		{
+		}
+	}
+
+	/// <summary>SqlValue's constructor that only files out of the build call (for the knot).</summary>
+	public partial class SqlValue
+	{
+		/// <summary>The same without the source's formats (a value of a row compared or passed on by the query engine).</summary>
+		public SqlValue(int dataType, object value) : this(dataType, value, null) { }
+	}
+
+	/// <summary>SqlColumnMeta's setter that only files out of the build call (for the knot).</summary>
+	public partial class SqlColumnMeta
+	{
+		/// <summary>Replaces the column's metadata (a column marked as a pseudo column gets a rebuilt info).</summary>
+		public void SetInfo(ColumnInfo info)
+		{
+			this.info = info;
+		}
+	}
+
+	/// <summary>SqlUtilities' member that only files out of the build call (for the knot).</summary>
+	public static partial class SqlUtilities
+	{
+		/// <summary>The parameters of a statement into any list (CollectParameters into a List, then added in their order).</summary>
+		public static void CollectParameters(SqlStatement statement, System.Collections.Generic.IList<QueryParameter> parameters)
+		{
+			System.Collections.Generic.List<QueryParameter> found = new System.Collections.Generic.List<QueryParameter>();
+			CollectParameters(statement, found);
+			foreach (QueryParameter parameter in found)
+			{
+				parameters.Add(parameter);
+			}
+		}
+	}
+}
