@@ -94,7 +94,7 @@ sealed class AliasColumnResolver : ColumnResolver
 			text = tableName;
 		}
 		SchemaConnection schemaConnection = new SchemaConnection(connection, null);
-		ColumnInfo[] array = schemaConnection.BuildColumns(text, rows, stopNotOK: false);
+		ColumnInfo[] array = schemaConnection.BuildColumns(text, rows, false);
 		ColumnInfo[] array2 = new ColumnInfo[array.Length];
 		for (int j = 0; j < array.Length; j++)
 		{
@@ -148,7 +148,7 @@ sealed class AliasColumnResolver : ColumnResolver
 				sqlCollection.Add(value);
 			}
 			string alias = table.GetAlias();
-			return new SqlSelectStatement(sqlCollection, null, null, null, null, distinct: false, new SqlTable(alias), null, forUpdate: false, null, null, false, null);
+			return new SqlSelectStatement(sqlCollection, null, null, null, null, false, new SqlTable(alias), null, false, null, null, false, null);
 		}
 		throw ErrorFactory2.d("MetadataSchemaMgr", "Unable to get schema.");
 	}
@@ -190,7 +190,7 @@ sealed class AliasColumnResolver : ColumnResolver
 				SqlGeneralColumn value = ((sqlColumn != null) ? new SqlGeneralColumn(sqlTable, sqlColumn.GetColumnName(), alias) : new SqlGeneralColumn(sqlTable, columns.GetColumnName2(i)));
 				sqlCollection.Add(value);
 			}
-			return new SqlParser(new SqlSelectStatement(sqlCollection, null, null, null, null, distinct: false, new SqlTable(tableName), null, forUpdate: false, null, null, false, null));
+			return new SqlParser(new SqlSelectStatement(sqlCollection, null, null, null, null, false, new SqlTable(tableName), null, false, null, null, false, null));
 		}
 		throw ErrorFactory2.d("MetadataSchemaMgr", "Unable to get schema.");
 	}

@@ -225,7 +225,7 @@ class ColumnMap2
 	/// </summary>
 	public void AddFilter(ObjectList values)
 	{
-		DataRow2 value = new MirorelItemAdapter(new AttributeItem("", new MirorelItem2(bDistinct: false, lookup, values, null)), true);
+		DataRow2 value = new MirorelItemAdapter(new AttributeItem("", new MirorelItem2(false, lookup, values, null)), true);
 		AddSourceTable(value);
 	}
 

@@ -4,7 +4,7 @@ namespace EvdeFen.Sql {
 	/// <summary>
 	/// Wraps a parsed query with its command type, ID, batch ID and optional settings.
 	/// </summary>
-	public class SQLQuery
+	public partial class SQLQuery
 	{
 		public const string SETTINGS_DATA_METADATA = "DataMetadata";
 

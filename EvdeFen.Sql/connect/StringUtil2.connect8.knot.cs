@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+
+namespace SqlFunctions
+{
+	// Written on 2026-12-14 (connect8) for the knot, from the callers named on each member.
+	public static partial class StringUtil2
+	{
+		/// <summary>An object of the type (its constructor without arguments), as SchemaConnection makes the test-connection
+		/// operation that the connection's option names by its type.</summary>
+		public static object Qz(Type type)
+		{
+			return Activator.CreateInstance(type);
+		}
+
+		/// <summary>The full path of a file, as the metadata cache names a schema file in its "Invalid object name" line (the
+		/// name as given when it cannot be had, IOException).</summary>
+		public static string gv(string path)
+		{
+			return Path.GetFullPath(path);
+		}
+
+		/// <summary>A log file that reached its size moved aside: the file keeps its folder and extension and takes the time
+		/// of the move after its name ("app.log" to "app_20261214063012345.log"), so that the rotating log's backup pattern
+		/// ("app*.log", GetBackupPattern) finds it; the log then opens a new file under the name. No file, no move.</summary>
+		public static void RotateFile(string path)
+		{
+			if (!File.Exists(path))
+			{
+				return;
+			}
+			string backup = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), Path.GetFileNameWithoutExtension(path) + "_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + Path.GetExtension(path));
+			File.Move(path, backup);
+		}
+
+		/// <summary>Whether a text matches a LIKE pattern (% any run, _ one character, case ignored: the engine's
+		/// SqlExecutor.Like), as a metadata list filters its items by a pattern with a wildcard inside (LikePattern's kind 5);
+		/// no text, no match.</summary>
+		public static bool MatchesPattern(string pattern, string text)
+		{
+			return text != null && pattern != null && EvdeFen.Sql.SqlExecutor.Like(text, pattern);
+		}
+	}
+}
