@@ -32,6 +32,17 @@ namespace SqlFunctions
 		/// <summary>Whether the condition's tree is ordered (ExpressionGroup's HasOrder, false unless a group says so, as its
 		/// base gives it; a terminal group asks the root of its tree).</summary>
 		bool HasOrder() { return false; }
+
+		/// <summary>The node cleared for the next run (ExpressionNode's Reset; a node without state keeps none), as the
+		/// planner's Clear calls it on every condition, correlated and outer-join root (JI).</summary>
+		void Reset() { }
+
+		void JI() { this.Reset(); }
+
+		/// <summary>The planner's names of the flags by which it keeps a correlated root (JF) and an outer-join root (JB).</summary>
+		bool JF() { return this.IsCorrelated(); }
+
+		bool JB() { return this.IsOuterJoined(); }
 	}
 
 	internal partial interface ChildNode
@@ -60,5 +71,57 @@ namespace SqlFunctions
 	/// of values.</summary>
 	internal partial interface IValueChain : IEnumerable<IComparableValue>
 	{
+	}
+
+	/// <summary>A node that keeps items attached to it (the SQL elements it stands for, the parts a plan cannot push down):
+	/// ExpressionNode and its kin hold them; a node that attaches nothing (QueryNode, ExpressionGroup) holds none.</summary>
+	internal partial interface IAliasable
+	{
+		bool ContainsAttached(object item) { return false; }
+
+		bool ContainsAnyAttached(ItemList<object> items) { return false; }
+	}
+
+	internal sealed partial class ElementNode
+	{
+		/// <summary>The parsed script the element belongs to (its parser, edb), whose folder an include resolves against.</summary>
+		internal MarkupParser2 Document { get { return this.Parser; } }
+	}
+
+	internal sealed partial class MarkupParser2
+	{
+		/// <summary>The folder of the parsed script, the working directory of an include (ecr, PendingText).</summary>
+		internal string BaseDirectory { get { return this.PendingText; } }
+	}
+
+	/// <summary>ByteWriter's names in RequestBase.ReadResult: the text gathered (n, u: GetString, in the writer's encoding)
+	/// and the encoding to read it in (G: SetEncoding).</summary>
+	internal static class ByteWriterTextNames
+	{
+		public static string n(this ByteWriter writer) { return writer.GetString(); }
+
+		public static string u(this ByteWriter writer) { return writer.GetString(); }
+
+		public static ByteWriter G(this ByteWriter writer, string encoding) { return writer.SetEncoding(encoding); }
+	}
+
+	abstract partial class ExpressionParser
+	{
+		/// <summary>The expression parsed with the options (Parse), under the name ExpressionFormatter calls.</summary>
+		public static ExpressionParser Create(string expression, int options) { return Parse(expression, options); }
+	}
+
+	/// <summary>ValueConverter's name for a binary value in OUV's typed reads (Y, beside GetValueAsString and
+	/// GetValueAsMIRORELDateTime of the same form): GetValueAsBinary.</summary>
+	internal static class ValueConverterNames
+	{
+		public static byte[] Y(this ValueConverter converter, object value, byte[] defaultValue) { return converter.GetValueAsBinary(value, defaultValue); }
+	}
+
+	/// <summary>RequestContext's name for InsertCallback in D__1 (a collector of the statements a script runs put first among
+	/// the callbacks, as MetadataCacheManager puts its ItemCollector with InsertCallback).</summary>
+	internal static class RequestContextNames
+	{
+		public static void RM(this RequestContext context, IFeedBase callback) { context.InsertCallback(callback); }
 	}
 }

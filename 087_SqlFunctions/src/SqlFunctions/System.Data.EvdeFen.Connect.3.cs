@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using EvdeFen.Sql;
 namespace SqlFunctions
 {
 
