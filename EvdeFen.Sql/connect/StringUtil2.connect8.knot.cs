@@ -40,5 +40,53 @@ namespace SqlFunctions
 		{
 			return text != null && pattern != null && EvdeFen.Sql.SqlExecutor.Like(text, pattern);
 		}
+
+		/// <summary>The file taken away when it is there (a file token store's lock: a stale one before the wait, and the lock
+		/// itself when its owner lets it go, Remove).</summary>
+		public static void P(string path)
+		{
+			if (path != null && File.Exists(path))
+			{
+				File.Delete(path);
+			}
+		}
+
+		/// <summary>The lock of a file taken: its lock file (the file's name with ".lock") made anew, holding the owner (this
+		/// process when none is named), and the owner given back; "" when another holds the lock (the file token store waits
+		/// until it gets it, SetNumber).</summary>
+		public static string Q(string owner, string fileName)
+		{
+			string lockOwner = string.IsNullOrEmpty(owner) ? Environment.ProcessId.ToString() : owner;
+			try
+			{
+				using (FileStream stream = new FileStream(fileName + ".lock", FileMode.CreateNew, FileAccess.Write, FileShare.None))
+				{
+					byte[] bytes = System.Text.Encoding.UTF8.GetBytes(lockOwner);
+					stream.Write(bytes, 0, bytes.Length);
+				}
+				return lockOwner;
+			}
+			catch (IOException)
+			{
+				return "";
+			}
+		}
+	
+		/// <summary>The platform the driver runs on, as the cache picks its default SQLite provider by it: "Mac", "Unix" (any
+		/// other system but Windows) or "Windows" (GetOSName's split, with the name the cache compares).</summary>
+		public static string P()
+		{
+			if (OperatingSystem.IsWindows())
+			{
+				return "Windows";
+			}
+			return OperatingSystem.IsMacOS() ? "Mac" : "Unix";
+		}
+
+		/// <summary>A file's path in a folder (the cache's database file in the cache location).</summary>
+		public static string m(string folder, string fileName)
+		{
+			return Path.Combine(folder, fileName);
+		}
 	}
 }

@@ -174,8 +174,6 @@ namespace SqlFunctions
 		/// same).</summary>
 		public static string NormalizeName(string name) { return ToLowerKey(name); }
 
-		/// <summary>A value set on a row under a key only when it is some text (OAuthHelper copies the connection's OAuth
-		/// settings to the names the OAuth component reads, leaving out those not given).</summary>
 		/// <summary>When a file was last written, in milliseconds since 1970 (UTC), 0 for no file (a file token store's lock:
 		/// a lock older than the wait is taken away, a newer one restarts the wait).</summary>
 		public static long Q(string path)
@@ -183,6 +181,8 @@ namespace SqlFunctions
 			return path != null && File.Exists(path) ? new DateTimeOffset(File.GetLastWriteTimeUtc(path)).ToUnixTimeMilliseconds() : 0;
 		}
 
+		/// <summary>A value set on a row under a key only when it is some text (OAuthHelper copies the connection's OAuth
+		/// settings to the names the OAuth component reads, leaving out those not given).</summary>
 		public static void SetIfNotEmpty(INamedText row, string key, string value)
 		{
 			if (!string.IsNullOrEmpty(value))

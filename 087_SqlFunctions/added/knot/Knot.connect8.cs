@@ -57,6 +57,10 @@ namespace SqlFunctions
 		/// <summary>The items put in the list's order before the inner access's items are appended as they come (the metadata
 		/// connection's table and procedure lists: Sort, as i does).</summary>
 		public void Prepare() { this.Sort(); }
+
+		/// <summary>The name index dropped after an item was added one by one (AddItem, Q, keeps it; AddRange drops it itself),
+		/// as ColumnMap2 does after each column it adds.</summary>
+		public void n() { this.InvalidateIndex(); }
 	}
 
 	internal sealed partial class ProviderOptions
@@ -123,5 +127,23 @@ namespace SqlFunctions
 	internal static class RequestContextNames
 	{
 		public static void RM(this RequestContext context, IFeedBase callback) { context.InsertCallback(callback); }
+	}
+
+	/// <summary>The dispatcher stopped (Stop), under the name the logger's StopDispatcher calls while it holds the queue.</summary>
+	abstract partial class LogDispatcher
+	{
+		public void L() { this.Stop(); }
+	}
+
+	/// <summary>A value by its key (Get), under the name the formula evaluation reads a pre-evaluated value by.</summary>
+	internal static class TypedHashtableNames
+	{
+		public static TValue T<TKey, TValue>(this TypedHashtable<TKey, TValue> table, TKey key) { return table.Get(key); }
+	}
+
+	/// <summary>The schema file of a name looked for in every source (FindFile), as SchemaConnection finds a script's path (m).</summary>
+	internal static class MetadataCacheManagerNames
+	{
+		public static SchemaLocation m(this MetadataCacheManager manager, string path) { return manager.FindFile(path); }
 	}
 }
