@@ -83,10 +83,17 @@ namespace SqlFunctions
 			return OperatingSystem.IsMacOS() ? "Mac" : "Unix";
 		}
 
-		/// <summary>A file's path in a folder (the cache's database file in the cache location).</summary>
+		/// <summary>A file's path in a folder (the cache's database file in the cache location), as k gives it.</summary>
 		public static string m(string folder, string fileName)
 		{
-			return Path.Combine(folder, fileName);
+			return k(folder, fileName);
+		}
+	
+		/// <summary>Splits on one separator character, parts trimmed with trim, empty parts dropped with skipEmpty (the XPath
+		/// readers' steps: "/a//b" gives a, b), as a does on a separator text.</summary>
+		public static string[] v(string s, bool trim, char separator, bool skipEmpty)
+		{
+			return a(s, trim, separator.ToString(), skipEmpty);
 		}
 	}
 }

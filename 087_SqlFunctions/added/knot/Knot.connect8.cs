@@ -146,4 +146,13 @@ namespace SqlFunctions
 	{
 		public static SchemaLocation m(this MetadataCacheManager manager, string path) { return manager.FindFile(path); }
 	}
+
+	internal partial class XPathTreeBuilder
+	{
+		/// <summary>A root builder (the JSON stream writer's current element): every xpath, its own name indexes, as the fields
+		/// start; its children share them (AddChildBuilder).</summary>
+		public XPathTreeBuilder()
+		{
+		}
+	}
 }

@@ -220,7 +220,7 @@ namespace SqlFunctions
       int c1 = DataTypeSizing.gC(i);
       int s = DataTypeSizing.gS(i);
       int defaultPrecision = DataTypeSizing.G(i, c1);
-      this.metaInfo = (ColumnInfo) new EvdeFen.Sql.MetaInfo(a, "", "", "", "", this.GetSourceName(), this.GetDisplayName(), i, 0, c1, defaultPrecision, s, false, false, false, true, true, false, false, (string) null, (string) null, (string) null);
+      this.metaInfo = (ColumnInfo) new EvdeFen.Sql.MetaInfo(a, "", "", "", "", this.GetSourceName(), this.GetDisplayName(), i, 0, c1, defaultPrecision, s, false, false, false, true, true, false, false, (string) null, (string) null, null);
       return this.metaInfo;
     }
 

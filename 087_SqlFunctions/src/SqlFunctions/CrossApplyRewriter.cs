@@ -161,7 +161,7 @@ namespace SqlFunctions {
 						}
 						inputParamList.Add(new SqlConstantColumn("INPARNUM", new SqlValueExpression(new SqlValue(SqlValueType.NUMBER, valueFunc.GetParameters().Size(), null))));
 						foreach(var expr in valueFunc.GetParameters()) {
-							inputParamList.Add(expr.Clone());
+							inputParamList.Add((SqlExpression)expr.Clone());
 						}
 						SqlCrossApply sca = new SqlCrossApply(crossApply.GetTableValuedFunction(), crossApply.GetAlias(), crossApply.GetColumnDefinitions(), null);
 						String builtStmt = SqlBuilder.CreateBuilder().BuildCrossApply(sca);

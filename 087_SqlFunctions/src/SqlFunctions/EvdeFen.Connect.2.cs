@@ -1480,7 +1480,7 @@ namespace SqlFunctions {
 	/// Builds trees of xpath nodes, tracking which xpaths repeat so that their
 	/// values are merged into the right node.
 	/// </summary>
-	internal class XPathTreeBuilder
+	internal partial class XPathTreeBuilder
 	{
 		/// <summary>
 		/// Passing a dictionary makes the new builder share it by reference. Child builders created

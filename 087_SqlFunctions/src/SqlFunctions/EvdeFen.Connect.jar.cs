@@ -250,7 +250,7 @@ namespace SqlFunctions
             else if (valueExpression is EvdeFen.Sql.SqlExpressionList)
             {
                 TextBuilder list = new TextBuilder();
-                global::System.Collections.Generic.List<EvdeFen.Sql.SqlExpression> exprList = ((EvdeFen.Sql.SqlExpressionList)valueExpression).GetExprList();
+                EvdeFen.Sql.SqlExpression[] exprList = ((EvdeFen.Sql.SqlExpressionList)valueExpression).GetExprList();
                 foreach (EvdeFen.Sql.SqlExpression item in exprList)
                 {
                     if (list.GetLength() > 0)

@@ -23,7 +23,7 @@ namespace SqlFunctions
 			this.element = node;
 			this.tagName = Descriptor.GetKeyFor(node);
 			this.baseDirectory = this.element.Document.BaseDirectory;
-			ItemEnumerator enumerator = this.element.Attributes.GetEnumerator();
+			ItemEnumerator enumerator = this.element.Attributes.CreateReader();
 			bool resolveLocal = false;
 			while (enumerator.HasNext())
 			{

@@ -303,7 +303,7 @@ namespace SqlFunctions
 			{
 				if (valueType == SqlValueType.NUMBER)
 				{
-					return new LiteralValue((sqlValue.GetOriginalValue() == null ? null : (object)sqlValue.GetValueAsNumber((object)0d)), text, dataType, false);
+					return new LiteralValue((sqlValue.GetOriginalValue() == null ? null : (object)sqlValue.GetValueAsNumber(0)), text, dataType, false);
 				}
 				if (valueType == SqlValueType.NULL)
 				{
