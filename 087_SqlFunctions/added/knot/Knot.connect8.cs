@@ -99,7 +99,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>ByteWriter's names in RequestBase.ReadResult: the text gathered (n, u: GetString, in the writer's encoding)
-	/// and the encoding to read it in (G: SetEncoding).</summary>
+	/// and the encoding to read it in (G: SetEncoding); and a (a byte appended).</summary>
 	internal static class ByteWriterTextNames
 	{
 		public static string n(this ByteWriter writer) { return writer.GetString(); }
@@ -107,6 +107,9 @@ namespace SqlFunctions
 		public static string u(this ByteWriter writer) { return writer.GetString(); }
 
 		public static ByteWriter G(this ByteWriter writer, string encoding) { return writer.SetEncoding(encoding); }
+
+		/// <summary>A byte appended (Append), as the telemetry and JAR readers add one byte at a time.</summary>
+		public static ByteWriter a(this ByteWriter writer, byte value) { return writer.Append(value); }
 	}
 
 	abstract partial class ExpressionParser
@@ -154,5 +157,80 @@ namespace SqlFunctions
 		public XPathTreeBuilder()
 		{
 		}
+	}
+
+	internal partial class JoinPlan
+	{
+		/// <summary>The number of columns the plan holds (GetGroupCount), as Prune compares the removed ones with it.</summary>
+		public int G() { return this.GetGroupCount(); }
+	}
+
+	/// <summary>The plan's tip of a table or an expression (GetTip: an ExpansionPlan, DefaultHolder.Default, ...), under the
+	/// name the push-down reader and the planner read it by.</summary>
+	internal static class QueryPlanNames
+	{
+		public static object CW(this QueryPlan plan, ISqlCloneable key) { return plan.GetTip(key); }
+	}
+
+	/// <summary>The connection's culture (GetCulture), which the batch manager writes values to text in.</summary>
+	internal static class ConnectionSettings4Names
+	{
+		public static System.Globalization.CultureInfo Y(this ConnectionSettings4 settings) { return settings.GetCulture(); }
+	}
+
+	internal partial interface SourceNode
+	{
+		/// <summary>The source's column nodes (AsNodeList), under the name the planner walks them by.</summary>
+		ItemList<ColumnNode> Sg() { return this.AsNodeList(); }
+	}
+
+	/// <summary>The call keyword's names for a formatter's header (pK), its formatting of a record (UJ) and its footer (Bo),
+	/// as the keyword writes each to the response.</summary>
+	internal partial interface Formatter
+	{
+		string pK(DataRow2 row, string[] parameters) { return this.GetHeader(row, parameters); }
+
+		string UJ(DataRow2 row) { return this.FormatTable(row); }
+
+		string Bo() { return this.GetFooter(); }
+	}
+
+	/// <summary>Names of one line each, settled by a member of the same receiver with the same parameters and result (the
+	/// only one): ErrorLogger's line of a script's log (T: WriteLog, as ErrorReporter hands it the name, the level and the
+	/// message), a request run with a method (d: RequestBase.Execute, the token stores' GETs), a library loaded by name
+	/// (WZ: ConfigurationSource.LoadAssembly, the import resolver's), a value of a parsed item name (KS:
+	/// AttributeItem.GetParsedValue, the result set's lookup column).</summary>
+	internal static class ReceiverNames
+	{
+		public static void T(this ErrorLogger logger, string script, string type, string message) { logger.WriteLog(script, type, message); }
+
+		public static string d(this RequestBase request, RequestExecutor executor, string method) { return request.Execute(executor, method); }
+
+		public static ConfigurationSource WZ(this ConfigurationSource source, string name) { return source.LoadAssembly(name); }
+
+		public static string KS(this AttributeItem item, ParsedItemName name, bool inherit) { return item.GetParsedValue(name, inherit); }
+	}
+
+	/// <summary>The include keyword's script block (lo: GetResource, pushed on the segments) and its run in a request context
+	/// (WA: Apply).</summary>
+	internal partial interface ContextLoader
+	{
+		ScriptBlock lo() { return this.GetResource(); }
+
+		void WA(RequestContext context) { this.Apply(context); }
+	}
+
+	internal sealed partial class ElementNode
+	{
+		/// <summary>The node at the steps of a path (Select): a path from the root ("/...", absolute) names the node itself in
+		/// its first step, as Select's noLoop reads it (MarkupParser2.SelectNode).</summary>
+		public ElementNode j(DelimitedTokenizer steps, bool absolute) { return this.Select(steps, absolute); }
+	}
+
+	internal sealed partial class ByteCodec
+	{
+		/// <summary>A text split at the delimiters, parts trimmed, empty ones kept or not (Split), as a script's allowed HTTP
+		/// methods are read.</summary>
+		public static string[] c(string text, string delimiters, bool trim, bool keepEmpties) { return Split(text, delimiters, trim, keepEmpties); }
 	}
 }

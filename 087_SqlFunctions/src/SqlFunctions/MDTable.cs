@@ -153,7 +153,7 @@ namespace SqlFunctions
 			ObjectList rows = new ObjectList();
 			rows.Add(null);
             IResultSet baseResults = new ResultSetBuilder(this.Connection, null).ApplySingleProjection(columns.ToArray(), rows).GetResultSet();
-			ProviderFormulaContext formulaContext = new ProviderFormulaContext(this.Connection, (IDataAccess)null, new ColumnInfo[0]);
+			ProviderFormulaContext formulaContext = new ProviderFormulaContext(this.Connection, null, new ColumnInfo[0]);
 			formulaContext.SetOption(EvdeFen.Sql.DbOptions.SourceResolvesFunctions, "Disable");
             WrapperResultSet wrapper = new WrapperResultSet(this.Connection, select, baseResults);
 			wrapper.SetMetadataSource(new AliasColumnResolver(baseResults.GetMetadata()));

@@ -905,7 +905,7 @@ namespace SqlFunctions
 			{
 				return !item.GetIsHidden();
 			}
-			return base.IsProcedureVisible(item, filter, catalog, schema);
+			return base.MatchesCriteria(item, filter, catalog, schema);
 		}
 	}
 	internal class MultipleResultSetReader : IResultSet, IMultipleResultSet
