@@ -209,6 +209,10 @@ namespace SqlFunctions
 		public static ConfigurationSource WZ(this ConfigurationSource source, string name) { return source.LoadAssembly(name); }
 
 		public static string KS(this AttributeItem item, ParsedItemName name, bool inherit) { return item.GetParsedValue(name, inherit); }
+
+		/// <summary>The rows the evaluator gives after a statement of a batch (GetLastResults: its results, else the rows of the
+		/// LastResultInfo table), as the batch reads each statement's rows and key values.</summary>
+		public static ItemList<DataRow2> H(this ResultContext context) { return context.GetLastResults(); }
 	}
 
 	/// <summary>The include keyword's script block (lo: GetResource, pushed on the segments) and its run in a request context
@@ -232,5 +236,26 @@ namespace SqlFunctions
 		/// <summary>A text split at the delimiters, parts trimmed, empty ones kept or not (Split), as a script's allowed HTTP
 		/// methods are read.</summary>
 		public static string[] c(string text, string delimiters, bool trim, bool keepEmpties) { return Split(text, delimiters, trim, keepEmpties); }
+	}
+
+	/// <summary>The hint's chains (hZ: its keys) and the pending row of a chain (hM: its value), as a repeated group walks
+	/// them (ExpressionGroup.BindHandle).</summary>
+	internal partial interface IHint
+	{
+		System.Collections.Generic.ICollection<IValueChain> hZ() { return this.GetKeys(); }
+
+		IPendingRow hM(IValueChain key) { return this.GetValue(key); }
+	}
+
+	/// <summary>A pending row's flag cleared (FlaggedRow, its implementer, holds a flag that can only be cleared: ClearFlag), as a
+	/// repeated group clears it for a chain with a skipped frame (Cy); a value added to it (JM).</summary>
+	internal partial interface IPendingRow
+	{
+		void ClearFlag();
+
+		void Cy() { this.ClearFlag(); }
+
+		/// <summary>A value added to the pending row (a pivot gathers a key's data values in it: the row is a list of values).</summary>
+		void JM(IComparableValue value) { this.Add(value); }
 	}
 }
