@@ -87,11 +87,7 @@ namespace DataAccess
 		{
 			int drop = Precision() - precision;
 			if (precision <= 0 || drop <= 0) return this;
-			BigInteger unit = BigInteger.Pow(10, drop);
-			BigInteger remainder;
-			BigInteger kept = BigInteger.DivRem(digits, unit, out remainder);
-			if (mode == RoundingMode.Ceiling && remainder.Sign > 0) kept += 1;
-			return new BigNumber(kept, scale - drop);
+			return new BigNumber(RoundQuotient(digits, BigInteger.Pow(10, drop), mode), scale - drop);
 		}
 
 		/// <summary>The same value without zeros at the end of its digits (2.50 is 2.5, 100 is 1E+2).</summary>
@@ -126,9 +122,12 @@ namespace DataAccess
 		private BigInteger Rescale(int s) { return digits * BigInteger.Pow(10, s - scale); }
 	}
 
-	/// <summary>The direction in which BigNumber.Round drops digits.</summary>
+	/// <summary>The direction in which BigNumber.Round drops digits: up (Ceiling), down (Q, Floor's), half away from zero (K, Divide's) or half to even (NumberFormatter's).</summary>
 	internal enum RoundingMode
 	{
-		Ceiling
+		Ceiling,
+		Q,
+		K,
+		HalfEven
 	}
 }

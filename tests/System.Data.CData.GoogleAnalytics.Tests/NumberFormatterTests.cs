@@ -60,5 +60,28 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			TimeParseException error = Assert.Throws<TimeParseException>(() => new MathExpression().Evaluate(null, new[] { "1+*3" }));
 			Assert.StartsWith("Invalid expression syntax.", error.Message);
 		}
+
+		[Fact]
+		public void DivideGivesTenDecimalsAndHalvesByDefault()
+		{
+			Assert.Equal("0.3333333333", new Divide().Evaluate("1", new[] { "3" }));
+			Assert.Equal("2.5", new Divide().Evaluate("5", null));
+			Assert.Throws<DivideByZeroException>(() => new Divide().Evaluate("1", new[] { "0" }));
+		}
+
+		[Fact]
+		public void FloorRoundsTowardNegativeInfinity()
+		{
+			Assert.Equal("2", new Floor().Evaluate("2.9", null));
+			Assert.Equal("-3", new Floor().Evaluate("-2.1", null));
+		}
+
+		[Fact]
+		public void DecimalAndCurrencyGroupTheDigitsInEnUs()
+		{
+			Assert.Equal("1,234.57", new FormatDecimal().Evaluate("1234.565", null));
+			Assert.Equal("-$1,234.50", new Currency().Invoke("-1234.5", null));
+			Assert.Equal("$0.12", new Currency().Invoke("0.125", null));
+		}
 	}
 }
