@@ -24,9 +24,11 @@ namespace DataAccess
 		string[] GetNamesMatching(string a);
 		void SetValueAt(string a, string b, int e);
 		void CopyFrom(ConnectionProperties2 a);
+		string GetValueByIndex(int a);
 
 		// The short names under which the OAuth and script code reach the same operations.
 		string dL(string a) { return GetValue(a); }
+		string dL(int a) { return GetValueByIndex(a); }
 		void cH(string a, string b) { SetValue(a, b); }
 		void dG(string a) { RemoveAttribute(a); }
 		int ds(string a) { return GetValueCount(a); }
@@ -52,6 +54,8 @@ namespace DataAccess
 		System.Collections.ArrayList PI() { return GetItems(); }
 		void SetValues(ColumnIndex a) { SetAttributes(a); }
 		bool HasValues() { return GetNames().Length > 0; }
+		/// <summary>JsonStream's name of dm, which its subclass JsonToXmlHandler calls at the same place (a new row made writable).</summary>
+		void SetInnerObject(bool a) { dm(a); }
 
 		/// <summary>Removes the attributes whose names match the pattern.</summary>
 		void RemoveAll(string a)

@@ -319,4 +319,20 @@ namespace DataAccess
 		string ReadName(string key);
 		void InsertRecord(string table, string key, string value);
 	}
+
+	internal interface IFieldSetter
+	{
+		void SetField(TextBuffer buffer);
+		void SetFieldValue(TextBuffer buffer, string value);
+	}
+
+	internal partial interface IRowRemover
+	{
+		void RemoveRow(CacheContext context);
+	}
+
+	internal interface IErrorNotifier
+	{
+		void NotifyError(string message);
+	}
 }

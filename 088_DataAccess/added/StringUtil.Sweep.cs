@@ -6,6 +6,17 @@ namespace DataAccess
 	// StringUtil helpers under the short names of the script functions, metadata filters and file actions.
 	internal static partial class StringUtil
 	{
+		/// <summary>Whether the text matches a LIKE pattern, '%' any run and '_' one character (JsonStream's repeating paths), case ignored when asked.</summary>
+		public static bool MatchesPattern(string pattern, string text, bool ignoreCase)
+		{
+			if (pattern == null || text == null) return false;
+			string rx = "^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace("%", ".*").Replace("_", ".") + "$";
+			return System.Text.RegularExpressions.Regex.IsMatch(text, rx, System.Text.RegularExpressions.RegexOptions.Singleline | (ignoreCase ? System.Text.RegularExpressions.RegexOptions.IgnoreCase : System.Text.RegularExpressions.RegexOptions.None));
+		}
+
+		/// <summary>A name matched against a '*'/'?' pattern, case ignored (CertificateRuleSet's allowed and excluded names).</summary>
+		public static bool aj(string pattern, string name) { return WildcardMatch(pattern, name, true); }
+
 		/// <summary>A date read in the format, or the fallback (DAYOFMONTH, DAYOFYEAR, DAYNAME, DATEDIFF: ParseDateTime under their name).</summary>
 		public static DateTimeValue k(string text, DateTimeValue fallback, string format) { return ParseDateTime(text, fallback, format); }
 

@@ -785,7 +785,7 @@ namespace DataAccess
 		void WriteRows(ItemList2<ConnectionProperties2> rows);
 	}
 
-	internal interface IRowRemover
+	internal partial interface IRowRemover
 	{
 		void RemoveRow(CacheContext context);
 	}

@@ -254,7 +254,7 @@ namespace DataAccess
 					}
 					else
 					{
-						currentValue = StringUtil.ToLowerCase(value, true);
+						currentValue = StringUtil.Iv(value, true);
 					}
 				}
 				else
@@ -653,7 +653,7 @@ namespace DataAccess
 				pageEmitted = true;
 				if (pagingEnabled)
 				{
-					((IErrorNotifier)streamContext.GetService("PAGEPROVIDER")).NotifyError(StringUtil.FormatValue(pageFormat, pageValue));
+					((IErrorNotifier)streamContext.GetService("PAGEPROVIDER")).NotifyError(StringUtil.Format(pageFormat, pageValue));
 				}
 			}
 		}

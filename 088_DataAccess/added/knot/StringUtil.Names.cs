@@ -181,8 +181,6 @@ namespace DataAccess
 
 		public static string Id(object formatter) { return iH(formatter); }
 
-		public static bool aj(string pattern, string name) { return WildcardMatch(pattern, name, true); }
-
 		public static bool IsEqual(string a, string b) { return string.Equals(a, b); }
 
 		public static double ToDouble(string text, double fallback) { return Kq(text, fallback); }
