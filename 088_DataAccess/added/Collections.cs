@@ -129,6 +129,8 @@ namespace DataAccess
 	internal static partial class ListExtensions
 	{
 		public static U T<U>(this ItemList<U> a, int d) { return a.TakeAt(d); }
+		/// <summary>The items as an array of the type (ColumnMap's columns).</summary>
+		public static U[] T<U>(this ItemList2<U> a, System.Type d) { return a.ToArray(d); }
 		public static U[] T<U>(this ItemList2<U> a) { return a.ToArray(); }
 	}
 }

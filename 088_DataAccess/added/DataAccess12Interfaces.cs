@@ -335,4 +335,10 @@ namespace DataAccess
 	{
 		void NotifyError(string message);
 	}
+
+	internal interface IRowMover
+	{
+		void MoveUp(CacheContext context);
+		void MoveDown(CacheContext context);
+	}
 }

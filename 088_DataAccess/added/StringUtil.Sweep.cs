@@ -14,6 +14,9 @@ namespace DataAccess
 			return System.Text.RegularExpressions.Regex.IsMatch(text, rx, System.Text.RegularExpressions.RegexOptions.Singleline | (ignoreCase ? System.Text.RegularExpressions.RegexOptions.IgnoreCase : System.Text.RegularExpressions.RegexOptions.None));
 		}
 
+		/// <summary>Whether the text matches a LIKE pattern (JsonXmlWriter's row paths; MatchesPattern with the text first).</summary>
+		public static bool QY(string text, string pattern, bool ignoreCase) { return MatchesPattern(pattern, text, ignoreCase); }
+
 		/// <summary>A name matched against a '*'/'?' pattern, case ignored (CertificateRuleSet's allowed and excluded names).</summary>
 		public static bool aj(string pattern, string name) { return WildcardMatch(pattern, name, true); }
 

@@ -45,7 +45,7 @@ namespace DataAccess
 			if (base.hasValueNames)
 			{
 				pendingValueNames = new ColumnIndex(ValueNameMap.Size());
-				DictionaryEnumerator keys = ValueNameMap.Keys();
+				DictionaryEnumerator keys = ValueNameMap.GetKeys();
 				while (keys.HasNext())
 				{
 					pendingValueNames.Put((string)keys.Next(), "");

@@ -30,11 +30,6 @@ namespace DataAccess
 		public static bool StartsWith(string a, string d) { return a != null && a.StartsWith(d, System.StringComparison.Ordinal); }
 	}
 
-	internal static partial class ListExtensions
-	{
-		public static U[] T<U>(this ItemList2<U> a, System.Type d) { return a.ToArray(d); }
-	}
-
 	public partial class ItemEnumerator<T>
 	{
 		/// <summary>The disposal that callers make by name in a finally block (the same as the using statements' one).</summary>
