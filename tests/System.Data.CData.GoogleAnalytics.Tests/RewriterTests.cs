@@ -45,5 +45,18 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal("@1", parameter.GetParameterName());
 			Assert.Equal("5", parameter.Evaluate().GetValueAsString(null));
 		}
+
+		[Fact]
+		public void AFormulaWhoseNameOccursOnceIsAliasedByIt()
+		{
+			SqlParser parser = new SqlParser("SELECT COUNT(a), COUNT(b), SUM(c) FROM t");
+
+			new ColumnOrderingModifier().Modify(parser);
+
+			SqlCollection<SqlColumn> columns = ((SqlSelectStatement)parser.GetStatement()).GetColumns();
+			Assert.False(columns.Get(0).HasAlias());
+			Assert.False(columns.Get(1).HasAlias());
+			Assert.Equal("SUM", columns.Get(2).GetAlias());
+		}
 	}
 }
