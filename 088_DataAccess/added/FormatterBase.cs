@@ -20,6 +20,9 @@ namespace DataAccess
 	{
 		/// <summary>The name under which the script code runs a formatter.</summary>
 		public static string cB(this IFormatter a, string[] values, string[] parameters) { return a.Evaluate(values, parameters); }
+
+		/// <summary>The same with one value (CurrentTimestampFunction2 runs its date formatter so).</summary>
+		public static string cB(this FormatterBase a, string value, string[] parameters) { return a.Evaluate(value, parameters); }
 	}
 
 	/// <summary>

@@ -4,7 +4,7 @@ using System.Text;
 namespace DataAccess
 {
 	/// <summary>
-	/// Formats numbers as plain numbers or currency amounts for a culture, with grouping (the decimal and currency
+	/// Formats numbers as plain numbers, currency amounts or percentages for a culture, with grouping (the decimal and currency
 	/// formatters), after its twin in 090: at most the maximum digits after the point (half to even), zeros at the end
 	/// dropped down to the minimum; setting one bound past the other moves the other with it.
 	/// </summary>
@@ -12,6 +12,7 @@ namespace DataAccess
 	{
 		private const int KindNumber = 0;
 		private const int KindCurrency = 1;
+		private const int KindPercent = 2;
 
 		private readonly CultureInfo culture;
 		private readonly int kind;
@@ -32,6 +33,9 @@ namespace DataAccess
 		/// <summary>The currency format of the culture: two digits after the point.</summary>
 		public static NumberFormatter GetCurrencyInstance(CultureInfo culture) { return new NumberFormatter(culture, KindCurrency, 2, 2); }
 
+		/// <summary>The percent format of the culture: the number times 100 with a '%', no digits after the point.</summary>
+		public static NumberFormatter GetPercentInstance(CultureInfo culture) { return new NumberFormatter(culture, KindPercent, 0, 0); }
+
 		public void w(int digits) { SetMinimumFractionDigits(digits); }
 		public void E(int digits) { SetMaximumFractionDigits(digits); }
 
@@ -51,6 +55,7 @@ namespace DataAccess
 
 		public string Format(BigNumber number)
 		{
+			if (kind == KindPercent) number = number.Multiply(BigNumber.FromLong(100));
 			string plain = number.Y(BigNumber.One, maximumFractionDigits, RoundingMode.HalfEven).ToPlainString();
 			bool negative = plain.StartsWith("-");
 			if (negative) plain = plain.Substring(1);
@@ -69,6 +74,7 @@ namespace DataAccess
 			}
 			if (fraction.Length > 0) text.Append(kind == KindCurrency ? info.CurrencyDecimalSeparator : info.NumberDecimalSeparator).Append(fraction);
 			if (kind == KindCurrency) text.Insert(0, info.CurrencySymbol);
+			if (kind == KindPercent) text.Append(info.PercentSymbol);
 			bool zero = whole.TrimStart('0').Length == 0 && fraction.TrimStart('0').Length == 0;
 			return negative && !zero ? "-" + text : text.ToString();
 		}

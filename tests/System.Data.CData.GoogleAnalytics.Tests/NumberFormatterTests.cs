@@ -83,5 +83,23 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal("-$1,234.50", new Currency().Invoke("-1234.5", null));
 			Assert.Equal("$0.12", new Currency().Invoke("0.125", null));
 		}
+
+		[Fact]
+		public void ModulusKeepsTheSignOfTheValueAndPercentScalesByAHundred()
+		{
+			Assert.Equal("1", new ModulusFormatter().Evaluate("5", new[] { "2" }));
+			Assert.Equal("-1", new ModulusFormatter().Evaluate("-5", new[] { "2" }));
+			Assert.Equal("25.0%", new PercentageFormatter().Evaluate("0.25", new[] { "1" }));
+			Assert.Throws<ProviderException>(() => new ModulusFormatter().Evaluate("5", new string[0]));
+		}
+
+		[Fact]
+		public void SplitCountsFromTheLeftAndRightSplitFromTheRight()
+		{
+			Assert.Equal("b", new SplitFormatter().Evaluate("a,b,c", new[] { ",", "2" }));
+			Assert.Equal("c", new SplitFormatter().Evaluate("a,b,c", new[] { ",", "-1" }));
+			Assert.Equal("c", new RightSplitFormatter().Evaluate("a,b,c", new[] { ",", "1" }));
+			Assert.Equal("", new SplitFormatter().Evaluate("a,b,c", new[] { ",", "4" }));
+		}
 	}
 }

@@ -179,12 +179,6 @@ namespace DataAccess
 			}
 		}
 
-		public static string Id(object formatter) { return iH(formatter); }
-
-		public static bool IsEqual(string a, string b) { return string.Equals(a, b); }
-
-		public static double ToDouble(string text, double fallback) { return Kq(text, fallback); }
-
 		/// <summary>Waits on the monitor of the lock (taking it) for the time given, in milliseconds.</summary>
 		public static bool S(object monitor, int milliseconds, bool exitContext) { SqlFunctions.StringUtil2.c(monitor, milliseconds); return true; }
 

@@ -21,7 +21,6 @@ namespace DataAccess
 		/// <summary>The exception's stack trace (087's MirorelUtils.GetStackTrace).</summary>
 		public static string GetStackTrace(Exception exception) { return exception.StackTrace; }
 		public static string IfNull(string value, string defaultValue) { return value ?? defaultValue; }
-		public static bool IsInteger(string text) { return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out _); }
 		public static bool IsNumeric(string text) { return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out _); }
 		public static bool Exists(string path) { return C(path); }
 		public static bool IsDirectory(string path) { return HJ(path); }
