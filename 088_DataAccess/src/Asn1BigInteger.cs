@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// Keeps the integer as raw content bytes, so any length can be re-encoded.
 	/// </summary>
-	internal class Asn1BigInteger : Asn1Element
+	internal partial class Asn1BigInteger : Asn1Element
 	{
 		public Asn1BigInteger()
 		{

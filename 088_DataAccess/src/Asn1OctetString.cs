@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// Encodes the Content bytes unchanged under tag 4.
 	/// </summary>
-	internal class Asn1OctetString : Asn1Element
+	internal partial class Asn1OctetString : Asn1Element
 	{
 		public Asn1OctetString()
 		{
