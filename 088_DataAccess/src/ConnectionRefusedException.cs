@@ -6,7 +6,7 @@ namespace DataAccess
 	/// errorCode stays -1 unless the inner exception is an EdiException, in which case its n()
 	/// value is used.
 	/// </summary>
-	internal class ConnectionRefusedException : Exception
+	internal partial class ConnectionRefusedException : Exception
 	{
 		private int errorCode;
 
