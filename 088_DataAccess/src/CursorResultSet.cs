@@ -1,3 +1,4 @@
+using IQueryResultSink = DataAccess.JoinExecutionContext;
 using EvdeFen.Sql;
 using System;
 

@@ -1,3 +1,4 @@
+using IQueryResultSink = DataAccess.JoinExecutionContext;
 using System.Collections.Generic;
 
 namespace DataAccess
