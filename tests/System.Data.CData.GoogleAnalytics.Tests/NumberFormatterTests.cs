@@ -60,5 +60,46 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			TimeParseException error = Assert.Throws<TimeParseException>(() => new MathExpression().Evaluate(null, new[] { "1+*3" }));
 			Assert.StartsWith("Invalid expression syntax.", error.Message);
 		}
+
+		[Fact]
+		public void DivideGivesTenDecimalsAndHalvesByDefault()
+		{
+			Assert.Equal("0.3333333333", new Divide().Evaluate("1", new[] { "3" }));
+			Assert.Equal("2.5", new Divide().Evaluate("5", null));
+			Assert.Throws<DivideByZeroException>(() => new Divide().Evaluate("1", new[] { "0" }));
+		}
+
+		[Fact]
+		public void FloorRoundsTowardNegativeInfinity()
+		{
+			Assert.Equal("2", new Floor().Evaluate("2.9", null));
+			Assert.Equal("-3", new Floor().Evaluate("-2.1", null));
+		}
+
+		[Fact]
+		public void DecimalAndCurrencyGroupTheDigitsInEnUs()
+		{
+			Assert.Equal("1,234.57", new FormatDecimal().Evaluate("1234.565", null));
+			Assert.Equal("-$1,234.50", new Currency().Invoke("-1234.5", null));
+			Assert.Equal("$0.12", new Currency().Invoke("0.125", null));
+		}
+
+		[Fact]
+		public void ModulusKeepsTheSignOfTheValueAndPercentScalesByAHundred()
+		{
+			Assert.Equal("1", new ModulusFormatter().Evaluate("5", new[] { "2" }));
+			Assert.Equal("-1", new ModulusFormatter().Evaluate("-5", new[] { "2" }));
+			Assert.Equal("25.0%", new PercentageFormatter().Evaluate("0.25", new[] { "1" }));
+			Assert.Throws<ProviderException>(() => new ModulusFormatter().Evaluate("5", new string[0]));
+		}
+
+		[Fact]
+		public void SplitCountsFromTheLeftAndRightSplitFromTheRight()
+		{
+			Assert.Equal("b", new SplitFormatter().Evaluate("a,b,c", new[] { ",", "2" }));
+			Assert.Equal("c", new SplitFormatter().Evaluate("a,b,c", new[] { ",", "-1" }));
+			Assert.Equal("c", new RightSplitFormatter().Evaluate("a,b,c", new[] { ",", "1" }));
+			Assert.Equal("", new SplitFormatter().Evaluate("a,b,c", new[] { ",", "4" }));
+		}
 	}
 }
