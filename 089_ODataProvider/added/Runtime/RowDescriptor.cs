@@ -3,22 +3,18 @@
 // columns by name (RowDescriptor), the item document that carries it (ODataEntryDocument(name,
 // row)) and the driver's row read from it (ODataEntryReader(document, true)), which then reads its
 // values by position, as ListResultSet does with a row whose px() is true: pp() the values, pk() the
-// index. The first argument of RowDescriptor (false at every call) and the last (null) are kept, no
-// caller reads them.
+// index. The first argument of RowDescriptor (false at every call) and the last (null) are taken and not
+// kept: no caller reads them.
 using System.Collections;
 
 namespace ODataProvider {
     internal sealed class RowDescriptor {
-        public readonly bool Flag;
         public readonly ArgumentList Index;
         public readonly ObjectList Values;
-        public readonly object Extra;
 
         public RowDescriptor(bool flag, ArgumentList index, ObjectList values, object extra) {
-            Flag = flag;
             Index = index;
             Values = values;
-            Extra = extra;
         }
 
         /// <summary>The column index as the Hashtable that DataRow2 keeps.</summary>

@@ -5,7 +5,7 @@
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal sealed class TableInfoList : ColumnInfoList<TableInfo> {
+    internal sealed partial class TableInfoList : ColumnInfoList<TableInfo> {
         public TableInfoList() {
         }
 

@@ -334,7 +334,7 @@ internal class UpdateCommand : InsertCommand {
 	private UpdateCommand.ParsedQuery BuildValuesKeyQuery(SqlExpressionList sel, string key) {
 		      SqlSelectStatement sqlSelectStatement = new SqlSelectStatement(null);
         SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
-        using (IEnumerator<SqlExpression> enumerator = sel.GetExprList().GetEnumerator())
+        using (IEnumerator<SqlExpression> enumerator = ((IEnumerable<SqlExpression>)sel.GetExprList()).GetEnumerator())
         {
             while (enumerator.MoveNext())
             {

@@ -7,7 +7,7 @@ namespace EvdeFen.Sql {
 	/// Holds one query parameter, its direction and type, and turns its value into text for the
 	/// query.
 	/// </summary>
-	public class QueryParameter
+	public partial class QueryParameter
 	{
 		private const string DEFAULT_SOURCE_TIMESTAMP_FORMAT = "yyyy-MM-dd HH:mm:ss";
 		

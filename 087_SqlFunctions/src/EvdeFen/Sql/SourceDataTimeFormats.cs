@@ -2,7 +2,7 @@ namespace EvdeFen.Sql {
 	/// <summary>
 	/// Holds the three format strings; none of them are checked.
 	/// </summary>
-	public class SourceDataTimeFormats {
+	public partial class SourceDataTimeFormats {
 		public readonly string DateTimeFormat;
 		public readonly string DateFormat;
 		public readonly string TimeFormat;

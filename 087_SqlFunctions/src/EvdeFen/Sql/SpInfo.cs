@@ -6,7 +6,7 @@ namespace EvdeFen.Sql {
 	/// Describes one stored procedure. Clones and copies made with CreateFrom share the same
 	/// extra-info list instance.
 	/// </summary>
-	public sealed class SpInfo : IExtraInfo
+	public sealed partial class SpInfo : IExtraInfo
 	{
 		private readonly string _catalogName;
 		private readonly string _schemaName;

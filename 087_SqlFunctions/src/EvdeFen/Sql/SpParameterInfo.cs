@@ -7,7 +7,7 @@ namespace EvdeFen.Sql {
 	/// direction codes in QueryParameter, e.g. OUT is 4 here but 1 there, so they must not be
 	/// passed across unmapped.
 	/// </summary>
-	public sealed class SpParameterInfo : IExtraInfo
+	public sealed partial class SpParameterInfo : IExtraInfo
 	{
 		public const int PROC_PARAM_TYPE_UNKNOWN = 0;
         

@@ -1,0 +1,69 @@
+// Overloads that the connection knot's callers use beside the built ones (odata8):
+// DataRow2.DY(ArgumentList): a row's column index given as the driver's argument map (UpdateCommand's key order,
+// FormatterRegistry's column map), kept as the Hashtable the row reads (pk);
+// StringUtil.TE(object[], s): the index of s among an option list's items, ignoring case (InsertCommand's column
+// options ReadOnly, Nullable, NotExists), as TE over texts;
+// HashUtil.X and SqlCollection<SqlValueExpression>.Remove over a column's value (SqlColumn.GetValueExpr, an
+// SqlExpression): BatchOperationManager2 asks them only for a column whose value is a parameter (IsValueParameter).
+using System.Collections;
+using EvdeFen.Sql;
+
+namespace ODataProvider {
+    public partial class DataRow2 {
+        public void DY(ArgumentList map) {
+            Hashtable table = null;
+            if (map != null) {
+                table = new Hashtable();
+                foreach (var entry in map) table[entry.Key] = entry.Value;
+            }
+            DY(table);
+        }
+    }
+
+    public static partial class StringUtil {
+        public static int TE(object[] array, string s) {
+            if (array == null) return -1;
+            for (int i = 0; i < array.Length; i++) {
+                if (TL(array[i] as string, s)) return i;
+            }
+            return -1;
+        }
+    }
+
+    internal static partial class HashUtil {
+        public static QueryParameter X(QueryParameterCollection parameters, SqlExpression expression) {
+            return X(parameters, (SqlValueExpression)expression);
+        }
+    }
+
+    internal static class ParameterListExtensions {
+        public static bool Remove(this SqlCollection<SqlValueExpression> list, SqlExpression expression) {
+            return list.Remove((SqlValueExpression)expression);
+        }
+    }
+}
+
+namespace ODataProvider {
+    internal sealed partial class TableInfoList {
+        /// <summary>The i-th table (sys_tables' rows walk the list so, up to t()).</summary>
+        public EvdeFen.Sql.TableInfo S(int i) { return f(i); }
+    }
+}
+
+namespace ODataProvider {
+    partial class ODataConnection2 {
+        /// <summary>The schema location (CreateTableStatement hands it to the CreateUserTable script as "location"): GetLocationPath.</summary>
+        public string Qu() { return GetLocationPath(); }
+    }
+}
+
+namespace ODataProvider {
+    internal static partial class TypeNameResolver {
+        /// <summary>A column's type name as sys_tablecolumns lists it: the connection's data type extension names it when the
+        /// connection has one, else the column's own system type name ("SystemDataType"), else the name of its type code.</summary>
+        public static string GetTypeName(EvdeFen.Sql.ColumnInfo info, EvdeFen.Sql.IDataTypeExtension extension) {
+            if (extension != null) return extension.GetDataTypeName(info);
+            return info.GetDataTypeName() ?? EdmTypeMapper.N(info.GetDataType());
+        }
+    }
+}
