@@ -67,3 +67,25 @@ namespace ODataProvider {
         }
     }
 }
+
+namespace ODataProvider {
+    public static partial class StringUtil {
+        /// <summary>The format a date-time parameter is logged in (StatementBase's "Parameter: {0}" line; 087's
+        /// SqlStatementExecutor logs it in StringUtil2.DefaultDateFormat at the same place).</summary>
+        public const string Q = "yyyy-MM-dd HH:mm:ss";
+    }
+
+    internal partial class QueryState {
+        /// <summary>The rows the service gave back for the last statement (BatchOperationManager2's generated rows): GetLastResults.</summary>
+        public ItemList2<DataRow2> K() { return GetLastResults(); }
+    }
+}
+
+namespace ODataProvider {
+    public partial class ObjectList {
+        /// <summary>A row's values read as the ArrayList ListResultSet keeps them in (a copy: the reader only reads them).</summary>
+        public static implicit operator System.Collections.ArrayList(ObjectList list) {
+            return list == null ? null : new System.Collections.ArrayList(list);
+        }
+    }
+}

@@ -137,7 +137,7 @@ namespace ODataProvider {
     }
 
     /// <summary>A list of values (a row, a stack): items by index, sized on demand.</summary>
-    public class ObjectList : List<object> {
+    public partial class ObjectList : List<object> {
         public ObjectList() { }
 
         public ObjectList(int capacity) : base(capacity) { }

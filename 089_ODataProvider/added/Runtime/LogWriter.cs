@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 
 namespace ODataProvider {
-    internal sealed class LogWriter {
+    internal sealed partial class LogWriter {
         private static readonly Dictionary<string, LogWriter> traces = new Dictionary<string, LogWriter>(System.StringComparer.OrdinalIgnoreCase);
 
         private readonly string path;

@@ -1,7 +1,7 @@
 using System;
 namespace ODataProvider
 {
-	internal class QueryState
+	internal partial class QueryState
 	{
 		private ODataConnection2 connection;
 

@@ -473,7 +473,7 @@ namespace ODataProvider
 			                0,
 			                50,
 			                0,
-			                0, false, false, false, false, false, false, false, (String)null, (String)null, (String)null);
+			                0, false, false, false, false, false, false, false, (String)null, (String)null, null);
 
 			Columns[TypeColumn]		=	new EvdeFen.Sql.MetaInfo(
 			                TypeColumn,
@@ -487,7 +487,7 @@ namespace ODataProvider
 			                0,
 			                50,
 			                0,
-			                0, false, false, false, false, false, false, false, (String)null, (String)null, (String)null);
+			                0, false, false, false, false, false, false, false, (String)null, (String)null, null);
 
 			base.Initialize();
 		}
