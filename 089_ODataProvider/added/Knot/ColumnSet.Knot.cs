@@ -20,3 +20,22 @@ namespace ODataProvider {
         public T Get(int index) { return GetItem(index); }
     }
 }
+
+namespace ODataProvider {
+    internal sealed partial class ColumnSet {
+        /// <summary>The columns of a table as a statement sees them (ODataConnection2's statement columns): with pseudoOnly
+        /// its pseudo columns alone (IsPseudoColumn), else its columns with those of its pseudo columns that the
+        /// statement's pseudo column set names, the rule by which sys_tablecolumns lists them.</summary>
+        public ColumnSet C(string table, bool pseudoOnly, PseudoColumnSet pseudoColumns) {
+            ColumnSet result = new ColumnSet();
+            for (int i = 0; i < Size(); i++) {
+                EvdeFen.Sql.ColumnInfo column = S(i);
+                bool pseudo = StringUtil.ParseBool(column.GetExtraInfo("IsPseudoColumn"), false);
+                if (pseudoOnly ? pseudo : !pseudo || (pseudoColumns != null && pseudoColumns.Matches(table, column.GetColumnName()))) {
+                    result.g(column);
+                }
+            }
+            return result;
+        }
+    }
+}

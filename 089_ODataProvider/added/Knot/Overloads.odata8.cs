@@ -89,3 +89,11 @@ namespace ODataProvider {
         }
     }
 }
+
+namespace ODataProvider {
+    internal static partial class EdmTypeMapper {
+        /// <summary>A table's name without its "#Cache", "#Deleted" or "#Temp" suffix (ODataConnection2's column listings; 088's
+        /// TypeNames.M at the same places): the engine's SqlTypeTable.BaseTableName.</summary>
+        public static string Z(string tableName) { return EvdeFen.Sql.SqlTypeTable.BaseTableName(tableName); }
+    }
+}
