@@ -26,3 +26,19 @@ namespace ODataProvider {
         }
     }
 }
+
+namespace ODataProvider {
+    /// <summary>The table type extension a connection uses when it is given none (ODataConnection2.GetTableTypeExtension;
+    /// 088's first-commit TableTypeProvider at the same place): tables are of type TABLE, views of type VIEW.</summary>
+    internal class QQm : ITableTypeExtension, ISupportConnection {
+        private IDataConnection connection;
+
+        public void SetConnection(IDataConnection value) { connection = value; }
+
+        public IDataConnection GetConnection() { return connection; }
+
+        public virtual string[] GetTableTypes() { return new string[] { "TABLE" }; }
+
+        public virtual string[] GetViewTypes() { return new string[] { "VIEW" }; }
+    }
+}
