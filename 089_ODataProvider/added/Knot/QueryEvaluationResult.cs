@@ -6,13 +6,14 @@ namespace ODataProvider {
     /// What SqlQueryEvaluator finds of a query (the engine's IQueryEvaluationResult, written from it):
     /// whether the service runs it whole (Complete), in part (Partial) or not at all (None). B only
     /// lowers the outcome (Complete, then Partial, then None); A keeps the parts the service does not
-    /// support and u the properties the evaluation found. No evaluation gives an executable query or
-    /// unsupported operations by rank, so those are null and empty.
+    /// support, u the properties the evaluation found and N the unsupported parts by rank (QueryExecutorBase records
+    /// them; SqlQueryEvaluator records none, so they are empty for it). No evaluation gives an executable query (null).
     /// </summary>
     internal sealed class QueryEvaluationResult : IQueryEvaluationResult {
         private ResultInfo info;
         private readonly SqlFunctions.ItemList<object> unsupported = new SqlFunctions.ItemList<object>();
         private readonly TypedHashtable<object, object> tips = new TypedHashtable<object, object>();
+        private readonly TypedHashtable<OperationRank, SqlFunctions.ItemList<object>> operations = new TypedHashtable<OperationRank, SqlFunctions.ItemList<object>>();
 
         public QueryEvaluationResult(ResultInfo info) {
             this.info = info;
@@ -44,13 +45,24 @@ namespace ODataProvider {
             }
         }
 
+        public void N(KeyValueMap<OperationRank, ItemList2<object>> byRank) {
+            if (byRank == null) return;
+            foreach (System.Collections.Generic.KeyValuePair<OperationRank, ItemList2<object>> entry in byRank) {
+                SqlFunctions.ItemList<object> list = new SqlFunctions.ItemList<object>();
+                if (entry.Value != null) {
+                    foreach (object o in entry.Value) list.Add(o);
+                }
+                operations[entry.Key] = list;
+            }
+        }
+
         public ResultInfo GetResultInfo() { return info; }
 
         public SQLQuery GetExecutableQuery() { return null; }
 
         public SqlFunctions.ItemList<object> GetUnsupportedElements() { return unsupported; }
 
-        public TypedHashtable<OperationRank, SqlFunctions.ItemList<object>> GetUnsupportedOperations() { return new TypedHashtable<OperationRank, SqlFunctions.ItemList<object>>(); }
+        public TypedHashtable<OperationRank, SqlFunctions.ItemList<object>> GetUnsupportedOperations() { return operations; }
 
         public TypedHashtable<object, object> GetExecutionTips() { return tips; }
     }
