@@ -97,3 +97,11 @@ namespace ODataProvider {
         public static string Z(string tableName) { return EvdeFen.Sql.SqlTypeTable.BaseTableName(tableName); }
     }
 }
+
+namespace ODataProvider {
+    partial class ODataConnection2 {
+        /// <summary>A table's columns read with the listing's flags (SchemaOnlyQueryHandler's key columns): GetColumnInfos,
+        /// the one member of the connection with that signature.</summary>
+        public EvdeFen.Sql.ColumnInfo[] E(string catalog, string schema, string table, FieldFlags flags) { return GetColumnInfos(catalog, schema, table, flags); }
+    }
+}
