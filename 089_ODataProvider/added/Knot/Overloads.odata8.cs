@@ -105,3 +105,13 @@ namespace ODataProvider {
         public EvdeFen.Sql.ColumnInfo[] E(string catalog, string schema, string table, FieldFlags flags) { return GetColumnInfos(catalog, schema, table, flags); }
     }
 }
+
+namespace ODataProvider {
+    public partial class DateTimeParts {
+        /// <summary>This date less another in a unit of the engine's intervals (REPLICATE's cache tolerance, in seconds:
+        /// unit 3), as 087's ReplicateCommand asks DateValue.DifferenceIn at the same place.</summary>
+        public long P(DateTimeParts other, int unit) {
+            return ((SqlFunctions.DateValue)this).DifferenceIn(other, unit);
+        }
+    }
+}

@@ -5,7 +5,7 @@ using System;
 using System.Globalization;
 
 namespace ODataProvider {
-    public class DateTimeParts : IComparable {
+    public partial class DateTimeParts : IComparable {
         private DateTime value;
         private int kind;
 
