@@ -1,9 +1,7 @@
 // Pieces of ODataConnection2's opening written after their places in its readable twin, 088's ProviderConnection:
 // BaseColumnProvider, the update key columns a statement is given when the connection names no provider of its own
 // (UpdateQueryKeyColumnProvider; 088's KeyColumnProvider): the key columns of the statement's table, each by its name
-// as name and alias; LogWriter.P(target), the kind of a log destination by its prefix, ignoring case (088's
-// LogHandle.ParseSinkKind): 3 SINKEVENT://, 2 STDOUT://, 5 CUSTOM://, 1 a file (the opening refuses a file log
-// without the permission to write one).
+// as name and alias. (LogWriter.P, the kind of a log destination, is in added/Runtime/LogWriter.cs.)
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -17,14 +15,6 @@ namespace ODataProvider {
         }
     }
 
-    internal sealed partial class LogWriter {
-        public static int P(string target) {
-            if (StringUtil.TN(target, "SINKEVENT://", true)) return 3;
-            if (StringUtil.TN(target, "STDOUT://", true)) return 2;
-            if (StringUtil.TN(target, "CUSTOM://", true)) return 5;
-            return 1;
-        }
-    }
 }
 
 namespace ODataProvider {

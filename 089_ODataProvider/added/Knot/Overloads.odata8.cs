@@ -115,3 +115,27 @@ namespace ODataProvider {
         }
     }
 }
+
+namespace ODataProvider {
+    /// <summary>The columns a WHERE compares (UpdateCommand's key test, over an AND chain of equalities; 088's UpdateCommand2
+    /// calls the same at the same place): the column side of each comparison, through the ANDs and ORs; none when no
+    /// comparison names a column.</summary>
+    internal static class ColumnSetResolver {
+        public static ItemList2<EvdeFen.Sql.SqlColumn> C(EvdeFen.Sql.SqlConditionNode condition) {
+            ItemList2<EvdeFen.Sql.SqlColumn> columns = new ItemList2<EvdeFen.Sql.SqlColumn>();
+            Collect(condition, columns);
+            return columns;
+        }
+
+        private static void Collect(EvdeFen.Sql.SqlExpression node, ItemList2<EvdeFen.Sql.SqlColumn> columns) {
+            if (node is EvdeFen.Sql.SqlCondition) {
+                Collect(((EvdeFen.Sql.SqlCondition)node).GetLeft(), columns);
+                Collect(((EvdeFen.Sql.SqlCondition)node).GetRight(), columns);
+            } else if (node is EvdeFen.Sql.SqlCriteria) {
+                EvdeFen.Sql.SqlCriteria criteria = (EvdeFen.Sql.SqlCriteria)node;
+                if (criteria.GetLeft() is EvdeFen.Sql.SqlColumn) columns.Add((EvdeFen.Sql.SqlColumn)criteria.GetLeft());
+                else if (criteria.GetRight() is EvdeFen.Sql.SqlColumn) columns.Add((EvdeFen.Sql.SqlColumn)criteria.GetRight());
+            }
+        }
+    }
+}

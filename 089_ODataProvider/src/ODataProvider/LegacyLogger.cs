@@ -6,7 +6,7 @@ namespace ODataProvider
     /// Logs are dropped when the level is above the configured level "a". The byte overloads write
     /// hex dumps.
     /// </summary>
-    class LegacyLogger : LogBase
+    partial class LegacyLogger : LogBase
     {
         public LegacyLogger(LogWriter root, string category) : base(root, category)
         {
