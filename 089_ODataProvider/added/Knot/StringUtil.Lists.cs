@@ -21,3 +21,34 @@ namespace ODataProvider {
         }
     }
 }
+
+namespace ODataProvider {
+    public static partial class StringUtil {
+        /// <summary>A list split at a separator character: parts trimmed with trim, empty parts dropped with skipEmpty, a run of
+        /// separators taken as one with collapse (ODataConnection2's table patterns; 087's ProviderConnection2 splits the same
+        /// list with StringUtil2.Q(p, true, ',', true, true), which EvdeFen.Sql/connect's knot reads so).</summary>
+        public static string[] C(string text, bool trim, char separator, bool skipEmpty, bool collapse) {
+            List<string> parts = new List<string>();
+            if (text == null) return parts.ToArray();
+            System.Text.StringBuilder part = new System.Text.StringBuilder();
+            bool lastWasSeparator = false;
+            foreach (char c in text) {
+                if (c == separator) {
+                    if (!(collapse && lastWasSeparator)) Add(parts, part.ToString(), trim, skipEmpty);
+                    part.Length = 0;
+                    lastWasSeparator = true;
+                } else {
+                    part.Append(c);
+                    lastWasSeparator = false;
+                }
+            }
+            Add(parts, part.ToString(), trim, skipEmpty);
+            return parts.ToArray();
+        }
+
+        private static void Add(List<string> parts, string part, bool trim, bool skipEmpty) {
+            string item = trim ? part.Trim() : part;
+            if (!skipEmpty || item.Length > 0) parts.Add(item);
+        }
+    }
+}
