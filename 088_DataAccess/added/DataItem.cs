@@ -26,19 +26,22 @@ namespace DataAccess
 
 		// The flag that the copies and CopyFrom take is not shown by their callers and is not used.
 
-		/// <summary>A copy of the item with its own name map and value list (its list values shared), and its items.</summary>
+		/// <summary>A copy of the item with its own name map, value list (its list values shared) and namespace declarations, and its items.</summary>
 		public static DataItem Y(DataItem source, bool flag)
 		{
 			DataItem copy = new DataItem(source.name, MirorelItem.Copy(source.item));
 			copy.children.AddRange(source.children);
+			if (source.namespaces != null)
+				copy.namespaces = new System.Collections.Hashtable(source.namespaces);
 			return copy;
 		}
 
-		/// <summary>A new item over the same attributes, values and items as the source.</summary>
+		/// <summary>A new item over the same attributes, values, namespace declarations and items as the source.</summary>
 		public static DataItem i(DataItem source, bool flag)
 		{
 			DataItem copy = new DataItem(source.name, MirorelItem.ShallowCopy(source.item));
 			copy.children = source.children;
+			copy.namespaces = source.namespaces;
 			return copy;
 		}
 
