@@ -341,4 +341,9 @@ namespace DataAccess
 		void MoveUp(CacheContext context);
 		void MoveDown(CacheContext context);
 	}
+
+	internal interface IMapper<TResult, TSource>
+	{
+		TResult Map2222(IBindingResult<TSource> binding, TSource source);
+	}
 }
