@@ -31,7 +31,6 @@ namespace OAuthClient
 		private readonly List<string> folders = new List<string>();
 		private readonly List<string> blockIds = new List<string>();
 		private long blobSize;
-		private bool stopped;
 
 		public virtual void nO(int level, string message, string details) { }
 		public virtual void Le(int status) { }
@@ -65,7 +64,7 @@ namespace OAuthClient
 		public void lw(bool value) { overwrite = value; }
 		public void lD(Stream content) { uploadSource = content; }
 		public void c(byte[] data) { blockData = data; }
-		public void S() { stopped = true; }
+		public void S() { interrupted = true; }
 
 		/// <summary>A bearer token as Azure.Core's credential.</summary>
 		private sealed class BearerToken : TokenCredential
@@ -134,6 +133,7 @@ namespace OAuthClient
 				long start = long.Parse(bounds[0]);
 				options.Range = bounds.Length > 1 && bounds[1].Length > 0 ? new HttpRange(start, long.Parse(bounds[1]) - start + 1) : new HttpRange(start);
 			}
+			interrupted = false;
 			BlobDownloadStreamingResult result = Run(() => Container().GetBlobClient(blob).DownloadStreaming(options));
 			using (Stream body = result.Content)
 			{
@@ -144,7 +144,6 @@ namespace OAuthClient
 		/// <summary>Lists the next page of blobs (and, with a delimiter, folders) under the prefix.</summary>
 		public void i()
 		{
-			stopped = false;
 			IEnumerator<Page<BlobHierarchyItem>> pages = Container().GetBlobsByHierarchy(BlobTraits.None, BlobStates.None, StringUtil2.Tk(delimiter) ? null : delimiter, StringUtil2.Tk(prefix) ? null : prefix).AsPages(StringUtil2.Tk(marker) ? null : marker).GetEnumerator();
 			blobs.Clear();
 			folders.Clear();
@@ -155,7 +154,10 @@ namespace OAuthClient
 				{
 					if (item.IsPrefix)
 					{
-						folders.Add(item.Prefix);
+						if (storePrefixes)
+						{
+							folders.Add(item.Prefix);
+						}
 					}
 					else
 					{

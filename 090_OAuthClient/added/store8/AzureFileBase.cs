@@ -34,7 +34,7 @@ namespace OAuthClient
 		public void P(string key) { accessKey = key ?? ""; }
 		public void W(INoticeSink listener) { transferListener = listener; }
 		public void Y(string value) { share = value ?? ""; entries.Clear(); marker = ""; }
-		public void l() { }
+		public void l() { interrupted = true; }
 
 		private ShareClient Share()
 		{
@@ -65,6 +65,7 @@ namespace OAuthClient
 		{
 			string folder = Path.GetDirectoryName(path.Replace('/', Path.DirectorySeparatorChar)) ?? "";
 			ShareFileClient file = Share().GetDirectoryClient(folder.Replace(Path.DirectorySeparatorChar, '/')).GetFileClient(Path.GetFileName(path));
+			interrupted = false;
 			ShareFileDownloadInfo info = Run(() => file.Download());
 			using (Stream body = info.Content)
 			{

@@ -102,7 +102,7 @@ namespace OAuthClient
 				{
 					continue;
 				}
-				entries.Add(new RemoteEntry { Name = item.Name, Folder = item.Type == FtpObjectType.Directory, Modified = item.Modified == DateTime.MinValue ? (DateTime?)null : item.Modified, Size = item.Size });
+				entries.Add(new RemoteEntry { Name = item.Name, Folder = item.Type == FtpObjectType.Directory });
 			}
 		}
 
@@ -211,7 +211,7 @@ namespace OAuthClient
 				{
 					continue;
 				}
-				entries.Add(new RemoteEntry { Name = file.Name, Folder = file.IsDirectory, Modified = file.LastWriteTimeUtc, Size = file.Length });
+				entries.Add(new RemoteEntry { Name = file.Name, Folder = file.IsDirectory, Modified = file.LastWriteTimeUtc });
 			}
 		}
 

@@ -26,13 +26,11 @@ namespace OAuthClient
 	/// <summary>More of HttpResponseHandler's names: SetOutput the local file stream (setLocalDisk), N whether a completed transfer closes the response (setCloseOnComplete: a ranged download keeps it open), SetGzipEncoded the gzip flag of the body FileReader reads.</summary>
 	internal partial class HttpResponseHandler
 	{
-		private bool gzipEncoded;
-
 		public void SetOutput(IDataStream stream) { this.setLocalDisk(stream); }
 
 		public void N(bool closeOnComplete) { this.setCloseOnComplete(closeOnComplete); }
 
-		/// <summary>Whether the body read is a gzip file (FileReader: a .gz path); kept, no event of the handler reads it.</summary>
-		public void SetGzipEncoded(bool value) { gzipEncoded = value; }
+		/// <summary>Whether the body read is a gzip file (FileReader: a .gz path): nothing on the handler's data path reads such a flag, so the body is told as it is.</summary>
+		public void SetGzipEncoded(bool value) { }
 	}
 }

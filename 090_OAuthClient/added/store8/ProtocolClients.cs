@@ -73,12 +73,15 @@ namespace OAuthClient
 		/// <summary>The listener of the transfers (the storage's response handler).</summary>
 		protected object transferListener;
 
+		/// <summary>Set by the client's stop call: the download under way ends at its next chunk.</summary>
+		protected volatile bool interrupted;
+
 		protected int timeoutSeconds = 60;
 
 		/// <summary>
 		/// Tells the listener of a download: its start (OnIndexText), each chunk (OnBinaryBlockRecord, which the response
 		/// handler writes to its local file or converters) and its end (OnCodedPair, direction 1), as HttpResponseHandler
-		/// reads these events; the transfer stops when the listener cancels.
+		/// reads these events; the transfer stops when the listener cancels or the client is stopped.
 		/// </summary>
 		protected void TransferDown(System.IO.Stream body, string container, string name, long length)
 		{
@@ -91,7 +94,7 @@ namespace OAuthClient
 			long total = 0;
 			int read;
 			bool[] cancel = new bool[1];
-			while ((read = body.Read(buffer, 0, buffer.Length)) > 0)
+			while (!interrupted && (read = body.Read(buffer, 0, buffer.Length)) > 0)
 			{
 				byte[] chunk = new byte[read];
 				Array.Copy(buffer, chunk, read);
@@ -213,8 +216,6 @@ namespace OAuthClient
 			public string Name;
 			public bool Folder;
 			public DateTime? Modified;
-			public DateTime? Created;
-			public long Size;
 		}
 
 		public void ChangeDirectory(string path) { remoteFolder = StringUtil2.Tk(path) ? "/" : path; }

@@ -150,6 +150,7 @@ namespace OAuthClient
 		/// <summary>Reads an object into the listener's transfer events (the range "bytes=a-b" or "a-b" when set).</summary>
 		public void rU(string path)
 		{
+			interrupted = false;
 			GetObjectRequest request = new GetObjectRequest { BucketName = bucket, Key = path };
 			if (!StringUtil2.Tk(range))
 			{
@@ -206,14 +207,29 @@ namespace OAuthClient
 			PutObjectRequest request = new PutObjectRequest { BucketName = bucket, Key = path, InputStream = uploadSource, AutoCloseStream = false };
 			if (!StringUtil2.Tk(contentType)) { request.ContentType = contentType; }
 			if (CannedAcl() != null) { request.CannedACL = CannedAcl(); }
+			AddOtherHeaders(request.Headers);
 			if (StringUtil2.kd(Option("UseServerSideEncryption", "false"), false)) { request.ServerSideEncryptionMethod = ServerSideEncryptionMethod.AES256; }
 			Run(Client().PutObjectAsync(request));
+		}
+
+		/// <summary>The other headers (rN: "name: value" lines, S3Connection's server-side encryption headers) on an upload.</summary>
+		private void AddOtherHeaders(HeadersCollection headers)
+		{
+			foreach (string line in otherHeaders.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int colon = line.IndexOf(':');
+				if (colon > 0)
+				{
+					headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
+				}
+			}
 		}
 
 		/// <summary>Starts a multipart upload of a key and gives its upload id.</summary>
 		public string rc(string path)
 		{
 			InitiateMultipartUploadRequest request = new InitiateMultipartUploadRequest { BucketName = bucket, Key = path };
+			AddOtherHeaders(request.Headers);
 			if (!StringUtil2.Tk(contentType)) { request.ContentType = contentType; }
 			return Run(Client().InitiateMultipartUploadAsync(request)).UploadId;
 		}
@@ -240,7 +256,7 @@ namespace OAuthClient
 		}
 
 		/// <summary>Stops the transfers: the client is let go.</summary>
-		public void hu() { Dispose(); }
+		public void hu() { interrupted = true; Dispose(); }
 
 		public void Dispose()
 		{

@@ -83,18 +83,15 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The data encoder of HttpResponseHandler's transfer events (trigger_OnTransfer): it takes the block size and the
-	/// bytes given and drops them at Flush, since its listener, IEncoderListener, names no event for any caller to tell.
+	/// The data encoder of HttpResponseHandler's transfer events (trigger_OnTransfer): its listener, IEncoderListener,
+	/// names no event for any caller to tell, so it tells none of the bytes given.
 	/// Translate reads or sets a configuration setting, as SslConfigurator asks of every component.
 	/// </summary>
 	internal sealed class DataEncoder2
 	{
 		private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-		private readonly IEncoderListener listener;
-		private readonly MemoryStream pending = new MemoryStream();
-		private int blockSize;
 
-		public DataEncoder2(IEncoderListener listener) { this.listener = listener; }
+		public DataEncoder2(IEncoderListener listener) { }
 
 		public string Translate(string setting)
 		{
@@ -108,11 +105,11 @@ namespace OAuthClient
 			return "";
 		}
 
-		public void SetBlockSize(int size) { blockSize = size; }
+		public void SetBlockSize(int size) { }
 
-		public void WriteBytes(byte[] data, int offset, int count) { pending.Write(data, offset, count); }
+		public void WriteBytes(byte[] data, int offset, int count) { }
 
-		public void Flush() { pending.SetLength(0); }
+		public void Flush() { }
 	}
 
 	internal sealed partial class ExecutionContext2
