@@ -69,11 +69,9 @@ namespace OAuthClient
 		EAI_SP_ONLINE
 	}
 
-	/// <summary>HttpResponseHandler's names for its own members (the storages' Close and the local file's read): j fireCancel, V ProcessChunk.</summary>
+	/// <summary>HttpResponseHandler's names for its own members (the storages' Close): j fireCancel; V, the local file's read, is in added/store8/HttpResponseHandler.Names.cs.</summary>
 	internal partial class HttpResponseHandler
 	{
 		public void j() { this.fireCancel(); }
-
-		public void V(int id, long position, int length, byte[] data, int offset, int count) { this.ProcessChunk(id, position, length, data, offset, count); }
 	}
 }
