@@ -159,8 +159,9 @@ namespace OAuthClient
 		public static bool WildcardMatch(string pattern, string s) { return JB(pattern, s, true); }
 		public static bool HasWildcard(string s) { return s != null && (s.IndexOf('*') >= 0 || s.IndexOf('?') >= 0); }
 
-		public static string ReplaceAll(string s, string pattern, string replacement) { return s == null ? null : Regex.Replace(s, pattern, replacement); }
-		public static string RegexReplace(string s, string pattern, string replacement) { return ReplaceAll(s, pattern, replacement); }
+		/// <summary>Every occurrence of a text replaced (its callers, PathResolver, UriParser and SchemaIni, give separators and "." as plain texts).</summary>
+		public static string ReplaceAll(string s, string text, string replacement) { return s == null ? null : s.Replace(text, replacement); }
+		public static string RegexReplace(string s, string pattern, string replacement) { return s == null ? null : Regex.Replace(s, pattern, replacement); }
 		public static string ReplaceString(string s, string oldValue, string newValue) { return JE(s, oldValue, newValue); }
 
 		/// <summary>The keys of a table, to read one by one.</summary>
