@@ -44,20 +44,35 @@ public class CsvSelectTests : IDisposable
         IO.Directory.Delete(dossier, true);
     }
 
-    [Fact]
-    public void Derriere_la_licence_un_select_filtre_les_lignes_d_un_fichier_csv()
+    // A query run on the connection's data access chain, as RESTCommand runs it past the licence check.
+    private List<string> Executer(string sql)
     {
         using RESTConnection connexion = new RESTConnection("URI=" + IO.Path.Combine(dossier, "ventes.csv") + ";Format=CSV;Location=" + dossier);
         connexion.Open();
         IDataAccess chaine = connexion.B().Uf();
-        IResultSet lignes = chaine.ExecuteQuery(chaine.CreateStatement(new SQLQuery(SqlParser.Parse("SELECT id, region FROM ventes WHERE montant > 5 ORDER BY id"), 1)), new QueryParameterCollection(), 0);
+        IResultSet lignes = chaine.ExecuteQuery(chaine.CreateStatement(new SQLQuery(SqlParser.Parse(sql), 1)), new QueryParameterCollection(), 0);
         List<string> vues = new List<string>();
         while (lignes.Next())
         {
             vues.Add(lignes.GetValue(0) + ":" + lignes.GetValue(1));
         }
         lignes.Close();
+        return vues;
+    }
 
-        Assert.Equal(new[] { "1:Nord", "3:Nord", "4:Est" }, vues);
+    [Fact]
+    public void Derriere_la_licence_un_select_filtre_les_lignes_d_un_fichier_csv()
+    {
+        Assert.Equal(new[] { "1:Nord", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE montant > 5 ORDER BY id"));
+    }
+
+    [Fact]
+    public void Derriere_la_licence_un_fichier_csv_absent_est_une_erreur()
+    {
+        IO.File.Delete(IO.Path.Combine(dossier, "ventes.csv"));
+
+        MIRORELException erreur = Assert.Throws<MIRORELException>(() => Executer("SELECT id, region FROM ventes"));
+
+        Assert.Contains("ventes.csv", erreur.Message);
     }
 }
