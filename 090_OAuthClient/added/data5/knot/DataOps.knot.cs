@@ -27,12 +27,24 @@ namespace OAuthClient
 	{
 		/// <summary>The text, or the default when it is null or empty (XmlGetOperation2's and XmlSchemaOperation's name of kq).</summary>
 		public static string GetString(string text, string defaultValue) { return kq(text, defaultValue); }
+
+		/// <summary>The folder of a path (cE), as the CSV writers and UpdateOperation take a file URI's folder.</summary>
+		public static string cq(string path) { return cE(path); }
+
+		/// <summary>A file of a folder (V), XmlSchemaOperation's name.</summary>
+		public static string CreateURI(string folder, string file) { return V(folder, file); }
 	}
 
 	internal abstract partial class IConnection
 	{
 		/// <summary>The tables of a catalog, schema and name pattern (HttpAdoOperation's name of S).</summary>
 		public InternalTableResolver GetTableResolver(string catalog, string schema, string table) { return this.S(catalog, schema, table); }
+
+		/// <summary>The connection's Location folder (gC), as RsdConnection reads it for the schema files.</summary>
+		public string GetLocation() { return this.gC(); }
+
+		/// <summary>An operation of a kind noted in the log (D), XmlSchemaOperation's name.</summary>
+		public void Log(string kind, string operation) { this.D(kind, operation); }
 	}
 
 	internal sealed partial class InternalTableResolver
@@ -51,6 +63,22 @@ namespace OAuthClient
 				}
 			}
 			return null;
+		}
+	}
+
+	/// <summary>
+	/// The schema writer's output file (XmlSchemaOperation): OpenOutputStream opens the file to be written, replacing it,
+	/// as F does (the mode and flag that every caller gives, 2 and false, change nothing, as for V); WriteToOutputStream
+	/// writes a text to it in the character set.
+	/// </summary>
+	internal static partial class FileLoader
+	{
+		public static System.IO.Stream OpenOutputStream(MelmeTro.MIRORELContext context, string path, int mode, bool flag) { return F(context, path, mode); }
+
+		public static void WriteToOutputStream(System.IO.Stream stream, string text, string charset)
+		{
+			byte[] data = System.Text.Encoding.GetEncoding(charset).GetBytes(text ?? "");
+			stream.Write(data, 0, data.Length);
 		}
 	}
 }
