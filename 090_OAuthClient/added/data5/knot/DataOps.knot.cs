@@ -15,6 +15,12 @@ namespace OAuthClient
 		public static VariableDictionary<string, string> l(this HeaderCapturingHandler handler) { return handler.GetCookieValues(); }
 	}
 
+	/// <summary>A storage's read of an item into its handler (nwO: Read, as HttpAdoOperation calls it in the same place).</summary>
+	internal static class StorageReadNames
+	{
+		public static void nwO(this StorageBase storage, StorageItem item) { storage.Read(item); }
+	}
+
 	/// <summary>An item's key index (XmlStreamTablesParser: c the number of keys, k the index of a key).</summary>
 	internal static class KeyIndexNames
 	{
