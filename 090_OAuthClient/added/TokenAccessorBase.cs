@@ -4,7 +4,7 @@
 
 namespace OAuthClient
 {
-	internal interface TokenAccessorBase
+	internal partial interface TokenAccessorBase
 	{
 	}
 

@@ -7,7 +7,7 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-  internal class RefreshTokenAccessor : TokenAccessorBase
+  internal partial class RefreshTokenAccessor : TokenAccessorBase
   {
     private static Type dictionaryType = typeof(System.Collections.IDictionary);
 

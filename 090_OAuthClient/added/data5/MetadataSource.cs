@@ -13,7 +13,7 @@ namespace OAuthClient
 	/// (P), and run in a script context made for a request (CreateContext), which holds the connection, the data access,
 	/// the statement, the query and its parameters and the request's inputs, and gives its items to a ResultCollector.
 	/// </summary>
-	internal sealed class MetadataSource
+	internal sealed partial class MetadataSource
 	{
 		/// <summary>A script of the connection's Location folder.</summary>
 		public static readonly int ith = 1;

@@ -46,4 +46,70 @@ namespace OAuthClient
 
 		public long V() { return this.handle; }
 	}
+
+	/// <summary>
+	/// The refresher of OAuth tokens as OAuthHandler calls it (ExchangeRefreshToken: the refresh token and its context
+	/// given, the new token values back); RefreshTokenAccessor, the refresher the program sets, names it ReadRefreshToken.
+	/// </summary>
+	internal partial interface TokenAccessorBase
+	{
+		OAuthHandler.ITokenSource ExchangeRefreshToken(System.Collections.IDictionary values);
+	}
+
+	internal partial class RefreshTokenAccessor
+	{
+		public OAuthHandler.ITokenSource ExchangeRefreshToken(System.Collections.IDictionary values) { return this.ReadRefreshToken(values); }
+	}
+
+	/// <summary>
+	/// OAuthHandler's names for what the connection holds, as its twin CredentialAwareConnection (src/OAuthClient_ErrorFactory.cs)
+	/// calls them: GetTokenStore the token store that the program's factory gives for the connection's TokenStoreContext (087's
+	/// ProviderConnection2; none without a factory: no default store is written), SetValue a connection property (q), GetLockTimeout the lease time in
+	/// seconds (gS), GetBoolDbOption and GetOptionText an engine option as a flag or a text, GetTokenAccessor the refresher that
+	/// the program set for the process (M).
+	/// </summary>
+	internal abstract partial class IConnection
+	{
+		public IDataValueProvider GetTokenStore()
+		{
+			return tokenStoreFactory == null ? null : tokenStoreFactory.GetTokenStore(this.GetConnectionProperty("TokenStoreContext"));
+		}
+
+		public void SetValue(string name, string value) { this.q(name, value); }
+
+		public int GetLockTimeout() { return this.gS(); }
+
+		public bool GetBoolDbOption(EvdeFen.Sql.DbOptions option) { return this.SH(option); }
+
+		public string GetOptionText(EvdeFen.Sql.DbOptions option) { return this.GetDbOptionText(option, null); }
+
+		public TokenAccessorBase GetTokenAccessor() { return tokenAccessor; }
+	}
+
+	/// <summary>A script of the connection by name (FindOperation), OAuthHandler's name.</summary>
+	internal sealed partial class MetadataSource
+	{
+		public OperationDefinition FindScript(string name) { return this.FindOperation(name); }
+	}
+
+	internal static class OAuthHandlerNames
+	{
+		/// <summary>The number of entries (the persisted OAuth settings read back).</summary>
+		public static int Count<TKey, TValue>(this VariableDictionary<TKey, TValue> values) { return values.Count; }
+	}
+
+	public static partial class StringUtil2
+	{
+		/// <summary>A monitor wait of some milliseconds on an object, its lock taken (ThreadWaiter.H, as 087's StringUtil2.c).</summary>
+		public static void WaitOn(object monitor, int milliseconds, bool flag) { ThreadWaiter.H(monitor, milliseconds); }
+
+		public static string ToLower(string text) { return text == null ? null : text.ToLowerInvariant(); }
+
+		/// <summary>A number of the text in the invariant culture, else the default.</summary>
+		public static double ToDouble(string text, double defaultValue)
+		{
+			double value;
+			return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+		}
+	}
 }
