@@ -5,7 +5,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>A stack of ints: E(value) pushes, E() pops, V() is true when empty, k() empties it, j() counts.</summary>
-	internal sealed class IntStack
+	internal sealed partial class IntStack
 	{
 		private readonly List<int> values = new List<int>();
 

@@ -4,7 +4,7 @@ using MelmeTro;
 
 namespace OAuthClient
 {
-  internal class JsonStreamCore
+  internal partial class JsonStreamCore
   {
     protected internal string Markup;
     public Exception ParseError;
