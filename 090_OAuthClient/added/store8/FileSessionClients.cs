@@ -149,7 +149,7 @@ namespace OAuthClient
 	/// password), B the time-out, S the listener, l the download sink, W the upload source, M (set true: no call tells what
 	/// it switches); the server's host key judged by MarkComplete (SftpConnection accepts every key); the
 	/// listing of the current folder (BeginListing; g the entries' change times), the download of the current file
-	/// (Finish), j a path's check (its attributes are read), On the remote file and df its upload, ds the disconnection.
+	/// (Finish), j a file's deletion, On the remote file and df its upload, ds the disconnection.
 	/// </summary>
 	internal partial class DAC : FileSessionBase
 	{
@@ -228,8 +228,8 @@ namespace OAuthClient
 			}
 		}
 
-		/// <summary>Raises an error when nothing stands at the path.</summary>
-		public void j(string path) { Client().GetAttributes(path); }
+		/// <summary>Deletes the file at a path (SftpStorage's fourth call, the storages' removal of an item, as S3's rx and FTP's Apply are).</summary>
+		public void j(string path) { Client().DeleteFile(path); }
 
 		public void df() { Client().UploadFile(uploadSource, RemotePath(), true); }
 

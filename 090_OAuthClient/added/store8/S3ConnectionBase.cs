@@ -14,8 +14,8 @@ namespace OAuthClient
 	/// 255 a custom one at the "URL" setting, 8 Oracle Cloud at its "OracleNamespace"), the region (rs), SSL (rG), virtual
 	/// hosting (rJ), the bucket (o), the time-out (rV), the proxy (N clears it, ro/rH/dp/dX) and firewall (dR clears it or
 	/// sets its type, D its type, dv/ds/df/dA), the object calls: a download into the listener's transfer events (rU, with
-	/// the range rb), a listing by prefix page by page (k, hj, W the next marker, j/Z/F the objects and their times), an
-	/// existence check (rx: the object's metadata), a copy in the bucket (c), an upload (ra the content, P its type, ri),
+	/// the range rb), a listing by prefix page by page (k, hj, W the next marker, j/Z/F the objects and their times), a
+	/// deletion (rx, as S3DeleteObjectOperation calls it), a copy in the bucket (c), an upload (ra the content, P its type, ri),
 	/// a multipart upload (rc starts it, c(data) and E send a part, a completes it with the parts listed) and hu/Dispose.
 	/// The canned ACL (H) goes with the uploads, the local host (a) and the redirects (x) with the HTTP handler; the
 	/// proxy SSL type (dC) changes nothing and a client-side encryption password (V) is refused. A server certificate is
@@ -191,8 +191,8 @@ namespace OAuthClient
 		public string Z(int index) { return objects[index].Key; }
 		public string F(int index) { return objects[index].LastModified.HasValue ? objects[index].LastModified.Value.ToUniversalTime().ToString("o") : ""; }
 
-		/// <summary>Raises an error when the object is not there (its metadata is read).</summary>
-		public void rx(string path) { Run(Client().GetObjectMetadataAsync(bucket, path)); }
+		/// <summary>Deletes an object (S3DeleteObjectOperation: its output "Object Deleted"; S3Storage's fourth call).</summary>
+		public void rx(string path) { Run(Client().DeleteObjectAsync(bucket, path)); }
 
 		/// <summary>Copies an object of the bucket (a target bucket when given) to a key.</summary>
 		public void c(string source, string targetBucket, string target)

@@ -185,8 +185,8 @@ namespace OAuthClient
 		/// <summary>A log line of a level under a tag and sub-tag (RetryingStorage: "INFO", "Connec").</summary>
 		public static void O(this IConnection connection, string message, int level, string tag, string subTag) { connection.Log(level, LogCategory.Of(tag, subTag), "{0}", message); }
 
-		/// <summary>The existence checks' request (OneDrive, Google Cloud Storage, Graph, Google Drive): a GET whose status alone is read.</summary>
-		public static void E(this HttpRequestProcessor request) { request.Get(); }
+		/// <summary>A DELETE request: Google Drive's deleteRequest, Box's DeleteTrashedItem (DELETE of a trashed item) and the storages' fourth call (the item's removal, as LocalFileProvider and FtpStorage make it), whose status alone is read.</summary>
+		public static void E(this HttpRequestProcessor request) { request.Delete(); }
 
 		/// <summary>The move of a Google Drive or OneDrive item: a PATCH of its parents or parent reference.</summary>
 		public static void o(this HttpRequestProcessor request) { request.Patch(); }
