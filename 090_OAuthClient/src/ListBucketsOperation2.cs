@@ -7,7 +7,7 @@ namespace OAuthClient {
     /// Lists buckets, either all of them or only the comma-separated names in the Buckets input,
     /// and receives results through the HTTP callbacks.
     /// </summary>
-    internal class ListBucketsOperation2 : S3OperationBase, MelmeTro.MIRORELOperation, IHttpCallbacks, IDriverLogSink {
+    internal partial class ListBucketsOperation2 : S3OperationBase, MelmeTro.MIRORELOperation, IHttpCallbacks, IDriverLogSink {
         public string Info() {
             return "";
         }

@@ -7,7 +7,7 @@ namespace OAuthClient {
     /// Lists the objects in one bucket, optionally limited to a folder, a key prefix, a glob file
     /// mask and a maximum count.
     /// </summary>
-    internal class ListObjectsOperation2 : S3OperationBase, MelmeTro.MIRORELOperation, IHttpCallbacks, IDriverLogSink {
+    internal partial class ListObjectsOperation2 : S3OperationBase, MelmeTro.MIRORELOperation, IHttpCallbacks, IDriverLogSink {
         private string bucketName;
         private string folder;
         private MelmeTro.MIRORELContext context;

@@ -4,7 +4,7 @@ using System;
 namespace OAuthClient
 {
 	/// <include file='XmlDocs/S3_CreateBucketOperation.xml' path='docs/CreateBucketOperation/Class/*'/>
-	internal class S3CreateBucketOperation : S3OperationBase, MIRORELOperation, IHttpCallbacks, IDriverLogSink
+	internal partial class S3CreateBucketOperation : S3OperationBase, MIRORELOperation, IHttpCallbacks, IDriverLogSink
 	{
 		private MIRORELContext operationContext;
 

@@ -4,7 +4,7 @@ using System;
 namespace OAuthClient
 {
 	/// <include file='XmlDocs/S3_DeleteObjectOperation.xml' path='docs/DeleteObjectOperation/Class/*'/>
-	internal class S3DeleteObjectOperation : S3OperationBase, MIRORELOperation, IHttpCallbacks, IDriverLogSink
+	internal partial class S3DeleteObjectOperation : S3OperationBase, MIRORELOperation, IHttpCallbacks, IDriverLogSink
 	{
 		private string errorMessage;
 		private MIRORELContext operationContext;

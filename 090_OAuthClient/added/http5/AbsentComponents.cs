@@ -1,7 +1,7 @@
 // The components that SslConfigurator (src/OAuthClient.5.cs) tests a component against, to set its config, its accepted server
 // certificate or its certificate store, and that no part of this build holds (the library's other protocol and
-// crypto components, 91 names: a type test against any of them is false here). GzipArchiveReader and TarArchiveReader
-// stand in src/ArchiveAwareOperation.cs, which is out: their two aliases go when it builds.
+// crypto components, 81 names here and 9 in AbsentComponents.Store.cs, those added/store8 writes: a type test against any
+// of them is false here). DAm, the S3 component, is the S3 client ConnectionBase (added/store8/build/S3ConnectionBase.cs).
 global using DmD = OAuthClient.AbsentComponent;
 global using DuZ = OAuthClient.AbsentComponent;
 global using DmC = OAuthClient.AbsentComponent;
@@ -50,7 +50,6 @@ global using DAh = OAuthClient.AbsentComponent;
 global using DAD = OAuthClient.AbsentComponent;
 global using DAX = OAuthClient.AbsentComponent;
 global using DAu = OAuthClient.AbsentComponent;
-global using DAm = OAuthClient.AbsentComponent;
 global using DAW = OAuthClient.AbsentComponent;
 global using DAT = OAuthClient.AbsentComponent;
 global using DAo = OAuthClient.AbsentComponent;

@@ -1,3 +1,7 @@
+// The S3 component that SslConfigurator (src/OAuthClient.5.cs) tests a component against and S3OperationBase configures
+// (its DAm: the setting dd, the certificate file dI, the server certificate wA) is this client.
+global using DAm = OAuthClient.ConnectionBase;
+
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,7 +37,13 @@ namespace OAuthClient
 		private readonly List<string> prefixes = new List<string>();
 		private AmazonS3Client client;
 
-		public virtual void Log3(int level, string message, string details) { }
+		public virtual void Log3(int level, string message, string details)
+		{
+			if (callbacks != null)
+			{
+				callbacks.Ub(level, message, details);
+			}
+		}
 		public virtual void WriteData(byte[] data, string errorCode, string errorMessage, string property, bool[] flags) { }
 
 		protected override void OnServerCertificate(byte[] certificate, string subject, string issuer, string status, bool[] accept) { WriteData(certificate, subject, issuer, status, accept); }
@@ -59,7 +69,18 @@ namespace OAuthClient
 		public void rN(string headers) { otherHeaders = headers ?? ""; }
 		/// <summary>The client-side encryption of the objects with a password: its format is told by no caller, so it is refused.</summary>
 		public void V(string password) { throw new MelmeTro.MIRORELException("S3", "The EncryptionPassword of the S3 client is not supported."); }
-		public void N(IDriverLogSink listener) { transferListener = listener; }
+		private IDriverLogSink events;
+		private readonly IHttpCallbacks callbacks;
+
+		public ConnectionBase() { }
+
+		/// <summary>A client whose log lines go to the operation's log event (Ub).</summary>
+		public ConnectionBase(IHttpCallbacks callbacks) { this.callbacks = callbacks; }
+
+		/// <summary>The listener of the client's events (the listing's buckets and objects, a download's data).</summary>
+		public void N(IDriverLogSink listener) { events = listener; transferListener = listener; }
+
+		public void wA(int type, string store, string password, string subject) { SetServerCertificate(type, store, password, subject); }
 		public void N() { SetProxy("", 0); proxyUser = proxyPassword = ""; }
 		public void ro(string server) { proxyServer = server ?? ""; }
 		public void rH(int port) { proxyPort = port; }
@@ -123,11 +144,18 @@ namespace OAuthClient
 			return client;
 		}
 
-		private static T Run<T>(System.Threading.Tasks.Task<T> call)
+		/// <summary>Waits for a call; its answer's status is told as a log line (Log3, the client's log event).</summary>
+		private T Run<T>(System.Threading.Tasks.Task<T> call)
 		{
 			try
 			{
-				return call.GetAwaiter().GetResult();
+				T result = call.GetAwaiter().GetResult();
+				AmazonWebServiceResponse answer = result as AmazonWebServiceResponse;
+				if (answer != null)
+				{
+					Log3(2, (int)answer.HttpStatusCode + " " + typeof(T).Name.Replace("Response", ""), "Info");
+				}
+				return result;
 			}
 			catch (AmazonS3Exception ex)
 			{
@@ -181,6 +209,17 @@ namespace OAuthClient
 				foreach (string folder in response.CommonPrefixes)
 				{
 					objects.Add(new S3Object { Key = folder });
+				}
+			}
+			if (events != null)
+			{
+				foreach (S3Object item in response.S3Objects ?? new List<S3Object>())
+				{
+					events.SetObjectOutput(bucket, item.Key, item.LastModified.HasValue ? item.LastModified.Value.ToUniversalTime().ToString("o") : "", item.Size ?? 0, item.ETag, item.Owner == null ? null : item.Owner.Id, item.Owner == null ? null : item.Owner.DisplayName, null, null, true, false);
+				}
+				foreach (string folder in response.CommonPrefixes ?? new List<string>())
+				{
+					events.OnPrefix(bucket, folder);
 				}
 			}
 			marker = response.IsTruncated == true ? response.NextContinuationToken : "";
@@ -253,6 +292,68 @@ namespace OAuthClient
 				request.PartETags.Add(new PartETag(part.PartNumber ?? 0, part.ETag));
 			}
 			Run(Client().CompleteMultipartUploadAsync(request));
+		}
+
+		/// <summary>Lists the account's buckets, each told to the listener (SetBucketOutput: name, creation time).</summary>
+		public void hW()
+		{
+			ListBucketsResponse response = Run(Client().ListBucketsAsync(new ListBucketsRequest()));
+			foreach (S3Bucket item in response.Buckets ?? new List<S3Bucket>())
+			{
+				if (events != null)
+				{
+					events.SetBucketOutput(item.BucketName, item.CreationDate.HasValue ? item.CreationDate.Value.ToUniversalTime().ToString("o") : null, response.Owner == null ? null : response.Owner.Id, response.Owner == null ? null : response.Owner.DisplayName);
+				}
+			}
+		}
+
+		/// <summary>Whether the bucket set by o is there (ListBucketsOperation2 outputs a named bucket only then).</summary>
+		public bool k()
+		{
+			try
+			{
+				Run(Client().GetBucketLocationAsync(new GetBucketLocationRequest { BucketName = bucket }));
+				return true;
+			}
+			catch (MelmeTro.MIRORELException ex) when (ex.GetCode() == "404")
+			{
+				return false;
+			}
+		}
+
+		/// <summary>Makes the bucket set by o (S3CreateBucketOperation), with the canned ACL.</summary>
+		public void r()
+		{
+			PutBucketRequest request = new PutBucketRequest { BucketName = bucket };
+			if (CannedAcl() != null) { request.CannedACL = CannedAcl(); }
+			Run(Client().PutBucketAsync(request));
+		}
+
+		/// <summary>Deletes the bucket set by o (S3DeleteBucketOperation).</summary>
+		public void Z() { Run(Client().DeleteBucketAsync(new DeleteBucketRequest { BucketName = bucket })); }
+
+		/// <summary>
+		/// A presigned GET URL of an object, valid for the given seconds (GetObjectUrlOperation), with the response
+		/// overrides set as settings (ResponseContentType, ResponseContentLanguage, ResponseExpires, ResponseCacheControl,
+		/// ResponseContentDisposition, ResponseContentEncoding).
+		/// </summary>
+		public string g(string key, int seconds)
+		{
+			GetPreSignedUrlRequest request = new GetPreSignedUrlRequest { BucketName = bucket, Key = key, Verb = HttpVerb.GET, Expires = DateTime.UtcNow.AddSeconds(seconds) };
+			ResponseHeaderOverrides overrides = request.ResponseHeaderOverrides;
+			string value = Option("ResponseContentType", "");
+			if (value.Length > 0) { overrides.ContentType = value; }
+			value = Option("ResponseContentLanguage", "");
+			if (value.Length > 0) { overrides.ContentLanguage = value; }
+			value = Option("ResponseExpires", "");
+			if (value.Length > 0) { overrides.Expires = value; }
+			value = Option("ResponseCacheControl", "");
+			if (value.Length > 0) { overrides.CacheControl = value; }
+			value = Option("ResponseContentDisposition", "");
+			if (value.Length > 0) { overrides.ContentDisposition = value; }
+			value = Option("ResponseContentEncoding", "");
+			if (value.Length > 0) { overrides.ContentEncoding = value; }
+			return Client().GetPreSignedURL(request);
 		}
 
 		/// <summary>Stops the transfers: the client is let go.</summary>

@@ -10,6 +10,16 @@ namespace OAuthClient
 	/// from their bases, held by no part: the settings of ConnectionSettings2's option interfaces (a "Name=value" option,
 	/// the firewall, the proxy, the SSL certificates), kept for the client's requests.
 	/// </summary>
+	/// <summary>The events of a download the response handler hears (CallbackSinkBase: its start, each chunk, its end).</summary>
+	internal interface ITransferSink
+	{
+		void OnIndexText(int code, string first, string second);
+
+		void OnBinaryBlockRecord(int code, string first, string second, long position, int length, byte[] data, bool[] flags);
+
+		void OnCodedPair(int code, string first, string second);
+	}
+
 	internal abstract partial class ProtocolClientBase
 	{
 		protected readonly Dictionary<string, string> options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -85,7 +95,7 @@ namespace OAuthClient
 		/// </summary>
 		protected void TransferDown(System.IO.Stream body, string container, string name, long length)
 		{
-			CallbackSinkBase sink = transferListener as CallbackSinkBase;
+			ITransferSink sink = transferListener as ITransferSink;
 			if (sink != null)
 			{
 				sink.OnIndexText(1, container, name);
