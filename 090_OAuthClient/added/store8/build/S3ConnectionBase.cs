@@ -1,3 +1,7 @@
+// The S3 component that SslConfigurator (src/OAuthClient.5.cs) tests a component against and S3OperationBase configures
+// (its DAm: the setting dd, the certificate file dI, the server certificate wA) is this client.
+global using DAm = OAuthClient.ConnectionBase;
+
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,8 +18,8 @@ namespace OAuthClient
 	/// 255 a custom one at the "URL" setting, 8 Oracle Cloud at its "OracleNamespace"), the region (rs), SSL (rG), virtual
 	/// hosting (rJ), the bucket (o), the time-out (rV), the proxy (N clears it, ro/rH/dp/dX) and firewall (dR clears it or
 	/// sets its type, D its type, dv/ds/df/dA), the object calls: a download into the listener's transfer events (rU, with
-	/// the range rb), a listing by prefix page by page (k, hj, W the next marker, j/Z/F the objects and their times), an
-	/// existence check (rx: the object's metadata), a copy in the bucket (c), an upload (ra the content, P its type, ri),
+	/// the range rb), a listing by prefix page by page (k, hj, W the next marker, j/Z/F the objects and their times), a
+	/// deletion (rx, as S3DeleteObjectOperation calls it), a copy in the bucket (c), an upload (ra the content, P its type, ri),
 	/// a multipart upload (rc starts it, c(data) and E send a part, a completes it with the parts listed) and hu/Dispose.
 	/// The canned ACL (H) goes with the uploads, the local host (a) and the redirects (x) with the HTTP handler; the
 	/// proxy SSL type (dC) changes nothing and a client-side encryption password (V) is refused. A server certificate is
@@ -33,7 +37,13 @@ namespace OAuthClient
 		private readonly List<string> prefixes = new List<string>();
 		private AmazonS3Client client;
 
-		public virtual void Log3(int level, string message, string details) { }
+		public virtual void Log3(int level, string message, string details)
+		{
+			if (callbacks != null)
+			{
+				callbacks.Ub(level, message, details);
+			}
+		}
 		public virtual void WriteData(byte[] data, string errorCode, string errorMessage, string property, bool[] flags) { }
 
 		protected override void OnServerCertificate(byte[] certificate, string subject, string issuer, string status, bool[] accept) { WriteData(certificate, subject, issuer, status, accept); }
@@ -59,7 +69,18 @@ namespace OAuthClient
 		public void rN(string headers) { otherHeaders = headers ?? ""; }
 		/// <summary>The client-side encryption of the objects with a password: its format is told by no caller, so it is refused.</summary>
 		public void V(string password) { throw new MelmeTro.MIRORELException("S3", "The EncryptionPassword of the S3 client is not supported."); }
-		public void N(IDriverLogSink listener) { transferListener = listener; }
+		private IDriverLogSink events;
+		private readonly IHttpCallbacks callbacks;
+
+		public ConnectionBase() { }
+
+		/// <summary>A client whose log lines go to the operation's log event (Ub).</summary>
+		public ConnectionBase(IHttpCallbacks callbacks) { this.callbacks = callbacks; }
+
+		/// <summary>The listener of the client's events (the listing's buckets and objects, a download's data).</summary>
+		public void N(IDriverLogSink listener) { events = listener; transferListener = listener; }
+
+		public void wA(int type, string store, string password, string subject) { SetServerCertificate(type, store, password, subject); }
 		public void N() { SetProxy("", 0); proxyUser = proxyPassword = ""; }
 		public void ro(string server) { proxyServer = server ?? ""; }
 		public void rH(int port) { proxyPort = port; }
@@ -123,11 +144,18 @@ namespace OAuthClient
 			return client;
 		}
 
-		private static T Run<T>(System.Threading.Tasks.Task<T> call)
+		/// <summary>Waits for a call; its answer's status is told as a log line (Log3, the client's log event).</summary>
+		private T Run<T>(System.Threading.Tasks.Task<T> call)
 		{
 			try
 			{
-				return call.GetAwaiter().GetResult();
+				T result = call.GetAwaiter().GetResult();
+				AmazonWebServiceResponse answer = result as AmazonWebServiceResponse;
+				if (answer != null)
+				{
+					Log3(2, (int)answer.HttpStatusCode + " " + typeof(T).Name.Replace("Response", ""), "Info");
+				}
+				return result;
 			}
 			catch (AmazonS3Exception ex)
 			{
@@ -150,6 +178,7 @@ namespace OAuthClient
 		/// <summary>Reads an object into the listener's transfer events (the range "bytes=a-b" or "a-b" when set).</summary>
 		public void rU(string path)
 		{
+			interrupted = false;
 			GetObjectRequest request = new GetObjectRequest { BucketName = bucket, Key = path };
 			if (!StringUtil2.Tk(range))
 			{
@@ -182,6 +211,17 @@ namespace OAuthClient
 					objects.Add(new S3Object { Key = folder });
 				}
 			}
+			if (events != null)
+			{
+				foreach (S3Object item in response.S3Objects ?? new List<S3Object>())
+				{
+					events.SetObjectOutput(bucket, item.Key, item.LastModified.HasValue ? item.LastModified.Value.ToUniversalTime().ToString("o") : "", item.Size ?? 0, item.ETag, item.Owner == null ? null : item.Owner.Id, item.Owner == null ? null : item.Owner.DisplayName, null, null, true, false);
+				}
+				foreach (string folder in response.CommonPrefixes ?? new List<string>())
+				{
+					events.OnPrefix(bucket, folder);
+				}
+			}
 			marker = response.IsTruncated == true ? response.NextContinuationToken : "";
 		}
 
@@ -190,8 +230,8 @@ namespace OAuthClient
 		public string Z(int index) { return objects[index].Key; }
 		public string F(int index) { return objects[index].LastModified.HasValue ? objects[index].LastModified.Value.ToUniversalTime().ToString("o") : ""; }
 
-		/// <summary>Raises an error when the object is not there (its metadata is read).</summary>
-		public void rx(string path) { Run(Client().GetObjectMetadataAsync(bucket, path)); }
+		/// <summary>Deletes an object (S3DeleteObjectOperation: its output "Object Deleted"; S3Storage's fourth call).</summary>
+		public void rx(string path) { Run(Client().DeleteObjectAsync(bucket, path)); }
 
 		/// <summary>Copies an object of the bucket (a target bucket when given) to a key.</summary>
 		public void c(string source, string targetBucket, string target)
@@ -206,14 +246,29 @@ namespace OAuthClient
 			PutObjectRequest request = new PutObjectRequest { BucketName = bucket, Key = path, InputStream = uploadSource, AutoCloseStream = false };
 			if (!StringUtil2.Tk(contentType)) { request.ContentType = contentType; }
 			if (CannedAcl() != null) { request.CannedACL = CannedAcl(); }
+			AddOtherHeaders(request.Headers);
 			if (StringUtil2.kd(Option("UseServerSideEncryption", "false"), false)) { request.ServerSideEncryptionMethod = ServerSideEncryptionMethod.AES256; }
 			Run(Client().PutObjectAsync(request));
+		}
+
+		/// <summary>The other headers (rN: "name: value" lines, S3Connection's server-side encryption headers) on an upload.</summary>
+		private void AddOtherHeaders(HeadersCollection headers)
+		{
+			foreach (string line in otherHeaders.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int colon = line.IndexOf(':');
+				if (colon > 0)
+				{
+					headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
+				}
+			}
 		}
 
 		/// <summary>Starts a multipart upload of a key and gives its upload id.</summary>
 		public string rc(string path)
 		{
 			InitiateMultipartUploadRequest request = new InitiateMultipartUploadRequest { BucketName = bucket, Key = path };
+			AddOtherHeaders(request.Headers);
 			if (!StringUtil2.Tk(contentType)) { request.ContentType = contentType; }
 			return Run(Client().InitiateMultipartUploadAsync(request)).UploadId;
 		}
@@ -239,8 +294,70 @@ namespace OAuthClient
 			Run(Client().CompleteMultipartUploadAsync(request));
 		}
 
+		/// <summary>Lists the account's buckets, each told to the listener (SetBucketOutput: name, creation time).</summary>
+		public void hW()
+		{
+			ListBucketsResponse response = Run(Client().ListBucketsAsync(new ListBucketsRequest()));
+			foreach (S3Bucket item in response.Buckets ?? new List<S3Bucket>())
+			{
+				if (events != null)
+				{
+					events.SetBucketOutput(item.BucketName, item.CreationDate.HasValue ? item.CreationDate.Value.ToUniversalTime().ToString("o") : null, response.Owner == null ? null : response.Owner.Id, response.Owner == null ? null : response.Owner.DisplayName);
+				}
+			}
+		}
+
+		/// <summary>Whether the bucket set by o is there (ListBucketsOperation2 outputs a named bucket only then).</summary>
+		public bool k()
+		{
+			try
+			{
+				Run(Client().GetBucketLocationAsync(new GetBucketLocationRequest { BucketName = bucket }));
+				return true;
+			}
+			catch (MelmeTro.MIRORELException ex) when (ex.GetCode() == "404")
+			{
+				return false;
+			}
+		}
+
+		/// <summary>Makes the bucket set by o (S3CreateBucketOperation), with the canned ACL.</summary>
+		public void r()
+		{
+			PutBucketRequest request = new PutBucketRequest { BucketName = bucket };
+			if (CannedAcl() != null) { request.CannedACL = CannedAcl(); }
+			Run(Client().PutBucketAsync(request));
+		}
+
+		/// <summary>Deletes the bucket set by o (S3DeleteBucketOperation).</summary>
+		public void Z() { Run(Client().DeleteBucketAsync(new DeleteBucketRequest { BucketName = bucket })); }
+
+		/// <summary>
+		/// A presigned GET URL of an object, valid for the given seconds (GetObjectUrlOperation), with the response
+		/// overrides set as settings (ResponseContentType, ResponseContentLanguage, ResponseExpires, ResponseCacheControl,
+		/// ResponseContentDisposition, ResponseContentEncoding).
+		/// </summary>
+		public string g(string key, int seconds)
+		{
+			GetPreSignedUrlRequest request = new GetPreSignedUrlRequest { BucketName = bucket, Key = key, Verb = HttpVerb.GET, Expires = DateTime.UtcNow.AddSeconds(seconds) };
+			ResponseHeaderOverrides overrides = request.ResponseHeaderOverrides;
+			string value = Option("ResponseContentType", "");
+			if (value.Length > 0) { overrides.ContentType = value; }
+			value = Option("ResponseContentLanguage", "");
+			if (value.Length > 0) { overrides.ContentLanguage = value; }
+			value = Option("ResponseExpires", "");
+			if (value.Length > 0) { overrides.Expires = value; }
+			value = Option("ResponseCacheControl", "");
+			if (value.Length > 0) { overrides.CacheControl = value; }
+			value = Option("ResponseContentDisposition", "");
+			if (value.Length > 0) { overrides.ContentDisposition = value; }
+			value = Option("ResponseContentEncoding", "");
+			if (value.Length > 0) { overrides.ContentEncoding = value; }
+			return Client().GetPreSignedURL(request);
+		}
+
 		/// <summary>Stops the transfers: the client is let go.</summary>
-		public void hu() { Dispose(); }
+		public void hu() { interrupted = true; Dispose(); }
 
 		public void Dispose()
 		{

@@ -10,6 +10,16 @@ namespace OAuthClient
 	/// from their bases, held by no part: the settings of ConnectionSettings2's option interfaces (a "Name=value" option,
 	/// the firewall, the proxy, the SSL certificates), kept for the client's requests.
 	/// </summary>
+	/// <summary>The events of a download the response handler hears (CallbackSinkBase: its start, each chunk, its end).</summary>
+	internal interface ITransferSink
+	{
+		void OnIndexText(int code, string first, string second);
+
+		void OnBinaryBlockRecord(int code, string first, string second, long position, int length, byte[] data, bool[] flags);
+
+		void OnCodedPair(int code, string first, string second);
+	}
+
 	internal abstract partial class ProtocolClientBase
 	{
 		protected readonly Dictionary<string, string> options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -73,16 +83,19 @@ namespace OAuthClient
 		/// <summary>The listener of the transfers (the storage's response handler).</summary>
 		protected object transferListener;
 
+		/// <summary>Set by the client's stop call: the download under way ends at its next chunk.</summary>
+		protected volatile bool interrupted;
+
 		protected int timeoutSeconds = 60;
 
 		/// <summary>
 		/// Tells the listener of a download: its start (OnIndexText), each chunk (OnBinaryBlockRecord, which the response
 		/// handler writes to its local file or converters) and its end (OnCodedPair, direction 1), as HttpResponseHandler
-		/// reads these events; the transfer stops when the listener cancels.
+		/// reads these events; the transfer stops when the listener cancels or the client is stopped.
 		/// </summary>
 		protected void TransferDown(System.IO.Stream body, string container, string name, long length)
 		{
-			CallbackSinkBase sink = transferListener as CallbackSinkBase;
+			ITransferSink sink = transferListener as ITransferSink;
 			if (sink != null)
 			{
 				sink.OnIndexText(1, container, name);
@@ -91,7 +104,7 @@ namespace OAuthClient
 			long total = 0;
 			int read;
 			bool[] cancel = new bool[1];
-			while ((read = body.Read(buffer, 0, buffer.Length)) > 0)
+			while (!interrupted && (read = body.Read(buffer, 0, buffer.Length)) > 0)
 			{
 				byte[] chunk = new byte[read];
 				Array.Copy(buffer, chunk, read);
@@ -213,8 +226,6 @@ namespace OAuthClient
 			public string Name;
 			public bool Folder;
 			public DateTime? Modified;
-			public DateTime? Created;
-			public long Size;
 		}
 
 		public void ChangeDirectory(string path) { remoteFolder = StringUtil2.Tk(path) ? "/" : path; }
