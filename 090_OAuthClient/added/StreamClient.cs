@@ -1,7 +1,7 @@
 // The XML reader of the stream readers, written from its callers (XmlStream, XmlPathBase; FeedConfigReader, DOMSearch's
 // XPathReader, CredentialRequestBase and AmazonAdoUtilsV2 name more of it and wait on other types): the XML twin of the
 // JSON reader (FormattedFileParser). It is fed text (Append) or characters (WriteChars); once the parts make a whole
-// document it reads it and tells its host (IParserHost) of each element's start (with its attributes but the namespace
+// document it reads it and tells its host (IParserHost; without one, the reader itself when it is one) of each element's start (with its attributes but the namespace
 // declarations, read by GetHeaderCount and by index GetHeaderName (local name), GetHeaderValue (prefix) and GetHeaderData
 // (value) while the start is told) and end, of its text, and of the end of the
 // document; Clear forgets what was fed. Resolve takes the settings "name=value": PreserveWhitespace (whitespace-only
@@ -123,6 +123,7 @@ namespace OAuthClient
 			}
 			this.pending.Clear();
 			this.whole = text;
+			this.host = this.host ?? this as IParserHost;
 			if (this.host != null)
 			{
 				this.Tell(text);

@@ -203,4 +203,28 @@ namespace OAuthClient
 	{
 		public void Send() { this.SendRequest("post"); }
 	}
+
+	/// <summary>
+	/// The reader's own notices of the elements it reads (the StreamClient that is its own host): OnSegment the start of an
+	/// element, OnTransfer its end, with its local name, namespace and name as written; they do nothing here, the search
+	/// handlers (XMLGetOps' XPathStreamHandler) override them. Text and the document's end are not told.
+	/// </summary>
+	partial class XPathReader : IParserHost
+	{
+		public virtual void OnSegment(string localName, string namespaceUri, string name, bool isEmpty)
+		{
+		}
+
+		public virtual void OnTransfer(string localName, string namespaceUri, string name, bool isEmpty)
+		{
+		}
+
+		void IParserHost.OnStartElement(string namespaceUri, string qualifiedName, string elementName, bool isEmpty) { this.OnSegment(elementName, namespaceUri, qualifiedName, isEmpty); }
+
+		void IParserHost.OnEndElement(string namespaceUri, string qualifiedName, string elementName, bool isEmpty) { this.OnTransfer(elementName, namespaceUri, qualifiedName, isEmpty); }
+
+		void IParserHost.OnCharacters(string text) { }
+
+		void IParserHost.OnEndDocument(string text) { }
+	}
 }
