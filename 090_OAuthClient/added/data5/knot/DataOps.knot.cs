@@ -87,4 +87,32 @@ namespace OAuthClient
 			stream.Write(data, 0, data.Length);
 		}
 	}
+
+	/// <summary>
+	/// XMLGetOps' names of the XML item writer's settings that their arguments tell: PU the page size (SetBatchSize), E the
+	/// prefix of the pushed columns (SetColumnPrefix), g the aggregate format (SetOutputFormat), x the field delimiter
+	/// (SetValueSeparator), Ps the path delimiter (SetPathSeparator), i() the values read at the result code and error
+	/// message paths (GetGlobalValues). Its other short names (a, o of the aggregate map, l, V, k, M, Pn, i(bool), iei) are
+	/// told by no caller.
+	/// </summary>
+	internal partial class IContentSink
+	{
+		public void PU(int size) { this.SetBatchSize(size); }
+
+		public void E(string prefix) { this.SetColumnPrefix(prefix); }
+
+		public void g(string format) { this.SetOutputFormat(format); }
+
+		public void x(string separator) { this.SetValueSeparator(separator); }
+
+		public void Ps(char separator) { this.SetPathSeparator(separator); }
+
+		public VariableDictionary<string, ItemQueue<string>> i() { return this.GetGlobalValues(); }
+	}
+
+	/// <summary>XMLGetOps' name of the source's match of a file or text it was opened on (MatchesPath).</summary>
+	internal static class XPathSourceNames
+	{
+		public static bool MatchesFile(this IXPathSource source, string uri) { return source.MatchesPath(uri); }
+	}
 }
