@@ -115,4 +115,10 @@ namespace OAuthClient
 	{
 		public static bool MatchesFile(this IXPathSource source, string uri) { return source.MatchesPath(uri); }
 	}
+
+	/// <summary>HttpAdoOperation's name of a stream source's close (CloseSource).</summary>
+	internal static class DataStreamCloseNames
+	{
+		public static void Close(this IDataStream stream) { stream.CloseSource(); }
+	}
 }
