@@ -86,6 +86,11 @@ namespace OAuthClient
 			byte[] data = System.Text.Encoding.GetEncoding(charset).GetBytes(text ?? "");
 			stream.Write(data, 0, data.Length);
 		}
+
+		/// <summary>The JSON schema writer's names (DkW, which makes the same two calls as XmlSchemaOperation with the same arguments).</summary>
+		public static System.IO.Stream Y(MelmeTro.MIRORELContext context, string path, int mode, bool flag) { return OpenOutputStream(context, path, mode, flag); }
+
+		public static void u(System.IO.Stream stream, string text, string charset) { WriteToOutputStream(stream, text, charset); }
 	}
 
 	/// <summary>
