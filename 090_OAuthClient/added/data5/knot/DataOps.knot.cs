@@ -86,5 +86,44 @@ namespace OAuthClient
 			byte[] data = System.Text.Encoding.GetEncoding(charset).GetBytes(text ?? "");
 			stream.Write(data, 0, data.Length);
 		}
+
+		/// <summary>The JSON schema writer's names (DkW, which makes the same two calls as XmlSchemaOperation with the same arguments).</summary>
+		public static System.IO.Stream Y(MelmeTro.MIRORELContext context, string path, int mode, bool flag) { return OpenOutputStream(context, path, mode, flag); }
+
+		public static void u(System.IO.Stream stream, string text, string charset) { WriteToOutputStream(stream, text, charset); }
+	}
+
+	/// <summary>
+	/// XMLGetOps' names of the XML item writer's settings that their arguments tell: PU the page size (SetBatchSize), E the
+	/// prefix of the pushed columns (SetColumnPrefix), g the aggregate format (SetOutputFormat), x the field delimiter
+	/// (SetValueSeparator), Ps the path delimiter (SetPathSeparator), i() the values read at the result code and error
+	/// message paths (GetGlobalValues). Its other short names (a, o of the aggregate map, l, V, k, M, Pn, i(bool), iei) are
+	/// told by no caller.
+	/// </summary>
+	internal partial class IContentSink
+	{
+		public void PU(int size) { this.SetBatchSize(size); }
+
+		public void E(string prefix) { this.SetColumnPrefix(prefix); }
+
+		public void g(string format) { this.SetOutputFormat(format); }
+
+		public void x(string separator) { this.SetValueSeparator(separator); }
+
+		public void Ps(char separator) { this.SetPathSeparator(separator); }
+
+		public VariableDictionary<string, ItemQueue<string>> i() { return this.GetGlobalValues(); }
+	}
+
+	/// <summary>XMLGetOps' name of the source's match of a file or text it was opened on (MatchesPath).</summary>
+	internal static class XPathSourceNames
+	{
+		public static bool MatchesFile(this IXPathSource source, string uri) { return source.MatchesPath(uri); }
+	}
+
+	/// <summary>HttpAdoOperation's name of a stream source's close (CloseSource).</summary>
+	internal static class DataStreamCloseNames
+	{
+		public static void Close(this IDataStream stream) { stream.CloseSource(); }
 	}
 }
