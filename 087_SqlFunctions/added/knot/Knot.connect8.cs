@@ -258,4 +258,33 @@ namespace SqlFunctions
 		/// <summary>A value added to the pending row (a pivot gathers a key's data values in it: the row is a list of values).</summary>
 		void JM(IComparableValue value) { this.Add(value); }
 	}
+
+	/// <summary>A window frame, a value itself (WindowCursor, its implementer, and WindowFrame over it): the number of frames it
+	/// chains (SI: GetDepth), the frame a number of frames back (Cp: SkipFrames) and whether it is done (Sq: IsFinished), as a
+	/// repeated group reads its frames one by one.</summary>
+	internal partial interface IFrame : IComparableValue
+	{
+		int GetDepth();
+
+		IFrame SkipFrames(int count);
+
+		bool IsFinished();
+
+		int SI() { return this.GetDepth(); }
+
+		IFrame Cp(int count) { return this.SkipFrames(count); }
+
+		bool Sq() { return this.IsFinished(); }
+	}
+
+	/// <summary>A column node's value as CriteriaTerm writes it back as a literal: whether it is SQL NULL (yy: IsNull), its type
+	/// code (yJ: GetTypeCode, the DbType code that SqlValue takes) and its value (JA: GetValue), a column node being a value.</summary>
+	internal partial interface ColumnNode
+	{
+		bool yy() { return this.IsNull(); }
+
+		int yJ() { return this.GetTypeCode(); }
+
+		object JA() { return this.GetValue(); }
+	}
 }
