@@ -96,6 +96,16 @@ namespace SqlFunctions
 	{
 		/// <summary>The folder of the parsed script, the working directory of an include (ecr, PendingText).</summary>
 		internal string BaseDirectory { get { return this.PendingText; } }
+
+		// Its error names, as its twin XmlTextParser (Epsilon.cs) calls them by its own: the error set or cleared when a
+		// document is reset (i: SetError, as ResetParser's SetError(null)), an unknown prefix reported instead of thrown (c:
+		// ReportResult, ReportError there) and the pending errors thrown once a character is handled (X: ThrowPendingError,
+		// ThrowPendingErrors there).
+		public void i(System.Exception error) { this.SetError(error); }
+
+		public void c(ExceptionFormatter error) { this.ReportResult(error); }
+
+		public void X() { this.ThrowPendingError(); }
 	}
 
 	/// <summary>ByteWriter's names in RequestBase.ReadResult: the text gathered (n, u: GetString, in the writer's encoding)
@@ -236,6 +246,9 @@ namespace SqlFunctions
 		/// <summary>A text split at the delimiters, parts trimmed, empty ones kept or not (Split), as a script's allowed HTTP
 		/// methods are read.</summary>
 		public static string[] c(string text, string delimiters, bool trim, bool keepEmpties) { return Split(text, delimiters, trim, keepEmpties); }
+
+		/// <summary>A hexadecimal number (ParseHex), as the markup parser reads a character reference "&amp;#xNN;".</summary>
+		public static long P(string text) { return ParseHex(text); }
 	}
 
 	/// <summary>The hint's chains (hZ: its keys) and the pending row of a chain (hM: its value), as a repeated group walks
