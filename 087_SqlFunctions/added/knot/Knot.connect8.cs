@@ -300,4 +300,15 @@ namespace SqlFunctions
 
 		object JA() { return this.GetValue(); }
 	}
+
+	/// <summary>An operation a script calls (OperationCall): its description, which the call puts in its result when it has one
+	/// (gt), and its run with the operation's context (UZ). Each implementer names the two its own way and maps them in one
+	/// line: the schema scripts GetDescription/Execute, the query executors and the index listing GetCommandText/Execute, the
+	/// OAuth operations GetRedirectUrl/Authenticate, the licence download GetSourceName/DownloadLicense.</summary>
+	internal partial interface OperationBase
+	{
+		string gt();
+
+		void UZ(ConnectionProperties properties);
+	}
 }

@@ -8,7 +8,7 @@ namespace SqlFunctions
     /// Operation that builds a schema definition for one table and returns it as a file on disk, as
     /// stream output, or as base64 "filedata", in that order of preference.
     /// </summary>
-    internal class CreateSchemaOperation : OperationBase
+    internal partial class CreateSchemaOperation : OperationBase
     {
 
         public String GetDescription()

@@ -446,7 +446,7 @@ namespace SqlFunctions
         }
     }
 
-    internal sealed class LicenseDownloader : OperationBase
+    internal sealed partial class LicenseDownloader : OperationBase
     {
 
         public string GetSourceName()

@@ -10,7 +10,7 @@ namespace SqlFunctions
     /// <summary>
     /// Lists the key indexes of a table.
     /// </summary>
-    internal class ListIndexesCommand : OperationBase
+    internal partial class ListIndexesCommand : OperationBase
     {
         /// <summary>
         /// Configuration reference.

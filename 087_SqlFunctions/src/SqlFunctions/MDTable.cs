@@ -680,7 +680,7 @@ namespace SqlFunctions
         }
     }
 
-    internal sealed class PagedQueryOperation : OperationBase, INextPageWatcher {
+    internal sealed partial class PagedQueryOperation : OperationBase, INextPageWatcher {
         private ConnectionTypeConverter converter = ConnectionTypeConverter.Default;
         private string nextPageToken;
         private bool isContinuation;

@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	internal class OAuthAccessTokenAuthenticator : OperationBase
+	internal partial class OAuthAccessTokenAuthenticator : OperationBase
 	{
 		public void Authenticate(ConnectionProperties properties)
 		{

@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	internal class OAuthAuthorizationUrlAuthenticator : OperationBase
+	internal partial class OAuthAuthorizationUrlAuthenticator : OperationBase
 	{
 		public void Authenticate(ConnectionProperties properties)
 		{

@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	internal class OAuthOperationRouter : OperationBase
+	internal partial class OAuthOperationRouter : OperationBase
 	{
 		public void Authenticate(ConnectionProperties properties)
 		{

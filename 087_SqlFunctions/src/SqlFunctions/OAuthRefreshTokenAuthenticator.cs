@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	internal class OAuthRefreshTokenAuthenticator : OperationBase
+	internal partial class OAuthRefreshTokenAuthenticator : OperationBase
 	{
 		public void Authenticate(ConnectionProperties properties)
 		{

@@ -7,7 +7,7 @@ namespace SqlFunctions
     /// Base for operations that write a "&lt;table&gt;.rsd" script into a folder; subclasses supply
     /// the column block, the operations block and a body for each HTTP method.
     /// </summary>
-    internal abstract class SchemaScriptBase : OperationBase
+    internal abstract partial class SchemaScriptBase : OperationBase
     {
 
         /// <summary>

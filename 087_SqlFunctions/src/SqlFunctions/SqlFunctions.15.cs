@@ -522,7 +522,7 @@ namespace SqlFunctions
             this.innerConnection.LogException(exception, level);
         }
     }
-    internal abstract class QueryExecutorBase2 : OperationBase
+    internal abstract partial class QueryExecutorBase2 : OperationBase
     {
         protected internal ConnectionProperties context;
         protected internal ProviderConnection2 connection;

@@ -1,0 +1,11 @@
+namespace SqlFunctions
+{
+	// OperationBase's gt and UZ (added/knot/Knot.connect8.cs) under SchemaScriptBase's own names (connect8; out of the build with
+	// the knot; one file for each implementer, so that the knot trial's file graph ties no two of them together).
+	internal abstract partial class SchemaScriptBase
+	{
+		public string gt() { return this.GetDescription(); }
+
+		public void UZ(ConnectionProperties properties) { this.Execute(properties); }
+	}
+}
