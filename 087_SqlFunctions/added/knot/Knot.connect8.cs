@@ -311,4 +311,25 @@ namespace SqlFunctions
 
 		void UZ(ConnectionProperties properties);
 	}
+
+	/// <summary>The table of the cache database (VirtualDataAccess, its implementer: FindTable), as the bulk rows' changes find
+	/// the table they apply to (IA).</summary>
+	internal partial interface CacheAccess
+	{
+		ColumnMap2 FindTable(SqlTable table);
+
+		ColumnMap2 IA(SqlTable table) { return this.FindTable(table); }
+	}
+
+	/// <summary>A change reader of a replication (change tracking, CDC, binlog, flashback): its changes for a statement (yK:
+	/// the cache statement executor's change data capture) and its state reset when the connection closes (Mx). Each of its
+	/// six implementers names the two its own way (ExecuteChangeQuery/ResetState, ExecuteChanges/ResetState,
+	/// ExecuteCdcQuery/OnReplicationStopped, OpenCdcResultSet/Reset, QueryFlashback/Reset, CreateResultSet/Stop) and maps them in one line
+	/// (added/knot/IReplicator.&lt;class&gt;.cs).</summary>
+	internal partial interface IReplicator
+	{
+		IResultSet yK(IDataStatement statement, QueryParameterCollection parameters);
+
+		void Mx();
+	}
 }

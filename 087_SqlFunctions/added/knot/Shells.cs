@@ -75,7 +75,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>A data access that reads and writes the cache database.</summary>
-	internal interface CacheAccess
+	internal partial interface CacheAccess
 	{
 	}
 

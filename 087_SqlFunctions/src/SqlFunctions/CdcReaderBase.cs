@@ -6,7 +6,7 @@ namespace SqlFunctions {
     /// Base reader for one logical replication slot. Slot changes are only peeked, never consumed,
     /// except by ForgetPosition, which consumes committed changes older than five days.
     /// </summary>
-    internal abstract class CdcReaderBase : IReplicator {
+    internal abstract partial class CdcReaderBase : IReplicator {
         protected internal CacheConnection Source;
         protected internal string SlotName;
         private SynchronizedHashtable cdcInfoCache = new SynchronizedHashtable();

@@ -8,7 +8,7 @@ namespace SqlFunctions
 	/// the actual change query. Version info is cached per table until a query runs or the table is
 	/// invalidated.
 	/// </summary>
-	internal abstract class ChangeTrackingBase : IReplicator
+	internal abstract partial class ChangeTrackingBase : IReplicator
 	{
 
 		private RealDbDataAccessBase dataAccess;

@@ -317,7 +317,7 @@ namespace SqlFunctions {
 		}
 	}
 
-	internal abstract class FlashbackReaderBase:IReplicator {
+	internal abstract partial class FlashbackReaderBase:IReplicator {
 
 		private RealDbDataAccessBase dataAccess;
 

@@ -8,7 +8,7 @@ namespace SqlFunctions
     /// BinlogState per table key so the server is queried once per table until RemoveBinlogState
     /// drops the entry.
     /// </summary>
-    internal class MySqlCdcSource : IReplicator
+    internal partial class MySqlCdcSource : IReplicator
     {
         private MySqlDataAccess dataAccess;
         private EvdeFen.Sql.IDataConnection connection;

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace SqlFunctions
 {
-	internal abstract class LogMinerSourceBase : IReplicator
+	internal abstract partial class LogMinerSourceBase : IReplicator
 	{
 		private RealDbDataAccessBase oracleCdcHandler;
 		private string startSCN;

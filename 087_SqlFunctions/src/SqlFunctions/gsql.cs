@@ -8,7 +8,7 @@ namespace SqlFunctions {
 	/// Base class for the CDC change readers. It looks up the capture instance and the LSN range,
 	/// then replaces the incoming select with a query on the change table.
 	/// </summary>
-	internal abstract class CdcReplicatorBase : IReplicator {
+	internal abstract partial class CdcReplicatorBase : IReplicator {
 		protected internal RealDbDataAccessBase provider;
 
 		protected internal abstract string BuildChangeQuery(ProviderMetadata cdcInfo, ItemList<string> columns, ItemList<string> indexColumns);
