@@ -332,4 +332,25 @@ namespace SqlFunctions
 
 		void Mx();
 	}
+
+	/// <summary>An operation called from the context, by its name or as an object (OperationContext, its implementer:
+	/// CallOperation), as the metadata cache runs a schema file's script or a test-connection operation (NV).</summary>
+	internal partial interface ConnectionProperties
+	{
+		void CallOperation(string operation);
+
+		void CallOperation(OperationBase operation);
+
+		void NV(string operation) { this.CallOperation(operation); }
+
+		void NV(OperationBase operation) { this.CallOperation(operation); }
+	}
+
+	/// <summary>The listener of a script iterator's state (PageSlot, its implementer: OnStateChanged), told each new state (qJ).</summary>
+	internal partial interface IPageEventSink
+	{
+		void OnStateChanged(int newState);
+
+		void qJ(int state) { this.OnStateChanged(state); }
+	}
 }
