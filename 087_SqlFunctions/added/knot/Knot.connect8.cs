@@ -353,4 +353,11 @@ namespace SqlFunctions
 
 		void qJ(int state) { this.OnStateChanged(state); }
 	}
+
+	/// <summary>A file opened for writing with a mode (OpenStreamWithMode, as the file cache opens its stream "wf"; hl is
+	/// OpenStream), as the secure file writer opens "fw" or "fw+" (hE).</summary>
+	internal partial interface IFileService
+	{
+		System.IO.Stream hE(string path, string mode, bool truncate) { return this.OpenStreamWithMode(path, mode, truncate); }
+	}
 }
