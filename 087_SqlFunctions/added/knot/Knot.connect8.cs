@@ -218,6 +218,9 @@ namespace SqlFunctions
 
 		public static ConfigurationSource WZ(this ConfigurationSource source, string name) { return source.LoadAssembly(name); }
 
+		/// <summary>The function of a formula (IFunctionResolver.ResolveFunction), as a statement asks for SCOPE_IDENTITY's.</summary>
+		public static IFunction GetFunction(this IFunctionResolver resolver, SqlFormulaColumn formula) { return resolver.ResolveFunction(formula); }
+
 		public static string KS(this AttributeItem item, ParsedItemName name, bool inherit) { return item.GetParsedValue(name, inherit); }
 
 		/// <summary>The rows the evaluator gives after a statement of a batch (GetLastResults: its results, else the rows of the
@@ -359,5 +362,12 @@ namespace SqlFunctions
 	internal partial interface IFileService
 	{
 		System.IO.Stream hE(string path, string mode, bool truncate) { return this.OpenStreamWithMode(path, mode, truncate); }
+	}
+
+	internal partial class ProviderConnection2
+	{
+		/// <summary>The connection-wide function resolver (GetFunctionResolver of no statement), as a statement asks it whether
+		/// SCOPE_IDENTITY runs on the server (Ml).</summary>
+		public IFunctionResolver Ml() { return this.GetFunctionResolver(null); }
 	}
 }
