@@ -218,6 +218,9 @@ namespace SqlFunctions
 
 		public static ConfigurationSource WZ(this ConfigurationSource source, string name) { return source.LoadAssembly(name); }
 
+		/// <summary>The text cut back to a length (Truncate), as the XML event writer drops the last step of its path.</summary>
+		public static void O(this TextBuilder builder, int length) { builder.Truncate(length); }
+
 		/// <summary>The function of a formula (IFunctionResolver.ResolveFunction), as a statement asks for SCOPE_IDENTITY's.</summary>
 		public static IFunction GetFunction(this IFunctionResolver resolver, SqlFormulaColumn formula) { return resolver.ResolveFunction(formula); }
 
