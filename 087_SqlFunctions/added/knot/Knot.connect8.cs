@@ -90,6 +90,10 @@ namespace SqlFunctions
 	{
 		/// <summary>The parsed script the element belongs to (its parser, edb), whose folder an include resolves against.</summary>
 		internal MarkupParser2 Document { get { return this.Parser; } }
+
+		/// <summary>The node at the steps of a path (Select): a path from the root ("/...", absolute) names the node itself in
+		/// its first step, as Select's noLoop reads it (MarkupParser2.SelectNode).</summary>
+		public ElementNode j(DelimitedTokenizer steps, bool absolute) { return this.Select(steps, absolute); }
 	}
 
 	internal sealed partial class MarkupParser2
@@ -238,13 +242,6 @@ namespace SqlFunctions
 		ScriptBlock lo() { return this.GetResource(); }
 
 		void WA(RequestContext context) { this.Apply(context); }
-	}
-
-	internal sealed partial class ElementNode
-	{
-		/// <summary>The node at the steps of a path (Select): a path from the root ("/...", absolute) names the node itself in
-		/// its first step, as Select's noLoop reads it (MarkupParser2.SelectNode).</summary>
-		public ElementNode j(DelimitedTokenizer steps, bool absolute) { return this.Select(steps, absolute); }
 	}
 
 	internal sealed partial class ByteCodec
