@@ -58,3 +58,11 @@ namespace ODataProvider {
         public int aqj;
     }
 }
+
+namespace ODataProvider {
+    internal partial class CacheOptions {
+        /// <summary>The change-capture operation column's name (Manager.cs's CdcTransfer finds it among the staging columns;
+        /// SoftDeleteResultSet adds it to the captured rows).</summary>
+        public string U;
+    }
+}
