@@ -3,7 +3,11 @@
 // part holds and no caller reaches a member of: markers here), written from its callers after 087's readable
 // twin ResultSetBuilder: H(count), a result of that many affected rows; H(columns, rows) (also Create), the
 // given rows under the given columns, f(columns, row) one row; H(formulas, resolver, statement, aliases), the result so far read
-// through the statement's columns (WrapperResultSet); W() (also ToResultSet), the result.
+// through the statement's columns (WrapperResultSet); W() (also ToResultSet), the result. N(columns, rows, table) and
+// W(parser, columns, rows, table): a script's rows read as a result under a table's columns (rds240z-classes.cs's paged
+// readers), after 087's CreateRowSetFromTable and CreateRowSetFromParser at the same places: a SELECT of the columns from the
+// table (with a parser: its columns and table resolved against the parsed statement, and each selected column's metadata
+// the column of the same position) over the rows (ListResultSet); no column is an error.
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -64,6 +68,63 @@ namespace ODataProvider {
 
         public IResultSet W() {
             return resultSet;
+        }
+
+
+        public IResultSet N(ColumnSet columns, ItemList2<DataRow2> rows, SqlTable table) {
+            KeyValueMap<string, ColumnSet> tables = new KeyValueMap<string, ColumnSet>();
+            tables[table.GetName().ToLower()] = columns;
+            SqlSelectStatement select = SelectOf(columns, new SqlTable(table.GetName()), null);
+            ListResultSet result = new ListResultSet(connection, select, rows);
+            result.SetColumnResolver(new DefaultColumnResolver(connection, select, tables, false));
+            result.Initialize(tables);
+            return result;
+        }
+
+        public IResultSet W(SqlParser parser, ColumnSet columns, ItemList2<DataRow2> rows, SqlTable table) {
+            SqlSelectStatement select = SelectOf(columns, new SqlTable(table.GetAlias()), parser.GetStatement());
+            ListResultSet result = new ListResultSet(connection, select, rows);
+            result.SetColumnResolver(new PositionalColumnResolver(select.GetColumns(), columns.N()));
+            result.Initialize(null);
+            return result;
+        }
+
+        private static SqlSelectStatement SelectOf(ColumnSet columns, SqlTable from, SqlStatement statement) {
+            if (columns == null || columns.Size() == 0) {
+                throw new ConnectorException("MetadataSchemaMgr", ErrorFactory.m("Unable to get schema."));
+            }
+            SqlCollection<SqlColumn> selected = new SqlCollection<SqlColumn>();
+            for (int i = 0; i < columns.Size(); i++) {
+                ColumnInfo info = columns.S(i);
+                SqlTable table = null;
+                SqlColumn resolved = null;
+                string alias = info.GetColumnAlias();
+                if (statement != null) {
+                    if (!StringUtil.Nm(info.GetTableName())) {
+                        SqlTable resolvedTable = statement.GetResolvedTable(info.GetTableName());
+                        if (resolvedTable != null) table = new SqlTable(resolvedTable.GetAlias());
+                    }
+                    if (!StringUtil.Nm(alias)) resolved = statement.GetResolvedColumn(info.GetTableName(), alias);
+                }
+                selected.Add(resolved != null ? new SqlGeneralColumn(table, resolved.GetColumnName(), alias) : new SqlGeneralColumn(table, info.GetColumnName()));
+            }
+            return new SqlSelectStatement(selected, null, null, null, null, false, from, null, false, null, null, false, null);
+        }
+
+        /// <summary>The metadata of a selected column: the column of the same position (087's IndexedColumnResolver).</summary>
+        private sealed class PositionalColumnResolver : IColumnResolver {
+            private readonly SqlCollection<SqlColumn> columns;
+            private readonly ColumnInfo[] infos;
+
+            public PositionalColumnResolver(SqlCollection<SqlColumn> columns, ColumnInfo[] infos) {
+                this.columns = columns;
+                this.infos = infos;
+            }
+
+            public ColumnInfo rq(SqlTable table, SqlColumn column) {
+                int index = columns.IndexOf(column);
+                return index > -1 ? infos[index] : null;
+            }
         }
 
         public IResultSet ToResultSet() {
