@@ -28,3 +28,13 @@ namespace ODataProvider {
         }
     }
 }
+
+namespace ODataProvider {
+    internal static partial class HashUtil {
+        /// <summary>The name of a column's index (GETDATASOURCEINDEX's IndexName): PRIMARYKEY for a key column, else the
+        /// column's own, after its table's location (088's ProviderHelpers.GetIndexName).</summary>
+        public static string WW(ColumnInfo column) {
+            return IndexName(column.GetCatalogName(), column.GetSchemaName(), column.GetTableName(), column.GetIsKey() ? "PRIMARYKEY" : column.GetColumnName());
+        }
+    }
+}

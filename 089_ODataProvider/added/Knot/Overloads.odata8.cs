@@ -147,3 +147,17 @@ namespace ODataProvider {
         public static void t(this ResultSetBase2 result, int count) { result.SetRowsAffected(count); }
     }
 }
+
+namespace ODataProvider {
+    internal static class JoinNodeNames {
+        /// <summary>Whether two join nodes match in a query (QuerySource's equivalence test over their children): the node's
+        /// own Matches, the one member of its interface with that signature.</summary>
+        public static bool M(this IJoinNode node, IJoinNode other, IQueryContext context) { return node.Matches(other, context); }
+    }
+
+    internal partial class ConverterEngine {
+        /// <summary>A source text as a value of a type and scale (a sub-query's time values, ODataProvider.QueryExpressionBase):
+        /// Convert, as the readers' JG.</summary>
+        public object C(string text, int dataType, int scale) { return Convert(text, dataType, scale); }
+    }
+}
