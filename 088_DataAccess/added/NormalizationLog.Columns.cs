@@ -31,18 +31,10 @@ namespace DataAccess
 				}
 				if (count == 1)
 				{
-					string alias = StringUtil.Iq("UDF", SchemaOf(formula)) ? formula.GetAlias() : formula.GetColumnName();
+					string alias = StringUtil.Iq("UDF", formula.GetSchema()) ? formula.GetAlias() : formula.GetColumnName();
 					list.Set(j, new SqlFormulaColumn(formula.GetColumnName(), alias, formula.GetParameters(), formula.GetOverClause()));
 				}
 			}
-		}
-
-		/// <summary>The schema written before a function's name (schema.name), else null (as EvdeFen.Sql's connect knot reads it).</summary>
-		private static string SchemaOf(SqlFormulaColumn formula)
-		{
-			string name = formula.GetName();
-			int dot = name == null ? -1 : name.LastIndexOf('.');
-			return dot > 0 ? name.Substring(0, dot) : null;
 		}
 	}
 }

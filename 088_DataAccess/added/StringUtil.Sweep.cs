@@ -6,12 +6,10 @@ namespace DataAccess
 	// StringUtil helpers under the short names of the script functions, metadata filters and file actions.
 	internal static partial class StringUtil
 	{
-		/// <summary>Whether the text matches a LIKE pattern, '%' any run and '_' one character (JsonStream's repeating paths), case ignored when asked.</summary>
+		/// <summary>Whether the text matches a LIKE pattern, '%' any run and '_' one character (JsonStream's repeating paths), case ignored (every caller asks it): StringUtil.IsLike.</summary>
 		public static bool MatchesPattern(string pattern, string text, bool ignoreCase)
 		{
-			if (pattern == null || text == null) return false;
-			string rx = "^" + System.Text.RegularExpressions.Regex.Escape(pattern).Replace("%", ".*").Replace("_", ".") + "$";
-			return System.Text.RegularExpressions.Regex.IsMatch(text, rx, System.Text.RegularExpressions.RegexOptions.Singleline | (ignoreCase ? System.Text.RegularExpressions.RegexOptions.IgnoreCase : System.Text.RegularExpressions.RegexOptions.None));
+			return IsLike(text, pattern);
 		}
 
 		/// <summary>Whether the text matches a LIKE pattern (JsonXmlWriter's row paths; MatchesPattern with the text first).</summary>

@@ -8,13 +8,6 @@ namespace EvdeFen.Sql
 		{
 			return GetName() != null && GetName().StartsWith("fn ", System.StringComparison.OrdinalIgnoreCase);
 		}
-
-		/// <summary>The schema written before the function's name (schema.name), else null.</summary>
-		public string GetSchema()
-		{
-			int dot = GetName() == null ? -1 : GetName().LastIndexOf('.');
-			return dot > 0 ? GetName().Substring(0, dot) : null;
-		}
 	}
 }
 

@@ -74,6 +74,7 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		{
 			Assert.Equal("2", new Floor().Evaluate("2.9", null));
 			Assert.Equal("-3", new Floor().Evaluate("-2.1", null));
+			Assert.Equal("-1", new Floor().Evaluate("-0.5", null));
 		}
 
 		[Fact]

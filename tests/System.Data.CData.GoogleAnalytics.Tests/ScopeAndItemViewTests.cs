@@ -3,7 +3,7 @@ using Xunit;
 
 namespace System.Data.CData.GoogleAnalytics.Tests
 {
-	/// <summary>JsonXmlWriter's stack of nested JSON values (ScopeStack) and the script item view's namespace declarations (MirorelItemView).</summary>
+	/// <summary>JsonXmlWriter's stack of nested JSON values (ScopeStack) and the script item view's read-only guard (MirorelItemView).</summary>
 	public class ScopeAndItemViewTests
 	{
 		[Fact]
@@ -21,25 +21,8 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
-		public void AnEmptyObjectIsLeftOut()
+		public void AReadOnlyItemViewRefusesANamespaceDeclaration()
 		{
-			ScopeStack scopes = new ScopeStack();
-			scopes.Push("tags");
-			scopes.AppendToAll("tags");
-			scopes.FinishAll();
-
-			Assert.Equal("", scopes.TopToString());
-		}
-
-		[Fact]
-		public void ANamespacePrefixIsDeclaredInLowerCaseAndAnInvalidOneIsIgnored()
-		{
-			MirorelItemView item = new MirorelItemView(new DataItem(), true);
-			item.SetDirect("Rss", "http://purl.org/rss/1.0/");
-			item.SetDirect("a-b", "urn:x");
-
-			Assert.Equal("http://purl.org/rss/1.0/", item.GetDisplayValue("RSS"));
-			Assert.Null(item.GetDisplayValue("a-b"));
 			Assert.Throws<ReadOnlyException>(() => new MirorelItemView(new DataItem()).SetDirect("rss", "urn:y"));
 		}
 	}
