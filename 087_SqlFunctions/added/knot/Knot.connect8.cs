@@ -1,0 +1,261 @@
+using System.Collections.Generic;
+using EvdeFen.Sql;
+
+namespace SqlFunctions
+{
+	// Written on 2026-12-14 (connect8) for the knot, from the callers named on each member; out of the build with it.
+
+	internal partial interface IQuerySettings
+	{
+		/// <summary>The row limit with its option bits, as the join cursor opens its inner result with it (JoinCursor.OpenResult
+		/// tests HasOption2 on it, as SelectBuilder tests HasOption8 on GetFlags).</summary>
+		int GetFetchMode() { return this.GetFlags(); }
+
+		/// <summary>The statement the query runs for, whose connection builds a join's IN filter (JoinCursor.BuildFilterSql).</summary>
+		IDataStatement GetSession() { return this.GetStatement(); }
+
+		/// <summary>The tables that are inner to the join, as SelectBuilder hands them over (the visited tables that an
+		/// IS NULL check of a pushed condition reads, Critaria's SK().Contains).</summary>
+		void SetInnerTables(HashSet<SqlTable> tables);
+	}
+
+	internal partial class QueryContext
+	{
+		public void SetInnerTables(HashSet<SqlTable> tables) { this.SetVisitedTables(tables); }
+	}
+
+	internal partial interface ICondition
+	{
+		/// <summary>QueryNode's name for IsOrderedBy (it asks its parent under both names alike).</summary>
+		bool IsOrdered() { return this.IsOrderedBy(); }
+
+		/// <summary>Whether the condition's tree is ordered (ExpressionGroup's HasOrder, false unless a group says so, as its
+		/// base gives it; a terminal group asks the root of its tree).</summary>
+		bool HasOrder() { return false; }
+
+		/// <summary>The node cleared for the next run (ExpressionNode's Reset; a node without state keeps none), as the
+		/// planner's Clear calls it on every condition, correlated and outer-join root (JI).</summary>
+		void Reset() { }
+
+		void JI() { this.Reset(); }
+
+		/// <summary>The planner's names of the flags by which it keeps a correlated root (JF) and an outer-join root (JB).</summary>
+		bool JF() { return this.IsCorrelated(); }
+
+		bool JB() { return this.IsOuterJoined(); }
+	}
+
+	internal partial interface ChildNode
+	{
+		/// <summary>Whether the term's value is unknown (ExpressionGroup's IsUnknown, false unless a group says so, as its
+		/// base gives it; a terminal group is unknown when one of its terms is).</summary>
+		bool IsUnknown() { return false; }
+	}
+
+	internal abstract partial class ComparableList<T>
+	{
+		/// <summary>The items put in the list's order before the inner access's items are appended as they come (the metadata
+		/// connection's table and procedure lists: Sort, as i does).</summary>
+		public void Prepare() { this.Sort(); }
+
+		/// <summary>The name index dropped after an item was added one by one (AddItem, Q, keeps it; AddRange drops it itself),
+		/// as ColumnMap2 does after each column it adds.</summary>
+		public void n() { this.InvalidateIndex(); }
+	}
+
+	internal sealed partial class ProviderOptions
+	{
+		/// <summary>Whether the back end binds parameters by their own names (p1, or the statement's name) rather than in the
+		/// named form of the rebuild options (@p1): the bulk insert and the duplicate update ask it; SQL Server and
+		/// PostgreSQL set UseNativeParameters, MySQL clears it.</summary>
+		public bool P { get { return this.UseNativeParameters; } }
+	}
+
+	/// <summary>A chain's values, walked one by one (SqlFunctions.cs's frame check): its implementer ExpandableGroup is a list
+	/// of values.</summary>
+	internal partial interface IValueChain : IEnumerable<IComparableValue>
+	{
+	}
+
+	/// <summary>A node that keeps items attached to it (the SQL elements it stands for, the parts a plan cannot push down):
+	/// ExpressionNode and its kin hold them; a node that attaches nothing (QueryNode, ExpressionGroup) holds none.</summary>
+	internal partial interface IAliasable
+	{
+		bool ContainsAttached(object item) { return false; }
+
+		bool ContainsAnyAttached(ItemList<object> items) { return false; }
+	}
+
+	internal sealed partial class ElementNode
+	{
+		/// <summary>The parsed script the element belongs to (its parser, edb), whose folder an include resolves against.</summary>
+		internal MarkupParser2 Document { get { return this.Parser; } }
+	}
+
+	internal sealed partial class MarkupParser2
+	{
+		/// <summary>The folder of the parsed script, the working directory of an include (ecr, PendingText).</summary>
+		internal string BaseDirectory { get { return this.PendingText; } }
+	}
+
+	/// <summary>ByteWriter's names in RequestBase.ReadResult: the text gathered (n, u: GetString, in the writer's encoding)
+	/// and the encoding to read it in (G: SetEncoding); and a (a byte appended).</summary>
+	internal static class ByteWriterTextNames
+	{
+		public static string n(this ByteWriter writer) { return writer.GetString(); }
+
+		public static string u(this ByteWriter writer) { return writer.GetString(); }
+
+		public static ByteWriter G(this ByteWriter writer, string encoding) { return writer.SetEncoding(encoding); }
+
+		/// <summary>A byte appended (Append), as the telemetry and JAR readers add one byte at a time.</summary>
+		public static ByteWriter a(this ByteWriter writer, byte value) { return writer.Append(value); }
+	}
+
+	abstract partial class ExpressionParser
+	{
+		/// <summary>The expression parsed with the options (Parse), under the name ExpressionFormatter calls.</summary>
+		public static ExpressionParser Create(string expression, int options) { return Parse(expression, options); }
+	}
+
+	/// <summary>ValueConverter's name for a binary value in OUV's typed reads (Y, beside GetValueAsString and
+	/// GetValueAsMIRORELDateTime of the same form): GetValueAsBinary.</summary>
+	internal static class ValueConverterNames
+	{
+		public static byte[] Y(this ValueConverter converter, object value, byte[] defaultValue) { return converter.GetValueAsBinary(value, defaultValue); }
+	}
+
+	/// <summary>RequestContext's name for InsertCallback in D__1 (a collector of the statements a script runs put first among
+	/// the callbacks, as MetadataCacheManager puts its ItemCollector with InsertCallback).</summary>
+	internal static class RequestContextNames
+	{
+		public static void RM(this RequestContext context, IFeedBase callback) { context.InsertCallback(callback); }
+	}
+
+	/// <summary>The dispatcher stopped (Stop), under the name the logger's StopDispatcher calls while it holds the queue.</summary>
+	abstract partial class LogDispatcher
+	{
+		public void L() { this.Stop(); }
+	}
+
+	/// <summary>A value by its key (Get), under the name the formula evaluation reads a pre-evaluated value by.</summary>
+	internal static class TypedHashtableNames
+	{
+		public static TValue T<TKey, TValue>(this TypedHashtable<TKey, TValue> table, TKey key) { return table.Get(key); }
+	}
+
+	/// <summary>The schema file of a name looked for in every source (FindFile), as SchemaConnection finds a script's path (m).</summary>
+	internal static class MetadataCacheManagerNames
+	{
+		public static SchemaLocation m(this MetadataCacheManager manager, string path) { return manager.FindFile(path); }
+	}
+
+	internal partial class XPathTreeBuilder
+	{
+		/// <summary>A root builder (the JSON stream writer's current element): every xpath, its own name indexes, as the fields
+		/// start; its children share them (AddChildBuilder).</summary>
+		public XPathTreeBuilder()
+		{
+		}
+	}
+
+	internal partial class JoinPlan
+	{
+		/// <summary>The number of columns the plan holds (GetGroupCount), as Prune compares the removed ones with it.</summary>
+		public int G() { return this.GetGroupCount(); }
+	}
+
+	/// <summary>The plan's tip of a table or an expression (GetTip: an ExpansionPlan, DefaultHolder.Default, ...), under the
+	/// name the push-down reader and the planner read it by.</summary>
+	internal static class QueryPlanNames
+	{
+		public static object CW(this QueryPlan plan, ISqlCloneable key) { return plan.GetTip(key); }
+	}
+
+	/// <summary>The connection's culture (GetCulture), which the batch manager writes values to text in.</summary>
+	internal static class ConnectionSettings4Names
+	{
+		public static System.Globalization.CultureInfo Y(this ConnectionSettings4 settings) { return settings.GetCulture(); }
+	}
+
+	internal partial interface SourceNode
+	{
+		/// <summary>The source's column nodes (AsNodeList), under the name the planner walks them by.</summary>
+		ItemList<ColumnNode> Sg() { return this.AsNodeList(); }
+	}
+
+	/// <summary>The call keyword's names for a formatter's header (pK), its formatting of a record (UJ) and its footer (Bo),
+	/// as the keyword writes each to the response.</summary>
+	internal partial interface Formatter
+	{
+		string pK(DataRow2 row, string[] parameters) { return this.GetHeader(row, parameters); }
+
+		string UJ(DataRow2 row) { return this.FormatTable(row); }
+
+		string Bo() { return this.GetFooter(); }
+	}
+
+	/// <summary>Names of one line each, settled by a member of the same receiver with the same parameters and result (the
+	/// only one): ErrorLogger's line of a script's log (T: WriteLog, as ErrorReporter hands it the name, the level and the
+	/// message), a request run with a method (d: RequestBase.Execute, the token stores' GETs), a library loaded by name
+	/// (WZ: ConfigurationSource.LoadAssembly, the import resolver's), a value of a parsed item name (KS:
+	/// AttributeItem.GetParsedValue, the result set's lookup column).</summary>
+	internal static class ReceiverNames
+	{
+		public static void T(this ErrorLogger logger, string script, string type, string message) { logger.WriteLog(script, type, message); }
+
+		public static string d(this RequestBase request, RequestExecutor executor, string method) { return request.Execute(executor, method); }
+
+		public static ConfigurationSource WZ(this ConfigurationSource source, string name) { return source.LoadAssembly(name); }
+
+		public static string KS(this AttributeItem item, ParsedItemName name, bool inherit) { return item.GetParsedValue(name, inherit); }
+
+		/// <summary>The rows the evaluator gives after a statement of a batch (GetLastResults: its results, else the rows of the
+		/// LastResultInfo table), as the batch reads each statement's rows and key values.</summary>
+		public static ItemList<DataRow2> H(this ResultContext context) { return context.GetLastResults(); }
+	}
+
+	/// <summary>The include keyword's script block (lo: GetResource, pushed on the segments) and its run in a request context
+	/// (WA: Apply).</summary>
+	internal partial interface ContextLoader
+	{
+		ScriptBlock lo() { return this.GetResource(); }
+
+		void WA(RequestContext context) { this.Apply(context); }
+	}
+
+	internal sealed partial class ElementNode
+	{
+		/// <summary>The node at the steps of a path (Select): a path from the root ("/...", absolute) names the node itself in
+		/// its first step, as Select's noLoop reads it (MarkupParser2.SelectNode).</summary>
+		public ElementNode j(DelimitedTokenizer steps, bool absolute) { return this.Select(steps, absolute); }
+	}
+
+	internal sealed partial class ByteCodec
+	{
+		/// <summary>A text split at the delimiters, parts trimmed, empty ones kept or not (Split), as a script's allowed HTTP
+		/// methods are read.</summary>
+		public static string[] c(string text, string delimiters, bool trim, bool keepEmpties) { return Split(text, delimiters, trim, keepEmpties); }
+	}
+
+	/// <summary>The hint's chains (hZ: its keys) and the pending row of a chain (hM: its value), as a repeated group walks
+	/// them (ExpressionGroup.BindHandle).</summary>
+	internal partial interface IHint
+	{
+		System.Collections.Generic.ICollection<IValueChain> hZ() { return this.GetKeys(); }
+
+		IPendingRow hM(IValueChain key) { return this.GetValue(key); }
+	}
+
+	/// <summary>A pending row's flag cleared (FlaggedRow, its implementer, holds a flag that can only be cleared: ClearFlag), as a
+	/// repeated group clears it for a chain with a skipped frame (Cy); a value added to it (JM).</summary>
+	internal partial interface IPendingRow
+	{
+		void ClearFlag();
+
+		void Cy() { this.ClearFlag(); }
+
+		/// <summary>A value added to the pending row (a pivot gathers a key's data values in it: the row is a list of values).</summary>
+		void JM(IComparableValue value) { this.Add(value); }
+	}
+}
