@@ -1,3 +1,4 @@
+using EvaluationContext = DataAccess.QueryContext;
 using IQueryResultSink = DataAccess.JoinExecutionContext;
 using EvdeFen.Sql;
 using System;

@@ -1,3 +1,4 @@
+using EvaluationContext = DataAccess.QueryContext;
 using IQueryResultSink = DataAccess.JoinExecutionContext;
 using System.Collections.Generic;
 
@@ -1003,16 +1004,16 @@ namespace DataAccess
   internal abstract class StatementNode<TItem> : DelegatingWrapper<TItem>
   {
     // Fields
-    private ItemList2<IChainNode<TItem>> children;
+    private ItemList2<IBindingResult<TItem>> children;
     private EvdeFen.Sql.SqlStatement statement;
     private TItem item;
     
     protected abstract void WriteNode(int depth, IQueryResultSink sink);
 
     // Constructors
-    protected StatementNode(TItem item, EvdeFen.Sql.SqlStatement statement, IChainNode<TItem> inner) : base(inner)
+    protected StatementNode(TItem item, EvdeFen.Sql.SqlStatement statement, IBindingResult<TItem> inner) : base(inner)
     {
-      this.children = new ItemList2<IChainNode<TItem>>();
+      this.children = new ItemList2<IBindingResult<TItem>>();
       this.statement = statement;
       this.item = item;
     }
@@ -1024,7 +1025,7 @@ namespace DataAccess
     {
       return this.item;
     }
-    public ItemList2<IChainNode<TItem>> GetChildren()
+    public ItemList2<IBindingResult<TItem>> GetChildren()
     {
       return this.children;
     }
@@ -1038,7 +1039,7 @@ namespace DataAccess
     protected int GetDepth()
     {
       int depth = 0;
-      IChainNode<TItem> node = this.GetInner();
+      IBindingResult<TItem> node = this.GetInner();
       while (node != null)
       {
           node = node.GetInner();
@@ -1060,7 +1061,7 @@ namespace DataAccess
       {
       }
     }
-    protected virtual void ClearChildren(ItemList2<IChainNode<TItem>> nodes)
+    protected virtual void ClearChildren(ItemList2<IBindingResult<TItem>> nodes)
     {
       nodes.Clear();
     }
@@ -1069,7 +1070,7 @@ namespace DataAccess
     /// </summary>
     protected override void ApplyCore<TResult>(IMapper<TResult, TItem> mapper)
     {
-      using (ItemEnumerator<IChainNode<TItem>> cursor = this.GetChildren().GetCursor())
+      using (ItemEnumerator<IBindingResult<TItem>> cursor = this.GetChildren().GetCursor())
       {
           while (cursor.MoveNext())
           {
@@ -1096,11 +1097,11 @@ namespace DataAccess
     }
     private void WriteTree(int depth, IQueryResultSink sink)
     {
-      using (ItemEnumerator<IChainNode<TItem>> cursor = this.GetChildren().GetCursor())
+      using (ItemEnumerator<IBindingResult<TItem>> cursor = this.GetChildren().GetCursor())
       {
           while (cursor.MoveNext())
           {
-              IChainNode<TItem> child = cursor.Current;
+              IBindingResult<TItem> child = cursor.Current;
               if (child is StatementNode<TItem>)
               {
                   ((StatementNode<TItem>)child).WriteTree(depth + 1, sink);
@@ -1155,7 +1156,7 @@ namespace DataAccess
     {
       this.GetResult().SetEnabled(enabled);
     }
-    protected override IQueryResultSink ResolveChild(IChainNode<IQueryContext> node, IQueryContext context)
+    protected override IQueryResultSink ResolveChild(IBindingResult<IQueryContext> node, IQueryContext context)
     {
       if (node is StatementNode<IConnectionHost>)
       {
@@ -1288,7 +1289,7 @@ namespace DataAccess
     {
       return this.CreateJoinTree(node);
     }
-    protected override IJoinSession ResolveChild(IChainNode<IQueryContext> node, IQueryContext queryContext)
+    protected override IJoinSession ResolveChild(IBindingResult<IQueryContext> node, IQueryContext queryContext)
     {
       return null;
     }
@@ -1303,7 +1304,7 @@ namespace DataAccess
   internal abstract class ResultBuilder<TResult, TContext> : IMapper<TResult, TContext>
   {
     public abstract TResult GetResult();
-    protected abstract TResult ResolveChild(IChainNode<TContext> node, TContext context);
+    protected abstract TResult ResolveChild(IBindingResult<TContext> node, TContext context);
     protected abstract TResult ResolveStatement(StatementNode<TContext> node, TContext context);
     protected abstract void Initialize(TContext context);
 
@@ -1312,7 +1313,7 @@ namespace DataAccess
     {
       this.Init(context);
     }
-    private TResult ResolveChildNode(IChainNode<TContext> node, TContext context)
+    private TResult ResolveChildNode(IBindingResult<TContext> node, TContext context)
     {
       return this.ResolveChild(node, context);
     }
@@ -1324,7 +1325,7 @@ namespace DataAccess
     /// A node with no inner node is treated as the statement node and cast, so it must be a
     /// StatementNode. Any other node goes to ResolveChild.
     /// </summary>
-    public TResult Map2222(IChainNode<TContext> node, TContext context)
+    public TResult Map2222(IBindingResult<TContext> node, TContext context)
     {
       if (node.GetInner() == null)
       {

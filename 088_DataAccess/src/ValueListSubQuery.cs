@@ -1,3 +1,4 @@
+using EvaluationContext = DataAccess.QueryContext;
 using EvdeFen.Sql;
 using System;
 

@@ -7,6 +7,8 @@ namespace DataAccess
 	{
 		EvdeFen.Sql.ColumnInfo GetColumnInfo(int position, int offset);
 		bool IsCorrelated();
+		bool IsEquivalentTo(BoundaryEvaluator other, IQueryContext context);
+		void SetPosition(int position);
 	}
 
 	/// <summary>Implemented by AliasedColumn, also a BoundaryEvaluator: the callers ask a BoundarySpec the expression nodes'
