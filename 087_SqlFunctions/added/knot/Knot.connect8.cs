@@ -90,12 +90,26 @@ namespace SqlFunctions
 	{
 		/// <summary>The parsed script the element belongs to (its parser, edb), whose folder an include resolves against.</summary>
 		internal MarkupParser2 Document { get { return this.Parser; } }
+
+		/// <summary>The node at the steps of a path (Select): a path from the root ("/...", absolute) names the node itself in
+		/// its first step, as Select's noLoop reads it (MarkupParser2.SelectNode).</summary>
+		public ElementNode j(DelimitedTokenizer steps, bool absolute) { return this.Select(steps, absolute); }
 	}
 
 	internal sealed partial class MarkupParser2
 	{
 		/// <summary>The folder of the parsed script, the working directory of an include (ecr, PendingText).</summary>
 		internal string BaseDirectory { get { return this.PendingText; } }
+
+		// Its error names, as its twin XmlTextParser (Epsilon.cs) calls them by its own: the error set or cleared when a
+		// document is reset (i: SetError, as ResetParser's SetError(null)), an unknown prefix reported instead of thrown (c:
+		// ReportResult, ReportError there) and the pending errors thrown once a character is handled (X: ThrowPendingError,
+		// ThrowPendingErrors there).
+		public void i(System.Exception error) { this.SetError(error); }
+
+		public void c(ExceptionFormatter error) { this.ReportResult(error); }
+
+		public void X() { this.ThrowPendingError(); }
 	}
 
 	/// <summary>ByteWriter's names in RequestBase.ReadResult: the text gathered (n, u: GetString, in the writer's encoding)
@@ -208,6 +222,12 @@ namespace SqlFunctions
 
 		public static ConfigurationSource WZ(this ConfigurationSource source, string name) { return source.LoadAssembly(name); }
 
+		/// <summary>The text cut back to a length (Truncate), as the XML event writer drops the last step of its path.</summary>
+		public static void O(this TextBuilder builder, int length) { builder.Truncate(length); }
+
+		/// <summary>The function of a formula (IFunctionResolver.ResolveFunction), as a statement asks for SCOPE_IDENTITY's.</summary>
+		public static IFunction GetFunction(this IFunctionResolver resolver, SqlFormulaColumn formula) { return resolver.ResolveFunction(formula); }
+
 		public static string KS(this AttributeItem item, ParsedItemName name, bool inherit) { return item.GetParsedValue(name, inherit); }
 
 		/// <summary>The rows the evaluator gives after a statement of a batch (GetLastResults: its results, else the rows of the
@@ -224,18 +244,14 @@ namespace SqlFunctions
 		void WA(RequestContext context) { this.Apply(context); }
 	}
 
-	internal sealed partial class ElementNode
-	{
-		/// <summary>The node at the steps of a path (Select): a path from the root ("/...", absolute) names the node itself in
-		/// its first step, as Select's noLoop reads it (MarkupParser2.SelectNode).</summary>
-		public ElementNode j(DelimitedTokenizer steps, bool absolute) { return this.Select(steps, absolute); }
-	}
-
 	internal sealed partial class ByteCodec
 	{
 		/// <summary>A text split at the delimiters, parts trimmed, empty ones kept or not (Split), as a script's allowed HTTP
 		/// methods are read.</summary>
 		public static string[] c(string text, string delimiters, bool trim, bool keepEmpties) { return Split(text, delimiters, trim, keepEmpties); }
+
+		/// <summary>A hexadecimal number (ParseHex), as the markup parser reads a character reference "&amp;#xNN;".</summary>
+		public static long P(string text) { return ParseHex(text); }
 	}
 
 	/// <summary>The hint's chains (hZ: its keys) and the pending row of a chain (hM: its value), as a repeated group walks
@@ -257,5 +273,101 @@ namespace SqlFunctions
 
 		/// <summary>A value added to the pending row (a pivot gathers a key's data values in it: the row is a list of values).</summary>
 		void JM(IComparableValue value) { this.Add(value); }
+	}
+
+	/// <summary>A window frame, a value itself (WindowCursor, its implementer, and WindowFrame over it): the number of frames it
+	/// chains (SI: GetDepth), the frame a number of frames back (Cp: SkipFrames) and whether it is done (Sq: IsFinished), as a
+	/// repeated group reads its frames one by one.</summary>
+	internal partial interface IFrame : IComparableValue
+	{
+		int GetDepth();
+
+		IFrame SkipFrames(int count);
+
+		bool IsFinished();
+
+		int SI() { return this.GetDepth(); }
+
+		IFrame Cp(int count) { return this.SkipFrames(count); }
+
+		bool Sq() { return this.IsFinished(); }
+	}
+
+	/// <summary>A column node's value as CriteriaTerm writes it back as a literal: whether it is SQL NULL (yy: IsNull), its type
+	/// code (yJ: GetTypeCode, the DbType code that SqlValue takes) and its value (JA: GetValue), a column node being a value.</summary>
+	internal partial interface ColumnNode
+	{
+		bool yy() { return this.IsNull(); }
+
+		int yJ() { return this.GetTypeCode(); }
+
+		object JA() { return this.GetValue(); }
+	}
+
+	/// <summary>An operation a script calls (OperationCall): its description, which the call puts in its result when it has one
+	/// (gt), and its run with the operation's context (UZ). Each implementer names the two its own way and maps them in one
+	/// line: the schema scripts GetDescription/Execute, the query executors and the index listing GetCommandText/Execute, the
+	/// OAuth operations GetRedirectUrl/Authenticate, the licence download GetSourceName/DownloadLicense.</summary>
+	internal partial interface OperationBase
+	{
+		string gt();
+
+		void UZ(ConnectionProperties properties);
+	}
+
+	/// <summary>The table of the cache database (VirtualDataAccess, its implementer: FindTable), as the bulk rows' changes find
+	/// the table they apply to (IA).</summary>
+	internal partial interface CacheAccess
+	{
+		ColumnMap2 FindTable(SqlTable table);
+
+		ColumnMap2 IA(SqlTable table) { return this.FindTable(table); }
+	}
+
+	/// <summary>A change reader of a replication (change tracking, CDC, binlog, flashback): its changes for a statement (yK:
+	/// the cache statement executor's change data capture) and its state reset when the connection closes (Mx). Each of its
+	/// six implementers names the two its own way (ExecuteChangeQuery/ResetState, ExecuteChanges/ResetState,
+	/// ExecuteCdcQuery/OnReplicationStopped, OpenCdcResultSet/Reset, QueryFlashback/Reset, CreateResultSet/Stop) and maps them in one line
+	/// (added/knot/IReplicator.&lt;class&gt;.cs).</summary>
+	internal partial interface IReplicator
+	{
+		IResultSet yK(IDataStatement statement, QueryParameterCollection parameters);
+
+		void Mx();
+	}
+
+	/// <summary>An operation called from the context, by its name or as an object (OperationContext, its implementer:
+	/// CallOperation), as the metadata cache runs a schema file's script or a test-connection operation (NV).</summary>
+	internal partial interface ConnectionProperties
+	{
+		void CallOperation(string operation);
+
+		void CallOperation(OperationBase operation);
+
+		void NV(string operation) { this.CallOperation(operation); }
+
+		void NV(OperationBase operation) { this.CallOperation(operation); }
+	}
+
+	/// <summary>The listener of a script iterator's state (PageSlot, its implementer: OnStateChanged), told each new state (qJ).</summary>
+	internal partial interface IPageEventSink
+	{
+		void OnStateChanged(int newState);
+
+		void qJ(int state) { this.OnStateChanged(state); }
+	}
+
+	/// <summary>A file opened for writing with a mode (OpenStreamWithMode, as the file cache opens its stream "wf"; hl is
+	/// OpenStream), as the secure file writer opens "fw" or "fw+" (hE).</summary>
+	internal partial interface IFileService
+	{
+		System.IO.Stream hE(string path, string mode, bool truncate) { return this.OpenStreamWithMode(path, mode, truncate); }
+	}
+
+	internal partial class ProviderConnection2
+	{
+		/// <summary>The connection-wide function resolver (GetFunctionResolver of no statement), as a statement asks it whether
+		/// SCOPE_IDENTITY runs on the server (Ml).</summary>
+		public IFunctionResolver Ml() { return this.GetFunctionResolver(null); }
 	}
 }
