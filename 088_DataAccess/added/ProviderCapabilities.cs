@@ -7,7 +7,7 @@ namespace DataAccess
 	/// stand for the same capability is not shown, so each is a field of its own; the names whose type no caller
 	/// settles (AllowedOperations, the output modes, CaseMode, ServerType, ...) are not declared.
 	/// </summary>
-	internal class ProviderCapabilities
+	internal partial class ProviderCapabilities
 	{
 		public bool a;
 		public bool asm;
