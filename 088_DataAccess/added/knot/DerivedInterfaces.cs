@@ -92,6 +92,7 @@ namespace DataAccess
 	/// <summary>Implemented by RowCursor.</summary>
 	internal partial interface IRowGroup
 	{
+		int Count { get; }
 		void AddRow(IRowList row);
 		void Clear();
 		IRowItem GetRowAt(int d);
