@@ -4,7 +4,7 @@ using System.Numerics;
 namespace DataAccess
 {
 	// The math formatters' short names (Divide, Floor), after their twins in 090 (GetDiv, GetFloor: the parse default
-	// zero, a number of a long, the quotient at a scale, the number at a scale).
+	// zero, a number of a long, the quotient at a scale, the number rounded to so many digits from its first integer digit).
 	internal partial class BigNumber
 	{
 		/// <summary>The value a number that does not parse stands for (090's hnn): zero.</summary>
@@ -13,8 +13,11 @@ namespace DataAccess
 		/// <summary>A whole number (ValueOf).</summary>
 		public static BigNumber Df(long value) { return ValueOf(value); }
 
-		/// <summary>The number with that many digits after the point, the dropped ones rounded in the mode (Java's setScale: FormatDecimal's places, Floor's 0).</summary>
-		public BigNumber g(int places, RoundingMode mode) { return Y(One, places, mode); }
+		/// <summary>The count of digits before the point, 0 below 1 (090's N; 090's CEILING: Round(IntegerPrecision())).</summary>
+		public int b() { return Math.Max(0, IntegerDigitCount()); }
+
+		/// <summary>The number kept to that many digits from its first integer digit, and to a whole number at least, rounded in the mode (090's P).</summary>
+		public BigNumber g(int precision, RoundingMode mode) { return Y(One, Math.Max(0, precision - b()), mode); }
 
 		/// <summary>The quotient with that many digits after the point, the dropped ones rounded in the mode; dividing by zero is a DivideByZeroException.</summary>
 		public BigNumber Y(BigNumber other, int scale, RoundingMode mode)

@@ -11,7 +11,7 @@ using System;
 		/// </summary>
 		public override string Evaluate(string val, string[] pars) {
 			var number = DecimalHelper.ParseDecimal(val, BigNumber.P);
-			return DecimalHelper.FormatDecimal(number.g(0, RoundingMode.Q));
+			return DecimalHelper.FormatDecimal(number.g(number.b(), RoundingMode.Q));
 		}
 	}
 }

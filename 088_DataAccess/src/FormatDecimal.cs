@@ -28,7 +28,7 @@ using System.Globalization;
 			if ( rou >= 0 ) {
 				format.w(rou);
 				format.E(rou);
-				rv = rv.g(rou, RoundingMode.K);
+				rv = rv.g(rv.b() + rou, RoundingMode.K);
 			}
 
 			return format.a(rv);

@@ -17,7 +17,7 @@ namespace OAuthClient{
       if(places >= 0) {
         formatter.c(places);
         formatter.k(places);
-        number=number.P(places, RoundingMode.M);
+        number=number.P(number.N() + places, RoundingMode.M);
       }
       return formatter.t(number);
     }
