@@ -18,7 +18,8 @@ namespace OAuthClient
 	/// 255 a custom one at the "URL" setting, 8 Oracle Cloud at its "OracleNamespace"), the region (rs), SSL (rG), virtual
 	/// hosting (rJ), the bucket (o), the time-out (rV), the proxy (N clears it, ro/rH/dp/dX) and firewall (dR clears it or
 	/// sets its type, D its type, dv/ds/df/dA), the object calls: a download into the listener's transfer events (rU, with
-	/// the range rb), a listing by prefix page by page (k, hj, W the next marker, j/Z/F the objects and their times), a
+	/// the range rb), a listing by prefix page by page (k, hj, W the next marker, j/Z/F the objects and their times; the
+	/// "MaxObjects" setting the most a page holds), a
 	/// deletion (rx, as S3DeleteObjectOperation calls it), a copy in the bucket (c), an upload (ra the content, P its type, ri),
 	/// a multipart upload (rc starts it, c(data) and E send a part, a completes it with the parts listed) and hu/Dispose.
 	/// The canned ACL (H) goes with the uploads, the local host (a) and the redirects (x) with the HTTP handler; the
@@ -195,6 +196,11 @@ namespace OAuthClient
 		public void hj()
 		{
 			ListObjectsV2Request request = new ListObjectsV2Request { BucketName = bucket, Prefix = prefix, Delimiter = "/" };
+			int maxObjects = StringUtil2.kW(Option("MaxObjects", "-1"), -1);
+			if (maxObjects > 0)
+			{
+				request.MaxKeys = maxObjects;
+			}
 			if (!StringUtil2.Tk(marker))
 			{
 				request.ContinuationToken = marker;
