@@ -11,8 +11,7 @@ namespace System.Data.CData.REST.Tests;
 // The CSV SELECT: a local CSV file read through the REST connection's data access chain (IConnection.Uf, where
 // RESTCommand runs a statement past the licence check): the .rsd's GET script calls the driver's CSV read operation
 // (HDR: the file's first line names the columns), which opens the file through ConnectionContext and the storage
-// ConnectionFactory makes for a local path. Out of the build with the storage knot (README, row of added/store8): it
-// passes in the knot's trial.
+// ConnectionFactory makes for a local path.
 public class CsvSelectTests : IDisposable
 {
     private readonly string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "rest8-csv-" + Guid.NewGuid().ToString("N"));
