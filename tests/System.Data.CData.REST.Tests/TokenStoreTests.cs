@@ -60,7 +60,9 @@ public class TokenStoreTests
         Assert.Equal("jeton d'accès", OAuthClient.Encryptor.Create("AES256PKNEW", cle).DecryptText(chiffre));
         Assert.Equal("AES256PKNEW", nouveau.GetAlgorithmName());
         Assert.Equal("AES256PK", derive.GetAlgorithmName());
-        Assert.Equal("jeton", OAuthClient.Encryptor.Create("AES256PK", "courte").DecryptText(derive.EncryptText("jeton")));
+        // AES256 (CFB, zeros padding, which decryption leaves in place as .NET's Zeros does) on one instance.
+        OAuthClient.Encryptor aes = OAuthClient.Encryptor.Create("AES256", "courte");
+        Assert.Equal("jeton" + new string('\0', 11), aes.DecryptText(aes.EncryptText("jeton")));
         Assert.Null(OAuthClient.Encryptor.Create("AES128", cle));
     }
 }

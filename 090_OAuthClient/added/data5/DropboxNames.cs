@@ -70,13 +70,8 @@ namespace OAuthClient
 
 		public static Stream F(MIRORELContext context, string path, int mode)
 		{
-			string full = Path.GetFullPath(path);
-			string folder = Path.GetDirectoryName(full);
-			if (!string.IsNullOrEmpty(folder))
-			{
-				Directory.CreateDirectory(folder);
-			}
-			return File.Create(full);
+			D(context, null, path, mode);
+			return File.Create(Path.GetFullPath(path));
 		}
 	}
 }

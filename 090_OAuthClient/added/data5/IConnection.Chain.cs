@@ -152,16 +152,19 @@ namespace OAuthClient
 		}
 
 		/// <summary>True when a table of the name is in the list.</summary>
-		public bool x(string name)
+		public bool x(string name) { return this.GetTable(name) != null; }
+
+		/// <summary>The table of the name, case ignored; null when none.</summary>
+		public TableInfo GetTable(string name)
 		{
 			foreach (TableInfo table in this.o())
 			{
 				if (string.Equals(table.GetTableName(), name, StringComparison.OrdinalIgnoreCase))
 				{
-					return true;
+					return table;
 				}
 			}
-			return false;
+			return null;
 		}
 	}
 }

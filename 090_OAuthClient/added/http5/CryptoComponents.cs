@@ -110,7 +110,7 @@ namespace OAuthClient
 	/// The AES block cipher of CryptoHelper (held by no part, written from its callers): the key as bytes (t) or as
 	/// text (D(string), UTF-8), the input (j), encrypting (P) or decrypting (D()) it into the output (c, bytes; as
 	/// text the caller decodes it). The cipher mode (x) and padding (B) are those CryptoHelper's comments name:
-	/// electronic codebook (1) with PKCS #7 padding (0); the other codes are not told by the callers and are refused.
+	/// electronic codebook (1) with PKCS #7 padding (0).
 	/// V takes a config setting and gives none back.
 	/// </summary>
 	internal sealed partial class BlockCipher
@@ -143,18 +143,7 @@ namespace OAuthClient
 
 		public byte[] c() { return output; }
 
-		private byte[] Run(bool encrypt)
-		{
-			if (mode != 1 || padding != 0)
-			{
-				return this.RunCodes(encrypt);
-			}
-			using (Aes aes = Aes.Create())
-			{
-				aes.Key = key;
-				return encrypt ? aes.EncryptEcb(input, PaddingMode.PKCS7) : aes.DecryptEcb(input, PaddingMode.PKCS7);
-			}
-		}
+		private byte[] Run(bool encrypt) { return this.RunCodes(encrypt); }
 	}
 
 	/// <summary>

@@ -57,19 +57,6 @@ namespace OAuthClient
 	{
 		/// <summary>True when a table of the name is in the list (x).</summary>
 		public bool TableExists(string name) { return this.x(name); }
-
-		/// <summary>The table of the name, case ignored; null when none.</summary>
-		public TableInfo GetTable(string name)
-		{
-			foreach (TableInfo table in this.o())
-			{
-				if (string.Equals(table.GetTableName(), name, StringComparison.OrdinalIgnoreCase))
-				{
-					return table;
-				}
-			}
-			return null;
-		}
 	}
 
 	/// <summary>
