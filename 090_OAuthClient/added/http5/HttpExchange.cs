@@ -451,20 +451,10 @@ namespace OAuthClient
 				credentials.Add(new Uri(new Uri(url).GetLeftPart(UriPartial.Authority)), scheme, MakeCredential(user, password));
 				handler.Credentials = credentials;
 			}
-			if (!string.IsNullOrEmpty(firewallHost) && firewallType != 0)
+			WebProxy proxy = null;
+			if (!string.IsNullOrEmpty(proxyServer))
 			{
-				string kind = firewallType == 2 ? "socks4" : firewallType == 3 ? "socks5" : "http";
-				WebProxy firewall = new WebProxy(new Uri(kind + "://" + firewallHost + ":" + (firewallPort > 0 ? firewallPort : firewallType == 1 ? 80 : 1080)));
-				if (!string.IsNullOrEmpty(firewallUser))
-				{
-					firewall.Credentials = new NetworkCredential(firewallUser, firewallPassword);
-				}
-				handler.Proxy = firewall;
-				handler.UseProxy = true;
-			}
-			else if (!string.IsNullOrEmpty(proxyServer))
-			{
-				WebProxy proxy = new WebProxy(new Uri((proxySsl == 1 ? "https://" : "http://") + proxyServer + ":" + proxyPort));
+				proxy = new WebProxy(new Uri((proxySsl == 1 ? "https://" : "http://") + proxyServer + ":" + proxyPort));
 				if (!string.IsNullOrEmpty(proxyUser))
 				{
 					proxy.Credentials = MakeCredential(proxyUser, proxyPassword);
@@ -474,18 +464,40 @@ namespace OAuthClient
 				{
 					proxy.BypassList = exceptions.Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(h => Uri.EscapeDataString(h.Trim()).Replace("%2A", ".*")).ToArray();
 				}
-				handler.Proxy = proxy;
-				handler.UseProxy = true;
 			}
-			else
+			SetHandler(handler, firewallType, firewallHost, firewallPort, firewallUser, firewallPassword, proxy, clientCertificate, ValidateServerCertificate, localHost);
+			client = new HttpClient(handler, true);
+			client.Timeout = Timeout.InfiniteTimeSpan;
+			if (listener != null)
 			{
-				handler.UseProxy = false;
+				listener.AT(0, "OK");
 			}
+			return client;
+		}
+
+		/// <summary>
+		/// A handler's proxy (the firewall when one is set: a tunnel as an HTTP proxy, SOCKS4 or SOCKS5; else the given proxy),
+		/// client certificate, server certificate check and local address: HttpExchange's and the protocol clients' (added/store8).
+		/// </summary>
+		internal static void SetHandler(SocketsHttpHandler handler, int firewallType, string firewallHost, int firewallPort, string firewallUser, string firewallPassword, IWebProxy proxy, X509Certificate2 clientCertificate, RemoteCertificateValidationCallback validate, string localHost)
+		{
+			if (!string.IsNullOrEmpty(firewallHost) && firewallType != 0)
+			{
+				string kind = firewallType == 2 ? "socks4" : firewallType == 3 ? "socks5" : "http";
+				WebProxy firewall = new WebProxy(new Uri(kind + "://" + firewallHost + ":" + (firewallPort > 0 ? firewallPort : firewallType == 1 ? 80 : 1080)));
+				if (!string.IsNullOrEmpty(firewallUser))
+				{
+					firewall.Credentials = new NetworkCredential(firewallUser, firewallPassword);
+				}
+				proxy = firewall;
+			}
+			handler.UseProxy = proxy != null;
+			handler.Proxy = proxy;
 			if (clientCertificate != null)
 			{
 				handler.SslOptions.ClientCertificates = new X509CertificateCollection { clientCertificate };
 			}
-			handler.SslOptions.RemoteCertificateValidationCallback = ValidateServerCertificate;
+			handler.SslOptions.RemoteCertificateValidationCallback = validate;
 			if (!string.IsNullOrEmpty(localHost))
 			{
 				string local = localHost;
@@ -505,13 +517,6 @@ namespace OAuthClient
 					}
 				};
 			}
-			client = new HttpClient(handler, true);
-			client.Timeout = Timeout.InfiniteTimeSpan;
-			if (listener != null)
-			{
-				listener.AT(0, "OK");
-			}
-			return client;
 		}
 
 		private static NetworkCredential MakeCredential(string name, string secret)

@@ -19,15 +19,7 @@ namespace OAuthClient
 			return result.ToString();
 		}
 
-		internal static ItemList<string> ToItemList(string[] values)
-		{
-			ItemList<string> list = new ItemList<string>();
-			foreach (string value in values ?? new string[0])
-			{
-				list.Add(value);
-			}
-			return list;
-		}
+		internal static ItemList<string> ToItemList(string[] values) { return ToList(values ?? new string[0]); }
 
 		/// <summary>A delimiter written as hexadecimal bytes after "0x" ("0x7C" is "|", "0x0D0A" a line end): each byte a character.</summary>
 		internal static string DecodeHex(string text)
@@ -77,10 +69,7 @@ namespace OAuthClient
 
 		internal static string[] GetFiles(string folder, string pattern) { return Directory.GetFiles(folder, pattern); }
 
-		internal static bool ContainsText(string text, string part, bool ignoreCase)
-		{
-			return text != null && part != null && text.IndexOf(part, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0;
-		}
+		internal static bool ContainsText(string text, string part, bool ignoreCase) { return Contains(text, part, ignoreCase); }
 
 		/// <summary>A URI as the storages' prefixes are written: trimmed, its backslashes made slashes.</summary>
 		internal static string NormalizeUri(string uri) { return uri == null ? null : uri.Trim().Replace('\\', '/'); }
@@ -95,7 +84,7 @@ namespace OAuthClient
 		}
 
 		/// <summary>Checks that an access key is base 64 (raises the decoder's error otherwise).</summary>
-		internal static byte[] EG(string text) { return Convert.FromBase64String(text); }
+		internal static byte[] EG(string text) { return EZ(text); }
 
 		/// <summary>Deletes a folder and what it holds; false when it is not there.</summary>
 		internal static bool cY(string path)
@@ -133,18 +122,7 @@ namespace OAuthClient
 		}
 
 		/// <summary>A text split at a separator, each part trimmed when asked.</summary>
-		internal static string[] Split(string text, bool trim, string separator)
-		{
-			string[] parts = (text ?? "").Split(separator);
-			if (trim)
-			{
-				for (int i = 0; i < parts.Length; i++)
-				{
-					parts[i] = parts[i].Trim();
-				}
-			}
-			return parts;
-		}
+		internal static string[] Split(string text, bool trim, string separator) { return Split(text ?? "", trim, separator[0]); }
 
 		/// <summary>A text split at the first separator only (one part when there is none).</summary>
 		internal static string[] SplitOnce(string text, string separator) { return text.Split(separator, 2); }

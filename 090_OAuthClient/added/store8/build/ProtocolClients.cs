@@ -124,19 +124,9 @@ namespace OAuthClient
 			}
 		}
 
-		/// <summary>The proxy of the requests: the firewall when one is set (a tunnel as an HTTP proxy, SOCKS4 or SOCKS5), else the proxy server, else the system's when asked, else none.</summary>
+		/// <summary>The proxy of the requests (the firewall, when one is set, takes its place: HttpExchange.SetHandler): the proxy server, else the system's when asked, else none.</summary>
 		protected System.Net.IWebProxy Proxy()
 		{
-			if (!StringUtil2.Tk(firewallHost) && firewallType != 0)
-			{
-				string kind = firewallType == 2 ? "socks4" : firewallType == 3 ? "socks5" : "http";
-				System.Net.WebProxy firewall = new System.Net.WebProxy(new Uri(kind + "://" + firewallHost + ":" + (firewallPort > 0 ? firewallPort : firewallType == 1 ? 80 : 1080)));
-				if (!StringUtil2.Tk(firewallUser))
-				{
-					firewall.Credentials = new System.Net.NetworkCredential(firewallUser, firewallPassword);
-				}
-				return firewall;
-			}
 			if (StringUtil2.Tk(proxyServer))
 			{
 				return proxyAutoDetect ? System.Net.WebRequest.DefaultWebProxy : null;
@@ -179,34 +169,7 @@ namespace OAuthClient
 		{
 			System.Net.Http.SocketsHttpHandler handler = new System.Net.Http.SocketsHttpHandler();
 			handler.AllowAutoRedirect = followRedirects;
-			System.Net.IWebProxy proxy = Proxy();
-			handler.UseProxy = proxy != null;
-			handler.Proxy = proxy;
-			X509Certificate2 client = ClientCertificate();
-			if (client != null)
-			{
-				handler.SslOptions.ClientCertificates = new X509CertificateCollection { client };
-			}
-			handler.SslOptions.RemoteCertificateValidationCallback = (sender, certificate, chain, errors) => AcceptServer(certificate, errors);
-			if (!StringUtil2.Tk(localHost))
-			{
-				string local = localHost;
-				handler.ConnectCallback = async (context, token) =>
-				{
-					System.Net.Sockets.Socket socket = new System.Net.Sockets.Socket(System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
-					try
-					{
-						socket.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Parse(local), 0));
-						await socket.ConnectAsync(context.DnsEndPoint, token).ConfigureAwait(false);
-						return new System.Net.Sockets.NetworkStream(socket, true);
-					}
-					catch
-					{
-						socket.Dispose();
-						throw;
-					}
-				};
-			}
+			HttpExchange.SetHandler(handler, firewallType, firewallHost, firewallPort, firewallUser, firewallPassword, Proxy(), ClientCertificate(), (sender, certificate, chain, errors) => AcceptServer(certificate, errors), localHost);
 			return handler;
 		}
 	}
