@@ -3,6 +3,8 @@ using System.Data.CData.REST;
 using EvdeFen.Sql;
 using MelmeTro;
 using OAuthClient;
+using System.Formats.Tar;
+using System.IO.Compression;
 using Xunit;
 using IO = System.IO;
 
@@ -11,16 +13,24 @@ namespace System.Data.CData.REST.Tests;
 // The CSV SELECT: a local CSV file read through the REST connection's data access chain (IConnection.Uf, where
 // RESTCommand runs a statement past the licence check): the .rsd's GET script calls the driver's CSV read operation
 // (HDR: the file's first line names the columns), which opens the file through ConnectionContext and the storage
-// ConnectionFactory makes for a local path.
+// ConnectionFactory makes for a local path; a .gz file is read decompressed (FileReader), a file inside a .tar.gz
+// archive by its path in the archive (ArchiveAwareOperation), and an ftp:// URI through the FTP storage (FtpStorage).
 public class CsvSelectTests : IDisposable
 {
     private readonly string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "rest8-csv-" + Guid.NewGuid().ToString("N"));
 
+    private readonly string fichier;
+
     public CsvSelectTests()
     {
         IO.Directory.CreateDirectory(dossier);
-        string fichier = IO.Path.Combine(dossier, "ventes.csv");
+        fichier = IO.Path.Combine(dossier, "ventes.csv");
         IO.File.WriteAllText(fichier, "id,region,montant\r\n1,Nord,10.5\r\n2,Sud,4\r\n3,Nord,7.5\r\n4,Est,20\r\n");
+    }
+
+    // The table's .rsd: its GET reads the CSV file at the URI (HDR: the first line names the columns).
+    private void EcrireRsd(string uri, string reglages)
+    {
         IO.File.WriteAllText(IO.Path.Combine(dossier, "ventes.rsd"),
             "<api:script xmlns:api=\"http://www.melmetro.com/ns?MirorelOps/v2/\" xmlns:other=\"http://www.melmetro.com/ns?MirorelOps/v2/other\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\r\n"
             + "  <api:info title=\"ventes\" desc=\"Les ventes du fichier.\" other:version=\"20\">\r\n"
@@ -28,8 +38,8 @@ public class CsvSelectTests : IDisposable
             + "    <attr name=\"region\" xs:type=\"string\" />\r\n"
             + "    <attr name=\"montant\" xs:type=\"double\" />\r\n"
             + "  </api:info>\r\n"
-            + "  <api:set item=\"_input\" attr=\"uri\" value=\"" + fichier + "\" />\r\n"
-            + "  <api:set item=\"_input\" attr=\"HDR\" value=\"true\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"uri\" value=\"" + uri + "\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"HDR\" value=\"true\" />\r\n" + reglages
             + "  <api:script method=\"GET\">\r\n"
             + "    <api:call op=\"OAuthClient.CsvReadOperation\">\r\n"
             + "      <api:push/>\r\n"
@@ -44,9 +54,11 @@ public class CsvSelectTests : IDisposable
     }
 
     // A query run on the connection's data access chain, as RESTCommand runs it past the licence check.
-    private List<string> Executer(string sql)
+    private List<string> Executer(string sql, string uri = null, string reglages = "")
     {
-        using RESTConnection connexion = new RESTConnection("URI=" + IO.Path.Combine(dossier, "ventes.csv") + ";Format=CSV;Location=" + dossier);
+        uri ??= fichier;
+        EcrireRsd(uri, reglages);
+        using RESTConnection connexion = new RESTConnection("URI=" + uri + ";Format=CSV;Location=" + dossier);
         connexion.Open();
         IDataAccess chaine = connexion.B().Uf();
         IResultSet lignes = chaine.ExecuteQuery(chaine.CreateStatement(new SQLQuery(SqlParser.Parse(sql), 1)), new QueryParameterCollection(), 0);
@@ -73,5 +85,46 @@ public class CsvSelectTests : IDisposable
         MIRORELException erreur = Assert.Throws<MIRORELException>(() => Executer("SELECT id, region FROM ventes"));
 
         Assert.Contains("ventes.csv", erreur.Message);
+    }
+
+    [Fact]
+    public void Un_fichier_csv_gz_se_lit_decompresse()
+    {
+        string gz = fichier + ".gz";
+        using (IO.FileStream f = IO.File.Create(gz))
+        using (GZipStream g = new GZipStream(f, CompressionMode.Compress))
+        {
+            IO.File.OpenRead(fichier).CopyTo(g);
+        }
+
+        Assert.Equal(new[] { "2:Sud" }, Executer("SELECT id, region FROM ventes WHERE montant < 5", gz));
+    }
+
+    [Fact]
+    public void Un_fichier_csv_d_une_archive_tar_gz_se_lit_par_son_chemin_dans_l_archive()
+    {
+        string tgz = IO.Path.Combine(dossier, "ventes.tar.gz");
+        using (IO.FileStream f = IO.File.Create(tgz))
+        using (GZipStream g = new GZipStream(f, CompressionMode.Compress))
+        using (TarWriter t = new TarWriter(g))
+        {
+            t.WriteEntry(fichier, "ventes.csv");
+        }
+
+        Assert.Equal(new[] { "2:Sud" }, Executer("SELECT id, region FROM ventes WHERE montant < 5", IO.Path.Combine(tgz, "ventes.csv")));
+    }
+
+    [Fact]
+    public void Un_csv_ftp_sur_un_port_ferme_est_une_erreur_de_connexion()
+    {
+        Net.Sockets.TcpListener ecoute = new Net.Sockets.TcpListener(Net.IPAddress.Loopback, 0);
+        ecoute.Start();
+        int port = ((Net.IPEndPoint)ecoute.LocalEndpoint).Port;
+        ecoute.Stop();
+
+        MIRORELException erreur = Assert.Throws<MIRORELException>(() => Executer("SELECT id, region FROM ventes", "ftp://127.0.0.1:" + port + "/ventes.csv",
+            "  <api:set item=\"_input\" attr=\"user\" value=\"moi\" />\r\n  <api:set item=\"_input\" attr=\"password\" value=\"secret\" />\r\n"));
+
+        Assert.Contains("Failed to connect to host", erreur.Message);
     }
 }
