@@ -127,4 +127,47 @@ public class CsvSelectTests : IDisposable
 
         Assert.Contains("Failed to connect to host", erreur.Message);
     }
+
+    // FileOperation run from a table's GET on the connection's folder (paths from "/" are in that folder): its Success.
+    private object OperationFichier(string operation, string chemins)
+    {
+        IO.File.WriteAllText(IO.Path.Combine(dossier, "fichiers.rsd"),
+            "<api:script xmlns:api=\"http://www.melmetro.com/ns?MirorelOps/v2/\" xmlns:other=\"http://www.melmetro.com/ns?MirorelOps/v2/other\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\r\n"
+            + "  <api:info title=\"fichiers\" desc=\"Les fichiers du dossier.\" other:version=\"20\">\r\n"
+            + "    <attr name=\"Success\" xs:type=\"string\" />\r\n"
+            + "  </api:info>\r\n"
+            + "  <api:set item=\"_input\" attr=\"operation\" value=\"" + operation + "\" />\r\n" + chemins
+            + "  <api:script method=\"GET\">\r\n"
+            + "    <api:call op=\"OAuthClient.FileOperation\">\r\n"
+            + "      <api:push/>\r\n"
+            + "    </api:call>\r\n"
+            + "  </api:script>\r\n"
+            + "</api:script>\r\n");
+        using RESTConnection connexion = new RESTConnection("URI=" + dossier + ";Format=CSV;Location=" + dossier);
+        connexion.Open();
+        IDataAccess chaine = connexion.B().Uf();
+        IResultSet lignes = chaine.ExecuteQuery(chaine.CreateStatement(new SQLQuery(SqlParser.Parse("SELECT Success FROM fichiers"), 1)), new QueryParameterCollection(), 0);
+        Assert.True(lignes.Next());
+        object succes = lignes.GetValue(0);
+        lignes.Close();
+        return succes;
+    }
+
+    [Fact]
+    public void Un_moveFile_deplace_le_fichier_par_le_stockage_local()
+    {
+        object succes = OperationFichier("MoveFile", "  <api:set item=\"_input\" attr=\"SourcePath\" value=\"/ventes.csv\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"DestinationPath\" value=\"/archive.csv\" />\r\n");
+
+        Assert.Equal("true", succes);
+        Assert.False(IO.File.Exists(fichier));
+        Assert.True(IO.File.Exists(IO.Path.Combine(dossier, "archive.csv")));
+    }
+
+    [Fact]
+    public void Un_deleteFile_rend_le_succes_de_la_suppression_du_stockage()
+    {
+        Assert.Equal("true", OperationFichier("DeleteFile", "  <api:set item=\"_input\" attr=\"Path\" value=\"/ventes.csv\" />\r\n"));
+        Assert.False(IO.File.Exists(fichier));
+    }
 }

@@ -101,7 +101,7 @@ namespace OAuthClient
 	/// <summary>
 	/// The base of EventAdapter and ReceiverAdapter (held by no part, written from their callers): a request run on an
 	/// HttpRequestProcessor with the handler attached as its listener, the response body gathered and given back as
-	/// text in the response's charset (UTF-8 if it names none). Y posts, x gets, c, D and Send run the method named; H and g
+	/// text in the response's charset (UTF-8 if it names none), or as bytes by D. Y posts, x gets, c, D and Send run the method named; H and g
 	/// give the body received so far as text and bytes (a handler set as a processor's listener gathers it too).
 	/// Each listener event is one overridable member under both the IDataCommands and the IOutputStream names; only
 	/// DataChunk keeps anything (the response's bytes).
@@ -120,7 +120,12 @@ namespace OAuthClient
 
 		public string Send(HttpRequestProcessor processor, string method) { return this.c(processor, method); }
 
-		public string D(HttpRequestProcessor processor, string method) { return this.c(processor, method); }
+		/// <summary>The body of a request of the method as bytes (DownloadFileOperation's file data).</summary>
+		public byte[] D(HttpRequestProcessor processor, string method)
+		{
+			this.c(processor, method);
+			return this.g();
+		}
 
 		/// <summary>The body received so far as text, in the last response's charset (UTF-8 if none is known).</summary>
 		public string H()

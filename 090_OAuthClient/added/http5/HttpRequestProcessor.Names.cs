@@ -5,6 +5,9 @@ namespace OAuthClient
 	{
 		public void P(string body) { this.SetRequestBody(body); }
 
+		/// <summary>The stream the response body is written to (DownloadFileOperation sets it when a content-disposition header names the file).</summary>
+		public void VA(BinaryValue stream) { this.WriteStream(stream); }
+
 		public void B(IOutputStream output) { this.SetListener(output); }
 
 		public void l(IDataCommands commands) { this.SetAlternateListener(commands); }

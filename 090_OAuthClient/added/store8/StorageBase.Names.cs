@@ -26,6 +26,10 @@ namespace OAuthClient
 		public void Finish() { DoClose(); }
 		public void Release() { DoClose(); }
 		public void On() { DoClose(); }
+		// FileOperation's names (its DeleteFile, CopyFile and MoveFile operations).
+		public bool nJQ(StorageItem item) { return DoDelete(item); }
+		public void hp(StorageItem source, StorageItem target) { DoCopy(source, target); }
+		public void hI(StorageItem source, StorageItem target) { DoMove(source, target); }
 
 		// The names ReflectiveStorage finds on the storage it wraps (by reflection, its own names: Exists at the fourth
 		// place, Cancel at the last): the wrapped storages of ConnectionFactory's chain name those calls otherwise.
