@@ -10,7 +10,7 @@ namespace OAuthClient {
     /// size them. The metadata columns map type codes to CLR types through MapToClrType, so a code
     /// missing from its switch makes that method throw.
     /// </summary>
-    internal class SchemaBuilder {
+    internal partial class SchemaBuilder {
         private static IFormula parameterModeFormula = new ParameterModeFormula();
 
         private static IFormula tableTypeFormula = new TableTypeFormula();

@@ -180,29 +180,8 @@ namespace OAuthClient
 		}
 	}
 
-	/// <summary>
-	/// FederatedAuth's sign-in (src/OAuthClient.9.cs): GetHostPart the host of a site's URL (the URL is then rebuilt as
-	/// https plus the host), DecodeValue a cookie's name or value percent-decoded, GetNote the XML of the element selected
-	/// (the security token response posted as the sign-in's wresult), Send the form posted.
-	/// </summary>
-	public static partial class StringUtil2
-	{
-		public static string GetHostPart(string url)
-		{
-			System.Uri uri;
-			return System.Uri.TryCreate(url, System.UriKind.Absolute, out uri) ? uri.Host : url;
-		}
-
-		public static string DecodeValue(object value)
-		{
-			return value == null ? null : System.Net.WebUtility.UrlDecode(value.ToString());
-		}
-	}
-
-	internal partial class HttpRequestProcessor
-	{
-		public void Send() { this.SendRequest("post"); }
-	}
+	// FederatedAuth's GetHostPart, DecodeValue and Send (src/OAuthClient.9.cs) stand in rest8b's
+	// added/store8/FederatedAuth.copy.cs (the same three, in the build): they move here when that copy goes.
 
 	/// <summary>
 	/// The reader's own notices of the elements it reads (the StreamClient that is its own host): OnSegment the start of an
