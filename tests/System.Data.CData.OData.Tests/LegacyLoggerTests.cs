@@ -3,7 +3,7 @@ using Xunit;
 
 namespace System.Data.CData.OData.Tests;
 
-// The driver's logger over its trace file: the verbosity filter and the byte dumps; a console destination (STDOUT://).
+// The driver's logger over its trace file: the verbosity filter and the byte dumps.
 public class LegacyLoggerTests
 {
     [Fact]
@@ -30,28 +30,5 @@ public class LegacyLoggerTests
         {
             dossier.Delete(true);
         }
-    }
-
-    [Fact]
-    public void UneDestinationStdoutEcritLesLignesALaConsoleEtNonDansUnFichier()
-    {
-        var avant = Console.Out;
-        var console = new IO.StringWriter();
-        Console.SetOut(console);
-        try
-        {
-            var journal = new LegacyLogger(LogWriter.C("[p] ", "STDOUT://", 2, "", -1), "c2");
-#pragma warning disable CS0618
-            journal.Log(1, "vers la console", "");
-#pragma warning restore CS0618
-        }
-        finally
-        {
-            Console.SetOut(avant);
-        }
-
-        Assert.Contains("[p] ", console.ToString());
-        Assert.Contains("vers la console", console.ToString());
-        Assert.False(IO.File.Exists("STDOUT://"));
     }
 }

@@ -1,6 +1,5 @@
 // Helpers of the OData driver, written from their callers: ExceptionFormatter (the text of an
-// exception, put into the driver's own errors: N, Format, GetMessage; thrown itself with a message,
-// as ODataConnection2 does for a column name that stands twice: a ConnectorException with no code), CollectionHelper (d puts a
+// exception, put into the driver's own errors: N, Format, GetMessage), CollectionHelper (d puts a
 // value under a key of a table, i reads it, null when missing) and ByteSink, the byte stream base
 // of the driver's buffers and codecs: it reads and writes through the stream it wraps, if any; the
 // subclasses override what they hold themselves.
@@ -8,9 +7,7 @@ using System;
 using System.Collections;
 
 namespace ODataProvider {
-    internal class ExceptionFormatter : ConnectorException {
-        public ExceptionFormatter(string message) : base("", message) { }
-
+    internal partial class ExceptionFormatter {
         public static string N(Exception e) {
             if (e == null) return "";
             return string.IsNullOrEmpty(e.Message) ? e.GetType().Name : e.Message;

@@ -1,12 +1,6 @@
 // The driver's trace file, written from ODataConnection, which writes to the file that the
 // connection's "logfile" property names when a licence key it was given does not pass: one writer
-// a file, each line the time, the level and the message. The connection's logger (ODataConnection2's
-// InitializeLogger, after 088's LogHandle and FileLogger) may also give it a listener that hears each
-// line with its level (the ADO.NET connection's info messages; the line then goes without its time
-// and level) and a writer of a custom log; the destination's prefix chooses where lines go (P, 088's
-// ParseSinkKind): SINKEVENT:// the listener alone, STDOUT:// the console, CUSTOM:// the custom writer,
-// anything else the file.
-using System;
+// a file, each line the time, the level and the message.
 using System.Collections.Generic;
 using System.IO;
 
@@ -21,10 +15,6 @@ namespace ODataProvider {
 
         /// <summary>The verbosity of the logger that writes here (LogBase.a): messages above it are dropped.</summary>
         internal int Verbosity = 1;
-
-        /// <summary>The listener of each line and its level, and the custom log's writer (level, line); none when unset.</summary>
-        internal Action<string, int> Listener;
-        internal Action<int, string> CustomWriter;
 
         private LogWriter(string path) {
             this.path = path;
@@ -83,32 +73,18 @@ namespace ODataProvider {
             v(level, (string.IsNullOrEmpty(module) ? "" : "[" + module + (string.IsNullOrEmpty(subModule) ? "" : "|" + subModule) + "] ") + message, args);
         }
 
-        /// <summary>Writes a line where the destination says (see above).</summary>
+        /// <summary>Appends a line to the file.</summary>
         public void Write(int level, string message) {
             lock (this) {
-                string line = prefix + (Listener == null ? System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " : "") + message;
-                if (Listener != null) Listener(line, level);
-                switch (P(path)) {
-                    case 3:
-                        return;
-                    case 2:
-                        System.Console.WriteLine(line);
-                        return;
-                    case 5:
-                        if (CustomWriter != null) CustomWriter(level, line);
-                        return;
-                }
+                bool routed = false;
+                Route(level, message, ref routed);
+                if (routed) return;
                 Roll();
-                File.AppendAllText(path, line + System.Environment.NewLine);
+                File.AppendAllText(path, prefix + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " [" + level + "] " + message + System.Environment.NewLine);
             }
         }
 
-        /// <summary>The kind of a log destination by its prefix, ignoring case: 3 SINKEVENT://, 2 STDOUT://, 5 CUSTOM://, 1 a file.</summary>
-        public static int P(string target) {
-            if (StringUtil.TN(target, "SINKEVENT://", true)) return 3;
-            if (StringUtil.TN(target, "STDOUT://", true)) return 2;
-            if (StringUtil.TN(target, "CUSTOM://", true)) return 5;
-            return 1;
-        }
+        /// <summary>Where the connection's logger sends a line instead of the file (added/Knot/LogWriter.Routing.cs, with the knot).</summary>
+        partial void Route(int level, string message, ref bool routed);
     }
 }
