@@ -8,13 +8,11 @@ namespace ODataProvider {
         public static bool P(string s) { return string.IsNullOrEmpty(s); }
     }
 
-    /// <summary>The query engine's internal checks: a false condition is a fault of the driver.</summary>
+    /// <summary>The query engine's internal checks, as the first commit's Assertions (src/ODataProvider/EvdeFen.ADO.NET.OData.cs,
+    /// out of the knot) holds them: its ReportFailure does nothing, so a false condition goes on. This copy goes when that file
+    /// comes in.</summary>
     internal static class Assertions {
-        public static void Check(bool condition) {
-            if (!condition) {
-                throw new InvalidOperationException("An internal check of the OData driver failed.");
-            }
-        }
+        public static void Check(bool condition) { }
     }
 
     /// <summary>The planner's debug trace (written to the debug listeners only).</summary>
