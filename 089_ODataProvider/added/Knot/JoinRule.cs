@@ -226,4 +226,13 @@ namespace ODataProvider
         }
         
 	}
+
+	/// <summary>The Where rank uses the join rewriting unchanged (088's WhereRewriter).</summary>
+	internal class WhereRule : JoinRule
+	{
+		public WhereRule(PushdownAnalyzer analyzer)
+			: base(analyzer)
+		{
+		}
+	}
 }
