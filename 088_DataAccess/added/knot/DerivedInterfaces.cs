@@ -7,6 +7,8 @@ namespace DataAccess
 	{
 		EvdeFen.Sql.ColumnInfo GetColumnInfo(int position, int offset);
 		bool IsCorrelated();
+		bool IsEquivalentTo(BoundaryEvaluator other, IQueryContext context);
+		void SetPosition(int position);
 	}
 
 	/// <summary>Implemented by AliasedColumn, also a BoundaryEvaluator: the callers ask a BoundarySpec the expression nodes'
@@ -90,6 +92,7 @@ namespace DataAccess
 	/// <summary>Implemented by RowCursor.</summary>
 	internal partial interface IRowGroup
 	{
+		int Count { get; }
 		void AddRow(IRowList row);
 		void Clear();
 		IRowItem GetRowAt(int d);
