@@ -11,5 +11,18 @@ namespace ODataProvider {
         KeyValueMap<object, KeyValueMap<string, object>> GetTableClauses();
 
         IResultReader GetVariable(string name);
+
+        EvdeFen.Sql.SqlExpression GetLimit(EvdeFen.Sql.SqlTable target);
+
+        void SetTable(EvdeFen.Sql.SqlTable value);
+    }
+
+    /// <summary>The short names the resolvers call them by, settled by their twin, 088's FormulaQuery, at the same places: Va
+    /// the LIMIT set for a table (NestedQuerySlicer; 088's QuerySlicer reads GetExpression, the table's "LIMIT"), Vb the table
+    /// attached before the result is made (TableAggregateResolver; 088's TableFunctionResolver calls SetTable).</summary>
+    internal static class ExecutionRequestNames {
+        public static EvdeFen.Sql.SqlExpression Va(this ExecutionRequest request, EvdeFen.Sql.SqlTable target) { return request.GetLimit(target); }
+
+        public static void Vb(this ExecutionRequest request, EvdeFen.Sql.SqlTable value) { request.SetTable(value); }
     }
 }
