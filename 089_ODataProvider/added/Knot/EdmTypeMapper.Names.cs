@@ -16,5 +16,11 @@ namespace ODataProvider {
         public static bool wS(string table) {
             return m(null, null, table);
         }
+
+        /// <summary>Whether a procedure is one of the driver's sys_ procedures, whose parameters GetProcedureParameters reads from
+        /// its .mirorel script (088's TypeNames.k at the same place of ProviderConnection): the same test as wS.</summary>
+        public static bool wg(string procedure) {
+            return wS(procedure);
+        }
     }
 }
