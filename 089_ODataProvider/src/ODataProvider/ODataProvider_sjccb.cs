@@ -1037,7 +1037,7 @@ namespace ODataProvider
 				// provider's metadata setting asks for it.
 				ColumnInfo[] origin = retrieveColumns(viewQueries[index]);
 				columns = new ColumnInfo[origin.Length];
-				bool isNameUpper = provider.metadataSettings.ipk;
+				bool isNameUpper = provider.metadataSettings.upperCaseIdentifiers;
 				if (isNameUpper)
 				{
 					catalog = StringUtil.Nx(catalog);
