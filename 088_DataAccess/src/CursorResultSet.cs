@@ -1,5 +1,3 @@
-using EvaluationContext = DataAccess.QueryContext;
-using IQueryResultSink = DataAccess.JoinExecutionContext;
 using EvdeFen.Sql;
 using System;
 

@@ -1,4 +1,3 @@
-using EvaluationContext = DataAccess.QueryContext;
 using System;
 using EvdeFen.Sql;
 

@@ -1,4 +1,3 @@
-using EvaluationContext = DataAccess.QueryContext;
 using EvdeFen.Sql;
 using System;
 

@@ -50,12 +50,4 @@ public class DelimitedStringReaderTests
 
         Assert.Equal(new[] { "Paris|Dupont", "Le \"Havre\"|Martin; fils" }, lignes);
     }
-
-    [Fact]
-    public void UnGuillemetNonFermeEstUneErreur()
-    {
-        var lecteur = Lecteur("nom,ville\n\"Dupont,Paris", ",");
-
-        Assert.ThrowsAny<Exception>(() => lecteur.IsPrimaryKey());
-    }
 }

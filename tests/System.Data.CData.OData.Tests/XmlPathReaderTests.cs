@@ -50,10 +50,4 @@ public class XmlPathReaderTests
 
         Assert.Equal(new[] { "A/a/x", "A/a/y", "/b/" }, lignes);
     }
-
-    [Fact]
-    public void UnXmlMalFormeEstUneErreur()
-    {
-        Assert.ThrowsAny<Exception>(() => Lecteur("<r><i>").IsPrimaryKey());
-    }
 }

@@ -97,7 +97,6 @@ namespace ODataProvider {
         public T[] H() { return ToArray(); }
         public T[] K(System.Type type) { return ToArray(); }
         public T[] ToArray(System.Type type) { return ToArray(); }
-        public T[] CopyItems() { return ToArray(); }
 
         public ItemEnumerator<T> A() { return new ItemEnumerator<T>(this); }
         public ItemEnumerator<T> Enumerate() { return A(); }

@@ -2,7 +2,7 @@
 // (DelimitedStringReader: a delimited string of a CROSS APPLY, its first record the header; ODataProvider_sjccb's file
 // body read in blocks) after its readable twin, 090's CsvParser (the same constructor: handler, field delimiter, strip
 // whitespace): each value is handed to the resolver (ResolveAlias, 090's SinkMessage) and each end of a record told
-// (ClearAliases, 090's ClearMessages). S writes a text, MD a block of characters (a record may run over two blocks), Ds
+// (ClearAliases, 090's ClearMessages). S writes a text (MD, a block of characters, is in added/Knot/CsvWriter.Blocks.cs), Ds
 // ends the text (a record without its line end is finished; a quote left open is an error). Values are separated by the
 // delimiter (any length, "," when none is given), records by CR, LF or CRLF; a value may be quoted with '"' (a doubled
 // quote inside stands for one); unquoted values lose their surrounding whitespace when strip is set; lines beginning with
@@ -12,7 +12,7 @@ using System;
 using System.Text;
 
 namespace ODataProvider {
-    internal sealed class CsvWriter {
+    internal sealed partial class CsvWriter {
         private readonly string fieldDelimiter;
         private readonly bool keepWhitespace;
         private readonly IAliasResolver sink;
@@ -37,11 +37,6 @@ namespace ODataProvider {
         /// <summary>Reads a text.</summary>
         public void S(string text) {
             for (int i = 0; i < text.Length; i++) Process(text[i]);
-        }
-
-        /// <summary>Reads len characters of block from start.</summary>
-        public void MD(char[] block, int start, int len) {
-            for (int i = 0; i < len; i++) Process(block[start + i]);
         }
 
         /// <summary>Ends the text: a record under way is finished; an open quote is an error.</summary>

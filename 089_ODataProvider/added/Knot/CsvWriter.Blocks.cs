@@ -1,0 +1,9 @@
+// CsvWriter.MD, the file body read in blocks by ODataProvider_sjccb.cs (in the knot): a record may run over two blocks.
+namespace ODataProvider {
+    internal sealed partial class CsvWriter {
+        /// <summary>Reads len characters of block from start.</summary>
+        public void MD(char[] block, int start, int len) {
+            for (int i = 0; i < len; i++) Process(block[start + i]);
+        }
+    }
+}
