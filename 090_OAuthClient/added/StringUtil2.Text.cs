@@ -214,7 +214,7 @@ namespace OAuthClient
 				File.Delete(path);
 			}
 		}
-		public static bool ch(string path) { DeleteFile(path); return true; }
+		public static bool ch(string path) { bool had = File.Exists(path); DeleteFile(path); return had; }
 		public static void DeleteDirectory(string path)
 		{
 			if (Directory.Exists(path))
