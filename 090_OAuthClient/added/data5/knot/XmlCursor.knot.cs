@@ -180,7 +180,7 @@ namespace OAuthClient
 		}
 	}
 
-	// FederatedAuth's GetHostPart, DecodeValue and Send (src/OAuthClient.9.cs) stand in rest8b's
+	// FederatedAuth's GetHostPart, DecodeValue and Send (src/OAuthClient.9.cs) are written in rest8b's
 	// added/store8/FederatedAuth.copy.cs (the same three, in the build): they move here when that copy goes.
 
 	/// <summary>
