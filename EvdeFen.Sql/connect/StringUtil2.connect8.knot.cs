@@ -13,8 +13,7 @@ namespace SqlFunctions
 			return Activator.CreateInstance(type);
 		}
 
-		/// <summary>The full path of a file, as the metadata cache names a schema file in its "Invalid object name" line (the
-		/// name as given when it cannot be had, IOException).</summary>
+		/// <summary>The full path of a file, as the metadata cache names a schema file in its "Invalid object name" line.</summary>
 		public static string gv(string path)
 		{
 			return Path.GetFullPath(path);
@@ -45,10 +44,7 @@ namespace SqlFunctions
 		/// itself when its owner lets it go, Remove).</summary>
 		public static void P(string path)
 		{
-			if (path != null && File.Exists(path))
-			{
-				File.Delete(path);
-			}
+			DeleteFile(path);
 		}
 
 		/// <summary>The lock of a file taken: its lock file (the file's name with ".lock") made anew, holding the owner (this
@@ -73,14 +69,11 @@ namespace SqlFunctions
 		}
 	
 		/// <summary>The platform the driver runs on, as the cache picks its default SQLite provider by it: "Mac", "Unix" (any
-		/// other system but Windows) or "Windows" (GetOSName's split, with the name the cache compares).</summary>
+		/// other system but Windows) or "Windows" (GetOSName's, with the name the cache compares for Linux).</summary>
 		public static string P()
 		{
-			if (OperatingSystem.IsWindows())
-			{
-				return "Windows";
-			}
-			return OperatingSystem.IsMacOS() ? "Mac" : "Unix";
+			string name = GetOSName();
+			return name == "Linux" ? "Unix" : name;
 		}
 
 		/// <summary>A file's path in a folder (the cache's database file in the cache location), as k gives it.</summary>

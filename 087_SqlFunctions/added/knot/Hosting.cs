@@ -26,6 +26,20 @@ namespace SqlFunctions
 		public abstract HostRequest F();
 
 		public abstract HostResponse E();
+
+		/// <summary>The service that the request calls, known by the request's URL (v), whose last path step data.cs
+		/// reads as the service's name.</summary>
+		public ServiceInfo GetServiceInfo() { return new ServiceInfo(this.F().v()); }
+	}
+
+	/// <summary>A web service run by the host, as data.cs names it: its URL.</summary>
+	internal sealed class ServiceInfo
+	{
+		private readonly string url;
+
+		public ServiceInfo(string url) { this.url = url; }
+
+		public string GetUrl() { return this.url; }
 	}
 
 	/// <summary>The request of a web host: its method (p), a header (T), a query value (G), the URL (v), the client address (q),

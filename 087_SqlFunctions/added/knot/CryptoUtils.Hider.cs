@@ -1,0 +1,27 @@
+// CryptoUtils.Hash is the hash of bytes by the algorithm's name (PkceHelper's S256 challenge: "SHA-256").
+// Signature-only hider: CryptoUtils.s decrypts what the driver hides with a password (the "PASSWORD" cipher of
+// PasswordProvider, and the default protection key of System.Data.EvdeFen.Connect.4.cs, read from a hidden text) and X is
+// that cipher's other half; 088's twin is CryptoHashing.V/D (088_DataAccess/added/knot/CryptoHashing.Hider.cs). Neither is
+// written: they decode nothing and give their result's empty value, so what they hide stays unreadable (README, "Hidden
+// strings left unreadable").
+namespace SqlFunctions
+{
+	internal static class CryptoUtils
+	{
+		/// <summary>Signature only: decodes nothing, gives no bytes.</summary>
+		public static byte[] s(string key, string data) { return new byte[0]; }
+
+		/// <summary>Signature only: encodes nothing, gives an empty text.</summary>
+		public static string X(string key, byte[] data) { return ""; }
+
+		/// <summary>The hash of the bytes by the algorithm's name, with or without its dash ("SHA-256", "SHA256").</summary>
+		public static byte[] Hash(string algorithm, byte[] data)
+		{
+			using (System.Security.Cryptography.IncrementalHash hash = System.Security.Cryptography.IncrementalHash.CreateHash(new System.Security.Cryptography.HashAlgorithmName(algorithm.Replace("-", "").ToUpperInvariant())))
+			{
+				hash.AppendData(data);
+				return hash.GetHashAndReset();
+			}
+		}
+	}
+}
