@@ -1058,8 +1058,9 @@ namespace SqlFunctions
 
 		internal string filePath = "";
 
-		internal ScriptException(string code, string message, ElementNode node) : base(code, message, FormatLocation(node))
+		internal ScriptException(string code, string message, ElementNode node) : base(code, message)
 		{
+			this.G(FormatLocation(node));
 			// filePath and lineNumber stay at "" and 0 when the node or its document is missing.
 			if (node != null && node.edb != null)
 			{
@@ -1076,8 +1077,9 @@ namespace SqlFunctions
 		/// Only the code, message and details are copied; the given exception is not kept as
 		/// InnerException.
 		/// </summary>
-		internal MirorelSilentException(ProviderException inner) : base(inner.G(), inner.P(), inner.Q())
+		internal MirorelSilentException(ProviderException inner) : base(inner.G(), inner.P())
 		{
+			this.G(inner.Q());
 		}
 	}
 
