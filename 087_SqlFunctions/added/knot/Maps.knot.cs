@@ -153,6 +153,10 @@ namespace SqlFunctions
 {
 	internal partial class ConnectionTypeConverter
 	{
+		/// <summary>A value in the connection's text form (FormatObject, its only member of these parameters), as a string
+		/// row set (mode 16, DbType.String) turns a probe into the form of its rows before the lookup (RowSet.ContainsRow).</summary>
+		public object ConvertValue(object value) { return FormatObject(value); }
+
 		/// <summary>How the type converter reads dates of the source: as before, as the source writes them, or as local time.
 		/// ProviderConnection names the first two mX (its server rules, set up as CreateLegacy sets a converter up: no preferred
 		/// formats) and Cp (its naming rules, set up as CreateFromOptions does).</summary>
