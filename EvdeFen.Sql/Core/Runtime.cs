@@ -19,7 +19,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The error of a provider part: the part that raised it (code) and the message.</summary>
-	public partial class ProviderException : System.Exception
+	public class ProviderException : System.Exception
 	{
 		private readonly string code;
 

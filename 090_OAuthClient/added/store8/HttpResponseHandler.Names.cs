@@ -43,7 +43,7 @@ namespace OAuthClient
 				this.ProcessChunk(id, position, length, data, offset, count);
 				return;
 			}
-			gzip.Feed(data, offset, count, (buffer, size, total) => this.ProcessChunk(id, total, size, buffer, 0, size));
+			gzip.Feed(data, offset, count, (buffer, size, total) => this.ProcessChunk(id, total, length, buffer, 0, size));
 		}
 	}
 

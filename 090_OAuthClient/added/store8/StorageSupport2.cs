@@ -192,8 +192,6 @@ namespace OAuthClient
 		public static void o(this HttpRequestProcessor request) { request.Patch(); }
 
 		public static string c(this DataLakeRequest request, EvdeFen.Sql.IDataConnection connection, MIRORELItem item, string url, string account, string method, HeaderCollection headers) { return request.Send(connection, item, url, account, method, headers); }
-
-		public static void k(this JsonStream stream, string text, string path) { stream.ParseWithPath(text, path); }
 	}
 }
 
@@ -215,7 +213,7 @@ namespace OAuthClient
 		/// <summary>Waits on a lock the caller holds, for the given milliseconds at most (the upload loops' pause between checks).</summary>
 		internal static void uP(object monitor, int milliseconds) { System.Threading.Monitor.Wait(monitor, milliseconds); }
 
-		internal static string Replace(string text, string oldValue, string newValue) { return text == null ? null : text.Replace(oldValue, newValue); }
+		internal static string Replace(string text, string oldValue, string newValue) { return StringUtil2.ReplaceAll(text, oldValue, newValue); }
 
 		/// <summary>The items from start up to end joined (AzureBlobClient's status line text after its code).</summary>
 		internal static string q(string separator, string[] items, int start, int end) { return Join(separator, items, start, end); }
