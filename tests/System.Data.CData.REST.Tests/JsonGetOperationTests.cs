@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using MelmeTro;
+using OAuthClient;
+using Xunit;
+using IO = System.IO;
+
+namespace System.Data.CData.REST.Tests;
+
+// The JSON get operation (JsonGetOperation over RequestProcessor, src/JsonGetOperation.cs and src/RequestProcessor.cs):
+// a local file read through the storages, one row per repeated element; no uri and no text is refused.
+public class JsonGetOperationTests
+{
+    private sealed class Recueil : MIRORELCallback
+    {
+        public readonly List<Dictionary<string, string>> Items = new List<Dictionary<string, string>>();
+
+        public void FireItem(MIRORELItem item)
+        {
+            Dictionary<string, string> valeurs = new Dictionary<string, string>();
+            foreach (string nom in item.ListAttrs())
+            {
+                valeurs[nom] = item.GetAttr(nom);
+            }
+            Items.Add(valeurs);
+        }
+    }
+
+    private static ScriptContext Contexte(Recueil recueil)
+    {
+        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8);
+        contexte.SetObject("connection", new PooledConnection("test"));
+        return contexte;
+    }
+
+    [Fact]
+    public void Un_fichier_json_donne_une_ligne_par_element_repete()
+    {
+        string fichier = IO.Path.Combine(IO.Path.GetTempPath(), "rest8c-json-" + Guid.NewGuid().ToString("N") + ".json");
+        IO.File.WriteAllText(fichier, "{\"commandes\":[{\"id\":1,\"client\":\"A\"},{\"id\":2,\"client\":\"B\"}]}");
+        try
+        {
+            Recueil recueil = new Recueil();
+            ScriptContext contexte = Contexte(recueil);
+            Item entree = contexte.GetExecution().x();
+            entree.AssignAttribute("uri", fichier);
+            entree.AssignAttribute("repeatelement", "/json/commandes/");
+
+            new JsonGetOperation().Exec(contexte);
+
+            Assert.Equal(new[] { "1", "2" }, recueil.Items.ConvertAll(i => i["id"]));
+            Assert.Equal("B", recueil.Items[1]["client"]);
+        }
+        finally
+        {
+            IO.File.Delete(fichier);
+        }
+    }
+
+    [Fact]
+    public void Sans_uri_ni_texte_l_operation_est_refusee()
+    {
+        ScriptContext contexte = Contexte(new Recueil());
+
+        Assert.Contains("uri or text", Assert.ThrowsAny<Exception>(() => new JsonGetOperation().Exec(contexte)).Message);
+    }
+}
