@@ -21,24 +21,13 @@ namespace OAuthClient
 	/// a zip file opened, its entries listed (BeginRead) and one extracted into the extraction folder by name, over
 	/// System.IO.Compression. Resolve reads or sets a configuration setting, as SslConfigurator asks of every component.
 	/// </summary>
-	internal partial class ArchiveWriter
+	internal partial class ArchiveWriter : ComponentSettings
 	{
-		private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		private ZipArchive archive;
 		private string extractionFolder = "";
 		private readonly List<string> names = new List<string>();
 
-		public string Resolve(string setting)
-		{
-			int eq = (setting ?? "").IndexOf('=');
-			if (eq < 0)
-			{
-				string value;
-				return settings.TryGetValue((setting ?? "").Trim(), out value) ? value : "";
-			}
-			settings[setting.Substring(0, eq).Trim()] = setting.Substring(eq + 1);
-			return "";
-		}
+		public string Resolve(string setting) { return AddOption(setting); }
 
 		public void Open(string path) { archive = ZipFile.OpenRead(path); }
 
@@ -86,22 +75,10 @@ namespace OAuthClient
 }
 
 /// <summary>The tar component (ArchiveAwareOperation's TarArchiveReader): a tar file, gzipped or not, its entries listed and one extracted by name, over System.Formats.Tar.</summary>
-internal class TarArchiveReader
+internal class TarArchiveReader : OAuthClient.ComponentSettings
 {
-	private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
 	/// <summary>Reads or sets a configuration setting, as SslConfigurator asks of every component.</summary>
-	public string j(string setting)
-	{
-		int eq = (setting ?? "").IndexOf('=');
-		if (eq < 0)
-		{
-			string value;
-			return settings.TryGetValue((setting ?? "").Trim(), out value) ? value : "";
-		}
-		settings[setting.Substring(0, eq).Trim()] = setting.Substring(eq + 1);
-		return "";
-	}
+	public string j(string setting) { return AddOption(setting); }
 	private string path;
 	private bool gzipped;
 	private string extractionFolder = "";
@@ -169,22 +146,10 @@ internal class TarArchiveReader
 }
 
 /// <summary>The gzip component (ArchiveAwareOperation's GzipArchiveReader): a gzip file's original name (its header's, else the file's name without .gz/.gzip) and its content decompressed into the extraction folder under that name.</summary>
-internal class GzipArchiveReader
+internal class GzipArchiveReader : OAuthClient.ComponentSettings
 {
-	private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
 	/// <summary>Reads or sets a configuration setting, as SslConfigurator asks of every component.</summary>
-	public string g(string setting)
-	{
-		int eq = (setting ?? "").IndexOf('=');
-		if (eq < 0)
-		{
-			string value;
-			return settings.TryGetValue((setting ?? "").Trim(), out value) ? value : "";
-		}
-		settings[setting.Substring(0, eq).Trim()] = setting.Substring(eq + 1);
-		return "";
-	}
+	public string g(string setting) { return AddOption(setting); }
 	private string path;
 	private string extractionFolder = "";
 	private string originalName = "";

@@ -25,24 +25,13 @@ namespace OAuthClient
 	/// splits the body at the boundary the header names, c counts the parts, V gives a part's content (what follows its
 	/// own header lines). u reads or sets a configuration setting, as SslConfigurator asks of every component.
 	/// </summary>
-	internal sealed class MultipartReader
+	internal sealed class MultipartReader : ComponentSettings
 	{
-		private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		private readonly List<string> parts = new List<string>();
 		private string headers = "";
 		private string body = "";
 
-		public string u(string setting)
-		{
-			int eq = (setting ?? "").IndexOf('=');
-			if (eq < 0)
-			{
-				string value;
-				return settings.TryGetValue((setting ?? "").Trim(), out value) ? value : "";
-			}
-			settings[setting.Substring(0, eq).Trim()] = setting.Substring(eq + 1);
-			return "";
-		}
+		public string u(string setting) { return AddOption(setting); }
 
 		public void o(string headerLines) { headers = headerLines ?? ""; }
 
@@ -87,23 +76,11 @@ namespace OAuthClient
 	/// names no event for any caller to tell, so it tells none of the bytes given.
 	/// Translate reads or sets a configuration setting, as SslConfigurator asks of every component.
 	/// </summary>
-	internal sealed class DataEncoder2
+	internal sealed class DataEncoder2 : ComponentSettings
 	{
-		private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
 		public DataEncoder2(IEncoderListener listener) { }
 
-		public string Translate(string setting)
-		{
-			int eq = (setting ?? "").IndexOf('=');
-			if (eq < 0)
-			{
-				string value;
-				return settings.TryGetValue((setting ?? "").Trim(), out value) ? value : "";
-			}
-			settings[setting.Substring(0, eq).Trim()] = setting.Substring(eq + 1);
-			return "";
-		}
+		public string Translate(string setting) { return AddOption(setting); }
 
 		public void SetBlockSize(int size) { }
 

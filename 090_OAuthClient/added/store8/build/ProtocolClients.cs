@@ -20,19 +20,10 @@ namespace OAuthClient
 		void OnCodedPair(int code, string first, string second);
 	}
 
-	internal abstract partial class ProtocolClientBase
+	/// <summary>The configuration settings every component keeps (SslConfigurator reads or sets them under each component's name).</summary>
+	internal abstract class ComponentSettings
 	{
 		protected readonly Dictionary<string, string> options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-		protected string firewallHost = "", firewallUser = "", firewallPassword = "";
-		protected int firewallPort, firewallType;
-		protected string proxyServer = "", proxyAuthScheme = "", proxyUser = "", proxyPassword = "";
-		protected int proxyPort;
-		protected bool proxyAutoDetect;
-		protected string localHost = "";
-		protected bool followRedirects = true;
-		private int clientCertType;
-		private string clientCertStore = "", clientCertPassword = "", clientCertSubject = "";
-		private byte[] serverCertificate;
 
 		/// <summary>A setting "Name=value" kept (a name alone is read back: its value, empty when not set).</summary>
 		public string AddOption(string option)
@@ -47,6 +38,20 @@ namespace OAuthClient
 			options[text.Substring(0, eq).Trim()] = text.Substring(eq + 1);
 			return "";
 		}
+	}
+
+	internal abstract partial class ProtocolClientBase : ComponentSettings
+	{
+		protected string firewallHost = "", firewallUser = "", firewallPassword = "";
+		protected int firewallPort, firewallType;
+		protected string proxyServer = "", proxyAuthScheme = "", proxyUser = "", proxyPassword = "";
+		protected int proxyPort;
+		protected bool proxyAutoDetect;
+		protected string localHost = "";
+		protected bool followRedirects = true;
+		private int clientCertType;
+		private string clientCertStore = "", clientCertPassword = "", clientCertSubject = "";
+		private byte[] serverCertificate;
 
 		protected string Option(string name, string defaultValue)
 		{
