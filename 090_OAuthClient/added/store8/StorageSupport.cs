@@ -22,16 +22,7 @@ namespace OAuthClient
 		internal static ItemList<string> ToItemList(string[] values) { return ToList(values ?? new string[0]); }
 
 		/// <summary>A delimiter written as hexadecimal bytes after "0x" ("0x7C" is "|", "0x0D0A" a line end): each byte a character.</summary>
-		internal static string DecodeHex(string text)
-		{
-			string hex = text.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? text.Substring(2) : text;
-			StringBuilder result = new StringBuilder();
-			foreach (byte b in Convert.FromHexString(hex))
-			{
-				result.Append((char)b);
-			}
-			return result.ToString();
-		}
+		internal static string DecodeHex(string text) { return Encoding.Latin1.GetString(HexToBytes(text.StartsWith("0x", StringComparison.OrdinalIgnoreCase) ? text.Substring(2) : text)); }
 
 		/// <summary>The charset of a response told by its byte-order mark (found[0]), start_at[0] the mark's length; the given text otherwise.</summary>
 		internal static string Jx(byte[] data, bool[] found, int[] startAt)
