@@ -161,29 +161,16 @@ internal class GzipArchiveReader : OAuthClient.ComponentSettings
 	{
 		string name = Path.GetFileName(path);
 		originalName = name.EndsWith(".gzip", StringComparison.OrdinalIgnoreCase) ? name.Substring(0, name.Length - 5) : name.EndsWith(".gz", StringComparison.OrdinalIgnoreCase) ? name.Substring(0, name.Length - 3) : name;
-		byte[] header = new byte[10];
+		MemoryStream header = new MemoryStream();
 		using (FileStream stream = File.OpenRead(path))
 		{
-			if (stream.Read(header, 0, 10) < 10 || header[0] != 0x1F || header[1] != 0x8B || (header[3] & 8) == 0)
+			try
 			{
-				return;
+				for (int b; OAuthClient.GzipChunkDecoder.HeaderLength(header.GetBuffer(), (int)header.Length, out name) < 0 && (b = stream.ReadByte()) >= 0; header.WriteByte((byte)b)) { }
 			}
-			if ((header[3] & 4) != 0)
-			{
-				int low = stream.ReadByte(), high = stream.ReadByte();
-				stream.Seek(low | (high << 8), SeekOrigin.Current);
-			}
-			List<byte> text = new List<byte>();
-			int b;
-			while ((b = stream.ReadByte()) > 0)
-			{
-				text.Add((byte)b);
-			}
-			if (text.Count > 0)
-			{
-				originalName = System.Text.Encoding.Latin1.GetString(text.ToArray());
-			}
+			catch (InvalidDataException) { } // not gzip: the file's name
 		}
+		originalName = name.Length > 0 ? name : originalName;
 	}
 
 	public string GetOriginalName() { return originalName; }

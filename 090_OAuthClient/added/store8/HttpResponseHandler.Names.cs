@@ -75,7 +75,7 @@ namespace OAuthClient
 			if (!inBody)
 			{
 				header.Write(data, offset, count);
-				int length = HeaderLength(header.GetBuffer(), (int)header.Length);
+				int length = HeaderLength(header.GetBuffer(), (int)header.Length, out _);
 				if (length < 0)
 				{
 					return;
@@ -120,9 +120,10 @@ namespace OAuthClient
 			}
 		}
 
-		/// <summary>The header's length once the bytes hold all of it, -1 while more are needed; not gzip is refused.</summary>
-		private static int HeaderLength(byte[] bytes, int count)
+		/// <summary>The header's length once the bytes hold all of it, -1 while more are needed; not gzip is refused; name: its FNAME once read.</summary>
+		internal static int HeaderLength(byte[] bytes, int count, out string name)
 		{
+			name = "";
 			if (count < 10)
 			{
 				return -1;
@@ -145,15 +146,13 @@ namespace OAuthClient
 			{
 				if ((flags & flag) != 0)
 				{
-					while (at < count && bytes[at] != 0)
-					{
-						at++;
-					}
-					if (at >= count)
+					int end = at < count ? Array.IndexOf(bytes, (byte)0, at, count - at) : -1;
+					if (end < 0)
 					{
 						return -1;
 					}
-					at++;
+					name = flag == 8 ? System.Text.Encoding.Latin1.GetString(bytes, at, end - at) : name;
+					at = end + 1;
 				}
 			}
 			if ((flags & 2) != 0)
