@@ -77,10 +77,7 @@ namespace OAuthClient
 
 		private BlobContainerClient Container()
 		{
-			Uri service = new Uri("https://" + account + ".blob" + Option("Endpoint", ".core.windows.net"));
-			BlobClientOptions options = new BlobClientOptions();
-			options.Retry.NetworkTimeout = TimeSpan.FromSeconds(timeoutSeconds <= 0 ? 60 : timeoutSeconds);
-			options.Transport = new Azure.Core.Pipeline.HttpClientTransport(new System.Net.Http.HttpClient(CreateHandler()));
+			BlobClientOptions options = AzureOptions(new BlobClientOptions(), account, "blob", out Uri service);
 			BlobServiceClient client;
 			string signature = Option("SharedAccessSignature", "");
 			if (!StringUtil2.Tk(accessKey))
@@ -113,7 +110,7 @@ namespace OAuthClient
 			catch (RequestFailedException ex)
 			{
 				statusLine = "HTTP/1.1 " + ex.Status + " " + ex.ErrorCode;
-				throw new MelmeTro.MIRORELException(ex.Status.ToString(), "HTTP protocol error. " + ex.Status + " " + ex.Message, ex);
+				throw AzureError(ex);
 			}
 		}
 
@@ -245,7 +242,7 @@ namespace OAuthClient
 			}
 			catch (RequestFailedException ex)
 			{
-				throw new MelmeTro.MIRORELException(ex.Status.ToString(), "HTTP protocol error. " + ex.Status + " " + ex.Message, ex);
+				throw AzureError(ex);
 			}
 			finally
 			{

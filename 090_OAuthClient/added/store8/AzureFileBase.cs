@@ -38,10 +38,7 @@ namespace OAuthClient
 
 		private ShareClient Share()
 		{
-			Uri service = new Uri("https://" + account + ".file" + Option("Endpoint", ".core.windows.net"));
-			ShareClientOptions options = new ShareClientOptions();
-			options.Retry.NetworkTimeout = TimeSpan.FromSeconds(timeoutSeconds <= 0 ? 60 : timeoutSeconds);
-			options.Transport = new Azure.Core.Pipeline.HttpClientTransport(new System.Net.Http.HttpClient(CreateHandler()));
+			ShareClientOptions options = AzureOptions(new ShareClientOptions(), account, "file", out Uri service);
 			ShareServiceClient client = !StringUtil2.Tk(accessKey)
 				? new ShareServiceClient(service, new StorageSharedKeyCredential(account, accessKey), options)
 				: new ShareServiceClient(service, new AzureSasCredential(Option("SharedAccessSignature", "")), options);
@@ -56,7 +53,7 @@ namespace OAuthClient
 			}
 			catch (RequestFailedException ex)
 			{
-				throw new MelmeTro.MIRORELException(ex.Status.ToString(), "HTTP protocol error. " + ex.Status + " " + ex.Message, ex);
+				throw AzureError(ex);
 			}
 		}
 

@@ -166,6 +166,18 @@ namespace OAuthClient
 			return accept[0];
 		}
 
+		/// <summary>An Azure client's options and service URL.</summary>
+		protected T AzureOptions<T>(T options, string account, string service, out Uri url) where T : Azure.Core.ClientOptions
+		{
+			url = new Uri("https://" + account + "." + service + Option("Endpoint", ".core.windows.net"));
+			options.Retry.NetworkTimeout = TimeSpan.FromSeconds(timeoutSeconds <= 0 ? 60 : timeoutSeconds);
+			options.Transport = new Azure.Core.Pipeline.HttpClientTransport(new System.Net.Http.HttpClient(CreateHandler()));
+			return options;
+		}
+
+		/// <summary>An Azure failure as the driver's error.</summary>
+		protected static MelmeTro.MIRORELException AzureError(Azure.RequestFailedException ex) { return new MelmeTro.MIRORELException(ex.Status.ToString(), "HTTP protocol error. " + ex.Status + " " + ex.Message, ex); }
+
 		/// <summary>The client's certificate event (each base calls its own override under the client's name).</summary>
 		protected virtual void OnServerCertificate(byte[] certificate, string subject, string issuer, string status, bool[] accept) { }
 
