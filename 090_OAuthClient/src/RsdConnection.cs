@@ -1425,7 +1425,7 @@ namespace OAuthClient
 					columnsize.Add(column.ColumnSize);
 					scale.Add(column.Scale);
 					isnullable.Add(column.IsNullable ? "true" : "false");
-					columndefault.Add(column.DefaultValue == null ? null : column.DefaultValue.Evaluate().GetValueAsString(null));
+					columndefault.Add(column.DefaultValue);
 					autoincrement.Add(column.AutoIncrement);
 				}
 

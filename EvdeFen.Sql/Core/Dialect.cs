@@ -159,7 +159,7 @@ namespace EvdeFen.Sql
 		public bool IsNullable = true;
 		public bool IsUnique;
 		public string AutoIncrement = "";
-		public SqlExpression DefaultValue;
+		public string DefaultValue;
 
 		public SqlColumnDefinition() { }
 

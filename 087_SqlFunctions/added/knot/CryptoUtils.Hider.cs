@@ -14,14 +14,7 @@ namespace SqlFunctions
 		/// <summary>Signature only: encodes nothing, gives an empty text.</summary>
 		public static string X(string key, byte[] data) { return ""; }
 
-		/// <summary>The hash of the bytes by the algorithm's name, with or without its dash ("SHA-256", "SHA256").</summary>
-		public static byte[] Hash(string algorithm, byte[] data)
-		{
-			using (System.Security.Cryptography.IncrementalHash hash = System.Security.Cryptography.IncrementalHash.CreateHash(new System.Security.Cryptography.HashAlgorithmName(algorithm.Replace("-", "").ToUpperInvariant())))
-			{
-				hash.AppendData(data);
-				return hash.GetHashAndReset();
-			}
-		}
+		/// <summary>The hash of the bytes by the algorithm's name (QueryRewriter.Mj: "SHA-256", PkceHelper's call).</summary>
+		public static byte[] Hash(string algorithm, byte[] data) { return QueryRewriter.Mj(algorithm, data); }
 	}
 }

@@ -1112,7 +1112,7 @@ namespace SqlFunctions {
 					arrayList5.Add(current.ColumnSize);
 					arrayList6.Add(current.Scale);
 					arrayList7.Add(current.IsNullable ? "true" : "false");
-					arrayList8.Add(current.DefaultValue?.ToString());
+					arrayList8.Add(current.DefaultValue);
 					arrayList9.Add(current.AutoIncrement);
 				}
 				parametersOp.Put("columnname", arrayList);

@@ -603,7 +603,7 @@ namespace SqlFunctions
 					item.SetAttributeAt("ColumnScales#", definition.Scale == null ? "" : definition.Scale, i);
 					item.SetAttributeAt("ColumnIsKeys#", definition.IsKey.ToString() ?? "", i);
 					item.SetAttributeAt("ColumnIsNulls#", definition.IsNullable.ToString() ?? "", i);
-					item.SetAttributeAt("ColumnDefaults#", definition.DefaultValue?.ToString(), i);
+					item.SetAttributeAt("ColumnDefaults#", definition.DefaultValue, i);
 					item.SetAttributeAt("ColumnAutoIncrements#", definition.AutoIncrement, i);
 				}
 				item.AddAttribute("location", Connection.vh());

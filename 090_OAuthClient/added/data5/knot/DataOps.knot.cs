@@ -1,0 +1,78 @@
+using System;
+using System.Collections;
+using EvdeFen.Sql;
+
+namespace OAuthClient
+{
+	// The names of DataOps.Names.cs's types that only out-of-build files call (XmlSchemaOperation, XmlGetOperation2, DkW,
+	// XMLGetOps, the CSV writers): out of the build with them.
+	public static partial class StringUtil2
+	{
+		/// <summary>The text, or the default when it is null or empty (XmlGetOperation2's and XmlSchemaOperation's name of kq).</summary>
+		public static string GetString(string text, string defaultValue) { return kq(text, defaultValue); }
+
+		/// <summary>The folder of a path (cE), as the CSV writers and UpdateOperation take a file URI's folder.</summary>
+		public static string cq(string path) { return cE(path); }
+
+		/// <summary>A file of a folder (V), XmlSchemaOperation's name.</summary>
+		public static string CreateURI(string folder, string file) { return V(folder, file); }
+	}
+
+	internal abstract partial class IConnection
+	{
+		/// <summary>The connection's Location folder (gC), as RsdConnection reads it for the schema files.</summary>
+		public string GetLocation() { return this.gC(); }
+
+		/// <summary>An operation of a kind noted in the log (D), XmlSchemaOperation's name.</summary>
+		public void Log(string kind, string operation) { this.D(kind, operation); }
+	}
+
+	/// <summary>
+	/// The schema writer's output file (XmlSchemaOperation): OpenOutputStream opens the file to be written, replacing it,
+	/// as F does (the mode and flag that every caller gives, 2 and false, change nothing, as for V); WriteToOutputStream
+	/// writes a text to it in the character set.
+	/// </summary>
+	internal static partial class FileLoader
+	{
+		public static System.IO.Stream OpenOutputStream(MelmeTro.MIRORELContext context, string path, int mode, bool flag) { return F(context, path, mode); }
+
+		public static void WriteToOutputStream(System.IO.Stream stream, string text, string charset)
+		{
+			byte[] data = System.Text.Encoding.GetEncoding(charset).GetBytes(text ?? "");
+			stream.Write(data, 0, data.Length);
+		}
+
+		/// <summary>The JSON schema writer's names (DkW, which makes the same two calls as XmlSchemaOperation with the same arguments).</summary>
+		public static System.IO.Stream Y(MelmeTro.MIRORELContext context, string path, int mode, bool flag) { return OpenOutputStream(context, path, mode, flag); }
+
+		public static void u(System.IO.Stream stream, string text, string charset) { WriteToOutputStream(stream, text, charset); }
+	}
+
+	/// <summary>
+	/// XMLGetOps' names of the XML item writer's settings that their arguments tell: PU the page size (SetBatchSize), E the
+	/// prefix of the pushed columns (SetColumnPrefix), g the aggregate format (SetOutputFormat), x the field delimiter
+	/// (SetValueSeparator), Ps the path delimiter (SetPathSeparator), i() the values read at the result code and error
+	/// message paths (GetGlobalValues). Its other short names (a, o of the aggregate map, l, V, k, M, Pn, i(bool), iei) are
+	/// told by no caller.
+	/// </summary>
+	internal partial class IContentSink
+	{
+		public void PU(int size) { this.SetBatchSize(size); }
+
+		public void E(string prefix) { this.SetColumnPrefix(prefix); }
+
+		public void g(string format) { this.SetOutputFormat(format); }
+
+		public void x(string separator) { this.SetValueSeparator(separator); }
+
+		public void Ps(char separator) { this.SetPathSeparator(separator); }
+
+		public VariableDictionary<string, ItemQueue<string>> i() { return this.GetGlobalValues(); }
+	}
+
+	/// <summary>XMLGetOps' name of the source's match of a file or text it was opened on (MatchesPath).</summary>
+	internal static class XPathSourceNames
+	{
+		public static bool MatchesFile(this IXPathSource source, string uri) { return source.MatchesPath(uri); }
+	}
+}
