@@ -21,24 +21,13 @@ namespace OAuthClient
 	/// a zip file opened, its entries listed (BeginRead) and one extracted into the extraction folder by name, over
 	/// System.IO.Compression. Resolve reads or sets a configuration setting, as SslConfigurator asks of every component.
 	/// </summary>
-	internal partial class ArchiveWriter
+	internal partial class ArchiveWriter : ComponentSettings
 	{
-		private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		private ZipArchive archive;
 		private string extractionFolder = "";
 		private readonly List<string> names = new List<string>();
 
-		public string Resolve(string setting)
-		{
-			int eq = (setting ?? "").IndexOf('=');
-			if (eq < 0)
-			{
-				string value;
-				return settings.TryGetValue((setting ?? "").Trim(), out value) ? value : "";
-			}
-			settings[setting.Substring(0, eq).Trim()] = setting.Substring(eq + 1);
-			return "";
-		}
+		public string Resolve(string setting) { return AddOption(setting); }
 
 		public void Open(string path) { archive = ZipFile.OpenRead(path); }
 
@@ -86,22 +75,10 @@ namespace OAuthClient
 }
 
 /// <summary>The tar component (ArchiveAwareOperation's TarArchiveReader): a tar file, gzipped or not, its entries listed and one extracted by name, over System.Formats.Tar.</summary>
-internal class TarArchiveReader
+internal class TarArchiveReader : OAuthClient.ComponentSettings
 {
-	private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
 	/// <summary>Reads or sets a configuration setting, as SslConfigurator asks of every component.</summary>
-	public string j(string setting)
-	{
-		int eq = (setting ?? "").IndexOf('=');
-		if (eq < 0)
-		{
-			string value;
-			return settings.TryGetValue((setting ?? "").Trim(), out value) ? value : "";
-		}
-		settings[setting.Substring(0, eq).Trim()] = setting.Substring(eq + 1);
-		return "";
-	}
+	public string j(string setting) { return AddOption(setting); }
 	private string path;
 	private bool gzipped;
 	private string extractionFolder = "";
@@ -169,22 +146,10 @@ internal class TarArchiveReader
 }
 
 /// <summary>The gzip component (ArchiveAwareOperation's GzipArchiveReader): a gzip file's original name (its header's, else the file's name without .gz/.gzip) and its content decompressed into the extraction folder under that name.</summary>
-internal class GzipArchiveReader
+internal class GzipArchiveReader : OAuthClient.ComponentSettings
 {
-	private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
 	/// <summary>Reads or sets a configuration setting, as SslConfigurator asks of every component.</summary>
-	public string g(string setting)
-	{
-		int eq = (setting ?? "").IndexOf('=');
-		if (eq < 0)
-		{
-			string value;
-			return settings.TryGetValue((setting ?? "").Trim(), out value) ? value : "";
-		}
-		settings[setting.Substring(0, eq).Trim()] = setting.Substring(eq + 1);
-		return "";
-	}
+	public string g(string setting) { return AddOption(setting); }
 	private string path;
 	private string extractionFolder = "";
 	private string originalName = "";
@@ -196,29 +161,16 @@ internal class GzipArchiveReader
 	{
 		string name = Path.GetFileName(path);
 		originalName = name.EndsWith(".gzip", StringComparison.OrdinalIgnoreCase) ? name.Substring(0, name.Length - 5) : name.EndsWith(".gz", StringComparison.OrdinalIgnoreCase) ? name.Substring(0, name.Length - 3) : name;
-		byte[] header = new byte[10];
+		MemoryStream header = new MemoryStream();
 		using (FileStream stream = File.OpenRead(path))
 		{
-			if (stream.Read(header, 0, 10) < 10 || header[0] != 0x1F || header[1] != 0x8B || (header[3] & 8) == 0)
+			try
 			{
-				return;
+				for (int b; OAuthClient.GzipChunkDecoder.HeaderLength(header.GetBuffer(), (int)header.Length, out name) < 0 && (b = stream.ReadByte()) >= 0; header.WriteByte((byte)b)) { }
 			}
-			if ((header[3] & 4) != 0)
-			{
-				int low = stream.ReadByte(), high = stream.ReadByte();
-				stream.Seek(low | (high << 8), SeekOrigin.Current);
-			}
-			List<byte> text = new List<byte>();
-			int b;
-			while ((b = stream.ReadByte()) > 0)
-			{
-				text.Add((byte)b);
-			}
-			if (text.Count > 0)
-			{
-				originalName = System.Text.Encoding.Latin1.GetString(text.ToArray());
-			}
+			catch (InvalidDataException) { } // not gzip: the file's name
 		}
+		originalName = name.Length > 0 ? name : originalName;
 	}
 
 	public string GetOriginalName() { return originalName; }
