@@ -28,7 +28,7 @@ public class JsonGetOperationTests
     private static ScriptContext Contexte(Recueil recueil)
     {
         ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8);
-        contexte.SetObject("connection", new PooledConnection("test"));
+        contexte.SetObject("connection", new PooledConnection("json-get"));
         return contexte;
     }
 
