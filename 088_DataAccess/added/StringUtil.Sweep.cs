@@ -29,9 +29,6 @@ namespace DataAccess
 			return new DateTimeValue(ticks, true);
 		}
 
-		/// <summary>Whether a column definition's default value is missing (a given expression is never empty, as 087's StringUtil2.ge reads it).</summary>
-		public static bool IsNullOrEmpty(EvdeFen.Sql.SqlExpression a) { return a == null; }
-
 		/// <summary>The parts of the text between the separator characters (Split on a text separator, for one character).</summary>
 		public static string[] Split(string text, char separator) { return Split(text, separator.ToString()); }
 
