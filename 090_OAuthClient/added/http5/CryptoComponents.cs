@@ -12,14 +12,13 @@ namespace OAuthClient
 	/// the input (c), the computing (g()) and the result (S); M whether the result is encoded (false at every caller:
 	/// the raw bytes); x takes a config setting "Name=value" and gives none back.
 	/// </summary>
-	internal sealed class HmacSigner
+	internal sealed class HmacSigner : ComponentSettings
 	{
 		private string algorithm = "SHA1";
 		private byte[] key;
 		private byte[] input = new byte[0];
 		private byte[] output;
 		private bool encode;
-		private readonly Dictionary<string, string> config = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		public void g(string name) { algorithm = name ?? "SHA1"; }
 
@@ -39,17 +38,7 @@ namespace OAuthClient
 
 		public void M(bool value) { encode = value; }
 
-		public string x(string setting)
-		{
-			int eq = setting == null ? -1 : setting.IndexOf('=');
-			if (eq > 0)
-			{
-				config[setting.Substring(0, eq)] = setting.Substring(eq + 1);
-				return "";
-			}
-			string value;
-			return setting != null && config.TryGetValue(setting, out value) ? value : "";
-		}
+		public string x(string setting) { return AddOption(setting); }
 
 		/// <summary>Computes the digest (or HMAC) of the input.</summary>
 		public void g()

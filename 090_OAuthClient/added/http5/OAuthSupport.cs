@@ -183,10 +183,9 @@ namespace OAuthClient
 	/// (LoadEmbeddedData, the listener's own certificate) is refused. ReadRequestValue takes a config setting ("Name=value")
 	/// or reads one back.
 	/// </summary>
-	internal sealed class OAuthRedirectListener
+	internal sealed class OAuthRedirectListener : ComponentSettings
 	{
 		private readonly OAuthSettings settings;
-		private readonly System.Collections.Generic.Dictionary<string, string> config = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		private HttpListener server;
 		private string host = "127.0.0.1";
 		private int port;
@@ -220,17 +219,7 @@ namespace OAuthClient
 			throw new MIRORELException("OAuthException", "An https callback URL is not supported by this build.");
 		}
 
-		public string ReadRequestValue(string setting)
-		{
-			int eq = setting.IndexOf('=');
-			if (eq > 0)
-			{
-				config[setting.Substring(0, eq)] = setting.Substring(eq + 1);
-				return "";
-			}
-			string value;
-			return config.TryGetValue(setting, out value) ? value : "";
-		}
+		public string ReadRequestValue(string setting) { return AddOption(setting); }
 
 		public void StartListening()
 		{
