@@ -9,8 +9,9 @@ namespace OAuthClient
 	/// <summary>The hash of an HMAC that the formatters compute.</summary>
 	internal enum HmacAlgorithm { MD5, SHA_1, SHA256, SHA512 }
 
-	/// <summary>The kind of metadata object a cache entry holds.</summary>
-	internal enum ObjectKind { Catalog, Schema, Table, View, Column, Procedure }
+	/// <summary>The kind of metadata object a cache entry holds: the catalog tree's levels and name slots (Column, the
+	/// third, holds the functions: Function), and the per-object kinds of MemoryMetadataStorage.</summary>
+	internal enum ObjectKind { Catalog, Schema, Table, View, Column, Procedure, Root, Columns, Indexes, PrimaryKeys, ImportedForeignKeys, ExportedForeignKeys, ProcedureParameters, FunctionParameters, Function = Column }
 
 	/// <summary>The single sign-on scheme of a connection (callers spell some in two cases).</summary>
 	internal enum AuthSchemeKind { NONE, AWSRootKeys, ADFS, Adfs, AzureAD, CyberArk, IDP, OKTA, Okta, OneLogin, PingFederate, Saml }

@@ -84,13 +84,4 @@ namespace OAuthClient
 			return full.EndsWith("/") ? full : full + "/";
 		}
 	}
-
-	/// <summary>The metadata cache's key of an object name: names are compared without case.</summary>
-	internal static class MetadataContainer
-	{
-		internal static string Y(string name)
-		{
-			return name == null ? null : name.ToLowerInvariant();
-		}
-	}
 }

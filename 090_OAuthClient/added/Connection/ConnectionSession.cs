@@ -39,6 +39,7 @@ namespace OAuthClient
 		/// <summary>Sets the connection's properties from its connection string, and the engine options named there (names of DbOptions, without case).</summary>
 		public void SS(string connectionString)
 		{
+			this.connectionString = connectionString;
 			DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
 			builder.ConnectionString = connectionString ?? "";
 			foreach (string key in builder.Keys)
