@@ -3,7 +3,7 @@ using MelmeTro;
 
 namespace OAuthClient
 {
-	class RowDeleter : MelmeTro.MIRORELOperation, MelmeTro.MIRORELCallback
+	partial class RowDeleter : MelmeTro.MIRORELOperation, MelmeTro.MIRORELCallback
 	{
 		private readonly bool countAtLeastOne;
 		private MelmeTro.MIRORELOperation innerOperation;

@@ -31,7 +31,7 @@ namespace OAuthClient
             else if (Statement.GetStatementType() == StatementType.ALTERTABLE)
             {
                 SqlAlterTableStatement altTableStmt = ((SqlAlterTableStatement)Statement.GetStatement());
-                AlterTableAction alterAction = altTableStmt.GetAlterTableAction();
+                AlterTableAction alterAction = (AlterTableAction)altTableStmt.GetAlterTableAction();
                 if (alterAction is ReNameTableAction)
                 {
                     // The new table name goes through FullFilename, so the renamed file stays in

@@ -5,7 +5,7 @@ namespace OAuthClient
 	/// <summary>
 	/// A file opened for random access (DelimitedFileProcessor reads the last byte of an output file; held by no part,
 	/// written from its caller): made with a path and a mode ("r" reads, others read and write), B its length, c a
-	/// position, E reads into a buffer (the count read, -1 at the end), q closes it.
+	/// position, E reads into a buffer (the count read, -1 at the end), M sets its length, q closes it.
 	/// </summary>
 	internal sealed class FileHandle
 	{
@@ -26,6 +26,9 @@ namespace OAuthClient
 			return read == 0 && buffer.Length > 0 ? -1 : read;
 		}
 
+		/// <summary>Cuts (or extends) the file to a length (TransactionOperation's rollback of a batch's writes).</summary>
+		public void M(long length) { this.file.SetLength(length); }
+
 		public void q() { this.file.Dispose(); }
 	}
 
@@ -39,8 +42,8 @@ namespace OAuthClient
 
 	public static partial class StringUtil2
 	{
-		/// <summary>A file's length in bytes.</summary>
-		public static long cc(string path) { return new FileInfo(path).Length; }
+		/// <summary>A file's length in bytes, 0 for a file that is not there (CsvFileWriteOperation's batch file, which its rollback deletes when it held nothing before).</summary>
+		public static long cc(string path) { FileInfo file = new FileInfo(path); return file.Exists ? file.Length : 0L; }
 
 		/// <summary>Moves a file to a new path.</summary>
 		public static void i(string source, string target) { File.Move(source, target, true); }
