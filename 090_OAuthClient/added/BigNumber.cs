@@ -1,3 +1,4 @@
+global using NumberFormatter = EvdeFen.Sql.NumberFormatter;
 using System;
 using System.Globalization;
 
@@ -118,60 +119,26 @@ namespace OAuthClient
 		}
 	}
 
-	/// <summary>Formats numbers as plain numbers, currency amounts or percentages for a culture, with grouping.</summary>
-	internal class NumberFormatter
+	/// <summary>
+	/// The formatters' number format is EvdeFen.Sql's NumberFormatter (one copy for 088 and 090), under the names this
+	/// driver calls: Y the number format, P the percent format, c and k the minimum and maximum digits after the point,
+	/// t and Format a BigNumber.
+	/// </summary>
+	internal static class NumberFormatterNames
 	{
-		private const int KindNumber = 0;
-		private const int KindCurrency = 1;
-		private const int KindPercent = 2;
-
-		private readonly CultureInfo culture;
-		private readonly int kind;
-		private int minimumFractionDigits;
-		private int maximumFractionDigits;
-
-		private NumberFormatter(CultureInfo culture, int kind, int minimumFractionDigits, int maximumFractionDigits)
+		extension(NumberFormatter)
 		{
-			this.culture = culture;
-			this.kind = kind;
-			this.minimumFractionDigits = minimumFractionDigits;
-			this.maximumFractionDigits = maximumFractionDigits;
+			public static NumberFormatter Y(CultureInfo culture) { return NumberFormatter.GetNumberInstance(culture); }
+			public static NumberFormatter P(CultureInfo culture) { return NumberFormatter.GetPercentInstance(culture); }
 		}
 
-		public static NumberFormatter Y(CultureInfo culture) { return new NumberFormatter(culture, KindNumber, 0, 3); }
-		public static NumberFormatter GetCurrencyInstance(CultureInfo culture) { return new NumberFormatter(culture, KindCurrency, 2, 2); }
-		public static NumberFormatter P(CultureInfo culture) { return new NumberFormatter(culture, KindPercent, 0, 0); }
-
-		public void c(int digits) { this.minimumFractionDigits = digits; }
-		public void SetMinimumFractionDigits(int digits) { this.c(digits); }
-		public void k(int digits) { this.maximumFractionDigits = digits; }
-		public void SetMaximumFractionDigits(int digits) { this.k(digits); }
-
-		public string t(BigNumber number)
+		extension(NumberFormatter formatter)
 		{
-			decimal v = number.GetValue();
-			if (this.kind == KindPercent)
-			{
-				v *= 100m;
-			}
-			v = Math.Round(v, this.maximumFractionDigits, MidpointRounding.ToEven);
-			string pattern = "#,##0";
-			if (this.maximumFractionDigits > 0)
-			{
-				pattern += "." + new string('0', this.minimumFractionDigits) + new string('#', Math.Max(0, this.maximumFractionDigits - this.minimumFractionDigits));
-			}
-			string text = Math.Abs(v).ToString(pattern, this.culture);
-			if (this.kind == KindCurrency)
-			{
-				text = this.culture.NumberFormat.CurrencySymbol + text;
-			}
-			else if (this.kind == KindPercent)
-			{
-				text += "%";
-			}
-			return v < 0 ? "-" + text : text;
+			public void c(int digits) { formatter.SetMinimumFractionDigits(digits); }
+			public void k(int digits) { formatter.SetMaximumFractionDigits(digits); }
+			public string t(BigNumber number) { return formatter.Format(number.ToString()); }
+			public string Format(BigNumber number) { return formatter.Format(number.ToString()); }
 		}
-		public string Format(BigNumber number) { return this.t(number); }
 	}
 
 	/// <summary>A list of paths or names read by position: a .NET ArrayList with the names the callers use.</summary>

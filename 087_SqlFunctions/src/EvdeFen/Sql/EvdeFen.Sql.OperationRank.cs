@@ -5,6 +5,7 @@ namespace EvdeFen.Sql
     /// groups returned by GetUnsupportedOperations.
     /// </summary>
     public enum OperationRank {
+        NoTableSelectListItem = -1,
         None = 0,
         Where = 1,
         Join = 2,
