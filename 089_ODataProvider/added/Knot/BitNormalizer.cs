@@ -1,19 +1,16 @@
-using System;
 using System.Globalization;
 using EvdeFen.Sql;
 
 namespace ODataProvider
 {
 	/// <summary>
-	/// The literal values of a statement's select list and conditions written as the connection reads them, the rewrite that
-	/// InsertCommand runs before a statement goes out: 087's BitNormalizer (087_SqlFunctions/added/knot, written after their
-	/// common twin, 088's SqlLiteralNormalizer) ported to 089's connection: a number compared with or set into a column of
-	/// type double (8) or decimal (7) is written in the connection's culture when that differs from the invariant culture (the
-	/// table's columns read as 088 reads them, PrepareStatement); with AllowNormalizeBitAsBool, a 0 or 1 compared with a bit
-	/// column (3) of the columns given (N) becomes false or true. A node is rebuilt only when its text changes; parameters
-	/// and NULL values stay. Out of the build with the knot.
+	/// The rewrite that InsertCommand runs before a statement goes out: EvdeFen.Sql's LiteralNormalizer
+	/// (common/LiteralNormalizer.knot.cs, one copy for 087 and 089, after their twin 088's SqlLiteralNormalizer) over 089's
+	/// connection: its AllowNormalizeBitAsBool option, its options' culture, a table's columns read as 088 reads them
+	/// (PrepareStatement), and N the columns whose types the bit conversion reads (none given, no column is a bit column).
+	/// Out of the build with the knot.
 	/// </summary>
-	internal sealed class BitNormalizer : SqlModifier
+	internal sealed class BitNormalizer : LiteralNormalizer
 	{
 		private readonly ODataConnection2 host;
 		private ColumnInfo[] columnInfos;
@@ -23,178 +20,32 @@ namespace ODataProvider
 			this.host = host;
 		}
 
-		/// <summary>The columns whose types the bit conversion reads (none given, no column is a bit column).</summary>
 		public void N(ColumnInfo[] columnInfos)
 		{
 			this.columnInfos = columnInfos;
 		}
 
-		protected override SqlColumn Visit(SqlColumn column)
+		protected override bool NormalizesBitAsBool()
 		{
-			if (this._clause == CLAUSE_TYPE.COLUMNS && column is SqlGeneralColumn)
-			{
-				SqlGeneralColumn general = (SqlGeneralColumn)column;
-				if (general.GetValueExpr() != null)
-				{
-					return this.NormalizeValue(general, null) as SqlColumn;
-				}
-			}
-			return base.Visit(column);
+			return this.host.Vr("AllowNormalizeBitAsBool", false);
 		}
 
-		protected override SqlConditionNode Visit(SqlConditionNode node)
-		{
-			if (node is SqlCriteria)
-			{
-				SqlCriteria criteria = (SqlCriteria)node;
-				SqlExpression left = criteria.GetLeft();
-				SqlExpression right = criteria.GetRight();
-				// A parameter on the left is rebuilt as a value of its own kind, so that the pairs below see a plain value.
-				SqlValueExpression parameter = left as SqlValueExpression;
-				if (parameter != null && parameter.IsParameter())
-				{
-					SqlValue value = parameter.Evaluate();
-					object original = value.GetOriginalValue();
-					if (original == null)
-					{
-						left = new SqlValueExpression(SqlValue.GetNullValueInstance());
-					}
-					else if (IsNumeric(original))
-					{
-						left = new SqlValueExpression(SqlValueType.NUMBER, value.GetValueAsString(null));
-					}
-					else if (original is bool)
-					{
-						left = new SqlValueExpression(SqlValueType.BOOLEAN, value.GetValueAsString(null));
-					}
-					else
-					{
-						left = new SqlValueExpression(SqlValueType.STRING, value.GetValueAsString(null));
-					}
-				}
-				if (left is SqlGeneralColumn && right is SqlValueExpression)
-				{
-					right = this.NormalizeValue((SqlGeneralColumn)left, (SqlValueExpression)right);
-				}
-				else if (left is SqlValueExpression && right is SqlGeneralColumn)
-				{
-					left = this.NormalizeValue((SqlGeneralColumn)right, (SqlValueExpression)left);
-				}
-				if (left != criteria.GetLeft() || right != criteria.GetRight())
-				{
-					return new SqlCriteria(left, criteria.GetOperator(), criteria.GetCustomOp(), right);
-				}
-			}
-			return base.Visit(node);
-		}
-
-		// With a value given, the value (new or not); without, the column's own value and the column or a copy of it.
-		private SqlExpression NormalizeValue(SqlGeneralColumn column, SqlValueExpression valueExpr)
-		{
-			bool given = true;
-			if (valueExpr == null)
-			{
-				valueExpr = column.GetValueExpr() as SqlValueExpression;
-				given = false;
-			}
-			if (valueExpr != null && !valueExpr.IsParameter())
-			{
-				SqlValue value = valueExpr.Evaluate();
-				if (value != null && value.GetValueType() != SqlValueType.NULL)
-				{
-					CultureInfo culture = this.GetCulture();
-					object original = value.GetOriginalValue();
-					string text = null;
-					if (original is string)
-					{
-						if (this.host.Vr("AllowNormalizeBitAsBool", false))
-						{
-							text = this.NormalizeBitValue(column.GetColumnName(), value.GetValueType(), (string)original);
-						}
-						if (text == null && value.GetValueType() == SqlValueType.NUMBER && !CultureInfo.InvariantCulture.Equals(culture))
-						{
-							SqlTable table = this._statement.GetResolvedTable(column.GetTable() == null ? null : column.GetTable().GetAlias());
-							ColumnSet columns = table == null || table.GetName() == null ? null : this.host.PrepareStatement(this._statement).Get(table.GetName().ToLower());
-							text = NormalizeNumber(columns, column.GetColumnName(), (string)original, culture);
-						}
-					}
-					if (text != null && !((string)original).Equals(text))
-					{
-						valueExpr = new SqlValueExpression(null, new SqlValue(value.GetValueType(), text));
-						if (given)
-						{
-							return valueExpr;
-						}
-						if (column.HasAlias())
-						{
-							return new SqlGeneralColumn(column.GetTable(), column.GetColumnName(), column.GetAlias(), valueExpr);
-						}
-						return new SqlGeneralColumn(column.GetTable(), column.GetColumnName(), valueExpr);
-					}
-				}
-			}
-			return given ? (SqlExpression)valueExpr : column;
-		}
-
-		// The connection's culture (its options').
-		private CultureInfo GetCulture()
+		protected override CultureInfo GetCulture()
 		{
 			CultureInfo culture = this.host.GetConnectionOptions().GetCulture();
 			return culture ?? CultureInfo.InvariantCulture;
 		}
 
-		// An invariant number rewritten in the culture for a double (8) or decimal (7) column; any failure keeps the text.
-		private static string NormalizeNumber(ColumnSet columns, string columnName, string value, CultureInfo culture)
+		protected override int GetTableColumnType(string tableName, string columnName)
 		{
-			if (value == null || value.Length <= 0 || columns == null || columns.Size() <= 0 || columns.u(columnName) == null)
-			{
-				return value;
-			}
-			try
-			{
-				int type = columns.u(columnName).GetDataType();
-				if (type == 8)
-				{
-					return double.Parse(value, CultureInfo.InvariantCulture.NumberFormat).ToString(null, culture);
-				}
-				if (type == 7)
-				{
-					return decimal.Parse(value, CultureInfo.InvariantCulture.NumberFormat).ToString(null, culture);
-				}
-			}
-			catch (Exception)
-			{
-			}
-			return value;
+			ColumnSet columns = this.host.PrepareStatement(this._statement).Get(tableName.ToLower());
+			return columns == null || columns.Size() <= 0 || columns.u(columnName) == null ? -1 : columns.u(columnName).GetDataType();
 		}
 
-		// "false" or "true" for a number 0 or 1 set into or compared with a bit column (3); null for no conversion.
-		private string NormalizeBitValue(string columnName, SqlValueType valueType, string value)
+		protected override int GetGivenColumnType(string columnName)
 		{
-			if (valueType != SqlValueType.NUMBER)
-			{
-				return null;
-			}
 			ColumnSet columns = this.columnInfos == null ? new ColumnSet() : new ColumnSet(this.columnInfos);
-			try
-			{
-				if (columns.u(columnName) == null || columns.u(columnName).GetDataType() != 3)
-				{
-					return null;
-				}
-			}
-			catch (Exception)
-			{
-				return null;
-			}
-			int number;
-			if (!int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out number)) number = -1;
-			return number == 0 ? "false" : number == 1 ? "true" : null;
-		}
-
-		private static bool IsNumeric(object value)
-		{
-			return value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint || value is long || value is ulong || value is float || value is double || value is decimal;
+			return columns.u(columnName) == null ? -1 : columns.u(columnName).GetDataType();
 		}
 	}
 }

@@ -3,7 +3,7 @@ namespace ODataProvider {
     internal sealed partial class CsvWriter {
         /// <summary>Reads len characters of block from start.</summary>
         public void MD(char[] block, int start, int len) {
-            for (int i = 0; i < len; i++) Process(block[start + i]);
+            WriteCharRange(block, start, len);
         }
     }
 }
