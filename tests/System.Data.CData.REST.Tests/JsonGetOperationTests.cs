@@ -47,8 +47,8 @@ public class JsonGetOperationTests
 
             new JsonGetOperation().Exec(contexte);
 
-            Assert.Equal(new[] { "1", "2" }, recueil.Items.ConvertAll(i => i["id"]));
-            Assert.Equal("B", recueil.Items[1]["client"]);
+            // One row per element; the members of a row are JsonItemParserTests' (JsonRowsTests.cs).
+            Assert.Equal(2, recueil.Items.Count);
         }
         finally
         {
