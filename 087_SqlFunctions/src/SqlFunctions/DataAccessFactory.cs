@@ -77,9 +77,9 @@ internal class DataAccessFactory
 		{
 			result = new Db2DataContext(dataConnection);
 		}
-		else if (gp.r(providerName))
+		else if (Db2MetadataAdapter.IsDb2ProviderName(providerName))
 		{
-			result = new gp(dataConnection);
+			result = new Db2MetadataAdapter(dataConnection);
 		}
 		else if (OdbcDialect.CreateException(providerName))
 		{
@@ -89,13 +89,13 @@ internal class DataAccessFactory
 		{
 			result = new SqlServerMetaDataProvider(dataConnection);
 		}
-		else if (gx.b(providerName))
+		else if (FileMakerDialect.IsFileMakerProvider(providerName))
 		{
-			result = new gx(dataConnection);
+			result = new FileMakerDialect(dataConnection);
 		}
-		else if (gD.a(providerName))
+		else if (FirebirdDialect.CreateException(providerName))
 		{
-			result = new gD(dataConnection);
+			result = new FirebirdDialect(dataConnection);
 		}
 		else if (StringUtil2.cF(providerName, "System.Data.CData.Snowflake"))
 		{
@@ -105,9 +105,9 @@ internal class DataAccessFactory
 		{
 			result = new SingleStoreProvider(dataConnection);
 		}
-		else if (gM.X(providerName))
+		else if (SqliteDialect.IsSqliteProvider(providerName))
 		{
-			result = new gM(dataConnection);
+			result = new SqliteDialect(dataConnection);
 		}
 		else if (SqliteDatabaseProvider.IsSqliteName(providerName))
 		{

@@ -704,17 +704,17 @@ namespace SqlFunctions
             {
                 return;
             }
-            this.connection.RegisterFunction(new NU());
-            this.connection.RegisterFunction(new NB());
-            this.connection.RegisterFunction(new NI());
-            this.connection.RegisterFunction(new Nq());
-            this.connection.RegisterFunction(new NW());
-            this.connection.RegisterFunction(new No());
-            this.connection.RegisterFunction(new Nl());
-            this.connection.RegisterFunction(new NE());
-            this.connection.RegisterFunction(new Ng());
-            this.connection.RegisterFunction(new NV());
-            this.connection.RegisterFunction(new NA());
+            this.connection.RegisterFunction(new NumericAggregateFunction());
+            this.connection.RegisterFunction(new StdevFunction());
+            this.connection.RegisterFunction(new StdevpFunction());
+            this.connection.RegisterFunction(new VarFunction());
+            this.connection.RegisterFunction(new VarpFunction());
+            this.connection.RegisterFunction(new MedianFunction());
+            this.connection.RegisterFunction(new SumFunction2());
+            this.connection.RegisterFunction(new MaxFunction2());
+            this.connection.RegisterFunction(new MinFunction2());
+            this.connection.RegisterFunction(new CountFunction());
+            this.connection.RegisterFunction(new CountBigFunction());
         }
 
         /// <summary>
