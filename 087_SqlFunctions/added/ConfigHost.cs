@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// that registers no options of its own reads these (SqlFunctions.15.cs ResolveOptionBuilder).
 	/// Callers name the same store ConfigSource, Source, Instance, Default, DefaultOptions or b.
 	/// </summary>
-	internal static class ConfigHost
+	internal static partial class ConfigHost
 	{
 		public static readonly DbOptionBuilder DefaultOptions = new DbOptionBuilder();
 

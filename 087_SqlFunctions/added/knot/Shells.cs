@@ -311,6 +311,9 @@ namespace SqlFunctions
 
 	internal class AppConstants
 	{
+		/// <summary>The name of the environment that a script's "env" item gives (AboutItem); none (null) until a host sets it.</summary>
+		public static string EnvironmentName;
+
 		public AppConstants() { }
 		public AppConstants(string name, string path, object dataSource, int mode) { }
 	}

@@ -442,7 +442,7 @@ namespace SqlFunctions
 			// boolean.
 			bool isNullable = StringUtil2.cS(cursor.GetString("is_nullable"), defaultValue: false);
 			bool isIdentity = cursor.GetBool("is_identity");
-			return new ColumnInfo(cursor.GetInt("ordinal_position") - 1, catalog, schema, table, columnName, typeCode, 0, columnSize, DataTypeSizing.w(typeCode, columnSize), cursor.GetInt("numeric_scale"), key: false, updateable: true, currency: false, isNullable, unique: false, primaryKeys.Contains(columnName), isIdentity, null, null, properties);
+			return new ColumnInfo(cursor.GetInt("ordinal_position") - 1, catalog, schema, table, columnName, typeCode, 0, columnSize, DataTypeSizing.w(typeCode, columnSize), cursor.GetInt("numeric_scale"), false, true, false, isNullable, false, primaryKeys.Contains(columnName), isIdentity, null, null, properties);
 		}
 		/// <summary>
 		/// Parameter fields are read by position, so this relies on the column order of the
@@ -466,7 +466,7 @@ namespace SqlFunctions
 			// The full name brackets each part, so parameter x of proc p in schema s becomes
 			// [cat].[s].[p].[@x].
 			string fullName = StringUtil2.QG("[{0}].[{1}].[{2}].[@{3}]", catalog, parameterSchema, procedure, parameterName);
-			return new SpParameterInfo(ordinal, fullName, catalog, parameterSchema, procedure, parameterName, direction, typeCode, length, precision, scale, isNullable, lookupParam: false, RealDbDataAccessBase.GetTypeNameByCode(typeCode), remarks, null);
+			return new SpParameterInfo(ordinal, fullName, catalog, parameterSchema, procedure, parameterName, direction, typeCode, length, precision, scale, isNullable, false, RealDbDataAccessBase.GetTypeNameByCode(typeCode), remarks, null);
 		}
 		protected internal override string GetProviderName()
 		{
@@ -482,7 +482,7 @@ namespace SqlFunctions
 		}
 		protected internal override CatalogSchemaModifier CreateQueryModifier()
 		{
-			return new CatalogSchemaModifier(this, quoted: true, useSchemaName: true);
+			return new CatalogSchemaModifier(this, true, true);
 		}
 		protected internal override string GetCatalogName2(DataRowCursor cursor)
 		{
@@ -847,7 +847,7 @@ namespace SqlFunctions
 				ItemList<string> properties = new ItemList<string>();
 				properties.Add("SystemDataType");
 				properties.Add(typeName);
-				metaInfos.Add(new MetaInfo((schemaTable.Columns.IndexOf("Ordinal") <= -1) ? i : RealDbDataAccessBase.ToInt32OrDefault(dataRow["Ordinal"], ordinal), catalogName, schemaName, tableName, tableAlias, columnName, columnName, typeCode, 0, (schemaTable.Columns.IndexOf("ColumnSize") <= -1) ? 0 : RealDbDataAccessBase.ToInt32OrDefault(dataRow["ColumnSize"], 0), (schemaTable.Columns.IndexOf("NumericPrecision") <= -1) ? 0 : RealDbDataAccessBase.ToInt32OrDefault(dataRow["NumericPrecision"], 0), (schemaTable.Columns.IndexOf("NumericScale") <= -1) ? 0 : RealDbDataAccessBase.ToInt32OrDefault(dataRow["NumericScale"], 0), isIncrementable: false, isSearch: false, isAggregate: false, (schemaTable.Columns.IndexOf("IsNullable") > -1) ? RealDbDataAccessBase.ToBoolOrDefault(dataRow["IsNullable"], defaultValue: false) : false, (schemaTable.Columns.IndexOf("IsReadOnly") > -1) ? RealDbDataAccessBase.ToBoolOrDefault(dataRow["IsReadOnly"], defaultValue: false) : false, isUnique: false, (schemaTable.Columns.IndexOf("IsAutoIncrement") > -1) ? RealDbDataAccessBase.ToBoolOrDefault(dataRow["IsAutoIncrement"], defaultValue: false) : false, null, null, properties));
+				metaInfos.Add(new MetaInfo((schemaTable.Columns.IndexOf("Ordinal") <= -1) ? i : RealDbDataAccessBase.ToInt32OrDefault(dataRow["Ordinal"], ordinal), catalogName, schemaName, tableName, tableAlias, columnName, columnName, typeCode, 0, (schemaTable.Columns.IndexOf("ColumnSize") <= -1) ? 0 : RealDbDataAccessBase.ToInt32OrDefault(dataRow["ColumnSize"], 0), (schemaTable.Columns.IndexOf("NumericPrecision") <= -1) ? 0 : RealDbDataAccessBase.ToInt32OrDefault(dataRow["NumericPrecision"], 0), (schemaTable.Columns.IndexOf("NumericScale") <= -1) ? 0 : RealDbDataAccessBase.ToInt32OrDefault(dataRow["NumericScale"], 0), false, false, false, (schemaTable.Columns.IndexOf("IsNullable") > -1) ? RealDbDataAccessBase.ToBoolOrDefault(dataRow["IsNullable"], defaultValue: false) : false, (schemaTable.Columns.IndexOf("IsReadOnly") > -1) ? RealDbDataAccessBase.ToBoolOrDefault(dataRow["IsReadOnly"], defaultValue: false) : false, false, (schemaTable.Columns.IndexOf("IsAutoIncrement") > -1) ? RealDbDataAccessBase.ToBoolOrDefault(dataRow["IsAutoIncrement"], defaultValue: false) : false, null, null, properties));
 			}
 			return metaInfos;
 		}
