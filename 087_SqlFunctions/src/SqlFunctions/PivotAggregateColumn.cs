@@ -26,7 +26,7 @@ namespace SqlFunctions
         CountingValue value = base.FillMissingRow(row, index, flag);
         // For a row that has no value at this index, the accumulator starts from an empty map.
         if (row.Count <= index) {
-          NullKeyMap map = new NullKeyMap(X());
+          NullKeyMap map = new NullKeyMap(GetSettings());
           value.UpdateValue(map);
         }
         return value;
