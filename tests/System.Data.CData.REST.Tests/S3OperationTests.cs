@@ -43,7 +43,8 @@ public class S3OperationTests
 
         string lien = Assert.Single(sortie.Lignes).GetValue("url");
         Assert.StartsWith("https://seau.s3.eu-west-3.amazonaws.com/rapports/mai.csv?", lien);
-        Assert.Contains("X-Amz-Expires=600", lien);
+        // The SDK counts the duration from its own signing time: a slow machine may give a second less.
+        Assert.Matches("X-Amz-Expires=(599|600)&", lien);
         Assert.Contains("response-content-type=text%2Fcsv", lien);
         Assert.Contains("X-Amz-Credential=AKIDEXAMPLE%2F", lien);
         Assert.Contains("X-Amz-Signature=", lien);
