@@ -316,7 +316,7 @@ namespace OAuthClient {
 			if (table == null) {
 				throw new MIRORELException("JSON", "Could not determine result columns for stored procedure");
 			}
-			ProcedureParameterList results = connection.GetProcedureParameters(table.GetCatalog(), table.GetSchema(), table.GetName());
+			ProcedureParameterList results = connection.q(table.GetCatalog(), table.GetSchema(), table.GetName());
 			int i = 0;
 			while (i < results.GetCount()) {
 				// Only parameters of type 6 are kept as result columns. i advances only when

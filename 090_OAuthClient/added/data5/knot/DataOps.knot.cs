@@ -50,13 +50,33 @@ namespace OAuthClient
 
 	/// <summary>
 	/// XMLGetOps' names of the XML item writer's settings that their arguments tell: PU the page size (SetBatchSize), E the
-	/// prefix of the pushed columns (SetColumnPrefix), g the aggregate format (SetOutputFormat), x the field delimiter
-	/// (SetValueSeparator), Ps the path delimiter (SetPathSeparator), i() the values read at the result code and error
-	/// message paths (GetGlobalValues). Its other short names (a, o of the aggregate map, l, V, k, M, Pn, i(bool), iei) are
-	/// told by no caller.
+	/// prefix of the pushed columns (SetColumnPrefix), g the aggregate format (SetOutputFormat; iei its default, xml, the
+	/// writer's own), x the field delimiter (SetValueSeparator), Ps the path delimiter (SetPathSeparator), i() the values
+	/// read at the result code and error message paths (GetGlobalValues), M outputprefix (SetKeepNamespacePrefix), Pn
+	/// pushrowifmissingsubrepeat (SetIncludeParentRows), k indexparentnodes (SetTrackIndexes), a the element array map
+	/// (SetExtraColumns: mapped names, as the JSON twin JsonGetOperation gives its elementarraymap to SetNameMap); the
+	/// column detection's l(false), V(true) and i(true) are its JSON twin GetColumnsOperation's SetIncludeIndex(false)
+	/// (SetLowerCaseColumns: both lower a vector item's names), SetTrimValues(true) (SetKeepIndexBrackets: both keep "[n]"
+	/// in a column's name) and SetRawStrings(true) (SetSkipContainerElements, the one left).
 	/// </summary>
 	internal partial class IContentSink
 	{
+		public static string iei { get { return FormatXml; } }
+
+		public void M(bool enabled) { this.SetKeepNamespacePrefix(enabled); }
+
+		public void Pn(bool enabled) { this.SetIncludeParentRows(enabled); }
+
+		public void k(bool enabled) { this.SetTrackIndexes(enabled); }
+
+		public void a(HeaderCollection columns) { this.SetExtraColumns(columns); }
+
+		public void l(bool enabled) { this.SetLowerCaseColumns(enabled); }
+
+		public void V(bool enabled) { this.SetKeepIndexBrackets(enabled); }
+
+		public void i(bool enabled) { this.SetSkipContainerElements(enabled); }
+
 		public void PU(int size) { this.SetBatchSize(size); }
 
 		public void E(string prefix) { this.SetColumnPrefix(prefix); }
@@ -68,6 +88,12 @@ namespace OAuthClient
 		public void Ps(char separator) { this.SetPathSeparator(separator); }
 
 		public VariableDictionary<string, ItemQueue<string>> i() { return this.GetGlobalValues(); }
+	}
+
+	/// <summary>XMLGetOps' name of the response headers a header capture kept (GetHeaders3).</summary>
+	internal static class HeaderCaptureNames
+	{
+		public static VariableDictionary<string, string> V(this HttpHeaderCapture capture) { return capture.GetHeaders3(); }
 	}
 
 	/// <summary>XMLGetOps' name of the source's match of a file or text it was opened on (MatchesPath).</summary>

@@ -91,6 +91,14 @@ namespace OAuthClient
 		bool IXPathSource.Contains(string path) { return this.CursorContains(path); }
 
 		void IXPathSource.SetTitle(string path) { this.CursorSelect(path); }
+
+		/// <summary>
+		/// Whether the reader tells more than its element events (XMLGetOps' XPathStreamHandler turns it off after each
+		/// match); kept as the reader's setting, like StreamClient's SetBlocking: this reader tells nothing else.
+		/// </summary>
+		public void SetVerbose(bool value) { this.verbose = value; }
+
+		private bool verbose;
 	}
 
 	/// <summary>The JSON document as the same cursor, under FormattedFileParser's names; a JSON node has no attributes.</summary>
@@ -180,8 +188,28 @@ namespace OAuthClient
 		}
 	}
 
-	// FederatedAuth's GetHostPart, DecodeValue and Send (src/OAuthClient.9.cs) are written in rest8b's
-	// added/store8/FederatedAuth.copy.cs (the same three, in the build): they move here when that copy goes.
+	/// <summary>
+	/// What FederatedAuth (src/OAuthClient.9.cs) calls: GetHostPart the host of a site's URL, DecodeValue a cookie's name or
+	/// value percent-decoded, Send the form posted.
+	/// </summary>
+	public static partial class StringUtil2
+	{
+		public static string GetHostPart(string url)
+		{
+			System.Uri uri;
+			return System.Uri.TryCreate(url, System.UriKind.Absolute, out uri) ? uri.Host : url;
+		}
+
+		public static string DecodeValue(object value)
+		{
+			return value == null ? null : System.Net.WebUtility.UrlDecode(value.ToString());
+		}
+	}
+
+	internal partial class HttpRequestProcessor
+	{
+		public void Send() { this.SendRequest("post"); }
+	}
 
 	/// <summary>
 	/// The reader's own notices of the elements it reads (the StreamClient that is its own host): OnSegment the start of an

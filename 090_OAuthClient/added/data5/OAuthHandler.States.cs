@@ -39,12 +39,64 @@ namespace OAuthClient
 		public long x() { return this.id; }
 	}
 
-	/// <summary>An AMQP link of a session, found by its handle (V). Its link settings wait on src/AmqpConnection.cs (out).</summary>
+	/// <summary>
+	/// An AMQP link of a session, found by its handle (V), with the session it belongs to (Ef sets it, cR gives it, as
+	/// src/AmqpConnection.cs, out, attaches and detaches a link). En tells the link of what holds it or lets it go on, as
+	/// its callers give it: 1 its session's window (ChannelState.Tick when no frame is left, the connection's flow frame
+	/// after the window is renewed: the session's available count tells which), 2 the socket that would block, 3 the
+	/// socket written again, 0 the link's own flow; true when the link was held and nothing holds it any more (the
+	/// connection then tells the link is ready). Its other link settings wait on src/AmqpConnection.cs (out).
+	/// </summary>
 	internal sealed class Consumer
 	{
 		private long handle;
+		private ChannelState session;
+		private int held;
 
 		public long V() { return this.handle; }
+
+		public void Ef(ChannelState value) { this.session = value; }
+
+		public ChannelState cR() { return this.session; }
+
+		public bool En(int alert)
+		{
+			int before = this.held;
+			if (alert == 1)
+			{
+				this.held = this.session != null && this.session.GetAvailable() <= 0 ? this.held | 1 : this.held & ~1;
+			}
+			else if (alert == 2)
+			{
+				this.held |= 2;
+			}
+			else if (alert == 3)
+			{
+				this.held &= ~2;
+			}
+			return before != 0 && this.held == 0;
+		}
+	}
+
+	/// <summary>
+	/// The channel of a cluster endpoint as RefreshScheduler (src/SharePoint_Online_List.cs) drives it, 087's twin
+	/// RetryBackoff reading the same three calls as ITimer's Start, Stop and ElapsedTicks: Shutdown (RefreshScheduler.Stop,
+	/// when ChannelSwitcher opens the channel) starts the channel's clock, GetTimeout gives the ticks since it was last
+	/// started, negative for a channel never started, which BestResponseSwitchStrategy keeps as the channel's time and
+	/// reads as a failed one when negative. ChannelState (src/System.Data.EvdeFen.REST.decompiled.cs, sealed) holds no
+	/// clock of its own, so the clocks stand beside it; its Reset is the third call and leaves the clock as it is.
+	/// </summary>
+	internal static class ChannelClock
+	{
+		private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ChannelState, System.Diagnostics.Stopwatch> clocks = new System.Runtime.CompilerServices.ConditionalWeakTable<ChannelState, System.Diagnostics.Stopwatch>();
+
+		public static void Shutdown(this ChannelState channel) { clocks.AddOrUpdate(channel, System.Diagnostics.Stopwatch.StartNew()); }
+
+		public static long GetTimeout(this ChannelState channel)
+		{
+			System.Diagnostics.Stopwatch clock;
+			return clocks.TryGetValue(channel, out clock) ? clock.ElapsedTicks : -1L;
+		}
 	}
 
 	/// <summary>
