@@ -11,9 +11,6 @@ namespace OAuthClient
 		/// <summary>The text, or the default when it is null or empty (XmlGetOperation2's and XmlSchemaOperation's name of kq).</summary>
 		public static string GetString(string text, string defaultValue) { return kq(text, defaultValue); }
 
-		/// <summary>The folder of a path (cE), as the CSV writers and UpdateOperation take a file URI's folder.</summary>
-		public static string cq(string path) { return cE(path); }
-
 		/// <summary>A file of a folder (V), XmlSchemaOperation's name.</summary>
 		public static string CreateURI(string folder, string file) { return V(folder, file); }
 	}

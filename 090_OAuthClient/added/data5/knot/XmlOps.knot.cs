@@ -63,4 +63,18 @@ namespace OAuthClient
 			return text.ToString();
 		}
 	}
+
+	/// <summary>
+	/// The JSON reader's names in ColumnsParser and JsonGetOperation2: r the dropprefixcount (SetMaxDepth: the JSON rows
+	/// twin JsonStreamRow takes the same input in the same place of the same method as AddValueIndex, which sets the same
+	/// ValueBuilder.SetMaxDepth; its neighbours AddValueKey and SetValueLevel are the reader's SetStructure and
+	/// SetFlattenRowLimit), N the flag set first after the item sink, before the path separator, where JsonGetOperation2's
+	/// JSON branch sets SetCollectValues (getallrepeatelementtags).
+	/// </summary>
+	internal static class JsonStreamColumnNames
+	{
+		public static void r(this JsonStream stream, int depth) { stream.SetMaxDepth(depth); }
+
+		public static void N(this JsonStream stream, bool value) { stream.SetCollectValues(value); }
+	}
 }
