@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// step of the path; when that step is the wildcard of an array's items (JsonStreamCore.PercentMarker, "%") and
 	/// skipWildcard is set, the step before it, followed by separator + "child" when appendSuffix is set.
 	/// </summary>
-	internal static class ColumnNamer
+	internal static partial class ColumnNamer
 	{
 		/// <summary>GetLocalName.</summary>
 		public static string E(string path, string separator, bool skipWildcard)

@@ -189,29 +189,6 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// What FederatedAuth (src/OAuthClient.9.cs) calls: GetHostPart the host of a site's URL, DecodeValue a cookie's name or
-	/// value percent-decoded, Send the form posted.
-	/// </summary>
-	public static partial class StringUtil2
-	{
-		public static string GetHostPart(string url)
-		{
-			System.Uri uri;
-			return System.Uri.TryCreate(url, System.UriKind.Absolute, out uri) ? uri.Host : url;
-		}
-
-		public static string DecodeValue(object value)
-		{
-			return value == null ? null : System.Net.WebUtility.UrlDecode(value.ToString());
-		}
-	}
-
-	internal partial class HttpRequestProcessor
-	{
-		public void Send() { this.SendRequest("post"); }
-	}
-
-	/// <summary>
 	/// The reader's own notices of the elements it reads (the StreamClient that is its own host): OnSegment the start of an
 	/// element, OnTransfer its end, with its local name, namespace and name as written; they do nothing here, the search
 	/// handlers (XMLGetOps' XPathStreamHandler) override them. Text and the document's end are not told.
