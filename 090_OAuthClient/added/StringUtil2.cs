@@ -218,9 +218,14 @@ namespace OAuthClient
 			}
 			foreach (string attr in source.ListAttrs())
 			{
-				if (overwrite || string.IsNullOrEmpty(target.GetAttr(attr)))
+				if (overwrite || target.GetAttrCount(attr) == 0 || string.IsNullOrEmpty(target.GetAttr(attr, 0)))
 				{
-					target.SetAttr(attr, source.GetAttr(attr));
+					int count = source.GetAttrCount(attr);
+					target.SetAttr(attr, source.GetAttr(attr, 0));
+					for (int i = 1; i < count; i++)
+					{
+						target.SetAttr(attr + "#", source.GetAttr(attr, i));
+					}
 				}
 			}
 		}

@@ -192,3 +192,76 @@ public class RestConnectionTests : IDisposable
         Assert.Equal(new object[] { 20.0, 18.0, 4.0 }, resultat.Rows.Cast<DataRow>().Select(r => r["total"]));
     }
 }
+
+// The XML SELECT: a local XML file through the REST connection's data access chain (IConnection.Uf, where
+// RESTCommand runs a statement past the licence check). The table's .rsd maps the repeated element's children to columns
+// (elementmappath/elementmapname, as the driver's XML provider sets them) and its GET calls the driver's XML get operation
+// on the file; the engine applies the WHERE clause. A file that is not well-formed XML ends in the reader's own error.
+public class XmlSelectTests : IDisposable
+{
+    private readonly string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "restdata9-xml-" + Guid.NewGuid().ToString("N"));
+
+    public XmlSelectTests()
+    {
+        IO.Directory.CreateDirectory(dossier);
+    }
+
+    public void Dispose()
+    {
+        IO.Directory.Delete(dossier, true);
+    }
+
+    private List<string> Executer(string sql, string xml)
+    {
+        string fichier = IO.Path.Combine(dossier, "ventes.xml");
+        IO.File.WriteAllText(fichier, xml);
+        string colonnes = "";
+        foreach (string nom in new[] { "id", "region", "montant" })
+        {
+            colonnes += "  <api:set item=\"_input\" attr=\"elementmappath#\" value=\"/ventes/vente/" + nom + "\" />\r\n"
+                + "  <api:set item=\"_input\" attr=\"elementmapname#\" value=\"" + nom + "\" />\r\n";
+        }
+        IO.File.WriteAllText(IO.Path.Combine(dossier, "ventes.rsd"),
+            "<api:script xmlns:api=\"http://www.melmetro.com/ns?MirorelOps/v2/\" xmlns:other=\"http://www.melmetro.com/ns?MirorelOps/v2/other\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\r\n"
+            + "  <api:info title=\"ventes\" desc=\"Les ventes du fichier.\" other:version=\"20\">\r\n"
+            + "    <attr name=\"id\" xs:type=\"integer\" key=\"true\" other:xPath=\"/ventes/vente/id\" />\r\n"
+            + "    <attr name=\"region\" xs:type=\"string\" other:xPath=\"/ventes/vente/region\" />\r\n"
+            + "    <attr name=\"montant\" xs:type=\"double\" other:xPath=\"/ventes/vente/montant\" />\r\n"
+            + "  </api:info>\r\n"
+            + "  <api:set item=\"_input\" attr=\"uri\" value=\"" + fichier + "\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"repeatelement\" value=\"/ventes/vente\" />\r\n" + colonnes
+            + "  <api:script method=\"GET\">\r\n"
+            + "    <api:call op=\"OAuthClient.XmlGetOperation3\">\r\n"
+            + "      <api:push/>\r\n"
+            + "    </api:call>\r\n"
+            + "  </api:script>\r\n"
+            + "</api:script>\r\n");
+        using RESTConnection connexion = new RESTConnection("URI=" + fichier + ";Format=XML;Location=" + dossier);
+        connexion.Open();
+        IDataAccess chaine = connexion.B().Uf();
+        IResultSet lignes = chaine.ExecuteQuery(chaine.CreateStatement(new SQLQuery(SqlParser.Parse(sql), 1)), new QueryParameterCollection(), 0);
+        List<string> vues = new List<string>();
+        while (lignes.Next())
+        {
+            vues.Add(lignes.GetValue(0) + ":" + lignes.GetValue(1));
+        }
+        lignes.Close();
+        return vues;
+    }
+
+    [Fact]
+    public void Derriere_la_licence_un_select_filtre_les_lignes_d_un_fichier_xml()
+    {
+        Assert.Equal(new[] { "1:Nord", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE montant > 5 ORDER BY id",
+            "<ventes><vente><id>1</id><region>Nord</region><montant>10.5</montant></vente><vente><id>2</id><region>Sud</region><montant>4</montant></vente>"
+            + "<vente><id>3</id><region>Nord</region><montant>7.5</montant></vente><vente><id>4</id><region>Est</region><montant>20</montant></vente></ventes>"));
+    }
+
+    [Fact]
+    public void Un_fichier_xml_mal_forme_finit_dans_l_erreur_du_lecteur()
+    {
+        MIRORELException refus = Assert.Throws<MIRORELException>(() => Executer("SELECT id FROM ventes", "<ventes><vente><id>1</id></ventes>"));
+
+        Assert.Contains("Expected xml, but could not parse the response.", refus.Message);
+    }
+}
