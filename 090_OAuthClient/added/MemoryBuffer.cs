@@ -1,7 +1,7 @@
 namespace OAuthClient
 {
 	/// <summary>A byte buffer that grows as bytes are appended (CacheFileWriter, LocalFileService's read of a whole file, BufferedByteReader).</summary>
-	internal sealed class MemoryBuffer
+	internal sealed partial class MemoryBuffer
 	{
 		private byte[] data = new byte[256];
 		private int count;
