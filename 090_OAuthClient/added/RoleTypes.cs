@@ -5,8 +5,23 @@ namespace OAuthClient
 	// The types that the interfaces of OAuthClient.10.cs name in their signatures and that no part holds.
 	// No caller in the build names a member of them yet: each gets the members its callers use when they come in.
 
-	/// <summary>A block of a stored stream (OpenBlock/StreamOpenAt).</summary>
-	internal class DataStream { }
+	/// <summary>
+	/// A stream of the components (a block of a stored stream, OpenBlock/StreamOpenAt): read a byte (-1 at the end), a
+	/// buffer or a range (the count read), written whole or in part, under the names of ByteBufferStream, its one
+	/// implementer in the build (dwpF.cs's streams name the same reads ReadByte/Read/ReadRange).
+	/// </summary>
+	internal abstract class DataStream
+	{
+		public abstract int ReadNextByte();
+
+		public abstract int ReadBuffer(byte[] data);
+
+		public abstract int ReadBlock(byte[] data, int offset, int count);
+
+		public abstract void WriteAll(byte[] data);
+
+		public abstract void AppendBytes(byte[] data, int offset, int count);
+	}
 
 	internal interface IDataReceiver { }
 	internal interface ConnectionContract { }
