@@ -13,7 +13,7 @@ namespace ODataProvider {
   /// Describes one result column: its position, data type, source name and an optional formula and
   /// label.
   /// </summary>
-  internal sealed class ColumnDescriptor {
+  internal sealed partial class ColumnDescriptor {
     public string Name;
     public int Ordinal;
     public int DataType;
