@@ -129,23 +129,23 @@ namespace ODataProvider {
         public string nF(ColumnDescriptor key, bool inherit) {
             if (key.IsWildcard) {
                 int count = 0;
-                foreach (string name in attributes.Keys) {
+                foreach (string name in Entry.ps()) {
                     if (Matches(name, key)) count++;
                 }
                 return "" + count;
             }
-            List<string> values;
-            if (!attributes.TryGetValue(key.QualifiedName, out values)) {
+            int values = Entry.Dc(key.QualifiedName);
+            if (values == 0) {
                 return null;
             }
             if (key.IsMulti) {
-                if (key.VersionNumber == -1) return values.Count + "";
-                return values.Count >= key.VersionNumber ? values[key.VersionNumber - 1] : null;
+                if (key.VersionNumber == -1) return values + "";
+                return values >= key.VersionNumber ? Entry.Lq(key.QualifiedName, key.VersionNumber - 1) : null;
             }
-            if (values.Count > 1) {
+            if (values > 1) {
                 throw new ConnectorException("mirorel:item", "More than one value is available for the attribute '" + key.ItemName + "'. Please be explicit by using a name of the form attrname#1.");
             }
-            return values.Count == 1 ? values[0] : null;
+            return Entry.Lq(key.QualifiedName, 0);
         }
 
         /// <summary>An attribute name against a wildcard name: the namespaces (none when the pattern has none) and the local names, "*" any text.</summary>

@@ -50,7 +50,8 @@ namespace ODataProvider {
 
         object Dr(string name);
 
-        void LU(string name, string value);
+        /// <summary>Puts an object in the context by name (a string or any object: RSS.COREOPS.PacketProvider gives itself).</summary>
+        void LU(string name, object value);
 
         /// <summary>The full path of a file path given to the script.</summary>
         string pz(string path);
@@ -65,7 +66,9 @@ namespace ODataProvider {
 
         void ExecuteOperation(CommandBase operation, DataRow2 input);
 
-        /// <summary>Caches the resource at path for the script.</summary>
+        /// <summary>Runs the script at path, or an operation, in this context (EntityProvider's result streams).</summary>
         void Da(string path);
+
+        void Da(CommandBase operation);
     }
 }

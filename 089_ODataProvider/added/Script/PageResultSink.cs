@@ -2,7 +2,7 @@
 // the run; EmitItem is the name of 089's CallKeyword, one of its implementers) and PageResultSink, the sink that
 // keeps them for the caller in a PendingChangeSet, after its readable twin, 087's ItemCollector with a FeedSink:
 // when the run's rows are read only (I.G) the row is copied and the original emptied for the run to fill again,
-// and the row goes to the set as the driver's row (ODataEntryReader) holding the item's values. 087's collector
+// and the row goes to the set as the driver's row over the item (ODataEntryReader). 087's collector
 // also hands the run's meta item to the result of the operation named by "_opname"; that item is the
 // interpreter's and waits on it.
 namespace ODataProvider {
@@ -23,20 +23,7 @@ namespace ODataProvider {
                 row = item.Duplicate();
                 item.OUk("*");
             }
-            ODataEntryReader reader = new ODataEntryReader(row);
-            row.CopyTo(reader);
-            pending.Enqueue(reader);
-        }
-    }
-
-    internal partial class ODataEntryDocument {
-        /// <summary>Puts the item's values into a row, in the order of each attribute's values.</summary>
-        public void CopyTo(DataRow2 row) {
-            foreach (var entry in attributes) {
-                foreach (string value in entry.Value) {
-                    row.Le(entry.Key, value);
-                }
-            }
+            pending.Enqueue(new ODataEntryReader(row));
         }
     }
 }

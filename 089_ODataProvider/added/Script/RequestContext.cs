@@ -1,10 +1,16 @@
 // The state of one script run, after its readable twin, 087's RequestContext: the objects that the caller of a
 // script hands it by name (N, 087's SetObject: the connection, data access, logger, state store, query, parameters,
-// ...; names without case, null removes one, a null name is refused as 087's refuses it), the items by name with the
-// request's input item "_input" (GetOrCreateInput), the sinks that the rows a script gives out go to (yG, 087's
-// InsertCallback: the new sink goes under those already there, so the script's own callback stays on top) and the
-// options of the run (I). The item stacks, calls and keyword runs of 087's class wait on the driver's interpreter
-// (see the README's 089 rows) and are not written.
+// ...; names without case, null removes one, a null name is refused as 087's refuses it; GetObject reads them), the
+// items by name with the request's input item "_input", the meta item "_meta" and the output item "_output"
+// (GetOrCreateInput), the stacks of the current input, output and data items (the run starts with "_input",
+// "_output" and "_meta" on them), the sinks that the rows a run gives out go to (yG, 087's InsertCallback: the
+// sink takes the place of the bottom one, which a run made by the engine leaves empty; InvokeCallback hands a row to
+// the current one), the run of an operation on items (ExecuteCallable, 087's Execute with an OperationCall: the
+// given items and sink pushed for the length of the run, the operation run against a SourceHost of them, a failure
+// other than the driver's own named after the operation's type) and the options of the run (I). 087 starts the input
+// stack with "_output" whose parent is "_input", so that what a script sets on its output reads as input: the
+// driver's rows have no parent items, so "_input" itself is the first input; the keywords that write "_output"
+// wait on the interpreter.
 using System;
 using System.Collections.Generic;
 
@@ -13,10 +19,15 @@ namespace ODataProvider {
         public FeatureFlags I = new FeatureFlags();
         private readonly Dictionary<string, object> objects = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, ODataEntryDocument> items = new Dictionary<string, ODataEntryDocument>();
+        private readonly List<ODataEntryDocument> inputs = new List<ODataEntryDocument>();
+        private readonly List<ODataEntryDocument> outputs = new List<ODataEntryDocument>();
+        private readonly List<ODataEntryDocument> data = new List<ODataEntryDocument>();
         private readonly List<IPageLimiter> callbacks = new List<IPageLimiter>();
 
         public RequestContext(IPageLimiter callback) {
-            GetOrCreateInput("_input");
+            inputs.Add(GetOrCreateInput("_input"));
+            data.Add(GetOrCreateInput("_meta"));
+            outputs.Add(GetOrCreateInput("_output"));
             callbacks.Add(callback);
         }
 
@@ -32,6 +43,11 @@ namespace ODataProvider {
             }
         }
 
+        public object GetObject(string name) {
+            object value;
+            return name != null && objects.TryGetValue(name, out value) ? value : null;
+        }
+
         public ODataEntryDocument GetOrCreateInput(string name) {
             ODataEntryDocument item;
             if (!items.TryGetValue(name, out item)) {
@@ -41,8 +57,51 @@ namespace ODataProvider {
             return item;
         }
 
+        /// <summary>An item of the run by name, or none.</summary>
+        public ODataEntryDocument FindItem(string name) {
+            ODataEntryDocument item;
+            return name != null && items.TryGetValue(name, out item) ? item : null;
+        }
+
         public void yG(IPageLimiter callback) {
-            callbacks.Insert(0, callback);
+            callbacks[0] = callback;
+        }
+
+        public ODataEntryDocument GetCurrentInput() { return inputs[inputs.Count - 1]; }
+
+        public ODataEntryDocument GetCurrentOutput() { return outputs[outputs.Count - 1]; }
+
+        public ODataEntryDocument GetCurrentData() { return data[data.Count - 1]; }
+
+        public IPageLimiter GetCurrentCallback() { return callbacks[callbacks.Count - 1]; }
+
+        public void InvokeCallback(ODataEntryDocument item) {
+            GetCurrentCallback().EmitItem(this, item);
+        }
+
+        /// <summary>PagedQueryOperation's name for InvokeCallback: each row it reads is handed to the run's current sink.</summary>
+        public void ys(ODataEntryDocument item) { InvokeCallback(item); }
+
+        public void ExecuteCallable(CommandBase operation, ODataEntryDocument input, IPageLimiter callback, ODataEntryDocument output, ODataEntryDocument item) {
+            if (input != null) inputs.Add(input);
+            if (output != null) outputs.Add(output);
+            if (item != null) data.Add(item);
+            if (callback != null) callbacks.Add(callback);
+            try {
+                operation.Execute(new SourceHost(this));
+            }
+            catch (ConnectorException) {
+                throw;
+            }
+            catch (Exception e) {
+                throw new ConnectorException(operation.GetType().Name, e.Message, e);
+            }
+            finally {
+                if (input != null) inputs.RemoveAt(inputs.Count - 1);
+                if (output != null) outputs.RemoveAt(outputs.Count - 1);
+                if (item != null) data.RemoveAt(data.Count - 1);
+                if (callback != null) callbacks.RemoveAt(callbacks.Count - 1);
+            }
         }
     }
 }
