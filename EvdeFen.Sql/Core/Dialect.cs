@@ -7,12 +7,13 @@ namespace EvdeFen.Sql
 	/// </summary>
 	public partial class RebuildOptions : ISqlCloneable
 	{
-		public static readonly RebuildOptions SQL = new RebuildOptions("\"{0}\"", "@{0}", false, true, false, false, false);
-		public static readonly RebuildOptions DB = new RebuildOptions("[{0}]", "@{0}", false, true, false, false, false);
-		public static readonly RebuildOptions SQLite = new RebuildOptions("\"{0}\"", "?", false, true, false, false, false);
-		public static readonly RebuildOptions MySQL = new RebuildOptions("`{0}`", "?", false, true, false, true, false);
-		public static readonly RebuildOptions Oracle = new RebuildOptions("\"{0}\"", ":{0}", false, true, true, false, false);
-		public static readonly RebuildOptions PostgreSQL = new RebuildOptions("\"{0}\"", "${0}", false, true, true, false, false);
+		// Each read gives a set of its own, which a builder or a driver may change (SetParaNamePattern, SetResolveParameterValues).
+		public static RebuildOptions SQL { get { return new RebuildOptions("\"{0}\"", "@{0}", false, true, false, false, false); } }
+		public static RebuildOptions DB { get { return new RebuildOptions("[{0}]", "@{0}", false, true, false, false, false); } }
+		public static RebuildOptions SQLite { get { return new RebuildOptions("\"{0}\"", "?", false, true, false, false, false); } }
+		public static RebuildOptions MySQL { get { return new RebuildOptions("`{0}`", "?", false, true, false, true, false); } }
+		public static RebuildOptions Oracle { get { return new RebuildOptions("\"{0}\"", ":{0}", false, true, true, false, false); } }
+		public static RebuildOptions PostgreSQL { get { return new RebuildOptions("\"{0}\"", "${0}", false, true, true, false, false); } }
 
 		private string identifierFormat;
 		private string parameterFormat;
@@ -21,6 +22,7 @@ namespace EvdeFen.Sql
 		private readonly bool useSchemaName;
 		private readonly bool concatAsFunction;
 		private readonly bool trailingShiftPositions;
+		private bool resolveParameterValues;
 
 		public RebuildOptions(string identifierFormat, string parameterFormat, bool useDbPropertyComponents, bool separateAtAndColon, bool useSchemaName, bool concatAsFunction, bool trailingShiftPositions)
 		{
@@ -47,6 +49,17 @@ namespace EvdeFen.Sql
 		public string FormatParameter(string name)
 		{
 			return string.Format(parameterFormat, name.TrimStart('@', ':', '?'));
+		}
+
+		/// <summary>Whether a parameter is written as its bound value (a literal) rather than as its marker.</summary>
+		public void SetResolveParameterValues(bool resolve)
+		{
+			resolveParameterValues = resolve;
+		}
+
+		public bool GetResolveParameterValues()
+		{
+			return resolveParameterValues;
 		}
 
 		public bool GetUseSchemaName()

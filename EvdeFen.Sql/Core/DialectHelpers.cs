@@ -128,7 +128,7 @@ namespace EvdeFen.Sql
 			}
 			if (e is SqlValueExpression v && v.IsParameter())
 			{
-				return options.FormatParameter(v.GetParameterName());
+				return options.GetResolveParameterValues() ? Literal(v.GetValue()) : options.FormatParameter(v.GetParameterName());
 			}
 			return e == null ? "" : e.ToString();
 		}
