@@ -35,7 +35,7 @@ namespace EvdeFen.Sql
 			}
 		}
 
-		private SqlCallSPStatement(Dialect dialectProcessor) : base(dialectProcessor)
+		public SqlCallSPStatement(Dialect dialectProcessor) : base(dialectProcessor)
 		{
 		}
 
