@@ -43,6 +43,9 @@ namespace EvdeFen.Sql
 			}
 		}
 
+		/// <summary>The statements that only the drivers' knots read (EvdeFen.Sql/common/*.knot.cs, out of the build): none here.</summary>
+		static partial void ParseKnotStatement(SqlToken t, SqlTokenizer tokenizer, Dialect dialect, ref SqlStatement s);
+
 		private static SqlStatement Parse(SqlTokenizer tokenizer, Dialect dialect)
 		{
 			SqlStatement s = dialect == null ? null : dialect.Parse(tokenizer);
@@ -71,7 +74,11 @@ namespace EvdeFen.Sql
 				}
 				else
 				{
-					throw tokenizer.MalformedSql("Unknown statement '" + (t.IsEmpty() ? "" : t.Value) + "'.");
+					ParseKnotStatement(t, tokenizer, dialect, ref s);
+					if (s == null)
+					{
+						throw tokenizer.MalformedSql("Unknown statement '" + (t.IsEmpty() ? "" : t.Value) + "'.");
+					}
 				}
 			}
 			if (tokenizer.LookaheadToken2().Equals(";"))
