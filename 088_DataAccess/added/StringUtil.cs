@@ -63,6 +63,14 @@ namespace DataAccess
 		/// <summary>The values joined with the separator (a null value counts as empty).</summary>
 		public static string Ya(string separator, string[] values) { return values == null ? "" : string.Join(separator, values); }
 
+		/// <summary>The items of a collection of texts as an array, in the collection's order.</summary>
+		public static string[] ML(System.Collections.Generic.ICollection<string> items)
+		{
+			string[] array = new string[items.Count];
+			items.CopyTo(array, 0);
+			return array;
+		}
+
 		public static bool EqualsIgnoreCase(string a, string b) { return a == null ? b == null : string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
 		public static bool Iq(string a, string b) { return EqualsIgnoreCase(a, b); }
 		public static bool IL(string a, string b) { return EqualsIgnoreCase(a, b); }

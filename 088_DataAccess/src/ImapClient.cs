@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace DataAccess {
 	
-	internal class ImapClient : StreamConnection {
+	internal partial class ImapClient : StreamConnection {
 		
 		private int currentAction;
 		private int subAction;

@@ -9,7 +9,7 @@ namespace DataAccess
     /// Static helpers for the OpenPGP layer. They map algorithm codes and names, handle signatures,
     /// hashes and ciphers under FIPS rules, and deal with paths and text lines.
     /// </summary>
-    internal sealed class OpenPgpUtil
+    internal sealed partial class OpenPgpUtil
     {
         /// <summary>
         /// These statics are shared by every caller in the process. Changing fipsMode,

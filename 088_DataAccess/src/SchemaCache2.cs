@@ -8,7 +8,7 @@ namespace DataAccess
     /// <summary>
     /// Provides basic database metadata collection and querying functionality and utilities
     /// </summary>
-    internal sealed class SchemaCache2 {
+    internal sealed partial class SchemaCache2 {
 
         object loadLock = new object();
         object syncToken = new object();

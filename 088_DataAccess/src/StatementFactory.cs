@@ -33,7 +33,7 @@ namespace DataAccess {
 	/// "&lt;normalized table full name&gt;[&lt;column&gt;]", so the same column always gets the
 	/// same name, and names are only checked for clashes within one table.
 	/// </summary>
-	internal class ColumnNameNormalizer : SqlModifier {
+	internal partial class ColumnNameNormalizer : SqlModifier {
 		private bool stripVowels;
 		private int maxLength;
 		private KeyValueMap<string, string> normalizedNames;

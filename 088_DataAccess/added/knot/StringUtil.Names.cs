@@ -157,13 +157,6 @@ namespace DataAccess
 
 		public static string ReadFile(string path, string charset) { return q(charset, path); }
 
-		public static string[] ML(System.Collections.Generic.ICollection<string> items)
-		{
-			string[] array = new string[items.Count];
-			items.CopyTo(array, 0);
-			return array;
-		}
-
 		public static ItemList2<string> MO(string[] items)
 		{
 			ItemList2<string> list = new ItemList2<string>();
