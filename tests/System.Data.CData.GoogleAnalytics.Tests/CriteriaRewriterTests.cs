@@ -1,0 +1,31 @@
+using DataAccess;
+using EvdeFen.Sql;
+using Xunit;
+
+namespace System.Data.CData.GoogleAnalytics.Tests
+{
+	/// <summary>CriteriaRewriter: the WHERE conditions of a query read into one filter per column.</summary>
+	public class CriteriaRewriterTests
+	{
+		[Fact]
+		public void EachColumnConditionIsRecordedUnderItsLowerCasedName()
+		{
+			KeyValueMap<string, ColumnFilter> criteria = new KeyValueMap<string, ColumnFilter>();
+
+			new CriteriaRewriter(criteria).Modify(new SqlParser("SELECT * FROM Traffic WHERE Country = 'FR' AND 10 < Sessions"));
+
+			Assert.Equal("FR", criteria.J("country").GetValue());
+			Assert.Equal("10", criteria.J("sessions").GetValue());
+		}
+
+		[Fact]
+		public void ALaterConditionOnTheSameColumnReplacesTheEarlierOne()
+		{
+			KeyValueMap<string, ColumnFilter> criteria = new KeyValueMap<string, ColumnFilter>();
+
+			new CriteriaRewriter(criteria).Modify(new SqlParser("SELECT * FROM Traffic WHERE Date >= '2026-01-01' AND Date <= '2026-01-31'"));
+
+			Assert.Equal("2026-01-31", criteria.J("date").GetValue());
+		}
+	}
+}
