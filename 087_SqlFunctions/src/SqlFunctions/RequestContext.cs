@@ -98,7 +98,7 @@ namespace SqlFunctions {
       {
         // wrap up http headers
         ConnectionItem _httpheaders = new ConnectionItem(this);
-        GetItems().Put(ConnectionItem.H, _httpheaders);
+        GetItems().Put(ConnectionItem.LogItemName, _httpheaders);
       }
       {
         // wrap up http method
@@ -113,7 +113,7 @@ namespace SqlFunctions {
 
       {
         ReportItem hTTP = new ReportItem(this);
-        GetItems().Put(ReportItem.M, hTTP);
+        GetItems().Put(ReportItem.ProfileItemName, hTTP);
       }
       {
         MirorelItem mirorel = new MirorelItem(this);
