@@ -61,6 +61,12 @@ namespace SqlFunctions
 			this.pool = pool;
 		}
 
+		/// <summary>The pool, under the name AdoConnectionBase.Open gives it the connection's string builder by (v().f).</summary>
+		public ConnectionPool v()
+		{
+			return this.GetPool();
+		}
+
 		/// <summary>The connection's properties by name, as the pool keeps them for its next connections.</summary>
 		public SynchronizedHashtable GetProperties()
 		{

@@ -24,6 +24,10 @@ namespace SqlFunctions
 		private static readonly EvdeFen.Sql.IFormula characterMaximumLengthFormula = new CharacterMaximumLengthFormula();
 		private static readonly EvdeFen.Sql.IFormula characterSetNameFormula = new CharacterSetNameFormula();
 
+		/// <summary>The alias of a data reader whose statement names no table (ConnectCommand), as 090's RESTCommand takes
+		/// SchemaBuilder.SchemaTableName at the same place.</summary>
+		public static readonly string DefaultAlias = "SchemaTable";
+
 		/// <summary>Tables (sys_tables): TABLE becomes BASE TABLE.</summary>
 		public static readonly ColumnSpec[] R = new ColumnSpec[] {
 			new ColumnSpec("TABLE_CATALOG", "CatalogName", 255, 16),

@@ -156,6 +156,10 @@ namespace SqlFunctions
 	internal static class TypedHashtableNames
 	{
 		public static TValue T<TKey, TValue>(this TypedHashtable<TKey, TValue> table, TKey key) { return table.Get(key); }
+
+		/// <summary>The keys as a reader (GetKeyReader, the table's only member of no parameter that gives one), as
+		/// AdoConnectionBase.Open walks the connection's properties (connect9).</summary>
+		public static ItemEnumerator f<TKey, TValue>(this TypedHashtable<TKey, TValue> table) { return table.GetKeyReader(); }
 	}
 
 	/// <summary>The schema file of a name looked for in every source (FindFile), as SchemaConnection finds a script's path (m).</summary>

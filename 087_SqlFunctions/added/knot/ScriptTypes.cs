@@ -79,8 +79,12 @@ namespace SqlFunctions
 namespace SqlFunctions
 {
 	/// <summary>The column names of the DataSourceInformation collection that AdoConnectionBase fills, where the values it puts
-	/// in them show the ADO.NET common column (DbMetaDataColumnNames). The provider's own columns of that table (B, D, t, m, R,
-	/// i, K, a, z, XN, XX, Xc, XL, XW, Xh, Xo, Xy, XE, XV) are named nowhere in the snapshot and are not written.</summary>
+	/// in them show the ADO.NET common column (DbMetaDataColumnNames). The provider's own nineteen columns of that table (B, D,
+	/// t, m, R, i, K, a, z, XN, XX, Xc, XL, XW, Xh, Xo, Xy, XE, XV) take the names of 090's first-commit DataSourceInfoNames,
+	/// which lists the same nineteen after the seventeen common ones: the two quote characters (D open, t close), the
+	/// parameter prefix "@" (R), the case "M" of stored quoted parts (XL) and the product name and version (XE, XV) by their
+	/// values, and the flags by their places between them (B beside the quotes, m before the prefix, i..Xc between the
+	/// prefix and the stored case, XW..Xy after it), in DataSourceInfoNames' order.</summary>
 	internal static class DataSourceColumns
 	{
 		public static readonly string N = System.Data.Common.DbMetaDataColumnNames.CompositeIdentifierSeparatorPattern;
@@ -100,6 +104,25 @@ namespace SqlFunctions
 		public static readonly string g = System.Data.Common.DbMetaDataColumnNames.StatementSeparatorPattern;
 		public static readonly string F = System.Data.Common.DbMetaDataColumnNames.StringLiteralPattern;
 		public static readonly string u = System.Data.Common.DbMetaDataColumnNames.SupportedJoinOperators;
+		public static readonly string t = "IdentifierCloseQuote";
+		public static readonly string D = "IdentifierOpenQuote";
+		public static readonly string B = "SupportsQuotedIdentifierParts";
+		public static readonly string m = "SupportsAnsi92Sql";
+		public static readonly string R = "ParameterPrefix";
+		public static readonly string i = "ParameterPrefixInName";
+		public static readonly string K = "SupportsVerifySQL";
+		public static readonly string a = "TableSupported";
+		public static readonly string z = "ViewSupported";
+		public static readonly string XN = "UserSupported";
+		public static readonly string XX = "SchemaSupported";
+		public static readonly string Xc = "CatalogSupported";
+		public static readonly string XL = "QuotedIdentifierPartsStorageCase";
+		public static readonly string XW = "CatalogSupportedInDml";
+		public static readonly string Xh = "IdentifierPartsCaseSensitive";
+		public static readonly string Xo = "QuotedIdentifierPartsCaseSensitive";
+		public static readonly string Xy = "SchemaSupportedInDml";
+		public static readonly string XE = "DataSourceProduct";
+		public static readonly string XV = "DataSourceVersion";
 	}
 }
 
