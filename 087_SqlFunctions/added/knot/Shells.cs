@@ -90,9 +90,6 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The listener of the archive toolkit's events.</summary>
-	internal interface Jot
-	{
-	}
 
 	/// <summary>A resource that its owner frees when the enumeration ends.</summary>
 	internal interface DisposableResource
@@ -349,10 +346,6 @@ namespace SqlFunctions
 	{
 	}
 
-	internal class JoF
-	{
-		public JoF(object owner, object listener) { }
-	}
 
 	internal class HttpClientSession
 	{
