@@ -130,7 +130,7 @@ namespace SqlFunctions
 
           // Foreign-key details are fetched only when the connection reports that capability and a
           // table name is given. Without them, columns get no referenced-column name.
-          if ((GetConnectionId() & ForeignKeyCapability) != 0 && !StringUtil2.IsEmpty(tableName))
+          if ((GetConnectionId() & FetchFlag2) != 0 && !StringUtil2.IsEmpty(tableName))
           {
             fks = GetForeignKeyInfo(catalog, schema, tableName);
           }

@@ -104,7 +104,7 @@ namespace SqlFunctions
 					RealDbDataAccessBase.DataSourceDescriptor[] foreignColumns = null;
 					// Foreign-key lookups run only when the connection flag bit is set, and they
 					// cost one extra query per call.
-					if ((this.GetConnectionId() & RealDbDataAccessBase.akg) > 0 && !StringUtil2.ge(table))
+					if ((this.GetConnectionId() & RealDbDataAccessBase.FetchFlag2) > 0 && !StringUtil2.ge(table))
 					{
 						foreignColumns = this.GetForeignColumns(catalog, schema, table);
 					}

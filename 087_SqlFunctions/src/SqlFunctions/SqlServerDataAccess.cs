@@ -1004,7 +1004,7 @@ namespace SqlFunctions {
       if (result is TimeSpan) {
         TimeSpan ts = (TimeSpan)result;
 
-        if ((flags & TimeAsStringFlag) > 0) {
+        if ((flags & ConversionFlag4) > 0) {
           // When times are sent as text, the format is hh:mm:ss.fff built from the Hours, Minutes,
           // Seconds and Milliseconds parts. For example, 01:02:03.0040000 becomes "01:02:03.004".
           result = string.Format("{0:d2}:{1:d2}:{2:d2}.{3:d3}", ts.Hours, ts.Minutes, ts.Seconds, ts.Milliseconds);

@@ -1,0 +1,13 @@
+namespace SqlFunctions
+{
+	// Written on 2026-12-14 (connect9) for the knot, from the callers named on each member.
+	public static partial class StringUtil2
+	{
+		/// <summary>The texts of a list as an array (LogMinerSourceBase.GetRedoLogfileNames returns the redo log files so;
+		/// 089's twin at the same place, StringUtil.Gf, is short too).</summary>
+		public static string[] Qg(ItemList<string> list)
+		{
+			return list.ToArray();
+		}
+	}
+}
