@@ -89,8 +89,6 @@ namespace SqlFunctions
 	{
 	}
 
-	/// <summary>The listener of the archive toolkit's events.</summary>
-
 	/// <summary>A resource that its owner frees when the enumeration ends.</summary>
 	internal interface DisposableResource
 	{
