@@ -9,5 +9,14 @@ namespace SqlFunctions
 		{
 			return list.ToArray();
 		}
+
+		/// <summary>The texts in order (a sorted copy), as DataAccessFactory.BuildCacheKey writes a data access's properties
+		/// into its cache key; 089's ConnectionPool.BuildCacheKey calls it StringUtil.Sort at the same place.</summary>
+		public static string[] Qo(string[] names)
+		{
+			string[] sorted = (string[])names.Clone();
+			System.Array.Sort(sorted, System.StringComparer.Ordinal);
+			return sorted;
+		}
 	}
 }
