@@ -59,6 +59,10 @@ namespace SqlFunctions
 		public abstract string i();
 
 		public abstract string P(string name);
+
+		/// <summary>The full path of the request: the requested path (i) followed by its extra path info, from which
+		/// flush_keywords' GetUserFromPath reads an "@user" step (connect9).</summary>
+		public abstract string A();
 	}
 
 	/// <summary>The response of a web host: its status code and text (p sets them, d reads the code) and its end (f).</summary>

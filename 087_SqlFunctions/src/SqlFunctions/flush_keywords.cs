@@ -1316,7 +1316,7 @@ namespace SqlFunctions
 			}
 			if (authorized && !MirorelUtils.IsBlank(user))
 			{
-				((MirorelItem)A_0.items.f("_mirorel")).u = user;
+				((MirorelItem)A_0.items.f("_mirorel")).AuthUser = user;
 			}
 			if (this.NestingLevel != 1 && !authorized && httpContext != null)
 			{
