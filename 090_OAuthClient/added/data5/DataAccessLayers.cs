@@ -7,30 +7,6 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The data access chain of a connection, as DataAccessFactory.CreateDataAccess of src/OAuthClient.9.cs builds it
-	/// (a copy, to delete when that file builds: it waits on the HTTP engine's SharePointOnlineClient, ServiceContext and
-	/// HttpRequestSettings and on the operation types its static constructor registers): the script connection
-	/// (RsdConnection), the scripts of the Location folder (ScriptDataAccess), the OAuth layer (LoggingDataAccess), the
-	/// enhanced SQL layer when asked for, and the cache layer outermost. The OAuthPKCE line of the original
-	/// (((OAuthHandler)access).SetInitiateMode(4)) is left out with OAuthHandler (src/SharePoint_Online_List.cs, out).
-	/// </summary>
-	internal partial class DataAccessFactory
-	{
-		public static IDataAccess CreateDataAccess(IDataConnection connection, DataAccessOptions options)
-		{
-			IDataAccess access = new RsdConnection(connection, null);
-			access = new ScriptDataAccess(connection, access);
-			access = new LoggingDataAccess(connection, access);
-			if (options == DataAccessOptions.EnhancedQuery)
-			{
-				access = new EnhancedQueryAccess(connection, access);
-			}
-			access = new CachingDataAccess(connection, access);
-			return access;
-		}
-	}
-
-	/// <summary>
 	/// The OAuth layer of the chain (after 087's RetryingDataAccess2, which authenticates before each call and retries a
 	/// call that failed on an expired token): every call goes to the next access after the authentication of its kind
 	/// (i). The OAuth handler that gets and refreshes tokens, OAuthHandler of src/SharePoint_Online_List.cs, is out of

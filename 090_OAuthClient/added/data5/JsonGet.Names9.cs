@@ -10,6 +10,24 @@ namespace OAuthClient
 	internal static partial class ColumnNamerSteps
 	{
 		public static bool D(this NodeStack stack) { return stack.IsRoot(); }
+
+		/// <summary>
+		/// DocumentFlattener's i: a row starting at a path while a structure is open drops that structure (Pop), its caller
+		/// removing in the same step the type record (TypeMap) kept under the row's path when the structure was pushed.
+		/// </summary>
+		public static void i(this NodeStack stack) { stack.Pop(); }
+	}
+
+	/// <summary>
+	/// KeyedTableParser's P: with no repeat element (wrapped JSON), at the start of the first row and before the values read
+	/// ahead of it are added again, the builder is reset (Reset), so that those top-level values reach every row once: of
+	/// OutputFlattener's three calls without arguments, ExitPath gives a row of its own to the values and none to the rows,
+	/// nothing at all joins the rows into one, and only Reset gives what the caller's comment says (tried on
+	/// {"total":"2","rows":[{"a":"1"},{"a":"2"}]}: rows a=1,total=2 and a=2,total=2).
+	/// </summary>
+	internal static class OutputFlattenerNames
+	{
+		public static void P(this OutputFlattener builder) { builder.Reset(); }
 	}
 
 	internal static partial class ColumnNamer

@@ -4,8 +4,8 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-	// The names of DataOps.Names.cs's types that only out-of-build files call (XmlSchemaOperation, XmlGetOperation2, DkW,
-	// XMLGetOps, the CSV writers): out of the build with them.
+	// The names of DataOps.Names.cs's types that XmlSchemaOperation, XmlGetOperation2, DkW, XMLGetOps and the CSV writers
+	// call (in the build with src/OAuthClient.9.cs's closure since 2026-12-14, restdata9).
 	public static partial class StringUtil2
 	{
 		/// <summary>The text, or the default when it is null or empty (XmlGetOperation2's and XmlSchemaOperation's name of kq).</summary>
