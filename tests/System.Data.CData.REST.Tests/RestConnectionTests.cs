@@ -194,9 +194,10 @@ public class RestConnectionTests : IDisposable
 }
 
 // The XML SELECT: a local XML file through the REST connection's data access chain (IConnection.Uf, where
-// RESTCommand runs a statement past the licence check). The table's .rsd maps the repeated element's children to columns
-// (elementmappath/elementmapname, as the driver's XML provider sets them) and its GET calls the driver's XML get operation
-// on the file; the engine applies the WHERE clause. A file that is not well-formed XML ends in the reader's own error.
+// RESTCommand runs a statement past the licence check). The table's .rsd calls the driver's XML DOM get (DomGetOperation3,
+// its map:* inputs the columns, read by XPathHelper at each repeated element) or its streaming XML get (XmlGetOperation3,
+// with the element map the driver's XML provider writes) on the file; the engine applies the WHERE clause. A file that is
+// not well-formed XML ends in the streaming reader's own error (XmlStream).
 public class XmlSelectTests : IDisposable
 {
     private readonly string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "restdata9-xml-" + Guid.NewGuid().ToString("N"));
@@ -211,14 +212,15 @@ public class XmlSelectTests : IDisposable
         IO.Directory.Delete(dossier, true);
     }
 
-    private List<string> Executer(string sql, string xml)
+    private List<string> Executer(string sql, string xml, string operation)
     {
         string fichier = IO.Path.Combine(dossier, "ventes.xml");
         IO.File.WriteAllText(fichier, xml);
         string colonnes = "";
         foreach (string nom in new[] { "id", "region", "montant" })
         {
-            colonnes += "  <api:set item=\"_input\" attr=\"elementmappath#\" value=\"/ventes/vente/" + nom + "\" />\r\n"
+            colonnes += "  <api:set item=\"_input\" attr=\"map:" + nom + "\" value=\"" + nom + "\" />\r\n"
+                + "  <api:set item=\"_input\" attr=\"elementmappath#\" value=\"/ventes/vente/" + nom + "\" />\r\n"
                 + "  <api:set item=\"_input\" attr=\"elementmapname#\" value=\"" + nom + "\" />\r\n";
         }
         IO.File.WriteAllText(IO.Path.Combine(dossier, "ventes.rsd"),
@@ -231,7 +233,7 @@ public class XmlSelectTests : IDisposable
             + "  <api:set item=\"_input\" attr=\"uri\" value=\"" + fichier + "\" />\r\n"
             + "  <api:set item=\"_input\" attr=\"repeatelement\" value=\"/ventes/vente\" />\r\n" + colonnes
             + "  <api:script method=\"GET\">\r\n"
-            + "    <api:call op=\"OAuthClient.XmlGetOperation3\">\r\n"
+            + "    <api:call op=\"OAuthClient." + operation + "\">\r\n"
             + "      <api:push/>\r\n"
             + "    </api:call>\r\n"
             + "  </api:script>\r\n"
@@ -254,14 +256,68 @@ public class XmlSelectTests : IDisposable
     {
         Assert.Equal(new[] { "1:Nord", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE montant > 5 ORDER BY id",
             "<ventes><vente><id>1</id><region>Nord</region><montant>10.5</montant></vente><vente><id>2</id><region>Sud</region><montant>4</montant></vente>"
-            + "<vente><id>3</id><region>Nord</region><montant>7.5</montant></vente><vente><id>4</id><region>Est</region><montant>20</montant></vente></ventes>"));
+            + "<vente><id>3</id><region>Nord</region><montant>7.5</montant></vente><vente><id>4</id><region>Est</region><montant>20</montant></vente></ventes>", "DomGetOperation3"));
     }
 
     [Fact]
     public void Un_fichier_xml_mal_forme_finit_dans_l_erreur_du_lecteur()
     {
-        MIRORELException refus = Assert.Throws<MIRORELException>(() => Executer("SELECT id FROM ventes", "<ventes><vente><id>1</id></ventes>"));
+        MIRORELException refus = Assert.Throws<MIRORELException>(() => Executer("SELECT id FROM ventes", "<ventes><vente><id>1</id></ventes>", "XmlGetOperation3"));
 
         Assert.Contains("Expected xml, but could not parse the response.", refus.Message);
+    }
+}
+
+// The driver's JSON get (JsonGetOperation2, src/JsonGetOperation2.cs, with KeyedTableParser) through the REST connection's
+// chain, on a local JSON file given no repeat element: each entry of an array is a row, and the values read before the
+// first row (a total, a result code) reach every row.
+public class JsonSansRepetitionTests : IDisposable
+{
+    private readonly string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "restdata9-json-" + Guid.NewGuid().ToString("N"));
+
+    public JsonSansRepetitionTests()
+    {
+        IO.Directory.CreateDirectory(dossier);
+    }
+
+    public void Dispose()
+    {
+        IO.Directory.Delete(dossier, true);
+    }
+
+    [Fact]
+    public void Derriere_la_licence_les_valeurs_lues_avant_les_lignes_vont_dans_chaque_ligne()
+    {
+        string fichier = IO.Path.Combine(dossier, "lots.json");
+        IO.File.WriteAllText(fichier, "{\"total\":\"2\",\"lignes\":[{\"a\":\"1\"},{\"a\":\"2\"}]}");
+        IO.File.WriteAllText(IO.Path.Combine(dossier, "lots.rsd"),
+            "<api:script xmlns:api=\"http://www.melmetro.com/ns?MirorelOps/v2/\" xmlns:other=\"http://www.melmetro.com/ns?MirorelOps/v2/other\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\r\n"
+            + "  <api:info title=\"lots\" desc=\"Les lots du fichier.\" other:version=\"20\">\r\n"
+            + "    <attr name=\"a\" xs:type=\"string\" />\r\n"
+            + "    <attr name=\"total\" xs:type=\"string\" />\r\n"
+            + "  </api:info>\r\n"
+            + "  <api:set item=\"_input\" attr=\"uri\" value=\"" + fichier + "\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"elementmappath#\" value=\"/json/lignes/a\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"elementmapname#\" value=\"a\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"elementmappath#\" value=\"/json/total\" />\r\n"
+            + "  <api:set item=\"_input\" attr=\"elementmapname#\" value=\"total\" />\r\n"
+            + "  <api:script method=\"GET\">\r\n"
+            + "    <api:call op=\"OAuthClient.JsonGetOperation2\">\r\n"
+            + "      <api:push/>\r\n"
+            + "    </api:call>\r\n"
+            + "  </api:script>\r\n"
+            + "</api:script>\r\n");
+        using RESTConnection connexion = new RESTConnection("URI=" + fichier + ";Format=JSON;Location=" + dossier);
+        connexion.Open();
+        IDataAccess chaine = connexion.B().Uf();
+        IResultSet lignes = chaine.ExecuteQuery(chaine.CreateStatement(new SQLQuery(SqlParser.Parse("SELECT a, total FROM lots"), 1)), new QueryParameterCollection(), 0);
+        List<string> vues = new List<string>();
+        while (lignes.Next())
+        {
+            vues.Add(lignes.GetValue(0) + ":" + lignes.GetValue(1));
+        }
+        lignes.Close();
+
+        Assert.Equal(new[] { "1:2", "2:2" }, vues);
     }
 }
