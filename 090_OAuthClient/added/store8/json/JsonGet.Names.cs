@@ -53,3 +53,23 @@ namespace OAuthClient
 		public IntStack(int capacity) { this.values.Capacity = capacity; }
 	}
 }
+
+namespace OAuthClient
+{
+	/// <summary>
+	/// JsonGetOperation2's last two names of its readers: OutputFlattener.P(), Reset (KeyedTableParser starts the first
+	/// row of a wrapped document from a fresh flattener, which is why it held the values read before that row and copies
+	/// them in again right after), and NodeStack.i(), Pop (DocumentFlattener drops the structure it tracked at a path that
+	/// turns out to open a row, right after it drops that path's type entry; Pop is the stack's only member that removes a
+	/// structure).
+	/// </summary>
+	internal partial class OutputFlattener
+	{
+		public void P() { this.Reset(); }
+	}
+
+	internal static class NodeStackNames
+	{
+		public static void i(this NodeStack stack) { stack.Pop(); }
+	}
+}
