@@ -97,5 +97,8 @@ namespace OAuthClient
 	internal static class XPathSourceNames
 	{
 		public static bool MatchesFile(this IXPathSource source, string uri) { return source.MatchesPath(uri); }
+
+		/// <summary>DomSearchOperation2's name of the same test (its code is XMLGetOps' DomSearchOperation's, line for line).</summary>
+		public static bool MatchesSource(this IXPathSource source, string uri) { return source.MatchesPath(uri); }
 	}
 }

@@ -150,6 +150,9 @@ namespace OAuthClient
 		public void Discard(string text) { this.writer.WriteRaw(text); }
 
 		public void Flush() { this.writer.Flush(); }
+
+		/// <summary>WriteNodeOperation's name of Flush (its comment: the writer of a call given no handle is flushed at its end).</summary>
+		public void V() { this.Flush(); }
 	}
 
 	/// <summary>XPathHelper's path builder: steps or characters appended one after the other, the text built, its length (set back to 0 for the next step).</summary>
