@@ -14,7 +14,7 @@ namespace ODataProvider {
     // HandlerFactory.S, the trust store of a request's connection settings, as 088's readable twin
     // SslComponentAccessor.ValidatorFor gives it at the same place (HttpRequestConfig's SetTrustStore): the
     // store that holds no certificates (NullTrustStore).
-    internal static class HandlerFactory {
+    internal static partial class HandlerFactory {
         public static IParameterBinder S(DataRow2 settings) { return NullTrustStore.Instance; }
     }
 
