@@ -201,10 +201,12 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// The PKCS #7 signature of a JAR (its .RSA or .DSA block) over BouncyCastle's CMS: X("SignerCertsThumbprint=" + the
-	/// block in Base64) gives the SHA-1 thumbprint (hex) of the certificate that signed it; X("VerifyMessageSignature=" +
-	/// the signed file (.SF) in Base64 + "," + the block in Base64) verifies the detached signature of that file, after
-	/// which X() gives the signer's thumbprint, or "" when the signature does not verify.
+	/// The PKCS #7 signature of a JAR (its .RSA or .DSA block) over BouncyCastle's CMS, as 087's readable
+	/// MimeSecurityProcessor (src/SqlFunctions/JUA.cs, out: it stands on the component base ChannelBase, held by no part)
+	/// answers the same two settings: X("SignerCertsThumbprint=" + the block in Base64) gives the thumbprints (SHA-1, hex)
+	/// of the certificates that the block carries, one a line ("\r\n" between them); X("VerifyMessageSignature=" + the
+	/// signed file (.SF) in Base64 + "," + the block in Base64) verifies the detached signature of that file and throws
+	/// "Unable to verify signature: ..." when it does not verify; X() then gives the signer's thumbprint.
 	/// </summary>
 	internal sealed class Joo
 	{
@@ -218,11 +220,16 @@ namespace SqlFunctions
 			if (StringUtil2.ch(name, "SignerCertsThumbprint"))
 			{
 				Org.BouncyCastle.Cms.CmsSignedData signed = new Org.BouncyCastle.Cms.CmsSignedData(Convert.FromBase64String(value));
+				System.Text.StringBuilder thumbprints = new System.Text.StringBuilder();
 				foreach (Org.BouncyCastle.X509.X509Certificate certificate in signed.GetCertificates().EnumerateMatches(null))
 				{
-					return Thumbprint(certificate);
+					if (thumbprints.Length > 0)
+					{
+						thumbprints.Append("\r\n");
+					}
+					thumbprints.Append(Thumbprint(certificate));
 				}
-				return "";
+				return thumbprints.ToString();
 			}
 			if (StringUtil2.ch(name, "VerifyMessageSignature"))
 			{
@@ -256,10 +263,11 @@ namespace SqlFunctions
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				throw new ProviderException("JarProfile", "Unable to verify signature: " + e.Message, e);
 			}
-			return "";
+			throw new ProviderException("JarProfile", "Unable to verify signature: no signer of the block verifies the content.");
 		}
 
 		private static string Thumbprint(Org.BouncyCastle.X509.X509Certificate certificate)
