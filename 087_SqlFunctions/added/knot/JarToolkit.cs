@@ -276,8 +276,8 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>The digest of a JAR's entries: the algorithm (c: 0 SHA-1, 2 SHA-256, the two that JarProfile asks for), the
-	/// input (a), whether the result is encoded (T: Base64 when true; false at its caller), the computing (i) and the
+	/// <summary>The digest of a JAR's entries: the algorithm (c: 0 SHA-1, 2 SHA-256, the two that JarProfile asks for, with
+	/// the codes of 087's readable HashComputer: 0 sha1, 2 sha256), the input (a), whether the result is encoded (T: Base64 when true; false at its caller), the computing (i) and the
 	/// result (m).</summary>
 	internal sealed class JoC
 	{
