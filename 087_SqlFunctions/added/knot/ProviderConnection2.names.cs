@@ -3,6 +3,11 @@ namespace SqlFunctions
 	/// <summary>The names that the commands and metadata code use for ProviderConnection2's members, one line each.</summary>
 	internal partial class ProviderConnection2
 	{
+		/// <summary>The cached metadata of a table dropped (its comment: "invalidate a schema object"; RegisterAlias, the
+		/// connection's only member of three texts and no result), as Statement.cs tells the connection of a table that a
+		/// template created (connect9).</summary>
+		public void JI(string catalog, string schema, string table) { this.RegisterAlias(catalog, schema, table); }
+
 		public bool yl(EvdeFen.Sql.DbOptions option, bool defaultValue) { return this.GetBoolOptionFor(option, defaultValue); }
 
 		public bool Cu(EvdeFen.Sql.DbOptions option) { return this.GetBoolOptionFor(option, false); }
