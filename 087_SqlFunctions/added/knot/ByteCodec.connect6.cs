@@ -6,6 +6,10 @@ namespace SqlFunctions
 	/// b the rest of a text from a place (SubstringFrom: "#x41" from 2 gives "41").</summary>
 	internal sealed partial class ByteCodec
 	{
+		/// <summary>Two names compared without case (EqualsIgnoreCase, ByteCodec's only member of two texts giving a flag), as
+		/// NameValuePair2.MatchesName compares its name (connect9).</summary>
+		public static bool j(string a, string b) { return EqualsIgnoreCase(a, b); }
+
 		public static string r(byte[] buffer, int offset, int length) { return DecodeString(buffer, offset, length); }
 
 		public static string i(byte[] buffer) { return GetString(buffer); }
