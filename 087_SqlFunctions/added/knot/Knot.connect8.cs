@@ -166,6 +166,10 @@ namespace SqlFunctions
 	internal static class MetadataCacheManagerNames
 	{
 		public static SchemaLocation m(this MetadataCacheManager manager, string path) { return manager.FindFile(path); }
+
+		/// <summary>A script run's context (BuildRequest, the manager's only member of two arguments giving one), as
+		/// SchemaConnection.TestConnection runs the connection's test operation in a context of no request (connect9).</summary>
+		public static ConnectionProperties j(this MetadataCacheManager manager, RequestOptions request, StatementCollector buffer) { return manager.BuildRequest(request, buffer); }
 	}
 
 	internal partial class XPathTreeBuilder
