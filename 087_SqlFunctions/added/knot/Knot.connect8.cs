@@ -355,6 +355,13 @@ namespace SqlFunctions
 		void NV(string operation) { this.CallOperation(operation); }
 
 		void NV(OperationBase operation) { this.CallOperation(operation); }
+
+		/// <summary>The rows that an operation called by name gives for an input item (OperationContext.QueryItems, its only
+		/// member of a name and an item giving rows), as MirorelUtils.QueryDatabaseScript runs the host's internal database
+		/// operation (pp) (connect9).</summary>
+		DataRow2[] QueryItems(string operation, DataRow2 inputItem);
+
+		DataRow2[] pp(string operation, DataRow2 inputItem) { return this.QueryItems(operation, inputItem); }
 	}
 
 	/// <summary>The listener of a script iterator's state (PageSlot, its implementer: OnStateChanged), told each new state (qJ).</summary>
