@@ -166,6 +166,10 @@ namespace SqlFunctions
 	internal static class MetadataCacheManagerNames
 	{
 		public static SchemaLocation m(this MetadataCacheManager manager, string path) { return manager.FindFile(path); }
+
+		/// <summary>A script run's context (BuildRequest, the manager's only member of two arguments giving one), as
+		/// SchemaConnection.TestConnection runs the connection's test operation in a context of no request (connect9).</summary>
+		public static ConnectionProperties j(this MetadataCacheManager manager, RequestOptions request, StatementCollector buffer) { return manager.BuildRequest(request, buffer); }
 	}
 
 	internal partial class XPathTreeBuilder
@@ -351,6 +355,13 @@ namespace SqlFunctions
 		void NV(string operation) { this.CallOperation(operation); }
 
 		void NV(OperationBase operation) { this.CallOperation(operation); }
+
+		/// <summary>The rows that an operation called by name gives for an input item (OperationContext.QueryItems, its only
+		/// member of a name and an item giving rows), as MirorelUtils.QueryDatabaseScript runs the host's internal database
+		/// operation (pp) (connect9).</summary>
+		DataRow2[] QueryItems(string operation, DataRow2 inputItem);
+
+		DataRow2[] pp(string operation, DataRow2 inputItem) { return this.QueryItems(operation, inputItem); }
 	}
 
 	/// <summary>The listener of a script iterator's state (PageSlot, its implementer: OnStateChanged), told each new state (qJ).</summary>
