@@ -5,7 +5,7 @@
 // The rewriting rules (NoTableSelectListItem, Where, Join, Grouping, Having, OrderBy, Offset, Limit: 088's
 // EmptySelectListRewriter, WhereRewriter, JoinRewriter2, GroupByRewriter, HavingRewriter, OrderByRewriter, LimitAdjuster and
 // OffsetLimitRewriter, which JoinRewriter2 roots under PassThroughRewriter) are in JoinRule.cs, NoTableSelectListRule.cs
-// and OffsetLimitRules.cs; Grouping, Having and OrderBy are not written yet.
+// OffsetLimitRules.cs and HavingOrderByRules.cs; Grouping is not written yet.
 using EvdeFen.Sql;
 
 namespace ODataProvider {
