@@ -280,7 +280,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>A VALUES table: its column names and its rows of values.</summary>
-	public class SqlTableValues
+	public partial class SqlTableValues
 	{
 		private readonly SqlCollection<SqlExpression> columns;
 		private readonly SqlCollection<SqlExpression> values;
