@@ -10,6 +10,8 @@ namespace DataAccess
 	internal static partial class DictionaryUtil
 	{
 		public static void h(IDictionary a, object key, object value) { a[key] = value; }
+		/// <summary>The keys of a table, walked in the table's order (HeaderCollection writes each key's values so).</summary>
+		public static IEnumerator h(IDictionary a) { return a.Keys.GetEnumerator(); }
 
 		public static object Y(IDictionary a, object key) { return a[key]; }
 		/// <summary>Wakes the threads waiting on the lock object.</summary>

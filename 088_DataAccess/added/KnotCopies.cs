@@ -1,18 +1,20 @@
 using System;
 using System.Data;
+using System.Collections.Generic;
 using EvdeFen.Sql;
 
 // Copies, as they stand, of static members of classes whose files wait with the knot (see "Data drivers", 088), and of
-// one small class of such a file, each the only thing that a first-commit file otherwise ready takes from it:
+// three small classes of such files, each the only thing that a first-commit file otherwise ready takes from it:
 // ProviderHelpers.ToDbType (ParameterBase, so the public GoogleAnalyticsParameter and GoogleAnalyticsParameterCollection)
 // and CollectBatchedInValues with its EscapeQuotes (CriteriaRewriter); RealDbDataAccess's value readers and type names
 // (TableReader, ColumnDefinitionFactory); OpenPgpUtil.CopyBlock (PullBufferStream, SourceReaderAdapter);
 // ImapClient.ParseInt (ResponseParser); SchemaCache2.ToUpperOrEmpty (TableCache, SchemaCache, CatalogCache,
 // ConnectionCache); EbmsEdiComponent.SeverityName (ReturnValue); ColumnNameNormalizer.MakeUniqueName with the two helpers
-// and the vowels it uses (ColumnNameTransformEvents); and MetadataOptions of DataAccess_400.cs (ColumnDefinition); as
-// ProviderException's copy does for DataAccess.5.cs. The classes are partial (OpenPgpUtil, ImapClient, SchemaCache2 and
-// StatementFactory.cs's ColumnNameNormalizer got the word); each copy goes when its file builds, and the knot trial
-// leaves this file out.
+// and the vowels it uses (ColumnNameTransformEvents); MetadataOptions of DataAccess_400.cs (ColumnDefinition);
+// HeaderCollection of kV3aBwLHK2amp4Vmhe.cs (PayloadHolder); and NormalizationStage of 230.cs, the base of the rewrite
+// stages (FormulaColumnAliaser and AnonymousAliasAssigner, which AnonymousAliasRule runs); as ProviderException's copy
+// does for DataAccess.5.cs. The classes are partial (OpenPgpUtil, ImapClient, SchemaCache2 and StatementFactory.cs's
+// ColumnNameNormalizer got the word); each copy goes when its file builds, and the knot trial leaves this file out.
 namespace DataAccess {
 internal partial class ProviderHelpers {
 	public static DbType ToDbType(Type type) {
@@ -369,4 +371,115 @@ internal partial class ColumnNameNormalizer {
 
 		private static String[] Vowels = new String[] {"a", "e", "i", "o", "u", "y", "A", "E", "I", "O", "U", "Y"};
 }
+	/// <summary>
+	/// Base for a linked chain of stages: each stage runs its own work and then passes the same
+	/// statement and metadata to NextStage, so the order is fixed when the chain is built.
+	/// </summary>
+	internal abstract class NormalizationStage : KSW
+	{
+
+		protected internal readonly NormalizationStage NextStage;
+
+		protected internal readonly IList<Exception> Errors;
+
+		public abstract void ExecuteStatement(SqlStatement sqlStatement, IDataMetadata metadata);
+
+		/// <summary>
+		/// Both next and errorStack may be null; a null next ends the chain and a null errorStack
+		/// drops errors instead of recording them.
+		/// </summary>
+		protected internal NormalizationStage(NormalizationStage next, IList<Exception> errorStack)
+		{
+			this.NextStage = next;
+			this.Errors = errorStack;
+		}
+
+		public void Run(SqlStatement sqlStatement, IDataMetadata metadata)
+		{
+			Exception error = null;
+			try
+			{
+				ExecuteStatement(sqlStatement, metadata);
+			}
+			catch (Exception e)
+			{
+				error = e;
+				if (Errors != null)
+				{
+					// A null error list is allowed; the exception is then swallowed and only the
+					// chain decision below sees it.
+					Errors.Add(e);
+				}
+				return;
+			}
+			finally
+			{
+				// The next stage is run from finally only when the error test passes; because the
+				// catch returns, this is the only place a failed stage can still hand on to the
+				// next one.
+				if (NextStage != null && !NormalizationLog.g(error))
+				{
+					NextStage.Run(sqlStatement, metadata);
+				}
+			}
+		}
+	}
+    internal sealed class HeaderCollection {
+        // Hashtable that contains keys to key/value pairs with Key, ArrayList
+        private System.Collections.Hashtable entries = new System.Collections.Hashtable();
+
+        /// <summary>
+        /// Both the lookup table and the ordered key list must be cleared together, or
+        /// GetOrderedKeys would list keys with no values.
+        /// </summary>
+        public void Clear() {
+            entries.Clear();
+            this.orderedKeys.f(0);
+        }
+
+        /// <summary>
+        /// Keys are lower-cased with the invariant culture, so "Content-Type" and "content-type"
+        /// share one entry. Repeated adds keep every value in insertion order, and a key enters
+        /// orderedKeys only once.
+        /// </summary>
+        public void Add(string a, string b) {
+            a = a.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+            ObjectList3 d = GetValues(a);
+            if (d == null) {
+                d = new ObjectList3();
+                entries[(object)a] = (object)d;
+                this.orderedKeys.Add((object)a);
+            }
+            d.Add((object)b);
+        }
+
+        public ObjectList3 GetOrderedKeys() {
+            return this.orderedKeys;
+        }
+
+        public ObjectList3 GetValues(string a) {
+            a = a.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+            return (ObjectList3)entries[(object)a];
+        }
+
+        /// <summary>
+        /// Walks the hashtable, not orderedKeys, so the line order need not match insertion order.
+        /// Each value is written on its own "key: value" line, with the key lower-cased.
+        /// </summary>
+        public override string ToString() {
+            TextBuffer2 a = new TextBuffer2();
+            System.Collections.IEnumerator b = DictionaryUtil.h((System.Collections.IDictionary)entries);
+            while (b.MoveNext()) {
+                string d = (string)b.Current;
+                ObjectList3 e = GetValues(d);
+                for (int f = 0; f < e.Count; f++) {
+                    a.Py(d + ": " + (string)e[f] + "\r\n");
+                }
+            }
+            return a.S();
+        }
+        private ObjectList3 orderedKeys = new ObjectList3();
+        public HeaderCollection() {
+        }
+    }
 }

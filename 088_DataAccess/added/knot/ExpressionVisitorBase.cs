@@ -100,33 +100,6 @@ namespace DataAccess
 				: new SqlJoin(joinType, joinTable, condition, each, outer);
 			return new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), newJoin, table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), table.GetCrossApply(), table.GetPivot());
 		}
-
-		/// <summary>
-		/// The join chain from table with newJoin in place of the first join equal to oldJoin; only the tables on the way
-		/// to it are rebuilt, and the same table comes back when none is equal. 087's SqlRewriteHelpers.ReplaceJoin is its
-		/// twin.
-		/// </summary>
-		public static SqlTable C(SqlTable table, SqlJoin oldJoin, SqlJoin newJoin)
-		{
-			if (table == null || oldJoin == null)
-			{
-				return table;
-			}
-			if (oldJoin.Equals(table.GetJoin()))
-			{
-				return new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), newJoin, table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), table.GetCrossApply(), table.GetPivot());
-			}
-			if (table.GetJoin() != null)
-			{
-				SqlJoin join = table.GetJoin();
-				SqlTable replaced = C(join.GetTable(), oldJoin, newJoin);
-				if (replaced != join.GetTable())
-				{
-					return new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), new SqlJoin(join.GetJoinType(), replaced, join.GetCondition(), join.IsEach(), join.HasOuter()), table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), table.GetCrossApply(), table.GetPivot());
-				}
-			}
-			return table;
-		}
 	}
 
 	internal sealed partial class ColumnQualifierRewriter
