@@ -91,6 +91,14 @@ namespace OAuthClient
 		bool IXPathSource.Contains(string path) { return this.CursorContains(path); }
 
 		void IXPathSource.SetTitle(string path) { this.CursorSelect(path); }
+
+		/// <summary>
+		/// Whether the reader tells more than its element events (XMLGetOps' XPathStreamHandler turns it off after each
+		/// match); kept as the reader's setting, like StreamClient's SetBlocking: this reader tells nothing else.
+		/// </summary>
+		public void SetVerbose(bool value) { this.verbose = value; }
+
+		private bool verbose;
 	}
 
 	/// <summary>The JSON document as the same cursor, under FormattedFileParser's names; a JSON node has no attributes.</summary>
@@ -179,9 +187,6 @@ namespace OAuthClient
 			return File.Create(Path.GetFullPath(path));
 		}
 	}
-
-	// FederatedAuth's GetHostPart, DecodeValue and Send (src/OAuthClient.9.cs) are written in rest8b's
-	// added/store8/FederatedAuth.copy.cs (the same three, in the build): they move here when that copy goes.
 
 	/// <summary>
 	/// The reader's own notices of the elements it reads (the StreamClient that is its own host): OnSegment the start of an
