@@ -5,7 +5,7 @@ namespace DataAccess
 	/// <summary>
 	/// Dictionary whose keys are ordered by row comparison in the given query context.
 	/// </summary>
-	internal partial class ComparableDictionary<TKey, TValue> : GroupedDictionary<TKey, TValue>, JoinMatchIndex<TKey, TValue>
+	internal class ComparableDictionary<TKey, TValue> : GroupedDictionary<TKey, TValue>, JoinMatchIndex<TKey, TValue>
 	where TKey : IValueSink
 	{
 		public ComparableDictionary(IQueryContext context) : base(new ComparableDictionary<TKey, TValue>.KeyComparer(context))

@@ -4,7 +4,7 @@ namespace DataAccess
  /// <summary>
  /// Adds nothing to SortedTable beyond its constructors.
  /// </summary>
- internal class GroupedDictionary<TKey, TValue> : SortedTable<TKey, TValue>
+ internal partial class GroupedDictionary<TKey, TValue> : SortedTable<TKey, TValue>
  {
 
 	 public GroupedDictionary()
