@@ -10,7 +10,7 @@ namespace DataAccess
 	/// M(text) sets the content, x(text)/qN(text) append text, M() gives the bytes and f() the text, k() the
 	/// length, l() clears it.
 	/// </summary>
-	internal sealed class ByteBuffer2
+	internal sealed partial class ByteBuffer2
 	{
 		private static readonly Encoding TextEncoding = Encoding.Latin1;
 
