@@ -392,8 +392,13 @@ namespace SqlFunctions
 	{
 	}
 
+	/// <summary>The events of the object-storage client HttpClientSession that its owner hears: a request's status line
+	/// and a failed request's status, line and body (S3TokenStore logs them).</summary>
 	internal partial interface IHttpCallbacks
 	{
+		void OnInfo(int statusCode, string statusLine);
+
+		void OnError(int statusCode, string statusLine, string body);
 	}
 
 	/// <summary>The rows that a join produced (JoinCursor, its only implementer: GetResultRows; callers say GetRows).</summary>

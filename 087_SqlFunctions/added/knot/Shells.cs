@@ -222,12 +222,6 @@ namespace SqlFunctions
 		}
 	}
 
-	internal class NativeRequest
-	{
-		public NativeRequest(ResultListener listener) { }
-		public NativeRequest(object owner, object listener) { }
-	}
-
 	/// <summary>A bulk copy into a table of the cache database, as the bulk and temp-table strategies use it when the data
 	/// access gives one (CreateCacheResult): its target table (C; b its name in the log line), its column mappings (m), the
 	/// transaction it joins (n) and the rows written (B). No data access of the snapshot gives one (the base and SQL Server
@@ -344,11 +338,6 @@ namespace SqlFunctions
 	{
 	}
 
-
-	internal class HttpClientSession
-	{
-		public HttpClientSession(object owner) { }
-	}
 
 	/// <summary>Text written in an encoding to a byte writer: s adds text, Q hands the bytes gathered so far over in one block.</summary>
 	internal class EncodingWriter
