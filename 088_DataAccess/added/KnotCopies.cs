@@ -1,18 +1,21 @@
 using System;
 using System.Data;
+using System.Collections.Generic;
 using EvdeFen.Sql;
 
 // Copies, as they stand, of static members of classes whose files wait with the knot (see "Data drivers", 088), and of
-// one small class of such a file, each the only thing that a first-commit file otherwise ready takes from it:
+// small classes of such files, each the only thing that a first-commit file otherwise ready takes from it:
 // ProviderHelpers.ToDbType (ParameterBase, so the public GoogleAnalyticsParameter and GoogleAnalyticsParameterCollection)
 // and CollectBatchedInValues with its EscapeQuotes (CriteriaRewriter); RealDbDataAccess's value readers and type names
 // (TableReader, ColumnDefinitionFactory); OpenPgpUtil.CopyBlock (PullBufferStream, SourceReaderAdapter);
 // ImapClient.ParseInt (ResponseParser); SchemaCache2.ToUpperOrEmpty (TableCache, SchemaCache, CatalogCache,
 // ConnectionCache); EbmsEdiComponent.SeverityName (ReturnValue); ColumnNameNormalizer.MakeUniqueName with the two helpers
-// and the vowels it uses (ColumnNameTransformEvents); and MetadataOptions of DataAccess_400.cs (ColumnDefinition); as
-// ProviderException's copy does for DataAccess.5.cs. The classes are partial (OpenPgpUtil, ImapClient, SchemaCache2 and
-// StatementFactory.cs's ColumnNameNormalizer got the word); each copy goes when its file builds, and the knot trial
-// leaves this file out.
+// and the vowels it uses (ColumnNameTransformEvents); MetadataOptions of DataAccess_400.cs (ColumnDefinition);
+// HeaderCollection of kV3aBwLHK2amp4Vmhe.cs (PayloadHolder); FunctionBase of SqR.cs, the base of the SQL functions
+// (CurrentDateFunction, CurrentTimestampFunction); and NormalizationStage of 230.cs, the base of the rewrite stages
+// (FormulaColumnAliaser and AnonymousAliasAssigner, which AnonymousAliasRule runs); as ProviderException's copy does for
+// DataAccess.5.cs. The classes are partial (OpenPgpUtil, ImapClient, SchemaCache2 and StatementFactory.cs's
+// ColumnNameNormalizer got the word); each copy goes when its file builds, and the knot trial leaves this file out.
 namespace DataAccess {
 internal partial class ProviderHelpers {
 	public static DbType ToDbType(Type type) {
@@ -369,4 +372,220 @@ internal partial class ColumnNameNormalizer {
 
 		private static String[] Vowels = new String[] {"a", "e", "i", "o", "u", "y", "A", "E", "I", "O", "U", "Y"};
 }
+	/// <summary>
+	/// Base for a linked chain of stages: each stage runs its own work and then passes the same
+	/// statement and metadata to NextStage, so the order is fixed when the chain is built.
+	/// </summary>
+	internal abstract class NormalizationStage : KSW
+	{
+
+		protected internal readonly NormalizationStage NextStage;
+
+		protected internal readonly IList<Exception> Errors;
+
+		public abstract void ExecuteStatement(SqlStatement sqlStatement, IDataMetadata metadata);
+
+		/// <summary>
+		/// Both next and errorStack may be null; a null next ends the chain and a null errorStack
+		/// drops errors instead of recording them.
+		/// </summary>
+		protected internal NormalizationStage(NormalizationStage next, IList<Exception> errorStack)
+		{
+			this.NextStage = next;
+			this.Errors = errorStack;
+		}
+
+		public void Run(SqlStatement sqlStatement, IDataMetadata metadata)
+		{
+			Exception error = null;
+			try
+			{
+				ExecuteStatement(sqlStatement, metadata);
+			}
+			catch (Exception e)
+			{
+				error = e;
+				if (Errors != null)
+				{
+					// A null error list is allowed; the exception is then swallowed and only the
+					// chain decision below sees it.
+					Errors.Add(e);
+				}
+				return;
+			}
+			finally
+			{
+				// The next stage is run from finally only when the error test passes; because the
+				// catch returns, this is the only place a failed stage can still hand on to the
+				// next one.
+				if (NextStage != null && !NormalizationLog.g(error))
+				{
+					NextStage.Run(sqlStatement, metadata);
+				}
+			}
+		}
+	}
+    internal sealed class HeaderCollection {
+        // Hashtable that contains keys to key/value pairs with Key, ArrayList
+        private System.Collections.Hashtable entries = new System.Collections.Hashtable();
+
+        /// <summary>
+        /// Both the lookup table and the ordered key list must be cleared together, or
+        /// GetOrderedKeys would list keys with no values.
+        /// </summary>
+        public void Clear() {
+            entries.Clear();
+            this.orderedKeys.f(0);
+        }
+
+        /// <summary>
+        /// Keys are lower-cased with the invariant culture, so "Content-Type" and "content-type"
+        /// share one entry. Repeated adds keep every value in insertion order, and a key enters
+        /// orderedKeys only once.
+        /// </summary>
+        public void Add(string a, string b) {
+            a = a.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+            ObjectList3 d = GetValues(a);
+            if (d == null) {
+                d = new ObjectList3();
+                entries[(object)a] = (object)d;
+                this.orderedKeys.Add((object)a);
+            }
+            d.Add((object)b);
+        }
+
+        public ObjectList3 GetOrderedKeys() {
+            return this.orderedKeys;
+        }
+
+        public ObjectList3 GetValues(string a) {
+            a = a.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+            return (ObjectList3)entries[(object)a];
+        }
+
+        /// <summary>
+        /// Walks the hashtable, not orderedKeys, so the line order need not match insertion order.
+        /// Each value is written on its own "key: value" line, with the key lower-cased.
+        /// </summary>
+        public override string ToString() {
+            TextBuffer2 a = new TextBuffer2();
+            System.Collections.IEnumerator b = DictionaryUtil.h((System.Collections.IDictionary)entries);
+            while (b.MoveNext()) {
+                string d = (string)b.Current;
+                ObjectList3 e = GetValues(d);
+                for (int f = 0; f < e.Count; f++) {
+                    a.Py(d + ": " + (string)e[f] + "\r\n");
+                }
+            }
+            return a.S();
+        }
+        private ObjectList3 orderedKeys = new ObjectList3();
+        public HeaderCollection() {
+        }
+    }
+    /// <summary>
+    /// Common base for SQL functions. It stores the name, result type and argument-count range. A
+    /// result type of -99 means the type is derived from the arguments in Prepare.
+    /// </summary>
+    internal abstract partial class FunctionBase : IFunction
+    {
+        private readonly string functionName;
+        private readonly int returnType;
+        private readonly int minArgCount;
+        private readonly int maxArgCount;
+        abstract public object Evaluate(FunctionEvaluationContext context, object[] args);
+
+        public FunctionBase(string name, int resultType, int minArgs, int maxArgs)
+        {
+            functionName = name;
+            returnType = resultType;
+            minArgCount = minArgs;
+            maxArgCount = maxArgs;
+        }
+
+        public string GetName()
+        {
+            return functionName;
+        }
+
+        public int GetReturnDataType()
+        {
+            return returnType;
+        }
+
+        public int GetMaxArgs()
+        {
+            return maxArgCount;
+        }
+
+        public int GetMinArgs()
+        {
+            return minArgCount;
+        }
+
+        public virtual bool IsServerSideFunction()
+        {
+            return false;
+        }
+
+        public virtual bool IsAggregateFunction()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Works out the result column type. Aggregates with type -99 take their argument's type
+        /// and widen it by function name. All other functions use the declared type.
+        /// </summary>
+        public virtual IFunctionArg Prepare(IFunctionArg[] args)
+        {
+            int resultType = GetReturnDataType();
+            if (resultType == -99 && IsAggregateFunction())
+            {
+                // A derived-type aggregate requires exactly one argument.
+                if (args.Length != 1)
+                    throw ErrorFactory3.Y("Function", ErrorFactory3.E("Wrong list of parameters in the aggregate function {0}", new object[]{GetName()}));
+
+                // The static binding takes precedence over the dynamic binding. If neither exists,
+                // the type stays -99.
+                if (args[0].GetStaticBinding() != null)
+                    resultType = args[0].GetStaticBinding().GetDataType();
+                else if (args[0].GetDynamicBinding() != null)
+                    resultType = args[0].GetDynamicBinding().GetDataType();
+
+                if (StringUtil.Iq("SUM", GetName()))
+                {
+                    // SUM widens its type to avoid overflow. Type 2 becomes 11, and types 10 and
+                    // 11 become 12. Any other type is kept.
+                    if (resultType == 2)
+                        resultType = 11;
+                    else if (resultType == 10 || resultType == 11)
+                        resultType = 12;
+                }
+                else if (StringUtil.Iq("AVG", GetName()) || StringUtil.Iq("MEDIAN", GetName()))
+                {
+                    // AVG and MEDIAN keep types 5 to 7 and type 17. Every other type becomes type
+                    // 8, so an integer average becomes type 8.
+                    if ((resultType < 5 || resultType > 7) && resultType != 17)
+                        resultType = 8;
+                }
+                else if (StringUtil.Iq("COUNT", GetName()))
+                {
+                    // COUNT always yields type 11, whatever the argument type.
+                    resultType = 11;
+                }
+
+                return new CastFunctionArg(new MetaInfo(-1, "", "", "", "", GetName(), GetName(), resultType,
+                    0, 0, 0, 0, false, false, false, true, true, false, false, null, null, null), null);
+            }
+            else
+                return new CastFunctionArg(new MetaInfo(-1, "", "", "", "", GetName(), GetName(), resultType,
+                    0, 0, 0, 0, false, false, false, true, true, false, false, null, null, null), null);
+        }
+
+        public virtual bool IsPreEvaluatable()
+        {
+            return true;
+        }
+    }
 }
