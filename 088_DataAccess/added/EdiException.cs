@@ -7,7 +7,7 @@ namespace DataAccess
 	/// message. n() is the code and q() the message; the static helpers read both from any exception.
 	/// </summary>
 	[Serializable]
-	internal class EdiException : Exception
+	internal partial class EdiException : Exception
 	{
 		private int code;
 
