@@ -5,7 +5,8 @@ namespace DataAccess
 	// buffer (TextBuffer2.GetLength) and an item put at an index of a list (ObjectList3.InsertAt(item, index): the queue of
 	// FileHelpers' packets), the empty byte array (EmptyBytes.Bytes), an EDI error's text (EdiException.GetText and GetErrorText,
 	// its message), a temporary file's length (TempFile.GetLength) and the kind of a date value (DateTimeValue.SetType and
-	// SetCDataType: the kind that its GetDataType/GetKind give back).
+	// SetCDataType: the kind that its GetDataType/GetKind give back), a number as so many big-endian bytes
+	// (StringUtil2.IntToBytes: a key usage's two bytes, the digest's four-byte nonce count).
 	internal sealed partial class Clock
 	{
 		internal static long GetTime() { return UnixTimeMillis(); }
@@ -43,5 +44,10 @@ namespace DataAccess
 		public void SetType(int type) { SetKind(type); }
 
 		public void SetCDataType(int type) { SetKind(type); }
+	}
+
+	internal static partial class StringUtil2
+	{
+		public static byte[] IntToBytes(int value, int count) { return GJ(value, count); }
 	}
 }
