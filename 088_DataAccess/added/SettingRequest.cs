@@ -8,7 +8,7 @@ namespace DataAccess
 	/// without "=" it asks for the setting's value (S()), with it it sets the value. The name is matched ignoring
 	/// case (a() and its other names), the bracketed argument (Y(), GetIndex()) names a connection, channel or index.
 	/// </summary>
-	internal sealed class SettingRequest
+	internal sealed partial class SettingRequest
 	{
 		private readonly string name;
 		private readonly string argument;

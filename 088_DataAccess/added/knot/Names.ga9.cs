@@ -6,7 +6,9 @@ namespace DataAccess
 	// FileHelpers' packets), the empty byte array (EmptyBytes.Bytes), an EDI error's text (EdiException.GetText and GetErrorText,
 	// its message), a temporary file's length (TempFile.GetLength) and the kind of a date value (DateTimeValue.SetType and
 	// SetCDataType: the kind that its GetDataType/GetKind give back), a number as so many big-endian bytes
-	// (StringUtil2.IntToBytes: a key usage's two bytes, the digest's four-byte nonce count).
+	// (StringUtil2.IntToBytes: a key usage's two bytes, the digest's four-byte nonce count), and a setting request's parts as
+	// SecureServer reads them (fetchAlias: the bracketed argument, the connection a setting is for; fetchString,
+	// fetchRawString and fetchBoolean: its value).
 	internal sealed partial class Clock
 	{
 		internal static long GetTime() { return UnixTimeMillis(); }
@@ -49,5 +51,16 @@ namespace DataAccess
 	internal static partial class StringUtil2
 	{
 		public static byte[] IntToBytes(int value, int count) { return GJ(value, count); }
+	}
+
+	internal sealed partial class SettingRequest
+	{
+		public string fetchAlias() { return Y(); }
+
+		public string fetchString() { return GetString(); }
+
+		public string fetchRawString() { return GetRawString(); }
+
+		public bool fetchBoolean() { return GetBool(); }
 	}
 }
