@@ -109,7 +109,7 @@ namespace DataAccess
 	}
 
 	/// <summary>Text helpers of the EDI schemas.</summary>
-	internal static class EdiHelper
+	internal static partial class EdiHelper
 	{
 		public static bool IsNullOrEmpty(string s) { return string.IsNullOrEmpty(s); }
 		public static bool Y(string s) { return IsNullOrEmpty(s); }

@@ -8,7 +8,7 @@ namespace DataAccess
 	// SetCDataType: the kind that its GetDataType/GetKind give back), a number as so many big-endian bytes
 	// (StringUtil2.IntToBytes: a key usage's two bytes, the digest's four-byte nonce count), and a setting request's parts as
 	// SecureServer reads them (fetchAlias: the bracketed argument, the connection a setting is for; fetchString,
-	// fetchRawString and fetchBoolean: its value).
+	// fetchRawString and fetchBoolean: its value), and EdiHelper.isEmpty (EdiXmlWriter's name of IsNullOrEmpty).
 	internal sealed partial class Clock
 	{
 		internal static long GetTime() { return UnixTimeMillis(); }
@@ -62,5 +62,10 @@ namespace DataAccess
 		public string fetchRawString() { return GetRawString(); }
 
 		public bool fetchBoolean() { return GetBool(); }
+	}
+
+	internal static partial class EdiHelper
+	{
+		public static bool isEmpty(string s) { return IsNullOrEmpty(s); }
 	}
 }
