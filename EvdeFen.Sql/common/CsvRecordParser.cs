@@ -6,7 +6,8 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// The drivers' CSV reader, once for 087 (CsvParser, in its knot) and 089 (CsvWriter), each a map of its callers' names and
 	/// value sink onto it; a port of 090's first-commit src/CsvParser.cs (090 compiles its own), with what the callers reach
-	/// of it. It is written to (WriteString, WriteCharRange; a record may run over two pieces) and closed (CloseText: a
+	/// of it. It is written to (WriteString; the knots' WriteCharRange in common/CsvRecordParser.knot.cs; a record may run
+	/// over two pieces) and closed (CloseText: a
 	/// record under way is finished, a quote left open is an error); each value goes to OnValue, each record's end to
 	/// OnRowEnd. Values are separated by the field delimiter (any length, "," when none is given), records by the row
 	/// delimiter (any length), or by CR, LF or CRLF when none is given; a value may be quoted with '"' (a doubled quote inside
@@ -14,7 +15,7 @@ namespace EvdeFen.Sql
 	/// before the first record are comments. A row delimiter that begins the field delimiter, or the reverse, is refused
 	/// (ProviderException) at the first write.
 	/// </summary>
-	public abstract class CsvRecordParser
+	public abstract partial class CsvRecordParser
 	{
 		private const char QuoteChar = '"';
 		private readonly string fieldDelimiter;
@@ -51,12 +52,6 @@ namespace EvdeFen.Sql
 		{
 			if (!validated) Validate();
 			for (int i = 0; i < s.Length; i++) Process(s[i]);
-		}
-
-		public void WriteCharRange(char[] s, int start, int len)
-		{
-			if (!validated) Validate();
-			for (int i = 0; i < len; i++) Process(s[start + i]);
 		}
 
 		public void CloseText()

@@ -1,0 +1,15 @@
+namespace EvdeFen.Sql
+{
+	/// <summary>
+	/// CsvRecordParser written to by a range of characters, as only the knots write it (087's CsvParser.CJ, 089's
+	/// CsvWriter.MD in added/Knot/CsvWriter.Blocks.cs). Out of the build with them.
+	/// </summary>
+	public abstract partial class CsvRecordParser
+	{
+		public void WriteCharRange(char[] s, int start, int len)
+		{
+			if (!validated) Validate();
+			for (int i = 0; i < len; i++) Process(s[start + i]);
+		}
+	}
+}
