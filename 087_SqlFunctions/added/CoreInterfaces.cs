@@ -154,7 +154,7 @@ namespace SqlFunctions
 		void n(string message, object[] args);
 	}
 
-	internal interface ResultListener
+	internal partial interface ResultListener
 	{
 	}
 

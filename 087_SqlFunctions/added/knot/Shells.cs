@@ -137,11 +137,6 @@ namespace SqlFunctions
 
 	/// <summary>The description of a script's operation (its info element): name, description, operation name, methods,
 	/// properties, other attributes, inputs and outputs.</summary>
-	internal class RequestExecutor
-	{
-		public RequestExecutor(object client) { }
-	}
-
 	/// <summary>A lock by name around the schema files and the user views: mode 1 is shared by every process of the
 	/// machine (a named mutex), mode 0 by this process only.</summary>
 	internal class ReaderSession
