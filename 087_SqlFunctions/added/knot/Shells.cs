@@ -137,11 +137,6 @@ namespace SqlFunctions
 
 	/// <summary>The description of a script's operation (its info element): name, description, operation name, methods,
 	/// properties, other attributes, inputs and outputs.</summary>
-	internal class RequestExecutor
-	{
-		public RequestExecutor(object client) { }
-	}
-
 	/// <summary>A lock by name around the schema files and the user views: mode 1 is shared by every process of the
 	/// machine (a named mutex), mode 0 by this process only.</summary>
 	internal class ReaderSession
@@ -220,12 +215,6 @@ namespace SqlFunctions
 		{
 			this.CloseConnection();
 		}
-	}
-
-	internal class NativeRequest
-	{
-		public NativeRequest(ResultListener listener) { }
-		public NativeRequest(object owner, object listener) { }
 	}
 
 	/// <summary>A bulk copy into a table of the cache database, as the bulk and temp-table strategies use it when the data
@@ -344,11 +333,6 @@ namespace SqlFunctions
 	{
 	}
 
-
-	internal class HttpClientSession
-	{
-		public HttpClientSession(object owner) { }
-	}
 
 	/// <summary>Text written in an encoding to a byte writer: s adds text, Q hands the bytes gathered so far over in one block.</summary>
 	internal class EncodingWriter

@@ -9,9 +9,10 @@ namespace OAuthClient
 	/// <summary>
 	/// The OAuth layer of the chain (after 087's RetryingDataAccess2, which authenticates before each call and retries a
 	/// call that failed on an expired token): every call goes to the next access after the authentication of its kind
-	/// (i). The OAuth handler that gets and refreshes tokens, OAuthHandler of src/SharePoint_Online_List.cs, is out of
-	/// the build (it waits on the AMQP ChannelState of its RefreshScheduler), so a connection whose AuthScheme is an
-	/// OAuth one is refused at its first call; other schemes need no token. Xg drops the tokens held: none here.
+	/// (i). The OAuth handler that gets and refreshes tokens, OAuthHandler of src/SharePoint_Online_List.cs, builds but is
+	/// not this layer (DataAccessFactory's OAuthPKCE line casts the layer to it): its AuthenticateWith runs the
+	/// connection's OAuth scripts, which this build's REST connection holds none of, so a connection whose AuthScheme is
+	/// an OAuth one is refused at its first call; other schemes need no token. Xg drops the tokens held: none here.
 	/// </summary>
 	internal sealed class LoggingDataAccess : ProxyIDataAccess
 	{
