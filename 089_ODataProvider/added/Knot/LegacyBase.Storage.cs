@@ -29,7 +29,17 @@ using Amazon.S3.Model;
 namespace ODataProvider {
     internal interface IStoreHandle { }
 
+    internal partial interface IStorageCallbacks {
+        void LogDebug(int level, string message, string details);
+
+        void WriteContent(byte[] content, string subject, string issuer, string status, bool[] accept);
+    }
+
     internal partial class LegacyBase {
+        protected IStorageCallbacks callbacks;
+
+        partial void Listen(IStorageCallbacks callbacks) { this.callbacks = callbacks; }
+
         private string bucket = "", region = "", service = "AMAZON_S3", firewallType = "", firewallHost = "", firewallUser = "", firewallPassword = "";
         private string proxyServer = "", proxyScheme = "", proxyUser = "", proxyPassword = "";
         private int firewallPort, proxyPort, timeoutMillis = 60000;

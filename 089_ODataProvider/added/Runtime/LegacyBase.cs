@@ -1,23 +1,20 @@
 // The S3/GCS storage component that StorageClient.cs derives from, held by no part, written from its callers
 // (helpers.cs's CloudStorageStore, after its readable twins 087's S3TokenStore and 088's ObjectStoreConnector):
 // a component built with the listener of its events, IStorageCallbacks (its log lines and the check of a server
-// certificate, which CloudStorageStore answers). Its settings and object calls, which only the connection knot's
-// helpers.cs calls, are in added/Knot/LegacyBase.Storage.cs.
+// certificate, which CloudStorageStore answers). The listener's members, the component's keeping of it (Listen),
+// its settings and object calls, which only the connection knot's helpers.cs calls, are in
+// added/Knot/LegacyBase.Storage.cs.
 namespace ODataProvider {
-    internal interface IStorageCallbacks {
-        void LogDebug(int level, string message, string details);
-
-        void WriteContent(byte[] content, string subject, string issuer, string status, bool[] accept);
-    }
+    internal partial interface IStorageCallbacks { }
 
     internal partial class LegacyBase {
-        protected readonly IStorageCallbacks callbacks;
-
         public LegacyBase() {
         }
 
         public LegacyBase(IStorageCallbacks callbacks) {
-            this.callbacks = callbacks;
+            Listen(callbacks);
         }
+
+        partial void Listen(IStorageCallbacks callbacks);
     }
 }

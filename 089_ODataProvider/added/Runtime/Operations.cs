@@ -6,7 +6,7 @@ namespace ODataProvider {
         void Execute(IStreamContext context);
     }
 
-    internal interface IStreamContext {
+    internal partial interface IStreamContext {
         /// <summary>The first value of an input attribute.</summary>
         string pp(string name);
 
@@ -50,9 +50,6 @@ namespace ODataProvider {
 
         object Dr(string name);
 
-        /// <summary>Puts an object in the context by name (a string or any object: RSS.COREOPS.PacketProvider gives itself).</summary>
-        void LU(string name, object value);
-
         /// <summary>The full path of a file path given to the script.</summary>
         string pz(string path);
 
@@ -66,9 +63,7 @@ namespace ODataProvider {
 
         void ExecuteOperation(CommandBase operation, DataRow2 input);
 
-        /// <summary>Runs the script at path, or an operation, in this context (EntityProvider's result streams).</summary>
+        /// <summary>Runs the script at path in this context (EntityProvider's result streams).</summary>
         void Da(string path);
-
-        void Da(CommandBase operation);
     }
 }

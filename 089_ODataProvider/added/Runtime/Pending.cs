@@ -5,17 +5,13 @@
 // driver's scripts (EmptyFactory.Create gives none); IOperationListener: what listens to an
 // operation of the driver (its implementers are the request builders and PendingChangeSet; no
 // caller calls a member on it); ODataEntryReader: a row of the driver read from an OData entry
-// (it wraps the entry's document, ODataEntryDocument, which K gives back, and is a view of it: the row and
-// its entry hold one store of names, values and positional row, as 087's MirorelItemAdapter reads and writes
-// its AttributeItem; OUz marks the row as
+// (it wraps the entry's document, ODataEntryDocument, which K gives back; in the knot the row is a view of
+// the entry, added/Knot/Rows.Store.cs; OUz marks the row as
 // queued for a change, as PendingChangeSet.Enqueue does).
 namespace ODataProvider {
     internal interface IOperationListener { }
 
     internal partial class ODataEntryDocument {
-        /// <summary>The entry's names and values, which every reader of the entry shares.</summary>
-        internal readonly DataRow2 Entry = new DataRow2();
-
         public ODataEntryDocument() { }
     }
 
@@ -23,10 +19,7 @@ namespace ODataProvider {
         private readonly ODataEntryDocument document;
         private bool queued;
 
-        public ODataEntryReader(ODataEntryDocument document) {
-            this.document = document;
-            if (document != null) ShareStore(document.Entry);
-        }
+        public ODataEntryReader(ODataEntryDocument document) { this.document = document; }
 
         public ODataEntryDocument K() { return document; }
 

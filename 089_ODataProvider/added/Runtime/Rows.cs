@@ -8,25 +8,6 @@ using System.Text;
 
 namespace ODataProvider {
     public partial class DataRow2 {
-        /// <summary>What a row holds; a row that views another (a reader over its entry) shares the other's.</summary>
-        private sealed class Store {
-            public readonly List<string> Names = new List<string>();
-            public readonly Dictionary<string, List<string>> Fields = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
-            public ObjectList Values;
-            public Hashtable ColumnMap;
-            public bool HasRow;
-        }
-
-        private Store store = new Store();
-        private List<string> names { get { return store.Names; } }
-        private Dictionary<string, List<string>> fields { get { return store.Fields; } }
-        private ObjectList values { get { return store.Values; } set { store.Values = value; } }
-        private Hashtable columnMap { get { return store.ColumnMap; } set { store.ColumnMap = value; } }
-        private bool hasRow { get { return store.HasRow; } set { store.HasRow = value; } }
-
-        /// <summary>Makes this row a view of another: both then read and write the same names, values and row.</summary>
-        internal void ShareStore(DataRow2 other) { store = other.store; }
-
         private List<string> Values(string name, bool create) {
             List<string> list;
             if (!fields.TryGetValue(name, out list) && create) {
