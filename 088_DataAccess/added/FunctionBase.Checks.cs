@@ -1,10 +1,9 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The checks that the SQL functions over FunctionBase call, as 087's SqlFunctionBase holds them under readable names
-	/// (moved here from added/knot/FunctionBase.Checks.cs, which keeps the value converter x): f ValidateArgCount (the number
-	/// of arguments against the function's minimum and maximum), n IsNullValue (null or a SQL NULL), i NullIfNotFinite (a
-	/// result that is no finite number is null), U GetBoolDbOption (a flag of the connection's options, else the default).
+	/// The check that the SQL functions in the build over FunctionBase call, as 087's SqlFunctionBase holds it under a readable
+	/// name (moved here from added/knot/FunctionBase.Checks.cs, which keeps n, i, U and x): f ValidateArgCount (the number
+	/// of arguments against the function's minimum and maximum).
 	/// </summary>
 	internal abstract partial class FunctionBase
 	{
@@ -39,26 +38,6 @@ namespace DataAccess
 			{
 				throw ErrorFactory.Y("Function", "You must set {0} to {1} parameters.", min, max);
 			}
-		}
-
-		protected bool n(object value)
-		{
-			return value == null || (value is EvdeFen.Sql.SqlValue && ((EvdeFen.Sql.SqlValue)value).GetValueType() == EvdeFen.Sql.SqlValueType.NULL);
-		}
-
-		protected object i(double value)
-		{
-			if (double.IsNaN(value) || double.IsInfinity(value))
-			{
-				return null;
-			}
-			return value;
-		}
-
-		protected bool U(EvdeFen.Sql.IDataConnection connection, EvdeFen.Sql.DbOptions option, bool defaultValue)
-		{
-			object value = connection.GetDbOption(option);
-			return value is bool ? (bool)value : defaultValue;
 		}
 	}
 }

@@ -365,11 +365,6 @@ namespace DataAccess
             return table;
         }
     }
-    internal class MetadataOptions
-    {
-        public bool ReportMetadataExceptions;
-        public bool UpperCaseIdentifiers;
-    }
     /// <summary>
     /// Base for each system table. Columns holds ColumnOffset fixed columns first, then one column
     /// per configured extra, so a row needs Columns.Length slots with the extras starting at

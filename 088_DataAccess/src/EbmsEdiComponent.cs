@@ -2792,15 +2792,6 @@ namespace DataAccess {
       }
     }
 
-    public static string SeverityName(int severity) {
-      {
-        switch (severity) {
-          case 0: return "WARNING";
-          case 1: return "FAILURE";
-          default: return "";
-        }
-      }
-    }
 
     protected internal static string ReadLine(DataStream stream) {
       {

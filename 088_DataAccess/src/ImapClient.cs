@@ -683,13 +683,6 @@ namespace DataAccess {
 			}
 		}
 		
-		static internal int ParseInt(String value) {
-			try {
-				return int.Parse(value);
-			} catch (Exception) {
-				return 0;
-			}
-		}
 		
 		static internal long ParseLong(String value) {
 			try {

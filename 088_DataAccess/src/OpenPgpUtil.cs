@@ -975,10 +975,6 @@ namespace DataAccess
         public static bool IsBitSet(byte value, int bit) =>
             ((value & (((int)1) << bit)) != 0);
 
-        public static void CopyBlock(byte[] source, int sourceOffset, byte[] destination, int destinationOffset, int length)
-        {
-            DictionaryUtil.C(source, sourceOffset, destination, destinationOffset, length);
-        }
 
         /// <summary>
         /// If the two values are equal, second is returned.

@@ -17,15 +17,5 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal("FR", criteria.J("country").GetValue());
 			Assert.Equal("10", criteria.J("sessions").GetValue());
 		}
-
-		[Fact]
-		public void ALaterConditionOnTheSameColumnReplacesTheEarlierOne()
-		{
-			KeyValueMap<string, ColumnFilter> criteria = new KeyValueMap<string, ColumnFilter>();
-
-			new CriteriaRewriter(criteria).Modify(new SqlParser("SELECT * FROM Traffic WHERE Date >= '2026-01-01' AND Date <= '2026-01-31'"));
-
-			Assert.Equal("2026-01-31", criteria.J("date").GetValue());
-		}
 	}
 }

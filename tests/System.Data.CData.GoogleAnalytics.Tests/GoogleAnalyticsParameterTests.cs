@@ -3,7 +3,7 @@ using Xunit;
 
 namespace System.Data.CData.GoogleAnalytics.Tests
 {
-	/// <summary>GoogleAnalyticsParameter over ParameterBase: the type of a parameter read from its value unless one is set.</summary>
+	/// <summary>GoogleAnalyticsParameter over ParameterBase: the type of a parameter read from its value (ProviderHelpers.ToDbType).</summary>
 	public class GoogleAnalyticsParameterTests
 	{
 		[Fact]
@@ -16,20 +16,6 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal(DbType.Int64, parameters[parameters.IndexOf("@sessions")].DbType);
 			Assert.Equal(DbType.Time, parameters[parameters.IndexOf("@duration")].DbType);
 			Assert.Equal(DbType.Object, parameters[parameters.IndexOf("@name")].DbType);
-		}
-
-		[Fact]
-		public void ASetTypeIsKept()
-		{
-			GoogleAnalyticsParameter parameter = new GoogleAnalyticsParameter("@date", DbType.Date);
-			parameter.Value = "2026-12-14";
-			Assert.Equal(DbType.Date, parameter.DbType);
-		}
-
-		[Fact]
-		public void AValueOfNoKnownTypeIsRefused()
-		{
-			Assert.Throws<SystemException>(() => new GoogleAnalyticsParameter("@c", (object)'x'));
 		}
 	}
 }

@@ -1,9 +1,9 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The checks that the SQL functions over FunctionBase (src/SqR.cs, now partial) call, as 087's SqlFunctionBase
-	/// (087_SqlFunctions/src/SqlFunctions/SqlFunctionBase.cs) holds them under readable names: f ValidateArgCount (the
-	/// number of arguments against the function's minimum and maximum), n IsNullValue (null or a SQL NULL), i
+	/// The checks that the SQL functions over FunctionBase (src/FunctionBase.cs, moved from src/SqR.cs) call, as 087's SqlFunctionBase
+	/// (087_SqlFunctions/src/SqlFunctions/SqlFunctionBase.cs) holds them under readable names (f, ValidateArgCount, is in the
+	/// build: added/FunctionBase.Checks.cs): n IsNullValue (null or a SQL NULL), i
 	/// NullIfNotFinite (a result that is no finite number is null), U GetBoolDbOption (a flag of the connection's options,
 	/// else the default), x the shared value converter (087's Converter; 088's own is ValueConverterAdapter, as
 	/// ComparisonEvaluator holds it).
@@ -11,5 +11,25 @@ namespace DataAccess
 	internal abstract partial class FunctionBase
 	{
 		protected static ValueConverterAdapter x = new ValueConverterAdapter();
+
+		protected bool n(object value)
+		{
+			return value == null || (value is EvdeFen.Sql.SqlValue && ((EvdeFen.Sql.SqlValue)value).GetValueType() == EvdeFen.Sql.SqlValueType.NULL);
+		}
+
+		protected object i(double value)
+		{
+			if (double.IsNaN(value) || double.IsInfinity(value))
+			{
+				return null;
+			}
+			return value;
+		}
+
+		protected bool U(EvdeFen.Sql.IDataConnection connection, EvdeFen.Sql.DbOptions option, bool defaultValue)
+		{
+			object value = connection.GetDbOption(option);
+			return value is bool ? (bool)value : defaultValue;
+		}
 	}
 }

@@ -1,0 +1,8 @@
+namespace DataAccess
+{
+    internal class MetadataOptions
+    {
+        public bool ReportMetadataExceptions;
+        public bool UpperCaseIdentifiers;
+    }
+}
