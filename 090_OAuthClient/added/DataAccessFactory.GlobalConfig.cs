@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// The engine options of the process that apply when a connection gives none (GlobalConfig, read by RESTCommandBuilder
 	/// for the identifier quotes, RESTProviderFactory, RetryingRequestExecutor and the OAuth refresh): like 087's ConfigHost,
 	/// no caller sets one, so each read gives its default. The rest of DataAccessFactory stands in src/OAuthClient.9.cs
-	/// (out; its class got the word partial).
+	/// (its class got the word partial), whose OptionBuilder is another store: none of the options it sets is read here.
 	/// </summary>
 	internal partial class DataAccessFactory
 	{

@@ -9,8 +9,15 @@ namespace System.Data.CData.REST.Tests;
 // The CSV driver's CREATE TABLE (DmD.cs's CreateTableOperation) makes its table known to the connection's metadata cache
 // (IConnection.gR, a MemoryMetadataStorage shared by the connections of one connection string): the table under its
 // .csv URI and its columns typed as declared. A column entry older than the cache duration has expired.
-public class MetadataCacheTests
+public class MetadataCacheTests : IDisposable
 {
+    private readonly string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "rest9-meta-" + Guid.NewGuid().ToString("N"));
+
+    public void Dispose()
+    {
+        if (IO.Directory.Exists(dossier)) IO.Directory.Delete(dossier, true);
+    }
+
     // CREATE [type] TABLE ventes (id INT, region VARCHAR(20)), as the engine gives it to the operation.
     private static SqlParser CreerTable(string type)
     {
@@ -40,7 +47,6 @@ public class MetadataCacheTests
     [Fact]
     public void Une_table_creee_entre_dans_le_cache_de_metadonnees()
     {
-        string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "rest9-meta-" + Guid.NewGuid().ToString("N"));
         MemoryMetadataStorage cache = (MemoryMetadataStorage)Creer(dossier, "3600").gR();
 
         TableInfo table = Assert.Single(cache.GetTables("CSV", "CSV", "ventes", new[] { "TABLE" }));
@@ -53,7 +59,6 @@ public class MetadataCacheTests
     [Fact]
     public void Des_colonnes_plus_vieilles_que_la_duree_du_cache_ont_expire()
     {
-        string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "rest9-meta-" + Guid.NewGuid().ToString("N"));
         MemoryMetadataStorage cache = (MemoryMetadataStorage)Creer(dossier, "0").gR();
 
         Assert.Throws<CacheExpiredException>(() => cache.GetColumns("CSV", "CSV", "ventes"));
@@ -62,7 +67,6 @@ public class MetadataCacheTests
     [Fact]
     public void Une_table_temporaire_est_refusee()
     {
-        string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "rest9-meta-" + Guid.NewGuid().ToString("N"));
 
         Assert.ThrowsAny<MIRORELException>(() => Creer(dossier, "3600", "TEMPORARY"));
     }

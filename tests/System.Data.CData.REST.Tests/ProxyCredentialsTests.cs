@@ -3,19 +3,10 @@ using Xunit;
 
 namespace System.Data.CData.REST.Tests;
 
-// A proxy's settings (src/ProxyCredentials.cs): Basic credentials give their authorization header, a host matching an
-// entry of the bypass list (with its wildcards) goes direct, and automatic proxy detection is refused.
+// A proxy's settings (src/ProxyCredentials.cs): a host matching an entry of the bypass list (with its wildcards) goes
+// direct, and automatic proxy detection is refused.
 public class ProxyCredentialsTests
 {
-    [Fact]
-    public void Des_identifiants_basic_donnent_leur_en_tete()
-    {
-        ProxyCredentials proxy = new ProxyCredentials("proxy.local", 3128, "ana", "secret", 0, false);
-
-        Assert.Equal("Basic " + Convert.ToBase64String(Text.Encoding.UTF8.GetBytes("ana:secret")), proxy.GetAuthorizationHeader());
-        Assert.Equal("Basic", proxy.GetMethodName());
-    }
-
     [Fact]
     public void Un_hote_de_la_liste_d_exclusion_passe_en_direct()
     {

@@ -196,8 +196,9 @@ public class RestConnectionTests : IDisposable
 // The XML SELECT: a local XML file through the REST connection's data access chain (IConnection.Uf, where
 // RESTCommand runs a statement past the licence check). The table's .rsd calls the driver's XML DOM get (DomGetOperation3,
 // its map:* inputs the columns, read by XPathHelper at each repeated element) or its streaming XML get (XmlGetOperation3,
-// with the element map the driver's XML provider writes) on the file; the engine applies the WHERE clause. A file that is
-// not well-formed XML ends in the streaming reader's own error (XmlStream).
+// with the element map the driver's XML provider writes) on the file; the engine applies the WHERE clause. The XML get of
+// src/XMLGetOps.cs (XmlGetOperation) joins the repeated values of a delimitedpath into one column. A file that is not
+// well-formed XML ends in the streaming reader's own error (XmlStream).
 public class XmlSelectTests : IDisposable
 {
     private readonly string dossier = IO.Path.Combine(IO.Path.GetTempPath(), "restdata9-xml-" + Guid.NewGuid().ToString("N"));
@@ -212,7 +213,7 @@ public class XmlSelectTests : IDisposable
         IO.Directory.Delete(dossier, true);
     }
 
-    private List<string> Executer(string sql, string xml, string operation)
+    private List<string> Executer(string sql, string xml, string operation, string delimite = null)
     {
         string fichier = IO.Path.Combine(dossier, "ventes.xml");
         IO.File.WriteAllText(fichier, xml);
@@ -220,8 +221,8 @@ public class XmlSelectTests : IDisposable
         foreach (string nom in new[] { "id", "region", "montant" })
         {
             colonnes += "  <api:set item=\"_input\" attr=\"map:" + nom + "\" value=\"" + nom + "\" />\r\n"
-                + "  <api:set item=\"_input\" attr=\"elementmappath#\" value=\"/ventes/vente/" + nom + "\" />\r\n"
-                + "  <api:set item=\"_input\" attr=\"elementmapname#\" value=\"" + nom + "\" />\r\n";
+                + "  <api:set item=\"_input\" attr=\"" + (nom == delimite ? "delimited" : "elementmap") + "path#\" value=\"/ventes/vente/" + nom + "\" />\r\n"
+                + "  <api:set item=\"_input\" attr=\"" + (nom == delimite ? "delimited" : "elementmap") + "name#\" value=\"" + nom + "\" />\r\n";
         }
         IO.File.WriteAllText(IO.Path.Combine(dossier, "ventes.rsd"),
             "<api:script xmlns:api=\"http://www.melmetro.com/ns?MirorelOps/v2/\" xmlns:other=\"http://www.melmetro.com/ns?MirorelOps/v2/other\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\r\n"
@@ -257,6 +258,13 @@ public class XmlSelectTests : IDisposable
         Assert.Equal(new[] { "1:Nord", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE montant > 5 ORDER BY id",
             "<ventes><vente><id>1</id><region>Nord</region><montant>10.5</montant></vente><vente><id>2</id><region>Sud</region><montant>4</montant></vente>"
             + "<vente><id>3</id><region>Nord</region><montant>7.5</montant></vente><vente><id>4</id><region>Est</region><montant>20</montant></vente></ventes>", "DomGetOperation3"));
+    }
+
+    [Fact]
+    public void Le_get_xml_joint_les_valeurs_d_un_chemin_delimite()
+    {
+        Assert.Equal(new[] { "1:Nord,Ouest", "2:Sud" }, Executer("SELECT id, region FROM ventes",
+            "<ventes><vente><id>1</id><region>Nord</region><region>Ouest</region></vente><vente><id>2</id><region>Sud</region></vente></ventes>", "XmlGetOperation", "region"));
     }
 
     [Fact]

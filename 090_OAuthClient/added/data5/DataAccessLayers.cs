@@ -32,7 +32,7 @@ namespace OAuthClient
 			string scheme = this._connObj.GetConnectionProperty("AuthScheme");
 			if (!string.IsNullOrEmpty(scheme) && Array.IndexOf(oauthSchemes, scheme.ToLowerInvariant()) >= 0)
 			{
-				throw new MIRORELException("OAuth", "The OAuth authentication scheme '" + scheme + "' is not available: the OAuth handler is not part of this build.");
+				throw new MIRORELException("OAuth", "The OAuth authentication scheme '" + scheme + "' is not available: the connection holds no OAuth scripts for the OAuth handler.");
 			}
 		}
 

@@ -40,24 +40,20 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// An AMQP link of a session, found by its handle (V), with the session it belongs to (Ef sets it, cR gives it, as
-	/// src/AmqpConnection.cs, out, attaches and detaches a link). En tells the link of what holds it or lets it go on, as
-	/// its callers give it: 1 its session's window (ChannelState.Tick when no frame is left, the connection's flow frame
-	/// after the window is renewed: the session's available count tells which), 2 the socket that would block, 3 the
-	/// socket written again, 0 the link's own flow; true when the link was held and nothing holds it any more (the
-	/// connection then tells the link is ready). Its other link settings wait on src/AmqpConnection.cs (out).
+	/// An AMQP link of a session, found by its handle (V). En tells the link of what holds it or lets it go on, as its
+	/// callers give it: 1 its session's window (ChannelState.Tick when no frame is left: the session's available count
+	/// tells which), true when the link was held and nothing holds it any more (the connection then tells the link is
+	/// ready). Its session (Ef sets it, cR gives it) and alerts 2 and 3 (the socket that would block, written again) are
+	/// src/AmqpConnection.cs' (out): they wait with it in knot/OAuthHandler.States.knot.cs, so until it builds no link has
+	/// a session and En answers false.
 	/// </summary>
-	internal sealed class Consumer
+	internal sealed partial class Consumer
 	{
 		private long handle;
 		private ChannelState session;
 		private int held;
 
 		public long V() { return this.handle; }
-
-		public void Ef(ChannelState value) { this.session = value; }
-
-		public ChannelState cR() { return this.session; }
 
 		public bool En(int alert)
 		{
@@ -66,25 +62,25 @@ namespace OAuthClient
 			{
 				this.held = this.session != null && this.session.GetAvailable() <= 0 ? this.held | 1 : this.held & ~1;
 			}
-			else if (alert == 2)
+			else
 			{
-				this.held |= 2;
-			}
-			else if (alert == 3)
-			{
-				this.held &= ~2;
+				this.Alert(alert);
 			}
 			return before != 0 && this.held == 0;
 		}
+
+		partial void Alert(int alert);
 	}
 
 	/// <summary>
-	/// The channel of a cluster endpoint as RefreshScheduler (src/SharePoint_Online_List.cs) drives it, 087's twin
-	/// RetryBackoff reading the same three calls as ITimer's Start, Stop and ElapsedTicks: Shutdown (RefreshScheduler.Stop,
-	/// when ChannelSwitcher opens the channel) starts the channel's clock, GetTimeout gives the ticks since it was last
-	/// started, negative for a channel never started, which BestResponseSwitchStrategy keeps as the channel's time and
-	/// reads as a failed one when negative. ChannelState (src/System.Data.EvdeFen.REST.decompiled.cs, sealed) holds no
-	/// clock of its own, so the clocks stand beside it; its Reset is the third call and leaves the clock as it is.
+	/// The two calls RefreshScheduler (src/SharePoint_Online_List.cs) makes on its owner, which SharePoint_Online_List.cs
+	/// needs to compile: Shutdown (in Stop) and GetTimeout. The owner is what ChannelSwitcher.CreateChannel makes (abstract:
+	/// no class of 090 implements it, so nothing in the build makes a RefreshScheduler; ChannelSwitcherTests' subclass
+	/// does). In 087's twin (FailoverController.CreateChannel, RetryBackoff) that owner is ITimer (Start, Stop,
+	/// ElapsedTicks); the first commit names it ChannelState, the AMQP session of src/System.Data.EvdeFen.REST.decompiled.cs
+	/// (sealed, no clock), which only shares the name. Here Shutdown starts a clock kept beside the channel and GetTimeout
+	/// gives its ticks, -1 for a channel never started; unlike the twin's Stop, the owner's Reset (ChannelState's own,
+	/// called by Advance and ResetState) does not stop that clock.
 	/// </summary>
 	internal static class ChannelClock
 	{
@@ -155,13 +151,9 @@ namespace OAuthClient
 		/// <summary>A monitor wait of some milliseconds on an object, its lock taken (ThreadWaiter.H, as 087's StringUtil2.c).</summary>
 		public static void WaitOn(object monitor, int milliseconds, bool flag) { ThreadWaiter.H(monitor, milliseconds); }
 
-		public static string ToLower(string text) { return text == null ? null : text.ToLowerInvariant(); }
+		public static string ToLower(string text) { return nq(text); }
 
 		/// <summary>A number of the text in the invariant culture, else the default.</summary>
-		public static double ToDouble(string text, double defaultValue)
-		{
-			double value;
-			return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : defaultValue;
-		}
+		public static double ToDouble(string text, double defaultValue) { return ku(text, defaultValue); }
 	}
 }

@@ -26,7 +26,9 @@ namespace OAuthClient
 	/// <summary>
 	/// The XML item writer's names that StreamingWriterOperation calls, in the order and with the values of its JSON twin
 	/// HttpTransport over JsonItemParser: t vector items, PP the repeat order, q/H the nested (sub) repeat path(s), o the
-	/// value map (extra columns, read first), c the link map (XML columns), Pt the item sink, W the content type, W/P
+	/// value map (the aggregates: SetXmlColumns, each element written whole in the aggregate format; XMLGetOps gives it its
+	/// aggregatepath map), c the link map (the delimited fields: SetAggregateColumns, the values joined by the field
+	/// delimiter; XMLGetOps' delimitedpath map), Pt the item sink, W the content type, W/P
 	/// with columns the start over one or several row paths, P the text, E the row count, c() the end.
 	/// </summary>
 	internal partial class IContentSink
@@ -39,9 +41,9 @@ namespace OAuthClient
 
 		public void H(ItemList<string> nestedPaths) { this.AddNestedRepeatPaths(nestedPaths); }
 
-		public void o(HeaderCollection columns) { this.SetExtraColumns(columns); }
+		public void o(HeaderCollection columns) { this.SetXmlColumns(columns); }
 
-		public void c(HeaderCollection columns) { this.SetXmlColumns(columns); }
+		public void c(HeaderCollection columns) { this.SetAggregateColumns(columns); }
 
 		public void Pt(IContextSink sink) { this.SetContextSink(sink); }
 

@@ -7,22 +7,16 @@ namespace OAuthClient
 
 	internal partial class ConfigBase
 	{
-		internal static readonly byte[] Q = new byte[0];
+		internal static readonly byte[] Q = ByteArrayHelper.EmptyBytes;
 	}
 
 	internal static partial class CryptoUtil
 	{
-		internal static byte[] ka(int length)
-		{
-			return System.Security.Cryptography.RandomNumberGenerator.GetBytes(length);
-		}
+		internal static byte[] ka(int length) { return ProviderUtilities.GenerateRandomBytes(length); }
 	}
 
 	internal sealed partial class MemoryBuffer
 	{
-		internal static bool hh(byte[] first, byte[] second)
-		{
-			return first == second || (first != null && second != null && System.Linq.Enumerable.SequenceEqual(first, second));
-		}
+		internal static bool hh(byte[] first, byte[] second) { return first == second || StringUtil2.Ef(first, second); }
 	}
 }

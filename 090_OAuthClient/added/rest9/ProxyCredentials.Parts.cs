@@ -9,11 +9,11 @@ namespace OAuthClient
 	/// <summary>ProxyCredentials' text helpers: g a text or "" for none, hi the text from a position, c the text between two positions, l the Base64 of a text (the encoding 1 its one caller asks, for a Basic header).</summary>
 	internal static partial class StringUtil
 	{
-		internal static string g(string value) { return value ?? ""; }
+		internal static string g(string value) { return StringUtil2.kq(value, ""); }
 
-		internal static string hi(string text, int start) { return text.Substring(start); }
+		internal static string hi(string text, int start) { return StringHelper.S(text, start); }
 
-		internal static string c(string text, int start, int end) { return text.Substring(start, end - start); }
+		internal static string c(string text, int start, int end) { return StringHelper.S(text, start, end); }
 
 		internal static string l(int encoding, string text)
 		{

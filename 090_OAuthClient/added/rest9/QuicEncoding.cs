@@ -4,8 +4,8 @@ using System.IO;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The bytes of the QUIC transport parameters (src/TransportParameters.cs; held by no part, written from its caller
-	/// over the variable-length integers of RFC 9000, section 16: two high bits give a length of 1, 2, 4 or 8 bytes).
+	/// The bytes of the QUIC transport parameters (src/TransportParameters.cs; written from its caller after 088's PacketBuffer2,
+	/// 088_DataAccess/src/man.cs, over the variable-length integers of RFC 9000, section 16: two high bits give a length of 1, 2, 4 or 8 bytes).
 	/// Written: M a variable-length integer, xx raw bytes, i bytes after their length, S(id, value) an integer parameter
 	/// (its id, the length of its value, the value), q the bytes written. Read: x the bytes left, S a variable-length
 	/// integer, r an integer parameter's value after its length, xv a number of bytes.
@@ -107,6 +107,7 @@ namespace OAuthClient
 	{
 		internal static byte[] Encode(long value)
 		{
+			if (value < 0 || value > 0x3FFFFFFFFFFFFFFFL) throw new CryptoException(-1, "Failed to write variable length integer.");
 			int length = value < 0x40 ? 1 : value < 0x4000 ? 2 : value < 0x40000000 ? 4 : 8;
 			byte[] bytes = new byte[length];
 			for (int index = length - 1; index >= 0; index--)
@@ -123,9 +124,6 @@ namespace OAuthClient
 			return System.Security.Cryptography.RandomNumberGenerator.GetInt32(bound);
 		}
 
-		internal static string Y(byte[] bytes)
-		{
-			return Convert.ToHexString(bytes).ToLowerInvariant();
-		}
+		internal static string Y(byte[] bytes) { return StringUtil2.byteArrayToHex(bytes); }
 	}
 }

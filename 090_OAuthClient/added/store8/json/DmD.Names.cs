@@ -14,10 +14,10 @@ namespace OAuthClient
 		internal static string En(string name) { return SimplifyColumnName(name); }
 
 		/// <summary>A name joined to a path (CsvFileWriter.AppendPath; the flag, false there, changes nothing).</summary>
-		internal static string S(string path, string name, bool flag) { return Path.Combine(path ?? "", name ?? ""); }
+		internal static string S(string path, string name, bool flag) { return V(path, name); }
 
 		/// <summary>The folder of a path (CsvFileWriteOperation and UpdateOperation take it of a URI that is not a folder; DmD.cs of the file whose batch folder it removes).</summary>
-		internal static string cq(string path) { return Path.GetDirectoryName(path); }
+		internal static string cq(string path) { return cE(path); }
 
 		/// <summary>The folders in a folder that match a pattern (beside P, its files: the batch folder is removed only when it holds nothing else).</summary>
 		internal static string[] j(string folder, string pattern) { return Directory.Exists(folder) ? Directory.GetDirectories(folder, pattern) : new string[0]; }
