@@ -107,6 +107,24 @@ public class JsonStreamTests
         Assert.Equal(new[] { "Lyon" }, recueil.Items[0]["adresse.ville"]);
         Assert.Equal(new[] { "69001" }, recueil.Items[0]["adresse.cp"]);
     }
+
+    [Fact]
+    public void Deux_tables_parentes_de_meme_nom_prennent_le_nom_de_leur_parent()
+    {
+        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(null), null, null, null, 8);
+        DocumentFlattener lecteur = new DocumentFlattener(contexte);
+        lecteur.SetItemSink(new Recueil());
+        lecteur.SetStructure("FLATTENEDDOCUMENTS");
+        lecteur.SetPageMarker("PARENTTABLES");
+        ItemList<string> chemins = new ItemList<string>();
+        chemins.Add("/json/a/b");
+        chemins.Add("/json/c/b");
+
+        lecteur.ParseWithPaths("{\"a\":{\"b\":[{\"v\":1}]},\"c\":{\"b\":[{\"v\":2}]}}", chemins);
+
+        // ResolveUniqueKey's comment: the old holder "b:" is renamed with one more parent step, "a:b:".
+        Assert.Equal("a:b:", lecteur.GetPathMap().N("b:"));
+    }
 }
 
 // The JSON item parser (JsonItemParser over the JSON reader's events): one item per element of the repeated path, a

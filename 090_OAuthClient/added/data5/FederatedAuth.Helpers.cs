@@ -14,7 +14,7 @@ namespace OAuthClient
 
 		public static string DecodeValue(object value)
 		{
-			return value == null ? null : System.Net.WebUtility.UrlDecode(value.ToString());
+			return value == null ? null : DecodeText(value.ToString());
 		}
 	}
 

@@ -3,8 +3,8 @@ namespace OAuthClient
 	/// <summary>
 	/// JsonGetOperation2's names of what its readers hold: ColumnNamer.P(path, depth) the ancestor of a path whose local
 	/// name widens a clashing column name by one more parent step (its caller's comments: a name that already carries
-	/// depth delimiters takes the step depth + 1 levels above the path's last one, so "id" at /json/a/b/id becomes "b.id",
-	/// then "a.b.id"); NodeStack.D whether no structure is open (IsRoot: DocumentFlattener's SetStringValue buffers the
+	/// depth delimiters holds the path's last depth steps, so the path cut by depth steps names the next parent: "b:"
+	/// of /json/a/b becomes "a:b:", then "x:a:b:"); NodeStack.D whether no structure is open (IsRoot: DocumentFlattener's SetStringValue buffers the
 	/// text under !D() where its base JsonStreamFlatten's buffers it under !IsRoot()).
 	/// </summary>
 	internal static partial class ColumnNamerSteps
@@ -35,7 +35,7 @@ namespace OAuthClient
 		public static string P(string path, int depth)
 		{
 			string ancestor = path ?? "";
-			for (int step = 0; step <= depth; step++)
+			for (int step = 0; step < depth; step++)
 			{
 				int position = ancestor.LastIndexOf('/');
 				if (position < 0)
