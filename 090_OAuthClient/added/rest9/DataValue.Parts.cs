@@ -47,7 +47,7 @@ namespace OAuthClient
 	{
 		internal static int B(string first, string second) { return string.Compare(first, second, true); }
 
-		internal static int q(string first, string second) { return string.Compare(first, second, true); }
+		internal static int q(string first, string second) { return B(first, second); }
 
 		internal static bool W(string first, string second) { return q(first, second) == 0; }
 	}
