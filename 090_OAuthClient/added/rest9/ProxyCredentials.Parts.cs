@@ -21,7 +21,7 @@ namespace OAuthClient
 			{
 				throw new ArgumentException("Unsupported encoding: " + encoding);
 			}
-			return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text));
+			return StringUtil2.Base64Encode(text);
 		}
 	}
 

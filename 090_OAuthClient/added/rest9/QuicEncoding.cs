@@ -119,10 +119,7 @@ namespace OAuthClient
 			return bytes;
 		}
 
-		internal static int q(int bound)
-		{
-			return System.Security.Cryptography.RandomNumberGenerator.GetInt32(bound);
-		}
+		internal static int q(int bound) { return StringUtil2.jT(bound); }
 
 		internal static string Y(byte[] bytes) { return StringUtil2.byteArrayToHex(bytes); }
 	}
