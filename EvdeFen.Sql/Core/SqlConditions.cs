@@ -124,6 +124,7 @@ namespace EvdeFen.Sql
 			this.left = left;
 			this.op = op;
 			this.right = right;
+			this.values = (op == ComparisonType.IN || op == ComparisonType.NOT_IN) && right is SqlExpressionList list ? new SqlCollection<SqlExpression>(list.GetExprList()) : null;
 		}
 
 		public SqlCriteria(SqlExpression left, ComparisonType op, SqlCollection<SqlExpression> values)
@@ -131,6 +132,7 @@ namespace EvdeFen.Sql
 			this.left = left;
 			this.op = op;
 			this.values = values;
+			this.right = values == null ? null : new SqlExpressionList(values.ToArray());
 		}
 
 		public SqlExpression GetLeft()

@@ -122,6 +122,10 @@ namespace EvdeFen.Sql
 				s.GetValues().Add(row.ToArray());
 			}
 			while (Comma(tokenizer));
+			for (int i = 0; i < s.GetColumns().Count; i++)
+			{
+				s.GetColumns()[i] = new SqlGeneralColumn(s.GetColumns()[i].GetColumnName(), s.GetValues()[0][i]);
+			}
 			return s;
 		}
 

@@ -27,5 +27,17 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 
 			Assert.Equal("2026-01-31", criteria.J("date").GetValue());
 		}
+
+		[Fact]
+		public void AnInListIsReplacedByTheOneValueOfItsQuery()
+		{
+			SqlParser parser = new SqlParser("SELECT * FROM Traffic WHERE Country IN ('FR', 'DE') AND Sessions > 10");
+
+			new CriteriaRewriter("Country", "DE", 0).Modify(parser);
+
+			SqlCriteria country = (SqlCriteria)((SqlCondition)parser.GetSelect().GetCriteria()).GetLeft();
+			Assert.Equal(ComparisonType.EQUAL, country.GetOperator());
+			Assert.Equal("DE", country.GetRight().Evaluate().GetValueAsString(null));
+		}
 	}
 }

@@ -49,18 +49,11 @@ public class CsvInsertTests : IDisposable
         IO.Directory.Delete(dossier, true);
     }
 
-    // INSERT INTO ventes (id, region) VALUES (2, 'Sud'), each column with the value it is given, as the driver's write
-    // operation reads the statement (the engine's parser keeps the VALUES list apart, so the statement is built here).
+    // INSERT INTO ventes (id, region) VALUES (2, 'Sud'), parsed: each column carries the value it is given, as the
+    // driver's write operation reads the statement.
     private static SqlParser Insertion()
     {
-        SqlInsertStatement insertion = new SqlInsertStatement((Dialect)null);
-        insertion.SetTable(new SqlTable("ventes"));
-        SqlExpression id = new SqlValueExpression(SqlValueType.NUMBER, 2);
-        SqlExpression region = new SqlValueExpression(SqlValueType.STRING, "Sud");
-        insertion.GetColumns().Add(new SqlGeneralColumn(null, "id", null, id));
-        insertion.GetColumns().Add(new SqlGeneralColumn(null, "region", null, region));
-        insertion.GetValues().Add(new[] { id, region });
-        return new SqlParser("INSERT INTO ventes (id, region) VALUES (2, 'Sud')", insertion, EvdeFen.Sql.StatementType.INSERT);
+        return new SqlParser("INSERT INTO ventes (id, region) VALUES (2, 'Sud')");
     }
 
     [Fact]
