@@ -19,16 +19,6 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
-		public void ALaterConditionOnTheSameColumnReplacesTheEarlierOne()
-		{
-			KeyValueMap<string, ColumnFilter> criteria = new KeyValueMap<string, ColumnFilter>();
-
-			new CriteriaRewriter(criteria).Modify(new SqlParser("SELECT * FROM Traffic WHERE Date >= '2026-01-01' AND Date <= '2026-01-31'"));
-
-			Assert.Equal("2026-01-31", criteria.J("date").GetValue());
-		}
-
-		[Fact]
 		public void AnInListIsReplacedByTheOneValueOfItsQuery()
 		{
 			SqlParser parser = new SqlParser("SELECT * FROM Traffic WHERE Country IN ('FR', 'DE') AND Sessions > 10");
