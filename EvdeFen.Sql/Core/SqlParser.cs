@@ -137,9 +137,10 @@ namespace EvdeFen.Sql
 			tokenizer.EnsureNextToken("SET");
 			do
 			{
-				s.GetColumns().Add(new SqlGeneralColumn(tokenizer.NextIdentifier().Value));
+				string name = tokenizer.NextIdentifier().Value;
 				tokenizer.EnsureNextToken("=");
 				s.GetValues().Add(AliasHelper.ParseValue(tokenizer, s));
+				s.GetColumns().Add(new SqlGeneralColumn(name, s.GetValues()[s.GetValues().Count - 1]));
 			}
 			while (Comma(tokenizer));
 			s.SetCriteria(AliasHelper.ParseOptionalWhere(tokenizer, s));
