@@ -367,7 +367,7 @@ namespace SqlFunctions
 	/// <summary>AES over .NET's System.Security.Cryptography.Aes for the encrypting and decrypting streams of the cache:
 	/// mode (d), padding (T), key (X), IV (k), the setting IncludeIV=true (r: the IV travels in front of the data, a random one
 	/// when encrypting), and chunk by chunk encryption (f) and decryption (b), the last chunk closing the padding.</summary>
-	internal class AesCipher
+	internal partial class AesCipher
 	{
 		private readonly System.Security.Cryptography.Aes aes = System.Security.Cryptography.Aes.Create();
 		private bool includeIV;
@@ -480,7 +480,7 @@ namespace SqlFunctions
 		}
 	}
 
-	internal class PublicKeyCipher
+	internal partial class PublicKeyCipher
 	{
 	}
 

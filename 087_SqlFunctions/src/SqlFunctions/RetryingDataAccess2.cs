@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// Wraps another data access so that a call failing from an expired token is retried after a
 	/// token refresh; with no inner access, calls return defaults.
 	/// </summary>
-	internal sealed class RetryingDataAccess2 : OAuthManager, IDataAccess, INextPageWatcher, IRelationalDataAccess
+	internal sealed partial class RetryingDataAccess2 : OAuthManager, IDataAccess, INextPageWatcher, IRelationalDataAccess
 	{
 		private IDataAccess innerAccess;
 
