@@ -122,6 +122,10 @@ namespace EvdeFen.Sql
 				s.GetValues().Add(row.ToArray());
 			}
 			while (Comma(tokenizer));
+			for (int i = 0; i < s.GetColumns().Count; i++)
+			{
+				s.GetColumns()[i] = new SqlGeneralColumn(s.GetColumns()[i].GetColumnName(), s.GetValues()[0][i]);
+			}
 			return s;
 		}
 
@@ -133,9 +137,10 @@ namespace EvdeFen.Sql
 			tokenizer.EnsureNextToken("SET");
 			do
 			{
-				s.GetColumns().Add(new SqlGeneralColumn(tokenizer.NextIdentifier().Value));
+				string name = tokenizer.NextIdentifier().Value;
 				tokenizer.EnsureNextToken("=");
 				s.GetValues().Add(AliasHelper.ParseValue(tokenizer, s));
+				s.GetColumns().Add(new SqlGeneralColumn(name, s.GetValues()[s.GetValues().Count - 1]));
 			}
 			while (Comma(tokenizer));
 			s.SetCriteria(AliasHelper.ParseOptionalWhere(tokenizer, s));

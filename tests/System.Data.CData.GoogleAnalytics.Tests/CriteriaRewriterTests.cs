@@ -19,13 +19,15 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
-		public void ALaterConditionOnTheSameColumnReplacesTheEarlierOne()
+		public void AnInListIsReplacedByTheOneValueOfItsQuery()
 		{
-			KeyValueMap<string, ColumnFilter> criteria = new KeyValueMap<string, ColumnFilter>();
+			SqlParser parser = new SqlParser("SELECT * FROM Traffic WHERE Country IN ('FR', 'DE') AND Sessions > 10");
 
-			new CriteriaRewriter(criteria).Modify(new SqlParser("SELECT * FROM Traffic WHERE Date >= '2026-01-01' AND Date <= '2026-01-31'"));
+			new CriteriaRewriter("Country", "DE", 0).Modify(parser);
 
-			Assert.Equal("2026-01-31", criteria.J("date").GetValue());
+			SqlCriteria country = (SqlCriteria)((SqlCondition)parser.GetSelect().GetCriteria()).GetLeft();
+			Assert.Equal(ComparisonType.EQUAL, country.GetOperator());
+			Assert.Equal("DE", country.GetRight().Evaluate().GetValueAsString(null));
 		}
 	}
 }
