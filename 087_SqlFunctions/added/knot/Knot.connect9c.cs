@@ -28,5 +28,12 @@ namespace SqlFunctions
 	internal static class DataContextKnotCalls
 	{
 		public static ConnectionTypeConverter GetTypeConverter(this IDataContext context) { return context.GetNamingRules(); }
+
+		/// <summary>QueryPlan.D: a pushed-down statement run through the plan (PushdownReader's vertically sliced query), Execute,
+		/// the plan's only member with those five parameters and a result set; the session is passed as the data access it is.</summary>
+		public static EvdeFen.Sql.IResultSet D(this QueryPlan plan, EvdeFen.Sql.IDataStatement statement, EvdeFen.Sql.QueryParameterCollection parameters, int option, EvdeFen.Sql.IDataAccess session, IDataContext context)
+		{
+			return plan.Execute(statement, parameters, option, (IDataSession)session, context);
+		}
 	}
 }
