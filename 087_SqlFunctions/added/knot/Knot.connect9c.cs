@@ -1,3 +1,5 @@
+using EvdeFen.Sql;
+
 namespace SqlFunctions
 {
 	/// <summary>k: ProviderConnection2.Disconnect2 resets the first retrying layer of the access chain, as 089's twin
@@ -34,6 +36,73 @@ namespace SqlFunctions
 		public static EvdeFen.Sql.IResultSet D(this QueryPlan plan, EvdeFen.Sql.IDataStatement statement, EvdeFen.Sql.QueryParameterCollection parameters, int option, EvdeFen.Sql.IDataAccess session, IDataContext context)
 		{
 			return plan.Execute(statement, parameters, option, (IDataSession)session, context);
+		}
+	}
+
+	/// <summary>MT: the foreign keys that a column's reference names (ProviderConnection2.GetReferenceForeignKeys), ported from
+	/// the readable twin at the same place, 088's ProviderHelpers.ParseForeignKeys (090's ProviderUtilities.GetForeignKeys is
+	/// the same): comma-separated references, each an optional "name =" and a dotted [[[catalog.]schema.]table.]column read
+	/// from the right; the key names by SqlMetadataHelpers' BuildPrimaryKeyName and BuildForeignKeyNameFull (the column's
+	/// four names, then the referenced ones, as the twins order them); the key sequence counted per key name in counts.</summary>
+	internal static partial class QueryRewriter
+	{
+		public static ForeignKeyInfo[] MT(ColumnInfo column, SynchronizedHashtable counts)
+		{
+			string reference = column.GetReference();
+			if (StringUtil2.IsNullOrEmpty(reference))
+			{
+				return SqlMetadataHelpers.EmptyForeignKeys;
+			}
+			ItemList<ForeignKeyInfo> keys = new ItemList<ForeignKeyInfo>();
+			SqlTokenizer tokenizer = new SqlTokenizer(reference);
+			for (;;)
+			{
+				string keyName = null;
+				SqlCollection<string> parts = new SqlCollection<string>(4);
+				SqlToken token = tokenizer.NextIdentifier();
+				SqlToken next = tokenizer.LookaheadToken2();
+				if (next.Kind == TokenKind.Operator && next.Value.Equals("="))
+				{
+					keyName = token.Value;
+					tokenizer.NextToken();
+					token = tokenizer.NextIdentifier();
+				}
+				do
+				{
+					parts.Add(token.Value);
+					token = tokenizer.LookaheadToken2();
+					if (!token.Equals(SqlToken.Dot))
+					{
+						break;
+					}
+					tokenizer.NextToken();
+					token = tokenizer.NextIdentifier();
+				}
+				while (token != null && !token.IsEmpty());
+				int count = parts.Size();
+				string columnName = count > 0 ? parts.Get(count - 1) : null;
+				string table = count > 1 ? parts.Get(count - 2) : null;
+				string schema = count > 2 ? parts.Get(count - 3) : null;
+				string catalog = count > 3 ? parts.Get(count - 4) : null;
+				string primaryKeyName = SqlMetadataHelpers.BuildPrimaryKeyName(catalog, schema, table, columnName);
+				if (StringUtil2.IsNullOrEmpty(keyName))
+				{
+					keyName = SqlMetadataHelpers.BuildForeignKeyNameFull(column.GetCatalogName(), column.GetSchemaName(), column.GetTableName(), column.GetColumnName(), catalog, schema, table, columnName);
+				}
+				short sequence = 1;
+				if (counts.GetValue(keyName) != null)
+				{
+					sequence += (short)counts.GetValue(keyName);
+				}
+				counts.Put(keyName, sequence);
+				keys.Add(new ForeignKeyInfo(sequence, catalog, schema, table, columnName, column.GetCatalogName(), column.GetSchemaName(), column.GetTableName(), column.GetColumnName(), primaryKeyName, keyName, 7, null));
+				if (token == null || !token.Value.Equals(","))
+				{
+					break;
+				}
+				tokenizer.NextToken();
+			}
+			return keys.ToArray();
 		}
 	}
 }
