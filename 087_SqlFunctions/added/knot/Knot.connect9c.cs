@@ -105,4 +105,22 @@ namespace SqlFunctions
 			return keys.ToArray();
 		}
 	}
+
+	/// <summary>Configure: the step in which RealDbDataAccessBase.OpenConnection lets its cache settings hand it a connection
+	/// and say who owns it (088's twin RealDbDataAccess does the same through IRecordWriter.WriteRecord, which nothing
+	/// implements). CacheSettings holds no state and has no subclass, so it leaves the wrapper as given: the connection
+	/// passed in, owned and default, as the path without settings has it (CacheSettings got the word partial).</summary>
+	internal partial class CacheSettings
+	{
+		public virtual void Configure(ConnectionWrapper connection)
+		{
+		}
+	}
+
+	/// <summary>Reserve: the row's capacity set up front when every column of a result is read (ResultRowSet.CreateRow), as
+	/// 088's twin RowSet.ReadRow does at the same place ("the row's capacity is set up front"): ItemList's SetCapacity.</summary>
+	internal abstract partial class ExpressionGroup
+	{
+		public void Reserve(int count) { this.SetCapacity(count); }
+	}
 }

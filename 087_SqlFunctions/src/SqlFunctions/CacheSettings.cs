@@ -3,7 +3,7 @@ namespace SqlFunctions
 	/// <summary>
 	/// Holds no state; it only provides a default constructor.
 	/// </summary>
-	internal class CacheSettings
+	internal partial class CacheSettings
 	{
 		public CacheSettings()
 		{
