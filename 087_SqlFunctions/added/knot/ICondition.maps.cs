@@ -26,7 +26,7 @@ namespace SqlFunctions
 
 		public void ApplyHint(IHint hint) { this.ApplyOptions(hint); }
 
-		public bool IsOrderedBy() { return this.GetParent() != null && this.GetParent().IsOrderedBy(); }
+		public bool IsOrderedBy() { return this.HasCorrelation(); }
 
 		public bool IsGrouped() { return this.GetParent() != null && this.GetParent().IsGrouped(); }
 
@@ -108,9 +108,9 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The short names that QueryPlanner calls on a condition, one line each: Jt climbs to the root like
-	/// GetParent, o and C walk and replace the terms, JJ is compared with column aliases and JD names the value.
+	/// GetParent, o and C walk and replace the terms, JJ (the display name, see A) is compared with column aliases and JD names the value.
 	/// QueryNode's flags HasCorrelation, IsJoined, HasOuterJoin, IsOrdered and HasWhere, which it and SelectPlanner
-	/// call on conditions, are not mapped: no caller or body settles which of ExpressionNode's flags each one is.</summary>
+	/// call on conditions, are ICondition's defaults (Interfaces.knot.cs, Knot.connect8.cs; HasCorrelation after 089's twin).</summary>
 	internal static class ConditionNames
 	{
 		public static ICondition Jt(this ICondition condition) { return condition.GetParent(); }
@@ -119,7 +119,12 @@ namespace SqlFunctions
 
 		public static void C(this ICondition condition, ChildNode oldTerm, ChildNode newTerm) { condition.ReplaceTerm(oldTerm, newTerm); }
 
-		public static string JJ(this ICondition condition) { return condition.GetColumnAlias(); }
+		public static string JJ(this ICondition condition) { return condition.GetDisplayName(); }
+
+		/// <summary>The alias that prefixes an unknown column's name in the planner's error, 089's GetAlias2 at the same place
+		/// (SqlQueryRewriter), whose bodies are 087's GetColumnAlias (CriteriaNode/Critaria: the join table's alias); JJ is 089's
+		/// GetName2 there, 087's GetDisplayName (null in OrderOrPartitionClause and SortGroupClause alike).</summary>
+		public static string A(this ICondition condition) { return condition.GetColumnAlias(); }
 
 		public static string JD(this ICondition condition) { return condition.GetSourceName(); }
 

@@ -467,6 +467,9 @@ namespace SqlFunctions
 		void R(RequestContext context, BaseTag tag);
 
 		void X(RequestContext context, BaseTag tag);
+
+		/// <summary>A keyword's error told to the listener (RequestContext.NotifyError, beside NotifyEnter R and NotifyExit X).</summary>
+		void H(RequestContext context, BaseTag tag, ProviderException error);
 	}
 }
 

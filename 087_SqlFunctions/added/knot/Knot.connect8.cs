@@ -39,10 +39,29 @@ namespace SqlFunctions
 
 		void JI() { this.Reset(); }
 
-		/// <summary>The planner's names of the flags by which it keeps a correlated root (JF) and an outer-join root (JB).</summary>
-		bool JF() { return this.IsCorrelated(); }
+		/// <summary>The planner's names of the flags by which it keeps a root apart (JF) and a second one (JB) when outer joins
+		/// are kept apart, as 089's twin SqlQueryRewriter keeps its ancestor root (IsEmpty) and sibling root (IsExpanded) at the
+		/// same place; 089's IsEmpty is 087's IsOrderedBy (CriteriaNode's base or empty, Critaria's base or ordered) and its
+		/// IsExpanded 087's IsWindowed (OrderOrPartitionClause's order specs, SortGroupClause's).</summary>
+		bool JF() { return this.IsOrderedBy(); }
 
-		bool JB() { return this.IsOuterJoined(); }
+		bool JB() { return this.IsWindowed(); }
+
+		/// <summary>QueryNode's name of the flag that a correlated sub-query sets (SubQueryNode: the parent's or its own
+		/// correlated), 089's IsEmpty (SubQueryExpressionBase: the parent's or its own correlated), which is 087's
+		/// IsOrderedBy (see JF).</summary>
+		bool HasCorrelation() { return this.IsOrderedBy(); }
+
+		/// <summary>The flags the planner's select count leaves out (JU, JB, E), as 089's twin counts the roots that are not
+		/// IsSelected, IsExpanded or IsRoot: IsSelected is 087's IsOuterJoined (OrderOrPartitionClause's partitioned,
+		/// SortGroupClause's GROUP BY), IsRoot its IsNested (true in CriteriaNode and in Critaria).</summary>
+		bool JU() { return this.IsOuterJoined(); }
+
+		bool E() { return this.IsNested(); }
+
+		/// <summary>The order of the planner's roots (OrdinalComparer), 089's GetLevel (ColumnOrderComparer): 087's GetDepth, the
+		/// depth that SetLength keeps (CompositeTerm's SetLevel/GetLevel, AggregateNode's SetLength/GetDepth).</summary>
+		int Jh() { return this.GetDepth(); }
 	}
 
 	internal partial interface ChildNode
