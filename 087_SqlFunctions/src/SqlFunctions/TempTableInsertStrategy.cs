@@ -271,7 +271,7 @@ namespace SqlFunctions
                     }
                 }
             }
-            TableSchemaHelper.i(table, columns, transferContext);
+            options.CreateTable(table, columns, transferContext);
             if (logger != null)
             {
                 logger.Log(RealDbDataAccessBase.DebugLogLevel, "[" + base.session.Mt() + "|Q-Id]\t[{1}|{2}] [Insert Temporary Table Mode] ", "The temporary table {0} was created.", new string[]
@@ -349,7 +349,7 @@ namespace SqlFunctions
                 {
                     if (transferContext.HasParseFlag(1))
                     {
-                        TableSchemaHelper.c(tableName, sqlResultSetMetadata, targetTableMetaData, transferContext);
+                        options.SyncSchema(tableName, sqlResultSetMetadata, targetTableMetaData, transferContext);
                     }
                     if (logger != null)
                     {
