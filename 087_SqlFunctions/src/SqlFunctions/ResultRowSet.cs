@@ -28,7 +28,7 @@ namespace SqlFunctions
 			{
 				if (mask == null || i >= mask.Length || mask[i] != 0)
 				{
-					IComparableValue value = new DataValue2(resultSet.GetValue(i), metadata[i].GetDataType(), settings.GetOptions());
+					IComparableValue value = new DataValue2(resultSet.GetValue(i), metadata[i].GetDataType(), settings.IsMirorelTimeEnabled());
 					row.AddItem(value);
 				}
 			}
