@@ -18,7 +18,7 @@ namespace SqlFunctions
 	/// </summary>
 	internal partial class IJsonNavigator : IDisposable
 	{
-		protected readonly object handler;
+		protected object handler;
 		private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		private string inputText;
 		private string inputFile;

@@ -84,6 +84,10 @@ namespace SqlFunctions
 
 	internal partial class JsonNavigator
 	{
+		/// <summary>The handler of the next texts' events, set on a reader that is used again (MDTable's ParseNames: set after
+		/// the reset, before G), as the readable twin 090's ExtraInfoParser says at the same place ("set as handler").</summary>
+		public void a(IJsonParserHandler handler) { this.handler = handler; }
+
 		public bool H(string path) { return this.HasPath(path); }
 
 		public string H() { return this.tree.Current.Path; }
