@@ -7,3 +7,25 @@ namespace SqlFunctions
 		int GetRowNumber() { return this.GetMaximum(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal partial interface ICondition
+	{
+		/// <summary>The position that SetPosition gives (ColumnNode2 copies it from the node it copies): QueryNode's
+		/// GetColumnIndex (SetPosition is its SetColumnIndex), ExpressionNode's GetArity (AggregateNode's SetPosition keeps
+		/// its arity; int.MaxValue where SetPosition keeps nothing), ExpressionGroup's GetMaxValue (SetDepthHint keeps nothing),
+		/// as 089's twins pair SetIndex and GetIndex (CompositeTerm's no-op and int.MaxValue).</summary>
+		int GetColumnIndex();
+	}
+
+	internal abstract partial class ExpressionNode
+	{
+		public int GetColumnIndex() { return this.GetArity(); }
+	}
+
+	internal abstract partial class ExpressionGroup
+	{
+		public int GetColumnIndex() { return this.GetMaxValue(); }
+	}
+}

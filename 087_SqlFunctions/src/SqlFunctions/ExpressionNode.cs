@@ -6,7 +6,7 @@ namespace SqlFunctions
   /// Base for query expression nodes. Flags such as nesting or grouping are inherited from the
   /// parent chain, and a root node with no parent reports false for all of them.
   /// </summary>
-  abstract class ExpressionNode : DataValue2, ICondition, IAliasable
+  abstract partial class ExpressionNode : DataValue2, ICondition, IAliasable
   {
     protected abstract EvdeFen.Sql.ColumnInfo BuildColumnInfo(int index, int position);
     protected abstract IComparableValue ResolveType(IRow row);
