@@ -29,3 +29,19 @@ namespace SqlFunctions
 		public int GetColumnIndex() { return this.GetMaxValue(); }
 	}
 }
+
+namespace SqlFunctions
+{
+	internal abstract partial class ValueConverter2
+	{
+		/// <summary>The converter that parses a raw text (source, as the class tells it; formatter renders values as text), as
+		/// CrossApplyResultSet parses a column's text with it.</summary>
+		public ConnectionTypeConverter p { get { return this.source; } }
+	}
+
+	internal partial class ConnectionTypeConverter
+	{
+		/// <summary>ConvertByTypeCode, the only member with these parameters and result (CrossApplyResultSet's v).</summary>
+		public object v(string data, int type, int scale, bool useTimezone) { return this.ConvertByTypeCode(data, type, scale, useTimezone); }
+	}
+}
