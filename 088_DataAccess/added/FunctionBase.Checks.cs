@@ -39,5 +39,23 @@ namespace DataAccess
 				throw ErrorFactory.Y("Function", "You must set {0} to {1} parameters.", min, max);
 			}
 		}
+
+		/// <summary>Null or a SQL NULL (moved here from added/knot/FunctionBase.Checks.cs).</summary>
+		protected bool n(object value)
+		{
+			return value == null || (value is EvdeFen.Sql.SqlValue && ((EvdeFen.Sql.SqlValue)value).GetValueType() == EvdeFen.Sql.SqlValueType.NULL);
+		}
+
+		/// <summary>The same test under the readable name that most functions call.</summary>
+		protected bool IsNullValue(object value)
+		{
+			return n(value);
+		}
+
+		/// <summary>The same check under the readable name that most functions call (CheckRequiredArgument).</summary>
+		protected void CheckRequiredArgument(object[] args)
+		{
+			f(args);
+		}
 	}
 }

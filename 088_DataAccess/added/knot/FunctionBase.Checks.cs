@@ -2,8 +2,8 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The checks that the SQL functions over FunctionBase (src/FunctionBase.cs, moved from src/SqR.cs) call, as 087's SqlFunctionBase
-	/// (087_SqlFunctions/src/SqlFunctions/SqlFunctionBase.cs) holds them under readable names (f, ValidateArgCount, is in the
-	/// build: added/FunctionBase.Checks.cs): n IsNullValue (null or a SQL NULL), i
+	/// (087_SqlFunctions/src/SqlFunctions/SqlFunctionBase.cs) holds them under readable names (f, ValidateArgCount, and n, IsNullValue (null or a SQL NULL),
+	/// are in the build: added/FunctionBase.Checks.cs): i
 	/// NullIfNotFinite (a result that is no finite number is null), U GetBoolDbOption (a flag of the connection's options,
 	/// else the default), x the shared value converter (087's Converter; 088's own is ValueConverterAdapter, as
 	/// ComparisonEvaluator holds it).
@@ -11,11 +11,6 @@ namespace DataAccess
 	internal abstract partial class FunctionBase
 	{
 		protected static ValueConverterAdapter x = new ValueConverterAdapter();
-
-		protected bool n(object value)
-		{
-			return value == null || (value is EvdeFen.Sql.SqlValue && ((EvdeFen.Sql.SqlValue)value).GetValueType() == EvdeFen.Sql.SqlValueType.NULL);
-		}
 
 		protected object i(double value)
 		{
