@@ -29,6 +29,10 @@ namespace DataAccess
 		public void SetDayOffset(int days) { q(days); }
 		/// <summary>Hours added in place ("pm" adds 12).</summary>
 		public void V(int hours) { AddHours(hours); }
+		/// <summary>Months added in place (LastMonthFunction steps back one month through it).</summary>
+		public void a(int months) { AddMonths(months); }
+		/// <summary>Years added in place (LastYearFunction steps back one year through it).</summary>
+		public void iY(int years) { AddYears(years); }
 		/// <summary>Milliseconds added in place (the timestamp scale drops the excess ones).</summary>
 		public void E(int milliseconds) { AddMilliseconds(milliseconds); }
 		/// <summary>The value in milliseconds since the Unix epoch (the metadata cache's expiry adds 1,800,000 to it: 30 minutes).</summary>
