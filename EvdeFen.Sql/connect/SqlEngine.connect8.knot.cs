@@ -12,17 +12,6 @@ namespace EvdeFen.Sql
 		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join) : this(catalog, schema, name, alias, join, null, null, null, null, null)
 		{
 		}
-
-		/// <summary>A derived table (a query standing as a table) under a name and an alias, as the rewriters wrap an inner
-		/// query that keeps the outer table's name.</summary>
-		public SqlTable(SqlQueryStatement query, string name, string alias) : this(null, null, name, alias, null, null, query, null)
-		{
-		}
-
-		/// <summary>The table of a table-valued function's values.</summary>
-		public SqlTable(SqlTableValues tableValueFunction) : this(null, null, null, null, null, null, null, tableValueFunction)
-		{
-		}
 	}
 
 	/// <summary>SqlValue's constructor that only files out of the build call (for the knot).</summary>

@@ -1,7 +1,6 @@
 namespace EvdeFen.Sql
 {
-	/// <summary>SqlTable's constructors that 088's AliasLengthLimiter (in the build) calls; the knot's copy of these two
-	/// (connect/SqlEngine.connect8.knot.cs) goes when the knot builds.</summary>
+	/// <summary>SqlTable's constructors that 088's AliasLengthLimiter (in the build) and the knots call.</summary>
 	public partial class SqlTable
 	{
 		/// <summary>A derived table (a query standing as a table) under a name and an alias.</summary>
