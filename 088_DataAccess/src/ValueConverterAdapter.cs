@@ -8,7 +8,7 @@ namespace DataAccess
 	/// caller's default. Strings are handed to the core converter with a numeric type code; these
 	/// are the same codes GetValueAsObject dispatches on.
 	/// </summary>
-	internal class ValueConverterAdapter : IValueConverter
+	internal partial class ValueConverterAdapter : IValueConverter
 	{
 		private CoreTypeConverter converter;
 
