@@ -17,7 +17,7 @@ namespace DataAccess
 		}
 
 		/// <summary>The current local time.</summary>
-		protected DateTimeValue() : this(DateTime.Now)
+		public DateTimeValue() : this(DateTime.Now)
 		{
 		}
 

@@ -4432,45 +4432,6 @@ namespace DataAccess {
 
 
 
-    public static string GetTypeNameForCode(int typeCode) {
-      switch (typeCode) {
-      case 1:
-        return "binary";
-      case 3:
-        return "boolean";
-      case 5:
-        return "date";
-      case 6:
-        return "datetime";
-      case 7:
-        return "decimal";
-      case 8:
-        return "double";
-      case 2:
-        return "tinyint";
-      case 10:
-        return "smallint";
-      case 11:
-        return "integer";
-      case 12:
-        return "bigint";
-      case 15:
-        return "float";
-      case 16:
-        return "string";
-      case 23:
-        return "string";
-      case 17:
-        return "time";
-      case 13:
-        return "object";
-      case 9:
-        return "UUID";
-      default:
-        return "";
-      }
-    }
-
 
     /// <summary>
     /// Kind 2 is converted from its raw tick value. Other values become a CLR value, shifted first
@@ -4607,10 +4568,6 @@ namespace DataAccess {
 
     protected internal static bool IsNumericTypeCode(int typeCode) {
       return typeCode == 11 || typeCode == 12 || typeCode == 10 || typeCode == 15 || typeCode == 8 || typeCode == 7 || typeCode == 2 || typeCode == 1002 || typeCode == 1010 || typeCode == 1011 || typeCode == 1012;
-    }
-
-    public static bool IsDateTypeCode(int typeCode) {
-      return typeCode == 17 || typeCode == 5 || typeCode == 6;
     }
 
     /// <summary>

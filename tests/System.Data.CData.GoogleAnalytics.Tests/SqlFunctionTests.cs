@@ -1,4 +1,5 @@
 using DataAccess;
+using EvdeFen.Sql;
 using Xunit;
 
 namespace System.Data.CData.GoogleAnalytics.Tests
@@ -19,6 +20,42 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		{
 			Assert.Equal(Math.PI, new PiFunction().Evaluate(null, new object[0]));
 			Assert.ThrowsAny<Exception>(() => new PiFunction().Evaluate(null, new object[] { 1 }));
+		}
+
+		[Fact]
+		public void LastDayOfMonthAfterAMonthOffset()
+		{
+			DateTimeValue result = Assert.IsType<DateTimeValue>(new LastDayOfMonthFunction().Evaluate(null, new object[] { "2024-01-15", 1 }));
+			Assert.Equal(new DateTime(2024, 2, 29), result.iN());
+		}
+
+		[Fact]
+		public void QuarterOfADateText()
+		{
+			Assert.Equal(3, new QuarterFunction().Evaluate(null, new object[] { "2024-08-01" }));
+		}
+
+		[Fact]
+		public void LogIsNullWhereNotFinite()
+		{
+			Assert.Null(new LogFunction().Evaluate(null, new object[] { 0 }));
+			Assert.Equal(3.0, (double)new Log10Function().Evaluate(null, new object[] { 1000 }), 10);
+		}
+
+		[Fact]
+		public void LeftTrimKeepsTrailingBlanks()
+		{
+			Assert.Equal("a ", new LeftTrimFunction().Evaluate(null, new object[] { "  a " }));
+		}
+
+		[Fact]
+		public void ADateComparesWithADateTextAsATimestamp()
+		{
+			DateTimeValue date = new DateTimeValue(new DateTime(2024, 3, 5));
+			date.ic(1);
+			ValueComparer comparer = new ValueComparer(null);
+			Assert.True(comparer.Compare(date, "2024-03-05", ComparisonType.EQUAL));
+			Assert.False(comparer.Compare(date, "2024-03-06", ComparisonType.EQUAL));
 		}
 	}
 }

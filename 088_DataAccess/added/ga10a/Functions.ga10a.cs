@@ -1,0 +1,37 @@
+using System;
+
+namespace DataAccess
+{
+	internal partial class DateTimeValue
+	{
+		/// <summary>The number of days in the value's month (LAST_DAY_OF_MONTH and LAST_DAY_OF_QUARTER take it as the day).</summary>
+		public int iV() { return DateTime.DaysInMonth(value.Year, value.Month); }
+
+		/// <summary>Ticks below a millisecond added in place (CAST carries them over after building a time from whole
+		/// milliseconds).</summary>
+		public void b(long ticks) { value = value.AddTicks(ticks); }
+	}
+
+	internal partial class ValueConverterAdapter
+	{
+		/// <summary>A value as a timestamp (ValueComparer's timestamp comparison): the date and time conversion, as
+		/// ComparisonEvaluator compares its date and time values.</summary>
+		public DateTimeValue GetValueAsTimestamp(object value, DateTimeValue defaultValue) { return GetValueAsMIRORELDateTime(value, defaultValue); }
+	}
+
+	internal abstract partial class FunctionBase
+	{
+		/// <summary>Whether the function gives the same result for the same arguments: only CAST says so (it overrides this);
+		/// no caller reads it yet, so a function is not taken as deterministic unless it says it is.</summary>
+		public virtual bool IsDeterministic() { return false; }
+	}
+}
+
+namespace DataAccess
+{
+	internal partial class ColumnInfoCollection
+	{
+		/// <summary>The column of that name (SchemaOverrideResultSet's AttachMaps column, after g has found it): GetColumnByName.</summary>
+		public EvdeFen.Sql.ColumnInfo T(string columnName) { return GetColumnByName(columnName); }
+	}
+}

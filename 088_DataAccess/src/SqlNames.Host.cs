@@ -1,0 +1,28 @@
+using DataAccess;
+
+namespace DataAccess
+{
+
+// Moved unchanged out of SqlNames.cs (ga10a): SameTable takes the knot's IConnectionHost (DataAccess.12.cs); out of the
+// build with the knot.
+internal partial class SqlNames
+{
+  /// <summary>
+  /// The same instance always matches. Catalog and schema are compared only when the host supports
+  /// them and at least one side sets them. After that the result depends on the aliases.
+  /// </summary>
+  public static bool SameTable(IConnectionHost host, EvdeFen.Sql.SqlTable left, EvdeFen.Sql.SqlTable right)
+  {
+    if (left == right)
+      return true;
+    if (host != null)
+    {
+      if (host.GetBoolOption(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false) && (left.GetCatalog() != null || right.GetCatalog() != null) && !SqlNames.NamesEqual(left.GetCatalog(), right.GetCatalog()))
+        return false;
+      if (host.GetBoolOption(EvdeFen.Sql.DbOptions.SupportsMultipleSchemas, false) && (left.GetSchema() != null || right.GetSchema() != null) && !SqlNames.NamesEqual(left.GetSchema(), right.GetSchema()))
+        return false;
+    }
+    return SqlNames.NamesEqual(left.GetAlias(), right.GetAlias());
+  }
+}
+}
