@@ -68,7 +68,7 @@ namespace DataAccess
 			{
 				return null;
 			}
-			return new CastFunctionArg(new MetaInfo(-1, "", "", "", "", GetName(), GetName(), columnInfo.GetDataType(), 0, columnInfo.GetColumnSize(), 0, 0, false, false, false, nullable: true, writable: true, insert_ignore: false, insert_replace: false, null, null, null), null);
+			return new CastFunctionArg(new MetaInfo(-1, "", "", "", "", GetName(), GetName(), columnInfo.GetDataType(), 0, columnInfo.GetColumnSize(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
 		}
 
 		public override bool IsGroupingRequired()
@@ -155,7 +155,7 @@ namespace DataAccess
 			{
 				num = 12;
 			}
-			return new CastFunctionArg(new MetaInfo(-1, "", "", "", "", GetName(), GetName(), num, 0, columnInfo.GetColumnSize(), 0, 0, false, false, false, nullable: true, writable: true, insert_ignore: false, insert_replace: false, null, null, null), null);
+			return new CastFunctionArg(new MetaInfo(-1, "", "", "", "", GetName(), GetName(), num, 0, columnInfo.GetColumnSize(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
 		}
 	}
 	internal class NumericAggregateFunction : FunctionNames
@@ -187,7 +187,7 @@ namespace DataAccess
 			{
 				num = 8;
 			}
-			return new CastFunctionArg(new MetaInfo(-1, "", "", "", "", GetName(), GetName(), num, 0, columnInfo.GetColumnSize(), 0, 0, false, false, false, nullable: true, writable: true, insert_ignore: false, insert_replace: false, null, null, null), null);
+			return new CastFunctionArg(new MetaInfo(-1, "", "", "", "", GetName(), GetName(), num, 0, columnInfo.GetColumnSize(), 0, 0, false, false, false, true, true, false, false, null, null, null), null);
 		}
 	}
 	internal sealed class MedianFunction : NumericAggregateFunction

@@ -48,5 +48,18 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.False(QueryRule.IsDataModification(Parse("SELECT a FROM t")));
 			Assert.False(QueryRule.HasColumnsAndTable(Parse("DELETE FROM t")));
 		}
+
+		[Fact]
+		public void ASelectWithoutATableReadsTheDummyTable()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT 1");
+			SqlSelectStatement withTable = (SqlSelectStatement)Parse("SELECT a FROM t");
+			DummyTableRule rule = new DummyTableRule(new List<Exception>());
+			rule.Process(select);
+			rule.Process(withTable);
+
+			Assert.True(SqlUtilities.IsDummyTable(select.GetTable().GetName()));
+			Assert.Equal("t", withTable.GetTable().GetName());
+		}
 	}
 }

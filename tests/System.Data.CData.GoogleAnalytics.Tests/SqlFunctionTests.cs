@@ -57,5 +57,13 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.True(comparer.Compare(date, "2024-03-05", ComparisonType.EQUAL));
 			Assert.False(comparer.Compare(date, "2024-03-06", ComparisonType.EQUAL));
 		}
+
+		[Fact]
+		public void DateAddAddsThePartNamed()
+		{
+			DateTimeValue result = Assert.IsType<DateTimeValue>(new DateAddFunction().Evaluate(null, new object[] { "mi", 90, "2024-01-01" }));
+			Assert.Equal(new DateTime(2024, 1, 1, 1, 30, 0), result.iN());
+			Assert.ThrowsAny<Exception>(() => new DateAddFunction().Evaluate(null, new object[] { "fortnight", 1, "2024-01-01" }));
+		}
 	}
 }

@@ -10,6 +10,12 @@ namespace DataAccess
 		/// <summary>Ticks below a millisecond added in place (CAST carries them over after building a time from whole
 		/// milliseconds).</summary>
 		public void b(long ticks) { value = value.AddTicks(ticks); }
+
+		/// <summary>Minutes, seconds and milliseconds added in place (DATEADD's minute, second and millisecond parts, beside
+		/// V, its hours).</summary>
+		public void J(int minutes) { AddMinutes(minutes); }
+		public void f(long seconds) { value = value.AddSeconds(seconds); }
+		public void x(long milliseconds) { value = value.AddMilliseconds(milliseconds); }
 	}
 
 	internal partial class ValueConverterAdapter
@@ -24,6 +30,13 @@ namespace DataAccess
 		/// <summary>Whether the function gives the same result for the same arguments: only CAST says so (it overrides this);
 		/// no caller reads it yet, so a function is not taken as deterministic unless it says it is.</summary>
 		public virtual bool IsDeterministic() { return false; }
+
+		/// <summary>The types of the arguments by position, none when not given (DATEADD gives them): 087's twin
+		/// SqlFunctionBase.GetArgumentTypes.</summary>
+		public virtual int[] GetParameterCounts() { return null; }
+
+		/// <summary>Whether the function needs a GROUP BY: the aggregates say so (AggregateFunction.cs); no caller reads it yet.</summary>
+		public virtual bool IsGroupingRequired() { return false; }
 	}
 }
 
