@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using EvdeFen.Sql;
+using StatementType = EvdeFen.Sql.StatementType;
 
 namespace DataAccess
 {
