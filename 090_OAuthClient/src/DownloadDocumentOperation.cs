@@ -5,7 +5,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Downloads a document from the document library.
 	/// </summary>
-	internal class DownloadDocumentOperation : MelmeTro.MIRORELOperation  , IBinarySink {
+	internal partial class DownloadDocumentOperation : MelmeTro.MIRORELOperation  , IBinarySink {
 		
 		public void Exec(MelmeTro.MIRORELContext context) {
 			operationContext = context;

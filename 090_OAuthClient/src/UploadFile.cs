@@ -51,7 +51,7 @@ namespace OAuthClient
             }
             else if(!StringUtil2.nullOrEmptyString(fileContent))
             {
-              BinaryValue content = new ByteContentStream(StringUtil2.toBytes(fileContent));
+              BinaryValue content = new System.IO.MemoryStream(StringUtil2.toBytes(fileContent));
               soapLib.SetRequestState(content);
             }
             else

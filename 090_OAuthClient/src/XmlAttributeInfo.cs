@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// <summary>
 	/// Holds a name, a value and a kind.
 	/// </summary>
-	internal class XmlAttributeInfo
+	internal partial class XmlAttributeInfo
 	{
 		public String name;
 		public String value;
