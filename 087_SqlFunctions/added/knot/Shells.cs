@@ -84,11 +84,6 @@ namespace SqlFunctions
 	{
 	}
 
-	/// <summary>The listener of a try keyword's blocks.</summary>
-	internal interface hgx
-	{
-	}
-
 	/// <summary>A resource that its owner frees when the enumeration ends.</summary>
 	internal interface DisposableResource
 	{
@@ -291,15 +286,6 @@ namespace SqlFunctions
 		public string Platforms;
 		public string Location;
 		public string FileName;
-	}
-
-	internal class AppConstants
-	{
-		/// <summary>The name of the environment that a script's "env" item gives (AboutItem); none (null) until a host sets it.</summary>
-		public static string EnvironmentName;
-
-		public AppConstants() { }
-		public AppConstants(string name, string path, object dataSource, int mode) { }
 	}
 
 	/// <summary>The XML cursor of the XML column reader (SqlOrz's XmlColumnReader), from that reader's calls, over the
