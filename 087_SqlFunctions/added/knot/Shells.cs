@@ -70,7 +70,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The receiver of the events of a markup (XML/JSON) stream.</summary>
-	internal interface XmlParserBase
+	internal partial interface XmlParserBase
 	{
 	}
 

@@ -51,6 +51,12 @@ namespace SqlFunctions
 		/// <summary>Reads a text into the tree; the document is the current node. A text that is no XML is refused.</summary>
 		public void tG(string text)
 		{
+			if (this.owner is XmlParserBase)
+			{
+				char[] chars = text.ToCharArray();
+				this.b(chars, 0, chars.Length);
+				this.L();
+			}
 			XmlDocument parsed = new XmlDocument();
 			try
 			{
@@ -173,13 +179,13 @@ namespace SqlFunctions
 			return attributes;
 		}
 
-		public int b() { return Attributes(this.current).Count; }
+		public int b() { return this.Streaming ? this.StreamedAttributeCount() : Attributes(this.current).Count; }
 
-		public string k(int index) { return Attributes(this.current)[index].LocalName; }
+		public string k(int index) { return this.Streaming ? this.StreamedAttribute(index).GetLocalName() : Attributes(this.current)[index].LocalName; }
 
-		public string G(int index) { return Attributes(this.current)[index].Prefix; }
+		public string G(int index) { return this.Streaming ? this.StreamedAttribute(index).GetPrefix() : Attributes(this.current)[index].Prefix; }
 
-		public string L(int index) { return Attributes(this.current)[index].Value; }
+		public string L(int index) { return this.Streaming ? this.StreamedAttribute(index).GetValue() : Attributes(this.current)[index].Value; }
 
 		public string f(int index) { return Elements(this.current)[index].LocalName; }
 

@@ -404,7 +404,7 @@ namespace SqlFunctions {
 	///   Parses a source xml document and captures the contents found at the
 	///   registered paths.
 	/// </summary>
-	internal class XmlEventWriter : XmlParserBase
+	internal partial class XmlEventWriter : XmlParserBase
 	{
 		/// <summary>
 		///   constructor

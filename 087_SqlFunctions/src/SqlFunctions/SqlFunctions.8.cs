@@ -548,7 +548,7 @@ namespace SqlFunctions {
 
 
 	// handle json streams
-	internal class JsonStreamWriter : XmlStreamCore, ITextWriter, XmlParserBase
+	internal partial class JsonStreamWriter : XmlStreamCore, ITextWriter, XmlParserBase
 	{
 
 		protected internal String RootPath;
