@@ -114,15 +114,15 @@ namespace SqlFunctions {
 		}
 
 		public override ColumnInfo GetColumnInfo(int tableNo, int columnNo) {
-			// Out-of-range indexes get a generic numeric column description named after this
-			// source.
+			// Out-of-range indexes get a generic column description (type 13, object) named after
+			// this source.
 			if(columnNo < 0 || columnNo >= columnInfos.Length) {
 				String name = GetDescription();
 				if(name == null) {
 					name = "";
 				}
 				return new MetaInfo(tableNo, "", "", name, name, GetLabel(), GetAlias3(),
-				                    SqlValueType.NUMBER, 0, CM(), 0, 0,
+				                    ColumnInfo.DATA_TYPE_OBJECT, 0, CM(), 0, 0,
 		                            false, false, false, true, true, false, false, null, null, null);
 			}
 			ColumnInfo info = columnInfos[columnNo];

@@ -1,0 +1,14 @@
+namespace SqlFunctions
+{
+	// Written on 2026-12-14 (connect10b) for the knot, from the callers named on each member; out of the build with it.
+
+	internal sealed partial class ProviderOptions
+	{
+		/// <summary>The back end's flag that lets a bulk write go on without the table's own keys (BulkCacheWriter: no
+		/// primary key and no pseudo key, so insert only, unless it is set; CdcBulkTransfer: the operation column looked for
+		/// among all columns, not the key columns only; TeradataProvider: the MERGE keyed by the dialect settings' key list).
+		/// No back end of 087 sets it (none of their constructors names it), so each keeps false: a field of its own, as
+		/// 088's ProviderCapabilities keeps each short capability name that no caller joins to a long one.</summary>
+		public bool Y;
+	}
+}
