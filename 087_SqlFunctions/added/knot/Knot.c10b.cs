@@ -11,4 +11,11 @@ namespace SqlFunctions
 		/// 088's ProviderCapabilities keeps each short capability name that no caller joins to a long one.</summary>
 		public bool Y;
 	}
+
+	/// <summary>The place of a text in a buffer (IndexOf2), under XPathBuilder.HasWildcard's name for it: 088's twin
+	/// PathBuilder.HasRootSegment asks buffer.IndexOf2(JsonStreamCore.WildcardSymbol) > 0 at the same place.</summary>
+	internal static class TextBuilderC10b
+	{
+		public static int m(this TextBuilder b, string value) { return b.IndexOf2(value); }
+	}
 }
