@@ -61,5 +61,25 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.True(SqlUtilities.IsDummyTable(select.GetTable().GetName()));
 			Assert.Equal("t", withTable.GetTable().GetName());
 		}
+
+		[Fact]
+		public void AnEqualityOfTwoJoinedTablesMovesIntoTheJoin()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT p.x FROM a p INNER JOIN b q ON p.k = q.k WHERE p.id = q.id AND p.v = 2");
+			new EquiInnerJoinRule(null, new List<Exception>()).Process(select);
+
+			Assert.Equal("(p.k EQUAL q.k AND p.id EQUAL q.id)", select.GetTable().GetJoin().GetCondition().ToString());
+			Assert.Equal("p.v EQUAL 2", select.GetCriteria().ToString());
+		}
+
+		[Fact]
+		public void AFullJoinBecomesTheUnionOfItsLeftAndRightJoins()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a.x FROM a FULL OUTER JOIN b ON a.k = b.k WHERE a.v = 2");
+			new EquiJoinRule(null, new List<Exception>()).Process(select);
+
+			Assert.Equal("SELECT q0.* FROM (SELECT \"a\".\"x\" FROM \"a\" LEFT OUTER JOIN \"b\" ON \"a\".\"k\" = \"b\".\"k\" WHERE \"a\".\"v\" = 2 UNION "
+				+ "SELECT \"a\".\"x\" FROM \"a\" RIGHT OUTER JOIN \"b\" ON \"a\".\"k\" = \"b\".\"k\" WHERE \"a\".\"v\" = 2) AS q0", select.ToString());
+		}
 	}
 }
