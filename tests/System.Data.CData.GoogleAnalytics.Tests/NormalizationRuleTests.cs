@@ -81,5 +81,18 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal("SELECT q0.* FROM (SELECT \"a\".\"x\" FROM \"a\" LEFT OUTER JOIN \"b\" ON \"a\".\"k\" = \"b\".\"k\" WHERE \"a\".\"v\" = 2 UNION "
 				+ "SELECT \"a\".\"x\" FROM \"a\" RIGHT OUTER JOIN \"b\" ON \"a\".\"k\" = \"b\".\"k\" WHERE \"a\".\"v\" = 2) AS q0", select.ToString());
 		}
+
+		[Fact]
+		public void AChainOfConcatenationsBecomesOneConcat()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a || b || c, a + b FROM t");
+			SqlColumn sum = select.GetColumns().Get(1);
+			new ConcatFlattenRule(null, new List<Exception>()).Process(select);
+
+			SqlFormulaColumn concat = Assert.IsType<SqlFormulaColumn>(select.GetColumns().Get(0));
+			Assert.Equal("CONCAT", concat.GetColumnName());
+			Assert.Equal(3, concat.GetParameters().Size());
+			Assert.Same(sum, select.GetColumns().Get(1));
+		}
 	}
 }
