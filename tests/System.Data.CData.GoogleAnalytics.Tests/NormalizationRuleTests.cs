@@ -94,5 +94,31 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal(3, concat.GetParameters().Size());
 			Assert.Same(sum, select.GetColumns().Get(1));
 		}
+
+		/// <summary>One table, t of GoogleAnalytics.Default; u found twice.</summary>
+		private sealed class Tables : IDataMetadata
+		{
+			public ColumnInfo[] GetColumnMetadata(string catalog, string schema, string table) { return new ColumnInfo[0]; }
+			public TableInfo[] GetTableMetadata(string catalog, string schema, string table)
+			{
+				TableInfo info = new TableInfo("GoogleAnalytics", "Default", table, "TABLE", null, null, false, null);
+				return table == "t" ? new[] { info } : table == "u" ? new[] { info, info } : new TableInfo[0];
+			}
+			public TableInfo[] GetViewMetadata(string catalog, string schema, string table) { return new TableInfo[0]; }
+		}
+
+		[Fact]
+		public void ATableGetsItsCatalogAndSchemaFromTheMetadata()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a FROM t JOIN v ON t.k = v.k");
+			List<Exception> errors = new List<Exception>();
+			new ResolveObjectNamesRule(new Tables(), errors).Process(select);
+			Assert.Equal("GoogleAnalytics", select.GetTable().GetCatalog());
+			Assert.Equal("Default", select.GetTable().GetSchema());
+			Assert.Null(select.GetTable().GetJoin().GetTable().GetSchema());
+
+			new ResolveObjectNamesRule(new Tables(), errors).Process(Parse("SELECT a FROM u"));
+			Assert.Contains("ambiguous", Assert.Single(errors).Message);
+		}
 	}
 }
