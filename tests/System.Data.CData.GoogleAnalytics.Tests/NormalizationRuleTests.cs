@@ -95,10 +95,10 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Same(sum, select.GetColumns().Get(1));
 		}
 
-		/// <summary>One table, t of GoogleAnalytics.Default; u found twice.</summary>
+		/// <summary>One table, t of GoogleAnalytics.Default, with columns a and b; u found twice.</summary>
 		private sealed class Tables : IDataMetadata
 		{
-			public ColumnInfo[] GetColumnMetadata(string catalog, string schema, string table) { return new ColumnInfo[0]; }
+			public ColumnInfo[] GetColumnMetadata(string catalog, string schema, string table) { return new[] { new ColumnInfo("a", "a"), new ColumnInfo("b", "b") }; }
 			public TableInfo[] GetTableMetadata(string catalog, string schema, string table)
 			{
 				TableInfo info = new TableInfo("GoogleAnalytics", "Default", table, "TABLE", null, null, false, null);
@@ -119,6 +119,19 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 
 			new ResolveObjectNamesRule(new Tables(), errors).Process(Parse("SELECT a FROM u"));
 			Assert.Contains("ambiguous", Assert.Single(errors).Message);
+		}
+
+		[Fact]
+		public void AnAsteriskBecomesTheColumnsItStandsFor()
+		{
+			SqlSelectStatement derived = (SqlSelectStatement)Parse("SELECT * FROM (SELECT x AS w, y AS z FROM u) q");
+			SqlSelectStatement source = (SqlSelectStatement)Parse("SELECT p.* FROM t p");
+			new ExpandAsteriskRule(new Tables(), new List<Exception>()).Process(derived);
+			new ExpandAsteriskRule(new Tables(), new List<Exception>()).Process(source);
+
+			Assert.Equal(new[] { "w", "z" }, new[] { derived.GetColumns().Get(0).GetColumnName(), derived.GetColumns().Get(1).GetColumnName() });
+			Assert.Equal(new[] { "a", "b" }, new[] { source.GetColumns().Get(0).GetColumnName(), source.GetColumns().Get(1).GetColumnName() });
+			Assert.Equal("p", source.GetColumns().Get(1).GetTable().GetAlias());
 		}
 	}
 }
