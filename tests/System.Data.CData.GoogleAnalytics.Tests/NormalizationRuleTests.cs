@@ -61,5 +61,77 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.True(SqlUtilities.IsDummyTable(select.GetTable().GetName()));
 			Assert.Equal("t", withTable.GetTable().GetName());
 		}
+
+		[Fact]
+		public void AnEqualityOfTwoJoinedTablesMovesIntoTheJoin()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT p.x FROM a p INNER JOIN b q ON p.k = q.k WHERE p.id = q.id AND p.v = 2");
+			new EquiInnerJoinRule(null, new List<Exception>()).Process(select);
+
+			Assert.Equal("(p.k EQUAL q.k AND p.id EQUAL q.id)", select.GetTable().GetJoin().GetCondition().ToString());
+			Assert.Equal("p.v EQUAL 2", select.GetCriteria().ToString());
+		}
+
+		[Fact]
+		public void AFullJoinBecomesTheUnionOfItsLeftAndRightJoins()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a.x FROM a FULL OUTER JOIN b ON a.k = b.k WHERE a.v = 2");
+			new EquiJoinRule(null, new List<Exception>()).Process(select);
+
+			Assert.Equal("SELECT q0.* FROM (SELECT \"a\".\"x\" FROM \"a\" LEFT OUTER JOIN \"b\" ON \"a\".\"k\" = \"b\".\"k\" WHERE \"a\".\"v\" = 2 UNION "
+				+ "SELECT \"a\".\"x\" FROM \"a\" RIGHT OUTER JOIN \"b\" ON \"a\".\"k\" = \"b\".\"k\" WHERE \"a\".\"v\" = 2) AS q0", select.ToString());
+		}
+
+		[Fact]
+		public void AChainOfConcatenationsBecomesOneConcat()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a || b || c, a + b FROM t");
+			SqlColumn sum = select.GetColumns().Get(1);
+			new ConcatFlattenRule(null, new List<Exception>()).Process(select);
+
+			SqlFormulaColumn concat = Assert.IsType<SqlFormulaColumn>(select.GetColumns().Get(0));
+			Assert.Equal("CONCAT", concat.GetColumnName());
+			Assert.Equal(3, concat.GetParameters().Size());
+			Assert.Same(sum, select.GetColumns().Get(1));
+		}
+
+		/// <summary>One table, t of GoogleAnalytics.Default, with columns a and b; u found twice.</summary>
+		private sealed class Tables : IDataMetadata
+		{
+			public ColumnInfo[] GetColumnMetadata(string catalog, string schema, string table) { return new[] { new ColumnInfo("a", "a"), new ColumnInfo("b", "b") }; }
+			public TableInfo[] GetTableMetadata(string catalog, string schema, string table)
+			{
+				TableInfo info = new TableInfo("GoogleAnalytics", "Default", table, "TABLE", null, null, false, null);
+				return table == "t" ? new[] { info } : table == "u" ? new[] { info, info } : new TableInfo[0];
+			}
+			public TableInfo[] GetViewMetadata(string catalog, string schema, string table) { return new TableInfo[0]; }
+		}
+
+		[Fact]
+		public void ATableGetsItsCatalogAndSchemaFromTheMetadata()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a FROM t JOIN v ON t.k = v.k");
+			List<Exception> errors = new List<Exception>();
+			new ResolveObjectNamesRule(new Tables(), errors).Process(select);
+			Assert.Equal("GoogleAnalytics", select.GetTable().GetCatalog());
+			Assert.Equal("Default", select.GetTable().GetSchema());
+			Assert.Null(select.GetTable().GetJoin().GetTable().GetSchema());
+
+			new ResolveObjectNamesRule(new Tables(), errors).Process(Parse("SELECT a FROM u"));
+			Assert.Contains("ambiguous", Assert.Single(errors).Message);
+		}
+
+		[Fact]
+		public void AnAsteriskBecomesTheColumnsItStandsFor()
+		{
+			SqlSelectStatement derived = (SqlSelectStatement)Parse("SELECT * FROM (SELECT x AS w, y AS z FROM u) q");
+			SqlSelectStatement source = (SqlSelectStatement)Parse("SELECT p.* FROM t p");
+			new ExpandAsteriskRule(new Tables(), new List<Exception>()).Process(derived);
+			new ExpandAsteriskRule(new Tables(), new List<Exception>()).Process(source);
+
+			Assert.Equal(new[] { "w", "z" }, new[] { derived.GetColumns().Get(0).GetColumnName(), derived.GetColumns().Get(1).GetColumnName() });
+			Assert.Equal(new[] { "a", "b" }, new[] { source.GetColumns().Get(0).GetColumnName(), source.GetColumns().Get(1).GetColumnName() });
+			Assert.Equal("p", source.GetColumns().Get(1).GetTable().GetAlias());
+		}
 	}
 }
