@@ -21,7 +21,7 @@ namespace SqlFunctions
 	/// XmlStreamProcessor): O(SetEnabledA: SetBuildDom) and Q(SetEnabledB: SetTrackElements) record the callers' wishes
 	/// (the text is read as it comes; XmlTextParser keeps no tree here), b the characters fed (FeedChars), L() the end of the
 	/// input (Finish: the text still held is told and the parser starts again). The settings given with tk reach the
-	/// parser when it is made, at the first characters; while an element's start is told, b, k, G and L(i) read its attributes; tG tells an owner the events of the text it reads.
+	/// parser when it is made, at the first characters (those it does not know stay with the reader); while an element's start is told, b, k, G and L(i) read its attributes; tG tells an owner the events of the text it reads.
 	/// </summary>
 	internal partial class XmlNavigator : XmlEventHandler
 	{
@@ -39,7 +39,14 @@ namespace SqlFunctions
 				this.events = new XmlTextParser(this, this.owner ?? this);
 				foreach (System.Collections.Generic.KeyValuePair<string, string> setting in this.settings)
 				{
-					((ProviderCore)this.events).ApplyConfigString(setting.Key + "=" + setting.Value);
+					try
+					{
+						((ProviderCore)this.events).ApplyConfigString(setting.Key + "=" + setting.Value);
+					}
+					catch (ProviderException2)
+					{
+						// a setting of the reader that the parser does not know (StringProcessingOptions, ...) stays with the reader
+					}
 				}
 			}
 			this.telling = true;
