@@ -1,0 +1,19 @@
+namespace SqlFunctions
+{
+	// Written on 2026-12-14 (connect10a) for the knot: short names that one caller uses, mapped to the readable member of
+	// the same class that the caller settles.
+
+	internal abstract partial class SqlStatementExecutor
+	{
+		/// <summary>The executor's connection (CacheEntry's owner: ConnectionRegistry keeps each statement under the id of
+		/// its connection, which sys_querystats filters by ConnectionId, LocalInfoConnect.FindStats).</summary>
+		public ProviderConnection2 O() { return this.GetConnection(); }
+	}
+
+	internal partial class ProviderConnection2
+	{
+		/// <summary>The connection's id as sys_querystats lists it (CacheEntry.OwnerName; 089's query register records the
+		/// statement connection's GetUserConnectionId at the same place).</summary>
+		public string vF() { return this.GetUserConnectionId(); }
+	}
+}
