@@ -16,4 +16,12 @@ namespace SqlFunctions
 		/// statement connection's GetUserConnectionId at the same place).</summary>
 		public string vF() { return this.GetUserConnectionId(); }
 	}
+
+	internal partial class AttributeItem
+	{
+		/// <summary>The prefixes of the namespaces the item declares (AdoConnectionBase's schema of the last row: a key
+		/// "prefix:name" also gives its short name when its prefix is one of them; 089's readable twin AdoConnection calls the
+		/// same list "prefixes" and tests the key's prefix against it at the same place).</summary>
+		public ObjectList CreateReader() { return new ObjectList(this.GetNamespaces().Keys); }
+	}
 }

@@ -7,7 +7,7 @@ namespace SqlFunctions
 {
 	/// <summary>This type provides the ability to store item metadata (name-value pairs), backed either by a hashtable or by a vector.</summary>
 
-	internal class AttributeItem
+	internal partial class AttributeItem
 	{
 		
 		private HashAttributeStore hashStore;
