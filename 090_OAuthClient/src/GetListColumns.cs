@@ -159,7 +159,7 @@ namespace OAuthClient
             column.type = item.GetAttr("Type");
             if (StringUtil2.kC("calculated", item.GetAttr("type")) && !StringUtil2.Tk(resultType))
             {
-                column.calculatedFormula = resultType = item.GetAttr("type") + "(" + resultType + ")";
+                column.calculatedFormula = resultType;
             }
             else if (StringUtil2.kC("TaxonomyFieldType", item.GetAttr("type")))
             {

@@ -189,4 +189,20 @@ public class SoapRequestTests
         Assert.Equal(("Full Control", "1073741829", "2147483647", "SP.RoleDefinition"),
             (role.GetValue("name"), role.GetValue("id"), role.GetValue("PermissionHigh"), role.GetValue("type")));
     }
+
+    [Fact]
+    public void GetListColumns_rend_la_cle_d_abord_et_le_type_de_resultat_d_une_colonne_calculee()
+    {
+        using var serveur = new Serveur(200,
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
+            "<GetListResponse xmlns=\"http://schemas.microsoft.com/sharepoint/soap/\"><GetListResult><List Title=\"Clients\"><Fields>" +
+            "<Field Name=\"Total\" DisplayName=\"Total\" Type=\"Calculated\" ResultType=\"Currency\" />" +
+            "<Field Name=\"ID\" DisplayName=\"ID\" Type=\"Counter\" PrimaryKey=\"TRUE\" ReadOnly=\"TRUE\" />" +
+            "</Fields></List></GetListResult></GetListResponse></soap:Body></soap:Envelope>");
+        var (contexte, sortie) = ContexteSharePoint(serveur.Url + "sites/ventes", "Clients");
+        new GetListColumns().Exec(contexte);
+
+        Assert.Equal(new[] { ("ID", "Counter", "True"), ("Total", "Calculated(currency)", "False") },
+            sortie.Lignes.ConvertAll(l => (l.GetValue("name"), l.GetValue("type"), l.GetValue("iskey"))).ToArray());
+    }
 }
