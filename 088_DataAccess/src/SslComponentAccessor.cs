@@ -2,7 +2,7 @@ using System;
 using EvdeFen.Sql;
 
 namespace DataAccess {
-    internal class SslComponentAccessor {
+    internal partial class SslComponentAccessor {
         public static string GetConfigValue(Object component, string config) {
             if (component is HttpDownloader) {
                 return ((HttpDownloader)component).pa(config);
@@ -401,14 +401,6 @@ namespace DataAccess {
                     logger.Log(4, LogEntry2.SslCertificate, "SSLServerCACert: {0}", new object[] { StringUtil.sw(caError) });
                 }
             }
-        }
-
-        public static IByteLogger ValidatorFor(ConnectionProperties2 properties) {
-            return NullTrustStore.Instance;
-        }
-
-        public static IByteLogger ValidatorForConnection(EvdeFen.Sql.IDataConnection connection) {
-            return NullTrustStore.Instance;
         }
     }
 }

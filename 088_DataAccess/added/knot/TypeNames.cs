@@ -11,7 +11,7 @@ namespace DataAccess
 	/// GoogleAnalytics where 087's has Connect) and IsSystemTable, i IsKnownSystemTable, g IsDualTable, O EmptyForeignKeys, jfs/BaseTimeTicks UnixEpochTicks, F CreateColumn).
 	/// The type codes are the engine's, System.Data.DbType's values.
 	/// </summary>
-	internal static class TypeNames
+	internal static partial class TypeNames
 	{
 		/// <summary>The DateTime ticks at the Unix epoch.</summary>
 		public static long jfs = 621355968000000000L;
