@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	internal sealed class SignatureProcessor : SignatureProcessorBase
+	internal sealed partial class SignatureProcessor : SignatureProcessorBase
 	{
 		private int mode;
 
