@@ -1,11 +1,12 @@
 // ExecutionRequest, a statement handed down the query pipeline with what the layers above it set on it
 // (WrappedDataStatement implements it, and the slicers and resolvers read it): its query, the statement it
 // wraps, its clauses by table (LIMIT and the like), from which the wrappers take the nearest ones set, and the
-// result readers set on it by name (GetVariable, which a wrapper asks of the request it wraps).
+// result readers set on it by name (GetVariable, which a wrapper asks of the request it wraps). It is a statement
+// (IDataStatement, as 087's IStatementContext is: the pushed joins hand it to a data access, read its parameters and
+// pass-through flag, and take a query context's select list as one) and keeps the condition visitor of its
+// sub-queries (SetScope, which the pushed joins call SetConditionVisitor; FindResult is GetVariable, one member each).
 namespace ODataProvider {
-    internal interface ExecutionRequest {
-        EvdeFen.Sql.SQLQuery GetQuery();
-
+    internal interface ExecutionRequest : EvdeFen.Sql.IDataStatement {
         EvdeFen.Sql.IDataStatement GetInnerStatement();
 
         KeyValueMap<object, KeyValueMap<string, object>> GetTableClauses();
@@ -15,6 +16,8 @@ namespace ODataProvider {
         EvdeFen.Sql.SqlExpression GetLimit(EvdeFen.Sql.SqlTable target);
 
         void SetTable(EvdeFen.Sql.SqlTable value);
+
+        void SetScope(ConditionVisitor visitor);
     }
 
     /// <summary>The short names the resolvers call them by, settled by their twin, 088's FormulaQuery, at the same places: Va
@@ -24,5 +27,9 @@ namespace ODataProvider {
         public static EvdeFen.Sql.SqlExpression Va(this ExecutionRequest request, EvdeFen.Sql.SqlTable target) { return request.GetLimit(target); }
 
         public static void Vb(this ExecutionRequest request, EvdeFen.Sql.SqlTable value) { request.SetTable(value); }
+
+        public static void SetConditionVisitor(this ExecutionRequest request, ConditionVisitor visitor) { request.SetScope(visitor); }
+
+        public static IResultReader FindResult(this ExecutionRequest request, string name) { return request.GetVariable(name); }
     }
 }

@@ -22,6 +22,20 @@ namespace ODataProvider {
         /// <summary>Whether the debug trace is heard (aax, as EvdeFen.ADO.NET.OData.cs calls it Enabled): its lines go
         /// to the debugger's output, so only while one is attached.</summary>
         public static bool aax { get { return System.Diagnostics.Debugger.IsAttached; } }
+
+        public static bool Enabled { get { return aax; } }
+
+        public static void Write(string message) { d(message); }
+
+        /// <summary>The parameters of a pushed query, after a label, one "name = value" each (no caller settles more).</summary>
+        public static void WriteParameters(EvdeFen.Sql.QueryParameterCollection parameters, string label) {
+            if (!aax || parameters == null) return;
+            System.Text.StringBuilder text = new System.Text.StringBuilder(label);
+            for (int i = 0; i < parameters.Count; i++) {
+                text.Append(i == 0 ? "" : ", ").Append(parameters[i].GetName()).Append(" = ").Append(parameters[i].GetValueAsString());
+            }
+            d(text.ToString());
+        }
     }
 
     /// <summary>A request the service refused because the entity changed or the credentials went stale (401), which the OAuth layer retries.</summary>
