@@ -22,7 +22,7 @@ namespace ODataProvider {
     }
 
     /// <summary>The same errors under the name the rewriters use.</summary>
-    internal static class ErrorFactory3 {
+    internal static partial class ErrorFactory3 {
         public static ConnectorException A(string code, string format, params object[] args) { return ErrorFactory.N(code, format, args); }
     }
 
