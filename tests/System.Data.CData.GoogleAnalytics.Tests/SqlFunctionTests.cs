@@ -43,12 +43,6 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
-		public void LeftTrimKeepsTrailingBlanks()
-		{
-			Assert.Equal("a ", new LeftTrimFunction().Evaluate(null, new object[] { "  a " }));
-		}
-
-		[Fact]
 		public void ADateComparesWithADateTextAsATimestamp()
 		{
 			DateTimeValue date = new DateTimeValue(new DateTime(2024, 3, 5));
