@@ -95,6 +95,15 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Same(sum, select.GetColumns().Get(1));
 		}
 
+		[Fact]
+		public void EqualitiesOfOneColumnOredBecomeOneInList()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a FROM t WHERE a = 1 OR b = 3 OR a = 2");
+			new OrToInClauseRule(null, new List<Exception>()).Process(select);
+
+			Assert.Equal("(b EQUAL 3 OR a IN (2, 1))", select.GetCriteria().ToString());
+		}
+
 		/// <summary>One table, t of GoogleAnalytics.Default, with columns a and b; u found twice.</summary>
 		private sealed class Tables : IDataMetadata
 		{

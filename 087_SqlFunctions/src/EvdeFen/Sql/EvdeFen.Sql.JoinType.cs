@@ -48,6 +48,9 @@ namespace EvdeFen.Sql
         ResolveObjectNames = 38,
         EmptyGroupBy = 39,
         FullOuterJoin = 40,
-        ReplaceAliasInProjection = 41
+        ReplaceAliasInProjection = 41,
+        AnnotateTableName = 42,
+        ReplaceOrLogicalOperatorWithInClause = 43,
+        ReplaceCaseWithNotIn = 44
     }
 }
