@@ -162,6 +162,12 @@ namespace EvdeFen.Sql
 			return string.Equals(GetAlias(), n, StringComparison.OrdinalIgnoreCase);
 		}
 
+		/// <summary>The alias is also the name (as SqlConstantColumn's), so any alias counts.</summary>
+		public override bool HasAlias()
+		{
+			return GetAlias() != null;
+		}
+
 		public override object Clone()
 		{
 			return new SqlOperationColumn(GetAlias(), (SqlOperationExpression)expr.Clone());
@@ -178,6 +184,12 @@ namespace EvdeFen.Sql
 		public SqlSubQueryColumn(string alias, SqlSubQueryExpression expr) : base(alias, alias)
 		{
 			this.expr = expr;
+		}
+
+		/// <summary>The alias is also the name (as SqlConstantColumn's), so any alias counts.</summary>
+		public override bool HasAlias()
+		{
+			return GetAlias() != null;
 		}
 
 		public override SqlExpression GetExpr()

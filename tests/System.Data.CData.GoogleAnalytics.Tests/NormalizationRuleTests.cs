@@ -96,6 +96,16 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void AFlattenedConcatKeepsItsAlias()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a || b AS x FROM t");
+			new ConcatFlattenRule(null, new List<Exception>()).Process(select);
+
+			SqlFormulaColumn concat = Assert.IsType<SqlFormulaColumn>(select.GetColumns().Get(0));
+			Assert.Equal("x", concat.GetAlias());
+		}
+
+		[Fact]
 		public void EqualitiesOfOneColumnOredBecomeOneInList()
 		{
 			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a FROM t WHERE a = 1 OR b = 3 OR a = 2");
