@@ -5,19 +5,6 @@ using EvdeFen.Sql;
 
 namespace DataAccess {
 	/// <summary>
-	/// Operation codes: 0 is insert, 1 is update, 2 is delete and 4 is commit. values is indexed
-	/// like the result set's metadata.
-	/// </summary>
-	internal class ChangeRecord
-	{
-		public int operation;
-
-		public string sourceName;
-
-		public object[] values;
-	}
-
-	/// <summary>
 	/// Parses the plain-text format, for example table public.t: INSERT: id[integer]:1
 	/// name[text]:'a'. prefixLength characters are cut from the front before the operation word.
 	/// </summary>
