@@ -1,19 +1,5 @@
 namespace EvdeFen.Sql
 {
-	/// <summary>SqlTable's constructors that only files out of the build call (for the knot).</summary>
-	public partial class SqlTable
-	{
-		/// <summary>The same without CROSS APPLY and PIVOT.</summary>
-		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join, SqlTable nestedJoin, SqlQueryStatement query, SqlTableValues tableValueFunction) : this(catalog, schema, name, alias, join, nestedJoin, query, tableValueFunction, null, null)
-		{
-		}
-
-		/// <summary>A named table with the join that follows it.</summary>
-		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join) : this(catalog, schema, name, alias, join, null, null, null, null, null)
-		{
-		}
-	}
-
 	/// <summary>SqlValue's constructor that only files out of the build call (for the knot).</summary>
 	public partial class SqlValue
 	{

@@ -1,6 +1,6 @@
 namespace EvdeFen.Sql
 {
-	/// <summary>SqlTable's constructors that 088's AliasLengthLimiter (in the build) and the knots call.</summary>
+	/// <summary>SqlTable's constructors that 088's AliasLengthLimiter and DefaultSchemaQualifier (in the build) and the knots call.</summary>
 	public partial class SqlTable
 	{
 		/// <summary>A derived table (a query standing as a table) under a name and an alias.</summary>
@@ -10,6 +10,16 @@ namespace EvdeFen.Sql
 
 		/// <summary>The table of a table-valued function's values.</summary>
 		public SqlTable(SqlTableValues tableValueFunction) : this(null, null, null, null, null, null, null, tableValueFunction, null, null)
+		{
+		}
+
+		/// <summary>The same without CROSS APPLY and PIVOT (moved from connect/SqlEngine.connect8.knot.cs: DefaultSchemaQualifier).</summary>
+		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join, SqlTable nestedJoin, SqlQueryStatement query, SqlTableValues tableValueFunction) : this(catalog, schema, name, alias, join, nestedJoin, query, tableValueFunction, null, null)
+		{
+		}
+
+		/// <summary>A named table with the join that follows it (moved likewise).</summary>
+		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join) : this(catalog, schema, name, alias, join, null, null, null, null, null)
 		{
 		}
 	}

@@ -124,6 +124,19 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 				return table == "t" ? new[] { info } : table == "u" ? new[] { info, info } : new TableInfo[0];
 			}
 			public TableInfo[] GetViewMetadata(string catalog, string schema, string table) { return new TableInfo[0]; }
+			public SpParameterInfo[] GetProcedureParameterMetadata(string catalog, string schema, string procedure) { return new SpParameterInfo[0]; }
+			public string GetDefaultCatalog() { return "GoogleAnalytics"; }
+			public string GetDefaultSchema() { return "Default"; }
+		}
+
+		[Fact]
+		public void TablesWithoutCatalogOrSchemaTakeTheDefaults()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a FROM s.t JOIN v ON t.k = v.k");
+			new AnnotateTableNameRule(new Tables(), new List<Exception>()).Process(select);
+
+			Assert.Equal(new[] { "GoogleAnalytics", "s" }, new[] { select.GetTable().GetCatalog(), select.GetTable().GetSchema() });
+			Assert.Equal("Default", select.GetTable().GetJoin().GetTable().GetSchema());
 		}
 
 		[Fact]

@@ -130,6 +130,9 @@ public class ODataSqlRewriteTests
         };
         public TableInfo[] GetTableMetadata(string catalog, string schema, string table) => new TableInfo[0];
         public TableInfo[] GetViewMetadata(string catalog, string schema, string table) => new TableInfo[0];
+        public SpParameterInfo[] GetProcedureParameterMetadata(string catalog, string schema, string procedure) => new SpParameterInfo[0];
+        public string GetDefaultCatalog() => null;
+        public string GetDefaultSchema() => null;
     }
 
     [Fact]
