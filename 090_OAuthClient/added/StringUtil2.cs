@@ -168,8 +168,8 @@ namespace OAuthClient
 
 		public static string V(string path, string name) { return Path.Combine(path ?? "", name ?? ""); }
 		public static string CombinePath(string path, string name) { return V(path, name); }
-		/// <summary>True when HTTP requests go through the platform client (the .NET one, on every platform here).</summary>
-		public static bool V() { return Environment.Version.Major >= 5; }
+		/// <summary>True on Google App Engine (IsGae, where the readable twins DownloadDocumentOperation and ListItemVersionsOperation test it; GetFileVersions: "if using GAE").</summary>
+		public static bool V() { return IsGae(); }
 
 		public static bool cT(string file) { return File.Exists(file); }
 		/// <summary>True when the path names a folder: it ends with a separator or the folder exists.</summary>

@@ -61,7 +61,7 @@ namespace OAuthClient
                     target.kind = targetPath;
                 }
 
-                ((SharePointOnlineClient)client).SetServerUrl(source.kind);
+                ((SharePointOnlineClient)client).SetServerUrl(source.name);
                 client.ChangeLibrary(source.o);
                 if (StringUtil2.kC(source.name, target.name) == false)
                 {

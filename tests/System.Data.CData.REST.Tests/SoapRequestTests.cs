@@ -12,18 +12,25 @@ namespace System.Data.CData.REST.Tests;
 // SharePoint operation over it (DeleteList through ListManagementClient), answered by a loopback HttpListener made here.
 public class SoapRequestTests
 {
-    private sealed class Serveur : IDisposable
+    // Answers each request with the text that the answer gives for its path, until disposed; keeps the last request's parts
+    // and each request's path and body (the SharePoint test files share it).
+    internal sealed class Serveur : IDisposable
     {
         private readonly HttpListener ecoute = new HttpListener();
         private readonly Task boucle;
         public readonly string Url;
+        public readonly List<string> Appels = new();
         public string CorpsRecu;
         public string ActionRecue;
         public string CheminRecu;
         public string AutorisationRecue;
         public string AcceptRecu;
 
-        public Serveur(int statut, string reponse)
+        public Serveur(int statut, string reponse) : this(statut, _ => reponse)
+        {
+        }
+
+        public Serveur(int statut, Func<string, string> reponse)
         {
             for (int essai = 0; ; essai++)
             {
@@ -35,25 +42,30 @@ public class SoapRequestTests
             }
             boucle = Task.Run(() =>
             {
-                var contexte = ecoute.GetContext();
-                ActionRecue = contexte.Request.Headers["SOAPAction"];
-                CheminRecu = contexte.Request.Url.AbsolutePath;
-                AcceptRecu = contexte.Request.Headers["Accept"];
-                AutorisationRecue = contexte.Request.Headers["Authorization"];
-                using (var lecteur = new IO.StreamReader(contexte.Request.InputStream)) CorpsRecu = lecteur.ReadToEnd();
-                byte[] octets = Encoding.UTF8.GetBytes(reponse);
-                contexte.Response.StatusCode = statut;
-                contexte.Response.ContentType = "text/xml; charset=utf-8";
-                contexte.Response.ContentLength64 = octets.Length;
-                contexte.Response.OutputStream.Write(octets, 0, octets.Length);
-                contexte.Response.Close();
+                while (true)
+                {
+                    HttpListenerContext contexte;
+                    try { contexte = ecoute.GetContext(); } catch (Exception) { return; }
+                    ActionRecue = contexte.Request.Headers["SOAPAction"];
+                    CheminRecu = contexte.Request.Url.AbsolutePath;
+                    AcceptRecu = contexte.Request.Headers["Accept"];
+                    AutorisationRecue = contexte.Request.Headers["Authorization"];
+                    using (var lecteur = new IO.StreamReader(contexte.Request.InputStream)) CorpsRecu = lecteur.ReadToEnd();
+                    Appels.Add(CheminRecu + " " + CorpsRecu);
+                    byte[] octets = Encoding.UTF8.GetBytes(reponse(CheminRecu));
+                    contexte.Response.StatusCode = statut;
+                    contexte.Response.ContentType = "text/xml; charset=utf-8";
+                    contexte.Response.ContentLength64 = octets.Length;
+                    contexte.Response.OutputStream.Write(octets, 0, octets.Length);
+                    contexte.Response.Close();
+                }
             });
         }
 
         public void Dispose()
         {
-            boucle.Wait(5000);
             ecoute.Close();
+            boucle.Wait(5000);
         }
     }
 
@@ -114,14 +126,14 @@ public class SoapRequestTests
     }
 
     // Keeps the items that an operation pushes.
-    private sealed class Sortie : ICompilable
+    internal sealed class Sortie : ICompilable
     {
         public readonly List<Item> Lignes = new();
 
         public void fz(ExecutionContext2 contexte, Item ligne) { Lignes.Add(Item.Duplicate(ligne, true)); }
     }
 
-    private static (ScriptContext, Sortie) ContexteSharePoint(string url, string liste, params (string nom, string valeur)[] autres)
+    internal static (ScriptContext, Sortie) ContexteSharePoint(string url, string liste, params (string nom, string valeur)[] autres)
     {
         var entree = new Item("_input");
         entree.SetAttribute("url", url);
