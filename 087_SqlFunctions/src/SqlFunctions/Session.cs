@@ -60,7 +60,7 @@ namespace SqlFunctions
           {
             if (m_logger != null)
             {
-              m_logger.Log(CDLogLevel.FATAL, "", ProviderException2.GetExceptionMessage(ex));
+              m_logger.Log(4, "", ProviderException2.GetExceptionMessage(ex));
             }
           }
         }
