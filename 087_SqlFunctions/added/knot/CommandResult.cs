@@ -20,7 +20,7 @@ namespace SqlFunctions
 	/// keys without "other:") are those that the metadata connection reads. The text is read leniently: attribute values may
 	/// be quoted with either quote or not at all, as the formatters' info texts write them.
 	/// </summary>
-	internal class CommandResult
+	internal partial class CommandResult
 	{
 		public string Name;
 		public string Description = "";
