@@ -18,4 +18,13 @@ namespace SqlFunctions
 	{
 		public static int m(this TextBuilder b, string value) { return b.IndexOf2(value); }
 	}
+
+	/// <summary>elj: whether a script file without an encoding is read in the default encoding (true) or as UTF-8 (false),
+	/// as ScriptRunner.ParseFile hands it to MirorelUtils.ReadTextContent. 090's readable twin reads the same file at the
+	/// same place with ResourceHelper.ReadFileText(null, path, BusContextBase.IsEnabled), a static flag that is false and
+	/// that nothing sets; so is this one.</summary>
+	internal static partial class NullMarker
+	{
+		public static bool elj;
+	}
 }
