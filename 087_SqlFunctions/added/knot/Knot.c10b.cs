@@ -27,4 +27,16 @@ namespace SqlFunctions
 	{
 		public static bool elj;
 	}
+
+	internal partial class ProviderConnection2
+	{
+		protected internal sealed partial class ConnectionSettings
+		{
+			/// <summary>Whether a view's catalog, schema, name and columns are given in the connection's identifier case
+			/// (ViewDataContext.GetViewColumns): UpperCaseIdentifiers, as 089's readable twin reads
+			/// provider.metadataSettings.upperCaseIdentifiers at the same place (and upper-cases the names), 088's
+			/// metadataSettings.g likewise.</summary>
+			public bool NormalizeNames { get { return this.UpperCaseIdentifiers; } }
+		}
+	}
 }
