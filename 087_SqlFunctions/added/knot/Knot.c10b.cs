@@ -39,4 +39,27 @@ namespace SqlFunctions
 			public bool NormalizeNames { get { return this.UpperCaseIdentifiers; } }
 		}
 	}
+
+	/// <summary>GetInfo: the cache connection's options (ConfigureSettings, as GetOptions), under ReplicateCommand's name:
+	/// 088's readable twin CacheReplicator asks its cache session's GetCache() (the back end's ProviderCapabilities, the
+	/// twin of ConfigureSettings' ProviderOptions) at the same three places.</summary>
+	internal partial interface CacheConnection
+	{
+		ProviderOptions GetInfo() { return this.ConfigureSettings(); }
+	}
+
+	internal sealed partial class ProviderOptions
+	{
+		/// <summary>Whether the back end answers SYS_SQLINFO (ReplicateCommand.LoadSqlInfo): 088's CacheReplicator reads
+		/// GetCache().R there (and 089's ReplicateStatementExecutor Ma().R), the flag that 088's PostgreSqlDataAccess and
+		/// RedshiftProvider set first, before their "database", "server" key properties, where 087's PostgreSqlProvider and
+		/// RedshiftMetadata set IncludeViews before SupportedTypes: the same field.</summary>
+		public bool HasSqlInfo { get { return this.IncludeViews; } }
+
+		/// <summary>Whether the cache connection is one of its own, which the command connects and disconnects
+		/// (ReplicateCommand.GetConnection and CloseStatement): 088's CacheReplicator reads GetCache().F at the same places,
+		/// the flag that 088's SqliteDataAccess clears first, where 087's SqliteDatabaseProvider clears IsEnabled; 087's own
+		/// status store (SqlFunctions.16.cs) opens a connection of its own when GetOptions().IsEnabled, else shares it.</summary>
+		public bool IsStandalone { get { return this.IsEnabled; } }
+	}
 }
