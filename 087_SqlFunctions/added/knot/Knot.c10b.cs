@@ -4,12 +4,14 @@ namespace SqlFunctions
 
 	internal sealed partial class ProviderOptions
 	{
-		/// <summary>The back end's flag that lets a bulk write go on without the table's own keys (BulkCacheWriter: no
-		/// primary key and no pseudo key, so insert only, unless it is set; CdcBulkTransfer: the operation column looked for
-		/// among all columns, not the key columns only; TeradataProvider: the MERGE keyed by the dialect settings' key list).
-		/// No back end of 087 sets it (none of their constructors names it), so each keeps false: a field of its own, as
-		/// 088's ProviderCapabilities keeps each short capability name that no caller joins to a long one.</summary>
-		public bool Y;
+		/// <summary>Y: the back end's flag that lets the keys come from the dialect settings (BulkCacheWriter: no primary key
+		/// and no pseudo key, so insert only, unless it is set; CdcBulkTransfer: the operation column looked for among all
+		/// columns; TeradataProvider: the MERGE keyed by the dialect settings' key list when it is set and they exist):
+		/// EnableLogging, the field that 087's own RealDbDataAccessBase and TableOperations test in the same form
+		/// (Capabilities.EnableLogging and dialectSettings not null) and that DatabricksDataAccess sets after its base open,
+		/// as 088's and 090's DatabricksDataAccess set capabilities.asm and d.apq, which their twins of BulkCacheWriter test
+		/// at the same place.</summary>
+		public bool Y { get { return this.EnableLogging; } }
 	}
 
 	/// <summary>The place of a text in a buffer (IndexOf2), under XPathBuilder.HasWildcard's name for it: 088's twin
