@@ -64,4 +64,14 @@ namespace SqlFunctions
 		/// status store (SqlFunctions.16.cs) opens a connection of its own when GetOptions().IsEnabled, else shares it.</summary>
 		public bool IsStandalone { get { return this.IsEnabled; } }
 	}
+
+	internal partial class XmlStreamCore
+	{
+		/// <summary>vx: the string pool of a stream's path builder (IndexedXmlStream's and JsonStreamWriter's XPathBuilder),
+		/// made as 087's JsonStream makes its own (new StringPool2(2, 1)), and as the readable twins hold theirs on the XML
+		/// stream base (090's XmlStream.PathLimits = new StringInterner(2, 1), 089's XmlStream.PathFormat = new
+		/// SubstringPool(2, 1)). The readers read it in a field initializer, which C# lets read a static only; each reads it
+		/// once, so a new pool per read gives each stream one of its own, as the twins' field does.</summary>
+		protected internal static StringPool2 vx { get { return new StringPool2(2, 1); } }
+	}
 }
