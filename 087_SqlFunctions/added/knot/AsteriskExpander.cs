@@ -12,7 +12,7 @@ namespace SqlFunctions
 	/// there stays as it is; the parser given is handed back when nothing was expanded (the callers compare the two), else a
 	/// parser of the expanded copy. An expansion's error (an ambiguous column of a subquery) is thrown.
 	/// </summary>
-	internal static class AsteriskExpander
+	internal static partial class AsteriskExpander
 	{
 		public static SqlParser j(SqlParser parser, SqlStatementExecutor executor)
 		{
