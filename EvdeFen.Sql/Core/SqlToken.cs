@@ -6,7 +6,7 @@ namespace EvdeFen.Sql
 	/// One lexical unit of a statement: its text and its kind. Keywords and identifiers compare
 	/// case-insensitively with plain strings.
 	/// </summary>
-	public sealed class SqlToken
+	public sealed partial class SqlToken
 	{
 		public static readonly SqlToken None = new SqlToken(TokenKind.Operator, "");
 		public static readonly SqlToken Open = new SqlToken(TokenKind.Operator, "(");
