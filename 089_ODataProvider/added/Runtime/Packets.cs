@@ -1,7 +1,8 @@
 // Small bases and helpers of the driver's protocol code, written from their callers: Packet2, the
 // base of the PGP packets (l sets the packet's tag, f reads it); ByteWriter, the growing byte
-// buffer that the block classes serialize into (Sp and Z write a 32-bit integer, most significant
-// byte first, C the bytes of an array, W gives what was written); EdiFileWriterBase, the base of
+// buffer that the block classes serialize into (Sp writes a 32-bit integer, Z a 16-bit one (the
+// names of AmqpBuffer, whose B reads it back), most significant byte first, C the bytes of an
+// array, W gives what was written); EdiFileWriterBase, the base of
 // the EDI file writers (its first argument, the standard's tag and the default file name);
 // IXmlSink, the listener that the driver's XML readers call (its implementers are out of the build
 // with ComponentWrapper, the caller of its members).
@@ -24,7 +25,10 @@ namespace ODataProvider {
             stream.WriteByte((byte)value);
         }
 
-        public void Z(int value) { Sp(value); }
+        public void Z(int value) {
+            stream.WriteByte((byte)(value >> 8));
+            stream.WriteByte((byte)value);
+        }
 
         public void C(byte[] bytes) { stream.Write(bytes, 0, bytes.Length); }
 
