@@ -1097,10 +1097,6 @@ namespace ODataProvider
   {
     EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> CollectColumns(EvdeFen.Sql.IDataMetadata metadata, ODataProvider.StatementBase statement);
   }
-  internal interface ILifecycle
-  {
-    void Initialize();
-  }
   internal interface IParserFactory
   {
     ODataProvider.StatementBase CreateParser(ODataProvider.ODataConnection2 connection, int options, string sql);

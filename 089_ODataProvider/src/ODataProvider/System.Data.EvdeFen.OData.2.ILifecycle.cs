@@ -1,0 +1,7 @@
+namespace ODataProvider
+{
+  internal interface ILifecycle
+  {
+    void Initialize();
+  }
+}
