@@ -15,8 +15,13 @@ namespace ODataProvider {
 namespace ODataProvider {
     internal static partial class ExpressionChecker {
         /// <summary>A table name read from tokens: table, schema.table or catalog.schema.table (the engine's ParseTableName).</summary>
-        public static SqlTable P(SqlTokenizer tokenizer) {
+        public static SqlTable P(EvdeFen.Sql.SqlTokenizer tokenizer) {
             return SqlFunctions.AliasHelper.ParseTableName(tokenizer, null);
+        }
+
+        /// <summary>The same from the driver's own tokenizer (ReplicateStatementExecutor's skipped tables): its dotted names.</summary>
+        public static SqlTable P(SqlTokenizer tokenizer) {
+            return ToTable(ReadIdentifiers(tokenizer));
         }
     }
 }

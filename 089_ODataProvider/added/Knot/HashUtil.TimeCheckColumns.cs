@@ -48,13 +48,13 @@ namespace ODataProvider {
                     plain.Add(key);
                 }
                 else {
-                    SqlTable parsed = SqlFunctions.AliasHelper.Y(new SqlTokenizer(key));
+                    SqlTable parsed = SqlFunctions.AliasHelper.Y(new EvdeFen.Sql.SqlTokenizer(key));
                     byTable[builder.BuildTable(new SqlTable(parsed.GetCatalog(), parsed.GetSchema(), parsed.GetName())).ToLowerInvariant()] = entry;
                 }
             }
             string[] keys = {
                 builder.BuildTable(new SqlTable(catalog, schema, table)).ToLowerInvariant(),
-                builder.BuildTable(new SqlTable(null, schema, table)).ToLowerInvariant(),
+                builder.BuildTable(new SqlTable((string)null, schema, table)).ToLowerInvariant(),
                 builder.BuildTable(new SqlTable(table)).ToLowerInvariant() };
             foreach (string lookup in keys) {
                 string columns;

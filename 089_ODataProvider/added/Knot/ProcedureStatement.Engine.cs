@@ -73,10 +73,10 @@ namespace ODataProvider {
 
         public static List<string> ReadIdentifiers(SqlTokenizer tokenizer) {
             List<string> names = new List<string>();
-            names.Add(tokenizer.NextIdentifier().Value);
-            while (tokenizer.LookaheadToken2().Equals(".")) {
-                tokenizer.NextToken();
-                names.Add(tokenizer.NextIdentifier().Value);
+            names.Add(tokenizer.ReadIdentifier().Value);
+            while (tokenizer.PeekToken().Equals(".")) {
+                tokenizer.ReadToken();
+                names.Add(tokenizer.ReadIdentifier().Value);
             }
             return names;
         }

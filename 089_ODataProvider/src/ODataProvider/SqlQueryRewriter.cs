@@ -814,7 +814,7 @@ namespace ODataProvider {
 				}
 				builder.OGI(value.GetValueAsString("Unknown native query"));
 				var query = builder.ToString();
-				var statement = new SqlPassThroughStatement(new SqlTokenizer(query), null);
+				var statement = new SqlPassThroughStatement(new EvdeFen.Sql.SqlTokenizer(query), null);
 				return new RewriteResult(new SqlParser[] {
 					new SqlParser(query, statement, StatementType.UNPARSED)
 				}, false, -1);
