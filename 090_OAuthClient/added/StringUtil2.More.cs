@@ -102,7 +102,7 @@ namespace OAuthClient
 			return keys;
 		}
 
-		/// <summary>True when HTTP requests use the platform's own client (the .NET one, on every platform here).</summary>
+		/// <summary>True when HTTP requests use the platform's own client: on Google App Engine (V, IsGae).</summary>
 		public static bool UseNative() { return V(); }
 		/// <summary>True when running on Google App Engine.</summary>
 		public static bool IsGae() { return !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAE_APPLICATION")); }
