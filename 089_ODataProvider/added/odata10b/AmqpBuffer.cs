@@ -6,13 +6,10 @@ namespace ODataProvider {
     /// number, both masked with 65535) and Se the next count bytes; a read past the data is
     /// "Packet too short." as 089's PacketBuffer2 words it.
     /// </summary>
-    internal class AmqpBuffer {
-        protected internal byte[] Data = EmptyBytes.I;
+    internal partial class AmqpBuffer {
+        protected internal byte[] Data;
         protected internal int Length;
         protected internal int Position;
-
-        internal AmqpBuffer() {
-        }
 
         internal AmqpBuffer(byte[] data) {
             Data = data;

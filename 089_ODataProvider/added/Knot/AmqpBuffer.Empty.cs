@@ -1,0 +1,8 @@
+namespace ODataProvider {
+    /// <summary>The empty buffer that AmqpFrame and SftpSession (knot) make before they fill it.</summary>
+    internal partial class AmqpBuffer {
+        internal AmqpBuffer() {
+            Data = EmptyBytes.I;
+        }
+    }
+}
