@@ -4,13 +4,20 @@ using System.Threading;
 namespace OAuthClient
 {
 	/// <summary>
-	/// Told of each job that a JobQueue runs: its start, its end and its failure (the upload managers' trackers count
-	/// both ends, so their wait loops end). The implementers' three members of the context alone (OnQueued/OnPaused/
-	/// OnCancelled, OnJobStarted/OnJobResumed/OnJobFinished, OnStarted/OnFinished/OnReset) are named for different
-	/// moments by each of them and called by no code: they are not part of it.
+	/// Told of each worker of a JobQueue and of each job it runs, after the readable twins 087's IExecutionListener and
+	/// 088's ITransactionObserver (their WorkerPool): a worker made, on the queuing thread before its thread starts
+	/// (PagedQueryReader's StartQuery gives it there the state its jobs read), its thread begun, its thread ended; a job
+	/// started, completed, or failed (a failed job is told as failed only: the trackers count it there themselves). The
+	/// names are DataLakeJobTracker's and UploadJobTracker's; the other implementers map theirs in one line each.
 	/// </summary>
 	internal interface IJobListener
 	{
+		void OnQueued(ExecutionContext context);
+
+		void OnPaused(ExecutionContext context);
+
+		void OnCancelled(ExecutionContext context);
+
 		void OnJobStarted(ExecutionContext context, IRowSourceNamed job);
 
 		void OnJobCompleted(ExecutionContext context, IRowSourceNamed job);
@@ -19,17 +26,35 @@ namespace OAuthClient
 	}
 
 	/// <summary>
+	/// A worker of a JobQueue, as its listener and its jobs see it: the state the listener gives it (nbn) and its jobs
+	/// read (nmX), after 087's WorkerPool.Worker (SetState, GetState).
+	/// </summary>
+	internal sealed class ExecutionContext
+	{
+		private object state;
+
+		public object nmX()
+		{
+			return this.state;
+		}
+
+		public void nbn(object state)
+		{
+			this.state = state;
+		}
+	}
+
+	/// <summary>
 	/// The jobs of a concurrent upload or listing (DataLakeUploader, BlobChunkUploader, ConcurrentUploadManager,
 	/// DropboxConcurrentUploader, PagedQueryReader), run by up to the given number of worker threads in the order
-	/// queued (B); each is told to the listener when it starts and when it ends or fails. r stops the queue: the jobs
-	/// not started yet are dropped, the running ones end.
+	/// queued (B); a worker ends when no job is left. r stops the queue: the jobs not started yet are dropped, the
+	/// running ones end.
 	/// </summary>
 	internal sealed class JobQueue
 	{
 		private readonly IJobListener listener;
 		private readonly int maxThreads;
 		private readonly Queue<IRowSourceNamed> jobs = new Queue<IRowSourceNamed>();
-		private readonly ExecutionContext context = ExecutionContext.Capture();
 		private int workers;
 		private bool stopped;
 
@@ -54,7 +79,9 @@ namespace OAuthClient
 				}
 				this.workers++;
 			}
-			new Thread(this.Work) { IsBackground = true, Name = job.GetRowSourceLabel() }.Start();
+			ExecutionContext worker = new ExecutionContext();
+			this.listener.OnQueued(worker);
+			new Thread(() => this.Work(worker)) { IsBackground = true, Name = job.GetRowSourceLabel() }.Start();
 		}
 
 		public void r()
@@ -66,8 +93,9 @@ namespace OAuthClient
 			}
 		}
 
-		private void Work()
+		private void Work(ExecutionContext worker)
 		{
+			this.listener.OnPaused(worker);
 			while (true)
 			{
 				IRowSourceNamed job;
@@ -76,27 +104,31 @@ namespace OAuthClient
 					if (this.jobs.Count == 0)
 					{
 						this.workers--;
-						return;
+						break;
 					}
 					job = this.jobs.Dequeue();
 				}
-				this.listener.OnJobStarted(this.context, job);
+				this.listener.OnJobStarted(worker, job);
 				try
 				{
-					job.ApplyRowSource(this.context);
+					job.ApplyRowSource(worker);
 				}
 				catch (System.Exception e)
 				{
-					this.listener.OnJobFailed(this.context, job, e);
+					this.listener.OnJobFailed(worker, job, e);
 					continue;
 				}
-				this.listener.OnJobCompleted(this.context, job);
+				this.listener.OnJobCompleted(worker, job);
 			}
+			this.listener.OnCancelled(worker);
 		}
 	}
 
 	internal sealed partial class UploadPartListener : IJobListener
 	{
+		void IJobListener.OnQueued(ExecutionContext context) { this.OnJobStarted(context); }
+		void IJobListener.OnPaused(ExecutionContext context) { this.OnJobResumed(context); }
+		void IJobListener.OnCancelled(ExecutionContext context) { this.OnJobFinished(context); }
 		void IJobListener.OnJobStarted(ExecutionContext context, IRowSourceNamed job) { this.OnPartStarted(context, job); }
 		void IJobListener.OnJobCompleted(ExecutionContext context, IRowSourceNamed job) { this.OnPartCompleted(context, job); }
 		void IJobListener.OnJobFailed(ExecutionContext context, IRowSourceNamed job, System.Exception error) { this.OnPartFailed(context, job, error); }
@@ -104,6 +136,9 @@ namespace OAuthClient
 
 	internal sealed partial class UploadSessionTracker : IJobListener
 	{
+		void IJobListener.OnQueued(ExecutionContext context) { this.OnStarted(context); }
+		void IJobListener.OnPaused(ExecutionContext context) { this.OnFinished(context); }
+		void IJobListener.OnCancelled(ExecutionContext context) { this.OnReset(context); }
 		void IJobListener.OnJobStarted(ExecutionContext context, IRowSourceNamed job) { this.OnJobQueued(context, job); }
 	}
 }

@@ -11,7 +11,7 @@ public class JobQueueTests
     {
         public bool Echoue;
         public string GetRowSourceLabel() => "envoi";
-        public void ApplyRowSource(Threading.ExecutionContext context)
+        public void ApplyRowSource(OAuthClient.ExecutionContext context)
         {
             if (Echoue)
             {
