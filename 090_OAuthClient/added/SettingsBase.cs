@@ -1,172 +1,69 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace OAuthClient
 {
 	/// <summary>
-	/// The connection settings of the REST provider behind RESTConnectionStringBuilder: one typed value per
-	/// documented keyword, kept under the keyword without spaces in lower case, with the defaults that the
-	/// builder declares. The short-named properties are the builder's typed views.
+	/// The connection settings behind RESTConnectionStringBuilder, after the readable twin 088's SyncStore: a base
+	/// whose eight slots each platform's store gives (reset all to the defaults nwQ, the keywords nwn, reset one nwC,
+	/// known nwp, the keyword as shown nwI, read hh, set hX, copy into the connection's properties nwe); ConnectionSettings5
+	/// and ConnectionSettings6 override them under their own names (mapped one line each in their partial parts). H picks
+	/// the store by the connection string's CDataApp as 088's SyncStore.Create does: the hub names give ConnectionSettings5
+	/// before the standard store, the sync names ConnectionSettings6 (the same keyword sets as 088's hub and sync stores),
+	/// any other the standard store alone. The short-named properties are the builder's typed views, read and set through
+	/// hh and hX, so that they see the store that holds the keyword.
 	/// </summary>
-	internal sealed class SettingsBase
+	internal abstract class SettingsBase
 	{
-		private sealed class Setting
-		{
-			internal string Name;
-			internal string Keyword;
-			internal Type Type;
-			internal object Default;
-		}
+		/// <summary>The names' comparer of the stores (088's SyncStore.NameComparer).</summary>
+		protected StringComparer TextComparer = StringComparer.OrdinalIgnoreCase;
 
-		private static readonly Dictionary<string, Setting> settings = new Dictionary<string, Setting>(StringComparer.OrdinalIgnoreCase);
-		private static readonly List<string> keywords = new List<string>();
-		private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-		private readonly string platform;
+		internal abstract void nwQ();
 
-		private SettingsBase(string platform)
-		{
-			this.platform = platform ?? "ado";
-		}
+		internal abstract List<string> nwn();
+
+		internal abstract bool nwC(string key);
+
+		internal abstract bool nwp(string key);
+
+		internal abstract string nwI(string key);
+
+		internal abstract bool hh(string key, out object value);
+
+		internal abstract bool hX(string key, object value);
+
+		internal abstract void nwe(HeaderCollection target);
 
 		/// <summary>The settings of a platform ("ado" when none is named), all at their defaults.</summary>
 		internal static SettingsBase H(string platform)
 		{
-			return new SettingsBase(platform);
-		}
-
-		private static void Add(string name, string keyword, Type type, object defaultValue)
-		{
-			settings[Normalize(name)] = new Setting { Name = name, Keyword = keyword, Type = type, Default = defaultValue };
-			keywords.Add(keyword);
+			if ("datahubh".Equals(platform, StringComparison.CurrentCultureIgnoreCase) || "cloudhub".Equals(platform, StringComparison.CurrentCultureIgnoreCase))
+			{
+				return new CompositeSettings(new ConnectionSettings5(), new StandardSettings());
+			}
+			if ("synch".Equals(platform, StringComparison.CurrentCultureIgnoreCase) || "sync".Equals(platform, StringComparison.CurrentCultureIgnoreCase) || "datasync".Equals(platform, StringComparison.CurrentCultureIgnoreCase))
+			{
+				return new CompositeSettings(new ConnectionSettings6(), new StandardSettings());
+			}
+			return new StandardSettings();
 		}
 
 		private T Get<T>(string key)
 		{
 			object value;
-			return (T)(this.values.TryGetValue(key, out value) ? value : settings[key].Default);
+			this.hh(key, out value);
+			return (T)value;
 		}
 
 		private void Set(string key, object value)
 		{
-			this.values[key] = value;
-		}
-
-		/// <summary>Resets every value to its default.</summary>
-		internal void nwQ()
-		{
-			this.values.Clear();
-		}
-
-		/// <summary>The documented keywords, as the builder shows them.</summary>
-		internal List<string> nwn()
-		{
-			return new List<string>(keywords);
-		}
-
-		/// <summary>Resets one value to its default; false when the keyword is not documented.</summary>
-		internal bool nwC(string key)
-		{
-			key = Normalize(key);
-			if (!settings.ContainsKey(key))
-			{
-				return false;
-			}
-			this.values.Remove(key);
-			return true;
-		}
-
-		/// <summary>True when the keyword is documented.</summary>
-		internal bool nwp(string key)
-		{
-			return settings.ContainsKey(Normalize(key));
-		}
-
-		/// <summary>The keyword as the builder shows it, or null when it is not documented.</summary>
-		internal string nwI(string key)
-		{
-			Setting setting;
-			return settings.TryGetValue(Normalize(key), out setting) ? setting.Keyword : null;
-		}
-
-		/// <summary>Reads a value (its default when it was not set); false when the keyword is not documented.</summary>
-		internal bool hh(string key, out object value)
-		{
-			key = Normalize(key);
-			value = null;
-			if (!settings.ContainsKey(key))
-			{
-				return false;
-			}
-			value = this.Get<object>(key);
-			return true;
-		}
-
-		/// <summary>
-		/// Sets a value converted to the keyword's type (null or an empty text gives the default); false when
-		/// the keyword is not documented. A value that does not convert throws FormatException.
-		/// </summary>
-		internal bool hX(string key, object value)
-		{
-			key = Normalize(key);
-			Setting setting;
-			if (!settings.TryGetValue(key, out setting))
-			{
-				return false;
-			}
-			if (value == null || (value is string && ((string)value).Length == 0 && setting.Type != typeof(string)))
-			{
-				this.values.Remove(key);
-			}
-			else if (setting.Type == typeof(bool) && value is string)
-			{
-				this.Set(key, StringUtil2.kd((string)value, false));
-			}
-			else
-			{
-				this.Set(key, Convert.ChangeType(value, setting.Type, CultureInfo.InvariantCulture));
-			}
-			return true;
-		}
-
-		/// <summary>Copies the values that were set into the connection's properties, under the normalised keyword.</summary>
-		internal void nwe(HeaderCollection target)
-		{
-			foreach (KeyValuePair<string, object> pair in this.values)
-			{
-				target.t(pair.Key, pair.Value == null ? null : Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
-			}
-		}
-
-		private static string Normalize(string key)
-		{
-			return key == null ? "" : key.Replace(" ", "").ToLowerInvariant();
+			this.hX(key, value);
 		}
 
 		/// <summary>The provider's property table, read once (ConnectionPropertyList builds it anew for each instance).</summary>
 		internal static readonly string[] PropertyTable = new ConnectionPropertyList().GetProperties();
-
-		/// <summary>The documented keywords come from the provider's property table (ConnectionPropertyList): 19 texts a
-		/// property, of which the name, the keyword as shown, the type (string, bool, int) and the default value.</summary>
-		static SettingsBase()
-		{
-			string[] table = PropertyTable;
-			for (int i = 0; i + 18 < table.Length; i += 19)
-			{
-				Type type = table[i + 2] == "bool" ? typeof(bool) : table[i + 2] == "int" ? typeof(int) : typeof(string);
-				object defaultValue = table[i + 3];
-				if (type == typeof(bool))
-				{
-					defaultValue = StringUtil2.kd(table[i + 3], false);
-				}
-				else if (type == typeof(int))
-				{
-					int number;
-					defaultValue = int.TryParse(table[i + 3], NumberStyles.Integer, CultureInfo.InvariantCulture, out number) ? number : 0;
-				}
-				Add(table[i], table[i + 1], type, defaultValue);
-			}
-		}
 
 		internal string kfm { get { return this.Get<string>("accesskey"); } set { this.Set("accesskey", value); } }
 		internal string y { get { return this.Get<string>("apikey"); } set { this.Set("apikey", value); } }
@@ -337,5 +234,190 @@ namespace OAuthClient
 		internal string Oi { get { return this.Get<string>("views"); } set { this.Set("views", value); } }
 		internal string Ov { get { return this.Get<string>("xmlformat"); } set { this.Set("xmlformat", value); } }
 		internal string OR { get { return this.Get<string>("xpath"); } set { this.Set("xpath", value); } }
+	}
+
+	/// <summary>
+	/// The standard store: one typed value per documented keyword of the provider's property table, kept under the
+	/// keyword without spaces in lower case, with the table's defaults.
+	/// </summary>
+	internal sealed class StandardSettings : SettingsBase
+	{
+		private sealed class Setting
+		{
+			internal string Name;
+			internal string Keyword;
+			internal Type Type;
+			internal object Default;
+		}
+
+		private static readonly Dictionary<string, Setting> settings = new Dictionary<string, Setting>(StringComparer.OrdinalIgnoreCase);
+		private static readonly List<string> keywords = new List<string>();
+		private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+		private static void Add(string name, string keyword, Type type, object defaultValue)
+		{
+			settings[Normalize(name)] = new Setting { Name = name, Keyword = keyword, Type = type, Default = defaultValue };
+			keywords.Add(keyword);
+		}
+
+		private T Get<T>(string key)
+		{
+			object value;
+			return (T)(this.values.TryGetValue(key, out value) ? value : settings[key].Default);
+		}
+
+		private void Set(string key, object value)
+		{
+			this.values[key] = value;
+		}
+
+		/// <summary>Resets every value to its default.</summary>
+		internal override void nwQ()
+		{
+			this.values.Clear();
+		}
+
+		/// <summary>The documented keywords, as the builder shows them.</summary>
+		internal override List<string> nwn()
+		{
+			return new List<string>(keywords);
+		}
+
+		/// <summary>Resets one value to its default; false when the keyword is not documented.</summary>
+		internal override bool nwC(string key)
+		{
+			key = Normalize(key);
+			if (!settings.ContainsKey(key))
+			{
+				return false;
+			}
+			this.values.Remove(key);
+			return true;
+		}
+
+		/// <summary>True when the keyword is documented.</summary>
+		internal override bool nwp(string key)
+		{
+			return settings.ContainsKey(Normalize(key));
+		}
+
+		/// <summary>The keyword as the builder shows it, or null when it is not documented.</summary>
+		internal override string nwI(string key)
+		{
+			Setting setting;
+			return settings.TryGetValue(Normalize(key), out setting) ? setting.Keyword : null;
+		}
+
+		/// <summary>Reads a value (its default when it was not set); false when the keyword is not documented.</summary>
+		internal override bool hh(string key, out object value)
+		{
+			key = Normalize(key);
+			value = null;
+			if (!settings.ContainsKey(key))
+			{
+				return false;
+			}
+			value = this.Get<object>(key);
+			return true;
+		}
+
+		/// <summary>
+		/// Sets a value converted to the keyword's type (null or an empty text gives the default); false when
+		/// the keyword is not documented. A value that does not convert throws FormatException.
+		/// </summary>
+		internal override bool hX(string key, object value)
+		{
+			key = Normalize(key);
+			Setting setting;
+			if (!settings.TryGetValue(key, out setting))
+			{
+				return false;
+			}
+			if (value == null || (value is string && ((string)value).Length == 0 && setting.Type != typeof(string)))
+			{
+				this.values.Remove(key);
+			}
+			else if (setting.Type == typeof(bool) && value is string)
+			{
+				this.Set(key, StringUtil2.kd((string)value, false));
+			}
+			else
+			{
+				this.Set(key, Convert.ChangeType(value, setting.Type, CultureInfo.InvariantCulture));
+			}
+			return true;
+		}
+
+		/// <summary>Copies the values that were set into the connection's properties, under the normalised keyword.</summary>
+		internal override void nwe(HeaderCollection target)
+		{
+			foreach (KeyValuePair<string, object> pair in this.values)
+			{
+				target.t(pair.Key, pair.Value == null ? null : Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
+			}
+		}
+
+		private static string Normalize(string key)
+		{
+			return key == null ? "" : key.Replace(" ", "").ToLowerInvariant();
+		}
+
+		/// <summary>The documented keywords come from the provider's property table (ConnectionPropertyList): 19 texts a
+		/// property, of which the name, the keyword as shown, the type (string, bool, int) and the default value.</summary>
+		static StandardSettings()
+		{
+			string[] table = PropertyTable;
+			for (int i = 0; i + 18 < table.Length; i += 19)
+			{
+				Type type = table[i + 2] == "bool" ? typeof(bool) : table[i + 2] == "int" ? typeof(int) : typeof(string);
+				object defaultValue = table[i + 3];
+				if (type == typeof(bool))
+				{
+					defaultValue = StringUtil2.kd(table[i + 3], false);
+				}
+				else if (type == typeof(int))
+				{
+					int number;
+					defaultValue = int.TryParse(table[i + 3], NumberStyles.Integer, CultureInfo.InvariantCulture, out number) ? number : 0;
+				}
+				Add(table[i], table[i + 1], type, defaultValue);
+			}
+		}
+	}
+
+	/// <summary>
+	/// A platform's store before the standard one, after 088's CompositeSyncStore: a keyword goes to the first store
+	/// that knows it; the keyword as shown comes from the standard store when the first gives none.
+	/// </summary>
+	internal sealed class CompositeSettings : SettingsBase
+	{
+		private readonly SettingsBase primary;
+		private readonly SettingsBase fallback;
+
+		public CompositeSettings(SettingsBase primary, SettingsBase fallback)
+		{
+			this.primary = primary;
+			this.fallback = fallback;
+		}
+
+		internal override void nwQ() { this.primary.nwQ(); this.fallback.nwQ(); }
+
+		internal override List<string> nwn() { return this.primary.nwn().Union(this.fallback.nwn()).ToList(); }
+
+		internal override bool nwC(string key) { return this.primary.nwC(key) || this.fallback.nwC(key); }
+
+		internal override bool nwp(string key) { return this.primary.nwp(key) || this.fallback.nwp(key); }
+
+		internal override string nwI(string key)
+		{
+			string name = this.primary.nwI(key);
+			return string.IsNullOrEmpty(name) ? this.fallback.nwI(key) : name;
+		}
+
+		internal override bool hh(string key, out object value) { return this.primary.hh(key, out value) || this.fallback.hh(key, out value); }
+
+		internal override bool hX(string key, object value) { return this.primary.hX(key, value) || this.fallback.hX(key, value); }
+
+		internal override void nwe(HeaderCollection target) { this.primary.nwe(target); this.fallback.nwe(target); }
 	}
 }

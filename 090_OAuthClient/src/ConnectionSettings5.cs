@@ -8,13 +8,13 @@ namespace OAuthClient {
   /// them, and the default written in InitializeDefaults must match the one written in
   /// ClearSetting.
   /// </summary>
-  internal sealed class ConnectionSettings5 : SettingsBase {
+  internal sealed partial class ConnectionSettings5 : SettingsBase {
     /// <summary>
     /// Sets every field to its default. ClearSetting restores these same values one option at a
     /// time, so a default changed here must also be changed there, or clearing an option would give
     /// a value the connection never starts with.
     /// </summary>
-    public override void InitializeDefaults() {
+    public void InitializeDefaults() {
       accessKey = "";
       apiKey = "";
       authorizationHeaderPrefix = "";
@@ -130,7 +130,7 @@ namespace OAuthClient {
     /// IsSettingName and GetSettingDisplayName, this method does not also try the compact form
     /// "AccessKey", so whether that form clears the option depends on how TextComparer compares.
     /// </summary>
-    public override bool ClearSetting(string name) {
+    public bool ClearSetting(string name) {
       if (TextComparer.Compare(name, "Access Key") == 0) {
         accessKey = "";
         return true;
@@ -636,7 +636,7 @@ namespace OAuthClient {
     /// elsewhere must also be added here, or anything that enumerates options through this list
     /// will miss it.
     /// </summary>
-    public override List<String> ListSettingNames() {
+    public List<String> ListSettingNames() {
       return new List<String> { "Access Key", "Api Key", "Authorization Header Prefix", "Auth Scheme",
           "AWS Access Key", "AWS External Id", "AWS Principal ARN", "AWS Region", "AWS Role ARN", "AWS Secret Key",
           "AWS Session Token", "AWS Web Identity Token", "Azure Access Key", "Azure Environment",
@@ -663,7 +663,7 @@ namespace OAuthClient {
     /// option. For single-word options both operands are the same literal, so the second comparison
     /// in those tests only repeats the first. Returns false for an unknown name.
     /// </summary>
-    public override bool IsSettingName(string name) {
+    public bool IsSettingName(string name) {
       if (TextComparer.Compare(name, "AccessKey") == 0 || TextComparer.Compare(name, "Access Key") == 0) {
         return true;
       }
@@ -1065,7 +1065,7 @@ namespace OAuthClient {
     /// A spaced name such as "Access Key" only matches if TextComparer treats it as equal, which is
     /// decided outside this method.
     /// </summary>
-    public override bool TryGetSetting(string name, out object value) {
+    public bool TryGetSetting(string name, out object value) {
       // Set before any test so that the out parameter is assigned on every path, including the
       // final false return.
       value = null;
@@ -1572,7 +1572,7 @@ namespace OAuthClient {
     /// Convert rather than returning false, so a false result always means the name was not
     /// recognised.
     /// </summary>
-    public override bool TrySetSetting(string name, object value) {
+    public bool TrySetSetting(string name, object value) {
       if (TextComparer.Compare(name, "accesskey") == 0) {
         // Convert.ToString of a null object gives an empty string, so string fields never become
         // null here. PopulateSettings relies on this when it calls ToString on every field.
@@ -2081,7 +2081,7 @@ namespace OAuthClient {
     /// example, both "OAuthJWTCert" and "OAuth JWT Cert" give "OAuth JWT Cert". Returns an empty
     /// string, not null, for a name that is not recognised.
     /// </summary>
-    public override string GetSettingDisplayName(string name) {
+    public string GetSettingDisplayName(string name) {
       if (TextComparer.Compare(name, "AccessKey") == 0 || TextComparer.Compare(name, "Access Key") == 0) {
         return "Access Key";
       }
@@ -2484,7 +2484,7 @@ namespace OAuthClient {
     /// that key. Entries already present are kept as they are, so values supplied by the caller
     /// take precedence over this object's fields. Every value is written as text.
     /// </summary>
-    public override void PopulateSettings(HeaderCollection settings) {
+    public void PopulateSettings(HeaderCollection settings) {
       // The presence check uses LookupKey while the write uses StoreKey. These must map the same
       // name to keys that agree, or an entry would be added again on each call.
       if (!settings.ContainsKey(StringUtil2.LookupKey("AccessKey"))) {

@@ -7,7 +7,7 @@ namespace OAuthClient {
     /// Puts every setting back to its default. ClearSetting repeats these same defaults one by one,
     /// so a changed default has to be changed in both places.
     /// </summary>
-    public override void ResetDefaults() {
+    public void ResetDefaults() {
       accessKey = "";
       apiKey = "";
       authKey = "";
@@ -160,7 +160,7 @@ namespace OAuthClient {
     /// nothing. Only the spaced display form listed in GetSettingNames is compared here, so a
     /// compact key such as "AccessKey" gives false even though IsKnownSetting accepts it.
     /// </summary>
-    public override bool ClearSetting(string name) {
+    public bool ClearSetting(string name) {
       if (TextComparer.Compare(name, "Access Key") == 0) {
         accessKey = "";
         return true;
@@ -728,7 +728,7 @@ namespace OAuthClient {
     /// GetCanonicalName and AddMissingDefaults, or it will behave differently depending on which
     /// method is asked.
     /// </summary>
-    public override List<string> GetSettingNames() {
+    public List<string> GetSettingNames() {
       return new List<string>{"Access Key", "Api Key", "Auth Key", "Authorization Header Prefix", "Auth Scheme", "Auth Token", "AWS Access Key", "AWS Credentials File", "AWS Credentials File Profile", "AWS External Id", "AWS Principal ARN", "AWS Region", "AWS Role ARN", "AWS Secret Key", "AWS Session Token", "AWS Web Identity Token", "Azure Access Key", "Azure Environment", "Azure Shared Access Signature", "Azure Storage Account", "Azure Tenant", "Backwards Compatibility Mode", "Browsable Schemas", "Charset", "Client Culture", "Culture", "Custom Headers", "Custom Url Params", "Data Model", "Data Source", "Directory Retrieval Depth", "Exclude Files", "Firewall Password", "Firewall Port", "Firewall Server", "Firewall Type", "Firewall User", "Flatten Arrays", "Flatten Objects", "FMT", "Folder Id", "Format", "Generate Schema Files", "Include Column Headers", "Include Dropbox Team Resources", "Include Files", "Include Items From All Drives", "JSON Format", "Kerberos KDC", "Kerberos Keytab File", "Kerberos Realm", "Kerberos Service KDC", "Kerberos Service Realm", "Kerberos SPN", "Kerberos Ticket Cache", "Location", "Log Modules", "Max Rows", "Metadata Discovery URI", "MFA Serial Number", "MFA Token", "OAuth Access Token URL", "OAuth Authorization URL", "OAuth Client Id", "OAuth Client Secret", "OAuth Grant Type", "OAuth Include Callback URL", "OAuth JWT Audience", "OAuth JWT Cert", "OAuth JWT Cert Password", "OAuth JWT Cert Subject", "OAuth JWT Cert Type", "OAuth JWT Encryption", "OAuth JWT Encryption Key", "OAuth JWT Headers", "OAuth JWT Issuer", "OAuth JWT Subject", "OAuth JWT Validity Time", "OAuth Params", "OAuth Password Grant Mode", "OAuth Refresh Token URL", "OAuth Request Token URL", "OAuth Version", "Oracle Namespace", "Other", "Pagesize", "Password", "Project Id", "Proxy Auth Scheme", "Proxy Auto Detect", "Proxy Exceptions", "Proxy Password", "Proxy Port", "Proxy Server", "Proxy SSL Type", "Proxy User", "Pseudo Columns", "Qualify Columns", "Region", "Row Scan Depth", "Scope", "Secret Key", "Server Side Encryption", "Share Point Edition", "Simple Upload Limit", "SSE Context", "SSE Enable S3 Bucket Keys", "SSE Key", "SSH Auth Mode", "SSH Client Cert", "SSH Client Cert Password", "SSH Client Cert Subject", "SSH Client Cert Type", "SSH Password", "SSH User", "SSL Client Cert", "SSL Client Cert Password", "SSL Client Cert Subject", "SSL Client Cert Type", "SSL Mode", "SSL Server Cert", "SSO Exchange Url", "SSO Login URL", "SSO Properties", "Storage Base URL", "Tables", "Temporary Token Duration", "Timeout", "Type Detection Scheme", "URI", "URI Separator", "Use Lake Formation", "User", "User Defined Views", "Use Virtual Hosting", "Views", "XML Format", "XPath"};
     }
 
@@ -736,7 +736,7 @@ namespace OAuthClient {
     /// Accepts either the compact key ("AWSRegion") or the spaced display name ("AWS Region"). For
     /// one-word names both comparisons use the same text.
     /// </summary>
-    public override bool IsKnownSetting(string name) {
+    public bool IsKnownSetting(string name) {
       if (TextComparer.Compare(name, "AccessKey") == 0 || TextComparer.Compare(name, "Access Key") == 0) {
         return true;
       }
@@ -1160,7 +1160,7 @@ namespace OAuthClient {
     /// names are not compared here. value is set to null first, so a false result always comes with
     /// a null value.
     /// </summary>
-    public override bool TryGetSetting(string name, out object value) {
+    public bool TryGetSetting(string name, out object value) {
       value = null;
       if (TextComparer.Compare(name, "accesskey") == 0) {
         value = accessKey;
@@ -1727,7 +1727,7 @@ namespace OAuthClient {
     /// text that does not parse (for example "abc", or "yes" for a bool) throws FormatException
     /// instead of returning false.
     /// </summary>
-    public override bool TrySetSetting(string name, object value) {
+    public bool TrySetSetting(string name, object value) {
       if (TextComparer.Compare(name, "accesskey") == 0) {
         accessKey = System.Convert.ToString(value);
         return true;
@@ -2293,7 +2293,7 @@ namespace OAuthClient {
     /// Region". Returns "" rather than null for an unknown name, so callers test for the empty
     /// string.
     /// </summary>
-    public override string GetCanonicalName(string name) {
+    public string GetCanonicalName(string name) {
       if (TextComparer.Compare(name, "AccessKey") == 0 || TextComparer.Compare(name, "Access Key") == 0) {
         return "Access Key";
       }
@@ -2717,7 +2717,7 @@ namespace OAuthClient {
     /// is not necessarily the default. Entries that are already present are never overwritten. The
     /// presence check uses NormalizeKey, while the insert uses FormatKey on the same compact name.
     /// </summary>
-    public override void AddMissingDefaults(HeaderCollection settings) {
+    public void AddMissingDefaults(HeaderCollection settings) {
       // Values are written as text. bool.ToString gives "True" or "False", and ints give their
       // decimal digits; the default Max Rows, for example, is written as "-1".
       if (!settings.ContainsKey(StringUtil2.NormalizeKey("AccessKey"))) {
