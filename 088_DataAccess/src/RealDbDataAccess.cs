@@ -4738,7 +4738,6 @@ namespace DataAccess {
     public static readonly int flagFour = 4;
     public static readonly int errorLogLevel = 1;
     public static readonly int columnLogLevel = 2;
-    public static readonly int verboseLogLevel = 5;
     public static readonly int flagZero = 0;
     public static readonly int lockFlag = 1;
     public static readonly int mergeFlag = 2;

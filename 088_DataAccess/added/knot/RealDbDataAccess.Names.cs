@@ -2,9 +2,7 @@ namespace DataAccess
 {
   /// <summary>
   /// RealDbDataAccess's log line under the short name that the back-ends call (message, level), one line; and
-  /// the level of their "Invoking getCatalogs()", "Success buildColumnInfo" lines, api and infoLogLevel: 087's
-  /// twins log the same lines at the same places at RealDbDataAccessBase.DebugLogLevel, 5, this class's
-  /// verboseLogLevel.
+  /// the level of their "Success buildColumnInfo" lines, infoLogLevel, as api (added/ga10d/RealDbDataAccess.Api.cs).
   /// </summary>
   internal abstract partial class RealDbDataAccess
   {
@@ -12,7 +10,6 @@ namespace DataAccess
     // MySqlDataAccess's and SqliteProvider's name of the same log lines (a message and its level; a level, module and format).
     protected internal void LogMessage(string message, int level) => Log(message, level);
     protected internal void LogMessage(int level, EvdeFen.Sql.ILogModule module, string format, params object[] args) => WriteLog(level, module, format, args);
-    public static int api => verboseLogLevel;
     public static int infoLogLevel => verboseLogLevel;
     // The back-ends' short names of its connection and log lines: app is the data connection (they read its
     // "providername" and "Verbosity" properties as this class reads dataConnection's), i a log line with its module
