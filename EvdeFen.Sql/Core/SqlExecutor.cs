@@ -297,7 +297,7 @@ namespace EvdeFen.Sql
 			{
 				for (int i = 0; i < columns.Count; i++)
 				{
-					if (columns[i].GetAlias() != null && string.Equals(columns[i].GetAlias(), g.GetName(), StringComparison.OrdinalIgnoreCase))
+					if (columns[i].WrittenAlias() != null && string.Equals(columns[i].WrittenAlias(), g.GetName(), StringComparison.OrdinalIgnoreCase))
 					{
 						return p.Value[i];
 					}
@@ -308,9 +308,9 @@ namespace EvdeFen.Sql
 
 		private static string ColumnName(SqlColumn c, int index)
 		{
-			if (c.GetAlias() != null)
+			if (c.WrittenAlias() != null)
 			{
-				return c.GetAlias();
+				return c.WrittenAlias();
 			}
 			if (c is SqlFormulaColumn f)
 			{

@@ -33,10 +33,15 @@ namespace EvdeFen.Sql
 			return name;
 		}
 
+		/// <summary>The alias, else the one a formula generates (087/088's AliasLengthLimiter compare a formula's with it).</summary>
 		public string GetAlias()
 		{
-			return alias;
+			return alias ?? DefaultAlias();
 		}
+
+		protected virtual string DefaultAlias() { return null; }
+
+		internal string WrittenAlias() { return alias; }
 
 		public void SetAlias(string a)
 		{
@@ -331,14 +336,20 @@ namespace EvdeFen.Sql
 
 		public override object Clone()
 		{
-			SqlFormulaColumn c = new SqlFormulaColumn(GetName(), GetAlias(), (SqlCollection<SqlExpression>)parameters.Clone());
+			SqlFormulaColumn c = new SqlFormulaColumn(GetName(), WrittenAlias(), (SqlCollection<SqlExpression>)parameters.Clone());
 			c.distinct = distinct;
 			return c;
 		}
 
 		public override string ToString()
 		{
-			return GetName() + "(" + (distinct ? "DISTINCT " : "") + string.Join(", ", parameters) + ")" + (GetAlias() != null ? " AS " + GetAlias() : "");
+			return DefaultAlias() + (WrittenAlias() != null ? " AS " + WrittenAlias() : "");
+		}
+
+		/// <summary>The generated alias: the formula's text.</summary>
+		protected override string DefaultAlias()
+		{
+			return GetName() + "(" + (distinct ? "DISTINCT " : "") + string.Join(", ", parameters) + ")";
 		}
 	}
 

@@ -363,9 +363,9 @@ namespace EvdeFen.Sql
 			{
 				SqlColumn c = columns[i];
 				sb.Append(i > 0 ? ", " : "").Append(Build(c));
-				if (c.GetAlias() != null && !(c is SqlWildcardColumn))
+				if (c.WrittenAlias() != null && !(c is SqlWildcardColumn))
 				{
-					sb.Append(" AS ").Append(options.QuoteIdentifier(c.GetAlias()));
+					sb.Append(" AS ").Append(options.QuoteIdentifier(c.WrittenAlias()));
 				}
 			}
 			return sb.ToString();

@@ -154,6 +154,18 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void AnUnaliasedFormulaKeepsItsShortGeneratedAlias()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT COUNT(a) FROM t");
+			List<Exception> errors = new List<Exception>();
+			new ReplaceAliasInProjectionRule(new Tables(), errors).Process(select);
+
+			Assert.Empty(errors);
+			Assert.Equal("COUNT(a)", select.GetColumns().Get(0).GetAlias());
+			Assert.False(select.GetColumns().Get(0).HasAlias());
+		}
+
+		[Fact]
 		public void AnAsteriskBecomesTheColumnsItStandsFor()
 		{
 			SqlSelectStatement derived = (SqlSelectStatement)Parse("SELECT * FROM (SELECT x AS w, y AS z FROM u) q");
