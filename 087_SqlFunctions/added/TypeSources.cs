@@ -15,7 +15,7 @@ namespace SqlFunctions
 
 	/// <summary>A resolver of the CLR type of an operation by its name (the core operations, the data source's own).
 	/// Callers of the import resolvers name ResolveType BJ.</summary>
-	internal interface DataSource
+	internal partial interface DataSource
 	{
 		Type ResolveType(string name);
 

@@ -1,0 +1,13 @@
+namespace SqlFunctions
+{
+	// Written on 2026-12-14 (connect10c) for the knot, from the callers named on each member; out of the build with it.
+
+	/// <summary>By: a request value by name (RequestContext.GetStringValue/GetStreamValue), LookupValue, the only member of
+	/// a name giving an object of CoreOpTypeResolver, DataSource's only implementer.</summary>
+	internal partial interface DataSource
+	{
+		object LookupValue(string name);
+
+		object By(string name) => this.LookupValue(name);
+	}
+}
