@@ -14,7 +14,9 @@ namespace SqlFunctions
 		/// <summary>The name of the environment that a script's "env" item gives (AboutItem); none (null) until a host sets it.</summary>
 		public static string EnvironmentName;
 
-		private readonly RequestHost host;
+		/// <summary>The host, made once per process from the first caller's arguments (later ones are ignored), as 090's
+		/// twin BusContextBase keeps its FeedUrls (connect10c).</summary>
+		private static RequestHost host;
 		private readonly DataSource dataSource;
 		private readonly int mode;
 
@@ -24,15 +26,27 @@ namespace SqlFunctions
 
 		public AppConstants(string name, string path, DataSource dataSource, int mode)
 		{
-			this.host = new RequestHost(name, path);
+			if (host == null)
+			{
+				lock (typeof(AppConstants))
+				{
+					if (host == null)
+					{
+						host = new RequestHost(name, path);
+					}
+				}
+			}
 			this.dataSource = dataSource;
 			this.mode = mode;
 			this.f = this.r();
 		}
 
+		/// <summary>The host's folder, "" before a host is made (NullMarker.s: 090's BusContextBase.GetHostInfo).</summary>
+		public static string GetHostInfo() { return host == null ? "" : host.GetApplicationName(); }
+
 		public ConnectionProperties G() { return this.f; }
 
-		public ConnectionProperties r() { return this.host.CreateRequest(null, null, null, this.dataSource, this.mode); }
+		public ConnectionProperties r() { return host.CreateRequest(null, null, null, this.dataSource, this.mode); }
 	}
 
 	/// <summary>The listener of a try keyword's blocks, as ItemCollector.HandleItem calls it: c once before the first item

@@ -10,4 +10,11 @@ namespace SqlFunctions
 
 		object By(string name) => this.LookupValue(name);
 	}
+
+	/// <summary>s: the home folder of the script host when no web host runs (MirorelUtils.NormalizeUrlPath), 090's
+	/// BusContextBase.GetHostInfo at the same place of its twin ResourceHelper.</summary>
+	internal static partial class NullMarker
+	{
+		public static string s() { return AppConstants.GetHostInfo(); }
+	}
 }
