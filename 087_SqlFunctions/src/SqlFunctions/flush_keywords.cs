@@ -469,7 +469,7 @@ namespace SqlFunctions
 					string filepath = MirorelUtils.ResolveRelativePath(A_1, text, A_0.saveAs.Evaluate(A_1));
 					try
 					{
-						stream = new hVV(filepath);
+						stream = new FileWriteStream2(filepath);
 					}
 					catch (FileNotFoundException ex)
 					{
