@@ -25,4 +25,19 @@ namespace SqlFunctions
 	{
 		public static bool elk;
 	}
+
+	/// <summary>StringUtil2.QP(context): the file service of a connection's request (OpenWriteStream opens the file through
+	/// it), as 087's own MirorelUtils.ReadTextWithEncoding reaches it from a ConnectionProperties: its request (OperationContext.n)
+	/// under a FileServiceRouter. A static extension of EvdeFen.Sql's StringUtil2, which cannot name 087's IFileService.</summary>
+	internal static class StringUtil2FileService
+	{
+		extension(StringUtil2)
+		{
+			public static IFileService QP(ConnectionProperties connection)
+			{
+				RequestContext request = connection == null ? null : ((OperationContext)(object)connection).n();
+				return new FileServiceRouter(request);
+			}
+		}
+	}
 }
