@@ -40,4 +40,23 @@ namespace SqlFunctions
 			}
 		}
 	}
+
+	/// <summary>RunEvent: the run of a queued asynchronous call in a new request (EventQueue.Dispatch): the named operation
+	/// with the input, the call's sink under a CacheTagHandler and the two output items, as InvokeWithTwoOutputsCore runs
+	/// it, without its checks, which StartAsyncCore made before queuing (the queue hands the items back read-only); 090's
+	/// event queue runs its queued calls with ExecutionContext2.F in the same way.</summary>
+	internal partial interface ConnectionProperties
+	{
+		void RunEvent(string operation, DataRow2 inputItem, FeedSink sink, DataRow2 outputItem, DataRow2 secondOutputItem);
+	}
+
+	internal sealed partial class OperationContext
+	{
+		public void RunEvent(string operation, DataRow2 inputItem, FeedSink sink, DataRow2 outputItem, DataRow2 secondOutputItem)
+		{
+			this.context.ExecuteNamed(operation, inputItem == null ? null : ((MirorelItemAdapter)inputItem).GetRecord(), new CacheTagHandler(sink),
+				outputItem == null ? null : ((MirorelItemAdapter)outputItem).GetRecord(),
+				secondOutputItem == null ? null : ((MirorelItemAdapter)secondOutputItem).GetRecord());
+		}
+	}
 }
