@@ -1,4 +1,5 @@
 using EvdeFen.Sql;
+using StatementType = EvdeFen.Sql.StatementType;
 using System;
 using System.Collections.Generic;
 using System.Data;

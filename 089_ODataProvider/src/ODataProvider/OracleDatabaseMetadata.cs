@@ -9,6 +9,7 @@ namespace ODataProvider
     using System.Text;
     using System.Text.RegularExpressions;
     using EvdeFen.Sql;
+    using StatementType = EvdeFen.Sql.StatementType;
     internal class OracleDatabaseMetadata : ChangeCaptureAccess
     {
         private string identityColumnName;
