@@ -250,6 +250,24 @@ namespace ODataProvider {
             return new CacheStatement(DataConnection, query, commandTimeout);
         }
 
+        /// <summary>Runs a statement whose output is not needed; its result and statement are closed (087's RealDbDataAccessBase.ExecuteNonQuery).</summary>
+        protected internal void ExecuteNonQuery(SQLQuery query, QueryParameterCollection parameters, int behaviorType) {
+            IDataStatement statement = null;
+            IResultSet result = null;
+            try {
+                statement = CreateStatement(query);
+                result = ExecuteQuery(statement, parameters, behaviorType);
+            }
+            finally {
+                if (result != null) {
+                    result.Close();
+                }
+                if (statement != null) {
+                    statement.Close();
+                }
+            }
+        }
+
         public virtual PreparedResult PrepareQuery(IDataStatement statement) {
             return null;
         }
