@@ -99,14 +99,6 @@ namespace SqlFunctions
 
 namespace SqlFunctions
 {
-	/// <summary>An error whose message is shown to the user as is.</summary>
-	public class LocalizedException : System.Exception
-	{
-		public LocalizedException(string message) : base(message) { }
-
-		public LocalizedException(string message, System.Exception inner) : base(message, inner) { }
-	}
-
 	public partial class DataStream
 	{
 		public int Read(byte[] buffer, int offset, int count)

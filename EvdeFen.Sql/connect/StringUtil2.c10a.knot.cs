@@ -67,7 +67,7 @@ namespace SqlFunctions
 			}
 			catch (InvalidDataException ex)
 			{
-				throw new LocalizedException(ex.Message, ex);
+				throw new LocalizedException(ex);
 			}
 		}
 	}
