@@ -84,6 +84,7 @@ namespace ODataProvider {
             if (int.TryParse(DataConnection.GetConnectionProperty("commandtimeout"), out timeout)) {
                 commandTimeout = timeout;
             }
+            aox = GetConnectionInfo(providerName, connectionString, null);
             DbConnection connection = DbProviderFactories.GetFactory(providerName).CreateConnection();
             try {
                 connection.ConnectionString = connectionString;
@@ -96,6 +97,7 @@ namespace ODataProvider {
             }
             Connection = connection;
             AutoCommit = true;
+            rebuildOptions = CreateRebuildOptions();
         }
 
         /// <summary>A pending transaction is committed when AutoCommit is on and rolled back otherwise, before the connection is closed.</summary>

@@ -1,0 +1,53 @@
+// ChangeCaptureAccess's SQL dialect and rebuild options, after 087's RealDbDataAccessBase (SqlDialect, CreateDialect,
+// CreateRebuildOptions, GetConnectionProperty, BuildTableName, QuoteIdentifier, MaxIdentifierLength): aox, the dialect
+// that Connect asks the subclass for (its hook, CreateDialect in 087, has five names in the subclasses: each maps to the
+// next in one line); rebuildOptions, the dialect's options with the two identifier case flags of the connection, set
+// once the connection is open (GetRebuildOptions as Oracle and Vertica name the hook, CreateRebuildOptions as Redshift
+// does, Mr as the bulk writers call it); maxIdentifierLength, the longest table name, none (-1) until a subclass sets it.
+using EvdeFen.Sql;
+
+namespace ODataProvider {
+    internal abstract partial class ChangeCaptureAccess {
+        protected internal ProviderResult aox;
+        protected internal RebuildOptions rebuildOptions;
+        protected internal int maxIdentifierLength = -1;
+
+        protected internal virtual ProviderResult GetConnectionInfo(string providerName, string connectionString, KeyValueMap<string, string> properties) { return GetSettings(providerName, connectionString, properties); }
+        protected internal virtual ProviderResult GetSettings(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ParseObjectName(providerName, connectionString, properties); }
+        protected internal virtual ProviderResult ParseObjectName(string providerName, string connectionString, KeyValueMap<string, string> properties) { return GetConnectionFactory(providerName, connectionString, properties); }
+        protected internal virtual ProviderResult GetConnectionFactory(string providerName, string connectionString, KeyValueMap<string, string> properties) { return CreateDataSource(providerName, connectionString, properties); }
+        protected internal virtual ProviderResult CreateDataSource(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ProviderResult.o(providerName); }
+
+        /// <summary>The dialect's rebuild options, the case in which the cache stores identifiers read from the connection's properties (both false unless set).</summary>
+        public virtual RebuildOptions GetRebuildOptions() {
+            RebuildOptions options = aox.GetRebuildOptions();
+            options.SetStoresLowercaseIdentifiers(StringUtil.ToBool(GetConnectionProperty("storeslowercaseidentifiers"), false));
+            options.SetStoresUpperCaseIdentifiers(StringUtil.ToBool(GetConnectionProperty("storesuppercaseidentifiers"), false));
+            return options;
+        }
+
+        public virtual RebuildOptions CreateRebuildOptions() { return GetRebuildOptions(); }
+
+        public RebuildOptions Mr() { return CreateRebuildOptions(); }
+
+        protected internal string GetConnectionProperty(string name) {
+            return DataConnection == null ? null : DataConnection.GetConnectionProperty(name);
+        }
+
+        protected internal string OK(string name) { return GetConnectionProperty(name); }
+
+        /// <summary>The table's name as the cache database writes it, after the connection is open.</summary>
+        protected internal virtual string BuildTableName(SqlTable table) {
+            SqlBuilder builder = SqlBuilder.CreateBuilder();
+            builder.SetBuildOptions(rebuildOptions);
+            return builder.BuildTable(table);
+        }
+
+        /// <summary>A name quoted with the rebuild options, after the connection is open.</summary>
+        protected internal string QuoteIdentifier(string identifier) {
+            return rebuildOptions.QuoteIdentifierWithDot(SqlFunctions.QuoteHelper.FormatIdentifier(identifier, rebuildOptions));
+        }
+
+        protected internal string CheckAndApplyStartEndQuotes(string identifier) { return QuoteIdentifier(identifier); }
+    }
+}
