@@ -1,9 +1,11 @@
 // ChangeCaptureAccess's SQL dialect and rebuild options, after 087's RealDbDataAccessBase (SqlDialect, CreateDialect,
-// CreateRebuildOptions, GetConnectionProperty, BuildTableName, QuoteIdentifier, MaxIdentifierLength): aox, the dialect
+// CreateRebuildOptions, GetConnectionProperty, BuildTableName, QuoteIdentifier, MaxIdentifierLength, TruncateName, TruncateTable): aox, the dialect
 // that Connect asks the subclass for (its hook, CreateDialect in 087, has five names in the subclasses: each maps to the
 // next in one line); rebuildOptions, the dialect's options with the two identifier case flags of the connection, set
 // once the connection is open (GetRebuildOptions as Oracle and Vertica name the hook, CreateRebuildOptions as Redshift
-// does, Mr as the bulk writers call it); maxIdentifierLength, the longest table name, none (-1) until a subclass sets it.
+// does, Mr as the bulk writers call it); maxIdentifierLength, the longest table name, none (-1) until a subclass sets it,
+// and the names cut to it (TruncateIdentifier, TruncateTableName).
+using System;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -49,5 +51,25 @@ namespace ODataProvider {
         }
 
         protected internal string CheckAndApplyStartEndQuotes(string identifier) { return QuoteIdentifier(identifier); }
+
+        /// <summary>A name longer than maxLength (when above 0) cut and given "_" and 4 hex digits of its hash modulo 65535 (087's TruncateName).</summary>
+        protected internal static string TruncateIdentifier(string name, int maxLength) {
+            string result = name;
+            if (maxLength > 0 && result.Length > maxLength) {
+                string suffix = "_" + ((uint)result.GetHashCode() % 65535u).ToString("X4");
+                result = result.Substring(0, Math.Max(0, maxLength - suffix.Length)) + suffix;
+            }
+            return result;
+        }
+
+        /// <summary>The table with its name cut by TruncateIdentifier, its other parts kept (087's TruncateTable).</summary>
+        protected internal static SqlTable TruncateTableName(SqlTable table, int maxLength) {
+            string name = table.GetName();
+            if (name.Length > maxLength) {
+                name = TruncateIdentifier(name, maxLength);
+                return new SqlTable(table.GetCatalog(), table.GetSchema(), name, table.HasAlias() ? table.GetAlias() : null, table.GetJoin(), table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), table.GetCrossApply(), table.GetPivot());
+            }
+            return table;
+        }
     }
 }
