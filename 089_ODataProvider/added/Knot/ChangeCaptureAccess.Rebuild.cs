@@ -1,16 +1,18 @@
 // ChangeCaptureAccess's SQL dialect and rebuild options, after 087's RealDbDataAccessBase (SqlDialect, CreateDialect,
-// CreateRebuildOptions, GetConnectionProperty, BuildTableName, QuoteIdentifier, MaxIdentifierLength, TruncateName, TruncateTable): aox, the dialect
+// CreateRebuildOptions, GetConnectionProperty, BuildTableName, QuoteIdentifier, MaxIdentifierLength, TruncateName, TruncateTable,
+// CreateTypeMappings): aox, the dialect
 // that Connect asks the subclass for (its hook, CreateDialect in 087, has five names in the subclasses: each maps to the
 // next in one line); rebuildOptions, the dialect's options with the two identifier case flags of the connection, set
 // once the connection is open (GetRebuildOptions as Oracle and Vertica name the hook, CreateRebuildOptions as Redshift
 // does, Mr as the bulk writers call it); maxIdentifierLength, the longest table name, none (-1) until a subclass sets it,
-// and the names cut to it (TruncateIdentifier, TruncateTableName).
+// and the names cut to it (TruncateIdentifier, TruncateTableName); typeMappings, the cache database's types.
 using System;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
     internal abstract partial class ChangeCaptureAccess {
         protected internal ProviderResult aox;
+        protected internal ObjectList typeMappings;
         protected internal RebuildOptions rebuildOptions;
         protected internal int maxIdentifierLength = -1;
 
@@ -19,6 +21,27 @@ namespace ODataProvider {
         protected internal virtual ProviderResult ParseObjectName(string providerName, string connectionString, KeyValueMap<string, string> properties) { return GetConnectionFactory(providerName, connectionString, properties); }
         protected internal virtual ProviderResult GetConnectionFactory(string providerName, string connectionString, KeyValueMap<string, string> properties) { return CreateDataSource(providerName, connectionString, properties); }
         protected internal virtual ProviderResult CreateDataSource(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ProviderResult.o(providerName); }
+
+        /// <summary>The cache database's types (TypeMapping rows), made once the connection is open; the subclasses name the hook four ways, each maps to the next. The default is 087's list.</summary>
+        protected internal virtual ObjectList CreateTypeMappings() { return GetTypeMappings(); }
+        protected internal virtual ObjectList GetTypeMappings() { return GetDataTypeMappings(); }
+        protected internal virtual ObjectList GetDataTypeMappings() { return CreateDataTypeMap(); }
+        protected internal virtual ObjectList CreateDataTypeMap() {
+            ObjectList mappings = new ObjectList();
+            mappings.Add(new TypeMapping { D = "VARCHAR", V = 16, U = 4000, W = "VARCHAR", J = null, H = "VARCHAR", A = true, Q = true });
+            mappings.Add(new TypeMapping { D = "BIT", V = 3, U = 1, W = "BIT", J = null, H = "BIT", A = true, Q = true });
+            mappings.Add(new TypeMapping { D = "BINARY", V = 1, U = int.MaxValue, W = "BINARY({0})", J = "length", H = "BINARY", A = false, Q = true });
+            mappings.Add(new TypeMapping { D = "BIGINT", V = 12, U = 19, W = "BIGINT", J = null, H = "BIGINT", A = true, Q = true });
+            mappings.Add(new TypeMapping { D = "INTEGER", V = 11, U = 10, W = "INTEGER", J = null, H = "INTEGER", A = true, Q = true });
+            mappings.Add(new TypeMapping { D = "SMALLINT", V = 10, U = 5, W = "SMALLINT", J = null, H = "SMALLINT", A = true, Q = true });
+            mappings.Add(new TypeMapping { D = "FLOAT", V = 15, U = 24, W = "FLOAT", J = null, H = "FLOAT", A = true, Q = true });
+            mappings.Add(new TypeMapping { D = "DOUBLE", V = 8, U = 53, W = "DOUBLE", J = null, H = "DOUBLE", A = true, Q = true });
+            mappings.Add(new TypeMapping { D = "DECIMAL", V = 7, U = 38, W = "DECIMAL({0},{1})", J = "precision, scale", H = "DECIMAL", A = true, Q = false, C = "38", l = "0" });
+            mappings.Add(new TypeMapping { D = "DATE", V = 5, U = 3, W = "DATE", J = null, H = "DATE", A = true, Q = true });
+            mappings.Add(new TypeMapping { D = "TIME", V = 17, U = 5, W = "TIME", J = null, H = "TIME", A = true, Q = true });
+            mappings.Add(new TypeMapping { D = "TIMESTAMP", V = 6, U = 8, W = "TIMESTAMP", J = null, H = "TIMESTAMP", A = true, Q = true });
+            return mappings;
+        }
 
         /// <summary>The dialect's rebuild options, the case in which the cache stores identifiers read from the connection's properties (both false unless set).</summary>
         public virtual RebuildOptions GetRebuildOptions() {

@@ -98,6 +98,7 @@ namespace ODataProvider {
             Connection = connection;
             AutoCommit = true;
             rebuildOptions = CreateRebuildOptions();
+            typeMappings = CreateTypeMappings();
         }
 
         /// <summary>A pending transaction is committed when AutoCommit is on and rolled back otherwise, before the connection is closed.</summary>
