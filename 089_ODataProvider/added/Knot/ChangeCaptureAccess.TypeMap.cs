@@ -1,7 +1,7 @@
 // The choice of a cache column's type from ChangeCaptureAccess's type map, ported from 088's first-commit twin
 // (RealDbDataAccess.FindDataType and GetTypeArguments, which 088's TableHelper calls where 089's SqlTableHelper2 calls
 // U and X): MapColumnType (U as SqlTableHelper2 names it), the type for a name, size, precision and scale; X, the type's
-// name with the arguments of its column definition.
+// name with the arguments of its column definition; GetSystemTypeName, the name of a type code (087's GetTypeNameByCode).
 using System;
 
 namespace ODataProvider {
@@ -126,6 +126,28 @@ namespace ODataProvider {
                 return new string[] { type.D, "", "" };
             }
             return new string[] { type.D, arguments[0], arguments.Length == 1 ? "" : arguments[1] };
+        }
+
+        /// <summary>The name of a type code that a column's "SystemDataType" extra info holds, "" for an unknown code (087's RealDbDataAccessBase.GetTypeNameByCode, at the same place of its OracleConnector).</summary>
+        public static string GetSystemTypeName(int typeCode) {
+            switch (typeCode) {
+                case 1: return "binary";
+                case 3: return "boolean";
+                case 5: return "date";
+                case 6: return "datetime";
+                case 7: return "decimal";
+                case 8: return "double";
+                case 2: return "tinyint";
+                case 10: return "smallint";
+                case 11: return "integer";
+                case 12: return "bigint";
+                case 15: return "float";
+                case 16: return "string";
+                case 17: return "time";
+                case 13: return "object";
+                case 9: return "UUID";
+                default: return "";
+            }
         }
 
         /// <summary>The unsigned codes are the signed ones plus 1000; either form becomes the one isUnsigned asks for.</summary>
