@@ -338,18 +338,24 @@ namespace EvdeFen.Sql
 		{
 			SqlFormulaColumn c = new SqlFormulaColumn(GetName(), WrittenAlias(), (SqlCollection<SqlExpression>)parameters.Clone());
 			c.distinct = distinct;
+			c.generated = generated;
 			return c;
 		}
 
 		public override string ToString()
 		{
-			return DefaultAlias() + (WrittenAlias() != null ? " AS " + WrittenAlias() : "");
+			return Text() + (WrittenAlias() != null ? " AS " + WrittenAlias() : "");
 		}
 
-		/// <summary>The generated alias: the formula's text.</summary>
-		protected override string DefaultAlias()
+		private string Text()
 		{
 			return GetName() + "(" + (distinct ? "DISTINCT " : "") + string.Join(", ", parameters) + ")";
+		}
+
+		/// <summary>The generated alias: the one given unwritten (088's AliasLengthLimiter cuts it to 128), else the formula's text.</summary>
+		protected override string DefaultAlias()
+		{
+			return generated ?? Text();
 		}
 	}
 

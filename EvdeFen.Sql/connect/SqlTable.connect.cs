@@ -72,11 +72,13 @@ namespace EvdeFen.Sql
 	public partial class SqlFormulaColumn
 	{
 		private SqlOverClause overClause;
+		private string generated;
 
-		/// <summary>name(parameters) [OVER (...)] AS alias, the alias kept only when hasAlias is set.</summary>
+		/// <summary>name(parameters) [OVER (...)] AS alias, the alias written when hasAlias is set, else kept as the generated one.</summary>
 		public SqlFormulaColumn(string name, string alias, SqlCollection<SqlExpression> parameters, bool hasAlias, SqlOverClause overClause) : this(name, hasAlias ? alias : null, parameters)
 		{
 			this.overClause = overClause;
+			if (!hasAlias) generated = alias;
 		}
 
 		public SqlFormulaColumn(string name, SqlCollection<SqlExpression> parameters, SqlOverClause overClause) : this(name, null, parameters)

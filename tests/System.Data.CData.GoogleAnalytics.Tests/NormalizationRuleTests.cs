@@ -166,6 +166,16 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void AnUnaliasedFormulasLongGeneratedAliasIsCutTo128()
+		{
+			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT COUNT(" + new string('a', 140) + ") FROM t");
+			new ReplaceAliasInProjectionRule(new Tables(), new List<Exception>()).Process(select);
+
+			Assert.Equal("COUNT(" + new string('a', 122), select.GetColumns().Get(0).GetAlias());
+			Assert.False(select.GetColumns().Get(0).HasAlias());
+		}
+
+		[Fact]
 		public void AnAsteriskBecomesTheColumnsItStandsFor()
 		{
 			SqlSelectStatement derived = (SqlSelectStatement)Parse("SELECT * FROM (SELECT x AS w, y AS z FROM u) q");
