@@ -26,7 +26,7 @@ namespace OAuthClient
 				}
 				if (!StringUtil2.Tk(mirorelContext.GetInput("ColumnType", j)))
 				{
-					lists.SetFieldDescription(num, RequestDispatcher.t(mirorelContext.GetInput("ColumnType", j)));
+					lists.SetFieldDescription(num, RequestDispatcher.toColumnType(mirorelContext.GetInput("ColumnType", j)));
 				}
 				if (!StringUtil2.Tk(mirorelContext.GetInput("MaxLength", j)))
 				{

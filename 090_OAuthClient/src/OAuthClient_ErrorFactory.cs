@@ -16,13 +16,13 @@ using System.Data.CData.REST.Auth.Credentials.AzureServicePrincipalCert;
 using System.Data.CData.REST.Auth.Credentials.AzureServicePrincipalSecret;
 using System.Data.CData.REST.Auth.Credentials.AzureManagedServiceIdentity;
 namespace OAuthClient{
-internal partial class CategoryNameComparer : IndexedList<MelmeTro.MIRORELItem> {
+internal class CategoryNameComparer : IndexedList<MelmeTro.MIRORELItem> {
 private static string[] PropertyNames;
 /// <summary>
 /// Items are ordered by Category and then by Name. If either attribute lookup throws, the
 /// comparison so far is kept. Null items compare as equal.
 /// </summary>
-public int sp (MelmeTro.MIRORELItem left, MelmeTro.MIRORELItem right) {
+public override int sp (MelmeTro.MIRORELItem left, MelmeTro.MIRORELItem right) {
   if(left != null && right != null){
     string[] keys = {"Category", "Name"};
     int result = 0;
@@ -47,7 +47,7 @@ public int sp (MelmeTro.MIRORELItem left, MelmeTro.MIRORELItem right) {
   return 0;
 }
 
-protected internal string nnT (MelmeTro.MIRORELItem item) {
+protected internal override string nnT (MelmeTro.MIRORELItem item) {
   try {
     return (string) item.GetAttr("Name");
 
@@ -60,10 +60,10 @@ protected internal string nnT (MelmeTro.MIRORELItem item) {
   return "";
 }
 
-protected internal void nns (int index) {
+protected internal override void nns (int index) {
   throw new MelmeTro.MIRORELException ("SqlException", ErrorFactory.c("Invalid porperty index [{0}].", new object[] {index}));}
 
-protected internal void nnf (string name) {
+protected internal override void nnf (string name) {
   throw new MelmeTro.MIRORELException ("SqlException", ErrorFactory.c("Invalid property name '{0}'.", new object[] {name}));}
 
 static CategoryNameComparer () {
@@ -1174,12 +1174,12 @@ public void Disconnect () {
 }
 }
 
-internal partial class ColumnNameComparer : IndexedList<MelmeTro.MIRORELItem> {
+internal class ColumnNameComparer : IndexedList<MelmeTro.MIRORELItem> {
 /// <summary>
 /// Ordering is by ColumnName only. Lookup errors and null items give 0, meaning the two items
 /// compare as equal.
 /// </summary>
-public int sp (MelmeTro.MIRORELItem left, MelmeTro.MIRORELItem right) {
+public override int sp (MelmeTro.MIRORELItem left, MelmeTro.MIRORELItem right) {
   if(left != null && right != null){
     string[] keys = {"ColumnName"};
     int result = 0;
@@ -1204,7 +1204,7 @@ public int sp (MelmeTro.MIRORELItem left, MelmeTro.MIRORELItem right) {
   return 0;
 }
 
-protected internal string nnT (MelmeTro.MIRORELItem item) {
+protected internal override string nnT (MelmeTro.MIRORELItem item) {
   try {
     return (string) item.GetAttr("ColumnName");
 

@@ -16,18 +16,16 @@ namespace OAuthClient
 		/// FieldTypeNames that GetListColumns gives, in any case) in the form of SharePoint's Type attribute: "datetime" gives
 		/// "DateTime"; a text that names no field type goes as given.
 		/// </summary>
-		public static string t(string columnType)
+		public static string toColumnType(string columnType)
 		{
 			for (int i = 1; i < FieldTypes.Length; i++)
 			{
-				if (StringUtil2.kC(FieldTypeNames.GetFieldTypeName(i), columnType) || StringUtil2.kC(FieldTypes[i], columnType))
+				if (StringUtil2.kC(FieldTypeNames.GetFieldTypeName(i), columnType))
 				{
 					return FieldTypes[i];
 				}
 			}
 			return columnType;
 		}
-
-		public static string toColumnType(string columnType) { return t(columnType); }
 	}
 }
