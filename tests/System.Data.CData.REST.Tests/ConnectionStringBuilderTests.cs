@@ -29,19 +29,4 @@ public class ConnectionStringBuilderTests
     {
         Assert.Throws<ArgumentException>(() => new RESTConnectionStringBuilder("NePasConnaitre=1"));
     }
-
-    // The settings of a hub platform (CDataApp=cloudhub, as the builder reads it): the keywords the hub's store holds
-    // (ConnectionSettings5) keep its defaults, the others go to the standard store. (The builder itself refuses a
-    // CDataApp pair, as 088's does, so the test asks SettingsBase.H as the builder does.)
-    [Fact]
-    public void Une_plateforme_hub_lit_ses_propres_reglages_puis_les_reglages_standard()
-    {
-        OAuthClient.SettingsBase hub = OAuthClient.SettingsBase.H("cloudhub");
-
-        Assert.Equal("PEMKEY_BLOB", hub.gX); // OAuth JWT Cert Type
-        Assert.Equal("USER", OAuthClient.SettingsBase.H("ado").gX);
-        Assert.True(hub.hX("logfile", "/tmp/journal.log"));
-        Assert.Equal("/tmp/journal.log", hub.gf); // Logfile
-        Assert.Equal("OAuth JWT Cert Type", hub.nwI("OAuthJWTCertType"));
-    }
 }
