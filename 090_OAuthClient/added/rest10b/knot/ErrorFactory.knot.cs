@@ -7,7 +7,8 @@ namespace OAuthClient
 	/// What src/OAuthClient_ErrorFactory.cs names and no part holds: the state of a persisted token that
 	/// CredentialAwareConnection.GetTokenState gives (no token, no lifetime or time stamp, valid, within the refresh
 	/// margin, past its lifetime; 087's OAuthManager.TokenState None, Unknown, Valid, ExpiringSoon, Expired), and the
-	/// names of its classes for their bases' slots, one line each. Trial only (out of the build with the file): its three
+	/// names of its classes for their bases' slots, one line each (not the comparers': the file's overrides sp/nnT/nns/nnf wait
+	/// for their declarations in IndexedList, which names those slots Compare/GetKey/ThrowInvalidIndex/ThrowInvalidName). Trial only (out of the build with the file): its three
 	/// classes still lack their fields and constructors (CredentialAwareConnection's innerAccess, ius, credentialKeys and
 	/// QpX; PagedQueryReader's queue, buffer, counters and its job state's d/jdh/jdi/jdg/S/y/N/e, after 087's
 	/// ParallelPageProvider; DataAccessProxy's innerAccess), and nothing makes any of them.
@@ -31,21 +32,5 @@ namespace OAuthClient
 	internal sealed partial class DataAccessProxy
 	{
 		public ColumnInfo[] GetColumns(string catalog, string schema, string table) { return this.GetColumns(catalog, schema, table, null); }
-	}
-
-	internal partial class CategoryNameComparer
-	{
-		public CategoryNameComparer() : base(new MIRORELItem[0]) { }
-		public override int Compare(MIRORELItem left, MIRORELItem right) { return this.sp(left, right); }
-		protected internal override string GetKey(MIRORELItem item) { return this.nnT(item); }
-		protected internal override void ThrowInvalidIndex(int index) { this.nns(index); }
-		protected internal override void ThrowInvalidName(string name) { this.nnf(name); }
-	}
-
-	internal partial class ColumnNameComparer
-	{
-		public ColumnNameComparer() : base(new MIRORELItem[0]) { }
-		public override int Compare(MIRORELItem left, MIRORELItem right) { return this.sp(left, right); }
-		protected internal override string GetKey(MIRORELItem item) { return this.nnT(item); }
 	}
 }
