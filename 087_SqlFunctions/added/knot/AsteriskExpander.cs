@@ -53,7 +53,7 @@ namespace SqlFunctions
 		}
 
 		/// <summary>The columns of tables read already, by table name in lower case (no tables or views of their own).</summary>
-		private sealed class TableColumnsMetadata : IDataMetadata
+		private sealed partial class TableColumnsMetadata : IDataMetadata
 		{
 			private readonly TypedHashtable<string, ColumnInfoCollection> tableColumns;
 

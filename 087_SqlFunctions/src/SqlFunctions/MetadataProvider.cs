@@ -6,7 +6,7 @@ namespace SqlFunctions
     /// Passes metadata requests to the connection. Table and view lists are taken without the last
     /// flag set.
     /// </summary>
-    internal class MetadataProvider : IDataMetadata
+    internal partial class MetadataProvider : IDataMetadata
     {
         private readonly ProviderConnection2 connection;
 
