@@ -514,6 +514,27 @@ namespace SqlFunctions
 				tokenizer.EnsureNextToken(")");
 				return e;
 			}
+			if (t.Equals("CASE"))
+			{
+				// CASE [x] WHEN v THEN r ... [ELSE e] END, held as the drivers' rewriters build it: the operand (null when searched), the WHEN/THEN pairs, the ELSE.
+				SqlCollection<SqlExpression> parts = new SqlCollection<SqlExpression>();
+				parts.Add(tokenizer.LookaheadToken2().Equals("WHEN") ? null : ParseValue(tokenizer, statement));
+				do
+				{
+					tokenizer.EnsureNextToken("WHEN");
+					parts.Add(parts[0] == null ? ParseCondition(tokenizer, statement) : ParseValue(tokenizer, statement));
+					tokenizer.EnsureNextToken("THEN");
+					parts.Add(ParseValue(tokenizer, statement));
+				}
+				while (tokenizer.LookaheadToken2().Equals("WHEN"));
+				if (tokenizer.LookaheadToken2().Equals("ELSE"))
+				{
+					tokenizer.NextToken();
+					parts.Add(ParseValue(tokenizer, statement));
+				}
+				tokenizer.EnsureNextToken("END");
+				return new SqlFormulaColumn("CASE", parts);
+			}
 			if (t.Kind == TokenKind.Operator || (t.Kind == TokenKind.Keyword && !t.Quoted))
 			{
 				throw tokenizer.MalformedSql("Unexpected '" + t.Value + "'.");

@@ -105,6 +105,17 @@ namespace EvdeFen.Sql
 			{
 				return "*";
 			}
+			if (e is SqlFormulaColumn cf && string.Equals(cf.GetName(), "CASE", StringComparison.OrdinalIgnoreCase))
+			{
+				SqlCollection<SqlExpression> p = cf.GetParameters();
+				StringBuilder sb = new StringBuilder("CASE").Append(p.Count > 0 && p[0] != null ? " " + BuildExpr(p[0]) : "");
+				int w = 1;
+				for (; w + 1 < p.Count; w += 2)
+				{
+					sb.Append(" WHEN ").Append(BuildExpr(p[w])).Append(" THEN ").Append(BuildExpr(p[w + 1]));
+				}
+				return sb.Append(w < p.Count ? " ELSE " + BuildExpr(p[w]) : "").Append(" END").ToString();
+			}
 			if (e is SqlFormulaColumn f)
 			{
 				StringBuilder sb = new StringBuilder(f.GetName()).Append('(');

@@ -552,6 +552,8 @@ namespace EvdeFen.Sql
 					return Function(f, r);
 				case SqlOperationExpression o:
 					return SqlOperationExpression.Evaluate(o.GetOperator(), Eval(o.GetLeft(), r), Eval(o.GetRight(), r));
+				case SqlConditionNode n:
+					return new SqlValue(SqlValueType.BOOLEAN, Test(n, r));
 				case SqlSubQueryExpression q:
 					{
 						DataTable t = Select((SqlSelectStatement)q.GetQuery(), r);
@@ -693,6 +695,19 @@ namespace EvdeFen.Sql
 					return integral ? new SqlValue(SqlValueType.NUMBER, isum) : new SqlValue(SqlValueType.DOUBLE, sum);
 				}
 				return new SqlValue(SqlValueType.DOUBLE, sum / values.Count);
+			}
+			if (name == "CASE")
+			{
+				// The operand (null in a searched CASE), WHEN/THEN pairs, then the ELSE if one is left: the first WHEN that holds gives the value.
+				int w = 1;
+				for (; w + 1 < args.Count; w += 2)
+				{
+					if (Eval(args[0] == null ? args[w] : new SqlCriteria(args[0], ComparisonType.EQUAL, args[w]), r).GetValueAsBool(false))
+					{
+						return Eval(args[w + 1], r);
+					}
+				}
+				return w < args.Count ? Eval(args[w], r) : SqlValue.GetNullValueInstance();
 			}
 			SqlValue[] a = new SqlValue[args.Count];
 			for (int i = 0; i < a.Length; i++)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data;
 using DataAccess;
 using EvdeFen.Sql;
 using Xunit;
@@ -44,6 +45,25 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal(1, statement.GetParameterList().Size());
 			Assert.Equal("@1", parameter.GetParameterName());
 			Assert.Equal("5", parameter.Evaluate().GetValueAsString(null));
+		}
+
+		[Fact]
+		public void IfBecomesACaseThatTheEngineEvaluatesOnEachRowAndWritesBack()
+		{
+			DataTable t = new DataTable("t");
+			t.Columns.Add("n", typeof(long));
+			t.Rows.Add(9L);
+			t.Rows.Add(2L);
+			SqlParser parser = new SqlParser("SELECT IF(n, 'big', 'small') AS size FROM t");
+			SqlFormulaColumn f = (SqlFormulaColumn)parser.GetSelect().GetColumns()[0];
+			f.GetParameters()[0] = new SqlCriteria(f.GetParameters()[0], ComparisonType.BIGGER, new SqlValueExpression(SqlValueType.NUMBER, 5L));
+
+			SqlColumn rewritten = (SqlColumn)new IfRewriter().Rewrite(f);
+			parser.GetSelect().GetColumns()[0] = rewritten;
+			DataTable result = new SqlExecutor(x => t, null).ExecuteQuery(parser);
+
+			Assert.Equal(new object[] { "big", "small" }, new[] { result.Rows[0]["size"], result.Rows[1]["size"] });
+			Assert.Equal("CASE WHEN \"n\" > 5 THEN 'big' ELSE 'small' END", SqlBuilder.CreateBuilder().Build(rewritten));
 		}
 
 		[Fact]

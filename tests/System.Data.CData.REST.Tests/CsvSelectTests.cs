@@ -72,6 +72,13 @@ public class CsvSelectTests : IDisposable
     }
 
     [Fact]
+    public void Un_case_ecrit_en_sql_classe_les_lignes_du_fichier()
+    {
+        Assert.Equal(new[] { "1:gros", "2:petit", "3:moyen", "4:gros" }, Executer(
+            "SELECT id, CASE WHEN montant > 9 THEN 'gros' WHEN montant > 5 THEN 'moyen' ELSE 'petit' END AS taille FROM ventes ORDER BY id"));
+    }
+
+    [Fact]
     public void Derriere_la_licence_un_select_filtre_les_lignes_d_un_fichier_csv()
     {
         Assert.Equal(new[] { "1:Nord", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE montant > 5 ORDER BY id"));
