@@ -1,0 +1,48 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// ChannelBase (held by no part): the socket-component base of the protocol classes (StreamConnection, TcpListenerBase,
+	/// ...), an EmptyBytes component made with its owner, its socket (none, as StreamConnection's
+	/// two-argument constructor passes, until it connects) and its lock; Qj reads or sets
+	/// a setting through ReadProperty, the name XmppClient overrides. Written so far from its callers: the timeout in seconds
+	/// (setTimeout, StreamConnection's name, and rc, set to 60 by the same constructors), the synchronous mode, the TLS start
+	/// mode (nP sets, LP and GetSslStartMode read: 0 automatic by port, 1 implicit, 2 explicit, 3 none, as ImapClient,
+	/// XmppClient, FtpClient and MailSession branch on it) and the TLS certificate (es sets, KS reads: FtpClient hands its
+	/// own to its data channel). Its other members (nu, whose meaning no caller shows, the socket work, the events) are not written.
+	/// </summary>
+	internal partial class ChannelBase : EmptyBytes
+	{
+		protected readonly object owner;
+		protected System.Net.Sockets.Socket socket;
+		private int timeout;
+		private bool synchronous;
+		private int sslStartMode;
+		private CertificateHandle sslCert;
+
+		internal ChannelBase(object userref, object parentLock) : this(userref, null, parentLock)
+		{
+		}
+
+		internal ChannelBase(object userref, System.Net.Sockets.Socket tcpSocket, object parentLock) : base(parentLock)
+		{
+			owner = userref;
+			socket = tcpSocket;
+		}
+
+		protected internal override string Qj(SettingRequest request) => ReadProperty(request);
+
+		protected internal virtual string ReadProperty(SettingRequest request) => base.Qj(request);
+
+		public void setTimeout(int seconds) { timeout = seconds; }
+		public void rc(int seconds) { setTimeout(seconds); }
+
+		public void setSynchronous(bool value) { synchronous = value; }
+
+		public int GetSslStartMode() { return sslStartMode; }
+		public int LP() { return GetSslStartMode(); }
+		public void nP(int mode) { sslStartMode = mode; }
+
+		public CertificateHandle KS() { return sslCert; }
+		public void es(CertificateHandle certificate) { sslCert = certificate; }
+	}
+}
