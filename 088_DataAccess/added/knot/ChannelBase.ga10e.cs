@@ -4,7 +4,9 @@ namespace DataAccess
 	/// ChannelBase (held by no part): the socket-component base of the protocol classes (StreamConnection, TcpListenerBase,
 	/// ...), an EmptyBytes component made with its owner, its socket (none, as StreamConnection's
 	/// two-argument constructor passes, until it connects) and its lock; Qj reads or sets
-	/// a setting through ReadProperty, the name XmppClient overrides. Written so far from its callers: the timeout in seconds
+	/// a setting through ReadProperty, the name XmppClient overrides. Written so far from its callers: the remote
+	/// host (vX sets, GetRemoteHost and cm read) and port (SetRemotePort and WW set, GetRemotePort and VX read: XmppClient's
+	/// SetHost and SetPort, MailSession's and Pop3Client's default ports, Http3Connection's connect), the timeout in seconds
 	/// (setTimeout, StreamConnection's name, and rc, set to 60 by the same constructors), the synchronous mode, the TLS start
 	/// mode (nP sets, LP and GetSslStartMode read: 0 automatic by port, 1 implicit, 2 explicit, 3 none, as ImapClient,
 	/// XmppClient, FtpClient and MailSession branch on it) and the TLS certificate (es sets, KS reads: FtpClient hands its
@@ -14,6 +16,8 @@ namespace DataAccess
 	{
 		protected readonly object owner;
 		protected System.Net.Sockets.Socket socket;
+		private string remoteHost = "";
+		private int remotePort;
 		private int timeout;
 		private bool synchronous;
 		private int sslStartMode;
@@ -32,6 +36,15 @@ namespace DataAccess
 		protected internal override string Qj(SettingRequest request) => ReadProperty(request);
 
 		protected internal virtual string ReadProperty(SettingRequest request) => base.Qj(request);
+
+		public string GetRemoteHost() { return remoteHost; }
+		public string cm() { return GetRemoteHost(); }
+		public void vX(string host) { remoteHost = host; }
+
+		public int GetRemotePort() { return remotePort; }
+		public int VX() { return GetRemotePort(); }
+		public void SetRemotePort(int port) { remotePort = port; }
+		public void WW(int port) { SetRemotePort(port); }
 
 		public void setTimeout(int seconds) { timeout = seconds; }
 		public void rc(int seconds) { setTimeout(seconds); }
