@@ -7,7 +7,10 @@ namespace DataAccess
 	/// a setting through ReadProperty, the name XmppClient overrides. Written so far from its callers: the remote
 	/// host (vX sets, GetRemoteHost and cm read) and port (SetRemotePort and WW set, GetRemotePort and VX read: XmppClient's
 	/// SetHost and SetPort, MailSession's and Pop3Client's default ports, Http3Connection's connect), the timeout in seconds
-	/// (setTimeout, StreamConnection's name, and rc, set to 60 by the same constructors), the synchronous mode, the TLS start
+	/// (setTimeout, StreamConnection's name, and rc, set to 60 by the same constructors; SecureServer gives a new connection
+	/// setTimeout(GetThrottleLevel()) where FTPServer gives rc(GetThrottleLevel())), the synchronous mode, the send buffer
+	/// size (0: StreamConnection's 65536), whether local streams close after a transfer (autoClose), the log level and the
+	/// waiting flag of a response wait (SecureServer copies the first three onto each connection), the TLS start
 	/// mode (nP sets, LP and GetSslStartMode read: 0 automatic by port, 1 implicit, 2 explicit, 3 none, as ImapClient,
 	/// XmppClient, FtpClient and MailSession branch on it) and the TLS certificate (es sets, KS reads: FtpClient hands its
 	/// own to its data channel). Its other members (nu, whose meaning no caller shows, the socket work, the events) are not written.
@@ -20,6 +23,10 @@ namespace DataAccess
 		private int remotePort;
 		private int timeout;
 		private bool synchronous;
+		private int sendBufferSize;
+		private bool autoClose;
+		private int logLevel;
+		private volatile bool waiting;
 		private int sslStartMode;
 		private CertificateHandle sslCert;
 
@@ -50,6 +57,18 @@ namespace DataAccess
 		public void rc(int seconds) { setTimeout(seconds); }
 
 		public void setSynchronous(bool value) { synchronous = value; }
+
+		public int getSendBufferSize() { return sendBufferSize; }
+		public void setSendBufferSize(int size) { sendBufferSize = size; }
+
+		public bool getAutoClose() { return autoClose; }
+		public void setAutoClose(bool value) { autoClose = value; }
+
+		public int getLogLevel() { return logLevel; }
+		public void setLogLevel(int level) { logLevel = level; }
+
+		public bool isWaiting() { return waiting; }
+		public void setWaiting(bool value) { waiting = value; }
 
 		public int GetSslStartMode() { return sslStartMode; }
 		public int LP() { return GetSslStartMode(); }
