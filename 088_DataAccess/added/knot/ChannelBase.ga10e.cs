@@ -19,6 +19,12 @@ namespace DataAccess
 	{
 		protected readonly object owner;
 		protected System.Net.Sockets.Socket socket;
+
+		/// <summary>The first error while a connect waits (BufferedSocketConnection keeps only that one).</summary>
+		public EdiException O;
+
+		/// <summary>The length of the data in the connection's direct buffer, which can be longer than the data.</summary>
+		public int cmk;
 		private string remoteHost = "";
 		private int remotePort;
 		private int timeout;
