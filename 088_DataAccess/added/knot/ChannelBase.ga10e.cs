@@ -80,6 +80,11 @@ namespace DataAccess
 		public int LP() { return GetSslStartMode(); }
 		public void nP(int mode) { sslStartMode = mode; }
 
+		/// <summary>Events a subclass may take (StreamConnection, OftpSession2, ScpTransferClient): a coded status or warning
+		/// message, and bytes sent; the base does nothing with them, as EmptyBytes with its error event yv.</summary>
+		public virtual void OnStatusMessage(int code, string message) { }
+		public virtual void onBytesSent(int count, byte[] data) { }
+
 		public CertificateHandle KS() { return sslCert; }
 		public void es(CertificateHandle certificate) { sslCert = certificate; }
 	}
