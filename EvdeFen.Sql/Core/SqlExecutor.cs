@@ -459,6 +459,14 @@ namespace EvdeFen.Sql
 			{
 				return HasAggregate(o.GetLeft()) || HasAggregate(o.GetRight());
 			}
+			if (e is SqlCondition n)
+			{
+				return HasAggregate(n.GetLeft()) || HasAggregate(n.GetRight());
+			}
+			if (e is SqlCriteria k)
+			{
+				return HasAggregate(k.GetLeft()) || HasAggregate(k.GetRight());
+			}
 			if (e is SqlColumn c && c.GetExpr() != null && c.GetExpr() != c)
 			{
 				return HasAggregate(c.GetExpr());

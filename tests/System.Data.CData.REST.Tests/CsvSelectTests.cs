@@ -79,6 +79,12 @@ public class CsvSelectTests : IDisposable
     }
 
     [Fact]
+    public void Un_case_sur_un_agregat_sans_group_by_donne_une_ligne()
+    {
+        Assert.Equal(new[] { "lignes:plusieurs" }, Executer("SELECT 'lignes', CASE WHEN 1 > 2 OR 1 < COUNT(*) THEN 'plusieurs' ELSE 'une' END FROM ventes"));
+    }
+
+    [Fact]
     public void Derriere_la_licence_un_select_filtre_les_lignes_d_un_fichier_csv()
     {
         Assert.Equal(new[] { "1:Nord", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE montant > 5 ORDER BY id"));
