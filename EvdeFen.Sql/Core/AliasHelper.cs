@@ -560,7 +560,16 @@ namespace SqlFunctions
 						}
 						else
 						{
-							args.Add(ParseValue(tokenizer, statement));
+							// A condition as an argument (IF(a > 5, ...), IIF(...)) is read as a condition, the WHEN the drivers' rewriters take.
+							int start = tokenizer.CurrentPosition();
+							SqlExpression a = ParseValue(tokenizer, statement);
+							SqlToken next = tokenizer.LookaheadToken2();
+							if (IsComparison(next) || next.Equals("AND") || next.Equals("OR"))
+							{
+								tokenizer.Backtrack(start);
+								a = ParseCondition(tokenizer, statement);
+							}
+							args.Add(a);
 						}
 					}
 					while (Comma(tokenizer));

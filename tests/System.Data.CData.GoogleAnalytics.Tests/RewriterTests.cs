@@ -54,9 +54,8 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			t.Columns.Add("n", typeof(long));
 			t.Rows.Add(9L);
 			t.Rows.Add(2L);
-			SqlParser parser = new SqlParser("SELECT IF(n, 'big', 'small') AS size FROM t");
+			SqlParser parser = new SqlParser("SELECT IF(n > 5, 'big', 'small') AS size FROM t");
 			SqlFormulaColumn f = (SqlFormulaColumn)parser.GetSelect().GetColumns()[0];
-			f.GetParameters()[0] = new SqlCriteria(f.GetParameters()[0], ComparisonType.BIGGER, new SqlValueExpression(SqlValueType.NUMBER, 5L));
 
 			SqlColumn rewritten = (SqlColumn)new IfRewriter().Rewrite(f);
 			parser.GetSelect().GetColumns()[0] = rewritten;
