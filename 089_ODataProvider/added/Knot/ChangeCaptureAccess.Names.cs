@@ -1,0 +1,32 @@
+// ChangeCaptureAccess's members under the short names the cache data accesses call them by, each at a place where 087's
+// twins (MySqlDataAccess, RedshiftMetadata, OracleConnector over RealDbDataAccessBase) call the readable one: bD
+// BuildTableName, vd TruncateTable, aof MaxIdentifierLength, aow RebuildOptions, m ExecuteNonQuery, vm ToBoolOrDefault,
+// and Z NormalizeIdentifier (ported: a name trimmed and upper- or lower-cased as the cache database stores names).
+using EvdeFen.Sql;
+
+namespace ODataProvider {
+    internal abstract partial class ChangeCaptureAccess {
+        protected internal int aof { get { return maxIdentifierLength; } set { maxIdentifierLength = value; } }
+
+        protected internal RebuildOptions aow { get { return rebuildOptions; } set { rebuildOptions = value; } }
+
+        protected internal string bD(SqlTable table) { return BuildTableName(table); }
+
+        protected internal static SqlTable vd(SqlTable table, int maxLength) { return TruncateTableName(table, maxLength); }
+
+        protected internal void m(SQLQuery query, QueryParameterCollection parameters, int behaviorType) { ExecuteNonQuery(query, parameters, behaviorType); }
+
+        public static bool vm(object value, bool defaultValue) { return ToBoolean(value, defaultValue); }
+
+        protected internal string Z(string identifier) {
+            if (!string.IsNullOrEmpty(identifier)) {
+                if (rebuildOptions.GetStoresUpperCaseIdentifiers()) {
+                    identifier = identifier.Trim().ToUpper();
+                } else if (rebuildOptions.GetStoresLowercaseIdentifiers()) {
+                    identifier = identifier.Trim().ToLower();
+                }
+            }
+            return identifier;
+        }
+    }
+}
