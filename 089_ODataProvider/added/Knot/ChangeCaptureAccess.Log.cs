@@ -1,5 +1,6 @@
-// ChangeCaptureAccess's query log, after 087's RealDbDataAccessBase (GetProviderName, LogQuery, WriteLog), under the short
-// names the cache data accesses call: v (LogQuery), MY (EnsureConnected) and Ou (QuoteIdentifier).
+// ChangeCaptureAccess's query log, after 087's RealDbDataAccessBase (GetProviderName, LogQuery, LogMessage, WriteLog), under
+// the short names the cache data accesses call: v (LogQuery), y (LogMessage; with a log module, the line written under it,
+// where 087's twin writes WriteLog with the same prefix), MY (EnsureConnected) and Ou (QuoteIdentifier).
 namespace ODataProvider {
     internal abstract partial class ChangeCaptureAccess {
         /// <summary>The data access's name in its log lines; every cache data access gives its own.</summary>
@@ -12,6 +13,20 @@ namespace ODataProvider {
         }
 
         public void v(string message, int level) { LogQuery(message, level); }
+
+        /// <summary>A line with its arguments put in by the logger (087's LogMessage; the arguments as texts).</summary>
+        public void y(int level, string message, params object[] args) {
+            if (DataConnection != null && DataConnection.GetLogger() != null) {
+                string[] texts = args == null ? null : System.Array.ConvertAll(args, a => a == null ? null : a.ToString());
+                DataConnection.GetLogger().Log(level, "[" + MI() + "|Q-Id]\t", "[RealDB:" + GetProviderName() + "] " + message, texts);
+            }
+        }
+
+        public void y(int level, EvdeFen.Sql.ILogModule module, string message) {
+            if (DataConnection != null && DataConnection.GetLogger() != null) {
+                DataConnection.GetLogger().Log(level, module, message);
+            }
+        }
 
         public void MY() { EnsureConnected(); }
 
