@@ -1,6 +1,8 @@
 // ChangeCaptureAccess's query log, after 087's RealDbDataAccessBase (GetProviderName, LogQuery, LogMessage, WriteLog), under
 // the short names the cache data accesses call: v (LogQuery), y (LogMessage; with a log module, the line written under it,
-// where 087's twin writes WriteLog with the same prefix), MY (EnsureConnected) and Ou (QuoteIdentifier).
+// where 087's twin writes WriteLog with the same prefix), MY (EnsureConnected) and Ou (QuoteIdentifier); OracleDatabaseMetadata's
+// readable names Log (LogQuery; with the level first, as SqlServerDataAccess calls it, LogMessage), LogFormat (LogMessage, or
+// the line under a log module) and EnsureOpen (EnsureConnected).
 namespace ODataProvider {
     internal abstract partial class ChangeCaptureAccess {
         /// <summary>The data access's name in its log lines; every cache data access gives its own.</summary>
@@ -29,6 +31,20 @@ namespace ODataProvider {
         }
 
         public void MY() { EnsureConnected(); }
+
+        public void Log(string message, int level) { LogQuery(message, level); }
+
+        public void Log(int level, string message, params object[] args) { y(level, message, args); }
+
+        public void LogFormat(int level, string message, params object[] args) { y(level, message, args); }
+
+        public void LogFormat(int level, EvdeFen.Sql.ILogModule module, string message, params object[] args) {
+            if (DataConnection != null && DataConnection.GetLogger() != null) {
+                DataConnection.GetLogger().Log(level, module, message, args);
+            }
+        }
+
+        public void EnsureOpen() { EnsureConnected(); }
 
         protected internal string Ou(string identifier) { return QuoteIdentifier(identifier); }
     }

@@ -1,7 +1,7 @@
 // ChangeCaptureAccess's members under the short names the cache data accesses call them by, each at a place where 087's
 // twins (MySqlDataAccess, RedshiftMetadata, OracleConnector over RealDbDataAccessBase) call the readable one: bD
 // BuildTableName, vd TruncateTable, aof MaxIdentifierLength, aow RebuildOptions, m ExecuteNonQuery, vm ToBoolOrDefault,
-// and Z NormalizeIdentifier (ported: a name trimmed and upper- or lower-cased as the cache database stores names).
+// and Z NormalizeIdentifier, OracleDatabaseMetadata's NormalizeName (ported: a name trimmed and upper- or lower-cased as the cache database stores names).
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -17,6 +17,8 @@ namespace ODataProvider {
         protected internal void m(SQLQuery query, QueryParameterCollection parameters, int behaviorType) { ExecuteNonQuery(query, parameters, behaviorType); }
 
         public static bool vm(object value, bool defaultValue) { return ToBoolean(value, defaultValue); }
+
+        protected internal string NormalizeName(string identifier) { return Z(identifier); }
 
         protected internal string Z(string identifier) {
             if (!string.IsNullOrEmpty(identifier)) {
