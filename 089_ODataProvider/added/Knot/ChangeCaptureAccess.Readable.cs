@@ -1,0 +1,30 @@
+// ChangeCaptureAccess's members under the readable names DriverDataAccess (CDataODataAccess.cs) calls them by, where the
+// other cache data accesses call the short ones at the same places: CheckConnection (MY), LogMessage(message, level)
+// (v), LogInternal (y), VerbosityDetailed and VerbosityInformation (ano and ann: the getSchemas and getColumns traces),
+// NaiveBooleanValue/NaiveIntValue (vm, W), GetWrappedName (bD), EnsureTempTableName (Z) and connection (the data connection).
+using EvdeFen.Sql;
+
+namespace ODataProvider {
+    internal abstract partial class ChangeCaptureAccess {
+        public static int VerbosityDetailed { get { return ano; } }
+        public static int VerbosityInformation { get { return ann; } }
+
+        protected internal IDataConnection connection { get { return DataConnection; } }
+
+        public void CheckConnection() { EnsureConnected(); }
+
+        public void LogMessage(string message, int level) { LogQuery(message, level); }
+
+        public void LogInternal(int level, string message, params object[] args) { y(level, message, args); }
+
+        public void LogInternal(int level, ILogModule module, string message) { y(level, module, message); }
+
+        public static bool NaiveBooleanValue(object value, bool defaultValue) { return ToBoolean(value, defaultValue); }
+
+        public static int NaiveIntValue(object value, int defaultValue) { return ToInt32(value, defaultValue); }
+
+        protected internal string GetWrappedName(SqlTable table) { return bD(table); }
+
+        protected internal string EnsureTempTableName(string identifier) { return Z(identifier); }
+    }
+}
