@@ -5,7 +5,9 @@
 // next in one line); rebuildOptions, the dialect's options with the two identifier case flags of the connection, set
 // once the connection is open (GetRebuildOptions as Oracle and Vertica name the hook, CreateRebuildOptions as Redshift
 // does, Mr as the bulk writers call it); maxIdentifierLength, the longest table name, none (-1) until a subclass sets it,
-// and the names cut to it (TruncateIdentifier, TruncateTableName); typeMappings, the cache database's types.
+// and the names cut to it (TruncateIdentifier, TruncateTableName); typeMappings, the cache database's types; b, the
+// query modifier that may rewrite a statement before it is built (087's QueryModifier, made by CreateQueryModifier on
+// connect: its hook has four names in the subclasses, each maps to the next, none without one).
 using System;
 using EvdeFen.Sql;
 
@@ -15,6 +17,12 @@ namespace ODataProvider {
         protected internal ObjectList typeMappings;
         protected internal RebuildOptions rebuildOptions;
         protected internal int maxIdentifierLength = -1;
+        protected internal SqlNameNormalizer b;
+
+        protected internal virtual SqlNameNormalizer CreateMetadataReader() { return CreateSqlDialect(); }
+        protected internal virtual SqlNameNormalizer CreateSqlDialect() { return CreateQueryRewriter(); }
+        protected internal virtual SqlNameNormalizer CreateQueryRewriter() { return CreateQueryVisitor(); }
+        protected internal virtual SqlNameNormalizer CreateQueryVisitor() { return null; }
 
         protected internal virtual ProviderResult GetConnectionInfo(string providerName, string connectionString, KeyValueMap<string, string> properties) { return GetSettings(providerName, connectionString, properties); }
         protected internal virtual ProviderResult GetSettings(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ParseObjectName(providerName, connectionString, properties); }

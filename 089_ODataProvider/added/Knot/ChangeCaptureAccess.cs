@@ -5,7 +5,7 @@
 // (else "cacheconnection"), opened by Connect, with its transactions, its tables and columns read through
 // the connection's GetSchema collections, and its statements run as commands whose rows are read into an
 // InMemoryResultSet; MI, the connection id of the log lines, and Mh, the open transaction. The subclasses' own
-// hooks, named otherwise in each of them, are not written yet.
+// hooks, named otherwise in each of them, lead to one another (ChangeCaptureAccess.Rebuild.cs).
 using System;
 using System.Data;
 using System.Data.Common;
@@ -97,6 +97,7 @@ namespace ODataProvider {
             }
             Connection = connection;
             AutoCommit = true;
+            b = CreateMetadataReader();
             rebuildOptions = CreateRebuildOptions();
             typeMappings = CreateTypeMappings();
         }
