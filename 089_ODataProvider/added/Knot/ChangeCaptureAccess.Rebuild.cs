@@ -1,7 +1,7 @@
 // ChangeCaptureAccess's SQL dialect and rebuild options, after 087's RealDbDataAccessBase (SqlDialect, CreateDialect,
 // CreateRebuildOptions, GetConnectionProperty, BuildTableName, QuoteIdentifier, MaxIdentifierLength, TruncateName, TruncateTable,
 // CreateTypeMappings): aox, the dialect
-// that Connect asks the subclass for (its hook, CreateDialect in 087, has five names in the subclasses: each maps to the
+// that Connect asks the subclass for (its hook, CreateDialect in 087, has six names in the subclasses: each maps to the
 // next in one line); rebuildOptions, the dialect's options with the two identifier case flags of the connection, set
 // once the connection is open (GetRebuildOptions as Oracle and Vertica name the hook, CreateRebuildOptions as Redshift
 // does, Mr as the bulk writers call it); maxIdentifierLength, the longest table name, none (-1) until a subclass sets it,
@@ -28,7 +28,8 @@ namespace ODataProvider {
         protected internal virtual ProviderResult GetSettings(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ParseObjectName(providerName, connectionString, properties); }
         protected internal virtual ProviderResult ParseObjectName(string providerName, string connectionString, KeyValueMap<string, string> properties) { return GetConnectionFactory(providerName, connectionString, properties); }
         protected internal virtual ProviderResult GetConnectionFactory(string providerName, string connectionString, KeyValueMap<string, string> properties) { return CreateDataSource(providerName, connectionString, properties); }
-        protected internal virtual ProviderResult CreateDataSource(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ProviderResult.o(providerName); }
+        protected internal virtual ProviderResult CreateDataSource(string providerName, string connectionString, KeyValueMap<string, string> properties) { return GetProviderFactory(providerName, connectionString, properties); }
+        protected internal virtual ProviderResult GetProviderFactory(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ProviderResult.o(providerName); }
 
         /// <summary>The cache database's types (TypeMapping rows), made once the connection is open; the subclasses name the hook four ways, each maps to the next. The default is 087's list.</summary>
         protected internal virtual ObjectList CreateTypeMappings() { return GetTypeMappings(); }
