@@ -1,7 +1,10 @@
 // ChangeCaptureAccess's members under the readable names DriverDataAccess (CDataODataAccess.cs) calls them by, where the
 // other cache data accesses call the short ones at the same places: CheckConnection (MY), LogMessage(message, level)
 // (v), LogInternal (y), VerbosityDetailed and VerbosityInformation (ano and ann: the getSchemas and getColumns traces),
-// NaiveBooleanValue/NaiveIntValue (vm, W), GetWrappedName (bD), EnsureTempTableName (Z) and connection (the data connection).
+// NaiveBooleanValue/NaiveIntValue (vm, W), GetWrappedName (bD), EnsureTempTableName (Z) and connection (the data connection);
+// and those DatabricksDataAccess calls where 087's DatabricksDataAccess calls the readable ones: ScrubString
+// (NormalizeIdentifier), BuildIdentifier (BuildTableName), ScrubSqlTable (TruncateTable), useParameters
+// (MaxIdentifierLength), ExecuteUpdate (ExecuteNonQuery).
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -24,6 +27,16 @@ namespace ODataProvider {
         public static int NaiveIntValue(object value, int defaultValue) { return ToInt32(value, defaultValue); }
 
         protected internal string GetWrappedName(SqlTable table) { return bD(table); }
+
+        protected internal string ScrubString(string identifier) { return Z(identifier); }
+
+        protected internal string BuildIdentifier(SqlTable table) { return bD(table); }
+
+        protected internal static SqlTable ScrubSqlTable(SqlTable table, int maxLength) { return vd(table, maxLength); }
+
+        protected internal int useParameters { get { return maxIdentifierLength; } set { maxIdentifierLength = value; } }
+
+        protected internal void ExecuteUpdate(SQLQuery query, QueryParameterCollection parameters, int behaviorType) { m(query, parameters, behaviorType); }
 
         protected internal string EnsureTempTableName(string identifier) { return Z(identifier); }
     }
