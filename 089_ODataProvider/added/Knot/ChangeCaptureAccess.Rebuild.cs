@@ -1,11 +1,13 @@
 // ChangeCaptureAccess's SQL dialect and rebuild options, after 087's RealDbDataAccessBase (SqlDialect, CreateDialect,
 // CreateRebuildOptions, GetConnectionProperty, BuildTableName, QuoteIdentifier, MaxIdentifierLength, TruncateName, TruncateTable,
 // CreateTypeMappings): aox, the dialect
-// that Connect asks the subclass for (its hook, CreateDialect in 087, has five names in the subclasses: each maps to the
+// that Connect asks the subclass for (its hook, CreateDialect in 087, has six names in the subclasses: each maps to the
 // next in one line); rebuildOptions, the dialect's options with the two identifier case flags of the connection, set
 // once the connection is open (GetRebuildOptions as Oracle and Vertica name the hook, CreateRebuildOptions as Redshift
 // does, Mr as the bulk writers call it); maxIdentifierLength, the longest table name, none (-1) until a subclass sets it,
-// and the names cut to it (TruncateIdentifier, TruncateTableName); typeMappings, the cache database's types.
+// and the names cut to it (TruncateIdentifier, TruncateTableName); typeMappings, the cache database's types; b, the
+// query modifier that may rewrite a statement before it is built (087's QueryModifier, made by CreateQueryModifier on
+// connect: its hook has four names in the subclasses, each maps to the next, none without one).
 using System;
 using EvdeFen.Sql;
 
@@ -15,12 +17,19 @@ namespace ODataProvider {
         protected internal ObjectList typeMappings;
         protected internal RebuildOptions rebuildOptions;
         protected internal int maxIdentifierLength = -1;
+        protected internal SqlNameNormalizer b;
+
+        protected internal virtual SqlNameNormalizer CreateMetadataReader() { return CreateSqlDialect(); }
+        protected internal virtual SqlNameNormalizer CreateSqlDialect() { return CreateQueryRewriter(); }
+        protected internal virtual SqlNameNormalizer CreateQueryRewriter() { return CreateQueryVisitor(); }
+        protected internal virtual SqlNameNormalizer CreateQueryVisitor() { return null; }
 
         protected internal virtual ProviderResult GetConnectionInfo(string providerName, string connectionString, KeyValueMap<string, string> properties) { return GetSettings(providerName, connectionString, properties); }
         protected internal virtual ProviderResult GetSettings(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ParseObjectName(providerName, connectionString, properties); }
         protected internal virtual ProviderResult ParseObjectName(string providerName, string connectionString, KeyValueMap<string, string> properties) { return GetConnectionFactory(providerName, connectionString, properties); }
         protected internal virtual ProviderResult GetConnectionFactory(string providerName, string connectionString, KeyValueMap<string, string> properties) { return CreateDataSource(providerName, connectionString, properties); }
-        protected internal virtual ProviderResult CreateDataSource(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ProviderResult.o(providerName); }
+        protected internal virtual ProviderResult CreateDataSource(string providerName, string connectionString, KeyValueMap<string, string> properties) { return GetProviderFactory(providerName, connectionString, properties); }
+        protected internal virtual ProviderResult GetProviderFactory(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ProviderResult.o(providerName); }
 
         /// <summary>The cache database's types (TypeMapping rows), made once the connection is open; the subclasses name the hook four ways, each maps to the next. The default is 087's list.</summary>
         protected internal virtual ObjectList CreateTypeMappings() { return GetTypeMappings(); }
