@@ -132,6 +132,10 @@ namespace EvdeFen.Sql
 					}
 				}
 			}
+			else if (expression is SqlConditionNode node)
+			{
+				CollectParameters(node, parameters);
+			}
 			else if (expression is SqlColumn column && column.GetExpr() != null && column.GetExpr() != expression)
 			{
 				CollectParameters(column.GetExpr(), parameters);

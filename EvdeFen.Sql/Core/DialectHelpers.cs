@@ -121,7 +121,7 @@ namespace EvdeFen.Sql
 				StringBuilder sb = new StringBuilder(f.GetName()).Append('(');
 				for (int i = 0; i < f.GetParameters().Count; i++)
 				{
-					sb.Append(i > 0 ? ", " : "").Append(Build(f.GetParameters()[i]));
+					sb.Append(i > 0 ? ", " : "").Append(BuildExpr(f.GetParameters()[i]));
 				}
 				return sb.Append(')').ToString();
 			}

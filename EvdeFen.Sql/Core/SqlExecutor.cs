@@ -463,9 +463,13 @@ namespace EvdeFen.Sql
 			{
 				return HasAggregate(n.GetLeft()) || HasAggregate(n.GetRight());
 			}
+			if (e is SqlConditionNot nn)
+			{
+				return HasAggregate(nn.GetCondition());
+			}
 			if (e is SqlCriteria k)
 			{
-				return HasAggregate(k.GetLeft()) || HasAggregate(k.GetRight());
+				return HasAggregate(k.GetLeft()) || HasAggregate(k.GetRight()) || (k.GetValues() != null && k.GetValues().Exists(HasAggregate));
 			}
 			if (e is SqlColumn c && c.GetExpr() != null && c.GetExpr() != c)
 			{

@@ -81,7 +81,7 @@ public class CsvSelectTests : IDisposable
     [Fact]
     public void Un_case_sur_un_agregat_sans_group_by_donne_une_ligne()
     {
-        Assert.Equal(new[] { "lignes:plusieurs" }, Executer("SELECT 'lignes', CASE WHEN 1 > 2 OR 1 < COUNT(*) THEN 'plusieurs' ELSE 'une' END FROM ventes"));
+        Assert.Equal(new[] { "lignes:plusieurs" }, Executer("SELECT 'lignes', CASE WHEN NOT (1 > 2 OR 1 >= COUNT(*)) THEN 'plusieurs' ELSE 'une' END FROM ventes"));
     }
 
     [Fact]
