@@ -478,19 +478,30 @@ namespace EvdeFen.Sql
 			return false;
 		}
 
+		// WHERE, HAVING, ON and CASE WHEN keep a row or branch only on TRUE.
 		private bool Test(SqlConditionNode node, Row r)
+		{
+			return Truth(node, r) == true;
+		}
+
+		// SQL's three-valued logic: null is UNKNOWN (C#'s bool? | & ! follow SQL's truth tables).
+		private bool? Truth(SqlConditionNode node, Row r)
 		{
 			switch (node)
 			{
 				case SqlCondition c:
-					return c.GetLogicOp() == SqlLogicalOperator.Or ? Test(c.GetLeft(), r) || Test(c.GetRight(), r) : Test(c.GetLeft(), r) && Test(c.GetRight(), r);
+					return c.GetLogicOp() == SqlLogicalOperator.Or ? Truth(c.GetLeft(), r) | Truth(c.GetRight(), r) : Truth(c.GetLeft(), r) & Truth(c.GetRight(), r);
 				case SqlConditionNot n:
-					return !Test(n.GetCondition(), r);
+					return !Truth(n.GetCondition(), r);
 				case SqlConditionExists e:
 					return Select((SqlSelectStatement)e.GetSubQuery(), r).Rows.Count > 0;
 				case SqlConditionInSelect q:
 					{
 						SqlValue left = Eval(q.GetLeft(), r);
+						if (left.IsNull())
+						{
+							return null;
+						}
 						DataTable t = Select((SqlSelectStatement)q.GetRightQuery(), r);
 						bool found = false;
 						foreach (DataRow dr in t.Rows)
@@ -505,7 +516,7 @@ namespace EvdeFen.Sql
 			throw new SqlParseException("Unsupported condition: " + node + ".");
 		}
 
-		private bool Compare(SqlCriteria c, Row r)
+		private bool? Compare(SqlCriteria c, Row r)
 		{
 			SqlValue left = Eval(c.GetLeft(), r);
 			switch (c.GetOperator())
@@ -519,7 +530,7 @@ namespace EvdeFen.Sql
 					{
 						if (left.IsNull())
 						{
-							return false;
+							return null;
 						}
 						bool found = c.GetValues().Exists(v => SqlValue.Compare(left, Eval(v, r)) == 0);
 						return c.GetOperator() == ComparisonType.IN ? found : !found;
@@ -528,7 +539,7 @@ namespace EvdeFen.Sql
 			SqlValue right = Eval(c.GetRight(), r);
 			if (left.IsNull() || right.IsNull())
 			{
-				return false;
+				return null;
 			}
 			switch (c.GetOperator())
 			{
@@ -565,7 +576,10 @@ namespace EvdeFen.Sql
 				case SqlOperationExpression o:
 					return SqlOperationExpression.Evaluate(o.GetOperator(), Eval(o.GetLeft(), r), Eval(o.GetRight(), r));
 				case SqlConditionNode n:
-					return new SqlValue(SqlValueType.BOOLEAN, Test(n, r));
+					{
+						bool? t = Truth(n, r);
+						return t == null ? SqlValue.GetNullValueInstance() : new SqlValue(SqlValueType.BOOLEAN, t.Value);
+					}
 				case SqlSubQueryExpression q:
 					{
 						DataTable t = Select((SqlSelectStatement)q.GetQuery(), r);

@@ -90,6 +90,14 @@ public class CsvSelectTests : IDisposable
         Assert.Equal(new[] { "1:Nord", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE montant > 5 ORDER BY id"));
     }
 
+    // A row without its montant cell reads it as NULL, which makes montant > 5 UNKNOWN, and NOT UNKNOWN is UNKNOWN: the row stays out.
+    [Fact]
+    public void Un_not_sur_un_montant_null_ne_garde_pas_la_ligne()
+    {
+        IO.File.AppendAllText(fichier, "5,Ouest\r\n");
+        Assert.Equal(new[] { "2:Sud" }, Executer("SELECT id, region FROM ventes WHERE NOT (montant > 5) ORDER BY id"));
+    }
+
     [Fact]
     public void Derriere_la_licence_un_fichier_csv_absent_est_une_erreur()
     {
