@@ -560,11 +560,18 @@ namespace SqlFunctions
 						}
 						else
 						{
-							// A condition as an argument (IF(a > 5, ...), IIF(...)) is read as a condition, the WHEN the drivers' rewriters take.
+							// A condition as an argument (IF(a > 5, ...), IIF(NOT ..., ...)) is read as a condition, the WHEN the drivers' rewriters take.
 							int start = tokenizer.CurrentPosition();
-							SqlExpression a = ParseValue(tokenizer, statement);
+							SqlExpression a = null;
+							try
+							{
+								a = ParseValue(tokenizer, statement);
+							}
+							catch (SqlParseException)
+							{
+							}
 							SqlToken next = tokenizer.LookaheadToken2();
-							if (IsComparison(next) || next.Equals("AND") || next.Equals("OR"))
+							if (a == null || IsComparison(next) || next.Equals("AND") || next.Equals("OR"))
 							{
 								tokenizer.Backtrack(start);
 								a = ParseCondition(tokenizer, statement);

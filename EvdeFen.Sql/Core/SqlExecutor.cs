@@ -533,6 +533,10 @@ namespace EvdeFen.Sql
 							return null;
 						}
 						bool found = c.GetValues().Exists(v => SqlValue.Compare(left, Eval(v, r)) == 0);
+						if (!found && c.GetValues().Exists(v => Eval(v, r).IsNull()))
+						{
+							return null;
+						}
 						return c.GetOperator() == ComparisonType.IN ? found : !found;
 					}
 			}

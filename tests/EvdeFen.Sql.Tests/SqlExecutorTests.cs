@@ -99,6 +99,14 @@ public class SqlExecutorTests
         var ex = Assert.Throws<SqlParseException>(() => Executor(Ventes()).ExecuteQuery(new SqlParser("SELECT Prix FROM Ventes")));
         Assert.Contains("Prix", ex.Message);
     }
+
+    [Fact]
+    public void A_function_argument_starting_with_not_reads_as_a_condition()
+    {
+        var iif = (SqlFormulaColumn)new SqlParser("SELECT IIF(NOT Montant > 5, 'small', 'big') FROM Ventes").GetSelect().GetColumns()[0];
+
+        Assert.IsType<SqlConditionNot>(iif.GetParameters()[0]);
+    }
 }
 
 public class PostgreSQLDialectTests

@@ -98,6 +98,14 @@ public class CsvSelectTests : IDisposable
         Assert.Equal(new[] { "2:Sud" }, Executer("SELECT id, region FROM ventes WHERE NOT (montant > 5) ORDER BY id"));
     }
 
+    // Row 5's list (1, NULL) holds no 5 but a NULL: NOT IN is UNKNOWN, the row stays out.
+    [Fact]
+    public void Un_not_in_avec_un_null_dans_la_liste_ne_garde_pas_la_ligne()
+    {
+        IO.File.AppendAllText(fichier, "5,Ouest\r\n");
+        Assert.Equal(new[] { "2:Sud", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE id NOT IN (1, montant) ORDER BY id"));
+    }
+
     [Fact]
     public void Derriere_la_licence_un_fichier_csv_absent_est_une_erreur()
     {
