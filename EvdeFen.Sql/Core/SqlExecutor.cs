@@ -532,12 +532,17 @@ namespace EvdeFen.Sql
 						{
 							return null;
 						}
-						bool found = c.GetValues().Exists(v => SqlValue.Compare(left, Eval(v, r)) == 0);
-						if (!found && c.GetValues().Exists(v => Eval(v, r).IsNull()))
+						bool sawNull = false;
+						foreach (SqlExpression v in c.GetValues())
 						{
-							return null;
+							SqlValue item = Eval(v, r);
+							if (SqlValue.Compare(left, item) == 0)
+							{
+								return c.GetOperator() == ComparisonType.IN;
+							}
+							sawNull |= item.IsNull();
 						}
-						return c.GetOperator() == ComparisonType.IN ? found : !found;
+						return sawNull ? null : c.GetOperator() == ComparisonType.NOT_IN;
 					}
 			}
 			SqlValue right = Eval(c.GetRight(), r);
@@ -729,10 +734,12 @@ namespace EvdeFen.Sql
 			if (name == "CASE")
 			{
 				// The operand (null in a searched CASE), WHEN/THEN pairs, then the ELSE if one is left: the first WHEN that holds gives the value.
+				SqlValue operand = args[0] == null ? null : Eval(args[0], r);
 				int w = 1;
 				for (; w + 1 < args.Count; w += 2)
 				{
-					if (Eval(args[0] == null ? args[w] : new SqlCriteria(args[0], ComparisonType.EQUAL, args[w]), r).GetValueAsBool(false))
+					SqlValue when = Eval(args[w], r);
+					if (operand == null ? when.GetValueAsBool(false) : !operand.IsNull() && !when.IsNull() && SqlValue.Compare(operand, when) == 0)
 					{
 						return Eval(args[w + 1], r);
 					}
