@@ -9,7 +9,7 @@ namespace SqlFunctions
 	/// makes the engine takes (G) and then clears, and makes a new one for every other request (r): RequestHost.CreateRequest
 	/// with no callback and no payloads. Moved here from Shells.cs with EnvironmentName (connect10a).
 	/// </summary>
-	internal class AppConstants
+	internal partial class AppConstants
 	{
 		/// <summary>The name of the environment that a script's "env" item gives (AboutItem); none (null) until a host sets it.</summary>
 		public static string EnvironmentName;

@@ -30,6 +30,7 @@ namespace SqlFunctions
 		private int proxyPort;
 		private bool proxyAutoDetect;
 		private int timeout = 60000;
+		private bool useSsl = true;
 		private byte[] received = new byte[0], content = new byte[0];
 
 		public HttpClientSession(IHttpCallbacks owner) { this.owner = owner; }
@@ -52,6 +53,9 @@ namespace SqlFunctions
 		public void rX(int milliseconds) { timeout = milliseconds; }
 		public void rp(string value) { service = value ?? ""; }
 		public void rs(string value) { region = value ?? ""; }
+		/// <summary>Whether the requests go over https (S3TokenStore sets it right after the bucket, as 090's S3 client takes
+		/// rG(ssl); c11a).</summary>
+		public void j(bool ssl) { useSsl = ssl; }
 
 		/// <summary>A setting "Name=value" kept (a name alone reads its value back).</summary>
 		public string rq(string setting)
@@ -155,7 +159,7 @@ namespace SqlFunctions
 		private byte[] Send(HttpMethod method, string path, byte[] body)
 		{
 			using (HttpClient http = new HttpClient(Handler()) { Timeout = TimeSpan.FromMilliseconds(timeout <= 0 ? 60000 : timeout) })
-			using (HttpRequestMessage request = new HttpRequestMessage(method, "https://storage.googleapis.com/" + bucket + "/" + Uri.EscapeDataString(path).Replace("%2F", "/")))
+			using (HttpRequestMessage request = new HttpRequestMessage(method, (useSsl ? "https" : "http") + "://storage.googleapis.com/" + bucket + "/" + Uri.EscapeDataString(path).Replace("%2F", "/")))
 			{
 				request.Headers.TryAddWithoutValidation("Authorization", Option("OAuthAuthorization"));
 				if (body != null)
@@ -189,6 +193,7 @@ namespace SqlFunctions
 			{
 				config.RegionEndpoint = Amazon.RegionEndpoint.GetBySystemName(region);
 			}
+			config.UseHttp = !useSsl;
 			config.Timeout = TimeSpan.FromMilliseconds(timeout <= 0 ? 60000 : timeout);
 			config.HttpClientFactory = new HandlerFactory(this);
 			AWSCredentials credentials = Flag("UseFirewallForEC2CredsRetrieval") ? new InstanceProfileAWSCredentials(Proxy()) : new InstanceProfileAWSCredentials();

@@ -470,7 +470,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal abstract class ByteWriterBase
+	internal abstract partial class ByteWriterBase
 	{
 		public abstract void Write(byte[] data, int offset, int count);
 		public abstract int GetLength();

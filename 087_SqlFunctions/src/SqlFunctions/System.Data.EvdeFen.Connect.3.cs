@@ -558,7 +558,7 @@ namespace SqlFunctions
 		}
 	}
 
-	internal class CacheManager
+	internal partial class CacheManager
 	{
 
 		public string CacheFileName = "cache.db";
