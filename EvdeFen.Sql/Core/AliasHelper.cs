@@ -396,6 +396,12 @@ namespace SqlFunctions
 			if (t.Equals("IN"))
 			{
 				tokenizer.EnsureNextToken("(");
+				if (tokenizer.LookaheadToken2().Equals("SELECT"))
+				{
+					SqlQueryStatement q = ParseQuery(tokenizer, statement == null ? null : statement.GetDialectProcessor());
+					tokenizer.EnsureNextToken(")");
+					return new SqlConditionInSelect(left, q, false, not ? ComparisonType.NOT_IN : ComparisonType.IN);
+				}
 				SqlCollection<SqlExpression> values = new SqlCollection<SqlExpression>();
 				do
 				{

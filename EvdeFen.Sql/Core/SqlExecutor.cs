@@ -503,12 +503,14 @@ namespace EvdeFen.Sql
 							return null;
 						}
 						DataTable t = Select((SqlSelectStatement)q.GetRightQuery(), r);
-						bool found = false;
+						bool found = false, sawNull = false;
 						foreach (DataRow dr in t.Rows)
 						{
 							found |= SqlValue.Compare(left, SqlValue.FromObject(dr[0])) == 0;
+							sawNull |= dr[0] is DBNull;
 						}
-						return q.GetOperator() == ComparisonType.NOT_IN ? !found : found;
+						// Without a match, a NULL among the rows makes [NOT] IN UNKNOWN, as for an IN list.
+						return !found && sawNull ? null : q.GetOperator() == ComparisonType.NOT_IN ? !found : found;
 					}
 				case SqlCriteria c:
 					return Compare(c, r);

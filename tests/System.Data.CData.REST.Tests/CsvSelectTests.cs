@@ -106,6 +106,15 @@ public class CsvSelectTests : IDisposable
         Assert.Equal(new[] { "2:Sud", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE id NOT IN (1, montant) ORDER BY id"));
     }
 
+    // Row 5's montant is NULL: an id the sub-query's rows do not hold is neither IN nor NOT IN them (UNKNOWN).
+    [Fact]
+    public void Un_in_select_dont_les_lignes_tiennent_un_null_est_inconnu_sans_egalite()
+    {
+        IO.File.AppendAllText(fichier, "5,Ouest\r\n");
+        Assert.Equal(new[] { "3:inconnu", "4:dans", "5:inconnu" }, Executer("SELECT id, CASE WHEN id NOT IN (SELECT montant FROM ventes) THEN 'hors' "
+            + "WHEN id IN (SELECT montant FROM ventes) THEN 'dans' ELSE 'inconnu' END FROM ventes WHERE id > 2 ORDER BY id"));
+    }
+
     [Fact]
     public void Derriere_la_licence_un_fichier_csv_absent_est_une_erreur()
     {
