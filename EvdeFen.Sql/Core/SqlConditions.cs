@@ -85,6 +85,11 @@ namespace EvdeFen.Sql
 		{
 			return new SqlConditionNot((SqlConditionNode)condition.Clone());
 		}
+
+		public override string ToString()
+		{
+			return "NOT (" + condition + ")";
+		}
 	}
 
 	/// <summary>EXISTS (sub-query).</summary>
@@ -105,6 +110,11 @@ namespace EvdeFen.Sql
 		public override object Clone()
 		{
 			return new SqlConditionExists((SqlQueryStatement)query.Clone());
+		}
+
+		public override string ToString()
+		{
+			return "EXISTS (" + query + ")";
 		}
 	}
 
@@ -177,7 +187,7 @@ namespace EvdeFen.Sql
 
 		public override string ToString()
 		{
-			return left + " " + op + " " + (values != null ? "(" + string.Join(", ", values) + ")" : Convert.ToString(right));
+			return left + " " + GetOperatorAsString() + " " + (values != null ? "(" + string.Join(", ", values) + ")" : Convert.ToString(right));
 		}
 	}
 }
@@ -208,6 +218,11 @@ namespace EvdeFen.Sql
 		public override object Clone()
 		{
 			return new SqlConditionInSelect((SqlExpression)left.Clone(), (SqlQueryStatement)rightQuery.Clone(), all, op);
+		}
+
+		public override string ToString()
+		{
+			return left + " " + SqlCriteria.OperatorText(op) + (op == ComparisonType.IN || op == ComparisonType.NOT_IN ? "" : all ? " ALL" : " ANY") + " (" + rightQuery + ")";
 		}
 	}
 }

@@ -107,6 +107,14 @@ public class SqlExecutorTests
 
         Assert.IsType<SqlConditionNot>(iif.GetParameters()[0]);
     }
+
+    [Fact]
+    public void An_unaliased_iif_takes_its_condition_written_as_sql_for_alias()
+    {
+        var iif = new SqlParser("SELECT IIF(NOT Montant > 5, 'small', 'big') FROM Ventes").GetSelect().GetColumns()[0];
+
+        Assert.Equal("IIF(NOT (Montant > 5), 'small', 'big')", iif.GetAlias());
+    }
 }
 
 public class PostgreSQLDialectTests
