@@ -373,6 +373,7 @@ namespace EvdeFen.Sql
 				Source right = Load(join.GetTable());
 				sources.Add(right);
 				List<Row> joined = new List<Row>();
+				DataRow nulls = null;
 				foreach (Row r in rows)
 				{
 					bool matched = false;
@@ -387,7 +388,7 @@ namespace EvdeFen.Sql
 					}
 					if (!matched && join.GetJoinType() == JoinType.LEFT)
 					{
-						joined.Add(Extend(r, right.Name, null));
+						joined.Add(Extend(r, right.Name, nulls ??= NullRow(right.Table)));
 					}
 				}
 				if (join.GetJoinType() == JoinType.RIGHT || join.GetJoinType() == JoinType.FULL)
@@ -406,6 +407,17 @@ namespace EvdeFen.Sql
 				return new Source { Name = t.GetAlias(), Table = Query(t.GetQuery()) };
 			}
 			return new Source { Name = t.GetValueName(), Table = Table(t) };
+		}
+
+		// The null side of a LEFT JOIN: a row of the right table's columns, each NULL, so that its columns read as NULL, qualified or not.
+		private static DataRow NullRow(DataTable t)
+		{
+			DataTable n = new DataTable();
+			foreach (DataColumn dc in t.Columns)
+			{
+				n.Columns.Add(dc.ColumnName, dc.DataType);
+			}
+			return n.NewRow();
 		}
 
 		private static Row Extend(Row r, string name, DataRow dr)
@@ -638,17 +650,7 @@ namespace EvdeFen.Sql
 				{
 					continue;
 				}
-				DataTable table = part.Value == null ? null : part.Value.Table;
-				if (table == null)
-				{
-					// The null side of a LEFT JOIN: a column of it reads as NULL.
-					if (qualifier != null)
-					{
-						return SqlValue.GetNullValueInstance();
-					}
-					continue;
-				}
-				DataColumn dc = table.Columns[c.GetName()];
+				DataColumn dc = part.Value.Table.Columns[c.GetName()];
 				if (dc != null)
 				{
 					found = dc;

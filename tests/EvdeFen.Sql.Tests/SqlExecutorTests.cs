@@ -58,9 +58,9 @@ public class SqlExecutorTests
     }
 
     [Fact]
-    public void Left_join_keeps_the_rows_without_a_match()
+    public void Left_join_keeps_the_rows_without_a_match_their_columns_null_even_unqualified()
     {
-        var result = Executor(Ventes()).ExecuteQuery(new SqlParser("SELECT v.Id, r.Chef FROM Ventes v LEFT JOIN Regions r ON v.Region = r.Code ORDER BY v.Id"));
+        var result = Executor(Ventes()).ExecuteQuery(new SqlParser("SELECT v.Id, Chef FROM Ventes v LEFT JOIN Regions r ON v.Region = r.Code ORDER BY v.Id"));
 
         Assert.Equal(4, result.Rows.Count);
         Assert.Equal("Anne", result.Rows[0]["Chef"]);
