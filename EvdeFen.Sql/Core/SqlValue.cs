@@ -117,8 +117,8 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>
-		/// Orders two values: numbers as numbers, dates as dates, the rest as text (ordinal,
-		/// case-insensitive). NULL sorts first.
+		/// Orders two values: numbers as numbers, dates as dates (a date against text on either side),
+		/// the rest as text (ordinal, case-insensitive). NULL sorts first.
 		/// </summary>
 		public static int Compare(SqlValue a, SqlValue b)
 		{
@@ -130,6 +130,10 @@ namespace EvdeFen.Sql
 			if (a.TryGetNumber(out double x) && b.TryGetNumber(out double y))
 			{
 				return x.CompareTo(y);
+			}
+			if (b.value is DateTime && !(a.value is DateTime))
+			{
+				return -Compare(b, a);
 			}
 			if (a.value is DateTime da && (b.value is DateTime || DateTime.TryParse(b.GetValueAsString(""), CultureInfo.InvariantCulture, DateTimeStyles.None, out _)))
 			{

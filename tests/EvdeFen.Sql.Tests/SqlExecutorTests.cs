@@ -68,6 +68,15 @@ public class SqlExecutorTests
     }
 
     [Fact]
+    public void A_date_compares_with_text_as_a_date_on_the_right_too()
+    {
+        var parameters = new QueryParameterCollection { new QueryParameter("@jour", new DateTime(2024, 3, 1)) };
+        var result = Executor(Ventes(), parameters).ExecuteQuery(new SqlParser("SELECT Id FROM Ventes WHERE '2024-02-01' < @jour AND Id = 1"));
+
+        Assert.Equal(1, result.Rows.Count);
+    }
+
+    [Fact]
     public void Insert_update_and_delete_change_the_driver_table()
     {
         var ventes = Ventes();
