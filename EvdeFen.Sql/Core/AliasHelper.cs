@@ -130,7 +130,8 @@ namespace SqlFunctions
 			if (tokenizer.LookaheadToken2().Equals("TOP"))
 			{
 				tokenizer.NextToken();
-				s.SetLimitExpr(ParseValue(tokenizer, s));
+				// TOP n or TOP (n): one factor, so that the '*' of TOP 1 * is the column list.
+				s.SetLimitExpr(ParseFactor(tokenizer, s));
 			}
 			s.SetColumns(ParseSelectColumns(tokenizer, s));
 			if (tokenizer.LookaheadToken2().Equals("FROM"))

@@ -90,6 +90,12 @@ public class CsvSelectTests : IDisposable
         Assert.Equal(new[] { "1:Nord", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE montant > 5 ORDER BY id"));
     }
 
+    [Fact]
+    public void Un_top_suivi_de_l_etoile_rend_la_premiere_ligne()
+    {
+        Assert.Equal(new[] { "4:Est" }, Executer("SELECT TOP 1 * FROM ventes ORDER BY montant DESC"));
+    }
+
     // A row without its montant cell reads it as NULL, which makes montant > 5 UNKNOWN, and NOT UNKNOWN is UNKNOWN: the row stays out.
     [Fact]
     public void Un_not_sur_un_montant_null_ne_garde_pas_la_ligne()
