@@ -96,7 +96,7 @@ namespace EvdeFen.Sql
 		{
 			DataTable table = Table(s.GetTable());
 			string name = s.GetTable().GetValueName();
-			int count = 0;
+			List<KeyValuePair<DataRow, SqlValue[]>> changes = new List<KeyValuePair<DataRow, SqlValue[]>>();
 			foreach (DataRow dr in table.Select())
 			{
 				Row r = new Row();
@@ -110,14 +110,18 @@ namespace EvdeFen.Sql
 				{
 					values[i] = Eval(s.GetValues()[i], r);
 				}
-				for (int i = 0; i < values.Length; i++)
+				changes.Add(new KeyValuePair<DataRow, SqlValue[]>(dr, values));
+			}
+			// The rows change once all are read, so that a sub-query sees the table as it was (as DELETE does).
+			foreach (KeyValuePair<DataRow, SqlValue[]> change in changes)
+			{
+				for (int i = 0; i < change.Value.Length; i++)
 				{
 					DataColumn column = Column(table, s.GetColumns()[i].GetName());
-					dr[column] = ToColumnValue(values[i], column);
+					change.Key[column] = ToColumnValue(change.Value[i], column);
 				}
-				count++;
 			}
-			return count;
+			return changes.Count;
 		}
 
 		private int Delete(SqlDeleteStatement s)

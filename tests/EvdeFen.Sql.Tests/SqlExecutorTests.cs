@@ -92,6 +92,13 @@ public class SqlExecutorTests
         Assert.Equal(2.0, (double)ventes.Select("Id = 6")[0]["Montant"]);
     }
 
+    [Fact]
+    public void An_update_compares_each_row_with_the_table_as_it_was_before_the_update()
+    {
+        // AVG is 10.5: rows 2 and 3 are below it; row 4 (20) would be below the AVG after their update.
+        Assert.Equal(2, Executor(Ventes()).ExecuteUpdate(new SqlParser("UPDATE Ventes SET Montant = Montant * 10 WHERE Montant < (SELECT AVG(Montant) FROM Ventes)")));
+    }
+
     [Theory]
     [InlineData("SELECT Id FROM")]
     [InlineData("SELECT Id Ventes WHERE")]
