@@ -118,7 +118,7 @@ namespace EvdeFen.Sql
 			}
 			if (e is SqlFormulaColumn f)
 			{
-				StringBuilder sb = new StringBuilder(f.GetName()).Append('(');
+				StringBuilder sb = new StringBuilder(f.GetName()).Append('(').Append(f.IsDistinct() ? "DISTINCT " : "");
 				for (int i = 0; i < f.GetParameters().Count; i++)
 				{
 					sb.Append(i > 0 ? ", " : "").Append(BuildExpr(f.GetParameters()[i]));

@@ -99,6 +99,12 @@ public class SqlExecutorTests
         Assert.Equal(2, Executor(Ventes()).ExecuteUpdate(new SqlParser("UPDATE Ventes SET Montant = Montant * 10 WHERE Montant < (SELECT AVG(Montant) FROM Ventes)")));
     }
 
+    [Fact]
+    public void The_builder_writes_count_distinct_back_with_its_distinct()
+    {
+        Assert.Equal("SELECT COUNT(DISTINCT \"Region\") FROM \"Ventes\"", SqlBuilder.CreateBuilder().Build(new SqlParser("SELECT COUNT(DISTINCT Region) FROM Ventes").GetStatement()));
+    }
+
     [Theory]
     [InlineData("SELECT Id FROM")]
     [InlineData("SELECT Id Ventes WHERE")]
