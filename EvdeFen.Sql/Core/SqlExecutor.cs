@@ -96,7 +96,7 @@ namespace EvdeFen.Sql
 		{
 			DataTable table = Table(s.GetTable());
 			string name = s.GetTable().GetValueName();
-			int count = 0;
+			List<KeyValuePair<DataRow, SqlValue[]>> changes = new List<KeyValuePair<DataRow, SqlValue[]>>();
 			foreach (DataRow dr in table.Select())
 			{
 				Row r = new Row();
@@ -110,14 +110,18 @@ namespace EvdeFen.Sql
 				{
 					values[i] = Eval(s.GetValues()[i], r);
 				}
-				for (int i = 0; i < values.Length; i++)
+				changes.Add(new KeyValuePair<DataRow, SqlValue[]>(dr, values));
+			}
+			// The rows change once all are read, so that a sub-query sees the table as it was (as DELETE does).
+			foreach (KeyValuePair<DataRow, SqlValue[]> change in changes)
+			{
+				for (int i = 0; i < change.Value.Length; i++)
 				{
 					DataColumn column = Column(table, s.GetColumns()[i].GetName());
-					dr[column] = ToColumnValue(values[i], column);
+					change.Key[column] = ToColumnValue(change.Value[i], column);
 				}
-				count++;
 			}
-			return count;
+			return changes.Count;
 		}
 
 		private int Delete(SqlDeleteStatement s)
@@ -373,6 +377,7 @@ namespace EvdeFen.Sql
 				Source right = Load(join.GetTable());
 				sources.Add(right);
 				List<Row> joined = new List<Row>();
+				DataRow nulls = null;
 				foreach (Row r in rows)
 				{
 					bool matched = false;
@@ -387,7 +392,7 @@ namespace EvdeFen.Sql
 					}
 					if (!matched && join.GetJoinType() == JoinType.LEFT)
 					{
-						joined.Add(Extend(r, right.Name, null));
+						joined.Add(Extend(r, right.Name, nulls ??= NullRow(right.Table)));
 					}
 				}
 				if (join.GetJoinType() == JoinType.RIGHT || join.GetJoinType() == JoinType.FULL)
@@ -406,6 +411,17 @@ namespace EvdeFen.Sql
 				return new Source { Name = t.GetAlias(), Table = Query(t.GetQuery()) };
 			}
 			return new Source { Name = t.GetValueName(), Table = Table(t) };
+		}
+
+		// The null side of a LEFT JOIN: a row of the right table's columns, each NULL, so that its columns read as NULL, qualified or not.
+		private static DataRow NullRow(DataTable t)
+		{
+			DataTable n = new DataTable();
+			foreach (DataColumn dc in t.Columns)
+			{
+				n.Columns.Add(dc.ColumnName, dc.DataType);
+			}
+			return n.NewRow();
 		}
 
 		private static Row Extend(Row r, string name, DataRow dr)
@@ -503,12 +519,14 @@ namespace EvdeFen.Sql
 							return null;
 						}
 						DataTable t = Select((SqlSelectStatement)q.GetRightQuery(), r);
-						bool found = false;
+						bool found = false, sawNull = false;
 						foreach (DataRow dr in t.Rows)
 						{
 							found |= SqlValue.Compare(left, SqlValue.FromObject(dr[0])) == 0;
+							sawNull |= dr[0] is DBNull;
 						}
-						return q.GetOperator() == ComparisonType.NOT_IN ? !found : found;
+						// Without a match, a NULL among the rows makes [NOT] IN UNKNOWN, as for an IN list.
+						return !found && sawNull ? null : q.GetOperator() == ComparisonType.NOT_IN ? !found : found;
 					}
 				case SqlCriteria c:
 					return Compare(c, r);
@@ -636,17 +654,7 @@ namespace EvdeFen.Sql
 				{
 					continue;
 				}
-				DataTable table = part.Value == null ? null : part.Value.Table;
-				if (table == null)
-				{
-					// The null side of a LEFT JOIN: a column of it reads as NULL.
-					if (qualifier != null)
-					{
-						return SqlValue.GetNullValueInstance();
-					}
-					continue;
-				}
-				DataColumn dc = table.Columns[c.GetName()];
+				DataColumn dc = part.Value.Table.Columns[c.GetName()];
 				if (dc != null)
 				{
 					found = dc;

@@ -58,13 +58,22 @@ public class SqlExecutorTests
     }
 
     [Fact]
-    public void Left_join_keeps_the_rows_without_a_match()
+    public void Left_join_keeps_the_rows_without_a_match_their_columns_null_even_unqualified()
     {
-        var result = Executor(Ventes()).ExecuteQuery(new SqlParser("SELECT v.Id, r.Chef FROM Ventes v LEFT JOIN Regions r ON v.Region = r.Code ORDER BY v.Id"));
+        var result = Executor(Ventes()).ExecuteQuery(new SqlParser("SELECT v.Id, Chef FROM Ventes v LEFT JOIN Regions r ON v.Region = r.Code ORDER BY v.Id"));
 
         Assert.Equal(4, result.Rows.Count);
         Assert.Equal("Anne", result.Rows[0]["Chef"]);
         Assert.Equal(DBNull.Value, result.Rows[3]["Chef"]);
+    }
+
+    [Fact]
+    public void A_date_compares_with_text_as_a_date_on_the_right_too()
+    {
+        var parameters = new QueryParameterCollection { new QueryParameter("@jour", new DateTime(2024, 3, 1)) };
+        var result = Executor(Ventes(), parameters).ExecuteQuery(new SqlParser("SELECT Id FROM Ventes WHERE '2024-02-01' < @jour AND Id = 1"));
+
+        Assert.Equal(1, result.Rows.Count);
     }
 
     [Fact]
@@ -81,6 +90,19 @@ public class SqlExecutorTests
         Assert.Equal(21.0, (double)ventes.Select("Id = 1")[0]["Montant"]);
         Assert.Equal("Ouest", ventes.Select("Id = 5")[0]["Region"]);
         Assert.Equal(2.0, (double)ventes.Select("Id = 6")[0]["Montant"]);
+    }
+
+    [Fact]
+    public void An_update_compares_each_row_with_the_table_as_it_was_before_the_update()
+    {
+        // AVG is 10.5: rows 2 and 3 are below it; row 4 (20) would be below the AVG after their update.
+        Assert.Equal(2, Executor(Ventes()).ExecuteUpdate(new SqlParser("UPDATE Ventes SET Montant = Montant * 10 WHERE Montant < (SELECT AVG(Montant) FROM Ventes)")));
+    }
+
+    [Fact]
+    public void The_builder_writes_count_distinct_back_with_its_distinct()
+    {
+        Assert.Equal("SELECT COUNT(DISTINCT \"Region\") FROM \"Ventes\"", SqlBuilder.CreateBuilder().Build(new SqlParser("SELECT COUNT(DISTINCT Region) FROM Ventes").GetStatement()));
     }
 
     [Theory]
@@ -106,6 +128,14 @@ public class SqlExecutorTests
         var iif = (SqlFormulaColumn)new SqlParser("SELECT IIF(NOT Montant > 5, 'small', 'big') FROM Ventes").GetSelect().GetColumns()[0];
 
         Assert.IsType<SqlConditionNot>(iif.GetParameters()[0]);
+    }
+
+    [Fact]
+    public void An_unaliased_iif_takes_its_condition_written_as_sql_for_alias()
+    {
+        var iif = new SqlParser("SELECT IIF(NOT Montant > 5, 'small', 'big') FROM Ventes").GetSelect().GetColumns()[0];
+
+        Assert.Equal("IIF(NOT (Montant > 5), 'small', 'big')", iif.GetAlias());
     }
 }
 

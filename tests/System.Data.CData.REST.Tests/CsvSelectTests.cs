@@ -90,6 +90,12 @@ public class CsvSelectTests : IDisposable
         Assert.Equal(new[] { "1:Nord", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE montant > 5 ORDER BY id"));
     }
 
+    [Fact]
+    public void Un_top_suivi_de_l_etoile_rend_la_premiere_ligne()
+    {
+        Assert.Equal(new[] { "4:Est" }, Executer("SELECT TOP 1 * FROM ventes ORDER BY montant DESC"));
+    }
+
     // A row without its montant cell reads it as NULL, which makes montant > 5 UNKNOWN, and NOT UNKNOWN is UNKNOWN: the row stays out.
     [Fact]
     public void Un_not_sur_un_montant_null_ne_garde_pas_la_ligne()
@@ -104,6 +110,15 @@ public class CsvSelectTests : IDisposable
     {
         IO.File.AppendAllText(fichier, "5,Ouest\r\n");
         Assert.Equal(new[] { "2:Sud", "3:Nord", "4:Est" }, Executer("SELECT id, region FROM ventes WHERE id NOT IN (1, montant) ORDER BY id"));
+    }
+
+    // Row 5's montant is NULL: an id the sub-query's rows do not hold is neither IN nor NOT IN them (UNKNOWN).
+    [Fact]
+    public void Un_in_select_dont_les_lignes_tiennent_un_null_est_inconnu_sans_egalite()
+    {
+        IO.File.AppendAllText(fichier, "5,Ouest\r\n");
+        Assert.Equal(new[] { "3:inconnu", "4:dans", "5:inconnu" }, Executer("SELECT id, CASE WHEN id NOT IN (SELECT montant FROM ventes) THEN 'hors' "
+            + "WHEN id IN (SELECT montant FROM ventes) THEN 'dans' ELSE 'inconnu' END FROM ventes WHERE id > 2 ORDER BY id"));
     }
 
     [Fact]
