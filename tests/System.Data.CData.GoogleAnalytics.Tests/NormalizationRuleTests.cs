@@ -68,8 +68,8 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT p.x FROM a p INNER JOIN b q ON p.k = q.k WHERE p.id = q.id AND p.v = 2");
 			new EquiInnerJoinRule(null, new List<Exception>()).Process(select);
 
-			Assert.Equal("(p.k EQUAL q.k AND p.id EQUAL q.id)", select.GetTable().GetJoin().GetCondition().ToString());
-			Assert.Equal("p.v EQUAL 2", select.GetCriteria().ToString());
+			Assert.Equal("(p.k = q.k AND p.id = q.id)", select.GetTable().GetJoin().GetCondition().ToString());
+			Assert.Equal("p.v = 2", select.GetCriteria().ToString());
 		}
 
 		[Fact]
@@ -111,7 +111,7 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			SqlSelectStatement select = (SqlSelectStatement)Parse("SELECT a FROM t WHERE a = 1 OR b = 3 OR a = 2");
 			new OrToInClauseRule(null, new List<Exception>()).Process(select);
 
-			Assert.Equal("(b EQUAL 3 OR a IN (2, 1))", select.GetCriteria().ToString());
+			Assert.Equal("(b = 3 OR a IN (2, 1))", select.GetCriteria().ToString());
 		}
 
 		/// <summary>One table, t of GoogleAnalytics.Default, with columns a and b; u found twice.</summary>
