@@ -57,7 +57,7 @@ namespace SqlFunctions
 			int limit = (FlagHelpers.HasOption8(this.queryContext.GetOptions().GetFlags()) ? 1 : this.GetLimitOf(source));
 			int offset = this.GetOffsetOf(source);
 			int fetchSize = SelectBuilder.DefaultFetchSize;
-			int expansionCount = this.queryContext.GetOptions().GetExpansionPlan().GetCount();
+			int expansionCount = this.queryContext.GetOptions().GetExecSettings().GetPageSize();
 			first.SetPaging(limit, offset, fetchSize, expansionCount);
 		}
 
