@@ -108,7 +108,8 @@ namespace EvdeFen.Sql
 			}
 		}
 
-		// An aggregate in an expression outside sub-queries (COUNT, SUM, AVG, MIN, MAX: SqlFormulaColumn.IsAggregate).
+		// An aggregate in an expression outside sub-queries (COUNT, SUM, AVG, MIN, MAX: SqlFormulaColumn.IsAggregate), walked as
+		// the executor's HasAggregate walks one (Core/SqlExecutor.cs).
 		private static bool ContainsAggregate(SqlExpression e)
 		{
 			switch (e)
@@ -123,6 +124,8 @@ namespace EvdeFen.Sql
 					return ContainsAggregate(not.GetCondition());
 				case SqlCriteria k:
 					return ContainsAggregate(k.GetLeft()) || ContainsAggregate(k.GetRight()) || (k.GetValues() != null && k.GetValues().Exists(ContainsAggregate));
+				case SqlColumn c when c.GetExpr() != null && c.GetExpr() != c:
+					return ContainsAggregate(c.GetExpr());
 				default:
 					return false;
 			}
