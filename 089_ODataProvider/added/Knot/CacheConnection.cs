@@ -5,5 +5,7 @@ namespace ODataProvider
     /// (087's RealDbDataAccessBase), the base of the cache data accesses.</summary>
     internal interface CacheConnection : EvdeFen.Sql.IDataAccess
     {
+        /// <summary>What the cache database can do (ReplicateStatementExecutor reads it of the connection it keeps).</summary>
+        ConnectionOptions Ma();
     }
 }
