@@ -5,8 +5,16 @@
 // the line under a log module) and EnsureOpen (EnsureConnected).
 namespace ODataProvider {
     internal abstract partial class ChangeCaptureAccess {
-        /// <summary>The data access's name in its log lines; every cache data access gives its own.</summary>
-        public abstract string GetProviderName();
+        /// <summary>The data access's name in its log lines and errors; the subclasses give it as GetProviderName (Redshift, Vertica,
+        /// Oracle) or GetDataAccessName (the driver, MySQL, SQL Server, SQL Anywhere), each maps to the other's default: a data
+        /// access that names itself neither way is the generic one, named after 087's GenericMetaDataProvider (the connection's
+        /// "providername", else SQLStandardDriver).</summary>
+        public virtual string GetProviderName() { return GetDataAccessName(); }
+
+        public virtual string GetDataAccessName() {
+            string providerName = GetConnectionProperty("providername");
+            return string.IsNullOrEmpty(providerName) ? "SQLStandardDriver" : providerName;
+        }
 
         public void LogQuery(string message, int level) {
             if (DataConnection != null && DataConnection.GetLogger() != null) {
