@@ -4,11 +4,16 @@
 // two sides (N left, C right) with their list (GetChildren) and replacement (SetJoin, 087's ReplaceTerm), its value folded
 // from the sides' values by the subclass (Combine from FindRow, 087's CombineNodes from ResolveResultType; Merge from GetRow,
 // 087's CombineValues from ResolveTypeWith), constant when both present sides are (IsLeaf, 087's IsConstant, which the
-// planner reads at the same places), and its column a boolean named by its alias.
+// planner reads at the same places), and its column a boolean named by its alias. JoinedTableCondition, what the planner
+// casts a condition to for its join (087's ISqlQueryDescriptor, which ConditionalJoin and NotConditionNode implement).
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal abstract class ConditionNode : QuerySource {
+    internal interface JoinedTableCondition : IRowNode {
+        SqlJoin GetJoin();
+    }
+
+    internal abstract class ConditionNode : QuerySource, JoinedTableCondition {
         private SqlConditionNode condition;
         private IJoinNode left;
         private IJoinNode right;
