@@ -218,7 +218,7 @@ namespace ODataProvider {
                     int.TryParse(Text(row, "NUMERIC_SCALE"), out scale);
                     bool nullable = !string.Equals(Text(row, "IS_NULLABLE"), "NO", StringComparison.OrdinalIgnoreCase);
                     columns.Add(new ColumnInfo(columns.Count, Text(row, "TABLE_CATALOG"), Text(row, "TABLE_SCHEMA"), Text(row, "TABLE_NAME"), Text(row, "COLUMN_NAME"),
-                        GetDataType(Text(row, "DATA_TYPE")), size, precision, scale, false, false, false, nullable, false, false, false, null, null, null));
+                        GetDataTypeCode(Text(row, "DATA_TYPE")), size, precision, scale, false, false, false, nullable, false, false, false, null, null, null));
                 }
             }
             return columns.ToArray();
