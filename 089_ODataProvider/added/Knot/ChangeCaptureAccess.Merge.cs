@@ -2,7 +2,8 @@
 // accesses that can override them): the merge of a staged table into its target (087's MergeRows; the subclasses name it
 // MergeTable or MergeTempTable), the merge by the key that keeps a history (087's MergeRowsByKey: SyncTable, SyncTables or
 // ReplaceTable) and the temporary table made after a table (087's CreateTempTable: CreateTempTable or CreateTempCopy); each
-// name leads to the next, the last refuses with 087's message.
+// name leads to the next, the last refuses with 087's message; and the functions (GetFunctions, GetFunctionParameters of
+// 089's later IDataAccess), none.
 using System;
 using EvdeFen.Sql;
 
@@ -21,6 +22,11 @@ namespace ODataProvider {
         public virtual void ReplaceTable(SqlTable source, SqlTable target, CacheOptions options) {
             throw new NotSupportedFailure(ErrorMessages2.GetMessage("The merge operation is not supported in {0} data base.", new Object[] { GetProviderName() }));
         }
+
+        /// <summary>The functions of the cache database: none, the end of the chain (as CsvDataAccess gives none without a next access).</summary>
+        public virtual SpInfo[] GetFunctions(string catalog, string schema, string function) { return new SpInfo[0]; }
+
+        public virtual SpParameterInfo[] GetFunctionParameters(string catalog, string schema, string function) { return new SpParameterInfo[0]; }
 
         public virtual SqlTable CreateTempTable(SqlTable source, SqlTable temp, bool dropExisting, CacheOptions options) { return CreateTempCopy(source, temp, dropExisting, options); }
 
