@@ -1,6 +1,6 @@
 // ChangeCaptureAccess's metadata query, 087's RealDbDataAccessBase.ExecuteSimpleQuery ported: a text run in the open
 // transaction, with the command's BindByName set where the provider has it (Oracle's), the connection's time-out and the
-// parameters by name as ExecuteQuery binds them, its rows read through RowReader; under the names the cache data accesses
+// parameters by name as ExecuteQuery binds them (the time-out through the hook SetCommandTimeout, as 087 sets it), its rows read through RowReader; under the names the cache data accesses
 // call it by, u and ExecuteMetadataQuery.
 using System.Data.Common;
 using System.Reflection;
@@ -16,7 +16,7 @@ namespace ODataProvider {
             if (property != null) {
                 property.SetValue(command, true, new object[0]);
             }
-            command.CommandTimeout = commandTimeout;
+            SetCommandTimeout(command, commandTimeout);
             if (parameters != null) {
                 foreach (QueryParameter parameter in parameters) {
                     DbParameter dbParameter = command.CreateParameter();
