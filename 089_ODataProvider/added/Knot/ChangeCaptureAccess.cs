@@ -15,6 +15,10 @@ namespace ODataProvider {
     internal abstract partial class ChangeCaptureAccess : CacheConnection {
         protected internal IDataConnection DataConnection;
         public DbConnection Connection;
+        /// <summary>aop: the connection is this access's own (087's IsDefaultConnection, true when it opened it, as no cache
+        /// settings hand one in here); aoz: the connection, as the subclasses read it after the open.</summary>
+        protected internal bool aop;
+        protected internal DbConnection aoz { get { return Connection; } }
         protected internal bool AutoCommit;
         private DbTransaction transaction;
         private int isolationLevel = -1;
@@ -75,6 +79,18 @@ namespace ODataProvider {
             if (Connection != null) {
                 return;
             }
+            Initialize(true);
+        }
+
+        /// <summary>The open, 087's OpenConnection, a hook the subclasses name five ways (each calls its base first, then reads
+        /// the open connection): each name leads to the next, the last opens.</summary>
+        protected internal virtual void Initialize(bool connect) { InitializeSettings(connect); }
+        protected internal virtual void InitializeSettings(bool connect) { InitializeSession(connect); }
+        protected internal virtual void InitializeSession(bool connect) { OnOpen(connect); }
+        protected internal virtual void OnOpen(bool connect) { OnConnectionOpened(connect); }
+        protected internal virtual void OnConnectionOpened(bool connect) { Open(); }
+
+        private void Open() {
             string providerName = Property("providername", "cacheprovider");
             string connectionString = Property("connectionstring", "cacheconnection");
             if (StringUtil.IsNullOrEmpty(providerName)) {
@@ -96,6 +112,7 @@ namespace ODataProvider {
                 throw;
             }
             Connection = connection;
+            aop = true;
             AutoCommit = true;
             b = CreateMetadataReader();
             rebuildOptions = CreateRebuildOptions();
