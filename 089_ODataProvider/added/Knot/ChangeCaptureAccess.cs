@@ -222,9 +222,11 @@ namespace ODataProvider {
             return tables.ToArray();
         }
 
-        /// <summary>The columns of a table from the connection's "Columns" collection, in their ordinal order.</summary>
+        /// <summary>The columns of a table from the connection's "Columns" collection, in their ordinal order; a column named in
+        /// the primary key list (GetPrimaryKeyColumns, as 087's GetColumns reads GetPrimaryKeyNames first) is a key.</summary>
         public virtual ColumnInfo[] GetColumns(string catalog, string schema, string table) {
             EnsureConnected();
+            ItemList2<string> keys = GetPrimaryKeyColumns(catalog, schema, table);
             DataTable rows = Connection.GetSchema("Columns");
             System.Collections.Generic.List<ColumnInfo> columns = new System.Collections.Generic.List<ColumnInfo>();
             foreach (DataRow row in rows.Select("", rows.Columns.Contains("ORDINAL_POSITION") ? "ORDINAL_POSITION" : "")) {
@@ -235,7 +237,7 @@ namespace ODataProvider {
                     int.TryParse(Text(row, "NUMERIC_SCALE"), out scale);
                     bool nullable = !string.Equals(Text(row, "IS_NULLABLE"), "NO", StringComparison.OrdinalIgnoreCase);
                     columns.Add(new ColumnInfo(columns.Count, Text(row, "TABLE_CATALOG"), Text(row, "TABLE_SCHEMA"), Text(row, "TABLE_NAME"), Text(row, "COLUMN_NAME"),
-                        GetDataTypeCode(Text(row, "DATA_TYPE")), size, precision, scale, false, false, false, nullable, false, false, false, null, null, null));
+                        GetDataTypeCode(Text(row, "DATA_TYPE")), size, precision, scale, false, false, false, nullable, false, keys.Contains(Text(row, "COLUMN_NAME")), false, null, null, null));
                 }
             }
             return columns.ToArray();
