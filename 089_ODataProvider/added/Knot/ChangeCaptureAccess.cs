@@ -15,6 +15,10 @@ namespace ODataProvider {
     internal abstract partial class ChangeCaptureAccess : CacheConnection {
         protected internal IDataConnection DataConnection;
         public DbConnection Connection;
+        /// <summary>aop: the connection is this access's own (087's IsDefaultConnection, true when it opened it, as no cache
+        /// settings hand one in here); aoz: the connection, as the subclasses read it after the open.</summary>
+        protected internal bool aop;
+        protected internal DbConnection aoz { get { return Connection; } }
         protected internal bool AutoCommit;
         private DbTransaction transaction;
         private int isolationLevel = -1;
@@ -75,6 +79,18 @@ namespace ODataProvider {
             if (Connection != null) {
                 return;
             }
+            Initialize(true);
+        }
+
+        /// <summary>The open, 087's OpenConnection, a hook the subclasses name five ways (each calls its base first, then reads
+        /// the open connection): each name leads to the next, the last opens.</summary>
+        protected internal virtual void Initialize(bool connect) { InitializeSettings(connect); }
+        protected internal virtual void InitializeSettings(bool connect) { InitializeSession(connect); }
+        protected internal virtual void InitializeSession(bool connect) { OnOpen(connect); }
+        protected internal virtual void OnOpen(bool connect) { OnConnectionOpened(connect); }
+        protected internal virtual void OnConnectionOpened(bool connect) { Open(); }
+
+        private void Open() {
             string providerName = Property("providername", "cacheprovider");
             string connectionString = Property("connectionstring", "cacheconnection");
             if (StringUtil.IsNullOrEmpty(providerName)) {
@@ -96,6 +112,7 @@ namespace ODataProvider {
                 throw;
             }
             Connection = connection;
+            aop = true;
             AutoCommit = true;
             b = CreateMetadataReader();
             rebuildOptions = CreateRebuildOptions();
@@ -205,9 +222,11 @@ namespace ODataProvider {
             return tables.ToArray();
         }
 
-        /// <summary>The columns of a table from the connection's "Columns" collection, in their ordinal order.</summary>
+        /// <summary>The columns of a table from the connection's "Columns" collection, in their ordinal order; a column named in
+        /// the primary key list (GetPrimaryKeyColumns, as 087's GetColumns reads GetPrimaryKeyNames first) is a key.</summary>
         public virtual ColumnInfo[] GetColumns(string catalog, string schema, string table) {
             EnsureConnected();
+            ItemList2<string> keys = GetPrimaryKeyColumns(catalog, schema, table);
             DataTable rows = Connection.GetSchema("Columns");
             System.Collections.Generic.List<ColumnInfo> columns = new System.Collections.Generic.List<ColumnInfo>();
             foreach (DataRow row in rows.Select("", rows.Columns.Contains("ORDINAL_POSITION") ? "ORDINAL_POSITION" : "")) {
@@ -218,7 +237,7 @@ namespace ODataProvider {
                     int.TryParse(Text(row, "NUMERIC_SCALE"), out scale);
                     bool nullable = !string.Equals(Text(row, "IS_NULLABLE"), "NO", StringComparison.OrdinalIgnoreCase);
                     columns.Add(new ColumnInfo(columns.Count, Text(row, "TABLE_CATALOG"), Text(row, "TABLE_SCHEMA"), Text(row, "TABLE_NAME"), Text(row, "COLUMN_NAME"),
-                        GetDataType(Text(row, "DATA_TYPE")), size, precision, scale, false, false, false, nullable, false, false, false, null, null, null));
+                        GetDataTypeCode(Text(row, "DATA_TYPE")), size, precision, scale, false, false, false, nullable, false, keys.Contains(Text(row, "COLUMN_NAME")), false, null, null, null));
                 }
             }
             return columns.ToArray();
