@@ -32,4 +32,14 @@ namespace SqlFunctions
 		// xn: HttpClientCore's transferredDataLimit, a long.
 		public static long xn(this ConfigItem item) { return long.Parse(item.GetValue().Trim(), System.Globalization.CultureInfo.InvariantCulture); }
 	}
+
+	/// <summary>PathSegmentList and ByteBuffer under the names the archive, MIME, TLS and hash components read them by:
+	/// ItemAt the item at an index (s), as ArchiveExtractor casts it to its ArchiveItem; Length the bytes held (a) and
+	/// GetBytes a copy of them (e), as HashComputer copies a hash value by CopyFrom(GetBytes(), Length()).</summary>
+	internal static class BufferNames
+	{
+		public static object ItemAt(this PathSegmentList list, int index) { return list.s(index); }
+		public static int Length(this ByteBuffer buffer) { return buffer.a(); }
+		public static byte[] GetBytes(this ByteBuffer buffer) { return buffer.e(); }
+	}
 }
