@@ -510,15 +510,20 @@ namespace EvdeFen.Sql
 				case SqlConditionNot n:
 					return !Truth(n.GetCondition(), r);
 				case SqlConditionExists e:
-					return Select((SqlSelectStatement)e.GetSubQuery(), r).Rows.Count > 0;
+					return (e.GetSubQuery() is SqlSelectStatement es ? Select(es, r) : Query(e.GetSubQuery())).Rows.Count > 0;
 				case SqlConditionInSelect q:
 					{
+						DataTable t = q.GetRightQuery() is SqlSelectStatement s ? Select(s, r) : Query(q.GetRightQuery());
+						if (t.Rows.Count == 0)
+						{
+							// IN over no rows is FALSE and NOT IN is TRUE, whatever the left side.
+							return q.GetOperator() == ComparisonType.NOT_IN;
+						}
 						SqlValue left = Eval(q.GetLeft(), r);
 						if (left.IsNull())
 						{
 							return null;
 						}
-						DataTable t = Select((SqlSelectStatement)q.GetRightQuery(), r);
 						bool found = false, sawNull = false;
 						foreach (DataRow dr in t.Rows)
 						{

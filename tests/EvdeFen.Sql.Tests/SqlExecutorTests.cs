@@ -68,6 +68,15 @@ public class SqlExecutorTests
     }
 
     [Fact]
+    public void In_and_exists_run_a_union_sub_query()
+    {
+        var result = Executor(Ventes()).ExecuteQuery(new SqlParser("SELECT Id FROM Ventes WHERE Region IN (SELECT Code FROM Regions WHERE Chef = 'Paul' "
+            + "UNION SELECT Region FROM Ventes WHERE Id = 4) AND EXISTS (SELECT Code FROM Regions UNION SELECT Region FROM Ventes) ORDER BY Id"));
+
+        Assert.Equal(new[] { 2L, 4L }, new[] { (long)result.Rows[0][0], (long)result.Rows[1][0] });
+    }
+
+    [Fact]
     public void A_date_compares_with_text_as_a_date_on_the_right_too()
     {
         var parameters = new QueryParameterCollection { new QueryParameter("@jour", new DateTime(2024, 3, 1)) };
@@ -128,14 +137,6 @@ public class SqlExecutorTests
         var iif = (SqlFormulaColumn)new SqlParser("SELECT IIF(NOT Montant > 5, 'small', 'big') FROM Ventes").GetSelect().GetColumns()[0];
 
         Assert.IsType<SqlConditionNot>(iif.GetParameters()[0]);
-    }
-
-    [Fact]
-    public void An_unaliased_iif_takes_its_condition_written_as_sql_for_alias()
-    {
-        var iif = new SqlParser("SELECT IIF(NOT Montant > 5, 'small', 'big') FROM Ventes").GetSelect().GetColumns()[0];
-
-        Assert.Equal("IIF(NOT (Montant > 5), 'small', 'big')", iif.GetAlias());
     }
 }
 

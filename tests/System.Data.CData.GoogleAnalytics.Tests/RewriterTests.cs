@@ -54,14 +54,15 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			t.Columns.Add("n", typeof(long));
 			t.Rows.Add(9L);
 			t.Rows.Add(2L);
-			SqlParser parser = new SqlParser("SELECT IF(n > 5, 'big', 'small') AS size FROM t");
+			SqlParser parser = new SqlParser("SELECT IF(n > 5, 'big', 'small') FROM t");
 			SqlFormulaColumn f = (SqlFormulaColumn)parser.GetSelect().GetColumns()[0];
 
 			SqlColumn rewritten = (SqlColumn)new IfRewriter().Rewrite(f);
 			parser.GetSelect().GetColumns()[0] = rewritten;
 			DataTable result = new SqlExecutor(x => t, null).ExecuteQuery(parser);
 
-			Assert.Equal(new object[] { "big", "small" }, new[] { result.Rows[0]["size"], result.Rows[1]["size"] });
+			// Unaliased, the result column is named by the IF's text.
+			Assert.Equal(new object[] { "big", "small" }, new[] { result.Rows[0]["IF(n > 5, 'big', 'small')"], result.Rows[1]["IF(n > 5, 'big', 'small')"] });
 			Assert.Equal("CASE WHEN \"n\" > 5 THEN 'big' ELSE 'small' END", SqlBuilder.CreateBuilder().Build(rewritten));
 		}
 

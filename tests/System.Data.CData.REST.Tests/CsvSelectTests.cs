@@ -119,6 +119,8 @@ public class CsvSelectTests : IDisposable
         IO.File.AppendAllText(fichier, "5,Ouest\r\n");
         Assert.Equal(new[] { "3:inconnu", "4:dans", "5:inconnu" }, Executer("SELECT id, CASE WHEN id NOT IN (SELECT montant FROM ventes) THEN 'hors' "
             + "WHEN id IN (SELECT montant FROM ventes) THEN 'dans' ELSE 'inconnu' END FROM ventes WHERE id > 2 ORDER BY id"));
+        // Over no rows, NOT IN is TRUE even for row 5's NULL montant.
+        Assert.Equal(new[] { "4:Est", "5:Ouest" }, Executer("SELECT id, region FROM ventes WHERE montant NOT IN (SELECT id FROM ventes WHERE id > 9) AND id > 3 ORDER BY id"));
     }
 
     [Fact]
