@@ -365,7 +365,8 @@ namespace EvdeFen.Sql
 				sb.Append(i > 0 ? ", " : "").Append(Build(c));
 				if (c.WrittenAlias() != null && !(c is SqlWildcardColumn))
 				{
-					sb.Append(" AS ").Append(options.QuoteIdentifier(c.WrittenAlias()));
+					// A generated alias may hold the close quote (a table's "t" in a sub-query): doubled, as SQL escapes it.
+					sb.Append(" AS ").Append(options.QuoteIdentifier(SqlFunctions.QuoteHelper.j(c.WrittenAlias(), options)));
 				}
 			}
 			return sb.ToString();

@@ -67,6 +67,16 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void AnUnaliasedIfIsWrittenAsItsTextWithItsQuotesDoubled()
+		{
+			SqlParser parser = new SqlParser("SELECT IF(n IN (SELECT n FROM t), 1, 0) FROM t");
+
+			parser.GetSelect().GetColumns()[0] = (SqlColumn)new IfRewriter().Rewrite(parser.GetSelect().GetColumns()[0]);
+
+			Assert.Equal("SELECT CASE WHEN \"n\" IN (SELECT \"n\" FROM \"t\") THEN 1 ELSE 0 END AS \"IF(n IN (SELECT n FROM \"\"t\"\"), 1, 0)\" FROM \"t\"", SqlBuilder.CreateBuilder().Build(parser.GetStatement()));
+		}
+
+		[Fact]
 		public void AFormulaWhoseNameOccursOnceIsAliasedByIt()
 		{
 			SqlParser parser = new SqlParser("SELECT COUNT(a), COUNT(b), SUM(c) FROM t");
