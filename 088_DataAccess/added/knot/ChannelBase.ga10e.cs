@@ -17,7 +17,7 @@ namespace DataAccess
 	/// </summary>
 	internal partial class ChannelBase : EmptyBytes
 	{
-		protected readonly object owner;
+		protected object owner;
 		protected System.Net.Sockets.Socket socket;
 
 		/// <summary>The first error while a connect waits (BufferedSocketConnection keeps only that one).</summary>
@@ -27,7 +27,6 @@ namespace DataAccess
 		public int cmk;
 		private string remoteHost = "";
 		private int remotePort;
-		private int timeout;
 		private bool synchronous;
 		private int sendBufferSize;
 		private bool autoClose;
@@ -59,7 +58,7 @@ namespace DataAccess
 		public void SetRemotePort(int port) { remotePort = port; }
 		public void WW(int port) { SetRemotePort(port); }
 
-		public void setTimeout(int seconds) { timeout = seconds; }
+		public void setTimeout(int seconds) { u = seconds; }
 		public void rc(int seconds) { setTimeout(seconds); }
 
 		public void setSynchronous(bool value) { synchronous = value; }

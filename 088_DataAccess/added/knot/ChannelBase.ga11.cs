@@ -1,0 +1,342 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// ChannelBase's socket engine (ga11), written from the socket layer that calls it back (BufferedSocketConnection and
+	/// TcpSocket, whose readable names say what each call is) and from the protocol classes at the places where
+	/// StreamConnection and MailSession use readable names. The connection is a TcpSocket made at the first connect (U);
+	/// its receive, connect and poll threads call back here: f(data, complete) hands received data to OnDataReceived,
+	/// Wj the connect result (null: connected), Wi the close, Wr an I/O error, rw "ready to send" (after the connect, and
+	/// after a write that would block), tH the bytes a send wrote (not for mode 1, as StreamConnection's WriteChunk counts
+	/// them), rs the byte count of the last transfer (cF reads it), XA a log line. uA is one wait cycle: it gives up the
+	/// component's lock for up to 20 ms (FtpClient's own wait loop waits so), runs the timer hooks and ends the wait with
+	/// the interrupting error (uI: 301 "Interrupted.") or, after Timeout (u, seconds) without traffic, 201 "Timeout."
+	/// (MailSession closes the connection on 201). Each event has several names among the subclasses; the base's body of
+	/// each hands on to the next name, so a subclass that overrides one name takes the event there.
+	/// </summary>
+	internal partial class ChannelBase
+	{
+		/// <summary>Milliseconds per second (FtpClient: base.u * bvh).</summary>
+		protected internal const int bvh = 1000;
+
+		/// <summary>The timeout in seconds (FtpClient reads base.u; 0: no timeout).</summary>
+		protected internal int u;
+
+		/// <summary>Whether the socket reads into a buffer of its own (TcpSocket's DirectBuffer).</summary>
+		public bool iV;
+
+		/// <summary>The error that ends the current wait (StreamConnection throws it when its wait is cleared).</summary>
+		protected internal EdiException interrupting;
+
+		/// <summary>The connection's mode state (StreamConnection's SetConnectionModeState; Pop3Client and XmppClient name it clz).</summary>
+		protected internal int connectionState;
+
+		protected internal int clz { get { return connectionState; } set { connectionState = value; } }
+
+		/// <summary>The transfer state an action starts with (StreamConnection.EnsureIdle sets 1).</summary>
+		protected internal int transferState;
+
+		private TcpSocket connection;
+		private bool connected;
+		private bool clientMode = true;
+		private bool autoReceive = true;
+		private byte[] lineTerminator = EmptyBytes.hmj;
+		private int lastCount;
+		private long lastActivity = ArrayUtil.o();
+
+		private TcpSocket Connection()
+		{
+			if (connection == null)
+			{
+				connection = new TcpSocket(this, socket, syncRoot);
+				connection.SetAutoReceive(autoReceive);
+				connection.SetDelimiter(lineTerminator);
+			}
+			return connection;
+		}
+
+		/// <summary>Opens (true) or closes the connection, waiting for it when wait is set (DnsClient's TCP transport:
+		/// U(true, true) to connect, U(false, true) to close; XmppClient's login); a failed connect throws the first error.</summary>
+		public void U(bool open, bool wait)
+		{
+			if (!open)
+			{
+				if (connection != null)
+				{
+					connection.Connect(false, wait);
+				}
+				return;
+			}
+			TcpSocket tcp = Connection();
+			tcp.SetRemoteHost(GetRemoteHost());
+			tcp.SetRemotePort(GetRemotePort());
+			interrupting = null;
+			uG();
+			lastActivity = ArrayUtil.o();
+			try
+			{
+				tcp.Connect(true, wait);
+			}
+			catch (EdiException error)
+			{
+				throw O ?? error;
+			}
+		}
+
+		/// <summary>Whether the connection is up (XmppClient: "Cannot change User while connected").</summary>
+		public bool Wd() { return connected; }
+
+		public bool IsConnected() { return Wd(); }
+
+		/// <summary>Connected set to true or false (XmppClient's override logs in on true, closes on false).</summary>
+		public virtual void vB(bool value) { U(value, true); }
+
+		/// <summary>Closes the connection (XmppClient's logout calls it, then waits while Wd()).</summary>
+		public virtual void cK() { U(false, false); }
+
+		/// <summary>Closes the connection at once (XmppClient: "immediately, without sending unavailable presence").</summary>
+		public virtual void vs() { U(false, false); }
+
+		/// <summary>Sets the owner that takes the component's events (the subclasses keep it as their event sink first).</summary>
+		public virtual void vO(object value) { owner = value; }
+
+		/// <summary>Interrupts the current action (MailSession's Interrupt at the same place of RunAction(0)).</summary>
+		public void uI()
+		{
+			interrupting = new EdiException(301, "Interrupted.");
+			setWaiting(false);
+		}
+
+		/// <summary>Ends the current wait with the given error (StreamConnection's sendSockConnInterrupt, Pop3Client's sF at the same place).</summary>
+		public void sF(EdiException error)
+		{
+			interrupting = error;
+			setWaiting(false);
+		}
+
+		internal void sendSockConnInterrupt(EdiException error) { sF(error); }
+
+		/// <summary>Before an action: the last one's errors are forgotten and its time starts (Pop3Client, LdapSession and StreamConnection extend it).</summary>
+		internal virtual void EnsureIdle()
+		{
+			interrupting = null;
+			O = null;
+			lastActivity = ArrayUtil.o();
+		}
+
+		/// <summary>After an action (MailSession's CompleteAction at the same place of RunAction's finally): no wait stays pending.</summary>
+		public void us()
+		{
+			setWaiting(false);
+			interrupting = null;
+		}
+
+		internal virtual void SetConnectionModeState() { }
+
+		public int getState() { return connected ? 1 : 0; }
+
+		/// <summary>Whether the component is the client side of its connection (SshTransport picks the client's or the
+		/// server's algorithms by it; SecureServer gives each accepted connection false).</summary>
+		public bool f() { return clientMode; }
+
+		public void setClientMode(bool value) { clientMode = value; }
+
+		/// <summary>One wait cycle (the socket layer waits for a connect, a resolve or a write this way).</summary>
+		public void uA()
+		{
+			rj(20);
+		}
+
+		internal void doEvents() { uA(); }
+
+		/// <summary>Waits up to the given milliseconds on the component's lock, then runs the timer hooks and ends the
+		/// wait with the interrupting error or the timeout.</summary>
+		public void rj(int milliseconds)
+		{
+			LockHelper.f(syncRoot, milliseconds);
+			CheckReceiveTimeouts(milliseconds);
+			if (interrupting != null)
+			{
+				throw interrupting;
+			}
+			if (u > 0 && ArrayUtil.o() - lastActivity > (long)u * bvh)
+			{
+				lastActivity = ArrayUtil.o();
+				interrupting = new EdiException(201, "Timeout.");
+				setWaiting(false);
+				throw interrupting;
+			}
+		}
+
+		/// <summary>Forgets the first connect error before a new wait (TcpSocket's resolves).</summary>
+		public void uG() { O = null; }
+
+		/// <summary>The timer hooks a wait cycle runs, under each subclass's name (SecureServer checks its connections'
+		/// idle timeouts, MllpClient its receive deadline, BufferedChannel flushes its queues, SshTransport its keep-alive).</summary>
+		internal virtual void CheckReceiveTimeouts(int time) { CheckReceiveTimeout(time); }
+
+		internal virtual void CheckReceiveTimeout(int tick) { OnTimer(tick); }
+
+		internal virtual void OnTimer(int tick) { OnIdleTick(tick); }
+
+		internal virtual void OnIdleTick(int elapsed) { }
+
+		/// <summary>Whether the socket passes received data on (BufferedChannel pauses it when its queue is full).</summary>
+		public void eF(bool value)
+		{
+			autoReceive = value;
+			if (connection != null)
+			{
+				connection.SetAutoReceive(value);
+			}
+		}
+
+		public bool Vj() { return autoReceive; }
+
+		/// <summary>The line terminator the socket splits received data at (none: data as it comes; Pop3Client sets CRLF).</summary>
+		public void WK(byte[] terminator)
+		{
+			lineTerminator = terminator ?? EmptyBytes.hmj;
+			if (connection != null)
+			{
+				connection.SetDelimiter(lineTerminator);
+			}
+		}
+
+		internal byte[] getLineTerminator() { return lineTerminator; }
+
+		/// <summary>Sends data; a write that would block throws 135 (BufferedChannel catches it and reads cF).</summary>
+		public void WH(byte[] data)
+		{
+			Connection().Send(data);
+			lastActivity = ArrayUtil.o();
+		}
+
+		/// <summary>Sends a range in the given mode (StreamConnection's WriteChunk; mode 1 raises no bytes-sent event).</summary>
+		internal void sendToClientNB(byte[] data, int offset, int length, int sendMode)
+		{
+			Connection().SendBuffered(data, offset, length, sendMode);
+			lastActivity = ArrayUtil.o();
+		}
+
+		internal virtual void send(byte[] data, int sendMode)
+		{
+			sendToClientNB(data, 0, data.Length, sendMode);
+		}
+
+		/// <summary>The byte count of the last transfer (set by the socket before each delivery and after each send).</summary>
+		public void rs(int count) { lastCount = count; }
+
+		public int cF() { return lastCount; }
+
+		/// <summary>Received data (complete: it ended with the terminator).</summary>
+		public void f(byte[] data, bool complete)
+		{
+			lastActivity = ArrayUtil.o();
+			OnDataReceived(data, complete);
+			LockHelper.f(syncRoot);
+		}
+
+		/// <summary>Data on its way out (0) or in (1), before it is sent or processed; the base keeps nothing of it.</summary>
+		public virtual void f(int direction, byte[] data, int offset, int length) { }
+
+		public virtual void OnDataReceived(byte[] data, bool complete) { OnData(data, complete); }
+
+		public virtual void OnData(byte[] data, bool endOfMessage) { }
+
+		/// <summary>The connect result: null when connected (TcpSocket's CompleteClose), else the error.</summary>
+		public void Wj(EdiException error)
+		{
+			connected = error == null;
+			lastActivity = ArrayUtil.o();
+			yF(error == null ? 0 : error.n(), error == null ? "OK" : error.Message);
+			LockHelper.f(syncRoot);
+		}
+
+		public virtual void yF(int code, string description) { OnConnectResult(code, description); }
+
+		public virtual void OnConnectResult(int code, string description) { OnConnected(code, description); }
+
+		public virtual void OnConnected(int code, string description) { OnRemoteConnected(code, description); }
+
+		public virtual void OnRemoteConnected(int code, string description)
+		{
+			if (code == 0)
+			{
+				OnConnected();
+			}
+		}
+
+		public virtual void OnConnected() { }
+
+		/// <summary>The connection closed (null: by a close without error).</summary>
+		public void Wi(EdiException error)
+		{
+			connected = false;
+			yA(error == null ? 0 : error.n(), error == null ? "OK" : error.Message);
+			LockHelper.f(syncRoot);
+		}
+
+		public virtual void yA(int code, string description) { OnDisconnected(code, description); }
+
+		public virtual void OnDisconnected(int code, string description) { OnDisconnectResult(code, description); }
+
+		public virtual void OnDisconnectResult(int code, string description) { OnRemoteDisconnected(code, description); }
+
+		public virtual void OnRemoteDisconnected(int code, string description) { OnClose(code, description); }
+
+		public virtual void OnClose(int code, string description) { NotifyDisconnected(code, description); }
+
+		public virtual void NotifyDisconnected(int code, string description) { }
+
+		/// <summary>An error of the connection's reads or writes.</summary>
+		public void Wr(EdiException error)
+		{
+			OnError(error.n(), error.Message);
+			LockHelper.f(syncRoot);
+		}
+
+		public virtual void OnError(int code, string description) { }
+
+		/// <summary>Ready to send: after the connect, and once a write that would block (rD) can go on.</summary>
+		public void rw() { OnWriteReady(); }
+
+		public void rD() { }
+
+		public virtual void OnWriteReady() { }
+
+		/// <summary>Bytes a send wrote (TcpSocket, for a mode other than 1).</summary>
+		public void tH(int count, byte[] data)
+		{
+			lastActivity = ArrayUtil.o();
+			onBytesSent(count, data);
+		}
+
+		/// <summary>A log line of the given level (TcpSocket's "Info" lines are level 3), told when the log level reaches it.</summary>
+		public virtual void XA(int level, string message, string type)
+		{
+			if (level <= getLogLevel())
+			{
+				OnLog(level, message, type);
+			}
+		}
+
+		public virtual void OnLog(int level, string message, string type) { }
+
+		public override void Dispose(bool disposing)
+		{
+			if (connection != null)
+			{
+				try
+				{
+					connection.Connect(false, false);
+				}
+				catch (EdiException)
+				{
+				}
+				connection.Dispose();
+				connection = null;
+			}
+			base.Dispose(disposing);
+		}
+	}
+}
