@@ -32,6 +32,10 @@ namespace DataAccess
 
 		protected internal int clz { get { return connectionState; } set { connectionState = value; } }
 
+		/// <summary>The TLS state of the connection (LocalFileUpload moves 0 to 2 for explicit TLS, FtpClient stops TLS
+		/// before disconnecting when it is 3).</summary>
+		protected internal int clx;
+
 		/// <summary>The transfer state an action starts with (StreamConnection.EnsureIdle sets 1).</summary>
 		protected internal int transferState;
 
@@ -40,6 +44,8 @@ namespace DataAccess
 		private bool clientMode = true;
 		private bool autoReceive = true;
 		private byte[] lineTerminator = EmptyBytes.hmj;
+		private bool lineMode;
+		private int maxReadLength;
 		private int lastCount;
 		private long lastActivity = ArrayUtil.o();
 
@@ -50,12 +56,15 @@ namespace DataAccess
 				connection = new TcpSocket(this, socket, syncRoot);
 				connection.SetAutoReceive(autoReceive);
 				connection.SetDelimiter(lineTerminator);
+				connection.SetLineMode(lineMode);
+				connection.SetMaxReadLength(maxReadLength);
 			}
 			return connection;
 		}
 
 		/// <summary>Opens (true) or closes the connection, waiting for it when wait is set (DnsClient's TCP transport:
-		/// U(true, true) to connect, U(false, true) to close; XmppClient's login); a failed connect throws the first error.</summary>
+		/// U(true, true) to connect, U(false, true) to close; XmppClient's login) with the settings kept (local address, IPv6,
+		/// buffer sizes, linger); a failed connect throws the first error.</summary>
 		public void U(bool open, bool wait)
 		{
 			if (!open)
@@ -67,6 +76,21 @@ namespace DataAccess
 				return;
 			}
 			TcpSocket tcp = Connection();
+			tcp.SetPreferIPv6(LY());
+			if (cjz.Length > 0)
+			{
+				tcp.SetLocalHost(cjz);
+			}
+			tcp.SetLocalPort(GetIdleTimeout());
+			if (receiveBufferSize > 0)
+			{
+				tcp.SetReceiveBufferSize(receiveBufferSize);
+			}
+			if (getSendBufferSize() > 0)
+			{
+				tcp.SetSendBufferSize(getSendBufferSize());
+			}
+			tcp.SetLingerEnabled(linger);
 			tcp.SetRemoteHost(GetRemoteHost());
 			tcp.SetRemotePort(GetRemotePort());
 			interrupting = null;
@@ -131,6 +155,19 @@ namespace DataAccess
 		}
 
 		internal virtual void SetConnectionModeState() { }
+
+		/// <summary>The component's first state (OftpSession2's constructor calls vr; XmppClient's vr is its ResetState,
+		/// ImapClient's its Reset); Reset() puts the component back there.</summary>
+		public virtual void vr() { ResetState(); }
+
+		public virtual void ResetState()
+		{
+			interrupting = null;
+			setWaiting(false);
+			lastCount = 0;
+		}
+
+		public virtual void Reset() { vr(); }
 
 		public int getState() { return connected ? 1 : 0; }
 
@@ -203,6 +240,27 @@ namespace DataAccess
 		}
 
 		internal byte[] getLineTerminator() { return lineTerminator; }
+
+		/// <summary>Whether received data is delivered line by line (SshTransport turns it off with no terminator).</summary>
+		public void nA(bool value)
+		{
+			lineMode = value;
+			if (connection != null)
+			{
+				connection.SetLineMode(value);
+			}
+		}
+
+		/// <summary>The most bytes one delivery holds (OftpSession2 reads its 4-byte header with Wt(4), then the rest of
+		/// the packet; SshTransport takes 65536).</summary>
+		public void Wt(int length)
+		{
+			maxReadLength = length;
+			if (connection != null)
+			{
+				connection.SetMaxReadLength(length);
+			}
+		}
 
 		/// <summary>Sends data; a write that would block throws 135 (BufferedChannel catches it and reads cF).</summary>
 		public void WH(byte[] data)
@@ -295,7 +353,9 @@ namespace DataAccess
 			LockHelper.f(syncRoot);
 		}
 
-		public virtual void OnError(int code, string description) { }
+		public virtual void OnError(int code, string description) { OnCode(code, description); }
+
+		public virtual void OnCode(int code, string description) { }
 
 		/// <summary>Ready to send: after the connect, and once a write that would block (rD) can go on.</summary>
 		public void rw() { OnWriteReady(); }
@@ -320,7 +380,9 @@ namespace DataAccess
 			}
 		}
 
-		public virtual void OnLog(int level, string message, string type) { }
+		public virtual void OnLog(int level, string message, string type) { OnMessage(message); }
+
+		public virtual void OnMessage(string message) { }
 
 		public override void Dispose(bool disposing)
 		{
