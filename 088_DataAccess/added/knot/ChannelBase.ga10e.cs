@@ -47,7 +47,7 @@ namespace DataAccess
 
 		protected internal override string Qj(SettingRequest request) => ReadProperty(request);
 
-		protected internal virtual string ReadProperty(SettingRequest request) => base.Qj(request);
+		protected internal virtual string ReadProperty(SettingRequest request) => ConfigureParameter(request);
 
 		public string GetRemoteHost() { return remoteHost; }
 		public string cm() { return GetRemoteHost(); }

@@ -112,7 +112,32 @@ namespace DataAccess
 		public bool IsConnected() { return Wd(); }
 
 		/// <summary>Connected set to true or false (XmppClient's override logs in on true, closes on false).</summary>
-		public virtual void vB(bool value) { U(value, true); }
+		public virtual void vB(bool value) { SetConnected(value); }
+
+		/// <summary>Connected set under FtpClient's name (its override connects its control channel); Connect and
+		/// Disconnect set it (FtpClient and MailSession override them with their protocols' logins).</summary>
+		public virtual void SetConnected(bool value) { U(value, true); }
+
+		public virtual void Connect() { vB(true); }
+
+		public virtual void Disconnect() { vB(false); }
+
+		/// <summary>Closes the socket; the flag is read as U's wait (MailSession passes false right after its QUIT).</summary>
+		public virtual void CloseConnection(bool wait) { U(false, wait); }
+
+		/// <summary>Closes at once (ImapClient's override logs out first).</summary>
+		public virtual void ForceDisconnect() { CloseConnection(false); }
+
+		/// <summary>Closes once the subclass's sends are done (SshTransport waits for them first).</summary>
+		internal virtual void CloseGracefully() { U(false, true); }
+
+		/// <summary>Interrupts the current action (HtmlMailBuilder's Abort is its action 0, the interrupt; FtpClient's
+		/// StopTransfer its action 0 too; StopAll stops the transfer).</summary>
+		public virtual void Abort() { uI(); }
+
+		internal virtual void StopTransfer() { uI(); }
+
+		public virtual void StopAll() { StopTransfer(); }
 
 		/// <summary>Closes the connection (XmppClient's logout calls it, then waits while Wd()).</summary>
 		public virtual void cK() { U(false, false); }
@@ -189,8 +214,7 @@ namespace DataAccess
 		/// wait with the interrupting error or the timeout.</summary>
 		public void rj(int milliseconds)
 		{
-			LockHelper.f(syncRoot, milliseconds);
-			CheckReceiveTimeouts(milliseconds);
+			ProcessEvents(milliseconds);
 			if (interrupting != null)
 			{
 				throw interrupting;
@@ -202,6 +226,14 @@ namespace DataAccess
 				setWaiting(false);
 				throw interrupting;
 			}
+		}
+
+		/// <summary>The events of one wait cycle: the wait on the lock and the timer hooks (FtpClient's override runs its
+		/// pending action after them).</summary>
+		internal virtual void ProcessEvents(int milliseconds)
+		{
+			LockHelper.f(syncRoot, milliseconds);
+			CheckReceiveTimeouts(milliseconds);
 		}
 
 		/// <summary>Forgets the first connect error before a new wait (TcpSocket's resolves).</summary>
@@ -240,6 +272,9 @@ namespace DataAccess
 		}
 
 		internal byte[] getLineTerminator() { return lineTerminator; }
+
+		/// <summary>MailSession's name for WK (its defaults set EmptyBytes.Terminator where Pop3Client's set WK(CRLF)).</summary>
+		public void SetTerminator(byte[] terminator) { WK(terminator); }
 
 		/// <summary>Whether received data is delivered line by line (SshTransport turns it off with no terminator).</summary>
 		public void nA(bool value)
