@@ -36,6 +36,7 @@ namespace DataAccess
 		private int idleTimeout;
 		private int receiveBufferSize;
 		private bool tcpNoDelay;
+		private int connectionTimeout;
 
 		/// <summary>The settings ("Name" reads, "Name=value" sets) go through each subclass's name for its handler in
 		/// turn (TcpListenerBase and MllpClient: ConfigureParameter, LdapSession and ImapClient: HandleOption, MailSession:
@@ -154,9 +155,25 @@ namespace DataAccess
 		/// <summary>Linger under FtpClient's names (its "DILinger" setting reads VP() and sets WA(value)).</summary>
 		public bool VP() { return linger; }
 
-		public bool WA() { return linger; }
-
 		public void WA(bool value) { linger = value; }
+
+		/// <summary>The connection timeout in seconds: FTPServer's "DefaultConnectionTimeout" setting reads
+		/// ((ChannelBase)this).IsPreservingState() and sets eL(int), where SecureServer's reads GetConnectionTimeout() and
+		/// sets SetConnectionTimeout(int), and FTPServer copies eL(IsPreservingState()) onto a new connection where
+		/// SecureServer copies setConnectionTimeout(GetConnectionTimeout()); the FTP server's data connection takes eL(cW()).</summary>
+		public int IsPreservingState() { return connectionTimeout; }
+
+		public int cW() { return connectionTimeout; }
+
+		public void eL(int seconds) { connectionTimeout = seconds; }
+
+		public void setConnectionTimeout(int seconds) { eL(seconds); }
+
+		/// <summary>The TLS certificate under the setter names of FtpClient's data channel and OAuthAuthorizer's web server.</summary>
+		public void nZ(CertificateHandle certificate) { es(certificate); }
+
+		/// <summary>The local port under the FTP classes' name (the data channel's and the server's port, 21 by default).</summary>
+		public int cI() { return GetIdleTimeout(); }
 
 		/// <summary>A connection's idle timeout in seconds (SecureServer checks the connections whose value is positive).</summary>
 		public int getIdleTimeout() { return idleTimeout; }

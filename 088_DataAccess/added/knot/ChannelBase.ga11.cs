@@ -46,6 +46,8 @@ namespace DataAccess
 		private byte[] lineTerminator = EmptyBytes.hmj;
 		private bool lineMode;
 		private int maxReadLength;
+		private int chunkSize;
+		private long rateLimit;
 		private int lastCount;
 		private long lastActivity = ArrayUtil.o();
 
@@ -58,6 +60,11 @@ namespace DataAccess
 				connection.SetDelimiter(lineTerminator);
 				connection.SetLineMode(lineMode);
 				connection.SetMaxReadLength(maxReadLength);
+				connection.SetRateLimit(rateLimit);
+				if (chunkSize > 0)
+				{
+					connection.SetReadChunkSize(chunkSize);
+				}
 			}
 			return connection;
 		}
@@ -91,6 +98,12 @@ namespace DataAccess
 				tcp.SetSendBufferSize(getSendBufferSize());
 			}
 			tcp.SetLingerEnabled(linger);
+			if (tcp.GetSocket() == null && socket != null && socket.RemoteEndPoint is System.Net.IPEndPoint accepted && GetRemoteHost().Length == 0)
+			{
+				// An accepted socket (SecureServer's connections): the socket layer takes it once its address is known.
+				vX(accepted.Address.ToString());
+				SetRemotePort(accepted.Port);
+			}
 			tcp.SetRemoteHost(GetRemoteHost());
 			tcp.SetRemotePort(GetRemotePort());
 			interrupting = null;
@@ -105,6 +118,29 @@ namespace DataAccess
 				throw O ?? error;
 			}
 		}
+
+		/// <summary>Starts (true) or stops the connection's processing: SecureServer starts each accepted connection with
+		/// process(true, false) and stops them all with process(false, false) when it shuts down; StreamConnection's
+		/// FinishTransfer calls process(true, true) on a live connection, which goes on processing the input buffered meanwhile.</summary>
+		public void process(bool start, bool wait)
+		{
+			if (!start)
+			{
+				U(false, wait);
+			}
+			else if (!connected)
+			{
+				U(true, wait);
+			}
+			else
+			{
+				connection.SetAutoProcess(true);
+			}
+		}
+
+		/// <summary>Sends are written through to the socket at once (TcpSocket's WriteBytes), so nothing waits to be
+		/// flushed before a response is awaited (StreamConnection flushes first).</summary>
+		internal void flush() { }
 
 		/// <summary>Whether the connection is up (XmppClient: "Cannot change User while connected").</summary>
 		public bool Wd() { return connected; }
@@ -275,6 +311,51 @@ namespace DataAccess
 
 		/// <summary>MailSession's name for WK (its defaults set EmptyBytes.Terminator where Pop3Client's set WK(CRLF)).</summary>
 		public void SetTerminator(byte[] terminator) { WK(terminator); }
+
+		/// <summary>The terminator set by WK (Pop3Client subtracts its length from the header progress; the FTP server copies WK(VO())).</summary>
+		public byte[] VO() { return lineTerminator; }
+
+		public bool Lj() { return lineMode; }
+
+		/// <summary>The chunk size of deliveries (the FTP server's dataConnection.vt(chunkSize); FtpClient's
+		/// SetProgressInterval hands its value to its data channel's vt) and the receive buffer size (vy(bufferSize);
+		/// FtpClient's SetBufferSize hands it to vy); Va reads the send buffer size where StreamConnection's pumpData reads
+		/// getSendBufferSize() (DataConnection and LocalFileUpload: a 65536-byte buffer when it is 0).</summary>
+		public void vt(int size)
+		{
+			chunkSize = size;
+			if (connection != null)
+			{
+				connection.SetReadChunkSize(size);
+			}
+		}
+
+		public virtual void SetProgressInterval(int size) { vt(size); }
+
+		public void vy(int size) { setReceiveBufferSize(size); }
+
+		public virtual void SetBufferSize(int size) { vy(size); }
+
+		public int Va() { return getSendBufferSize(); }
+
+		/// <summary>The most bytes per second read (FtpClient's "MaxTransferRate" setting reads Vi() and sets WS).</summary>
+		public void WS(long bytesPerSecond)
+		{
+			rateLimit = bytesPerSecond;
+			if (connection != null)
+			{
+				connection.SetRateLimit(bytesPerSecond);
+			}
+		}
+
+		public long Vi() { return rateLimit; }
+
+		/// <summary>Sends a range (StreamTransport sends its length-prefixed DNS message with NF(message, 0, length)).</summary>
+		public void NF(byte[] data, int offset, int count)
+		{
+			Connection().SendRange(data, offset, count);
+			lastActivity = ArrayUtil.o();
+		}
 
 		/// <summary>Whether received data is delivered line by line (SshTransport turns it off with no terminator).</summary>
 		public void nA(bool value)
