@@ -37,6 +37,7 @@ namespace DataAccess
 		private int receiveBufferSize;
 		private bool tcpNoDelay;
 		private int connectionTimeout;
+		private bool maskSensitive;
 
 		/// <summary>The settings ("Name" reads, "Name=value" sets) go through each subclass's name for its handler in
 		/// turn (TcpListenerBase and MllpClient: ConfigureParameter, LdapSession and ImapClient: HandleOption, MailSession:
@@ -168,6 +169,14 @@ namespace DataAccess
 		public void eL(int seconds) { connectionTimeout = seconds; }
 
 		public void setConnectionTimeout(int seconds) { eL(seconds); }
+
+		/// <summary>Whether logged commands hide their secrets (the FTP server's log masks PASS when cc(), ImapClient's LOGIN,
+		/// OftpSession2's SSID; FtpClient's "MaskSensitive" setting is GetMaskSensitive/SetMaskSensitive).</summary>
+		public bool cc() { return maskSensitive; }
+
+		public bool GetMaskSensitive() { return maskSensitive; }
+
+		public void SetMaskSensitive(bool value) { maskSensitive = value; }
 
 		/// <summary>The TLS certificate under the setter names of FtpClient's data channel and OAuthAuthorizer's web server.</summary>
 		public void nZ(CertificateHandle certificate) { es(certificate); }

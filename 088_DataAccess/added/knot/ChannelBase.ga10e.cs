@@ -20,7 +20,9 @@ namespace DataAccess
 		protected object owner;
 		protected System.Net.Sockets.Socket socket;
 
-		/// <summary>The first error while a connect waits (BufferedSocketConnection keeps only that one).</summary>
+		/// <summary>The component's error: the first while a connect waits (BufferedSocketConnection keeps only that one), a
+		/// resolve's (TcpSocket), or the one an action keeps with vQ until J throws it (OftpSession2 tests O after vQ where its
+		/// readable twin OftpSession tests LastError after SetLastError).</summary>
 		public EdiException O;
 
 		/// <summary>The length of the data in the connection's direct buffer, which can be longer than the data.</summary>

@@ -41,6 +41,7 @@ namespace DataAccess
 
 		private TcpSocket connection;
 		private bool connected;
+		private volatile bool connecting;
 		private bool clientMode = true;
 		private bool autoReceive = true;
 		private byte[] lineTerminator = EmptyBytes.hmj;
@@ -108,13 +109,16 @@ namespace DataAccess
 			tcp.SetRemotePort(GetRemotePort());
 			interrupting = null;
 			uG();
+			SetConnectionModeState();
 			lastActivity = ArrayUtil.o();
+			connecting = true;
 			try
 			{
 				tcp.Connect(true, wait);
 			}
 			catch (EdiException error)
 			{
+				connecting = false;
 				throw O ?? error;
 			}
 		}
@@ -141,6 +145,10 @@ namespace DataAccess
 		/// <summary>Sends are written through to the socket at once (TcpSocket's WriteBytes), so nothing waits to be
 		/// flushed before a response is awaited (StreamConnection flushes first).</summary>
 		internal void flush() { }
+
+		/// <summary>Whether a connect is under way (BufferedChannel queues data while Wd() || VN(); FtpClient waits while its
+		/// data channel's VN() after a 4xx/5xx reply).</summary>
+		public bool VN() { return connecting; }
 
 		/// <summary>Whether the connection is up (XmppClient: "Cannot change User while connected").</summary>
 		public bool Wd() { return connected; }
@@ -189,7 +197,11 @@ namespace DataAccess
 		{
 			interrupting = new EdiException(301, "Interrupted.");
 			setWaiting(false);
+			OnInterrupt();
 		}
+
+		/// <summary>The interrupt told to the subclass (OftpSession moves its session to its interrupted state).</summary>
+		internal virtual void OnInterrupt() { }
 
 		/// <summary>Ends the current wait with the given error (StreamConnection's sendSockConnInterrupt, Pop3Client's sF at the same place).</summary>
 		public void sF(EdiException error)
@@ -215,7 +227,14 @@ namespace DataAccess
 			interrupting = null;
 		}
 
-		internal virtual void SetConnectionModeState() { }
+		/// <summary>The connection's mode state before a connect (Pop3Client and XmppClient set clz = 3; the FTP server's
+		/// connection does so in ResolveTlsMode by its TLS mode and port, the same assignments).</summary>
+		internal virtual void SetConnectionModeState() { ResolveTlsMode(); }
+
+		internal virtual void ResolveTlsMode() { }
+
+		/// <summary>A copy of the component (the FTP server's connection copies its own state into a new one).</summary>
+		public virtual object Clone() { return MemberwiseClone(); }
 
 		/// <summary>The component's first state (OftpSession2's constructor calls vr; XmppClient's vr is its ResetState,
 		/// ImapClient's its Reset); Reset() puts the component back there.</summary>
@@ -270,6 +289,23 @@ namespace DataAccess
 		{
 			LockHelper.f(syncRoot, milliseconds);
 			CheckReceiveTimeouts(milliseconds);
+		}
+
+		/// <summary>Wakes the waiters of uA at once. The socket's threads call back holding the socket's own lock, so the
+		/// component's lock is only taken when free: a waiter that misses the signal wakes at its next 20 ms anyway.</summary>
+		private void Wake()
+		{
+			if (System.Threading.Monitor.TryEnter(syncRoot))
+			{
+				try
+				{
+					System.Threading.Monitor.PulseAll(syncRoot);
+				}
+				finally
+				{
+					System.Threading.Monitor.Exit(syncRoot);
+				}
+			}
 		}
 
 		/// <summary>Forgets the first connect error before a new wait (TcpSocket's resolves).</summary>
@@ -407,7 +443,7 @@ namespace DataAccess
 		{
 			lastActivity = ArrayUtil.o();
 			OnDataReceived(data, complete);
-			LockHelper.f(syncRoot);
+			Wake();
 		}
 
 		/// <summary>Data on its way out (0) or in (1), before it is sent or processed; the base keeps nothing of it.</summary>
@@ -421,9 +457,10 @@ namespace DataAccess
 		public void Wj(EdiException error)
 		{
 			connected = error == null;
+			connecting = false;
 			lastActivity = ArrayUtil.o();
 			yF(error == null ? 0 : error.n(), error == null ? "OK" : error.Message);
-			LockHelper.f(syncRoot);
+			Wake();
 		}
 
 		public virtual void yF(int code, string description) { OnConnectResult(code, description); }
@@ -447,7 +484,7 @@ namespace DataAccess
 		{
 			connected = false;
 			yA(error == null ? 0 : error.n(), error == null ? "OK" : error.Message);
-			LockHelper.f(syncRoot);
+			Wake();
 		}
 
 		public virtual void yA(int code, string description) { OnDisconnected(code, description); }
@@ -466,7 +503,7 @@ namespace DataAccess
 		public void Wr(EdiException error)
 		{
 			OnError(error.n(), error.Message);
-			LockHelper.f(syncRoot);
+			Wake();
 		}
 
 		public virtual void OnError(int code, string description) { OnCode(code, description); }
