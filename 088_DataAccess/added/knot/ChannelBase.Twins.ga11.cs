@@ -9,6 +9,8 @@ namespace DataAccess
 	/// </summary>
 	internal partial class ChannelBase
 	{
+		private bool suspended;
+
 		public new void vQ(System.Exception error)
 		{
 			O = error == null ? null : error as EdiException ?? new EdiException(error);
@@ -35,6 +37,23 @@ namespace DataAccess
 		public void DoEvents() { uA(); }
 
 		public int GetSecureMode() { return LP(); }
+
+		/// <summary>Whether the TLS start mode is automatic or implicit: SecureServer's SetActive asks inactive() where its
+		/// twin TcpListenerBase's asks LP() == 1 || LP() == 0, before requiring a certificate.</summary>
+		public bool inactive() { return LP() == 1 || LP() == 0; }
+
+		/// <summary>The suspended flag, handed to the socket's flag of the same name (SecureServer keeps its own and copies
+		/// it onto each connection; nothing here reads it yet).</summary>
+		public virtual void setSuspended(bool value)
+		{
+			suspended = value;
+			if (connection != null)
+			{
+				connection.SetSuspended(value);
+			}
+		}
+
+		public virtual bool isSuspended() { return suspended; }
 
 		public void SetDefaultPort(int port) { WW(port); }
 

@@ -27,6 +27,9 @@ namespace DataAccess
 
 		public object getSyncObject() { return syncRoot; }
 
+		/// <summary>The connection id (MllpConnection tells its server its events with GetConnectionId()).</summary>
+		public string GetConnectionId() { return ConnectionId; }
+
 		public string getCipherSuites() { return cipherSuites; }
 
 		public void setCipherSuites(string value) { cipherSuites = value ?? ""; }
