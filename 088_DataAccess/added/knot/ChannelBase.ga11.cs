@@ -189,8 +189,18 @@ namespace DataAccess
 		/// <summary>Closes the connection at once (XmppClient: "immediately, without sending unavailable presence").</summary>
 		public virtual void vs() { U(false, false); }
 
-		/// <summary>Sets the owner that takes the component's events (the subclasses keep it as their event sink first).</summary>
-		public virtual void vO(object value) { owner = value; }
+		/// <summary>Sets the owner that takes the component's events, under each subclass's name in turn (XmppClient,
+		/// Pop3Client, ImapClient, OftpSession2 and dao043: vO, LdapSession: AttachHandler, FtpClient: AttachEventSink, the
+		/// SFTP server: SetEventSink, HtmlMailBuilder: SetOwner), each keeping it as its event sink before its base does.</summary>
+		public virtual void vO(object value) { AttachHandler(value); }
+
+		public virtual void AttachHandler(object value) { AttachEventSink(value); }
+
+		public virtual void AttachEventSink(object value) { SetEventSink(value); }
+
+		public virtual void SetEventSink(object value) { SetOwner(value); }
+
+		public virtual void SetOwner(object value) { owner = value; }
 
 		/// <summary>Interrupts the current action (MailSession's Interrupt at the same place of RunAction(0)).</summary>
 		public void uI()
@@ -537,7 +547,11 @@ namespace DataAccess
 
 		public virtual void OnMessage(string message) { }
 
-		public override void Dispose(bool disposing)
+		/// <summary>Dispose under HtmlMailBuilder's name DisposeResources (which disposes its parser first): the connection
+		/// is closed and released.</summary>
+		public override void Dispose(bool disposing) { DisposeResources(disposing); }
+
+		public virtual void DisposeResources(bool disposing)
 		{
 			if (connection != null)
 			{
