@@ -34,6 +34,10 @@ namespace DataAccess
 
 		public void ClearBusy() { us(); }
 
+		/// <summary>Whether local streams close after a transfer (getAutoClose): XmppClient's file transfers flush both
+		/// their streams with TryFlush(base.N) where StreamConnection closes a caller's stream only with auto-close on.</summary>
+		public bool N { get { return getAutoClose(); } set { setAutoClose(value); } }
+
 		public void DoEvents() { uA(); }
 
 		public int GetSecureMode() { return LP(); }
