@@ -83,7 +83,10 @@ namespace DataAccess
 
 		/// <summary>Events a subclass may take (StreamConnection, OftpSession2, ScpTransferClient): a coded status or warning
 		/// message, and bytes sent; the base does nothing with them, as EmptyBytes with its error event yv.</summary>
-		public virtual void OnStatusMessage(int code, string message) { }
+		public virtual void OnStatusMessage(int code, string message) { OnWarning(code, message); }
+
+		/// <summary>The same warning under MllpClient's name (it raises OnWarning(671, ...) itself and hands it to its owner).</summary>
+		public virtual void OnWarning(int code, string message) { }
 		public virtual void onBytesSent(int count, byte[] data) { }
 
 		public CertificateHandle KS() { return sslCert; }

@@ -146,6 +146,17 @@ namespace DataAccess
 		/// flushed before a response is awaited (StreamConnection flushes first).</summary>
 		internal void flush() { }
 
+		/// <summary>Takes an accepted socket as the connection's own (DataConnection's HandleAccepted: Shutdown(false),
+		/// yD(socket), U(true, false)).</summary>
+		public void yD(System.Net.Sockets.Socket accepted)
+		{
+			socket = accepted;
+			if (connection != null)
+			{
+				connection.ReplaceSocket(accepted);
+			}
+		}
+
 		/// <summary>Whether a connect is under way (BufferedChannel queues data while Wd() || VN(); FtpClient waits while its
 		/// data channel's VN() after a 4xx/5xx reply).</summary>
 		public bool VN() { return connecting; }
