@@ -83,6 +83,9 @@ namespace DataAccess
 				}
 				return;
 			}
+			interrupting = null;
+			uG();
+			lastActivity = ArrayUtil.o();
 			TcpSocket tcp = Connection();
 			tcp.SetPreferIPv6(LY());
 			if (cjz.Length > 0)
@@ -107,10 +110,7 @@ namespace DataAccess
 			}
 			tcp.SetRemoteHost(GetRemoteHost());
 			tcp.SetRemotePort(GetRemotePort());
-			interrupting = null;
-			uG();
 			SetConnectionModeState();
-			lastActivity = ArrayUtil.o();
 			connecting = true;
 			try
 			{
@@ -308,7 +308,10 @@ namespace DataAccess
 		/// pending action after them).</summary>
 		internal virtual void ProcessEvents(int milliseconds)
 		{
-			LockHelper.f(syncRoot, milliseconds);
+			// The socket layer waits holding its own lock (TcpSocket's resolve and blocked-write loops), which its threads
+			// need to go on: such a wait gives up that lock, any other the component's.
+			object waitLock = connection != null && System.Threading.Monitor.IsEntered(connection.syncRoot) ? connection.syncRoot : syncRoot;
+			LockHelper.f(waitLock, milliseconds);
 			CheckReceiveTimeouts(milliseconds);
 		}
 
