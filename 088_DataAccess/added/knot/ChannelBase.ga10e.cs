@@ -17,17 +17,18 @@ namespace DataAccess
 	/// </summary>
 	internal partial class ChannelBase : EmptyBytes
 	{
-		protected readonly object owner;
+		protected object owner;
 		protected System.Net.Sockets.Socket socket;
 
-		/// <summary>The first error while a connect waits (BufferedSocketConnection keeps only that one).</summary>
+		/// <summary>The component's error: the first while a connect waits (BufferedSocketConnection keeps only that one), a
+		/// resolve's (TcpSocket), or the one an action keeps with vQ until J throws it (OftpSession2 tests O after vQ where its
+		/// readable twin OftpSession tests LastError after SetLastError).</summary>
 		public EdiException O;
 
 		/// <summary>The length of the data in the connection's direct buffer, which can be longer than the data.</summary>
 		public int cmk;
 		private string remoteHost = "";
 		private int remotePort;
-		private int timeout;
 		private bool synchronous;
 		private int sendBufferSize;
 		private bool autoClose;
@@ -48,7 +49,7 @@ namespace DataAccess
 
 		protected internal override string Qj(SettingRequest request) => ReadProperty(request);
 
-		protected internal virtual string ReadProperty(SettingRequest request) => base.Qj(request);
+		protected internal virtual string ReadProperty(SettingRequest request) => ConfigureParameter(request);
 
 		public string GetRemoteHost() { return remoteHost; }
 		public string cm() { return GetRemoteHost(); }
@@ -59,7 +60,7 @@ namespace DataAccess
 		public void SetRemotePort(int port) { remotePort = port; }
 		public void WW(int port) { SetRemotePort(port); }
 
-		public void setTimeout(int seconds) { timeout = seconds; }
+		public void setTimeout(int seconds) { u = seconds; }
 		public void rc(int seconds) { setTimeout(seconds); }
 
 		public void setSynchronous(bool value) { synchronous = value; }
@@ -82,7 +83,10 @@ namespace DataAccess
 
 		/// <summary>Events a subclass may take (StreamConnection, OftpSession2, ScpTransferClient): a coded status or warning
 		/// message, and bytes sent; the base does nothing with them, as EmptyBytes with its error event yv.</summary>
-		public virtual void OnStatusMessage(int code, string message) { }
+		public virtual void OnStatusMessage(int code, string message) { OnWarning(code, message); }
+
+		/// <summary>The same warning under MllpClient's name (it raises OnWarning(671, ...) itself and hands it to its owner).</summary>
+		public virtual void OnWarning(int code, string message) { }
 		public virtual void onBytesSent(int count, byte[] data) { }
 
 		public CertificateHandle KS() { return sslCert; }
