@@ -33,7 +33,7 @@ namespace SqlFunctions
 		public static int ParseInt(string s, int defaultValue) { return z(s, defaultValue); }
 		public static int ParseInt(string s) { return int.Parse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture); }
 		public static int ParseInt32(string s, int defaultValue) { return z(s, defaultValue); }
-		public static string gI(string s) { return s == null ? null : s.Trim(); }
+		public static string gI(string s) { return s == null ? null : s.Trim().ToLowerInvariant(); }
 		public static byte[] QJ(string s) { return s == null ? null : System.Text.Encoding.UTF8.GetBytes(s); }
 		public static bool PathExists(string path) { return System.IO.File.Exists(path) || System.IO.Directory.Exists(path); }
 		public static bool IsDirectory(string path) { return System.IO.Directory.Exists(path); }

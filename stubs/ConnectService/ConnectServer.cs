@@ -48,6 +48,20 @@ namespace ConnectService
 			this.listener.Prefixes.Add(this.Url);
 		}
 
+		/// <summary>The server on a free loopback port, at its root path.</summary>
+		public ConnectServer(string user, string password) : this("http://127.0.0.1:" + FreePort() + "/", user, password)
+		{
+		}
+
+		private static int FreePort()
+		{
+			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
 		public string Url { get; }
 
 		/// <summary>Serves table under catalog and schema; primaryKey names its key columns in order.</summary>

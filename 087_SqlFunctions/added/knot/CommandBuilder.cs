@@ -71,6 +71,7 @@ namespace SqlFunctions
             }
             executor.Initialize(connection);
             executor.SetParser(parser);
+            executor.SetCommandTimeout((int)System.Data.CommandType.Text);
             return executor;
         }
 

@@ -5,6 +5,9 @@ namespace SqlFunctions
 	/// from DataTypeSizing's defaults. Written on 2026-12-14 (connect8) for the knot.</summary>
 	internal sealed class DefaultMetadataAdapter : DataTypeDescriptor
 	{
+		// The shared default result types (DataTypeDescriptor.Defaults): a descriptor built without a connection holds them.
+		static DefaultMetadataAdapter() { Defaults = new DefaultMetadataAdapter(null); }
+
 		public DefaultMetadataAdapter(ProviderConnection2 connection) : base(connection)
 		{
 		}
