@@ -1,14 +1,17 @@
 namespace SqlFunctions
 {
-	/// <summary>How a criteria term or join plan covers a column: one value, a typed value, all, part or loosely.</summary>
+	/// <summary>How firmly a criteria term ties a column, weakest first (a term passes a kind it is at least at: IsAtLeast):
+	/// Loose (a sub-query or outer-join term), ONE (the level at which a column's range terms are merged; FilterCondition
+	/// conjoins two filters at it, And), Partial (a non-equality or OR term, "at most Partial"), Full (an equality) and
+	/// VALUE (a comparison with a constant), as 089's twin JoinStrength orders them.</summary>
 	internal enum ColumnKind
 	{
-		ONE,
-		VALUE,
-		Full,
-		Partial,
 		Loose,
-		And
+		ONE,
+		Partial,
+		Full,
+		VALUE,
+		And = ONE
 	}
 
 	/// <summary>The outcome of looking a name or value up in a plan or list.</summary>

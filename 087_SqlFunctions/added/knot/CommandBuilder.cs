@@ -5,8 +5,9 @@ namespace SqlFunctions
 {
     /// <summary>
     /// The connection's parser factory (ProviderConnection2.GetParserFactory): the executor of a statement, by the kind
-    /// of statement that the engine's parser made of the text. The cache, replication and DDL statements go to their own
-    /// executors; UPSERT, INSERT, UPDATE and DELETE to the keyed commands; a SELECT, and any other statement, to the cached query
+    /// of statement that the engine's parser made of the text, in the order of 088's twin (DataAccess.7.cs): an updategram,
+    /// REPLICATE, KILL, RESET, USE, a statement on a cache table (Orders#Cache), then the cache and DDL statements go to
+    /// their own executors; UPSERT, INSERT, UPDATE and DELETE to the keyed commands; a SELECT, and any other statement, to the cached query
     /// that sends it to the data access. The kind of a text is System.Data.CommandType: only Text (1), which every caller
     /// passes, is read.
     /// </summary>
@@ -29,13 +30,33 @@ namespace SqlFunctions
             {
                 executor = new EmptyStatement();
             }
-            else if (statement is SqlCacheStatement)
+            else if (statement is SqlXmlStatement)
             {
-                executor = new CacheStatementExecutor();
+                executor = new UpdategramStatement();
             }
             else if (statement is SqlReplicateStatement)
             {
                 executor = new ReplicateCommand();
+            }
+            else if (statement is SqlKillStatement)
+            {
+                executor = new KillStatement();
+            }
+            else if (statement is SqlResetStatement)
+            {
+                executor = new ResetStatement();
+            }
+            else if (statement is SqlUseStatement)
+            {
+                executor = new UseStatement();
+            }
+            else if (SqlUtilities.IsCacheTable(statement.GetTableName()))
+            {
+                executor = new CacheTableStatement();
+            }
+            else if (statement is SqlCacheStatement)
+            {
+                executor = new CacheStatementExecutor();
             }
             else if (statement is SqlCreateTableStatement)
             {

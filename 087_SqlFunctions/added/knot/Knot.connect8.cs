@@ -85,9 +85,9 @@ namespace SqlFunctions
 	internal sealed partial class ProviderOptions
 	{
 		/// <summary>Whether the back end binds parameters by their own names (p1, or the statement's name) rather than in the
-		/// named form of the rebuild options (@p1): the bulk insert and the duplicate update ask it; SQL Server and
-		/// PostgreSQL set UseNativeParameters, MySQL clears it.</summary>
-		public bool P { get { return this.UseNativeParameters; } }
+		/// named form of the rebuild options (@p1): the bulk insert and the duplicate update ask it; IncludeViews, which
+		/// RealDbDataAccessBase's bulk insert reads for the same naming (089's twins read their R, 087's IncludeViews, there).</summary>
+		public bool P { get { return this.IncludeViews; } }
 	}
 
 	/// <summary>A chain's values, walked one by one (SqlFunctions.cs's frame check): its implementer ExpandableGroup is a list

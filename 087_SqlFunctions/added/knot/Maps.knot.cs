@@ -187,8 +187,9 @@ namespace SqlFunctions
 
 	internal sealed partial class ProviderOptions
 	{
-		/// <summary>Whether the back end keeps transactions (the metadata storage refuses one that does not).</summary>
-		public bool SupportsTransaction { get { return this.UseTransactions; } }
+		/// <summary>Whether the back end keeps transactions (the metadata storage refuses one that does not): UseQuotedIdentifiers,
+		/// which ReplicationDataAccess reads SYS_SQLINFO's support_transaction into (089's twin: txSupport).</summary>
+		public bool SupportsTransaction { get { return this.UseQuotedIdentifiers; } }
 	}
 }
 
