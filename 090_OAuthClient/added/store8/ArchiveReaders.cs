@@ -25,7 +25,7 @@ namespace OAuthClient
 	{
 		private ZipArchive archive;
 		private string extractionFolder = "";
-		private readonly List<string> names = new List<string>();
+		private readonly List<ZipArchiveEntry> entries = new List<ZipArchiveEntry>();
 
 		public string Resolve(string setting) { return AddOption(setting); }
 
@@ -33,34 +33,37 @@ namespace OAuthClient
 
 		public void BeginRead()
 		{
-			names.Clear();
-			foreach (ZipArchiveEntry entry in archive.Entries)
-			{
-				names.Add(entry.FullName);
-			}
+			entries.Clear();
+			entries.AddRange(archive.Entries);
 		}
 
-		public int GetEntryCount() { return names.Count; }
+		public int GetEntryCount() { return entries.Count; }
 
-		public string GetEntryName(int index) { return names[index]; }
+		public string GetEntryName(int index) { return entries[index].FullName; }
 
 		public void SetExtractionDirectory(string directory) { extractionFolder = directory ?? ""; }
 
-		public void Extract(string entryName)
+		/// <summary>The entries named by a "|"-separated list of names or wildcards, less the excluded ones (SetPrefix), each told to the listener and written into the extraction folder as the settings ask (ArchiveExtraction.Entry).</summary>
+		public void Extract(string entryNames)
 		{
-			ZipArchiveEntry entry = archive.GetEntry(entryName);
-			if (entry == null)
+			BeginRead();
+			bool found = false;
+			for (int i = 0; i < entries.Count; i++)
 			{
-				throw new FileNotFoundException("The archive holds no entry " + entryName + ".");
+				string name = entries[i].FullName;
+				if (ArchiveExtraction.Matches(name, entryNames, options) && !ArchiveExtraction.Matches(name, excludedFiles, options))
+				{
+					found = true;
+					using (Stream content = entries[i].Open())
+					{
+						ArchiveExtraction.Entry(listener, options, i, name, content, extractionFolder);
+					}
+				}
 			}
-			string target = Path.Combine(extractionFolder, entryName);
-			if (entryName.EndsWith("/"))
+			if (!found && !StringUtil2.HasWildcard(entryNames))
 			{
-				Directory.CreateDirectory(target);
-				return;
+				throw new FileNotFoundException("The archive holds no entry " + entryNames + ".");
 			}
-			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
-			entry.ExtractToFile(target, true);
 		}
 
 		public void Dispose()
@@ -75,14 +78,15 @@ namespace OAuthClient
 }
 
 /// <summary>The tar component (ArchiveAwareOperation's TarArchiveReader): a tar file, gzipped or not, its entries listed and one extracted by name, over System.Formats.Tar.</summary>
-internal class TarArchiveReader : OAuthClient.ComponentSettings
+internal partial class TarArchiveReader : OAuthClient.ComponentSettings
 {
 	/// <summary>Reads or sets a configuration setting, as SslConfigurator asks of every component.</summary>
 	public string j(string setting) { return AddOption(setting); }
 	private string path;
+	private byte[] data;
 	private bool gzipped;
 	private string extractionFolder = "";
-	private readonly List<string> names = new List<string>();
+	private readonly List<(string Name, long Length, DateTimeOffset Modified)> entries = new List<(string, long, DateTimeOffset)>();
 
 	public void SetGzipped(bool value) { gzipped = value; }
 
@@ -90,83 +94,84 @@ internal class TarArchiveReader : OAuthClient.ComponentSettings
 
 	private Stream OpenTar()
 	{
-		Stream file = File.OpenRead(path);
+		Stream file = data != null ? new MemoryStream(data) : File.OpenRead(path);
 		return gzipped ? new GZipStream(file, CompressionMode.Decompress) : file;
 	}
 
 	public void BeginRead()
 	{
-		names.Clear();
+		entries.Clear();
 		using (Stream stream = OpenTar())
 		using (TarReader reader = new TarReader(stream))
 		{
 			TarEntry entry;
 			while ((entry = reader.GetNextEntry()) != null)
 			{
-				names.Add(entry.Name);
+				entries.Add((entry.Name, entry.Length, entry.ModificationTime));
 			}
 		}
 	}
 
-	public int GetEntryCount() { return names.Count; }
+	public int GetEntryCount() { return entries.Count; }
 
-	public string GetEntryName(int index) { return names[index]; }
+	public string GetEntryName(int index) { return entries[index].Name; }
 
 	public void SetExtractionDirectory(string directory) { extractionFolder = directory ?? ""; }
 
-	public void Extract(string entryName)
+	/// <summary>The entries named by a "|"-separated list of names or wildcards, each told to the listener and written into the extraction folder as the settings ask (ArchiveExtraction.Entry).</summary>
+	public void Extract(string entryNames)
 	{
+		BeginRead();
+		bool found = false;
 		using (Stream stream = OpenTar())
 		using (TarReader reader = new TarReader(stream))
 		{
 			TarEntry entry;
-			while ((entry = reader.GetNextEntry()) != null)
+			for (int i = 0; (entry = reader.GetNextEntry()) != null; i++)
 			{
-				if (entry.Name != entryName)
+				if (OAuthClient.ArchiveExtraction.Matches(entry.Name, entryNames, options))
 				{
-					continue;
+					found = true;
+					OAuthClient.ArchiveExtraction.Entry(listener, options, i, entry.Name, entry.DataStream ?? Stream.Null, extractionFolder);
 				}
-				string target = Path.Combine(extractionFolder, entryName);
-				if (entry.EntryType == TarEntryType.Directory)
-				{
-					Directory.CreateDirectory(target);
-				}
-				else
-				{
-					Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
-					entry.ExtractToFile(target, true);
-				}
-				return;
 			}
 		}
-		throw new FileNotFoundException("The archive holds no entry " + entryName + ".");
+		if (!found && !OAuthClient.StringUtil2.HasWildcard(entryNames))
+		{
+			throw new FileNotFoundException("The archive holds no entry " + entryNames + ".");
+		}
 	}
 
 	public void Dispose() { }
 }
 
 /// <summary>The gzip component (ArchiveAwareOperation's GzipArchiveReader): a gzip file's original name (its header's, else the file's name without .gz/.gzip) and its content decompressed into the extraction folder under that name.</summary>
-internal class GzipArchiveReader : OAuthClient.ComponentSettings
+internal partial class GzipArchiveReader : OAuthClient.ComponentSettings
 {
 	/// <summary>Reads or sets a configuration setting, as SslConfigurator asks of every component.</summary>
 	public string g(string setting) { return AddOption(setting); }
 	private string path;
+	private byte[] data;
 	private string extractionFolder = "";
 	private string originalName = "";
+	private long modified;
 
 	public void Open(string file) { path = file; }
 
-	/// <summary>Reads the header's original file name (FNAME, flag 8).</summary>
+	private Stream OpenGzip() { return data != null ? new MemoryStream(data) : File.OpenRead(path); }
+
+	/// <summary>Reads the header's original file name (FNAME, flag 8) and its modification time (MTIME, seconds, kept in milliseconds; 0 when not given).</summary>
 	public void BeginRead()
 	{
-		string name = Path.GetFileName(path);
+		string name = path == null ? "" : Path.GetFileName(path);
 		originalName = name.EndsWith(".gzip", StringComparison.OrdinalIgnoreCase) ? name.Substring(0, name.Length - 5) : name.EndsWith(".gz", StringComparison.OrdinalIgnoreCase) ? name.Substring(0, name.Length - 3) : name;
 		MemoryStream header = new MemoryStream();
-		using (FileStream stream = File.OpenRead(path))
+		using (Stream stream = OpenGzip())
 		{
 			try
 			{
 				for (int b; OAuthClient.GzipChunkDecoder.HeaderLength(header.GetBuffer(), (int)header.Length, out name) < 0 && (b = stream.ReadByte()) >= 0; header.WriteByte((byte)b)) { }
+				modified = BitConverter.ToUInt32(header.GetBuffer(), 4) * 1000L;
 			}
 			catch (InvalidDataException) { } // not gzip: the file's name
 		}
@@ -177,12 +182,13 @@ internal class GzipArchiveReader : OAuthClient.ComponentSettings
 
 	public void SetExtractionDirectory(string directory) { extractionFolder = directory ?? ""; }
 
+	/// <summary>The content, told to the listener and written into the extraction folder under the original name as the settings ask (ArchiveExtraction.Entry).</summary>
 	public void Decompress()
 	{
-		using (Stream input = new GZipStream(File.OpenRead(path), CompressionMode.Decompress))
-		using (Stream output = File.Create(Path.Combine(extractionFolder, originalName)))
+		BeginRead();
+		using (Stream input = new GZipStream(OpenGzip(), CompressionMode.Decompress))
 		{
-			input.CopyTo(output);
+			OAuthClient.ArchiveExtraction.Entry(listener, options, 0, originalName, input, extractionFolder);
 		}
 	}
 

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.IO.Compression;
+using MelmeTro;
+using OAuthClient;
+using Xunit;
+
+namespace System.Data.CData.REST.Tests;
+
+// The archive operations as a script calls them by class (api:call): ArchiveListOperation gives a row per entry of a zip
+// made here, ArchiveExtractOperation writes its entries under the extractto folder; an entry leading outside it is refused.
+public class ArchiveOperationTests : IDisposable
+{
+    private sealed class Recueil : MIRORELCallback
+    {
+        public List<Dictionary<string, string>> Items = new List<Dictionary<string, string>>();
+        public void FireItem(MIRORELItem item)
+        {
+            Dictionary<string, string> valeurs = new Dictionary<string, string>();
+            foreach (string nom in item.ListAttrs()) { valeurs[nom] = item.GetAttr(nom); }
+            Items.Add(valeurs);
+        }
+    }
+
+    private readonly string dossier = IO.Directory.CreateTempSubdirectory("rest-archive").FullName;
+
+    public void Dispose() { IO.Directory.Delete(dossier, true); }
+
+    private string Archive(params string[] noms)
+    {
+        string fichier = IO.Path.Combine(dossier, "lot.zip");
+        using (ZipArchive zip = ZipFile.Open(fichier, ZipArchiveMode.Create))
+        {
+            foreach (string nom in noms)
+            {
+                using (IO.StreamWriter ecrivain = new IO.StreamWriter(zip.CreateEntry(nom).Open())) { ecrivain.Write("contenu de " + nom); }
+            }
+        }
+        return fichier;
+    }
+
+    private List<Dictionary<string, string>> Executer(string operation, string archive)
+    {
+        Recueil recueil = new Recueil();
+        ScriptContext contexte = (ScriptContext)new FeedUrls(dossier, null).F(new ResultSink(recueil), null, null, null, 8);
+        contexte.GetExecution().EA("file.service", new DefaultScriptLoader(contexte.GetExecution())); // no host of this build registers it
+        MirorelScriptRunner runner = new MirorelScriptRunner(null, "test.mirorel");
+        runner.ParseSource("test.mirorel", null, "<mirorel:set item=\"_input\" attr=\"archive\" value=\"" + archive + "\"/><mirorel:set item=\"_input\" attr=\"extractto\" value=\""
+            + IO.Path.Combine(dossier, "sortie") + "\"/><mirorel:call op=\"OAuthClient." + operation + "\"><mirorel:push/></mirorel:call>", null, null);
+        runner.Execute(contexte.GetExecution());
+        return recueil.Items;
+    }
+
+    [Fact]
+    public void Une_archive_zip_est_listee_puis_extraite()
+    {
+        string archive = Archive("a.txt", "sous/b.txt");
+        List<Dictionary<string, string>> liste = Executer("ArchiveListOperation", archive);
+        Assert.Equal(new[] { "a.txt", "sous/b.txt" }, liste.ConvertAll(i => i["filename"]));
+        Assert.Equal("21", liste[1]["decompressedsize"]); // "contenu de sous/b.txt"
+
+        Executer("ArchiveExtractOperation", archive);
+        Assert.Equal("contenu de sous/b.txt", IO.File.ReadAllText(IO.Path.Combine(dossier, "sortie", "sous", "b.txt")));
+    }
+
+    [Fact]
+    public void Une_entree_hors_du_dossier_d_extraction_est_refusee()
+    {
+        MIRORELException erreur = Assert.ThrowsAny<MIRORELException>(() => Executer("ArchiveExtractOperation", Archive("../evade.txt")));
+        Assert.Contains("outside of the extract folder", erreur.Message);
+        Assert.False(IO.File.Exists(IO.Path.Combine(dossier, "evade.txt")));
+    }
+}
