@@ -132,7 +132,8 @@ internal partial class TarArchiveReader : OAuthClient.ComponentSettings
 				if (OAuthClient.ArchiveExtraction.Matches(entry.Name, entryNames, options))
 				{
 					found = true;
-					OAuthClient.ArchiveExtraction.Entry(listener, options, i, entry.Name, entry.DataStream ?? Stream.Null, extractionFolder);
+					string name = entry.EntryType == TarEntryType.Directory && !entry.Name.EndsWith("/") ? entry.Name + "/" : entry.Name; // a folder as the zip names one
+					OAuthClient.ArchiveExtraction.Entry(listener, options, i, name, entry.DataStream ?? Stream.Null, extractionFolder);
 				}
 			}
 		}
@@ -171,7 +172,7 @@ internal partial class GzipArchiveReader : OAuthClient.ComponentSettings
 			try
 			{
 				for (int b; OAuthClient.GzipChunkDecoder.HeaderLength(header.GetBuffer(), (int)header.Length, out name) < 0 && (b = stream.ReadByte()) >= 0; header.WriteByte((byte)b)) { }
-				modified = BitConverter.ToUInt32(header.GetBuffer(), 4) * 1000L;
+				modified = header.Length >= 8 ? BitConverter.ToUInt32(header.GetBuffer(), 4) * 1000L : 0L;
 			}
 			catch (InvalidDataException) { } // not gzip: the file's name
 		}
