@@ -206,41 +206,38 @@ namespace ODataProvider {
             return schemas.ToArray();
         }
 
-        /// <summary>The tables and views of the connection's "Tables" collection, a null type list meaning both; the name is compared without case.</summary>
+        /// <summary>The tables and views (a null type list meaning both) read by the three-argument hook, tables first (087's
+        /// GetTables); a name given keeps only the first of that name, compared without case.</summary>
         public virtual TableInfo[] GetTables(string catalog, string schema, string table, string[] types) {
             EnsureConnected();
-            System.Collections.Generic.List<TableInfo> tables = new System.Collections.Generic.List<TableInfo>();
-            foreach (DataRow row in Connection.GetSchema("Tables").Rows) {
-                string type = Text(row, "TABLE_TYPE") ?? "TABLE";
-                bool isView = type.IndexOf("VIEW", StringComparison.OrdinalIgnoreCase) >= 0;
-                string kind = isView ? "VIEW" : "TABLE";
-                if ((types == null || Array.Exists(types, t => string.Equals(t, kind, StringComparison.OrdinalIgnoreCase)))
-                    && Matches(Text(row, "TABLE_CATALOG"), catalog) && Matches(Text(row, "TABLE_SCHEMA"), schema) && Matches(Text(row, "TABLE_NAME"), table)) {
-                    tables.Add(new TableInfo(Text(row, "TABLE_CATALOG"), Text(row, "TABLE_SCHEMA"), Text(row, "TABLE_NAME"), kind, null, null, false, null));
+            LogQuery("Invoking getTables(" + catalog + ", " + schema + ")", DebugLevel);
+            TableInfo[] tables = new TableInfo[0];
+            TableInfo[] views = new TableInfo[0];
+            foreach (string type in types ?? new string[] { "TABLE", "VIEW" }) {
+                if (string.Equals(type, "TABLE", StringComparison.OrdinalIgnoreCase)) {
+                    tables = GetTables(catalog, schema, true);
+                }
+                if (string.Equals(type, "VIEW", StringComparison.OrdinalIgnoreCase)) {
+                    views = GetTables(catalog, schema, false);
                 }
             }
-            return tables.ToArray();
+            TableInfo[] all = new TableInfo[tables.Length + views.Length];
+            tables.CopyTo(all, 0);
+            views.CopyTo(all, tables.Length);
+            if (!StringUtil.IsNullOrEmpty(table)) {
+                TableInfo found = Array.Find(all, t => string.Equals(t.GetTableName(), table, StringComparison.OrdinalIgnoreCase));
+                return found == null ? new TableInfo[0] : new TableInfo[] { found };
+            }
+            return all;
         }
 
-        /// <summary>The columns of a table from the connection's "Columns" collection, in their ordinal order; a column named in
-        /// the primary key list (GetPrimaryKeyColumns, as 087's GetColumns reads GetPrimaryKeyNames first) is a key.</summary>
+        /// <summary>The columns of a table from the connection's "Columns" collection (087's GetColumns); the primary key list
+        /// (GetPrimaryKeyColumns, read first, as 087 reads GetPrimaryKeyNames) marks the key columns.</summary>
         public virtual ColumnInfo[] GetColumns(string catalog, string schema, string table) {
             EnsureConnected();
+            LogQuery("Invoking getColumns(" + catalog + ", " + schema + ", " + table + ")", DebugLevel);
             ItemList2<string> keys = GetPrimaryKeyColumns(catalog, schema, table);
-            DataTable rows = Connection.GetSchema("Columns");
-            System.Collections.Generic.List<ColumnInfo> columns = new System.Collections.Generic.List<ColumnInfo>();
-            foreach (DataRow row in rows.Select("", rows.Columns.Contains("ORDINAL_POSITION") ? "ORDINAL_POSITION" : "")) {
-                if (Matches(Text(row, "TABLE_CATALOG"), catalog) && Matches(Text(row, "TABLE_SCHEMA"), schema) && Matches(Text(row, "TABLE_NAME"), table)) {
-                    int size, precision, scale;
-                    int.TryParse(Text(row, "CHARACTER_MAXIMUM_LENGTH"), out size);
-                    int.TryParse(Text(row, "NUMERIC_PRECISION"), out precision);
-                    int.TryParse(Text(row, "NUMERIC_SCALE"), out scale);
-                    bool nullable = !string.Equals(Text(row, "IS_NULLABLE"), "NO", StringComparison.OrdinalIgnoreCase);
-                    columns.Add(new ColumnInfo(columns.Count, Text(row, "TABLE_CATALOG"), Text(row, "TABLE_SCHEMA"), Text(row, "TABLE_NAME"), Text(row, "COLUMN_NAME"),
-                        GetDataTypeCode(Text(row, "DATA_TYPE")), size, precision, scale, false, false, false, nullable, false, keys.Contains(Text(row, "COLUMN_NAME")), false, null, null, null));
-                }
-            }
-            return columns.ToArray();
+            return ReadColumns(new RowReader(Connection.GetSchema("Columns", new string[] { catalog, schema, table })), keys, catalog, schema, table);
         }
 
         /// <summary>The columns of a table, only the named one when a column is given (the later form of IDataAccess that the cache data accesses override).</summary>
@@ -295,12 +292,12 @@ namespace ODataProvider {
             return null;
         }
 
-        /// <summary>Runs the statement's text with its parameters by name in the open transaction; the rows of a query come back read, else the count of rows it changed.</summary>
+        /// <summary>Runs the statement's text (BuildCommandText) with its parameters by name in the open transaction; the rows of a query come back read, else the count of rows it changed.</summary>
         public virtual IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior) {
             EnsureConnected();
             CacheStatement cacheStatement = statement as CacheStatement;
             using (DbCommand command = Connection.CreateCommand()) {
-                command.CommandText = statement.GetQuery().GetQuery().GetOriginal();
+                command.CommandText = BuildCommandText(statement.GetQuery(), parameters ?? statement.GetQueryParameters());
                 command.CommandTimeout = statement.GetTimeout();
                 command.Transaction = transaction;
                 if (statement.GetQuery().GetCommandType() == 4) {
@@ -348,6 +345,33 @@ namespace ODataProvider {
             }
         }
 
+        /// <summary>The text sent, in 087's order (ExecuteQuery, BuildQueryText): with QueryPassthrough the original text; else each
+        /// statement of the text built by the statement text hook (BuildStatement, whose names lead to the dialect's build), a text
+        /// that does not parse sent as written, joined by ";"; a procedure call (command type 4) by its text as written, passed
+        /// to the procedure call hook WrapCallStatement (087's RewriteStoredProcedureText: the text as it is, unless overridden).</summary>
+        private string BuildCommandText(SQLQuery query, QueryParameterCollection parameters) {
+            SqlParser parser = query.GetQuery();
+            if (StringUtil.ToBool(GetConnectionProperty("QueryPassthrough"), false)) {
+                if (StringUtil.IsNullOrEmpty(parser.GetOriginal())) {
+                    throw new ConnectorException(GetProviderName(), "The query string is empty.");
+                }
+                return parser.GetOriginal();
+            }
+            if (query.GetCommandType() == 4) {
+                return WrapCallStatement(parser.GetOriginal(), parameters);
+            }
+            SqlParser[] parsers = parser.GetStatement() != null ? new SqlParser[] { parser } : SqlParser.ParseAll(parser.GetOriginal());
+            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            for (int i = 0; i < parsers.Length; i++) {
+                text.Append(i == 0 ? "" : ";");
+                text.Append(parsers[i].GetFailedParseException() == null && parsers[i].GetStatement() != null ? BuildStatement(parsers[i].GetStatement()) : parsers[i].GetOriginal());
+            }
+            LogQuery("Success build query string. SQL:" + text, DebugLevel);
+            return text.ToString();
+        }
+
+        protected internal virtual string WrapCallStatement(string procedure, QueryParameterCollection parameters) { return procedure; }
+
         public virtual void CancelQuery(IDataStatement statement) {
             CacheStatement cacheStatement = statement as CacheStatement;
             if (cacheStatement != null && cacheStatement.Command != null) {
@@ -375,14 +399,6 @@ namespace ODataProvider {
         private string Property(string name, string fallback) {
             string value = DataConnection.GetConnectionProperty(name);
             return StringUtil.IsNullOrEmpty(value) ? DataConnection.GetConnectionProperty(fallback) : value;
-        }
-
-        private static string Text(DataRow row, string column) {
-            return row.Table.Columns.Contains(column) && !(row[column] is DBNull) ? Convert.ToString(row[column]) : null;
-        }
-
-        private static bool Matches(string value, string filter) {
-            return StringUtil.IsNullOrEmpty(filter) || string.Equals(value, filter, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>A statement on the cache database: its query, parameters and time-out, and the command while it runs, for CancelQuery.</summary>
