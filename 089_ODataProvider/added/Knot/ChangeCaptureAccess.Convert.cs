@@ -3,7 +3,7 @@
 // (17) becomes its time of day in UTC, whole seconds; 089 holds no TimeBase, 087's other case), ReadValue (087's
 // ReadDataValue: a column's value as the reader gives it; 087 parses a time column's text into its TimeBase, which 089
 // does not hold, so the reader's own value stands) and the type code of a type name, a hook the subclasses name
-// GetDataTypeCode or GetTypeCode (087's GetTypeCodeByName, which its column readers call, as GetColumns does here).
+// GetDataTypeCode, GetTypeCode, MapDataType (Oracle) or MapDataTypeCode (Vertica) (087's GetTypeCodeByName, which its column readers call, as GetColumns does here).
 using System;
 using System.Data;
 
@@ -23,6 +23,10 @@ namespace ODataProvider {
 
         protected internal virtual int GetDataTypeCode(string typeName) { return GetTypeCode(typeName); }
 
-        protected internal virtual int GetTypeCode(string typeName) { return GetDataType(typeName); }
+        protected internal virtual int GetTypeCode(string typeName) { return MapDataType(typeName); }
+
+        protected internal virtual int MapDataType(string typeName) { return MapDataTypeCode(typeName); }
+
+        protected internal virtual int MapDataTypeCode(string typeName) { return GetDataType(typeName); }
     }
 }

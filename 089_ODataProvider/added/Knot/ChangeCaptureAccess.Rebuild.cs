@@ -7,7 +7,7 @@
 // does, Mr as the bulk writers call it); maxIdentifierLength, the longest table name, none (-1) until a subclass sets it,
 // and the names cut to it (TruncateIdentifier, TruncateTableName); typeMappings, the cache database's types; b, the
 // query modifier that may rewrite a statement before it is built (087's QueryModifier, made by CreateQueryModifier on
-// connect: its hook has four names in the subclasses, each maps to the next, none without one).
+// connect: its hook has five names in the subclasses (CreateTableFilter SQL Anywhere's), each maps to the next, none without one).
 using System;
 using EvdeFen.Sql;
 
@@ -22,7 +22,8 @@ namespace ODataProvider {
         protected internal virtual SqlNameNormalizer CreateMetadataReader() { return CreateSqlDialect(); }
         protected internal virtual SqlNameNormalizer CreateSqlDialect() { return CreateQueryRewriter(); }
         protected internal virtual SqlNameNormalizer CreateQueryRewriter() { return CreateQueryVisitor(); }
-        protected internal virtual SqlNameNormalizer CreateQueryVisitor() { return null; }
+        protected internal virtual SqlNameNormalizer CreateQueryVisitor() { return CreateTableFilter(); }
+        protected internal virtual SqlNameNormalizer CreateTableFilter() { return null; }
 
         protected internal virtual ProviderResult GetConnectionInfo(string providerName, string connectionString, KeyValueMap<string, string> properties) { return GetSettings(providerName, connectionString, properties); }
         protected internal virtual ProviderResult GetSettings(string providerName, string connectionString, KeyValueMap<string, string> properties) { return ParseObjectName(providerName, connectionString, properties); }
