@@ -114,6 +114,7 @@ namespace ODataProvider {
             Connection = connection;
             aop = true;
             AutoCommit = true;
+            aoa = StringUtil.ToBool(DataConnection.GetConnectionProperty("storegmtdatetime"), false);
             b = CreateMetadataReader();
             rebuildOptions = CreateRebuildOptions();
             typeMappings = CreateTypeMappings();
