@@ -8,7 +8,8 @@
 // vI TruncateName, MJ QuerySysConnectionInfo (the catalog and schema properties named by sys_options), the hook that reads
 // them (GetKeywords in DataAccessBase, GetCatalogAndSchemaNames in Redshift: 087's GetSysConnectionInfo), B() the open
 // connection, dataConnection the data connection, GetDelegateAccess 087's GetParent, aoa (dateTimeSetting) 087's StoreGmtDateTime with i (ReadDateTime) its ReadDateTimeValue, vR GetResolvedTable,
-// GetServerVersion, and L, ExecuteNonQuery with the log level of a failure (aoh, error) and whether it is thrown again.
+// GetServerVersion (o() as OracleVersion, aon OracleConnector's kept one), j GetColumns, p ReadColumns, bI the type-name
+// hook, bL GetTempTableKeyword, OE CreateException, vv/K ToStringOrDefault/ToInt16OrDefault, and L, ExecuteNonQuery with the log level of a failure (aoh, error) and whether it is thrown again.
 using System;
 using System.Data;
 using System.Data.Common;
@@ -29,6 +30,28 @@ namespace ODataProvider {
         private Version serverVersion;
 
         protected internal bool dateTimeSetting { get { return aoa; } }
+
+        /// <summary>The server version read by OracleConnector.GetVersion, kept once read.</summary>
+        protected internal OracleVersion aon;
+
+        public OracleVersion o() { Version version = GetServerVersion(); return new OracleVersion(version.Major, version.Minor); }
+
+        /// <summary>The columns of a table through the hook chain of 087's GetColumns(catalog, schema, table), as Redshift and
+        /// OracleConnector call their base at the place where 087's twins call base.GetColumns.</summary>
+        protected internal ColumnInfo[] j(string catalog, string schema, string table) { return GetColumns(catalog, schema, table); }
+
+        protected internal ColumnInfo[] p(RowReader reader, ItemList2<string> keys, string catalog, string schema, string table) { return ReadColumns(reader, keys, catalog, schema, table); }
+
+        protected internal int bI(string typeName) { return GetDataTypeCode(typeName); }
+
+        protected internal string bL(bool temporary) { return GetTempTableKeyword(temporary); }
+
+        /// <summary>An error of this data access (087's CreateException: the provider's name and "DataAccess" its source).</summary>
+        protected internal ConnectorException OE(string message) { return new ConnectorException(GetProviderName() + "DataAccess", message); }
+
+        public static string vv(object value, string defaultValue) { return value == null || value == DBNull.Value ? defaultValue : Convert.ToString(value); }
+
+        public static short K(object value, short defaultValue) { return value == null || value == DBNull.Value ? defaultValue : Convert.ToInt16(value); }
 
         public int C() { return aoe; }
 
@@ -194,6 +217,17 @@ namespace ODataProvider {
                 o = referencedTable;
                 U = referencedColumn;
             }
+        }
+    }
+
+    /// <summary>A server's version (087's ServerVersion): the major number a, which every caller reads, and the minor one.</summary>
+    internal sealed class OracleVersion {
+        public readonly int a;
+        public readonly int Minor;
+
+        public OracleVersion(int major, int minor) {
+            a = major;
+            Minor = minor;
         }
     }
 }

@@ -3,7 +3,8 @@
 // COUNT, COUNT_BIG, STRING_AGG; EvdeFen.ADO.NET.OData.cs calls it IsAggregateFunction), and
 // ReferenceMarker, the mark of a column reference that QueryExpressionBase tests for (no member is
 // called on it); BracketEscaper, an identifier as it stands between brackets, its closing bracket doubled
-// (mZ for [ ], S for the given pair; the callers add the brackets), the engine's QuoteHelper uV/d.
+// (mZ for [ ], S for the given pair; the callers add the brackets), the engine's QuoteHelper uV/d; Unescape/j a name without the
+// quotes of the rebuild options (QuoteHelper.Unquote, where 087's OracleConnector calls it at the same places).
 namespace ODataProvider {
     internal static class ColumnResolver {
         internal interface ReferenceMarker { }
@@ -19,5 +20,9 @@ namespace ODataProvider {
         public static string mZ(string name) { return SqlFunctions.QuoteHelper.uV(name); }
 
         public static string S(string name, string open, string close) { return SqlFunctions.QuoteHelper.d(name, open, close); }
+
+        public static string Unescape(string name, EvdeFen.Sql.RebuildOptions options) { return SqlFunctions.QuoteHelper.Unquote(name, options); }
+
+        public static string j(string name, EvdeFen.Sql.RebuildOptions options) { return Unescape(name, options); }
     }
 }
