@@ -114,8 +114,8 @@ namespace ODataProvider {
 }
 
 namespace ODataProvider {
-    /// <summary>The nested join the planner chose, its outer and inner table (SetNestedJoinTarget); no caller reads them yet
-    /// (SqlQueryRewriter.ValidateTables hands the result to ValidationException, which no part holds).</summary>
+    /// <summary>The nested join the planner chose, its outer and inner table (SetNestedJoinTarget); SqlQueryRewriter.ValidateTables
+    /// hands it to ValidationException, whose message names its tables.</summary>
     internal sealed class NestedPlan {
         private readonly SqlTable outer;
         private readonly SqlTable inner;
@@ -123,6 +123,11 @@ namespace ODataProvider {
         public NestedPlan(SqlTable outer, SqlTable inner) {
             this.outer = outer;
             this.inner = inner;
+        }
+
+        /// <summary>The two tables, outer first, as ValidationException's message names them.</summary>
+        public override string ToString() {
+            return (outer == null ? "" : outer.GetFullName()) + ", " + (inner == null ? "" : inner.GetFullName());
         }
     }
 }

@@ -1,6 +1,6 @@
 // What ProcedureStatement calls beside its own file (odata8), each from its calls:
 // ConnectionMetadata, the metadata a statement normalizes and binds against: the connection's columns, tables,
-// views and procedure parameters (087's MetadataProvider, its readable twin, passes the same requests to its
+// views and procedure parameters, its catalog and schema (as 088's MetadataProvider gives them) (087's MetadataProvider, its readable twin, passes the same requests to its
 // connection); IDataMetadata.GetProcedureParameterMetadata (the later interface's member) asks it of a
 // ConnectionMetadata, other metadata give none;
 // ODataConnection2.GetStoredProcedures: the procedures of a name as a collection (the existence check of a
@@ -36,6 +36,14 @@ namespace ODataProvider {
 
         public SpParameterInfo[] GetProcedureParameterMetadata(string catalog, string schema, string procedure) {
             return connection.GetProcedureParameters(catalog, schema, procedure);
+        }
+
+        public string GetDefaultCatalog() {
+            return connection.GetCatalogName();
+        }
+
+        public string GetDefaultSchema() {
+            return connection.GetSchemaName();
         }
     }
 
