@@ -1,7 +1,9 @@
 // The choice of a cache column's type from ChangeCaptureAccess's type map, ported from 088's first-commit twin
 // (RealDbDataAccess.FindDataType and GetTypeArguments, which 088's TableHelper calls where 089's SqlTableHelper2 calls
 // U and X): MapColumnType (U as SqlTableHelper2 names it), the type for a name, size, precision and scale; X, the type's
-// name with the arguments of its column definition; GetSystemTypeName, the name of a type code (087's GetTypeNameByCode).
+// name with the arguments of its column definition (SplitTypeDefinition as SqlNameNormalizer calls it, with MapColumnType as
+// MapDataType); GetSystemTypeName, the name of a type code (087's GetTypeNameByCode); KK/IsUnicodeType the unsigned codes,
+// IsScaleOnlyType/KG the date codes.
 using System;
 
 namespace ODataProvider {
@@ -53,6 +55,23 @@ namespace ODataProvider {
         }
 
         public TypeMapping U(string typeName, int length, int precision, int scale, bool isUnsigned) { return MapColumnType(typeName, length, precision, scale, isUnsigned); }
+
+        /// <summary>MapColumnType as SqlNameNormalizer's column definitions call it, with X as SplitTypeDefinition.</summary>
+        public TypeMapping MapDataType(string typeName, int length, int precision, int scale, bool isUnsigned) { return MapColumnType(typeName, length, precision, scale, isUnsigned); }
+
+        public static string[] SplitTypeDefinition(TypeMapping type, int length, int precision, int scale) { return X(type, length, precision, scale); }
+
+        /// <summary>An unsigned integer code (088's RealDbDataAccess.IsUnsignedType): KK, a column's "IsUnsigned" extra info in
+        /// SqlTableHelper2, and IsUnicodeType, whose result SqlNameNormalizer hands to MapDataType's unsigned flag.</summary>
+        public static bool KK(int typeCode) { return typeCode == 1002 || typeCode == 1010 || typeCode == 1011 || typeCode == 1012; }
+
+        public static bool IsUnicodeType(int typeCode) { return KK(typeCode); }
+
+        /// <summary>A date or time code, whose declared size is its scale: IsScaleOnlyType (SqlNameNormalizer gives it only a scale)
+        /// and KG (MetadataOverrideResultSet takes an override's size as its scale), the date types whose scale MapColumnType sizes.</summary>
+        public static bool IsScaleOnlyType(int typeCode) { return IsDateTypeCode(typeCode); }
+
+        public static bool KG(int typeCode) { return IsDateTypeCode(typeCode); }
 
         /// <summary>
         /// {type name, argument 1, argument 2}, "" for an argument not used. Numeric: a fixed type (Q) takes its
