@@ -1,11 +1,18 @@
 using System;
 
 namespace ODataProvider {
-    /// <summary>Names compared as the driver compares them (K: equal ignoring case, null-safe) and P: no name.</summary>
+    /// <summary>Names compared as the driver compares them (K/AreEqual: equal ignoring case, null-safe; l: their order ignoring
+    /// case, as ColumnMap's comparer sorts by it) and P/IsEmpty: no name.</summary>
     internal static class NameComparer {
         public static bool K(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
 
+        public static bool AreEqual(string a, string b) { return K(a, b); }
+
+        public static int l(string a, string b) { return string.Compare(a, b, StringComparison.OrdinalIgnoreCase); }
+
         public static bool P(string s) { return string.IsNullOrEmpty(s); }
+
+        public static bool IsEmpty(string s) { return P(s); }
     }
 
     /// <summary>The query engine's internal checks, as the first commit's Assertions (src/ODataProvider/EvdeFen.ADO.NET.OData.cs,
@@ -24,6 +31,14 @@ namespace ODataProvider {
         public static bool aax { get { return System.Diagnostics.Debugger.IsAttached; } }
 
         public static bool Enabled { get { return aax; } }
+
+        /// <summary>The join executor's page-size trace asks aaz where the planner asks aax: one switch, the trace heard.</summary>
+        public static bool aaz { get { return aax; } }
+
+        /// <summary>A pushed query's start (its message) and end (its error, if it failed), as EvdeFen.ADO.NET.OData.cs brackets it.</summary>
+        public static void Enter(string message) { if (aax) d(message); }
+
+        public static void Leave(Exception error, EvdeFen.Sql.IResultSet result) { if (aax && error != null) d(error.Message); }
 
         public static void Write(string message) { d(message); }
 
