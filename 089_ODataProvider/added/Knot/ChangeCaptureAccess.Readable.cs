@@ -4,7 +4,8 @@
 // NaiveBooleanValue/NaiveIntValue (vm, W), GetWrappedName (bD), EnsureTempTableName (Z) and connection (the data connection);
 // and those DatabricksDataAccess calls where 087's DatabricksDataAccess calls the readable ones: ScrubString
 // (NormalizeIdentifier), BuildIdentifier (BuildTableName), ScrubSqlTable (TruncateTable), useParameters
-// (MaxIdentifierLength), ExecuteUpdate (ExecuteNonQuery).
+// (MaxIdentifierLength), ExecuteUpdate (ExecuteNonQuery); the driver's ExecuteQuery forms, Wrap and S, and LogMinerSourceBase's
+// status values anw/anv (see each).
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -39,5 +40,20 @@ namespace ODataProvider {
         protected internal void ExecuteUpdate(SQLQuery query, QueryParameterCollection parameters, int behaviorType) { m(query, parameters, behaviorType); }
 
         protected internal string EnsureTempTableName(string identifier) { return Z(identifier); }
+
+        /// <summary>DriverDataAccess's names for the metadata query (u) and a statement run for its effect (m), and Wrap, a quoted name (Ou).</summary>
+        protected internal RowReader ExecuteQuery(string sql, QueryParameterCollection parameters) { return u(sql, parameters); }
+
+        protected internal void ExecuteQuery(SQLQuery query, QueryParameterCollection parameters, int behaviorType) { m(query, parameters, behaviorType); }
+
+        public string Wrap(string identifier) { return Ou(identifier); }
+
+        /// <summary>The data connection, as LogMinerSourceBase reads its logger (S()).</summary>
+        public IDataConnection S() { return DataConnection; }
+
+        /// <summary>The mining window's status (LogMinerSourceBase.GetScnStatus): anw, nothing to mine (no last SCN, or the start past it),
+        /// else anv; the values of 088's twin LogMinerReaderBase (RealDbDataAccess.paramOutput 2 and paramInput 1).</summary>
+        public static readonly int anw = 2;
+        public static readonly int anv = 1;
     }
 }
