@@ -103,9 +103,24 @@ namespace ODataProvider {
                 StringUtil.ToBool(reader.GetString("is_nullable"), false), reader.GetBool("ISREADONLY"), keys != null && keys.Contains(columnName), reader.GetIntOrDefault("is_identity", 0) > 0, (string)null, (string)null, extra);
         }
 
-        // The driver's column row with its extra columns (OracleConnector, SqlServerDataAccess override it; no caller gives extra
-        // columns here, so the base reads the row as the five-argument hook does).
-        protected internal virtual ColumnInfo CreateColumnInfo(RowReader reader, string catalog, string schema, string table, ItemList2<string> keys, ItemList2<string> extraColumns) { return CreateColumnInfo(reader, keys, catalog, schema, table); }
+        /// <summary>A row of the driver's sys_tablecolumns (087's ReadColumnInfoFromSchema; OracleConnector and SqlServerDataAccess
+        /// override it): its own names, type code and length (-99 and 2000 when absent), each extra column after the type name
+        /// as a name and its value, a key when the row says so or the key list names it.</summary>
+        protected internal virtual ColumnInfo CreateColumnInfo(RowReader reader, string catalog, string schema, string table, ItemList2<string> keys, ItemList2<string> extraColumns) {
+            string columnName = reader.GetString("ColumnName");
+            ItemList2<string> extra = new ItemList2<string>();
+            extra.Add("SystemDataType");
+            extra.Add(reader.GetString("DataTypeName"));
+            for (int i = 0; extraColumns != null && i < extraColumns.Count; i++) {
+                extra.Add(extraColumns[i]);
+                extra.Add(reader.GetString(extraColumns[i]));
+            }
+            extra.Add("isSearchable");
+            extra.Add(VO(reader.GetIntOrDefault("DataType", -99), ""));
+            return new ColumnInfo(reader.GetInt("Ordinal"), reader.GetStringOrDefault("CatalogName", catalog), reader.GetStringOrDefault("SchemaName", schema), reader.GetStringOrDefault("TableName", table), columnName,
+                reader.GetIntOrDefault("DataType", -99), 0, reader.GetIntOrDefault("Length", 2000), reader.GetInt("NumericPrecision"), reader.GetInt("NumericScale"), reader.GetBool("IsGeneratedColumn"), true, reader.GetBool("IsHidden"),
+                StringUtil.ToBool(reader.GetString("IsNullable"), true), reader.GetBool("IsReadOnly"), reader.GetBool("IsKey") || (keys != null && keys.Contains(columnName)), reader.GetBool("IsAutoIncrement"), reader.GetString("Description"), (string)null, extra);
+        }
 
         protected internal PrimaryKeyInfo[] ReadPrimaryKeys(RowReader reader, string catalog, string schema) {
             ItemList2<PrimaryKeyInfo> keys = new ItemList2<PrimaryKeyInfo>();

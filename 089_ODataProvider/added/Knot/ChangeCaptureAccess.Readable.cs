@@ -23,6 +23,8 @@ namespace ODataProvider {
 
         public void LogInternal(int level, ILogModule module, string message) { y(level, module, message); }
 
+        public void LogInternal(int level, ILogModule module, string message, object[] args) { LogFormat(level, module, message, args); }
+
         public static bool NaiveBooleanValue(object value, bool defaultValue) { return ToBoolean(value, defaultValue); }
 
         public static int NaiveIntValue(object value, int defaultValue) { return ToInt32(value, defaultValue); }

@@ -6,11 +6,14 @@
 // H(count), the first lines of the current call stack that a failed statement logs (088's GetCallStacks at the
 // same place); DefaultIfEmpty(value, default) (Tf under ConnectionWrapper's name), Tr(text, default) (a number
 // read in the invariant culture, OAuthManager's refresh percentage); Sort(names), the names in order (ConnectionPool's cache key, whose properties 088's twin
-// ConnectionFactory.BuildCacheKey also takes in that order, not in the order they were set).
+// ConnectionFactory.BuildCacheKey also takes in that order, not in the order they were set); NaiveIntParse (Tk).
 using System.Collections.Generic;
 
 namespace ODataProvider {
     public static partial class StringUtil {
+        /// <summary>A number with a default (Tk), as DriverDataAccess reads the Verbosity where 087's ReplicationDataAccess calls StringUtil2.ToInt.</summary>
+        public static int NaiveIntParse(string text, int defaultValue) { return Tk(text, defaultValue); }
+
         public static string d(string folder, string name, bool flag) {
             return A(folder, name);
         }
