@@ -7,7 +7,7 @@ namespace ODataProvider
     /**
      * <summary>Data access class for MySQL and compatible databases such as MariaDB.</summary>
      */
-    internal class DataAccessBase : ChangeCaptureAccess
+    internal partial class DataAccessBase : ChangeCaptureAccess
     {
         // ===========================================================================================
         // Section: Constructors
