@@ -6,7 +6,8 @@
 // DropTempTable (087's DropTable), CreateTempTable with a select (087's CreateTempTableAs; CreateTable as Oracle calls it),
 // GetTableIdentifier (087's GetHashSuffix), StripTableAlias (087's TruncateTableName), the connection string built from the
 // connection's properties (BuildConnectionString, GetConnectionOptions, GetDefaultCatalogName, ExecuteUnsupported: 087's
-// BuildConnectionString, abstract there; none here, as the driver's and Vertica's give), a command parameter
+// BuildConnectionString, abstract there; none here, as the driver's and Vertica's give), the properties of a connection string
+// (ParseConnectionSettings: 087's CreateConnectionProperties), a command parameter
 // (ConfigureParameter, BindParameter: 087's AddParameter) and the columns a merge writes (GetMergeColumnOrder: 087's
 // CreateUpdateMapping).
 using System;
@@ -73,6 +74,9 @@ namespace ODataProvider {
         protected internal virtual string GetConnectionOptions(KeyValueMap<string, string> properties) { return GetDefaultCatalogName(properties); }
         protected internal virtual string GetDefaultCatalogName(KeyValueMap<string, string> properties) { return ExecuteUnsupported(properties); }
         protected internal virtual string ExecuteUnsupported(KeyValueMap<string, string> properties) { return null; }
+
+        /// <summary>The properties of a cache connection string (087's CreateConnectionProperties: its ParseProperties, keys in lower case).</summary>
+        protected internal virtual ArgumentList ParseConnectionSettings(string connectionString) { return HashUtil.ParseConnectionString(connectionString); }
 
         protected internal virtual void ConfigureParameter(DbCommand command, int index, string name, int dbType, object value, int direction) { BindParameter(command, index, name, dbType, value, direction); }
 

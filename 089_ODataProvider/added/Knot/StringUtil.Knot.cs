@@ -6,13 +6,16 @@
 // H(count), the first lines of the current call stack that a failed statement logs (088's GetCallStacks at the
 // same place); DefaultIfEmpty(value, default) (Tf under ConnectionWrapper's name), Tr(text, default) (a number
 // read in the invariant culture, OAuthManager's refresh percentage); Sort(names), the names in order (ConnectionPool's cache key, whose properties 088's twin
-// ConnectionFactory.BuildCacheKey also takes in that order, not in the order they were set); NaiveIntParse (Tk).
+// ConnectionFactory.BuildCacheKey also takes in that order, not in the order they were set); NaiveIntParse (Tk), ToLower (NU).
 using System.Collections.Generic;
 
 namespace ODataProvider {
     public static partial class StringUtil {
         /// <summary>A number with a default (Tk), as DriverDataAccess reads the Verbosity where 087's ReplicationDataAccess calls StringUtil2.ToInt.</summary>
         public static int NaiveIntParse(string text, int defaultValue) { return Tk(text, defaultValue); }
+
+        /// <summary>A name in lower case (NU), as OracleDatabaseMetadata keys its descriptor settings beside ToUpper (Nx).</summary>
+        public static string ToLower(string s) { return NU(s); }
 
         public static string d(string folder, string name, bool flag) {
             return A(folder, name);
