@@ -88,7 +88,7 @@ namespace ODataProvider {
          return sub;
       }
 
-      protected new IQueryContext GetAliasOrName () {
+      protected internal new IQueryContext GetAliasOrName () {
          return context;
       }
 
