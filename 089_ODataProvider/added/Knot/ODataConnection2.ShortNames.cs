@@ -23,6 +23,10 @@ using EvdeFen.Sql;
 
 namespace ODataProvider {
     partial class ODataConnection2 {
+        /// <summary>Ox, a table's cached metadata dropped (SetContext), as CreateTableStatement tells the connection of a table a
+        /// template created where 087's Statement.cs calls JI (RegisterAlias, the same steps: empty names the connection's).</summary>
+        public void Ox(string catalog, string schema, string table) { SetContext(catalog, schema, table); }
+
         public bool Vb(DbOptions option, bool defaultValue) { return GetBoolOption(option, defaultValue); }
 
         public bool eB(DbOptions option) { return GetBoolOption(option); }
