@@ -6,13 +6,33 @@
 // H(count), the first lines of the current call stack that a failed statement logs (088's GetCallStacks at the
 // same place); DefaultIfEmpty(value, default) (Tf under ConnectionWrapper's name), Tr(text, default) (a number
 // read in the invariant culture, OAuthManager's refresh percentage); Sort(names), the names in order (ConnectionPool's cache key, whose properties 088's twin
-// ConnectionFactory.BuildCacheKey also takes in that order, not in the order they were set); NaiveIntParse (Tk), ToLower (NU).
+// ConnectionFactory.BuildCacheKey also takes in that order, not in the order they were set); NaiveIntParse (Tk), ToLower (NU), Ik (a template's tokens replaced), Normalize (the pool key in lower case).
 using System.Collections.Generic;
 
 namespace ODataProvider {
     public static partial class StringUtil {
         /// <summary>A number with a default (Tk), as DriverDataAccess reads the Verbosity where 087's ReplicationDataAccess calls StringUtil2.ToInt.</summary>
         public static int NaiveIntParse(string text, int defaultValue) { return Tk(text, defaultValue); }
+
+        /// <summary>Ik, each "{name}" of a query template replaced by its value, names without case (087's StringUtil2.ReplaceTokens,
+        /// where 087's ReplicateCommand fills the same template: the table and the time check column).</summary>
+        public static string Ik(string text, ArgumentList values) {
+            if (text == null || values == null) {
+                return text;
+            }
+            foreach (KeyValuePair<object, object> entry in values) {
+                string token = "{" + entry.Key + "}";
+                int at;
+                while ((at = text.IndexOf(token, System.StringComparison.OrdinalIgnoreCase)) >= 0) {
+                    text = text.Substring(0, at) + System.Convert.ToString(entry.Value) + text.Substring(at + token.Length);
+                }
+            }
+            return text;
+        }
+
+        /// <summary>The connection pool's key in lower case (NU), as 088's ConnectionFactory.BuildCacheKey and 087's DataAccessFactory
+        /// end the same key.</summary>
+        public static string Normalize(string key) { return NU(key); }
 
         /// <summary>A name in lower case (NU), as OracleDatabaseMetadata keys its descriptor settings beside ToUpper (Nx).</summary>
         public static string ToLower(string s) { return NU(s); }
