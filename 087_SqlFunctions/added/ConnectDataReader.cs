@@ -219,26 +219,7 @@ namespace System.Data.CData.Connect
 		/// <summary>The .NET type of the column's engine data type.</summary>
 		public override Type GetFieldType(int ordinal)
 		{
-			switch (this.columns[ordinal].GetDataType())
-			{
-			case 1: return typeof(byte[]);
-			case 2: return typeof(byte);
-			case 3: return typeof(bool);
-			case 5:
-			case 6: return typeof(DateTime);
-			case 7:
-			case 21: return typeof(decimal);
-			case 8: return typeof(double);
-			case 9: return typeof(Guid);
-			case 10: return typeof(short);
-			case 11: return typeof(int);
-			case 12: return typeof(long);
-			case 15: return typeof(float);
-			case 17: return typeof(TimeSpan);
-			case 16:
-			case 23: return typeof(string);
-			default: return typeof(object);
-			}
+			return SqlFunctions.DataTypeSizing.gh(this.columns[ordinal].GetDataType());
 		}
 
 		public override string GetDataTypeName(int ordinal) { return this.GetFieldType(ordinal).Name; }

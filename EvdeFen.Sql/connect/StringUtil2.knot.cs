@@ -16,8 +16,7 @@ namespace SqlFunctions
 	/// (Se: "@id" and "id" look up the same procedure parameter), an integer text (gP, IsInteger), the readable helpers
 	/// whose names say their work (SameText, ParseLong, NullToEmpty, DefaultIfNull, TrimChar, ToFloat, ToShort, ToLowerKey,
 	/// FormatOne, FormatMessage, RemoveDuplicates, Base64UrlEncode(String), UrlEncode, Now, AddSeconds, Compare, GetOSName).
-	/// Out of the build (EvdeFen.Sql.csproj) until those 087 files build, with SafeSubstring and the parameterless statement
-	/// constructors below; 087's knot trial builds EvdeFen.Sql with -p:KnotTrial=true to take them in.
+	/// In the build since bringin11, with SafeSubstring and the parameterless statement constructors below.
 	/// </summary>
 	public static partial class StringUtil2
 	{

@@ -92,13 +92,7 @@ namespace SqlFunctions
 		{
 			if (firewallHost.Length > 0 && firewallType > 0)
 			{
-				string kind = firewallType == 2 ? "socks4" : firewallType == 3 ? "socks5" : "http";
-				WebProxy firewall = new WebProxy(new Uri(kind + "://" + firewallHost + ":" + (firewallPort > 0 ? firewallPort : firewallType == 1 ? 80 : 1080)));
-				if (firewallUser.Length > 0)
-				{
-					firewall.Credentials = new NetworkCredential(firewallUser, firewallPassword);
-				}
-				return firewall;
+				return HttpClientSession.Firewall(firewallType, firewallHost, firewallPort, firewallUser, firewallPassword);
 			}
 			if (proxyServer.Length == 0)
 			{

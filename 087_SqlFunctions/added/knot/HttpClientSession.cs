@@ -213,13 +213,7 @@ namespace SqlFunctions
 		{
 			if (firewallHost.Length > 0 && firewallType > 0)
 			{
-				string kind = firewallType == 2 ? "socks4" : firewallType == 3 ? "socks5" : "http";
-				WebProxy firewall = new WebProxy(new Uri(kind + "://" + firewallHost + ":" + (firewallPort > 0 ? firewallPort : firewallType == 1 ? 80 : 1080)));
-				if (firewallUser.Length > 0)
-				{
-					firewall.Credentials = new NetworkCredential(firewallUser, firewallPassword);
-				}
-				return firewall;
+				return Firewall(firewallType, firewallHost, firewallPort, firewallUser, firewallPassword);
 			}
 			if (proxyServer.Length == 0)
 			{
@@ -231,6 +225,18 @@ namespace SqlFunctions
 				proxy.Credentials = new NetworkCredential(proxyUser, proxyPassword);
 			}
 			return proxy;
+		}
+
+		/// <summary>The firewall as a proxy: type 1 a tunnel (an HTTP proxy), 2 SOCKS4, 3 SOCKS5 (HttpRequestBuilder's too).</summary>
+		internal static WebProxy Firewall(int type, string host, int port, string user, string password)
+		{
+			string kind = type == 2 ? "socks4" : type == 3 ? "socks5" : "http";
+			WebProxy firewall = new WebProxy(new Uri(kind + "://" + host + ":" + (port > 0 ? port : type == 1 ? 80 : 1080)));
+			if (user.Length > 0)
+			{
+				firewall.Credentials = new NetworkCredential(user, password);
+			}
+			return firewall;
 		}
 
 		private SocketsHttpHandler Handler()
