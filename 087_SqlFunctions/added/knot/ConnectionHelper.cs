@@ -16,7 +16,7 @@ namespace SqlFunctions
 	/// {"error":{"message"}}) become result sets; an error answer ends in the driver's ProviderException. Requests carry
 	/// Basic authentication from the connection's User and Password and wait at most its Timeout (seconds).
 	/// </summary>
-	internal static class ConnectionHelper
+	internal static partial class ConnectionHelper
 	{
 		private static readonly HttpClient Client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
@@ -169,28 +169,6 @@ namespace SqlFunctions
 				}
 				return new JsonResultSet(answer);
 			}
-		}
-
-		/// <summary>The app credentials and OAuth endpoints of a server version: the product's values are not in the
-		/// snapshot, so none is known (empty), and the OAuth steps ask for the connection's own.</summary>
-		public static string GetApiKey(string serverVersion)
-		{
-			return string.Empty;
-		}
-
-		public static string GetClientSecret(string serverVersion)
-		{
-			return string.Empty;
-		}
-
-		public static string GetAuthorizeUrl(string serverVersion)
-		{
-			return string.Empty;
-		}
-
-		public static string GetTokenUrl(string serverVersion)
-		{
-			return string.Empty;
 		}
 	}
 

@@ -15,8 +15,6 @@ namespace SqlFunctions
 
 		void UU(System.Collections.ArrayList values) { this.SetValues(values); }
 
-		System.Collections.ArrayList gR() { return this.GetValueList(); }
-
 		bool BA() { return this.IsRecord(); }
 
 		System.Collections.Hashtable BZ() { return this.GetAttributes(); }
@@ -25,11 +23,7 @@ namespace SqlFunctions
 
 		string[] UK(string pattern) { return this.GetNames(pattern); }
 
-		string[] GetMatchingKeys(string pattern) { return this.GetNames(pattern); }
-
 		string GetValue(string key) { return this.GetString(key); }
-
-		void SetValue(string key, string value) { this.SetText(key, value); }
 
 		void PutValue(string key, string value) { this.SetText(key, value); }
 
@@ -247,8 +241,6 @@ namespace SqlFunctions
 
 		void SetAttributes(System.Collections.Hashtable indexes);
 
-		System.Collections.ArrayList GetValueList();
-
 		void SetValues(System.Collections.ArrayList values);
 
 		void SetContext(string schemaName);
@@ -336,39 +328,11 @@ namespace SqlFunctions
 	{
 	}
 
-	internal partial interface IArchiveStream
-	{
-	}
-
-	internal partial interface ICallbackHandler
-	{
-	}
-
-	internal partial interface IClientHelloCallback
-	{
-	}
-
-	internal partial interface ICompressionSettings
-	{
-	}
-
 	internal partial interface ICondition2
 	{
 	}
 
-	internal partial interface IConnectionInfo
-	{
-	}
-
-	internal partial interface IDataSink
-	{
-	}
-
 	internal partial interface IDirectoryFileService
-	{
-	}
-
-	internal partial interface IErrorCallback
 	{
 	}
 
@@ -409,10 +373,6 @@ namespace SqlFunctions
 		ItemList<IRow> GetRows() { return this.GetResultRows(); }
 	}
 
-	internal partial interface ILogSink
-	{
-	}
-
 	internal partial interface IMarkup
 	{
 	}
@@ -448,10 +408,6 @@ namespace SqlFunctions
 		void Error(int code, string message);
 	}
 
-	internal partial interface IMimeListener
-	{
-	}
-
 	/// <summary>A configuration setting handed to a reader's ReadOption: its name (O tests it), whether it is read (X) or
 	/// set, and the value to set as text (s) or as a flag (r).</summary>
 	internal partial interface IOptionReader
@@ -467,10 +423,6 @@ namespace SqlFunctions
 		bool r();
 	}
 
-	internal partial interface IPacket
-	{
-	}
-
 	internal partial interface IPageEventSink
 	{
 	}
@@ -480,14 +432,6 @@ namespace SqlFunctions
 	}
 
 	internal partial interface IPagedCursor
-	{
-	}
-
-	internal partial interface IPipeline
-	{
-	}
-
-	internal partial interface IProgressListener
 	{
 	}
 
@@ -517,39 +461,7 @@ namespace SqlFunctions
 	{
 	}
 
-	internal partial interface ISessionStore
-	{
-	}
-
-	internal partial interface ISocketConnection
-	{
-	}
-
 	internal partial interface ISwitchNotifier
-	{
-	}
-
-	internal partial interface ITransferEvents
-	{
-	}
-
-	internal partial interface IVerificationListener
-	{
-	}
-
-	/// <summary>The log of a signature verification (SignedMessageVerifier): its level W (a message of a level up to it
-	/// is written; 2 lists the certificates and signers, 3 traces), whether it is on (O), and a line at a level under a
-	/// category (a).</summary>
-	internal partial interface IVerificationLogger
-	{
-		int W();
-
-		bool O();
-
-		void a(int level, string message, string category);
-	}
-
-	internal partial interface IZipEntryWriter
 	{
 	}
 
@@ -557,8 +469,6 @@ namespace SqlFunctions
 	internal partial interface ResultVisitor<TResult, TContext>
 	{
 		TResult Resolve(IChainLink<TContext> link, TContext context);
-
-		TResult GetContext();
 	}
 
 	/// <summary>RowKey's members that only files out of the build call (for the knot): the key's shell takes the values of a

@@ -6,15 +6,12 @@
 // strings left unreadable").
 namespace SqlFunctions
 {
-	internal static class CryptoUtils
+	internal static partial class CryptoUtils
 	{
 		/// <summary>Signature only: decodes nothing, gives no bytes.</summary>
 		public static byte[] s(string key, string data) { return new byte[0]; }
 
 		/// <summary>Signature only: encodes nothing, gives an empty text.</summary>
 		public static string X(string key, byte[] data) { return ""; }
-
-		/// <summary>The hash of the bytes by the algorithm's name (QueryRewriter.Mj: "SHA-256", PkceHelper's call).</summary>
-		public static byte[] Hash(string algorithm, byte[] data) { return QueryRewriter.Mj(algorithm, data); }
 	}
 }

@@ -17,12 +17,6 @@ namespace SqlFunctions
 			this.tree.Current = node;
 		}
 
-		/// <summary>Whether the path reaches a node (the current node stays).</summary>
-		public bool HasPath(string path)
-		{
-			return this.Resolve(path) != null;
-		}
-
 		/// <summary>A "$" JSONPath or a "/" XPath from the top value, any other path an XPath from the current node (SqlOrz reads a
 		/// row's fields by name, then goes back by "..").</summary>
 		protected internal JsonTree.Node Resolve(string path)
@@ -88,12 +82,8 @@ namespace SqlFunctions
 		/// the reset, before G), as the readable twin 090's ExtraInfoParser says at the same place ("set as handler").</summary>
 		public void a(IJsonParserHandler handler) { this.handler = handler; }
 
-		public bool H(string path) { return this.HasPath(path); }
-
 		public string H() { return this.tree.Current.Path; }
 
 		public string c(int index) { return Name(this.tree.Current.Children[index]); }
-
-		public string r(int index) { return this.tree.Current.Children[index].Text; }
 	}
 }

@@ -26,14 +26,11 @@ namespace SqlFunctions
 	/// metadata log line ("[id|Q-Id]\t[MDUL|SbMDUL] message", ProviderConnection2.WriteMetaLog's form, written through the
 	/// interface's LogMessage; WriteLog is its other name), an error logged by the engine connection behind it
 	/// (GetEngineMode), the source's date and time formats (xM) and an option's value (pN).</summary>
-	internal static class DataContextNames
+	internal static partial class DataContextNames
 	{
 		public static void WriteMetaLog(this IDataContext context, string message, int level) { context.LogMessage(message, level, "MDUL", "SbMDUL"); }
 
 		public static void WriteLog(this IDataContext context, string message, int level) { context.WriteMetaLog(message, level); }
-
-		/// <summary>The same line through a host held as IProviderHost (CacheChecker's; every host is an engine connection).</summary>
-		public static void WriteMetaLog(this IProviderHost host, string message, int level) { ((IDataContext)host).WriteMetaLog(message, level); }
 
 		public static void LogException(this IDataContext context, System.Exception exception, int level)
 		{

@@ -72,8 +72,6 @@ namespace SqlFunctions
 
 		public int yq(string name, int defaultValue) { return this.GetIntOption(name, defaultValue); }
 
-		public int yE(EvdeFen.Sql.DbOptions option, int defaultValue) { return this.GetIntOptionFor(option, defaultValue); }
-
 		public string yo(EvdeFen.Sql.DbOptions option, string defaultValue) { return this.GetStringOption(option, defaultValue); }
 
 		public string[] Cf(EvdeFen.Sql.DbOptions option) { return this.GetOptionStringArray(option); }
@@ -87,10 +85,6 @@ namespace SqlFunctions
 		public bool lF() { return this.IsUpperCaseIdentifiers(); }
 
 		public bool IsUpperCaseMetadata() { return this.IsUpperCaseIdentifiers(); }
-
-		public IConfigStore m() { return this.GetTokenStore(); }
-
-		public int vo() { return this.GetTimeoutSeconds(); }
 
 		public void yA(System.Exception ex, int level) { this.LogException(ex, level); }
 

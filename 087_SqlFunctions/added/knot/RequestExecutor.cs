@@ -23,7 +23,7 @@ namespace SqlFunctions
 	/// (WriteChunk) and the stream listener (WriteRange) as type 1; GetContentType gives the answer's content type; a
 	/// status outside 2xx is an HttpStatusException; Reset forgets the body and the answer.
 	/// </summary>
-	internal class RequestExecutor
+	internal partial class RequestExecutor
 	{
 		private readonly ConnectionSettings3 settings;
 		private ResultListener resultListener;
@@ -36,12 +36,6 @@ namespace SqlFunctions
 		public void SetResultListener(ResultListener listener) { resultListener = listener; }
 
 		public void SetStreamListener(IBulkWriter listener) { streamListener = listener; }
-
-		public void SetUrl(string value) { body = value; }
-
-		public string GetContentType() { return contentType; }
-
-		public void Reset() { body = null; contentType = ""; }
 
 		public void Send(string method)
 		{

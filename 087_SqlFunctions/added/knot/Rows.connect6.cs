@@ -87,10 +87,6 @@ namespace SqlFunctions
 	{
 		void ReportError(System.Exception error);
 
-		void ReportError(string message);
-
-		void LogMessage(string level, string message);
-
 		void Report(System.Exception error) { this.ReportError(error); }
 	}
 }

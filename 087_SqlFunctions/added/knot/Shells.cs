@@ -346,10 +346,6 @@ namespace SqlFunctions
 		}
 	}
 
-	internal class StringList
-	{
-	}
-
 	/// <summary>AES over .NET's System.Security.Cryptography.Aes for the encrypting and decrypting streams of the cache:
 	/// mode (d), padding (T), key (X), IV (k), the setting IncludeIV=true (r: the IV travels in front of the data, a random one
 	/// when encrypting), and chunk by chunk encryption (f) and decryption (b), the last chunk closing the padding.</summary>

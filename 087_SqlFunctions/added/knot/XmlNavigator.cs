@@ -30,10 +30,6 @@ namespace SqlFunctions
 			this.owner = owner;
 		}
 
-		public XmlNavigator(object owner, object context) : this(owner)
-		{
-		}
-
 		/// <summary>"Name=Value" sets a setting and gives ""; "Name" alone gives its value ("" when unset).</summary>
 		public string tk(string setting)
 		{
@@ -210,48 +206,9 @@ namespace SqlFunctions
 
 		public void Parse() { this.tG(this.input ?? ""); }
 
-		public void Reset()
-		{
-			this.settings.Clear();
-			this.input = null;
-			this.document = null;
-			this.current = null;
-			this.currentPath = "/";
-		}
-
 		public void SetBuildDom(bool build) { this.buildDom = build; }
 
-		public string GetXPath() { return this.Y(); }
-
-		public void SetXPath(string path) { this.tv(path); }
-
-		public bool Matches(string path) { return this.document != null && Resolve(this.document, path) != null; }
-
-		public bool ts(string path) { return this.Matches(path); }
-
-		public bool TrySetXPath(string path)
-		{
-			if (!this.Matches(path))
-			{
-				return false;
-			}
-			this.tv(path);
-			return true;
-		}
-
-		public string GetElement() { return this.current is XmlElement ? this.current.Name : ""; }
-
-		public string GetText() { return this.c(); }
-
-		public int GetChildCount() { return this.P(); }
-
 		public string GetSubTree() { return this.current == null ? "" : this.current.OuterXml; }
-
-		public string tQ(string name)
-		{
-			XmlElement element = this.current as XmlElement;
-			return element == null ? "" : element.GetAttribute(name);
-		}
 
 		public void Dispose()
 		{

@@ -1,0 +1,248 @@
+// Moved unchanged out of the added/knot files named below (tidy11): no file in the build calls them, only out-files do.
+using EvdeFen.Sql;
+using System.Collections.Generic;
+using System.Collections;
+using System.Globalization;
+using System.Net.Http.Headers;
+using System.Net.Http;
+using System.Text.Json;
+using System.Text;
+using System.Xml;
+using System;
+
+namespace SqlFunctions
+{
+	// From ConnectionHelper.cs:
+	internal static partial class ConnectionHelper
+	{
+		/// <summary>The app credentials and OAuth endpoints of a server version: the product's values are not in the
+		/// snapshot, so none is known (empty), and the OAuth steps ask for the connection's own.</summary>
+		public static string GetApiKey(string serverVersion)
+		{
+			return string.Empty;
+		}
+
+		public static string GetClientSecret(string serverVersion)
+		{
+			return string.Empty;
+		}
+
+		public static string GetAuthorizeUrl(string serverVersion)
+		{
+			return string.Empty;
+		}
+
+		public static string GetTokenUrl(string serverVersion)
+		{
+			return string.Empty;
+		}
+	}
+
+	// From CoreInterfaces.knot.cs:
+	internal partial interface DataRow2
+	{
+		System.Collections.ArrayList gR() { return this.GetValueList(); }
+
+		string[] GetMatchingKeys(string pattern) { return this.GetNames(pattern); }
+
+		void SetValue(string key, string value) { this.SetText(key, value); }
+
+		System.Collections.ArrayList GetValueList();
+	}
+
+	internal partial interface IArchiveStream
+	{
+	}
+
+	internal partial interface ICallbackHandler
+	{
+	}
+
+	internal partial interface IClientHelloCallback
+	{
+	}
+
+	internal partial interface ICompressionSettings
+	{
+	}
+
+	internal partial interface IConnectionInfo
+	{
+	}
+
+	internal partial interface IDataSink
+	{
+	}
+
+	internal partial interface IErrorCallback
+	{
+	}
+
+	internal partial interface ILogSink
+	{
+	}
+
+	internal partial interface IMimeListener
+	{
+	}
+
+	internal partial interface IPacket
+	{
+	}
+
+	internal partial interface IPipeline
+	{
+	}
+
+	internal partial interface IProgressListener
+	{
+	}
+
+	internal partial interface ISessionStore
+	{
+	}
+
+	internal partial interface ISocketConnection
+	{
+	}
+
+	internal partial interface ITransferEvents
+	{
+	}
+
+	internal partial interface IVerificationListener
+	{
+	}
+
+	/// <summary>The log of a signature verification (SignedMessageVerifier): its level W (a message of a level up to it
+	/// is written; 2 lists the certificates and signers, 3 traces), whether it is on (O), and a line at a level under a
+	/// category (a).</summary>
+	internal partial interface IVerificationLogger
+	{
+		int W();
+
+		bool O();
+
+		void a(int level, string message, string category);
+	}
+
+	internal partial interface IZipEntryWriter
+	{
+	}
+
+	internal partial interface ResultVisitor<TResult, TContext>
+	{
+		TResult GetContext();
+	}
+
+	// From CryptoUtils.Hider.cs:
+	internal static partial class CryptoUtils
+	{
+		/// <summary>The hash of the bytes by the algorithm's name (QueryRewriter.Mj: "SHA-256", PkceHelper's call).</summary>
+		public static byte[] Hash(string algorithm, byte[] data) { return QueryRewriter.Mj(algorithm, data); }
+	}
+
+	// From JsonNavigator.tree.cs:
+	internal partial class IJsonNavigator
+	{
+		/// <summary>Whether the path reaches a node (the current node stays).</summary>
+		public bool HasPath(string path)
+		{
+			return this.Resolve(path) != null;
+		}
+	}
+
+	internal partial class JsonNavigator
+	{
+		public bool H(string path) { return this.HasPath(path); }
+
+		public string r(int index) { return this.tree.Current.Children[index].Text; }
+	}
+
+	// From Maps.knot.cs:
+	internal static partial class DataContextNames
+	{
+		/// <summary>The same line through a host held as IProviderHost (CacheChecker's; every host is an engine connection).</summary>
+		public static void WriteMetaLog(this IProviderHost host, string message, int level) { ((IDataContext)host).WriteMetaLog(message, level); }
+	}
+
+	// From ProviderConnection2.names.cs:
+	internal partial class ProviderConnection2
+	{
+		public int yE(EvdeFen.Sql.DbOptions option, int defaultValue) { return this.GetIntOptionFor(option, defaultValue); }
+
+		public IConfigStore m() { return this.GetTokenStore(); }
+
+		public int vo() { return this.GetTimeoutSeconds(); }
+	}
+
+	// From RequestExecutor.cs:
+	internal partial class RequestExecutor
+	{
+		public void SetUrl(string value) { body = value; }
+
+		public string GetContentType() { return contentType; }
+
+		public void Reset() { body = null; contentType = ""; }
+	}
+
+	// From Rows.connect6.cs:
+	internal partial interface IErrorSink
+	{
+		void ReportError(string message);
+
+		void LogMessage(string level, string message);
+	}
+
+	// From Shells.cs:
+	internal class StringList
+	{
+	}
+
+	// From XmlNavigator.cs:
+	internal partial class XmlNavigator
+	{
+		public XmlNavigator(object owner, object context) : this(owner)
+		{
+		}
+
+		public void Reset()
+		{
+			this.settings.Clear();
+			this.input = null;
+			this.document = null;
+			this.current = null;
+			this.currentPath = "/";
+		}
+
+		public string GetXPath() { return this.Y(); }
+
+		public void SetXPath(string path) { this.tv(path); }
+
+		public bool Matches(string path) { return this.document != null && Resolve(this.document, path) != null; }
+
+		public bool ts(string path) { return this.Matches(path); }
+
+		public bool TrySetXPath(string path)
+		{
+			if (!this.Matches(path))
+			{
+				return false;
+			}
+			this.tv(path);
+			return true;
+		}
+
+		public string GetElement() { return this.current is XmlElement ? this.current.Name : ""; }
+
+		public string GetText() { return this.c(); }
+
+		public int GetChildCount() { return this.P(); }
+
+		public string tQ(string name)
+		{
+			XmlElement element = this.current as XmlElement;
+			return element == null ? "" : element.GetAttribute(name);
+		}
+	}
+}
