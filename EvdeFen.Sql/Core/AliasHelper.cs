@@ -588,6 +588,22 @@ namespace SqlFunctions
 					}
 					while (Comma(tokenizer));
 				}
+				if (t.Equals("CAST") && args.Count == 1 && tokenizer.LookaheadToken2().Equals("AS"))
+				{
+					// CAST(x AS type[(n[, m])]) as the drivers' CAST functions read it: x, the type's name, then n and m.
+					tokenizer.NextToken();
+					args.Add(new SqlValueExpression(SqlValueType.STRING, tokenizer.NextToken().Value));
+					if (tokenizer.LookaheadToken2().Equals("("))
+					{
+						tokenizer.NextToken();
+						do
+						{
+							args.Add(ParseFactor(tokenizer, statement));
+						}
+						while (Comma(tokenizer));
+						tokenizer.EnsureNextToken(")");
+					}
+				}
 				tokenizer.EnsureNextToken(")");
 				SqlFormulaColumn f = new SqlFormulaColumn(t.Value.ToUpperInvariant(), args);
 				f.SetDistinct(distinct);

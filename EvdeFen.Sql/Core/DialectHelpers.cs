@@ -116,6 +116,17 @@ namespace EvdeFen.Sql
 				}
 				return sb.Append(w < p.Count ? " ELSE " + BuildExpr(p[w]) : "").Append(" END").ToString();
 			}
+			if (e is SqlFormulaColumn cast && string.Equals(cast.GetName(), "CAST", StringComparison.OrdinalIgnoreCase) && cast.GetParameters().Count >= 2)
+			{
+				// The parser's CAST(x, 'type'[, n[, m]]) written back as CAST(x AS type[(n[, m])]).
+				SqlCollection<SqlExpression> p = cast.GetParameters();
+				StringBuilder sb = new StringBuilder("CAST(").Append(BuildExpr(p[0])).Append(" AS ").Append(p[1].Evaluate().GetValueAsString(""));
+				for (int i = 2; i < p.Count; i++)
+				{
+					sb.Append(i > 2 ? ", " : "(").Append(BuildExpr(p[i]));
+				}
+				return sb.Append(p.Count > 2 ? "))" : ")").ToString();
+			}
 			if (e is SqlFormulaColumn f)
 			{
 				StringBuilder sb = new StringBuilder(f.GetName()).Append('(').Append(f.IsDistinct() ? "DISTINCT " : "");

@@ -126,12 +126,16 @@ namespace EvdeFen.Sql
 
 		public SqlGeneralColumn(SqlTable table, string name) : this(table, name, (string)null) { }
 
-		public SqlGeneralColumn(SqlTable table, string name, string alias) : base(name, alias)
+		public SqlGeneralColumn(SqlTable table, string name, string alias) : this(name, alias)
 		{
 			SetTable(table);
 		}
 
-		public SqlGeneralColumn(string name, string alias) : base(name, alias) { }
+		/// <summary>An alias equal to the name is none (a rewriter passing on GetAlias writes no "x AS x").</summary>
+		public SqlGeneralColumn(string name, string alias) : base(name, alias == name ? null : alias) { }
+
+		/// <summary>A plain column with no alias goes by its name (the drivers' result sets bind it by GetAlias).</summary>
+		protected override string DefaultAlias() { return GetColumnName(); }
 	}
 
 	/// <summary>* or table.*: every column of the tables (or of the one table).</summary>

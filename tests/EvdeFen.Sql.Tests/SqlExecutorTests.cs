@@ -114,6 +114,18 @@ public class SqlExecutorTests
         Assert.Equal("SELECT COUNT(DISTINCT \"Region\") FROM \"Ventes\"", SqlBuilder.CreateBuilder().Build(new SqlParser("SELECT COUNT(DISTINCT Region) FROM Ventes").GetStatement()));
     }
 
+    [Fact]
+    public void Cast_as_a_type_is_read_as_the_drivers_cast_arguments_run_and_written_back()
+    {
+        var parser = new SqlParser("SELECT CAST(Montant AS INT) AS M, CAST(Id AS DECIMAL(10, 2)) AS D FROM Ventes WHERE Id = 1");
+        var cast = (SqlFormulaColumn)parser.GetStatement().GetColumns()[1];
+        var result = Executor(Ventes()).ExecuteQuery(parser);
+
+        Assert.Equal(new object[] { "DECIMAL", 10L, 2L }, new[] { cast.GetParameters()[1].Evaluate().GetValue(), cast.GetParameters()[2].Evaluate().GetValue(), cast.GetParameters()[3].Evaluate().GetValue() });
+        Assert.Equal((10L, 1.0), ((long)result.Rows[0]["M"], (double)result.Rows[0]["D"]));
+        Assert.StartsWith("SELECT CAST(\"Montant\" AS INT) AS \"M\", CAST(\"Id\" AS DECIMAL(10, 2)) AS \"D\" FROM", SqlBuilder.CreateBuilder().Build(parser.GetStatement()));
+    }
+
     [Theory]
     [InlineData("SELECT Id FROM")]
     [InlineData("SELECT Id Ventes WHERE")]

@@ -37,14 +37,14 @@ public class RewriteTests
     }
 
     [Fact]
-    public void Deux_colonnes_se_rejoignent_par_nom_et_alias_pas_par_nom_seul()
+    public void Deux_colonnes_se_rejoignent_quand_le_nom_de_l_une_est_l_alias_de_l_autre()
     {
         var named = new SqlGeneralColumn("Total");
         var aliased = new SqlGeneralColumn("Amount", "Total");
         var matcher = new ColumnMatcher();
 
         Assert.True(matcher.ColumnsMatch(named, aliased));
-        Assert.False(matcher.ColumnsMatch(named, new SqlGeneralColumn("Total")));
+        Assert.False(matcher.ColumnsMatch(named, new SqlGeneralColumn("Amount")));
     }
 
     [Fact]

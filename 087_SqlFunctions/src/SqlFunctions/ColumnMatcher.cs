@@ -2,8 +2,8 @@ using SqlFunctions;
 using EvdeFen.Sql;
 namespace SqlFunctions {
 	/// <summary>
-	/// Columns match when their tables match and one column's name equals the other's alias. Equal
-	/// names with no alias therefore do not match.
+	/// Columns match when their tables match and one column's name equals the other's alias (a plain
+	/// column's alias is its name).
 	/// </summary>
 	internal sealed class ColumnMatcher: ColumnComparerBase {
 		
