@@ -33,13 +33,15 @@ namespace EvdeFen.Sql
 			return name;
 		}
 
-		/// <summary>The alias, else the one a formula generates (087/088's AliasLengthLimiter compare a formula's with it).</summary>
+		/// <summary>The alias, else the one a formula generates (087/088's AliasLengthLimiter compare a formula's with it), else the
+		/// name: the drivers' result sets bind a plain column by it (087-090 WrapperResultSet/FormulaResultSet), 087's grouping rewriter
+		/// finds "*" so.</summary>
 		public string GetAlias()
 		{
 			return alias ?? DefaultAlias();
 		}
 
-		protected virtual string DefaultAlias() { return null; }
+		protected virtual string DefaultAlias() { return name; }
 
 		internal string WrittenAlias() { return alias; }
 
@@ -133,9 +135,6 @@ namespace EvdeFen.Sql
 
 		/// <summary>An alias equal to the name is none (a rewriter passing on GetAlias writes no "x AS x").</summary>
 		public SqlGeneralColumn(string name, string alias) : base(name, alias == name ? null : alias) { }
-
-		/// <summary>A plain column with no alias goes by its name (the drivers' result sets bind it by GetAlias).</summary>
-		protected override string DefaultAlias() { return GetColumnName(); }
 	}
 
 	/// <summary>* or table.*: every column of the tables (or of the one table).</summary>
