@@ -33,13 +33,15 @@ namespace EvdeFen.Sql
 			return name;
 		}
 
-		/// <summary>The alias, else the one a formula generates (087/088's AliasLengthLimiter compare a formula's with it).</summary>
+		/// <summary>The alias, else the one a formula generates (087/088's AliasLengthLimiter compare a formula's with it), else the
+		/// name: the drivers' result sets bind a plain column by it (087-090 WrapperResultSet/FormulaResultSet), 087's grouping rewriter
+		/// finds "*" so.</summary>
 		public string GetAlias()
 		{
 			return alias ?? DefaultAlias();
 		}
 
-		protected virtual string DefaultAlias() { return null; }
+		protected virtual string DefaultAlias() { return name; }
 
 		internal string WrittenAlias() { return alias; }
 
@@ -126,12 +128,13 @@ namespace EvdeFen.Sql
 
 		public SqlGeneralColumn(SqlTable table, string name) : this(table, name, (string)null) { }
 
-		public SqlGeneralColumn(SqlTable table, string name, string alias) : base(name, alias)
+		public SqlGeneralColumn(SqlTable table, string name, string alias) : this(name, alias)
 		{
 			SetTable(table);
 		}
 
-		public SqlGeneralColumn(string name, string alias) : base(name, alias) { }
+		/// <summary>An alias equal to the name is none (a rewriter passing on GetAlias writes no "x AS x").</summary>
+		public SqlGeneralColumn(string name, string alias) : base(name, alias == name ? null : alias) { }
 	}
 
 	/// <summary>* or table.*: every column of the tables (or of the one table).</summary>
