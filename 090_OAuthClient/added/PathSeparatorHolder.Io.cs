@@ -58,13 +58,9 @@ namespace OAuthClient
 			return false;
 		}
 
-		/// <summary>Creates the folder and its missing parents: false when it stood already or could not be made.</summary>
+		/// <summary>Creates the folder and its missing parents: true when it stands (made now or before), false when it could not be made.</summary>
 		public bool VV()
 		{
-			if (this.r())
-			{
-				return false;
-			}
 			try
 			{
 				Directory.CreateDirectory(this.path);

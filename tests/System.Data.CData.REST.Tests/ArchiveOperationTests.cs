@@ -42,7 +42,6 @@ public class ArchiveOperationTests : IDisposable
     {
         Recueil recueil = new Recueil();
         ScriptContext contexte = (ScriptContext)new FeedUrls(dossier, null).F(new ResultSink(recueil), null, null, null, 8);
-        contexte.GetExecution().EA("file.service", new DefaultScriptLoader(contexte.GetExecution())); // no host of this build registers it
         MirorelScriptRunner runner = new MirorelScriptRunner(null, "test.mirorel");
         runner.ParseSource("test.mirorel", null, "<mirorel:set item=\"_input\" attr=\"archive\" value=\"" + archive + "\"/><mirorel:set item=\"_input\" attr=\"extractto\" value=\""
             + IO.Path.Combine(dossier, "sortie") + "\"/><mirorel:call op=\"OAuthClient." + operation + "\"><mirorel:push/></mirorel:call>", null, null);
@@ -53,13 +52,14 @@ public class ArchiveOperationTests : IDisposable
     [Fact]
     public void Une_archive_zip_est_listee_puis_extraite()
     {
-        string archive = Archive("a.txt", "sous/b.txt");
+        string archive = Archive("a.txt", "sous/b.txt", "sous/c.txt");
         List<Dictionary<string, string>> liste = Executer("ArchiveListOperation", archive);
-        Assert.Equal(new[] { "a.txt", "sous/b.txt" }, liste.ConvertAll(i => i["filename"]));
+        Assert.Equal(new[] { "a.txt", "sous/b.txt", "sous/c.txt" }, liste.ConvertAll(i => i["filename"]));
         Assert.Equal("21", liste[1]["decompressedsize"]); // "contenu de sous/b.txt"
 
         Executer("ArchiveExtractOperation", archive);
         Assert.Equal("contenu de sous/b.txt", IO.File.ReadAllText(IO.Path.Combine(dossier, "sortie", "sous", "b.txt")));
+        Assert.Equal("contenu de sous/c.txt", IO.File.ReadAllText(IO.Path.Combine(dossier, "sortie", "sous", "c.txt"))); // its folder stood already
     }
 
     [Fact]

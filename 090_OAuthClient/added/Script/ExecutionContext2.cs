@@ -139,8 +139,17 @@ namespace OAuthClient
 			}
 		}
 
-		/// <summary>A service by name ("file.service"), and its registration.</summary>
-		public object EA(string name) { return this.services[name]; }
+		/// <summary>A service by name, and its registration; unregistered, the context's own file, language and log services, as 087's RequestContext.GetService gives them.</summary>
+		public object EA(string name)
+		{
+			switch (name)
+			{
+				case "file.service": return this.services[name] ?? new DefaultScriptLoader(this);
+				case "language.service": return this.services[name] ?? new LanguageService(this);
+				case "log.service": return this.services[name] ?? new LogService(this);
+			}
+			return this.services[name];
+		}
 
 		public void EA(string name, object service) { this.services[name] = service; }
 

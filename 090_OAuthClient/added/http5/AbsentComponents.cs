@@ -1,7 +1,7 @@
 // The components that SslConfigurator (src/OAuthClient.5.cs) tests a component against, to set its config, its accepted server
 // certificate or its certificate store, and that no part of this build holds (the library's other protocol and
-// crypto components, 81 names here and 9 in AbsentComponents.Store.cs, those added/store8 writes: a type test against any
-// of them is false here). DAm, the S3 component, is the S3 client ConnectionBase (added/store8/build/S3ConnectionBase.cs).
+// crypto components, 80 names: a type test against any of them is false here; added/store8 and added/rest11b write the
+// others it once held). DAm, the S3 component, is the S3 client ConnectionBase (added/store8/build/S3ConnectionBase.cs).
 global using DmD = OAuthClient.AbsentComponent;
 global using DuZ = OAuthClient.AbsentComponent;
 global using DmC = OAuthClient.AbsentComponent;
@@ -34,7 +34,6 @@ global using DIG = OAuthClient.AbsentComponent;
 global using DIu = OAuthClient.AbsentComponent;
 global using DIm = OAuthClient.AbsentComponent;
 global using DIT = OAuthClient.AbsentComponent;
-global using JarArchiveReader = OAuthClient.AbsentComponent;
 global using DIv = OAuthClient.AbsentComponent;
 global using DIZ = OAuthClient.AbsentComponent;
 global using Dmh = OAuthClient.AbsentComponent;
