@@ -1,11 +1,10 @@
-// The event mode of the driver's XML reader, written from CodeFieldParser (the code lists of an EDI schema file) with its
-// kin SchemaParser, ProfileManager, SchemaConverter and XmppAgent, which call it the same way. JK(path) reads a file and
-// tells each element's start (ra), end (rO, also right after the start of an empty element, isEmpty true, as
-// SchemaParser's depth count needs) and text (hT); JE(name) is an attribute of the element just started (during the read), else
-// of the document's current node, "" when it has none (XmppAgent compares JE("version") at once). mm is N, whether the text is
-// also kept as a document: SchemaConverter sets it before the lookups that "go to this document" and ProfileManager before
-// walking the profile by paths, the event-only readers clear it (ComponentWrapper's name for it, SetBlocking, is not
-// borne out by any call site). Ye starts again (ComponentWrapper calls it ResetState).
+// The event mode of the driver's XML reader, written from CodeFieldParser (the code lists of an EDI schema file) after its
+// readable twin, 088's XmlTextParser (which 088's SchemaParser, the twin of 089's, calls at the same places): JK is its
+// ParseFile, telling each element's start (ra), end (rO, also right after the start of an empty element, isEmpty true, as
+// SchemaParser's depth count needs) and text (hT); JE is GetAttributeValue, an attribute of the element just started
+// (during the read), else of the document's current node, "" when it has none; mm is SetBuildDom, here N, whether the
+// text is also kept as a document (ComponentWrapper's name for it, SetBlocking, is borne out by no call site); Ye is
+// Finish, the state reset so that the reader can be used again.
 using System.Collections.Generic;
 using System.Xml;
 
