@@ -47,7 +47,7 @@ public class ConnectConnectionTests : IDisposable
     {
         using ConnectConnection connexion = Ouvrir();
         SqlStatementExecutor instruction = connexion.CreateLogEntry(1, sql);
-        using ConnectDataReader lecteur = new ConnectDataReader(instruction.ExecuteQuery2(instruction.n()), DataTypeSizing.DefaultAlias, QueryRewriter.ToExecutionMode(CommandBehavior.Default));
+        using ConnectDataReader lecteur = new ConnectDataReader(instruction.ExecuteQuery2(instruction.GetParameters()), DataTypeSizing.DefaultAlias, QueryRewriter.ToExecutionMode(CommandBehavior.Default));
         lecteur.Initialize();
         var lignes = new Collections.Generic.List<object[]>();
         while (lecteur.Read())
@@ -111,6 +111,20 @@ public class ConnectConnectionTests : IDisposable
 
         Assert.Equal(new object[] { "Est", "Nord", "Sud" }, lignes.Select(l => l[0]));
         Assert.Equal(new object[] { 20.0, 18.0, 4.0 }, lignes.Select(l => l[1]));
+    }
+
+    [Fact]
+    public void KILL_arrete_le_cache_en_cours_que_son_id_nomme()
+    {
+        using ConnectConnection connexion = Ouvrir();
+        // A running CACHE registers and enables itself so (CacheStatementExecutor); its bulk copy stops once disabled.
+        string id = ConnectionRegistry.GetOrRegisterId(connexion.CreateLogEntry(1, "SELECT id FROM ventes"), DateValue.Now());
+        ConnectionRegistry.SetEnabled(id, true);
+
+        SqlStatementExecutor kill = connexion.CreateLogEntry(1, "KILL '" + id + "'");
+        kill.ExecuteQuery2(kill.GetParameters());
+
+        Assert.False(ConnectionRegistry.IsEnabled(id));
     }
 
     [Fact]

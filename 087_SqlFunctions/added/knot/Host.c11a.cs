@@ -33,14 +33,14 @@ namespace SqlFunctions
 	/// The HTTP request of the usage report (TelemetryReporter.ProxyCheckSender), over HttpClient, after 088's twin
 	/// ProxyRequestBuilder (an HttpDownloader) that VersionChecker calls in the same steps: XB the time-out in seconds, XX the
 	/// retries, d the proxy server and port, XQ its scheme (0 basic, 1 digest, 2 proprietary, 3 none, 4 NTLM, 5 negotiate;
-	/// .NET answers the challenge with the credentials, none for 3), XP the proxy user, SetProxyPassword its password, XF the proxy's SSL type (.NET tunnels https through the proxy itself), Xz a "Name=value" setting
+	/// .NET answers the challenge with the credentials, none for 3), XP the proxy user on its first call and its password on a second (both twins pass the user, then the password), XF the proxy's SSL type (.NET tunnels https through the proxy itself), Xz a "Name=value" setting
 	/// (ProxyExceptionsList: hosts that bypass the proxy, ';' or ',' separated), s a new firewall, i/z/XN/a its host, port,
 	/// user and password, m its type (0 none, 1 tunnel, 2 SOCKS4, 3 SOCKS5; a firewall is the connection's way out, in place
 	/// of the proxy), cX a GET of the URL, a failure thrown to the caller.
 	/// </summary>
 	internal sealed class HttpRequestBuilder
 	{
-		private int timeoutSeconds = 60, retries, proxyPort, proxyScheme, firewallPort, firewallType;
+		private int timeoutSeconds = 60, retries, proxyPort, proxyScheme, proxyCredentials, firewallPort, firewallType;
 		private string proxyServer = "", proxyUser = "", proxyPassword = "", firewallHost = "", firewallUser = "", firewallPassword = "";
 		private string[] bypass = new string[0];
 
@@ -48,8 +48,7 @@ namespace SqlFunctions
 		public void XX(int count) { retries = count; }
 		public void d(string server, int port) { proxyServer = server ?? ""; proxyPort = port; }
 		public void XQ(int scheme) { proxyScheme = scheme; }
-		public void XP(string user) { proxyUser = user ?? ""; }
-		public void SetProxyPassword(string password) { proxyPassword = password ?? ""; }
+		public void XP(string value) { if (proxyCredentials++ == 0) { proxyUser = value ?? ""; } else { proxyPassword = value ?? ""; } }
 		public void XF(int sslType) { }
 		public void s() { firewallHost = firewallUser = firewallPassword = ""; firewallPort = 0; firewallType = 0; }
 		public void i(string host) { firewallHost = host ?? ""; }

@@ -93,7 +93,7 @@ namespace SqlFunctions {
 							pi.XP(cpi.ProxyUser);
 						}
 						if (!StringUtil2.ge(cpi.ProxyPassword)) {
-							pi.SetProxyPassword(cpi.ProxyPassword);
+							pi.XP(cpi.ProxyPassword);
 						}
 						if (!StringUtil2.ge(cpi.ProxySslType)) {
 							if (StringUtil2.ch(cpi.ProxySslType, "auto")) {
