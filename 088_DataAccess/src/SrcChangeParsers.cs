@@ -327,7 +327,7 @@ namespace DataAccess {
 	/// Parses the JSON format by tracking nesting depth through the reader's callbacks. Depth 3 is
 	/// one change object, 4 is its fields, and 5 and 6 hold array items and old-key items.
 	/// </summary>
-	internal class Wal2JsonParser : ChangeLogParser, IJsonHandler, IChangeSink
+	internal partial class Wal2JsonParser : ChangeLogParser, IJsonHandler, IChangeSink
 	{
 		public string commitTimestamp;
 
