@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	internal sealed class ZeroModeStream : AsymmetricKeyBase
+	internal sealed partial class ZeroModeStream : AsymmetricKeyBase
 	{
         public ZeroModeStream(object owner, object context) : base(owner, context, 0)
 		{
