@@ -123,10 +123,6 @@ namespace DataAccess
 				{
 					aes.GenerateIV();
 				}
-				else if (iv.Length > 0)
-				{
-					aes.IV = iv;
-				}
 				if (includeIV && cipherMode != 1)
 				{
 					head = aes.IV;
@@ -157,10 +153,6 @@ namespace DataAccess
 					data = new byte[System.Math.Max(0, all.Length - 16)];
 					System.Array.Copy(all, 16, data, 0, data.Length);
 					pending = new byte[0];
-				}
-				else if (iv.Length > 0)
-				{
-					aes.IV = iv;
 				}
 				transform = aes.CreateDecryptor();
 				encrypting = false;
@@ -204,6 +196,10 @@ namespace DataAccess
 			try
 			{
 				aes.Key = key;
+				if (iv.Length > 0)
+				{
+					aes.IV = iv;
+				}
 			}
 			catch (CryptographicException e)
 			{
