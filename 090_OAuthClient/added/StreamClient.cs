@@ -1,5 +1,5 @@
 // The XML reader of the stream readers, written from its callers (XmlStream, XmlPathBase; DOMSearch's XPathReader,
-// CredentialRequestBase and AmazonAdoUtilsV2 name more of it; FeedConfigReader, out, waits on other types): the XML twin of the
+// CredentialRequestBase, AmazonAdoUtilsV2 and FeedConfigReader name more of it): the XML twin of the
 // JSON reader (FormattedFileParser). It is fed text (Append) or characters (WriteChars); once the parts make a whole
 // document it reads it and tells its host (IParserHost; without one, the reader itself when it is one) of each element's start (with its attributes but the namespace
 // declarations, read by GetHeaderCount and by index GetHeaderName (local name), GetHeaderValue (prefix) and GetHeaderData

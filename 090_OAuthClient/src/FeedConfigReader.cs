@@ -813,7 +813,7 @@ namespace OAuthClient
 
         public virtual void Navigate(String b)
 		{
-			((StreamClient)Config).CursorSelect(b);
+			((StreamClient)Config).SetTitle(b);
 		}
 		
 		public virtual bool HasXPath(String b)

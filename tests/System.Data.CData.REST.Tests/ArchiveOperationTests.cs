@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Formats.Tar;
 using System.IO.Compression;
 using MelmeTro;
 using OAuthClient;
@@ -7,7 +8,8 @@ using Xunit;
 namespace System.Data.CData.REST.Tests;
 
 // The archive operations as a script calls them by class (api:call): ArchiveListOperation gives a row per entry of a zip
-// made here, ArchiveExtractOperation writes its entries under the extractto folder; an entry leading outside it is refused.
+// made here, ArchiveExtractOperation writes its entries under the extractto folder (a tar's bare folder entry as a folder);
+// an entry leading outside it is refused.
 public class ArchiveOperationTests : IDisposable
 {
     private sealed class Recueil : MIRORELCallback
@@ -38,13 +40,13 @@ public class ArchiveOperationTests : IDisposable
         return fichier;
     }
 
-    private List<Dictionary<string, string>> Executer(string operation, string archive)
+    private List<Dictionary<string, string>> Executer(string operation, string archive, string type = "ZIP")
     {
         Recueil recueil = new Recueil();
         ScriptContext contexte = (ScriptContext)new FeedUrls(dossier, null).F(new ResultSink(recueil), null, null, null, 8);
         MirorelScriptRunner runner = new MirorelScriptRunner(null, "test.mirorel");
         runner.ParseSource("test.mirorel", null, "<mirorel:set item=\"_input\" attr=\"archive\" value=\"" + archive + "\"/><mirorel:set item=\"_input\" attr=\"extractto\" value=\""
-            + IO.Path.Combine(dossier, "sortie") + "\"/><mirorel:call op=\"OAuthClient." + operation + "\"><mirorel:push/></mirorel:call>", null, null);
+            + IO.Path.Combine(dossier, "sortie") + "\"/><mirorel:set item=\"_input\" attr=\"type\" value=\"" + type + "\"/><mirorel:call op=\"OAuthClient." + operation + "\"><mirorel:push/></mirorel:call>", null, null);
         runner.Execute(contexte.GetExecution());
         return recueil.Items;
     }
@@ -60,6 +62,22 @@ public class ArchiveOperationTests : IDisposable
         Executer("ArchiveExtractOperation", archive);
         Assert.Equal("contenu de sous/b.txt", IO.File.ReadAllText(IO.Path.Combine(dossier, "sortie", "sous", "b.txt")));
         Assert.Equal("contenu de sous/c.txt", IO.File.ReadAllText(IO.Path.Combine(dossier, "sortie", "sous", "c.txt"))); // its folder stood already
+    }
+
+    [Fact]
+    public void Un_dossier_tar_sans_barre_finale_est_extrait_comme_dossier()
+    {
+        string archive = IO.Path.Combine(dossier, "lot.tar");
+        using (IO.FileStream flux = IO.File.Create(archive))
+        using (TarWriter tar = new TarWriter(flux))
+        {
+            tar.WriteEntry(new PaxTarEntry(TarEntryType.Directory, "dir"));
+            PaxTarEntry fichier = new PaxTarEntry(TarEntryType.RegularFile, "dir/x.txt");
+            fichier.DataStream = new IO.MemoryStream(Text.Encoding.UTF8.GetBytes("x"));
+            tar.WriteEntry(fichier);
+        }
+        Executer("ArchiveExtractOperation", archive, "TAR");
+        Assert.Equal("x", IO.File.ReadAllText(IO.Path.Combine(dossier, "sortie", "dir", "x.txt")));
     }
 
     [Fact]

@@ -9,7 +9,7 @@ namespace OAuthClient
 	/// <summary>
 	/// StreamClient read as a document (CredentialRequestBase, AmazonAdoUtilsV2, PingFederateAuthenticator): made
 	/// without a host, fed (Append) a whole document, which it keeps; Contains tells whether a path exists, SetTitle
-	/// selects it, GetHint gives the selected element's text, GetNote its XML, GetAttributeCount the number of its child elements,
+	/// selects it (through the cursor: "/" and "//" the document, a relative path from the element selected), GetHint gives the selected element's text, GetNote its XML, GetAttributeCount the number of its child elements,
 	/// and GetHeaderCount/GetHeaderName/GetHeaderData its attributes. A path is "/step/step..." from the document:
 	/// a step with a prefix ("samlp:Response") matches the element's qualified name, one without its local name;
 	/// "[n]" is the n-th child element (from 1), "name[n]" the n-th child of that name.
@@ -28,11 +28,18 @@ namespace OAuthClient
 
 		public void SetTitle(string path)
 		{
-			XmlElement element = this.Find(path);
+			string resolved = this.ResolveCursorPath(path);
+			if (resolved == "/")
+			{
+				this.CursorSelect(resolved);
+				return;
+			}
+			XmlElement element = this.Find(resolved);
 			if (element == null)
 			{
 				throw new MIRORELException("XPath", "The XPath " + path + " was not found.");
 			}
+			this.cursorPath = resolved;
 			this.selected = element;
 			this.attributes.Clear();
 			foreach (XmlAttribute attribute in element.Attributes)

@@ -107,7 +107,7 @@ internal partial class TarArchiveReader : OAuthClient.ComponentSettings
 			TarEntry entry;
 			while ((entry = reader.GetNextEntry()) != null)
 			{
-				entries.Add((entry.Name, entry.Length, entry.ModificationTime));
+				entries.Add((entry.EntryType == TarEntryType.Directory && !entry.Name.EndsWith("/") ? entry.Name + "/" : entry.Name, entry.Length, entry.ModificationTime)); // a folder as the zip names one
 			}
 		}
 	}
@@ -129,11 +129,10 @@ internal partial class TarArchiveReader : OAuthClient.ComponentSettings
 			TarEntry entry;
 			for (int i = 0; (entry = reader.GetNextEntry()) != null; i++)
 			{
-				if (OAuthClient.ArchiveExtraction.Matches(entry.Name, entryNames, options))
+				if (OAuthClient.ArchiveExtraction.Matches(entries[i].Name, entryNames, options))
 				{
 					found = true;
-					string name = entry.EntryType == TarEntryType.Directory && !entry.Name.EndsWith("/") ? entry.Name + "/" : entry.Name; // a folder as the zip names one
-					OAuthClient.ArchiveExtraction.Entry(listener, options, i, name, entry.DataStream ?? Stream.Null, extractionFolder);
+					OAuthClient.ArchiveExtraction.Entry(listener, options, i, entries[i].Name, entry.DataStream ?? Stream.Null, extractionFolder);
 				}
 			}
 		}
