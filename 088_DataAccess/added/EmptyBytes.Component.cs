@@ -16,12 +16,14 @@ namespace DataAccess
 		protected readonly object context;
 		private System.Text.Encoding encoding = System.Text.Encoding.UTF8;
 		private Exception pendingError;
-		/// <summary>The component's lock: its state is read and changed under it, and its waiters are woken on it.</summary>
-		protected internal readonly object syncRoot = new object();
+		/// <summary>The component's lock: its state is read and changed under it, and its waiters are woken on it. It is the
+		/// object the maker passes (TcpSocket, SecureConnection and the codecs are given their owner's lock), else its own.</summary>
+		protected internal readonly object syncRoot;
 
 		public EmptyBytes(object context)
 		{
 			this.context = context;
+			syncRoot = context ?? new object();
 		}
 
 		protected internal virtual string Qj(SettingRequest request)

@@ -286,7 +286,7 @@ namespace DataAccess
 
 		internal void doEvents() { uA(); }
 
-		/// <summary>Waits up to the given milliseconds on the component's lock, then runs the timer hooks and ends the
+		/// <summary>Waits up to the given milliseconds on the component's lock (which the socket shares), then runs the timer hooks and ends the
 		/// wait with the interrupting error or the timeout.</summary>
 		public void rj(int milliseconds)
 		{
@@ -308,29 +308,12 @@ namespace DataAccess
 		/// pending action after them).</summary>
 		internal virtual void ProcessEvents(int milliseconds)
 		{
-			// The socket layer waits holding its own lock (TcpSocket's resolve and blocked-write loops), which its threads
-			// need to go on: such a wait gives up that lock, any other the component's.
-			object waitLock = connection != null && System.Threading.Monitor.IsEntered(connection.syncRoot) ? connection.syncRoot : syncRoot;
-			LockHelper.f(waitLock, milliseconds);
+			LockHelper.f(syncRoot, milliseconds);
 			CheckReceiveTimeouts(milliseconds);
 		}
 
-		/// <summary>Wakes the waiters of uA at once. The socket's threads call back holding the socket's own lock, so the
-		/// component's lock is only taken when free: a waiter that misses the signal wakes at its next 20 ms anyway.</summary>
-		private void Wake()
-		{
-			if (System.Threading.Monitor.TryEnter(syncRoot))
-			{
-				try
-				{
-					System.Threading.Monitor.PulseAll(syncRoot);
-				}
-				finally
-				{
-					System.Threading.Monitor.Exit(syncRoot);
-				}
-			}
-		}
+		/// <summary>Wakes the waiters of uA at once (the socket shares the component's lock: TcpSocket is made with syncRoot).</summary>
+		private void Wake() { LockHelper.f(syncRoot); }
 
 		/// <summary>Forgets the first connect error before a new wait (TcpSocket's resolves).</summary>
 		public void uG() { O = null; }
