@@ -1,7 +1,7 @@
 using System;
 
 namespace DataAccess {
-	internal sealed class TlsHandshake : IDataSink {
+	internal sealed partial class TlsHandshake : IDataSink {
 		private byte[] pendingInput;
 
 		private HandshakeContext activeContext;
