@@ -15,7 +15,7 @@ namespace DataAccess
 	/// XmppClient, FtpClient and MailSession branch on it) and the TLS certificate (es sets, KS reads: FtpClient hands its
 	/// own to its data channel). Its other members (nu, whose meaning no caller shows, the socket work, the events) are not written.
 	/// </summary>
-	internal partial class ChannelBase : EmptyBytes
+	internal partial class ChannelBase : ConnectionBase
 	{
 		protected object owner;
 		protected System.Net.Sockets.Socket socket;
