@@ -4,8 +4,8 @@ using System.Text.RegularExpressions;
 namespace DataAccess
 {
 	/// <summary>
-	/// TextCodec (held by no part, ga11b): a component's text codec, the field TextEncoder of the protocol components
-	/// (090's twins call it as the field j of their base). Texts go to bytes and back in the component's charset (S,
+	/// TextCodec (held by no part, ga11b): a component's text codec, the field TextEncoder of ConnectionBase (090's twins
+	/// call it as the field j of their base ConfigBase, also through a cast to it). Texts go to bytes and back in the component's charset (S,
 	/// getBytes, DecodeBase64; i, x), Latin-1 while none is set (LdapSession: before version 3 the "other" encoding, xh,
 	/// with GetCharset giving w()). The charset is read under each caller's name (g, w, U, GetCharset) and set by D/C
 	/// (ImapClient's mode 0/1: none or ISO-2022-JP; Pop3Client's charset setting before each action); T sets the one that
@@ -184,9 +184,9 @@ namespace DataAccess
 		}
 	}
 
-	internal partial class ChannelBase
+	internal partial class ConnectionBase
 	{
-		/// <summary>The component's text codec (see TextCodec).</summary>
+		/// <summary>The component's text codec (see TextCodec; MultipartMessage and the ChannelBase components use it).</summary>
 		protected internal readonly TextCodec TextEncoder = new TextCodec();
 
 		/// <summary>The charset of the component's texts (LdapSession's override gives UTF-8 from version 3 on).</summary>
