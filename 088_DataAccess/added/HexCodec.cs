@@ -3,7 +3,7 @@ using System;
 namespace DataAccess
 {
 	/// <summary>Hexadecimal digits: w reads the byte written as two hex digits at an index.</summary>
-	internal static partial class HexCodec
+	internal partial class HexCodec
 	{
 		public static byte w(byte[] a, int b)
 		{
