@@ -13,7 +13,9 @@ namespace DataAccess
 	/// D/GetEncodedData/getEncodedData and w()/GetDecodedData/getDecodedData. Strict (V, SetStrict; on at the start, as
 	/// its callers turn it off before decoding untrusted text) refuses a character outside the format, which is otherwise
 	/// skipped (Base64, hex) or kept as written (quoted-printable, URL); Base64 lines break after 76 characters unless
-	/// SetWrapLines/setLineBreaks(false) (the SMTP and CRAM-MD5 exchanges turn it off).
+	/// SetWrapLines/setLineBreaks(false) (the SMTP and CRAM-MD5 exchanges turn it off). KV and Kf are ImapClient's
+	/// mailbox names encoded and decoded in IMAP's modified UTF-7 (RFC 3501 5.1.3: its utf7MailboxNames switch); a
+	/// malformed name is an IOException, which ImapClient catches.
 	/// </summary>
 	internal partial class HexCodec : EmptyBytes
 	{
@@ -221,6 +223,58 @@ namespace DataAccess
 				default:
 					throw new EdiException("Unsupported format: " + format);
 			}
+		}
+
+		public string KV(string name)
+		{
+			StringBuilder sb = new StringBuilder();
+			for (int k = 0; k < name.Length;)
+			{
+				if (name[k] >= 0x20 && name[k] <= 0x7e)
+				{
+					sb.Append(name[k] == '&' ? "&-" : name[k].ToString());
+					k++;
+					continue;
+				}
+				int end = k;
+				while (end < name.Length && (name[end] < 0x20 || name[end] > 0x7e))
+				{
+					end++;
+				}
+				byte[] utf16 = Encoding.BigEndianUnicode.GetBytes(name.Substring(k, end - k));
+				sb.Append('&').Append(System.Convert.ToBase64String(utf16).TrimEnd('=').Replace('/', ',')).Append('-');
+				k = end;
+			}
+			return sb.ToString();
+		}
+
+		public string Kf(string name)
+		{
+			StringBuilder sb = new StringBuilder();
+			for (int k = 0; k < name.Length; k++)
+			{
+				if (name[k] != '&')
+				{
+					sb.Append(name[k]);
+					continue;
+				}
+				int end = name.IndexOf('-', k + 1);
+				if (end < 0)
+				{
+					throw new System.IO.IOException("Unterminated modified UTF-7 sequence in \"" + name + "\".");
+				}
+				string run = name.Substring(k + 1, end - k - 1).Replace(',', '/');
+				try
+				{
+					sb.Append(run.Length == 0 ? "&" : Encoding.BigEndianUnicode.GetString(System.Convert.FromBase64String(run.PadRight((run.Length + 3) / 4 * 4, '='))));
+				}
+				catch (System.FormatException ex)
+				{
+					throw new System.IO.IOException("Invalid modified UTF-7 sequence in \"" + name + "\".", ex);
+				}
+				k = end;
+			}
+			return sb.ToString();
 		}
 	}
 }
