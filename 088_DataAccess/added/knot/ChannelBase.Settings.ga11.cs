@@ -13,6 +13,7 @@ namespace DataAccess
 	/// threads (TcpSocket sets CurrentUICulture from k() and CurrentCulture from q() where SecureServer's StartConnection
 	/// does so from getLocale() and getLocales()), p the log file (FtpClient's data log; TcpSocket looks for it on error 303),
 	/// KY the TLS certificate (TcpListenerBase's SetActive requires KY() where SecureServer's requires getSSLCertificate()).
+	/// The UI culture and the log file are ConnectionBase's (U and E set them there).
 	/// The TLS values are kept only: no TLS layer reads them yet.
 	/// </summary>
 	internal partial class ChannelBase
@@ -22,9 +23,7 @@ namespace DataAccess
 		private int localPort;
 		private bool useIPv6;
 		private bool secure;
-		private string uiCulture = "";
 		private string culture = "";
-		private string logFile = "";
 		private bool sslClientMode = true;
 		private string sslProvider = "";
 		private int sslCipherStrength;

@@ -8,11 +8,18 @@ namespace DataAccess
 	/// ((ConnectionBase)this).J), as SftpFileSystem casts to EmptyBytes for a(encoding) beside its ConnectionBase casts.
 	/// While J is null (the start), events run on the thread that raises them (BufferedSocketConnection delivers on any
 	/// thread then; FtpClient queues its events for J otherwise); g() reads it (SftpFileSystem does not wait for its action
-	/// on that thread) and l(thread) sets it (ImapClient puts back the J it read before its IDLE).
+	/// on that thread) and l(thread) sets it (ImapClient puts back the J it read before its IDLE). E(path) sets the log
+	/// file that ChannelBase's p() reads (FtpClient gives its data channel its own p() with "_" and a number before the
+	/// extension, SshServer each connection its p() + "_" + id), U(name) the UI culture that its k() reads (the FTP
+	/// server's connection hands its k() to its data connection beside its other settings).
 	/// </summary>
 	internal partial class ConnectionBase : EmptyBytes
 	{
 		public System.Threading.Thread J;
+
+		protected internal string logFile = "";
+
+		protected internal string uiCulture = "";
 
 		public ConnectionBase(object context) : base(context)
 		{
@@ -21,5 +28,9 @@ namespace DataAccess
 		public System.Threading.Thread g() { return J; }
 
 		public void l(System.Threading.Thread thread) { J = thread; }
+
+		public void E(string path) { logFile = path ?? ""; }
+
+		public void U(string name) { uiCulture = name ?? ""; }
 	}
 }
