@@ -15,7 +15,10 @@ namespace DataAccess
 	/// skipped (Base64, hex) or kept as written (quoted-printable, URL); Base64 lines break after 76 characters unless
 	/// SetWrapLines/setLineBreaks(false) (the SMTP and CRAM-MD5 exchanges turn it off). KV and Kf are ImapClient's
 	/// mailbox names encoded and decoded in IMAP's modified UTF-7 (RFC 3501 5.1.3: its utf7MailboxNames switch); a
-	/// malformed name is an IOException, which ImapClient catches.
+	/// malformed name is an IOException, which ImapClient catches. MultipartMessage runs it over streams, from v to ctl,
+	/// by a part's transfer encoding (MimeEntity's index: 1 quoted-printable, 2 base64, 5 uuencode): LP(ignoreInvalid)
+	/// and Lj decode quoted-printable and Base64, LV finds a uuencoded body's begin line and Li decodes its lines, Kf and
+	/// Lw encode quoted-printable and Base64 (the input read whole, the result written to ctl).
 	/// </summary>
 	internal partial class HexCodec : EmptyBytes
 	{
@@ -275,6 +278,91 @@ namespace DataAccess
 				k = end;
 			}
 			return sb.ToString();
+		}
+
+		/// <summary>The input and output streams of MultipartMessage's part decode and encode.</summary>
+		public DataStream v;
+
+		public DataStream ctl;
+
+		private byte[] uuencoded = EmptyBytes.hmj;
+
+		private byte[] ReadInput()
+		{
+			System.IO.MemoryStream all = new System.IO.MemoryStream();
+			byte[] buffer = new byte[65536];
+			int n;
+			while ((n = v.Read(buffer)) > 0)
+			{
+				all.Write(buffer, 0, n);
+			}
+			return all.ToArray();
+		}
+
+		private void Run(int streamFormat, int action, bool streamStrict)
+		{
+			int savedFormat = format;
+			bool savedStrict = strict;
+			format = streamFormat;
+			strict = streamStrict;
+			try
+			{
+				byte[] input = ReadInput();
+				byte[] output = action == 1 ? DecodeText(input) : Encoding.ASCII.GetBytes(EncodeText(input));
+				ctl.Nu(output, 0, output.Length);
+			}
+			finally
+			{
+				format = savedFormat;
+				strict = savedStrict;
+			}
+		}
+
+		public void LP(bool ignoreInvalid) { Run(2, 1, !ignoreInvalid); }
+
+		public void Lj() { Run(1, 1, strict); }
+
+		public void Kf() { Run(2, 2, strict); }
+
+		public void Lw() { Run(1, 2, strict); }
+
+		public void LV()
+		{
+			string text = Encoding.Latin1.GetString(ReadInput());
+			int begin = text.StartsWith("begin ", System.StringComparison.Ordinal) ? 0 : text.IndexOf("\nbegin ", System.StringComparison.Ordinal) + 1;
+			int body = begin > 0 || text.StartsWith("begin ", System.StringComparison.Ordinal) ? text.IndexOf('\n', begin) + 1 : 0;
+			uuencoded = Encoding.Latin1.GetBytes(body > 0 ? text.Substring(body) : text);
+		}
+
+		public void Li()
+		{
+			System.IO.MemoryStream output = new System.IO.MemoryStream();
+			foreach (string raw in Encoding.Latin1.GetString(uuencoded).Split('\n'))
+			{
+				string line = raw.TrimEnd('\r');
+				if (line.Length == 0 || line.StartsWith("end", System.StringComparison.Ordinal))
+				{
+					break;
+				}
+				int length = (line[0] - 32) & 63;
+				if (length == 0)
+				{
+					break;
+				}
+				for (int k = 1; length > 0; k += 4)
+				{
+					int[] six = new int[4];
+					for (int j = 0; j < 4; j++)
+					{
+						six[j] = k + j < line.Length ? (line[k + j] - 32) & 63 : 0;
+					}
+					byte[] three = { (byte)(six[0] << 2 | six[1] >> 4), (byte)(six[1] << 4 | six[2] >> 2), (byte)(six[2] << 6 | six[3]) };
+					output.Write(three, 0, System.Math.Min(3, length));
+					length -= 3;
+				}
+			}
+			uuencoded = EmptyBytes.hmj;
+			ctl.Nu(output.ToArray(), 0, (int)output.Length);
 		}
 	}
 }
