@@ -38,22 +38,6 @@ namespace DataAccess
 		private int connectionTimeout;
 		private bool maskSensitive;
 
-		/// <summary>The settings ("Name" reads, "Name=value" sets) go through each subclass's name for its handler in
-		/// turn (TcpListenerBase and MllpClient: ConfigureParameter, LdapSession and ImapClient: HandleOption, MailSession:
-		/// HandleProperty, Pop3Client: GetSetting, SshTransport: GetOrSetOption, FtpClient: ApplySetting), each passing
-		/// what it does not know to its base, and last to EmptyBytes.Qj.</summary>
-		protected internal virtual string ConfigureParameter(SettingRequest request) { return HandleOption(request); }
-
-		protected internal virtual string HandleOption(SettingRequest request) { return HandleProperty(request); }
-
-		protected internal virtual string HandleProperty(SettingRequest request) { return GetSetting(request); }
-
-		protected internal virtual string GetSetting(SettingRequest request) { return GetOrSetOption(request); }
-
-		protected internal virtual string GetOrSetOption(SettingRequest request) { return ApplySetting(request); }
-
-		protected internal virtual string ApplySetting(SettingRequest request) { return base.Qj(request); }
-
 		/// <summary>The timeout in seconds under the names FtpClient and BufferedChannel override.</summary>
 		public virtual void SetTimeout(int seconds) { setTimeout(seconds); }
 

@@ -47,10 +47,6 @@ namespace DataAccess
 			socket = tcpSocket;
 		}
 
-		protected internal override string Qj(SettingRequest request) => ReadProperty(request);
-
-		protected internal virtual string ReadProperty(SettingRequest request) => ConfigureParameter(request);
-
 		public string GetRemoteHost() { return remoteHost; }
 		public string cm() { return GetRemoteHost(); }
 		public void vX(string host) { remoteHost = host; }

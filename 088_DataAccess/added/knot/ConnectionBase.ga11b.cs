@@ -32,5 +32,29 @@ namespace DataAccess
 		public void E(string path) { logFile = path ?? ""; }
 
 		public void U(string name) { uiCulture = name ?? ""; }
+
+		/// <summary>The settings ("Name" reads, "Name=value" sets) go through each subclass's name for its handler in
+		/// turn (XmppClient: ReadProperty, EncryptedEdiWriter and ConversionOptions: ReadOrWriteOption, TcpListenerBase and
+		/// MllpClient: ConfigureParameter, LdapSession, ImapClient and TlsOptionsHandler: HandleOption, MailSession:
+		/// HandleProperty, Pop3Client: GetSetting, SshTransport, MultipartMessage and AS2Receiver: GetOrSetOption, FtpClient:
+		/// ApplySetting), each passing what it does not know to its base, and last to EmptyBytes.Qj (ga11's chain of
+		/// ChannelBase, moved here for the message components).</summary>
+		protected internal override string Qj(SettingRequest request) => ReadProperty(request);
+
+		protected internal virtual string ReadProperty(SettingRequest request) => ReadOrWriteOption(request);
+
+		protected internal virtual string ReadOrWriteOption(SettingRequest request) { return ConfigureParameter(request); }
+
+		protected internal virtual string ConfigureParameter(SettingRequest request) { return HandleOption(request); }
+
+		protected internal virtual string HandleOption(SettingRequest request) { return HandleProperty(request); }
+
+		protected internal virtual string HandleProperty(SettingRequest request) { return GetSetting(request); }
+
+		protected internal virtual string GetSetting(SettingRequest request) { return GetOrSetOption(request); }
+
+		protected internal virtual string GetOrSetOption(SettingRequest request) { return ApplySetting(request); }
+
+		protected internal virtual string ApplySetting(SettingRequest request) { return base.Qj(request); }
 	}
 }
