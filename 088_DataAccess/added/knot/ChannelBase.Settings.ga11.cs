@@ -88,10 +88,6 @@ namespace DataAccess
 		/// <summary>The log level (QuicConnection logs verbose lines when uL() >= 2; SshTransport and dao043 override GetLogLevel/SetLogLevel).</summary>
 		public int uL() { return GetLogLevel(); }
 
-		public virtual int GetLogLevel() { return getLogLevel(); }
-
-		public virtual void SetLogLevel(int level) { setLogLevel(level); }
-
 		public string p() { return logFile; }
 
 		public string getLogFile() { return p(); }

@@ -32,7 +32,6 @@ namespace DataAccess
 		private bool synchronous;
 		private int sendBufferSize;
 		private bool autoClose;
-		private int logLevel;
 		private volatile bool waiting;
 		private int sslStartMode;
 		private CertificateHandle sslCert;
@@ -67,8 +66,6 @@ namespace DataAccess
 		public bool getAutoClose() { return autoClose; }
 		public void setAutoClose(bool value) { autoClose = value; }
 
-		public int getLogLevel() { return logLevel; }
-		public void setLogLevel(int level) { logLevel = level; }
 
 		public bool isWaiting() { return waiting; }
 		public void setWaiting(bool value) { waiting = value; }

@@ -513,10 +513,6 @@ namespace DataAccess
 			Wake();
 		}
 
-		public virtual void OnError(int code, string description) { OnCode(code, description); }
-
-		public virtual void OnCode(int code, string description) { }
-
 		/// <summary>Ready to send: after the connect, and once a write that would block (rD) can go on.</summary>
 		public void rw() { OnWriteReady(); }
 

@@ -56,5 +56,35 @@ namespace DataAccess
 		protected internal virtual string GetOrSetOption(SettingRequest request) { return ApplySetting(request); }
 
 		protected internal virtual string ApplySetting(SettingRequest request) { return base.Qj(request); }
+
+		private int logLevel;
+
+		/// <summary>The log level (ChannelBase logs a line when its level reaches it; SshTransport, dao043 and
+		/// EncryptedEdiWriter override GetLogLevel/SetLogLevel).</summary>
+		public int getLogLevel() { return logLevel; }
+
+		public void setLogLevel(int level) { logLevel = level; }
+
+		public virtual int GetLogLevel() { return getLogLevel(); }
+
+		public virtual void SetLogLevel(int level) { setLogLevel(level); }
+
+		/// <summary>The error event yv under the subclasses' names in turn: ReportEvent (AS2Receiver tells its sink's
+		/// OnError), OnError (ChannelBase raises it for a read or write error; EncryptedEdiWriter tells its error sink) and OnCode.</summary>
+		public override void yv(int code, string message) { ReportEvent(code, message); }
+
+		public virtual void ReportEvent(int code, string message) { OnError(code, message); }
+
+		public virtual void OnError(int code, string description) { OnCode(code, description); }
+
+		public virtual void OnCode(int code, string description) { }
+
+		/// <summary>A TLS alert, raised by the subclass that reads it (TlsOptionsHandler tells its sink's OnAlert).</summary>
+		public virtual void OnAlertReceived(int code, string description) { }
+
+		/// <summary>Dispose under OcspStream's name ReleaseResources (it releases its own first).</summary>
+		public override void Dispose(bool disposing) { ReleaseResources(disposing); }
+
+		public virtual void ReleaseResources(bool disposing) { base.Dispose(disposing); }
 	}
 }
