@@ -75,6 +75,13 @@ namespace DataAccess
 
 		public virtual void ReportEvent(int code, string message) { OnError(code, message); }
 
+		/// <summary>An error told as the error event, not thrown (AS2Receiver goes on to its MDN and response after it).</summary>
+		public void FireError(System.Exception error)
+		{
+			EdiException e = error as EdiException ?? new EdiException(error);
+			yv(e.n(), e.Message);
+		}
+
 		public virtual void OnError(int code, string description) { OnCode(code, description); }
 
 		public virtual void OnCode(int code, string description) { }
