@@ -13,6 +13,7 @@ namespace DataAccess
 	/// threads (TcpSocket sets CurrentUICulture from k() and CurrentCulture from q() where SecureServer's StartConnection
 	/// does so from getLocale() and getLocales()), p the log file (FtpClient's data log; TcpSocket looks for it on error 303),
 	/// KY the TLS certificate (TcpListenerBase's SetActive requires KY() where SecureServer's requires getSSLCertificate()).
+	/// The UI culture and the log file are ConnectionBase's (U and E set them there).
 	/// The TLS values are kept only: no TLS layer reads them yet.
 	/// </summary>
 	internal partial class ChannelBase
@@ -22,9 +23,7 @@ namespace DataAccess
 		private int localPort;
 		private bool useIPv6;
 		private bool secure;
-		private string uiCulture = "";
 		private string culture = "";
-		private string logFile = "";
 		private bool sslClientMode = true;
 		private string sslProvider = "";
 		private int sslCipherStrength;
@@ -38,22 +37,6 @@ namespace DataAccess
 		private bool tcpNoDelay;
 		private int connectionTimeout;
 		private bool maskSensitive;
-
-		/// <summary>The settings ("Name" reads, "Name=value" sets) go through each subclass's name for its handler in
-		/// turn (TcpListenerBase and MllpClient: ConfigureParameter, LdapSession and ImapClient: HandleOption, MailSession:
-		/// HandleProperty, Pop3Client: GetSetting, SshTransport: GetOrSetOption, FtpClient: ApplySetting), each passing
-		/// what it does not know to its base, and last to EmptyBytes.Qj.</summary>
-		protected internal virtual string ConfigureParameter(SettingRequest request) { return HandleOption(request); }
-
-		protected internal virtual string HandleOption(SettingRequest request) { return HandleProperty(request); }
-
-		protected internal virtual string HandleProperty(SettingRequest request) { return GetSetting(request); }
-
-		protected internal virtual string GetSetting(SettingRequest request) { return GetOrSetOption(request); }
-
-		protected internal virtual string GetOrSetOption(SettingRequest request) { return ApplySetting(request); }
-
-		protected internal virtual string ApplySetting(SettingRequest request) { return base.Qj(request); }
 
 		/// <summary>The timeout in seconds under the names FtpClient and BufferedChannel override.</summary>
 		public virtual void SetTimeout(int seconds) { setTimeout(seconds); }
@@ -104,10 +87,6 @@ namespace DataAccess
 
 		/// <summary>The log level (QuicConnection logs verbose lines when uL() >= 2; SshTransport and dao043 override GetLogLevel/SetLogLevel).</summary>
 		public int uL() { return GetLogLevel(); }
-
-		public virtual int GetLogLevel() { return getLogLevel(); }
-
-		public virtual void SetLogLevel(int level) { setLogLevel(level); }
 
 		public string p() { return logFile; }
 

@@ -15,7 +15,7 @@ namespace DataAccess
 	/// XmppClient, FtpClient and MailSession branch on it) and the TLS certificate (es sets, KS reads: FtpClient hands its
 	/// own to its data channel). Its other members (nu, whose meaning no caller shows, the socket work, the events) are not written.
 	/// </summary>
-	internal partial class ChannelBase : EmptyBytes
+	internal partial class ChannelBase : ConnectionBase
 	{
 		protected object owner;
 		protected System.Net.Sockets.Socket socket;
@@ -32,7 +32,6 @@ namespace DataAccess
 		private bool synchronous;
 		private int sendBufferSize;
 		private bool autoClose;
-		private int logLevel;
 		private volatile bool waiting;
 		private int sslStartMode;
 		private CertificateHandle sslCert;
@@ -46,10 +45,6 @@ namespace DataAccess
 			owner = userref;
 			socket = tcpSocket;
 		}
-
-		protected internal override string Qj(SettingRequest request) => ReadProperty(request);
-
-		protected internal virtual string ReadProperty(SettingRequest request) => ConfigureParameter(request);
 
 		public string GetRemoteHost() { return remoteHost; }
 		public string cm() { return GetRemoteHost(); }
@@ -71,8 +66,6 @@ namespace DataAccess
 		public bool getAutoClose() { return autoClose; }
 		public void setAutoClose(bool value) { autoClose = value; }
 
-		public int getLogLevel() { return logLevel; }
-		public void setLogLevel(int level) { logLevel = level; }
 
 		public bool isWaiting() { return waiting; }
 		public void setWaiting(bool value) { waiting = value; }
