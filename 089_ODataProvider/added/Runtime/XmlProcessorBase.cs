@@ -1,6 +1,6 @@
 // The base of the driver's XML processors (the canonicalization and transform steps of XML
 // signatures and encryption), written from the members that its subclasses in the build call:
-// the owner and context it is made with, and P, the comparison of two texts character for
+// the owner and context it is made with, ResetBuffers (its state emptied), and P, the comparison of two texts character for
 // character (entity references such as "&#x", algorithm names such as "AES256GCM").
 namespace ODataProvider {
     internal class XmlProcessorBase {
@@ -13,6 +13,10 @@ namespace ODataProvider {
         protected XmlProcessorBase(object owner, object context) {
             this.owner = owner;
             this.context = context;
+        }
+
+        // TransformState overrides it (088's KeyState.ResetBuffers empties its buffers the same way); the base holds none.
+        public virtual void ResetBuffers() {
         }
 
         public static bool P(string left, string right) {
