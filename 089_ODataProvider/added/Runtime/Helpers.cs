@@ -1,8 +1,8 @@
 // Helpers of the OData driver, written from their callers: ExceptionFormatter (the text of an
 // exception, put into the driver's own errors: N, Format, GetMessage), CollectionHelper (d puts a
 // value under a key of a table, i reads it, null when missing) and ByteSink, the byte stream base
-// of the driver's buffers and codecs: it reads and writes through the stream it wraps, if any; the
-// subclasses override what they hold themselves.
+// of the driver's buffers and codecs: it reads and writes through the stream it wraps, if any (a Stream cast to
+// ByteSink is wrapped so); the subclasses override what they hold themselves.
 using System;
 using System.Collections;
 
@@ -63,6 +63,14 @@ namespace ODataProvider {
 
         public virtual void Close() {
             if (inner != null) inner.Close();
+        }
+
+        // A .NET stream seen as a sink: DeflateCodec2 casts its MemoryStream so ((ByteSink)(Stream)output). ByteSink is not
+        // a Stream: its subclasses override only its own members (ReadAll, WriteAll, ...), none of Stream's abstract ones.
+        public static explicit operator ByteSink(System.IO.Stream stream) { return new StreamSink(stream); }
+
+        private sealed class StreamSink : ByteSink {
+            public StreamSink(System.IO.Stream stream) : base(stream) { }
         }
     }
 }
