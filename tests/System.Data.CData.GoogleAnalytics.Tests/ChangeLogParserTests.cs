@@ -17,12 +17,12 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		{
 			Wal2JsonParser parser = Parser();
 			var changes = parser.ParseLog("{\"xid\":5,\"timestamp\":\"2024-01-02 03:04:05+00\",\"change\":[" +
-				"{\"kind\":\"update\",\"schema\":\"public\",\"table\":\"t\",\"columnnames\":[\"name\",\"id\"],\"columntypes\":[\"text\",\"integer\"],\"columnvalues\":[\"a\\\"b\",7]}," +
+				"{\"kind\":\"update\",\"schema\":\"public\",\"table\":\"t\",\"columnnames\":[\"name\",\"id\",\"u\"],\"columntypes\":[\"text\",\"integer\",\"text\"],\"columnvalues\":[\"\\\"a\\\"\",7,\"null\"]}," +
 				"{\"kind\":\"delete\",\"schema\":\"public\",\"table\":\"t\",\"oldkeys\":{\"keynames\":[\"id\"],\"keytypes\":[\"integer\"],\"keyvalues\":[8]}}]}");
 			Assert.Equal("2024-01-02 03:04:05+00", parser.commitTimestamp);
 			ChangeRecord update = changes.Dequeue();
 			Assert.Equal(1, update.operation);
-			Assert.Equal(new object[] { 7, "a\"b", null }, update.values);
+			Assert.Equal(new object[] { 7, "\"a\"", "null" }, update.values);
 			ChangeRecord delete = changes.Dequeue();
 			Assert.Equal(2, delete.operation);
 			Assert.Equal(8, delete.values[0]);

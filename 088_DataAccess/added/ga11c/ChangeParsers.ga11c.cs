@@ -17,7 +17,8 @@ namespace DataAccess
 	/// </summary>
 	internal partial class Wal2JsonParser
 	{
-		void IChangeSink.OnValue(string text) { AppendText(text); }
+		// ReadText takes the raw JSON text (it unquotes a string, reads a bare null as NULL): the reader gives it decoded.
+		void IChangeSink.OnValue(string text) { AppendText(text == null ? "null" : "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\""); }
 		void IChangeSink.OnStartToken(string token) { OnPropertyStart(token); }
 		void IChangeSink.OnEndToken(string token) { OnPropertyEnd(token); }
 		void IChangeSink.OnDocumentStart() { }
