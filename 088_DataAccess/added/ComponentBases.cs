@@ -22,8 +22,9 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// Base of the crypto components (cipher modes, key generators, digests): the algorithm number that the subclass
-	/// passes, and the key size in bits (x()).
+	/// Base of the symmetric-cipher engines: the algorithm number that the subclass passes, as 089's twin CipherProcessor
+	/// numbers them (0 AES ZeroModeStream, 3 DES ThreeModeStream, 6 RC4 RsaKeyGenerator with its 2,048-bit key, 7 TEA
+	/// DigestTransform, 8 TripleDES CipherTransform with its 192-bit key), the key size in bits (x()) and the mode (ID).
 	/// </summary>
 	internal abstract class AsymmetricKeyBase
 	{
