@@ -11,8 +11,8 @@ namespace DataAccess
 
         /// <summary>
         /// Tables must match first; then the columns match when either column's name equals the
-        /// other's alias, compared with StringUtil.Iq. Two columns with equal names and no aliases
-        /// do not match here.
+        /// other's alias, compared with StringUtil.Iq. A column with no alias goes by its name, so
+        /// two columns with equal names and no aliases match here.
         /// </summary>
         public bool ColumnsMatch(SqlColumn a, SqlColumn b)
         {

@@ -590,15 +590,21 @@ namespace SqlFunctions
 				}
 				if (t.Equals("CAST") && args.Count == 1 && tokenizer.LookaheadToken2().Equals("AS"))
 				{
-					// CAST(x AS type[(n[, m])]) as the drivers' CAST functions read it: x, the type's name, then n and m.
+					// CAST(x AS type[(n[, m])]) as the drivers' CAST functions read it: x, the type's name (its words, DOUBLE PRECISION), then n and m (a number or MAX).
 					tokenizer.NextToken();
-					args.Add(new SqlValueExpression(SqlValueType.STRING, tokenizer.NextToken().Value));
+					string type = tokenizer.NextToken().Value;
+					while (!tokenizer.LookaheadToken2().Equals("(") && !tokenizer.LookaheadToken2().Equals(")") && !tokenizer.LookaheadToken2().Equals(",") && !tokenizer.LookaheadToken2().IsEmpty())
+					{
+						type += " " + tokenizer.NextToken().Value;
+					}
+					args.Add(new SqlValueExpression(SqlValueType.STRING, type));
 					if (tokenizer.LookaheadToken2().Equals("("))
 					{
 						tokenizer.NextToken();
 						do
 						{
-							args.Add(ParseFactor(tokenizer, statement));
+							string size = tokenizer.NextToken().Value;
+							args.Add(long.TryParse(size, NumberStyles.None, CultureInfo.InvariantCulture, out long n) ? new SqlValueExpression(SqlValueType.NUMBER, n) : new SqlValueExpression(SqlValueType.STRING, size));
 						}
 						while (Comma(tokenizer));
 						tokenizer.EnsureNextToken(")");

@@ -99,6 +99,25 @@ namespace EvdeFen.Sql
 			options = o;
 		}
 
+		/// <summary>CAST's type written as SQL only when it is a type name given as text (word(s)) and its sizes numbers or MAX, none a parameter; else CAST is written as any function.</summary>
+		private static bool IsCastType(SqlCollection<SqlExpression> p)
+		{
+			if (p.Count < 2 || p.Count > 4 || !(p[1] is SqlValueExpression t) || t.IsParameter() || t.GetValue().GetValueType() != SqlValueType.STRING
+				|| !System.Text.RegularExpressions.Regex.IsMatch(t.GetValue().GetValueAsString(""), "^[A-Za-z_][A-Za-z0-9_]*( [A-Za-z_][A-Za-z0-9_]*)*$"))
+			{
+				return false;
+			}
+			for (int i = 2; i < p.Count; i++)
+			{
+				if (!(p[i] is SqlValueExpression v) || v.IsParameter() || !(v.GetValue().GetValueType() == SqlValueType.NUMBER
+					|| string.Equals(v.GetValue().GetValueAsString(""), "MAX", StringComparison.OrdinalIgnoreCase)))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
 		public string Build(SqlExpression e)
 		{
 			if (e is SqlWildcardColumn)
@@ -116,14 +135,14 @@ namespace EvdeFen.Sql
 				}
 				return sb.Append(w < p.Count ? " ELSE " + BuildExpr(p[w]) : "").Append(" END").ToString();
 			}
-			if (e is SqlFormulaColumn cast && string.Equals(cast.GetName(), "CAST", StringComparison.OrdinalIgnoreCase) && cast.GetParameters().Count >= 2)
+			if (e is SqlFormulaColumn cast && string.Equals(cast.GetName(), "CAST", StringComparison.OrdinalIgnoreCase) && IsCastType(cast.GetParameters()))
 			{
 				// The parser's CAST(x, 'type'[, n[, m]]) written back as CAST(x AS type[(n[, m])]).
 				SqlCollection<SqlExpression> p = cast.GetParameters();
-				StringBuilder sb = new StringBuilder("CAST(").Append(BuildExpr(p[0])).Append(" AS ").Append(p[1].Evaluate().GetValueAsString(""));
+				StringBuilder sb = new StringBuilder("CAST(").Append(BuildExpr(p[0])).Append(" AS ").Append(((SqlValueExpression)p[1]).GetValue().GetValueAsString(""));
 				for (int i = 2; i < p.Count; i++)
 				{
-					sb.Append(i > 2 ? ", " : "(").Append(BuildExpr(p[i]));
+					sb.Append(i > 2 ? ", " : "(").Append(((SqlValueExpression)p[i]).GetValue().GetValueAsString(""));
 				}
 				return sb.Append(p.Count > 2 ? "))" : ")").ToString();
 			}

@@ -795,32 +795,6 @@ namespace EvdeFen.Sql
 						int digits = a.Length > 1 && a[1].TryGetNumber(out double dg) ? (int)dg : 0;
 						return a[0].TryGetNumber(out double x) ? new SqlValue(SqlValueType.DOUBLE, Math.Round(x, digits, MidpointRounding.AwayFromZero)) : SqlValue.GetNullValueInstance();
 					}
-				case "CAST":
-					{
-						// CAST(x, 'type'[, n[, m]]) as the parser reads CAST(x AS type): text, whole numbers (floored, as 087's CastFunction), other numbers, booleans; another type keeps the value.
-						string type = a.Length > 1 ? a[1].GetValueAsString("").ToLowerInvariant() : "";
-						if (a[0].IsNull())
-						{
-							return a[0];
-						}
-						switch (type)
-						{
-							case "varchar": case "string": case "nvarchar": case "nchar": case "char":
-								return new SqlValue(SqlValueType.STRING, a[0].GetValueAsString(""));
-							case "bool": case "boolean":
-								return new SqlValue(SqlValueType.BOOLEAN, a[0].GetValueAsBool(false));
-						}
-						bool whole = type.StartsWith("int") || type.StartsWith("short") || type == "tinyint" || type == "smallint" || type == "long" || type == "bigint";
-						if (!whole && type != "real" && type != "double" && type != "float" && type != "decimal" && type != "numeric" && type != "number")
-						{
-							return a[0];
-						}
-						if (!a[0].TryGetNumber(out double n))
-						{
-							throw new SqlParseException("The value " + a[0].GetValueAsString("") + " is not a number in CAST.");
-						}
-						return whole ? new SqlValue(SqlValueType.NUMBER, (long)Math.Floor(n)) : new SqlValue(SqlValueType.DOUBLE, n);
-					}
 				case "CONCAT":
 					{
 						StringBuilder sb = new StringBuilder();

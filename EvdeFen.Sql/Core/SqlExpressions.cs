@@ -71,9 +71,10 @@ namespace EvdeFen.Sql
 			return null;
 		}
 
+		/// <summary>An alias was given, also one equal to the name (087's AliasColumnRule gives one so that its rename rule keeps the result name).</summary>
 		public virtual bool HasAlias()
 		{
-			return alias != null && !string.Equals(alias, name, StringComparison.OrdinalIgnoreCase);
+			return alias != null;
 		}
 
 		public virtual bool Equals(string n)
@@ -133,8 +134,7 @@ namespace EvdeFen.Sql
 			SetTable(table);
 		}
 
-		/// <summary>An alias equal to the name is none (a rewriter passing on GetAlias writes no "x AS x").</summary>
-		public SqlGeneralColumn(string name, string alias) : base(name, alias == name ? null : alias) { }
+		public SqlGeneralColumn(string name, string alias) : base(name, alias) { }
 	}
 
 	/// <summary>* or table.*: every column of the tables (or of the one table).</summary>

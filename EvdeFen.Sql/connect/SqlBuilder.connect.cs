@@ -363,7 +363,8 @@ namespace EvdeFen.Sql
 			{
 				SqlColumn c = columns[i];
 				sb.Append(i > 0 ? ", " : "").Append(Build(c));
-				if (c.WrittenAlias() != null && !(c is SqlWildcardColumn))
+				// A plain column's alias equal to its name (as the rewriters passing on GetAlias give it) is not written.
+				if (c.WrittenAlias() != null && !(c is SqlWildcardColumn) && !(c is SqlGeneralColumn && string.Equals(c.WrittenAlias(), c.GetName(), StringComparison.Ordinal)))
 				{
 					// A generated alias may hold the close quote (a table's "t" in a sub-query): doubled, as SQL escapes it.
 					sb.Append(" AS ").Append(options.QuoteIdentifier(SqlFunctions.QuoteHelper.j(c.WrittenAlias(), options)));

@@ -115,15 +115,24 @@ public class SqlExecutorTests
     }
 
     [Fact]
-    public void Cast_as_a_type_is_read_as_the_drivers_cast_arguments_run_and_written_back()
+    public void Cast_as_a_type_is_read_as_the_drivers_cast_arguments_and_written_back()
     {
-        var parser = new SqlParser("SELECT CAST(Montant AS INT) AS M, CAST(Id AS DECIMAL(10, 2)) AS D FROM Ventes WHERE Id = 1");
-        var cast = (SqlFormulaColumn)parser.GetStatement().GetColumns()[1];
-        var result = Executor(Ventes()).ExecuteQuery(parser);
+        var parser = new SqlParser("SELECT CAST(Montant AS DOUBLE PRECISION) AS M, CAST(Id AS VARCHAR(MAX)) AS V, CAST(Id AS DECIMAL(10, 2)) AS D FROM Ventes");
+        var cast = (SqlFormulaColumn)parser.GetStatement().GetColumns()[2];
 
         Assert.Equal(new object[] { "DECIMAL", 10L, 2L }, new[] { cast.GetParameters()[1].Evaluate().GetValue(), cast.GetParameters()[2].Evaluate().GetValue(), cast.GetParameters()[3].Evaluate().GetValue() });
-        Assert.Equal((10L, 1.0), ((long)result.Rows[0]["M"], (double)result.Rows[0]["D"]));
-        Assert.StartsWith("SELECT CAST(\"Montant\" AS INT) AS \"M\", CAST(\"Id\" AS DECIMAL(10, 2)) AS \"D\" FROM", SqlBuilder.CreateBuilder().Build(parser.GetStatement()));
+        Assert.StartsWith("SELECT CAST(\"Montant\" AS DOUBLE PRECISION) AS \"M\", CAST(\"Id\" AS VARCHAR(MAX)) AS \"V\", CAST(\"Id\" AS DECIMAL(10, 2)) AS \"D\" FROM", SqlBuilder.CreateBuilder().Build(parser.GetStatement()));
+    }
+
+    [Theory]
+    [InlineData("SELECT CAST(x, 'INT) FROM t; DROP TABLE t; --') FROM t")]
+    [InlineData("SELECT CAST(x, @ty) FROM t")]
+    public void A_cast_type_that_is_no_type_name_is_written_as_a_function_argument(string sql)
+    {
+        string built = SqlBuilder.CreateBuilder().Build(new SqlParser(sql).GetStatement());
+
+        Assert.StartsWith("SELECT CAST(\"x\", ", built);
+        Assert.DoesNotContain(" AS ", built);
     }
 
     [Theory]

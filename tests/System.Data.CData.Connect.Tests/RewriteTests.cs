@@ -44,7 +44,20 @@ public class RewriteTests
         var matcher = new ColumnMatcher();
 
         Assert.True(matcher.ColumnsMatch(named, aliased));
-        Assert.False(matcher.ColumnsMatch(named, new SqlGeneralColumn("Amount")));
+        Assert.True(matcher.ColumnsMatch(named, new SqlGeneralColumn("Total")));
+    }
+
+    [Fact]
+    public void Une_colonne_renommee_pour_le_cache_garde_son_nom_de_resultat()
+    {
+        // zJD's cache rules: the alias rule first, then the rename to the cache's column name.
+        var parser = new SqlParser("SELECT Region FROM Ventes");
+        var regles = new ColumnRuleModifier();
+        regles.AddAliasRule(null, null, "Ventes", "Region");
+        regles.AddRenameRule(null, null, "Ventes", "Region", "Rgn");
+        regles.Modify(parser);
+
+        Assert.Equal("SELECT \"Rgn\" AS \"Region\" FROM \"Ventes\"", SqlBuilder.CreateBuilder().Build(parser.GetStatement()));
     }
 
     [Fact]

@@ -384,8 +384,8 @@ namespace SqlFunctions
 				{
 					return false;
 				}
-				// Reached only when the column has no alias, so the name compared is the null
-				// alias. Whether anything matches depends on StringUtil2.ch.
+				// Reached only when the column has no alias, so the name compared is its own
+				// name (GetAlias gives it).
 				using (ItemEnumerator2<string> enumerator = c.i())
 				{
 					while (enumerator.MoveNext())

@@ -719,7 +719,7 @@ namespace SqlFunctions
 				{
 					string alias = sqlColumn.GetAlias();
 					int num = 0;
-					// A column without an alias is never renamed.
+					// A column without an alias goes by its name (GetAlias); a null alias is never renamed.
 					if (alias != null)
 					{
 						for (int j = 0; j < columns.Size(); j++)
