@@ -51,7 +51,7 @@ namespace SqlFunctions {
         // Only columns in the statement's select list keep their alias. Columns used elsewhere in
         // the statement are rebuilt without one.
         if (_statement.GetColumns().IndexOf(column) > -1) {
-          general = new SqlGeneralColumn(column.GetTable(), normalized, column.GetAlias(), column.GetValueExpr());
+          general = new SqlGeneralColumn(column.GetTable(), normalized, column.HasAlias() ? column.GetAlias() : null, column.GetValueExpr());
         } else {
           general = new SqlGeneralColumn(column.GetTable(), normalized, null, column.GetValueExpr());
         }
