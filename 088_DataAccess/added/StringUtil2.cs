@@ -82,7 +82,7 @@ namespace DataAccess
 
 		/// <summary>Big-endian integers of c bytes read from offset b, and written.</summary>
 		public static long ReadBigEndian(byte[] a, int b, int c) { long v = 0; for (int i = 0; i < c; i++) v = (v << 8) | a[b + i]; return v; }
-		public static long gg(byte[] a, int b, int c) { return ReadBigEndian(a, b, c); }
+		public static long gg(byte[] a, int b, int c) { return h(a, b, c, true); } // little-endian: a CNG blob's ULONG (its Count is ga), LittleEndianCodec
 		public static long ga(byte[] a, int b, int c) { return ReadBigEndian(a, b, c); }
 		public static int C(byte[] a, int b, int c) { return (int) ReadBigEndian(a, b, c); }
 		public static int ToInt32(byte[] a, int b, int c) { return (int) ReadBigEndian(a, b, c); }

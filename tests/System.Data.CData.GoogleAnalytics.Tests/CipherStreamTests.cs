@@ -30,5 +30,11 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			new DecryptingStream(new MemoryStream(sealedBytes), key).CopyTo(plain);
 			Assert.Equal(data, plain.ToArray());
 		}
+
+		[Fact]
+		public void DataCutInsideTheIVFailsWithTheDriversError()
+		{
+			Assert.Throws<ConnectionRefusedException>(() => new DecryptingStream(new MemoryStream(new byte[5]), new byte[32]).ReadByte());
+		}
 	}
 }

@@ -421,6 +421,10 @@ namespace SqlFunctions
 						this.pending = all;
 						return new byte[0];
 					}
+					if (all.Length < 16)
+					{
+						throw new System.Security.Cryptography.CryptographicException("The input data is not a complete block.");
+					}
 					byte[] iv = new byte[16];
 					Array.Copy(all, iv, Math.Min(16, all.Length));
 					this.aes.IV = iv;

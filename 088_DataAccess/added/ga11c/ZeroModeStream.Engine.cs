@@ -37,9 +37,9 @@ namespace DataAccess
 	/// pass the key through AppendData, as 087's streams call AesCipher.X), T the IV, Qj a "Name=value" setting (IncludeIV,
 	/// the one the streams set: the IV travels in front of the data, a random one when encrypting), f a chunk encrypted and
 	/// V a chunk decrypted (EncryptingStream calls ComputeFinal, DecryptingStream ComputeBlock), the last chunk closing the
-	/// padding. U, E, Ia, g, S and J are the input data, input file, key password, output file, overwrite flag and encoding
-	/// flag in the order of 089's CipherWrapper's defaults (SetKeyMaterial, SetInputFileName, SetKeyPassword,
-	/// SetOutputFileName, SetOverwriteOutput, SetEncodingEnabled): kept, no caller runs a whole message or file.
+	/// padding. U, E, Ia, g, S and J are the key, input file, key password, output file, overwrite flag and encoding flag in
+	/// the order of 089's CipherWrapper's defaults (BlockCipher.SetKey calls U as 089's SetKey calls P): kept, read by
+	/// nothing; SetKey has no caller (the streams give the key through AppendData), no caller runs a whole message or file.
 	/// </summary>
 	internal sealed partial class ZeroModeStream : System.IDisposable
 	{
@@ -138,14 +138,19 @@ namespace DataAccess
 		{
 			if (transform == null || encrypting)
 			{
+				byte[] kept = transform == null ? pending : new byte[0];
 				Prepare();
 				if (includeIV && cipherMode != 1)
 				{
-					byte[] all = Concat(pending, data);
+					byte[] all = Concat(kept, data);
 					if (all.Length < 16 && !isLast)
 					{
 						pending = all;
 						return new byte[0];
+					}
+					if (all.Length < 16)
+					{
+						throw new EdiException(105, "The input data is not a complete block.");
 					}
 					byte[] head = new byte[16];
 					System.Array.Copy(all, head, System.Math.Min(16, all.Length));
