@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace EvdeFen.Sql
 {
 	/// <summary>ALTER TABLE statement; its action is parsed by the dialect.</summary>
-	public class SqlAlterTableStatement : SqlStatement
+	public partial class SqlAlterTableStatement : SqlStatement
 	{
 		private AlterAction action;
 		private bool ifExists;

@@ -1,7 +1,7 @@
 namespace EvdeFen.Sql
 {
 	/// <summary>CREATE [table type] TABLE [IF NOT EXISTS] table (column definitions) [ON COMMIT commit type].</summary>
-	public class SqlCreateTableStatement : SqlStatement
+	public partial class SqlCreateTableStatement : SqlStatement
 	{
 		private SqlCollection<SqlColumnDefinition> columnDefinitions = new SqlCollection<SqlColumnDefinition>();
 		private string tableType;

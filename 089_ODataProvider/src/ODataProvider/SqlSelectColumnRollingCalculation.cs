@@ -229,7 +229,7 @@ namespace ODataProvider {
             public override bool GetAcceptSourceDateTimeString() {
                 return _acceptSourceDateTimeString;
             }
-            public override KeyValueMap<string, object> GetPreEvaluateValues() {
+            public override SqlFunctions.TypedHashtable<string, object> GetPreEvaluateValues() {
                 return inner.GetPreEvaluateValues();
             }
             private EvdeFen.Sql.ColumnInfo FindColumnInfo(ItemList2<IJoinNode> nodes, string name, string tableAlias) {
