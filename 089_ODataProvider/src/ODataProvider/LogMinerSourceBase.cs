@@ -11,7 +11,7 @@ namespace ODataProvider
     /// logs from the chosen start SCN, then turns a SELECT on a table into a query against
     /// V$LOGMNR_CONTENTS. Subclasses decide the shape of the change query.
     /// </summary>
-    abstract class LogMinerSourceBase : CdcProviderBase
+    abstract partial class LogMinerSourceBase : CdcProviderBase
     {
         protected internal OracleConnector Connection;
         private string startScn;
