@@ -69,7 +69,8 @@ namespace ODataProvider {
                     if (commonWatcher != null) {
                         // The column set is queried only when it reports the column name, so
                         // unknown names give no common info.
-                        commonInfo = commonWatcher.y(info.GetColumnName()) ? commonWatcher.o(info.GetColumnName()) : null;
+                        // u, the column of the name (ColumnSet's o tells whether it is nullable, as UpdateCommand reads it).
+                        commonInfo = commonWatcher.y(info.GetColumnName()) ? commonWatcher.u(info.GetColumnName()) : null;
                     }
 
                     // A new MetaInfo is built only when a definition exists, the key flag differs
