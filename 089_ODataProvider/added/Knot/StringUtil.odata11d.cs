@@ -1,0 +1,26 @@
+// StringUtil's short names that 087's first-commit twins settle, each calling at the same place the EvdeFen.Sql StringUtil2
+// member written for it: Nr(text, trim), a name trimmed (ListResultSet and InMemoryDataAccess; 087's QueryResultSet and
+// SqlFunctions.13.cs call StringUtil2.cR(name, true)); Nr(values, separator, skipEmpty), the values joined, an inner list
+// giving its values in place (ODataProvider_sjccb's header and row lines; StringUtil2.oH); Ts(pattern, wildcards, escape),
+// a LIKE pattern's literal text, none when a wildcard is live, and IG(text, builder), whether there is none, else the text
+// appended (SystemTable's filter value; 087's MetadataTable writes StringUtil2.Qk(StringUtil2.or(...)) over the same
+// wildcards); Gf, a list of names as an array (LogMinerSourceBase's redo log files; 087's StringUtil2.Qg). Knot only.
+namespace ODataProvider {
+    public static partial class StringUtil {
+        public static string Nr(string text, bool trim) { return SqlFunctions.StringUtil2.cR(text, trim); }
+
+        public static string Nr(System.Collections.IList values, string separator, bool skipEmpty) { return SqlFunctions.StringUtil2.oH(values, separator, skipEmpty); }
+
+        public static string Ts(string pattern, char[] wildcards, char escape) { return SqlFunctions.StringUtil2.or(pattern, wildcards, escape); }
+
+        internal static bool IG(string text, SqlStringBuilder builder) {
+            if (text == null) {
+                return true;
+            }
+            builder.Append(text);
+            return false;
+        }
+
+        public static string[] Gf(ItemList2<string> list) { return list.ToArray(); }
+    }
+}
