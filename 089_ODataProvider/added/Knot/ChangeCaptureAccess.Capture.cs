@@ -3,7 +3,9 @@
 // (DataAccessBase), CreateCaptureStrategy (OracleConnector) and GetReplicationStrategy (SqlServerDataAccess), each name
 // leading to the next; the last hands the call to the access this one delegates to, else none (087's GetParent). MG, the
 // access's own transform events added to a cache statement's: none here, as 088's RealDbDataAccess.GetTransformEvents at
-// the same place (StatementFactory). Knot only.
+// the same place (StatementFactory). ValidateReplication, the check that a table's changes can be captured (OracleConnector
+// picks LogMiner or Flashback in it; 087's ClearTableCache at the same place of OracleDatabase): nothing to check here.
+// Knot only.
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -20,5 +22,8 @@ namespace ODataProvider {
         }
 
         public virtual ITransformEvents MG() { return null; }
+
+        public virtual void ValidateReplication(SqlTable table) {
+        }
     }
 }
