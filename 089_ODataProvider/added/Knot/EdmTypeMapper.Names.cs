@@ -9,6 +9,10 @@ namespace ODataProvider {
             return EdmTypeMapper2.GetSimpleTypeName(dataType);
         }
 
+        /// <summary>N under the name CDataODataAccess gives it where OracleConnector's same column step (UUID for 9, the
+        /// SystemDataType extra) calls N.</summary>
+        public static string GetTypeName(int dataType) { return N(dataType); }
+
         public static bool m(string catalog, string schema, string table) {
             return table != null && table.StartsWith("sys_", System.StringComparison.OrdinalIgnoreCase);
         }

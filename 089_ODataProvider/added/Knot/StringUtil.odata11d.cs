@@ -4,7 +4,8 @@
 // giving its values in place (ODataProvider_sjccb's header and row lines; StringUtil2.oH); Ts(pattern, wildcards, escape),
 // a LIKE pattern's literal text, none when a wildcard is live, and IG(text, builder), whether there is none, else the text
 // appended (SystemTable's filter value; 087's MetadataTable writes StringUtil2.Qk(StringUtil2.or(...)) over the same
-// wildcards); Gf, a list of names as an array (LogMinerSourceBase's redo log files; 087's StringUtil2.Qg). Knot only.
+// wildcards); Gf, a list of names as an array (LogMinerSourceBase's redo log files; 087's StringUtil2.Qg); SplitString with a
+// separator given as text (CDataODataAccess's key property list), Split, as EvdeFen.Sql's StringUtil2.SplitString takes it. Knot only.
 namespace ODataProvider {
     public static partial class StringUtil {
         public static string Nr(string text, bool trim) { return SqlFunctions.StringUtil2.cR(text, trim); }
@@ -22,5 +23,7 @@ namespace ODataProvider {
         }
 
         public static string[] Gf(ItemList2<string> list) { return list.ToArray(); }
+
+        public static string[] SplitString(string s, bool trim, string separator) { return Split(s, trim, separator); }
     }
 }
