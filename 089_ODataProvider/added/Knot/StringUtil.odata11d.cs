@@ -5,7 +5,9 @@
 // a LIKE pattern's literal text, none when a wildcard is live, and IG(text, builder), whether there is none, else the text
 // appended (SystemTable's filter value; 087's MetadataTable writes StringUtil2.Qk(StringUtil2.or(...)) over the same
 // wildcards); Gf, a list of names as an array (LogMinerSourceBase's redo log files; 087's StringUtil2.Qg); SplitString with a
-// separator given as text (CDataODataAccess's key property list), Split, as EvdeFen.Sql's StringUtil2.SplitString takes it. Knot only.
+// separator given as text (CDataODataAccess's key property list), Split, as EvdeFen.Sql's StringUtil2.SplitString takes it;
+// Normalize(text, builder), IG under the name the sys_foreignkeys table gives it (087's ForeignKeys calls Qk on its
+// ForeignKeyType filter at the same place). Knot only.
 namespace ODataProvider {
     public static partial class StringUtil {
         public static string Nr(string text, bool trim) { return SqlFunctions.StringUtil2.cR(text, trim); }
@@ -21,6 +23,8 @@ namespace ODataProvider {
             builder.Append(text);
             return false;
         }
+
+        internal static bool Normalize(string text, SqlStringBuilder builder) { return IG(text, builder); }
 
         public static string[] Gf(ItemList2<string> list) { return list.ToArray(); }
 
