@@ -78,6 +78,16 @@ namespace EvdeFen.Sql
 		}
 	}
 
+	public sealed partial class SpInfo
+	{
+		/// <summary>A procedure with its specific name (089's VerticaDataAccess reads the SPECIFIC_NAME of its functions), kept as
+		/// the "SpecificName" item of its extra information, as CreateFrom with a specific name keeps it.</summary>
+		public SpInfo(string catalogName, string schemaName, string procedureName, string specificName, string procedureType, bool isHidden, string description, System.Collections.Generic.IList<string> extraInfo)
+			: this(catalogName, schemaName, procedureName, procedureType, isHidden, description, specificName == null ? extraInfo : InfoUtilities.CreateExtraInfo(extraInfo, new System.Collections.Hashtable { { "SpecificName", specificName } }))
+		{
+		}
+	}
+
 	public static class AlterActionExtensions
 	{
 		/// <summary>The option of an ALTER TABLE action: every AlterAction is an AlterTableAction (the engine's one subclass).</summary>
