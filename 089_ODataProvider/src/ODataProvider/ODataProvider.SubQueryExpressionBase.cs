@@ -101,7 +101,7 @@ namespace ODataProvider {
       /// before running, so a failed query leaves nothing cached; the result is closed unless kept
       /// open.
       /// </summary>
-      protected IRowValue GetValue (bool y) {
+      protected internal IRowValue GetValue (bool y) {
          if (cachedValue != null && !ShouldRequery (y))
             return cachedValue;
 
