@@ -1144,7 +1144,7 @@ namespace ODataProvider
                     reader = this.u(sql.ToString(), parameters);
                     while (reader.Read())
                     {
-                        EvdeFen.Sql.PrimaryKeyInfo key = new EvdeFen.Sql.PrimaryKeyInfo(reader.GetShort("KeySeq"), reader.GetString("KeyName"), reader.GetString("CatalogName"), reader.GetString("SchemaName"), reader.GetString("TableName"), reader.GetString("ColumnName"), (EvdeFen.Sql.SortOrder?)null);
+                        EvdeFen.Sql.PrimaryKeyInfo key = new EvdeFen.Sql.PrimaryKeyInfo(reader.GetShort("KeySeq"), reader.GetString("KeyName"), reader.GetString("CatalogName"), reader.GetString("SchemaName"), reader.GetString("TableName"), reader.GetString("ColumnName"), null);
                         keys.Add(key);
                     }
                 }
@@ -1228,7 +1228,7 @@ namespace ODataProvider
                     {
                         // The literal 7 is passed for the nullable int argument of every key. Sort
                         // order is left null.
-                        EvdeFen.Sql.ForeignKeyInfo key = new EvdeFen.Sql.ForeignKeyInfo(reader.GetShort("KeySeq"), reader.GetString("ReferencedCatalogName"), reader.GetString("ReferencedSchemaName"), reader.GetString("ReferencedTableName"), reader.GetString("ReferencedColumnName"), reader.GetString("CatalogName"), reader.GetString("SchemaName"), reader.GetString("TableName"), reader.GetString("ColumnName"), reader.GetString("PrimaryKeyName"), reader.GetString("ForeignKeyName"), (System.Int32?)7, (EvdeFen.Sql.SortOrder?)null);
+                        EvdeFen.Sql.ForeignKeyInfo key = new EvdeFen.Sql.ForeignKeyInfo(reader.GetShort("KeySeq"), reader.GetString("ReferencedCatalogName"), reader.GetString("ReferencedSchemaName"), reader.GetString("ReferencedTableName"), reader.GetString("ReferencedColumnName"), reader.GetString("CatalogName"), reader.GetString("SchemaName"), reader.GetString("TableName"), reader.GetString("ColumnName"), reader.GetString("PrimaryKeyName"), reader.GetString("ForeignKeyName"), 7, null);
                         keys.Add(key);
                     }
                 }
