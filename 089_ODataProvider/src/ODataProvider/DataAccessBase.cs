@@ -274,7 +274,7 @@ namespace ODataProvider
             var db = bD(vd(source, aof));
             var ts = bD(vd(target, aof));
             // BuildMergeSql takes the target name first and the source name second.
-            var sqlString = BuildMergeSql(ts, db, pkeyLst, keyIndex);
+            var sqlString = BuildUpsertStatement(ts, db, pkeyLst, keyIndex);
 
             SQLQuery query = new SQLQuery(new SqlParser(sqlString, null, StatementType.UNKNOWN), 1);
 
