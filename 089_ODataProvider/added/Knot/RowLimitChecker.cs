@@ -37,5 +37,11 @@ namespace ODataProvider {
         public static bool OOr(int flags) {
             return (flags & 2) > 0;
         }
+
+        /// <summary>OOV, a depth whose flag 8 is set: the join reads one row (ODataProvider.JoinQueryBuilder; 088's
+        /// FormulaColumnWrapper tests FlagTests.HasFlag8 of the depth at the same place).</summary>
+        public static bool OOV(int flags) {
+            return (flags & 8) > 0;
+        }
     }
 }
