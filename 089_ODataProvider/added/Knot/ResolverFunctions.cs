@@ -42,6 +42,10 @@ namespace ODataProvider {
     internal class AggregateFunction : ResolverFunctionBase {
         protected AggregateFunction(string name, int type, bool serverSide) : base(name, type, 0, 1, serverSide, true) { }
 
+        /// <summary>F, the name of the count aggregate (SqlQueryRewriter's pivot counts when its value column is named so, where
+        /// 087's QueryPlanner compares with CountMarker.S, its CountName).</summary>
+        public static readonly string F = "COUNT";
+
         public override object Evaluate(FunctionEvaluationContext context, object[] args) {
             return args != null && args.Length > 0 ? args[0] : null;
         }
