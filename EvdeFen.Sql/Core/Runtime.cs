@@ -185,9 +185,10 @@ namespace SqlFunctions
 			return true;
 		}
 
+		/// <summary>True when the text is a number (a sign and one decimal point allowed).</summary>
 		public static bool gw(string s)
 		{
-			return string.IsNullOrEmpty(s);
+			return Ql(s, true);
 		}
 
 		/// <summary>Splits at the separator, trimming each part when trim is set.</summary>

@@ -36,4 +36,12 @@ public class JsonExtractTests
         Assert.Throws<CngException>(() => Extract("{\"a\":", "$.a"));
         Assert.Null(Extract("{\"a\":[1,2]}", "$.a[5]"));
     }
+
+    [Fact]
+    public void Json_max_sur_un_navigateur_lit_les_nombres_et_saute_le_reste()
+    {
+        JsonNavigator navigator = new JsonNavigator();
+        navigator.G("{\"a\":[{\"v\":1},{\"v\":\"x\"},{\"v\":-4.5},{\"v\":3}]}");
+        Assert.Equal(3.0, new JsonMaxFunction().Evaluate(null, new object[] { navigator, "$.a[x].v" }));
+    }
 }

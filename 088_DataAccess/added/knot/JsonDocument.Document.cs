@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 
 namespace DataAccess
 {
-	/// <summary>JsonDocument's document side: "$" paths, any other read as "/json/..." XPaths; only files out of the build call it (JsonMaxFunction.cs, OAuthClient.cs, RequestValidator.cs).</summary>
+	/// <summary>JsonDocument's document side: "$" paths, any other read as "/json/..." XPaths; JSON_SUM/MAX/MIN (JsonSumFunction.cs, JsonMaxFunction.cs, JsonMinFunction.cs) call it, and OAuthClient.cs, RequestValidator.cs out of the build.</summary>
 	internal partial class JsonDocument
 	{
 		private JsonTree.Node Find(string path)
