@@ -24,7 +24,7 @@ namespace DataAccess
 		// equality, a number with a fallback, an integer test.
 		public static string Id(object formatter) { return iH(formatter); }
 		public static bool IsEqual(string a, string b) { return string.Equals(a, b); }
-		public static double ToDouble(string text, double fallback) { return Kq(text, fallback); }
+		public static double ToDouble(string text, double fallback) { double value; return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : fallback; }
 		public static bool IsInteger(string text) { return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out _); }
 	}
 }

@@ -125,8 +125,8 @@ namespace DataAccess
 
 		public static double Kq(string a, double b)
 		{
-			double result;
-			return a != null && double.TryParse(a.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : b;
+			// The default for no text only: unreadable text throws, as JSON_SUM ("is not a numeric") and ParameterNode catch it.
+			return string.IsNullOrEmpty(a) ? b : double.Parse(a.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture);
 		}
 
 		public static double Kp(object a, double b)

@@ -13,6 +13,7 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal(7.5, new JsonSumFunction().Evaluate(null, new object[] { json, "$.a[x].v" }));
 			Assert.Equal(6.5, new JsonSumFunction().Evaluate(null, new object[] { json, "$.a[1..2].v" }));
 			Assert.Equal(4.0, new JsonMaxFunction().Evaluate(null, new object[] { json, "$.a[x].v" }));
+			Assert.Throws<ProviderException>(() => new JsonSumFunction().Evaluate(null, new object[] { "{\"a\":[{\"v\":\"x\"}]}", "$.a[x].v" }));
 		}
 	}
 }
