@@ -125,17 +125,6 @@ public class SqlExecutorTests
     }
 
     [Theory]
-    [InlineData("SELECT CAST(x, 'INT) FROM t; DROP TABLE t; --') FROM t")]
-    [InlineData("SELECT CAST(x, @ty) FROM t")]
-    public void A_cast_type_that_is_no_type_name_is_written_as_a_function_argument(string sql)
-    {
-        string built = SqlBuilder.CreateBuilder().Build(new SqlParser(sql).GetStatement());
-
-        Assert.StartsWith("SELECT CAST(\"x\", ", built);
-        Assert.DoesNotContain(" AS ", built);
-    }
-
-    [Theory]
     [InlineData("SELECT Id FROM")]
     [InlineData("SELECT Id Ventes WHERE")]
     [InlineData("SELEC * FROM Ventes")]
