@@ -3,8 +3,8 @@ using System.Text;
 
 namespace EvdeFen.Sql
 {
-	/// <summary>Engine members that the Connect driver's knot calls, from their callers (out of the build with the knot,
-	/// see EvdeFen.Sql.csproj): the type code of a SQL type name (GetTypeCode, the reverse of GetSqlType), the anonymous
+	/// <summary>Engine members that the Connect driver's knot calls, from their callers (in the build since bringin11):
+	/// the type code of a SQL type name (GetTypeCode, the reverse of GetSqlType), the anonymous
 	/// parameter "?" (IsAnonymousParameter) and the statements of a batch text, each parsed (ParseAll).</summary>
 	public static partial class SqlUtilities
 	{

@@ -2,7 +2,7 @@ namespace EvdeFen.Sql
 {
 	/// <summary>A bare word that a function takes as an argument, as ODBC's interval names (SQL_TSI_FRAC_SECOND, ...) of
 	/// TIMESTAMPADD and TIMESTAMPDIFF: neither a column nor a string; its text is read as it stands (Connect driver, 087;
-	/// out of the build with the knot, see EvdeFen.Sql.csproj).</summary>
+	/// in the build since bringin11).</summary>
 	public class SqlLiteralExpression : SqlExpression
 	{
 		private string literal;

@@ -81,7 +81,7 @@ namespace SqlFunctions
 	/// <summary>
 	/// Copy of 090's CipherCodes (added/data5/KeyProvider.cs): the AES cipher by the component's codes, as 087's SymmetricCipher
 	/// maps them onto .NET's: mode 1 ECB, 3 CFB with a feedback of one block; padding 0 PKCS #7, 1 zeros, 2 none; run by
-	/// EvdeFen.Sql's BlockModeCipher (knot only; one copy in EvdeFen.Sql when both build).
+	/// EvdeFen.Sql's BlockModeCipher (in the build since bringin11, as 090's: the one copy in EvdeFen.Sql is still to make).
 	/// </summary>
 	internal static class CipherCodes
 	{

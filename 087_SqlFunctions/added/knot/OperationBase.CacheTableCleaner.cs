@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
-	// OperationBase's gt and UZ (added/knot/Knot.connect8.cs) under CacheTableCleaner's own names (connect8; out of the build
-	// with the knot).
+	// OperationBase's gt and UZ (added/knot/Knot.connect8.cs) under CacheTableCleaner's own names (connect8; in the build
+	// since bringin11).
 	internal sealed partial class CacheTableCleaner
 	{
 		public string gt() { return this.GetDescription(); }
