@@ -9,7 +9,7 @@ namespace SqlFunctions
 	/// sets its BlockCipher in the same steps (B(1)/x(3) the padding and the mode, u/N key and IV, j the data, P/D the run,
 	/// c the result): w the padding code, P the mode code, e the data, H the decryption, d() the result; Encrypt asks d()
 	/// without a run, so d() encrypts the data when nothing ran on it. The codes read as 087's own SymmetricCipher maps them
-	/// (ApplyCipherMode/ApplyPaddingMode) and as 090's CipherCodes (added/data5/KeyProvider.cs, copied here) runs them.
+	/// (ApplyCipherMode/ApplyPaddingMode) and as CipherCodes (EvdeFen.Sql/CipherCodes.cs, one copy for 087 and 090) runs them.
 	/// </summary>
 	internal partial class AesCipher
 	{
@@ -75,28 +75,6 @@ namespace SqlFunctions
 				return new byte[0];
 			}
 			return CipherCodes.Run(key, iv, input, 3, 2, encrypt);
-		}
-	}
-
-	/// <summary>
-	/// Copy of 090's CipherCodes (added/data5/KeyProvider.cs): the AES cipher by the component's codes, as 087's SymmetricCipher
-	/// maps them onto .NET's: mode 1 ECB, 3 CFB with a feedback of one block; padding 0 PKCS #7, 1 zeros, 2 none; run by
-	/// EvdeFen.Sql's BlockModeCipher (in the build since bringin11, as 090's: the one copy in EvdeFen.Sql is still to make).
-	/// </summary>
-	internal static class CipherCodes
-	{
-		public static byte[] Run(byte[] key, byte[] iv, byte[] input, int mode, int padding, bool encrypt)
-		{
-			CipherMode cipherMode = mode == 1 ? CipherMode.ECB : mode == 3 ? CipherMode.CFB : throw new CryptographicException("The cipher mode " + mode + " is not supported.");
-			PaddingMode paddingMode = padding == 0 ? PaddingMode.PKCS7 : padding == 1 ? PaddingMode.Zeros : padding == 2 ? PaddingMode.None : throw new CryptographicException("The padding mode " + padding + " is not supported.");
-			bool decryptBlocks = !encrypt && cipherMode == CipherMode.ECB;
-			using (Aes aes = Aes.Create())
-			{
-				aes.Key = key;
-				byte[] block = new byte[16];
-				BlockModeCipher cipher = new BlockModeCipher(block, () => (decryptBlocks ? aes.DecryptEcb(block, PaddingMode.None) : aes.EncryptEcb(block, PaddingMode.None)).CopyTo(block, 0), iv, cipherMode, paddingMode, 128, encrypt);
-				return cipher.TransformFinalBlock(input, 0, input.Length);
-			}
 		}
 	}
 }
