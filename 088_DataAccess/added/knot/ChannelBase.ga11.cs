@@ -518,7 +518,15 @@ namespace DataAccess
 
 		public void rD() { }
 
-		public virtual void OnWriteReady() { }
+		public virtual void OnWriteReady() { Wy(); }
+
+		/// <summary>Wy(): the ready-to-send event under the protocol classes' name (ga11f: XmppClient tells it to its owner as
+		/// its ready event sc, WebSocketClient sends its queued bytes on it).</summary>
+		public virtual void Wy() { }
+
+		/// <summary>WW(): the component's connect (ga11f: XmppClient overrides it with its login, WebSocketClient with a
+		/// connect to its URL; here the plain connect).</summary>
+		public virtual void WW() { Connect(); }
 
 		/// <summary>Bytes a send wrote (TcpSocket, for a mode other than 1).</summary>
 		public void tH(int count, byte[] data)
