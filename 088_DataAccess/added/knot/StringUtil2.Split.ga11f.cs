@@ -1,0 +1,45 @@
+namespace DataAccess
+{
+	internal static partial class StringUtil2
+	{
+		/// <summary>E(text, separators, trim, keepEmpty) (ga11f): the text split at any one character of separators, ported from
+		/// its readable twin, 087's StringHelper.Split(text, separators, trim, keepEmpty) (EvdeFen.Sql, internal there), which
+		/// its callers here call the same way (the TLS group lists at ",", trimmed, no empty pieces; SftpFileSystem an IPv6
+		/// address at ":" with its empty groups kept). Null or empty text gives none; a trailing separator gives no last empty
+		/// piece. Unlike the twin, trim also trims the last piece ("a, b" gives "a" and "b").</summary>
+		public static string[] E(string text, string separators, bool trim, bool keepEmpty)
+		{
+			System.Collections.Generic.List<string> parts = new System.Collections.Generic.List<string>();
+			if (text == null || text.Length == 0)
+			{
+				return parts.ToArray();
+			}
+			int start = 0;
+			for (int pos = 0; pos <= text.Length; pos++)
+			{
+				bool last = pos == text.Length;
+				if (!last && separators.IndexOf(text[pos]) < 0)
+				{
+					continue;
+				}
+				if (last && start >= text.Length)
+				{
+					break;
+				}
+				int begin = start;
+				int end = pos;
+				if (trim)
+				{
+					while (begin < end && char.IsWhiteSpace(text[begin])) begin++;
+					while (end > begin && char.IsWhiteSpace(text[end - 1])) end--;
+				}
+				if (begin != end || keepEmpty)
+				{
+					parts.Add(text.Substring(begin, end - begin));
+				}
+				start = pos + 1;
+			}
+			return parts.ToArray();
+		}
+	}
+}
