@@ -41,5 +41,9 @@ namespace DataAccess
 			}
 			return parts.ToArray();
 		}
+
+		/// <summary>M(text, separators, trim): the same split without empty pieces, as the twin's three-argument Split (its 36
+		/// callers here all trim: setting lists at ";" or ",", file masks, ranges, lines at "\r\n").</summary>
+		public static string[] M(string text, string separators, bool trim) { return E(text, separators, trim, false); }
 	}
 }
