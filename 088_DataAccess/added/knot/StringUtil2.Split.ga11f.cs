@@ -45,5 +45,10 @@ namespace DataAccess
 		/// <summary>M(text, separators, trim): the same split without empty pieces, as the twin's three-argument Split (its 36
 		/// callers here all trim: setting lists at ";" or ",", file masks, ranges, lines at "\r\n").</summary>
 		public static string[] M(string text, string separators, bool trim) { return E(text, separators, trim, false); }
+
+		/// <summary>xR(bytes): the bytes as text one character a byte (Latin-1, xh), read from its 33 callers: most turn the
+		/// protocol components' receive buffers, PEM blocks and Base64 or hex output into text, the inverse of
+		/// stringToByteArray, which keeps any byte (a JWT payload read through it keeps non-ASCII UTF-8 as its bytes).</summary>
+		public static string xR(byte[] data) { return xh(data); }
 	}
 }
