@@ -22,7 +22,7 @@ namespace ODataProvider
         {
             if (column is SqlWildcardColumn)
             {
-                SqlGeneralColumn sqlGeneralColumn = (SqlWildcardColumn)column;
+                SqlWildcardColumn sqlGeneralColumn = (SqlWildcardColumn)column;
                 return new SqlWildcardColumn(this.RemoveQualifiers(sqlGeneralColumn.GetTable()));
             }
             if (column is SqlGeneralColumn)
