@@ -5,6 +5,7 @@
 // at the places where 087's twins (RedshiftMetadata, VerticaMetadataProvider, OracleConnector) call the readable ones:
 // B ReadTables/ReadForeignKeys, Q ReadPrimaryKeys, d ReadSchemas, OX ReadCatalogs, I ReadProcedures, K ReadProcedureParameters
 // and GetParameterDirection, bx GetProcedureCatalog, OY ReadProcedureInfo, VO GetIsSearchable, Ks GetTypeNameByCode.
+// CreateColumnInfo also writes IsLocalDateTime as 088's twin does (IsTimestampNtzType, Snowflake's hook).
 using System;
 using EvdeFen.Sql;
 
@@ -111,6 +112,8 @@ namespace ODataProvider {
             ItemList2<string> extra = new ItemList2<string>();
             extra.Add("SystemDataType");
             extra.Add(reader.GetString("DataTypeName"));
+            extra.Add("IsLocalDateTime");
+            extra.Add(IsTimestampNtzType(reader.GetString("DataTypeName")) + "");
             for (int i = 0; extraColumns != null && i < extraColumns.Count; i++) {
                 extra.Add(extraColumns[i]);
                 extra.Add(reader.GetString(extraColumns[i]));
@@ -120,6 +123,12 @@ namespace ODataProvider {
             return new ColumnInfo(reader.GetInt("Ordinal"), reader.GetStringOrDefault("CatalogName", catalog), reader.GetStringOrDefault("SchemaName", schema), reader.GetStringOrDefault("TableName", table), columnName,
                 reader.GetIntOrDefault("DataType", -99), 0, reader.GetIntOrDefault("Length", 2000), reader.GetInt("NumericPrecision"), reader.GetInt("NumericScale"), reader.GetBool("IsGeneratedColumn"), true, reader.GetBool("IsHidden"),
                 StringUtil.ToBool(reader.GetString("IsNullable"), true), reader.GetBool("IsReadOnly"), reader.GetBool("IsKey") || (keys != null && keys.Contains(columnName)), reader.GetBool("IsAutoIncrement"), reader.GetString("Description"), (string)null, extra);
+        }
+
+        /// <summary>Whether a type name is a time stamp without time zone (SnowflakeDataAccess's name of 088's
+        /// IsLocalDateTimeType, which 088's twin of CreateColumnInfo writes as the column's IsLocalDateTime); none here.</summary>
+        protected internal virtual bool IsTimestampNtzType(string typeName) {
+            return false;
         }
 
         protected internal PrimaryKeyInfo[] ReadPrimaryKeys(RowReader reader, string catalog, string schema) {
