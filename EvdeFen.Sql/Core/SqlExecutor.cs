@@ -465,7 +465,8 @@ namespace EvdeFen.Sql
 			return groups;
 		}
 
-		private static bool HasAggregate(SqlExpression e)
+		// Also SqlUtilities.CheckQuerySemantic's test of a WHERE clause (connect/SqlBuilder.c11b.knot.cs).
+		internal static bool HasAggregate(SqlExpression e)
 		{
 			if (e is SqlFormulaColumn f)
 			{

@@ -95,7 +95,7 @@ namespace EvdeFen.Sql
 			{
 				return;
 			}
-			if (select.GetCriteria() != null && ContainsAggregate(select.GetCriteria()))
+			if (select.GetCriteria() != null && SqlExecutor.HasAggregate(select.GetCriteria()))
 			{
 				throw new SqlParseException("An aggregate may not appear in the WHERE clause.");
 			}
@@ -105,29 +105,6 @@ namespace EvdeFen.Sql
 				{
 					CheckQuerySemantic(table.GetQuery());
 				}
-			}
-		}
-
-		// An aggregate in an expression outside sub-queries (COUNT, SUM, AVG, MIN, MAX: SqlFormulaColumn.IsAggregate), walked as
-		// the executor's HasAggregate walks one (Core/SqlExecutor.cs).
-		private static bool ContainsAggregate(SqlExpression e)
-		{
-			switch (e)
-			{
-				case SqlFormulaColumn f:
-					return f.IsAggregate() || f.GetParameters().Exists(ContainsAggregate);
-				case SqlOperationExpression o:
-					return ContainsAggregate(o.GetLeft()) || ContainsAggregate(o.GetRight());
-				case SqlCondition n:
-					return ContainsAggregate(n.GetLeft()) || ContainsAggregate(n.GetRight());
-				case SqlConditionNot not:
-					return ContainsAggregate(not.GetCondition());
-				case SqlCriteria k:
-					return ContainsAggregate(k.GetLeft()) || ContainsAggregate(k.GetRight()) || (k.GetValues() != null && k.GetValues().Exists(ContainsAggregate));
-				case SqlColumn c when c.GetExpr() != null && c.GetExpr() != c:
-					return ContainsAggregate(c.GetExpr());
-				default:
-					return false;
 			}
 		}
 	}
