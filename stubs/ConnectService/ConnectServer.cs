@@ -1,7 +1,8 @@
 // Stand-in for the Connect server's HTTP/JSON API (the data service that the Connect driver, 087, reaches at its URL
 // setting): a small server on loopback holding the tables it is given, with the endpoints that the driver's data
 // access (SqlFunctions/BatchDataAccess.cs) calls: POST query, batch and exec (JSON bodies) and GET catalogs, schemas,
-// tables, columns, primaryKeys, importedKeys, exportedKeys, procedures and ProcedureParameters. It runs the SQL through
+// tables (of the asked tableType list; its tables are all TABLE), columns, primaryKeys, importedKeys, exportedKeys,
+// procedures and ProcedureParameters. It runs the SQL through
 // the engine (EvdeFen.Sql's SqlExecutor) over its tables, checks Basic authentication, and answers with
 // {"columns":[{"name","dataType"}],"rows":[[...]],"affectedRows"} or, for an error, a 400/401/404 with {"error":{"message"}}.
 // The column data types are the server codes that the driver's ResultReader.FromServerDataType reads.
@@ -182,7 +183,7 @@ namespace ConnectService
 					return Rows(new[] { "CatalogName", "SchemaName" }, new[] { 5, 5 }, this.Select(catalog, null, null, t => new object[] { t.Catalog, t.Schema }, true));
 				case "tables":
 					return Rows(new[] { "CatalogName", "SchemaName", "TableName", "TableType", "Description" }, new[] { 5, 5, 5, 5, 5 },
-						this.Select(catalog, schema, table, t => new object[] { t.Catalog, t.Schema, t.Data.TableName, "TABLE", null }, false));
+						request.QueryString["tableType"] == null || Array.IndexOf(request.QueryString["tableType"].Split(','), "TABLE") >= 0 ? this.Select(catalog, schema, table, t => new object[] { t.Catalog, t.Schema, t.Data.TableName, "TABLE", null }, false) : new List<object[]>());
 				case "columns":
 					return this.Columns(catalog, schema, table);
 				case "primarykeys":

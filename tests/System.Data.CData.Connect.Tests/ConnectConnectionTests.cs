@@ -70,6 +70,17 @@ public class ConnectConnectionTests : IDisposable
     }
 
     [Fact]
+    public void GetSchema_liste_les_colonnes_de_la_table_du_serveur()
+    {
+        using ConnectConnection connexion = Ouvrir();
+
+        DataRow[] colonnes = connexion.GetSchema("Columns").Rows.Cast<DataRow>().ToArray();
+        Assert.Equal(new[] { "id", "region", "montant" }, colonnes.Select(c => (string)c["COLUMN_NAME"]));
+        Assert.Equal("ventes", colonnes[2]["TABLE_NAME"]);
+        Assert.Equal(3, Convert.ToInt32(colonnes[2]["ORDINAL_POSITION"]));
+    }
+
+    [Fact]
     public void Un_mauvais_mot_de_passe_est_refuse_par_le_serveur()
     {
         ConnectException refus = Assert.Throws<ConnectException>(() => Ouvrir("faux"));
