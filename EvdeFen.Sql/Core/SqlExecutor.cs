@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -511,33 +512,41 @@ namespace EvdeFen.Sql
 				case SqlConditionNot n:
 					return !Truth(n.GetCondition(), r);
 				case SqlConditionExists e:
-					return (e.GetSubQuery() is SqlSelectStatement es ? Select(es, r) : Query(e.GetSubQuery())).Rows.Count > 0;
+					return Query(e.GetSubQuery(), r).Rows.Count > 0;
 				case SqlConditionInSelect q:
 					{
-						DataTable t = q.GetRightQuery() is SqlSelectStatement s ? Select(s, r) : Query(q.GetRightQuery());
+						DataTable t = Query(q.GetRightQuery(), r);
 						if (t.Rows.Count == 0)
 						{
 							// IN over no rows is FALSE and NOT IN is TRUE, whatever the left side.
 							return q.GetOperator() == ComparisonType.NOT_IN;
 						}
-						SqlValue left = Eval(q.GetLeft(), r);
-						if (left.IsNull())
-						{
-							return null;
-						}
-						bool found = false, sawNull = false;
-						foreach (DataRow dr in t.Rows)
-						{
-							found |= SqlValue.Compare(left, SqlValue.FromObject(dr[0])) == 0;
-							sawNull |= dr[0] is DBNull;
-						}
-						// Without a match, a NULL among the rows makes [NOT] IN UNKNOWN, as for an IN list.
-						return !found && sawNull ? null : q.GetOperator() == ComparisonType.NOT_IN ? !found : found;
+						return In(Eval(q.GetLeft(), r), t.Rows.Cast<DataRow>().Select(dr => SqlValue.FromObject(dr[0])), q.GetOperator());
 					}
 				case SqlCriteria c:
 					return Compare(c, r);
 			}
 			throw new SqlParseException("Unsupported condition: " + node + ".");
+		}
+
+		// [NOT] IN over a list's or a sub-query's values (taken one by one, up to the first match): UNKNOWN for a NULL left
+		// side, and, without a match, when a NULL stands among the values.
+		private static bool? In(SqlValue left, IEnumerable<SqlValue> items, ComparisonType op)
+		{
+			if (left.IsNull())
+			{
+				return null;
+			}
+			bool sawNull = false;
+			foreach (SqlValue item in items)
+			{
+				if (SqlValue.Compare(left, item) == 0)
+				{
+					return op != ComparisonType.NOT_IN;
+				}
+				sawNull |= item.IsNull();
+			}
+			return sawNull ? null : op == ComparisonType.NOT_IN;
 		}
 
 		private bool? Compare(SqlCriteria c, Row r)
@@ -551,23 +560,7 @@ namespace EvdeFen.Sql
 					return !left.IsNull();
 				case ComparisonType.IN:
 				case ComparisonType.NOT_IN:
-					{
-						if (left.IsNull())
-						{
-							return null;
-						}
-						bool sawNull = false;
-						foreach (SqlExpression v in c.GetValues())
-						{
-							SqlValue item = Eval(v, r);
-							if (SqlValue.Compare(left, item) == 0)
-							{
-								return c.GetOperator() == ComparisonType.IN;
-							}
-							sawNull |= item.IsNull();
-						}
-						return sawNull ? null : c.GetOperator() == ComparisonType.NOT_IN;
-					}
+					return In(left, c.GetValues().Select(v => Eval(v, r)), c.GetOperator());
 			}
 			SqlValue right = Eval(c.GetRight(), r);
 			if (left.IsNull() || right.IsNull())

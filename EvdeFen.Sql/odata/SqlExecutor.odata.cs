@@ -82,10 +82,11 @@ namespace EvdeFen.Sql
 			return table;
 		}
 
-		private DataTable Query(SqlQueryStatement q)
+		// With the outer row of a correlated sub-query (EXISTS, IN (SELECT ...)); a UNION runs without it.
+		private DataTable Query(SqlQueryStatement q, Row outer = null)
 		{
 			SqlSelectUnionStatement u = q as SqlSelectUnionStatement;
-			return u != null ? Union(u) : Select((SqlSelectStatement)q, null);
+			return u != null ? Union(u) : Select((SqlSelectStatement)q, outer);
 		}
 
 		private static string RowKey(object[] values)
