@@ -168,6 +168,7 @@ namespace ConnectService
 			string catalog = request.QueryString["catalogName"];
 			string schema = request.QueryString["schemaName"];
 			string table = request.QueryString["tableName"];
+			string tableTypes = request.QueryString["tableType"];
 			switch (path.ToLowerInvariant())
 			{
 				case "query":
@@ -183,7 +184,7 @@ namespace ConnectService
 					return Rows(new[] { "CatalogName", "SchemaName" }, new[] { 5, 5 }, this.Select(catalog, null, null, t => new object[] { t.Catalog, t.Schema }, true));
 				case "tables":
 					return Rows(new[] { "CatalogName", "SchemaName", "TableName", "TableType", "Description" }, new[] { 5, 5, 5, 5, 5 },
-						request.QueryString["tableType"] == null || Array.IndexOf(request.QueryString["tableType"].Split(','), "TABLE") >= 0 ? this.Select(catalog, schema, table, t => new object[] { t.Catalog, t.Schema, t.Data.TableName, "TABLE", null }, false) : new List<object[]>());
+						tableTypes == null || Array.IndexOf(tableTypes.Split(','), "TABLE") >= 0 ? this.Select(catalog, schema, table, t => new object[] { t.Catalog, t.Schema, t.Data.TableName, "TABLE", null }, false) : new List<object[]>());
 				case "columns":
 					return this.Columns(catalog, schema, table);
 				case "primarykeys":

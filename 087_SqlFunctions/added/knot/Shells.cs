@@ -426,9 +426,9 @@ namespace SqlFunctions
 						throw new System.Security.Cryptography.CryptographicException("The input data is not a complete block.");
 					}
 					byte[] iv = new byte[16];
-					Array.Copy(all, iv, Math.Min(16, all.Length));
+					Array.Copy(all, iv, 16);
 					this.aes.IV = iv;
-					data = new byte[Math.Max(0, all.Length - 16)];
+					data = new byte[all.Length - 16];
 					Array.Copy(all, 16, data, 0, data.Length);
 					this.pending = new byte[0];
 				}

@@ -70,8 +70,6 @@ namespace SqlFunctions
 
 		private bool telling;
 
-		private bool Streaming { get { return this.telling; } }
-
 		private int StreamedAttributeCount() { return this.events.GetAttributeCount(); }
 
 		private QualifiedAttribute StreamedAttribute(int index) { return (QualifiedAttribute)this.events.attributeList.GetAt(index); }

@@ -174,13 +174,13 @@ namespace SqlFunctions
 			return attributes;
 		}
 
-		public int b() { return this.Streaming ? this.StreamedAttributeCount() : Attributes(this.current).Count; }
+		public int b() { return this.telling ? this.StreamedAttributeCount() : Attributes(this.current).Count; }
 
-		public string k(int index) { return this.Streaming ? this.StreamedAttribute(index).GetLocalName() : Attributes(this.current)[index].LocalName; }
+		public string k(int index) { return this.telling ? this.StreamedAttribute(index).GetLocalName() : Attributes(this.current)[index].LocalName; }
 
-		public string G(int index) { return this.Streaming ? this.StreamedAttribute(index).GetPrefix() : Attributes(this.current)[index].Prefix; }
+		public string G(int index) { return this.telling ? this.StreamedAttribute(index).GetPrefix() : Attributes(this.current)[index].Prefix; }
 
-		public string L(int index) { return this.Streaming ? this.StreamedAttribute(index).GetValue() : Attributes(this.current)[index].Value; }
+		public string L(int index) { return this.telling ? this.StreamedAttribute(index).GetValue() : Attributes(this.current)[index].Value; }
 
 		public string f(int index) { return Elements(this.current)[index].LocalName; }
 

@@ -153,9 +153,9 @@ namespace DataAccess
 						throw new EdiException(105, "The input data is not a complete block.");
 					}
 					byte[] head = new byte[16];
-					System.Array.Copy(all, head, System.Math.Min(16, all.Length));
+					System.Array.Copy(all, head, 16);
 					aes.IV = head;
-					data = new byte[System.Math.Max(0, all.Length - 16)];
+					data = new byte[all.Length - 16];
 					System.Array.Copy(all, 16, data, 0, data.Length);
 					pending = new byte[0];
 				}
