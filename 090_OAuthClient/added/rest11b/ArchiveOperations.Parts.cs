@@ -113,7 +113,7 @@ namespace OAuthClient
 		/// <summary>Bytes written to a file through the context's file service ("wf": its folder made, the file emptied first), as CacheFileWriter writes its file.</summary>
 		public static void M(MIRORELContext context, byte[] data, string path)
 		{
-			Stream stream = ((MIRORELFileService)context.GetService("file.service")).OpenWrite(path, "wf", true);
+			Stream stream = getFileProvider(context).OpenWrite(path, "wf", true);
 			stream.Write(data, 0, data.Length);
 			stream.Close();
 		}
