@@ -59,18 +59,7 @@ namespace OAuthClient
 
 		public int GetAttributeCount()
 		{
-			int count = 0;
-			if (this.selected != null)
-			{
-				foreach (XmlNode child in this.selected.ChildNodes)
-				{
-					if (child is XmlElement)
-					{
-						count++;
-					}
-				}
-			}
-			return count;
+			return this.ChildElements().Count;
 		}
 
 		private XmlElement Find(string path)
