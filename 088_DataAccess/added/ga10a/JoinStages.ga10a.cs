@@ -140,7 +140,7 @@ namespace DataAccess
 			otherCriteria.AddAll(joinCriteria);
 			foreach (SqlCriteria criteria in otherCriteria)
 			{
-				where = where == null ? criteria : new SqlCondition(where, SqlLogicalOperator.And, criteria);
+				where = (SqlConditionNode)CombineConditions(where, criteria);
 			}
 			select.SetTable(chain);
 			select.SetCriteria(where);
