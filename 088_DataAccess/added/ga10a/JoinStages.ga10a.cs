@@ -112,7 +112,7 @@ namespace DataAccess
 			SqlCollection<SqlTable> tables = new SqlCollection<SqlTable>();
 			SqlCollection<SqlConditionNode> conditions = new SqlCollection<SqlConditionNode>();
 			SqlTable first = select.GetTable();
-			tables.Add(new SqlTable(first.GetCatalog(), first.GetSchema(), first.GetName(), first.GetAlias(), null, null, first.GetQuery(), first.GetTableValueFunction(), first.GetCrossApply(), first.GetPivot()));
+			tables.Add(WithoutJoin(first));
 			foreach (SqlJoin join in select.GetJoins())
 			{
 				if ((join.GetJoinType() != JoinType.INNER && join.GetJoinType() != JoinType.NATURAL) || join.GetTable().IsNestedJoinTable())
@@ -120,7 +120,7 @@ namespace DataAccess
 					return;
 				}
 				SqlTable table = join.GetTable();
-				tables.Add(new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), null, null, table.GetQuery(), table.GetTableValueFunction(), table.GetCrossApply(), table.GetPivot()));
+				tables.Add(WithoutJoin(table));
 				conditions.Add(join.GetCondition());
 			}
 			SqlCollection<SqlCriteria> joinCriteria = new SqlCollection<SqlCriteria>();
@@ -133,7 +133,7 @@ namespace DataAccess
 			SqlTable chain = tables.Get(0);
 			for (int i = 0; i < tables.Size() - 1; i++)
 			{
-				SqlConditionNode condition = (SqlConditionNode)CombineConditions(conditions.Get(i), FindJoinCriteria(joinCriteria, 0, i, i + 1, tables));
+				SqlConditionNode condition = (SqlConditionNode)CombineConditions(conditions.Get(i), FindJoinCriteria(joinCriteria, i, i + 1, tables));
 				chain = CriteriaChecks.p(chain, tables.Get(i + 1), JoinType.INNER, false, false, condition);
 			}
 			SqlConditionNode where = null;
@@ -146,9 +146,14 @@ namespace DataAccess
 			select.SetCriteria(where);
 		}
 
-		private SqlCriteria FindJoinCriteria(SqlCollection<SqlCriteria> criterias, int leftIndex, int rightIndex, int index, SqlCollection<SqlTable> tables)
+		private static SqlTable WithoutJoin(SqlTable t)
 		{
-			for (int i = leftIndex; i <= rightIndex; i++)
+			return new SqlTable(t.GetCatalog(), t.GetSchema(), t.GetName(), t.GetAlias(), null, null, t.GetQuery(), t.GetTableValueFunction(), t.GetCrossApply(), t.GetPivot());
+		}
+
+		private SqlCriteria FindJoinCriteria(SqlCollection<SqlCriteria> criterias, int rightIndex, int index, SqlCollection<SqlTable> tables)
+		{
+			for (int i = 0; i <= rightIndex; i++)
 			{
 				SqlCriteria criteria = TakeJoinCriteria(criterias, tables.Get(i), tables.Get(index));
 				if (criteria != null)
