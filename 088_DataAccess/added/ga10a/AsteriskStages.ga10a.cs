@@ -79,15 +79,7 @@ namespace DataAccess
 					return expression;
 				}
 				SqlGeneralColumn column = (SqlGeneralColumn)expression;
-				SqlTable target = null;
-				foreach (SqlTable table in tables)
-				{
-					if (SqlNames.NamesEqual(column.GetTable().GetAlias(), table.GetAlias()))
-					{
-						target = table;
-						break;
-					}
-				}
+				SqlTable target = FindByAlias(tables, column.GetTable().GetAlias());
 				if (target == null)
 				{
 					return column;
@@ -98,6 +90,19 @@ namespace DataAccess
 				}
 				return new ColumnBuilder().WithExpression(column).WithTable(target).Build();
 			}
+		}
+
+		/// <summary>The first table of the list with this alias, or null.</summary>
+		internal static SqlTable FindByAlias(SqlCollection<SqlTable> tables, string alias)
+		{
+			foreach (SqlTable table in tables)
+			{
+				if (SqlNames.NamesEqual(alias, table.GetAlias()))
+				{
+					return table;
+				}
+			}
+			return null;
 		}
 
 		public override void ExecuteStatement(SqlStatement statement, IDataMetadata metadata)
@@ -303,18 +308,7 @@ namespace DataAccess
 			}
 			if (table.IsSourceTable() && metadata != null && expandSourceColumns)
 			{
-				SqlTable source = table;
-				if (tables != null)
-				{
-					foreach (SqlTable candidate in tables)
-					{
-						if (SqlNames.NamesEqual(source.GetAlias(), candidate.GetAlias()))
-						{
-							source = candidate;
-							break;
-						}
-					}
-				}
+				SqlTable source = (tables == null ? null : SubqueryRewriter.FindByAlias(tables, table.GetAlias())) ?? table;
 				foreach (ColumnInfo info in metadata.GetColumnMetadata(source.GetCatalog(), source.GetSchema(), source.GetName()))
 				{
 					if (!StringUtil.Id(info.GetExtraInfo("IsPseudoColumn"), false))
