@@ -10,13 +10,13 @@ using System.Security.Cryptography;
 namespace ODataProvider {
     internal static partial class StringHelper {
         /// <summary>Bytes as base64 text.</summary>
-        public static string j(byte[] data) { return Convert.ToBase64String(data); }
+        public static string j(byte[] data) { return StringUtil.IC(data); }
 
         /// <summary>The UTF-8 text of a range of bytes (a WebSocket close reason, a virtual file's description).</summary>
-        public static string ML(byte[] data, int offset, int count) { return System.Text.Encoding.UTF8.GetString(data, offset, count); }
+        public static string ML(byte[] data, int offset, int count) { return Mh(data, offset, count); }
 
         /// <summary>A new GUID's text (088: NewGuid; AmqpConnection's message ids).</summary>
-        public static string WriteBigEndian() { return Guid.NewGuid().ToString(); }
+        public static string WriteBigEndian() { return StringUtil.m(); }
     }
 
     internal static partial class Uid {
