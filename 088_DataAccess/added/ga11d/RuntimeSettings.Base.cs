@@ -127,9 +127,9 @@ namespace DataAccess
 
 		public static string f(string text, int start, int end) { return StringSlicer.T(text, start, end); }
 
-		public static string J(byte[] data) { return System.Text.Encoding.UTF8.GetString(data); }
+		public static string J(byte[] data) { return StringUtil2.xE(data); }
 
-		public static bool T(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+		public static bool T(string a, string b) { return StringUtil.EqualsIgnoreCase(a, b); }
 	}
 
 	/// <summary>The recorder's bytes (RuntimeSettings' RecordToString; 087's recorder.ToByteArray()).</summary>
@@ -163,10 +163,9 @@ namespace DataAccess
 		{
 			if (!path.StartsWith("$") && !path.StartsWith("/json"))
 			{
-				TextBuffer builder;
+				TextBuffer builder = new TextBuffer();
 				if (path.IndexOf('/') >= 0)
 				{
-					builder = new TextBuffer();
 					builder.Append("/json");
 					if (path[0] != '/')
 					{
@@ -175,7 +174,6 @@ namespace DataAccess
 				}
 				else
 				{
-					builder = new TextBuffer();
 					builder.Append("$");
 					if (path[0] != '.')
 					{
