@@ -9,7 +9,7 @@ namespace ODataProvider
     /// The pool of one connection string: the builder read from it, and the sessions that are
     /// open and idle.
     /// </summary>
-    internal class ConnectionPoolEntry
+    internal partial class ConnectionPoolEntry
     {
         internal readonly List<NativeConnectionSession> Idle = new List<NativeConnectionSession>();
         internal int Active;
@@ -28,7 +28,7 @@ namespace ODataProvider
     /// Time" seconds for one to come back, an idle one closed after "Pool Idle Timeout" seconds);
     /// without it, every open makes a session and every close ends it.
     /// </summary>
-    internal class ConnectionPoolManager
+    internal partial class ConnectionPoolManager
     {
         private static readonly ConnectionPoolManager instance = new ConnectionPoolManager();
 

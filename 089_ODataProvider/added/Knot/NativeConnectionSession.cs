@@ -7,7 +7,7 @@ namespace ODataProvider
     /// OData connection of the engine, named by the edition it runs as, that takes the ADO.NET
     /// connection's properties before it opens.
     /// </summary>
-    internal class NativeConnectionSession : ODataConnection2
+    internal partial class NativeConnectionSession : ODataConnection2
     {
         public NativeConnectionSession(string edition) : base(edition)
         {

@@ -94,7 +94,7 @@ namespace ODataProvider
                 return result;
             }
             DataRow2 lastRow = results[results.Count - 1];
-            ObjectList prefixes = lastRow.K().v();
+            ObjectList prefixes = ((ODataEntryReader)lastRow).K().v();
             List<string> keys = new List<string>(lastRow.ps());
             foreach (string key in lastRow.ps())
             {
