@@ -6,7 +6,7 @@
 // pass-through flag, and take a query context's select list as one) and keeps the condition visitor of its
 // sub-queries (SetScope, which the pushed joins call SetConditionVisitor; FindResult is GetVariable, one member each).
 namespace ODataProvider {
-    internal interface ExecutionRequest : EvdeFen.Sql.IDataStatement {
+    internal partial interface ExecutionRequest : EvdeFen.Sql.IDataStatement {
         EvdeFen.Sql.IDataStatement GetInnerStatement();
 
         KeyValueMap<object, KeyValueMap<string, object>> GetTableClauses();

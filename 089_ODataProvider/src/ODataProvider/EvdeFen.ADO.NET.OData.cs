@@ -781,7 +781,7 @@ namespace ODataProvider
 			IResultSet result;
 			if (isBuiltinFunction)
 			{
-				string tableValueFunction = table.GetTableValueFunction();
+				SqlTableValues tableValueFunction = table.GetTableValueFunction();
 				result = BuiltinTableFunctions.Execute(tableValueFunction);
 			}
 			else
