@@ -57,9 +57,25 @@ namespace ODataProvider {
             return item;
         }
 
-        /// <summary>An item of the run by name, or none.</summary>
+        /// <summary>The value sets given to the run by name (ProviderBase2.RegisterEntries).</summary>
+        private readonly Dictionary<string, RequestOperation> sources = new Dictionary<string, RequestOperation>();
+
+        public void AddSource(RequestOperation source) { sources[source.GetItemKeyPrefix()] = source; }
+
+        /// <summary>An item of the run by name, or none; a value set given to the run is read as an item holding its
+        /// values as they are when asked for.</summary>
         public ODataEntryDocument FindItem(string name) {
             ODataEntryDocument item;
+            RequestOperation source;
+            if (name != null && !items.ContainsKey(name) && sources.TryGetValue(name, out source)) {
+                item = new ODataEntryDocument();
+                foreach (string key in source.GetItemNames()) {
+                    System.Collections.ArrayList values = source.GetItemValue(key);
+                    if (values == null) continue;
+                    foreach (object value in values) item.Add(key, (string)value);
+                }
+                return item;
+            }
             return name != null && items.TryGetValue(name, out item) ? item : null;
         }
 
