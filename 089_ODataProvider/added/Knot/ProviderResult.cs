@@ -8,7 +8,7 @@
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal abstract class ProviderResult {
+    internal abstract partial class ProviderResult {
         private RebuildOptions rebuildOptions;
 
         public abstract string GetProviderName();
