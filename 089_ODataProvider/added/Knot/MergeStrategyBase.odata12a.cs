@@ -293,6 +293,11 @@ namespace ODataProvider {
             return table;
         }
 
+        /// <summary>CreateTable and SyncSchema under the names TempTableInsertWriter calls them by (087's TempTableInsertStrategy
+        /// calls its writer's CreateTable and SyncSchema at the same places).</summary>
+        public SqlTable C(SqlTable table, ColumnInfo[] columns, CacheOptions options) { return CreateTable(table, columns, options); }
+        public bool T(SqlTable table, ColumnInfo[] columns, ColumnInfo[] existing, CacheOptions options) { return SyncSchema(table, columns, existing, options); }
+
         protected internal virtual void DropTable(SqlTable table) {
             SqlDropStatement statement = new SqlDropStatement(null);
             statement.SetTable(table);
