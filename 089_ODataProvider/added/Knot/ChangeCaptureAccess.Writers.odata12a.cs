@@ -6,8 +6,9 @@
 // the dialect checks a text's length against its column, true by default); Mq a data adapter of the cache database's
 // provider whose RowUpdated event is heard (087's OnRowUpdated: the rows affected and the failed rows' messages, which u
 // gives: 087's L) and Of its release; rD a command's time-out; OF a value for the cache database (ConvertValue) with its
-// flags ank (invalid dates replaced, 087's ReplaceInvalidDatesFlag where Manager.cs sets ank) and anl (a bulk copy runs,
-// 087's akb); Va a table's name cut to the identifier length (087's instance TruncateTableName); FO the bulk copier
+// flags ank (invalid dates replaced, 087's ReplaceInvalidDatesFlag where Manager.cs sets ank; SqlServerDataAccess reads it
+// as NullInvalidDatesFlag) and anl (a bulk copy runs, 087's akb, ConversionFlag4; SqlServerDataAccess's TimeAsStringFlag);
+// Va a table's name cut to the identifier length (087's instance TruncateTableName); FO the bulk copier
 // (CreateCacheResult: none here, as 087's base; BulkCopyWriter its contract, 087's BulkCopier: FJ its table, Fq its
 // columns, qa its table's name, Fe its transaction, Fc the rows); e a temporary table after a table (CreateTempTable);
 // bq a statement's text (BuildStatement); OG and Ob the merges by key and plain (MergeRowsByKey/MergeRows: SyncTable and
@@ -24,6 +25,8 @@ namespace ODataProvider {
     internal abstract partial class ChangeCaptureAccess {
         public static readonly int ank = 1;
         public static readonly int anl = 4;
+        public static int NullInvalidDatesFlag { get { return ank; } }
+        public static int TimeAsStringFlag { get { return anl; } }
 
         private int updatedRowCount;
         private StringBuilder updateErrors;
