@@ -298,6 +298,10 @@ namespace ODataProvider {
         public SqlTable C(SqlTable table, ColumnInfo[] columns, CacheOptions options) { return CreateTable(table, columns, options); }
         public bool T(SqlTable table, ColumnInfo[] columns, ColumnInfo[] existing, CacheOptions options) { return SyncSchema(table, columns, existing, options); }
 
+        /// <summary>air: the table's state, u whether the table exists; TempTableInsertWriter copies the target's definition
+        /// for its temporary table only when air.u (the one fact PrepareColumns records for the temporary mode, 087's TableExists).</summary>
+        public TableState air { get { return state; } }
+
         protected internal virtual void DropTable(SqlTable table) {
             SqlDropStatement statement = new SqlDropStatement(null);
             statement.SetTable(table);
@@ -675,6 +679,7 @@ namespace ODataProvider {
             public bool TableExists;
             public bool TableCreated;
             public bool Truncated;
+            public bool u { get { return TableExists; } }
         }
     }
 }
