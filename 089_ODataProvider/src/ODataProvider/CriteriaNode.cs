@@ -333,7 +333,7 @@ namespace ODataProvider
 							try
 							{
 								ItemList2<ItemList2<SqlExpression>> expr2 = ((SubQueryValueSet) op2).GetValueGroups(valuesOnly);
-								ConditionSet2 solution = BuildSlicedFilter(new SlicingSpec(SlicingSpec.SlicingMode.IN, -1), leftColumnExpr, expr2, handled, prcOutput);
+								ConditionSet2 solution = BuildSlicedFilter(new SlicingSpec(SlicingMode.Falsify, -1), leftColumnExpr, expr2, handled, prcOutput);
 
 								if (solution != null)
 								{

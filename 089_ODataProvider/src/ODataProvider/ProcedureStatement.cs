@@ -116,7 +116,7 @@ namespace ODataProvider {
             if (ParentConnection.GetDbOptionBool(DbOptions.RebuildSPIntoCall, false) && Parser.GetStatementType() == StatementType.SP) {
                 callStatement = BuildCallStatement(ParentConnection.GetDialect(), GetProcedureTable(), this.GetParameters2(), base.Parameters);
             } else if (ParentConnection.GetDbOptionBool(DbOptions.RebuildExecIntoCall, false) && Parser.GetStatementType() == StatementType.EXEC) {
-                callStatement = BuildCallFromExec(ParentConnection.GetDialect(), GetProcedureTable(), this.GetParameters2(), Parser.GetExec());
+                callStatement = BuildCallFromExec(ParentConnection.GetDialect(), GetProcedureTable(), this.GetParameters2(), (SqlExecStatement)Parser.GetExec());
             }
             if (callStatement != null) {
                 // The parser is replaced so later steps see the CALL form. An existing data

@@ -1,0 +1,10 @@
+// The metadata store that CachedMetadataProxy.Connect takes (u), after 087's MetaCacheFactory.Create: the connection's
+// in-memory store. 087 puts a database store under it when CacheMetadata is set (LayeredMetaCache over
+// DbMetadataStorage); 089 holds no layered store and its DbMetadataStorage overrides another base, so it stays out.
+namespace ODataProvider {
+    internal sealed class MetadataStoreFactory {
+        public MetadataCacheBase u(IDataConnection2 connection) {
+            return new MetadataCache(connection);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+namespace EvdeFen.Sql
+{
+	/// <summary>
+	/// An EXEC of a stored procedure, whose arguments are its columns (a named one by its column name, a positional one
+	/// with none, the value as the column's value), as 088's and 089's BuildCallFromExec read it; the engine's parser
+	/// makes none yet (a parser given the type EXEC holds one).
+	/// </summary>
+	public class SqlExecStatement : SqlStatement
+	{
+		private SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
+
+		public SqlExecStatement(Dialect dialectProcessor) : base(dialectProcessor)
+		{
+		}
+
+		public override SqlCollection<SqlColumn> GetColumns()
+		{
+			return columns;
+		}
+
+		public override object Clone()
+		{
+			SqlExecStatement statement = new SqlExecStatement(dialectProcessor);
+			statement.Copy(this);
+			statement.columns = (SqlCollection<SqlColumn>)columns.Clone();
+			return statement;
+		}
+	}
+}
