@@ -8,7 +8,7 @@
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal interface ExecutionScope : IDataAccess {
+    internal partial interface ExecutionScope : IDataAccess {
         IDataConnection2 GetConnection();
 
         ExecutionRequest CreateStatement(ExecutionRequest statement, SqlParser parser, object unsettled, ConditionVisitor visitor);
