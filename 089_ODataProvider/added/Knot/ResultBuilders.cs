@@ -9,10 +9,8 @@
 // EvdeFen.ADO.NET.OData.cs calls it Execute), PlainResultBuilder (088's CountSumRewriter, first in both lists: a single-table SELECT of only COUNT(*) or SUM(1)
 // with a one-comparison HAVING becomes a SELECT over a sub-select of COUNT(*), the HAVING a WHERE on that count) and
 // FallbackResultBuilder (088's DelegatingRewriter, last: the statement of the strategy of the analysis, run nested or
-// not as the strategy says). NestedResultBuilder (088's MinMaxRewriter) and TableChecker (CrossApplyRewriter) are not
-// written: the first asks the scope for the evaluation of a query, its connection and its options (088's yO, ys, yj),
-// which no 089 caller names; the second rebuilds a CROSS APPLY over CrossApplyTableFunction of
-// EvdeFen.ADO.NET.OData.cs, which waits on TableFunctionBase and JoinExecutorBase.
+// not as the strategy says). NestedResultBuilder (088's MinMaxRewriter) and TableChecker (CrossApplyRewriter) are in
+// NestedResultBuilder.odata12c.cs and TableChecker.odata12c.cs.
 using EvdeFen.Sql;
 
 namespace ODataProvider {
