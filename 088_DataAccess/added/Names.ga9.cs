@@ -19,7 +19,7 @@ namespace DataAccess
 		public int GetLength() { return a(); }
 	}
 
-	internal partial class ObjectList3
+	internal partial class ObjectList2
 	{
 		public void InsertAt(object item, int index) { Insert(index, item); }
 	}

@@ -1,14 +1,16 @@
+// ObjectList3 is ObjectList2: the same list of objects read by index (MimeEntity keeps its headers as an ObjectList2 that
+// MultipartMessage reads as an ObjectList3; OptionPair.ParseParameters gives an ObjectList3 that MimeEntity reads as an ObjectList2).
+global using ObjectList3 = DataAccess.ObjectList2;
+
 namespace DataAccess
 {
 	/// <summary>
 	/// A growable list of objects (headers, nodes, parts, algorithm names ...), read by index.
 	/// V sets the item at an index; re removes an item.
 	/// </summary>
-	internal partial class ObjectList3 : System.Collections.ArrayList
+	internal partial class ObjectList2
 	{
-		public ObjectList3() { }
-
-		public ObjectList3(System.Collections.ICollection a) : base(a) { }
+		public ObjectList2(System.Collections.ICollection a) : base(a) { }
 
 		public void V(object a, int b) { this[b] = a; }
 
@@ -16,8 +18,6 @@ namespace DataAccess
 		public void f(int a) { RemoveAt(a); }
 		/// <summary>Whether the list is empty.</summary>
 		public bool i() { return Count == 0; }
-		public int GetCount() { return Count; }
-		public object Get(int a) { return this[a]; }
 		public object GetItem(int a) { return this[a]; }
 		public object q(int a) { return this[a]; }
 		public void RemoveItem(int a) { RemoveAt(a); }
