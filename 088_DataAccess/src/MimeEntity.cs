@@ -318,10 +318,10 @@ namespace DataAccess {
 			for (int i = 0; i < parameters.Count; i++) {
 				OptionPair pair = (OptionPair)parameters[i];
 				if (pair.MatchesKey("filename")) {
-					this.FileName = HeaderParser.Unquote(pair.GetValue());
+					this.FileName = HeaderParser2.Unquote(pair.GetValue());
 					this.FileName = this.CheckFileName(this.FileName);
 				} else if (pair.MatchesKey("name")) {
-					Name = HeaderParser.Unquote(pair.GetValue());
+					Name = HeaderParser2.Unquote(pair.GetValue());
 				} else {
 					if (this.DispositionParams.Length > 0) {
 						this.DispositionParams += "; ";
@@ -409,7 +409,7 @@ namespace DataAccess {
 			for (int i = 0; i < parameters.Count; i++) {
 				OptionPair pair = (OptionPair)parameters[i];
 				if (pair.MatchesKey("name")) {
-					Name = HeaderParser.Unquote(pair.GetValue());
+					Name = HeaderParser2.Unquote(pair.GetValue());
 				} else if (pair.MatchesKey("boundary")) {
 					Boundary = pair.GetValue();
 					// A folded header can leave a line break inside the boundary value; it is
@@ -565,12 +565,12 @@ namespace DataAccess {
 
 		public void LoadHeaderText(string text) {
 			ObjectList2 list = new ObjectList2();
-			HeaderParser.ParseHeaders(list, text);
+			HeaderParser2.ParseHeaders(list, text);
 			SetHeaders(list);
 		}
 
 		public string GetHeaderText() {
-			return HeaderParser.FormatHeaders(GetHeaders());
+			return HeaderParser2.FormatHeaders(GetHeaders());
 		}
 
 		public void SetText(string value) {
