@@ -1,361 +1,40 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
-using System.Data.Common;
-using System.Globalization;
+using DataAccess;
 using EvdeFen.Sql;
 
 namespace System.Data.CData.GoogleAnalytics
 {
 	/// <summary>
-	/// Forward-only reader over the result set of a Google Analytics command. The command has FetchAllRows read the
-	/// rows (at most the fetch size, when one is set) before it hands the reader back; Read then walks them. A result
-	/// that is a stored procedure's hands its output values to the handler (AddOutputResultFetchedHandler) when it is
-	/// fetched. Null values come back as DBNull; column lookup by name ignores case.
+	/// The reader over the result set of a Google Analytics command: the first commit's reader ResultSetReader2 under the
+	/// names GoogleAnalyticsCommand calls. Its five calls after making a reader are ResultSetReader2's five members that
+	/// nothing else calls, in the order 087's twin ConnectCommand calls ConnectDataReader's (SetState(1) when the
+	/// statement was cancelled, SetOutputHandler, Closed, SetDataTypeExtension, Initialize) and 090's RESTCommand its
+	/// reader's (u(1), H, Closed, t, j): setFetchSize(1) of a cancelled statement is the cancel state 1 (AdvanceRow then
+	/// reads no row, Read throws), FetchAllRows reads the first row and the columns (AdvanceRow). The properties read
+	/// ResultSetReader2's internal members of the same names (GetColumnCount, GetNestingDepth, HasCurrentRow, ...).
 	/// </summary>
-	public sealed class GoogleAnalyticsDataReader : DbDataReader
+	public sealed class GoogleAnalyticsDataReader : ResultSetReader2
 	{
-		private IResultSet resultSet;
-		private readonly string tableName;
-		private readonly int behavior;
-		private ColumnInfo[] columns = new ColumnInfo[0];
-		private Dictionary<string, int> ordinals = new Dictionary<string, int>();
-		private IDataTypeExtension typeExtension;
-		private EventHandler outputHandler;
-		private bool onRow;
-		private bool prefetched;
-		private bool endOfData;
-
-		public event EventHandler Closed;
-
-		private List<object[]> rows;
-		private int rowIndex = -1;
-		private int fetchSize;
-
-		internal GoogleAnalyticsDataReader(IResultSet resultSet, string tableName, int behavior)
+		internal GoogleAnalyticsDataReader(IResultSet resultSet, string tableName, int behavior) : base(resultSet, tableName, behavior)
 		{
-			this.resultSet = resultSet;
-			this.tableName = tableName;
-			this.behavior = behavior;
-			this.LoadColumns();
 		}
 
-		/// <summary>The most rows that FetchAllRows reads (0: all).</summary>
-		internal void setFetchSize(int size)
-		{
-			this.fetchSize = size;
-		}
+		public override int FieldCount { get { return GetColumnCount(); } }
+		public override int Depth { get { return GetNestingDepth(); } }
+		public override bool HasRows { get { return HasCurrentRow(); } }
+		public override bool IsClosed { get { return IsReaderClosed(); } }
+		public override int RecordsAffected { get { return GetRecordsAffected(); } }
+		public override object this[int ordinal] { get { return GetValue(ordinal); } }
+		public override object this[string name] { get { return GetValue(GetOrdinal(name)); } }
 
-		/// <summary>Sets the handler called when the output values of a procedure are available.</summary>
-		internal void AddOutputResultFetchedHandler(EventHandler handler)
-		{
-			this.outputHandler += handler;
-		}
+		public event EventHandler Closed { add { CloseHandler += value; } remove { CloseHandler -= value; } }
 
-		/// <summary>Sets the extension that converts values of the source's types.</summary>
-		internal void SetSourceDateTimeFormats(IDataTypeExtension extension)
-		{
-			this.typeExtension = extension;
-		}
+		internal void setFetchSize(int size) { SetCancelState(size); }
 
-		/// <summary>Reads the rows of the current result (up to the fetch size); a procedure's result hands over its output values.</summary>
-		internal void FetchAllRows()
-		{
-			this.rows = new List<object[]>();
-			this.rowIndex = -1;
-			if (this.resultSet != null)
-			{
-				// A row that HasRows read ahead is the first one.
-				bool current = this.prefetched;
-				this.prefetched = false;
-				while ((this.fetchSize <= 0 || this.rows.Count < this.fetchSize) && (current || this.resultSet.Next()))
-				{
-					current = false;
-					object[] values = new object[this.columns.Length];
-					for (int i = 0; i < values.Length; i++)
-					{
-						values[i] = this.resultSet.GetValue(i);
-					}
-					this.rows.Add(values);
-				}
-				if (this.resultSet is ISPResultSet && this.outputHandler != null)
-				{
-					this.outputHandler(this.resultSet, EventArgs.Empty);
-				}
-			}
-		}
+		internal void AddOutputResultFetchedHandler(EventHandler handler) { AddStoredProcedureCompleted(handler); }
 
-		private void LoadColumns()
-		{
-			this.columns = this.resultSet == null ? null : this.resultSet.GetMetadata();
-			if (this.columns == null)
-			{
-				this.columns = new ColumnInfo[0];
-			}
-			this.ordinals = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-			for (int i = 0; i < this.columns.Length; i++)
-			{
-				string name = this.columns[i].GetColumnAlias();
-				if (name != null && !this.ordinals.ContainsKey(name))
-				{
-					this.ordinals[name] = i;
-				}
-			}
-		}
+		internal void SetSourceDateTimeFormats(IDataTypeExtension extension) { SetTypeExtension(extension); }
 
-		public override int FieldCount { get { return this.columns.Length; } }
-		public override int Depth { get { return 0; } }
-		public override bool IsClosed { get { return this.resultSet == null; } }
-		public override int RecordsAffected { get { return this.resultSet == null ? -1 : this.resultSet.GetRowsAffected(); } }
-
-		public override bool HasRows
-		{
-			get
-			{
-				if (this.rows != null)
-				{
-					return this.rows.Count > 0;
-				}
-				if (this.onRow || this.prefetched)
-				{
-					return true;
-				}
-				if (this.endOfData || this.resultSet == null)
-				{
-					return false;
-				}
-				// Reads the first row ahead; the next Read returns it.
-				this.prefetched = this.resultSet.Next();
-				this.endOfData = !this.prefetched;
-				return this.prefetched;
-			}
-		}
-
-		public override object this[int ordinal] { get { return this.GetValue(ordinal); } }
-		public override object this[string name] { get { return this.GetValue(this.GetOrdinal(name)); } }
-
-		public override bool Read()
-		{
-			if (this.resultSet == null)
-			{
-				throw new InvalidOperationException("Invalid attempt to read when the reader is closed.");
-			}
-			if (this.rows != null)
-			{
-				this.rowIndex++;
-				this.onRow = this.rowIndex < this.rows.Count;
-				return this.onRow;
-			}
-			if (this.prefetched)
-			{
-				this.prefetched = false;
-				this.onRow = true;
-				return true;
-			}
-			if (this.endOfData)
-			{
-				return false;
-			}
-			this.onRow = this.resultSet.Next();
-			this.endOfData = !this.onRow;
-			return this.onRow;
-		}
-
-		public override bool NextResult()
-		{
-			if (this.resultSet == null)
-			{
-				throw new InvalidOperationException("Invalid attempt to call NextResult when the reader is closed.");
-			}
-			IMultipleResultSet multiple = this.resultSet as IMultipleResultSet;
-			if (multiple == null || !multiple.NextResult())
-			{
-				return false;
-			}
-			this.onRow = false;
-			this.prefetched = false;
-			this.endOfData = false;
-			this.LoadColumns();
-			if (this.rows != null)
-			{
-				this.FetchAllRows();
-			}
-			return true;
-		}
-
-		public override void Close()
-		{
-			if (this.resultSet == null)
-			{
-				return;
-			}
-			try
-			{
-				this.resultSet.Close();
-			}
-			finally
-			{
-				// The reader counts as closed even when closing the result set throws.
-				this.resultSet = null;
-				this.onRow = false;
-				this.rows = null;
-				if (this.Closed != null)
-				{
-					this.Closed(this, EventArgs.Empty);
-				}
-			}
-		}
-
-		public override string GetName(int ordinal) { return this.columns[ordinal].GetColumnAlias(); }
-
-		public override int GetOrdinal(string name)
-		{
-			int ordinal;
-			if (name != null && this.ordinals.TryGetValue(name, out ordinal))
-			{
-				return ordinal;
-			}
-			throw new IndexOutOfRangeException("The column [" + name + "] does not exist.");
-		}
-
-		public override object GetValue(int ordinal)
-		{
-			if (!this.onRow)
-			{
-				throw new InvalidOperationException("Invalid attempt to read when no data is present.");
-			}
-			object value = this.rows != null ? this.rows[this.rowIndex][ordinal] : this.resultSet.GetValue(ordinal);
-			if (value == null)
-			{
-				return DBNull.Value;
-			}
-			ColumnInfo column = this.columns[ordinal];
-			if (this.typeExtension != null && this.typeExtension.CanConvertTo(column, column.GetDataType()))
-			{
-				return this.typeExtension.ConvertTo(value, column, column.GetDataType());
-			}
-			return value;
-		}
-
-		public override int GetValues(object[] values)
-		{
-			int count = Math.Min(values.Length, this.FieldCount);
-			for (int i = 0; i < count; i++)
-			{
-				values[i] = this.GetValue(i);
-			}
-			return count;
-		}
-
-		public override bool IsDBNull(int ordinal) { return this.GetValue(ordinal) is DBNull; }
-
-		/// <summary>The .NET type of the column's engine data type.</summary>
-		public override Type GetFieldType(int ordinal)
-		{
-			switch (this.columns[ordinal].GetDataType())
-			{
-			case 1: return typeof(byte[]);
-			case 2: return typeof(byte);
-			case 3: return typeof(bool);
-			case 5:
-			case 6: return typeof(DateTime);
-			case 7:
-			case 21: return typeof(decimal);
-			case 8: return typeof(double);
-			case 9: return typeof(Guid);
-			case 10: return typeof(short);
-			case 11: return typeof(int);
-			case 12: return typeof(long);
-			case 15: return typeof(float);
-			case 17: return typeof(TimeSpan);
-			case 16:
-			case 23: return typeof(string);
-			default: return typeof(object);
-			}
-		}
-
-		public override string GetDataTypeName(int ordinal) { return this.GetFieldType(ordinal).Name; }
-
-		private T Get<T>(int ordinal)
-		{
-			object value = this.GetValue(ordinal);
-			if (value is T)
-			{
-				return (T)value;
-			}
-			if (typeof(T) == typeof(Guid))
-			{
-				return (T)(object)new Guid(value.ToString());
-			}
-			if (typeof(T) == typeof(DateTime) && value is string)
-			{
-				return (T)(object)DateTime.Parse((string)value, CultureInfo.InvariantCulture);
-			}
-			return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
-		}
-
-		public override bool GetBoolean(int ordinal) { return this.Get<bool>(ordinal); }
-		public override byte GetByte(int ordinal) { return this.Get<byte>(ordinal); }
-		public override char GetChar(int ordinal) { return this.Get<char>(ordinal); }
-		public override DateTime GetDateTime(int ordinal) { return this.Get<DateTime>(ordinal); }
-		public override decimal GetDecimal(int ordinal) { return this.Get<decimal>(ordinal); }
-		public override double GetDouble(int ordinal) { return this.Get<double>(ordinal); }
-		public override float GetFloat(int ordinal) { return this.Get<float>(ordinal); }
-		public override Guid GetGuid(int ordinal) { return this.Get<Guid>(ordinal); }
-		public override short GetInt16(int ordinal) { return this.Get<short>(ordinal); }
-		public override int GetInt32(int ordinal) { return this.Get<int>(ordinal); }
-		public override long GetInt64(int ordinal) { return this.Get<long>(ordinal); }
-		public override string GetString(int ordinal) { return this.Get<string>(ordinal); }
-
-		public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length)
-		{
-			byte[] data = this.Get<byte[]>(ordinal);
-			if (buffer == null)
-			{
-				return data.Length;
-			}
-			int count = (int)Math.Max(0, Math.Min(length, data.Length - dataOffset));
-			Array.Copy(data, dataOffset, buffer, bufferOffset, count);
-			return count;
-		}
-
-		public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length)
-		{
-			string data = this.GetString(ordinal);
-			if (buffer == null)
-			{
-				return data.Length;
-			}
-			int count = (int)Math.Max(0, Math.Min(length, data.Length - dataOffset));
-			data.CopyTo((int)dataOffset, buffer, bufferOffset, count);
-			return count;
-		}
-
-		public override IEnumerator GetEnumerator() { return new DbEnumerator(this); }
-
-		/// <summary>One row per column: name, ordinal, size, type, nullability, key and base table.</summary>
-		public override DataTable GetSchemaTable()
-		{
-			DataTable table = new DataTable("SchemaTable");
-			table.Columns.Add("ColumnName", typeof(string));
-			table.Columns.Add("ColumnOrdinal", typeof(int));
-			table.Columns.Add("ColumnSize", typeof(int));
-			table.Columns.Add("NumericPrecision", typeof(int));
-			table.Columns.Add("NumericScale", typeof(int));
-			table.Columns.Add("DataType", typeof(Type));
-			table.Columns.Add("AllowDBNull", typeof(bool));
-			table.Columns.Add("IsKey", typeof(bool));
-			table.Columns.Add("IsReadOnly", typeof(bool));
-			table.Columns.Add("IsAutoIncrement", typeof(bool));
-			table.Columns.Add("BaseColumnName", typeof(string));
-			table.Columns.Add("BaseTableName", typeof(string));
-			for (int i = 0; i < this.columns.Length; i++)
-			{
-				ColumnInfo c = this.columns[i];
-				table.Rows.Add(c.GetColumnAlias(), i, c.GetColumnSize(), c.GetPrecision(), c.GetScale(), this.GetFieldType(i), c.GetIsNullable(), c.GetIsKey(), c.GetIsReadonly(), c.GetIsAutoIncrement(), c.GetColumnName(), c.GetTableName() ?? this.tableName);
-			}
-			return table;
-		}
+		internal void FetchAllRows() { AdvanceRow(); }
 	}
 }
