@@ -124,10 +124,13 @@ namespace DataAccess
 
 	internal partial class ByteBuilder
 	{
+		/// <summary>A builder holding the bytes (MultipartMessage and GisbSender start one so and append to it).</summary>
 		public ByteBuilder(byte[] a) : this(a.Length) { C(a); }
 
+		/// <summary>The bytes appended (its one caller fills a new builder with a part's first bytes, then appends CRLF).</summary>
 		public void g(byte[] a) { C(a); }
 
+		/// <summary>count bytes from offset appended (the part's bytes after its leading CRLF: offset 2, length - 2).</summary>
 		public void a(byte[] a, int offset, int count) { Write(a, offset, count); }
 	}
 
@@ -136,7 +139,7 @@ namespace DataAccess
 		/// <summary>The text, or "" for null (the components' setters).</summary>
 		public static string T(string a) { return a ?? ""; }
 
-		/// <summary>A number as its four big-endian bytes.</summary>
+		/// <summary>A number as its four big-endian bytes (SshTransport's packet sequence numbers, as SSH writes a uint32).</summary>
 		public static byte[] Tx(int value) { return GJ(value, 4); }
 
 		/// <summary>The data encoded in one of HexCodec's formats (1 Base64, 2 quoted-printable, 3 URL, 8 hexadecimal).</summary>
