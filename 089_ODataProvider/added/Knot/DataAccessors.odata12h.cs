@@ -3,10 +3,11 @@
 // ExtendedCdcSource(access, connection, two flags), which adds the sync columns; 087's MySqlCdcSource and MetadataCdcSource).
 // Only rw is written, the rows of changes of a replication SELECT (CdcProviderBase's one member, the one QueryNormalization
 // calls). As the twins, it resolves the table (exactly one TABLE of that name), refuses a wildcard beside named columns and
-// reads the starting position of the first parameter ("mysql_cdc,<binlog file>,<position>", split by TokenSplitter.A as MaxValueResultSet splits it; none refused).
-// The twins then read the rows from the server's binary log: the cache provider downloads the log file (SYS_COM_BINLOG_DUMP)
-// and 087's BinlogEventReader and BinlogResultSet decode its row events. No part of 089 holds that reader and no served
-// package gives one, so the read is refused, naming the position it would start at.
+// reads the starting position of the first parameter ("mysql_cdc,<binlog file>,<position>", split by TokenSplitter.A as
+// MaxValueResultSet splits it; an empty one refused).
+// The twins then read the rows from the server's binary log: the cache provider downloads the log file (SYS_COM_BINLOG_DUMP,
+// a system procedure of their own MySQL provider, which no served MySQL package knows) and 087's BinlogEventReader and
+// BinlogResultSet decode its row events. No part of 089 holds that reader, so the read is refused, naming where it would start.
 using EvdeFen.Sql;
 
 namespace ODataProvider {
