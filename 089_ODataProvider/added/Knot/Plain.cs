@@ -15,13 +15,6 @@ namespace ODataProvider {
         public static bool IsEmpty(string s) { return P(s); }
     }
 
-    /// <summary>The query engine's internal checks, as the first commit's Assertions (src/ODataProvider/EvdeFen.ADO.NET.OData.cs,
-    /// out of the knot) holds them: its ReportFailure does nothing, so a false condition goes on. This copy goes when that file
-    /// comes in.</summary>
-    internal static class Assertions {
-        public static void Check(bool condition) { }
-    }
-
     /// <summary>The planner's debug trace (written to the debug listeners only).</summary>
     internal static class DebugLog {
         public static void d(string message) { System.Diagnostics.Debug.WriteLine(message); }
