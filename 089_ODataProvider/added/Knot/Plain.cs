@@ -4,11 +4,11 @@ namespace ODataProvider {
     /// <summary>Names compared as the driver compares them (K/AreEqual: equal ignoring case, null-safe; l: their order ignoring
     /// case, as ColumnMap's comparer sorts by it) and P/IsEmpty: no name.</summary>
     internal static class NameComparer {
-        public static bool K(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+        public static bool K(string a, string b) { return StringUtil.TL(a, b); }
 
         public static bool AreEqual(string a, string b) { return K(a, b); }
 
-        public static int l(string a, string b) { return string.Compare(a, b, StringComparison.OrdinalIgnoreCase); }
+        public static int l(string a, string b) { return TextComparer.Compare(a, b); }
 
         public static bool P(string s) { return string.IsNullOrEmpty(s); }
 

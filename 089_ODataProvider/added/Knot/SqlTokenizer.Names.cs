@@ -13,7 +13,7 @@ namespace ODataProvider {
     }
 
     public static partial class StringUtil {
-        public static bool Eq(string a, string b) { return string.Equals(a, b, StringComparison.Ordinal); }
+        public static bool Eq(string a, string b) { return AreEqual(a, b); }
 
         public static bool InArray(string[] values, string value, bool ignoreCase) {
             if (values == null) return false;
