@@ -23,7 +23,7 @@ namespace ODataProvider {
 
         public override IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior) {
             ODataConnection2 connection = (ODataConnection2)_connObj;
-            if (connection.GetBoolProperty("querypassthrough", false)) {
+            if (connection.IsQueryPassthroughEnabled()) {
                 return base.ExecuteQuery(statement, parameters, behavior);
             }
             SQLQuery query = statement.GetQuery();

@@ -1,14 +1,15 @@
 // SlicedResultSet, the united result of the pushed query slices that PushedJoinResultSet runs for one table, ported from
-// its twin, 088's PendingSliceResultSet (the same arguments at the same place: 088's DataAccess.cs builds it when there is
-// more than one parser or the context IsOrdered, here HasOffset), over 088's SlicedResultSet, here the nested Union.
+// its twin, 088's PendingSliceResultSet (the same arguments at the same place: 088's DataAccess.cs builds it when there
+// is more than one parser or the context IsOrdered, here HasOffset), over 088's SlicedResultSet, here the nested Union.
 // A batch of slices is run; its rows are read; the next batch is asked of the context (Rewrite with true as its second
 // argument) only for a context that HasLimit (088's IsAggregate: the two stand at the same place, after AddSubQuery, in
 // the twins' IQueryContext, as IsOrdered/HasOffset do after them). The slices of a batch are run in groups of the
 // options' GetMaxDepth (088's GetPageSize, 10 in both), each group's rows held until the next group runs; a group runs
 // its queries on threads when the options say IsExplicit (088's IsForwardOnly: the getters stand in the same order, the
-// defaults 10 and -1 of the next two agree). With the key columns of all the source tables in a slice's columns, rows
-// of the same key are read once; a slice whose source has no row of the key (InternalException, 088's
-// KeyNotFoundException, as RSS.COREOPS.PacketProvider reads it) gives no rows unless ThrowsKeyNotFound is set.
+// defaults 10 and -1 of the next two agree; QueryOptions sets neither, so they read false and 10). With the key columns
+// of all the source tables in a slice's columns, rows of the same key are read once; a slice whose source has no row of
+// the key (InternalException, 088's KeyNotFoundException, as RSS.COREOPS.PacketProvider reads it) gives no rows unless
+// ThrowsKeyNotFound is set.
 using System;
 using System.Collections.Generic;
 using EvdeFen.Sql;
