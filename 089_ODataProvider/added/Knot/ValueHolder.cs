@@ -6,7 +6,7 @@
 using System;
 
 namespace ODataProvider {
-    internal class ValueHolder : IRowValue {
+    internal partial class ValueHolder : IRowValue {
         private object value;
         private int sortIndex;
         private bool aggregated;
