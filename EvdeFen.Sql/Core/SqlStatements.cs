@@ -177,6 +177,8 @@ namespace EvdeFen.Sql
 		public SqlInsertStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
 
 		public override SqlCollection<SqlColumn> GetColumns() { return columns; }
+		/// <summary>The columns written (INSERT INTO t (columns) SELECT ...), as SqlSelectStatement.SetColumns sets its own.</summary>
+		public void SetColumns(SqlCollection<SqlColumn> c) { columns = c; }
 		public SqlCollection<SqlExpression[]> GetValues() { return values; }
 
 		public override object Clone()

@@ -21,15 +21,6 @@ namespace EvdeFen.Sql
 		public SqlAlterTableStatement() : this((Dialect)null) { }
 	}
 
-	public partial class SqlInsertStatement
-	{
-		/// <summary>The columns written (INSERT INTO t (columns) SELECT ...), as SqlSelectStatement.SetColumns sets its own.</summary>
-		public void SetColumns(SqlCollection<SqlColumn> c)
-		{
-			columns = c;
-		}
-	}
-
 	public partial class SqlStatement
 	{
 		/// <summary>

@@ -1,6 +1,7 @@
 using EvdeFen.Sql;
 using ODataProvider;
 using Xunit;
+using SqlTokenizer = EvdeFen.Sql.SqlTokenizer; // ODataProvider holds a SqlTokenizer of its own (src/ODataProvider/SqlTokenizer.cs)
 
 namespace System.Data.CData.OData.Tests;
 
