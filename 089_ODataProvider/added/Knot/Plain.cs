@@ -23,7 +23,7 @@ namespace ODataProvider {
     }
 
     /// <summary>The planner's debug trace (written to the debug listeners only).</summary>
-    internal static class DebugLog {
+    internal partial class DebugLog {
         public static void d(string message) { System.Diagnostics.Debug.WriteLine(message); }
 
         /// <summary>Whether the debug trace is heard (aax, as EvdeFen.ADO.NET.OData.cs calls it Enabled): its lines go
