@@ -4,7 +4,7 @@
 // is 087's ExecModel (its static trace is Plain.cs's aax/d/Enter/Leave, now the same class), ported member by member
 // under 089's names: IDataSession is ExecutionScope, IStatementContext ExecutionRequest (WrappedDataStatement), QueryPlan
 // PushdownAnalyzer, ResultSetReader2 PagedResultSet2, PushdownReader PushedJoinResultSet, ExecSettings QueryOptions,
-// SelectSnapshot ColumnSelectStatement. 087's RegisterFunctions is not ported: 089's FunctionResolver makes the eleven
+// SelectSnapshot ColumnSelectStatement, UnionSelectReader UnionRowSource. 087's RegisterFunctions is not ported: 089's FunctionResolver makes the eleven
 // aggregates itself (GenericFunction), and no 089 file holds their twins.
 using EvdeFen.Sql;
 
@@ -69,11 +69,11 @@ namespace ODataProvider {
             return ((ExecutionScope)next).G(statement, context, table, joinType);
         }
 
-        /// <summary>A table's rows are pushed to the next access (the base's distinct flag is the UNION reader's). 087 reads a
-        /// UNION with its UnionSelectReader, whose twin no 089 file holds: a UNION is refused here.</summary>
+        /// <summary>A UNION's rows come from both legs (UnionRowSource), a table's are pushed to the next access (the base's
+        /// distinct flag is the UNION reader's).</summary>
         private IRowSource CreateRowSource(SqlStatement statement, IQueryContext context, SqlTable table, JoinType joinType) {
             if (statement is SqlSelectUnionStatement) {
-                throw new ConnectorException("ExecModel", ErrorFactory.m("Provider doesn't support query: {0}.", statement.ToString()));
+                return new UnionRowSource(next, this, (SqlSelectUnionStatement)statement, joinType, guard, context);
             }
             return new PushedJoinResultSet(next, this, table, joinType, guard, false, context);
         }
