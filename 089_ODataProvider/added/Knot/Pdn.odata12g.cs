@@ -168,7 +168,7 @@ namespace ODataProvider {
                 QueryParameter found = null;
                 for (int i = 0; parameters != null && i < parameters.Size() && found == null; i++) {
                     QueryParameter parameter = parameters.Get(i);
-                    if (parameter != null && NameComparer.K(parameter.GetName().TrimStart('@'), name.TrimStart('@'))) {
+                    if (parameter != null && NameComparer.K(WithoutMarker(parameter.GetName()), WithoutMarker(name))) {
                         found = parameter;
                     }
                 }
@@ -177,6 +177,11 @@ namespace ODataProvider {
                 }
                 expression.UpdateValue(new SqlValue(found.GetDataType(), found.GetOriginalValue(), formats));
             }
+        }
+
+        /// <summary>A parameter's name without its one leading "@".</summary>
+        private static string WithoutMarker(string name) {
+            return name.StartsWith("@") ? name.Substring(1) : name;
         }
 
         public void TestConnection() {
