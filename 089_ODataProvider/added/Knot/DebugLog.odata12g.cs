@@ -4,9 +4,7 @@
 // is 087's ExecModel (its static trace is Plain.cs's aax/d/Enter/Leave, now the same class), ported member by member
 // under 089's names: IDataSession is ExecutionScope, IStatementContext ExecutionRequest (WrappedDataStatement), QueryPlan
 // PushdownAnalyzer, ResultSetReader2 PagedResultSet2, PushdownReader PushedJoinResultSet, ExecSettings QueryOptions,
-// SelectSnapshot ColumnSelectStatement, UnionSelectReader UnionRowSource. 087's RegisterFunctions is not ported: 089's
-// FunctionResolver makes COUNT, COUNT_BIG, SUM, AVG, MIN and MAX itself (ResolveLocalFunction); the twins of 087's STDEV,
-// STDEVP, VAR, VARP and MEDIAN (NumericAggregateFunction over CountMarker) are held by no 089 file.
+// SelectSnapshot ColumnSelectStatement, UnionSelectReader UnionRowSource; RegisterFunctions: DebugLog.Functions.odata12g.cs.
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -26,6 +24,7 @@ namespace ODataProvider {
             this.connection = (IDataConnection2)connection;
             this.next = next;
             this.nextIsScope = next is ExecutionScope;
+            this.RegisterFunctions();
             this.settings = options;
             this.InitPageSize();
         }
