@@ -7,7 +7,7 @@
 // (mZ for [ ], S for the given pair; the callers add the brackets), the engine's QuoteHelper uV/d; Unescape/j a name without the
 // quotes of the rebuild options (QuoteHelper.Unquote, where 087's OracleConnector calls it at the same places).
 namespace ODataProvider {
-    internal static class ColumnResolver {
+    internal partial class ColumnResolver {
         internal interface ReferenceMarker { }
 
         private static readonly string[] Aggregates = { "SUM", "AVG", "MIN", "MAX", "COUNT", "COUNT_BIG", "STRING_AGG" };

@@ -13,7 +13,7 @@ namespace ODataProvider {
         SqlJoin GetJoin();
     }
 
-    internal abstract class ConditionNode : QuerySource, JoinedTableCondition {
+    internal abstract partial class ConditionNode : QuerySource, JoinedTableCondition, IJoinNode {
         private SqlConditionNode condition;
         private IJoinNode left;
         private IJoinNode right;

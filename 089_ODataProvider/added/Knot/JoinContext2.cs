@@ -16,7 +16,7 @@ using System;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal interface JoinContext2 {
+    internal partial interface JoinContext2 {
         IQueryContext GetContext();
 
         void SetNativeEnabled(bool flag);

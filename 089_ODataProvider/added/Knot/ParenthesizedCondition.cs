@@ -5,7 +5,7 @@
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal sealed class ParenthesizedCondition : QuerySource, JoinedTableCondition {
+    internal sealed class ParenthesizedCondition : QuerySource, JoinedTableCondition, IJoinNode {
         private readonly SqlConditionNode condition;
         private readonly SqlJoin join;
         private IJoinNode inner;
