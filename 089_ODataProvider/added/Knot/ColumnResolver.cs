@@ -60,7 +60,7 @@ namespace ODataProvider {
 
         /// <summary>The first part of an expression that none of the group's nodes matches, null when all of it is grouped (087's
         /// SelectPlanner.FindUngroupedNode: a part under a sub-query counts as grouped; the children walked are those that are
-        /// neither external nor derived, IJoinNode's two flags where 087's ChildNode tests HasExpression and HasWhere).</summary>
+        /// neither a value nor an aggregate, IsLeaf and HasParent where 087's ChildNode tests HasExpression and HasWhere: see the planner).</summary>
         public static IRowNode l(IRowNode node, System.Collections.Generic.HashSet<IJoinNode> groups, IQueryContext context) {
             foreach (IJoinNode group in groups) {
                 if (node.Matches(group, context)) {
@@ -75,7 +75,7 @@ namespace ODataProvider {
                 return node;
             }
             foreach (IJoinNode child in children) {
-                if (!child.IsExternal() && !child.IsDerived()) {
+                if (!child.IsLeaf() && !child.HasParent()) {
                     IRowNode found = l(child, groups, context);
                     if (found != null) {
                         return found;
