@@ -225,8 +225,9 @@ namespace ODataProvider {
                         } else {
                             node = new FunctionFormulaColumn(formula, host.GetFormulaBuilder().Build(formula), name, parent, host.GetFormulaContext());
                         }
-                    } else if (node == null) {
-                        // Otherwise the function is sent as it stands; its arguments are bound without it as their parent.
+                    } else {
+                        // Otherwise the function is sent as it stands (a window node made above too, as in both twins); its
+                        // arguments are bound without it as their parent.
                         node = new SimpleTerm(name, parent);
                         detached = true;
                     }
