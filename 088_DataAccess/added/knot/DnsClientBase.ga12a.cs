@@ -124,24 +124,12 @@ namespace DataAccess
 			}
 		}
 
-		/// <summary>Whether received datagrams are taken (SyslogClient hands the switch to its TCP session too); 087's
-		/// SetReceiveEnabled, the base's public switch of that kind.</summary>
-		public virtual void SetLocalTime(bool value)
-		{
-			lock (syncRoot)
-			{
-				receiveEnabled = value;
-				LockHelper.f(syncRoot);
-			}
-		}
-
-		private bool receiveEnabled = true;
 
 		private void OpenSocket()
 		{
 			try
 			{
-				AddressFamily family = remoteAddress != null ? remoteAddress.AddressFamily : AddressFamily.InterNetwork;
+				AddressFamily family = remoteAddress != null ? remoteAddress.AddressFamily : Family;
 				socket = new Socket(family, SocketType.Dgram, ProtocolType.Udp);
 				IPAddress local = family == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any;
 				if (localHost.Length > 0 && !IPAddress.TryParse(localHost, out local))
@@ -215,7 +203,7 @@ namespace DataAccess
 				}
 				else if (!IPAddress.TryParse(remoteHost, out remoteAddress))
 				{
-					remoteAddress = Resolve(remoteHost, AddressFamily.InterNetwork);
+					remoteAddress = Resolve(remoteHost, Family);
 				}
 			}
 		}
@@ -449,11 +437,6 @@ namespace DataAccess
 					{
 						byte[] data = new byte[args.BytesTransferred];
 						Array.Copy(args.Buffer, args.Offset, data, 0, data.Length);
-						while (!receiveEnabled)
-						{
-							System.Threading.Monitor.Wait(syncRoot, 100);
-							if (current != socket) return;
-						}
 						lastActivity = ArrayUtil.o();
 						IPEndPoint from = (IPEndPoint)args.RemoteEndPoint;
 						ProcessResponse(data, from.Address.ToString(), from.Port);
@@ -485,7 +468,25 @@ namespace DataAccess
 
 		protected internal virtual string AccessProperty(SettingRequest request) { return GetTransportParameter(request); }
 
-		protected internal virtual string GetTransportParameter(SettingRequest request) { return base.ApplySetting(request); }
+		/// <summary>The base's own setting: UseIPv6 (SyslogClient hands it here after its TCP session; "2" takes the family of
+		/// the address given, as 087's twin).</summary>
+		protected internal virtual string GetTransportParameter(SettingRequest request)
+		{
+			if (request.a("UseIPv6"))
+			{
+				if (request.S())
+				{
+					return "" + useIPv6;
+				}
+				useIPv6 = request.p().Trim() == "2" || request.b();
+				return "";
+			}
+			return base.ApplySetting(request);
+		}
+
+		private bool useIPv6;
+
+		private AddressFamily Family { get { return useIPv6 ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork; } }
 
 		// ---- timeout, waiting, log level ----
 
@@ -547,7 +548,11 @@ namespace DataAccess
 			LockHelper.f(syncRoot);
 		}
 
-		public override void ReleaseResources(bool disposing)
+		/// <summary>Dispose under SyslogClient's name SetLocalTime (it disposes its TCP session there, as LogSession.Release
+		/// disposes its two TCP parts): the socket is closed.</summary>
+		public override void ReleaseResources(bool disposing) { SetLocalTime(disposing); }
+
+		public virtual void SetLocalTime(bool disposing)
 		{
 			lock (syncRoot)
 			{

@@ -1,0 +1,50 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// ChannelBase under MailSession's readable names (ga12a), at the places where its short-named twins call the engine:
+	/// StoreError keeps an error for the action's end as OftpSession's SetLastError does (vQ; MailSession keeps a refused
+	/// recipient's error and goes on, and reads it back as pendingError in RunAction's finally, where OftpSession2 tests O),
+	/// CompleteAction is us and Interrupt uI (ga11 read them so at the same places of RunAction).
+	/// </summary>
+	internal partial class ChannelBase
+	{
+		public void StoreError(System.Exception error) { vQ(error); }
+
+		protected internal EdiException pendingError { get { return O; } }
+
+		public void CompleteAction() { us(); }
+
+		public void Interrupt() { uI(); }
+
+		/// <summary>A coded status (TcpTransport, the DNS client's TCP transport, overrides it with nothing; StreamConnection
+		/// declares and raises its own for its subclasses); the socket layer raises none.</summary>
+		public virtual void OnStatus(int code, string message) { }
+	}
+
+	internal static partial class DictionaryUtil
+	{
+		/// <summary>The local host's name (the SMTP client's HELO name when none is set), as 087's UdpSocketChannel reads it.</summary>
+		public static string GetLocalHostName() { return System.Net.Dns.GetHostName(); }
+	}
+
+	/// <summary>The store settings a certificate names (CertificateHandle: the keys StoreType, Store, StorePassword and
+	/// Subject, and whether they are given); implemented by it alone, read by no caller here.</summary>
+	internal interface IStoreKeys
+	{
+		string[] f();
+
+		bool L();
+	}
+
+	/// <summary>A result that pages by a next-page token (PageProvider, QueryFailoverReader, ClientPagingCursor). Each of them
+	/// takes the token as IErrorNotifier.NotifyError (QueryFailoverReader names its parameter rNextToken and hands it to the
+	/// two paging kinds), so SetNextPage, AnalyticsRequestHandler's call, is that.</summary>
+	internal interface IKeyTracked
+	{
+	}
+
+	internal static class KeyTrackedNames
+	{
+		public static void SetNextPage(this IKeyTracked result, string token) { ((IErrorNotifier)result).NotifyError(token); }
+	}
+}
