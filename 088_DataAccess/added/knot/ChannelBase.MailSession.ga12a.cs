@@ -48,3 +48,29 @@ namespace DataAccess
 		public static void SetNextPage(this IKeyTracked result, string token) { ((IErrorNotifier)result).NotifyError(token); }
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>The owner of a SyslogClient (its events, ga12a): y a message received (facility and severity with their names,
+	/// the timestamp, host name and text, whether it parsed, the raw bytes and the sender), and LogSession's lines of its TCP
+	/// part: NW a line at a level, Nc a coded line, tG and tI a line of a host, u and e the bytes of a host (LogSession's
+	/// LogBytes and LogBytesTagged), Kd a line at a level with no host. Its one caller each; no class implements it here.</summary>
+	internal interface ILogSink2
+	{
+		void y(int facility, string facilityName, int severity, string severityName, string timestamp, string hostname, string message, bool parsed, byte[] data, string address, int port);
+
+		void NW(string host, int port, int level, string message);
+
+		void Nc(string host, int port, int code, string message);
+
+		void tG(string host, int port, string message);
+
+		void tI(string host, int port, string message);
+
+		void u(string host, int port, byte[] data, string tag, string note, string extra, bool[] flags);
+
+		void e(string host, int port, byte[] data, string tag, string note, string extra, bool[] flags);
+
+		void Kd(int level, string message);
+	}
+}
