@@ -31,3 +31,32 @@ namespace DataAccess
 		public void b(byte[] bytes, int count) { Write(bytes, 0, count); }
 	}
 }
+
+namespace DataAccess
+{
+	internal partial class EmptyBytes
+	{
+		/// <summary>The whole number a text begins with (a sign, then digits; 0 for none): SyslogClient reads an RFC 5424
+		/// header's priority from "34>1" with it (so it stops at the first non-digit), OAuthAuthorizer a polling interval.
+		/// 090's twin of the syslog line calls its component base's E(text) at the same place.</summary>
+		public int S(string text)
+		{
+			text = (text ?? "").Trim();
+			int i = 0;
+			bool negative = false;
+			if (i < text.Length && (text[i] == '-' || text[i] == '+'))
+			{
+				negative = text[i] == '-';
+				i++;
+			}
+			long value = 0;
+			while (i < text.Length && text[i] >= '0' && text[i] <= '9' && value <= int.MaxValue)
+			{
+				value = value * 10 + (text[i] - '0');
+				i++;
+			}
+			if (negative) value = -value;
+			return (int)System.Math.Clamp(value, int.MinValue, int.MaxValue);
+		}
+	}
+}
