@@ -1,0 +1,30 @@
+namespace DataAccess
+{
+	internal partial class EmptyBytes
+	{
+		/// <summary>The line end CRLF as bytes (ga12a): GisbSender reads a receipt's leading header lines up to it and skips
+		/// e.Length after each; the MIME readers start their BoundarySearchStream on it, as on a header line's end.</summary>
+		public static readonly byte[] e = { 13, 10 };
+
+		/// <summary>The local path separator (ga12a): SftpFileSystem takes a remote path as absolute when it starts with
+		/// NormalizeSeparator(allowBackslash, hmn), which maps "\" to "/", so hmn is the platform's separator.</summary>
+		public static readonly string hmn = System.IO.Path.DirectorySeparatorChar.ToString();
+	}
+
+	internal partial class ByteBuilder
+	{
+		/// <summary>Whether two byte arrays are equal (the MAC and integrity tags of SSH, QUIC and TLS, SFTP handles).</summary>
+		public static bool bP(byte[] a, byte[] b) { return AreEqual(a, b); }
+	}
+
+	internal static partial class StringUtil2
+	{
+		/// <summary>A text's bytes in a named charset (the components pass their TextEncoder's charset).</summary>
+		public static byte[] GL(string text, string charset) { return EncodeString(text, charset); }
+
+		/// <summary>A text's bytes and back without a charset named: UTF-8, as DecodeString (AS2Sender's receipts and MIC).</summary>
+		public static byte[] EncodeText(string text) { return System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
+
+		public static string DecodeText(byte[] data) { return DecodeString(data); }
+	}
+}
