@@ -1,0 +1,40 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// StringUtil2's names of the protocol components (ga12a), each settled by its callers: U(separator, parts, start,
+	/// count) joins count parts (FtpClient an address's four numbers with ".", SshTransport two name parts with ""); xs a
+	/// number as hexadecimal (TlsHandshake logs "0x" + xs(value)); NewUniqueId a new unique text (AS2Sender's Message-ID
+	/// parts and MIC seed); GM the four-byte big-endian length at an offset (the SSH and SFTP packet length); Tx a number
+	/// as four big-endian bytes (the SSH MAC's sequence number; MultipartMessage's boundary from a random number) and TT
+	/// as eight (the SSH counters and UMAC nonce, built from a sequence number); R bytes as base64url without padding (the
+	/// DoH "?dns=" query of RFC 8484, the PKCE verifier and S256 challenge of RFC 7636, a JWT's x5t).
+	/// </summary>
+	internal static partial class StringUtil2
+	{
+		public static string U(string separator, string[] parts, int start, int count)
+		{
+			return string.Join(separator ?? "", parts, start, count);
+		}
+
+		public static string xs(long value) { return value.ToString("x"); }
+
+		public static string NewUniqueId() { return System.Guid.NewGuid().ToString("N"); }
+
+		public static int GM(byte[] data, int offset) { return (int)ReadBigEndian(data, offset, 4); }
+
+		public static byte[] Tx(int value) { return new byte[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }; }
+
+		public static byte[] TT(long value)
+		{
+			byte[] result = new byte[8];
+			for (int i = 7; i >= 0; i--)
+			{
+				result[i] = (byte)value;
+				value >>= 8;
+			}
+			return result;
+		}
+
+		public static string R(byte[] data) { return xh(M(14, data)); }
+	}
+}
