@@ -36,5 +36,8 @@ namespace DataAccess
 		}
 
 		public static string R(byte[] data) { return xh(M(14, data)); }
+
+		/// <summary>A text from an index on (the SMTP client's reply text after its code, as the three-argument form).</summary>
+		public static string Substring(string text, int start) { return text.Substring(start); }
 	}
 }
