@@ -21,5 +21,9 @@ namespace DataAccess
 		/// <summary>Whether the path is a folder (ScpTransferSession's isDirectory = new TempFile(path).Pt(); SftpSession and
 		/// ScpTransferClient recurse into such entries).</summary>
 		public bool Pt() { return System.IO.Directory.Exists(path); }
+
+		/// <summary>Whether the path is a file (ListFormatter answers "is a file, not a directory" when PM(); the FTP server
+		/// opens a download when PM(); OAuthAuthorizer reads its token cache only when w() and PM()).</summary>
+		public bool PM() { return System.IO.File.Exists(path); }
 	}
 }
