@@ -39,5 +39,14 @@ namespace DataAccess
 
 		/// <summary>A text from an index on (the SMTP client's reply text after its code, as the three-argument form).</summary>
 		public static string Substring(string text, int start) { return text.Substring(start); }
+
+		/// <summary>The split (ga11f's E and M) under its readable name: DigestAuthenticator splits a qop list at "," trimmed,
+		/// the certificate code an issuer's names at "," trimmed without empty pieces.</summary>
+		public static string[] Split(string text, string separators, bool trim) { return M(text, separators, trim); }
+
+		public static string[] Split(string text, string separators, bool trim, bool keepEmpty) { return E(text, separators, trim, keepEmpty); }
+
+		/// <summary>Bytes as a text in a named charset (DigestAuthenticator's DecodeToString, the inverse of EncodeString).</summary>
+		public static string DecodeString(byte[] data, string charset) { return System.Text.Encoding.GetEncoding(charset).GetString(data); }
 	}
 }
