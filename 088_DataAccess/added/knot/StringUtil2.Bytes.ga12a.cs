@@ -46,6 +46,23 @@ namespace DataAccess
 
 		public static string[] Split(string text, string separators, bool trim, bool keepEmpty) { return E(text, separators, trim, keepEmpty); }
 
+		/// <summary>All of an array as text (the forms of GetString and BytesToString with an offset and count).</summary>
+		public static string GetString(byte[] data) { return GetString(data, 0, data.Length); }
+
+		public static string BytesToString(byte[] data) { return BytesToString(data, 0, data.Length); }
+
+		/// <summary>A number as the hex of count bytes, 2 * count digits (LdapSession's hex dump: an offset with 4, a byte with 1;
+		/// TlsHandshake a status with 4), upper case when the flag says so.</summary>
+		public static string h(long value, int count, bool upperCase)
+		{
+			string hex = (value & (count >= 8 ? -1L : (1L << (8 * count)) - 1)).ToString(upperCase ? "X" : "x");
+			return hex.PadLeft(2 * count, '0');
+		}
+
+		/// <summary>Bytes in the PEM form of RFC 7468 under a label (TlsHandshake and CertificateHandle a "CERTIFICATE", the
+		/// key code "PRIVATE KEY" and "EC PUBLIC KEY").</summary>
+		public static byte[] S(byte[] data, string label) { return System.Text.Encoding.ASCII.GetBytes(new string(System.Security.Cryptography.PemEncoding.Write(label, data)) + "\n"); }
+
 		/// <summary>Bytes as a text in a named charset (DigestAuthenticator's DecodeToString, the inverse of EncodeString).</summary>
 		public static string DecodeString(byte[] data, string charset) { return System.Text.Encoding.GetEncoding(charset).GetString(data); }
 	}
