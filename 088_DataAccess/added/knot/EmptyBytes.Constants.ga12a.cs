@@ -1,10 +1,20 @@
+// CryptoService reads the components' static switches as Defaults: hmp (FIPS) and x() (Windows) are EmptyBytes' (ga12a).
+global using Defaults = DataAccess.EmptyBytes;
+
 namespace DataAccess
 {
 	internal partial class EmptyBytes
 	{
-		/// <summary>The line end CRLF as bytes (ga12a): GisbSender reads a receipt's leading header lines up to it and skips
+		/// <summary>CrLf under another name (ga12a): GisbSender reads a receipt's leading header lines up to it and skips
 		/// e.Length after each; the MIME readers start their BoundarySearchStream on it, as on a header line's end.</summary>
-		public static readonly byte[] e = { 13, 10 };
+		public static readonly byte[] e = CrLf;
+
+		/// <summary>The process's crypto switches that CryptoService reads beside hmp (FIPS) as Defaults (ga12a): hmr allows the
+		/// shorter keys of RC2, RC4, Blowfish and CAST5 (off: the minimum is 112 bits), t chooses the random generator (2
+		/// "hash_drbg", else "rng"); like hmp, off unless a caller sets them.</summary>
+		public static bool hmr;
+
+		public static int t;
 
 		/// <summary>The local path separator (ga12a): SftpFileSystem takes a remote path as absolute when it starts with
 		/// NormalizeSeparator(allowBackslash, hmn), which maps "\" to "/", so hmn is the platform's separator.</summary>
