@@ -571,3 +571,13 @@ namespace DataAccess
 		void OnError(int code, string message);
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>The dispatcher a client QuicConnection hands the packets it sends to when it has one (ga12a; its one call:
+	/// ProcessInboundPacket(the bytes, the host and port they are from)); no file makes a QuicConnection here.</summary>
+	internal interface ConnectionDispatcher
+	{
+		void ProcessInboundPacket(byte[] data, string host, int port);
+	}
+}
