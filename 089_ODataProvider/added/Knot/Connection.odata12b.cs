@@ -33,6 +33,9 @@ namespace ODataProvider {
         /// gives its short name when its prefix is one of them; 087's twin reads AttributeItem's namespace prefixes there).</summary>
         public ObjectList v() { return new ObjectList(namespaces.Keys); }
 
+        /// <summary>Declares a namespace of the item (SetOperation.cs:159).</summary>
+        public void nc(string prefix, string uri) { namespaces[prefix] = uri; }
+
         /// <summary>The values of the entry's positional row (ODataProvider.5.cs's ReadBytes reads a column's value by its
         /// position there when the row has a column index, the row that ODataEntryReader(document, true) fills).</summary>
         public ObjectList N() { return Entry.pp(); }

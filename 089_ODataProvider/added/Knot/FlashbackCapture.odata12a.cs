@@ -94,10 +94,10 @@ namespace ODataProvider {
         /// <summary>True only when DBA_FLASHBACK_ARCHIVE_TABLES lists the table ENABLED; a failed query is logged and counts as not enabled.</summary>
         private bool IsFlashbackEnabled(string table) {
             string found = "";
+            QueryParameterCollection parameters = new QueryParameterCollection();
+            parameters.Add(new QueryParameter("@p1", 16, table));
+            parameters.Add(new QueryParameter("@p2", 16, "ENABLED"));
             Read(delegate {
-                QueryParameterCollection parameters = new QueryParameterCollection();
-                parameters.Add(new QueryParameter("@p1", 16, table));
-                parameters.Add(new QueryParameter("@p2", 16, "ENABLED"));
                 SqlCriteria name = new SqlCriteria(new SqlGeneralColumn("TABLE_NAME"), ComparisonType.EQUAL, new SqlValueExpression("@p1"));
                 SqlCriteria status = new SqlCriteria(new SqlGeneralColumn("STATUS"), ComparisonType.EQUAL, new SqlValueExpression("@p2"));
                 SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
@@ -113,7 +113,7 @@ namespace ODataProvider {
                 if (rs.Next()) {
                     found = (string)rs.GetValue(0, 16);
                 }
-            }, false);
+            }, parameters, false);
             return StringUtil.EqualsIgnoreCase(found, table);
         }
 
@@ -136,15 +136,15 @@ namespace ODataProvider {
                         versions.CurrentVersion = (long)value;
                     }
                 }
-            }, true);
+            }, null, true);
         }
 
-        private void Read(Func<string> sql, Action<IResultSet> read, bool rethrow) {
+        private void Read(Func<string> sql, Action<IResultSet> read, QueryParameterCollection parameters, bool rethrow) {
             IResultSet rs = null;
             IDataStatement statement = null;
             try {
                 statement = access.CreateStatement(new SQLQuery(SqlParser.Parse(sql()), 1));
-                rs = access.ExecuteQuery(statement, null, 0);
+                rs = access.ExecuteQuery(statement, parameters, 0);
                 read(rs);
             } catch (Exception e) {
                 access.LogQuery(StringUtil.CJ(e), 2);

@@ -15,10 +15,6 @@ namespace ODataProvider {
     internal sealed class PSj : CommandBase {
         private ODataConnection2 connection;
 
-        public string GetDescription() {
-            return null;
-        }
-
         public void Execute(IStreamContext context) {
             string type = context.pp("CacheType");
             connection = (ODataConnection2)context.DV("connection");

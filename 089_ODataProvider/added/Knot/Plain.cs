@@ -15,7 +15,7 @@ namespace ODataProvider {
         public static bool IsEmpty(string s) { return P(s); }
     }
 
-    /// <summary>The planner's debug trace (written to the debug listeners only).</summary>
+    /// <summary>The planner's debug trace (written to the debug listeners only); the class is also the query executor (DebugLog.odata12g.cs).</summary>
     internal partial class DebugLog {
         public static void d(string message) { System.Diagnostics.Debug.WriteLine(message); }
 
