@@ -36,6 +36,9 @@ namespace ODataProvider {
         /// <summary>Declares a namespace of the item (SetOperation.cs:159).</summary>
         public void nc(string prefix, string uri) { namespaces[prefix] = uri; }
 
+        /// <summary>Drops a namespace of the item (UnsetOperation.cs:80, the same prefix and URI as SetOperation's nc).</summary>
+        public void ne(string prefix, string uri) { namespaces.Remove(prefix); }
+
         /// <summary>The values of the entry's positional row (ODataProvider.5.cs's ReadBytes reads a column's value by its
         /// position there when the row has a column index, the row that ODataEntryReader(document, true) fills).</summary>
         public ObjectList N() { return Entry.pp(); }
