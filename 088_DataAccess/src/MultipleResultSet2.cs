@@ -7,7 +7,7 @@ namespace DataAccess
 	/// Presents a list of result sets one at a time. Row calls go to the current set, and
 	/// underlying errors are rewrapped as ProviderException.
 	/// </summary>
-	internal class MultipleResultSet2 : IResultSet, IMultipleResultSet
+	internal partial class MultipleResultSet2 : IResultSet, IMultipleResultSet
 	{
 		private int index;
 

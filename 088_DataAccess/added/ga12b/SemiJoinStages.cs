@@ -419,7 +419,7 @@ namespace DataAccess
 	/// <summary>
 	/// The last stage of the semi-join rules and of CriteriaSubQueryStage (src/SemiAntiJoinInRule.cs,
 	/// SemiAntiJoinExistsRule.cs, 230.cs), which no part of 088 holds: a WHERE made of `column IN (SELECT column ...)` or
-	/// EXISTS (SELECT ...) conditions, under AND/OR and NOT, becomes joins of the main table with the sub-query's table
+	/// EXISTS (SELECT ...) conditions, under AND and a NOT of one, becomes joins of the main table with the sub-query's table
 	/// (LEFT SEMI for the semi/anti-join options, LEFT ANTI under NOT, INNER when both compared columns are the only key
 	/// of their tables or for CriteriaWithSubQuery), the sub-query's WHERE and limits taken over; a sub-query that
 	/// aggregates, groups or reads no source table throws. Ported from 087's readable twin SemiJoinNormalizer
@@ -486,11 +486,11 @@ namespace DataAccess
 			{
 				SqlTable table = mainTable[0];
 				// The engine holds `x IN (SELECT ...)` as a SqlConditionInSelect beside SqlCriteria (087's twin casts it to
-				// SqlCriteria and reads its right side as the sub-query): its left side and query are read, for IN only.
+				// SqlCriteria and reads its right side as the sub-query): its left side and query are read, for IN and = only.
 				SqlConditionInSelect inSelect = node as SqlConditionInSelect;
 				SqlCriteria condition = node as SqlCriteria;
 				SqlExpression compared = inSelect != null ? inSelect.GetLeft() : condition.GetLeft();
-				SqlQueryStatement subquery = inSelect != null ? (inSelect.GetOperator() == ComparisonType.IN ? inSelect.GetRightQuery() : null) : condition.GetRight() is SqlSubQueryExpression ? ((SqlSubQueryExpression)condition.GetRight()).GetQuery() : null;
+				SqlQueryStatement subquery = inSelect != null ? (inSelect.GetOperator() == ComparisonType.IN ? inSelect.GetRightQuery() : null) : condition.GetOperator() == ComparisonType.EQUAL && condition.GetRight() is SqlSubQueryExpression ? ((SqlSubQueryExpression)condition.GetRight()).GetQuery() : null;
 				if (subquery != null && (option == NormalizationOptions.SemiAntiJoinIN || option == NormalizationOptions.CriteriaWithSubQuery))
 				{
 					if (QueryAnalyzer.HasAggregateColumn(subquery.GetColumns()) || subquery.GetGroupBy().Size() != 0 || !subquery.GetTable().IsSourceTable() || !table.IsSourceTable() || !(compared is SqlGeneralColumn) || !(subquery.GetColumns().Get(0) is SqlGeneralColumn))
@@ -509,7 +509,7 @@ namespace DataAccess
 					SqlTable subqueryQualifier = new SqlTable(subqueryTable.GetCatalog(), table.GetSchema(), subqueryAlias, subqueryAlias);
 					SqlCriteria joinCondition = new SqlCriteria(CriteriaChecks.a(compared, node, qualifier.ForTable(mainQualifier)), ComparisonType.EQUAL, condition != null ? condition.GetCustomOp() : null, CriteriaChecks.a(subquery.GetColumns().Get(0), null, qualifier.ForTable(subqueryQualifier)));
 					joinType = KeyJoinType(table, (SqlGeneralColumn)compared, subquery.GetTable(), (SqlGeneralColumn)subquery.GetColumns().Get(0), metadata, joinType);
-					mainTable[0] = new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), mainAlias, new SqlJoin(joinType, subqueryTable, joinCondition), table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), table.GetCrossApply(), table.GetPivot());
+					mainTable[0] = CriteriaChecks.p(new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), mainAlias, table.GetJoin(), table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), table.GetCrossApply(), table.GetPivot()), subqueryTable, joinType, false, false, joinCondition);
 					criteria[0] = (SqlConditionNode)CriteriaChecks.a(subquery.GetCriteria(), null, qualifier.ForTable(subqueryQualifier));
 					limits[0] = subquery.GetLimitExpr();
 					limits[1] = subquery.GetOffsetExpr();
@@ -541,7 +541,7 @@ namespace DataAccess
 				criteria[0] = null;
 				return;
 			}
-			if (node is SqlCondition)
+			if (node is SqlCondition && ((SqlCondition)node).GetLogicOp() == SqlLogicalOperator.And)
 			{
 				SqlCondition and = (SqlCondition)node;
 				SqlExpression left = and.GetLeft();
@@ -550,23 +550,19 @@ namespace DataAccess
 				SqlConditionNode[] newRight = new SqlConditionNode[] { (SqlConditionNode)right };
 				Normalize(columns, mainTable, newLeft, joinType, limits, metadata);
 				Normalize(columns, mainTable, newRight, joinType, limits, metadata);
-				if (newLeft[0] != left && newRight[0] != right)
+				if (newLeft[0] == null || newRight[0] == null)
+				{
+					criteria[0] = newLeft[0] ?? newRight[0];
+				}
+				else if (newLeft[0] != left || newRight[0] != right)
 				{
 					criteria[0] = new SqlCondition(newLeft[0], and.GetLogicOp(), newRight[0]);
-				}
-				else if (newLeft[0] != null && newRight[0] == null)
-				{
-					criteria[0] = newLeft[0];
-				}
-				else if (newRight[0] != null && newLeft[0] == null)
-				{
-					criteria[0] = newRight[0];
 				}
 			}
 			else if (node is SqlConditionNot && joinType == JoinType.LEFT_SEMI)
 			{
 				SqlExpression inner = ((SqlConditionNot)node).GetCondition();
-				if (inner is SqlConditionNode)
+				if (inner is SqlConditionNode && !(inner is SqlCondition))
 				{
 					SqlConditionNode[] newInner = new SqlConditionNode[] { (SqlConditionNode)inner };
 					Normalize(columns, mainTable, newInner, JoinType.LEFT_ANTI, limits, metadata);

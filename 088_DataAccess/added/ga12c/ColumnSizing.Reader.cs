@@ -6,11 +6,17 @@ namespace DataAccess
 {
 	/// <summary>
 	/// A result that stands for another (ResultSetReader2.Read: when its current result Y() tells a count of affected
-	/// rows, the reader moves on to the next result first; 087's twin reads MultipleResultSet.GetCurrentResultSet there).
+	/// rows, the reader moves on to the next result first; 087's twin reads MultipleResultSet.GetCurrentResultSet there);
+	/// 088's twin MultipleResultSet2 gives its current result.
 	/// </summary>
 	internal interface IResultSetSource
 	{
 		IResultSet Y();
+	}
+
+	internal partial class MultipleResultSet2 : IResultSetSource
+	{
+		public IResultSet Y() { return current; }
 	}
 
 	/// <summary>
@@ -110,12 +116,16 @@ namespace DataAccess
 			return value is Guid ? value : value is string ? new Guid((string)value) : Guid.Empty;
 		}
 
-		/// <summary>A time value as a TimeSpan: a date's time of day, a DateTimeValue's ticks since 1970; anything else is zero.</summary>
+		/// <summary>A time value as a TimeSpan: a date's time of day, a DateTimeValue's ticks since 1970, a TimeValue's own; anything else is zero.</summary>
 		public static object V(object value)
 		{
 			if (value is DateTimeValue)
 			{
 				return new TimeSpan(((DateTimeValue)value).iN().Ticks - 621355968000000000L);
+			}
+			if (value is TimeValue)
+			{
+				return ((TimeValue)value).ToTimeSpan();
 			}
 			return value is TimeSpan ? value : value is DateTime ? ((DateTime)value).TimeOfDay : TimeSpan.Zero;
 		}

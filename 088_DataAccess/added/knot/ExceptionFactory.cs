@@ -7,7 +7,8 @@ namespace DataAccess
 	/// <summary>
 	/// The provider's errors with a numeric code (GoogleAnalyticsException: "[code] message"), after 087's readable twin
 	/// ErrorFactory (ConnectException): an error of a code and message, with its cause when one is given; a code alone
-	/// (FromCode) has no message; the message of b is formatted with its values as ErrorFactory.a formats them. Wrap and
+	/// (FromCode, or b without a message) takes the code's text, as 090's RestErrorMessages maps them (Text: the codes 088
+	/// throws so); the message of b is formatted with its values as ErrorFactory.a formats them. Wrap and
 	/// Convert give the exception as the provider throws it: a DbException stays as it is, anything else becomes error 500
 	/// with its message and itself as the cause.
 	/// </summary>
@@ -21,9 +22,22 @@ namespace DataAccess
 
 		public static GoogleAnalyticsException C(int code, string message, Exception inner) { return Wrap(code, message, inner); }
 
-		public static GoogleAnalyticsException FromCode(int code) { return Create(code, null); }
+		public static GoogleAnalyticsException FromCode(int code) { return Create(code, Text(code)); }
 
-		public static GoogleAnalyticsException b(int code, string message, object[] args) { return Create(code, ErrorFactory.a(message, args)); }
+		public static GoogleAnalyticsException b(int code, string message, object[] args) { return Create(code, ErrorFactory.a(message ?? Text(code), args)); }
+
+		private static string Text(int code)
+		{
+			switch (code)
+			{
+				case 201: return "Cannot execute a command on a closed connection.";
+				case 240: return "You must specify a connection object before executing the command.";
+				case 300: return "Cannot read a closed data reader.";
+				case 302: return "Cannot read past the last record in the result set.";
+				case 401: return "This method or property cannot be called on Null values.";
+			}
+			return "";
+		}
 
 		public static Exception Wrap(Exception e)
 		{
