@@ -7,7 +7,9 @@
 // and off, b checks the OVER clause (partition, order) against the function, m whether each row keeps the group's state;
 // GetCurrentValue, GetChildValues, GetResultCount, GetIsFirstRow and GetRowLimit are what a row hands the accumulator
 // (the argument's value, the extra arguments' values, the peers' step, a new partition, the partition's size). A bare '*'
-// argument counts every row: it becomes the constant 1. Knot only.
+// argument counts every row: it becomes the constant 1. Of AT it calls, besides the names 089's accumulators override
+// (ValidateArguments, SupportsWindow, GetKind, GetWidth, GetWidthRange), the twin's Initialize, Step, Finish and GetColumnSize,
+// which no 089 file names. Knot only.
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -209,7 +211,7 @@ namespace ODataProvider {
         protected override ColumnInfo FetchColumn(int position, int offset) {
             if (columnInfo == null) {
                 int type = accumulator.GetKind();
-                int size = accumulator.GetSize(type, true);
+                int size = accumulator.GetColumnSize(type, true);
                 int scale = accumulator.GetWidth(type, true);
                 int precision = accumulator.GetWidthRange(type, size, true);
                 columnInfo = new MetaInfo(position, "", "", "", "", GetText(), GetAlias2(), type, 0, size, precision, scale, false, false, false, true, true, false, false, null, null, null);
