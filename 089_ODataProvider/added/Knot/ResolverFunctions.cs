@@ -39,7 +39,7 @@ namespace ODataProvider {
         }
     }
 
-    internal class AggregateFunction : ResolverFunctionBase {
+    internal partial class AggregateFunction : ResolverFunctionBase {
         protected AggregateFunction(string name, int type, bool serverSide) : base(name, type, 0, 1, serverSide, true) { }
 
         /// <summary>F, the name of the count aggregate (SqlQueryRewriter's pivot counts when its value column is named so, where
