@@ -1,0 +1,307 @@
+// What builds a script's keyword tree, after its readable twin, 087's KeywordFactory, with the keyword description
+// KeywordDefinition (087's KeywordDescriptor) and the three keywords a compiled script needs itself (FileResource): the
+// root ScriptBlock (087's, mirorel:script: its info, nested scripts and finally child; its children run in order), the
+// info keyword InfoCommand (087's: the script's OperationDescriptor read from its attributes) and PrintKeyword (087's,
+// the text between elements). ContextValidator.S is the name 089's keywords call to build their parent's keyword first
+// (CaseKeyword). It tests the keywords 089 holds in 087's order; 087's others (setc, return, enum, first, last, restrict,
+// include, includec, map, cache, select, render, child, equals, exists, notexists, notequals, if, catch, break, push,
+// match, switch, default, import and the aliases) have no class in 089 yet, so a script naming one is refused as
+// unknown, as 087 refuses a name it does not know.
+using System;
+
+namespace ODataProvider {
+    /// <summary>A keyword of a parsed script (087's BaseTag): its run and the code it writes.</summary>
+    internal partial interface IScriptElement {
+        void Execute(RequestContext context);
+        void EmitCode(CodeWriter writer);
+    }
+
+    /// <summary>A keyword's bare name, its key under each scheme and other names that match it.</summary>
+    internal sealed class KeywordDefinition {
+        private readonly string name;
+        private readonly string mirorelKey;
+        private readonly string apiKey;
+        private readonly string arcKey;
+        private readonly string[] aliases;
+
+        public KeywordDefinition(string name, string mirorelKey, string apiKey, string arcKey, params string[] aliases) {
+            this.name = name;
+            this.mirorelKey = mirorelKey;
+            this.apiKey = apiKey;
+            this.arcKey = arcKey;
+            this.aliases = aliases;
+        }
+
+        private string KeyOf(string scheme) {
+            if ("mirorel".Equals(scheme)) return mirorelKey;
+            if ("api".Equals(scheme)) return apiKey;
+            if ("arc".Equals(scheme)) return arcKey;
+            return scheme + ":" + name;
+        }
+
+        /// <summary>The key under the node's scheme (087's GetKeyFor): mirorel for none.</summary>
+        public string P(DomNode node) {
+            string scheme = node == null || string.IsNullOrEmpty(node.GetPrefix()) ? "mirorel" : node.GetPrefix();
+            string key = KeyOf(scheme);
+            return string.IsNullOrEmpty(key) ? scheme + ":" + (node == null ? name : node.t()) : key;
+        }
+
+        /// <summary>The key under the scheme of a qualified name (087's GetKeyForName).</summary>
+        public string Resolve(string qualifiedName) { return KeyOf(GetScheme(qualifiedName)); }
+
+        /// <summary>Whether a name is the keyword's or one of its other names, without case (087's Matches).</summary>
+        public bool K(string localName) {
+            if (localName == null) return false;
+            if (string.Equals(localName, name, StringComparison.OrdinalIgnoreCase)) return true;
+            foreach (string alias in aliases ?? Array.Empty<string>()) {
+                if (string.Equals(localName, alias, StringComparison.OrdinalIgnoreCase)) return true;
+            }
+            return false;
+        }
+
+        public static string GetScheme(string qualifiedName) {
+            int colon = string.IsNullOrEmpty(qualifiedName) ? -1 : qualifiedName.IndexOf(':');
+            return colon > 0 ? qualifiedName.Substring(0, colon) : "mirorel";
+        }
+
+        public static bool HasKnownScheme(string qualifiedName) {
+            return qualifiedName != null && (qualifiedName.StartsWith("mirorel:") || qualifiedName.StartsWith("api:") || qualifiedName.StartsWith("arc:"));
+        }
+
+        /// <summary>A key under the scheme of a qualified name (087's QualifyKey): "api:last" and "call" give "api:call".</summary>
+        public static string l(string qualifiedName, string key) {
+            return string.IsNullOrEmpty(key) ? key : GetScheme(qualifiedName) + ":" + key;
+        }
+
+        public static string GetTagName(string qualifiedName, string key) { return l(qualifiedName, key); }
+    }
+
+    internal static class ContextValidator {
+        /// <summary>The keyword of a node, made once (none when it has one); a keyword that follows a condition is given
+        /// to it as its else branch (087's ICondition2.AttachElse).</summary>
+        public static IScriptElement S(DomNode node) {
+            if (node.jrs != null) {
+                return null;
+            }
+            string name = node.t();
+            if (!KeywordDefinition.HasKnownScheme(node.g())) {
+                throw new ConfigurationException("mirorel:parse", "Could not recognize the keyword '" + node.g() + "'. Please verify the keyword name.", node);
+            }
+            IScriptElement keyword;
+            if (InfoCommand.Descriptor.K(name)) keyword = new InfoCommand(node);
+            else if (SetOperation.Keyword.K(name)) keyword = new SetOperation(node);
+            else if (SetMultiOperation.Keyword.K(name)) keyword = new SetMultiOperation(node);
+            else if (CallKeyword.Definition.K(name)) keyword = new CallKeyword(node);
+            else if (UnsetOperation.Keyword.K(name)) keyword = new UnsetOperation(node);
+            else if (CaseKeyword.Definition.K(name)) keyword = new CaseKeyword(node);
+            else if (ThrowOperation.Keyword.K(name)) keyword = new ThrowOperation(node);
+            else if (TryOperation.Keyword.K(name)) keyword = new TryOperation(node);
+            else if (PrintKeyword.Definition.K(name)) keyword = new PrintKeyword(node);
+            else if (ScriptBlock.ScriptKeyword.K(name)) keyword = new ScriptBlock(node);
+            else if (ValidateOperation.Keyword.K(name)) keyword = new ValidateOperation(node);
+            else throw new ConfigurationException("mirorel:parse", "Could not recognize the keyword '" + name + "'. Please verify the keyword name.", node);
+            node.jrs = keyword;
+            return keyword;
+        }
+    }
+
+    /// <summary>The root of a script, mirorel:script (087's ScriptBlock): the parent of a nested script is a script;
+    /// its attributes method, lang/js/python (another language) and operation; it keeps its info child, nested
+    /// scripts and finally child. Run: the info made of the script's name when it has none (then its inputs are not
+    /// checked), its inputs checked against the info as a .rsd's are (OperationDescriptor.PrepareRequest) and read by
+    /// the children as their input, the children run in order, the finally child at the end.</summary>
+    internal sealed class ScriptBlock : IScriptElement {
+        internal static KeywordDefinition ScriptKeyword = new KeywordDefinition("script", "mirorel:script", "api:script", "arc:script");
+        private readonly string name;
+        private readonly DomNode element;
+        private readonly string scriptPath;
+        private string methods;
+        public string Language;
+        public string OperationFilter = "*";
+        private OperationDescriptor info;
+        private bool strictValidation = true;
+        private IScriptElement finallyElement;
+        public ObjectList ChildBlocks = new ObjectList();
+
+        public ScriptBlock(DomNode node) {
+            element = node;
+            name = ScriptKeyword.P(node);
+            scriptPath = node.Parser == null ? null : node.Parser.placeholderText;
+            if (node.S() != null) {
+                ContextValidator.S(node.S());
+                if (!(node.S().jrs is ScriptBlock)) {
+                    throw new ConfigurationException(GetName(), GetName() + " can not be used here.", node);
+                }
+            }
+            foreach (AttributeInfo attribute in node.Attributes) {
+                string key = attribute.GetName();
+                string value = attribute.GetValue();
+                if (string.Equals(key, "method", StringComparison.OrdinalIgnoreCase)) methods = value.ToLower();
+                else if (key.StartsWith("lang")) Language = value;
+                else if (key.Equals("js") || key.StartsWith("python")) Language = key.Equals("js") ? "js" : key;
+                else if (string.Equals(key, "operation", StringComparison.OrdinalIgnoreCase)) OperationFilter = value;
+                else throw new ConfigurationException(GetName(), "Unknown attribute \"" + key + "\".", node);
+            }
+            if (node.S() != null) {
+                ((ScriptBlock)node.S().jrs).AddChild(node);
+            }
+        }
+
+        public string GetName() { return name; }
+
+        /// <summary>A child that the script keeps (087's AddChild): its info (one), nested scripts.</summary>
+        public void AddChild(DomNode node) {
+            if (node.jrs is ScriptBlock) {
+                ChildBlocks.Add(node.jrs);
+            }
+        }
+
+        /// <summary>Its info, or that of its only nested script; the methods of its nested scripts listed on it.</summary>
+        public OperationDescriptor GetInfo() {
+            ObjectList children = element.Z();
+            if (info == null && children.Count == 1 && ((DomNode)children[0]).jrs is ScriptBlock) {
+                return ((ScriptBlock)((DomNode)children[0]).jrs).GetInfo();
+            }
+            if (info == null) {
+                return null;
+            }
+            string methodList = "";
+            foreach (ScriptBlock child in ChildBlocks) {
+                if (!string.IsNullOrEmpty(child.methods)) {
+                    methodList += (methodList.Equals("") ? "" : ", ") + child.methods;
+                    info.RegisterOperations(child.methods, child.element);
+                }
+            }
+            info.SetMethods(methodList);
+            return info;
+        }
+
+        internal void SetInfo(OperationDescriptor value) {
+            if (info != null) {
+                throw new ConfigurationException(GetName(), KeywordDefinition.l(GetName(), "info") + " can not be repeated within a " + GetName() + " section.", element);
+            }
+            info = value;
+        }
+
+        public void Execute(RequestContext context) {
+            if (Language != null) {
+                throw new ConnectorException(GetName(), "Compiled script doesn't support language attribute.");
+            }
+            string file = scriptPath == null ? "" : System.IO.Path.GetFileName(scriptPath);
+            if (info == null) {
+                info = new OperationDescriptor(GetName(), file);
+                info.ValidateByDefault = true;
+                strictValidation = false;
+            }
+            if (!OperationFilter.Equals("*") && !file.Equals(OperationFilter) && element.S() != null) {
+                return;
+            }
+            try {
+                if (strictValidation) {
+                    context.RunWithInput(info.PrepareRequest(context.GetCurrentInput(), context), RunChildren);
+                }
+                else {
+                    RunChildren(context);
+                }
+            }
+            catch (ConnectorException) {
+                throw;
+            }
+            catch (Exception e) {
+                throw new ConnectorException("system", ExceptionFormatter.N(e), e);
+            }
+        }
+
+        private void RunChildren(RequestContext context) {
+            foreach (DomNode child in element.Z()) {
+                if (child.jrs is IScriptElement && !(child.jrs is InfoCommand)) {
+                    ((IScriptElement)child.jrs).Execute(context);
+                }
+            }
+        }
+
+        /// <summary>The code of its children in order (087's WriteCSharpBody, inline).</summary>
+        public void EmitCode(CodeWriter writer) {
+            foreach (DomNode child in element.Z()) {
+                if (child.jrs is IScriptElement) {
+                    ((IScriptElement)child.jrs).EmitCode(writer);
+                }
+            }
+        }
+    }
+
+    /// <summary>mirorel:info (087's InfoCommand): the script's OperationDescriptor, read from the info element as its
+    /// text (desc, title, url, treatas, keywords, prop..., validate, compileoptions, connection, restrictuser,
+    /// restrictrole and other:* attributes, its inputs and outputs as children); it runs nothing.</summary>
+    internal sealed class InfoCommand : IScriptElement {
+        internal static KeywordDefinition Descriptor = new KeywordDefinition("info", "mirorel:info", "api:info", "arc:info");
+        private readonly string name;
+        private readonly OperationDescriptor info;
+
+        public InfoCommand(DomNode node) {
+            name = Descriptor.P(node);
+            ContextValidator.S(node.S());
+            string file = node.Parser == null || node.Parser.placeholderText == null ? "" : System.IO.Path.GetFileName(node.Parser.placeholderText);
+            System.Text.StringBuilder text = new System.Text.StringBuilder("<" + name);
+            foreach (AttributeInfo attribute in node.Attributes) {
+                string key = attribute.GetName();
+                string lower = key.ToLower();
+                bool known = lower.StartsWith("desc") || lower.StartsWith("title") || lower.StartsWith("url") || lower.Equals("treatas") || lower.Equals("keywords") || lower.StartsWith("prop") || lower.Equals("validate") || lower.Equals("compileoptions") || lower.Equals("connection") || lower.Equals("restrictuser") || lower.Equals("restrictrole");
+                if (!known && !"other".Equals(attribute.GetPrefix())) {
+                    throw new ConfigurationException(name, "Attribute " + key + " is not recognized by Info keyword.", node);
+                }
+                text.Append(' ').Append(known ? key : "other:" + key).Append("=\"").Append(System.Security.SecurityElement.Escape(attribute.GetValue())).Append('"');
+            }
+            text.Append('>');
+            info = new OperationDescriptor(name, file);
+            info.ReadDefinitions(text.ToString(), node.jro.W() > 0 ? node.jro.ToString() : null, "</", name, ">");
+            if (node.S() != null && node.S().jrs is ScriptBlock) {
+                ((ScriptBlock)node.S().jrs).SetInfo(info);
+            }
+        }
+
+        public OperationDescriptor GetOutput() { return info; }
+
+        public void Execute(RequestContext context) { }
+
+        public void EmitCode(CodeWriter writer) { }
+    }
+
+    /// <summary>mirorel:print (087's PrintKeyword): its text, with [..] values filled in unless literal, written to
+    /// the run's output stream when it holds one (printtofeed and literal its attributes).</summary>
+    internal sealed class PrintKeyword : IScriptElement {
+        internal static KeywordDefinition Definition = new KeywordDefinition("print", "mirorel:print", "api:print", "arc:print");
+        private readonly string name;
+        private readonly DomNode element;
+        private readonly System.Text.StringBuilder content = new System.Text.StringBuilder();
+        private bool isLiteral;
+
+        public PrintKeyword(DomNode node) {
+            element = node;
+            name = Definition.P(node);
+            content.Append(node.jro.ToString());
+            foreach (AttributeInfo attribute in node.Attributes) {
+                string key = attribute.GetName();
+                bool on = "true".Equals(attribute.GetValue().ToLower());
+                if (string.Equals(key, "literal", StringComparison.OrdinalIgnoreCase)) isLiteral = on;
+                else if (!string.Equals(key, "printtofeed", StringComparison.OrdinalIgnoreCase)) throw new ConfigurationException(name, "Unknown attribute \"" + key + "\".", node);
+            }
+        }
+
+        internal void AppendOutput(string text) { content.Append(text); }
+
+        public void Execute(RequestContext context) {
+            if (context.OutputStream == null) {
+                return;
+            }
+            string text = isLiteral ? content.ToString() : new AttributeValue(content.ToString(), element).Q(context);
+            if (text != null) {
+                byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
+                context.OutputStream.Write(bytes, 0, bytes.Length);
+            }
+        }
+
+        /// <summary>087 writes a print call here; no 089 caller names CodeWriter's form of it, so none is written.</summary>
+        public void EmitCode(CodeWriter writer) { }
+    }
+}
