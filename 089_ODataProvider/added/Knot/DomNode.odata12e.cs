@@ -297,7 +297,7 @@ namespace ODataProvider {
 
     /// <summary>The base of MarkupParser (087's MarkupReaderBase): the error raised on the parser's thread is kept
     /// (C) and thrown at the next character (H); an unknown setting is refused.</summary>
-    internal class ParserBase {
+    internal partial class ParserBase {
         protected internal ConnectorException pendingError;
         protected internal object syncRoot;
 
@@ -357,7 +357,9 @@ namespace ODataProvider {
     /// <summary>An error of the markup parser with its number (087's ExceptionFormatter(code, text)); C gives an
     /// error's text (087's ExceptionFormatter.H), as TryOperation and the event queue word it.</summary>
     internal class ParseException : ConnectorException {
-        public ParseException(int code, string message) : base(code.ToString(), message) { }
+        public ParseException(int code, string message) : base(code.ToString(), message) { Code = code; }
+
+        public int Code { get; }
 
         public static string C(Exception e) { return ExceptionFormatter.N(e); }
     }

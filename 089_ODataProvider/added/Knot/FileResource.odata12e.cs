@@ -276,6 +276,19 @@ namespace ODataProvider {
         /// <summary>The folder of the script being run, or none.</summary>
         public string GetFolder() { return folders.Count == 0 ? null : folders[folders.Count - 1]; }
 
+        /// <summary>The line of the keyword being run (087's SetStage), which an error of the run names.</summary>
+        public int Stage;
+
+        public void yK(int line) { Stage = line; }
+
+        /// <summary>A keyword's start, error and end (087's NotifyEnter, NotifyError, NotifyExit): 087 tells them to the
+        /// listener a debugging host sets; a driver's run has none, so they tell no one.</summary>
+        public void N(IScriptElement keyword) { }
+
+        public void H(IScriptElement keyword, ConnectorException error) { }
+
+        public void m(IScriptElement keyword) { }
+
         /// <summary>The stream a print writes to (087's stored stream, a web request's response): a driver's run
         /// holds none.</summary>
         public System.IO.Stream OutputStream;
