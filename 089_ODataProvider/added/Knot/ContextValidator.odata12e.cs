@@ -236,9 +236,11 @@ namespace ODataProvider {
     internal sealed class InfoCommand : IScriptElement {
         internal static KeywordDefinition Descriptor = new KeywordDefinition("info", "mirorel:info", "api:info", "arc:info");
         private readonly string name;
+        private readonly DomNode element;
         private readonly OperationDescriptor info;
 
         public InfoCommand(DomNode node) {
+            element = node;
             name = Descriptor.P(node);
             ContextValidator.S(node.S());
             string file = node.Parser == null || node.Parser.placeholderText == null ? "" : System.IO.Path.GetFileName(node.Parser.placeholderText);
@@ -264,7 +266,15 @@ namespace ODataProvider {
 
         public void Execute(RequestContext context) { }
 
-        public void EmitCode(CodeWriter writer) { }
+        /// <summary>Nothing to do but a comment (087's WriteNoOp).</summary>
+        public void EmitCode(CodeWriter writer) {
+            if (!(writer is CallCodeWriter)) {
+                writer.d(name);
+                return;
+            }
+            writer.t(element).K();
+            writer.f("There is nothing to be done when Info Executes").K();
+        }
     }
 
     /// <summary>mirorel:print (087's PrintKeyword): its text, with [..] values filled in unless literal, written to
@@ -275,6 +285,7 @@ namespace ODataProvider {
         private readonly DomNode element;
         private readonly System.Text.StringBuilder content = new System.Text.StringBuilder();
         private bool isLiteral;
+        private bool printToFeed;
 
         public PrintKeyword(DomNode node) {
             element = node;
@@ -284,7 +295,8 @@ namespace ODataProvider {
                 string key = attribute.GetName();
                 bool on = "true".Equals(attribute.GetValue().ToLower());
                 if (string.Equals(key, "literal", StringComparison.OrdinalIgnoreCase)) isLiteral = on;
-                else if (!string.Equals(key, "printtofeed", StringComparison.OrdinalIgnoreCase)) throw new ConfigurationException(name, "Unknown attribute \"" + key + "\".", node);
+                else if (string.Equals(key, "printtofeed", StringComparison.OrdinalIgnoreCase)) printToFeed = on;
+                else throw new ConfigurationException(name, "Unknown attribute \"" + key + "\".", node);
             }
         }
 
@@ -301,7 +313,34 @@ namespace ODataProvider {
             }
         }
 
-        /// <summary>087 writes a print call here; no 089 caller names CodeWriter's form of it, so none is written.</summary>
-        public void EmitCode(CodeWriter writer) { }
+        /// <summary>A call of MIRORELPrintKeyWord with the text (a text without [..] parts written as literal), cut
+        /// into a buffer variable by 32,768 characters when longer (087's GenerateExec).</summary>
+        public void EmitCode(CodeWriter writer) {
+            if (!(writer is CallCodeWriter)) {
+                writer.d(name);
+                return;
+            }
+            CallCodeWriter call = (CallCodeWriter)writer;
+            writer.f(content.ToString()).K();
+            string text = content.ToString();
+            bool literal = isLiteral;
+            if (!literal && !new AttributeValue(text, element).Q()) {
+                writer.f("No Dynamic content, the compiled code is optimized.").K();
+                literal = true;
+                text = new AttributeValue(text, element).Q(null);
+            }
+            object value = text;
+            if (text.Length > 32768) {
+                CodeVariable buffer = new CodeVariable { O = writer.l("buffer") };
+                writer.u("String ").u(buffer.O).u(" = \"\"").E();
+                for (int i = 0; i < text.Length; i += 32768) {
+                    writer.u(buffer.O).u(" += ").WriteQuoted(text.Substring(i, System.Math.Min(32768, text.Length - i))).E();
+                }
+                value = buffer;
+            }
+            writer.u("MIRORELPrintKeyWord.Exec(");
+            call.y("MIRORELPrintKeyWord", name, value, printToFeed, literal).u(", ");
+            writer.H().u(")").E();
+        }
     }
 }
