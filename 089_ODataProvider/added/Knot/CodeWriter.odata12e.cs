@@ -5,7 +5,7 @@
 // are those the keywords call, each read from the place of the same call in 087's twin keyword: u Write, K NewLine, E
 // EndStatement, E(n) TrimTail, i Indent, t() Outdent, t(node) WriteCommentRef, f WriteComment, X(format, args)
 // WriteFormat, l CreateVariable, C CreateContextVariable, A GetContextVariable, X() ReleaseContextVariable, H
-// WriteContext, d Unsupported, y WriteConstructor.
+// WriteContext, d Unsupported, y WriteConstructor (CallCodeWriter) and ReleaseVariable, A(name) GetVariableName.
 using System.Collections.Generic;
 using System.Text;
 
@@ -83,13 +83,19 @@ namespace ODataProvider {
 
         public string A() { return GetVariableName("ctx"); }
 
-        public string X() {
-            string name = GetVariableName("ctx");
-            variableCounters["ctx"]--;
-            return name;
-        }
+        public string X() { return y("ctx"); }
 
         public CodeWriter H() { return u(A()); }
+
+        /// <summary>The current name of a variable (087's GetVariableName).</summary>
+        public string A(string baseName) { return GetVariableName(baseName); }
+
+        /// <summary>A variable given back, its number free again (087's ReleaseVariable).</summary>
+        public string y(string baseName) {
+            string name = GetVariableName(baseName);
+            variableCounters[baseName]--;
+            return name;
+        }
 
         protected CodeWriter WriteEscaped(string text, string prefix, string lineContinuation, string suffix) {
             if (text == null) return u("null");

@@ -278,7 +278,8 @@ namespace ODataProvider {
     }
 
     /// <summary>mirorel:print (087's PrintKeyword): its text, with [..] values filled in unless literal, written to
-    /// the run's output stream when it holds one (printtofeed and literal its attributes).</summary>
+    /// the run's stream when it holds one (Qo: a web request's response in 087, none in a driver's run unless a
+    /// mirorel:set takes its children's text; printtofeed and literal its attributes).</summary>
     internal sealed class PrintKeyword : IScriptElement {
         internal static KeywordDefinition Definition = new KeywordDefinition("print", "mirorel:print", "api:print", "arc:print");
         private readonly string name;
@@ -303,13 +304,14 @@ namespace ODataProvider {
         internal void AppendOutput(string text) { content.Append(text); }
 
         public void Execute(RequestContext context) {
-            if (context.OutputStream == null) {
+            IRequestBody stream = context.Qo();
+            if (stream == null) {
                 return;
             }
             string text = isLiteral ? content.ToString() : new AttributeValue(content.ToString(), element).Q(context);
             if (text != null) {
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
-                context.OutputStream.Write(bytes, 0, bytes.Length);
+                stream.Write(bytes, 0, bytes.Length);
             }
         }
 

@@ -369,6 +369,9 @@ namespace ODataProvider {
         public ConfigurationException(string code, string message, DomNode node) : base(code, message) { Node = node; }
 
         public DomNode Node { get; }
+
+        /// <summary>The error's details (mirorel:throw's details attribute; 087's SetDetails).</summary>
+        public void N(string details) { SetDetails(details); }
     }
 
     public partial class ObjectList {

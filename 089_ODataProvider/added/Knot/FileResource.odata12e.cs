@@ -289,10 +289,6 @@ namespace ODataProvider {
 
         public void m(IScriptElement keyword) { }
 
-        /// <summary>The stream a print writes to (087's stored stream, a web request's response): a driver's run
-        /// holds none.</summary>
-        public System.IO.Stream OutputStream;
-
         /// <summary>Runs the given step with an item as the current input (087 makes a script's validated input a parent
         /// of "_input"; the driver's items have no parents, so the run reads it as its input).</summary>
         public void RunWithInput(ODataEntryDocument input, Action<RequestContext> step) {

@@ -8,7 +8,7 @@ using System.Collections;
 using System.Text.RegularExpressions;
 
 namespace ODataProvider {
-    internal static class TextUtil {
+    internal static partial class TextUtil {
         public static string K(SqlStringBuilder buffer, int start, int end) { return buffer.ToString().Substring(start, end - start); }
 
         public static string K(string text, int start) { return text.Substring(start); }
