@@ -1,10 +1,10 @@
 // What builds a script's keyword tree, after its readable twin, 087's KeywordFactory, with the keyword description
 // KeywordDefinition (087's KeywordDescriptor) and the three keywords a compiled script needs itself (FileResource): the
-// root ScriptBlock (087's, mirorel:script: its info, nested scripts and finally child; its children run in order), the
+// root ScriptBlock (087's, mirorel:script: its info, nested scripts, catch and finally children; its children run in order), the
 // info keyword InfoCommand (087's: the script's OperationDescriptor read from its attributes) and PrintKeyword (087's,
 // the text between elements). ContextValidator.S is the name 089's keywords call to build their parent's keyword first
 // (CaseKeyword). It tests the keywords 089 holds in 087's order; 087's others (setc, return, enum, first, last, restrict,
-// include, includec, map, cache, select, render, child, equals, exists, notexists, notequals, if, catch, break, push,
+// include, includec, map, cache, select, render, child, equals, exists, notexists, notequals, if, break, push,
 // match, switch, default, import and the aliases) have no class in 089 yet, so a script naming one is refused as
 // unknown, as 087 refuses a name it does not know.
 using System;
@@ -95,21 +95,35 @@ namespace ODataProvider {
             else if (UnsetOperation.Keyword.K(name)) keyword = new UnsetOperation(node);
             else if (CaseKeyword.Definition.K(name)) keyword = new CaseKeyword(node);
             else if (ThrowOperation.Keyword.K(name)) keyword = new ThrowOperation(node);
+            else if (FinallyClause.Keyword.K(name)) keyword = new FinallyClause(node);
             else if (TryOperation.Keyword.K(name)) keyword = new TryOperation(node);
             else if (PrintKeyword.Definition.K(name)) keyword = new PrintKeyword(node);
+            else if (CatchClause.Keyword.K(name)) keyword = new CatchClause(node);
             else if (ScriptBlock.ScriptKeyword.K(name)) keyword = new ScriptBlock(node);
             else if (ValidateOperation.Keyword.K(name)) keyword = new ValidateOperation(node);
             else throw new ConfigurationException("mirorel:parse", "Could not recognize the keyword '" + name + "'. Please verify the keyword name.", node);
             node.jrs = keyword;
+            if (node.S() != null) {
+                Attach(node.S().jrs, node);
+            }
             return keyword;
+        }
+
+        /// <summary>A keyword that takes sections is told of a child once its keyword is made (087's AttachElse), each
+        /// under its own name.</summary>
+        private static void Attach(object parent, DomNode child) {
+            if (parent is TryOperation) ((TryOperation)parent).AddChild(child);
+            else if (parent is CallKeyword) ((CallKeyword)parent).RegisterChild(child);
+            else if (parent is ScriptBlock) ((ScriptBlock)parent).AddChild(child);
         }
     }
 
     /// <summary>The root of a script, mirorel:script (087's ScriptBlock): the parent of a nested script is a script;
     /// its attributes method, lang/js/python (another language) and operation; it keeps its info child, nested
-    /// scripts and finally child. Run: the info made of the script's name when it has none (then its inputs are not
-    /// checked), its inputs checked against the info as a .rsd's are (OperationDescriptor.PrepareRequest) and read by
-    /// the children as their input, the children run in order, the finally child at the end.</summary>
+    /// scripts, catch and finally children. Run: the info made of the script's name when it has none (then its inputs
+    /// are not checked), its inputs checked against the info as a .rsd's are (OperationDescriptor.PrepareRequest) and
+    /// read by the children as their input, the children run in order (an error handed to the catch children), the
+    /// finally child at the end.</summary>
     internal sealed class ScriptBlock : IScriptElement {
         internal static KeywordDefinition ScriptKeyword = new KeywordDefinition("script", "mirorel:script", "api:script", "arc:script");
         private readonly string name;
@@ -120,7 +134,8 @@ namespace ODataProvider {
         public string OperationFilter = "*";
         private OperationDescriptor info;
         private bool strictValidation = true;
-        private IScriptElement finallyElement;
+        private FinallyClause finallyElement;
+        private readonly ObjectList exceptionHandlers = new ObjectList();
         public ObjectList ChildBlocks = new ObjectList();
 
         public ScriptBlock(DomNode node) {
@@ -142,17 +157,33 @@ namespace ODataProvider {
                 else if (string.Equals(key, "operation", StringComparison.OrdinalIgnoreCase)) OperationFilter = value;
                 else throw new ConfigurationException(GetName(), "Unknown attribute \"" + key + "\".", node);
             }
-            if (node.S() != null) {
-                ((ScriptBlock)node.S().jrs).AddChild(node);
-            }
         }
 
         public string GetName() { return name; }
 
-        /// <summary>A child that the script keeps (087's AddChild): its info (one), nested scripts.</summary>
+        /// <summary>A child that the script keeps (087's AddChild): its catch sections, its info (one), nested scripts,
+        /// its finally section (one); sections and info are taken out of the children that run.</summary>
         public void AddChild(DomNode node) {
-            if (node.jrs is ScriptBlock) {
+            if (node.jrs is CatchClause) {
+                element.N(node);
+                exceptionHandlers.Add(node.jrs);
+            }
+            else if (node.jrs is InfoCommand) {
+                if (info != null) {
+                    throw new ConfigurationException(GetName(), KeywordDefinition.l(GetName(), "info") + " can not be repeated within a " + GetName() + " section.", element);
+                }
+                info = ((InfoCommand)node.jrs).GetOutput();
+                element.N(node);
+            }
+            else if (node.jrs is ScriptBlock) {
                 ChildBlocks.Add(node.jrs);
+            }
+            else if (node.jrs is FinallyClause) {
+                if (finallyElement != null) {
+                    throw new ConfigurationException(GetName(), KeywordDefinition.l(GetName(), "finally") + " can not be repeated within a " + GetName() + " section.", element);
+                }
+                finallyElement = (FinallyClause)node.jrs;
+                element.N(node);
             }
         }
 
@@ -176,13 +207,6 @@ namespace ODataProvider {
             return info;
         }
 
-        internal void SetInfo(OperationDescriptor value) {
-            if (info != null) {
-                throw new ConfigurationException(GetName(), KeywordDefinition.l(GetName(), "info") + " can not be repeated within a " + GetName() + " section.", element);
-            }
-            info = value;
-        }
-
         public void Execute(RequestContext context) {
             if (Language != null) {
                 throw new ConnectorException(GetName(), "Compiled script doesn't support language attribute.");
@@ -204,20 +228,35 @@ namespace ODataProvider {
                     RunChildren(context);
                 }
             }
-            catch (ConnectorException) {
-                throw;
-            }
-            catch (Exception e) {
-                throw new ConnectorException("system", ExceptionFormatter.N(e), e);
+            finally {
+                if (finallyElement != null) {
+                    finallyElement.Execute(context);
+                }
             }
         }
 
+        /// <summary>The children in order; an error goes to the catch sections in turn until one catches it
+        /// (087's ProcessException), else on.</summary>
         private void RunChildren(RequestContext context) {
-            foreach (DomNode child in element.Z()) {
-                if (child.jrs is IScriptElement && !(child.jrs is InfoCommand)) {
-                    ((IScriptElement)child.jrs).Execute(context);
-                }
+            try {
+                Sections.RunChildren(element)(context);
             }
+            catch (ConnectorException e) {
+                if (!ProcessException(e, context)) throw;
+            }
+            catch (Exception e) {
+                ConnectorException wrapped = new ConnectorException("system", ExceptionFormatter.N(e), e);
+                if (!ProcessException(wrapped, context)) throw wrapped;
+            }
+        }
+
+        private bool ProcessException(ConnectorException error, RequestContext context) {
+            foreach (CatchClause handler in exceptionHandlers) {
+                handler.u(error);
+                handler.Execute(context);
+                if (handler.N()) return true;
+            }
+            return false;
         }
 
         /// <summary>The code of its children in order (087's WriteCSharpBody, inline).</summary>
@@ -257,9 +296,6 @@ namespace ODataProvider {
             text.Append('>');
             info = new OperationDescriptor(name, file);
             info.ReadDefinitions(text.ToString(), node.jro.W() > 0 ? node.jro.ToString() : null, "</", name, ">");
-            if (node.S() != null && node.S().jrs is ScriptBlock) {
-                ((ScriptBlock)node.S().jrs).SetInfo(info);
-            }
         }
 
         public OperationDescriptor GetOutput() { return info; }
