@@ -121,8 +121,7 @@ namespace ODataProvider {
     /// <summary>The root of a script, mirorel:script (087's ScriptBlock): the parent of a nested script is a script;
     /// its attributes method, lang/js/python (another language) and operation; it keeps its info child, nested
     /// scripts, catch and finally children. Run: the info made of the script's name when it has none (then its inputs
-    /// are not checked), its inputs checked against the info as a .rsd's are (OperationDescriptor.PrepareRequest) and
-    /// read by the children as their input, the children run in order (an error handed to the catch children), the
+    /// are not checked), its inputs checked against the info and read by the children as their input, the children run in order (an error handed to the catch children), the
     /// finally child at the end.</summary>
     internal sealed class ScriptBlock : IScriptElement {
         internal static KeywordDefinition ScriptKeyword = new KeywordDefinition("script", "mirorel:script", "api:script", "arc:script");
@@ -214,15 +213,20 @@ namespace ODataProvider {
             string file = scriptPath == null ? "" : System.IO.Path.GetFileName(scriptPath);
             if (info == null) {
                 info = new OperationDescriptor(GetName(), file);
-                info.ValidateByDefault = true;
+                // 087's eew, "an info the script made itself": the usage text then says the script describes nothing
+                info.UseDefaultDescription = true;
                 strictValidation = false;
             }
-            if (!OperationFilter.Equals("*") && !file.Equals(OperationFilter) && element.S() != null) {
+            if (!OperationFilter.Equals("*") && !(scriptPath ?? "").Equals(OperationFilter) && element.S() != null) {
                 return;
             }
             try {
                 if (strictValidation) {
-                    context.RunWithInput(info.PrepareRequest(context.GetCurrentInput(), context), RunChildren);
+                    // a .rsd's or .rsc's inputs are read as a table's (PrepareRequest reads the query's table; 087's n),
+                    // another script's as a call's (BuildRequestParameters; 087's r)
+                    bool schema = scriptPath != null && (scriptPath.EndsWith(".rsd") || scriptPath.EndsWith(".rsc"));
+                    ODataEntryDocument input = context.GetCurrentInput();
+                    context.RunWithInput(schema ? info.PrepareRequest(input, context) : info.BuildRequestParameters(input, context), RunChildren);
                 }
                 else {
                     RunChildren(context);
@@ -269,9 +273,10 @@ namespace ODataProvider {
         }
     }
 
-    /// <summary>mirorel:info (087's InfoCommand): the script's OperationDescriptor, read from the info element as its
-    /// text (desc, title, url, treatas, keywords, prop..., validate, compileoptions, connection, restrictuser,
-    /// restrictrole and other:* attributes, its inputs and outputs as children); it runs nothing.</summary>
+    /// <summary>mirorel:info (087's InfoCommand): the script's OperationDescriptor, read from the info element written
+    /// back as text as 087 writes it (desc..., title..., url..., treatas, keywords, prop..., validate, compileoptions,
+    /// connection, restrictuser, restrictrole and other:* attributes, the element's text with its inputs and outputs);
+    /// it runs nothing.</summary>
     internal sealed class InfoCommand : IScriptElement {
         internal static KeywordDefinition Descriptor = new KeywordDefinition("info", "mirorel:info", "api:info", "arc:info");
         private readonly string name;
@@ -283,15 +288,36 @@ namespace ODataProvider {
             name = Descriptor.P(node);
             ContextValidator.S(node.S());
             string file = node.Parser == null || node.Parser.placeholderText == null ? "" : System.IO.Path.GetFileName(node.Parser.placeholderText);
-            System.Text.StringBuilder text = new System.Text.StringBuilder("<" + name);
+            string description = "", keywords = "", title = "", treatas = "list", url = "", properties = "";
+            string compileoptions = "", connection = "", restrictuser = "", restrictrole = "";
+            int validate = -1;
+            System.Text.StringBuilder others = new System.Text.StringBuilder();
             foreach (AttributeInfo attribute in node.Attributes) {
                 string key = attribute.GetName();
                 string lower = key.ToLower();
-                bool known = lower.StartsWith("desc") || lower.StartsWith("title") || lower.StartsWith("url") || lower.Equals("treatas") || lower.Equals("keywords") || lower.StartsWith("prop") || lower.Equals("validate") || lower.Equals("compileoptions") || lower.Equals("connection") || lower.Equals("restrictuser") || lower.Equals("restrictrole");
-                if (!known && !"other".Equals(attribute.GetPrefix())) {
-                    throw new ConfigurationException(name, "Attribute " + key + " is not recognized by Info keyword.", node);
-                }
-                text.Append(' ').Append(known ? key : "other:" + key).Append("=\"").Append(System.Security.SecurityElement.Escape(attribute.GetValue())).Append('"');
+                string value = attribute.GetValue();
+                if (key.StartsWith("desc")) description = value;
+                else if (key.StartsWith("title")) title = value;
+                else if (key.StartsWith("url")) url = value;
+                else if (lower.Equals("treatas")) treatas = value;
+                else if (lower.Equals("keywords")) keywords = value;
+                else if (lower.StartsWith("prop")) properties = value;
+                else if (lower.Equals("validate")) validate = value.ToLower().Equals("true") ? 1 : 0;
+                else if (lower.Equals("compileoptions")) compileoptions = value;
+                else if (lower.Equals("connection")) connection = value;
+                else if (lower.Equals("restrictuser")) restrictuser = value;
+                else if (lower.Equals("restrictrole")) restrictrole = value;
+                else if ("other".Equals(attribute.GetPrefix())) others.Append("\" other:").Append(key).Append("=\"").Append(value);
+                else throw new ConfigurationException(name, "Attribute " + key + " is not recognized by Info keyword.", node);
+            }
+            System.Text.StringBuilder text = new System.Text.StringBuilder("<").Append(name)
+                .Append(" description=\"").Append(description).Append("\" keywords=\"").Append(keywords)
+                .Append("\" title=\"").Append(title).Append("\" treatas=\"").Append(treatas).Append("\" url=\"").Append(url)
+                .Append("\" properties=\"").Append(properties).Append("\" compileoptions=\"").Append(compileoptions)
+                .Append("\" connection=\"").Append(connection).Append("\" restrictuser=\"").Append(restrictuser)
+                .Append("\" restrictrole=\"").Append(restrictrole).Append(others).Append("\" ");
+            if (validate != -1) {
+                text.Append("validate=\"").Append(validate == 1 ? "true" : "false").Append("\" ");
             }
             text.Append('>');
             info = new OperationDescriptor(name, file);
