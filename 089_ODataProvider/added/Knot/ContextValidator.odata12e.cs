@@ -1,12 +1,13 @@
 // What builds a script's keyword tree, after its readable twin, 087's KeywordFactory, with the keyword description
 // KeywordDefinition (087's KeywordDescriptor) and the three keywords a compiled script needs itself (FileResource): the
-// root ScriptBlock (087's, mirorel:script: its info, nested scripts, catch and finally children; its children run in order), the
-// info keyword InfoCommand (087's: the script's OperationDescriptor read from its attributes) and PrintKeyword (087's,
-// the text between elements). ContextValidator.S is the name 089's keywords call to build their parent's keyword first
-// (CaseKeyword). It tests the keywords 089 holds in 087's order; 087's others (setc, return, enum, first, last, restrict,
-// include, includec, map, cache, select, render, child, equals, exists, notexists, notequals, if, break, push,
-// match, switch, default, import and the aliases) have no class in 089 yet, so a script naming one is refused as
-// unknown, as 087 refuses a name it does not know.
+// root ScriptBlock (087's, mirorel:script: its info, nested scripts, catch and finally children; its children run in
+// order), the info keyword InfoCommand (087's: the script's OperationDescriptor read from its attributes) and
+// PrintKeyword (087's, the text between elements); the sections and parents 089's keyword classes name stand in
+// Sections.odata12e.cs and ContainerRules.odata12e.cs. ContextValidator.S is the name 089's keywords call to build their
+// parent's keyword first (CaseKeyword). It tests the keywords in 087's order; 087's others (setc, return, enum, first,
+// last, restrict, include, includec, map, cache, render, child, equals, exists, notexists, notequals, if, break, push,
+// match, switch, import and the aliases) have no class in 089 yet, so a script naming one is refused as unknown, as 087
+// refuses a name it does not know.
 using System;
 
 namespace ODataProvider {
@@ -93,12 +94,14 @@ namespace ODataProvider {
             else if (SetMultiOperation.Keyword.K(name)) keyword = new SetMultiOperation(node);
             else if (CallKeyword.Definition.K(name)) keyword = new CallKeyword(node);
             else if (UnsetOperation.Keyword.K(name)) keyword = new UnsetOperation(node);
+            else if (ContainerRules.O.K(name)) keyword = new ContainerRules(node);
             else if (CaseKeyword.Definition.K(name)) keyword = new CaseKeyword(node);
             else if (ThrowOperation.Keyword.K(name)) keyword = new ThrowOperation(node);
             else if (FinallyClause.Keyword.K(name)) keyword = new FinallyClause(node);
             else if (TryOperation.Keyword.K(name)) keyword = new TryOperation(node);
             else if (PrintKeyword.Definition.K(name)) keyword = new PrintKeyword(node);
             else if (CatchClause.Keyword.K(name)) keyword = new CatchClause(node);
+            else if (DefaultBlock.Descriptor.K(name)) keyword = new DefaultBlock(node);
             else if (ScriptBlock.ScriptKeyword.K(name)) keyword = new ScriptBlock(node);
             else if (ValidateOperation.Keyword.K(name)) keyword = new ValidateOperation(node);
             else throw new ConfigurationException("mirorel:parse", "Could not recognize the keyword '" + name + "'. Please verify the keyword name.", node);
@@ -115,6 +118,7 @@ namespace ODataProvider {
             if (parent is TryOperation) ((TryOperation)parent).AddChild(child);
             else if (parent is CallKeyword) ((CallKeyword)parent).RegisterChild(child);
             else if (parent is ScriptBlock) ((ScriptBlock)parent).AddChild(child);
+            else if (parent is ContainerRules) ((ContainerRules)parent).AddChild(child);
         }
     }
 
