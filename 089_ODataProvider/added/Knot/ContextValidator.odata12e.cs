@@ -125,7 +125,8 @@ namespace ODataProvider {
     /// <summary>The root of a script, mirorel:script (087's ScriptBlock): the parent of a nested script is a script;
     /// its attributes method, lang/js/python (another language) and operation; it keeps its info child, nested
     /// scripts, catch and finally children. Run: the info made of the script's name when it has none (then its inputs
-    /// are not checked), its inputs checked against the info and read by the children as their input, the children run in order (an error handed to the catch children), the
+    /// are not checked), a script with methods skipped for a request of another method, its inputs checked against the
+    /// info and read by the children as their input, the children run in order (an error handed to the catch children), the
     /// finally child at the end.</summary>
     internal sealed class ScriptBlock : IScriptElement {
         internal static KeywordDefinition ScriptKeyword = new KeywordDefinition("script", "mirorel:script", "api:script", "arc:script");
@@ -220,6 +221,18 @@ namespace ODataProvider {
                 // 087's eew, "an info the script made itself": the usage text then says the script describes nothing
                 info.UseDefaultDescription = true;
                 strictValidation = false;
+            }
+            // a script with methods runs only for a request of one of them: the meta item's unnamed value (087's
+            // GetCurrentData().GetValue("")); a run that holds none runs every script
+            string requestMethod = context.GetCurrentData().Entry.Dq("");
+            if (methods != null && requestMethod != null) {
+                bool matched = false;
+                foreach (string method in methods.Split(',')) {
+                    matched |= string.Equals(method.Trim(), requestMethod, StringComparison.OrdinalIgnoreCase);
+                }
+                if (!matched) {
+                    return;
+                }
             }
             if (!OperationFilter.Equals("*") && !(scriptPath ?? "").Equals(OperationFilter) && element.S() != null) {
                 return;

@@ -173,7 +173,7 @@ namespace ODataProvider {
                 }
             }
             catch (ConnectorException e) {
-                errors = errors + "Code: " + e.GetErrorCode() + "\n" + "Message: " + ExceptionFormatter.N(e) + "\n";
+                errors = errors + "Code: " + e.GetSourceCode() + "\n" + "Message: " + ExceptionFormatter.N(e) + "\n";
             }
         }
 
@@ -195,7 +195,7 @@ namespace ODataProvider {
                 NewPrintNode(parent, text);
             }
             catch (ConnectorException e) {
-                errors = errors + "Code: " + e.GetErrorCode() + "\n" + "Message: " + ExceptionFormatter.N(e) + "\n";
+                errors = errors + "Code: " + e.GetSourceCode() + "\n" + "Message: " + ExceptionFormatter.N(e) + "\n";
             }
             hasPendingText = true;
         }
@@ -234,7 +234,7 @@ namespace ODataProvider {
                 currentPrint = null;
             }
             catch (ConnectorException e) {
-                errors = errors + e.GetErrorCode() + " -- " + e.GetSourceCode() + " -- " + ExceptionFormatter.N(e) + "\n";
+                errors = errors + e.GetSourceCode() + " -- " + e.GetDetails() + " -- " + ExceptionFormatter.N(e) + "\n";
             }
         }
 

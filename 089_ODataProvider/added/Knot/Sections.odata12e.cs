@@ -56,7 +56,8 @@ namespace ODataProvider {
                 if (codeExpr.Q() || codePattern == null) {
                     codePattern = codeExpr.Q(context);
                 }
-                caught = GlobMatcher.N(pendingError.GetErrorCode() ?? "", codePattern);
+                // the code is GetSourceCode: 089's GetErrorCode gives the message (CallKeyword words an error with it)
+                caught = GlobMatcher.N(pendingError.GetSourceCode() ?? "", codePattern);
                 if (!caught) {
                     return;
                 }
@@ -69,7 +70,7 @@ namespace ODataProvider {
                 }
                 errorItem.WriteSetting("_description", pendingError.Message);
                 errorItem.WriteSetting("_message", pendingError.Message);
-                errorItem.WriteSetting("_code", pendingError.GetErrorCode());
+                errorItem.WriteSetting("_code", pendingError.GetSourceCode());
                 errorItem.WriteSetting("_details", pendingError.GetDetails());
                 errorItem.WriteSetting("_stacktrace", stackTrace);
                 try {
