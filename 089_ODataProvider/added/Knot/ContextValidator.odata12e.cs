@@ -4,8 +4,8 @@
 // order), the info keyword InfoCommand (087's: the script's OperationDescriptor read from its attributes) and
 // PrintKeyword (087's, the text between elements); the sections and parents 089's keyword classes name stand in
 // Sections.odata12e.cs and ContainerRules.odata12e.cs. ContextValidator.S is the name 089's keywords call to build their
-// parent's keyword first (CaseKeyword). It tests the keywords in 087's order; 087's others (setc, return, enum, first,
-// last, restrict, include, includec, map, cache, render, child, equals, exists, notexists, notequals, if, break, push,
+// parent's keyword first (CaseKeyword). It tests the keywords in 087's order; 087's others (setc, return, enum,
+// restrict, include, includec, map, cache, render, equals, exists, notexists, notequals, if, break, push,
 // match, switch, import and the aliases) have no class in 089 yet, so a script naming one is refused as unknown, as 087
 // refuses a name it does not know.
 using System;
@@ -93,9 +93,12 @@ namespace ODataProvider {
             else if (SetOperation.Keyword.K(name)) keyword = new SetOperation(node);
             else if (SetMultiOperation.Keyword.K(name)) keyword = new SetMultiOperation(node);
             else if (CallKeyword.Definition.K(name)) keyword = new CallKeyword(node);
+            else if (InitialSection.Keyword.K(name)) keyword = new InitialSection(node);
+            else if (LastSection.Keyword.K(name)) keyword = new LastSection(node);
             else if (UnsetOperation.Keyword.K(name)) keyword = new UnsetOperation(node);
             else if (ContainerRules.O.K(name)) keyword = new ContainerRules(node);
             else if (CaseKeyword.Definition.K(name)) keyword = new CaseKeyword(node);
+            else if (ElseSection.Keyword.K(name)) keyword = new ElseSection(node);
             else if (ThrowOperation.Keyword.K(name)) keyword = new ThrowOperation(node);
             else if (FinallyClause.Keyword.K(name)) keyword = new FinallyClause(node);
             else if (TryOperation.Keyword.K(name)) keyword = new TryOperation(node);

@@ -1,7 +1,8 @@
 // The sections a try, call or script keyword takes from its children (TryOperation.AddChild and CallKeyword.RegisterChild
 // name them), after their readable twins in 087: CatchClause (087's ExceptionHandler, mirorel:catch: u hands it the
 // error, N tells whether it caught it) and FinallyClause (087's FinallyElement, mirorel:finally), both allowed under a
-// call, try or script element only (087 also allows render, a keyword 089 does not hold); ICallHandler, the keywords
+// call, try or script element only (087 also allows render, a keyword 089 does not hold), and a call's first, last and
+// else sections (InitialSection, LastSection, ElseSection); ICallHandler, the keywords
 // that take such sections (087's ICondition2), told of each child as its keyword is made (ContextValidator.Attach).
 using System;
 
@@ -146,6 +147,73 @@ namespace ODataProvider {
             writer.f(name).K();
             Sections.EmitChildren(element, writer);
         }
+    }
+
+    /// <summary>A section of a call that runs its children in order and writes their code inline, takes no attributes
+    /// and stands only under a call (087's FirstElement, LastKeyword and ChildElement, which also stand under enum, if,
+    /// match and restrict, keywords 089 does not hold).</summary>
+    internal abstract class CallSection : IScriptElement {
+        private readonly string name;
+        private readonly DomNode element;
+
+        protected CallSection(DomNode node, KeywordDefinition definition) {
+            element = node;
+            name = definition.P(node);
+            ContextValidator.S(node.S());
+            if (!(node.S().jrs is CallKeyword)) {
+                throw new ConfigurationException(name, name + " can only be within " + KeywordDefinition.l(name, "call") + ".", node);
+            }
+            if (node.Attributes != null && node.Attributes.Count != 0) {
+                throw new ConfigurationException(name, name + " should not have any attributes.", node);
+            }
+        }
+
+        public string GetName() { return name; }
+
+        public void Execute(RequestContext context) {
+            context.yK(element.H);
+            context.N(this);
+            try {
+                Sections.RunChildren(element)(context);
+            }
+            catch (ConnectorException e) {
+                context.H(this, e);
+                throw;
+            }
+            finally {
+                context.m(this);
+            }
+        }
+
+        public void EmitCode(CodeWriter writer) {
+            if (!(writer is CallCodeWriter)) {
+                writer.d(name);
+                return;
+            }
+            writer.f(name).K();
+            Sections.EmitChildren(element, writer);
+        }
+    }
+
+    /// <summary>mirorel:first, run before a call's first row (087's FirstElement).</summary>
+    internal sealed class InitialSection : CallSection {
+        internal static KeywordDefinition Keyword = new KeywordDefinition("first", "mirorel:first", "api:first", "arc:first");
+
+        public InitialSection(DomNode node) : base(node, Keyword) { }
+    }
+
+    /// <summary>mirorel:last, run after a call's last row (087's LastKeyword).</summary>
+    internal sealed class LastSection : CallSection {
+        internal static KeywordDefinition Keyword = new KeywordDefinition("last", "mirorel:last", "api:last", "arc:last");
+
+        public LastSection(DomNode node) : base(node, Keyword) { }
+    }
+
+    /// <summary>mirorel:else, run when a call gives no row (087's ChildElement).</summary>
+    internal sealed class ElseSection : CallSection {
+        internal static KeywordDefinition Keyword = new KeywordDefinition("else", "mirorel:else", "api:else", "arc:else");
+
+        public ElseSection(DomNode node) : base(node, Keyword) { }
     }
 
     internal static class Sections {
