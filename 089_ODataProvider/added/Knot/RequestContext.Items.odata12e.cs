@@ -7,7 +7,7 @@
 // ODataEntryDocument WriteSetting (AddAttribute: the value set), DeleteSetting (RemoveAttributes), A (CountValues), i
 // (GetValue: the first value), nc/ne (AddNamespace/RemoveNamespace: a prefix, lower-case, and its URI), CopyItems
 // (MergeFrom: the other item's values added); NamespaceDeclaration (087's XmlNamespaceDeclaration: "xmlns:prefix=uri",
-// i the prefix, U the URI, both null for another text); KeyFactory.B and IsNullOrEmpty (087's IsBlank: null or "").
+// i or Prefix the prefix, U or Uri the URI, both null for another text; Declare the text of a prefix and URI); KeyFactory.B and IsNullOrEmpty (087's IsBlank: null or "").
 using System;
 using System.Text;
 
@@ -101,6 +101,24 @@ namespace ODataProvider {
     internal sealed class NamespaceDeclaration {
         internal string i;
         internal string U;
+
+        /// <summary>The prefix and URI under the names OperationDescriptor gives them (087's Prefix and Uri).</summary>
+        internal string Prefix { get { return i; } set { i = value; } }
+        internal string Uri { get { return U; } set { U = value; } }
+
+        public NamespaceDeclaration() { }
+
+        /// <summary>"xmlns:prefix=\"uri\"" of a prefix and URI, none (and both forgotten) when either is empty (087's
+        /// BuildDeclaration).</summary>
+        public string Declare(string prefix, string uri) {
+            i = U = null;
+            if (string.IsNullOrEmpty(prefix) || string.IsNullOrEmpty(uri)) {
+                return null;
+            }
+            i = prefix;
+            U = uri;
+            return "xmlns:" + prefix + "=\"" + uri + "\"";
+        }
 
         public NamespaceDeclaration(string text) {
             if (text == null || text.Length <= 6 || !text.StartsWith("xmlns:")) {
