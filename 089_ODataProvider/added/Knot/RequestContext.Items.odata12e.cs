@@ -98,6 +98,50 @@ namespace ODataProvider {
         }
     }
 
+    /// <summary>The item calls under the readable names OperationDescriptor gives them, read from its call sites (no
+    /// twin holds them at the same places): Put and Set a value set (087's AddAttribute and ReplaceAttribute, both of
+    /// which replace the value), Set of a list its values, Get the first value, Count/CountOf and GetAll the number and
+    /// the list of a name's values (087's CountValues, FindValues: none for a name without values), GetNames("*") the
+    /// names (087's SelectValues("*"), the only form called), Reset and AddNamespace 087's RemoveAttributes and
+    /// AddNamespace. The flag of Get, CountOf and GetAll asks for the parents' values too: the driver's items have none.</summary>
+    internal partial class ODataEntryDocument {
+        public void Put(string name, string value) { WriteSetting(name, value); }
+
+        public void Set(string name, string value) { WriteSetting(name, value); }
+
+        public void Set(string name, ObjectList values) {
+            Entry.Dh(name);
+            foreach (object value in values) Entry.Le(name, (string)value);
+        }
+
+        public string Get(string name) { return Entry.Dq(name); }
+
+        public string Get(string name, bool inherit) { return Entry.Dq(name); }
+
+        public int Count(string name) { return Entry.Dc(name); }
+
+        public int CountOf(string name, bool inherit) { return Entry.Dc(name); }
+
+        public ObjectList GetAll(string name, bool inherit) {
+            if (Entry.Dc(name) == 0) return null;
+            ObjectList values = new ObjectList();
+            for (int i = 0; i < Entry.Dc(name); i++) values.Add(Entry.Lq(name, i));
+            return values;
+        }
+
+        public ObjectList GetNames(string pattern) {
+            ObjectList names = new ObjectList();
+            foreach (string name in Entry.ps()) {
+                if (pattern == "*" || string.Equals(pattern, name, StringComparison.OrdinalIgnoreCase)) names.Add(name);
+            }
+            return names;
+        }
+
+        public void Reset(string name) { DeleteSetting(name); }
+
+        public void AddNamespace(string prefix, string uri) { nc(prefix, uri); }
+    }
+
     internal sealed class NamespaceDeclaration {
         internal string i;
         internal string U;
