@@ -63,6 +63,14 @@ namespace ODataProvider {
 
         public ODataEntryDocument v() { return GetCurrentOutput(); }
 
+        /// <summary>OperationDescriptor's names for the current input and output item and for giving an item out to the
+        /// run's sink (087's Publish: InvokeCallback).</summary>
+        public ODataEntryDocument GetInputItem() { return GetCurrentInput(); }
+
+        public ODataEntryDocument GetOutputItem() { return GetCurrentOutput(); }
+
+        public void WriteItem(ODataEntryDocument item) { InvokeCallback(item); }
+
         public ODataEntryDocument S() { return GetCurrentInput(); }
     }
 
