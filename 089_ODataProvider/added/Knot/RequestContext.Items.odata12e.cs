@@ -113,6 +113,10 @@ namespace ODataProvider {
     /// names (087's SelectValues("*"), the only form called), Reset and AddNamespace 087's RemoveAttributes and
     /// AddNamespace. The flag of Get, CountOf and GetAll asks for the parents' values too: the driver's items have none.</summary>
     internal partial class ODataEntryDocument {
+        /// <summary>An empty item of a name (087's AttributeItem(name): OperationDescriptor's info items, CallKeyword's
+        /// records).</summary>
+        public ODataEntryDocument(string name) { Name = name; }
+
         public void Put(string name, string value) { WriteSetting(name, value); }
 
         public void Set(string name, string value) { WriteSetting(name, value); }
