@@ -5,7 +5,11 @@
 // (GetInputStream: the stream a print writes to), l() (GetItems: the items by name); KeyFactory A (NormalizeText: the
 // name lowered, as CallKeyword's comment says), rd (NormalizeItemName), nJ (SplitTrimmed: the pieces between separators,
 // " ,\t" by default, trimmed, none empty); ODataEntryDocument nG (MergeFrom), nJ (ReplaceAttribute/ReplaceAttributeValues),
-// i(name, flag) (TryGetValue), nq (MatchKeys), nM (FindValues).
+// i(name, flag) (TryGetValue), nq (MatchKeys), nM (FindValues), its (name, caseSensitive, hashBased) constructor (the
+// driver's items are lists without case, which 087 makes of false, false); ExecuteDelegate and ExceptionFilterDelegate
+// (SectionDelegate, ExceptionDelegate); StopProcessingException and SkipRecordException (BreakException and
+// StopException, which 087's break keyword throws; 089 holds none, so nothing throws them yet); TextUtil.W and
+// Stream.OUY (ByteCodec.v and DataStream.WI: a text written to the response as UTF-8 bytes).
 using System.Collections.Generic;
 
 namespace ODataProvider {
@@ -37,7 +41,25 @@ namespace ODataProvider {
         public Dictionary<string, ODataEntryDocument> l() { return items; }
     }
 
+    internal delegate void ExecuteDelegate(RequestContext context);
+
+    internal delegate bool ExceptionFilterDelegate(ConnectorException error, RequestContext context);
+
+    internal sealed class StopProcessingException : ConfigurationException {
+        public StopProcessingException(DomNode node) : base("mirorel:break", "mirorel:break can only be used within a loop or call.", node) { }
+    }
+
+    internal sealed class SkipRecordException : ConfigurationException {
+        public SkipRecordException(DomNode node) : base("mirorel:break", "mirorel:break can only be used within a loop or call.", node) { }
+    }
+
+    internal static partial class TextUtil {
+        public static byte[] W(string text) { return System.Text.Encoding.UTF8.GetBytes(text); }
+    }
+
     internal static class ItemTableNames {
+        public static void OUY(this System.IO.Stream stream, byte[] bytes) { stream.Write(bytes, 0, bytes.Length); }
+
         /// <summary>An item put in the table under a name (087's GetItems().a).</summary>
         public static void S(this Dictionary<string, ODataEntryDocument> table, string name, ODataEntryDocument item) { table[name] = item; }
     }
@@ -82,6 +104,8 @@ namespace ODataProvider {
     }
 
     internal partial class ODataEntryDocument {
+        public ODataEntryDocument(string name, bool caseSensitive, bool hashBased) : this(name) { }
+
         public void nG(ODataEntryDocument other, bool withParents) { CopyItems(other, withParents); }
 
         public void nJ(string name, string value) { Set(name, value); }
