@@ -9,7 +9,10 @@
 // driver's items are lists without case, which 087 makes of false, false); ExecuteDelegate and ExceptionFilterDelegate
 // (SectionDelegate, ExceptionDelegate); StopProcessingException and SkipRecordException (BreakException and
 // StopException, which 087's break keyword throws; 089 holds none, so nothing throws them yet); TextUtil.W and
-// Stream.OUY (ByteCodec.v and DataStream.WI: a text written to the response as UTF-8 bytes).
+// Stream.OUY (ByteCodec.v and DataStream.WI: a text written to the response as UTF-8 bytes); KeyFactory m and rg
+// (ParseIntOrZero, IsInteger); FeatureFlags.S, the run's auth token (087's options.dzk, which an authtoken attribute
+// replaces for the call); DomNode.jrt, the parsed script an element stands in, with its folder jrg and name w (087's
+// edb.ecr and edb.A: the parser's PendingText and StringDataLabel, 089's lastMessage and placeholderText).
 using System.Collections.Generic;
 
 namespace ODataProvider {
@@ -64,7 +67,35 @@ namespace ODataProvider {
         public static void S(this Dictionary<string, ODataEntryDocument> table, string name, ODataEntryDocument item) { table[name] = item; }
     }
 
+    internal sealed partial class FeatureFlags {
+        public string S;
+    }
+
+    internal sealed partial class DomNode {
+        internal ParsedScript jrt { get { return new ParsedScript(Parser); } }
+    }
+
+    internal sealed class ParsedScript {
+        internal readonly string jrg;
+        internal readonly string w;
+
+        internal ParsedScript(MarkupParser parser) {
+            jrg = parser == null ? null : parser.lastMessage;
+            w = parser == null ? null : parser.placeholderText;
+        }
+    }
+
     internal static partial class KeyFactory {
+        public static int m(string text) {
+            int value;
+            return int.TryParse(text, out value) ? value : 0;
+        }
+
+        public static bool rg(string text) {
+            int value;
+            return int.TryParse(text, out value);
+        }
+
         public static string A(string text) { return text == null ? null : text.ToLowerInvariant(); }
 
         public static string rd(string name) {

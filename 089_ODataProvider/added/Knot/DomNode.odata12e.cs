@@ -7,7 +7,7 @@
 using System;
 
 namespace ODataProvider {
-    internal sealed class DomNode {
+    internal sealed partial class DomNode {
         private DomNode parent;
         private DomNode previousSibling;
         private DomNode nextSibling;
