@@ -81,13 +81,13 @@ namespace DataAccess
 		public static byte[] xj(byte[] a) { return Convert.FromHexString(Encoding.ASCII.GetString(a)); }
 
 		/// <summary>Big-endian integers of c bytes read from offset b, and written.</summary>
-		public static long ReadBigEndian(byte[] a, int b, int c) { long v = 0; for (int i = 0; i < c; i++) v = (v << 8) | a[b + i]; return v; }
+		public static int ReadBigEndian(byte[] a, int b, int c) { return (int) ga(a, b, c); } // its first-commit callers (DnsMxQuery, PacketBuffer) read <= 4 bytes as an int
 		public static long gg(byte[] a, int b, int c) { return h(a, b, c, true); } // little-endian: a CNG blob's ULONG (its Count is ga), LittleEndianCodec
-		public static long ga(byte[] a, int b, int c) { return ReadBigEndian(a, b, c); }
+		public static long ga(byte[] a, int b, int c) { long v = 0; for (int i = 0; i < c; i++) v = (v << 8) | a[b + i]; return v; }
 		public static int C(byte[] a, int b, int c) { return (int) ReadBigEndian(a, b, c); }
 		public static int ToInt32(byte[] a, int b, int c) { return (int) ReadBigEndian(a, b, c); }
 		/// <summary>Integer of c bytes from offset b, little-endian when d is set (the QUIC ChaCha20 counter), else big-endian.</summary>
-		public static long h(byte[] a, int b, int c, bool d) { if (!d) return ReadBigEndian(a, b, c); long v = 0; for (int i = c - 1; i >= 0; i--) v = (v << 8) | a[b + i]; return v; }
+		public static long h(byte[] a, int b, int c, bool d) { if (!d) return ga(a, b, c); long v = 0; for (int i = c - 1; i >= 0; i--) v = (v << 8) | a[b + i]; return v; }
 		public static void J(long a, byte[] b, int c, int d) { for (int i = d - 1; i >= 0; i--) { b[c + i] = (byte) a; a >>= 8; } }
 		public static byte[] Ge(long a, int b) { byte[] r = new byte[b]; J(a, r, 0, b); return r; }
 		public static byte[] GJ(int a, int b) { return Ge(a, b); }

@@ -28,9 +28,4 @@ namespace DataAccess
 
 		public virtual void OnHeaderReceived(string text, int code, string description, string extra) { }
 	}
-
-	internal partial class ChannelBase
-	{
-		public override void E() { EnsureIdle(); }
-	}
 }

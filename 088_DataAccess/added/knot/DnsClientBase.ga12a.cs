@@ -1,9 +1,6 @@
 // QuicConnectionBase (QuicConnection, SyslogClient) is the same UDP component base: both are made with (owner, context) and
 // call the same short names (sB/WG, uA, uj, Kg/KM, iq/iV, dzx, vQ, syncRoot) as the DNS client does on DnsClientBase.
 global using QuicConnectionBase = DataAccess.DnsClientBase;
-// DnsMxQuery catches ProtocolException(code, message) around the base's SetRemotePort, which throws the components' error,
-// and MimeEntity reads ProtocolException.GetMessage: the components' error under another name.
-global using ProtocolException = DataAccess.EdiException;
 
 using System;
 using System.Net;

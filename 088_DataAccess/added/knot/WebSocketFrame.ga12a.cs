@@ -122,7 +122,7 @@ namespace DataAccess
 			else if (length == 127)
 			{
 				if (available < 10) return 0;
-				length = StringUtil2.ReadBigEndian(data, position, 8);
+				length = StringUtil2.ga(data, position, 8);
 				position += 8;
 			}
 			bool masked = (second & 0x80) != 0;
@@ -234,6 +234,6 @@ namespace DataAccess
 			}
 		}
 
-		public static long l(byte[] data, int offset, int count) { return StringUtil2.ReadBigEndian(data, offset, count); }
+		public static long l(byte[] data, int offset, int count) { return StringUtil2.ga(data, offset, count); }
 	}
 }
