@@ -47,15 +47,16 @@ namespace DataAccess
 		{
 		}
 
-		/// <summary>The text encoding of the component's input and output, by name ("utf-8", ...), and LX() that encoding.</summary>
+		/// <summary>The text encoding of the component's input and output, by name ("utf-8", ...), and LX() its name (its 16 callers
+		/// pass it where a charset name is asked: Encoding.GetEncoding, a(name), WriteEncoded; ga12e).</summary>
 		public void a(string encodingName)
 		{
 			encoding = System.Text.Encoding.GetEncoding(encodingName);
 		}
 
-		public System.Text.Encoding LX()
+		public string LX()
 		{
-			return encoding;
+			return encoding.WebName;
 		}
 
 		/// <summary>vQ keeps an error that arose in the middle of the component's work (null forgets it); J throws it once.</summary>

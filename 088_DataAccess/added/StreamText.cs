@@ -12,7 +12,7 @@ namespace DataAccess
 
 	internal static partial class ArrayUtil
 	{
-		/// <summary>A reader of the stream's text in that encoding.</summary>
-		public static StreamReader a(DataStream stream, Encoding encoding) { return new StreamReader((Stream) stream, encoding); }
+		/// <summary>A reader of the stream's text in the named encoding.</summary>
+		public static StreamReader a(DataStream stream, string encoding) { return new StreamReader((Stream) stream, Encoding.GetEncoding(encoding)); }
 	}
 }

@@ -22,10 +22,10 @@ namespace DataAccess
 
 	internal static partial class DictionaryUtil
 	{
-		/// <summary>A text reader of the stream's bytes in the given encoding.</summary>
-		public static TextReader i(DataStream stream, Encoding encoding)
+		/// <summary>A text reader of the stream's bytes in the named encoding (its callers pass a charset name).</summary>
+		public static TextReader i(DataStream stream, string encoding)
 		{
-			return new StreamReader((Stream)stream, encoding ?? Encoding.UTF8);
+			return new StreamReader((Stream)stream, encoding == null ? Encoding.UTF8 : Encoding.GetEncoding(encoding));
 		}
 	}
 

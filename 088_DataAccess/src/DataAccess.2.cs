@@ -831,7 +831,7 @@ namespace DataAccess {
       return result;
     }
 
-    public void CheckChain(byte[] certificate, string subject, string issuer, string algorithm, int status, int depth) {
+    public override void CheckChain(byte[] certificate, string subject, string issuer, string algorithm, int status, int depth) {
       if (trusted) {
         return;
       }
@@ -867,7 +867,7 @@ namespace DataAccess {
       }
     }
 
-    public void AddCertificate(byte[] certificate, string subject, string issuer, string algorithm, bool hasPrivateKey) {
+    public override void AddCertificate(byte[] certificate, string subject, string issuer, string algorithm, bool hasPrivateKey) {
       if (!certificates.ContainsKey(subject)) {
         DictionaryUtil.h(certificates, subject, EncodeDistinguishedName(subject));
       }

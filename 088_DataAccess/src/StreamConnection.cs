@@ -631,7 +631,7 @@ namespace DataAccess
 	}
 	
 	/// <summary> Keeps the total size of a transfer and the percentage done.</summary>
-	internal class ProgressTracker
+	internal partial class ProgressTracker
 	{
 		internal long totalBytes;
 		public void SetTotalBytes(long total)

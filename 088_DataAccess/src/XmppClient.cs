@@ -760,7 +760,7 @@ namespace DataAccess
 		/// <param name="val">The XML.</param>
 		public void SetRawXml(string val)
 		{
-			lock (this.syncRoot())
+			lock (this.syncRoot)
 			{
 				this.rawXml.g(0);
 				this.rawXml.Py(val == null ? "" : val);
@@ -1140,7 +1140,7 @@ namespace DataAccess
 		/// </summary>
 		public void Login()
 		{
-			lock (this.syncRoot())
+			lock (this.syncRoot)
 			{
 				try
 				{
@@ -1215,7 +1215,7 @@ namespace DataAccess
 		/// </summary>
 		public override void cK()
 		{
-			lock (this.syncRoot())
+			lock (this.syncRoot)
 			{
 				if (this.streamOpen && this.Wd())
 				{
@@ -1259,7 +1259,7 @@ namespace DataAccess
 
 			this.streamOpen = true;
 
-			lock (this.syncRoot())
+			lock (this.syncRoot)
 			{
 				while (!this.streamStarted || !this.featuresReceived)
 				{
@@ -1757,7 +1757,7 @@ namespace DataAccess
 			try
 			{
 				this.Send(request);
-				lock (this.syncRoot())
+				lock (this.syncRoot)
 				{
 					this.sessions.Add(session);
 				}
@@ -1881,7 +1881,7 @@ namespace DataAccess
 		/// <param name="handleError">          Whether to reset the state instead of throwing when the server disconnects.</param>
 		private void SendExpecting(string request, string[] expectedElementNames, string[] expectedNamespaceNames, bool handleError)
 		{
-			lock (this.syncRoot())
+			lock (this.syncRoot)
 			{
 				this.ExpectResponse(expectedElementNames, expectedNamespaceNames);
 
@@ -1935,7 +1935,7 @@ namespace DataAccess
 		private void Send(string request)
 		{
 			this.J();
-			lock (this.syncRoot())
+			lock (this.syncRoot)
 			{
 				try
 				{
@@ -2361,7 +2361,7 @@ namespace DataAccess
 					}
 				}
 
-				lock (this.syncRoot())
+				lock (this.syncRoot)
 				{
 					currentXml = this.pendingLine;
 					this.RaiseMessage(id, from, type, subject, thread, body, rawHtml, value.S());
@@ -2645,7 +2645,7 @@ namespace DataAccess
 				{
 					this.RaiseFileFinished(session.BlockSize, session.ContentType, session.FileName, success && !(session.BytesTransferred < session.l));
 
-					lock (this.syncRoot())
+					lock (this.syncRoot)
 					{
 						if (this.sessions.Contains(session))
 						{
@@ -2766,7 +2766,7 @@ namespace DataAccess
 
 				this.Send(response);
 
-				lock (this.syncRoot())
+				lock (this.syncRoot)
 				{
 					this.sessions.Add(session);
 				}
@@ -3133,7 +3133,7 @@ namespace DataAccess
 				this.awaitingResponse = false;
 			}
 
-			DictionaryUtil.Y(this.syncRoot());
+			DictionaryUtil.Y(this.syncRoot);
 		}
 
 		/// <summary>

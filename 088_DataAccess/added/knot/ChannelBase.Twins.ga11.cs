@@ -70,7 +70,7 @@ namespace DataAccess
 
 		public void SendBytes(byte[] data) { WH(data); }
 
-		public void sendString(string text) { WH(LX().GetBytes(text)); }
+		public void sendString(string text) { WH(System.Text.Encoding.GetEncoding(LX()).GetBytes(text)); }
 
 		public void sendData(byte[] data) { WH(data); }
 
@@ -80,7 +80,7 @@ namespace DataAccess
 		public void abort(bool wait) { U(false, wait); }
 
 		/// <summary>The component's text encoding by name (SecureServer encodes SendEncodedText's text with getEncoding()).</summary>
-		public string getEncoding() { return LX().WebName; }
+		public string getEncoding() { return LX(); }
 
 		public void setEncoding(string name) { a(name); }
 	}

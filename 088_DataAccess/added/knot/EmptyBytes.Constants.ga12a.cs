@@ -29,9 +29,6 @@ namespace DataAccess
 
 	internal static partial class StringUtil2
 	{
-		/// <summary>A text's bytes in a named charset (the components pass their TextEncoder's charset).</summary>
-		public static byte[] GL(string text, string charset) { return EncodeString(text, charset); }
-
 		/// <summary>A text's bytes and back without a charset named: UTF-8, as DecodeString (AS2Sender's receipts and MIC).</summary>
 		public static byte[] EncodeText(string text) { return System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
 

@@ -6,17 +6,14 @@ namespace DataAccess
 	/// send), where FileTransfer calls SetTotalBytes; the percent done is V(bytes) (Pop3Client, ImapClient, XmppClient's
 	/// chunk events) and GetPercent(bytes) (the SMTP client's), where FileTransfer calls UpdatePercent.
 	/// </summary>
-	internal static class ProgressTrackerNames
+	internal partial class ProgressTracker
 	{
-		extension(ProgressTracker tracker)
-		{
-			public long l { get { return tracker.totalBytes; } set { tracker.SetTotalBytes(value); } }
+		public long l { get { return totalBytes; } set { SetTotalBytes(value); } }
 
-			public long total { get { return tracker.totalBytes; } set { tracker.SetTotalBytes(value); } }
+		public long total { get { return totalBytes; } set { SetTotalBytes(value); } }
 
-			public int V(long bytesTransferred) { return tracker.UpdatePercent(bytesTransferred); }
+		public int V(long bytesTransferred) { return UpdatePercent(bytesTransferred); }
 
-			public int GetPercent(long bytesTransferred) { return tracker.UpdatePercent(bytesTransferred); }
-		}
+		public int GetPercent(long bytesTransferred) { return UpdatePercent(bytesTransferred); }
 	}
 }

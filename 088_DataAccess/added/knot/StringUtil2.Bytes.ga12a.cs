@@ -22,8 +22,6 @@ namespace DataAccess
 
 		public static int GM(byte[] data, int offset) { return (int)ReadBigEndian(data, offset, 4); }
 
-		public static byte[] Tx(int value) { return new byte[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }; }
-
 		public static byte[] TT(long value)
 		{
 			byte[] result = new byte[8];
