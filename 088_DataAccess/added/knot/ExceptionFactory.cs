@@ -24,7 +24,16 @@ namespace DataAccess
 
 		public static GoogleAnalyticsException FromCode(int code) { return Create(code, Text(code)); }
 
-		public static GoogleAnalyticsException b(int code, string message, object[] args) { return Create(code, ErrorFactory.a(message ?? Text(code), args)); }
+		public static GoogleAnalyticsException b(int code, string message, object[] args)
+		{
+			// ResultSetReader2.GetSchemaTable gives the cause as the one value (087's twin: ErrorFactory.X(400, message, cause)):
+			// it is kept as the inner exception and the message is not formatted.
+			if (args != null && args.Length == 1 && args[0] is Exception cause)
+			{
+				return Wrap(code, message ?? Text(code), cause);
+			}
+			return Create(code, ErrorFactory.a(message ?? Text(code), args));
+		}
 
 		private static string Text(int code)
 		{
