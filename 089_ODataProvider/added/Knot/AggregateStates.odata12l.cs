@@ -16,7 +16,7 @@ namespace ODataProvider {
             initialValue = value;
         }
 
-        public override Ay N() {
+        protected override Ay Copy() {
             US copy = new US(initialValue);
             copy.SetValue(GetValue());
             return copy;
@@ -40,7 +40,7 @@ namespace ODataProvider {
             SetValue(1L);
         }
 
-        public override Ay N() {
+        protected override Ay Copy() {
             return new AU((long)GetValue()) { remainder = remainder };
         }
 
@@ -78,7 +78,7 @@ namespace ODataProvider {
             ClearCount();
         }
 
-        public override Ay N() {
+        protected override Ay Copy() {
             return new Am((double)GetValue());
         }
 
@@ -102,7 +102,7 @@ namespace ODataProvider {
         public iO() : base(0L) {
         }
 
-        public override Ay N() {
+        protected override Ay Copy() {
             return new iO() { pendingCount = pendingCount };
         }
 
@@ -135,7 +135,7 @@ namespace ODataProvider {
 
     /// <summary>DENSE_RANK's counter: one more per peer group (1, 1, 2).</summary>
     internal class iw : iO {
-        public override Ay N() {
+        protected override Ay Copy() {
             return new iw();
         }
 
@@ -148,7 +148,7 @@ namespace ODataProvider {
 
     /// <summary>ROW_NUMBER's counter: one more per row (1, 2, 3).</summary>
     internal sealed class iG : iw {
-        public override Ay N() {
+        protected override Ay Copy() {
             return new iG();
         }
 
@@ -170,7 +170,7 @@ namespace ODataProvider {
             SetValue(null);
         }
 
-        public override Ay N() {
+        protected override Ay Copy() {
             AP copy = new AP();
             copy.SetValue(GetValue());
             copy.total = new ValueHolder(total.GetValue());
@@ -213,7 +213,7 @@ namespace ODataProvider {
             buffer.Append(text);
         }
 
-        public override Ay N() {
+        protected override Ay Copy() {
             AQ copy = new AQ();
             if (buffer != null) {
                 copy.buffer = new StringBuilder(buffer.ToString());
@@ -265,7 +265,7 @@ namespace ODataProvider {
             base.SetValue(result.GetValue());
         }
 
-        public override Ay N() {
+        protected override Ay Copy() {
             AA copy = new AA();
             copy.values.AddRange(values);
             return copy;

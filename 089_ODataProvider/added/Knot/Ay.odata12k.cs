@@ -3,8 +3,8 @@
 // the row at the column's index, and a count of the rows seen. Its short names as CachedValueAggregate.cs and
 // GroupedFormulaColumn.cs call them: d adds a row to the count (TypedAggregate, RowIndexFunction, after each value),
 // f gives the count (the divisor of CachedValueAggregate, RowIndexFunction's row number), N a copy for a new peer group
-// (GroupedFormulaColumn keeps the group's state and gives each row its copy), C a reset at a partition boundary (what
-// it clears, the count among it, each state's OnReset says). Each state kind (US, AA, AU, Am, iO, iw, iG, AQ, AP) defines OnReset and N.
+// (GroupedFormulaColumn keeps the group's state and gives each row its copy; the count goes with it), C a reset at a partition boundary (what
+// it clears, the count among it, each state's OnReset says). Each state kind (US, AA, AU, Am, iO, iw, iG, AQ, AP) defines OnReset and Copy.
 // Knot only.
 namespace ODataProvider {
     internal abstract class Ay : IRowValue {
@@ -43,7 +43,10 @@ namespace ODataProvider {
 
         protected abstract void OnReset();
 
-        public abstract Ay N();
+        /// <summary>The state's own copy (Copy) with the count of rows seen: RANK, NTILE and PERCENT_RANK count on.</summary>
+        public Ay N() { Ay copy = Copy(); copy.count = count; return copy; }
+
+        protected abstract Ay Copy();
 
         public override string ToString() {
             object held = GetValue();
