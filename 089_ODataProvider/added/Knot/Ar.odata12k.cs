@@ -70,7 +70,7 @@ namespace ODataProvider {
         protected virtual AT CreateNode(IJoinNode node, IQueryContext context) {
             ColumnInfo info = node.GetColumnInfo(-1, 0);
             string name = GetText();
-            if (NameComparer.K(name, "COUNT")) return new RowIndexFunction(context);
+            if (NameComparer.K(name, ColumnConstants.F)) return new RowIndexFunction(context);
             if (NameComparer.K(name, "COUNT_BIG")) return new RowIndexValueFunction(context);
             if (isStarArgument) throw new System.Exception("Aggregate function " + name.ToUpper() + " cannot contain '*' argument");
             if (NameComparer.K(name, "AVG")) return new CachedValueAggregate(info, context);
@@ -79,7 +79,7 @@ namespace ODataProvider {
             if (NameComparer.K(name, "STDEV")) return new SqrtRoundingFunction(info, context);
             if (NameComparer.K(name, "STDEVP")) return new SqrtDecimalFunction(info, context);
             // MaxAggregate keeps the state while it compares lower or equal (087's and 088's MIN at the same place): it is MIN;
-            // MinAggregate, which keeps it while it compares greater or equal, is MAX.
+            // MinAggregate, which keeps it while it compares greater or equal, is MAX (CompareTo > 0: greater, as CriteriaNode's BIGGER reads it).
             if (NameComparer.K(name, "MIN")) return new MaxAggregate(info, context);
             if (NameComparer.K(name, "MAX")) return new MinAggregate(info, context);
             if (NameComparer.K(name, "SUM")) return new TypedAggregate(info, context);
@@ -87,12 +87,13 @@ namespace ODataProvider {
             if (NameComparer.K(name, "MEDIAN")) return new FirstValueAggregate(info, context);
             // ConditionalAggregate appends each value with the extra arguments to AQ (088's ConcatAccumulator).
             if (NameComparer.K(name, "STRING_AGG")) return new ConditionalAggregate(info, context);
-            if (NameComparer.K(name, "ROW_NUMBER")) return new DistributionFunction(info, context, false);
-            if (NameComparer.K(name, "RANK")) return new DistributionFunction(info, context, true);
-            if (NameComparer.K(name, "DENSE_RANK")) return new DescendingDistributionFunction(info, context);
-            if (NameComparer.K(name, "NTILE")) return new NtileFunction(info, context);
+            // By the counters' own steps (AggregateStates): iG counts each row, iO a peer group's rows when the next begins, iw each group.
+            if (NameComparer.K(name, ColumnConstants.L)) return new DescendingDistributionFunction(info, context);
+            if (NameComparer.K(name, ColumnConstants.H)) return new DistributionFunction(info, context, false);
+            if (NameComparer.K(name, ColumnConstants.A)) return new DistributionFunction(info, context, true);
+            if (NameComparer.K(name, ColumnConstants.X)) return new NtileFunction(info, context);
             // CountAggregate's state Am and its type 8 (a double) are 088's PERCENT_RANK's.
-            if (NameComparer.K(name, "PERCENT_RANK")) return new CountAggregate(info, context);
+            if (NameComparer.K(name, ColumnConstants.b)) return new CountAggregate(info, context);
             return new PassThroughAggregate(info, context);
         }
 
