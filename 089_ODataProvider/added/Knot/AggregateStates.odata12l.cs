@@ -221,12 +221,11 @@ namespace ODataProvider {
             return copy;
         }
 
-        /// <summary>Emptied, not dropped: after a reset the result is the empty text.</summary>
+        /// <summary>Dropped: GroupedFormulaColumn resets the state at each new partition, whose first value then takes no
+        /// separator and whose all-NULL rows give NULL, as the first partition's do.</summary>
         protected override void OnReset() {
             ClearCount();
-            if (buffer != null) {
-                buffer.Length = 0;
-            }
+            buffer = null;
         }
 
         public override bool IsNull() {
