@@ -9,7 +9,7 @@ namespace ODataProvider {
         }
     }
 
-    internal static class GlobMatcher {
+    internal static partial class GlobMatcher {
         public static bool N(string text, string pattern) {
             return Matches(text.ToLower(), pattern.ToLower());
         }

@@ -15,6 +15,9 @@ namespace ODataProvider {
             public ObjectList Values;
             public Hashtable ColumnMap;
             public bool HasRow;
+            /// <summary>The items an item reads on from (087's AttributeItem parents) and the prefixes an unprefixed name also reads under (its SetValues).</summary>
+            public List<ODataEntryDocument> Parents;
+            public ObjectList Prefixes;
         }
 
         private readonly Store own = new Store();

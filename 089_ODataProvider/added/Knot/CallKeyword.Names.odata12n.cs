@@ -1,0 +1,225 @@
+// What 089's CallKeyword calls and no part held, read from the same places in its readable twin, 087's CallKeyword:
+// ColumnDescriptor S/n/jnb/V (ParsedItemName's HasVersion, HasWildcard, FullName, ItemName); ODataEntryDocument W/H
+// (AddParent, ClearParents: the parents an item reads on from, kept in its store), N (SetValues: the prefixes an
+// unprefixed name is also read under, CallKeyword's ignoreprefix), nh (TrySetAttribute: false for a name that does not
+// parse or holds a "*") and d (Clone); RequestContext yc (InvokeCallback), D (the run's variables, where a saved feed
+// is kept under its cache URI), y/d (AddParameter/RemoveParameter: a call's HTTP settings by operation name without
+// its query string) and X (ResolveService: a formatter by name through the engine's resolver of types, TypeResolver);
+// HttpSettings (FeedOptions: the call's user, password, token, method, auth scheme, headers, proxy and TLS protocols);
+// FeatureFlags.K (the options' TLS protocols) and KeyFactory JB (ParseSslProtocols), rA (EncodeTextHex), y
+// (BuildQueryString) and W (ResolveResource: a remote URL refused, any other name the operation of that name);
+// OperationHandle (087's OperationCall: the operation resolved by its type name through TypeResolver on its first run,
+// the query string's values as its inputs, whose parent is the caller's current input, run on the context with the
+// call as its sink); TemplateFormatter (087's Formatter: header, record, footer); GlobMatcher.C (a glob with case, for
+// CaseKeyword's match mode 1, where N is the one without case).
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace ODataProvider {
+    internal sealed partial class ColumnDescriptor {
+        public bool S { get { return IsMulti; } }
+
+        public bool n { get { return IsWildcard; } }
+
+        public string jnb { get { return FullName; } }
+
+        public string V { get { return ItemName; } }
+    }
+
+    internal static partial class GlobMatcher {
+        public static bool C(string text, string pattern) { return Matches(text, pattern); }
+    }
+
+    internal partial class ODataEntryDocument {
+        public void W(ODataEntryDocument parent) {
+            DataRow2.Store store = Entry.store;
+            if (store.Parents == null) {
+                store.Parents = new List<ODataEntryDocument>();
+            }
+            else if (store.Parents.Contains(parent)) {
+                return;
+            }
+            store.Parents.Add(parent);
+        }
+
+        public void H() {
+            if (Entry.store.Parents != null) {
+                Entry.store.Parents.Clear();
+            }
+        }
+
+        public void N(ObjectList prefixes) { Entry.store.Prefixes = prefixes; }
+
+        public bool nh(string name, string value) {
+            ColumnDescriptor key = ColumnDescriptor.ParseItemName(name);
+            if (key == null || key.IsWildcard) {
+                return false;
+            }
+            if (key.IsMulti && key.VersionNumber > 0) {
+                qa(key.QualifiedName, value, key.VersionNumber - 1);
+            }
+            else {
+                WriteSetting(key.QualifiedName, value);
+            }
+            return true;
+        }
+
+        public static ODataEntryDocument d(ODataEntryDocument source, bool withParents) {
+            ODataEntryDocument copy = new ODataEntryDocument(source.Name);
+            copy.CopyItems(source, false);
+            copy.Entry.store.Prefixes = source.Entry.store.Prefixes;
+            if (withParents && source.Entry.store.Parents != null) {
+                copy.Entry.store.Parents = new List<ODataEntryDocument>(source.Entry.store.Parents);
+            }
+            return copy;
+        }
+    }
+
+    internal sealed class RunVariables : Dictionary<string, object> {
+        public void S(string name, object value) { this[name] = value; }
+    }
+
+    internal sealed partial class RequestContext {
+        public readonly RunVariables D = new RunVariables();
+        private readonly Dictionary<string, HttpSettings> httpParameters = new Dictionary<string, HttpSettings>();
+
+        public void yc(ODataEntryDocument item) { InvokeCallback(item); }
+
+        public void y(HttpSettings settings) { httpParameters[OperationName(settings.U)] = settings; }
+
+        public void d(HttpSettings settings) { httpParameters.Remove(OperationName(settings.U)); }
+
+        private static string OperationName(string url) {
+            int query = url.IndexOf('?');
+            return query == -1 ? url : url.Substring(0, query);
+        }
+
+        public TemplateFormatter X(string name) {
+            Type type = name == null ? null : ((TypeResolver) TypeResolver.GetInstance()).ResolveType(name);
+            if (type == null || !typeof(TemplateFormatter).IsAssignableFrom(type)) {
+                throw new ConnectorException("mirorel:load_formatter", "The formatter '" + name + "' could not be found.");
+            }
+            return (TemplateFormatter) Activator.CreateInstance(type, true);
+        }
+    }
+
+    internal interface TemplateFormatter {
+        string Lb(ODataEntryReader row, string[] parameters);
+
+        string DU(ODataEntryReader row);
+
+        string pn();
+    }
+
+    internal sealed class HttpSettings {
+        public string U;
+        public string jnu;
+        public string T;
+        public string M;
+        public string N;
+        public int D;
+        public string H;
+        public string a;
+        public int W;
+        public string C;
+        public string L;
+        public int J;
+        public int jnw;
+        public int l;
+    }
+
+    internal sealed partial class FeatureFlags {
+        public int K = -1;
+    }
+
+    internal sealed class OperationHandle {
+        private readonly string source;
+        private CommandBase operation;
+
+        public OperationHandle(string path) { source = path; }
+
+        public void nV(RequestContext context, bool useStreams) {
+            ODataEntryDocument inputs = new ODataEntryDocument();
+            string name = KeyFactory.ParseQuery(source, inputs);
+            if (operation == null) {
+                Type type = ((TypeResolver) TypeResolver.GetInstance()).ResolveType(name);
+                if (type == null || !typeof(CommandBase).IsAssignableFrom(type)) {
+                    throw new ConnectorException("mirorel:load_operation", "The operation '" + name + "' could not be found.");
+                }
+                operation = (CommandBase) Activator.CreateInstance(type, true);
+            }
+            inputs.W(context.GetCurrentInput());
+            context.ExecuteCallable(operation, inputs, null, null, null);
+        }
+    }
+
+    internal static partial class KeyFactory {
+        public static OperationHandle W(RequestContext context, string folder, string url) {
+            if (string.IsNullOrEmpty(url)) {
+                throw new ConnectorException("mirorel:url_check", "The URL was null or empty.");
+            }
+            string lower = url.ToLowerInvariant();
+            if (lower.StartsWith("http://") || lower.StartsWith("https://")) {
+                throw new ConnectorException("mirorel:engine", "This version of the MelmeTro Engine does not support remote (http) calls.");
+            }
+            return new OperationHandle(url);
+        }
+
+        /// <summary>The path before "?"; each key=value after it decoded and added to the inputs (a key without "=" an
+        /// empty value, an empty key none).</summary>
+        internal static string ParseQuery(string url, ODataEntryDocument inputs) {
+            int query = url.IndexOf('?');
+            if (query == -1) {
+                return url;
+            }
+            foreach (string pair in url.Substring(query + 1).Split('&')) {
+                string[] parts = pair.Split(new char[] { '=' }, 2);
+                string key = System.Net.WebUtility.UrlDecode(parts[0]);
+                if (key.Length > 0) {
+                    inputs.Entry.Le(key, parts.Length > 1 ? System.Net.WebUtility.UrlDecode(parts[1]) : "");
+                }
+            }
+            return url.Substring(0, query);
+        }
+
+        public static int JB(string text) {
+            if (string.IsNullOrWhiteSpace(text)) {
+                return -1;
+            }
+            int number;
+            if (int.TryParse(text.Trim(), out number)) {
+                return number;
+            }
+            int flags = 0;
+            foreach (string name in text.Split(new char[] { ',', ';', ' ', '\t', '\n' }, StringSplitOptions.RemoveEmptyEntries)) {
+                switch (name.Trim().ToLowerInvariant()) {
+                    case "sslv2": case "ssl2": flags |= 0xc; break;
+                    case "sslv3": case "ssl3": flags |= 0x30; break;
+                    case "tlsv1.0": case "tls1.0": case "tls1": case "tlsv1": flags |= 0xc0; break;
+                    case "tlsv1.1": case "tls1.1": flags |= 0x300; break;
+                    case "tlsv1.2": case "tls1.2": flags |= 0xc00; break;
+                    case "tlsv1.3": case "tls1.3": flags |= 0x3000; break;
+                }
+            }
+            return flags != 0 ? flags : -1;
+        }
+
+        /// <summary>The text as hex of its UTF-8 bytes: a key of the in-memory cache that no reader decodes.</summary>
+        public static string rA(string text) { return Convert.ToHexString(Encoding.UTF8.GetBytes(text)); }
+
+        /// <summary>The item's own values as key=value pairs joined by "&amp;", keys sorted, both decoded.</summary>
+        public static string y(ODataEntryDocument item) {
+            List<string> keys = new List<string>(item.Entry.ps());
+            keys.Sort(StringComparer.Ordinal);
+            StringBuilder builder = new StringBuilder();
+            foreach (string key in keys) {
+                if (builder.Length > 0) {
+                    builder.Append('&');
+                }
+                builder.Append(System.Net.WebUtility.UrlDecode(key)).Append('=').Append(System.Net.WebUtility.UrlDecode(item.Entry.Dq(key) ?? ""));
+            }
+            return builder.ToString();
+        }
+    }
+}
