@@ -10,7 +10,7 @@
 // (BuildQueryString) and W (ResolveResource: a remote URL refused, any other name the operation of that name);
 // OperationHandle (087's OperationCall: the operation resolved by its type name through TypeResolver on its first run,
 // the query string's values as its inputs, whose parent is the caller's current input, run on the context with the
-// call as its sink); TemplateFormatter (087's Formatter: header, record, footer); GlobMatcher.C (a glob with case, for
+// call as its sink; an rsbcache:// name a saved feed, 087's CachedFeedCall); TemplateFormatter (087's Formatter: header, record, footer); GlobMatcher.C (a glob with case, for
 // CaseKeyword's match mode 1, where N is the one without case).
 using System;
 using System.Collections.Generic;
@@ -140,6 +140,10 @@ namespace ODataProvider {
         public OperationHandle(string path) { source = path; }
 
         public void nV(RequestContext context, bool useStreams) {
+            if (source.StartsWith("rsbcache://local/", StringComparison.OrdinalIgnoreCase)) {
+                RunSavedFeed(context);
+                return;
+            }
             ODataEntryDocument inputs = new ODataEntryDocument();
             string name = KeyFactory.ParseQuery(source, inputs);
             if (operation == null) {
@@ -151,6 +155,53 @@ namespace ODataProvider {
             }
             inputs.W(context.GetCurrentInput());
             context.ExecuteCallable(operation, inputs, null, null, null);
+        }
+
+        /// <summary>A feed a call saved (087's CachedFeedCall): its first record merged into the current data item, each
+        /// other one handed to the sink as the current output item.</summary>
+        private void RunSavedFeed(RequestContext context) {
+            ObjectList entries = null;
+            if (source.IndexOf("rsbcache://local/mem/") != -1) {
+                object saved;
+                context.D.TryGetValue(source, out saved);
+                entries = saved as ObjectList;
+            }
+            else if (source.IndexOf("rsbcache://local/disk/") != -1) {
+                string path = System.Net.WebUtility.UrlDecode(source.Substring("rsbcache://local/disk/".Length));
+                RecordDiffer collector = new RecordDiffer(null, path);
+                collector.V = path;
+                collector.o = RecordDiffer.A;
+                collector.d = 2;
+                collector.N(context);
+                entries = new ObjectList();
+                for (int index = 0; index < collector.C(); index++) {
+                    entries.Add(collector.C(index));
+                }
+            }
+            else {
+                throw new ConnectorException("mirorel:saved_feed", "The URL specified '" + source + "', is not a valid MelmeTro saved feed URL.");
+            }
+            if (entries == null) {
+                throw new ConnectorException("mirorel:saved_feed", "The feed '" + source + "' is not one of the saved feeds.");
+            }
+            if (entries.Count > 0) {
+                MergeWithParents(context.H(), (ODataEntryDocument) entries[0]);
+                ODataEntryDocument output = context.v();
+                for (int index = 1; index < entries.Count; index++) {
+                    output.OUk("*");
+                    MergeWithParents(output, (ODataEntryDocument) entries[index]);
+                    context.InvokeCallback(output);
+                }
+            }
+        }
+
+        private static void MergeWithParents(ODataEntryDocument target, ODataEntryDocument source) {
+            target.nG(source, true);
+            if (source.Entry.store.Parents != null) {
+                foreach (ODataEntryDocument parent in source.Entry.store.Parents) {
+                    target.W(parent);
+                }
+            }
         }
     }
 
