@@ -51,6 +51,39 @@ namespace ODataProvider {
 
         public void N(ObjectList prefixes) { Entry.store.Prefixes = prefixes; }
 
+        /// <summary>The item that a read of name finds, as 087's lookups search: this item, an unprefixed name under each
+        /// of its prefixes (name then reads the prefixed one), with inherit each parent in turn, the first that holds
+        /// it; an item already on the way is not searched again (087's searching flag). None when no item holds it.</summary>
+        internal ODataEntryDocument Find(ref string name, bool inherit) { return Find(ref name, inherit, new HashSet<ODataEntryDocument>()); }
+
+        private ODataEntryDocument Find(ref string name, bool inherit, HashSet<ODataEntryDocument> seen) {
+            if (!seen.Add(this)) {
+                return null;
+            }
+            if (Entry.Dc(name) > 0) {
+                return this;
+            }
+            if (Entry.store.Prefixes != null && name.IndexOf(':') == -1) {
+                foreach (object prefix in Entry.store.Prefixes) {
+                    if (Entry.Dc(prefix + ":" + name) > 0) {
+                        name = prefix + ":" + name;
+                        return this;
+                    }
+                }
+            }
+            if (inherit && Entry.store.Parents != null) {
+                foreach (ODataEntryDocument parent in Entry.store.Parents) {
+                    string candidate = name;
+                    ODataEntryDocument holder = parent.Find(ref candidate, true, seen);
+                    if (holder != null) {
+                        name = candidate;
+                        return holder;
+                    }
+                }
+            }
+            return null;
+        }
+
         public bool nh(string name, string value) {
             ColumnDescriptor key = ColumnDescriptor.ParseItemName(name);
             if (key == null || key.IsWildcard) {
