@@ -6,8 +6,8 @@
 // is kept under its cache URI), y/d (AddParameter/RemoveParameter: a call's HTTP settings by operation name without
 // its query string) and X (ResolveService: a formatter by name through the engine's resolver of types, TypeResolver);
 // HttpSettings (FeedOptions: the call's user, password, token, method, auth scheme, headers, proxy and TLS protocols);
-// FeatureFlags.K (the options' TLS protocols) and KeyFactory JB (ParseSslProtocols), rA (EncodeTextHex), y
-// (BuildQueryString) and W (ResolveResource: a remote URL refused, any other name the operation of that name);
+// KeyFactory y (BuildQueryString; FeatureFlags.K, JB, rA, t and nF are in CallKeyword.Options.odata12m.cs)
+// and W (ResolveResource: a remote URL refused, any other name the operation of that name);
 // OperationHandle (087's OperationCall: the operation resolved by its type name through TypeResolver on its first run,
 // the query string's values as its inputs, whose parent is the caller's current input, run on the context with the
 // call as its sink; an rsbcache:// name a saved feed, 087's CachedFeedCall); TemplateFormatter (087's Formatter: header, record, footer); GlobMatcher.C (a glob with case, for
@@ -162,10 +162,6 @@ namespace ODataProvider {
         public int l;
     }
 
-    internal sealed partial class FeatureFlags {
-        public int K = -1;
-    }
-
     internal sealed class OperationHandle {
         private readonly string source;
         private CommandBase operation;
@@ -266,31 +262,6 @@ namespace ODataProvider {
             }
             return url.Substring(0, query);
         }
-
-        public static int JB(string text) {
-            if (string.IsNullOrWhiteSpace(text)) {
-                return -1;
-            }
-            int number;
-            if (int.TryParse(text.Trim(), out number)) {
-                return number;
-            }
-            int flags = 0;
-            foreach (string name in text.Split(new char[] { ',', ';', ' ', '\t', '\n' }, StringSplitOptions.RemoveEmptyEntries)) {
-                switch (name.Trim().ToLowerInvariant()) {
-                    case "sslv2": case "ssl2": flags |= 0xc; break;
-                    case "sslv3": case "ssl3": flags |= 0x30; break;
-                    case "tlsv1.0": case "tls1.0": case "tls1": case "tlsv1": flags |= 0xc0; break;
-                    case "tlsv1.1": case "tls1.1": flags |= 0x300; break;
-                    case "tlsv1.2": case "tls1.2": flags |= 0xc00; break;
-                    case "tlsv1.3": case "tls1.3": flags |= 0x3000; break;
-                }
-            }
-            return flags != 0 ? flags : -1;
-        }
-
-        /// <summary>The text as hex of its UTF-8 bytes: a key of the in-memory cache that no reader decodes.</summary>
-        public static string rA(string text) { return Convert.ToHexString(Encoding.UTF8.GetBytes(text)); }
 
         /// <summary>The item's own values as key=value pairs joined by "&amp;", keys sorted, both decoded.</summary>
         public static string y(ODataEntryDocument item) {

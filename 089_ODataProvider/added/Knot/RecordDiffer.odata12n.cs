@@ -110,24 +110,4 @@ namespace ODataProvider {
         }
     }
 
-    internal static partial class KeyFactory {
-        public static string t(string file) {
-            try {
-                return Path.GetDirectoryName(file);
-            }
-            catch (Exception) {
-                return null;
-            }
-        }
-
-        public static string nF(RequestContext context, string path) {
-            if (string.IsNullOrEmpty(path)) {
-                return "";
-            }
-            if (path.StartsWith("http://") || path.StartsWith("https://") || Path.IsPathRooted(path)) {
-                return path;
-            }
-            return Path.GetFullPath(path);
-        }
-    }
 }
