@@ -118,7 +118,8 @@ namespace DataAccess
 
 	internal partial class EmptyBytes
 	{
-		/// <summary>The blank line that ends a header block (MultipartMessage reads a part's headers up to it).</summary>
+		/// <summary>The blank line that ends a header block: MultipartMessage and SoapSecurityProcessor read a part's headers up
+		/// to it, GisbSender's receipt headers too (its error 305 names the separator CRLFCRLF).</summary>
 		public static readonly byte[] e = CommonConstants.DoubleCrLfBytes;
 	}
 
@@ -142,11 +143,24 @@ namespace DataAccess
 		/// <summary>A number as its four big-endian bytes (SshTransport's packet sequence numbers, as SSH writes a uint32).</summary>
 		public static byte[] Tx(int value) { return GJ(value, 4); }
 
-		/// <summary>The data encoded in one of HexCodec's formats (1 Base64, 2 quoted-printable, 3 URL, 8 hexadecimal).</summary>
+		/// <summary>The data in one of the components' coded forms: 6 MD5, 7 SHA-1, 15 SHA-256 (CertificateHandle's fingerprint
+		/// names), 8 lowercase hex (XmppClient's XEP-0078 digest, hex of SHA-1, is lowercase), 14 base64url without padding
+		/// (OAuthAuthorizer's JWT parts), else HexCodec's formats 1 Base64, 2 quoted-printable, 3 URL, on one line (Pop3Client's
+		/// "Basic " header is a(1, ...)).</summary>
 		public static byte[] M(int format, byte[] data)
 		{
+			data = data ?? EmptyBytes.hmj;
+			switch (format)
+			{
+				case 6: return System.Security.Cryptography.MD5.HashData(data);
+				case 7: return System.Security.Cryptography.SHA1.HashData(data);
+				case 15: return System.Security.Cryptography.SHA256.HashData(data);
+				case 8: return Encoding.ASCII.GetBytes(System.Convert.ToHexString(data).ToLowerInvariant());
+				case 14: return Encoding.ASCII.GetBytes(System.Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_'));
+			}
 			HexCodec codec = new HexCodec(null, null);
 			codec.Lf(format);
+			codec.SetWrapLines(false);
 			codec.g(data);
 			codec.LD(2);
 			return codec.D();

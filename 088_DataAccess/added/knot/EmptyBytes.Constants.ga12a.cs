@@ -5,10 +5,6 @@ namespace DataAccess
 {
 	internal partial class EmptyBytes
 	{
-		/// <summary>CrLf under another name (ga12a): GisbSender reads a receipt's leading header lines up to it and skips
-		/// e.Length after each; the MIME readers start their BoundarySearchStream on it, as on a header line's end.</summary>
-		public static readonly byte[] e = CrLf;
-
 		/// <summary>The process's crypto switches that CryptoService reads beside hmp (FIPS) as Defaults (ga12a): hmr allows the
 		/// shorter keys of RC2, RC4, Blowfish and CAST5 (off: the minimum is 112 bits), t chooses the random generator (2
 		/// "hash_drbg", else "rng"); like hmp, off unless a caller sets them.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Security.Cryptography;
 using System.Text;
 
 namespace DataAccess
@@ -9,30 +8,14 @@ namespace DataAccess
 	/// format 3), 6 MD5, 7 SHA-1, 8 lowercase hex, 14 base64url without padding, 15 SHA-256. CertificateHandle maps the
 	/// fingerprint names SHA1, SHA256 and MD5 to 7, 15 and 6; XmppClient's XEP-0078 digest is M(8, M(7, ...)), the hex of
 	/// the SHA-1, as its twin in 089 (StringHelper.d, which holds 7, 8 and 14) computes it; Pop3Client's APOP digest is
-	/// a(8, a(6, timestamp + password)); OAuthAuthorizer's JWT parts are q(14, json). M takes and gives bytes (a digest its
-	/// raw bytes, an encoding its ASCII text); q encodes a text's UTF-8 bytes (a JWT's JSON), a a text's Latin-1 bytes (so a
+	/// a(8, a(6, timestamp + password)); OAuthAuthorizer's JWT parts are q(14, json). M (in ga12c/MimeParts.cs) takes and gives bytes (a
+	/// digest its raw bytes, an encoding its ASCII text); q encodes a text's UTF-8 bytes (a JWT's JSON), a a text's Latin-1 bytes (so a
 	/// digest passed on as a string keeps its bytes, as Pop3Client's APOP does); V decodes (1, 3, 8, 14). h(bytes) and
 	/// C(text) are Base64 and back (the WebSocket key, the SOAP digests and nonces, CRAM-MD5's challenge and response);
 	/// C also reads base64url and missing padding, as OAuthAuthorizer decodes a JWT's payload with it.
 	/// </summary>
 	internal static partial class StringUtil2
 	{
-		public static byte[] M(int kind, byte[] data)
-		{
-			data = data ?? Array.Empty<byte>();
-			switch (kind)
-			{
-				case 1: return Encoding.ASCII.GetBytes(Convert.ToBase64String(data));
-				case 3: return Encoding.ASCII.GetBytes(UrlEncode(data));
-				case 6: return MD5.HashData(data);
-				case 7: return SHA1.HashData(data);
-				case 8: return Encoding.ASCII.GetBytes(Convert.ToHexString(data).ToLowerInvariant());
-				case 14: return Encoding.ASCII.GetBytes(Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_'));
-				case 15: return SHA256.HashData(data);
-				default: throw new ArgumentOutOfRangeException("kind", kind, "Unknown byte encoding.");
-			}
-		}
-
 		public static byte[] Encode(int kind, byte[] data) { return M(kind, data); }
 
 		public static byte[] EncodeBytes(int kind, byte[] data) { return M(kind, data); }
@@ -78,25 +61,6 @@ namespace DataAccess
 			}
 			while (clean.Length % 4 != 0) clean.Append('=');
 			return Convert.FromBase64String(clean.ToString());
-		}
-
-		/// <summary>%XX for every byte but the unreserved ones (a space is %20; '-', '_', '.' and '*' kept, as HexCodec's format 3).</summary>
-		private static string UrlEncode(byte[] data)
-		{
-			StringBuilder result = new StringBuilder();
-			foreach (byte b in data)
-			{
-				char c = (char)b;
-				if ((c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || (c >= '0' && c <= '9') || c == '-' || c == '_' || c == '.' || c == '*')
-				{
-					result.Append(c);
-				}
-				else
-				{
-					result.Append('%').Append(b.ToString("X2"));
-				}
-			}
-			return result.ToString();
 		}
 
 		private static byte[] UrlDecode(string text)
