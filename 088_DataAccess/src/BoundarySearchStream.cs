@@ -166,6 +166,8 @@ namespace DataAccess
 		/// <summary>
 		/// Reads a stream of data into the specified buffer.
 		/// </summary>
+		public override int Read(byte[] buf, int offset, int count) { return ReadRange(buf, offset, count); }
+
 		public override int ReadRange(byte[] buf, int offset, int count)
 		{
 			if (pendingError != null) throw pendingError;
