@@ -4,9 +4,7 @@
 // pushes an output, the header as data, an input unless the header is skipped, and itself as the sink of the
 // operation, whose rows it keeps as copies; the header goes first. In merge mode the rows are kept once per rss:guid
 // (or rss:link with DeduplicateByLink): a row matching a key seen before it is dropped, a row without
-// either key is kept. KeyFactory.t is the folder of the script file (087's ReadTextFile, which gives the containing
-// directory), KeyFactory.nF a path made absolute (087's ResolvePath: the driver runs under no web host and its runs
-// keep no script folder, so a relative path is taken from the current directory; http(s) URLs stay as given).
+// either key is kept. The diff file's path is KeyFactory.nF's (CallKeyword.Options.odata12m.cs).
 using System;
 using System.IO;
 
