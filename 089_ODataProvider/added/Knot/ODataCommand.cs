@@ -156,6 +156,9 @@ namespace System.Data.CData.OData {
             StatementBase current = GetStatement();
             current.SetTimeout(commandTimeout);
             try {
+                // Bit 4 of the statement's flags asks for the licence check before it runs (as the twins' commands).
+                if ((current.GetFetchCount() & 4) > 0)
+                    connection.ValidateLicense();
                 return current.ExecuteQuery2(GetQueryParameters());
             }
             catch (Exception e) {
@@ -172,7 +175,7 @@ namespace System.Data.CData.OData {
                 throw new InvalidOperationException("The command text is empty.");
             if (statement == null) {
                 try {
-                    statement = connection.CreateCommandContext(0, commandText);
+                    statement = connection.CreateCommandContext((int)commandType, commandText);
                 }
                 catch (Exception e) {
                     throw ExceptionMapper.l(e);
