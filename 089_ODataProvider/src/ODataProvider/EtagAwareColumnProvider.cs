@@ -6,9 +6,9 @@ namespace ODataProvider
 	/// </summary>
 	internal class EtagAwareColumnProvider : BaseColumnProvider, IMetadataProvider
 	{
-		public override EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> GetSelectColumns(EvdeFen.Sql.IDataMetadata metadata, StatementBase statement)
+		public override EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> CollectColumns(EvdeFen.Sql.IDataMetadata metadata, StatementBase statement)
 		{
-			EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> sqlCollection = base.GetSelectColumns(metadata, statement);
+			EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> sqlCollection = base.CollectColumns(metadata, statement);
 			if (HasEtagCriteria(statement.GetParser().GetStatement().GetCriteria()))
 			{
 				sqlCollection.Add(new EvdeFen.Sql.SqlGeneralColumn("etag", "etag"));
