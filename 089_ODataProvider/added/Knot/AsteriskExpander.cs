@@ -24,6 +24,9 @@ namespace ODataProvider {
 
         private static string Key(string name) { return name == null ? null : name.ToLower(); }
 
+        // A table without an alias goes by its name (the engine's SqlTable keeps no alias then).
+        private static string Key(SqlTable table) { return Key(table.HasAlias() ? table.GetAlias() : table.GetName()); }
+
         private static bool HasWildcards(SqlQueryStatement statement) {
             return (statement is SqlSelectStatement && SelectHasWildcards((SqlSelectStatement)statement))
                 || (statement is SqlSelectUnionStatement && (HasWildcards(((SqlSelectUnionStatement)statement).GetLeft()) || HasWildcards(((SqlSelectUnionStatement)statement).GetRight())));
@@ -91,7 +94,7 @@ namespace ODataProvider {
                         }
                         columns.Add(new SqlGeneralColumn(new SqlTable(qualifier), info.GetColumnName()));
                     }
-                    string key = Key(source.GetAlias());
+                    string key = Key(source);
                     tableOrder.Add(key);
                     tableColumns[key] = columns;
                     for (SqlCrossApply apply = source.GetCrossApply(); apply != null; apply = apply.GetCrossApply()) {
@@ -141,7 +144,7 @@ namespace ODataProvider {
                     if (!(column is SqlWildcardColumn)) {
                         columns.Add(column);
                     } else if (column.GetTable() != null) {
-                        string key = Key(column.GetTable().GetAlias());
+                        string key = Key(column.GetTable());
                         // A name that is no alias is retried through the table the statement resolves it to.
                         if (!tableColumns.ContainsKey(key)) {
                             key = Key(query.GetResolvedTable(key).GetAlias());
