@@ -138,4 +138,11 @@ namespace ODataProvider {
             return null;
         }
     }
+
+    /// <summary>A streamed parameter value that ODataRequestBuilder.GetColumnValueText reads in chunks: d reads into a
+    /// byte buffer, -1 at the end (the caller loops until -1, where IRequestBody's d gives 0). No part makes one; only
+    /// the called member is declared.</summary>
+    internal abstract class QEi {
+        public abstract int d(byte[] buffer, int offset, int count);
+    }
 }
