@@ -5,7 +5,8 @@ namespace ODataProvider {
     /// ODataClient.ExecuteRequest; with addHeadersToOutput the client first tells it OGG(true), the request (OGb) and the
     /// url (OGU). Only these three are called through the interface; its implementers hold the same notices under
     /// their own names (MetadataParser: OnXmlDeclaration, OnDocumentType, OnEvdefen; FeedParser: OnBooleanValue,
-    /// OnObjectEnd, OnContentType: same signatures in the same order).</summary>
+    /// OnObjectEnd, OnContentType; ServiceDocumentHandler: SetIncludeHeaders, SetHeaderSource, SetMetadataUri; ODataReader:
+    /// SetHeadersPending, SetResponseInfo: same signatures in the same order), not mapped yet.</summary>
     internal interface IFeedSink {
         void OGG(bool headers);
         void OGb(MetadataRequest request);
