@@ -7,7 +7,7 @@ using EvdeFen.Sql;
 
 namespace ODataProvider
 {
-    internal abstract class DataConnectionBase : ProxyIDataAccess
+    internal abstract partial class DataConnectionBase : ProxyIDataAccess
     {
         protected DataConnectionBase(IDataConnection2 connection, IDataAccess next)
             : base((IDataConnection)connection, next)

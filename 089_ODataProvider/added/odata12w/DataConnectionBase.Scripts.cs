@@ -1,0 +1,134 @@
+// Written on 2026-12-14 (odata12w): the helpers of DataConnectionBase that RdsConnection calls, after its readable twin
+// 087's DataAccessBase (SchemaConnection's base): connection (its connection field), ExecuteScript (RunQuery, run as
+// 089's OAuthManager.ExecuteRequest runs a script), NormalizeCatalog/NormalizeSchema (ResolveCatalog/ResolveSchema),
+// GetSchemaLock (GetSchemaFileOptions), GetEntityProvider (GetQueryExecutor), GetScriptStore (GetSchemaSource: the
+// entity provider's embedded scripts) and GetScriptInfo (ReadFileRows: a script's "@info" rows, as QPP.i reads them).
+using EvdeFen.Sql;
+
+namespace ODataProvider
+{
+    internal abstract partial class DataConnectionBase
+    {
+        // Shared by every process when no FileLockLocation is named, as 087's DefaultSchemaFileOptions.
+        private static readonly SchemaLock DefaultSchemaLock = new SchemaLock("GenerateSchemaFiles");
+        private SchemaLock schemaLock;
+        private EntityProvider entityProvider;
+
+        /// <summary>The driver connection that the layer serves (087's connection field).</summary>
+        protected internal ODataConnection2 connection
+        {
+            get { return (ODataConnection2)_connObj; }
+        }
+
+        /// <summary>Runs a script to the end through a retrying executor and throws the first error it recorded.</summary>
+        protected internal ItemList2<DataRow2> ExecuteScript(IDataStatement statement, SQLQuery query, QueryParameterCollection parameters, int behavior, object script, ArgumentList arguments, int method, ConnectionStage stage)
+        {
+            StatementRequest request = new StatementRequest(statement, query, parameters, behavior, script, method, stage, arguments);
+            EntityProvider provider = GetEntityProvider();
+            IStreamContext context = provider.ExecuteStatement(request, new PendingChangeSet());
+            IMessageSource messages = new SimplePageIterator(provider, context, script, arguments);
+            RetryingRequestExecutor executor = new RetryingRequestExecutor(connection, messages);
+            executor.Start();
+            ItemList2<FilterRule> errors = executor.GetErrors();
+            if (errors.Ux() > 0)
+            {
+                throw errors.VI(0);
+            }
+            return messages.GetMessages();
+        }
+
+        protected internal string NormalizeCatalog(string catalog)
+        {
+            return catalog ?? connection.GetCatalogName();
+        }
+
+        protected internal string NormalizeSchema(string schema)
+        {
+            return schema ?? connection.GetSchemaName();
+        }
+
+        /// <summary>The lock around the generation of schema files, keyed by the connection's FileLockLocation.</summary>
+        protected internal SchemaLock GetSchemaLock()
+        {
+            if (schemaLock == null)
+            {
+                schemaLock = DefaultSchemaLock.GetOwner() != null
+                    ? new SchemaLock(connection.GetConnectionProperty("FileLockLocation") + "GenerateSchemaFiles")
+                    : DefaultSchemaLock;
+            }
+            return schemaLock;
+        }
+
+        /// <summary>Made once per layer and given it.</summary>
+        protected internal EntityProvider GetEntityProvider()
+        {
+            if (entityProvider == null)
+            {
+                entityProvider = new EntityProvider(Connection, this);
+            }
+            return entityProvider;
+        }
+
+        protected internal SchemaScriptManager GetScriptStore()
+        {
+            return GetEntityProvider().GetSchemaManager();
+        }
+
+        /// <summary>The info rows of a script (.rsd) or schema (.mirorel); a name with a dot is taken as it is.</summary>
+        protected internal ItemList2<DataRow2> GetScriptInfo(string name, bool isScript)
+        {
+            EntityProvider provider = GetEntityProvider();
+            ResourceLocation location = provider.ResolveLocation(name.IndexOf('.') >= 0 ? name : name + (isScript ? ".rsd" : ".mirorel"));
+            return location == null ? new ItemList2<DataRow2>() : provider.GetResourceMetadata(location);
+        }
+    }
+
+    /// <summary>A lock by name shared by the processes of the machine (a named mutex), after 087's ReaderSession.</summary>
+    internal sealed class SchemaLock
+    {
+        private readonly System.Threading.Mutex mutex;
+        private readonly string name;
+
+        public SchemaLock(string key)
+        {
+            System.Text.StringBuilder b = new System.Text.StringBuilder("EvdeFen_");
+            foreach (char c in key ?? "")
+            {
+                b.Append(char.IsLetterOrDigit(c) ? c : '_');
+            }
+            name = b.ToString();
+            mutex = new System.Threading.Mutex(false, name);
+        }
+
+        /// <summary>The lock's system-wide name.</summary>
+        public string GetOwner()
+        {
+            return name;
+        }
+
+        public void Acquire()
+        {
+            try
+            {
+                mutex.WaitOne();
+            }
+            catch (System.Threading.AbandonedMutexException)
+            {
+            }
+        }
+
+        public void Release()
+        {
+            mutex.ReleaseMutex();
+        }
+    }
+
+    internal static class SchemaScriptManagerExtensions
+    {
+        /// <summary>Whether the manager embeds the script (087's ScriptRegistry.HasScript).</summary>
+        public static bool Contains(this SchemaScriptManager manager, string fileName)
+        {
+            return manager.A(fileName) != null;
+        }
+    }
+}
