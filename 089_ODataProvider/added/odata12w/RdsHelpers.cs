@@ -11,6 +11,9 @@ namespace ODataProvider {
         /// <summary>A table name as the key of the ReplicationSkipGetDeleted set (087's gx).</summary>
         public static string ToLowerKey(string s) { return s == null ? null : s.ToLowerInvariant(); }
 
+        /// <summary>Whether a table type is in the list of types asked for (StringUtil.Contains ignoring case).</summary>
+        public static bool ContainsIgnoreCase(string[] list, string s) { return Contains(list, s, true); }
+
         /// <summary>The output folder made on demand (StringUtil.y).</summary>
         public static void CreateDirectory(string folder) { y(folder); }
 
@@ -21,6 +24,9 @@ namespace ODataProvider {
     public partial class DataRow2 {
         /// <summary>A field's value replaced (087's pU at the same place, SetText).</summary>
         public void SetField(string name, string value) { Lc(name, value); }
+
+        /// <summary>A field's value at an index (Lq).</summary>
+        public string GetFieldValue(string name, int index) { return Lq(name, index); }
     }
 
     internal sealed partial class TableInfoList {
@@ -28,7 +34,45 @@ namespace ODataProvider {
     }
 
     internal static class ResultFactoryExtensions {
+        /// <summary>A result of the rows affected (ResultFactory.H).</summary>
+        public static ResultFactory SetResult(this ResultFactory factory, int rowsAffected) { return factory.H(rowsAffected); }
+
         /// <summary>A result of the given columns and rows (ResultFactory.Create, 087's ResultSetBuilder at the same place).</summary>
         public static ResultFactory SetResult(this ResultFactory factory, ColumnInfo[] columns, ItemList<ObjectList> rows) { return factory.Create(columns, rows); }
+    }
+}
+
+namespace ODataProvider {
+    /// <summary>What a table's schema file check finds (087's ProbeResult): the table's own script (UpToDate: nothing to
+    /// generate), the columns script, or the data script.</summary>
+    internal enum SchemaFileState {
+        DataScript = 0,
+        ColumnsScript = 1,
+        UpToDate = 2
+    }
+
+    internal static partial class EdmTypeMapper {
+        /// <summary>087's SqlMetadataHelpers.ResolveTableAccess: a deleted table gives DataScript, the table's .rsd in the
+        /// location or the embedded scripts UpToDate, then the columns script, then sys_data; anything else UpToDate.</summary>
+        public static SchemaFileState GetSchemaState(string location, SchemaScriptManager scripts, string tableName) {
+            if (!string.IsNullOrEmpty(tableName) && EvdeFen.Sql.SqlUtilities.IsDeletedTable(tableName)) {
+                return SchemaFileState.DataScript;
+            }
+            string columnsScript = "sys_tablecolumns.rsd";
+            bool hasLocation = !string.IsNullOrEmpty(location);
+            if (!string.IsNullOrEmpty(tableName)) {
+                string tableScript = tableName + ".rsd";
+                if (hasLocation && StringUtil.PathExists(StringUtil.Combine(location, tableScript)) || scripts.Contains(tableScript)) {
+                    return SchemaFileState.UpToDate;
+                }
+            }
+            if (hasLocation && StringUtil.PathExists(StringUtil.Combine(location, columnsScript)) || scripts.Contains(columnsScript)) {
+                return SchemaFileState.ColumnsScript;
+            }
+            if (hasLocation && StringUtil.PathExists(StringUtil.Combine(location, "sys_data.rsd")) || scripts.Contains("sys_data.rsd")) {
+                return SchemaFileState.DataScript;
+            }
+            return SchemaFileState.UpToDate;
+        }
     }
 }

@@ -1494,7 +1494,7 @@ namespace ODataProvider
     {
       // Fails fast when the provider lacks the CreateSchema capability. This happens before any
       // file check.
-      if ((descriptor.GetCapabilities() & ProviderFeature.CreateSchema) == 0u)
+      if ((connection.GetTimeout() & ProviderFeature.CreateSchema) == 0u) // the permission bits (ODataConnection2.GetTimeout gives them; 087 reads its config handle's here)
       {
         throw
           (ErrorFactory.Create(
