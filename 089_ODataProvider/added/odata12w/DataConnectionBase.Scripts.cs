@@ -13,6 +13,35 @@ namespace ODataProvider
         private static readonly SchemaLock DefaultSchemaLock = new SchemaLock("GenerateSchemaFiles");
         private SchemaLock schemaLock;
         private EntityProvider entityProvider;
+        private ItemList2<string> ignoredTypes;
+
+        /// <summary>The size of a longvarchar column (087's defaultLongVarCharSize, the same property).</summary>
+        protected internal int LongVarCharLength
+        {
+            get { return connection.GetIntProperty("defaultlongvarcharcolumnsize", 0x7fffffff); }
+        }
+
+        /// <summary>A column's type, or null when the connection's Ignore Types names it or "*" (087's FilterIgnoredTypes).</summary>
+        protected internal string NormalizeDataType(string typeName)
+        {
+            if (ignoredTypes == null)
+            {
+                ignoredTypes = new ItemList2<string>();
+                string property = connection.GetConnectionProperty("ignoretypes");
+                if (!string.IsNullOrEmpty(property))
+                {
+                    foreach (string type in property.ToLower().Split(','))
+                    {
+                        ignoredTypes.Add(type);
+                    }
+                }
+            }
+            if (ignoredTypes.Ux() > 0 && (ignoredTypes.Contains("*") || ignoredTypes.Contains(typeName.ToLower())))
+            {
+                return null;
+            }
+            return typeName;
+        }
 
         /// <summary>The driver connection that the layer serves (087's connection field).</summary>
         protected internal ODataConnection2 connection

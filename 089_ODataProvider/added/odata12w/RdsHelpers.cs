@@ -52,6 +52,18 @@ namespace ODataProvider {
     }
 
     internal static partial class EdmTypeMapper {
+        /// <summary>A type name's code (087's TypeNameToCode at the same place; m reads the names).</summary>
+        public static int GetDataType(string typeName) { return m(typeName); }
+
+        /// <summary>087's GetBinaryTypeCode: "binary:RAW" 2, "binary:STREAM" 3, other binary types 1 (base64), else 0.</summary>
+        public static int GetBinaryDataType(string typeName) {
+            if (typeName.Length > 6 && string.Compare("binary", 0, typeName, 0, 6, StringComparison.OrdinalIgnoreCase) == 0) {
+                string kind = typeName.Length > 7 ? typeName.Substring(7).ToUpper() : "";
+                return kind == "RAW" ? 2 : kind == "STREAM" ? 3 : 1;
+            }
+            return 0;
+        }
+
         /// <summary>087's SqlMetadataHelpers.ResolveTableAccess: a deleted table gives DataScript, the table's .rsd in the
         /// location or the embedded scripts UpToDate, then the columns script, then sys_data; anything else UpToDate.</summary>
         public static SchemaFileState GetSchemaState(string location, SchemaScriptManager scripts, string tableName) {
