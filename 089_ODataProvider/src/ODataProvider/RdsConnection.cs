@@ -1357,7 +1357,7 @@ namespace ODataProvider
       ArgumentList ri = new ArgumentList();
       ri.Set("table", v.GetTableName());
       ri.Set("query", kmg.GetOriginal());
-      AlterTableAction l = v.GetAlterTableAction();
+      AlterTableAction l = (AlterTableAction)v.GetAlterTableAction(); // the engine's one AlterAction subclass, cast as 087's twin casts it
       SqlAlterOptions f = l.GetAlterOption();
       switch (f)
       {
