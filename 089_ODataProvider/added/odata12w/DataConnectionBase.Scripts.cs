@@ -66,6 +66,34 @@ namespace ODataProvider
             return messages.GetMessages();
         }
 
+        /// <summary>The table or procedure a statement names (088's GetTargetName, same arguments; 087's GetStatementTableName):
+        /// for command type 4 a CALL, an EXEC, else an "SpName" setting of three or more parts; else the statement's table.</summary>
+        protected internal static string ResolveTableName(SQLQuery query, int commandType)
+        {
+            SqlParser parser = query.GetQuery();
+            if (commandType == 4)
+            {
+                if (parser.GetCallable() != null)
+                {
+                    return parser.GetCallable().GetSPName();
+                }
+                if (parser.GetExec() != null)
+                {
+                    return parser.GetExec().GetTableName();
+                }
+                if (query.GetSettings() != null && query.GetSettings().ContainsKey("SpName"))
+                {
+                    SqlTable spTable = (SqlTable)query.GetSettings().Get("SpName");
+                    if (spTable.GetParts().Length >= 3)
+                    {
+                        return spTable.GetName();
+                    }
+                }
+                return "";
+            }
+            return parser.GetStatement() != null ? parser.GetStatement().GetTableName() : "";
+        }
+
         protected internal string NormalizeCatalog(string catalog)
         {
             return catalog ?? connection.GetCatalogName();

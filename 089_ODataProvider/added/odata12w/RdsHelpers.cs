@@ -52,6 +52,14 @@ namespace ODataProvider {
     }
 
     internal static partial class EdmTypeMapper {
+        /// <summary>A table name without its #Cache, #Deleted or #Temp suffix (087's SqlMetadataHelpers.GetBaseTableName).</summary>
+        public static string GetBaseTableName(string table) {
+            if (EvdeFen.Sql.SqlUtilities.IsCacheTable(table)) return table.Substring(0, table.Length - "#Cache".Length);
+            if (EvdeFen.Sql.SqlUtilities.IsDeletedTable(table)) return table.Substring(0, table.Length - "#Deleted".Length);
+            if (EvdeFen.Sql.SqlUtilities.IsTempTable(table)) return table.Substring(0, table.Length - "#Temp".Length);
+            return table;
+        }
+
         /// <summary>A type name's code (087's TypeNameToCode at the same place; m reads the names).</summary>
         public static int GetDataType(string typeName) { return m(typeName); }
 
@@ -85,6 +93,19 @@ namespace ODataProvider {
                 return SchemaFileState.DataScript;
             }
             return SchemaFileState.UpToDate;
+        }
+    }
+}
+
+namespace ODataProvider {
+    internal static partial class HashUtil {
+        /// <summary>The parameters bound into the parsed query (g, 088's BindParameters; 087's QueryRewriter.s at the same place).</summary>
+        public static void BindParameters(SqlParser parser, QueryParameterCollection parameters, SourceDataTimeFormats formats) { g(parser, parameters, formats); }
+
+        /// <summary>A query passed through to the source, which no script argument describes (087's QueryRewriter.Ml at the
+        /// same place: a SELECT with QueryPassthrough on, or a pass-through statement).</summary>
+        public static bool IsInternalQuery(ODataConnection2 connection, SQLQuery query) {
+            return query.GetCommandType() == 1 && (connection.IsQueryPassthroughEnabled() || query.GetQuery().GetStatement() is SqlPassThroughStatement);
         }
     }
 }

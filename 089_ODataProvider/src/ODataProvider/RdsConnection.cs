@@ -662,7 +662,7 @@ namespace ODataProvider
       SqlParser kmg = data.GetQuery();
       // Parameters are bound into the parsed query here unless the mode says they are already
       // bound.
-      if (!RowHelper.HasBoundParameters(mode))
+      if (!RowHelper.OOr(mode)) // flag 2: already bound (087's HasOption2 at the same place)
       {
         HashUtil.BindParameters(kmg, parameters, connection.GetDateTimeFormats());
       }
