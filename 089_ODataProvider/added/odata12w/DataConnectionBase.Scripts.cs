@@ -126,6 +126,12 @@ namespace ODataProvider
             return entityProvider;
         }
 
+        /// <summary>A script's location in the sources the mask allows (EntityProvider.TryResolveLocation), else null.</summary>
+        protected internal ResourceLocation LocateScript(string name, int allow)
+        {
+            return GetEntityProvider().TryResolveLocation(name, allow);
+        }
+
         protected internal SchemaScriptManager GetScriptStore()
         {
             return GetEntityProvider().GetSchemaManager();

@@ -109,3 +109,10 @@ namespace ODataProvider {
         }
     }
 }
+
+namespace ODataProvider {
+    internal partial interface IStreamContext {
+        /// <summary>Runs an operation in this context (Da; 087's NV, CallOperation, at the same place).</summary>
+        void Run(CommandBase operation) { Da(operation); }
+    }
+}

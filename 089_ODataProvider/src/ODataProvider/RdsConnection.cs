@@ -725,7 +725,7 @@ namespace ODataProvider
             // ValidateStoredProcedureParameters property.
             if (LocateScript(s, ved) == null && connection.GetBoolOption(DbOptions.ValidateStoredProcedure, connection.GetBoolProperty("ValidateStoredProcedureParameters", false)))
             {
-              throw (new ConnectorException("CoreException", StringUtil.Format("<{0}> is not a valid stored procedure.", lr)));
+              throw (new ConnectorException("CoreException", StringUtil.Format("<{0}> is not a valid stored procedure.", new object[] { lr })));
             }
             ri = BuildProcedureArguments(data, parameters, mhc);
           }
@@ -733,7 +733,7 @@ namespace ODataProvider
           {
             if (GetEntityProvider().ResolveLocation(s) == null)
             {
-              throw (new ConnectorException("CoreException", StringUtil.Format("<{0}> is not a valid table.", lr)));
+              throw (new ConnectorException("CoreException", StringUtil.Format("<{0}> is not a valid table.", new object[] { lr })));
             }
             if (connection.GetBoolOption(DbOptions.RequiresInputArgs, false))
             {
