@@ -60,6 +60,22 @@ namespace ODataProvider {
             return table;
         }
 
+        /// <summary>A procedure parameter from its script row (087's SqlMetadataHelpers.CreateProcedureParameter): direction
+        /// IN/INPUT 1, INOUT 2, OUT/OUTPUT 4, RESULT_COLUMN 6, else 0 (case ignored, the reading of its StringHelper.n, held by no built part); a blank type is string; sizes by TypeNameResolver.A.</summary>
+        public static SpParameterInfo CreateParameterInfo(string catalog, string schema, string procedure, string name, string direction, bool isNullable, bool isRequired, string dataType, string columnSize, string scale, string description, int ordinal, ItemList2<string> extraInfo) {
+            int kind = 0;
+            if (direction != null) {
+                string d = direction.ToUpperInvariant();
+                kind = d == "IN" || d == "INPUT" ? 1 : d == "OUT" || d == "OUTPUT" ? 4 : d == "INOUT" ? 2 : d == "RESULT_COLUMN" ? 6 : 0;
+            }
+            if (string.IsNullOrEmpty(dataType)) {
+                dataType = "string";
+            }
+            int code = m(dataType);
+            int[] sizes = TypeNameResolver.A(code, columnSize, scale);
+            return new SpParameterInfo(ordinal, "[" + catalog + "][" + schema + "][" + procedure + "][@" + name + "]", catalog, schema, procedure, name, kind, code, sizes[0], sizes[1], sizes[2], isNullable, isRequired, EdmTypeMapper2.GetSimpleTypeName(code), description, extraInfo);
+        }
+
         /// <summary>A type name's code (087's TypeNameToCode at the same place; m reads the names).</summary>
         public static int GetDataType(string typeName) { return m(typeName); }
 
@@ -99,6 +115,15 @@ namespace ODataProvider {
 
 namespace ODataProvider {
     internal static partial class HashUtil {
+        /// <summary>The name of an unnamed index (087's QueryRewriter.v): CATALOG_SCHEMA_TABLE_COLUMN_INDEX, dots as "_".</summary>
+        public static string BuildIndexName(string catalog, string schema, string table, string column) {
+            System.Text.StringBuilder name = new System.Text.StringBuilder();
+            if (!string.IsNullOrEmpty(catalog)) name.Append(catalog).Append('_');
+            if (!string.IsNullOrEmpty(schema)) name.Append(schema).Append('_');
+            name.Append(table).Append('_').Append(column).Append("_INDEX");
+            return name.ToString().ToUpper().Replace(".", "_");
+        }
+
         /// <summary>The parameters bound into the parsed query (g, 088's BindParameters; 087's QueryRewriter.s at the same place).</summary>
         public static void BindParameters(SqlParser parser, QueryParameterCollection parameters, SourceDataTimeFormats formats) { g(parser, parameters, formats); }
 
