@@ -94,6 +94,50 @@ namespace ODataProvider
             return parser.GetStatement() != null ? parser.GetStatement().GetTableName() : "";
         }
 
+        /// <summary>The script's "mirorel:methods" as bits (088's ParseHttpMethods at the same place): get 1, post 2, merge 4,
+        /// delete 8, getdeleted 16; other words add nothing, none gives 0.</summary>
+        protected internal int ParseMethodFlags(DataRow2 row)
+        {
+            string methods = row.GetField("mirorel:methods");
+            int flags = 0;
+            if (methods != null)
+            {
+                foreach (string m in methods.Split(','))
+                {
+                    switch (m.Trim().ToLowerInvariant())
+                    {
+                        case "get": flags |= 1; break;
+                        case "post": flags |= 2; break;
+                        case "merge": flags |= 4; break;
+                        case "delete": flags |= 8; break;
+                        case "getdeleted": flags |= 16; break;
+                    }
+                }
+            }
+            return flags;
+        }
+
+        /// <summary>A write refused by the script's methods (088's ValidateStatementPermissions): get alone is a view; no
+        /// methods allow all; else INSERT needs post, UPDATE merge, DELETE delete.</summary>
+        protected internal void ApplyMethodFlags(SqlParser parser, int methods)
+        {
+            if ((parser.GetInsert() != null || parser.GetUpsert() != null || parser.GetUpdate() != null || parser.GetDelete() != null) && methods == 1)
+            {
+                throw new ConnectorException("ExecutionException", "Views cannot be updated.");
+            }
+            if (methods == 0)
+            {
+                return;
+            }
+            string op = parser.GetInsert() != null && (methods & 2) == 0 ? "INSERT"
+                : parser.GetInsert() == null && parser.GetUpdate() != null && (methods & 4) == 0 ? "UPDATE"
+                : parser.GetInsert() == null && parser.GetUpdate() == null && parser.GetDelete() != null && (methods & 8) == 0 ? "DELETE" : null;
+            if (op != null)
+            {
+                throw new ConnectorException("ExecutionException", StringUtil.Format("Unable to perform '{0}' operation on '{1}' table.", new object[] { op, parser.GetStatement().GetTableName() }));
+            }
+        }
+
         protected internal string NormalizeCatalog(string catalog)
         {
             return catalog ?? connection.GetCatalogName();
