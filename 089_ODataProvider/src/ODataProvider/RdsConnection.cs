@@ -662,7 +662,7 @@ namespace ODataProvider
       SqlParser kmg = data.GetQuery();
       // Parameters are bound into the parsed query here unless the mode says they are already
       // bound.
-      if (!RowHelper.HasBoundParameters(mode))
+      if (!RowHelper.OOr(mode)) // flag 2: already bound (087's HasOption2 at the same place)
       {
         HashUtil.BindParameters(kmg, parameters, connection.GetDateTimeFormats());
       }
@@ -725,7 +725,7 @@ namespace ODataProvider
             // ValidateStoredProcedureParameters property.
             if (LocateScript(s, ved) == null && connection.GetBoolOption(DbOptions.ValidateStoredProcedure, connection.GetBoolProperty("ValidateStoredProcedureParameters", false)))
             {
-              throw (new ConnectorException("CoreException", StringUtil.Format("<{0}> is not a valid stored procedure.", lr)));
+              throw (new ConnectorException("CoreException", StringUtil.Format("<{0}> is not a valid stored procedure.", new object[] { lr })));
             }
             ri = BuildProcedureArguments(data, parameters, mhc);
           }
@@ -733,7 +733,7 @@ namespace ODataProvider
           {
             if (GetEntityProvider().ResolveLocation(s) == null)
             {
-              throw (new ConnectorException("CoreException", StringUtil.Format("<{0}> is not a valid table.", lr)));
+              throw (new ConnectorException("CoreException", StringUtil.Format("<{0}> is not a valid table.", new object[] { lr })));
             }
             if (connection.GetBoolOption(DbOptions.RequiresInputArgs, false))
             {
@@ -1357,7 +1357,7 @@ namespace ODataProvider
       ArgumentList ri = new ArgumentList();
       ri.Set("table", v.GetTableName());
       ri.Set("query", kmg.GetOriginal());
-      AlterTableAction l = v.GetAlterTableAction();
+      AlterTableAction l = (AlterTableAction)v.GetAlterTableAction(); // the engine's one AlterAction subclass, cast as 087's twin casts it
       SqlAlterOptions f = l.GetAlterOption();
       switch (f)
       {
@@ -1494,7 +1494,7 @@ namespace ODataProvider
     {
       // Fails fast when the provider lacks the CreateSchema capability. This happens before any
       // file check.
-      if ((descriptor.GetCapabilities() & ProviderFeature.CreateSchema) == 0u)
+      if ((connection.GetTimeout() & ProviderFeature.CreateSchema) == 0u) // the permission bits (ODataConnection2.GetTimeout gives them; 087 reads its config handle's here)
       {
         throw
           (ErrorFactory.Create(
