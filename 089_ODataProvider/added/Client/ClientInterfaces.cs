@@ -6,7 +6,8 @@ namespace ODataProvider {
     /// url (OGU). Only these three are called through the interface; its implementers hold the same notices under
     /// their own names (MetadataParser: OnXmlDeclaration, OnDocumentType, OnEvdefen; FeedParser: OnBooleanValue,
     /// OnObjectEnd, OnContentType; ServiceDocumentHandler: SetIncludeHeaders, SetHeaderSource, SetMetadataUri; ODataReader:
-    /// SetHeadersPending, SetResponseInfo: same signatures in the same order), not mapped yet.</summary>
+    /// SetHeadersPending, SetResponseInfo, SetBaseUrl: same signatures in the same order); MetadataParser's are mapped in
+    /// FeedSink.maps.odata12y.cs, the others not yet (their files are not in the client set).</summary>
     internal interface IFeedSink {
         void OGG(bool headers);
         void OGb(MetadataRequest request);
@@ -21,7 +22,7 @@ namespace ODataProvider {
 
     /// <summary>An operand of a comparison that ODataQueryBuilder turns into $filter text (its ComparisonOperand):
     /// iss its kind, ist the column it names (kind Column), J its text in the filter, isu the values of a list operand
-    /// (only read, null-checked at every read; no caller fills it).</summary>
+    /// (null-checked at every read; HashUtil.t fills it from an IN list).</summary>
     internal class POS {
         public HashUtil.HL iss;
         public EvdeFen.Sql.ColumnInfo ist;

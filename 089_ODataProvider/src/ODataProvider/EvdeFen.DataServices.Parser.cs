@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace ODataProvider
 {
-    internal class MetadataParser : ODataClient, IFeedSink, IXmlSink
+    internal partial class MetadataParser : ODataClient, IFeedSink, IXmlSink
     {
         internal ComponentWrapper Reader;
 
