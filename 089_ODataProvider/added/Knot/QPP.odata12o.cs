@@ -9,21 +9,12 @@ using EvdeFen.Sql;
 
 namespace ODataProvider {
     internal class QPP : DataConnectionBase {
-        private EntityProvider entityProvider;
-
         public QPP(IDataConnection connection, IDataAccess next) : base((IDataConnection2)connection, next) {
         }
 
-        /// <summary>The info rows of a script (.rsd) or schema (.mirorel) file; a name with a dot is taken as it is. No
-        /// file gives no rows.</summary>
+        /// <summary>The info rows of a script (.rsd) or schema (.mirorel) file (DataConnectionBase.GetScriptInfo).</summary>
         public ItemList2<DataRow2> i(string name, bool isScript) {
-            // Made once per access and given it, as 087's twin makes its MetadataCacheManager (GetQueryExecutor).
-            if (entityProvider == null) {
-                entityProvider = new EntityProvider(Connection, this);
-            }
-            EntityProvider provider = entityProvider;
-            ResourceLocation location = provider.ResolveLocation(name.IndexOf('.') >= 0 ? name : name + (isScript ? ".rsd" : ".mirorel"));
-            return location == null ? new ItemList2<DataRow2>() : provider.GetResourceMetadata(location);
+            return GetScriptInfo(name, isScript);
         }
 
         public override ColumnInfo[] GetColumns(string catalog, string schema, string table, string column) {
