@@ -25,7 +25,7 @@ public class FileOperationTests
 
     private sealed class Serveur : IDisposable
     {
-        private readonly HttpListener ecoute = new HttpListener();
+        private HttpListener ecoute;
         private readonly Task boucle;
         public readonly string Url;
         public string MethodeRecue;
@@ -36,7 +36,7 @@ public class FileOperationTests
             for (int essai = 0; ; essai++)
             {
                 Url = "http://127.0.0.1:" + (20000 + Random.Shared.Next(20000)) + "/webhdfs/v1";
-                ecoute.Prefixes.Clear();
+                ecoute = new HttpListener(); // a listener whose Start failed is disposed
                 ecoute.Prefixes.Add(Url + "/");
                 try { ecoute.Start(); break; }
                 catch (HttpListenerException) when (essai < 20) { }

@@ -15,7 +15,7 @@ public class HttpEngineTests
     // Answers the given number of requests in turn: each answer is (status, content type, body, Location header or null).
     private sealed class Serveur : IDisposable
     {
-        private readonly HttpListener ecoute = new HttpListener();
+        private HttpListener ecoute;
         private readonly Task boucle;
         public readonly string Url;
         public string MethodeRecue;
@@ -32,7 +32,7 @@ public class HttpEngineTests
             {
                 int port = 20000 + Random.Shared.Next(20000);
                 Url = "http://127.0.0.1:" + port + "/";
-                ecoute.Prefixes.Clear();
+                ecoute = new HttpListener(); // a listener whose Start failed is disposed
                 ecoute.Prefixes.Add(Url);
                 try { ecoute.Start(); break; }
                 catch (HttpListenerException) when (essai < 20) { }

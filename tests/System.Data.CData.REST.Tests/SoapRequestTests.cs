@@ -16,7 +16,7 @@ public class SoapRequestTests
     // and each request's path and body (the SharePoint test files share it).
     internal sealed class Serveur : IDisposable
     {
-        private readonly HttpListener ecoute = new HttpListener();
+        private HttpListener ecoute;
         private readonly Task boucle;
         public readonly string Url;
         public readonly List<string> Appels = new();
@@ -35,7 +35,7 @@ public class SoapRequestTests
             for (int essai = 0; ; essai++)
             {
                 Url = "http://127.0.0.1:" + (20000 + Random.Shared.Next(20000)) + "/";
-                ecoute.Prefixes.Clear();
+                ecoute = new HttpListener(); // a listener whose Start failed is disposed
                 ecoute.Prefixes.Add(Url);
                 try { ecoute.Start(); break; }
                 catch (HttpListenerException) when (essai < 20) { }
