@@ -96,7 +96,7 @@ namespace ODataProvider {
             return int.TryParse(text, out value);
         }
 
-        public static string A(string text) { return text == null ? null : text.ToLowerInvariant(); }
+        public static string A(string text) { return StringUtil.NU(text); }
 
         public static string rd(string name) {
             if (string.IsNullOrEmpty(name)) {

@@ -47,7 +47,7 @@ namespace ODataProvider {
         public static string GetTimestamp() { return DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'"); }
 
         /// <summary>A value made comparable for the script/iframe check of IsSafeInput: lower case, so that "&lt;SCRIPT" is caught.</summary>
-        public static string Normalize(string value) { return value == null ? null : value.ToLowerInvariant(); }
+        public static string Normalize(string value) { return StringUtil.NU(value); }
     }
 
     public static partial class StringUtil {

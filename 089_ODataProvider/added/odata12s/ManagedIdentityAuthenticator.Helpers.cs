@@ -28,7 +28,7 @@ namespace ODataProvider {
         public static string m(ItemList2<TextPair> list) {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             for (int i = 0; i < list.Count; i++) {
-                sb.Append(i == 0 ? "?" : "&").Append(list[i].First).Append('=').Append(Uri.EscapeDataString(list[i].Second ?? ""));
+                sb.Append(i == 0 ? "?" : "&").Append(list[i].First).Append('=').Append(StringUtil.Nw(list[i].Second));
             }
             return sb.ToString();
         }

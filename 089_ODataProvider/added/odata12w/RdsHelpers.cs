@@ -6,10 +6,10 @@ using EvdeFen.Sql;
 namespace ODataProvider {
     public static partial class StringUtil {
         /// <summary>A script's resolved path, else its name (087's StringUtil2.cB(location.FilePath, json)).</summary>
-        public static string ResolvePath(string path, string defaultValue) { return string.IsNullOrEmpty(path) ? defaultValue : path; }
+        public static string ResolvePath(string path, string defaultValue) { return Tf(path, defaultValue); }
 
         /// <summary>A table name as the key of the ReplicationSkipGetDeleted set (087's gx).</summary>
-        public static string ToLowerKey(string s) { return s == null ? null : s.ToLowerInvariant(); }
+        public static string ToLowerKey(string s) { return NU(s); }
 
         /// <summary>Whether a table type is in the list of types asked for (StringUtil.Contains ignoring case).</summary>
         public static bool ContainsIgnoreCase(string[] list, string s) { return Contains(list, s, true); }
@@ -53,12 +53,7 @@ namespace ODataProvider {
 
     internal static partial class EdmTypeMapper {
         /// <summary>A table name without its #Cache, #Deleted or #Temp suffix (087's SqlMetadataHelpers.GetBaseTableName).</summary>
-        public static string GetBaseTableName(string table) {
-            if (EvdeFen.Sql.SqlUtilities.IsCacheTable(table)) return table.Substring(0, table.Length - "#Cache".Length);
-            if (EvdeFen.Sql.SqlUtilities.IsDeletedTable(table)) return table.Substring(0, table.Length - "#Deleted".Length);
-            if (EvdeFen.Sql.SqlUtilities.IsTempTable(table)) return table.Substring(0, table.Length - "#Temp".Length);
-            return table;
-        }
+        public static string GetBaseTableName(string table) { return EvdeFen.Sql.SqlTypeTable.BaseTableName(table); }
 
         /// <summary>A procedure parameter from its script row (087's SqlMetadataHelpers.CreateProcedureParameter): direction
         /// IN/INPUT 1, INOUT 2, OUT/OUTPUT 4, RESULT_COLUMN 6, else 0 (case ignored, the reading of its StringHelper.n, held by no built part); a blank type is string; sizes by TypeNameResolver.A.</summary>
@@ -94,18 +89,15 @@ namespace ODataProvider {
             if (!string.IsNullOrEmpty(tableName) && EvdeFen.Sql.SqlUtilities.IsDeletedTable(tableName)) {
                 return SchemaFileState.DataScript;
             }
-            string columnsScript = "sys_tablecolumns.rsd";
             bool hasLocation = !string.IsNullOrEmpty(location);
-            if (!string.IsNullOrEmpty(tableName)) {
-                string tableScript = tableName + ".rsd";
-                if (hasLocation && StringUtil.PathExists(StringUtil.Combine(location, tableScript)) || scripts.Contains(tableScript)) {
-                    return SchemaFileState.UpToDate;
-                }
+            bool Has(string file) { return hasLocation && StringUtil.PathExists(StringUtil.Combine(location, file)) || scripts.Contains(file); }
+            if (!string.IsNullOrEmpty(tableName) && Has(tableName + ".rsd")) {
+                return SchemaFileState.UpToDate;
             }
-            if (hasLocation && StringUtil.PathExists(StringUtil.Combine(location, columnsScript)) || scripts.Contains(columnsScript)) {
+            if (Has("sys_tablecolumns.rsd")) {
                 return SchemaFileState.ColumnsScript;
             }
-            if (hasLocation && StringUtil.PathExists(StringUtil.Combine(location, "sys_data.rsd")) || scripts.Contains("sys_data.rsd")) {
+            if (Has("sys_data.rsd")) {
                 return SchemaFileState.DataScript;
             }
             return SchemaFileState.UpToDate;
