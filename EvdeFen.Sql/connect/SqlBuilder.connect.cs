@@ -73,13 +73,7 @@ namespace EvdeFen.Sql
 			}
 			if (updateColumns != null && s is SqlUpdateStatement update)
 			{
-				update.GetColumns().Clear();
-				update.GetValues().Clear();
-				foreach (SqlColumn c in updateColumns)
-				{
-					update.GetColumns().Add(c);
-					update.GetValues().Add(c.GetValueExpr() ?? new SqlValueExpression("?"));
-				}
+				update.SetColumns(updateColumns);
 			}
 			if (createColumns != null && s is SqlCreateTableStatement create)
 			{
@@ -193,12 +187,7 @@ namespace EvdeFen.Sql
 				}
 				if (sel.GetOrderBy() != null && sel.GetOrderBy().Count > 0)
 				{
-					sb.Append(" ORDER BY ");
-					for (int i = 0; i < sel.GetOrderBy().Count; i++)
-					{
-						SqlOrderSpec o = sel.GetOrderBy()[i];
-						sb.Append(i > 0 ? ", " : "").Append(BuildExpr(o.GetExpr())).Append(o.IsAscending() ? "" : " DESC");
-					}
+					sb.Append(" ORDER BY ").Append(BuildOrderBy(sel.GetOrderBy()));
 				}
 				if (top == null && sel.GetLimitExpr() != null && options.GetUseLimit())
 				{

@@ -4,7 +4,7 @@ namespace EvdeFen.Sql
 	{
 		/// <summary>
 		/// The SET list from columns that carry their values (089's DeleteWriter and DuplicateUpdateWriter give
-		/// SqlGeneralColumn(name, value)), split into columns and values as SqlBuilder's update columns are.
+		/// SqlGeneralColumn(name, value); SqlBuilder's update columns), split into columns and values.
 		/// </summary>
 		public void SetColumns(SqlCollection<SqlColumn> c)
 		{
