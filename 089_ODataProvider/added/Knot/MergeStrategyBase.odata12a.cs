@@ -81,7 +81,6 @@ namespace ODataProvider {
                     }
                     columns = kept;
                 }
-                bool finished = true;
                 try {
                     SqlTableHelper2.BeginTransactionScope(access, true, options.u, logger);
                     state.Columns = PrepareColumns(state, table, columns, options);
@@ -90,7 +89,7 @@ namespace ODataProvider {
                     SqlTableHelper2.RollbackTransactionScope(access, true, options.u, logger, e);
                     throw;
                 } finally {
-                    SqlTableHelper2.ReleaseConnection(access, finished);
+                    SqlTableHelper2.ReleaseConnection(access, true);
                 }
             }
             state.ColumnIndexes = access.GetMergeColumnOrder(rows.GetMetadata(), state.Columns, options);
@@ -176,9 +175,9 @@ namespace ODataProvider {
                 existing = null;
             }
             bool exists = existing != null && existing.Length != 0;
+            bool dropExisting = !options.aqi && !options.d(HistoryModeFlag);
             if (options.T) {
                 // History mode: a history table is kept (unless it is to be dropped), a table of no history refused.
-                bool dropExisting = !options.aqi && !options.d(HistoryModeFlag);
                 if (!exists) {
                     CreateTable(table, columns, options);
                     return columns;
@@ -193,7 +192,7 @@ namespace ODataProvider {
                 CreateTable(table, columns, options);
                 return columns;
             }
-            if (exists && IsHistoryTable(existing) && !(!options.aqi && !options.d(HistoryModeFlag))) {
+            if (exists && IsHistoryTable(existing) && !dropExisting) {
                 throw new Exception("This table has been previously replicated with History Mode on. Set DropExisting to true to use Incremental Replication.");
             }
             if (GetMode() == TemporaryMode) {

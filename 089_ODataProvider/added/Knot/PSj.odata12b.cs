@@ -50,18 +50,8 @@ namespace ODataProvider {
             }
         }
 
-        /// <summary>Any error while reading the columns counts as no table.</summary>
-        private static bool TableExists(IDataAccess dataAccess, string table) {
-            try {
-                ColumnInfo[] columns = dataAccess.GetColumns(null, null, table, null);
-                return columns != null && columns.Length > 0;
-            } catch (Exception) {
-                return false;
-            }
-        }
-
         private void DeleteRows(IDataAccess dataAccess, string table, string condColumn, string condValue) {
-            if (!TableExists(dataAccess, table)) return;
+            if (!SqlTableHelper2.TableExists(dataAccess, new SqlTable(table))) return;
             StringBuilder sb = new StringBuilder();
             QueryParameterCollection parameters = new QueryParameterCollection();
             sb.Append("DELETE FROM [").Append(table).Append("]");
@@ -73,7 +63,7 @@ namespace ODataProvider {
         }
 
         private void DeleteTable(IDataAccess dataAccess, string table) {
-            if (!TableExists(dataAccess, table)) return;
+            if (!SqlTableHelper2.TableExists(dataAccess, new SqlTable(table))) return;
             // IF EXISTS covers a table that goes between the check and the drop.
             Run(dataAccess, "DROP TABLE IF EXISTS [" + table + "]", new QueryParameterCollection(), table, "Dropped the cache table '{0}'.", "Unable to drop the cache table '{0}'. Query:'{1}', Error: '{2}'");
         }
