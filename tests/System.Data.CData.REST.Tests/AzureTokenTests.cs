@@ -24,16 +24,7 @@ public class AzureTokenTests
     [Fact]
     public void L_identite_geree_d_App_Service_rend_le_jeton_et_le_garde_sur_la_connexion()
     {
-        HttpListener ecoute;
-        string url = null;
-        for (int essai = 0; ; essai++)
-        {
-            url = "http://127.0.0.1:" + (20000 + Random.Shared.Next(20000)) + "/";
-            ecoute = new HttpListener(); // a listener whose Start failed is disposed
-            ecoute.Prefixes.Add(url);
-            try { ecoute.Start(); break; }
-            catch (HttpListenerException) when (essai < 20) { }
-        }
+        HttpListener ecoute = Ecoute.Ouvrir("/", out string url);
         string secretRecu = null, requeteRecue = null;
         var reponse = Task.Run(() =>
         {

@@ -25,7 +25,7 @@ public class FileOperationTests
 
     private sealed class Serveur : IDisposable
     {
-        private HttpListener ecoute;
+        private readonly HttpListener ecoute;
         private readonly Task boucle;
         public readonly string Url;
         public string MethodeRecue;
@@ -33,14 +33,8 @@ public class FileOperationTests
 
         public Serveur(int statut, string corps)
         {
-            for (int essai = 0; ; essai++)
-            {
-                Url = "http://127.0.0.1:" + (20000 + Random.Shared.Next(20000)) + "/webhdfs/v1";
-                ecoute = new HttpListener(); // a listener whose Start failed is disposed
-                ecoute.Prefixes.Add(Url + "/");
-                try { ecoute.Start(); break; }
-                catch (HttpListenerException) when (essai < 20) { }
-            }
+            ecoute = Ecoute.Ouvrir("/webhdfs/v1", out string url);
+            Url = url;
             boucle = Task.Run(() =>
             {
                 var contexte = ecoute.GetContext();

@@ -15,7 +15,7 @@ public class HttpEngineTests
     // Answers the given number of requests in turn: each answer is (status, content type, body, Location header or null).
     private sealed class Serveur : IDisposable
     {
-        private HttpListener ecoute;
+        private readonly HttpListener ecoute;
         private readonly Task boucle;
         public readonly string Url;
         public string MethodeRecue;
@@ -28,15 +28,8 @@ public class HttpEngineTests
 
         public Serveur(params (int statut, string type, string corps, string lieu)[] reponses)
         {
-            for (int essai = 0; ; essai++)
-            {
-                int port = 20000 + Random.Shared.Next(20000);
-                Url = "http://127.0.0.1:" + port + "/";
-                ecoute = new HttpListener(); // a listener whose Start failed is disposed
-                ecoute.Prefixes.Add(Url);
-                try { ecoute.Start(); break; }
-                catch (HttpListenerException) when (essai < 20) { }
-            }
+            ecoute = Ecoute.Ouvrir("/", out string url);
+            Url = url;
             boucle = Task.Run(() =>
             {
                 foreach (var r in reponses)

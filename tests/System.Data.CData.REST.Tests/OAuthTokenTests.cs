@@ -13,17 +13,7 @@ public class OAuthTokenTests
 {
     private static (HttpListener, string, Task<string>) Point(int statut, string reponse)
     {
-        HttpListener ecoute;
-        string url = null;
-        for (int essai = 0; ; essai++)
-        {
-            // A listener whose Start failed (the port taken) is disposed: each try takes a new one.
-            ecoute = new HttpListener();
-            url = "http://127.0.0.1:" + (20000 + Random.Shared.Next(20000)) + "/";
-            ecoute.Prefixes.Add(url);
-            try { ecoute.Start(); break; }
-            catch (HttpListenerException) when (essai < 20) { }
-        }
+        HttpListener ecoute = Ecoute.Ouvrir("/", out string url);
         var corps = Task.Run(() =>
         {
             var contexte = ecoute.GetContext();

@@ -53,16 +53,7 @@ public class S3OperationTests
     [Fact]
     public void La_suppression_d_un_objet_refusee_par_le_service_est_l_erreur_de_l_operation()
     {
-        HttpListener ecoute;
-        string url = null;
-        for (int essai = 0; ; essai++)
-        {
-            url = "http://127.0.0.1:" + (20000 + Random.Shared.Next(20000)) + "/";
-            ecoute = new HttpListener(); // a listener whose Start failed is disposed
-            ecoute.Prefixes.Add(url);
-            try { ecoute.Start(); break; }
-            catch (HttpListenerException) when (essai < 20) { }
-        }
+        HttpListener ecoute = Ecoute.Ouvrir("/", out string url);
         string requete = null;
         Task reponse = Task.Run(() =>
         {

@@ -16,7 +16,7 @@ public class SoapRequestTests
     // and each request's path and body (the SharePoint test files share it).
     internal sealed class Serveur : IDisposable
     {
-        private HttpListener ecoute;
+        private readonly HttpListener ecoute;
         private readonly Task boucle;
         public readonly string Url;
         public readonly List<string> Appels = new();
@@ -32,14 +32,8 @@ public class SoapRequestTests
 
         public Serveur(int statut, Func<string, string> reponse)
         {
-            for (int essai = 0; ; essai++)
-            {
-                Url = "http://127.0.0.1:" + (20000 + Random.Shared.Next(20000)) + "/";
-                ecoute = new HttpListener(); // a listener whose Start failed is disposed
-                ecoute.Prefixes.Add(Url);
-                try { ecoute.Start(); break; }
-                catch (HttpListenerException) when (essai < 20) { }
-            }
+            ecoute = Ecoute.Ouvrir("/", out string url);
+            Url = url;
             boucle = Task.Run(() =>
             {
                 while (true)

@@ -20,16 +20,7 @@ public class TermStoreTests
     [Fact]
     public void Les_ensembles_de_termes_sont_lus_de_la_reponse_du_service()
     {
-        HttpListener ecoute;
-        string url = null;
-        for (int essai = 0; ; essai++)
-        {
-            url = "http://127.0.0.1:" + (20000 + Random.Shared.Next(20000)) + "/";
-            ecoute = new HttpListener(); // a listener whose Start failed is disposed
-            ecoute.Prefixes.Add(url);
-            try { ecoute.Start(); break; }
-            catch (HttpListenerException) when (essai < 20) { }
-        }
+        HttpListener ecoute = Ecoute.Ouvrir("/", out string url);
         var chemins = new List<string>();
         var boucle = Task.Run(() =>
         {
