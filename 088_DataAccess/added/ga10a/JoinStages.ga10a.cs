@@ -213,7 +213,7 @@ namespace DataAccess
 			}
 		}
 
-		private static SqlExpression CombineConditions(SqlExpression left, SqlExpression right)
+		internal static SqlExpression CombineConditions(SqlExpression left, SqlExpression right)
 		{
 			if (left != null && right != null)
 			{

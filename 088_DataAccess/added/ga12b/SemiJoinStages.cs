@@ -106,7 +106,7 @@ namespace DataAccess
 		{
 			if (QueryAnalyzer.HasAggregateColumn(subquery.GetColumns()))
 			{
-				clauses.Having = (SqlConditionNode)And(clauses.Having, clauses.Where);
+				clauses.Having = (SqlConditionNode)ImplicitTableSource.CombineConditions(clauses.Having, clauses.Where);
 				clauses.Where = null;
 			}
 			SubqueryColumns columns = new SubqueryColumns(new SqlTable(subquery, alias));
@@ -120,9 +120,9 @@ namespace DataAccess
 			}
 			OuterColumns outer = new OuterColumns(new SqlTable(subquery, alias));
 			clauses.Where = (SqlConditionNode)CriteriaChecks.a(clauses.Where, null, columns);
-			clauses.Where = (SqlConditionNode)And(clauses.Where, CriteriaChecks.a(subquery.GetCriteria(), null, outer));
+			clauses.Where = (SqlConditionNode)ImplicitTableSource.CombineConditions(clauses.Where, CriteriaChecks.a(subquery.GetCriteria(), null, outer));
 			clauses.Having = (SqlConditionNode)CriteriaChecks.a(clauses.Having, null, columns);
-			clauses.Having = (SqlConditionNode)And(clauses.Having, ((SqlSelectStatement)subquery).GetHavingClause());
+			clauses.Having = (SqlConditionNode)ImplicitTableSource.CombineConditions(clauses.Having, ((SqlSelectStatement)subquery).GetHavingClause());
 			for (int i = 0; i < clauses.OrderBy.Size(); i++)
 			{
 				SqlOrderSpec order = clauses.OrderBy.Get(i);
@@ -177,16 +177,6 @@ namespace DataAccess
 			}
 			SqlTable source = subquery.GetTable();
 			return new SqlTable(source.GetCatalog(), source.GetSchema(), source.GetName(), alias, null, source.GetNestedJoin(), source.GetQuery(), source.GetTableValueFunction(), source.GetCrossApply(), source.GetPivot());
-		}
-
-		/// <summary>The two conditions joined by AND; one alone when the other is null.</summary>
-		internal static SqlExpression And(SqlExpression left, SqlExpression right)
-		{
-			if (left != null && right != null)
-			{
-				return new SqlCondition(left, SqlLogicalOperator.And, right);
-			}
-			return left ?? right;
 		}
 
 		private static bool CanMergeClauses(SqlQueryStatement outer, SqlQueryStatement subquery)
@@ -472,11 +462,6 @@ namespace DataAccess
 			{
 				select.SetOffsetExpr(limits[1]);
 			}
-		}
-
-		private static SqlTable Join(SqlTable table, SqlJoin join)
-		{
-			return new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), join, table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), table.GetCrossApply(), table.GetPivot());
 		}
 
 		private void Normalize(SqlCollection<SqlColumn> columns, SqlTable[] mainTable, SqlConditionNode[] criteria, JoinType joinType, SqlExpression[] limits, IDataMetadata metadata)

@@ -155,8 +155,8 @@ namespace DataAccess
 				case 6: return System.Security.Cryptography.MD5.HashData(data);
 				case 7: return System.Security.Cryptography.SHA1.HashData(data);
 				case 15: return System.Security.Cryptography.SHA256.HashData(data);
-				case 8: return Encoding.ASCII.GetBytes(System.Convert.ToHexString(data).ToLowerInvariant());
-				case 14: return Encoding.ASCII.GetBytes(System.Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_'));
+				case 8: return Encoding.ASCII.GetBytes(xd(data));
+				case 14: return Encoding.ASCII.GetBytes(StringUtil.EncodeBase64Url(data));
 			}
 			HexCodec codec = new HexCodec(null, null);
 			codec.Lf(format);
@@ -167,7 +167,7 @@ namespace DataAccess
 		}
 
 		/// <summary>The text's bytes in the charset (Gh's inverse).</summary>
-		public static byte[] GL(string text, string charset) { return Encoding.GetEncoding(charset).GetBytes(text); }
+		public static byte[] GL(string text, string charset) { return EncodeString(text, charset); }
 
 		/// <summary>The charset of text bytes: told by a byte-order mark, else UTF-8 when they hold non-ASCII bytes that read
 		/// as UTF-8, else none ("").</summary>

@@ -20,18 +20,9 @@ namespace DataAccess
 
 		public static string NewUniqueId() { return System.Guid.NewGuid().ToString("N"); }
 
-		public static int GM(byte[] data, int offset) { return (int)ReadBigEndian(data, offset, 4); }
+		public static int GM(byte[] data, int offset) { return ReadBigEndian(data, offset, 4); }
 
-		public static byte[] TT(long value)
-		{
-			byte[] result = new byte[8];
-			for (int i = 7; i >= 0; i--)
-			{
-				result[i] = (byte)value;
-				value >>= 8;
-			}
-			return result;
-		}
+		public static byte[] TT(long value) { return Ge(value, 8); }
 
 		public static string R(byte[] data) { return xh(M(14, data)); }
 
