@@ -5,7 +5,7 @@ namespace ODataProvider
     /// <summary>
     /// JsonStream reads a JSON response and emits the rows found at the configured paths.
     /// </summary>
-    internal class JsonStream : JsonPathUtil, ICharBufferWriter, IFeedFilter
+    internal partial class JsonStream : JsonPathUtil, ICharBufferWriter, IFeedFilter
     {
         protected internal ArgumentList ElementMap;
         protected internal ArgumentList AttributeNameMap;

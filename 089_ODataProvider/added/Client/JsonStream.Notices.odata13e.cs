@@ -1,0 +1,21 @@
+// LocalizedErrors.CreateError(code, message, args) (JsonStream, RecordReader, XmlStreamBase and the other client readers) is
+// LocalizedMessages.CreateError, as ResourceResolver is (ClientHelpers.cs): one factory under a third name.
+global using LocalizedErrors = ODataProvider.LocalizedMessages;
+
+// JsonStream (src/ODataProvider/JsonStream.cs; the class got the word partial) hears the JSON reader's notices of
+// IFeedFilter under its own names, paired in the order in which 088's twin JsonStream lists the same eight (value,
+// start, end, document start, the (int, text) notice, the two text notices, document end; 088's JsonStream.Sink.cs):
+// AppendText HandleValue, BeginRow HandleStartElement, EndRow HandleEndElement, Fp OnComplete, SetError OnLevelChanged,
+// br OnPropertyParsed, bV OnEndOfString, Fk OnStreamClosed.
+namespace ODataProvider {
+    internal partial class JsonStream {
+        void IFeedFilter.AppendText(string text) { this.HandleValue(text); }
+        void IFeedFilter.BeginRow(string name) { this.HandleStartElement(name); }
+        void IFeedFilter.EndRow(string name) { this.HandleEndElement(name); }
+        void IFeedFilter.Fp() { this.OnComplete(); }
+        void IFeedFilter.SetError(int code, string message) { this.OnLevelChanged(code, message); }
+        void IFeedFilter.br(string text) { this.OnPropertyParsed(text); }
+        void IFeedFilter.bV(string text) { this.OnEndOfString(text); }
+        void IFeedFilter.Fk() { this.OnStreamClosed(); }
+    }
+}
