@@ -17,5 +17,9 @@ namespace ODataProvider {
         void IFeedFilter.br(string text) { this.OnPropertyParsed(text); }
         void IFeedFilter.bV(string text) { this.OnEndOfString(text); }
         void IFeedFilter.Fk() { this.OnStreamClosed(); }
+
+        // K(text): ODataReader.AppendText hands the response's charset to its readers, the XML writer's W, the
+        // tracker's NM and the flattener's K, where FeedParser calls SetEncoding on both of its readers: SetCharset.
+        public void K(string charset) { this.SetCharset(charset); }
     }
 }

@@ -1,5 +1,5 @@
 namespace ODataProvider {
-sealed class JsonFeedFilter : FeedReaderBase, IFeedFilter {
+sealed partial class JsonFeedFilter : FeedReaderBase, IFeedFilter {
 bool capturing;
 bool inArray;
 PathBuilder path = new PathBuilder(new SubstringPool(2, 1));

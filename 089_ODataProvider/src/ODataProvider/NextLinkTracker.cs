@@ -1,5 +1,5 @@
 namespace ODataProvider {
-internal class NextLinkTracker : FeedReaderBase, IFeedFilter {
+internal partial class NextLinkTracker : FeedReaderBase, IFeedFilter {
 public string nextPageUrl;
 public int itemCount;
 bool finished;
