@@ -1147,7 +1147,7 @@ namespace ODataProvider
           }
           catch (Exception ex)
           {
-            throw new HttpRequestException(ex);
+            throw new HttpRequestException(ex.Message, ex);
           }
         }
         else if (UseIdUrl)
@@ -1807,7 +1807,7 @@ namespace ODataProvider
     /// </summary>
     public virtual void AddColumnValues(EvdeFen.Sql.SqlParser parser, ColumnSet tableColumns, EvdeFen.Sql.TableInfo table, string operation, KeyValueMap<string, EvdeFen.Sql.ColumnInfo> columns)
     {
-      EvdeFen.Sql.SqlColumn[] statementColumns = parser.GetStatement().GetColumns();
+      EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> statementColumns = parser.GetStatement().GetColumns();
       foreach (EvdeFen.Sql.SqlColumn column in statementColumns)
       {
         if (tableColumns.y(column.GetColumnName()))
