@@ -92,4 +92,18 @@ namespace ODataProvider {
         /// <summary>The name of the joined table (ODataQueryProcessor keys the source table by GetTable().GetName() too).</summary>
         public static string GetTableName(this SqlJoin join) { return join.GetTable().GetName(); }
     }
+
+    internal static class ClientContextNames {
+        /// <summary>Runs the operation on the input and hands each row it gives out to the listener (087's
+        /// OperationContext.InvokeWithCallback(operation, input, sink) at the same places; IOperationListener is 087's
+        /// FeedSink, whose Nq takes an item of output): the rows as LV gives them back.</summary>
+        public static void ML(this IStreamContext context, CommandBase operation, DataRow2 input, IOperationListener listener) {
+            foreach (DataRow2 row in context.LV(operation, input)) {
+                listener.Nq(row);
+            }
+        }
+    }
+
+    // IOperationListener's one notice under the name EntitySetTableReader holds it by (an entry of the service's feed).
+    internal partial class EntitySetTableReader { void IOperationListener.Nq(DataRow2 row) { ProcessEntry(row); } }
 }
