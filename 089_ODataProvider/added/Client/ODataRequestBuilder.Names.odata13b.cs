@@ -40,13 +40,13 @@ namespace ODataProvider {
             return null;
         }
 
-        /// <summary>The cookies of a "name=value; name=value" text added to the request, as ODataOperationBase adds the
-        /// persisted ones (cookiename#/cookievalue#, which RequestConfig reads back); a part without "=" is skipped.</summary>
+        /// <summary>The cookies of a "name=value; name=value" text (CsrfTokenFetchOperation joins them so) added to the
+        /// request as the values of cookiename/cookievalue, which RequestConfig reads by index; a part without "=" is skipped.</summary>
         public static void u(string cookies, DataRow2 request) {
             foreach (string cookie in StringUtil.TO(cookies, true, ";")) {
                 if (cookie.IndexOf('=') > 0) {
-                    request.Lc("cookiename#", cookie.Substring(0, cookie.IndexOf('=')).Trim());
-                    request.Lc("cookievalue#", cookie.Substring(cookie.IndexOf('=') + 1));
+                    request.Le("cookiename", cookie.Substring(0, cookie.IndexOf('=')).Trim());
+                    request.Le("cookievalue", cookie.Substring(cookie.IndexOf('=') + 1));
                 }
             }
         }
