@@ -39,17 +39,6 @@ namespace ODataProvider {
             }
             return null;
         }
-
-        /// <summary>The cookies of a "name=value; name=value" text (CsrfTokenFetchOperation joins them so) added to the
-        /// request as the values of cookiename/cookievalue, which RequestConfig reads by index; a part without "=" is skipped.</summary>
-        public static void u(string cookies, DataRow2 request) {
-            foreach (string cookie in StringUtil.TO(cookies, true, ";")) {
-                if (cookie.IndexOf('=') > 0) {
-                    request.Le("cookiename", cookie.Substring(0, cookie.IndexOf('=')).Trim());
-                    request.Le("cookievalue", cookie.Substring(cookie.IndexOf('=') + 1));
-                }
-            }
-        }
     }
 
     public static partial class StringUtil {
@@ -63,9 +52,6 @@ namespace ODataProvider {
                 request.Le("errorcodepath", path);
             }
         }
-
-        /// <summary>count bytes from offset as text (StringHelper.Mh; ODataClient reads a $count body so).</summary>
-        public static string NJ(byte[] data, int offset, int count) { return StringHelper.Mh(data, offset, count); }
     }
 
     internal sealed partial class TableInfoList {
@@ -92,18 +78,4 @@ namespace ODataProvider {
         /// <summary>The name of the joined table (ODataQueryProcessor keys the source table by GetTable().GetName() too).</summary>
         public static string GetTableName(this SqlJoin join) { return join.GetTable().GetName(); }
     }
-
-    internal static class ClientContextNames {
-        /// <summary>Runs the operation on the input and hands each row it gives out to the listener (087's
-        /// OperationContext.InvokeWithCallback(operation, input, sink) at the same places; IOperationListener is 087's
-        /// FeedSink, whose Nq takes an item of output): the rows as LV gives them back.</summary>
-        public static void ML(this IStreamContext context, CommandBase operation, DataRow2 input, IOperationListener listener) {
-            foreach (DataRow2 row in context.LV(operation, input)) {
-                listener.Nq(row);
-            }
-        }
-    }
-
-    // IOperationListener's one notice under the name EntitySetTableReader holds it by (an entry of the service's feed).
-    internal partial class EntitySetTableReader { void IOperationListener.Nq(DataRow2 row) { ProcessEntry(row); } }
 }

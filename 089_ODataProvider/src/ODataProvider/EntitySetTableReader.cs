@@ -2,7 +2,7 @@ using System;
 
 namespace ODataProvider
 {
-	internal partial class EntitySetTableReader : ODataRequestBuilder, CommandBase, IOperationListener
+	internal class EntitySetTableReader : ODataRequestBuilder, CommandBase, IOperationListener
 	{
 		public string GetDescription()
 		{
