@@ -1,7 +1,3 @@
-// LocalizedErrors.CreateError(code, message, args) (JsonStream, RecordReader, XmlStreamBase and the other client readers) is
-// LocalizedMessages.CreateError, as ResourceResolver is (ClientHelpers.cs): one factory under a third name.
-global using LocalizedErrors = ODataProvider.LocalizedMessages;
-
 // JsonStream (src/ODataProvider/JsonStream.cs; the class got the word partial) hears the JSON reader's notices of
 // IFeedFilter under its own names, paired in the order in which 088's twin JsonStream lists the same eight (value,
 // start, end, document start, the (int, text) notice, the two text notices, document end; 088's JsonStream.Sink.cs):
