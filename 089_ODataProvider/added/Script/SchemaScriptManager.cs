@@ -1,19 +1,41 @@
-// The scripts that the driver embeds for a schema, after its readable twins, 087's ScriptRegistry and 088's
-// LookupCache (Y, whether a set is registered, where 089 calls t). No part holds the OData driver's embedded scripts,
-// so each member gives the "none held" answer: t no set for any schema, u a manager with no scripts, A no text, j no
-// names; with EnableScriptManagerValidation (on by default) a name found neither in memory nor in the schema files ends
-// in EntityProvider's "Script manager is not registered".
+// The scripts that the driver embeds for a schema, after its readable twins, 087's ScriptRegistry (Cache_DB.cs) and 088's
+// LookupCache (Y, whether a set is registered, where 089 calls t): t whether a set is held for the schema, u its manager
+// (an unknown schema's has no scripts), A a script's text by file name (without case), j the names held. The set "OData"
+// (the schema EntityProvider asks for) holds, in 087's script form, only the system scripts that 089's code asks for
+// (RdsConnection.FindScript) and whose work an operation 089 registers does: sys_indexes.rsd pushes COREOPS.LISTINDEXES
+// (TypeResolver, RSS.COREOPS.Provider.Factory.cs: ListIndexesProcedure, the key columns as indexes; 087's sys_indexes
+// pushes its core twin; its run stops at 089's keyword table, which holds no push: ContextValidator.S, 087's PushKeyword in
+// flush_keywords.cs). The scripts that list tables, columns, procedures and data (sys_tables, sys_tablecolumns,
+// sys_sps, sys_spparams, sys_data, ...) are not held: their operations (EntitySetTableReader, ODataTableReader, ...) are
+// out with the OData client and 089 registers none of them by name (AppConfig.I is empty); RdsConnection then answers
+// from its next access.
 namespace ODataProvider {
     internal sealed partial class SchemaScriptManager {
+        private static readonly KeyValueMap<string, KeyValueMap<string, string>> Sets = new KeyValueMap<string, KeyValueMap<string, string>>();
+
+        static SchemaScriptManager() {
+            KeyValueMap<string, string> odata = new KeyValueMap<string, string>();
+            Sets.Put("ODATA", odata);
+            odata.Put("SYS_INDEXES.RSD", "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns/rsbscript/2\">  <mirorel:info title=\"Sys_Indexes\" description=\"This is a system table that lists the indexes of the table.\">    <attr name=\"IndexName\"                    desc=\"The name of the index.\" />    <attr name=\"ColumnName\"                   desc=\"The name of the column.\" />    <attr name=\"CatalogName\"                  desc=\"The name of the catalog.\" />    <attr name=\"SchemaName\"                   desc=\"The name of the schema.\" />    <attr name=\"TableName\"                    desc=\"The name of the table.\" />    <attr name=\"IsUnique\"   xs:type=\"boolean\" desc=\"Indicates whether the index value is unique.\"/>    <attr name=\"IsPrimary\"  xs:type=\"boolean\" desc=\"Indicates whether the column is primary key.\"  />    <attr name=\"Type\"                         desc=\"The type of the column.\" />    <attr name=\"SortOrder\"                    desc=\"The order used in the collation of the index.\" />        <input name=\"TableName\" desc=\"The name of the table to list indexes for.\" />  </mirorel:info>  <mirorel:push op=\"COREOPS.LISTINDEXES\" /></mirorel:script>");
+        }
+
+        private KeyValueMap<string, string> scripts = new KeyValueMap<string, string>();
+
         private SchemaScriptManager() {
         }
 
-        public static bool t(string schema) => false;
+        public static bool t(string schema) => schema != null && Sets.ContainsKey(schema.ToUpper());
 
-        public static SchemaScriptManager u(string schema) => new SchemaScriptManager();
+        public static SchemaScriptManager u(string schema) {
+            SchemaScriptManager manager = new SchemaScriptManager();
+            if (t(schema)) {
+                manager.scripts = Sets.Get(schema.ToUpper());
+            }
+            return manager;
+        }
 
-        public string A(string fileName) => null;
+        public string A(string fileName) => string.IsNullOrEmpty(fileName) ? null : scripts.Get(fileName.ToUpper());
 
-        public string[] j() => new string[0];
+        public string[] j() => new System.Collections.Generic.List<string>(scripts.Keys).ToArray();
     }
 }
