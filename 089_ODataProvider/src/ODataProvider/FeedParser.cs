@@ -1,5 +1,5 @@
 namespace ODataProvider {
-internal class FeedParser : ODataClient, IFeedSink, IExpressionVisitor, IOrderVisitor {
+internal partial class FeedParser : ODataClient, IFeedSink, IExpressionVisitor, IOrderVisitor {
 string entitySetName;
 string entityTypeName;
 string contentType;

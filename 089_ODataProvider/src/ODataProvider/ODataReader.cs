@@ -6,7 +6,7 @@ namespace ODataProvider
 	/// Streams an OData response in JSON or Atom/XML and pushes each entry or navigation entry as a
 	/// row. When no rows are produced, it can instead push header rows or a keep-paging marker.
 	/// </summary>
-	internal class ODataReader : ODataClient, IFeedSink, IExpressionVisitor, IOrderVisitor, IFilterVisitor
+	internal partial class ODataReader : ODataClient, IFeedSink, IExpressionVisitor, IOrderVisitor, IFilterVisitor
 	{
 		private System.Exception error;
 
@@ -123,7 +123,7 @@ namespace ODataProvider
 			}
 			if (jsonFlattener != null)
 			{
-				jsonFlattener.K(text);
+				jsonFlattener.SetCharset(text);
 			}
 		}
 

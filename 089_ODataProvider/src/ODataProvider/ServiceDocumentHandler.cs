@@ -1,7 +1,7 @@
 using System;
 namespace ODataProvider {
 	/// <summary> Parse a list of tables/modules from the given data</summary>
-	internal class ServiceDocumentHandler:ODataClient, IFeedSink, IXmlSink, IFeedFilter {
+	internal partial class ServiceDocumentHandler:ODataClient, IFeedSink, IXmlSink, IFeedFilter {
 	    /// <summary>
 	    /// Builds one handler that can parse a service document as XML (Atom) or JSON; the content
 	    /// type chosen later decides which parser gets the data. Both parsers are set up alike and
