@@ -123,7 +123,7 @@ namespace ODataProvider
 			}
 			if (jsonFlattener != null)
 			{
-				jsonFlattener.SetCharset(text);
+				jsonFlattener.K(text);
 			}
 		}
 
