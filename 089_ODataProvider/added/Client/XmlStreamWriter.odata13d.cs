@@ -3,7 +3,7 @@
 // with the page's next link and row count (kex, kez) on top. 090's XmlStreamWriter (src/XmlName.cs) is an XML writer,
 // another role under the same name.
 namespace ODataProvider {
-    internal sealed class XmlStreamWriter : RecordReader {
+    internal sealed class XmlStreamWriter : RecordReader, IXmlSink {
         /// <summary>The rows the page gave (Finish asks for the next page only when none).</summary>
         public int kez;
 
@@ -27,8 +27,14 @@ namespace ODataProvider {
         // i(setIndexParentNodes): a repeated element numbered in its path (".../b[1]"), what useNodePath does (CountElement).
         public void i(bool value) { SetUseNodePath(value); }
 
-        // S(selfClosingElementAsNull): an empty element read as null (StartElement's isNull).
-        public void S(bool value) { SetEmptyAsNull(value); }
+        // S(selfClosingElementAsNull): an empty element read as null, as StartElement takes its isNull; else as "".
+        public void S(bool value) { emptyAsNull = value; }
+
+        private bool emptyAsNull = true;
+
+        // The start of an element (IXmlSink's GT, odata13c's IXmlSink.odata13c.cs) reaches RecordReader's StartElement with
+        // its emptiness only while S asks for it; the other notices stay RecordReader's.
+        void IXmlSink.GT(string ns, string localName, string qualifiedName, bool isEmpty) { StartElement(ns, localName, qualifiedName, isEmpty && emptyAsNull); }
 
         // P(aggregate map), l(sub-repeat paths: entries nested in an entry, the records inside a record), then
         // N(element map, repeat paths, all repeat tags): ConfigureReader(columns, roots, includeUnmapped), which reads both.
@@ -60,11 +66,7 @@ namespace ODataProvider {
     }
 
     internal partial class RecordReader {
-        private bool emptyAsNull = true;
-
         /// <summary>The aggregate paths (read by NormalizeKeys, StartElement and EndElement, set by no readable member).</summary>
         public void SetAggregatePaths(ArgumentList paths) { aggregatePaths = paths; }
-
-        public void SetEmptyAsNull(bool value) { emptyAsNull = value; }
     }
 }
