@@ -38,25 +38,34 @@ namespace ODataProvider {
     }
 
     internal partial class ODataEntryReader {
-        /// <summary>The row as &lt;item&gt; of &lt;v n="name"&gt; values: its named values, then those of its positional
-        /// row by its column map (a repeated value once per value; null as an empty v with nil="1").</summary>
+        /// <summary>The row as &lt;item&gt; of &lt;v n="name"&gt; values: those of its positional row in column order when it
+        /// holds one, else its named values, as NameValueCollector reads a row (a repeated value once per value; null as
+        /// an empty v with nil="1").</summary>
         public string ToXml() {
             StringBuilder text = new StringBuilder();
             using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true })) {
                 writer.WriteStartElement("item");
-                foreach (string name in ps()) {
-                    for (int index = 0; index < Dc(name); index++) WriteValue(writer, name, Lq(name, index));
-                }
                 IDictionary map = pk();
                 ObjectList row = pp();
-                if (px() && map != null && row != null) {
+                if (!px()) {
+                    foreach (string name in ps()) {
+                        for (int index = 0; index < Dc(name); index++) WriteValue(writer, name, Lq(name, index));
+                    }
+                } else if (map != null && row != null) {
+                    string[] names = new string[map.Count];
+                    int[] ordinals = new int[map.Count];
+                    int at = 0;
                     foreach (DictionaryEntry column in map) {
-                        int index = Convert.ToInt32(column.Value);
-                        object value = index < row.Count ? row[index] : null;
+                        names[at] = (string)column.Key;
+                        ordinals[at++] = Convert.ToInt32(column.Value);
+                    }
+                    Array.Sort(ordinals, names);
+                    for (int i = 0; i < names.Length; i++) {
+                        object value = ordinals[i] < row.Count ? row[ordinals[i]] : null;
                         if (value is ObjectList list) {
-                            foreach (object item in list) WriteValue(writer, (string)column.Key, (string)item);
+                            foreach (object item in list) WriteValue(writer, names[i], (string)item);
                         } else {
-                            WriteValue(writer, (string)column.Key, (string)value);
+                            WriteValue(writer, names[i], (string)value);
                         }
                     }
                 }
