@@ -65,7 +65,7 @@ namespace ODataProvider {
     /// then true), N MaxLength, r Nullable, kfd Precision, kfc Scale, h whether it is a key (its qualified name among
     /// the type's key names; p the same found by name after the parse), kfb its complex or enum type, s its other
     /// attributes, I its annotations, i the navigation property whose referential constraint names it. Sorted by name (entityType.Members.Sort).</summary>
-    internal class FeedProperty : IComparer<FeedProperty> {
+    internal partial class FeedProperty : IComparer<FeedProperty> {
         public string J = "";
         public string T = "";
         public string N = "";

@@ -2,7 +2,7 @@ using System;
 
 namespace ODataProvider
 {
-    internal class RecordReader : IXmlSink, ICharBufferWriter
+    internal partial class RecordReader : IXmlSink, ICharBufferWriter
     {
 
         protected internal KeyValueMap<string, ItemList<string>> multiValues = new KeyValueMap<string, ItemList<string>>();
