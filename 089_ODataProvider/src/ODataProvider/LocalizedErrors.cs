@@ -1,5 +1,3 @@
-using System;
-
 namespace ODataProvider {
 	internal class LocalizedErrors : IStringResolver {
 		public static LocalizedErrors Instance;
