@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Versioning;
 
 namespace ODataProvider {
-  internal class ComponentWrapper : IAuthEvents, IDisposable {
+  internal partial class ComponentWrapper : IAuthEvents, IDisposable {
     private XmlDocumentReader engine;
     private IXmlSink listener;
     public ComponentWrapper() : this(null) {
