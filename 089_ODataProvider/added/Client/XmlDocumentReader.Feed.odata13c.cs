@@ -31,6 +31,15 @@ namespace ODataProvider {
 
         public void Dispose() { feed = null; }
 
+        /// <summary>Ye (Finish): the text still pending is told and the fed state dropped, as Ye drops the document.</summary>
+        partial void FinishFeed() {
+            if (feed != null) {
+                feed.ResetInternal();
+                feed = null;
+            }
+            lastPath = "";
+        }
+
         public void mJ(bool value) { }
 
         public void mE(bool value) { }
