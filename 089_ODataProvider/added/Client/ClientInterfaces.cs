@@ -16,8 +16,8 @@ namespace ODataProvider {
 
     /// <summary>The events of a toolkit component (ComponentWrapper, XmppAgent, ProfileManager,
     /// SharePointSamlAuthenticator); the components hand themselves to XmlDocumentReader as its owner, which takes an
-    /// object, and no caller calls a member through this interface, so it declares none.</summary>
-    internal interface IAuthEvents {
+    /// object; its members, the reader's events, are in IAuthEvents.odata13c.cs.</summary>
+    internal partial interface IAuthEvents {
     }
 
     /// <summary>An operand of a comparison that ODataQueryBuilder turns into $filter text (its ComparisonOperand):

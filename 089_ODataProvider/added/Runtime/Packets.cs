@@ -47,7 +47,7 @@ namespace ODataProvider {
         }
     }
 
-    internal interface IXmlSink {
+    internal partial interface IXmlSink {
     }
 }
 

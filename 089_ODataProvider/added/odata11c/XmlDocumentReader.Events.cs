@@ -12,14 +12,21 @@ namespace ODataProvider {
     internal partial class XmlDocumentReader {
         private readonly Dictionary<string, string> started = new Dictionary<string, string>();
 
-        /// <summary>The owner and context that the driver's components are made with (as XmlProcessorBase); no reader
-        /// member reads them.</summary>
+        /// <summary>The owner whose events the fed reader tells (ComponentWrapper, as IAuthEvents, see
+        /// added/Client/XmlDocumentReader.Feed.odata13c.cs) and the context the components are made with.</summary>
+        private readonly object eventOwner;
+
         public XmlDocumentReader(object owner, object context) : this() {
+            eventOwner = owner;
         }
 
         public void mm(bool dom) { N(dom); }
 
+        /// <summary>The fed reader's part of Ye (added/Client/XmlDocumentReader.Feed.odata13c.cs, with the client knot).</summary>
+        partial void FinishFeed();
+
         public void Ye() {
+            FinishFeed();
             text.Length = 0;
             document = null;
             current = null;

@@ -6,7 +6,7 @@ namespace ODataProvider
 	/// Records the text of elements whose path matches a registered xpath, keyed by the path, with
 	/// one list entry per occurrence.
 	/// </summary>
-	internal class CapturingXmlWriter : IXmlSink
+	internal partial class CapturingXmlWriter : IXmlSink
 	{
 
 	  /// <summary>
