@@ -3,15 +3,22 @@
 namespace ODataProvider {
     /// <summary>The receiver of a response (MetadataParser, FeedParser, ServiceDocumentHandler, ODataReader), handed to
     /// ODataClient.ExecuteRequest; with addHeadersToOutput the client first tells it OGG(true), the request (OGb) and the
-    /// url (OGU). Only these three are called through the interface; its implementers hold the same notices under
-    /// their own names (MetadataParser: OnXmlDeclaration, OnDocumentType, OnEvdefen; FeedParser: OnBooleanValue,
-    /// OnObjectEnd, OnContentType; ServiceDocumentHandler: SetIncludeHeaders, SetHeaderSource, SetMetadataUri; ODataReader:
-    /// SetHeadersPending, SetResponseInfo, SetBaseUrl: same signatures in the same order); MetadataParser's are mapped in
-    /// FeedSink.maps.odata12y.cs, the others not yet (their files are not in the client set).</summary>
+    /// url (OGU); its ResponseHandler then tells it the body's charset, the OData version the response names, the
+    /// Content-Type and the body's characters. Its implementers hold these notices under their own names, in the same
+    /// order: MetadataParser OnCharset, OnNamespaceDeclaration, OnXmlDeclaration, OnDocumentType, OnEvdefen, OnFormat,
+    /// OnCharacters; FeedParser OnStartElement, OnElementName, OnBooleanValue, OnObjectEnd, OnContentType,
+    /// OnFormatDetected, Write; ServiceDocumentHandler SetCharset, WriteString (the version), SetIncludeHeaders,
+    /// SetHeaderSource, SetMetadataUri, SetContentType, Write; ODataReader AppendText (the charset, to its parsers),
+    /// Restart, SetHeadersPending, SetResponseInfo, SetBaseUrl, SetContentType, ProcessChars. MetadataParser's are
+    /// mapped in FeedSink.maps.odata12y.cs and FeedSink.maps.odata13a.cs.</summary>
     internal interface IFeedSink {
         void OGG(bool headers);
         void OGb(MetadataRequest request);
         void OGU(string url);
+        void SetCharset(string charset);
+        void SetVersion(string version);
+        void SetContentType(string contentType);
+        void Write(char[] buffer, int offset, int count);
     }
 
     /// <summary>The events of a toolkit component (ComponentWrapper, XmppAgent, ProfileManager,

@@ -1,0 +1,147 @@
+// The HTTP exchange of the OData client (ODataClient.ExecuteRequest, AddRequestDigest), written from its callers over
+// System.Net.Http as MetadataRequest.Send.cs's y sends one: MetadataRequest's body C, send N(method), status y, response
+// headers P (names in lower case: ExecuteRequest reads "etag", "odata-entityid" and ToLower()'d names), response
+// Content-Type H and release d; HttpClient's W (the body's bytes), t (its text in a charset) and N (the text of a
+// request sent with the settings' method); ResponseHandler, which hands a response body to the IFeedSink reading it.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+
+namespace ODataProvider {
+    internal partial class MetadataRequest {
+        private string body = "";
+        private int status;
+        private string contentType;
+        private ArgumentList headers = new ArgumentList();
+        private HttpResponseMessage response;
+        internal ResponseHandler Handler;
+
+        /// <summary>The body to send (ExecuteRequest hands it the post data, "" for none).</summary>
+        public void C(string text) { body = text ?? ""; }
+
+        /// <summary>The response's status code, 0 before one came.</summary>
+        public int y() { return status; }
+
+        /// <summary>The response's Content-Type, null before one came.</summary>
+        public string H() { return contentType; }
+
+        /// <summary>The response's headers by lower-case name.</summary>
+        public ArgumentList P() { return headers; }
+
+        /// <summary>Releases the response (ExecuteRequest's finally).</summary>
+        public void d() {
+            if (response != null) {
+                response.Dispose();
+                response = null;
+            }
+        }
+
+        /// <summary>Sends the request; its body goes to the handler ExecuteRequest made for it.</summary>
+        public void N(string method) { Send(new HttpClient(), method); }
+
+        /// <summary>Sends with method and gives the response body; a status outside 2xx throws a ConnectorException
+        /// with the server's message found at the settings' error paths (RequestConfig's errormessagepath), after the
+        /// handler, if any, has read the body.</summary>
+        internal byte[] Send(HttpClient client, string method) {
+            RequestConfig config = Config;
+            if (config.GetTimeout() > 0) {
+                client.Timeout = TimeSpan.FromSeconds(config.GetTimeout());
+            }
+            HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), config.GetUrl());
+            if (body.Length > 0) {
+                message.Content = new ByteArrayContent(Encoding.UTF8.GetBytes(body));
+            }
+            foreach (KeyValuePair<object, object> header in config.BuildHeaders()) {
+                string value = header.Value == null ? "" : header.Value.ToString();
+                if (!message.Headers.TryAddWithoutValidation(header.Key.ToString(), value) && message.Content != null) {
+                    message.Content.Headers.TryAddWithoutValidation(header.Key.ToString(), value);
+                }
+            }
+            response = client.Send(message);
+            status = (int)response.StatusCode;
+            headers = new ArgumentList();
+            foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers) {
+                headers.S(header.Key.ToLower(), string.Join(", ", header.Value));
+            }
+            foreach (KeyValuePair<string, IEnumerable<string>> header in response.Content.Headers) {
+                headers.S(header.Key.ToLower(), string.Join(", ", header.Value));
+            }
+            contentType = headers.ContainsKey("content-type") ? (string)headers.B("content-type") : "";
+            byte[] data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+            if (Handler != null) {
+                Handler.Read(data, response.IsSuccessStatusCode);
+            }
+            if (!response.IsSuccessStatusCode) {
+                string text = Encoding.UTF8.GetString(data);
+                string error = XmlNavigator.ApplyFilters(text, contentType, "" + status, "HTTP protocol error. " + status + " " + response.ReasonPhrase, config.GetErrorMessagePaths(), config.GetErrorCodePaths(), config.GetErrorRetryRules());
+                throw new ConnectorException("" + status, error);
+            }
+            return data;
+        }
+    }
+
+    internal static class HttpClientNames {
+        /// <summary>The response body's bytes (ExecuteRequest's count-only request: Data).</summary>
+        public static byte[] W(this HttpClient client, MetadataRequest request, string method) { return request.Send(client, method); }
+
+        /// <summary>The response body as text in charset, UTF-8 when none is given (ExecuteRequest's readText).</summary>
+        public static string t(this HttpClient client, MetadataRequest request, string method, string charset) {
+            byte[] data = request.Send(client, method);
+            return (StringUtil.Nm(charset) ? Encoding.UTF8 : Encoding.GetEncoding(charset)).GetString(data);
+        }
+
+        /// <summary>The text of the request sent with its settings' method (RequestConfig.GetHttpMethod, POST).</summary>
+        public static string N(this HttpClient client, MetadataRequest request) { return t(client, request, request.Config.GetHttpMethod(), null); }
+    }
+
+    /// <summary>Reads a response body for its IFeedSink (ExecuteRequest makes one per request that has a sink): the
+    /// sink hears the charset the body is read in (the response's, else the one SetCharset gave), the OData version
+    /// the response names (OData-Version, or DataServiceVersion before OData 4), the Content-Type and the body's
+    /// characters. A text/plain error body is kept as Error, whose message ExecuteRequest gives to the error it throws;
+    /// a response without the header requireheader names (if any) gives an Error too.</summary>
+    internal sealed class ResponseHandler {
+        private readonly IFeedSink sink;
+        private readonly MetadataRequest request;
+        private readonly string requiredHeader;
+        private string charset = "utf-8";
+
+        public Exception Error;
+
+        public ResponseHandler(IFeedSink sink, MetadataRequest request, string requiredHeader) {
+            this.sink = sink;
+            this.request = request;
+            this.requiredHeader = requiredHeader;
+            request.Handler = this;
+        }
+
+        public void SetCharset(string value) {
+            if (!StringUtil.Nm(value)) {
+                charset = value;
+            }
+        }
+
+        internal void Read(byte[] data, bool success) {
+            string type = request.H() ?? "";
+            int at = type.ToLower().IndexOf("charset=");
+            string encoding = at > -1 ? type.Substring(at + 8).Split(';')[0].Trim().Trim('"') : charset;
+            string text = Encoding.GetEncoding(encoding).GetString(data);
+            if (!success && type.Contains("text/plain")) {
+                Error = new ConnectorException("" + request.y(), text);
+                return;
+            }
+            if (success && !StringUtil.Nm(requiredHeader) && !request.P().ContainsKey(requiredHeader.ToLower())) {
+                Error = new ConnectorException("" + request.y(), "The response has no " + requiredHeader + " header.");
+                return;
+            }
+            sink.SetCharset(encoding);
+            string version = request.P().ContainsKey("odata-version") ? (string)request.P().B("odata-version") : (string)request.P().B("dataserviceversion");
+            if (!StringUtil.Nm(version)) {
+                sink.SetVersion(version);
+            }
+            sink.SetContentType(type);
+            char[] chars = text.ToCharArray();
+            sink.Write(chars, 0, chars.Length);
+        }
+    }
+}
