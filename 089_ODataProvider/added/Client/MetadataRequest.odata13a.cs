@@ -1,11 +1,18 @@
 // The HTTP exchange of the OData client (ODataClient.ExecuteRequest, AddRequestDigest), written from its callers over
 // System.Net.Http as MetadataRequest.Send.cs's y sends one: MetadataRequest's body C, send N(method), status y, response
 // headers P (names in lower case: ExecuteRequest reads "etag", "odata-entityid" and ToLower()'d names), response
-// Content-Type H and release d; HttpClient's W (the body's bytes), t (its text in a charset) and N (the text of a
-// request sent with the settings' method); ResponseHandler, which hands a response body to the IFeedSink reading it.
+// Content-Type H and release d; for HttpGetOperation and HttpPostCommand its status text E, cookies f (Set-Cookie
+// names and values), server certificate's issuer A and subject m, a form field N(name, value) or file part
+// C(name, bytes) (multipart/form-data when the settings ask MULTIPARTFORMDATA), the body text Z (OAuth 1.0 signs it),
+// a "file://" body sent as the file's bytes; HttpClient's W (the body's bytes), t (its text in a charset), N (the
+// text of a request sent with the settings' method) and C()/N() (the last body the client read, as bytes and as
+// text); ResponseHandler, which hands a response body to the IFeedSink reading it.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Net.Security;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
 using System.Text;
 
 namespace ODataProvider {
@@ -15,7 +22,19 @@ namespace ODataProvider {
         private string contentType;
         private ArgumentList headers = new ArgumentList();
         private HttpResponseMessage response;
+        private readonly ArgumentList cookies = new ArgumentList();
+        private readonly List<KeyValuePair<string, HttpContent>> parts = new List<KeyValuePair<string, HttpContent>>();
+        private string issuer = "";
+        private string subject = "";
         internal ResponseHandler Handler;
+
+        public string Z() { return body; }
+        public string E() { return "" + status; }
+        public ArgumentList f() { return cookies; }
+        public string A() { return issuer; }
+        public string m() { return subject; }
+        public void N(string name, string value) { parts.Add(new KeyValuePair<string, HttpContent>(name, new StringContent(value ?? ""))); }
+        public void C(string name, byte[] data) { parts.Add(new KeyValuePair<string, HttpContent>(name, new ByteArrayContent(data))); }
 
         /// <summary>The body to send (ExecuteRequest hands it the post data, "" for none).</summary>
         public void C(string text) { body = text ?? ""; }
@@ -45,11 +64,27 @@ namespace ODataProvider {
         /// handler, if any, has read the body.</summary>
         internal byte[] Send(HttpClient client, string method) {
             RequestConfig config = Config;
+            HttpClientHandler handler = new HttpClientHandler();
+            // The server certificate's names are kept (A, m); the platform's check decides as it does by default.
+            handler.ServerCertificateCustomValidationCallback = (request, certificate, chain, errors) => {
+                issuer = certificate == null ? "" : certificate.Issuer;
+                subject = certificate == null ? "" : certificate.Subject;
+                return errors == SslPolicyErrors.None;
+            };
+            using HttpClient http = new HttpClient(handler);
             if (config.GetTimeout() > 0) {
-                client.Timeout = TimeSpan.FromSeconds(config.GetTimeout());
+                http.Timeout = TimeSpan.FromSeconds(config.GetTimeout());
             }
             HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), config.GetUrl());
-            if (body.Length > 0) {
+            if (parts.Count > 0 && StringUtil.TL(config.GetContentEncoding(), "MULTIPARTFORMDATA")) {
+                MultipartFormDataContent form = new MultipartFormDataContent();
+                foreach (KeyValuePair<string, HttpContent> part in parts) {
+                    form.Add(part.Value, part.Key);
+                }
+                message.Content = form;
+            } else if (body.StartsWith("file://")) {
+                message.Content = new ByteArrayContent(System.IO.File.ReadAllBytes(body.Substring(7)));
+            } else if (body.Length > 0) {
                 message.Content = new ByteArrayContent(Encoding.UTF8.GetBytes(body));
             }
             foreach (KeyValuePair<object, object> header in config.BuildHeaders()) {
@@ -58,7 +93,7 @@ namespace ODataProvider {
                     message.Content.Headers.TryAddWithoutValidation(header.Key.ToString(), value);
                 }
             }
-            response = client.Send(message);
+            response = http.Send(message);
             status = (int)response.StatusCode;
             headers = new ArgumentList();
             foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers) {
@@ -68,7 +103,18 @@ namespace ODataProvider {
                 headers.S(header.Key.ToLower(), string.Join(", ", header.Value));
             }
             contentType = headers.ContainsKey("content-type") ? (string)headers.B("content-type") : "";
+            cookies.Clear();
+            if (response.Headers.TryGetValues("Set-Cookie", out IEnumerable<string> setCookies)) {
+                foreach (string cookie in setCookies) {
+                    string pair = cookie.Split(';')[0];
+                    int eq = pair.IndexOf('=');
+                    if (eq > 0) {
+                        cookies.S(pair.Substring(0, eq).Trim(), pair.Substring(eq + 1).Trim());
+                    }
+                }
+            }
             byte[] data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+            HttpClientNames.LastBodies.AddOrUpdate(client, data);
             if (Handler != null) {
                 Handler.Read(data, response.IsSuccessStatusCode);
             }
@@ -82,6 +128,13 @@ namespace ODataProvider {
     }
 
     internal static class HttpClientNames {
+        /// <summary>The last body each client read (HttpGetOperation reads it back as C() or N()).</summary>
+        internal static readonly ConditionalWeakTable<HttpClient, byte[]> LastBodies = new ConditionalWeakTable<HttpClient, byte[]>();
+
+        public static byte[] C(this HttpClient client) { return LastBodies.TryGetValue(client, out byte[] data) ? data : new byte[0]; }
+
+        public static string N(this HttpClient client) { return Encoding.UTF8.GetString(C(client)); }
+
         /// <summary>The response body's bytes (ExecuteRequest's count-only request: Data).</summary>
         public static byte[] W(this HttpClient client, MetadataRequest request, string method) { return request.Send(client, method); }
 

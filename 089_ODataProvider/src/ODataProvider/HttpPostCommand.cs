@@ -35,7 +35,7 @@ namespace ODataProvider
             "</mirorel:info>";
         }
 
-        public void ValidateParameters(IStreamContext b)
+        public void Execute(IStreamContext b)
         {
             // An empty method is allowed here because ExecuteRequest picks PUT or POST for it
             // later; any other value must match PUT, PATCH or POST.
@@ -57,7 +57,7 @@ namespace ODataProvider
         /// Builds and sends one request. The body comes from postdata, or from putdata when
         /// postdata is empty; only when both are empty are the paramname#/paramvalue# pairs used.
         /// </summary>
-        protected override void ExecuteRequest(IStreamContext b)
+        protected override void ExecuteCore(IStreamContext b)
         {
 
             string method = b.pp("method");
