@@ -57,11 +57,12 @@ namespace ODataProvider {
         }
 
         /// <summary>Sends the request; its body goes to the handler ExecuteRequest made for it.</summary>
-        public void N(string method) { Send(new HttpClient(), method); }
+        public void N(string method) { Send(null, method); }
 
         /// <summary>Sends with method and gives the response body; a status outside 2xx throws a ConnectorException
         /// with the server's message found at the settings' error paths (RequestConfig's errormessagepath), after the
-        /// handler, if any, has read the body.</summary>
+        /// handler, if any, has read the body. The exchange runs on a client of its own (to see the server
+        /// certificate); the caller's client, if any, keeps the body it read (HttpClient.C()/N()).</summary>
         internal byte[] Send(HttpClient client, string method) {
             RequestConfig config = Config;
             HttpClientHandler handler = new HttpClientHandler();
@@ -114,7 +115,9 @@ namespace ODataProvider {
                 }
             }
             byte[] data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
-            HttpClientNames.LastBodies.AddOrUpdate(client, data);
+            if (client != null) {
+                HttpClientNames.LastBodies.AddOrUpdate(client, data);
+            }
             if (Handler != null) {
                 Handler.Read(data, response.IsSuccessStatusCode);
             }
