@@ -4,13 +4,15 @@ namespace ODataProvider {
     /// <summary>The receiver of a response (MetadataParser, FeedParser, ServiceDocumentHandler, ODataReader), handed to
     /// ODataClient.ExecuteRequest; with addHeadersToOutput the client first tells it OGG(true), the request (OGb) and the
     /// url (OGU); its ResponseHandler then tells it the body's charset, the OData version the response names, the
-    /// Content-Type and the body's characters. Its implementers hold these notices under their own names, in the same
-    /// order: MetadataParser OnCharset, OnNamespaceDeclaration, OnXmlDeclaration, OnDocumentType, OnEvdefen, OnFormat,
-    /// OnCharacters; FeedParser OnStartElement, OnElementName, OnBooleanValue, OnObjectEnd, OnContentType,
-    /// OnFormatDetected, Write; ServiceDocumentHandler SetCharset, WriteString (the version), SetIncludeHeaders,
-    /// SetHeaderSource, SetMetadataUri, SetContentType, Write; ODataReader AppendText (the charset, to its parsers),
-    /// Restart, SetHeadersPending, SetResponseInfo, SetBaseUrl, SetContentType, ProcessChars. MetadataParser's are
-    /// mapped in FeedSink.maps.odata12y.cs and FeedSink.maps.odata13a.cs.</summary>
+    /// Content-Type, the body's characters and the body's end (End: ODataReader's Finish, which SendRequest does not
+    /// call itself, as EvaluateBatchResponse does after ProcessText; the other sinks are finished by their callers and
+    /// hear it by an empty notice). Its implementers hold these notices under their own names, in the same order:
+    /// MetadataParser OnCharset, OnNamespaceDeclaration, OnXmlDeclaration, OnDocumentType, OnEvdefen, OnFormat,
+    /// OnCharacters, OnFinish; FeedParser OnStartElement, OnElementName, OnBooleanValue, OnObjectEnd, OnContentType,
+    /// OnFormatDetected, Write, OnDocumentEnd; ServiceDocumentHandler SetCharset, WriteString (the version),
+    /// SetIncludeHeaders, SetHeaderSource, SetMetadataUri, SetContentType, Write, OnFinish; ODataReader AppendText (the
+    /// charset, to its parsers), Restart, SetHeadersPending, SetResponseInfo, SetBaseUrl, SetContentType,
+    /// ProcessChars, Finish. MetadataParser's are mapped in FeedSink.maps.odata12y.cs and FeedSink.maps.odata13a.cs.</summary>
     internal interface IFeedSink {
         void OGG(bool headers);
         void OGb(MetadataRequest request);
@@ -19,6 +21,7 @@ namespace ODataProvider {
         void SetVersion(string version);
         void SetContentType(string contentType);
         void Write(char[] buffer, int offset, int count);
+        void End();
     }
 
     /// <summary>The events of a toolkit component (ComponentWrapper, XmppAgent, ProfileManager,

@@ -153,9 +153,9 @@ namespace ODataProvider {
 
     /// <summary>Reads a response body for its IFeedSink (ExecuteRequest makes one per request that has a sink): the
     /// sink hears the charset the body is read in (the response's, else the one SetCharset gave), the OData version
-    /// the response names (OData-Version, or DataServiceVersion before OData 4), the Content-Type and the body's
-    /// characters. A text/plain error body is kept as Error, whose message ExecuteRequest gives to the error it throws;
-    /// a response without the header requireheader names (if any) gives an Error too.</summary>
+    /// the response names (OData-Version, or DataServiceVersion before OData 4), the Content-Type, the body's
+    /// characters and its end. A text/plain error body is kept as Error, whose message ExecuteRequest gives to the
+    /// error it throws; a response without the header requireheader names (if any) gives an Error too.</summary>
     internal sealed class ResponseHandler {
         private readonly IFeedSink sink;
         private readonly MetadataRequest request;
@@ -198,6 +198,7 @@ namespace ODataProvider {
             sink.SetContentType(type);
             char[] chars = text.ToCharArray();
             sink.Write(chars, 0, chars.Length);
+            sink.End();
         }
     }
 }
