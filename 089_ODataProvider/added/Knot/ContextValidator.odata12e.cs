@@ -5,7 +5,7 @@
 // PrintKeyword (087's, the text between elements); the sections and parents 089's keyword classes name stand in
 // Sections.odata12e.cs and ContainerRules.odata12e.cs. ContextValidator.S is the name 089's keywords call to build their
 // parent's keyword first (CaseKeyword). It tests the keywords in 087's order; 087's others (setc, return, enum,
-// restrict, include, includec, map, cache, render, equals, exists, notexists, notequals, if, break, push,
+// restrict, include, includec, map, cache, render, equals, exists, notexists, notequals, if, break, push alone,
 // match, switch, import and the aliases) have no class in 089 yet, so a script naming one is refused as unknown, as 087
 // refuses a name it does not know.
 using System;
@@ -104,6 +104,7 @@ namespace ODataProvider {
             else if (TryOperation.Keyword.K(name)) keyword = new TryOperation(node);
             else if (PrintKeyword.Definition.K(name)) keyword = new PrintKeyword(node);
             else if (CatchClause.Keyword.K(name)) keyword = new CatchClause(node);
+            else if (Push.K(name) && HasOperation(node)) keyword = SendingOutput(new CallKeyword(node));
             else if (DefaultBlock.Descriptor.K(name)) keyword = new DefaultBlock(node);
             else if (ScriptBlock.ScriptKeyword.K(name)) keyword = new ScriptBlock(node);
             else if (ValidateOperation.Keyword.K(name)) keyword = new ValidateOperation(node);
@@ -113,6 +114,23 @@ namespace ODataProvider {
                 Attach(node.S().jrs, node);
             }
             return keyword;
+        }
+
+        /// <summary>mirorel:push with an op attribute (087's KeywordFactory): a call that hands the output item to the run's
+        /// sink after its children (087's SetSendOutput is CallKeyword's SetDebugMode: RunChildren then calls ys, the
+        /// sink's InvokeCallback). 087's push without an op, PushKeyword, has no class in 089: such a push is unknown.</summary>
+        internal static readonly KeywordDefinition Push = new KeywordDefinition("push", "mirorel:push", "api:push", "arc:push");
+
+        private static bool HasOperation(DomNode node) {
+            foreach (AttributeInfo attribute in node.Attributes) {
+                if (attribute.GetName().ToLower().StartsWith("op")) return true;
+            }
+            return false;
+        }
+
+        private static CallKeyword SendingOutput(CallKeyword call) {
+            call.SetDebugMode(true);
+            return call;
         }
 
         /// <summary>A keyword that takes sections is told of a child once its keyword is made (087's AttachElse), each
