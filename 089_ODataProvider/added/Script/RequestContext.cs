@@ -95,8 +95,9 @@ namespace ODataProvider {
             GetCurrentCallback().EmitItem(this, item);
         }
 
-        /// <summary>PagedQueryOperation's name for InvokeCallback: each row it reads is handed to the run's current sink.</summary>
-        public void ys(ODataEntryDocument item) { InvokeCallback(item); }
+        /// <summary>087's InvokeCurrentCallback (callbackStack.G(0)), where PagedQueryOperation and a push's call hand a row: the
+        /// run's first sink, not the call on top (which would take its own row again).</summary>
+        public void ys(ODataEntryDocument item) { callbacks[0].EmitItem(this, item); }
 
         public void ExecuteCallable(CommandBase operation, ODataEntryDocument input, IPageLimiter callback, ODataEntryDocument output, ODataEntryDocument item) {
             if (input != null) inputs.Add(input);
