@@ -8,7 +8,8 @@
 // only 087's one dispatching operation reads) push the OData client's operations by 089's names, "odataado" + the work
 // (EntitySetTableReader, ODataSchemaBuilder, PagedSelectOperation, InsertOperation, UpdateOperation, DeleteOperation),
 // which added/Client/AppConfig.odata13h.cs registers in AppConfig.I, out with the client knot: until it comes in, these
-// three end in "Unable to load the operation". The procedure scripts (sys_sps, sys_spparams, sys_call) are not held.
+// three end in "The operation '...' could not be found". The procedure scripts (sys_sps, sys_spparams, sys_call) are
+// not held.
 namespace ODataProvider {
     internal sealed partial class SchemaScriptManager {
         private static readonly KeyValueMap<string, KeyValueMap<string, string>> Sets = new KeyValueMap<string, KeyValueMap<string, string>>();
