@@ -1,6 +1,4 @@
 // Overloads that the connection knot's callers use beside the built ones (odata8):
-// DataRow2.DY(ArgumentList): a row's column index given as the driver's argument map (UpdateCommand's key order,
-// FormatterRegistry's column map), kept as the Hashtable the row reads (pk);
 // StringUtil.TE(object[], s): the index of s among an option list's items, ignoring case (InsertCommand's column
 // options ReadOnly, Nullable, NotExists), as TE over texts;
 // HashUtil.X and SqlCollection<SqlValueExpression>.Remove over a column's value (SqlColumn.GetValueExpr, an
@@ -9,17 +7,6 @@ using System.Collections;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    public partial class DataRow2 {
-        public void DY(ArgumentList map) {
-            Hashtable table = null;
-            if (map != null) {
-                table = new Hashtable();
-                foreach (var entry in map) table[entry.Key] = entry.Value;
-            }
-            DY(table);
-        }
-    }
-
     public static partial class StringUtil {
         public static int TE(object[] array, string s) {
             if (array == null) return -1;

@@ -91,15 +91,26 @@ namespace ODataProvider {
         public bool px() { return hasRow; }
     }
 
-    /// <summary>Named arguments (connection properties, headers, column indexes).</summary>
-    public class ArgumentList : KeyValueMap<object, object> {
+    /// <summary>Named arguments (connection properties, headers, column indexes): a Hashtable, as the callers cast a
+    /// row's column index (DataRow2.pk(), a Hashtable) to it and write to it; a missing or null key reads as null.</summary>
+    public class ArgumentList : Hashtable {
+        public ArgumentList() { }
+        public ArgumentList(int capacity) : base(capacity) { }
         public void S(object key, object value) { this[key] = value; }
+        public void Set(object key, object value) { this[key] = value; }
         public void SetMemberProperty(object key, object value) { this[key] = value; }
-        public void Add(object key, object value) { this[key] = value; }
+        public override void Add(object key, object value) { this[key] = value; }
+        public object Get(object key) { return key == null ? null : this[key]; }
         public object B(object key) { return Get(key); }
+        public object N(object key) { return Get(key); }
+        public override bool ContainsKey(object key) { return key != null && base.ContainsKey(key); }
         public int W() { return Count; }
-        public KeyEnumerator m() { return v(); }
-        public new KeyEnumerator Keys() { return v(); }
+        public KeyEnumerator m() { return new KeyEnumerator(base.Keys); }
+        public KeyEnumerator v() { return m(); }
+        public KeyEnumerator GetKeys() { return m(); }
+        public new KeyEnumerator Keys() { return m(); }
+        public override object Clone() { ArgumentList copy = new ArgumentList(); foreach (DictionaryEntry e in (Hashtable)this) copy[e.Key] = e.Value; return copy; }
+        public new IEnumerator<KeyValuePair<object, object>> GetEnumerator() { foreach (DictionaryEntry e in (Hashtable)this) yield return new KeyValuePair<object, object>(e.Key, e.Value); }
     }
 
     /// <summary>A text being built (appends return the builder).</summary>
