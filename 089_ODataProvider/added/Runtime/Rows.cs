@@ -92,8 +92,9 @@ namespace ODataProvider {
     }
 
     /// <summary>Named arguments (connection properties, headers, column indexes): a Hashtable, as the callers cast a
-    /// row's column index (DataRow2.pk(), a Hashtable) to it and write to it; a missing or null key reads as null.</summary>
-    public class ArgumentList : Hashtable {
+    /// row's column index (DataRow2.pk(), a Hashtable) to it and write to it; a missing or null key reads as null; its
+    /// entries are pairs (foreach, Count()).</summary>
+    public class ArgumentList : Hashtable, IEnumerable<KeyValuePair<object, object>> {
         public ArgumentList() { }
         public ArgumentList(int capacity) : base(capacity) { }
         public void S(object key, object value) { this[key] = value; }

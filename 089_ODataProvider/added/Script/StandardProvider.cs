@@ -20,6 +20,10 @@ namespace ODataProvider {
         private readonly EventCallback knownOperations;
         private readonly int mode;
 
+        /// <summary>An engine of no name and folder (ContentRowLoader's and JsonSchemaReader's readers), as 087's AppConstants().</summary>
+        public StandardProvider() : this(null, null, null, 8) {
+        }
+
         public StandardProvider(string name, string location, EventCallback knownOperations, int mode) {
             this.name = name;
             this.location = location;
