@@ -204,7 +204,8 @@ namespace ODataProvider {
                     subRecord = null;
                     subRecordsMade = true;
                 } else if (record != null && subRecord == null && path == recordRoot) {
-                    if (!subRecordsMade) records.Add(record);
+                    // A record that gave no sub-record is one itself with SetIncludeEmptyRepeats or no sub-repeat paths, as RecordReader's.
+                    if (!subRecordsMade && (includeEmptyRepeats || subPaths.Count == 0)) records.Add(record);
                     record = null;
                     if (maxItems > 0 && records.Count >= maxItems) ResetState();
                 }
