@@ -68,7 +68,7 @@ namespace DataAccess
                                 // Only an INNER join can have part of its ON condition moved into
                                 // WHERE without changing its result. For outer joins this would
                                 // change which rows are null-extended.
-                                if (StatementOperationAnalyzer.ContainsReference(condition, operation) == StatementOperationAnalyzer.MatchState.Contained)
+                                if (StatementOperationAnalyzer.ContainsReference(condition, operation) == StatementOperationAnalyzer.MatchState.Direct)
                                 {
                                     if (join.GetJoinType() != JoinType.INNER)
                                     {
@@ -187,7 +187,7 @@ namespace DataAccess
                         left
                     };
                 }
-                if (StatementOperationAnalyzer.ContainsReference(left, operation) == StatementOperationAnalyzer.MatchState.Contained)
+                if (StatementOperationAnalyzer.ContainsReference(left, operation) == StatementOperationAnalyzer.MatchState.Direct)
                 {
                     SqlConditionNode[] leftParts = SplitCondition(left, operation);
                     if (leftParts == null)
@@ -204,7 +204,7 @@ namespace DataAccess
                 }
                 else
                 {
-                    if (StatementOperationAnalyzer.ContainsReference(right, operation) == StatementOperationAnalyzer.MatchState.Contained)
+                    if (StatementOperationAnalyzer.ContainsReference(right, operation) == StatementOperationAnalyzer.MatchState.Direct)
                     {
                         SqlConditionNode[] rightParts = SplitCondition(right, operation);
                         if (rightParts == null)

@@ -535,7 +535,7 @@ namespace DataAccess
 			flush();
 			pendingLine = null;
 			// A line already buffered is returned without blocking on the socket.
-			if (readBuffer.length() > 0 && TryReadLine())
+			if (readBuffer.U() > 0 && TryReadLine())
 				return ;
 			
 			setWaiting(true);
@@ -558,7 +558,7 @@ namespace DataAccess
 			{
 				this.flush();
 				pendingLine = null;
-				if (readBuffer.length() > 0 && TryReadLine())
+				if (readBuffer.U() > 0 && TryReadLine())
 					return ;
 				setWaiting(true);
 				doEvents();
@@ -576,7 +576,7 @@ namespace DataAccess
 			// Input that is complete and has nothing buffered before it is taken whole as the
 			// line; otherwise it is buffered and a terminator is added so the final fragment can
 			// be split off.
-			if (readBuffer.length() == 0 & hasCompleteInput)
+			if (readBuffer.U() == 0 & hasCompleteInput)
 			{
 				pendingLine = DecodeLine(inputData, 0, inputData.Length);
 			}

@@ -1,0 +1,20 @@
+namespace DataAccess
+{
+	internal partial interface BoundaryEvaluator
+	{
+		// QueryExpressionBase's names of the constant test XO and the value XK (its own map pairs them so), which o.cs,
+		// SelectBinder and AggregateViewRule call on any node: o.cs folds two sides that have a value expression through LoadValue(null).
+		bool HasValueExpression() => XO();
+
+		IRowItem LoadValue(IRowList row) => XK(row);
+	}
+
+	internal partial interface BoundarySpec
+	{
+		// SelectRewriter2's tm/tF, the column's table and name: it keys on tm's name + tF, expands a tF of "*" and matches tF and tm's
+		// alias against a column and its table, as FormulaColumnWrapper.cs:568/616 does with GetColumnName and GetTable2.
+		EvdeFen.Sql.SqlTable tm() => GetTable2();
+
+		string tF() => GetColumnName();
+	}
+}
