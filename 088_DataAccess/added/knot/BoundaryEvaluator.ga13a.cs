@@ -7,6 +7,12 @@ namespace DataAccess
 		bool HasValueExpression() => XO();
 
 		IRowItem LoadValue(IRowList row) => XK(row);
+
+		// FormulaColumnBase2's Bind and ValueList's GetName, its I and Xs (their maps): FunctionColumn binds its argument node with
+		// Bind as its own Bind binds it; SelectBinder names a node in its errors and UnpivotColumn and SqlHelpers match it by GetName.
+		void Bind(IQueryContext context) => I(context);
+
+		string GetName() => Xs();
 	}
 
 	internal partial interface BoundarySpec
