@@ -24,3 +24,17 @@ namespace DataAccess
 		string tF() => GetColumnName();
 	}
 }
+
+namespace DataAccess
+{
+	internal partial interface JoinExecutionContext
+	{
+		// Its one implementer's (SelectRewriter2's) own members, which FormulaColumnWrapper.cs's statement tree calls on its sink
+		// with the same signatures: the tables of a depth registered and read back, the sink enabled once the tree is written.
+		void SetEnabled(bool a);
+
+		ItemList2<EvdeFen.Sql.SqlTable> GetTableGroup(int a);
+
+		void AddTableGroup(int a, ItemList2<EvdeFen.Sql.SqlTable> d);
+	}
+}
