@@ -58,3 +58,13 @@ namespace DataAccess
 		bool Nm() => GetComplete();
 	}
 }
+
+namespace DataAccess
+{
+	internal static partial class TypeNames
+	{
+		// StatementR converts each sync value "to the type code named by its attribute" (its comment; ColumnValue.attribute is the
+		// type attribute's text): the code of a type name, a's.
+		public static int GetTypeCode(string typeName) { return a(typeName); }
+	}
+}
