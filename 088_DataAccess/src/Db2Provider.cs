@@ -57,7 +57,7 @@ namespace DataAccess
         {
             EnsureConnected();
             Log("Invoking getSchemas(" + catalog + ")", apiLogLevel);
-            return ReadCDataSchemas(catalog);
+            return ReadEvdeFenSchemas(catalog);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace DataAccess
         {
             EnsureConnected();
             Log("Invoking getPrimaryKeys(" + catalog + ", " + schema + ", " + table + ")", apiLogLevel);
-            return ReadCDataPrimaryKeys(catalog, schema, table);
+            return ReadEvdeFenPrimaryKeys(catalog, schema, table);
         }
 
         public override ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int direction)
@@ -159,7 +159,7 @@ namespace DataAccess
             {
                 "Invoking getForeignKeys(" + catalog + ", " + schema + ", " + table + ", " + direction + ")",
             }), apiLogLevel);
-            return ReadCDataForeignKeys(catalog, schema, table, direction);
+            return ReadEvdeFenForeignKeys(catalog, schema, table, direction);
         }
 
         /// <summary>

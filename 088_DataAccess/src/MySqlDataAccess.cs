@@ -70,7 +70,7 @@ namespace DataAccess
 		{
 			this.EnsureConnected();
 			base.LogMessage(StringUtil.FormatString("Invoking getSchemas({0})", new string[]{catalog}), RealDbDataAccess.infoLogLevel);
-			return base.ReadCDataSchemas(catalog);
+			return base.ReadEvdeFenSchemas(catalog);
 		}
 
 		/// <summary>
@@ -164,14 +164,14 @@ namespace DataAccess
 			}
 
 			base.LogMessage(StringUtil.FormatString("Invoking getPrimaryKeys({0}, {1}, {2})", new string[]{catalog, schema, table}), RealDbDataAccess.infoLogLevel);
-			return ReadCDataPrimaryKeys(catalog, schema, table);
+			return ReadEvdeFenPrimaryKeys(catalog, schema, table);
 		}
 
 		public override ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int keyType)
 		{
 			this.EnsureConnected();
 			base.LogMessage(StringUtil.FormatString("Invoking getForeignKeys({0}, {1}, {2}, {3})", new string[]{catalog, schema, table, string.Concat(keyType)}), RealDbDataAccess.infoLogLevel);
-			return ReadCDataForeignKeys(catalog, schema, table, keyType);
+			return ReadEvdeFenForeignKeys(catalog, schema, table, keyType);
 		}
 
 		/// <summary>

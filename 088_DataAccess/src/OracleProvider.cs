@@ -97,7 +97,7 @@ namespace DataAccess
         {
             EnsureConnected();
             WriteLog(StringUtil.FormatText("Invoking getColumns({0}, {1}, {2})", new string[]{catalog, schema, table}), RealDbDataAccess.columnLogLevel);
-            return ReadCDataColumns(catalog, schema, table);
+            return ReadEvdeFenColumns(catalog, schema, table);
         }
 
         protected internal override AssemblyLoader CreateDialect(string name, string path, KeyValueMap<string, string> options) {

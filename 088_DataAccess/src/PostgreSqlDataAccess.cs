@@ -69,7 +69,7 @@ namespace DataAccess
       {
         catalog
       }), api);
-      return ReadCDataSchemas(catalog);
+      return ReadEvdeFenSchemas(catalog);
     }
 
     public override SpInfo[] GetProcedures(string catalog, string schema, string procedureName)
@@ -129,7 +129,7 @@ namespace DataAccess
         schema,
         table
       }), columnLogLevel);
-      return ReadCDataColumns(catalog, schema, table);
+      return ReadEvdeFenColumns(catalog, schema, table);
     }
 
     public override PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table)
@@ -144,7 +144,7 @@ namespace DataAccess
         schema,
         table
       }), api);
-      return ReadCDataPrimaryKeys(catalog, schema, table);
+      return ReadEvdeFenPrimaryKeys(catalog, schema, table);
     }
 
     public override ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int keyType)
@@ -160,7 +160,7 @@ namespace DataAccess
         table,
         keyType.ToString()
       }), api);
-      return ReadCDataForeignKeys(catalog, schema, table, keyType);
+      return ReadEvdeFenForeignKeys(catalog, schema, table, keyType);
     }
 
     public override ColumnDataResult MapRow(IResultSet resultSet, SqlTable table, ConnectionSettings settings)

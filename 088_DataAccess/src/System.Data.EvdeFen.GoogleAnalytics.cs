@@ -117,7 +117,7 @@ namespace DataAccess {
                 table = StringUtil.av(table);
             }
             n(StringUtil.YR("Invoking getColumns({0}, {1}, {2})", new string[]{catalog, schema, table}), RealDbDataAccess.columnLogLevel);
-            return this.ReadCDataColumns(catalog, schema, table);
+            return this.ReadEvdeFenColumns(catalog, schema, table);
         }
         public override EvdeFen.Sql.IndexInfo[] GetIndexes(string catalog, string schema, string table) {
             if (rebuildOptions.GetStoresUpperCaseIdentifiers()) {
@@ -143,7 +143,7 @@ namespace DataAccess {
                 table = StringUtil.av(table);
             }
             n(StringUtil.YR("Invoking getPrimaryKeys({0}, {1}, {2})", new string[]{catalog, schema, table}), RealDbDataAccess.api);
-            return ReadCDataPrimaryKeys(catalog, schema, table);
+            return ReadEvdeFenPrimaryKeys(catalog, schema, table);
         }
         public override EvdeFen.Sql.ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int foreignKeyType) {
             this.EnsureConnected();
@@ -157,7 +157,7 @@ namespace DataAccess {
                 table = StringUtil.av(table);
             }
             n(StringUtil.YR("Invoking getForeignKeys({0}, {1}, {2}, {3})", new string[]{catalog, schema, table, string.Concat((object)foreignKeyType)}), RealDbDataAccess.api);
-            return this.ReadCDataForeignKeys(catalog, schema, table, foreignKeyType);
+            return this.ReadEvdeFenForeignKeys(catalog, schema, table, foreignKeyType);
         }
         /// <summary>
         /// With nameOnly the catalog and schema are dropped so that only the name, and the alias if

@@ -4,10 +4,15 @@ namespace DataAccess
 	{
 		// RunStatement under its subclasses' names (ga13a): RealDbDataAccess runs a text as RunStatement(new SQLQuery(new SqlParser(sql,
 		// null, UNKNOWN), 1), null, 0), and SqlServerDataAccess and SqliteProvider (Execute), OracleProvider (ExecuteSql) and
-		// MySqlDataAccess (ExecuteQuery) run their DDL and PRAGMA texts in the same form, as statements.
+		// MySqlDataAccess (ExecuteQuery), Db2Provider (ExecuteUpdate) and GoogleBigQueryAccess (ExecuteInternal) run their DDL,
+		// PRAGMA and MERGE texts in the same form, as statements.
 		protected internal void Execute(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters, int behavior) { RunStatement(query, parameters, behavior); }
 
 		protected internal void ExecuteSql(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters, int behavior) { RunStatement(query, parameters, behavior); }
+
+		protected internal void ExecuteUpdate(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters, int behavior) { RunStatement(query, parameters, behavior); }
+
+		protected internal void ExecuteInternal(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters, int behavior) { RunStatement(query, parameters, behavior); }
 
 		protected internal void ExecuteQuery(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters, int behavior) { RunStatement(query, parameters, behavior); }
 	}
