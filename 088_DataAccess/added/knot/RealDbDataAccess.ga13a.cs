@@ -15,5 +15,9 @@ namespace DataAccess
 		protected internal void ExecuteInternal(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters, int behavior) { RunStatement(query, parameters, behavior); }
 
 		protected internal void ExecuteQuery(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters, int behavior) { RunStatement(query, parameters, behavior); }
+	
+		// WriteLog under the name Db2Provider and OracleProvider log "The column data type alteration is disabled." by: 087's twins
+		// MySqlDataAccess and PostgreSqlProvider write the same line through WriteLog(level, module, text, args).
+		protected internal void LogWithModule(int level, EvdeFen.Sql.ILogModule module, string format, params object[] args) { WriteLog(level, module, format, args); }
 	}
 }
