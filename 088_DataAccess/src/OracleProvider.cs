@@ -344,7 +344,7 @@ namespace DataAccess
             properties.Add(searchable);
             properties.Add("IsPseudoColumn");
             properties.Add(reader.GetString("IsPseudoColumn"));
-            return new ColumnInfo(reader.GetInt("Ordinal"), catalogName, schemaName, tableName, columnName, type, 0, length, reader.GetInt("NumericPrecision"), reader.GetInt("NumericScale"), reader.GetBool("IsGeneratedColumn"), true, reader.GetBool("IsHidden"), StringUtil.ToBoolOrDefault(reader.GetString("IsNullable"), true), reader.GetBool("IsReadOnly"), reader.GetBool("IsKey") || (keyColumns != null && keyColumns.Contains(columnName)), reader.GetBool("IsAutoIncrement"), reader.GetString("Description"), null, properties);
+            return new ColumnInfo(reader.GetInt("Ordinal"), catalogName, schemaName, tableName, columnName, type, 0, length, reader.GetInt("NumericPrecision"), reader.GetInt("NumericScale"), reader.GetBool("IsGeneratedColumn"), true, reader.GetBool("IsHidden"), StringUtil.ParseBool(reader.GetString("IsNullable"), true), reader.GetBool("IsReadOnly"), reader.GetBool("IsKey") || (keyColumns != null && keyColumns.Contains(columnName)), reader.GetBool("IsAutoIncrement"), reader.GetString("Description"), null, properties);
         }
 
         public override IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection qpc, int options)
