@@ -66,5 +66,11 @@ namespace DataAccess
 		// StatementR converts each sync value "to the type code named by its attribute" (its comment; ColumnValue.attribute is the
 		// type attribute's text): the code of a type name, a's.
 		public static int GetTypeCode(string typeName) { return a(typeName); }
+
+		// DataAccess.7's names: the table whose columns it lists (ListColumns, which itself reduces a name by M) and the DUAL test
+		// under IncludeDualTable (087's SqlStatementAnalyzer4x asks SqlMetadataHelpers.IsDualTable(catalog, schema, name) there).
+		public static string NormalizeTableName(string tableName) { return M(tableName); }
+
+		public static bool IsDualTable(string catalog, string schema, string tableName) { return g(catalog, schema, tableName); }
 	}
 }
