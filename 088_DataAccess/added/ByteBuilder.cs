@@ -66,7 +66,7 @@ namespace DataAccess
 		}
 		public void appendByte(byte a) { WriteByte(a); }
 		public void Append(byte a) { WriteByte(a); }
-		public void C(byte[] a) { Write(a, 0, a.Length); }
+		public ByteBuilder C(byte[] a) { Write(a, 0, a.Length); return this; }
 		public void S(byte[] a, int b, int c) { Write(a, b, c - b); }
 		public void AppendRange(byte[] a, int b, int c) { Write(a, b, c - b); }
 		public void l(string a) { C(Encoding.GetEncoding(charset).GetBytes(a)); }

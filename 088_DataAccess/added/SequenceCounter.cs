@@ -23,9 +23,9 @@ namespace DataAccess
 
 		public void Reset() { OnReset(); }
 
-		protected void Increment() { count++; }
+		internal void Increment() { count++; }
 
-		protected long GetValue2() { return count; }
+		internal long GetValue2() { return count; }
 
 		protected void ClearCount() { count = 0; }
 
