@@ -3,7 +3,8 @@
 // at the same place of 087, AliasColumnResolver.LoadColumns: the table is the first row's TableName, else the given one;
 // the columns are RdsConnection.BuildColumnInfos's (089's copy of 087's SchemaConnection.BuildColumns, made the same way:
 // new RdsConnection(connection, null), hidden rows left out), each named by its row's BaseColumnName (else its own name)
-// with its ColumnName as alias. As in 087, one column per row in row order is assumed.
+// with its ColumnName as alias. BuildColumnInfos leaves the hidden rows out, so each column is paired with the row of
+// its ColumnName (case aside: the connection may upper-case it), not with the row at its index.
 using EvdeFen.Sql;
 
 namespace ODataProvider {
@@ -20,7 +21,13 @@ namespace ODataProvider {
             ColumnInfo[] columns = new ColumnInfo[built.Length];
             for (int j = 0; j < built.Length; j++) {
                 ColumnInfo column = built[j];
-                string name = rows[j].Dq("BaseColumnName") ?? column.GetColumnName();
+                DataRow2 row = null;
+                for (int k = 0; k < rows.Count && row == null; k++) {
+                    if (string.Equals(rows[k].Dq("ColumnName"), column.GetColumnName(), System.StringComparison.OrdinalIgnoreCase)) {
+                        row = rows[k];
+                    }
+                }
+                string name = row?.Dq("BaseColumnName") ?? column.GetColumnName();
                 columns[j] = MetaInfo.CreateFrom(j, column.GetTableName(), column.GetTableName(), name, column.GetColumnName(), column);
             }
             return columns;

@@ -16,15 +16,6 @@ namespace ODataProvider {
             Index = index;
             Values = values;
         }
-
-        /// <summary>The column index as the Hashtable that DataRow2 keeps.</summary>
-        public Hashtable IndexTable() {
-            Hashtable table = new Hashtable();
-            if (Index != null) {
-                foreach (var entry in Index) table[entry.Key] = entry.Value;
-            }
-            return table;
-        }
     }
 
     internal partial class ODataEntryDocument {
@@ -43,7 +34,7 @@ namespace ODataProvider {
             if (positional && document != null && document.Row != null) {
                 DI(true);
                 Dn(document.Row.Values);
-                DY(document.Row.IndexTable());
+                DY(document.Row.Index ?? new ArgumentList());
             }
         }
     }

@@ -37,7 +37,7 @@ namespace ODataProvider
 
         public void Execute(IStreamContext b)
         {
-            // An empty method is allowed here because ExecuteRequest picks PUT or POST for it
+            // An empty method is allowed here because ExecuteCore picks PUT or POST for it
             // later; any other value must match PUT, PATCH or POST.
             if (!StringUtil.Nm(b.pp("method")) && !StringUtil.TL(b.pp("method"), "PUT") && !StringUtil.TL(b.pp("method"), "PATCH") && !StringUtil.TL(b.pp("method"), "POST"))
             {
