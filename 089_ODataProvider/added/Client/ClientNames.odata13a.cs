@@ -90,10 +90,10 @@ namespace ODataProvider {
         public static bool Contains(this ArgumentList list, string key) { return list.ContainsKey(key); }
 
         /// <summary>Runs operation on input, each row it writes handed to listener (TestConnectionOperation and
-        /// EntitySetTableReader hear them as ProcessEntry).</summary>
+        /// EntitySetTableReader hear them as ProcessEntry; DeleteOperation passes no listener: the rows go to none).</summary>
         public static void ML(this IStreamContext context, CommandBase operation, DataRow2 input, IOperationListener listener) {
             foreach (DataRow2 row in context.LV(operation, input)) {
-                listener.ProcessEntry(row);
+                listener?.ProcessEntry(row);
             }
         }
 

@@ -9,7 +9,7 @@
 // the entry, added/Knot/Rows.Store.cs; OUz marks the row as
 // queued for a change, as PendingChangeSet.Enqueue does).
 namespace ODataProvider {
-    internal interface IOperationListener { }
+    internal partial interface IOperationListener { }
 
     internal partial class ODataEntryDocument {
         public ODataEntryDocument() { }

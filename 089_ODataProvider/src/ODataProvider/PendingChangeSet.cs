@@ -1,6 +1,6 @@
 namespace ODataProvider;
 
-internal class PendingChangeSet : IOperationListener {
+internal partial class PendingChangeSet : IOperationListener {
     private int count;
 
     private ItemList2<DataRow2> pending = new ItemList2<DataRow2>();

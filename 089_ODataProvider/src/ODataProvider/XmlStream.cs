@@ -7,7 +7,7 @@ namespace ODataProvider
     /// collects values into Store and hands each finished row to Context. A row is emitted when a
     /// root or filter (repeat) path opens again, or when the stream finishes.
     /// </summary>
-    internal class XmlStream : XmlStreamBase, ICharBufferWriter, IXmlSink
+    internal partial class XmlStream : XmlStreamBase, ICharBufferWriter, IXmlSink
     {
         protected internal ArgumentList AttributeMap;
         private bool addRepeatPaths;
