@@ -121,6 +121,9 @@ namespace ODataProvider {
             if (Handler != null) {
                 Handler.Read(data, response.IsSuccessStatusCode);
             }
+            if (listener != null) {
+                listener.OnResponseData(1, 0, data.Length, data);
+            }
             if (!response.IsSuccessStatusCode) {
                 string text = Encoding.UTF8.GetString(data);
                 string error = XmlNavigator.ApplyFilters(text, contentType, "" + status, "HTTP protocol error. " + status + " " + response.ReasonPhrase, config.GetErrorMessagePaths(), config.GetErrorCodePaths(), config.GetErrorRetryRules());

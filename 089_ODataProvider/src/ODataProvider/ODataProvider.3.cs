@@ -132,7 +132,7 @@ namespace ODataProvider {
         public static string LocalRedirectUrl = "http://localhost:33333";
     }
 
-    internal class OAuthHttpRequestBase : CommandBase, IOperationListener, IResponseSink, SessionSettings {
+    internal partial class OAuthHttpRequestBase : CommandBase, IOperationListener, IResponseSink, SessionSettings {
         public void SendRequest(IStreamContext context, string postData, string requestType, string url, IOrderVisitor visitor, bool parseResponse, bool encodingSensitivePostData) {
             RequestConfig config = new RequestConfig(context.pe(), HashUtil.WJ(context));
             config.SetEncodingSensitivePostData(encodingSensitivePostData);
@@ -162,7 +162,7 @@ namespace ODataProvider {
                 this.feedReader.N();
             }
             if (this.pendingError != null) {
-                throw new HttpRequestException(this.pendingError);
+                throw new HttpRequestException(this.pendingError.Message, this.pendingError);
             }
         }
 
