@@ -2,7 +2,8 @@
 // access (RdsConnection runs the script of a table, CredentialRetryConnection renews the access
 // token), written from them: each IDataAccess call goes to the next access unless the layer
 // overrides it (the engine's ProxyIDataAccess does that passing); the layer also hears when a
-// result proceeds to its next page, and runs the script queries of the connection.
+// result proceeds to its next page, and runs the script queries of the connection
+// (ExecuteScriptQuery, added/odata13k/DataConnectionBase.Statement.cs).
 using EvdeFen.Sql;
 
 namespace ODataProvider
@@ -37,15 +38,6 @@ namespace ODataProvider
             INextPageWatcher watcher = _next as INextPageWatcher;
             if (watcher != null)
                 watcher.OnNextPage(page);
-        }
-
-        /// <summary>Runs a query through a script of the source; a layer without scripts gives it to the next layer.</summary>
-        protected virtual IResultSet ExecuteScriptQuery(IDataStatement statement, SQLQuery query, QueryParameterCollection parameters, int maxRows, string script, ArgumentList arguments)
-        {
-            DataConnectionBase next = _next as DataConnectionBase;
-            if (next != null)
-                return next.ExecuteScriptQuery(statement, query, parameters, maxRows, script, arguments);
-            return _next.ExecuteQuery(statement, parameters, maxRows);
         }
     }
 }
