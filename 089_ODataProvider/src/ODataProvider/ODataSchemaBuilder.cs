@@ -190,7 +190,7 @@ class ODataSchemaBuilder : ODataRequestBuilder, CommandBase {
 						column.IsNullableColumn = parameter.GetIsNullable();
 						column.IsRequired = parameter.GetIsRequired();
 						column.ExtraInfo = new KeyValueMap<string, string>();
-						List<string> extraNames;
+						string[] extraNames;
 						extraNames = parameter.ListExtraInfoNames();
 						foreach (string extraName in extraNames) {
 							column.ExtraInfo.Put(extraName, parameter.GetExtraInfo(extraName));
@@ -229,7 +229,7 @@ class ODataSchemaBuilder : ODataRequestBuilder, CommandBase {
 				}
 			}
 		} catch (System.Exception ex) {
-			throw new HttpRequestException(ex);
+			throw new HttpRequestException(ex.Message, ex);
 		}
 	}
 	/// <summary>
@@ -1352,7 +1352,7 @@ class ODataSchemaBuilder : ODataRequestBuilder, CommandBase {
 			row.Add(value);
 			return ;
 		}
-		row.SetAt(value, index);
+		row.SetAt(index, value);
 	}
 	private string GetNominalDescription(string description) {
 		if (! omitDescriptions) {

@@ -768,7 +768,7 @@ namespace ODataProvider
 			}
 			catch (System.Exception ex)
 			{
-				throw new HttpRequestException(ex);
+				throw new HttpRequestException(ex.Message, ex);
 			}
 		}
 
@@ -902,7 +902,7 @@ namespace ODataProvider
 			return hasOffset;
 		}
 
-		public virtual void ChangeRequestParams(DataRow2 row)
+		public virtual void ProcessEntry(DataRow2 row)
 		{
 			OnBeforeSetup(UrlBuilder.entityTable, row);
 			// Each incoming row is held until the next row arrives. The row held before it is then
@@ -1108,7 +1108,7 @@ namespace ODataProvider
 					// comparison.
 					if (comparison != EvdeFen.Sql.ComparisonType.EQUAL)
 					{
-						throw LocalizedMessages.CreateError("", "The '{0}' operator is not supported. Only the '=' operator is supported for the view columns which are inputs of a stored procedure.", new object[1] { EvdeFen.Sql.SqlCriteria.GetOperatorAsString(comparison) });
+						throw LocalizedMessages.CreateError("", "The '{0}' operator is not supported. Only the '=' operator is supported for the view columns which are inputs of a stored procedure.", new object[1] { criteria.GetOperatorAsString() });
 					}
 					if (criteria.GetRight() is EvdeFen.Sql.SqlValueExpression)
 					{

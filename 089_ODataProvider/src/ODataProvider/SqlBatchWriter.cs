@@ -149,7 +149,7 @@ namespace ODataProvider
 				}
 				catch (Exception error)
 				{
-					throw new HttpRequestException(error);
+					throw new HttpRequestException(error.Message, error);
 				}
 			}
 		}
