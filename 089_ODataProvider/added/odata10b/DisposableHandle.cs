@@ -4,7 +4,7 @@ namespace ODataProvider {
     /// stream context gives for an operation, held by a ResourceHolder in the connection's state
     /// store), written from what ResourceHolder calls: Dr releases it.
     /// </summary>
-    internal interface DisposableHandle {
+    internal partial interface DisposableHandle {
         void Dr();
     }
 }
