@@ -9,7 +9,7 @@ namespace System.Data.CData.OData.Tests;
 
 // sys_data.rsd holds one nested script per method (GET, POST, MERGE, DELETE); a statement run through the driver's data
 // access (its session taken from the pool, behind the licence check, as ODataGetSchemaTests does) runs only the block of
-// its method: a DELETE reaches the DELETE block's operation, which comes in with the client knot (until then not found).
+// its method: a DELETE reaches the DELETE block's operation (DeleteOperation), not the GET block's.
 public class ODataScriptMethodTests
 {
     [Fact]
@@ -25,7 +25,8 @@ public class ODataScriptMethodTests
 
             Exception refus = Assert.ThrowsAny<Exception>(() => session.GetDataAccess().ExecuteQuery(new TempTableLoader(session, requete), null, 0));
 
-            Assert.Equal("The operation 'odataadoDelete' could not be found.", refus.Message);
+            Assert.Contains(nameof(DeleteOperation) + ".OnExecute", refus.StackTrace);
+            Assert.DoesNotContain(nameof(PagedSelectOperation), refus.StackTrace);
         }
         finally
         {
