@@ -1,0 +1,148 @@
+using System;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The certificate helpers that the certificate, TLS, CMS, OCSP and OAuth components call, held by no part (no twin in
+	/// 087, 089 or 090): written from their callers over System.Security.Cryptography, the called members only. Where one
+	/// helper has a short and a readable name, the short one leads to the readable one.
+	/// </summary>
+	internal static partial class CertificateHelper
+	{
+		/// <summary>The key export form for every manager (CertificateManager's KeyFormat setting: "a set affects every manager").</summary>
+		internal static int KeyFormat;
+
+		/// <summary>KeyFormat under the name CertificateHandle reads it by: 1 gives keys and certificates as PEM, else as the store holds them.</summary>
+		internal static int bwc { get { return KeyFormat; } }
+
+		/// <summary>A file's bytes (OAuthAuthorizer's token cache file; the PFX store's file path, storeType 2).</summary>
+		public static byte[] jA(string path) { return System.IO.File.ReadAllBytes(path); }
+
+		/// <summary>A file's bytes as text, one character a byte (CertificateManager logs "the file's bytes ... in place of the path").</summary>
+		public static string ReadFile(string path) { return StringUtil2.xR(jA(path)); }
+
+		/// <summary>The name of an algorithm's OID, for the decryption log ("oid (name)"); "" when the OID is not known.</summary>
+		public static string Aq(string oid) { return new Oid(oid).FriendlyName ?? ""; }
+
+		/// <summary>Whether two serial numbers are the same bytes (CmsDecryptor matches a recipient's serial with a certificate's).</summary>
+		public static bool jb(byte[] a, byte[] b) { return a != null && b != null && a.AsSpan().SequenceEqual(b); }
+
+		public static bool bP(byte[] certificate, byte[] issuer) { return IsIssuedBy(certificate, issuer); }
+
+		/// <summary>Whether the issuer certificate's public key verifies the certificate's signature (a self-signed one by itself).</summary>
+		public static bool IsIssuedBy(byte[] certificate, byte[] issuer)
+		{
+			try
+			{
+				System.Formats.Asn1.AsnReader cert = new System.Formats.Asn1.AsnReader(certificate, System.Formats.Asn1.AsnEncodingRules.DER).ReadSequence();
+				byte[] tbs = cert.ReadEncodedValue().ToArray();
+				string algorithm = cert.ReadSequence().ReadObjectIdentifier();
+				byte[] signature = cert.ReadBitString(out _);
+				using X509Certificate2 signer = X509CertificateLoader.LoadCertificate(issuer);
+				HashAlgorithmName hash = algorithm switch
+				{
+					"1.2.840.113549.1.1.4" => HashAlgorithmName.MD5,
+					"1.2.840.113549.1.1.5" or "1.2.840.10045.4.1" or "1.2.840.10040.4.3" => HashAlgorithmName.SHA1,
+					"1.2.840.113549.1.1.11" or "1.2.840.10045.4.3.2" or "2.16.840.1.101.3.4.3.2" => HashAlgorithmName.SHA256,
+					"1.2.840.113549.1.1.12" or "1.2.840.10045.4.3.3" => HashAlgorithmName.SHA384,
+					"1.2.840.113549.1.1.13" or "1.2.840.10045.4.3.4" => HashAlgorithmName.SHA512,
+					_ => throw new CryptographicException("Unsupported signature algorithm " + algorithm + ".")
+				};
+				using RSA rsa = signer.GetRSAPublicKey();
+				if (rsa != null) return rsa.VerifyData(tbs, signature, hash, RSASignaturePadding.Pkcs1);
+				using ECDsa ecdsa = signer.GetECDsaPublicKey();
+				if (ecdsa != null) return ecdsa.VerifyData(tbs, signature, hash, DSASignatureFormat.Rfc3279DerSequence);
+				using DSA dsa = signer.GetDSAPublicKey();
+				return dsa != null && dsa.VerifyData(tbs, signature, hash, DSASignatureFormat.Rfc3279DerSequence);
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// The key usage bits of a key usage extension value (2.5.29.15), 0 for none: the int that SetKeyUsage writes back as
+		/// the two bytes of its BIT STRING (128 digitalSignature ... 1 encipherOnly, as X509KeyUsageFlags).
+		/// </summary>
+		public static int ParseKeyUsage(byte[] extension)
+		{
+			if (extension == null || extension.Length == 0) return 0;
+			return (int)new X509KeyUsageExtension(new AsnEncodedData(extension), false).KeyUsages;
+		}
+
+		// The RFC 5280 names of the key usage bits, as the driver names them in its certificate usage texts
+		// (digitalSignature, keyEncipherment).
+		private static readonly string[] KeyUsageNames = { "digitalSignature", "nonRepudiation", "keyEncipherment", "dataEncipherment", "keyAgreement", "keyCertSign", "cRLSign", "encipherOnly" };
+
+		/// <summary>The names of the set key usage bits, comma-separated.</summary>
+		public static string KeyUsageToString(int usage)
+		{
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			for (int i = 0; i < KeyUsageNames.Length; i++)
+				if ((usage & (0x80 >> i)) != 0) text.Append(text.Length > 0 ? ", " : "").Append(KeyUsageNames[i]);
+			if ((usage & 0x8000) != 0) text.Append(text.Length > 0 ? ", " : "").Append("decipherOnly");
+			return text.ToString();
+		}
+
+		/// <summary>The key usage bits of KeyUsageToString's text (names in any case, or a number).</summary>
+		public static int Az(string text)
+		{
+			int usage = 0;
+			foreach (string part in (text ?? "").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int i = Array.FindIndex(KeyUsageNames, n => n.Equals(part, StringComparison.OrdinalIgnoreCase));
+				if (i >= 0) usage |= 0x80 >> i;
+				else if (part.Equals("decipherOnly", StringComparison.OrdinalIgnoreCase)) usage |= 0x8000;
+				else usage |= int.Parse(part, System.Globalization.CultureInfo.InvariantCulture);
+			}
+			return usage;
+		}
+
+		public static string Ao(byte[] extension) { return ExtendedKeyUsageToString(extension); }
+
+		/// <summary>The purposes' OIDs of an extended key usage extension value (2.5.29.37), comma-separated; "" for none.</summary>
+		public static string ExtendedKeyUsageToString(byte[] extension)
+		{
+			if (extension == null || extension.Length == 0) return "";
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			foreach (Oid oid in new X509EnhancedKeyUsageExtension(new AsnEncodedData(extension), false).EnhancedKeyUsages)
+				text.Append(text.Length > 0 ? ", " : "").Append(oid.Value);
+			return text.ToString();
+		}
+
+		public static byte[] Aw(string text) { return EncodeExtendedKeyUsage(text); }
+
+		/// <summary>The extended key usage extension value of ExtendedKeyUsageToString's text.</summary>
+		public static byte[] EncodeExtendedKeyUsage(string text)
+		{
+			OidCollection oids = new OidCollection();
+			foreach (string part in (text ?? "").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+				oids.Add(new Oid(part));
+			return new X509EnhancedKeyUsageExtension(oids, false).RawData;
+		}
+
+		/// <summary>
+		/// The certificate's RSA key as RSAParameters, the private one unless publicOnly (CmsDecryptor falls back to the
+		/// public one and then decrypts through the store's handle; C7x's signer reads either).
+		/// </summary>
+		public static object M(CertificateHandle certificate, bool publicOnly)
+		{
+			if (!publicOnly) return k(certificate);
+			using X509Certificate2 cert = X509CertificateLoader.LoadCertificate(certificate.GetRawCertificate());
+			using RSA rsa = cert.GetRSAPublicKey() ?? throw new CryptographicException("The certificate has no RSA key.");
+			return rsa.ExportParameters(false);
+		}
+
+		/// <summary>The certificate's RSA private key as RSAParameters, from its store's PEM; throws when the store holds none.</summary>
+		public static object k(CertificateHandle certificate)
+		{
+			if (!certificate.HasPrivateKey()) throw new CryptographicException("The certificate has no private key.");
+			using RSA rsa = RSA.Create();
+			rsa.ImportFromPem(certificate.GetPrivateKeyFromStore());
+			return rsa.ExportParameters(true);
+		}
+	}
+}
