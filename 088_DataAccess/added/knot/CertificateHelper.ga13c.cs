@@ -144,5 +144,93 @@ namespace DataAccess
 			rsa.ImportFromPem(certificate.GetPrivateKeyFromStore());
 			return rsa.ExportParameters(true);
 		}
+
+		public static string Ad(byte[] extension) { return SubjectAltNamesToString(extension); }
+
+		/// <summary>
+		/// The names of a subject alternative name extension value (2.5.29.17), comma-separated, as GeneralName decodes them
+		/// (e-mail, DNS name, URI, IPv4 address, user principal name).
+		/// </summary>
+		public static string SubjectAltNamesToString(byte[] extension)
+		{
+			GeneralNameList names = new GeneralNameList();
+			names.Decode(extension);
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			for (int i = 0; i < names.ChildCount(); i++)
+				text.Append(text.Length > 0 ? ", " : "").Append(((GeneralName)names.GetChild(i)).NameValue);
+			return text.ToString();
+		}
+
+		public static GeneralNameList AM(string text) { return EncodeSubjectAltNames(text); }
+
+		/// <summary>
+		/// The names of SubjectAltNamesToString's text, each in the form GeneralName encodes that its shape shows (its forms
+		/// 1, 2, 6, 7): an address with @ an e-mail, one with :// a URI, four dotted numbers an IPv4 address, else a DNS name.
+		/// </summary>
+		public static GeneralNameList EncodeSubjectAltNames(string text)
+		{
+			GeneralNameList names = new GeneralNameList();
+			foreach (string part in (text ?? "").Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string name = part.Trim();
+				if (name.Length == 0) continue;
+				int form = name.Contains('@') ? 1 : name.Contains("://") ? 6 : System.Net.IPAddress.TryParse(name, out System.Net.IPAddress ip) && ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && name.Split('.').Length == 4 ? 7 : 2;
+				GeneralName entry = new GeneralName();
+				entry.SetExpectedTag(160 | form);
+				entry.NameValue = name;
+				names.AddChild(entry);
+			}
+			return names;
+		}
+
+		/// <summary>A distinguished name's text, as X500DistinguishedName gives it ("CN=..., O=...").</summary>
+		public static string n(RdnSequenceList name) { return new X500DistinguishedName(name.GetEncoded()).Name; }
+
+		/// <summary>
+		/// A distinguished name's text made comparable: no blanks around its separators, upper case (CmsDecryptor and the PFX
+		/// store compare two names' forms by Equals and IndexOf; OcspRequestBuilder, through bt, a responder's and a signer's).
+		/// </summary>
+		public static string AB(string name)
+		{
+			if (name == null) return "";
+			return System.Text.RegularExpressions.Regex.Replace(name.Trim(), @"\s*([,=+;])\s*", "$1").ToUpperInvariant();
+		}
+
+		/// <summary>Whether two distinguished names' texts name the same entity (AB's forms equal).</summary>
+		public static bool bt(string a, string b) { return AB(a).Equals(AB(b)); }
+
+		/// <summary>An OCSP response's extensions (id, critical, value) as the CertificateExtension list the nonce check searches.</summary>
+		public static ObjectList3 Al(BasicConstraintsList extensions)
+		{
+			ObjectList3 result = new ObjectList3();
+			for (int i = 0; i < extensions.ChildCount(); i++)
+			{
+				BasicConstraintsExtension extension = (BasicConstraintsExtension)extensions.GetChild(i);
+				bool critical = extension.PathLength.IsEnabled() && extension.PathLength.Content.Length > 0 && extension.PathLength.Content[0] != 0;
+				result.Add(new CertificateExtension(extension.IsCertificateAuthority.OidValue, extension.Criticality.Content, critical));
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The chain of a certificate into the list: the certificate, then each issuer found among the PEM certificates
+		/// (its subject the issuer's name and its key verifying the signature), up to a self-signed one or none.
+		/// </summary>
+		public static void J(CertificateHandle certificate, string pemCertificates, ObjectList3 chain)
+		{
+			X509Certificate2Collection pool = new X509Certificate2Collection();
+			if (!string.IsNullOrEmpty(pemCertificates)) pool.ImportFromPem(pemCertificates);
+			chain.Add(certificate);
+			X509Certificate2 current = X509CertificateLoader.LoadCertificate(certificate.GetRawCertificate());
+			while (chain.Count <= pool.Count && !current.SubjectName.RawData.AsSpan().SequenceEqual(current.IssuerName.RawData))
+			{
+				X509Certificate2 issuer = null;
+				foreach (X509Certificate2 candidate in pool)
+					if (candidate.SubjectName.RawData.AsSpan().SequenceEqual(current.IssuerName.RawData) && IsIssuedBy(current.RawData, candidate.RawData)) { issuer = candidate; break; }
+				if (issuer == null) break;
+				chain.Add(new CertificateHandle(issuer.RawData));
+				current = issuer;
+			}
+		}
 	}
 }
