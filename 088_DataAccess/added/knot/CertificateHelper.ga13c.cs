@@ -39,28 +39,56 @@ namespace DataAccess
 				System.Formats.Asn1.AsnReader cert = new System.Formats.Asn1.AsnReader(certificate, System.Formats.Asn1.AsnEncodingRules.DER).ReadSequence();
 				byte[] tbs = cert.ReadEncodedValue().ToArray();
 				string algorithm = cert.ReadSequence().ReadObjectIdentifier();
-				byte[] signature = cert.ReadBitString(out _);
-				using X509Certificate2 signer = X509CertificateLoader.LoadCertificate(issuer);
-				HashAlgorithmName hash = algorithm switch
-				{
-					"1.2.840.113549.1.1.4" => HashAlgorithmName.MD5,
-					"1.2.840.113549.1.1.5" or "1.2.840.10045.4.1" or "1.2.840.10040.4.3" => HashAlgorithmName.SHA1,
-					"1.2.840.113549.1.1.11" or "1.2.840.10045.4.3.2" or "2.16.840.1.101.3.4.3.2" => HashAlgorithmName.SHA256,
-					"1.2.840.113549.1.1.12" or "1.2.840.10045.4.3.3" => HashAlgorithmName.SHA384,
-					"1.2.840.113549.1.1.13" or "1.2.840.10045.4.3.4" => HashAlgorithmName.SHA512,
-					_ => throw new CryptographicException("Unsupported signature algorithm " + algorithm + ".")
-				};
-				using RSA rsa = signer.GetRSAPublicKey();
-				if (rsa != null) return rsa.VerifyData(tbs, signature, hash, RSASignaturePadding.Pkcs1);
-				using ECDsa ecdsa = signer.GetECDsaPublicKey();
-				if (ecdsa != null) return ecdsa.VerifyData(tbs, signature, hash, DSASignatureFormat.Rfc3279DerSequence);
-				using DSA dsa = signer.GetDSAPublicKey();
-				return dsa != null && dsa.VerifyData(tbs, signature, hash, DSASignatureFormat.Rfc3279DerSequence);
+				return Verify(tbs, cert.ReadBitString(out _), algorithm, issuer);
 			}
 			catch (Exception)
 			{
 				return false;
 			}
+		}
+
+		/// <summary>
+		/// Checks a signature (its DER BIT STRING) over the signed data with the signer certificate's key and throws when it
+		/// does not verify: OcspRequestBuilder's response and signer checks, whose callers turn the error into theirs.
+		/// </summary>
+		public static void Y(byte[] signature, byte[] signed, string algorithm, CertificateHandle signer)
+		{
+			byte[] bits = new System.Formats.Asn1.AsnReader(signature, System.Formats.Asn1.AsnEncodingRules.BER).ReadBitString(out _);
+			if (!Verify(signed, bits, algorithm, signer.GetRawCertificate()))
+				throw new CryptographicException("The signature does not verify.");
+		}
+
+		private static bool Verify(byte[] signed, byte[] signature, string algorithm, byte[] signerCertificate)
+		{
+			HashAlgorithmName hash = algorithm switch
+			{
+				"1.2.840.113549.1.1.4" => HashAlgorithmName.MD5,
+				"1.2.840.113549.1.1.5" or "1.2.840.10045.4.1" or "1.2.840.10040.4.3" => HashAlgorithmName.SHA1,
+				"1.2.840.113549.1.1.11" or "1.2.840.10045.4.3.2" or "2.16.840.1.101.3.4.3.2" => HashAlgorithmName.SHA256,
+				"1.2.840.113549.1.1.12" or "1.2.840.10045.4.3.3" => HashAlgorithmName.SHA384,
+				"1.2.840.113549.1.1.13" or "1.2.840.10045.4.3.4" => HashAlgorithmName.SHA512,
+				_ => throw new CryptographicException("Unsupported signature algorithm " + algorithm + ".")
+			};
+			using X509Certificate2 signer = X509CertificateLoader.LoadCertificate(signerCertificate);
+			using RSA rsa = signer.GetRSAPublicKey();
+			if (rsa != null) return rsa.VerifyData(signed, signature, hash, RSASignaturePadding.Pkcs1);
+			using ECDsa ecdsa = signer.GetECDsaPublicKey();
+			if (ecdsa != null) return ecdsa.VerifyData(signed, signature, hash, DSASignatureFormat.Rfc3279DerSequence);
+			using DSA dsa = signer.GetDSAPublicKey();
+			return dsa != null && dsa.VerifyData(signed, signature, hash, DSASignatureFormat.Rfc3279DerSequence);
+		}
+
+		/// <summary>
+		/// PBES2 (RFC 8018) of a PFX's shrouded key: the key derived by PBKDF2 from the password, then the CBC cipher
+		/// (AES-256-CBC, AES-128-CBC, DES-EDE3-CBC: the names PfxCertificateStore maps the OIDs to); the store decrypts (false).
+		/// </summary>
+		public static byte[] G(byte[] data, string password, string cipher, byte[] salt, bool encrypt, string hmac, int iterations, byte[] iv)
+		{
+			HashAlgorithmName hash = hmac == "hmacsha256" ? HashAlgorithmName.SHA256 : throw new CryptographicException("Unsupported PBKDF2 hash " + hmac + ".");
+			int keySize = cipher switch { "AES-256-CBC" => 32, "AES-128-CBC" => 16, "DES-EDE3-CBC" => 24, _ => throw new CryptographicException("Unsupported cipher " + cipher + ".") };
+			using SymmetricAlgorithm algorithm = keySize == 24 ? TripleDES.Create() : Aes.Create();
+			algorithm.Key = Rfc2898DeriveBytes.Pbkdf2(System.Text.Encoding.UTF8.GetBytes(password), salt, iterations, hash, keySize);
+			return encrypt ? algorithm.EncryptCbc(data, iv) : algorithm.DecryptCbc(data, iv);
 		}
 
 		/// <summary>
