@@ -17,6 +17,16 @@ namespace DataAccess
 		/// <summary>KeyFormat under the name CertificateHandle reads it by: 1 gives keys and certificates as PEM, else as the store holds them.</summary>
 		internal static int bwc { get { return KeyFormat; } }
 
+		// The store types in the order of the driver's certificate type lists (USER 0 .. XMLBLOB 17), which its own store numbers
+		// follow: 2 and 3 PFX, 7 a PEM text, 9 a certificate's bytes, 10 and 13 SSH public keys (090's Ix reads names by it).
+		private static readonly string[] StoreTypes = { "USER", "MACHINE", "PFXFILE", "PFXBLOB", "JKSFILE", "JKSBLOB", "PEMKEY_FILE", "PEMKEY_BLOB", "PUBLIC_KEY_FILE", "PUBLIC_KEY_BLOB", "SSHPUBLIC_KEY_BLOB", "P7BFILE", "P7BBLOB", "SSHPUBLIC_KEY_FILE", "PPKFILE", "PPKBLOB", "XMLFILE", "XMLBLOB" };
+
+		/// <summary>A store type's name for CertificateManager's log, its number for one the list does not name.</summary>
+		public static string StoreTypeToString(int storeType)
+		{
+			return storeType >= 0 && storeType < StoreTypes.Length ? StoreTypes[storeType] : storeType.ToString(System.Globalization.CultureInfo.InvariantCulture);
+		}
+
 		/// <summary>A file's bytes (OAuthAuthorizer's token cache file; the PFX store's file path, storeType 2).</summary>
 		public static byte[] jA(string path) { return System.IO.File.ReadAllBytes(path); }
 
