@@ -27,6 +27,19 @@ namespace DataAccess
 			return storeType >= 0 && storeType < StoreTypes.Length ? StoreTypes[storeType] : storeType.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>
+		/// The certificates of an X509PKIPathv1 token (a SEQUENCE of certificates) as PEM text, the form of store type 7
+		/// (PEMKEY_BLOB) that SoapSecurityProcessor opens it as, as AS2Receiver opens CA certificates' text.
+		/// </summary>
+		public static string jM(byte[] pkiPath)
+		{
+			System.Formats.Asn1.AsnReader path = new System.Formats.Asn1.AsnReader(pkiPath, System.Formats.Asn1.AsnEncodingRules.BER).ReadSequence();
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			while (path.HasData)
+				text.Append(PemEncoding.Write("CERTIFICATE", path.ReadEncodedValue().Span)).Append("\r\n");
+			return text.ToString();
+		}
+
 		/// <summary>A file's bytes (OAuthAuthorizer's token cache file; the PFX store's file path, storeType 2).</summary>
 		public static byte[] jA(string path) { return System.IO.File.ReadAllBytes(path); }
 
