@@ -279,7 +279,7 @@ namespace DataAccess
 
 		private static bool IssuerMatches(string issuer, EncryptedContentSequence recipient)
 		{
-			string recipientIssuer = CertificateHelper.AB(CertificateHelper.n(recipient.contentType.a));
+			string recipientIssuer = CertificateHelper.AB(CertificateHelper.n(recipient.contentType.segments));
 			string certificateIssuer = CertificateHelper.AB(issuer);
 			return recipientIssuer.Equals(certificateIssuer);
 		}
@@ -393,7 +393,7 @@ namespace DataAccess
 					byte[] keyId = recipient.R.Y;
 					byte[] recipientSerial = new BigNumber(1, rawSerial).k();
 					string serialText = StringUtil2.xd(recipientSerial).ToUpper(CultureInfo.InvariantCulture);
-					string issuerText = CertificateHelper.n(recipient.G.contentType.a);
+					string issuerText = CertificateHelper.n(recipient.G.contentType.segments);
 					string[] matchedIssuer = new string[1]
 					{
 						""
@@ -678,7 +678,7 @@ namespace DataAccess
 				}
 				else
 				{
-					Log(log, 2, category, "Issuer          : " + CertificateHelper.n(recipient.G.contentType.a));
+					Log(log, 2, category, "Issuer          : " + CertificateHelper.n(recipient.G.contentType.segments));
 					Log(log, 2, category, "SerialNumber    : " + StringUtil2.xd(recipient.G.encryptedContent.Y));
 				}
 				Log(log, 2, category, "KeyEncryptionAlg: " + recipient.w.B.Y + " (" + CertificateHelper.Aq(recipient.w.B.Y) + ")");
