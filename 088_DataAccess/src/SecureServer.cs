@@ -6,7 +6,7 @@ namespace DataAccess
 	/// allowed and blocked client lists and runs each accepted connection
 	/// on its own task.
 	/// </summary>
-	internal class SecureServer : TcpListenerBase
+	internal partial class SecureServer : TcpListenerBase
 	{
 		protected internal int maxConnections = 100000;
 		protected internal IServerEvents eventSink;
