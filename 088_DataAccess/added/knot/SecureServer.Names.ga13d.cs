@@ -17,6 +17,22 @@ namespace DataAccess
 		public static void put(System.Collections.IDictionary table, object key, object value) { h(table, key, value); }
 
 		public static System.Net.IPAddress[] getResolvedHostAddresses(string host) { return System.Net.Dns.GetHostAddresses(host); }
+
+		/// <summary>TcpListenerBase's local address and port of its listening socket (GetConnectionTimeout and GetIdleTimeout
+		/// read the local host and port, ga11; while listening, from the bound socket), as getHostAddress/getPort the remote.</summary>
+		public static string D(System.Net.Sockets.Socket socket) { return ((System.Net.IPEndPoint)socket.LocalEndPoint).Address.ToString(); }
+
+		public static int T(System.Net.Sockets.Socket socket) { return ((System.Net.IPEndPoint)socket.LocalEndPoint).Port; }
+
+		/// <summary>TcpListenerBase's default host (FallbackToHost, no host set): this machine's name (GetLocalHostName, the SMTP client's default HELO name), which its bind resolves.</summary>
+		public static string R() { return GetLocalHostName(); }
+	}
+
+	internal partial class ChannelBase
+	{
+		/// <summary>The enabled cipher suites: TcpListenerBase.SetActive checks b(V(), Ki()) where SecureServer's SetActive checks
+		/// checkSSLSettings(getSslContext(), getSSLEnabledCipherSuites()); ResponseSink2 copies Ki() to its data connection.</summary>
+		public string Ki() { return getSSLEnabledCipherSuites(); }
 	}
 
 	internal static partial class StringUtil2
