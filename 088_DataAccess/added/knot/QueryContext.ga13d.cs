@@ -8,7 +8,8 @@ namespace DataAccess
 	/// B CreateJoin, t Compile (the root statement, the parser, null at every call, the conditions), I ExecuteReader (089's
 	/// Execute), ys GetContext (the connection, which StatementOperationAnalyzer takes as its IConnectionHost), yO RunQuery,
 	/// yG GetAccess (the access of a semi-join), yX Submit and yj GetStatistics (its QueryOptionsBase). ExecuteQuery is
-	/// IDataAccess's own. GetOptions (ValueListSubQuery's fetch limit) is settled by no caller or twin and is not written.
+	/// IDataAccess's own. GetOptions is yj too and GetFetchLimit its -1 field, GetMaxRows: 089's twin SubQueryValueSet reads
+	/// its page limit at the same place as Vx().j(), its GetStatistics' -1 field (QueryOptions.odata12c.cs).
 	/// </summary>
 	internal interface QueryContext : EvdeFen.Sql.IDataAccess
 	{
@@ -27,5 +28,12 @@ namespace DataAccess
 		void yX(FormulaQuery query);
 
 		QueryOptionsBase yj();
+	}
+
+	internal static class QueryContextNames
+	{
+		public static QueryOptionsBase GetOptions(this QueryContext context) { return context.yj(); }
+
+		public static int GetFetchLimit(this QueryOptionsBase options) { return options.GetMaxRows(); }
 	}
 }
