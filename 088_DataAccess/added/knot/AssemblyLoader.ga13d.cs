@@ -11,9 +11,9 @@ namespace DataAccess
 	/// SupportsLastInsertId, FormatIdentity RenameTableSql, CreateInstance CloneProvider. The callers' short names are
 	/// DataProvider's members at the same places of 087's RealDbDataAccessBase and its subclasses: rQ and GetSqlDialect
 	/// GetDialect, rH/f Get/SetRebuildOptions, a SetFallbackProviders (the AltQueryProcessor list), XyG BuildSql, KL
-	/// BuildMergeSql, Xyu MinimumVersion. Not written: the registry (Load, Y: GetProvider), whose descriptors 088 does not
-	/// hold but SQL Anywhere's, the connection (x: CreateConnection2, k: ResolvedProviderName, over 087's factory loader),
-	/// i, XyQ and GetParameterMarkers, which no twin names.
+	/// BuildMergeSql, Xyu MinimumVersion. x CreateConnection2 and k ResolvedProviderName (over 087's
+	/// ProviderFactoryLoader). Not written: the registry (Load, Y: GetProvider), whose descriptors 088 does not hold but
+	/// SQL Anywhere's, and i, XyQ and GetParameterMarkers, which no twin names.
 	/// </summary>
 	internal abstract class AssemblyLoader
 	{
@@ -100,5 +100,151 @@ namespace DataAccess
 		public virtual string KL(string target, string source, ItemList2<string> columns, int[] keyIndexes) { return null; }
 
 		public virtual string Xyu() { return null; }
+
+		private string providerName = "";
+
+		/// <summary>CreateConnection2: the provider's connection with the connection string set, not opened.</summary>
+		public virtual System.Data.Common.DbConnection x(string connectionString)
+		{
+			string error;
+			System.Data.Common.DbConnection connection = CreateConnection(out error);
+			if (connection == null)
+			{
+				throw ErrorFactory.Y("ConnectionException", "Unable to establish a connection using provider [{0}]. Details: {1}", new object[] { k(), error });
+			}
+			connection.ConnectionString = connectionString;
+			return connection;
+		}
+
+		/// <summary>ResolvedProviderName: with fallbacks a connection is made and dropped to learn which provider resolved.</summary>
+		public string k()
+		{
+			if (string.IsNullOrEmpty(providerName))
+			{
+				providerName = GetProviderName();
+			}
+			if (fallbackProviders.Length > 0)
+			{
+				using (CreateConnection(out _))
+				{
+				}
+			}
+			return providerName;
+		}
+
+		/// <summary>The configured name as factory and type name, then each fallback as type name. 087 makes the
+		/// Community.CsharpSqlite connection through its own SqliteConnectionFactory first, which 088 does not hold: here
+		/// that name goes the factory and type ways too.</summary>
+		private System.Data.Common.DbConnection CreateConnection(out string error)
+		{
+			if (string.IsNullOrEmpty(providerName))
+			{
+				providerName = GetProviderName();
+			}
+			System.Data.Common.DbConnection connection = ResolveConnection(providerName, providerName, out error);
+			for (int i = 0; connection == null && i < fallbackProviders.Length; i++)
+			{
+				connection = ResolveConnection(providerName, fallbackProviders[i], out _);
+			}
+			return connection;
+		}
+
+		private System.Data.Common.DbConnection ResolveConnection(string name, string typeName, out string error)
+		{
+			error = "";
+			if (string.IsNullOrEmpty(name))
+			{
+				error = "The cache provider cannot be empty.";
+				return null;
+			}
+			if (name.IndexOf(',') > -1)
+			{
+				return LoadFromAssembly(name);
+			}
+			System.Data.Common.DbConnection connection = CreateFromFactory(name, out error);
+			if (connection == null)
+			{
+				connection = CreateFromType(System.Reflection.Assembly.GetExecutingAssembly(), typeName);
+			}
+			providerName = name;
+			return connection;
+		}
+
+		/// <summary>"TypeName, AssemblyName": the assembly next to this one, else by name; any failure gives null.</summary>
+		private System.Data.Common.DbConnection LoadFromAssembly(string spec)
+		{
+			string[] parts = spec.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length < 2 || parts[1].Trim().Length == 0)
+			{
+				return null;
+			}
+			string typeName = parts[0].Trim();
+			string assemblyName = parts[1].Trim();
+			try
+			{
+				System.Reflection.Assembly assembly = null;
+				try
+				{
+					assembly = System.Reflection.Assembly.Load(System.Reflection.AssemblyName.GetAssemblyName(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), assemblyName + ".dll")));
+				}
+				catch (System.Exception)
+				{
+				}
+				if (assembly == null)
+				{
+					assembly = System.Reflection.Assembly.Load(assemblyName);
+				}
+				System.Type type = assembly.GetType(typeName);
+				System.Data.Common.DbConnection connection = type == null ? null : AsConnection(System.Activator.CreateInstance(type));
+				if (connection != null)
+				{
+					providerName = spec;
+				}
+				return connection;
+			}
+			catch (System.Exception)
+			{
+				return null;
+			}
+		}
+
+		private System.Data.Common.DbConnection CreateFromType(System.Reflection.Assembly assembly, string typeName)
+		{
+			System.Type type = assembly.GetType(typeName) ?? System.Type.GetType(typeName);
+			return type == null ? null : AsConnection(System.Activator.CreateInstance(type, true));
+		}
+
+		private static System.Data.Common.DbConnection AsConnection(object instance)
+		{
+			if (instance is System.Data.Common.DbProviderFactory factory)
+			{
+				return factory.CreateConnection();
+			}
+			return instance as System.Data.Common.DbConnection;
+		}
+
+		/// <summary>087's ProviderFactoryLoader: the assembly of the provider's name, the public static Instance field of
+		/// a DbProviderFactory type in it; the failure's message is kept as the detail of x's error.</summary>
+		private static System.Data.Common.DbConnection CreateFromFactory(string name, out string error)
+		{
+			error = "";
+			try
+			{
+				foreach (System.Type type in System.Reflection.Assembly.Load(name).GetExportedTypes())
+				{
+					System.Reflection.FieldInfo field = type.GetField("Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+					if (field != null && field.FieldType.IsSubclassOf(typeof(System.Data.Common.DbProviderFactory)) && field.GetValue(null) is System.Data.Common.DbProviderFactory factory)
+					{
+						return factory.CreateConnection();
+					}
+				}
+				error = "No DbProviderFactory in " + name + ".";
+			}
+			catch (System.Exception ex)
+			{
+				error = ex.Message;
+			}
+			return null;
+		}
 	}
 }
