@@ -12,8 +12,8 @@ namespace DataAccess
 	/// DataProvider's members at the same places of 087's RealDbDataAccessBase and its subclasses: rQ and GetSqlDialect
 	/// GetDialect, rH/f Get/SetRebuildOptions, a SetFallbackProviders (the AltQueryProcessor list), XyG BuildSql, KL
 	/// BuildMergeSql, Xyu MinimumVersion. x CreateConnection2 and k ResolvedProviderName (over 087's
-	/// ProviderFactoryLoader). Not written: the registry (Load, Y: GetProvider), whose descriptors 088 does not hold but
-	/// SQL Anywhere's, and i, XyQ and GetParameterMarkers, which no twin names.
+	/// ProviderFactoryLoader), i a named object set on its connection. Not written: the registry (Load, Y: GetProvider), whose descriptors 088 does not hold but
+	/// SQL Anywhere's, and XyQ and GetParameterMarkers, which no twin names.
 	/// </summary>
 	internal abstract class AssemblyLoader
 	{
@@ -102,6 +102,18 @@ namespace DataAccess
 		public virtual string Xyu() { return null; }
 
 		private string providerName = "";
+
+		/// <summary>An object handed to the provider's connection before Open under a property of that name (the log context
+		/// CustomizedLog, the TokenStoreFactory), found by reflection and skipped where the connection has none, as 087's
+		/// RealDbDataAccessBase hands its logger to a SetCustomLogger it looks up on the connection at the same place.</summary>
+		public static void i(object connection, string name, object value)
+		{
+			System.Reflection.PropertyInfo property = connection.GetType().GetProperty(name);
+			if (property != null && property.CanWrite && (value == null || property.PropertyType.IsInstanceOfType(value)))
+			{
+				property.SetValue(connection, value);
+			}
+		}
 
 		/// <summary>CreateConnection2: the provider's connection with the connection string set, not opened.</summary>
 		public virtual System.Data.Common.DbConnection x(string connectionString)
