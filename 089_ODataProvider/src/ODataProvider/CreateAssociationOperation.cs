@@ -28,7 +28,7 @@ namespace ODataProvider
             }
 
             string n = Session.GetParameter("fromtable");
-            EvdeFen.Sql.ColumnInfo[] z = HashUtil.GetColumns(Connection, n);
+            EvdeFen.Sql.ColumnInfo[] z = HashUtil.o(Connection, n);
             string aa = "";
             string @as = "";
             string ba = e.GetParameter("tonavigationproperty");
@@ -62,7 +62,7 @@ namespace ODataProvider
 
             try
             {
-                z = HashUtil.GetColumns(Connection, @as);
+                z = HashUtil.o(Connection, @as);
                 for (int bk = 0; bk < z.Length; bk++)
                 {
                     if (z[bk].GetIsKey())
@@ -87,7 +87,7 @@ namespace ODataProvider
             bool bg = Connection.GetBoolProperty("convertdatetimetogmt", false) ? Connection.GetBoolProperty("convertdatetimetogmt", false) : Connection.GetBoolProperty("ConvertToGMT", false);
             double bh = this.GetODataVersionNumber();
             Payload.Set("odataversion", (this.GetODataVersionNumber() + "").Replace(',', '.'));
-            this.SetFormatHeader(Payload, HashUtil.GetTable(e, n, UseAbsoluteUrls));
+            this.SetFormatHeader(Payload, HashUtil.N(e, n, UseAbsoluteUrls));
 
             if (!StringUtil.IsNullOrEmpty(e.GetParameter("UrlId")))
             {
@@ -118,7 +118,7 @@ namespace ODataProvider
                 Payload.Set("method", "PUT");
             }
 
-            e.RunOperation(new ODataLink(), Payload, this);
+            e.ML(new ODataLink(), Payload, this);
         }
 
         public string FormatKeyPredicate(string e, string g, double n, string z, bool aa, string @as, string ba, string bb, string bc, bool be)
@@ -126,7 +126,7 @@ namespace ODataProvider
             return ODataFormatter.FormatLiteralWithFormats(e, g, n, z, aa, @as, ba, bb, bc, be);
         }
 
-        public void Complete(DataRow2 e)
+        public void ProcessEntry(DataRow2 e)
         {
             Session.Finish();
         }

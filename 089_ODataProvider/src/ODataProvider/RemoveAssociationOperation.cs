@@ -96,7 +96,7 @@ namespace ODataProvider {
       return ODataFormatter.FormatLiteralWithFormats(dataType, value, version, format, convertToGmt, dateFormat, dateTimeFormat, dateTimeOffsetFormat, extra, flag);
     }
 
-    public void HandleResult(DataRow2 row) {
+    public void ProcessEntry(DataRow2 row) {
       Session.pY();
     }
 
