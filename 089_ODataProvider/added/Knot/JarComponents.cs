@@ -14,7 +14,7 @@ using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 
 namespace ODataProvider {
-    internal sealed class QkO {
+    internal sealed class QkO : QwA {
         public QkO(object context) { }
 
         public Stream Mn(string path, string mode, bool truncate) {

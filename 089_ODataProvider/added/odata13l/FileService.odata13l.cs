@@ -3,15 +3,13 @@
 // file or folder exists (RecordExists), nr its kind "file", "dir" or "unknown" (ReadValue), na a folder made, its missing
 // parents only with 'f' (UpdateRecord), Yz a file or empty folder deleted (RemoveRecord), Jp a file copied, overwritten with
 // 'f' (InsertRecord), JD a folder's entries by mask and kind "file", "dir" or "all" (FetchRecords). QkX is an entry (088's
-// StoredRecord: a name, n kind, S full path). The operations hold the service QkO (added/Knot/JarComponents.cs) as QwA;
-// QkO does not declare QwA, so the service converts to it here.
+// StoredRecord: a name, n kind, S full path). The operations hold the service QkO (added/Knot/JarComponents.cs) as QwA,
+// its base (088's FileSystemOpener is its IStorageProvider).
 using System.Collections.Generic;
 using System.IO;
 
 namespace ODataProvider {
-    internal sealed class QwA {
-        public static implicit operator QwA(QkO service) { return service == null ? null : new QwA(); }
-
+    internal class QwA {
         public string DF(string path) { return Path.GetFileName(path); }
 
         public bool nO(string path, string key) { return File.Exists(path) || Directory.Exists(path); }
