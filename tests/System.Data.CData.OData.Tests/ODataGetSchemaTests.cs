@@ -63,6 +63,7 @@ public class ODataGetSchemaTests : IDisposable
         DataTable colonnes = connexion.GetSchema2("Columns", null);
 
         Assert.Equal(new[] { "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", "TABLE_TYPE", "DESCRIPTION", "IS_UPDATEABLE" }, tables.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+        Assert.Equal(new[] { "Categories", "Produits" }, tables.Rows.Cast<DataRow>().Select(r => (string)r["TABLE_NAME"]));
         Assert.Equal("ORDINAL_POSITION", colonnes.Columns[4].ColumnName);
     }
 

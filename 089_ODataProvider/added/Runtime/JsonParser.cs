@@ -9,7 +9,7 @@
 // n-th (from 0; an array's items are named "["). As events (a handler given to the constructor or by o): the filter
 // (IFeedFilter) hears the document's start and end (Fp, Fk), each member by its name (start, value, end), an array's item by
 // its value and an end without a name (a handler given to the constructor hears the document as "json" and each item
-// as "[", the depths that Wal2JsonParser and ViewReader count), and, with FireEventsOnBrackets, the document as "json" and each object and
+// as "" (JsonStream's and ServiceDocumentHandler's unnamed item; Wal2JsonParser and ViewReader count depths)), and, with FireEventsOnBrackets, the document as "json" and each object and
 // array by "{" ... "}" and "[" ... "]"; a string value comes without its quotes, its escapes undone with
 // StringProcessingOptions bit 2. A malformed text is told to the filter (SetError), or raised without one.
 using System;
@@ -48,7 +48,7 @@ namespace ODataProvider {
         private IFeedFilter filter;
         private bool buildDom;
         private int stringProcessingOptions;
-        /// <summary>A handler given to the constructor (Wal2JsonParser, ViewReader) counts the document as element "json" and each array item as "["; one given by o (MetadataFormatter) hears members only.</summary>
+        /// <summary>A handler given to the constructor (Wal2JsonParser, ViewReader) counts the document as element "json" and each array item as "" (ServiceDocumentHandler too); one given by o (MetadataFormatter) hears members only.</summary>
         private bool elements;
 
         public JsonParser() {
@@ -116,7 +116,7 @@ namespace ODataProvider {
             if (filter != null) {
                 tree.TextOptions = stringProcessingOptions | 1;
                 tree.RootName = tree.Brackets || elements ? "json" : null;
-                tree.ItemName = elements ? "[" : null;
+                tree.ItemName = elements ? "" : null;
                 tree.Fire(filter.Fp, filter.Fk, filter.BeginRow, filter.EndRow, filter.AppendText);
             }
             if (!buildDom) {

@@ -19,10 +19,7 @@ namespace ODataProvider {
         }
 
         /// <summary>The first value of name, or null.</summary>
-        public string Dq(string name) {
-            List<string> list = Values(name, false);
-            return list == null || list.Count == 0 ? null : list[0];
-        }
+        public string Dq(string name) { return Lq(name, 0); }
 
         public string Get(string name) { return Dq(name); }
         public string GetField(string name) { return Dq(name); }
@@ -46,6 +43,11 @@ namespace ODataProvider {
         /// <summary>The value of name at index, or null.</summary>
         public string Lq(string name, int index) {
             List<string> list = Values(name, false);
+            // A name that holds no value is read in the row of values at the column map's position (lower-cased):
+            // NameValueCollector reads a row with px() by the map's keys (Lq(key, 0)), RdsConnection by GetField.
+            if (list == null && index == 0 && hasRow && columnMap != null && values != null && columnMap[name.ToLower()] is int at) {
+                return at < values.Count ? values[at]?.ToString() : null;
+            }
             return list == null || index >= list.Count ? null : list[index];
         }
 

@@ -14,7 +14,8 @@ namespace ODataProvider {
 	        this.xmlParser.SetBlocking(false);
 	        this.xmlParser.SetFlagEnabled(false);
 	        this.xmlParser.FindValue("CacheContent=false");
-            this.jsonParser = new JsonParser();
+            // Given at construction, as its paths "/json/value" and its items named "" read the JSON as elements.
+            this.jsonParser = new JsonParser((IFeedFilter)this);
 	        this.jsonParser.o(this);
 	        this.jsonParser.X(false);
 	        this.jsonParser.N("CacheContent=false");
