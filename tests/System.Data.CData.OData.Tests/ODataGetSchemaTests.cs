@@ -65,6 +65,9 @@ public class ODataGetSchemaTests : IDisposable
         Assert.Equal(new[] { "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", "TABLE_TYPE", "DESCRIPTION", "IS_UPDATEABLE" }, tables.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         Assert.Equal(new[] { "Categories", "Produits" }, tables.Rows.Cast<DataRow>().Select(r => (string)r["TABLE_NAME"]));
         Assert.Equal("ORDINAL_POSITION", colonnes.Columns[4].ColumnName);
+        DataRow prix = Assert.Single(colonnes.Rows.Cast<DataRow>(), r => (string)r["TABLE_NAME"] == "Produits" && (string)r["COLUMN_NAME"] == "Prix");
+        Assert.Equal("decimal", prix["DATA_TYPE"]);
+        Assert.Contains(colonnes.Rows.Cast<DataRow>(), r => (string)r["TABLE_NAME"] == "Categories" && (string)r["COLUMN_NAME"] == "Nom" && (string)r["DATA_TYPE"] == "string");
     }
 
     [Fact]

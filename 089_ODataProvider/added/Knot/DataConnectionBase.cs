@@ -32,6 +32,13 @@ namespace ODataProvider
             get { return _next; }
         }
 
+        /// <summary>A table's columns asked in the three-argument form (Pdn and DebugLog pass it on so) are the layer's
+        /// four-argument ones, which QPP, RdsConnection and CredentialRetryConnection override.</summary>
+        public override ColumnInfo[] GetColumns(string catalog, string schema, string table)
+        {
+            return GetColumns(catalog, schema, table, null);
+        }
+
         /// <summary>A result of this access proceeds to its next page; the next layer hears it too.</summary>
         public virtual void OnNextPage(object page)
         {

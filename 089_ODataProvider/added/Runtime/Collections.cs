@@ -165,6 +165,8 @@ namespace ODataProvider {
 
         public void u(object value) { Add(value); }
         public void u(int index, object value) { Insert(index, value); }
+        /// <summary>Adds a value (OperationDescriptor's inputs, outputs, attributes; without it LINQ's Append made a copy that was dropped).</summary>
+        public void Append(object value) { Add(value); }
 
         /// <summary>Sets the size: added places hold null, cut ones go.</summary>
         public void S(int size) {
@@ -172,8 +174,9 @@ namespace ODataProvider {
             while (Count < size) Add(null);
         }
 
+        /// <summary>Makes the places up to capacity exist (null): its callers, the system tables of ODataProvider.7.cs, then Set each place by index.</summary>
         public void EnsureCapacity(int capacity) {
-            if (Capacity < capacity) Capacity = capacity;
+            while (Count < capacity) Add(null);
         }
 
         public ObjectList Clone() { return new ObjectList((System.Collections.ICollection)this); }

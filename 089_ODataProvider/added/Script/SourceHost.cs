@@ -33,7 +33,8 @@ namespace ODataProvider {
 
         public RequestContext N() { return context; }
 
-        public string pp(string name) { return input.Dq(name); }
+        // Read through the item's parents too, as 087's lookups do: a push's inputs item has the script's input as its parent (OperationHandle.nV).
+        public string pp(string name) { ODataEntryDocument holder = input.K().Find(ref name, true); return (holder == null ? input : holder.Entry).Dq(name); }
 
         public string GetParameter(string name) { return pp(name); }
 

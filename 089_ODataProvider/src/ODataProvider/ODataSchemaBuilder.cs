@@ -12,7 +12,8 @@ class ODataSchemaBuilder : ODataRequestBuilder, CommandBase {
 	protected internal string LinkedPrefix = "Linked";
 	protected internal string TableName = "";
 	protected internal string EntitySetName = "";
-	protected internal string RelatedEntityName = "";
+	// Nothing sets it: it is the entity set named by "tablename" (EntitySetName), whose columns alone are asked (AddTablesForEntity).
+	protected internal string RelatedEntityName { get { return EntitySetName; } set { EntitySetName = value; } }
 	protected internal string PrimaryEntityName = "";
 	protected internal ItemList2<DataRow2> DefinitionItems = new ItemList2<DataRow2>();
 	protected internal ItemList2<string> ReservedNames = new ItemList2<string>();
