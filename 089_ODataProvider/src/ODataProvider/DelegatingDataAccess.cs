@@ -370,7 +370,7 @@ namespace ODataProvider
                 if (StringUtil.IsCausedBy(err, typeof(ConcurrencyException)) && this.GetInitiateMode() != 0)
                 {
                     // If you get a token error, update token and then resend post.
-                    Connection.SetProperty("oauthexpiresin", "1");
+                    Connection.SetConnectionProperty("oauthexpiresin", "1");
                     this.TestConnection();
                 }
                 else

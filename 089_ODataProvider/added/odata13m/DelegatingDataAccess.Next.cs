@@ -1,0 +1,15 @@
+// Written on 2026-12-14 (odata13m): the access DelegatingDataAccess hands each call to (087's ForwardingDataAccess2
+// field), given with the connection as its readable twin RetryingDataAccess is made.
+namespace ODataProvider
+{
+    internal sealed partial class DelegatingDataAccess
+    {
+        protected internal EvdeFen.Sql.IDataAccess NextAccess;
+
+        public DelegatingDataAccess(EvdeFen.Sql.IDataConnection connection, EvdeFen.Sql.IDataAccess next)
+            : base(connection)
+        {
+            NextAccess = next;
+        }
+    }
+}
