@@ -138,11 +138,12 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>* or table.*: every column of the tables (or of the one table).</summary>
-	public class SqlWildcardColumn : SqlColumn
+	// a SqlGeneralColumn: the first-commit planners test for "*" inside their SqlGeneralColumn branch (087 SelectPlanner, 088 SelectBinder, 088's 230.cs "is SqlGeneralColumn && !(is SqlWildcardColumn)")
+	public class SqlWildcardColumn : SqlGeneralColumn
 	{
-		public SqlWildcardColumn() : base("*", null) { }
+		public SqlWildcardColumn() : base("*", (string)null) { }
 
-		public SqlWildcardColumn(SqlTable table) : base("*", null)
+		public SqlWildcardColumn(SqlTable table) : base("*", (string)null)
 		{
 			SetTable(table);
 		}
