@@ -47,4 +47,16 @@ public class ODataSelectTests
 
         Assert.Contains("Absente", refus.Message);
     }
+
+    [Fact]
+    public void Des_lignes_JSON_malformees_finissent_en_ConnectorException()
+    {
+        JsonStreamFlatten lecteur = new JsonStreamFlatten(new SourceHost(new RequestContext(null)));
+        lecteur.SetPaths(new ItemList2<string> { "/json/value" });
+        lecteur.WriteString("{\"value\":[{\"Id\":1,}]}");
+
+        ConnectorException refus = Assert.Throws<ConnectorException>(() => lecteur.FinishWriting());
+
+        Assert.Contains("JSON", refus.Message);
+    }
 }
