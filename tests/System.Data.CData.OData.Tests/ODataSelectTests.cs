@@ -41,6 +41,22 @@ public class ODataSelectTests
     }
 
     [Fact]
+    public void Un_SELECT_avec_WHERE_et_ORDER_BY_rend_les_lignes_filtrees_et_triees()
+    {
+        List<object[]> lignes = Lignes("SELECT Id, Nom FROM Produits WHERE Prix > 2 ORDER BY Nom");
+
+        Assert.Equal(new[] { "2 a", "1 b" }, lignes.Select(l => l[0] + " " + l[1]));
+    }
+
+    [Fact]
+    public void Un_GROUP_BY_rend_les_sommes_par_groupe()
+    {
+        List<object[]> lignes = Lignes("SELECT CategorieId, SUM(Prix) FROM Produits GROUP BY CategorieId");
+
+        Assert.Equal(new[] { "1 8", "2 1" }, lignes.Select(l => l[0] + " " + Convert.ToDecimal(l[1])).OrderBy(t => t));
+    }
+
+    [Fact]
     public void Une_table_absente_finit_en_ConnectorException()
     {
         ConnectorException refus = Assert.Throws<ConnectorException>(() => Lignes("SELECT Id FROM Absente"));

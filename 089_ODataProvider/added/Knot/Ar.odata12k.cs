@@ -13,7 +13,7 @@
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal class Ar : QuerySource, IJoinNode {
+    internal class Ar : QuerySource, IJoinNode, IBindableStep {
         private AT accumulator;
         private SqlFormulaColumn formulaColumn;
         private IJoinNode argument;
@@ -44,6 +44,9 @@ namespace ODataProvider {
         public void r(IRowCollection row, int index, bool flag) {
             accumulator.Initialize(row, index, flag);
         }
+        // IBindableStep: the executor binds each enabled node (Ar's IsEnabled is true) to its group's row and counts it as an aggregate (JoinExecutorBase.InitializeExpressions)
+        void IBindableStep.r(TrackedRow row, int index, bool flag) { r(row, index, flag); }
+        public bool OM() { return true; }
 
         protected virtual IRowValue GetCurrentValue(IRowCollection row) {
             return isStarArgument ? ConstantValue.TrueValue : argument.FindRow(row);

@@ -116,7 +116,8 @@ namespace ODataProvider {
             if (filter != null) {
                 tree.TextOptions = stringProcessingOptions | 1;
                 tree.RootName = tree.Brackets || elements ? "json" : null;
-                tree.ItemName = elements ? "" : null;
+                // with FireEventsOnBrackets the array's "[" stands for its items, which come unnamed (JsonStream pops no path for them: its l(level) "[" test)
+                tree.ItemName = elements && !tree.Brackets ? "" : null;
                 tree.Fire(filter.Fp, filter.Fk, filter.BeginRow, filter.EndRow, filter.AppendText);
             }
             if (!buildDom) {
@@ -141,7 +142,8 @@ namespace ODataProvider {
         }
 
         /// <summary>The kind of the current node (0 object, 1 array, 2 string, 3 number, 4 true/false, 5 null).</summary>
-        public int d() { return tree.Current == null ? 5 : tree.Current.Kind; }
+        // while the events are told, the kind of the element told (JsonStream.HandleEndElement: kinds 0/1 end a container, 2 a string, 5 null)
+        public int d() { return tree.Firing ? tree.EventNode.Kind : tree.Current == null ? 5 : tree.Current.Kind; }
 
         /// <summary>The JSON text of the current node (a string with its quotes).</summary>
         public string A() { return tree.Current == null ? null : tree.Current.Text; }

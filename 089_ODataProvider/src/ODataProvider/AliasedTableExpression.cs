@@ -32,6 +32,7 @@ namespace ODataProvider {
             table = value;
         }
 
-        private static SqlTable DefaultTable = SqlTable.CreateBuilder(QueryExpressionBase.ConstantMarker).Build();
+        // aliased "@Const@": ColumnResolver.CollectReferencedTables tells a constant's table by an alias starting with ConstantMarker; with a null alias it matched an unaliased table (SqlQueryRewriter's NameComparer.K(null, null))
+        private static SqlTable DefaultTable = new SqlTable(QueryExpressionBase.ConstantMarker, QueryExpressionBase.ConstantMarker);
     }
 }
