@@ -141,12 +141,9 @@ namespace EvdeFen.Sql
 	// a SqlGeneralColumn: the first-commit planners test for "*" inside their SqlGeneralColumn branch (087 SelectPlanner, 088 SelectBinder, 088's 230.cs "is SqlGeneralColumn && !(is SqlWildcardColumn)")
 	public class SqlWildcardColumn : SqlGeneralColumn
 	{
-		public SqlWildcardColumn() : base("*", (string)null) { }
+		public SqlWildcardColumn() : base("*") { }
 
-		public SqlWildcardColumn(SqlTable table) : base("*", (string)null)
-		{
-			SetTable(table);
-		}
+		public SqlWildcardColumn(SqlTable table) : base(table, "*") { }
 	}
 
 	/// <summary>A computed column: an arithmetic or concatenation expression with its alias.</summary>
