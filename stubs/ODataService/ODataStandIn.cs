@@ -1,6 +1,6 @@
 // Stand-in for an outside OData v4 service (the URL that the OData driver, 089, reads): a small
 // in-memory service on loopback with $metadata and two entity sets, Produits and Categories, that
-// answers $filter, $orderby, $select, $top, $skip and $count and takes POST, PATCH and DELETE.
+// answers $filter, $orderby, $select, $top, $skip and $count and takes POST, PATCH (MERGE too) and DELETE.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -60,6 +60,17 @@ namespace ODataService
 			builder.Services.AddControllers().AddApplicationPart(typeof(ODataStandIn).Assembly).AddApplicationPart(typeof(MetadataController).Assembly)
 				.AddOData(o => o.Select().Filter().OrderBy().Count().SetMaxTop(1000).AddRouteComponents("odata", Model()));
 			WebApplication app = builder.Build();
+			// A POST that names its method in X-HTTP-Method runs as that method; MERGE is OData v2's PATCH.
+			app.Use((context, next) =>
+			{
+				string method = context.Request.Headers["X-HTTP-Method"];
+				if (HttpMethods.IsPost(context.Request.Method) && !string.IsNullOrEmpty(method))
+				{
+					context.Request.Method = method.ToUpperInvariant() == "MERGE" ? HttpMethods.Patch : method.ToUpperInvariant();
+				}
+				return next(context);
+			});
+			app.UseRouting();
 			app.MapControllers();
 			await app.StartAsync();
 			return app;

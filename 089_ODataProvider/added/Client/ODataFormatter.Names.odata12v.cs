@@ -56,9 +56,9 @@ namespace ODataProvider {
             return sorted;
         }
 
-        /// <summary>A JSON value: bare when a number, and "null" (FormatJsonValue sets it for an empty non-number) bare; else a JSON string.</summary>
-        public static string Nk(string value, bool number) {
-            return number || value == "null" ? value : rC(value);
+        /// <summary>A JSON value: a JSON string when quoted, else bare (FormatJsonValue passes its type rule's IsValidValue, false for a number, and false for a boolean).</summary>
+        public static string Nk(string value, bool quoted) {
+            return quoted ? rC(value) : value;
         }
 
         /// <summary>The text of an OData literal whose quotes ParseLiteral took off: its doubled quotes made single

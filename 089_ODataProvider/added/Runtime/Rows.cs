@@ -26,8 +26,9 @@ namespace ODataProvider {
         public string GetString(string name) { return Dq(name); }
         public string GetParameter(string name) { return Dq(name); }
 
-        /// <summary>Sets name to the one value.</summary>
+        /// <summary>Sets name to the one value; "name#" adds a value to name (087's HashAttributeStore.SetValue; the readers count "propertyname", "cookiename").</summary>
         public void Lc(string name, string value) {
+            if (name.EndsWith("#")) { Le(name.Substring(0, name.Length - 1), value); return; }
             List<string> list = Values(name, true);
             list.Clear();
             list.Add(value);
