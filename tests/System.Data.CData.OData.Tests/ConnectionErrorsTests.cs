@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.Sockets;
+using EvdeFen.Sql;
 using ODataProvider;
 using Xunit;
 
@@ -28,5 +31,22 @@ public class ConnectionErrorsTests
         ConnectionErrors.ThrowIfFatal(null, "Entity not found", "http://127.0.0.1:5000/odata", 404, "Not Found", true, null);
 
         Assert.Throws<FilterRule>(() => ConnectionErrors.ThrowIfFatal(null, "Entity not found", "http://127.0.0.1:5000/odata", 404, "Not Found", true, new[] { "not found" }));
+    }
+
+    [Fact]
+    public void UnServiceInjoignableDonneUneConnectorExceptionDeStatut0()
+    {
+        TcpListener ecoute = new TcpListener(IPAddress.Loopback, 0);
+        ecoute.Start();
+        int port = ((IPEndPoint)ecoute.LocalEndpoint).Port;
+        ecoute.Stop();
+        using ODataConnection connexion = new ODataConnection("URL=http://127.0.0.1:" + port + "/odata");
+        _ = connexion.DataConnection;
+        NativeConnectionSession session = (NativeConnectionSession)ConnectionPoolManager.t().R(ProviderInfo.kfi, connexion.ConnectionKey, connexion.Properties, connexion.ConnectionOptions);
+
+        ConnectorException ex = Assert.Throws<ConnectorException>(() => session.GetDataAccess().ExecuteQuery(new TempTableLoader(session, new SQLQuery(SqlParser.Parse("SELECT * FROM Produits"), 1)), null, 0));
+
+        ConnectorException transport = Assert.IsType<ConnectorException>(ex.InnerException);
+        Assert.Equal("0", transport.GetSourceCode());
     }
 }

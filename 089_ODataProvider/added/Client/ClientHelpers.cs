@@ -68,8 +68,9 @@ namespace ODataProvider {
     /// <summary>The parts of a multipart ($batch) response, after 090's MultipartReader (added/store8): Q takes its
     /// Content-Type header line, A its body, N a "Name=Value" setting (MaxParts, at most that many parts, -1 all), m
     /// splits the body at the boundary the header names; B counts the parts, R(i) gives a part's header lines, o(i) its
-    /// Content-Type, d(i) its content (what follows its header lines). A changeset part is read again by the caller
-    /// with its R(i) as the header.</summary>
+    /// Content-Type, d(i) its content (what follows its header lines, up to the line end before the next boundary, kept
+    /// whole: EvaluateBatchResponse finds a part's status line, headers and body by its "\r\n\r\n"). A changeset part is
+    /// read again by the caller with its R(i) as the header.</summary>
     internal sealed class MultipartReader {
         private readonly List<string> headerList = new List<string>();
         private readonly List<string> parts = new List<string>();
@@ -109,7 +110,8 @@ namespace ODataProvider {
                 section = section.TrimStart('\r', '\n');
                 int start = section.IndexOf("\r\n\r\n");
                 headerList.Add(start < 0 ? "" : section.Substring(0, start));
-                parts.Add(start < 0 ? section.Trim() : section.Substring(start + 4).Trim());
+                string content = start < 0 ? section : section.Substring(start + 4);
+                parts.Add(content.EndsWith("\r\n") ? content.Substring(0, content.Length - 2) : content);
             }
         }
 

@@ -61,7 +61,8 @@ namespace ODataProvider {
 
         /// <summary>Sends with method and gives the response body; a status outside 2xx throws a ConnectorException
         /// with the server's message found at the settings' error paths (RequestConfig's errormessagepath), after the
-        /// handler, if any, has read the body. The exchange runs on a client of its own (to see the server
+        /// handler, if any, has read the body; no response (a network failure, the time-out) throws one with status
+        /// 0. The exchange runs on a client of its own (to see the server
         /// certificate); the caller's client, if any, keeps the body it read (HttpClient.C()/N()).</summary>
         internal byte[] Send(HttpClient client, string method) {
             RequestConfig config = Config;
@@ -73,9 +74,8 @@ namespace ODataProvider {
                 return errors == SslPolicyErrors.None;
             };
             using HttpClient http = new HttpClient(handler);
-            if (config.GetTimeout() > 0) {
-                http.Timeout = TimeSpan.FromSeconds(config.GetTimeout());
-            }
+            // The Timeout property: seconds, 0 to wait indefinitely (ExecuteRequest's time-out message).
+            http.Timeout = config.GetTimeout() > 0 ? TimeSpan.FromSeconds(config.GetTimeout()) : System.Threading.Timeout.InfiniteTimeSpan;
             HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), config.GetUrl());
             if (parts.Count > 0 && StringUtil.TL(config.GetContentEncoding(), "MULTIPARTFORMDATA")) {
                 MultipartFormDataContent form = new MultipartFormDataContent();
@@ -94,7 +94,14 @@ namespace ODataProvider {
                     message.Content.Headers.TryAddWithoutValidation(header.Key.ToString(), value);
                 }
             }
-            response = http.Send(message);
+            try {
+                response = http.Send(message);
+            } catch (OperationCanceledException ex) {
+                // "Timeout", as 090's HttpExchange (ExecuteRequest's time-out branch reads it with status 0).
+                throw new ConnectorException("0", "Timeout", ex);
+            } catch (HttpRequestException ex) {
+                throw new ConnectorException("0", ex.InnerException != null ? ex.InnerException.Message : ex.Message, ex);
+            }
             status = (int)response.StatusCode;
             headers = new ArgumentList();
             foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers) {
