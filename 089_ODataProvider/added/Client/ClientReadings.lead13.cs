@@ -4,14 +4,12 @@ using EvdeFen.Sql;
 namespace ODataProvider {
     public static partial class StringUtil {
         // IE(text), then Iy(text): ContentRowLoader's two steps before it tests the text's first and last characters
-        // ("<", "{", "[") and looks for "#temp": read as white space trimmed, then a leading byte-order mark dropped.
+        // ("<", "{", "[") and looks for "#temp": a leading byte-order mark dropped, then white space trimmed (Nq).
         public static string IE(string text) {
-            return text == null ? null : text.Trim();
-        }
-
-        public static string Iy(string text) {
             return text != null && text.Length > 0 && text[0] == '\uFEFF' ? text.Substring(1) : text;
         }
+
+        public static string Iy(string text) { return Nq(text); }
     }
 
     internal static partial class HashUtil {

@@ -1,4 +1,4 @@
-// ODataSchemaBuilder's readable names for members that stand under short names (out with the client knot), each with
+// ODataSchemaBuilder's readable names for members that stand under short names, each with
 // its evidence: the connection's GetBooleanProperty/GetIntegerProperty are GetBoolProperty/GetIntProperty (ODataTableReader
 // reads the same settings so); the result writer is the output item (PagedSelectOperation.WritePage sets ph()'s DI, DY
 // and Dn, then pushes it), SetSchemaOnly its DI, SetColumnMap its DY, NewRow a new values list set by Dn; FeedProperty's
