@@ -31,7 +31,6 @@ namespace ODataProvider {
         private readonly ObjectList itemValues = new ObjectList();
         private readonly ArgumentList documentValues = new ArgumentList();
         private ArgumentList columnPaths = new ArgumentList();
-        private ArgumentList aggregatePaths = new ArgumentList();
         private readonly List<string> rootPaths = new List<string>();
         private readonly List<string> subPaths = new List<string>();
         private JsonParser parser;
@@ -48,23 +47,18 @@ namespace ODataProvider {
         private bool lowerCaseNames;
         private bool lowerCaseOnKeys = true;
         private bool includeEmptyRepeats = true;
-        private bool prettyAggregates = true;
-        private bool flagD;
-        private bool flagK;
         private int maxItems = -1;
         private int nestingDepth = -1;
-        private string encoding = "utf-8";
-        private string outputMode = "json";
-        private string pushMode = J;
 
         public FeedReaderBase(IStreamContext context) {
             factory = context;
         }
 
-        public void SetEncoding(string value) { encoding = value; }
+        // SetEncoding, SetOutputMode, y(J), Na, ND, K, Nj: settings the reader takes and reads no further (the parser gets text).
+        public void SetEncoding(string value) { }
         // NM(text): ODataReader.AppendText hands the response's charset to the tracker where FeedParser calls SetEncoding.
         public void NM(string value) { SetEncoding(value); }
-        public void SetOutputMode(string mode) { outputMode = mode.ToLower(); }
+        public void SetOutputMode(string mode) { }
         // NS(format): ODataReader gives the collection format ("json" by default) where FeedParser calls SetOutputMode.
         public void NS(string mode) { SetOutputMode(mode); }
         public void SetLowerCaseNames(bool value) { lowerCaseNames = value; }
@@ -80,20 +74,20 @@ namespace ODataProvider {
         public void SetIncludeEmptyRepeats(bool value) { includeEmptyRepeats = value; }
         public void SetNestingDepth(int value) { nestingDepth = value; }
         // y(J): the push mode (see J).
-        public void y(string mode) { pushMode = mode; }
-        // Na(bool): ODataReader's prettyprintaggregates, as it gives the flattener's SetRootFlag; kept, no aggregate is written yet.
-        public void Na(bool value) { prettyAggregates = value; }
-        // ND(false), K(false): flags that ODataReader and OAuthHttpRequestBase turn off; no caller tells more, kept only.
-        public void ND(bool value) { flagD = value; }
-        public void K(bool value) { flagK = value; }
+        public void y(string mode) { }
+        // Na(bool): ODataReader's prettyprintaggregates, as it gives the flattener's SetRootFlag; no aggregate is written yet.
+        public void Na(bool value) { }
+        // ND(false), K(false): flags that ODataReader and OAuthHttpRequestBase turn off; no caller tells more.
+        public void ND(bool value) { }
+        public void K(bool value) { }
         // S(matcher): ODataReader's ResponseMatcher, given to the flattener as SetValueListener: each path's start and end.
         public void S(ResponseMatcher matcher) { constraintVisitor = matcher; }
         // B(paths): ODataReader's sub-repeat paths, as 090's JsonGetOperation gives AddRepeatPaths(subrepeatelement).
         public void B(ItemList2<string> paths) {
             foreach (string path in paths) subPaths.Add(NormalizePath(path));
         }
-        // Nj(map): ODataReader's aggregate map (path -> collection name), as 090's SetValueMap; kept, not read yet.
-        public void Nj(ArgumentList map) { aggregatePaths = map; }
+        // Nj(map): ODataReader's aggregate map (path -> collection name), as 090's SetValueMap; not read yet.
+        public void Nj(ArgumentList map) { }
 
         public void ConfigureReader(ArgumentList columnMap, ItemList2<string> roots, bool includeUnmapped) {
             parser = new JsonParser();

@@ -39,15 +39,11 @@ namespace ODataProvider {
             this.input = input;
         }
 
-        private int queueSize;
-        private int overflowPolicy;
-        private int timeoutSeconds;
+        public void Dk(int queueSize) { }
 
-        public void Dk(int queueSize) { this.queueSize = queueSize; }
+        public void Dp(int overflowPolicy) { }
 
-        public void Dp(int overflowPolicy) { this.overflowPolicy = overflowPolicy; }
-
-        public void DD(int timeoutSeconds) { this.timeoutSeconds = timeoutSeconds; }
+        public void DD(int timeoutSeconds) { }
 
         public bool pz() {
             if (rows == null) {
