@@ -12,7 +12,7 @@ namespace ODataProvider {
     /// OnFormatDetected, Write, OnDocumentEnd; ServiceDocumentHandler SetCharset, WriteString (the version),
     /// SetIncludeHeaders, SetHeaderSource, SetMetadataUri, SetContentType, Write, OnFinish; ODataReader AppendText (the
     /// charset, to its parsers), Restart, SetHeadersPending, SetResponseInfo, SetBaseUrl, SetContentType,
-    /// ProcessChars, Finish. MetadataParser's are mapped in FeedSink.maps.odata12y.cs and FeedSink.maps.odata13a.cs.</summary>
+    /// ProcessChars, Finish. MetadataParser's are mapped in FeedSink.maps.odata12y.cs.</summary>
     internal interface IFeedSink {
         void OGG(bool headers);
         void OGb(MetadataRequest request);

@@ -3,7 +3,6 @@
 // which this driver never runs on), IT its Eh (readies the platform's HTTP client: System.Net.Http needs nothing),
 // NE the OAuth 1.0 escape of a form value (RFC 3986), Z a file's extension, CryptoUtil.N the MD5 digest that "rss:guid" is made of
 // (090's ToBase64), SchemaBuilder.N the info schema's namespace declaration of a prefix, as CommonSchema writes ssl's.
-using System;
 using System.Security.Cryptography;
 
 namespace ODataProvider {
@@ -12,7 +11,7 @@ namespace ODataProvider {
 
         internal static void IT(IStreamContext context, object settings) { }
 
-        public static string NE(string text) { return Uri.EscapeDataString(text ?? ""); }
+        public static string NE(string text) { return Nw(text); }
 
         /// <summary>A file's extension with its dot (HttpPostCommand compares it with ".txt", ".xml", ...).</summary>
         public static string Z(string file) { return System.IO.Path.GetExtension(file); }

@@ -104,10 +104,7 @@ namespace ODataProvider {
             }
             status = (int)response.StatusCode;
             headers = new ArgumentList();
-            foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers) {
-                headers.S(header.Key.ToLower(), string.Join(", ", header.Value));
-            }
-            foreach (KeyValuePair<string, IEnumerable<string>> header in response.Content.Headers) {
+            foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers.Concat(response.Content.Headers)) {
                 headers.S(header.Key.ToLower(), string.Join(", ", header.Value));
             }
             contentType = headers.ContainsKey("content-type") ? (string)headers.B("content-type") : "";

@@ -59,7 +59,7 @@ namespace ODataProvider {
 
         public static string ToSimpleName(string name) { return Ns(name); }
 
-        public static string IntToString(int value) { return value.ToString(CultureInfo.InvariantCulture); }
+        public static string IntToString(int value) { return NO(value); }
 
         public static string NormalizeNumber(string text) {
             long number;

@@ -23,7 +23,7 @@ namespace ODataProvider {
         // l(name): 088's AppendSegment (a start event's name); Push is JsonFeedFilter's name of the same.
         public void l(string name) {
             starts.Push(buffer.W());
-            buffer.Append("/").Append(EscapeSegment(name, escaping));
+            buffer.Append("/").Append(A(name, escaping));
         }
         public void Push(string name) { l(name); }
 
@@ -131,7 +131,6 @@ namespace ODataProvider {
             }
             return escapedText == null ? segment : escapedText.ToString();
         }
-        private static string EscapeSegment(string segment, bool escape) { return A(segment, escape); }
 
         // W(path, escaped): 088's ParentPath (the parent's path with the wildcard as its last segment).
         public static string W(string path, bool escaped) {
@@ -139,13 +138,8 @@ namespace ODataProvider {
             if (!escaped) {
                 parent = path.Substring(0, path.LastIndexOf("/"));
             } else {
-                int separator = -1;
-                for (int i = path.Length - 1; i >= 0; i--) {
-                    if (path[i] == '/' && !(i > 0 && path[i - 1] == '\\')) {
-                        separator = i;
-                        break;
-                    }
-                }
+                int separator = path.LastIndexOf('/');
+                while (separator > 0 && path[separator - 1] == '\\') separator = path.LastIndexOf('/', separator - 1);
                 parent = separator == -1 ? "" : path.Substring(0, separator);
             }
             return parent + "/" + JsonPathUtil.WildcardSuffix;
