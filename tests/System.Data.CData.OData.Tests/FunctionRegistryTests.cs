@@ -1,6 +1,9 @@
 using ODataProvider;
 using Xunit;
 
+// FunctionRegistry.GetFunctions fills its static map on first use, without a lock: the tests that reach it run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace System.Data.CData.OData.Tests;
 
 // The driver's built-in SQL functions, found by name in its registry as the function resolver finds them.
