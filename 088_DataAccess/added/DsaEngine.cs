@@ -69,9 +69,9 @@ namespace DataAccess
 
 	/// <summary>
 	/// The base of the DSA providers (ManagedDsaProvider, NativeDsaAlgorithm over CNG); CryptoService calls its members by
-	/// short names (HZ, NN, Ny, ...) that each provider names otherwise, not paired yet, so none is declared.
+	/// short names (HZ, NN, Ny, ...) that each provider names otherwise, paired in added/knot/DsaProvider.ga14a.cs.
 	/// </summary>
-	internal abstract class DsaProvider
+	internal abstract partial class DsaProvider
 	{
 	}
 }

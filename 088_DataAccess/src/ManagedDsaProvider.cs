@@ -6,7 +6,7 @@ namespace DataAccess {
 	/// Keeps a copy of the imported parameters, because ExportParameters returns what was imported,
 	/// not what the engine holds.
 	/// </summary>
-	internal sealed class ManagedDsaProvider : DsaProvider
+	internal sealed partial class ManagedDsaProvider : DsaProvider
 	{
 		private DSAParameters parameters;
 		public void ImportParameters(DSAParameters value)

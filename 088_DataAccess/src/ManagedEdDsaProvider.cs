@@ -5,7 +5,7 @@ namespace DataAccess {
 	/// The engine is replaced on import. GenerateKey uses the current engine, which may already
 	/// hold an imported key.
 	/// </summary>
-	internal sealed class ManagedEdDsaProvider : EdDsaProvider
+	internal sealed partial class ManagedEdDsaProvider : EdDsaProvider
 	{
 		public void ImportKey(EccKey key)
 		{

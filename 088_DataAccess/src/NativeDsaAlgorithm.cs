@@ -7,7 +7,7 @@ namespace DataAccess
     /// DSA keys held in the OS key storage; the handle is created on import or on first export and
     /// is released by ClearKey.
     /// </summary>
-    internal sealed class NativeDsaAlgorithm : DsaProvider
+    internal sealed partial class NativeDsaAlgorithm : DsaProvider
     {
         private IntPtr keyHandle = IntPtr.Zero;
         private static string algorithmName = "DSA";
