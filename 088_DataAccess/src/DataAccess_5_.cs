@@ -691,7 +691,7 @@ namespace DataAccess
 	/// SEQUENCE of an algorithm identifier and optional parameters of any tag, typed by the
 	/// identifier on decode.
 	/// </summary>
-	internal class AlgorithmIdentifier : Asn1Element
+	internal partial class AlgorithmIdentifier : Asn1Element
 	{
 		private bool parametersChecked;
 		internal Asn1ObjectIdentifier algorithmOid = new Asn1ObjectIdentifier();

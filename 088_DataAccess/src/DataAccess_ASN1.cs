@@ -407,7 +407,7 @@ namespace DataAccess
                         break;
                     }
                 }
-                this.NameValue = StringUtil2.S(a, 0, num2);
+                this.NameValue = StringUtil2.p(a, 0, num2);
             }
             else if (num == 7)
             {
