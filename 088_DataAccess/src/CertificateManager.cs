@@ -1244,7 +1244,7 @@ namespace DataAccess
 																	ClientInfo issuerMatch = null;
 																	try
 																		{
-																			issuerMatch = bundleStore.FindCertificate( chainCert.GetIssuerName(), EmptyBytes.Empty );
+																			issuerMatch = bundleStore.tP( chainCert.GetIssuerName(), EmptyBytes.Empty );
 																		}
 																	catch
 																		{
@@ -1257,7 +1257,7 @@ namespace DataAccess
 																	ClientInfo subjectMatch = null;
 																	try
 																		{
-																			subjectMatch = bundleStore.FindCertificate( chainCert.GetSubjectName(), EmptyBytes.Empty );
+																			subjectMatch = bundleStore.tP( chainCert.GetSubjectName(), EmptyBytes.Empty );
 																		}
 																	catch
 																		{
@@ -1317,7 +1317,7 @@ namespace DataAccess
 													systemStore.LoadStore( location, StringUtil2.ToBytes(storeNames[nameIndex]), string.Empty );
 													try
 														{
-															ClientInfo issuerMatch = systemStore.FindCertificate( anchor.GetIssuerName(), EmptyBytes.Empty );
+															ClientInfo issuerMatch = systemStore.tP( anchor.GetIssuerName(), EmptyBytes.Empty );
 															if( issuerMatch != null && !string.IsNullOrEmpty( issuerMatch.GetEncoding() ) && ByteBuilder.AreEqual( anchor.GetRawCertificate(), issuerMatch.GetDigest() ) )
 																{
 																	// Only bit 0x20 is cleared here, so a validity
@@ -1327,7 +1327,7 @@ namespace DataAccess
 																	found = true;
 																	break;
 																}
-															ClientInfo subjectMatch = systemStore.FindCertificate( anchor.GetSubjectName(), EmptyBytes.Empty );
+															ClientInfo subjectMatch = systemStore.tP( anchor.GetSubjectName(), EmptyBytes.Empty );
 															if( subjectMatch != null && !string.IsNullOrEmpty( subjectMatch.GetEncoding() ) && CertificateHelper.IsIssuedBy( anchor.GetRawCertificate(), subjectMatch.GetDigest() ) )
 																{
 																	errorStatus &= ~0x00000020;
