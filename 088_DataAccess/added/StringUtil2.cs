@@ -57,8 +57,8 @@ namespace DataAccess
 		public static byte[] Slice(byte[] a, int b, int c) { return CopyRange(a, b, c); }
 		public static byte[] SubArray(byte[] a, int b, int c) { return CopyRange(a, b, c); }
 		public static byte[] n(byte[] a) { return a == null ? null : (byte[]) a.Clone(); }
-		/// <summary>Wipes key material.</summary>
-		public static void Tn(byte[] a) { if (a != null) Array.Clear(a, 0, a.Length); }
+		/// <summary>Reverses the bytes in place (ProtectedKeyImporter's "djb-tweak": a Curve25519 secret stored in reverse order).</summary>
+		public static void Tn(byte[] a) { if (a != null) Array.Reverse(a); }
 		public static bool z(byte[] a, byte[] b) { return a == null ? b == null : b != null && a.AsSpan().SequenceEqual(b); }
 		public static bool BytesEqual(byte[] a, byte[] b) { return z(a, b); }
 
