@@ -7,7 +7,7 @@ namespace DataAccess
 	/// Base for a settings store that can be looked up, updated and removed by name; Create picks
 	/// the concrete store from the hosting mode.
 	/// </summary>
-	internal abstract class SyncStore
+	internal abstract partial class SyncStore
 	{
 		/// <summary>
 		/// Name lookups in derived stores can use this comparer so that names differing only in

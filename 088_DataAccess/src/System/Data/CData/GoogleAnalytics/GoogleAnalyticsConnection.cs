@@ -438,7 +438,7 @@ namespace System.Data.CData.GoogleAnalytics
             InitializeProperties();
             // Properties must be populated before Configure, which reads them from
             // PropertyManagerInternal.
-            econ = new Sql(ProviderSettings.EditionName);
+            econ = new DataAccess.Sql(ProviderSettings.EditionName);
             econ.Configure(PropertyManagerInternal);
         }
 

@@ -1,0 +1,227 @@
+using System;
+using System.Data;
+using System.Data.CData.GoogleAnalytics;
+using System.Data.Common;
+using EvdeFen.Sql;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The base of the ADO.NET connection (GoogleAnalyticsConnection, GoogleAnalyticsDataAdapter's connection), written from
+	/// its callers after 087's readable twin AdoConnectionBase: it holds the connection string, the connection's properties
+	/// (PropertyManagerInternal, 087's connectionOptions) and its engine connection econ (087's innerConnection), which Open
+	/// takes from ConnectionPoolManager and Close gives back; it passes the engine's log lines to the Log handlers and its
+	/// schema transforms to the SyncTransformSchema handlers, and runs the commit, rollback, test and Config calls.
+	/// </summary>
+	public abstract partial class DataConnectionBase : DbConnection, IProgressListener, ITransformEvents
+	{
+		// GoogleAnalyticsConnection's Log event: a log line of the engine with its level (087's ConnectionEventHandler over ValueEventArgs(level, message)).
+		public delegate void LogEventHandler(object sender, MessageEventArgs e);
+
+		internal string connectionString;
+
+		// GoogleAnalyticsConnection.Initialize makes it (new Sql(edition)); Open replaces it with the pool's open one.
+		internal Sql econ;
+
+		internal LogEventHandler logHandler;
+
+		internal SyncTransformEventHandler schemaTransformEventHandler;
+
+		// SetCustomLogger: the engine reads it as its "CustomizedLog" property (ProviderConnection's logger set-up).
+		internal object customLogger;
+
+		// The user-typed properties of the connection string builder, taken once by GoogleAnalyticsConnection.InitializeProperties.
+		internal ColumnIndex userProperties;
+
+		private readonly ColumnIndex properties = new ColumnIndex();
+
+		private readonly System.Collections.Hashtable configValues = new System.Collections.Hashtable();
+
+		// The connection's properties by their lower-case names (Attach and SetConnectionProperty fill it; Initialize and Open hand it to the engine).
+		internal ColumnIndex PropertyManagerInternal
+		{
+			get { return this.properties; }
+		}
+
+		internal abstract DbConnectionStringBuilder ConnString { get; }
+
+		internal abstract ProviderConnection DataConnection { get; }
+
+		internal virtual void Initialize()
+		{
+		}
+
+		// 087's AdoConnectionBase.Dispose: a disposed connection is closed.
+		protected override void Dispose(bool disposing)
+		{
+			try
+			{
+				this.Close();
+			}
+			catch (Exception)
+			{
+			}
+			base.Dispose(disposing);
+		}
+
+		// 087's AdoConnectionBase.Open: the engine connection of the pool of this connection string, with the log sink and custom logger.
+		public override void Open()
+		{
+			if (this.customLogger != null)
+			{
+				this.properties.Y(StringUtil.aw("CustomizedLog"), this.customLogger);
+			}
+			this.econ = ConnectionPoolManager.GetInstance().Acquire(ProviderSettings.EditionName, this.connectionString, this.properties, this.ConnString, this.logHandler == null ? null : this);
+			if (this.schemaTransformEventHandler != null)
+			{
+				this.econ.SetTransformEvents(this);
+			}
+		}
+
+		// 087's AdoConnectionBase.Close: the engine connection goes back to its pool (or closes); calling it again does nothing.
+		public override void Close()
+		{
+			if (this.econ != null)
+			{
+				ConnectionPoolManager.GetInstance().Release(this.econ);
+				this.econ = null;
+			}
+		}
+
+		// The ConnectionString setter: the engine connection of the old string is let go, so the next use builds one from the new string.
+		internal void ResetConnection()
+		{
+			this.Close();
+		}
+
+		// GoogleAnalyticsCommand and GoogleAnalyticsBatchCommand: the engine connection, null before Initialize or Open.
+		internal ProviderConnection GetMainDbAccess()
+		{
+			return this.econ;
+		}
+
+		internal ProviderConnection GetProviderConnection()
+		{
+			return this.econ;
+		}
+
+		// GoogleAnalyticsCommand locates its statement through the live connection's statement cache (its default connection's GetStatementCache).
+		internal IRowLocator GetConnection()
+		{
+			return this.DataConnection.GetStatementCache();
+		}
+
+		internal IRowLocator GetFactory()
+		{
+			return this.GetConnection();
+		}
+
+		// GoogleAnalyticsCommand.Prepare: a statement of the command's type and text on this connection (087's CreateLogEntry).
+		internal QueryExecutor CreateStatement(int commandType, string commandText)
+		{
+			return this.GetFactory().LocateRow(this.DataConnection, commandType, commandText);
+		}
+
+		// GoogleAnalyticsTransaction.Commit (087's AdoConnectionBase.ExecuteCommand).
+		internal void U()
+		{
+			try
+			{
+				if (this.State != ConnectionState.Open)
+				{
+					throw ExceptionFactory.Create(201, "Cannot execute a command on a closed connection.");
+				}
+				this.econ.CommitTransaction();
+			}
+			catch (Exception exception)
+			{
+				throw ExceptionFactory.Wrap(exception);
+			}
+		}
+
+		// GoogleAnalyticsTransaction.Rollback (087's AdoConnectionBase.ExecuteStatement).
+		internal void n()
+		{
+			try
+			{
+				if (this.State != ConnectionState.Open)
+				{
+					throw ExceptionFactory.Create(201, "Cannot execute a command on a closed connection.");
+				}
+				this.econ.RollbackTransaction();
+			}
+			catch (Exception exception)
+			{
+				throw ExceptionFactory.Wrap(exception);
+			}
+		}
+
+		// GoogleAnalyticsConnection.TestConnection (087's AdoConnectionBase.TestConnection2).
+		internal void TestConnectionInternal()
+		{
+			if (this.econ == null || !this.econ.IsOpen())
+			{
+				throw ExceptionFactory.Create(201, "A connection must be opened before it can be tested.");
+			}
+			this.econ.TestConnection();
+		}
+
+		/// <summary>
+		/// GoogleAnalyticsConnection.Config (087's AdoConnectionBase.GetSetConnectionProperty): an entry with no value reads
+		/// the setting, one with a value writes it and gives "". Timeout and FlatProcedureResults are the engine's; other
+		/// names are kept per connection.
+		/// </summary>
+		internal string ApplyConfiguration(ConfigurationReader entry)
+		{
+			if (entry.D("Timeout"))
+			{
+				if (entry.o())
+				{
+					return StringUtil.ay(this.DataConnection.GetTimeoutSeconds());
+				}
+				this.DataConnection.SetConnectionProperty("Timeout", entry.b());
+			}
+			else if (entry.D("FlatProcedureResults"))
+			{
+				if (entry.o())
+				{
+					return this.DataConnection.IsSuppressed() ? "True" : "False";
+				}
+				this.DataConnection.SetIsSuppressed(entry.h());
+			}
+			else
+			{
+				string key = StringUtil.aw(entry.GetName());
+				if (this.configValues.ContainsKey(key))
+				{
+					if (entry.o())
+					{
+						return (string)this.configValues[key];
+					}
+					this.configValues[key] = entry.J();
+				}
+				else if (!entry.o())
+				{
+					this.configValues.Add(key, entry.J());
+				}
+			}
+			return "";
+		}
+
+		void IProgressListener.ReportProgress(string message, int level)
+		{
+			if (this.logHandler != null)
+			{
+				this.logHandler(this, new MessageEventArgs(level, message));
+			}
+		}
+
+		void ITransformEvents.FireTransformSchema(TransformEventArgs e)
+		{
+			if (this.schemaTransformEventHandler != null)
+			{
+				this.schemaTransformEventHandler(this, e);
+			}
+		}
+	}
+}
