@@ -11,5 +11,8 @@ namespace DataAccess
 
 		/// <summary>The same builder, under the name the statement code reads it by.</summary>
 		public static DbOptionBuilder Current { get { return l; } }
+
+		/// <summary>The same builder, under the name GoogleAnalyticsCommandBuilder reads the identifier quotes by.</summary>
+		public static DbOptionBuilder Instance { get { return l; } }
 	}
 }

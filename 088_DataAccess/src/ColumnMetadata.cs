@@ -7,7 +7,7 @@ namespace DataAccess {
 /// Column description; as a comparer it orders required columns first, then by name without regard
 /// to case.
 /// </summary>
-internal class ColumnMetadata : System.Collections.IComparer {
+internal partial class ColumnMetadata : System.Collections.IComparer {
 
 	public bool isRequired;
 	public bool isKey;
