@@ -7,5 +7,12 @@ namespace EvdeFen.Sql
 		{
 			return table == null ? null : table.GetName();
 		}
+
+		/// <summary>table.column (the table by its alias, else its name), or the column alone, as SqlGeneralColumn and SqlFormulaColumn
+		/// give it: 088's AnalyticsRequestBuilder asks a select column for it (a formula's function name) where it holds it as a SqlColumn.</summary>
+		public string GetFullName()
+		{
+			return table == null ? GetName() : table.GetValueName() + "." + GetName();
+		}
 	}
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.CData.GoogleAnalytics;
 using System.Data.Common;
@@ -154,6 +156,59 @@ namespace DataAccess
 			{
 				throw ExceptionFactory.Wrap(exception);
 			}
+		}
+
+		/// <summary>
+		/// GoogleAnalyticsConnection.GetLastResult (087's AdoConnectionBase.GetLastRowValues): the values of the last row of the
+		/// last result by name; a name with several values is given as name#1, name#2, ...; a "prefix:name" key is also given
+		/// under its short name when the row declares the prefix and has no key of that name. Empty with no connection or rows.
+		/// </summary>
+		internal Hashtable GetLastResultInternal()
+		{
+			Hashtable hashtable = new Hashtable();
+			ResultSetState state = this.econ == null ? null : this.econ.GetEventHub();
+			ItemList2<ConnectionProperties2> rows = state == null ? null : state.GetLastResults();
+			if (rows == null || rows.Count == 0)
+			{
+				return hashtable;
+			}
+			ConnectionProperties2 lastRow = rows[rows.Count - 1];
+			ObjectList prefixes = ((MirorelItemView)lastRow).GetRow().GetNamespacePrefixes();
+			List<string> names = new List<string>(lastRow.GetNames());
+			foreach (string text in lastRow.GetNames())
+			{
+				int num = text.IndexOf(":");
+				string shortName = null;
+				if (num > -1)
+				{
+					shortName = text.Substring(num + 1);
+					if (!prefixes.Contains(text.Substring(0, num)))
+					{
+						shortName = null;
+					}
+				}
+				int count = lastRow.GetCount(text);
+				for (int i = 0; i < count; i++)
+				{
+					if (count == 1)
+					{
+						if (shortName != null && !names.Contains(shortName))
+						{
+							hashtable.Add(shortName, lastRow.GetValueAt(text, i));
+						}
+						hashtable.Add(text, lastRow.GetValueAt(text, i));
+					}
+					else
+					{
+						if (shortName != null && !names.Contains(shortName))
+						{
+							hashtable.Add(shortName + "#" + (i + 1), lastRow.GetValueAt(text, i));
+						}
+						hashtable.Add(text + "#" + (i + 1), lastRow.GetValueAt(text, i));
+					}
+				}
+			}
+			return hashtable;
 		}
 
 		// GoogleAnalyticsConnection.TestConnection (087's AdoConnectionBase.TestConnection2).
