@@ -5,7 +5,7 @@ namespace DataAccess {
     /// <summary>
     /// Column options.
     /// </summary>
-    class ColumnOptions2 {
+    partial class ColumnOptions2 {
         private String name;
         private System.Type clrType;
         private System.Type otherType;

@@ -66,6 +66,23 @@ namespace DataAccess
 			this.pool = pool;
 		}
 
+		// ConnectionPool: the first connection's properties become the pool's shared copy, which the later ones take (087's
+		// DefaultConnectionHolder.GetProperties/SetProperties at the same places).
+		public ColumnIndex GetSettings()
+		{
+			ColumnIndex result = new ColumnIndex();
+			foreach (string name in this.ListConnectionPropertyNames())
+			{
+				result.Put(name, this.GetRawProperty(name));
+			}
+			return result;
+		}
+
+		public void SetSettings(ColumnIndex settings)
+		{
+			this.Configure(settings);
+		}
+
 		// GoogleAnalyticsConnection.Initialize hands it the connection's properties, as ConnectionPool.ApplySettings does, one by one.
 		public void Configure(ColumnIndex properties)
 		{
