@@ -234,7 +234,7 @@ namespace DataAccess
           DataConnectionBase connection = this.GetConnection();
           if (null != connection)
           {
-            connection.get_DataConnection().yt("Executing batch failed. Error: " + StringUtil.sw(exception), 1);
+            connection.DataConnection.yt("Executing batch failed. Error: " + StringUtil.sw(exception), 1);
           }
 
           // The total is never returned once any command has failed.
@@ -334,7 +334,7 @@ namespace DataAccess
       {
         // When there is no connection the manager stays null, and AddToBatch then fails on its
         // next use of the manager.
-        this.batchManager = connection.get_DataConnection().SS(update);
+        this.batchManager = connection.DataConnection.SS(update);
       }
     }
 
@@ -353,13 +353,13 @@ namespace DataAccess
       // called; 0 is the value used when the source resolves the size itself.
       if (null != connection && !this.batchSizeSet)
       {
-        if (connection.get_DataConnection().yN(DbOptions.SourceResolvesBatchSize, false))
+        if (connection.DataConnection.yN(DbOptions.SourceResolvesBatchSize, false))
         {
           this.UpdateBatchSize = 0;
         }
         else
         {
-          this.UpdateBatchSize = connection.get_DataConnection().NZ("BatchSize", 0);
+          this.UpdateBatchSize = connection.DataConnection.NZ("BatchSize", 0);
         }
       }
 
