@@ -18,6 +18,7 @@ namespace DataAccess
 
 		private readonly Dictionary<string, ConnectionPool> pools = new Dictionary<string, ConnectionPool>(StringComparer.Ordinal);
 
+		// GoogleAnalyticsConnection reaches the one manager so (ConnString, Open, ClearPool, ClearAllPools).
 		public static ConnectionPoolManager GetInstance()
 		{
 			return instance;
@@ -105,6 +106,7 @@ namespace DataAccess
 			}
 		}
 
+		// 087's ReadSettings: the pool's sizes and times from the connection's properties (seconds to Clock's milliseconds).
 		private static PoolSettings ReadSettings(ColumnIndex properties)
 		{
 			int maxSize = ReadInt(properties, "PoolMaxSize", 100);

@@ -20,11 +20,13 @@ namespace DataAccess
 		// GoogleAnalyticsConnection's Log event: a log line of the engine with its level (087's ConnectionEventHandler over ValueEventArgs(level, message)).
 		public delegate void LogEventHandler(object sender, MessageEventArgs e);
 
+		// The connection string as given (GoogleAnalyticsConnection's constructor and ConnectionString setter); the pools are keyed by it.
 		internal string connectionString;
 
 		// GoogleAnalyticsConnection.Initialize makes it (new Sql(edition)); Open replaces it with the pool's open one.
 		internal Sql econ;
 
+		// The handlers of GoogleAnalyticsConnection's Log and SyncTransformSchema events (087's logSink and transformHandler).
 		internal LogEventHandler logHandler;
 
 		internal SyncTransformEventHandler schemaTransformEventHandler;
@@ -45,6 +47,8 @@ namespace DataAccess
 			get { return this.properties; }
 		}
 
+		// GoogleAnalyticsConnection overrides these three as 087's ConnectConnection overrides AdoConnectionBase's: its builder,
+		// its engine connection (made on first use) and the making of it.
 		internal abstract DbConnectionStringBuilder ConnString { get; }
 
 		internal abstract ProviderConnection DataConnection { get; }
@@ -102,6 +106,7 @@ namespace DataAccess
 			return this.econ;
 		}
 
+		// GoogleAnalyticsBatchCommand's name for the same connection.
 		internal ProviderConnection GetProviderConnection()
 		{
 			return this.econ;
@@ -113,6 +118,7 @@ namespace DataAccess
 			return this.DataConnection.GetStatementCache();
 		}
 
+		// GoogleAnalyticsBatchCommand's name for the same statement cache.
 		internal IRowLocator GetFactory()
 		{
 			return this.GetConnection();
@@ -263,6 +269,7 @@ namespace DataAccess
 			return "";
 		}
 
+		// The engine's log lines (ProviderConnection.SetLogSink; FileLogger reports each line with its level) go to the Log handlers (087's IValueWriter.WriteValue).
 		void IProgressListener.ReportProgress(string message, int level)
 		{
 			if (this.logHandler != null)
@@ -271,6 +278,7 @@ namespace DataAccess
 			}
 		}
 
+		// The engine's schema transforms (ProviderConnection.SetTransformEvents) go to the SyncTransformSchema handlers (087's ITransformListener.OnTransform).
 		void ITransformEvents.FireTransformSchema(TransformEventArgs e)
 		{
 			if (this.schemaTransformEventHandler != null)

@@ -26,6 +26,7 @@ namespace DataAccess
 		{
 		}
 
+		// ConnectionPool tests the state of a connection it takes or gets back (stale: replaced, broken: destroyed).
 		public int GetState()
 		{
 			return this.state;
@@ -44,6 +45,7 @@ namespace DataAccess
 			return this.expiryTime;
 		}
 
+		// ConnectionPool sets the expiry at each hand-out and return (lifetime + now).
 		public void SetExpiryTime(long expiryTime)
 		{
 			this.expiryTime = expiryTime;
@@ -61,6 +63,7 @@ namespace DataAccess
 			return this.pool;
 		}
 
+		// ConnectionPool.CreateConnection marks the connection as its own.
 		public void SetPool(ConnectionPool pool)
 		{
 			this.pool = pool;
@@ -78,6 +81,7 @@ namespace DataAccess
 			return result;
 		}
 
+		// ConnectionPool gives the later connections the shared copy.
 		public void SetSettings(ColumnIndex settings)
 		{
 			this.Configure(settings);
