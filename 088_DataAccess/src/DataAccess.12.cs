@@ -111,7 +111,7 @@ namespace DataAccess
 	internal struct ExtensionNode
 	{
 		public uint Kind;
-		public unsafe ExtensionChild* Child;
+		public unsafe CertificateBundle* Child;
 		public uint Size;
 		public uint Flags;
 		public System.IntPtr Handle;

@@ -1,6 +1,6 @@
 namespace DataAccess {
     /// <summary>Implements interface IDataConnection, enabling data access contexts to retrieve the parent data connection.</summary>
-    internal class DataConnectionAdapter : IConnectionHost, EvdeFen.Sql.IDataConnection, IErrorSink {
+    internal partial class DataConnectionAdapter : IConnectionHost, EvdeFen.Sql.IDataConnection, IErrorSink {
         private EvdeFen.Sql.IDataConnection parentConnection;
 
         private CoreTypeConverter logConverter;

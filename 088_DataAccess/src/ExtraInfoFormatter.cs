@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace DataAccess
 {
-  internal sealed class ExtraInfoFormatter
+  internal sealed partial class ExtraInfoFormatter
   {
 		private TextBuffer buffer;
 		private JsonReader reader;
@@ -88,7 +88,7 @@ namespace DataAccess
 			return listener.GetResults();
 		}
 
-		internal sealed class ResultCollector : IJsonHandler, IChangeSink
+		internal sealed partial class ResultCollector : IJsonHandler, IChangeSink
 		{
 			private readonly IList<string> values;
 			private readonly TextBuffer text;
@@ -338,7 +338,7 @@ namespace DataAccess
 	/// <summary>
 	/// Implement Any Data EvdeFen.Sql.IDataStatement.
 	/// </summary>
-	internal sealed class DataSourceQuery : DualTableQuery
+	internal sealed partial class DataSourceQuery : DualTableQuery
   {
 		private IDataAccess localAccess;
 		private IDataAccess connectedAccess;
@@ -547,7 +547,7 @@ namespace DataAccess
 			return false;
 		}
 
-		private sealed class ConnectionAdapter : IConnectionHost, IDataConnection, IErrorSink
+		private sealed partial class ConnectionAdapter : IConnectionHost, IDataConnection, IErrorSink
     {
 			private ProviderConnection F;
 			private SqlFunctionResolver J;

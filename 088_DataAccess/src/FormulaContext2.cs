@@ -135,7 +135,7 @@ namespace DataAccess
       return _acceptSourceDateTimeString;
     }
 
-    public override KeyValueMap<string, object> GetPreEvaluateValues()
+    public override SqlFunctions.TypedHashtable<string, object> GetPreEvaluateValues()
     {
       loadPreEvaluateValues();
       return _preEvaluateValues;
@@ -155,7 +155,7 @@ namespace DataAccess
         try
         {
           EvdeFen.Sql.FunctionEvaluationContext ctx = new FormulaContext(m_conn, null);
-          _preEvaluateValues = new KeyValueMap<string, object>();
+          _preEvaluateValues = new SqlFunctions.TypedHashtable<string, object>();
           _preEvaluateValues.Put("CURRENT_TIMESTAMP", new CurrentTimestampFunction().Evaluate(ctx, null));
           _preEvaluateValues.Put("CURRENT_DATE", new CurrentDateFunction().Evaluate(ctx, null));
           _preEvaluateValues.Put("CURRENT_TIME", new CurrentTimeFunction().Evaluate(ctx, null));

@@ -186,7 +186,7 @@ namespace DataAccess {
 				 return _acceptSourceDateTimeString;
 			 }
 
-			 public override KeyValueMap<string, object> GetPreEvaluateValues() {
+			 public override SqlFunctions.TypedHashtable<string, object> GetPreEvaluateValues() {
 				 return inner.GetPreEvaluateValues();
 			 }
 

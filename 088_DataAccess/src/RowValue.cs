@@ -2,7 +2,7 @@ namespace DataAccess {
 	/// <summary>
 	/// Row constructor whose equality is CompareTo under its query context.
 	/// </summary>
-	internal class RowValue : ValueList {
+	internal partial class RowValue : ValueList {
 		public static string TypeTag = "ROWVALUE";
 
 		private IQueryContext context;
