@@ -124,7 +124,7 @@ namespace DataAccess
 		{
 		}
 
-		public void OnEvdeFen(string txt)
+		public void OnCData(string txt)
 		{
 		}
 
