@@ -122,7 +122,7 @@ namespace DataAccess
 	}
 
 	/// <summary>The schema node of a segment (kind 3): its tag.</summary>
-	internal class EdiSegmentDefinition : SchemaNode
+	internal partial class EdiSegmentDefinition : SchemaNode
 	{
 		private string tag = "";
 

@@ -4,10 +4,10 @@ namespace DataAccess
 	/// Reads the tokens of a text one by one, any of the delimiter characters separating them (runs of delimiters
 	/// give no empty tokens): f() tells whether a token is left, w() gives the next one.
 	/// </summary>
-	internal class StringTokenizer
+	internal partial class StringTokenizer
 	{
-		private readonly string text;
-		private readonly string delimiters;
+		private string text;
+		private string delimiters;
 		private int position;
 
 		public StringTokenizer(string text, string delimiters)

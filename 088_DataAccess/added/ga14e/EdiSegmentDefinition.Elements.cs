@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The element rules of a segment's schema, in order from 0: DxsStandard and EdifactStandard define their envelope
+	/// segments with Clear and AddElement(id, data type, min length, max length, optional, description); EdiTranslator's
+	/// AppendSegment reads E() rules through f(index), EdiSegment.GetElementRule one by position (null past the last).
+	/// </summary>
+	internal partial class EdiSegmentDefinition
+	{
+		private readonly List<ElementRuleBase> elements = new List<ElementRuleBase>();
+
+		// DxsStandard.InitSchemas clears both definitions before DefineSegment fills them again.
+		public void Clear() { elements.Clear(); }
+
+		// DxsStandard/EdifactStandard's AddElement: a simple element (SimpleDataElement) with its id, type, lengths, usage (0 optional, 1 required, as IsOptional reads it) and description (its label).
+		public void AddElement(string id, int dataType, int minLength, int maxLength, bool optional, string description)
+		{
+			SimpleDataElement element = new SimpleDataElement();
+			element.SetValue(id);
+			element.SetDataType(dataType);
+			element.SetMinLength(minLength);
+			element.SetMaxLength(maxLength);
+			element.SetUsage(optional ? 0 : 1);
+			element.SetLabel(description);
+			elements.Add(element);
+		}
+
+		// EdiTranslator.AppendSegment: the number of element rules and a rule by index.
+		public int E() { return elements.Count; }
+		public ElementRuleBase f(int index) { return index >= 0 && index < elements.Count ? elements[index] : null; }
+	}
+}

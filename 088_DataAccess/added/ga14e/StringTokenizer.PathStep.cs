@@ -1,0 +1,29 @@
+global using PathStep = DataAccess.StringTokenizer;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// StringTokenizer as PathStep, the tokenizer of a path's steps: C7xE1Mbo1hjG7Ch5iA9bVw__'s XPath reader makes one
+	/// empty, gives it the path and "/" (f(text, delimiters)), and reads steps while q() tells one is left, V() giving the
+	/// next, as PathNode3.SelectNode reads its step and then whether more follow.
+	/// </summary>
+	internal partial class StringTokenizer
+	{
+		// C7xE1Mbo1hjG7Ch5iA9bVw__: "new PathStep()", then f(text, "/").
+		public StringTokenizer() : this("", "")
+		{
+		}
+
+		// C7xE1Mbo1hjG7Ch5iA9bVw__: the text and its delimiters, read from the start.
+		public void f(string value, string delimiterChars)
+		{
+			text = value ?? "";
+			delimiters = delimiterChars;
+			position = 0;
+		}
+
+		// PathNode3.SelectNode, C7xE1Mbo1hjG7Ch5iA9bVw__'s loop: whether a token is left (f()), the next token (w()).
+		public bool q() { return f(); }
+		public string V() { return w(); }
+	}
+}
