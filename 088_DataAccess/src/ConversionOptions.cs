@@ -458,7 +458,7 @@ namespace DataAccess
         /// <summary>
         /// Strictness 1 reports the segment, 2 throws code 1099, and 0 drops it silently.
         /// </summary>
-        public void WriteSegmentChecked(int d, string j, int s, string aa, string ab, string ac, string ad, int ae, int af, int ag)
+        public void Report(int d, string j, int s, string aa, string ab, string ac, string ad, int ae, int af, int ag)
         {
             if (GetStrictness() == 1)
             {

@@ -248,7 +248,7 @@ namespace DataAccess {
             bool closeOutput = closeStreamAfterTranslate;
             try {
                 // An output stream already set takes precedence over outputFile. When there is
-                // neither, bytes accumulate in outputBuffer (see WriteOutputBytes).
+                // neither, bytes accumulate in outputBuffer (see OnData).
                 if (outputStream == null && !EdiHelper.Y(this.outputFile)) {
                     closeOutput = true;
                     outputStream = CreateOutputStream(this.outputFile);
@@ -1404,7 +1404,7 @@ namespace DataAccess {
         /// Without an output stream the bytes are decoded with the writer's encoding and appended
         /// to the text returned by GetOutput.
         /// </summary>
-        public void WriteOutputBytes(byte[] data) {
+        public void OnData(byte[] data) {
             if (outputStream != null) {
                 try {
                     outputStream.vr(data);
@@ -1417,7 +1417,7 @@ namespace DataAccess {
                 outputBuffer.x(StringUtil2.Gh(data, this.writer.Encoding()));
             }
         }
-        public override void RaiseError(int code, string message) {
+        public override void OnError(int code, string message) {
             if (listener != null) {
                 listener.rt(code, message);
             }
@@ -1432,7 +1432,7 @@ namespace DataAccess {
                 listener.y(code, message, line, tag, position, errorCode, level, index);
             }
         }
-        public virtual void RaiseSegmentError(int code, string message, int line, string tag, string errorCode, string level, int index) {
+        public virtual void ReportMessage(int code, string message, int line, string tag, string errorCode, string level, int index) {
             if (listener != null) {
                 listener.y(code, message, line, tag, "000", errorCode, level, index);
             }

@@ -175,14 +175,14 @@ namespace DataAccess {
             writeDelimiterAttribute = write;
         }
 
-        public override int GetWriterKind() {
+        public override int GetStandardId() {
             return SYNTAX_XML;
         }
 
         /// <summary>
         /// XML output has no delimiters, so every separator is cleared to '\0'.
         /// </summary>
-        public override void ResetDelimiters(Delimiters ts) {
+        public override void ConfigureDelimiters(Delimiters ts) {
             ts.SetElementSeparator('\0');
             ts.SetSegmentTerminator('\0');
             ts.SetComponentSeparator('\0');
@@ -190,7 +190,7 @@ namespace DataAccess {
             ts.SetReleaseCharacter('\0');
         }
 
-        public override string GetRequiredText(EdiSegment sct) {
+        public override string GetSenderId(EdiSegment sct) {
             if (reader != null) {
                 return reader.GetRequiredText(sct);
             }
@@ -198,7 +198,7 @@ namespace DataAccess {
             return "";
         }
 
-        public override string GetOptionalText(EdiSegment sct) {
+        public override string GetSenderQualifier(EdiSegment sct) {
             if (reader != null) {
                 return reader.GetOptionalText(sct);
             }
@@ -206,7 +206,7 @@ namespace DataAccess {
             return "";
         }
 
-        public override string GetNodeValue(EdiSegment sct) {
+        public override string GetReceiverId(EdiSegment sct) {
             if (reader != null) {
                 return reader.GetNodeValue(sct);
             }
@@ -214,7 +214,7 @@ namespace DataAccess {
             return "";
         }
 
-        public override string GetTextForNode(EdiSegment sct) {
+        public override string GetSegmentTag(EdiSegment sct) {
             if (reader != null) {
                 return reader.GetTextForNode(sct);
             }
@@ -222,21 +222,21 @@ namespace DataAccess {
             return "";
         }
 
-        public override string GetRootName() {
+        public override string ReadRawText() {
             if (reader != null) {
                 return reader.GetRootName();
             }
-            return base.GetRootName();
+            return base.ReadRawText();
         }
 
-        protected internal override void ApplyName(string name) {
+        protected internal override void ApplyRawText(string name) {
             if (reader != null) {
                 reader.ApplyName(name);
             }
-            base.ApplyName(name);
+            base.ApplyRawText(name);
         }
 
-        public override EdiSegmentDefinition FindRecord(string name) {
+        public override EdiSegmentDefinition GetSchema(string name) {
             if (reader != null) {
                 return reader.FindRecord(name);
             }
@@ -244,36 +244,36 @@ namespace DataAccess {
             return null;
         }
 
-        public override string GetNodeName(EdiSegment sct) {
+        public override string ReadContentText(EdiSegment sct) {
             if (reader != null) {
                 return reader.GetNodeName(sct);
             }
-            return base.GetNodeName(sct);
+            return base.ReadContentText(sct);
         }
 
-        public override bool HasPendingOutput() {
+        public override bool IsVersionSupported() {
             if (reader == null) {
-                return base.HasPendingOutput();
+                return base.IsVersionSupported();
             }
 
             return reader.HasPendingOutput();
         }
 
-        public override EdiWriterBase GetInnerWriter() {
+        public override EdiWriterBase GetInnerHandler() {
             return reader;
         }
 
-        public override void ApplyNode(EdiSegment sct) {
+        public override void ValidateSegment(EdiSegment sct) {
             if (reader != null) {
                 reader.ApplyNode(sct);
             }
         }
 
-        public override EdiSegment ResolveNode(EdiLookupContext context, string targetDataLine) {
+        public override EdiSegment ParseEnvelope(EdiLookupContext context, string targetDataLine) {
             return LookupNode(targetDataLine, null);
         }
 
-        public override string GetPrefix() {
+        public override string GetControlHeader() {
             return "";
         }
 
@@ -281,45 +281,45 @@ namespace DataAccess {
         /// The inner reader fills the header first; the name is then set to this writer's tag, so
         /// that tag always wins.
         /// </summary>
-        public override void WriteSenderId(EdiSegment sct) {
+        public override void SetOpeningSchema(EdiSegment sct) {
             if (reader != null) {
                 reader.WriteSenderId(sct);
             }
             sct.setName(getInterchangeHeaderTag());
         }
 
-        public override void WriteVersion(EdiSegment sct) {
+        public override void ResetClosing(EdiSegment sct) {
             if (reader != null) {
                 reader.WriteVersion(sct);
             }
             sct.setName(getGroupHeaderTag());
         }
 
-        public override void WriteDocumentName(EdiSourceSegment loop, string name, EdiSegment sct) {
+        public override void BuildHeader(EdiSourceSegment loop, string name, EdiSegment sct) {
             if (reader != null) {
                 reader.WriteDocumentName(loop, name, sct);
             }
             sct.setName(getTransactionHeaderTag());
         }
 
-        public override void WriteEmpty(EdiSegment sct) {
+        public override void ValidateControlNumber(EdiSegment sct) {
         }
 
-        public override void WriteTrailerName(EdiSegment header, EdiSegment trailer, int count) {
+        public override void SwapLeadingElements(EdiSegment header, EdiSegment trailer, int count) {
             if (reader != null) {
                 reader.WriteTrailerName(header, trailer, count);
             }
             trailer.setName(getInterchangeTrailerTag());
         }
 
-        public override void WriteGroupName(EdiSegment header, EdiSegment trailer, int count) {
+        public override void WriteLengthValue(EdiSegment header, EdiSegment trailer, int count) {
             if (reader != null) {
                 reader.WriteGroupName(header, trailer, count);
             }
             trailer.setName(getGroupTrailerTag());
         }
 
-        public override void WriteSegmentName(EdiSourceSegment loop, EdiSegment header, EdiSegment trailer, int count) {
+        public override void WriteAnnotation(EdiSourceSegment loop, EdiSegment header, EdiSegment trailer, int count) {
             if (reader != null) {
                 reader.WriteSegmentName(loop, header, trailer, count);
             }
@@ -329,8 +329,8 @@ namespace DataAccess {
         /// <summary>
         /// Resets all internal variables.
         /// </summary>
-        public override void ResetState() {
-            base.ResetState();
+        public override void Reset() {
+            base.Reset();
 
             firstSegment = "";
             interchangeXml = "";

@@ -149,7 +149,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			return "1";
 		}
 
-		public override int GetHandlerKind()
+		public override int GetStandardId()
 		{
 			return 6;
 		}
@@ -158,7 +158,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 		/// This overrides the base behaviour by setting all five delimiter characters to NUL, which
 		/// later code reads as "not set".
 		/// </summary>
-		public override void ClearDelimiters(Delimiters delimiters)
+		public override void ConfigureDelimiters(Delimiters delimiters)
 		{
 			delimiters.SetElementSeparator('\x0000');
 			delimiters.SetSegmentTerminator('\x0000');
@@ -167,7 +167,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			delimiters.SetReleaseCharacter('\x0000');
 		}
 
-		public override string ReadElementText(EdiSegment segment)
+		public override string GetSenderId(EdiSegment segment)
 		{
 			if (this.innerHandler != null)
 			{
@@ -176,7 +176,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			return "";
 		}
 
-		public override string ReadTagText(EdiSegment segment)
+		public override string GetSenderQualifier(EdiSegment segment)
 		{
 			if (this.innerHandler != null)
 			{
@@ -185,7 +185,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			return "";
 		}
 
-		public override string ReadAttributeText(EdiSegment segment)
+		public override string GetReceiverId(EdiSegment segment)
 		{
 			if (this.innerHandler != null)
 			{
@@ -194,7 +194,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			return "";
 		}
 
-		public override string ReadValueText(EdiSegment segment)
+		public override string GetSegmentTag(EdiSegment segment)
 		{
 			if (this.innerHandler != null)
 			{
@@ -225,7 +225,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			base.ApplyRawText(text);
 		}
 
-		public override EdiSegmentDefinition LookupNode(string name)
+		public override EdiSegmentDefinition GetSchema(string name)
 		{
 			if (this.innerHandler != null)
 			{
@@ -243,11 +243,11 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			return base.ReadContentText(segment);
 		}
 
-		public override bool IsAtEnd()
+		public override bool IsVersionSupported()
 		{
 			if (this.innerHandler == null)
 			{
-				return base.IsAtEnd();
+				return base.IsVersionSupported();
 			}
 			return this.innerHandler.IsAtEnd();
 		}
@@ -257,7 +257,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			return this.innerHandler;
 		}
 
-		public override void WriteNode(EdiSegment segment)
+		public override void ValidateSegment(EdiSegment segment)
 		{
 			if (this.innerHandler != null)
 			{
@@ -269,12 +269,12 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 		/// The lookup context is ignored. The text is parsed as a tree and whatever segment the
 		/// parse completed is returned, or null if none.
 		/// </summary>
-		public override EdiSegment ReadTagNode(EdiLookupContext context, string text)
+		public override EdiSegment ParseEnvelope(EdiLookupContext context, string text)
 		{
 			return this.TakeParsedNode(text, null);
 		}
 
-		public override string GetEmptyText()
+		public override string GetControlHeader()
 		{
 			return "";
 		}
@@ -284,7 +284,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 		/// interchange tag, so tree output does not depend on the format-specific header name. The
 		/// next four overrides follow the same pattern for group, transaction and trailer segments.
 		/// </summary>
-		public override void WriteTypeInfo(EdiSegment segment)
+		public override void SetOpeningSchema(EdiSegment segment)
 		{
 			if (this.innerHandler != null)
 			{
@@ -293,7 +293,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			segment.SetTag(this.GetInterchangeTag());
 		}
 
-		public override void WriteTypeValue(EdiSegment segment)
+		public override void ResetClosing(EdiSegment segment)
 		{
 			if (this.innerHandler != null)
 			{
@@ -302,7 +302,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			segment.SetTag(this.GetGroupTag());
 		}
 
-		public override void WriteNameValue(EdiSourceSegment loop, string name, EdiSegment segment)
+		public override void BuildHeader(EdiSourceSegment loop, string name, EdiSegment segment)
 		{
 			if (this.innerHandler != null)
 			{
@@ -311,17 +311,17 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			segment.SetTag(this.GetTransactionTag());
 		}
 
-		public override void WriteEmpty(EdiSegment segment)
+		public override void ValidateControlNumber(EdiSegment segment)
 		{
 		}
 
-		public override void WriteSizeValue(EdiSegment header, EdiSegment trailer, int count)
+		public override void SwapLeadingElements(EdiSegment header, EdiSegment trailer, int count)
 		{
 			if (this.innerHandler != null)
 			{
 				this.innerHandler.WriteSizeValue(header, trailer, count);
 			}
-			trailer.SetTag(this.GetTransactionEndTag());
+			trailer.SetTag(this.GetInterchangeEndTag());
 		}
 
 		public override void WriteLengthValue(EdiSegment header, EdiSegment trailer, int count)
@@ -339,12 +339,12 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 			{
 				this.innerHandler.WriteAnnotation(loop, header, trailer, count);
 			}
-			trailer.SetTag(base.GetInterchangeEndTag());
+			trailer.SetTag(base.GetTransactionEndTag());
 		}
 
-		public override void ResetAll()
+		public override void Reset()
 		{
-			base.ResetAll();
+			base.Reset();
 			this.envelopeParsed = false;
 			this.strictMode = true;
 			this.trimValues = true;
