@@ -2,7 +2,7 @@ using System;
 using System.Text;
 
 namespace DataAccess {
-    internal sealed class EdiXmlWriter : EdiWriterBase, IEdiWriter {
+    internal sealed partial class EdiXmlWriter : EdiWriterBase, IEdiWriter {
         private const int SYNTAX_X12 = 0;
         private const int SYNTAX_EDIFACT = 1;
         private const int SYNTAX_XML = 2;

@@ -5,7 +5,8 @@ namespace DataAccess
 	/// <summary>
 	/// The element rules of a segment's schema, in order from 0: DxsStandard and EdifactStandard define their envelope
 	/// segments with Clear and AddElement(id, data type, min length, max length, optional, description); EdiTranslator's
-	/// AppendSegment reads E() rules through f(index), EdiSegment.GetElementRule one by position (null past the last).
+	/// AppendSegment reads E() rules through f(index), EdiSegment.GetElementRule one by position (null past the last);
+	/// composite rules are added in the knot (EdiSegmentDefinition.Composites.ga14e.cs), as ComplexElementGroup is.
 	/// </summary>
 	internal partial class EdiSegmentDefinition
 	{
@@ -30,5 +31,9 @@ namespace DataAccess
 		// EdiTranslator.AppendSegment: the number of element rules and a rule by index.
 		public int E() { return elements.Count; }
 		public ElementRuleBase f(int index) { return index >= 0 && index < elements.Count ? elements[index] : null; }
+
+		// EdifactStandard.AddElement: the last rule added (GetElement(GetElementCount() - 1)) gets its validation description.
+		public int GetElementCount() { return elements.Count; }
+		public ElementRuleBase GetElement(int index) { return elements[index]; }
 	}
 }
