@@ -11,6 +11,7 @@ namespace DataAccess
 	internal partial class EdiSegmentDefinition
 	{
 		private readonly List<ElementRuleBase> elements = new List<ElementRuleBase>();
+		private readonly List<ContainerRule> rules = new List<ContainerRule>();
 
 		// DxsStandard.InitSchemas clears both definitions before DefineSegment fills them again.
 		public void Clear() { elements.Clear(); }
@@ -27,6 +28,19 @@ namespace DataAccess
 			element.SetLabel(description);
 			elements.Add(element);
 		}
+
+		// SchemaImporter.ImportSegment: an element rule read from the XSD (ParseElement).
+		public void AddElement(ElementRuleBase rule) { elements.Add(rule); }
+
+		// SchemaImporter.ImportSegmentRules: a cross-field rule of the segment (recordInfo's Rule: paired, required, exclusion...).
+		public void AddRule(ContainerRule rule) { rules.Add(rule); }
+
+		// SchemaImporter.ImportSegment: the segment's id, its tag (GetSegmentId of its name).
+		public void SetSegmentId(string id) { SetTag(id); }
+
+		// X12Reader and EdiXmlWriter write a segment's description: its schema text, the notes SchemaImporter sets (SetText(ReadNotes)).
+		public string GetDescription() { return GetText(); }
+		public string getDescription() { return GetText(); }
 
 		// EdiTranslator.AppendSegment: the number of element rules and a rule by index.
 		public int E() { return elements.Count; }

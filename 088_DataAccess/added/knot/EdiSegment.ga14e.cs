@@ -18,6 +18,7 @@ namespace DataAccess
 		private EdiSegmentDefinition definition;
 		private int index;
 		private string description = "";
+		private string segmentName = "";
 
 		// The tag (see the summary for which caller reads it under which name).
 		public string GetTag() { return tag; }
@@ -128,6 +129,13 @@ namespace DataAccess
 			definition = value;
 			SetTag(value.GetTag());
 		}
+
+		// EdiXmlWriter.WriteNode: the schema of a segment (its description, and the transaction's name from its kind-0 ancestor).
+		public EdiSegmentDefinition getNameNodeInfo() { return definition; }
+
+		// EdiXmlWriter.WriteNode: the segment's real name when the element it writes has another (written as SegmentName, read back by transferNVL).
+		public string getSegmentName() { return segmentName; }
+		public void setSegmentName(string value) { segmentName = value ?? ""; }
 
 		// EdiDocumentWriter: a position past the schema's elements (null) is refused when the segment has a schema.
 		public ElementRuleBase GetElementRule(int position)
