@@ -31,11 +31,12 @@ namespace DataAccess
 			Reset2();
 		}
 
-		// The standard's number (DxsStandard 7, EdifactStandard 1, X12Reader 6; EdiDocumentWriter's GetStandardId, SchemaLoader's GetStandardType: 1 is EDIFACT's CONTRL).
+		// The standard's number (DxsStandard 7, EdifactStandard 1, X12Reader 6; EdiDocumentWriter's GetStandardId, SchemaLoader's GetStandardType: 1 is EDIFACT's CONTRL; EdiTranslator's IQ: 1, 2, 6).
 		public abstract int GetStandardId();
 		public int GetHandlerKind() { return GetStandardId(); }
 		public int GetWriterKind() { return GetStandardId(); }
 		public int GetStandardType() { return GetStandardId(); }
+		public int IQ() { return GetStandardId(); }
 
 		// The standard's default delimiters (DxsStandard's '*' '~' '>' '^', EdifactStandard's '+' '\'' ':' '*' '?'), set by Reset2.
 		public abstract void ConfigureDelimiters(Delimiters delimiters);
@@ -54,6 +55,10 @@ namespace DataAccess
 		public string GetOptionalText(EdiSegment segment) { return GetSenderQualifier(segment); }
 		public string GetNodeValue(EdiSegment segment) { return GetReceiverId(segment); }
 		public string GetTextForNode(EdiSegment segment) { return GetSegmentTag(segment); }
+		// EdiTranslator: the interchange's control number at its start (jP), the transaction's (jZ) and its type (GO, "transactionName").
+		public string jP(EdiSegment segment) { return GetSenderId(segment); }
+		public string jZ(EdiSegment segment) { return GetReceiverId(segment); }
+		public string GO(EdiSegment segment) { return GetSegmentTag(segment); }
 
 		// The message version: EdifactStandard.ValidateSegment and DxsStandard.ParseEnvelope set it (SetMessageVersion), EdiDocumentWriter.StartInterchange
 		// gives it (ApplyName), IsVersionSupported and BuildHeader read it (GetMessageVersion), SchemaLoader.FindSchema keys schemas by it (GetVersion).
@@ -64,6 +69,9 @@ namespace DataAccess
 		public string GetRootName() { return ReadRawText(); }
 		public void SetMessageVersion(string version) { ApplyRawText(version); }
 		public void ApplyName(string version) { ApplyRawText(version); }
+		// ConversionOptions.GetVersionName (Iu); EdiTranslator.BeginTransaction gives the input's version to the output writer (GH).
+		public string Iu() { return ReadRawText(); }
+		public void GH(string version) { ApplyRawText(version); }
 
 		// The definition of a control segment's tag, null for another tag (DxsStandard, EdifactStandard; EdiDocumentWriter falls back to it).
 		public abstract EdiSegmentDefinition GetSchema(string tag);
@@ -85,6 +93,7 @@ namespace DataAccess
 		public virtual EdiWriterBase GetInnerHandler() { return null; }
 		public EdiWriterBase GetInnerWriter() { return GetInnerHandler(); }
 		public EdiWriterBase GetInnerStandard() { return GetInnerHandler(); }
+		public EdiWriterBase Ic() { return GetInnerHandler(); }
 
 		// A read segment's own checks (DxsStandard's DXS elements, EdifactStandard's UNH version).
 		public abstract void ValidateSegment(EdiSegment segment);
@@ -179,6 +188,9 @@ namespace DataAccess
 			}
 		}
 		public void setDelimiter(Delimiters value) { ApplyDelimiters(value); }
+		// ConversionOptions' delimiter getter and setter (h, GK), EdiTranslator's copy of the input's delimiters to the output writer.
+		public Delimiters h() { return delimiters; }
+		public void GK(Delimiters value) { ApplyDelimiters(value); }
 
 		// EdifactStandard's strict mode (its schemas then register validation descriptions), X12Reader's trimming, EdiXmlWriter's wrapping: each set
 		// by its own setter, which the subclass overrides to hand it to its inner standard.
