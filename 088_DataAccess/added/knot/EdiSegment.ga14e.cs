@@ -59,11 +59,12 @@ namespace DataAccess
 			}
 		}
 
-		// The count without the trailing empty elements (X12Reader writes only these; EdiXmlWriter's getUsedElementCount).
+		// The count without the trailing empty elements (X12Reader writes only these; EdiXmlWriter's getUsedElementCount): an element is
+		// empty when none of its repeats holds a value, as EdiField.CountValidRepeats tells (EdiXmlWriter writes that many repeats).
 		public int GetTrimmedFieldCount()
 		{
 			int count = fields.Count;
-			while (count > 0 && fields[count - 1].HasEmptyValue() && !fields[count - 1].HasChildren())
+			while (count > 0 && fields[count - 1].CountValidRepeats() == 0)
 			{
 				count--;
 			}
