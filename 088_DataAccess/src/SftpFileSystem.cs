@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 namespace DataAccess {
-	internal sealed class SftpFileSystem : ChannelSession, IChannelContext {
+	internal sealed partial class SftpFileSystem : ChannelSession, IChannelContext {
 		public int NegotiatedVersion;
 		int maxProtocolVersion = 3;
 		int transferMode;

@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace DataAccess {
 
-  internal sealed class SftpSession : SftpChannelBase, ISftpChannelHandler {
+  internal sealed partial class SftpSession : SftpChannelBase, ISftpChannelHandler {
 
     private const byte SSH_FXP_INIT = 1;
     private const byte SSH_FXP_VERSION = 2;

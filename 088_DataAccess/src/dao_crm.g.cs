@@ -1,5 +1,5 @@
 namespace DataAccess {
-internal sealed class MultiplexedChannel : ChannelSession, IChannelContext {
+internal sealed partial class MultiplexedChannel : ChannelSession, IChannelContext {
 public bool IsClosed() {return O;}
 public string NextChannelId() {gym++;return GetHashCode()+"."+gym;}
 public override void ResetChannels() {
