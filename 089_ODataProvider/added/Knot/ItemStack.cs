@@ -2,7 +2,7 @@
 // open schemas, RecursiveCteValidation's states, which call it by the .NET names): H pushes, W pops, y peeks, i counts,
 // B tells whether it is empty, g empties it.
 namespace ODataProvider {
-    internal class ItemStack<T> : System.Collections.Generic.Stack<T> {
+    internal partial class ItemStack<T> : System.Collections.Generic.Stack<T> {
         public void H(T item) { Push(item); }
 
         public T W() { return Pop(); }

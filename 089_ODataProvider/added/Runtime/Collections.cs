@@ -113,6 +113,9 @@ namespace ODataProvider {
         /// <summary>Adds a value that the caller holds as an object.</summary>
         public void Add(object value) { base.Add((T)value); }
 
+        /// <summary>Whether the list holds a value that the caller holds as an object (JsonSchemaReader's depths).</summary>
+        public bool Contains(object value) { return base.Contains((T)value); }
+
         public int y() { return Count; }
         public int Size() { return Count; }
 

@@ -14,7 +14,7 @@ namespace ODataProvider {
     internal partial interface EventCallback {
     }
 
-    internal sealed class StandardProvider : ProviderBase2 {
+    internal sealed partial class StandardProvider : ProviderBase2 {
         private readonly string name;
         private readonly string location;
         private readonly EventCallback knownOperations;

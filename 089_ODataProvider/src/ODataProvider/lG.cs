@@ -5,7 +5,7 @@ using System.Data;
 
 namespace ODataProvider
 {
-	internal abstract class PostgresCdcBase : CdcProviderBase
+	internal abstract partial class PostgresCdcBase : CdcProviderBase
 	{
 		protected internal CdcConnection Connection;
 
@@ -945,7 +945,7 @@ namespace ODataProvider
 			int maxOrdinal = sourceColumns[0].GetOrdinal();
 			for (int i = 0; i < sourceColumns.Length - 1; i++)
 			{
-				columns[i] = new MetaInfo(sourceColumns[i].GetOrdinal(), sourceColumns[i].GetCatalogName(), sourceColumns[i].GetSchemaName(), sourceColumns[i].GetTableName(), sourceColumns[i].GetTableName(), sourceColumns[i].GetColumnName(), sourceColumns[i].GetColumnName(), sourceColumns[i].GetDataType(), sourceColumns[i].GetBinaryDataType(), sourceColumns[i].GetColumnSize(), sourceColumns[i].GetPrecision(), sourceColumns[i].GetScale(), readOnly: false, isKey: false, rowVersion: false, searchable: true, hidden: false, addtional: false, skipReferencesForeignKeys: false, sourceColumns[i].GetDescription(), sourceColumns[i].GetReference(), InfoUtilities.GetExtraInfo(sourceColumns[i]));
+				columns[i] = new MetaInfo(sourceColumns[i].GetOrdinal(), sourceColumns[i].GetCatalogName(), sourceColumns[i].GetSchemaName(), sourceColumns[i].GetTableName(), sourceColumns[i].GetTableName(), sourceColumns[i].GetColumnName(), sourceColumns[i].GetColumnName(), sourceColumns[i].GetDataType(), sourceColumns[i].GetBinaryDataType(), sourceColumns[i].GetColumnSize(), sourceColumns[i].GetPrecision(), sourceColumns[i].GetScale(), false, false, false, true, false, false, false, sourceColumns[i].GetDescription(), sourceColumns[i].GetReference(), InfoUtilities.GetExtraInfo(sourceColumns[i]));
 				maxOrdinal = ((sourceColumns[i].GetOrdinal() > maxOrdinal) ? sourceColumns[i].GetOrdinal() : maxOrdinal);
 				ordinalMap[i] = maxOrdinal;
 				if (withVersion && StringUtil.TL(columns[i].GetColumnName(), "xid"))
@@ -960,8 +960,8 @@ namespace ODataProvider
 				ordinalMap[StartOrdinal] = maxOrdinal + 1;
 				OperationOrdinal = maxOrdinal + 2;
 				ordinalMap[OperationOrdinal] = maxOrdinal + 2;
-				columns[StartOrdinal] = new MetaInfo(ordinalMap[StartOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_start", "_cdatasync_start", 6, 0, 2, 0, 0, readOnly: false, isKey: false, rowVersion: false, searchable: true, hidden: false, addtional: false, skipReferencesForeignKeys: false, null, null, null);
-				columns[OperationOrdinal] = new MetaInfo(ordinalMap[OperationOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_operation", "_cdatasync_operation", 16, 0, 100, 0, 0, readOnly: false, isKey: false, rowVersion: false, searchable: true, hidden: false, addtional: false, skipReferencesForeignKeys: false, null, null, null);
+				columns[StartOrdinal] = new MetaInfo(ordinalMap[StartOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_start", "_cdatasync_start", 6, 0, 2, 0, 0, false, false, false, true, false, false, false, null, null, null);
+				columns[OperationOrdinal] = new MetaInfo(ordinalMap[OperationOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_operation", "_cdatasync_operation", 16, 0, 100, 0, 0, false, false, false, true, false, false, false, null, null, null);
 			}
 			else
 			{
@@ -971,19 +971,19 @@ namespace ODataProvider
 				ordinalMap[StartOrdinal] = maxOrdinal + 2;
 				EndOrdinal = maxOrdinal + 3;
 				ordinalMap[EndOrdinal] = maxOrdinal + 3;
-				columns[ActiveOrdinal] = new MetaInfo(ordinalMap[ActiveOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_active", "_cdatasync_active", 3, 0, 5, 0, 0, readOnly: false, isKey: false, rowVersion: false, searchable: true, hidden: false, addtional: false, skipReferencesForeignKeys: false, "", null, null);
-				columns[StartOrdinal] = new MetaInfo(ordinalMap[StartOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_start", "_cdatasync_start", 6, 0, 2, 0, 0, readOnly: false, isKey: false, rowVersion: false, searchable: true, hidden: false, addtional: false, skipReferencesForeignKeys: false, null, null, null);
-				columns[EndOrdinal] = new MetaInfo(ordinalMap[EndOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_end", "_cdatasync_end", 6, 0, 2, 0, 0, readOnly: false, isKey: false, rowVersion: false, searchable: true, hidden: false, addtional: false, skipReferencesForeignKeys: false, null, null, null);
+				columns[ActiveOrdinal] = new MetaInfo(ordinalMap[ActiveOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_active", "_cdatasync_active", 3, 0, 5, 0, 0, false, false, false, true, false, false, false, "", null, null);
+				columns[StartOrdinal] = new MetaInfo(ordinalMap[StartOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_start", "_cdatasync_start", 6, 0, 2, 0, 0, false, false, false, true, false, false, false, null, null, null);
+				columns[EndOrdinal] = new MetaInfo(ordinalMap[EndOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_end", "_cdatasync_end", 6, 0, 2, 0, 0, false, false, false, true, false, false, false, null, null, null);
 				if (includeOperationColumns)
 				{
 					OperationOrdinal = maxOrdinal + 4;
 					ordinalMap[OperationOrdinal] = maxOrdinal + 4;
-					columns[OperationOrdinal] = new MetaInfo(ordinalMap[OperationOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_operation", "_cdatasync_operation", 16, 0, 100, 0, 0, readOnly: false, isKey: false, rowVersion: false, searchable: true, hidden: false, addtional: false, skipReferencesForeignKeys: false, null, null, null);
+					columns[OperationOrdinal] = new MetaInfo(ordinalMap[OperationOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_operation", "_cdatasync_operation", 16, 0, 100, 0, 0, false, false, false, true, false, false, false, null, null, null);
 				}
 			}
 			if (withVersion)
 			{
-				columns[VersionOrdinal] = new MetaInfo(ordinalMap[VersionOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_version", "_cdatasync_version", 16, 0, 100, 0, 0, readOnly: false, isKey: false, rowVersion: false, searchable: true, hidden: false, addtional: false, skipReferencesForeignKeys: false, null, null, null);
+				columns[VersionOrdinal] = new MetaInfo(ordinalMap[VersionOrdinal], catalogName, schemaName, tableName, tableName, "_cdatasync_version", "_cdatasync_version", 16, 0, 100, 0, 0, false, false, false, true, false, false, false, null, null, null);
 			}
 			metadata = columns;
 			return metadata;
