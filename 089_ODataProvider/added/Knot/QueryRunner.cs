@@ -11,7 +11,7 @@ using System;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal sealed class QueryRunner : IParserFactory {
+    internal sealed partial class QueryRunner : IParserFactory {
         public StatementBase CreateParser(ODataConnection2 connection, int options, string sql) {
             if (options != (int)System.Data.CommandType.Text) {
                 throw new NotSupportedException("Command type " + (System.Data.CommandType)options + " is not supported.");

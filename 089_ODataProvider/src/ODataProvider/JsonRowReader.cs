@@ -6,7 +6,7 @@ namespace ODataProvider {
 	/// header, and RowScope collects array rows whose values are matched to those columns by
 	/// position.
 	/// </summary>
-	internal class JsonRowReader : JsonPathUtil, ICharBufferWriter, IFeedFilter {
+	internal partial class JsonRowReader : JsonPathUtil, ICharBufferWriter, IFeedFilter {
 		protected internal ItemList<string> Columns;
 		protected internal string CurrentPath;
 		protected internal string ItemPath;

@@ -7,7 +7,7 @@ namespace ODataProvider
     /// at ObjectPath as the matching values. Each pair is written as a field named by the key under
     /// pendingKeyPath.
     /// </summary>
-    internal class JsonStream2 : XmlStreamBase, ICharBufferWriter, IXmlSink
+    internal partial class JsonStream2 : XmlStreamBase, ICharBufferWriter, IXmlSink
     {
         protected internal string RootPath;
         protected internal string ArrayName;
