@@ -61,6 +61,10 @@ namespace ODataProvider {
 
         public virtual void WriteAll(byte[] data) { Write(data, 0, data.Length); }
 
+        /// <summary>The bytes left to read: the inner stream's rest when it knows its length, else none (Bzip2InputStream takes
+        /// its source's at the start as its total and tells total minus the rest as the bytes read).</summary>
+        public virtual int AvailableBytes() { return inner != null && inner.CanSeek ? (int)(inner.Length - inner.Position) : 0; }
+
         public virtual void Close() {
             if (inner != null) inner.Close();
         }
