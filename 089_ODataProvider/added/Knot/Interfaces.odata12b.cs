@@ -8,7 +8,7 @@ namespace ODataProvider {
 
     internal class ColumnSpec2 { }
 
-    internal interface ICommandBase { }
+    internal partial interface ICommandBase { }
 
     internal interface IBlockWriter2 { }
 }

@@ -65,6 +65,14 @@ namespace ODataProvider {
         /// its source's at the start as its total and tells total minus the rest as the bytes read).</summary>
         public virtual int AvailableBytes() { return inner != null && inner.CanSeek ? (int)(inner.Length - inner.Position) : 0; }
 
+        // LzwDecoder's short names, as its twin 088's LzwDecoder (GzipStreams.cs) calls its DataStream: hr ReadByte, rJ Read,
+        // qb the bytes of a decoded code written.
+        public int hr() { return ReadByte(); }
+
+        public int rJ(byte[] data, int offset, int count) { return Read(data, offset, count); }
+
+        public void qb(byte[] data) { WriteAll(data); }
+
         public virtual void Close() {
             if (inner != null) inner.Close();
         }
