@@ -93,8 +93,8 @@ namespace ODataProvider {
             return System.Convert.ToString(value, culture);
         }
 
-        /// <summary>Bytes as hexadecimal text.</summary>
-        public string NG(object value) { return System.Convert.ToHexString((byte[])value); }
+        /// <summary>A value as text: bytes as hexadecimal, any other value as Format gives it (087's FormatObject; UpdateCommand, InsertCommand and the date functions pass any value).</summary>
+        public string NG(object value) { return value is byte[] bytes ? System.Convert.ToHexString(bytes) : Format(value); }
 
         /// <summary>Text read back as a value of one of ColumnInfo's data types (decimals rounded to scale when it is given).</summary>
         public object Convert(string text, int dataType, int scale) {
