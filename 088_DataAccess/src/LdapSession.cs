@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 
 namespace DataAccess
 {
-	internal sealed class LdapSession : StreamConnection
+	internal sealed partial class LdapSession : StreamConnection
 	{
 		private int sslState;
 		private byte[] saslToken;
@@ -1624,7 +1624,7 @@ namespace DataAccess
 			receiveBuffer.h();
 		}
 
-		public override void OnNotice(int code, string text)
+		public void OnNotice(int code, string text)
 		{
 			if (owner != null)
 			{
@@ -1640,7 +1640,7 @@ namespace DataAccess
 			}
 		}
 
-		public override void OnSecurityEvent(int code, string text)
+		public void OnSecurityEvent(int code, string text)
 		{
 			if (owner != null)
 			{

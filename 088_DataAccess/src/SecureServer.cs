@@ -94,13 +94,13 @@ namespace DataAccess
 		/// An immediate halt first drops every live connection, but only while the server is still
 		/// running.
 		/// </summary>
-		public override void halt(bool immediate)
+		protected internal override void Shutdown(bool immediate)
 		{
 			if (immediate && !serverStopped)
 			{
 				CloseAllConnections();
 			}
-			base.halt(immediate);
+			base.Shutdown(immediate);
 		}
 		
 		public virtual void SendText(object connectionID, string message)
