@@ -7,7 +7,8 @@ namespace DataAccess
 	/// certificate of an https callback URL is loaded; ChannelBase's nP), l the most bytes one delivery holds and C line
 	/// mode (HttpGetHandler's constructor sets Wt(65536) and nA(true)), D listening on or off, h stop listening, b one wait
 	/// cycle (OAuthFlow pumps it while the handler waits for the browser, as OAuthAuthorizer pumps uA), x(port) and a() the
-	/// local port (the callback URL is http://127.0.0.1:port/), T and M the local host, x() whether it listens, x(type,
+	/// local port (the callback URL is http://127.0.0.1:port/; read as ChannelBase's, as OAuthAuthorizer reads its server's,
+	/// since SecureServer's GetIdleTimeout and GetConnectionTimeout are its time-outs), T and M the local host, x() whether it listens, x(type,
 	/// store, password, subject) the TLS certificate, R a setting ("Name" reads, "Name=value" sets) and f the text sent to a
 	/// connection. The server's events reach its owner's IHttpServerEvents.
 	/// </summary>
@@ -27,9 +28,9 @@ namespace DataAccess
 		public void h() { SetActive(false); }
 		public void b() { uA(); }
 		public void x(int port) { em(port); }
-		public int a() { return GetIdleTimeout(); }
+		public int a() { return ((ChannelBase)this).GetIdleTimeout(); }
 		public void T(string host) { eI(host); }
-		public string M() { return GetConnectionTimeout(); }
+		public string M() { return ((ChannelBase)this).GetConnectionTimeout(); }
 		public bool x() { return IsListening(); }
 		public void x(int type, byte[] store, string password, string subject) { setSSLCertificate(new CertificateHandle(type, store, password, subject)); }
 		public string R(string setting) { return Qj(setting); }
