@@ -14,5 +14,8 @@ namespace DataAccess
 		/// <summary>The switch of received data on or off (eF) under the name LdapSession overrides: it passes the switch on
 		/// and, once data flows again (Vj()), reads the replies it kept while its reply loop stopped at !Vj().</summary>
 		public virtual void OnStateChanged(bool value) { eF(value); }
+
+		/// <summary>Sends a packet whole (LdapSession's WriteRequest sends each encoded LDAP message with E(packet)), as WH.</summary>
+		public void E(byte[] data) { WH(data); }
 	}
 }
