@@ -5,51 +5,71 @@ using System.IO.Compression;
 namespace DataAccess
 {
 	/// <summary>
-	/// The stream compression of XmppClient (ga14c), held by no part: after the server accepts
-	/// "&lt;compress ...&gt;&lt;method&gt;zlib&lt;/method&gt;" (StartCompression, XEP-0138), each request sent goes through x
-	/// (zlib, flushed at the end of each request so the server can read it whole), the bytes received through h (inflated as
-	/// they come, a request possibly split over several reads), and U ends both when the connection closes (yA), over
-	/// System.IO.Compression's ZLibStream.
+	/// The zlib stream of the protocol components (ga14c), held by no part, over System.IO.Compression's ZLibStream: data
+	/// sent is compressed and flushed at the end of each piece, so the peer can read it whole (x: each XMPP request after
+	/// "&lt;compress ...&gt;&lt;method&gt;zlib&lt;/method&gt;", XEP-0138; i: each chunk of an FTP MODE Z transfer, at the
+	/// level q sets, DataConnection's 0-9 taken to 0-6, before the first chunk); data received is inflated as it comes, a
+	/// piece possibly split over several reads (h: XmppClient's and DataConnection's received bytes, all that the data so
+	/// far gives; p and D: MimeContentDecoder's compressed content fed in and the inflated bytes read out until D gives 0);
+	/// U ends both when the connection or the content ends.
 	/// </summary>
 	internal sealed class Compressor
 	{
 		private readonly MemoryStream deflated = new MemoryStream();
-		private readonly ZLibStream deflater;
+		private ZLibStream deflater;
+		private int level = 6;
 		private readonly ReceivedBytes received = new ReceivedBytes();
 		private readonly ZLibStream inflater;
 
 		public Compressor()
 		{
-			deflater = new ZLibStream(deflated, CompressionLevel.Optimal, true);
 			inflater = new ZLibStream(received, CompressionMode.Decompress, true);
 		}
 
-		/// <summary>The request compressed and flushed (a zlib sync flush), as sent.</summary>
-		public byte[] x(byte[] data)
+		/// <summary>The compression level (zlib's 0-9 scale; it applies from the first piece compressed).</summary>
+		public void q(int value) { level = value; }
+
+		/// <summary>The piece compressed and flushed (a zlib sync flush), as sent.</summary>
+		public byte[] i(byte[] data, int offset, int length)
 		{
+			if (deflater == null)
+			{
+				deflater = new ZLibStream(deflated, new ZLibCompressionOptions { CompressionLevel = Math.Max(0, Math.Min(9, level)) }, true);
+			}
 			deflated.SetLength(0);
-			deflater.Write(data, 0, data.Length);
+			deflater.Write(data, offset, length);
 			deflater.Flush();
 			return deflated.ToArray();
 		}
 
+		public byte[] x(byte[] data) { return i(data, 0, data.Length); }
+
 		/// <summary>The bytes received inflated: all that the data so far gives.</summary>
 		public byte[] h(byte[] data, int offset, int length)
 		{
-			received.Add(data, offset, length);
+			p(data, offset, length);
 			MemoryStream result = new MemoryStream();
 			byte[] buffer = new byte[4096];
 			int count;
-			while ((count = inflater.Read(buffer, 0, buffer.Length)) > 0)
+			while ((count = D(buffer, 0, buffer.Length)) > 0)
 			{
 				result.Write(buffer, 0, count);
 			}
 			return result.ToArray();
 		}
 
+		/// <summary>Compressed bytes fed to the inflater.</summary>
+		public void p(byte[] data, int offset, int length) { received.Add(data, offset, length); }
+
+		/// <summary>Inflated bytes read into the buffer; 0 when the data fed so far gives no more.</summary>
+		public int D(byte[] buffer, int offset, int length) { return inflater.Read(buffer, offset, length); }
+
 		public void U()
 		{
-			deflater.Dispose();
+			if (deflater != null)
+			{
+				deflater.Dispose();
+			}
 			inflater.Dispose();
 		}
 
