@@ -34,5 +34,7 @@ namespace DataAccess
 			}
 			return System.Convert.ToBase64String(wrapped.WrittenSpan);
 		}
+
+		public string AnswerGssapiChallenge(string challenge, string user) { return V(challenge, user); }
 	}
 }
