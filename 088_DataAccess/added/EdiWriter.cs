@@ -13,7 +13,7 @@ namespace DataAccess
 	/// what was written, and with clear starts over, so a reader can take the document part by part. Its reading side
 	/// (the DNS client's and the JOSE header's short names) is not written.
 	/// </summary>
-	internal sealed class EdiWriter
+	internal sealed partial class EdiWriter
 	{
 		private readonly object owner;
 		private readonly object syncRoot;

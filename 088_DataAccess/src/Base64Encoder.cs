@@ -2,7 +2,7 @@ namespace DataAccess {
     /// <summary>
     /// Quoted-printable encoder exposed as a stream. Read and ReadByte return -1 at end of input.
     /// </summary>
-    internal sealed class Base64Encoder : DataStream {
+    internal sealed partial class Base64Encoder : DataStream {
         public Base64Encoder(DataStream source) {
             this.source = source;
         }

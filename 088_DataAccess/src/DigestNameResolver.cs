@@ -1,7 +1,7 @@
 using DataAccess;
 using System;
 namespace DataAccess {
-    internal class DigestNameResolver : XmlTextParser {
+    internal partial class DigestNameResolver : XmlTextParser {
 	    protected internal IProcessListener Reporter;
 
 	    ///<summary>

@@ -6,7 +6,7 @@ namespace DataAccess
 /**
  * dynamic byte array
  */
-internal class ByteBuffer {
+internal partial class ByteBuffer {
 
 	private byte[] data;
 	private int length;
