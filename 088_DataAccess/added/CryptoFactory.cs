@@ -15,6 +15,7 @@ namespace DataAccess
 				case "3des":
 				case "tripledes": return TripleDES.Create();
 				case "des": return DES.Create();
+				case "rc2": return RC2.Create();
 				default: throw new CryptographicException("Unknown cipher \"" + name + "\".");
 			}
 		}

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 namespace DataAccess
 {
 	/// <summary>The matches of a pattern in a text: whether there is one, and the text with each match replaced.</summary>
-	internal sealed class EntryInfo
+	internal sealed partial class EntryInfo
 	{
 		private readonly string text;
 		private readonly MatchCollection matches;

@@ -54,7 +54,7 @@ namespace DataAccess
       {
         if (ex.n() == 4001) { throw ex; }
         
-        throw new EdiException(ex, "Cannot open certificate store: Invalid format or the specified password is not correct.");
+        throw new EdiException(ex, 271, "Cannot open certificate store: Invalid format or the specified password is not correct.");
       }
     }
 
@@ -97,10 +97,10 @@ namespace DataAccess
         if (qvar.bagValue.A is SecretBag)
         {
           SecretBag cField = (SecretBag)(qvar.bagValue.A);
-          if (cField.o.Y.Equals("1.2.840.113549.1.9.22.1"))
+          if (cField.secretTypeId.Y.Equals("1.2.840.113549.1.9.22.1"))
           {
             lll certF = new lll();
-            certF.Decode(((SecretBagValue)cField.s.A).Y);
+            certF.Decode(((SecretBagValue)cField.secretValue.A).Y);
             oER owner = new oER();
             owner.Y = GetAttributeValue(qvar.bagAttributes.Children, "1.2.840.113549.1.9.21");
             owner.i = GetAttributeValue(qvar.bagAttributes.Children, "1.2.840.113549.1.9.20");
@@ -132,9 +132,9 @@ namespace DataAccess
       for (int j = 0; j < attrs.Count; j++)
       {
         BagAttribute tempAttr = (BagAttribute)attrs[j];
-        if (tempAttr.Y.Y.Equals(oid))
+        if (tempAttr.attributeType.Y.Equals(oid))
         {
-          Asn1Element elem = tempAttr.f.GetChild(0);
+          Asn1Element elem = tempAttr.attributeValue.GetChild(0);
           byte[] data = elem.Content;
           if (oid.Equals("1.2.840.113549.1.9.21") && elem.ExpectedTag == 4) return "" + StringUtil2.k(data, 0, data.Length);
           if (oid.Equals("1.2.840.113549.1.9.20") && elem.ExpectedTag == 30)
@@ -262,14 +262,14 @@ namespace DataAccess
       PrivateKeyInfo keyP = new PrivateKeyInfo();
       keyP.Decode(paramBytes);
       PbeKeyDeriver kd = new PbeKeyDeriver();
-      kd.V(keyP.l.Y);
+      kd.V(keyP.salt.Y);
       kd.C("SHA1");
       kd.a(dog);
       
       try
       {
-        byte[] k = kd.R(keyP.C.f, (keyLen / 8));
-        byte[] iv = kd.a(keyP.C.f, 8);
+        byte[] k = kd.R(keyP.iterations.IntegerValue, (keyLen / 8));
+        byte[] iv = kd.a(keyP.iterations.IntegerValue, 8);
 
         if (algOid.Equals("1.2.840.113549.1.12.1.1") || algOid.Equals("1.2.840.113549.1.12.1.2"))
         {
@@ -346,9 +346,9 @@ namespace DataAccess
       byte[] pKeyBytes = null;
       if (keyField != null)
       {
-        string s1 = keyField.G.B.Y;
-        Asn1Element params1 = keyField.G.f;
-        pKeyBytes = DecryptContentWithFallback(keyField.S.Y, s1, params1);
+        string s1 = keyField.KeyIdentifier.B.Y;
+        Asn1Element params1 = keyField.KeyIdentifier.f;
+        pKeyBytes = DecryptContentWithFallback(keyField.KeyValue.Y, s1, params1);
       }
 
       SignedPayload priv = new SignedPayload();
@@ -360,7 +360,7 @@ namespace DataAccess
         byte[] pubKey = StringUtil2.n(priv.Footer.Y);
 
         SignedPayload priv2 = new SignedPayload();
-        priv2.Header.f = 0;
+        priv2.Header.IntegerValue = 0;
         priv2.Body.B.Y = keyAlgorithmOid;
         priv2.Footer.Y = pubKey;
         return StringUtil2.n(priv2.GetEncoded());
@@ -368,19 +368,19 @@ namespace DataAccess
       {
         byte[] pubKey = StringUtil2.n(priv.Footer.Y);
 
-        return StringUtil2.n(new SignedPayload() { Header = { f = 0 }, Body = priv.Body, Footer = { Y = pubKey } }.GetEncoded());
+        return StringUtil2.n(new SignedPayload() { Header = { IntegerValue = 0 }, Body = priv.Body, Footer = { Y = pubKey } }.GetEncoded());
       }
       else if (keyAlgorithmOid.Equals("1.2.840.10045.2.1"))
       {
         byte[] pubKey = StringUtil2.n(priv.Footer.Y);
 
-        return StringUtil2.n(new SignedPayload() { Header = { f = 0 }, Body = priv.Body, Footer = { Y = pubKey } }.GetEncoded());
+        return StringUtil2.n(new SignedPayload() { Header = { IntegerValue = 0 }, Body = priv.Body, Footer = { Y = pubKey } }.GetEncoded());
       }
       else if (keyAlgorithmOid.Equals("1.3.101.112") || keyAlgorithmOid.Equals("1.3.101.113"))
       {
         byte[] pubKey = StringUtil2.n(priv.Footer.Y);
 
-        SignedPayload asnPriv = new SignedPayload() { Header = { f = 1 }, Body = priv.Body, Footer = { Y = pubKey } };
+        SignedPayload asnPriv = new SignedPayload() { Header = { IntegerValue = 1 }, Body = priv.Body, Footer = { Y = pubKey } };
 
         if (priv.payload == null || priv.payload.Length == 0)
         {
@@ -421,9 +421,9 @@ namespace DataAccess
         ShroudedKeyBag keyF = ((KeyEntry)keys[0]).EncryptedKey;
 
         byte[] pKeyBytes = null;
-        string s1 = keyF.G.B.Y;
-        Asn1Element params1 = keyF.G.f;
-        pKeyBytes = DecryptContentWithFallback(keyF.S.Y, s1, params1);
+        string s1 = keyF.KeyIdentifier.B.Y;
+        Asn1Element params1 = keyF.KeyIdentifier.f;
+        pKeyBytes = DecryptContentWithFallback(keyF.KeyValue.Y, s1, params1);
 
         SignedPayload priv = new SignedPayload();
         priv.Decode(pKeyBytes);
@@ -459,9 +459,9 @@ namespace DataAccess
         SignedPayload priv = null;
         if (keyField.EncryptedKey != null)
         {
-          string s1 = keyField.EncryptedKey.G.B.Y;
-          Asn1Element params1 = keyField.EncryptedKey.G.f;
-          pKeyBytes = DecryptContentWithFallback(keyField.EncryptedKey.S.Y, s1, params1);
+          string s1 = keyField.EncryptedKey.KeyIdentifier.B.Y;
+          Asn1Element params1 = keyField.EncryptedKey.KeyIdentifier.f;
+          pKeyBytes = DecryptContentWithFallback(keyField.EncryptedKey.KeyValue.Y, s1, params1);
         }
         else if (keyField.PlainKey != null)
         {
