@@ -43,8 +43,8 @@ namespace DataAccess
 		/// <summary>A file's bytes (OAuthAuthorizer's token cache file; the PFX store's file path, storeType 2).</summary>
 		public static byte[] jA(string path) { return System.IO.File.ReadAllBytes(path); }
 
-		/// <summary>A file's bytes as text, one character a byte (CertificateManager logs "the file's bytes ... in place of the path").</summary>
-		public static string ReadFile(string path) { return StringUtil2.xR(jA(path)); }
+		/// <summary>A file's bytes (CertificateManager.LogStoreContent logs "the file's bytes ... in place of the path", as its byte content).</summary>
+		public static byte[] ReadFile(string path) { return jA(path); }
 
 		/// <summary>The name of an algorithm's OID, for the decryption log ("oid (name)"); "" when the OID is not known.</summary>
 		public static string Aq(string oid) { return new Oid(oid).FriendlyName ?? ""; }

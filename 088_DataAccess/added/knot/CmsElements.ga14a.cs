@@ -38,7 +38,7 @@ namespace DataAccess
 	/// compression algorithm and encapsulated content, as EncodedContentStream builds it), any other type a generic element.
 	/// Made with a ContentSink, it hands the data content's bytes to it once read (TbsCertificate passes its sink here).
 	/// </summary>
-	internal sealed class CertBundleBuilder : Asn1Element
+	internal sealed partial class CertBundleBuilder : Asn1Element
 	{
 		internal Asn1ObjectIdentifier f = new Asn1ObjectIdentifier();
 		internal loH T = new loH(160);
