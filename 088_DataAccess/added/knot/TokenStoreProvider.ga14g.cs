@@ -35,11 +35,7 @@ namespace DataAccess
 			dog = pass ?? "";
 			P = StringUtil2.n(store);
 			dof = dataType;
-			byte[] content = store;
-			if (CertificateHelper.StoreTypeToString(dataType).EndsWith("FILE", StringComparison.Ordinal))
-			{
-				content = CertificateHelper.jA(StringUtil2.xE(store));
-			}
+			byte[] content = ReadContent(dataType, store);
 			string text = StringUtil2.xh(content);
 			int position = 0;
 			PemFields fields;
@@ -66,7 +62,13 @@ namespace DataAccess
 			}
 		}
 
-		private void AddCertificate(byte[] data)
+		/// <summary>The store's content: the file its bytes name for a *FILE type, else the bytes.</summary>
+		protected internal static byte[] ReadContent(int dataType, byte[] store)
+		{
+			return CertificateHelper.StoreTypeToString(dataType).EndsWith("FILE", StringComparison.Ordinal) ? CertificateHelper.jA(StringUtil2.xE(store)) : store;
+		}
+
+		protected internal void AddCertificate(byte[] data)
 		{
 			lll certificate = new lll();
 			certificate.Decode(data);
