@@ -15,6 +15,7 @@ namespace DataAccess
 	{
 		void LoadStore(int dataType, byte[] store, string pass);
 		ClientInfo tP(string subjectName, byte[] certData);
+		ClientInfo tP(string subjectName, string certData);
 		ClientInfo WH(string thumbprint);
 		CertificateHandle[] Wc(string resource);
 		Hashtable sN();

@@ -91,6 +91,9 @@ namespace DataAccess
 			return Describe(found);
 		}
 
+		/// <summary>The certificate data given as text (CertificateHandle.ReloadCertificate), in bytes as the handle takes its texts (xW).</summary>
+		public ClientInfo tP(string subjectName, string certData) { return tP(subjectName, StringUtil2.xW(certData)); }
+
 		/// <summary>A certificate by its SHA-1 thumbprint in hex (CertificateHandle's Thumbprint setting).</summary>
 		public virtual ClientInfo WH(string thumbprint)
 		{
