@@ -245,6 +245,9 @@ namespace DataAccess
 		/// <summary>A certificate's subject name (PfxCertificateStore finds a certificate by it).</summary>
 		public static string o(lll certificate) { return certificate.Certificate.Subject; }
 
+		/// <summary>A certificate as PEM text (PfxCertificateStore.GetCertificateData gives it; CertificateHandle.GetFingerprint loads a handle of that text's bytes, type 9).</summary>
+		public static string J(lll certificate) { return StringUtil2.xh(StringUtil2.S(certificate.Encoded, "CERTIFICATE")); }
+
 		/// <summary>A certificate's DER (PfxCertificateStore writes it as PEM and compares a key id with it).</summary>
 		public byte[] V(lll certificate) { return certificate.Encoded; }
 
