@@ -7,7 +7,7 @@ namespace DataAccess
 	/// <summary>
 	/// The PKCS#12 key derivation (RFC 7292, appendix B) over BouncyCastle's generator, as PfxCertificateStore.DecryptContent
 	/// drives it for the pbeWithSHAAnd... content and key bags (ga14g): V sets the salt, C the hash ("SHA1"), a(password) the
-	/// password (as a BMPString, PKCS#12's form), R(iterations, bytes) derives the key (ID 1) and a(iterations, bytes) the IV (ID 2).
+	/// password (as a BMPString, PKCS#12's form; "\0" the empty one with its terminator), R(iterations, bytes) derives the key (ID 1) and a(iterations, bytes) the IV (ID 2).
 	/// </summary>
 	internal sealed class PbeKeyDeriver
 	{
@@ -35,7 +35,10 @@ namespace DataAccess
 		private Pkcs12ParametersGenerator Generator(int iterations)
 		{
 			Pkcs12ParametersGenerator generator = new Pkcs12ParametersGenerator(Org.BouncyCastle.Security.DigestUtilities.GetDigest(hashName));
-			generator.Init(PbeParametersGenerator.Pkcs12PasswordToBytes(password.ToCharArray()), salt, iterations);
+			// "" and "\0" are the empty password's two forms that PfxCertificateStore tries in turn: no bytes, and the BMPString's
+			// terminator alone (two zero bytes).
+			string text = password.TrimEnd('\0');
+			generator.Init(PbeParametersGenerator.Pkcs12PasswordToBytes(text.ToCharArray(), text.Length != password.Length), salt, iterations);
 			return generator;
 		}
 	}
