@@ -12,7 +12,7 @@ namespace ODataProvider {
     internal class OAuthConnection {
     }
 
-    internal static class AuthHelper {
+    internal static partial class AuthHelper {
         private static readonly string[] Names = {
             "token", "OAuthAccessToken", "token_secret", "OAuthAccessTokenSecret", "authorize_url", "OAuthAuthorizationUrl",
             "access_token_url", "OAuthAccessTokenUrl", "callback_url", "CallbackUrl", "include_callback_url", "IncludeCallbackURL",
@@ -38,17 +38,28 @@ namespace ODataProvider {
             if (settings.OAuthVersion() != "1.0") {
                 return "Bearer " + settings.Token();
             }
-            List<KeyValuePair<string, string>> oauth = new List<KeyValuePair<string, string>>();
+            return Sign(settings, string.IsNullOrEmpty(method) ? "GET" : method.ToUpperInvariant(), url, OAuth1Params(settings, true), settings.TokenSecret());
+        }
+
+        /// <summary>The OAuth 1.0 parameters of a request (090's OAuthComponent.OAuth1Params), the token's if asked and set.</summary>
+        private static List<KeyValuePair<string, string>> OAuth1Params(OAuthSettings settings, bool withToken) {
             string[] methods = { "HMAC-SHA1", "RSA-SHA1", "PLAINTEXT", "HMAC-SHA256" };
-            string signatureMethod = methods[settings.SignatureMethod()];
+            List<KeyValuePair<string, string>> oauth = new List<KeyValuePair<string, string>>();
             oauth.Add(new KeyValuePair<string, string>("oauth_consumer_key", settings.ClientId()));
             oauth.Add(new KeyValuePair<string, string>("oauth_nonce", Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant()));
-            oauth.Add(new KeyValuePair<string, string>("oauth_signature_method", signatureMethod));
+            oauth.Add(new KeyValuePair<string, string>("oauth_signature_method", methods[settings.SignatureMethod()]));
             oauth.Add(new KeyValuePair<string, string>("oauth_timestamp", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString()));
             oauth.Add(new KeyValuePair<string, string>("oauth_version", "1.0"));
-            if (!string.IsNullOrEmpty(settings.Token())) {
+            if (withToken && !string.IsNullOrEmpty(settings.Token())) {
                 oauth.Add(new KeyValuePair<string, string>("oauth_token", settings.Token()));
             }
+            return oauth;
+        }
+
+        /// <summary>The signed "OAuth ..." header of a request by the method to the URL (090's OAuthComponent.Sign): the
+        /// signature over the method, the URL and all parameters, under the client's secret and the given token secret.</summary>
+        private static string Sign(OAuthSettings settings, string method, string url, List<KeyValuePair<string, string>> oauth, string secret) {
+            string signatureMethod = oauth.Find(pair => pair.Key == "oauth_signature_method").Value;
             int question = url.IndexOf('?');
             List<KeyValuePair<string, string>> all = new List<KeyValuePair<string, string>>(oauth);
             foreach (string part in (question < 0 ? "" : url.Substring(question + 1)).Split('&', StringSplitOptions.RemoveEmptyEntries)) {
@@ -60,8 +71,8 @@ namespace ODataProvider {
             foreach (KeyValuePair<string, string> pair in all) {
                 form.Append(form.Length == 0 ? "" : "&").Append(Uri.EscapeDataString(pair.Key)).Append('=').Append(Uri.EscapeDataString(pair.Value));
             }
-            string baseString = (string.IsNullOrEmpty(method) ? "GET" : method.ToUpperInvariant()) + "&" + Uri.EscapeDataString(question < 0 ? url : url.Substring(0, question)) + "&" + Uri.EscapeDataString(form.ToString());
-            string key = Uri.EscapeDataString(settings.ClientSecret() ?? "") + "&" + Uri.EscapeDataString(settings.TokenSecret() ?? "");
+            string baseString = method + "&" + Uri.EscapeDataString(question < 0 ? url : url.Substring(0, question)) + "&" + Uri.EscapeDataString(form.ToString());
+            string key = Uri.EscapeDataString(settings.ClientSecret() ?? "") + "&" + Uri.EscapeDataString(secret ?? "");
             string signature;
             switch (signatureMethod) {
                 case "HMAC-SHA1":

@@ -17,7 +17,7 @@ namespace ODataProvider {
         public static string Z(string file) { return System.IO.Path.GetExtension(file); }
     }
 
-    internal static class CryptoUtil {
+    internal static partial class CryptoUtil {
         public static byte[] N(byte[] data) { return MD5.HashData(data); }
     }
 
