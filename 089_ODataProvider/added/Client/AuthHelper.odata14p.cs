@@ -110,7 +110,8 @@ namespace ODataProvider {
         }
 
         /// <summary>Gets the access token (090's GetAccessToken): OAuth 1.0 for the verifier, signed with the request
-        /// token; 2.0 by the grant (a code and its PKCE verifier, a refresh token, the client's credentials, ...). The
+        /// token; 2.0 by the grant (a code and its PKCE verifier, a refresh token, the client's credentials, a JWT
+        /// assertion of OAuthClient.2.cs's JwtAssertionBuilder, ...). The
         /// token goes into the settings, the answer's other parameters into CustomParameters (an outside call writes them
         /// as the operation's row).</summary>
         public static void i(OAuthSettings settings, IStreamContext context, bool internalCall) {
@@ -127,7 +128,11 @@ namespace ODataProvider {
                 } else {
                     string grantType = settings.GrantType() ?? "";
                     List<KeyValuePair<string, string>> form = new List<KeyValuePair<string, string>>();
-                    if (StringUtil.TL(grantType, "refresh")) {
+                    string assertion = settings.OAuthUseJwt() || settings.JwtSignatureAlgorithm2() ? JwtAssertionBuilder.BuildAssertion(settings) : "";
+                    if (settings.OAuthUseJwt() || assertion.Length > 0 && StringUtil.Nm(grantType)) {
+                        form.Add(new KeyValuePair<string, string>("grant_type", "urn:ietf:params:oauth:grant-type:jwt-bearer"));
+                        form.Add(new KeyValuePair<string, string>(StringUtil.Tf(settings.JwtAssertionName(), "assertion"), assertion));
+                    } else if (StringUtil.TL(grantType, "refresh")) {
                         form.Add(new KeyValuePair<string, string>("grant_type", "refresh_token"));
                         form.Add(new KeyValuePair<string, string>("refresh_token", settings.RefreshToken() ?? ""));
                     } else if (StringUtil.TL(grantType, "client")) {
@@ -287,7 +292,8 @@ namespace ODataProvider {
         }
 
         /// <summary>Posts a token request (090's OAuthComponent.RequestToken): the client's id and secret as basic
-        /// authorization or in the form, then the settings' parameters and post data parameters.</summary>
+        /// authorization or in the form, then the settings' parameters and post data parameters, which replace the
+        /// form's values of the same name.</summary>
         private static List<KeyValuePair<string, string>> RequestToken(OAuthSettings settings, List<KeyValuePair<string, string>> form, bool useBasicAuth, bool includeCredentials) {
             string authorization = null;
             if (useBasicAuth) {
@@ -298,8 +304,14 @@ namespace ODataProvider {
                     form.Add(new KeyValuePair<string, string>("client_secret", settings.ClientSecret()));
                 }
             }
-            AddAll(form, settings.CustomParameters());
-            AddAll(form, settings.PostDataParameters());
+            // The parameters given replace the form's own (ServicePrincipalAuthenticator gives param:grant_type and
+            // param:client_id for a signed client assertion).
+            foreach (ArgumentList values in new[] { settings.CustomParameters(), settings.PostDataParameters() }) {
+                foreach (KeyValuePair<object, object> entry in values ?? new ArgumentList()) {
+                    form.RemoveAll(pair => pair.Key == Convert.ToString(entry.Key));
+                    form.Add(new KeyValuePair<string, string>(Convert.ToString(entry.Key), Convert.ToString(entry.Value)));
+                }
+            }
             return Exchange(settings, settings.AccessTokenUrl(), StringUtil.Nm(settings.PostData()) ? FormEncode(form) : settings.PostData(), authorization);
         }
 

@@ -1,7 +1,5 @@
 // The names OAuthSettings (reached by ODataClient.ExecuteRequest's OAuth header) calls on built types, after its
-// twin 090's OAuthSettings/OAuthSupport: OAuthMessages.CreateError is LocalizedMessages.CreateError (one factory
-// under two names, as ResourceResolver in ClientHelpers.cs).
-global using OAuthMessages = ODataProvider.LocalizedMessages;
+// twin 090's OAuthSettings/OAuthSupport (OAuthMessages is OAuthClient.2.cs's own).
 using System;
 
 namespace ODataProvider {

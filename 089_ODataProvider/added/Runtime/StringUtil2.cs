@@ -11,6 +11,7 @@ namespace ODataProvider {
         public static string Substring(string s, int start) { return s.Substring(start); }
         public static string Substring(string s, int start, int length) { return s.Substring(start, length); }
         public static string Substring(System.Text.StringBuilder s, int start) { return s.ToString(start, s.Length - start); }
+        public static string Substring(SqlStringBuilder s, int start) { return Substring(s.ToString(), start); }
 
         public static bool f(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
         public static bool EqualsIgnoreCase(string a, string b) { return f(a, b); }
