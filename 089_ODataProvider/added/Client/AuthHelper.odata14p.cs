@@ -260,7 +260,7 @@ namespace ODataProvider {
             settings.CallbackUrl(callback);
             using (HttpListener listener = new HttpListener()) {
                 string prefix = callback.Substring(0, callback.IndexOf('/', scheme + 3) + 1);
-                listener.Prefixes.Add(prefix.Replace("://localhost", "://127.0.0.1"));
+                listener.Prefixes.Add(prefix);
                 listener.Start();
                 string url = W(settings, context, true);
                 if (!settings.SkipBrowserLaunch()) {
@@ -276,16 +276,13 @@ namespace ODataProvider {
                 }
                 HttpListenerContext call = waiting.Result;
                 System.Collections.Specialized.NameValueCollection answer = call.Request.QueryString;
-                string code = answer["code"] ?? answer["oauth_verifier"] ?? answer["access_token"];
+                string code = answer["code"] ?? answer["oauth_verifier"];
                 byte[] page = Encoding.UTF8.GetBytes("<html><body>" + (code != null ? settings.SuccessMessage() : settings.FailureMessage()) + "</body></html>");
                 call.Response.ContentType = "text/html";
                 call.Response.OutputStream.Write(page, 0, page.Length);
                 call.Response.Close();
                 if (code == null) {
                     ThrowTokenError(answer["error"], answer["error_description"], answer["error_uri"]);
-                }
-                if (answer["access_token"] != null) {
-                    settings.Token(code);
                 }
                 settings.Verifier(code);
             }
