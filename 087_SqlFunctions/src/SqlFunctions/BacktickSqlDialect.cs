@@ -3,7 +3,7 @@ using System.Data.Common;
 using nsoftware.Sys.Internal.Public;
 namespace SqlFunctions
 {
-	internal class BacktickSqlDialect : OdbcDialect
+	internal partial class BacktickSqlDialect : OdbcDialect
 	{
 		/// <summary>
 		/// Rebuilt SQL uses positional ? parameters, omits LIMIT and OFFSET, and quotes identifiers

@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	internal class ResultSet : IResultSet, IRowSink
+	internal partial class ResultSet : IResultSet, IRowSink
 	{
 		public ResultSet(ProviderConnection2 connection)
 		{

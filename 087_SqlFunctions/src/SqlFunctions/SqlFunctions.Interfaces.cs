@@ -49,13 +49,6 @@ namespace SqlFunctions
         void SendStatus(int code, string name, string value);
     }
 
-    internal interface IRowSink {
-        void ReportWarning(int code, string message);
-        void ReportAttributes(int code, TypedHashtable<string, string> attributes);
-        void ReportMessages(int code, ItemList<string> messages);
-        void ReportException(Exception exception);
-    }
-
     internal interface IConnectionState {
         void SetFlag(bool flag);
         void ProcessBytes(byte[] buffer, int offset, int count);

@@ -1,0 +1,7 @@
+namespace SqlFunctions
+{
+	/// <summary>A field of a ResultSection (SqlFunctions.10.cs), which keeps them in a list; no caller reads a member of one.</summary>
+	internal sealed class ResultField
+	{
+	}
+}
