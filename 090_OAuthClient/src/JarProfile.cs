@@ -3,7 +3,7 @@ using System.IO;
 
 namespace OAuthClient
 {
-	internal class JarProfile : ProfileSource
+	internal partial class JarProfile : ProfileSource
 	{
 		private string location;
 
@@ -15,7 +15,7 @@ namespace OAuthClient
 
 		private VariableDictionary<string, string> profileProperties;
 
-		internal sealed class JarExtractor : IJarArchiveHandler
+		internal sealed partial class JarExtractor : IJarArchiveHandler
 		{
 			private ItemList<string> entryNames;
 

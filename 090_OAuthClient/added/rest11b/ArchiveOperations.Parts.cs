@@ -144,7 +144,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>The jar component: a JAR is a zip archive; its names in the two operations (o WriteTo, a Resolve, c BeginRead, S the count, F a name, B/u/Y the compressed size, size and time, N Extract).</summary>
-	internal sealed class JarArchiveReader : ArchiveWriter
+	internal sealed partial class JarArchiveReader : ArchiveWriter
 	{
 		public JarArchiveReader(object listener) : base(listener) { }
 
