@@ -159,13 +159,6 @@ namespace SqlFunctions
 		public string r(int index) { return this.tree.Current.Children[index].Text; }
 	}
 
-	// From Maps.knot.cs:
-	internal static partial class DataContextNames
-	{
-		/// <summary>The same line through a host held as IProviderHost (CacheChecker's; every host is an engine connection).</summary>
-		public static void WriteMetaLog(this IProviderHost host, string message, int level) { ((IDataContext)host).WriteMetaLog(message, level); }
-	}
-
 	// From ProviderConnection2.names.cs:
 	internal partial class ProviderConnection2
 	{

@@ -30,6 +30,9 @@ namespace SqlFunctions
 	{
 		public static void WriteMetaLog(this IDataContext context, string message, int level) { context.LogMessage(message, level, "MDUL", "SbMDUL"); }
 
+		/// <summary>The same line through a host held as IProviderHost (CacheChecker's; every host is an engine connection).</summary>
+		public static void WriteMetaLog(this IProviderHost host, string message, int level) { ((IDataContext)host).WriteMetaLog(message, level); }
+
 		public static void WriteLog(this IDataContext context, string message, int level) { context.WriteMetaLog(message, level); }
 
 		public static void LogException(this IDataContext context, System.Exception exception, int level)

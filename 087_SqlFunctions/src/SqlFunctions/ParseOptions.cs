@@ -5,7 +5,7 @@ namespace SqlFunctions {
     /// Parser option set with defaults; the flag fields are bit masks tested by the Has*Flag
     /// methods.
     /// </summary>
-    internal class ParseOptions {
+    internal partial class ParseOptions {
         public int parseFlags;
         public int resolveFlags;
         public int validationFlags;
