@@ -51,9 +51,10 @@ namespace DataAccess
 		public static int xQ(string a) { return int.Parse(a.Trim(), System.Globalization.CultureInfo.InvariantCulture); }
 		public static string NewGuid() { return Guid.NewGuid().ToString(); }
 
-		/// <summary>Copy of c bytes from offset b (a, S, Slice and SubArray are the same copy).</summary>
+		/// <summary>Copy of c bytes from offset b (a, Slice and SubArray are the same copy).</summary>
 		public static byte[] a(byte[] a, int b, int c) { return CopyRange(a, b, c); }
-		public static byte[] S(byte[] a, int b, int c) { return CopyRange(a, b, c); }
+		/// <summary>c bytes from offset b as text, one character a byte: DnsClient's C string (ReadCString) and ProtectedKeyImporter's '#'-enclosed hex, which xj decodes.</summary>
+		public static string S(byte[] a, int b, int c) { return Encoding.Latin1.GetString(a, b, c); }
 		public static byte[] Slice(byte[] a, int b, int c) { return CopyRange(a, b, c); }
 		public static byte[] SubArray(byte[] a, int b, int c) { return CopyRange(a, b, c); }
 		public static byte[] n(byte[] a) { return a == null ? null : (byte[]) a.Clone(); }
@@ -79,6 +80,7 @@ namespace DataAccess
 		public static string xd(byte[] a) { return Convert.ToHexString(a).ToLowerInvariant(); }
 		public static string ToHex(byte[] a) { return xd(a); }
 		public static byte[] xj(byte[] a) { return Convert.FromHexString(Encoding.ASCII.GetString(a)); }
+		public static byte[] xj(string a) { return Convert.FromHexString(a); }
 
 		/// <summary>Big-endian integers of c bytes read from offset b, and written.</summary>
 		public static int ReadBigEndian(byte[] a, int b, int c) { return (int) ga(a, b, c); } // its first-commit callers (DnsMxQuery, PacketBuffer) read <= 4 bytes as an int

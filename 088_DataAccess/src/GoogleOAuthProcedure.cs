@@ -15,7 +15,7 @@ internal class GoogleOAuthProcedure : GoogleJwtOperation, CacheHandlerBase {
 	}
 
 	public void Execute(CacheContext context) {
-		n = context;
+		Connection = context;
 		string accessToken, refreshToken;
 		bool useJwt = StringUtil.Id(context.dN("oauth_use_jwt"), false);
 		string authScheme = context.dN("AuthScheme");
@@ -31,7 +31,7 @@ internal class GoogleOAuthProcedure : GoogleJwtOperation, CacheHandlerBase {
 			StringUtil.aY(context, null);
 		}
 
-		OAuthSettings settings = OAuthSettings.CreateFromConfig(n);
+		OAuthSettings settings = OAuthSettings.CreateFromConfig(Connection);
 		settings.q("2.0");
 		settings.xl("Google Authorization Successful!");
 		settings.xC("Google Authorization Failed!");

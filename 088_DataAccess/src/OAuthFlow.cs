@@ -913,9 +913,9 @@ namespace DataAccess
 		{
 			ColumnIndex extraParams = oauthAccess.ExtraParameters();
 
-			if (extraParams != null && extraParams.Count() > 0)
+			if (extraParams != null && extraParams.GetCount() > 0)
 			{
-				DictionaryEnumerator keys = extraParams.Keys();
+				DictionaryEnumerator keys = extraParams.GetKeys();
 				while (keys.MoveNext())
 				{
 					string key = (string)keys.Current();
