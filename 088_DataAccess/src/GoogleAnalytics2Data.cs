@@ -358,7 +358,7 @@ namespace DataAccess
 			this.kind = d.ReadByte();
 			this.key = d.ReadInt16();
 			int num2 = d.ReadInt16();
-			this.items.S(d.ReadBytes(num2), num2);
+			this.items.Assign(d.ReadBytes(num2), 0, num2);
 			// The trailing field is read only when at least four declared bytes are left, so
 			// shorter records keep extra at zero.
 			if (this.size - d.GetPosition() + num >= 4)
@@ -449,7 +449,7 @@ namespace DataAccess
 				if (matches.Count > 0)
 				{
 					RecordEntry found = (RecordEntry)this.entries.q((int)matches[0]);
-					target.a(found.items.i(), found.items.R());
+					target.a(found.items.ToArray(), found.items.R());
 					cursor.ub(found.label);
 					this.pathBuilder.l();
 					// Joins the entry's segments with "/", e.g. "a", "b" gives "a/b".

@@ -108,7 +108,7 @@ namespace DataAccess
             string text = this.GetExpressionText();
             if (text == null)
                 text = "";
-            return (EvdeFen.Sql.ColumnInfo)new EvdeFen.Sql.MetaInfo(position, "", "", text, text, this.GetFunctionName(), this.GetAlias2(), -99, 0, 0, 0, 0, false, false, false, true, true, false, false, (EvdeFen.Sql.SqlFormulaColumn)null, (EvdeFen.Sql.MetaInfo[])null, (EvdeFen.Sql.MetaInfo[])null);
+            return (EvdeFen.Sql.ColumnInfo)new EvdeFen.Sql.MetaInfo(position, "", "", text, text, this.GetFunctionName(), this.GetAlias2(), -99, 0, 0, 0, 0, false, false, false, true, true, false, false, (string)null, (string)null, (System.Collections.Generic.IList<string>)null);
         }
 
         public bool IsStandalone()
@@ -364,7 +364,7 @@ namespace DataAccess
         public void AppendRow(IRowItem item)
         {
             // Inserts at the front, despite the name.
-            this.InsertItemAt(0, item);
+            this.InsertItem(0, item);
         }
 
         public override int GetHashCode()

@@ -877,11 +877,11 @@ namespace DataAccess {
 				if (ignoreOrder) {
 					// With ignoreorder, unnamed array items whose values differ are paired by
 					// searching the siblings. The value comparison there ignores case.
-					if (!NodeNameMatcher.Matches(submitted.GetName(), expected.GetName()) || (submitted.GetName().Equals("") && expected.GetName().Equals("") && !StringUtil.EqualsIgnoreCase(submitted.GetValue(), expected.GetValue()))) {
+					if (!NodeNameMatcher.T(submitted.GetName(), expected.GetName()) || (submitted.GetName().Equals("") && expected.GetName().Equals("") && !StringUtil.EqualsIgnoreCase(submitted.GetValue(), expected.GetValue()))) {
 						submitted.SetPath(path);
 						for (int submittedCount = submitted.GetChildCount(), k = 0; k < submittedCount; k++) {
 							submitted.SetPath(path + "/[" + (k + 1) + "]");
-							if (NodeNameMatcher.Matches(submitted.GetName(), expected.GetName())) {
+							if (NodeNameMatcher.T(submitted.GetName(), expected.GetName())) {
 								if (MatchesAny(skipElements, expected.GetName()) || StringUtil.EqualsIgnoreCase(submitted.GetValue(), expected.GetValue())) {
 									break;
 								}

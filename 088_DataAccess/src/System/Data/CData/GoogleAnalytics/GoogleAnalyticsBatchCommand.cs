@@ -94,9 +94,9 @@ namespace System.Data.CData.GoogleAnalytics
             if (paramValue is DateTime) {
                 DateTime dt = (DateTime) paramValue;
                 if(_providergoogleanalyticsConnection != null) {
-                    bool isLocalTime = _providergoogleanalyticsConnection.GetProviderConnection().metadataSettings.UseLocalTime;
+                    bool isLocalTime = _providergoogleanalyticsConnection.GetProviderConnection().metadataSettings.convertDateTimeToGmt;
                     // Values are shifted toward the time zone the connection expects: to UTC when
-                    // UseLocalTime is set, otherwise from UTC to local time.
+                    // ConvertDateTimeToGmt is set, otherwise from UTC to local time.
                     if(isLocalTime && dt.Kind != DateTimeKind.Utc)
                         dt = dt.ToUniversalTime();
                     else if(!isLocalTime && dt.Kind == DateTimeKind.Utc)

@@ -807,13 +807,13 @@ namespace System.Data.CData.GoogleAnalytics{
 					DateTime dt = (DateTime)parameter.Value;
 					
 					// adjust DateTime value to remove the Kind property
-					// based on the ReadStringBasedTimestampsKind connection property.
+					// based on the ConvertDateTimeToGmt connection property.
 					if (this.Connection != null)
 					{
-						// With ReadStringBasedTimestampsKind set, non-UTC values are sent as UTC.
+						// With ConvertDateTimeToGmt set, non-UTC values are sent as UTC.
 						// Without it, UTC values are converted to local time. With no connection,
 						// the value is sent as given.
-						bool readStringBasedTimestampsKind = this.Connection.GetMainDbAccess().metadataSettings.ReadStringBasedTimestampsKind;
+						bool readStringBasedTimestampsKind = this.Connection.GetMainDbAccess().metadataSettings.convertDateTimeToGmt;
 						
 						if (readStringBasedTimestampsKind && dt.Kind != DateTimeKind.Utc)
 						{
