@@ -1174,7 +1174,7 @@ namespace DataAccess
           this.jsonReader.a();
           this.jsonReader.b(true);
           this.jsonReader.V("StringProcessingOptions=3");
-          this.jsonReader.T(response);
+          this.jsonReader.ProcessText(response);
           this.jsonReader.J("/");
           for (int i = 0; i < this.jsonReader.Y(); i++)
           {

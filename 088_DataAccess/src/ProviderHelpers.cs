@@ -489,7 +489,7 @@ internal partial class ProviderHelpers {
 		// This walks AND/OR nodes breadth-first. Only criteria with the named column on the left
 		// are matched, so "5 = col" is not found.
 		while (pending.Y() > 0) {
-			SqlExpression expr = pending.a(0);
+			SqlExpression expr = pending.TakeAt(0);
 			if (expr is SqlCriteria) {
 				SqlCriteria criteria = (SqlCriteria) expr;
 				if (criteria.GetLeft() is SqlGeneralColumn && ((SqlColumn) criteria.GetLeft()).Equals(columnName)) {
@@ -526,7 +526,7 @@ internal partial class ProviderHelpers {
 		ItemList<SqlExpression> pending = new ItemList<SqlExpression>();
 		pending.Add(condition);
 		while (pending.Y() > 0) {
-			SqlExpression expr = pending.a(0);
+			SqlExpression expr = pending.TakeAt(0);
 			if (expr is SqlCriteria) {
 				SqlCriteria criteria = (SqlCriteria) expr;
 				if (criteria.GetLeft() is SqlGeneralColumn && ((SqlColumn) criteria.GetLeft()).Equals(columnName)) {
@@ -774,7 +774,7 @@ internal partial class ProviderHelpers {
 				SqlCollection<SqlColumn> remaining = new SqlCollection<SqlColumn>();
 				foreach (SqlColumn column in selected) {
 					bool known = false;
-					for (int i = 0; i < columns.GetCount(); i++) {
+					for (int i = 0; i < columns.Y(); i++) {
 						if (StringUtil.Iq(columns.GetColumn(i).GetColumnName(), column.GetColumnName())) {
 							known = true;
 							break;
@@ -910,7 +910,7 @@ internal partial class ProviderHelpers {
 				// The table-qualified lookup is tried first, then the plain column name. Any
 				// failure is reported as an unrecognized column naming the table, or the
 				// collection's first item when there is no table.
-				int index = columns.f(tableName, null, columnName, null);
+				int index = columns.IndexOfColumn(tableName, null, columnName, null);
 				if (-1 < index) {
 					column = columns.GetColumn(index);
 				}
@@ -1196,7 +1196,7 @@ internal partial class ProviderHelpers {
 			found = true;
 		}
 		if (!found) {
-			key = StringUtil.av(builder.BuildTable(new SqlTable(null, schema, table)));
+			key = StringUtil.av(builder.BuildTable(new SqlTable((string)null, schema, table)));
 			if (byTable.ContainsKey((object) key)) {
 				found = true;
 			}

@@ -76,6 +76,12 @@ namespace DataAccess
 		// Whether the driver runs on Google App Engine: GoogleOAuthProcedure readies the platform's HTTP client then, as 090's readable twins do "if using GAE" (GetAttachments, GetViews; DownloadDocument refuses "in the GAE platform"); 090's StringUtil2.V reads GAE_APPLICATION.
 		public static bool V() { return !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAE_APPLICATION")); }
 
+		// A path relative to a folder: the stream folder of a generated HTTP test file is its first folder under the test root; 090's twin GetStreamDirSetting calls kk(genPath, streamDir) there.
+		public static string KY(string path, string folder) { return System.IO.Path.GetRelativePath(folder, path); }
+
+		// A fresh OAuth 1.0 nonce: 087's twin OAuthSession2.BuildAuthorizationHeader adds StringUtil2.Y() as oauth_nonce at the same step.
+		public static string J() { return SqlFunctions.StringUtil2.Y(); }
+
 		// Readies the platform's HTTP client for a context when V() holds (090's StringUtil2.Eh at the same step): the requests of this build run over .NET's own HTTP stack, so nothing is left to set up.
 		public static void aY(CacheContext context, object settings) { }
 	}
