@@ -82,6 +82,27 @@ namespace DataAccess
 		// A fresh OAuth 1.0 nonce: 087's twin OAuthSession2.BuildAuthorizationHeader adds StringUtil2.Y() as oauth_nonce at the same step.
 		public static string J() { return SqlFunctions.StringUtil2.Y(); }
 
+		// A form-encoded token answer ("a=1&b=2") as names and values, as 087's twin OAuthSession2 reads it at the same place:
+		// the text URL-decoded, split on '&', an '=' at the very start or end of a pair no separator ("x=" is the name "x=",
+		// empty value); the one caller passes 3.
+		public static void q(string text, ObjectList names, ObjectList values, int mode)
+		{
+			foreach (string pair in UrlDecode(text).Split('&'))
+			{
+				int eq = pair.IndexOf('=');
+				if (eq > 0 && eq < pair.Length - 1)
+				{
+					names.Add(pair.Substring(0, eq));
+					values.Add(pair.Substring(eq + 1));
+				}
+				else
+				{
+					names.Add(pair);
+					values.Add("");
+				}
+			}
+		}
+
 		// Readies the platform's HTTP client for a context when V() holds (090's StringUtil2.Eh at the same step): the requests of this build run over .NET's own HTTP stack, so nothing is left to set up.
 		public static void aY(CacheContext context, object settings) { }
 	}
