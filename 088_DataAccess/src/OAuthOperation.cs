@@ -20,7 +20,7 @@ namespace DataAccess {
             this.request = context;
             ConnectionProperties2 input = context.GetInputItem();
             // Defaults are merged into the input before the operation name is read.
-            input.MergeFrom(context.GetDefaultItem());
+            input.CopyFrom(context.GetDefaultItem());
             operation = context.GetInputValue("Operation");
 
             CacheHandlerBase handler;

@@ -103,6 +103,24 @@ namespace DataAccess
 			}
 		}
 
+		// The browser URL as the OAuth log shows it, the values of the sensitive parameters masked: 090's twin
+		// (OAuthSignatureBuilder) logs redactor.Redact(url, "key_value") with the request's GetSensitiveUrlParams, whose
+		// key/value rule (RedactionRule) replaces each key's value by "key:******".
+		public static string IsNullOrEmpty(ItemList2<string> keys, string url)
+		{
+			if (url == null || keys == null)
+			{
+				return url;
+			}
+			for (int i = 0; i < keys.GetCount(); i++)
+			{
+				string key = System.Text.RegularExpressions.Regex.Escape(keys.GetAt(i));
+				string pattern = "((" + key + "=(\"){1})(.+?)(\"){1}(?=[,&])|(" + key + "=(.+?)(?=[&]))|(" + key + "[:=](.*(?:(\\r\\n)|(\\r)|(\\n)|$))))";
+				url = System.Text.RegularExpressions.Regex.Replace(url, pattern, keys.GetAt(i) + ":******", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+			}
+			return url;
+		}
+
 		// Readies the platform's HTTP client for a context when V() holds (090's StringUtil2.Eh at the same step): the requests of this build run over .NET's own HTTP stack, so nothing is left to set up.
 		public static void aY(CacheContext context, object settings) { }
 	}
