@@ -36,7 +36,7 @@ namespace DataAccess
 		// 090's twin tests S3 on settings.JwtCertStore() and downloads the key from there.
 		public string PrivateKeyLocation() => GetJwtCertStore();
 		// 090's twin stores the downloaded key as the cert store (JwtCertStore(EncodeBytes(bytes))); OAuthFlow hands the bytes to the builder and stores "".
-		public void SetPrivateKey(byte[] value) => SetJwtCertStore(value == null ? null : System.Text.Encoding.UTF8.GetString(value));
+		public void SetPrivateKey(byte[] value) => SetJwtCertStore(value == null ? null : StringUtil2.xR(value));
 		// 087's RequestAccessToken(..., GetPostDataParams()), the third parameter list.
 		public ColumnIndex RequestParameters() => GetPostDataParams();
 		// 087's SetConfigValue("proxy_authscheme", GetProxyMode()), ProxyMode at ProxySetting's place.
