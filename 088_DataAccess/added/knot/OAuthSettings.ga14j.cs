@@ -14,8 +14,9 @@ namespace DataAccess
 		public string mg() => GetCodeVerifier();
 		// The response type "code" or "implicit": 090's GrantType(...) at the same step.
 		public void mU(string value) => SetGrantType(value);
-		// The param:* parameters (authorization URL parameters, then the token answer's): 090's TokenParams(), 087's GetParamHeaders.
-		public ColumnIndex mC() => GetParams();
+		// The request's extra parameters, then the token answer's: 090's TokenParams() at both places; OAuthFlow sends ExtraParameters()
+		// with each request (ApplyExtraParameters) and puts the answer's parameters there (RequestToken, isUpdate).
+		public ColumnIndex mC() => ExtraParameters();
 		// 090's HideRequestFromLog(true).
 		public void xh(bool value) => SetHideRequestFromLog(value);
 		// 090's JwtCertStore(context.GetInput("jwt_cert_store")).
