@@ -23,31 +23,12 @@ namespace EvdeFen.Sql
 		public SqlTable GetSourceTable() { return sourceTable; }
 		public SqlTable GetAgainstTable() { return againstTable; }
 
-		public void SetSource(SqlTable source, SqlTable against)
-		{
-			sourceTable = source;
-			againstTable = against;
-		}
-
 		public SqlExpression GetStartDate() { return startDate; }
 		public SqlExpression GetEndDate() { return endDate; }
-
-		public void SetDateRange(SqlExpression start, SqlExpression end)
-		{
-			startDate = start;
-			endDate = end;
-		}
 
 		public bool IsWithRepair() { return withRepair; }
 		public bool IsSkipModified() { return skipModified; }
 		public bool IsSkipDeleted() { return skipDeleted; }
-
-		public void SetFlags(bool withRepair, bool skipModified, bool skipDeleted)
-		{
-			this.withRepair = withRepair;
-			this.skipModified = skipModified;
-			this.skipDeleted = skipDeleted;
-		}
 
 		public override object Clone()
 		{

@@ -76,7 +76,7 @@ namespace SqlFunctions
 				string columns;
 				if (byTable.TryGetValue(lookup, out columns))
 				{
-					return new List<string>(columns.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
+					return new List<string>(columns.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
 				}
 			}
 			return plain;

@@ -259,7 +259,7 @@ namespace ODataProvider {
             }
             settings.CallbackUrl(callback);
             using (HttpListener listener = new HttpListener()) {
-                string prefix = callback.Substring(0, callback.IndexOf('/', scheme + 3) + 1);
+                string prefix = callback.Substring(0, scheme + 3) + authority + "/";
                 listener.Prefixes.Add(prefix);
                 listener.Start();
                 string url = W(settings, context, true);

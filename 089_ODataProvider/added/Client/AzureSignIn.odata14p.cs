@@ -207,8 +207,8 @@ namespace ODataProvider {
     }
 
     public static partial class StringUtil {
-        /// <summary>A whole number, 0 when the text is none (the JWT certificate's store type; 090's ParseInt).</summary>
-        public static int Cd(string text) { return ToInt(text, 0); }
+        /// <summary>The JWT certificate's store type: its number, or its name as ParseCertStoreType reads it (the signer reads the same property by name), 0 when none (090's ParseInt).</summary>
+        public static int Cd(string text) { return Cr(text) ? ToInt(text, 0) : ParseCertStoreType(text); }
 
         /// <summary>The bytes that a hexadecimal text (given as its bytes) spells (the thumbprint; 090's HexToBytes).</summary>
         public static byte[] GE(byte[] hex) { return Convert.FromHexString(Encoding.ASCII.GetString(hex)); }

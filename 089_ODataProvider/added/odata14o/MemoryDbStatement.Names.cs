@@ -23,10 +23,8 @@ namespace ODataProvider {
 	}
 
 	internal partial class ConverterEngine {
-		private bool skipScalePadding;
-
 		/// <summary>No zeros padded to a decimal's scale (087's SetSkipDecimalScaling, 088's SetSkipScalePadding at the same
-		/// place of ValueConverter); this engine pads none (Convert only rounds), so the setting is only kept.</summary>
-		public void Nr(bool value) { skipScalePadding = value; }
+		/// place of ValueConverter); this engine pads none (Convert only rounds), so there is nothing to skip.</summary>
+		public void Nr(bool value) { }
 	}
 }
