@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace DataAccess {
 
-internal sealed class CertificateHandle : BaseCommand, IStoreKeys, IDisposable {
+internal sealed partial class CertificateHandle : BaseCommand, IStoreKeys, IDisposable {
     private int storeType;
     private ClientInfo certInfo;
     private ObjectList3 extensions;

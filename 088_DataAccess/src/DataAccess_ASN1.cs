@@ -854,7 +854,7 @@ namespace DataAccess
     {
     }
 
-    internal sealed class RsaPrivateKey : Asn1Element
+    internal sealed partial class RsaPrivateKey : Asn1Element
     {
         public RsaPrivateKey()
         {

@@ -208,14 +208,38 @@ namespace DataAccess
 			return -1;
 		}
 
+		/// <summary>The private key object of the store's key (ga14l: the key model's RSA, DSA, EC or EdDSA private key, as PfxCertificateStore's override gives it), error 289 as GetPrivateKeyPem's.</summary>
 		public virtual PublicKeyInfo GetPrivateKey(string name)
 		{
-			throw new EdiException(702, "Not implemented.");
+			object key;
+			try
+			{
+				key = new Org.BouncyCastle.OpenSsl.PemReader(new System.IO.StringReader(GetPrivateKeyPem(name))).ReadObject();
+			}
+			catch (Exception)
+			{
+				throw new EdiException(289, "Unable to parse private key");
+			}
+			return CertificateHelper.ToPrivateKey(key is Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair pair ? pair.Private : (Org.BouncyCastle.Crypto.AsymmetricKeyParameter)key);
 		}
 
+		/// <summary>The public key object of the certificate found by subject ("*" any) or DER, the last that matches, null when none (ga14l: as PfxCertificateStore's override finds it).</summary>
 		public virtual AsymmetricKey FindCertificate(string name, byte[] keyID)
 		{
-			throw new EdiException(702, "Not implemented.");
+			oER cert = null;
+			for (int i = 0; i < doe.Count; i++)
+			{
+				oER entry = (oER)doe[i];
+				if (name.Equals("*") || o(entry.doj).IndexOf(name, StringComparison.Ordinal) > -1 || StringUtil2.z(keyID, V(entry.doj)))
+					cert = entry;
+			}
+			return cert == null ? null : E(cert.doj);
+		}
+
+		/// <summary>A certificate's public key object (ga14l: PfxCertificateStore.FindCertificate returns E(certificate) of the entry it found).</summary>
+		protected internal AsymmetricKey E(lll certificate)
+		{
+			return CertificateHelper.ToKeyObject(new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certificate.Encoded).GetPublicKey());
 		}
 
 		public virtual void ListCertificates(CertificateManager list)
