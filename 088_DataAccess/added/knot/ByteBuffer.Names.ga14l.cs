@@ -51,6 +51,9 @@ namespace DataAccess
 		/// <summary>The content as text: the parser's names and values.</summary>
 		public string C() { return GetText(); }
 
+		/// <summary>Replaces the content with another buffer's: PublicKeyEncryptedSessionPacket's session key becomes the checked key data.</summary>
+		public void Pu(ByteBuffer other) { Assign(other.data, 0, other.length); }
+
 		/// <summary>The byte at an index: LoadEccPoint tests a point's 0x40 prefix.</summary>
 		public byte Ps(int index) { return data[index]; }
 
