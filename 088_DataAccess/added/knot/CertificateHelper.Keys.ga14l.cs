@@ -109,6 +109,7 @@ namespace DataAccess
 			throw new CryptographicException("Unsupported private key.");
 		}
 
+		// A private key object as BouncyCastle's key (bf writes it as PKCS#8).
 		private static AsymmetricKeyParameter ToParameters(PublicKeyInfo key)
 		{
 			if (key is RsaPrivateKey rsa)
@@ -122,6 +123,7 @@ namespace DataAccess
 			throw new CryptographicException("Unsupported private key.");
 		}
 
+		// A public key object as BouncyCastle's key (bf writes it as SubjectPublicKeyInfo).
 		private static AsymmetricKeyParameter ToParameters(AsymmetricKey key)
 		{
 			if (key is RsaKey rsa)
@@ -139,6 +141,7 @@ namespace DataAccess
 			throw new CryptographicException("Unsupported public key.");
 		}
 
+		// DSA's domain between the two models.
 		private static DsaParameterSet ToParameterSet(DsaParameters parameters)
 		{
 			return new DsaParameterSet(ToNumber(parameters.P), ToNumber(parameters.Q), ToNumber(parameters.G));
@@ -149,6 +152,7 @@ namespace DataAccess
 			return new DsaParameters(ToBig(parameters.uX()), ToBig(parameters.uN()), ToBig(parameters.uy()));
 		}
 
+		// Whole numbers between BouncyCastle's BigInteger and BigNumber.
 		private static BigNumber ToNumber(Org.BouncyCastle.Math.BigInteger value) { return new BigNumber(value.SignValue, value.Abs().ToByteArrayUnsigned()); }
 
 		private static Org.BouncyCastle.Math.BigInteger ToBig(BigNumber value) { return new Org.BouncyCastle.Math.BigInteger(value.k()); }

@@ -80,6 +80,7 @@ namespace DataAccess
 			return result;
 		}
 
+		// V's and E's check, the DSA and ECDSA signature in the given form.
 		private static bool Verify(object key, byte[] signature, byte[] data, string hashName, DSASignatureFormat format)
 		{
 			if (key is RSAParameters rsaParameters)
@@ -100,6 +101,7 @@ namespace DataAccess
 			using (ECDsa ecdsa = EcKey(blob, false)) return ecdsa.VerifyData(data, signature, HashName(hashName), format);
 		}
 
+		// The hash of a name as CryptoFactory.i reads names ("SHA1", "SHA-256", "sha256").
 		private static HashAlgorithmName HashName(string name)
 		{
 			switch (name.ToUpperInvariant().Replace("-", ""))
@@ -113,6 +115,7 @@ namespace DataAccess
 			}
 		}
 
+		// An SshKeyBlob's ECDSA key (its curve OID, point and, to sign, its scalar).
 		private static ECDsa EcKey(SshKeyBlob blob, bool withSecret)
 		{
 			ECParameters parameters = new ECParameters();
@@ -125,6 +128,7 @@ namespace DataAccess
 			return ECDsa.Create(parameters);
 		}
 
+		// An SshKeyBlob's EdDSA signer (3 Ed25519, 4 Ed448, no context).
 		private static ISigner EdSigner(SshKeyBlob blob, bool sign)
 		{
 			ISigner signer;

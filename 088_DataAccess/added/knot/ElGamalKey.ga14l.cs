@@ -56,6 +56,7 @@ namespace DataAccess
 			return cipher.ProcessBlock(input, 0, input.Length);
 		}
 
+		// The key's group (p, g) and numbers of its unsigned bytes.
 		private ElGamalParameters Parameters() { return new ElGamalParameters(Number(key.B), Number(key.C)); }
 
 		private static Org.BouncyCastle.Math.BigInteger Number(byte[] value) { return new Org.BouncyCastle.Math.BigInteger(1, value); }

@@ -178,6 +178,7 @@ namespace DataAccess
 		/// <summary>The PEM certificates of a text (CertificateHandle.GetChain's extra certificates).</summary>
 		public void Y(string text) { Y(text, ""); }
 
+		// The certificates and private keys of PEM text (f's PEM store, Y(text)'s certificates), an encrypted key opened with the password.
 		private void Y(string text, string password)
 		{
 			object read;
@@ -241,6 +242,7 @@ namespace DataAccess
 
 		public void RemoveKey(string alias) { keys.RemoveAll(key => key.Alias == alias); }
 
+		// The password the PEM reader asks for an encrypted key.
 		private sealed class PemPassword : Org.BouncyCastle.OpenSsl.IPasswordFinder
 		{
 			private readonly string password;

@@ -73,6 +73,7 @@ namespace DataAccess
 			}
 		}
 
+		// The parts one after another (SSL 3.0's hash inputs).
 		private static byte[] Concat(params byte[][] parts)
 		{
 			int total = 0;
