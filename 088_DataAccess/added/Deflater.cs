@@ -22,7 +22,7 @@ namespace DataAccess
 	}
 
 	/// <summary>The deflater on System.IO.Compression: input is compressed as it is given, output waits to be taken.</summary>
-	internal sealed class DefaultDeflater : Deflater
+	internal sealed partial class DefaultDeflater : Deflater
 	{
 		private readonly MemoryStream pending = new MemoryStream();
 		private readonly DeflateStream deflater;
