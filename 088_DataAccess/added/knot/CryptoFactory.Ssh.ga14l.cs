@@ -10,8 +10,5 @@ namespace DataAccess
 
 		/// <summary>A MAC's length in bits (SshTransport divides it by 8 after its "-96" MACs).</summary>
 		public static int D(KeyedHashAlgorithm mac) { return mac.HashSize; }
-
-		/// <summary>Fills count bytes from offset with random bytes: SshTransport's random packet padding (RFC 4253 6).</summary>
-		public static void i(byte[] buffer, int offset, int count) { RandomNumberGenerator.Fill(new Span<byte>(buffer, offset, count)); }
 	}
 }

@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	internal static partial class CryptoFactory
 	{
-		// count zero bytes from offset: PacketBuffer3.WriteZeros (DnsClient) grows the buffer, calls i(Data, Position, count) and moves past them.
+		// count zero bytes from offset: PacketBuffer3.WriteZeros (DnsClient) grows the buffer, calls i(Data, Position, count) and moves past them; SshTransport fills its packet padding with it too.
 		public static void i(byte[] data, int offset, int count) { Array.Clear(data, offset, count); }
 	}
 
