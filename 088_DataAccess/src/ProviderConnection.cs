@@ -699,7 +699,7 @@ namespace DataAccess {
     public void SetLogSink(IProgressListener sink) {
       this.logSink = sink;
       if (this.logger is ModuleLogger) {
-        ((ModuleLogger)this.logger).i(sink);
+        ((ModuleLogger)this.logger).WriteEvent(sink);
       } else {
         this.InitializeLogger();
       }
@@ -1963,11 +1963,11 @@ namespace DataAccess {
             this.SetConnectionPropertyValue("verbosity", StringUtil.ay(sinkVerbosity));
           }
           moduleLogger = new ModuleLogger(LogHandle.Acquire(logFile, verbosity, this.GetMaxLogFileSize(), this.GetMaxLogFileCount()), (this.GetUserConnectionId() == null ? "NO_ID" : this.GetUserConnectionId()));
-          moduleLogger.V("GoogleAnalytics");
-          moduleLogger.i(this.logSink);
-          moduleLogger.Y((WriteLogProxy)customLog);
-          moduleLogger.U(modules);
-          moduleLogger.q(StringUtil.IsNullOrEmpty(prefix) ? null : prefix);
+          moduleLogger.WriteText("GoogleAnalytics");
+          moduleLogger.WriteEvent(this.logSink);
+          moduleLogger.SetWriter((WriteLogProxy)customLog);
+          moduleLogger.SetFilters(modules);
+          moduleLogger.Report(StringUtil.IsNullOrEmpty(prefix) ? null : prefix);
           this.logger = moduleLogger;
         }
         if (logFile != null && !logFile.Equals(this.GetConnectionProperty("Logfile"))) {
@@ -4127,7 +4127,7 @@ namespace DataAccess {
     /// Settings read from connection properties, loaded once and reloaded after Invalidate.
     /// Nullable fields stay null when the property is absent or unparsable.
     /// </summary>
-    protected internal sealed class MetadataSettings {
+    protected internal sealed partial class MetadataSettings {
       public int? defaultColumnSize;
       public int? defaultDecimalPrecision;
       public int? defaultDecimalScale;
