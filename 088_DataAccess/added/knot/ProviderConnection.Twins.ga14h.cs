@@ -21,5 +21,8 @@ namespace DataAccess
 		public CoreTypeConverter ry() => GetLogSink();
 
 		public CoreTypeConverter rN() => GetTraceSink();
+
+		// Statement's columns of a table read with the given flags: Connection.T, QueryColumns; here GetColumnInfos, the one member of that form.
+		public EvdeFen.Sql.ColumnInfo[] D(string catalog, string schema, string table, ExecFlags flags) => GetColumnInfos(catalog, schema, table, flags);
 	}
 }
