@@ -24,5 +24,9 @@ namespace DataAccess
 
 		// Statement's columns of a table read with the given flags: Connection.T, QueryColumns; here GetColumnInfos, the one member of that form.
 		public EvdeFen.Sql.ColumnInfo[] D(string catalog, string schema, string table, ExecFlags flags) => GetColumnInfos(catalog, schema, table, flags);
+
+		// ExtraInfoFormatter's resolver over the connection's: 089's twin (CatalogQuerySource) takes CloneFunctionResolver(), the
+		// body of CreateFunctionResolver here.
+		public SqlFunctionResolver iU() => CreateFunctionResolver();
 	}
 }
