@@ -8,5 +8,12 @@ namespace DataAccess
 		{
 			return new EvdeFen.Sql.ColumnInfo[] { F(catalog, schema, tableName, "DUMMY", "255", 0, "string", false, true, null, "", "", "", false, null, false) };
 		}
+
+		// ExtraInfoFormatter's _EF_GET_SCALE_ of a type code: 087's MDTable takes SqlMetadataHelpers.NormalizeNumericTypeCode there
+		// (089's twin the same), 6 for a decimal or double, else 0.
+		public static int q(int typeCode)
+		{
+			return typeCode == (int)System.Data.DbType.Decimal || typeCode == (int)System.Data.DbType.Double ? (int)System.Data.DbType.DateTime : 0;
+		}
 	}
 }
