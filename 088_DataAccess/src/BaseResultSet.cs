@@ -7,7 +7,7 @@ namespace DataAccess {
     /// Base for result sets whose rows come from a replaceable source; CurrentRow is zero-based and
     /// -1 means before the first row.
     /// </summary>
-    internal abstract class BaseResultSet : PagedResultSetBase {
+    internal abstract partial class BaseResultSet : PagedResultSetBase {
         protected internal SqlStatement Statement;
         protected internal SqlTable Table;
         protected internal SqlCollection<SqlColumn> Columns;

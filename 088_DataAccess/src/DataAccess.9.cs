@@ -195,7 +195,7 @@ this.rows.Add(row);
 }
 }catch(System.Exception ex){
 if(this.connection!=null&&this.connection.GetLogger()!=null){
-this.connection.GetLogger().Log(2,(EvdeFen.Sql.ILogModule)LogEntry2.SqlTransaction.WithChannel(this.connection.GetConnectionId()),"Loading Sync status DataContext for '{0}' query has failed. Error:{1}",new object[]{ReplicateStatusTable.BuildQueryText(statement),StringUtil.GetErrorMessage(ex)});
+this.connection.GetLogger().Log(2,(EvdeFen.Sql.ILogModule)LogEntry2.SqlTransaction.WithChannel(this.connection.GetUserConnectionId()),"Loading Sync status DataContext for '{0}' query has failed. Error:{1}",new object[]{ReplicateStatusTable.BuildQueryText(statement),StringUtil.GetErrorMessage(ex)});
 };
 }finally{
 if(results!=null){
@@ -343,7 +343,7 @@ dataStatement.Close();
 }
 }}catch(System.Exception ex){
 if(this.connection!=null&&this.connection.GetLogger()!=null){
-this.connection.GetLogger().Log(2,(EvdeFen.Sql.ILogModule)LogEntry2.SqlTransaction.WithChannel(this.connection.GetConnectionId()),"Upserting Sync status DataContext for '{0}' query has failed. Error:{1}",new object[]{ReplicateStatusTable.BuildQueryText(statement),StringUtil.GetErrorMessage(ex)});
+this.connection.GetLogger().Log(2,(EvdeFen.Sql.ILogModule)LogEntry2.SqlTransaction.WithChannel(this.connection.GetUserConnectionId()),"Upserting Sync status DataContext for '{0}' query has failed. Error:{1}",new object[]{ReplicateStatusTable.BuildQueryText(statement),StringUtil.GetErrorMessage(ex)});
 };
 throw;
 }finally{
@@ -382,7 +382,7 @@ access.Disconnect();
 }
 }catch(System.Exception ex){
 if(this.connection!=null&&this.connection.GetLogger()!=null){
-this.connection.GetLogger().Log(2,(EvdeFen.Sql.ILogModule)LogEntry2.SqlTransaction.WithChannel(this.connection.GetConnectionId()),"Closing Sync status DataContext has failed. Error: {0}",new object[]{StringUtil.GetErrorMessage(ex)});
+this.connection.GetLogger().Log(2,(EvdeFen.Sql.ILogModule)LogEntry2.SqlTransaction.WithChannel(this.connection.GetUserConnectionId()),"Closing Sync status DataContext has failed. Error: {0}",new object[]{StringUtil.GetErrorMessage(ex)});
 }
 }
 }
@@ -406,7 +406,7 @@ exists=((SearchableCollection<EvdeFen.Sql.ColumnInfo>)this.columns).GetCount()>0
 }catch(System.Exception ex){
 exists=false;
 if(this.connection!=null&&this.connection.GetLogger()!=null){
-this.connection.GetLogger().Log(2,(EvdeFen.Sql.ILogModule)LogEntry2.SqlTransaction.WithChannel(this.connection.GetConnectionId()),"Reading from CDATA_STATUS_TABLE failed. Error:{0}",new object[]{StringUtil.GetErrorMessage(ex)});
+this.connection.GetLogger().Log(2,(EvdeFen.Sql.ILogModule)LogEntry2.SqlTransaction.WithChannel(this.connection.GetUserConnectionId()),"Reading from CDATA_STATUS_TABLE failed. Error:{0}",new object[]{StringUtil.GetErrorMessage(ex)});
 }
 }
 if(create&&!exists){
@@ -436,7 +436,7 @@ this.columns.Append(new EvdeFen.Sql.ColumnInfo("Other",16,4000));
 exists=true;
 }catch(System.Exception ex){
 if(this.connection!=null&&this.connection.GetLogger()!=null){
-this.connection.GetLogger().Log(2,(EvdeFen.Sql.ILogModule)LogEntry2.SqlTransaction.WithChannel(this.connection.GetConnectionId()),"Creating CDATA_STATUS_TABLE failed. Error:{0}",new object[]{StringUtil.GetErrorMessage(ex)});
+this.connection.GetLogger().Log(2,(EvdeFen.Sql.ILogModule)LogEntry2.SqlTransaction.WithChannel(this.connection.GetUserConnectionId()),"Creating CDATA_STATUS_TABLE failed. Error:{0}",new object[]{StringUtil.GetErrorMessage(ex)});
 };
 throw;
 }finally{

@@ -115,7 +115,7 @@ namespace DataAccess
 				// MIN sorts ascending and MAX descending, so the first row holds the wanted value.
 				SqlOrderSpec spec = new SqlOrderSpec(new SqlGeneralColumn(
 						(SqlTable)sqlTable.Clone(), col.GetColumnName()),
-						isMin ? SortOrder.ASC : SortOrder.DESC, true, false);
+						isMin ? SortOrder.Asc : SortOrder.Desc, true, false);
 
 				SqlCollection<SqlOrderSpec> orderSpecs = new SqlCollection<SqlOrderSpec>();
 				orderSpecs.Add(spec);

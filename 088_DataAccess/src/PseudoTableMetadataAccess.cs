@@ -458,9 +458,9 @@ namespace DataAccess
 			int i = 0;
 			foreach (SqlColumnDefinition coldef in stmt.GetColumnDefinitions())
 			{
-				int size = coldef.ColumnSize;
-				int scale = coldef.Scale;
-				int dataType = coldef.GetDataTypeAsMIRORELType();
+				string size = coldef.ColumnSize;
+				string scale = coldef.Scale;
+				string dataType = coldef.GetDataTypeAsMIRORELType();
 				string isNullable = "false";
 				if (coldef.IsNullable)
 				{
@@ -507,7 +507,7 @@ namespace DataAccess
 			tableMap.Put(name.ToLower(), new ColumnInfoCollection(cols));
 			SqlParser parser = WildcardExpander.ExpandStatement(query, tableMap, null);
 			ListResultSet executor = new ListResultSet(connection, parser.GetSelect(), rows);
-			executor.SetNullMarker(ExplicitNullMarker.Null);
+			executor.SetNullMarker(ExplicitNullMarker.O);
 			executor.Initialize(tableMap);
 			return new QueryResultSet(executor);
 		}
@@ -568,7 +568,7 @@ namespace DataAccess
 				}
 				// A SQL NULL is stored as the explicit null marker, so it stays distinct from a
 				// slot that was never assigned.
-				values.SetAt(index, (vstr == null) ? (ExplicitNullMarker.Null) : vstr);
+				values.SetAt(index, (vstr == null) ? (ExplicitNullMarker.O) : vstr);
 			}
 			PopulateRows(tab, insert.GetColumns(), values, 0);
 			return 1;

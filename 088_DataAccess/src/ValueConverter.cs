@@ -6,7 +6,7 @@ namespace DataAccess
 	/// <summary>
 	/// Converts raw text values for one column. Initialize must run before Convert.
 	/// </summary>
-	internal abstract class ValueConverter
+	internal abstract partial class ValueConverter
 	{
 		protected internal CoreTypeConverter Formatter;
 

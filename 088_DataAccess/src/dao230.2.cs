@@ -119,7 +119,7 @@ namespace DataAccess {
             pattern = a;
         }
     }
-    internal class FilterException : ProviderException {
+    internal partial class FilterException : ProviderException {
         private string columnName = "";
         private string value = "";
         private string operatorName = "EQUALS";

@@ -8,7 +8,7 @@ namespace DataAccess
 	/// gives it, k gives the top without taking it, w the count, q the item at an index counted from the bottom
 	/// (CrossApplyRewriter reads q(0) as the one scope when the count is 1). Popping or peeking an empty stack throws.
 	/// </summary>
-	internal sealed class ElementStack<T>
+	internal sealed partial class ElementStack<T>
 	{
 		private readonly List<T> items = new List<T>();
 

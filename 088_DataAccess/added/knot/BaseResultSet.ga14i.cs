@@ -1,0 +1,8 @@
+namespace DataAccess
+{
+	internal abstract partial class BaseResultSet
+	{
+		// DataAccess.10 hands the result set the "ignoretypeerrors" property, which PagedResultSetBase's constructor reads with ParseIgnoredColumns.
+		public void C(string value) => ParseIgnoredColumns(value);
+	}
+}

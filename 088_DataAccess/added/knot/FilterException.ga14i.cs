@@ -1,0 +1,8 @@
+namespace DataAccess
+{
+	internal partial class FilterException
+	{
+		// DataAccess.6 takes the matched filter error's code for the new FilterException(code, message): ProviderException.GetErrorCode.
+		public string D() => GetErrorCode();
+	}
+}

@@ -1,0 +1,14 @@
+namespace DataAccess
+{
+	internal abstract partial class RealDbDataAccess
+	{
+		// Db2Provider's level of its "Invoking ..." lines; 087's twin Db2DataContext logs them at DebugLogLevel, SqlServerDataAccess at infoLogLevel.
+		public static int apiLogLevel => verboseLogLevel;
+		// DriverDataAccess.GetCatalogs: 087's twin ReplicationDataAccess reads the same query through ReadCatalogs.
+		protected internal EvdeFen.Sql.CatalogInfo[] b(TableReader reader) => ReadCatalogs(reader);
+		// The DDL capability check (1 create, 2 alter, 4 drop): 087's twin calls HasDdlCapability(6)/(7) at the same backup-manager lines.
+		public bool R(int operations) => SupportsDdl(operations);
+		// The DML capability check (8 bulk upsert, 16 merge): 087's twin ReplicationDataAccess.GetSyncMode calls HasDmlCapability(16)/(8).
+		public bool C(int operations) => SupportsDml(operations);
+	}
+}
