@@ -449,7 +449,7 @@ namespace DataAccess {
       }
 
       private int CompareRecords(KeyValueMap<string, CacheRecord> cacheRecords, KeyValueMap<string, CacheRecord> sourceRecords, SqlCollection<SqlColumn> keyColumns, string timeColumn) {
-        DictionaryEnumerator sourceKeys = sourceRecords.GetKeys();
+        DictionaryEnumerator sourceKeys = sourceRecords.GetCursor();
         bool hasTimeColumn = !StringUtil.IsNullOrEmpty(timeColumn);
         int differences = 0;
         while (sourceKeys.HasNext()) {
@@ -482,7 +482,7 @@ namespace DataAccess {
         // Whatever is left in cacheRecords was never matched by a source key. Each such row is
         // logged once and counted as a deletion.
         if (cacheRecords.GetCount() > 0) {
-          DictionaryEnumerator cacheKeys = cacheRecords.GetKeys();
+          DictionaryEnumerator cacheKeys = cacheRecords.GetCursor();
           while (cacheKeys.HasNext()) {
             string cacheKey = (string)cacheKeys.Next();
             CacheRecord cachedOnly = cacheRecords.Get(cacheKey);

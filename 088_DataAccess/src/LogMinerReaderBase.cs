@@ -80,7 +80,7 @@ namespace DataAccess
                     // In a container database the log views and LogMiner must be used from the
                     // root, so the session switches there and afterwards back to the first name
                     // V$PDBS returns.
-                    if (this.provider.LogMode.a)
+                    if (this.provider.LogMode.IsEnabled)
                     {
                         string pdbName = GetPdbName();
                         SetContainer(RootContainer);
@@ -583,7 +583,7 @@ namespace DataAccess
 
                 statement.SetQuery(new SQLQuery(SqlParser.Parse(this.RebuildQuery(sql)), 1));
                 // The contents query runs from the root container in a container database.
-                if (this.provider.LogMode.a)
+                if (this.provider.LogMode.IsEnabled)
                 {
                     this.SetContainer(RootContainer);
                 }

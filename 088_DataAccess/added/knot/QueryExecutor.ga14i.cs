@@ -12,5 +12,7 @@ namespace DataAccess
 		public void k(int timeout) => SetTimeout(timeout);
 		public void ZP() => RefreshTable();
 		public IResultSet XOP(QueryParameterCollection parameters) => Execute(parameters);
+		// CacheStatementExecutor's flag under which the sys_connection permission is checked: Initialized, as ivg (QueryExecutor.Names.cs) and 087's MDTable's IsInitialized.
+		protected internal bool RequirePermission { get { return Initialized; } set { Initialized = value; } }
 	}
 }

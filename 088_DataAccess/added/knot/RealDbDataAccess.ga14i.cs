@@ -10,5 +10,9 @@ namespace DataAccess
 		public bool R(int operations) => SupportsDdl(operations);
 		// The DML capability check (8 bulk upsert, 16 merge): 087's twin ReplicationDataAccess.GetSyncMode calls HasDmlCapability(16)/(8).
 		public bool C(int operations) => SupportsDml(operations);
+		// KafkaAccess logs a level, a module, a format and its arguments under Log, the shape of WriteLog (its siblings call i/LogMessage there).
+		public void Log(int level, EvdeFen.Sql.ILogModule module, string format, params object[] args) => WriteLog(level, module, format, args);
+		// CdcTempTableWriter's second pass after MergeInsertUpdateRows on the same key: the third merge of that shape, MergeDeletedRows.
+		public void W(EvdeFen.Sql.SqlTable source, EvdeFen.Sql.ColumnInfo[] columns, string timeCheckColumn, EvdeFen.Sql.SqlTable target, ConnectionSettings settings) => MergeDeletedRows(source, columns, timeCheckColumn, target, settings);
 	}
 }
