@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 
 namespace DataAccess
 {
-		internal class CacheTableSynchronizer : IRowMapper
+		internal partial class CacheTableSynchronizer : IRowMapper
 		{
 			protected internal RealDbDataAccess connection;
 			protected internal ILogger logger;

@@ -503,7 +503,7 @@ namespace DataAccess
                     {
                         Log(RealDbDataAccess.infoLogLevel, "Enable the '{0}' index.", new object[]{index.second});
                         ExecuteSql(new SQLQuery(new SqlParser("ALTER INDEX " + index.second + " REBUILD"), 1), null, 0);
-                        disabledIndexes.RemoveItemAt(i);
+                        disabledIndexes.RemoveAt(i);
                     }
                 }
                 for (int j = disabledIndexes.Size() - 1; j >= 0; j--)
@@ -513,7 +513,7 @@ namespace DataAccess
                     {
                         Log(RealDbDataAccess.infoLogLevel, "Enable the '{0}' primary key. ", new object[]{constraint.third});
                         ExecuteSql(new SQLQuery(new SqlParser("ALTER TABLE " + GetQuotedTableName(sqlTable) + " ENABLE CONSTRAINT " + constraint.third), 1), null, 0);
-                        disabledIndexes.RemoveItemAt(j);
+                        disabledIndexes.RemoveAt(j);
                     }
                 }
             }

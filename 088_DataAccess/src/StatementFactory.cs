@@ -569,7 +569,7 @@ namespace DataAccess {
 				}
 				base.Statement.SetTimeout(this.CacheOptions.Timeout);
 				if (this.changeDataCapture && this.statementAccess is RealDbDataAccess) {
-					return ((RealDbDataAccess) (this.statementAccess)).GetWriteBackInfo(this.CacheOptions.SyncColumns, this.CacheOptions.ModifiedColumn, this.CacheOptions.IgnoreCase).Execute(base.Statement, parameters);
+					return ((RealDbDataAccess) (this.statementAccess)).GetWriteBackInfo(this.CacheOptions.SyncColumns, this.CacheOptions.ModifiedColumn, this.CacheOptions.IgnoreCase).ExecuteReader(base.Statement, parameters);
 				} else {
 					return this.statementAccess.ExecuteQuery(base.Statement, parameters, timeout);
 				}

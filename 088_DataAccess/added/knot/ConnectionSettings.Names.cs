@@ -15,7 +15,7 @@ namespace DataAccess
 		public bool ContinueOnError;
 		public int KeepNullsMode;
 		public int UpdateExistingMode;
-		public string ModifiedColumn;
+		public bool ModifiedColumn;
 		public string DeletedColumn;
 		public bool IgnoreCase;
 		public string VersionValue;

@@ -14,5 +14,7 @@ namespace DataAccess
 		public void Log(int level, EvdeFen.Sql.ILogModule module, string format, params object[] args) => WriteLog(level, module, format, args);
 		// CdcTempTableWriter's second pass after MergeInsertUpdateRows on the same key: the third merge of that shape, MergeDeletedRows.
 		public void W(EvdeFen.Sql.SqlTable source, EvdeFen.Sql.ColumnInfo[] columns, string timeCheckColumn, EvdeFen.Sql.SqlTable target, ConnectionSettings settings) => MergeDeletedRows(source, columns, timeCheckColumn, target, settings);
+		// TeradataDataAccess runs its DROP TABLE without a behaviour; the back-ends' other calls pass 0 (ExecuteQuery's two-argument form in RealDbDataAccess.Names.cs).
+		protected internal void ExecuteUpdate(EvdeFen.Sql.SQLQuery query, EvdeFen.Sql.QueryParameterCollection parameters) { ExecuteUpdate(query, parameters, 0); }
 	}
 }

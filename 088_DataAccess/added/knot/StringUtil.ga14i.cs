@@ -47,5 +47,13 @@ namespace DataAccess
 		public static string[] GetCallStacks(int count) => SqlFunctions.StringUtil2.GetStackTraceLines(count);
 		// findParameter compares two parameter names past their "@"; 087's twin calls StringUtil2.EqualsFrom at the same line.
 		public static bool AreEqual(string text, int offset, string other, int otherOffset) => SqlFunctions.StringUtil2.EqualsFrom(text, offset, other, otherOffset);
+		// ParseHttpMethods and IsFeatureEnabled split a comma list (true, ",", true) into its words: SplitAndTrim's removal of
+		// empty words under the first flag, each word trimmed under the last; a null list gives no words ("Missing methods give 0").
+		public static string[] x(string text, bool removeEmpty, string separator, bool trim)
+		{
+			if (trim || text == null)
+				return SplitAndTrim(text, removeEmpty, separator);
+			return text.Split(new[] { separator }, removeEmpty ? System.StringSplitOptions.RemoveEmptyEntries : System.StringSplitOptions.None);
+		}
 	}
 }
