@@ -55,5 +55,7 @@ namespace DataAccess
 				return SplitAndTrim(text, removeEmpty, separator);
 			return text.Split(new[] { separator }, removeEmpty ? System.StringSplitOptions.RemoveEmptyEntries : System.StringSplitOptions.None);
 		}
+		// StatementAnalyzer normalises schema and table names under SupportMetaQueryFilter; UserViewDataAccess: "In case of using metadata filter, the query is converted to upper case": ax.
+		public static string MZ(string name) => ax(name);
 	}
 }
