@@ -6,7 +6,7 @@ namespace DataAccess
     /// <summary>
     /// Evaluator for comparison nodes in an SQL expression to determine whether the comparison evaluates to true or false.
     /// </summary>
-    internal class ComparisonEvaluator 
+    internal partial class ComparisonEvaluator 
 	{
 		private const int KindString = 1;
 
