@@ -34,9 +34,6 @@ namespace DataAccess
 			return set;
 		}
 
-		// ProviderConnection's keyword list split on ",": M's form (text, trim, separator, skip empty) with the separator as text.
-		public static string[] x(string text, bool trim, string separator, bool skipEmpty) { return M(text, trim, separator[0], skipEmpty); }
-
 		// ProviderConnection's logged connection property: a sensitive one is masked, as 089's twin StringUtil.NT at the same place.
 		public static string CO(string name, string value, string[] masked) { return IG(masked, name) > -1 ? "*****" : value; }
 	}
