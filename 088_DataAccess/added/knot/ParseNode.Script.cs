@@ -70,6 +70,9 @@ namespace DataAccess
 		/// <summary>The name as written ("mirorel:finally").</summary>
 		public string Y() { return this.rawName; }
 
+		/// <summary>The namespace URI of the element (ScriptParser tells its handler of it with each tag).</summary>
+		public string GetNamespaceUri() { return this.namespaceUri; }
+
 		/// <summary>The prefix ("mirorel" of "mirorel:finally"), empty without one.</summary>
 		public string GetPrefix() { return this.prefix; }
 

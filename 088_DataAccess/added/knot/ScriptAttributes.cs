@@ -27,6 +27,9 @@ namespace DataAccess
 		public string GetName() { return this.localName; }
 
 		public string GetValue() { return this.attributeValue; }
+
+		/// <summary>The prefix ("other" of other:isinternal; FeedInfo keeps the info's other:* attributes).</summary>
+		public string GetPrefix() { return this.prefix; }
 	}
 
 	/// <summary>

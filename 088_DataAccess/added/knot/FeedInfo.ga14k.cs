@@ -1,0 +1,397 @@
+using System.Collections.Generic;
+using System.Text;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// The info block of a script (mirorel:info; InfoProvider reads it, ScriptElement runs and describes the script with it,
+	/// RelationalDataAccess lists the script as a table or procedure, WsdlGenerator writes its WSDL). Ported from 090's
+	/// CacheInfo (090_OAuthClient/added/Script/CacheInfo.cs: read from the info element's attributes and its input, output
+	/// and attr children; the call's input; the usage text of "info" mode) with the members of 087's CommandResult
+	/// (087_SqlFunctions/added/knot/CommandResult*.cs, Script.c11a.cs) under 088's names: jxg the file (eej), jxr made by
+	/// the script itself (eew), f()/a() the methods (s/m), q() the output prefix (f()), E an attribute (f(name, default)), j and
+	/// e the restricted users and roles (eet, eeu), jxe and jxf the declared namespace prefixes and URIs (eeh, eei), x the
+	/// element kept under each method (j), Y "info" mode (b), V the call's input (r), U a data script's input (n); T and X the
+	/// inputs and outputs (KPV, as WsdlGenerator reads them), Attributes the other:* attributes (OtherAttributes).
+	/// </summary>
+	internal sealed class FeedInfo
+	{
+		private readonly string name;
+		private readonly List<KPV> attributes = new List<KPV>();
+		private readonly Dictionary<string, string> infoAttributes = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
+		private KeyValueMap<string, ParseNode> operations;
+		private string prefix = "";
+		private string text;
+
+		public string Title = "";
+		public string Description = "";
+		public string OperationName;
+		public string Methods = "";
+		public string Properties = "";
+		/// <summary>The other:* attributes of the info, without their prefix (isinternal, IsHidden, ...).</summary>
+		public KeyValueMap<string, string> Attributes = new KeyValueMap<string, string>();
+		/// <summary>The inputs and the outputs (KPV).</summary>
+		public ObjectList T = new ObjectList();
+		public ObjectList X = new ObjectList();
+		/// <summary>The file of the script.</summary>
+		public string jxg;
+		/// <summary>The info was made by the script, which declares none.</summary>
+		public bool jxr;
+		/// <summary>The users and the roles the script is restricted to.</summary>
+		public string j;
+		public string e;
+		/// <summary>The prefixes and the URIs of the namespaces the info declares.</summary>
+		public ObjectList jxe = new ObjectList();
+		public ObjectList jxf = new ObjectList();
+
+		/// <summary>The info of a script name and its file (ScriptElement, 087's CommandResult(name, file)).</summary>
+		public FeedInfo(string name, string file)
+		{
+			this.name = name;
+			this.OperationName = name;
+			this.jxg = file;
+		}
+
+		/// <summary>Reads the info element: its attributes and its input, output, attr and ns children (090's CacheInfo.Read).</summary>
+		internal void Read(ParseNode info)
+		{
+			StringBuilder written = new StringBuilder();
+			Write(written, info);
+			this.text = written.ToString();
+			DictionaryEnumerator entries = info.X.C();
+			while (entries.XtN())
+			{
+				AttributeEntry attribute = (AttributeEntry)entries.XtX();
+				string key = attribute.Y().ToLower();
+				string value = attribute.q();
+				this.infoAttributes[attribute.Y()] = value;
+				if ("other".Equals(attribute.GetPrefix()))
+				{
+					this.Attributes.Put(attribute.Y(), value);
+				}
+				else if (key.StartsWith("desc"))
+				{
+					this.Description = value;
+				}
+				else if (key.StartsWith("title"))
+				{
+					this.Title = value;
+				}
+				else if (key.StartsWith("method"))
+				{
+					this.Methods = value;
+				}
+				else if (key.StartsWith("prefix"))
+				{
+					this.prefix = value;
+				}
+				else if (key.StartsWith("prop"))
+				{
+					this.Properties = value;
+				}
+				else if (key == "restrictuser")
+				{
+					this.j = value;
+				}
+				else if (key == "restrictrole")
+				{
+					this.e = value;
+				}
+			}
+			DictionaryEnumerator children = info.l().C();
+			while (children.XtN())
+			{
+				ParseNode child = (ParseNode)children.XtX();
+				string kind = child.w().ToLower();
+				if (kind == "ns")
+				{
+					string nsPrefix = null;
+					string uri = null;
+					DictionaryEnumerator values = child.X.C();
+					while (values.XtN())
+					{
+						AttributeEntry attribute = (AttributeEntry)values.XtX();
+						if (attribute.Y().ToLower() == "prefix")
+						{
+							nsPrefix = attribute.q();
+						}
+						else if (attribute.Y().ToLower() == "name")
+						{
+							uri = attribute.q();
+						}
+					}
+					if (nsPrefix != null && uri != null)
+					{
+						this.jxe.x(nsPrefix);
+						this.jxf.x(uri);
+					}
+				}
+				else if (kind == "input")
+				{
+					this.T.x(KPV.Read(child));
+				}
+				else if (kind == "output")
+				{
+					this.X.x(KPV.Read(child));
+				}
+				else if (kind == "attr")
+				{
+					this.attributes.Add(KPV.Read(child));
+				}
+			}
+		}
+
+		/// <summary>An element as text: its name as written, its attributes and its children (087's InfoCommand writes its info so).</summary>
+		private static void Write(StringBuilder written, ParseNode element)
+		{
+			written.Append('<').Append(element.Y());
+			DictionaryEnumerator entries = element.X.C();
+			while (entries.XtN())
+			{
+				AttributeEntry attribute = (AttributeEntry)entries.XtX();
+				string attributePrefix = attribute.GetPrefix();
+				written.Append(' ').Append(string.IsNullOrEmpty(attributePrefix) ? "" : attributePrefix + ":").Append(attribute.Y());
+				written.Append("=\"").Append(System.Security.SecurityElement.Escape(attribute.q())).Append('"');
+			}
+			written.Append('>');
+			DictionaryEnumerator children = element.l().C();
+			while (children.XtN())
+			{
+				Write(written, (ParseNode)children.XtX());
+			}
+			written.Append("</").Append(element.Y()).Append('>');
+		}
+
+		/// <summary>The name and the file of the script, and the info element as text (ScriptElement.WriteInfo; 087's O, a, G).</summary>
+		public string p() { return this.name; }
+
+		public string x() { return this.jxg; }
+
+		public string h() { return this.text ?? ""; }
+
+		/// <summary>The methods the script answers.</summary>
+		public string f() { return this.Methods; }
+
+		public void a(string methods) { this.Methods = methods ?? ""; }
+
+		/// <summary>The prefix of the output attributes, empty without one.</summary>
+		public string q() { return this.prefix; }
+
+		/// <summary>An attribute of the info element (PreventCSRF), else the default.</summary>
+		public string E(string attributeName, string defaultValue)
+		{
+			string value;
+			return this.infoAttributes.TryGetValue(attributeName, out value) ? value : defaultValue;
+		}
+
+		/// <summary>The element of a child script kept under each method it answers (087's CommandResult.j, 089's RegisterOperations).</summary>
+		public void x(string methods, ParseNode element)
+		{
+			if (StringUtil.IsNullOrEmpty(methods) || element == null)
+			{
+				return;
+			}
+			string[] names = StringUtil.Split(methods, true, ",");
+			if (this.operations == null)
+			{
+				this.operations = new KeyValueMap<string, ParseNode>();
+			}
+			for (int index = 0; index < names.Length; index++)
+			{
+				string method = names[index].Trim().ToLower();
+				if (method.Length > 0 && !this.operations.ContainsKey(method))
+				{
+					this.operations.Put(method, element);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The input of a call (090's CacheInfo.H, 087's r): each declared input takes its given value, else its default; a
+		/// required input without either, or a value that is not one of the input's eligible values, is refused.
+		/// </summary>
+		public DataItem V(DataItem given, ExecutionContext context)
+		{
+			DataItem parameters = new DataItem();
+			for (int index = 0; index < this.T.f(); index++)
+			{
+				KPV input = (KPV)this.T.h(index);
+				if (input.N == "*" || input.N.Length == 0)
+				{
+					continue;
+				}
+				string value = given == null ? null : given.GetValue(input.N, true);
+				if (value == null)
+				{
+					value = input.Default;
+				}
+				if (value == null)
+				{
+					if (input.Required)
+					{
+						throw new ProviderException(this.name, "The operation " + this.name + " requires the input '" + input.N + "'.");
+					}
+					continue;
+				}
+				if (input.Values.Count > 0 && !input.Values.Contains(value))
+				{
+					throw new ProviderException(this.name, "The operation " + this.name + " expects one of the following as a value for the input '" + input.N + "'. The eligible values are: " + string.Join(", ", input.Values));
+				}
+				parameters.SetValue(input.N, value);
+			}
+			return parameters;
+		}
+
+		/// <summary>
+		/// The input of a data script's call (.rsd/.rsc; 087's CommandResult.n): the inputs as V takes them, then its attributes
+		/// (attr), each one value from the posted data (_postdata) else the given input; more than one given value, or a value
+		/// that is not one of the eligible ones, is refused.
+		/// </summary>
+		public DataItem U(DataItem given, ExecutionContext context)
+		{
+			DataItem parameters = this.V(given, context);
+			DataItem posted = context.xT("_postdata");
+			foreach (KPV attribute in this.attributes)
+			{
+				if (attribute.N == "*" || attribute.N.Length == 0)
+				{
+					continue;
+				}
+				if (given != null && given.CountValues(attribute.N, true) > 1)
+				{
+					throw new ProviderException(this.name, "The data table " + this.name + " expects a single value for the attribute '" + attribute.N + "'. More than one value was provided.");
+				}
+				string value = posted == null ? null : posted.GetValue(attribute.N, false);
+				if (value == null && given != null)
+				{
+					value = given.GetValue(attribute.N, true);
+				}
+				if (value == null)
+				{
+					continue;
+				}
+				if (attribute.Values.Count > 0 && !attribute.Values.Contains(value))
+				{
+					throw new ProviderException(this.name, "The data table " + this.name + " expects one of the following as a value for the attribute '" + attribute.N + "'. The eligible values are: " + string.Join(", ", attribute.Values));
+				}
+				parameters.SetValue(attribute.N, value);
+			}
+			return parameters;
+		}
+
+		/// <summary>Describes the script ("info" mode, 090's CacheInfo.P): its usage text goes to the stream of the run, else out as the "info" attribute of an item.</summary>
+		public void Y(ExecutionContext context)
+		{
+			string text = this.UsageText();
+			StreamWrapper stream = context.pY();
+			if (stream != null)
+			{
+				stream.Write(Encoding.UTF8.GetBytes(text));
+				return;
+			}
+			DataItem item = new DataItem();
+			item.SetValue("info", text);
+			context.xF(item);
+		}
+
+		private string UsageText()
+		{
+			StringBuilder text = new StringBuilder();
+			text.Append("\n\n Usage Info \n-------------\n\n");
+			text.Append(" Name".PadRight(16)).Append(string.IsNullOrEmpty(this.Title) ? this.name : this.Title).Append('\n');
+			text.Append(" Description".PadRight(16)).Append(this.Description).Append('\n');
+			text.Append(" Methods".PadRight(16)).Append(this.Methods).Append('\n');
+			List<KPV> inputs = new List<KPV>();
+			List<KPV> outputs = new List<KPV>();
+			for (int index = 0; index < this.T.f(); index++)
+			{
+				inputs.Add((KPV)this.T.h(index));
+			}
+			for (int index = 0; index < this.X.f(); index++)
+			{
+				outputs.Add((KPV)this.X.h(index));
+			}
+			Section(text, "Required Input Attributes", inputs.FindAll(p => p.Required));
+			Section(text, "Optional Input Attributes", inputs.FindAll(p => !p.Required));
+			Section(text, "Output Attributes", outputs);
+			Section(text, "Data Attributes", this.attributes);
+			return text.ToString();
+		}
+
+		private static void Section(StringBuilder text, string title, List<KPV> parameters)
+		{
+			if (parameters.Count == 0)
+			{
+				return;
+			}
+			text.Append("\n ").Append(title).Append(" \n").Append(new string('-', title.Length + 2)).Append("\n\n");
+			foreach (KPV parameter in parameters)
+			{
+				text.Append(" ").Append(parameter.N.PadRight(15)).Append(parameter.Description);
+				if (parameter.Default != null)
+				{
+					text.Append(" (default: ").Append(parameter.Default).Append(')');
+				}
+				if (parameter.Values.Count > 0)
+				{
+					text.Append(" (values: ").Append(string.Join(", ", parameter.Values)).Append(')');
+				}
+				text.Append('\n');
+			}
+		}
+	}
+
+	/// <summary>
+	/// An input, output or data attribute of an info block (FeedInfo.T and X; WsdlGenerator reads N the name and C the type):
+	/// 090's CacheInfo.Parameter, with the type (xs:type) that the WSDL writer reads.
+	/// </summary>
+	internal sealed class KPV
+	{
+		public string N = "";
+		public string C;
+		public string Description = "";
+		public bool Required;
+		public string Default;
+		public readonly List<string> Values = new List<string>();
+
+		internal static KPV Read(ParseNode element)
+		{
+			KPV parameter = new KPV();
+			DictionaryEnumerator entries = element.X.C();
+			while (entries.XtN())
+			{
+				AttributeEntry attribute = (AttributeEntry)entries.XtX();
+				string key = attribute.Y().ToLower();
+				string value = attribute.q();
+				if (key.StartsWith("nam"))
+				{
+					parameter.N = value;
+				}
+				else if (key.StartsWith("desc"))
+				{
+					parameter.Description = value;
+				}
+				else if (key.StartsWith("req"))
+				{
+					parameter.Required = value.ToLower().Equals("true");
+				}
+				else if (key.StartsWith("def"))
+				{
+					parameter.Default = value;
+				}
+				else if (key.StartsWith("value"))
+				{
+					foreach (string option in value.Split(','))
+					{
+						parameter.Values.Add(option.Trim());
+					}
+				}
+				else if (key == "type")
+				{
+					parameter.C = value;
+				}
+			}
+			return parameter;
+		}
+	}
+}
