@@ -5,7 +5,7 @@ namespace DataAccess
 	/// System.Data.EvdeFen.GoogleAnalytics.4.cs store it for a null value; RowSetReader reads it back as NULL; LoggedBatchManager
 	/// logs it as EXPLICIT_NULL). It is compared by reference, so it is a text of its own that no row value is.
 	/// </summary>
-	internal static class ExplicitNullMarker
+	internal static partial class ExplicitNullMarker
 	{
 		public static readonly string O = new string(new char[] { '\0' });
 	}

@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace DataAccess
 {
 	/// <summary>
 	/// The info block of a script (mirorel:info; InfoProvider reads it, ScriptElement runs and describes the script with it,
-	/// RelationalDataAccess lists the script as a table or procedure, WsdlGenerator writes its WSDL). Ported from 090's
-	/// CacheInfo (090_OAuthClient/added/Script/CacheInfo.cs: read from the info element's attributes and its input, output
-	/// and attr children; the call's input; the usage text of "info" mode) with the members of 087's CommandResult
-	/// (087_SqlFunctions/added/knot/CommandResult*.cs, Script.c11a.cs) under 088's names: jxg the file (eej), jxr made by
+	/// RelationalDataAccess lists the script as a table or procedure, WsdlGenerator writes its WSDL). Ported from 087's
+	/// CommandResult (087_SqlFunctions/added/knot/CommandResult*.cs, Script.c11a.cs: read from the info's text, u; the call's
+	/// input; the usage text of "info" mode, as 090's CacheInfo) under 088's names: jxg the file (eej), jxr made by
 	/// the script itself (eew), f()/a() the methods (s/m), q() the output prefix (f()), E an attribute (f(name, default)), j and
 	/// e the restricted users and roles (eet, eeu), jxe and jxf the declared namespace prefixes and URIs (eeh, eei), x the
 	/// element kept under each method (j), Y "info" mode (b), V the call's input (r), U a data script's input (n); T and X the
@@ -52,24 +52,75 @@ namespace DataAccess
 			this.jxg = file;
 		}
 
-		/// <summary>Reads the info element: its attributes and its input, output, attr and ns children (090's CacheInfo.Read).</summary>
-		internal void Read(ParseNode info)
+		private static readonly Regex Tag = new Regex("<\\s*(?:[\\w.-]+:)?([\\w.-]+)((?:[^>\"']|\"[^\"]*\"|'[^']*')*)>", RegexOptions.Compiled);
+		private static readonly Regex Attribute = new Regex("([\\w.:-]+)\\s*=\\s*(?:\"([^\"]*)\"|'([^']*)'|([^\\s>/]+))", RegexOptions.Compiled);
+
+		/// <summary>
+		/// Reads the info from its text, given in parts (InfoProvider: the start tag, the inner text, the end tag; 087's
+		/// CommandResult.u): the first tag is the info's, then its ns, input, output and attr tags.
+		/// </summary>
+		internal void u(string[] parts)
 		{
-			StringBuilder written = new StringBuilder();
-			Write(written, info);
-			this.text = written.ToString();
-			DictionaryEnumerator entries = info.X.C();
-			while (entries.XtN())
+			StringBuilder joined = new StringBuilder();
+			foreach (string part in parts)
 			{
-				AttributeEntry attribute = (AttributeEntry)entries.XtX();
-				string key = attribute.Y().ToLower();
-				string value = attribute.q();
-				this.infoAttributes[attribute.Y()] = value;
-				if ("other".Equals(attribute.GetPrefix()))
+				joined.Append(part);
+			}
+			this.text = joined.ToString();
+			bool first = true;
+			foreach (Match tag in Tag.Matches(this.text))
+			{
+				string kind = tag.Groups[1].Value.ToLowerInvariant();
+				Dictionary<string, string> values = ReadAttributes(tag.Groups[2].Value);
+				if (first)
 				{
-					this.Attributes.Put(attribute.Y(), value);
+					first = false;
+					this.ReadInfo(values);
+					continue;
 				}
-				else if (key.StartsWith("desc"))
+				if (kind == "ns")
+				{
+					string nsPrefix, uri;
+					if (values.TryGetValue("prefix", out nsPrefix) && values.TryGetValue("name", out uri))
+					{
+						this.jxe.x(nsPrefix);
+						this.jxf.x(uri);
+					}
+				}
+				else if (kind == "input")
+				{
+					this.T.x(KPV.Read(values));
+				}
+				else if (kind == "output")
+				{
+					this.X.x(KPV.Read(values));
+				}
+				else if (kind == "attr")
+				{
+					this.attributes.Add(KPV.Read(values));
+				}
+			}
+		}
+
+		private static Dictionary<string, string> ReadAttributes(string text)
+		{
+			Dictionary<string, string> values = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
+			foreach (Match attribute in Attribute.Matches(text))
+			{
+				string value = attribute.Groups[2].Success ? attribute.Groups[2].Value : attribute.Groups[3].Success ? attribute.Groups[3].Value : attribute.Groups[4].Value;
+				values[attribute.Groups[1].Value] = System.Net.WebUtility.HtmlDecode(value);
+			}
+			return values;
+		}
+
+		private void ReadInfo(Dictionary<string, string> values)
+		{
+			foreach (KeyValuePair<string, string> entry in values)
+			{
+				string key = entry.Key.ToLowerInvariant();
+				string value = entry.Value;
+				this.infoAttributes[entry.Key] = value;
+				if (key.StartsWith("desc"))
 				{
 					this.Description = value;
 				}
@@ -97,69 +148,11 @@ namespace DataAccess
 				{
 					this.e = value;
 				}
-			}
-			DictionaryEnumerator children = info.l().C();
-			while (children.XtN())
-			{
-				ParseNode child = (ParseNode)children.XtX();
-				string kind = child.w().ToLower();
-				if (kind == "ns")
+				else if (key.StartsWith("other:"))
 				{
-					string nsPrefix = null;
-					string uri = null;
-					DictionaryEnumerator values = child.X.C();
-					while (values.XtN())
-					{
-						AttributeEntry attribute = (AttributeEntry)values.XtX();
-						if (attribute.Y().ToLower() == "prefix")
-						{
-							nsPrefix = attribute.q();
-						}
-						else if (attribute.Y().ToLower() == "name")
-						{
-							uri = attribute.q();
-						}
-					}
-					if (nsPrefix != null && uri != null)
-					{
-						this.jxe.x(nsPrefix);
-						this.jxf.x(uri);
-					}
-				}
-				else if (kind == "input")
-				{
-					this.T.x(KPV.Read(child));
-				}
-				else if (kind == "output")
-				{
-					this.X.x(KPV.Read(child));
-				}
-				else if (kind == "attr")
-				{
-					this.attributes.Add(KPV.Read(child));
+					this.Attributes.Put(entry.Key.Substring("other:".Length), value);
 				}
 			}
-		}
-
-		/// <summary>An element as text: its name as written, its attributes and its children (087's InfoCommand writes its info so).</summary>
-		private static void Write(StringBuilder written, ParseNode element)
-		{
-			written.Append('<').Append(element.Y());
-			DictionaryEnumerator entries = element.X.C();
-			while (entries.XtN())
-			{
-				AttributeEntry attribute = (AttributeEntry)entries.XtX();
-				string attributePrefix = attribute.GetPrefix();
-				written.Append(' ').Append(string.IsNullOrEmpty(attributePrefix) ? "" : attributePrefix + ":").Append(attribute.Y());
-				written.Append("=\"").Append(System.Security.SecurityElement.Escape(attribute.q())).Append('"');
-			}
-			written.Append('>');
-			DictionaryEnumerator children = element.l().C();
-			while (children.XtN())
-			{
-				Write(written, (ParseNode)children.XtX());
-			}
-			written.Append("</").Append(element.Y()).Append('>');
 		}
 
 		/// <summary>The name and the file of the script, and the info element as text (ScriptElement.WriteInfo; 087's O, a, G).</summary>
@@ -343,7 +336,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// An input, output or data attribute of an info block (FeedInfo.T and X; WsdlGenerator reads N the name and C the type):
-	/// 090's CacheInfo.Parameter, with the type (xs:type) that the WSDL writer reads.
+	/// 087's CommandResult.Parameter, with the type (xs:type, as 087's FeedParser reads an info's inputs) that the WSDL writer reads.
 	/// </summary>
 	internal sealed class KPV
 	{
@@ -354,15 +347,13 @@ namespace DataAccess
 		public string Default;
 		public readonly List<string> Values = new List<string>();
 
-		internal static KPV Read(ParseNode element)
+		internal static KPV Read(Dictionary<string, string> values)
 		{
 			KPV parameter = new KPV();
-			DictionaryEnumerator entries = element.X.C();
-			while (entries.XtN())
+			foreach (KeyValuePair<string, string> entry in values)
 			{
-				AttributeEntry attribute = (AttributeEntry)entries.XtX();
-				string key = attribute.Y().ToLower();
-				string value = attribute.q();
+				string key = entry.Key.ToLowerInvariant();
+				string value = entry.Value;
 				if (key.StartsWith("nam"))
 				{
 					parameter.N = value;
@@ -373,7 +364,7 @@ namespace DataAccess
 				}
 				else if (key.StartsWith("req"))
 				{
-					parameter.Required = value.ToLower().Equals("true");
+					parameter.Required = value.ToLowerInvariant().Equals("true");
 				}
 				else if (key.StartsWith("def"))
 				{
@@ -386,7 +377,7 @@ namespace DataAccess
 						parameter.Values.Add(option.Trim());
 					}
 				}
-				else if (key == "type")
+				else if (key == "xs:type")
 				{
 					parameter.C = value;
 				}

@@ -13,6 +13,8 @@ namespace DataAccess
 	/// nyG ClearBuffer, nyh FlushWrites, nyX CommitChanges, GG RenameItem, Ln AddIndex the start tag, Gh SetOwner), under the
 	/// runner's names: S strict (r), a tree (E), jug the current element (d), juv the path (K), juw the script's directory (a),
 	/// jus the line (jph), e the offset, jut and juu where the caller's own text starts (jpi, jpj), U feed (S), J select (F).
+	/// As 087's MarkupParser2 (the script runner's parser there), the handler is told of every element, and once tag
+	/// prefixes are registered (Z) other markup is text.
 	/// </summary>
 	internal sealed class ScriptParser
 	{
@@ -50,14 +52,34 @@ namespace DataAccess
 		/// <summary>Whether the elements are linked into a tree.</summary>
 		public void a(bool value) { this.buildTree = value; }
 
-		/// <summary>Registers a prefix ("api:") that elements may use without declaring it.</summary>
+		/// <summary>
+		/// Registers a tag prefix ("api:"; 087's MarkupParser2.AddRawTextTag): once one is registered, only a tag whose name
+		/// starts with a registered prefix is an element, and any other markup is text of the current element (the HTML of a
+		/// script prints); with none registered (a feed), every tag is an element.
+		/// </summary>
 		public void Z(string prefix)
 		{
-			string name = prefix.EndsWith(":") ? prefix.Substring(0, prefix.Length - 1) : prefix;
-			if (!this.knownPrefixes.Contains(name))
+			if (!this.knownPrefixes.Contains(prefix))
 			{
-				this.knownPrefixes.Add(name);
+				this.knownPrefixes.Add(prefix);
 			}
+		}
+
+		/// <summary>087's MarkupParser2.IsAcceptedTag: every name without registered prefixes, else a name that starts with one.</summary>
+		private bool IsAcceptedTag(string name)
+		{
+			if (this.knownPrefixes.Count == 0)
+			{
+				return true;
+			}
+			foreach (string tag in this.knownPrefixes)
+			{
+				if (name.StartsWith(tag))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -237,7 +259,16 @@ namespace DataAccess
 				return 0;
 			}
 			string tag = this.source.ToString(this.position + 1, end - this.position - 1);
-			if (tag.StartsWith("!"))
+			if (!tag.StartsWith("!") && !IsAcceptedTag(NameOf(tag)))
+			{
+				string markup = "<" + tag + ">";
+				if (this.jug != null)
+				{
+					this.jug.jvb.Append(markup);
+				}
+				this.handler.AppendText(markup);
+			}
+			else if (tag.StartsWith("!"))
 			{
 				string[] words = tag.Substring(1).Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 				string[] arguments = new string[Math.Max(0, words.Length - 1)];
@@ -253,6 +284,18 @@ namespace DataAccess
 				StartTag(tag, this.position, end + 1);
 			}
 			return end + 1 - this.position;
+		}
+
+		/// <summary>The name of a start or end tag's text ("/api:call" and "api:call a='1'" give "api:call").</summary>
+		private static string NameOf(string tag)
+		{
+			string name = tag.StartsWith("/") ? tag.Substring(1) : tag;
+			int end = 0;
+			while (end < name.Length && !char.IsWhiteSpace(name[end]) && name[end] != '/')
+			{
+				end++;
+			}
+			return name.Substring(0, end);
 		}
 
 		/// <summary>The offset of the '>' that closes the tag at the current position, -1 when not fed yet.</summary>
@@ -332,12 +375,7 @@ namespace DataAccess
 				this.jug.x(node);
 			}
 			this.jug = node;
-			// Markup that is not a keyword (the attr, input and output entries of an info block) stays in the tree for
-			// the keyword that reads it; the runner is told only of keywords.
-			if (IsScriptKeyword(rawName))
-			{
-				this.handler.AddIndex(node.GetNamespaceUri(), node.w(), rawName, empty);
-			}
+			this.handler.AddIndex(node.GetNamespaceUri(), node.w(), rawName, empty);
 			if (empty)
 			{
 				CloseCurrent(true);
@@ -356,10 +394,7 @@ namespace DataAccess
 		private void CloseCurrent(bool empty)
 		{
 			ParseNode node = this.jug;
-			if (IsScriptKeyword(node.Y()))
-			{
-				this.handler.AddColumn(node.GetNamespaceUri(), node.w(), node.Y(), empty);
-			}
+			this.handler.AddColumn(node.GetNamespaceUri(), node.w(), node.Y(), empty);
 			Dictionary<string, string> scope = this.scopes[this.scopes.Count - 1];
 			this.scopes.RemoveAt(this.scopes.Count - 1);
 			foreach (KeyValuePair<string, string> declared in scope)
@@ -383,7 +418,7 @@ namespace DataAccess
 					return uri;
 				}
 			}
-			if (this.strict && prefix.Length > 0 && !this.knownPrefixes.Contains(prefix))
+			if (this.strict && prefix.Length > 0 && !this.knownPrefixes.Contains(prefix + ":"))
 			{
 				throw new ProviderException("mirorel:parse", "The prefix '" + prefix + "' at line " + this.jus + " is not declared.");
 			}
@@ -497,12 +532,6 @@ namespace DataAccess
 				i = semicolon + 1;
 			}
 			return result.ToString();
-		}
-
-		/// <summary>090's KeywordInfo.IsScriptKeyword: a name under the mirorel, api or arc prefix.</summary>
-		private static bool IsScriptKeyword(string name)
-		{
-			return name != null && (name.StartsWith("mirorel:") || name.StartsWith("api:") || name.StartsWith("arc:"));
 		}
 	}
 
