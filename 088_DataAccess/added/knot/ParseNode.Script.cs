@@ -29,6 +29,9 @@ namespace DataAccess
 		internal ScriptParser jvf;
 		/// <summary>The line of the element in the source.</summary>
 		internal int L;
+		/// <summary>Where the element's start tag begins and ends in the parser's source (ScriptParser sets them; CodeEmitter.g writes the tag).</summary>
+		internal int TagStart;
+		internal int TagEnd;
 		/// <summary>The text of the element.</summary>
 		internal TextBuffer jvb = new TextBuffer();
 		/// <summary>The keyword (or other object) made of the element.</summary>

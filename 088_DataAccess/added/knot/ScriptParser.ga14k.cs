@@ -65,6 +65,14 @@ namespace DataAccess
 			}
 		}
 
+		/// <summary>The source text between two offsets (090's ParseContext.l; CodeEmitter.g writes an element's start tag with it).</summary>
+		public string l(int start, int end)
+		{
+			start = Math.Max(0, Math.Min(start, this.source.Length));
+			end = Math.Max(start, Math.Min(end, this.source.Length));
+			return this.source.ToString(start, end - start);
+		}
+
 		/// <summary>087's MarkupParser2.IsAcceptedTag: every name without registered prefixes, else a name that starts with one.</summary>
 		private bool IsAcceptedTag(string name)
 		{
@@ -366,6 +374,8 @@ namespace DataAccess
 			}
 			string prefix = PrefixOf(rawName);
 			ParseNode node = new ParseNode(this.jug, Resolve(prefix), rawName, prefix, LocalOf(rawName), attributes, namespaces, -1, -1, this, this.jus);
+			node.TagStart = start;
+			node.TagEnd = end;
 			if (this.jug == null)
 			{
 				this.root = node;
