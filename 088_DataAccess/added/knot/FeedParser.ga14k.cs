@@ -182,7 +182,7 @@ namespace DataAccess
 			}
 			else if (node.x() != null && node.x().w().Equals(this.rootName))
 			{
-				DataItem data = this.context.GetMeta();
+				DataItem data = this.context.D();
 				if (node.Y().Equals("info"))
 				{
 					AddInfo(data, node);
@@ -285,11 +285,5 @@ namespace DataAccess
 		public void RenameItem(string oldName, string newName) { }
 
 		public void SetOwner(string name, string owner) { }
-	}
-
-	internal partial class ExecutionContext
-	{
-		/// <summary>The meta item on top (FeedParser puts a feed's own elements in it, the header RssFeedProcessor pushes with xK; 090's ExecutionContext2.Z).</summary>
-		public DataItem GetMeta() { return this.metas.Count == 0 ? null : this.metas[this.metas.Count - 1]; }
 	}
 }
