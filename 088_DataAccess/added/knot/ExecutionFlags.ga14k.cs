@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace DataAccess
 {
 	/// <summary>
@@ -14,7 +12,18 @@ namespace DataAccess
 	internal sealed class ExecutionFlags
 	{
 		private static readonly object flagLock = new object();
-		private static readonly Dictionary<int, bool> flags = new Dictionary<int, bool>();
+		private static long flagBits;
+
+		/// <summary>087's static constructor: switches 10, 2 and 3 set off.</summary>
+		static ExecutionFlags()
+		{
+			lock (flagLock)
+			{
+				S(10, false);
+				S(2, false);
+				S(3, false);
+			}
+		}
 
 		public ColumnIndex x = new ColumnIndex();
 		public string C;
@@ -47,23 +56,42 @@ namespace DataAccess
 			return copy;
 		}
 
-		/// <summary>Sets an engine switch (087's SetFlag; EngineContext turns 40 and 41 off for its disabled options).</summary>
+		/// <summary>
+		/// Sets an engine switch (087's SetFlag; EngineContext turns 40 and 41 off for its disabled options), in 087's bits: a
+		/// switch whose bit is clear reads on, except 0 and 1, which read on with their bit set; 64 and above are ignored.
+		/// </summary>
 		public static void S(int flag, bool value)
 		{
+			if (flag >= 64)
+			{
+				return;
+			}
 			lock (flagLock)
 			{
-				flags[flag] = value;
+				if (value ^ IsDefaultOn(flag))
+				{
+					flagBits &= ~(1L << flag);
+				}
+				else
+				{
+					flagBits |= 1L << flag;
+				}
 			}
 		}
 
-		/// <summary>An engine switch (087's GetFlag): on until set off, as the only setter, EngineContext, turns its disabled options off.</summary>
+		/// <summary>An engine switch (087's GetFlag), off for 64 and above.</summary>
 		public static bool V(int flag)
 		{
-			lock (flagLock)
+			if (flag >= 64)
 			{
-				bool value;
-				return !flags.TryGetValue(flag, out value) || value;
+				return false;
 			}
+			return ((flagBits >> flag & 1L) == 0L) ^ IsDefaultOn(flag);
+		}
+
+		private static bool IsDefaultOn(int flag)
+		{
+			return flag == 1 || flag == 0;
 		}
 	}
 
