@@ -99,6 +99,10 @@ namespace DataAccess
 			{
 				keyword = new CompiledScript(node);
 			}
+			else if (IfNode.Definition.g(name))
+			{
+				keyword = new IfNode(node);
+			}
 			else if (ScriptElement.ScriptKeyword.g(name))
 			{
 				keyword = new ScriptElement(node);
