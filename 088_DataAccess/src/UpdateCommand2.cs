@@ -76,7 +76,7 @@ namespace DataAccess
                     ValidateUpdateColumns(Connection, Parser.GetUpdate(), TableCache, validations);
 
                 if (ivf)
-                    T();
+                    CheckNotView();
 
                 if (Connection.GetBoolOption(EvdeFen.Sql.DbOptions.ValidateColumnType, false) && iva != null && iva.Size() == 0)
                     InsertCommand2.ValidateColumnTypes(Parser.GetUpdate(), GetColumnMetadata(GetMetadata()));

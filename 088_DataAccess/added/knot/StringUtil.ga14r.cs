@@ -1,0 +1,8 @@
+namespace DataAccess
+{
+	internal static partial class StringUtil
+	{
+		// 087's StringUtil2.QP at FileWriter's place (OpenFileForWrite): the context's file service, read as StringUtil.p reads it.
+		public static IServiceLocator sJ(CacheContext context) { return (IServiceLocator)context.dQ("file.service"); }
+	}
+}
