@@ -21,12 +21,3 @@ namespace DataAccess
 		ItemList2<BoundaryEvaluator> Nj() { return GetSecondaryChain(); }
 	}
 }
-
-namespace DataAccess
-{
-	internal partial interface BoundaryEvaluator
-	{
-		// RowValue.SetPosition hands its position to its parent: the parent's SetPosition.
-		void P(int a) { SetPosition(a); }
-	}
-}

@@ -1,0 +1,43 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// Four more of 087's ICondition members, paired by place as BoundaryEvaluator.Names.cs pairs the others: FormulaColumnBase2
+	/// declares them in the order of 087's ExpressionNode (GetArity GetColumnPosition, GetDepth GetRowSlot, SetLength SetRowSlot,
+	/// GetDisplayName GetAlias2); ValueList in the order of ExpressionGroup (GetMaxValue MaxCost, SetRank SetPosition, GetDescription
+	/// GetLabel; its depth is ExpressionList's GetVersion, TypeList's GetDepth) and QueryExpressionBase in QueryNode's (GetColumnIndex
+	/// GetRowIndex, SetResultIndex SetPosition, GetResultIndex GetPosition, GetColumnName), as 087's ICondition.maps.cs maps them.
+	/// </summary>
+	internal partial interface BoundaryEvaluator
+	{
+		int GetColumnPosition();
+		int GetRowSlot();
+		void SetRowSlot(int slot);
+		string GetAlias2();
+
+		// 087's PivotFormulaColumn and unpivot read a child's column info at its GetDepth, as SqlHelpers does at GetRowSlot.
+		int GetPosition() => GetRowSlot();
+		// The unpivot's sources' children: 087's ICondition.GetChildren, the operands (Xr).
+		BoundaryEvaluator[] GetSources() => Xr();
+		// InTargetList asks the root's distinct flag: ValueList's IsDistinct is its second flag (XG), as Names.cs pairs it.
+		bool IsDistinct() => XG();
+		// RowValue hands its position to its parent as 087's RowValue hands SetRank to its owner's SetLength: SetRowSlot.
+		void P(int a) { SetRowSlot(a); }
+	}
+
+	internal abstract partial class ValueList
+	{
+		int BoundaryEvaluator.GetColumnPosition() => MaxCost();
+		int BoundaryEvaluator.GetRowSlot() => GetVersion();
+		void BoundaryEvaluator.SetRowSlot(int slot) => SetPosition(slot);
+		string BoundaryEvaluator.GetAlias2() => GetLabel();
+		int BoundaryEvaluator.GetPosition() => GetVersion();
+	}
+
+	internal abstract partial class QueryExpressionBase
+	{
+		int BoundaryEvaluator.GetColumnPosition() => GetRowIndex();
+		int BoundaryEvaluator.GetRowSlot() => GetPosition();
+		void BoundaryEvaluator.SetRowSlot(int slot) => SetPosition(slot);
+		string BoundaryEvaluator.GetAlias2() => GetColumnName();
+	}
+}
