@@ -18,10 +18,18 @@ namespace DataAccess
 		int GetPosition() => GetRowSlot();
 		// The unpivot's sources' children: 087's ICondition.GetChildren, the operands (Xr).
 		BoundaryEvaluator[] GetSources() => Xr();
-		// InTargetList asks the root's distinct flag: ValueList's IsDistinct is its second flag (XG), as Names.cs pairs it.
-		bool IsDistinct() => XG();
+		// 087's ICondition.HasOrder, which its InTargetList twin asks of the root (ValueList's IsDistinct at ExpressionGroup's
+		// HasOrder): false unless a list says so, as 087's default.
+		bool IsDistinct() { return false; }
 		// RowValue hands its position to its parent as 087's RowValue hands SetRank to its owner's SetLength: SetRowSlot.
 		void P(int a) { SetRowSlot(a); }
+	}
+
+	internal partial interface CompositeNode
+	{
+		// 087's ChildNode.IsUnknown, which its InTargetList twin asks of each term (ValueList's IsSingleRow at ExpressionGroup's
+		// IsUnknown): false unless a list says so, as 087's default.
+		bool IsSingleRow() { return false; }
 	}
 
 	internal abstract partial class ValueList
