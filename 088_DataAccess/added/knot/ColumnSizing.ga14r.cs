@@ -7,7 +7,8 @@ namespace DataAccess
 
 		// StatementColumnResolver's constant column: its result stands in ColumnInfo's scale place: GetDefaultScale (as U(int)).
 		public static int GetDefaultColumnPrecision(int dataType) { return GetDefaultScale(dataType); }
-			private static readonly string[] EngineTypeNames = { "string", "longvarchar", "tinyint", "int", "integer", "int32", "long", "int64", "bigint", "short", "int16", "smallint", "bool", "boolean", "float", "real", "double", "decimal", "numeric", "datetime", "timestamp", "date", "time", "timespan", "binary", "varbinary", "longvarbinary", "uuid" };
+
+		private static readonly string[] EngineTypeNames = { "string", "longvarchar", "tinyint", "int", "integer", "int32", "long", "int64", "bigint", "short", "int16", "smallint", "bool", "boolean", "float", "real", "double", "decimal", "numeric", "datetime", "timestamp", "date", "time", "timespan", "binary", "varbinary", "longvarbinary", "uuid" };
 
 		/// <summary>ColumnTable's type name of a column, 087's DataTypeSizing.j at its twin's place (ported from 090's
 		/// SchemaBuilder.GetDataTypeName): the extension's name first, then the column's own, read again through its code
