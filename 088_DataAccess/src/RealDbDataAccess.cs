@@ -3017,7 +3017,7 @@ namespace DataAccess {
     /// </summary>
     public string QuoteIdentifier(string identifier)
     {
-      return this.rebuildOptions.QuoteIdentifierWithDot(Kgb.J(identifier, this.rebuildOptions));
+      return this.rebuildOptions.QuoteIdentifierWithDot(IdentifierQuoter.J(identifier, this.rebuildOptions));
     }
 
     protected internal virtual IRowMapper CreateTransferLogger() {
