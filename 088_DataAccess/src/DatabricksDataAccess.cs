@@ -71,7 +71,7 @@ namespace DataAccess
 			{
 				SqlAlterTableStatement alterStatement = (SqlAlterTableStatement)statement;
 
-				if (alterStatement.GetAlterTableAction().GetAlterOption() == AlterTableStatement.AlterOption.ADD_FIELD)
+				if (alterStatement.GetAlterTableAction().GetAlterOption() == SqlAlterOptions.ADD_COLUMN)
 				{
 					string sql = alterStatement.ToString();
 					string upperSql = sql.ToUpper();
