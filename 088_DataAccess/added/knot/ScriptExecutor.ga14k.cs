@@ -39,6 +39,10 @@ namespace DataAccess
 			{
 				keyword = new SetElement(node);
 			}
+			else if (ForNode.jrj.g(name))
+			{
+				keyword = new ForNode(node);
+			}
 			else if (EnumerateNode.Descriptor.g(name))
 			{
 				keyword = new EnumerateNode(node);
