@@ -23,21 +23,21 @@ public static Type GetFunctionType(string name)
     // The map is filled completely before being assigned, so a reader that passes the unlocked
     // check never sees a partly built table.
     KeyValueMap<string,Type> map = new KeyValueMap<string,Type>();
-    map.x("MELMETRO.FORMATTERS.ABS2", typeof(gJK));
-    map.x("MELMETRO.FORMATTERS.ACOS", typeof(gJV));
-    map.x("MELMETRO.FORMATTERS.ASCII", typeof(gJI));
-    map.x("MELMETRO.FORMATTERS.ASIN", typeof(gJW));
-    map.x("MELMETRO.FORMATTERS.ATAN", typeof(gJq));
-    map.x("MELMETRO.FORMATTERS.ATN2", typeof(gJP));
-    map.x("MELMETRO.FORMATTERS.CEILING2", typeof(gJX));
-    map.x("MELMETRO.FORMATTERS.CHAR2", typeof(gJH));
-    map.x("MELMETRO.FORMATTERS.CHARINDEX", typeof(gJt));
-    map.x("MELMETRO.FORMATTERS.CONCAT", typeof(gJb));
-    map.x("MELMETRO.FORMATTERS.CONTAINS2", typeof(gJd));
-    map.x("MELMETRO.FORMATTERS.COS", typeof(gJF));
-    map.x("MELMETRO.FORMATTERS.COT", typeof(gJJ));
-    map.x("MELMETRO.FORMATTERS.CURRENT_DATE", typeof(gJM));
-    map.x("MELMETRO.FORMATTERS.CURRENT_TIMESTAMP", typeof(gJY));
+    map.x("MELMETRO.FORMATTERS.ABS2", typeof(AbsFunction2));
+    map.x("MELMETRO.FORMATTERS.ACOS", typeof(AcosFunction2));
+    map.x("MELMETRO.FORMATTERS.ASCII", typeof(AsciiFunction2));
+    map.x("MELMETRO.FORMATTERS.ASIN", typeof(AsinFunction2));
+    map.x("MELMETRO.FORMATTERS.ATAN", typeof(AtanFunction2));
+    map.x("MELMETRO.FORMATTERS.ATN2", typeof(Atan2Function2));
+    map.x("MELMETRO.FORMATTERS.CEILING2", typeof(CeilingFunction2));
+    map.x("MELMETRO.FORMATTERS.CHAR2", typeof(CharFunction2));
+    map.x("MELMETRO.FORMATTERS.CHARINDEX", typeof(CharIndexFunction2));
+    map.x("MELMETRO.FORMATTERS.CONCAT", typeof(ConcatFunction2));
+    map.x("MELMETRO.FORMATTERS.CONTAINS2", typeof(ContainsFunction2));
+    map.x("MELMETRO.FORMATTERS.COS", typeof(CosFunction2));
+    map.x("MELMETRO.FORMATTERS.COT", typeof(CotFunction2));
+    map.x("MELMETRO.FORMATTERS.CURRENT_DATE", typeof(CurrentDateFunction2));
+    map.x("MELMETRO.FORMATTERS.CURRENT_TIMESTAMP", typeof(CurrentTimestampFunction2));
     map.x("MELMETRO.FORMATTERS.DATEADD2", typeof(gJc));
     map.x("MELMETRO.FORMATTERS.DATEDIFF2", typeof(gJR));
     map.x("MELMETRO.FORMATTERS.DATEFROMPARTS", typeof(gJE));
