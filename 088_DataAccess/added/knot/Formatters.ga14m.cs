@@ -872,7 +872,7 @@ namespace DataAccess
 				{
 					// Parse errors and evaluation errors both surface as a ProviderException
 					// tagged EXPR.
-					throw new ProviderException("EXPR", SqlFunctions.StringUtil2.QA(exception));
+					throw new ProviderException("EXPR", StringUtil.GetMessage(exception));
 				}
 			}
 			else
@@ -889,7 +889,7 @@ namespace DataAccess
 			}
 			catch (ExpressionException expressionException)
 			{
-				throw new ProviderException("EXPR", SqlFunctions.StringUtil2.QA(expressionException));
+				throw new ProviderException("EXPR", StringUtil.GetMessage(expressionException));
 			}
 		}
 	}
@@ -2285,7 +2285,7 @@ namespace DataAccess
 	{
 		public override string Format(string value, params string[] args)
 		{
-			return SqlFunctions.StringUtil2.TrimStart(value);
+			return value == null ? null : value.TrimStart();
 		}
 	}
 
@@ -2294,7 +2294,7 @@ namespace DataAccess
 	{
 		public override string Format(string value, params string[] args)
 		{
-			return SqlFunctions.StringUtil2.TrimEnd(value);
+			return value == null ? null : value.TrimEnd();
 		}
 	}
 
