@@ -234,7 +234,6 @@ namespace DataAccess
 	/// <summary>DATEFROMPARTS (087's DateFromPartsFunction).</summary>
 	internal class gJE : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Evaluates the method with the specified arguments.
 		/// </summary>
@@ -515,7 +514,6 @@ namespace DataAccess
 	/// <summary>DATETIME2FROMPARTS (087's DateTime2FromPartsFunction).</summary>
 	internal class gJz : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Evaluates the method with the specified arguments.
 		/// </summary>
@@ -604,7 +602,6 @@ namespace DataAccess
 	/// <summary>DATETIMEFROMPARTS (087's DateTimeFromPartsFunction).</summary>
 	internal class gMn : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Evaluates the method with the specified arguments.
 		/// </summary>
@@ -676,11 +673,6 @@ namespace DataAccess
 		/// </summary>
 		private static DayOfMonth dayFormatter = new DayOfMonth();
 
-		public gMo()
-		{
-		}
-
-
 		public override string Evaluate(string[] args)
 		{
 			// Exactly one argument is accepted. The date string goes to the formatter unchanged.
@@ -695,11 +687,6 @@ namespace DataAccess
 	/// <summary>DEGREES (087's DegreesFunction).</summary>
 	internal class gMl : FunctionBase2, IFormatter
 	{
-		public gMl()
-		{
-		}
-
-
 		public override string Evaluate(string[] args)
 		{
 			if (args.Length != 1)
@@ -722,11 +709,6 @@ namespace DataAccess
 	/// <summary>EOMONTH (087's EomonthFunction).</summary>
 	internal class gMS : FunctionBase2, IFormatter
 	{
-		public gMS()
-		{
-		}
-
-
 		public override string Evaluate(string[] args)
 		{
 			if (args.Length < 1)
@@ -789,11 +771,6 @@ namespace DataAccess
 	{
 		private static EndsWith endsWithFormatter = new EndsWith();
 
-		public gMg()
-		{
-		}
-
-
 		public override string Evaluate(string[] args)
 		{
 			if (args.Length != 2)
@@ -813,11 +790,6 @@ namespace DataAccess
 	/// <summary>EXP (087's ExpFunction).</summary>
 	internal class gMK : FunctionBase2, IFormatter
 	{
-		public gMK()
-		{
-		}
-
-
 		public override string Evaluate(string[] args)
 		{
 			// The input is parsed as a float, so it loses precision before being widened to
@@ -845,11 +817,6 @@ namespace DataAccess
 		/// removes entries.
 		/// </summary>
 		private KeyValueMap<string, Expression> parserCache = new KeyValueMap<string, Expression>();
-
-		public gMV()
-		{
-		}
-
 
 		public override string Evaluate(string[] args)
 		{
@@ -897,11 +864,6 @@ namespace DataAccess
 	/// <summary>FLOOR2 (087's FloorFunction2).</summary>
 	internal class gMI : FunctionBase2, IFormatter
 	{
-		public gMI()
-		{
-		}
-
-
 		public override string Evaluate(string[] args)
 		{
 			double[] value = new double[1];
@@ -923,11 +885,6 @@ namespace DataAccess
 	/// <summary>FORMAT (087's FormatFunction).</summary>
 	internal class gMW : FunctionBase2, IFormatter
 	{
-		public gMW()
-		{
-		}
-
-
 		public override string Evaluate(string[] args)
 		{
 			if (args == null || args.Length != 2)
@@ -961,28 +918,17 @@ namespace DataAccess
 	/// <summary>GETDATE (087's GetDateFunction2).</summary>
 	internal class gMX : CurrentTimestampFunction2, IFormatter
 	{
-		public gMX()
-		{
-		}
 	}
 
 	/// <summary>GETUTCDATE (087's GetUtcDateFunction2).</summary>
 	internal class gMH : gcl, IFormatter
 	{
-		public gMH()
-		{
-		}
 	}
 
 	/// <summary>INDEXOF (087's IndexOfFunction2).</summary>
 	internal class gMt : FunctionBase2, IFormatter
 	{
 		private static IndexOfFormatter indexOfFormatter = new IndexOfFormatter();
-
-		public gMt()
-		{
-		}
-
 
 		public override string Evaluate(string[] args)
 		{
@@ -1014,11 +960,6 @@ namespace DataAccess
 	/// <summary>ISDATE (087's IsDateFunction2).</summary>
 	internal class gMb : FunctionBase2, IFormatter
 	{
-		public gMb()
-		{
-		}
-
-
 		public override string Evaluate(string[] args)
 		{
 			if (args.Length < 1)
@@ -1066,11 +1007,6 @@ namespace DataAccess
 	/// <summary>ISNULL (087's IsNullFunction).</summary>
 	internal class gMd : FunctionBase2, IFormatter
 	{
-		public gMd()
-		{
-		}
-
-
 		public override string Evaluate(string[] args)
 		{
 			if (args.Length != 2)
@@ -1090,7 +1026,6 @@ namespace DataAccess
 	/// <summary>LEFT (087's LeftFunction).</summary>
 	internal class gME : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 2)
@@ -1123,7 +1058,6 @@ namespace DataAccess
 	/// <summary>LEN (087's LengthFunction).</summary>
 	internal class gMA : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 1)
@@ -1141,7 +1075,6 @@ namespace DataAccess
 	/// <summary>LOG (087's LogFunction).</summary>
 	internal class gMU : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length < 1)
@@ -1173,7 +1106,6 @@ namespace DataAccess
 	/// <summary>LOG10 (087's Log10Function).</summary>
 	internal class gMz : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length < 1)
@@ -1193,7 +1125,6 @@ namespace DataAccess
 	/// <summary>LOWER (087's LowerFunction).</summary>
 	internal class gYn : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 1)
@@ -1212,7 +1143,6 @@ namespace DataAccess
 	/// <summary>LTRIM (087's LeftTrimFunction).</summary>
 	internal class gYo : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 1)
@@ -1229,7 +1159,6 @@ namespace DataAccess
 	/// <summary>MONTH2 (087's MonthFunction).</summary>
 	internal class gYl : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 1)
@@ -1246,7 +1175,6 @@ namespace DataAccess
 	/// <summary>NCHAR (087's NcharFunction).</summary>
 	internal class gYg : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 1)
@@ -1279,7 +1207,6 @@ namespace DataAccess
 	/// <summary>PATINDEX (087's PatIndexFunction).</summary>
 	internal class gYS : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Only a leading and/or trailing % is supported. The rest of the pattern is used as a
 		/// regular expression.
@@ -1352,7 +1279,6 @@ namespace DataAccess
 	/// <summary>PI (087's PiFunction).</summary>
 	internal class gYK : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 0)
@@ -1366,7 +1292,6 @@ namespace DataAccess
 	/// <summary>POWER (087's PowerFunction).</summary>
 	internal class gYV : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 2)
@@ -1393,7 +1318,6 @@ namespace DataAccess
 	/// <summary>QUOTENAME (087's QuoteNameFunction2).</summary>
 	internal class gYI : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Wraps an identifier in delimiters and doubles any closing delimiter that appears inside
 		/// it.
@@ -1461,7 +1385,6 @@ namespace DataAccess
 	/// <summary>RADIANS (087's RadiansFunction2).</summary>
 	internal class gYW : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length < 1)
@@ -1481,7 +1404,6 @@ namespace DataAccess
 	/// <summary>RAND2 (087's RandFunction2).</summary>
 	internal class gYq : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length == 0)
@@ -1501,7 +1423,6 @@ namespace DataAccess
 	/// <summary>REPLACE2 (087's ReplaceFunction2).</summary>
 	internal class gYP : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a == null || a.Length != 3)
@@ -1528,7 +1449,6 @@ namespace DataAccess
 	/// <summary>REPLICATE (087's ReplicateFunction2).</summary>
 	internal class gYX : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 2)
@@ -1568,7 +1488,6 @@ namespace DataAccess
 	/// <summary>REVERSE (087's ReverseFunction2).</summary>
 	internal class gYH : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Reverses the characters of a string. A null input returns null.
 		/// </summary>
@@ -1592,7 +1511,6 @@ namespace DataAccess
 	/// <summary>RIGHT (087's RightFunction2).</summary>
 	internal class gYt : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 2)
@@ -1626,7 +1544,6 @@ namespace DataAccess
 	/// <summary>ROUND2 (087's RoundFunction2).</summary>
 	internal class gYb : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Rounds or truncates, keeping the same number of decimal places as the input text.
 		/// </summary>
@@ -1702,7 +1619,6 @@ namespace DataAccess
 	/// <summary>RTRIM (087's RightTrimFunction).</summary>
 	internal class gYd : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 1)
@@ -1719,7 +1635,6 @@ namespace DataAccess
 	/// <summary>SIGN (087's SignFunction2).</summary>
 	internal class gYF : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Returns the sign as "-1", "0" or "1".
 		/// </summary>
@@ -1751,7 +1666,6 @@ namespace DataAccess
 	/// <summary>SIN (087's SinFunction2).</summary>
 	internal class gYJ : FunctionBase2, IFormatter
 	{
-
 		public override string Evaluate(string[] a)
 		{
 			if (a.Length != 1)
@@ -1771,7 +1685,6 @@ namespace DataAccess
 	/// <summary>SMALLDATETIMEFROMPARTS (087's SmallDateTimeFromPartsFunction2).</summary>
 	internal class gYM : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Builds a date and time to the minute from five integer parts, with seconds fixed at 0.
 		/// </summary>
@@ -1837,7 +1750,6 @@ namespace DataAccess
 	/// <summary>SOUNDEX (087's SoundexFunction2).</summary>
 	internal class gYY : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Builds a four-character code: the first character as given, then digits for the letters
 		/// that follow.
@@ -1912,7 +1824,6 @@ namespace DataAccess
 	/// <summary>SPACE (087's SpaceFunction2).</summary>
 	internal class gYc : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Returns a string of spaces of the given length.
 		/// </summary>
@@ -1953,7 +1864,6 @@ namespace DataAccess
 	{
 		internal static byte[] ByteBuffer;
 
-
 		/// <summary>
 		/// Square root. Negative input gives NaN as text instead of an error.
 		/// </summary>
@@ -1976,7 +1886,6 @@ namespace DataAccess
 	/// <summary>SQUARE (087's SquareFunction2).</summary>
 	internal class gYE : FunctionBase2, IFormatter
 	{
-
 		/// <summary>
 		/// Squares the value by multiplying it by itself.
 		/// </summary>
