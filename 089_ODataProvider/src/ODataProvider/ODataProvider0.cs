@@ -585,7 +585,7 @@ namespace ODataProvider
 
             if (sqlParser.IsStoredProcedure())
             {
-                execStatement = sqlParser.GetExec();
+                execStatement = (SqlExecStatement)sqlParser.GetExec();
 
                 if (sqlParser.GetStatementType() == StatementType.EXEC)
                 {
@@ -603,7 +603,7 @@ namespace ODataProvider
                 try
                 {
                     procedures = Connection.GetProcedures(catalogName, schemaName, procedureName);
-                    parameters = Connection.GetProcedureParameters(catalogName, schemaName, procedureName);
+                    parameters = new StoredProcedureParameterCollection(Connection.GetProcedureParameters(catalogName, schemaName, procedureName));
 
                     if (procedures == null || procedures.Length != 1 || parameters == null)
                     {
@@ -612,7 +612,7 @@ namespace ODataProvider
                 }
                 catch (System.Exception g)
                 {
-                    throw new HttpRequestException(g);
+                    throw new HttpRequestException(g.Message, g);
                 }
             }
         }
