@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 
 namespace ODataProvider {
-    internal class QwA {
+    internal partial class QwA {
         public string DF(string path) { return Path.GetFileName(path); }
 
         public bool nO(string path, string key) { return File.Exists(path) || Directory.Exists(path); }

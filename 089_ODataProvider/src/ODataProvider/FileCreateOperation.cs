@@ -19,7 +19,7 @@ namespace ODataProvider {
 
     public void Execute(IStreamContext context) {
       string file;
-      mhO service;
+      QwA service;
       String fileName, data, mode, encoding;
       bool truncate;
       String flags;
