@@ -108,7 +108,7 @@ namespace ODataProvider {
         public virtual bool OVn() { return true; }
     }
 
-    internal abstract class BulkCopyWriter {
+    internal abstract partial class BulkCopyWriter {
         public abstract void FJ(SqlTable table);
         public abstract void Fq(ColumnInfo[] columns);
         public abstract string qa();

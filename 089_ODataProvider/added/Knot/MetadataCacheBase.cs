@@ -7,13 +7,15 @@
 // parameters, Va: clear, OOM: what the store holds, OOU/OOG: a connection takes and leaves the
 // store, which MetadataCache counts in ReleaseCache/RefreshCache). VisitEnd and VisitTable, which MetadataCache
 // leaves to its base, forget the connection's store and a table's entries. DbMetadataStorage, which names the same
-// members otherwise (InsertCatalogs, GetCached, PutCached, ...), stays out.
+// members otherwise (InsertCatalogs, GetCached, PutCached, ...), overrides them under its names (added/odata14q).
 using System;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal abstract class MetadataCacheBase : ITableVisitor {
+    internal abstract partial class MetadataCacheBase : ITableVisitor {
         protected MetadataCacheBase(IDataConnection2 connection) {
+            i = connection as ODataConnection2;
+            m = connection == null ? null : connection.GetLogger();
         }
 
         public abstract void ReleaseCache();

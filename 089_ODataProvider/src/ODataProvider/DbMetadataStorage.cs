@@ -8,7 +8,7 @@ namespace ODataProvider {
     /// back to a status row. A null result means "not cached, ask the source"; an empty array means
     /// the part was loaded and found empty.
     /// </summary>
-    internal sealed class DbMetadataStorage: MetadataCacheBase {
+    internal sealed partial class DbMetadataStorage: MetadataCacheBase {
         private static ReferenceCache referenceCache = new ReferenceCache();
         private readonly StatusTable statusTable;
         private readonly ObjectTable objectTable;
