@@ -1551,7 +1551,7 @@ namespace DataAccess
             ColumnIndex input = new ColumnIndex();
             input.Y("table", alterTable.GetTableName());
             input.Y("query", parser.GetOriginal());
-            EvdeFen.Sql.AlterTableAction action = alterTable.GetAlterTableAction();
+            EvdeFen.Sql.AlterTableAction action = (EvdeFen.Sql.AlterTableAction) alterTable.GetAlterTableAction();
             switch (action.GetAlterOption())
             {
                 case EvdeFen.Sql.SqlAlterOptions.ADD_COLUMN:

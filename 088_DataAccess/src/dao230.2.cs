@@ -41,7 +41,7 @@ namespace DataAccess {
         public TimeParseException(Exception a) : base("", a.Message, a) {
         }
     }
-    internal class HybridReaderWriterLock {
+    internal partial class HybridReaderWriterLock {
         private int lockMode;
         private System.Threading.ReaderWriterLock legacyLock;
         private System.Threading.ReaderWriterLockSlim slimLock;

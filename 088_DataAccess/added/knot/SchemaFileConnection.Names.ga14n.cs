@@ -1,0 +1,100 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// The schema generation lock's names (ga14n) at the step where SchemaFileConnection and DataAccessBase2 take it
+	/// around writing schema files: U the test that also picks the per-connection lock in DataAccess.10's GetSchemaLocation
+	/// (GetError; 089's twin tests GetOwner at both places), f takes it for writing, E gives it back (087's twin
+	/// ReaderSession: e, L, X at the same steps); dao230.2.cs's class got the word partial.
+	/// </summary>
+	internal partial class HybridReaderWriterLock
+	{
+		public ProviderException U() { return GetError(); }
+
+		public void f() { AcquireWriteLock(); }
+
+		public void E() { ReleaseWriteLock(); }
+	}
+
+	internal static class CacheContextNames
+	{
+		/// <summary>Runs a handler on the context, as 087's twin (CallOperation: no input) runs the test-connection operation.</summary>
+		public static void dB(this CacheContext context, CacheHandlerBase handler) { context.Invoke(handler, null); }
+	}
+
+	/// <summary>The state of a table's schema file (ga14n): DataAccessBase2 skips generating it at 2, SchemaFileConnection at
+	/// UpToDate; the other two as 089's twin SchemaFileState.</summary>
+	internal enum SchemaCheckResult
+	{
+		DataScript = 0,
+		ColumnsScript = 1,
+		UpToDate = 2
+	}
+
+	internal static partial class TypeNames
+	{
+		/// <summary>A procedure parameter from its script row (ga14n), ported from 087's SqlMetadataHelpers.CreateProcedureParameter
+		/// at the same call: direction IN/INPUT 1, INOUT 2, OUT/OUTPUT 4, RESULT_COLUMN 6, else 0; a blank type is string.</summary>
+		public static EvdeFen.Sql.SpParameterInfo x(string catalog, string schema, string procedure, string name, string direction, bool isNullable, bool isRequired, string dataType, string columnSize, string scale, string description, int ordinal, ItemList2<string> extraInfo)
+		{
+			int kind = 0;
+			if (direction != null)
+			{
+				string d = direction.ToUpperInvariant();
+				kind = d == "IN" || d == "INPUT" ? 1 : d == "OUT" || d == "OUTPUT" ? 4 : d == "INOUT" ? 2 : d == "RESULT_COLUMN" ? 6 : 0;
+			}
+			if (string.IsNullOrEmpty(dataType))
+			{
+				dataType = "string";
+			}
+			int code = a(dataType);
+			int[] sizes = ColumnSizing.a(code, columnSize, scale);
+			return new EvdeFen.Sql.SpParameterInfo(ordinal, "[" + catalog + "][" + schema + "][" + procedure + "][@" + name + "]", catalog, schema, procedure, name, kind, code, sizes[0], sizes[1], sizes[2], isNullable, isRequired, f(code), description, extraInfo);
+		}
+
+		/// <summary>Whether a table's schema file must be generated (ga14n), ported from 089's twin GetSchemaState: a table
+		/// .rsd at the location or among the scripts is up to date, else the generic column or data script decides.</summary>
+		public static SchemaCheckResult b(string location, LookupCache scripts, string tableName)
+		{
+			if (!string.IsNullOrEmpty(tableName) && EvdeFen.Sql.SqlUtilities.IsDeletedTable(tableName))
+			{
+				return SchemaCheckResult.DataScript;
+			}
+			bool hasLocation = !string.IsNullOrEmpty(location);
+			System.Func<string, bool> has = file => hasLocation && StringUtil.C(StringUtil.o(location, file)) || scripts.V(file);
+			if (!string.IsNullOrEmpty(tableName) && has(tableName + ".rsd"))
+			{
+				return SchemaCheckResult.UpToDate;
+			}
+			if (has("sys_tablecolumns.rsd"))
+			{
+				return SchemaCheckResult.ColumnsScript;
+			}
+			if (has("sys_data.rsd"))
+			{
+				return SchemaCheckResult.DataScript;
+			}
+			return SchemaCheckResult.UpToDate;
+		}
+	}
+
+	internal partial class LookupCache
+	{
+		/// <summary>Whether the embedded scripts hold a file (ga14n): SchemaFileConnection tests it beside the file on disk.</summary>
+		public bool V(string name) { return HasValue(name); }
+	}
+
+	internal partial class ProviderConnection
+	{
+		/// <summary>The tables and views read with flags (ga14n), as SchemaFileConnection lists them (087's H/w at the same step).</summary>
+		public EvdeFen.Sql.TableInfo[] g(string catalog, string schema, string table, ReadFlags flags) { return GetTableInfos(catalog, schema, table, flags); }
+
+		public EvdeFen.Sql.TableInfo[] l(string catalog, string schema, string table, ReadFlags flags) { return GetViewInfos(catalog, schema, table, flags); }
+	}
+
+	internal partial interface IConnectionHost
+	{
+		/// <summary>The granted permission bits (ga14n) that SchemaFileConnection masks with LocalViewDdlFlag (ProviderConnection's
+		/// GetConnectionId returns them; HasPermission tests the same bits).</summary>
+		uint Hd() => GetConnectionId();
+	}
+}
