@@ -613,7 +613,7 @@ namespace DataAccess
         private ObjectList3 ParseHeaders(string text)
         {
             ObjectList3 headers = new ObjectList3();
-            HeaderParser2.Parse(headers, text);
+            HeaderParser2.ParseHeaders(headers, text);
             return headers;
         }
 

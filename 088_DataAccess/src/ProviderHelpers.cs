@@ -344,7 +344,7 @@ internal partial class ProviderHelpers {
 		if (!StringUtil.IsNullOrEmpty(connection.GetConnectionProperty("UserAgent"))) {
 			settings.cH("UserAgent", connection.GetConnectionProperty("UserAgent"));
 		}
-		using (ItemEnumerator<string> names = connection.ListConnectionPropertyNames().i()) {
+		using (SqlFunctions.ItemEnumerator2<string> names = connection.ListConnectionPropertyNames().i()) {
 			while (names.MoveNext()) {
 				string name = names.Current;
 				// The test is for the lower-case "intconfig" prefix, and the prefix length of 9

@@ -82,19 +82,4 @@ namespace DataAccess
 		/// <summary>Whether the embedded scripts hold a file (ga14n): SchemaFileConnection tests it beside the file on disk.</summary>
 		public bool V(string name) { return HasValue(name); }
 	}
-
-	internal partial class ProviderConnection
-	{
-		/// <summary>The tables and views read with flags (ga14n), as SchemaFileConnection lists them (087's H/w at the same step).</summary>
-		public EvdeFen.Sql.TableInfo[] g(string catalog, string schema, string table, ReadFlags flags) { return GetTableInfos(catalog, schema, table, flags); }
-
-		public EvdeFen.Sql.TableInfo[] l(string catalog, string schema, string table, ReadFlags flags) { return GetViewInfos(catalog, schema, table, flags); }
-	}
-
-	internal partial interface IConnectionHost
-	{
-		/// <summary>The granted permission bits (ga14n) that SchemaFileConnection masks with LocalViewDdlFlag (ProviderConnection's
-		/// GetConnectionId returns them; HasPermission tests the same bits).</summary>
-		uint Hd() => GetConnectionId();
-	}
 }

@@ -1,0 +1,21 @@
+namespace DataAccess
+{
+	internal partial class ProviderConnection
+	{
+		/// <summary>The tables and views read with flags (ga14n), as SchemaFileConnection lists them (087's H/w at the same step).</summary>
+		public EvdeFen.Sql.TableInfo[] g(string catalog, string schema, string table, ReadFlags flags) { return GetTableInfos(catalog, schema, table, flags); }
+
+		public EvdeFen.Sql.TableInfo[] l(string catalog, string schema, string table, ReadFlags flags) { return GetViewInfos(catalog, schema, table, flags); }
+
+		/// <summary>The pool key (ga14n) that ProviderHelpers.ApplyConnectionProperties hands on: the connection string, as
+		/// CreateHttpSettings sets it (SetConnectionPoolKey(BuildConnectionString())).</summary>
+		public string iP() { return BuildConnectionString(); }
+	}
+
+	internal partial interface IConnectionHost
+	{
+		/// <summary>The granted permission bits (ga14n) that SchemaFileConnection masks with LocalViewDdlFlag (ProviderConnection's
+		/// GetConnectionId returns them; HasPermission tests the same bits).</summary>
+		uint Hd() => GetConnectionId();
+	}
+}
