@@ -10,6 +10,10 @@ namespace DataAccess
 		/// <summary>The pool key (ga14n) that ProviderHelpers.ApplyConnectionProperties hands on: the connection string, as
 		/// CreateHttpSettings sets it (SetConnectionPoolKey(BuildConnectionString())).</summary>
 		public string iP() { return BuildConnectionString(); }
+
+		/// <summary>Whether the connection is offline (ga14n): SchemaFileConnection then skips the column script, as 087's twin
+		/// skips it on vD, the same Offline setting (IsTelemetryDisabled there, IsOffline here).</summary>
+		public bool ia() { return IsOffline(); }
 	}
 
 	internal partial interface IConnectionHost
