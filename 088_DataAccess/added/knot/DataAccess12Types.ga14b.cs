@@ -17,9 +17,11 @@ namespace DataAccess
 	/// <summary>
 	/// What IMergeHandler.MergeRows(OAuthSettings, MergeTarget) is told of with the settings (OAuthSettings.TokenProvider
 	/// hands the handler out): 090's twin OAuthTokenCache.Update(OAuthSettings, TokenCacheState) takes an enum of the moment
-	/// there (090's added/http5/OAuthSupport.cs); no file of 088 calls MergeRows, so no value is shown.
+	/// there (090's added/http5/OAuthSupport.cs); OAuthFlow tells it of Authorized (through IMergeHandler.Notify, OAuthEvent
+	/// its alias; 087's AuthStage.BeforeAccessToken at the same step).
 	/// </summary>
 	internal enum MergeTarget
 	{
+		Authorized
 	}
 }
