@@ -1,7 +1,7 @@
 using System;
 
 namespace ODataProvider {
-	internal class RecordFlattener {
+	internal partial class RecordFlattener {
 		private bool trackHeaders;
 		private bool sharedColumnMap;
 		private bool reuseColumns;
