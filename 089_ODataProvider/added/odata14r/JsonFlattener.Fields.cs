@@ -1,6 +1,6 @@
 // The rest of src/ODataProvider/JsonFlattener.cs (odata14r): its fields and constructor, which no file held, and the
-// short names it calls on 089's ElementStack and RecordFlattener. Settled by its line-for-line readable twin, 090's
-// JsonStreamFlatten (fields, constructor) and by the built 089 types of the same role.
+// short names it calls on 089's ElementStack (RecordFlattener's are in RecordFlattener.Names.cs). Settled by its
+// line-for-line readable twin, 090's JsonStreamFlatten (fields, constructor), and by the built 089 types of the same role.
 namespace ODataProvider
 {
 	internal partial class JsonFlattener
@@ -64,22 +64,5 @@ namespace ODataProvider
 		public static void H(this ElementStack stack) { stack.EndObjectAll(); }
 
 		public static void i(this ElementStack stack, string key, string value) { stack.AddLeafAll(key, value); }
-	}
-
-	internal partial class RecordFlattener
-	{
-		// The flatteners call 090's OutputFlattener members under these names: HasParent, CurrentPath, GetHeaderNames,
-		// AddValue(path, value); RecordFlattener holds them as HasCurrentNode, GetCurrentPath, GetHeaderNames, AddField.
-		public bool N() { return HasCurrentNode(); }
-
-		public string R() { return GetCurrentPath(); }
-
-		public KeyValueMap<string, string> K() { return GetHeaderNames(); }
-
-		public void Q(string path, string value) { AddField(path, value); }
-
-		// 090's OutputFlattener.SetRecordHeaders, which JsonStreamFlatten's constructor calls: trackHeaders is read when a
-		// column is added (AddFieldValue) and set by no file.
-		public void SetTrackHeaders(bool value) { trackHeaders = value; }
 	}
 }

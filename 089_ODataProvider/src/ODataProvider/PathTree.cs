@@ -6,7 +6,7 @@ namespace ODataProvider
   /// <summary>
   /// Represents a node in an xml tree.
   /// </summary>
-	internal class PathTree
+	internal partial class PathTree
 	{
 	  /// <summary>
 	  /// List of element nodes since the path to the element might be
