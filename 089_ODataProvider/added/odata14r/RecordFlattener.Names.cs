@@ -1,6 +1,7 @@
-// The members that the flatteners (JsonFlattener, JsonIndexedFlattener, XmlStreamFlattener) call on RecordFlattener
-// under short names (odata14r): their readable twins (090's JsonStreamFlatten, XmlStreamIndexed, XmlStreamFlatten) call
-// 090's OutputFlattener at the same places, whose members RecordFlattener holds under readable names.
+// The members that the flatteners (JsonFlattener, JsonIndexedFlattener, JsonAggregatesFlattener, XmlStreamFlattener)
+// call on RecordFlattener under short names (odata14r): their readable twins (090's JsonStreamFlatten, XmlStreamIndexed,
+// XmlStreamAggregate, XmlStreamFlatten) call 090's OutputFlattener at the same places, whose members RecordFlattener
+// holds under readable names.
 namespace ODataProvider
 {
 	internal partial class RecordFlattener
@@ -28,6 +29,9 @@ namespace ODataProvider
 
 		// AddNamedValue(path, column, value): AddFieldWithPrefix.
 		public void l(string path, string columnName, string value) { AddFieldWithPrefix(path, columnName, value); }
+
+		// RemoveColumnValues(path): ClearField (JsonAggregatesFlattener, when a repeated path becomes an aggregate).
+		public void S(string path) { ClearField(path); }
 
 		// 090's OutputFlattener.SetRecordHeaders, which JsonStreamFlatten's and XmlStreamFlatten's constructors call:
 		// trackHeaders is read when a column is added (AddFieldValue) and set by no file.
