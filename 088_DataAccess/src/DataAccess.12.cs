@@ -539,7 +539,7 @@ namespace DataAccess
 		string ReadEscaped();
 	}
 
-	internal interface ITextWriter
+	internal partial interface ITextWriter
 	{
 		void WriteAttribute(string name, string value);
 		void WriteElement(string name, string value);

@@ -5,7 +5,7 @@ namespace DataAccess
 	/// authorization URL before it opens a browser on it (only http and https are taken). A text that is no absolute URI
 	/// is refused (UriFormatException), which the flow reports as an invalid URL.
 	/// </summary>
-	internal sealed class ParsedUri
+	internal sealed partial class ParsedUri
 	{
 		private readonly System.Uri uri;
 

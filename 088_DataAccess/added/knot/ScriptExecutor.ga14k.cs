@@ -55,6 +55,10 @@ namespace DataAccess
 			{
 				keyword = new UnsetElement(node);
 			}
+			else if (AllowDirective.Definition.g(name))
+			{
+				keyword = new AllowDirective(node);
+			}
 			else if (SelectElement.SelectKeyword.g(name))
 			{
 				keyword = new SelectElement(node);

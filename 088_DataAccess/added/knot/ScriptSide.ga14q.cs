@@ -1,0 +1,50 @@
+global using SIM = DataAccess.ParsedUri; // WsdlGenerator's name of the URI it cuts (087's data.cs GetServiceName: ParsedUri)
+
+namespace DataAccess
+{
+	internal partial class DataItem
+	{
+		/// <summary>Whether the item keeps the case of its names (EnumerateNode passes it to AttributeKeys.D; 087's AttributeItem.HasAttributes): l.</summary>
+		public bool C() { return l(); }
+
+		/// <summary>The names matching a pattern, the parents' included (WsdlGenerator; 087's AttributeItem.SelectValues, MatchKeys(pattern, true)): GetNames.</summary>
+		public ObjectList S(string pattern) { return GetNames(pattern, true); }
+	}
+
+	internal sealed partial class ParsedUri
+	{
+		/// <summary>The path of the URI (WsdlGenerator.GetServiceName; 087's ParsedUri.GetPath).</summary>
+		public string GetPath() { return this.uri.AbsolutePath; }
+	}
+
+	internal static partial class AttributeKeys
+	{
+		/// <summary>
+		/// The URL of the running request without its query, empty without a host (WsdlGenerator's base URL; 087's
+		/// MirorelUtils.GetCurrentHostUrl: scheme, host, a port other than the default and the path).
+		/// </summary>
+		public static string n()
+		{
+			string result = "";
+			if (ContextProvider.CurrentContext() != null)
+			{
+				try
+				{
+					System.Uri uri = new System.Uri(ContextProvider.CurrentContext().OpenSection().ReadOptionalText(), System.UriKind.Absolute);
+					string port = uri.IsDefaultPort ? "" : ":" + uri.Port;
+					result = uri.Scheme + "://" + uri.Host + port + uri.AbsolutePath;
+				}
+				catch (System.Exception)
+				{
+				}
+			}
+			return result;
+		}
+
+		/// <summary>The parts of an attribute name, lower case unless the item keeps case (EnumerateNode; 087's MirorelUtils.GetCachedItemName over BuildItemName): oY.</summary>
+		public static AttributeFilter D(string name, bool keepCase)
+		{
+			return oY((keepCase || name == null) ? name : name.ToLower());
+		}
+	}
+}
