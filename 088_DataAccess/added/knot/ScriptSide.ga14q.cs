@@ -47,4 +47,10 @@ namespace DataAccess
 			return oY((keepCase || name == null) ? name : name.ToLower());
 		}
 	}
+
+	internal partial class ItemList<T>
+	{
+		/// <summary>Cuts the list to a size (JsonSchemaParser drops the recursion depths deeper than the current one): Truncate.</summary>
+		public void b(int size) { Truncate(size); }
+	}
 }
