@@ -9,7 +9,7 @@ namespace DataAccess
 	/// input is cut to its declared inputs (IsValidated, on), B the names of the inputs a new context copies, e, jql, jqk and G
 	/// as their setters leave them; w a copy (CloneSettings).
 	/// </summary>
-	internal sealed class ExecutionFlags
+	internal sealed partial class ExecutionFlags
 	{
 		private static readonly object flagLock = new object();
 		private static long flagBits;
@@ -53,6 +53,7 @@ namespace DataAccess
 				copy.x.Y(key, source.x.T(key));
 			}
 			copy.B.b(source.B);
+			copy.IncludeStack.AddRange(source.IncludeStack);
 			return copy;
 		}
 

@@ -59,6 +59,10 @@ namespace DataAccess
 			{
 				keyword = new AllowDirective(node);
 			}
+			else if (KeyValueElement.Descriptor.g(name))
+			{
+				keyword = new KeyValueElement(node);
+			}
 			else if (SelectElement.SelectKeyword.g(name))
 			{
 				keyword = new SelectElement(node);
