@@ -53,4 +53,28 @@ namespace DataAccess
 		/// <summary>Cuts the list to a size (JsonSchemaParser drops the recursion depths deeper than the current one): Truncate.</summary>
 		public void b(int size) { Truncate(size); }
 	}
+
+	internal partial class LookupCache
+	{
+		/// <summary>Whether the schema's script manager is registered (EngineContext; 089's SchemaScriptManager.t at the same place of EntityProvider): ContainsSection.</summary>
+		public static bool Y(string schemaName) { return ContainsSection(schemaName); }
+
+		/// <summary>The embedded script of a file name, null for none (EngineContext's schema lookup): GetValue.</summary>
+		public string f(string fileName) { return GetValue(fileName); }
+
+		/// <summary>The names of the embedded scripts (EngineContext lists the tables of them): GetKeys.</summary>
+		public string[] f() { return GetKeys(); }
+	}
+
+	internal static partial class StringUtil
+	{
+		/// <summary>The full path of a file name (EngineContext logs an invalid object by it; 089's StringUtil.Tf at the same place of EntityProvider): Hp.</summary>
+		public static string Hi(string path) { return Hp(path); }
+	}
+
+	internal static partial class TypeNames
+	{
+		/// <summary>Whether a script's name is one of the system tables (EngineContext.isValidMIROREL; 089's EdmTypeMapper.wR at the same place): k.</summary>
+		public static bool S(string name) { return k(name); }
+	}
 }
