@@ -5,7 +5,7 @@ namespace DataAccess
 	/// <summary>
 	/// The engine options that apply when a driver gives none of its own (l: the shared default builder).
 	/// </summary>
-	internal static class AppConfig
+	internal static partial class AppConfig
 	{
 		public static readonly DbOptionBuilder l = new DbOptionBuilder();
 

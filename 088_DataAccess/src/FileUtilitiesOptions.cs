@@ -7,7 +7,7 @@ namespace DataAccess
   /// Key material for protected files. Level 0 uses publicKey and level 1 uses privateKey; both
   /// keys are null when IsProtected is false.
   /// </summary>
-  internal class FileUtilitiesOptions : ITicket
+  internal partial class FileUtilitiesOptions : ITicket
   {
     /// <summary>
     /// Shared unprotected instance. With IsProtected false, FileWriter forces every read and write

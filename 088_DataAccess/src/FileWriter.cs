@@ -8,7 +8,7 @@ namespace DataAccess
   /// Reads and writes text files at three protection levels: 0 encrypts with publicKey, 1 with
   /// privateKey, and 2 is plain. Files at levels 0 and 1 begin with magicHeader.
   /// </summary>
-  internal class FileWriter
+  internal partial class FileWriter
   {
     /// <summary>
     /// Written in plain before any encrypted content; VerifyProtection compares a file's first

@@ -77,4 +77,31 @@ namespace DataAccess
 		/// <summary>Whether a script's name is one of the system tables (EngineContext.isValidMIROREL; 089's EdmTypeMapper.wR at the same place): k.</summary>
 		public static bool S(string name) { return k(name); }
 	}
+
+	internal partial class ItemList<T>
+	{
+		/// <summary>Puts a value at an index (s5h8ulpi's key columns take a column's alias in place of its name): SetItem.</summary>
+		public void f(T value, int index) { SetItem(value, index); }
+	}
+
+	internal partial class FileUtilitiesOptions
+	{
+		/// <summary>The shared unprotected options (s5h8ulpi's and CsvDataAccess2's plain files; 087's ProtectionContext.Disabled at the same call of JarProfile): Default.</summary>
+		public static FileUtilitiesOptions w { get { return Default; } }
+	}
+
+	internal partial class FileWriter
+	{
+		/// <summary>A file opened for writing at a protection level (s5h8ulpi, CsvDataAccess2; 087's SecureFile.OpenFileForWrite at the same call of JarProfile): OpenProtectedWrite.</summary>
+		public static System.IO.Stream C(FileUtilitiesOptions options, string path, int level, bool append) { return OpenProtectedWrite(options, path, level, append); }
+	}
+
+	internal static partial class AppConfig
+	{
+		/// <summary>
+		/// The operation types a driver registers by name, looked up before the core operations (s5h8ulpi's type lookup;
+		/// 087's ConfigHost.f at the same place of CoreOpTypeResolver): no file of 088 registers one.
+		/// </summary>
+		public static readonly KeyValueMap<string, System.Type> f = new KeyValueMap<string, System.Type>();
+	}
 }
