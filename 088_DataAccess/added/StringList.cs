@@ -8,7 +8,7 @@ namespace DataAccess
 	/// E(index, value)/Set replace, S()/IndexOf find, Y()/Size count, E(count) sets the count (new entries are
 	/// empty), i()/Clear empties it.
 	/// </summary>
-	internal sealed class StringList
+	internal sealed partial class StringList
 	{
 		private readonly List<string> items = new List<string>();
 

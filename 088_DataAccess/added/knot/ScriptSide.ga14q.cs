@@ -104,4 +104,44 @@ namespace DataAccess
 		/// </summary>
 		public static readonly KeyValueMap<string, System.Type> f = new KeyValueMap<string, System.Type>();
 	}
+
+	internal sealed partial class Base64Encoder
+	{
+		/// <summary>The name of a hash algorithm code, empty for another (RsaProcessor.Encrypt; 087's CryptoHelpers.GetHashAlgorithmName at the same place of RsaSigner).</summary>
+		public static string V(int algorithm)
+		{
+			switch (algorithm)
+			{
+				case 0: return "SHA1";
+				case 1: return "SHA224";
+				case 2: return "SHA256";
+				case 3: return "SHA384";
+				case 4: return "SHA512";
+				case 5: return "RIPEMD160";
+				case 6: return "MD2";
+				case 7: return "MD5";
+				case 8: return "MD5SHA1";
+			}
+			return "";
+		}
+
+		/// <summary>Whether the output file exists (RsaProcessor: "OutputFile already exists and Overwrite is False."; 087's CryptoHelpers.IsValid at the same place of RsaSigner).</summary>
+		public static bool f(string path) { return System.IO.File.Exists(path); }
+	}
+
+	internal sealed partial class StringList
+	{
+		/// <summary>Removes the entry at an index (ElementScope drops a prefix no longer wanted, from the end): List.RemoveAt.</summary>
+		public void i(int index) { items.RemoveAt(index); }
+	}
+
+	internal sealed partial class ByteBuffer2
+	{
+		/// <summary>The text as a whole number, 0 when it is none (XPathStep.ParseIndex: "Zero, negative and unparseable positions are all rejected").</summary>
+		public int R()
+		{
+			int value;
+			return int.TryParse(f(), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : 0;
+		}
+	}
 }
