@@ -4,7 +4,7 @@ namespace DataAccess
 	/// A row of attribute names and values (one or several values per name), as the handlers and
 	/// scripts read and write it. MirorelItemView implements it over a DataItem.
 	/// </summary>
-	internal interface ConnectionProperties2
+	internal partial interface ConnectionProperties2
 	{
 		void SetValue(string a, string b);
 		void SetValues(string a, ObjectList b);

@@ -144,4 +144,10 @@ namespace DataAccess
 			return int.TryParse(f(), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : 0;
 		}
 	}
+
+	internal partial interface ConnectionProperties2
+	{
+		/// <summary>The names matching a pattern (RelationalDataAccess reads a script info's "set:*", "info:*" and "other:*" attributes so): GetNamesMatching.</summary>
+		string[] GetNames(string a) { return GetNamesMatching(a); }
+	}
 }
