@@ -70,12 +70,70 @@ namespace DataAccess
 	{
 		/// <summary>The full path of a file name (EngineContext logs an invalid object by it; 089's StringUtil.Tf at the same place of EntityProvider): Hp.</summary>
 		public static string Hi(string path) { return Hp(path); }
+
+		/// <summary>Whether a list holds a text, case ignored (RelationalDataAccess filters a script's table type by the types asked for; 087's StringUtil2.Contains at the same place of MetadataConnection).</summary>
+		public static bool ContainsIgnoreCase(string[] list, string value)
+		{
+			foreach (string item in list)
+			{
+				if (string.Equals(item, value, System.StringComparison.OrdinalIgnoreCase))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
 	}
 
 	internal static partial class TypeNames
 	{
 		/// <summary>Whether a script's name is one of the system tables (EngineContext.isValidMIROREL; 089's EdmTypeMapper.wR at the same place): k.</summary>
 		public static bool S(string name) { return k(name); }
+
+		/// <summary>Whether a procedure is one of the system tables, found only among built-in scripts (RelationalDataAccess.GetProcedureParameters; 087's SqlMetadataHelpers.IsSystemTable at the same place of MetadataConnection): k.</summary>
+		public static bool IsBuiltInProcedure(string name) { return k(name); }
+
+		/// <summary>The type code of a script's type name (RelationalDataAccess's columns; 087's TypeNameToCode at the same place of SqlMetadataHelpers): a.</summary>
+		public static int ToDataType(string typeName) { return a(typeName); }
+
+		/// <summary>The binary kind of a type name, a column's second type code (RelationalDataAccess; 087's GetBinaryTypeCode at the same place of SqlMetadataHelpers): o.</summary>
+		public static int ToProviderType(string typeName) { return o(typeName); }
+
+		/// <summary>
+		/// A procedure parameter from a script's texts (RelationalDataAccess.GetProcedureParameters; 087's
+		/// SqlMetadataHelpers.CreateProcedureParameter): the direction IN/INPUT 1, INOUT 2, OUT/OUTPUT 4, RESULT_COLUMN 6, else 0;
+		/// an empty type is a string; the sizes from the size and scale texts; the name "[catalog][schema][proc][@param]".
+		/// </summary>
+		public static EvdeFen.Sql.SpParameterInfo CreateParameterInfo(string catalog, string schema, string procedure, string name, string direction, bool isNullable, bool isLong, string dataType, string columnSize, string precisionScale, string udt, int ordinal, ItemList2<string> flags)
+		{
+			int paramType = 0;
+			if (direction != null)
+			{
+				if (StringSlicer.o(direction, "IN") || StringSlicer.o(direction, "INPUT"))
+				{
+					paramType = 1;
+				}
+				else if (StringSlicer.o(direction, "OUT") || StringSlicer.o(direction, "OUTPUT"))
+				{
+					paramType = 4;
+				}
+				else if (StringSlicer.o(direction, "INOUT"))
+				{
+					paramType = 2;
+				}
+				else if (StringSlicer.o(direction, "RESULT_COLUMN"))
+				{
+					paramType = 6;
+				}
+			}
+			if (string.IsNullOrEmpty(dataType))
+			{
+				dataType = "string";
+			}
+			int typeCode = a(dataType);
+			int[] sizes = ColumnSizing.a(typeCode, columnSize, precisionScale);
+			return new EvdeFen.Sql.SpParameterInfo(ordinal, "[" + catalog + "][" + schema + "][" + procedure + "][@" + name + "]", catalog, schema, procedure, name, paramType, typeCode, sizes[0], sizes[1], sizes[2], isNullable, isLong, RealDbDataAccess.GetTypeNameForCode(typeCode), udt, flags);
+		}
 	}
 
 	internal partial class ItemList<T>
@@ -149,5 +207,20 @@ namespace DataAccess
 	{
 		/// <summary>The names matching a pattern (RelationalDataAccess reads a script info's "set:*", "info:*" and "other:*" attributes so): GetNamesMatching.</summary>
 		string[] GetNames(string a) { return GetNamesMatching(a); }
+	}
+
+	internal partial class ProviderConnection
+	{
+		/// <summary>The settings that say where metadata comes from (RelationalDataAccess.GetTables/GetColumns; 087's ProviderConnection2.GetMetadataOptions, GetSession, at the same place of MetadataConnection): GetTransactionState.</summary>
+		public ConnectionSettings4 GetMetadataSource() { return GetTransactionState(); }
+	}
+
+	internal partial class ConnectionSettings4
+	{
+		/// <summary>The source's own metadata, not the scripts' (RelationalDataAccess.GetTables/GetColumns; 087's ConnectionSettings.UseApiMetadata, 090's ScriptDataAccess reading IsRealDb at the same place): IsRealDb.</summary>
+		public bool IsDelegated() { return IsRealDb(); }
+
+		/// <summary>Only the next layer's procedures (RelationalDataAccess.GetProcedures; 087's ConnectionSettings.IsDirSource at the same place of MetadataConnection): IsRealDb.</summary>
+		public bool IsActive() { return IsRealDb(); }
 	}
 }
