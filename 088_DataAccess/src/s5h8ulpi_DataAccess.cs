@@ -987,7 +987,7 @@ namespace DataAccess {
           ColumnInfoCollection columns = tableColumns.J(tableName);
           ItemList<string> keys = new ItemList<string>();
           int columnIndex = 0;
-          int columnCount = columns.GetCount();
+          int columnCount = ((SearchableCollection<ColumnInfo>)columns).GetCount();
           while ((columnIndex < columnCount)) {
             if (columns.z(columnIndex)) {
               if (keyColumns == null) {
