@@ -59,6 +59,14 @@ namespace DataAccess
 			{
 				keyword = new UnsetElement(node);
 			}
+			else if (AllowDirective.Definition.g(name))
+			{
+				keyword = new AllowDirective(node);
+			}
+			else if (KeyValueElement.Descriptor.g(name))
+			{
+				keyword = new KeyValueElement(node);
+			}
 			else if (SelectElement.SelectKeyword.g(name))
 			{
 				keyword = new SelectElement(node);
