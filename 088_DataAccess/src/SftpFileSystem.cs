@@ -723,7 +723,7 @@ namespace DataAccess {
 			}
 		}
 
-		internal override void Disconnect() {
+		public override void Disconnect() {
 			if (!Wd()) {
 				return;
 			}
