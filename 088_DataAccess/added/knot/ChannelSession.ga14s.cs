@@ -181,7 +181,9 @@ namespace DataAccess
 		/// <summary>ExecChannel2's name for SetEventSink.</summary>
 		public virtual void AttachSink(object owner) { base.SetEventSink(owner); }
 		/// <summary>Drops the listener (ExecChannel2 clears its sink, then the base; 089's ClearCallbackTargets).</summary>
-		public virtual void Release() { SetOwner(null); }
+		public virtual void Release() { cu(); }
+		/// <summary>TerminalShellChannel's name for Release (it clears its sink, then the base).</summary>
+		public virtual void cu() { SetOwner(null); }
 
 		// The session's own work (089's SshClient: OpenSession, Disconnect, the keep-alive).
 		/// <summary>Logs on: the socket, the version exchange and key exchange (SshTransport's ResetCryptoState, the server's
@@ -284,6 +286,34 @@ namespace DataAccess
 				throw new EdiException(1033, "Channel request failed: could not start \"" + description + "\".");
 			}
 			LogInfo("Successfully started service \"" + description + "\" on channel [" + channel.GetChannelName() + "].");
+		}
+
+		/// <summary>Connects to host and port and logs on (TerminalShellChannel's f(GetRemoteBanner(), GetReadTimeout()), the host and
+		/// port SshTransport keeps under those names; 089's ConnectAndRun).</summary>
+		public void f(string host, int port)
+		{
+			vX(host);
+			SetRemotePort(port);
+			StartSftpSession();
+		}
+
+		/// <summary>TerminalShellChannel's x(channel, type, width, height, pixels, modes): RequestPty.</summary>
+		protected internal void x(SshChannel channel, string terminalType, int width, int height, bool usePixels, string modes) { RequestPty(channel, terminalType, width, height, usePixels, modes); }
+
+		/// <summary>A new terminal size, no reply wanted (TerminalShellChannel's Y(channel, width, height, pixels); 089's ChangeTerminalSize).</summary>
+		protected internal void Y(SshChannel channel, int width, int height, bool usePixels)
+		{
+			LogInfo("Attempting to update terminal size for channel [" + channel.GetChannelName() + "].");
+			PacketBuffer3 request = CreatePacket(98);
+			request.WriteInt32(channel.GetChannelNumber());
+			request.WriteString("window-change");
+			request.WriteBool(false);
+			request.WriteInt32(usePixels ? 0 : width);
+			request.WriteInt32(usePixels ? 0 : height);
+			request.WriteInt32(usePixels ? width : 0);
+			request.WriteInt32(usePixels ? height : 0);
+			SendPacket(request);
+			LogInfo("Successfully updated terminal size for channel [" + channel.GetChannelName() + "].");
 		}
 
 		/// <summary>Asks for a pseudo-terminal on a channel (ExecChannel2's RequestPty with UseTerminal; 089's OpenPseudoTerminal).</summary>
