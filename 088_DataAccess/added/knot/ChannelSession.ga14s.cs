@@ -361,8 +361,12 @@ namespace DataAccess
 		public virtual void ReportFileInfo(string source, int code, string description, string detail) { }
 		/// <summary>An error: SshTunnelSession's NotifyError, MultiplexedChannel's ReportError (089's RaiseError).</summary>
 		public virtual void NotifyError(int code, string message) { ReportError(code, message); }
-		/// <summary>MultiplexedChannel's name for NotifyError.</summary>
-		public virtual void ReportError(int code, string message) { }
+		/// <summary>MultiplexedChannel's name for NotifyError; then the component's error event OnError (SftpFileSystem's and ExecChannel2's).</summary>
+		public virtual void ReportError(int code, string message) { OnError(code, message); }
+		/// <summary>The transport's error event (SshTransport's yv on a keep-alive failure) as the session's (089's RaiseError).</summary>
+		public override void yv(int code, string message) { NotifyError(code, message); }
+		/// <summary>An error as the error event (ExecChannel2's failed command): NotifyError with its code and text.</summary>
+		public void RaiseError(EdiException error) { NotifyError(error.n(), error.q()); }
 		/// <summary>A reconnect attempt (SshTunnelSession's TryReestablish; 089's OnReconnecting, same nine arguments).</summary>
 		protected internal virtual void TryReestablish(string remoteHost, int remotePort, int attempt, int remaining, int maxRetries, int interval, int kind, int port, bool[] skip) { }
 		/// <summary>After a reconnect (SshTunnelSession's ReestablishTunnels; 089's OnReconnected).</summary>
