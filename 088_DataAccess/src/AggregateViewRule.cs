@@ -564,7 +564,7 @@ namespace DataAccess
 				if (limit > -1 && offset > 0)
 				{
 					limit += offset;
-					EvdeFen.Sql.SqlValueExpression limitExpression = new EvdeFen.Sql.SqlValueExpression(new EvdeFen.Sql.SqlValue(EvdeFen.Sql.SqlValueType.INTEGER, limit));
+					EvdeFen.Sql.SqlValueExpression limitExpression = new EvdeFen.Sql.SqlValueExpression(new EvdeFen.Sql.SqlValue(EvdeFen.Sql.SqlValueType.NUMBER, limit));
 
 					((EvdeFen.Sql.SqlSelectStatement)statement.GetTable().GetQuery()).SetLimitExpr(limitExpression);
 				}

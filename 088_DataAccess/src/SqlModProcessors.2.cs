@@ -360,7 +360,7 @@ namespace DataAccess
 				if (tableCache != null && tableCache.ContainsKey(text2)) {
 					ColumnInfoCollection sqm = tableCache.J(text2);
 					SqlCollection<SqlColumn> sqlCollection2 = new SqlCollection<SqlColumn>();
-					for (int i = 0; i < sqm.GetCount(); i++) {
+					for (int i = 0; i < sqm.GetCount().Length; i++) {
 						string text3 = sqm.GetExtraInfo3(i, "InternalTableName");
 						if (!excludePseudoColumns || !StringUtil.Iq(sqm.GetExtraInfo3(i, "IsPseudoColumn"), "true")) {
 							if (StringUtil.IsNullOrEmpty(text3)) {

@@ -189,7 +189,7 @@ namespace DataAccess
         /// </summary>
         private string NormalizeNumber(ColumnInfoCollection columns, string columnName, string value, CultureInfo sourceCulture, CultureInfo targetCulture)
         {
-            if (value == null || value.Length <= 0 || columns == null || columns.GetCount() <= 0)
+            if (value == null || value.Length <= 0 || columns == null || columns.GetCount().Length <= 0)
             {
                 return value;
             }

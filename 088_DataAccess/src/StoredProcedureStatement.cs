@@ -283,7 +283,7 @@ namespace DataAccess
                     }
                     catch (Exception e) { }
 
-                    if (procs == null || procs.GetCount() == 0)
+                    if (procs == null || procs.GetCount().Length == 0)
                     {
                         throw ErrorFactory.Y("ExecuteException", "The procedure '{0}' does not exist.",
                                 new object[] { spn.GetName() });
