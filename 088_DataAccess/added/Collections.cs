@@ -28,7 +28,8 @@ namespace DataAccess
 	{
 		public int Y() { return GetCount(); }
 		public T S(int d) { return GetAt(d); }
-		public void a(int d) { DeleteAt(d); }
+		// Removes the item at d and gives it back (DataAccess_400's CollectAndValues takes the head of its queue with a(0)).
+		public T a(int d) { T item = GetAt(d); DeleteAt(d); return item; }
 		public void a(T d, int e) { InsertAt(d, e); }
 		public bool V(T d) { return RemoveItem(d); }
 		public void b(int d, T e) { SetItem(e, d); }
