@@ -1285,11 +1285,11 @@ namespace DataAccess
 						{
 							if (groups.MoveNext())
 							{
-								using (ItemEnumerator<Criteria2> criteria = groups.Current.i())
+								using (ItemEnumerator<Criteria2> entries = groups.Current.i())
 								{
-									if (criteria.MoveNext())
+									if (entries.MoveNext())
 									{
-										BoundarySpec boundary = ((ValueHolder<BoundarySpec>)criteria.Current.GetColumn()).GetValue();
+										BoundarySpec boundary = ((ValueHolder<BoundarySpec>)entries.Current.GetColumn()).GetValue();
 										AssertHelper.AssertWithMessage(boundary != null && (boundary.HasValueExpression() || !(boundary.GetValueIndex() < 0)), "Incorrect boundaries");
 										if (!boundary.HasValueExpression())
 										{

@@ -807,7 +807,13 @@ namespace DataAccess
     internal enum SubqueryMode
     {
       First = 0,
-      Second = 1
+      Second = 1,
+      // The callers' names, paired by 087's twin SelectSnapshot (First its unflagged copy, pushed directly; Second flagged):
+      // QuerySlicer's slices are unflagged there, QueryPlanner's subquery (SelectRewriter2's B) flagged, and AggregateViewRule's
+      // plain inner query (None) is told from the one over all tables and formulas.
+      None = First,
+      AllTablesAndFormula = Second,
+      B = Second
     }
 
     // Fields
