@@ -6,7 +6,7 @@ namespace DataAccess
 	/// Per-query options. Timeout defaults to 150000, page size to 10 and max rows to -1, and INNER
 	/// and RIGHT are the allowed join types.
 	/// </summary>
-	internal abstract class QueryOptionsBase
+	internal abstract partial class QueryOptionsBase
 	{
 		private bool readOnly;
 		private bool updatable;
