@@ -11,7 +11,7 @@ namespace DataAccess {
 	/// Holds cache-related resources for one connection and decides where the cache file lives and
 	/// which provider opens it.
 	/// </summary>
-	internal class CacheSettings2 {
+	internal partial class CacheSettings2 {
 		private ProviderConnection connection;
 		private ConnectionFactory connectionFactory;
 		private PseudoTableMetadataAccess localAccess;

@@ -1,0 +1,39 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// The host's cache session and write access under the names the statement executors call: 087's IDataContext declares
+	/// GetReadAccess, GetWriteAccess, GetBatchScheduler, CreateTransaction, GetParserFactory, GetConnectionProperty in the order of
+	/// IConnectionHost's GetPrimaryAccess, GetSecondaryAccess, GetSessionState, CreateSession, GetStatementCache,
+	/// GetConnectionProperty, and 087's twin zJD calls GetWriteAccess and GetBatchScheduler where QueryExecutionBase calls Hc and HL.
+	/// </summary>
+	internal partial interface IConnectionHost
+	{
+		// QueryExecutionBase's function-table path: 087's zJD gives QueryRouterDataAccess Host.GetWriteAccess().
+		EvdeFen.Sql.IDataAccess Hc() => GetSecondaryAccess();
+
+		// QueryExecutionBase.ReplicateTable: 087's zJD fills the cache provider and connection from Host.GetBatchScheduler().
+		CacheSettings2 HL() => GetSessionState();
+	}
+
+	internal partial class ProviderConnection
+	{
+		// The same HL on the connection (the GoogleAnalytics insert and delete handlers read its local access).
+		public CacheSettings2 HL() => GetSessionState();
+
+		// QueryExecutionBase's schema-only columns: 087's zJD hands its ColumnMetaBuilder Host.GetConnectionProperty("PseudoColumns").
+		public string UH() => GetConnectionProperty("PseudoColumns");
+	}
+
+	/// <summary>087's CacheManager names at the same calls: G the cache provider, w the cache connection string, k the local access.</summary>
+	internal partial class CacheSettings2
+	{
+		// ReplicateTable's cache provider (087: GetBatchScheduler().G()).
+		public string w() => GetProviderName();
+
+		// ReplicateTable's cache connection (087: GetBatchScheduler().w()).
+		public string n() => GetConnectionString();
+
+		// The local (cache) access of the insert and delete handlers (087: GetBatchScheduler().k()).
+		public PseudoTableMetadataAccess i() => GetLocalAccess();
+	}
+}
