@@ -37,3 +37,24 @@ namespace DataAccess
 		public PseudoTableMetadataAccess i() => GetLocalAccess();
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>The local access's table operations under the names the GoogleAnalytics insert/create/delete/drop handler calls,
+	/// each the one member of that shape (087's MemoryBatchManager and insert path call the same operations on the batch
+	/// scheduler's access).</summary>
+	partial class PseudoTableMetadataAccess
+	{
+		// The handler's column map: GetTable(table, create) with create true.
+		public ColumnMap D(EvdeFen.Sql.SqlTable table, bool create) => GetTable(table, create);
+
+		// CREATE TABLE on the local access.
+		public void w(EvdeFen.Sql.SqlCreateTableStatement statement) => CreateTable(statement);
+
+		// DELETE on the local access.
+		public void g(EvdeFen.Sql.SqlDeleteStatement statement) => DeleteRows(statement);
+
+		// DROP TABLE on the local access.
+		public void Y(EvdeFen.Sql.SqlDropStatement statement) => DropTable(statement);
+	}
+}
