@@ -50,10 +50,4 @@ namespace DataAccess
 		// QueryPlanner.CollectColumnNodes: settings.SC().CW(expression), 087's QueryPlan.GetTip (GetExecutionTip here).
 		public object w(EvdeFen.Sql.ISqlCloneable element) => GetExecutionTip(element);
 	}
-
-	public partial class ItemList2<T>
-	{
-		// QueryPlanner.ResolveColumns: nodes.f(index, node), an expansion inserted where the "*" stood.
-		public void l(int index, T item) => Insert(index, item);
-	}
 }
