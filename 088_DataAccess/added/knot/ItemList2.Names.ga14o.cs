@@ -7,5 +7,8 @@ namespace DataAccess
 
 		// ProviderConnection's index rows sorted by IndexEntry2.Compare before they are turned into an array (Sort's one shape).
 		public void n(System.Comparison<T> comparison) => Sort(comparison);
+
+		// WildcardExpander: the explicit column matched by a wildcard's column is removed at its index (the loop runs backwards).
+		public void i(int index) => RemoveAt(index);
 	}
 }
