@@ -375,7 +375,7 @@ namespace DataAccess {
 							((ValueListSubQuery)right).DisableFetchAll();
 							try {
 								ItemList2<ItemList2<SqlExpression>> rows = ((ValueListSubQuery)right).GetValueRows(restrict);
-								ConditionGroup group = BuildValueFilters(new QuantifierState(QuantifierState.Mode.RowBased, -1), targets, rows, handled, knownResult);
+								ConditionGroup group = BuildValueFilters(new QuantifierState(QuantifierState.QuantifierKind.Rows, -1), targets, rows, handled, knownResult);
 								if (group != null) {
 									return group;
 								}
