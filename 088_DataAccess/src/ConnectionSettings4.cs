@@ -6,7 +6,7 @@ namespace DataAccess
     /// Each setting is read from the host once, on first use, and cached in a nullable field; later
     /// changes to the host's properties are not seen by this instance.
     /// </summary>
-    internal class ConnectionSettings4 {
+    internal partial class ConnectionSettings4 {
         private readonly IConnectionHost host;
 
         private int? verbosity = null;
