@@ -45,3 +45,12 @@ namespace DataAccess
 		bool BoundaryEvaluator.IsOrdered() => GetParent() != null && GetParent().IsOrdered();
 	}
 }
+
+namespace DataAccess
+{
+	/// <summary>An IJoinCondition is also a BoundaryEvaluator: both its implementers (AliasedCondition, NotCondition) are, and
+	/// SelectRewriter2 adds its extra sources (IJoinCondition) to the node list it builds of BoundaryEvaluators.</summary>
+	internal partial interface IJoinCondition : BoundaryEvaluator
+	{
+	}
+}
