@@ -22,6 +22,9 @@ namespace DataAccess
 
 		// QueryExecutionBase's schema-only columns: 087's zJD hands its ColumnMetaBuilder Host.GetConnectionProperty("PseudoColumns").
 		public string UH() => GetConnectionProperty("PseudoColumns");
+
+		// StoredProcedureStatement's procedure lookup (catalog, schema, name, true): ListProcedures, the one member of that shape.
+		internal ProcedureInfoCollection n(string catalog, string schema, string procedure, bool includeHidden) => ListProcedures(catalog, schema, procedure, includeHidden);
 	}
 
 	/// <summary>087's CacheManager names at the same calls: G the cache provider, w the cache connection string, k the local access.</summary>
