@@ -842,7 +842,7 @@ namespace DataAccess
 				// requested name instead of an error.
 				if (FlagTests.HasFlag2(queryLimit))
 				{
-					return new EvdeFen.Sql.QueryParameter(str, EvdeFen.Sql.SqlValueType.STRING, "0");
+					return new EvdeFen.Sql.QueryParameter(str, 16, "0");
 				}
 				throw new Exception("Parameters not assigned");
 			}

@@ -562,7 +562,7 @@ namespace DataAccess
             }
             string name = columnName;
             string alias = columnName;
-            SqlColumn[] columns = statement.GetColumns();
+            SqlCollection<SqlColumn> columns = statement.GetColumns();
             foreach (SqlColumn column in columns)
             {
                 if (StringSlicer.o(columnName, column.GetAlias()) || StringSlicer.o(columnName, column.GetColumnName()))
