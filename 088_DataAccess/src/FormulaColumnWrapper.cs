@@ -391,7 +391,7 @@ namespace DataAccess
       
       if (valueType == EvdeFen.Sql.SqlValueType.NUMBER)
       {
-          return new ConstantOperand(sqlValue.GetOriginalValue() == null ? null : sqlValue.GetValueAsNumber((object)0d), text, dataType, false);
+          return new ConstantOperand(sqlValue.GetOriginalValue() == null ? null : sqlValue.GetValueAsNumber(0), text, dataType, false);
       }
       
       if (valueType == EvdeFen.Sql.SqlValueType.NULL)
