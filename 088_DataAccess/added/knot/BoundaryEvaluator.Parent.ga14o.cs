@@ -17,6 +17,10 @@ namespace DataAccess
 
 		// ColumnNode2's copy: SetColumnIndex(((ICondition)other).GetColumnIndex()), the position SetPosition gave.
 		int GetRowIndex() => XH();
+
+		// The one flag each 088 family holds beyond 087's (FormulaColumnBase2's eighth, HasWindowSpec; ValueList's IsFinal, its
+		// parent's XP; QueryExpressionBase's IsUnion, its source's, between 087's HasOuterJoin and IsOrdered places): XP.
+		bool IsUnion() => XP();
 	}
 
 	/// <summary>
