@@ -41,7 +41,7 @@ namespace DataAccess {
         public TimeParseException(Exception a) : base("", a.Message, a) {
         }
     }
-    internal class HybridReaderWriterLock {
+    internal partial class HybridReaderWriterLock {
         private int lockMode;
         private System.Threading.ReaderWriterLock legacyLock;
         private System.Threading.ReaderWriterLockSlim slimLock;
@@ -119,7 +119,7 @@ namespace DataAccess {
             pattern = a;
         }
     }
-    internal class FilterException : ProviderException {
+    internal partial class FilterException : ProviderException {
         private string columnName = "";
         private string value = "";
         private string operatorName = "EQUALS";

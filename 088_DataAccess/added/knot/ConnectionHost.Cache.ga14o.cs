@@ -27,7 +27,7 @@ namespace DataAccess
 		internal ProcedureInfoCollection n(string catalog, string schema, string procedure, bool includeHidden) => ListProcedures(catalog, schema, procedure, includeHidden);
 	}
 
-	/// <summary>087's CacheManager names at the same calls: G the cache provider, w the cache connection string, k the local access.</summary>
+	/// <summary>087's CacheManager names at the same calls: G the cache provider, w the cache connection string (k, the local access, is ga14i's i).</summary>
 	internal partial class CacheSettings2
 	{
 		// ReplicateTable's cache provider (087: GetBatchScheduler().G()).
@@ -35,22 +35,16 @@ namespace DataAccess
 
 		// ReplicateTable's cache connection (087: GetBatchScheduler().w()).
 		public string n() => GetConnectionString();
-
-		// The local (cache) access of the insert and delete handlers (087: GetBatchScheduler().k()).
-		public PseudoTableMetadataAccess i() => GetLocalAccess();
 	}
 }
 
 namespace DataAccess
 {
 	/// <summary>The local access's table operations under the names the GoogleAnalytics insert/create/delete/drop handler calls,
-	/// each the one member of that shape (087's MemoryBatchManager and insert path call the same operations on the batch
+	/// each the one member of that shape (D, GetTable, is ga14i's; 087's MemoryBatchManager and insert path call the same operations on the batch
 	/// scheduler's access).</summary>
 	partial class PseudoTableMetadataAccess
 	{
-		// The handler's column map: GetTable(table, create) with create true.
-		public ColumnMap D(EvdeFen.Sql.SqlTable table, bool create) => GetTable(table, create);
-
 		// CREATE TABLE on the local access.
 		public void w(EvdeFen.Sql.SqlCreateTableStatement statement) => CreateTable(statement);
 

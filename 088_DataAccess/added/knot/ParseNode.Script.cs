@@ -29,6 +29,9 @@ namespace DataAccess
 		internal ScriptParser jvf;
 		/// <summary>The line of the element in the source.</summary>
 		internal int L;
+		/// <summary>Where the element's start tag begins and ends in the parser's source (ScriptParser sets them; CodeEmitter.g writes the tag).</summary>
+		internal int TagStart;
+		internal int TagEnd;
 		/// <summary>The text of the element.</summary>
 		internal TextBuffer jvb = new TextBuffer();
 		/// <summary>The keyword (or other object) made of the element.</summary>
@@ -69,6 +72,9 @@ namespace DataAccess
 
 		/// <summary>The name as written ("mirorel:finally").</summary>
 		public string Y() { return this.rawName; }
+
+		/// <summary>The namespace URI of the element (ScriptParser tells its handler of it with each tag).</summary>
+		public string GetNamespaceUri() { return this.namespaceUri; }
 
 		/// <summary>The prefix ("mirorel" of "mirorel:finally"), empty without one.</summary>
 		public string GetPrefix() { return this.prefix; }
