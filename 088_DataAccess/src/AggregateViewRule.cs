@@ -564,7 +564,7 @@ namespace DataAccess
 				if (limit > -1 && offset > 0)
 				{
 					limit += offset;
-					EvdeFen.Sql.SqlValueExpression limitExpression = new EvdeFen.Sql.SqlValueExpression(new EvdeFen.Sql.SqlValue(EvdeFen.Sql.SqlValueType.INTEGER, limit));
+					EvdeFen.Sql.SqlValueExpression limitExpression = new EvdeFen.Sql.SqlValueExpression(new EvdeFen.Sql.SqlValue(EvdeFen.Sql.SqlValueType.NUMBER, limit));
 
 					((EvdeFen.Sql.SqlSelectStatement)statement.GetTable().GetQuery()).SetLimitExpr(limitExpression);
 				}
@@ -842,7 +842,7 @@ namespace DataAccess
 				// requested name instead of an error.
 				if (FlagTests.HasFlag2(queryLimit))
 				{
-					return new EvdeFen.Sql.QueryParameter(str, EvdeFen.Sql.SqlValueType.STRING, "0");
+					return new EvdeFen.Sql.QueryParameter(str, 16, "0");
 				}
 				throw new Exception("Parameters not assigned");
 			}
@@ -1285,11 +1285,11 @@ namespace DataAccess
 						{
 							if (groups.MoveNext())
 							{
-								using (ItemEnumerator<Criteria2> criteria = groups.Current.i())
+								using (ItemEnumerator<Criteria2> entries = groups.Current.i())
 								{
-									if (criteria.MoveNext())
+									if (entries.MoveNext())
 									{
-										BoundarySpec boundary = ((ValueHolder<BoundarySpec>)criteria.Current.GetColumn()).GetValue();
+										BoundarySpec boundary = ((ValueHolder<BoundarySpec>)entries.Current.GetColumn()).GetValue();
 										AssertHelper.AssertWithMessage(boundary != null && (boundary.HasValueExpression() || !(boundary.GetValueIndex() < 0)), "Incorrect boundaries");
 										if (!boundary.HasValueExpression())
 										{

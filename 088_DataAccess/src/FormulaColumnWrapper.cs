@@ -391,7 +391,7 @@ namespace DataAccess
       
       if (valueType == EvdeFen.Sql.SqlValueType.NUMBER)
       {
-          return new ConstantOperand(sqlValue.GetOriginalValue() == null ? null : sqlValue.GetValueAsNumber((object)0d), text, dataType, false);
+          return new ConstantOperand(sqlValue.GetOriginalValue() == null ? null : sqlValue.GetValueAsNumber(0), text, dataType, false);
       }
       
       if (valueType == EvdeFen.Sql.SqlValueType.NULL)
@@ -807,7 +807,13 @@ namespace DataAccess
     internal enum SubqueryMode
     {
       First = 0,
-      Second = 1
+      Second = 1,
+      // The callers' names, paired by 087's twin SelectSnapshot (First its unflagged copy, pushed directly; Second flagged):
+      // QuerySlicer's slices are unflagged there, QueryPlanner's subquery (SelectRewriter2's B) flagged, and AggregateViewRule's
+      // plain inner query (None) is told from the one over all tables and formulas.
+      None = First,
+      AllTablesAndFormula = Second,
+      B = Second
     }
 
     // Fields
