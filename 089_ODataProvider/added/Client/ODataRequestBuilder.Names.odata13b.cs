@@ -70,11 +70,6 @@ namespace ODataProvider {
             return value == null || value.IsNull() ? nullValue : SqlValue.GetValueAsString(value.GetValue(), nullValue, null, culture);
         }
 
-        /// <summary>Whether the column is set to NULL (a NULL literal, or a parameter bound to none).</summary>
-        public static bool IsValueNull(this SqlColumn column) {
-            return column.GetValueExpr() is SqlValueExpression value && (value.GetValue() == null || value.GetValue().IsNull());
-        }
-
         /// <summary>The name of the joined table (ODataQueryProcessor keys the source table by GetTable().GetName() too).</summary>
         public static string GetTableName(this SqlJoin join) { return join.GetTable().GetName(); }
     }
