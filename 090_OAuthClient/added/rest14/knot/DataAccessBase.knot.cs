@@ -1,0 +1,236 @@
+// Trial only (out of the build, see the csproj's OutOfBuild group): the slots of DataAccessBase as its
+// subclasses CsvDataAccess, SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider (AlloyDBDataAccess) and
+// RedshiftMetadataConnector override them, each slot once under one name, the others' names chained to it
+// (each subclass overrides one name of a slot). The role of each slot is settled by 087's readable twin
+// SqlFunctions/RealDbDataAccessBase.cs and its subclasses (SqliteDatabaseProvider, CsvDataProvider,
+// MySqlDataAccess, PostgreSqlProvider, RedshiftMetadata), named in each comment. No body here does the
+// work: the base that does it is still to be written (087's base is 5237 lines).
+// The short names the subclasses call on the base, as their 087 twins call them line for line (a trial with
+// this file and empty XDe, ForeignKeyColumn, CdcInfo, TypeMapping, ColumnMatch, RowWriter, TableBackupBase
+// still shows 1522 body errors in the 12 files, on about 70 names of the base and as many on CastContext,
+// ConnectionSettings7, RecordReader, the type-mapping entries and CdcInfo):
+//   Us EnsureConnected; Y(message, level) LogQuery; N(level, format, args) LogMessage; a(level, category, format, args)
+//   WriteLog; UA GetSessionId; hL CreateException; amf DebugLogLevel, T InfoLogLevel, ame ErrorLogLevel;
+//   hh GetConnectionProperty; amo DataConnection; anr Connection (the DbConnection); anp the dialect (087's
+//   SqlDialect field, a ConnectionTarget); ano RebuildOptions (UQ() its getter); d Capabilities (the
+//   ConnectionSettings7 kept by GetDefaultSettings); L MaxIdentifierLength ("tablenamemaxsize");
+//   i(query, parameters, behavior) ExecuteNonQuery (O the same with a log level and a flag); H(sql, parameters)
+//   ExecuteSimpleQuery (a RecordReader); r ReadSchemas, f ReadProcedures, x/P/o ReadEvdeFenColumns/PrimaryKeys/
+//   ForeignKeys (the sys_* tables), hI the schemas of sys_schemas; JO BuildTableName; hQ QuoteIdentifier;
+//   V(value, default) ToInt32OrDefault, M(value, default) ToBoolOrDefault; hj GetTypeNameByCode; Iq ReadTimeValue,
+//   amp StoreGmtDateTime, a(reader, index, amp) ReadDateTimeValue; amj/amk the lock kinds (087 aki/akj);
+//   hm/F SqliteDataAccess's primary/foreign key readers (087's SqliteDatabaseProvider.ReadSqlitePrimaryKeys/
+//   ReadSqliteForeignKeys); bek.E 087's SqliteConnectionFactory.H (the SQLite ADO.NET factory).
+using System.Data;
+using System.Data.Common;
+using EvdeFen.Sql;
+
+namespace OAuthClient
+{
+	// 087's ProviderOptions (ConfigureSettings); n: the statement kinds supported (CsvDataAccess/SqliteDataAccess).
+	internal class ConnectionSettings7 { public string[] n; }
+
+	// 087's CatalogSchemaModifier (keepCatalog, keepSchema): TeradataProvider makes one itself, PrimaryKeyVisitor and MySqlDataAccess.SqlRewriter derive from it.
+	internal class ConnectionOptions2 : SqlModifier
+	{
+		protected internal DataAccessBase V;
+		public ConnectionOptions2(DataAccessBase access, bool keepCatalog, bool keepSchema) { V = access; }
+	}
+
+	// The same role under the name SqliteDataAccess.ClauseRewriter and PostgreSqlProvider.IndexOfRewriter derive from.
+	internal class QueryVisitor : ConnectionOptions2
+	{
+		public QueryVisitor(DataAccessBase access, bool keepCatalog, bool keepSchema) : base(access, keepCatalog, keepSchema) { }
+	}
+
+	// 087's BulkTransfer (CreateCacheHandler; its BulkCacheWriter is 090's TableReplicator): SqliteDataAccess.CreateLogger, PostgreSqlProvider.GetDialect.
+	internal class ReplicationBase { }
+
+	// RedshiftMetadataConnector's name of ReplicationBase (its GetDialect is PostgreSqlProvider's).
+	internal class SqlDialect : ReplicationBase { }
+
+	// 087's ValidationResult (ApplyColumnTypeChanges): CsvDataAccess/SqliteDataAccess.PrepareResultSet.
+	internal class ReplicationResult { }
+
+	// The same role: MySqlDataAccess.nQ, RedshiftMetadataConnector.ApplyColumnAlterationRules.
+	internal class ColumnChangeResult : ReplicationResult { }
+
+	// 087's DataRowCursor (GetCatalogName2/GetSchemaName2): SqliteDataAccess, PostgreSqlProvider.
+	internal class RecordReader { }
+
+	// The same role: RedshiftMetadataConnector.GetDefaultCatalog/GetDefaultSchema/CreateProcedureParameter.
+	internal class DataReaderWrapper : RecordReader { }
+
+	// 087's DataProvider (CreateDialect, DataProvider.GetProvider(name)): ConnectionTarget.B(name) in MySqlDataAccess and
+	// RedshiftMetadataConnector; SqliteDataAccess, CsvDataAccess and PostgreSqlProvider call it ProviderInfo (ProviderInfo.B(name)),
+	// which stands in src/ProviderInfo.cs as a sealed class of another role (the auth property names), so the two can't be joined.
+	internal class ConnectionTarget { }
+
+	// 087's IReplicator (CreateCacheStatement(bool)): MySqlDataAccess.GetSyncHandler; PostgreSqlProvider's GetChangeTracker returns ChangeTracker, the base of ReplicationCT/ReplicationCDC.
+	internal interface ISyncHandler { }
+	internal class ChangeTracker { }
+
+	internal abstract class DataAccessBase
+	{
+		public DataAccessBase() { }
+		public DataAccessBase(IDataConnection connection) { }
+
+		// 087 ConfigureSettings.
+		public virtual ConnectionSettings7 GetDefaultSettings() => GetCapabilities();
+		public virtual ConnectionSettings7 GetCapabilities() => GetConnectionOptions();
+		public virtual ConnectionSettings7 ConfigureCapabilities() => GetConnectionOptions();
+		public virtual ConnectionSettings7 GetConnectionOptions() => default;
+
+		// 088's GetServerName ("CSVRealDbDataAccess", "MySQLDataAccess", "RedShiftDataAccess").
+		public virtual string GetDataAccessName() => GetDriverName();
+		public virtual string GetDriverName() => default;
+
+		// 087 GetProviderName ("SQLite", "CSV").
+		public virtual string GetProviderName() => default;
+
+		// The server product ("PostgreSQL", "Redshift", MySqlDataAccess's productName).
+		public virtual string GetProductName() => GetDatabaseProductName();
+		public virtual string GetDatabaseProductName() => default;
+
+		// 087 GetSysConnectionInfo.
+		protected internal virtual string[] GetSupportedFeatures() => default;
+
+		// 087 OpenConnection(bool).
+		protected internal virtual void Initialize(bool connect) => InitializeSettings(connect);
+		protected internal virtual void InitializeSettings(bool connect) => ApplyPragmas(connect);
+		protected internal virtual void ApplyPragmas(bool connect) { }
+
+		// 087 CreateDialect(provider, connection string, properties).
+		protected internal virtual ConnectionTarget GetConnectionTarget(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderType(provider, connectionString, properties);
+		protected internal virtual ConnectionTarget GetProviderType(string provider, string connectionString, VariableDictionary<string, string> properties) => default;
+		protected internal virtual ProviderInfo CreateConnection(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderInfo(provider, connectionString, properties);
+		protected internal virtual ProviderInfo GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties) => default;
+
+		// 087 BuildConnectionString.
+		protected internal virtual string BuildConnectionString(VariableDictionary<string, string> properties) => default;
+
+		// 087 CreateQueryModifier.
+		protected internal virtual ConnectionOptions2 CreateSqlVisitor() => CreateSqlOptions();
+		protected internal virtual ConnectionOptions2 CreateSqlOptions() => CreateRewriter();
+		protected internal virtual QueryVisitor CreateRewriter() => CreateQueryVisitor();
+		protected internal virtual QueryVisitor CreateQueryVisitor() => default;
+
+		// 087 CreateCacheHandler.
+		protected internal virtual ReplicationBase CreateLogger() => GetDialect();
+		protected internal virtual ReplicationBase GetDialect() => default;
+
+		// 087 CreateCacheStatement.
+		public virtual ISyncHandler GetSyncHandler(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
+		public virtual ChangeTracker GetChangeTracker(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
+
+		// 087 ApplyColumnTypeChanges.
+		public virtual ReplicationResult PrepareResultSet(IResultSet results, SqlTable table, CastContext context) => nQ(results, table, context);
+		public virtual ColumnChangeResult nQ(IResultSet results, SqlTable table, CastContext context) => ApplyColumnAlterationRules(results, table, context);
+		public virtual ColumnChangeResult ApplyColumnAlterationRules(IResultSet results, SqlTable table, CastContext context) => default;
+
+		// 087 MergeRows.
+		public virtual void MergeTable(SqlTable target, SqlTable source, CastContext context) => MergeTables(target, source, context);
+		public virtual void MergeTables(SqlTable target, SqlTable source, CastContext context) => MergeTableData(target, source, context);
+		public virtual void MergeTableData(SqlTable target, SqlTable source, CastContext context) { }
+
+		// 087 MergeRowsByKey.
+		public virtual void SyncTable(SqlTable target, SqlTable source, CastContext context) => SyncTables(target, source, context);
+		public virtual void SyncTables(SqlTable target, SqlTable source, CastContext context) => ApplySyncChanges(target, source, context);
+		public virtual void ApplySyncChanges(SqlTable target, SqlTable source, CastContext context) { }
+
+		// MySqlDataAccess's upsert of the merged rows (no 087 slot of its own: 087's MySqlDataAccess does it inside MergeRowsByKey).
+		public virtual void UpsertRows(SqlTable target, SqlTable source, ColumnInfo[] columns, ColumnInfo[] tableColumns, CastContext context) { }
+
+		// 087 CreateTempTable.
+		public virtual SqlTable CreateEmptyCopy(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => CreateTableLike(source, target, dropExisting, context);
+		public virtual SqlTable CreateTableLike(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => CreateTempTable(source, target, dropExisting, context);
+		public virtual SqlTable CreateTempTable(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => CreateLocalTempTable(source, target, dropExisting, context);
+		public virtual SqlTable CreateLocalTempTable(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => default;
+
+		// 087 CreateTempTableAs.
+		public virtual void CreateTempCopy(SqlTable table, string select, string groupBy, bool temporary) { }
+
+		// 087 TruncateTableName.
+		public virtual SqlTable ResolveTableAlias(SqlTable table, bool temporary) => ResetTableAlias(table, temporary);
+		public virtual SqlTable ResetTableAlias(SqlTable table, bool temporary) => default;
+
+		// 087 GetTempTableKeyword, BuildUpdateJoin, LockTables, UnlockTables.
+		public virtual string GetTemporaryKeyword(bool temporary) => default;
+		public virtual string BuildUpdateJoin(SqlTable table, string column, string select, ItemList<string> keys) => default;
+		public virtual void LockTables(ItemList<SqlTable> tables, int lockType) { }
+		public virtual void UnlockTables() { }
+
+		// 087 PrepareUpsertCommand, SetUpsertParameters, CreateDataAdapter.
+		public virtual DbCommand CreateReplaceCommand(SqlTable table, ColumnInfo[] columns, int[] mapping, out DataTable values) { values = null; return null; }
+		public virtual void AddRow(DataTable values, object[] row) { }
+		protected internal virtual DbDataAdapter GetDataAdapter() => default;
+
+		// The metadata: 087's public GetCatalogs ... GetProcedureParameters (GetColumns without the column filter there);
+		// the protected GetTables(catalog, schema, bool) is 087's ReadTableInfos.
+		public virtual CatalogInfo[] GetCatalogs() => default;
+		public virtual SchemaInfo[] GetSchemas(string catalog) => default;
+		public virtual TableInfo[] GetTables(string catalog, string schema, string table, string[] tableTypes) => default;
+		protected internal virtual TableInfo[] GetTables(string catalog, string schema, bool tables) => default;
+		public virtual ColumnInfo[] GetColumns(string catalog, string schema, string table, string column) => default;
+		public virtual PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table) => default;
+		public virtual ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int kind) => default;
+		public virtual IndexInfo[] GetIndexes(string catalog, string schema, string table) => default;
+		public virtual SpInfo[] GetProcedures(string catalog, string schema, string procedure) => default;
+		public virtual SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure) => default;
+		public virtual SpInfo[] GetFunctions(string catalog, string schema, string function) => default;
+		public virtual SpParameterInfo[] GetFunctionParameters(string catalog, string schema, string function) => default;
+
+		// 087 GetCatalogName2, GetSchemaName2, GetProcedureCatalog (RedshiftMetadataConnector's GetDefaultSchema, PostgreSqlProvider's GetDatabaseName: both give the database name as 087's twins' GetProcedureCatalog do), ReadProcedureParameterInfo, GetDefaultCatalogAndSchema.
+		protected internal virtual string GetCatalogName(RecordReader reader) => GetDefaultCatalog(reader as DataReaderWrapper);
+		protected internal virtual string GetDefaultCatalog(DataReaderWrapper reader) => default;
+		protected internal virtual string GetSchemaName(RecordReader reader) => default;
+		protected internal virtual string GetDatabaseName(RecordReader reader) => GetDefaultSchema(reader as DataReaderWrapper);
+		protected internal virtual string GetDefaultSchema(DataReaderWrapper reader) => default;
+		protected internal virtual SpParameterInfo CreateProcedureParameter(DataReaderWrapper reader, string catalog, string schema, string procedure) => default;
+		protected internal virtual string[] GetDefaultCatalogAndSchema() => default;
+
+		// The statement: 087's PrepareQuery/ExecuteQuery, Connect/Disconnect, CommitTransaction, SetCommandTimeout,
+		// AddParameter, RewriteStoredProcedureText; RedshiftMetadataConnector's RenderStatement (the statement's SQL text).
+		public virtual PreparedResult PrepareQuery(IDataStatement statement) => default;
+		public virtual IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior) => default;
+		public virtual void Connect() { }
+		public virtual void Disconnect() { }
+		public virtual void CommitTransaction() { }
+		public virtual void SetCommandTimeout(DbCommand command, int timeout) { }
+		protected internal virtual void AddCommandParameter(DbCommand command, int index, string name, int type, object value, int direction) { }
+		protected internal virtual string FormatQuery(string query, QueryParameterCollection parameters) => default;
+		public virtual string RenderStatement(SqlStatement statement) => default;
+		public virtual string BuildTableName(SqlTable table) => default;
+
+		// 087 GetIdentityValueSql (the MAX query SqliteDataAccess/RedshiftMetadataConnector build is the same slot).
+		protected internal virtual string GetLastInsertIdQuery(string column, string catalog, string schema, string table) => BuildMaxQuery(column, catalog, schema, table);
+		protected internal virtual string BuildMaxQuery(string column, string catalog, string schema, string table) => BuildMaxValueQuery(column, catalog, schema, table);
+		protected internal virtual string BuildMaxValueQuery(string column, string catalog, string schema, string table) => default;
+
+		// 087 GetParameterName2.
+		protected internal virtual string GetIdentifierPrefix(string name) => default;
+
+		// 087 CreateRebuildOptions.
+		public virtual RebuildOptions GetRebuildOptions() => CreateRebuildOptions();
+		public virtual RebuildOptions CreateRebuildOptions() => default;
+
+		// The values: 087 ConvertValue, ReadDataValue, MapDbType, GetTypeCodeByName, CreateTypeMappings, ReadSchemaMetaInfo.
+		public virtual object ConvertValue(object value, int type, int scale) => ConvertReaderValue(value, type, scale);
+		public virtual object ConvertReaderValue(object value, int type, int scale) => default;
+		protected internal virtual object ReadValue(IDataReader reader, int ordinal, int type) => ReadCustomValue(reader, ordinal, type);
+		protected internal virtual object ReadCustomValue(IDataReader reader, int ordinal, int type) => default;
+		protected internal virtual DbType MapDbType(DbType type) => type;
+		protected internal virtual int GetNativeTypeCode(string typeName) => MapNativeTypeCode(typeName);
+		protected internal virtual int MapNativeTypeCode(string typeName) => GetDataTypeCode(typeName);
+		protected internal virtual int GetDataTypeCode(string typeName) => default;
+		protected internal virtual ItemList2 BuildTypeRegistry() => GetTypeMappings();
+		protected internal virtual ItemList2 GetTypeMappings() => BuildTypeMappings();
+		protected internal virtual ItemList2 BuildTypeMappings() => default;
+		protected internal virtual ItemList<MetaInfo> GetMetaInfos(IDataReader reader, SqlStatement statement) => ReadMetaInfos(reader, statement);
+		protected internal virtual ItemList<MetaInfo> ReadMetaInfos(IDataReader reader, SqlStatement statement) => ReadColumnMetadata(reader, statement);
+		protected internal virtual ItemList<MetaInfo> ReadColumnMetadata(IDataReader reader, SqlStatement statement) => default;
+
+		// RedshiftMetadataConnector's cut of a text to a byte length in UTF-8 (no 087 slot).
+		public virtual string TruncateUtf8(string value, int maxBytes, bool[] truncated) => default;
+	}
+}
