@@ -1,6 +1,6 @@
 // Trial only (out of the build, see the csproj's OutOfBuild group): the slots of DataAccessBase as its
-// subclasses CsvDataAccess, SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider (AlloyDBDataAccess) and
-// RedshiftMetadataConnector override them, each slot once under one name, the others' names chained to it
+// subclasses CsvDataAccess, SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider (AlloyDBDataAccess),
+// RedshiftMetadataConnector and DataAccessBase4's six override them, each slot once under one name, the others' names chained to it
 // (each subclass overrides one name of a slot). The role of each slot is settled by 087's readable twin
 // SqlFunctions/RealDbDataAccessBase.cs and its subclasses (SqliteDatabaseProvider, CsvDataProvider,
 // MySqlDataAccess, PostgreSqlProvider, RedshiftMetadata), named in each comment. No body here does the
@@ -70,6 +70,15 @@ namespace OAuthClient
 	internal interface ISyncHandler { }
 	internal class ChangeTracker { }
 
+	// The same base under the name that CdsDataAccess, DatabricksDataAccess, SnowflakeDataProvider, SybaseProvider,
+	// SynapseProvider and TeradataProvider derive from (TeradataProvider's GetParent g() is a DataAccessBase and
+	// its TeradataColumnTypeChanger takes one; their overrides are the slots below under more names).
+	internal abstract class DataAccessBase4 : DataAccessBase
+	{
+		public DataAccessBase4() { }
+		public DataAccessBase4(IDataConnection connection) : base(connection) { }
+	}
+
 	internal abstract class DataAccessBase
 	{
 		public DataAccessBase() { }
@@ -79,14 +88,18 @@ namespace OAuthClient
 		public virtual ConnectionSettings7 GetDefaultSettings() => GetCapabilities();
 		public virtual ConnectionSettings7 GetCapabilities() => GetConnectionOptions();
 		public virtual ConnectionSettings7 ConfigureCapabilities() => GetConnectionOptions();
-		public virtual ConnectionSettings7 GetConnectionOptions() => default;
+		public virtual ConnectionSettings7 GetConnectionOptions() => GetProviderOptions();
+		public virtual ConnectionSettings7 GetProviderOptions() => GetOptions();
+		public virtual ConnectionSettings7 GetOptions() => GetConnectionSettings();
+		public virtual ConnectionSettings7 GetConnectionSettings() => default;
 
 		// 088's GetServerName ("CSVRealDbDataAccess", "MySQLDataAccess", "RedShiftDataAccess").
 		public virtual string GetDataAccessName() => GetDriverName();
 		public virtual string GetDriverName() => default;
 
 		// 087 GetProviderName ("SQLite", "CSV").
-		public virtual string GetProviderName() => default;
+		public virtual string GetProviderName() => ProviderName();
+		public virtual string ProviderName() => default;
 
 		// The server product ("PostgreSQL", "Redshift", MySqlDataAccess's productName).
 		public virtual string GetProductName() => GetDatabaseProductName();
@@ -98,11 +111,13 @@ namespace OAuthClient
 		// 087 OpenConnection(bool).
 		protected internal virtual void Initialize(bool connect) => InitializeSettings(connect);
 		protected internal virtual void InitializeSettings(bool connect) => ApplyPragmas(connect);
-		protected internal virtual void ApplyPragmas(bool connect) { }
+		protected internal virtual void ApplyPragmas(bool connect) => ConfigureSession(connect);
+		protected internal virtual void ConfigureSession(bool connect) { }
 
 		// 087 CreateDialect(provider, connection string, properties).
 		protected internal virtual ConnectionTarget GetConnectionTarget(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderType(provider, connectionString, properties);
-		protected internal virtual ConnectionTarget GetProviderType(string provider, string connectionString, VariableDictionary<string, string> properties) => default;
+		protected internal virtual ConnectionTarget GetProviderType(string provider, string connectionString, VariableDictionary<string, string> properties) => CreateProviderName(provider, connectionString, properties);
+		protected internal virtual ConnectionTarget CreateProviderName(string provider, string connectionString, VariableDictionary<string, string> properties) => default;
 		protected internal virtual ProviderInfo CreateConnection(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderInfo(provider, connectionString, properties);
 		protected internal virtual ProviderInfo GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties) => default;
 
@@ -114,10 +129,12 @@ namespace OAuthClient
 		protected internal virtual ConnectionOptions2 CreateSqlOptions() => CreateRewriter();
 		protected internal virtual QueryVisitor CreateRewriter() => CreateQueryVisitor();
 		protected internal virtual QueryVisitor CreateQueryVisitor() => default;
+		protected internal virtual ConnectionOptions2 CreateKeyFilter() => CreateSqlVisitor();
 
 		// 087 CreateCacheHandler.
 		protected internal virtual ReplicationBase CreateLogger() => GetDialect();
-		protected internal virtual ReplicationBase GetDialect() => default;
+		protected internal virtual ReplicationBase GetDialect() => CreateColumnTypeChanger();
+		protected internal virtual SqlDialect CreateColumnTypeChanger() => default;
 
 		// 087 CreateCacheStatement.
 		public virtual ISyncHandler GetSyncHandler(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
@@ -126,20 +143,25 @@ namespace OAuthClient
 		// 087 ApplyColumnTypeChanges.
 		public virtual ReplicationResult PrepareResultSet(IResultSet results, SqlTable table, CastContext context) => nQ(results, table, context);
 		public virtual ColumnChangeResult nQ(IResultSet results, SqlTable table, CastContext context) => ApplyColumnAlterationRules(results, table, context);
-		public virtual ColumnChangeResult ApplyColumnAlterationRules(IResultSet results, SqlTable table, CastContext context) => default;
+		public virtual ColumnChangeResult ApplyColumnAlterationRules(IResultSet results, SqlTable table, CastContext context) => ApplyKeyMetadata(results, table, context) as ColumnChangeResult;
+		public virtual ReplicationResult ApplyKeyMetadata(IResultSet results, SqlTable table, CastContext context) => default;
 
 		// 087 MergeRows.
 		public virtual void MergeTable(SqlTable target, SqlTable source, CastContext context) => MergeTables(target, source, context);
 		public virtual void MergeTables(SqlTable target, SqlTable source, CastContext context) => MergeTableData(target, source, context);
-		public virtual void MergeTableData(SqlTable target, SqlTable source, CastContext context) { }
+		public virtual void MergeTableData(SqlTable target, SqlTable source, CastContext context) => MergeTempTable(target, source, context);
+		public virtual void MergeTempTable(SqlTable target, SqlTable source, CastContext context) { }
 
-		// 087 MergeRowsByKey.
+		// 087 MergeRowsByKey (088's MergeTableRows).
 		public virtual void SyncTable(SqlTable target, SqlTable source, CastContext context) => SyncTables(target, source, context);
 		public virtual void SyncTables(SqlTable target, SqlTable source, CastContext context) => ApplySyncChanges(target, source, context);
-		public virtual void ApplySyncChanges(SqlTable target, SqlTable source, CastContext context) { }
+		public virtual void ApplySyncChanges(SqlTable target, SqlTable source, CastContext context) => ExecuteMerge(target, source, context);
+		public virtual void ExecuteMerge(SqlTable target, SqlTable source, CastContext context) => ApplyChanges(target, source, context);
+		public virtual void ApplyChanges(SqlTable target, SqlTable source, CastContext context) { }
 
-		// MySqlDataAccess's upsert of the merged rows (no 087 slot of its own: 087's MySqlDataAccess does it inside MergeRowsByKey).
-		public virtual void UpsertRows(SqlTable target, SqlTable source, ColumnInfo[] columns, ColumnInfo[] tableColumns, CastContext context) { }
+		// 088's MergeTablesByColumns (MySqlDataAccess, SynapseProvider).
+		public virtual void UpsertRows(SqlTable target, SqlTable source, ColumnInfo[] columns, ColumnInfo[] tableColumns, CastContext context) => ExecuteMerge(target, source, columns, tableColumns, context);
+		public virtual void ExecuteMerge(SqlTable target, SqlTable source, ColumnInfo[] columns, ColumnInfo[] tableColumns, CastContext context) { }
 
 		// 087 CreateTempTable.
 		public virtual SqlTable CreateEmptyCopy(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => CreateTableLike(source, target, dropExisting, context);
@@ -148,15 +170,23 @@ namespace OAuthClient
 		public virtual SqlTable CreateLocalTempTable(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => default;
 
 		// 087 CreateTempTableAs.
-		public virtual void CreateTempCopy(SqlTable table, string select, string groupBy, bool temporary) { }
+		public virtual void CreateTempCopy(SqlTable table, string select, string groupBy, bool temporary) => CreateTempTableAs(table, select, groupBy, temporary);
+		public virtual void CreateTempTableAs(SqlTable table, string select, string groupBy, bool temporary) => CreateTempTableFromQuery(table, select, groupBy, temporary);
+		public virtual void CreateTempTableFromQuery(SqlTable table, string select, string groupBy, bool temporary) { }
+
+		// 087 DropTable, GetDeletedRowTable (DatabricksDataAccess's CreateTempTable of three arguments).
+		public virtual void DropTempTable(SqlTable table, bool ifExists) { }
+		public virtual SqlTable CreateTempTable(SqlTable table, string select, ItemList<string> keys) => default;
 
 		// 087 TruncateTableName.
 		public virtual SqlTable ResolveTableAlias(SqlTable table, bool temporary) => ResetTableAlias(table, temporary);
 		public virtual SqlTable ResetTableAlias(SqlTable table, bool temporary) => default;
 
 		// 087 GetTempTableKeyword, BuildUpdateJoin, LockTables, UnlockTables.
-		public virtual string GetTemporaryKeyword(bool temporary) => default;
-		public virtual string BuildUpdateJoin(SqlTable table, string column, string select, ItemList<string> keys) => default;
+		public virtual string GetTemporaryKeyword(bool temporary) => GetTempKeyword(temporary);
+		public virtual string GetTempKeyword(bool temporary) => default;
+		public virtual string BuildUpdateJoin(SqlTable table, string column, string select, ItemList<string> keys) => BuildUpdateWhereExists(table, column, select, keys);
+		public virtual string BuildUpdateWhereExists(SqlTable table, string column, string select, ItemList<string> keys) => default;
 		public virtual void LockTables(ItemList<SqlTable> tables, int lockType) { }
 		public virtual void UnlockTables() { }
 
@@ -187,10 +217,11 @@ namespace OAuthClient
 		protected internal virtual string GetDatabaseName(RecordReader reader) => GetDefaultSchema(reader as DataReaderWrapper);
 		protected internal virtual string GetDefaultSchema(DataReaderWrapper reader) => default;
 		protected internal virtual SpParameterInfo CreateProcedureParameter(DataReaderWrapper reader, string catalog, string schema, string procedure) => default;
-		protected internal virtual string[] GetDefaultCatalogAndSchema() => default;
+		protected internal virtual string[] GetDefaultCatalogAndSchema() => GetCatalogAndSchemaNames();
+		protected internal virtual string[] GetCatalogAndSchemaNames() => default;
 
 		// The statement: 087's PrepareQuery/ExecuteQuery, Connect/Disconnect, CommitTransaction, SetCommandTimeout,
-		// AddParameter, RewriteStoredProcedureText; RedshiftMetadataConnector's RenderStatement (the statement's SQL text).
+		// AddParameter, RewriteStoredProcedureText; 087's BuildStatementText (RedshiftMetadataConnector's RenderStatement, DatabricksDataAccess's and SnowflakeDataProvider's RewriteStatement, TeradataProvider's ConvertStatementToSql).
 		public virtual PreparedResult PrepareQuery(IDataStatement statement) => default;
 		public virtual IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior) => default;
 		public virtual void Connect() { }
@@ -199,7 +230,9 @@ namespace OAuthClient
 		public virtual void SetCommandTimeout(DbCommand command, int timeout) { }
 		protected internal virtual void AddCommandParameter(DbCommand command, int index, string name, int type, object value, int direction) { }
 		protected internal virtual string FormatQuery(string query, QueryParameterCollection parameters) => default;
-		public virtual string RenderStatement(SqlStatement statement) => default;
+		public virtual string RenderStatement(SqlStatement statement) => RewriteStatement(statement);
+		public virtual string RewriteStatement(SqlStatement statement) => ConvertStatementToSql(statement);
+		public virtual string ConvertStatementToSql(SqlStatement statement) => default;
 		public virtual string BuildTableName(SqlTable table) => default;
 
 		// 087 GetIdentityValueSql (the MAX query SqliteDataAccess/RedshiftMetadataConnector build is the same slot).
@@ -225,7 +258,14 @@ namespace OAuthClient
 		protected internal virtual int GetDataTypeCode(string typeName) => default;
 		protected internal virtual ItemList2 BuildTypeRegistry() => GetTypeMappings();
 		protected internal virtual ItemList2 GetTypeMappings() => BuildTypeMappings();
-		protected internal virtual ItemList2 BuildTypeMappings() => default;
+		protected internal virtual ItemList2 BuildTypeMappings() => BuildDataTypes();
+		protected internal virtual ItemList2 BuildDataTypes() => default;
+
+		// 088's IsLocalDateTimeType (SnowflakeDataProvider); SybaseProvider's test of an unsigned integer type and
+		// SynapseProvider's identifier suffix ("") have no twin slot.
+		protected internal virtual bool IsTimestampNtzType(string typeName) => default;
+		protected internal virtual bool IsUnsignedIntegerType(string typeName) => default;
+		public virtual string GetIdentifierSuffix(bool withSchema) => default;
 		protected internal virtual ItemList<MetaInfo> GetMetaInfos(IDataReader reader, SqlStatement statement) => ReadMetaInfos(reader, statement);
 		protected internal virtual ItemList<MetaInfo> ReadMetaInfos(IDataReader reader, SqlStatement statement) => ReadColumnMetadata(reader, statement);
 		protected internal virtual ItemList<MetaInfo> ReadColumnMetadata(IDataReader reader, SqlStatement statement) => default;
