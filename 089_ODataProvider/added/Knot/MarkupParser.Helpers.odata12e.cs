@@ -20,7 +20,7 @@ namespace ODataProvider {
         public static int f(string hex) { return System.Convert.ToInt32(hex, 16); }
     }
 
-    internal static class DictionaryHelper {
+    internal static partial class DictionaryHelper {
         public static int Q(IDictionary map) { return map.Count; }
 
         public static object Q(IDictionary map, object key) { return key != null && map.Contains(key) ? map[key] : null; }

@@ -18,7 +18,7 @@ using System;
 using System.Collections.Generic;
 
 namespace ODataProvider {
-    internal class SourceHost : IStreamContext {
+    internal partial class SourceHost : IStreamContext {
         private readonly RequestContext context;
         private readonly ODataEntryReader input;
         private readonly ODataEntryReader scratch;
