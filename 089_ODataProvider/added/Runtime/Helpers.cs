@@ -24,7 +24,7 @@ namespace ODataProvider {
         public static object i(IDictionary table, object key) { return key == null || !table.Contains(key) ? null : table[key]; }
     }
 
-    internal abstract class ByteSink {
+    internal abstract partial class ByteSink {
         private readonly System.IO.Stream inner;
 
         protected ByteSink() { }
