@@ -1,10 +1,12 @@
-// What ArchiveProcessor (the shared state of the archive components) calls on its base and its helpers, written from its
-// calls and the other callers named on each member. ConnectionBase is the component base that ArchiveProcessor,
-// EdiProcessor and MllpConnectionReceiver derive from and OAuthClient casts to; it is held by no part, and only what
-// ArchiveProcessor calls is written here, after 087's JsonReaderBase (the base of 087's components: made with its owner,
-// its settings handed to the kind's handler, which the base ends with "").
+// What ArchiveProcessor (the shared state of the archive components) and ArchiveExtractor2 call on their base and
+// helpers, written from their calls and the other callers named on each member. ConnectionBase is the component base
+// that ArchiveProcessor, EdiProcessor and MllpConnectionReceiver derive from and OAuthClient casts to; it is held by no
+// part, and only what the archive components call is written here, after its readable twin, 088's RuntimeSettings (the
+// base of 088's components: its timeout, set by a component at its making, its timer restarted at each step of work
+// (Tick), GuiAvailable, and the settings by name that a kind handles before the base), and 087's JsonReaderBase.
 using System;
 using System.IO;
+using System.Threading;
 
 namespace ODataProvider {
     internal abstract partial class ConnectionBase {
@@ -12,22 +14,36 @@ namespace ODataProvider {
         /// not, then calls the base's Dispose, which sets it).</summary>
         internal bool hdz;
 
-        private int initialSetting;
+        private int timeout;
 
-        /// <summary>The component made for its owner (ArchiveProcessor(owner), EdiProcessor(sink, config)), as 087's JsonReaderBase(owner),
-        /// which keeps nothing of it.</summary>
+        private bool guiAvailable;
+
+        /// <summary>The component made for its owner (ArchiveProcessor(owner), EdiProcessor(sink, config)); GuiAvailable is whether
+        /// the thread has a synchronization context, as 088's RuntimeSettings takes it.</summary>
         protected ConnectionBase(object owner) {
+            guiAvailable = SynchronizationContext.Current != null;
         }
 
-        /// <summary>Jc: an int setting that a component gives in its constructor (ArchiveProcessor 0, XmppAgent 20); kept: no caller
-        /// reads it or tells its meaning.</summary>
+        /// <summary>Jc: the component's timeout, given at its making (ArchiveProcessor 0, XmppAgent 20), 088's RuntimeSettings.SetRetryCount
+        /// (the value that starts its timer); kept: the waits that read it are in files that stay out.</summary>
         internal void Jc(int value) {
-            initialSetting = value;
+            timeout = value;
         }
 
-        /// <summary>JL: the notice of a step of work (ArchiveProcessor after each chunk it copies); OAuthClient's override serves its
-        /// pending response after the base's: the base has nothing to do.</summary>
+        /// <summary>JL: a step of work (ArchiveProcessor after each chunk it copies, ArchiveExtractor2 per file listed; OAuthClient's
+        /// override serves its pending response after the base's), 088's RuntimeSettings.Tick, which restarts the timer of the
+        /// timeout: no timer runs here (its waits are in the files that stay out), so the base has nothing to do.</summary>
         internal virtual void JL(int code) {
+        }
+
+        /// <summary>eD: the GuiAvailable setting (ArchiveExtractor2's "GuiAvailable" asked), 088's RuntimeSettings.Xyd.</summary>
+        public bool eD() {
+            return guiAvailable;
+        }
+
+        /// <summary>Je: sets GuiAvailable (ArchiveExtractor2's "GuiAvailable" set), 088's RuntimeSettings.XtF.</summary>
+        public void Je(bool value) {
+            guiAvailable = value;
         }
 
         /// <summary>The end of the component (ArchiveProcessor's override ends with it): it is marked disposed.</summary>
@@ -58,6 +74,22 @@ namespace ODataProvider {
         /// <summary>f: sets the file's attributes (ArchiveProcessor.SetAttributes, and ReadOnly cleared before an overwrite).</summary>
         public void f(FileAttributes attributes) { File.SetAttributes(path, attributes); }
 
+        /// <summary>uJ: the file as a full path (ArchiveExtractor2 lists a folder's names through it: uJ().uF()).</summary>
+        public SchemaPath uJ() { return new SchemaPath(Z()); }
+
+        /// <summary>uF: the names of a folder's entries, none when the path is no folder (ArchiveExtractor2.AddEntry and AddPattern
+        /// stop there and join each name to the folder).</summary>
+        public string[] uF() {
+            if (!Directory.Exists(path)) {
+                return null;
+            }
+            string[] entries = Directory.GetFileSystemEntries(path);
+            for (int i = 0; i < entries.Length; i++) {
+                entries[i] = Path.GetFileName(entries[i]);
+            }
+            return entries;
+        }
+
         /// <summary>v: deletes the file (an existing read-only target before an overwrite, a cancelled output file).</summary>
         public void v() { File.Delete(path); }
 
@@ -79,6 +111,9 @@ namespace ODataProvider {
         /// <summary>hV: closes the stream (ArchiveProcessor: the input after an entry, the output file), Close.</summary>
         public void hV() { Close(); }
 
+        /// <summary>w: the stream a sink reads through (ArchiveExtractor2 adds the length of a tar entry's data stream to the total).</summary>
+        internal Stream w { get { return inner; } }
+
         /// <summary>The stream a sink reads or writes through (ArchiveProcessor wraps an output file's so), as 088's StreamWrapper
         /// converts to its BaseStream; none for a sink over no stream.</summary>
         public static explicit operator Stream(ByteSink sink) { return sink == null ? null : sink.inner; }
@@ -91,6 +126,13 @@ namespace ODataProvider {
         }
 
         public FileOutputStream(string path, bool append) : base(new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write)) {
+        }
+    }
+
+    /// <summary>A file read as a byte stream (ArchiveExtractor2 opens and closes a file to be added, to see that it can be read),
+    /// 088's FileReadStream.</summary>
+    internal sealed class FileReadStream : ByteSink {
+        public FileReadStream(string path) : base(new FileStream(path, FileMode.Open, FileAccess.Read)) {
         }
     }
 
@@ -124,5 +166,44 @@ namespace ODataProvider {
 
         /// <summary>ka: an entry begins (ArchiveProcessor.NotifyEntryStarted); BinaryEventRelay's OnIndex(index).</summary>
         void ka(int index);
+    }
+
+    /// <summary>A whole number (ArchiveExtractor2: N(text) reads the ExcludedAttributes setting as a number, failing for letters,
+    /// which the caller then reads as H/S/R/A flags; new ResponseParser(attributes).N() a tar entry's user id).</summary>
+    internal sealed class ResponseParser {
+        private readonly int value;
+
+        public ResponseParser(int value) { this.value = value; }
+
+        public int N() { return value; }
+
+        public static int N(string text) { return int.Parse(text, System.Globalization.CultureInfo.InvariantCulture); }
+    }
+
+    /// <summary>The patterns of a list split at a delimiter (ArchiveExtractor2: "|"; C whether one is left, d the next), PathTokenizer.</summary>
+    internal sealed class PathQuery {
+        private readonly PathTokenizer steps;
+
+        public PathQuery(string text, string delimiter) { steps = new PathTokenizer(text, delimiter); }
+
+        public bool C() { return steps.i(); }
+
+        public string d() { return steps.Next(); }
+    }
+
+    /// <summary>A name matched against a wildcard pattern as written (ArchiveExtractor2.WildcardMatch upper-cases both first when
+    /// names have no case; SshClient's prompt, lower-cased), GlobMatcher's match with case (088's WildcardMatcher.MatchesCore).</summary>
+    internal static class TextMatcher {
+        public static bool N(string text, string pattern) { return GlobMatcher.MatchesWithCase(text, pattern); }
+    }
+
+    internal static partial class GlobMatcher {
+        internal static bool MatchesWithCase(string text, string pattern) { return Matches(text, pattern); }
+    }
+
+    internal partial class Buffers {
+        /// <summary>N: whether the platform is Windows (NtlmAuthenticator refuses UsePlatformNTLMAPI "on this operating system"
+        /// without it; CertificateConfig's native store and PKCS #11 need it).</summary>
+        public static bool N() { return OperatingSystem.IsWindows(); }
     }
 }
