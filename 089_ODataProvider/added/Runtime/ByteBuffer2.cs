@@ -2,7 +2,7 @@
 // callers: H, N(text) and Z(char) append text (UTF-8), E and y(bytes, count) append bytes; N() reads
 // what it holds as text, C/GetBytes as bytes, f/GetLength give its length in bytes, d/Clear empty it.
 namespace ODataProvider {
-    internal sealed class ByteBuffer2 {
+    internal sealed partial class ByteBuffer2 {
         private readonly System.IO.MemoryStream data = new System.IO.MemoryStream();
 
         public void H(string text) { N(text); }

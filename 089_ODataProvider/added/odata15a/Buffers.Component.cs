@@ -1,0 +1,32 @@
+// Buffers as the base of the driver's protocol components (NtlmAuthenticator, CipherProcessor, CertificateConfig, JwtTokenProcessor,
+// ... are made over it with their settings object), after its readable twin 088's EmptyBytes (the base of 088's components).
+namespace ODataProvider {
+    internal partial class Buffers {
+        // 088's EmptyBytes(context): a component made with its settings object (no member of the base reads it)
+        public Buffers(object context) {
+        }
+
+        /// <summary>hdr: the process-wide FIPS switch (SecretKeyPacket refuses ElGamal while it is set), 088's EmptyBytes.hmp.</summary>
+        public static bool hdr;
+
+        // 088's EmptyBytes.Qj: a setting asked ("Name") or set ("Name=value"); the base knows UseFIPSCompliantAPI (CipherProcessor hands it on)
+        protected internal virtual string FL(ArgumentReader request) {
+            if (request.pa("UseFIPSCompliantAPI")) {
+                if (request.pM()) {
+                    return hdr.ToString();
+                }
+                hdr = request.pe();
+            }
+            return "";
+        }
+    }
+
+    internal sealed partial class ByteBuffer2 {
+        // 088's ByteBuffer2.o: the content decoded from base64 in place (NtlmAuthenticator's token received in its text form)
+        public void Z() {
+            byte[] decoded = System.Convert.FromBase64String(N());
+            d();
+            E(decoded);
+        }
+    }
+}
