@@ -76,7 +76,7 @@ namespace OAuthClient
 	/// names no event for any caller to tell, so it tells none of the bytes given.
 	/// Translate reads or sets a configuration setting, as SslConfigurator asks of every component.
 	/// </summary>
-	internal sealed class DataEncoder2 : ComponentSettings
+	internal sealed partial class DataEncoder2 : ComponentSettings
 	{
 		public DataEncoder2(IEncoderListener listener) { }
 
