@@ -1,20 +1,30 @@
 // 087's DataProvider (SqlFunctions/DataProvider.cs), the ADO.NET provider a cache database is reached through: its name
 // and the connection it makes. 087's registered dialects (SQL Server, SQLite, MySQL, Oracle, ...) are not ported: a name
-// gives the named target of 087's NamedGenericDialect.
+// gives the named target of 087's NamedGenericDialect or ConfiguredNamedDialect.
 using System;
 using System.Data.Common;
 using System.Reflection;
+using EvdeFen.Sql;
 
 namespace OAuthClient
 {
 	internal partial class ConnectionTarget
 	{
 		private string providerName;
+		private bool cdataName;
+		private RebuildOptions rebuildOptions;
 
-		// 087's NamedGenericDialect(name).
+		// 087's NamedGenericDialect(name) for a System.Data.CData.* name, else 087's ConfiguredNamedDialect(name).
 		public ConnectionTarget(string name)
 		{
 			providerName = name;
+			cdataName = name.StartsWith("System.Data.CData.");
+		}
+
+		// 087's DataProvider.GetRebuildOptions: identifiers in [] (NamedGenericDialect, Unicode by default) or "" (ConfiguredNamedDialect).
+		public virtual RebuildOptions TK()
+		{
+			return rebuildOptions ?? (rebuildOptions = new RebuildOptions(cdataName ? "[{0}]" : "\"{0}\"", "@{0}", true, cdataName, true, false, false, false));
 		}
 
 		// 087's DataProvider.ProviderName.
@@ -42,7 +52,7 @@ namespace OAuthClient
 			}
 			if (connection == null)
 			{
-				throw new SqlFunctions.ProviderException("ConnectionException", string.Format("Unable to establish a connection using provider [{0}]. Details: {1}", providerName, error));
+				throw ErrorFactory.Y("ConnectionException", "Unable to establish a connection using provider [{0}]. Details: {1}", providerName, error);
 			}
 			connection.ConnectionString = connectionString;
 			return connection;

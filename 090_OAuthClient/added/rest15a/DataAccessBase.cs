@@ -32,6 +32,8 @@ namespace OAuthClient
 		protected internal ConnectionTarget anp;
 		// 087's RealDbDataAccessBase.AutoCommit, OwnsConnection and StoreGmtDateTime.
 		protected internal bool AutoCommit, OwnsConnection, amp;
+		// 087's RealDbDataAccessBase.RebuildOptions.
+		protected internal RebuildOptions BuildOptions;
 		// 087's RealDbDataAccessBase.commandTimeout.
 		protected internal int commandTimeout = 30;
 		// 087's RealDbDataAccessBase.ErrorLogLevel, InfoLogLevel and DebugLogLevel.
@@ -89,7 +91,7 @@ namespace OAuthClient
 		}
 
 		// 087's RealDbDataAccessBase.OpenConnection (no cache settings or cache-level connection are handed in here,
-		// so this access owns its connection; the query modifier, rebuild options and type mappings come with their slots).
+		// so this access owns its connection).
 		protected internal virtual void ConfigureSession(bool connect)
 		{
 			if (anr != null)
@@ -119,13 +121,26 @@ namespace OAuthClient
 				if (anr.State == ConnectionState.Closed)
 				{
 					try { anr.Open(); }
-					catch (Exception ex) { throw new SqlFunctions.ProviderException("EnsureConnection", "Connection open failed: " + ex.Message, ex); }
+					catch (Exception ex) { throw ErrorFactory.q("EnsureConnection", "Connection open failed: {0}", ex, ex.Message); }
 				}
 				LogConnectionInfo();
 				AutoCommit = true;
 			}
+			amr = CreateKeyFilter();
+			BuildOptions = GetRebuildOptions();
+			typeMappings = BuildTypeRegistry();
 			amp = StringUtil2.kd(hh("storegmtdatetime"), false);
 			N(ame, "The connection is open.");
+		}
+
+		// 087's RealDbDataAccessBase.CreateRebuildOptions, under the names its subclasses override.
+		public virtual RebuildOptions GetRebuildOptions() => CreateRebuildOptions();
+		public virtual RebuildOptions CreateRebuildOptions()
+		{
+			RebuildOptions options = anp.TK();
+			options.SetStoresLowercaseIdentifiers(StringUtil2.kd(hh("storeslowercaseidentifiers"), false));
+			options.SetStoresUpperCaseIdentifiers(StringUtil2.kd(hh("storesuppercaseidentifiers"), false));
+			return options;
 		}
 
 		// 087's RealDbDataAccessBase.Disconnect (no transaction is begun here yet).
@@ -186,7 +201,7 @@ namespace OAuthClient
 		protected internal string hh(string name) => amo?.GetConnectionProperty(name);
 
 		// 087's RealDbDataAccessBase.CreateException.
-		protected internal SqlFunctions.ProviderException hL(string message) => new SqlFunctions.ProviderException(GetProviderName() + "DataAccess", message);
+		protected internal Exception hL(string message) => ErrorFactory.Y(GetProviderName() + "DataAccess", message);
 	}
 
 	// 087's ReplicationDataAccess: the access to a CData driver's cache database, its provider named by the connection.
@@ -209,6 +224,9 @@ namespace OAuthClient
 			settings.t = true;
 			return settings;
 		}
+
+		// 087's ReplicationDataAccess.CreateQueryModifier.
+		protected internal override QueryVisitor CreateQueryVisitor() => new QueryVisitor(this, true, true);
 
 		// 087's ReplicationDataAccess.CreateDialect.
 		protected internal override ConnectionTarget CreateProviderName(string provider, string connectionString, VariableDictionary<string, string> properties) => ConnectionTarget.B(provider);
