@@ -45,16 +45,24 @@ namespace OAuthClient
 			amo = connection;
 		}
 
-		// 087's RealDbDataAccessBase.GetProviderName.
-		public abstract string GetProviderName();
+		// 087's RealDbDataAccessBase.GetProviderName (abstract there: each subclass gives it under one of the two names).
+		public virtual string GetProviderName() => ProviderName();
+		public virtual string ProviderName() => throw new NotSupportedException(GetType().Name + " gives no provider name.");
 
-		// 088's RealDbDataAccess.GetServerName.
-		public virtual string GetDataAccessName() => "RealDbDataAccess";
+		// 088's RealDbDataAccess.GetServerName, under the two names its subclasses override.
+		public virtual string GetDataAccessName() => GetDriverName();
+		public virtual string GetDriverName() => "RealDbDataAccess";
 
 		// 088's RealDbDataAccess.IsSpecialColumn (a column type read as text).
 		protected internal virtual bool IsUnsignedIntegerType(string typeName) => false;
 
-		// 087's RealDbDataAccessBase.ConfigureSettings.
+		// 087's RealDbDataAccessBase.ConfigureSettings, under the names its subclasses override (GetDefaultSettings first).
+		public virtual ConnectionSettings7 GetDefaultSettings() => GetCapabilities();
+		public virtual ConnectionSettings7 GetCapabilities() => ConfigureCapabilities();
+		public virtual ConnectionSettings7 ConfigureCapabilities() => GetConnectionOptions();
+		public virtual ConnectionSettings7 GetConnectionOptions() => GetProviderOptions();
+		public virtual ConnectionSettings7 GetProviderOptions() => GetOptions();
+		public virtual ConnectionSettings7 GetOptions() => GetConnectionSettings();
 		public virtual ConnectionSettings7 GetConnectionSettings()
 		{
 			if (d == null)
@@ -65,17 +73,17 @@ namespace OAuthClient
 			return d;
 		}
 
-		// 087's RealDbDataAccessBase.CreateDialect, under the three names its subclasses override.
+		// 087's RealDbDataAccessBase.CreateDialect (abstract there: each subclass gives it under one of the three names).
 		protected internal virtual ConnectionTarget GetConnectionTarget(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderType(provider, connectionString, properties);
 		protected internal virtual ConnectionTarget GetProviderType(string provider, string connectionString, VariableDictionary<string, string> properties) => CreateProviderName(provider, connectionString, properties);
-		protected internal abstract ConnectionTarget CreateProviderName(string provider, string connectionString, VariableDictionary<string, string> properties);
+		protected internal virtual ConnectionTarget CreateProviderName(string provider, string connectionString, VariableDictionary<string, string> properties) => throw new NotSupportedException(GetType().Name + " makes no dialect.");
 
 		// 087's RealDbDataAccessBase.Connect.
 		public virtual void Connect()
 		{
 			try
 			{
-				ConfigureSession(true);
+				Initialize(true);
 			}
 			catch (Exception ex)
 			{
@@ -90,8 +98,11 @@ namespace OAuthClient
 			}
 		}
 
-		// 087's RealDbDataAccessBase.OpenConnection (no cache settings or cache-level connection are handed in here,
-		// so this access owns its connection).
+		// 087's RealDbDataAccessBase.OpenConnection, under the names its subclasses override (no cache settings or
+		// cache-level connection are handed in here, so this access owns its connection).
+		protected internal virtual void Initialize(bool connect) => InitializeSettings(connect);
+		protected internal virtual void InitializeSettings(bool connect) => ApplyPragmas(connect);
+		protected internal virtual void ApplyPragmas(bool connect) => ConfigureSession(connect);
 		protected internal virtual void ConfigureSession(bool connect)
 		{
 			if (anr != null)
@@ -211,7 +222,7 @@ namespace OAuthClient
 		public DataAccessBase4(IDataConnection connection) : base(connection) { }
 
 		// 087's ReplicationDataAccess.GetProviderName.
-		public override string GetProviderName()
+		public override string ProviderName()
 		{
 			string provider = hh("providername");
 			return StringUtil2.Tk(provider) ? "CDataDriver" : provider;

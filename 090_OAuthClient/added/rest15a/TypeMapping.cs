@@ -125,12 +125,12 @@ namespace OAuthClient
 		private ItemList2 typeMappings;
 		protected internal ConnectionOptions2 amr;
 
-		// 087's RealDbDataAccessBase.CreateQueryModifier (abstract there), under the names its subclasses override.
+		// 087's RealDbDataAccessBase.CreateQueryModifier (abstract there: each subclass gives it under one of these names).
 		protected internal virtual ConnectionOptions2 CreateKeyFilter() => CreateSqlVisitor();
 		protected internal virtual ConnectionOptions2 CreateSqlVisitor() => CreateSqlOptions();
 		protected internal virtual ConnectionOptions2 CreateSqlOptions() => CreateRewriter();
 		protected internal virtual QueryVisitor CreateRewriter() => CreateQueryVisitor();
-		protected internal abstract QueryVisitor CreateQueryVisitor();
+		protected internal virtual QueryVisitor CreateQueryVisitor() => throw new NotSupportedException(GetType().Name + " makes no query modifier.");
 
 		// 087's RealDbDataAccessBase.CreateTypeMappings, under the names its subclasses override.
 		protected internal virtual ItemList2 BuildTypeRegistry() => GetTypeMappings();

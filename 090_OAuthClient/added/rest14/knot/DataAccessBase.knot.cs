@@ -1,48 +1,36 @@
-// Trial only (out of the build, see the csproj's OutOfBuild group): the slots of DataAccessBase as its
-// subclasses CsvDataAccess, SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider (AlloyDBDataAccess),
-// RedshiftMetadataConnector and DataAccessBase4's six override them, each slot once under one name, the others' names chained to it
-// (each subclass overrides one name of a slot). The role of each slot is settled by 087's readable twin
-// SqlFunctions/RealDbDataAccessBase.cs and its subclasses (SqliteDatabaseProvider, CsvDataProvider,
-// MySqlDataAccess, PostgreSqlProvider, RedshiftMetadata), named in each comment. No body here does the
-// work: the base that does it is still to be written (087's base is 5237 lines).
-// The short names the subclasses call on the base, as their 087 twins call them line for line (a trial with
-// this file and empty XDe, ForeignKeyColumn, CdcInfo, TypeMapping, ColumnMatch, RowWriter, TableBackupBase
-// still shows 1522 body errors in the 12 files, on about 70 names of the base and as many on CastContext,
-// ConnectionSettings7, RecordReader, the type-mapping entries and CdcInfo):
-//   Us EnsureConnected; Y(message, level) LogQuery; N(level, format, args) LogMessage; a(level, category, format, args)
-//   WriteLog; UA GetSessionId; hL CreateException; amf DebugLogLevel, T InfoLogLevel, ame ErrorLogLevel;
+// Trial only (out of the build, see the csproj's OutOfBuild group): the slots of DataAccessBase that its out-of-build
+// subclasses (CsvDataAccess, SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider with AlloyDBDataAccess,
+// RedshiftMetadataConnector; DatabricksDataAccess, SnowflakeDataProvider, SynapseProvider and TeradataProvider on
+// DataAccessBase4) override and that added/rest15a does not hold yet, each slot once under one name, the others' names
+// chained to it. The role of each slot is settled by 087's readable twin SqlFunctions/RealDbDataAccessBase.cs and its
+// subclasses, named in each comment. No body here does the work. In the build since rest15a (added/rest15a/): the
+// settings (ConnectionSettings7, GetDefaultSettings ... GetConnectionSettings), the provider name (GetProviderName/
+// ProviderName, GetDataAccessName), the opening and closing of the connection (Connect, ConfigureSession, Disconnect,
+// GetConnectionTarget/GetProviderType/CreateProviderName, ConnectionTarget), the log (N, a, UA), hh, hL, the query
+// modifier (ConnectionOptions2, QueryVisitor, CreateKeyFilter ... CreateQueryVisitor, amr), the rebuild options
+// (GetRebuildOptions/CreateRebuildOptions, BuildOptions), the type mappings (TypeMapping, BuildTypeRegistry ...
+// BuildDataTypes), DataAccessBase4 (087's ReplicationDataAccess) and IsUnsignedIntegerType.
+// The short names the subclasses call on the base, as their 087 twins call them line for line:
+//   Us EnsureConnected; Y(message, level) LogQuery; UA GetUserConnectionId; hL CreateException;
+//   amf DebugLogLevel, T InfoLogLevel, ame ErrorLogLevel;
 //   hh GetConnectionProperty; amo DataConnection; anr Connection (the DbConnection); anp the dialect (087's
-//   SqlDialect field, a ConnectionTarget); ano RebuildOptions (UQ() its getter); d Capabilities (the
-//   ConnectionSettings7 kept by GetDefaultSettings); L MaxIdentifierLength ("tablenamemaxsize");
+//   SqlDialect field, a ConnectionTarget); BuildOptions RebuildOptions; d Capabilities; amr QueryModifier;
+//   L MaxIdentifierLength ("tablenamemaxsize"); hy NormalizeIdentifier; Id TruncateTable; B GetHashSuffix;
 //   i(query, parameters, behavior) ExecuteNonQuery (O the same with a log level and a flag); H(sql, parameters)
 //   ExecuteSimpleQuery (a RecordReader); r ReadSchemas, f ReadProcedures, x/P/o ReadEvdeFenColumns/PrimaryKeys/
 //   ForeignKeys (the sys_* tables), hI the schemas of sys_schemas; JO BuildTableName; hQ QuoteIdentifier;
+//   mI DropTable; X CreateTempTableAs;
 //   V(value, default) ToInt32OrDefault, M(value, default) ToBoolOrDefault; hj GetTypeNameByCode; Iq ReadTimeValue,
 //   amp StoreGmtDateTime, a(reader, index, amp) ReadDateTimeValue; amj/amk the lock kinds (087 aki/akj);
 //   hm/F SqliteDataAccess's primary/foreign key readers (087's SqliteDatabaseProvider.ReadSqlitePrimaryKeys/
 //   ReadSqliteForeignKeys); bek.E 087's SqliteConnectionFactory.H (the SQLite ADO.NET factory).
+// A trial of the out-files with this file shows their bodies' calls on the base, CastContext (087's ParseOptions),
+// RecordReader and types no part holds (XDe, ColumnMatch, RowWriter, TableBackupBase, CdcInfo, ...).
 using System.Data;
 using System.Data.Common;
 using EvdeFen.Sql;
-
 namespace OAuthClient
 {
-	// 087's ProviderOptions (ConfigureSettings); n: the statement kinds supported (CsvDataAccess/SqliteDataAccess).
-	internal class ConnectionSettings7 { public string[] n; }
-
-	// 087's CatalogSchemaModifier (keepCatalog, keepSchema): TeradataProvider makes one itself, PrimaryKeyVisitor and MySqlDataAccess.SqlRewriter derive from it.
-	internal class ConnectionOptions2 : SqlModifier
-	{
-		protected internal DataAccessBase V;
-		public ConnectionOptions2(DataAccessBase access, bool keepCatalog, bool keepSchema) { V = access; }
-	}
-
-	// The same role under the name SqliteDataAccess.ClauseRewriter and PostgreSqlProvider.IndexOfRewriter derive from.
-	internal class QueryVisitor : ConnectionOptions2
-	{
-		public QueryVisitor(DataAccessBase access, bool keepCatalog, bool keepSchema) : base(access, keepCatalog, keepSchema) { }
-	}
-
 	// 087's BulkTransfer (CreateCacheHandler; its BulkCacheWriter is 090's TableReplicator): SqliteDataAccess.CreateLogger, PostgreSqlProvider.GetDialect.
 	internal class ReplicationBase { }
 
@@ -61,46 +49,12 @@ namespace OAuthClient
 	// The same role: RedshiftMetadataConnector.GetDefaultCatalog/GetDefaultSchema/CreateProcedureParameter.
 	internal class DataReaderWrapper : RecordReader { }
 
-	// 087's DataProvider (CreateDialect, DataProvider.GetProvider(name)): ConnectionTarget.B(name) in MySqlDataAccess and
-	// RedshiftMetadataConnector; SqliteDataAccess, CsvDataAccess and PostgreSqlProvider call it ProviderInfo (ProviderInfo.B(name)),
-	// which stands in src/ProviderInfo.cs as a sealed class of another role (the auth property names), so the two can't be joined.
-	internal class ConnectionTarget { }
-
 	// 087's IReplicator (CreateCacheStatement(bool)): MySqlDataAccess.GetSyncHandler; PostgreSqlProvider's GetChangeTracker returns ChangeTracker, the base of ReplicationCT/ReplicationCDC.
 	internal interface ISyncHandler { }
 	internal class ChangeTracker { }
 
-	// The same base under the name that CdsDataAccess, DatabricksDataAccess, SnowflakeDataProvider, SybaseProvider,
-	// SynapseProvider and TeradataProvider derive from (TeradataProvider's GetParent g() is a DataAccessBase and
-	// its TeradataColumnTypeChanger takes one; their overrides are the slots below under more names).
-	internal abstract class DataAccessBase4 : DataAccessBase
+	internal abstract partial class DataAccessBase
 	{
-		public DataAccessBase4() { }
-		public DataAccessBase4(IDataConnection connection) : base(connection) { }
-	}
-
-	internal abstract class DataAccessBase
-	{
-		public DataAccessBase() { }
-		public DataAccessBase(IDataConnection connection) { }
-
-		// 087 ConfigureSettings.
-		public virtual ConnectionSettings7 GetDefaultSettings() => GetCapabilities();
-		public virtual ConnectionSettings7 GetCapabilities() => GetConnectionOptions();
-		public virtual ConnectionSettings7 ConfigureCapabilities() => GetConnectionOptions();
-		public virtual ConnectionSettings7 GetConnectionOptions() => GetProviderOptions();
-		public virtual ConnectionSettings7 GetProviderOptions() => GetOptions();
-		public virtual ConnectionSettings7 GetOptions() => GetConnectionSettings();
-		public virtual ConnectionSettings7 GetConnectionSettings() => default;
-
-		// 088's GetServerName ("CSVRealDbDataAccess", "MySQLDataAccess", "RedShiftDataAccess").
-		public virtual string GetDataAccessName() => GetDriverName();
-		public virtual string GetDriverName() => default;
-
-		// 087 GetProviderName ("SQLite", "CSV").
-		public virtual string GetProviderName() => ProviderName();
-		public virtual string ProviderName() => default;
-
 		// The server product ("PostgreSQL", "Redshift", MySqlDataAccess's productName).
 		public virtual string GetProductName() => GetDatabaseProductName();
 		public virtual string GetDatabaseProductName() => default;
@@ -108,28 +62,12 @@ namespace OAuthClient
 		// 087 GetSysConnectionInfo.
 		protected internal virtual string[] GetSupportedFeatures() => default;
 
-		// 087 OpenConnection(bool).
-		protected internal virtual void Initialize(bool connect) => InitializeSettings(connect);
-		protected internal virtual void InitializeSettings(bool connect) => ApplyPragmas(connect);
-		protected internal virtual void ApplyPragmas(bool connect) => ConfigureSession(connect);
-		protected internal virtual void ConfigureSession(bool connect) { }
-
 		// 087 CreateDialect(provider, connection string, properties).
-		protected internal virtual ConnectionTarget GetConnectionTarget(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderType(provider, connectionString, properties);
-		protected internal virtual ConnectionTarget GetProviderType(string provider, string connectionString, VariableDictionary<string, string> properties) => CreateProviderName(provider, connectionString, properties);
-		protected internal virtual ConnectionTarget CreateProviderName(string provider, string connectionString, VariableDictionary<string, string> properties) => default;
 		protected internal virtual ProviderInfo CreateConnection(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderInfo(provider, connectionString, properties);
 		protected internal virtual ProviderInfo GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties) => default;
 
 		// 087 BuildConnectionString.
 		protected internal virtual string BuildConnectionString(VariableDictionary<string, string> properties) => default;
-
-		// 087 CreateQueryModifier.
-		protected internal virtual ConnectionOptions2 CreateSqlVisitor() => CreateSqlOptions();
-		protected internal virtual ConnectionOptions2 CreateSqlOptions() => CreateRewriter();
-		protected internal virtual QueryVisitor CreateRewriter() => CreateQueryVisitor();
-		protected internal virtual QueryVisitor CreateQueryVisitor() => default;
-		protected internal virtual ConnectionOptions2 CreateKeyFilter() => CreateSqlVisitor();
 
 		// 087 CreateCacheHandler.
 		protected internal virtual ReplicationBase CreateLogger() => GetDialect();
@@ -220,12 +158,10 @@ namespace OAuthClient
 		protected internal virtual string[] GetDefaultCatalogAndSchema() => GetCatalogAndSchemaNames();
 		protected internal virtual string[] GetCatalogAndSchemaNames() => default;
 
-		// The statement: 087's PrepareQuery/ExecuteQuery, Connect/Disconnect, CommitTransaction, SetCommandTimeout,
+		// The statement: 087's PrepareQuery/ExecuteQuery, CommitTransaction, SetCommandTimeout,
 		// AddParameter, RewriteStoredProcedureText; 087's BuildStatementText (RedshiftMetadataConnector's RenderStatement, DatabricksDataAccess's and SnowflakeDataProvider's RewriteStatement, TeradataProvider's ConvertStatementToSql).
 		public virtual PreparedResult PrepareQuery(IDataStatement statement) => default;
 		public virtual IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior) => default;
-		public virtual void Connect() { }
-		public virtual void Disconnect() { }
 		public virtual void CommitTransaction() { }
 		public virtual void SetCommandTimeout(DbCommand command, int timeout) { }
 		protected internal virtual void AddCommandParameter(DbCommand command, int index, string name, int type, object value, int direction) { }
@@ -243,11 +179,7 @@ namespace OAuthClient
 		// 087 GetParameterName2.
 		protected internal virtual string GetIdentifierPrefix(string name) => default;
 
-		// 087 CreateRebuildOptions.
-		public virtual RebuildOptions GetRebuildOptions() => CreateRebuildOptions();
-		public virtual RebuildOptions CreateRebuildOptions() => default;
-
-		// The values: 087 ConvertValue, ReadDataValue, MapDbType, GetTypeCodeByName, CreateTypeMappings, ReadSchemaMetaInfo.
+		// The values: 087 ConvertValue, ReadDataValue, MapDbType, GetTypeCodeByName, ReadSchemaMetaInfo.
 		public virtual object ConvertValue(object value, int type, int scale) => ConvertReaderValue(value, type, scale);
 		public virtual object ConvertReaderValue(object value, int type, int scale) => default;
 		protected internal virtual object ReadValue(IDataReader reader, int ordinal, int type) => ReadCustomValue(reader, ordinal, type);
@@ -256,15 +188,9 @@ namespace OAuthClient
 		protected internal virtual int GetNativeTypeCode(string typeName) => MapNativeTypeCode(typeName);
 		protected internal virtual int MapNativeTypeCode(string typeName) => GetDataTypeCode(typeName);
 		protected internal virtual int GetDataTypeCode(string typeName) => default;
-		protected internal virtual ItemList2 BuildTypeRegistry() => GetTypeMappings();
-		protected internal virtual ItemList2 GetTypeMappings() => BuildTypeMappings();
-		protected internal virtual ItemList2 BuildTypeMappings() => BuildDataTypes();
-		protected internal virtual ItemList2 BuildDataTypes() => default;
 
-		// 088's IsLocalDateTimeType (SnowflakeDataProvider); SybaseProvider's test of an unsigned integer type and
-		// SynapseProvider's identifier suffix ("") have no twin slot.
+		// 088's IsLocalDateTimeType (SnowflakeDataProvider); SynapseProvider's identifier suffix ("") has no twin slot.
 		protected internal virtual bool IsTimestampNtzType(string typeName) => default;
-		protected internal virtual bool IsUnsignedIntegerType(string typeName) => default;
 		public virtual string GetIdentifierSuffix(bool withSchema) => default;
 		protected internal virtual ItemList<MetaInfo> GetMetaInfos(IDataReader reader, SqlStatement statement) => ReadMetaInfos(reader, statement);
 		protected internal virtual ItemList<MetaInfo> ReadMetaInfos(IDataReader reader, SqlStatement statement) => ReadColumnMetadata(reader, statement);
@@ -272,5 +198,6 @@ namespace OAuthClient
 
 		// RedshiftMetadataConnector's cut of a text to a byte length in UTF-8 (no 087 slot).
 		public virtual string TruncateUtf8(string value, int maxBytes, bool[] truncated) => default;
+
 	}
 }
