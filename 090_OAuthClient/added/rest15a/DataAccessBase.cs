@@ -1,6 +1,7 @@
 // 087's RealDbDataAccessBase (SqlFunctions/RealDbDataAccessBase.cs) and ReplicationDataAccess, ported under the names
-// the subclasses here call (added/rest14/knot/DataAccessBase.knot.cs maps them): the settings and the opening and
-// closing of the cache database's connection. The rest of 087's base comes as the subclasses that call it come in.
+// the subclasses here call (added/rest14/knot/DataAccessBase.knot.cs maps them): the settings, the names and the opening
+// and closing of the cache database's connection (the type mappings and the query modifier are in TypeMapping.cs). The
+// rest of 087's base (its statements, metadata readers and merges) comes as the subclasses that call it come in.
 using System;
 using System.Data;
 using System.Data.Common;
@@ -215,7 +216,8 @@ namespace OAuthClient
 		protected internal Exception hL(string message) => ErrorFactory.Y(GetProviderName() + "DataAccess", message);
 	}
 
-	// 087's ReplicationDataAccess: the access to a CData driver's cache database, its provider named by the connection.
+	// 087's ReplicationDataAccess: the access to a CData driver's cache database, its provider named by the connection
+	// (its reading of the driver's sys_sqlinfo and sys_tabletypes when the connection opens waits on the base's statements).
 	internal partial class DataAccessBase4 : DataAccessBase
 	{
 		// 087's ReplicationDataAccess(IDataConnection).
