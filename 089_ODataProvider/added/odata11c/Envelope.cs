@@ -8,7 +8,7 @@ namespace ODataProvider {
     /// from its encoded bytes and Ik, its validity now, as 088's twin CertificateHandle.CheckValidity gives it (-1 not yet
     /// valid, 1 expired, 0 valid). Its store constructors and readers wait for their callers (OAuthClient, CertificateConfig).
     /// </summary>
-    internal sealed class Envelope {
+    internal sealed partial class Envelope {
         private readonly X509Certificate2 certificate;
 
         public Envelope(byte[] encoded) {

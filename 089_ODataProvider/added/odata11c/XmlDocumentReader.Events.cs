@@ -62,6 +62,8 @@ namespace ODataProvider {
                 document = new XmlDocument();
                 document.Load(path);
                 current = document;
+                // the fed DOM too, which mY/TC/TW/TF walk after JK (ProfileManager, SchemaConverter; 088's XmlTextParser.ParseFile builds one DOM)
+                Feed().ParseText(System.IO.File.ReadAllText(path));
             }
         }
 

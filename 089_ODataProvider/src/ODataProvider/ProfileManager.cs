@@ -7,7 +7,7 @@ namespace ODataProvider
 	/// Loads own ("self") and partner profiles as flat key/value settings from XML files under a
 	/// data directory; a load replaces all earlier settings.
 	/// </summary>
-	internal  sealed class ProfileManager : Buffers, IAuthEvents
+	internal  sealed partial class ProfileManager : Buffers, IAuthEvents
 		{
 		/// <summary>
 		/// The listener is kept only if it implements IProfileListener; otherwise partner lookups
@@ -130,7 +130,7 @@ namespace ODataProvider
 				{
 				xmlReader.hw(source);
 				}
-			ObjectList2 nodes;
+			ArrayList nodes;
 			if (rootName == null)
 				{
 				xmlReader.mY("/[1]");

@@ -1,0 +1,44 @@
+// TemplateWriter's instance side, after its twin 088's HexCodec (HexCodec.Instance.ga11b.cs): a component that encodes
+// data in one format, made with its listener and its owner. ProfileManager.EncodeDirectoryName calls it as 088's
+// ProfileManager.EncodePartnerDirectory calls HexCodec: l the data (g), u the format (Lf: 1 Base64, 3 URL, 8 hex),
+// Qx the action (LD: 2 encodes), A the encoded data (D).
+namespace ODataProvider {
+    internal partial class TemplateWriter {
+        private int format = 1;
+        private byte[] decoded = Buffers.Empty2;
+        private byte[] encoded = Buffers.Empty2;
+
+        // 088's HexCodec(listener, owner)
+        public TemplateWriter(object listener, object owner) {
+        }
+
+        // 088's HexCodec.g (SetDecodedData)
+        public void l(byte[] data) { decoded = data ?? Buffers.Empty2; }
+
+        // 088's HexCodec.Lf (SetFormat)
+        public void u(int value) { format = value; }
+
+        // 088's HexCodec.D (GetEncodedData)
+        public byte[] A() { return encoded; }
+
+        // 088's HexCodec.LD: 2 encodes the data in the format (the only action its callers here run)
+        public void Qx(int action) {
+            if (action != 2) {
+                throw new ProtocolException("Unknown action: " + action);
+            }
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            switch (format) {
+                case 1: sb.Append(System.Convert.ToBase64String(decoded)); break;
+                case 3:
+                    foreach (byte b in decoded) {
+                        bool plain = (b >= 'a' && b <= 'z') || (b >= 'A' && b <= 'Z') || (b >= '0' && b <= '9') || b == '-' || b == '_' || b == '.' || b == '*';
+                        sb.Append(plain ? ((char)b).ToString() : "%" + b.ToString("X2"));
+                    }
+                    break;
+                case 8: sb.Append(System.Convert.ToHexString(decoded)); break;
+                default: throw new ProtocolException("Unsupported format: " + format);
+            }
+            encoded = System.Text.Encoding.ASCII.GetBytes(sb.ToString());
+        }
+    }
+}
