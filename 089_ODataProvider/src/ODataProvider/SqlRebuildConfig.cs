@@ -2,7 +2,7 @@ namespace ODataProvider {
     using System.Timers;
     using EvdeFen.Sql;
 
-    internal class SqlRebuildConfig : SqlRebuildBase {
+    internal partial class SqlRebuildConfig : SqlRebuildBase {
         /// <summary>
         /// Starts from the base defaults and overrides only the four dialect settings below.
         /// </summary>
