@@ -9,7 +9,7 @@ namespace ODataProvider {
     }
 
     internal static partial class StringHelper {
-        // 088's StringUtil2.xb: bytes read as text (UTF-8, of which ASCII is part; the inverse of WM)
+        // 088's StringUtil2.GetString (EncodePartnerDirectory's encoded name): bytes read as text (UTF-8, of which ASCII is part; the inverse of WM)
         public static string WN(byte[] data) { return System.Text.Encoding.UTF8.GetString(data); }
     }
 
@@ -20,10 +20,13 @@ namespace ODataProvider {
     internal sealed class EdiValueSink {
         private readonly System.Text.StringBuilder text = new System.Text.StringBuilder();
 
+        // 088's TextBuffer2.Append(string)
         public EdiValueSink pa(string value) { text.Append(value); return this; }
 
+        // 088's TextBuffer2.Append(char)
         public EdiValueSink pa(char value) { text.Append(value); return this; }
 
+        // 088's TextBuffer2.ToText (S)
         public string pq() { return text.ToString(); }
     }
 
