@@ -135,13 +135,6 @@ namespace SqlFunctions
 		TResult GetContext();
 	}
 
-	// From CryptoUtils.Hider.cs:
-	internal static partial class CryptoUtils
-	{
-		/// <summary>The hash of the bytes by the algorithm's name (QueryRewriter.Mj: "SHA-256", PkceHelper's call).</summary>
-		public static byte[] Hash(string algorithm, byte[] data) { return QueryRewriter.Mj(algorithm, data); }
-	}
-
 	// From JsonNavigator.tree.cs:
 	internal partial class IJsonNavigator
 	{
