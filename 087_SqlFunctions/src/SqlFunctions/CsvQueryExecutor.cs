@@ -19,7 +19,7 @@ namespace SqlFunctions {
                 TableOperations.DropTable(this.Engine, table);
                 TableOperations.CreateTable(this.Engine, table, source.GetMetadata(), null, null, options);
             }
-            IDataStatement statement = this.Engine.CreateStatement(new SQLQuery(SqlParser.Parse(BuildInsertSql(table, source.GetMetadata())), StatementType.NORMAL));
+            IDataStatement statement = this.Engine.CreateStatement(new SQLQuery(SqlParser.Parse(BuildInsertSql(table, source.GetMetadata())), 1));
             this.Engine.PrepareQuery(statement);
             int rowCount = 0;
             QueryParameterCollection parameters = new QueryParameterCollection();
