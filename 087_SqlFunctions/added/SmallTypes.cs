@@ -35,7 +35,7 @@ namespace SqlFunctions
 namespace SqlFunctions
 {
 	/// <summary>A failure of a statement on the server, with its code (retried by SqlWriteCommand, recorded by the executor).</summary>
-	internal class ExecutionError : ProviderException
+	internal partial class ExecutionError : ProviderException
 	{
 		private string path = "";
 		private string value = "";

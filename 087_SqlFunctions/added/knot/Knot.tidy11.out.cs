@@ -135,20 +135,8 @@ namespace SqlFunctions
 		TResult GetContext();
 	}
 
-	// From JsonNavigator.tree.cs:
-	internal partial class IJsonNavigator
-	{
-		/// <summary>Whether the path reaches a node (the current node stays).</summary>
-		public bool HasPath(string path)
-		{
-			return this.Resolve(path) != null;
-		}
-	}
-
 	internal partial class JsonNavigator
 	{
-		public bool H(string path) { return this.HasPath(path); }
-
 		public string r(int index) { return this.tree.Current.Children[index].Text; }
 	}
 
@@ -205,10 +193,6 @@ namespace SqlFunctions
 
 		public void SetXPath(string path) { this.tv(path); }
 
-		public bool Matches(string path) { return this.document != null && Resolve(this.document, path) != null; }
-
-		public bool ts(string path) { return this.Matches(path); }
-
 		public bool TrySetXPath(string path)
 		{
 			if (!this.Matches(path))
@@ -224,11 +208,5 @@ namespace SqlFunctions
 		public string GetText() { return this.c(); }
 
 		public int GetChildCount() { return this.P(); }
-
-		public string tQ(string name)
-		{
-			XmlElement element = this.current as XmlElement;
-			return element == null ? "" : element.GetAttribute(name);
-		}
 	}
 }
