@@ -135,11 +135,6 @@ namespace SqlFunctions
 		TResult GetContext();
 	}
 
-	internal partial class JsonNavigator
-	{
-		public string r(int index) { return this.tree.Current.Children[index].Text; }
-	}
-
 	// From ProviderConnection2.names.cs:
 	internal partial class ProviderConnection2
 	{

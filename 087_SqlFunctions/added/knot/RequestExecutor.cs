@@ -40,6 +40,7 @@ namespace SqlFunctions
 		public void Send(string method)
 		{
 			string data = body ?? settings.GetPostData();
+			cancel = new System.Threading.CancellationTokenSource();
 			using (HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(settings.GetTimeout() > 0 ? settings.GetTimeout() : 60) })
 			using (HttpRequestMessage request = new HttpRequestMessage(new HttpMethod(method), settings.GetUrl()))
 			{
@@ -63,7 +64,7 @@ namespace SqlFunctions
 						request.Content.Headers.TryAddWithoutValidation("Content-Type", type);
 					}
 				}
-				using (HttpResponseMessage response = client.SendAsync(request).GetAwaiter().GetResult())
+				using (HttpResponseMessage response = client.SendAsync(request, cancel.Token).GetAwaiter().GetResult())
 				{
 					contentType = response.Content.Headers.ContentType == null ? "" : response.Content.Headers.ContentType.ToString();
 					byte[] answer = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
