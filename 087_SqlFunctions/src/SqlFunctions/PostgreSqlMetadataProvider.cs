@@ -7,7 +7,7 @@ using StatementType = EvdeFen.Sql.StatementType;
 
 
 namespace SqlFunctions {
-    class PostgreSqlMetadataProvider : RealDbDataAccessBase {
+    partial class PostgreSqlMetadataProvider : RealDbDataAccessBase {
         public override ProviderOptions ConfigureSettings()
         {
             Capabilities = base.ConfigureSettings();
