@@ -181,7 +181,7 @@ namespace DataAccess {
   }
 }
 namespace DataAccess {
-  internal sealed class HttpsTransport : ComponentBase, IDnsTransport {
+  internal sealed class HttpsTransport : HttpRequestChannel, IDnsTransport {
     private DnsClient client;
     private IDnsListener listener;
     private bool active;

@@ -813,7 +813,10 @@ namespace DataAccess
       // plain inner query (None) is told from the one over all tables and formulas.
       None = First,
       AllTablesAndFormula = Second,
-      B = Second
+      B = Second,
+      // EmptySelectListRewriter's inner query is flagged as QueryPlanner's subquery, its outer query not (087's SelectSnapshot(outer, false, false)).
+      Nested = Second,
+      Default = First
     }
 
     // Fields

@@ -7,7 +7,7 @@ namespace DataAccess
 /// One log category: a module tag, an optional sub-module tag, and per-message channel, query id,
 /// detail and payload fields that are written out by Build.
 /// </summary>
-internal class LogEntry2 : EvdeFen.Sql.ILogModule {
+internal partial class LogEntry2 : EvdeFen.Sql.ILogModule {
 
 
         protected internal readonly String ModuleName;

@@ -721,7 +721,7 @@ namespace DataAccess {
   }
 }
 namespace DataAccess {
-  internal class ResultSetState {
+  internal partial class ResultSetState {
     private ProviderConnection connection;
     private EvdeFen.Sql.SqlTable capturedTable;
     private EvdeFen.Sql.SqlTable table;
