@@ -784,7 +784,7 @@ internal class ProviderException : System.Exception {
 	}
 }
 
-internal class ValueParser {
+internal partial class ValueParser {
 	public static int ParseInt(string s) {
 		if (s == null)
 			return 0;

@@ -610,7 +610,7 @@ namespace DataAccess {
             // follows then reports any real conflict.
             EvdeFen.Sql.SqlParser sqlParser = new EvdeFen.Sql.SqlParser(StringUtil.Yh("DROP TABLE IF EXISTS {0}", str), (EvdeFen.Sql.SqlStatement) null, EvdeFen.Sql.StatementType.UNKNOWN);
             try {
-                this.o(new EvdeFen.Sql.SQLQuery((EvdeFen.Sql.IStatement) sqlParser, 1), (EvdeFen.Sql.QueryParameterCollection) null, 0);
+                this.o(new EvdeFen.Sql.SQLQuery(sqlParser, 1), (EvdeFen.Sql.QueryParameterCollection) null, 0);
             } catch (System.Exception ex) {
                 this.l(RealDbDataAccess.columnLogLevel, "Unable to drop the temp table[{0}], error: {1}", str, StringUtil.sw(ex));
             }
@@ -769,7 +769,7 @@ namespace DataAccess {
             this.Capabilities = new ProviderCapabilities();
             this.Capabilities.R = true;
             this.PrimaryKeys = new EvdeFen.Sql.PrimaryKeyInfo[1] {
-                new EvdeFen.Sql.PrimaryKeyInfo(1, "testKey", (string) null, (string) null, "account", "id", (string) null)
+                new EvdeFen.Sql.PrimaryKeyInfo(1, "testKey", (string) null, (string) null, "account", "id", (System.Collections.Generic.IList<string>) null)
             };
             this.Capabilities.S = new string[12]
             {

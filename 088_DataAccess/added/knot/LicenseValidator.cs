@@ -8,7 +8,7 @@ namespace DataAccess
 	/// runtime key (RTK) or an OEM key is accepted only when it can be verified; this build holds no verification material
 	/// and no development licence, so every key is refused and a connection given a key ends in a LicenseException.
 	/// </summary>
-	internal static class LicenseValidator
+	internal static partial class LicenseValidator
 	{
 		/// <summary>Code: no key was given.</summary>
 		internal const int NoKey = 1;

@@ -12,11 +12,11 @@ namespace DataAccess
     protected internal void LogMessage(int level, EvdeFen.Sql.ILogModule module, string format, params object[] args) => WriteLog(level, module, format, args);
     public static int infoLogLevel => verboseLogLevel;
     // The back-ends' short names of its connection and log lines: app is the data connection (they read its
-    // "providername" and "Verbosity" properties as this class reads dataConnection's), i a log line with its module
+    // "providername" and "Verbosity" properties as this class reads dataConnection's; MockDataAccess sets its shared instance's), i a log line with its module
     // (WriteLog's shape; the sibling back-ends call the same lines through LogWithModule/LogMessage), l a
     // formatted line (LogFormat's shape). o runs a statement whose result is not needed, as 087's twin
     // ExecuteNonQuery(query, parameters, behavior) at the same calls: the statement and its result are closed.
-    protected internal EvdeFen.Sql.IDataConnection app { get { return dataConnection; } }
+    protected internal EvdeFen.Sql.IDataConnection app { get { return dataConnection; } set { dataConnection = value; } }
     protected internal void i(int level, EvdeFen.Sql.ILogModule module, string format, params object[] args) => WriteLog(level, module, format, args);
     protected internal void l(int level, string format, params object[] args) => LogFormat(level, format, args);
     // The back-ends' Log of a level, a format and its arguments (LogFormat's shape; Log(message, level) is the other form).

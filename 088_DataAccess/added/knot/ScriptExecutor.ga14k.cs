@@ -71,6 +71,14 @@ namespace DataAccess
 			{
 				keyword = new SelectElement(node);
 			}
+			else if (CaseElement.Definition.g(name))
+			{
+				keyword = new CaseElement(node);
+			}
+			else if (OtherwiseElement.Definition.g(name))
+			{
+				keyword = new OtherwiseElement(node);
+			}
 			else if (ElseNode.Descriptor.g(name))
 			{
 				keyword = new ElseNode(node);

@@ -2,20 +2,18 @@ namespace DataAccess
 {
 	internal partial class SessionContext
 	{
-		/// <summary>The type codes of row items (IRowItem.GetHashPart) under the names their callers read them by: ColumnValueHelper's codes.</summary>
-		internal sealed class DataTypeCodes
+		/// <summary>The row values' type codes (ColumnValueHelper.DataTypeCodes) under the names their readers use (the same as ga15b's and ga15c's).</summary>
+		internal static class DataTypeCodes
 		{
-			private readonly ColumnValueHelper.DataTypeCodes code;
-
-			private DataTypeCodes(ColumnValueHelper.DataTypeCodes code) { this.code = code; }
-
-			public int Y() { return code.GetCode(); }
-
-			public int GetCode() { return code.GetCode(); }
-
 			// FormulaColumnWrapper's expression that holds no value: the Null code
-			public static readonly DataTypeCodes acm = new DataTypeCodes(ColumnValueHelper.DataTypeCodes.Null);
+			public static readonly ColumnValueHelper.DataTypeCodes acm = ColumnValueHelper.DataTypeCodes.Null;
 		}
+	}
+
+	internal static class DataTypeCodesNames
+	{
+		// DataTypeCodes.GetCode under the name the callers read
+		public static int Y(this ColumnValueHelper.DataTypeCodes code) => code.GetCode();
 	}
 
 	internal partial class ByteBuilder
