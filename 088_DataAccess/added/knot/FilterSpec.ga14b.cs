@@ -131,6 +131,11 @@ namespace DataAccess
 			{
 				formulas.Add(Build(parameters.Get(i)));
 			}
+			// 087's BuildFormulaColumn: CAST first (ConstantFormula, 087's CastFormula; ga15a)
+			if (StringUtil.Iq("CAST", name))
+			{
+				return new ConstantFormula(column, formulas);
+			}
 			if (StringUtil.Iq("MOD", name))
 			{
 				return new ModFormula(column, formulas);
