@@ -8,8 +8,9 @@ namespace DataAccess
 	/// The elliptic-curve providers of CryptoService (id 22: ECDSA, EdDSA and ECDH keys), which no part holds, under the
 	/// names CryptoService calls them by: rX imports a key, eW gives it, eu is done with it (FinishOperation), ry sets the
 	/// signature format, rt and yj sign and verify a hash, Nt and Xs sign and verify a message with EdDSA (prehash,
-	/// context), K derives OpenPGP's ECDH key with a peer key. EdDsaSignWithKey's P (a key, a mode and three inputs) is not
-	/// declared: nothing calls EdDsaSignWithKey and no caller or twin shows what its mode and inputs are.
+	/// context), K derives OpenPGP's ECDH key with a peer key, P (EdDsaSignWithKey's) derives a key from the ECDH secret with a
+	/// peer key through a KDF code (087's CngEccKey.DeriveKey: 0-6 a hash, 7-11 its HMAC, 12 the TLS PRF, 99 the raw secret;
+	/// the managed side is EdDsaEngine.D, ga15b's; ga15a).
 	/// </summary>
 	internal abstract class EdDsaProvider
 	{
@@ -22,6 +23,7 @@ namespace DataAccess
 		public abstract byte[] Nt(byte[] data, bool prehash, byte[] context);
 		public abstract bool Xs(byte[] data, byte[] signature, bool prehash, byte[] context);
 		public abstract byte[] K(EccKey key, string hashAlgorithm, byte[] input1, byte[] input2, byte[] input3, byte[] input4, byte[] input5);
+		public abstract byte[] P(EccKey peer, int kdf, byte[] prepend, byte[] append, byte[] hmacKey);
 	}
 
 	/// <summary>ManagedEdDsaProvider's own members under CryptoService's names (ManagedEdDsaProvider.cs, in its order).</summary>
@@ -36,6 +38,7 @@ namespace DataAccess
 		public override byte[] Nt(byte[] data, bool prehash, byte[] context) { return SignWithOptions(data, prehash, context); }
 		public override bool Xs(byte[] data, byte[] signature, bool prehash, byte[] context) { return VerifyWithOptions(data, signature, prehash, context); }
 		public override byte[] K(EccKey key, string hashAlgorithm, byte[] input1, byte[] input2, byte[] input3, byte[] input4, byte[] input5) { return SignWithHashAlgorithm(key, hashAlgorithm, input1, input2, input3, input4, input5); }
+		public override byte[] P(EccKey peer, int kdf, byte[] prepend, byte[] append, byte[] hmacKey) { return SignWithKey(peer, kdf, prepend, append, hmacKey); }
 	}
 
 	/// <summary>
@@ -122,6 +125,37 @@ namespace DataAccess
 			{
 				byte[] shared = agreement.DeriveRawSecretAgreement(other.PublicKey);
 				return EdDsaEngine.Kdf(shared, hashAlgorithm, input1, input2, input3, input4, input5);
+			}
+		}
+
+		// 087's CngEccKey.DeriveKey on the CNG path (KDF HASH, HMAC, TLS_PRF or TRUNCATE by the code), over .NET's ECDiffieHellman
+		public override byte[] P(EccKey peer, int kdf, byte[] prepend, byte[] append, byte[] hmacKey)
+		{
+			if (kdf == 4 || kdf == 5)
+			{
+				throw new CryptographicException("MD2 and MD4 are not supported.");
+			}
+			using (ECDiffieHellman agreement = ECDiffieHellman.Create(key.ExportParameters(true)))
+			using (ECDiffieHellman other = ECDiffieHellman.Create(Parameters(peer, false)))
+			{
+				if (kdf == 99)
+				{
+					return agreement.DeriveRawSecretAgreement(other.PublicKey);
+				}
+				if (kdf == 12)
+				{
+					return agreement.DeriveKeyTls(other.PublicKey, prepend, append);
+				}
+				HashAlgorithmName hash;
+				switch (kdf)
+				{
+					case 1: case 8: hash = HashAlgorithmName.SHA256; break;
+					case 2: case 9: hash = HashAlgorithmName.SHA384; break;
+					case 3: case 10: hash = HashAlgorithmName.SHA512; break;
+					case 6: case 11: hash = HashAlgorithmName.MD5; break;
+					default: hash = HashAlgorithmName.SHA1; break;
+				}
+				return kdf >= 7 && kdf <= 11 ? agreement.DeriveKeyFromHmac(other.PublicKey, hash, hmacKey, prepend, append) : agreement.DeriveKeyFromHash(other.PublicKey, hash, prepend, append);
 			}
 		}
 
