@@ -147,7 +147,7 @@ namespace DataAccess
 namespace DataAccess
 {
 	/// <summary>Turns the bytes of a whole body (or multipart body) into its text.</summary>
-	internal interface TextDecoder
+	internal partial interface TextDecoder
 	{
 		string i(byte[] data);
 	}
