@@ -5,7 +5,7 @@ namespace DataAccess
 	/// a current value, a count of the rows seen (Increment, GetValue2, ClearCount; Reset leaves it),
 	/// a reset that each kind defines, and a copy for a new group.
 	/// </summary>
-	internal abstract class SequenceCounter
+	internal abstract partial class SequenceCounter
 	{
 		private object value;
 		private long count;

@@ -270,7 +270,7 @@ namespace DataAccess
 
 							foreach(SqlExpression param in tableFunction.GetParameters())
 							{
-								parameters.Add(param.Clone());
+								parameters.Add((SqlExpression)param.Clone());
 							}
 							SqlCrossApply singleApply = new SqlCrossApply(
 									crossApply.GetTableValuedFunction(), crossApply

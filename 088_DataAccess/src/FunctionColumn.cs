@@ -331,7 +331,7 @@ namespace DataAccess {
             int columnSize = this.accumulator.GetColumnSize(dataType, true);
             int scale = this.accumulator.GetScale(dataType, true);
             int precision = this.accumulator.GetPrecision(dataType, columnSize, true);
-            this.columnInfo = (EvdeFen.Sql.ColumnInfo) new EvdeFen.Sql.MetaInfo(position, "", "", "", "", this.GetFunctionName(), this.GetAlias2(), dataType, 0, columnSize, precision, scale, false, false, false, true, true, false, false, (EvdeFen.Sql.SqlFormulaColumn) null, (EvdeFen.Sql.MetaInfo[]) null, (EvdeFen.Sql.MetaInfo[]) null);
+            this.columnInfo = (EvdeFen.Sql.ColumnInfo) new EvdeFen.Sql.MetaInfo(position, "", "", "", "", this.GetFunctionName(), this.GetAlias2(), dataType, 0, columnSize, precision, scale, false, false, false, true, true, false, false, (string) null, (string) null, (System.Collections.Generic.IList<string>) null);
             return this.columnInfo;
         }
 

@@ -147,7 +147,7 @@ namespace DataAccess
                     // keeps the original node.
                     if (text != null && !((string)originalValue).Equals(text))
                     {
-                        valueExpr = new SqlValueExpression(null, new SqlValue(sqlValue.GetValueType(), text, cultureInfo));
+                        valueExpr = new SqlValueExpression(null, new SqlValue(sqlValue.GetValueType(), text));
                         if (flag)
                         {
                             return valueExpr;

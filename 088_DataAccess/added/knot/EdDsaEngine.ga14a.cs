@@ -20,7 +20,7 @@ namespace DataAccess
 	/// prehash variant); G is OpenPGP's ECDH key derivation (RFC 6637 7: the hash of 00 00 00 01, the shared secret and the
 	/// five parameter fields PublicKeyEncryptedSessionPacket passes in RFC 6637's order). Over BouncyCastle.
 	/// </summary>
-	internal sealed class EdDsaEngine
+	internal sealed partial class EdDsaEngine
 	{
 		private SshKeyBlob key;
 		private int curve;
