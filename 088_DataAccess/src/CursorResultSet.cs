@@ -27,9 +27,9 @@ namespace DataAccess
             return union ? (JoinTreeBuilder)new UnionPagingBuilder(context, evaluationContext, sink) : new JoinTreeBuilder(context, evaluationContext, sink);
         }
 
-        private SelectBinder CreateSelectBinder(IQueryContext queryContext, SqlStatement statement) { return new SelectBinder(queryContext, evaluationContext, statement, (IValueStore)null); }
+        private SelectBinder CreateSelectBinder(IQueryContext queryContext, SqlStatement statement) { return new SelectBinder(queryContext, evaluationContext, statement, (StatementNode<IQueryContext>)null); }
 
-        private UnionSelectBuilder CreateUnionBuilder(IQueryContext queryContext, SqlStatement statement) { return new UnionSelectBuilder(queryContext, evaluationContext, statement, (IValueStore)null); }
+        private UnionSelectBuilder CreateUnionBuilder(IQueryContext queryContext, SqlStatement statement) { return new UnionSelectBuilder(queryContext, evaluationContext, statement, (StatementNode<IQueryContext>)null); }
 
         /// <summary>
         /// With no session this returns null; otherwise rowIndex must be a valid row of the current

@@ -449,14 +449,14 @@ namespace DataAccess {
         private void BindOverClause(SqlOverClause over, IAggregateTarget target, ItemList2<SqlTable> tables) {
             SqlCollection<SqlExpression> partition = over.GetPartitionClause();
             SqlCollection<SqlOrderSpec> order = over.GetOrderClause();
-            // When ORDER BY repeats PARTITION BY one for one, as plain columns with no explicit
-            // direction, it adds nothing inside a partition and is dropped. Any ASC or DESC, any
-            // expression, or any name mismatch keeps it.
+            // When ORDER BY repeats PARTITION BY one for one, as plain ascending columns (the engine
+            // keeps no unspecified direction), it adds nothing inside a partition and is dropped. Any
+            // DESC, any expression, or any name mismatch keeps it.
             if (order != null && order.Size() > 0 && partition != null && partition.Size() == order.Size()) {
                 bool samePartition = true;
                 for (int index = 0; index < order.Size(); index++) {
                     SqlOrderSpec spec = order.Get(index);
-                    if (spec.GetOrder() != SortOrder.Unspecified) {
+                    if (spec.GetOrder() != SortOrder.Asc) {
                         samePartition = false;
                         break;
                     }
