@@ -174,7 +174,7 @@ namespace DataAccess
                         // data type is read.
                         if (metaTable.b(tc.GetColumnName(), tc.GetAlias()) != -1)
                         {
-                            if (metaTable.GetColumnByName(tc.GetColumnName()).GetDataType() == (int)SqlValueType.TIME)
+                            if (metaTable.GetColumnByName(tc.GetColumnName()).GetDataType() == (int)System.Data.DbType.Date)
                             {
                                 SqlValueExpression v = (SqlValueExpression)rightExpression;
                                 ComparisonType op = criteria.GetOperator();
@@ -186,7 +186,7 @@ namespace DataAccess
                                     // Handles a string literal. It is parsed, advanced by one unit
                                     // with q(1), rebuilt from three components, and emitted again
                                     // as a string literal.
-                                    if (dataType == (int)SqlValueType.STRING)
+                                    if (dataType == (int)System.Data.DbType.String)
                                     {
                                         DateTimeValue t24 = DateTimeValue.Y(v.GetParameterValueAsString(), false);
                                         t24.q(1);
@@ -195,7 +195,7 @@ namespace DataAccess
                                         DateTimeValue s2 = new DateTimeValue(t24.J(), t24.f(), t24.b());
                                         transValue = new SqlValueExpression(SqlValueType.STRING, s2.ToString());
                                     }
-                                    else if (dataType == (int)SqlValueType.TIME || dataType == 6)
+                                    else if (dataType == (int)System.Data.DbType.Date || dataType == 6)
                                     {
                                         DateTimeValue t24 = (DateTimeValue)v.GetParameterValue();
                                         // q(1) is applied to the parameter's own value object, not

@@ -112,8 +112,8 @@ namespace DataAccess
                 }
                 // The settings map is created if it is missing, so the two entries added below
                 // always have a map to go into.
-                KeyValueMap<string, Object> originalSettings = Statement.GetQuery().GetSettings();
-                Statement.GetQuery().SetSettings(originalSettings == null ? new KeyValueMap<string, Object>() : originalSettings);
+                SqlFunctions.TypedHashtable<string, Object> originalSettings = Statement.GetQuery().GetSettings();
+                Statement.GetQuery().SetSettings(originalSettings == null ? new SqlFunctions.TypedHashtable<string, Object>() : originalSettings);
                 Statement.GetQuery().GetSettings().Put("SpName", GetProcedureTable());
                 Statement.GetQuery().GetSettings().Put("DataMetadata", GetMetadata());
                 // A null result is treated as the procedure not being found, and an error is
@@ -182,7 +182,7 @@ namespace DataAccess
                 if (Parser.GetStatementType() == EvdeFen.Sql.StatementType.SP)
                     rebuiltQuery = BuildCallFromQueryParameters(Connection.b(), GetProcedureTable(), GetAllParameters(), iva);
                 else if (Parser.GetStatementType() == EvdeFen.Sql.StatementType.EXEC)
-                    rebuiltQuery = BuildCallFromExec(Connection.b(), GetProcedureTable(), GetAllParameters(), Parser.GetExec());
+                    rebuiltQuery = BuildCallFromExec(Connection.b(), GetProcedureTable(), GetAllParameters(), (EvdeFen.Sql.SqlExecStatement)Parser.GetExec());
             }
 
             if (rebuiltQuery != null)

@@ -1,0 +1,8 @@
+namespace DataAccess
+{
+	internal abstract partial class FunctionBase
+	{
+		// The flag that IsNullFunction (SqR.cs) overrides with true, false for every other function; no caller reads it yet
+		public virtual bool Qu() { return false; }
+	}
+}
