@@ -12,6 +12,12 @@ namespace DataAccess
 	{
 		protected internal Stream InnerStream;
 
+		/// <summary>The bytes written through this stream's own Write and WriteByte (StreamConnection's source length when its
+		/// memory stream reads empty).</summary>
+		private long bytesWritten;
+
+		public long GetBytesWritten() { return bytesWritten; }
+
 		public DataStream() { }
 
 		public DataStream(Stream a) { InnerStream = a; }
@@ -59,8 +65,8 @@ namespace DataAccess
 
 		public virtual void Reset() { InnerStream.Position = 0; }
 
-		public virtual void WriteByte(int a) { InnerStream.WriteByte((byte) a); }
-		public virtual void Write(byte[] a, int b, int c) { InnerStream.Write(a, b, c); }
+		public virtual void WriteByte(int a) { InnerStream.WriteByte((byte) a); bytesWritten++; }
+		public virtual void Write(byte[] a, int b, int c) { InnerStream.Write(a, b, c); bytesWritten += c; }
 		public virtual void WriteRange(byte[] a, int b, int c) { Write(a, b, c); }
 		public virtual void WriteAll(byte[] a) { Write(a, 0, a.Length); }
 		public virtual void Nu(byte[] a, int b, int c) { Write(a, b, c); }
