@@ -41,7 +41,7 @@ namespace DataAccess {
 		protected internal override KeyValueMap<String, ColumnInfoCollection> GetTableCache() {
 			if (this.sourceTables == null) {
 				KeyValueMap<String, ColumnInfoCollection> tables = new KeyValueMap<String, ColumnInfoCollection>();
-				EvdeFen.Sql.SqlTable[] tableList = EvdeFen.Sql.SqlUtilities.GetSourceTables(this.Parser.GetStatement());
+				EvdeFen.Sql.SqlTable[] tableList = EvdeFen.Sql.SqlUtilities.GetSourceTables(this.Parser.GetStatement()).ToArray();
 				int tableCount = tableList.Length;
 				for (int i = 0; i < tableCount; i++) {
 					EvdeFen.Sql.SqlTable sqlTable = tableList[i];

@@ -1064,7 +1064,7 @@ namespace DataAccess
 				kh = (EvdeFen.Sql.QueryParameterCollection)req.dH("parameters");
 				string queryid = (string)req.dH("queryid");
 				query2 = new SQLQuery(Fp, Fp.GetStatement() == null ? 4 : 1, queryid);
-				KeyValueMap<string, object> props = new KeyValueMap<string, object>();
+				SqlFunctions.TypedHashtable<string, object> props = new SqlFunctions.TypedHashtable<string, object>();
 				query2.SetSettings(props);
 				foreach (string key in hdrs.Ps())
 				{

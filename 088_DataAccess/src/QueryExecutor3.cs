@@ -59,7 +59,7 @@ internal class QueryExecutor3 : QueryExecutionBase {
 			return dataAccess.ExecuteQuery(this.Statement, this.iva, num);
 		}
 		CData.Sql.SQLQuery query = new CData.Sql.SQLQuery(this.Parser, this.GetMaxRows(), (string) null, (string) null);
-		KeyValueMap<string, object> settings = new KeyValueMap<string, object>();
+		SqlFunctions.TypedHashtable<string, object> settings = new SqlFunctions.TypedHashtable<string, object>();
 		settings.x("DataMetadata", this.GetMetadata());
 		query.SetSettings(settings);
 		this.Statement = this.CreateStatementWithContext(dataAccess, query);

@@ -563,7 +563,7 @@ namespace DataAccess
 				{
 					try
 					{
-						KeyValueMap<string, object> querySettings = query.GetSettings();
+						SqlFunctions.TypedHashtable<string, object> querySettings = query.GetSettings();
 						foreach (string attribute in scriptInfo.GetNames("set:*"))
 						{
 							string key = attribute;
@@ -756,7 +756,7 @@ namespace DataAccess
 		private ConnectionProperties2 GetScriptInfo(SQLQuery query)
 		{
 			ConnectionProperties2 scriptInfo = null;
-			KeyValueMap<string, object> querySettings = query.GetSettings();
+			SqlFunctions.TypedHashtable<string, object> querySettings = query.GetSettings();
 			// The result is cached in the query settings under "@scriptinfo", so later calls for
 			// the same query skip resolving the script again.
 			if (querySettings != null && querySettings.ContainsKey("@scriptinfo"))
@@ -803,7 +803,7 @@ namespace DataAccess
 					// Settings are created when missing so that the result can be cached.
 					if (querySettings == null)
 					{
-						querySettings = new KeyValueMap<string, object>();
+						querySettings = new SqlFunctions.TypedHashtable<string, object>();
 						query.SetSettings(querySettings);
 					}
 					querySettings.Put("@scriptinfo", scriptInfo);

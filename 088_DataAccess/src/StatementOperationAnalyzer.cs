@@ -16,10 +16,10 @@ namespace DataAccess {
 		 /// run locally; otherwise an empty Offset entry marks the query as limited.
 		 /// </summary>
 		 internal void Analyze(IQueryEvaluationResult evaluation, bool forceWhere) {
-			 operations = evaluation.GetUnsupportedOperations();
-			 ItemList2<object> elements = evaluation.GetUnsupportedElements();
+			 operations = EngineResultForms.FromEngine(evaluation.GetUnsupportedOperations());
+			 ItemList2<object> elements = EngineResultForms.FromEngine(evaluation.GetUnsupportedElements());
 			 resultInfo = evaluation.GetResultInfo();
-			 executionTips = evaluation.GetExecutionTips();
+			 executionTips = EngineResultForms.FromEngine(evaluation.GetExecutionTips());
 			 hasOperations = operations != null;
 			 if (!hasOperations) {
 				 operations = new KeyValueMap<OperationRank, ItemList2<object>>();

@@ -120,7 +120,7 @@ namespace DataAccess
 	/// text ("*" the first), V() gives it; LV() its certificates, Y(text) reads PEM certificates (GetChain's extra ones); g() whether
 	/// it holds a key, LL() that key; FindKey, AddKey and RemoveKey keep keys by alias (CertificateManager's CSRKey).
 	/// </summary>
-	internal sealed class PfxDocument
+	internal sealed partial class PfxDocument
 	{
 		private readonly ObjectList3 certificates = new ObjectList3();
 		private readonly List<PublicKeyInfo2> keys = new List<PublicKeyInfo2>();
