@@ -7,7 +7,7 @@ namespace DataAccess
 	/// a message, like the components' EdiException, whose message readers (J, GetMessage) callers also reach
 	/// through this name.
 	/// </summary>
-	internal class ExceptionMessages : EdiException
+	internal partial class ExceptionMessages : EdiException
 	{
 		public ExceptionMessages(int code, string message) : base(code, message) { }
 

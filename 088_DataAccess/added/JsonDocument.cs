@@ -57,7 +57,7 @@ namespace DataAccess
 	internal partial class JsonDocument
 	{
 		private readonly JsonTree tree = new JsonTree { RootName = "json", ItemName = "[", EndBeforePop = true, TextOptions = 6 };
-		private readonly IChangeSink sink;
+		private IChangeSink sink;
 		private readonly Dictionary<string, string> options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		private bool buildDom;
 		private bool emptyElement;

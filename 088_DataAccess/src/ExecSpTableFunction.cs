@@ -62,7 +62,7 @@ internal sealed class ExecSpTableFunction : ExecStatementBase
 		SqlCollection<SqlColumn> columns = parser.GetSelect().GetColumns();
 		ColumnInfoCollection columnInfos = BuildColumnInfos(connection, table, columns);
 		// An empty list means no output column was described for the requested columns.
-		if (columnInfos.GetCount() == 0)
+		if (columnInfos.GetCount().Length == 0)
 		{
 			if (connection.GetBoolSetting("EnableExecSpSchemaOnlyQuery", false))
 			{

@@ -2526,7 +2526,7 @@ namespace DataAccess {
         this.CollectStatementColumns(union.GetRight(), tables, cteName, filter);
       }
       if (statement.GetWithClause() != null) {
-        foreach (EvdeFen.Sql.SqlCommonTableExpression cte in statement.GetWithClause()) {
+        foreach (EvdeFen.Sql.SqlCommonTableExpression cte in (EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlCommonTableExpression>)statement.GetWithClause()) {
           if (cte.GetQuery() != null) {
             this.CollectStatementColumns(cte.GetQuery(), tables, cte.GetName(), filter);
             ColumnInfoCollection cteColumns = this.GetStatementColumns(cte.GetQuery(), tables);

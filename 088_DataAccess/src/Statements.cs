@@ -613,7 +613,7 @@ namespace DataAccess
             {
                 foreach (QueryParameter p in param)
                 {
-                    if (p.GetDataType() == SqlValueType.DATE || p.GetDataType() == SqlValueType.DATETIME)
+                    if (p.GetDataType() == (int)System.Data.DbType.Date || p.GetDataType() == (int)System.Data.DbType.DateTime)
                     {
                         if (p.GetOriginalValue() is DateTime)
                         {

@@ -18,5 +18,8 @@ namespace DataAccess
 
 		// VersionChecker's sid query value: the bytes as base64, escaped for a URL
 		public static string Mx(byte[] bytes) { return System.Uri.EscapeDataString(System.Convert.ToBase64String(bytes)); }
+
+		// 087's StringUtil2.Q (ProviderConnection's configured table list): a text split on a character, parts trimmed, empty ones skipped
+		public static string[] U(string text, bool trim, char separator, bool skipEmpty, bool collapse) { return SqlFunctions.StringUtil2.Q(text, trim, separator, skipEmpty, collapse); }
 	}
 }
