@@ -710,7 +710,7 @@ namespace DataAccess {
             ID(mode);
         }
     }
-    internal sealed class CipherTransform : AsymmetricKeyBase {
+    internal sealed partial class CipherTransform : AsymmetricKeyBase {
         public CipherTransform(object owner, object settings) : base(owner, settings, 8) {
             x(192);
         }

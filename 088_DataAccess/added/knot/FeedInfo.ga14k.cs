@@ -14,7 +14,7 @@ namespace DataAccess
 	/// element kept under each method (j), Y "info" mode (b), V the call's input (r), U a data script's input (n); T and X the
 	/// inputs and outputs (KPV, as WsdlGenerator reads them), Attributes the other:* attributes (OtherAttributes).
 	/// </summary>
-	internal sealed class FeedInfo
+	internal sealed partial class FeedInfo
 	{
 		private readonly string name;
 		private readonly List<KPV> attributes = new List<KPV>();
