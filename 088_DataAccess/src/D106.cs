@@ -513,14 +513,14 @@ namespace DataAccess
           PublicKeyInfo2 so = new PublicKeyInfo2();
           CertificateHelper.U(so, 3, pKeyBytes);
           
-          return CertificateHelper.bo(so, dod).R();
+          return CertificateHelper.bo(so, ScratchBuffer).R();
         }
         else if (keyAlgorithmOid.Equals("1.3.101.112") || keyAlgorithmOid.Equals("1.3.101.113"))
         {
           PublicKeyInfo2 so = new PublicKeyInfo2();
           CertificateHelper.U(so, 4, pKeyBytes);
 
-          return CertificateHelper.bo(so, dod).R();
+          return CertificateHelper.bo(so, ScratchBuffer).R();
         }
 
         return null;
