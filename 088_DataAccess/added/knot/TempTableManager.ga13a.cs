@@ -8,7 +8,7 @@ namespace DataAccess
 	/// bulk transfer asks whether it still runs (IsEnabled: f(id)) and adds the bytes sent (AddUsage: g), and the executors
 	/// remove it at the end (Remove: Drop, V). An executor keeps one id; an unknown or null id reads as disabled.
 	/// </summary>
-	internal static class TempTableManager
+	internal static partial class TempTableManager
 	{
 		private static readonly System.Collections.Generic.Dictionary<string, Entry> entries = new System.Collections.Generic.Dictionary<string, Entry>();
 
