@@ -3,6 +3,8 @@ namespace DataAccess
 	/// <summary>RowCursor, ColumnKey's one implementer, is an ExpressionList of row items: RowCursor.ApplyPlan walks a key's items.</summary>
 	internal partial interface ColumnKey : System.Collections.Generic.IEnumerable<IRowItem>
 	{
+		// RowCursor.Advance: the key itself, or with indexed items the key of each index in turn (restart from the first), then null
+		ColumnKey Advance(bool restart);
 	}
 
 	internal static class JoinResultSetNames
