@@ -15,6 +15,7 @@ namespace DataAccess
 		private int mode;
 		private byte[] input = new byte[0];
 		private byte[] output = new byte[0];
+		private bool pending;
 
 		// 089's CipherProcessor(owner, config, id) made with neither
 		public CipherTransform() : this(null, null) { }
@@ -27,13 +28,13 @@ namespace DataAccess
 		// 089's CipherProcessor.SetIv
 		public void M(byte[] iv) { engine.T(iv); }
 		// 089's CipherProcessor.SetInput
-		public void R(byte[] value) { input = value ?? new byte[0]; }
+		public void R(byte[] value) { input = value ?? new byte[0]; pending = true; }
 		// 089's CipherProcessor.Encrypt: the whole input as one final chunk
-		public void S() { output = Run(true); }
+		public void S() { output = Run(true); pending = false; }
 		// 089's CipherProcessor.Decrypt
-		public void p() { output = Run(false); }
-		// 089's CipherProcessor.GetOutput
-		public byte[] Y() { return output; }
+		public void p() { output = Run(false); pending = false; }
+		// 089's CipherProcessor.GetOutput: an input that no S or p has run yet is encrypted (ParserFCe's Aes256Provider.Encrypt reads Y straight after R)
+		public byte[] Y() { if (pending) S(); return output; }
 
 		private byte[] Run(bool encrypt)
 		{

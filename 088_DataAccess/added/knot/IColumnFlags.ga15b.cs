@@ -13,6 +13,6 @@ namespace DataAccess
 	internal partial interface ColumnKey
 	{
 		// RowCursor.Advance: the first sub-key with true, the next with false, then null
-		ColumnKey XG(bool restart);
+		ColumnKey XG(bool restart) => Advance(restart);
 	}
 }
