@@ -24,7 +24,7 @@ internal class IndexedXmlWriter : XmlStream {
 	public override void SetSelectors(ColumnIndex selectors) {
 		PrepareSelectors(selectors, false);
 		if (HasValueKeys) {
-			DictionaryEnumerator keys = PathValues.Keys();
+			DictionaryEnumerator keys = PathValues.GetCursor();
 			while (keys.MoveNext()) {
 				string key = (string) keys.GetCurrent();
 				string attribute = "";
@@ -73,8 +73,8 @@ internal class IndexedXmlWriter : XmlStream {
 			if (PathState.GetLength() > ResultWriter.CurrentPath().Length) {
 				// Inserts the parent's sibling index into the path, e.g. "/r/a[2]/b", when that
 				// parent repeated within the row.
-				if (ElementPath.GetAt(ElementPath.Size() - 2) > 0 && CurrentPath2.Length > ResultWriter.CurrentPath().Length && (PendingRoot != null || SeenPaths.ContainsKey(CurrentPath2))) {
-					PathState.AppendText("[" + ElementPath.GetAt(ElementPath.Size() - 2) + "]/" + CurrentName);
+				if (ElementPath.IndexAt(ElementPath.Count() - 2) > 0 && CurrentPath2.Length > ResultWriter.CurrentPath().Length && (PendingRoot != null || SeenPaths.ContainsKey(CurrentPath2))) {
+					PathState.AppendText("[" + ElementPath.IndexAt(ElementPath.Count() - 2) + "]/" + CurrentName);
 				}
 				else {
 					PathState.AppendSegment(CurrentName);
@@ -115,10 +115,10 @@ internal class IndexedXmlWriter : XmlStream {
 		}
 		for (int count = Parser.GetAttributeCount(), i = 0; i < count; i++) {
 			string path;
-			if (ElementPath.Top() > 0 && CurrentPath.GetLength() > ResultWriter.CurrentPath().Length && SeenPaths.ContainsKey(CurrentPath.ToString())) {
+			if (ElementPath.CurrentIndex() > 0 && CurrentPath.GetLength() > ResultWriter.CurrentPath().Length && SeenPaths.ContainsKey(CurrentPath.ToString())) {
 				// The index and attribute are pushed as two segments, so both are popped after
 				// reading the path.
-				PathState.AppendIndex(ElementPath.Top());
+				PathState.AppendIndex(ElementPath.CurrentIndex());
 				PathState.AppendAttribute(Parser.GetAttributeName(i));
 				path = PathState.ToString();
 				PathState.EndSegment();
@@ -146,7 +146,7 @@ internal class IndexedXmlWriter : XmlStream {
 		if (HasTrailingIndex) {
 			// A trailing-index selector matches the path plus the current sibling position, e.g.
 			// "/a/b[3]".
-			string indexedPath = path + "[" + ElementPath.Top() + "]";
+			string indexedPath = path + "[" + ElementPath.CurrentIndex() + "]";
 			if (PathValues.ContainsKey(indexedPath)) {
 				ResultWriter.AddPrefixedColumn(indexedPath, (string) PathValues.Get(indexedPath), SuppressValue ? null : ValueBuffer.ToString());
 			}
@@ -185,7 +185,7 @@ internal class IndexedXmlWriter : XmlStream {
 		if (HasTrailingIndex) {
 			// The "@name" is cut off and the sibling index placed before it, e.g. "/a/b@id"
 			// becomes "/a/b[1]@id".
-			string indexedPath = StringSlicer.Substring(path, 0, path.LastIndexOf('@')) + "[" + ElementPath.Top() + "]@" + name;
+			string indexedPath = StringSlicer.Substring(path, 0, path.LastIndexOf('@')) + "[" + ElementPath.CurrentIndex() + "]@" + name;
 			if (PathValues.ContainsKey(indexedPath)) {
 				ResultWriter.AddPrefixedColumn(indexedPath, (string) PathValues.Get(indexedPath), value);
 			}
