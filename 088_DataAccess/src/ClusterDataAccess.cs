@@ -44,7 +44,7 @@ namespace DataAccess
             }
         }
 
-		public override void CreateProxy() {
+		public override void Initialize() {
 			jav = new RetryingInvocationHandler(this, c, R);
 		}
 

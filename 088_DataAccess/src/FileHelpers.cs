@@ -8,7 +8,7 @@ namespace DataAccess
 	/// Static helpers for remote file access: path canonicalization and joining, local-to-remote
 	/// attribute mapping, byte replacement and open, read and write request packets.
 	/// </summary>
-	sealed class FileHelpers
+	sealed partial class FileHelpers
 	{
 	    public static bool IsRootPath(TempFile path)
 	    {

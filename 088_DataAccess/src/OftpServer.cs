@@ -301,10 +301,10 @@ namespace DataAccess {
                 virtualFileDateFormat = request.T();
             } else if (request.a("ReceivedFileDescription") && request.S()) {
                 OftpSession session = (OftpSession)GetConnection(request.Y());
-                return (session != null) ? session.GetResponseState().a() : "";
+                return (session != null) ? session.GetResponseState().GetDescription() : "";
             } else if (request.a("ReceivedFileEncryptionAlg") && request.S()) {
                 OftpSession session = (OftpSession)GetConnection(request.Y());
-                return (session != null) ? "" + session.GetResponseState().z() : "" + 0;
+                return (session != null) ? "" + session.GetResponseState().GetCipherSuite() : "" + 0;
             } else if (request.a("SignNERPCreator")) {
                 if (request.S()) {
                     return (this.GetBoundPort() ? "True" : "False");
@@ -324,9 +324,9 @@ namespace DataAccess {
                 OftpSession session = (OftpSession)GetConnection(request.Y());
                 if (session != null) {
                     if (request.S()) {
-                        return "" + session.GetConnectionInfo().q();
+                        return "" + session.GetConnectionInfo().GetBufferSize();
                     }
-                    session.GetConnectionInfo().h(request.J());
+                    session.GetConnectionInfo().SetBufferSize(request.J());
                 }
             } else if (request.a("CreditCount")) {
                 OftpSession session = (OftpSession)GetConnection(request.Y());
@@ -340,17 +340,17 @@ namespace DataAccess {
                 OftpSession session = (OftpSession)GetConnection(request.Y());
                 if (session != null) {
                     if (request.S()) {
-                        return "" + session.GetConnectionInfo().U();
+                        return "" + session.GetConnectionInfo().GetCapabilityCode();
                     }
-                    session.GetConnectionInfo().b(request.J());
+                    session.GetConnectionInfo().SetCapabilityCode(request.J());
                 }
             } else if (request.a("ReceivedConnectionType")) {
                 OftpSession session = (OftpSession)GetConnection(request.Y());
                 if (session != null) {
                     if (request.S()) {
-                        return "" + session.GetConnectionInfoReceived().U();
+                        return "" + session.GetConnectionInfoReceived().GetCapabilityCode();
                     }
-                    session.GetConnectionInfoReceived().b(request.J());
+                    session.GetConnectionInfoReceived().SetCapabilityCode(request.J());
                 }
             } else if (request.a("FileDescription")) {
                 OftpSession session = (OftpSession)GetConnection(request.Y());

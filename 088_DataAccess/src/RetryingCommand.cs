@@ -6,7 +6,7 @@ namespace DataAccess
 {
 	internal class RetryingCommand : ClusterDataAccessBase
 	{
-		public override void BindInvoker()
+		public override void Initialize()
 		{
 			if (this.c is IExceptionPolicy)
 			{
@@ -43,7 +43,7 @@ namespace DataAccess
 			/// Retries the delegate for FilterException or LogErrorRecord until attempts exceed
 			/// maxRetries or the policy refuses; other errors go to the policy and are rethrown.
 			/// </summary>
-			public override object InvokeWithRetry(Delegate method, object[] args)
+			public override object Invoke(Delegate method, object[] args)
 			{
 				object result = null;
 				int attempt = 0;

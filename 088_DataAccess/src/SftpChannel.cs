@@ -2489,7 +2489,7 @@ namespace DataAccess
 						// When no upload stream was supplied, the local file is opened here, and
 						// its size is returned in size[0].
 						if ( request.L == null ) {
-							localStream = LocalFileOpener.f ( request.N, size, request.gpe );
+							localStream = FileHelpers.OpenLocalFile ( request.N, size, request.gpe );
 						}
 					}
 					catch ( EdiException openError ) {
@@ -3655,7 +3655,7 @@ namespace DataAccess
 		protected internal void NegotiateVersion ( ChannelSession session )
 		{
 			// Opens the channel before any subsystem, exec or shell request is made.
-			session.V ( this, ( object[] ) null );
+			session.SendChannelOpen ( this, ( object[] ) null );
 
 			try {
 				// attempt to start an "sftp" subsystem
