@@ -7,7 +7,7 @@ namespace DataAccess
 	/// is stored in failure, every later event is ignored and the next ParseChars or Finish call
 	/// rethrows it.
 	/// </summary>
-	internal class XmlRecordParser : IXmlHandler, ICharSink
+	internal partial class XmlRecordParser : IXmlHandler, ICharSink
 	{
 		public void ParseChars(char[] chars, int offset, int count)
 		{

@@ -8,7 +8,7 @@ namespace DataAccess
     /// ThrowPending on the next Write or at EndDocument. Once one is stored, every callback returns
     /// without doing anything.
     /// </summary>
-    internal class XmlStream : XmlStreamBase, ICharSink, IXmlHandler
+    internal partial class XmlStream : XmlStreamBase, ICharSink, IXmlHandler
     {
         protected internal ColumnIndex PathValues;
         protected internal bool StoreValues;

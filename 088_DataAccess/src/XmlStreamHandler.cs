@@ -5,7 +5,7 @@ namespace DataAccess {
 /// Streams parsed elements into rows: ArrayItemPath marks one row, and NamePath/ItemPath pairs give
 /// a column name and its value.
 /// </summary>
-internal class XmlStreamHandler : XmlStreamBase, ICharSink, IXmlHandler {
+internal partial class XmlStreamHandler : XmlStreamBase, ICharSink, IXmlHandler {
 	protected internal string ArrayItemPath = "";
 
 	protected internal string NamePath = "";
