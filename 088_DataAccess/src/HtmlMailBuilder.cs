@@ -11,7 +11,7 @@ using OperationCanceledException = System.OperationCanceledException;
 
 namespace DataAccess
 {
-	internal class HtmlMailBuilder:MailSession,IEdiWriter
+	internal partial class HtmlMailBuilder:MailSession,IEdiWriter
 	{
 		private int actionState = 0;
 		private bool useTempFile = true; //	By default use temporary file
