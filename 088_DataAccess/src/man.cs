@@ -344,7 +344,7 @@ namespace DataAccess
             var space = this.SentPackets.GetHead();
             while (space != null)
             {
-                var p = (SentPacket)(space.Value);
+                var p = (SentPacket)(space.value);
                 if (!p.InFlight)
                 {
                     space = space.next;
@@ -363,7 +363,7 @@ namespace DataAccess
             {
                 return AckedPackets;
             }
-            var p = (SentPacket)(iter.Value);
+            var p = (SentPacket)(iter.value);
             var i = a.AckRanges.Length - 2;
             while (iter != null && i >= 0)
             {
@@ -378,7 +378,7 @@ namespace DataAccess
                         this.AckedPackets.Add(p);
                         end = iter;
                         iter = iter.next;
-                        if (iter != null) p = (SentPacket)(iter.Value);
+                        if (iter != null) p = (SentPacket)(iter.value);
                     }
                     this.SentPackets.ReplaceNode(start, end);
                     i = i - 2;
@@ -392,7 +392,7 @@ namespace DataAccess
                     while (iter != null && p.PacketNumber < m)
                     {
                         iter = iter.next;
-                        if (iter != null) p = (SentPacket)(iter.Value);
+                        if (iter != null) p = (SentPacket)(iter.value);
                     }
                 }
             }
@@ -411,7 +411,7 @@ namespace DataAccess
             while (iter != null)
             {
                 var item = iter;
-                var p = (SentPacket)(item.Value);
+                var p = (SentPacket)(item.value);
                 iter = iter.next;
                 if (p.PacketNumber > this.LargestAcked)
                 {
@@ -464,7 +464,7 @@ namespace DataAccess
             {
                 var item = iter;
                 iter = iter.next;
-                var p = (SentPacket)(item.Value);
+                var p = (SentPacket)(item.value);
                 var ef = p.GetPacket().GetFrames();
                 for (var i = 0; i < ef.Count; i++)
                 {
