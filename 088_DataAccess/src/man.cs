@@ -980,7 +980,7 @@ namespace DataAccess
             this.Connection.LogDebug("[Receive Manager] " + str);
         }
     }
-    internal sealed class PacketBuffer2 : PacketBuffer3
+    internal sealed partial class PacketBuffer2 : PacketBuffer3
     {
         public PacketBuffer2()
         {
