@@ -223,7 +223,7 @@ namespace OAuthClient {
 			try {
                 EvdeFen.Sql.QueryParameterCollection prcParams = new EvdeFen.Sql.QueryParameterCollection();
                 // The object id is passed as a parameter rather than pasted into the query text.
-                prcParams.Add(new EvdeFen.Sql.QueryParameter("@p1", System.Data.DbType.Int32, ctMeta.objectId));
+                prcParams.Add(new EvdeFen.Sql.QueryParameter("@p1", (int)System.Data.DbType.Int32, ctMeta.objectId));
                 // SELECT min_valid_version, CHANGE_TRACKING_CURRENT_VERSION() FROM sys.change_tracking_tables WHERE object_id = @p1
                 EvdeFen.Sql.SqlCriteria criteria = new EvdeFen.Sql.SqlCriteria(new EvdeFen.Sql.SqlGeneralColumn("object_id"),
                                 EvdeFen.Sql.ComparisonType.EQUAL, new EvdeFen.Sql.SqlValueExpression("@p1"));

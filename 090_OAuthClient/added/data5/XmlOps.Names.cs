@@ -21,7 +21,7 @@ namespace OAuthClient
 	/// The levels the schema discovery logs its invalid resources at (XmlDiscoveryOperation, CreateTableJSON): an error at
 	/// 1, written at every verbosity (087's ErrorLogLevel), a warning at 2, the level of ProviderUtilities' own "Warning:" lines.
 	/// </summary>
-	internal static class LogLevel
+	internal static partial class LogLevel
 	{
 		public const int Error = 1;
 

@@ -44,14 +44,11 @@ namespace OAuthClient
 	internal class ColumnChangeResult : ReplicationResult { }
 
 	// 087's DataRowCursor (GetCatalogName2/GetSchemaName2): SqliteDataAccess, PostgreSqlProvider.
-	internal class RecordReader { }
 
 	// The same role: RedshiftMetadataConnector.GetDefaultCatalog/GetDefaultSchema/CreateProcedureParameter.
-	internal class DataReaderWrapper : RecordReader { }
+	internal class DataReaderWrapper : RecordReader { public DataReaderWrapper(DataTable table) : base(table) { } }
 
 	// 087's IReplicator (CreateCacheStatement(bool)): MySqlDataAccess.GetSyncHandler; PostgreSqlProvider's GetChangeTracker returns ChangeTracker, the base of ReplicationCT/ReplicationCDC.
-	internal interface ISyncHandler { }
-	internal class ChangeTracker { }
 
 	internal abstract partial class DataAccessBase
 	{
@@ -139,7 +136,6 @@ namespace OAuthClient
 		public virtual SchemaInfo[] GetSchemas(string catalog) => default;
 		public virtual TableInfo[] GetTables(string catalog, string schema, string table, string[] tableTypes) => default;
 		protected internal virtual TableInfo[] GetTables(string catalog, string schema, bool tables) => default;
-		public virtual ColumnInfo[] GetColumns(string catalog, string schema, string table, string column) => default;
 		public virtual PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table) => default;
 		public virtual ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int kind) => default;
 		public virtual IndexInfo[] GetIndexes(string catalog, string schema, string table) => default;
@@ -149,9 +145,7 @@ namespace OAuthClient
 		public virtual SpParameterInfo[] GetFunctionParameters(string catalog, string schema, string function) => default;
 
 		// 087 GetCatalogName2, GetSchemaName2, GetProcedureCatalog (RedshiftMetadataConnector's GetDefaultSchema, PostgreSqlProvider's GetDatabaseName: both give the database name as 087's twins' GetProcedureCatalog do), ReadProcedureParameterInfo, GetDefaultCatalogAndSchema.
-		protected internal virtual string GetCatalogName(RecordReader reader) => GetDefaultCatalog(reader as DataReaderWrapper);
 		protected internal virtual string GetDefaultCatalog(DataReaderWrapper reader) => default;
-		protected internal virtual string GetSchemaName(RecordReader reader) => default;
 		protected internal virtual string GetDatabaseName(RecordReader reader) => GetDefaultSchema(reader as DataReaderWrapper);
 		protected internal virtual string GetDefaultSchema(DataReaderWrapper reader) => default;
 		protected internal virtual SpParameterInfo CreateProcedureParameter(DataReaderWrapper reader, string catalog, string schema, string procedure) => default;
@@ -161,15 +155,8 @@ namespace OAuthClient
 		// The statement: 087's PrepareQuery/ExecuteQuery, CommitTransaction, SetCommandTimeout,
 		// AddParameter, RewriteStoredProcedureText; 087's BuildStatementText (RedshiftMetadataConnector's RenderStatement, DatabricksDataAccess's and SnowflakeDataProvider's RewriteStatement, TeradataProvider's ConvertStatementToSql).
 		public virtual PreparedResult PrepareQuery(IDataStatement statement) => default;
-		public virtual IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior) => default;
 		public virtual void CommitTransaction() { }
-		public virtual void SetCommandTimeout(DbCommand command, int timeout) { }
-		protected internal virtual void AddCommandParameter(DbCommand command, int index, string name, int type, object value, int direction) { }
 		protected internal virtual string FormatQuery(string query, QueryParameterCollection parameters) => default;
-		public virtual string RenderStatement(SqlStatement statement) => RewriteStatement(statement);
-		public virtual string RewriteStatement(SqlStatement statement) => ConvertStatementToSql(statement);
-		public virtual string ConvertStatementToSql(SqlStatement statement) => default;
-		public virtual string BuildTableName(SqlTable table) => default;
 
 		// 087 GetIdentityValueSql (the MAX query SqliteDataAccess/RedshiftMetadataConnector build is the same slot).
 		protected internal virtual string GetLastInsertIdQuery(string column, string catalog, string schema, string table) => BuildMaxQuery(column, catalog, schema, table);
@@ -177,24 +164,12 @@ namespace OAuthClient
 		protected internal virtual string BuildMaxValueQuery(string column, string catalog, string schema, string table) => default;
 
 		// 087 GetParameterName2.
-		protected internal virtual string GetIdentifierPrefix(string name) => default;
 
 		// The values: 087 ConvertValue, ReadDataValue, MapDbType, GetTypeCodeByName, ReadSchemaMetaInfo.
-		public virtual object ConvertValue(object value, int type, int scale) => ConvertReaderValue(value, type, scale);
-		public virtual object ConvertReaderValue(object value, int type, int scale) => default;
-		protected internal virtual object ReadValue(IDataReader reader, int ordinal, int type) => ReadCustomValue(reader, ordinal, type);
-		protected internal virtual object ReadCustomValue(IDataReader reader, int ordinal, int type) => default;
-		protected internal virtual DbType MapDbType(DbType type) => type;
-		protected internal virtual int GetNativeTypeCode(string typeName) => MapNativeTypeCode(typeName);
-		protected internal virtual int MapNativeTypeCode(string typeName) => GetDataTypeCode(typeName);
-		protected internal virtual int GetDataTypeCode(string typeName) => default;
 
 		// 088's IsLocalDateTimeType (SnowflakeDataProvider); SynapseProvider's identifier suffix ("") has no twin slot.
 		protected internal virtual bool IsTimestampNtzType(string typeName) => default;
 		public virtual string GetIdentifierSuffix(bool withSchema) => default;
-		protected internal virtual ItemList<MetaInfo> GetMetaInfos(IDataReader reader, SqlStatement statement) => ReadMetaInfos(reader, statement);
-		protected internal virtual ItemList<MetaInfo> ReadMetaInfos(IDataReader reader, SqlStatement statement) => ReadColumnMetadata(reader, statement);
-		protected internal virtual ItemList<MetaInfo> ReadColumnMetadata(IDataReader reader, SqlStatement statement) => default;
 
 		// RedshiftMetadataConnector's cut of a text to a byte length in UTF-8 (no 087 slot).
 		public virtual string TruncateUtf8(string value, int maxBytes, bool[] truncated) => default;
