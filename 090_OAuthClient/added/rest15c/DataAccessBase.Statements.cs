@@ -1,7 +1,7 @@
 // 087's RealDbDataAccessBase (SqlFunctions/RealDbDataAccessBase.cs), the statement part that the change trackers call:
-// the statement's run (ExecuteQuery with the query text, its parameters and the result sets), the column metadata
-// (GetColumns over 087's DataRowCursor) and the log of a query. 087's stored-procedure calls (MultipleResultSet3 and the
-// procedure parameters), its sys_datatypes answer and its "FROM LAST" identity are not ported yet and are refused.
+// the statement's run (ExecuteQuery with the query text, its parameters and the result sets; its stored-procedure calls
+// are in DataAccessBase.Procedures.cs), the column metadata (GetColumns over 087's DataRowCursor) and the log of a query.
+// 087's sys_datatypes answer and its "FROM LAST" identity are not ported yet: a "FROM LAST" select is refused.
 using System;
 using System.Data;
 using System.Data.Common;
@@ -11,7 +11,7 @@ using EvdeFen.Sql;
 namespace EvdeFen.Sql
 {
 	// ReplicationCT's QueryType: the query kinds SQLQuery takes (087's ChangeTrackingBase passes 1 for a select).
-	internal static class QueryType
+	internal static partial class QueryType
 	{
 		public const int SELECT = 1;
 	}
@@ -72,10 +72,14 @@ namespace OAuthClient
 			else
 			{
 				text = BuildQueryText(query);
-			}
-			if (query.GetCommandType() == 4 || query.GetQuery().IsStoredProcedure())
-			{
-				throw hL("Stored procedures are not supported by this access.");
+				if (query.GetCommandType() == 4)
+				{
+					if (StringUtil2.kd(hh("validatestoredprocedureparameters"), true))
+					{
+						parameters = ValidateStoredProcedureParameters(text, parameters);
+					}
+					text = FormatQuery(text, parameters);
+				}
 			}
 			if (query.GetQuery().GetSelect() != null && query.GetQuery().GetSelect().GetFromLast())
 			{
@@ -91,10 +95,14 @@ namespace OAuthClient
 				{
 					bindByName.SetValue(command, true, new object[0]);
 				}
-				for (int i = 0; i < parameters.Size(); i++)
+				for (int i = 0; i < parameters.Size() && query.GetCommandType() != 4 && !query.GetQuery().IsStoredProcedure(); i++)
 				{
 					AddQueryParameter(command, parameters.Get(i), i + 1);
 				}
+			}
+			if (query.GetCommandType() == 4 || query.GetQuery().IsStoredProcedure())
+			{
+				return ExecuteProcedure(command, query, parameters);
 			}
 			EvdeFen.Sql.StatementType kind = query.GetQuery().GetStatementType();
 			if (kind == EvdeFen.Sql.StatementType.INSERT || kind == EvdeFen.Sql.StatementType.UPDATE || kind == EvdeFen.Sql.StatementType.UPSERT || kind == EvdeFen.Sql.StatementType.DELETE || kind == EvdeFen.Sql.StatementType.CREATE || kind == EvdeFen.Sql.StatementType.ALTERTABLE || kind == EvdeFen.Sql.StatementType.DROP || kind == EvdeFen.Sql.StatementType.REPLICATE || kind == EvdeFen.Sql.StatementType.CACHE || kind == EvdeFen.Sql.StatementType.CHECKCACHE)

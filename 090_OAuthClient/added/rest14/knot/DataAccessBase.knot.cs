@@ -134,19 +134,15 @@ namespace OAuthClient
 		// the protected GetTables(catalog, schema, bool) is 087's ReadTableInfos.
 		public virtual CatalogInfo[] GetCatalogs() => default;
 		public virtual SchemaInfo[] GetSchemas(string catalog) => default;
-		public virtual TableInfo[] GetTables(string catalog, string schema, string table, string[] tableTypes) => default;
-		protected internal virtual TableInfo[] GetTables(string catalog, string schema, bool tables) => default;
 		public virtual PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table) => default;
 		public virtual ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int kind) => default;
 		public virtual IndexInfo[] GetIndexes(string catalog, string schema, string table) => default;
 		public virtual SpInfo[] GetProcedures(string catalog, string schema, string procedure) => default;
-		public virtual SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure) => default;
 		public virtual SpInfo[] GetFunctions(string catalog, string schema, string function) => default;
 		public virtual SpParameterInfo[] GetFunctionParameters(string catalog, string schema, string function) => default;
 
 		// 087 GetCatalogName2, GetSchemaName2, GetProcedureCatalog (RedshiftMetadataConnector's GetDefaultSchema, PostgreSqlProvider's GetDatabaseName: both give the database name as 087's twins' GetProcedureCatalog do), ReadProcedureParameterInfo, GetDefaultCatalogAndSchema.
 		protected internal virtual string GetDefaultCatalog(DataReaderWrapper reader) => default;
-		protected internal virtual string GetDatabaseName(RecordReader reader) => GetDefaultSchema(reader as DataReaderWrapper);
 		protected internal virtual string GetDefaultSchema(DataReaderWrapper reader) => default;
 		protected internal virtual SpParameterInfo CreateProcedureParameter(DataReaderWrapper reader, string catalog, string schema, string procedure) => default;
 		protected internal virtual string[] GetDefaultCatalogAndSchema() => GetCatalogAndSchemaNames();
@@ -156,7 +152,6 @@ namespace OAuthClient
 		// AddParameter, RewriteStoredProcedureText; 087's BuildStatementText (RedshiftMetadataConnector's RenderStatement, DatabricksDataAccess's and SnowflakeDataProvider's RewriteStatement, TeradataProvider's ConvertStatementToSql).
 		public virtual PreparedResult PrepareQuery(IDataStatement statement) => default;
 		public virtual void CommitTransaction() { }
-		protected internal virtual string FormatQuery(string query, QueryParameterCollection parameters) => default;
 
 		// 087 GetIdentityValueSql (the MAX query SqliteDataAccess/RedshiftMetadataConnector build is the same slot).
 		protected internal virtual string GetLastInsertIdQuery(string column, string catalog, string schema, string table) => BuildMaxQuery(column, catalog, schema, table);
