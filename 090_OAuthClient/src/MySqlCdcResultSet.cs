@@ -120,7 +120,7 @@ namespace OAuthClient {
         // Position 4 is the first event offset in a binlog file. Only a later start position is
         // passed to the reader; otherwise -1 is passed.
         bool performTimeLineFix = binlogPosition > 4;
-        SQLQuery query = new SQLQuery(SqlParser.Parse("SYS_COM_BINLOG_DUMP"), StatementType.Function);
+        SQLQuery query = new SQLQuery(SqlParser.Parse("SYS_COM_BINLOG_DUMP"), QueryType.EXECUTE);
         IDataStatement statement = new DataStatement(null, query);
         QueryParameterCollection paras = new QueryParameterCollection();
         paras.Add(new QueryParameter("server_id", 11, serverId));

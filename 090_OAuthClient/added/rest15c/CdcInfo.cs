@@ -5,7 +5,8 @@ namespace EvdeFen.Sql
 {
 	internal static partial class QueryType
 	{
-		// ReplicationCDC's kind of a stored-procedure call (087's SqlServerDataProvider passes 4).
+		// ReplicationCDC's kind of a stored-procedure call (087's SqlServerDataProvider passes 4; MySqlCdcResultSet's call of
+		// SYS_COM_BINLOG_DUMP, 087's BinlogResultSet passes 4, is mended to it from StatementType.Function, which no part holds).
 		public const int EXECUTE = 4;
 	}
 }
