@@ -1,7 +1,7 @@
 // 087's RealDbDataAccessBase (SqlFunctions/RealDbDataAccessBase.cs), the statement part that the change trackers call:
 // the statement's run (ExecuteQuery with the query text, its parameters and the result sets; its stored-procedure calls
 // are in DataAccessBase.Procedures.cs), the column metadata (GetColumns over 087's DataRowCursor) and the log of a query.
-// 087's sys_datatypes answer and its "FROM LAST" identity are not ported yet: a "FROM LAST" select is refused.
+// 087's answer of sys_datatypes from the type mappings and its "FROM LAST" identity are here too.
 using System;
 using System.Data;
 using System.Data.Common;
@@ -81,9 +81,13 @@ namespace OAuthClient
 					text = FormatQuery(text, parameters);
 				}
 			}
+			if (query.GetQuery().GetSelect() != null && string.Equals(query.GetQuery().GetSelect().GetTableName(), "sys_datatypes", StringComparison.OrdinalIgnoreCase))
+			{
+				return ExecuteMetadataQuery(query.GetQuery());
+			}
 			if (query.GetQuery().GetSelect() != null && query.GetQuery().GetSelect().GetFromLast())
 			{
-				throw hL("Selecting the last inserted identity is not supported by this access.");
+				return GetLastIdentityResult(lastModifiedTable);
 			}
 			DbCommand command = anr.CreateCommand();
 			command.CommandText = text;
@@ -122,6 +126,10 @@ namespace OAuthClient
 					try { command.Dispose(); }
 					catch (Exception ex) { Y(string.Format("Failed to close statement {0}, {1}.", text, StringUtil2.wZ(ex)), ame); }
 				}
+				if (query.GetQuery().GetStatement() != null && AutoCommit)
+				{
+					lastModifiedTable = query.GetQuery().GetStatement().GetTable();
+				}
 				Y(string.Format("Succeed to execute {0}, RowsAffected: {1}.", text, affected), amf);
 				return new ValueResultSet(null, affected);
 			}
@@ -142,6 +150,79 @@ namespace OAuthClient
 				catch (Exception) { }
 				throw;
 			}
+		}
+
+		// 087's RealDbDataAccessBase.lastModifiedTable: the table of the last write (no transaction is begun here yet).
+		private SqlTable lastModifiedTable;
+
+		// 087's RealDbDataAccessBase.GetLastIdentityResult: the identity of the last written table by the dialect's query
+		// (no rows when nothing was written; null when the table has no auto-increment column, no query or a failure).
+		protected internal IResultSet GetLastIdentityResult(SqlTable table)
+		{
+			if (table == null)
+			{
+				return new ValueResultSet(null, new ColumnInfo[0], new ItemQueue<ItemList2>());
+			}
+			try
+			{
+				ColumnInfo[] columns = GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName(), null);
+				ColumnInfo identity = columns == null ? null : Array.Find(columns, c => c.GetIsAutoIncrement());
+				string sql = identity == null ? null : GetLastInsertIdQuery(identity.GetColumnName(), table.GetCatalog(), table.GetSchema(), table.GetName());
+				if (!StringUtil2.Tk(sql))
+				{
+					Y("getIdentityValueSql: " + sql, amf);
+					return ExecuteQuery(CreateStatement(new SQLQuery(SqlParser.Parse(sql), 1)), null, 0);
+				}
+			}
+			catch (Exception ex)
+			{
+				Y(string.Format("Getting \"{0}\" LastResultSet failed. Error:{1}", table.GetFullName(), StringUtil2.wZ(ex)), 4);
+			}
+			return null;
+		}
+
+		// 087's RealDbDataAccessBase.GetIdentityValueSql, under the names its subclasses override (none here).
+		protected internal virtual string GetLastInsertIdQuery(string column, string catalog, string schema, string table) => BuildMaxQuery(column, catalog, schema, table);
+		protected internal virtual string BuildMaxQuery(string column, string catalog, string schema, string table) => BuildMaxValueQuery(column, catalog, schema, table);
+		protected internal virtual string BuildMaxValueQuery(string column, string catalog, string schema, string table) => null;
+
+		// 087's RealDbDataAccessBase.ExecuteMetadataQuery with CreateDataTypesResultSet and MetaInfoBuilder.MetaDataColumns:
+		// "SELECT * FROM sys_datatypes" (no join, no subquery) answered from the type mappings.
+		protected internal virtual IResultSet ExecuteMetadataQuery(SqlParser parser)
+		{
+			SqlQueryStatement select = parser.GetSelect();
+			SqlTable table = select.GetTable();
+			if (table.IsNestedQueryTable() || table.GetJoin() != null || select.GetColumns().Size() != 1 || !(select.GetColumns().Get(0) is SqlWildcardColumn))
+			{
+				throw hL("The '" + parser.GetOriginal() + "' metadata query does not support. Such as SELECT * FROM sys_datatypes.");
+			}
+			string[] names = { "TypeName", "ProviderDbType", "ColumnSize", "CreateFormat", "CreateParameters", "DataType", "IsFixedLength", "IsFixedPrecisionScale", "MaximumScale", "MinimumScale" };
+			int[] types = { 16, 11, 11, 16, 16, 16, 3, 3, 11, 11 };
+			ColumnInfo[] columns = new ColumnInfo[names.Length];
+			for (int i = 0; i < names.Length; i++)
+			{
+				ItemList<string> extra = new ItemList<string>();
+				extra.Add("SystemDataType");
+				extra.Add(SqlTypeTable.CodeToTypeName(types[i]));
+				columns[i] = new MetaInfo(-1, "", "", "", "", names[i], names[i], types[i], 0, 2000, 0, 0, false, false, false, true, true, false, false, null, null, extra);
+			}
+			ItemQueue<ItemList2> rows = new ItemQueue<ItemList2>();
+			foreach (TypeMapping mapping in typeMappings)
+			{
+				ItemList2 row = new ItemList2();
+				row.Add(mapping.a);
+				row.Add(mapping.A);
+				row.Add(mapping.V);
+				row.Add(mapping.w);
+				row.Add(mapping.T);
+				row.Add(mapping.o);
+				row.Add(mapping.apm);
+				row.Add(mapping.G);
+				row.Add(mapping.apn);
+				row.Add(mapping.u);
+				rows.Add(row);
+			}
+			return new ValueResultSet(null, columns, rows);
 		}
 
 		// 087's RealDbDataAccessBase.BuildQueryText: each statement of the query built in the dialect, joined by ";".

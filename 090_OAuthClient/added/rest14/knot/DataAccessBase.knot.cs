@@ -153,10 +153,6 @@ namespace OAuthClient
 		public virtual PreparedResult PrepareQuery(IDataStatement statement) => default;
 		public virtual void CommitTransaction() { }
 
-		// 087 GetIdentityValueSql (the MAX query SqliteDataAccess/RedshiftMetadataConnector build is the same slot).
-		protected internal virtual string GetLastInsertIdQuery(string column, string catalog, string schema, string table) => BuildMaxQuery(column, catalog, schema, table);
-		protected internal virtual string BuildMaxQuery(string column, string catalog, string schema, string table) => BuildMaxValueQuery(column, catalog, schema, table);
-		protected internal virtual string BuildMaxValueQuery(string column, string catalog, string schema, string table) => default;
 
 		// 087 GetParameterName2.
 
