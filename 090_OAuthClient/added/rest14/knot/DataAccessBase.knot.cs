@@ -1,7 +1,7 @@
 // Trial only (out of the build, see the csproj's OutOfBuild group): the slots of DataAccessBase that its out-of-build
 // subclasses (CsvDataAccess, SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider with AlloyDBDataAccess,
 // RedshiftMetadataConnector; DatabricksDataAccess, SnowflakeDataProvider, SynapseProvider and TeradataProvider on
-// DataAccessBase4) override and that added/rest15a does not hold yet, each slot once under one name, the others' names
+// DataAccessBase4) override and that added/rest15a and added/rest15c do not hold yet, each slot once under one name, the others' names
 // chained to it. The role of each slot is settled by 087's readable twin SqlFunctions/RealDbDataAccessBase.cs and its
 // subclasses, named in each comment. No body here does the work. In the build since rest15a (added/rest15a/): the
 // settings (ConnectionSettings7, GetDefaultSettings ... GetConnectionSettings), the provider name (GetProviderName/
@@ -9,7 +9,14 @@
 // GetConnectionTarget/GetProviderType/CreateProviderName, ConnectionTarget), the log (N, a, UA), hh, hL, the query
 // modifier (ConnectionOptions2, QueryVisitor, CreateKeyFilter ... CreateQueryVisitor, amr), the rebuild options
 // (GetRebuildOptions/CreateRebuildOptions, BuildOptions), the type mappings (TypeMapping, BuildTypeRegistry ...
-// BuildDataTypes), DataAccessBase4 (087's ReplicationDataAccess) and IsUnsignedIntegerType.
+// BuildDataTypes), DataAccessBase4 (087's ReplicationDataAccess) and IsUnsignedIntegerType. In the build since rest15c
+// (added/rest15c/): ChangeTracker, ISyncHandler, RecordReader (087's DataRowCursor), the statements (Us, Y, CreateStatement,
+// ExecuteQuery with RenderStatement ... ConvertStatementToSql, BuildTableName, SetCommandTimeout, AddCommandParameter,
+// GetIdentifierPrefix, MapDbType, ConvertValue/ConvertReaderValue, GetLastInsertIdQuery ... BuildMaxValueQuery,
+// FormatQuery and the stored-procedure calls), the result sets (DataReaderResultSet with ReadValue/ReadCustomValue,
+// GetMetaInfos ... ReadColumnMetadata and GetNativeTypeCode ... GetDataTypeCode; MultipleResultSet3), the metadata
+// (GetColumns, GetTables, GetProcedureParameters, GetCatalogName/GetSchemaName, GetDatabaseName), V, M and hQ;
+// GetDefaultCatalog/GetDefaultSchema stay here unchained, for RedshiftMetadataConnector.
 // The short names the subclasses call on the base, as their 087 twins call them line for line:
 //   Us EnsureConnected; Y(message, level) LogQuery; UA GetUserConnectionId; hL CreateException;
 //   amf DebugLogLevel, T InfoLogLevel, ame ErrorLogLevel;
@@ -24,8 +31,8 @@
 //   amp StoreGmtDateTime, a(reader, index, amp) ReadDateTimeValue; amj/amk the lock kinds (087 aki/akj);
 //   hm/F SqliteDataAccess's primary/foreign key readers (087's SqliteDatabaseProvider.ReadSqlitePrimaryKeys/
 //   ReadSqliteForeignKeys); bek.E 087's SqliteConnectionFactory.H (the SQLite ADO.NET factory).
-// A trial of the out-files with this file shows their bodies' calls on the base, CastContext (087's ParseOptions),
-// RecordReader and types no part holds (XDe, ColumnMatch, RowWriter, TableBackupBase, CdcInfo, ...).
+// A trial of the out-files with this file shows their bodies' calls on the base, CastContext (087's ParseOptions)
+// and types no part holds (XDe, ColumnMatch, RowWriter, TableBackupBase, beZ, FullSyncHandler, CacheHelper, ...).
 using System.Data;
 using System.Data.Common;
 using EvdeFen.Sql;
@@ -43,12 +50,8 @@ namespace OAuthClient
 	// The same role: MySqlDataAccess.nQ, RedshiftMetadataConnector.ApplyColumnAlterationRules.
 	internal class ColumnChangeResult : ReplicationResult { }
 
-	// 087's DataRowCursor (GetCatalogName2/GetSchemaName2): SqliteDataAccess, PostgreSqlProvider.
-
-	// The same role: RedshiftMetadataConnector.GetDefaultCatalog/GetDefaultSchema/CreateProcedureParameter.
+	// 087's DataRowCursor (RecordReader, in the build) in RedshiftMetadataConnector.GetDefaultCatalog/GetDefaultSchema/CreateProcedureParameter.
 	internal class DataReaderWrapper : RecordReader { public DataReaderWrapper(DataTable table) : base(table) { } }
-
-	// 087's IReplicator (CreateCacheStatement(bool)): MySqlDataAccess.GetSyncHandler; PostgreSqlProvider's GetChangeTracker returns ChangeTracker, the base of ReplicationCT/ReplicationCDC.
 
 	internal abstract partial class DataAccessBase
 	{
