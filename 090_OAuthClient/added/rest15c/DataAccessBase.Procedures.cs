@@ -277,18 +277,19 @@ namespace OAuthClient
 			return ConvertOutputValue(value, type);
 		}
 
-		// 087's MultipleResultSet3.ConvertOutputValue: as text, as given (-99), else the text in the type.
+		// 087's MultipleResultSet3.ConvertOutputValue: a date as 090's DateParser (087's DateValue); as given (-99), as text, else
+		// the text in the type (no rounding of a decimal: 087's default scale of a type is not ported).
 		private object ConvertOutputValue(object value, int type)
 		{
-			if (value == DBNull.Value)
+			if (value is DateTime)
 			{
-				value = null;
+				value = new DateParser((DateTime)value);
 			}
 			if (type == -99)
 			{
-				return value is DateTime ? new DateParser((DateTime)value) : value;
+				return value;
 			}
-			string text = value == null ? null : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+			string text = value == null || value == DBNull.Value ? null : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 			return type == 16 ? text : converter.ConvertValue(text, type, -1);
 		}
 	}

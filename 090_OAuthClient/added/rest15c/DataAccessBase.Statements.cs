@@ -104,6 +104,8 @@ namespace OAuthClient
 					AddQueryParameter(command, parameters.Get(i), i + 1);
 				}
 			}
+			// 087 sends a parsed EXEC the plain way when its ProviderOptions.IncludeSystemTables is set; no field of
+			// ConnectionSettings7 holds that option, so its default (false) stands.
 			if (query.GetCommandType() == 4 || query.GetQuery().IsStoredProcedure())
 			{
 				return ExecuteProcedure(command, query, parameters);
@@ -225,7 +227,8 @@ namespace OAuthClient
 			return new ValueResultSet(null, columns, rows);
 		}
 
-		// 087's RealDbDataAccessBase.BuildQueryText: each statement of the query built in the dialect, joined by ";".
+		// 087's RealDbDataAccessBase.BuildQueryText: each statement of the query built in the dialect (a procedure call as the
+		// procedure's name), joined by ";".
 		protected internal string BuildQueryText(SQLQuery query)
 		{
 			SqlParser parser = query.GetQuery();
@@ -234,7 +237,16 @@ namespace OAuthClient
 			System.Text.StringBuilder builder = new System.Text.StringBuilder();
 			for (int i = 0; i < parsers.Length; i++)
 			{
-				string text = parsers[i].GetFailedParseException() == null && parsers[i].GetStatement() != null ? RenderStatement(parsers[i].GetStatement()) : parsers[i].GetOriginal();
+				string text;
+				if (query.GetCommandType() == 4)
+				{
+					SqlTable procedure = SqlTableParser.ParseTable(new SqlTokenizer(parsers[i].GetOriginal()));
+					text = BuildTableName(new SqlTable(procedure.GetCatalog(), procedure.GetSchema(), procedure.GetName(), procedure.GetName()));
+				}
+				else
+				{
+					text = parsers[i].GetFailedParseException() == null && parsers[i].GetStatement() != null ? RenderStatement(parsers[i].GetStatement()) : parsers[i].GetOriginal();
+				}
 				if (i != 0)
 				{
 					builder.Append(";");
