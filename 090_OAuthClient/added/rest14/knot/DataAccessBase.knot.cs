@@ -1,7 +1,7 @@
 // Trial only (out of the build, see the csproj's OutOfBuild group): the slots of DataAccessBase that its out-of-build
 // subclasses (CsvDataAccess, SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider with AlloyDBDataAccess,
 // RedshiftMetadataConnector; DatabricksDataAccess, SnowflakeDataProvider, SynapseProvider and TeradataProvider on
-// DataAccessBase4) override and that added/rest15a does not hold yet, each slot once under one name, the others' names
+// DataAccessBase4) override and that added/rest15a and added/rest15c do not hold yet, each slot once under one name, the others' names
 // chained to it. The role of each slot is settled by 087's readable twin SqlFunctions/RealDbDataAccessBase.cs and its
 // subclasses, named in each comment. No body here does the work. In the build since rest15a (added/rest15a/): the
 // settings (ConnectionSettings7, GetDefaultSettings ... GetConnectionSettings), the provider name (GetProviderName/
@@ -9,7 +9,14 @@
 // GetConnectionTarget/GetProviderType/CreateProviderName, ConnectionTarget), the log (N, a, UA), hh, hL, the query
 // modifier (ConnectionOptions2, QueryVisitor, CreateKeyFilter ... CreateQueryVisitor, amr), the rebuild options
 // (GetRebuildOptions/CreateRebuildOptions, BuildOptions), the type mappings (TypeMapping, BuildTypeRegistry ...
-// BuildDataTypes), DataAccessBase4 (087's ReplicationDataAccess) and IsUnsignedIntegerType.
+// BuildDataTypes), DataAccessBase4 (087's ReplicationDataAccess) and IsUnsignedIntegerType. In the build since rest15c
+// (added/rest15c/): ChangeTracker, ISyncHandler, RecordReader (087's DataRowCursor), the statements (Us, Y, CreateStatement,
+// ExecuteQuery with RenderStatement ... ConvertStatementToSql, BuildTableName, SetCommandTimeout, AddCommandParameter,
+// GetIdentifierPrefix, MapDbType, ConvertValue/ConvertReaderValue, GetLastInsertIdQuery ... BuildMaxValueQuery,
+// FormatQuery and the stored-procedure calls), the result sets (DataReaderResultSet with ReadValue/ReadCustomValue,
+// GetMetaInfos ... ReadColumnMetadata and GetNativeTypeCode ... GetDataTypeCode; MultipleResultSet3), the metadata
+// (GetColumns, GetTables, GetProcedureParameters, GetCatalogName/GetSchemaName, GetDatabaseName), V, M and hQ;
+// GetDefaultCatalog/GetDefaultSchema stay here unchained, for RedshiftMetadataConnector.
 // The short names the subclasses call on the base, as their 087 twins call them line for line:
 //   Us EnsureConnected; Y(message, level) LogQuery; UA GetUserConnectionId; hL CreateException;
 //   amf DebugLogLevel, T InfoLogLevel, ame ErrorLogLevel;
@@ -24,8 +31,8 @@
 //   amp StoreGmtDateTime, a(reader, index, amp) ReadDateTimeValue; amj/amk the lock kinds (087 aki/akj);
 //   hm/F SqliteDataAccess's primary/foreign key readers (087's SqliteDatabaseProvider.ReadSqlitePrimaryKeys/
 //   ReadSqliteForeignKeys); bek.E 087's SqliteConnectionFactory.H (the SQLite ADO.NET factory).
-// A trial of the out-files with this file shows their bodies' calls on the base, CastContext (087's ParseOptions),
-// RecordReader and types no part holds (XDe, ColumnMatch, RowWriter, TableBackupBase, CdcInfo, ...).
+// A trial of the out-files with this file shows their bodies' calls on the base, CastContext (087's ParseOptions)
+// and types no part holds (XDe, ColumnMatch, RowWriter, TableBackupBase, beZ, FullSyncHandler, CacheHelper, ...).
 using System.Data;
 using System.Data.Common;
 using EvdeFen.Sql;
@@ -43,15 +50,8 @@ namespace OAuthClient
 	// The same role: MySqlDataAccess.nQ, RedshiftMetadataConnector.ApplyColumnAlterationRules.
 	internal class ColumnChangeResult : ReplicationResult { }
 
-	// 087's DataRowCursor (GetCatalogName2/GetSchemaName2): SqliteDataAccess, PostgreSqlProvider.
-	internal class RecordReader { }
-
-	// The same role: RedshiftMetadataConnector.GetDefaultCatalog/GetDefaultSchema/CreateProcedureParameter.
-	internal class DataReaderWrapper : RecordReader { }
-
-	// 087's IReplicator (CreateCacheStatement(bool)): MySqlDataAccess.GetSyncHandler; PostgreSqlProvider's GetChangeTracker returns ChangeTracker, the base of ReplicationCT/ReplicationCDC.
-	internal interface ISyncHandler { }
-	internal class ChangeTracker { }
+	// 087's DataRowCursor (RecordReader, in the build) in RedshiftMetadataConnector.GetDefaultCatalog/GetDefaultSchema/CreateProcedureParameter.
+	internal class DataReaderWrapper : RecordReader { public DataReaderWrapper(DataTable table) : base(table) { } }
 
 	internal abstract partial class DataAccessBase
 	{
@@ -137,22 +137,15 @@ namespace OAuthClient
 		// the protected GetTables(catalog, schema, bool) is 087's ReadTableInfos.
 		public virtual CatalogInfo[] GetCatalogs() => default;
 		public virtual SchemaInfo[] GetSchemas(string catalog) => default;
-		public virtual TableInfo[] GetTables(string catalog, string schema, string table, string[] tableTypes) => default;
-		protected internal virtual TableInfo[] GetTables(string catalog, string schema, bool tables) => default;
-		public virtual ColumnInfo[] GetColumns(string catalog, string schema, string table, string column) => default;
 		public virtual PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table) => default;
 		public virtual ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int kind) => default;
 		public virtual IndexInfo[] GetIndexes(string catalog, string schema, string table) => default;
 		public virtual SpInfo[] GetProcedures(string catalog, string schema, string procedure) => default;
-		public virtual SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure) => default;
 		public virtual SpInfo[] GetFunctions(string catalog, string schema, string function) => default;
 		public virtual SpParameterInfo[] GetFunctionParameters(string catalog, string schema, string function) => default;
 
 		// 087 GetCatalogName2, GetSchemaName2, GetProcedureCatalog (RedshiftMetadataConnector's GetDefaultSchema, PostgreSqlProvider's GetDatabaseName: both give the database name as 087's twins' GetProcedureCatalog do), ReadProcedureParameterInfo, GetDefaultCatalogAndSchema.
-		protected internal virtual string GetCatalogName(RecordReader reader) => GetDefaultCatalog(reader as DataReaderWrapper);
 		protected internal virtual string GetDefaultCatalog(DataReaderWrapper reader) => default;
-		protected internal virtual string GetSchemaName(RecordReader reader) => default;
-		protected internal virtual string GetDatabaseName(RecordReader reader) => GetDefaultSchema(reader as DataReaderWrapper);
 		protected internal virtual string GetDefaultSchema(DataReaderWrapper reader) => default;
 		protected internal virtual SpParameterInfo CreateProcedureParameter(DataReaderWrapper reader, string catalog, string schema, string procedure) => default;
 		protected internal virtual string[] GetDefaultCatalogAndSchema() => GetCatalogAndSchemaNames();
@@ -161,40 +154,16 @@ namespace OAuthClient
 		// The statement: 087's PrepareQuery/ExecuteQuery, CommitTransaction, SetCommandTimeout,
 		// AddParameter, RewriteStoredProcedureText; 087's BuildStatementText (RedshiftMetadataConnector's RenderStatement, DatabricksDataAccess's and SnowflakeDataProvider's RewriteStatement, TeradataProvider's ConvertStatementToSql).
 		public virtual PreparedResult PrepareQuery(IDataStatement statement) => default;
-		public virtual IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior) => default;
 		public virtual void CommitTransaction() { }
-		public virtual void SetCommandTimeout(DbCommand command, int timeout) { }
-		protected internal virtual void AddCommandParameter(DbCommand command, int index, string name, int type, object value, int direction) { }
-		protected internal virtual string FormatQuery(string query, QueryParameterCollection parameters) => default;
-		public virtual string RenderStatement(SqlStatement statement) => RewriteStatement(statement);
-		public virtual string RewriteStatement(SqlStatement statement) => ConvertStatementToSql(statement);
-		public virtual string ConvertStatementToSql(SqlStatement statement) => default;
-		public virtual string BuildTableName(SqlTable table) => default;
 
-		// 087 GetIdentityValueSql (the MAX query SqliteDataAccess/RedshiftMetadataConnector build is the same slot).
-		protected internal virtual string GetLastInsertIdQuery(string column, string catalog, string schema, string table) => BuildMaxQuery(column, catalog, schema, table);
-		protected internal virtual string BuildMaxQuery(string column, string catalog, string schema, string table) => BuildMaxValueQuery(column, catalog, schema, table);
-		protected internal virtual string BuildMaxValueQuery(string column, string catalog, string schema, string table) => default;
 
 		// 087 GetParameterName2.
-		protected internal virtual string GetIdentifierPrefix(string name) => default;
 
 		// The values: 087 ConvertValue, ReadDataValue, MapDbType, GetTypeCodeByName, ReadSchemaMetaInfo.
-		public virtual object ConvertValue(object value, int type, int scale) => ConvertReaderValue(value, type, scale);
-		public virtual object ConvertReaderValue(object value, int type, int scale) => default;
-		protected internal virtual object ReadValue(IDataReader reader, int ordinal, int type) => ReadCustomValue(reader, ordinal, type);
-		protected internal virtual object ReadCustomValue(IDataReader reader, int ordinal, int type) => default;
-		protected internal virtual DbType MapDbType(DbType type) => type;
-		protected internal virtual int GetNativeTypeCode(string typeName) => MapNativeTypeCode(typeName);
-		protected internal virtual int MapNativeTypeCode(string typeName) => GetDataTypeCode(typeName);
-		protected internal virtual int GetDataTypeCode(string typeName) => default;
 
 		// 088's IsLocalDateTimeType (SnowflakeDataProvider); SynapseProvider's identifier suffix ("") has no twin slot.
 		protected internal virtual bool IsTimestampNtzType(string typeName) => default;
 		public virtual string GetIdentifierSuffix(bool withSchema) => default;
-		protected internal virtual ItemList<MetaInfo> GetMetaInfos(IDataReader reader, SqlStatement statement) => ReadMetaInfos(reader, statement);
-		protected internal virtual ItemList<MetaInfo> ReadMetaInfos(IDataReader reader, SqlStatement statement) => ReadColumnMetadata(reader, statement);
-		protected internal virtual ItemList<MetaInfo> ReadColumnMetadata(IDataReader reader, SqlStatement statement) => default;
 
 		// RedshiftMetadataConnector's cut of a text to a byte length in UTF-8 (no 087 slot).
 		public virtual string TruncateUtf8(string value, int maxBytes, bool[] truncated) => default;
