@@ -7,7 +7,7 @@ namespace DataAccess
     /// Holds conversion settings and the writer for the chosen EDI standard; the flags below are
     /// kept here and pushed into whichever writer is current.
     /// </summary>
-    internal class ConversionOptions : ConnectionBase, ErrorReporter
+    internal partial class ConversionOptions : ConnectionBase, ErrorReporter
     {
         private int ediStandard;
         private int position;

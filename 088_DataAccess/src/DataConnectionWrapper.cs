@@ -6,7 +6,7 @@ namespace DataAccess {
  /// Pass-through wrapper: every member forwards unchanged to the inner host, so subclasses override
  /// only the calls they need to intercept.
  /// </summary>
- internal class DataConnectionWrapper : IConnectionHost, IDataConnection, IErrorSink {
+ internal partial class DataConnectionWrapper : IConnectionHost, IDataConnection, IErrorSink {
   /// <summary>
   /// Must be assigned before any member is called; no member checks it for null.
   /// </summary>

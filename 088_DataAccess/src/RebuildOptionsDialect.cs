@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace DataAccess
 {
-	internal class RebuildOptionsDialect : OdbcProvider
+	internal partial class RebuildOptionsDialect : OdbcProvider
 	{
 		public override RebuildOptions CreateRebuildOptions()
 		{

@@ -1572,7 +1572,7 @@ namespace DataAccess
 	/// <summary>
 	/// Base class for session channels.
 	/// </summary>
-	internal class SessionChannelBase : SshChannel
+	internal partial class SessionChannelBase : SshChannel
 	{
 		protected internal bool isActive;
 

@@ -20,8 +20,7 @@ namespace DataAccess
 	/// The flow control of one QUIC stream: its receive window starts at the connection's initial stream window and may be
 	/// tuned up to the given maximum, its send window is the peer's initial max stream data for the stream's kind, raised
 	/// by MAX_STREAM_DATA. A stream's bytes also count against the connection's limits (RFC 9000, 4.1), so what a stream
-	/// sends or reads is told to the connection's window too. The stream's AutoTuneReceiveWindow answer, which the
-	/// connection asks on STREAM_DATA_BLOCKED, is not written: no caller or twin shows when it is true.
+	/// sends or reads is told to the connection's window too.
 	/// </summary>
 	internal sealed class StreamFlowControl : FlowController
 	{
@@ -33,6 +32,10 @@ namespace DataAccess
 			this.MaxReceiveWindowSize = maxWindow;
 			this.SendWindow2 = sendWindow;
 		}
+
+		// The answer the connection asks on STREAM_DATA_BLOCKED (ga15d): as on DATA_BLOCKED for the connection's window
+		// (ShouldSendUpdate), true when a MAX_STREAM_DATA is due; false is logged as "the receive window is large enough".
+		public new bool AutoTuneReceiveWindow() { return ShouldSendUpdate(); }
 
 		public override void OnBytesSent(long count)
 		{

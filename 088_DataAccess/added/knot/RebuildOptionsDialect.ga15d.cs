@@ -1,0 +1,8 @@
+namespace DataAccess
+{
+	internal partial class RebuildOptionsDialect
+	{
+		// The connection every OdbcProvider is made over (SqlServerOdbcMetadata's constructor, Rz.cs).
+		public RebuildOptionsDialect(EvdeFen.Sql.IDataConnection connection) : base(connection) { }
+	}
+}
