@@ -9,7 +9,7 @@ namespace DataAccess
 	/// this class. Instances of StreamWrapper are bound to an existing io stream, serving
 	/// as a wrapper. 
 	/// </remarks>
-	public class StreamWrapper
+	public partial class StreamWrapper
 	{
 		/// <summary>The underlying stream.</summary>
 		protected internal System.IO.Stream BaseStream;
