@@ -69,7 +69,7 @@ namespace DataAccess
 		public ByteBuilder C(byte[] a) { Write(a, 0, a.Length); return this; }
 		public void S(byte[] a, int b, int c) { Write(a, b, c - b); }
 		public void AppendRange(byte[] a, int b, int c) { Write(a, b, c - b); }
-		public void l(string a) { C(Encoding.GetEncoding(charset).GetBytes(a)); }
+		public ByteBuilder l(string a) { return C(Encoding.GetEncoding(charset).GetBytes(a)); }
 		/// <summary>Appends the text in the builder's charset (the digest texts of the HTTP authentication).</summary>
 		public ByteBuilder Append(string a) { l(a); return this; }
 

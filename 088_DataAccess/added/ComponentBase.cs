@@ -6,7 +6,7 @@ namespace DataAccess
 	/// Base of the protocol components (AS2, GISB, SOAP, WebDAV, OAuth, transfer clients, ...): the owner object that
 	/// raises their events and the context they were made in; g() writes a log line of the component.
 	/// </summary>
-	internal abstract class ComponentBase
+	internal abstract partial class ComponentBase
 	{
 		protected readonly object owner;
 		protected readonly object context;

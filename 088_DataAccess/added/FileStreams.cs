@@ -83,7 +83,7 @@ namespace DataAccess
 	/// it when missing): g() moves to a position, D() is the file's length, x()/q() write, a() reads, f() sets the
 	/// length, T() closes.
 	/// </summary>
-	internal sealed class FileWriter2
+	internal sealed partial class FileWriter2
 	{
 		private readonly FileStream stream;
 

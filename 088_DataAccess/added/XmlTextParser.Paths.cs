@@ -5,7 +5,7 @@ using System.Text;
 namespace DataAccess
 {
 	/// <summary>StringTokenizer under the name that XmlTextParser and EdiDocumentNode read a path with.</summary>
-	internal sealed class TokenReader : StringTokenizer
+	internal sealed partial class TokenReader : StringTokenizer
 	{
 		public TokenReader(string text, string delimiters) : base(text, delimiters)
 		{

@@ -169,7 +169,7 @@ internal class FlattenedXmlWriter : XmlStream {
 		// Joined values of repeated elements are written only after every child is seen, so each
 		// column holds all occurrences.
 		if (aggregates.Size() > 0) {
-			DictionaryEnumerator keys = aggregates.Keys();
+			DictionaryEnumerator keys = aggregates.GetCursor();
 			while (keys.MoveNext()) {
 				string key = (string) keys.GetCurrent();
 				WriteValue(key, aggregates.Get(key).ToString());

@@ -485,7 +485,7 @@ namespace DataAccess
 			}
 		}
 		
-		public override void OnCDataSection(string kind, string text)
+		public override void OnEvdeFenSection(string kind, string text)
 		{
 			if (currentText != null && kind.Equals("CDATA"))
 			{

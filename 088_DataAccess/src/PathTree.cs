@@ -7,7 +7,7 @@ namespace DataAccess
 	/// Tree of path occurrences for flattening nested XML into rows. pathIndexes is shared with
 	/// every child tree, and openIndexes is local to each tree.
 	/// </summary>
-	internal class PathTree
+	internal partial class PathTree
 	{
 		private PathTree(bool escapeText, KeyValueMap<string, int> pathIndexes)
 		{
