@@ -6,7 +6,7 @@ namespace DataAccess
 	/// Holds signing, encryption, output and logging settings, and passes log output to an optional
 	/// sink.
 	/// </summary>
-	internal sealed class MessageCryptoProcessor : EmptyBytes, IProtocolContext, ILogger2
+	internal sealed partial class MessageCryptoProcessor : EmptyBytes, IProtocolContext, ILogger2
 	{
 		#region Fields
 

@@ -554,7 +554,7 @@ namespace DataAccess
 		/// </summary>
 		private string GetAttribute(EdiDocumentNode node, string name)
 		{
-			ObjectList3 attributes = node.Attributes;
+			System.Collections.ArrayList attributes = node.Attributes;
 			for (int index = 0; index < attributes.Count; index++)
 			{
 				HtmlAttribute attribute = (HtmlAttribute)attributes[index];

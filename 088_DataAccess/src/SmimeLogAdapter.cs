@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-    sealed class SmimeLogAdapter : IProtocolContext
+    sealed partial class SmimeLogAdapter : IProtocolContext
     {
         OftpSession2 session2;
         OftpSession session;

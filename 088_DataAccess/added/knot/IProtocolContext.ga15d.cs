@@ -1,0 +1,42 @@
+namespace DataAccess
+{
+	/// <summary>
+	/// The side of an S/MIME component that the CMS decryptors report to (CmsDecryptor, CmsDecryptor2; OftpSession2 and As2Sender
+	/// hand it to their CmsStreamFilter): yv the error event with its code and text (CmsDecryptor: "Check the error event for more
+	/// detailed information"), NA a recipient of the message (issuer, serial number, key id, content cipher). The members are those
+	/// the decryptors call; each implementer gives them to its own event of that shape.
+	/// </summary>
+	internal interface IProtocolContext
+	{
+		void yv(int code, string description);
+		void NA(string issuer, string serialNumber, string keyId, string algorithm);
+	}
+
+	sealed partial class SmimeLogAdapter
+	{
+		// the session's status message ("SMIME: " and the text) and the header hook, which logs nothing
+		void IProtocolContext.yv(int code, string description) { LogMessage(code, description); }
+		void IProtocolContext.NA(string issuer, string serialNumber, string keyId, string algorithm) { LogHeader(issuer, serialNumber, keyId, algorithm); }
+	}
+
+	internal partial class As2Sender
+	{
+		// the error event (ForwardError) and the four-text hook (ReservedHookB, which does nothing)
+		void IProtocolContext.yv(int code, string description) { ForwardError(code, description); }
+		void IProtocolContext.NA(string issuer, string serialNumber, string keyId, string algorithm) { ReservedHookB(issuer, serialNumber, keyId, algorithm); }
+	}
+
+	internal partial class AS2Receiver
+	{
+		// the error event (ReportEvent: OnError) and the message event (ReservedHookB: OnMessageEvent)
+		void IProtocolContext.yv(int code, string description) { ReportEvent(code, description); }
+		void IProtocolContext.NA(string issuer, string serialNumber, string keyId, string algorithm) { ReservedHookB(issuer, serialNumber, keyId, algorithm); }
+	}
+
+	internal sealed partial class MessageCryptoProcessor
+	{
+		// the log sink's entry (OnLog) and its four-text event (OnStringEvent)
+		void IProtocolContext.yv(int code, string description) { OnLog(code, description); }
+		void IProtocolContext.NA(string issuer, string serialNumber, string keyId, string algorithm) { OnStringEvent(issuer, serialNumber, keyId, algorithm); }
+	}
+}
