@@ -1,6 +1,6 @@
 namespace DataAccess {
     // Signs, encrypts and verifies message bodies with PGP/MIME.
-    internal sealed class PgpMimeProcessor : EmptyBytes, IEdiLogSink {
+    internal sealed partial class PgpMimeProcessor : EmptyBytes, IEdiLogSink {
         private PgpEngine engine;
         // Indicates whether the multipart boundary should be left without quotes.
         private bool dontQuoteBoundary;
