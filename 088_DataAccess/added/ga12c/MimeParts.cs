@@ -39,7 +39,7 @@ namespace DataAccess
 	/// Pop3Client's AddHeader joins its w/D pieces); FormatHeaders writes them back one "Name: value" line each, i/HasHeader
 	/// tells whether a header of that name (any case) is there, Unquote drops the double quotes around a value.
 	/// </summary>
-	internal static class HeaderParser2
+	internal static partial class HeaderParser2
 	{
 		public static void ParseHeaders(ObjectList2 headers, string text)
 		{
