@@ -32,5 +32,12 @@ namespace DataAccess
 		}
 
 		public static string S(ObjectList2 headers, string name) { return GetHeaderValue(headers, name); }
+
+		// One "Name: value" line of a header block (HeaderParser2.FormatHeaders' form), nothing for an empty value: As2Sender's
+		// BuildMessageHeaders writes Disposition-Notification-To so whether it is set or not, and its options only when it is.
+		public static string FormatHeader(string name, string value)
+		{
+			return string.IsNullOrEmpty(value) ? "" : name + ": " + value + "\r\n";
+		}
 	}
 }
