@@ -31,7 +31,7 @@ namespace DataAccess
 	internal sealed partial class ByteBuffer2
 	{
 		// Appends the texts formatted in the printf manner with field widths, as ListFormatter's "ls -l" lines ("%s 1 %5s %20s ..."):
-		// %s takes the next text, %Ns pads it on the left to N characters, %-Ns on the right, %% is a percent sign.
+		// %s (or %d) takes the next text, %Ns pads it on the left to N characters, %-Ns on the right, %% is a percent sign.
 		public void l(string format, params string[] args)
 		{
 			System.Text.StringBuilder text = new System.Text.StringBuilder();
@@ -61,7 +61,7 @@ namespace DataAccess
 					width = width * 10 + (format[j] - '0');
 					j++;
 				}
-				if (j < format.Length && format[j] == 's')
+				if (j < format.Length && (format[j] == 's' || format[j] == 'd'))
 				{
 					string value = args[next++] ?? "null";
 					text.Append(left ? value.PadRight(width) : value.PadLeft(width));
