@@ -17,10 +17,6 @@ namespace DataAccess
 		SqlFunctions.ItemList<string> EvdeFen.Sql.IDataConnection.ListConnectionPropertyNames() { return ConnectionPropertyNames.ToEngine(ListConnectionPropertyNames()); }
 	}
 
-	public partial class ItemList2<T>
-	{
-		// The engine's list (an inner host's ListConnectionPropertyNames through IDataConnection) as the driver's list, a copy,
-		// beside the List<T> conversions of ItemList2.cs: the wrappers return their inner host's names so.
-		public static implicit operator ItemList2<T>(SqlFunctions.ItemList<T> d) { return d == null ? null : new ItemList2<T>(d); }
-	}
+	// The inner host's names come back as the engine's list; ga15a's ItemList2 conversion (FunctionRegistry.ga15a.cs) makes the copy
+	// the wrappers return.
 }
