@@ -231,7 +231,7 @@ namespace DataAccess
         private string rspAuth = "";
     }
 
-    internal class MailSession : StreamConnection
+    internal partial class MailSession : StreamConnection
     {
         private int actionState;
         private bool stopOnBccErrors;

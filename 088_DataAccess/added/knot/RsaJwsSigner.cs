@@ -11,10 +11,10 @@ namespace DataAccess
 	/// algorithm 2, 3 or 4, as JwtAssertionBuilder names them; SHA-256 when none is set), and the signature is read back.
 	/// A certificate without a private key, or none loaded, cannot sign (CryptographicException). The first
 	/// constructor argument is the component's listener, which no caller gives; the second its owner, as the other
-	/// components take them. OAuthClient's short-named settings of the signer (M, D, f, g, V, w, Y) and
-	/// SslComponentAccessor's S are not written: no caller or twin shows them.
+	/// components take them. OAuthClient's short-named calls (M, D, f, g, V, w, Y, V()) are in RsaJwsSigner.ga16e.cs;
+	/// SslComponentAccessor's S is not written: no caller or twin shows it. Hash algorithm 0 is SHA-1 (OAuth's RSA-SHA1).
 	/// </summary>
-	internal sealed class RsaJwsSigner
+	internal sealed partial class RsaJwsSigner
 	{
 		private int hashAlgorithm = 2;
 
@@ -64,6 +64,7 @@ namespace DataAccess
 		{
 			switch (algorithm)
 			{
+				case 0: return HashAlgorithmName.SHA1;
 				case 3: return HashAlgorithmName.SHA384;
 				case 4: return HashAlgorithmName.SHA512;
 				default: return HashAlgorithmName.SHA256;

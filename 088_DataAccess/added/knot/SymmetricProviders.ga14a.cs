@@ -15,10 +15,9 @@ namespace DataAccess
 	/// .NET's CipherMode, 6 counter mode as TlsHandshake's ticket cipher uses it with no padding in both directions and
 	/// TripleDesCipher builds it on ECB; options "FeedbackSize=n" the CFB/OFB segment in bits, as ValidateSymmetricAlgorithm
 	/// reads it), Xe and Xu encrypt and decrypt a piece (final ends the message and handles the padding). The AEAD calls
-	/// (SetSymmetricIv's NO, SymmetricEncryptFinal's Xc, SymmetricDecryptFinal's XW) are not declared: nothing calls them
-	/// and nothing shows how they split the work with Xe and Xu.
+	/// (SetSymmetricIv's NO, SymmetricEncryptFinal's Xc, SymmetricDecryptFinal's XW) are in SymmetricProvider.ga16e.cs.
 	/// </summary>
-	internal abstract class SymmetricProvider
+	internal abstract partial class SymmetricProvider
 	{
 		public abstract void t(string name, byte[] key, byte[] iv, bool encrypt, CipherMode mode, PaddingMode padding, string options);
 		public abstract byte[] Xe(byte[] data, int offset, int count, bool final);
@@ -26,7 +25,7 @@ namespace DataAccess
 	}
 
 	/// <summary>The managed symmetric provider (provider type 0): the block and stream ciphers of GetSymmetricAlgorithmId over BouncyCastle's engines.</summary>
-	internal class ManagedSymmetricProvider : SymmetricProvider
+	internal partial class ManagedSymmetricProvider : SymmetricProvider
 	{
 		private IBufferedCipher cipher;
 
@@ -35,6 +34,9 @@ namespace DataAccess
 			ICipherParameters parameters = new KeyParameter(key);
 			switch (name)
 			{
+				case "aes-gcm": case "chacha20-poly1305":
+					SetAead(name, key, encrypt);
+					return;
 				case "rc4": case "arcfour":
 					cipher = new BufferedStreamCipher(new RC4Engine());
 					break;
