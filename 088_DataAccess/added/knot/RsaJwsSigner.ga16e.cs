@@ -7,7 +7,9 @@ namespace DataAccess
 	/// RsaSigner's G, s, n, O, Q, a, k, X, i in the same order): M the text to sign (the signature base string), D the hash
 	/// algorithm (0, SHA-1), f() starts the certificate afresh, then four texts in LoadCertificate's order - f the store
 	/// type's name, g the store, V the password, w the subject ("*" when none is set, as a certificate subject defaults) -
-	/// Y loads that certificate and signs, and V() gives the signature.
+	/// Y loads that certificate and signs, and V() gives the signature. The four texts' roles come from the caller's order
+	/// and its "*" default; the names around them disagree (OAuthClient calls them subject, issuer, audience and scope,
+	/// 087's OAuthSession2 certStore, certStoreType, certSubject and certPassword), so neither settles more.
 	/// </summary>
 	internal sealed partial class RsaJwsSigner
 	{
