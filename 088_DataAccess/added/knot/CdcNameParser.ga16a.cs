@@ -302,6 +302,7 @@ namespace DataAccess
 					return value is byte[] ? value : value is string s ? StringUtil.sM(s) : converter.GetValueAsBinary(value, null);
 				case 17:
 					MySqlTime time = (MySqlTime) value;
+					// Hours past 24 become whole days; microseconds become milliseconds.
 					return CoreTypeConverter.CreateFromDaysAndTime(time.Hours, time.Minutes, time.Seconds, time.Microseconds / 1000);
 				case 5:
 					if (value is MySqlDateTime date)
@@ -320,6 +321,7 @@ namespace DataAccess
 				case 6:
 					if (value is MySqlDateTime stamp)
 					{
+						// The log keeps microseconds; DateTimeValue takes milliseconds.
 						DateTimeValue dateTime = new DateTimeValue(stamp.Year, stamp.Month, stamp.Day, stamp.Hour, stamp.Minute, stamp.Second, stamp.Microsecond / 1000);
 						// Shifted by the machine's UTC offset at that time.
 						dateTime.AddSeconds((int) TimeZoneInfo.Local.GetUtcOffset(dateTime.iN()).TotalSeconds);
