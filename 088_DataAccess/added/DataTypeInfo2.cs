@@ -9,7 +9,7 @@ namespace DataAccess
 	/// own kind. The back-ends fill the same fields under their own names (they set them in the same order); those
 	/// names map to the fields one line each.
 	/// </summary>
-	internal class DataTypeInfo2
+	internal partial class DataTypeInfo2
 	{
 		public string G;
 		public int X;

@@ -318,7 +318,7 @@ namespace DataAccess {
     /// </summary>
     private String NormalizeSql(String a) {
       SqlBuilder c = SqlBuilder.CreateBuilder();
-      SQLParseResult b = SqlParser.Parse(a);
+      SqlParser b = SqlParser.Parse(a);
       SqlStatement statement = b.GetStatement();
       return c.Build(statement);
     }

@@ -53,8 +53,8 @@ namespace DataAccess {
                     context = new DataConnectionAdapter(connectionProperties, this.connection);
                 }
                 access = new OracleSchemaProvider(context, providerName);
-            } else if (RK.E(providerName)) {
-                access = new RK(context);
+            } else if (SqliteDataAccess.IsSqliteConnectionString(providerName)) {
+                access = new SqliteDataAccess(context);
             } else if (MySqlDataAccess.GetConnectionProperty(providerName)) {
                 access = new MySqlDataAccess(context);
             } else if (PostgreSqlDataAccess.IsPostgreSqlProvider(providerName)) {
@@ -85,8 +85,8 @@ namespace DataAccess {
                 access = new MariaDBAccess(context);
             } else if (OracleProvider.IsOciDriver(providerName)) {
                 access = new OracleProvider(context);
-            } else if (JH.p(providerName)) {
-                access = new JH(context);
+            } else if (SqlServerDataAccess2.IsSupportedConnectionString(providerName)) {
+                access = new SqlServerDataAccess2(context);
             } else if (TeradataDataAccess.ParseParameterDirection(providerName)) {
                 access = new TeradataDataAccess(context);
             } else if (DatabricksDataAccess.IsDatabricksName(providerName)) {

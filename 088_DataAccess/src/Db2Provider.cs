@@ -816,7 +816,7 @@ namespace DataAccess
                 : "") + " WHEN NOT MATCHED THEN INSERT (" + insertColumns.ToString() + ") VALUES (" + insertValues.ToString() + ")";
         }
 
-        private sealed class IndexOfRewriter : NameAndTypeNormalizer {
+        internal sealed class IndexOfRewriter : NameAndTypeNormalizer {
             public IndexOfRewriter(RealDbDataAccess dataAccess, bool normalizeNames, bool normalizeTypes) : base(dataAccess, normalizeNames, normalizeTypes) {
                 
             }

@@ -12,11 +12,11 @@ namespace DataAccess
   {
 
     /// <summary>
-    /// Cached replicator, created on the first CreateReplicator call.
+    /// Cached replicator, created on the first GetWriteBackInfo call.
     /// </summary>
     private IDbCommandRunner dataReader;
     /// <summary>
-    /// Stays true, selecting the CDC replicators, until VerifyChangeTracking finds change tracking
+    /// Stays true, selecting the CDC replicators, until ResetTableCache finds change tracking
     /// only.
     /// </summary>
     private bool cdcEnabled = true;
@@ -58,10 +58,10 @@ namespace DataAccess
 
     /// <summary>
     /// The replicator is built once and cached. cdcEnabled and the three flags are read only on the
-    /// first call, so VerifyChangeTracking has to run before it. Later calls return the same
+    /// first call, so ResetTableCache has to run before it. Later calls return the same
     /// instance whatever their arguments are.
     /// </summary>
-    public override IDbCommandRunner CreateReplicator(bool detailed, bool includeAllChanges, bool includeOldValues)
+    public override IDbCommandRunner GetWriteBackInfo(bool detailed, bool includeAllChanges, bool includeOldValues)
     {
       if (dataReader == null)
       {
@@ -93,7 +93,7 @@ namespace DataAccess
 
 
 
-    public override string RenderStatement(SqlStatement statement)
+    public override string BuildSqlText(SqlStatement statement)
     {
       SqlParser sqlParser = new SqlParser(statement);
       // The modifier is optional. When present, it rewrites the parsed statement before SQL is
@@ -107,7 +107,7 @@ namespace DataAccess
       return this.BuildSql(sqlParser, this.rebuildOptions, dialect);
     }
 
-    public override void VerifyChangeTracking(SqlTable sqlTable)
+    public override void ResetTableCache(SqlTable sqlTable)
     {
       // Change Data Capture is probed first, so a table with both features enabled is replicated
       // through CDC.
@@ -575,7 +575,7 @@ namespace DataAccess
       return typeMap;
     }
 
-    protected internal override SpParameterInfo CreateProcedureParameter(TableReader reader, string catalog, string schema, string procedure)
+    protected internal override SpParameterInfo CreateProcedureParameterInfo(TableReader reader, string catalog, string schema, string procedure)
     {
       // Falls back to PROCEDURE_NAME when specific_name is null or empty.
       string procedureName = reader.GetString("specific_name");
@@ -588,7 +588,7 @@ namespace DataAccess
       // The leading @ is stripped so the bare name is stored, and the full name adds it back. For
       // example, catalog db, schema dbo, procedure p and "@id" give "[db].[dbo].[p].[@id]".
       parameterName = (parameterName.StartsWith("@") ? parameterName.Substring(1) : parameterName);
-      int dataType = this.GetTypeCode(reader.GetString("data_type"));
+      int dataType = this.MapTypeNameToCode(reader.GetString("data_type"));
       // Length falls back from datetime_precision to numeric_precision, then to
       // character_maximum_length, then to 2000.
       int length = reader.GetInt("datetime_precision", reader.GetInt("numeric_precision", reader.GetInt("character_maximum_length", 2000)));
@@ -608,7 +608,7 @@ namespace DataAccess
     }
 
 
-    public override DataTypeInfo2 MapDataType(string typeName, int length, int precision, int scale, bool strict)
+    public override DataTypeInfo2 FindDataType(string typeName, int length, int precision, int scale, bool strict)
     {
       string text = typeName;
       // Type names matching BINARY are looked up as VARBINARY in the base mapping.
@@ -616,7 +616,7 @@ namespace DataAccess
       {
         text = "VARBINARY";
       }
-      return base.MapDataType(text, length, precision, scale, strict);
+      return base.FindDataType(text, length, precision, scale, strict);
     }
 
     protected internal override ItemList2<MetaInfo> ReadMetaInfos(IDataReader dataReader, SqlStatement sqlStatement)
@@ -687,7 +687,7 @@ namespace DataAccess
           }
           else
           {
-            dataType = this.GetTypeCode((string)dataRow["DataTypeName"]);
+            dataType = this.MapTypeNameToCode((string)dataRow["DataTypeName"]);
           }
         }
         else
@@ -713,7 +713,7 @@ namespace DataAccess
       return metaInfos;
     }
 
-    protected internal override ColumnInfo CreateColumnInfo(TableReader reader, string catalog, string schema, string table, ItemList2<string> keyColumns, ItemList2<string> extraColumns)
+    protected internal override ColumnInfo CreateColumnInfoFromSys(TableReader reader, string catalog, string schema, string table, ItemList2<string> keyColumns, ItemList2<string> extraColumns)
     {
       string catalogName = reader.GetString("CatalogName", catalog);
       string schemaName = reader.GetString("SchemaName", schema);
@@ -746,7 +746,7 @@ namespace DataAccess
       return new ColumnInfo(reader.GetInt("Ordinal"), catalogName, schemaName, tableName, columnName, dataType, 0, length, reader.GetInt("NumericPrecision"), reader.GetInt("NumericScale"), reader.GetBool("IsGeneratedColumn"), true, reader.GetBool("IsHidden"), StringUtil.ParseBool(reader.GetString("IsNullable"), true), reader.GetBool("IsReadOnly"), reader.GetBool("IsKey") || (keyColumns != null && keyColumns.Contains(columnName)), reader.GetBool("IsAutoIncrement"), reader.GetString("Description"), (string)null, properties);
     }
 
-    protected internal override int GetTypeCode(string typeName)
+    protected internal override int MapTypeNameToCode(string typeName)
     {
       return this.MapSqlServerType(typeName);
     }
