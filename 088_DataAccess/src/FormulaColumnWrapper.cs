@@ -43,7 +43,7 @@ namespace DataAccess
 }
 namespace DataAccess
 {
-  internal class QuantifierState
+  internal partial class QuantifierState
   {
     internal enum QuantifierKind
     {
