@@ -59,10 +59,4 @@ namespace DataAccess
 		void IEdiLogSink.NotifyNumeric(string name, int value) { OnStatus(name, value); }
 		void IEdiLogSink.NotifyFlags(long position, int sent, int left, bool[] cancel) { OnProgress(position, sent, left, cancel); }
 	}
-
-	internal partial class EmptyBytes
-	{
-		// The text line end (CR LF, as the bytes hml): EncryptedEdiWriter ends each status line of its log file with it.
-		public const string NewLine = "\r\n";
-	}
 }
