@@ -218,7 +218,7 @@ internal class UnionResultReader : PushdownResultSetReader, ICursorBinder, IJoin
 				this.AddColumn(nameMap, name, column, false);
 			}
 		}
-		foreach (string key in nameMap.Keys())
+		foreach (string key in nameMap.GetKeyList())
 		{
 			if (!columnMap.ContainsKey(key))
 			{

@@ -1,0 +1,13 @@
+// UnionResultReader's cursor binding (the recursive CTE's queue bound to the union): the join session that takes a cursor,
+// IBindableJoinSession (DataAccess.12.cs), the one interface that declares BindCursor(IResultCursor).
+global using ICursorBinder = DataAccess.IBindableJoinSession;
+
+namespace DataAccess
+{
+	internal abstract partial class QueryOptionsBase
+	{
+		// UnionResultReader's deferred bottom leg: 087's ExecSettings flagP (UnionSelectReader's IsLazyExecution, 089's IsLazy),
+		// IsLocked at its place among the getters.
+		public bool IsPending() => IsLocked();
+	}
+}
