@@ -89,6 +89,7 @@ namespace DataAccess
 			return this.results;
 		}
 
+		// 087's MemoryBatchManager.AddBatch.
 		public void AddBatch(SqlParser parser)
 		{
 			this.AddBatch(parser, (QueryParameterCollection)null);
@@ -251,16 +252,19 @@ namespace DataAccess
 			}
 		}
 
+		// 087's MemoryBatchManager.GetBatchAffectedRows.
 		public int GetBatchAffectedRows(int batchIndex)
 		{
 			return batchIndex <= -1 || batchIndex >= this.operations.GetCount() ? 0 : this.operations.GetAt(batchIndex).GetAffectedRows();
 		}
 
+		// 087's MemoryBatchManager.GetBatchError.
 		public Exception GetBatchError(int batchIndex)
 		{
 			return batchIndex <= -1 || batchIndex >= this.operations.GetCount() ? null : this.operations.GetAt(batchIndex).GetError();
 		}
 
+		// 087's MemoryBatchManager.GetBatchCount.
 		public int GetBatchCount()
 		{
 			return this.operations.GetCount();
@@ -485,6 +489,7 @@ namespace DataAccess
 			return binding;
 		}
 
+		// 087's MemoryBatchManager.IsAutoCommitEnabled.
 		private bool IsAutoCommitEnabled()
 		{
 			IDataAccess access = this.connection.GetPrimaryAccess();
@@ -509,12 +514,16 @@ namespace DataAccess
 			private int affectedRows;
 			private Exception error;
 
+			// 087's BatchOperation2.SetAffectedRows.
 			public void SetAffectedRows(int affectedRows) { this.affectedRows = affectedRows; }
 
+			// 087's BatchOperation2.SetError.
 			public void SetError(Exception error) { this.error = error; }
 
+			// 087's BatchOperation2.GetAffectedRows.
 			public int GetAffectedRows() { return this.affectedRows; }
 
+			// 087's BatchOperation2.GetError.
 			public Exception GetError() { return this.error; }
 		}
 
@@ -529,12 +538,16 @@ namespace DataAccess
 			private SqlTable tempTable;
 			private string key;
 
+			// 087's MemoryBatchManager.StatementBinding.GetTableBatch.
 			public TableBatch GetTableBatch() { return this.tableBatch; }
 
+			// 087's MemoryBatchManager.StatementBinding.GetColumns.
 			public SqlCollection<SqlColumn> GetColumns() { return this.columns; }
 
+			// 087's MemoryBatchManager.StatementBinding.GetValues.
 			public ItemList2<object> GetValues() { return this.values; }
 
+			// 087's MemoryBatchManager.StatementBinding.GetCriteriaColumns.
 			public ItemList2<string> GetCriteriaColumns() { return this.criteriaColumns; }
 
 			// Each kind of a table is staged apart (T@INSERT, T@UPDATE, ...); statements of one kind on one table share a batch.
@@ -674,6 +687,7 @@ namespace DataAccess
 			private ColumnMap columnMap;
 			private ItemList2<BatchOperation> operations = new ItemList2<BatchOperation>();
 
+			// 087's MemoryBatchManager.TableBatch.TableBatch.
 			public TableBatch(SqlTable sourceTable, SqlTable tempTable, int operationType)
 			{
 				this.sourceTable = sourceTable;
@@ -681,6 +695,7 @@ namespace DataAccess
 				this.operationType = operationType;
 			}
 
+			// 087's MemoryBatchManager.TableBatch.GetTableHandle.
 			public ColumnMap GetTableHandle(PseudoTableMetadataAccess dataAccess)
 			{
 				if (this.columnMap == null)
@@ -690,11 +705,13 @@ namespace DataAccess
 				return this.columnMap;
 			}
 
+			// 087's MemoryBatchManager.TableBatch.AddOperation.
 			public void AddOperation(BatchOperation operation)
 			{
 				this.operations.Add(operation);
 			}
 
+			// 087's MemoryBatchManager.TableBatch.GetOperations.
 			public ItemList2<BatchOperation> GetOperations()
 			{
 				return this.operations;
@@ -765,12 +782,14 @@ namespace DataAccess
 		private readonly KeyValueMap<string, ColumnInfoCollection> tableColumns;
 		private readonly SqlTable table;
 
+		// 087's BatchSqlModifier(tableColumns, table).
 		public BatchFilterModifier(KeyValueMap<string, ColumnInfoCollection> tableColumns, SqlTable table)
 		{
 			this.tableColumns = tableColumns;
 			this.table = table;
 		}
 
+		// 087's BatchSqlModifier.Visit(SqlConditionNode).
 		protected override SqlConditionNode Visit(SqlConditionNode node)
 		{
 			if (node is SqlCondition)

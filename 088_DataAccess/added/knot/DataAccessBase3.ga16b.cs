@@ -313,16 +313,19 @@ namespace DataAccess
 			return yG().ExecuteQuery(query, query.GetQueryParameters(), behavior);
 		}
 
+		// 087's ExecModel.Connect.
 		public void Connect()
 		{
 			next.Connect();
 		}
 
+		// 087's ExecModel.Disconnect.
 		public void Disconnect()
 		{
 			next.Disconnect();
 		}
 
+		// 087's ExecModel.GetNext.
 		public IDataAccess GetNext()
 		{
 			return next;
@@ -412,6 +415,7 @@ namespace DataAccess
 			return nextIsContext && !(statement is SqlSelectUnionStatement);
 		}
 
+		// 087's ExecModel.SelectChecker.IsSelect.
 		private static bool IsSelect(SQLQuery query)
 		{
 			return query.GetQuery().GetStatementType() == StatementType.SELECT;
@@ -444,65 +448,78 @@ namespace DataAccess
 			return result ?? new DataStatement(connection, query);
 		}
 
+		// 087's ExecModel.PrepareQuery.
 		public PreparedResult PrepareQuery(IDataStatement statement)
 		{
 			return null;
 		}
 
+		// 087's ExecModel.GetCatalogs.
 		public CatalogInfo[] GetCatalogs()
 		{
 			return next.GetCatalogs();
 		}
 
+		// 087's ExecModel.GetSchemas.
 		public SchemaInfo[] GetSchemas(string catalog)
 		{
 			return next.GetSchemas(catalog);
 		}
 
+		// 087's ExecModel.TestConnection.
 		public void TestConnection()
 		{
 			next.TestConnection();
 		}
 
+		// 087's ExecModel.GetAutoCommit.
 		public bool GetAutoCommit()
 		{
 			return next.GetAutoCommit();
 		}
 
+		// 087's ExecModel.SetAutoCommit.
 		public void SetAutoCommit(bool autoCommit)
 		{
 			next.SetAutoCommit(autoCommit);
 		}
 
+		// 087's ExecModel.BeginTransaction.
 		public void BeginTransaction()
 		{
 			next.BeginTransaction();
 		}
 
+		// 087's ExecModel.CommitTransaction.
 		public void CommitTransaction()
 		{
 			next.CommitTransaction();
 		}
 
+		// 087's ExecModel.RollbackTransaction.
 		public void RollbackTransaction()
 		{
 			next.RollbackTransaction();
 		}
 
+		// 087's ExecModel.GetIsolationLevel.
 		public int GetIsolationLevel()
 		{
 			return next.GetIsolationLevel();
 		}
 
+		// 087's ExecModel.SetIsolationLevel.
 		public void SetIsolationLevel(int level)
 		{
 			next.SetIsolationLevel(level);
 		}
 
+		// 087's ExecModel.Reset.
 		public void Reset()
 		{
 		}
 
+		// 087's ExecModel.GetTables.
 		public TableInfo[] GetTables(string catalog, string schema, string table, string[] types)
 		{
 			return next.GetTables(catalog, schema, table, types);
@@ -518,26 +535,31 @@ namespace DataAccess
 			return next.GetColumns(catalog, schema, table);
 		}
 
+		// 087's ExecModel.GetPrimaryKeys.
 		public PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table)
 		{
 			return next.GetPrimaryKeys(catalog, schema, table);
 		}
 
+		// 087's ExecModel.GetForeignKeys.
 		public ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int keyType)
 		{
 			return next.GetForeignKeys(catalog, schema, table, keyType);
 		}
 
+		// 087's ExecModel.GetIndexes.
 		public IndexInfo[] GetIndexes(string catalog, string schema, string table)
 		{
 			return next.GetIndexes(catalog, schema, table);
 		}
 
+		// 087's ExecModel.GetProcedures.
 		public SpInfo[] GetProcedures(string catalog, string schema, string procedure)
 		{
 			return next.GetProcedures(catalog, schema, procedure);
 		}
 
+		// 087's ExecModel.GetProcedureParameters.
 		public SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure)
 		{
 			return next.GetProcedureParameters(catalog, schema, procedure);
@@ -562,11 +584,13 @@ namespace DataAccess
 		{
 			private int rowsAffected;
 
+			// 087's CountResultSet(a).
 			public CountResultSet(int rowsAffected)
 			{
 				this.rowsAffected = rowsAffected;
 			}
 
+			// 087's CountResultSet.GetRowsAffected.
 			public override int GetRowsAffected()
 			{
 				return rowsAffected;

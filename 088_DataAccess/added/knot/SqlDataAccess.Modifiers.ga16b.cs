@@ -69,6 +69,7 @@ namespace DataAccess {
             return found ?? column;
         }
 
+        // 087's Normalizer.NormalizeCondition.
         private static SqlConditionNode NormalizeCondition(SqlConditionNode node, SqlCollection<SqlColumn> columns) {
             if (node is SqlCondition) {
                 SqlCondition condition = (SqlCondition)node;
@@ -106,6 +107,7 @@ namespace DataAccess {
     internal sealed class HavingAliasModifier : SqlModifier {
         private SqlCollection<SqlColumn> aliasColumns;
 
+        // 087's HavingAliasModifier.HavingAliasModifier.
         public HavingAliasModifier(SqlCollection<SqlColumn> columns) {
             foreach (SqlColumn column in columns) {
                 if (column.HasAlias()) {
@@ -114,6 +116,7 @@ namespace DataAccess {
             }
         }
 
+        // 087's HavingAliasModifier.Visit.
         protected override SqlColumn Visit(SqlColumn column) {
             if (aliasColumns == null || !ColumnAliasing.IsTopLevel(_statuses) || _clause != CLAUSE_TYPE.HAVING) {
                 return column;
@@ -140,6 +143,7 @@ namespace DataAccess {
         private readonly SqlCollection<SqlColumn> plainColumns = new SqlCollection<SqlColumn>();
         private readonly SqlCollection<SqlFormulaColumn> formulaColumns = new SqlCollection<SqlFormulaColumn>();
 
+        // 087's ColumnAliasModifier.ColumnAliasModifier.
         public ColumnAliasModifier(SqlParser parser, bool sourceResolvesAliases) {
             this.sourceResolvesAliases = sourceResolvesAliases;
             foreach (SqlColumn column in parser.GetStatement().GetColumns()) {
@@ -151,6 +155,7 @@ namespace DataAccess {
             }
         }
 
+        // 087's ColumnAliasModifier.Visit.
         protected override SqlColumn Visit(SqlColumn column) {
             if (!ColumnAliasing.IsTopLevel(_statuses) || !(column is SqlGeneralColumn)) {
                 return column;
@@ -183,6 +188,7 @@ namespace DataAccess {
         private readonly SqlTable table;
         private readonly SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
 
+        // 087's ServerFunctionModifier.ServerFunctionModifier.
         public ServerFunctionModifier(IFunctionResolver resolver, SqlParser parser) {
             this.resolver = resolver;
             this.table = parser.GetStatement().GetTable();
@@ -193,6 +199,7 @@ namespace DataAccess {
             }
         }
 
+        // 087's ServerFunctionModifier.Evaluable.
         private bool Evaluable(SqlExpression expression) {
             if (expression is SqlOperationColumn) {
                 SqlOperationExpression operation = (SqlOperationExpression)((SqlOperationColumn)expression).GetExpr();
@@ -213,6 +220,7 @@ namespace DataAccess {
             return true;
         }
 
+        // 087's ServerFunctionModifier.Visit(list).
         protected override SqlCollection<T> Visit<T>(SqlCollection<T> list) {
             if (_clause != CLAUSE_TYPE.COLUMNS || !ColumnAliasing.IsTopLevel(_statuses)) {
                 return list;
@@ -317,6 +325,7 @@ namespace DataAccess {
         private readonly SqlParser parser;
         private readonly bool noTable;
 
+        // 087's EmptyColumnModifier.EmptyColumnModifier.
         public EmptyColumnModifier(SqlParser parser, bool keepConstants, IDataConnection connection) {
             this.parser = parser;
             this.keepConstants = keepConstants;
@@ -325,6 +334,7 @@ namespace DataAccess {
             noTable = statement != null && (statement.GetTable() == null || EvdeFen.Sql.SqlUtilities.IsNoTable(statement.GetTable().GetName()));
         }
 
+        // 087's EmptyColumnModifier.Visit(list).
         protected override SqlCollection<T> Visit<T>(SqlCollection<T> list) {
             if (_clause != CLAUSE_TYPE.COLUMNS || !ColumnAliasing.IsTopLevel(_statuses)) {
                 return list;

@@ -24,95 +24,114 @@ namespace DataAccess
 			this.alwaysPassThrough = this.connection.GetBoolSetting("", false);
 		}
 
+		// 087's DataAccessWrapper.GetAutoCommit.
 		public bool GetAutoCommit()
 		{
 			return next == null || next.GetAutoCommit();
 		}
 
+		// 087's DataAccessWrapper.SetAutoCommit.
 		public void SetAutoCommit(bool autoCommit)
 		{
 			if (next != null) next.SetAutoCommit(autoCommit);
 		}
 
+		// 087's DataAccessWrapper.BeginTransaction.
 		public void BeginTransaction()
 		{
 			if (next != null) next.BeginTransaction();
 		}
 
+		// 087's DataAccessWrapper.CommitTransaction.
 		public void CommitTransaction()
 		{
 			if (next != null) next.CommitTransaction();
 		}
 
+		// 087's DataAccessWrapper.RollbackTransaction.
 		public void RollbackTransaction()
 		{
 			if (next != null) next.RollbackTransaction();
 		}
 
+		// 087's DataAccessWrapper.GetIsolationLevel.
 		public int GetIsolationLevel()
 		{
 			return next == null ? 0 : next.GetIsolationLevel();
 		}
 
+		// 087's DataAccessWrapper.SetIsolationLevel.
 		public void SetIsolationLevel(int level)
 		{
 			if (next != null) next.SetIsolationLevel(level);
 		}
 
+		// 087's DataAccessWrapper.Reset.
 		public void Reset()
 		{
 		}
 
+		// 087's DataAccessWrapper.GetCatalogs.
 		public CatalogInfo[] GetCatalogs()
 		{
 			return next == null ? new CatalogInfo[0] : next.GetCatalogs();
 		}
 
+		// 087's DataAccessWrapper.GetSchemas.
 		public SchemaInfo[] GetSchemas(string catalog)
 		{
 			return next == null ? new SchemaInfo[0] : next.GetSchemas(catalog);
 		}
 
+		// 087's DataAccessWrapper.GetTables.
 		public TableInfo[] GetTables(string catalog, string schema, string table, string[] types)
 		{
 			return next == null ? new TableInfo[0] : next.GetTables(catalog, schema, table, types);
 		}
 
+		// 087's DataAccessWrapper.GetColumns.
 		public ColumnInfo[] GetColumns(string catalog, string schema, string table)
 		{
 			return next == null ? new ColumnInfo[0] : next.GetColumns(catalog, schema, table);
 		}
 
+		// 087's DataAccessWrapper.GetPrimaryKeys.
 		public PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table)
 		{
 			return next == null ? null : next.GetPrimaryKeys(catalog, schema, table);
 		}
 
+		// 087's DataAccessWrapper.GetForeignKeys.
 		public ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int keyType)
 		{
 			return next == null ? null : next.GetForeignKeys(catalog, schema, table, keyType);
 		}
 
+		// 087's DataAccessWrapper.GetIndexes.
 		public IndexInfo[] GetIndexes(string catalog, string schema, string table)
 		{
 			return next == null ? new IndexInfo[0] : next.GetIndexes(catalog, schema, table);
 		}
 
+		// 087's DataAccessWrapper.GetProcedures.
 		public SpInfo[] GetProcedures(string catalog, string schema, string procedure)
 		{
 			return next == null ? new SpInfo[0] : next.GetProcedures(catalog, schema, procedure);
 		}
 
+		// 087's DataAccessWrapper.GetProcedureParameters.
 		public SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure)
 		{
 			return next == null ? new SpParameterInfo[0] : next.GetProcedureParameters(catalog, schema, procedure);
 		}
 
+		// 087's DataAccessWrapper.CreateStatement.
 		public IDataStatement CreateStatement(SQLQuery query)
 		{
 			return next == null ? null : next.CreateStatement(query);
 		}
 
+		// 087's DataAccessWrapper.PrepareQuery.
 		public PreparedResult PrepareQuery(IDataStatement statement)
 		{
 			return next == null ? null : next.PrepareQuery(statement);
@@ -186,26 +205,31 @@ namespace DataAccess
 			}
 		}
 
+		// 087's DataAccessWrapper.TestConnection.
 		public void TestConnection()
 		{
 			if (next != null) next.TestConnection();
 		}
 
+		// 087's DataAccessWrapper.Connect.
 		public void Connect()
 		{
 			if (next != null) next.Connect();
 		}
 
+		// 087's DataAccessWrapper.Disconnect.
 		public void Disconnect()
 		{
 			if (next != null) next.Disconnect();
 		}
 
+		// 087's DataAccessWrapper.GetNext.
 		public IDataAccess GetNext()
 		{
 			return next;
 		}
 
+		// 087's DataAccessWrapper.CancelQuery.
 		public void CancelQuery(IDataStatement statement)
 		{
 			if (next != null) next.CancelQuery(statement);
