@@ -19,22 +19,14 @@ namespace DataAccess
 		// and 089's ProtocolEngine.TJ are not written; the callers settle it).
 		public static void b(bool useInternalApi, string cipherSuites) { checkSSLSettings(useInternalApi, cipherSuites); }
 
-		// The check before a TLS listener binds (the callers settle it): the enabled cipher suites, a comma-separated list of
-		// TLS cipher suite names ("" or "*": all), must each name a suite (System.Net.Security.TlsCipherSuite); both engines
-		// take the same names, so the engine flag changes nothing here.
+		// The check before a TLS listener binds (the callers settle it): a restricted list of enabled cipher suites (not "" or
+		// "*") needs the internal engine, as the platform's (ChannelBase's SslStream layer) applies no list.
 		public static void checkSSLSettings(bool useInternalApi, string cipherSuites)
 		{
-			if (cipherSuites == null || cipherSuites.Trim().Length == 0 || cipherSuites.Trim() == "*")
+			string suites = cipherSuites == null ? "" : cipherSuites.Trim();
+			if (!useInternalApi && suites.Length > 0 && suites != "*")
 			{
-				return;
-			}
-			foreach (string name in cipherSuites.Split(','))
-			{
-				string suite = name.Trim();
-				if (suite.Length > 0 && !System.Enum.TryParse<System.Net.Security.TlsCipherSuite>(suite, true, out _))
-				{
-					throw new EdiException(278, "Unsupported cipher suite: " + suite);
-				}
+				throw new EdiException(278, "SSLEnabledCipherSuites requires UseInternalSecurityAPI.");
 			}
 		}
 
