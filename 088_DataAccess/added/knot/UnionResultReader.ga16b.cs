@@ -6,8 +6,7 @@ namespace DataAccess
 {
 	internal abstract partial class QueryOptionsBase
 	{
-		// UnionResultReader's deferred bottom leg: 087's ExecSettings flagP (UnionSelectReader's IsLazyExecution, 089's IsLazy),
-		// IsLocked at its place among the getters.
-		public bool IsPending() => IsLocked();
+		// UnionResultReader's deferred bottom leg: 087's UnionSelectReader asks IsLazyExecution there, 089's twin IsLazy: the lazy flag.
+		public bool IsPending() => IsLazy();
 	}
 }
