@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// A growable byte buffer that the parameter, key and state holders of the driver keep their values in
 	/// (text is held as UTF-8). v() wipes the bytes, for key material.
 	/// </summary>
-	internal sealed class ByteBuffer
+	internal sealed partial class ByteBuffer
 	{
 		private byte[] data = new byte[0];
 		private int length;

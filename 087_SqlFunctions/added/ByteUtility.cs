@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>Byte and text helpers of the transfer and security layers, from their callers.</summary>
-	internal static class ByteUtility
+	internal static partial class ByteUtility
 	{
 		/// <summary>Whether two texts are equal (both null counts as equal).</summary>
 		public static bool TextEquals(string a, string b)

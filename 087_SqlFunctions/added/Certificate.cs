@@ -5,7 +5,7 @@ namespace SqlFunctions
 	/// of a TLS handshake). No member is written yet: VerificationResult, the only caller in the build, holds one; its
 	/// constructors and readers wait for the TLS and CMS files (TlsHandshake, SignedMessageVerifier, JUA).
 	/// </summary>
-	internal sealed class Certificate
+	internal sealed partial class Certificate
 	{
 	}
 }

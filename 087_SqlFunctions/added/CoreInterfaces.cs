@@ -43,7 +43,7 @@ namespace SqlFunctions
 	/// A byte stream of the transfer layer (decompressors, decryptors, slices): each kind reads its own
 	/// bytes; skipping reads and drops them.
 	/// </summary>
-	internal abstract class IDataStream
+	internal abstract partial class IDataStream
 	{
 		public abstract int ReadByte();
 

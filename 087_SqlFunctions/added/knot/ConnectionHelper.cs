@@ -152,7 +152,7 @@ namespace SqlFunctions
 				JsonElement answer;
 				try
 				{
-					answer = JsonDocument.Parse(text).RootElement.Clone();
+					answer = System.Text.Json.JsonDocument.Parse(text).RootElement.Clone();
 				}
 				catch (JsonException)
 				{

@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// Signs a digest with RSA, using either a key or a certificate. The digest comes from hashing
 	/// an input source, or from a value supplied directly.
 	/// </summary>
-	internal sealed class RsaSigner : ChannelBase
+	internal sealed partial class RsaSigner : ChannelBase
 	{
 		private RsaEngine rsa;
 
@@ -340,8 +340,8 @@ namespace SqlFunctions
 		}
 
 		/// <summary>
-		/// An explicit key takes precedence over the certificate. Only the public part of the
-		/// certificate is requested. keySize is then updated from the imported key.
+		/// An explicit key takes precedence over the certificate. The certificate's private key is
+		/// requested, as signing needs it. keySize is then updated from the imported key.
 		/// </summary>
 		private void LoadKey()
 		{
@@ -353,7 +353,7 @@ namespace SqlFunctions
 			System.Security.Cryptography.RSAParameters parameters = default(System.Security.Cryptography.RSAParameters);
 			if (hasCertificate && key.HasNoData())
 			{
-				parameters = GetCertificateParameters(certificate, false);
+				parameters = GetCertificateParameters(certificate, true);
 			}
 			else
 			{
