@@ -9,12 +9,21 @@ namespace SqlFunctions
 	/// </summary>
 	internal sealed class RsaImplementation : RSA
 	{
-		private readonly RSA inner = RSA.Create();
+		private RSA inner = RSA.Create();
 
 		public RsaImplementation()
 		{
 			this.KeySizeValue = this.inner.KeySize;
 			this.LegalKeySizesValue = this.inner.LegalKeySizes;
+		}
+
+		// RsaEngine.Reset (RsaSigner's ResetState, from its constructor on): drops the key for a fresh one, the algorithm stays
+		// usable for the next import (AsymmetricAlgorithm.Clear would dispose it)
+		public new void Clear()
+		{
+			this.inner.Dispose();
+			this.inner = RSA.Create();
+			this.KeySizeValue = this.inner.KeySize;
 		}
 
 		public void ImportKey(RSAParameters parameters)
