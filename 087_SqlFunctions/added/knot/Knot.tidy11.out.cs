@@ -145,16 +145,6 @@ namespace SqlFunctions
 		public int vo() { return this.GetTimeoutSeconds(); }
 	}
 
-	// From RequestExecutor.cs:
-	internal partial class RequestExecutor
-	{
-		public void SetUrl(string value) { body = value; }
-
-		public string GetContentType() { return contentType; }
-
-		public void Reset() { body = null; contentType = ""; }
-	}
-
 	// From Rows.connect6.cs:
 	internal partial interface IErrorSink
 	{
