@@ -43,10 +43,6 @@ namespace SqlFunctions
 	{
 		System.Collections.ArrayList gR() { return this.GetValueList(); }
 
-		string[] GetMatchingKeys(string pattern) { return this.GetNames(pattern); }
-
-		void SetValue(string key, string value) { this.SetText(key, value); }
-
 		System.Collections.ArrayList GetValueList();
 	}
 

@@ -519,7 +519,7 @@ namespace SqlFunctions {
         }
 
         private static void OpenUri(string url) {
-            Xamarin.Forms.Device.OpenUri(new Uri(url));
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(new Uri(url).ToString()) { UseShellExecute = true });
         }
 
         private static void LaunchBrowser(OAuthContext context, string url) {
