@@ -12,32 +12,6 @@ using System;
 
 namespace SqlFunctions
 {
-	// From ConnectionHelper.cs:
-	internal static partial class ConnectionHelper
-	{
-		/// <summary>The app credentials and OAuth endpoints of a server version: the product's values are not in the
-		/// snapshot, so none is known (empty), and the OAuth steps ask for the connection's own.</summary>
-		public static string GetApiKey(string serverVersion)
-		{
-			return string.Empty;
-		}
-
-		public static string GetClientSecret(string serverVersion)
-		{
-			return string.Empty;
-		}
-
-		public static string GetAuthorizeUrl(string serverVersion)
-		{
-			return string.Empty;
-		}
-
-		public static string GetTokenUrl(string serverVersion)
-		{
-			return string.Empty;
-		}
-	}
-
 	// From CoreInterfaces.knot.cs:
 	internal partial interface DataRow2
 	{

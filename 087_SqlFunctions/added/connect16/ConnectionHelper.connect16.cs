@@ -1,0 +1,28 @@
+namespace SqlFunctions
+{
+	// Back in the build with the three OAuth authenticators (connect16), moved unchanged out of added/knot/Knot.tidy11.out.cs.
+	internal static partial class ConnectionHelper
+	{
+		/// <summary>The app credentials and OAuth endpoints of a server version: the product's values are not in the
+		/// snapshot, so none is known (empty), and the OAuth steps ask for the connection's own.</summary>
+		public static string GetApiKey(string serverVersion)
+		{
+			return string.Empty;
+		}
+
+		public static string GetClientSecret(string serverVersion)
+		{
+			return string.Empty;
+		}
+
+		public static string GetAuthorizeUrl(string serverVersion)
+		{
+			return string.Empty;
+		}
+
+		public static string GetTokenUrl(string serverVersion)
+		{
+			return string.Empty;
+		}
+	}
+}
