@@ -22,6 +22,9 @@ namespace SqlFunctions
 
 		public void v(byte[] value) { SetBytes(value); }
 
+		// HashComputer.GetHash's CopyFrom(bytes, count): as SetBytes
+		public void CopyFrom(byte[] value, int count) { SetBytes(value, count); }
+
 		public void G(byte[] value, int count) { SetBytes(value, count); }
 
 		// CryptoHelpers.StoreEncodedBlock's Q(text): holds the text, as SetString

@@ -37,6 +37,12 @@ namespace SqlFunctions
 			return System.Text.Encoding.UTF8.GetString(data);
 		}
 
+		// HashComputer.ProcessStream: count bytes of a buffer from offset, a copy (SubArray)
+		public static byte[] Slice(byte[] value, int offset, int count)
+		{
+			return SubArray(value, offset, count);
+		}
+
 		private static void CheckHex(int code)
 		{
 			if (code != 8)
