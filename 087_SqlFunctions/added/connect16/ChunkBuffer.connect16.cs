@@ -16,8 +16,13 @@ namespace SqlFunctions
 		// RsaSigner.SetInputData/SetHashValue: holds a copy of the bytes (null empties)
 		public void SetBytes(byte[] value) { this.data = value == null ? new byte[0] : (byte[])value.Clone(); }
 
-		// CryptoHelpers.ConvertEncoding's m(bytes, count): holds the first count bytes
+		// CryptoHelpers.ConvertEncoding's m(bytes, count), RandomBytesGenerator's SetBytes(bytes, count): holds the first count bytes
 		public void m(byte[] value, int count) { this.data = new byte[count]; Array.Copy(value, this.data, count); }
+
+		public void SetBytes(byte[] value, int count) { m(value, count); }
+
+		// RandomBytesGenerator.FillRandomBytes: the length changed, the bytes held kept up to it, zeros after
+		public void Resize(int length) { Array.Resize(ref this.data, length); }
 
 		// CryptoHelpers.ConvertEncoding's L(bytes): holds the bytes, as SetBytes
 		public void L(byte[] value) { SetBytes(value); }
