@@ -12,40 +12,10 @@ using System;
 
 namespace SqlFunctions
 {
-	// From ConnectionHelper.cs:
-	internal static partial class ConnectionHelper
-	{
-		/// <summary>The app credentials and OAuth endpoints of a server version: the product's values are not in the
-		/// snapshot, so none is known (empty), and the OAuth steps ask for the connection's own.</summary>
-		public static string GetApiKey(string serverVersion)
-		{
-			return string.Empty;
-		}
-
-		public static string GetClientSecret(string serverVersion)
-		{
-			return string.Empty;
-		}
-
-		public static string GetAuthorizeUrl(string serverVersion)
-		{
-			return string.Empty;
-		}
-
-		public static string GetTokenUrl(string serverVersion)
-		{
-			return string.Empty;
-		}
-	}
-
 	// From CoreInterfaces.knot.cs:
 	internal partial interface DataRow2
 	{
 		System.Collections.ArrayList gR() { return this.GetValueList(); }
-
-		string[] GetMatchingKeys(string pattern) { return this.GetNames(pattern); }
-
-		void SetValue(string key, string value) { this.SetText(key, value); }
 
 		System.Collections.ArrayList GetValueList();
 	}
@@ -143,16 +113,6 @@ namespace SqlFunctions
 		public IConfigStore m() { return this.GetTokenStore(); }
 
 		public int vo() { return this.GetTimeoutSeconds(); }
-	}
-
-	// From RequestExecutor.cs:
-	internal partial class RequestExecutor
-	{
-		public void SetUrl(string value) { body = value; }
-
-		public string GetContentType() { return contentType; }
-
-		public void Reset() { body = null; contentType = ""; }
 	}
 
 	// From Rows.connect6.cs:
