@@ -289,6 +289,11 @@ namespace DataAccess
 			this.useTransactions = useTransactions;
 		}
 
+		// BatchDataAdapter's Y and GoogleAnalyticsBatchCommand's Configure: 087's BatchingDataAdapter passes the first execution
+		// to SetUseTransactions at the same place.
+		public void Y(bool firstExecution) { SetUseTransactions(firstExecution); }
+		public void Configure(bool firstExecution) { SetUseTransactions(firstExecution); }
+
 		// 087's ExecuteBatches: one bulk statement per staged table of the kind, then the results table's rows spread over
 		// that table's operations (a row covers its affected count of operations, at least one).
 		private void ExecuteBatches(int statementType)
