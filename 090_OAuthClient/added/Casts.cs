@@ -13,7 +13,7 @@ namespace OAuthClient
 	/// The conversion settings of a replication that the casts read: the date/time text format (aoz, empty for the
 	/// cast's own), the culture name of numbers (apa, empty for the invariant culture) and UTC output of dates (I).
 	/// </summary>
-	internal sealed class CastContext
+	internal sealed partial class CastContext
 	{
 		internal string aoz = "";
 		internal string apa = "";

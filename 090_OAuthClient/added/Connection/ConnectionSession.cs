@@ -147,7 +147,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>Whether a table exists in an access (g).</summary>
-	internal static class ColumnDefinitionFactory
+	internal static partial class ColumnDefinitionFactory
 	{
 		public static bool g(IDataAccess access, SqlTable table)
 		{

@@ -90,6 +90,7 @@ namespace OAuthClient
 				return GetLastIdentityResult(lastModifiedTable);
 			}
 			DbCommand command = anr.CreateCommand();
+			command.Transaction = transaction;
 			command.CommandText = text;
 			SetCommandTimeout(command, statement.GetTimeout() > 0 ? statement.GetTimeout() : commandTimeout);
 			if (parameters != null && parameters.Size() > 0)

@@ -32,20 +32,14 @@
 //   hm/F SqliteDataAccess's primary/foreign key readers (087's SqliteDatabaseProvider.ReadSqlitePrimaryKeys/
 //   ReadSqliteForeignKeys); bek.E 087's SqliteConnectionFactory.H (the SQLite ADO.NET factory).
 // A trial of the out-files with this file shows their bodies' calls on the base, CastContext (087's ParseOptions)
-// and types no part holds (XDe, ColumnMatch, RowWriter, TableBackupBase, beZ, FullSyncHandler, CacheHelper, ...).
+// and types no part holds (XDe, beZ, FullSyncHandler, ...). In the build since rest15d (added/rest15d/): ReplicationBase, ReplicationResult and TableReplicator with its helpers.
 using System.Data;
 using System.Data.Common;
 using EvdeFen.Sql;
 namespace OAuthClient
 {
-	// 087's BulkTransfer (CreateCacheHandler; its BulkCacheWriter is 090's TableReplicator): SqliteDataAccess.CreateLogger, PostgreSqlProvider.GetDialect.
-	internal class ReplicationBase { }
-
 	// RedshiftMetadataConnector's name of ReplicationBase (its GetDialect is PostgreSqlProvider's).
 	internal class SqlDialect : ReplicationBase { }
-
-	// 087's ValidationResult (ApplyColumnTypeChanges): CsvDataAccess/SqliteDataAccess.PrepareResultSet.
-	internal class ReplicationResult { }
 
 	// The same role: MySqlDataAccess.nQ, RedshiftMetadataConnector.ApplyColumnAlterationRules.
 	internal class ColumnChangeResult : ReplicationResult { }
