@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.Common;
 using MelmeTro;
 using EvdeFen.Sql;
+using StatementType = EvdeFen.Sql.StatementType;
 
 namespace OAuthClient
 {

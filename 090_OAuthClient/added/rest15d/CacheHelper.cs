@@ -1,9 +1,10 @@
+global using ColumnMatcher = OAuthClient.CacheHelper;
 using System;
 using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-	// 087's TableOperations as TableReplicator and its writers and backups call it.
+	// 087's TableOperations as TableReplicator and its writers and backups call it (ColumnMatcher is TeradataProvider's name of it).
 	internal static class CacheHelper
 	{
 		// 087 NamesMatch.
@@ -61,6 +62,32 @@ namespace OAuthClient
 		// 087 DropTable and RenameTable.
 		public static void Drop(DataAccessBase cache, SqlTable table) => Execute(cache, "DROP TABLE " + cache.BuildTableName(table));
 		public static void Rename(DataAccessBase cache, SqlTable table, SqlTable newTable) => Execute(cache, "ALTER TABLE " + cache.BuildTableName(table) + " RENAME TO " + cache.hQ(newTable.GetName()));
+
+		// 087 CreateTable: a table of the given type (and ON COMMIT kind) with nullable columns (no keys when a is 1).
+		public static void d(DataAccessBase cache, SqlTable table, ColumnInfo[] columns, string tableType, string commitType, CastContext options)
+		{
+			SqlCollection<SqlColumnDefinition> definitions = new SqlCollection<SqlColumnDefinition>();
+			foreach (ColumnInfo column in columns)
+			{
+				SqlColumnDefinition definition = ColumnDefinitionFactory.P(column);
+				definition.IsNullable = true;
+				if (options.a == 1) definition.IsKey = false;
+				definitions.Add(definition);
+			}
+			SqlCreateTableStatement statement = new SqlCreateTableStatement(null);
+			statement.SetTable(table);
+			statement.SetTableType(tableType);
+			statement.SetCommitType(commitType);
+			statement.SetColumnDefinition(definitions);
+			Execute(cache, SqlBuilder.CreateBuilder("Sqlite").Build(statement));
+		}
+
+		// 087 IsKeyColumn: with a pseudo key (apg 1) the columns named in api, else the column's key flag.
+		public static bool H(ColumnInfo column, CastContext options)
+		{
+			if (options.apg != 1) return column.GetIsKey();
+			return options.api != null && Array.Exists(options.api, name => StringUtil2.kC(column.GetColumnName(), name));
+		}
 
 		// Runs a statement without values on the cache.
 		public static void Execute(DataAccessBase cache, string sql)

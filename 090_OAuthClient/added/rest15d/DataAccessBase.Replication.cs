@@ -17,21 +17,21 @@ namespace OAuthClient
 		private DbTransaction transaction;
 
 		// 087's RealDbDataAccessBase.BeginTransaction, CommitTransaction, RollbackTransaction.
-		public void BeginTransaction()
+		public virtual void BeginTransaction()
 		{
 			Us();
 			Y("Invoking beginTransaction. SQL: ", amf);
 			transaction = anr.BeginTransaction();
 		}
 
-		public void CommitTransaction()
+		public virtual void CommitTransaction()
 		{
 			Us();
 			Y("Invoking commitTransaction. ", amf);
 			if (transaction != null) { transaction.Commit(); transaction = null; }
 		}
 
-		public void RollbackTransaction()
+		public virtual void RollbackTransaction()
 		{
 			Us();
 			Y("Invoking rollbackTransaction. ", amf);

@@ -38,9 +38,6 @@ using System.Data.Common;
 using EvdeFen.Sql;
 namespace OAuthClient
 {
-	// RedshiftMetadataConnector's name of ReplicationBase (its GetDialect is PostgreSqlProvider's).
-	internal class SqlDialect : ReplicationBase { }
-
 	// The same role: MySqlDataAccess.nQ, RedshiftMetadataConnector.ApplyColumnAlterationRules.
 	internal class ColumnChangeResult : ReplicationResult { }
 
@@ -63,11 +60,6 @@ namespace OAuthClient
 		// 087 BuildConnectionString.
 		protected internal virtual string BuildConnectionString(VariableDictionary<string, string> properties) => default;
 
-		// 087 CreateCacheHandler.
-		protected internal virtual ReplicationBase CreateLogger() => GetDialect();
-		protected internal virtual ReplicationBase GetDialect() => CreateColumnTypeChanger();
-		protected internal virtual SqlDialect CreateColumnTypeChanger() => default;
-
 		// 087 CreateCacheStatement.
 		public virtual ISyncHandler GetSyncHandler(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
 		public virtual ChangeTracker GetChangeTracker(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
@@ -77,12 +69,6 @@ namespace OAuthClient
 		public virtual ColumnChangeResult nQ(IResultSet results, SqlTable table, CastContext context) => ApplyColumnAlterationRules(results, table, context);
 		public virtual ColumnChangeResult ApplyColumnAlterationRules(IResultSet results, SqlTable table, CastContext context) => ApplyKeyMetadata(results, table, context) as ColumnChangeResult;
 		public virtual ReplicationResult ApplyKeyMetadata(IResultSet results, SqlTable table, CastContext context) => default;
-
-		// 087 MergeRows.
-		public virtual void MergeTable(SqlTable target, SqlTable source, CastContext context) => MergeTables(target, source, context);
-		public virtual void MergeTables(SqlTable target, SqlTable source, CastContext context) => MergeTableData(target, source, context);
-		public virtual void MergeTableData(SqlTable target, SqlTable source, CastContext context) => MergeTempTable(target, source, context);
-		public virtual void MergeTempTable(SqlTable target, SqlTable source, CastContext context) { }
 
 		// 087 MergeRowsByKey (088's MergeTableRows).
 		public virtual void SyncTable(SqlTable target, SqlTable source, CastContext context) => SyncTables(target, source, context);
@@ -94,12 +80,6 @@ namespace OAuthClient
 		// 088's MergeTablesByColumns (MySqlDataAccess, SynapseProvider).
 		public virtual void UpsertRows(SqlTable target, SqlTable source, ColumnInfo[] columns, ColumnInfo[] tableColumns, CastContext context) => ExecuteMerge(target, source, columns, tableColumns, context);
 		public virtual void ExecuteMerge(SqlTable target, SqlTable source, ColumnInfo[] columns, ColumnInfo[] tableColumns, CastContext context) { }
-
-		// 087 CreateTempTable.
-		public virtual SqlTable CreateEmptyCopy(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => CreateTableLike(source, target, dropExisting, context);
-		public virtual SqlTable CreateTableLike(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => CreateTempTable(source, target, dropExisting, context);
-		public virtual SqlTable CreateTempTable(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => CreateLocalTempTable(source, target, dropExisting, context);
-		public virtual SqlTable CreateLocalTempTable(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => default;
 
 		// 087 CreateTempTableAs.
 		public virtual void CreateTempCopy(SqlTable table, string select, string groupBy, bool temporary) => CreateTempTableAs(table, select, groupBy, temporary);
@@ -148,7 +128,6 @@ namespace OAuthClient
 		// The statement: 087's PrepareQuery/ExecuteQuery, CommitTransaction, SetCommandTimeout,
 		// AddParameter, RewriteStoredProcedureText; 087's BuildStatementText (RedshiftMetadataConnector's RenderStatement, DatabricksDataAccess's and SnowflakeDataProvider's RewriteStatement, TeradataProvider's ConvertStatementToSql).
 		public virtual PreparedResult PrepareQuery(IDataStatement statement) => default;
-		public virtual void CommitTransaction() { }
 
 
 		// 087 GetParameterName2.
