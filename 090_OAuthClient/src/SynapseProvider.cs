@@ -3,6 +3,7 @@ using MelmeTro;
 using EvdeFen.Sql;
 using System.Data;
 using System.Data.Common;
+using StatementType = EvdeFen.Sql.StatementType;
 
 namespace OAuthClient
 {

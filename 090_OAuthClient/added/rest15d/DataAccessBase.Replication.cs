@@ -10,6 +10,8 @@ namespace OAuthClient
 		public bool apq;
 		// No 087 field (TableReplicator.AlterSchema): the provider adds all new columns in one statement.
 		public bool apu;
+		// No 087 fields: SynapseProvider clears S, DatabricksDataAccess and MySqlDataAccess set apt; no ported code reads them.
+		public bool S = true, apt;
 	}
 
 	internal abstract partial class DataAccessBase
@@ -37,6 +39,9 @@ namespace OAuthClient
 			Y("Invoking rollbackTransaction. ", amf);
 			if (transaction != null) { transaction.Rollback(); transaction = null; }
 		}
+
+		// 087's GetDbConnection.
+		protected internal DbConnection j() => anr;
 
 		// 087's GetTransaction (the commands join the open transaction).
 		protected internal DbTransaction GetTransaction() => transaction;

@@ -38,9 +38,6 @@ using System.Data.Common;
 using EvdeFen.Sql;
 namespace OAuthClient
 {
-	// The same role: MySqlDataAccess.nQ, RedshiftMetadataConnector.ApplyColumnAlterationRules.
-	internal class ColumnChangeResult : ReplicationResult { }
-
 	// 087's DataRowCursor (RecordReader, in the build) in RedshiftMetadataConnector.GetDefaultCatalog/GetDefaultSchema/CreateProcedureParameter.
 	internal class DataReaderWrapper : RecordReader { public DataReaderWrapper(DataTable table) : base(table) { } }
 
@@ -64,41 +61,13 @@ namespace OAuthClient
 		public virtual ISyncHandler GetSyncHandler(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
 		public virtual ChangeTracker GetChangeTracker(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
 
-		// 087 ApplyColumnTypeChanges.
-		public virtual ReplicationResult PrepareResultSet(IResultSet results, SqlTable table, CastContext context) => nQ(results, table, context);
-		public virtual ColumnChangeResult nQ(IResultSet results, SqlTable table, CastContext context) => ApplyColumnAlterationRules(results, table, context);
-		public virtual ColumnChangeResult ApplyColumnAlterationRules(IResultSet results, SqlTable table, CastContext context) => ApplyKeyMetadata(results, table, context) as ColumnChangeResult;
-		public virtual ReplicationResult ApplyKeyMetadata(IResultSet results, SqlTable table, CastContext context) => default;
-
-		// 087 MergeRowsByKey (088's MergeTableRows).
-		public virtual void SyncTable(SqlTable target, SqlTable source, CastContext context) => SyncTables(target, source, context);
-		public virtual void SyncTables(SqlTable target, SqlTable source, CastContext context) => ApplySyncChanges(target, source, context);
-		public virtual void ApplySyncChanges(SqlTable target, SqlTable source, CastContext context) => ExecuteMerge(target, source, context);
-		public virtual void ExecuteMerge(SqlTable target, SqlTable source, CastContext context) => ApplyChanges(target, source, context);
-		public virtual void ApplyChanges(SqlTable target, SqlTable source, CastContext context) { }
-
-		// 088's MergeTablesByColumns (MySqlDataAccess, SynapseProvider).
-		public virtual void UpsertRows(SqlTable target, SqlTable source, ColumnInfo[] columns, ColumnInfo[] tableColumns, CastContext context) => ExecuteMerge(target, source, columns, tableColumns, context);
-		public virtual void ExecuteMerge(SqlTable target, SqlTable source, ColumnInfo[] columns, ColumnInfo[] tableColumns, CastContext context) { }
-
-		// 087 CreateTempTableAs.
-		public virtual void CreateTempCopy(SqlTable table, string select, string groupBy, bool temporary) => CreateTempTableAs(table, select, groupBy, temporary);
-		public virtual void CreateTempTableAs(SqlTable table, string select, string groupBy, bool temporary) => CreateTempTableFromQuery(table, select, groupBy, temporary);
-		public virtual void CreateTempTableFromQuery(SqlTable table, string select, string groupBy, bool temporary) { }
-
 		// 087 DropTable, GetDeletedRowTable (DatabricksDataAccess's CreateTempTable of three arguments).
-		public virtual void DropTempTable(SqlTable table, bool ifExists) { }
-		public virtual SqlTable CreateTempTable(SqlTable table, string select, ItemList<string> keys) => default;
 
 		// 087 TruncateTableName.
 		public virtual SqlTable ResolveTableAlias(SqlTable table, bool temporary) => ResetTableAlias(table, temporary);
 		public virtual SqlTable ResetTableAlias(SqlTable table, bool temporary) => default;
 
 		// 087 GetTempTableKeyword, BuildUpdateJoin, LockTables, UnlockTables.
-		public virtual string GetTemporaryKeyword(bool temporary) => GetTempKeyword(temporary);
-		public virtual string GetTempKeyword(bool temporary) => default;
-		public virtual string BuildUpdateJoin(SqlTable table, string column, string select, ItemList<string> keys) => BuildUpdateWhereExists(table, column, select, keys);
-		public virtual string BuildUpdateWhereExists(SqlTable table, string column, string select, ItemList<string> keys) => default;
 		public virtual void LockTables(ItemList<SqlTable> tables, int lockType) { }
 		public virtual void UnlockTables() { }
 
@@ -122,8 +91,6 @@ namespace OAuthClient
 		protected internal virtual string GetDefaultCatalog(DataReaderWrapper reader) => default;
 		protected internal virtual string GetDefaultSchema(DataReaderWrapper reader) => default;
 		protected internal virtual SpParameterInfo CreateProcedureParameter(DataReaderWrapper reader, string catalog, string schema, string procedure) => default;
-		protected internal virtual string[] GetDefaultCatalogAndSchema() => GetCatalogAndSchemaNames();
-		protected internal virtual string[] GetCatalogAndSchemaNames() => default;
 
 		// The statement: 087's PrepareQuery/ExecuteQuery, CommitTransaction, SetCommandTimeout,
 		// AddParameter, RewriteStoredProcedureText; 087's BuildStatementText (RedshiftMetadataConnector's RenderStatement, DatabricksDataAccess's and SnowflakeDataProvider's RewriteStatement, TeradataProvider's ConvertStatementToSql).
@@ -135,8 +102,6 @@ namespace OAuthClient
 		// The values: 087 ConvertValue, ReadDataValue, MapDbType, GetTypeCodeByName, ReadSchemaMetaInfo.
 
 		// 088's IsLocalDateTimeType (SnowflakeDataProvider); SynapseProvider's identifier suffix ("") has no twin slot.
-		protected internal virtual bool IsTimestampNtzType(string typeName) => default;
-		public virtual string GetIdentifierSuffix(bool withSchema) => default;
 
 		// RedshiftMetadataConnector's cut of a text to a byte length in UTF-8 (no 087 slot).
 		public virtual string TruncateUtf8(string value, int maxBytes, bool[] truncated) => default;
