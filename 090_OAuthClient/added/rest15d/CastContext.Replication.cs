@@ -10,11 +10,13 @@ namespace OAuthClient
 		internal int apb;
 		public bool P(int flag) => (apb & flag) > 0;
 		// 087 validationFlags / HasValidationFlag: 1 truncate existing, 2/4 retain extra columns, 8/16/32 use the existing name/size/type.
-		internal int aph = 58;
-		public bool x(int flag) => (aph & flag) > 0;
+		internal int w = 58;
+		public bool x(int flag) => (w & flag) > 0;
 		// 087 quoted, trimValues, separator (the dropped column), verbose (keep the state between calls).
 		internal bool U, ape, aou;
 		internal string q;
+		// 087 compact (DatabricksDataAccess merges in two statements when it and U are set).
+		internal bool y;
 		// 087 debug (history mode), trace, useAlias.
 		internal bool e, J = true, aoy;
 		// No 087 field: in history mode TableReplicator.ResolveAction returns insert-only (3) when F is set.

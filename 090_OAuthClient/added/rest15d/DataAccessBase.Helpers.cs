@@ -36,8 +36,39 @@ namespace OAuthClient
 		// 087's BuildTableName as the subclasses call it.
 		public string JO(SqlTable table) => BuildTableName(table);
 
+		// 087's MaxIdentifierLength ("tablenamemaxsize"; -1 none).
+		protected internal int L = -1;
+
+		// 087's TruncateName/TruncateTable: a table name longer than maxLength is cut and ends in _ and four hex digits of its hash.
+		protected internal static SqlTable Id(SqlTable table, int maxLength)
+		{
+			string name = table.GetName();
+			if (name.Length <= maxLength || maxLength <= 0) return table;
+			string suffix = "_" + ((uint)name.GetHashCode() % 65535u).ToString("X4");
+			name = name.Substring(0, Math.Max(maxLength - suffix.Length, 0)) + suffix;
+			return new SqlTable(table.GetCatalog(), table.GetSchema(), name, table.HasAlias() ? table.GetAlias() : null, table.GetJoin(), table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), table.GetCrossApply(), table.GetPivot());
+		}
+
+		// 087's GetHashSuffix: the hash of catalog_schema_table without its sign.
+		public string B(string catalog, string schema, string table)
+		{
+			int hash = (catalog + "_" + schema + "_" + table).GetHashCode();
+			return "" + (hash > 0 ? hash : -hash);
+		}
+
+		// 087's ConvertValue, DropTable and CreateTempTableAs as the subclasses call them.
+		public object nL(object value, int type, int scale) => ConvertValue(value, type, scale);
+		public void mI(SqlTable table, bool ifExists) => DropTempTable(table, ifExists);
+		public void X(SqlTable table, string select, string groupBy, bool temporary) => CreateTempCopy(table, select, groupBy, temporary);
+
 		// 087's GetParent: the access a nested access hands its work to; 090's accesses stand alone.
 		protected internal DataAccessBase g() => null;
+	}
+
+	// DatabricksDataAccess's name of the ADD COLUMN option (087 compares with 0, SqlAlterOptions.ADD_COLUMN).
+	internal static class AlterOption
+	{
+		public const SqlAlterOptions AddColumn = SqlAlterOptions.ADD_COLUMN;
 	}
 
 	// 087's ErrorFactory2: a the error of a code (087 d), q the formatted message (087 b).
