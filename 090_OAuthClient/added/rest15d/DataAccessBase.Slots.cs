@@ -11,6 +11,9 @@ namespace OAuthClient
 	// added/rest14/knot with 087's base bodies (each name chained to the next as the subclasses call them).
 	// SqlDialect is RedshiftMetadataConnector's and TeradataProvider's name of ReplicationBase, ColumnChangeResult
 	// MySqlDataAccess's, RedshiftMetadataConnector's and SynapseProvider's name of ReplicationResult.
+	// 087's DataRowCursor (RecordReader) as RedshiftMetadataConnector reads it.
+	internal class DataReaderWrapper : RecordReader { public DataReaderWrapper(DataTable table) : base(table) { } }
+
 	internal abstract partial class DataAccessBase
 	{
 		// 087 CreateCacheHandler: the cache writer, logging at the connection's Verbosity (else the error level).
@@ -197,8 +200,114 @@ namespace OAuthClient
 		// No 087 slot: the text a provider appends to the identifier of a check column (SynapseProvider's is "" too).
 		public virtual string GetIdentifierSuffix(bool withSchema) => "";
 
-		// No 087 slot: the default catalog and schema from the sys_options (RedshiftMetadataConnector, SynapseProvider); none by default.
+		// 087 QuerySysConnectionInfo: the catalog and schema connection properties that sys_options names (default
+		// "catalog" and "schema"), read from sys_connection_properties.
 		protected internal virtual string[] GetDefaultCatalogAndSchema() => GetCatalogAndSchemaNames();
-		protected internal virtual string[] GetCatalogAndSchemaNames() => null;
+		protected internal virtual string[] GetCatalogAndSchemaNames()
+		{
+			string catalogProperty = "catalog", schemaProperty = "schema";
+			foreach (string[] row in ReadNameValues("select * from sys_options", "sys_options"))
+			{
+				if (StringUtil2.kC(row[0], "CatalogProperty")) catalogProperty = StringUtil2.kq(row[1], catalogProperty);
+				if (StringUtil2.kC(row[0], "SchemaProperty")) schemaProperty = StringUtil2.kq(row[1], schemaProperty);
+			}
+			string[] result = new string[2];
+			foreach (string[] row in ReadNameValues("select * from sys_connection_properties", "sys_connection_properties"))
+			{
+				if (StringUtil2.kC(row[0], catalogProperty)) result[0] = StringUtil2.kq(row[1], null);
+				else if (StringUtil2.kC(row[0], schemaProperty)) result[1] = StringUtil2.kq(row[1], null);
+			}
+			return result;
+		}
+
+		// The Name and Value columns of a sys_ table.
+		private ItemList<string[]> ReadNameValues(string query, string table)
+		{
+			ItemList<string[]> rows = new ItemList<string[]>();
+			try
+			{
+				using (DbCommand command = j().CreateCommand())
+				{
+					command.CommandText = query;
+					using (DbDataReader reader = command.ExecuteReader())
+					{
+						while (reader.Read()) rows.Add(new[] { reader["Name"].ToString(), reader["Value"].ToString() });
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Y("Failed to get the " + table + " info, error message: " + StringUtil2.wZ(ex), 3);
+				throw;
+			}
+			return rows;
+		}
+
+		// 087 GetSysConnectionInfo: the default catalog and schema when the settings include them (t), else none.
+		protected internal virtual string[] GetSupportedFeatures() => LO().t ? GetDefaultCatalogAndSchema() : new string[2];
+
+		// 087 CreateDialect is abstract; these are the subclasses' names of it that return a ProviderInfo.
+		protected internal virtual ProviderInfo CreateConnection(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderInfo(provider, connectionString, properties);
+		protected internal virtual ProviderInfo GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties) => throw new NotSupportedException(GetType().Name + " makes no provider.");
+
+		// 087 BuildConnectionString (abstract there).
+		protected internal virtual string BuildConnectionString(VariableDictionary<string, string> properties) => throw new NotSupportedException(GetType().Name + " builds no connection string.");
+
+		// No 087 slot: the server product's name (PostgreSQL, Redshift, MySQL); the provider name unless a subclass knows it.
+		public virtual string GetProductName() => GetDatabaseProductName();
+		public virtual string GetDatabaseProductName() => GetProviderName();
+
+		// 087 CreateCacheStatement: no change reader unless a provider has one.
+		public virtual ISyncHandler GetSyncHandler(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => null;
+		public virtual ChangeTracker GetChangeTracker(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => null;
+
+		// 087 TruncateTableName: the name cut to L (see Id).
+		public virtual SqlTable ResolveTableAlias(SqlTable table, bool temporary) => ResetTableAlias(table, temporary);
+		public virtual SqlTable ResetTableAlias(SqlTable table, bool temporary) => L > 0 && table.GetName().Length > L ? Id(table, L) : table;
+
+		// 087 LockTables, UnlockTables.
+		public virtual void LockTables(ItemList<SqlTable> tables, int lockType) => throw hL("Locking tables is not supported.");
+		public virtual void UnlockTables() => throw hL("Unlocking tables is not supported.");
+
+		// 087 PrepareUpsertCommand, SetUpsertParameters: not supported unless a provider upserts.
+		public virtual DbCommand CreateReplaceCommand(SqlTable table, ColumnInfo[] columns, int[] mapping, out DataTable values) => throw hL("'Prepare Upsert Statement' operation is not supported in '" + GetProviderName() + "' database.");
+		public virtual void AddRow(DataTable values, object[] row) => throw hL("'Set Upsert Statement Parameters' operation is not supported in '" + GetProviderName() + "' database.");
+
+		// 087 CreateDataAdapter: an adapter of the connection's provider factory.
+		protected internal virtual DbDataAdapter GetDataAdapter()
+		{
+			DbProviderFactory factory = anr == null ? null : DbProviderFactories.GetFactory(anr);
+			if (factory == null) throw hL("Getting the DbProviderFactory is failed.");
+			return factory.CreateDataAdapter();
+		}
+
+		// 087 GetCatalogs, GetSchemas (none), GetPrimaryKeys, GetForeignKeys (empty); GetProcedures, GetFunctions and
+		// GetFunctionParameters give none here (087 reads the ADO.NET Procedures schema; every 090 subclass gives its own).
+		public virtual CatalogInfo[] GetCatalogs() => null;
+		public virtual SchemaInfo[] GetSchemas(string catalog) => null;
+		public virtual PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table) => new PrimaryKeyInfo[0];
+		public virtual ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int kind) => new ForeignKeyInfo[0];
+		public virtual SpInfo[] GetProcedures(string catalog, string schema, string procedure) => new SpInfo[0];
+		public virtual SpInfo[] GetFunctions(string catalog, string schema, string function) => new SpInfo[0];
+		public virtual SpParameterInfo[] GetFunctionParameters(string catalog, string schema, string function) => new SpParameterInfo[0];
+
+		// 087 GetCatalogName2, GetProcedureCatalog and ReadProcedureParameterInfo over the wrapper RedshiftMetadataConnector reads.
+		protected internal virtual string GetDefaultCatalog(DataReaderWrapper reader) => GetCatalogName(reader);
+		protected internal virtual string GetDefaultSchema(DataReaderWrapper reader) => GetDatabaseName(reader);
+		protected internal virtual SpParameterInfo CreateProcedureParameter(DataReaderWrapper reader, string catalog, string schema, string procedure) => ReadProcedureParameterInfo(reader, catalog, schema, procedure);
+
+		// 087 PrepareQuery: no prepared result unless a provider prepares.
+		public virtual PreparedResult PrepareQuery(IDataStatement statement) => null;
+
+		// No 087 slot (RedshiftMetadataConnector): the text cut to maxBytes of UTF-8 at a character boundary; truncated[0] tells whether it was cut.
+		public virtual string TruncateUtf8(string value, int maxBytes, bool[] truncated)
+		{
+			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(value);
+			truncated[0] = bytes.Length > maxBytes;
+			if (!truncated[0]) return value;
+			int end = maxBytes;
+			while (end > 0 && (bytes[end] & 0xC0) == 0x80) end--;
+			return System.Text.Encoding.UTF8.GetString(bytes, 0, end);
+		}
 	}
 }

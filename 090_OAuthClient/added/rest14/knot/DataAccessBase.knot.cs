@@ -38,73 +38,8 @@ using System.Data.Common;
 using EvdeFen.Sql;
 namespace OAuthClient
 {
-	// 087's DataRowCursor (RecordReader, in the build) in RedshiftMetadataConnector.GetDefaultCatalog/GetDefaultSchema/CreateProcedureParameter.
-	internal class DataReaderWrapper : RecordReader { public DataReaderWrapper(DataTable table) : base(table) { } }
-
 	internal abstract partial class DataAccessBase
 	{
-		// The server product ("PostgreSQL", "Redshift", MySqlDataAccess's productName).
-		public virtual string GetProductName() => GetDatabaseProductName();
-		public virtual string GetDatabaseProductName() => default;
-
-		// 087 GetSysConnectionInfo.
-		protected internal virtual string[] GetSupportedFeatures() => default;
-
-		// 087 CreateDialect(provider, connection string, properties).
-		protected internal virtual ProviderInfo CreateConnection(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderInfo(provider, connectionString, properties);
-		protected internal virtual ProviderInfo GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties) => default;
-
-		// 087 BuildConnectionString.
-		protected internal virtual string BuildConnectionString(VariableDictionary<string, string> properties) => default;
-
-		// 087 CreateCacheStatement.
-		public virtual ISyncHandler GetSyncHandler(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
-		public virtual ChangeTracker GetChangeTracker(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
-
-		// 087 DropTable, GetDeletedRowTable (DatabricksDataAccess's CreateTempTable of three arguments).
-
-		// 087 TruncateTableName.
-		public virtual SqlTable ResolveTableAlias(SqlTable table, bool temporary) => ResetTableAlias(table, temporary);
-		public virtual SqlTable ResetTableAlias(SqlTable table, bool temporary) => default;
-
-		// 087 GetTempTableKeyword, BuildUpdateJoin, LockTables, UnlockTables.
-		public virtual void LockTables(ItemList<SqlTable> tables, int lockType) { }
-		public virtual void UnlockTables() { }
-
-		// 087 PrepareUpsertCommand, SetUpsertParameters, CreateDataAdapter.
-		public virtual DbCommand CreateReplaceCommand(SqlTable table, ColumnInfo[] columns, int[] mapping, out DataTable values) { values = null; return null; }
-		public virtual void AddRow(DataTable values, object[] row) { }
-		protected internal virtual DbDataAdapter GetDataAdapter() => default;
-
-		// The metadata: 087's public GetCatalogs ... GetProcedureParameters (GetColumns without the column filter there);
-		// the protected GetTables(catalog, schema, bool) is 087's ReadTableInfos.
-		public virtual CatalogInfo[] GetCatalogs() => default;
-		public virtual SchemaInfo[] GetSchemas(string catalog) => default;
-		public virtual PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table) => default;
-		public virtual ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int kind) => default;
-		public virtual IndexInfo[] GetIndexes(string catalog, string schema, string table) => default;
-		public virtual SpInfo[] GetProcedures(string catalog, string schema, string procedure) => default;
-		public virtual SpInfo[] GetFunctions(string catalog, string schema, string function) => default;
-		public virtual SpParameterInfo[] GetFunctionParameters(string catalog, string schema, string function) => default;
-
-		// 087 GetCatalogName2, GetSchemaName2, GetProcedureCatalog (RedshiftMetadataConnector's GetDefaultSchema, PostgreSqlProvider's GetDatabaseName: both give the database name as 087's twins' GetProcedureCatalog do), ReadProcedureParameterInfo, GetDefaultCatalogAndSchema.
-		protected internal virtual string GetDefaultCatalog(DataReaderWrapper reader) => default;
-		protected internal virtual string GetDefaultSchema(DataReaderWrapper reader) => default;
-		protected internal virtual SpParameterInfo CreateProcedureParameter(DataReaderWrapper reader, string catalog, string schema, string procedure) => default;
-
-		// The statement: 087's PrepareQuery/ExecuteQuery, CommitTransaction, SetCommandTimeout,
-		// AddParameter, RewriteStoredProcedureText; 087's BuildStatementText (RedshiftMetadataConnector's RenderStatement, DatabricksDataAccess's and SnowflakeDataProvider's RewriteStatement, TeradataProvider's ConvertStatementToSql).
-		public virtual PreparedResult PrepareQuery(IDataStatement statement) => default;
-
-
-		// 087 GetParameterName2.
-
-		// The values: 087 ConvertValue, ReadDataValue, MapDbType, GetTypeCodeByName, ReadSchemaMetaInfo.
-
-		// 088's IsLocalDateTimeType (SnowflakeDataProvider); SynapseProvider's identifier suffix ("") has no twin slot.
-
-		// RedshiftMetadataConnector's cut of a text to a byte length in UTF-8 (no 087 slot).
-		public virtual string TruncateUtf8(string value, int maxBytes, bool[] truncated) => default;
-
+		// All slots are in the build since rest15d (added/rest15d/DataAccessBase.Slots.cs).
 	}
 }
