@@ -362,7 +362,7 @@ namespace OAuthClient
                     // The extended properties are passed as a name followed by its value.
                     extendedProperties.Add("SystemDataType");
                     extendedProperties.Add(internalType);
-                    ColumnInfo columnInfo = new ColumnInfo(ordinal, catalog, schema, tableName, columnName, dataType, 0, length, precision, scale, isGenerated, isSearchable: true, isHidden, isNullable, isReadOnly, isKey, isAutoIncrement, description, null, extendedProperties);
+                    ColumnInfo columnInfo = new ColumnInfo(ordinal, catalog, schema, tableName, columnName, dataType, 0, length, precision, scale, isGenerated, true, isHidden, isNullable, isReadOnly, isKey, isAutoIncrement, description, null, extendedProperties);
                     Y(StringUtil2.ut("ColumnInfo Catalog:{0}, Schema:{1}, Name:{2}, TypeName:{3}, TypeCode:{4}, Size:{5}, Precision:{6}, Scale:{7}, IsKey:{8}", new string[9]
                     {
                         columnInfo.GetCatalogName(),
@@ -407,7 +407,7 @@ namespace OAuthClient
             string createSql = "CREATE " + tempKeyword + " TABLE " + tableName + " AS (" + sql + ")";
             try
             {
-                i(new SQLQuery(new SqlParser(createSql), SQLQuery.QueryType.CMD_UPDATE), null);
+                i(new SQLQuery(new SqlParser(createSql), QueryType.CMD_UPDATE), null);
             }
             catch (Exception ex)
             {
@@ -416,7 +416,7 @@ namespace OAuthClient
             string alterSql = "ALTER TABLE " + tableName + " ADD PRIMARY KEY(" + keys + ")";
             try
             {
-                i(new SQLQuery(new SqlParser(alterSql), SQLQuery.QueryType.CMD_UPDATE), null);
+                i(new SQLQuery(new SqlParser(alterSql), QueryType.CMD_UPDATE), null);
             }
             catch (Exception ex2)
             {
@@ -435,7 +435,7 @@ namespace OAuthClient
                 SqlParser sqlParser = new SqlParser(sql);
                 try
                 {
-                    i(new SQLQuery(sqlParser, SQLQuery.QueryType.CMD_UPDATE), null);
+                    i(new SQLQuery(sqlParser, QueryType.CMD_UPDATE), null);
                 }
                 catch (Exception ex)
                 {
@@ -486,15 +486,15 @@ namespace OAuthClient
             if (syncConfig.y && syncConfig.U)
             {
                 string sql = BuildMergeSql(to, orgi, keyColumns, false);
-                i(new SQLQuery(new SqlParser(sql), SQLQuery.QueryType.CMD_UPDATE), null);
+                i(new SQLQuery(new SqlParser(sql), QueryType.CMD_UPDATE), null);
                 string sql2 = BuildMergeSql(to, orgi, keyColumns, true);
-                i(new SQLQuery(new SqlParser(sql2), SQLQuery.QueryType.CMD_UPDATE), null);
+                i(new SQLQuery(new SqlParser(sql2), QueryType.CMD_UPDATE), null);
             }
             else if (syncConfig.Y(4))
             {
                 // In this mode only the closing update runs, and no staged rows are inserted.
                 string sql3 = BuildUpdateSql(tempTableName, originTableName, keyColumns, false);
-                i(new SQLQuery(new SqlParser(sql3), SQLQuery.QueryType.CMD_UPDATE), null);
+                i(new SQLQuery(new SqlParser(sql3), QueryType.CMD_UPDATE), null);
             }
             else
             {
@@ -502,9 +502,9 @@ namespace OAuthClient
                 // active before this batch. The insert copies every staged row, so a key with
                 // several staged changes gets several new rows.
                 string sql4 = BuildUpdateSql(tempTableName, originTableName, keyColumns, false);
-                i(new SQLQuery(new SqlParser(sql4), SQLQuery.QueryType.CMD_UPDATE), null);
+                i(new SQLQuery(new SqlParser(sql4), QueryType.CMD_UPDATE), null);
                 string sql5 = BuildUpdateSql(tempTableName, originTableName, keyColumns, true);
-                i(new SQLQuery(new SqlParser(sql5), SQLQuery.QueryType.CMD_UPDATE), null);
+                i(new SQLQuery(new SqlParser(sql5), QueryType.CMD_UPDATE), null);
             }
         }
 

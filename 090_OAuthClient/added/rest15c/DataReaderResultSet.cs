@@ -229,6 +229,13 @@ namespace OAuthClient
 		public bool B(string name) => B(name, false);
 		public bool B(string name, bool fallback) => DataAccessBase.M(Get(name), fallback);
 
+		// The same readers under the names SnowflakeDataProvider and MySqlDataAccess call: c GetStringOrDefault, D GetIntOrDefault,
+		// E GetBoolOrDefault, D() 087's ResetCursor (nothing to release: the rows are loaded).
+		public string c(string name, string fallback) => q(name, fallback);
+		public int D(string name, int fallback) => W(name, fallback);
+		public bool E(string name, bool fallback) => B(name, fallback);
+		public void D() { }
+
 		private object Get(string name)
 		{
 			if (StringUtil2.Tk(name))

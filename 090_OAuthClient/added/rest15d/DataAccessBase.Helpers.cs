@@ -1,4 +1,6 @@
+global using ExceptionFactory = OAuthClient.ErrorFactory2;
 using System;
+using System.Data.Common;
 using EvdeFen.Sql;
 
 namespace OAuthClient
@@ -33,6 +35,42 @@ namespace OAuthClient
 			}
 		}
 
+		// The same with the default behaviour.
+		protected internal void i(SQLQuery query, QueryParameterCollection parameters) => i(query, parameters, 0);
+
+		// 087's ExecuteSimpleQuery: the rows of a query on the connection, its parameters bound by name.
+		protected internal DataReaderWrapper H(string sql, QueryParameterCollection parameters)
+		{
+			DbCommand command = anr.CreateCommand();
+			command.CommandText = sql;
+			command.Transaction = transaction;
+			System.Reflection.PropertyInfo bindByName = command.GetType().GetProperty("BindByName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public);
+			bindByName?.SetValue(command, true, new object[0]);
+			SetCommandTimeout(command, commandTimeout);
+			for (int n = 0; parameters != null && n < parameters.Size(); n++)
+			{
+				AddQueryParameter(command, parameters.Get(n), n + 1);
+			}
+			Y("Invoking executeSimpleQuery. SQL: " + sql, amf);
+			return new DataReaderWrapper(command.ExecuteReader());
+		}
+
+		// 087's Connection (the open DbConnection).
+		protected internal DbConnection ConnectionInfo => anr;
+
+		// 088's GetServerVersion: the connection's server version as y (major) and the minor part, read once.
+		private ServerVersion serverVersion;
+		public ServerVersion t()
+		{
+			if (anr == null) throw hL("The connection is not open.");
+			if (serverVersion == null)
+			{
+				string[] parts = (anr.ServerVersion ?? "").Split('.');
+				serverVersion = new ServerVersion(StringUtil2.kW(parts[0], 0), parts.Length > 1 ? StringUtil2.kW(parts[1], 0) : 0);
+			}
+			return serverVersion;
+		}
+
 		// 087's BuildTableName as the subclasses call it.
 		public string JO(SqlTable table) => BuildTableName(table);
 
@@ -65,16 +103,32 @@ namespace OAuthClient
 		protected internal DataAccessBase g() => null;
 	}
 
+	// 088's PageWindow as its GetServerVersion fills it: y the major version, Minor the minor one.
+	internal sealed class ServerVersion
+	{
+		public readonly int y, Minor;
+		public ServerVersion(int major, int minor) { y = major; Minor = minor; }
+	}
+
 	// DatabricksDataAccess's name of the ADD COLUMN option (087 compares with 0, SqlAlterOptions.ADD_COLUMN).
 	internal static class AlterOption
 	{
 		public const SqlAlterOptions AddColumn = SqlAlterOptions.ADD_COLUMN;
 	}
 
-	// 087's ErrorFactory2: a the error of a code (087 d), q the formatted message (087 b).
+	// 087's ErrorFactory2: a the error of a code (087 d), q the formatted message (087 b); ExceptionFactory is SnowflakeDataProvider's name of it.
 	internal static class ErrorFactory2
 	{
 		public static Exception a(string code, string message, params object[] args) => ErrorFactory.Y(code, message, args);
 		public static string q(string message, params object[] args) => ErrorFactory.c(message, args);
+	}
+}
+
+namespace EvdeFen.Sql
+{
+	internal static partial class QueryType
+	{
+		// SnowflakeDataProvider's query kind of its DDL (088's SnowflakeAccess passes 1).
+		public const int CMD_UPDATE = 1;
 	}
 }

@@ -12,7 +12,11 @@ namespace OAuthClient
 	// SqlDialect is RedshiftMetadataConnector's and TeradataProvider's name of ReplicationBase, ColumnChangeResult
 	// MySqlDataAccess's, RedshiftMetadataConnector's and SynapseProvider's name of ReplicationResult.
 	// 087's DataRowCursor (RecordReader) as RedshiftMetadataConnector reads it.
-	internal class DataReaderWrapper : RecordReader { public DataReaderWrapper(DataTable table) : base(table) { } }
+	internal class DataReaderWrapper : RecordReader
+	{
+		public DataReaderWrapper(DataTable table) : base(table) { }
+		public DataReaderWrapper(DbDataReader reader) : base(reader) { }
+	}
 
 	internal abstract partial class DataAccessBase
 	{
