@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.Text;
 using EvdeFen.Sql;
 using MelmeTro;
+using StatementType = EvdeFen.Sql.StatementType;
 
 namespace OAuthClient {
 	/// <summary>
@@ -232,8 +233,8 @@ namespace OAuthClient {
 			return "SQLite";
 		}
 
-		protected internal override ProviderInfo CreateConnection(string providerName, string connectionString, VariableDictionary<string, string> properties) {
-			ProviderInfo ty = ProviderInfo.B("Community.CsharpSqlite.SQLiteClient.SqliteConnection");
+		protected internal override ConnectionTarget CreateConnection(string providerName, string connectionString, VariableDictionary<string, string> properties) {
+			ConnectionTarget ty = ConnectionTarget.B("Community.CsharpSqlite.SQLiteClient.SqliteConnection");
 			if (ty != null) {
 				return ty;
 			}

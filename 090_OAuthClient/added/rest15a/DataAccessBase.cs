@@ -74,10 +74,10 @@ namespace OAuthClient
 			return d;
 		}
 
-		// 087's RealDbDataAccessBase.CreateDialect (abstract there: each subclass gives it under one of the three names).
+		// 087's RealDbDataAccessBase.CreateDialect (abstract there: each subclass gives it under one of these names or CreateConnection/GetProviderInfo, added/rest15d).
 		protected internal virtual ConnectionTarget GetConnectionTarget(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderType(provider, connectionString, properties);
 		protected internal virtual ConnectionTarget GetProviderType(string provider, string connectionString, VariableDictionary<string, string> properties) => CreateProviderName(provider, connectionString, properties);
-		protected internal virtual ConnectionTarget CreateProviderName(string provider, string connectionString, VariableDictionary<string, string> properties) => throw new NotSupportedException(GetType().Name + " makes no dialect.");
+		protected internal virtual ConnectionTarget CreateProviderName(string provider, string connectionString, VariableDictionary<string, string> properties) => CreateConnection(provider, connectionString, properties);
 
 		// 087's RealDbDataAccessBase.Connect.
 		public virtual void Connect()

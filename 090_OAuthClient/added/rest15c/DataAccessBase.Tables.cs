@@ -40,6 +40,12 @@ namespace OAuthClient
 		protected internal virtual TableInfo[] GetTables(string catalog, string schema, bool tables)
 		{
 			RecordReader reader = new RecordReader(anr.GetSchema("Tables", new string[] { catalog, schema, null, tables ? "BASE TABLE" : "VIEW" }));
+			return B(reader, catalog, schema, tables);
+		}
+
+		// 087's RealDbDataAccessBase.ReadTables (SqliteDataAccess calls it B).
+		protected internal TableInfo[] B(RecordReader reader, string catalog, string schema, bool tables)
+		{
 			Y(string.Format("Invoking getTables({0}, {1}, {2})", catalog, schema, tables), amf);
 			ItemList<TableInfo> result = new ItemList<TableInfo>();
 			while (reader.E())

@@ -250,9 +250,10 @@ namespace OAuthClient
 		// 087 GetSysConnectionInfo: the default catalog and schema when the settings include them (t), else none.
 		protected internal virtual string[] GetSupportedFeatures() => LO().t ? GetDefaultCatalogAndSchema() : new string[2];
 
-		// 087 CreateDialect is abstract; these are the subclasses' names of it that return a ProviderInfo.
-		protected internal virtual ProviderInfo CreateConnection(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderInfo(provider, connectionString, properties);
-		protected internal virtual ProviderInfo GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties) => throw new NotSupportedException(GetType().Name + " makes no provider.");
+		// 087 CreateDialect (abstract there): the last names of rest15a's GetConnectionTarget chain, which SqliteDataAccess,
+		// PostgreSqlProvider and AlloyDBDataAccess override.
+		protected internal virtual ConnectionTarget CreateConnection(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderInfo(provider, connectionString, properties);
+		protected internal virtual ConnectionTarget GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties) => throw new NotSupportedException(GetType().Name + " makes no dialect.");
 
 		// 087 BuildConnectionString (abstract there).
 		protected internal virtual string BuildConnectionString(VariableDictionary<string, string> properties) => throw new NotSupportedException(GetType().Name + " builds no connection string.");
