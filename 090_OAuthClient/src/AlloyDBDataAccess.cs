@@ -11,9 +11,9 @@ namespace OAuthClient
 		public AlloyDBDataAccess(IDataConnection connection) : base(connection) { }
 		
 		/// <inheritdoc/>
-		protected internal override ProviderInfo GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties)
+		protected internal override ConnectionTarget GetConnectionTarget(string provider, string connectionString, VariableDictionary<string, string> properties)
 		{
-			return ProviderInfo.B("System.Data.CData.AlloyDB");
+			return ConnectionTarget.B("System.Data.CData.AlloyDB");
 		}
 		
 		/// <inheritdoc/>

@@ -443,9 +443,9 @@ namespace OAuthClient
 			return "PostgreSQL";
 		}
 
-		protected internal override ProviderInfo GetProviderInfo(string name, string value, VariableDictionary<string, string> properties)
+		protected internal override ConnectionTarget GetConnectionTarget(string name, string value, VariableDictionary<string, string> properties)
 		{
-			return ProviderInfo.B("System.Data.CData.PostgreSQL");
+			return ConnectionTarget.B("System.Data.CData.PostgreSQL");
 		}
 
 		public override ChangeTracker GetChangeTracker(bool useLogicalReplication, bool optionA, bool optionB)

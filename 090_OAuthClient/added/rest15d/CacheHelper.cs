@@ -89,12 +89,7 @@ namespace OAuthClient
 			return options.api != null && Array.Exists(options.api, name => StringUtil2.kC(column.GetColumnName(), name));
 		}
 
-		// Runs a statement without values on the cache.
-		public static void Execute(DataAccessBase cache, string sql)
-		{
-			IDataStatement statement = cache.CreateStatement(new SQLQuery(SqlParser.Parse(sql), 1));
-			try { cache.ExecuteQuery(statement, new QueryParameterCollection(), 0)?.Close(); }
-			finally { statement.Close(); }
-		}
+		// Runs a statement without values on the cache as its text (the engine's parser reads no DDL).
+		public static void Execute(DataAccessBase cache, string sql) => cache.ExecuteText(sql);
 	}
 }

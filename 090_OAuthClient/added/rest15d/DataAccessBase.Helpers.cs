@@ -35,6 +35,20 @@ namespace OAuthClient
 			}
 		}
 
+		// 087's ExecuteSimpleQuery for a statement without rows: the text run as it is on the connection (in the open transaction).
+		protected internal int ExecuteText(string sql)
+		{
+			Us();
+			using (DbCommand command = anr.CreateCommand())
+			{
+				command.CommandText = sql;
+				command.Transaction = transaction;
+				SetCommandTimeout(command, commandTimeout);
+				Y("Invoking executeText. SQL: " + sql, amf);
+				return command.ExecuteNonQuery();
+			}
+		}
+
 		// The same with the default behaviour.
 		protected internal void i(SQLQuery query, QueryParameterCollection parameters) => i(query, parameters, 0);
 
