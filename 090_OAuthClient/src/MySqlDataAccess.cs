@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using StatementType = EvdeFen.Sql.StatementType;
 using EvdeFen.Sql;
 using CData;
 

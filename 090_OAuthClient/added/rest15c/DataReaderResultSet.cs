@@ -236,6 +236,14 @@ namespace OAuthClient
 		public bool E(string name, bool fallback) => B(name, fallback);
 		public void D() { }
 
+		// 087's DataRowCursor.GetStringAt: the text of a column by its 1-based position (null when out of range).
+		public string GetStringAt(int position)
+		{
+			if (position < 1 || position > table.Columns.Count) return null;
+			object value = table.Rows[row][position - 1];
+			return value == null || value == DBNull.Value ? null : Convert.ToString(value);
+		}
+
 		private object Get(string name)
 		{
 			if (StringUtil2.Tk(name))

@@ -96,9 +96,16 @@ namespace OAuthClient
 		{
 			string name = table.GetName();
 			if (name.Length <= maxLength || maxLength <= 0) return table;
-			string suffix = "_" + ((uint)name.GetHashCode() % 65535u).ToString("X4");
-			name = name.Substring(0, Math.Max(maxLength - suffix.Length, 0)) + suffix;
+			name = IU(name, maxLength);
 			return new SqlTable(table.GetCatalog(), table.GetSchema(), name, table.HasAlias() ? table.GetAlias() : null, table.GetJoin(), table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), table.GetCrossApply(), table.GetPivot());
+		}
+
+		// 087's TruncateName (MySqlDataAccess's IU of a name).
+		protected internal static string IU(string name, int maxLength)
+		{
+			if (maxLength <= 0 || name.Length <= maxLength) return name;
+			string suffix = "_" + ((uint)name.GetHashCode() % 65535u).ToString("X4");
+			return name.Substring(0, Math.Max(maxLength - suffix.Length, 0)) + suffix;
 		}
 
 		// 087's GetHashSuffix: the hash of catalog_schema_table without its sign.
