@@ -4,6 +4,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Text;
+using StatementType = EvdeFen.Sql.StatementType;
 
 namespace OAuthClient
 {

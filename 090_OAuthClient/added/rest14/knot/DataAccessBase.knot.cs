@@ -1,4 +1,5 @@
-// Trial only (out of the build, see the csproj's OutOfBuild group): the slots of DataAccessBase that its out-of-build
+// Trial only (out of the build, see the csproj's OutOfBuild group); since rest15d it holds no slot any more (all are in
+// added/rest15d/DataAccessBase.Slots.cs with 087's base bodies). It held the slots of DataAccessBase that its out-of-build
 // subclasses (CsvDataAccess, SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider with AlloyDBDataAccess,
 // RedshiftMetadataConnector; DatabricksDataAccess, SnowflakeDataProvider, SynapseProvider and TeradataProvider on
 // DataAccessBase4) override and that added/rest15a and added/rest15c do not hold yet, each slot once under one name, the others' names
