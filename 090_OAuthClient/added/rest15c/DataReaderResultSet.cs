@@ -229,6 +229,21 @@ namespace OAuthClient
 		public bool B(string name) => B(name, false);
 		public bool B(string name, bool fallback) => DataAccessBase.M(Get(name), fallback);
 
+		// The same readers under the names SnowflakeDataProvider and MySqlDataAccess call: c GetStringOrDefault, D GetIntOrDefault,
+		// E GetBoolOrDefault, D() 087's ResetCursor (nothing to release: the rows are loaded).
+		public string c(string name, string fallback) => q(name, fallback);
+		public int D(string name, int fallback) => W(name, fallback);
+		public bool E(string name, bool fallback) => B(name, fallback);
+		public void D() { }
+
+		// 087's DataRowCursor.GetStringAt: the text of a column by its 1-based position (null when out of range).
+		public string GetStringAt(int position)
+		{
+			if (position < 1 || position > table.Columns.Count) return null;
+			object value = table.Rows[row][position - 1];
+			return value == null || value == DBNull.Value ? null : Convert.ToString(value);
+		}
+
 		private object Get(string name)
 		{
 			if (StringUtil2.Tk(name))

@@ -1,4 +1,5 @@
-// Trial only (out of the build, see the csproj's OutOfBuild group): the slots of DataAccessBase that its out-of-build
+// Trial only (out of the build, see the csproj's OutOfBuild group); since rest15d it holds no slot any more (all are in
+// added/rest15d/DataAccessBase.Slots.cs with 087's base bodies). It held the slots of DataAccessBase that its out-of-build
 // subclasses (CsvDataAccess, SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider with AlloyDBDataAccess,
 // RedshiftMetadataConnector; DatabricksDataAccess, SnowflakeDataProvider, SynapseProvider and TeradataProvider on
 // DataAccessBase4) override and that added/rest15a and added/rest15c do not hold yet, each slot once under one name, the others' names
@@ -32,141 +33,14 @@
 //   hm/F SqliteDataAccess's primary/foreign key readers (087's SqliteDatabaseProvider.ReadSqlitePrimaryKeys/
 //   ReadSqliteForeignKeys); bek.E 087's SqliteConnectionFactory.H (the SQLite ADO.NET factory).
 // A trial of the out-files with this file shows their bodies' calls on the base, CastContext (087's ParseOptions)
-// and types no part holds (XDe, ColumnMatch, RowWriter, TableBackupBase, beZ, FullSyncHandler, CacheHelper, ...).
+// and types no part holds (XDe, beZ, FullSyncHandler, ...). In the build since rest15d (added/rest15d/): ReplicationBase, ReplicationResult and TableReplicator with its helpers.
 using System.Data;
 using System.Data.Common;
 using EvdeFen.Sql;
 namespace OAuthClient
 {
-	// 087's BulkTransfer (CreateCacheHandler; its BulkCacheWriter is 090's TableReplicator): SqliteDataAccess.CreateLogger, PostgreSqlProvider.GetDialect.
-	internal class ReplicationBase { }
-
-	// RedshiftMetadataConnector's name of ReplicationBase (its GetDialect is PostgreSqlProvider's).
-	internal class SqlDialect : ReplicationBase { }
-
-	// 087's ValidationResult (ApplyColumnTypeChanges): CsvDataAccess/SqliteDataAccess.PrepareResultSet.
-	internal class ReplicationResult { }
-
-	// The same role: MySqlDataAccess.nQ, RedshiftMetadataConnector.ApplyColumnAlterationRules.
-	internal class ColumnChangeResult : ReplicationResult { }
-
-	// 087's DataRowCursor (RecordReader, in the build) in RedshiftMetadataConnector.GetDefaultCatalog/GetDefaultSchema/CreateProcedureParameter.
-	internal class DataReaderWrapper : RecordReader { public DataReaderWrapper(DataTable table) : base(table) { } }
-
 	internal abstract partial class DataAccessBase
 	{
-		// The server product ("PostgreSQL", "Redshift", MySqlDataAccess's productName).
-		public virtual string GetProductName() => GetDatabaseProductName();
-		public virtual string GetDatabaseProductName() => default;
-
-		// 087 GetSysConnectionInfo.
-		protected internal virtual string[] GetSupportedFeatures() => default;
-
-		// 087 CreateDialect(provider, connection string, properties).
-		protected internal virtual ProviderInfo CreateConnection(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderInfo(provider, connectionString, properties);
-		protected internal virtual ProviderInfo GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties) => default;
-
-		// 087 BuildConnectionString.
-		protected internal virtual string BuildConnectionString(VariableDictionary<string, string> properties) => default;
-
-		// 087 CreateCacheHandler.
-		protected internal virtual ReplicationBase CreateLogger() => GetDialect();
-		protected internal virtual ReplicationBase GetDialect() => CreateColumnTypeChanger();
-		protected internal virtual SqlDialect CreateColumnTypeChanger() => default;
-
-		// 087 CreateCacheStatement.
-		public virtual ISyncHandler GetSyncHandler(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
-		public virtual ChangeTracker GetChangeTracker(bool customQueryTable, bool autoGenerateKey, bool logLastInsertedRowKey) => default;
-
-		// 087 ApplyColumnTypeChanges.
-		public virtual ReplicationResult PrepareResultSet(IResultSet results, SqlTable table, CastContext context) => nQ(results, table, context);
-		public virtual ColumnChangeResult nQ(IResultSet results, SqlTable table, CastContext context) => ApplyColumnAlterationRules(results, table, context);
-		public virtual ColumnChangeResult ApplyColumnAlterationRules(IResultSet results, SqlTable table, CastContext context) => ApplyKeyMetadata(results, table, context) as ColumnChangeResult;
-		public virtual ReplicationResult ApplyKeyMetadata(IResultSet results, SqlTable table, CastContext context) => default;
-
-		// 087 MergeRows.
-		public virtual void MergeTable(SqlTable target, SqlTable source, CastContext context) => MergeTables(target, source, context);
-		public virtual void MergeTables(SqlTable target, SqlTable source, CastContext context) => MergeTableData(target, source, context);
-		public virtual void MergeTableData(SqlTable target, SqlTable source, CastContext context) => MergeTempTable(target, source, context);
-		public virtual void MergeTempTable(SqlTable target, SqlTable source, CastContext context) { }
-
-		// 087 MergeRowsByKey (088's MergeTableRows).
-		public virtual void SyncTable(SqlTable target, SqlTable source, CastContext context) => SyncTables(target, source, context);
-		public virtual void SyncTables(SqlTable target, SqlTable source, CastContext context) => ApplySyncChanges(target, source, context);
-		public virtual void ApplySyncChanges(SqlTable target, SqlTable source, CastContext context) => ExecuteMerge(target, source, context);
-		public virtual void ExecuteMerge(SqlTable target, SqlTable source, CastContext context) => ApplyChanges(target, source, context);
-		public virtual void ApplyChanges(SqlTable target, SqlTable source, CastContext context) { }
-
-		// 088's MergeTablesByColumns (MySqlDataAccess, SynapseProvider).
-		public virtual void UpsertRows(SqlTable target, SqlTable source, ColumnInfo[] columns, ColumnInfo[] tableColumns, CastContext context) => ExecuteMerge(target, source, columns, tableColumns, context);
-		public virtual void ExecuteMerge(SqlTable target, SqlTable source, ColumnInfo[] columns, ColumnInfo[] tableColumns, CastContext context) { }
-
-		// 087 CreateTempTable.
-		public virtual SqlTable CreateEmptyCopy(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => CreateTableLike(source, target, dropExisting, context);
-		public virtual SqlTable CreateTableLike(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => CreateTempTable(source, target, dropExisting, context);
-		public virtual SqlTable CreateTempTable(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => CreateLocalTempTable(source, target, dropExisting, context);
-		public virtual SqlTable CreateLocalTempTable(SqlTable source, SqlTable target, bool dropExisting, CastContext context) => default;
-
-		// 087 CreateTempTableAs.
-		public virtual void CreateTempCopy(SqlTable table, string select, string groupBy, bool temporary) => CreateTempTableAs(table, select, groupBy, temporary);
-		public virtual void CreateTempTableAs(SqlTable table, string select, string groupBy, bool temporary) => CreateTempTableFromQuery(table, select, groupBy, temporary);
-		public virtual void CreateTempTableFromQuery(SqlTable table, string select, string groupBy, bool temporary) { }
-
-		// 087 DropTable, GetDeletedRowTable (DatabricksDataAccess's CreateTempTable of three arguments).
-		public virtual void DropTempTable(SqlTable table, bool ifExists) { }
-		public virtual SqlTable CreateTempTable(SqlTable table, string select, ItemList<string> keys) => default;
-
-		// 087 TruncateTableName.
-		public virtual SqlTable ResolveTableAlias(SqlTable table, bool temporary) => ResetTableAlias(table, temporary);
-		public virtual SqlTable ResetTableAlias(SqlTable table, bool temporary) => default;
-
-		// 087 GetTempTableKeyword, BuildUpdateJoin, LockTables, UnlockTables.
-		public virtual string GetTemporaryKeyword(bool temporary) => GetTempKeyword(temporary);
-		public virtual string GetTempKeyword(bool temporary) => default;
-		public virtual string BuildUpdateJoin(SqlTable table, string column, string select, ItemList<string> keys) => BuildUpdateWhereExists(table, column, select, keys);
-		public virtual string BuildUpdateWhereExists(SqlTable table, string column, string select, ItemList<string> keys) => default;
-		public virtual void LockTables(ItemList<SqlTable> tables, int lockType) { }
-		public virtual void UnlockTables() { }
-
-		// 087 PrepareUpsertCommand, SetUpsertParameters, CreateDataAdapter.
-		public virtual DbCommand CreateReplaceCommand(SqlTable table, ColumnInfo[] columns, int[] mapping, out DataTable values) { values = null; return null; }
-		public virtual void AddRow(DataTable values, object[] row) { }
-		protected internal virtual DbDataAdapter GetDataAdapter() => default;
-
-		// The metadata: 087's public GetCatalogs ... GetProcedureParameters (GetColumns without the column filter there);
-		// the protected GetTables(catalog, schema, bool) is 087's ReadTableInfos.
-		public virtual CatalogInfo[] GetCatalogs() => default;
-		public virtual SchemaInfo[] GetSchemas(string catalog) => default;
-		public virtual PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table) => default;
-		public virtual ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int kind) => default;
-		public virtual IndexInfo[] GetIndexes(string catalog, string schema, string table) => default;
-		public virtual SpInfo[] GetProcedures(string catalog, string schema, string procedure) => default;
-		public virtual SpInfo[] GetFunctions(string catalog, string schema, string function) => default;
-		public virtual SpParameterInfo[] GetFunctionParameters(string catalog, string schema, string function) => default;
-
-		// 087 GetCatalogName2, GetSchemaName2, GetProcedureCatalog (RedshiftMetadataConnector's GetDefaultSchema, PostgreSqlProvider's GetDatabaseName: both give the database name as 087's twins' GetProcedureCatalog do), ReadProcedureParameterInfo, GetDefaultCatalogAndSchema.
-		protected internal virtual string GetDefaultCatalog(DataReaderWrapper reader) => default;
-		protected internal virtual string GetDefaultSchema(DataReaderWrapper reader) => default;
-		protected internal virtual SpParameterInfo CreateProcedureParameter(DataReaderWrapper reader, string catalog, string schema, string procedure) => default;
-		protected internal virtual string[] GetDefaultCatalogAndSchema() => GetCatalogAndSchemaNames();
-		protected internal virtual string[] GetCatalogAndSchemaNames() => default;
-
-		// The statement: 087's PrepareQuery/ExecuteQuery, CommitTransaction, SetCommandTimeout,
-		// AddParameter, RewriteStoredProcedureText; 087's BuildStatementText (RedshiftMetadataConnector's RenderStatement, DatabricksDataAccess's and SnowflakeDataProvider's RewriteStatement, TeradataProvider's ConvertStatementToSql).
-		public virtual PreparedResult PrepareQuery(IDataStatement statement) => default;
-		public virtual void CommitTransaction() { }
-
-
-		// 087 GetParameterName2.
-
-		// The values: 087 ConvertValue, ReadDataValue, MapDbType, GetTypeCodeByName, ReadSchemaMetaInfo.
-
-		// 088's IsLocalDateTimeType (SnowflakeDataProvider); SynapseProvider's identifier suffix ("") has no twin slot.
-		protected internal virtual bool IsTimestampNtzType(string typeName) => default;
-		public virtual string GetIdentifierSuffix(bool withSchema) => default;
-
-		// RedshiftMetadataConnector's cut of a text to a byte length in UTF-8 (no 087 slot).
-		public virtual string TruncateUtf8(string value, int maxBytes, bool[] truncated) => default;
-
+		// All slots are in the build since rest15d (added/rest15d/DataAccessBase.Slots.cs).
 	}
 }
