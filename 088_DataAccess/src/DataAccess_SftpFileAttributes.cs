@@ -3,7 +3,7 @@ using System.Net.Sockets;
 
 namespace DataAccess
 {
-    internal sealed class
+    internal sealed partial class
     SftpFileAttributes	{
 	public static UInt32
 	ExtendedFlagMask		= 0x80000000;
