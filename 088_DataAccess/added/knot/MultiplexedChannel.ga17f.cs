@@ -74,7 +74,8 @@ namespace DataAccess
 		}
 
 		// IChannelContext's ends of operations, paired with SftpChannel's Process* by the order of MultiplexedChannel's
-		// Report* members (Execute, Download, Upload, Append, then CreateFile to UpdateFileAttributes as HandleRequest lists them)
+		// Report* members (Execute, Download, Upload, Append, then CreateFile to UpdateFileAttributes as HandleRequest lists them);
+		// Xu ends transfer type 4, which Upload starts (RunOperation 28: AwaitTransfer(true, ...)), XW type 5, AppendFile's
 		void IChannelContext.NO(string operationId, int code, string message, string remotePath, string directory) { ReportFileMoved(operationId, code, message, remotePath, directory); }
 		void IChannelContext.NX(string operationId, int code, string message, string remotePath, string directory) { ReportDirectoryEntry(operationId, code, message, remotePath, directory); }
 		void IChannelContext.Ny(string operationId, int code, string message, string remotePath, string directory) { ReportFileTime(operationId, code, message, remotePath, directory); }
@@ -93,26 +94,47 @@ namespace DataAccess
 	/// </summary>
 	internal interface IMultiplexedChannelEvents
 	{
+		// OnStatusChanged
 		void B(int code, string message);
+		// ReportFileInfo
 		void K(string operationId, int code, string message);
+		// OnDisconnected
 		void I(int code, string message);
+		// ReportError, ReportStatus, ReportDetailedError
 		void u(string operationId, int code, string message, string remotePath, string localPath);
+		// ReportStreamData: a channel's stdout
 		void Q(string operationId, byte[] data);
+		// ReportExtendedData: a channel's stderr
 		void N(string operationId, byte[] data);
+		// ReportEntry: a directory entry
 		void Y(string operationId, string name, string recordType, bool authoritative, long ttl, string data, bool cached);
+		// ReportListEntry: a transfer's status (IChannelContext.XZ)
 		void D(string operationId, int direction, string localPath, string remotePath, string directory);
+		// ReportFileList: a transfer's start (IChannelContext.Xv)
 		void B(string operationId, int direction, string localPath, string remotePath, string directory, string[] startInfo);
+		// ReportFileData(WithAck): a transfer's progress (IChannelContext.H)
 		void d(string operationId, int direction, string localPath, string remotePath, string directory, long bytesTransferred, int percentDone, byte[] data, bool[] cancel);
+		// ReportFileResult: the end of an Execute with the exit status (ShellChannel, ExecChannel)
 		void G(string operationId, int code, string message, int exitStatus);
+		// ReportFileOpened: the end of a Download (ScpTransferSession.ReceiveFiles, IChannelContext.Xe)
 		void I(string operationId, int code, string message, string localPath, string remotePath, string directory);
+		// ReportFileWritten: the end of an Upload (ScpTransferSession.SendFiles, IChannelContext.Xu)
 		void Q(string operationId, int code, string message, string localPath, string remotePath, string directory);
+		// ReportFileRemoved: the end of an Append (IChannelContext.XW)
 		void N(string operationId, int code, string message, string localPath, string remotePath, string directory);
+		// ReportFileMoved: the end of a CreateFile (IChannelContext.NO)
 		void y(string operationId, int code, string message, string remotePath, string directory);
+		// ReportDirectoryEntry: the end of a DeleteFile (IChannelContext.NX)
 		void K(string operationId, int code, string message, string remotePath, string directory);
+		// ReportAttributes: the end of a ListDirectory (IChannelContext.tG)
 		void x(string operationId, int code, string message, string directory);
+		// ReportDirectoryStatus: the end of a MakeDirectory (IChannelContext.tI)
 		void T(string operationId, int code, string message, string directory);
+		// ReportLink: the end of a RemoveDirectory (IChannelContext.NN)
 		void x(string operationId, int code, string message, string remotePath, string directory);
+		// ReportSymLink: the end of a RenameFile (IChannelContext.Xc)
 		void T(string operationId, int code, string message, string remotePath, string directory, string newPath);
+		// ReportFileTime: the end of an UpdateFileAttributes (IChannelContext.Ny)
 		void r(string operationId, int code, string message, string remotePath, string directory);
 	}
 }
