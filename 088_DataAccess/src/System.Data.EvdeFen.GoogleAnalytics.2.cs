@@ -14,7 +14,7 @@ namespace DataAccess {
     /// listener. Every relay method checks for a missing listener, so events are dropped rather
     /// than failing when none was given.
     /// </summary>
-    internal sealed class TlsOptionsHandler : ConnectionBase, IConnection2, ICallbackSink {
+    internal sealed partial class TlsOptionsHandler : ConnectionBase, IConnection2, ICallbackSink {
         public TlsOptionsHandler(object sink, object owner): base(owner) {
             // The sink is kept only when it implements ITlsEventSink; any other object, or null,
             // leaves eventSink null and turns every event relay into a no-op.
