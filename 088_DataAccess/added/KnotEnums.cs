@@ -48,7 +48,9 @@ namespace DataAccess
 		Query,
 		Refresh,
 		Automatic,
-		Silent
+		Silent,
+		// RetryRunner's re-authentication after a request was refused for its token (the caller settles it: any mode but None authenticates)
+		ACCEPTED
 	}
 
 	/// <summary>The state of a stored OAuth token.</summary>
