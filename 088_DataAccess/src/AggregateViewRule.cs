@@ -584,7 +584,7 @@ namespace DataAccess
 	}
 
 	/// <exclude/>
-	internal sealed class SelectRewriter: PassThroughRewriter
+	internal sealed partial class SelectRewriter: PassThroughRewriter
 	{
 		public SelectRewriter(StatementOperationAnalyzer contextParameter)
 			: base(contextParameter)
