@@ -3,7 +3,7 @@ namespace DataAccess
 	internal sealed partial class EdiSegment
 	{
 		// EdiElement.Emit, EdiField.Validate/ValidateAgainst (the caller settles it, as ContainerRule and EdiField report): a simple
-		// element's value against its rule, X12's element codes under segment code "8": 1 a required value missing, 4 too short,
+		// element's value against its rule (its set minimum is GetMinLength2; GetMinLength is 1 for every simple element), X12's element codes under segment code "8": 1 a required value missing, 4 too short,
 		// 5 too long, 7 a value outside the rule's code list; an empty optional value is not checked.
 		public static void C(EdiSegment segment, ErrorReporter reporter, SimpleDataElement rule, string value, int position, int component)
 		{
@@ -21,9 +21,9 @@ namespace DataAccess
 				}
 				return;
 			}
-			if (value.Length < rule.GetMinLength())
+			if (value.Length < rule.GetMinLength2())
 			{
-				ReportElement(segment, reporter, 34, "Element " + name + " is shorter than " + rule.GetMinLength() + " characters.", "4", position);
+				ReportElement(segment, reporter, 34, "Element " + name + " is shorter than " + rule.GetMinLength2() + " characters.", "4", position);
 			}
 			else if (rule.GetMaxLength() >= 0 && value.Length > rule.GetMaxLength())
 			{
