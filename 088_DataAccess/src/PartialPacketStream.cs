@@ -6,11 +6,11 @@ namespace DataAccess
 	/// Streams a packet body through a 131072-byte buffer, reading or writing new-format
 	/// partial-length chunks.
 	/// </summary>
-	abstract internal class PartialPacketStream : ContainedPacket, IByteReader, IByteWriter
+	abstract internal class PartialPacketStream : ContainedPacket, IPacketReader, IByteWriter
 	{
 		private int remaining;
 		private bool partialLength;
-		private IByteReader source;
+		private IPacketReader source;
 		private bool headerPending;
 		private IByteWriter sink;
 		protected internal int ReadPosition;
@@ -45,7 +45,7 @@ namespace DataAccess
 		{
 			partialLength = value;
 		}
-		public void SetSource(IByteReader reader)
+		public void SetSource(IPacketReader reader)
 		{
 			this.source = reader;
 		}
