@@ -140,7 +140,7 @@ namespace DataAccess {
 		/// only packet that is only either VERSION_NEG, INITIAL, RETRY, HANDSHAKE, 0-RTT or 1-RTT
 		/// </summary>
 		public static int PeekHeaderType(PacketBuffer2 d) {
-			int e = d.GetPosition();
+			int e = ((PacketBuffer3)d).GetPosition();
 			int byte0 = d.GetByte(e) & 0xFF;
 			if ((byte0 & 0x80) == 0x80) {
 				if ((d.GetInt32(e + 1)) == 0) {
@@ -164,7 +164,7 @@ namespace DataAccess {
 		/// Assumes the buffer has only one packet only.
 		/// </summary>
 		public static QuicPacket ParsePacket(PacketBuffer2 d, TlsHandshake2 e) {
-			int g = d.GetPosition();
+			int g = ((PacketBuffer3)d).GetPosition();
 			int byte0 = d.GetByte(g) & 0xFF;
 			if ((byte0 & 0x80) == 0x80) {
 				if ((d.GetInt32(g + 1)) == 0) {
@@ -248,7 +248,7 @@ namespace DataAccess {
 			if (g - j - 16 < 0 || g - j > d.GetRemaining()) {
 				throw new EdiException("Invalid packet length: " + g);
 			}
-			byte[] m = d.GetSlice(e, d.GetPosition() - e);
+			byte[] m = d.GetSlice(e, ((PacketBuffer3)d).GetPosition() - e);
 			byte[] o = BuildNonce(i.iv, PacketNumber);
 			byte[] q = d.ReadBytes(g - j - 16);
 			byte[] r = d.ReadBytes(16);
@@ -308,7 +308,7 @@ namespace DataAccess {
 			if (g - j - 16 < 0 || g - j > d.GetRemaining()) {
 				throw new EdiException("Invalid packet length: " + g);
 			}
-			byte[] m = d.GetSlice(e, d.GetPosition() - e);
+			byte[] m = d.GetSlice(e, ((PacketBuffer3)d).GetPosition() - e);
 			byte[] o = BuildNonce(i.iv, this.PacketNumber);
 
 			byte[] payload = d.ReadBytes(g - j - 16);
@@ -319,7 +319,7 @@ namespace DataAccess {
 		}
 
 		private void WriteProtectedPayload(PacketBuffer2 d, int e, byte[] g, PacketProtectionKeys i) {
-			int j = d.GetPosition();
+			int j = ((PacketBuffer3)d).GetPosition();
 			int m = GetPacketNumberLength(PacketNumber, i);
 			if (m == 1) {
 				d.WriteInt8((int)(PacketNumber & 0xff));
@@ -336,7 +336,7 @@ namespace DataAccess {
 			int o = this.HeaderByte | (byte)(m - 1);
 			d.SetByte(e, (byte)(o & 0xff));
 
-			byte[] q = d.GetSlice(e, d.GetPosition() - e);
+			byte[] q = d.GetSlice(e, ((PacketBuffer3)d).GetPosition() - e);
 			byte[] r = BuildNonce(i.iv, this.PacketNumber);
 			byte[] s = i.SealPayload(g, q, r);
 			d.WriteBytes(s);
@@ -348,7 +348,7 @@ namespace DataAccess {
 		/// Reads and unprotects a QUIC variable-length packet number from the <paramref name="d"/> using the header protection encrypted by the <paramref name="g"/>.
 		/// </summary>
 		private long ReadPacketNumber(PacketBuffer2 d, int e, PacketProtectionKeys g) {
-			int i = d.GetPosition();
+			int i = ((PacketBuffer3)d).GetPosition();
 			byte[] j = d.GetSlice(i + 4, 16);
 			byte[] m = g.ApplyHeaderProtection(j);
 
@@ -362,7 +362,7 @@ namespace DataAccess {
 
 			// unprotect packet number
 			int o = this.HeaderByte & 0x03;
-			i = d.GetPosition();
+			i = ((PacketBuffer3)d).GetPosition();
 			int r;
 			for (r = 0; r <= o; r++) {
 				d.SetByte(i + r, (byte)((d.GetByte(i + r) ^ m[1 + r]) & 0xff));
@@ -577,7 +577,7 @@ namespace DataAccess {
 			for (int g = 0; g < this.supportedVersions.Length; g++) {
 				d.WriteUInt32(this.supportedVersions[g]);
 			}
-			EncodedLength = d.GetPosition();
+			EncodedLength = ((PacketBuffer3)d).GetPosition();
 		}
 
 		public override void ParsePayload(PacketBuffer2 d, TlsHandshake2 e) {
@@ -586,7 +586,7 @@ namespace DataAccess {
 			for (int g = 0; g < this.supportedVersions.Length; g++) {
 				this.supportedVersions[g] = d.ReadInt32() & 0xffffffffL;
 			}
-			EncodedLength = d.GetPosition();
+			EncodedLength = ((PacketBuffer3)d).GetPosition();
 		}
 
 		public override string ToString() {
@@ -638,18 +638,18 @@ namespace DataAccess {
 		}
 
 		public override void WritePayload(PacketBuffer2 d, TlsHandshake2 e) {
-			int g = d.GetPosition();
+			int g = ((PacketBuffer3)d).GetPosition();
 
 			WriteHeader(d);
 
 			d.WriteBytes2(this.token);
 
 			SerializeEncrypted(d, g, e.GetClientInKeys());
-			EncodedLength = d.GetPosition() - g;
+			EncodedLength = ((PacketBuffer3)d).GetPosition() - g;
 		}
 
 		public override void ParsePayload(PacketBuffer2 d, TlsHandshake2 e) {
-			int g = d.GetPosition();
+			int g = ((PacketBuffer3)d).GetPosition();
 
 			ParseHeader(d);
 
@@ -660,7 +660,7 @@ namespace DataAccess {
 			this.token = d.ReadBytes((int)i);
 
 			ParseProtected(d, g, e.GetServerInKeys());
-			EncodedLength = d.GetPosition() - g;
+			EncodedLength = ((PacketBuffer3)d).GetPosition() - g;
 		}
 
 		public override string ToString() {
@@ -720,19 +720,19 @@ namespace DataAccess {
 			d.WriteBytes(token);
 			d.WriteBytes(this.integrityTag);
 
-			EncodedLength = d.GetPosition();
+			EncodedLength = ((PacketBuffer3)d).GetPosition();
 		}
 
 		public override void ParsePayload(PacketBuffer2 d, TlsHandshake2 e) {
-			int g = d.GetPosition();
+			int g = ((PacketBuffer3)d).GetPosition();
 
 			this.ParseHeader(d);
 
 			this.token = d.ReadBytes(d.GetRemaining() - 16);
-			this.retryHeader = d.GetSlice(g, d.GetPosition() - g);
+			this.retryHeader = d.GetSlice(g, ((PacketBuffer3)d).GetPosition() - g);
 			this.integrityTag = d.ReadRemaining();
 
-			EncodedLength = d.GetPosition() - g;
+			EncodedLength = ((PacketBuffer3)d).GetPosition() - g;
 		}
 
 		public override string ToString() {
@@ -761,17 +761,17 @@ namespace DataAccess {
 		}
 
 		public override void WritePayload(PacketBuffer2 d, TlsHandshake2 e) {
-			int g = d.GetPosition();
+			int g = ((PacketBuffer3)d).GetPosition();
 
 			this.WriteHeader(d);
 
 			SerializeEncrypted(d, g, e.GetLocalHandshakeKeys());
 
-			EncodedLength = d.GetPosition() - g;
+			EncodedLength = ((PacketBuffer3)d).GetPosition() - g;
 		}
 
 		public override void ParsePayload(PacketBuffer2 d, TlsHandshake2 e) {
-			int g = d.GetPosition();
+			int g = ((PacketBuffer3)d).GetPosition();
 
 			this.ParseHeader(d);
 
@@ -782,7 +782,7 @@ namespace DataAccess {
 			}
 			ParseProtected(d, g, e.GetRemoteHandshakeKeys());
 
-			EncodedLength = d.GetPosition() - g;
+			EncodedLength = ((PacketBuffer3)d).GetPosition() - g;
 		}
 
 		public override string ToString() {
@@ -805,23 +805,23 @@ namespace DataAccess {
 		}
 
 		public override void WritePayload(PacketBuffer2 d, TlsHandshake2 e) {
-			int g = d.GetPosition();
+			int g = ((PacketBuffer3)d).GetPosition();
 
 			this.WriteHeader(d);
 
 			SerializeEncrypted(d, g, e.GetInitialKeys());
 
-			EncodedLength = d.GetPosition() - g;
+			EncodedLength = ((PacketBuffer3)d).GetPosition() - g;
 		}
 
 		public override void ParsePayload(PacketBuffer2 d, TlsHandshake2 e) {
-			int g = d.GetPosition();
+			int g = ((PacketBuffer3)d).GetPosition();
 
 			this.ParseHeader(d);
 
 			ParseProtected(d, g, e.GetInitialKeysSnapshot());
 
-			EncodedLength = d.GetPosition() - g;
+			EncodedLength = ((PacketBuffer3)d).GetPosition() - g;
 		}
 
 		public override string ToString() {
@@ -872,7 +872,7 @@ namespace DataAccess {
 		//
 
 		public override void WritePayload(PacketBuffer2 d, TlsHandshake2 e) {
-			int g = d.GetPosition();
+			int g = ((PacketBuffer3)d).GetPosition();
 
 			HeaderByte |= e.GetKeyPhase() << 2;
 			d.WriteInt8(HeaderByte);
@@ -884,11 +884,11 @@ namespace DataAccess {
 
 			SerializeShortHeader(d, g, e.GetLocalAppKeys());
 
-			EncodedLength = d.GetPosition() - g;
+			EncodedLength = ((PacketBuffer3)d).GetPosition() - g;
 		}
 
 		public override void ParsePayload(PacketBuffer2 d, TlsHandshake2 e) {
-			int g = d.GetPosition();
+			int g = ((PacketBuffer3)d).GetPosition();
 
 			HeaderByte = d.ReadByte() & 0xff;
 			this.DestinationConnectionId = d.ReadBytes(8);
@@ -927,7 +927,7 @@ namespace DataAccess {
 			} catch (Exception cause) {
 				throw new EdiException(cause);
 			}
-			EncodedLength = d.GetPosition() - g;
+			EncodedLength = ((PacketBuffer3)d).GetPosition() - g;
 		}
 
 		public override string ToString() {
