@@ -185,12 +185,12 @@ namespace DataAccess
 			return "";
 		}
 
-		public override void Retrieve()
+		public virtual void Retrieve()
 		{
 			Execute(1);
 		}
 
-		public override void Delete()
+		public virtual void Delete()
 		{
 			Execute(2);
 		}

@@ -8,7 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 namespace DataAccess
 {
-	internal sealed class TcpSocket : BufferedSocketConnection, IConnection
+	internal sealed partial class TcpSocket : BufferedSocketConnection, IConnection
 	{
 		private object remoteResolveToken;
 
