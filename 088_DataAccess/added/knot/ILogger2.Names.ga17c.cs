@@ -1,0 +1,12 @@
+namespace DataAccess
+{
+	// EncodedContentStream's log calls on ILogger2 under MessageCryptoProcessor's names (IsLoggingEnabled, WriteLogEntry;
+	// GetLogLevel is ga17a's Logger2Names'), on ILogger2's members as ga17a's ILogger2.ga17a.cs gives them (GI, Bt): this
+	// file builds once that one is in.
+	internal static class ILogger2Names
+	{
+		public static bool IsLoggingEnabled(this ILogger2 logger) { return logger.GI(); }
+
+		public static void WriteLogEntry(this ILogger2 logger, int level, string message, string category) { logger.Bt(level, message, category); }
+	}
+}
