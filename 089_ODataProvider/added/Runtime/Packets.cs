@@ -7,10 +7,10 @@
 // IXmlSink, the listener that the driver's XML readers call (its implementers are out of the build
 // with ComponentWrapper, the caller of its members).
 namespace ODataProvider {
-    internal abstract class Packet2 {
+    internal abstract partial class Packet2 {
         private int tag;
 
-        protected void l(int tag) { this.tag = tag; }
+        protected void l(int tag) { this.tag = tag; state = 1; }
 
         public int f() { return tag; }
     }
