@@ -546,7 +546,7 @@ namespace DataAccess
                 {
                     // The lock is shared with OnPacketReceived so the stream cannot be closed
                     // while a packet is being written to it.
-                    lock (this.lockObject())
+                    lock (this.lockObject)
                     {
                         if (this.currentStream != null)
                         {
@@ -1023,7 +1023,7 @@ namespace DataAccess
             string result = "";
             while (!this.IsEofSent() | returnAfterRead)
             {
-                lock (this.lockObject())
+                lock (this.lockObject)
                 {
                     this.gyp.uA();
                     if (this.receiveBuffer.U() > 0)
@@ -1161,7 +1161,7 @@ namespace DataAccess
                     // the trailing status byte, are dropped.
                     int count = (int)System.Math.Min(this.fileSize - this.bytesTransferred, (long)data.Length);
                     this.bytesTransferred += (long)count;
-                    lock (this.lockObject())
+                    lock (this.lockObject)
                     {
                         if (this.currentStream != null)
                         {

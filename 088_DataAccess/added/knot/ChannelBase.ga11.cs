@@ -214,7 +214,7 @@ namespace DataAccess
 		public virtual void SetOwner(object value) { owner = value; }
 
 		/// <summary>Interrupts the current action (MailSession's Interrupt at the same place of RunAction(0)).</summary>
-		public void uI()
+		internal virtual void uI()
 		{
 			interrupting = new EdiException(301, "Interrupted.");
 			setWaiting(false);
@@ -449,6 +449,7 @@ namespace DataAccess
 		public void f(byte[] data, bool complete)
 		{
 			lastActivity = ArrayUtil.o();
+			if (TakeLine(data)) { Wake(); return; }
 			OnDataReceived(data, complete);
 			Wake();
 		}
@@ -472,7 +473,7 @@ namespace DataAccess
 
 		public virtual void yF(int code, string description) { OnConnectResult(code, description); }
 
-		public virtual void OnConnectResult(int code, string description) { OnConnected(code, description); }
+		public virtual void OnConnectResult(int code, string description) { OnTimeoutReset(code, description); }
 
 		public virtual void OnConnected(int code, string description) { OnRemoteConnected(code, description); }
 
@@ -518,7 +519,7 @@ namespace DataAccess
 
 		public void rD() { }
 
-		public virtual void OnWriteReady() { Wy(); }
+		public virtual void OnWriteReady() { OnSessionClosing(); }
 
 		/// <summary>Wy(): the ready-to-send event under the protocol classes' name (ga11f: XmppClient tells it to its owner as
 		/// its ready event sc, WebSocketClient sends its queued bytes on it).</summary>
