@@ -13,5 +13,22 @@ namespace DataAccess
 
 		// Sets whether to reconnect, n()'s value (SshTunnelSession's reset sets 1 so its tunnels are re-established; 089's SetAutoReconnect).
 		public void l(int value) { autoReconnect = value; }
+
+		// Set while the session itself closes (089's SshClient.loggingOff): SftpFileSystem then leaves a closed channel to it.
+		protected internal bool gwy;
+
+		// The session's own close, with gwy set (089's Disconnect sets loggingOff around its logoff).
+		public override void Disconnect()
+		{
+			gwy = true;
+			try
+			{
+				base.Disconnect();
+			}
+			finally
+			{
+				gwy = false;
+			}
+		}
 	}
 }
