@@ -11,7 +11,7 @@ namespace DataAccess
 	/// Sending side of AS3: AS2 send logic with AS3 header names, FTP transport and forwarding of
 	/// client events to an optional listener.
 	/// </summary>
-	sealed internal class AsyncSessionConnector : As2Sender, ClientEventSink, ICallbackSink
+	sealed internal partial class AsyncSessionConnector : As2Sender, ClientEventSink, ICallbackSink
 	{
 		private FtpClient ftpClient;
 		private IAsyncSessionListener listener;

@@ -11,7 +11,7 @@ namespace DataAccess
 	/// forms and hands transport work to an FTP client. Receives client callbacks itself and passes
 	/// them to the listener when one was supplied.
 	/// </summary>
-	sealed internal class SessionConnector : AS2Receiver, ClientEventSink, ICallbackSink
+	sealed internal partial class SessionConnector : AS2Receiver, ClientEventSink, ICallbackSink
 	{
 		private bool asyncMdn;
 		internal FtpClient Engine;

@@ -8,7 +8,7 @@ namespace DataAccess
 	/// Wrapper over AsyncSessionConnector. Errors become ConnectionRefusedException, and events are
 	/// forwarded only when a listener exists.
 	/// </summary>
-	internal class StatusClient : IAsyncSessionListener, ICallbackSink, IDisposable
+	internal partial class StatusClient : IAsyncSessionListener, ICallbackSink, IDisposable
 	{
 		private AsyncSessionConnector connector;
 
