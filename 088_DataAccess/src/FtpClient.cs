@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// An implementation of FTP.
 	/// </summary>
-	internal sealed class FtpClient : StreamConnection
+	internal sealed partial class FtpClient : StreamConnection
 	{
 		private bool gracefulSslShutdown;
 		private bool clearDataChannel;
