@@ -19,4 +19,25 @@ namespace DataAccess
 
 		public static void q(this ResponseSink2 session, int direction, int code, string message) { session.CompleteTransfer(direction, code, message); }
 	}
+
+	// The FTP server's calls on its connections, joined to ResponseSink2's readable members (FtpServer's DisconnectClient,
+	// DisconnectIdle, Authenticate and CreateConnection).
+	internal static class ResponseSink2ServerCalls
+	{
+		public static void oV(this ResponseSink2 connection) { connection.HandleDisconnect(); }
+
+		public static long z(this ResponseSink2 connection) { return connection.GetLastActivityTicks(); }
+
+		public static void q(this ResponseSink2 connection, FileEntry user) { connection.AttachUser(user); }
+
+		// The connection id CreateConnection was given: the session key GetSessionKey reports.
+		public static void J(this ResponseSink2 connection, string connectionId) { connection.SetSessionKey(connectionId); }
+
+		public static void C(this ResponseSink2 connection, bool reuseSslSession) { connection.SetSslReuseRequired(reuseSslSession); }
+
+		// The server's in and out buffer sizes: the data connection's receive buffer (vy) and chunk size (vt).
+		public static void U(this ResponseSink2 connection, int inBufferSize) { connection.SetBufferSize(inBufferSize); }
+
+		public static void S(this ResponseSink2 connection, int outBufferSize) { connection.SetChunkSize(outBufferSize); }
+	}
 }
