@@ -1,7 +1,7 @@
 using System;
 namespace DataAccess
 {
-    internal sealed class ResponseSink2 : SecureConnection
+    internal sealed partial class ResponseSink2 : SecureConnection
     {
         public string NewLine = "\r\n";
         private string userName = "";

@@ -21,7 +21,7 @@ namespace DataAccess
 	}
 
 	// The FTP server's calls on its connections, joined to ResponseSink2's readable members (FtpServer's DisconnectClient,
-	// DisconnectIdle, Authenticate and CreateConnection).
+	// DisconnectIdle, Authenticate, CreateConnection, OnClosing, OnDisconnected and ConfigureParameter).
 	internal static class ResponseSink2ServerCalls
 	{
 		public static void oV(this ResponseSink2 connection) { connection.HandleDisconnect(); }
@@ -39,5 +39,20 @@ namespace DataAccess
 		public static void U(this ResponseSink2 connection, int inBufferSize) { connection.SetBufferSize(inBufferSize); }
 
 		public static void S(this ResponseSink2 connection, int outBufferSize) { connection.SetChunkSize(outBufferSize); }
+
+		// A reply line (the welcome: code -1 sends the multi-line text as it is).
+		public static void Y(this ResponseSink2 connection, int code, string text) { connection.SendReply(code, text); }
+
+		// The logged-on user (null before a logon).
+		public static FileEntry T(this ResponseSink2 connection) { return connection.GetUserAccount(); }
+	}
+}
+
+namespace DataAccess
+{
+	internal sealed partial class ResponseSink2
+	{
+		// The reply line ending FtpServer gives each connection (its LineEnding, "\r\n" as NewLine's default): NewLine.
+		public string G { get { return NewLine; } set { NewLine = value; } }
 	}
 }
