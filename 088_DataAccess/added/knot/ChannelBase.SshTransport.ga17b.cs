@@ -28,6 +28,7 @@ namespace DataAccess
 		// Reads one line of at most maxLength bytes, without its CR LF (SshTransport's version exchange, RFC 4253 4.2): the caller settles it.
 		public string yi(int maxLength)
 		{
+			int readLength = Vt();
 			nA(true);
 			WK(new byte[] { 10 });
 			Wt(maxLength);
@@ -43,6 +44,7 @@ namespace DataAccess
 			finally
 			{
 				lineWanted = false;
+				Wt(readLength);
 			}
 			return System.Text.Encoding.Latin1.GetString(lineRead).TrimEnd('\r', '\n');
 		}
