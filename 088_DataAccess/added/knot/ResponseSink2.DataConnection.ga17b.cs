@@ -40,6 +40,12 @@ namespace DataAccess
 
 		public static void S(this ResponseSink2 connection, int outBufferSize) { connection.SetChunkSize(outBufferSize); }
 
+		// The accepted client's address and port, as DataConnection's HandleAccepted takes the same DictionaryUtil.J/f values
+		// with vX and WW.
+		public static void w(this ResponseSink2 connection, string address) { connection.vX(address); }
+
+		public static void p(this ResponseSink2 connection, int port) { connection.WW(port); }
+
 		// A reply line (the welcome: code -1 sends the multi-line text as it is).
 		public static void Y(this ResponseSink2 connection, int code, string text) { connection.SendReply(code, text); }
 
