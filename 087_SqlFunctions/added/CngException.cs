@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// An error of the driver's crypto, socket and transfer layers: a numeric code (f, GetCode) and
 	/// a message (Q). An error built from another exception takes its code and message.
 	/// </summary>
-	internal class CngException : Exception
+	internal partial class CngException : Exception
 	{
 		private readonly int code;
 

@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// giving "", and the messages a component reports (OnMessage). The base handles no setting of its own yet: no caller
 	/// names one.
 	/// </summary>
-	internal abstract class JsonReaderBase
+	internal abstract partial class JsonReaderBase
 	{
 		private System.Text.Encoding encoding = System.Text.Encoding.UTF8;
 
@@ -27,7 +27,7 @@ namespace SqlFunctions
 
 		protected internal virtual string HandleConfig(ConfigItem item)
 		{
-			return "";
+			return this.ReadOrWriteProperty(item);
 		}
 
 		public virtual void OnMessage(int code, string message)
