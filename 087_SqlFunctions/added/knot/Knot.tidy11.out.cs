@@ -109,10 +109,6 @@ namespace SqlFunctions
 	internal partial class ProviderConnection2
 	{
 		public int yE(EvdeFen.Sql.DbOptions option, int defaultValue) { return this.GetIntOptionFor(option, defaultValue); }
-
-		public IConfigStore m() { return this.GetTokenStore(); }
-
-		public int vo() { return this.GetTimeoutSeconds(); }
 	}
 
 	// From Rows.connect6.cs:
