@@ -9,7 +9,7 @@ internal delegate void RowUpdatingHandler(object sender, RowUpdatingEventArgs e)
 internal delegate bool RowMatchPredicate(ProviderException error, SessionContext context);
 internal delegate void SessionAction(SessionContext context);
 
-internal interface ILogSink
+internal partial interface ILogSink
 {
     void Info(string message);
     void Debug(string message);

@@ -565,7 +565,7 @@ namespace DataAccess
 			}
 		}
 
-		public override void OnLog(int i, string message)
+		public void OnLog(int i, string message)
 		{
 			if (this.logSink != null)
 			{
