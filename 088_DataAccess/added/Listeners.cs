@@ -139,7 +139,7 @@ namespace DataAccess
 	}
 
 	/// <summary>A log of a component's messages and data (its members are not named by a compiled caller yet).</summary>
-	internal interface ILogger2
+	internal partial interface ILogger2
 	{
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 namespace DataAccess
 {
-	internal sealed class LogFileWriter : ILogger2
+	internal sealed partial class LogFileWriter : ILogger2
 	{
 		private static object SyncRoot = new object();
 
