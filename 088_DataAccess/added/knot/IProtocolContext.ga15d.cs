@@ -19,20 +19,6 @@ namespace DataAccess
 		void IProtocolContext.NA(string issuer, string serialNumber, string keyId, string algorithm) { LogHeader(issuer, serialNumber, keyId, algorithm); }
 	}
 
-	internal partial class As2Sender
-	{
-		// the error event (ForwardError) and the four-text hook (ReservedHookB, which does nothing)
-		void IProtocolContext.yv(int code, string description) { ForwardError(code, description); }
-		void IProtocolContext.NA(string issuer, string serialNumber, string keyId, string algorithm) { ReservedHookB(issuer, serialNumber, keyId, algorithm); }
-	}
-
-	internal partial class AS2Receiver
-	{
-		// the error event (ReportEvent: OnError) and the message event (ReservedHookB: OnMessageEvent)
-		void IProtocolContext.yv(int code, string description) { ReportEvent(code, description); }
-		void IProtocolContext.NA(string issuer, string serialNumber, string keyId, string algorithm) { ReservedHookB(issuer, serialNumber, keyId, algorithm); }
-	}
-
 	internal sealed partial class MessageCryptoProcessor
 	{
 		// the log sink's entry (OnLog) and its four-text event (OnStringEvent)

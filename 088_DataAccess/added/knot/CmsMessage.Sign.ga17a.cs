@@ -1,0 +1,85 @@
+using Org.BouncyCastle.Cms;
+using Org.BouncyCastle.Crypto;
+
+namespace DataAccess
+{
+	// The signing side of CmsMessage as EnvelopeRecord signs an OFTP 2 EERP/NERP with it, after its twin 089's CmsEnvelope (the
+	// same calls: SetIncludeCertificate, Config, SetCertificate, SetInputData, SetDetachedSignature, Sign, GetOutputData), over
+	// BouncyCastle's CMS generator (EvdeFen.Sql's reference) where 089 uses .NET's SignedCms
+	internal partial class CmsMessage
+	{
+		private bool includeCertificate = true;
+		private bool includeHeaders = true;
+		private bool includeInternalHeaders = true;
+		private bool detachedSignature = true;
+		private CertificateHandle signingCertificate;
+		private byte[] inputData = EmptyBytes.hmj;
+		private byte[] outputData = EmptyBytes.hmj;
+
+		// 089's CmsEnvelope.Sh: the signer's certificate in the signed data
+		public void SetIncludeCertificate(bool value) { includeCertificate = value; }
+
+		// 089's CmsEnvelope.FL: "IncludeHeaders=false" and "IncludeInternalHeaders=false", the bare signed data without MIME headers
+		public string Config(string setting)
+		{
+			SettingRequest option = new SettingRequest(setting);
+			if (!option.a("IncludeHeaders") && !option.a("IncludeInternalHeaders"))
+			{
+				throw new EdiException(202, "Unknown config property name \"" + setting + "\".");
+			}
+			bool internalHeaders = option.a("IncludeInternalHeaders");
+			if (option.S())
+			{
+				return (internalHeaders ? includeInternalHeaders : includeHeaders).ToString();
+			}
+			if (internalHeaders)
+			{
+				includeInternalHeaders = option.b();
+			}
+			else
+			{
+				includeHeaders = option.b();
+			}
+			return "";
+		}
+
+		// 089's CmsEnvelope.g: the signing certificate, with its private key
+		public void SetCertificate(CertificateHandle value) { signingCertificate = value; }
+
+		// 089's CmsEnvelope.St
+		public void SetInputData(byte[] data) { inputData = data ?? EmptyBytes.hmj; }
+
+		// 089's CmsEnvelope.t: false keeps the data inside the signed data
+		public void SetDetachedSignature(bool value) { detachedSignature = value; }
+
+		// 089's CmsEnvelope.H: the data signed as CMS SignedData (DER), SHA-256 with the certificate's private key
+		public void Sign()
+		{
+			if (signingCertificate == null)
+			{
+				throw new EdiException(301, "No signing certificate specified.");
+			}
+			if (includeHeaders || includeInternalHeaders)
+			{
+				throw new EdiException(202, "Only the signed data without MIME headers is written (IncludeHeaders=false, IncludeInternalHeaders=false).");
+			}
+			Org.BouncyCastle.X509.X509Certificate certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(signingCertificate.GetRawCertificate());
+			object pem = new Org.BouncyCastle.OpenSsl.PemReader(new System.IO.StringReader(signingCertificate.ExportPrivateKeyPem())).ReadObject();
+			AsymmetricKeyParameter key = pem is AsymmetricCipherKeyPair pair ? pair.Private : pem as AsymmetricKeyParameter;
+			if (key == null)
+			{
+				throw new EdiException(301, "The signing certificate has no private key.");
+			}
+			CmsSignedDataGenerator generator = new CmsSignedDataGenerator();
+			generator.AddSigner(key, certificate, CmsSignedGenerator.DigestSha256);
+			if (includeCertificate)
+			{
+				generator.AddCertificates(Org.BouncyCastle.Utilities.Collections.CollectionUtilities.CreateStore(new[] { certificate }));
+			}
+			outputData = generator.Generate(new CmsProcessableByteArray(inputData), !detachedSignature).GetEncoded();
+		}
+
+		// 089's CmsEnvelope.SL
+		public byte[] GetOutputData() { return outputData; }
+	}
+}
