@@ -3,7 +3,7 @@ namespace DataAccess {
     /// Decodes quoted-printable bytes incrementally. An escape split across calls is held in
     /// pending and completed on the next call.
     /// </summary>
-    internal sealed class Base64Decoder {
+    internal sealed partial class Base64Decoder {
         internal byte[] pending = new byte[0];
 
         public byte[] Decode(byte[] data, int offset, int count) {

@@ -402,7 +402,7 @@ namespace DataAccess
 	/// Keeps the exact bytes it decoded and writes them back unchanged, so re-encoding does not
 	/// rebuild the name.
 	/// </summary>
-	internal sealed class ContentInfoData : Asn1Element
+	internal sealed partial class ContentInfoData : Asn1Element
 	{
 		internal RdnSequenceList segments = new RdnSequenceList();
 		internal byte[] data;
@@ -470,7 +470,7 @@ namespace DataAccess
 	/// <summary>
 	/// SEQUENCE of a preserved name and a preserved number, decoded in order.
 	/// </summary>
-	internal sealed class EncryptedContentSequence : Asn1Element
+	internal sealed partial class EncryptedContentSequence : Asn1Element
 	{
 		internal ContentInfoData contentType = new ContentInfoData();
 		internal OctetContent encryptedContent = new OctetContent();
