@@ -14,14 +14,6 @@ namespace DataAccess
 		void yN(string suffix, byte[] data, int offset, int count);
 	}
 
-	internal sealed partial class MessageCryptoProcessor
-	{
-		int ILogger2.Gm() { return GetLogLevel(); }
-		bool ILogger2.GI() { return IsLoggingEnabled(); }
-		void ILogger2.Bt(int level, string message, string category) { WriteLogEntry(level, message, category); }
-		void ILogger2.yN(string suffix, byte[] data, int offset, int count) { WriteLogFile(suffix, data, offset, count); }
-	}
-
 	internal sealed partial class LogFileWriter
 	{
 		int ILogger2.Gm() { return GetQueueLength(); }

@@ -11,18 +11,4 @@ namespace DataAccess
 		void yv(int code, string description);
 		void NA(string issuer, string serialNumber, string keyId, string algorithm);
 	}
-
-	sealed partial class SmimeLogAdapter
-	{
-		// the session's status message ("SMIME: " and the text) and the header hook, which logs nothing
-		void IProtocolContext.yv(int code, string description) { LogMessage(code, description); }
-		void IProtocolContext.NA(string issuer, string serialNumber, string keyId, string algorithm) { LogHeader(issuer, serialNumber, keyId, algorithm); }
-	}
-
-	internal sealed partial class MessageCryptoProcessor
-	{
-		// the log sink's entry (OnLog) and its four-text event (OnStringEvent)
-		void IProtocolContext.yv(int code, string description) { OnLog(code, description); }
-		void IProtocolContext.NA(string issuer, string serialNumber, string keyId, string algorithm) { OnStringEvent(issuer, serialNumber, keyId, algorithm); }
-	}
 }
