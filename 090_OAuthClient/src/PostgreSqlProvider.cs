@@ -4,6 +4,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Text;
+using StatementType = EvdeFen.Sql.StatementType;
 
 namespace OAuthClient
 {
@@ -443,9 +444,9 @@ namespace OAuthClient
 			return "PostgreSQL";
 		}
 
-		protected internal override ProviderInfo GetProviderInfo(string name, string value, VariableDictionary<string, string> properties)
+		protected internal override ConnectionTarget GetConnectionTarget(string name, string value, VariableDictionary<string, string> properties)
 		{
-			return ProviderInfo.B("System.Data.CData.PostgreSQL");
+			return ConnectionTarget.B("System.Data.CData.PostgreSQL");
 		}
 
 		public override ChangeTracker GetChangeTracker(bool useLogicalReplication, bool optionA, bool optionB)
