@@ -459,8 +459,8 @@ namespace DataAccess
 		}
 		protected internal override int DecodeContent(byte[] data, int offset)
 		{
-			// Empty content is not stored, so encoding then falls back to the base encoder.
-			if (this.ContentLength > 0)
+			// Empty content is not stored, so encoding then falls back to the base encoder; content not yet all read waits for the next call, as the base does.
+			if (this.ContentLength > 0 && this.ContentLength <= data.Length - offset)
 			{
 				this.rawContent = StringUtil2.a(data, offset, this.ContentLength);
 			}
