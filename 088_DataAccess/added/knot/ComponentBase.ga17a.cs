@@ -19,7 +19,8 @@ namespace DataAccess
 
 		public virtual void ForwardFlags(string name, bool[] flags) { }
 
-		private string transferredHeaders = "";
+		// the headers of the last response, set by the component that reads it
+		protected internal string transferredHeaders = "";
 
 		// the headers of the last response ("TransferredHeaders"; GisbSender logs them after the status line bT(), TransferClient and
 		// IdcrlClaimsProvider between it and the body bZ()): "" until a response is read (the callers settle it)
