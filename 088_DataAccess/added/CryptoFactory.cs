@@ -16,6 +16,7 @@ namespace DataAccess
 				case "tripledes": return TripleDES.Create();
 				case "des": return DES.Create();
 				case "rc2": return RC2.Create();
+				case "aes-gcm": return Create(name);
 				default: throw new CryptographicException("Unknown cipher \"" + name + "\".");
 			}
 		}

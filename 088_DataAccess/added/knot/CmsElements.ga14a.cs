@@ -36,7 +36,7 @@ namespace DataAccess
 	/// whose element follows the type: data (NullContent), encryptedData (VersionedSequence: version and
 	/// EncryptedContentInfo, as D106 reads PKCS#12's encrypted safe contents), compressedData (TbsCertificate: version,
 	/// compression algorithm and encapsulated content, as EncodedContentStream builds it), envelopedData (EnvelopedDataStructure,
-	/// as the CMS decryptors read it), any other type a generic element.
+	/// as the CMS decryptors read it) and authEnvelopedData (AuthenticatedEnvelope), any other type a generic element.
 	/// Made with a ContentSink, it hands the data content's bytes to it once read (TbsCertificate passes its sink here).
 	/// </summary>
 	internal sealed partial class CertBundleBuilder : Asn1Element
@@ -98,6 +98,8 @@ namespace DataAccess
 					return new VersionedSequence();
 				case "1.2.840.113549.1.7.3":
 					return new EnvelopedDataStructure(this.sink);
+				case "1.2.840.113549.1.9.16.1.23":
+					return new AuthenticatedEnvelope(this.sink);
 				case "1.2.840.113549.1.9.16.1.9":
 					return this.sink != null ? new TbsCertificate(this.sink) : new TbsCertificate();
 				default:

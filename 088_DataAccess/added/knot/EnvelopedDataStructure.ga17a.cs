@@ -6,7 +6,7 @@ namespace DataAccess
 	/// content info B, as CmsDecryptor2 reads them (r complete, then B.o the content type and B.q the cipher). Made with a
 	/// ContentSink, it hands the encrypted content's bytes to it as they are read (CmsDecryptor decrypts them so).
 	/// </summary>
-	internal sealed class EnvelopedDataStructure : Asn1Element
+	internal class EnvelopedDataStructure : Asn1Element
 	{
 		internal Asn1Integer version = new Asn1Integer();
 		internal Asn1Element originatorInfo = new Asn1Element();
@@ -71,6 +71,12 @@ namespace DataAccess
 			{
 				return position;
 			}
+			return DecodeAfterContent(octets, position);
+		}
+
+		// what follows the encrypted content info: nothing here (AuthenticatedEnvelope reads its attributes and MAC)
+		protected virtual int DecodeAfterContent(byte[] octets, int position)
+		{
 			return base.DecodeEndOfContents(octets, position);
 		}
 	}
