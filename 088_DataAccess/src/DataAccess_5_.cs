@@ -729,10 +729,13 @@ namespace DataAccess
 				this.CheckParameterNull(this.algorithmOid.HeaderLength + this.algorithmOid.ContentLength, data, offset);
 			}
 			// The parameter type is chosen from the identifier; unknown ones keep a generic
-			// element.
+			// element. One already begun in an earlier call is resumed, not made anew.
 			if (this.parameterValue.IsEnabled())
 			{
-				if (this.algorithmOid.OidValue.Equals("1.2.840.113549.1.1.10"))
+				if (this.parameterValue.HeaderParsed)
+				{
+				}
+				else if (this.algorithmOid.OidValue.Equals("1.2.840.113549.1.1.10"))
 				{
 					this.parameterValue = new loz();
 				}

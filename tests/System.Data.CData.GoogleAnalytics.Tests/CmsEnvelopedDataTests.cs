@@ -92,5 +92,81 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			// the AES-128-CBC cipher text of 5000 bytes, padded to whole blocks
 			Assert.Equal(5008, sink.Bytes.Length);
 		}
+		// an AuthEnvelopedData (RFC 5083) with one key-transport recipient by key id and AES-128-GCM content, DER
+		private static byte[] AuthEnvelope(RSA rsa, byte[] content, out byte[] contentKey)
+		{
+			contentKey = RandomNumberGenerator.GetBytes(16);
+			byte[] nonce = RandomNumberGenerator.GetBytes(12);
+			byte[] cipherText = new byte[content.Length];
+			byte[] tag = new byte[16];
+			using (AesGcm gcm = new AesGcm(contentKey, 16))
+			{
+				gcm.Encrypt(nonce, content, cipherText, tag);
+			}
+			Formats.Asn1.AsnWriter w = new Formats.Asn1.AsnWriter(Formats.Asn1.AsnEncodingRules.DER);
+			using (w.PushSequence())
+			{
+				w.WriteObjectIdentifier("1.2.840.113549.1.9.16.1.23");
+				using (w.PushSequence(new Formats.Asn1.Asn1Tag(Formats.Asn1.TagClass.ContextSpecific, 0, true)))
+				using (w.PushSequence())
+				{
+					w.WriteInteger(0);
+					using (w.PushSetOf())
+					using (w.PushSequence())
+					{
+						w.WriteInteger(2);
+						w.WriteOctetString(new byte[] { 1, 2, 3 }, new Formats.Asn1.Asn1Tag(Formats.Asn1.TagClass.ContextSpecific, 0));
+						using (w.PushSequence())
+						{
+							w.WriteObjectIdentifier("1.2.840.113549.1.1.1");
+							w.WriteNull();
+						}
+						w.WriteOctetString(rsa.Encrypt(contentKey, RSAEncryptionPadding.Pkcs1));
+					}
+					using (w.PushSequence())
+					{
+						w.WriteObjectIdentifier("1.2.840.113549.1.7.1");
+						using (w.PushSequence())
+						{
+							w.WriteObjectIdentifier("2.16.840.1.101.3.4.1.6");
+							using (w.PushSequence())
+							{
+								w.WriteOctetString(nonce);
+								w.WriteInteger(16);
+							}
+						}
+						w.WriteOctetString(cipherText, new Formats.Asn1.Asn1Tag(Formats.Asn1.TagClass.ContextSpecific, 0));
+					}
+					w.WriteOctetString(tag);
+				}
+			}
+			return w.Encode();
+		}
+
+		[Fact]
+		public void AnAuthEnvelopedDataDecryptsWithTheRecipientKeyAndTheGcmTag()
+		{
+			byte[] content = Text.Encoding.ASCII.GetBytes("authenticated enveloped content");
+			using RSA rsa = RSA.Create(2048);
+			byte[] der = AuthEnvelope(rsa, content, out byte[] contentKey);
+			Collector sink = new Collector();
+
+			CertBundleBuilder builder = ReadInPieces(der, sink, 50);
+
+			AuthenticatedEnvelope envelope = Assert.IsType<AuthenticatedEnvelope>(builder.T.A);
+			Assert.True(envelope.Complete);
+			Assert.Equal("2.16.840.1.101.3.4.1.6", envelope.B.q.B.Y);
+			RecipientInfoStructure recipient = (RecipientInfoStructure)envelope.r.rr(0);
+			Assert.Equal(new byte[] { 1, 2, 3 }, recipient.R.Y);
+			byte[] key = CryptoFactory.i(rsa.ExportParameters(true), recipient.F.Y, false, null, null, null);
+			Assert.Equal(contentKey, key);
+			byte[] nonce = ((EncryptionParams)envelope.B.q.f).salt.Y;
+			AesGcmTransformer cipher = (AesGcmTransformer)CryptoFactory.a("aes-gcm");
+			GcmDecryptTransform decryptor = cipher.Xr(key, nonce, null, null);
+			decryptor.Xv(nonce, new byte[0], envelope.n.Y, envelope.n.Y.Length * 8);
+			Assert.Equal(content, decryptor.TransformFinalBlock(sink.Bytes.ToArray(), 0, (int)sink.Bytes.Length));
+			decryptor.Xv(nonce, new byte[0], new byte[envelope.n.Y.Length], envelope.n.Y.Length * 8);
+			Assert.ThrowsAny<Exception>(() => decryptor.TransformFinalBlock(sink.Bytes.ToArray(), 0, (int)sink.Bytes.Length));
+		}
 	}
 }
