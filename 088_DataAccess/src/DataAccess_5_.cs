@@ -402,7 +402,7 @@ namespace DataAccess
 	/// Keeps the exact bytes it decoded and writes them back unchanged, so re-encoding does not
 	/// rebuild the name.
 	/// </summary>
-	internal sealed class ContentInfoData : Asn1Element
+	internal sealed partial class ContentInfoData : Asn1Element
 	{
 		internal RdnSequenceList segments = new RdnSequenceList();
 		internal byte[] data;
@@ -459,8 +459,8 @@ namespace DataAccess
 		}
 		protected internal override int DecodeContent(byte[] data, int offset)
 		{
-			// Empty content is not stored, so encoding then falls back to the base encoder.
-			if (this.ContentLength > 0)
+			// Empty content is not stored, so encoding then falls back to the base encoder; content not yet all read waits for the next call, as the base does.
+			if (this.ContentLength > 0 && this.ContentLength <= data.Length - offset)
 			{
 				this.rawContent = StringUtil2.a(data, offset, this.ContentLength);
 			}
@@ -470,7 +470,7 @@ namespace DataAccess
 	/// <summary>
 	/// SEQUENCE of a preserved name and a preserved number, decoded in order.
 	/// </summary>
-	internal sealed class EncryptedContentSequence : Asn1Element
+	internal sealed partial class EncryptedContentSequence : Asn1Element
 	{
 		internal ContentInfoData contentType = new ContentInfoData();
 		internal OctetContent encryptedContent = new OctetContent();
@@ -729,10 +729,13 @@ namespace DataAccess
 				this.CheckParameterNull(this.algorithmOid.HeaderLength + this.algorithmOid.ContentLength, data, offset);
 			}
 			// The parameter type is chosen from the identifier; unknown ones keep a generic
-			// element.
+			// element. One already begun in an earlier call is resumed, not made anew.
 			if (this.parameterValue.IsEnabled())
 			{
-				if (this.algorithmOid.OidValue.Equals("1.2.840.113549.1.1.10"))
+				if (this.parameterValue.HeaderParsed)
+				{
+				}
+				else if (this.algorithmOid.OidValue.Equals("1.2.840.113549.1.1.10"))
 				{
 					this.parameterValue = new loz();
 				}
