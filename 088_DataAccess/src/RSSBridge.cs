@@ -4,7 +4,7 @@ using System.IO;
 namespace DataAccess
 {
 
-    internal sealed class Bzip2Compressor : CompressorBase, CompressionOptions2
+    internal sealed partial class Bzip2Compressor : CompressorBase, CompressionOptions2
     {
         private int entryIndex;
 
