@@ -15,7 +15,7 @@ namespace DataAccess
 	/// header before the first bytes and a trailer after the last (zlib, gzip). LB() flushes the compressed bytes so
 	/// far (sync flush); uZ()/Close() finishes the stream, writes the trailer and closes the output.
 	/// </summary>
-	internal class FilterStreamBase : DataStream
+	internal partial class FilterStreamBase : DataStream
 	{
 		protected internal DataStream Output;
 		private readonly DeflateStream deflater;

@@ -7,7 +7,7 @@ namespace DataAccess
 	/// A writer that passes data through a compression pipeline, used to
 	/// perform communication compression.
 	/// </summary>
-	internal sealed class FilteredWriter : FilterStreamBase, CompressionOptions2
+	internal sealed partial class FilteredWriter : FilterStreamBase, CompressionOptions2
 	{
 		/// <summary>
 		/// Creates the writer over the given output stream.
