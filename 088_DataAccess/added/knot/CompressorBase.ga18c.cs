@@ -284,7 +284,9 @@ namespace DataAccess
 				int read;
 				while ((read = input.Read(chunk, 0, chunk.Length)) > 0 && !cancelled)
 				{
-					bytesProcessed += read;
+					// a gzip reader counts the compressed bytes it has read, as 089's IPositionedStream gives its position, so the
+					// percent runs against the archive's length; other inputs count the bytes copied
+					bytesProcessed = input is GzipDecompressStream ? ((GzipDecompressStream)input).GetBytesRead() : bytesProcessed + read;
 					if (writeToProgressEvent)
 					{
 						RaiseData(chunk, read, entryName, bytesProcessed);
