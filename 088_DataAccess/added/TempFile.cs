@@ -49,8 +49,8 @@ namespace DataAccess
 		/// <summary>The folder separator of paths.</summary>
 		public static char PE() { return Path.DirectorySeparatorChar; }
 
-		/// <summary>Creates the folder and its parents.</summary>
-		public void Pj() { Directory.CreateDirectory(path); }
+		/// <summary>Creates the folder and its parents; true when it exists afterwards (ResponseSink2's MKD tests it).</summary>
+		public bool Pj() { return Directory.CreateDirectory(path).Exists; }
 
 		/// <summary>Creates the file when it does not exist yet; false when it exists or cannot be created.</summary>
 		public bool Ph()

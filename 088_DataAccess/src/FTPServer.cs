@@ -10,7 +10,7 @@ namespace DataAccess {
 /// every notification to the event sink, and each notification is skipped when no sink was
 /// supplied.
 /// </summary>
-internal sealed class FtpServer : SecureServer {
+internal sealed partial class FtpServer : SecureServer {
   private int idleTimeout;
   private ServerEventSink serverEvents;
 
@@ -201,7 +201,7 @@ internal sealed class FtpServer : SecureServer {
     String[] rootDir = new String[]{aa.GetOwner()};
     String[] parentDir = new String[]{aa.GetParentDirectory()};
     
-    RaiseFileDownload(j.V(), j.R(), j.h(), user, z, rootDir, parentDir, accepted);
+    RaiseFileDownload(j.GetSessionKey(), j.R(), j.h(), user, z, rootDir, parentDir, accepted);
 
     if (accepted[0]) {
       // An empty directory returned by the handler leaves the current value unchanged.
@@ -211,8 +211,8 @@ internal sealed class FtpServer : SecureServer {
       if (!StringUtil2.TQ(parentDir[0])) {
         aa.SetParentPath(parentDir[0]);
       }
-      this.LogInfo(j.V(), "Set the root directory to \"" + aa.GetOwner() + "\".");
-      this.LogInfo(j.V(), "User " + aa.GetName() + " logged on from IP address " + j.Vr() + ".");
+      this.LogInfo(j.GetSessionKey(), "Set the root directory to \"" + aa.GetOwner() + "\".");
+      this.LogInfo(j.GetSessionKey(), "User " + aa.GetName() + " logged on from IP address " + j.Vr() + ".");
     }
     else {
       // On rejection the session's user is cleared.
@@ -232,7 +232,7 @@ internal sealed class FtpServer : SecureServer {
     connection.U(inBufferSize);
     connection.S(this.outBufferSize);
     connection.eL(((ChannelBase)this).IsPreservingState());
-    connection.nV(((ChannelBase)this).GetAllowedClients());
+    connection.nV(this.GetAllowedClients());
     connection.J(z);
     connection.yS(base.options);
     connection.C(reuseSslSession);
@@ -248,7 +248,7 @@ internal sealed class FtpServer : SecureServer {
   /// </summary>
   protected internal override void OnClosing(string j, int z, string aa) {
     ResponseSink2 connection = FindConnection(j);
-    this.RaiseDisconnect(connection.V());
+    this.RaiseDisconnect(connection.GetSessionKey());
     if (z == 0) {
       if (!connection.k()) {
         if (welcomeMessage.Contains("\r") || welcomeMessage.Contains("\n"))
@@ -274,8 +274,8 @@ internal sealed class FtpServer : SecureServer {
 
   protected internal override void OnDisconnected(string j, int z, string aa) {
     ResponseSink2 connection = FindConnection(j);
-    this.LogInfo(connection.V(), ((connection.T() == null) ? "TCP client disconnected. IP address " : ("User " + connection.T().GetName() + " logged off. IP address ")) + connection.Vr() + ".");
-    RaiseCloseSession(connection.V());
+    this.LogInfo(connection.GetSessionKey(), ((connection.T() == null) ? "TCP client disconnected. IP address " : ("User " + connection.T().GetName() + " logged off. IP address ")) + connection.Vr() + ".");
+    RaiseCloseSession(connection.GetSessionKey());
   }
 
   protected internal override string ConfigureParameter(SettingRequest j) {

@@ -9,7 +9,7 @@ namespace DataAccess
 	/// Base for TCP servers: creates the listening socket, binds with an optional port range and
 	/// runs the accept loop on its own thread.
 	/// </summary>
-	internal abstract class TcpListenerBase : ChannelBase
+	internal abstract partial class TcpListenerBase : ChannelBase
 	{
 		public Thread ListenerThread;
 
