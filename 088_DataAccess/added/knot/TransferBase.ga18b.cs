@@ -17,7 +17,7 @@ namespace DataAccess
 	/// the disconnect, ForwardError the error, ForwardStatus the state code, ForwardLog the message, OnError(Exception) the
 	/// transfer's exception, OnStatus(int) the timeout (FtpClient's SetTimeout hands it on).
 	/// </summary>
-	internal abstract class TransferBase : TcpListenerBase
+	internal abstract partial class TransferBase : TcpListenerBase
 	{
 		protected TransferBase(object lockObject) : base(lockObject) { }
 
