@@ -129,7 +129,7 @@ namespace DataAccess
 		public void o(bool value) { setKeepAlive(value); }
 
 		// 089's GetSslCertSubject, copied by S
-		public string a() { return getSSLCertSubject(); }
+		public new string a() { return getSSLCertSubject(); }
 
 		// 089's GetSslProtocols / SetSslProtocols
 		public int Lf() { return sslProtocols; }
@@ -160,7 +160,7 @@ namespace DataAccess
 
 		// 089's GetSslSessionTimeout / SetSslSessionTimeout; LocalFileUpload hands the PI connection's TLS session to its
 		// data channel by the same pair (E(M()) when the PI session is reused)
-		public TlsSession M() { return sslSession; }
+		public new TlsSession M() { return sslSession; }
 
 		public void E(TlsSession session) { sslSession = session; }
 

@@ -33,12 +33,12 @@ namespace DataAccess
 		private int lingerTime;
 		private string tlsHost = "";
 		private bool urgentSend;
-		private int remotePortSetting;
-		private string sslCertPassword = "";
-		private object acceptedCertificates;
-		private string sslLocalHost = "";
-		private bool sslRevocationCheck;
-		private int sslProtocolOptions;
+		private int tlsSettingKM;
+		private string tlsSettingS = "";
+		private object tlsSettingLV;
+		private string tlsSettingLe = "";
+		private bool tlsSettingLr;
+		private int tlsSettingLw;
 
 		protected internal override EdiException KeptError() { return O; }
 
@@ -58,11 +58,10 @@ namespace DataAccess
 
 		public void Wo(int seconds) { lingerTime = seconds; }
 
-		// FtpClient: the host name the data channel's TLS is negotiated for, the control connection's (cm) when the PI session is
-		// reused and the PASV address is the server's own; "" for the remote host
+		// FtpClient: the control connection's address (cm) for its data channel when the PI TLS session is reused and the PASV
+		// address is the server's own, "" otherwise (LocalFileUpload's HandleConnection makes the same choice for vX). Kept:
+		// the TLS start (Kf) negotiates for the remote host and does not read it
 		public void Wy(string host) { tlsHost = host ?? ""; }
-
-		public string GetTlsHost() { return tlsHost.Length > 0 ? tlsHost : GetRemoteHost(); }
 
 		// FtpClient's ABOR: Wf(true) then WV(IAC IP IAC DM) (RFC 959 4.1.3, the Telnet Synch is sent as urgent data)
 		public void Wf(bool urgent) { urgentSend = urgent; }
@@ -77,31 +76,32 @@ namespace DataAccess
 		// FtpClient's CCC (clear command channel): the TLS layer is taken off the control connection, which stays open
 		public void LZ() { if (connection != null) { connection.DetachDataSink(false); } }
 
-		// The TLS settings FtpClient copies to its data channel (OpenDataChannel) that its server twin (SetupUDAHelper) does
-		// not name; each pair is one setting: yV/KM, C/S, nn/LV, ny/Le, nW/Lr, nt/Lw
-		public int KM() { return remotePortSetting; }
+		// The TLS settings FtpClient copies from its control connection to its data channel (OpenDataChannel) that the server
+		// twin (089's SetupUDAHelper) does not name: each pair is one setting, kept and handed on; no caller reads them otherwise,
+		// so their meaning is not settled (yV/KM, C/S, nn/LV, ny/Le, nW/Lr, nt/Lw)
+		public int KM() { return tlsSettingKM; }
 
-		public void yV(int value) { remotePortSetting = value; }
+		public void yV(int value) { tlsSettingKM = value; }
 
-		public string S() { return sslCertPassword; }
+		public string S() { return tlsSettingS; }
 
-		public void C(string password) { sslCertPassword = password ?? ""; }
+		public void C(string value) { tlsSettingS = value ?? ""; }
 
-		public object LV() { return acceptedCertificates; }
+		public object LV() { return tlsSettingLV; }
 
-		public void nn(object certificates) { acceptedCertificates = certificates; }
+		public void nn(object value) { tlsSettingLV = value; }
 
-		public string Le() { return sslLocalHost; }
+		public string Le() { return tlsSettingLe; }
 
-		public void ny(string host) { sslLocalHost = host ?? ""; }
+		public void ny(string value) { tlsSettingLe = value ?? ""; }
 
-		public bool Lr() { return sslRevocationCheck; }
+		public bool Lr() { return tlsSettingLr; }
 
-		public void nW(bool value) { sslRevocationCheck = value; }
+		public void nW(bool value) { tlsSettingLr = value; }
 
-		public int Lw() { return sslProtocolOptions; }
+		public int Lw() { return tlsSettingLw; }
 
-		public void nt(int value) { sslProtocolOptions = value; }
+		public void nt(int value) { tlsSettingLw = value; }
 
 		// FtpClient hands its f() value (the mode f(bool) sets) to its data channel: ((ChannelBase)dataChannel).f(base.D())
 		public bool D() { return f(); }
