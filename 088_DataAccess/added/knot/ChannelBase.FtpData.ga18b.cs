@@ -136,10 +136,10 @@ namespace DataAccess
 
 		public void i(int protocols) { sslProtocols = protocols; }
 
-		// 089's charset, copied by i(m) / SetCharset
-		protected internal string m = "";
+		// 089's charset (SetCharset(base.charset), copied as i(m)): the component's text charset (TextEncoder)
+		protected internal string m { get { return TextEncoder.GetCharset(); } }
 
-		public void i(string charset) { m = charset ?? ""; }
+		public void i(string charset) { TextEncoder.D(charset); }
 
 		// 089's GetSslCipherSuites / SetSslCipherSuites, over the enabled cipher-suite list
 		public string i() { return getSSLEnabledCipherSuites(); }
