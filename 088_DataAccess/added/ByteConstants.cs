@@ -7,7 +7,7 @@ namespace DataAccess
 	/// (X) and as bytes (K), the platform's name (J, GetPlatformName) and its major version (l, getSSLType), which
 	/// picks buffer sizes and TLS features.
 	/// </summary>
-	internal static class ByteConstants
+	internal abstract class ByteConstants
 	{
 		public static readonly byte[] f = new byte[0];
 		public static readonly string X = "\n";

@@ -49,8 +49,8 @@ namespace DataAccess
 		/// <summary>The folder separator of paths.</summary>
 		public static char PE() { return Path.DirectorySeparatorChar; }
 
-		/// <summary>Creates the folder and its parents.</summary>
-		public void Pj() { Directory.CreateDirectory(path); }
+		// Makes the directory; false when it was there already (SftpSession and ResponseSink2 test the result, as mkdir).
+		public bool Pj() { if (Directory.Exists(path) || File.Exists(path)) return false; Directory.CreateDirectory(path); return true; }
 
 		/// <summary>Creates the file when it does not exist yet; false when it exists or cannot be created.</summary>
 		public bool Ph()

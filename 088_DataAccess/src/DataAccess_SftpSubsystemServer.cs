@@ -45,7 +45,7 @@ namespace DataAccess
 	SetActive(
 	bool		active)
 	{
-		if (active == IsListening())
+		if (active == ((TcpListenerBase)this).IsListening())
 		{
 			return;
 		}

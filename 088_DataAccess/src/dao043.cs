@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 namespace DataAccess
 {
-	internal class SshServer : SecureServer
+	internal partial class SshServer : SecureServer
 	{
 		private CertificateHandle certificate;
 		private bool shutdownChannelOnEof;
