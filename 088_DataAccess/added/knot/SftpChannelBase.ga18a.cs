@@ -46,7 +46,16 @@ namespace DataAccess
 		{
 			if (ecdhKey != null)
 			{
-				sharedSecret = new BigNumber(1, ecdhKey.DeriveRawSecretAgreement(ImportEcdhPoint(gssClientToken)));
+				sharedSecret = new BigNumber(1, AgreeEcdh(gssClientToken));
+				return;
+			}
+			if (x25519Private != null)
+			{
+				// RFC 8731 3: the 32-byte X25519 output read as an unsigned big-endian number.
+				byte[] secret = new byte[32];
+				if (!Org.BouncyCastle.Math.EC.Rfc7748.X25519.CalculateAgreement(x25519Private, 0, gssClientToken, 0, secret, 0))
+					throw new EdiException(1011, "Invalid curve25519 public key from the client.");
+				sharedSecret = new BigNumber(1, secret);
 				return;
 			}
 			sharedSecret = localExchangeValue.a(dhPrivate, dhPrime);
@@ -197,12 +206,13 @@ namespace DataAccess
 		public void iG(long threshold) { SetRekeyThreshold(threshold); }
 		public void i(int interval) { SetKeepAliveInterval(interval); }
 		public void U(int count) { SetKeepAliveCountMax(count); }
-		public new void Y(int size) { SetMaxPacketSize(size); }
+		public void Y(int size) { SetMaxPacketSize(size); }
 		public void x(bool value) { SetSuppressReplies(value); }
 
 		// The server's half of the transport (RFC 4253 7-8, 10; RFC 4252 5-7; RFC 5656 4): the messages
 		// SshTransport.DispatchPacket leaves unhandled.
 		private System.Security.Cryptography.ECDiffieHellman ecdhKey;
+		private byte[] x25519Private;
 
 		protected internal override bool DispatchPacket(PacketBuffer3 packet)
 		{
@@ -258,20 +268,8 @@ namespace DataAccess
 			byte[] serverValue;
 			if (AlgorithmNames.IsEcdhOrCurve25519(kexAlgorithm))
 			{
-				System.Security.Cryptography.ECCurve curve;
-				string hash;
-				if (StringUtil2.Gd(kexAlgorithm, "ecdh-sha2-nistp256")) { curve = System.Security.Cryptography.ECCurve.NamedCurves.nistP256; hash = "SHA256"; }
-				else if (StringUtil2.Gd(kexAlgorithm, "ecdh-sha2-nistp384")) { curve = System.Security.Cryptography.ECCurve.NamedCurves.nistP384; hash = "SHA384"; }
-				else if (StringUtil2.Gd(kexAlgorithm, "ecdh-sha2-nistp521")) { curve = System.Security.Cryptography.ECCurve.NamedCurves.nistP521; hash = "SHA512"; }
-				else throw new EdiException(1003, "The server side has no curve25519 key agreement; offer another key exchange algorithm.");
-				kexHashAlgorithm = CryptoFactory.i(hash);
 				ReceiveKexReply(packet.ReadBlock());
-				ecdhKey = System.Security.Cryptography.ECDiffieHellman.Create(curve);
-				System.Security.Cryptography.ECPoint q = ecdhKey.ExportParameters(false).Q;
-				serverValue = new byte[1 + q.X.Length + q.Y.Length];
-				serverValue[0] = 4;
-				System.Array.Copy(q.X, 0, serverValue, 1, q.X.Length);
-				System.Array.Copy(q.Y, 0, serverValue, 1 + q.X.Length, q.Y.Length);
+				serverValue = StartEcdh(kexAlgorithm);
 				SendKexPayload(serverValue);
 			}
 			else
@@ -291,10 +289,36 @@ namespace DataAccess
 			kexState = 3;
 			OnLocalKeysReady();
 			if (ecdhKey != null) { ecdhKey.Dispose(); ecdhKey = null; }
+			x25519Private = null;
 		}
 
-		// The client's uncompressed point 04 || X || Y as the curve's public key.
-		private System.Security.Cryptography.ECDiffieHellmanPublicKey ImportEcdhPoint(byte[] point)
+		// The server's ephemeral key for the kex algorithm's curve and its public value (RFC 5656 4: 04 || X || Y on the
+		// NIST curves; RFC 8731 3: 32 bytes for curve25519, on BouncyCastle's X25519, which .NET lacks).
+		private byte[] StartEcdh(string algorithm)
+		{
+			string bits = algorithm.StartsWith("ecdh-sha2-nistp", System.StringComparison.Ordinal) ? algorithm.Substring(15) : "";
+			if (bits.Length == 0)
+			{
+				kexHashAlgorithm = CryptoFactory.i("SHA256");
+				x25519Private = new byte[32];
+				System.Security.Cryptography.RandomNumberGenerator.Fill(x25519Private);
+				byte[] publicValue = new byte[32];
+				Org.BouncyCastle.Math.EC.Rfc7748.X25519.GeneratePublicKey(x25519Private, 0, publicValue, 0);
+				return publicValue;
+			}
+			kexHashAlgorithm = CryptoFactory.i(bits == "256" ? "SHA256" : bits == "384" ? "SHA384" : "SHA512");
+			ecdhKey = System.Security.Cryptography.ECDiffieHellman.Create(bits == "256" ? System.Security.Cryptography.ECCurve.NamedCurves.nistP256
+				: bits == "384" ? System.Security.Cryptography.ECCurve.NamedCurves.nistP384 : System.Security.Cryptography.ECCurve.NamedCurves.nistP521);
+			System.Security.Cryptography.ECPoint q = ecdhKey.ExportParameters(false).Q;
+			byte[] point = new byte[1 + q.X.Length + q.Y.Length];
+			point[0] = 4;
+			System.Array.Copy(q.X, 0, point, 1, q.X.Length);
+			System.Array.Copy(q.Y, 0, point, 1 + q.X.Length, q.Y.Length);
+			return point;
+		}
+
+		// The shared x coordinate with the client's uncompressed point 04 || X || Y.
+		private byte[] AgreeEcdh(byte[] point)
 		{
 			int half = (point.Length - 1) / 2;
 			System.Security.Cryptography.ECParameters parameters = new System.Security.Cryptography.ECParameters();
@@ -302,7 +326,7 @@ namespace DataAccess
 			parameters.Q.X = StringUtil2.a(point, 1, half);
 			parameters.Q.Y = StringUtil2.a(point, 1 + half, half);
 			using (System.Security.Cryptography.ECDiffieHellman peer = System.Security.Cryptography.ECDiffieHellman.Create(parameters))
-				return peer.PublicKey;
+				return ecdhKey.DeriveRawSecretAgreement(peer.PublicKey);
 		}
 
 		// SSH_MSG_USERAUTH_REQUEST: "none", "password" and "publickey" (RSA keys checked here) go to the server's
