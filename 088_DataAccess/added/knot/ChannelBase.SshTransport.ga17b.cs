@@ -6,6 +6,10 @@ namespace DataAccess
 	{
 		private volatile bool lineWanted;
 		private byte[] lineRead;
+		private volatile byte[] heldLine;
+
+		// A line received before yi waits for one (the SSH server connection's client version line; ga18a); yi takes it.
+		internal void HoldLine(byte[] line) { heldLine = line; Wake(); }
 
 		// The session's state anew (SshTransport's ResetSession extends it, TerminalChannel and ChannelSession.ResetChannels call it): ResetState.
 		public virtual void ResetSession() { ResetState(); }
@@ -38,6 +42,8 @@ namespace DataAccess
 			{
 				while (lineRead == null)
 				{
+					// A line that came before the wait (an SSH server's client sends its version line first; ga18a).
+					if (heldLine != null) { lineRead = heldLine; heldLine = null; break; }
 					uA();
 				}
 			}

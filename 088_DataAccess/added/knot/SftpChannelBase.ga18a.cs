@@ -31,10 +31,41 @@ namespace DataAccess
 		public override void SendKexPayload(byte[] payload) { gssServerToken = payload; }
 		// Q_C, the client's ECDH key.
 		public override void ReceiveKexReply(byte[] payload) { gssClientToken = payload; }
-		// V_S (ExchangeVersions sends the local version).
-		public override void SendVersionString(string version) { remoteIdentification = version; }
+		// V_S (ExchangeVersions sends the local version). The accepted socket starts here, after ResetCryptoState's resets
+		// (SshServer.StartConnection calls only ResetCryptoState where SecureServer's starts the socket with process(true, false));
+		// the client's version line may come before yi waits for it, so it is kept until then (OnDataReceived).
+		public override void SendVersionString(string version)
+		{
+			remoteIdentification = version;
+			if (!Wd())
+			{
+				versionBuffer = new System.IO.MemoryStream();
+				process(true, false);
+			}
+		}
 		// V_C (ExchangeVersions' received line).
-		public override void ReceiveVersionString(string version) { localIdentification = version; }
+		public override void ReceiveVersionString(string version) { localIdentification = version; versionBuffer = null; }
+
+		private System.IO.MemoryStream versionBuffer;
+
+		// Until the client's version line (RFC 4253 4.2: the client sends it first and nothing before it) is whole, the bytes are
+		// kept; the line goes to yi, what follows it (the client's KEXINIT) to the packet reader.
+		public override void OnDataReceived(byte[] data, bool complete)
+		{
+			System.IO.MemoryStream buffer = versionBuffer;
+			if (buffer == null)
+			{
+				base.OnDataReceived(data, complete);
+				return;
+			}
+			buffer.Write(data, 0, data.Length);
+			byte[] all = buffer.ToArray();
+			int end = System.Array.IndexOf(all, (byte)10);
+			if (end < 0) return;
+			versionBuffer = null;
+			HoldLine(StringUtil2.a(all, 0, end + 1));
+			if (end + 1 < all.Length) base.OnDataReceived(StringUtil2.a(all, end + 1, all.Length - end - 1), false);
+		}
 		// The client's version line (SshServer's per-connection "ClientSSHVersionString").
 		public override string ReadLine() { return localIdentification; }
 		// I_S, the server's KEXINIT payload (SendKexInit).
@@ -67,7 +98,20 @@ namespace DataAccess
 			LogInfo("Sending new key packet to client. Setting server keys.");
 			SendPacketWait(CreatePacket(21), true);
 			SetupOutboundKeys(serverEncryptionAlgorithm, serverIv, serverEncryptionKey, serverMacAlgorithm, serverMacKey, serverCompressionAlgorithm);
+			// RFC 8308 2.4: after the first SSH_MSG_NEWKEYS, a client that sent ext-info-c gets SSH_MSG_EXT_INFO with the
+			// public key signature algorithms it may use (SshServer's SSHPubKeyAuthSigAlgorithms; SetReexchangeAllowed carries
+			// its IsSendExtInfoCReply).
+			if (remoteExtInfo && reexchangeAllowed && !extInfoSent)
+			{
+				extInfoSent = true;
+				PacketBuffer3 info = CreatePacket(7);
+				info.WriteInt32(1);
+				info.WriteString("server-sig-algs");
+				info.WriteString(GetSignatureAlgorithmList());
+				SendPacketWait(info, true);
+			}
 		}
+		private bool extInfoSent;
 
 		// The client-to-server keys once its SSH_MSG_NEWKEYS came.
 		protected internal override void OnNewKeysReceived()
