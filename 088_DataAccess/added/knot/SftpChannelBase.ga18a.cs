@@ -43,6 +43,14 @@ namespace DataAccess
 				process(true, false);
 			}
 		}
+		private static bool StartsWithVersion(byte[] data)
+		{
+			byte[] prefix = { 83, 83, 72, 45 };
+			for (int i = 0; i < prefix.Length && i < data.Length; i++)
+				if (data[i] != prefix[i]) return false;
+			return true;
+		}
+
 		// V_C (ExchangeVersions' received line).
 		public override void ReceiveVersionString(string version) { localIdentification = version; versionBuffer = null; }
 
@@ -60,6 +68,13 @@ namespace DataAccess
 			}
 			buffer.Write(data, 0, data.Length);
 			byte[] all = buffer.ToArray();
+			if (!StartsWithVersion(all))
+			{
+				// yi read the line itself (it was waiting in line mode when the line came): the rest is packets.
+				versionBuffer = null;
+				base.OnDataReceived(all, false);
+				return;
+			}
 			int end = System.Array.IndexOf(all, (byte)10);
 			if (end < 0) return;
 			versionBuffer = null;
