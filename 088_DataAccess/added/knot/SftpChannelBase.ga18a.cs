@@ -4,7 +4,7 @@ namespace DataAccess
 	/// SftpChannelBase (ga18a): one connection of SshServer, the server side of SshTransport, written from its callers
 	/// (SshServer.CreateConnection makes it with (server, accepted socket, connection id) and sets it up with the
 	/// transport's setters; SftpSession derives from it). Its connection events reach the server as SecureConnection's do
-	/// (connect result, close, log line, ready to send); the key exchange, service and user-authentication requests that
+	/// (connect result, close, log line); the key exchange, service and user-authentication requests that
 	/// SshTransport.DispatchPacket leaves to a subclass (messages 5, 30-34 and 50) are answered in DispatchPacket.
 	/// </summary>
 	internal partial class SftpChannelBase : SshTransport
@@ -233,14 +233,15 @@ namespace DataAccess
 		private bool bannerSent;
 		private int pairFirst, pairSecond;
 
-		// SshServer's connNew.J(GetGssapiMechanisms()).
+		// SshServer's connNew.J(GetGssapiMechanisms()); kept only: no GSSAPI key exchange or user authentication is served here.
 		public void J(int mechanisms) { gssapiMechanisms = mechanisms; }
-		// SshServer's connNew.g(cs()), its Kerberos SPN.
+		// SshServer's connNew.g(cs()), its Kerberos SPN; kept only, as J.
 		public void g(string spn) { kerberosSpn = spn ?? ""; }
 		// The per-connection "UserAuthBanner" setting (get g(), set b(value)); sent before the first authentication reply.
 		public new string g() { return authBanner; }
 		public void b(string banner) { authBanner = banner ?? ""; }
-		// The per-connection "KeyboardInteractivePrompts" setting (get b(), set l(value)).
+		// The per-connection "KeyboardInteractivePrompts" setting (get b(), set l(value)); kept only: keyboard-interactive is
+		// not served (HandleUserAuth refuses it).
 		public string b() { return keyboardPrompts; }
 		public void l(string prompts) { keyboardPrompts = prompts ?? ""; }
 		// SshServer's connNew.E(GetAuthenticationMethods()); the connection's name is ((ConnectionBase)conn).E, as SshServer casts for it.
