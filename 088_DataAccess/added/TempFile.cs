@@ -49,13 +49,8 @@ namespace DataAccess
 		/// <summary>The folder separator of paths.</summary>
 		public static char PE() { return Path.DirectorySeparatorChar; }
 
-<<<<<<< HEAD
-		/// <summary>Creates the folder and its parents; true when it exists afterwards (ResponseSink2's MKD tests it).</summary>
-		public bool Pj() { return Directory.CreateDirectory(path).Exists; }
-=======
 		// Makes the directory; false when it was there already (SftpSession and ResponseSink2 test the result, as mkdir).
 		public bool Pj() { if (Directory.Exists(path) || File.Exists(path)) return false; Directory.CreateDirectory(path); return true; }
->>>>>>> ga18a
 
 		/// <summary>Creates the file when it does not exist yet; false when it exists or cannot be created.</summary>
 		public bool Ph()
