@@ -75,20 +75,4 @@ namespace DataAccess
 		// SftpSubsystemServer's session.iG(iG()) stands where SshServer's connNew.SetRekeyThreshold(GetRekeyThreshold()) does.
 		public long iG() { return GetRekeyThreshold(); }
 	}
-
-	internal partial class TempFile
-	{
-		// Renames the file (SftpSession's rename: false when it fails, as File.renameTo).
-		public bool C(TempFile target)
-		{
-			try
-			{
-				if (System.IO.Directory.Exists(path)) System.IO.Directory.Move(path, target.path);
-				else System.IO.File.Move(path, target.path);
-				return true;
-			}
-			catch (System.IO.IOException) { return false; }
-			catch (System.UnauthorizedAccessException) { return false; }
-		}
-	}
 }
