@@ -6,17 +6,15 @@ namespace DataAccess
 	/// Base of the protocol components (AS2, GISB, SOAP, WebDAV, OAuth, transfer clients, ...): the owner object that
 	/// raises their events and the context they were made in; g() writes a log line of the component.
 	/// </summary>
-	internal abstract partial class ComponentBase
+	internal abstract partial class ComponentBase : ConnectionBase
 	{
 		protected readonly object owner;
-		protected readonly object context;
-		/// <summary>The component's lock: its state is read and changed under it, and its waiters are woken on it.</summary>
-		protected internal readonly object syncRoot = new object();
 
-		protected ComponentBase(object owner, object context)
+		// the context goes to the base (EmptyBytes keeps it and the component's lock syncRoot): AsyncSessionConnector casts
+		// itself to ConnectionBase and TransferClient to EmptyBytes, so the components are connection components
+		protected ComponentBase(object owner, object context) : base(context)
 		{
 			this.owner = owner;
-			this.context = context;
 		}
 
 		/// <summary>Writes a log line of the given level (0 errors ... 3 verbose) and category.</summary>
