@@ -5,7 +5,7 @@
 // K(start, count) drops bytes and i empties the buffer; the static A(data, suffix) tells whether
 // data ends with suffix.
 namespace ODataProvider {
-    internal sealed class ByteBuffer {
+    internal sealed partial class ByteBuffer {
         private byte[] data = new byte[0];
         private int length;
 

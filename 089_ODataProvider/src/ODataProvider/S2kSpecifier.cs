@@ -66,6 +66,7 @@ namespace ODataProvider
 					throw new ProtocolException(105, PgpNames.Vg(105));
 				}
 				num += 8;
+				salt.d();
 				salt.y(StringHelper.FD(data, offset, 8), 8);
 				offset += 8;
 			}
@@ -112,6 +113,7 @@ namespace ODataProvider
 			s2kType = type;
 			hashAlgorithm = hash;
 			encodedCount = count;
+			salt.d();
 			salt.y(saltBytes, saltLength);
 		}
 
