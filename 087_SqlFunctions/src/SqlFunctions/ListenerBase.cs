@@ -204,10 +204,10 @@ internal abstract class ListenerBase : ConnectionHost {
             }
 
             try {
-                if ((((int)serverSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.IpTimeToLive) != 1)) != shareLocalPort) {
+                if ((((int)serverSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress) != 1)) != shareLocalPort) {
                     // Only set the option if different from the current value.
                     serverSocket.SetSocketOption(SocketOptionLevel.Socket, 
-                        SocketOptionName.IpTimeToLive, (shareLocalPort ? 0 : 1));
+                        SocketOptionName.ReuseAddress, (shareLocalPort ? 0 : 1));
                 }
             } catch (Exception ex) {
                 serverSocket = null;
