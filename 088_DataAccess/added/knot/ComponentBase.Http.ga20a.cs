@@ -1,0 +1,106 @@
+namespace DataAccess
+{
+	// The HTTP client component's members that DavRequest and WebSocketClient override or call (twin: 087's HttpClientCore,
+	// a ConnectionBase too). The events are hooks that each component raises to its own listener; the base has none.
+	internal abstract partial class ComponentBase
+	{
+		// the request URL (087's HttpClientCore.GetUrl/SetUrl; DavRequest keeps it as its location)
+		protected internal string url = "";
+
+		public virtual string uc() { return url; }
+
+		public virtual void rv(string value) { url = value ?? ""; }
+
+		// two text settings that DavRequest keeps in its own fields (get cX/set eN, get cN/set ey) and the href of the response
+		// (get cr/set vN); the base keeps them for the components that don't override them
+		protected internal string option1 = "", option2 = "", href = "";
+
+		public virtual string cX() { return option1; }
+
+		public virtual void eN(string value) { option1 = value ?? ""; }
+
+		public virtual string cN() { return option2; }
+
+		public virtual void ey(string value) { option2 = value ?? ""; }
+
+		public virtual string cr() { return href; }
+
+		public virtual void vN(string value) { href = value ?? ""; }
+
+		// the stream the request body is read from (087's HttpClientCore.SetRequestBody; DavRequest clears its href after it)
+		protected internal DataStream requestStream;
+
+		public virtual void vd(DataStream stream) { requestStream = stream; }
+
+		// the stream the response body goes to: DavRequest reads cjj after base.vP (087's HttpClientCore keeps its output stream)
+		protected internal DataStream cjj;
+
+		protected internal bool closeResponseStream;
+
+		public virtual void vP(DataStream stream) { cjj = stream; }
+
+		// WebSocketClient's eP/tL: the stream received data goes to, and whether it is closed at the end
+		public virtual void eP(DataStream stream) { vP(stream); }
+
+		public virtual void tL(DataStream stream, bool closeStream) { vP(stream); closeResponseStream = closeStream; }
+
+		// DavRequest's rH disposes its parser, then the base: the component's dispose (ConnectionBase.Dispose)
+		public virtual void rH(bool disposing) { Dispose(disposing); }
+
+		// the component's reset (DavRequest's vr = its ResetState over base.WZ; WebSocketClient's vr calls base.vr first)
+		public virtual void vr() { WZ(); }
+
+		// puts the request state back: URL, texts, streams, the last response's headers, then the component's fields
+		protected internal virtual void WZ()
+		{
+			url = option1 = option2 = href = transferredHeaders = "";
+			requestStream = cjj = null;
+			closeResponseStream = false;
+			ResetFields();
+		}
+
+		// adds the component's own headers to the request (087's HttpClientCore.AppendCustomHeaders); the base adds none
+		protected internal virtual void vZ(TextBuffer2 request) { }
+
+		// whether the component is connected (WebSocketClient's Wd adds its own open state to base.Wd); set by vB
+		protected internal bool connected;
+
+		public virtual bool Wd() { return connected; }
+
+		// connects (true) or disconnects (false); WebSocketClient's runs its handshakes
+		public virtual void vB(bool connect) { connected = connect; }
+
+		// connect to the URL / disconnect (WebSocketClient's WW and cK; its cK is vB(false))
+		public virtual void WW() { vB(true); }
+
+		public virtual void cK() { vB(false); }
+
+		// the ready-to-send event (WebSocketClient's Wy flushes its queued bytes); the base has nothing queued
+		public virtual void Wy() { }
+
+		// events (087's HttpClientCore raises them to its sink: RaiseTransferData NB, RaiseHeader ye, RaiseRedirect yP,
+		// NotifyCookie v, RaiseLog XA); DavRequest and WebSocketClient pass them to their listeners
+		public virtual void NB(int direction, long transferred, byte[] data) { }
+
+		public virtual void yF(int code, string text) { }
+
+		// the disconnected event (WebSocketClient's yA reports the close code and reason; DavRequest calls base first)
+		public virtual void yA(int code, string text) { }
+
+		public virtual void ye(string name, string value) { }
+
+		public virtual void yP(string location, bool[] accept) { }
+
+		public virtual void NK(string version, int code, string reason) { }
+
+		// the log event: the base writes it as a log line of the component (g)
+		public virtual void XA(int level, string message, string source) { g(level, message, source); }
+
+		// the start and end of a transfer (087's HttpClientCore.RaiseStartTransfer/RaiseEndTransfer)
+		public virtual void QZ(int direction) { }
+
+		public virtual void QP(int direction) { }
+
+		public virtual void v(string name, string value, string expires, string domain, string path, bool secure) { }
+	}
+}
