@@ -50,10 +50,12 @@ namespace DataAccess
 		// the component's reset (DavRequest's vr = its ResetState over base.WZ; WebSocketClient's vr calls base.vr first)
 		public virtual void vr() { WZ(); }
 
-		// puts the request state back: URL, texts, streams, the last response's headers, then the component's fields
+		// puts the request state back: URL, texts, streams, the last response and its error, then the component's fields
 		protected internal virtual void WZ()
 		{
-			url = option1 = option2 = href = transferredHeaders = "";
+			url = option1 = option2 = href = transferredHeaders = statusLine = "";
+			responseBody = hmj;
+			O = null;
 			requestStream = cjj = null;
 			closeResponseStream = false;
 			ResetFields();
@@ -102,5 +104,43 @@ namespace DataAccess
 		public virtual void QP(int direction) { }
 
 		public virtual void v(string name, string value, string expires, string domain, string path, bool secure) { }
+
+		// the error that ended the request (087's HttpClientCore.coo, thrown when the wait ends): while it is set, the header and
+		// cookie events stay quiet (DavRequest's ye and v test O == null)
+		protected internal EdiException O;
+
+		// ends the current wait with the given error (ChannelBase.sF's twin; DavRequest reports its parser's error so)
+		public void sF(EdiException error)
+		{
+			lock (syncRoot)
+			{
+				O = error;
+				System.Threading.Monitor.PulseAll(syncRoot);
+			}
+		}
+
+		// the status line and the body of the last response (GisbSender and TransferClient log bT(), Mh() and bZ() so),
+		// set by the component that reads the response
+		protected internal string statusLine = "";
+
+		protected internal byte[] responseBody = hmj;
+
+		public string bT() { return statusLine; }
+
+		public byte[] bZ() { return responseBody; }
+
+		// the code of a status line ("HTTP/1.1 207 Multi-Status" -> "207"): DavRequest tests it for "2", WebSocketClient parses it
+		public string ab(string line)
+		{
+			string[] parts = (line ?? "").Split(' ', 3);
+			return parts.Length > 1 ? parts[1] : "";
+		}
+
+		// the reason of a status line (the text after the code): WebSocketClient reports it when the upgrade fails
+		public string am(string line)
+		{
+			string[] parts = (line ?? "").Split(' ', 3);
+			return parts.Length > 2 ? parts[2] : "";
+		}
 	}
 }
