@@ -53,7 +53,8 @@ namespace DataAccess
 		// puts the request state back: URL, texts, streams, the last response and its error, then the component's fields
 		protected internal virtual void WZ()
 		{
-			url = option1 = option2 = href = transferredHeaders = statusLine = "";
+			url = option1 = option2 = href = transferredHeaders = statusLine = authorization = "";
+			ces = null;
 			responseBody = hmj;
 			O = null;
 			requestStream = cjj = null;
@@ -142,5 +143,34 @@ namespace DataAccess
 			string[] parts = (line ?? "").Split(' ', 3);
 			return parts.Length > 2 ? parts[2] : "";
 		}
+
+		// the URL read and set by name (WebSocketClient answers its "URL" setting with bh() and its Connect(url) sets it with ad)
+		public string bh() { return url; }
+
+		public void ad(string value) { url = value ?? ""; }
+
+		// the timeout in seconds, 0 for none (WebSocketClient reads it with uj() and sets its DisconnectTimeout for the close
+		// handshake with rc, then puts the old one back)
+		protected internal int timeout;
+
+		public int uj() { return timeout; }
+
+		public void rc(int seconds) { timeout = seconds; }
+
+		// a log line of the given type ("Info": WebSocketClient's connect and close messages), at the info level of g
+		public void iY(string message, string type) { g(1, message, type); }
+
+		// the request body (087's HttpClientCore.SetPostData): IdcrlClaimsProvider sets it and logs ces as the request it sent
+		protected internal byte[] ces;
+
+		public void aS(byte[] data) { ces = data; }
+
+		// the Authorization header's value (IdcrlClaimsProvider sets "<type> <token>" before its request)
+		protected internal string authorization = "";
+
+		public void QA(string value) { authorization = value ?? ""; }
+
+		// the URL schemes the component takes: WebSocketClient sets the plain ones (W, XB) to "WS" and the secure one (Xl) to "WSS"
+		protected internal string W = "HTTP", XB = "HTTP", Xl = "HTTPS";
 	}
 }
