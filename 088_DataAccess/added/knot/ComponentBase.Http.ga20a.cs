@@ -53,7 +53,7 @@ namespace DataAccess
 		// puts the request state back: URL, texts, streams, the last response and its error, then the component's fields
 		protected internal virtual void WZ()
 		{
-			url = option1 = option2 = href = transferredHeaders = statusLine = authorization = "";
+			url = option1 = option2 = href = transferredHeaders = statusLine = authorization = otherHeaders = "";
 			ces = null;
 			responseBody = hmj;
 			O = null;
@@ -172,5 +172,46 @@ namespace DataAccess
 
 		// the URL schemes the component takes: WebSocketClient sets the plain ones (W, XB) to "WS" and the secure one (Xl) to "WSS"
 		protected internal string W = "HTTP", XB = "HTTP", Xl = "HTTPS";
+
+		// 087's HttpClientCore.GetUrl (AS2Sender logs and posts to it)
+		public virtual string GetUrl() { return url; }
+
+		// 087's HttpClientCore.GetOtherHeaders/SetOtherHeaders: extra header lines sent with the request (AS2Sender's Content-Length
+		// and outgoing headers)
+		protected internal string otherHeaders = "";
+
+		public virtual string GetOtherHeaders() { return otherHeaders; }
+
+		public virtual void SetOtherHeaders(string value) { otherHeaders = value ?? ""; }
+
+		// 087's HttpClientCore.SetPostData (AS2Sender clears it with null): the request body, as aS
+		public void SetPostData(byte[] value) { aS(value); }
+
+		// the stream the request body is read from (AS2Sender sets its payload and clears it with null), as vd
+		public void SetPostStream(DataStream stream) { vd(stream); }
+
+		// 087's HttpClientCore.SetUserAgent and the From header (AS2Sender's settings)
+		protected internal string userAgent = "", from = "";
+
+		public void SetUserAgent(string value) { userAgent = value ?? ""; }
+
+		public void SetFrom(string value) { from = value ?? ""; }
+
+		// 087's HttpClientCore.SetKeepAlive: whether the connection stays open after the response (AS2Sender turns it off for
+		// its HEAD request and back after it)
+		protected internal bool keepAlive;
+
+		public virtual void SetKeepAlive(bool value) { keepAlive = value; }
+
+		// the headers of the last response (AS2Sender parses them and makes its receipt of them and the body), as Mh
+		public string GetResponseHeaders() { return transferredHeaders; }
+
+		public byte[] GetResponseBody() { return bZ(); }
+
+		// the error that ended the last request (AS2Sender reports it in place of its own), as O
+		public EdiException PendingError { get { return O; } }
+
+		// OAuthAuthorizer's log line (the browser it launches, the token cache it reads and writes), at the info level of g
+		public void Ol(string message) { g(1, message, "Info"); }
 	}
 }
