@@ -213,5 +213,142 @@ namespace DataAccess
 
 		// OAuthAuthorizer's log line (the browser it launches, the token cache it reads and writes), at the info level of g
 		public void Ol(string message) { g(1, message, "Info"); }
+
+		// the settings chain of the components ("Name" read, "Name=value" written): ConnectionBase's last step comes here, and
+		// each component's own hook (AS2Sender's and AsyncSessionConnector's ProcessSetting, SoapClient's GetProperty,
+		// EbmsEdiComponent's ConfigureProperty, GisbSender's GetOrSetProperty) handles its settings and hands the rest on
+		protected internal override string ApplySetting(SettingRequest request) { return ProcessSetting(request); }
+
+		protected internal virtual string ProcessSetting(SettingRequest request) { return GetProperty(request); }
+
+		protected internal virtual string GetProperty(SettingRequest request) { return ConfigureProperty(request); }
+
+		protected internal virtual string ConfigureProperty(SettingRequest request) { return GetOrSetProperty(request); }
+
+		protected internal virtual string GetOrSetProperty(SettingRequest request) { return base.ApplySetting(request); }
+
+		// the component's reset (AS2Sender and GisbSender reset their own fields, then the base): the request state, as vr
+		public virtual void Reset() { vr(); }
+
+		// the reset of the request state that TransferClient, SoapClient, OAuthAuthorizer and EbmsEdiComponent extend, as WZ
+		public virtual void ResetState() { WZ(); }
+
+		// the session's reset (EbmsEdiComponent's): the request state too
+		public virtual void ResetSession() { ResetState(); }
+
+		// the client certificate (AS2Sender keeps its own for signing and hands the rest to the base)
+		protected internal CertificateHandle certificate;
+
+		public virtual void SetCertificate(CertificateHandle value) { certificate = value; }
+
+		public virtual CertificateHandle GetCertificate() { return certificate; }
+
+		// the action the component is at (087's HttpClientCore.GetPendingAction/PerformAction): SoapClient moves it with
+		// ProcessState(2) and (4) as it builds and sends its request, and EndRequest puts it back to 0
+		protected internal int currentAction;
+
+		public virtual int GetCurrentState() { return currentAction; }
+
+		public virtual void ProcessState(int action) { currentAction = action; }
+
+		public virtual void EndRequest() { currentAction = 0; }
+
+		// wakes the wait of the component (TransferClient's Interrupt stops its transfer, then the base's)
+		public virtual void Interrupt()
+		{
+			lock (syncRoot)
+			{
+				System.Threading.Monitor.PulseAll(syncRoot);
+			}
+		}
+
+		// SoapClient's SOAPAction header, added with the component's own headers (vZ)
+		protected internal virtual void WriteSoapActionHeader(TextBuffer2 headerBuffer) { vZ(headerBuffer); }
+
+		// OAuthAuthorizer's hooks: the end of a request (vs) and the check of its receive timeouts while it waits
+		public virtual void vs() { }
+
+		internal virtual void CheckReceiveTimeouts(int value) { }
+
+		// the events each component raises to its own listener under its own names (AS2Sender's Forward*, SoapClient's XML
+		// parse events, GisbSender's and TransferClient's request, response and transfer events, OAuthAuthorizer's transfer
+		// progress Xt: 087's HttpClientCore.RaiseTransferData); the base raises none to a listener
+		public virtual void ForwardError(int code, string message) { }
+
+		public virtual void ForwardNotice(int code, string message) { }
+
+		public virtual void ForwardWarning(int code, string message) { }
+
+		public virtual void ForwardSignal(string name, string message) { }
+
+		public virtual void ForwardProgressStart(int value) { }
+
+		public virtual void ForwardProgressEnd(int value) { }
+
+		public virtual void ForwardBlockRead(int value, long position, int length, byte[] data) { }
+
+		public virtual void LogSslParameters(string message) { }
+
+		public virtual void ForwardResponseHeaders(byte[] data, bool addTerminator) { }
+
+		public virtual void ForwardResponseBody(int length, byte[] data) { }
+
+		public virtual void OnNodeStart(int kind, string text) { }
+
+		public virtual void OnAttribute(string name, int index, string value, string uri) { }
+
+		public virtual void OnFlagsRead(string name, bool[] flags) { }
+
+		public virtual void OnIndexedText(int index, string text) { }
+
+		public virtual void OnNameValue(string name, string value) { }
+
+		public virtual void OnFullElement(string name, string prefix, string uri, string localName, string text, bool flag) { }
+
+		public virtual void OnBinaryStart(int index) { }
+
+		public virtual void OnBinaryChunk(int index, long length, byte[] data) { }
+
+		public virtual void OnBinaryEnd(int index) { }
+
+		public virtual void OnTextInt(int kind, string text) { }
+
+		public virtual void OnTextPair(int kind, string first, string second) { }
+
+		public virtual void OnRequestLine(int connectionId, string message) { }
+
+		public virtual void OnResponseStatus(int connectionId, string message) { }
+
+		public virtual void OnResponseHeader(int connectionId, string text) { }
+
+		public virtual void OnHeaderPair(string name, string value) { }
+
+		public virtual void OnStatusMessage(string message) { }
+
+		public virtual void OnBodyPart(byte[] data, string headers, string output, string url, bool[] flags) { }
+
+		public virtual void OnBeginRequest(int phase) { }
+
+		public virtual void OnEndResponse(int phase) { }
+
+		public virtual void OnDataTransfer(int direction, long transferred, int percentDone, byte[] data) { }
+
+		public virtual void OnDataSent(byte[] data, bool flag) { }
+
+		public virtual void OnDataReceived(int direction, byte[] data) { }
+
+		public virtual void Xt(int direction, long transferred, int percentDone, byte[] data) { }
+
+		public virtual void OnStatusChanged(int direction) { }
+
+		public virtual void OnStatusText(int code, string text) { }
+
+		public virtual void OnHeader(string name, string value) { }
+
+		public virtual void OnError(int code, string message, string details) { }
+
+		public virtual void OnDataRead(int direction) { }
+
+		public virtual void OnData(int direction, long position, int length, byte[] data) { }
 	}
 }
