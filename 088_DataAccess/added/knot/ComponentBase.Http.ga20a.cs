@@ -350,5 +350,38 @@ namespace DataAccess
 		public virtual void OnDataRead(int direction) { }
 
 		public virtual void OnData(int direction, long position, int length, byte[] data) { }
+
+		// AS2Sender's settings read back (087's HttpClientCore.GetUserAgent, GetUserName/SetUserName, GetPassword/SetPassword)
+		public string GetUserAgent() { return userAgent; }
+
+		public string GetFrom() { return from; }
+
+		public bool GetKeepAlive() { return keepAlive; }
+
+		protected internal string user = "", password = "";
+
+		public virtual string GetUser() { return user; }
+
+		public virtual void SetUser(string value) { user = value ?? ""; }
+
+		public virtual string GetPassword() { return password; }
+
+		public virtual void SetPassword(string value) { password = value ?? ""; }
+
+		// AS2Sender's FollowRedirects and AuthScheme settings (numbers, read and written by its ProcessSetting)
+		protected internal int followRedirects, authScheme;
+
+		public int GetFollowRedirects() { return followRedirects; }
+
+		public void SetFollowRedirects(int value) { followRedirects = value; }
+
+		public int GetAuthScheme() { return authScheme; }
+
+		public void SetAuthScheme(int value) { authScheme = value; }
+
+		// whether the body is sent chunked (087's HttpClientCore.useChunkedEncoding; AS2Sender streams its payload so)
+		protected internal bool useChunkedEncoding;
+
+		public bool IsChunkedTransfer() { return useChunkedEncoding; }
 	}
 }
