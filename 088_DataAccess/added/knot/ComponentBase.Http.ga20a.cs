@@ -243,13 +243,13 @@ namespace DataAccess
 
 		public virtual CertificateHandle GetCertificate() { return certificate; }
 
-		// the action the component is at (087's HttpClientCore.GetPendingAction/PerformAction): SoapClient moves it with
-		// ProcessState(2) and (4) as it builds and sends its request, and EndRequest puts it back to 0
+		// the action the component is at (087's HttpClientCore.GetPendingAction/PerformAction): SoapClient performs its POST with
+		// ProcessState(2) and its reset with (4), as eX; EndRequest puts it back to 0
 		protected internal int currentAction;
 
 		public virtual int GetCurrentState() { return currentAction; }
 
-		public virtual void ProcessState(int action) { currentAction = action; }
+		public virtual void ProcessState(int action) { eX(action); }
 
 		public virtual void EndRequest() { currentAction = 0; }
 
@@ -383,5 +383,88 @@ namespace DataAccess
 		protected internal bool useChunkedEncoding;
 
 		public bool IsChunkedTransfer() { return useChunkedEncoding; }
+
+		// the method that replaces the action's own (TransferClient's OE("PATCH") and OE("MOVE") before eX, OE("") after)
+		protected internal string customMethod = "";
+
+		public void OE(string method) { customMethod = method ?? ""; }
+
+		// the most response bytes kept, 0 for all (TransferClient's ON(TransferredDataLimit) when it limits them, ON(0) else)
+		protected internal long transferredDataLimit;
+
+		public void ON(long limit) { transferredDataLimit = limit; }
+
+		// 087's HttpClientCore.PerformAction: 0 disconnects, 4 resets the last response, 1 GET, 2 POST, 3 HEAD, 5 PUT and 6 DELETE
+		// (or the custom method) send the request to the URL over .NET's HttpClient, with the other headers, user agent, From,
+		// authorization, keep-alive, redirects and timeout set, and keep the response's status line, headers (raised as ye)
+		// and body (also written to the response stream cjj)
+		public virtual void eX(int action)
+		{
+			if (action == 0) { vB(false); return; }
+			statusLine = transferredHeaders = "";
+			responseBody = hmj;
+			if (action == 4) return;
+			string[] methods = { null, "GET", "POST", "HEAD", null, "PUT", "DELETE" };
+			string method = customMethod.Length > 0 ? customMethod : action > 0 && action < methods.Length ? methods[action] : null;
+			if (method == null) throw new System.ArgumentOutOfRangeException(nameof(action));
+			if (currentAction != 0) throw new EdiException(143, "Busy performing other action.");
+			currentAction = action;
+			O = null;
+			try
+			{
+				var request = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod(method), url);
+				byte[] body = ces;
+				if ((body == null || body.Length == 0) && requestStream != null)
+				{
+					var buffer = new System.IO.MemoryStream();
+					byte[] chunk = new byte[8192];
+					for (int n; (n = requestStream.Read(chunk, 0, chunk.Length)) > 0;) buffer.Write(chunk, 0, n);
+					body = buffer.ToArray();
+				}
+				if (body != null && (body.Length > 0 || action == 2 || action == 5)) request.Content = new System.Net.Http.ByteArrayContent(body);
+				foreach (string line in otherHeaders.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries))
+				{
+					int colon = line.IndexOf(':');
+					if (colon <= 0) continue;
+					string name = line.Substring(0, colon).Trim(), value = line.Substring(colon + 1).Trim();
+					if (!request.Headers.TryAddWithoutValidation(name, value) && request.Content != null)
+						request.Content.Headers.TryAddWithoutValidation(name, value);
+				}
+				if (userAgent.Length > 0) request.Headers.TryAddWithoutValidation("User-Agent", userAgent);
+				if (from.Length > 0) request.Headers.TryAddWithoutValidation("From", from);
+				if (authorization.Length > 0) request.Headers.TryAddWithoutValidation("Authorization", authorization);
+				else if (user.Length > 0)
+					request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic",
+						System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(user + ":" + password)));
+				request.Headers.ConnectionClose = !keepAlive;
+				using var handler = new System.Net.Http.HttpClientHandler { AllowAutoRedirect = followRedirects != 0 };
+				using var client = new System.Net.Http.HttpClient(handler);
+				if (timeout > 0) client.Timeout = System.TimeSpan.FromSeconds(timeout);
+				using var response = client.Send(request, System.Net.Http.HttpCompletionOption.ResponseHeadersRead);
+				statusLine = "HTTP/" + response.Version + " " + (int) response.StatusCode + " " + response.ReasonPhrase;
+				var headers = new System.Text.StringBuilder();
+				foreach (var header in System.Linq.Enumerable.Concat(response.Headers, response.Content.Headers))
+				{
+					foreach (string value in header.Value)
+					{
+						headers.Append(header.Key).Append(": ").Append(value).Append("\r\n");
+						ye(header.Key, value);
+					}
+				}
+				transferredHeaders = headers.ToString();
+				byte[] data = method == "HEAD" ? hmj : response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+				if (cjj != null)
+				{
+					cjj.Write(data, 0, data.Length);
+					if (closeResponseStream) cjj.Close();
+				}
+				if (transferredDataLimit > 0 && data.Length > transferredDataLimit) System.Array.Resize(ref data, (int) transferredDataLimit);
+				responseBody = data;
+			}
+			finally
+			{
+				currentAction = 0;
+			}
+		}
 	}
 }
