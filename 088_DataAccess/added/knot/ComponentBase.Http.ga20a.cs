@@ -53,7 +53,7 @@ namespace DataAccess
 		// puts the request state back: URL, texts, streams, the last response and its error, then the component's fields
 		protected internal virtual void WZ()
 		{
-			url = option1 = option2 = href = transferredHeaders = statusLine = authorization = otherHeaders = "";
+			url = option1 = option2 = href = transferredHeaders = statusLine = authorization = otherHeaders = contentType = returnedContentType = "";
 			ces = null;
 			responseBody = hmj;
 			O = null;
@@ -401,7 +401,7 @@ namespace DataAccess
 		public virtual void eX(int action)
 		{
 			if (action == 0) { vB(false); return; }
-			statusLine = transferredHeaders = "";
+			statusLine = transferredHeaders = returnedContentType = "";
 			responseBody = hmj;
 			if (action == 4) return;
 			string[] methods = { null, "GET", "POST", "HEAD", null, "PUT", "DELETE" };
@@ -436,6 +436,7 @@ namespace DataAccess
 				else if (user.Length > 0)
 					request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic",
 						System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(user + ":" + password)));
+				if (contentType.Length > 0 && request.Content != null) request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
 				request.Headers.ConnectionClose = !keepAlive;
 				using var handler = new System.Net.Http.HttpClientHandler { AllowAutoRedirect = followRedirects != 0 };
 				using var client = new System.Net.Http.HttpClient(handler);
@@ -460,11 +461,27 @@ namespace DataAccess
 				}
 				if (transferredDataLimit > 0 && data.Length > transferredDataLimit) System.Array.Resize(ref data, (int) transferredDataLimit);
 				responseBody = data;
+				returnedContentType = response.Content.Headers.ContentType?.ToString() ?? "";
+				// an error status ends the request with 151 (SoapClient catches it and reads the fault from the body; 087's
+				// HttpClientCore's "HTTP protocol error. <code> <reason>")
+				if (!response.IsSuccessStatusCode)
+					throw new EdiException(151, "HTTP protocol error. " + ab(statusLine) + " " + am(statusLine));
 			}
 			finally
 			{
 				currentAction = 0;
 			}
 		}
+
+		// the request's Content-Type (OAuthAuthorizer's form posts, SoapClient's rr(GetContentType())) and the response's (bN():
+		// SoapClient reads a fault from an error response when it is xml)
+		protected internal string contentType = "", returnedContentType = "";
+
+		public void rr(string value) { contentType = value ?? ""; }
+
+		public string bN() { return returnedContentType; }
+
+		// the request body as sent (SoapClient's GetRequestXml, and its response text when no response came)
+		public byte[] bs() { return ces ?? hmj; }
 	}
 }
