@@ -417,7 +417,7 @@ namespace DataAccess
 				if ((body == null || body.Length == 0) && requestStream != null)
 				{
 					var buffer = new System.IO.MemoryStream();
-					byte[] chunk = new byte[8192];
+					byte[] chunk = new byte[bufferSize > 0 ? bufferSize : 8192];
 					for (int n; (n = requestStream.Read(chunk, 0, chunk.Length)) > 0;) buffer.Write(chunk, 0, n);
 					body = buffer.ToArray();
 				}
@@ -437,6 +437,11 @@ namespace DataAccess
 					request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic",
 						System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(user + ":" + password)));
 				if (contentType.Length > 0 && request.Content != null) request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
+				if (accept.Length > 0) request.Headers.TryAddWithoutValidation("Accept", accept);
+				if (referer.Length > 0) request.Headers.TryAddWithoutValidation("Referer", referer);
+				if (pragma.Length > 0) request.Headers.TryAddWithoutValidation("Pragma", pragma);
+				if (startByte > 0) request.Headers.Range = new System.Net.Http.Headers.RangeHeaderValue(startByte, null);
+				if (System.Version.TryParse(httpVersion, out System.Version version)) request.Version = version;
 				request.Headers.ConnectionClose = !keepAlive;
 				using var handler = new System.Net.Http.HttpClientHandler { AllowAutoRedirect = followRedirects != 0 };
 				using var client = new System.Net.Http.HttpClient(handler);
@@ -483,5 +488,38 @@ namespace DataAccess
 
 		// the request body as sent (SoapClient's GetRequestXml, and its response text when no response came)
 		public byte[] bs() { return ces ?? hmj; }
+
+		// 087's HttpClientCore.SetUrl, Post and Head (AS2Sender posts its message and sends a HEAD request first)
+		public virtual void SetUrl(string value) { url = value ?? ""; }
+
+		public virtual void Post(string targetUrl) { SetUrl(targetUrl); eX(2); }
+
+		public virtual void SendHeadRequest(string targetUrl) { SetUrl(targetUrl); eX(3); }
+
+		// 087's HttpClientCore.SetContentType, as rr (AS2Sender clears it with null)
+		public virtual void SetContentType(string value) { rr(value); }
+
+		// the request's Accept, Referer and Pragma headers, HTTP version ("1.1"), first byte (a Range from it when > 0) and the
+		// buffer size its body is read with (AS2Sender's settings and the headers it takes from its outgoing headers)
+		protected internal string accept = "", referer = "", pragma = "", httpVersion = "1.1";
+
+		protected internal long startByte;
+
+		protected internal int bufferSize;
+
+		public void SetAccept(string value) { accept = value ?? ""; }
+
+		public void SetReferer(string value) { referer = value ?? ""; }
+
+		public void SetPragma(string value) { pragma = value ?? ""; }
+
+		public void SetHttpVersion(string value) { httpVersion = value ?? ""; }
+
+		public void SetStartByte(long value) { startByte = value; }
+
+		public void SetBufferSize(int value) { bufferSize = value; }
+
+		// AS2Sender's Reset resets the base's properties so: the request state, as vr
+		public virtual void ResetProperties() { vr(); }
 	}
 }
