@@ -521,5 +521,19 @@ namespace DataAccess
 
 		// AS2Sender's Reset resets the base's properties so: the request state, as vr
 		public virtual void ResetProperties() { vr(); }
+
+		// GisbSender's names for SetHttpVersion ("1.1") and SetUserAgent, set in its constructor as AS2Sender's are
+		public void Of(string value) { SetHttpVersion(value); }
+
+		public void OH(string value) { SetUserAgent(value); }
+
+		// TransferClient's buffer size (1 MB at its reset), as SetBufferSize
+		public void vt(int value) { SetBufferSize(value); }
+
+		// the Authorization header's value set with QA (OAuthAuthorizer keeps it before its own request)
+		public string vc() { return authorization; }
+
+		// the reset of the request (GisbSender's Reset, OAuthAuthorizer's before its own request), as vr
+		public virtual void WP() { vr(); }
 	}
 }
