@@ -535,5 +535,44 @@ namespace DataAccess
 
 		// the reset of the request (GisbSender's Reset, OAuthAuthorizer's before its own request), as vr
 		public virtual void WP() { vr(); }
+
+		// GisbSender's names for Get/SetAuthScheme (its AuthScheme setting; OAuthAuthorizer sets 0) and for SetAccept, SetFrom,
+		// SetReferer, SetPragma (it takes them from its outgoing headers as AS2Sender does)
+		public int bC() { return GetAuthScheme(); }
+
+		public void aq(int value) { SetAuthScheme(value); }
+
+		public void aX(string value) { SetAccept(value); }
+
+		public void az(string value) { SetFrom(value); }
+
+		public void OO(string value) { SetReferer(value); }
+
+		public void Ob(string value) { SetPragma(value); }
+
+		// 087's HttpClientCore.BuildRequest: the request line and headers the request carries, ending in an empty line
+		// (AS2Sender and GisbSender write them before the body when they save the message with its headers)
+		public virtual string BuildRequestHeaderText(string method)
+		{
+			var text = new System.Text.StringBuilder();
+			System.Uri.TryCreate(url, System.UriKind.Absolute, out System.Uri uri);
+			text.Append(method).Append(' ').Append(uri != null ? uri.PathAndQuery : url).Append(" HTTP/").Append(httpVersion).Append("\r\n");
+			if (uri != null) text.Append("Host: ").Append(uri.IsDefaultPort ? uri.Host : uri.Host + ":" + uri.Port).Append("\r\n");
+			string[,] headers = { { "Accept", accept }, { "Referer", referer }, { "Pragma", pragma }, { "User-Agent", userAgent },
+				{ "From", from }, { "Content-Type", contentType }, { "Authorization", authorization } };
+			for (int index = 0; index < headers.GetLength(0); index++)
+			{
+				if (headers[index, 1].Length > 0) text.Append(headers[index, 0]).Append(": ").Append(headers[index, 1]).Append("\r\n");
+			}
+			if (otherHeaders.Length > 0) text.Append(otherHeaders.EndsWith("\n") ? otherHeaders : otherHeaders + "\r\n");
+			return text.Append("\r\n").ToString();
+		}
+
+		public byte[] BuildRequestHeaders(string method) { return System.Text.Encoding.UTF8.GetBytes(BuildRequestHeaderText(method)); }
+
+		// GisbSender's names for them
+		public string z(string method) { return BuildRequestHeaderText(method); }
+
+		public byte[] aa(string method) { return BuildRequestHeaders(method); }
 	}
 }
