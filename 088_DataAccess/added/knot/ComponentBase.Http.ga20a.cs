@@ -394,10 +394,15 @@ namespace DataAccess
 
 		public void ON(long limit) { transferredDataLimit = limit; }
 
+		// the progress of the request's (0) and the response's (1) transfer, as StreamConnection's progressTrackers (DavRequest
+		// reports the percent of its transfer events with cjm[direction].V(bytes), TransferClient reads the total cjm[1].l)
+		protected internal ProgressTracker[] cjm = { new ProgressTracker(), new ProgressTracker() };
+
 		// 087's HttpClientCore.PerformAction: 0 disconnects, 4 resets the last response, 1 GET, 2 POST, 3 HEAD, 5 PUT and 6 DELETE
 		// (or the custom method) send the request to the URL over .NET's HttpClient, with the other headers, user agent, From,
 		// authorization, keep-alive, redirects and timeout set, and keep the response's status line, headers (raised as ye)
-		// and body (also written to the response stream cjj)
+		// and body (also written to the response stream cjj), raising the status line (NK), headers (ye) and the response's
+		// transfer (QZ, NB, QP) as 087's does
 		public virtual void eX(int action)
 		{
 			if (action == 0) { vB(false); return; }
@@ -422,6 +427,7 @@ namespace DataAccess
 					body = buffer.ToArray();
 				}
 				if (body != null && (body.Length > 0 || action == 2 || action == 5)) request.Content = new System.Net.Http.ByteArrayContent(body);
+				cjm[0].l = body != null ? body.Length : 0;
 				foreach (string line in otherHeaders.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries))
 				{
 					int colon = line.IndexOf(':');
@@ -448,6 +454,7 @@ namespace DataAccess
 				if (timeout > 0) client.Timeout = System.TimeSpan.FromSeconds(timeout);
 				using var response = client.Send(request, System.Net.Http.HttpCompletionOption.ResponseHeadersRead);
 				statusLine = "HTTP/" + response.Version + " " + (int) response.StatusCode + " " + response.ReasonPhrase;
+				NK("HTTP/" + response.Version, (int) response.StatusCode, response.ReasonPhrase ?? "");
 				var headers = new System.Text.StringBuilder();
 				foreach (var header in System.Linq.Enumerable.Concat(response.Headers, response.Content.Headers))
 				{
@@ -459,6 +466,10 @@ namespace DataAccess
 				}
 				transferredHeaders = headers.ToString();
 				byte[] data = method == "HEAD" ? hmj : response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+				cjm[1].l = data.Length;
+				QZ(1);
+				if (data.Length > 0) NB(1, data.Length, data);
+				QP(1);
 				if (cjj != null)
 				{
 					cjj.Write(data, 0, data.Length);
