@@ -27,22 +27,25 @@ namespace DataAccess
 
 		public virtual void vN(string value) { href = value ?? ""; }
 
-		// the stream the request body is read from (087's HttpClientCore.SetRequestBody; DavRequest clears its href after it)
-		protected internal DataStream requestStream;
+		// the stream the response body goes to (TransferClient sets its DownloadStream with vd; DavRequest clears its href after it)
+		protected internal DataStream responseStream;
 
-		public virtual void vd(DataStream stream) { requestStream = stream; }
+		public virtual void vd(DataStream stream) { responseStream = stream; }
 
-		// the stream the response body goes to: DavRequest reads cjj after base.vP (087's HttpClientCore keeps its output stream)
+		// the stream the request body is read from (TransferClient sets its UploadStream with vP; DavRequest reads cjj after
+		// base.vP) and whether it is closed once sent (cL(): TransferClient closes its input so)
 		protected internal DataStream cjj;
 
-		protected internal bool closeResponseStream;
+		protected internal bool closeRequestStream;
 
 		public virtual void vP(DataStream stream) { cjj = stream; }
 
-		// WebSocketClient's eP/tL: the stream received data goes to, and whether it is closed at the end
-		public virtual void eP(DataStream stream) { vP(stream); }
+		public bool cL() { return closeRequestStream; }
 
-		public virtual void tL(DataStream stream, bool closeStream) { vP(stream); closeResponseStream = closeStream; }
+		// WebSocketClient's eP (the stream received data goes to) and tL (sends a stream, closed at the end or not)
+		public virtual void eP(DataStream stream) { vd(stream); }
+
+		public virtual void tL(DataStream stream, bool closeStream) { vP(stream); closeRequestStream = closeStream; }
 
 		// DavRequest's rH disposes its parser, then the base: the component's dispose (ConnectionBase.Dispose)
 		public virtual void rH(bool disposing) { Dispose(disposing); }
@@ -57,8 +60,8 @@ namespace DataAccess
 			ces = null;
 			responseBody = hmj;
 			O = null;
-			requestStream = cjj = null;
-			closeResponseStream = false;
+			responseStream = cjj = null;
+			closeRequestStream = false;
 			ResetFields();
 		}
 
@@ -187,8 +190,8 @@ namespace DataAccess
 		// 087's HttpClientCore.SetPostData (AS2Sender clears it with null): the request body, as aS
 		public void SetPostData(byte[] value) { aS(value); }
 
-		// the stream the request body is read from (AS2Sender sets its payload and clears it with null), as vd
-		public void SetPostStream(DataStream stream) { vd(stream); }
+		// the stream the request body is read from (AS2Sender sets its payload and clears it with null), as vP
+		public void SetPostStream(DataStream stream) { vP(stream); }
 
 		// 087's HttpClientCore.SetUserAgent and the From header (AS2Sender's settings)
 		protected internal string userAgent = "", from = "";
@@ -401,7 +404,7 @@ namespace DataAccess
 		// 087's HttpClientCore.PerformAction: 0 disconnects, 4 resets the last response, 1 GET, 2 POST, 3 HEAD, 5 PUT and 6 DELETE
 		// (or the custom method) send the request to the URL over .NET's HttpClient, with the other headers, user agent, From,
 		// authorization, keep-alive, redirects and timeout set, and keep the response's status line, headers (raised as ye)
-		// and body (also written to the response stream cjj), raising the status line (NK), headers (ye) and the response's
+		// and body (also written to the response stream set with vd), raising the status line (NK), headers (ye) and the response's
 		// transfer (QZ, NB, QP) as 087's does
 		public virtual void eX(int action)
 		{
@@ -419,12 +422,13 @@ namespace DataAccess
 			{
 				var request = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod(method), url);
 				byte[] body = ces;
-				if ((body == null || body.Length == 0) && requestStream != null)
+				if ((body == null || body.Length == 0) && cjj != null)
 				{
 					var buffer = new System.IO.MemoryStream();
 					byte[] chunk = new byte[bufferSize > 0 ? bufferSize : 8192];
-					for (int n; (n = requestStream.Read(chunk, 0, chunk.Length)) > 0;) buffer.Write(chunk, 0, n);
+					for (int n; (n = cjj.Read(chunk, 0, chunk.Length)) > 0;) buffer.Write(chunk, 0, n);
 					body = buffer.ToArray();
+					if (closeRequestStream) cjj.Close();
 				}
 				if (body != null && (body.Length > 0 || action == 2 || action == 5)) request.Content = new System.Net.Http.ByteArrayContent(body);
 				cjm[0].l = body != null ? body.Length : 0;
@@ -470,11 +474,7 @@ namespace DataAccess
 				QZ(1);
 				if (data.Length > 0) NB(1, data.Length, data);
 				QP(1);
-				if (cjj != null)
-				{
-					cjj.Write(data, 0, data.Length);
-					if (closeResponseStream) cjj.Close();
-				}
+				if (responseStream != null) responseStream.Write(data, 0, data.Length);
 				if (transferredDataLimit > 0 && data.Length > transferredDataLimit) System.Array.Resize(ref data, (int) transferredDataLimit);
 				responseBody = data;
 				returnedContentType = response.Content.Headers.ContentType?.ToString() ?? "";
