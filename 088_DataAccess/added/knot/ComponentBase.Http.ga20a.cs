@@ -585,5 +585,11 @@ namespace DataAccess
 		public string z(string method) { return BuildRequestHeaderText(method); }
 
 		public byte[] aa(string method) { return BuildRequestHeaders(method); }
+
+		// the line terminator appended after a line that ends one (CRLF, EmptyBytes.hml, as WebSocketClient's yZ appends it):
+		// AS2Sender's ForwardResponseHeaders and GisbSender's OnDataSent add it to what they capture and log
+		public byte[] GetLineTerminator() { return hml; }
+
+		public byte[] VO() { return hml; }
 	}
 }
