@@ -19,18 +19,8 @@ namespace DataAccess
 		// EventQueueWorker's NP, 089's SourceHost.rp (087's OperationContext.RunEvent): the event's operation run with its data as input, its sender as the receiver of its rows, and the two other items as output and meta
 		public static void NP(this CacheContext context, string name, MirorelItemView input, IPageHandler sender, MirorelItemView output, MirorelItemView meta)
 		{
-			((ListenerHost)context).Y().a(name, input == null ? null : input.GetRow(), sender == null ? null : new SenderSink(sender),
+			((ListenerHost)context).Y().a(name, input == null ? null : input.GetRow(), sender == null ? null : new EngineScriptContext.PageSink(sender),
 				output == null ? null : output.GetRow(), meta == null ? null : meta.GetRow());
-		}
-
-		// the rows of an event's run handed to its sender, each a copy (as EngineScriptContext's PageSink)
-		private sealed class SenderSink : IResultApplier
-		{
-			private readonly IPageHandler handler;
-
-			public SenderSink(IPageHandler handler) { this.handler = handler; }
-
-			public void ApplyResult(ExecutionContext context, DataItem item) { handler.AddItem(new MirorelItemView(DataItem.Y(item, false))); }
 		}
 	}
 

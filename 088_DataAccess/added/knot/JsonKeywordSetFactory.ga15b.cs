@@ -149,7 +149,7 @@ namespace DataAccess
 		}
 
 		/// <summary>The rows of a run handed to a page handler, each a copy (090's CallbackItemSink).</summary>
-		private sealed class PageSink : IResultApplier
+		internal sealed class PageSink : IResultApplier
 		{
 			private readonly IPageHandler handler;
 
