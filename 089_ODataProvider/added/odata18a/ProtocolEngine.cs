@@ -2,7 +2,7 @@
 // AmqpConnection, ...), after its readable twin 088's ChannelBase (the base of 088's TcpListenerBase, MllpClient, ...) as
 // TcpServerBase calls it: made with its owner and settings object, the local host and port, IPv6, the TLS start mode
 // (0 automatic, 1 implicit, 2 explicit, 3 none), certificate, internal security API and enabled cipher suites, a wait
-// cycle on the component's lock and the error event. As in 088, the TLS values are kept only: no TLS layer reads them yet.
+// cycle on the component's lock and the error kept for it. As in 088, the TLS values are kept only: no TLS layer reads them yet.
 using System;
 using System.Threading;
 
@@ -13,8 +13,8 @@ namespace ODataProvider {
         // 088's ChannelBase.cjz: the local host as set (TcpServerBase writes it)
         protected internal string O = "";
 
-        // 088's ChannelBase.TraceSwitch (its TcpSocket, whose twin TcpConnection is out): the socket settings the engine hands on
-        protected internal SocketSettings BlockingPolicy = new SocketSettings();
+        // 088's ChannelBase.TraceSwitch: the engine's socket (null until one is made; TcpConnection, out, implements IConnection)
+        protected internal IConnection BlockingPolicy;
 
         private int localPort;
         private bool useIPv6;
@@ -22,6 +22,7 @@ namespace ODataProvider {
         private Envelope sslCert;
         private bool useInternalSecurityApi;
         private string sslEnabledCipherSuites = "";
+        private ProtocolException pendingError;
 
         // 088's ChannelBase(userref, parentLock)
         internal ProtocolEngine(object owner, object context) : base(context) {
@@ -80,22 +81,32 @@ namespace ODataProvider {
             }
         }
 
-        // 088's ChannelBase.rj: one wait cycle of up to the given milliseconds on the component's lock
-        internal virtual void JL(int milliseconds) { CollectionHelper.t(s, milliseconds); }
+        // 088's ChannelBase.rj: one wait cycle of up to the given milliseconds on the component's lock, then the kept error is thrown
+        internal virtual void JL(int milliseconds) {
+            CollectionHelper.t(s, milliseconds);
+            ProtocolException error = pendingError;
+            if (error != null) {
+                pendingError = null;
+                throw error;
+            }
+        }
 
-        // 088's ChannelBase.vQ/FireError: an error caught on the engine's thread, told as the error event
-        public virtual void qU(Exception error) { ReportError(ProtocolException.X(error), ProtocolException.K(error)); }
+        // 088's ChannelBase.vQ: keeps an error that arose on the engine's thread (an accept or a receive) for the next wait
+        public void qU(Exception error) { pendingError = error == null ? null : error as ProtocolException ?? new ProtocolException(error); }
     }
 
-    // 088's TcpSocket's local-address setting as ChannelBase hands it on (TraceSwitch.Le): IM the local host
-    internal sealed class SocketSettings {
-        private string localHost = "";
+    // the engine's socket as TcpConnection (out) is one: it has SetLocalHost(string)
+    internal partial interface IConnection {
+        void SetLocalHost(string host);
+    }
 
-        // 088's TcpSocket.SetLocalHost
-        public void IM(string host) { localHost = host ?? ""; }
-
-        // 088's TcpSocket.GetLocalHost as set
-        public string IM() { return localHost; }
+    internal static class ConnectionCalls {
+        // 088's TcpSocketNames.Le (TcpSocket.SetLocalHost): hands the local host to the socket, when one is made
+        public static void IM(this IConnection socket, string host) {
+            if (socket != null) {
+                socket.SetLocalHost(host);
+            }
+        }
     }
 
     internal partial class Buffers {
