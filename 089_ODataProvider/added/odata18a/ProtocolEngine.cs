@@ -81,9 +81,11 @@ namespace ODataProvider {
             }
         }
 
-        // 088's ChannelBase.rj: one wait cycle of up to the given milliseconds on the component's lock, then the kept error is thrown
+        // 088's ChannelBase.rj (ProcessEvents): one wait cycle of up to the given milliseconds on the component's lock and its
+        // timer hook, then the kept error is thrown
         internal virtual void JL(int milliseconds) {
             CollectionHelper.t(s, milliseconds);
+            CheckTimeouts(milliseconds);
             ProtocolException error = pendingError;
             if (error != null) {
                 pendingError = null;
