@@ -6,7 +6,7 @@ namespace DataAccess
 	/// Most lookups and queries are passed unchanged to the inner service V; this class adds only
 	/// naming, capability and row-mapping logic.
 	/// </summary>
-	internal class CsvDataAccess : RealDbDataAccess
+	internal partial class CsvDataAccess : RealDbDataAccess
 	{
 		public override ProviderCapabilities GetCache()
 		{
