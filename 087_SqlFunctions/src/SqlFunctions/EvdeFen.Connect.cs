@@ -688,7 +688,7 @@ namespace SqlFunctions
     /// Collects values per path into a tree of nodes. When the outermost element closes, the tree
     /// is flattened into rows with one column per distinct name.
     /// </summary>
-    internal class OutputNodeBuilder
+    internal partial class OutputNodeBuilder
     {
         private bool trackOriginalNames;
         private bool sharedColumnMap;
