@@ -12,14 +12,6 @@ using System;
 
 namespace SqlFunctions
 {
-	// From CoreInterfaces.knot.cs:
-	internal partial interface DataRow2
-	{
-		System.Collections.ArrayList gR() { return this.GetValueList(); }
-
-		System.Collections.ArrayList GetValueList();
-	}
-
 	internal partial interface IArchiveStream
 	{
 	}
