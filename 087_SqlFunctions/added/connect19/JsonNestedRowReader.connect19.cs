@@ -95,3 +95,26 @@ namespace SqlFunctions
 		System.Collections.ArrayList GetValueList();
 	}
 }
+
+namespace SqlFunctions
+{
+	/// <summary>
+	/// The names under which JsonStreamIndexed (its subclass) reads JsonNestedRowReader's fields, as 090's JsonStreamFlatten2
+	/// reads its base JsonStreamIndexed's at the same places: Q the bracketed value names (HasBracketedColumns), j the
+	/// indexed ones (HasIndexedColumns), e the row path (RowPath), cxz the id path (IdPath).
+	/// </summary>
+	internal partial class JsonNestedRowReader
+	{
+		// 090's JsonStreamIndexed.HasBracketedColumns (hasTrailingIndex)
+		protected internal bool Q { get { return hasTrailingIndex; } }
+
+		// 090's JsonStreamIndexed.HasIndexedColumns (hasInnerIndex)
+		protected internal bool j { get { return hasInnerIndex; } }
+
+		// 090's JsonStreamIndexed.RowPath (valuePath)
+		protected internal XPathBuilder e { get { return valuePath; } }
+
+		// 090's JsonStreamIndexed.IdPath (alternatePath)
+		protected internal XPathBuilder cxz { get { return alternatePath; } }
+	}
+}
