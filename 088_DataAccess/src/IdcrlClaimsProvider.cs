@@ -2,7 +2,7 @@ using System;
 
 namespace DataAccess
 {
-	internal sealed class IdcrlClaimsProvider : ComponentBase, IEdiWriter
+	internal sealed partial class IdcrlClaimsProvider : ComponentBase, IEdiWriter
 	{
 		private int maxAttempts;
 

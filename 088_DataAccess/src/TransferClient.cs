@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 namespace DataAccess {
-    internal abstract class TransferClient : ComponentBase
+    internal abstract partial class TransferClient : ComponentBase
     {
         public static byte[] Utf8Preamble = new byte[]{239,187,191}; // Byte Order Mark(BOM)
         protected internal bool AccumulatePages;

@@ -23,7 +23,11 @@ namespace DataAccess
 		}
 
 		// PathNode3.SelectNode, C7xE1Mbo1hjG7Ch5iA9bVw__'s loop: whether a token is left (f()), the next token (w()).
-		public bool q() { return f(); }
+		public bool q() { return giveEmpty ? !ended : f(); }
+
+		// TransferClient's tokenizer gives empty tokens too (between two delimiters, and at the ends) once it is told so
+		// (f(false)); until then giveEmpty is false, and ended tells that the last token was given
+		private bool giveEmpty, ended;
 		public string V() { return w(); }
 	}
 }

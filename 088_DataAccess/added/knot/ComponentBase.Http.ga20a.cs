@@ -453,6 +453,11 @@ namespace DataAccess
 				if (startByte > 0) request.Headers.Range = new System.Net.Http.Headers.RangeHeaderValue(startByte, null);
 				if (System.Version.TryParse(httpVersion, out System.Version version)) request.Version = version;
 				request.Headers.ConnectionClose = !keepAlive;
+				if (cet != null)
+				{
+					cet.Clear();
+					cet.C(BuildRequestHeaders(method));
+				}
 				using var handler = new System.Net.Http.HttpClientHandler { AllowAutoRedirect = followRedirects != 0 };
 				using var client = new System.Net.Http.HttpClient(handler);
 				if (timeout > 0) client.Timeout = System.TimeSpan.FromSeconds(timeout);
