@@ -402,7 +402,8 @@ namespace DataAccess
 		protected internal ProgressTracker[] cjm = { new ProgressTracker(), new ProgressTracker() };
 
 		// 087's HttpClientCore.PerformAction: 0 disconnects, 4 resets the last response, 1 GET, 2 POST, 3 HEAD, 5 PUT and 6 DELETE
-		// (or the custom method) send the request to the URL over .NET's HttpClient, with the other headers, user agent, From,
+		// (or the custom method) send the request to the URL (uc(): DavRequest keeps its own) over .NET's HttpClient, with the
+		// other headers, user agent, From,
 		// authorization, keep-alive, redirects and timeout set, and keep the response's status line, headers (raised as ye)
 		// and body (also written to the response stream set with vd), raising the status line (NK), headers (ye) and the response's
 		// transfer (QZ, NB, QP) as 087's does
@@ -420,7 +421,7 @@ namespace DataAccess
 			O = null;
 			try
 			{
-				var request = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod(method), url);
+				var request = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod(method), uc());
 				byte[] body = ces;
 				if ((body == null || body.Length == 0) && cjj != null)
 				{
