@@ -27,7 +27,7 @@ namespace ODataProvider {
         }
     }
 
-    internal sealed class ConstantColumnChecker : ColumnRule {
+    internal sealed partial class ConstantColumnChecker : ColumnRule {
         /// <summary>Whether the column is a constant that stands for a parameter marker.</summary>
         public bool OVw(EvdeFen.Sql.SqlColumn column) {
             EvdeFen.Sql.SqlValueExpression value = column.GetExpr() as EvdeFen.Sql.SqlValueExpression;
