@@ -1,11 +1,12 @@
 // The driver's text and byte builder (log lines, messages, key material), written from its
-// callers: H, N(text) and Z(char) append text (UTF-8), E and y(bytes, count) append bytes; N() reads
+// callers: H replaces the content with a text (088's ByteBuffer2.M, at the same calls of the twins), N(text) and Z(char)
+// append text (UTF-8), E and y(bytes, count) append bytes; N() reads
 // what it holds as text, C/GetBytes as bytes, f/GetLength give its length in bytes, d/Clear empty it.
 namespace ODataProvider {
     internal sealed partial class ByteBuffer2 {
         private readonly System.IO.MemoryStream data = new System.IO.MemoryStream();
 
-        public void H(string text) { N(text); }
+        public void H(string text) { d(); N(text); }
 
         public void N(string text) {
             if (text == null) return;
