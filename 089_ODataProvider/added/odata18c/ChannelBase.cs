@@ -52,7 +52,8 @@ namespace ODataProvider {
         // 088's SessionChannelBase.OnAttached: settings taken from another channel
         public virtual void CopyFrom(ChannelBase n) { }
 
-        // 088's ShellChannel/ExecChannel run step: the base has nothing pending
+        // 088's SessionChannelBase.OnClosed, which the connection calls on its channels each event cycle: the next step of a
+        // non-blocking run; the base runs none
         public virtual void Flush() { }
 
         // 088's SessionChannelBase.OnRequest: a channel request of the server; q[0] tells whether it succeeds
