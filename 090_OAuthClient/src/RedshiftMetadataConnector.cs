@@ -1,6 +1,7 @@
 using System;
 using System.Data.Common;
 using System.Data;
+using StatementType = EvdeFen.Sql.StatementType;
 
 using EvdeFen.Sql;
 using MelmeTro;

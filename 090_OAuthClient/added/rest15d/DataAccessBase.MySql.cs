@@ -45,7 +45,12 @@ namespace OAuthClient
 		// 087's ReadSchemas over sys_schemas (MySqlDataAccess's GetSchemas): the schemas of the catalog, each once.
 		protected internal SchemaInfo[] hI(string catalog)
 		{
-			RecordReader reader = H("SELECT SchemaName as TABLE_SCHEMA, CatalogName as TABLE_CATALOG FROM sys_schemas", null);
+			return r(H("SELECT SchemaName as TABLE_SCHEMA, CatalogName as TABLE_CATALOG FROM sys_schemas", null), catalog);
+		}
+
+		// 087's ReadSchemas: the schemas of the reader's rows in the catalog, each once.
+		protected internal SchemaInfo[] r(RecordReader reader, string catalog)
+		{
 			ItemList<SchemaInfo> schemas = new ItemList<SchemaInfo>();
 			while (reader.E())
 			{

@@ -39,7 +39,7 @@ namespace OAuthClient
 	internal abstract partial class DataAccessBase
 	{
 		// 087's RebuildOptions and CreateRebuildOptions as SqliteDataAccess reads them.
-		protected internal RebuildOptions ano => BuildOptions;
+		protected internal RebuildOptions ano { get => BuildOptions; set => BuildOptions = value; }
 		protected internal RebuildOptions UQ() => GetRebuildOptions();
 
 		// 087's StoreValueAsCaseSensitive ("storevalueascaesensitive", true by default).
