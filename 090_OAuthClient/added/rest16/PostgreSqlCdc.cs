@@ -37,6 +37,7 @@ namespace OAuthClient
 			for (int n = 0; n < values.Length; n++) parameters.Add(new QueryParameter("p" + n, values[n]));
 			try
 			{
+				Source.Us();
 				RecordReader reader = Source.H(sql, parameters);
 				return reader.E() ? reader.GetStringAt(1) : null;
 			}
@@ -99,14 +100,13 @@ namespace OAuthClient
 			string begin = parameters == null || parameters.Size() == 0 || parameters.Get(0) == null || StringUtil2.Tk((string)parameters.Get(0).GetOriginalValue()) ? info[0] : (string)parameters.Get(0).GetOriginalValue();
 			if (info[0] == null) return new ChangeResultSet(columns, allColumns, null, null);
 			if (!long.TryParse(begin, out long xid)) throw new MIRORELException("[PGSQL CDC]", "Invalid xid: " + begin);
-			string lastLsn = First("select lsn from pg_logical_slot_peek_changes(@p0, NULL, NULL) where xid = @p1 order by lsn desc limit 1", "Failed to get the log lsn", SlotName, xid);
+			string lastLsn = First("select lsn from pg_logical_slot_peek_changes(@p0, NULL, NULL) where xid = CAST(@p1 AS xid) order by lsn desc limit 1", "Failed to get the log lsn", SlotName, xid.ToString());
 			string prefix = "table " + QuoteIdentifier(table.GetSchema()) + "." + QuoteIdentifier(table.GetName()) + ": ";
 			bool testDecoding = StringUtil2.kC(DecodingPlugin, "test_decoding");
 			QueryParameterCollection query = new QueryParameterCollection();
 			query.Add(new QueryParameter("slot", SlotName));
-			query.Add(new QueryParameter("prefix", prefix + "%"));
-			query.Add(new QueryParameter("tables", table.GetSchema() + "." + table.GetName()));
-			query.Add(new QueryParameter("lsn", lastLsn));
+			query.Add(testDecoding ? new QueryParameter("prefix", prefix + "%") : new QueryParameter("tables", table.GetSchema() + "." + table.GetName()));
+			if (!StringUtil2.Tk(lastLsn)) query.Add(new QueryParameter("lsn", lastLsn));
 			try
 			{
 				return new ChangeResultSet(columns, allColumns, Source.H(BuildChangeQuery(testDecoding, !StringUtil2.Tk(lastLsn)), query), testDecoding ? (ChangeDecoder)new TestDecodingDecoder(prefix.Length) : new Wal2JsonDecoder());
@@ -165,20 +165,12 @@ namespace OAuthClient
 			if (lsn == null) return;
 			try
 			{
-				Source.H("select lsn from pg_logical_slot_get_changes(@p0, @p1, NULL) order by lsn desc limit 1", First2(SlotName, lsn));
+				First("select lsn from pg_logical_slot_get_changes(@p0, CAST(@p1 AS pg_lsn), NULL) order by lsn desc limit 1", "Failed to consume slot changes", SlotName, lsn);
 			}
 			catch (Exception ex)
 			{
-				Log("Failed to consume slot changes, error: " + StringUtil2.wZ(ex), DataAccessBase.T);
+				Log(StringUtil2.wZ(ex), DataAccessBase.T);
 			}
-		}
-
-		private static QueryParameterCollection First2(string slot, string lsn)
-		{
-			QueryParameterCollection parameters = new QueryParameterCollection();
-			parameters.Add(new QueryParameter("p0", slot));
-			parameters.Add(new QueryParameter("p1", lsn));
-			return parameters;
 		}
 
 		// 087's Log2: to the connection's log under "[PGSQL CDC]".
@@ -197,8 +189,8 @@ namespace OAuthClient
 		protected internal override string BuildChangeQuery(bool testDecoding, bool afterLsn)
 		{
 			return testDecoding
-				? "select xid, data from pg_logical_slot_peek_changes(@slot, NULL, NULL) where " + (afterLsn ? "lsn >= @lsn and " : "") + "data like @prefix"
-				: "select xid, data from pg_logical_slot_peek_changes(@slot, NULL, NULL, 'add-tables', @tables)" + (afterLsn ? " where lsn > @lsn" : "");
+				? "select xid, data from pg_logical_slot_peek_changes(@slot, NULL, NULL) where " + (afterLsn ? "lsn >= CAST(@lsn AS pg_lsn) and " : "") + "data like @prefix"
+				: "select xid, data from pg_logical_slot_peek_changes(@slot, NULL, NULL, 'add-tables', @tables)" + (afterLsn ? " where lsn > CAST(@lsn AS pg_lsn)" : "");
 		}
 	}
 
@@ -223,8 +215,8 @@ namespace OAuthClient
 		protected internal override string BuildChangeQuery(bool testDecoding, bool afterLsn)
 		{
 			return testDecoding
-				? "select xid, data from pg_logical_slot_peek_changes(@slot, NULL, NULL, 'include-timestamp', 'on') where " + (afterLsn ? "lsn > @lsn and " : "") + "(data like @prefix or data like 'COMMIT %')"
-				: "select xid, data from pg_logical_slot_peek_changes(@slot, NULL, NULL, 'add-tables', @tables, 'include-timestamp', 'on')" + (afterLsn ? " where lsn > @lsn" : "");
+				? "select xid, data from pg_logical_slot_peek_changes(@slot, NULL, NULL, 'include-timestamp', 'on') where " + (afterLsn ? "lsn > CAST(@lsn AS pg_lsn) and " : "") + "(data like @prefix or data like 'COMMIT %')"
+				: "select xid, data from pg_logical_slot_peek_changes(@slot, NULL, NULL, 'add-tables', @tables, 'include-timestamp', 'on')" + (afterLsn ? " where lsn > CAST(@lsn AS pg_lsn)" : "");
 		}
 	}
 
