@@ -97,7 +97,7 @@ namespace DataAccess
 	}
 
 	/// <summary>Builds document elements and their attributes.</summary>
-	internal static class ElementFactory
+	internal static partial class ElementFactory
 	{
 		public static HtmlAttribute CreateAttribute(string name, string value) { return new HtmlAttribute(name, value ?? ""); }
 		public static HtmlAttribute CreateAttribute(string name, int value) { return CreateAttribute(name, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }

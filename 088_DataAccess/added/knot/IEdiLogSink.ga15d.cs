@@ -39,24 +39,4 @@ namespace DataAccess
 		void OnError(int code, string message);
 		void OnPayload(string name, byte[] data);
 	}
-
-	internal sealed partial class GisbSender
-	{
-		void IEdiLogSink.LogMessage(string message) { NotifyMessage(message); }
-		void IEdiLogSink.NotifyMultiValue(string name, string value, string[] values) { NotifyHeaders(name, value, values); }
-		void IEdiLogSink.NotifyLoopStarted(string name, string value) { NotifyPair(name, value); }
-		void IEdiLogSink.NotifyTransactionEnded(string name, string value, string detail) { NotifyTriple(name, value, detail); }
-		void IEdiLogSink.NotifyNumeric(string name, int value) { NotifyCode(name, value); }
-		void IEdiLogSink.NotifyFlags(long position, int sent, int left, bool[] cancel) { NotifyProgress(position, sent, left, cancel); }
-	}
-
-	internal sealed partial class PgpMimeProcessor
-	{
-		void IEdiLogSink.LogMessage(string message) { OnMessage(message); }
-		void IEdiLogSink.NotifyMultiValue(string name, string value, string[] values) { OnHeaderValues(name, value, values); }
-		void IEdiLogSink.NotifyLoopStarted(string name, string value) { OnSignerIdentity(name, value); }
-		void IEdiLogSink.NotifyTransactionEnded(string name, string value, string detail) { OnVerifierIdentity(name, value, detail); }
-		void IEdiLogSink.NotifyNumeric(string name, int value) { OnStatus(name, value); }
-		void IEdiLogSink.NotifyFlags(long position, int sent, int left, bool[] cancel) { OnProgress(position, sent, left, cancel); }
-	}
 }
