@@ -37,12 +37,6 @@ namespace ODataProvider
 			}
 		}
 
-		// 088's EdiSegment.GetDefinition.
-		public SegmentSchema GetDefinition()
-		{
-			return definition;
-		}
-
 		// 088's EdiSegment.GetFieldCount / GetField / AddField.
 		public int Z()
 		{
@@ -101,7 +95,7 @@ namespace ODataProvider
 	internal sealed class EdiCompositeElement
 	{
 		private string name = "";
-		private object schema;
+		private SegmentNodeBase schema;
 		private string value = "";
 		private readonly List<EdiDataComponent> components = new List<EdiDataComponent>();
 
@@ -111,27 +105,18 @@ namespace ODataProvider
 			name = elementName ?? "";
 		}
 
-		public string GetName()
-		{
-			return name;
-		}
-
 		// 088's EdiField.GetSchema / LoadSchema: the rule, and the name from it.
-		public object E()
+		public SegmentNodeBase E()
 		{
 			return schema;
 		}
 
-		public void SetSchema(object rule)
+		public void SetSchema(SegmentNodeBase rule)
 		{
 			schema = rule;
-			if (rule is X12SegmentInfo)
+			if (rule != null)
 			{
-				name = ((X12SegmentInfo)rule).GetName();
-			}
-			else if (rule is ComplexType)
-			{
-				name = ((ComplexType)rule).GetName();
+				name = rule.GetName();
 			}
 		}
 
@@ -165,13 +150,14 @@ namespace ODataProvider
 		// 088's EdiField.AddNode: a component, with the composite's rule of its place; a simple rule takes none.
 		public void Add(EdiDataComponent component)
 		{
-			if (schema is X12SegmentInfo)
+			if (schema != null && !schema.IsComposite())
 			{
 				throw new ProtocolException(1099, "Schema says element " + name + " is simple, but document contains composites.");
 			}
-			if (component.GetSchema() == null && schema is ComplexType && components.Count < ((ComplexType)schema).m())
+			ComplexType composite = schema as ComplexType;
+			if (component.GetSchema() == null && composite != null && components.Count < composite.m())
 			{
-				component.SetSchema(((ComplexType)schema).A(components.Count));
+				component.SetSchema(composite.A(components.Count));
 			}
 			components.Add(component);
 		}
@@ -192,7 +178,7 @@ namespace ODataProvider
 	/// </summary>
 	internal sealed class EdiDataComponent
 	{
-		private X12SegmentInfo schema;
+		private SegmentNodeBase schema;
 		private string value = "";
 
 		// 088's EdiElement.GetValue / SetValue.
@@ -207,12 +193,12 @@ namespace ODataProvider
 		}
 
 		// 088's EdiElement.GetSchema / AttachSchema.
-		public X12SegmentInfo GetSchema()
+		public SegmentNodeBase GetSchema()
 		{
 			return schema;
 		}
 
-		public void SetSchema(X12SegmentInfo rule)
+		public void SetSchema(SegmentNodeBase rule)
 		{
 			schema = rule;
 		}
