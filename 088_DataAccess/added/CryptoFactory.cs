@@ -17,6 +17,7 @@ namespace DataAccess
 				case "des": return DES.Create();
 				case "rc2": return RC2.Create();
 				case "aes-gcm": return Create(name);
+				case "aes-ocb": return new AesOcbTransformer();
 				default: throw new CryptographicException("Unknown cipher \"" + name + "\".");
 			}
 		}

@@ -4,7 +4,7 @@ using System.Globalization;
 namespace DataAccess
 {
 	/// <summary>
-	/// A list of strings (names, values, certificates, path segments): f()/Add append, a()/l()/Get read by index,
+	/// A list of strings (names, values, certificates, path segments): f()/Add append, a()/Get read by index, l() an entry's length,
 	/// E(index, value)/Set replace, S()/IndexOf find, Y()/Size count, E(count) sets the count (new entries are
 	/// empty), i()/Clear empties it.
 	/// </summary>
@@ -17,7 +17,8 @@ namespace DataAccess
 		public void AddInt(int value) { f(value.ToString(CultureInfo.InvariantCulture)); }
 
 		public string a(int index) { return items[index]; }
-		public string l(int index) { return a(index); }
+		// the length of an entry (ProtectedKeyImporter's length prefixes before each extra name and value; 090's ProtectedKey W(i))
+		public int l(int index) { return a(index).Length; }
 		public string Get(int index) { return a(index); }
 		public int GetInt(int index) { return int.Parse(a(index), CultureInfo.InvariantCulture); }
 
