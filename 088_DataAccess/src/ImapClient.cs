@@ -1303,7 +1303,7 @@ namespace DataAccess {
 				String value = DecodeBytes(parser.ReadValue(false));
 				
 				if (decodeBodies == true && StringUtil2.Gd(item, ("BODY[" + partId + ".MIME]"))) {
-					HeaderParser2 headerParser = new HeaderParser2(value);
+					MimeHeaderBlock headerParser = new MimeHeaderBlock(value);
 
 					for (int i = 0; i < headerParser.E(); i++) {
 						String name = headerParser.Y(i);
@@ -2752,7 +2752,7 @@ namespace DataAccess {
 		}
 		
 		public void AddGmailLabels(String labels) {
-			if (EmptyBytes.k(labels) == 0) {
+			if (k(labels) == 0) {
 				throw new EdiException(630, "Labels should not be empty.");
 			}
 			

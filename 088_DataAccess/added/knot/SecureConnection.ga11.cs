@@ -11,7 +11,7 @@ namespace DataAccess
 	/// ready-to-send NotifyClosed(id). The cipher suites are kept per connection (SecureServer's "SSLEnabledCipherSuites"
 	/// with a connection alias).
 	/// </summary>
-	internal class SecureConnection : ChannelBase
+	internal partial class SecureConnection : ChannelBase
 	{
 		private readonly SecureServer owningServer;
 		private string cipherSuites = "";
