@@ -23,6 +23,19 @@ namespace DataAccess
 		public string Config(string setting)
 		{
 			SettingRequest option = new SettingRequest(setting);
+			if (option.a("ParseInternalHeaders"))
+			{
+				// OftpSession's decryptions and verifications: the bare content without MIME headers, the only form read
+				if (option.S())
+				{
+					return false.ToString();
+				}
+				if (option.b())
+				{
+					throw new EdiException(202, "Only the bare content without MIME headers is read (ParseInternalHeaders=false).");
+				}
+				return "";
+			}
 			if (!option.a("IncludeHeaders") && !option.a("IncludeInternalHeaders"))
 			{
 				throw new EdiException(202, "Unknown config property name \"" + setting + "\".");
@@ -52,7 +65,7 @@ namespace DataAccess
 		// 089's CmsEnvelope.t: false keeps the data inside the signed data
 		public void SetDetachedSignature(bool value) { detachedSignature = value; }
 
-		// 089's CmsEnvelope.H: the data signed as CMS SignedData (DER), SHA-256 with the certificate's private key
+		// 089's CmsEnvelope.H: the data signed as CMS SignedData (DER), SHA-256 (or the hash OftpSession sets) with the certificate's private key
 		public void Sign()
 		{
 			if (signingCertificate == null)
@@ -71,13 +84,23 @@ namespace DataAccess
 				throw new EdiException(301, "The signing certificate has no private key.");
 			}
 			CmsSignedDataGenerator generator = new CmsSignedDataGenerator();
-			generator.AddSigner(key, certificate, CmsSignedGenerator.DigestSha256);
+			string digest = CmsSignedGenerator.DigestSha256;
+			SelectDigest(ref digest);
+			generator.AddSigner(key, certificate, digest);
 			if (includeCertificate)
 			{
 				generator.AddCertificates(Org.BouncyCastle.Utilities.Collections.CollectionUtilities.CreateStore(new[] { certificate }));
 			}
-			outputData = generator.Generate(new CmsProcessableByteArray(inputData), !detachedSignature).GetEncoded();
+			byte[] data = inputData;
+			LoadInput(ref data);
+			outputData = generator.Generate(new CmsProcessableByteArray(data), !detachedSignature).GetEncoded();
+			StoreOutput(outputData);
 		}
+
+		// The stream and file forms and the hash algorithm, where OftpSession signs a file (CmsMessage.Oftp.ga21c.cs)
+		partial void SelectDigest(ref string digestOid);
+		partial void LoadInput(ref byte[] data);
+		partial void StoreOutput(byte[] data);
 
 		// 089's CmsEnvelope.SL
 		public byte[] GetOutputData() { return outputData; }
