@@ -10,7 +10,7 @@ namespace DataAccess
 	/// <summary>
 	/// Aggregates the functionality of the OFTP protocol.
 	/// </summary>
-	internal sealed class OftpSession2 : StreamConnection
+	internal sealed partial class OftpSession2 : StreamConnection
 	{
 		#region Fields
 		private const int CMD_SFPA = 50;

@@ -8,9 +8,9 @@ namespace DataAccess
 	// The encrypting, decrypting and verifying side of CmsMessage as OftpSession (readable names) and OftpSession2 (short
 	// names, the same calls at the same places) use it for the OFTP 2 authentication challenge, the file's CMS layers and the
 	// signed EERP/NERP: data, stream or file in and out, over BouncyCastle's CMS, as the signing side (CmsMessage.Sign.ga17a).
-	// OftpSession2's i("3DES") and bP(hash name) are this SetEncryptionAlgorithm and SetSignatureHashAlgorithm; CmsMessage.ga17e
-	// holds i(string) and bP(string) as SetFromAddress and SetPadding (from EngineOptions' and SignatureOptions' names), which
-	// these calls contradict: they are to be pointed here once OftpSession2 comes in.
+	// OftpSession2's i("3DES") and bP(hash name) stand where OftpSession calls SetEncryptionAlgorithm and
+	// SetSignatureHashAlgorithm, so i and bP are these (CmsMessage.ga17e had them as SetFromAddress and SetPadding, after the
+	// names of EngineOptions' and EngineSettingsAgent's setters, which forward their value and tell nothing of it).
 	internal partial class CmsMessage
 	{
 		private readonly ObjectList3 recipientCertificates = new ObjectList3();
@@ -40,11 +40,13 @@ namespace DataAccess
 		public void SetSecondaryCertificate(CertificateHandle value) { secondaryCertificate = value; }
 		public void o(CertificateHandle value) { SetSecondaryCertificate(value); }
 
-		// OftpSession: "3DES" or "AESCBC256" (OFTP 2's cipher suites 1 and 2); also AESCBC128, AESCBC192
+		// OftpSession: "3DES" or "AESCBC256" (OFTP 2's cipher suites 1 and 2); also AESCBC128, AESCBC192 (OftpSession2: i)
 		public void SetEncryptionAlgorithm(string value) { encryptionAlgorithm = value ?? ""; }
+		public void i(string value) { SetEncryptionAlgorithm(value); }
 
-		// OftpSession: the signature's hash, "SHA1", "SHA256" or "SHA512" ("" is SHA-256)
+		// OftpSession: the signature's hash, "SHA1", "SHA256" or "SHA512" ("" is SHA-256) (OftpSession2: bP)
 		public void SetSignatureHashAlgorithm(string value) { signatureHashAlgorithm = value ?? ""; }
+		public void bP(string value) { SetSignatureHashAlgorithm(value); }
 
 		// OftpSession: the signer's chain in the signed data (off; only the signer's certificate, as SetIncludeCertificate)
 		public void SetIncludeChain(bool value) { includeChain = value; }

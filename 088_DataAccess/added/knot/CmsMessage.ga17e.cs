@@ -32,11 +32,9 @@ namespace DataAccess
 
 		// SignatureOptions.SetFromAddress: the sender's address
 		public void SetFromAddress(string value) { fromAddress = value ?? ""; }
-		public void i(string value) { SetFromAddress(value); }
 
 		// SignatureOptions/SignatureWriter.SetPadding: the padding scheme
 		public void SetPadding(string value) { padding = value ?? ""; }
-		public void bP(string value) { SetPadding(value); }
 
 		// SignatureOptions.SetPss: the UsePSS setting
 		public void SetPss(bool value) { settings["UsePSS"] = value.ToString(); }
