@@ -47,7 +47,7 @@ namespace DataAccess
 	internal partial class EmptyBytes
 	{
 		// OftpSession: the carriage return that ends an OFTP command (089's OftpSession: Buffers.hdn)
-		public static readonly byte[] LineEnd = Terminator;
+		public static byte[] LineEnd { get { return Terminator; } }
 	}
 
 	internal partial class TempFile
