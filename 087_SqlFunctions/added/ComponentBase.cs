@@ -18,6 +18,7 @@ namespace SqlFunctions
 		public void SetEncoding(string name)
 		{
 			this.encoding = System.Text.Encoding.GetEncoding(name);
+			this.charsetName = name;
 		}
 
 		public string Config(string setting)
@@ -35,19 +36,33 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>A setting given to a component: "Name=Value" sets it, "Name" alone asks for its value.</summary>
+	/// <summary>A setting given to a component: "Name=Value" sets it, "Name" alone asks for its value; "Name[i]" names an
+	/// item of an indexed setting (GetIndex, as 088's SettingRequest).</summary>
 	internal sealed class ConfigItem
 	{
 		private readonly string name;
 		private readonly string value;
 		private readonly bool query;
+		private readonly string argument;
 
 		public ConfigItem(string setting)
 		{
 			int equals = setting.IndexOf('=');
 			this.query = equals < 0;
-			this.name = (this.query ? setting : setting.Substring(0, equals)).Trim();
+			string left = this.query ? setting : setting.Substring(0, equals);
+			int open = left.IndexOf('[');
+			int close = left.LastIndexOf(']');
+			bool indexed = open >= 0 && close > open;
+			this.argument = indexed ? left.Substring(open + 1, close - open - 1) : "";
+			this.name = (indexed ? left.Substring(0, open) : left).Trim();
 			this.value = this.query ? "" : setting.Substring(equals + 1);
+		}
+
+		// 088's SettingRequest.GetIndex: the bracketed argument as an index (-1 when there is none)
+		public int GetIndex()
+		{
+			int index;
+			return int.TryParse(this.argument.Trim(), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out index) ? index : -1;
 		}
 
 		/// <summary>Whether the setting has this name (case ignored).</summary>

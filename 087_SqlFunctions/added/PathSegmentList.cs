@@ -4,7 +4,7 @@ namespace SqlFunctions
 	/// A growing list of items (the segments of a path that JsonPathCursor splits; MimeParser's parts and TlsHandshake's
 	/// versions, groups and key shares also hold one), written from its callers: Add, s the item at an index, Y the count.
 	/// </summary>
-	internal sealed class PathSegmentList
+	internal sealed partial class PathSegmentList
 	{
 		private readonly System.Collections.Generic.List<object> items = new System.Collections.Generic.List<object>();
 

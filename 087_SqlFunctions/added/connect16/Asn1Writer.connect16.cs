@@ -8,7 +8,7 @@ namespace SqlFunctions
 	/// give codes 1 and 8, and 8 is hex (ByteUtility's code, see there); 1, the other text form of binary output, is written
 	/// as Base64. The constructor takes the listener and the owner, as the other components; neither is used.
 	/// </summary>
-	internal sealed class Asn1Writer
+	internal sealed partial class Asn1Writer
 	{
 		private byte[] data = new byte[0];
 

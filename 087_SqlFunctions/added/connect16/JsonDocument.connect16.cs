@@ -4,7 +4,7 @@ namespace SqlFunctions
 	/// A file by its path, as CryptoHelpers (and TransferCore, SymmetricCipher) use it (connect16, from the callers): whether
 	/// the output file exists before it is overwritten (u()) and the input file's size for the progress (P()).
 	/// </summary>
-	internal sealed class JsonDocument
+	internal sealed partial class JsonDocument
 	{
 		private readonly string path;
 

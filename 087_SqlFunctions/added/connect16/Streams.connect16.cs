@@ -46,7 +46,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>RsaSigner's output to a file (connect16): created or overwritten on open; an output stream, not read.</summary>
-	internal class FileWriteStream : IDataStream
+	internal partial class FileWriteStream : IDataStream
 	{
 		protected readonly Stream output;
 
@@ -62,7 +62,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>RsaSigner's output in memory (connect16), which CloseStreams copies out by ToArray.</summary>
-	internal sealed class MemoryWriteStream : FileWriteStream
+	internal sealed partial class MemoryWriteStream : FileWriteStream
 	{
 		public MemoryWriteStream() : base(new MemoryStream()) { }
 

@@ -97,8 +97,8 @@ namespace SqlFunctions
 			return absoluteTimeout;
 		}
 
-		// The settings under UdpSocketChannel's and JsonStreamParser's names in turn (088's SettingsBase.XtI ends the chain)
-		protected internal virtual string ReadOrWriteProperty(ConfigItem item) { return this.MB(item); }
+		// The settings under UdpSocketChannel's, MimeParser's and JsonStreamParser's names in turn (088's SettingsBase.XtI ends the chain)
+		protected internal virtual string ReadOrWriteProperty(ConfigItem item) { return this.GetOption(item); }
 
 		protected internal virtual string MB(ConfigItem item) { return ""; }
 

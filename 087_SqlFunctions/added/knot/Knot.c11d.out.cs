@@ -5,8 +5,8 @@ namespace SqlFunctions
 	/// ConfigItem under the names that the toolkit components' ReadOrWriteProperty/HandleConfig read it by (UdpSocketChannel,
 	/// MimeParser, HttpClientCore, TransferCore, lfs220C, ...): each caller tests a name, then, when the item is no query,
 	/// stores the value as text, flag or number, else answers the current value ("if (!aa.f()) { Set(aa.z()); return ""; }
-	/// else return Get() + """). The indexed settings ("FormVarValue[i]", "PartsOffset[i]": GetIndex, n) wait on ConfigItem
-	/// keeping the index apart from the name.
+	/// else return Get() + """). The indexed settings ("FormVarValue[i]", "PartsOffset[i]": GetIndex, n) read the index that ConfigItem
+	/// keeps apart from the name.
 	/// </summary>
 	internal static class ConfigItemNames
 	{

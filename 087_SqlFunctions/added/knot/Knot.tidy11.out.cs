@@ -44,10 +44,6 @@ namespace SqlFunctions
 	{
 	}
 
-	internal partial interface IMimeListener
-	{
-	}
-
 	internal partial interface IPacket
 	{
 	}

@@ -217,8 +217,8 @@ internal sealed class MimeParser : JsonReaderBase {
             case 1:
                 try {
                     String mn;
-                    if (Config.H().Length > 0) {
-                        mn = ByteUtility.Qo(message, Config.H());
+                    if (GetCharset().Length > 0) {
+                        mn = ByteUtility.Qo(message, GetCharset());
                     } else {
                         mn = ByteUtility.vK(message);
                     }
