@@ -913,7 +913,7 @@ namespace SqlFunctions
 		{
 			offset = this.AlgorithmOid.Decode(data, offset);
 			// With indefinite length, decoding stops here when fewer than two bytes remain.
-			if (!this.AlgorithmOid.IsDecoded || (Asn1Value.IndefiniteLength && offset + 1 >= data.Length))
+			if (!this.AlgorithmOid.IsDecoded || (this.IndefiniteLength && offset + 1 >= data.Length))
 			{
 				return offset;
 			}
@@ -959,7 +959,7 @@ namespace SqlFunctions
 		{
 			// With indefinite length, two zero bytes, the end-of-contents marker, mean there are
 			// no parameters.
-			if (Asn1Value.IndefiniteLength)
+			if (this.IndefiniteLength)
 			{
 				if (this.PeekTag(data, offset) == 0 && this.PeekTag(data, offset + 1) == 0)
 				{
