@@ -1,0 +1,75 @@
+// The helpers MllpClient and MllpConnection call and no part of 090 holds, after 088's (MllpClient.ga15e's ByteBuffer
+// names, StringUtil2's SubArray/ToHex/BytesEqual, FileByteSink) and the table walk of MllpServer.
+using System;
+using System.Collections;
+using System.IO;
+
+namespace OAuthClient {
+  // 088's ByteBuffer (DigestState in 088's MllpConnection): a growing byte buffer
+  internal sealed partial class ByteQueue {
+    private readonly MemoryStream bytes = new MemoryStream();
+
+    // 088's ByteBuffer.Reset
+    public void Clear() { bytes.SetLength(0); }
+
+    // 088's ByteBuffer.Length
+    public int Count() { return (int)bytes.Length; }
+
+    // 088's ByteBuffer.AppendBytes
+    public ByteQueue Append(byte[] data) { bytes.Write(data, 0, data.Length); return this; }
+
+    // 088's ByteBuffer.ToArray
+    public byte[] ToArray() { return bytes.ToArray(); }
+  }
+
+  internal abstract partial class DataStream {
+    // 088's DataStream.Write (the whole buffer): ByteBufferStream's WriteAll
+    public void Write(byte[] data) { WriteAll(data); }
+
+    // 088's DataStream.Close: the base holds nothing to release
+    public virtual void Close() { }
+  }
+
+  // 088's FileByteSink: a stream written to a new file
+  internal sealed partial class FileByteSink : DataStream {
+    private readonly FileStream file;
+
+    public FileByteSink(string path) { file = new FileStream(path, FileMode.Create, FileAccess.Write); }
+
+    public override int ReadNextByte() { throw new NotSupportedException(); }
+
+    public override int ReadBuffer(byte[] data) { throw new NotSupportedException(); }
+
+    public override int ReadBlock(byte[] data, int offset, int count) { throw new NotSupportedException(); }
+
+    public override void WriteAll(byte[] data) { file.Write(data, 0, data.Length); }
+
+    public override void AppendBytes(byte[] data, int offset, int count) { file.Write(data, offset, count); }
+
+    public override void Close() { file.Dispose(); }
+  }
+
+  internal static partial class StringUtil {
+    // 088's StringUtil2.SubArray: count bytes from an offset
+    internal static byte[] SubArray(byte[] data, int offset, int count) { return data.AsSpan(offset, count).ToArray(); }
+
+    // 088's StringUtil2.ToHex
+    internal static string ToHex(byte[] data) { return StringUtil2.byteArrayToHex(data); }
+
+    // 088's StringUtil2.BytesEqual
+    internal static bool BytesEqual(byte[] a, byte[] b) { return StringUtil2.Ef(a, b); }
+  }
+
+  internal partial class ConfigBase {
+    // REST_EvdeFen.cs's name of ConfigBase.Q, the empty byte array
+    internal static readonly byte[] EmptyBytes = ByteArrayHelper.EmptyBytes;
+  }
+
+  internal static partial class ArrayHelper {
+    // 088's DictionaryUtil.keys: the keys of a table, walked
+    internal static IEnumerator GetKeys(Hashtable table) { return new ArrayList(table.Keys).GetEnumerator(); }
+
+    // 088's DictionaryUtil.get: a table's value of a key
+    internal static object GetValue(Hashtable table, object key) { return table[key]; }
+  }
+}
