@@ -172,6 +172,6 @@ if (digestUri.Length > 0) { buffer.V(",digest-uri=\"" + digestUri + "\""); }
 buffer.V(",response=").Y(response);
 buffer.V(",charset=" + charset);
 if (ddc != -1) { buffer.B(Encode(ddc, buffer.t())); }
-return buffer.S();
+return StringUtil.hN(buffer.S(), charset);
 }}
 }
