@@ -1,0 +1,16 @@
+namespace OAuthClient {
+  /// <summary>
+  /// The base of the SSH channels (OAuthClient.2.cs's SessionChannel, ShellChannel, ExecChannel and ScpCommand, all out), which
+  /// ScpCommandHolder holds: 089's ChannelBase (088's SshChannel), made with its name. The rest of 089's ChannelBase (the
+  /// connection, the sends, the hooks) comes with the first channel that calls it under 090's names.
+  /// </summary>
+  internal partial class Channel {
+    // 088's SshChannel.GetChannelName: the channel's name (the id it was made with)
+    public readonly string Name;
+
+    // 089's ChannelBase(n)
+    public Channel(string name) {
+      Name = name;
+    }
+  }
+}
