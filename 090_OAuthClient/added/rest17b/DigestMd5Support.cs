@@ -54,7 +54,7 @@ namespace OAuthClient {
         encoded = Encode(decoded);
       }
       else {
-        throw new ProtocolException(-1, "Unknown action: " + action);
+        throw new CryptoException("Unknown action: " + action);
       }
     }
 
@@ -63,14 +63,14 @@ namespace OAuthClient {
         case 1: return Encoding.ASCII.GetBytes(Convert.ToBase64String(data));
         case 6: return MD5.HashData(data);
         case 8: return Encoding.ASCII.GetBytes(Convert.ToHexString(data).ToLowerInvariant());
-        default: throw new ProtocolException(-1, "Unsupported format: " + format);
+        default: throw new CryptoException("Unsupported format: " + format);
       }
     }
 
     private byte[] Decode(string text) {
       string digits = format == 1 ? "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/=" : format == 8 ? "0123456789abcdefABCDEF" : null;
       if (digits == null) {
-        throw new ProtocolException(-1, "Unsupported format: " + format);
+        throw new CryptoException("Unsupported format: " + format);
       }
       StringBuilder kept = new StringBuilder();
       foreach (char c in text) {
@@ -78,7 +78,7 @@ namespace OAuthClient {
           kept.Append(c);
         }
         else if (strict && !char.IsWhiteSpace(c)) {
-          throw new ProtocolException(-1, "Invalid character in encoded data: '" + c + "'.");
+          throw new CryptoException("Invalid character in encoded data: '" + c + "'.");
         }
       }
       return format == 1 ? Convert.FromBase64String(kept.ToString()) : Convert.FromHexString(kept.ToString());

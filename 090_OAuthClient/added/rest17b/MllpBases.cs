@@ -52,15 +52,14 @@ namespace OAuthClient {
 
     // 088's ChannelBase.HandleException: an error caught in a receive callback is told as the error event, not thrown
     public void HandleException(Exception error) {
-      ProtocolException e = error as ProtocolException;
-      OnError(e != null ? e.GetCode() : -1, ProtocolException.H(error));
+      OnError(CryptoException.g(error), CryptoException.H(error));
     }
 
     // 088's ChannelBase.WH (BufferedSocketConnection.Send): the bytes sent over the component's socket
     public void Send(byte[] data) {
       Socket s = socket;
       if (s == null || !s.Connected) {
-        throw new ProtocolException(1117, "Action impossible while not connected.");
+        throw new CryptoException(1117, "Action impossible while not connected.");
       }
       s.Send(data, 0, data.Length, SocketFlags.None);
     }
@@ -81,7 +80,7 @@ namespace OAuthClient {
     public string GetConnectionId() { return connectionId; }
 
     // 088's SecureConnection.process: reads the socket until the peer closes it, each chunk as OnDataReceived, then the
-    // close as OnDisconnected (0, or the socket error) and the connection leaves the server
+    // socket is closed, told as OnDisconnected (0, or the socket error) and the connection leaves the server
     internal void ReceiveLoop() {
       byte[] chunk = new byte[8192];
       int code = 0;
@@ -100,6 +99,7 @@ namespace OAuthClient {
       }
       catch (ObjectDisposedException) {
       }
+      socket.Close();
       OnDisconnected(code, message);
       server.RemoveConnection(connectionId, code, message);
     }
@@ -163,10 +163,15 @@ namespace OAuthClient {
 
   // 088's MllpClientComponent (089's ReceiverEvents): the owner MllpClient raises its events on
   internal interface IClientListener {
+    // FireConnected
     void OnConnected(int code, string message);
+    // FireError
     void OnConnectionEvent(string connectionId, int code, string message);
+    // FireWarning
     void OnError(int code, string message);
+    // FireDisconnected
     void OnDisconnected(int code, string message);
+    // FireLog
     void OnLog(int level, string message, string levelName);
     // FireAcknowledgement
     void OnHeader(bool positive);
@@ -192,7 +197,9 @@ namespace OAuthClient {
     void OnEolReceived(string connectionId);
     // FireTransfer
     void OnBlockData(string connectionId, long totalBytes, byte[] data);
+    // FireLog
     void OnConnectionEvent(string connectionId, int level, string message, string levelName);
+    // FireWarning
     void OnError(string connectionId, int code, string message);
     // FireAcknowledgement
     void OnHeaderDetected(string connectionId, bool positive);
