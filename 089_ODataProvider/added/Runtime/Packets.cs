@@ -7,7 +7,7 @@
 // IXmlSink, the listener that the driver's XML readers call (its implementers are out of the build
 // with ComponentWrapper, the caller of its members).
 namespace ODataProvider {
-    internal abstract partial class Packet2 {
+    internal partial class Packet2 {
         private int tag;
 
         protected void l(int tag) { this.tag = tag; state = 1; }

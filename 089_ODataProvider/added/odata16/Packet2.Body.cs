@@ -7,7 +7,7 @@
 using System;
 
 namespace ODataProvider {
-    internal abstract partial class Packet2 {
+    internal partial class Packet2 {
         private readonly ByteBuffer2 body = new ByteBuffer2();
         private int state;
         protected internal int Position;

@@ -135,13 +135,14 @@ namespace ODataProvider {
                 Set(publicValue, elGamal.Y, elGamal.Y.Length);
                 y((byte)16);
             } else if (keyParameters is CurveKey curve) {
-                // as the twin, the curve id is kept for an Edwards or Montgomery key
+                // an Edwards or Montgomery key is its raw public key with the 0x40 prefix; its curve is taken too (088's
+                // branch leaves the old one, so such a key could not be written)
+                curveId = curve.CurveId;
                 if (curve.Tr() || curve.Z()) {
                     byte[] point = PgpNames.AddPointPrefix(curve.PublicKey);
                     Set(ecPoint, point, point.Length);
                     y(curve.Z() ? (byte)18 : (byte)22);
                 } else {
-                    curveId = curve.CurveId;
                     byte[] point = curve.Encode();
                     Set(ecPoint, point, point.Length);
                     y((byte)19);
@@ -290,7 +291,7 @@ namespace ODataProvider {
             ftp.N("\r\n\tVersion: ");
             ftp.d(j());
             ftp.N("\r\n\tCreated Time: ");
-            ftp.N(DateTimeOffset.FromUnixTimeMilliseconds(B()).UtcDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
+            PgpNames.AppendTime(B(), "dd-MMM-yyyy HH:mm:ss", ftp);
             if (j() == 2 || j() == 3) {
                 ftp.N("\r\n\tExpire Days: ");
                 ftp.d(S());

@@ -5,7 +5,7 @@
 using System;
 
 namespace ODataProvider {
-    internal abstract partial class Packet2 {
+    internal partial class Packet2 {
         // 088's ContainedPacket.GetPosition
         protected internal int Td() { return Position; }
 
@@ -84,7 +84,7 @@ namespace ODataProvider {
 }
 
 namespace ODataProvider {
-    internal abstract partial class Packet2 {
+    internal partial class Packet2 {
         // 088's ContainedPacket.MarkClean: nothing left to encode or decode
         protected internal void Z() { state = 0; }
 
