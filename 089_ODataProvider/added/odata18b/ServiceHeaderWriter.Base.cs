@@ -208,10 +208,7 @@ namespace ODataProvider {
         // 088's ByteBuffer2.Y: whether the text equals the given text, case ignored
         public bool Tf(string text) { return string.Equals(N(), text, System.StringComparison.OrdinalIgnoreCase); }
 
-        // 088's ByteBuffer2.R: the text as a whole number, 0 when it is none
-        public int E() {
-            int value;
-            return int.TryParse(N(), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : 0;
-        }
+        // 088's ByteBuffer2.R: the text as a whole number, 0 when it is none (StringUtil.NG)
+        public int E() { return StringUtil.NG(N()); }
     }
 }

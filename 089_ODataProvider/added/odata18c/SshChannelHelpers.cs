@@ -32,8 +32,8 @@ namespace ODataProvider {
     }
 
     internal static partial class StringHelper {
-        // 088's StringUtil2.TQ
-        public static bool IsNullOrEmpty(string text) { return string.IsNullOrEmpty(text); }
+        // 088's StringUtil2.TQ (StringUtil.IsNullOrEmpty)
+        public static bool IsNullOrEmpty(string text) { return StringUtil.IsNullOrEmpty(text); }
 
         // 088's StringUtil2.xh: bytes as text, one char a byte
         public static string FromBytes(byte[] data) { return Encoding.Latin1.GetString(data); }

@@ -147,23 +147,22 @@ namespace ODataProvider
 	/// </summary>
 	internal static class EdiUtilities
 	{
-		// 088's EdiHelper.IsNullOrEmpty.
+		// 088's EdiHelper.IsNullOrEmpty (StringUtil.IsNullOrEmpty).
 		public static bool R(string text)
 		{
-			return text == null || text.Length == 0;
+			return StringUtil.IsNullOrEmpty(text);
 		}
 
-		// 088's EdiHelper.ToInt: the number a version or syntax level reads as, 0 when it is none.
+		// 088's EdiHelper.ToInt: the number a version or syntax level reads as, 0 when it is none (StringUtil.NG).
 		public static int m(string text)
 		{
-			int value;
-			return int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : 0;
+			return StringUtil.NG(text);
 		}
 
-		// 088's EdiHelper.AreEqual.
+		// 088's EdiHelper.AreEqual (StringUtil.AreEqual).
 		public static bool S(string first, string second)
 		{
-			return first == null ? second == null : first.Equals(second);
+			return StringUtil.AreEqual(first, second);
 		}
 
 		// 088's EdiHelper.MissingElementError.
