@@ -403,10 +403,9 @@ namespace DataAccess
 
 		// 087's HttpClientCore.PerformAction: 0 disconnects, 4 resets the last response, 1 GET, 2 POST, 3 HEAD, 5 PUT and 6 DELETE
 		// (or the custom method) send the request to the URL (uc(): DavRequest keeps its own) over .NET's HttpClient, with the
-		// other headers, user agent, From,
-		// authorization, keep-alive, redirects and timeout set, and keep the response's status line, headers (raised as ye)
-		// and body (also written to the response stream set with vd), raising the status line (NK), headers (ye) and the response's
-		// transfer (QZ, NB, QP) as 087's does
+		// other headers, user agent, From, authorization, keep-alive, redirects and timeout set, and keep the response's
+		// status line, headers (raised as ye) and body (also written to the response stream set with vd), raising the status
+		// line (NK), headers (ye) and the response's transfer (QZ, NB, QP) as 087's does
 		public virtual void eX(int action)
 		{
 			if (action == 0) { vB(false); return; }
