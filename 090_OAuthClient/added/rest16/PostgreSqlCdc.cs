@@ -368,7 +368,8 @@ namespace OAuthClient
 		public bool Absolute(int row) => changes.Absolute(row);
 		public void Close() => changes.Close();
 
-		// 087's GetMetadata: the columns but the last, then the three columns (087's ordinals, kept).
+		// 087's GetMetadata: the columns but the last, then the three columns in the places after them, numbered after the
+		// highest ordinal (087 put them in the places of those numbers, which fit only ordinals 0..n-1).
 		public ColumnInfo[] GetMetadata()
 		{
 			if (metadata == null)
@@ -383,9 +384,10 @@ namespace OAuthClient
 					head = Math.Max(head, c.GetOrdinal());
 				}
 				ColumnInfo f = source[0];
-				infos[head + 1] = new MetaInfo(head + 1, f.GetCatalogName(), f.GetSchemaName(), f.GetTableName(), f.GetTableName(), "_cdatasync_active", "_cdatasync_active", 3, 0, 5, 0, 0, false, false, false, true, false, false, false, "", null, null);
-				infos[head + 2] = new MetaInfo(head + 2, f.GetCatalogName(), f.GetSchemaName(), f.GetTableName(), f.GetTableName(), "_cdatasync_start", "_cdatasync_start", 6, 0, 2, 0, 0, false, false, false, true, false, false, false, null, null, null);
-				infos[head + 3] = new MetaInfo(head + 3, f.GetCatalogName(), f.GetSchemaName(), f.GetTableName(), f.GetTableName(), "_cdatasync_end", "_cdatasync_end", 6, 0, 2, 0, 0, false, false, false, true, false, false, false, null, null, null);
+				int last = source.Length - 1;
+				infos[last] = new MetaInfo(head + 1, f.GetCatalogName(), f.GetSchemaName(), f.GetTableName(), f.GetTableName(), "_cdatasync_active", "_cdatasync_active", 3, 0, 5, 0, 0, false, false, false, true, false, false, false, "", null, null);
+				infos[last + 1] = new MetaInfo(head + 2, f.GetCatalogName(), f.GetSchemaName(), f.GetTableName(), f.GetTableName(), "_cdatasync_start", "_cdatasync_start", 6, 0, 2, 0, 0, false, false, false, true, false, false, false, null, null, null);
+				infos[last + 2] = new MetaInfo(head + 3, f.GetCatalogName(), f.GetSchemaName(), f.GetTableName(), f.GetTableName(), "_cdatasync_end", "_cdatasync_end", 6, 0, 2, 0, 0, false, false, false, true, false, false, false, null, null, null);
 				metadata = infos;
 			}
 			return metadata;
