@@ -14,9 +14,15 @@ namespace DataAccess
 		void LogMessage(int code, string message);
 	}
 
-	/// <summary>The callbacks of a secure connection that files and certificate hashes are handed to.</summary>
+	/// <summary>The callbacks of a secure connection that files and certificate hashes are handed to. TlsHandshake calls
+	/// (ga21e): Qd a log line, v the peer's certificate (encoded, two names, the validation status, the verdict in place);
+	/// the implementers name them OnMessage/ForwardMessage/OnProtocolSelected/OnError and OnTlsVerify/DispatchCertificates/
+	/// ValidateCertificate/OnMdnReceived (Http3Connection, TlsOptionsHandler, TlsHandshake2, StatusClient).</summary>
 	internal interface ICallbackSink
 	{
+		void Qd(string message);
+
+		void v(byte[] certificate, string subject, string issuer, string status, bool[] accept);
 	}
 
 	/// <summary>

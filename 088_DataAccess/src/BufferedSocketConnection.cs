@@ -8,7 +8,7 @@ using System.Resources;
 namespace DataAccess
 {
     /// <summary>Abstract base class for a buffered, connection-oriented socket.</summary>
-    internal abstract class BufferedSocketConnection : EmptyBytes, IConnection2
+    internal abstract partial class BufferedSocketConnection : EmptyBytes, IConnection2
     {
         /// <summary>The owning channel</summary>
         protected ChannelBase Host;

@@ -25,8 +25,26 @@ namespace DataAccess
 		int yX(byte[] buffer, int offset, int count);
 	}
 
+	// The transport under TlsHandshake (ga21e, from its calls): Nd hands decrypted data up (returns the bytes taken), XO
+	// sends records (mode, a tag value), uW reports application data sent, uc an error or warning, Lu the handshake's end,
+	// uL the layer's close (detach), LW one wait cycle while the handshake runs. The three implementers hold them in this
+	// order: BufferedSocketConnection's EnqueueData, SendTagged, SendStored, OnFailure, OnIdle, DetachDataSink, PumpReceive;
+	// TlsOptionsHandler's WriteBytes ... NotifyClosed; TlsHandshake2's PeekAvailable ... OnHandshakeDone.
 	internal interface IConnection2
 	{
+		int Nd(byte[] data, int offset, int count);
+
+		void XO(byte[] data, int offset, int count, int mode, int tag);
+
+		void uW(byte[] data);
+
+		void uc(EdiException error);
+
+		void Lu();
+
+		void uL(bool close);
+
+		void LW();
 	}
 
 	internal interface IConnection

@@ -10,7 +10,7 @@ namespace DataAccess
 	// ChaCha20-Poly1305), hash id (3 SHA-256, 4 SHA-384), AEAD name and key bits; h sets the key, n(nonce, aad, tag) the
 	// nonce, associated data and (to decrypt) tag, n(data) seals (ciphertext and tag), l(data) opens; the statics are
 	// RFC 8446's HKDF-Extract (o), HKDF-Expand-Label (A) and Derive-Secret (a).
-	internal sealed class CipherState
+	internal sealed partial class CipherState
 	{
 		private readonly string name;
 		private readonly int id;
@@ -52,8 +52,8 @@ namespace DataAccess
 		// the hash id (3 SHA-256, 4 SHA-384)
 		public int Hn() { return hashId; }
 
-		// the IV length in bytes (12 for every TLS 1.3 AEAD)
-		public int M() { return 12; }
+		// the IV length in bytes: 12 for the AEADs, the block size for the TLS 1.0-1.2 CBC suites
+		public int M() { return macKind == 1 ? 12 : BlockSize(); }
 
 		// the hash length in bytes (TlsHandshake's resumption and finished keys)
 		public int R() { return HashLength(hashId); }
@@ -64,6 +64,12 @@ namespace DataAccess
 		// sets the key (the IV goes in per record through n)
 		public void h(byte[] key, byte[] iv)
 		{
+			this.key = key;
+			if (macKind != 1)
+			{
+				SetCbcKey(key, iv);
+				return;
+			}
 			aead = CryptoFactory.Create(cipherName == "AES-GCM" ? "aes-gcm" : "chacha20-poly1305");
 			aead.SetKey(key);
 			aead.SetTagSize(128);
@@ -81,6 +87,10 @@ namespace DataAccess
 		// seals data: the ciphertext followed by the tag
 		public byte[] n(byte[] data)
 		{
+			if (macKind != 1)
+			{
+				return Cbc(encryptor, data);
+			}
 			byte[] tag;
 			byte[] sealedData = aead.Seal(true, data, 0, data.Length, out tag);
 			byte[] result = new byte[sealedData.Length + tag.Length];
@@ -92,6 +102,10 @@ namespace DataAccess
 		// opens data whose tag n set (throws when it does not match)
 		public byte[] l(byte[] data)
 		{
+			if (macKind != 1)
+			{
+				return Cbc(decryptor, data);
+			}
 			byte[] tag;
 			return aead.Seal(false, data, 0, data.Length, out tag);
 		}
@@ -127,6 +141,7 @@ namespace DataAccess
 		{
 			switch (hashId)
 			{
+				case 2: return HashAlgorithmName.SHA1;
 				case 3: return HashAlgorithmName.SHA256;
 				case 4: return HashAlgorithmName.SHA384;
 				default: throw new EdiException(202, "Unsupported hash: " + hashId);
@@ -135,7 +150,7 @@ namespace DataAccess
 
 		private static int HashLength(int hashId)
 		{
-			return hashId == 4 ? 48 : 32;
+			return hashId == 4 ? 48 : hashId == 2 ? 20 : 32;
 		}
 
 		private static byte[] Concat(byte[] first, byte[] second)
