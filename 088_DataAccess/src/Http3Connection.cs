@@ -5,7 +5,7 @@ using System.IO;
 using System.Text;
 namespace DataAccess
 {
-	sealed class Http3Connection : ConnectionEventSink, ICallbackSink
+	sealed partial class Http3Connection : ConnectionEventSink, ICallbackSink
 	{
 		private long controlStreamId = -1;
 		private long peerControlStreamId = -1;

@@ -1,0 +1,10 @@
+namespace DataAccess
+{
+	// ICallbackSink's members (ga21e) over AS2Receiver's methods of the same shape (trial-only: AS2Receiver.cs is out)
+	internal partial class AS2Receiver
+	{
+		void ICallbackSink.Qd(string message) { NotifyFile(message); }
+
+		void ICallbackSink.v(byte[] certificate, string subject, string issuer, string status, bool[] accept) { NotifyHash(certificate, subject, issuer, status, accept); }
+	}
+}

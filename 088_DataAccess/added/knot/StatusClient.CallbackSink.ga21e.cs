@@ -1,0 +1,10 @@
+namespace DataAccess
+{
+	// ICallbackSink's members (ga21e) over StatusClient's methods of the same shape (trial-only: StatusClient.cs is out)
+	internal partial class StatusClient
+	{
+		void ICallbackSink.Qd(string message) { OnError(message); }
+
+		void ICallbackSink.v(byte[] certificate, string subject, string issuer, string status, bool[] accept) { OnMdnReceived(certificate, subject, issuer, status, accept); }
+	}
+}
