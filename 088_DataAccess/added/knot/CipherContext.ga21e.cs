@@ -10,11 +10,11 @@ namespace DataAccess
 		private long sequence;
 		private byte[] iv = EmptyBytes.hmj;
 		private int compression;
-		private bool keyed;
+		private bool active;
 		private bool strictPadding = true;
 
 		// the suite TlsHandshake selected (a fresh state of the same suite for this direction)
-		public void q(CipherState suite) { dnq = CipherState.ForId(suite.Hz()); keyed = false; }
+		public void q(CipherState suite) { dnq = CipherState.ForId(suite.Hz()); active = false; }
 
 		// the suite by id (ServerHello, the PSK binder)
 		public void a(int suiteId)
@@ -24,7 +24,7 @@ namespace DataAccess
 			{
 				throw new EdiException(278, "Unsupported cipher suite: " + suiteId);
 			}
-			keyed = false;
+			active = false;
 		}
 
 		// the compression method (ServerHello's byte) and its setter
@@ -36,14 +36,10 @@ namespace DataAccess
 		public void Y(bool value) { strictPadding = value; }
 
 		// the bulk key and IV (HandshakeContext.SetReadKeys/SetWriteKeys)
-		public void w(byte[] key, byte[] ivBytes)
-		{
-			dnq.h(key, ivBytes);
-			keyed = true;
-		}
+		public void w(byte[] key, byte[] ivBytes) { dnq.h(key, ivBytes); }
 
-		// whether records in this direction are protected yet
-		public bool l() { return keyed && dnq != null; }
+		// whether records in this direction are protected: from the switch to the new keys on (o())
+		public bool l() { return active; }
 
 		// the MAC key (TLS 1.0-1.2) or the Finished key (TLS 1.3): SetFixedIvs
 		public void b(byte[] key) { dnq.SetMacKey(key); }
@@ -57,8 +53,13 @@ namespace DataAccess
 
 		public byte[] S() { return iv; }
 
-		// a new key epoch: the sequence number starts at 0 (ChangeCipherSpec, TLS 1.3's key changes)
-		public void o() { sequence = 0; }
+		// the switch to the keys set (ChangeCipherSpec, TLS 1.3's key changes): records are protected, their sequence
+		// number starts at 0
+		public void o()
+		{
+			sequence = 0;
+			active = dnq != null;
+		}
 
 		// the next record's sequence number
 		public long g() { return sequence++; }

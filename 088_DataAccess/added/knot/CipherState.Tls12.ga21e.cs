@@ -208,6 +208,9 @@ namespace DataAccess
 
 		private int BlockSize() { return cipherName == "3DES-CBC" ? 8 : 16; }
 
+		// the suite's name (TlsHandshake logs the selected suite as the state)
+		public override string ToString() { return name; }
+
 		// the key exchange kind (the record layer's switches)
 		public int i() { return keyExchange; }
 

@@ -10,8 +10,8 @@ namespace DataAccess
 	/// The signatures of the SSH and TLS key code by key object (RSAParameters, DSAParameters, or an SshKeyBlob for ECDSA and
 	/// EdDSA), the data hashed with the hash name inside (ga14l): SshTransport signs with U and verifies with V in the raw form it
 	/// then splits into, or reads from, the two mpints of RFC 5656 3.1.2 (r and s side by side, each a coordinate's size; EdDSA's
-	/// own form, hash name null or ""); PortableCoreLib verifies TLS's DER DSA and ECDSA signatures with E and DER-encodes its raw
-	/// DSA signature with Lw; OAuthAuthorizer signs a JWT with U over RSAParameters and "sha256".
+	/// own form, hash name null or ""); PortableCoreLib verifies TLS's DER DSA and ECDSA signatures over a hash it took with E,
+	/// signs such a hash with DSA by q and DER-encodes that raw signature with Lw; OAuthAuthorizer signs a JWT with U over RSAParameters and "sha256".
 	/// </summary>
 	internal static partial class CryptoFactory
 	{
@@ -40,9 +40,14 @@ namespace DataAccess
 			return Verify(key, signature, data, hashName, DSASignatureFormat.IeeeP1363FixedFieldConcatenation);
 		}
 
-		public static bool E(object key, byte[] signature, byte[] data, string hashName)
+		// TLS's DER DSA and ECDSA signatures over the hash PortableCoreLib has already taken (ga21e: hashing it again failed them)
+		public static bool E(object key, byte[] signature, byte[] hash, string hashName)
 		{
-			return Verify(key, signature, data, hashName, DSASignatureFormat.Rfc3279DerSequence);
+			if (key is DSAParameters dsaParameters)
+			{
+				using (DSA dsa = DSA.Create(dsaParameters)) return dsa.VerifySignature(hash, signature, DSASignatureFormat.Rfc3279DerSequence);
+			}
+			using (ECDsa ecdsa = EcKey((SshKeyBlob)key, false)) return ecdsa.VerifyHash(hash, signature, DSASignatureFormat.Rfc3279DerSequence);
 		}
 
 		/// <summary>RSA encryption with a public key, PKCS#1 v1.5 or OAEP: PortableCoreLib's TLS client encrypts the premaster secret to the peer's certificate.</summary>
@@ -57,8 +62,11 @@ namespace DataAccess
 			using (RSA rsa = RSA.Create(key)) return rsa.Decrypt(data, oaep ? RSAEncryptionPadding.OaepSHA1 : RSAEncryptionPadding.Pkcs1);
 		}
 
-		/// <summary>A raw DSA signature of the data (PortableCoreLib's TLS DSA signer splits it into a 20-byte r and s), as U makes it.</summary>
-		public static byte[] q(DSAParameters key, byte[] data, string hashName) { return U(key, data, hashName); }
+		/// <summary>A raw DSA signature of a hash PortableCoreLib took (its TLS DSA signer splits it into a 20-byte r and s; ga21e: U hashed it again).</summary>
+		public static byte[] q(DSAParameters key, byte[] hash, string hashName)
+		{
+			using (DSA dsa = DSA.Create(key)) return dsa.CreateSignature(hash, DSASignatureFormat.IeeeP1363FixedFieldConcatenation);
+		}
 
 		/// <summary>The DER SEQUENCE of the integers r and s (RFC 3279), of their unsigned bytes: PortableCoreLib's TLS DSA signature.</summary>
 		public static byte[] Lw(byte[] r, byte[] s)

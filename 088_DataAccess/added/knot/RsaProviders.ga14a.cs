@@ -82,7 +82,9 @@ namespace DataAccess
 			return key.SignHash(hash, new HashAlgorithmName(name), RSASignaturePadding.Pkcs1);
 		}
 
-		public bool B(byte[] hash, byte[] signature, string hashAlgorithm, bool usePss, string mgfHashAlgorithm, int saltLength, bool checkSaltLength)
+		// the signature first, then the hash: every caller passes them so (PortableCoreLib, C7xE1Mbo1hjG7Ch5iA9bVw__, OpenPgpUtil
+		// through RsaVerifyHash; ga21e)
+		public bool B(byte[] signature, byte[] hash, string hashAlgorithm, bool usePss, string mgfHashAlgorithm, int saltLength, bool checkSaltLength)
 		{
 			string name = Name(hashAlgorithm);
 			if (usePss)

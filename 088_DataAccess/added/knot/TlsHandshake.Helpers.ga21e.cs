@@ -56,14 +56,14 @@ namespace DataAccess
 
 	internal static partial class CryptoFactory
 	{
-		// HandshakeContext's ECDSA signature of a key exchange or CertificateVerify (RFC 8422 5.4: DER ECDSA-Sig-Value when
-		// der; SHA-1 for the MD5SHA1 of TLS before 1.2, RFC 4492 5.10): the data hashed inside unless hashed
-		public static byte[] Y(SshKeyBlob key, byte[] data, string hashName, bool hashed, string provider, int flags, bool der)
+		// HandshakeContext's ECDSA signature of the hash it took of a key exchange or CertificateVerify (RFC 8422 5.4: a DER
+		// ECDSA-Sig-Value when der, else r and s side by side); the three arguments between are false, null and 0 at the one
+		// call and nothing tells another value
+		public static byte[] Y(SshKeyBlob key, byte[] hash, string hashName, bool unused1, string unused2, int unused3, bool der)
 		{
-			DSASignatureFormat format = der ? DSASignatureFormat.Rfc3279DerSequence : DSASignatureFormat.IeeeP1363FixedFieldConcatenation;
 			using (ECDsa ecdsa = EcKey(key, true))
 			{
-				return hashed ? ecdsa.SignHash(data, format) : ecdsa.SignData(data, HashName(hashName == "MD5SHA1" ? "SHA1" : hashName), format);
+				return ecdsa.SignHash(hash, der ? DSASignatureFormat.Rfc3279DerSequence : DSASignatureFormat.IeeeP1363FixedFieldConcatenation);
 			}
 		}
 	}

@@ -126,12 +126,27 @@ namespace DataAccess
 			info.SetToken(x(entry.doj));
 			info.SetHost(certificate.NotBefore.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 			info.SetRealm(certificate.NotAfter.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
-			info.SetDomainName(certificate.PublicKey.Oid.FriendlyName ?? "");
+			info.SetDomainName(KeyAlgorithmName(certificate.PublicKey.Oid.Value));
 			info.SetLanguage(certificate.PublicKey.Oid.Value ?? "");
 			info.SetAuthority(a(entry.doj));
 			info.SetSignature(Convert.ToBase64String(certificate.PublicKey.ExportSubjectPublicKeyInfo()));
 			info.SetIsEnabled(certificate.SubjectName.RawData.AsSpan().SequenceEqual(certificate.IssuerName.RawData));
 			return info;
+		}
+
+		/// <summary>The key algorithm under the names CertificateHandle.GetKeyType reads (RSA_RSA, X957_DSA, IdEcPublicKey, EdDSA),
+		/// by the public key's OID (ga21e: the OID's friendly name, "RSA", gave every key type 255).</summary>
+		private static string KeyAlgorithmName(string oid)
+		{
+			switch (oid)
+			{
+				case "1.2.840.113549.1.1.1": return "RSA_RSA";
+				case "1.2.840.10040.4.1": return "X957_DSA";
+				case "1.2.840.10045.2.1": return "IdEcPublicKey";
+				case "1.3.101.112":
+				case "1.3.101.113": return "EdDSA";
+				default: return oid ?? "";
+			}
 		}
 
 		/// <summary>The store's certificates in their order, each as a handle of its bytes (type 9), the chain CertificateHandle.GetStoreChain gives.</summary>
