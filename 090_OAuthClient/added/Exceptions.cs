@@ -20,7 +20,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>The error of the adapter that carried a request, keeping the exception that caused it.</summary>
-	internal class AdapterException : Exception
+	internal partial class AdapterException : Exception
 	{
 		public AdapterException(string message, Exception inner) : base(message, inner)
 		{

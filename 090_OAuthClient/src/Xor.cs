@@ -90,7 +90,7 @@ namespace OAuthClient {
 	/// Reads and writes one settings object in an S3 bucket, answering reads from a process-wide
 	/// cache keyed by the full resource path.
 	/// </summary>
-	internal class CloudStorageProvider
+	internal partial class CloudStorageProvider
 		: OAuthClient.IDataValueProvider, OAuthClient.IHttpCallbacks, OAuthClient.IDriverLogSink {
 		protected internal OAuthClient.ConnectionBase driver;
 		protected internal EvdeFen.Sql.IDataConnection connection;
@@ -665,7 +665,7 @@ namespace OAuthClient {
 	/// Reads view definitions as name and query pairs under a read lock; names sit at depth 2 and
 	/// the query text at depth 3.
 	/// </summary>
-	internal sealed class UserDefinedViewReader
+	internal sealed partial class UserDefinedViewReader
 		: OAuthClient.ViewFileBase, OAuthClient.IJsonHandler2, OAuthClient.ICharWriter {
 		private int depth;
 		private OAuthClient.FormattedFileParser parser;

@@ -140,7 +140,7 @@ namespace OAuthClient
 			config.Timeout = TimeSpan.FromSeconds(timeoutSeconds <= 0 ? 60 : timeoutSeconds);
 			config.HttpClientFactory = new HandlerFactory(this);
 			string token = Option("SessionToken", "");
-			AWSCredentials credentials = StringUtil2.Tk(token) ? new BasicAWSCredentials(accessKey, secretKey) : new SessionAWSCredentials(accessKey, secretKey, token);
+			AWSCredentials credentials = RoleCredentials() ? new InstanceProfileAWSCredentials() : StringUtil2.Tk(token) ? new BasicAWSCredentials(accessKey, secretKey) : new SessionAWSCredentials(accessKey, secretKey, token);
 			client = new AmazonS3Client(credentials, config);
 			return client;
 		}
@@ -180,6 +180,10 @@ namespace OAuthClient
 		public void rU(string path)
 		{
 			interrupted = false;
+			if (ReadObject(path))
+			{
+				return;
+			}
 			GetObjectRequest request = new GetObjectRequest { BucketName = bucket, Key = path };
 			if (!StringUtil2.Tk(range))
 			{
@@ -249,6 +253,10 @@ namespace OAuthClient
 		/// <summary>Uploads the content set by ra to a key, with its content type and the canned ACL.</summary>
 		public void ri(string path)
 		{
+			if (WriteObject(path))
+			{
+				return;
+			}
 			PutObjectRequest request = new PutObjectRequest { BucketName = bucket, Key = path, InputStream = uploadSource, AutoCloseStream = false };
 			if (!StringUtil2.Tk(contentType)) { request.ContentType = contentType; }
 			if (CannedAcl() != null) { request.CannedACL = CannedAcl(); }
