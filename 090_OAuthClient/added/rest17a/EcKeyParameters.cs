@@ -6,14 +6,22 @@ namespace OAuthClient
 	/// <summary>
 	/// An elliptic-curve key of the OpenPGP packets, 088's SshKeyBlob under 090's names: bii the curve (PgpUtilities' ids:
 	/// 0 P-256, 1 P-384, 2 P-521, 3 Ed25519, 4 Ed448, 5 Curve25519, 6 Curve448, 10 secp256k1, 14/16/17 brainpool), d the
-	/// raw public key of an Edwards or Montgomery curve, the point of the others (X, Y).
+	/// raw public key of an Edwards or Montgomery curve (T its secret), the point of the others (big X, U Y; C the secret).
 	/// </summary>
 	internal partial class EcKeyParameters
 	{
 		public int bii;
 		public byte[] d;
-		private byte[] pointX;
-		private byte[] pointY;
+
+		// 088's SshKeyBlob.f and L: the point's X and Y
+		public byte[] big;
+		public byte[] U;
+
+		// 088's SshKeyBlob.bmv: the raw secret of an Edwards or Montgomery key
+		public byte[] T;
+
+		// 088's SshKeyBlob.m: the secret scalar of the other curves
+		public byte[] C;
 
 		// 088's SshKeyBlob.CC: an EdDSA curve (Ed25519, Ed448)
 		public bool B() { return bii == 3 || bii == 4; }
@@ -30,30 +38,30 @@ namespace OAuthClient
 			X9ECParameters curve = Curve();
 			Org.BouncyCastle.Math.EC.ECPoint q = curve.Curve.DecodePoint(point).Normalize();
 			int size = (curve.Curve.FieldSize + 7) / 8;
-			pointX = Sized(q.AffineXCoord.GetEncoded(), size);
-			pointY = Sized(q.AffineYCoord.GetEncoded(), size);
+			big = Sized(q.AffineXCoord.GetEncoded(), size);
+			U = Sized(q.AffineYCoord.GetEncoded(), size);
 		}
 
 		// 088's SshKeyBlob.R(compressed): the point as SEC 1 encodes it
 		public byte[] P(bool compressed)
 		{
 			int size = (Curve().Curve.FieldSize + 7) / 8;
-			byte[] x = Sized(pointX, size);
+			byte[] x = Sized(big, size);
 			if (compressed)
 			{
 				byte[] result = new byte[1 + size];
-				result[0] = (byte)((pointY[pointY.Length - 1] & 1) == 0 ? 2 : 3);
+				result[0] = (byte)((U[U.Length - 1] & 1) == 0 ? 2 : 3);
 				Array.Copy(x, 0, result, 1, size);
 				return result;
 			}
 			byte[] encoded = new byte[1 + 2 * size];
 			encoded[0] = 4;
 			Array.Copy(x, 0, encoded, 1, size);
-			Array.Copy(Sized(pointY, size), 0, encoded, 1 + size, size);
+			Array.Copy(Sized(U, size), 0, encoded, 1 + size, size);
 			return encoded;
 		}
 
-		private X9ECParameters Curve()
+		internal X9ECParameters Curve()
 		{
 			string name;
 			switch (bii)
@@ -71,7 +79,7 @@ namespace OAuthClient
 		}
 
 		// 088's SshKeyBlob.yj: a big-endian number as exactly size bytes
-		private static byte[] Sized(byte[] value, int size)
+		internal static byte[] Sized(byte[] value, int size)
 		{
 			int start = 0;
 			while (start < value.Length - size && value[start] == 0)

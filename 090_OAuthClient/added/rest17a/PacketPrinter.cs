@@ -8,7 +8,7 @@ namespace OAuthClient
 	/// body, the tag, and the readers and writers of the packet fields (big-endian numbers, times in seconds held as
 	/// milliseconds, MPIs, one-octet length-prefixed data). e is the text ToString builds.
 	/// </summary>
-	internal class PacketPrinter : PgpOperationBase
+	internal partial class PacketPrinter : PgpOperationBase
 	{
 		private int position;
 		private int tag;

@@ -13,7 +13,7 @@ namespace OAuthClient
 	/// the key file's path, the hash of a fingerprint (MD5 for version 2 and 3 keys, SHA-1 for version 4), a hex dump and a
 	/// formatted time. Times are milliseconds since 1970 (UTC).
 	/// </summary>
-	internal static class PgpUtilities
+	internal static partial class PgpUtilities
 	{
 		private static readonly int[] CurveIds = { 0, 1, 2, 3, 5, 10, 14, 16, 17 };
 
@@ -267,7 +267,7 @@ namespace OAuthClient
 		public static void V(Array source, int sourceIndex, Array target, int targetIndex, int length) { Array.Copy(source, sourceIndex, target, targetIndex, length); }
 	}
 
-	internal static class PacketByteBufferNames
+	internal static partial class PacketByteBufferNames
 	{
 		// 088's ByteBuffer2.g(byte): one byte appended (PublicKeyPacket's KDF length octet)
 		public static void u(this ByteBuffer buffer, char value) { buffer.F((byte)value); }
