@@ -251,12 +251,13 @@ namespace OAuthClient
 		// 088's OpenPgpUtil.IsRsaAlgorithm (1 to 3)
 		public static bool Ep(int algorithm) { return algorithm == 1 || algorithm == 2 || algorithm == 3; }
 
-		// 088's OpenPgpUtil.GetErrorMessage (the one code PublicKeyEncryptedSessionPacket raises through it)
+		// 088's OpenPgpUtil.GetErrorMessage (the codes the packets raise through it)
 		public static string Ek(int code)
 		{
 			switch (code)
 			{
 				case 113: return "Secret data was not encrypted.";
+				case 122: return "Invalid passphrase.";
 			}
 			return "";
 		}
