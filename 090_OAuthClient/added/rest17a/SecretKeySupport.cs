@@ -244,7 +244,7 @@ namespace OAuthClient
 			{
 				throw new CryptoException(109, "Unsupported symmetric algorithm: " + Jk(algorithm));
 			}
-			return new CryptoAlgorithm(algorithm, StringUtil.P(key, 0, Em(algorithm) / 8), iv, mode);
+			return new CryptoAlgorithm(algorithm, key.Length > Em(algorithm) / 8 ? StringUtil.P(key, 0, Em(algorithm) / 8) : key, iv, mode);
 		}
 
 		// 088's OpenPgpUtil.FormatErrorMessage
