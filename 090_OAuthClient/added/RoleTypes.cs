@@ -10,7 +10,7 @@ namespace OAuthClient
 	/// buffer or a range (the count read), written whole or in part, under the names of ByteBufferStream, its one
 	/// implementer in the build (dwpF.cs's streams name the same reads ReadByte/Read/ReadRange).
 	/// </summary>
-	internal abstract class DataStream
+	internal abstract partial class DataStream
 	{
 		public abstract int ReadNextByte();
 

@@ -320,11 +320,11 @@ namespace OAuthClient
 			this.cipherMode = mode;
 		}
 
-		// 088's CryptoService.TransformFinalBlock, decrypting
-		public byte[] i(byte[] data, int offset, int length, bool final) { return this.Run(false, data, offset, length); }
+		// 088's CryptoService.SymmetricDecrypt (the cipher set up by q, else the OpenPGP cipher of the constructor)
+		public byte[] i(byte[] data, int offset, int length, bool final) { return this.cipher != null ? this.Stream(data, offset, length, final) : this.Run(false, data, offset, length); }
 
-		// 088's CryptoService.TransformFinalBlock, encrypting
-		public byte[] S(byte[] data, int offset, int length, bool final) { return this.Run(true, data, offset, length); }
+		// 088's CryptoService.SymmetricEncrypt (the cipher set up by q, else the OpenPGP cipher of the constructor)
+		public byte[] S(byte[] data, int offset, int length, bool final) { return this.cipher != null ? this.Stream(data, offset, length, final) : this.Run(true, data, offset, length); }
 
 		private byte[] Run(bool encrypt, byte[] data, int offset, int length)
 		{

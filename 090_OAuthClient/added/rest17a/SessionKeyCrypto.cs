@@ -339,17 +339,22 @@ namespace OAuthClient
 
 	internal static partial class PacketByteBufferNames
 	{
-		// a message with its %s places filled in turn (PublicKeyEncryptedSessionPacket's wrap error)
+		// a text with its %s, %d and %lld places filled in turn (PublicKeyEncryptedSessionPacket's wrap error, CipherProcessor's options)
 		public static void H(this ByteBuffer buffer, string format, object[] args)
 		{
 			StringBuilder text = new StringBuilder();
 			int next = 0;
 			for (int i = 0; i < format.Length; i++)
 			{
-				if (format[i] == '%' && i + 1 < format.Length && format[i + 1] == 's' && next < args.Length)
+				int end = i + 1;
+				while (end < format.Length && format[end] == 'l')
 				{
-					text.Append(args[next++]);
-					i++;
+					end++;
+				}
+				if (format[i] == '%' && end < format.Length && (format[end] == 's' || format[end] == 'd') && next < args.Length)
+				{
+					text.Append(Convert.ToString(args[next++], System.Globalization.CultureInfo.InvariantCulture));
+					i = end;
 				}
 				else
 				{
