@@ -1,52 +1,31 @@
 // The helpers MllpClient and MllpConnection call and no part of 090 holds, after 088's (MllpClient.ga15e's ByteBuffer
-// names, StringUtil2's SubArray/ToHex/BytesEqual, FileByteSink) and the table walk of MllpServer.
+// names, StringUtil2's SubArray/ToHex/BytesEqual; FileByteSink is rest17a's) and the table walk of MllpServer.
 using System;
 using System.Collections;
 using System.IO;
 
 namespace OAuthClient {
-  // 088's ByteBuffer (DigestState in 088's MllpConnection): a growing byte buffer
+  // 088's ByteBuffer (DigestState in 088's MllpConnection): a growing byte buffer, on rest17a's store (data)
   internal sealed partial class ByteQueue {
-    private readonly MemoryStream bytes = new MemoryStream();
-
     // 088's ByteBuffer.Reset
-    public void Clear() { bytes.SetLength(0); }
+    public void Clear() { data = new byte[0]; }
 
     // 088's ByteBuffer.Length
-    public int Count() { return (int)bytes.Length; }
+    public int Count() { return data.Length; }
 
     // 088's ByteBuffer.AppendBytes
-    public ByteQueue Append(byte[] data) { bytes.Write(data, 0, data.Length); return this; }
+    public ByteQueue Append(byte[] value) { Append(value, 0, value.Length); return this; }
 
     // 088's ByteBuffer.ToArray
-    public byte[] ToArray() { return bytes.ToArray(); }
+    public byte[] ToArray() { return (byte[])data.Clone(); }
   }
 
   internal abstract partial class DataStream {
     // 088's DataStream.Write (the whole buffer): ByteBufferStream's WriteAll
     public void Write(byte[] data) { WriteAll(data); }
 
-    // 088's DataStream.Close: the base holds nothing to release
-    public virtual void Close() { }
-  }
-
-  // 088's FileByteSink: a stream written to a new file
-  internal sealed partial class FileByteSink : DataStream {
-    private readonly FileStream file;
-
-    public FileByteSink(string path) { file = new FileStream(path, FileMode.Create, FileAccess.Write); }
-
-    public override int ReadNextByte() { throw new NotSupportedException(); }
-
-    public override int ReadBuffer(byte[] data) { throw new NotSupportedException(); }
-
-    public override int ReadBlock(byte[] data, int offset, int count) { throw new NotSupportedException(); }
-
-    public override void WriteAll(byte[] data) { file.Write(data, 0, data.Length); }
-
-    public override void AppendBytes(byte[] data, int offset, int count) { file.Write(data, offset, count); }
-
-    public override void Close() { file.Dispose(); }
+    // 088's DataStream.Close: An, rest17a's close (a file stream released)
+    public virtual void Close() { An(); }
   }
 
   internal static partial class StringUtil {
