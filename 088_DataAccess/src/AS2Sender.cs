@@ -604,7 +604,7 @@ namespace DataAccess{
 
     internal static string BuildTimestampLog(){
       string result="";
-      result+="---TIMESTAMP "+DateFormatter.Format("")+" ["+ArrayUtil.GetThreadId()+"]---\r\n";
+      result+="---TIMESTAMP "+DateFormatter.x("")+" ["+ArrayUtil.GetThreadId()+"]---\r\n";
       return result;
     }
 

@@ -532,8 +532,8 @@ namespace DataAccess
 					sender.SetEncryptionAlgorithm("");
 				else
 				{
-					sender.CryptoEngine.V().Clear();
-					sender.CryptoEngine.V().Add(new CertificateHandle(EnsureWithinDirectory(InboxDirectory, Path.Combine(InboxDirectory, currentTest.N))));
+					sender.CryptoEngine.GetRecipients().Clear();
+					sender.CryptoEngine.GetRecipients().Add(new CertificateHandle(EnsureWithinDirectory(InboxDirectory, Path.Combine(InboxDirectory, currentTest.N))));
 				}
 
 				if (currentTest.fiv)

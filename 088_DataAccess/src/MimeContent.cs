@@ -5,7 +5,7 @@ namespace DataAccess
     /// <summary>
     /// MIME content holder that, unlike the attachment part, does not track modification.
     /// </summary>
-    internal class MimeContent : BaseCommand
+    internal partial class MimeContent : BaseCommand
     {
         private string charset = null;
         private DataStream decodedContent = null;
