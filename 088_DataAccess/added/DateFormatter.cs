@@ -9,7 +9,7 @@ namespace DataAccess
 	/// time in milliseconds since 1970 (UTC); M() and h() give a time so many seconds or milliseconds later;
 	/// J() compares two times.
 	/// </summary>
-	internal sealed class DateFormatter
+	internal sealed partial class DateFormatter
 	{
 		private const string DefaultPattern = "yyyyMMddHHmmssffff";
 		private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
