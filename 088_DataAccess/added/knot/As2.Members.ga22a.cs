@@ -182,6 +182,9 @@ namespace DataAccess
 			Array.Copy(inputData, 0, signedEntity, head.Length, inputData.Length);
 			inputData = signedEntity;
 			SetDetachedSignature(true);
+			// the headers come back through GetOutputHeaders, so Sign writes the bare signature
+			includeHeaders = false;
+			includeInternalHeaders = false;
 		}
 
 		// after Sign: the multipart/signed Content-Type line; the output becomes the multipart body (the signed entity, then

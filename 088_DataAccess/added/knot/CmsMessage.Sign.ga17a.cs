@@ -38,6 +38,11 @@ namespace DataAccess
 			}
 			if (!option.a("IncludeHeaders") && !option.a("IncludeInternalHeaders"))
 			{
+				// the S/MIME settings kept by name (UseCryptoAPI, which AS2Receiver's MDN signer sets so) go where HandleProperty keeps them
+				if (settings.ContainsKey(option.D()))
+				{
+					return HandleProperty(option);
+				}
 				throw new EdiException(202, "Unknown config property name \"" + setting + "\".");
 			}
 			bool internalHeaders = option.a("IncludeInternalHeaders");
