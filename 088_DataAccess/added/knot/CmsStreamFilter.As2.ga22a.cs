@@ -134,6 +134,29 @@ namespace DataAccess
 						throw new ScpChannelException(302, "Unable to decompress data: " + ex.Message);
 					}
 				}
+				else if (type.Contains("pkcs7-mime") && type.Contains("signed-data"))
+				{
+					// opaque signing (RFC 5751 3.5.2): the SignedData holds the entity it signs
+					signedContentType = headers;
+					byte[] signedPart;
+					try
+					{
+						CmsSignedData signed = new CmsSignedData(DecodeBody(headers, data));
+						MemoryStream signedContent = new MemoryStream();
+						signed.SignedContent.Write(signedContent);
+						signedPart = signedContent.ToArray();
+						VerifySigners(signed, true);
+					}
+					catch (Exception ex) when (!(ex is EdiException))
+					{
+						throw new ScpFileException(302, ex.Message);
+					}
+					mic = Mic(signedPart);
+					micDone = true;
+					headers = SplitHeaders(ref signedPart);
+					data = signedPart;
+					continue;
+				}
 				else if (type.Contains("pkcs7-mime"))
 				{
 					encryptionType = HeaderValue(headers, "Content-Type");
@@ -142,7 +165,7 @@ namespace DataAccess
 				else if (type.Contains("multipart/signed"))
 				{
 					signedContentType = headers;
-					byte[] signedPart = VerifySigned(headers, data);
+					byte[] signedPart = VerifySigned(headers, data, true);
 					mic = Mic(signedPart);
 					micDone = true;
 					headers = SplitHeaders(ref signedPart);
@@ -192,7 +215,7 @@ namespace DataAccess
 			if (HeaderValue(headers, "Content-Type").IndexOf("multipart/signed", StringComparison.OrdinalIgnoreCase) >= 0)
 			{
 				signedContentType = headers;
-				byte[] signedPart = VerifySigned(headers, data);
+				byte[] signedPart = VerifySigned(headers, data, false);
 				mic = Mic(signedPart);
 				innerHeaders = SplitHeaders(ref signedPart);
 			}
@@ -236,7 +259,7 @@ namespace DataAccess
 		}
 
 		// the first part of a multipart/signed body (its headers and content), once its signature, the second part, is checked
-		private byte[] VerifySigned(string headers, byte[] data)
+		private byte[] VerifySigned(string headers, byte[] data, bool strict)
 		{
 			string boundary = Parameter(HeaderValue(headers, "Content-Type"), "boundary");
 			byte[][] parts = SplitMultipart(data, boundary);
@@ -248,52 +271,62 @@ namespace DataAccess
 			string signatureHeaders = SplitHeaders(ref signaturePart);
 			try
 			{
-				CmsSignedData signed = new CmsSignedData(new CmsProcessableByteArray(Canonical(parts[0])), DecodeBody(signatureHeaders, signaturePart));
-				X509Certificate used = null;
-				foreach (SignerInformation signer in signed.GetSignerInfos().GetSigners())
-				{
-					signatureAlgorithm = DigestUtilities.GetAlgorithmName(new Org.BouncyCastle.Asn1.DerObjectIdentifier(signer.DigestAlgOid));
-					signatureScheme = signer.EncryptionAlgOid == "1.2.840.113549.1.1.10" ? "RSASSA-PSS" : "RSASSA-PKCS1-v1_5";
-					if (!acceptAnyHashAlgorithm && requiredSignatureAlgorithms.Length > 0 && !Listed(requiredSignatureAlgorithms, signatureAlgorithm))
-					{
-						throw new ScpFileException(303, "The signature algorithm " + signatureAlgorithm + " is not accepted.");
-					}
-					X509Certificate found = null;
-					for (int k = 0; found == null && k < signerCertificates.Count; k++)
-					{
-						X509Certificate candidate = new X509CertificateParser().ReadCertificate(((CertificateHandle)signerCertificates[k]).GetRawCertificate());
-						if (signer.SignerID.Match(candidate))
-						{
-							found = candidate;
-						}
-					}
-					bool configured = found != null;
-					foreach (X509Certificate candidate in signed.GetCertificates().EnumerateMatches(signer.SignerID))
-					{
-						found = found ?? candidate;
-					}
-					if (found == null)
-					{
-						throw new ScpFileException(10201, "No certificate to verify the signature with.");
-					}
-					if (!signer.Verify(found))
-					{
-						throw new ScpFileException(302, "The signature does not match the content.");
-					}
-					// the signer is told only when a given certificate authenticated it or none was given (the callers then
-					// decide whether to trust the message's own certificate)
-					if (configured || signerCertificates.Count == 0)
-					{
-						used = found;
-					}
-				}
-				signerCertificate = used == null ? null : new CertificateHandle(used.GetEncoded());
+				VerifySigners(new CmsSignedData(new CmsProcessableByteArray(Canonical(parts[0])), DecodeBody(signatureHeaders, signaturePart)), strict);
 			}
 			catch (Exception ex) when (!(ex is EdiException))
 			{
 				throw new ScpFileException(302, ex.Message);
 			}
 			return parts[0];
+		}
+
+		// each signer checked with a given certificate or the message's own; the digest and scheme read from it
+		private void VerifySigners(CmsSignedData signed, bool strict)
+		{
+			X509Certificate used = null;
+			foreach (SignerInformation signer in signed.GetSignerInfos().GetSigners())
+			{
+				signatureAlgorithm = DigestUtilities.GetAlgorithmName(new Org.BouncyCastle.Asn1.DerObjectIdentifier(signer.DigestAlgOid));
+				signatureScheme = signer.EncryptionAlgOid == "1.2.840.113549.1.1.10" ? "RSASSA-PSS" : "RSASSA-PKCS1-v1_5";
+				if (!acceptAnyHashAlgorithm && requiredSignatureAlgorithms.Length > 0 && !Listed(requiredSignatureAlgorithms, signatureAlgorithm))
+				{
+					throw new ScpFileException(303, "The signature algorithm " + signatureAlgorithm + " is not accepted.");
+				}
+				X509Certificate found = null;
+				for (int k = 0; found == null && k < signerCertificates.Count; k++)
+				{
+					X509Certificate candidate = new X509CertificateParser().ReadCertificate(((CertificateHandle)signerCertificates[k]).GetRawCertificate());
+					if (signer.SignerID.Match(candidate))
+					{
+						found = candidate;
+					}
+				}
+				bool configured = found != null;
+				if (strict && !configured && signerCertificates.Count > 0)
+				{
+					throw new ScpFileException(10201, "The signer is none of the signer certificates.");
+				}
+				foreach (X509Certificate candidate in signed.GetCertificates().EnumerateMatches(signer.SignerID))
+				{
+					found = found ?? candidate;
+				}
+				if (found == null)
+				{
+					throw new ScpFileException(10201, "No certificate to verify the signature with.");
+				}
+				if (!signer.Verify(found))
+				{
+					throw new ScpFileException(302, "The signature does not match the content.");
+				}
+				// the signer is told only when a given certificate authenticated it or none was given (the callers then
+				// decide whether to trust the message's own certificate); AS2Receiver's request (strict) fails when certificates
+				// were given and none authenticates it, As2Sender's MDN is verified with its own certificate then and tells no signer
+				if (configured || signerCertificates.Count == 0)
+				{
+					used = found;
+				}
+			}
+			signerCertificate = used == null ? null : new CertificateHandle(used.GetEncoded());
 		}
 
 		private byte[] Mic(byte[] data)
