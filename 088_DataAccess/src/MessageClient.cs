@@ -8,7 +8,7 @@ namespace DataAccess
 	/// Wrapper over As2Sender. Errors become ConnectionRefusedException, and events pass to the
 	/// listener when one is set.
 	/// </summary>
-	internal class MessageClient : MessageClientBase, ICallbackSink, IDisposable
+	internal partial class MessageClient : MessageClientBase, ICallbackSink, IDisposable
 	{
 		private As2Sender sender;
 
