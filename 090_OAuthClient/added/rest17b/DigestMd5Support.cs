@@ -8,7 +8,7 @@ using System.Text;
 
 namespace OAuthClient {
   // 088's AuthenticatorBase: a SASL mechanism, whose challenges and response are in an encoding (-1 none)
-  internal abstract class AuthMechanismBase {
+  internal abstract partial class AuthMechanismBase {
     // 088's AuthenticatorBase.encodingMode
     protected internal int ddc = -1;
 

@@ -17,6 +17,15 @@ namespace OAuthClient
 
 		internal static string l(int encoding, string text)
 		{
+			// 6 the MD5 hash (one character a byte) and 8 lower-case hex (rest18a, for Pop3Client's APOP digest), as CipherTransform numbers them
+			if (encoding == 6)
+			{
+				return System.Text.Encoding.Latin1.GetString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(text)));
+			}
+			if (encoding == 8)
+			{
+				return Convert.ToHexString(System.Text.Encoding.Latin1.GetBytes(text)).ToLowerInvariant();
+			}
 			if (encoding != 1)
 			{
 				throw new ArgumentException("Unsupported encoding: " + encoding);
