@@ -156,7 +156,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>XPathHelper's path builder: steps or characters appended one after the other, the text built, its length (set back to 0 for the next step).</summary>
-	internal sealed class HeaderWriter
+	internal sealed partial class HeaderWriter
 	{
 		private readonly StringBuilder text = new StringBuilder();
 

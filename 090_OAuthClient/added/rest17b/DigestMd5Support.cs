@@ -60,7 +60,7 @@ namespace OAuthClient {
 
     private byte[] Encode(byte[] data) {
       switch (format) {
-        case 1: return Encoding.ASCII.GetBytes(Convert.ToBase64String(data));
+        case 1: return Encoding.ASCII.GetBytes(Convert.ToBase64String(data, lineBreaks ? Base64FormattingOptions.InsertLineBreaks : Base64FormattingOptions.None));
         case 6: return MD5.HashData(data);
         case 8: return Encoding.ASCII.GetBytes(Convert.ToHexString(data).ToLowerInvariant());
         default: throw new CryptoException("Unsupported format: " + format);

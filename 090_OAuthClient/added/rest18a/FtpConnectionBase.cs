@@ -101,6 +101,7 @@ namespace OAuthClient {
       try {
         client = new TcpClient();
         client.ReceiveTimeout = 60000;
+        ApplyBufferSize(client);
         client.Connect(remoteHost, remotePort);
       } catch (SocketException ex) {
         client.Dispose();
@@ -133,7 +134,7 @@ namespace OAuthClient {
     }
 
     // 088's ChannelBase.SetConnectionModeState: the hook before a connect
-    internal virtual void MarkClosed() { }
+    internal virtual void MarkClosed() { SetDisconnectedState(); }
 
     // 088's ChannelBase.EnsureIdle: the last action's errors forgotten
     internal virtual void ResetSession() { gwp = null; interrupting = null; }

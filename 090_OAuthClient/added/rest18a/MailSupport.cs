@@ -28,7 +28,7 @@ namespace OAuthClient {
   }
 
   // 088's TextCodec: the charset of a component's text, and encoded-word decoding of header values
-  internal sealed class TextCodec {
+  internal sealed partial class TextCodec {
     private static readonly Regex EncodedWord = new Regex(@"=\?([^?\s]+)\?([BbQq])\?([^?\s]*)\?=(?:[ \t\r\n]+(?==\?[^?\s]+\?[BbQq]\?[^?\s]*\?=))?");
     private static readonly Regex CharsetParameter = new Regex(@"charset\s*=\s*""?([^"";\s]+)", RegexOptions.IgnoreCase);
 
@@ -120,7 +120,7 @@ namespace OAuthClient {
   }
 
   // 088's HeaderParser2: the name and value of a header line
-  internal static class HeaderFormatter {
+  internal static partial class HeaderFormatter {
     // 088's HeaderParser2.w: "" for a folded continuation or a line without a colon
     public static string q(string line) {
       int colon = line.IndexOf(':');
@@ -186,14 +186,14 @@ namespace OAuthClient {
   }
 
   // a recipient of a message: name, address, options and kind (0 To, 1 Cc, 2 Bcc)
-  internal sealed class Recipient {
+  internal sealed partial class Recipient {
     internal string name, address, options;
     internal int kind;
 
     public Recipient(string name, string address, string options, int kind) { this.name = name; this.address = address; this.options = options; this.kind = kind; }
   }
 
-  internal static class HeaderStore {
+  internal static partial class HeaderStore {
     // the recipients of a kind replaced by the addresses of a header value ("Name <addr>, addr", commas in quotes kept)
     public static void F(IList recipients, string value, int kind) {
       for (int n = recipients.Count - 1; n >= 0; n--) {
