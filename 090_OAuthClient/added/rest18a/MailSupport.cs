@@ -120,7 +120,7 @@ namespace OAuthClient {
   }
 
   // 088's HeaderParser2: the name and value of a header line
-  internal static partial class HeaderFormatter {
+  internal partial class HeaderFormatter {
     // 088's HeaderParser2.w: "" for a folded continuation or a line without a colon
     public static string q(string line) {
       int colon = line.IndexOf(':');

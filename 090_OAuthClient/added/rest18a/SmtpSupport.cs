@@ -92,7 +92,7 @@ namespace OAuthClient {
     public string V() { return GetText(); }
   }
 
-  internal static partial class HeaderFormatter {
+  internal partial class HeaderFormatter {
     // 088's HeaderParser2.ParseHeaders: "Name: value" lines into headers, a folded line added to the last one
     public static void V(IList headers, string text) {
       foreach (string line in (text ?? "").Replace("\r\n", "\n").Split('\n')) {
@@ -152,7 +152,7 @@ namespace OAuthClient {
     }
   }
 
-  internal static class DateFormatter {
+  internal partial class DateFormatter {
     // 088's DateFormatter.FormatCurrentDate: now as an RFC 5322 date ("Tue, 15 Dec 2026 01:42:17 +0000")
     public static string E() {
       DateTimeOffset now = DateTimeOffset.Now;
