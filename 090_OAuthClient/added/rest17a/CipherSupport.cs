@@ -391,9 +391,6 @@ namespace OAuthClient
 
 	internal static partial class StringUtil
 	{
-		// a text's bytes (ASCII, the hex of an auth tag)
-		public static byte[] aC(string text) { return Encoding.ASCII.GetBytes(text ?? ""); }
-
 		// 088's StringUtil2.V: bytes decoded from a coding (8 hex text)
 		public static byte[] r(int kind, byte[] data)
 		{

@@ -385,9 +385,6 @@ namespace OAuthClient
 		// the bytes reversed in place (OpenPGP's Curve25519 secret is big-endian, X25519's little-endian)
 		public static void an(byte[] value) { if (value != null) Array.Reverse(value); }
 
-		// a text of bytes (the expression's tokens)
-		public static string bY(byte[] value) { return Encoding.UTF8.GetString(value ?? new byte[0]); }
-
 		// 088's StringUtil2.a: length bytes from offset
 		public static byte[] P(byte[] value, int offset, int length)
 		{

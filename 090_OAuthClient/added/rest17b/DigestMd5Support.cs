@@ -8,7 +8,7 @@ using System.Text;
 
 namespace OAuthClient {
   // 088's AuthenticatorBase: a SASL mechanism, whose challenges and response are in an encoding (-1 none)
-  internal abstract class AuthMechanismBase {
+  internal abstract partial class AuthMechanismBase {
     // 088's AuthenticatorBase.encodingMode
     protected internal int ddc = -1;
 
@@ -60,7 +60,7 @@ namespace OAuthClient {
 
     private byte[] Encode(byte[] data) {
       switch (format) {
-        case 1: return Encoding.ASCII.GetBytes(Convert.ToBase64String(data));
+        case 1: return Encoding.ASCII.GetBytes(Convert.ToBase64String(data, lineBreaks ? Base64FormattingOptions.InsertLineBreaks : Base64FormattingOptions.None));
         case 6: return MD5.HashData(data);
         case 8: return Encoding.ASCII.GetBytes(Convert.ToHexString(data).ToLowerInvariant());
         default: throw new CryptoException("Unsupported format: " + format);
