@@ -4,7 +4,7 @@ using System.Collections;
 namespace OAuthClient
 {
 	/// <summary>The error of a protocol or crypto component, with its numeric code (-1 when it has none).</summary>
-	internal class CryptoException : Exception
+	internal partial class CryptoException : Exception
 	{
 		private readonly int code;
 

@@ -41,10 +41,10 @@ namespace OAuthClient
 	internal interface De<TKey> { }
 
 	/// <summary>The certificate bag of a PKCS#12 entry (BagEntry.CertificateBag).</summary>
-	internal class shD { }
+	internal partial class shD { }
 
 	/// <summary>The key bag of a PKCS#12 entry (BagEntry.KeyBag).</summary>
-	internal class shs { }
+	internal partial class shs { }
 
 	/// <summary>The log sink of the Kerberos exchange that KerberosLogger implements.</summary>
 	internal interface IKerberosLogger { }

@@ -394,9 +394,13 @@ namespace OAuthClient
 		// a text's bytes (ASCII, the hex of an auth tag)
 		public static byte[] aC(string text) { return Encoding.ASCII.GetBytes(text ?? ""); }
 
-		// 088's StringUtil2.V: bytes decoded from a coding (8 hex text)
+		// 088's StringUtil2.V: bytes decoded from a coding (1 Base64, Pkcs12Container's store; 8 hex text)
 		public static byte[] r(int kind, byte[] data)
 		{
+			if (kind == 1)
+			{
+				return Convert.FromBase64String(Encoding.ASCII.GetString(data));
+			}
 			if (kind != 8)
 			{
 				throw new ArgumentOutOfRangeException("kind", kind, "Unknown byte encoding.");

@@ -441,19 +441,21 @@ namespace OAuthClient
 			if (parameters.X != null && parameters.X.Length != 0 && parameters.Q != null && parameters.X.Length < parameters.Q.Length) parameters.X = EcKeyParameters.Sized(parameters.X, parameters.Q.Length);
 		}
 
-		// 088's CryptoFactory: an AEAD cipher by name ("aes-ocb", ProtectedKey's OCB keys)
-		public static object i(string name)
+		// 088's CryptoFactory.a: a cipher by name ("aes-ocb", ProtectedKey's OCB keys; "3des" and "rc2", Pkcs12Container's)
+		public static SymmetricAlgorithm i(string name)
 		{
 			if (string.Equals(name, "aes-ocb", StringComparison.OrdinalIgnoreCase))
 			{
 				return new AeadAlgorithm();
 			}
+			if (name == "3des") return TripleDES.Create();
+			if (name == "rc2") return RC2.Create();
 			throw new CryptographicException("Unsupported algorithm: " + name);
 		}
 	}
 
 	/// <summary>AES-OCB (RFC 7253) over BouncyCastle: a sets the tag size in bits, nU the key, nonce, associated data and tag of a decryption.</summary>
-	internal sealed class AeadAlgorithm
+	internal sealed partial class AeadAlgorithm
 	{
 		private int tagBits = 128;
 
