@@ -40,10 +40,10 @@ namespace OAuthClient
 	internal interface sC { }
 	internal interface De<TKey> { }
 
-	/// <summary>The certificate bag of a PKCS#12 entry (BagEntry.CertificateBag).</summary>
+	/// <summary>The shrouded (encrypted) key bag of a PKCS#12 entry (BagEntry.CertificateBag).</summary>
 	internal partial class shD { }
 
-	/// <summary>The key bag of a PKCS#12 entry (BagEntry.KeyBag).</summary>
+	/// <summary>The plain key bag of a PKCS#12 entry (BagEntry.KeyBag).</summary>
 	internal partial class shs { }
 
 	/// <summary>The log sink of the Kerberos exchange that KerberosLogger implements.</summary>
