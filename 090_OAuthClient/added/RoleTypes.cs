@@ -40,11 +40,11 @@ namespace OAuthClient
 	internal interface sC { }
 	internal interface De<TKey> { }
 
-	/// <summary>The certificate bag of a PKCS#12 entry (BagEntry.CertificateBag).</summary>
-	internal class shD { }
+	/// <summary>The shrouded (encrypted) key bag of a PKCS#12 entry (BagEntry.CertificateBag).</summary>
+	internal partial class shD { }
 
-	/// <summary>The key bag of a PKCS#12 entry (BagEntry.KeyBag).</summary>
-	internal class shs { }
+	/// <summary>The plain key bag of a PKCS#12 entry (BagEntry.KeyBag).</summary>
+	internal partial class shs { }
 
 	/// <summary>The log sink of the Kerberos exchange that KerberosLogger implements.</summary>
 	internal interface IKerberosLogger { }
