@@ -12,7 +12,7 @@ namespace DataAccess
 	/// Bytes read at any position (an archive file, a stream or bytes in memory): Seek() goes to an absolute
 	/// position, ReadByte()/Read() read from there (-1 at the end).
 	/// </summary>
-	internal sealed class SeekableSource
+	internal sealed partial class SeekableSource
 	{
 		private readonly Stream stream;
 

@@ -622,7 +622,7 @@ public void ReportLink(string operationId, int code, string message, string remo
 public void ReportSymLink(string operationId, int code, string message, string remotePath, string localPath, string extra) {n.Remove(operationId);if (V!=null) V.T(operationId,code,message,remotePath,localPath,extra);}
 public void ReportFileTime(string operationId, int code, string message, string remotePath, string localPath) {n.Remove(operationId);if (V!=null) V.r(operationId,code,message,remotePath,localPath);}
 }
-internal sealed class ChannelProxy : ChannelProxyBase, IChannelProxy {
+internal sealed partial class ChannelProxy : ChannelProxyBase, IChannelProxy {
 public void SetInputEnabled(bool enabled){M.SetInputEnabled(enabled);}
 public void SetOutputEnabled(bool enabled){M.SetOutputEnabled(enabled);}
 public override void Flush(){

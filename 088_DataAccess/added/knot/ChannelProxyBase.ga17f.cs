@@ -25,7 +25,7 @@ namespace DataAccess
 	/// The zip entry stream ChannelProxy forwards to, with the signatures of its calls (087's ZipOutputStream holds the
 	/// same role); no 088 class writes zip entries, so nothing implements it yet.
 	/// </summary>
-	internal interface IZipEntryStream
+	internal partial interface IZipEntryStream
 	{
 		void SetInputEnabled(bool enabled);
 		void SetOutputEnabled(bool enabled);

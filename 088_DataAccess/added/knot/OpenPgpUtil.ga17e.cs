@@ -30,7 +30,7 @@ namespace DataAccess
 	}
 
 	/// <summary>OpenPGP's times (OpenPgpUtil's FromTimestamp/ToTimestamp): seconds since 1970 UTC and the local ticks of a DateFormatter.</summary>
-	internal static class DateUtil
+	internal static partial class DateUtil
 	{
 		private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
