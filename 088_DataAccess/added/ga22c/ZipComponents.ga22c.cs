@@ -26,6 +26,8 @@ namespace DataAccess
 		{
 		}
 
+		// the steps ZipArchiveWriter fills: its settings and entry list, Save/SaveAs (update), WriteArchive (a new archive),
+		// OpenArchive, and the directory's reader around a save (PrepareWriter, FinishWriter, CloseWriter)
 		public abstract void SetDefaultLevel(int value);
 		public abstract ObjectList3 GetEntries();
 		protected internal abstract void AddEntry();
