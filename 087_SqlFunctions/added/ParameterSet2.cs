@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>A growable byte block that the crypto and transfer code fills piece by piece (key blobs, headers, request bodies).</summary>
-	internal sealed class ParameterSet2
+	internal sealed partial class ParameterSet2
 	{
 		private byte[] data = new byte[0];
 		private int length;

@@ -22,10 +22,11 @@ namespace SqlFunctions
 			return algorithm.Hash.Length;
 		}
 
-		// CryptoHelpers.CreateAsymmetricAlgorithm: an asymmetric algorithm by name; "rsa" is the RsaImplementation that RsaEngine casts back
+		// CryptoHelpers.CreateAsymmetricAlgorithm: an asymmetric algorithm by name; "rsa" ("RSA" from TlsHandshakeState) is the
+		// RsaImplementation that RsaEngine casts back
 		public static AsymmetricAlgorithm Rn(string name)
 		{
-			if (name == "rsa")
+			if (string.Equals(name, "rsa", System.StringComparison.OrdinalIgnoreCase))
 			{
 				return new RsaImplementation();
 			}

@@ -64,7 +64,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>RsaSigner's reader of a certificate's RSA parameters (connect16, from its caller, which casts the result).</summary>
-	internal static class CertificateFactory
+	internal static partial class CertificateFactory
 	{
 		// RsaSigner.GetCertificateParameters: the certificate's RSA parameters, the private ones too if asked
 		public static object ToRsaParameters(Certificate certificate, bool includePrivate)

@@ -2,7 +2,7 @@ namespace SqlFunctions {
 	/// <summary>
 	/// Base key parameters that hold two positive integers.
 	/// </summary>
-	internal class KeyPairBase : KeyParameters {
+	internal partial class KeyPairBase : KeyParameters {
 		private PositiveInteger firstKey;
 		private PositiveInteger secondKey;
 		public KeyPairBase(PositiveInteger first, PositiveInteger second) {

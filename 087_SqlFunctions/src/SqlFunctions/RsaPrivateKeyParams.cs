@@ -3,7 +3,7 @@ namespace SqlFunctions {
 	/// Private-key parameters. first and second go to the base class, and the remaining values are
 	/// kept here.
 	/// </summary>
-	internal sealed class RsaPrivateKeyParams : KeyPairBase {
+	internal sealed partial class RsaPrivateKeyParams : KeyPairBase {
 		private PositiveInteger exponent;
 		private PositiveInteger prime1;
 		private PositiveInteger prime2;

@@ -2,7 +2,7 @@ namespace SqlFunctions {
 	/// <summary>
 	/// A key made of two positive integers, passed around as KeyParameters.
 	/// </summary>
-	internal sealed class TwoPartKey : KeyParameters {
+	internal sealed partial class TwoPartKey : KeyParameters {
 		private PositiveInteger primary;
 		private PositiveInteger secondary;
 		public TwoPartKey(PositiveInteger primaryValue, PositiveInteger secondaryValue) {
