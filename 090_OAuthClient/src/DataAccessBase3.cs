@@ -12,7 +12,7 @@ namespace OAuthClient
 	/// (GenerateSchemaFiles=OnStart) or when a table's columns are first requested (OnUse).
 	/// Transaction members do nothing.
 	/// </summary>
-	internal abstract class DataAccessBase3 : EvdeFen.Sql.IDataAccess
+	internal abstract partial class DataAccessBase3 : EvdeFen.Sql.IDataAccess
 	{
 		private static readonly string createSchemaScript = "CreateSchema";
 		/// <summary>

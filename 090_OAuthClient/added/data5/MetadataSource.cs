@@ -250,7 +250,7 @@ namespace OAuthClient
 			}
 		}
 
-		private ResourceProvider GetSchemaResolver()
+		internal ResourceProvider GetSchemaResolver()
 		{
 			if (this.embedded == null)
 			{

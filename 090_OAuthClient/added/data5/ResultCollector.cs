@@ -3,7 +3,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>The items that a request's script or operation gives out, kept in order (087's StatementCollector): GetItems/u give them.</summary>
-	internal sealed class ResultCollector : MIRORELCallback
+	internal sealed partial class ResultCollector : MIRORELCallback
 	{
 		private readonly ItemList<MIRORELItem> items = new ItemList<MIRORELItem>();
 
