@@ -9,7 +9,7 @@ namespace OAuthClient
 	/// Subclasses give the order, the key and the named fields of their items, and the errors for a bad
 	/// index or name.
 	/// </summary>
-	internal abstract class IndexedList<T>
+	internal abstract partial class IndexedList<T>
 	{
 		protected internal ItemList<T> izg;
 

@@ -16,7 +16,7 @@ using System.Data.CData.REST.Auth.Credentials.AzureServicePrincipalCert;
 using System.Data.CData.REST.Auth.Credentials.AzureServicePrincipalSecret;
 using System.Data.CData.REST.Auth.Credentials.AzureManagedServiceIdentity;
 namespace OAuthClient{
-internal class CategoryNameComparer : IndexedList<MelmeTro.MIRORELItem> {
+internal partial class CategoryNameComparer : IndexedList<MelmeTro.MIRORELItem> {
 private static string[] PropertyNames;
 /// <summary>
 /// Items are ordered by Category and then by Name. If either attribute lookup throws, the
@@ -1174,7 +1174,7 @@ public void Disconnect () {
 }
 }
 
-internal class ColumnNameComparer : IndexedList<MelmeTro.MIRORELItem> {
+internal partial class ColumnNameComparer : IndexedList<MelmeTro.MIRORELItem> {
 /// <summary>
 /// Ordering is by ColumnName only. Lookup errors and null items give 0, meaning the two items
 /// compare as equal.

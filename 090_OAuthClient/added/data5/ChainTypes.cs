@@ -30,7 +30,7 @@ namespace OAuthClient
 	/// null when it was not read from disk), its text (b, when it came from the embedded scripts or the server) and the
 	/// source it came from (H: MetadataSource.ith the disk, l the embedded scripts, x the server).
 	/// </summary>
-	internal sealed class OperationDefinition
+	internal sealed partial class OperationDefinition
 	{
 		public string FileName;
 
