@@ -30,4 +30,15 @@ public class ConnectionPropertyProviderTests
         Assert.Null(proprietes.SetPropertyValue("Catalog", "v"));
         Assert.Null(proprietes.SetPropertyValue("_hashcode", "1"));
     }
+
+    // Une propriété soulignée changée se relit (IConnection.q(name, text) pose la propriété de la connexion).
+    [Fact]
+    public void Une_propriete_changee_se_relit()
+    {
+        ConnectionPropertyProvider proprietes = new ConnectionPropertyProvider(new PooledConnection("proprietes"));
+
+        proprietes.SetPropertyValue("_marque", "v");
+
+        Assert.Equal("v", proprietes.GetPropertyValues("_marque")[0]);
+    }
 }
