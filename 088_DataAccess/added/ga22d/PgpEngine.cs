@@ -49,7 +49,7 @@ namespace DataAccess {
             return list;
         }
 
-        // the public keys (of the public data, else of the secret data) this reference picks, each with its master key
+        // the public keys this reference picks: of the public data, else (none there) of the secret data
         public IEnumerable PublicKeys() {
             ArrayList keys = new ArrayList();
             foreach (object item in Objects(publicData)) {
@@ -58,7 +58,7 @@ namespace DataAccess {
                     foreach (PgpPublicKey key in ring.GetPublicKeys()) if (Picks(key, master)) keys.Add(key);
                 }
             }
-            foreach (object item in Objects(secretData)) {
+            foreach (object item in keys.Count > 0 ? new ArrayList() : Objects(secretData)) {
                 if (item is PgpSecretKeyRing ring) {
                     PgpPublicKey master = ring.GetPublicKey();
                     foreach (PgpSecretKey key in ring.GetSecretKeys()) if (Picks(key.PublicKey, master)) keys.Add(key.PublicKey);
@@ -88,7 +88,7 @@ namespace DataAccess {
         private readonly IEdiLogSink sink;
         private readonly ArrayList recipientKeys = new ArrayList(), keys = new ArrayList(), signerKeys = new ArrayList();
         private byte[] input = EmptyBytes.hmj, output = EmptyBytes.hmj, detachedSignature = EmptyBytes.hmj;
-        private string hashAlgorithm = "sha256", encryptionAlgorithm = "aes256", compressionMethod = "";
+        private string hashAlgorithm = "sha256", primarySetting = "", secondarySetting = "";
         private bool autoSelectDsaHash = true, armor, detached, allowSignatureOnly, flagY;
         private int logLevel = 1;
 
@@ -104,7 +104,7 @@ namespace DataAccess {
         public void LJ() {
             recipientKeys.Clear(); keys.Clear(); signerKeys.Clear();
             input = output = detachedSignature = EmptyBytes.hmj;
-            hashAlgorithm = "sha256"; encryptionAlgorithm = "aes256"; compressionMethod = "";
+            hashAlgorithm = "sha256"; primarySetting = secondarySetting = "";
             autoSelectDsaHash = true; armor = detached = allowSignatureOnly = flagY = false;
         }
 
@@ -139,10 +139,10 @@ namespace DataAccess {
         public void o(bool value) { armor = value; }
         // ComputeSignature's and VerifyDetachedSignature's q(true): the signature detached from the data
         public void q(bool value) { detached = value; }
-        // ConfigureEngine's U(primarySetting): the symmetric cipher of encryption
-        public void U(string value) { encryptionAlgorithm = value ?? ""; }
-        // ConfigureEngine's E(secondarySetting): the compression of the literal data ("" none)
-        public void E(string value) { compressionMethod = value ?? ""; }
+        // ConfigureEngine's U(primarySetting) and E(secondarySetting), skipped when empty and never set: what they set no
+        // caller or twin tells; kept, read by nothing here
+        public void U(string value) { primarySetting = value ?? ""; }
+        public void E(string value) { secondarySetting = value ?? ""; }
         // ConfigureEngine's iH(hash): the signature's hash algorithm
         public void iH(string value) { hashAlgorithm = value ?? ""; }
         // iU(data): the input
@@ -168,20 +168,6 @@ namespace DataAccess {
                 case "ripemd160": return HashAlgorithmTag.RipeMD160;
             }
             throw new EdiException(202, "Unknown hash algorithm \"" + name + "\".");
-        }
-
-        private static SymmetricKeyAlgorithmTag Cipher(string name) {
-            switch (name.ToLowerInvariant().Replace("-", "")) {
-                case "aes256": case "": return SymmetricKeyAlgorithmTag.Aes256;
-                case "aes192": return SymmetricKeyAlgorithmTag.Aes192;
-                case "aes128": return SymmetricKeyAlgorithmTag.Aes128;
-                case "cast5": return SymmetricKeyAlgorithmTag.Cast5;
-                case "3des": return SymmetricKeyAlgorithmTag.TripleDes;
-                case "blowfish": return SymmetricKeyAlgorithmTag.Blowfish;
-                case "twofish": return SymmetricKeyAlgorithmTag.Twofish;
-                case "idea": return SymmetricKeyAlgorithmTag.Idea;
-            }
-            throw new EdiException(202, "Unknown encryption algorithm \"" + name + "\".");
         }
 
         private PgpSignatureGenerator Signer(out PgpSecretKey secret) {
@@ -214,7 +200,8 @@ namespace DataAccess {
                 Stream body = target;
                 PgpEncryptedDataGenerator encryption = null;
                 if (encrypt) {
-                    encryption = new PgpEncryptedDataGenerator(Cipher(encryptionAlgorithm), true, new Org.BouncyCastle.Security.SecureRandom());
+                    // AES-256, OpenPgpUtil's default cipher (PgpPlaceholders.t[0]), with the MDC packet (RFC 4880 5.13)
+                    encryption = new PgpEncryptedDataGenerator(SymmetricKeyAlgorithmTag.Aes256, true, new Org.BouncyCastle.Security.SecureRandom());
                     int count = 0;
                     foreach (PgpKeyReference reference in recipientKeys) {
                         foreach (PgpPublicKey key in reference.PublicKeys()) {
@@ -223,13 +210,6 @@ namespace DataAccess {
                     }
                     if (count == 0) throw new EdiException(301, "No recipient key found.");
                     body = encryption.Open(target, new byte[1 << 16]);
-                }
-                PgpCompressedDataGenerator compression = null;
-                if (compressionMethod.Length > 0) {
-                    CompressionAlgorithmTag method = compressionMethod.ToLowerInvariant() == "zip" ? CompressionAlgorithmTag.Zip
-                        : compressionMethod.ToLowerInvariant() == "bzip2" ? CompressionAlgorithmTag.BZip2 : CompressionAlgorithmTag.ZLib;
-                    compression = new PgpCompressedDataGenerator(method);
-                    body = compression.Open(body);
                 }
                 if (signer != null) signer.GenerateOnePassVersion(false).Encode(body);
                 PgpLiteralDataGenerator literal = new PgpLiteralDataGenerator();
@@ -240,7 +220,6 @@ namespace DataAccess {
                     signer.Update(input);
                     signer.Generate().Encode(body);
                 }
-                compression?.Close();
                 encryption?.Close();
             }
             if (armor) target.Dispose();
