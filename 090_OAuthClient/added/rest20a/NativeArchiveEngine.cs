@@ -170,6 +170,7 @@ namespace OAuthClient
 		public void Extract()
 		{
 			if (u()) M(125, "Component is busy.");
+			if (gnw == null && C.Equals("")) M(119, "A valid archive filename must be specified.");
 			h = false;
 			I = 0L;
 			try
@@ -186,6 +187,7 @@ namespace OAuthClient
 			}
 		}
 
+		// 088's ZipComponentWriter.Encode: a text in the charset (UTF-8 when none is set)
 		private byte[] Encode(string text) { return (charset.Equals("") ? Encoding.UTF8 : Encoding.GetEncoding(charset)).GetBytes(text); }
 	}
 
@@ -270,6 +272,7 @@ namespace OAuthClient
 		private Stream compressor;
 		private uint crc;
 
+		// the CRC-32 table (APPNOTE 4.4.7, polynomial 0xEDB88320)
 		static ZipOutput()
 		{
 			for (uint n = 0; n < 256; n++)
@@ -280,6 +283,7 @@ namespace OAuthClient
 			}
 		}
 
+		// 088's ZipStreamWriter(output, ...): the archive written to target
 		public ZipOutput(DataStream target) { this.target = target; }
 
 		// 088's ZipStreamWriter.PutNextEntry
@@ -337,6 +341,7 @@ namespace OAuthClient
 			Out(end.ToArray());
 		}
 
+		// 088's ZipStreamWriter.Close
 		public void Close() { target.Close(); }
 
 		// a local header (APPNOTE 4.3.7) or a central directory one (4.3.12); the time in MS-DOS form (4.4.6)
@@ -369,6 +374,7 @@ namespace OAuthClient
 			return m.ToArray();
 		}
 
+		// 088's ZipStreamWriter.Out: bytes to the target, the position counted
 		private void Out(byte[] data) { Out(data, 0, data.Length); }
 
 		private void Out(byte[] data, int offset, int count)
@@ -384,6 +390,7 @@ namespace OAuthClient
 		private readonly ZipArchive archive;
 		private readonly List<ZipEntryInfo> headers = new List<ZipEntryInfo>();
 
+		// 088's ZipDirectory.Open: the central directory read
 		public ZipReader(Stream source)
 		{
 			archive = new ZipArchive(source, ZipArchiveMode.Read, false);
@@ -397,6 +404,7 @@ namespace OAuthClient
 			}
 		}
 
+		// 088's ZipDirectory.Count
 		public int Count() { return headers.Count; }
 
 		// 088's ZipDirectory.GetName / GetFile
@@ -406,6 +414,7 @@ namespace OAuthClient
 		// 088's ZipDirectory.OpenEntry: the entry's data, inflated as it is read
 		public DataStream Open(int index) { return new ZipEntryStream(archive.Entries[index].Open()); }
 
+		// 088's ZipDirectory.Finish: the archive let go
 		public void Close() { archive.Dispose(); }
 	}
 
