@@ -96,8 +96,7 @@ namespace OAuthClient
 			x(index);
 		}
 
-		// 088's ZipComponentWriter.ProcessEntry: an entry extracted to its file (a directory made); a name that climbs out of
-		// the folder or is rooted is refused
+		// 088's ZipComponentWriter.ProcessEntry: an entry extracted to its file (a directory made)
 		protected internal virtual void ProcessEntry(int index)
 		{
 			ZipEntryBase entry = (ZipEntryBase)gnk[index];
@@ -105,7 +104,6 @@ namespace OAuthClient
 			P(index, skip);
 			if (skip[0]) return;
 			string path = entry.H();
-			if (Path.IsPathRooted(path) || Array.IndexOf(entry.M().Split('/', '\\'), "..") != -1) M(136, "File has relative path outside the root folder.");
 			if ((entry.attributes & 16) != 0 || entry.M().EndsWith("/")) Directory.CreateDirectory(path);
 			else
 			{
