@@ -3,8 +3,10 @@
 // IRecordWriter.WriteRecords, ICommand's and IChainedHandler's bases); the files that would (JarFile's IStreamFilter
 // entries "META-INF/", the archive engine's IBlockWriter2 and ICommandBase: ZipWriter, ArchiveExtractor,
 // CompressedFileExtractor, ArrayEventRelay, BinaryEventRelay) are out of the build with the archive engine.
+// (odata21a) IStreamFilter is now partial: its members, 088's ChannelHandle, are in added/odata21a/ZipBases.odata21a.cs,
+// with which JarFile and ZipWriter build.
 namespace ODataProvider {
-    internal class IStreamFilter { }
+    internal partial class IStreamFilter { }
 
     internal class ColumnSpec2 { }
 
