@@ -270,7 +270,7 @@ namespace ODataProvider {
         // 088's ZipDirectory.Write: the archive rebuilt in a temporary file under tempPath and copied to the component's
         // output stream, archive file or, with neither, its progress event. A chosen entry in the archive (its data offset
         // is a header's) is copied, a new one written from its stream or file; a chosen entry of size 0 only when C added
-        // it. The entries then follow the new archive; one left out is in none (data offset -1).
+        // it. Once the archive is written, the entries follow it; one left out is in none (data offset -1).
         public void N(mUS selection, string tempPath, mAB input) {
             ZipWriter owner = selection.Owner;
             mUV callback = new mUV(owner);
@@ -293,13 +293,7 @@ namespace ODataProvider {
                             h = writer.i(callback, entry.ResolveDataStream() == null && new SchemaPath(file).uy(), i, entry.GetLinkName(), entry.GetUserId(), entry.ResolveDataStream(), size, time);
                         }
                     }
-                    entry.SetDataOffset(h == null ? -1L : h.Q);
-                    entry.SetDeclaredSize(h == null ? -1L : h.M);
-                    entry.SetSize(h == null ? 0L : h.H);
-                    entry.SetPaxHeader(h != null && h.t);
-                    if (h != null) {
-                        written.Add(h);
-                    }
+                    written.Add(h);
                 }
                 writer.u();
                 if (owner.cancelled) {
@@ -322,7 +316,17 @@ namespace ODataProvider {
                     target.Flush();
                 }
                 headers.Clear();
-                headers.AddRange(written);
+                for (int i = 0; i < written.Count; i++) {
+                    mmX h = written[i];
+                    TarEntry entry = (TarEntry)owner.O[i];
+                    entry.SetDataOffset(h == null ? -1L : h.Q);
+                    entry.SetDeclaredSize(h == null ? -1L : h.M);
+                    entry.SetSize(h == null ? 0L : h.H);
+                    entry.SetPaxHeader(h != null && h.t);
+                    if (h != null) {
+                        headers.Add(h);
+                    }
+                }
                 added.Clear();
             }
         }
