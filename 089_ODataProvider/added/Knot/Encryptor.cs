@@ -15,7 +15,7 @@ using System.Security.Cryptography;
 using System.Text;
 
 namespace ODataProvider {
-    internal abstract class Encryptor {
+    internal abstract partial class Encryptor {
         public static byte[] r = new byte[8];
 
         public abstract string OrY();
