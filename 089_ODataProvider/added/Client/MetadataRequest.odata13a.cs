@@ -163,7 +163,7 @@ namespace ODataProvider {
     /// the response names (OData-Version, or DataServiceVersion before OData 4), the Content-Type, the body's
     /// characters and its end. A text/plain error body is kept as Error, whose message ExecuteRequest gives to the
     /// error it throws; a response without the header requireheader names (if any) gives an Error too.</summary>
-    internal sealed class ResponseHandler {
+    internal sealed partial class ResponseHandler {
         private readonly IFeedSink sink;
         private readonly MetadataRequest request;
         private readonly string requiredHeader;

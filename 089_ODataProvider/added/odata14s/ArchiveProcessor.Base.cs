@@ -20,12 +20,12 @@ namespace ODataProvider {
 
         /// <summary>The component made for its owner (ArchiveProcessor(owner), EdiProcessor(sink, config)); GuiAvailable is whether
         /// the thread has a synchronization context, as 088's RuntimeSettings takes it.</summary>
-        protected ConnectionBase(object owner) {
+        protected ConnectionBase(object owner) : base(owner) {
             guiAvailable = SynchronizationContext.Current != null;
         }
 
         /// <summary>Jc: the component's timeout, given at its making (ArchiveProcessor 0, XmppAgent 20), 088's RuntimeSettings.SetRetryCount
-        /// (the value that starts its timer); kept: the waits that read it are in files that stay out.</summary>
+        /// (the value that starts its timer); AuthenticatorBase's waits read it (ex, added/odata20b).</summary>
         internal void Jc(int value) {
             timeout = value;
         }
@@ -90,8 +90,13 @@ namespace ODataProvider {
             return entries;
         }
 
-        /// <summary>v: deletes the file (an existing read-only target before an overwrite, a cancelled output file).</summary>
-        public void v() { File.Delete(path); }
+        /// <summary>v: deletes the file (an existing read-only target before an overwrite, a cancelled output file); whether there
+        /// was one (OAuthClient's unlock tests it, as 088's TempFile.M).</summary>
+        public bool v() {
+            bool existed = File.Exists(path);
+            File.Delete(path);
+            return existed;
+        }
 
         /// <summary>W: sets the file's modified time, in milliseconds since 1970 as a file's time is read by 088's ContentInspector
         /// (UnixTime.ToUnixMilliseconds of LastWriteTime); false where no file is (ArchiveProcessor reports "Unable to set file date.").</summary>

@@ -62,7 +62,7 @@ namespace ODataProvider {
     }
 
     // 088's FileReadStream2: a file opened for reading (others may still write it)
-    internal sealed class FileInputStream : ByteSink {
+    internal sealed partial class FileInputStream : ByteSink {
         public FileInputStream(string path) : base(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
         }
     }

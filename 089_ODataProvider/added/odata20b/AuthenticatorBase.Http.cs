@@ -3,14 +3,15 @@
 // HttpClientCore), which 088's IdcrlClaimsProvider calls at the same places: the request body (aS), follow-redirects (OK),
 // the charset (EmptyBytes.a), the Authorization header (QA), the URL (rv), a GET (U), the cookies of the response (bx/Or),
 // the capture of the request headers (ai, cet), the status line (bT) and the body (bZ) of the response. 088's ComponentBase
-// is one of 088's EmptyBytes components, as AuthenticatorBase is one of 089's Buffers components (Buffers is 088's EmptyBytes):
-// its settings hook FL and its error event ReportError come from there.
+// derives from 088's ConnectionBase and EmptyBytes, as AuthenticatorBase now derives from 089's ConnectionBase and Buffers
+// (Buffers is 088's EmptyBytes; ConnectionBase.Component.cs): its settings hook FL and its error event ReportError come
+// from there.
 using System;
 using System.Collections.Generic;
 using System.Text;
 
 namespace ODataProvider {
-    internal abstract partial class AuthenticatorBase : Buffers {
+    internal abstract partial class AuthenticatorBase : ConnectionBase {
         // 088's url (rv/uc)
         protected internal string url = "";
 

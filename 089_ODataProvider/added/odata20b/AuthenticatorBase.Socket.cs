@@ -9,6 +9,7 @@
 // TCP connection (TLS for the secure scheme fp), writes the request, reads the response line by line through ProcessReceived,
 // and after a 101 keeps the connection, a receive thread handing what comes in to ProcessReceived under the lock s.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -33,12 +34,12 @@ namespace ODataProvider {
         private TcpClient client;
         private Stream stream;
         private volatile bool open;
-        private int timeout;
         private bool fallback;
         private bool autoReceive;
         private int maxReadLength;
         private int lastCount;
         private long bodyRemaining;
+        private bool chunked;
         private long lastActivity = Environment.TickCount64;
         private Exception pendingError;
         private ByteSink responseSink, requestSource;
@@ -47,11 +48,6 @@ namespace ODataProvider {
 
         // 088's ComponentBase.vF (set by WebSocketClient's constructor as 088's is; nothing reads it there either)
         public void qT(bool value) { fallback = value; }
-
-        // 088's ComponentBase.uj/rc: the timeout in seconds, 0 for none
-        public int ex() { return timeout; }
-
-        public void Jc(int seconds) { timeout = seconds; }
 
         // 088's ComponentBase.bh/ad: the URL
         public string YA() { return url; }
@@ -89,12 +85,15 @@ namespace ODataProvider {
             lastActivity = Environment.TickCount64;
         }
 
-        // 088's ChannelBase.uA: one wait cycle, the lock given up for up to 20 ms; after the timeout without traffic, 201
+        // 088's ChannelBase.uA: one wait cycle, the lock given up for up to 20 ms, then the timer hook JL (ConnectionBase's;
+        // 088's CheckReceiveTimeouts, where OAuthClient serves the redirects queued for its thread); after the timeout without
+        // traffic, 201
         public void ha() {
             lock (s) {
                 Monitor.Wait(s, 20);
             }
-            if (timeout > 0 && Environment.TickCount64 - lastActivity > timeout * 1000L) {
+            JL(20);
+            if (ex() > 0 && Environment.TickCount64 - lastActivity > ex() * 1000L) {
                 lastActivity = Environment.TickCount64;
                 throw new ProtocolException(201, "Timeout.");
             }
@@ -191,21 +190,23 @@ namespace ODataProvider {
 
         // the events (088's XA log, Xj status, yA the connection closed, yv error, ye a response header, Wy ready to send,
         // yP a redirect, v a cookie); the base raises ye for each header and yA when the peer closes, and hears none
-        public virtual void NotifyLog(int level, string message, string source) { }
+        // (088's base hands each name on to the next, so a subclass takes an event under the name it overrides: OAuthClient's
+        // names are OD, OY, Ua, VI, UO and c)
+        public virtual void NotifyLog(int level, string message, string source) { OD(level, message, source); }
 
-        public virtual void NotifyStatus(string message, int code, string description, string details) { }
+        public virtual void NotifyStatus(string message, int code, string description, string details) { OY(message, code, description, details); }
 
-        public virtual void HandleRemoteClose(int code, string description) { }
+        public virtual void HandleRemoteClose(int code, string description) { Ua(code, description); }
 
-        public virtual void NotifyError(int code, string description) { }
+        public virtual void NotifyError(int code, string description) { VL(code, description); }
 
-        public virtual void NotifyWarning(string name, string value) { }
+        public virtual void NotifyWarning(string name, string value) { VI(name, value); }
 
         public virtual void FlushPending() { }
 
-        public virtual void NotifyRaw(string location, bool[] cancel) { }
+        public virtual void NotifyRaw(string location, bool[] cancel) { UO(location, cancel); }
 
-        public virtual void NotifyHandshake(string name, string value, string expires, string domain, string path, bool secure) { }
+        public virtual void NotifyHandshake(string name, string value, string expires, string domain, string path, bool secure) { c(name, value, expires, domain, path, secure); }
 
         // 087's HttpClientCore.OnReceiveData (088's yZ): the response read, a line at a time up to its headers: the status
         // line (0), then each header (1) to the empty line, after which a 1xx other than 101 waits for the next status line,
@@ -234,7 +235,9 @@ namespace ODataProvider {
                     return;
                 }
                 HttpHeader length = HttpHeaders.d(cal, "Content-Length");
-                bodyRemaining = length != null ? long.Parse(length.C()) : -1;
+                HttpHeader encoding = HttpHeaders.d(cal, "Transfer-Encoding");
+                chunked = encoding != null && encoding.C().IndexOf("chunked", StringComparison.OrdinalIgnoreCase) >= 0;
+                bodyRemaining = length != null && !chunked ? long.Parse(length.C()) : -1;
                 T = code == "101" || code == "204" || code == "304" || bodyRemaining == 0 ? 3 : 2;
             } else if (T == 2) {
                 int count = bodyRemaining >= 0 ? (int)Math.Min(bodyRemaining, data.Length) : data.Length;
@@ -247,13 +250,21 @@ namespace ODataProvider {
             }
         }
 
-        // 087's HttpClientCore.PerformAction over the component's connection: 0 closes it, 1 GET, 2 POST, 3 HEAD, 5 PUT,
-        // 6 DELETE send the request (the request line, Host, Authorization, the component's own headers, the body set with Ka
-        // or read from the stream given to SendStream) and read the response; the connection stays open after a 101 and is
-        // closed after any other response; a status of 400 or more ends in 151, "HTTP protocol error", as 088's eX
+        // 087's HttpClientCore.PerformAction over the component's connection: 0 closes it, 4 forgets the last response, 1 GET,
+        // 2 POST, 3 HEAD, 5 PUT, 6 DELETE send the request (the request line, Host, Authorization, Content-Type, the
+        // component's own headers, else "Connection: close", the body set with Ka or read from the stream given to SendStream)
+        // and read the response (a chunked body decoded), raising its status line (rM) and body (Fk, OV, Fs); the connection
+        // stays open after a 101 and is closed after any other response; a status of 400 or more ends in 151, "HTTP protocol
+        // error", as 088's eX
         public void qD(int action) {
             if (action == 0) {
                 SetOpen(false);
+                return;
+            }
+            if (action == 4) {
+                statusLine = transferredHeaders = "";
+                responseBody = Buffers.Empty2;
+                cal.Clear();
                 return;
             }
             string[] methods = { null, "GET", "POST", "HEAD", null, "PUT", "DELETE" };
@@ -271,8 +282,12 @@ namespace ODataProvider {
             }
             EdiValueSink request = new EdiValueSink();
             request.pa(method + " " + uri.PathAndQuery + " HTTP/1.1\r\n").pa("Host: " + uri.Authority + "\r\n");
-            if (authorization.Length > 0) request.pa("Authorization: " + authorization + "\r\n");
+            string credentials = RequestAuthorization();
+            if (credentials.Length > 0) request.pa("Authorization: " + credentials + "\r\n");
+            if (contentType.Length > 0) request.pa("Content-Type: " + contentType + "\r\n");
+            int start = request.pM();
             WriteHandshakeHeaders(request);
+            if (request.pq().IndexOf("Connection:", start, StringComparison.OrdinalIgnoreCase) < 0) request.pa("Connection: close\r\n");
             if (body != null && (body.Length > 0 || action == 2 || action == 5)) request.pa("Content-Length: " + body.Length + "\r\n");
             request.pa("\r\n");
             byte[] head = Encoding.ASCII.GetBytes(request.pq());
@@ -286,8 +301,18 @@ namespace ODataProvider {
             T = 0;
             Write(head, 0, head.Length);
             if (body != null && body.Length > 0) Write(body, 0, body.Length);
+            chunked = false;
             ReadResponse(method == "HEAD");
+            if (chunked) responseBody = Unchunk(responseBody);
             string code = Kr(statusLine);
+            int number;
+            int.TryParse(code, out number);
+            rM(statusLine.Split(' ')[0], number, KI(statusLine));
+            if (responseBody.Length > 0) {
+                Fk(1);
+                OV(1, responseBody.Length, 100, responseBody);
+                Fs(1);
+            }
             if (code != "101") {
                 d(false, false);
             }
@@ -337,6 +362,23 @@ namespace ODataProvider {
             }
         }
 
+        // a chunked body's chunks joined (each a hex size line, the bytes and CRLF; a size of 0 ends it)
+        private static byte[] Unchunk(byte[] data) {
+            MemoryStream body = new MemoryStream();
+            int position = 0;
+            while (position < data.Length) {
+                int end = IndexOfLineEnd(data, position);
+                if (end < 0) break;
+                string sizeText = Encoding.ASCII.GetString(data, position, end - position).Split(';')[0].Trim();
+                int size = sizeText.Length == 0 ? 0 : int.Parse(sizeText, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+                position = end + 2;
+                if (size == 0) break;
+                body.Write(data, position, Math.Min(size, data.Length - position));
+                position += size + 2;
+            }
+            return body.ToArray();
+        }
+
         private static int IndexOfLineEnd(byte[] data, int from) {
             for (int i = from; i + 1 < data.Length; i++) {
                 if (data[i] == 13 && data[i + 1] == 10) return i;
@@ -351,7 +393,7 @@ namespace ODataProvider {
             bool secure = string.Equals(uri.Scheme, fp, StringComparison.OrdinalIgnoreCase);
             int port = uri.Port > 0 ? uri.Port : secure ? 443 : 80;
             client = new TcpClient();
-            client.ReceiveTimeout = timeout * 1000;
+            client.ReceiveTimeout = ex() * 1000;
             client.Connect(uri.Host, port);
             Stream connection = client.GetStream();
             if (secure) {

@@ -8,7 +8,7 @@ namespace ODataProvider
     /// The concrete node type for the generic JsonNodeBase tree. Clone is a deep copy, and
     /// WriteJson writes the node as JSON text.
     /// </summary>
-    internal class JsonNode : JsonNodeBase<JsonNode> {
+    internal partial class JsonNode : JsonNodeBase<JsonNode> {
    public JsonNode() : this(JsonNodeBase<JsonNode>.KindEmpty, (string)null, (string)null, JsonNodeBase<JsonNode>.KindDefault) {}
    public JsonNode(int kind) : this(kind, (string)null, (string)null, JsonNodeBase<JsonNode>.KindDefault) {}
    public JsonNode(int kind, string name) : this(kind, name, (string)null, JsonNodeBase<JsonNode>.KindDefault) {}
