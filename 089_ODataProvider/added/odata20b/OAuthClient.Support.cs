@@ -157,19 +157,7 @@ namespace ODataProvider {
         public long f() { return (long)(value.ToUniversalTime() - DateTime.UnixEpoch).TotalMilliseconds; }
     }
 
-    /// <summary>The token cache file's writer (OAuthClient.WriteFile): made over a path and a mode ("w" creates it anew,
-    /// "a" appends), v writes bytes, d closes.</summary>
-    internal sealed class FileStreamWriter {
-        private readonly FileStream stream;
-
-        public FileStreamWriter(string path, string mode) {
-            stream = new FileStream(path, mode == "a" ? FileMode.Append : FileMode.Create, FileAccess.Write);
-        }
-
-        public void v(byte[] data, int offset, int count) { stream.Write(data, offset, count); }
-
-        public void d() { stream.Dispose(); }
-    }
+    // The token cache file's writer (OAuthClient.WriteFile) is odata21a's FileStreamWriter, made over a path and a mode
 
     /// <summary>088's StringUtil2.xR at the same calls: a response body as text, one character a byte (Latin-1).</summary>
     internal static class ResponseDecoder {
@@ -331,8 +319,7 @@ namespace ODataProvider {
         // 088's TempFile.Y: the path
         public string K() { return path; }
 
-        // 088's TempFile.E: the file's modified time in milliseconds since 1970
-        public long X() { return (long)(File.GetLastWriteTimeUtc(path) - DateTime.UnixEpoch).TotalMilliseconds; }
+        // 088's TempFile.E, the file's modified time in milliseconds since 1970, is odata21a's X
 
         // 088's TempFile.Ph: the file made, false when it was there (the lock file of the token cache)
         public bool R() {

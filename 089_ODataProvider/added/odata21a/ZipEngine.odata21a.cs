@@ -165,6 +165,16 @@ namespace ODataProvider {
     internal sealed class FileStreamWriter : ByteSink {
         public FileStreamWriter(SchemaPath file, string mode) : base(new FileStream(file.Z(), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read)) {
         }
+
+        // odata20b: the token cache file's writer (OAuthClient.WriteFile): "w" creates the file anew, "a" appends
+        public FileStreamWriter(string path, string mode) : base(new FileStream(path, mode == "a" ? FileMode.Append : FileMode.Create, FileAccess.Write)) {
+        }
+
+        // odata20b: bytes written
+        public void v(byte[] data, int offset, int count) { w.Write(data, offset, count); }
+
+        // odata20b: closed
+        public void d() { Close(); }
     }
 
     /// <summary>088's ZipDirectory: N reads an archive's central directory (APPNOTE 4.3.16, 4.3.12), Open gives an entry's data
