@@ -185,13 +185,18 @@ namespace ODataProvider {
         public ObjectList Clone() { return new ObjectList((System.Collections.ICollection)this); }
     }
 
-    /// <summary>A list of objects.</summary>
+    /// <summary>A list of objects. u sets the item at an index (XmppAgent fills a roster place so), N sets the size, cutting
+    /// the list or filling it with nulls (XmppAgent empties its lists with N(0) on each reset, MessageHandler sets its count
+    /// with it where 088's twin ServiceHeaderForwarder sets its header sets' count).</summary>
     public class ObjectList2 : List<object> {
         public int i() { return Count; }
         public object P(int index) { return this[index]; }
         public object f(int index) { return this[index]; }
-        public void u(object value, int index) { Insert(index, value); }
-        public void N(int index) { RemoveAt(index); }
+        public void u(object value, int index) { this[index] = value; }
+        public void N(int size) {
+            if (size < Count) RemoveRange(size, Count - size);
+            while (Count < size) Add(null);
+        }
         public void JJ(int index) { RemoveAt(index); }
         public bool JM(object value) { return Remove(value); }
     }

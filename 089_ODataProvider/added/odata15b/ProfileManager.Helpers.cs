@@ -17,7 +17,7 @@ namespace ODataProvider {
     /// The driver's text builder (088's TextBuffer2, over which 088's ProfileManager builds a partner directory's name):
     /// pa appends text or a character and gives the builder back, pq the text built.
     /// </summary>
-    internal sealed class EdiValueSink {
+    internal sealed partial class EdiValueSink {
         private readonly System.Text.StringBuilder text = new System.Text.StringBuilder();
 
         // 088's TextBuffer2.Append(string)

@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 
 namespace ODataProvider
 {
-	internal sealed class XmppAgent : MailConnectionBase, IAuthEvents
+	internal sealed partial class XmppAgent : MailConnectionBase, IAuthEvents
 	{
 		public static String[] FilterAuthMethods(String methods)
 		{

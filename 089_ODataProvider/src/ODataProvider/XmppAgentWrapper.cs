@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Versioning;
 
 namespace ODataProvider {
-  internal class XmppAgentWrapper : IXmppListener, IAsyncNotifier, IDisposable {
+  internal partial class XmppAgentWrapper : IXmppListener, IAsyncNotifier, IDisposable {
     private XmppAgent agent;
     private IXmppListener2 listener;
     public XmppAgentWrapper() : this(null) {
