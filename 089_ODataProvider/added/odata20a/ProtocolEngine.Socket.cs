@@ -18,7 +18,7 @@ namespace ODataProvider {
         private string remoteHost = "";
         private int remotePort;
         private int timeoutSeconds;
-        private bool linger;
+        private bool linger = true;
         private bool secure;
         private long lastActivity = Environment.TickCount64;
         private ProtocolException interrupting;
@@ -60,7 +60,7 @@ namespace ODataProvider {
         // 088's ChannelBase.nP: the TLS start mode (TW)
         public void HT(int mode) { TW(mode); }
 
-        // 088's ChannelBase.WA: whether the socket lingers on close
+        // 088's ChannelBase.WA (TcpSocket.SetLingerEnabled): on (the default), a close shuts the connection down gracefully; off, it aborts it
         public void Wg(bool value) { linger = value; }
 
         // 088's ChannelBase.Lc/nD: the secure (TLS) mode
@@ -115,13 +115,13 @@ namespace ODataProvider {
                 if (O.Length > 0 || Lp() > 0) {
                     tcp.Bind(new IPEndPoint(O.Length > 0 ? IPAddress.Parse(O) : (TC() ? IPAddress.IPv6Any : IPAddress.Any), Lp()));
                 }
-                tcp.LingerState = new LingerOption(linger, 0);
+                tcp.LingerState = new LingerOption(!linger, 0);
                 tcp.Connect(remoteHost, remotePort);
             }
             catch (SocketException ex) {
                 tcp.Dispose();
                 OnConnected((int)ex.SocketErrorCode, ex.Message);
-                throw new ProtocolException(100 + (int)ex.SocketErrorCode % 100, ex.Message);
+                throw new ProtocolException((int)ex.SocketErrorCode, ex.Message);
             }
             socket = tcp;
             channel = new NetworkStream(tcp, false);
