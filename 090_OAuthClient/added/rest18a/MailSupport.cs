@@ -220,6 +220,6 @@ namespace OAuthClient {
 
   internal static partial class ArrayHelper {
     // 088's LockHelper.f: the waiters on a lock woken
-    internal static void S(object syncRoot) { System.Threading.Monitor.PulseAll(syncRoot); }
+    internal static void S(object syncRoot) { lock (syncRoot) { System.Threading.Monitor.PulseAll(syncRoot); } }
   }
 }
