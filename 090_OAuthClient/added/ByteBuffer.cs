@@ -8,7 +8,7 @@ namespace OAuthClient
 	/// A growing run of bytes that protocol and crypto code also reads as text (UTF-8). Positions
 	/// and lengths count bytes.
 	/// </summary>
-	internal class ByteBuffer
+	internal partial class ByteBuffer
 	{
 		private byte[] data = new byte[16];
 		private int length;

@@ -462,7 +462,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>A file read (CipherProcessor's InputFile).</summary>
-	internal sealed class FileReaderStream : WrappedDataStream
+	internal sealed partial class FileReaderStream : WrappedDataStream
 	{
 		public FileReaderStream(string path) : base(File.OpenRead(path)) { }
 	}

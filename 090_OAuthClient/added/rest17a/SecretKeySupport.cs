@@ -555,7 +555,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>A list of texts (088's StringList: ProtectedKey's extra names and values): E empties it, B adds, c counts, Y one text, W its length in bytes.</summary>
-	internal sealed class PathSegments
+	internal sealed partial class PathSegments
 	{
 		private readonly List<string> items = new List<string>();
 

@@ -272,7 +272,7 @@ namespace OAuthClient
 	// 089's FileInputStream (088's FileReadStream2): a file opened for reading is rest17a's FileReaderStream
 
 	// 089's SchemaPath: a file by its path
-	internal sealed class FileInfoPath
+	internal sealed partial class FileInfoPath
 	{
 		private readonly string path;
 
