@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-namespace SqlFunctions
+namespace SqlFunctions.Formatters // the FORMAT formatter of the script functions, beside the SQL function FORMAT of FormatFunction.cs
 {
 	/// <summary>
 	/// FORMAT(value, format) formats a date or a number with the given format string.

@@ -208,7 +208,7 @@ namespace SqlFunctions
                         d.Add("MELMETRO.FORMATTERS.EXP", typeof(ExpFunction));
                         d.Add("MELMETRO.FORMATTERS.EXPR2", typeof(ExprFunction));
                         d.Add("MELMETRO.FORMATTERS.FLOOR2", typeof(FloorFunction2));
-                        d.Add("MELMETRO.FORMATTERS.FORMAT", typeof(FormatFunction));
+                        d.Add("MELMETRO.FORMATTERS.FORMAT", typeof(Formatters.FormatFunction));
                         d.Add("MELMETRO.FORMATTERS.GETDATE", typeof(GetDateFunction2));
                         d.Add("MELMETRO.FORMATTERS.GETUTCDATE", typeof(GetUtcDateFunction2));
                         d.Add("MELMETRO.FORMATTERS.INDEXOF", typeof(IndexOfFunction2));
