@@ -161,15 +161,16 @@ namespace OAuthClient {
     }
   }
 
+  // one byte a character and back: http5's StringUtil2.wY/Eb (the AWS signer's ISO-8859-1 helpers), under the names src calls
   internal static partial class StringUtil {
     // 088's StringUtil2.stringToByteArray: one byte a character
-    internal static byte[] aC(string text) { return Encoding.Latin1.GetBytes(text ?? ""); }
+    internal static byte[] aC(string text) { return StringUtil2.wY(text); }
 
     // 088's StringUtil2.xh: one character a byte
-    internal static string bY(byte[] data) { return Encoding.Latin1.GetString(data ?? new byte[0]); }
+    internal static string bY(byte[] data) { return StringUtil2.Eb(data ?? new byte[0]); }
 
     // 088's StringUtil2.xR: one character a byte
-    internal static string bW(byte[] data) { return Encoding.Latin1.GetString(data); }
+    internal static string bW(byte[] data) { return StringUtil2.Eb(data); }
 
     // 088's StringUtil2.C: the bytes of a base64 text
     internal static byte[] V(string text) { return Convert.FromBase64String(text); }
