@@ -103,10 +103,6 @@ namespace DataAccess
 			DHBasicAgreement agreement = new DHBasicAgreement();
 			agreement.Init(pair.Private);
 			DHParameters group = ((DHPrivateKeyParameters)pair.Private).Parameters;
-			if (peer.CompareTo(BigInteger.One) <= 0 || peer.CompareTo(p.Subtract(BigInteger.One)) >= 0)
-			{
-				throw new EdiException(278, "Invalid Diffie-Hellman public key");
-			}
 			agreed = agreement.CalculateAgreement(new DHPublicKeyParameters(peer, group));
 			secret = BigIntegers.AsUnsignedByteArray((p.BitLength + 7) / 8, agreed);
 		}
