@@ -114,17 +114,17 @@ namespace DataAccess
 		{
 			input = body;
 			byte[] data = ReadAll(body);
-			if (processChunked && (HeaderValue(headers, "Transfer-Encoding").IndexOf("chunked", StringComparison.OrdinalIgnoreCase) >= 0))
+			if (processChunked && (StringUtil2.FindHeader(headers, "Transfer-Encoding").IndexOf("chunked", StringComparison.OrdinalIgnoreCase) >= 0))
 			{
 				data = Dechunk(data);
 			}
 			bool micDone = false;
 			while (true)
 			{
-				string type = HeaderValue(headers, "Content-Type").ToLowerInvariant();
+				string type = StringUtil2.FindHeader(headers, "Content-Type").ToLowerInvariant();
 				if (type.Contains("pkcs7-mime") && type.Contains("compressed-data"))
 				{
-					compressionType = HeaderValue(headers, "Content-Type");
+					compressionType = StringUtil2.FindHeader(headers, "Content-Type");
 					try
 					{
 						data = new CmsCompressedData(DecodeBody(headers, data)).GetContent();
@@ -159,7 +159,7 @@ namespace DataAccess
 				}
 				else if (type.Contains("pkcs7-mime"))
 				{
-					encryptionType = HeaderValue(headers, "Content-Type");
+					encryptionType = StringUtil2.FindHeader(headers, "Content-Type");
 					data = DecryptEnveloped(DecodeBody(headers, data));
 				}
 				else if (type.Contains("multipart/signed"))
@@ -212,7 +212,7 @@ namespace DataAccess
 		{
 			input = body;
 			byte[] data = ReadAll(body);
-			if (HeaderValue(headers, "Content-Type").IndexOf("multipart/signed", StringComparison.OrdinalIgnoreCase) >= 0)
+			if (StringUtil2.FindHeader(headers, "Content-Type").IndexOf("multipart/signed", StringComparison.OrdinalIgnoreCase) >= 0)
 			{
 				signedContentType = headers;
 				byte[] signedPart = VerifySigned(headers, data, false);
@@ -261,7 +261,7 @@ namespace DataAccess
 		// the first part of a multipart/signed body (its headers and content), once its signature, the second part, is checked
 		private byte[] VerifySigned(string headers, byte[] data, bool strict)
 		{
-			string boundary = Parameter(HeaderValue(headers, "Content-Type"), "boundary");
+			string boundary = Parameter(StringUtil2.FindHeader(headers, "Content-Type"), "boundary");
 			byte[][] parts = SplitMultipart(data, boundary);
 			if (parts.Length < 2)
 			{
@@ -381,18 +381,11 @@ namespace DataAccess
 		// a body in Base64 when its Content-Transfer-Encoding says so or it reads as Base64 text (U)
 		private static byte[] DecodeBody(string headers, byte[] data)
 		{
-			if (HeaderValue(headers, "Content-Transfer-Encoding").Trim().Equals("base64", StringComparison.OrdinalIgnoreCase) || U(data, 0, data.Length))
+			if (StringUtil2.FindHeader(headers, "Content-Transfer-Encoding").Trim().Equals("base64", StringComparison.OrdinalIgnoreCase) || U(data, 0, data.Length))
 			{
 				return Convert.FromBase64String(Encoding.ASCII.GetString(data));
 			}
 			return data;
-		}
-
-		private static string HeaderValue(string headers, string name)
-		{
-			ObjectList3 list = new ObjectList3();
-			HeaderParser2.ParseHeaders(list, headers);
-			return CmsMessage.GetHeaderValue(list, name) ?? "";
 		}
 
 		private static string Parameter(string value, string name)
