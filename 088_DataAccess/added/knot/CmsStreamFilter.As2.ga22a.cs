@@ -188,7 +188,7 @@ namespace DataAccess
 			}
 			if (!micDone)
 			{
-				mic = Mic(Concat(Encoding.ASCII.GetBytes(headers + "\r\n"), data));
+				mic = Mic(StringUtil2.GS(Encoding.ASCII.GetBytes(headers + "\r\n"), data));
 			}
 			innerHeaders = headers;
 			payload = new MimePayloadWriter(tempDirectory, headers, false, null, null, context as AS2Receiver);
@@ -429,14 +429,6 @@ namespace DataAccess
 			byte[] rest = new byte[Math.Max(0, data.Length - start)];
 			Array.Copy(data, Math.Min(start, data.Length), rest, 0, rest.Length);
 			return rest;
-		}
-
-		private static byte[] Concat(byte[] first, byte[] second)
-		{
-			byte[] result = new byte[first.Length + second.Length];
-			Array.Copy(first, result, first.Length);
-			Array.Copy(second, 0, result, first.Length, second.Length);
-			return result;
 		}
 
 		// the body parts between the "--boundary" lines (RFC 2046 5.1.1: the CRLF before a delimiter belongs to it)

@@ -150,9 +150,41 @@ namespace DataAccess
 		private static void WriteRaw(MemoryStream output, params byte[] data) { output.Write(data, 0, data.Length); }
 	}
 
+	// the read side SignatureHelper and EnvelopedDataStream share: the whole output built (Build) at the first read, then
+	// handed out from there
+	internal abstract class BuiltDataStream : DataStream
+	{
+		private byte[] output;
+		private int position;
+
+		protected abstract byte[] Build();
+
+		public override int ReadByte()
+		{
+			byte[] one = new byte[1];
+			return Read(one, 0, 1) <= 0 ? -1 : one[0];
+		}
+
+		public override int Read(byte[] data, int offset, int count)
+		{
+			if (output == null)
+			{
+				output = Build();
+			}
+			int n = System.Math.Min(count, output.Length - position);
+			if (n <= 0)
+			{
+				return count == 0 ? 0 : -1;
+			}
+			System.Array.Copy(output, position, data, offset, n);
+			position += n;
+			return n;
+		}
+	}
+
 	// SignedDataStream's signing steps, and SmimeMessageBuilder's detached signature (multipart/signed): the content (the MIC
 	// stream's headers and body) as the first part, its CMS signature (no content inside) base64 as the second
-	internal sealed class SignatureHelper : DataStream
+	internal sealed class SignatureHelper : BuiltDataStream
 	{
 		private readonly MicCalculatingStream source;
 		private readonly string boundary;
@@ -165,8 +197,6 @@ namespace DataAccess
 		private string contentType = "1.2.840.113549.1.7.1";
 		private string fileName = "";
 		private bool flag;
-		private byte[] output;
-		private int position;
 
 		// SmimeMessageBuilder: the MIC stream, the boundary, a flag of its own, then what it hands SignedDataStream in the same
 		// order (signing time, certificates, chain, hash code, signing certificates, a signer flag, attributes omitted, signer
@@ -192,31 +222,9 @@ namespace DataAccess
 		// SmimeMessageBuilder: the content's file name; kept, the signature part is smime.p7s
 		public void U(string value) { fileName = value ?? ""; }
 
-		public override int ReadByte()
-		{
-			byte[] one = new byte[1];
-			return Read(one, 0, 1) <= 0 ? -1 : one[0];
-		}
-
-		public override int Read(byte[] data, int offset, int count)
-		{
-			if (output == null)
-			{
-				output = Build();
-			}
-			int n = System.Math.Min(count, output.Length - position);
-			if (n <= 0)
-			{
-				return count == 0 ? 0 : -1;
-			}
-			System.Array.Copy(output, position, data, offset, n);
-			position += n;
-			return n;
-		}
-
 		public override void Close() { source.Close(); }
 
-		private byte[] Build()
+		protected override byte[] Build()
 		{
 			MemoryStream content = new MemoryStream();
 			byte[] block = new byte[65536];
@@ -375,7 +383,7 @@ namespace DataAccess
 	// SmimeMessageBuilder's encryption layer: the headers of the layer below and its content as CMS EnvelopedData for the
 	// recipients (RSA key transport, PKCS #1 v1.5, or RSAES-OAEP with the digest algorithm), read once whole; the recipients
 	// are named by issuer and serial number (the key identifier, label and mode, which no caller settles, are not read)
-	internal sealed class EnvelopedDataStream : DataStream
+	internal sealed class EnvelopedDataStream : BuiltDataStream
 	{
 		private readonly DataStream source;
 		private readonly string headers;
@@ -386,8 +394,6 @@ namespace DataAccess
 		private readonly bool oaep;
 		private readonly string digestAlgorithm;
 		private readonly ILogger2 logger;
-		private byte[] output;
-		private int position;
 
 		public EnvelopedDataStream(DataStream source, string headers, ObjectList3 recipients, int recipientCount, string algorithm, int keyLength, bool oaep, string digestAlgorithm, string keyIdentifier, string keyLabel, int mode, ILogger2 logger)
 		{
@@ -402,31 +408,9 @@ namespace DataAccess
 			this.logger = logger;
 		}
 
-		public override int ReadByte()
-		{
-			byte[] one = new byte[1];
-			return Read(one, 0, 1) <= 0 ? -1 : one[0];
-		}
-
-		public override int Read(byte[] data, int offset, int count)
-		{
-			if (output == null)
-			{
-				output = Build();
-			}
-			int n = System.Math.Min(count, output.Length - position);
-			if (n <= 0)
-			{
-				return count == 0 ? 0 : -1;
-			}
-			System.Array.Copy(output, position, data, offset, n);
-			position += n;
-			return n;
-		}
-
 		public override void Close() { source.Close(); }
 
-		private byte[] Build()
+		protected override byte[] Build()
 		{
 			MemoryStream content = new MemoryStream();
 			if (headers.Length > 0)
