@@ -129,8 +129,8 @@ namespace OAuthClient {
       return bytes;
     }
 
-    // 088's StringUtil2.EqualsIgnoreCase
-    internal static bool hm(string a, string b) { return string.Equals(a, b, StringComparison.OrdinalIgnoreCase); }
+    // 088's StringUtil2.EqualsIgnoreCase (StringUtil2.kC)
+    internal static bool hm(string a, string b) { return StringUtil2.kC(a, b); }
   }
 
   // 088's OptionPair: the name=value fields of a challenge
