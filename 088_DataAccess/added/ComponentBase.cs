@@ -6,13 +6,13 @@ namespace DataAccess
 	/// Base of the protocol components (AS2, GISB, SOAP, WebDAV, OAuth, transfer clients, ...): the owner object that
 	/// raises their events and the context they were made in; g() writes a log line of the component.
 	/// </summary>
-	internal abstract partial class ComponentBase : ConnectionBase
+	internal partial class ComponentBase : ConnectionBase
 	{
 		protected readonly object owner;
 
 		// the context goes to the base (EmptyBytes keeps it and the component's lock syncRoot): AsyncSessionConnector casts
 		// itself to ConnectionBase and TransferClient to EmptyBytes, so the components are connection components
-		protected ComponentBase(object owner, object context) : base(context)
+		protected internal ComponentBase(object owner, object context) : base(context)
 		{
 			this.owner = owner;
 		}

@@ -3648,7 +3648,7 @@ namespace DataAccess
 
 		private static ComponentBase CreateHttpComponent(AS2Receiver receiver, object context)
 		{
-			ComponentBase component = new HttpComponent(receiver, context);
+			ComponentBase component = new ComponentBase(receiver, context);
 			component.SetHttpVersion("1.1");
 			component.SetUserAgent("IPWorks EDI AS2Receiver Component - www.edi-vendor.example");
 			return component;

@@ -63,13 +63,7 @@ namespace DataAccess
 		}
 	}
 
-	// AS2Receiver's HTTP client (CreateHttpComponent): ComponentBase as it is
-	internal sealed class HttpComponent : ComponentBase
-	{
-		public HttpComponent(object owner, object context) : base(owner, context) { }
-	}
-
-	internal abstract partial class ComponentBase
+	internal partial class ComponentBase
 	{
 		// the server certificate accepted under SSLAcceptServerCertType 1 (As2Sender's SetCertificate/GetCertificate, GetSSLUrl)
 		protected internal CertificateHandle sslServerCert;

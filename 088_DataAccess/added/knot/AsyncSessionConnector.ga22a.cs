@@ -15,7 +15,7 @@ namespace DataAccess
 		public void pO(string value) { SetSubject(value); }
 	}
 
-	internal abstract partial class ComponentBase
+	internal partial class ComponentBase
 	{
 		// the component back to its initial state (As2Sender's Reset; AsyncSessionConnector resets so, then puts its AS2
 		// version and FTP client back), as ChannelBase's ResetConnection for the socket components

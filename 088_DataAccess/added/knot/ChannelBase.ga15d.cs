@@ -7,7 +7,7 @@ namespace DataAccess
 		public bool VY() { return !connected && !connecting; }
 	}
 
-	internal abstract partial class ComponentBase
+	internal partial class ComponentBase
 	{
 		// One wait cycle of a component without a socket (ChannelBase.uA's rj(20)): up to 20 ms on the component's lock, woken
 		// early when its state changes; OAuthAuthorizer waits for the browser's redirect and its polling interval so.

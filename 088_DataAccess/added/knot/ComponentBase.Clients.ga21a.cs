@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	// ComponentBase's members that IdcrlClaimsProvider (and TransferClient) call beyond ComponentBase.Http.ga20a.cs (twin: 087's
 	// HttpClientCore): the capture of the request as sent, the follow-redirects setter and the cookies of the response
-	internal abstract partial class ComponentBase
+	internal partial class ComponentBase
 	{
 		// 087's HttpClientCore.TransferredRequestBuffer: the request headers as sent, kept while it is set; bW() tells whether it
 		// is (087's HasTransferredCapture: TransferClient's RawRequest/RawResponse and its exchange trace need it)

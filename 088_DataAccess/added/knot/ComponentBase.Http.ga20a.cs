@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	// The HTTP client component's members that DavRequest and WebSocketClient override or call (twin: 087's HttpClientCore,
 	// a ConnectionBase too). The events are hooks that each component raises to its own listener; the base has none.
-	internal abstract partial class ComponentBase
+	internal partial class ComponentBase
 	{
 		// the request URL (087's HttpClientCore.GetUrl/SetUrl; DavRequest keeps it as its location)
 		protected internal string url = "";

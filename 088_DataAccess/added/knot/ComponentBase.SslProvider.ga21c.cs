@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	internal abstract partial class ComponentBase
+	internal partial class ComponentBase
 	{
 		private int sslProvider;
 

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	// ComponentBase's members that SoapClient (DataAccess.3.cs) and TransferClient call beyond ComponentBase.Http.ga20a.cs and
 	// ComponentBase.Clients.ga21a.cs (twin: 087's HttpClientCore)
-	internal abstract partial class ComponentBase
+	internal partial class ComponentBase
 	{
 		// SoapClient's action 0 (ChannelBase.uI's twin, 087's PerformAction(0)): interrupts the current action
 		internal virtual void uI() { Interrupt(); }

@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	internal abstract partial class ComponentBase
+	internal partial class ComponentBase
 	{
 		// the settings hook (as EmptyBytes.Qj): a setting read ("Name") or written ("Name=value"), each component handling its own
 		// before the base; ServiceHeaderForwarder hands the rest here, and the base knows none and answers "" (the caller settles it)
