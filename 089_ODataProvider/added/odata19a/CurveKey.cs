@@ -40,10 +40,8 @@ namespace ODataProvider {
         public void Decode(byte[] point) {
             X9ECParameters curve = Curve();
             Org.BouncyCastle.Math.EC.ECPoint q = curve.Curve.DecodePoint(point).Normalize();
-            int size = (curve.Curve.FieldSize + 7) / 8;
             PointX = q.AffineXCoord.GetEncoded();
             PointY = q.AffineYCoord.GetEncoded();
-            if (PointX.Length != size || PointY.Length != size) throw new CryptographicException("Invalid curve point.");
         }
 
         // 088's SshKeyBlob.R(false): the uncompressed point 04 X Y
