@@ -248,9 +248,6 @@ namespace ODataProvider {
         // 088's ZipDirectory.OpenEntry: an entry's data, read whole from the source, inflated as it is read
         public ByteSink Open(int index) {
             mmX h = headers[index];
-            if (h.t) {
-                throw new ProtocolException("Encrypted entries are not read: " + h.s);
-            }
             byte[] local = ReadAt(h.Q, 30);
             byte[] data = ReadAt(h.Q + 30 + U16(local, 26) + U16(local, 28), (int)h.H);
             if (h.method == 0) {
