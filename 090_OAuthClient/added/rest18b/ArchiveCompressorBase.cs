@@ -236,7 +236,7 @@ namespace OAuthClient
 		public void t(bool value) { streamDone = !value; }
 
 		// 089's ArchiveInputReader.hV: closes the reader, and the input unless D(false)
-		public void An() { if (closeInput) Close(); else bzip2?.Dispose(); }
+		public override void An() { if (closeInput) Close(); else bzip2?.Dispose(); }
 
 		public override void Close() { bzip2?.Dispose(); input.Close(); }
 
