@@ -6,7 +6,7 @@ namespace DataAccess
 	/// <summary>
 	/// Reads an incoming SOAP message, plain or MIME multipart, and processes its WS-Security header.
 	/// </summary>
-	internal sealed class SoapSecurityProcessor : EmptyBytes
+	internal sealed partial class SoapSecurityProcessor : EmptyBytes
 	{
 		/** The root part of a multipart message. */
 		private MimePart bodyPart;
