@@ -76,7 +76,7 @@ namespace DataAccess
 	}
 
 	/// <summary>The line formatter component of LineFormatterWrapper: n the line break, f the indentation, E a text it starts with.</summary>
-	internal sealed class XmlEmitter : EmptyBytes
+	internal sealed partial class XmlEmitter : EmptyBytes
 	{
 		private readonly object owner;
 		private string lineBreak;

@@ -1614,7 +1614,7 @@ namespace DataAccess {
     /// Resetting also restores the security and profile defaults. A profile chosen through
     /// SetProfile must therefore be applied again after a reset.
     /// </summary>
-    protected internal override void ResetState() {
+    public override void ResetState() {
       base.ResetState();
       ReceiptStatus = 0;
       PayloadStream = null;

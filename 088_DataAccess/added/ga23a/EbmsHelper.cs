@@ -22,7 +22,7 @@ namespace DataAccess
 	/// canonicalized (D, x; XML-DSig C14N or exclusive C14N), digests, the XML-DSig signature (Y signs, x verifies), the
 	/// XML-Enc key transport (RSA PKCS#1 v1.5 or OAEP) and data decryption (AES/3DES-CBC, AES-GCM), a MIME header block.
 	/// </summary>
-	internal static class EbmsHelper
+	internal static partial class EbmsHelper
 	{
 		// 089's XmlSignatureHelper.l: an attribute by (local) name, "" when the node or attribute is missing
 		public static string q(EdiDocumentNode node, string name)

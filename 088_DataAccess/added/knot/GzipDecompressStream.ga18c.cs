@@ -8,7 +8,7 @@ namespace DataAccess
 	// comment in the charset given, Latin-1 by default as the RFC has it), reads give the inflated data (the raw deflate of
 	// DecompressionDecoder, which GzipStream casts it to for IsFinished), GetBytesRead counts the compressed bytes read.
 	// One member is one entry: HasEntry is true until EndEntry. The trailer's CRC is not checked.
-	internal sealed class GzipDecompressStream : DecompressionDecoder
+	internal sealed partial class GzipDecompressStream : DecompressionDecoder
 	{
 		private readonly CountingInput counter;
 		private Encoding encoding = Encoding.Latin1;
