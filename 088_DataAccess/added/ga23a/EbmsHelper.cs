@@ -17,7 +17,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The WS-Security and XML steps of SoapSecurityProcessor and EbmsEdiComponent (no part holds a twin; 089's
-	/// SoapSecurityProcessor calls the same steps XmlSignatureHelper.*): elements of the parser's DOM by local name and
+	/// SoapSecurityProcessor calls the same steps as XmlSignatureHelper.*, which no part holds): elements of the parser's DOM by local name and
 	/// namespace (w one, S all, n its text, q/h an attribute, x an attribute in a namespace), an element of a SOAP text
 	/// canonicalized (D, x; XML-DSig C14N or exclusive C14N), digests, the XML-DSig signature (Y signs, x verifies), the
 	/// XML-Enc key transport (RSA PKCS#1 v1.5 or OAEP) and data decryption (AES/3DES-CBC, AES-GCM), a MIME header block.
@@ -63,7 +63,7 @@ namespace DataAccess
 			return found.Count > 0 ? (EdiDocumentNode)found[0] : null;
 		}
 
-		// 089's XmlSignatureHelper.R: all such elements in document order
+		// 089's XmlSignatureHelper.K: all such elements in document order
 		public static ObjectList3 S(EdiDocumentNode node, string name, string ns)
 		{
 			var found = new ObjectList3();
@@ -94,7 +94,7 @@ namespace DataAccess
 			return found == null ? "" : found.z();
 		}
 
-		// 089's XmlSignatureHelper.E then .l: an attribute of such an element
+		// 089's XmlSignatureHelper.R: an attribute of such an element
 		public static string h(EdiDocumentNode node, string name, string ns, string attribute)
 		{
 			return q(w(node, name, ns), attribute);
@@ -260,7 +260,7 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// DecryptKey: the EncryptedKey's CipherValue decrypted with the certificate's private RSA key into key. Without an MGF
+		/// DecryptKey (089's XmlSignatureHelper.H): the EncryptedKey's CipherValue decrypted with the certificate's private RSA key into key. Without an MGF
 		/// it is RSAES-PKCS1-v1_5 (xmlenc#rsa-1_5); with one it is RSAES-OAEP over digest (SHA-1 when none is named), the
 		/// MGF1 hash of mgf and the OAEPparams (as SoapSecurityProcessor leaves them, hex).
 		/// </summary>
@@ -321,7 +321,7 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// ReadPartHeaders: a part's header block (the lines up to the blank line, folded lines joined) decoded with the
+		/// ReadPartHeaders (089's XmlSignatureHelper.X): a part's header block (the lines up to the blank line, folded lines joined) decoded with the
 		/// codec into the part's headers; false when it holds no header.
 		/// </summary>
 		public static bool g(MimePart part, byte[] block, TextCodec codec)

@@ -141,6 +141,7 @@ namespace DataAccess
 		// EncryptedData's Type (SwA Attachment-Content-Only or Attachment-Complete)
 		public void Lg(string type) { dataType = type ?? ""; }
 
+		// DecryptElement sets it before the decryption; kept, not read: no caller or twin tells what it changes
 		public void LS(bool value) { decrypting = value; }
 
 		private bool IsXml()
@@ -185,7 +186,8 @@ namespace DataAccess
 			return content;
 		}
 
-		// The transformed part (headers, then content) into the builder, and a stream over it (VerifySignature's log)
+		// The transformed part (headers, then content; raw: no canonicalization) into the builder, and a stream over it
+		// (VerifySignature's log); source and keepHeaders are not read: no caller or twin tells what they change
 		public DataStream Y(bool raw, MimePartData source, ByteBuilder output, bool keepHeaders)
 		{
 			var head = new ByteBuffer2();
@@ -197,7 +199,8 @@ namespace DataAccess
 
 		/// <summary>
 		/// The reference digest of the transformed part into digest; when the content was canonicalized, the digest of the
-		/// content as received into plain too (VerifySignature accepts either).
+		/// content as received into plain too (VerifySignature accepts either). raw skips the canonicalization; keepHeaders
+		/// (VerifySignature passes !checkRevocation) is not read: no caller or twin tells what it changes.
 		/// </summary>
 		public void i(ByteBuffer2 digest, bool raw, ByteBuffer2 plain, bool keepHeaders)
 		{
@@ -234,7 +237,6 @@ namespace DataAccess
 			data = new MimePartData(data.Folder, "");
 			data.Write(plain, 0, plain.Length);
 			data.Rewind();
-			decrypting = false;
 		}
 
 		private static int IndexOf(byte[] data, byte[] pattern)
@@ -256,42 +258,58 @@ namespace DataAccess
 	/// </summary>
 	internal sealed class MimePartData : IDisposable
 	{
-		private readonly Stream stream;
-		private readonly string path;
+		private Stream stream;
+		private string path;
 
 		public string Folder { get; }
+
+		private readonly string name;
 
 		public MimePartData(string folder, string name)
 		{
 			Folder = folder ?? "";
-			if (Folder.Length == 0)
-			{
-				stream = new MemoryStream();
-				return;
-			}
-			path = Path.Combine(Folder, string.IsNullOrEmpty(name) ? Path.GetRandomFileName() : name);
-			stream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
+			this.name = name;
 		}
 
-		public void Write(byte[] buffer, int offset, int count) { stream.Write(buffer, offset, count); }
+		// The file (or memory) is made at the first write or read, so a MimePartData never written leaves no file
+		private Stream Open()
+		{
+			if (stream == null)
+			{
+				if (Folder.Length == 0)
+				{
+					stream = new MemoryStream();
+				}
+				else
+				{
+					path = Path.Combine(Folder, string.IsNullOrEmpty(name) ? Path.GetRandomFileName() : name);
+					stream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
+				}
+			}
+			return stream;
+		}
 
-		public void Rewind() { stream.Position = 0; }
+		public void Write(byte[] buffer, int offset, int count) { Open().Write(buffer, offset, count); }
 
-		public DataStream GetStream() { return new DataStream(stream); }
+		public void Rewind() { Open().Position = 0; }
+
+		public DataStream GetStream() { return new DataStream(Open()); }
 
 		public byte[] ToArray()
 		{
-			long position = stream.Position;
-			stream.Position = 0;
+			Stream data = Open();
+			long position = data.Position;
+			data.Position = 0;
 			var copy = new MemoryStream();
-			stream.CopyTo(copy);
-			stream.Position = position;
+			data.CopyTo(copy);
+			data.Position = position;
 			return copy.ToArray();
 		}
 
 		public void Dispose()
 		{
-			stream.Dispose();
+			stream?.Dispose();
+			stream = null;
 			if (path != null && File.Exists(path))
 			{
 				File.Delete(path);
