@@ -50,12 +50,13 @@ namespace ODataProvider {
 
         /// <summary>
         /// The bytes put through one of the driver's byte encodings, chosen by number: 7 the SHA-1
-        /// hash, 8 lowercase hexadecimal text, 14 base64url text without padding (the kinds that the
+        /// hash, 1 base64 text, 8 lowercase hexadecimal text, 14 base64url text without padding (the kinds that the
         /// callers in the build and XEP-0078's digest, hex of SHA-1, show).
         /// </summary>
         public static byte[] d(int kind, byte[] data) {
             switch (kind) {
                 case 7: return System.Security.Cryptography.SHA1.HashData(data);
+                case 1: return System.Text.Encoding.ASCII.GetBytes(System.Convert.ToBase64String(data));
                 case 8: return System.Text.Encoding.ASCII.GetBytes(System.Convert.ToHexString(data).ToLowerInvariant());
                 case 14: return System.Text.Encoding.ASCII.GetBytes(System.Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_'));
                 default: throw new System.ArgumentOutOfRangeException("kind", kind, "Unknown byte encoding.");

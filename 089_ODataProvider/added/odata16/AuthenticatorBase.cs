@@ -65,8 +65,8 @@ namespace ODataProvider {
     internal partial class TemplateWriter {
         private bool flag;
 
-        // 088's HexCodec.LQ, which 088's ServiceHeaderForwarder calls at the same place (codec.LQ(true) after format 3) and no file
-        // defines: a flag of the codec set by MessageHandler's constructor; no encoding reads it, so it changes nothing
+        // 088's HexCodec.LQ, which 088's ServiceHeaderForwarder calls at the same place (codec.LQ(true) after format 3): strict,
+        // set by MessageHandler's constructor; only decoding reads it (TemplateWriter.Decode.cs: a character outside the format)
         public void QJ(bool value) { flag = value; }
     }
 }

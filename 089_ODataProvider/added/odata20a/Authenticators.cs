@@ -1,6 +1,6 @@
-// The SASL response makers' base and SASL PLAIN (trial-only: see the folder's Compile Remove line in the csproj), after their
+// The SASL response makers' base and SASL PLAIN, after their
 // readable twins 088's AuthenticatorBase and PlainAuth (added/knot/AuthenticatorBase.ga12a.cs). Authenticator is also the base
-// of DigestAuthenticator.cs's DigestAuthenticator (out), which reads H and overrides GenerateResponse; SmtpSession there makes
+// of DigestAuthenticator.cs's DigestAuthenticator, which reads H and overrides GenerateResponse; SmtpSession there makes
 // SaslPlainEncoder too. H is the encoding of a response (1 base64, -1 none), i sets it; Vr is GenerateResponse under XmppAgent's name.
 namespace ODataProvider {
     internal abstract class Authenticator {

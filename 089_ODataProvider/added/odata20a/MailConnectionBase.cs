@@ -1,6 +1,6 @@
-// MailConnectionBase, the base of the driver's stream components (XmppAgent; OftpSession2 and DigestAuthenticator.cs's SmtpSession
-// too, both out), after its readable twin 088's StreamConnection over ChannelBase, with only what XmppAgent calls (trial-only:
-// see the folder's Compile Remove line in the csproj): ResponseDecoder, the component's text codec (088's ConnectionBase.TextEncoder),
+// MailConnectionBase, the base of the driver's stream components (XmppAgent, DigestAuthenticator.cs's SmtpSession;
+// OftpSession2, out), after its readable twin 088's StreamConnection over ChannelBase, with what XmppAgent calls (SmtpSession's
+// in added/odata22a/MailConnectionBase.Smtp.cs): ResponseDecoder, the component's text codec (088's ConnectionBase.TextEncoder),
 // J the last line or stanza received (088's pendingLine), the owner and disposal hooks, the settings hook, the connect and
 // disconnect calls, and the connection's events under XmppAgent's names, each ending in a no-op as 088's chain does.
 namespace ODataProvider {
@@ -17,8 +17,8 @@ namespace ODataProvider {
         internal MailConnectionBase(object owner, object context) : base(owner, context) {
         }
 
-        // 088's ChannelBase.vr: the component's first state, which Reset puts it back to
-        public virtual void ResetOnStart() { }
+        // 088's ChannelBase.vr: the component's first state, which Reset puts it back to (ResetSession under SmtpSession's name)
+        public virtual void ResetOnStart() { ResetSession(); }
 
         public override void Reset() {
             base.Reset();
@@ -45,7 +45,7 @@ namespace ODataProvider {
         // 088's ChannelBase.ReadProperty: the settings hook (SetOption hands each setting here); the base knows none of its own
         protected internal override string SetOption(ArgumentReader request) { return GetOrSetOption(request); }
 
-        protected internal virtual string GetOrSetOption(ArgumentReader option) { return base.SetOption(option); }
+        protected internal virtual string GetOrSetOption(ArgumentReader option) { return ReadOrWriteProperty(option); }
 
         // 088's EmptyBytes.Qj: a setting asked ("Name") or set ("Name=value") as text
         public string FL(string setting) { return FL(new ArgumentReader(setting)); }
@@ -93,14 +93,14 @@ namespace ODataProvider {
         // 088's ChannelBase.Xj: the connection's status (host, code, message, extra)
         public override void OnRemoteEvent(string text, int code, string description, string extra) { ReportWarning(text, code, description, extra); }
 
-        public virtual void ReportWarning(string host, int code, string message, string extra) { }
+        public virtual void ReportWarning(string host, int code, string message, string extra) { OnServerResponse(host, code, message, extra); }
 
         // 088's ChannelBase.OnStatus: a protocol line sent (0) or received (1), or a status (2)
         public virtual void ReportStatus(int direction, string message) { }
     }
 
     // 088's TextCodec (ConnectionBase.TextEncoder): texts to bytes and back in the component's charset, Latin-1 while none is set
-    internal sealed class TextCharset {
+    internal sealed partial class TextCharset {
         private string charset = "";
         private string initialCharset = "";
 

@@ -1,4 +1,4 @@
-// OutgoingXmlStream, the reader of XmppAgent's two XML streams (trial-only: see the folder's Compile Remove line in the csproj),
+// OutgoingXmlStream, the reader of XmppAgent's two XML streams,
 // after its readable twin 088's StreamHandler over XmlTextParser: hY feeds text a character at a time, keeping it, so that each
 // element event takes the text seen so far; for the incoming stream (made with the agent) the stream's open tag goes to
 // OnStreamOpened, each child of the stream, a stanza, to OnXmlReceived, and the close tag to OnStreamClosed. A tag that is not

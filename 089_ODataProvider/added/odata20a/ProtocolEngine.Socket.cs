@@ -1,4 +1,4 @@
-// ProtocolEngine's socket engine as XmppAgent calls it (trial-only: see the folder's Compile Remove line in the csproj), after
+// ProtocolEngine's socket engine as XmppAgent calls it, after
 // its readable twin 088's ChannelBase (added/knot/ChannelBase.ga11.cs, ChannelBase.Tls.ga11.cs, ChannelBase.Sasl.ga11f.cs,
 // ChannelBase.Gssapi.ga14c.cs): the remote host and port, a TCP connection opened and closed by d(open, wait), TLS put over it
 // by NH (SslStream, the system's certificate check), bytes sent by Wo, and ha, one wait cycle: up to 20 ms for input, which
@@ -116,6 +116,9 @@ namespace ODataProvider {
                     tcp.Bind(new IPEndPoint(O.Length > 0 ? IPAddress.Parse(O) : (TC() ? IPAddress.IPv6Any : IPAddress.Any), Lp()));
                 }
                 tcp.LingerState = new LingerOption(!linger, 0);
+                if (receiveBufferSize > 0) {
+                    tcp.ReceiveBufferSize = receiveBufferSize;
+                }
                 tcp.Connect(remoteHost, remotePort);
             }
             catch (SocketException ex) {

@@ -1,6 +1,5 @@
 // The toolkit XML reader's events (IAuthEvents, in the order of 088's IEdiWriter) that XmppAgent hears from its html reader,
-// each handed to its handler, as 088's XmppClient implements them (vL, vI, XF, tB, vj, vm, vG, tK, Xm, tt). Trial-only: see the
-// folder's Compile Remove line in the csproj.
+// each handed to its handler, as 088's XmppClient implements them (vL, vI, XF, tB, vj, vm, vG, tK, Xm, tt).
 namespace ODataProvider {
     internal sealed partial class XmppAgent {
         // 088's XmppClient.vL: characters

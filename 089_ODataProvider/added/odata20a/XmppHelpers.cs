@@ -1,4 +1,4 @@
-// The helpers XmppAgent calls (trial-only: see the folder's Compile Remove line in the csproj), each after the member of 088's
+// The helpers XmppAgent calls, each after the member of 088's
 // twins that XmppClient calls at the same place (StringUtil2, CryptoFactory, ByteBuffer2, TextBuffer2).
 using System;
 using System.Text;
@@ -7,18 +7,6 @@ namespace ODataProvider {
     internal static partial class StringHelper {
         // 088's StringUtil2.GT: the items joined by the separator
         public static string Si(string[] items, string separator) { return string.Join(separator, items); }
-
-        // 088's StringUtil2.C: base64 text (also base64url, padding optional, whitespace ignored) as bytes
-        public static byte[] l(string text) {
-            StringBuilder clean = new StringBuilder();
-            foreach (char c in text ?? "") {
-                if (c == '-') clean.Append('+');
-                else if (c == '_') clean.Append('/');
-                else if (!char.IsWhiteSpace(c) && c != '=') clean.Append(c);
-            }
-            while (clean.Length % 4 != 0) clean.Append('=');
-            return Convert.FromBase64String(clean.ToString());
-        }
 
         // 088's StringUtil2.xM: an int as four bytes, most significant first
         public static byte[] Wy(int value) { return new byte[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value }; }
@@ -42,9 +30,6 @@ namespace ODataProvider {
                 default: throw new ArgumentOutOfRangeException("kind", kind, "Unknown byte encoding.");
             }
         }
-
-        // 088's StringUtil2.q: a text's UTF-8 bytes encoded by kind (1 base64, 3 URL)
-        public static string B(int kind, string text) { return Encode(kind, Encoding.UTF8.GetBytes(text ?? "")); }
 
         // 088's StringUtil2.a: a text's Latin-1 bytes encoded by kind
         public static string Q(int kind, string text) { return Encode(kind, Encoding.Latin1.GetBytes(text ?? "")); }
@@ -79,11 +64,6 @@ namespace ODataProvider {
                 data.Write(content, 1, content.Length - 2);
             }
         }
-    }
-
-    internal sealed partial class EdiValueSink {
-        // 088's TextBuffer2.g: the length set (0 empties it)
-        public void K(int length) { text.Length = length; }
     }
 
     internal static class ObjectListArrays {

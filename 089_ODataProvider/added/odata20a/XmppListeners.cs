@@ -1,4 +1,4 @@
-// The events of XmppAgent (trial-only: see the folder's Compile Remove line in the csproj). IXmppListener is what the agent
+// The events of XmppAgent. IXmppListener is what the agent
 // raises on its owner, 088's IXmppEvents (added/WrapperListeners.cs) member for member in the same order, under the agent's
 // calls' names; XmppAgentWrapper (now partial) is that owner and tells each to its sink, IXmppListener2, by its own handler.
 // The wrapper's handlers stand in the alphabetical order of the component's events (BuddyUpdate, Connected, ConnectionStatus,

@@ -141,7 +141,7 @@ namespace ODataProvider {
 
     /// <summary>088's DateFormatter as OAuthClient uses it: m() now, d(seconds) that many seconds later, t(other) negative,
     /// zero or positive as this time is before, equal to or after the other, f() the milliseconds since 1970.</summary>
-    internal sealed class DateFormatter {
+    internal sealed partial class DateFormatter {
         private readonly DateTime value;
 
         public DateFormatter() : this(DateTime.Now) { }
