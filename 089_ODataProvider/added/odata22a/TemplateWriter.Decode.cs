@@ -5,7 +5,9 @@ using System.Text;
 
 namespace ODataProvider {
     internal partial class TemplateWriter {
-        private bool lineBreaks = true;
+        // off unless set, as 090's twin starts and as this codec's encoding was before: a SASL response (XmppAgent's DIGEST-MD5
+        // in base64) is one line
+        private bool lineBreaks;
 
         // 088's HexCodec.SetStrict (QJ): off, a character outside the format is skipped when decoding
         public void Qk(bool value) { QJ(value); }
