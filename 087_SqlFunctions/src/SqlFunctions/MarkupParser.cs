@@ -5,7 +5,7 @@ namespace SqlFunctions {
 	///<summary>
 	///The XMLParser class allows you to parse XML documents.
 	///</summary>
-	internal sealed class MarkupParser : ChannelBase {
+	internal sealed partial class MarkupParser : ChannelBase {
 
 		/// <summary>
 		/// Captures the attribute name in group 1 and the value in group 3. Group 2 holds an
