@@ -5,7 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 namespace OAuthClient {
-	internal class OAuthAuthorizer : ClientBase {
+	internal partial class OAuthAuthorizer : ClientBase {
 		private IAuthEventSink eventSink;
 		private string accessToken; // Access_Token
 		private string authorizationCode; // Authorization_Code

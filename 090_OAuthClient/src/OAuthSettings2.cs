@@ -3,7 +3,7 @@ using OAuthClient;
 
 namespace OAuthClient
 {
-	internal sealed class OAuthSettings2 : OAuthAuthorizer
+	internal sealed partial class OAuthSettings2 : OAuthAuthorizer
 	{
 		private ClientBase client;
 

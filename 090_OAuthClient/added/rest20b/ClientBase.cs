@@ -8,7 +8,7 @@ using System.Net.Http;
 using System.Text;
 
 namespace OAuthClient {
-  internal abstract class ClientBase : ConfigBase {
+  internal abstract partial class ClientBase : ConfigBase {
     protected readonly object owner;
 
     // 088's syncRoot: the component's lock (the context it was made with, else its own)
@@ -114,7 +114,7 @@ namespace OAuthClient {
     }
 
     // 088's ComponentBase.Ol: a log line of the component, raised as its log event
-    public void xt(string message) { NotifyResult(1, message, "Info"); }
+    public void xt(string message) { LI(message); }
 
     // 088's ComponentBase.ResetState: the request state put back
     public virtual void ResetAuthorizer() { Az(); }

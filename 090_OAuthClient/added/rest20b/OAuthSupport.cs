@@ -29,9 +29,9 @@ namespace OAuthClient {
   }
 
   // 088's FlaggedEntry: a name, its value and whether it is one of the authorization URL's own parameters
-  internal sealed class FormParam {
-    private readonly string name;
-    private readonly string value;
+  internal sealed partial class FormParam {
+    private string name;
+    private string value;
     private readonly bool authParam;
 
     public FormParam(string name, string value) : this(name, value, true) { }
