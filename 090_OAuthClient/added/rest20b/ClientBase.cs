@@ -61,6 +61,7 @@ namespace OAuthClient {
       url = contentType = authorization = user = password = "";
       postData = null;
       responseBody = new byte[0];
+      transferredHeaders = "";
     }
 
     // 088's ComponentBase.eX: 0 disconnects (nothing is kept open), 4 drops the last response, 1 GET and 2 POST send the request
@@ -91,6 +92,7 @@ namespace OAuthClient {
         foreach (var header in response.Headers.Concat(response.Content.Headers)) {
           foreach (string value in header.Value) NotifyPair(header.Key, value);
         }
+        transferredHeaders = string.Join("\r\n", response.Headers.Concat(response.Content.Headers).SelectMany(h => h.Value.Select(v => h.Key + ": " + v)));
         byte[] data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
         NotifyCode(1);
         if (data.Length > 0) NotifyData(1, data.Length, 100, data);
@@ -126,8 +128,8 @@ namespace OAuthClient {
       }
     }
 
-    // 088's ComponentBase.ProcessSetting: "Name" read, "Name=value" written; the base hands it to ConfigBase
-    protected internal virtual string ProcessSetting(SettingReader Info) { return ProcessProperty(Info); }
+    // 088's ComponentBase.ProcessSetting: "Name" read, "Name=value" written; the base hands it to ReadTransferredOrResponse, then ConfigBase
+    protected internal virtual string ProcessSetting(SettingReader Info) { return ReadTransferredOrResponse(Info); }
 
     // 088's ComponentBase.CheckReceiveTimeouts: a pass of the wait of the local web server's shutdown; nothing to time out here
     internal virtual void ProcessWaitMessages(int timeout) { }
