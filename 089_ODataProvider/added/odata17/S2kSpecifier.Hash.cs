@@ -85,7 +85,7 @@ namespace ODataProvider {
         // 088's ByteBuffer (DigestState).i: the bytes held
         public byte[] N() { return K(); }
 
-        // 088's ByteBuffer (DigestState).p: replaced by the first count bytes
-        public void t(byte[] bytes, int count) { i(); K(bytes, count); }
+        // 088's ByteBuffer (DigestState).p: the first count bytes appended (S2kSpecifier's key is new; CipherProcessor adds pieces)
+        public void t(byte[] bytes, int count) { K(bytes, count); }
     }
 }
