@@ -68,8 +68,8 @@ namespace ODataProvider {
     }
 
     internal sealed partial class ByteBuffer2 {
-        // 088's ByteBuffer2.ub: appends the other buffer's bytes
-        public void NT(ByteBuffer2 other) { E(other.C()); }
+        // 088's ByteBuffer2.ub: the other buffer's bytes in place of its own (SecretKeyPacket overwrites a value so, CipherProcessor its IV)
+        public void NT(ByteBuffer2 other) { byte[] bytes = other.C(); d(); E(bytes); }
 
         // 088's ByteBuffer2.n: appends the first count bytes
         public void N(byte[] bytes, int count) { y(bytes, count); }
