@@ -68,8 +68,8 @@ namespace ODataProvider {
     }
 
     internal sealed partial class ByteBuffer2 {
-        // 088's ByteBuffer2.ub: appends the other buffer's bytes
-        public void NT(ByteBuffer2 other) { E(other.C()); }
+        // 088's ByteBuffer2.ub: the other buffer's bytes in place of its own (SecretKeyPacket overwrites a value so, CipherProcessor its IV)
+        public void NT(ByteBuffer2 other) { byte[] bytes = other.C(); d(); E(bytes); }
 
         // 088's ByteBuffer2.n: appends the first count bytes
         public void N(byte[] bytes, int count) { y(bytes, count); }
@@ -85,7 +85,7 @@ namespace ODataProvider {
         // 088's ByteBuffer (DigestState).i: the bytes held
         public byte[] N() { return K(); }
 
-        // 088's ByteBuffer (DigestState).p: replaced by the first count bytes
-        public void t(byte[] bytes, int count) { i(); K(bytes, count); }
+        // 088's ByteBuffer (DigestState).p: the first count bytes appended (S2kSpecifier's key is new; CipherProcessor adds pieces)
+        public void t(byte[] bytes, int count) { K(bytes, count); }
     }
 }
