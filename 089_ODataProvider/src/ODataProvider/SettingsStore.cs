@@ -8,7 +8,7 @@ namespace ODataProvider
   /// 
   /// @exclude
   /// </summary>  
-  internal sealed class SettingsStore : ScriptItemBase, IPageLimiter {
+  internal sealed partial class SettingsStore : ScriptItemBase, IPageLimiter {
       private RequestContext context;
 
       public SettingsStore(RequestContext context) {
