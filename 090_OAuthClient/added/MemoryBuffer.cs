@@ -38,7 +38,8 @@ namespace OAuthClient
 		/// <summary>Appends the bytes (BufferedByteReader's names).</summary>
 		public void Y(byte[] bytes) { this.V(bytes, 0, bytes.Length); }
 
-		public void P(byte[] bytes, int offset, int count) { this.V(bytes, offset, count); }
+		/// <summary>Appends the bytes from first up to end (not included), as 088's ByteBuilder.S.</summary>
+		public void P(byte[] bytes, int first, int end) { this.V(bytes, first, end - first); }
 
 		/// <summary>The count of bytes held.</summary>
 		public int r() { return this.count; }

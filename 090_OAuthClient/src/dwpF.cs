@@ -2,7 +2,7 @@ namespace OAuthClient
 {
     using System;
 
-    internal sealed class MicVerifyingStream : DataStream
+    internal sealed partial class MicVerifyingStream : DataStream
     {
         private int micAlgorithm;
         private int position;
@@ -269,7 +269,7 @@ namespace OAuthClient
         }
     }
 
-    internal sealed class CrLfNormalizingStream : DataStream
+    internal sealed partial class CrLfNormalizingStream : DataStream
     {
         private int position;
         private int length;
@@ -778,7 +778,7 @@ namespace OAuthClient
             }
             catch (Exception exception2)
             {
-                throw new global::CryptoException(0x27ec, "Unknown AES-GCM crypto error: " + CryptoException.H(exception2));
+                throw new CryptoException(0x27ec, "Unknown AES-GCM crypto error: " + CryptoException.H(exception2));
             }
             this.sink.yR(data, 0, data.Length, true);
         }
@@ -1016,7 +1016,7 @@ namespace OAuthClient
                 {
                     try
                     {
-                        keyObject = JwtSigner.W(cert);
+                        keyObject = JwtSigner.W(cert).ExportParameters(true);
                     }
                     catch (Exception)
                     {
@@ -1133,7 +1133,7 @@ namespace OAuthClient
                 {
                     message = message + " (Code " + ((CryptoException) exception).H() + ")";
                 }
-                throw new global::CryptoException(exception, 0x27d0, message);
+                throw new CryptoException(exception, 0x27d0, message);
             }
         }
 
@@ -1215,7 +1215,7 @@ namespace OAuthClient
             {
                 if (this.inflater.m != true)
                 {
-                    throw new global::CryptoException(0x1bf, "No more data.");
+                    throw new CryptoException(0x1bf, "No more data.");
                 }
                 this.FinishAeadDecryption();
             }
@@ -1227,7 +1227,7 @@ namespace OAuthClient
                 }
                 if (this.inflater.m != true)
                 {
-                    throw new global::CryptoException(0x1bf, "No more data.");
+                    throw new CryptoException(0x1bf, "No more data.");
                 }
                 data = ConfigBase.Q;
                 try
@@ -1238,7 +1238,7 @@ namespace OAuthClient
                 {
                     if (this.fallbackKeyUsed != true)
                     {
-                        throw new global::CryptoException(0x27d0, "Could not decode message.");
+                        throw new CryptoException(0x27d0, "Could not decode message.");
                     }
                 }
                 this.sink.yR(data, 0, data.Length, true);
@@ -1264,7 +1264,7 @@ namespace OAuthClient
                 }
                 catch (Exception exception)
                 {
-                    throw new global::CryptoException(0x27ec, "Unknown crypto error: " + CryptoException.H(exception));
+                    throw new CryptoException(0x27ec, "Unknown crypto error: " + CryptoException.H(exception));
                 }
                 this.sink.yR(outputBuffer, 0, written, false);
             }

@@ -468,7 +468,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>A file written anew (CipherProcessor's OutputFile).</summary>
-	internal sealed class FileByteSink : WrappedDataStream
+	internal sealed partial class FileByteSink : WrappedDataStream
 	{
 		public FileByteSink(string path) : base(File.Create(path)) { }
 	}

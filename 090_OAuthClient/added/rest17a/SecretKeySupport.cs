@@ -346,7 +346,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>A big number of the secret key's checks (088's BigNumber): AC compares, AV the inverse modulo another.</summary>
-	internal sealed class BigNumber2
+	internal sealed partial class BigNumber2
 	{
 		public readonly System.Numerics.BigInteger Value;
 
@@ -438,7 +438,8 @@ namespace OAuthClient
 			if (parameters.X != null && parameters.X.Length != 0 && parameters.Q != null && parameters.X.Length < parameters.Q.Length) parameters.X = EcKeyParameters.Sized(parameters.X, parameters.Q.Length);
 		}
 
-		// 088's CryptoFactory.a: a cipher by name ("aes-ocb", ProtectedKey's OCB keys; "3des" and "rc2", Pkcs12Container's)
+		// 088's CryptoFactory.a: a cipher by name ("aes-ocb", ProtectedKey's OCB keys; "3des" and "rc2", Pkcs12Container's;
+		// those and "des", "aes" and "aes-gcm", CmsDecryptor's)
 		public static SymmetricAlgorithm i(string name)
 		{
 			if (string.Equals(name, "aes-ocb", StringComparison.OrdinalIgnoreCase))
@@ -447,18 +448,21 @@ namespace OAuthClient
 			}
 			if (name == "3des") return TripleDES.Create();
 			if (name == "rc2") return RC2.Create();
+			if (name == "des") return DES.Create();
+			if (name == "aes") return Aes.Create();
+			if (name == "aes-gcm") return new AeadAlgorithm { gcm = true };
 			throw new CryptographicException("Unsupported algorithm: " + name);
 		}
 	}
 
-	/// <summary>AES-OCB (RFC 7253) over BouncyCastle: a sets the tag size in bits, nU the key, nonce, associated data and tag of a decryption.</summary>
+	/// <summary>AES-OCB (RFC 7253) over BouncyCastle: a sets the tag size in bits, nU the key, nonce, associated data and tag of a decryption (AES-GCM, CmsDecryptor's, when made as "aes-gcm").</summary>
 	internal sealed partial class AeadAlgorithm
 	{
 		private int tagBits = 128;
 
 		public void a(int bits) { tagBits = bits; }
 
-		public ICryptoTransform nU(byte[] key, byte[] nonce, byte[] associatedData, byte[] tag) { return new OcbDecryptor(key, nonce, associatedData, tag, tagBits); }
+		public ICryptoTransform nU(byte[] key, byte[] nonce, byte[] associatedData, byte[] tag) { return gcm ? GcmDecryptor(key, nonce) : new OcbDecryptor(key, nonce, associatedData, tag, tagBits); }
 
 		private sealed class OcbDecryptor : ICryptoTransform
 		{

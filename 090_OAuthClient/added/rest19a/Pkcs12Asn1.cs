@@ -216,7 +216,7 @@ namespace OAuthClient
 	internal sealed class sQL : EncryptionParameters { public sQL() : base(2) { } }
 
 	// 088's CertBundleBuilder (ContentInfo): Y holds data (ssI), encryptedData (sDW) or, for any other type, the value as read
-	internal sealed class Inflater : AsnSequence
+	internal sealed partial class Inflater : AsnSequence
 	{
 		internal AsnOid Id = new AsnOid();
 		internal AsnExplicit Y;
