@@ -230,11 +230,9 @@ namespace OAuthClient
     // 088's StringUtil2.xd: bytes as hex
     internal static string bx(byte[] data) { return StringUtil2.byteArrayToHex(data ?? new byte[0]); }
 
-    // 088's StringUtil2.x: a copy of the bytes, reversed when asked
-    internal static byte[] D(byte[] data, bool reverse) {
-      byte[] copy = (byte[])data.Clone();
-      if (reverse) Array.Reverse(copy);
-      return copy;
+    // the bytes in base64 (as ASCII bytes), in lines of 76 when asked: MicVerifyingStream's MIC (RFC 4130's "base64, sha-256")
+    internal static byte[] D(byte[] data, bool lineBreaks) {
+      return Encoding.ASCII.GetBytes(Convert.ToBase64String(data, lineBreaks ? Base64FormattingOptions.InsertLineBreaks : Base64FormattingOptions.None));
     }
   }
 
