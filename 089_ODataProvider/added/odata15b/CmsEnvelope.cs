@@ -4,7 +4,7 @@
 using System.Security.Cryptography.Pkcs;
 
 namespace ODataProvider {
-    internal sealed class CmsEnvelope {
+    internal sealed partial class CmsEnvelope {
         private bool includeCertificate = true;
         private bool includeHeaders = true;
         private bool includeInternalHeaders = true;
@@ -23,6 +23,9 @@ namespace ODataProvider {
         // 088's CmsMessage.Config: "IncludeHeaders=false" and "IncludeInternalHeaders=false", the bare signed data without MIME headers
         public string FL(string setting) {
             ArgumentReader option = new ArgumentReader(setting);
+            if (option.pa("ParseInternalHeaders")) {
+                return ParseInternalHeaders(option);
+            }
             if (!option.pa("IncludeHeaders") && !option.pa("IncludeInternalHeaders")) {
                 throw new ProtocolException(202, "Unknown config property name \"" + setting + "\".");
             }
@@ -47,7 +50,7 @@ namespace ODataProvider {
         // 088's CmsMessage.SetDetachedSignature: false keeps the data inside the signed data
         public void t(bool value) { detached = value; }
 
-        // 088's CmsMessage.Sign: the data signed as CMS SignedData (DER)
+        // 088's CmsMessage.Sign: the data (or the input stream or file) signed as CMS SignedData (DER), with the hash Sp names
         public void H() {
             if (certificate == null) {
                 throw new ProtocolException(301, "No signing certificate specified.");
@@ -55,11 +58,13 @@ namespace ODataProvider {
             if (includeHeaders || includeInternalHeaders) {
                 throw new ProtocolException(202, "Only the signed data without MIME headers is written (IncludeHeaders=false, IncludeInternalHeaders=false).");
             }
-            SignedCms cms = new SignedCms(new ContentInfo(input), detached);
+            SignedCms cms = new SignedCms(new ContentInfo(LoadInput()), detached);
             CmsSigner signer = new CmsSigner(certificate.GetCertificate());
+            signer.DigestAlgorithm = DigestOid();
             signer.IncludeOption = includeCertificate ? System.Security.Cryptography.X509Certificates.X509IncludeOption.EndCertOnly : System.Security.Cryptography.X509Certificates.X509IncludeOption.None;
             cms.ComputeSignature(signer);
             output = cms.Encode();
+            StoreOutput(output);
         }
 
         // 088's CmsMessage.GetOutputData

@@ -175,7 +175,7 @@ namespace ODataProvider {
                 byte[] buffer = new byte[32768];
                 int count;
                 try {
-                    count = channel.Read(buffer, 0, buffer.Length);
+                    count = channel.Read(buffer, 0, ReadCount(buffer.Length));
                 }
                 catch (IOException ex) {
                     CloseSocket(1, ex.Message);

@@ -19,16 +19,17 @@ namespace ODataProvider {
         // 088's SecureConnection.GetConnectionId: the server's key of the connection
         public string f() { return connectionId; }
 
-        // 088's SecureConnection.process: reads the socket until the peer closes it, each chunk as OnDataReceived; then the
+        // 088's SecureConnection.process: tells the connect (OnConnected 0, 088's yF), reads the socket until the peer closes it, each chunk as OnDataReceived; then the
         // socket is closed, told as OnDisconnected (0, or the socket error) and the connection leaves the server
         internal void ReceiveLoop() {
             Socket socket = ((AcceptedSocket)BlockingPolicy).Socket;
             byte[] chunk = new byte[8192];
             int code = 0;
             string message = "";
+            OnConnected(0, "");
             try {
                 int count;
-                while ((count = socket.Receive(chunk)) > 0) {
+                while ((count = socket.Receive(chunk, 0, ReadCount(chunk.Length), SocketFlags.None)) > 0) {
                     byte[] data = new byte[count];
                     Array.Copy(chunk, data, count);
                     OnDataReceived(data, false);

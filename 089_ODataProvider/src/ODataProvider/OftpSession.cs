@@ -5,7 +5,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace ODataProvider
 {
-    internal sealed class OftpSession : ConnectionBase
+    internal sealed partial class OftpSession : ConnectionBase
     {
         private OftpHost host;
         private byte[] packet = Buffers.Empty2;
@@ -84,7 +84,7 @@ namespace ODataProvider
         private VirtualFileRecord outgoingReceipt = new VirtualFileRecord();
         private VirtualFileRecord incomingReceipt = new VirtualFileRecord();
         private ErrorReport errorReport = new ErrorReport();
-        private DateFormatter fileTimestamp = null;
+        private ModifiedTimeFormatter fileTimestamp = null;
         private string remoteSsid = "";
         private string remotePassword = "";
         private string answerReasonCode = "";
@@ -476,7 +476,7 @@ namespace ODataProvider
             }
             if (protocolVersion < 2)
             {
-                return new DateFormatter(DateFormatter.R(fileTimestamp.S("MM/dd/yyyy HH:mm:ss"), false)).S(host.we());
+                return new ModifiedTimeFormatter(ModifiedTimeFormatter.R(fileTimestamp.S("MM/dd/yyyy HH:mm:ss"), false)).S(host.we());
             }
             return fileTimestamp.S(host.we());
         }

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace ODataProvider
 {
-	internal sealed class OftpSession2 : MailConnectionBase
+	internal sealed partial class OftpSession2 : MailConnectionBase
 	{
 		private int packetOffset;
 
@@ -84,7 +84,7 @@ namespace ODataProvider
 
 		private Envelope secondaryVerificationCert;
 
-		private DateFormatter fileDateTime;
+		private ModifiedTimeFormatter fileDateTime;
 
 		private int sessionStatus;
 
@@ -424,14 +424,14 @@ namespace ODataProvider
 			}
 			if (this.protocolVersion < 2)
 			{
-				return new DateFormatter(DateFormatter.R(this.fileDateTime.S("MM/dd/yyyy HH:mm:ss"), false)).S(this.dateFormat);
+				return new ModifiedTimeFormatter(ModifiedTimeFormatter.R(this.fileDateTime.S("MM/dd/yyyy HH:mm:ss"), false)).S(this.dateFormat);
 			}
 			return this.fileDateTime.S(this.dateFormat);
 		}
 		
 		public void SetFileDateTime(string value)
 		{
-			this.fileDateTime = (value.Length == 0 ? null : new DateFormatter(DateFormatter.R(value, false)));
+			this.fileDateTime = (value.Length == 0 ? null : new ModifiedTimeFormatter(ModifiedTimeFormatter.R(value, false)));
 		}
 		
 		public void SetSfidFormat(int value)
