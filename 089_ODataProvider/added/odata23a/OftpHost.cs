@@ -1,13 +1,12 @@
 // OftpHost, the OFTP server whose accepted connections are OftpSessions, with what OftpSession calls of it, after its
 // readable twin 088's OftpServer (src/OftpServer.cs, over SecureServer as OftpHost is over ServerBase): its settings at
-// their defaults (nothing in 089 sets them: OftpServer's setters and its config stay with 088), its certificate slots, and
+// their defaults (nothing in 089 sets them: OftpServer's setters and its config stay with 088), its certificate slots (none), and
 // the session's events raised on its owner when the owner takes them (IOftpHostListener, 088's OftpServer.EventSink).
 using System.Net.Sockets;
 
 namespace ODataProvider {
     internal sealed class OftpHost : ServerBase {
         private readonly IOftpHostListener listener;
-        private readonly Envelope[] certificates = new Envelope[11];
 
         public OftpHost(object owner, object context) : base(owner, context) {
             listener = owner as IOftpHostListener;
@@ -18,13 +17,8 @@ namespace ODataProvider {
             return new OftpSession(this, socket, base.s, connectionId);
         }
 
-        // 088's OftpServer.GetCertificateSlot: the server's certificate for a session's slot (0 and 1 the same one)
-        public Envelope j(int slot) {
-            if (slot == 1) {
-                slot = 0;
-            }
-            return slot >= 0 && slot < certificates.Length ? certificates[slot] : null;
-        }
+        // 088's OftpServer.GetCertificateSlot: the server's certificate for a session's slot; no setting fills them here
+        public Envelope j(int slot) { return null; }
 
         // 088's OftpServer.ValidateCertificate: a certificate checked against the trusted list; as 088's CertificateValidator2
         // with an empty list (no setting fills it here) nothing is checked

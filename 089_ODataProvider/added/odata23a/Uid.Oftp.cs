@@ -445,7 +445,8 @@ namespace ODataProvider {
         /// ReserveTempFile: a unique temporary file path, reserved under the shared lock so that concurrent sessions never take
         /// the same name: a new temporary file, moved into the directory when one is given and renamed to the file name's last
         /// segment when one is given (with no directory, a leftover of that name in the temporary folder is deleted first);
-        /// the file itself is deleted, only its path is kept. Without a file name the path gets a unique suffix.
+        /// the file itself is deleted, only its path is kept. Without a file name the path gets a unique suffix (a GUID here;
+        /// 088 appends ArrayUtil.o(), which no part holds).
         /// </summary>
         public static string N(string directory, string fileName, object syncLock) {
             lock (syncLock) {
