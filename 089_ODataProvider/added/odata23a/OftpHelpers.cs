@@ -61,13 +61,7 @@ namespace ODataProvider {
         }
     }
 
-    internal abstract partial class ByteSink {
-        // 088's DataStream.ReadChunk (rG): the next block, -1 at the end
-        public int JI(byte[] buffer) { return Read(buffer, 0, buffer.Length); }
-
-        // 088's DataStream.Write (Nu)
-        public void rL(byte[] data, int offset, int count) { Write(data, offset, count); }
-    }
+    // ByteSink.JI (088's DataStream.ReadChunk) and rL (088's DataStream.Write) are odata22d's
 
     // 088's BufferedInputStream (added/knot/OftpSession.Names.ga21c.cs): the upload stream read one byte ahead, so a block
     // sent knows whether another follows (N)
@@ -99,7 +93,9 @@ namespace ODataProvider {
                 return 0;
             }
             if (ahead == -2) {
-                return source.Read(buffer, offset, count);
+                // -1 at the end, as the sessions' read loops (">= 0") expect of 088's stream; a .NET stream gives 0
+                int read = source.Read(buffer, offset, count);
+                return read == 0 ? -1 : read;
             }
             if (ahead < 0) {
                 return -1;
