@@ -126,63 +126,17 @@ namespace DataAccess
 			var url = new StringBuilder("https://").Append(AccountName).Append(".file").Append(HostName);
 			if (share.Length > 0) url.Append('/').Append(System.Uri.EscapeDataString(share));
 			foreach (string part in path.Split('/', System.StringSplitOptions.RemoveEmptyEntries)) url.Append('/').Append(System.Uri.EscapeDataString(part));
-			if (url[url.Length - 1] == '/' || share.Length == 0) url.Append('/');
+			if (share.Length == 0) url.Append('/');
 			string sas = SasToken.TrimStart('?');
 			if (AccessKey.Length == 0 && sas.Length > 0) query = query.Length > 0 ? query + "&" + sas : sas;
 			return query.Length > 0 ? url + "?" + query : url.ToString();
 		}
 
-		private string ResponseHeader(string name)
-		{
-			foreach (string line in GetResponseHeaders().Split("\r\n"))
-				if (line.StartsWith(name + ":", System.StringComparison.OrdinalIgnoreCase)) return line.Substring(name.Length + 1).Trim();
-			return "";
-		}
+		private string ResponseHeader(string name) { return AzureStorageRequest.ResponseHeader(this, name); }
 
-		// 090's FileServiceClient request step: x-ms-version and x-ms-date, the Shared Key Authorization when the account key is
-		// set, over eX; the XML of the answer (empty for none)
 		private XmlDocument Send(string method, string requestUrl, string headers, byte[] body)
 		{
-			string date = System.DateTime.UtcNow.ToString("R");
-			headers = (headers ?? "") + "x-ms-date: " + date + "\r\nx-ms-version: 2018-03-28\r\n";
-			string saved = authorization;
-			if (AccessKey.Length > 0) authorization = "SharedKey " + AccountName + ":" + Sign(method, requestUrl, headers, body == null ? 0 : body.Length);
-			string savedHeaders = otherHeaders;
-			url = requestUrl;
-			ces = body;
-			otherHeaders = headers;
-			try { eX(method == "GET" ? 1 : method == "HEAD" ? 3 : method == "PUT" ? 5 : 6); }
-			finally { ces = null; otherHeaders = savedHeaders; authorization = saved; }
-			var doc = new XmlDocument();
-			if (method == "GET" && returnedContentType.Contains("xml") && responseBody.Length > 0) doc.LoadXml(Encoding.UTF8.GetString(responseBody).TrimStart('\uFEFF'));
-			return doc;
-		}
-
-		// the Shared Key signature (Azure Storage's string to sign: the verb, the standard headers, the x-ms- headers sorted and
-		// the canonical resource with its query parameters sorted), HMAC-SHA256 with the base64 account key
-		private string Sign(string method, string requestUrl, string headers, int length)
-		{
-			var uri = new System.Uri(requestUrl);
-			var msHeaders = new System.Collections.Generic.SortedDictionary<string, string>(System.StringComparer.Ordinal);
-			foreach (string line in headers.Split("\r\n", System.StringSplitOptions.RemoveEmptyEntries))
-			{
-				int colon = line.IndexOf(':');
-				string name = line.Substring(0, colon).Trim().ToLowerInvariant();
-				if (name.StartsWith("x-ms-")) msHeaders[name] = line.Substring(colon + 1).Trim();
-			}
-			var text = new StringBuilder(method).Append("\n\n\n").Append(length > 0 ? length.ToString() : "").Append("\n\n")
-				.Append(length > 0 ? contentType : "").Append("\n\n\n\n\n\n\n");
-			foreach (var header in msHeaders) text.Append(header.Key).Append(':').Append(header.Value).Append('\n');
-			text.Append('/').Append(AccountName).Append(uri.AbsolutePath);
-			var parameters = new System.Collections.Generic.SortedDictionary<string, string>(System.StringComparer.Ordinal);
-			foreach (string pair in uri.Query.TrimStart('?').Split('&', System.StringSplitOptions.RemoveEmptyEntries))
-			{
-				int equals = pair.IndexOf('=');
-				parameters[System.Uri.UnescapeDataString(equals < 0 ? pair : pair.Substring(0, equals)).ToLowerInvariant()] = equals < 0 ? "" : System.Uri.UnescapeDataString(pair.Substring(equals + 1));
-			}
-			foreach (var parameter in parameters) text.Append('\n').Append(parameter.Key).Append(':').Append(parameter.Value);
-			using var hmac = new System.Security.Cryptography.HMACSHA256(System.Convert.FromBase64String(AccessKey));
-			return System.Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(text.ToString())));
+			return AzureStorageRequest.Send(this, AccountName, AccessKey, method, requestUrl, headers, body);
 		}
 	}
 }
