@@ -14,7 +14,7 @@ namespace DataAccess
 		private const string DefaultPattern = "yyyyMMddHHmmssffff";
 		private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-		private readonly DateTime value;
+		private DateTime value;
 
 		public DateFormatter() : this(DateTime.Now)
 		{

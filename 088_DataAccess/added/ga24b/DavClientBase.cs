@@ -102,9 +102,6 @@ namespace DataAccess
 			Send(ResourceUrl("", entry.J()), 5, body, "application/json")?.Dispose();
 		}
 
-		// 090's CloudFileClient.Compare: the ordinal order of two texts (WebDavFileSystem tests a status code against "404")
-		public int Y(string first, string second) { return string.CompareOrdinal(first, second); }
-
 		// TransferClient.SplitPath (src/TransferClient.cs, still out of the build) for WebDavFileSystem's calls: its body (uY, the text from an index, as Substring);
 		// drop this nested class once TransferClient.cs builds
 		protected internal static class TransferClient
