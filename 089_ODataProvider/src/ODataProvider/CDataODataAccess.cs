@@ -10,7 +10,7 @@ namespace ODataProvider
 	/// <summary>
 	/// The CData OData adapter data access implementation.
 	/// </summary>
-  class DriverDataAccess : ChangeCaptureAccess, IResultMapper
+  partial class DriverDataAccess : ChangeCaptureAccess, IResultMapper
   {
     //cache the temporary tables as including "sys_tabletypes" spends some time
     private string[] mTempTables;

@@ -831,7 +831,7 @@ namespace ODataProvider
 		}
 		public override string GetLiteralPrefix(bool isUnicode)
 		{
-			// String literals get no N prefix, whatever isUnicode is.
+			// A temporary table takes no keyword (087's GetTempTableKeyword), whatever the flag is.
 			return "";
 		}
 		protected internal override IResultMapper CreateLogger()
