@@ -831,7 +831,7 @@ namespace ODataProvider
 		}
 		public override string GetLiteralPrefix(bool isUnicode)
 		{
-			// A temporary table takes no keyword (087's GetTempTableKeyword), whatever the flag is.
+			// String literals get no N prefix, whatever isUnicode is.
 			return "";
 		}
 		protected internal override IResultMapper CreateLogger()
