@@ -251,7 +251,7 @@ namespace OAuthClient {
 	    ///  *<br />
 	    ///  
 	    /// </summary>
-	    protected internal override ProviderInfo CreateConnection(string providerName, string connectionString, VariableDictionary<string, string> properties) {
+	    protected internal override ConnectionTarget CreateConnection(string providerName, string connectionString, VariableDictionary<string, string> properties) {
 		    return null;
 	    }
 
