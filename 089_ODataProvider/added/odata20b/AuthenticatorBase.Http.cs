@@ -113,7 +113,7 @@ namespace ODataProvider {
     }
 
     internal static partial class StringHelper {
-        // 088's StringUtil2.xE: bytes as UTF-8 text
-        public static string DecodeUtf8(byte[] data) { return Encoding.UTF8.GetString(data); }
+        // 088's StringUtil2.xE: bytes as UTF-8 text, as Wj (Runtime/Columns.cs)
+        public static string DecodeUtf8(byte[] data) { return Wj(data); }
     }
 }

@@ -159,9 +159,10 @@ namespace ODataProvider {
 
     // The token cache file's writer (OAuthClient.WriteFile) is odata21a's FileStreamWriter, made over a path and a mode
 
-    /// <summary>088's StringUtil2.xR at the same calls: a response body as text, one character a byte (Latin-1).</summary>
+    /// <summary>088's StringUtil2.xR at the same calls: a response body as text, one character a byte (Latin-1, as
+    /// StringHelper.FromBytes).</summary>
     internal static class ResponseDecoder {
-        public static string l(byte[] data) { return Encoding.Latin1.GetString(data ?? Buffers.Empty2); }
+        public static string l(byte[] data) { return StringHelper.FromBytes(data ?? Buffers.Empty2); }
     }
 
     /// <summary>088's CertificateHelper as OAuthClient calls it: o the RSA private key of a certificate (088's k), qq a file's
