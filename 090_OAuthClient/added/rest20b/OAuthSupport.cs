@@ -65,15 +65,13 @@ namespace OAuthClient {
     public string E() { return tokens[position++]; }
   }
 
-  // 088's FileWriteStream: a file written anew ("w")
-  internal sealed class FileWriterStream {
-    private readonly FileStream stream;
+  // 088's FileWriteStream: a file written anew ("w"), as rest17a's FileByteSink, over WrappedDataStream
+  internal sealed class FileWriterStream : WrappedDataStream {
+    public FileWriterStream(string path, string mode) : base(File.Create(path)) { }
 
-    public FileWriterStream(string path, string mode) { stream = new FileStream(path, FileMode.Create, FileAccess.Write); }
+    public void l(byte[] data, int offset, int count) { AppendBytes(data, offset, count); }
 
-    public void l(byte[] data, int offset, int count) { stream.Write(data, offset, count); }
-
-    public void q() { stream.Dispose(); }
+    public void q() { An(); }
   }
 
   internal partial class IProgressHandler {
@@ -141,11 +139,11 @@ namespace OAuthClient {
       }
     }
 
-    // 088's StringUtil2.R: base64url without padding
-    internal static string S(byte[] data) { return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_'); }
+    // 088's StringUtil2.R: base64url without padding (http5's PkceHelper.Base64Url)
+    internal static string S(byte[] data) { return PkceHelper.Base64Url(data); }
 
-    // 088's StringUtil2.h: Base64
-    internal static string x(byte[] data) { return Convert.ToBase64String(data ?? new byte[0]); }
+    // 088's StringUtil2.h: Base64 (StringUtil2.EL)
+    internal static string x(byte[] data) { return StringUtil2.EL(data ?? new byte[0]); }
 
     // 088's StringUtil2.xG: a URL-encoded query value decoded
     internal static string E(string text) { return System.Net.WebUtility.UrlDecode(text); }
