@@ -250,8 +250,7 @@ namespace DataAccess
 
 		private static AsymmetricKeyParameter PrivateKey(CertificateHandle cert)
 		{
-			object pem = new Org.BouncyCastle.OpenSsl.PemReader(new StringReader(cert.ExportPrivateKeyPem())).ReadObject();
-			AsymmetricKeyParameter key = pem is AsymmetricCipherKeyPair pair ? pair.Private : pem as AsymmetricKeyParameter;
+			AsymmetricKeyParameter key = CmsMessage.PemPrivateKey(cert);
 			if (key == null)
 			{
 				throw new EdiException(1238, "The certificate has no private key.");

@@ -232,10 +232,16 @@ namespace DataAccess
 			return new X509CertificateParser().ReadCertificate(handle.GetRawCertificate());
 		}
 
-		private static AsymmetricKeyParameter ToPrivateKey(CertificateHandle handle)
+		// the certificate's private key read from its PEM export, null when it holds none (each caller throws its own error)
+		internal static AsymmetricKeyParameter PemPrivateKey(CertificateHandle handle)
 		{
 			object pem = new Org.BouncyCastle.OpenSsl.PemReader(new StringReader(handle.ExportPrivateKeyPem())).ReadObject();
-			AsymmetricKeyParameter key = pem is AsymmetricCipherKeyPair pair ? pair.Private : pem as AsymmetricKeyParameter;
+			return pem is AsymmetricCipherKeyPair pair ? pair.Private : pem as AsymmetricKeyParameter;
+		}
+
+		private static AsymmetricKeyParameter ToPrivateKey(CertificateHandle handle)
+		{
+			AsymmetricKeyParameter key = PemPrivateKey(handle);
 			if (key == null)
 			{
 				throw new EdiException(301, "The certificate has no private key.");

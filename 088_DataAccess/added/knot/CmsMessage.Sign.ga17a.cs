@@ -82,8 +82,7 @@ namespace DataAccess
 				throw new EdiException(202, "Only the signed data without MIME headers is written (IncludeHeaders=false, IncludeInternalHeaders=false).");
 			}
 			Org.BouncyCastle.X509.X509Certificate certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(signingCertificate.GetRawCertificate());
-			object pem = new Org.BouncyCastle.OpenSsl.PemReader(new System.IO.StringReader(signingCertificate.ExportPrivateKeyPem())).ReadObject();
-			AsymmetricKeyParameter key = pem is AsymmetricCipherKeyPair pair ? pair.Private : pem as AsymmetricKeyParameter;
+			AsymmetricKeyParameter key = PemPrivateKey(signingCertificate);
 			if (key == null)
 			{
 				throw new EdiException(301, "The signing certificate has no private key.");

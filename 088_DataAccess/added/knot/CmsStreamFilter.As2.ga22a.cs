@@ -369,8 +369,7 @@ namespace DataAccess
 
 		private static AsymmetricKeyParameter PrivateKey(CertificateHandle handle)
 		{
-			object pem = new Org.BouncyCastle.OpenSsl.PemReader(new StringReader(handle.ExportPrivateKeyPem())).ReadObject();
-			AsymmetricKeyParameter key = pem is AsymmetricCipherKeyPair pair ? pair.Private : pem as AsymmetricKeyParameter;
+			AsymmetricKeyParameter key = CmsMessage.PemPrivateKey(handle);
 			if (key == null)
 			{
 				throw new ScpSessionException(301, "The certificate has no private key.");

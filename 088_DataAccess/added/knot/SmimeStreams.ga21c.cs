@@ -290,8 +290,7 @@ namespace DataAccess
 		{
 			SignerParams signer = new SignerParams();
 			signer.Certificate = new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certificate.GetRawCertificate());
-			object pem = new Org.BouncyCastle.OpenSsl.PemReader(new StringReader(certificate.ExportPrivateKeyPem())).ReadObject();
-			signer.Key = pem is AsymmetricCipherKeyPair pair ? pair.Private : pem as AsymmetricKeyParameter;
+			signer.Key = CmsMessage.PemPrivateKey(certificate);
 			if (signer.Key == null)
 			{
 				throw new EdiException(301, "The signing certificate has no private key.");
