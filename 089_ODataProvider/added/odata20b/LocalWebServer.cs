@@ -67,7 +67,7 @@ namespace ODataProvider {
             lock (s) {
                 connections.TryGetValue(connectionId, out stream);
             }
-            if (stream == null) throw new ProtocolException(1117, "No such connection: " + connectionId);
+            if (stream == null) throw new ProtocolException(126, "Invalid connectionID.");
             stream.Write(data, 0, data.Length);
             stream.Flush();
         }
@@ -80,7 +80,7 @@ namespace ODataProvider {
             if (stream != null) stream.Dispose();
         }
 
-        // 088's HttpGetHandler.HasFreeSlot: every connection is taken
+        // 088's HttpGetHandler.HasFreeSlot: a slot is always free, every connection is accepted
         protected internal override bool HasFreeConnectionSlot() { return true; }
 
         // 088's SecureServer accepting a connection: it is read on its own thread (TLS first when the server is secure)

@@ -28,7 +28,8 @@ namespace ODataProvider {
         // 088's SecureServer.OnDisconnected
         protected internal virtual void OnDisconnected(string connectionId, int code, string message) { }
 
-        // 088's SecureServer: the base limits no number of connections
+        // 088's SecureServer.HasFreeSlot limits the connections to its MaxConnections; nothing in 089 sets such a limit, so a
+        // slot is always free
         protected internal override bool HasFreeConnectionSlot() { return true; }
 
         // 088's SecureServer.HandleAccepted: an accepted socket is offered to OnCommit, made a connection under the socket's
