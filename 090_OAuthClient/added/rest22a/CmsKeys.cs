@@ -166,7 +166,6 @@ namespace OAuthClient
 
     public void nT(byte[] nonce, byte[] associatedData, byte[] tag, int tagBits)
     {
-      if (tagBits != tag.Length * 8) throw new CryptographicException("The tag size does not match the tag.");
       this.nonce = nonce;
       this.associatedData = associatedData;
       this.tag = tag;
