@@ -181,12 +181,8 @@ namespace ODataProvider {
             }
         }
 
-        // 088's CryptoFactory.Le: the hash of the data by the algorithm's name ("SHA256")
-        public static byte[] Ig(string algorithm, byte[] data) {
-            using (HashAlgorithm hash = (HashAlgorithm)CryptoConfig.CreateFromName(algorithm)) {
-                return hash.ComputeHash(data);
-            }
-        }
+        // 088's CryptoFactory.Le: the hash of the data by the algorithm's name ("SHA256"), HashUtil.ComputeHash
+        public static byte[] Ig(string algorithm, byte[] data) { return HashUtil.ComputeHash(algorithm, data); }
     }
 
     internal sealed partial class Envelope {
