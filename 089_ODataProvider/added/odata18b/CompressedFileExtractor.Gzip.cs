@@ -142,7 +142,7 @@ namespace ODataProvider {
         public void P() { entryDone = true; }
 
         // 088's GzipDecompressStream.CountingInput: the input as read, counted; closed with the reader unless m(false)
-        private sealed class CountingInput : Stream {
+        private sealed class CountingInput : ReadOnlyStream {
             internal readonly ByteSink Input;
             internal long Count;
             internal bool CloseInput = true;
@@ -173,15 +173,6 @@ namespace ODataProvider {
                 base.Dispose(disposing);
             }
 
-            public override bool CanRead { get { return true; } }
-            public override bool CanSeek { get { return false; } }
-            public override bool CanWrite { get { return false; } }
-            public override long Length { get { throw new NotSupportedException(); } }
-            public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-            public override void Flush() { }
-            public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
-            public override void SetLength(long value) { throw new NotSupportedException(); }
-            public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
         }
     }
 
@@ -194,5 +185,18 @@ namespace ODataProvider {
             Directory.CreateDirectory(path);
             return true;
         }
+    }
+
+    // A .NET stream that is only read (CountingInput here, odata20b's InflateDecoder input): what it cannot do refused
+    internal abstract class ReadOnlyStream : Stream {
+        public override bool CanRead { get { return true; } }
+        public override bool CanSeek { get { return false; } }
+        public override bool CanWrite { get { return false; } }
+        public override long Length { get { throw new NotSupportedException(); } }
+        public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+        public override void Flush() { }
+        public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+        public override void SetLength(long value) { throw new NotSupportedException(); }
+        public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
     }
 }

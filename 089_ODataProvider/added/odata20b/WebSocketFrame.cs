@@ -233,7 +233,7 @@ namespace ODataProvider {
         }
 
         // the input given so far; it reads 0 when all is used, and goes on when more is given
-        private sealed class InputQueue : Stream {
+        private sealed class InputQueue : ReadOnlyStream {
             private byte[] data = new byte[0];
             private int position;
 
@@ -244,16 +244,6 @@ namespace ODataProvider {
                 data = joined;
                 position = 0;
             }
-
-            public override bool CanRead { get { return true; } }
-            public override bool CanSeek { get { return false; } }
-            public override bool CanWrite { get { return false; } }
-            public override long Length { get { throw new NotSupportedException(); } }
-            public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-            public override void Flush() { }
-            public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
-            public override void SetLength(long value) { throw new NotSupportedException(); }
-            public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
 
             public override int Read(byte[] buffer, int offset, int count) {
                 int n = Math.Min(count, data.Length - position);

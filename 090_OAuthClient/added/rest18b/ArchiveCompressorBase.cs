@@ -251,21 +251,12 @@ namespace OAuthClient
 		public override void AppendBytes(byte[] data, int offset, int count) { throw new NotSupportedException(); }
 
 		// the input as a .NET stream for CBZip2InputStream, left open when that one is disposed
-		private sealed class InputAdapter : Stream
+		private sealed class InputAdapter : ReadOnlyStream
 		{
 			private readonly DataStream input;
 			public InputAdapter(DataStream input) { this.input = input; }
 			public override int ReadByte() { return input.ReadNextByte(); }
 			public override int Read(byte[] buffer, int offset, int count) { return Math.Max(0, input.ReadBlock(buffer, offset, count)); }
-			public override bool CanRead { get { return true; } }
-			public override bool CanSeek { get { return false; } }
-			public override bool CanWrite { get { return false; } }
-			public override long Length { get { throw new NotSupportedException(); } }
-			public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-			public override void Flush() { }
-			public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
-			public override void SetLength(long value) { throw new NotSupportedException(); }
-			public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
 		}
 	}
 
@@ -288,4 +279,17 @@ namespace OAuthClient
 		public static long H(long ticks) { return (long)(new DateTime(ticks, DateTimeKind.Local).ToUniversalTime() - DateTime.UnixEpoch).TotalMilliseconds; }
 	}
 
+	// A .NET stream that is only read (InputAdapter here, rest22a's ChunkReader input): what it cannot do refused
+	internal abstract class ReadOnlyStream : Stream
+	{
+		public override bool CanRead { get { return true; } }
+		public override bool CanSeek { get { return false; } }
+		public override bool CanWrite { get { return false; } }
+		public override long Length { get { throw new NotSupportedException(); } }
+		public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+		public override void Flush() { }
+		public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+		public override void SetLength(long value) { throw new NotSupportedException(); }
+		public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
+	}
 }

@@ -176,7 +176,7 @@ namespace OAuthClient
 
     public void q() { inflater.Dispose(); }
 
-    private sealed class ReceivedBytes : Stream {
+    private sealed class ReceivedBytes : ReadOnlyStream {
       private byte[] pending = new byte[0];
       private int position;
 
@@ -195,15 +195,6 @@ namespace OAuthClient
         return n;
       }
 
-      public override bool CanRead { get { return true; } }
-      public override bool CanSeek { get { return false; } }
-      public override bool CanWrite { get { return false; } }
-      public override long Length { get { throw new NotSupportedException(); } }
-      public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-      public override void Flush() { }
-      public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
-      public override void SetLength(long value) { throw new NotSupportedException(); }
-      public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
     }
   }
 
