@@ -175,7 +175,8 @@ namespace DataAccess
 
 	internal static partial class StringUtil2
 	{
-		public static string FromUtf8(byte[] data) { return Encoding.UTF8.GetString(data); }
+		// EbmsEdiComponent's receipt body: bytes as UTF-8 text, as xE
+		public static string FromUtf8(byte[] data) { return xE(data); }
 	}
 
 	internal static class HtmlAttributeHasName23a

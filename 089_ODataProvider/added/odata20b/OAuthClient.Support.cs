@@ -226,8 +226,8 @@ namespace ODataProvider {
         // 088's StringUtil2.xj: hex text as bytes
         public static byte[] Wl(string hex) { return Convert.FromHexString(hex.Trim()); }
 
-        // 088's StringUtil2.R: bytes as Base64 text
-        public static string WriteBigEndian(byte[] data) { return Convert.ToBase64String(data); }
+        // 088's StringUtil2.R: bytes as Base64 text (StringUtil.IC)
+        public static string WriteBigEndian(byte[] data) { return StringUtil.IC(data); }
 
         // 088's StringUtil2.xG: a URL-encoded query value decoded
         public static string Ws(string text) { return Uri.UnescapeDataString((text ?? "").Replace('+', ' ')); }
@@ -308,8 +308,8 @@ namespace ODataProvider {
         // 088's FileReadStream2(TempFile): the file of a path
         public FileInputStream(SchemaPath file) : this(file.K()) { }
 
-        // 088's FileReadStream2 read into the whole buffer: the count read, 0 at the end
-        public int JI(byte[] buffer) { return Read(buffer, 0, buffer.Length); }
+        // 088's FileReadStream2 read into the whole buffer: the count read, 0 at the end (ByteSink.ReadAll)
+        public int JI(byte[] buffer) { return ReadAll(buffer); }
     }
 
     internal sealed partial class SchemaPath {

@@ -149,7 +149,7 @@ namespace OAuthClient {
     internal static string E(string text) { return System.Net.WebUtility.UrlDecode(text); }
 
     // 088's StringUtil2.Gx: the text split at each separator
-    internal static string[] hc(string text, string separator) { return text.Split(new string[] { separator }, StringSplitOptions.None); }
+    internal static string[] hc(string text, string separator) { return StringHelper.H(text, separator); }
 
     // 088's StringUtil2.xF: whether bytes are all Base64 or base64url characters
     internal static bool bl(byte[] data) {
