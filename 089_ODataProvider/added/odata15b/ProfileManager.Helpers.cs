@@ -9,8 +9,8 @@ namespace ODataProvider {
     }
 
     internal static partial class StringHelper {
-        // 088's StringUtil2.GetString (EncodePartnerDirectory's encoded name): bytes read as text (UTF-8, of which ASCII is part; the inverse of WM)
-        public static string WN(byte[] data) { return System.Text.Encoding.UTF8.GetString(data); }
+        // 088's StringUtil2.GetString (EncodePartnerDirectory's encoded name): bytes read as text (UTF-8, of which ASCII is part; the inverse of WM), as Wj
+        public static string WN(byte[] data) { return Wj(data); }
     }
 
     /// <summary>
