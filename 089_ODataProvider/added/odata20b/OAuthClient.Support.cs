@@ -159,9 +159,10 @@ namespace ODataProvider {
 
     // The token cache file's writer (OAuthClient.WriteFile) is odata21a's FileStreamWriter, made over a path and a mode
 
-    /// <summary>088's StringUtil2.xR at the same calls: a response body as text, one character a byte (Latin-1).</summary>
+    /// <summary>088's StringUtil2.xR at the same calls: a response body as text, one character a byte (Latin-1, as
+    /// StringHelper.FromBytes).</summary>
     internal static class ResponseDecoder {
-        public static string l(byte[] data) { return Encoding.Latin1.GetString(data ?? Buffers.Empty2); }
+        public static string l(byte[] data) { return StringHelper.FromBytes(data ?? Buffers.Empty2); }
     }
 
     /// <summary>088's CertificateHelper as OAuthClient calls it: o the RSA private key of a certificate (088's k), qq a file's
@@ -180,12 +181,8 @@ namespace ODataProvider {
             }
         }
 
-        // 088's CryptoFactory.Le: the hash of the data by the algorithm's name ("SHA256")
-        public static byte[] Ig(string algorithm, byte[] data) {
-            using (HashAlgorithm hash = (HashAlgorithm)CryptoConfig.CreateFromName(algorithm)) {
-                return hash.ComputeHash(data);
-            }
-        }
+        // 088's CryptoFactory.Le: the hash of the data by the algorithm's name ("SHA256"), HashUtil.ComputeHash
+        public static byte[] Ig(string algorithm, byte[] data) { return HashUtil.ComputeHash(algorithm, data); }
     }
 
     internal sealed partial class Envelope {
@@ -229,8 +226,8 @@ namespace ODataProvider {
         // 088's StringUtil2.xj: hex text as bytes
         public static byte[] Wl(string hex) { return Convert.FromHexString(hex.Trim()); }
 
-        // 088's StringUtil2.R: bytes as Base64 text
-        public static string WriteBigEndian(byte[] data) { return Convert.ToBase64String(data); }
+        // 088's StringUtil2.R: bytes as Base64 text (StringUtil.IC)
+        public static string WriteBigEndian(byte[] data) { return StringUtil.IC(data); }
 
         // 088's StringUtil2.xG: a URL-encoded query value decoded
         public static string Ws(string text) { return Uri.UnescapeDataString((text ?? "").Replace('+', ' ')); }
@@ -311,8 +308,8 @@ namespace ODataProvider {
         // 088's FileReadStream2(TempFile): the file of a path
         public FileInputStream(SchemaPath file) : this(file.K()) { }
 
-        // 088's FileReadStream2 read into the whole buffer: the count read, 0 at the end
-        public int JI(byte[] buffer) { return Read(buffer, 0, buffer.Length); }
+        // 088's FileReadStream2 read into the whole buffer: the count read, 0 at the end (ByteSink.ReadAll)
+        public int JI(byte[] buffer) { return ReadAll(buffer); }
     }
 
     internal sealed partial class SchemaPath {
