@@ -85,7 +85,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>A resource that its owner frees when the enumeration ends.</summary>
-	internal interface DisposableResource
+	internal partial interface DisposableResource
 	{
 	}
 

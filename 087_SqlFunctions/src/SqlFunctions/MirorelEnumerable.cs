@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace SqlFunctions
 {
 	/// <summary>Enumerable wrapper around an MIRORELIterator.</summary>
-	internal sealed class MirorelEnumerable : DisposableResource, System.Collections.Generic.IEnumerable<DataRow2>
+	internal sealed partial class MirorelEnumerable : DisposableResource, System.Collections.Generic.IEnumerable<DataRow2>
 	{
 		private MirorelIterator iterator;
 

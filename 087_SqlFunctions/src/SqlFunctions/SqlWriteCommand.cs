@@ -126,14 +126,14 @@ namespace SqlFunctions
 
         private void ExecuteOperation(ParallelPageProvider.JobContext c)
         {
-            if (c.Operation is OperationBase)
+            if (c.State is OperationBase)
             {
-                this.ExecuteApiOperation((OperationBase)c.Operation, c);
+                this.ExecuteApiOperation((OperationBase)c.State, c);
                 return;
             }
-            if (c.Operation is string)
+            if (c.State is string)
             {
-                this.ExecuteScript((string)c.Operation, c);
+                this.ExecuteScript((string)c.State, c);
                 return;
             }
             throw ErrorFactory2.CreateException("CoreException", "Unsupported operation.", new object[0]);
