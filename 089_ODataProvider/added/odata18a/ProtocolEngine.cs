@@ -13,7 +13,7 @@ namespace ODataProvider {
         // 088's ChannelBase.cjz: the local host as set (TcpServerBase writes it)
         protected internal string O = "";
 
-        // 088's ChannelBase.TraceSwitch: the engine's socket (null until one is made; TcpConnection, out, implements IConnection)
+        // 088's ChannelBase.TraceSwitch: the engine's socket (null until one is made; TcpConnection implements IConnection)
         protected internal IConnection BlockingPolicy;
 
         private int localPort;
@@ -97,7 +97,7 @@ namespace ODataProvider {
         public void qU(Exception error) { pendingError = error == null ? null : error as ProtocolException ?? new ProtocolException(error); }
     }
 
-    // the engine's socket as TcpConnection (out) is one: it has SetLocalHost(string)
+    // the engine's socket as TcpConnection is one: it has SetLocalHost(string)
     internal partial interface IConnection {
         void SetLocalHost(string host);
     }

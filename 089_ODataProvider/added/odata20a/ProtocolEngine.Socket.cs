@@ -69,7 +69,7 @@ namespace ODataProvider {
         public void TG(bool value) { secure = value; }
 
         // 088's ChannelBase.O: the error kept for the end of the action (qU keeps it)
-        protected internal ProtocolException hdw { get { return pendingError; } }
+        protected internal ProtocolException hdw { get { return pendingError; } set { pendingError = value; } }
 
         // 088's ChannelBase.J: throws the kept error once
         public void y() {

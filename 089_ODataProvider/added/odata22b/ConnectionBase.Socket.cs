@@ -47,7 +47,7 @@ namespace ODataProvider {
         }
     }
 
-    // An accepted socket as the engine's IConnection (TcpConnection, still out, is the full one): 088's
+    // An accepted socket as the engine's IConnection (TcpConnection is the full one): 088's
     // BufferedSocketConnection.SendRange, the bytes sent whole; the local host is the socket's own
     internal sealed class AcceptedSocket : IConnection {
         public readonly Socket Socket;
