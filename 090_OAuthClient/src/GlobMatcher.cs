@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// Wildcards: '*' any run, '?' one char, &lt;a-z&gt; a range; '^' is declared but not matched
 	/// here.
 	/// </summary>
-	internal class GlobMatcher
+	internal partial class GlobMatcher
 	{	
 		internal static char NegationChar = '^';
 		internal static char RangeStartChar = '<';

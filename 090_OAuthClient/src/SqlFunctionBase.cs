@@ -6,7 +6,7 @@ namespace OAuthClient
 	/// Base class for built-in SQL functions, which are client-evaluated and non-aggregate unless
 	/// overridden.
 	/// </summary>
-	internal abstract class SqlFunctionBase : IFunction
+	internal abstract partial class SqlFunctionBase : IFunction
 	{
 		private readonly string name;
 
