@@ -35,9 +35,6 @@ namespace ODataProvider {
         // 088's ChannelBase.SendBytes(data, mode): the bytes sent over the accepted socket
         public void Un(byte[] data, int mode) { qF(data); }
 
-        // 088's ChannelBase.LengthOf: a text's length, 0 for none
-        public int X(string text) { return text == null ? 0 : text.Length; }
-
         // 088's ChannelBase.CloseSocket: the accepted socket shut, which ends ReceiveLoop (it tells the close)
         public override void Lq() {
             if (BlockingPolicy is AcceptedSocket accepted) {
@@ -49,5 +46,10 @@ namespace ODataProvider {
                 accepted.Socket.Close();
             }
         }
+    }
+
+    internal abstract partial class ProtocolEngine {
+        // 088's ChannelBase.LengthOf: a text's length, 0 for none (OftpSession's and OftpSession2's, one for both bases)
+        public int X(string text) { return text == null ? 0 : text.Length; }
     }
 }

@@ -36,7 +36,6 @@ namespace ODataProvider {
         // 088's ChannelBase.WH: the bytes sent over the connection
         public void A(byte[] data) { Wo(data); }
 
-        // 088's ChannelBase.LengthOf: a text's length, 0 for none
-        public int X(string text) { return text == null ? 0 : text.Length; }
+        // 088's ChannelBase.LengthOf (X) is ProtocolEngine's, as ConnectionBase's (added/odata23a/ConnectionBase.Oftp.cs)
     }
 }

@@ -13,14 +13,8 @@ namespace ODataProvider {
     }
 
     internal static partial class StringHelper {
-        // 088's StringUtil2.ReadNumber (k): the big-endian number in count bytes (the OFTP packet's length)
-        public static int MV(byte[] data, int offset, int count) {
-            int value = 0;
-            for (int k = 0; k < count; k++) {
-                value = (value << 8) | data[offset + k];
-            }
-            return value;
-        }
+        // 088's StringUtil2.ReadNumber (k): the big-endian number in count bytes (the OFTP packet's length), as PgpNames.ReadBigEndian (odata19a)
+        public static int MV(byte[] data, int offset, int count) { return PgpNames.ReadBigEndian(data, offset, count); }
     }
 
     internal static partial class RandomBytes {
