@@ -128,12 +128,6 @@ namespace DataAccess
 			return container;
 		}
 
-		private static string Required(string value, string name)
-		{
-			if (string.IsNullOrEmpty(value)) throw new EdiException(604, name + " must be specified when calling this method.");
-			return value;
-		}
-
 		private static string Query(string name, string value) { return value.Length > 0 ? "&" + name + "=" + System.Uri.EscapeDataString(value) : ""; }
 
 		// 090's BlobServiceClient.BuildUrl: the blob name's slashes kept, its other characters escaped; the SAS token appended

@@ -172,12 +172,6 @@ namespace DataAccess
 			return json.TryGetProperty(name, out System.Text.Json.JsonElement value) && value.ValueKind == System.Text.Json.JsonValueKind.String ? value.GetString() : null;
 		}
 
-		private static string Required(string value, string name)
-		{
-			if (string.IsNullOrEmpty(value)) throw new EdiException(604, name + " must be specified when calling this method.");
-			return value;
-		}
-
 		// the file name URL-encoded with its slashes kept, as B2 takes it
 		private static string Encode(string name) { return string.Join("/", System.Array.ConvertAll(name.Split('/'), System.Uri.EscapeDataString)); }
 

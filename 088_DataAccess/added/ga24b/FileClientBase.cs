@@ -104,12 +104,6 @@ namespace DataAccess
 			public static void SplitPath(string path, ByteBuffer2 head, ByteBuffer2 tail, bool fromStart) { DavClientBase.TransferClient.SplitPath(path, head, tail, fromStart); }
 		}
 
-		private string Required(string value, string name)
-		{
-			if (string.IsNullOrEmpty(value)) throw new EdiException(604, name + " must be specified when calling this method.");
-			return value;
-		}
-
 		// 090's FileServiceClient.NormalizePath: a leading "/", no trailing one
 		private static string Normalize(string path)
 		{

@@ -3,8 +3,19 @@ namespace DataAccess
 	internal partial class EmptyBytes
 	{
 		// 090's Compare (CloudFileClient's, B2ApiClient's base): the ordinal order of two texts (WebDavFileSystem tests a status
-		// code against "404", BucketFileSystem a path against "/" and an action against "start")
-		public int Y(string first, string second) { return string.CompareOrdinal(first, second); }
+		// code against "404", BucketFileSystem a path against "/" and an action against "start"), as StringUtil.IZ
+		public int Y(string first, string second) { return StringUtil.IZ(first, second); }
+	}
+
+	internal partial class ComponentBase
+	{
+		// 090's CloudFileClient/B2ApiClient/FileServiceClient/BlobServiceClient argument check: the value, else error 604 naming
+		// the argument (BlobClientBase, BucketClientBase and FileClientBase share it)
+		protected internal static string Required(string value, string name)
+		{
+			if (string.IsNullOrEmpty(value)) throw new EdiException(604, name + " must be specified when calling this method.");
+			return value;
+		}
 	}
 
 	internal sealed partial class ByteBuffer2
