@@ -121,10 +121,10 @@ namespace DataAccess
 			public static void SplitPath(string path, ByteBuffer2 head, ByteBuffer2 tail, bool fromStart) { DavClientBase.TransferClient.SplitPath(path, head, tail, fromStart); }
 		}
 
-		// 090's BlobServiceClient.CheckContainer
+		// 090's BlobServiceClient.CheckContainer (its error 604 and text)
 		private string Container()
 		{
-			if (container.Length == 0) throw new EdiException(202, "Container must be specified.");
+			if (container.Length == 0) throw new EdiException(604, "The Container property must be set before calling this method.");
 			return container;
 		}
 
