@@ -39,7 +39,7 @@ namespace ODataProvider {
     /// <summary>An attribute of the element that the XML reader just read (ComponentWrapper's GetHeaderName, ...Value,
     /// ...Prefix and ...Owner): A its local name, Q its namespace, t its prefix, u its value (MetadataParser reads
     /// GetHeaderOwner as the attribute's value: EntityType, Name, ...).</summary>
-    internal class XmlAttributeInfo {
+    internal partial class XmlAttributeInfo {
         private readonly string name;
         private readonly string ns;
         private readonly string prefix;

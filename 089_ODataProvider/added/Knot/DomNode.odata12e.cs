@@ -251,7 +251,7 @@ namespace ODataProvider {
 
     /// <summary>An attribute of an element (087's ConfigAttribute): its name, namespace, prefix and value, in the order
     /// MarkupParser gives them.</summary>
-    internal sealed class AttributeInfo {
+    internal sealed partial class AttributeInfo {
         private readonly string name;
         private readonly string namespaceUri;
         private readonly string prefix;

@@ -3,14 +3,14 @@
 // the owner and context it is made with, ResetBuffers (its state emptied), and P, the comparison of two texts character for
 // character (entity references such as "&#x", algorithm names such as "AES256GCM").
 namespace ODataProvider {
-    internal class XmlProcessorBase {
+    internal partial class XmlProcessorBase {
         protected readonly object owner;
         protected readonly object context;
 
-        protected XmlProcessorBase() {
+        public XmlProcessorBase() {
         }
 
-        protected XmlProcessorBase(object owner, object context) {
+        public XmlProcessorBase(object owner, object context) {
             this.owner = owner;
             this.context = context;
         }

@@ -9,9 +9,9 @@ namespace ODataProvider {
         /// <summary>hdr: the process-wide FIPS switch (SecretKeyPacket refuses ElGamal while it is set), 088's EmptyBytes.hmp.</summary>
         public static bool hdr;
 
-        // 088's EmptyBytes.Qj: a setting asked ("Name") or set ("Name=value"); ApplyProperty (added/odata22d) knows them
+        // 088's EmptyBytes.Qj: a setting asked ("Name") or set ("Name=value"); GetSetProperty (added/odata25a), then ApplyProperty (added/odata22d) knows them
         protected internal virtual string FL(ArgumentReader request) {
-            return ApplyProperty(request);
+            return GetSetProperty(request);
         }
     }
 

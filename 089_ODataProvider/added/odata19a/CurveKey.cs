@@ -17,7 +17,7 @@ namespace ODataProvider {
         public byte[] W;
     }
 
-    internal sealed class CurveKey {
+    internal sealed partial class CurveKey {
         public int CurveId;
         public byte[] PublicKey;
         public byte[] PointX;

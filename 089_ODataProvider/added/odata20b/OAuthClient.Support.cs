@@ -167,7 +167,7 @@ namespace ODataProvider {
 
     /// <summary>088's CertificateHelper as OAuthClient calls it: o the RSA private key of a certificate (088's k), qq a file's
     /// bytes (088's jA).</summary>
-    internal static class CertificateHelper {
+    internal static partial class CertificateHelper {
         public static object o(Envelope certificate) { return certificate.PrivateKey(); }
 
         public static byte[] qq(string path) { return File.ReadAllBytes(path); }

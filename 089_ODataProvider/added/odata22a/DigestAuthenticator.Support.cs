@@ -44,7 +44,7 @@ namespace ODataProvider {
     }
 
     // 088's OptionPair: the name=value fields of a challenge
-    internal static class HeaderParameter {
+    internal sealed partial class HeaderParameter {
         // 088's OptionPair.ParseParameterList: fields split at the separator outside quotes, names and values trimmed, the
         // quotes around a value dropped
         public static ObjectList2 N(string text, char separator) {

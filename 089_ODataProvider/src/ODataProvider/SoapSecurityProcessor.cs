@@ -5,7 +5,7 @@ namespace ODataProvider
 /// <summary>
 /// Processes incoming SOAP messages secured with WS-Security.
 /// </summary>
-internal sealed class SoapSecurityProcessor : Buffers
+internal sealed partial class SoapSecurityProcessor : Buffers
 {
 	/// <summary>
 	/// Initializes a new instance.
@@ -1192,7 +1192,7 @@ internal sealed class SoapSecurityProcessor : Buffers
 			}
 			keyId = StringHelper.Sy(keyId, 1);
 		}
-		global::ByteBuffer key = new global::ByteBuffer();
+		ByteBuffer key = new ByteBuffer();
 		int keyIndex = -1;
 		for (int index = 0; index < encryptedKeyIds.Count; index++)
 		{
@@ -1202,7 +1202,7 @@ internal sealed class SoapSecurityProcessor : Buffers
 				{
 					keyIndex = index;
 				}
-				key = (global::ByteBuffer) decryptedKeys[index];
+				key = (ByteBuffer) decryptedKeys[index];
 				if (key == null)
 				{
 					LogDebug("Decrypting Key: " + keyId);
@@ -1219,7 +1219,7 @@ internal sealed class SoapSecurityProcessor : Buffers
 							Fail(1238, "Cannot decrypt key. No certificate is specified.");
 						}
 					}
-					key = new global::ByteBuffer();
+					key = new ByteBuffer();
 					try
 					{
 						LogDebug("doDecryptKey now");
@@ -1296,7 +1296,7 @@ internal sealed class SoapSecurityProcessor : Buffers
 			if (StringHelper.ia(keyId) && decryptedKeys.Count > 0)
 			{
 				keyIndex = 0;
-				key = (global::ByteBuffer) decryptedKeys[0];
+				key = (ByteBuffer) decryptedKeys[0];
 			}
 			else
 			{
@@ -1349,7 +1349,7 @@ internal sealed class SoapSecurityProcessor : Buffers
 		}
 		return "";
 	}
-	private void DecryptKey(UcX encryptedKey, Envelope cert, string algorithm, global::ByteBuffer key)
+	private void DecryptKey(UcX encryptedKey, Envelope cert, string algorithm, ByteBuffer key)
 	{
 		if (!StringHelper.ia(encryptedKey.A) && IsKeyWrapAlgorithm(encryptedKey.A))
 		{
@@ -1363,7 +1363,7 @@ internal sealed class SoapSecurityProcessor : Buffers
 		}
 		XmlSignatureHelper.H(encryptedKey.y, encryptedKey.U, cert, encryptedKey.m, encryptedKey.P, key);
 	}
-	private void DecryptKeyAgreement(UcX encryptedKey, Envelope cert, string algorithm, global::ByteBuffer key)
+	private void DecryptKeyAgreement(UcX encryptedKey, Envelope cert, string algorithm, ByteBuffer key)
 	{
 		byte[] publicKeyData = StringHelper.l(encryptedKey.c);
 		PrivateKey originatorKey = new PrivateKey();
