@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// The crypto components' data buffer (RsaSigner's input data and digest, RandomBytesGenerator's output, CryptoHelpers'
 	/// ConvertEncoding source and target), written from its callers (connect16): bytes held in full, set, read and counted.
 	/// </summary>
-	internal sealed class ChunkBuffer
+	internal sealed partial class ChunkBuffer
 	{
 		private byte[] data = new byte[0];
 

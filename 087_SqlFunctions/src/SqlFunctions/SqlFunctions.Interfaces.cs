@@ -7,7 +7,7 @@ namespace SqlFunctions
     /// As an ICryptoTransform and IDisposable, instances should be disposed after use. GetKeyBytes
     /// and SetKeyBytes let callers read or replace the key.
     /// </summary>
-    internal interface IAuthTagTransform : ICryptoTransform, IDisposable {
+    internal partial interface IAuthTagTransform : ICryptoTransform, IDisposable {
         byte[] GetKeyBytes();
         void SetKeyBytes(byte[] key);
     }
