@@ -315,7 +315,7 @@ namespace SqlFunctions
         public static string GetContextOrCredentialsNames(object context, object credentials)
         {
             string res = GetContextAttrNames(context);
-            if (ByteUtility.IsNullOrEmpty(res))
+            if (ByteUtility.vp(res))
             {
                 res = GetCredentialsAttrNames(credentials);
             }
