@@ -92,13 +92,7 @@ namespace DataAccess
 			if (blobType < 0 || blobType > 2) throw new EdiException(202, "BlobType must be 0, 1, or 2.");
 			if (blobType == 1 && (pageBlobSize < 0 || pageBlobSize % 512 > 0))
 				throw new EdiException(202, "When creating a page blob, PageBlobSize must be greater than or equal to 0, and a multiple of 512.");
-			byte[] body = null;
-			if (blobType == 0)
-			{
-				var data = new System.IO.MemoryStream();
-				if (cjj != null) { byte[] chunk = new byte[8192]; for (int n; (n = cjj.Read(chunk, 0, chunk.Length)) > 0;) data.Write(chunk, 0, n); }
-				body = data.ToArray();
-			}
+			byte[] body = blobType == 0 ? RequestStreamBytes() : null;
 			string headers = "x-ms-blob-type: " + (blobType == 0 ? "BlockBlob" : blobType == 1 ? "PageBlob" : "AppendBlob") + "\r\n"
 				+ (blobType == 1 ? "x-ms-blob-content-length: " + pageBlobSize + "\r\n" : "") + (Overwrite ? "" : "If-None-Match: *\r\n");
 			Send("PUT", Url(Container(), blob, ""), headers, body);

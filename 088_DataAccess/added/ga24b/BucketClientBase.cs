@@ -114,9 +114,7 @@ namespace DataAccess
 		public string V(string bucketId, string fileName)
 		{
 			var uploadUrl = Api("b2_get_upload_url", new System.Collections.Generic.Dictionary<string, object> { ["bucketId"] = Required(bucketId, "BucketId") });
-			var data = new System.IO.MemoryStream();
-			if (cjj != null) { byte[] chunk = new byte[8192]; for (int n; (n = cjj.Read(chunk, 0, chunk.Length)) > 0;) data.Write(chunk, 0, n); }
-			byte[] body = data.ToArray();
+			byte[] body = RequestStreamBytes();
 			string headers = "X-Bz-File-Name: " + Encode(Required(fileName, "FileName")) + "\r\nX-Bz-Content-Sha1: "
 				+ System.Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(body)).ToLowerInvariant() + "\r\n";
 			return Request(uploadUrl.GetProperty("uploadUrl").GetString(), 2, body, uploadUrl.GetProperty("authorizationToken").GetString(), headers, "b2/x-auto")

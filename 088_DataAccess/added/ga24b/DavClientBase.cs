@@ -69,7 +69,8 @@ namespace DataAccess
 			Write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"attributes\"\r\n\r\n");
 			Write(System.Text.Json.JsonSerializer.Serialize(new { name = fileName, parent = new { id = StripPrefix(parentId) } }));
 			Write("\r\n--" + boundary + "\r\nContent-Disposition: form-data; name=\"file\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
-			if (cjj != null) { byte[] chunk = new byte[8192]; for (int n; (n = cjj.Read(chunk, 0, chunk.Length)) > 0;) body.Write(chunk, 0, n); }
+			byte[] content = RequestStreamBytes();
+			body.Write(content, 0, content.Length);
 			Write("\r\n--" + boundary + "--\r\n");
 			using var json = Send("https://upload.box.com/api/2.0/files/content", 2, body.ToArray(), "multipart/form-data; boundary=" + boundary);
 			return PropertyEntry.Parse(json.RootElement.GetProperty("entries")[0]).J();

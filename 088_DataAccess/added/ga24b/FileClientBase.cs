@@ -78,11 +78,10 @@ namespace DataAccess
 		public string LL(string path)
 		{
 			string normalized = Normalize(Required(path, "NewFilePath"));
-			var data = new System.IO.MemoryStream();
-			if (cjj != null) { byte[] chunk = new byte[8192]; for (int n; (n = cjj.Read(chunk, 0, chunk.Length)) > 0;) data.Write(chunk, 0, n); }
+			byte[] data = RequestStreamBytes();
 			Send("PUT", Url(shareName, normalized, ""), "x-ms-type: file\r\nx-ms-content-length: " + data.Length + "\r\n", null);
 			if (data.Length > 0)
-				Send("PUT", Url(shareName, normalized, "comp=range"), "x-ms-write: update\r\nx-ms-range: bytes=0-" + (data.Length - 1) + "\r\n", data.ToArray());
+				Send("PUT", Url(shareName, normalized, "comp=range"), "x-ms-write: update\r\nx-ms-range: bytes=0-" + (data.Length - 1) + "\r\n", data);
 			return normalized;
 		}
 

@@ -40,6 +40,17 @@ namespace DataAccess
 
 		public virtual void vP(DataStream stream) { cjj = stream; }
 
+		// the rest of the request stream's bytes (none without one), read in blocks of the buffer size: eX's body when none is
+		// given, and the ga24b clients' upload (signed, hashed or wrapped before it is sent)
+		protected internal byte[] RequestStreamBytes()
+		{
+			var buffer = new System.IO.MemoryStream();
+			if (cjj == null) return buffer.ToArray();
+			byte[] chunk = new byte[bufferSize > 0 ? bufferSize : 8192];
+			for (int n; (n = cjj.Read(chunk, 0, chunk.Length)) > 0;) buffer.Write(chunk, 0, n);
+			return buffer.ToArray();
+		}
+
 		public bool cL() { return closeRequestStream; }
 
 		// WebSocketClient's eP (the stream received data goes to) and tL (sends a stream, closed at the end or not)
@@ -424,10 +435,7 @@ namespace DataAccess
 				byte[] body = ces;
 				if ((body == null || body.Length == 0) && cjj != null)
 				{
-					var buffer = new System.IO.MemoryStream();
-					byte[] chunk = new byte[bufferSize > 0 ? bufferSize : 8192];
-					for (int n; (n = cjj.Read(chunk, 0, chunk.Length)) > 0;) buffer.Write(chunk, 0, n);
-					body = buffer.ToArray();
+					body = RequestStreamBytes();
 					if (closeRequestStream) cjj.Close();
 				}
 				if (body != null && (body.Length > 0 || action == 2 || action == 5)) request.Content = new System.Net.Http.ByteArrayContent(body);
