@@ -7,13 +7,6 @@ namespace DataAccess
 	// through their common base and signer)
 	internal static class AzureStorageRequest
 	{
-		internal static string ResponseHeader(ComponentBase client, string name)
-		{
-			foreach (string line in client.GetResponseHeaders().Split("\r\n"))
-				if (line.StartsWith(name + ":", System.StringComparison.OrdinalIgnoreCase)) return line.Substring(name.Length + 1).Trim();
-			return "";
-		}
-
 		// 090's FileServiceClient/BlobServiceClient request step: x-ms-version and x-ms-date, the Shared Key Authorization when
 		// the account key is set, over eX; the XML of the answer (empty for none)
 		internal static XmlDocument Send(ComponentBase client, string account, string key, string method, string requestUrl, string headers, byte[] body)

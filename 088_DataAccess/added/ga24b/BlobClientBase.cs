@@ -105,7 +105,7 @@ namespace DataAccess
 			string source = Url(Container(), Required(sourceBlob, "SrcBlob"), "");
 			string target = Url(string.IsNullOrEmpty(destinationContainer) ? container : destinationContainer, Required(destinationBlob, "DestBlob"), "");
 			Send("PUT", target, "x-ms-copy-source: " + source + "\r\n" + (Overwrite ? "" : "If-None-Match: *\r\n"), null);
-			return AzureStorageRequest.ResponseHeader(this, "x-ms-copy-status") == "pending" ? AzureStorageRequest.ResponseHeader(this, "x-ms-copy-id") : "";
+			return StringUtil2.FindHeader(GetResponseHeaders(), "x-ms-copy-status") == "pending" ? StringUtil2.FindHeader(GetResponseHeaders(), "x-ms-copy-id") : "";
 		}
 
 		// TransferClient.SplitPath for BlobFileSystem's calls, as DavClientBase's (TransferClient.cs is still out of the build);

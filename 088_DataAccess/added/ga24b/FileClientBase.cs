@@ -125,7 +125,8 @@ namespace DataAccess
 			return query.Length > 0 ? url + "?" + query : url.ToString();
 		}
 
-		private string ResponseHeader(string name) { return AzureStorageRequest.ResponseHeader(this, name); }
+		// a header of the last response ("" when missing)
+		private string ResponseHeader(string name) { return StringUtil2.FindHeader(GetResponseHeaders(), name); }
 
 		private XmlDocument Send(string method, string requestUrl, string headers, byte[] body)
 		{
