@@ -62,7 +62,7 @@ namespace DataAccess
 		// 090's CloudFileClient.CreateFile: uploads the request stream (vP) as a new file of the folder, returns its id
 		public string b(string fileName, string parentId)
 		{
-			if (string.IsNullOrEmpty(fileName)) throw new EdiException(604, "FileName must be specified when calling this method.");
+			Required(fileName, "FileName");
 			string boundary = "----" + System.Guid.NewGuid().ToString("N");
 			var body = new System.IO.MemoryStream();
 			void Write(string text) { byte[] bytes = Encoding.UTF8.GetBytes(text); body.Write(bytes, 0, bytes.Length); }
@@ -79,7 +79,7 @@ namespace DataAccess
 		// 090's CloudFileClient.CreateFolder: a new folder of the parent, returns its id
 		public string C(string folderName, string parentId)
 		{
-			if (string.IsNullOrEmpty(folderName)) throw new EdiException(604, "FolderName must be specified when calling this method.");
+			Required(folderName, "FolderName");
 			byte[] body = System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(new { name = folderName, parent = new { id = StripPrefix(parentId) } });
 			using var json = Send("https://api.box.com/2.0/folders", 2, body, "application/json");
 			return PropertyEntry.Parse(json.RootElement).J();
