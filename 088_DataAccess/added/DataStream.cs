@@ -54,6 +54,26 @@ namespace DataAccess
 		public virtual int NQ(byte[] a, int b, int c) { return Read(a, b, c); }
 		public virtual int rG(byte[] a) { return NQ(a, 0, a.Length); }
 
+		/// <summary>The rest of the stream read in blocks of blockSize into target (the knot's CMS, S/MIME and OFTP filters
+		/// read their whole input so).</summary>
+		internal void CopyToEnd(Stream target, int blockSize = 65536)
+		{
+			byte[] block = new byte[blockSize];
+			int read;
+			while ((read = Read(block, 0, block.Length)) > 0)
+			{
+				target.Write(block, 0, read);
+			}
+		}
+
+		/// <summary>The rest of the stream's bytes (CopyToEnd into memory).</summary>
+		internal byte[] ReadToEndBytes(int blockSize = 65536)
+		{
+			MemoryStream buffer = new MemoryStream();
+			CopyToEnd(buffer, blockSize);
+			return buffer.ToArray();
+		}
+
 		/// <summary>Bytes left to read without blocking: what a seekable stream still holds, else 0.</summary>
 		public virtual int Available() { return InnerStream != null && InnerStream.CanSeek ? (int) (InnerStream.Length - InnerStream.Position) : 0; }
 		public virtual int uP() { return Available(); }

@@ -199,14 +199,7 @@ namespace DataAccess
 		{
 			if (inputStream != null)
 			{
-				MemoryStream buffer = new MemoryStream();
-				byte[] block = new byte[65536];
-				int read;
-				while ((read = inputStream.Read(block, 0, block.Length)) > 0)
-				{
-					buffer.Write(block, 0, read);
-				}
-				data = buffer.ToArray();
+				data = inputStream.ReadToEndBytes();
 			}
 			else if (inputFile.Length > 0)
 			{

@@ -498,18 +498,7 @@ namespace DataAccess
 
 		private static byte[] ReadAll(DataStream stream)
 		{
-			MemoryStream data = new MemoryStream();
-			if (stream == null)
-			{
-				return data.ToArray();
-			}
-			byte[] block = new byte[65536];
-			int read;
-			while ((read = stream.Read(block, 0, block.Length)) > 0)
-			{
-				data.Write(block, 0, read);
-			}
-			return data.ToArray();
+			return stream == null ? Array.Empty<byte>() : stream.ReadToEndBytes();
 		}
 	}
 }

@@ -79,14 +79,7 @@ namespace DataAccess
 		// switches say (the sessions decompress a decrypted file so) (OftpSession2: i)
 		public void ProcessHeader(string header, DataStream input)
 		{
-			MemoryStream data = new MemoryStream();
-			byte[] block = new byte[65536];
-			int read;
-			while ((read = input.Read(block, 0, block.Length)) > 0)
-			{
-				data.Write(block, 0, read);
-			}
-			Process(data.ToArray(), (header ?? "").IndexOf("compressed-data", System.StringComparison.OrdinalIgnoreCase) >= 0);
+			Process(input.ReadToEndBytes(), (header ?? "").IndexOf("compressed-data", System.StringComparison.OrdinalIgnoreCase) >= 0);
 		}
 		public void i(string header, DataStream input) { ProcessHeader(header, input); }
 

@@ -44,11 +44,7 @@ namespace DataAccess
 		// given, and the ga24b clients' upload (signed, hashed or wrapped before it is sent)
 		protected internal byte[] RequestStreamBytes()
 		{
-			var buffer = new System.IO.MemoryStream();
-			if (cjj == null) return buffer.ToArray();
-			byte[] chunk = new byte[bufferSize > 0 ? bufferSize : 8192];
-			for (int n; (n = cjj.Read(chunk, 0, chunk.Length)) > 0;) buffer.Write(chunk, 0, n);
-			return buffer.ToArray();
+			return cjj == null ? System.Array.Empty<byte>() : cjj.ReadToEndBytes(bufferSize > 0 ? bufferSize : 8192);
 		}
 
 		public bool cL() { return closeRequestStream; }

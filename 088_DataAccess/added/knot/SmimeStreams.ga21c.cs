@@ -227,12 +227,7 @@ namespace DataAccess
 		protected override byte[] Build()
 		{
 			MemoryStream content = new MemoryStream();
-			byte[] block = new byte[65536];
-			int read;
-			while ((read = source.Read(block, 0, block.Length)) > 0)
-			{
-				content.Write(block, 0, read);
-			}
+			source.CopyToEnd(content);
 			HashSpec spec = GetHashSpec(hashAlgorithm);
 			SignedDocument document = new SignedDocument();
 			document.Version.Value = 1;
@@ -418,12 +413,7 @@ namespace DataAccess
 				byte[] bytes = StringUtil2.xu(text);
 				content.Write(bytes, 0, bytes.Length);
 			}
-			byte[] block = new byte[65536];
-			int read;
-			while ((read = source.Read(block, 0, block.Length)) > 0)
-			{
-				content.Write(block, 0, read);
-			}
+			source.CopyToEnd(content);
 			CmsEnvelopedDataGenerator generator = new CmsEnvelopedDataGenerator();
 			for (int k = 0; k < recipientCount && k < recipients.Count; k++)
 			{
