@@ -54,14 +54,9 @@ namespace DataAccess
 		// 087's HttpRequestBuilder.Proxy and HttpClientSession.Firewall; the bypass list is the "ProxyExceptionsList" setting (pa).
 		private IWebProxy Proxy()
 		{
-			if (firewallHost.Length > 0 && firewallType > 0)
-			{
-				string kind = firewallType == 2 ? "socks4" : firewallType == 3 ? "socks5" : "http";
-				WebProxy firewall = new WebProxy(new Uri(kind + "://" + firewallHost + ":" + (firewallPort > 0 ? firewallPort : firewallType == 1 ? 80 : 1080)));
-				if (firewallUser.Length > 0)
-					firewall.Credentials = new NetworkCredential(firewallUser, firewallPassword);
+			WebProxy firewall = HttpFirewall.Proxy(firewallHost, firewallType, firewallPort, firewallUser, firewallPassword);
+			if (firewall != null)
 				return firewall;
-			}
 			if (proxyServer.Length == 0)
 				return null;
 			string exceptions;
@@ -70,6 +65,23 @@ namespace DataAccess
 			if (proxyUser.Length > 0 && proxyScheme != 3)
 				proxy.Credentials = new NetworkCredential(proxyUser, proxyPassword);
 			return proxy;
+		}
+	}
+
+	// 087's HttpClientSession.Firewall, shared by HttpDownloader, CredentialRetriever and LegacyBase's storage client: the
+	// firewall of that type (1 tunnel, 2 SOCKS4, 3 SOCKS5) at host and port (80 for a tunnel, else 1080, when 0) with its
+	// credentials when a user is set; null when no host or type is set
+	internal static class HttpFirewall
+	{
+		internal static WebProxy Proxy(string host, int type, int port, string user, string password)
+		{
+			if (host.Length == 0 || type <= 0)
+				return null;
+			string kind = type == 2 ? "socks4" : type == 3 ? "socks5" : "http";
+			WebProxy firewall = new WebProxy(new Uri(kind + "://" + host + ":" + (port > 0 ? port : type == 1 ? 80 : 1080)));
+			if (user.Length > 0)
+				firewall.Credentials = new NetworkCredential(user, password);
+			return firewall;
 		}
 	}
 }

@@ -189,14 +189,9 @@ namespace DataAccess
 		/// <summary>The firewall when one is set (tunnel, SOCKS4, SOCKS5), else the proxy server, else the system's when asked.</summary>
 		private IWebProxy Proxy()
 		{
-			if (firewallHost.Length > 0 && firewallType > 0)
+			WebProxy firewall = HttpFirewall.Proxy(firewallHost, firewallType, firewallPort, firewallUser, firewallPassword);
+			if (firewall != null)
 			{
-				string kind = firewallType == 2 ? "socks4" : firewallType == 3 ? "socks5" : "http";
-				WebProxy firewall = new WebProxy(new Uri(kind + "://" + firewallHost + ":" + (firewallPort > 0 ? firewallPort : firewallType == 1 ? 80 : 1080)));
-				if (firewallUser.Length > 0)
-				{
-					firewall.Credentials = new NetworkCredential(firewallUser, firewallPassword);
-				}
 				return firewall;
 			}
 			if (proxyServer.Length == 0)
