@@ -46,7 +46,7 @@ namespace ODataProvider {
     // 088's OptionPair: the name=value fields of a challenge
     internal sealed partial class HeaderParameter {
         // 088's OptionPair.ParseParameterList: fields split at the separator outside quotes, names and values trimmed, the
-        // quotes around a value dropped
+        // quotes around a value dropped (HttpHeaders.H)
         public static ObjectList2 N(string text, char separator) {
             ObjectList2 fields = new ObjectList2();
             int start = 0;
@@ -59,10 +59,7 @@ namespace ODataProvider {
                     string field = text.Substring(start, k - start);
                     int equals = field.IndexOf('=');
                     if (equals > 0) {
-                        string value = field.Substring(equals + 1).Trim();
-                        if (value.Length >= 2 && value[0] == '"' && value[value.Length - 1] == '"') {
-                            value = value.Substring(1, value.Length - 2);
-                        }
+                        string value = HttpHeaders.H(field.Substring(equals + 1).Trim());
                         fields.Add(new KeyValuePair<string, string>(field.Substring(0, equals).Trim(), value));
                     }
                     start = k + 1;
