@@ -67,13 +67,14 @@ namespace ODataProvider {
                 XmlNode agreement = XmlSignatureHelper.E(key, "AgreementMethod", Enc);
                 XmlNode derivation = XmlSignatureHelper.E(agreement, "KeyDerivationMethod", Enc11);
                 XmlNode originator = XmlSignatureHelper.E(agreement, "OriginatorKeyInfo", Enc);
+                string curve = XmlSignatureHelper.R(originator, "NamedCurve", Dsig11, "URI");
                 return new UcX {
                     A = XmlSignatureHelper.R(key, "EncryptionMethod", Enc, "Algorithm"),
                     Q = XmlSignatureHelper.l(agreement, "Algorithm"),
                     r = XmlSignatureHelper.l(derivation, "Algorithm"),
                     T = XmlSignatureHelper.R(derivation, "DigestMethod", "http://www.w3.org/2000/09/xmldsig#", "Algorithm"),
-                    i = XmlSignatureHelper.R(originator, "NamedCurve", Dsig11, "URI"),
-                    c = PublicKeyInfo(XmlSignatureHelper.R(originator, "NamedCurve", Dsig11, "URI"), XmlSignatureHelper.C(originator, "PublicKey", Dsig11)),
+                    i = curve,
+                    c = PublicKeyInfo(curve, XmlSignatureHelper.C(originator, "PublicKey", Dsig11)),
                     y = XmlSignatureHelper.C(key, "CipherValue", Enc),
                 };
             }
