@@ -401,7 +401,8 @@ namespace ODataProvider {
                 QueryParameterCollection version = new QueryParameterCollection();
                 version.Add(new QueryParameter("@ct_version", 12, info.MinValidVersion));
                 result = connection.ExecuteQuery(statement, version, 0);
-                cache.RemoveAll(x => string.Equals(x.QualifiedName, ObjectKey(table.GetCatalog(), table.GetSchema(), table.GetName())));
+                // The entry GetInfo cached (the one of this key) is dropped, so the next select reads fresh versions.
+                cache.Remove(info);
             }
             return result;
         }
