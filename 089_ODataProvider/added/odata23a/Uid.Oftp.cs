@@ -122,79 +122,11 @@ namespace ODataProvider {
         }
 
         /// <summary>
-        /// Same table as GetFileReasonText, extended with codes 21 to 23. Unknown codes also yield
+        /// Same table as GetFileReasonText (f), extended with codes 21 to 23. Unknown codes also yield
         /// "".
         /// </summary>
         public static string P(int code) {
             switch (code) {
-                case (1): {
-                        return "Invalid filename.";
-                    }
-
-                case (2): {
-                        return "Invalid destination.";
-                    }
-
-                case (3): {
-                        return "Invalid origin.";
-                    }
-
-                case (4): {
-                        return "Storage record format not supported.";
-                    }
-
-                case (5): {
-                        return "Maximum record length not supported.";
-                    }
-
-                case (6): {
-                        return "File size is too big.";
-                    }
-
-                case (10): {
-                        return "Invalid record count.";
-                    }
-
-                case (11): {
-                        return "Invalid byte count.";
-                    }
-
-                case (12): {
-                        return "Access method failure.";
-                    }
-
-                case (13): {
-                        return "Duplicate file.";
-                    }
-
-                case (14): {
-                        return "File direction refused.";
-                    }
-
-                case (15): {
-                        return "Cipher suite not supported.";
-                    }
-
-                case (16): {
-                        return "Encrypted file not allowed.";
-                    }
-
-                case (17): {
-                        return "Unencrypted file not allowed.";
-                    }
-
-                case (18): {
-                        return "Compression not allowed.";
-                    }
-
-                case (19): {
-                        return "Signed file not allowed.";
-                    }
-
-                case (20): {
-                        return "Unsigned file not allowed.";
-                    }
-
                 case (21): {
                         return "Invalid file signature.";
                     }
@@ -206,13 +138,9 @@ namespace ODataProvider {
                 case (23): {
                         return "File decompression failure.";
                     }
-
-                case (99): {
-                        return "Unspecified reason.";
-                    }
             }
 
-            return "";
+            return f(code);
         }
 
         /// <summary>
