@@ -77,13 +77,7 @@ namespace ODataProvider {
         // 088's CmsStreamFilter.ProcessHeader: the whole input processed at once; a header naming compressed-data makes it
         // decompressed whatever the switches say
         public void u(string header, ByteSink input) {
-            MemoryStream data = new MemoryStream();
-            byte[] block = new byte[65536];
-            int read;
-            while ((read = input.Read(block, 0, block.Length)) > 0) {
-                data.Write(block, 0, read);
-            }
-            Process(data.ToArray(), (header ?? "").IndexOf("compressed-data", System.StringComparison.OrdinalIgnoreCase) >= 0);
+            Process(input.ReadToEnd(), (header ?? "").IndexOf("compressed-data", System.StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         private void Process(byte[] data, bool compressed) {
@@ -199,13 +193,7 @@ namespace ODataProvider {
 
         private MemoryStream Encoded() {
             if (encoded == null) {
-                MemoryStream content = new MemoryStream();
-                byte[] block = new byte[65536];
-                int read;
-                while ((read = source.Read(block, 0, block.Length)) > 0) {
-                    content.Write(block, 0, read);
-                }
-                encoded = new MemoryStream(CompressedData.Encode(content.ToArray()));
+                encoded = new MemoryStream(CompressedData.Encode(source.ReadToEnd()));
             }
             return encoded;
         }

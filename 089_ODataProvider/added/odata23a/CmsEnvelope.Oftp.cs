@@ -156,13 +156,7 @@ namespace ODataProvider {
         // 088's CmsMessage.LoadInput: the input stream or file when set, read whole, else St's data
         private byte[] LoadInput() {
             if (inputStream != null) {
-                MemoryStream buffer = new MemoryStream();
-                byte[] block = new byte[65536];
-                int read;
-                while ((read = inputStream.Read(block, 0, block.Length)) > 0) {
-                    buffer.Write(block, 0, read);
-                }
-                return buffer.ToArray();
+                return inputStream.ReadToEnd();
             }
             return inputFile.Length > 0 ? File.ReadAllBytes(inputFile) : input;
         }

@@ -57,6 +57,20 @@ namespace ODataProvider {
 
     // ByteSink.JI (088's DataStream.ReadChunk) and rL (088's DataStream.Write) are odata22d's
 
+    internal abstract partial class ByteSink {
+        // The rest of the input, read in 64 KB blocks until a read gives nothing (ChunkSink.u, CompressingStream and
+        // CmsEnvelope.LoadInput read their input whole so)
+        internal byte[] ReadToEnd() {
+            MemoryStream buffer = new MemoryStream();
+            byte[] block = new byte[65536];
+            int read;
+            while ((read = Read(block, 0, block.Length)) > 0) {
+                buffer.Write(block, 0, read);
+            }
+            return buffer.ToArray();
+        }
+    }
+
     // 088's BufferedInputStream (added/knot/OftpSession.Names.ga21c.cs): the upload stream read one byte ahead, so a block
     // sent knows whether another follows (N)
     internal sealed class ChunkedReadStream : ByteSink {
