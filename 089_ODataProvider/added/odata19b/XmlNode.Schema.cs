@@ -111,14 +111,7 @@ namespace ODataProvider
 		// 088's XmlTextParser.ParseStream: JK for a document read from a stream (the same events, then the DOM).
 		public void JH(ByteSink source)
 		{
-			MemoryStream bytes = new MemoryStream();
-			byte[] chunk = new byte[8192];
-			int n;
-			while ((n = source.Read(chunk, 0, chunk.Length)) > 0)
-			{
-				bytes.Write(chunk, 0, n);
-			}
-			byte[] data = bytes.ToArray();
+			byte[] data = source.ReadToEnd();
 			using (XmlReader reader = XmlReader.Create(new MemoryStream(data)))
 			{
 				while (reader.Read())
