@@ -172,20 +172,13 @@ namespace ODataProvider {
         }
 
         // 088's StreamConnection.pumpData: blocks read and sent until the end; a '.' starting a line sent twice when stuffing
+        // (MimeBuilder.Stuff, KK's doubling carried across blocks)
         private void Pump(Func<byte[], int, int, int> read, int mode, bool stuff, ByteSink queue) {
             byte[] block = new byte[8192];
             bool lineStart = true;
             int n;
             while ((n = read(block, 0, block.Length)) > 0) {
-                ByteBuffer chunk = new ByteBuffer();
-                for (int i = 0; i < n; i++) {
-                    if (stuff && lineStart && block[i] == '.') {
-                        chunk.H(new byte[] { (byte)'.' });
-                    }
-                    chunk.Ma(block, i, 1);
-                    lineStart = block[i] == '\n';
-                }
-                d(chunk.K(), mode, queue);
+                d(stuff ? MimeBuilder.Stuff(block, 0, n, ref lineStart) : block.AsSpan(0, n).ToArray(), mode, queue);
             }
         }
 

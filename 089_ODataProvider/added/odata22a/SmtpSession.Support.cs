@@ -176,14 +176,20 @@ namespace ODataProvider {
     internal static class MimeBuilder {
         // 088's TextDecoder.Transform: SMTP's transparency (RFC 5321 4.5.2), a '.' starting a line sent twice
         public static ByteBuffer KK(ByteBuffer body) {
-            ByteBuffer result = new ByteBuffer();
             bool lineStart = true;
-            foreach (byte b in body.K()) {
-                if (b == '.' && lineStart) result.H(new byte[] { (byte)'.' });
-                result.H(new byte[] { b });
-                lineStart = b == '\n';
+            byte[] data = body.K();
+            return new ByteBuffer().H(Stuff(data, 0, data.Length, ref lineStart));
+        }
+
+        // The same over one block of a stream (MailConnectionBase's Pump): lineStart carries over from the block before
+        internal static byte[] Stuff(byte[] data, int offset, int count, ref bool lineStart) {
+            var result = new System.IO.MemoryStream(count + 16);
+            for (int i = offset; i < offset + count; i++) {
+                if (data[i] == '.' && lineStart) result.WriteByte((byte)'.');
+                result.WriteByte(data[i]);
+                lineStart = data[i] == '\n';
             }
-            return result;
+            return result.ToArray();
         }
     }
 
