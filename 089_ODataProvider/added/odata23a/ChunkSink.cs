@@ -111,14 +111,8 @@ namespace ODataProvider {
             if (data.Length == 0 || data[0] == 0x30) {
                 return data;
             }
-            for (int k = 0; k + 3 < data.Length; k++) {
-                if (data[k] == '\r' && data[k + 1] == '\n' && data[k + 2] == '\r' && data[k + 3] == '\n') {
-                    byte[] rest = new byte[data.Length - k - 4];
-                    System.Array.Copy(data, k + 4, rest, 0, rest.Length);
-                    return rest;
-                }
-            }
-            return data;
+            int end = data.AsSpan().IndexOf(Buffers.hdo);
+            return end < 0 ? data : data.AsSpan(end + Buffers.hdo.Length).ToArray();
         }
     }
 
