@@ -22,8 +22,8 @@ namespace SqlFunctions
 				{
 					salt[i] = (byte)('A' + round - 1);
 				}
-				byte[] inner = SHA1.HashData(Concat(salt, secret, seed));
-				byte[] block = MD5.HashData(Concat(secret, inner));
+				byte[] inner = SHA1.HashData(TlsUtilities.ConcatThree(salt, secret, seed));
+				byte[] block = MD5.HashData(TlsUtilities.ConcatTwo(secret, inner));
 				int count = Math.Min(block.Length, length - position);
 				Array.Copy(block, 0, output, position, count);
 				position += count;
@@ -75,21 +75,6 @@ namespace SqlFunctions
 				}
 				return output;
 			}
-		}
-
-		// The parts one after another (SSL 3.0's hash inputs).
-		private static byte[] Concat(params byte[][] parts)
-		{
-			int total = 0;
-			foreach (byte[] part in parts) total += part.Length;
-			byte[] result = new byte[total];
-			int position = 0;
-			foreach (byte[] part in parts)
-			{
-				Array.Copy(part, 0, result, position, part.Length);
-				position += part.Length;
-			}
-			return result;
 		}
 	}
 }
