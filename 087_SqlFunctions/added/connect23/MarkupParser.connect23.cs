@@ -228,11 +228,11 @@ namespace SqlFunctions
 	internal sealed partial class PathSegmentList
 	{
 		// the parser's open-element stack and attribute list: push, empty, last, cut to a size, item at
-		public void T(object item) { items.Add(item); }
+		public void T(object item) { Add(item); }
 		public bool e() { return items.Count == 0; }
 		public object v() { return items[items.Count - 1]; }
 		public void d(int count) { j(count); }
-		public object k(int index) { return items[index]; }
+		public object k(int index) { return s(index); }
 	}
 
 	internal sealed partial class NamespaceEntry
