@@ -46,16 +46,16 @@ namespace SqlFunctions
 				}
 			}
 
-			// 088's StringUtil.IR: a part of the OAuth 1.0 signature key percent-encoded (RFC 5849 3.6)
+			// 088's StringUtil.IR: a part of the OAuth 1.0 signature key percent-encoded (RFC 5849 3.6), as gD does
 			public static string cP(string value, bool oauth)
 			{
-				return System.Uri.EscapeDataString(value ?? "");
+				return StringUtil2.gD(value);
 			}
 
-			// 088's StringUtil.at: OAuth 1.0's percent-encoding of a value (RFC 5849 3.6)
+			// 088's StringUtil.at: OAuth 1.0's percent-encoding of a value (RFC 5849 3.6), as gD does
 			public static string gB(string value)
 			{
-				return System.Uri.EscapeDataString(value ?? "");
+				return StringUtil2.gD(value);
 			}
 		}
 	}
