@@ -265,8 +265,8 @@ namespace SqlFunctions
 		// 089's SchemaPath.uy
 		public bool IsDirectory() { return Directory.Exists(this.path); }
 
-		// 089's SchemaPath.Z
-		public string GetFullPath() { return Path.GetFullPath(this.path); }
+		// 089's SchemaPath.Z: the full path, as v() (MimeParser's TempFile.Pw) gives it
+		public string GetFullPath() { return v(); }
 
 		// 089's SchemaPath.W: the modified time in milliseconds since 1970; false where no file or folder is
 		public bool SetLastModified(long time)
