@@ -40,29 +40,19 @@ namespace SqlFunctions
 			catch (CryptographicException ex) { throw new AlgorithmException(ex.Message, ex); }
 		}
 
-		// the padding set
+		// the padding set (BcSymmetricAlgorithm takes any)
 		public static void m(SymmetricAlgorithm algorithm, PaddingMode padding)
 		{
-			if (algorithm is BcSymmetricAlgorithm bc)
-			{
-				bc.SetPadding(padding);
-				return;
-			}
 			try { algorithm.Padding = padding; }
 			catch (CryptographicException ex) { throw new AlgorithmException(ex.Message, ex); }
 		}
 
-		// the mode set: 6 is CTR; XTS (7) has no provider, as in 089's and 090's twins
+		// the mode set: 6 is CTR (BcSymmetricAlgorithm takes it); XTS (7) has no provider, as in 089's and 090's twins
 		public static void f(SymmetricAlgorithm algorithm, CipherMode mode)
 		{
 			if ((int)mode == 7)
 			{
 				throw new AlgorithmException("Unsupported cipher mode.");
-			}
-			if (algorithm is BcSymmetricAlgorithm bc)
-			{
-				bc.SetMode(mode);
-				return;
 			}
 			try { algorithm.Mode = mode; }
 			catch (CryptographicException ex) { throw new AlgorithmException(ex.Message, ex); }

@@ -99,11 +99,20 @@ namespace SqlFunctions
 
 		public override void GenerateKey() { KeyValue = RandomNumberGenerator.GetBytes(KeySizeValue / 8); }
 
-		// AlgorithmFactory.f: any mode number, checked when the transform is made
-		internal void SetMode(CipherMode mode) { ModeValue = mode; }
+		// AlgorithmFactory.f: any mode number (6 CTR too, which SymmetricAlgorithm's setter refuses), checked when the
+		// transform is made
+		public override CipherMode Mode
+		{
+			get { return ModeValue; }
+			set { ModeValue = value; }
+		}
 
-		// AlgorithmFactory.m
-		internal void SetPadding(PaddingMode padding) { PaddingValue = padding; }
+		// AlgorithmFactory.m: any padding number, unchecked as the mode (an unknown one pads nothing)
+		public override PaddingMode Padding
+		{
+			get { return PaddingValue; }
+			set { PaddingValue = value; }
+		}
 
 		public void a(int value) { rounds = value; }
 
@@ -148,7 +157,7 @@ namespace SqlFunctions
 				default:
 					IBlockCipher block = Engine();
 					if (ModeValue != CipherMode.ECB) parameters = new ParametersWithIV(parameters, iv, 0, block.GetBlockSize());
-					cipher = Mode(block);
+					cipher = WithMode(block);
 					break;
 			}
 			cipher.Init(encrypt, parameters);
@@ -181,8 +190,8 @@ namespace SqlFunctions
 			}
 		}
 
-		// 089's HashTransform.Mode and Padded
-		private IBufferedCipher Mode(IBlockCipher block)
+		// 089's HashTransform.Mode and Padded (WithMode here: Mode is the property)
+		private IBufferedCipher WithMode(IBlockCipher block)
 		{
 			int feedback = FeedbackSizeValue;
 			switch ((int)ModeValue)
