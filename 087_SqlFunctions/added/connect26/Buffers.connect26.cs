@@ -96,12 +96,7 @@ namespace SqlFunctions
 		public void O(byte[] value) { d(value, value.Length); }
 
 		// 090's ByteQueue.mE: the first count bytes dropped
-		public void IO(int count)
-		{
-			byte[] rest = new byte[this.data.Length - count];
-			Array.Copy(this.data, count, rest, 0, rest.Length);
-			this.data = rest;
-		}
+		public void IO(int count) { this.data = e(count); }
 
 		// the bytes from index on
 		public byte[] e(int index)
