@@ -4,50 +4,14 @@ namespace OAuthClient
 {
 	// 087's GreatestFormula
 	/// <summary>
-	/// The result takes the highest-precedence argument type, and the value is converted to it.
+	/// The result takes the highest-precedence argument type, and the value is converted to it
+	/// (PromotedArgumentsFormula).
 	/// </summary>
-	internal sealed class GreatestFormula : FormulaWithFunction
+	internal sealed class GreatestFormula : PromotedArgumentsFormula
 	{
-		private ResultDataType cachedType;
-
 		public GreatestFormula(SqlFormulaColumn functionName, SqlFunctions.ItemList<IFormula> parameters)
 			: base(functionName, "GREATEST", parameters)
 		{
-		}
-
-		public override object Evaluate(FormulaEvaluationContext context, IResultSet rs)
-		{
-			object obj = base.Evaluate(context, rs);
-			if (obj == null)
-			{
-				return null;
-			}
-			ResultDataType resultDataType = GetResultDataType(context);
-			return context.GetConverter().GetValueAsObject(obj, resultDataType.DataType, resultDataType.Scale, null);
-		}
-
-		public override ResultDataType GetResultDataType(FormulaEvaluationContext context)
-		{
-			if (cachedType == null)
-			{
-				int num = ArgumentCount();
-				for (int i = 0; i < num; i++)
-				{
-					ResultDataType resultDataType = GetArgument(i).GetResultDataType(context);
-					// An argument replaces the current type when it outranks it, e.g. mixing types
-					// 11 and 8 yields 8 if 8 has higher precedence.
-					if (cachedType == null || TypePrecedence.IsHigherPrecedence(cachedType.DataType, resultDataType.DataType))
-					{
-						cachedType = resultDataType;
-					}
-				}
-				if (cachedType == null)
-				{
-					// Reached only with no arguments.
-					throw ErrorFactory2.a("Formula", "Invalid GREATEST expression.");
-				}
-			}
-			return cachedType;
 		}
 	}
 
