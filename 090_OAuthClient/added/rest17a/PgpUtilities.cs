@@ -129,16 +129,7 @@ namespace OAuthClient
 		// 088's OpenPgpUtil.CreateHash (OpenPGP's hash ids); under FIPS only the SHA ones
 		public static CryptoAlgorithm N(int algorithm)
 		{
-			HashAlgorithmName name;
-			switch (algorithm)
-			{
-				case 1: name = HashAlgorithmName.MD5; break;
-				case 2: name = HashAlgorithmName.SHA1; break;
-				case 8: name = HashAlgorithmName.SHA256; break;
-				case 9: name = HashAlgorithmName.SHA384; break;
-				case 10: name = HashAlgorithmName.SHA512; break;
-				default: throw new CryptoException(126, "Unsupported Hash Algorithm!!!");
-			}
+			HashAlgorithmName name = HashName(algorithm);
 			if (ConfigBase.gwl && algorithm == 1)
 			{
 				throw new CryptoException(126, "MD5 is not a FIPS compliant algorithm.");

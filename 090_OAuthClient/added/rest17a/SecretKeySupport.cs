@@ -284,6 +284,7 @@ namespace OAuthClient
 			throw new CryptoException(126, "Unknown hash: " + name + ".");
 		}
 
+		// OpenPGP's hash ids as .NET names (N's hashes and the S2K's), the others refused
 		internal static HashAlgorithmName HashName(int algorithm)
 		{
 			switch (algorithm)
