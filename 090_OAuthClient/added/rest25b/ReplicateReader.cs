@@ -190,13 +190,8 @@ namespace OAuthClient
             return key;
         }
 
-        private static string Md5(string text)
-        {
-            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
-            {
-                return SqlFunctions.StringUtil2.ToHexString(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(text ?? "")));
-            }
-        }
+        // The MD5 of the UTF-8 text in lower-case hex: StringUtil2.cm, the one RebuildDialect names keys with.
+        private static string Md5(string text) { return StringUtil2.cm(text ?? ""); }
 
         // 087's SyncStatusStore.GetConnectionKey: the cache database's provider and connection string.
         private static string ConnectionKey(ReplicationOptions options)
