@@ -7,6 +7,13 @@ namespace OAuthClient
 {
 	internal abstract partial class DataAccessBase
 	{
+		// The key of a table's change-tracking state (087's MySQL and PostgreSQL CDC readers): catalog, schema and table in
+		// lower case, joined with dots, an empty catalog or schema left out.
+		internal static string TableStateKey(string catalog, string schema, string table)
+		{
+			return (StringUtil2.Tk(catalog) ? "" : catalog.ToLower() + ".") + (StringUtil2.Tk(schema) ? "" : schema.ToLower() + ".") + table.ToLower();
+		}
+
 		// 087's NormalizeIdentifier: trimmed and cased as the back end stores names.
 		protected internal string hy(string identifier)
 		{

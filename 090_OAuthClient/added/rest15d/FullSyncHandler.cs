@@ -19,11 +19,6 @@ namespace OAuthClient
 			connection = conn;
 		}
 
-		private static string BuildStateKey(string catalog, string schema, string table)
-		{
-			return (StringUtil2.Tk(catalog) ? "" : catalog.ToLower() + ".") + (StringUtil2.Tk(schema) ? "" : schema.ToLower() + ".") + table.ToLower();
-		}
-
 		// The rows of a MySQL statement as (column 1, column 2), with a failure reported as the given step.
 		private ItemList<string[]> Show(string sql, string step)
 		{
@@ -42,7 +37,7 @@ namespace OAuthClient
 
 		public BinlogState GetBinlogState(string catalog, string schema, string table)
 		{
-			string key = BuildStateKey(catalog, schema, table);
+			string key = DataAccessBase.TableStateKey(catalog, schema, table);
 			if (!states.ContainsKey(key))
 			{
 				BinlogState state = new BinlogState { database = schema, table = table };
@@ -131,7 +126,7 @@ namespace OAuthClient
 			return result;
 		}
 
-		public void RemoveBinlogState(string catalog, string schema, string table, object position) => states.r(BuildStateKey(catalog, schema, table));
+		public void RemoveBinlogState(string catalog, string schema, string table, object position) => states.r(DataAccessBase.TableStateKey(catalog, schema, table));
 
 		public bool SupportsBinlogRead() => true;
 		public bool SupportsRowSnapshot() => true;

@@ -55,7 +55,7 @@ namespace OAuthClient
 			if (DecodingPlugin == null) DecodingPlugin = First("select plugin from pg_replication_slots where slot_name = @p0", "Failed to get the plugin", SlotName);
 			if (StringUtil2.Tk(DecodingPlugin)) throw new MIRORELException("[PGSQL CDC]", "The decoding plugin of slot cannot be empty");
 			if (!StringUtil2.kC(DecodingPlugin, "test_decoding") && !StringUtil2.kC(DecodingPlugin, "wal2json")) throw new MIRORELException("[PGSQL CDC]", "Unsupported decoding plugin: " + DecodingPlugin);
-			string key = TableKey(catalog, schema, table);
+			string key = DataAccessBase.TableStateKey(catalog, schema, table);
 			if (!positions.ContainsKey(key))
 			{
 				string begin = First("select xid from pg_logical_slot_peek_changes(@p0, NULL, NULL) limit 1", "Failed to get the CDC info", SlotName);
@@ -124,7 +124,7 @@ namespace OAuthClient
 		public void InvalidateCache(string catalog, string schema, string table, object position)
 		{
 			ConsumeOldChanges(position as string);
-			positions.r(TableKey(catalog, schema, table));
+			positions.r(DataAccessBase.TableStateKey(catalog, schema, table));
 		}
 
 		// 087's SupportsResume, SupportsSeek and IsBatched.
@@ -140,11 +140,6 @@ namespace OAuthClient
 			if (start.Equals("-1")) return DataAccessBase.EQUAL;
 			if (position.Equals("-1") || StringUtil2.kW(start, 0) - StringUtil2.kW((string)position, 0) <= 1) return DataAccessBase.BEFORE_AFTER;
 			return DataAccessBase.LATEST;
-		}
-
-		private static string TableKey(string catalog, string schema, string table)
-		{
-			return (StringUtil2.Tk(catalog) ? "" : catalog.ToLower() + ".") + (StringUtil2.Tk(schema) ? "" : schema.ToLower() + ".") + table.ToLower();
 		}
 
 		// 087's QuoteIdentifier: quoted only with an ASCII capital letter (unquoted names fold to lower case).
