@@ -368,7 +368,7 @@ namespace OAuthClient
 			{
 				case 1: return Encoding.ASCII.GetBytes(Convert.ToBase64String(part));
 				case 2: return Encoding.ASCII.GetBytes(Convert.ToHexString(part));
-				case 3: return Encoding.ASCII.GetBytes(Convert.ToBase64String(part).TrimEnd('=').Replace('+', '-').Replace('/', '_'));
+				case 3: return Encoding.ASCII.GetBytes(PkceHelper.Base64Url(part));
 			}
 			return part;
 		}
