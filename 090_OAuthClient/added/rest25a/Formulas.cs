@@ -455,10 +455,49 @@ namespace OAuthClient {
       return false;
     }
 
-    // Smaller is Bigger with the operands swapped: the null check and TypeOfObject are symmetric, and each branch's
-    // comparison turned around is the same (a < b as b > a, a <= b as b >= a).
     private bool Smaller(Object param1, Object param2, bool equals) {
-      return this.Bigger(param2, param1, equals);
+      if(param1 == null || param2 == null) {
+        return false;
+      }
+      Int32 type = TypeOfObject(param1, param2);
+      if(type == 1) {
+        String str1 = this.converter.GetValueAsString(param1, "");
+        String str2 = this.converter.GetValueAsString(param2, "");
+        if(!equals) {
+          return str1.CompareTo(str2) < 0;
+        }
+        return str1.CompareTo(str2) <= 0;
+      }
+      if(type == 2) {
+        Int64 num1 = this.converter.GetValueAsLong(param1, 0L);
+        Int64 num2 = this.converter.GetValueAsLong(param2, 0L);
+        if(!equals) {
+          return num1 < num2;
+        }
+        return num1 <= num2;
+      }
+      if(type == 3) {
+        Double num1 = this.converter.GetValueAsDouble(param1, 0);
+        Double num2 = this.converter.GetValueAsDouble(param2, 0);
+        if(!equals) {
+          return num1 < num2;
+        }
+        return num1 <= num2;
+      }
+      if(type == 4) {
+        SqlFunctions.DateValue timestamp1 = this.converter.GetValueAsMIRORELDateTime(param1, null);
+        SqlFunctions.DateValue timestamp2 = this.converter.GetValueAsMIRORELDateTime(param2, null);
+        if(timestamp1 == null || timestamp2 == null) {
+          return false;
+        }
+        Int64 num1 = timestamp1.GetTicks();
+        Int64 num3 = timestamp2.GetTicks();
+        if(!equals) {
+          return num1 < num3;
+        }
+        return num1 <= num3;
+      }
+      return false;
     }
 
     private bool Contains(Object param1, Object param2) {
