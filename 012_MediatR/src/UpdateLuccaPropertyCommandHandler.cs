@@ -1,6 +1,6 @@
 using Extension.Domain.Commun;
 using Extension.Domain.ExtensionLucca;
-using Extension.Domain.ExtensionLucca.LuccaProprietes;
+using static Extension.Domain.ExtensionLucca.LuccaProprietes;
 using Extension.Event.MediatR.ExtensionLucca.Command;
 using Extension.Event.MediatR.Extensions.Requests;
 using MediatR;
@@ -26,7 +26,7 @@ internal sealed class UpdateLuccaPropertyCommandHandler : IRequestHandler<Update
 
         // The new settings come from the request. They are built before the stored connector is
         // loaded, and those stored values are not used for them.
-        IExtensionPropriete Propriete = _LuccaProprietesFactory.Creer(request.Proprietes.Domaine, request.Proprietes.AccessToken);
+        LuccaProprietes Propriete = _LuccaProprietesFactory.Creer(request.Proprietes.Domaine, request.Proprietes.AccessToken);
         // Going through ISender runs this lookup through the same pipeline, validation included.
         var extensionResult = await _Sender.Send(new ExtensionQuery(request), cancellationToken);
         if (!extensionResult.IsOperationReussie)

@@ -1,6 +1,6 @@
 using Extension.Domain.Commun;
 using Extension.Domain.ExtensionTalneria;
-using Extension.Domain.ExtensionTalneria.TalneriaProprietes;
+using static Extension.Domain.ExtensionTalneria.TalneriaProprietes;
 using Extension.Domain.ODataBasedConnector;
 using Extension.Domain.Propriete;
 using Extension.Event.MediatR.ExtensionTalneria.Command;
@@ -39,7 +39,7 @@ internal sealed class UpdateTalneriaPropertyCommandHandler : IRequestHandler<Upd
         }
         // The connection is built with basic auth from the login and the resolved password, not
         // from stored credentials.
-        IExtensionPropriete Propriete = _TalneriaProprietesFactory.Creer(request.Proprietes.Url, new ProprieteODataBasicAuth(request.Proprietes.Login, MotDePasse));
+        TalneriaProprietes Propriete = _TalneriaProprietesFactory.Creer(request.Proprietes.Url, new ProprieteODataBasicAuth(request.Proprietes.Login, MotDePasse));
         var extensionResult = await _Sender.Send(new ExtensionQuery(request), cancellationToken);
         // A failed lookup keeps its own error, re-typed for this result.
         if (!extensionResult.IsOperationReussie)

@@ -6,6 +6,8 @@ namespace Extension.Domain.Commun
     public enum Authorization
     {
         ExtensionRead,
-        ExtensionWrite
+        ExtensionWrite,
+        Read = ExtensionRead,
+        Edit = ExtensionWrite
     }
 }

@@ -45,7 +45,7 @@ public class ExtensionFactory
 		// Single throws unless exactly one registered service has this Type, so each Type needs
 		// exactly one registration.
 		RetourAvecErreur<ExtensionBase> extensionResult = await ExtensionServices
-			.Single(service => service.Type == detailResult.Retour.Type)
+			.Single(service => service.GetExtensionType() == detailResult.Retour.Type)
 			.GetExtensionDetails(extension, detailResult.Retour, ct);
 
 		if (RetourAvecErreurHelper.TryGetRetour<ExtensionBase>(extensionResult, out ExtensionBase extensionBase))

@@ -31,7 +31,7 @@ public static partial class MyDES
         return retour;
     }
 
-    public static string DeCrypter(string input, string sel)
+    public static string DeCrypter(this string input, string sel)
     {
         byte[] buffer = Convert.FromBase64String(input);
         MemoryStream ms = new();

@@ -14,7 +14,7 @@ public sealed record ProprieteODataBasicAuth
     /// <param name="login">Identifiant de connexion.</param>
     /// <param name="password">Mot de passe, en clair ou déjà chiffré.</param>
     /// <param name="passwordIsCrypted">Indique si le mot de passe est déjà chiffré.</param>
-    public ProprieteODataBasicAuth(string login, string password, bool passwordIsCrypted)
+    public ProprieteODataBasicAuth(string login, string password, bool passwordIsCrypted = false)
     {
         Login = login;
         Password = passwordIsCrypted ? password : MyDES.Crypter(password,login);

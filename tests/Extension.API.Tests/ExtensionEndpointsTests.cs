@@ -1,0 +1,156 @@
+extern alias introspection;
+extern alias serveur;
+
+using System.Net;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Security.Claims;
+using IdentityModel.AspNetCore.OAuth2Introspection;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.Server.Kestrel.Core;
+using Microsoft.AspNetCore.TestHost;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Extension.API.Tests;
+
+/// <summary>
+/// The Extensions API's Program hosted in memory, its tokens checked by the introspection stand-in (stubs/Introspection,
+/// in memory too) and its gRPC channel on ServiceServer's Program, hosted in memory as tests/ServiceServer.Tests does;
+/// the channel reaches it through a loopback relay, since the gRPC client opens its own connection to ChannelUrl.
+/// </summary>
+public sealed class ExtensionEndpointsTests : IAsyncLifetime
+{
+    private readonly WebApplicationFactory<introspection::Program> _identite = new();
+    private readonly WebApplicationFactory<serveur::Program> _serveur = new();
+    private WebApplication _relais;
+    private WebApplicationFactory<Program> _api;
+
+    public async Task InitializeAsync()
+    {
+        _relais = await Relais(_serveur.Server.CreateHandler());
+        _api = Api(_relais.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First());
+    }
+
+    public async Task DisposeAsync()
+    {
+        _api.Dispose();
+        await _relais.DisposeAsync();
+        _serveur.Dispose();
+        _identite.Dispose();
+    }
+
+    private WebApplicationFactory<Program> Api(string channelUrl) => new WebApplicationFactory<Program>().WithWebHostBuilder(builder =>
+    {
+        builder.UseSetting("ChannelUrl", channelUrl);
+        builder.UseSetting("SecrurityServerUrl", "http://localhost");
+        builder.ConfigureTestServices(services => services.AddHttpClient(OAuth2IntrospectionDefaults.BackChannelHttpClientName)
+            .ConfigurePrimaryHttpMessageHandler(() => _identite.Server.CreateHandler()));
+    });
+
+    /// <summary>A loopback HTTP/2 port that hands each request to ServiceServer's in-memory handler, trailers included.</summary>
+    private static async Task<WebApplication> Relais(HttpMessageHandler serveur)
+    {
+        var builder = WebApplication.CreateSlimBuilder();
+        builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, 0, listen => listen.Protocols = HttpProtocols.Http2));
+        var app = builder.Build();
+        var invoker = new HttpMessageInvoker(serveur);
+        app.Run(async context =>
+        {
+            var request = new HttpRequestMessage(new HttpMethod(context.Request.Method), "http://localhost" + context.Request.Path)
+            {
+                Version = HttpVersion.Version20,
+                Content = new StreamContent(context.Request.Body),
+            };
+            foreach (var header in context.Request.Headers)
+                if (!request.Headers.TryAddWithoutValidation(header.Key, (IEnumerable<string>)header.Value))
+                    request.Content.Headers.TryAddWithoutValidation(header.Key, (IEnumerable<string>)header.Value);
+            using var response = await invoker.SendAsync(request, context.RequestAborted);
+            context.Response.StatusCode = (int)response.StatusCode;
+            foreach (var header in response.Headers.Concat(response.Content.Headers))
+                context.Response.Headers[header.Key] = header.Value.ToArray();
+            await response.Content.CopyToAsync(context.Response.Body);
+            foreach (var trailer in response.TrailingHeaders)
+                context.Response.AppendTrailer(trailer.Key, trailer.Value.ToArray());
+        });
+        await app.StartAsync();
+        return app;
+    }
+
+    /// <summary>A client of the API carrying a token that the identity stand-in issued with these claims.</summary>
+    private async Task<HttpClient> Client(WebApplicationFactory<Program> api, params (string Type, string Value)[] claims)
+    {
+        var form = new Dictionary<string, string> { ["grant_type"] = "client_credentials", ["client_id"] = "extension-client", ["client_secret"] = "extension-client-secret" };
+        foreach (var (type, value) in claims)
+            form[type] = value;
+        var token = await _identite.CreateClient().PostAsync("/connect/token", new FormUrlEncodedContent(form));
+        var client = api.CreateClient();
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (await token.Content.ReadFromJsonAsync<Dictionary<string, object>>())!["access_token"].ToString());
+        return client;
+    }
+
+    [Fact]
+    public async Task Sans_jeton_emis_par_le_serveur_d_identite_l_api_repond_401()
+    {
+        var client = _api.CreateClient();
+        Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("/api/v1/extensions/project/P1")).StatusCode);
+
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", "jeton-inconnu");
+        Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("/api/v1/extensions/project/P1")).StatusCode);
+    }
+
+    [Fact]
+    public async Task Un_nom_de_projet_vide_repond_400_sans_appel_au_back_end()
+    {
+        var client = await Client(_api, ("email", "a@exemple.fr"));
+
+        var reponse = await client.GetAsync("/api/v1/extensions/project/%20");
+
+        Assert.Equal(HttpStatusCode.BadRequest, reponse.StatusCode);
+        Assert.Equal("Le projet est obligatoire", await reponse.Content.ReadFromJsonAsync<string>());
+    }
+
+    [Fact]
+    public async Task Seule_la_version_1_de_l_api_est_servie()
+    {
+        var client = await Client(_api, ("email", "a@exemple.fr"));
+
+        // The same request as the empty project's, which version 1 answers with 400.
+        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/api/v2/extensions/project/%20")).StatusCode);
+    }
+
+    [Fact]
+    public async Task Un_enregistrement_sans_droit_d_edition_est_refuse()
+    {
+        var corps = JsonContent.Create(new { Domaine = "modalv2", AccessTokenEncrypted = "jeton" });
+
+        // No user: the right can't be asked for.
+        var anonyme = await Client(_api, ("email", "a@exemple.fr"));
+        Assert.Equal(HttpStatusCode.Forbidden, (await anonyme.PostAsync("/api/v1/extensions/test/lucca/P1/E1", corps)).StatusCode);
+
+        // A user whose edit right on the project the back end doesn't confirm.
+        var utilisateur = await Client(_api, (ClaimTypes.NameIdentifier, "12"));
+        Assert.Equal(HttpStatusCode.Forbidden, (await utilisateur.PostAsync("/api/v1/extensions/test/lucca/P1/E1", corps)).StatusCode);
+    }
+
+    [Fact]
+    public async Task Un_back_end_injoignable_revient_en_probleme_avec_son_statut()
+    {
+        // A port that nothing listens on: the relay's, once stopped.
+        var relais = await Relais(_serveur.Server.CreateHandler());
+        var adresse = relais.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
+        await relais.DisposeAsync();
+        using var api = Api(adresse);
+        var client = await Client(api, ("email", "a@exemple.fr"));
+
+        var reponse = await client.GetAsync("/api/v1/extensions/project/P1");
+
+        Assert.Equal(HttpStatusCode.InternalServerError, reponse.StatusCode);
+        Assert.Contains("Unavailable", await reponse.Content.ReadAsStringAsync());
+    }
+}
