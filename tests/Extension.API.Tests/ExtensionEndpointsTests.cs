@@ -1,4 +1,4 @@
-extern alias introspection;
+extern alias serveurs;
 extern alias serveur;
 
 using System.Net;
@@ -26,7 +26,7 @@ namespace Extension.API.Tests;
 /// </summary>
 public sealed class ExtensionEndpointsTests : IAsyncLifetime
 {
-    private readonly WebApplicationFactory<introspection::Program> _identite = new();
+    private readonly WebApplicationFactory<serveurs::Program> _identite = new();
     private readonly WebApplicationFactory<serveur::Program> _serveur = new();
     private WebApplication _relais;
     private WebApplicationFactory<Program> _api;

@@ -1,8 +1,11 @@
-// Stand-in for the identity server's token introspection (OAuth 2.0, RFC 7662), for a run and the tests of the
-// Extensions API (009), whose SecrurityServerUrl points at it. It issues opaque tokens to the clients of its settings
-// (POST /connect/token, client_credentials; every other form field of the request becomes a claim of the token) and
-// answers the introspection of the tokens it issued (POST /connect/introspect, by a client of its settings), with the
-// discovery document and the empty key set that the introspection handler reads first. Tokens live in memory.
+// Stand-in for the two outside servers of the Extensions API (009), for a run and its tests:
+// - the identity server's token introspection (OAuth 2.0, RFC 7662), at SecrurityServerUrl: it issues opaque tokens to the
+//   clients of its settings (POST /connect/token, client_credentials; every other form field of the request becomes a
+//   claim of the token) and answers the introspection of the tokens it issued (POST /connect/introspect, by a client of
+//   its settings), with the discovery document and the empty key set that the introspection handler reads first;
+//   tokens live in memory;
+// - the extension-detail API, at ConnectionStrings:ExtensionApi (013): GET api/detail/{product}/{version} answers the
+//   detail of its settings ("Details": product key, version, type, first programmation), else 404; GET health/ready.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Text;
@@ -74,4 +77,11 @@ app.MapPost("/connect/introspect", async (HttpRequest request) =>
     return Results.Json(answer);
 });
 
+var details = app.Configuration.GetSection("Details").Get<List<Detail>>() ?? new();
+app.MapGet("/api/detail/{product}/{version}", (string product, string version)
+    => details.FirstOrDefault(d => d.ProductKey == product && d.Version == version) is { } detail ? Results.Json(detail) : Results.NotFound());
+app.MapGet("/health/ready", () => Results.Ok());
+
 app.Run();
+
+internal sealed record Detail(string ProductKey, string Version, string Type, string InitProgrammation);
