@@ -154,3 +154,22 @@ public sealed class ExtensionEndpointsTests : IAsyncLifetime
         Assert.Contains("Unavailable", await reponse.Content.ReadAsStringAsync());
     }
 }
+
+public class ExceptionHandlingMiddlewareTests
+{
+    [Theory]
+    [InlineData(typeof(ApplicationException), StatusCodes.Status400BadRequest)]
+    [InlineData(typeof(KeyNotFoundException), StatusCodes.Status404NotFound)]
+    [InlineData(typeof(UnauthorizedAccessException), StatusCodes.Status401Unauthorized)]
+    [InlineData(typeof(InvalidOperationException), StatusCodes.Status500InternalServerError)]
+    public async Task Chaque_exception_devient_sa_reponse(Type exception, int statut)
+    {
+        var context = new DefaultHttpContext { RequestServices = new ServiceCollection().AddLogging().BuildServiceProvider() };
+        var middleware = new Extension.API.Middleware.ExceptionHandlingMiddleware(_ => throw (Exception)Activator.CreateInstance(exception)!,
+            Microsoft.Extensions.Logging.Abstractions.NullLogger<Extension.API.Middleware.ExceptionHandlingMiddleware>.Instance);
+
+        await middleware.InvokeAsync(context);
+
+        Assert.Equal(statut, context.Response.StatusCode);
+    }
+}
