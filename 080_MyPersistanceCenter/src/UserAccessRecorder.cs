@@ -6,7 +6,7 @@ using System.Linq;
 /// <summary>
 /// 用户中心访问记录器
 /// </summary>
-internal static class UserAccessRecorder
+internal static partial class UserAccessRecorder
 {
     /// <summary>
     /// 更新用户中心的记录
