@@ -31,7 +31,7 @@ namespace VelmeRex.Server.Classe
         /// <summary>
         /// Constructeur
         /// </summary>
-        public UserProjectContext() : base(cheminBaseDonnee: _CheminBaseDonnees, mdp: ".#M'/Vj9,Kq/k(]k") { }
+        public UserProjectContext() : base(path: _CheminBaseDonnees, password: ".#M'/Vj9,Kq/k(]k") { }
 
         /// <summary>
         /// Constructeur static pour condider les cas d'aquisition de variables
@@ -81,6 +81,33 @@ namespace VelmeRex.Server.Classe
         /// Variable de donnees pour les parametres globaux
         /// </summary>
         internal DbSet<ParametreBaseUser> Parametres { get; set; }
+        #endregion
+        #region Model
+
+        /// <summary>
+        /// The tables as the migration creates them: a user's projects keyed by user and project,
+        /// compared without case, and one parameter row per user.
+        /// </summary>
+        protected override void OnModelCreating(ModelBuilder modelBuilder)
+        {
+            modelBuilder.Entity<UserProject>(b =>
+            {
+                b.ToTable("UserProjet");
+                b.Ignore(p => p.Id);
+                b.HasKey(p => new { p.IdUser, p.Projet });
+                b.Property(p => p.IdUser).HasColumnName("IdUser").UseCollation("NOCASE");
+                b.Property(p => p.Projet).HasColumnName("Projet").UseCollation("NOCASE");
+            });
+
+            modelBuilder.Entity<ParametreBaseUser>(b =>
+            {
+                b.ToTable("Parametres");
+                b.Ignore(p => p.Id);
+                b.HasKey(p => p.Key);
+                b.Property(p => p.Key).HasColumnName("IdUser");
+                b.Property(p => p.Value).HasColumnName("Utilisation");
+            });
+        }
         #endregion
     }
 }
