@@ -8,7 +8,7 @@ namespace MyMigrationDbSqlite
 	/// Context over the embedded-device log database; the file location comes from the static path
 	/// set through SetPath, shared by every instance.
 	/// </summary>
-	public sealed class EmbeddedContext : DbContextBase
+	public sealed partial class EmbeddedContext : DbContextBase
 	{
 		//---------------------------------------------------------------------
 		#region Properties Context

@@ -7,7 +7,7 @@ namespace MyMigrationDbSqlite
 	/// <summary>
 	/// Licensing database context; not sealed, unlike the other two contexts.
 	/// </summary>
-	public class SerialContext : DbContextBase
+	public partial class SerialContext : DbContextBase
 	{
 		//---------------------------------------------------------------------
 		#region Properties Context

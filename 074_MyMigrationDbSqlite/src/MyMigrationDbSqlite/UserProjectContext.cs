@@ -8,7 +8,7 @@ namespace MyMigrationDbSqlite
 	/// Context over per-user project settings, stored in its own file under the path set through
 	/// SetPath.
 	/// </summary>
-	public sealed class UserProjectContext : DbContextBase
+	public sealed partial class UserProjectContext : DbContextBase
 	{
 		//---------------------------------------------------------------------
 		#region Properties Context

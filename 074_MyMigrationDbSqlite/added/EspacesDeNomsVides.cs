@@ -1,0 +1,2 @@
+// Namespaces that the files import and use nothing from.
+namespace MyTranslation.Translation { }
