@@ -1,6 +1,7 @@
 using Microsoft.Data.Sqlite;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
+using MyPersistanceCenter.Interface;
 using MyPersistanceCenter.Interface.Classes.DTO;
 using MyPersistanceCenter.Server;
 using Xunit;
@@ -38,7 +39,8 @@ public class PersistanceCenterTests : IDisposable
     [Fact]
     public void UneDistributionEnregistreeSeRelitParSesDestinataires()
     {
-        var center = Creer();
+        FabriquePersistanceCenter.InitialiserServeur(configuration => new PersistanceCenter(configuration));
+        var center = FabriquePersistanceCenter.Fabriquer(new ConfigurationMySystemLocal(_dossier, "Projet", EnumProduit.Erreur), "Projet");
 
         Assert.True(center.EnregistrerDiffusionCenter(Distribution("1", "alice", "bob")).IsOperationReussie);
 
