@@ -17,6 +17,9 @@ public class UserProjetHelperTests
     [Fact]
     public async Task LesProjetsDUnUtilisateurSeRelisentSansTenirCompteDeLaCasse()
     {
+        // Before the store is opened, a read gives an error rather than throwing.
+        Assert.False(UserProjetHelper.GetProjetsByUser("Alice").IsOperationReussie);
+
         UserProjetHelper.VerifierEtatBase();
         Assert.True(File.Exists("cuser.mdf"));
 
