@@ -6,7 +6,7 @@ namespace MyCipher.Database;
 /// Base context that opens its SQLite connection in the constructor and prepares the encrypted
 /// store before any query runs.
 /// </summary>
-public abstract class DbContextCipherBase : DbContext
+public abstract partial class DbContextCipherBase : DbContext
 {
     #region Private Fields
 

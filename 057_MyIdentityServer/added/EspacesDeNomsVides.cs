@@ -11,3 +11,19 @@ namespace MyIdentityProviderSystem.Server.Helper { }
 namespace MyIdentity.EntityFramework.Helper { }
 namespace MyFile.Data.Export.Abstraction { }
 namespace MyPersistance.Implementation { }
+// Namespaces that the licence store's helpers (ServicePersistanceLicence/SQLiteLicenceHelper*.cs) import and from which
+// they use no type.
+namespace GalroVik.FW.Http.MyException { }
+namespace GalroVik.FW.Http.MyIdentity { }
+namespace GalroVik.FW.Http.MyLicence { }
+namespace GalroVik.FW.Service { }
+namespace GalroVik.FW.Converter { }
+namespace MyIdentity.BI.Entree { }
+namespace MyIdentityProvider.Service.Abstraction.Http.MyIdentity.BI.Entree { }
+namespace MyIdentityProvider.Service.Abstraction.Http.MyIdentity.BI.Sortie { }
+namespace MyIdentityProvider.Service.Abstraction.Http.MyIdentity.BI.Sortie.BI { }
+namespace MyIdentityProvider.Service.Abstraction.Http.MyIdentity.BI.Sortie.BI.DTO { }
+namespace MyTranslation.FW.Web.Interface { }
+namespace MyIdentity.Server.ServicePersistanceTable { }
+namespace MyIdentityProvider.Abstraction.Helper { }
+namespace MyIdentityProvider.BI.Service.Identity.Message { }

@@ -11,6 +11,12 @@ namespace MyException.FW.Classe
 
         /// <summary>L'opération a-t-elle échoué?</summary>
         public bool IsOperationEnEchec => !IsOperationReussie;
+
+        /// <summary>L'opération a-t-elle réussi? (057 SQLiteLicenceHelper)</summary>
+        public bool Succes => IsOperationReussie;
+
+        /// <summary>Le message d'erreur (057 SQLiteLicenceHelper)</summary>
+        public string MessageException => MessageErreur;
     }
 
     public abstract partial class RetourAvecErreurBase<T>

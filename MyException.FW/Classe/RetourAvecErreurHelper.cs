@@ -9,7 +9,7 @@ namespace MyException.FW.Classe
         public static RetourAvecErreur Create() => RetourAvecErreur.OperationReussie;
 
         /// <summary>Opération réussie avec sa valeur</summary>
-        public static RetourAvecErreur<T> Create<T>(T retour) => new RetourAvecErreur<T>(retour);
+        public static RetourAvecErreur<T> Create<T>(this T retour) => new RetourAvecErreur<T>(retour);
 
         /// <summary>Opération réussie avec la valeur par défaut du type</summary>
         public static RetourAvecErreur<T> Create<T>() => new RetourAvecErreur<T>(default(T));

@@ -1,6 +1,5 @@
 using MyIdentity.Server.EntityFramework;
-using MyMigrationEntities.Divers;
-using CategoryEF = MyMigrationEntities.Serial.CategoryEF;
+using MyIdentity.BI.MyEnum;
 using Xunit;
 
 namespace MyIdentity.Server.Tests;

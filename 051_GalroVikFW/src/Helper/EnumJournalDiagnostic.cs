@@ -43,6 +43,7 @@ namespace GalroVik.FW.Helper
         Performances,
         Programmation,
         SQLiteClient,
+        SQLiteClient_UserLogin,
         ServiceInterne,
         Traces,
         Warning,

@@ -81,6 +81,10 @@ namespace MyIdentity.BI.DTO
             this._NomEditeurInside = nomEditeurInside;
         }
 
+        /// <summary>The user and the licence group that a licence activation links or unlinks (057 SQLiteLicenceHelper.ActivateLicenceAsync).</summary>
+        public int IdUser { get; set; }
+        public int IdGroup { get; set; }
+        public bool IsCheck { get; set; }
         public int Id { get { return this._Id; } }
         public string IdLicence { get { return this._IdLicence; } }
         public DateTime? DateActivation { get { return this._DateActivation; } }

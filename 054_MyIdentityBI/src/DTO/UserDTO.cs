@@ -69,6 +69,9 @@ public sealed class UserDTO
         _categorieUser = categories;
     }
 
+    /// <summary>The stored user's id (057 SQLiteLicenceHelper finds the user to update by it).</summary>
+    public int Id { get; set; }
+
     public UserDTO()
     {
         _categorieUser = new List<CategorieUserDTO>();

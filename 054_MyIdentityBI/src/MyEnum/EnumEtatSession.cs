@@ -16,5 +16,10 @@ public enum EnumEtatSession
     /// <summary>
     /// le nombre de session sont tous occupés
     /// </summary>
-    TouteSessionOccupe
+    TouteSessionOccupe,
+    // The states that the licence store's session check (057 SQLiteLicenceHelper) answers.
+    Active,
+    Inactif,
+    ClotureNbSessionExceder,
+    SessionNonTrouve
 }

@@ -18,5 +18,7 @@ public enum EnumInside
     /// <summary>
     /// INSIDE+
     /// </summary>
-    InsidePlus
+    InsidePlus,
+    // The level of a licence that another step may leave out of the groups (057 SQLiteLicenceHelper.ApplyLicenceChanges)
+    CanBeNotInsert
 }

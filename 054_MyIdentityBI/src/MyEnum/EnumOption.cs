@@ -37,7 +37,17 @@ public enum EnumLicence
     InsidePlusCreate,
     InstanteViewer,
     SiAdministrator,
-    SiMaker
+    SiMaker,
+    // The licence groups of an editor key (057 SQLiteLicenceHelper: one per environment, and the licence forms
+    // that a group's name carries), appended
+    Developpement,
+    Test,
+    Preproduction,
+    Production,
+    Clef,
+    Computer,
+    CloudNamed,
+    CloudCompany
 }
 
 /// <summary>

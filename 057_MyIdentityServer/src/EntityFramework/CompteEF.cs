@@ -30,6 +30,16 @@ namespace MyIdentity.Server.EntityFramework
             _embeddeds = new List<EmbeddedEF>();
             _categories = new List<CategoryEF>();
         }
+        /// <summary>
+        /// An account built from the profile that the identity provider returns for a licence key.
+        /// </summary>
+        public CompteEF(MyIdentityProvider.Service.Abstraction.Http.MyIdentity.BI.Sortie.BI.DTO.ProfilDTO profil) : this()
+        {
+            this.Login = profil.Login;
+            this.NomCompte = profil.NomCompte;
+            this.Edition = profil.Edition;
+            this.IdIdentityProviderInitial = profil.IdIdentityProvider;
+        }
         #region Colonnes
         [Key]
         [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
@@ -68,6 +78,14 @@ namespace MyIdentity.Server.EntityFramework
 
         [ForeignKey(nameof(IdIdentityProvider))]
         public IdentityProviderEF IdentityProvider { get; set; }
+
+        // The account's login and the identity provider that its profile named, as
+        // SQLiteLicenceHelper.LoadCompteAsync matches and keeps them.
+        [Column($"Login")]
+        public string Login { get; set; }
+
+        [Column($"IdentityProviderInitialId")]
+        public int IdIdentityProviderInitial { get; set; }
 
         /// <summary>
         /// These are read-only getters over private lists; callers change the contents, never swap

@@ -83,6 +83,50 @@ namespace MyIdentity.Server.EntityFramework
         #region ModelMapping
 
         /// <summary>
+        /// A new connector of the named project (SQLiteLicenceHelper.AddExtension); its name is the product key until
+        /// the licensing service names it.
+        /// </summary>
+        internal static ExtensionEF FromDTO(string cleProduit, string cleLicence, string commentaire, string nomProjet, string nomServeur, string version, MyIdentity.Server.ServicePersistanceLicence.SerialContext context)
+        {
+            return new ExtensionEF()
+            {
+                CleProduit = cleProduit,
+                CleLicence = cleLicence,
+                Commentaire = commentaire,
+                Nom = cleProduit,
+                NomServeur = nomServeur,
+                Version = version,
+                Project = context.Projects.First(p => p.Name == nomProjet),
+            };
+        }
+
+        /// <summary>
+        /// Copies a connector's DTO onto its stored row (SQLiteLicenceHelper.ImportMigratedUsers): the fields that
+        /// ToDto reads, the project by its name and the options.
+        /// </summary>
+        internal static void FromDTO(ExtensionEF target, ExtensionDTO dto, MyIdentity.Server.ServicePersistanceLicence.SerialContext context)
+        {
+            target.CleProduit = dto.CleProduit;
+            target.CleLicence = dto.CleLicence;
+            target.Commentaire = dto.Commentaire;
+            target.Nom = dto.Nom;
+            target.NomServeur = dto.NomServeur;
+            target.Project = context.Projects.First(p => p.Name == dto.NomProjet);
+            target.ProLicenseId = dto.ProLicenseId;
+            target.IsInside = dto.IsInside;
+            target.CleEditeurInside = dto.CleEditeurInside;
+            target.NomEditeurInside = dto.NomEditeurInside;
+            target.IsLocatif = dto.IsLocatif;
+            target.DateFinLocation = dto.DateFinLocation;
+            target.DateDerniereConnexionOK = dto.DateDerniereConnexionOK;
+            target.DateDebutOffline = dto.DateDebutOffline;
+            target.Version = dto.Version;
+            target.ExtensionOptions.Clear();
+            foreach (var option in dto.Options ?? [])
+                target.ExtensionOptions.Add(new ExtensionOptionEF() { Option = option });
+        }
+
+        /// <summary>
         /// Copies every scalar field and the Project reference, Id included, so target takes over
         /// the source identity. ExtensionOptions and Version are not copied.
         /// </summary>

@@ -38,4 +38,8 @@ public sealed class ProjectEF
 
     [Column ("EmbeddedClientSecret")]
     public string? EmbeddedClientSecret { get; set; }
+
+    /// <summary>A project row made from its DTO (SQLiteLicenceHelper.SaveProduitProject adds each one as new).</summary>
+    public static explicit operator ProjectEF(MyIdentity.BI.DTO.ProjectDTO projet)
+        => new() { Id = projet.Id, Name = projet.Nom, LocalPath = projet.Path, IdCompte = projet.IdCompte };
 }

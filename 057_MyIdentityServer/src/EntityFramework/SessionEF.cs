@@ -34,4 +34,25 @@ public sealed class SessionEF
     /// </summary>
     [Column ("IsTSE")]
     public bool IsTSE { get; set; } = false;
+
+    // Members that the licence store's helpers read and write (SerialContext's unique indexes, the
+    // session check of SQLiteLicenceHelper.ValidateLicenceAsync, RegisterLicenceAsync); the flags
+    // are stored as MyCryptoHelper's cipher text of bool.TrueString or bool.FalseString.
+    public string? SessionId { get; set; }
+
+    public string? KeyValue { get; set; }
+
+    public string? EtatSession { get; set; }
+
+    public string? NomProjet { get; set; }
+
+    public string? NoUpdate { get; set; }
+
+    public string? NoUpdateProject { get; set; }
+
+    public string? CorrectNomProjet { get; set; }
+
+    public DateTime? DateEtat { get; set; }
+
+    public DateTime? DateVerrouillage { get; set; }
 }

@@ -50,7 +50,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                     // Only the first account whose provider is EntraId is used, so when several
                     // exist which one wins depends on row order.
                     var compte = GetCurrentContext().Comptes.Include(o => o.IdentityProvider).ThenInclude(i => i.Parametres)
-                        .FirstOrDefault(x => x.IdentityProvider.IdentityProviderType == MyIdentityProvider.Abstraction.Enumeration.EnumIdentityProvider.EntraId);
+                        .FirstOrDefault(x => x.IdentityProvider.IdentityProviderType == MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.AzureActiveDirectory);
 
                     // Only a provider whose configuration exposes the Graph interface yields IDs;
                     // an account with no provider, or one of another shape, returns MyOpenId.Empty

@@ -83,7 +83,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                 // Every failure, including failures inside the lock, is logged before it is turned
                 // into an error result, so this method does not throw.
                 Journal.EcrireException(ex);
-                return new RetourAvecErreur<CompteEF>(ex, isMAJConnexion: true);
+                return new RetourAvecErreur<CompteEF>(ex, true);
             }
         }
     }

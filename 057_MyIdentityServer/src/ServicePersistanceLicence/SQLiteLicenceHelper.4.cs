@@ -60,7 +60,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                         return RetourAvecErreurHelper.Create(user.CleLicence);
                     }
 
-                    return new RetourAvecErreur<string?>(MyTranslation.FW.Traduction.rs_LeComptePasRetrouve, null);
+                    return new RetourAvecErreur<string?>(MyTranslation.FW.Traduction.rs_LeComptePasRetrouve, (string)null);
                 }
             }
             catch (Exception ex)
@@ -159,7 +159,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
         /// <returns>l'etat de l'operation</returns>
         internal static async Task<RetourAvecErreur<CompteEF?>> LoadCompteAsync(string cleLicence, string cleCompte, EnumEditionProduit enumEditionProduit, IConfigurationIdentityProvider configurationIdentityProvider, bool attendImportServeur = false)
         {
-            RetourAvecErreur<ProfilDTO?> retourAvecErreurProfilUtilisateur = new RetourAvecErreur<ProfilDTO?>(null, false);
+            RetourAvecErreur<ProfilDTO?> retourAvecErreurProfilUtilisateur = new RetourAvecErreur<ProfilDTO?>((ProfilDTO?)null, false);
             // Each failed attempt takes one unit off this budget, so it counts attempts rather
             // than seconds. Without waiting for the import, there are at most 10 attempts back to
             // back. When waiting, there are at most 300 attempts with a 1 s pause after each

@@ -42,15 +42,15 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                         // value.
                         bError = true;
 
-                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isReadOnly: false, EnumLicence.Developpement));
-                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isReadOnly: false, EnumLicence.Test));
-                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isReadOnly: false, EnumLicence.Preproduction));
-                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isReadOnly: false, EnumLicence.Production));
+                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isLocation: false, EnumLicence.Developpement));
+                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isLocation: false, EnumLicence.Test));
+                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isLocation: false, EnumLicence.Preproduction));
+                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isLocation: false, EnumLicence.Production));
 
-                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isReadOnly: true, EnumLicence.Developpement)); //Look Only
-                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isReadOnly: true, EnumLicence.Test)); //Look Only
-                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isReadOnly: true, EnumLicence.Preproduction)); //Look Only
-                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isReadOnly: true, EnumLicence.Production)); //Look Only
+                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isLocation: true, EnumLicence.Developpement)); //Look Only
+                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isLocation: true, EnumLicence.Test)); //Look Only
+                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isLocation: true, EnumLicence.Preproduction)); //Look Only
+                        db.Groupes.Add(BuildLicenceGroup(compte, categoryData, isLocation: true, EnumLicence.Production)); //Look Only
                     }
                     else
                     {

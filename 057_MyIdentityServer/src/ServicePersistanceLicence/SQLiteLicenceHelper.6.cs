@@ -100,7 +100,7 @@ public static partial class SQLiteLicenceHelper
                     retour = new RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_BDDLicencesIntrouvable);
                     return retour;
                 }
-                using var context = GetCurrentContext();
+                var context = GetCurrentContext();
                 // The lookup uses user.Id from the DTO. An unknown id inserts a new user; a known
                 // one is updated in place.
                 var userExist = context.Users.FirstOrDefault(u => u.Id == user.Id);
@@ -142,7 +142,7 @@ public static partial class SQLiteLicenceHelper
                     retour = RetourAvecErreurHelper.CreateAvecErreur(new List<int>(), MyTranslation.FW.Traduction.rs_BDDLicencesIntrouvable);
                     return retour;
                 }
-                using var context = GetCurrentContext();
+                var context = GetCurrentContext();
                 var user = context.Users.FirstOrDefault(u => u.Id == id);
                 if (user is null)
                 {
@@ -170,7 +170,7 @@ public static partial class SQLiteLicenceHelper
 
     internal static RetourAvecErreur<List<GroupEF>> GetAdGroupsByAccount(int idCompte)
     {
-        var retour = new RetourAvecErreur<List<GroupEF>>(null);
+        var retour = new RetourAvecErreur<List<GroupEF>>((List<GroupEF>)null);
         try
         {
             lock (syncLock)

@@ -178,11 +178,14 @@ namespace MyIdentity.Server.ServicePersistanceLicence
             return RetourAvecErreur.OperationReussie;
         }
 
+#if VALIDATION_LICENCE_SANS_SESSION
+        // Superseded by SQLiteLicenceHelper.15's ValidateLicenceAsync, which checks the user's sessions.
         internal static async Task<RetourAvecErreur<bool>> ValidateLicenceAsync(int idCompte, string login, string password, string sessionGuid, bool isPpasseAuthentificationWindows)
         {
 
             return new RetourAvecErreur<bool>(true);
         }
+#endif
 
         private static async Task<RetourAvecErreur<EnumEtatSession>> GetSessionStateAsync(int idCompte, string login, string password, string sessionGuid, bool isPpasseAuthentificationWindows)
         {
@@ -208,7 +211,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
 
             var compte =
                 GetCurrentContext().Users.FirstOrDefault(m =>
-                    m.UserName == login);
+                    m.Login == login);
 
             foreach (var session in compte.Sessions)
             {

@@ -9,7 +9,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
     /// EF Core context over the encrypted local licence database; one shared instance is kept in a
     /// static field and replaced by Initialize.
     /// </summary>
-    public class SerialContext : DbContextCipherBase
+    public partial class SerialContext : DbContextCipherBase
     {
         #region Properties
 
@@ -112,7 +112,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
 
             modelBuilder.Entity<ExtensionOptionEF>()
                .HasOne(x => x.Extension)
-               .WithMany(x => x.Options);
+               .WithMany(x => x.ExtensionOptions);
 
             // Shared configuration is applied first; the unique indexes below are added on top of
             // it.
@@ -151,7 +151,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
             // Removing an identity provider removes its parameters with it.
             modelBuilder.Entity<ParametreIdentityProviderEF>()
                .HasOne(x => x.IdentityProvider)
-               .WithMany(x=>x.Parameters)
+               .WithMany(x=>x.Parametres)
                .OnDelete(DeleteBehavior.Cascade);
         }
     }
