@@ -4,7 +4,7 @@ using MyKernel.Server.Log.Entity;
 /// <summary>
 /// Helper class for converting between incompatible database and project types.
 /// </summary>
-internal static class DetailedLogExtensions
+internal static partial class DetailedLogExtensions
 {
     /// <summary>
     /// The entity fields are passed to the DTO constructor by position. Reordering either side

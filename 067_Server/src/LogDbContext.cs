@@ -7,7 +7,7 @@ using MyKernel.Server.Log.Entity;
 /// Context over the encrypted log database; the cipher handling comes from the base class, so this
 /// type only declares the sets and the model.
 /// </summary>
-internal sealed class LogDbContext : MyCipher.Database.DbContextCipherBase
+internal sealed partial class LogDbContext : MyCipher.Database.DbContextCipherBase
 {
     private DbSet<MyKernel.Server.Log.Entity.DetailedDashboardLogsEF> DetailedDashboardLogsEF;
     private DbSet<MyKernel.Server.Log.Entity.DetailedDistributionLogsEF> DetailedDistributionLogsEF;

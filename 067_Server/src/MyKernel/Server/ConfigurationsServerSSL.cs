@@ -89,8 +89,8 @@ public sealed partial class ConfigurationsServerSSL : ICopyable, IEnregistrable
 
     internal void LoadFromDictionary(GroupePersistantDico groupe)
     {
-        IsSSL = groupe.GetProprieteAndRemove(KeyProprieteIsSSL, valeurParDefaut: false);
-        Magasin = groupe.GetProprieteAndRemove(KeyProprieteStore, valeurParDefaut: StoreName.My);
+        IsSSL = groupe.GetProprieteAndRemove(KeyProprieteIsSSL, defaut: false);
+        Magasin = groupe.GetProprieteAndRemove(KeyProprieteStore, defaut: StoreName.My);
 
         // The thumbprint key is removed from the group here, and Enregistrer never writes it back.
         var thumbprint = groupe.GetProprieteAndRemove(KeyProprieteThumbprint);
@@ -111,7 +111,7 @@ public sealed partial class ConfigurationsServerSSL : ICopyable, IEnregistrable
         {
             // The subject key is read only when no thumbprint is stored; with both present, the
             // subject key is left in the group.
-            SujetCertificat = groupe.GetProprieteAndRemove(KeyProprieteIssuer, valeurParDefaut: string.Empty) ?? string.Empty;
+            SujetCertificat = groupe.GetProprieteAndRemove(KeyProprieteIssuer, defaut: string.Empty) ?? string.Empty;
         }
     }
 
@@ -138,10 +138,10 @@ public sealed partial class ConfigurationsServerSSL : ICopyable, IEnregistrable
         ReinitialiserValsDef();
         var ret = new RetourAvecListErreur();
 
-        IsSSL = groupe.GetProprieteAndRemove(KeyProprieteIsSSL, valeurParDefaut: false);
-        Magasin = groupe.GetProprieteAndRemove(KeyProprieteStore, valeurParDefaut: StoreName.My);
+        IsSSL = groupe.GetProprieteAndRemove(KeyProprieteIsSSL, defaut: false);
+        Magasin = groupe.GetProprieteAndRemove(KeyProprieteStore, defaut: StoreName.My);
         // Unlike LoadFromDictionary, this path does not look up a stored thumbprint.
-        SujetCertificat = groupe.GetProprieteAndRemove(KeyProprieteIssuer, valeurParDefaut: string.Empty);
+        SujetCertificat = groupe.GetProprieteAndRemove(KeyProprieteIssuer, defaut: string.Empty);
 
         return ret;
     }
@@ -149,11 +149,11 @@ public sealed partial class ConfigurationsServerSSL : ICopyable, IEnregistrable
     /// <inheritdoc />
     public void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
     {
-        groupe.AjouterValeur(IsSSL, KeyProprieteIsSSL, valeurParDefaut: false);
-        groupe.AjouterValeur(Magasin, KeyProprieteStore, valeurParDefaut: StoreName.My);
+        groupe.AjouterValeur(IsSSL, KeyProprieteIsSSL, defaut: false);
+        groupe.AjouterValeur(Magasin, KeyProprieteStore, defaut: StoreName.My);
         // Each value is passed with the same default the loaders use, so a save followed by a load
         // gives back equal settings.
-        groupe.AjouterValeur(SujetCertificat, KeyProprieteIssuer, valeurParDefaut: string.Empty);
+        groupe.AjouterValeur(SujetCertificat, KeyProprieteIssuer, defaut: string.Empty);
     }
 
     /// <inheritdoc />

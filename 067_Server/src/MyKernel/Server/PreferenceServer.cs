@@ -44,7 +44,7 @@ public sealed class PreferenceServer : IEnregistrable
     [ProprieteAutomatized(Cle = "IsActivityLogActive", ValeurParDefaut = false)]
     public bool IsJournalActiviteActif { get; set; }
 
-    [ProprieteAutomatized(Cle = "SSLServerConfigurations", ValeurParDefaut = "$new ConfigurationsServerSSL()$", TypeDeCopie = EnumCasDeCopie.Copy)]
+    [ProprieteAutomatized(Cle = "SSLServerConfigurations", ValeurParDefaut = "$new ConfigurationsServerSSL()$", TypeDeCopie = EnumCasDeCopie.TypeDObjet)]
     public ConfigurationsServerSSL ConfigurationsSSL { get; set; }
 
     [ProprieteAutomatized(Cle = "CenterServerUrl", ValeurParDefaut = null)]

@@ -185,5 +185,16 @@ public sealed class DetailedFieldLogsEF
     [Column("IsEmbedded")]
     public bool IsEmbedded { get; set; }
 
+    // The reader's company and group, which the impact analysis of LogHelper groups its readers by; UserName is the
+    // reader's login under the name that analysis reads.
+    [Column("CompanyName")]
+    public string CompanyName { get; set; }
+
+    [Column("GroupUser")]
+    public string GroupUser { get; set; }
+
+    [NotMapped]
+    public string UserName => Login;
+
     #endregion
 }

@@ -357,7 +357,7 @@ namespace MyKernel.Server.Log.Service
                             List<DetailedFieldLogsEF> results = null;
                             switch (itemImpactant.Type)
                             {
-                                case EnumImpactEtDependanceTypeItemImpacted.DashboardItem:
+                                case EnumImpactEtDependanceTypeItemImpacted.TableauDeBord:
                                 {
                                     // Dashboard items match logs of type Distribution by
                                     // DashboardId. The filter runs in SQL, then the Distinct by
@@ -374,7 +374,7 @@ namespace MyKernel.Server.Log.Service
                                         .ToList();
                                     break;
                                 }
-                                case EnumImpactEtDependanceTypeItemImpacted.DistributionItem:
+                                case EnumImpactEtDependanceTypeItemImpacted.Diffusion:
                                 {
                                     // Distribution items match logs of type Processus by
                                     // DistributionId, mirroring the dashboard branch above.
@@ -398,7 +398,7 @@ namespace MyKernel.Server.Log.Service
                                 // Readers are appended, not replaced, so calling this twice on the
                                 // same items duplicates entries.
                                 itemImpactant.Lecteurs.AddRange(results
-                                    .Select(log => new AuditUtilisateur() { Username = log.UserName, GroupUtilisateur = log.GroupUser, Entreprise = log.CompanyName })
+                                    .Select(log => new AuditUtilisateur(log.Login, log.FirstName, log.LastName, string.Empty, false))
                                     .ToList());
                             }
                         }
@@ -457,7 +457,7 @@ namespace MyKernel.Server.Log.Service
                     // FirstOrDefault leaves the distribution detail null when no matching
                     // distribution log exists, for example after a purge.
                     return new RetourAvecErreur<IEnumerable<ImpactEtDependanceDetailDiffusion>>(
-                        detailedFieldLogsDTOs.Select(tuple => new ImpactEtDependanceDetailDiffusion(tuple.Item1, diffusionResults.FirstOrDefault(d => d.ExecutionGuid == tuple.Item1.ExecutionGuid), tuple.Item2)));
+                        detailedFieldLogsDTOs.Select(tuple => new ImpactEtDependanceDetailDiffusion(tuple.Item1, tuple.Item2, diffusionResults.FirstOrDefault(d => d.ExecutionGuid == tuple.Item1.ExecutionGuid))));
                 }
             }
             catch (Exception ex)
@@ -542,7 +542,7 @@ namespace MyKernel.Server.Log.Service
 
                     return new RetourAvecErreur<IEnumerable<ImpactEtDependanceDetailClasseur>>(
                         grouped.Select(group => (GestionConversion.ConvertToDetailedFieldLogDTO(group), group.Count())).ToList()
-                            .Select(d => new ImpactEtDependanceDetailClasseur(d.Item1, d.Item2)));
+                            .Select(d => new ImpactEtDependanceDetailClasseur(d.Item1, new AuditUtilisateur(d.Item1), d.Item2)));
                 }
             }
             catch (Exception ex)

@@ -31,7 +31,7 @@ namespace MyKernel.Server.Log.Service
             // Fires every 60000 ms (one minute) on a thread-pool thread. The timer is created once
             // per process by the static constructor, so every instance shares the same buffer and
             // flush schedule.
-            var timer = new Timer(interval: 60000);
+            var timer = new System.Timers.Timer(interval: 60000);
             timer.Elapsed += TimerFusible_PlanificationDemarree;
             timer.Start();
         }
@@ -120,7 +120,7 @@ namespace MyKernel.Server.Log.Service
 
             try
             {
-                LogHelper.MigrateDatabase(pathDatabase: pathDatabase);
+                LogHelper.MigrateDatabase(pathDatabase);
 
                 return RetourAvecErreur.OperationReussie;
             }
@@ -140,7 +140,7 @@ namespace MyKernel.Server.Log.Service
             }
 
             // On lit la valeur en base
-            RetourAvecErreur<bool> isAuditActived = LogHelper.ReadBoolParameter(pathDatabase: pathDatabase);
+            RetourAvecErreur<bool> isAuditActived = LogHelper.ReadBoolParameter(pathDatabase);
             // A failed read is not cached, so the next call reads the database again.
             if (!isAuditActived.IsOperationReussie)
             {
@@ -156,7 +156,7 @@ namespace MyKernel.Server.Log.Service
             static RetourAvecErreur SetParametreEnBase(string pathDatabase, bool isActived)
             {
                 RetourAvecErreur retourParametre =
-                    LogHelper.SetBoolParameter(pathDatabase: pathDatabase, isActived: isActived);
+                    LogHelper.SetBoolParameter(pathDatabase, isActived);
                 return retourParametre;
             }
 
@@ -187,7 +187,7 @@ namespace MyKernel.Server.Log.Service
         {
             // On lit la valeur en base
             RetourAvecErreur<int> getAuditDureeConservationEnJours =
-                LogHelper.ReadIntParameter(pathDatabase: pathDatabase);
+                LogHelper.ReadIntParameter(pathDatabase);
             return getAuditDureeConservationEnJours;
         }
 
@@ -197,8 +197,8 @@ namespace MyKernel.Server.Log.Service
                 SetAuditDureeConservationEnJoursEnBase(string pathDatabase, int auditDureeConservationEnJours)
             {
                 RetourAvecErreur retourParametre =
-                    LogHelper.SetIntParameter(pathDatabase: pathDatabase,
-                        auditDureeConservationEnJours: auditDureeConservationEnJours);
+                    LogHelper.SetIntParameter(pathDatabase,
+                        auditDureeConservationEnJours);
                 return retourParametre;
             }
 
@@ -316,13 +316,13 @@ namespace MyKernel.Server.Log.Service
         /// Exceptions thrown by the helper are wrapped into the return value instead of being
         /// thrown to the caller.
         /// </summary>
-        public RetourAvecErreur<Dictionary<(string IdClasseurSource, string IdChampSource), List<ImpactEtDependanceItemImpacted>>> GetImpactsEtDependancesClasseursImpacted(
-            string pathDataBase, IEnumerable<(string idclasseur, string idchamp)> idChamps)
+        public RetourAvecErreur<Dictionary<(string idProjet, string idClasseur), List<ImpactEtDependanceItemImpacted>>> GetImpactsEtDependancesClasseursImpacted(
+            string pathDataBase, IEnumerable<(string idProjet, string idClose)> idChamps)
         {
             try
             {
-                return LogHelper.GetImpactsEtDependancesClasseursImpactedAvecMotifs(pathDataBase: pathDataBase,
-                    idChamps: idChamps);
+                return LogHelper.GetImpactsEtDependancesClasseursImpactedAvecMotifs(pathDataBase,
+                    idChamps);
             }
             catch (Exception ex)
             {
@@ -336,13 +336,13 @@ namespace MyKernel.Server.Log.Service
         /// Writes immediately through the helper; this path does not use the buffer or the timer.
         /// </summary>
         public RetourAvecErreur ChargerImpactsEtDependancesLecteurs(string configurationCheminMySystem,
-            Dictionary<(string IdClasseurSource, string IdChampSource),
+            Dictionary<(string idProjet, string idClasseur),
                 List<ImpactEtDependanceItemImpacted>> itemsImpacteds)
         {
             try
             {
                 return LogHelper.AddImpactLogs(
-                    configurationCheminMySystem: configurationCheminMySystem, itemsImpacteds: itemsImpacteds);
+                    configurationCheminMySystem, itemsImpacteds);
             }
             catch (Exception ex)
             {
@@ -356,8 +356,8 @@ namespace MyKernel.Server.Log.Service
         {
             try
             {
-                return LogHelper.GetWorkbookImpactDetails(pathDataBase: pathDataBase,
-                    parametres: parametres);
+                return LogHelper.GetWorkbookImpactDetails(pathDataBase,
+                    parametres);
             }
             catch (Exception ex)
             {
@@ -371,8 +371,8 @@ namespace MyKernel.Server.Log.Service
         {
             try
             {
-                return LogHelper.GetDistributionImpactDetails(pathDataBase: pathDataBase,
-                    parametres: parametres);
+                return LogHelper.GetDistributionImpactDetails(pathDataBase,
+                    parametres);
             }
             catch (Exception ex)
             {
@@ -386,8 +386,8 @@ namespace MyKernel.Server.Log.Service
         {
             try
             {
-                return LogHelper.GetDashboardImpactDetails(pathDataBase: pathDataBase,
-                    parametres: parametres);
+                return LogHelper.GetDashboardImpactDetails(pathDataBase,
+                    parametres);
             }
             catch (Exception ex)
             {
@@ -414,7 +414,7 @@ namespace MyKernel.Server.Log.Service
                 _isFusibleDeclenche = true;
                 // The helper is told to ignore its own audit check, because the cached flag was
                 // already tested above.
-                LogHelper.PurgeOldLogs(pathDataBase: pathDataBase, ignorerIsAuditActived: true);
+                LogHelper.PurgeOldLogs(pathDataBase, true);
             }
             catch (Exception ex)
             {
