@@ -17,6 +17,9 @@ namespace MyIdentity.Server.ServicePersistanceLicence
     {
         internal static IConfigurationIdentityProvider FromClientSerial(IdentityProviderEF identityProvider)
         {
+            if (identityProvider is null)
+                return FabriqueConfigurationIdentityProvider.Fabriquer();
+
             string Valeur(string cle) => identityProvider.Parametres.FirstOrDefault(p => p.Key == cle)?.Value ?? string.Empty;
 
             return FabriqueConfigurationIdentityProvider.Fabriquer(identityProvider.IdentityProviderType,

@@ -204,7 +204,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
     }
 
     /// <summary>Project rows from their DTO and back onto a tracked row (UpdateProject).</summary>
-    internal static class ProjectEntityMapper
+    internal static partial class ProjectEntityMapper
     {
         internal static ProjectEF Map(MyIdentity.BI.DTO.ProjectDTO projet) => (ProjectEF)projet;
 

@@ -33,11 +33,11 @@ public class SQLiteLicenceHelperTests : IDisposable
         return compte.Id;
     }
 
-    private static async Task<int> AjouterUtilisateur(int idCompte, string login)
+    private static int AjouterUtilisateur(int idCompte, string login)
     {
-        var retour = await SQLiteLicenceHelper.UpdateUserAsync(0, new UserDTO(idCompte, "Dupont", "Jean", "jean@a.fr", login, null, false, false, null, true, []));
+        var retour = new PersistanceLicence().AjouterUtilisateur(new UserDTO(idCompte, "Dupont", "Jean", "jean@a.fr", login, null, false, false, null, true, []));
         Assert.True(retour.IsOperationReussie, retour.MessageErreur);
-        return SQLiteLicenceHelper.GetUsersByAccountId(idCompte).Retour!.Single(u => u.Login == login).Id;
+        return retour.Retour!.Id;
     }
 
     private static void AjouterSession(int idUser, string projet, bool isNomProjetVerifie)
@@ -70,10 +70,10 @@ public class SQLiteLicenceHelperTests : IDisposable
     }
 
     [Fact]
-    public async Task UnCompteAvecUnUtilisateurEtSesGroupesDeLicencesSeRelit()
+    public void UnCompteAvecUnUtilisateurEtSesGroupesDeLicencesSeRelit()
     {
         var idCompte = AjouterCompte();
-        var idUser = await AjouterUtilisateur(idCompte, "jdupont");
+        var idUser = AjouterUtilisateur(idCompte, "jdupont");
         var synchro = SQLiteLicenceHelper.SyncCategoryLicences(idCompte, [new CategorieDTO(EnumLicence.Manager, false, EnumInside.Inside, "ed1", "Editeur 1")]);
         Assert.True(synchro.IsOperationReussie, synchro.MessageErreur);
         var groupes = SQLiteLicenceHelper.LoadCompteWithRelations(idCompte).Retour!.GroupesEF;
@@ -88,6 +88,7 @@ public class SQLiteLicenceHelperTests : IDisposable
         Assert.Equal("Societe A", compte.Retour!.NomCompte);
         Assert.Equal(8, compte.Retour.GroupesEF.Count);
         Assert.Equal("jdupont", Assert.Single(compte.Retour.UsersEF).Login);
+        Assert.Equal(idUser, new PersistanceLicence().GetUserByCompteLogin("Societe A", "jdupont").Retour!.Id);
         var groupeDuUser = Assert.Single(SQLiteLicenceHelper.GetUserGroups(idUser).Retour!);
         Assert.Equal(production.Id, groupeDuUser.Id);
         var categorie = Assert.Single(groupeDuUser.Categories);
@@ -97,20 +98,22 @@ public class SQLiteLicenceHelperTests : IDisposable
     [Fact]
     public async Task UneSessionDeTropDUnUtilisateurEstRefusee()
     {
-        var idUser = await AjouterUtilisateur(AjouterCompte(), "jdupont");
-        Assert.Equal(EnumEtatSession.Active, (await SQLiteLicenceHelper.ValidateLicenceAsync(idUser, "Ventes", "PC-2", "ouverture", false)).Retour);
+        var idUser = AjouterUtilisateur(AjouterCompte(), "jdupont");
+        var persistance = new PersistanceLicence();
+        Assert.True((await persistance.AjouterSessionLicenceAsync(idUser, "Ventes", "PC-2", "S-2", false)).Retour);
 
         AjouterSession(idUser, "Ventes", true);
 
-        var retour = await SQLiteLicenceHelper.ValidateLicenceAsync(idUser, "Ventes", "PC-2", "ouverture", false);
+        var retour = await persistance.AjouterSessionLicenceAsync(idUser, "Ventes", "PC-2", "S-2", false);
         Assert.True(retour.IsOperationReussie, retour.MessageErreur);
-        Assert.Equal(EnumEtatSession.ClotureNbSessionExceder, retour.Retour);
+        Assert.False(retour.Retour);
+        Assert.Equal(EnumEtatSession.ClotureNbSessionExceder, (await SQLiteLicenceHelper.ValidateLicenceAsync(idUser, "Ventes", "PC-2", "S-2", false)).Retour);
     }
 
     [Fact]
     public async Task UneSessionDontLeProjetNAPasEteVerifieRendLaLicenceInactive()
     {
-        var idUser = await AjouterUtilisateur(AjouterCompte(), "jdupont");
+        var idUser = AjouterUtilisateur(AjouterCompte(), "jdupont");
         AjouterSession(idUser, "Ventes", false);
 
         Assert.Equal(EnumEtatSession.Inactif, (await SQLiteLicenceHelper.ValidateLicenceAsync(idUser, "Ventes", "PC-2", "ouverture", true)).Retour);

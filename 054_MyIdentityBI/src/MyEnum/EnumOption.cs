@@ -47,7 +47,9 @@ public enum EnumLicence
     Clef,
     Computer,
     CloudNamed,
-    CloudCompany
+    CloudCompany,
+    // The embedded licence of an editor (057 PersistanceLicence)
+    EmbeddedEditeur
 }
 
 /// <summary>

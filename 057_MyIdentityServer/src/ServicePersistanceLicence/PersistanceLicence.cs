@@ -229,7 +229,9 @@ public sealed class PersistanceLicence : IPersistanceLicenceSimple, IDisposable
     /// <returns>Un flag indiquant si l'ajout s'est bien fait ou non.</returns>
     public Task<RetourAvecErreur<bool>> AjouterSessionLicenceAsync(int userId, string machine, string netBios, string session, bool isTSE)
     {
-        return SQLiteLicenceHelper.ValidateLicenceAsync(userId, machine, netBios, session, isTSE);
+        // The session check answers the state of the user's sessions; only an active licence accepts the session.
+        return SQLiteLicenceHelper.ValidateLicenceAsync(userId, machine, netBios, session, isTSE)
+            .ContinueWith(t => t.Result.IsOperationReussie ? new RetourAvecErreur<bool>(t.Result.Retour == EnumEtatSession.Active) : t.Result.ToRetour<bool>());
     }
 
     /// <summary>
@@ -453,7 +455,7 @@ public sealed class PersistanceLicence : IPersistanceLicenceSimple, IDisposable
     /// <param name="extensions">liste des extensions.</param>
     public RetourAvecErreur ModifierExtensions(IEnumerable<ExtensionDTO> extensions)
     {
-        return SQLiteLicenceHelper.ModifierExtensions(extensions);
+        return SQLiteLicenceHelper.ImportMigratedUsers(extensions);
     }
 
     /// <summary>
@@ -624,7 +626,7 @@ public sealed class PersistanceLicence : IPersistanceLicenceSimple, IDisposable
     /// <return>Liste des utilisateurs ajoutés.</return>
     public async Task<List<RetourAvecErreur<UserLicenceDTO>>> AjouterUtilisateursAsync(IEnumerable<UserDTO> users)
     {
-        List<RetourAvecErreur<UserEF>> retours = await SQLiteLicenceHelper.AjouterUtilisateursAsync(users);
+        List<RetourAvecErreur<UserEF>> retours = await SQLiteLicenceHelper.ImportMigratedUsers(users);
         List<RetourAvecErreur<UserLicenceDTO>> addedUsers = new();
         foreach (var retour in retours)
         {
@@ -648,7 +650,7 @@ public sealed class PersistanceLicence : IPersistanceLicenceSimple, IDisposable
     /// <return>Résultat de l'opération</return>
     public Task<RetourAvecErreur> SupprimerUtilisateursAsync(IEnumerable<int> idUserToDelete)
     {
-        return SQLiteLicenceHelper.SupprimerUtilisateursAsync(idUserToDelete);
+        return SQLiteLicenceHelper.ImportMigratedUsers(idUserToDelete);
     }
 
     /// <summary>
@@ -1046,7 +1048,8 @@ public sealed class PersistanceLicence : IPersistanceLicenceSimple, IDisposable
     /// <returns>Le compte et le client si il est trouvé.</returns>
     public RetourAvecErreur<InfoAccountEmbedded> GetAccountEmbedded(string clientId)
     {
-        return SQLiteLicenceHelper.GetAccountByClientId(clientId);
+        var retour = SQLiteLicenceHelper.GetAccountByClientId(clientId);
+        return retour.IsOperationReussie ? new RetourAvecErreur<InfoAccountEmbedded>(retour.Retour!.Value) : retour.ToRetour<InfoAccountEmbedded>();
     }
 
     /// <summary>
@@ -1066,7 +1069,8 @@ public sealed class PersistanceLicence : IPersistanceLicenceSimple, IDisposable
     /// <returns>Le compte et le client si il est trouvé.</returns>
     public RetourAvecErreur<InfoProjetEmbedded> GetProjetEmbedded(string clientId)
     {
-        return SQLiteLicenceHelper.GetProjectByClientId(clientId);
+        var retour = SQLiteLicenceHelper.GetProjectByClientId(clientId);
+        return retour.IsOperationReussie ? new RetourAvecErreur<InfoProjetEmbedded>(retour.Retour!.Value) : retour.ToRetour<InfoProjetEmbedded>();
     }
 
     /// <summary>
@@ -1129,7 +1133,7 @@ public sealed class PersistanceLicence : IPersistanceLicenceSimple, IDisposable
     /// <returns>Résultat de l'opération.</returns>
     public RetourAvecErreur AjouterProjets(List<ProjectDTO> projects)
     {
-        return SQLiteLicenceHelper.AjouterProjets(projects);
+        return SQLiteLicenceHelper.SaveProduitProject(projects);
     }
 
     /// <summary>
@@ -1418,7 +1422,7 @@ public sealed class PersistanceLicence : IPersistanceLicenceSimple, IDisposable
         }
     }
 
-    private static GroupeLicenceDTO Create(GroupEF a)
+    internal static GroupeLicenceDTO Create(GroupEF a)
     {
         GroupeLicenceDTO dto = new()
                                {
@@ -1467,7 +1471,7 @@ public sealed class PersistanceLicence : IPersistanceLicenceSimple, IDisposable
                                  Sid = a.Sid
                              };
         foreach (var licence in from licence in a.Licences
-                                where isWithInactive || licence.IsActive
+                                where isWithInactive || licence.IsActive()
                                 select licence)
         {
             var categorieUserLicenceDTO = new CategorieUserLicenceDTO

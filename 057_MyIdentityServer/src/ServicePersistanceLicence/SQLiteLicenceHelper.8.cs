@@ -47,7 +47,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
 
                     // Any provider type other than Basic counts as active IdP access, including
                     // None.
-                    bool isAccesIdpActif = account.IdentityProvider.IdentityProviderType != EnumIdentityProviderType.Basic;
+                    bool isAccesIdpActif = account.IdentityProvider.IdentityProviderType != EnumIdentityProviderType.Aucun;
 
                     // The tuple converts implicitly into a successful RetourAvecErreur.
                     return (listUser, isAccesIdpActif);
@@ -120,7 +120,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                         .First(x => x.Id == idAccount);
 
                     // None c'est le IdP créé mais pas configuré
-                    if (account.IdentityProvider.IdentityProviderType == EnumIdentityProviderType.None)
+                    if (account.IdentityProvider.IdentityProviderType == EnumIdentityProviderType.Aucun)
                     {
                         return new RetourAvecErreur<(List<UserEF> listUser, List<GroupEF> listGroup)>(
                             Traduction.rs_LeComptePasConnecteIdP);
@@ -161,13 +161,13 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                         {
                             dbUser.MotDePasseCrypted = password;
                         }
-                        dbUser.IsAD = userDto.IsAD;
+                        dbUser.IsAD = userDto.IsAD ?? dbUser.IsAD;
                         dbUser.Sid = userDto.Sid;
                         dbUser.Email = userDto.Email;
                         dbUser.Login = userDto.Login;
                     }
                     GetCurrentContext().SaveChanges();
-                    return RetourAvecErreur.OperationReussie;
+                    return RetourAvecErreur.OperationReussie.ToRetour<string>();
                 }
             }
             catch (Exception e)
