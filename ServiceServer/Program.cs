@@ -16,8 +16,10 @@ builder.WebHost.ConfigureKestrel((context, kestrel) =>
 // The clients lift the receive limit (MyGrpcClientHelper); the server takes messages of any size too.
 builder.Services.AddGrpc(options => options.MaxReceiveMessageSize = null);
 
-// Identity providers, as 082's ProgramHelper registers them (the Azure ones stay out of the build).
+// Identity providers, as 082's ProgramHelper registers them.
 MyActiveDirectory.FW.Classe.IdentityProviderActiveDirectory.InitialiserActiveDirectory();
+MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureActiveDirectory.InitialiserAzureActiveDirectory();
+MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureB2C.InitialiserAzureB2C();
 MyIdentityProvider.FW.Classe.IdentityProviderAucun.InitialiserAucun();
 
 var app = builder.Build();

@@ -14,12 +14,12 @@ using MyIdentityProvider.Abstraction.Classe;
 using MyIdentityProvider.Abstraction.Interface;
 
 using Microsoft.Graph;
-using Microsoft.Graph.Beta.Models;
-using Microsoft.Graph.Beta.Users;
+using Microsoft.Graph.Models;
+using Microsoft.Graph.Users;
 
 using MyTranslation.FW;
 using GalroVik.FW;
-using Microsoft.Graph.Beta.Users.Item;
+using Microsoft.Graph.Users.Item;
 
 namespace MyAzureActiveDirectory.FW.Classe
 {
@@ -96,7 +96,7 @@ namespace MyAzureActiveDirectory.FW.Classe
 
 				// Relative request paths are resolved against the base handler or address supplied
 				// by LienWebService.
-				_HttpClient = new HttpClient(LienWebService);
+				_HttpClient = new HttpClient(LienWebService) { BaseAddress = new Uri(_Configuration.Authority.TrimEnd('/') + "/") };
 				//mettre l'accepté
 				_HttpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/x-www-form-urlencoded"));
 				// Every value is URL-encoded so that characters such as '&' or '=' in a password

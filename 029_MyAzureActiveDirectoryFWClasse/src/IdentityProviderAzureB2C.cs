@@ -14,8 +14,8 @@ using MyIdentityProvider.Abstraction.Classe;
 using MyIdentityProvider.Abstraction.Interface;
 
 using Microsoft.Graph;
-using Microsoft.Graph.Beta.Models;
-using Microsoft.Graph.Beta.Users;
+using Microsoft.Graph.Models;
+using Microsoft.Graph.Users;
 
 using MyTranslation.FW;
 using GalroVik.FW;
@@ -95,7 +95,7 @@ namespace MyAzureActiveDirectory.FW.Classe
 
                 // LienWebService supplies the handler, and relative paths below are resolved
                 // against the client's base address.
-                _HttpClient = new HttpClient(LienWebService);
+                _HttpClient = new HttpClient(LienWebService) { BaseAddress = new Uri(_Configuration.Authority.TrimEnd('/') + "/") };
                 //mettre l'accepté
                 _HttpClient.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/x-www-form-urlencoded"));
                 // The form body is built from the configured account and URL-encoded field by
@@ -152,7 +152,7 @@ namespace MyAzureActiveDirectory.FW.Classe
 		/// <param name="login"></param>
 		/// <returns>la reponse de l'utilisateur</returns>
 		/// <exception cref="ArgumentNullException">une erreur survient</exception>
-        protected override async Task<RetourAvecErreur<global::Microsoft.Graph.Beta.Models.User>> InterneGetUtilisateurHorsCacheByLogin(String login)
+        protected override async Task<RetourAvecErreur<global::Microsoft.Graph.Models.User>> InterneGetUtilisateurHorsCacheByLogin(String login)
 		{
 			/*
 			 * Voir la doc :
@@ -172,14 +172,14 @@ namespace MyAzureActiveDirectory.FW.Classe
 				});
 				// A null response means no page was returned, which is reported as not found.
 				if (_usersResponse == null)
-					return new RetourAvecErreur<global::Microsoft.Graph.Beta.Models.User>(string.Format(Traduction.rs_UtilisateurPortantIdentifiantXNonRetrouved, login));
+					return new RetourAvecErreur<global::Microsoft.Graph.Models.User>(string.Format(Traduction.rs_UtilisateurPortantIdentifiantXNonRetrouved, login));
 
 				// Stays null when no user matches, which triggers the not-found result below.
-				global::Microsoft.Graph.Beta.Models.User _user = null;
+				global::Microsoft.Graph.Models.User _user = null;
 
 				// The iterator follows next-page links. The callback returns true to continue, so
 				// every match is visited and overwrites _user.
-				var graphResultIterator = global::Microsoft.Graph.PageIterator<global::Microsoft.Graph.Beta.Models.User, global::Microsoft.Graph.Beta.Models.UserCollectionResponse>.CreatePageIterator(
+				var graphResultIterator = global::Microsoft.Graph.PageIterator<global::Microsoft.Graph.Models.User, global::Microsoft.Graph.Models.UserCollectionResponse>.CreatePageIterator(
 				_GraphServiceClient, _usersResponse, res_user => 
 				{
 					// When several users share the account name, the last one visited is kept.
@@ -192,10 +192,10 @@ namespace MyAzureActiveDirectory.FW.Classe
 				await graphResultIterator.IterateAsync();
 				// If the iteration never assigned a user, the result is a not-found error naming
 				// the login.
-				return _user ?? new RetourAvecErreur<global::Microsoft.Graph.Beta.Models.User>(string.Format(Traduction.rs_UtilisateurPortantIdentifiantXNonRetrouved, login));
+				return _user ?? new RetourAvecErreur<global::Microsoft.Graph.Models.User>(string.Format(Traduction.rs_UtilisateurPortantIdentifiantXNonRetrouved, login));
 			}
             else
-                return new RetourAvecErreur<global::Microsoft.Graph.Beta.Models.User>(MyTranslation.FW.Traduction.rs_ErreursSurvenuesLorsDuChargementFournisseurIdentite);
+                return new RetourAvecErreur<global::Microsoft.Graph.Models.User>(MyTranslation.FW.Traduction.rs_ErreursSurvenuesLorsDuChargementFournisseurIdentite);
         }//Fin function GetUtilisateurHorsCacheByLogin
 
 		#endregion Méthodes protected

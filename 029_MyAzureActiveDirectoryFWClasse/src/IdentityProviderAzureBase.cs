@@ -38,6 +38,16 @@ namespace MyAzureActiveDirectory.FW.Classe
 
         protected readonly GraphServiceClient _GraphServiceClient;
 
+        /// <summary>
+        /// Le gestionnaire HTTP des demandes de jeton (un nouveau par client, que le client libère)
+        /// </summary>
+        protected static System.Net.Http.HttpMessageHandler LienWebService => new System.Net.Http.HttpClientHandler();
+
+        /// <summary>
+        /// Message d'une demande de jeton qui n'a rien rendu
+        /// </summary>
+        protected static String MessageErreurRecuperationCle => Traduction.rs_ProblemeConnexionIdentityProvider;
+
         private readonly ClientSecretCredential _ClientSecretCredential;
 
         /// <summary>

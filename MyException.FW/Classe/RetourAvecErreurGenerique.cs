@@ -20,7 +20,10 @@ namespace MyException.FW.Classe
             : base(retour, isOperationReussie, isAnnuled, messageErreur, detailErreur, isAvecPileAppel, pileAppel) { }
 
         /// <summary>Erreur sans valeur</summary>
-        public RetourAvecErreur(string messageErreur, string detailErreur = null) : base(messageErreur, detailErreur) { }
+        public RetourAvecErreur(string messageErreur, string detailErreur = null, MyExceptionCode.EnumCode code = MyExceptionCode.EnumCode.Inconnu) : base(messageErreur, detailErreur) { Code = code; }
+
+        /// <summary>Code de l'erreur</summary>
+        public MyExceptionCode.EnumCode Code { get; }
 
         /// <summary>Erreur venant d'une exception, sans valeur</summary>
         public RetourAvecErreur(Exception e, bool isAvecPileAppel = false, string message = null) : base(e, isAvecPileAppel, message) { }

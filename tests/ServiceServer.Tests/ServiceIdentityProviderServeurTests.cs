@@ -46,15 +46,15 @@ public class ServiceIdentityProviderServeurTests
     }
 
     [Fact]
-    public void Un_fournisseur_non_enregistre_revient_en_erreur_sans_echec_de_l_appel()
+    public void Un_fournisseur_Azure_B2C_enregistre_au_demarrage_revient_en_erreur_sans_echec_de_l_appel()
     {
         using var factory = new WebApplicationFactory<Program>();
         var client = CreerClient(factory);
 
-        // ServiceServer registers Active Directory and Aucun only; the factory's exception comes back as an error result.
+        // ServiceServer registers the Azure providers too: the B2C provider is built, and its failing connection comes back as an error result.
         var retour = client.TesterConnexion(new ConfigurationAzureB2C("tenant", "id", "client", "secret", "domaine", "login", "ropc"));
         Assert.False(retour.IsOperationReussie);
-        Assert.Contains("Type d'identity provider inconnu", retour.MessageErreur);
+        Assert.DoesNotContain("Type d'identity provider inconnu", retour.MessageErreur ?? string.Empty);
     }
 
     [Fact]

@@ -67,6 +67,16 @@ public readonly struct ConfigurationAzureActiveDirectory : global::MyIdentityPro
             this._clientSecret = value;
         }
     }
+    /// <summary>
+    /// The application id under the name the token request reads.
+    /// </summary>
+    public string Client_Id => ClientId;
+    /// <summary>
+    /// The scope, user name and password of the token request (password grant).
+    /// </summary>
+    public string Scope { get; init; }
+    public string UserName { get; init; }
+    public string Password { get; init; }
     public global::MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType Type => global::MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.AzureActiveDirectory;
     public string Authority => "https://login.microsoftonline.com/" + TenantId;
     /// <summary>

@@ -101,6 +101,16 @@ public readonly struct ConfigurationAzureB2C : global::MyIdentityProvider.Abstra
             this._ropcPolicy = value;
         }
     }
+    /// <summary>
+    /// The application id under the name the token request reads.
+    /// </summary>
+    public string Client_Id => ClientId;
+    /// <summary>
+    /// The scope, user name and password of the token request (password grant).
+    /// </summary>
+    public string Scope { get; init; }
+    public string UserName { get; init; }
+    public string Password { get; init; }
     public global::MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType Type => global::MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.AzureB2C;
     public string Authority => "https://login.microsoftonline.com/" + TenantName + ".onmicrosoft.com/" + DomainName;
     /// <summary>
