@@ -24,4 +24,7 @@ MyIdentityProvider.FW.Classe.IdentityProviderAucun.InitialiserAucun();
 
 var app = builder.Build();
 app.MapGrpcService<ServiceIdentityProviderServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceCompte.ServiceCompteServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceUtilisateurLicenceServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceTokenGraphRecuperation.ServiceTokenGraphRecuperationServeur>();
 app.Run();

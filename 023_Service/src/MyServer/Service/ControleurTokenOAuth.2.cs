@@ -11,6 +11,7 @@ namespace MyServer.Service
     {
         #region Méthodes
 
+#if DOUBLON // the form that ProjetServeur calls is ControleurTokenOAuth.cs's
         /// <summary>
         /// Enumérer les tokens d'un projet
         /// </summary>
@@ -44,6 +45,7 @@ namespace MyServer.Service
             }
         }
 
+#endif
         #endregion
     }
 }

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace MyServer.Service
 {
-    public static class ControleurTokenOAuth
+    public static partial class ControleurTokenOAuth
 	{
         private static readonly Dictionary<string, List<ITokenWebService>> TokensByProject = new();
 

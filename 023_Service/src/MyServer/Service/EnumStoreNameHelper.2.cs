@@ -6,7 +6,7 @@ namespace MyServer.Service
     /// <summary>
     /// Helper <see cref="StoreName"/>
     /// </summary>
-    public static class EnumStoreNameHelper
+    public static partial class EnumStoreNameHelper
     {
         #region Propriétés
 

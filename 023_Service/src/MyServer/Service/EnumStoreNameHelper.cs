@@ -5,7 +5,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace MyServer.Service
 {
-    public static class EnumStoreNameHelper
+    public static partial class EnumStoreNameHelper
     {
         public static IEnumerable<StoreName> GetMagasins()
         {

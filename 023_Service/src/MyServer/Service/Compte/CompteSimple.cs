@@ -19,7 +19,7 @@ public sealed class CompteSimple : ICompteSimple, IDisposable
         if (!retourResultatRequete.TryGetRetour(out var comptes))
             return retourResultatRequete.ToRetour<List<InfoCompteDTO>>();
 
-        return new(comptes.Select(p => new InfoCompteDTO(p.Identifiant, p.Nom)).ToList());
+        return new(comptes.Select(p => new InfoCompteDTO(p.NomCompte, p.Id, default, default, default, default)).ToList());
     }
 
     public void Dispose()

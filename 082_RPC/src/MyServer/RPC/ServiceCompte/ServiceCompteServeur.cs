@@ -7,6 +7,7 @@ using MyKernel.BI.Service.Compte;
 using System.Linq;
 using MyException.FW.Classe;
 using MyIdentity.Service.Converters;
+using MyKernel.RPC.Client.Converters;
 
 namespace MyServer.RPC.ServiceCompte
 {
