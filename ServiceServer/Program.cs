@@ -1,4 +1,6 @@
 using Microsoft.AspNetCore.Server.Kestrel.Core;
+using MyIdentity.BI.MyEditeur;
+using MyIdentity.BI.MyEditeur.MyEnum;
 using MyIdentityProvider.Server.Classe;
 
 // Start of the back end (the "TelbeZa_Analytical_Service" that MyServiceHelper installs):
@@ -15,6 +17,14 @@ builder.WebHost.ConfigureKestrel((context, kestrel) =>
 });
 // The clients lift the receive limit (MyGrpcClientHelper); the server takes messages of any size too.
 builder.Services.AddGrpc(options => options.MaxReceiveMessageSize = null);
+
+// The server's data folder (AppDataHelper's machine folder), unless the DataFolder setting (--DataFolder or
+// environment variable DataFolder) points it elsewhere; then the journal, as 082's ProgramHelper starts it (for the server product).
+var dossierDonnees = builder.Configuration["DataFolder"];
+if (!string.IsNullOrEmpty(dossierDonnees))
+    GalroVik.FW.Helper.AppDataHelper.DossierServeur = Directory.CreateDirectory(dossierDonnees).FullName;
+MyKernel.BI.BI.Classe.MyApplication.IsServeur = true;
+GalroVik.FW.Helper.Journal.Initialiser(Editeur.GetLibelle(EnumProduit.Server), GalroVik.FW.Helper.AppDataHelper.GetCheminAppData(true), Editeur.VersionComplete, Editeur.GitRevision, Editeur.CompileDateTime);
 
 // Identity providers, as 082's ProgramHelper registers them.
 MyActiveDirectory.FW.Classe.IdentityProviderActiveDirectory.InitialiserActiveDirectory();

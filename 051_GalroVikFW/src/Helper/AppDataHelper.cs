@@ -31,6 +31,11 @@ namespace GalroVik.FW.Helper
         #region Méthodes publiques
 
         /// <summary>
+        /// Dossier de données du serveur donné par son hôte, à la place du dossier machine
+        /// </summary>
+        public static string DossierServeur { get; set; }
+
+        /// <summary>
         /// Méthode statique pour trouver le path de AppData
         /// </summary>
         public static string GetCheminAppDataUserRacine()
@@ -69,6 +74,10 @@ namespace GalroVik.FW.Helper
         /// <returns></returns>
         public static string GetCheminAppDataMachineRacine()
         {
+            // A host may point the server's data folder elsewhere (ServiceServer's DataFolder setting).
+            if (!string.IsNullOrEmpty(DossierServeur))
+                return DossierServeur;
+
             // Unlike the user root, the machine root never triggers the one-time folder setup.
             string cheminAppDataVersion;
             if (TelbeZaShadowGlobalHelper.IsModeShadow)
