@@ -16,8 +16,8 @@ public static partial class CompatibiliteVersion
 
     public static RetourAvecErreurEtWarning ValiderCompatibiliteVersion(Version versionClient, EnumProduit produitClient, string nomServeur)
     {
-        var nomProduitServeur = Editeur.GetNomProduit(EnumProduit.MyPack);
-        var nomProduitClient = Editeur.GetNomProduit(produitClient);
+        var nomProduitServeur = Editeur.GetNomProduit(EnumProduit.Server, false);
+        var nomProduitClient = Editeur.GetNomProduit(produitClient, false);
 
         var resultat = GetResultatComparaison(AncienneVersionAcceptee, versionClient, Editeur.Version);
         return resultat switch
