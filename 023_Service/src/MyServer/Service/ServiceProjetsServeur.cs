@@ -204,7 +204,7 @@ namespace MyServer.Service
         {
             try
             {
-                string libelleProduit = Editeur.GetNomProduit(EnumProduit.UsingVersion, true, EnumGamme.Standard);
+                string libelleProduit = Editeur.GetNomProduit(EnumProduit.Server, true, EnumGamme.Standard);
                 string libelleProduitClient = Editeur.GetNomProduit(jeton.Produit, true, EnumGamme.Standard);
 
                 return new RetourAvecErreurEtWarning(EnumRetour.Warning, string.Format(Traduction.rs_ClientTropAncien, libelleProduitClient, libelleProduit, nomServeur, Editeur.VersionComplete), string.Empty);
