@@ -112,7 +112,7 @@ namespace MyAdministrator.BI.Classe
             // suppression des doublons
             var serverConf = confServeurs.Select(c => new
             {
-                url = c.Url,
+                url = c.Serveur,
                 Port = c.Port,
                 IsSSL = c.IsSSL
             }).Distinct();

@@ -139,6 +139,11 @@ namespace MyIdentity.BI.DTO
 
         public bool IsInside { get => _isInside; set => _isInside = value; }
 
+        /// <summary>
+        /// Côté Inside de l'extension, comparé à celui des licences
+        /// </summary>
+        public EnumInside Inside => IsInside ? EnumInside.Inside : EnumInside.Non;
+
         public string CleEditeurInside { get => _cleEditeurInside; set => _cleEditeurInside = value; }
 
         public string NomEditeurInside => _nomEditeurInside;

@@ -46,4 +46,14 @@ public interface IAuthLicencePermissions
     /// Date debut en offline => Ancienne verion = null
     /// </summary>
     DateTime? DateDebutOffline { get; }
+
+    /// <summary>
+    /// Licence des produits BI : un droit de la gamme (manager, viewer, center, embedded) hors Inside
+    /// </summary>
+    bool IsForBI => Inside == EnumInside.Non && Type is EnumLicence.Manager or EnumLicence.Viewer or EnumLicence.Center or EnumLicence.Embedded;
+
+    /// <summary>
+    /// Licence louée restée active hors ligne : déconnectée depuis moins de 10 jours
+    /// </summary>
+    bool IsOfflineLocatifActive => this is ILocatif { IsLocatif: true } && EtatLicence == EnumErreurLicenceLocatives.OfflineMoins10Jours;
 }

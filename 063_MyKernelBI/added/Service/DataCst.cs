@@ -13,5 +13,7 @@ namespace MyKernel.BI.MyPreference
         internal const string IsDisplayPopupObsolescence = "IsDisplayPopupObsolescence";
         internal const string PreferenceBaseInvalidCastCopyaBle = "PreferenceBase.Copy : ";
         internal const string PreferenceBase = " -> ";
+        internal const string ServeurProjet = MyKernel.BI.BI.Classe.ServeurProjet.CleServeurProjet;
+        internal const string ConfigurationSourceProjetPersistanceServeur = MyKernel.BI.BI.Classe.ConfigurationMySystemBase.CLE_CONFIGURATION_SERVEUR;
     }
 }

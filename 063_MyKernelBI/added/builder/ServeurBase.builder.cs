@@ -13,7 +13,7 @@ namespace MyKernel.BI.BI.Classe
     {
         private const string CleConfiguration = "Configuration";
 
-        protected ServeurBase(ConfigurationServeur configuration)
+        protected ServeurBase(ConfigurationServeur configuration) : this()
         {
             Configuration = configuration;
         }

@@ -43,4 +43,9 @@ public abstract class ConfigurationMySystemBase : ICopyable, IEnregistrable
     }
 
     public virtual string Cle => "Configuration";
+
+    /// <summary>
+    /// Clé de la configuration du serveur dans le groupe d'une source
+    /// </summary>
+    public const string CLE_CONFIGURATION_SERVEUR = "Configuration";
 }

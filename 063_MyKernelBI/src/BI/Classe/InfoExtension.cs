@@ -166,6 +166,11 @@ namespace MyKernel.BI.BI.Classe
     }
 
     /// <summary>
+    /// Licence (ProLicenseId de l'extension) sous laquelle l'élément inside a été créé
+    /// </summary>
+    public string IdLicence { get; internal set; } = string.Empty;
+
+    /// <summary>
     /// Gets la clé de l'editeur de l'extension si l'extension est inside
     /// </summary>
     [ProprieteAutomatized(Cle = "CleEditeurInside", IsPersistant = false, ValeurParDefaut = "")]
@@ -233,6 +238,7 @@ namespace MyKernel.BI.BI.Classe
       _nomExtension = extension.Nom;
       _isLicenceCommerciale = true;
       _isCreeParClient = true;
+      IdLicence = extension.ProLicenseId ?? string.Empty;
       _cleProduitCommericalCrypted = KernelGlobal.Crypter(extension.CleProduit);
     }
 
@@ -397,6 +403,7 @@ namespace MyKernel.BI.BI.Classe
       CoordonneesContactExtension = extensionInfo.CoordonneesContactExtension;
       IsCreeParClient = extensionInfo.IsCreeParClient;
       _isInside = extensionInfo._isInside;
+      IdLicence = extensionInfo.IdLicence;
       _cleEditeurInside = extensionInfo._cleEditeurInside;
       _nomEditeurInside = extensionInfo._nomEditeurInside;
       _isVerrouilled = extensionInfo._isVerrouilled;

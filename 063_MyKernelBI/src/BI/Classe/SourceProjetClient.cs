@@ -26,7 +26,7 @@ namespace MyKernel.BI.BI.Classe;
 /// - Gestion des propriétés spécifiques (Langue, rôles, flags divers comme IsData, IsBuilder, etc.).
 /// </remarks>
 [ClasseAutomatized(HasPostCharger = true)]
-public class SourceProjetClient : SourceProjetBase , IEnregistrable , ICopyable
+public partial class SourceProjetClient : SourceProjetBase , IEnregistrable , ICopyable
 {
     /// <summary>
     /// Persistance spécifique du projet client.

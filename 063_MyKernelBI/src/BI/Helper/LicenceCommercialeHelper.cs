@@ -54,6 +54,7 @@ namespace MyKernel.BI.BI.Helper
             if( item.HasExtensionValide(extensions).TryGetRetour(out var extensionInside))
             {
                 item.InfoExtension.SetProprietesInside(extensionInside.IsInside,extensionInside.CleEditeurInside,extensionInside.NomEditeurInside);
+                item.InfoExtension.IdLicence = extensionInside.ProLicenseId ?? string.Empty;
             }
         }
     }

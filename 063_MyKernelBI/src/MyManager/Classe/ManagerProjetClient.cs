@@ -73,7 +73,7 @@ namespace MyKernel.BI.MyManager.Classe
         public ServeurProjet GetServeurProjet(SourceProjetClient source)
         {
             //on boucle sur tous les serveurs du PC
-            return this.ServeursProjets.FirstOrDefault(e => e.Nom == source.Parent?.Nom);
+            return this.ServeursProjets.FirstOrDefault(e => e.Nom == source.Serveur?.Nom);
         }
 
         public EnumLangue GetLangueEffectivePourFormule()
@@ -215,9 +215,9 @@ namespace MyKernel.BI.MyManager.Classe
             }
 
             //on différencie les serveurs avec hostname, ssl et port
-            foreach (var serveur in configsServeur.Select(e => new { e.HostName, e.Port, e.IsSSL }).Distinct())
+            foreach (var serveur in configsServeur.Select(e => new { e.Serveur, e.Port, e.IsSSL }).Distinct())
             {
-                serveurs.Add(new ServeurProjet(new ConfigurationServeur(serveur.HostName) { IsSSL = serveur.IsSSL, Port = serveur.Port }));
+                serveurs.Add(new ServeurProjet(new ConfigurationServeur(serveur.Serveur) { IsSSL = serveur.IsSSL, Port = serveur.Port }));
             }
 
             //on ajoute toutes les configs des sources au final
