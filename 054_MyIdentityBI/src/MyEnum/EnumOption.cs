@@ -37,7 +37,9 @@ public enum EnumLicence
     InsidePlusCreate,
     InstanteViewer,
     SiAdministrator,
-    SiMaker
+    SiMaker,
+    // named by MyKernel.BI (063) AuthLicenceHelper as the type of a licence record that names none, appended
+    LicenceInside
 }
 
 /// <summary>

@@ -8,5 +8,8 @@ namespace MyKernel.BI.BI.Classe
     public static class MyApplication
     {
         public static bool IsServeur { get; set; }
+
+        /// <summary>Set by the command line's start (InitialiserAppHelperBI.InitialiserCli).</summary>
+        public static bool IsLigneDeCommande { get; set; }
     }
 }

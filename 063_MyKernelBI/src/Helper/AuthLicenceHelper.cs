@@ -28,8 +28,8 @@ namespace MyKernel.BI.Helper
                 groupeParams.AjouterValeur(licence.DateDerniereConnexionOK.Value, StringResources.arw(-2049128313));
             if (licence.DateDebutOffline.HasValue)
                 groupeParams.AjouterValeur(licence.DateDebutOffline.Value, StringResources.arw(-2049128263));
-            groupeParams.AjouterValeur(licence.Type, StringResources.arw(-2049128366), defaultValue: EnumLicence.LicenceInside);
-            groupeParams.AjouterValeur(licence.Inside, StringResources.arw(-2049128383), defaultValue: EnumInside.NonInside);
+            groupeParams.AjouterValeur(licence.Type, StringResources.arw(-2049128366), EnumLicence.LicenceInside);
+            groupeParams.AjouterValeur(licence.Inside, StringResources.arw(-2049128383), EnumInside.Non);
             groupeParams.AjouterValeur(licence.CleEditeurInside, StringResources.arw(-2049128372), string.Empty);
             groupeParams.AjouterValeur(licence.NomEditeurInside, StringResources.arw(-2049128346), string.Empty);
             return groupeParams.ToGroupePersistantBinaire().GetMessage();
@@ -52,7 +52,7 @@ namespace MyKernel.BI.Helper
             var dateDerniereConnexionOk = groupeParams.GetProprieteDateTimeAndRemove(StringResources.arw(-2049128313));
             var dateDebutOffline = groupeParams.GetProprieteDateTimeAndRemove(StringResources.arw(-2049128263));
             var type = groupeParams.GetProprieteAndRemove(StringResources.arw(-2049128366), EnumLicence.LicenceInside);
-            var inside = groupeParams.GetProprieteAndRemove(StringResources.arw(-2049128383), defaultValue: EnumInside.NonInside);
+            var inside = groupeParams.GetProprieteAndRemove(StringResources.arw(-2049128383), defaultValue: EnumInside.Non);
             var cleEditeurInside = groupeParams.GetProprieteAndRemove(StringResources.arw(-2049128372), string.Empty);
             var nomEditeurInside = groupeParams.GetProprieteAndRemove(StringResources.arw(-2049128346), string.Empty);
             // Argument order must match the AuthLicenceDTO constructor; swapping two dates of the

@@ -18,8 +18,8 @@ namespace MyKernel.BI.Helper
                 groupeParams.AjouterValeur(licence.DateActivation.Value, StringResources.arw(-2049128207));
             if (licence.DateDebutOffline.HasValue)
                 groupeParams.AjouterValeur(licence.DateDebutOffline.Value, StringResources.arw(-2049128263));
-            groupeParams.AjouterValeur(licence.Type, StringResources.arw(-2049128366), defaultValue: EnumLicence.LicenceInside);
-            groupeParams.AjouterValeur(licence.Inside, StringResources.arw(-2049128383), defaultValue: EnumInside.NonInside);
+            groupeParams.AjouterValeur(licence.Type, StringResources.arw(-2049128366), EnumLicence.LicenceInside);
+            groupeParams.AjouterValeur(licence.Inside, StringResources.arw(-2049128383), EnumInside.Non);
             groupeParams.AjouterValeur(licence.CleEditeurInside, StringResources.arw(-2049128372), string.Empty);
             groupeParams.AjouterValeur(licence.NomEditeurInside, StringResources.arw(-2049128346), string.Empty);
             return groupeParams.ToGroupePersistantBinaire().GetMessage();
@@ -38,10 +38,10 @@ namespace MyKernel.BI.Helper
             var dateActivation = groupeParams.GetProprieteDateTimeAndRemove(StringResources.arw(-2049128207));
             var dateDebutOffline = groupeParams.GetProprieteDateTimeAndRemove(StringResources.arw(-2049128263));
             var type = groupeParams.GetProprieteAndRemove(StringResources.arw(-2049128366), EnumLicence.LicenceInside);
-            var inside = groupeParams.GetProprieteAndRemove(StringResources.arw(-2049128383), defaultValue: EnumInside.NonInside);
+            var inside = groupeParams.GetProprieteAndRemove(StringResources.arw(-2049128383), defaultValue: EnumInside.Non);
             var cleEditeurInside = groupeParams.GetProprieteAndRemove(StringResources.arw(-2049128372), string.Empty);
             var nomEditeurInside = groupeParams.GetProprieteAndRemove(StringResources.arw(-2049128346), string.Empty);
-            return new MyKernel.BI.BI.Classe.AuthLicenceToken(idLicence, dateActivation, dateDebutOffline, type, inside, cleEditeurInside, nomEditeurInside, EnumErreurLicenceLocatives.Aucune);
+            return new MyKernel.BI.BI.Classe.AuthLicenceToken(idLicence, dateActivation, dateDebutOffline, type, inside, cleEditeurInside, nomEditeurInside, EnumErreurLicenceLocatives.Reussie);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.CommandLine.IO;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Diagnostics;
 using GalroVik.FW.Helper;
@@ -22,7 +23,7 @@ namespace MyKernel.BI.Helper
             {
                 var exception = (Exception)e.ExceptionObject;
                 Journal.EcrireException(exception);
-                Prompt.ShowException(exception);
+                Prompt.ShowException(exception, true);
             };
 
             Prompt.Initialiser(new MyMessageBoxCommandLine(null, new SystemConsole()));

@@ -19,6 +19,11 @@ namespace MyPersistance.FW.Persistance.Classe
             _octets = octets;
         }
 
+        /// <summary> Relit le texte base 64 de GetMessage (vide : Empty) </summary>
+        public GroupePersistantBinaire(string message) : this(string.IsNullOrEmpty(message) ? null : Convert.FromBase64String(message))
+        {
+        }
+
         public bool IsEmpty() => _octets == null || _octets.Length == 0;
 
         /// <summary> Copie des octets </summary>
