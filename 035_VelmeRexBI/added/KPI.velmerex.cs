@@ -44,6 +44,9 @@ namespace VelmeRex.BI.Classe
     {
         public const string NameSpace_InterneException = "Impossible de copier un objet de type ";
         public const string NameSpace_InterneExceptionPasse = " en objet de type ";
+
+        /// <summary>Read by name from the translation resources (ManagerProjetBuilderPourPage), which do not hold it.</summary>
+        public static string ManagerProjetBuilderPourAjaxText_ChargerServeurMethodNotAvailable => MyTranslation.FW.Traduction.GetRessource(nameof(ManagerProjetBuilderPourAjaxText_ChargerServeurMethodNotAvailable), System.Globalization.CultureInfo.CurrentUICulture);
     }
 
     /// <summary>

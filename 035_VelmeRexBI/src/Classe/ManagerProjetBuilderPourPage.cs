@@ -26,7 +26,7 @@ namespace VelmeRex.BI.Classe
       if (source == null)
         return;
       ServeurProjet serveurProjet = new ServeurProjet(source.Configuration);
-      serveurProjet.SourceProjets.Add((SourceBase) source);
+      serveurProjet.Sources.Add(source);
       this.ServeursProjets.Add(serveurProjet);
     }
 
@@ -38,13 +38,13 @@ namespace VelmeRex.BI.Classe
     public override IRetourAvecErreur ChargerServeurs() => throw new InterneException(Langue.ManagerProjetBuilderPourAjaxText_ChargerServeurMethodNotAvailable);
 
     /// <summary>
-    /// Same mapping as the Center manager: unknown keys become Evolution.
+    /// Same mapping as the Center manager: every key, "PieChart" and "Heatmap" too, gives ReportCenter.
     /// </summary>
     public override EnumCategorieReport GetEnumCategorieReport(string cle)
     {
       if (cle == "PieChart")
-        return EnumCategorieReport.Repartition;
-      return cle == "Heatmap" ? EnumCategorieReport.Correlation : EnumCategorieReport.Evolution;
+        return EnumCategorieReport.ReportCenter;
+      return cle == "Heatmap" ? EnumCategorieReport.ReportCenter : EnumCategorieReport.ReportCenter;
     }
   }
 }

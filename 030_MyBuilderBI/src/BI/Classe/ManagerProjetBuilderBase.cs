@@ -135,7 +135,7 @@ namespace MyBuilder.BI.BI.Classe
         {
             // The complement is stored under the source's persistence name, so two sources can
             // hold complements with the same name.
-            return _PersistanceConfiguration.ChargerComplementModele(source.NomFichierPersistance, complement.NomFichierPersistance);
+            return _PersistanceConfiguration.ChargerComplementModele(source.NomFichierPersistance, complement.GetNomFichier());
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace MyBuilder.BI.BI.Classe
             // writes now.
             GroupePersistantDico groupePersistant = new GroupePersistantDico(ManagerCst.ConfigurationTitre);
             complementModele.Enregistrer(groupePersistant, EnumEnregistrerArgs.Configuration);
-            return InterneEnregistrerComplementModele(source, groupePersistant, complementModele.NomFichierPersistance, isInstanceEnCours);
+            return InterneEnregistrerComplementModele(source, groupePersistant, complementModele.GetNomFichier(), isInstanceEnCours);
         }
 
         /// <summary>
@@ -213,14 +213,16 @@ namespace MyBuilder.BI.BI.Classe
             IEnumerable<SourceBase> resultat = GetSources();
             if (!isAutoriserSourceMySystem)
             {
-                resultat = resultat.Where(p => !(p is SourceMyDataSystem));
+                resultat = resultat.Where(p => !(p is SourceProjetClient { IsSourceMySystem: true }));
             }
             if (!isAutoriserSourceLocale)
             {
                 resultat = resultat.Where(p => !(p is SourceLocale));
             }
             // Relay sources can never be chosen, whatever the flags say.
+#if SOURCE_RELAIS
             resultat = resultat.Where(p => !(p is SourceRelais));
+#endif
             return resultat.ToList();
         }
         #endregion
