@@ -95,7 +95,7 @@ namespace MyAdministrator.BI.Classe
         }
     }
 
-#if PERSISTANCE_PROJET_CLIENT // the project-side import works through the persistence cluster (SourceProjetClient, 041 PersistanceMySystemClientLectureEcriture), out of the build
+#if PERSISTANCE_PROJET_CLIENT // the project-side import takes StructureAttributGroupeProjet, out of the build
     /// <summary>
     /// Imports attribute values for user groups in a project. Groups not yet in the project are
     /// created, and all users are saved at the end.

@@ -127,7 +127,6 @@ namespace MyKernel.BI.BI.Classe
             return res;
         }
 
-#if PERSISTANCE_PROJET_CLIENT
         /// <summary>
         /// Returns Aucun when nobody is logged in. A direct entry for the user again wins outright.
         /// Otherwise the result is the higher of the application-group rights and the
@@ -198,7 +197,6 @@ namespace MyKernel.BI.BI.Classe
 
             return res;
         }
-#endif
 
         /// <summary>
         /// Retourne la liste des utilisateurs (y compris les groupes) en fonction d'un droit.
