@@ -49,7 +49,9 @@ public enum EnumLicence
     CloudNamed,
     CloudCompany,
     // The embedded licence of an editor (057 PersistanceLicence)
-    EmbeddedEditeur
+    EmbeddedEditeur,
+    // named by MyKernel.BI (063) AuthLicenceHelper as the type of a licence record that names none, appended
+    LicenceInside
 }
 
 /// <summary>
