@@ -17,7 +17,7 @@ using GalroVik.RUI.Helper;
 namespace GalroVik.RUI.Composant;
 
 [TemplatePart(Name = "PART_EditableTextBox", Type = typeof (TextBoxFiligrane))]
-public sealed class AutoCompleteBox : System.Windows.Controls.ComboBox
+public sealed partial class AutoCompleteBox : System.Windows.Controls.ComboBox
 {
   private TextBoxFiligrane _textBox;
   private string _previousRecherche;

@@ -5,9 +5,7 @@ using System.Windows.Media.Animation;
 using MyCore.FW.Helper;
 using MyCore.FW;
 using System.Windows.Documents;
-using GalroVik.RUI.Vue.Data;
 using GalroVik.RUI.Vue.Resources;
-using GalroVik.RUI.Vue.Interne;
 
 namespace GalroVik.RUI.Composant
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using MyCore.FW.Helper;
 using GalroVik.RUI.Vue.Resources;
-using GalroVik.RUI.Vue.Interne;
 
 namespace GalroVik.RUI.Composant
 {

@@ -8,7 +8,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using MyCore.FW.Helper;
-using MyCore.FW.Infrastructure;
 using GalroVik.FW.Diagnostics;
 using GalroVik.RUI.Vue.Helpers;
 using GalroVik.RUI.VueModele.Interface;
@@ -26,7 +25,7 @@ namespace GalroVik.RUI.Composant
     [TemplatePart(Name = "_tv_scrollviewer_", Type = typeof(ScrollViewer))]
     [TemplatePart(Name = "ItemsHost", Type = typeof(ItemsPresenter))]
     [StyleTypedProperty(Property = "ItemContainerStyle", StyleTargetType = typeof(MultipleSelectionTreeViewItem))]
-    public class MultipleSelectionTreeView : ItemsControl
+    public partial class MultipleSelectionTreeView : ItemsControl
     {
         /// <summary>
         /// Scrollviewer Principal du TreeView
@@ -523,7 +522,7 @@ namespace GalroVik.RUI.Composant
                 MultipleSelectionTreeViewItem lastItem = itemscontrol as MultipleSelectionTreeViewItem;
                 if (lastItem != null)
                 {
-                    itemPresenterEnCours = lastItem.GetItemPresenter();
+                    itemPresenterEnCours = lastItem.GetItemsHost();
                 }
                 else
                 {

@@ -125,7 +125,7 @@ public static class WindowManager
 				{
 					// First use of this name in the session: build the entry once and cache it, so
 					// later windows with the same name reuse the saved size.
-					savedIniWindowDim = ProprieteFenetre.iy(defaultSizeNomFormUnique);
+					savedIniWindowDim = ProprieteFenetre.Load(defaultSizeNomFormUnique);
 					_proprietesFenetres.Add(defaultSizeNomFormUnique, savedIniWindowDim);
 				}
 
@@ -133,15 +133,15 @@ public static class WindowManager
 				// owned windows use the other restore path.
 				if (isWindowMainWindow || !isDefinirOwnerFenetreSecondaire800X600)
 				{
-					savedIniWindowDim?.iy(windowMy);
+					savedIniWindowDim?.ApplyTo(windowMy);
 					window.ShowInTaskbar = true;
 				}
 				else
 				{
-					savedIniWindowDim?.iz(windowMy);
+					savedIniWindowDim?.ApplySizeTo(windowMy);
 				}
 
-				ProprieteFenetre.iy(window);
+				ProprieteFenetre.KeepOnScreen(window);
 			}
 		}
 
@@ -211,7 +211,7 @@ public static class WindowManager
 		if (window.ResizeMode.IsIn(ResizeMode.CanResize, ResizeMode.CanResizeWithGrip))
 		{
 			ProprieteFenetre ini = new ProprieteFenetre(window);
-			ini.ja(window);
+			ini.Save(window);
 
 			// Sauvegarder les dimensions de la fenêtre en cours
 			// Va réécrire par dessus si les dimensions visible change.

@@ -10,7 +10,7 @@ namespace GalroVik.RUI.VueModele;
 /// BackgroundWorker registered with WorkerManager while running, whose thread can be stopped by
 /// force through Abort.
 /// </summary>
-public sealed class AbortableBackgroundWorker : BackgroundWorker
+public sealed partial class AbortableBackgroundWorker : BackgroundWorker
 {
 	private readonly WorkerManager _workerManager;
 	private readonly string _descriptionTache;
@@ -43,7 +43,7 @@ public sealed class AbortableBackgroundWorker : BackgroundWorker
 
 	protected override void OnDoWork(DoWorkEventArgs e)
 	{
-		_workerManager.ahf(this);
+		_workerManager.AjouterBackground(this);
 		// Keeps the worker thread so Abort can target it; cleared once aborted.
 		_thread = Thread.CurrentThread;
 
@@ -66,7 +66,7 @@ public sealed class AbortableBackgroundWorker : BackgroundWorker
 
 	protected override void OnRunWorkerCompleted(RunWorkerCompletedEventArgs e)
 	{
-		_workerManager.ahg(this);
+		_workerManager.RetirerBackground(this);
 		base.OnRunWorkerCompleted(e);
 		if (_isAfficherCursorWait)
 		{

@@ -3,6 +3,7 @@ using MyCore.FW.Helper;
 using System;
 using System.Linq.Expressions;
 using System.Timers;
+using Timer = System.Timers.Timer;
 
 namespace GalroVik.RUI.VueModele;
 

@@ -51,7 +51,7 @@ public sealed class DelegateCommandAsync<T> : Interface.IAsyncCommand<T>, IComma
 
 	private void OnCanExecuteChanged()
 	{
-		r.gu(_canExecuteChangedHandlers);
+		CommandManagerHelper.CallWeakReferenceHandlers(_canExecuteChangedHandlers);
 	}
 
 	public event EventHandler CanExecuteChanged
@@ -63,7 +63,7 @@ public sealed class DelegateCommandAsync<T> : Interface.IAsyncCommand<T>, IComma
 				CommandManager.RequerySuggested += value;
 			}
 
-			r.gu(ref _canExecuteChangedHandlers!, value, 2);
+			CommandManagerHelper.AddWeakReferenceHandler(ref _canExecuteChangedHandlers!, value, 2);
 		}
 		remove
 		{
@@ -72,7 +72,7 @@ public sealed class DelegateCommandAsync<T> : Interface.IAsyncCommand<T>, IComma
 				CommandManager.RequerySuggested -= value;
 			}
 
-			r.gu(_canExecuteChangedHandlers, value);
+			CommandManagerHelper.RemoveWeakReferenceHandler(_canExecuteChangedHandlers, value);
 		}
 	}
 

@@ -75,11 +75,11 @@ namespace GalroVik.RUI.VueModele
       // Walks backwards so a worker removing itself from the list during cancellation does not
       // shift unvisited entries.
       for (var i = _backgroundWorkers.Count - 1; i >= 0; i--) {
-        Journal.EcrireJournal("Arrêt Processus: " + _backgroundWorkers[i].GetMessageTexte());
-        _backgroundWorkers[i].AnnulerTache();
+        Journal.EcrireJournal("Arrêt Processus: " + _backgroundWorkers[i].GetDescriptionTache());
+        _backgroundWorkers[i].Abort();
       }
     }
-    private IEnumerable<string> TasksEnCours() => _backgroundWorkers.Select(p => $"{p.ExecutionDescription} {p.TempsDeTachePourIsBusy():F0}s");
+    private IEnumerable<string> TasksEnCours() => _backgroundWorkers.Select(p => $"{p.GetDescriptionTache()} {p.TempsDeTachePourIsBusy():F0}s");
 
     #endregion Methods
 

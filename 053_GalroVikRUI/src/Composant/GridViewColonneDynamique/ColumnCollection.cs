@@ -144,7 +144,7 @@ namespace GalroVik.RUI.Composant.GridViewColonneDynamique
             {
                 Header = entete,
                 HeaderTemplate = HeaderTemplate,
-                CellTemplateSelector = new ColonneTemplateSelector(CellTemplateSelector, index, ItemsName)
+                CellTemplateSelector = new IndexedTemplateSelector(CellTemplateSelector, index, ItemsName)
             };
         }
         #endregion

@@ -78,12 +78,12 @@ namespace GalroVik.RUI.Vue.ProprietesAttacheds
             {
                 Point position;
                 var ms = GetMenuSandwich(menu);
-                if (ms != null && ms.IsOpenedParMS)
+                if (ms != null && ms.SuNeSOuvrePasTout)
                 {
                     position = ms.TranslatePoint(new Point(0, 0), menu);
                     // The flag is reset so the next opening falls back to the target or the mouse
                     // unless the MenuSandwich sets it again.
-                    ms.IsOpenedParMS = false;
+                    ms.SuNeSOuvrePasTout = false;
                 }
                 else if (menu.PlacementTarget != null)
                 {

@@ -7,7 +7,7 @@ namespace GalroVik.RUI.Vue.Resources
     /// Holds the loader type chosen for the running product; it stays at the enum's default value
     /// until Initialiser is called.
     /// </summary>
-    public static class LoaderFileProduit
+    public static partial class LoaderFileProduit
     {
         #region Variables
         private static EnumTypeLoader _typeLoader;

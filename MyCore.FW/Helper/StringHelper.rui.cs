@@ -1,0 +1,16 @@
+namespace MyCore.FW.Helper
+{
+    public static partial class StringHelper
+    {
+        /// <summary>
+        /// Every index at which valeur starts in texte, ignoring case (AutoCompleteBoxItem bolds each occurrence).
+        /// </summary>
+        public static IEnumerable<int> IndexesOf(this string texte, string valeur)
+        {
+            if (string.IsNullOrEmpty(texte) || string.IsNullOrEmpty(valeur))
+                yield break;
+            for (int index = texte.IndexOf(valeur, StringComparison.OrdinalIgnoreCase); index >= 0; index = texte.IndexOf(valeur, index + valeur.Length, StringComparison.OrdinalIgnoreCase))
+                yield return index;
+        }
+    }
+}
