@@ -5,7 +5,7 @@ using MyTableur.FW.FW.Interface;
 
 #endregion
 
-internal sealed class ChartGraph : IMyGraphe
+internal sealed partial class ChartGraph : IMyGraphe
 {
     /// <summary>
     /// Wrapped DevExpress chart this graph object adapts.

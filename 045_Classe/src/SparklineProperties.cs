@@ -7,7 +7,7 @@ using MyTableur.FW.FW.Interface;
 
 #endregion
 
-internal sealed class SparklineProperties : IProprieteSparkline
+internal sealed partial class SparklineProperties : IProprieteSparkline
 {
     private readonly Color couleur;
     private readonly SparklineGroupType type;

@@ -5,7 +5,7 @@ using MyTableur.FW.FW.Interface;
 
 #endregion
 
-internal sealed class WorksheetWrapper : IMyWorksheet
+internal sealed partial class WorksheetWrapper : IMyWorksheet
 {
     private readonly Worksheet item;
 

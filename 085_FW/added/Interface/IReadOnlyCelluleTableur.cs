@@ -25,5 +25,13 @@ namespace MyTableur.FW.FW.Interface
 		bool IsMerge { get; }
 
 		IReadOnlyCollection<IAlerte> Alertes { get; }
+
+		int NbSparklineLigne { get; }
+
+		int NbSparklineColonne { get; }
+
+		int NbValeursSparkline { get; }
+
+		int NbValeursSparklineASauter { get; }
 	}
 }

@@ -14,5 +14,9 @@ namespace MyTableur.FW.FW.Interface
 		int DecalageColonne { get; }
 
 		int DecalageTitre { get; }
+
+		string NomZone { get; }
+
+		List<string> NomsZonesListing { get; }
 	}
 }

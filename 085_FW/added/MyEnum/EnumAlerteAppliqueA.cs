@@ -17,6 +17,8 @@ namespace MyTableur.FW.FW.MyEnum
 		SousTotaux,
 		Totaux,
 		Ligne,
-		Colonne
+		Colonne,
+		ReportFocus,
+		ReportTotal
 	}
 }

@@ -8,6 +8,18 @@ namespace MyTableur.FW.FW.MyEnum
 		Mince,
 		Fine,
 		None,
-		Ligne
+		Ligne,
+		AucuneBordure,
+		BordureEpaisse,
+		BordureFine,
+		BordureFinePointillee,
+		BordureMoyenne,
+		BordureMoyennePointillee,
+		DoubleLigne,
+		Point,
+		Tireté,
+		TiretéFinPointillé,
+		TiretéMoyen,
+		TiretéMoyenPointillé
 	}
 }

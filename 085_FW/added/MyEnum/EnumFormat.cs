@@ -11,6 +11,10 @@ namespace MyTableur.FW.FW.MyEnum
 		Csv,
 		Pdf,
 		Xps,
-		Html
+		Html,
+		CSV,
+		PDF,
+		xlHtml,
+		xlWorkbookDefault
 	}
 }

@@ -6,6 +6,8 @@ namespace MyTableur.FW.FW.MyEnum
 	public enum EnumPositionGraphique
 	{
 		AuMilieu,
-		Droite
+		Droite,
+		Bas,
+		DroiteEtBas
 	}
 }

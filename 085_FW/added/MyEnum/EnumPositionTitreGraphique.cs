@@ -8,6 +8,7 @@ namespace MyTableur.FW.FW.MyEnum
 		Rien,
 		ToutEnHaut,
 		Haut,
-		Gauche
+		Gauche,
+		Aucun
 	}
 }

@@ -12,6 +12,7 @@ namespace MyTableur.FW.FW.MyEnum
 		Excel,
 		EPPlus,
 		Spire,
-		Bouchon
+		Bouchon,
+		DevExpress_Spreadsheet
 	}
 }

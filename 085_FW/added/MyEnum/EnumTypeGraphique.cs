@@ -105,6 +105,7 @@ namespace MyTableur.FW.FW.MyEnum
 		Brochette,
 		Brochette3D,
 		Radar,
-		Waterfall
+		Waterfall,
+		Cascade
 	}
 }

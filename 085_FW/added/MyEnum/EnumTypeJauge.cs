@@ -5,6 +5,7 @@ namespace MyTableur.FW.FW.MyEnum
 	/// </summary>
 	public enum EnumTypeJauge
 	{
-		Compteur
+		Compteur,
+		Horizontale
 	}
 }

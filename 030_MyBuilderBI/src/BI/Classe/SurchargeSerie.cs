@@ -137,6 +137,11 @@ namespace MyBuilder.BI.BI.Classe
             set => _isAxeSecondaire = value;
         }
 
+        public string NomSerie => Nom;
+        public string Categorie => NomPoint;
+        public bool IsDetail => !string.IsNullOrEmpty(NomPoint);
+        public bool IsTypeRedefini => Type != EnumTypeGraphique.Automatique;
+
         public ICopyable CreerInstance() => new SurchargeSerie();
 
         public RetourAvecListErreur Charger(GroupePersistantDico groupe, EnumEnregistrerArgs args, bool isChargerDepuisGray)

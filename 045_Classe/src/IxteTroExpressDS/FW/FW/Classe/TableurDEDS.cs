@@ -34,7 +34,7 @@ namespace IxteTroExpressDS.FW.FW.Classe
     /// <summary>
     ///     Mise en oeuvre des fonctionnalités du tableur de DevExpress.
     /// </summary>
-    public sealed class TableurDEDS : TableurBase
+    public sealed partial class TableurDEDS : TableurBase
     {
         // rapport entre la taille en pixels et la taille des objets graphiques
         private const float RatioTaillePixel = 4.1666665f;
@@ -180,6 +180,14 @@ namespace IxteTroExpressDS.FW.FW.Classe
         private TableurDEDS(EnumFiger figer, bool isAvecEntete, bool isCalculerFormules)
         {
             _workbook = new Workbook();
+
+            // When this engine is its own alternative, the new workbook is the blank document.
+            if (_tableurAlternatif == MyTableur.FW.FW.MyEnum.EnumTableur.DevExpress_Spreadsheet)
+            {
+                GestionFigage(figer);
+                FaireUnCalculComplet(isCalculerFormules);
+                return;
+            }
 
             // The temporary file lives as long as this object and is removed in InterneDispose.
             _fichierTemporaire = new FichierTemporaire(PathHelper.GetNomFichierTemporaire(string.Empty));
@@ -524,7 +532,7 @@ namespace IxteTroExpressDS.FW.FW.Classe
             return null;
         }
 
-        public override (string nomFeuille, List<string> nomZones) GetZonesReportEnCours(
+        public override (string zoneReport, List<string> chemins) GetZonesReportEnCours(
             ICommentaireReader commentaireReader, CancellationTokenSource cancellationToken)
         {
             //on fixe le typeDeApplication à Spreadsheet, donc il ne faut pas utiliser cette methode

@@ -136,6 +136,17 @@ public static class EnumAlerteAvancedHelper
 	}
 
 	/// <summary>
+	///     Number of icons of an icon-set alert: Icone1 to Icone8 have 3, Icone9 to Icone13 have 4, Icone14 to Icone17 have 5
+	/// </summary>
+	public static int GetNbElement(EnumAlerteAvanced alerte) => alerte switch
+	{
+		EnumAlerteAvanced.Icone1 or EnumAlerteAvanced.Icone2 or EnumAlerteAvanced.Icone3 or EnumAlerteAvanced.Icone4 or EnumAlerteAvanced.Icone5 or EnumAlerteAvanced.Icone6 or EnumAlerteAvanced.Icone7 or EnumAlerteAvanced.Icone8 => 3,
+		EnumAlerteAvanced.Icone9 or EnumAlerteAvanced.Icone10 or EnumAlerteAvanced.Icone11 or EnumAlerteAvanced.Icone12 or EnumAlerteAvanced.Icone13 => 4,
+		EnumAlerteAvanced.Icone14 or EnumAlerteAvanced.Icone15 or EnumAlerteAvanced.Icone16 or EnumAlerteAvanced.Icone17 => 5,
+		_ => 0
+	};
+
+	/// <summary>
 	///     Get les différents alertes de nuances pour un tableur
 	/// </summary>
 	public static IEnumerable<EnumAlerteAvanced> GetNuances()
