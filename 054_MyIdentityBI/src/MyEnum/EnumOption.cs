@@ -39,7 +39,14 @@ public enum EnumLicence
     SiAdministrator,
     SiMaker,
     // named by MyKernel.BI (063) AuthLicenceHelper as the type of a licence record that names none, appended
-    LicenceInside
+    LicenceInside,
+    // named by the command line (081) in its licence filters, appended
+    AUCUN,
+    NonCalculable,
+    GPAO,
+    Developpeur,
+    DeveloppeurLocation,
+    Utilisateur
 }
 
 /// <summary>

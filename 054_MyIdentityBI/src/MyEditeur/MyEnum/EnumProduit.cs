@@ -111,5 +111,10 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         MySystem_4_0,
         PilotageSIDocumentaire,
         ViewerPlus,
+        // named by the command line (081): its own product, the local client's server list, and the desktop programs that "open" starts
+        TelbeZa,
+        ClientTelbeZa,
+        MyStudioPlus,
+        ReportingBureau,
     }
 }
