@@ -51,7 +51,14 @@ public enum EnumLicence
     // The embedded licence of an editor (057 PersistanceLicence)
     EmbeddedEditeur,
     // named by MyKernel.BI (063) AuthLicenceHelper as the type of a licence record that names none, appended
-    LicenceInside
+    LicenceInside,
+    // named by the command line (081) in its licence filters, appended
+    AUCUN,
+    NonCalculable,
+    GPAO,
+    Developpeur,
+    DeveloppeurLocation,
+    Utilisateur
 }
 
 /// <summary>
