@@ -33,12 +33,12 @@ namespace ServerCenter
 			// Must be set before the services below, which check whether they run on the server.
 			MyKernel.BI.BI.Classe.MyApplication.IsServeur = true;
 			// The log is set up first so the migration and checks that follow can write to it.
-			Journal.Initialiser(Editeur.GetLibelle(EnumProduit.SomeServeurCenter), AppDataHelper.GetCheminAppData(true), Editeur.VersionComplete, Editeur.GitRevision, Editeur.CompileDateTime);
+			Journal.Initialiser(Editeur.GetLibelle(EnumProduit.ServerCenter), AppDataHelper.GetCheminAppData(true), Editeur.VersionComplete, Editeur.GitRevision, Editeur.CompileDateTime);
 
             LoggerHelper.AddLoggerCenter();
 
 			// The Center databases are migrated before anything reads them.
-			MigrationDatabasesHelper.Migrer(EnumSourceProduitMigrationDatabases.Center);
+			MigrationDatabasesHelper.Migrer(EnumSourceProduitMigrationDatabases.ServerCenter);
 
 			//Vérifier que les bases des autres produit sont bien migrée avant d'initialiser l'injecteur de dépendance du serveur d'identité
 			UserProjetHelper.VerifierEtatBase();

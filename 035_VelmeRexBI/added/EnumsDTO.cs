@@ -98,3 +98,19 @@ namespace VelmeRex.BI.Classe.DTO.Enum
         Pdf
     }
 }
+
+namespace VelmeRex.BI.Classe.DTO.Enum
+{
+    /// <summary>The kind of an item of the Center's dashboard index (024's index DTOs).</summary>
+    public enum EnumTypeItemDTO
+    {
+        Dossier,
+        DASHBOARD,
+        Distribution
+    }
+
+    /// <summary>The kind of file of a distribution in the Center's index; no member is named by the callers.</summary>
+    public enum EnumFileType
+    {
+    }
+}

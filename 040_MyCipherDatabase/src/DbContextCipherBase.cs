@@ -27,8 +27,8 @@ public abstract class DbContextCipherBase : DbContext
         {
             using var cmdPassword = connection.CreateCommand();
             // The key must be sent first on the opened connection, before anything reads the file;
-            // an empty password skips this step.
-            cmdPassword.CommandText = $"{CONFIG.CIPHER.KEY} {password}{CONFIG.CIPHER.POST_PASSWORD}";
+            // an empty password skips this step. It goes as an SQL string, its quotes doubled.
+            cmdPassword.CommandText = $"{CONFIG.CIPHER.KEY} '{password.Replace("'", "''")}'{CONFIG.CIPHER.POST_PASSWORD}";
             cmdPassword.ExecuteNonQuery();
         }
 

@@ -20,6 +20,8 @@ namespace GalroVik.FW
         /// </summary>
         public const int MIN_PORT_LEGAUX = 1024;
         public const int MAX_PORT = 65535;
+        /// <summary>The API scope of the Center's tokens.</summary>
+        public const string ScOPEAPI1 = "api1";
 
     }
 }

@@ -49,7 +49,7 @@ namespace ServerCenter.Controllers
                 Revision = Editeur.GitRevision,
                 Compilation = Editeur.GetDateCompilation(),
                 Editor = Editeur.Company,
-                ProductName = Editeur.GetNomProduit(EnumProduit.CENTER, true),
+                ProductName = Editeur.GetNomProduit(EnumProduit.Center, true),
                 AdresseAuthentification = ApplicationDefinition.GetURLServeurIdentification(),
             };
             

@@ -13,6 +13,11 @@ namespace ServerCenter.DTO
 		{
 		}
 
+		public ProjectDTO(string nom)
+		{
+			Nom = nom;
+		}
+
 		#region Properties
 
 		[System.Runtime.Serialization.DataMember(Name = "name")]

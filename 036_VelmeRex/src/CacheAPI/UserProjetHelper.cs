@@ -101,14 +101,14 @@ namespace VelmeRex.CacheAPI
                 {
                     // The filter runs in the database with NOCASE, so userId matches regardless of
                     // case. An unknown user gives an empty list, not an error.
-                    return new RetourAvecErreur<List<string>>(value: Trace().UserProjet.Where(p => p.IdUser == userId).Select(p => p.Projet).ToList());
+                    return new RetourAvecErreur<List<string>>(Trace().UserProjet.Where(p => p.IdUser == userId).Select(p => p.Projet).ToList());
                 }
             }
             catch (Exception ex)
             {
                 Journal.EcrireException(ex);
 
-                return new RetourAvecErreur<List<string>>(exception: ex);
+                return new RetourAvecErreur<List<string>>(ex);
             }
         }
 
@@ -150,7 +150,7 @@ namespace VelmeRex.CacheAPI
                 {
                     Journal.EcrireException(ex);
 
-                    return new RetourAvecErreur(exception: ex);
+                    return new RetourAvecErreur(ex);
                 }
             });
         }
@@ -182,7 +182,7 @@ namespace VelmeRex.CacheAPI
                 {
                     Journal.EcrireException(ex);
 
-                    return new RetourAvecErreur(exception: ex);
+                    return new RetourAvecErreur(ex);
                 }
             });
         }

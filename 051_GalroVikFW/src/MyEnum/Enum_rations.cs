@@ -44,7 +44,9 @@ namespace GalroVik.FW.MyEnum
     {
         Windows,
         Linux,
-        Indetermined
+        Indetermined,
+        /// <summary>The Unix systems, whose migration scripts run through /bin/sh.</summary>
+        UniqueWindow = Linux
     }
 
     /// <summary>

@@ -31,7 +31,7 @@ namespace VelmeRex.Server.Classe
         /// <summary>
         /// Constructeur
         /// </summary>
-        public UserProjectContext() : base(cheminBaseDonnee: _CheminBaseDonnees, mdp: ".#M'/Vj9,Kq/k(]k") { }
+        public UserProjectContext() : base(_CheminBaseDonnees, ".#M'/Vj9,Kq/k(]k") { }
 
         /// <summary>
         /// Constructeur static pour condider les cas d'aquisition de variables

@@ -9,8 +9,12 @@ namespace VelmeRex.RPC.Client
 {
     public static class InjecteurDependanceCenterApiGrpc
     {
+        /// <summary>The configuration of the last Initialiser, which the parameterless client constructor takes.</summary>
+        internal static IReadOnlyConfigurationServeur Configuration { get; private set; }
+
         public static void Initialiser(IReadOnlyConfigurationServeur configuration)
         {
+            Configuration = configuration;
             // Registers a factory, so each request to FabriqueServiceCenterApi creates a new
             // client bound to this configuration.
             FabriqueServiceCenterApi.Initialiser(() => new ServiceCenterApiGrpc(configuration));

@@ -12,8 +12,12 @@ namespace VelmeRex.RPC.Client
         {
         }
 
+        /// <summary>The configuration of the last Initialiser, which the parameterless client constructor takes.</summary>
+        internal static IReadOnlyConfigurationServeur Configuration { get; private set; }
+
         public static void Initialiser(IReadOnlyConfigurationServeur configuration)
         {
+            Configuration = configuration;
             // Registers a factory that creates a new project-authorisation client for this
             // configuration on each call.
             FabriqueServiceCenterAutorisationProjet.Initialiser(() => new ServiceAutorisationProjetGrpc(configuration));

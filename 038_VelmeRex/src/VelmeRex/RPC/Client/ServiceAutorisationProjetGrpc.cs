@@ -15,6 +15,9 @@ public class ServiceAutorisationProjetGrpc : IVelmeRexAutorisationProjet
 {
     private readonly CenterAutorisationProjetService.CenterAutorisationProjetServiceClient mClient;
 
+    /// <summary>The client of the configuration that InjecteurDependanceCenterAutorisationProjetGrpc.Initialiser received.</summary>
+    public ServiceAutorisationProjetGrpc() : this(InjecteurDependanceCenterAutorisationProjetGrpc.Configuration) { }
+
     public ServiceAutorisationProjetGrpc(IReadOnlyConfigurationServeur configuration)
     {
         var channel = MyGrpcClientHelper.GenererChannelOptions(configuration);

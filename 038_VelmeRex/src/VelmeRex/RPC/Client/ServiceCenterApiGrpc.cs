@@ -31,6 +31,9 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
 {
     private readonly TelbeZa.RPC.CenterAPIService.CenterAPIServiceClient _clientCenterApi;
 
+    /// <summary>The client of the configuration that InjecteurDependanceCenterApiGrpc.Initialiser received.</summary>
+    public ServiceCenterApiGrpc() : this(InjecteurDependanceCenterApiGrpc.Configuration) { }
+
     internal ServiceCenterApiGrpc(IReadOnlyConfigurationServeur configurationServeur)
     {
         // The channel is built from the server configuration with options generated from the same
@@ -59,6 +62,9 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
             return new RetourAvecErreur<string>(ex, true);
         }
     }
+
+    /// <summary>Tests the connection to the Center API server with its HelloWorld call.</summary>
+    public RetourAvecErreur TestConnexionServeurApi() => HelloWorld(string.Empty, string.Empty);
 
     /// <inheritdoc />
     public RetourAvecErreur<List<string>> GetProjects(string login, int idCompte, int idUserLicence)
@@ -633,17 +639,17 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
     }
 
     /// <inheritdoc />
-    public async Task<RetourAvecErreur<(string server, int port, bool isSSL)>> GetConfigurationExterneAsync()
+    public async Task<RetourAvecErreur<(string url, int port, bool isSSL)>> GetConfigurationExterneAsync()
     {
         TelbeZa.RPC.ConfigurationExterneResponse configuration = await _clientCenterApi.GetConfigurationExterneAsync(new Empty());
 
         return configuration.RetourCase switch
         {
-            TelbeZa.RPC.ConfigurationExterneResponse.RetourOneofCase.Configuration => new RetourAvecErreur<(string server,
+            TelbeZa.RPC.ConfigurationExterneResponse.RetourOneofCase.Configuration => new RetourAvecErreur<(string url,
                 int port, bool isSSL)>(
                 (configuration.Configuration.Server, configuration.Configuration.Port, configuration.Configuration.IsSSL),
                 true),
-            TelbeZa.RPC.ConfigurationExterneResponse.RetourOneofCase.None or TelbeZa.RPC.ConfigurationExterneResponse.RetourOneofCase.Erreur => new RetourAvecErreur<(string server,
+            TelbeZa.RPC.ConfigurationExterneResponse.RetourOneofCase.None or TelbeZa.RPC.ConfigurationExterneResponse.RetourOneofCase.Erreur => new RetourAvecErreur<(string url,
                 int port, bool isSSL)>((String.Empty, 0, false), false),
             _ => throw new ArgumentOutOfRangeException()
         };

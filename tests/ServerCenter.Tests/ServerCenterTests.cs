@@ -1,0 +1,156 @@
+using System.Net;
+using System.Net.Http.Headers;
+using System.Net.Sockets;
+using System.Text;
+using IdentityModel.AspNetCore.OAuth2Introspection;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.TestHost;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace ServerCenter.Tests;
+
+/// <summary>
+/// The Center server run in-process from its own Program and Startup. Its tokens are introspected by the handler below,
+/// which knows the tokens of <see cref="Jetons"/>; the gRPC settings point at a port where nothing listens.
+/// </summary>
+public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
+{
+    private static readonly Dictionary<string, object> Jetons = new()
+    {
+        ["admin"] = new { active = true, sub = "1", sysadmin = "true" },
+        ["sans-login"] = new { active = true, sub = "2" },
+        ["sans-nom"] = new { active = true, sub = "3", login = "alice" },
+    };
+
+    public sealed class Serveur : WebApplicationFactory<Program>
+    {
+        protected override void ConfigureWebHost(IWebHostBuilder builder)
+        {
+            builder.UseSetting("PortCenterApiGrpc", PortLibre().ToString());
+            builder.ConfigureTestServices(services =>
+            {
+                services.PostConfigure<OAuth2IntrospectionOptions>(OAuth2IntrospectionDefaults.AuthenticationScheme,
+                    o => o.IntrospectionEndpoint = "http://127.0.0.1:5001/connect/introspect");
+                services.AddHttpClient(OAuth2IntrospectionDefaults.BackChannelHttpClientName)
+                    .ConfigurePrimaryHttpMessageHandler(() => new Introspection());
+            });
+        }
+
+        private static int PortLibre()
+        {
+            using var ecoute = new TcpListener(IPAddress.Loopback, 0);
+            ecoute.Start();
+            return ((IPEndPoint)ecoute.LocalEndpoint).Port;
+        }
+    }
+
+    /// <summary>Answers the introspection of the tokens it knows; any other token is inactive.</summary>
+    private sealed class Introspection : HttpMessageHandler
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var formulaire = await request.Content!.ReadAsStringAsync(cancellationToken);
+            string jeton = Uri.UnescapeDataString(formulaire.Split('&').First(p => p.StartsWith("token=")).Substring(6));
+            object reponse = Jetons.TryGetValue(jeton, out var contenu) ? contenu : new { active = false };
+            return new HttpResponseMessage(HttpStatusCode.OK)
+            {
+                Content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(reponse), Encoding.UTF8, "application/json")
+            };
+        }
+    }
+
+    private readonly Serveur _serveur;
+
+    public ServerCenterTests(Serveur serveur) => _serveur = serveur;
+
+    private HttpClient Client(string jeton = null)
+    {
+        var client = _serveur.CreateClient();
+        if (jeton != null)
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", jeton);
+        return client;
+    }
+
+    [Fact]
+    public async Task Informations_donne_la_version_et_l_adresse_du_serveur_d_identite()
+    {
+        var reponse = JObject.Parse(await Client().GetStringAsync("/api/v1/informations"));
+
+        Assert.Equal("http://127.0.0.1:5001", (string)reponse["urlAuthentication"]);
+        Assert.False(string.IsNullOrEmpty((string)reponse["version"]));
+    }
+
+    [Fact]
+    public async Task Health_signale_un_serveur_api_injoignable_sans_echouer()
+    {
+        var reponse = await Client().GetAsync("/api/v1/health");
+
+        Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
+        Assert.False((bool)JObject.Parse(await reponse.Content.ReadAsStringAsync())["succes"]);
+    }
+
+    [Theory]
+    [InlineData(null)]
+    [InlineData("inconnu")]
+    public async Task Un_controleur_protege_refuse_sans_jeton_valide(string jeton)
+    {
+        var reponse = await Client(jeton).GetAsync("/api/v1/projects");
+
+        Assert.Equal(HttpStatusCode.Unauthorized, reponse.StatusCode);
+    }
+
+    [Fact]
+    public async Task Les_projets_d_un_administrateur_sont_vides_et_un_jeton_sans_login_est_refuse()
+    {
+        var admin = JObject.Parse(await Client("admin").GetStringAsync("/api/v1/projects"));
+        var sansLogin = await Client("sans-login").GetAsync("/api/v1/projects");
+
+        Assert.Empty((JArray)admin.Properties().Single().Value);
+        Assert.Equal(HttpStatusCode.NotFound, sansLogin.StatusCode);
+    }
+
+    [Fact]
+    public async Task Un_jeton_sans_ses_parametres_de_connexion_donne_une_liste_d_erreur()
+    {
+        var projets = JObject.Parse(await Client("sans-nom").GetStringAsync("/api/v1/projects"));
+
+        var nom = (string)projets.Properties().Single().Value.Single()["name"];
+        Assert.StartsWith("0-", nom);
+    }
+
+    [Fact]
+    public async Task Vider_le_cache_d_un_projet_change_sa_revision()
+    {
+        var client = Client("admin");
+        async Task<string> Revision(string url) => (string)JObject.Parse(await client.GetStringAsync(url))["revision"];
+
+        string avant = await Revision("/api/v1/projects/ventes/dashboards/revision");
+        string tableau = await Revision("/api/v1/projects/ventes/dashboards/d1/revision");
+        Assert.Equal(avant, await Revision("/api/v1/projects/ventes/dashboards/revision"));
+
+        (await client.DeleteAsync("/api/v1/projects/ventes/dashboards/cache")).EnsureSuccessStatusCode();
+
+        Assert.NotEqual(avant, await Revision("/api/v1/projects/ventes/dashboards/revision"));
+        Assert.NotEqual(tableau, await Revision("/api/v1/projects/ventes/dashboards/d1/revision"));
+    }
+
+    [Fact]
+    public async Task L_index_des_tableaux_de_bord_sans_identifiant_d_utilisateur_repond_404()
+    {
+        var reponse = await Client("admin").GetAsync("/api/v1/projects/ventes/dashboards");
+
+        Assert.Equal(HttpStatusCode.NotFound, reponse.StatusCode);
+    }
+
+    [Fact]
+    public async Task Une_erreur_de_l_interface_est_acceptee_sans_jeton()
+    {
+        var reponse = await Client().PostAsync("/api/v1/errorLog",
+            new StringContent("{\"error\":\"ligne 1\\\\nligne 2\"}", Encoding.UTF8, "application/json"));
+
+        Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
+    }
+}
