@@ -3,18 +3,22 @@ using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Text;
 using IdentityModel.AspNetCore.OAuth2Introspection;
+using Grpc.Core;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using TelbeZa.RPC;
 using Xunit;
 
 namespace ServerCenter.Tests;
 
 /// <summary>
 /// The Center server run in-process from its own Program and Startup. Its tokens are introspected by the handler below,
-/// which knows the tokens of <see cref="Jetons"/>; the gRPC settings point at a port where nothing listens.
+/// which knows the tokens of <see cref="Jetons"/>; the gRPC settings point at the port of <see cref="ServeurApi"/>.
 /// </summary>
 public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
 {
@@ -27,9 +31,11 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
 
     public sealed class Serveur : WebApplicationFactory<Program>
     {
+        public int PortApi { get; } = PortLibre();
+
         protected override void ConfigureWebHost(IWebHostBuilder builder)
         {
-            builder.UseSetting("PortCenterApiGrpc", PortLibre().ToString());
+            builder.UseSetting("PortCenterApiGrpc", PortApi.ToString());
             builder.ConfigureTestServices(services =>
             {
                 services.PostConfigure<OAuth2IntrospectionOptions>(OAuth2IntrospectionDefaults.AuthenticationScheme,
@@ -44,6 +50,24 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
             using var ecoute = new TcpListener(IPAddress.Loopback, 0);
             ecoute.Start();
             return ((IPEndPoint)ecoute.LocalEndpoint).Port;
+        }
+    }
+
+    /// <summary>A Center API server on a loopback port that answers its HelloWorld call.</summary>
+    private sealed class ServeurApi : CenterAPIService.CenterAPIServiceBase
+    {
+        public override Task<RetourStringProto> HelloWorld(HelloWorldRequest request, ServerCallContext context)
+            => Task.FromResult(new RetourStringProto { Valeur = "Hello " + request.Prenom + " " + request.Nom });
+
+        public static async Task<WebApplication> Demarrer(int port)
+        {
+            var builder = WebApplication.CreateBuilder();
+            builder.WebHost.ConfigureKestrel(k => k.ListenLocalhost(port, o => o.Protocols = HttpProtocols.Http2));
+            builder.Services.AddGrpc();
+            var app = builder.Build();
+            app.MapGrpcService<ServeurApi>();
+            await app.StartAsync();
+            return app;
         }
     }
 
@@ -84,12 +108,22 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
     }
 
     [Fact]
-    public async Task Health_signale_un_serveur_api_injoignable_sans_echouer()
+    public async Task Health_teste_la_connexion_au_serveur_api()
     {
-        var reponse = await Client().GetAsync("/api/v1/health");
+        async Task<bool> Health()
+        {
+            var reponse = await Client().GetAsync("/api/v1/health");
+            Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
+            return (bool)JObject.Parse(await reponse.Content.ReadAsStringAsync())["succes"];
+        }
 
-        Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
-        Assert.False((bool)JObject.Parse(await reponse.Content.ReadAsStringAsync())["succes"]);
+        var api = await ServeurApi.Demarrer(_serveur.PortApi);
+        bool joignable = await Health();
+        await api.StopAsync();
+        await api.DisposeAsync();
+
+        Assert.True(joignable);
+        Assert.False(await Health());
     }
 
     [Theory]
