@@ -27,6 +27,7 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
         ["admin"] = new { active = true, sub = "1", sysadmin = "true" },
         ["sans-login"] = new { active = true, sub = "2" },
         ["sans-nom"] = new { active = true, sub = "3", login = "alice" },
+        ["bob"] = new { active = true, sub = "4", login = "bob", name = "7", tenant_id = "t", client_id = "3" },
     };
 
     public sealed class Serveur : WebApplicationFactory<Program>
@@ -53,9 +54,14 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
         }
     }
 
-    /// <summary>A Center API server on a loopback port that answers its HelloWorld call.</summary>
+    /// <summary>A Center API server on a loopback port that answers its HelloWorld call and the projects of <see cref="Projets"/>.</summary>
     private sealed class ServeurApi : CenterAPIService.CenterAPIServiceBase
     {
+        public static string[] Projets = [];
+
+        public override Task<RetourListStringProto> GetProjects(GetProjectsRequest request, ServerCallContext context)
+            => Task.FromResult(new RetourListStringProto { Valeur = new ListeStringProto { Liste = { Projets.Select(p => p + "-" + request.IdCompte) } } });
+
         public override Task<RetourStringProto> HelloWorld(HelloWorldRequest request, ServerCallContext context)
             => Task.FromResult(new RetourStringProto { Valeur = "Hello " + request.Prenom + " " + request.Nom });
 
@@ -153,6 +159,22 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
 
         var nom = (string)projets.Properties().Single().Value.Single()["name"];
         Assert.StartsWith("0-", nom);
+    }
+
+    [Fact]
+    public async Task Les_projets_d_un_utilisateur_viennent_du_serveur_api_puis_du_cache_jusqu_au_rafraichissement()
+    {
+        var client = Client("bob");
+        async Task<string[]> Projets(string url)
+            => JObject.Parse(await client.GetStringAsync(url)).Properties().Single().Value.Select(p => (string)p["name"]).Order().ToArray();
+        await using var api = await ServeurApi.Demarrer(_serveur.PortApi);
+
+        ServeurApi.Projets = ["ventes", "achats"];
+        Assert.Equal(["achats-7", "ventes-7"], await Projets("/api/v1/projects?refresh=true"));
+        await Task.Delay(1000);
+        ServeurApi.Projets = ["rh"];
+        Assert.Equal(["achats-7", "ventes-7"], await Projets("/api/v1/projects"));
+        Assert.Equal(["rh-7"], await Projets("/api/v1/projects?refresh=true"));
     }
 
     [Fact]
