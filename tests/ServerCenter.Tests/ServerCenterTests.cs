@@ -11,7 +11,10 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using MyKernel.RPC.Client.Converters;
+using MyPersistance.FW.Persistance.Classe;
 using TelbeZa.RPC;
+using VelmeRex.BI.Classe.DTO;
 using Xunit;
 
 namespace ServerCenter.Tests;
@@ -27,6 +30,7 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
         ["admin"] = new { active = true, sub = "1", sysadmin = "true" },
         ["sans-login"] = new { active = true, sub = "2" },
         ["sans-nom"] = new { active = true, sub = "3", login = "alice" },
+        ["carol"] = new { active = true, sub = "5", login = "carol", user_license = "9" },
         ["bob"] = new { active = true, sub = "4", login = "bob", name = "7", tenant_id = "t", client_id = "3" },
     };
 
@@ -54,9 +58,21 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
         }
     }
 
-    /// <summary>A Center API server on a loopback port that answers its HelloWorld call and the projects of <see cref="Projets"/>.</summary>
+    /// <summary>
+    /// A Center API server on a loopback port that answers its HelloWorld call, the projects of <see cref="Projets"/> and
+    /// a dashboard named after the request, saved as the back end saves it.
+    /// </summary>
     private sealed class ServeurApi : CenterAPIService.CenterAPIServiceBase
     {
+        public override Task<GetDashboardResponse> GetDashboardById(GetDashboardByIdProto request, ServerCallContext context)
+        {
+            var utilisateur = request.UtilisateurCenter;
+            var dashboard = new DashboardDTO { Id = request.DashboardId, NomProjet = utilisateur.NomProjet, Name = utilisateur.Login + "/" + utilisateur.IdLicence };
+            var groupe = new GroupePersistantDico(dashboard.Cle);
+            dashboard.Enregistrer(groupe);
+            return Task.FromResult(new GetDashboardResponse { Result = new DasboardProto { DashboardDTO = groupe.ToGroupePersistantBinaire().ToProto() } });
+        }
+
         public static string[] Projets = [];
 
         public override Task<RetourListStringProto> GetProjects(GetProjectsRequest request, ServerCallContext context)
@@ -175,6 +191,22 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
         ServeurApi.Projets = ["rh"];
         Assert.Equal(["achats-7", "ventes-7"], await Projets("/api/v1/projects"));
         Assert.Equal(["rh-7"], await Projets("/api/v1/projects?refresh=true"));
+    }
+
+    [Fact]
+    public async Task Un_tableau_de_bord_vient_du_serveur_api_pour_l_utilisateur_du_jeton_avec_sa_revision()
+    {
+        await using var api = await ServeurApi.Demarrer(_serveur.PortApi);
+        var client = Client("carol");
+
+        var dashboard = JObject.Parse(await client.GetStringAsync("/api/v1/projects/ventes/dashboards/d7"));
+        var revision = JObject.Parse(await client.GetStringAsync("/api/v1/projects/ventes/dashboards/d7/revision"));
+        var sansLicence = await Client("sans-nom").GetAsync("/api/v1/projects/ventes/dashboards/d7");
+
+        Assert.Equal("carol/9", (string)dashboard["name"]);
+        Assert.Equal("d7", (string)dashboard["id"]);
+        Assert.Equal((string)revision["revision"], (string)dashboard["revision"]);
+        Assert.Equal(HttpStatusCode.Unauthorized, sansLicence.StatusCode);
     }
 
     [Fact]
