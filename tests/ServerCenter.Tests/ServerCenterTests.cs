@@ -75,6 +75,11 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
 
         public static string[] Projets = [];
 
+        public static ConfigurationExterne Externe = new();
+
+        public override Task<ConfigurationExterneResponse> GetConfigurationExterne(Empty request, ServerCallContext context)
+            => Task.FromResult(new ConfigurationExterneResponse { Configuration = Externe });
+
         public override Task<RetourListStringProto> GetProjects(GetProjectsRequest request, ServerCallContext context)
             => Task.FromResult(new RetourListStringProto { Valeur = new ListeStringProto { Liste = { Projets.Select(p => p + "-" + request.IdCompte) } } });
 
@@ -207,6 +212,22 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
         Assert.Equal("d7", (string)dashboard["id"]);
         Assert.Equal((string)revision["revision"], (string)dashboard["revision"]);
         Assert.Equal(HttpStatusCode.Unauthorized, sansLicence.StatusCode);
+    }
+
+    [Fact]
+    public async Task Le_serveur_des_projets_est_celui_de_l_api_sinon_celui_des_reglages()
+    {
+        await using var api = await ServeurApi.Demarrer(_serveur.PortApi);
+        var client = Client("bob");
+
+        ServeurApi.Externe = new ConfigurationExterne { Server = "api.exemple", Port = 8443, IsSSL = true };
+        var externe = JObject.Parse(await client.GetStringAsync("/api/v1/serverProjects"));
+        ServeurApi.Externe = new ConfigurationExterne();
+        var local = JObject.Parse(await client.GetStringAsync("/api/v1/serverProjects"));
+
+        Assert.Equal(("api.exemple", "8443", true, true), ((string)externe["url"], (string)externe["port"], (bool)externe["isSSL"], (bool)externe["isServerConfigured"]));
+        Assert.Equal(("127.0.0.1", _serveur.PortApi.ToString(), false, false), ((string)local["url"], (string)local["port"], (bool)local["isSSL"], (bool)local["isServerConfigured"]));
+        Assert.Equal("bob", (string)local["userLogin"]);
     }
 
     [Fact]
