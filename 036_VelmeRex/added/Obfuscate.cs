@@ -1,13 +1,13 @@
-namespace VelmeRex.Server.Classe
+namespace MyFile.Data
 {
     /// <summary>
-    /// The hider of the user-project cache's folder: its called signature only. The folder stays unreadable, so
-    /// Decrypter answers an empty string and the cache file lies in the working folder.
+    /// The hider of the user-project cache's folder: its called signature only. Decrypter gives an
+    /// empty text, so the store's file lies in the working folder.
     /// </summary>
     internal sealed class Obfuscate
     {
-        public static void Complexe(out Obfuscate o) => o = new Obfuscate();
+        internal static void Complexe(out Obfuscate o) => o = new Obfuscate();
 
-        public string Decrypter() => string.Empty;
+        internal string Decrypter() => string.Empty;
     }
 }
