@@ -7,5 +7,11 @@ namespace MyPersistance.FW.Persistance.Classe
         /// which read the two values of a saved condition as entries 0 and 1).
         /// </summary>
         public DonneePersistanteBase this[int index] => _donnees[index];
+
+        /// <summary>
+        /// Gray key of a group's type, numbered per entry (written from its caller in 030, which looks the sources of a
+        /// multi-report up under it), its own name.
+        /// </summary>
+        public const string CleType = nameof(CleType);
     }
 }

@@ -92,8 +92,8 @@ namespace MyPersistance.FW.Persistance.Classe
             AjouterValeur(valeur, cleValeur);
         }
 
-        /// <summary> Remplace la valeur de la clé à sa place (l'ajoute si la clé est absente) </summary>
-        public void RemplacerValeur<T>(T valeur, string cle)
+        /// <summary> Remplace la valeur de la clé à sa place (l'ajoute si la clé est absente) ; vrai si elle a été remplacée </summary>
+        public bool RemplacerValeur<T>(T valeur, string cle)
         {
             int index = IndexOf(cle);
             var propriete = new ProprieteString(cle, PersistanceHelper.GetStringForXmlByObject(valeur));
@@ -105,6 +105,7 @@ namespace MyPersistance.FW.Persistance.Classe
             {
                 _donnees[index] = propriete;
             }
+            return index >= 0;
         }
 
         /// <summary>

@@ -101,8 +101,7 @@ namespace MyBuilder.BI.BI.Classe
                 null, string.Empty);
             string nomModele = groupeDetailReport.GetPropriete(PersistanceReportHelper.NOM_PROPRIETE_NOM_MODELE,
                 null, string.Empty);
-            EnumTypeReport typeReport = groupeDetailReport.GetPropriete("TypeReport", null, EnumTypeReport.ReportTable,
-                StructureTableau.ConvertEnumTypeReportGrey);
+            EnumTypeReport typeReport = groupeDetailReport.GetPropriete("TypeReport", null, default(EnumTypeReport));
             string libelleReport = null;
 
             DonneePersistanteBase donnee;

@@ -47,7 +47,7 @@ public sealed class ManagerInstanceEnCours
       {
         if (tableur == null)
         {
-          var retour = FabriqueTableur.SeConnecter(TableurApplication.Tableur);
+          var retour = FabriqueTableur.SeConnecter(TableurApplication.Tableur, default(MyTableur.FW.FW.MyEnum.EnumFiger), true, false);
           if (!retour.IsOperationReussie)
             return retour.ToRetourAvecErreur();
 

@@ -378,7 +378,7 @@ public partial class ManagerProjetBuilder : ManagerProjetBuilderBase
           Enum.IsDefined(typeof(EnumStructure), modeStructure))
       {
         // Sources with a valid type but any other access mode are dropped during migration.
-        if (typeAcces != EnumAcces.Attache)
+        if (typeAcces != EnumAcces.Fichier)
           continue;
 
         ConfigurationFichier connexion = new(modeStructure.Value, typeAcces.Value);

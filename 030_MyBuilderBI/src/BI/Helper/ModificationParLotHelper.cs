@@ -197,7 +197,7 @@ namespace MyBuilder.BI.BI.Helper
                 if (sourceReportProjetBase != null)
                 {
                     DossierPublied dossierPublied =
-                        sourceReportProjetBase.GetDossier().FirstOrDefault(d => d.Identifiant.Equals(idDossier));
+                        sourceReportProjetBase.GetDossier().FirstOrDefault(d => d.Nom.Equals(idDossier));
                     if (dossierPublied != null)
                     {
                         report.DossierPublied = dossierPublied;
@@ -225,6 +225,7 @@ namespace MyBuilder.BI.BI.Helper
                             if (!retourV.IsOperationReussie)
                                 return retourV.ToRetourAvecErreur();
                         }
+#if SOURCE_LOCALE_AUTRE_STRUCTURE
                         else
                         {
                             SourceReportLocale sourceReportLocale = report.Source as SourceReportLocale;
@@ -236,6 +237,7 @@ namespace MyBuilder.BI.BI.Helper
                                     return retourV.ToRetourAvecErreur();
                             }
                         }
+#endif
                     }
                 }
             }

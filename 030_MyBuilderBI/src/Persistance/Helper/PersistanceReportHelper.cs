@@ -18,6 +18,10 @@ namespace MyBuilder.BI.Persistance.Helper;
 /// </summary>
 public static class PersistanceReportHelper
 {
+    /// <summary>Keys of a report's model in its saved group, as the batch edit (ModificationParLotHelper) writes them.</summary>
+    public const string NOM_PROPRIETE_ID_MODELE = "IdModele";
+    public const string NOM_PROPRIETE_NOM_MODELE = "NomModele";
+
     #region Méthodes internes
 
     internal static IRetourAvecErreur Charger(StructureTableau structureTableau, string commentaire)

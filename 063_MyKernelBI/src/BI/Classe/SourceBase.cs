@@ -11,7 +11,7 @@ using MyTranslation.FW;
 namespace MyKernel.BI.BI.Classe
 {
 	[ClasseAutomatized(Cle = "Source")]
-	public abstract class SourceBase: INom, IEnregistrable, ICopyable
+	public abstract partial class SourceBase: INom, IEnregistrable, ICopyable
 	{
 		public abstract bool                                  IsSourceFichier();
 		public abstract bool                                  IsSourceProjet();
