@@ -961,13 +961,13 @@ namespace MyBuilder.BI.BI.Classe
             {
                 return new SourceReportProjetBuilder(spb);
             }
+#endif
 
             var spc = source as SourceProjetClient;
             if (spc != null)
             {
                 return new SourceReportProjetClient(spc);
             }
-#endif
 
             var sps = source as SourceProjetServeur;
             if (sps != null)

@@ -266,6 +266,7 @@ namespace MyBuilder.BI.BI.Classe
             return SourceProjet.Configuration.IsValide();
         }
     }
+#endif
 
     public sealed class SourceReportProjetClient : SourceReportProjetBase
     {
@@ -361,5 +362,4 @@ namespace MyBuilder.BI.BI.Classe
             return SourceProjet.Configuration.IsValide();
         }
     }
-#endif
 }
