@@ -58,5 +58,17 @@ namespace MyKernel.BI.Tests
             Assert.True(IsAffiche(element, Licence("L2", EnumLicence.Viewer, EnumInside.Inside, EnumErreurLicenceLocatives.Ok)));
             Assert.False(IsAffiche(element, Licence("L1", EnumLicence.Viewer, EnumInside.Non, EnumErreurLicenceLocatives.Ok)));
         }
+
+        [Fact]
+        public void UneLicenceTermineeEstUneErreurSaufSiUneAutreResteActive()
+        {
+            var terminee = Licence("L1", EnumLicence.Manager, EnumInside.Non, EnumErreurLicenceLocatives.OfflineTerminee);
+            var seule = new GestionPermissionsByLicences(1, 1, "sid", [terminee], EnumProduit.Builder, null).VerifierEtatLicences("jdupont");
+            var avecUneActive = new GestionPermissionsByLicences(1, 1, "sid", [terminee, Licence("L2", EnumLicence.Viewer, EnumInside.Non, EnumErreurLicenceLocatives.Ok)], EnumProduit.Builder, null)
+                .VerifierEtatLicences("jdupont");
+
+            Assert.Equal((1, 0), (seule.Erreurs.Count, seule.Warnings.Count));
+            Assert.Equal((0, 1), (avecUneActive.Erreurs.Count, avecUneActive.Warnings.Count));
+        }
     }
 }
