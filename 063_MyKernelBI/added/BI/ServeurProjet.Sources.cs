@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
-    /// Les sources (projets) que sert le serveur ; à part parce qu'elles suivent SourceProjetClient dans le build.
+    /// Les sources (projets) que sert le serveur.
     /// </summary>
     public partial class ServeurProjet
     {
