@@ -389,7 +389,7 @@ namespace TelbeZa.Helpers
         public static RetourAvecErreur PublierEmbedded(CompteSysteme comptesSysteme, ServiceSerialisationClient serialClient, int? nbLicences)
         {
             // Recup groupe embedded
-            var categorie = new CategorieSysteme(true, EnumLicence.TelbeZa, EnumInside.Aucun);
+            var categorie = new CategorieSysteme(true, EnumLicence.Embedded, EnumInside.Non);
             var groupe = GroupeSystemeHelper.GetGroupeSysteme(comptesSysteme.Groupes, categorie);
             if (groupe == null)
             {
@@ -440,7 +440,7 @@ namespace TelbeZa.Helpers
 
                 // licInfo is dereferenced just below without a null check. The match needs the
                 // same NFR flag as the server, the TelbeZa type, rent, and no Inside.
-                var licInfo = resultACompte.Retour.Licences.FirstOrDefault(l => l.IsNFR == resultIsNFR.Retour && l.Type == EnumLicence.TelbeZa && l.IsRent && l.Inside == EnumInside.Aucun);
+                var licInfo = resultACompte.Retour.Licences.FirstOrDefault(l => l.IsNFR == resultIsNFR.Retour && l.Type == EnumLicence.Embedded && l.IsRent && l.Inside == EnumInside.Non);
 
                 // Calculer combien de licence utilisé par ce comptes (embedded dejà existantes)
                 var resultNbLicEmbed = serialClient.GetNombreLicencesEmbedded(comptesSysteme.Id);

@@ -200,7 +200,7 @@ internal static class ProgramObsolete
                     break;
             }
 
-            if (codeRetour == 0 && optionsCmd.Type != EnumTypeCommande.ErreurCommandeLine && optionsCmd.Type != EnumTypeCommande.InfoCommandeLine && optionsCmd.Type != EnumTypeCommande.VersionCommandeLine)
+            if (codeRetour == 0 && optionsCmd.Type != EnumTypeCommande.HelpCommandeLine && optionsCmd.Type != EnumTypeCommande.InfoCommandeLine && optionsCmd.Type != EnumTypeCommande.VersionCommandeLine)
                 Console.WriteLine(Traduction.rs_ligneCommandeSucces);
 
             return codeRetour;
@@ -254,13 +254,13 @@ internal static class ProgramObsolete
                 IsResterConnected = !string.IsNullOrEmpty(optionsCmd.RememberMe) && optionsCmd.RememberMe.Equals("true", StringComparison.OrdinalIgnoreCase)
             };
 
-            RetourAvecErreur<EnumTypeErreur> retour = CommandLineTelbeZaHelper.ImportLicenseGroup(config, optionsCmd.Account, optionsCmd.File, optionsCmd.IsUpdateCurrentGroups == true ? EnumTypeImport.Mettre_A_Jour : EnumTypeImport.Creer);
+            RetourAvecErreur<EnumTypeErreur> retour = CommandLineTelbeZaHelper.ImportLicenseGroup(config, optionsCmd.Account, optionsCmd.File, optionsCmd.IsUpdateCurrentGroups == true ? EnumTypeImport.AjoutEtMAJ : EnumTypeImport.Ajout);
 
             if (retour.IsOperationReussie == false && retour.Retour == EnumTypeErreur.ErreurAuthentification)
             {
                 config.PasswordCrypted = ConsoleGetMotDePasse();
 
-                retour = CommandLineTelbeZaHelper.ImportLicenseGroup(config, optionsCmd.Account, optionsCmd.File, optionsCmd.IsUpdateCurrentGroups == true ? EnumTypeImport.Mettre_A_Jour : EnumTypeImport.Creer);
+                retour = CommandLineTelbeZaHelper.ImportLicenseGroup(config, optionsCmd.Account, optionsCmd.File, optionsCmd.IsUpdateCurrentGroups == true ? EnumTypeImport.AjoutEtMAJ : EnumTypeImport.Ajout);
                 if (retour.IsOperationReussie == false && retour.Retour == EnumTypeErreur.ErreurAuthentification)
                 {
                     Console.WriteLine(Traduction.rs_LoginMdpIncorrect);
@@ -302,13 +302,13 @@ internal static class ProgramObsolete
                 return x.code;
             var config = x.config!;
 
-            RetourAvecErreur<EnumTypeErreur> retour = CommandLineTelbeZaHelper.ImportLicenseUser(config, optionsCmd.Account, optionsCmd.File, optionsCmd.IsUpdateCurrentUsers == true ? EnumTypeImport.Mettre_A_Jour : EnumTypeImport.Creer, optionsCmd.IsPublier);
+            RetourAvecErreur<EnumTypeErreur> retour = CommandLineTelbeZaHelper.ImportLicenseUser(config, optionsCmd.Account, optionsCmd.File, optionsCmd.IsUpdateCurrentUsers == true ? EnumTypeImport.AjoutEtMAJ : EnumTypeImport.Ajout, optionsCmd.IsPublier);
 
             if (retour.IsOperationReussie == false && retour.Retour == EnumTypeErreur.ErreurAuthentification)
             {
                 config.PasswordCrypted = ConsoleGetMotDePasse();
 
-                retour = CommandLineTelbeZaHelper.ImportLicenseUser(config, optionsCmd.Account, optionsCmd.File, optionsCmd.IsUpdateCurrentUsers == true ? EnumTypeImport.Mettre_A_Jour : EnumTypeImport.Creer, optionsCmd.IsPublier);
+                retour = CommandLineTelbeZaHelper.ImportLicenseUser(config, optionsCmd.Account, optionsCmd.File, optionsCmd.IsUpdateCurrentUsers == true ? EnumTypeImport.AjoutEtMAJ : EnumTypeImport.Ajout, optionsCmd.IsPublier);
                 if (retour.IsOperationReussie == false && retour.Retour == EnumTypeErreur.ErreurAuthentification)
                 {
                     Console.WriteLine(Traduction.rs_LoginMdpIncorrect);
@@ -583,7 +583,7 @@ internal static class ProgramObsolete
             if (isCommandeLicenceUsed == true)
             {
                 if (manager.ServeurComptes.Count(sc => sc.ComptePresentation.Count(c => c.NomCompte == compte) > 0) <= 1)
-                    return manager.ServeurComptes.First().ConfigurationServeur;
+                    return manager.ServeurComptes.First().Configuration;
                 return null;
             }
 
@@ -777,7 +777,7 @@ internal static class ProgramObsolete
                 return 100;
             }
 
-            serveurProjet.SourceProjets.Add(new SourceProjetClient(EnumProduit.TelbeZa, serveurProjet, nomProjet) { NomFichierPersistance = nomProjet + "_" + Guid.NewGuid().ToString(), IsMessenger = true, IsAdministrator = true, IsBuilder = true, IsData = true, IsCyritia = true, IsPage = true });
+            serveurProjet.Sources.Add(new SourceProjetClient(EnumProduit.TelbeZa, serveurProjet, nomProjet) { NomFichierPersistance = nomProjet + "_" + Guid.NewGuid().ToString(), IsMessenger = true, IsAdministrator = true, IsBuilder = true, IsData = true, IsCyritia = true, IsPage = true });
 
             configServeur.IsResterConnected = !string.IsNullOrEmpty(options.RememberMe) && options.RememberMe.Equals("true", StringComparison.OrdinalIgnoreCase);
             var retourEnregistrement = manager.EnregistrerServeursProjets();

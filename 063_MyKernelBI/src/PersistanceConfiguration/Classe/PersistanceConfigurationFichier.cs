@@ -119,6 +119,8 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                 case EnumProduit.MyRecord:
                 case EnumProduit.MyRecordAffichage:
                 case EnumProduit.MyRecordCli:
+                case EnumProduit.TelbeZa:
+                case EnumProduit.ClientTelbeZa:
                     return PathHelper.Combiner(AppDataHelper.GetCheminAppDataUserRacine(), Constantes.DossierMyRecord);
                 case EnumProduit.MyTable:
                 case EnumProduit.MyTableConception:

@@ -36,7 +36,7 @@ namespace TelbeZa.Obsolete.Commande
                     return MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.AzureActiveDirectory;
 
                 else 
-                    return MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.None;
+                    return MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.Aucun;
             }
         }
 
@@ -70,6 +70,12 @@ namespace TelbeZa.Obsolete.Commande
         [Option("aad-client-secret", Required = false, HelpText = "Azure Active Directory : Azure client Secret")]
         [System.Reflection.Obfuscation(Exclude = true)]
         public string? ClientSecret { get; set; }
+
+        /// <summary>
+        /// The identity provider the options describe (none, Active Directory on --ad-host, or Azure AD).
+        /// </summary>
+        internal MyIdentityProvider.Abstraction.Interface.IConfigurationIdentityProvider ConfigurationIdentityProvider =>
+            MyIdentityProvider.Abstraction.Classe.FabriqueConfigurationIdentityProvider.Fabriquer(IdentityProviderType, AdHost, null, null, false, TenantName, TenantId, ClientId, ClientSecret, null, null, null);
 
         #endregion
     }

@@ -1,3 +1,4 @@
+using MyKernel.BI.BI.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,9 +14,7 @@ using MyCore.FW.Helper;
 using MyData.BI.Helper;
 using MyData.BI.Persistance.Classe;
 using MyDatabase.Interface.MyEnum;
-using MyDatabase.Interface.MyEnum.BI.Connexion;
 using MyException.FW.Classe;
-using MyFile.BI.MyEnum;
 using MyFile.Data.Helper;
 using GalroVik.FW.Cryptage;
 using GalroVik.FW.Helper;
@@ -25,7 +24,6 @@ using MyIdentity.BI.Interface;
 using MyIdentity.BI.MyEditeur;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyIdentity.BI.MyEnum;
-using MyIdentity.BI.MyService.Interface;
 using MyIdentity.Service.Classe;
 using MyIdentity.Service.Interface;
 using MyIdentityProvider.Abstraction.Classe;
@@ -38,14 +36,12 @@ using MyKernel.BI.Classe;
 using MyKernel.BI.Moteur.Classe;
 using MyKernel.BI.MyManager.Classe;
 using MyKernel.BI.Persistance.Classe;
-using MyKernel.BI.Schema.Classe;
 using MyKernel.BI.Securite.Classe;
 using MyKernel.BI.Service.Authentification;
 using MyKernel.BI.Service.Requeteur;
 using MyServer.RPC;
 using MyServer.RPC.ServiceConsole;
 using MyTranslation.FW;
-using Compte.RPC;
 using TelbeZa.Obsolete.Commande;
 
 namespace TelbeZa.Obsolete.Helper
@@ -112,7 +108,7 @@ namespace TelbeZa.Obsolete.Helper
                 typeof(AjouterServeurDeProjet), typeof(AjouterUtilisateurProjet), typeof(AjouterUtilisateurLicence), typeof(ModifierUtilisateurLicence), typeof(SupprimerUtilisateurLicence),
                 typeof(RafraichirTokensConnexions), typeof(VerifierObsolescence),
                 typeof(CreerCompte), typeof(CreerProjet), typeof(ConfigurerDatawarehouse), typeof(LancerService), typeof(ConfigurerServeursWeb),
-                typeof(InfoCommand), typeof(HelpCommand), typeof(VersionCommand));
+                typeof(InfoCommand), typeof(HelpCommand), typeof(TelbeZa.Obsolete.Commande.VersionCommand));
 
             if (!parserResult
                 .MapResult(
@@ -206,7 +202,7 @@ namespace TelbeZa.Obsolete.Helper
                 }
 
                 var lignes = new List<List<string>>();
-                var retourLireLignes = FileHelper.LireLigne(cheminFichier, Encoding.Default);
+                (bool isSource, IEnumerable<string> Lignes) retourLireLignes = FileHelper.LireLigne(cheminFichier, Encoding.Default);
                 if (!retourLireLignes.isSource)
                 {
                     return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.SourceIntrouvable);
@@ -249,7 +245,7 @@ namespace TelbeZa.Obsolete.Helper
             }
             var compte = retourLireCompte.Retour.Item1;
             var lignes = new List<List<string>>();
-            var retourLireLignes = FileHelper.LireLigne(cheminFichier, Encoding.Default);
+            (bool isSource, IEnumerable<string> Lignes) retourLireLignes = FileHelper.LireLigne(cheminFichier, Encoding.Default);
             if (!retourLireLignes.isSource)
             {
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.SourceIntrouvable);
@@ -434,7 +430,7 @@ namespace TelbeZa.Obsolete.Helper
                     });
                 }
             }
-            var sauvegarde = ((PersistanceMySystemClientProgramation)sourceClientCharge.PersistanceProjet.GetPersistance()).EnregistrerUtilisateurs(projet.GestionUtilisateurs);
+            var sauvegarde = ((PersistanceMySystemClientProgramation)sourceClientCharge.PersistanceProjet.GetPersistance()).EnregistrerUtilisateurs(projet.GestionUtilisateurs, true, false);
             if (!sauvegarde.IsOperationReussie)
             {
                 return sauvegarde.ToRetour(EnumTypeErreur.ErreurImprevue);
@@ -450,7 +446,7 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourProjetCharge.MessageErreur);
             }
             var lignes = new List<List<string>>();
-            var retourLireLignes = FileHelper.LireLigne(cheminFichier, Encoding.Default);
+            (bool isSource, IEnumerable<string> Lignes) retourLireLignes = FileHelper.LireLigne(cheminFichier, Encoding.Default);
             if (!retourLireLignes.isSource)
             {
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.SourceIntrouvable);
@@ -461,6 +457,7 @@ namespace TelbeZa.Obsolete.Helper
                 lignes.Add(split.ToList());
             }
 
+#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var import = new ImportUtilisateurAttributProjet(retourProjetCharge.Retour.Item1, retourProjetCharge.Retour.Item3, retourProjetCharge.Retour.Item2.GestionUtilisateurs, retourProjetCharge.Retour.Item2.Attributs);
             var verifications = import.VerifierEtTransformerLignes(lignes);
             if (!verifications.IsOperationReussie)
@@ -473,6 +470,9 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourImportUtilisateurs.Message);
             }
             return EnumTypeErreur.Succes;
+#else
+            return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, "The project-side import and export are out of this build (027's project import classes)");
+#endif
         }
 
         internal static RetourAvecErreur<EnumTypeErreur> ImportProjectAttributesGroups(string login,string motDePasseCrypte, string cheminFichier, string nomServeur, string nomCompte, string nomProjet, ManagerProjetClient manager)
@@ -493,6 +493,7 @@ namespace TelbeZa.Obsolete.Helper
                 var split = TraitementTexte.SplitInterne(ligne, ";", '"', '"').ToArray();
                 lignes.Add(split.ToList());
             }
+#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var import = new ImportGroupeAttributProjet(retourProjetCharge.Retour.Item1, retourProjetCharge.Retour.Item3, retourProjetCharge.Retour.Item2.GestionUtilisateurs, retourProjetCharge.Retour.Item2.Attributs);
             var verifications = import.VerifierEtTransformerLignes(lignes);
             if (!verifications.IsOperationReussie)
@@ -505,6 +506,9 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourImportUtilisateurs.Message);
             }
             return EnumTypeErreur.Succes;
+#else
+            return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, "The project-side import and export are out of this build (027's project import classes)");
+#endif
         }
 
         internal static RetourAvecErreur<EnumTypeErreur> ImportProjectGroupsUsers(string login, string motDePasseCrypte, string cheminFichier, string nomServeur, string nomCompte, string nomProjet, ManagerProjetClient manager)
@@ -525,6 +529,7 @@ namespace TelbeZa.Obsolete.Helper
                 var split = ligne.Split(';');
                 lignes.Add(split.ToList());
             }
+#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var import = new ImportUtilisateurGroupeProjet(retourProjetCharge.Retour.Item1, retourProjetCharge.Retour.Item3, retourProjetCharge.Retour.Item2.GestionUtilisateurs);
             var verifications = import.VerifierEtTransformerLignes(lignes);
             if (!verifications.IsOperationReussie)
@@ -537,6 +542,9 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourImportUtilisateurs.Message);
             }
             return EnumTypeErreur.Succes;
+#else
+            return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, "The project-side import and export are out of this build (027's project import classes)");
+#endif
         }
 
         public static RetourAvecErreur<EnumTypeErreur> ImportProjectUsers(string login, string motDePasseCrypte, string cheminFichier, string nomServeur, string nomCompte, string nomProjet, ManagerProjetClient manager)
@@ -547,7 +555,7 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourProjetCharge.MessageErreur, retourProjetCharge.DetailErreur);
             }
             var lignes = new List<List<string>>();
-            var retourLireLignes = FileHelper.LireLigne(cheminFichier, Encoding.Default);
+            (bool isSource, IEnumerable<string> Lignes) retourLireLignes = FileHelper.LireLigne(cheminFichier, Encoding.Default);
             if (!retourLireLignes.isSource)
             {
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.SourceIntrouvable);
@@ -562,7 +570,8 @@ namespace TelbeZa.Obsolete.Helper
 
         private static RetourAvecErreur<EnumTypeErreur> ImporterLignesProjectUserAsync(SourceProjetClient source, Projet projet, ConfigurationServeur config, List<List<string>> lignes)
         {
-            var import = new ImportUtilisateurProjet(source, config, projet, EnumTypeImport.Standard, new ServiceSerialisationCallBackBouchon());
+#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
+            var import = new ImportUtilisateurProjet(source, config, projet, EnumTypeImport.Ajout, new ServiceSerialisationCallBackBouchon());
             var verifications = import.VerifierEtTransformerLignes(lignes);
             if (!verifications.IsOperationReussie)
             {
@@ -574,6 +583,9 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourImportUtilisateurs.Message, retourImportUtilisateurs.Detail);
             }
             return EnumTypeErreur.Succes;
+#else
+            return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, "The project-side import and export are out of this build (027's project import classes)");
+#endif
         }
 
         public static RetourAvecErreur<EnumTypeErreur> AjouterProjectUser(string login, string motDePasseCrypte, string nomServeur, string nomCompte, string nomProjet, string userLogin, string lastName, string firstName, string email, bool isAd, bool isActive, ManagerProjetClient manager)
@@ -605,7 +617,7 @@ namespace TelbeZa.Obsolete.Helper
                 isManagerRent.ToString(), isViewerRent.ToString(), isCenterRent.ToString(), 
                 isProjectCreator.ToString() };
             var lignes = new List<List<string>>() { new List<string>(), ligne };
-            return ImporterLignesLicenceUser(serveurConfiguration, compte, lignes, EnumTypeImport.Standard, true);
+            return ImporterLignesLicenceUser(serveurConfiguration, compte, lignes, EnumTypeImport.Ajout, true);
         }
 
         public static RetourAvecErreur<EnumTypeErreur> ModifierLicenseUser(ConfigurationServeur serveurConfiguration, string account, string userLogin, 
@@ -695,6 +707,7 @@ namespace TelbeZa.Obsolete.Helper
             {
                 return retourProjetCharge.ToRetourAvecErreur();
             }
+#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var attributs = retourProjetCharge.Retour.Item2.Attributs.Where(a => !a.Nom.Equals("LOGIN", StringComparison.CurrentCultureIgnoreCase)).ToList();
             var utilisteurs = retourProjetCharge.Retour.Item2.GestionUtilisateurs.Utilisateurs.ToList();
             var export = new ExportCsv<StructureAttributProjet, Utilisateur>(new StructureAttributProjet(attributs), utilisteurs);
@@ -711,6 +724,9 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur(false, e.Message);
             }
             return RetourAvecErreur.OperationReussie;
+#else
+            return new RetourAvecErreur(false, "The project-side import and export are out of this build (027's project import classes)");
+#endif
         }
 
         public static async Task<RetourAvecErreur> ExportProjectAttributesGroupsAsync(string login, string motDePasseCrypted, string cheminFichier, 
@@ -721,6 +737,7 @@ namespace TelbeZa.Obsolete.Helper
             {
                 return retourProjetCharge.ToRetourAvecErreur();
             }
+#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var attributs = retourProjetCharge.Retour.Item2.Attributs.Where(a => !a.Nom.Equals("LOGIN", StringComparison.CurrentCultureIgnoreCase)).ToList();
             var groupes = retourProjetCharge.Retour.Item2.GestionUtilisateurs.Groupes.Where(g => !string.Equals(g.Nom, "Base", StringComparison.OrdinalIgnoreCase)).ToList();
             var export = new ExportCsv<StructureAttributGroupeProjet, UtilisateurGroupe>(new StructureAttributGroupeProjet(attributs), groupes);
@@ -737,6 +754,9 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur(false, e.Message);
             }
             return RetourAvecErreur.OperationReussie;
+#else
+            return new RetourAvecErreur(false, "The project-side import and export are out of this build (027's project import classes)");
+#endif
         }
 
         public static async Task<RetourAvecErreur> ExportProjectGroupsUsers(string login, string motDePasseCrypte, string cheminFichier, string nomServeur, string nomCompte, string nomProjet, ManagerProjetClient manager)
@@ -794,7 +814,7 @@ namespace TelbeZa.Obsolete.Helper
                     return compteDemande.ToRetour<(SourceProjetClient, Projet, ConfigurationServeur)>();
                 }
                 //Sauvegarde des information du compte pour ne pas resolliciter le serveur
-                retourSourceClient.Retour.PersistanceProjet.InfoCompte.Copy(compteDemande.Retour);
+                retourSourceClient.Retour.PersistanceProjet.InfoCompte.Copy(compteDemande.Retour, CopyArgs.Defaut);
 
                 if (string.IsNullOrEmpty(login))
                 {
@@ -850,13 +870,13 @@ namespace TelbeZa.Obsolete.Helper
                 }
             }
 
-            if (serveur.SourceProjets.Count == 1)
+            if (serveur.Sources.Count == 1)
             {
-                projet = serveur.SourceProjets.First();
+                projet = serveur.Sources.First();
             }
             else
             {
-                projet = serveur.SourceProjets.GetByNomOrDefault(nomProjet);
+                projet = serveur.Sources.GetByNomOrDefault(nomProjet);
                 if (projet == null)
                 {
                     return new RetourAvecErreur<SourceProjetClient>(null, false, string.Format(Traduction.rs_AucunServeurProjetParametedOuProjetACeNom, nomProjet));
@@ -952,7 +972,7 @@ namespace TelbeZa.Obsolete.Helper
                 }
 
                 var structusers = StructureGroupeLicence.Singleton;
-                var groupes = retourCompteSysteme.Retour.compte.Groupes.Where(g => g.IsAD && g.Categories.Any(c => c.Categorie.Inside == EnumInside.HorsInside &&
+                var groupes = retourCompteSysteme.Retour.compte.Groupes.Where(g => g.IsAD && g.Categories.Any(c => c.Categorie.Inside == EnumInside.Non &&
                 (c.Categorie.Type == EnumLicence.Developpeur || c.Categorie.Type == EnumLicence.DeveloppeurLocation || c.Categorie.Type == EnumLicence.Utilisateur)))
                     .ToList();
                 var export = new ExportCsv<StructureGroupeLicence, GroupeSysteme>(structusers, groupes);                               
@@ -1107,7 +1127,7 @@ namespace TelbeZa.Obsolete.Helper
                     return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, resultAjoutCompte.MessageErreur);
                 }
 
-                var serveurComptes = manager.ServeurComptes.FirstOrDefault(s => !ReferenceEquals(s.ConfigurationServeur, serveurConfiguration));
+                var serveurComptes = manager.ServeurComptes.FirstOrDefault(s => !ReferenceEquals(s.Configuration, serveurConfiguration));
                 if(serveurComptes == null)
                 {
                     serveurComptes = new ServeurCompte(serveurConfiguration);
@@ -1261,7 +1281,7 @@ namespace TelbeZa.Obsolete.Helper
         public static RetourAvecErreur<ServiceSerialisationClient> InitialiserServiceSerialisationClient(ConfigurationServeur configServeur)
         {
             var service = new ServiceSerialisationClient(configServeur.Serveur, configServeur.Port, configServeur.IsSSL, new ServiceSerialisationCallBackBouchon());
-            var resultInit = service.Initialiser(EnumProduit.MyAdministrator, true);
+            var resultInit = service.Initialiser(EnumProduit.TelbeZa, true);
             if (!resultInit.IsOperationReussie)
             {
                 return resultInit.ToRetour<ServiceSerialisationClient>();
@@ -1383,7 +1403,7 @@ namespace TelbeZa.Obsolete.Helper
                     source.IsCyritia = projetTelbeZaDTO.IsCyritia;
                     source.IsMessenger = projetTelbeZaDTO.IsMessenger;
                     source.IsPage = projetTelbeZaDTO.IsPage;
-                    serveurClient.SourceProjets.Add(source);
+                    serveurClient.Sources.Add(source);
                 }
                 return RetourAvecErreur.OperationReussie;
             }

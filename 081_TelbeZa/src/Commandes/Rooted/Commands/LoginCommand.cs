@@ -280,7 +280,7 @@ namespace TelbeZa.Commandes.Rooted.Commands
                     }
 
                     using var serveurMivanoPersistanceLicenceSimple =
-                        ServicePersistanceLicence.FabriquePersistanceLicenceSimple.Fabriquer(configServeur);
+                        MyIdentity.Server.ServicePersistanceLicence.FabriquePersistanceLicenceSimple.Fabriquer(configServeur);
 
                     var retProject = serveurMivanoPersistanceLicenceSimple.GetProjectsByAccount(compteSelectionne.Id);
 

@@ -76,13 +76,13 @@ namespace TelbeZa.Commandes.Rooted.Commands
             // -------------------------------
             // --- Creer la connexion service authentification
             // -------------------------------
-            using ServiceAuthentificationClient serviceAuthentification = new(cnf, new ServiceAuthentificationCallBackBouchon(), EnumProduit.Report);
+            using ServiceAuthentificationClient serviceAuthentification = new(cnf, new ServiceAuthentificationCallBackBouchon(), EnumProduit.TelbeZa);
 
 
             // -------------------------------
             // --- INITIALISER LE SERVICE
             // -------------------------------
-            MyException.FW.Classe.RetourAvecErreurEtWarning resultInitialisation = serviceAuthentification.Initialiser(addDefaultAdmin: true);
+            MyException.FW.Classe.RetourAvecErreurEtWarning resultInitialisation = serviceAuthentification.Initialiser(true);
             if (resultInitialisation.Resultat == MyException.FW.Classe.EnumRetour.Erreur)
             {
                 Prompt.ShowRetourAvecErreur(resultInitialisation.ToRetourAvecErreur());
@@ -115,11 +115,13 @@ namespace TelbeZa.Commandes.Rooted.Commands
                 compteCourant.NomCompte,
                 login,
                 loginPassword,
-                forceCanOpenSession: false,
-                jeton: new Jeton(projectName, login, EnumProduit.Report),
-                isAdmin: true,
-                isRetourAvecConnectionDejaPresente: false,
-                isMajIPAndLastConnexion: true
+                false,
+                new Jeton(projectName, login, EnumProduit.TelbeZa),
+                true,
+                false,
+                true,
+                false,
+                false
             );
 
             if (!resultAuthentifier.IsOperationReussie)

@@ -55,7 +55,7 @@ internal static class PublishCommand
         MyKernel.BI.BI.Classe.ConfigurationServeur config = Helper.CreerConfigurationServeur(auth);
         using ServiceSerialisationClient serialClient = new(config, new MyIdentity.Service.Classe.ServiceSerialisationCallBackBouchon());
 
-        RetourAvecErreur init = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Solution, true);
+        RetourAvecErreur init = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa, true);
         if (!init.IsOperationReussie)
         {
             Prompt.ShowRetourAvecErreur(init);

@@ -73,7 +73,7 @@ internal static class ExportCommand
         using var serialClient = new ServiceSerialisationClient(conf, new ServiceSerialisationCallBackBouchon());
 
 
-        IRetourAvecErreur result = serialClient.Initialiser(EnumProduit.Report, true);
+        IRetourAvecErreur result = serialClient.Initialiser(EnumProduit.TelbeZa, true);
         if (result.IsOperationReussie == false)
         {
             Prompt.ShowRetourAvecErreur(result);
@@ -98,7 +98,7 @@ internal static class ExportCommand
             var groupesLicences = compteSysteme.Groupes.Where(g => g.IsAD &&
                     g.Categories.Any(c => c.Categorie is
                     {
-                        Inside: EnumInside.None, 
+                        Inside: EnumInside.Non, 
                         Type: EnumLicence.Manager or EnumLicence.Viewer or EnumLicence.Center
                     }))
                 .ToList();

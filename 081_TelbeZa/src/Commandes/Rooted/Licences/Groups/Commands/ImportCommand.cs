@@ -78,7 +78,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Groups.Commands
 
                 // Obtention du fichier CSV
                 List<List<string>> lignes = [];
-                var retour = FileHelper.LireLigne(fileImport, Encoding.Default);
+                (bool erreur, IEnumerable<string> lignes) retour = FileHelper.LireLigne(fileImport, Encoding.Default);
                 if (!retour.erreur || retour.lignes == null)
                 {
                     Prompt.ShowRetourAvecErreur(new RetourAvecErreur(new FileNotFoundException()));
@@ -95,7 +95,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Groups.Commands
 
 
                 // Importer les groupes de licences depuis le fichier CSV
-                EnumTypeImport typeImport = isUpdate ? EnumTypeImport.MiseAJour : EnumTypeImport.Ajout;
+                EnumTypeImport typeImport = isUpdate ? EnumTypeImport.AjoutEtMAJ : EnumTypeImport.Ajout;
                 // The import type is fixed here, so one run either adds or updates; it never mixes
                 // both.
                 var import = new ImportGroupeLicence(configSaaS, serialClient, compte, typeImport);

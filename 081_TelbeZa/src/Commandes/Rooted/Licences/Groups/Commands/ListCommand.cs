@@ -1,3 +1,4 @@
+using MyAdministrator.BI.Classe;
 using GalroVik.FW.Classe;
 using MyIdentity.BI.Classe;
 using MyIdentity.BI.MyEditeur.MyEnum;
@@ -151,7 +152,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Groups.Commands
                         {
                             Writer.WriteString(_MODE, _RENT);
                         }
-                        if (catCompte.Inside != EnumInside.None)
+                        if (catCompte.Inside != EnumInside.Non)
                         {
                             Writer.WriteString(_INSIDE, catCompte.InsideEditorName);
                         }
@@ -185,7 +186,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Groups.Commands
                     // Rent (E)".
                     type += " Rent";
                 }
-                if (cat.Inside != EnumInside.None)
+                if (cat.Inside != EnumInside.Non)
                 {
                     type = $"{type} ({cat.InsideEditorName})";
                 }

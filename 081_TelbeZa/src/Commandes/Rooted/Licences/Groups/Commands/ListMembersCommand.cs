@@ -84,7 +84,7 @@ internal static class ListMembersCommand
 		using ServiceSerialisationClient serviceSerialisationClient = new ServiceSerialisationClient(TelbeZa.Helpers.Helper.CreerConfigurationServeur(retour.Item1), new MyIdentity.Service.Classe.ServiceSerialisationCallBackBouchon());
 		// The client must be initialised before any account query; a failure here stops the
 		// command before anything is fetched.
-		RetourAvecErreur retourAvecErreur2 = serviceSerialisationClient.Initialiser(EnumProduit.HISTORIQUE_DOCUMENT, true);
+		RetourAvecErreur retourAvecErreur2 = serviceSerialisationClient.Initialiser(EnumProduit.TelbeZa, true);
 		if (!retourAvecErreur2.IsOperationReussie)
 		{
 			Prompt.ShowRetourAvecErreur(retourAvecErreur2, "");
@@ -191,7 +191,7 @@ internal static class ListMembersCommand
 				{
 					utf8JsonWriter.WriteString("Mode", "Rent");
 				}
-				if (item.Inside != EnumInside.Aucun)
+				if (item.Inside != EnumInside.Non)
 				{
 					utf8JsonWriter.WriteString("Inside", item.InsideEditorName);
 				}
@@ -218,7 +218,7 @@ internal static class ListMembersCommand
 			{
 				text += " Rent";
 			}
-			if (item.Inside != EnumInside.Aucun)
+			if (item.Inside != EnumInside.Non)
 			{
 				text = text + " (" + item.InsideEditorName + ")";
 			}

@@ -80,7 +80,7 @@ internal static class SetLicencesCommand
         ConfigurationServeur config = Helper.CreerConfigurationServeur(auth);
         using ServiceSerialisationClient serialClient = new(config, new MyIdentity.Service.Classe.ServiceSerialisationCallBackBouchon());
 
-        RetourAvecErreur retourInitialiser = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Solution, true);
+        RetourAvecErreur retourInitialiser = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa, true);
         if (!retourInitialiser.IsOperationReussie)
         {
             Prompt.ShowRetourAvecErreur(retourInitialiser);
@@ -123,7 +123,7 @@ internal static class SetLicencesCommand
 
         // The category is built once and reused, both for the server call and to find the matching
         // entry when the licence is withdrawn.
-        CategorieSysteme categorie = new(isRent, licence, EnumInside.None);
+        CategorieSysteme categorie = new(isRent, licence, EnumInside.Non);
 
         RetourAvecErreur<GroupeSysteme> retourGetGroupe = GetGroupe(nomGroupe, compteSysteme, config, serialClient);
         if (!retourGetGroupe.TryGetRetour(out GroupeSysteme? groupe))
@@ -160,7 +160,7 @@ internal static class SetLicencesCommand
 
             // Découverte des utilisateurs du groupe AD
             List<RetourAvecErreur> retourImport = await ImportGroupeLicenceHelper.RecupererUtilisateurs(
-                new ImportGroupeLicence(config, serialClient, compteSysteme, MyAdministrator.BI.MyEnum.EnumTypeImport.EmbededIP),
+                new ImportGroupeLicence(config, serialClient, compteSysteme, MyAdministrator.BI.MyEnum.EnumTypeImport.AjoutEtMAJ),
                 config,
                 compteSysteme,
                 serialClient,

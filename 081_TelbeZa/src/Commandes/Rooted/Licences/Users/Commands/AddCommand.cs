@@ -69,7 +69,7 @@ static class AddCommand
         var (authentification, compte) = RetourAuthent.Retour;
         var configurationServeur = Helper.CreerConfigurationServeur(authentification);
         using var serialClient = new ServiceSerialisationClient(configurationServeur, new ServiceSerialisationCallBackBouchon());
-        var retourInit = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TELBEZA, true);
+        var retourInit = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa, true);
         if (!retourInit.IsOperationReussie)
         {
             Prompt.ShowRetourAvecErreur(retourInit);
@@ -163,7 +163,7 @@ static class AddCommand
     {
         Type = lic,
         IsRent = isLocatif,
-        Inside = MyIdentity.BI.MyEnum.EnumInside.NONE,
+        Inside = MyIdentity.BI.MyEnum.EnumInside.Non,
         IsEnabled = true
     };
 
@@ -175,21 +175,21 @@ static class AddCommand
     private static void SetLicences(System.CommandLine.Invocation.InvocationContext context, UserDTO licence)
     {
         if (context.ParseResult.GetValueForOption(_OptIsManager))
-            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.REPORT_MANAGER, false));
+            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.Manager, false));
 
         if (context.ParseResult.GetValueForOption(_OptIsManagerRent))
-            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.REPORT_MANAGER, true));
+            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.Manager, true));
 
         if (context.ParseResult.GetValueForOption(_OptIsViewer))
-            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.REPORT_VIEWER, false));
+            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.Viewer, false));
 
         if (context.ParseResult.GetValueForOption(_OptIsViewerRent))
-            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.REPORT_VIEWER, true));
+            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.Viewer, true));
 
         if (context.ParseResult.GetValueForOption(_OptIsCenter))
-            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.REPORT_CENTER, false));
+            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.Center, false));
 
         if (context.ParseResult.GetValueForOption(_OptIsCenterRent))
-            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.REPORT_CENTER, true));
+            licence.Categories.Add(CreerCategorie(MyIdentity.BI.MyEnum.EnumLicence.Center, true));
     }
 }

@@ -47,7 +47,7 @@ static class ExportCommand
         var (authentification, compte) = RetourAuthent.Retour;
         var configurationServeur = Helper.CreerConfigurationServeur(authentification);
         using var serialClient = new ServiceSerialisationClient(configurationServeur, new ServiceSerialisationCallBackBouchon());
-        var retourInit = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TELBEZA, true);
+        var retourInit = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa, true);
         if (!retourInit.IsOperationReussie)
         {
             Prompt.ShowRetourAvecErreur(retourInit);

@@ -63,7 +63,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Users.Commands
             var configuration = Helper.CreerConfigurationServeur(authentification);
 
             using var serialClient = new ServiceSerialisationClient(configuration, new ServiceSerialisationCallBackBouchon());
-            var retourInit = serialClient.Initialiser(EnumProduit.eReport);
+            var retourInit = serialClient.Initialiser(EnumProduit.TelbeZa);
                 if (!retourInit.IsOperationReussie)
                 {
                     Prompt.ShowRetourAvecErreur(retourInit);
@@ -78,7 +78,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Users.Commands
             }
 
             List<List<string>> structure = new List<List<string>>();
-            var fichier = FileHelper.LireLigne(pValue, Encoding.Default);
+            (bool, IEnumerable<string> Lignes) fichier = FileHelper.LireLigne(pValue, Encoding.Default);
             if (!fichier.Item1 || fichier.Lignes == null)
             {
                 Prompt.ShowRetourAvecErreur(new RetourAvecErreur(new FileNotFoundException()));
@@ -90,7 +90,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Users.Commands
                 var line = item.Split(';');
                 structure.Add(line.ToList());
             }
-            var typeImport = isUpdate ? EnumTypeImport.UPDATE : EnumTypeImport.REPLACE;
+            var typeImport = isUpdate ? EnumTypeImport.AjoutEtMAJ : EnumTypeImport.Ajout;
             var import = new ImportUsersLicence(serialClient, compteSysteme, typeImport, configuration);
             var retourVerifLignes = import.VerifierEtTransformerLignes(structure);
             if (!retourVerifLignes.IsOperationReussie)

@@ -58,7 +58,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Users.Commands
             var configuration = Helper.CreerConfigurationServeur(authentification);
 
             using var serialClient = new ServiceSerialisationClient(configuration, new ServiceSerialisationCallBackBouchon());
-            var retourInit = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.eReport);
+            var retourInit = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa);
             if (!retourInit.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourInit);
@@ -151,7 +151,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Users.Commands
                         {
                             writer.WriteString(_MODE, _RENT);
                         }
-                        if (category.Inside != EnumInside.Aucun)
+                        if (category.Inside != EnumInside.Non)
                         {
                             writer.WriteString(_INSIDE, category.InsideEditorName);
                         }
@@ -178,7 +178,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Users.Commands
                 {
                     licence += " Rent";
                 }
-                if (categorie.Inside != EnumInside.Aucun)
+                if (categorie.Inside != EnumInside.Non)
                 {
                     licence = licence + " (" + categorie.InsideEditorName + ")";
                 }

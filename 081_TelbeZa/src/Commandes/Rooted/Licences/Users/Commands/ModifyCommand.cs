@@ -87,7 +87,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Users.Commands
             var configuration = Helper.CreerConfigurationServeur(authentification);
 
             using var serialClient = new MyAdministrator.BI.Classe.ServiceSerialisationClient(configuration, new MyIdentity.Service.Classe.ServiceSerialisationCallBackBouchon());
-            var retourInit = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.eReport);
+            var retourInit = serialClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa);
             if (!retourInit.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourInit);

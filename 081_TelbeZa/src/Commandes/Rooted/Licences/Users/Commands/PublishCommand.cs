@@ -52,7 +52,7 @@ internal static class PublishCommand
 
         // The client must be initialised for the Report product before any account call; every
         // later request depends on this succeeding.
-        IRetourAvecErreur result = serialClient.Initialiser(EnumProduit.Report, true);
+        IRetourAvecErreur result = serialClient.Initialiser(EnumProduit.TelbeZa, true);
         if (result.IsOperationReussie == false)
         {
             Prompt.ShowRetourAvecErreur(result);

@@ -82,7 +82,7 @@ internal static class RemoveCommand
         using var serialClient = new ServiceSerialisationClient(conf, new ServiceSerialisationCallBackBouchon());
 
 
-        IRetourAvecErreur result = serialClient.Initialiser(EnumProduit.Report, true);
+        IRetourAvecErreur result = serialClient.Initialiser(EnumProduit.TelbeZa, true);
         if (result.IsOperationReussie == false)
         {
             Prompt.ShowRetourAvecErreur(result);

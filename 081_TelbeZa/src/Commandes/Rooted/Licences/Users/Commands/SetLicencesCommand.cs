@@ -100,7 +100,7 @@ internal static class SetLicencesCommand
         using var serialClient = new ServiceSerialisationClient(conf, new ServiceSerialisationCallBackBouchon());
 
 
-        IRetourAvecErreur result = serialClient.Initialiser(EnumProduit.Report, true);
+        IRetourAvecErreur result = serialClient.Initialiser(EnumProduit.TelbeZa, true);
         if (result.IsOperationReussie == false)
         {
             Prompt.ShowRetourAvecErreur(result);
@@ -141,7 +141,7 @@ internal static class SetLicencesCommand
 
         // The category is the pair (rental, licence type), so for example Viewer with --isRent
         // true targets a different group than plain Viewer.
-        var categorie= new CategorieSysteme(isRent, typeEnumLicence);
+        var categorie= new CategorieSysteme(isRent, typeEnumLicence, EnumInside.Non);
 
         var groupe = GroupeSystemeHelper.GetGroupeSysteme(compteSysteme.Groupes, categorie);
 

@@ -318,7 +318,7 @@ namespace TelbeZa.Commandes.Rooted.Local.Client.Commands
             else
             {
                 // Recopie des projets existants
-                luNouveauServeur.SourceProjets.AddRange(luServeurProjet?.SourceProjets ?? []);
+                luNouveauServeur.Sources.AddRange(luServeurProjet?.Sources ?? []);
             }
 
             if (luServeurProjet == null)
@@ -370,7 +370,7 @@ namespace TelbeZa.Commandes.Rooted.Local.Client.Commands
                     luSourceProjet.IsCyritia = luProjet.IsCyritia;
                     luSourceProjet.IsMessenger = luProjet.IsMessenger;
                     luSourceProjet.IsPage = luProjet.IsPage;
-                    serveurClient.SourceProjets.Add(luSourceProjet);
+                    serveurClient.Sources.Add(luSourceProjet);
                 }
 
                 return RetourAvecErreur.OperationReussie;

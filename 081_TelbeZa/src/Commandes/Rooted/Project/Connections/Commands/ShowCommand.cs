@@ -58,11 +58,11 @@ internal static class ShowCommand
             Prompt.ShowRetourAvecErreur(verification);
             return Task.FromResult<int>(301);
         }
-        var infoconnexion = verification.Retour.auth;
-        var compte = verification.Retour.compte;
+        var infoconnexion = verification.Retour.authent;
+        var compte = verification.Retour.infoCompte;
 
         var configServeur = Helper.CreerConfigurationServeur(infoconnexion);
-        var persistanceProjet = FabriquePersistanceProjet.Creer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Report, configServeur, infoconnexion.Projet, compte);
+        var persistanceProjet = FabriquePersistanceProjet.Creer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa, configServeur, infoconnexion.Projet, compte);
         // Initialisation failure returns before the try block, so Deconnecter is only called once
         // persistence was set up.
         var retourInit = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), infoconnexion.LoginProjet);
@@ -76,7 +76,7 @@ internal static class ShowCommand
         {
             // A fresh empty project object is built before loading, because ChargerProjet fills
             // the instance it is given.
-            persistanceProjet.Projet = MyCore.FW.Classe.Fabrique<MyIdentity.BI.MyEditeur.MyEnum.EnumProduit, Projet>.Fabriquer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Report);
+            persistanceProjet.Projet = MyCore.FW.Classe.Fabrique<MyIdentity.BI.MyEditeur.MyEnum.EnumProduit, Projet>.Fabriquer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa);
             // The cast assumes the persistence is the read-write client type; any other type
             // throws InvalidCastException inside the try, and Deconnecter still runs.
             var persis = (MyData.BI.Persistance.Classe.PersistanceMySystemClientLectureEcriture)persistanceProjet.GetPersistance();
@@ -97,7 +97,7 @@ internal static class ShowCommand
 
             // The connection tree only locates the entry; its databases and parameters are read
             // after ChargerConnexion has loaded them.
-            var retourConnexion = persis.ChargerConnexion(connexion);
+            var retourConnexion = persis.ChargerConnexion(connexion, false);
             if (!retourConnexion.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourConnexion);

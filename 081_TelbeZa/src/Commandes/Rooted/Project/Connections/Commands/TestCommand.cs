@@ -72,11 +72,11 @@ internal static class TestCommand
             // 301 is returned only for authentication failure; every other failure returns 500.
             return 301;
         }
-        var infoconnexion = verification.Retour.auth;
-        var compte = verification.Retour.compte;
+        var infoconnexion = verification.Retour.authent;
+        var compte = verification.Retour.infoCompte;
 
         var configServeur = Helper.CreerConfigurationServeur(infoconnexion);
-        var persistanceProjet = FabriquePersistanceProjet.Creer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Report, configServeur, infoconnexion.Projet, compte);
+        var persistanceProjet = FabriquePersistanceProjet.Creer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa, configServeur, infoconnexion.Projet, compte);
         var retourInit = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), infoconnexion.LoginProjet);
         if (!retourInit.IsOperationReussie)
         {
@@ -87,7 +87,7 @@ internal static class TestCommand
         try
         {
             // The project is rebuilt empty and then loaded, as in the show command.
-            persistanceProjet.Projet = MyCore.FW.Classe.Fabrique<MyIdentity.BI.MyEditeur.MyEnum.EnumProduit, Projet>.Fabriquer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Report);
+            persistanceProjet.Projet = MyCore.FW.Classe.Fabrique<MyIdentity.BI.MyEditeur.MyEnum.EnumProduit, Projet>.Fabriquer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa);
             var persis = (MyData.BI.Persistance.Classe.PersistanceMySystemClientLectureEcriture)persistanceProjet.GetPersistance();
             //on charge le projet
             persis.ChargerProjet(persistanceProjet.Projet, true);
@@ -102,7 +102,7 @@ internal static class TestCommand
                 return 500;
             }
 
-            var retourConnexion = persis.ChargerConnexion(connexion);
+            var retourConnexion = persis.ChargerConnexion(connexion, false);
             if (!retourConnexion.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourConnexion);

@@ -2,10 +2,7 @@ using MyAdministrator.BI.Classe;
 using MyAdministrator.RPC.Client;
 using GalroVik.FW.Classe;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.RPC.Client.Classe;
 using MyKernel.BI.Securite.Classe;
-using MyKernel.RPC.Client.Classe;
-using MyKernel.RPC.Client.Fonction;
 using TelbeZa.Commandes.Rooted.Project.Users.Commands;
 using TelbeZa.Helpers;
 using MyTranslation.FW;
@@ -55,9 +52,9 @@ internal static class ExportCommand
         var (auth, infoCompte) = verify.Retour;
 
         var config = Helper.CreerConfigurationServeur(auth);
-        var persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.Projectimize, config, auth.Projet, infoCompte);
+        var persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, config, auth.Projet, infoCompte);
 
-        var retInit = persistanceProjet.InitialiserPersistance(new MyKernel.BI.Service.Persistance.ServicePersistanceCallBackBouchon(), auth.LoginProjet);
+        var retInit = persistanceProjet.InitialiserPersistance(new MyKernel.BI.Service.Persistance.ServicePersistanceCallBackBouchon(false), auth.LoginProjet);
         if (retInit.IsOperationReussie == false)
         {
             Prompt.ShowRetourAvecErreur(retInit);
@@ -67,7 +64,7 @@ internal static class ExportCommand
 
         try
         {
-            persistanceProjet.Projet = MyCore.FW.Classe.Fabrique<EnumProduit, Projet>.Fabriquer(EnumProduit.Projectimize);
+            persistanceProjet.Projet = MyCore.FW.Classe.Fabrique<EnumProduit, Projet>.Fabriquer(EnumProduit.TelbeZa);
             persistanceProjet.GetPersistance().ChargerProjet(persistanceProjet.Projet);
 
             var ret = (persistanceProjet as PersistanceProjetBase)!.ChargerGestionUtilisateursComplete(persistanceProjet.Projet.GestionUtilisateurs, null, true, false);
@@ -98,7 +95,7 @@ internal static class ExportCommand
             }
             catch (Exception ex)
             {
-                Prompt.ShowException(ex);
+                Prompt.ShowException(ex, false);
 
                 return 500;
             }
@@ -109,7 +106,7 @@ internal static class ExportCommand
         }
         finally
         {
-            persistanceProjet.Deconnecter();
+            persistanceProjet.Deconnecter(true);
         }
     }
 }

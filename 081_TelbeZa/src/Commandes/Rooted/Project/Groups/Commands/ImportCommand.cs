@@ -1,3 +1,4 @@
+#if PERSISTANCE_PROJET_CLIENT // The project-side CSV import/export of users, groups and attributes works through 027's project import classes (ImportUtilisateur*Projet, StructureAttribut*Projet), out of the build
 using System.CommandLine;
 using System.CommandLine.Invocation;
 using MyAdministrator.BI.Classe;
@@ -76,7 +77,7 @@ internal static class ImportCommand
 			((PersistanceMySystemClientLecture)persistanceMySystemClientLectureEcriture).ChargerProjet(((PersistanceProjetBase)persistanceProjetClient).Projet, false);
 			// Existing groups and users must be loaded before the import so it can decide which
 			// rows create a group and which modify one.
-			IRetourAvecErreur retourAvecErreur3 = ((PersistanceProjetBase)persistanceProjetClient).ChargerGestionUtilisateursComplete(((PersistanceProjetBase)persistanceProjetClient).Projet.GestionUtilisateurs, (Utilisateur)null, withMot2Passe: true, withHierarchy: false);
+			IRetourAvecErreur retourAvecErreur3 = ((PersistanceProjetBase)persistanceProjetClient).ChargerGestionUtilisateursComplete(((PersistanceProjetBase)persistanceProjetClient).Projet.GestionUtilisateurs, (Utilisateur)null, isEtablirLiensUsersGroups: false, isChargerLoginIdP: true);
 			if (!retourAvecErreur3.IsOperationReussie)
 			{
 				Prompt.ShowRetourAvecErreur(retourAvecErreur3, "");
@@ -118,7 +119,8 @@ internal static class ImportCommand
 		}
 		finally
 		{
-			((PersistanceProjetBase)persistanceProjetClient).Deconnecter(wait: true);
+			((PersistanceProjetBase)persistanceProjetClient).Deconnecter(true);
 		}
 	}
 }
+#endif

@@ -63,7 +63,7 @@ internal static class ListCommand
 		try
 		{
 			((PersistanceProjetBase)persistanceProjetClient).Projet = Fabrique<EnumProduit, Projet>.Fabriquer(EnumProduit.TelbeZa);
-			IRetourAvecErreur retourAvecErreur3 = ((PersistanceProjetBase)persistanceProjetClient).ChargerGestionUtilisateursComplete(((PersistanceProjetBase)persistanceProjetClient).Projet.GestionUtilisateurs, (Utilisateur)null, withMot2Passe: true, withHierarchy: false);
+			IRetourAvecErreur retourAvecErreur3 = ((PersistanceProjetBase)persistanceProjetClient).ChargerGestionUtilisateursComplete(((PersistanceProjetBase)persistanceProjetClient).Projet.GestionUtilisateurs, (Utilisateur)null, isEtablirLiensUsersGroups: false, isChargerLoginIdP: true);
 			if (!retourAvecErreur3.IsOperationReussie)
 			{
 				Prompt.ShowRetourAvecErreur(retourAvecErreur3, "");
@@ -76,7 +76,7 @@ internal static class ListCommand
 		}
 		finally
 		{
-			((PersistanceProjetBase)persistanceProjetClient).Deconnecter(wait: true);
+			((PersistanceProjetBase)persistanceProjetClient).Deconnecter(true);
 		}
 	}
 

@@ -77,7 +77,7 @@ static class CreateCommand
         PersistanceProjetClient persistanceProjet =
             FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, config, authentification.Projet, infoCompte);
         RetourAvecErreur retourInit =
-            persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(), authentification.LoginProjet);
+            persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), authentification.LoginProjet);
         if (!retourInit.IsOperationReussie)
         {
             Prompt.ShowRetourAvecErreur(retourInit);
@@ -118,7 +118,7 @@ static class CreateCommand
             // EnregistrerUtilisateurs succeeds.
             persistanceProjet.Projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeBase(utilisateur);
 
-            RetourAvecErreur retourEnregistrerUsers = persistance.EnregistrerUtilisateurs(persistanceProjet.Projet.GestionUtilisateurs);
+            RetourAvecErreur retourEnregistrerUsers = persistance.EnregistrerUtilisateurs(persistanceProjet.Projet.GestionUtilisateurs, true, false);
 
             if (!retourEnregistrerUsers.IsOperationReussie)
             {
@@ -133,7 +133,7 @@ static class CreateCommand
         {
             // Every path after a successful initialisation disconnects, including the early error
             // returns inside the try block.
-            persistanceProjet.Deconnecter();
+            persistanceProjet.Deconnecter(true);
         }
     }
 }

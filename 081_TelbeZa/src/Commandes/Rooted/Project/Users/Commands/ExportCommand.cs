@@ -55,7 +55,7 @@ static class ExportCommand
         PersistanceProjetClient persistanceProjet =
             FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, config, authentification.Projet, infoCompte);
         RetourAvecErreur retourInit =
-            persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(), authentification.LoginProjet);
+            persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), authentification.LoginProjet);
         if (!retourInit.IsOperationReussie)
         {
             Prompt.ShowRetourAvecErreur(retourInit);
@@ -91,7 +91,7 @@ static class ExportCommand
             }
             catch (Exception ex)
             {
-                Prompt.ShowException(ex);
+                Prompt.ShowException(ex, false);
                 return 500;
             }
 
@@ -100,7 +100,7 @@ static class ExportCommand
         }
         finally
         {
-            persistanceProjet.Deconnecter();
+            persistanceProjet.Deconnecter(true);
         }
     }
 }

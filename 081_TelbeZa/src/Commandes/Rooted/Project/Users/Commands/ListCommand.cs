@@ -64,7 +64,7 @@ static class ListCommand
         PersistanceProjetClient persistanceProjet =
             FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, config, authentification.Projet, infoCompte);
         RetourAvecErreur retourInit =
-            persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(), authentification.LoginProjet);
+            persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), authentification.LoginProjet);
         if (!retourInit.IsOperationReussie)
         {
             Prompt.ShowRetourAvecErreur(retourInit);
@@ -95,7 +95,7 @@ static class ListCommand
         }
         finally
         {
-            persistanceProjet.Deconnecter();
+            persistanceProjet.Deconnecter(true);
         }
     }
 

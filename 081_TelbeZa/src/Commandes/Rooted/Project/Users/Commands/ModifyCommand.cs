@@ -78,7 +78,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Commands
             // again further down.
             if(!string.IsNullOrEmpty(email) && !RegexHelper.IsEmailValide(email))
             {
-                Prompt.ShowRetourAvecErreur(new RetourAvecErreur(_lErreurSurvenue: Traduction.rs_LAdresseEmailPasValide));
+                Prompt.ShowRetourAvecErreur(new RetourAvecErreur(message: Traduction.rs_LAdresseEmailPasValide));
                 return Task.FromResult(Constantes.CODE_RETOUR_ERREUR);
             }
 
@@ -96,7 +96,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Commands
             ConfigurationServeur configurationServeur = Helper.CreerConfigurationServeur(auth);
 
             PersistanceProjetClient persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, configurationServeur, auth.Projet, infoCompte);
-            RetourAvecErreur retourAvecErreurInit = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(), auth.LoginProjet);
+            RetourAvecErreur retourAvecErreurInit = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), auth.LoginProjet);
             if (!retourAvecErreurInit.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourAvecErreurInit);
@@ -149,12 +149,12 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Commands
                         detailMessagePlusieursUser += Environment.NewLine;
                     }
 
-                    Prompt.ShowRetourAvecErreur(new RetourAvecErreur(_lErreurSurvenue: Traduction.rs_PlusieursUtilisateursRetrouved, _detailErreur: detailMessagePlusieursUser));
+                    Prompt.ShowRetourAvecErreur(new RetourAvecErreur(message: Traduction.rs_PlusieursUtilisateursRetrouved, detailErreur: detailMessagePlusieursUser));
                     return Task.FromResult(Constantes.CODE_RETOUR_ERREUR);
                 }
                 else if (utilisateurs.Count == 0)
                 {
-                    Prompt.ShowRetourAvecErreur(new RetourAvecErreur(_lErreurSurvenue: Traduction.rs_UtilisateurInexistant));
+                    Prompt.ShowRetourAvecErreur(new RetourAvecErreur(message: Traduction.rs_UtilisateurInexistant));
                     return Task.FromResult(Constantes.CODE_RETOUR_ERREUR);
                 }
                 Utilisateur utilisateur = utilisateurs.First();
@@ -197,12 +197,12 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Commands
                         // non-null e-mail is always valid by the time it is stored.
                         if (!RegexHelper.IsEmailValide(email))
                         {
-                            Prompt.ShowRetourAvecErreur(new RetourAvecErreur(_lErreurSurvenue: Traduction.rs_LAdresseEmailPasValide));
+                            Prompt.ShowRetourAvecErreur(new RetourAvecErreur(message: Traduction.rs_LAdresseEmailPasValide));
                             return Task.FromResult(Constantes.CODE_RETOUR_ERREUR);
                         }
                         else if (utilisateursSansLicence.Sauf(utilisateur).Any(u => u.Email.Equals(email, StringComparison.OrdinalIgnoreCase)))
                         {
-                            Prompt.ShowRetourAvecErreur(new RetourAvecErreur(_lErreurSurvenue: Traduction.rs_AdresseEmailDejaUtiliseeAutreUtilisateurSansLicence));
+                            Prompt.ShowRetourAvecErreur(new RetourAvecErreur(message: Traduction.rs_AdresseEmailDejaUtiliseeAutreUtilisateurSansLicence));
                             return Task.FromResult(Constantes.CODE_RETOUR_ERREUR);
                         }
                         else
@@ -233,7 +233,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Commands
             }
             finally
             {
-                persistanceProjet.Deconnecter();
+                persistanceProjet.Deconnecter(true);
             }
         }
     }

@@ -53,7 +53,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Commands
 
 
             PersistanceProjetClient persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, configurationServeur, auth.Projet, infoCompte);
-            RetourAvecErreur retourAvecErreurInit = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(), auth.LoginProjet);
+            RetourAvecErreur retourAvecErreurInit = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), auth.LoginProjet);
             if (!retourAvecErreurInit.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourAvecErreurInit);
@@ -100,12 +100,12 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Commands
                         detailMessagePlusieursUser += Environment.NewLine;
                     }
 
-                    Prompt.ShowRetourAvecErreur(new RetourAvecErreur(_lErreurSurvenue: Traduction.rs_PlusieursUtilisateursRetrouved, _detailErreur: detailMessagePlusieursUser));
+                    Prompt.ShowRetourAvecErreur(new RetourAvecErreur(message: Traduction.rs_PlusieursUtilisateursRetrouved, detailErreur: detailMessagePlusieursUser));
                     return Task.FromResult(Constantes.CODE_RETOUR_ERREUR);
                 }
                 else if (utilisateurs.Count == 0)
                 {
-                    Prompt.ShowRetourAvecErreur(new RetourAvecErreur(_lErreurSurvenue: Traduction.rs_UtilisateurInexistant));
+                    Prompt.ShowRetourAvecErreur(new RetourAvecErreur(message: Traduction.rs_UtilisateurInexistant));
                     return Task.FromResult(Constantes.CODE_RETOUR_ERREUR);
                 }
                 Utilisateur utilisateur = utilisateurs.First();
@@ -114,7 +114,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Commands
                 // touched.
                 if (persistanceProjet.Projet.GestionUtilisateurs.IsUtilisateurAdmin(utilisateur))
                 {
-                    Prompt.ShowRetourAvecErreur(new RetourAvecErreur(_lErreurSurvenue: Traduction.rs_ImpossibleSupprimerUtilisateurAdmin));
+                    Prompt.ShowRetourAvecErreur(new RetourAvecErreur(message: Traduction.rs_ImpossibleSupprimerUtilisateurAdmin));
                     return Task.FromResult(Constantes.CODE_RETOUR_ERREUR);
                 }
                 // Removes the user from the ordinary groups first. Base groups are skipped here
@@ -122,7 +122,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Commands
                 // base group.
                 foreach (UtilisateurGroupe groupe in persistanceProjet.Projet.GestionUtilisateurs.GetGroupesDeUtilisateur(utilisateur).Where(groupe => !groupe.IsGroupeBase))
                 {
-                    _ = groupe.Remove(utilisateur);
+                    groupe.Remove(utilisateur);
                 }
                 persistanceProjet.Projet.GestionUtilisateurs.RetirerUtilisateurDeGestionEtGroupeBase(utilisateur);
 
@@ -140,7 +140,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Commands
             }
             finally
             {
-                persistanceProjet.Deconnecter();
+                persistanceProjet.Deconnecter(true);
             }
         }
     }

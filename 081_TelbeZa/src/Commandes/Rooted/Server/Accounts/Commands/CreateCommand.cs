@@ -61,7 +61,7 @@ namespace TelbeZa.Commandes.Rooted.Server.Accounts.Commands
 
             // The client must be initialised before any account call. Every later failure returns
             // the generic error code.
-            RetourAvecErreur result = serialisationServiceClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Rooted, true);
+            RetourAvecErreur result = serialisationServiceClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa, true);
             if (result.IsOperationReussie == false)
             {
                 Prompt.ShowRetourAvecErreur(result);

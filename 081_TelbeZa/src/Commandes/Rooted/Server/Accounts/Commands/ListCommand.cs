@@ -61,7 +61,7 @@ namespace TelbeZa.Commandes.Rooted.Server.Accounts.Commands
             ConfigurationServeur configServeur = Helper.CreerConfigurationServeur(authent);
             using ServiceSerialisationClient serialisationServiceClient = new(configServeur, new ServiceSerialisationCallBackBouchon());
 
-            RetourAvecErreur result = serialisationServiceClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Rooted, true);
+            RetourAvecErreur result = serialisationServiceClient.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa, true);
             if (result.IsOperationReussie == false)
             {
                 Prompt.ShowRetourAvecErreur(result);

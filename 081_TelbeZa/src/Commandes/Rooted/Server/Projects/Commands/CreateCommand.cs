@@ -1,5 +1,3 @@
-using MyIdentity.BI.DAO.DTOEditable;
-using MyIdentity.BI.Data.FabriqueDAO;
 using MyIdentity.BI.DTO;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
@@ -14,18 +12,13 @@ using GalroVik.FW.Classe;
 using MyIdentity.Service.Interface;
 using MyData.BI.Helper;
 using System.CommandLine.Invocation;
-using System.CommandLine.Handler;
 using TelbeZa.BI.Classe;
 using MyException.FW.Interface;
-using MyAdministrator.BI.DTO;
 using System.Net.Sockets;
 using MyAdministrator.BI.Service.Interface;
 using MyIdentity.BI.Service.Interface;
 using MyIdentity.Service.Classe;
-using MyIdentity.Data.Helper;
 using MyIdentity.BI.Interface;
-using MyServer.Data.Classe;
-using MyData.BI.DTO;
 using System.Linq;
 
 namespace TelbeZa.Commandes.Rooted.Server.Projects.Commands {

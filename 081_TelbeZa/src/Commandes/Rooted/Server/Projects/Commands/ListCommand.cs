@@ -22,7 +22,8 @@ using CommandLine;
 using TelbeZa.BI.MyEnum;
 using GalroVik.FW.Classe;
 using MyAdministrator.BI.Service.Interface;
-using MyIdentity.BI.Service.Classe;
+using MyIdentity.Service.Classe;
+using TelbeZa.BI.Classe;
 
 namespace TelbeZa.Commandes.Rooted.Server.Projects.Commands {
     /// <summary>

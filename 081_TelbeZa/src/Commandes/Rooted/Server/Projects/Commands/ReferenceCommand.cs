@@ -1,9 +1,7 @@
-using MyIdentity.BI.DAO.DTOEditable;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyIdentity.BI.Service.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Service.Authentification;
-using MyServer.RPC.Client;
 using MyServer.RPC.ServiceConsole;
 using MyTranslation.FW;
 using System.Threading.Tasks;
@@ -14,7 +12,6 @@ using TelbeZa.Helpers;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;
 using System.CommandLine.Invocation;
-using System.CommandLine.Handler;
 using TelbeZa.BI.Classe;
 using MyFile.Data.Helper;
 

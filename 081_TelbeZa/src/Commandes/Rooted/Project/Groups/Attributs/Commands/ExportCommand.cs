@@ -1,3 +1,4 @@
+#if PERSISTANCE_PROJET_CLIENT // The project-side CSV import/export of users, groups and attributes works through 027's project import classes (ImportUtilisateur*Projet, StructureAttribut*Projet), out of the build
 using System.CommandLine;
 using System.CommandLine.Invocation;
 using MyAdministrator.BI.Classe;
@@ -62,7 +63,7 @@ internal static class ExportCommand
 		{
 			((PersistanceProjetBase)persistanceProjetClient).Projet = Fabrique<EnumProduit, Projet>.Fabriquer(EnumProduit.TelbeZa);
 			((PersistanceProjetBase)persistanceProjetClient).GetPersistance().ChargerProjet(((PersistanceProjetBase)persistanceProjetClient).Projet, false);
-			IRetourAvecErreur retourAvecErreur2 = ((PersistanceProjetBase)persistanceProjetClient).ChargerGestionUtilisateursComplete(((PersistanceProjetBase)persistanceProjetClient).Projet.GestionUtilisateurs, (Utilisateur)null, withMot2Passe: true, withHierarchy: false);
+			IRetourAvecErreur retourAvecErreur2 = ((PersistanceProjetBase)persistanceProjetClient).ChargerGestionUtilisateursComplete(((PersistanceProjetBase)persistanceProjetClient).Projet.GestionUtilisateurs, (Utilisateur)null, isEtablirLiensUsersGroups: false, isChargerLoginIdP: true);
 			if (!retourAvecErreur2.IsOperationReussie)
 			{
 				Prompt.ShowRetourAvecErreur(retourAvecErreur2, "");
@@ -94,7 +95,8 @@ internal static class ExportCommand
 		}
 		finally
 		{
-			((PersistanceProjetBase)persistanceProjetClient).Deconnecter(wait: true);
+			((PersistanceProjetBase)persistanceProjetClient).Deconnecter(true);
 		}
 	}
 }
+#endif

@@ -1,3 +1,4 @@
+#if PERSISTANCE_PROJET_CLIENT // The project-side CSV import/export of users, groups and attributes works through 027's project import classes (ImportUtilisateur*Projet, StructureAttribut*Projet), out of the build
 using System.Collections.Generic;
 using System.CommandLine;
 using System.CommandLine.Invocation;
@@ -58,7 +59,7 @@ internal static class ImportCommand
 		PersistanceProjetClient persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, config, details.a.Projet, details.infoCompte);
 		// Every failure after this point must still reach Deconnecter, which is why the rest runs
 		// inside try/finally.
-		RetourAvecErreur retourAvecErreur = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(), details.a.LoginProjet);
+		RetourAvecErreur retourAvecErreur = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), details.a.LoginProjet);
 		if (!retourAvecErreur.IsOperationReussie)
 		{
 			Prompt.ShowRetourAvecErreur(retourAvecErreur);
@@ -82,7 +83,7 @@ internal static class ImportCommand
 			// real cause.
 			if (!tuple.Item1 || tuple.Item2 == null)
 			{
-				Prompt.ShowRetourAvecErreur(new RetourAvecErreur(isOperationSucces: false, string.Format(Traduction.rs_LeFichierXNExistePas, valueForOption)));
+				Prompt.ShowRetourAvecErreur(new RetourAvecErreur(isOperationReussie: false, string.Format(Traduction.rs_LeFichierXNExistePas, valueForOption)));
 				return Task.FromResult(500);
 			}
 			foreach (string ligne in tuple.Item2)
@@ -114,7 +115,7 @@ internal static class ImportCommand
 		{
 			// Runs on every path inside try, including the early returns for load, file and
 			// validation errors.
-			persistanceProjet.Deconnecter();
+			persistanceProjet.Deconnecter(true);
 		}
 		return Task.FromResult(0);
 	}
@@ -126,3 +127,4 @@ internal static class ImportCommand
 		_OptFile = option;
 	}
 }
+#endif

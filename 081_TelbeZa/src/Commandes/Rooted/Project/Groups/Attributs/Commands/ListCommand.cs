@@ -65,7 +65,7 @@ internal static class ListCommand
 		(Authentification a, InfoCompte infoCompte) details = auth.Retour;
 		ConfigurationServeur config = TelbeZa.Helpers.Helper.CreerConfigurationServeur(details.a);
 		PersistanceProjetClient persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, config, details.a.Projet, details.infoCompte);
-		RetourAvecErreur retourAvecErreur = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(), details.a.LoginProjet);
+		RetourAvecErreur retourAvecErreur = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), details.a.LoginProjet);
 		if (!retourAvecErreur.IsOperationReussie)
 		{
 			Prompt.ShowRetourAvecErreur(retourAvecErreur);
@@ -94,12 +94,12 @@ internal static class ListCommand
 					text += item.Nom;
 					text += Environment.NewLine;
 				}
-				Prompt.ShowRetourAvecErreur(new RetourAvecErreur(isOperationSucces: false, Traduction.rs_PlusieursUtilisateursRetrouved, text));
+				Prompt.ShowRetourAvecErreur(new RetourAvecErreur(isOperationReussie: false, Traduction.rs_PlusieursUtilisateursRetrouved, text));
 				return Task.FromResult(500);
 			}
 			if (list.Count == 0)
 			{
-				Prompt.ShowRetourAvecErreur(new RetourAvecErreur(isOperationSucces: false, Traduction.rs_GroupeIntrouvable));
+				Prompt.ShowRetourAvecErreur(new RetourAvecErreur(isOperationReussie: false, Traduction.rs_GroupeIntrouvable));
 				return Task.FromResult(500);
 			}
 			UtilisateurGroupe utilisateurGroupe = list.First();
@@ -108,7 +108,7 @@ internal static class ListCommand
 		}
 		finally
 		{
-			persistanceProjet.Deconnecter();
+			persistanceProjet.Deconnecter(true);
 		}
 		return Task.FromResult(0);
 	}

@@ -2,12 +2,8 @@ using MyAdministrator.BI.Classe;
 using MyAdministrator.RPC.Client;
 using GalroVik.FW.Classe;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.RPC.Client.Classe;
 using MyKernel.BI.Securite.Classe;
-using MyKernel.RPC.Client.Classe;
-using MyKernel.RPC.Client.Fonction;
 using TelbeZa.BI.MyEnum;
-using TelbeZa.Commandes.Rooted.Project.Attributs.Commands;
 using TelbeZa.Commandes.Rooted.Project.Users.Commands;
 using TelbeZa.Helpers;
 using MyTranslation.FW;
@@ -62,9 +58,9 @@ internal static class ListCommand
         var (auth, infoCompte) = oVerification.Retour;
 
         var serveur = Helper.CreerConfigurationServeur(auth);
-        var persistance = FabriquePersistanceProjet.Creer(EnumProduit.Projectimize, serveur, auth.Projet, infoCompte);
+        var persistance = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, serveur, auth.Projet, infoCompte);
 
-        var retInit = persistance.InitialiserPersistance(new MyKernel.BI.Service.Persistance.ServicePersistanceCallBackBouchon(), auth.LoginProjet);
+        var retInit = persistance.InitialiserPersistance(new MyKernel.BI.Service.Persistance.ServicePersistanceCallBackBouchon(false), auth.LoginProjet);
         if (retInit.IsOperationReussie == false)
         {
             Prompt.ShowRetourAvecErreur(retInit);
@@ -76,7 +72,7 @@ internal static class ListCommand
         // block and disconnects.
         try
         {
-            persistance.Projet = MyCore.FW.Classe.Fabrique<EnumProduit, Projet>.Fabriquer(EnumProduit.Projectimize);
+            persistance.Projet = MyCore.FW.Classe.Fabrique<EnumProduit, Projet>.Fabriquer(EnumProduit.TelbeZa);
             persistance.GetPersistance().ChargerProjet(persistance.Projet);
 
             // The full user management must be loaded before reading groups, since group
@@ -127,7 +123,7 @@ internal static class ListCommand
         }
         finally
         {
-            persistance.Deconnecter();
+            persistance.Deconnecter(true);
         }
     }
 

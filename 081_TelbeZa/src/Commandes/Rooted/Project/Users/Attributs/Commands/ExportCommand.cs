@@ -1,3 +1,4 @@
+#if PERSISTANCE_PROJET_CLIENT // The project-side CSV import/export of users, groups and attributes works through 027's project import classes (ImportUtilisateur*Projet, StructureAttribut*Projet), out of the build
 using MyAdministrator.BI.Classe;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
@@ -57,7 +58,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Attributs.Commands
             ConfigurationServeur configurationServeur = Helper.CreerConfigurationServeur(auth);
 
             PersistanceProjetClient persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, configurationServeur, auth.Projet, infoCompte);
-            RetourAvecErreur retourAvecErreurInit = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(), auth.LoginProjet);
+            RetourAvecErreur retourAvecErreurInit = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), auth.LoginProjet);
             if (!retourAvecErreurInit.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourAvecErreurInit);
@@ -96,7 +97,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Attributs.Commands
                 }
                 catch (Exception ex)
                 {
-                    Prompt.ShowException(ex);
+                    Prompt.ShowException(ex, false);
                     return Constantes.CODE_RETOUR_ERREUR;
                 }
 
@@ -105,8 +106,9 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Attributs.Commands
             }
             finally
             {
-                persistanceProjet.Deconnecter();
+                persistanceProjet.Deconnecter(true);
             }
         }
     }
 }
+#endif

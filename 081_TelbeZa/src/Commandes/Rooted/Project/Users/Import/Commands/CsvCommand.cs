@@ -1,3 +1,4 @@
+#if PERSISTANCE_PROJET_CLIENT // The project-side CSV import/export of users, groups and attributes works through 027's project import classes (ImportUtilisateur*Projet, StructureAttribut*Projet), out of the build
 using GalroVik.FW.Classe;
 using MyAdministrator.BI.Classe;
 using MyAdministrator.BI.MyEnum;
@@ -8,7 +9,6 @@ using MyIdentity.BI.MyEditeur.MyEnum;
 using MyIdentity.BI.MyEnum;
 using MyIdentity.Service.Classe;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.Classe.BdEx.Administrateur;
 using MyKernel.BI.Service.Persistance;
 using MyKernel.BI.Service.Persistance.Interface;
 using MyKernel.BI.Securite.Classe;
@@ -52,7 +52,7 @@ static class CsvCommand
 
         var config = Helper.CreerConfigurationServeur(authentificationProjet);
 
-        var persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.MyEnvoiFichier, config, authentificationProjet.Projet, compte);
+        var persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, config, authentificationProjet.Projet, compte);
 
         // The callback stub is built with toujoursRefus false, so this run never stops to wait for
         // interactive approval.
@@ -70,7 +70,7 @@ static class CsvCommand
         {
             // The project is rebuilt from the product factory before the user list is loaded, and
             // that list is read from this new instance.
-            persistanceProjet.Projet = Fabrique<MyIdentity.BI.MyEditeur.MyEnum.EnumProduit, MyKernel.BI.BI.Classe.Projet>.Fabriquer(EnumProduit.MyEnvoiFichier);
+            persistanceProjet.Projet = Fabrique<MyIdentity.BI.MyEditeur.MyEnum.EnumProduit, MyKernel.BI.BI.Classe.Projet>.Fabriquer(EnumProduit.TelbeZa);
 
             var retourGestion = persistanceProjet.ChargerGestionUtilisateursComplete(gestionOrganisme: persistanceProjet.Projet.GestionUtilisateurs);
 
@@ -133,7 +133,8 @@ static class CsvCommand
         }
         finally
         {
-            persistanceProjet.Deconnecter();
+            persistanceProjet.Deconnecter(true);
         }
     }
 }
+#endif

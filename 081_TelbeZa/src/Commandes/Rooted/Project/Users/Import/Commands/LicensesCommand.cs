@@ -76,7 +76,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Import.Commands
                 persistanceProjet.Projet = Fabrique<EnumProduit, Projet>.Fabriquer(EnumProduit.TelbeZa);
 
                 // Charge la gestion des users
-                IRetourAvecErreur retour = persistanceProjet.ChargerGestionUtilisateursComplete(persistanceProjet.Projet.GestionUtilisateurs, chargerGroupes: true);
+                IRetourAvecErreur retour = persistanceProjet.ChargerGestionUtilisateursComplete(persistanceProjet.Projet.GestionUtilisateurs, isEtablirLiensUsersGroups: true);
                 if (!retour.IsOperationReussie)
                 {
                     Prompt.ShowRetourAvecErreur(retour);
@@ -199,7 +199,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Import.Commands
                     };
                     // The return value is ignored, so a refused addition is not reported and the
                     // run still ends with success.
-                    _ = projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeBase(nouvelUtilisateurTelbeZa);
+                    projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeBase(nouvelUtilisateurTelbeZa);
                 }
             }
         }
@@ -248,13 +248,13 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Import.Commands
                             IdUtilisateurLicence = userAD.Id
                         };
                         userTelbeza = nouvelUtilisateurAD;
-                        _ = projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeBase(userTelbeza);
+                        projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeBase(userTelbeza);
 
                         // On ajoute les groupes de l'utilisateur
                         foreach (string sidGr in infoUser.SidGroupes)
                         {
                             // A Sid with no matching group gives null, and the ?. skips it.
-                            _ = projet.GestionUtilisateurs.GetGroupesBySid(sidGr, true)?.Add(userTelbeza);
+                            projet.GestionUtilisateurs.GetGroupesBySid(sidGr, true)?.Add(userTelbeza);
                         }
                     }
                 }

@@ -57,7 +57,7 @@ internal static class RemoveCommand
         using var serviceSerialisation = new ServiceSerialisationClient(configurationServeur, new ServiceSerialisationCallBackBouchon());
 
         // Secure mode is requested, and the account is only sent after this call succeeds.
-        var rc2 = serviceSerialisation.Initialiser(EnumProduit.ReportOneServer, secureMode: true);
+        var rc2 = serviceSerialisation.Initialiser(EnumProduit.TelbeZa, true);
 
         if (!rc2.IsOperationReussie)
         {

@@ -69,27 +69,11 @@ internal static class SetAdCommand
         // Création du client RPC
         using var serviceSerialisation = new ServiceSerialisationClient(configurationServeur, new ServiceSerialisationCallBackBouchon());
 
-        var rc2 = serviceSerialisation.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.ReportOneServer, secureMode: true);
+        var rc2 = serviceSerialisation.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa, true);
 
         if (!rc2.IsOperationReussie)
         {
             Prompt.ShowRetourAvecErreur(rc2, "");
-            return 500;
-        }
-
-        // The identity provider client is built from the same server configuration as the
-        // serialisation client.
-        using var serviceIdentityProvider = new ServiceIdentityProviderClient(configurationServeur,
-                                                                              null,
-                                                                              Helper.ActionCreerMessageRejeu);
-
-        // Both clients must initialise before the test, so a failure here leaves the account
-        // untouched.
-        var rc3 = serviceIdentityProvider.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.ReportOneServer);
-
-        if (!rc3.IsOperationReussie)
-        {
-            Prompt.ShowRetourAvecErreur(rc3, "");
             return 500;
         }
 
@@ -98,11 +82,25 @@ internal static class SetAdCommand
         var password = context.ParseResult.GetValueForOption(_OptPassword);
         var isSynchroAuto = context.ParseResult.GetValueForOption(_OptIsSynchroAuto);
 
-        // Host is required, so it is never null. The last argument is passed as an empty string.
-        var rc4 = serviceIdentityProvider.TesterAd(host!, 
-                                                    login!, 
-                                                    password!, 
-                                                    "");
+        // The identity provider client is built from the same server configuration as the
+        // serialisation client, and tests the configuration it is given.
+        var configurationIdentityProvider = new MyIdentityProvider.Abstraction.Classe.ConfigurationIdPActiveDirectory(host!, login!, password!);
+        using var serviceIdentityProvider = new ServiceIdentityProviderClient(configurationServeur,
+                                                                              configurationIdentityProvider,
+                                                                              new ServiceIdentityProviderCallBackBouchon());
+
+        // Both clients must initialise before the test, so a failure here leaves the account
+        // untouched.
+        var rc3 = serviceIdentityProvider.Initialiser();
+
+        if (!rc3.IsOperationReussie)
+        {
+            Prompt.ShowRetourAvecErreur(rc3, "");
+            return 500;
+        }
+
+        // The credentials are checked against the identity provider before anything is saved.
+        var rc4 = serviceIdentityProvider.TesterConnexion();
 
         // A failed test stops the command before the account is changed.
         if (!rc4.IsOperationReussie)
@@ -112,7 +110,8 @@ internal static class SetAdCommand
         }
 
         // The account object receives exactly the values that passed the test.
-        compteValidation.ConfigurationIdentityProvider = new MyIdentityProvider.Abstraction.Classe.ConfigurationIdentityProviderAd(login!, password!, host!, isSynchroAuto);
+        compteValidation.ConfigurationIdentityProvider = configurationIdentityProvider;
+        compteValidation.IsSynchroAuto = isSynchroAuto;
 
         // Only this call changes the account on the server.
         var rc5 = await serviceSerialisation.ModifierCompteAsync(compteValidation);

@@ -69,7 +69,7 @@ internal static class SetEntraIDCommand
         using var serviceSerialisation = new ServiceSerialisationClient(configurationServeur, new ServiceSerialisationCallBackBouchon());
 
         // Secure mode is requested before the client secret can be sent in the account.
-        var rc2 = serviceSerialisation.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.ReportOneServer, secureMode: true);
+        var rc2 = serviceSerialisation.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.TelbeZa, true);
 
         if (!rc2.IsOperationReussie)
         {
@@ -77,15 +77,22 @@ internal static class SetEntraIDCommand
             return 500;
         }
 
+        var aadTenantName = context.ParseResult.GetValueForOption(_OptAadTenantName);
+        var aadTenantId = context.ParseResult.GetValueForOption(_OptAadTenantId);
+        var aadClientId = context.ParseResult.GetValueForOption(_OptAadClientId);
+        var aadClientSecret = context.ParseResult.GetValueForOption(_OptAadClientSecret);
+        var isSynchroAuto = context.ParseResult.GetValueForOption(_OptIsSynchroAuto);
+
         // The identity provider client is built from the same server configuration as the
-        // serialisation client.
+        // serialisation client, and tests the configuration it is given.
+        var configurationIdentityProvider = new MyIdentityProvider.Abstraction.Classe.ConfigurationAzureActiveDirectory(aadTenantName!, aadTenantId!, aadClientId!, aadClientSecret!);
         using var serviceIdentityProvider = new ServiceIdentityProviderClient(configurationServeur,
-                                                                              null,
-                                                                              Helper.ActionCreerMessageRejeu);
+                                                                              configurationIdentityProvider,
+                                                                              new ServiceIdentityProviderCallBackBouchon());
 
         // Both clients must initialise before the test, so a failure here leaves the account
         // untouched.
-        var rc3 = serviceIdentityProvider.Initialiser(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.ReportOneServer);
+        var rc3 = serviceIdentityProvider.Initialiser();
 
         if (!rc3.IsOperationReussie)
         {
@@ -93,13 +100,8 @@ internal static class SetEntraIDCommand
             return 500;
         }
 
-        var aadTenantId = context.ParseResult.GetValueForOption(_OptAadTenantId);
-        var aadClientId = context.ParseResult.GetValueForOption(_OptAadClientId);
-        var aadClientSecret = context.ParseResult.GetValueForOption(_OptAadClientSecret);
-        var isSynchroAuto = context.ParseResult.GetValueForOption(_OptIsSynchroAuto);
-
-        // The credentials are checked against Entra ID before anything is saved.
-        var rc4 = serviceIdentityProvider.TesterEntraID(aadTenantId!, aadClientId!, aadClientSecret!);
+        // The credentials are checked against the identity provider before anything is saved.
+        var rc4 = serviceIdentityProvider.TesterConnexion();
 
         // A failed test stops the command before the account is changed.
         if (!rc4.IsOperationReussie)
@@ -108,8 +110,9 @@ internal static class SetEntraIDCommand
             return 500;
         }
 
-        // The values that passed the test are stored in the account, client secret included.
-        compteValidation.ConfigurationIdentityProvider = new MyIdentityProvider.Abstraction.Classe.ConfigurationIdentityProviderEntraId(aadTenantId!, aadClientId!, aadClientSecret!, isSynchroAuto);
+        // The account object receives exactly the values that passed the test.
+        compteValidation.ConfigurationIdentityProvider = configurationIdentityProvider;
+        compteValidation.IsSynchroAuto = isSynchroAuto;
 
         // Only this call changes the account on the server.
         var rc5 = await serviceSerialisation.ModifierCompteAsync(compteValidation);

@@ -1,0 +1,99 @@
+using System.Reflection;
+using Grpc.Net.Client;
+using Microsoft.AspNetCore.Mvc.Testing;
+using MyIdentity.BI.MyEditeur;
+using MyIdentity.Service.Helper;
+using Xunit;
+
+namespace TelbeZa.Tests;
+
+/// <summary>
+/// The command line through its own Main, on a temporary application-data folder; the server ones
+/// against ServiceServer hosted in memory.
+/// </summary>
+public class ProgramTests : IDisposable
+{
+    private readonly string _dossier = Directory.CreateTempSubdirectory("telbeza-cli").FullName;
+
+    public ProgramTests()
+    {
+        // ApplicationData, where the command line keeps its language file and its saved login.
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _dossier);
+    }
+
+    public void Dispose() => Directory.Delete(_dossier, true);
+
+    private static async Task<(int code, string sortie)> Lancer(params string[] args)
+    {
+        var sortie = new StringWriter();
+        var console = Console.Out;
+        var erreur = Console.Error;
+        Console.SetOut(sortie);
+        Console.SetError(sortie);
+        try
+        {
+            // Program.Main itself (the entry point is the compiler's blocking wrapper around it).
+            var main = Assembly.Load("TelbeZa").EntryPoint!.DeclaringType!.GetMethod("Main", BindingFlags.Public | BindingFlags.Static)!;
+            int code = await (Task<int>)main.Invoke(null, [args])!;
+            return (code, sortie.ToString());
+        }
+        finally
+        {
+            Console.SetOut(console);
+            Console.SetError(erreur);
+        }
+    }
+
+    [Fact]
+    public async Task Version_affiche_la_version_du_produit()
+    {
+        var (code, sortie) = await Lancer("--version");
+
+        Assert.Equal(0, code);
+        Assert.Contains(Editeur.VersionComplete, sortie);
+    }
+
+    [Fact]
+    public async Task Une_option_requise_absente_donne_l_erreur_du_parseur()
+    {
+        var (code, sortie) = await Lancer("select-account");
+
+        Assert.Equal(1, code);
+        Assert.Contains("Option '--name' is required.", sortie);
+    }
+
+    [Fact]
+    public async Task Un_nom_retire_passe_a_l_ancien_lanceur()
+    {
+        // Only the old launcher answers 100; the server is out of reach, so the verb ends in its error.
+        var (code, _) = await Lancer("EXPORT-LICENSE-USERS", "--host", "127.0.0.1", "--port", "1", "--File", Path.Combine(_dossier, "users.csv"));
+
+        Assert.Equal(100, code);
+    }
+
+    [Fact]
+    public async Task Sans_login_enregistre_une_commande_serveur_donne_l_erreur_d_authentification()
+    {
+        Assert.Equal(0, (await Lancer("logout")).code);
+
+        Assert.Equal(301, (await Lancer("login")).code);
+        Assert.Equal(301, (await Lancer("server", "projects", "list")).code);
+    }
+
+    [Fact]
+    public async Task Login_sur_un_serveur_sans_service_de_serialisation_donne_l_erreur_de_la_commande()
+    {
+        using var factory = new WebApplicationFactory<Program>();
+        FabriqueGrpcChannel.Initialiser(() => GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpHandler = factory.Server.CreateHandler() }));
+        try
+        {
+            var (code, _) = await Lancer("login", "--host", "localhost", "--password", "secret");
+
+            Assert.Equal(301, code);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+}
