@@ -96,4 +96,22 @@ public class ProgramTests : IDisposable
             FabriqueGrpcChannel.Initialiser(null);
         }
     }
+
+    [Fact]
+    public async Task Login_refuse_un_projet_sans_son_login_et_son_mot_de_passe()
+    {
+        // The login command's validator: the three project options are given together or not at all.
+        var (code, _) = await Lancer("login", "--password", "secret", "--project", "Ventes");
+
+        Assert.Equal(1, code);
+    }
+
+    [Fact]
+    public async Task Un_parametre_de_connexion_mal_forme_arrete_la_configuration_avant_le_serveur()
+    {
+        // Without a saved login the command would end in 301; the malformed pair stops it first.
+        var (code, _) = await Lancer("project", "connections", "configure", "--parameters", "Server=a=b");
+
+        Assert.Equal(500, code);
+    }
 }
