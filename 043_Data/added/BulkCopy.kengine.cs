@@ -77,3 +77,15 @@ internal sealed partial class FirebirdConnector
         onRowsCopied?.Invoke(this, new EventArgs<(int, bool)>((lignes, true)));
     }
 }
+
+/// <summary>
+/// The warehouse side of SQLite (ConnecteurDWBase's abstract members, which the snapshot's SQLite connector does not
+/// hold, as an ETL writes into a SQLite warehouse): its parameters; SQLite has no bulk loader, so its connection does not
+/// copy in bulk (ConnexionBaseDeDonnee.IsSupporteBulkCopy) and the writers insert row by row, as for ODBC.
+/// </summary>
+internal sealed partial class SqliteConnector
+{
+    protected override DbParameter CreerDbParameter() => new Microsoft.Data.Sqlite.SqliteParameter();
+
+    public override Task BulkCopy(DbConnection connection, IDataReader dataReader, string table, List<string> columns, EventHandler<EventArgs<(int, bool)>> onRowsCopied, CancellationToken cancellationToken) => throw new NotSupportedException();
+}

@@ -106,7 +106,7 @@ internal sealed class CloudConnector : ConnecteurBase
 #endregion
 
 #region SqliteConnector
-internal sealed partial class SqliteConnector : ConnecteurBase
+internal sealed partial class SqliteConnector : ConnecteurDWBase
 {
     private readonly string _Mdp;
 

@@ -75,17 +75,13 @@ internal sealed partial class DatabaseIterators
     private sealed partial class BulkCopyState
     {
         /// <summary>
-        /// Progress of a bulk copy: the rows copied are counted from the total at its start, a row in error is counted
-        /// once more as an error.
+        /// Progress of a bulk copy: the rows copied so far, counted from the total at its start. The warehouse writers
+        /// (SortieETLDatawarehouseBase and the connectors' BulkCopy) report the running count of the rows copied, and a
+        /// last tick with the total, marked as the end (the flag of the tuple), which counts no row in error.
         /// </summary>
         internal void jy(object sender, GalroVik.FW.Events.EventArgs<(int index, bool isEnErreur)> e)
         {
-            CompteurContainer compteurs = Context.Parent.statistics;
-            compteurs.sp(ProcessedCount + e.Propriete.index + 1);
-            if (e.Propriete.isEnErreur)
-            {
-                compteurs.ss(compteurs.ss() + 1);
-            }
+            Context.Parent.statistics.sp(ProcessedCount + e.Propriete.index);
         }
     }
 
@@ -140,13 +136,15 @@ internal sealed partial class DatabaseIterators
     }
 
     /// <summary>
-    /// The end of every run: a new table that received the rows replaces the destination, unless the run was
-    /// cancelled or asked to stop.
+    /// The end of every run: a new table that received the rows replaces the destination (dropped, then the new table
+    /// renamed), unless the run was cancelled or asked to stop.
     /// </summary>
     private void acv()
     {
         if (isAborted && childTableName != tableName && !stopRequested && status != ProgressionState.Annuler)
         {
+            // The destination gives way to the new table (a database does not rename over an existing table).
+            targetWriter.SupprimerTable(tableName, false);
             targetWriter.RenommerTable(childTableName, tableName);
         }
 

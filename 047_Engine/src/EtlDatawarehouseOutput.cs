@@ -74,7 +74,7 @@ internal sealed partial class EtlDatawarehouseOutput : SortieETLDatawarehouseBas
         }
         catch (Exception ex)
         {
-            return new RetourAvecErreur(ex, doitAfficher: false);
+            return new RetourAvecErreur(ex, false);
         }
     }
 

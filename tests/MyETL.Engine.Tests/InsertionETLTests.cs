@@ -8,6 +8,7 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Execution.Interface;
+using MyETL.Engine.Moteur;
 using Xunit;
 
 namespace MyETL.Engine.Tests;
@@ -130,16 +131,44 @@ public class InsertionETLTests : IDisposable
         new Champ("Ville", "Ville", "Ville", null, null) { Type = EnumChamp.Texte },
     };
 
+    /// <summary>The warehouse of a run: a SQLite connection to its file, written row by row by the ETL's warehouse writer.</summary>
+    private SortieETLParLigne Entrepot(string fichier, bool isErreurToleree, IReadOnlyList<Champ> champs = null)
+    {
+        BaseDeDonnee baseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion("entrepot", EnumConnexion.SQLite);
+        baseDeDonnee.Parametre[Constantes.Fichier] = fichier;
+        baseDeDonnee.Parametre[Constantes.Mdp] = string.Empty;
+        var connexion = new ConnexionBaseDeDonnee("Entrepot", null) { ConnexionType = EnumConnexion.SQLite };
+        connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimTableG] = connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimChampG] = "\"";
+        connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimTableD] = connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimChampD] = "\"";
+        connexion.BaseDeDonnees.Add(baseDeDonnee);
+        return new SortieETLParLigne(connexion, champs ?? Champs(), null, false, isErreurToleree);
+    }
+
+    private static List<string> Lire(string fichier, string requete)
+    {
+        using var connexion = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = fichier, Pooling = false }.ConnectionString);
+        connexion.Open();
+        using var commande = connexion.CreateCommand();
+        commande.CommandText = requete;
+        using var reader = commande.ExecuteReader();
+        var lignes = new List<string>();
+        while (reader.Read())
+        {
+            lignes.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(i => reader.IsDBNull(i) ? "null" : reader.GetValue(i).ToString())));
+        }
+        return lignes;
+    }
+
     private FileTableWriter Destination(string chemin, bool isErreurToleree) =>
         new(chemin, true, ";", "\"", new OptionRegionale(), Champs(), false, null, false, isErreurToleree, Path.Combine(_Dossier, "tmp"));
 
-    private static CompteurContainer Lancer(ITimestamped source, IDatawarehouseWriter destination, EnumModeInsertion mode, ConnexionBase connexion = null)
+    private static CompteurContainer Lancer(ITimestamped source, IDatawarehouseWriter destination, EnumModeInsertion mode, ConnexionBase connexion = null, string table = "")
     {
         var compteurs = new CompteurContainer();
         var run = new DatabaseIterators(source, destination, mode, compteurs);
         // Without a connection, a source that is not a database: read once, written into the destination; with a
         // database connection, each of its databases tested, read and written.
-        return run.InsertConnectionAsync(string.Empty, false, connexion, null, null).GetAwaiter().GetResult();
+        return run.InsertConnectionAsync(table, false, connexion, null, null).GetAwaiter().GetResult();
     }
 
     [Fact]
@@ -269,5 +298,41 @@ public class InsertionETLTests : IDisposable
         Assert.Null(bilan);
         Assert.Equal(new[] { "Id;Nom;Ville", "9;\"Ancien\";\"Paris\"" }, File.ReadAllLines(chemin));
     }
-}
 
+    [Fact]
+    public void UnRunEcritLesLignesDansUneTableDeLEntrepot()
+    {
+        Modele modele = Modele(Source("(1, 'Durand', 'Lyon'), (2, 'Martin', NULL)"));
+        string entrepot = Path.Combine(_Dossier, "entrepot.db");
+        Lire(entrepot, "CREATE TABLE Client (Id INTEGER, Nom TEXT); INSERT INTO Client VALUES (9, 'Ancien')");
+
+        CompteurContainer bilan;
+        using (var destination = Entrepot(entrepot, false))
+        {
+            bilan = Lancer(new SourceQueryRunner(modele, null, 0, false), destination, EnumModeInsertion.SuppressionTable, modele.GetConnexionBaseDeDonneeParent(), "Client");
+        }
+
+        // SuppressionTable: the rows go into a new table made from the fields (MoteurSQL's CREATE TABLE), which replaces
+        // the destination at the end of the run.
+        Assert.NotNull(bilan);
+        Assert.Equal(2, bilan.sp());
+        Assert.Equal(new[] { "1|Durand|Lyon", "2|Martin|null" }, Lire(entrepot, "SELECT Id, Nom, Ville FROM Client ORDER BY Id"));
+    }
+
+    [Fact]
+    public void UnEntrepotInjoignableArreteLeRunAvantSaLecture()
+    {
+        // The warehouse's file stands in a folder that does not exist: its new table cannot be made.
+        Modele modele = Modele(Source("(1, 'Durand', 'Lyon')"));
+        string entrepot = Path.Combine(_Dossier, "absent", "entrepot.db");
+
+        CompteurContainer bilan;
+        using (var destination = Entrepot(entrepot, false))
+        {
+            bilan = Lancer(new SourceQueryRunner(modele, null, 0, false), destination, EnumModeInsertion.SuppressionTable, modele.GetConnexionBaseDeDonneeParent(), "Client");
+        }
+
+        Assert.Null(bilan);
+        Assert.False(File.Exists(entrepot));
+    }
+}

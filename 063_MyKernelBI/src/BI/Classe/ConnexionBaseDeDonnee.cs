@@ -19,7 +19,7 @@ namespace MyKernel.BI.BI.Classe
 {
 	[DebuggerDisplay("Connexion Nom = {Nom}")]
 	[ClasseAutomatized(Cle = "Connection", HasPostCharger = true, HasPreCharger = true, HasPostCopy = true, HasPreEnregistrer = true)]
-	public class ConnexionBaseDeDonnee : ConnexionBase, IReadOnlyConnexion, ISyntaxeSQLOwner, IConnexionType, ICollaboratif
+	public partial class ConnexionBaseDeDonnee : ConnexionBase, IReadOnlyConnexion, ISyntaxeSQLOwner, IConnexionType, ICollaboratif
 	{
 		public const string NOM_BASE_DEFAUT = "Base ";
 

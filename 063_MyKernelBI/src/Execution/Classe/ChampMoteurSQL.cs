@@ -8,7 +8,7 @@ namespace MyKernel.BI.Execution.Classe
     /// Pairs a source field with a wrapped destination field for one execution type.
     /// </summary>
     [DebuggerDisplay("ChampSource = {ChampSource}, ChampDestination = {ChampDestination}")]
-    public sealed class ChampMoteurSQL
+    public sealed partial class ChampMoteurSQL
     {
         private readonly IChampSQL _champSource;
         private readonly ChampDestMoteurSQL _champDestination;

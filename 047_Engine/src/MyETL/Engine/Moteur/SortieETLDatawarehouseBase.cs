@@ -41,7 +41,7 @@ namespace MyETL.Engine.Moteur
     public abstract partial class SortieETLDatawarehouseBase : IDatawarehouseWriter, IDisposable
     {
         private readonly ConnexionBaseDeDonnee connexion;
-        private readonly IReadOnlyBaseDeDonnee baseDeDonnee;
+        private readonly BaseDeDonnee baseDeDonnee;
         private readonly bool isConserverIndex;
         private readonly IFiltreGroupeExecution filtreGroupeExecution;
         private readonly List<string> indexConserves;
@@ -135,7 +135,7 @@ namespace MyETL.Engine.Moteur
                 return true;
             }
             EnumLogHelper.Ecrire(EnumJournalDiagnostic.Developpement, () => "Erreur requete Update");
-            requeteur.SetEtatExecution(EnumEtatExecution.None);
+            requeteur.SetEtatExecution(EnumEtatExecution.Aucun);
             return false;
         }
 
@@ -270,23 +270,23 @@ namespace MyETL.Engine.Moteur
                                     // The list of names is rebuilt for every row.
                                     List<string> nomChamps = _Champs.Select(x => x.NomSQL).ToList();
                                     Enregistrement enregistrement = _Connecteur.CreerEnregistrement(requete.Reader, nomChamps, true);
-                                    yield return enregistrement;
+                                    yield return new RetourAvecListErreur<Enregistrement>(enregistrement);
                                 }
                                 else
                                 {
-                                    yield return new RetourAvecListErreur(RetourAvecErreur.OperationReussie, null);
+                                    yield return new RetourAvecListErreur<Enregistrement>((Enregistrement)null);
                                 }
                             }
                         }
                         else
                         {
-                            yield return retourOpenDr;
+                            yield return new RetourAvecListErreur<Enregistrement>(retourOpenDr);
                         }
                     }
                 }
                 else
                 {
-                    yield return retDbConnexion;
+                    yield return new RetourAvecListErreur<Enregistrement>(retDbConnexion);
                 }
             }
         }
@@ -311,7 +311,7 @@ namespace MyETL.Engine.Moteur
         /// enumerated only once, during the copy. Column j of a record is read as z[j], which means
         /// record values must follow the order of _Champs.
         /// </summary>
-        private async Task LancerBulkCopy(IEnumerable<Enregistrement> enregistrements, string nomTable, EventHandler<EventArgs<(int stepValue, bool isIgnorable)>> handler)
+        private async Task LancerBulkCopy(IEnumerable<Enregistrement> enregistrements, string nomTable, EventHandler<EventArgs<(int, bool)>> handler)
         {
             using (RetourAvecErreurDisposable<DbConnection> ret = _Connecteur.OuvrirConnexion())
             {
@@ -321,7 +321,7 @@ namespace MyETL.Engine.Moteur
                     return;
                 }
                 List<String> nomsChamp = _Champs.Select(x => x.NomSQL).ToList();
-                List<Type> typesChamp = _Champs.Select(x => x.Type).ToList();
+                List<Type> typesChamp = _Champs.Select(x => EnumChampHelper.ConvertirEnTypeDotNet(x.TypeAvecAgregation)).ToList();
                 EnumerableDataReader<Enregistrement> dr = new EnumerableDataReader<Enregistrement>(enregistrements.GetEnumerator(), nomsChamp, _Champs.Count, typesChamp, (z, j) => z[j]);
 
                 await _Connecteur.BulkCopy(ret.Retour, dr, nomTable, nomsChamp, handler, cancellationSource.Token);
@@ -329,7 +329,7 @@ namespace MyETL.Engine.Moteur
                 // position as the total row count, marked ignorable.
                 if (handler != null && !cancellationSource.IsCancellationRequested)
                 {
-                    handler.Invoke(this, new EventArgs<(int stepValue, bool isIgnorable)>((dr.GetPosition(), true)));
+                    handler.Invoke(this, new EventArgs<(int, bool)>((dr.GetPosition(), true)));
                 }
             }
         }
@@ -339,7 +339,7 @@ namespace MyETL.Engine.Moteur
         /// copy runs; it is set back to null afterwards. It is not disposed, and when an exception
         /// escapes it is not reset either. If bulk copy is unsupported, this does nothing.
         /// </summary>
-        public async Task BulkCopyAsync(IEnumerable<Enregistrement> enregistrements, string nomTable, EventHandler<EventArgs<(int stepValue, bool isIgnorable)>> handler)
+        public async Task BulkCopyAsync(IEnumerable<Enregistrement> enregistrements, string nomTable, EventHandler<EventArgs<(int, bool)>> handler)
         {
             cancellationSource = new CancellationTokenSource();
             if (IsSupporteBulkCopy())
@@ -370,7 +370,7 @@ namespace MyETL.Engine.Moteur
                     // With diagnostics on, a second statement is run against the table, and if it
                     // succeeds, the failed drop is reported as an error even when isRaiseError is
                     // false.
-                    if (Diagnostics.Diagnostics.IsActif)
+                    if (GalroVik.FW.Diagnostics.Diagnostics.IsActif)
                     {
                         if (_Connecteur.ExecuterRequete(ResourceStringCache.hh(662907102) + connexion.FormaterNomTableAvecVariables(nomTable, baseDeDonnee, true), false).IsOperationReussie)
                         {
@@ -455,7 +455,7 @@ namespace MyETL.Engine.Moteur
                     {
                         EnumLogHelper.Ecrire(EnumJournalDiagnostic.Developpement, () => "Erreur Creer table");
                         // Releases the reader in every case, including the early return above.
-                        requeteurSuppression.SetEtatExecution(EnumEtatExecution.None);
+                        requeteurSuppression.SetEtatExecution(EnumEtatExecution.Aucun);
                     }
                 }
             }
@@ -614,7 +614,7 @@ namespace MyETL.Engine.Moteur
                     return EnumCoherenceTable.TableIncoherente;
                 }
 
-                if (source.TypeAvecAgregation == EnumChamp.String && source.Taille != cdw.Taille)
+                if (source.TypeAvecAgregation == EnumChamp.Texte && source.Taille != cdw.Taille)
                 {
                     return EnumCoherenceTable.TableIncoherente;
                 }
@@ -661,7 +661,7 @@ namespace MyETL.Engine.Moteur
             try
             {
                 string nomColonne = string.Empty;
-                IChampSQL champIndex = _Champs.FirstOrDefault(x => x.IsIndexDataBase);
+                IChampSQL champIndex = _Champs.FirstOrDefault(x => x.IsDataBaseName);
                 if (champIndex != null)
                 {
                     nomColonne = champIndex.NomSQL;
@@ -728,32 +728,32 @@ namespace MyETL.Engine.Moteur
                 DbType dbType;
                 switch (index.Element)
                 {
-                    case EnumChamp.String:
+                    case EnumChamp.Texte:
                         dbType = DbType.String;
                         break;
                     case EnumChamp.Entier:
                         dbType = DbType.Int32;
                         break;
-                    case EnumChamp.Numeric:
+                    case EnumChamp.Decimal:
                         dbType = DbType.Decimal;
                         break;
                     case EnumChamp.Date:
                         dbType = DbType.Date;
                         break;
-                    case EnumChamp.Time:
+                    case EnumChamp.Heure:
                         dbType = DbType.Time;
                         break;
-                    case EnumChamp.DateTime:
+                    case EnumChamp.DateHeure:
                         dbType = DbType.DateTime;
                         break;
-                    case EnumChamp.Bool:
+                    case EnumChamp.Booleen:
                         dbType = connexion.IsFirebird ? DbType.String : DbType.Boolean;
                         break;
                     default:
                         dbType = DbType.String;
                         break;
                 }
-                string nomParametre = connexion.GetFormatNomParametre() + index.Index;
+                string nomParametre = string.Format(connexion.GetFormatNomParametre(), index.Index);
                 _Connecteur.AjouterParametre(commande, nomParametre, dbType);
             }
         }
@@ -809,7 +809,7 @@ namespace MyETL.Engine.Moteur
             {
                 foreach ((string nomIndex, string reqIndex) in requetesIndex)
                 {
-                    NotifierProgression(new MessageRessource(EnumMessageRessource.CreationIndex, nomIndex));
+                    NotifierProgression(new MessageRessource(EnumMessageRessource.CreationIndex0, new[] { nomIndex }));
                     RetourAvecErreur<int> ret = _Connecteur.ExecuterRequete(reqIndex, true);
                     if (!ret.IsOperationReussie)
                     {
@@ -844,6 +844,6 @@ namespace MyETL.Engine.Moteur
             InterneRollBack();
         }
 
-        public virtual void Dispose() => requeteur?.SetEtatExecution(EnumEtatExecution.None);
+        public virtual void Dispose() => requeteur?.SetEtatExecution(EnumEtatExecution.Aucun);
     }
 }

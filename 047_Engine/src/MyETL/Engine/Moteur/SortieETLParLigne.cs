@@ -233,7 +233,7 @@ namespace MyETL.Engine.Moteur
 			}
 			this._InsertCommand = retourInsert.Retour;
 
-			AjouterParametreCommande(this._InsertCommand, _Champs.Select(champ => champ.EnumChamp));
+			AjouterParametreCommande(this._InsertCommand, _Champs.Select(champ => champ.TypeAvecAgregation));
 
 			return RetourAvecErreur.OperationReussie;
 		}
@@ -249,7 +249,7 @@ namespace MyETL.Engine.Moteur
 			}
 			this._UpdateCommand = retourUpdate.Retour;
 
-			AjouterParametreCommande(this._UpdateCommand, _Champs.Select(champ => champ.EnumChamp));
+			AjouterParametreCommande(this._UpdateCommand, _Champs.Select(champ => champ.TypeAvecAgregation));
 
 			return RetourAvecErreur.OperationReussie;
 		}
@@ -265,7 +265,7 @@ namespace MyETL.Engine.Moteur
 			}
 			_DeleteCommand = retourUpdate.Retour;
 
-			AjouterParametreCommande(_DeleteCommand, _IndexClePrimaire.Select(index => index.Element.EnumChamp));
+			AjouterParametreCommande(_DeleteCommand, _IndexClePrimaire.Select(index => index.Element.TypeAvecAgregation));
 
 			return RetourAvecErreur.OperationReussie;
 		}

@@ -66,7 +66,7 @@ namespace MyDatabase.Data.Data.Classe
             }
 
 
-            return $"ALTER TABLE {typeConnexion} RENAME TO";
+            return $"ALTER TABLE {ancienneTable} RENAME TO {nouvelleTable}";
 
 
         }
