@@ -87,7 +87,7 @@ namespace GalroVik.FW.Helper
         /// Avoir le chemin du dossier AppData du Rapport.
         /// </summary>
         /// <returns></returns>
-        public static string GetCheminAppData(bool isServeur)
+        public static string GetCheminAppData(bool isServeur = false)
         {
             string cheminAppDataVersion;
             if (isServeur)

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Builder.AddIn.Tests")]
+[assembly: InternalsVisibleTo("Builder.AddIn.Example")]

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Builder.PowerPoint.AddIn.Tests")]
+[assembly: InternalsVisibleTo("Builder.PowerPoint.AddIn.Example")]

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Builder.Word.AddIn.Tests")]
+[assembly: InternalsVisibleTo("Builder.Word.AddIn.Example")]
