@@ -20,5 +20,6 @@ public sealed class ShapeWord : ShapeBase
   #endregion
   #region Proprietes privees
   private readonly InlineShape WordInlineShape;
+  public string NomClasseur => GetKey();
   #endregion
 }

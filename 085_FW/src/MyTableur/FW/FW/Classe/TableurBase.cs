@@ -1060,7 +1060,7 @@ public abstract partial class TableurBase : IDisposable
 
 	public abstract RetourAvecErreur SetConfigurations(List<string> configurations);
 
-	public abstract IMyGraphe? GetGraphique(string identifiant, IMyRange rangeReport);
+	public abstract IMyGraphe? GetGraphique(string identifiant, IMyRange rangeReport = null);
 
 	public abstract IEnumerable<IMyGraphe> GetGraphiques(string identifiant);
 
