@@ -5,7 +5,7 @@ namespace GalroVik.FW.Win
     /// <summary>
     /// Win32 calls of the desktop programs (user32).
     /// </summary>
-    public static class MethodesNatives
+    public static partial class MethodesNatives
     {
         [StructLayout(LayoutKind.Sequential)]
         public struct POINT

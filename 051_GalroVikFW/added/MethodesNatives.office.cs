@@ -10,7 +10,7 @@ namespace GalroVik.FW.Win
     /// there is no system table of running programs: a program registers its object in this
     /// process's table, and there is no window to lock.
     /// </summary>
-    public static class MethodesNatives
+    public static partial class MethodesNatives
     {
         private const int MK_E_UNAVAILABLE = unchecked((int)0x800401E3);
         private static readonly ConcurrentDictionary<Guid, object> _objetsActifs = new ConcurrentDictionary<Guid, object>();
