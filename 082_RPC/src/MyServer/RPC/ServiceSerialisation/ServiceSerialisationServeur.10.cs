@@ -78,7 +78,7 @@ namespace MyServer.RPC.ServiceSerialisation
         /// <param name="request"></param>
         /// <param name="context"></param>
         /// <returns></returns>
-        public override async Task<RetourBoolProto> GetIsNFR(Google.Protobuf.WellKnownTypes.Empty request, ServerCallContext context)
+        public override async Task<RetourBoolProto> GetIsNFR(TelbeZa.RPC.Empty request, ServerCallContext context)
         {
             try
             {
@@ -102,7 +102,7 @@ namespace MyServer.RPC.ServiceSerialisation
         /// <param name="request"></param>
         /// <param name="context"></param>
         /// <returns></returns>
-        public override async Task<RetourAvecErreurProto> TesterConnexion(Google.Protobuf.WellKnownTypes.Empty request, ServerCallContext context)
+        public override async Task<RetourAvecErreurProto> TesterConnexion(TelbeZa.RPC.Empty request, ServerCallContext context)
 		{
 			try
 			{
@@ -128,7 +128,7 @@ namespace MyServer.RPC.ServiceSerialisation
         /// <param name="writer"></param>
         /// <param name="context"></param>
         /// <returns></returns>
-        public override async Task<RetourAvecErreurProto> SubscribeCallback(Google.Protobuf.WellKnownTypes.Empty request, IServerStreamWriter<CallBackSerialisationResponse> writer, ServerCallContext context)
+        public override async Task<RetourAvecErreurProto> SubscribeCallback(TelbeZa.RPC.Empty request, IServerStreamWriter<CallBackSerialisationResponse> writer, ServerCallContext context)
 		{
 			try
 			{
@@ -218,7 +218,7 @@ namespace MyServer.RPC.ServiceSerialisation
         /// <param name="request"></param>
         /// <param name="context"></param>
         /// <returns></returns>
-        public override async Task<RetourListeCompteDTOProto> GetComptes(Google.Protobuf.WellKnownTypes.Empty request, ServerCallContext context)
+        public override async Task<RetourListeCompteDTOProto> GetComptes(TelbeZa.RPC.Empty request, ServerCallContext context)
         {
             try
             {

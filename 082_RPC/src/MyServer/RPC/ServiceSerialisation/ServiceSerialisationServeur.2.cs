@@ -36,6 +36,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
         /// <summary>
         /// The reply carries a list of ints. On failure the list payload is absent and only the
         /// error fields are filled.
@@ -52,7 +53,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<List<int>>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
         public override async Task<RetourAvecErreurProto> ModifierUtilisateur(ModifierUtilisateurRequest request, ServerCallContext context)
         {
             try
@@ -65,7 +68,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
         public override async Task<RetourAvecErreurProto> ModifierCompte(InfoCompteDTOProto request, ServerCallContext context)
         {
             try
@@ -78,7 +83,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
         public override async Task<RetourAvecErreurProto> AjouterRetirerGroupeUtilisateur(AjouterRetirerGroupeUtilisateurRequest request, ServerCallContext context)
         {
             try
@@ -91,11 +98,13 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
         #endregion Gestion Utilisateur
 
         #region Gestion Groupe
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.11.cs
         /// <summary>
         /// On success the reply holds an int produced by the overload. On failure the int payload
         /// is left unset.
@@ -112,7 +121,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<int>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
         public override async Task<RetourAvecErreurProto> RetirerGroupe(IdGroupeProto request, ServerCallContext context)
         {
             try
@@ -125,7 +136,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
         public override async Task<RetourAvecErreurProto> ModifierLicenceGroupe(ModifierLicenceGroupeRequest request, ServerCallContext context)
         {
             try
@@ -138,11 +151,13 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
         #endregion Gestion Groupe
 
         #region Gestion Compte
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
         public override async Task<RetourAvecErreurProto> BloquerUtilisateur(BloquerUtilisateurRequest request, ServerCallContext context)
         {
             try
@@ -155,7 +170,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
         public override async Task<RetourAvecErreurProto> ModifierIsActifUtilisateur(ModifierIsActifUtilisateurRequest request, ServerCallContext context)
         {
             try
@@ -168,7 +185,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
         public override async Task<RetourAvecErreurProto> SupprimerCompte(InfoCompteDTOProto request, ServerCallContext context)
         {
             try
@@ -181,6 +200,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
         #endregion Gestion Compte
 
@@ -209,6 +229,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
         /// <summary>
         /// The RPC name differs from the overload it calls. DeconnecterLicence delegates to
         /// DeconnecterSessionLicence.
@@ -225,7 +246,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
         public override async Task<RetourTupleBoolStringProto> ComparerVersionServeur(Empty request, ServerCallContext context)
         {
             try
@@ -240,7 +263,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<Tuple<bool, string>>(e, true).ToProtoRetourTupleBoolStringProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
         public override async Task<RetourAvecErreurProto> SupprimerSessionLicence(SupprimerSessionLicenceRequest request, ServerCallContext context)
         {
             try
@@ -253,11 +278,13 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
         #endregion Gestion Licence
 
         #region Gestion Licence Embedded
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
         public override async Task<RetourEmbeddedLicenceDTOProto> ActiverEmbedded(IdGroupeProto request, ServerCallContext context)
         {
             try
@@ -270,7 +297,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<EmbeddedLicenceDTO>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
         public override async Task<RetourAvecErreurProto> ModifierAffectationGroupeEmbedded(ModifierAffectationGroupeEmbeddedRequest request, ServerCallContext context)
         {
             try
@@ -283,7 +312,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
         public override async Task<RetourListeEmbeddedLicenceDTOProto> MettreAJourLicencesEmbedded(MettreAJourLicencesEmbeddedRequest request, ServerCallContext context)
         {
             try
@@ -296,7 +327,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<List<EmbeddedLicenceDTO>>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
         /// <summary>
         /// Success returns a DateTime. On failure the reply comes from
         /// RetourAvecErreur&lt;DateTime&gt;, so no date value is meant to be read from it.
@@ -313,7 +346,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<DateTime>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
         /// <summary>
         /// Here the date is nullable, so a successful reply may still hold no date. Callers must
         /// check the error flag to tell "no date" apart from "failed".
@@ -330,7 +365,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<DateTime?>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
         public override async Task<RetourNombreLicenceEmbeddedProto> GetNombreLicencesEmbedded(IdCompteProto request, ServerCallContext context)
         {
             try
@@ -343,7 +380,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<NombreLicenceEmbedded>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
         public override async Task<RetourNombreConsultationEmbeddedProto> GetNombreConsultationsDuMois(GetNombreConsultationsDuMoisRequest request, ServerCallContext context)
         {
             try
@@ -356,7 +395,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<NombreConsultationEmbedded>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
         /// <summary>
         /// Exceptions here are converted to an error result but are not written to the journal.
         /// </summary>
@@ -371,6 +412,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
         #endregion Gestion Licence Embedded
 
@@ -392,6 +434,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
         /// <summary>
         /// Failures here are returned without being logged.
         /// </summary>
@@ -406,7 +449,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<string>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
         public override async Task<RetourAvecErreurProto> ModifierProjet(ProjectDTOProto request, ServerCallContext context)
         {
             try
@@ -419,6 +464,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
         #endregion Gestion Project
 
@@ -466,6 +512,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
         #region Utilisateur Additionnel
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
         /// <summary>
         /// Unlike the other overrides, this call has no try/catch. An exception from the overload
         /// is not turned into a RetourAvecListErreurProto and reaches gRPC as a failed call.
@@ -474,6 +521,7 @@ namespace MyServer.RPC.ServiceSerialisation
         {
             return SynchroniserUtilisateur(request);
         }
+#endif
 
         /// <summary>
         /// The error result is returned without being written to the journal.
@@ -490,6 +538,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
         public override async Task<RetourAvecErreurProto> UpdateGroupName(UpdateGroupNameRequest request, ServerCallContext context)
         {
             try
@@ -502,7 +551,9 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(e, true).ToProto();
             }
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
         public override async Task<RetourListUserLicenceDTOProto> GetUtilisateursDuCompte(IdCompteProto request, ServerCallContext context)
         {
             try
@@ -515,6 +566,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<List<UtilisateurLicenceDTO>>(e, true).ToProto();
             }
         }
+#endif
 
         #endregion Utilisateur Additionnel
 

@@ -1,4 +1,4 @@
-using Empty = Google.Protobuf.WellKnownTypes.Empty;
+using Empty = TelbeZa.RPC.Empty;
 using System.Threading.Tasks;
 using Grpc.Core;
 using TelbeZa.RPC;

@@ -89,7 +89,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-        public override async Task<RetourConfigurationProxyProto> GetConfigurationProxy(EmptyProto request, ServerCallContext context)
+        public override async Task<RetourConfigurationProxyProto> GetConfigurationProxy(Empty request, ServerCallContext context)
         {
             try
             {
@@ -115,7 +115,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-        public override async Task<RetourTupleBoolStringProto> ComparerVersionServeur(EmptyProto request, ServerCallContext context)
+        public override async Task<RetourTupleBoolStringProto> ComparerVersionServeur(Empty request, ServerCallContext context)
         {
             try
             {

@@ -14,7 +14,7 @@ using MyIdentity.Service.Converters;
 using MyIdentityProvider.Service.Converters;
 using MyKernel.RPC.Client.Converters;
 using TelbeZa.RPC;
-using TelbeZa.RPC.SerialisationService;
+using static TelbeZa.RPC.SerialisationService;
 using MyServer.Service;
 using System;
 using System.Collections.Generic;
@@ -31,6 +31,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
         #region Méthodes
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
         public override async Task<RetourBoolProto> MettreAJourCategoriesEtGroupesSystemes(MettreAJourCategoriesEtGroupesSystemesRequest request, ServerCallContext context)
         {
             try
@@ -52,6 +53,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<bool>(ex).ToProto();
             }
         }
+#endif
 
         public override async Task<RetourAvecErreurProto> UnsetPublicationManuelleEnAttente(NomCompteProto request, ServerCallContext context)
         {

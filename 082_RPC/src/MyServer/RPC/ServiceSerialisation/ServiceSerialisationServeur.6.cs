@@ -216,6 +216,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
         public override async Task<RetourAvecErreurProto> ModifierLicenceGroupe(
             ModifierLicenceGroupeRequest request,
             ServerCallContext context)
@@ -238,6 +239,7 @@ namespace MyServer.RPC.ServiceSerialisation
                     .ToProto();
             }
         }
+#endif
 
         #endregion
 

@@ -111,6 +111,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
+#if DOUBLON // another form of Initialiser: the client calls it with Empty (ServiceSerialisationServeur.cs)
         /// <summary>
         /// Initialise un service de sérialisation, et l'enregistrer.
         /// </summary>
@@ -143,6 +144,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur(exception).ToProto();
             }
         }
+#endif
 
         /// <summary>
         /// Retourne une clé pour la demande de désactivation d'extensions des licenses.

@@ -46,7 +46,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-        public override async System.Threading.Tasks.Task<TelbeZa.RPC.RetourSortieUpdateLicensesVersionProto> MettreAJourVersionManualAsync(TelbeZa.RPC.CleProto request, Grpc.Core.ServerCallContext context)
+        public override async System.Threading.Tasks.Task<TelbeZa.RPC.RetourSortieUpdateLicensesVersionProto> MettreAJourVersionManual(TelbeZa.RPC.CleProto request, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -63,7 +63,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-        public override async System.Threading.Tasks.Task<TelbeZa.RPC.RetourListeLicenceJetonsDTOProto> GetAllListLicenceJetonDTOForProxy(Google.Protobuf.WellKnownTypes.Empty request, Grpc.Core.ServerCallContext context)
+        public override async System.Threading.Tasks.Task<TelbeZa.RPC.RetourListeLicenceJetonsDTOProto> GetAllListLicenceJetonDTOForProxy(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -81,7 +81,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-        public override async System.Threading.Tasks.Task<TelbeZa.RPC.RetourAvecErreurProto> ModifierUtilisateurAsync(TelbeZa.RPC.ModifierUtilisateurRequest request, Grpc.Core.ServerCallContext context)
+        public override async System.Threading.Tasks.Task<TelbeZa.RPC.RetourAvecErreurProto> ModifierUtilisateur(TelbeZa.RPC.ModifierUtilisateurRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -118,7 +118,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-        public override async System.Threading.Tasks.Task<TelbeZa.RPC.RetourAvecListErreurProto> SynchroniserUtilisateurAsync(TelbeZa.RPC.SynchroniserUtilisateurRequest request, Grpc.Core.ServerCallContext context)
+        public override async System.Threading.Tasks.Task<TelbeZa.RPC.RetourAvecListErreurProto> SynchroniserUtilisateur(TelbeZa.RPC.SynchroniserUtilisateurRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -138,7 +138,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-        public override async System.Threading.Tasks.Task<TelbeZa.RPC.RetourAvecErreurProto> SetPublicationManuelleEnAttenteAsync(TelbeZa.RPC.SetPublicationManuelleEnAttenteRequest request, Grpc.Core.ServerCallContext context)
+        public override async System.Threading.Tasks.Task<TelbeZa.RPC.RetourAvecErreurProto> SetPublicationManuelleEnAttente(TelbeZa.RPC.SetPublicationManuelleEnAttenteRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {

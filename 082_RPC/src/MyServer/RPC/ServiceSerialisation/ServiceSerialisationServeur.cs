@@ -14,7 +14,7 @@ namespace MyServer.RPC.ServiceSerialisation
     /// key read from the call context, so Initialiser must run first on the same session key,
     /// otherwise every other call reports the session error instead of doing its work.
     /// </summary>
-    public sealed class ServiceSerialisationServeur : SerialisationService.SerialisationServiceBase
+    public sealed partial class ServiceSerialisationServeur : SerialisationService.SerialisationServiceBase
     {
 
         /// <summary>
@@ -100,6 +100,7 @@ namespace MyServer.RPC.ServiceSerialisation
             await Task.Run(() => l_Service.AbonnerSerialisation());
         }
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
         /// <summary>
         /// Désinitialiser le service ServiceSerialisationServeur
         /// </summary>
@@ -127,10 +128,12 @@ namespace MyServer.RPC.ServiceSerialisation
             RetourAvecErreurProto l_RetourAvecErreur2 = l_RetourAvecErreur1;
             return l_RetourAvecErreur2;
         }
+#endif
 
 
 
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
         /// <summary>
         /// Permet de tester la connexion a grpc dans tous les context.
         /// </summary>
@@ -158,7 +161,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
         /// <summary>
         /// Permet de tester la connexion avec le proxy.
         /// </summary>
@@ -181,7 +186,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
         /// <summary>
         /// Permet d'obtenir la clé d'enregistrement des extensions.
         /// </summary>
@@ -206,7 +213,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
         /// <summary>
         /// Permet d'obtenir la clé de demande de désactivation des extensions.
         /// </summary>
@@ -228,7 +237,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.2.cs
         /// <summary>
         /// Permet d'activer les extensions.
         /// </summary>
@@ -256,7 +267,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
         /// <summary>
         /// Permet d'activer les extensions manuellement.
         /// </summary>
@@ -283,7 +296,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
         /// <summary>
         /// Permet de désactiver les extensions.
         /// </summary>
@@ -309,7 +324,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
         /// <summary>
         /// Permet d'obtenir la licance demander grace a sa clé.
         /// </summary>
@@ -331,7 +348,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
         /// <summary>
         /// Permet d’obtenir des informations sur un compte spécifique.
         /// </summary>
@@ -353,7 +372,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
         /// <summary>
         /// Permet d'envoyer un message en attente de la l'intialisation de l'entrer du process MAT.
         /// </summary>
@@ -377,6 +398,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
         /// <summary>
         /// Permet de s'abonner aux messages serveurs.
@@ -421,6 +443,7 @@ namespace MyServer.RPC.ServiceSerialisation
             return MyRetourAvecErreurProtoHelper.Make(l_Ret);
         }
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
         /// <summary>
         /// Permet de savoir si une clé est encore valide.
         /// </summary>
@@ -445,8 +468,10 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
         /// <summary>
         /// Permet d'obtenir la liste de tout les comptes.
         /// </summary>
@@ -476,6 +501,8 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
         /// <summary>
         /// Permet d'obtenir la liste des compte systeme.
         /// </summary>
@@ -499,6 +526,8 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
         /// <summary>
         /// Permet d'obtenir les information de la présentation d'un compte.
         /// </summary>
@@ -520,6 +549,8 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
         /// <summary>
         /// Permet d'obtenir la listes des licences demander avec les cle
         /// </summary>
@@ -549,7 +580,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
         /// <summary>
         /// Permet l'ajout d'un compte
         /// </summary>
@@ -577,6 +610,8 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
         /// <summary>
         /// Permet l'obtention des categories du compte.
         /// </summary>
@@ -604,6 +639,8 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
         /// <summary>
         /// Permet de mettre a jour les categories.
         /// </summary>
@@ -630,7 +667,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
         public async override Task<RetourAvecErreurProto> SupprimerExtensions(SupprimerExtensionsRequest request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -648,7 +687,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return lret;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
         public async override Task<RetourAvecErreurProto> ModifierExtensions(ModifierExtensionsRequest request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -665,7 +706,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return lret;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
         public async override Task<RetourExtensionDTOProto> AjouterExtension(AjouterExtensionSerialisationRequest request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -682,7 +725,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return lret;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
         public async override Task<RetourBoolProto> HasExtensionActive(HasExtensionActiveRequest request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -699,7 +744,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return lret;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
         public async override Task<RetourSortieUpdateLicensesVersionProto> MettreAJourVersion(Empty request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -717,7 +764,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return lret;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
         public async override Task<RetourSortieUpdateLicensesVersionProto> MettreAJourVersionManual(CleProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -733,7 +782,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return lret;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.11.cs
         public async override Task<RetourStringProto> GetCleDemandeMettreAJourVersion(Empty request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -751,7 +802,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
         public async override Task<RetourSortieTraitementLicenceProto> ProcessLicence(EntreeTraitementLicenceDTOProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -769,7 +822,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return lret;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
         public async override Task<RetourAvecErreurProto> SetConfigurationProxy(ConfigurationProxyProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -787,7 +842,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return lret;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
         public async override Task<RetourConfigurationProxyProto> GetConfigurationProxy(Empty request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -803,7 +860,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return lret;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
         public async override Task<RetourBoolProto> GetIsNFR(Empty request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -820,6 +879,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return lret;
         }
+#endif
 
         public async override Task<RetourSortieTraitementLicenceProto> SortieProcessLicenceManuel(CleTraitementProto request, ServerCallContext context)
         {
@@ -839,6 +899,7 @@ namespace MyServer.RPC.ServiceSerialisation
             return lret;
         }
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
         public async override Task<RetourAvecErreurProto> UnsetPublicationManuelleEnAttente(NomCompteProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -854,7 +915,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
         public async override Task<RetourStringProto> GetClePublicationManuelleEnAttente(NomCompteProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -870,7 +933,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
         public async override Task<RetourBoolProto> GetIsPublicationManuelleEnAttente(NomCompteProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -887,7 +952,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
         public async override Task<RetourAvecErreurProto> SetPublicationManuelleEnAttente(SetPublicationManuelleEnAttenteRequest request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -905,7 +972,9 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
 
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
         public async override Task<ListeRetourUserLicenceDTOProto> AjouterUtilisateurs(ListeUserDTOProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -923,5 +992,6 @@ namespace MyServer.RPC.ServiceSerialisation
             }
             return result;
         }
+#endif
     }
 }

@@ -1,0 +1,7 @@
+// Namespaces that the services' files import and use nothing from.
+namespace MyIdentity.BI.Base { }
+namespace MyKernel.Server.Migration { }
+namespace Compte.RPC { }
+namespace GalroVik.FW.Extension.Extension { }
+namespace MyIdentity.RPC.Server.Interfaces { }
+namespace MyIdentity.Server.Service.Serialisation { }
