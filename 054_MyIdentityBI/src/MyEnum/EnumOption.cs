@@ -37,7 +37,28 @@ public enum EnumLicence
     InsidePlusCreate,
     InstanteViewer,
     SiAdministrator,
-    SiMaker
+    SiMaker,
+    // The licence groups of an editor key (057 SQLiteLicenceHelper: one per environment, and the licence forms
+    // that a group's name carries), appended
+    Developpement,
+    Test,
+    Preproduction,
+    Production,
+    Clef,
+    Computer,
+    CloudNamed,
+    CloudCompany,
+    // The embedded licence of an editor (057 PersistanceLicence)
+    EmbeddedEditeur,
+    // named by MyKernel.BI (063) AuthLicenceHelper as the type of a licence record that names none, appended
+    LicenceInside,
+    // named by the command line (081) in its licence filters, appended
+    AUCUN,
+    NonCalculable,
+    GPAO,
+    Developpeur,
+    DeveloppeurLocation,
+    Utilisateur
 }
 
 /// <summary>
