@@ -1,7 +1,10 @@
 using Microsoft.AspNetCore.Server.Kestrel.Core;
 using MyIdentity.BI.MyEditeur;
 using MyIdentity.BI.MyEditeur.MyEnum;
+using MyIdentity.Server.ServicePersistanceLicence;
 using MyIdentityProvider.Server.Classe;
+using MyKernel.BI.Service.Log;
+using MyKernel.Server.Log.Service;
 
 // Start of the back end (the "TelbeZa_Analytical_Service" that MyServiceHelper installs):
 // hosts the gRPC services over HTTP/2 on the clients' default port 9089, plus any port given with --urls.
@@ -26,6 +29,14 @@ if (!string.IsNullOrEmpty(dossierDonnees))
 MyKernel.BI.BI.Classe.MyApplication.IsServeur = true;
 GalroVik.FW.Helper.Journal.Initialiser(Editeur.GetLibelle(EnumProduit.Server), GalroVik.FW.Helper.AppDataHelper.GetCheminAppData(true), Editeur.VersionComplete, Editeur.GitRevision, Editeur.CompileDateTime);
 
+// The licence store and the activity log behind the factories that the services use, as ProgramHelper registers
+// them, each opened (created or migrated by its own migrations) in the data folder before the server serves.
+FabriquePersistanceLicence.Initialiser(() => new PersistanceLicence());
+FabriquePersistanceLog.Initialiser(() => new PersistanceLog());
+using (var persistanceLicence = FabriquePersistanceLicence.Fabriquer())
+    OuvrirOuArreter(persistanceLicence.VerifierEtatBase());
+OuvrirOuArreter(FabriquePersistanceLog.Fabriquer().VerifierEtatBase(GalroVik.FW.Helper.AppDataHelper.GetCheminAppData(true)));
+
 // Identity providers, as 082's ProgramHelper registers them.
 MyActiveDirectory.FW.Classe.IdentityProviderActiveDirectory.InitialiserActiveDirectory();
 MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureActiveDirectory.InitialiserAzureActiveDirectory();
@@ -38,3 +49,12 @@ app.MapGrpcService<MyServer.RPC.ServiceCompte.ServiceCompteServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceUtilisateurLicenceServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceTokenGraphRecuperation.ServiceTokenGraphRecuperationServeur>();
 app.Run();
+
+// A store that can't be opened stops the start: journaled, then thrown.
+static void OuvrirOuArreter(MyException.FW.Classe.RetourAvecErreur retour)
+{
+    if (retour.IsOperationReussie)
+        return;
+    GalroVik.FW.Helper.Journal.EcrireErreur(retour.MessageErreur);
+    throw new InvalidOperationException(retour.MessageErreur);
+}

@@ -28,8 +28,7 @@ public class ServiceIdentityProviderServeurTests
 
     private static MyIdentityProvider.Service.Interface.IServiceIdentityProviderSimple CreerClient(WebApplicationFactory<Program> factory)
     {
-        var handler = factory.Server.CreateHandler();
-        FabriqueGrpcChannel.Initialiser(() => GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpHandler = handler }));
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.Canal(factory));
         InjecteurDependanceMyIdentityProviderService.Initialiser();
         return FabriqueServiceIdentityProvider.Fabriquer(new Configuration(), new ServiceIdentityProviderCallBackBouchon());
     }
@@ -37,7 +36,7 @@ public class ServiceIdentityProviderServeurTests
     [Fact]
     public void Le_serveur_donne_sa_version_et_teste_le_fournisseur_Aucun()
     {
-        using var factory = new WebApplicationFactory<Program>();
+        using var factory = ServeurDeTest.Creer();
         var client = CreerClient(factory);
 
         Assert.Equal(Editeur.VersionComplete, client.GetVersion());
@@ -48,7 +47,7 @@ public class ServiceIdentityProviderServeurTests
     [Fact]
     public void Un_fournisseur_Azure_B2C_enregistre_au_demarrage_revient_en_erreur_sans_echec_de_l_appel()
     {
-        using var factory = new WebApplicationFactory<Program>();
+        using var factory = ServeurDeTest.Creer();
         var client = CreerClient(factory);
 
         // ServiceServer registers the Azure providers too: the B2C provider is built, and its failing connection comes back as an error result.
@@ -60,8 +59,8 @@ public class ServiceIdentityProviderServeurTests
     [Fact]
     public async Task La_session_abonnee_recoit_le_debut_et_l_erreur_du_chargement_du_cache()
     {
-        using var factory = new WebApplicationFactory<Program>();
-        var channel = GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpHandler = factory.Server.CreateHandler() });
+        using var factory = ServeurDeTest.Creer();
+        var channel = ServeurDeTest.Canal(factory);
         var client = new IdentityProviderService.IdentityProviderServiceClient(channel);
         var session = new Metadata { { CleSession.SESSION_KEY, Guid.NewGuid().ToString() } };
         // Active Directory can't load here (no directory on this machine), so the load ends in error.

@@ -40,6 +40,10 @@ namespace GalroVik.FW.Helper
         /// </summary>
         public static string GetCheminAppDataUserRacine()
         {
+            // A server host that points its data folder elsewhere keeps its user data there too.
+            if (!string.IsNullOrEmpty(DossierServeur))
+                return DossierServeur;
+
             // The lock makes sure only one thread runs the first setup. Monitor locks are
             // reentrant, so the nested lock in InitDossierAppData13_1 and its call back into this
             // method on the same thread do not deadlock.
