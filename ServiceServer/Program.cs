@@ -7,11 +7,13 @@ using MyKernel.BI.Service.Log;
 using MyKernel.Server.Log.Service;
 
 // Start of the back end (the "TelbeZa_Analytical_Service" that MyServiceHelper installs):
-// hosts the gRPC services over HTTP/2 on the clients' default port 9089, plus any port given with --urls.
+// hosts the gRPC services over HTTP/2 on the server preferences' port (PreferenceServer, 9089 by default, the clients'
+// default), plus any port given with --urls.
 var builder = WebApplication.CreateBuilder(args);
+var preferences = new MyKernel.Server.PreferenceServer();
 builder.WebHost.ConfigureKestrel((context, kestrel) =>
 {
-    kestrel.ListenAnyIP(9089, listen => listen.Protocols = HttpProtocols.Http2);
+    kestrel.ListenAnyIP(preferences.Port, listen => listen.Protocols = HttpProtocols.Http2);
     foreach (var url in (context.Configuration["urls"] ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries))
     {
         var uri = new Uri(url.Replace("*", "0.0.0.0").Replace("+", "0.0.0.0"));
