@@ -1,3 +1,6 @@
+using MyIdentity.BI.MyEnum;
+using MyIdentity.Server.ServicePersistanceLicence;
+using MyIdentityProvider.Abstraction.Classe;
 using MyKernel.RPC.Client;
 using TelbeZa.RPC;
 using Xunit;
@@ -10,20 +13,25 @@ namespace ServiceServer.Tests;
 public class ServicesLicenceTests
 {
     [Fact]
-    public void Le_magasin_de_licences_ouvert_au_demarrage_ne_liste_aucun_compte_et_ne_connait_aucun_utilisateur()
+    public void Le_magasin_ouvert_au_demarrage_refuse_un_compte_a_cle_non_validee_et_ne_connait_aucun_utilisateur()
     {
         using var factory = ServeurDeTest.Creer();
         var canal = ServeurDeTest.Canal(factory);
+        var comptes = new CompteService.CompteServiceClient(canal);
 
-        // A new store: the account list comes back empty, not as an error.
-        var comptes = new CompteService.CompteServiceClient(canal).GetComptes(new Empty());
-        Assert.Null(comptes.Erreur);
-        Assert.Empty(comptes.Liste.InfoComptes);
+        // The store takes an account only once the licensing service has validated its key: none is reachable, so it is refused.
+        var ajout = new PersistanceLicence().AjouterCompteAsync("CLE-NON-VALIDEE", "Societe A", EnumEditionProduit.BusinessEvolution, new ConfigurationIdentityProviderAucun(), false).Result;
+        Assert.False(ajout.IsOperationReussie);
+
+        // The account list comes back empty, not as an error.
+        var liste = comptes.GetComptes(new Empty());
+        Assert.Null(liste.Erreur);
+        Assert.Empty(liste.Liste.InfoComptes);
 
         // A licence user that the store doesn't hold comes back through the reply's error case (065's client).
-        var utilisateur = new ServiceUtilisateurLicenceGRPC(canal).GetInformationUtilisateurFromLicence(4242);
-        Assert.NotNull(utilisateur);
-        Assert.False(utilisateur.IsOperationReussie);
-        Assert.False(string.IsNullOrEmpty(utilisateur.MessageErreur));
+        var inconnu = new ServiceUtilisateurLicenceGRPC(canal).GetInformationUtilisateurFromLicence(4242);
+        Assert.NotNull(inconnu);
+        Assert.False(inconnu.IsOperationReussie);
+        Assert.False(string.IsNullOrEmpty(inconnu.MessageErreur));
     }
 }
