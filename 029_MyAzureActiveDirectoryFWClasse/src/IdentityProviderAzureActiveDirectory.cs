@@ -131,7 +131,7 @@ namespace MyAzureActiveDirectory.FW.Classe
 				String _OAuthAccessToken = await _HttpResponse.Content.ReadAsStringAsync();
 				// A success status with an empty body is still treated as a failure.
 				if (String.IsNullOrWhiteSpace(_OAuthAccessToken))
-					return new RetourAvecErreur<String>(MessageErreurRecuperationCle);
+					return new RetourAvecErreur<String>(MessageErreurRecuperationCle, (String)null);
 				JsonNode _Json = JsonNode.Parse(_OAuthAccessToken);
 				// Builds the Authorization value, for example "Bearer eyJ...". A missing property
 				// yields an empty part, giving " " or "Bearer " rather than an error.

@@ -130,7 +130,7 @@ namespace MyAzureActiveDirectory.FW.Classe
 				// Even on a success status, an empty body is returned as an error instead of being
 				// parsed.
 				if (String.IsNullOrWhiteSpace(_OAuthAccessToken))
-					return new RetourAvecErreur<String>(MessageErreurRecuperationCle);
+					return new RetourAvecErreur<String>(MessageErreurRecuperationCle, (String)null);
 				JsonNode _Json = JsonNode.Parse(_OAuthAccessToken);
 				// Produces "token_type access_token", for example "Bearer abc". If either property
 				// is absent, that part is empty.
