@@ -21,6 +21,6 @@ public class ConverterMessageRessourceHelperTests
 	[Fact]
 	public void UnMembreQue063NaPasEstRefuse()
 	{
-		Assert.Throws<ArgumentOutOfRangeException>(() => new MessageRessourceProto { EnumMessageRessourceProto = EnumMessageRessourceProto.LibelleIhm }.ToMessageRessource());
+		Assert.Throws<ArgumentOutOfRangeException>(() => new MessageRessourceProto { EnumMessageRessourceProto = EnumMessageRessourceProto.Accessible }.ToMessageRessource());
 	}
 }

@@ -28,9 +28,9 @@ namespace MyBuilder.RPC.Client.Client
             // it stays open until DisposeAsync.
             this.channel = FabriqueGrpcChannel.Fabriquer(
                 configuration: configuration,
-                options: MyGrpcClientHelper.GenererChannelOptions(
+                grpcChannelOptions: MyGrpcClientHelper.GenererChannelOptions(
                     configuration: configuration,
-                    timeout: null));
+                    timeOut: null));
             // The client uses this instance's channel, so it cannot be used after DisposeAsync
             // releases the channel.
             this.clientGrpc = new TelbeZa.RPC.CommentaireReportCacheService.CommentaireReportCacheServiceClient(this.channel);

@@ -262,7 +262,7 @@ public sealed class ServiceCreationTableauGRPC : ICreationTableauSimple
     {
         try
         {
-            global::TelbeZa.RPC.CreerTableauRequest creerTableauRequest = tableur.CreerTableauRequest(gReport, isViderReport, dateHorodate, recuperateur, parametresComplementairesAudit);
+            global::TelbeZa.RPC.CreerTableauResquest creerTableauRequest = tableur.CreerTableauRequest(gReport, isViderReport, dateHorodate, recuperateur, parametresComplementairesAudit);
 
             return (await _client.CreerTableauAsync(creerTableauRequest)).ToCreerTableauResult();
         }

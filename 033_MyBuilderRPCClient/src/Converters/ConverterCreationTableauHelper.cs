@@ -27,7 +27,7 @@ public static class ConverterCreationTableauHelper
         return enumTableur switch
         {
             EnumTableur.Excel => EnumTableurProto.Excel,
-            EnumTableur.Epplus => EnumTableurProto.Epplus,
+            EnumTableur.EPPlus => EnumTableurProto.Epplus,
             EnumTableur.Spire => EnumTableurProto.Spire,
             EnumTableur.DevExpressDocServer => EnumTableurProto.DevExpressDocServer,
             EnumTableur.Page => EnumTableurProto.Page,
@@ -45,7 +45,7 @@ public static class ConverterCreationTableauHelper
         return enumTableurProto switch
         {
             EnumTableurProto.Excel => EnumTableur.Excel,
-            EnumTableurProto.Epplus => EnumTableur.Epplus,
+            EnumTableurProto.Epplus => EnumTableur.EPPlus,
             EnumTableurProto.Spire => EnumTableur.Spire,
             EnumTableurProto.DevExpressDocServer => EnumTableur.DevExpressDocServer,
             EnumTableurProto.Page => EnumTableur.Page,
@@ -65,8 +65,8 @@ public static class ConverterCreationTableauHelper
         var proto = populationResponse.RetourAvecListErreurEtWarnings;
         return RetourAvecListErreurEtWarnings<RetourTableauTableur>.CreerFromProto(
             populationResponse.RetourTableauTableur.ToRetourTableauTableur(), proto.IsException, proto.PileAppel, proto.IsAnnuled,
-            proto.Erreurs.Select(x => x.ToRetourAvecErreur()),
-            proto.Warnings.Select(x => x.ToRetourAvecErreur()));
+            proto.Erreurs.Select(x => x.ToRetour()),
+            proto.Warnings.Select(x => x.ToRetour()));
     }
 
     /// <summary>
@@ -123,8 +123,8 @@ public static class ConverterCreationTableauHelper
         var proto = response.RetourAvecListErreurEtWarnings;
         return RetourAvecListErreurEtWarnings<IEnumerable<object[]>>.CreerFromProto(
             response.Retour.ToEnumerableObjectArray(), proto.IsException, proto.PileAppel, proto.IsAnnuled,
-            proto.Erreurs.Select(x => x.ToRetourAvecErreur()),
-            proto.Warnings.Select(x => x.ToRetourAvecErreur()));
+            proto.Erreurs.Select(x => x.ToRetour()),
+            proto.Warnings.Select(x => x.ToRetour()));
     }
 
     /// <summary>
@@ -192,7 +192,7 @@ public static class ConverterCreationTableauHelper
     /// <summary>
     /// Recupère de CreerTableauRequest
     /// </summary>
-    internal static CreerTableauResquest CreerTableauRequest(EnumTableur enumTableur, GroupePersistantBinaire greport,
+    internal static CreerTableauResquest CreerTableauRequest(this EnumTableur enumTableur, GroupePersistantBinaire greport,
         bool isViderReport, DateTime? dateHorodate, RecuperateurValeurs recuperateur,
         AuditParametres parametresAudit)
     {
@@ -221,7 +221,7 @@ public static class ConverterCreationTableauHelper
     /// <summary>
     /// Recupère de CreerEnregistrementZoomRequest
     /// </summary>
-    internal static CreerEnregistrementZoomRequest CreerEnregistrementZoomRequest(EnumTableur enumTableur, GroupePersistantBinaire greport,
+    internal static CreerEnregistrementZoomRequest CreerEnregistrementZoomRequest(this EnumTableur enumTableur, GroupePersistantBinaire greport,
         DateTime? dateHorodate, RecuperateurValeurs recuperateur, List<Tuple<int, int>> coordonneeSelection,
         List<string> ruptures, AuditParametres parametresAudit)
     {

@@ -670,7 +670,36 @@ namespace MyKernel.BI.BI.Classe
 		[EnumMember(Value = "WriteReportSpreadsheetXY")]
 		EcritureReportDansTableurXY = 26,
 		[EnumMember(Value = "UploadMasterReport")]
-		ChargementReportMaitre = 27
+		ChargementReportMaitre = 27,
+		// the report builder's progress messages (ConverterCreationTableauHelper), numbered as EnumMessageRessourceProto
+		[EnumMember] LibelleIhm = 28,
+		[EnumMember] DebutChargementCorrect = 29,
+		[EnumMember] FinChargementCorrect = 30,
+		[EnumMember] DebutChargementCorrectAvecWarning = 31,
+		[EnumMember] FinChargementCorrectAvecWarning = 32,
+		[EnumMember] PresenceWarning = 33,
+		[EnumMember] Pagination = 34,
+		[EnumMember] LibellePage = 35,
+		[EnumMember] DebutDeSousEtapeCreationAvecParametre = 36,
+		[EnumMember] DebutDeSousEtapeCreer = 37,
+		[EnumMember] FinDeSousEtapeCreer = 38,
+		[EnumMember] DebutJetonCreationDebut = 39,
+		[EnumMember] DebutJetonCreationFin = 40,
+		[EnumMember] DebutJetonValeurFichierTableur = 41,
+		[EnumMember] LibelleTableau = 42,
+		[EnumMember] DebutCreationBdd = 43,
+		[EnumMember] DebutJetonCache = 44,
+		[EnumMember] DebutJetonCacheVide = 45,
+		[EnumMember] Pivot = 46,
+		[EnumMember] SousEtape = 47,
+		[EnumMember] JetonCreationInHouse = 48,
+		[EnumMember] DebutChargementIncorrect = 49,
+		[EnumMember] FinChargementIncorrect = 50,
+		[EnumMember] FinCreationBdd = 51,
+		[EnumMember] FinJetonCache = 52,
+		[EnumMember] FinJetonCreation = 53,
+		[EnumMember] LibelleColonne = 54,
+		[EnumMember] LibelleLigne = 55
 	}
 	/// <summary>
 	/// The contract name is LogResult, which differs from the CLR name. Serialized data matches on
