@@ -176,7 +176,7 @@ public sealed class AccountController : Controller
 
         RetourAvecErreur<InfoCompteDTO> retourInfoCompte = _users.GetInfoCompte(accountName!);
 
-        if (!retourInfoCompte.TryGetRetour(out InfoCompteDTO? infoCompte))
+        if (!retourInfoCompte.TryGetRetour(out InfoCompteDTO infoCompte))
         {
             TempData[ConstantesTempData.KeyMessageErrorLogin] = retourInfoCompte.MessageErreur ?? string.Format(Traduction.rs_CompteIntrouvable0, accountName);
 
@@ -188,7 +188,7 @@ public sealed class AccountController : Controller
 
         RetourAvecErreur<InfoUserLicenceDTO> retourInfoUser = _users.GetInfoUser(accountName!, model.Username);
 
-        if (!retourInfoUser.TryGetRetour(out InfoUserLicenceDTO? infoUser))
+        if (!retourInfoUser.TryGetRetour(out InfoUserLicenceDTO infoUser))
         {
             TempData[ConstantesTempData.KeyMessageErrorLogin] = retourInfoUser.MessageErreur ?? string.Format(Traduction.rs_ProblemeChargementUtilisateurX, model.Username);
 
@@ -356,7 +356,7 @@ public sealed class AccountController : Controller
 
         RetourAvecErreur<InfoCompteDTO> retourInfoCompte = _users.GetInfoCompte(accountName);
 
-        if (!retourInfoCompte.TryGetRetour(out InfoCompteDTO? infoCompte))
+        if (!retourInfoCompte.TryGetRetour(out InfoCompteDTO infoCompte))
         {
 
             return await DefaultLoginAsync(accountName, retourInfoCompte.MessageErreur, string.Format(Traduction.rs_CompteIntrouvable0, $"\"{accountName}\""));

@@ -16,6 +16,11 @@ public static class ConstantesTempData
     public const string NomSchema = "nomSchema";
     public const string IsMulticompte = "isMulticompte";
     public const string TypeIdentityProvider = "typeIdentityProvider";
+    public const string KeyMessageErrorLogin = Erreur;
+    public const string KeyReturnUrl = ReturnUrl;
+    public const string KeyNomCompte = NomCompte;
+    public const string KeyNomSchema = NomSchema;
+    public const string KeyTypeIdentityProvider = TypeIdentityProvider;
 
     /// <summary>
     /// Permet de récupérer une chaîne de caractère à partir du TempData.
@@ -71,7 +76,7 @@ public static class ConstantesTempData
     /// </summary>
     public static EnumIdentityProviderType GetTypeIdentityProvider(this ITempDataDictionary tempData) =>
         tempData.TryGetValue(TypeIdentityProvider, out var typeTempValue) &&
-        Enum.TryParse(typeTempValue?.ToString(), out EnumIdentityProviderType typeAuthenticationTempValue)
+        System.Enum.TryParse(typeTempValue?.ToString(), out EnumIdentityProviderType typeAuthenticationTempValue)
             ? typeAuthenticationTempValue
-            : EnumIdentityProviderType.IdentityServer;
+            : EnumIdentityProviderType.Aucun;
 }

@@ -2,6 +2,9 @@ namespace ServerIdentity.Services;
 
 public sealed class MiscellaneousDataService : IMiscellaneousDataService
 {
+	/// <summary>Type of the claim that holds an identity's key in this store.</summary>
+	public const string CLAIM_MISCDATID = "miscdatid";
+
 	private readonly Dictionary<string, object> miscSessionData = [];
 
 	public MiscellaneousDataService()

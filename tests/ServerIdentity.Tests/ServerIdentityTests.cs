@@ -1,0 +1,80 @@
+using System.Net;
+using Duende.IdentityServer.Models;
+using Duende.IdentityServer.Stores;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using ServerIdentity.Repository;
+using Xunit;
+
+namespace ServerIdentity.Tests;
+
+/// <summary>The sign-in server run in-process on the licence and grant stores of a temporary data folder.</summary>
+public class ServerIdentityTests : IDisposable
+{
+    private readonly string _dossier = Directory.CreateTempSubdirectory("identity-").FullName;
+    private readonly WebApplicationFactory<Program> _factory;
+
+    public ServerIdentityTests()
+    {
+        _factory = new WebApplicationFactory<Program>().WithWebHostBuilder(web => web
+            .UseSetting("DataFolder", _dossier)
+            .UseSetting("WireEnabled", "false"));
+    }
+
+    public void Dispose()
+    {
+        _factory.Dispose();
+        SqliteConnection.ClearAllPools();
+        Directory.Delete(_dossier, true);
+    }
+
+    [Fact]
+    public async Task Health_AnswersThroughTheLicenceStore()
+    {
+        using HttpClient client = _factory.CreateClient();
+
+        HttpResponseMessage reponse = await client.GetAsync("/health");
+
+        Assert.True(reponse.StatusCode == HttpStatusCode.OK, reponse.StatusCode + " " + await reponse.Content.ReadAsStringAsync());
+        Assert.Contains("true", await reponse.Content.ReadAsStringAsync(), StringComparison.OrdinalIgnoreCase);
+    }
+
+    [Fact]
+    public async Task GrantStore_StoresOnLiteDbAndReadsBackAfterARestart()
+    {
+        var store = _factory.Services.GetRequiredService<IPersistedGrantStore>();
+        var grant = new PersistedGrant
+        {
+            Key = "cle-1", Type = "refresh_token", SubjectId = "7", ClientId = "page_preview", SessionId = "s1",
+            CreationTime = DateTime.UtcNow, Expiration = DateTime.Now.AddHours(1), Data = "{}",
+        };
+
+        await store.StoreAsync(grant);
+        await store.StoreAsync(new PersistedGrant { Key = "cle-2", Type = "refresh_token", SubjectId = "8", CreationTime = DateTime.UtcNow, Expiration = DateTime.Now.AddHours(1) });
+
+        var option = _factory.Services.GetRequiredService<IPersistedGrantRepositoryOption>();
+        var relu = new PersistedGrantRepository(NullLogger<PersistedGrantRepository>.Instance, option).TryGetValue("cle-1");
+        Assert.Equal("7", relu?.SubjectId);
+        Assert.Equal("page_preview", relu?.ClientId);
+
+        var duSujet = await store.GetAllAsync(new PersistedGrantFilter { SubjectId = "7" });
+        Assert.Equal("cle-1", Assert.Single(duSujet).Key);
+
+        await store.RemoveAllAsync(new PersistedGrantFilter { SubjectId = "7" });
+        Assert.Null(await store.GetAsync("cle-1"));
+        Assert.NotNull(await store.GetAsync("cle-2"));
+    }
+
+    [Fact]
+    public async Task GrantStore_DropsExpiredGrantsOnStart()
+    {
+        var store = _factory.Services.GetRequiredService<IPersistedGrantStore>();
+        await store.StoreAsync(new PersistedGrant { Key = "perime", Type = "code", SubjectId = "7", CreationTime = DateTime.UtcNow, Expiration = DateTime.Now.AddMinutes(-1) });
+
+        var option = _factory.Services.GetRequiredService<IPersistedGrantRepositoryOption>();
+        Assert.Null(new PersistedGrantRepository(NullLogger<PersistedGrantRepository>.Instance, option).TryGetValue("perime"));
+    }
+}
