@@ -33,7 +33,6 @@ namespace Duende.IdentityServer.Services
         public const string AuthorizePath = "/connect/authorize";
 
         private static readonly ConcurrentDictionary<string, LogoutRequest> LogoutContexts = new();
-        private static readonly ConcurrentDictionary<string, ErrorMessage> Errors = new();
 
         public async Task<AuthorizationRequest> GetAuthorizationContextAsync(string returnUrl)
         {
@@ -81,8 +80,8 @@ namespace Duende.IdentityServer.Services
             return Task.FromResult(id);
         }
 
-        public Task<ErrorMessage> GetErrorContextAsync(string errorId)
-            => Task.FromResult(errorId != null && Errors.TryGetValue(errorId, out var erreur) ? erreur : null);
+        /// <summary>Error contexts come from protocol endpoints, which this stand-in does not have: there is none to read.</summary>
+        public Task<ErrorMessage> GetErrorContextAsync(string errorId) => Task.FromResult<ErrorMessage>(null);
 
         public async Task RevokeTokensForCurrentSessionAsync()
         {

@@ -1,5 +1,6 @@
 using System.Net;
 using Duende.IdentityServer.Models;
+using Duende.IdentityServer.Services;
 using Duende.IdentityServer.Stores;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -21,7 +22,8 @@ public class ServerIdentityTests : IDisposable
     {
         _factory = new WebApplicationFactory<Program>().WithWebHostBuilder(web => web
             .UseSetting("DataFolder", _dossier)
-            .UseSetting("WireEnabled", "false"));
+            .UseSetting("WireEnabled", "false")
+            .UseSetting("UrlClient", "http://client.test/app"));
     }
 
     public void Dispose()
@@ -40,6 +42,42 @@ public class ServerIdentityTests : IDisposable
 
         Assert.True(reponse.StatusCode == HttpStatusCode.OK, reponse.StatusCode + " " + await reponse.Content.ReadAsStringAsync());
         Assert.Contains("true", await reponse.Content.ReadAsStringAsync(), StringComparison.OrdinalIgnoreCase);
+    }
+
+    [Fact]
+    public async Task ErrorPage_IsShown()
+    {
+        using HttpClient client = _factory.CreateClient();
+
+        HttpResponseMessage reponse = await client.GetAsync("/Home/Error?errorId=inconnu");
+
+        Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
+        Assert.Contains("<h1>Error</h1>", await reponse.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task LicenceCache_IsClearedOnDelete()
+    {
+        using HttpClient client = _factory.CreateClient();
+
+        HttpResponseMessage reponse = await client.DeleteAsync("/licences/cache");
+
+        Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
+    }
+
+    [Theory]
+    [InlineData("http://client.test/app/callback?x=1", true)]
+    [InlineData("http://client.test/application", false)]
+    [InlineData("http://other.test/app", false)]
+    public async Task ReturnUrl_OfTheAuthorizeStep_IsKeptOnlyForARegisteredRedirect(string redirectUri, bool attendu)
+    {
+        var interaction = _factory.Services.GetRequiredService<IIdentityServerInteractionService>();
+        string returnUrl = "/connect/authorize?client_id=page_preview&login_hint=jean&redirect_uri=" + Uri.EscapeDataString(redirectUri);
+
+        AuthorizationRequest contexte = await interaction.GetAuthorizationContextAsync(returnUrl);
+
+        Assert.Equal(attendu, contexte != null);
+        Assert.Equal(attendu ? "jean" : null, contexte?.LoginHint);
     }
 
     [Fact]
