@@ -1,0 +1,11 @@
+namespace GalroVik.RUI.Resource
+{
+  /// <summary>
+  /// Texts shared by the views and view models.
+  /// </summary>
+  public static class General
+  {
+    /// <summary>Line break between the lines of a message.</summary>
+    public static readonly string RetourLigne = Environment.NewLine;
+  }
+}
