@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using static GalroVik.FW.MyEnum;
+using GalroVik.FW.MyEnum;
 
 namespace App.Views
 {

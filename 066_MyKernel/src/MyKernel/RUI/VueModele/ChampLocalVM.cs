@@ -1,3 +1,4 @@
+using GalroVik.RUI.VueModele.Interface;
 using MyCore.FW.Helper;
 using GalroVik.RUI.VueModele;
 using MyKernel.BI.BI.Classe;

@@ -1,3 +1,4 @@
+using GalroVik.RUI.VueModele.Interface;
 using System.Windows.Input;
 using MyCore.FW.Helper;
 using GalroVik.RUI.VueModele;

@@ -1,4 +1,3 @@
-using GalroVik.RUI.ObjetPartage.Interface;
 using GalroVik.RUI.Traductions;
 using GalroVik.RUI.VueModele.Interface;
 using System;

@@ -1,4 +1,3 @@
-using GalroVik.RUI.ObjetPartage.Interface;
 using GalroVik.RUI.Traductions;
 using GalroVik.RUI.VueModele.Interface;
 using System;
@@ -15,7 +14,7 @@ namespace MyKernel.RUI.VueModele
         /// the language changes.
         /// </summary>
         public NommableValeurTraduisibleVM(T valeur, Func<T, string> getNom,
-            ISelecteur selecteur) : base(valeur, getNom, selecteur)
+            ISelecteur selecteur = null) : base(valeur, getNom, selecteur)
         {
             TraductionManager.Add(this);
         }

@@ -4,6 +4,7 @@ using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.RUI.Vue.Converters;
 using MyTranslation.FW;
 using GalroVik.RUI.Vue.Resources;
+using GalroVik.RUI.Vue.Converters;
 
 namespace MyKernel.RUI.Vue.Resources;
 
