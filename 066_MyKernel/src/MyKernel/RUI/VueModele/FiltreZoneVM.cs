@@ -1,4 +1,3 @@
-using DevExpress.Mvvm;
 
 using MyException.FW;
 using GalroVik.RUI.VueModele;

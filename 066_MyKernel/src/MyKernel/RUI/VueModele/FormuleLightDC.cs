@@ -1,4 +1,3 @@
-using DevExpress.Mvvm;
 
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Input;
-using DevExpress.Utils.Serializing.Helpers;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;

@@ -6,6 +6,7 @@
  using System.Collections.Generic;
  using System.Linq;
  using System.Timers;
+ using Timer = System.Timers.Timer;
  
  namespace MyKernel.RUI.VueModele
  {

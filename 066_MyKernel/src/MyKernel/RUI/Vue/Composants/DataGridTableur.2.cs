@@ -1,4 +1,3 @@
-using DevExpress.Xpf.Core;
 using GalroVik.BI.Helper;
 using GalroVik.FW.Class;
 using GalroVik.RUI.VueModele;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
