@@ -11,8 +11,7 @@ namespace GalroVik.FW.MyEnum
         YesNo,
         YesNoCancel,
         YesNoAutre,
-        CancelAutre,
-        Fermer
+        CancelAutre
     }
 
     /// <summary>

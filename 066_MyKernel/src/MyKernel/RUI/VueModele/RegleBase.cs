@@ -104,7 +104,7 @@ namespace MyKernel.RUI.VueModele
         /// </summary>
         protected virtual void AfficherMessageExecute()
         {
-            GalroVik.FW.Classe.Prompt.ShowMessage(Description, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.Fermer,
+            GalroVik.FW.Classe.Prompt.ShowMessage(Description, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.Ok,
                 Traduction.rs_Description, Detail);
         }
 
