@@ -29,6 +29,12 @@ namespace MyKernel.Server
         internal static string PathMySystem => AppDataHelper.GetCheminAppDataMachineRacine();
     }
 
+    public sealed partial class PreferenceServer
+    {
+        /// <summary>La clé du groupe des préférences (celle de son attribut ClasseAutomatized).</summary>
+        public string Cle => CleKeys.ServerPreference;
+    }
+
     internal static class EnregistrementConstant
     {
         internal const string ConfigurationsServerSSL = CleKeys.ServerConfigurationsSSL;

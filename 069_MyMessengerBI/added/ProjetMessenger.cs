@@ -4,6 +4,7 @@ using System.Threading;
 using MyKernel.BI.BI.Classe;
 using GalroVik.FW.Interface;
 using MyKernel.BI.BI.Interface;
+using MyPersistance.FW.Persistance.Classe;
 
 namespace MyMessenger.BI.BI.Classe
 {
@@ -12,7 +13,7 @@ namespace MyMessenger.BI.BI.Classe
     /// Center. Écrit depuis ses appelants (027 ProjetAdministrator, 023 ProjetServeur, 082, 070) ; son chargement
     /// (ChargerMessenger, ChargerDerniere) passe par PersistanceProjetBase, hors de la construction.
     /// </summary>
-    public sealed class ProjetMessenger
+    public sealed class ProjetMessenger : IProjetMessenger, IGenerateurIdentifiant<IProgrammable>
     {
         public ProjetMessenger(Projet projet)
         {
@@ -28,6 +29,21 @@ namespace MyMessenger.BI.BI.Classe
         public List<ServeurFTP> ServeursFTP { get; } = new List<ServeurFTP>();
 
         public string CheminCenter { get; set; }
+
+        /// <summary>
+        /// Les diffusions nommées par le groupe des noms (un sous-groupe par diffusion enregistrée) ; leur contenu se
+        /// charge ensuite, diffusion par diffusion.
+        /// </summary>
+        public void ChargerMessenger(GroupePersistantBinaire groupe, PersistanceProjetBase persistanceProjet)
+        {
+            Diffusions.Clear();
+            foreach (GroupePersistantDico diffusion in groupe.ToGroupePersistantDico().OfType<GroupePersistantDico>())
+            {
+                Diffusions.Add(new DiffusionLocal(diffusion.Cle, null));
+            }
+        }
+
+        public string GetPrefixeIdentifiant(IProgrammable type) => "Diffusion";
 
         /// <summary>La diffusion de cet identifiant, où qu'elle soit rangée (null sinon).</summary>
         public IProgrammable GetByIdentifiant(string id, IProgrammable type)

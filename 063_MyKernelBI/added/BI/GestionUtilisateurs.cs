@@ -375,3 +375,30 @@ namespace MyKernel.BI.BI.Classe
         #endregion
     }
 }
+
+namespace MyKernel.BI.BI.Classe
+{
+    public partial class GestionUtilisateurs
+    {
+        /// <summary>
+        /// Après le chargement des ETL : résout les autorisations ETL de chaque utilisateur et groupe, et retire
+        /// celles dont l'ETL n'existe plus.
+        /// </summary>
+        public void FinirChargementAutorisationsEtl(IGenerateurIdentifiant<IProgrammable> generateur)
+        {
+            foreach (UtilisateurBase utilisateur in Utilisateurs.Cast<UtilisateurBase>().Concat(Groupes))
+            {
+                utilisateur.FinirChargementAutorisationsEtlEtSupprimerSiElementDisparu(generateur);
+            }
+        }
+
+        /// <summary>La même chose pour les autorisations des diffusions.</summary>
+        public void FinirChargementAutorisationsDiffusions(IGenerateurIdentifiant<IProgrammable> generateur)
+        {
+            foreach (UtilisateurBase utilisateur in Utilisateurs.Cast<UtilisateurBase>().Concat(Groupes))
+            {
+                utilisateur.FinirChargementAutorisationsDiffusionsEtSupprimerSiElementDisparu(generateur);
+            }
+        }
+    }
+}

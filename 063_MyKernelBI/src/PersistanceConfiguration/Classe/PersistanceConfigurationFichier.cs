@@ -128,6 +128,7 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                 case EnumProduit.MyRecordWeb:
                     return PathHelper.Combiner(AppDataHelper.GetCheminAppDataMachineRacine(), _dossierMKD);
                 case EnumProduit.MyRecordServeur:
+                case EnumProduit.Server:
                     return PathHelper.Combiner(AppDataHelper.GetCheminAppDataMachineRacine(), _dossierMKD);
                 case EnumProduit.MyRecordService:
                     return PathHelper.Combiner(AppDataHelper.GetCheminAppDataUserRacine(), _cheminURLPerso);

@@ -206,7 +206,7 @@ namespace MyKernel.Server
 
             // Only the first source with a matching name is removed. If no source matches, the
             // call still reports success.
-            SourceProjetServeur? sourceASupprimer = Sources.FirstOrDefault(s => s.NomProjet == nomProjet);
+            SourceProjetServeur? sourceASupprimer = Sources.FirstOrDefault(s => s.Nom == nomProjet);
             if (sourceASupprimer != null)
             {
                 Sources.Remove(sourceASupprimer);
@@ -234,7 +234,7 @@ namespace MyKernel.Server
             {
                 // Sources are always read from the MySystem configuration file, whatever product
                 // this manager was built for.
-                RetourAvecErreur<IEnumerable<GroupePersistantDico>> retourSources = (new PersistanceConfigurationFichier(EnumProduit.MySystem)).ChargerSourcesPourMigration();
+                RetourAvecErreur<IEnumerable<GroupePersistantDico>> retourSources = (new PersistanceConfigurationFichier(EnumProduit.Server)).ChargerSourcesPourMigration();
 
                 (List<CompteDTO> comptes, _, _, _) = persistance.GetComptes();
 

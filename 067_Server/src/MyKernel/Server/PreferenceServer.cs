@@ -16,7 +16,7 @@ using System.IO;
 namespace MyKernel.Server;
 
 [ClasseAutomatized(Cle = "Server", HasPostCharger = true, IsCopyable = false)]
-public sealed class PreferenceServer : IEnregistrable
+public sealed partial class PreferenceServer : IEnregistrable
 {
     #region properties
 

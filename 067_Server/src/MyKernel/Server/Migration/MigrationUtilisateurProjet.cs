@@ -21,14 +21,14 @@ namespace MyKernel.Server.Migration
         /// </summary>
         public static RetourAvecErreur<(ProjetAdministrator Projet, ConfigurationMySystemLocal ConfigurationLocal)> ProcessusMigration(string projectPath, int idAccount)
         {
-            var configProject = new ConfigurationMySystemLocal(projectPath, EnumProduit.Dashboard);
+            var configProject = new ConfigurationMySystemLocal(projectPath, EnumProduit.Administrator);
             var sourceProjet = new SourceProjetServeur(configProject, configProject.NomProjet);
             var persistanceMySystemClientProgramation = (PersistanceMySystemClientProgramation) sourceProjet.PersistanceProjet.GetPersistance();
             // The finally block disconnects the project on every path, including each early
             // failure return below.
             try
             {
-                var projetRetour = sourceProjet.PersistanceProjet.CreerProjet(new ProjetAdministrator(EnumProduit.Dashboard));
+                var projetRetour = sourceProjet.PersistanceProjet.CreerProjet(new ProjetAdministrator(EnumProduit.Administrator));
                 if (!projetRetour.IsOperationReussie)
                 {
                     return projetRetour.ToRetour<(ProjetAdministrator Projet, ConfigurationMySystemLocal ConfigurationLocal)>();
@@ -94,10 +94,9 @@ namespace MyKernel.Server.Migration
             MatchSidUtilisateurLicence(utilisateurLicenceRetour.Retour.Item1, gestionUtilisateurs.Utilisateurs);
             MatchSidUtilisateurLicence(utilisateurLicenceRetour.Retour.Item1, gestionUtilisateurs.Utilisateurs, utilisateurLicenceRetour.Retour.Item2);
             FindAndMatchGroupAdmin(gestionUtilisateurs);
-            // Only accounts flagged IsNewUser are sent to the licence server. Changes to existing
-            // licence accounts made during matching are not part of this call.
+            // Only the licence accounts that the matching changed are sent to the licence server.
             var saveresult = persistanceLicence.EnregistrerUtilisateurLicenceMigred(
-                utilisateurLicenceRetour.Retour.Item1.Where(u => u.IsNewUser)
+                utilisateurLicenceRetour.Retour.Item1.Where(u => u.IsDirty)
                     .ToList());
             if (!saveresult.IsOperationReussie)
             {
@@ -270,7 +269,7 @@ namespace MyKernel.Server.Migration
         /// </summary>
         private static void FindAndMatchGroupAdmin(GestionUtilisateurs gestionUtilisateurs)
         {
-            var admin = gestionUtilisateurs.Utilisateurs.FirstOrDefault(u => u.IsAdmin);
+            var admin = gestionUtilisateurs.Utilisateurs.FirstOrDefault(u => gestionUtilisateurs.IsUtilisateurAdmin(u));
             if (admin != null && !gestionUtilisateurs.GroupeAdmin.Contains(admin))
             {
                 gestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeAdmin(admin);
