@@ -12,3 +12,12 @@ public static class Constants
     public const string KEY_USERNAME_HOST_TEXT = "UserNameHost";
     public const string KEY_PASSWORD_HOST_TEXT = "PasswordHost";
 }
+
+/// <summary>
+/// The product key of the kernel's edition version, which StarterHelper sets apart from the commercial keys. Its value
+/// is not in the code: the key stays unset, so no commercial key is taken for it.
+/// </summary>
+public static class MyKernelVersionHelper
+{
+    public static string EversionType { get; } = null;
+}

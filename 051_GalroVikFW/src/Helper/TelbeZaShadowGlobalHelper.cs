@@ -22,5 +22,11 @@ namespace GalroVik.FW.Helper
         public static string GetCheminAppDataUser() => Path.Combine(DossierShadow, "User");
 
         public static string GetCheminAppDataMachineRacine() => Path.Combine(DossierShadow, "Machine");
+
+        /// <summary>The shadow copy of a project: the folder of its name under the shadow's projects.</summary>
+        public static string GetCheminProjetProjetShadow(string nomProjet) => Path.Combine(DossierShadow, "Projects", nomProjet);
+
+        /// <summary>A project has a shadow copy when that folder exists.</summary>
+        public static bool IsProjetShadow(string cheminProjet) => Directory.Exists(cheminProjet);
     }
 }

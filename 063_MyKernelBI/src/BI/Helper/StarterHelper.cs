@@ -65,9 +65,9 @@ public static class StarterHelper
     /// </summary>
     public static bool CanAjouterModeleToModeleIntermediaireStarter(IEnumerable<ItemProjetBase> modeleTablesSimples, IEnumerable<ItemProjetBase> selectedModeles)
     {
-        var parents = modeleTablesSimples.Select(ItemProjetHelper.FirstProduitExcludeOwnRoot).Distinct().ToList();
+        var parents = modeleTablesSimples.Select(FirstProduitExcludeOwnRoot).Distinct().ToList();
 
-        var selectedParents = selectedModeles.Select(ItemProjetHelper.FirstProduitExcludeOwnRoot).Distinct().ToList();
+        var selectedParents = selectedModeles.Select(FirstProduitExcludeOwnRoot).Distinct().ToList();
         parents.RemoveAll(i => i.IsInIgnoreCase(fks));
         selectedParents.RemoveAll(i => i.IsInIgnoreCase(fks));
 
@@ -86,7 +86,7 @@ public static class StarterHelper
 
     public static bool CanAjouterModeleToModeleIntermediaireStarter(IEnumerable<ItemProjetBase> modeleTablesSimples, ItemProjetBase selectedModeles)
     {
-        var parents = modeleTablesSimples.Select(ItemProjetHelper.FirstProduitExcludeOwnRoot).Distinct().ToList();
+        var parents = modeleTablesSimples.Select(FirstProduitExcludeOwnRoot).Distinct().ToList();
 
         var selectedParent = FirstProduitExcludeOwnRoot(selectedModeles);
         parents.RemoveAll(i => i.IsInIgnoreCase(fks));
