@@ -52,7 +52,7 @@ namespace MyBuilder.BI.BI.Classe
             // The user's own filters and those of each group are prepared before the visibility
             // check, so their deferred fields and formula text are loaded when permissions are
             // evaluated.
-            var filtreUtilisateurWhere = from IFiltre filtre in UtilisateurLogged.FiltreWhere.Enumerer()
+            var filtreUtilisateurWhere = from FiltreBase filtre in UtilisateurLogged.FiltreWhere.Enumerer()
                 where filtre is FiltreUtilisateur
                 select filtre;
             foreach (var filtreU in filtreUtilisateurWhere)
@@ -66,7 +66,7 @@ namespace MyBuilder.BI.BI.Classe
             // membership can also restrict fields.
             foreach (var utilisateurGroupe in PersistanceProjet.Projet.GestionUtilisateurs.GetGroupesDeUtilisateur(UtilisateurLogged))
             {
-                var filtreUtilisateurWhereGroupe = from IFiltre filtre in utilisateurGroupe.FiltreWhere.Enumerer()
+                var filtreUtilisateurWhereGroupe = from FiltreBase filtre in utilisateurGroupe.FiltreWhere.Enumerer()
                     where filtre is FiltreUtilisateur
                     select filtre;
                 foreach (var filtreG in filtreUtilisateurWhereGroupe)
@@ -103,7 +103,7 @@ namespace MyBuilder.BI.BI.Classe
                 PersistanceProjet.Projet.DossierPublies.Sort((x, y) => x.Ordre.CompareTo(y.Ordre));
                 // Translation on project creation runs only for the MyBuilder product and only
                 // when a language id is set; otherwise names stay untranslated.
-                if (Produit == EnumProduit.MyBuilder && !string.IsNullOrEmpty(IdLangue))
+                if (Produit == EnumProduit.Builder && !string.IsNullOrEmpty(IdLangue))
                 {
                     TraductionLangue langue = PersistanceProjet.Projet.InternationalisationProjet.GetByIdentifiant(IdLangue);
                     // An unknown language id is ignored silently and the project is returned as

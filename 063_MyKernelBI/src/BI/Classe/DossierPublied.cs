@@ -126,6 +126,7 @@ public sealed partial class DossierPublied : IDossierPublied
         {
             NomAvantTraduction = groupe.GetProprieteAndRemove(EnumGroupe.NameOrigin);
         }
+        Ordre = groupe.GetProprieteAndRemove(nameof(Ordre), null, 0);
 
         RetourAvecListErreur retourCharger = ChargerModeles(groupe);
         if (!retourCharger.IsOperationReussie)
@@ -138,6 +139,7 @@ public sealed partial class DossierPublied : IDossierPublied
     public void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
     {
         EnregistrerModele(groupe);
+        groupe.AjouterValeur(Ordre, nameof(Ordre), 0);
         // For persistence with an original name, the Name key is written here and again below; the
         // second write carries the untranslated name.
         if ((args == EnumEnregistrerArgs.ExecutionTCPIP || string.IsNullOrEmpty(NomAvantTraduction)))

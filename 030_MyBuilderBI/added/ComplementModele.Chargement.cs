@@ -1,0 +1,12 @@
+using MyPersistance.FW.Persistance.Classe;
+
+namespace MyBuilder.BI.BI.Classe;
+
+public sealed partial class ComplementModele
+{
+    /// <summary>
+    /// Le complément d'une liste persistée (SourceProjetBuilder.AdditionalModels) : créé sans modèle source, la
+    /// liste le charge ensuite depuis son groupe.
+    /// </summary>
+    internal static ComplementModele Charger(GroupePersistantDico groupe) => new ComplementModele(null);
+}
