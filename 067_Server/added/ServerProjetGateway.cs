@@ -53,13 +53,16 @@ namespace MyKernel.Server
             }
         }
 
-        /// <summary>Ajoute (création) ou met à jour le projet de la source pour le compte donné.</summary>
+        /// <summary>
+        /// Ajoute (création) ou met à jour le projet de la source pour le compte donné ; un compte sans identifiant
+        /// (0, comme une InfoCompte neuve) laisse le projet sans compte.
+        /// </summary>
         public static RetourAvecErreur<SourceProjetServeur> EnregistrerSource(SourceProjetServeur source, InfoCompte infoCompte, bool isCreation)
         {
             try
             {
                 using IPersistanceLicenceSimple persistance = FabriquePersistanceLicence.Fabriquer();
-                ProjectDTO projet = source.LoadDTO(infoCompte?.Id);
+                ProjectDTO projet = source.LoadDTO(infoCompte?.Id > 0 ? infoCompte.Id : null);
                 RetourAvecErreur retour = isCreation ? persistance.EnregistrerSource(projet).ToRetourAvecErreur() : persistance.ModifierSource(projet);
                 return retour.IsOperationReussie ? RetourAvecErreurHelper.Create(source) : retour.ToRetour<SourceProjetServeur>();
             }

@@ -56,6 +56,29 @@ public class ManagerProjetServerTests : IDisposable
     }
 
     [Fact]
+    public void UnProjetAjouteEstServiPuisRetire()
+    {
+        var manager = new ManagerProjetServer(EnumProduit.Server);
+        var configuration = new ConfigurationMySystemLocal(ProjetEnregistre("Achats"), EnumProduit.Server);
+        var ajout = manager.EnregistrerSource(new SourceProjetServeur(configuration, "Achats"), new InfoCompte(), true);
+        Assert.True(ajout.IsOperationReussie, ajout.MessageErreur + ajout.DetailErreur);
+        Assert.Equal("Achats", Assert.Single(new ManagerProjetServer(EnumProduit.Server).Sources).Nom);
+
+        Assert.True(manager.SupprimerSource("Achats").IsOperationReussie);
+
+        Assert.Empty(manager.Sources);
+        Assert.Empty(new ManagerProjetServer(EnumProduit.Server).Sources);
+    }
+
+    [Fact]
+    public void UnReglageEnregistreEstReluAuDemarrageSuivant()
+    {
+        Assert.True(new ManagerProjetServer(EnumProduit.Server).SetPortPourCenter(9443).IsOperationReussie);
+
+        Assert.Equal(9443, new ManagerProjetServer(EnumProduit.Server).ConfigurationServer.PortPourCenter);
+    }
+
+    [Fact]
     public void UnProjetDontLeDossierManqueNEstPasServiEtEstSignale()
     {
         var licences = new PersistanceLicence();
