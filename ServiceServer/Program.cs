@@ -8,18 +8,8 @@ using MyKernel.Server.Log.Service;
 
 // Start of the back end (the "TelbeZa_Analytical_Service" that MyServiceHelper installs):
 // hosts the gRPC services over HTTP/2 on the server preferences' port (PreferenceServer, 9089 by default, the clients'
-// default), plus any port given with --urls.
+// default; TLS with the certificate that ConfigurationsServerSSL names), plus any port given with --urls.
 var builder = WebApplication.CreateBuilder(args);
-var preferences = new MyKernel.Server.PreferenceServer();
-builder.WebHost.ConfigureKestrel((context, kestrel) =>
-{
-    kestrel.ListenAnyIP(preferences.Port, listen => listen.Protocols = HttpProtocols.Http2);
-    foreach (var url in (context.Configuration["urls"] ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries))
-    {
-        var uri = new Uri(url.Replace("*", "0.0.0.0").Replace("+", "0.0.0.0"));
-        kestrel.Listen(System.Net.IPAddress.Parse(uri.Host == "localhost" ? "127.0.0.1" : uri.Host), uri.Port, listen => listen.Protocols = HttpProtocols.Http2);
-    }
-});
 // The clients lift the receive limit (MyGrpcClientHelper); the server takes messages of any size too.
 builder.Services.AddGrpc(options => options.MaxReceiveMessageSize = null);
 
@@ -38,6 +28,25 @@ FabriquePersistanceLog.Initialiser(() => new PersistanceLog());
 using (var persistanceLicence = FabriquePersistanceLicence.Fabriquer())
     OuvrirOuArreter(persistanceLicence.VerifierEtatBase());
 OuvrirOuArreter(FabriquePersistanceLog.Fabriquer().VerifierEtatBase(GalroVik.FW.Helper.AppDataHelper.GetCheminAppData(true)));
+
+// The server's project manager on the data folder: its preferences, projects and secondary servers, as the server's own
+// start creates it before it serves (MyServiceHelper.Initialiser).
+var manager = new MyKernel.Server.ManagerProjetServer(EnumProduit.Server);
+var ssl = manager.ConfigurationServer.ConfigurationsSSL;
+builder.WebHost.ConfigureKestrel((context, kestrel) =>
+{
+    kestrel.ListenAnyIP(manager.ConfigurationServer.Port, listen =>
+    {
+        listen.Protocols = HttpProtocols.Http2;
+        if (ssl.IsSSL)
+            listen.UseHttps(MyKernel.BI.Helper.MyStoreCertificateReader.GetSafeCertificate(System.Security.Cryptography.X509Certificates.X509FindType.FindBySubjectDistinguishedName, () => ssl.SujetCertificat, ssl.Magasin, System.Security.Cryptography.X509Certificates.StoreLocation.LocalMachine, false).Retour);
+    });
+    foreach (var url in (context.Configuration["urls"] ?? string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries))
+    {
+        var uri = new Uri(url.Replace("*", "0.0.0.0").Replace("+", "0.0.0.0"));
+        kestrel.Listen(System.Net.IPAddress.Parse(uri.Host == "localhost" ? "127.0.0.1" : uri.Host), uri.Port, listen => listen.Protocols = HttpProtocols.Http2);
+    }
+});
 
 // Identity providers, as 082's ProgramHelper registers them.
 MyActiveDirectory.FW.Classe.IdentityProviderActiveDirectory.InitialiserActiveDirectory();
