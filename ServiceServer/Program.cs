@@ -45,11 +45,21 @@ MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureActiveDirectory.Initialise
 MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureB2C.InitialiserAzureB2C();
 MyIdentityProvider.FW.Classe.IdentityProviderAucun.InitialiserAucun();
 
+// The list of the projects that the server serves, for the services that name one (it starts empty: 067's
+// ManagerProjetServer, which loads the sources, is out of the build), and the Center store of each project,
+// as 082's MyServiceHelper and ProgramHelper set them up.
+MyServer.Service.ServiceProjetsServeur.InitialiserSingleton(preferences.Port, preferences, []);
+MyPersistanceCenter.Interface.FabriquePersistanceCenter.InitialiserServeur(c => new MyPersistanceCenter.Server.PersistanceCenter(c));
+
 var app = builder.Build();
 app.MapGrpcService<ServiceIdentityProviderServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceCompte.ServiceCompteServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceUtilisateurLicenceServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceTokenGraphRecuperation.ServiceTokenGraphRecuperationServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceStreaming.ServiceStreamingServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceRepartition.ServiceRepartitionServeur>();
+app.MapGrpcService<MyServer.RPC.CommentaireReportCache.ServiceCommentaireReportCacheServeur>();
+app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

@@ -5,3 +5,4 @@ namespace Compte.RPC { }
 namespace GalroVik.FW.Extension.Extension { }
 namespace MyIdentity.RPC.Server.Interfaces { }
 namespace MyIdentity.Server.Service.Serialisation { }
+namespace GalroVik.RPC.Server.Converters { }

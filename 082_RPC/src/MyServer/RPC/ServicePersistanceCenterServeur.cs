@@ -13,7 +13,7 @@ using MyServer.Service;
 
 namespace MyServer.RPC
 {
-    public sealed class ServicePersistanceCenterServeur : PersistanceCenterServiceBase
+    public sealed class ServicePersistanceCenterServeur : PersistanceCenterService.PersistanceCenterServiceBase
     {
         #region Contructeur
         public ServicePersistanceCenterServeur()
@@ -110,7 +110,7 @@ namespace MyServer.RPC
         {
             try
             {
-                var retourAvecErreur = EntryFilters.GetServicePersistanceCenter(context).GetDistributionsByUserLogin(request.Login, request.IdUserLicence);
+                var retourAvecErreur = EntryFilters.GetServicePersistanceCenter(context).GetDistributionsByUserLogin(request.Login, request.IdUserLicence.ToString());
 
                 if (!retourAvecErreur.TryGetRetour(out List<DistributionExecutionDTO>? listListDistributionExecution)) return Task.FromResult(new GetDistributionsByUserLoginResponse() { Erreur = retourAvecErreur.ToProto() });
 
@@ -180,17 +180,17 @@ namespace MyServer.RPC
         }
         public override Task<GetFavoritesResponse> GetFavoris(GetFavoritesRequest request, ServerCallContext context)
         {
-            IEnumerable<string> result = EntryFilters.GetServicePersistanceCenter(context).GetFavoris(request.UtilisateurCenter.Login, request.UtilisateurCenter.IdUserLicence);
+            IEnumerable<string> result = EntryFilters.GetServicePersistanceCenter(context).GetFavoris(request.UtilisateurCenter.Login, request.UtilisateurCenter.IdUserLicence.ToString());
             return Task.FromResult(new GetFavoritesResponse { ElementsIds = { result } });
         }
         public override Task<Empty> AjouterFavori(FavoritProto request, ServerCallContext context)
         {
-            EntryFilters.GetServicePersistanceCenter(context).AjouterFavori(request.ElementId, request.UtilisateurCenter.Login, request.UtilisateurCenter.IdUserLicence);
+            EntryFilters.GetServicePersistanceCenter(context).AjouterFavori(request.ElementId, request.UtilisateurCenter.Login, request.UtilisateurCenter.IdUserLicence.ToString());
             return Task.FromResult(new Empty());
         }
         public override Task<Empty> SupprimerFavori(FavoritProto request, ServerCallContext context)
         {
-            EntryFilters.GetServicePersistanceCenter(context).SupprimerFavori(request.ElementId, request.UtilisateurCenter.Login, request.UtilisateurCenter.IdUserLicence);
+            EntryFilters.GetServicePersistanceCenter(context).SupprimerFavori(request.ElementId, request.UtilisateurCenter.Login, request.UtilisateurCenter.IdUserLicence.ToString());
             return Task.FromResult(new Empty());
         }
         #endregion

@@ -30,12 +30,9 @@ namespace MyServer.RPC.CommentaireReportCache
                 if(string.IsNullOrEmpty(commentaire))
                 {
                     RetourAvecErreur<string> retour = new(
-                    sansRetour: string.Empty,
-                    retour: false,
-                    messageErreur: Traduction.rs_LeCommentaireNestPasRetrouveVeuillezRelancer,
-                    exception: null,
-                    afficherErreur: false,
-                    messageComplementaire: null);
+                    retour: string.Empty,
+                    isOperationReussie: false,
+                    messageErreur: Traduction.rs_LeCommentaireNestPasRetrouveVeuillezRelancer);
 
                     return Task.FromResult(new RetourStringProto() { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour) });
                 }

@@ -42,7 +42,8 @@ namespace MyServer.RPC.ServiceRepartition
                 var serveur = new ServeurSecondaire();
                 serveur.Charger(serveurPrincipal!.ToGroupePersistantBinaire());
                 var client = new ServiceRepartitionClient(serveur);
-                return Task.FromResult(client.Initialiser().ToRetourAvecErreur().ToProto());
+                // The call back names no main server: the main server keeps its own.
+                return Task.FromResult(client.Initialiser(new ServeurSecondaire()).ToRetourAvecErreur().ToProto());
             }
             catch (Exception ex)
             {

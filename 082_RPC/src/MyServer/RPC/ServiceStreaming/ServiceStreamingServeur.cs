@@ -54,7 +54,7 @@ namespace MyServer.RPC.ServiceStreaming
 				await using var ms = new System.IO.MemoryStream();
 				string nomDossier = string.Empty;
 				string nomFichier = string.Empty;
-				EnumEmplacementFichier emplacement = EnumEmplacementFichier.Local;
+				EnumEmplacementFichier emplacement = EnumEmplacementFichier.ConfigurationLocale;
 
 				await foreach (var item in requestStream.ReadAllAsync())
 				{
