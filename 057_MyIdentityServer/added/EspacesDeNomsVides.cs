@@ -27,3 +27,10 @@ namespace MyTranslation.FW.Web.Interface { }
 namespace MyIdentity.Server.ServicePersistanceTable { }
 namespace MyIdentityProvider.Abstraction.Helper { }
 namespace MyIdentityProvider.BI.Service.Identity.Message { }
+// Namespaces that Serialisation.cs imports and from which it uses no type.
+namespace MyException.FW.Enum { }
+namespace MyIdentity.BI.Static.Interface { }
+namespace GalroVik.FW.Service.Interface { }
+namespace MyIdentity.BI.Interceptor { }
+namespace MyIdentity.BI.Menu { }
+namespace MyIdentity.BI.Enum { }

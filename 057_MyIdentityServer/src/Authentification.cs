@@ -121,7 +121,7 @@ namespace MyIdentity.Server
 
                 if (userResponse.TryGetRetour(out UserLicenceDTO userLicenceDTO))
                 {
-                    if (compte.ConfigurationIdentityProvider.Type != EnumIdentityProviderType.None && userLicenceDTO.IsAD
+                    if (compte.ConfigurationIdentityProvider.Type != EnumIdentityProviderType.Aucun && userLicenceDTO.IsAD
                         && clientService.GetInfoUtilisateurBySid(userLicenceDTO.Sid, false, true, true).TryGetRetour(out infoUserIdentifyProvider))
                     {
                         if (infoUserIdentifyProvider.Nom?.Equals(userLicenceDTO.Nom, StringComparison.Ordinal) == false ||
@@ -162,29 +162,29 @@ namespace MyIdentity.Server
                     if (userLicenceDTO.IsLocked)
                     {
                         JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurLicenceBloqued, jeton, string.Empty);
-                        return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((null, false, EnumErreurLicence.UserLocked, null), false, null, null, false, null);
+                        return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((null, false, EnumErreurLicence.LicenceBloqued, null), false, null, null, false, null);
                     }
                     if (!userLicenceDTO.IsActive)
                     {
                         JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurLicenceInactive, jeton, string.Empty);
-                        return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((null, false, EnumErreurLicence.InactifToken, infoUserIdentifyProvider), false, null, null, false, null);
+                        return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((null, false, EnumErreurLicence.LicenceInactive, infoUserIdentifyProvider), false, null, null, false, null);
                     }
 
-                    return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((userResponse.Retour, false, EnumErreurLicence.None, infoUserIdentifyProvider), true, null, null, false, null);
+                    return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((userResponse.Retour, false, EnumErreurLicence.Reussie, infoUserIdentifyProvider), true, null, null, false, null);
                 }
 
-                if (compte.ConfigurationIdentityProvider.Type == EnumIdentityProviderType.None || !compte.IsSynchroAuto)
+                if (compte.ConfigurationIdentityProvider.Type == EnumIdentityProviderType.Aucun || !compte.IsSynchroAuto)
                 {
-                    return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((null, false, EnumErreurLicence.CompteInconnu, null), false, null, null, false, null);
+                    return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((null, false, EnumErreurLicence.CompteIncorrect, null), false, null, null, false, null);
                 }
 
                 if (!clientService.GetInfoUtilisateurByLogin(login, true, true).TryGetRetour(out infoUserIdentifyProvider) || string.IsNullOrEmpty(infoUserIdentifyProvider.Sid))
                 {
-                    return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((null, false, EnumErreurLicence.UnknownToken, infoUserIdentifyProvider), false, null, null, false, null);
+                    return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((null, false, EnumErreurLicence.LoginInconnu, infoUserIdentifyProvider), false, null, null, false, null);
                 }
                 else if (!infoUserIdentifyProvider.IsActif)
                 {
-                    return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((null, false, EnumErreurLicence.InactifToken, infoUserIdentifyProvider), false, null, null, false, null);
+                    return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((null, false, EnumErreurLicence.LicenceInactive, infoUserIdentifyProvider), false, null, null, false, null);
                 }
 
                 UserLicenceDTO licence = new UserLicenceDTO();
@@ -199,7 +199,7 @@ namespace MyIdentity.Server
                 licence.IsLocked = false;
 
                 //utilisateur actif dans l'AD et n'a pas déjà une license
-                return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((licence, true, EnumErreurLicence.None, infoUserIdentifyProvider), true, null, null, false, null);
+                return new RetourAvecErreur<(UserLicenceDTO?, bool, EnumErreurLicence, InfoUtilisateurIdentityProvider?)>((licence, true, EnumErreurLicence.Reussie, infoUserIdentifyProvider), true, null, null, false, null);
             }
             finally
             {
@@ -217,7 +217,7 @@ namespace MyIdentity.Server
                 RetourAvecErreur<InfoCompteDTO> retour = GetCompteByName(compte);
                 if (!retour.IsOperationReussie)
                 {
-                    return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.CompteInconnu, null));
+                    return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.CompteIncorrect, null));
                 }
                 Jeton = jeton;
                 InfoCompte = retour.Retour;
@@ -227,11 +227,11 @@ namespace MyIdentity.Server
                     RetourAvecErreur<int> retourCountProject = GetNombreProjets(InfoCompte, _LicenceAuthentification);
                     if (!retourCountProject.IsOperationReussie)
                     {
-                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.ErreurTechnique, null));
+                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.Exception, null));
                     }
                     else if (retourCountProject.Retour > 1)
                     {
-                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.ErreurMaxProject, null));//A déjà trop de projet
+                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.LimiteProjetsDepassee, null));//A déjà trop de projet
                     }
                 }
 
@@ -265,11 +265,11 @@ namespace MyIdentity.Server
                             if (!verificationMotDePasse.IsIdentityProviderAccessible)
                             {
                                 JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurAccesDomaine, Jeton, string.Empty);
-                                return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.IdentityProviderInaccessible, null));
+                                return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.IdpNonAccessible, null));
                             }
 
                             JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurMauvaisMotDePasse, Jeton, string.Empty);
-                            return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.BadCredential, null));
+                            return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.LoginMdpIncorrect, null));
                         }
                     }
                     finally
@@ -299,14 +299,14 @@ namespace MyIdentity.Server
                         RetourAvecErreur<UserLicenceDTO> userLicenceResponse = _LicenceAuthentification.AjouterUtilisateur(userAjouter);
                         if (!userLicenceResponse.IsOperationReussie)
                         {
-                            return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.CleLicence, null));
+                            return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.PasDeCleLicence, null));
                         }
 
                         userLicence.Id = userLicenceResponse.Retour.Id;
 
                         if (!clientService.GetInfoUtilisateurBySid(userLicence.Sid, true, true, true).TryGetRetour(out infoUserIdentifyProvider))
                         {
-                            return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.IdentityProviderInaccessible, null));
+                            return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.IdpNonAccessible, null));
                         }
                     }
                     finally
@@ -315,19 +315,19 @@ namespace MyIdentity.Server
                         EnumLogHelper.Ecrire(EnumJournalDiagnostic.Authentification, () => $"cu-{chronoAjoutUtilisateur.ElapsedMilliseconds}ms");
                     }
                 }
-                if (InfoCompte.ConfigurationIdentityProvider.Type != EnumIdentityProviderType.None && InfoCompte.IsSynchroAuto && userLicence.IsAD)
+                if (InfoCompte.ConfigurationIdentityProvider.Type != EnumIdentityProviderType.Aucun && InfoCompte.IsSynchroAuto && userLicence.IsAD)
                 {
                     #region Synchro Groupes
                     var retourGetGroupesAd = _LicenceAuthentification.GetGroupsADByAccountId(InfoCompte.Id);
                     if (!retourGetGroupesAd.IsOperationReussie)
                     {
-                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.ErreurTechnique, null));
+                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.Exception, null));
                     }
 
                     var retourGetGroupesUser = _LicenceAuthentification.GetGroupsByUserId(userLicence.Id);
                     if (!retourGetGroupesUser.IsOperationReussie)
                     {
-                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.ErreurTechnique, null));
+                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.Exception, null));
                     }
 
                     foreach (GroupeLicenceDTO groupe in retourGetGroupesAd.Retour)
@@ -364,7 +364,7 @@ namespace MyIdentity.Server
 
                     if (!retourGetCategoriesCompte.IsOperationReussie)
                     {
-                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.ErreurTechnique, null));
+                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.Exception, null));
                     }
 
                     var listeCategorie = retourGetCategoriesCompte.Retour.Select(p => new CategorieSysteme(p)).ToList();
@@ -390,7 +390,7 @@ namespace MyIdentity.Server
 
                             if (!retourGetLicenceData.IsOperationReussie)
                             {
-                                return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.RegisterKeyConnexion, null));
+                                return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.ServeurLicenceInaccessible, null));
                             }
 
                             var retourGetIsNFR = _LicenceAuthentification.GetIsNFR();
@@ -452,12 +452,12 @@ namespace MyIdentity.Server
                     if (userLicence.IsLocked || !userLicence.IsActive)
                     {
                         JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurLicenceBloqued, Jeton, string.Empty);
-                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.UserLocked, null));
+                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.LicenceBloqued, null));
                     }
                     if (!IsLicenceLibre(Licence, Jeton))
                     {
                         JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurLicenceDejaUtilised, Jeton, string.Empty);
-                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.UserDejaConnecter, null));
+                        return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.LicenceDejaUtilised, null));
                     }
                 }
                 finally
@@ -487,7 +487,7 @@ namespace MyIdentity.Server
                         else if (!retourViewer.Retour)
                         {
                             JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurTouteSessionsOccuped, Jeton, string.Empty);
-                            return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.NbUserConnexions, null));
+                            return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.TouteSessionOccupe, null));
                         }
                     }
                     finally
@@ -512,7 +512,7 @@ namespace MyIdentity.Server
                         if (!string.Equals(serverMajorVersion, majorVersion, StringComparison.OrdinalIgnoreCase))
                         {
                             JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurProblemeVersionServeur, Jeton, string.Empty);
-                            return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.VersionServeurIncompatible, null));
+                            return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.ErreurVersionServeur, null));
                         }
 
                         VerifierLicenceLocatives(Licence.Licences, userLicence.Id);
@@ -523,7 +523,7 @@ namespace MyIdentity.Server
                         EnumLogHelper.Ecrire(EnumJournalDiagnostic.Authentification, () => $"cv-{chronoVersion.ElapsedMilliseconds}ms");
                     }
                     JournaliserActivite(EnumTypeActivite.LicenceConnexionOk, Jeton, string.Empty);
-                    return RetourAvecErreurHelper.Create(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.None, Licence));
+                    return RetourAvecErreurHelper.Create(Tuple.Create<EnumErreurLicence, AuthUserDTO?>(EnumErreurLicence.Reussie, Licence));
                 }
             }
             finally
@@ -593,11 +593,11 @@ namespace MyIdentity.Server
 
                 if (resteLocation < TimeSpan.Zero)
                 {
-                    locatif.EtatLicence = EnumErreurLicenceLocatives.Expired;
+                    locatif.EtatLicence = EnumErreurLicenceLocatives.LocationExpire;
                 }
                 else if (resteLocation < TimeSpan.FromDays(7))
                 {
-                    locatif.EtatLicence = EnumErreurLicenceLocatives.WillBeExpireSoon;
+                    locatif.EtatLicence = EnumErreurLicenceLocatives.LocationMoins7Jours;
                     locatif.ErreurLicence = string.Format(Traduction.rs_LocatifExpireNJours, resteLocation!.Value.Days);
                 }
             }
@@ -606,12 +606,12 @@ namespace MyIdentity.Server
                 TimeSpan? resteOfflineInitiale = DateTime.Today - locatif.DateDebutOffline;
                 if (resteOfflineInitiale > TimeSpan.FromDays(10))
                 {
-                    locatif.EtatLicence = EnumErreurLicenceLocatives.OfflineExpired;
+                    locatif.EtatLicence = EnumErreurLicenceLocatives.OfflinePlus10Jours;
                     locatif.ErreurLicence = messageErreur;
                 }
                 else
                 {
-                    locatif.EtatLicence = EnumErreurLicenceLocatives.Offline;
+                    locatif.EtatLicence = EnumErreurLicenceLocatives.OfflineMoins10Jours;
                     string testErreur = string.Format(
                         Traduction.rs_OfflineLocatifEnCours,
                         Editeur.GetNomProduit(EnumProduit.Creoview, true, EnumGamme.Affiche),
@@ -675,7 +675,7 @@ namespace MyIdentity.Server
                 if (user.EndEvaluationDate.HasValue && !(user.EndEvaluationDate > DateTime.Now))
                 {
                     JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurPasDeCleLicence, jeton, string.Empty);
-                    return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.CleLicence, null));
+                    return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.PasDeCleLicence, null));
                 }
 
                 RetourAvecErreur<List<GroupeLicenceDTO>> retourGetGroupes = _LicenceAuthentification.GetGroupsByUserId(user.Id);
@@ -689,7 +689,7 @@ namespace MyIdentity.Server
                 if (!filtrageGroupes.Any())
                 {
                     JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurPasDeCleLicence, jeton, string.Empty);
-                    return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.CleLicence, null));
+                    return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.PasDeCleLicence, null));
                 }
 
                 List<AuthLicenceDTO> liste = new List<AuthLicenceDTO>();
@@ -698,13 +698,13 @@ namespace MyIdentity.Server
                     liste.Add(new AuthLicenceDTO(-1, null, null, false, null, DateTime.Now, user.EndEvaluationDate, c.Type, c.Inside, c.CleEditeurInside, c.NomEditeurInside));
                 }
 
-                return RetourAvecErreurHelper.Create(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.None, liste));
+                return RetourAvecErreurHelper.Create(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.Reussie, liste));
             }
 
             if (!isAuthorizedForViewer && filtrageLicences.All(p => p.EtatDevis == EnumEtatDevis.Verrouille))
             {
                 JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurPasDeCleLicence, jeton, string.Empty);
-                return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.LicenseLocked, null));
+                return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.LicenceBloqued, null));
             }
 
             {
@@ -716,10 +716,10 @@ namespace MyIdentity.Server
                 if (!retourAvecErreur.Retour)
                 {
                     JournaliserActivite(EnumTypeActivite.LicenceConnexionErreurPasDeCleLicence, jeton, string.Empty);
-                    return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.CleLicence, null));
+                    return RetourAvecErreurHelper.CreateAvecErreur(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.PasDeCleLicence, null));
                 }
 
-                return RetourAvecErreurHelper.Create(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.None, filtrageLicences));
+                return RetourAvecErreurHelper.Create(Tuple.Create<EnumErreurLicence, List<AuthLicenceDTO>?>(EnumErreurLicence.Reussie, filtrageLicences));
             }
         }
 
@@ -943,7 +943,7 @@ namespace MyIdentity.Server
 
         private RetourAvecErreurIdentityProvider<bool> VerifierMotDePasse(UserLicenceDTO user, string clearPassword, InfoCompteDTO compte, string login)
         {
-            if (compte.ConfigurationIdentityProvider.Type != EnumIdentityProviderType.None && user.IsAD)
+            if (compte.ConfigurationIdentityProvider.Type != EnumIdentityProviderType.Aucun && user.IsAD)
             {
                 if (!GetServiceIdentityProviderClient(InfoCompte.Nom).TryGetRetour(out ServiceIdentityProviderClient clientService))
                 {
@@ -1124,7 +1124,7 @@ namespace MyIdentity.Server
 
                     foreach (InfoUtilisateurIdentityProvider userIdentifyProvider in infoUsers)
                     {
-                        UserLicenceDTO? userLicenceDTO = groupeLicenceDTO.Users.FirstOrDefault(p => p.Id == userIdentifyProvider.Id);
+                        UserLicenceDTO? userLicenceDTO = groupeLicenceDTO.Users.FirstOrDefault(p => string.Equals(p.Sid, userIdentifyProvider.Sid, StringComparison.Ordinal));
                         if (userLicenceDTO is not null)//Synchroniser ce dont on a besoin
                         {
                             UserDTO userDTO = new UserDTO()
@@ -1236,6 +1236,86 @@ namespace MyIdentity.Server
             {
                 Journal.EcrireException(ex);
                 return new RetourAvecErreur<List<string>>(ex);
+            }
+        }
+
+        public RetourAvecErreur TesterCreerProjetDistant()
+        {
+            return RetourAvecErreur.OperationReussie;
+        }
+
+        /// <summary>
+        /// Adds the given users to the project's users and to its administrators' group, under the login's case
+        /// that the licence store holds, and saves them in the project.
+        /// </summary>
+        public RetourAvecErreur DefinirAdminsProjet(string nomProjet, List<UserLicenceDTO> admins, int accountId)
+        {
+            try
+            {
+                RetourAvecErreur<List<ProjectDTO>> retourGetProject = _LicenceAuthentification.GetProjectsByAccount(accountId);
+                if (!retourGetProject.IsOperationReussie)
+                {
+                    return retourGetProject;
+                }
+                ProjectDTO? project = retourGetProject.Retour.FirstOrDefault(p => string.Equals(p.Nom, nomProjet, StringComparison.OrdinalIgnoreCase));
+                if (project is null)
+                {
+                    return new RetourAvecErreur(false, nomProjet);
+                }
+
+                ConfigurationMySystemLocal config = new ConfigurationMySystemLocal(EnumProduit.Creoview);
+                config.SetCheminMySystem(project.Path);
+                config.NomProjet = project.Nom;
+                RetourAvecErreur<CompteDTO> retourGetCompteLight = _LicenceAuthentification.GetCompteLightById(accountId);
+                if (!retourGetCompteLight.TryGetRetour(out CompteDTO compte))
+                {
+                    return retourGetCompteLight;
+                }
+
+                MyKernel.BI.BI.Classe.InfoCompte infoCompte = new MyKernel.BI.BI.Classe.InfoCompte { Id = compte.Id, CleLicence = compte.CleLicence, Nom = compte.NomCompte, Edition = compte.Edition };
+                InfoCompteHelper.IntegrerConfigurationIdentityProvider(infoCompte, compte.ConfigurationIdentityProvider);
+
+                PersistanceProjetServeur persistance = FabriquePersistanceProjet.Creer(EnumProduit.CreationOption, config, project.Nom, infoCompte);
+                try
+                {
+                    Projet projet = new Projet(EnumProduit.CreationOption);
+                    RetourAvecErreur retourCharger = persistance.GetPersistance().ChargerProjet(projet, true);
+                    if (!retourCharger.IsOperationReussie)
+                    {
+                        return retourCharger;
+                    }
+
+                    persistance.Projet = projet;
+                    persistance.ChargerGroupes(new List<string>(), new List<string>(), true, true, EnumEnregistrerArgs.Defaut);
+                    persistance.ChargerUtilisateursAvecGroupes(new List<string>(), new List<string>(), true, true, false, EnumEnregistrerArgs.Defaut, true);
+                    foreach (UserLicenceDTO admin in admins)
+                    {
+                        Utilisateur? utilisateur = projet.GestionUtilisateurs.Utilisateurs.FirstOrDefault(u => string.Equals(u.Login, admin.Login, StringComparison.OrdinalIgnoreCase));
+                        if (utilisateur is null)
+                        {
+                            utilisateur = new Utilisateur(projet, projet.GestionUtilisateurs, admin.Login);
+                        }
+                        utilisateur.Login = admin.Login;
+                        utilisateur.NomUtilisateur = admin.Nom;
+                        utilisateur.Prenom = admin.Prenom;
+                        utilisateur.Sid = admin.Sid;
+                        utilisateur.Email = admin.Email;
+                        utilisateur.IdUtilisateurLicence = admin.Id;
+                        utilisateur.IsActif = admin.IsActive;
+                        projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeAdmin(utilisateur);
+                    }
+
+                    return ((PersistanceMySystemClientProgramation)persistance.GetPersistance()).EnregistrerUtilisateurs(projet.GestionUtilisateurs, true);
+                }
+                finally
+                {
+                    persistance.Deconnecter(true);
+                }
+            }
+            catch (Exception ex)
+            {
+                Journal.EcrireException(ex);
+                return new RetourAvecErreur(ex);
             }
         }
 

@@ -23,6 +23,12 @@ namespace MyException.FW.Classe
     {
         /// <summary>La valeur retournée</summary>
         public T Resultat => Retour;
+
+        /// <summary>La valeur retournée, ou la valeur par défaut si l'opération a échoué (057 Serialisation)</summary>
+        public T RetourOrDefault => IsOperationReussie ? Retour : default;
+
+        /// <summary>La valeur retournée, ou la valeur par défaut si l'opération a échoué (057 Serialisation)</summary>
+        public T EstOperationReussieOrDefault() => RetourOrDefault;
     }
 
     public partial class RetourAvecListErreur

@@ -19,5 +19,17 @@ namespace GalroVik.FW.Helper
                 return (T)new DataContractJsonSerializer(typeof(T)).ReadObject(flux);
             }
         }
+
+        /// <summary>
+        /// Le texte JSON d'un objet [DataContract], que LireJSon relit.
+        /// </summary>
+        public static string EcrireJSon<T>(T objet)
+        {
+            using (var flux = new MemoryStream())
+            {
+                new DataContractJsonSerializer(typeof(T)).WriteObject(flux, objet);
+                return Encoding.UTF8.GetString(flux.ToArray());
+            }
+        }
     }
 }

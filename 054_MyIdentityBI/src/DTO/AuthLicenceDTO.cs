@@ -100,6 +100,8 @@ namespace MyIdentity.BI.DTO
         public EnumErreurLicenceLocatives EtatLicence { get { return this._EtatLicence; } set { this._EtatLicence = value; } }
         public string ErreurLicence { get { return this._ErreurLicence; } set { this._ErreurLicence = value; } }
         public List<EnumOptionExtension> Options { get { return this._Options; } set { this._Options = value; } }
+        public EnumEtatDevis EtatDevis { get; set; }
+        public bool IsRapportsInside => Inside != EnumInside.Non;
 
         /// <summary>
         /// Exposes the same value as IdLicence under the name required by IAuthLicencePermissions.

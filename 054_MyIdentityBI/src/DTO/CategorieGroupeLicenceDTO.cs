@@ -36,6 +36,8 @@ namespace MyIdentity.BI.DTO
         }
 
         [DataMember(Name = "Inside")]
+        public bool IsRapportsInside => Inside != EnumInside.Non;
+
         public EnumInside Inside 
         { 
             get { return this._Inside; } 

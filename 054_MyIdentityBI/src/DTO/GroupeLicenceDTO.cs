@@ -25,5 +25,9 @@ namespace MyIdentity.BI.DTO
 
         [DataMember(Name = "Categories")]
         public List<CategorieGroupeLicenceDTO> Categories { get => categories; set => categories = value; }
+
+        /// <summary>The store keeps no inactive groups: a group is active unless a caller says otherwise.</summary>
+        [DataMember(Name = "IsActive")]
+        public bool IsActive { get; set; } = true;
     }
 }

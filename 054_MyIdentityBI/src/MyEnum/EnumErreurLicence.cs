@@ -93,5 +93,10 @@ public enum EnumErreurLicence
     /// <summary>
     /// le serveur de licence flexNet est innaccessible
     /// </summary>
-    ServeurLicenceInaccessible
+    ServeurLicenceInaccessible,
+
+    /// <summary>
+    /// La synchronisation de l'utilisateur avec le fournisseur d'identité a échoué (057 Authentification)
+    /// </summary>
+    ErreurSynchronisation
 }

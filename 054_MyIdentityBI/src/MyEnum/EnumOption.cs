@@ -58,7 +58,9 @@ public enum EnumLicence
     GPAO,
     Developpeur,
     DeveloppeurLocation,
-    Utilisateur
+    Utilisateur,
+    // the creation licence that 057's Authentification checks at sign-in
+    Creation
 }
 
 /// <summary>

@@ -25,6 +25,8 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         Aucun,
         // kernel-k-bi: named by MyKernel.BI (063), appended
         Editeur,
-        Standard
+        Standard,
+        // named by 057's Authentification for the product name it shows
+        Affiche
     }
 }

@@ -116,5 +116,12 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         ClientTelbeZa,
         MyStudioPlus,
         ReportingBureau,
+        // the editions that 057's Authentification filters the licences by
+        Creoview,
+        Creation,
+        CreationOption,
+        DesignerExpress,
+        DesignerDeveloper,
+        DesignerPlatform,
     }
 }

@@ -9,7 +9,7 @@ using MyIdentity.BI.Service;
 using MyIdentity.BI.Service.Interface;
 using MyIdentity.BI.Service.Proxy;
 using MyIdentity.BI.Static;
-using MyIdentity.Server.Service.Serialisation.ServiceSerialisation;
+using ServiceSerialisation;
 using MyIdentity.Server.ServicePersistanceLicence;
 using MyIdentityProvider.Abstraction.Classe;
 using MyIdentityProvider.Abstraction.Interface;
@@ -1132,7 +1132,7 @@ namespace MyIdentity.Server.Service.Serialisation
                 // If the member list of a group cannot be read, the whole group is skipped.
                 // Pruning against a failed lookup would otherwise remove every member of the
                 // group.
-                var usersGroupe = serviceIdentityProvider.GetInfosUtilisateursBySidGroupe(groupe.Sid!, configurationIdentityProvider);
+                var usersGroupe = serviceIdentityProvider.GetInfosUtilisateursBySidGroupe(groupe.Sid!, configurationIdentityProvider, false);
                 if (!usersGroupe.IsOperationReussie)
                 {
                     retour.Add(RetourAvecErreurHelper.ToRetourAvecErreur(usersGroupe));

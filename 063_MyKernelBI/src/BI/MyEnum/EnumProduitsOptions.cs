@@ -18,6 +18,16 @@ namespace MyKernel.BI.BI.MyEnum
         CenterCreation,
         CenterEmbedded,
         PaletteProjet,
-        ExtensionManager
+        ExtensionManager,
+        // the options that 057's Authentification reads
+        OptionControleUAC,
+        OptionLicenceNetwork,
+        OptionCreoNote,
+        OptionCreoNoteEnvoiMail,
+        OptionNomProduit,
+        OptionProfilUtilisateur,
+        BiDirection,
+        OptionLiveDB,
+        ActivePeriodExtension
     }
 }
