@@ -33,12 +33,16 @@ namespace MyIdentity.Server
         public static RetourAvecErreur<SortieTraitementLicence> SortieProcessLicenceManuel(string cleTraitement) => new RetourAvecErreur<SortieTraitementLicence>(ServeurLicenceRefus.Message);
         public static bool EstCleTraitementValide(string cleSecrete) => false;
         public static RetourAvecErreur<SortieTraitementLicence> ProcessLicenceSimpleServeur(EntreeTraitementLicenceDTO entree) => Serveur.ProcessLicence(entree);
+        public static RetourAvecErreur<SortieVerifCleProduitExtensions> VerifierCleProduit(string cleProduit) => new RetourAvecErreur<SortieVerifCleProduitExtensions>(ServeurLicenceRefus.Message);
+        public static RetourAvecErreur<SortieCheckExtensionExport> ExporterInfosExtension(EntreeCheckExtensionExport export) => new RetourAvecErreur<SortieCheckExtensionExport>(ServeurLicenceRefus.Message);
     }
 
     public static class ServiceProxyFactory
     {
         /// <summary>A proxy whose every call fails as an unreachable licensing server does.</summary>
         public static ProfilPortType Fabriquer(ConfigurationProxy configurationProxy) => DispatchProxy.Create<ProfilPortType, ProxyRefus>();
+
+        public static ProfilPortType GetNew(ConfigurationProxy? configurationProxy) => Fabriquer(configurationProxy ?? default);
 
         public class ProxyRefus : DispatchProxy
         {

@@ -502,7 +502,7 @@ namespace MyIdentity.Server
                     chronoVersion.Start();
                     try
                     {
-                        RetourAvecErreur<Version> retourVersion = AsyncHelper.CallAndWait(() => GetServiceVersionIncompatibleAsync(Jeton.Produit));
+                        RetourAvecErreur<Version> retourVersion = AsyncHelper.CallAndWait(() => _LicenceAuthentification.GetVersionServeur());
                         if (!retourVersion.IsOperationReussie)
                         {
                             return retourVersion.ToRetour<Tuple<EnumErreurLicence, AuthUserDTO?>>();
@@ -534,7 +534,7 @@ namespace MyIdentity.Server
 
         private void VerifierLicence(ILocatif userLicenceLocative)
         {
-            AsyncHelper.CallAndWait(() => _LicenceAuthentification.ModifierExtensionsAsync(new List<ExtensionDTO> { (ExtensionDTO)userLicenceLocative }));
+            _LicenceAuthentification.ModifierExtensions(new List<ExtensionDTO> { (ExtensionDTO)userLicenceLocative });
         }
 
         public void VerifierLicenceLocatives(List<AuthLicenceDTO> licences, int useId)
@@ -1219,7 +1219,7 @@ namespace MyIdentity.Server
                         {
                             persistance.ChargerUtilisateursAvecGroupes(new List<string>(), new List<string> { groupeAdmin.Identifiant }, true, true, false, EnumEnregistrerArgs.Defaut, true);
                         }
-                        if (groupeAdmin is null || !groupeAdmin.Utilisateurs.Any(p => !p.IsLocked))
+                        if (groupeAdmin is null || !groupeAdmin.Utilisateurs.Any(p => p.IsActif))
                         {
                             projetSansAdmin.Add(project.Nom);
                         }
@@ -1257,11 +1257,12 @@ namespace MyIdentity.Server
                 {
                     return retourGetProject;
                 }
-                ProjectDTO? project = retourGetProject.Retour.FirstOrDefault(p => string.Equals(p.Nom, nomProjet, StringComparison.OrdinalIgnoreCase));
-                if (project is null)
+                int indexProjet = retourGetProject.Retour.FindIndex(p => string.Equals(p.Nom, nomProjet, StringComparison.OrdinalIgnoreCase));
+                if (indexProjet < 0)
                 {
                     return new RetourAvecErreur(false, nomProjet);
                 }
+                ProjectDTO project = retourGetProject.Retour[indexProjet];
 
                 ConfigurationMySystemLocal config = new ConfigurationMySystemLocal(EnumProduit.Creoview);
                 config.SetCheminMySystem(project.Path);
@@ -1305,7 +1306,7 @@ namespace MyIdentity.Server
                         projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeAdmin(utilisateur);
                     }
 
-                    return ((PersistanceMySystemClientProgramation)persistance.GetPersistance()).EnregistrerUtilisateurs(projet.GestionUtilisateurs, true);
+                    return ((MyKernel.BI.Persistance.Classe.PersistanceMySystemClientProgramation)persistance.GetPersistance()).EnregistrerUtilisateurs(projet.GestionUtilisateurs, true);
                 }
                 finally
                 {

@@ -38,6 +38,10 @@ public sealed class CategorieSysteme : IEquatable<CategorieSysteme>
     /// <param name="inside">Le type Inside de licence</param>
     /// <param name="insideEditorKey">Uniquement pour les licences Inside, sinon null. La clé Inside pour lui permettre de se connecter à FireBi</param>
     /// <param name="insideEditorName">Uniquement pour les licences Inside, sinon null. Le nom du groupe de la licence Inside</param>
+    /// <summary>La catégorie d'un compte telle que le magasin des licences la rend (057 Authentification)</summary>
+    public CategorieSysteme(MyIdentity.BI.DTO.CategorieDTO categorie)
+        : this(categorie.IsLocatif, categorie.Type, categorie.Inside, categorie.CleEditeurInside, categorie.NomEditeurInside) { }
+
     public CategorieSysteme(bool isRent, EnumLicence type, EnumInside inside, string insideEditorKey = null, string insideEditorName = null)
     {
         IsRent = isRent;
