@@ -54,10 +54,9 @@ MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureActiveDirectory.Initialise
 MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureB2C.InitialiserAzureB2C();
 MyIdentityProvider.FW.Classe.IdentityProviderAucun.InitialiserAucun();
 
-// The list of the projects that the server serves, for the services that name one (it starts empty: 067's
-// ManagerProjetServer, which loads the sources, is out of the build), and the Center store of each project,
-// as 082's MyServiceHelper and ProgramHelper set them up.
-MyServer.Service.ServiceProjetsServeur.InitialiserSingleton(preferences.Port, preferences, []);
+// The list of the projects that the server serves (the manager's sources), for the services that name one, and the
+// Center store of each project, as 082's MyServiceHelper and ProgramHelper set them up.
+MyServer.Service.ServiceProjetsServeur.InitialiserSingleton(manager.ConfigurationServer.Port, manager.ConfigurationServer, manager.Sources.Select(x => x.Configuration));
 MyPersistanceCenter.Interface.FabriquePersistanceCenter.InitialiserServeur(c => new MyPersistanceCenter.Server.PersistanceCenter(c));
 
 var app = builder.Build();
