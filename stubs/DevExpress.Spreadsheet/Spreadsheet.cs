@@ -1118,6 +1118,8 @@ namespace DevExpress.Spreadsheet
                 foreach (var p in feuille.Contenu.OrderBy(p => p.Key.Row).ThenBy(p => p.Key.Column))
                     ecrivain.WriteLine(string.Join("\t", "C", p.Key.Row, p.Key.Column, (int)p.Value.Value.Type,
                         Echapper(Texte(p.Value.Value)), Echapper(p.Value.Formula ?? string.Empty), Echapper(p.Value.Formatting.NumberFormat)));
+                foreach (var commentaire in feuille.Comments)
+                    ecrivain.WriteLine(string.Join("\t", "M", commentaire.Range.TopRowIndex, commentaire.Range.LeftColumnIndex, Echapper(commentaire.Author), Echapper(commentaire.Text)));
             }
             foreach (var nom in workbook.DefinedNames)
                 ecrivain.WriteLine("N\t" + Echapper(nom.Name) + "\t" + Echapper(nom.RefersTo));
@@ -1142,6 +1144,9 @@ namespace DevExpress.Spreadsheet
                         donnees.Value = Valeur((CellValueType)int.Parse(champs[3], CultureInfo.InvariantCulture), champs[4]);
                         donnees.Formula = champs[5].Length == 0 ? null : champs[5];
                         donnees.Formatting.NumberFormat = champs[6];
+                        break;
+                    case "M":
+                        feuille.Comments.Add(feuille.Cells[int.Parse(champs[1], CultureInfo.InvariantCulture), int.Parse(champs[2], CultureInfo.InvariantCulture)], champs[3], champs[4]);
                         break;
                     case "N":
                         workbook.DefinedNames.Add(champs[1], champs[2]);

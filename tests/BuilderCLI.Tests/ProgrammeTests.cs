@@ -1,0 +1,80 @@
+using System.Reflection;
+using IxteTroExpressDS.FW.FW.Classe;
+using MyBuilder.BI.Persistance.Classe;
+using MyPersistance.FW.Persistance.Classe;
+using MyTableur.FW.FW.Classe;
+using MyTableur.FW.FW.MyEnum;
+using Xunit;
+
+namespace BuilderCLI.Tests;
+
+/// <summary>
+/// BuilderCLI through its own Main, on a temporary folder of workbooks and a temporary application-data folder.
+/// </summary>
+public class ProgrammeTests : IDisposable
+{
+    private readonly string _dossier = Directory.CreateTempSubdirectory("builder-cli").FullName;
+    private readonly PersistanceReport _persistance = new PersistanceReport();
+
+    public ProgrammeTests()
+    {
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_dossier, "config"));
+    }
+
+    public void Dispose() => Directory.Delete(_dossier, true);
+
+    private static (int code, string sortie) Lancer(params string[] args)
+    {
+        var sortie = new StringWriter();
+        var console = Console.Out;
+        var erreur = Console.Error;
+        Console.SetOut(sortie);
+        Console.SetError(sortie);
+        try
+        {
+            var main = Assembly.Load("BuilderCLI").EntryPoint!;
+            return ((int)main.Invoke(null, [args])!, sortie.ToString());
+        }
+        finally
+        {
+            Console.SetOut(console);
+            Console.SetError(erreur);
+        }
+    }
+
+    [Fact]
+    public void EditByBatch_pointe_les_reports_du_classeur_vers_le_nouveau_dossier_et_modele()
+    {
+        var groupe = new GroupePersistantDico("Report");
+        groupe.AjouterValeur("Achats", "Source");
+        groupe.AjouterValeur("Achats 2024", "Dossier");
+        groupe.AjouterValeur("M1", "IdModele");
+        groupe.AjouterValeur("Modele 1", "NomModele");
+        var classeurs = Directory.CreateDirectory(Path.Combine(_dossier, "classeurs")).FullName;
+        var chemin = Path.Combine(classeurs, "ventes.xlsx");
+        TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
+        using (var tableur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
+        {
+            tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2").Commentaire = _persistance.GenererCommentaire(groupe);
+            tableur.EnregistrerSous(chemin, EnumFormat.xlWorkbookDefault, null);
+        }
+
+        var (code, sortie) = Lancer("EditByBatch", "--PathFolderSource", classeurs, "--NameFolderSave", "avant", "--Server", "serveur-ventes", "--Project", "Ventes", "--Folder", "Ventes 2025", "--Model", "M2");
+
+        Assert.True(code == 0, sortie);
+        using var relu = FabriqueTableur.OuvrirClasseur(EnumTableur.DevExpress_Spreadsheet, chemin, false, true, EnumFiger.NeRienFaire, false).Retour;
+        var report = _persistance.CreerGroupeDicoDepuisCommentaire(relu.GetRange(relu.GetFeuilleActive().Nom, "B2").Commentaire).Retour.Item1;
+        Assert.Equal(("serveur-ventes", "Ventes", "Ventes 2025", "M2"),
+            (report.GetPropriete("NomServeur"), report.GetPropriete("Source"), report.GetPropriete("Dossier"), report.GetPropriete("IdModele")));
+        Assert.True(File.Exists(Path.Combine(classeurs, "avant", "ventes.xlsx")));
+    }
+
+    [Fact]
+    public void EditByBatch_sur_un_dossier_absent_finit_en_erreur()
+    {
+        var (code, sortie) = Lancer("EditByBatch", "--PathFolderSource", Path.Combine(_dossier, "absent"));
+
+        Assert.Equal(1, code);
+        Assert.Contains("the folder does not exist", sortie);
+    }
+}
