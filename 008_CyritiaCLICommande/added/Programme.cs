@@ -7,8 +7,9 @@ namespace CyritiaCLI;
 
 /// <summary>
 /// Start of CyritiaCLI: parses its verbs and hands each to the code that does its work. Execute runs the
-/// ETL of a project's items, which needs the ETL launcher that prepares the project's models for 048's
-/// client (047's ETL process, out of the build): that verb ends in this program's error.
+/// ETL of a project's items: 047's LanceurETL on 048's client takes the project opened on its server under a
+/// signed-in token, and no part signs this program in (its verbs carry no login): that verb ends in this
+/// program's error.
 /// </summary>
 internal static class Programme
 {
@@ -32,7 +33,7 @@ internal static class Programme
 
     private static int NonDisponible(ExecuteCommand commande)
     {
-        Console.Error.WriteLine($"Execute --Project {commande.Project}: the ETL launcher is not part of this build.");
+        Console.Error.WriteLine($"Execute --Project {commande.Project}: no sign-in to the project's server is part of this program.");
         return CODE_ERREUR;
     }
 }
