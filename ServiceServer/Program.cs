@@ -50,6 +50,7 @@ app.MapGrpcService<ServiceIdentityProviderServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceCompte.ServiceCompteServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceUtilisateurLicenceServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceTokenGraphRecuperation.ServiceTokenGraphRecuperationServeur>();
+app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

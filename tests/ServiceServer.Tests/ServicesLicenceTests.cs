@@ -1,4 +1,7 @@
+using MyIdentity.BI.DTO;
 using MyIdentity.BI.MyEnum;
+using MyIdentity.RPC.Server;
+using MyIdentity.Server.EntityFramework;
 using MyIdentity.Server.ServicePersistanceLicence;
 using MyIdentityProvider.Abstraction.Classe;
 using MyKernel.RPC.Client;
@@ -33,5 +36,41 @@ public class ServicesLicenceTests
         Assert.NotNull(inconnu);
         Assert.False(inconnu.IsOperationReussie);
         Assert.False(string.IsNullOrEmpty(inconnu.MessageErreur));
+    }
+
+    [Fact]
+    public void Un_groupe_de_licences_pose_sur_un_utilisateur_par_le_client_se_relit_dans_le_magasin()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var client = new ServicePersistanceLicenceGRPC(ServeurDeTest.Canal(factory));
+
+        // Behind the licence-key check: the account is written through the store's own context, the user and group through its own code.
+        using var contexte = new SerialContext();
+        var compte = new CompteEF { CleLicence = "CLE-1", NomCompte = "Societe G", Edition = EnumEditionProduit.BusinessEvolution, Login = "societe.g" };
+        contexte.Comptes.Add(compte);
+        contexte.SaveChanges();
+        try
+        {
+            var persistance = new PersistanceLicence();
+            var idUser = persistance.AjouterUtilisateur(new UserDTO(compte.Id, "Dupont", "Jean", "jean@g.fr", "jdupont", null, false, false, null, true, [])).Retour!.Id;
+            var idGroupe = persistance.AjouterGroupe("Ventes", "S-1-5-21-1", compte.Id).Retour;
+
+            var pose = client.AjouterRetirerGroupeUtilisateur(idUser, idGroupe, true);
+            Assert.True(pose.IsOperationReussie, pose.MessageErreur);
+            Assert.Equal(idGroupe, Assert.Single(persistance.GetGroupsByUserId(idUser).Retour!).Id);
+            var relu = Assert.Single(client.GetGroupsByUserId(idUser).Retour!);
+            Assert.Equal((idGroupe, "Ventes"), (relu.Id, relu.Nom));
+
+            // An unknown user: the store's error comes back through the reply, and nothing is linked.
+            Assert.False(client.AjouterRetirerGroupeUtilisateur(4242, idGroupe, true).IsOperationReussie);
+            var inconnu = client.GetGroupsByUserId(4242);
+            Assert.False(inconnu.IsOperationReussie);
+            Assert.False(string.IsNullOrEmpty(inconnu.MessageErreur));
+        }
+        finally
+        {
+            contexte.Comptes.Remove(compte);
+            contexte.SaveChanges();
+        }
     }
 }

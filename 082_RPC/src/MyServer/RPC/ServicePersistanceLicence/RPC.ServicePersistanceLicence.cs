@@ -5,10 +5,8 @@ using MyException.FW.Classe;
 using MyException.FW.Interface;
 using GalroVik.FW;
 using GalroVik.FW.Helper;
-using GalroVik.FW.RPC;
 using GalroVik.RPC.Server;
 using MyIdentity.BI;
-using MyIdentity.BI.DomainObjet;
 using MyIdentity.RPC.Server.Converters;
 using MyIdentity.Service.Converters;
 using MyIdentity.Service.Interface;
@@ -20,6 +18,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 {
     public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenceService.PersistanceLicenceServiceBase
     {
+#if DOUBLON
         public override async Task<RetourAvecErreurProto> PurgerAccountProjectNull(EmptyRequest request, ServerCallContext context)
         {
             try
@@ -32,6 +31,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return ConverterIdentityHelper.ToProto(ex);
             }
         }
+#endif
 
         public override async Task<RetourStringProto> RecupererPasswordAdministrateurServeur(EmptyRequest request, ServerCallContext context)
         {
@@ -48,6 +48,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         
 
+#if HORS_BUILD
         public override async Task<RetourListUserLicenceDTOProto> GetUsersToReleaseByAccountLicenseType(
             GetUsersToReleaseByAccountLicenseTypeRequest request, ServerCallContext context)
         {
@@ -61,6 +62,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourListUserLicenceDTOProto() { Erreur = ConverterIdentityHelper.ToProto(ex) };
             }
         }
+#endif
 
         public override async Task<RetourStringProto> GetKeyAccount(
             AccountIdProto request, ServerCallContext context)
@@ -165,6 +167,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourStringProto() { Erreur = ConverterIdentityHelper.ToProto(ex) };
             }
         }
+#if DOUBLON
         public override async Task<UserLicenceDTOProtoResponse> GetUserByCompteLogin(GetUserByCompteLoginRequest request, ServerCallContext context)
         {
             try
@@ -176,5 +179,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new UserLicenceDTOProtoResponse() { Erreur = ConverterIdentityHelper.ToProto(ex) };
             }
         }
+#endif
     }
 }

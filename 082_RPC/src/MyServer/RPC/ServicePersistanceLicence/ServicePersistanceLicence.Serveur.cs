@@ -5,13 +5,13 @@ using MyKernel.RPC.Client.Converters;
 using MyServer.Service;
 using GalroVik.FW.Helper;
 using TelbeZa.RPC;
-using PersistanceLicence.Interface;
 using System.Collections.Concurrent;
 
 namespace MyServer.RPC.ServicePersistanceLicence
 {
     public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenceService.PersistanceLicenceServiceBase
     {
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         //-----------------------------------------------------------------------------------
         //-----------------------------------------------------------------------------------
@@ -40,7 +40,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourListProjectDTOProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourProjectDTOProto> EnregistrerSource(ProjectDTOProto request, ServerCallContext context)
         {
@@ -54,7 +56,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourProjectDTOProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> SupprimerSource(SupprimerSourceRequest request, ServerCallContext context)
         {
@@ -71,7 +75,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> AjouterProjets(AjouterProjetsRequest request, ServerCallContext context)
         {
@@ -87,6 +93,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> AjouterRetirerGroupeUtilisateur(AjouterRetirerGroupeUtilisateurRequest request, ServerCallContext context)
@@ -106,6 +113,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<GetUtilisateurLicenceMigrationResponse> GetUtilisateurLicenceMigration(CompteIdProto request, ServerCallContext context)
         {
@@ -119,7 +127,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new GetUtilisateurLicenceMigrationResponse() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> EnregistrerUtilisateurLicenceMigred(ListUtilisateurLicenceMigrationProto request, ServerCallContext context)
         {
@@ -133,7 +143,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<RetourListUserLicenceDTOProto> GetUserAndGroupLicenceByAccountId(AccountIdProto request, ServerCallContext context)
         {
@@ -147,7 +159,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourListUserLicenceDTOProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<GetOpenIdResponse> GetOpenId(Empty request, ServerCallContext context)
         {
@@ -161,6 +175,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new GetOpenIdResponse() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourStringProto> GetClePublicationManuelleEnAttente(NomCompteProto request, ServerCallContext context)
@@ -214,6 +229,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourListUserLicenceDTOProto> GetUsersActif(Empty request, ServerCallContext context)
         {
             try
@@ -226,7 +242,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourListUserLicenceDTOProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> SynchroniserLicences(SynchroniserLicencesRequest request, ServerCallContext context)
         {
@@ -243,6 +261,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourIntProto> GetCountUsersActif(Empty request, ServerCallContext context)
@@ -280,6 +299,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         //-----------------------------------------------------------------------------------
 
+#if DOUBLON
         public override Task<RetourAvecErreurProto> SetIsNFR(SetIsNFRRequest request, ServerCallContext context)
         {
             try
@@ -294,6 +314,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourStringProto> GetSerialServer(Empty request, ServerCallContext context)
@@ -309,6 +330,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
+#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> InitialiserBase(Empty request, ServerCallContext context)
         {
@@ -324,7 +346,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> VerifierEtatBase(Empty request, ServerCallContext context)
         {
@@ -340,7 +364,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> FermerConnexion(Empty request, ServerCallContext context)
         {
@@ -356,13 +382,17 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override async Task<RetourAvecErreurProto> ViderCacheProjet(NomProjetProto request, ServerCallContext context)
         {
             return await Task.FromResult(DispatcherCenterAPIHelper.ViderCacheProjetAsync(request.Nom).Result.ToProto());
         }
+#endif
 
+#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> Ping(Empty request, ServerCallContext context)
         {
@@ -378,7 +408,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> PurgerAccountProjectNull(Empty request, ServerCallContext context)
         {
@@ -394,5 +426,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
     }
 }

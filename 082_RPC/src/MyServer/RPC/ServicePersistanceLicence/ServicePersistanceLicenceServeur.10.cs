@@ -143,6 +143,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             return await Task.FromResult(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(RetourAvecErreur.OperationReussie));
         }
 
+#if DOUBLON
         public override async Task<GetOpenIdResponse> GetOpenId(TelbeZa.RPC.EmptyRequest request, ServerCallContext context)
         {
 
@@ -160,6 +161,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 };
             }
         }
+#endif
 
         public override async Task<GetUsersEtGroupesDuCompteResponse> GetUsersEtGroupesDuCompte(CompteIdProto request, ServerCallContext context)
         {
@@ -199,6 +201,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
+#if HORS_BUILD
         public override async Task<RetourAvecErreurProto> BloquerUtilisateur(BloquerUtilisateurRequest request, ServerCallContext context)
         {
             try
@@ -220,5 +223,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(e);
             }
         }
+#endif
     }
 }

@@ -5,7 +5,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
     using System.Linq;
     using System.Threading.Tasks;
     using TelbeZa.RPC;
-    using TelbeZa.RPC.PersistanceLicenceService;
+    using static TelbeZa.RPC.PersistanceLicenceService;
 
     #endregion
 
@@ -14,6 +14,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
     /// </summary>
     public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenceServiceBase
     {
+#if HORS_BUILD
         /// <summary>
         /// Ajoute un compte dans la base.
         /// </summary>
@@ -29,7 +30,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // awaited again, so the object returned is exactly the one the service produced.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.AjouterCompteAsync(request.Nom, request.Description, request.Bi, request.Url, request.Uid, request.Provider, request.CodePays, request.AccessToken, request.IndUseEmbedded, request.Mail, request.IdCompteAdmin, requete: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Get la liste des catégories persos crées dans
         ///  Synchro_licenses ou indirectements tous les groupes.
@@ -43,7 +46,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // the named argument, so the service can read any other field it needs.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetCategoriesDuCompte(request.IdCompte, request: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Met à jours les catégories et les groupes systemes.
         /// </summary>
@@ -56,7 +61,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // protobuf default of zero, not null.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.MettreAJourCategoriesEtGroupesSystemesAsync(request.IdCompteAdmin, request: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Ajoute des utilisateurs dans un compte.
         /// </summary>
@@ -69,7 +76,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // an empty repeated field, not null.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.AjouterUtilisateursAsync(request.ListUtilisateur, request.NomCompte, request: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Supprime les utilisateurs dont les ids sont passés en paramètre.
         /// </summary>
@@ -82,7 +91,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // an empty list, and how that is handled is left to the service.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.SupprimerUtilisateursAsync(request.NumList.ToList(), requete: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Supprime les utilisateurs inactifs du compte.
         /// </summary>
@@ -95,7 +106,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // zero.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.SupprimerUtilisateursInactifsAsync(request.IdCompte, request: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Modifie le compte en fonction des infos données en paramètre.
         /// </summary>
@@ -109,7 +122,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // target account and the acting administrator both come from the caller's message.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.ModifierCompteAsync(request, request.IdCompte, request.IdCompteAdmin, request: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Ajoute un groupe dans un compte.
         /// </summary>
@@ -127,7 +142,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             request.IdModuleLicence.ToList(),
                     requete: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Retire le groupe dont l'id est passé en paramètre de son compte.
         /// </summary>
@@ -140,7 +157,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // group is removed from, not just the group.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.RetirerGroupeAsync(request.IdGroupe, request.IdCompte, requete: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Modifie la licence du groupe dont l'id est passé en paramètre.
         /// </summary>
@@ -157,7 +176,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
   request.IdModeLicence, request.IdTagGroupe, request.IdTagMachine, request.IdCompteAdmin, request.TailleGroupe, request.IsArchiver,
            [.. request.IdModuleLicence], request.IsMajeure, request.IsModifierTypelicence, request.IsModifierModelicense, request: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Modifie l'état d'utilisateur licenciés (bloqué ou non).
         /// </summary>
@@ -170,7 +191,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // unblocks.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.BloquerUtilisateurAsync(request.IdUserLicence, request.IndBloque, request.IdCompteAdmin, requete: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Modifie l'état d'actif ou non d'un utilisateur.
         /// </summary>
@@ -183,7 +206,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // user.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.ModifierIsActifUtilisateurAsync(request.IdCompte, request.IdUtilisateur, request.IsActif, request.IdCompteAdmin, requete: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Modifie le nom d'un groupe.
         /// </summary>
@@ -196,7 +221,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // rejected here.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.ModifierNomGroupeAsync(request.IdGroupe, request.Nom, request.IdCompteAdmin, requete: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Supprimer compte,groupe,collaborateurs.
         /// </summary>
@@ -209,7 +236,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // the service to read from the request.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.SupprimerCompteAsync(request.IdCompte, requete: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Supprimer les sessions licences à une date donnée.
         /// </summary>
@@ -263,7 +292,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                                          request.NombreTentative
                                          ));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Récupère les ids des licences actives.
         /// </summary>
@@ -276,7 +307,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // only on server-side state.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetIdLicencesActivesAsync());
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Sync Licenses Version from Persistance to Administration.
         /// </summary>
@@ -289,7 +322,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // message reaches the service with no change here.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.SyncLicensesVersionAsync(request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Active la licence embedded d'un groupe du compte.
         /// </summary>
@@ -302,7 +337,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // alongside the group.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.ActiverEmbeddedAsync(request.IdGroupe, request.IdCompte, requete: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Modifier le group affecté d'un licencieux.
         /// </summary>
@@ -315,7 +352,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // positionally. Four ids of the same kind make their order significant.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.ModifierAffectationGroupeEmbeddedAsync(request.IdLicenceInternalUser, request.IdGroupe, request.IdCompte, request.IdCompteAdmin, requete: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Mettre à jour les Embedded Licence.
         /// </summary>
@@ -328,7 +367,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // ids, so the service receives both the changes and who made them.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.MettreAJourLicencesEmbeddedAsync(request.IdGroupeUpdate, request.IdLicenceUpdate, request.IsAvailableUpdate, request.IdCompte, request.IdCompteAdmin, request: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Set la date de fin d'évaluation des UserLicence embedded.
         /// </summary>
@@ -341,7 +382,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // service sets.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.SetDateFinEvaluationEmbedded(request.IdCompte, requete: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Obtenir la date d'expiration des licences embedded.
         /// </summary>
@@ -354,7 +397,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // outcome rather than an error.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetDateFinEvaluationEmbedded(request.IdCompte, requete: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Obtenir les différents licences linked du groupe.
         /// </summary>
@@ -366,7 +411,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // Only the account id is forwarded. The count comes back in a dedicated reply message.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetNombreLicencesEmbedded(request.IdCompte, requete: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Get le password de la connexion administration server.
         /// </summary>
@@ -379,7 +426,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // is sent back in the reply as is.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetPasswordAdministrationServeur());
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Obtenir les projets non informer auprès du serveur de license embedded.
         /// </summary>
@@ -392,7 +441,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // the server side.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetProjectsWithoutAccount());
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Donner un id compte embedded aux projets.
         /// </summary>
@@ -406,7 +457,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // name. An empty map gives an empty dictionary, which is still passed through.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.SetIdCompteAProjet(request.ListNomProjetAIdCompte.ToDictionary(), request: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Met à jour la configuration du proxy.
         /// </summary>
@@ -424,7 +477,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 request.Password,
                 request: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Modifier source.
         /// </summary>
@@ -437,7 +492,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // methods use. The reply is the same object either way.
             return (await MyServeurLogique.Instance.Session.PersistanceLicenceService.ModifierSource(request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Get la liste des utilisateurs éligibles à une licence.
         /// </summary>
@@ -450,7 +507,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // This only works while the service keeps it in that position.
             return (await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetUsersCompteEligiblesAdmin(request.IdCompte, request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Récupère le chemin d'un projet.
         /// </summary>
@@ -473,7 +532,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             };
             return proto;
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Get la liste des utilisateurs d'un compte.
         /// </summary>
@@ -485,7 +546,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // The account id is the only input taken out explicitly.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetUtilisateursDuCompte(request.IdCompte, requete: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Importer la liste des utilisateurs persistance licence dans la base.
         /// </summary>
@@ -499,7 +562,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // service encodes one in the returned string.
             return new RetourStringProto() { RetourSuccess = await MyServeurLogique.Instance.Session.PersistanceLicenceService.ImporterUtilisateursPersistanceLicence(request) };
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Update group name.
         /// </summary>
@@ -512,7 +577,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // third argument.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.UpdateGroupName(request.IdLicenceGroup, request.NomGroup, request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Récupérer la secret d'une account.
         /// </summary>
@@ -525,7 +592,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // GetClientSecretEmbedded. Both the account id and project name are forwarded.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetClientSecretAccount(request.IdCompte, request.NomProjet, request: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Get les informations d'un user by Id.
         /// </summary>
@@ -537,7 +606,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // The documented return can be null when no user matches the id.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetUserById(request.Id, requete: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Récupérer nom Compte By Id.
         /// </summary>
@@ -549,7 +620,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // Only the account id is forwarded. The reply carries the account name.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetNomCompteById(request.IdCompte, requete: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Get Users + groupes d'un compte.
         /// </summary>
@@ -563,7 +636,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 request.IdCompte,
                 request: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Récupérer l'information d'un account.
         /// </summary>
@@ -576,7 +651,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // and must not be swapped.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetAccountEmbedded(request.IdAccount, request.IdCompte, request: request));
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Récupérer le nombre d'accès autorisé au embedded d'un utilisateur.
         /// </summary>
@@ -589,7 +666,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // CompteIdProto.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetAccesEmbeddedAutorised(request.IdAccount, requete: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Récupérer les informations générales d'un projet pour les affiché ds le formulaire d'ajout d'emmbedded.
         /// </summary>
@@ -601,7 +680,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // The project id and account id are forwarded together with the request.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetProjetEmbedded(request.IdProjet, request.IdCompte,request: request));
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Get Id compte By project.
         /// </summary>
@@ -613,5 +694,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // The lookup is by project name rather than by id.
             return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetCompteByProjet(request.NomProjet, requete: request));
         }
+#endif
     }
 }

@@ -35,6 +35,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if DOUBLON
     public override async Task<RetourListIntProto> SupprimerUtilisateursInactifs(CompteIdProto request, ServerCallContext context)
     {
         try
@@ -52,6 +53,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourListIntProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
     public override async Task<RetourListEmbeddedLicenceDTOProto> MettreAJourLicencesEmbedded(MettreAJourLicencesEmbeddedRequest request, ServerCallContext context)
     {
@@ -76,6 +78,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if HORS_BUILD
     public override async Task<RetourDateTimeProto> GetDateReferenceUtilisateursInactifs(CompteIdProto request, ServerCallContext context)
     {
         try
@@ -92,7 +95,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return ex.ToProto<RetourDateTimeProto>();
         }
     }
+#endif
 
+#if DOUBLON
     public override async Task<RetourListeCompteDTOProto> GetComptes(VoidProto request, ServerCallContext context)
     {
         try
@@ -106,6 +111,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourListeCompteDTOProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
     public override async Task<RetourAvecErreurProto> ModifierMotDePasse(ModifierMotDePasseRequest request, ServerCallContext context)
     {

@@ -1,6 +1,5 @@
 using Grpc.Core;
 using System.Threading.Tasks;
-using MyServer.RPC.Helpers;
 using MyKernel.RPC.Client.Converters;
 using GalroVik.FW.Helper;
 using MyIdentity.Service.Converters;
@@ -59,6 +58,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
+#if DOUBLON
         public override async Task<RetourIntProto> GetCountUsersActif(PingProto Request, ServerCallContext context)
         {
             try
@@ -74,7 +74,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 };
             }
         }
+#endif
 
+#if DOUBLON
         public override async Task<RetourListUserLicenceDTOProto> GetUsersActif(PingProto Request, ServerCallContext context)
         {
             try
@@ -90,6 +92,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 };
             }
         }
+#endif
 
         public override async Task<RetourAvecErreurProto> SynchroniserLicences(SynchroniserLicencesRequest Request, ServerCallContext context)
         {
@@ -112,6 +115,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
+#if DOUBLON
         public override async Task<RetourBoolProto> GetIsAutoriserIframeCenter(PingProto Request, ServerCallContext context)
         {
             try
@@ -127,6 +131,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 };
             }
         }
+#endif
 
         // ===============
         // SupprimerCompteAsync

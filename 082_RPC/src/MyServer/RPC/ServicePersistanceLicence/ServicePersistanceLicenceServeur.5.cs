@@ -1,49 +1,17 @@
-using MyServer.RPC.RPCConstant;
-using MyActiveDirectory.FW.Win.Helper;
-using MyAzureActiveDirectory.FW.Converters;
-using MyAzureActiveDirectory.FW.Helper;
-using MyBuilder.BI.Entity;
 using MyBuilder.Engine;
-using VelmeRex.BI.DTO;
-using VelmeRex.Concret;
-using VelmeRex.Engine;
-using MyData.BI.Entity;
-using MyDatabase.Interface.DAO;
 using MyException.FW.Interface;
 using MyIdentity.RPC.Server.Converters;
 using MyIdentity.Server;
-using MyIdentity.Server.Classe;
 using MyIdentity.Server.Helper;
-using MyIdentity.Server.Model;
-using MyIdentity.Server.Objects;
-using MyKernel.BI.Entity;
 using MyKernel.Engine;
 using MyKernel.RPC.Client.Converters;
-using MyKernel.RPC.Client.Enum;
 using MyKernel.Server;
-using MyKernel.Server.Converters;
-using MyKernel.Server.Persistance;
-using MyKernel.Server.Security;
-using MyPersistance.FW.Store;
 using MyPersistanceCenter.Interface;
-using MyPersistanceCenter.RPC.Client;
 using TelbeZa.RPC;
-using MyServer.RPC.AutorisationLicence;
-using MyServer.RPC.DataClient;
-using MyServer.RPC.ExtensionManagerServer;
-using MyServer.RPC.Local;
-using MyServer.Service.Service;
 using System;
 using System.Threading.Tasks;
 using LogZ = GalroVik.FW.Helper.Journal;
 using RetourAvecErreur = MyException.FW.Classe.RetourAvecErreur;
-using Single_CIdentifier = VelmeRex.BI.Entity.CIdentifier;
-using Single_CPersistanceLicence = MyIdentity.Server.Model.CPersistanceLicence;
-using Single_CPersistanceServeur = MyPersistanceCenter.RPC.Client.CPersistanceServeur;
-using Single_CSerialProto = MyKernel.RPC.Client.Converters.Convertait;
-using Single_Kernel = MyKernel.Server.Helper.Kernel;
-using Single_ListCodeErreur = MyIdentity.Service.ListCodeErreur;
-using Single_OpenFileHelper = MyActiveDirectory.FW.Win.Helper.OpenFileHelper;
 
 
 namespace MyServer.RPC.ServicePersistanceLicence
@@ -51,6 +19,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
     #region Service Serveur
     public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenceService.PersistanceLicenceServiceBase
     {
+#if DOUBLON
         /// <summary>
         /// Fonction qui va ajouter un nouvelle utilisateur avec sa licence dans une base de donnée
         /// </summary>
@@ -79,8 +48,10 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
 
         }
+#endif
         
 
+#if DOUBLON
         /// <summary>
         /// Fonction qui va modifier les informations d'un compte dans une base de donnée
         /// </summary>
@@ -102,7 +73,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return  MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex);
             }
         }
+#endif
 
+#if DOUBLON
         public override async Task<RetourInfoCompteDTOProto> GetCompteByLogin(GetCompteByLoginRequest pr_proto)
         {
             try
@@ -122,7 +95,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourInfoCompteDTOProto() { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex) };
             }
         }
+#endif
 
+#if DOUBLON
         public override async Task<RetourIntProto> AjouterGroupe(AjouterGroupeRequest pr_proto)
         {
             try
@@ -141,7 +116,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourIntProto() { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex) };
             }
         }
+#endif
 
+#if DOUBLON
         public override async Task<RetourAvecErreurProto> SetIsAutoriserIframeCenter(SetIsAutoriserIframeCenterRequest pr_proto)
         {
             RetourAvecErreurProto rp_proto;
@@ -158,7 +135,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex);
             }
         }
+#endif
 
+#if DOUBLON
         public override async Task<RetourListExtensionDTOProto> GetExtensionsInsideActifByClientId(GetExtensionsInsideActifByClientIdRequest pr_proto)
         {
             try
@@ -180,8 +159,10 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
 
         }
+#endif
 
 
+#if DOUBLON
         public override async Task<RetourListeCategorieDTOProto> GetCategoriesDuCompte(CompteIdProto pr_proto)
         {
             try
@@ -199,7 +180,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourListeCategorieDTOProto() { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex) };
             }
         }
+#endif
 
+#if DOUBLON
         public override async Task<RetourListUserLicenceDTOProto> GetUserAndGroupLicenceByAccountId(AccountIdProto pr_proto)
         {
             try
@@ -216,7 +199,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourListUserLicenceDTOProto() { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex) };
             }
         }
+#endif
 
+#if DOUBLON
         public override async Task<RetourAvecErreurProto> UpdateGroupName(UpdateGroupNameRequest pr_proto)
         {
             try
@@ -234,7 +219,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex);
             }
         }
+#endif
 
+#if DOUBLON
         public override async Task<RetourAvecErreurProto> SupprimerSource(SupprimerSourceRequest pr_proto)
         {
             try
@@ -251,7 +238,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
 
         }
+#endif
 
+#if DOUBLON
         public override async Task<RetourAvecErreurProto> InitialiserBase()
         {
             try
@@ -269,6 +258,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex);
             }
         }
+#endif
     }
 
     #endregion

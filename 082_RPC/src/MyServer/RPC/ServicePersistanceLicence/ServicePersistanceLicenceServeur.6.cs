@@ -3,14 +3,8 @@ using System.Threading.Tasks;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
-using MyDictionary.BI;
-using MyDictionary.BI.Synchronisation;
-using MyDictionary.BI.TableauCroise;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
-using MyGenerator.BI.PartieCommune;
-using MyGenerator.BI.PartieCommune.Helper;
-using GalroVik.FW.DTO;
 using GalroVik.FW.Helper;
 using MyIdentity.BI;
 using MyIdentity.BI.DTO;
@@ -18,21 +12,11 @@ using MyIdentity.RPC.Server.Converters;
 using MyIdentity.Service.Converters;
 using MyKernel.BI;
 using MyKernel.BI.Classe;
-using MyKernel.BI.DTO;
 using MyKernel.BI.Helper;
-using MyKernel.BI.Model;
 using MyKernel.RPC.Client.Converters;
-using MyMessenger.BI.PartieCommune;
-using MyMessenger.RPC.Client.Converters;
-using MyPersistance.FW.Abstractions.Converters;
-using MyPersistance.FW.Classe;
-using MyPersistanceCenter.Interface.Dto;
-using MyPersistanceCenter.RPC.Client;
-using MyPersistanceCenter.RPC.Client.Converters;
-using MyPersistanceCenter.RPC.Client.Helpers;
 using MyServer.RPC.Converters;
-using MyTableur.BI;
 using TelbeZa.RPC;
+using Empty = TelbeZa.RPC.Empty;
 using MyIdentity.BI.Classe;
 
 namespace MyServer.RPC.ServicePersistanceLicence
@@ -124,6 +108,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
+#if DOUBLON
         public override async Task<RetourAvecErreurProto> SupprimerUtilisateurs(ListeIntProto request, ServerCallContext context)
         {
             try
@@ -139,6 +124,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return ex.ToProto();
             }
         }
+#endif
 
         public override async Task<RetourAvecErreurProto> VerifierEtatBase(Empty request, ServerCallContext context)
         {

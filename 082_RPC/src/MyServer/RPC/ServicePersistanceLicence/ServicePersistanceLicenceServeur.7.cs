@@ -58,6 +58,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         #region AjouterCompte
 
+#if DOUBLON
         public async override Task<RetourInfoCompteDTOProto> AjouterCompte(AjouterCompteAsyncRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -73,6 +74,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourInfoCompteDTOProto { Erreur = ex.ToProto() };
             }
         }
+#endif
 
         #endregion
 
@@ -103,6 +105,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         #region GetSerialServer
 
+#if DOUBLON
         public async override Task<RetourStringProto> GetSerialServer(VideProto _, Grpc.Core.ServerCallContext context)
         {
             try
@@ -118,6 +121,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourStringProto { Erreur = ex.ToProto() };
             }
         }
+#endif
 
         #endregion
 
@@ -140,6 +144,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         #region ModifierUtilisateur
 
+#if DOUBLON
         public async override Task<RetourAvecErreurProto> ModifierUtilisateur(ModifierUtilisateurAsyncRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -152,6 +157,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return ex.ToProto();
             }
         }
+#endif
 
         #endregion
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Grpc.Core;
 using MyException.FW.Classe;
 using MyException.FW.Extension;
-using GalroVik.FW.Extensions;
 using GalroVik.FW.Helper;
 using MyIdentity.BI.DTO;
 using MyIdentity.Service;
@@ -73,6 +72,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if DOUBLON
     /// <inheritdoc cref="PersistanceLicenceService.PersistanceLicenceServiceBase.GetIdLicencesActives"/>
     public override async Task<RetourListStringProto> GetIdLicencesActives(VideProto request, ServerCallContext context)
     {
@@ -83,6 +83,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourListStringProto { Erreur = e.ToProto() };
         }
     }
+#endif
 
     /// <inheritdoc cref="PersistanceLicenceService.PersistanceLicenceServiceBase.GetClientSecretEmbedded"/>
     public override async Task<RetourStringProto> GetClientSecretEmbedded(IdCompteProjectRequest request, ServerCallContext context)
@@ -95,6 +96,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if DOUBLON
     /// <inheritdoc cref="PersistanceLicenceService.PersistanceLicenceServiceBase.GetIsNFR"/>
     public override async Task<RetourBoolProto> GetIsNFR(VideProto request, ServerCallContext context)
     {
@@ -105,6 +107,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourBoolProto { Erreur = e.ToProto() };
         }
     }
+#endif
 
     /// <inheritdoc cref="PersistanceLicenceService.PersistanceLicenceServiceBase.GetUsersCompteEligiblesAdmin"/>
     public override async Task<RetourListUserLicenceDTOProto> GetUsersCompteEligiblesAdmin(CompteIdProto request, ServerCallContext context)
@@ -157,6 +160,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if HORS_BUILD
     /// <inheritdoc/>
     public override async Task<RetourAvecErreurProto> SyncLicensesVersionAsync(SyncLicensesVersionAsyncRequest request, ServerCallContext context)
     {
@@ -186,5 +190,6 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return e.ToProto();
         }
     }
+#endif
     #endregion
 }

@@ -13,6 +13,7 @@ namespace MyServer.RPC.ServicePersistanceLicence;
 /// </summary>
 public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenceService.PersistanceLicenceServiceBase
 {
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourAvecErreurProto> SyncLicensesVersion(SyncLicensesVersionAsyncRequest request)
     {
@@ -35,10 +36,11 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return ex.ToProto();
         }
     }
+#endif
 
     /// <inheritdoc />
     public override async Task<RetourAvecErreurProto> ModifierAffectationGroupe(
-        ModifierAffectationGroupeEmbeddedRequest request)
+        ModifierAffectationGroupeEmbeddedRequest request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -59,6 +61,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourAvecErreurProto> SetConfigurationProxy(ConfigurationProxyProto request)
     {
@@ -75,7 +78,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return ex.ToProto();
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourListProjectDTOProto> GetProjectsWithoutAccount()
     {
@@ -95,7 +100,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourListProjectDTOProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourVersionProto> GetVersionServeur()
     {
@@ -111,7 +118,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourVersionProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourStringProto> GetNomCompte()
     {
@@ -125,7 +134,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourStringProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourStringProto> GenererEtGetClientIdEmbedded(IdCompteProjectRequest request)
     {
@@ -142,7 +153,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourStringProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourStringProto> SetIdCompteAProjet(IdCompteProjectRequest request)
     {
@@ -157,9 +170,11 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourStringProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
+#if HORS_BUILD
     /// <inheritdoc />
-    public override async Task<RetourListExtensionDTOProto> GetListeExtension(NomProjetProto nomProjetProto)
+    public override async Task<RetourListExtensionDTOProto> GetListeExtension(NomProjetProto nomProjetProto, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -172,7 +187,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourListExtensionDTOProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourAvecErreurProto> ModifierNomGroupe(ModifierNomGroupeRequest request)
     {
@@ -189,7 +206,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return ex.ToProto();
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourConfigurationProxyProto> GetConfigurationProxy()
     {
@@ -204,7 +223,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourConfigurationProxyProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourExtensionDTOProto> AjouterExtension(
         AjouterExtensionPersistanceLicenceRequest request)
@@ -224,4 +245,5 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourExtensionDTOProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 }

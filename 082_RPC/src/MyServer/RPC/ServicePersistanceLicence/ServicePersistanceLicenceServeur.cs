@@ -12,7 +12,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
     /// handling belongs to the persistence layer. The ServerCallContext is never read, which means
     /// deadlines, cancellation and caller metadata are not passed down.
     /// </summary>
-    public sealed class ServicePersistanceLicenceServeur : TelbeZa.RPC.PersistanceLicenceService.PersistanceLicenceServiceBase
+    public sealed partial class ServicePersistanceLicenceServeur : TelbeZa.RPC.PersistanceLicenceService.PersistanceLicenceServiceBase
     {
         /// <summary>
         /// One persistence instance per service instance. Its lifetime is therefore tied to however
@@ -30,46 +30,67 @@ namespace MyServer.RPC.ServicePersistanceLicence
             persistanceLicence = new MyIdentity.Server.ServicePersistanceLicence.PersistanceLicence();
         }
 
+#if DOUBLON
         public override async  Task<TelbeZa.RPC.UserLicenceDTOProtoResponse> GetUserByCompteLogin(TelbeZa.RPC.GetUserByCompteLoginRequest request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetUserByCompteLogin(request.AccountId, request.LoginUser, request.IsUserAD);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourAvecErreurProto> ModifierUtilisateurAsync(TelbeZa.RPC.ModifierUtilisateurAsyncRequest request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.ModifierUtilisateurAsync(request.Id, request.LoginUser, request.Provider, request.AccountId, request.NomCompteGestion);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.UserLicenceDTOProtoResponse> AjouterUtilisateur(TelbeZa.RPC.UserDTOProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.AjouterUtilisateur(request.LoginUser, request.IsUserAD, request.AccountId, request.NomCompteGestion);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourListGroupsLicenceProto> GetGroupsADByAccountId(TelbeZa.RPC.AccountIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetGroupsADByAccountId(request.AccountId);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourListGroupsLicenceProto> GetGroupsByUserId(TelbeZa.RPC.UserIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetGroupsByUserId(request.IdUser);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourAvecErreurProto> AjouterRetirerGroupeUtilisateur(TelbeZa.RPC.AjouterRetirerGroupeUtilisateurRequest request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.AjouterRetirerGroupeUtilisateur(request.IdUser, request.IdGroups, request.AbsentGroupeUtilisateurIds);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.UserLicenceDTOProtoResponse> GetUserAndGroupById(TelbeZa.RPC.UserIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetUserAndGroupById(request.IdUser);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourStringProto> GetKeyAccount(TelbeZa.RPC.AccountIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetKeyAccount(request.AccountId);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourBoolProto> GetIsNFR(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetIsNFR();
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourListAuthLicenceDTOProto> GetLicencesByIdUser(TelbeZa.RPC.UserIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetLicencesByIdUser(request.IdUser);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourListLicenceProErreurDTOProto> GetLicencesByIds(TelbeZa.RPC.ListeStringProto request, Grpc.Core.ServerCallContext context)
         {
             // Repeated protobuf fields are copied into a List before the call, which gives the
@@ -77,18 +98,26 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // list, never null.
             return await persistanceLicence.GetLicencesByIds(request.Values.ToList());
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourBoolProto> HasGroupUser(TelbeZa.RPC.UserIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.HasGroupUser(request.IdUser);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourBoolProto> AjouterSessionLicenceAsync(TelbeZa.RPC.AjouterSessionLicenceAsyncRequest request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.AjouterSessionLicenceAsync(request.CultureInfo, request.AccessKey);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourVersionProto> GetVersionServeur(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetVersionServeur();
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourAvecErreurProto> ModifierLicence(TelbeZa.RPC.AuthLicenceDTOProto request, Grpc.Core.ServerCallContext context)
         {
             // Nine fields are passed by position. If AuthLicenceDTOProto or the persistence
@@ -96,50 +125,72 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // parameters of the same type would still compile.
             return await persistanceLicence.ModifierLicence(request.Id, request.UserId, request.AccountId, request.LicenceType, request.DataAccessType, request.FinValidite, request.IsSansLimitationDate, request.ExportLimit, request.CenterLimit);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourDateTimeNullableProto> SetEndEvaluationDateUser(TelbeZa.RPC.UserIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.SetEndEvaluationDateUser(request.IdUser);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourListProjectDTOProto> GetProjectsByAccount(TelbeZa.RPC.AccountIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetProjectsByAccount(request.AccountId);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourInfoCompteDTOProto> GetCompteByNom(TelbeZa.RPC.NomCompteProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetCompteByNom(request.NomCompte);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourListExtensionDTOProto> GetExtensions(TelbeZa.RPC.NomProjetProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetExtensions(request.NomProjet);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourListExtensionDTOProto> GetExtensionsInsideActifByClientId(TelbeZa.RPC.GetExtensionsInsideActifByClientIdRequest request, Grpc.Core.ServerCallContext context)
         {
             // The client id and secret are passed to the persistence layer as received. Any lookup
             // of the active extensions depends on that layer matching them.
             return await persistanceLicence.GetExtensionsInsideActifByClientId(request.NomProjet,request.ClientId, request.ClientSecret);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourStringProto> GetNomCompte(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetNomCompte();
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourListeCompteDTOProto> GetComptes(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetComptes();
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourAvecErreurProto> ModifierMotDePasse(TelbeZa.RPC.ModifierMotDePasseRequest request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.ModifierMotDePasse(request.Id, request.MotDePasse);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourConfigurationProxyProto> GetConfigurationProxy(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetConfigurationProxy();
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourListUserLicenceDTOProto> GetUsersToReleaseByAccountLicenseType(TelbeZa.RPC.GetUsersToReleaseByAccountLicenseTypeRequest request, Grpc.Core.ServerCallContext context)
         {
             // ExtensionInsteadOfCenterLicense is forwarded next to LicenseType. The caller's flag,
             // not this method, decides which kind of licence the release query targets.
             return await persistanceLicence.GetUsersToReleaseByAccountLicenseType(request.LicenseType, request.AccountId, request.CurrentUserUpdateId, request.ExtensionInsteadOfCenterLicense);
         }
+#endif
+#if HORS_BUILD
         /// <summary>
         /// The client id is generated by the persistence call and returned in the reply. Calling
         /// this again may produce a new id, so callers should keep the first result.
@@ -148,6 +199,8 @@ namespace MyServer.RPC.ServicePersistanceLicence
         {
             return await persistanceLicence.GenererEtGetClientIdEmbedded(request.IdAccount, request.IdProject);
         }
+#endif
+#if DOUBLON
         /// <summary>
         /// A secret is generated for an existing ClientId. That id normally comes from
         /// GenererEtGetClientIdEmbedded for the same account and project.
@@ -156,18 +209,26 @@ namespace MyServer.RPC.ServicePersistanceLicence
         {
             return await persistanceLicence.GenererEtGetClientSecretEmbedded(request.IdAccount, request.IdProject, request.ClientId);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourBoolProto> GetIsAutoriserIframeCenter(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetIsAutoriserIframeCenter();
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourAvecErreurProto> SetIsAutoriserIframeCenter(TelbeZa.RPC.SetIsAutoriserIframeCenterRequest request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.SetIsAutoriserIframeCenter(request.IsAutoriserIframeCenter);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourInfoCompteDTOProto> GetCompteByLogin(TelbeZa.RPC.GetCompteByLoginRequest request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetCompteByLogin(request.Login);
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourExtensionDTOProto> AjouterExtension(TelbeZa.RPC.AjouterExtensionPersistanceLicenceRequest request, Grpc.Core.ServerCallContext context)
         {
             // Eleven positional arguments, including the API key and its validity window. Keep
@@ -175,24 +236,34 @@ namespace MyServer.RPC.ServicePersistanceLicence
             // type.
             return await persistanceLicence.AjouterExtension(request.UserId, request.AccountId, request.NomExtension, request.NomProjet, request.Description, request.Notes, request.Options, request.Type, request.ApiKey, request.DebutValiditeApiKey, request.FinValiditeApiKey);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourAvecErreurProto> ModifierExtensions(TelbeZa.RPC.ListExtensionDTOProto request, Grpc.Core.ServerCallContext context)
         {
             // Like GetLicencesByIds, the repeated DTOs are copied into a List. Whether an empty
             // list does nothing or is an error is decided by the persistence layer.
             return await persistanceLicence.ModifierExtensions(request.Values.ToList());
         }
+#endif
+#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourAvecErreurProto> SupprimerExtensions(TelbeZa.RPC.ListExtensionDTOProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.SupprimerExtensions(request.Values.ToList());
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourBoolProto> HasExtensionActive(TelbeZa.RPC.CompteIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.HasExtensionActive(request.IdCompte);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourBoolProto> TestSerialServer(TelbeZa.RPC.TestSerialServerRequest request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.TestSerialServer(request.AccountId, request.AccessKey);
         }
+#endif
+#if DOUBLON
         /// <summary>
         /// Sets or clears the pending manual publication flag together with its key for one account
         /// name. GetIsPublicationManuelleEnAttente, GetClePublicationManuelleEnAttente and
@@ -202,22 +273,32 @@ namespace MyServer.RPC.ServicePersistanceLicence
         {
             return await persistanceLicence.SetPublicationManuelleEnAttente(request.NomCompte, request.IsEnAttente, request.Cle);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourBoolProto> GetIsPublicationManuelleEnAttente(TelbeZa.RPC.NomCompteProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetIsPublicationManuelleEnAttente(request.NomCompte);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourStringProto> GetClePublicationManuelleEnAttente(TelbeZa.RPC.NomCompteProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetClePublicationManuelleEnAttente(request.NomCompte);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourAvecErreurProto> UnsetPublicationManuelleEnAttente(TelbeZa.RPC.NomCompteProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.UnsetPublicationManuelleEnAttente(request.NomCompte);
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourCompteSystemeDTOProto> GetCompteSystemeById(TelbeZa.RPC.CompteIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetCompteSystemeById(request.IdCompte);
         }
+#endif
+#if DOUBLON
         /// <summary>
         /// The parameter is named empty rather than request, unlike the other methods. It carries
         /// no data and only satisfies the generated base signature.
@@ -226,9 +307,12 @@ namespace MyServer.RPC.ServicePersistanceLicence
         {
             return await persistanceLicence.PurgerUserGroupInvalides();
         }
+#endif
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourInfoCompteDTOProto> GetCompteLightById(TelbeZa.RPC.CompteIdProto request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.GetCompteLightById(request.IdCompte);
         }
+#endif
     }
 }
