@@ -330,7 +330,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
-#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> InitialiserBase(Empty request, ServerCallContext context)
         {
@@ -343,10 +342,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
+                return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
 #if DOUBLON
         //-----------------------------------------------------------------------------------
@@ -410,7 +408,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> PurgerAccountProjectNull(Empty request, ServerCallContext context)
         {
@@ -423,9 +420,8 @@ namespace MyServer.RPC.ServicePersistanceLicence
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
+                return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
     }
 }

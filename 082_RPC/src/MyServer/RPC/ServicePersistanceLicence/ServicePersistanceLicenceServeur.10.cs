@@ -111,7 +111,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
-        public override async Task<RetourStringProto> ImporterUtilisateurs(ImporterUtilisateursPersistanceLicenceRequest request, ServerCallContext context)
+        public override async Task<RetourStringProto> ImporterUtilisateursPersistanceLicence(ImporterUtilisateursPersistanceLicenceRequest request, ServerCallContext context)
         {
             try
             {

@@ -27,7 +27,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         return retourNom;
     }
 
-    public async override Task<RetourAvecErreurProto> ModifierIsActifUtilisateurRequest(ModifierIsActifUtilisateurRequest request, ServerCallContext context)
+    public async override Task<RetourAvecErreurProto> ModifierIsActifUtilisateur(ModifierIsActifUtilisateurRequest request, ServerCallContext context)
     {
         try
         {

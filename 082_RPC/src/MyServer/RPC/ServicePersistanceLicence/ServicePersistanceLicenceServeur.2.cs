@@ -14,7 +14,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
     /// </summary>
     public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenceServiceBase
     {
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Ajoute un compte dans la base.
         /// </summary>
@@ -78,7 +78,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Supprime les utilisateurs dont les ids sont passés en paramètre.
         /// </summary>
@@ -93,7 +93,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Supprime les utilisateurs inactifs du compte.
         /// </summary>
@@ -193,7 +193,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Modifie l'état d'actif ou non d'un utilisateur.
         /// </summary>
@@ -339,7 +339,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Modifier le group affecté d'un licencieux.
         /// </summary>
@@ -399,7 +399,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Obtenir les différents licences linked du groupe.
         /// </summary>
@@ -548,7 +548,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Importer la liste des utilisateurs persistance licence dans la base.
         /// </summary>
@@ -653,7 +653,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Récupérer le nombre d'accès autorisé au embedded d'un utilisateur.
         /// </summary>

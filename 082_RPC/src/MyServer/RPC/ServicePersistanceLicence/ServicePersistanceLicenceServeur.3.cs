@@ -35,8 +35,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
-#if DOUBLON
-    public override async Task<RetourListIntProto> SupprimerUtilisateursInactifs(CompteIdProto request, ServerCallContext context)
+    public override async Task<RetourListIntProto> SupprimerUtilisateursInactifsAsync(CompteIdProto request, ServerCallContext context)
     {
         try
         {
@@ -53,7 +52,6 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourListIntProto { Erreur = ex.ToProto() };
         }
     }
-#endif
 
     public override async Task<RetourListEmbeddedLicenceDTOProto> MettreAJourLicencesEmbedded(MettreAJourLicencesEmbeddedRequest request, ServerCallContext context)
     {

@@ -108,8 +108,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
-#if DOUBLON
-        public override async Task<RetourAvecErreurProto> SupprimerUtilisateurs(ListeIntProto request, ServerCallContext context)
+        public override async Task<RetourAvecErreurProto> SupprimerUtilisateursAsync(ListeIntProto request, ServerCallContext context)
         {
             try
             {
@@ -124,7 +123,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return ex.ToProto();
             }
         }
-#endif
 
         public override async Task<RetourAvecErreurProto> VerifierEtatBase(Empty request, ServerCallContext context)
         {

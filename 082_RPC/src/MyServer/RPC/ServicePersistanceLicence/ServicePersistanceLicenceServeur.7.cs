@@ -58,8 +58,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         #region AjouterCompte
 
-#if DOUBLON
-        public async override Task<RetourInfoCompteDTOProto> AjouterCompte(AjouterCompteAsyncRequest request, Grpc.Core.ServerCallContext context)
+        public async override Task<RetourInfoCompteDTOProto> AjouterCompteAsync(AjouterCompteAsyncRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -74,7 +73,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourInfoCompteDTOProto { Erreur = ex.ToProto() };
             }
         }
-#endif
 
         #endregion
 
@@ -144,8 +142,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         #region ModifierUtilisateur
 
-#if DOUBLON
-        public async override Task<RetourAvecErreurProto> ModifierUtilisateur(ModifierUtilisateurAsyncRequest request, Grpc.Core.ServerCallContext context)
+        public async override Task<RetourAvecErreurProto> ModifierUtilisateurAsync(ModifierUtilisateurAsyncRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -157,7 +154,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return ex.ToProto();
             }
         }
-#endif
 
         #endregion
 
@@ -199,7 +195,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         #region GetNombreLicenceEmbedded
 
-        public async override Task<RetourNombreLicenceEmbeddedProto> GetNombreLicenceEmbedded(CompteIdProto request, Grpc.Core.ServerCallContext context)
+        public async override Task<RetourNombreLicenceEmbeddedProto> GetNombreLicencesEmbedded(CompteIdProto request, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -220,7 +216,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         /// This method takes an AccountIdProto, while its embedded licence counterpart takes a
         /// CompteIdProto, so clients must build a different request type for each.
         /// </summary>
-        public async override Task<RetourNombreAccesAutorisedEmbeddedProto> GetNombreAccesEmbeddedAutorised(AccountIdProto request, Grpc.Core.ServerCallContext context)
+        public async override Task<RetourNombreAccesAutorisedEmbeddedProto> GetAccesEmbeddedAutorised(AccountIdProto request, Grpc.Core.ServerCallContext context)
         {
             try
             {

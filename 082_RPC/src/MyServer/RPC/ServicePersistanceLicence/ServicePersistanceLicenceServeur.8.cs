@@ -160,7 +160,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
-#if HORS_BUILD
+#if DOUBLON
     /// <inheritdoc/>
     public override async Task<RetourAvecErreurProto> SyncLicensesVersionAsync(SyncLicensesVersionAsyncRequest request, ServerCallContext context)
     {

@@ -13,9 +13,8 @@ namespace MyServer.RPC.ServicePersistanceLicence;
 /// </summary>
 public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenceService.PersistanceLicenceServiceBase
 {
-#if DOUBLON
     /// <inheritdoc />
-    public override async Task<RetourAvecErreurProto> SyncLicensesVersion(SyncLicensesVersionAsyncRequest request)
+    public override async Task<RetourAvecErreurProto> SyncLicensesVersionAsync(SyncLicensesVersionAsyncRequest request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -36,10 +35,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return ex.ToProto();
         }
     }
-#endif
 
     /// <inheritdoc />
-    public override async Task<RetourAvecErreurProto> ModifierAffectationGroupe(
+    public override async Task<RetourAvecErreurProto> ModifierAffectationGroupeEmbedded(
         ModifierAffectationGroupeEmbeddedRequest request, Grpc.Core.ServerCallContext context)
     {
         try

@@ -2,6 +2,9 @@
 
 using System.Linq;
 using System.Threading.Tasks;
+using MyIdentity.RPC.Server.Converters;
+using MyIdentity.Service.Converters;
+using MyKernel.RPC.Client.Converters;
 
 namespace MyServer.RPC.ServicePersistanceLicence
 {
@@ -36,7 +39,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             return await persistanceLicence.GetUserByCompteLogin(request.AccountId, request.LoginUser, request.IsUserAD);
         }
 #endif
-#if HORS_BUILD
+#if DOUBLON
         public override async Task<TelbeZa.RPC.RetourAvecErreurProto> ModifierUtilisateurAsync(TelbeZa.RPC.ModifierUtilisateurAsyncRequest request, Grpc.Core.ServerCallContext context)
         {
             return await persistanceLicence.ModifierUtilisateurAsync(request.Id, request.LoginUser, request.Provider, request.AccountId, request.NomCompteGestion);
@@ -78,12 +81,10 @@ namespace MyServer.RPC.ServicePersistanceLicence
             return await persistanceLicence.GetKeyAccount(request.AccountId);
         }
 #endif
-#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourBoolProto> GetIsNFR(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
-            return await persistanceLicence.GetIsNFR();
+            return await Task.FromResult(persistanceLicence.GetIsNFR().ToProto());
         }
-#endif
 #if DOUBLON
         public override async Task<TelbeZa.RPC.RetourListAuthLicenceDTOProto> GetLicencesByIdUser(TelbeZa.RPC.UserIdProto request, Grpc.Core.ServerCallContext context)
         {
@@ -126,12 +127,10 @@ namespace MyServer.RPC.ServicePersistanceLicence
             return await persistanceLicence.ModifierLicence(request.Id, request.UserId, request.AccountId, request.LicenceType, request.DataAccessType, request.FinValidite, request.IsSansLimitationDate, request.ExportLimit, request.CenterLimit);
         }
 #endif
-#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourDateTimeNullableProto> SetEndEvaluationDateUser(TelbeZa.RPC.UserIdProto request, Grpc.Core.ServerCallContext context)
         {
-            return await persistanceLicence.SetEndEvaluationDateUser(request.IdUser);
+            return await Task.FromResult(persistanceLicence.SetEndEvaluationDateUser(request.ToDto()).ToRetourDateTimeNullableProto());
         }
-#endif
 #if DOUBLON
         public override async Task<TelbeZa.RPC.RetourListProjectDTOProto> GetProjectsByAccount(TelbeZa.RPC.AccountIdProto request, Grpc.Core.ServerCallContext context)
         {
@@ -158,12 +157,10 @@ namespace MyServer.RPC.ServicePersistanceLicence
             return await persistanceLicence.GetExtensionsInsideActifByClientId(request.NomProjet,request.ClientId, request.ClientSecret);
         }
 #endif
-#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourStringProto> GetNomCompte(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
-            return await persistanceLicence.GetNomCompte();
+            return await Task.FromResult(persistanceLicence.GetNomCompte().ToProto());
         }
-#endif
 #if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourListeCompteDTOProto> GetComptes(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
@@ -176,12 +173,10 @@ namespace MyServer.RPC.ServicePersistanceLicence
             return await persistanceLicence.ModifierMotDePasse(request.Id, request.MotDePasse);
         }
 #endif
-#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourConfigurationProxyProto> GetConfigurationProxy(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
-            return await persistanceLicence.GetConfigurationProxy();
+            return await Task.FromResult(persistanceLicence.GetConfigurationProxy().ToRetourConfigurationProxyProto());
         }
-#endif
 #if DOUBLON
         public override async Task<TelbeZa.RPC.RetourListUserLicenceDTOProto> GetUsersToReleaseByAccountLicenseType(TelbeZa.RPC.GetUsersToReleaseByAccountLicenseTypeRequest request, Grpc.Core.ServerCallContext context)
         {
@@ -210,18 +205,14 @@ namespace MyServer.RPC.ServicePersistanceLicence
             return await persistanceLicence.GenererEtGetClientSecretEmbedded(request.IdAccount, request.IdProject, request.ClientId);
         }
 #endif
-#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourBoolProto> GetIsAutoriserIframeCenter(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
         {
-            return await persistanceLicence.GetIsAutoriserIframeCenter();
+            return await Task.FromResult(persistanceLicence.GetIsAutoriserIframeCenter().ToProto());
         }
-#endif
-#if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourAvecErreurProto> SetIsAutoriserIframeCenter(TelbeZa.RPC.SetIsAutoriserIframeCenterRequest request, Grpc.Core.ServerCallContext context)
         {
-            return await persistanceLicence.SetIsAutoriserIframeCenter(request.IsAutoriserIframeCenter);
+            return await Task.FromResult(persistanceLicence.SetIsAutoriserIframeCenter(request.Value).ToProto());
         }
-#endif
 #if HORS_BUILD
         public override async Task<TelbeZa.RPC.RetourInfoCompteDTOProto> GetCompteByLogin(TelbeZa.RPC.GetCompteByLoginRequest request, Grpc.Core.ServerCallContext context)
         {
