@@ -58,7 +58,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> SupprimerSource(SupprimerSourceRequest request, ServerCallContext context)
         {
@@ -67,15 +66,14 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 // The source identifier is converted from its proto form before the store is
                 // called. A malformed identifier that makes the conversion throw is returned as an
                 // error like any store failure.
-                return Task.FromResult(persistanceLicence.SupprimerSource(request.SourceId.ToDto()).ToProto());
+                return Task.FromResult(persistanceLicence.SupprimerSource(request.Nom).ToProto());
             }
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
+                return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
 #if DOUBLON
         //-----------------------------------------------------------------------------------
@@ -145,13 +143,12 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<RetourListUserLicenceDTOProto> GetUserAndGroupLicenceByAccountId(AccountIdProto request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(persistanceLicence.GetUserAndGroupLicenceByAccountId(request.ToDto()).ToProto());
+                return Task.FromResult(persistanceLicence.GetUserAndGroupLicenceByAccountId(request.ToDto()).ToRetourUserLicenceDTOProto());
             }
             catch (System.Exception ex)
             {
@@ -159,7 +156,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourListUserLicenceDTOProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
-#endif
 
 #if HORS_BUILD
         //-----------------------------------------------------------------------------------
@@ -229,12 +225,11 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourListUserLicenceDTOProto> GetUsersActif(Empty request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(persistanceLicence.GetUsersActif().ToProto());
+                return Task.FromResult(persistanceLicence.GetUsersActif().ToRetourUserLicenceDTOProto());
             }
             catch (System.Exception ex)
             {
@@ -242,7 +237,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourListUserLicenceDTOProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
-#endif
 
 #if DOUBLON
         //-----------------------------------------------------------------------------------
