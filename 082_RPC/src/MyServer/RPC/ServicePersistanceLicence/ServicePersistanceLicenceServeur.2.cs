@@ -32,7 +32,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Get la liste des catégories persos crées dans
         ///  Synchro_licenses ou indirectements tous les groupes.
@@ -108,7 +108,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Modifie le compte en fonction des infos données en paramètre.
         /// </summary>
@@ -124,7 +124,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Ajoute un groupe dans un compte.
         /// </summary>
@@ -208,7 +208,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Modifie le nom d'un groupe.
         /// </summary>
@@ -428,7 +428,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Obtenir les projets non informer auprès du serveur de license embedded.
         /// </summary>
@@ -443,7 +443,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Donner un id compte embedded aux projets.
         /// </summary>
@@ -459,7 +459,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Met à jour la configuration du proxy.
         /// </summary>
@@ -564,7 +564,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Update group name.
         /// </summary>

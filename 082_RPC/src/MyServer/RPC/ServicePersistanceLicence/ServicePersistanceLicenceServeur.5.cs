@@ -51,11 +51,10 @@ namespace MyServer.RPC.ServicePersistanceLicence
 #endif
         
 
-#if DOUBLON
         /// <summary>
         /// Fonction qui va modifier les informations d'un compte dans une base de donnée
         /// </summary>
-        public override async Task<RetourAvecErreurProto> ModifierCompte(InfoCompteDTOProto pr_proto)
+        public override async Task<RetourAvecErreurProto> ModifierCompte(InfoCompteDTOProto pr_proto, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -73,7 +72,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return  MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex);
             }
         }
-#endif
 
 #if DOUBLON
         public override async Task<RetourInfoCompteDTOProto> GetCompteByLogin(GetCompteByLoginRequest pr_proto)
@@ -97,8 +95,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if DOUBLON
-        public override async Task<RetourIntProto> AjouterGroupe(AjouterGroupeRequest pr_proto)
+        public override async Task<RetourIntProto> AjouterGroupe(AjouterGroupeRequest pr_proto, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -116,7 +113,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourIntProto() { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex) };
             }
         }
-#endif
 
 #if DOUBLON
         public override async Task<RetourAvecErreurProto> SetIsAutoriserIframeCenter(SetIsAutoriserIframeCenterRequest pr_proto)
@@ -162,8 +158,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 #endif
 
 
-#if DOUBLON
-        public override async Task<RetourListeCategorieDTOProto> GetCategoriesDuCompte(CompteIdProto pr_proto)
+        public override async Task<RetourListeCategorieDTOProto> GetCategoriesDuCompte(CompteIdProto pr_proto, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -180,7 +175,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourListeCategorieDTOProto() { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex) };
             }
         }
-#endif
 
 #if DOUBLON
         public override async Task<RetourListUserLicenceDTOProto> GetUserAndGroupLicenceByAccountId(AccountIdProto pr_proto)
@@ -201,8 +195,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if DOUBLON
-        public override async Task<RetourAvecErreurProto> UpdateGroupName(UpdateGroupNameRequest pr_proto)
+        public override async Task<RetourAvecErreurProto> UpdateGroupName(UpdateGroupNameRequest pr_proto, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -219,7 +212,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(ex);
             }
         }
-#endif
 
 #if DOUBLON
         public override async Task<RetourAvecErreurProto> SupprimerSource(SupprimerSourceRequest pr_proto)

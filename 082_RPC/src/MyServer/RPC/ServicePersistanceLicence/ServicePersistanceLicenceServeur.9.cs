@@ -59,9 +59,8 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
-#if DOUBLON
     /// <inheritdoc />
-    public override async Task<RetourAvecErreurProto> SetConfigurationProxy(ConfigurationProxyProto request)
+    public override async Task<RetourAvecErreurProto> SetConfigurationProxy(ConfigurationProxyProto request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -76,11 +75,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return ex.ToProto();
         }
     }
-#endif
 
-#if DOUBLON
     /// <inheritdoc />
-    public override async Task<RetourListProjectDTOProto> GetProjectsWithoutAccount()
+    public override async Task<RetourListProjectDTOProto> GetProjectsWithoutAccount(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -98,7 +95,6 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourListProjectDTOProto { Erreur = ex.ToProto() };
         }
     }
-#endif
 
 #if DOUBLON
     /// <inheritdoc />
@@ -153,9 +149,8 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
     }
 #endif
 
-#if DOUBLON
     /// <inheritdoc />
-    public override async Task<RetourStringProto> SetIdCompteAProjet(IdCompteProjectRequest request)
+    public override async Task<RetourStringProto> SetIdCompteAProjet(IdCompteProjectRequest request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -168,7 +163,6 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourStringProto { Erreur = ex.ToProto() };
         }
     }
-#endif
 
 #if HORS_BUILD
     /// <inheritdoc />
@@ -187,9 +181,8 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
     }
 #endif
 
-#if DOUBLON
     /// <inheritdoc />
-    public override async Task<RetourAvecErreurProto> ModifierNomGroupe(ModifierNomGroupeRequest request)
+    public override async Task<RetourAvecErreurProto> ModifierNomGroupe(ModifierNomGroupeRequest request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -204,7 +197,6 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return ex.ToProto();
         }
     }
-#endif
 
 #if DOUBLON
     /// <inheritdoc />
