@@ -43,6 +43,7 @@ public class ServicesLicenceTests
     {
         using var factory = ServeurDeTest.Creer();
         var client = new ServicePersistanceLicenceGRPC(ServeurDeTest.Canal(factory));
+        Assert.True(client.Ping().IsOperationReussie);
 
         // Behind the licence-key check: the account is written through the store's own context, the user and group through its own code.
         using var contexte = new SerialContext();

@@ -384,23 +384,21 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> Ping(Empty request, ServerCallContext context)
         {
             try
             {
-                // An empty RetourAvecErreurProto, with Erreur unset, is the success reply.
+                // The success reply carries IsOperationReussie, which the client reads.
                 // Reaching this line shows the service is up, without touching the store.
-                return Task.FromResult(new RetourAvecErreurProto());
+                return Task.FromResult(MyException.FW.Classe.RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
+                return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> PurgerAccountProjectNull(Empty request, ServerCallContext context)

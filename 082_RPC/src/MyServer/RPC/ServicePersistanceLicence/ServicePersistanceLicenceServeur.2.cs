@@ -294,7 +294,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
+#if DOUBLON
         /// <summary>
         /// Récupère les ids des licences actives.
         /// </summary>

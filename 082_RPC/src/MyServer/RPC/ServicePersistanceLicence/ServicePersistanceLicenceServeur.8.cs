@@ -72,9 +72,8 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
-#if DOUBLON
     /// <inheritdoc cref="PersistanceLicenceService.PersistanceLicenceServiceBase.GetIdLicencesActives"/>
-    public override async Task<RetourListStringProto> GetIdLicencesActives(VideProto request, ServerCallContext context)
+    public override async Task<RetourListStringProto> GetIdLicencesActives(Empty request, ServerCallContext context)
     {
         try { return (await persistanceLicence.GetIdLicencesActives()).ToProto(); }
         catch (Exception e)
@@ -83,7 +82,6 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourListStringProto { Erreur = e.ToProto() };
         }
     }
-#endif
 
     /// <inheritdoc cref="PersistanceLicenceService.PersistanceLicenceServiceBase.GetClientSecretEmbedded"/>
     public override async Task<RetourStringProto> GetClientSecretEmbedded(IdCompteProjectRequest request, ServerCallContext context)
