@@ -5,13 +5,13 @@ using MyKernel.RPC.Client.Converters;
 using MyServer.Service;
 using GalroVik.FW.Helper;
 using TelbeZa.RPC;
-using PersistanceLicence.Interface;
 using System.Collections.Concurrent;
 
 namespace MyServer.RPC.ServicePersistanceLicence
 {
     public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenceService.PersistanceLicenceServiceBase
     {
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         //-----------------------------------------------------------------------------------
         //-----------------------------------------------------------------------------------
@@ -40,7 +40,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourListProjectDTOProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourProjectDTOProto> EnregistrerSource(ProjectDTOProto request, ServerCallContext context)
         {
@@ -54,6 +56,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourProjectDTOProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> SupprimerSource(SupprimerSourceRequest request, ServerCallContext context)
@@ -63,15 +66,16 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 // The source identifier is converted from its proto form before the store is
                 // called. A malformed identifier that makes the conversion throw is returned as an
                 // error like any store failure.
-                return Task.FromResult(persistanceLicence.SupprimerSource(request.SourceId.ToDto()).ToProto());
+                return Task.FromResult(persistanceLicence.SupprimerSource(request.Nom).ToProto());
             }
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
+                return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(ex).ToProto());
             }
         }
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> AjouterProjets(AjouterProjetsRequest request, ServerCallContext context)
         {
@@ -87,6 +91,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> AjouterRetirerGroupeUtilisateur(AjouterRetirerGroupeUtilisateurRequest request, ServerCallContext context)
@@ -106,6 +111,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<GetUtilisateurLicenceMigrationResponse> GetUtilisateurLicenceMigration(CompteIdProto request, ServerCallContext context)
         {
@@ -119,7 +125,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new GetUtilisateurLicenceMigrationResponse() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> EnregistrerUtilisateurLicenceMigred(ListUtilisateurLicenceMigrationProto request, ServerCallContext context)
         {
@@ -133,13 +141,14 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourListUserLicenceDTOProto> GetUserAndGroupLicenceByAccountId(AccountIdProto request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(persistanceLicence.GetUserAndGroupLicenceByAccountId(request.ToDto()).ToProto());
+                return Task.FromResult(persistanceLicence.GetUserAndGroupLicenceByAccountId(request.ToDto()).ToRetourUserLicenceDTOProto());
             }
             catch (System.Exception ex)
             {
@@ -148,6 +157,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
+#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<GetOpenIdResponse> GetOpenId(Empty request, ServerCallContext context)
         {
@@ -161,6 +171,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new GetOpenIdResponse() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourStringProto> GetClePublicationManuelleEnAttente(NomCompteProto request, ServerCallContext context)
@@ -218,7 +229,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         {
             try
             {
-                return Task.FromResult(persistanceLicence.GetUsersActif().ToProto());
+                return Task.FromResult(persistanceLicence.GetUsersActif().ToRetourUserLicenceDTOProto());
             }
             catch (System.Exception ex)
             {
@@ -227,6 +238,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> SynchroniserLicences(SynchroniserLicencesRequest request, ServerCallContext context)
         {
@@ -243,6 +255,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourIntProto> GetCountUsersActif(Empty request, ServerCallContext context)
@@ -280,6 +293,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         //-----------------------------------------------------------------------------------
 
+#if DOUBLON
         public override Task<RetourAvecErreurProto> SetIsNFR(SetIsNFRRequest request, ServerCallContext context)
         {
             try
@@ -294,6 +308,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourStringProto> GetSerialServer(Empty request, ServerCallContext context)
@@ -321,10 +336,11 @@ namespace MyServer.RPC.ServicePersistanceLicence
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
+                return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(ex).ToProto());
             }
         }
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> VerifierEtatBase(Empty request, ServerCallContext context)
         {
@@ -340,7 +356,9 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if DOUBLON
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> FermerConnexion(Empty request, ServerCallContext context)
         {
@@ -356,26 +374,29 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override async Task<RetourAvecErreurProto> ViderCacheProjet(NomProjetProto request, ServerCallContext context)
         {
             return await Task.FromResult(DispatcherCenterAPIHelper.ViderCacheProjetAsync(request.Nom).Result.ToProto());
         }
+#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> Ping(Empty request, ServerCallContext context)
         {
             try
             {
-                // An empty RetourAvecErreurProto, with Erreur unset, is the success reply.
+                // The success reply carries IsOperationReussie, which the client reads.
                 // Reaching this line shows the service is up, without touching the store.
-                return Task.FromResult(new RetourAvecErreurProto());
+                return Task.FromResult(MyException.FW.Classe.RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
+                return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(ex).ToProto());
             }
         }
 
@@ -391,7 +412,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
             catch (System.Exception ex)
             {
                 Journal.EcrireException(ex);
-                return Task.FromResult(new RetourAvecErreurProto() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
+                return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(ex).ToProto());
             }
         }
     }

@@ -35,7 +35,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
-    public override async Task<RetourListIntProto> SupprimerUtilisateursInactifs(CompteIdProto request, ServerCallContext context)
+    public override async Task<RetourListIntProto> SupprimerUtilisateursInactifsAsync(CompteIdProto request, ServerCallContext context)
     {
         try
         {
@@ -76,6 +76,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if HORS_BUILD
     public override async Task<RetourDateTimeProto> GetDateReferenceUtilisateursInactifs(CompteIdProto request, ServerCallContext context)
     {
         try
@@ -92,7 +93,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return ex.ToProto<RetourDateTimeProto>();
         }
     }
+#endif
 
+#if DOUBLON
     public override async Task<RetourListeCompteDTOProto> GetComptes(VoidProto request, ServerCallContext context)
     {
         try
@@ -106,6 +109,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourListeCompteDTOProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
     public override async Task<RetourAvecErreurProto> ModifierMotDePasse(ModifierMotDePasseRequest request, ServerCallContext context)
     {

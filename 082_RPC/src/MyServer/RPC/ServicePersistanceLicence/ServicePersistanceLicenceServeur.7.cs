@@ -58,7 +58,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         #region AjouterCompte
 
-        public async override Task<RetourInfoCompteDTOProto> AjouterCompte(AjouterCompteAsyncRequest request, Grpc.Core.ServerCallContext context)
+        public async override Task<RetourInfoCompteDTOProto> AjouterCompteAsync(AjouterCompteAsyncRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -103,6 +103,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         #region GetSerialServer
 
+#if DOUBLON
         public async override Task<RetourStringProto> GetSerialServer(VideProto _, Grpc.Core.ServerCallContext context)
         {
             try
@@ -118,6 +119,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourStringProto { Erreur = ex.ToProto() };
             }
         }
+#endif
 
         #endregion
 
@@ -140,7 +142,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         #region ModifierUtilisateur
 
-        public async override Task<RetourAvecErreurProto> ModifierUtilisateur(ModifierUtilisateurAsyncRequest request, Grpc.Core.ServerCallContext context)
+        public async override Task<RetourAvecErreurProto> ModifierUtilisateurAsync(ModifierUtilisateurAsyncRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -193,7 +195,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         #region GetNombreLicenceEmbedded
 
-        public async override Task<RetourNombreLicenceEmbeddedProto> GetNombreLicenceEmbedded(CompteIdProto request, Grpc.Core.ServerCallContext context)
+        public async override Task<RetourNombreLicenceEmbeddedProto> GetNombreLicencesEmbedded(CompteIdProto request, Grpc.Core.ServerCallContext context)
         {
             try
             {
@@ -214,7 +216,7 @@ namespace MyServer.RPC.ServicePersistanceLicence
         /// This method takes an AccountIdProto, while its embedded licence counterpart takes a
         /// CompteIdProto, so clients must build a different request type for each.
         /// </summary>
-        public async override Task<RetourNombreAccesAutorisedEmbeddedProto> GetNombreAccesEmbeddedAutorised(AccountIdProto request, Grpc.Core.ServerCallContext context)
+        public async override Task<RetourNombreAccesAutorisedEmbeddedProto> GetAccesEmbeddedAutorised(AccountIdProto request, Grpc.Core.ServerCallContext context)
         {
             try
             {

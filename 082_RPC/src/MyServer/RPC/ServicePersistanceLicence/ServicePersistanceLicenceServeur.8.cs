@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Grpc.Core;
 using MyException.FW.Classe;
 using MyException.FW.Extension;
-using GalroVik.FW.Extensions;
 using GalroVik.FW.Helper;
 using MyIdentity.BI.DTO;
 using MyIdentity.Service;
@@ -74,7 +73,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
     }
 
     /// <inheritdoc cref="PersistanceLicenceService.PersistanceLicenceServiceBase.GetIdLicencesActives"/>
-    public override async Task<RetourListStringProto> GetIdLicencesActives(VideProto request, ServerCallContext context)
+    public override async Task<RetourListStringProto> GetIdLicencesActives(Empty request, ServerCallContext context)
     {
         try { return (await persistanceLicence.GetIdLicencesActives()).ToProto(); }
         catch (Exception e)
@@ -95,6 +94,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if DOUBLON
     /// <inheritdoc cref="PersistanceLicenceService.PersistanceLicenceServiceBase.GetIsNFR"/>
     public override async Task<RetourBoolProto> GetIsNFR(VideProto request, ServerCallContext context)
     {
@@ -105,6 +105,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourBoolProto { Erreur = e.ToProto() };
         }
     }
+#endif
 
     /// <inheritdoc cref="PersistanceLicenceService.PersistanceLicenceServiceBase.GetUsersCompteEligiblesAdmin"/>
     public override async Task<RetourListUserLicenceDTOProto> GetUsersCompteEligiblesAdmin(CompteIdProto request, ServerCallContext context)
@@ -157,6 +158,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if DOUBLON
     /// <inheritdoc/>
     public override async Task<RetourAvecErreurProto> SyncLicensesVersionAsync(SyncLicensesVersionAsyncRequest request, ServerCallContext context)
     {
@@ -186,5 +188,6 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return e.ToProto();
         }
     }
+#endif
     #endregion
 }

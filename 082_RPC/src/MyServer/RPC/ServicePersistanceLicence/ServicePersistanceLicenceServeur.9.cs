@@ -14,7 +14,7 @@ namespace MyServer.RPC.ServicePersistanceLicence;
 public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenceService.PersistanceLicenceServiceBase
 {
     /// <inheritdoc />
-    public override async Task<RetourAvecErreurProto> SyncLicensesVersion(SyncLicensesVersionAsyncRequest request)
+    public override async Task<RetourAvecErreurProto> SyncLicensesVersionAsync(SyncLicensesVersionAsyncRequest request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -37,8 +37,8 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
     }
 
     /// <inheritdoc />
-    public override async Task<RetourAvecErreurProto> ModifierAffectationGroupe(
-        ModifierAffectationGroupeEmbeddedRequest request)
+    public override async Task<RetourAvecErreurProto> ModifierAffectationGroupeEmbedded(
+        ModifierAffectationGroupeEmbeddedRequest request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -60,7 +60,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
     }
 
     /// <inheritdoc />
-    public override async Task<RetourAvecErreurProto> SetConfigurationProxy(ConfigurationProxyProto request)
+    public override async Task<RetourAvecErreurProto> SetConfigurationProxy(ConfigurationProxyProto request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -77,7 +77,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
     }
 
     /// <inheritdoc />
-    public override async Task<RetourListProjectDTOProto> GetProjectsWithoutAccount()
+    public override async Task<RetourListProjectDTOProto> GetProjectsWithoutAccount(TelbeZa.RPC.Empty request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -96,6 +96,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourVersionProto> GetVersionServeur()
     {
@@ -111,7 +112,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourVersionProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourStringProto> GetNomCompte()
     {
@@ -125,7 +128,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourStringProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourStringProto> GenererEtGetClientIdEmbedded(IdCompteProjectRequest request)
     {
@@ -142,9 +147,10 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourStringProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
     /// <inheritdoc />
-    public override async Task<RetourStringProto> SetIdCompteAProjet(IdCompteProjectRequest request)
+    public override async Task<RetourStringProto> SetIdCompteAProjet(IdCompteProjectRequest request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -158,8 +164,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if HORS_BUILD
     /// <inheritdoc />
-    public override async Task<RetourListExtensionDTOProto> GetListeExtension(NomProjetProto nomProjetProto)
+    public override async Task<RetourListExtensionDTOProto> GetListeExtension(NomProjetProto nomProjetProto, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -172,9 +179,10 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourListExtensionDTOProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
     /// <inheritdoc />
-    public override async Task<RetourAvecErreurProto> ModifierNomGroupe(ModifierNomGroupeRequest request)
+    public override async Task<RetourAvecErreurProto> ModifierNomGroupe(ModifierNomGroupeRequest request, Grpc.Core.ServerCallContext context)
     {
         try
         {
@@ -190,6 +198,7 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
         }
     }
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourConfigurationProxyProto> GetConfigurationProxy()
     {
@@ -204,7 +213,9 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourConfigurationProxyProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 
+#if DOUBLON
     /// <inheritdoc />
     public override async Task<RetourExtensionDTOProto> AjouterExtension(
         AjouterExtensionPersistanceLicenceRequest request)
@@ -224,4 +235,5 @@ public sealed partial class ServicePersistanceLicenceServeur : PersistanceLicenc
             return new RetourExtensionDTOProto { Erreur = ex.ToProto() };
         }
     }
+#endif
 }
