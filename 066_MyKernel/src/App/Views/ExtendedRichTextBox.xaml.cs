@@ -1,8 +1,6 @@
 using DevExpress.Xpf.Bars;
-using DevExpress.Xpf.Core.Native;
 using DevExpress.Xpf.RichEdit;
 using DevExpress.XtraRichEdit;
-using DevExpress.XtraRichEdit.Commands.Internal;
 using DevExpress.XtraRichEdit.Export.Html;
 using GalroVik.RUI.Commands;
 using GalroVik.RUI.Helper;
@@ -21,7 +19,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using static MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.BI.MyEnum;
 
 namespace App.Views
 {

@@ -37,7 +37,7 @@ public sealed class CompletionContextuelZone : CompletionContextuelBase
   #region Méthodes
   public override bool IsCasDeCompletion(string formule, int positionCurseur)
   {
-    var providerParametreFormuleVM = new ProviderParametreFormuleVM(formule: formule, langue: this._iDocumentCalcul.Langue, positionCurseur: positionCurseur);
+    var providerParametreFormuleVM = new ProviderParametreFormuleVM(formule: formule, langue: this._iDocumentCalcul.Langue, index: positionCurseur);
     // Completion applies only when the formula parses, is a zone formula, and a zone list exists.
     if (providerParametreFormuleVM.Formule.HasValue && FormuleBIHelper.IsFormuleZone(formule: providerParametreFormuleVM.Formule.Value) && this._listeZonesClasseur != null)
     {
