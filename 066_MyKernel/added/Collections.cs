@@ -43,3 +43,34 @@ namespace MyKernel.RUI.VueModele
         }
     }
 }
+
+namespace MyKernel.RUI.VueModele
+{
+    /// <summary>
+    /// Values offered for a choice whose names are translated texts (days of the week, ordinal positions).
+    /// </summary>
+    public class MyObservableNommableValeurTraduisibleCollection<T> : MyObservableNommableValeurCollection<T>
+    {
+        public MyObservableNommableValeurTraduisibleCollection(IEnumerable<T> valeurs, Func<T, string> getNom, ISelecteur selecteur = null)
+            : base(valeurs, getNom, selecteur)
+        {
+        }
+    }
+
+    /// <summary>
+    /// A view model that checks its own values (e-mail settings).
+    /// </summary>
+    public interface IValidatable
+    {
+    }
+}
+
+namespace MyKernel.RUI.UndoRedo
+{
+    /// <summary>
+    /// A view model whose changes go through the undo/redo manager.
+    /// </summary>
+    public interface IUndoRedoEnabled
+    {
+    }
+}
