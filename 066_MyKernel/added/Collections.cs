@@ -74,3 +74,68 @@ namespace MyKernel.RUI.UndoRedo
     {
     }
 }
+
+namespace MyKernel.RUI.VueModele
+{
+    /// <summary>
+    /// Editable texts of a model's list (the values of a fixed sort): each change of the collection,
+    /// its order or a text is written back to the model's list.
+    /// </summary>
+    public class MyObservableValeurTexteCollectionGenerique : MyObservableCollectionSimple<ValeurTexteModifiableVM>
+    {
+        private readonly List<string> textes;
+
+        public MyObservableValeurTexteCollectionGenerique(List<string> textes, ISelecteur selecteur, Func<string, ISelecteur, ValeurTexteModifiableVM> creer)
+            : base(textes.Select(texte => creer(texte, selecteur)))
+        {
+            this.textes = textes;
+            foreach (var item in this)
+                item.NomChanged += OnNomChanged;
+        }
+
+        protected override void InsertItem(int index, ValeurTexteModifiableVM item)
+        {
+            base.InsertItem(index, item);
+            textes.Insert(index, item.Nom);
+            item.NomChanged += OnNomChanged;
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            this[index].NomChanged -= OnNomChanged;
+            base.RemoveItem(index);
+            textes.RemoveAt(index);
+        }
+
+        protected override void SetItem(int index, ValeurTexteModifiableVM item)
+        {
+            this[index].NomChanged -= OnNomChanged;
+            base.SetItem(index, item);
+            textes[index] = item.Nom;
+            item.NomChanged += OnNomChanged;
+        }
+
+        protected override void MoveItem(int oldIndex, int newIndex)
+        {
+            base.MoveItem(oldIndex, newIndex);
+            var texte = textes[oldIndex];
+            textes.RemoveAt(oldIndex);
+            textes.Insert(newIndex, texte);
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (var item in this)
+                item.NomChanged -= OnNomChanged;
+            base.ClearItems();
+            textes.Clear();
+        }
+
+        private void OnNomChanged(object sender, EventArgs e)
+        {
+            var index = IndexOf((ValeurTexteModifiableVM)sender);
+            if (index >= 0)
+                textes[index] = this[index].Nom;
+        }
+    }
+}
