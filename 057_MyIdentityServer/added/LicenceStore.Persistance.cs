@@ -200,7 +200,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
 
     internal static partial class ProjectEntityMapper
     {
-        internal static ProjectDTO Create(ProjectEF projet) => new(projet.Id, projet.IdCompte, projet.Name, projet.LocalPath);
+        internal static ProjectDTO Create(ProjectEF projet) => new(projet.Id, projet.IdCompte, projet.Name, projet.LocalPath, projet.Edition, projet.IdSain, projet.GerantLicence);
 
         internal static AuthLicenceDTO Create(LicenceEF licence) => LicenceHelper.ConvertToNewDTO(licence);
 

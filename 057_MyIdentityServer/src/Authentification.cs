@@ -808,6 +808,12 @@ namespace MyIdentity.Server
             return await Task.Run(() => GetProjets(InfoCompte, Jeton.Produit, Licence.Id, Licence.Login, Licence.SidUser));
         }
 
+        /// <summary>
+        /// Makes the signed-in Creation licence the manager of the project in the licence store.
+        /// </summary>
+        private static Task<RetourAvecErreur> ModifierGerantProjetAsync(string nom, string path, string login, EnumEditionProduit edition)
+            => Task.Run(() => SQLiteLicenceHelper.ModifierGerantProjet(nom, path, login, edition));
+
         public RetourAvecErreur<List<ProjetDTO>> GetProjets()
         {
             return GetProjets(InfoCompte, Jeton.Produit, Licence.Id, Licence.Login, Licence.SidUser);
@@ -1002,7 +1008,7 @@ namespace MyIdentity.Server
             List<PersistanceProjetServeur> persistances = new List<PersistanceProjetServeur>();
             Func<ProjectDTO, PersistanceProjetServeur> creerPersistance = p =>
             {
-                PersistanceProjetServeur persistance = BI.Classe.FabriquePersistance.CreerProjetServeur(produit, new ConfigurationMySystemLocal(EnumProduit.Creoview) { CheminMySystem = p.Path, NomProjet = p.Nom }, p.Nom, infoCompte);
+                PersistanceProjetServeur persistance = FabriquePersistanceProjet.Creer(produit, new ConfigurationMySystemLocal(p.Path, p.Nom, EnumProduit.Creoview), p.Nom, infoCompte.ToCompte());
                 lock (persistances)
                 {
                     persistances.Add(persistance);
@@ -1021,7 +1027,7 @@ namespace MyIdentity.Server
             }
             finally
             {
-                persistances.Where(p => p.IsConnected).ForEach(p => p.Deconnecter(false));
+                persistances.Where(p => p.IsConnexionServeurInitialised()).ForEach(p => p.Deconnecter(false));
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using MyIdentity.BI.MyEnum;
 
 namespace MyIdentity.BI.DTO
 {
@@ -38,6 +39,24 @@ namespace MyIdentity.BI.DTO
         [DataMember(Name = "IsEmbedded")]
         private readonly bool _isEmbedded;
 
+        [DataMember(Name = "Login")]
+        private readonly string? _login;
+
+        [DataMember(Name = "IdUser")]
+        private readonly int _idUser;
+
+        [DataMember(Name = "Sid")]
+        private readonly string? _sid;
+
+        [DataMember(Name = "Edition")]
+        private readonly EnumEditionProduit _edition;
+
+        [DataMember(Name = "IdSain")]
+        private readonly string? _idSain;
+
+        [DataMember(Name = "IsGerant")]
+        private readonly bool _isGerant;
+
         /// <summary>
         /// Ten positional parameters, eight of them bool; a swapped argument compiles silently.
         /// </summary>
@@ -56,11 +75,31 @@ namespace MyIdentity.BI.DTO
         }
 
         /// <summary>
-        /// Same project with only the path replaced by the shadow path; every flag is copied in
-        /// constructor order.
+        /// A project of the server as a signed-in user sees it: its user, edition, id and whether the
+        /// user is its licence manager.
+        /// </summary>
+        public ProjetDTO(string nom, string login, int idUser, string sid, EnumEditionProduit edition, string? idSain, string chemin, bool isGerant)
+        {
+            this = default;
+            _nom = nom;
+            _login = login;
+            _idUser = idUser;
+            _sid = sid;
+            _edition = edition;
+            _idSain = idSain;
+            _chemin = chemin;
+            _isGerant = isGerant;
+        }
+
+        /// <summary>
+        /// Same project with only the path replaced by the shadow path; every other member is
+        /// copied.
         /// </summary>
         public ProjetDTO(ProjetDTO projet, string cheminShadow)
-            : this(projet.Nom, cheminShadow, projet.IsData, projet.IsCyritia, projet.IsBuilder, projet.IsMessenger, projet.IsAdministrator, projet.IsPage, projet.IsCenter, projet.IsEmbedded) { }
+        {
+            this = projet;
+            _chemin = cheminShadow;
+        }
 
         public string Nom => _nom;
 
@@ -81,5 +120,17 @@ namespace MyIdentity.BI.DTO
         public bool IsCenter => _isCenter;
 
         public bool IsEmbedded => _isEmbedded;
+
+        public string? Login => _login;
+
+        public int IdUser => _idUser;
+
+        public string? Sid => _sid;
+
+        public EnumEditionProduit Edition => _edition;
+
+        public string? IdSain => _idSain;
+
+        public bool IsGerant => _isGerant;
     }
 }

@@ -402,6 +402,10 @@ namespace MyIdentity.Server.MigrationsSerial
                         .ValueGeneratedOnAdd()
                         .HasColumnType("INTEGER");
 
+                    b.Property<int>("Edition")
+                        .HasColumnType("INTEGER")
+                        .HasColumnName("Edition");
+
                     b.Property<string>("EmbeddedClientId")
                         .HasColumnType("TEXT")
                         .HasColumnName("EmbeddedClientId");
@@ -410,9 +414,17 @@ namespace MyIdentity.Server.MigrationsSerial
                         .HasColumnType("TEXT")
                         .HasColumnName("EmbeddedClientSecret");
 
+                    b.Property<string>("GerantLicence")
+                        .HasColumnType("TEXT")
+                        .HasColumnName("GerantLicence");
+
                     b.Property<int?>("IdCompte")
                         .HasColumnType("INTEGER")
                         .HasColumnName("AccountId");
+
+                    b.Property<string>("IdSain")
+                        .HasColumnType("TEXT")
+                        .HasColumnName("IdSain");
 
                     b.Property<string>("LocalPath")
                         .IsRequired()

@@ -39,7 +39,17 @@ public sealed class ProjectEF
     [Column ("EmbeddedClientSecret")]
     public string? EmbeddedClientSecret { get; set; }
 
+    [Column ("Edition")]
+    public MyIdentity.BI.MyEnum.EnumEditionProduit Edition { get; set; }
+
+    [Column ("IdSain")]
+    public string? IdSain { get; set; }
+
+    /// <summary>Login of the Creation licence that manages the project.</summary>
+    [Column ("GerantLicence")]
+    public string? GerantLicence { get; set; }
+
     /// <summary>A project row made from its DTO (SQLiteLicenceHelper.SaveProduitProject adds each one as new).</summary>
     public static explicit operator ProjectEF(MyIdentity.BI.DTO.ProjectDTO projet)
-        => new() { Id = projet.Id, Name = projet.Nom, LocalPath = projet.Path, IdCompte = projet.IdCompte };
+        => new() { Id = projet.Id, Name = projet.Nom, LocalPath = projet.Path, IdCompte = projet.IdCompte, Edition = projet.Edition, IdSain = projet.IdSain, GerantLicence = projet.GerantLicence };
 }

@@ -192,6 +192,31 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                 return new RetourAvecErreur(ex);
             }
         }
+        /// <summary>
+        /// Sets the licence manager and the edition of the project of this name and path.
+        /// </summary>
+        internal static RetourAvecErreur ModifierGerantProjet(string nom, string path, string login, MyIdentity.BI.MyEnum.EnumEditionProduit edition)
+        {
+            try
+            {
+                lock (syncLock)
+                {
+                    if (!FileHelper.IsFichierExiste(SerialContext.GetDataPath())) return new RetourAvecErreur(false, Traduction.rs_BDDLicencesIntrouvable);
+                    foreach (ProjectEF projet in GetCurrentContext().Projects.Where(p => p.Name == nom && p.LocalPath == path))
+                    {
+                        projet.GerantLicence = login;
+                        projet.Edition = edition;
+                    }
+                    GetCurrentContext().SaveChanges();
+                    return RetourAvecErreur.OperationReussie;
+                }
+            }
+            catch (Exception ex)
+            {
+                Journal.EcrireException(ex);
+                return new RetourAvecErreur(ex);
+            }
+        }
         internal static RetourAvecErreur<ProjectEF> AddProject(ProjectDTO projet)
         {
             try

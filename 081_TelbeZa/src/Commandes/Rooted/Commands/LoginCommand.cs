@@ -18,6 +18,7 @@ using MyKernel.BI.PersistanceConfiguration.Fabrique;
 using MyKernel.BI.Service.Authentification;
 using MyPersistance.FW.Persistance.Interface;
 using TelbeZa.BI.Classe;
+using Authentification = TelbeZa.BI.Classe.Authentification;
 using TelbeZa.Helpers;
 using MyTranslation.FW;
 
