@@ -159,7 +159,8 @@ namespace MyServer.Service.Classe
 
             // Loading is finished outside the lock; only the swap of the reference is done under
             // LockInstance, keeping the locked section short.
-            gestionUtilisateurs.FinirChargementComplet(this.ProjetData, this.ProjetMessenger);
+            gestionUtilisateurs.FinirChargementAutorisationsEtl(this.ProjetData);
+            gestionUtilisateurs.FinirChargementAutorisationsDiffusions(this.ProjetMessenger);
 
             lock (this.LockInstance)
             {
@@ -204,7 +205,8 @@ namespace MyServer.Service.Classe
 
             // The whole user management is finished again, not just the reloaded user, so links to
             // data and messenger objects are rebuilt.
-            this.GestionUtilisateurs.FinirChargementComplet(this.ProjetData, this.ProjetMessenger);
+            this.GestionUtilisateurs.FinirChargementAutorisationsEtl(this.ProjetData);
+            this.GestionUtilisateurs.FinirChargementAutorisationsDiffusions(this.ProjetMessenger);
 
             return utilisateur;
         }
@@ -504,7 +506,7 @@ namespace MyServer.Service.Classe
 
                     // The model and its connection are reloaded from persistence whether the model
                     // is new or already existed.
-                    PersistanceProjetHelper.ChargerModeleEtConnexion(this, this.SourceProjet.GetPersistance(), modele);
+                    PersistanceProjetHelper.ChargerModeleEtConnexion(this, this.SourceProjet.GetPersistance(), modele, true);
 
                     // Every executable report that uses this model gets its field filter formulas
                     // updated to match the reloaded model.
@@ -653,7 +655,7 @@ namespace MyServer.Service.Classe
         {
             // The asynchronous load is waited on synchronously; on failure the current palettes
             // and theme stay as they are.
-            if (!AsyncHelper.CallAndWait(() => servicePersistance.ChargerPalettesEtThemeProjet()).TryGetRetour(out (GroupePersistantBinaire? GroupeDePalette, GroupePersistantBinaire? themeProjet) r))
+            if (!AsyncHelper.CallAndWait(() => servicePersistance.ChargerPalettesProjet()).TryGetRetour(out (GroupePersistantBinaire? GroupeDePalette, GroupePersistantBinaire? themeProjet) r))
             {
                 Journal.EcrireErreur("Problème de chargement à l'enregistrement des palettes de couleurs.");
                 Debugger.Break();

@@ -119,7 +119,7 @@ public sealed class ScanneurProjet
                 else itemImpacteds = retour[valueTuple];
 
                 foreach (var dashboard in utilisationChamp.Dashboards)
-                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.Tableaudebord,
+                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.TableauDeBord,
                         dashboard.GetName(),
                         dashboard.IdDashboard,
                         dashboard.ProprietairesDashboard.Select(oo => new MyKernel.BI.BI.Classe.AuditUtilisateur(oo.Login, oo.Prenom, oo.Nom, oo.Identifiant, oo.IsGroupe)).ToList(),
@@ -133,7 +133,7 @@ public sealed class ScanneurProjet
                 // Filters are reported only at field level; the model-level report below does not
                 // list them.
                 foreach (var filtre in utilisationChamp.GetProprietaires())
-                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.FiltreUtilisateurGroupe,
+                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.Filtre,
                         filtre.Nom,
                         filtre.Login,
                         [new (filtre.Login, filtre.Prenom, filtre.Nom, filtre.Identifiant, filtre.IsGroupe)],
@@ -161,7 +161,7 @@ public sealed class ScanneurProjet
                 else itemImpacteds = retour[id];
 
                 foreach (var dashboard in utilisationModele.Dashboards)
-                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.Tableaudebord,
+                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.TableauDeBord,
                         dashboard.GetName(),
                         dashboard.IdDashboard,
                         dashboard.ProprietairesDashboard.Select(oo => new MyKernel.BI.BI.Classe.AuditUtilisateur(oo.Login, oo.Prenom, oo.Nom, oo.Identifiant, oo.IsGroupe)).ToList(),
