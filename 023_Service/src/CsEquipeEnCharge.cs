@@ -81,7 +81,7 @@ internal sealed partial class DiagnosticJournal
       gcSpy = EspionGC.Creer(this, EnumLogHelper.IsActived(EnumJournalDiagnostic.Traces));
       // Every new journal passes a fresh, empty list here, so no entries are shared between
       // instances.
-      di(new List<JournalEntry>());
+      teams = new List<JournalEntry>();
    }
 
    #endregion

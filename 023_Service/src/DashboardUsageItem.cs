@@ -7,6 +7,6 @@ internal sealed partial class DashboardUsageItem
 
     internal DashboardUsageItem()
     {
-        SetGroups(new List<ItemGroup>());
+        groups = new List<ItemGroup>();
     }
 }

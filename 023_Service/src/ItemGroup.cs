@@ -10,6 +10,6 @@ internal sealed partial class ItemGroup
 
     internal ItemGroup()
     {
-        SetEntries(new List<JournalEntry>());
+        entries = new List<JournalEntry>();
     }
 }

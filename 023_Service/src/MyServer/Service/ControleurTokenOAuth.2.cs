@@ -11,12 +11,11 @@ namespace MyServer.Service
     {
         #region Méthodes
 
-#if DOUBLON // the form that ProjetServeur calls is ControleurTokenOAuth.cs's
         /// <summary>
         /// Enumérer les tokens d'un projet
         /// </summary>
         /// <param name="projet">Projet</param>
-        private static IEnumerable<TokenBase> EnumerateProjectTokens(string projet)
+        internal static IEnumerable<TokenBase> EnumerateProjectTokens(string projet)
         {
             // An unknown project yields an empty sequence rather than throwing.
             if (GetTokensByProject().TryGetValue(projet, out var tokens))
@@ -45,7 +44,6 @@ namespace MyServer.Service
             }
         }
 
-#endif
         #endregion
     }
 }

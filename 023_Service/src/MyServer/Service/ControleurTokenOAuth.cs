@@ -34,7 +34,7 @@ namespace MyServer.Service
         {
             if (ControleurTokenOAuth.GetTokensByProject().TryGetValue(nomProjet, out List<ITokenWebService> existingTokens))
             {
-                ITokenWebService existingToken = existingTokens.FirstOrDefault(t => t.Jeton == token.Jeton);
+                ITokenWebService existingToken = existingTokens.FirstOrDefault(t => t.Identifiant == token.Identifiant);
 
                 if (existingToken == null)
                 {
@@ -68,6 +68,7 @@ namespace MyServer.Service
             return token;
         }
 
+#if DOUBLON // TokenInnovEval and TechniqueHelper are in no part; the form that ProjetServeur calls is ControleurTokenOAuth.2.cs's
         internal static IEnumerable<TokenBase> EnumerateProjectTokens( string nomProjet)
         {
             yield return new TokenInnovEval(TechniqueHelper.GetUniqueId());
@@ -77,5 +78,6 @@ namespace MyServer.Service
                 yield return token;
             }
         }
+#endif
     }
 }

@@ -436,12 +436,15 @@ namespace MyKernel.BI.BI.Classe
     #endregion
     #region Cle
 
+    /// <summary>La clé du groupe d'une extension, sous laquelle son héritage est transmis.</summary>
+    public const string BalisePourIdentifiant = "Prod";
+
     /// <summary>
     /// Gets Cle
     /// </summary>
     public string Cle
     {
-      get { return "Prod"; }
+      get { return BalisePourIdentifiant; }
     }
 
     #endregion

@@ -234,7 +234,7 @@ namespace MyServer.Service.Classe
             foreach (DiffusionLocal diffusion in projetMessenger.Diffusions.EnumererDiffusion())
             {
                 var path = diffusion.GetPathParent();
-                IRetourAvecErreur retourChargement = diffusion.ChargerAvecHeritage(id => persistance.ChargerDiffusion(id, path), (x, y) => projetMessenger.ChargerDerniere(x, y), true);
+                IRetourAvecErreur retourChargement = diffusion.ChargerAvecHeritage(niveau => persistance.ChargerDiffusion(diffusion.Nom, path, niveau), (x, y) => x.Charger(y, EnumEnregistrerArgs.Default, true), true);
                 // The first broadcast that fails to load stops the loop, and the broadcasts loaded
                 // before it stay in the messenger.
                 if (!retourChargement.IsOperationReussie) return retourChargement;
@@ -437,7 +437,7 @@ namespace MyServer.Service.Classe
         /// <param name="identifiant">Le nom de l'etl à supprimer</param>
         public void OnSupprimerETL(string identifiant)
         {
-            ProgrammeEtl programmeEtl = this.ProjetData.ProgrammesETLs.FirstOrDefault(etl => etl.NomComplet == identifiant || etl.Identifiant == identifiant);
+            ProgrammeEtl programmeEtl = this.ProjetData.ProgrammesETLs.FirstOrDefault(etl => etl.Nom == identifiant || etl.Identifiant == identifiant);
             if (programmeEtl == null)
             {
                 return;
@@ -482,12 +482,12 @@ namespace MyServer.Service.Classe
                     {
                         if (parent is Dossier dossier)
                         {
-                            modele = Dossier.CreerModele(groupe, nom, dossier);
+                            modele = Dossier.CreerModele(groupe, nom, dossier, false);
                             dossier.Liste.Add(modele);
                         }
                         else
                         {
-                            modele = Dossier.CreerModele(groupe, nom, this);
+                            modele = Dossier.CreerModele(groupe, nom, this, false);
                             this.Liste.Add(modele);
                         }
 
@@ -510,7 +510,7 @@ namespace MyServer.Service.Classe
 
                     // Every executable report that uses this model gets its field filter formulas
                     // updated to match the reloaded model.
-                    foreach (ReportExecutableBase modeleAssocie in this.Dashboards.EnumererDashboards().SelectMany(d => d.Reports.SelectMany(rep => rep.ReportExecutables)).Where(m => m.EnumererModeleAssocie().Contains(modele)))
+                    foreach (ReportExecutableBase modeleAssocie in this.Dashboards.EnumererDashboards().SelectMany(d => d.EnumererReports()).Where(m => m.Modele == modele))
                     {
                         modeleAssocie.ModifierFormuleChampsFiltres(modele);
                     }
@@ -581,14 +581,14 @@ namespace MyServer.Service.Classe
 
                     // The connection is reloaded from persistence whether it is new or already
                     // existed.
-                    PersistanceProjetHelper.ChargerConnexion(this.SourceProjet.GetPersistance(), connexion);
+                    PersistanceProjetHelper.ChargerConnexion(this.SourceProjet.GetPersistance(), connexion, true, true);
 
                     // The OAuth token list is rebuilt from scratch because a connection change can
                     // add or remove project tokens.
                     this.Tokens.Clear();
                     this.Tokens.AddRange(ControleurTokenOAuth.EnumerateProjectTokens(this.Nom));
                     break;
-                case nameof(DernierETL):
+                case nameof(DetailsDernierETL):
                     Modele modele1 = this.EnumererArbreModele().GetByIdentifiant(idItem);
                     if (modele1 == null)
                     {
@@ -632,15 +632,15 @@ namespace MyServer.Service.Classe
             {
                 DossierPublied d = new DossierPublied(this, string.Empty);
                 d.Charger(groupe);
-                // Entries sharing an identifier are merged: later models are added to the first
+                // Entries sharing a name are merged: later models are added to the first
                 // folder rather than creating a duplicate.
-                if (this.DossierPublies.All(x => x.Identifiant != d.Identifiant))
+                if (this.DossierPublies.All(x => x.Nom != d.Nom))
                 {
                     this.DossierPublies.Add(d);
                 }
                 else
                 {
-                    this.DossierPublies.First(x => x.Identifiant == d.Identifiant).Modeles.AddRange(d.Modeles);
+                    this.DossierPublies.First(x => x.Nom == d.Nom).Modeles.AddRange(d.Modeles);
                 }
             }
         }

@@ -77,11 +77,11 @@ public sealed class ScanneurProjet
     /// Returns the first model whose Id matches, or null when none does; the cost grows with the
     /// number of tracked models.
     /// </summary>
-    private MyKernel.BI.BI.Classe.Modele DefaultModele(string idModele) => UsagesModeles.Keys.FirstOrDefault(p => p.Id == idModele);
+    private MyKernel.BI.BI.Classe.Modele DefaultModele(string idModele) => UsagesModeles.Keys.FirstOrDefault(p => p.Identifiant == idModele);
     /// <summary>
     /// Returns the default tuple (both parts null) when no model/field pair matches the two ids.
     /// </summary>
-    private (MyKernel.BI.BI.Classe.Modele modele, MyKernel.BI.BI.Classe.Champ champ) GetModeleChamp(string idModele, string idChamp) => UsagesChamps.Keys.FirstOrDefault(p => Equals(p.Modele.Id, idModele) && Equals(p.Champ.Id, idChamp));
+    private (MyKernel.BI.BI.Classe.Modele modele, MyKernel.BI.BI.Classe.Champ champ) GetModeleChamp(string idModele, string idChamp) => UsagesChamps.Keys.FirstOrDefault(p => Equals(p.Modele.Identifiant, idModele) && Equals(p.Champ.Identifiant, idChamp));
 
     public UtilisationModele? GetUtilisationModele(string idModele)
     {
