@@ -159,7 +159,8 @@ namespace MyServer.Service.Classe
 
             // Loading is finished outside the lock; only the swap of the reference is done under
             // LockInstance, keeping the locked section short.
-            gestionUtilisateurs.FinirChargementComplet(this.ProjetData, this.ProjetMessenger);
+            gestionUtilisateurs.FinirChargementAutorisationsEtl(this.ProjetData);
+            gestionUtilisateurs.FinirChargementAutorisationsDiffusions(this.ProjetMessenger);
 
             lock (this.LockInstance)
             {
@@ -204,7 +205,8 @@ namespace MyServer.Service.Classe
 
             // The whole user management is finished again, not just the reloaded user, so links to
             // data and messenger objects are rebuilt.
-            this.GestionUtilisateurs.FinirChargementComplet(this.ProjetData, this.ProjetMessenger);
+            this.GestionUtilisateurs.FinirChargementAutorisationsEtl(this.ProjetData);
+            this.GestionUtilisateurs.FinirChargementAutorisationsDiffusions(this.ProjetMessenger);
 
             return utilisateur;
         }
@@ -232,7 +234,7 @@ namespace MyServer.Service.Classe
             foreach (DiffusionLocal diffusion in projetMessenger.Diffusions.EnumererDiffusion())
             {
                 var path = diffusion.GetPathParent();
-                IRetourAvecErreur retourChargement = diffusion.ChargerAvecHeritage(id => persistance.ChargerDiffusion(id, path), (x, y) => projetMessenger.ChargerDerniere(x, y), true);
+                IRetourAvecErreur retourChargement = diffusion.ChargerAvecHeritage(niveau => persistance.ChargerDiffusion(diffusion.Nom, path, niveau), (x, y) => x.Charger(y, EnumEnregistrerArgs.Default, true), true);
                 // The first broadcast that fails to load stops the loop, and the broadcasts loaded
                 // before it stay in the messenger.
                 if (!retourChargement.IsOperationReussie) return retourChargement;
@@ -435,7 +437,7 @@ namespace MyServer.Service.Classe
         /// <param name="identifiant">Le nom de l'etl à supprimer</param>
         public void OnSupprimerETL(string identifiant)
         {
-            ProgrammeEtl programmeEtl = this.ProjetData.ProgrammesETLs.FirstOrDefault(etl => etl.NomComplet == identifiant || etl.Identifiant == identifiant);
+            ProgrammeEtl programmeEtl = this.ProjetData.ProgrammesETLs.FirstOrDefault(etl => etl.Nom == identifiant || etl.Identifiant == identifiant);
             if (programmeEtl == null)
             {
                 return;
@@ -480,12 +482,12 @@ namespace MyServer.Service.Classe
                     {
                         if (parent is Dossier dossier)
                         {
-                            modele = Dossier.CreerModele(groupe, nom, dossier);
+                            modele = Dossier.CreerModele(groupe, nom, dossier, false);
                             dossier.Liste.Add(modele);
                         }
                         else
                         {
-                            modele = Dossier.CreerModele(groupe, nom, this);
+                            modele = Dossier.CreerModele(groupe, nom, this, false);
                             this.Liste.Add(modele);
                         }
 
@@ -504,11 +506,11 @@ namespace MyServer.Service.Classe
 
                     // The model and its connection are reloaded from persistence whether the model
                     // is new or already existed.
-                    PersistanceProjetHelper.ChargerModeleEtConnexion(this, this.SourceProjet.GetPersistance(), modele);
+                    PersistanceProjetHelper.ChargerModeleEtConnexion(this, this.SourceProjet.GetPersistance(), modele, true);
 
                     // Every executable report that uses this model gets its field filter formulas
                     // updated to match the reloaded model.
-                    foreach (ReportExecutableBase modeleAssocie in this.Dashboards.EnumererDashboards().SelectMany(d => d.Reports.SelectMany(rep => rep.ReportExecutables)).Where(m => m.EnumererModeleAssocie().Contains(modele)))
+                    foreach (ReportExecutableBase modeleAssocie in this.Dashboards.EnumererDashboards().SelectMany(d => d.EnumererReports()).Where(m => m.Modele == modele))
                     {
                         modeleAssocie.ModifierFormuleChampsFiltres(modele);
                     }
@@ -579,14 +581,14 @@ namespace MyServer.Service.Classe
 
                     // The connection is reloaded from persistence whether it is new or already
                     // existed.
-                    PersistanceProjetHelper.ChargerConnexion(this.SourceProjet.GetPersistance(), connexion);
+                    PersistanceProjetHelper.ChargerConnexion(this.SourceProjet.GetPersistance(), connexion, true, true);
 
                     // The OAuth token list is rebuilt from scratch because a connection change can
                     // add or remove project tokens.
                     this.Tokens.Clear();
                     this.Tokens.AddRange(ControleurTokenOAuth.EnumerateProjectTokens(this.Nom));
                     break;
-                case nameof(DernierETL):
+                case nameof(DetailsDernierETL):
                     Modele modele1 = this.EnumererArbreModele().GetByIdentifiant(idItem);
                     if (modele1 == null)
                     {
@@ -630,15 +632,15 @@ namespace MyServer.Service.Classe
             {
                 DossierPublied d = new DossierPublied(this, string.Empty);
                 d.Charger(groupe);
-                // Entries sharing an identifier are merged: later models are added to the first
+                // Entries sharing a name are merged: later models are added to the first
                 // folder rather than creating a duplicate.
-                if (this.DossierPublies.All(x => x.Identifiant != d.Identifiant))
+                if (this.DossierPublies.All(x => x.Nom != d.Nom))
                 {
                     this.DossierPublies.Add(d);
                 }
                 else
                 {
-                    this.DossierPublies.First(x => x.Identifiant == d.Identifiant).Modeles.AddRange(d.Modeles);
+                    this.DossierPublies.First(x => x.Nom == d.Nom).Modeles.AddRange(d.Modeles);
                 }
             }
         }
@@ -653,7 +655,7 @@ namespace MyServer.Service.Classe
         {
             // The asynchronous load is waited on synchronously; on failure the current palettes
             // and theme stay as they are.
-            if (!AsyncHelper.CallAndWait(() => servicePersistance.ChargerPalettesEtThemeProjet()).TryGetRetour(out (GroupePersistantBinaire? GroupeDePalette, GroupePersistantBinaire? themeProjet) r))
+            if (!AsyncHelper.CallAndWait(() => servicePersistance.ChargerPalettesProjet()).TryGetRetour(out (GroupePersistantBinaire? GroupeDePalette, GroupePersistantBinaire? themeProjet) r))
             {
                 Journal.EcrireErreur("Problème de chargement à l'enregistrement des palettes de couleurs.");
                 Debugger.Break();

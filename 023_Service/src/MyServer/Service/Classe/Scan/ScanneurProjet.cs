@@ -77,11 +77,11 @@ public sealed class ScanneurProjet
     /// Returns the first model whose Id matches, or null when none does; the cost grows with the
     /// number of tracked models.
     /// </summary>
-    private MyKernel.BI.BI.Classe.Modele DefaultModele(string idModele) => UsagesModeles.Keys.FirstOrDefault(p => p.Id == idModele);
+    private MyKernel.BI.BI.Classe.Modele DefaultModele(string idModele) => UsagesModeles.Keys.FirstOrDefault(p => p.Identifiant == idModele);
     /// <summary>
     /// Returns the default tuple (both parts null) when no model/field pair matches the two ids.
     /// </summary>
-    private (MyKernel.BI.BI.Classe.Modele modele, MyKernel.BI.BI.Classe.Champ champ) GetModeleChamp(string idModele, string idChamp) => UsagesChamps.Keys.FirstOrDefault(p => Equals(p.Modele.Id, idModele) && Equals(p.Champ.Id, idChamp));
+    private (MyKernel.BI.BI.Classe.Modele modele, MyKernel.BI.BI.Classe.Champ champ) GetModeleChamp(string idModele, string idChamp) => UsagesChamps.Keys.FirstOrDefault(p => Equals(p.Modele.Identifiant, idModele) && Equals(p.Champ.Identifiant, idChamp));
 
     public UtilisationModele? GetUtilisationModele(string idModele)
     {
@@ -119,7 +119,7 @@ public sealed class ScanneurProjet
                 else itemImpacteds = retour[valueTuple];
 
                 foreach (var dashboard in utilisationChamp.Dashboards)
-                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.Tableaudebord,
+                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.TableauDeBord,
                         dashboard.GetName(),
                         dashboard.IdDashboard,
                         dashboard.ProprietairesDashboard.Select(oo => new MyKernel.BI.BI.Classe.AuditUtilisateur(oo.Login, oo.Prenom, oo.Nom, oo.Identifiant, oo.IsGroupe)).ToList(),
@@ -133,7 +133,7 @@ public sealed class ScanneurProjet
                 // Filters are reported only at field level; the model-level report below does not
                 // list them.
                 foreach (var filtre in utilisationChamp.GetProprietaires())
-                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.FiltreUtilisateurGroupe,
+                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.Filtre,
                         filtre.Nom,
                         filtre.Login,
                         [new (filtre.Login, filtre.Prenom, filtre.Nom, filtre.Identifiant, filtre.IsGroupe)],
@@ -161,7 +161,7 @@ public sealed class ScanneurProjet
                 else itemImpacteds = retour[id];
 
                 foreach (var dashboard in utilisationModele.Dashboards)
-                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.Tableaudebord,
+                    itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.TableauDeBord,
                         dashboard.GetName(),
                         dashboard.IdDashboard,
                         dashboard.ProprietairesDashboard.Select(oo => new MyKernel.BI.BI.Classe.AuditUtilisateur(oo.Login, oo.Prenom, oo.Nom, oo.Identifiant, oo.IsGroupe)).ToList(),
