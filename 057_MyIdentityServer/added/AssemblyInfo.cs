@@ -1,1 +1,2 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("MyIdentity.Server.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ServerIdentity.Tests")]

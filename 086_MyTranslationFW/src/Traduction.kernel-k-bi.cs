@@ -18,6 +18,11 @@ namespace MyTranslation.FW
         public static string rs_Center => GetRessource(nameof(rs_Center), string.Empty);
 
         /// <summary>
+        /// Lu par son nom dans les ressources de traduction (appelé par ServerIdentity).
+        /// </summary>
+        public static string rs_XNestPasRenseigneServeur => GetRessource(nameof(rs_XNestPasRenseigneServeur), string.Empty);
+
+        /// <summary>
         /// Lu par son nom dans les ressources de traduction (appelé par MyKernel.BI).
         /// </summary>
         public static string rs_CleServeurSecondaire => GetRessource(nameof(rs_CleServeurSecondaire), string.Empty);

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Authentication.OpenIdConnect;
 using MyIdentity.Server.ServicePersistanceLicence;
 using ServerIdentity.Configurations;
+using ServerIdentity.CustomUsers;
 using ServerIdentity.Helper;
 using ServerIdentity.Middlewares;
 using ServerIdentity.Repository;
@@ -53,6 +54,8 @@ namespace ServerIdentity
             services.AddSingleton<ISigningKeyStore, MySigningStore>();
             services.AddSingleton<IRedirectUriValidator, MyUriValidator>();
             services.AddSingleton<IMiscellaneousDataService, MiscellaneousDataService>();
+            services.AddSingleton<IUserRepository, UserRepository>();
+            services.AddTransient<IResourceOwnerPasswordValidator, ResourceOwnerPasswordValidator>();
             services.AddTransient<IIdentityServerInteractionService, DefaultIdentityServerInteractionService>();
             services.AddTransient<IEventService, DefaultEventService>();
 

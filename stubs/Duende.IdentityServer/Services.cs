@@ -48,12 +48,12 @@ namespace Duende.IdentityServer.Services
             }
             var query = QueryHelpers.ParseQuery(returnUrl[separateur..]);
             var client = await clients.FindClientByIdAsync(query["client_id"].ToString());
-            string redirectUri = query["redirect_uri"].ToString();
+            string redirectUri = query.GetValueOrDefault("redirect_uri").ToString();
             if (client == null || !await redirectUriValidator.IsRedirectUriValidAsync(redirectUri, client))
             {
                 return null;
             }
-            return new AuthorizationRequest { Client = client, RedirectUri = redirectUri, LoginHint = query["login_hint"].ToString() };
+            return new AuthorizationRequest { Client = client, RedirectUri = redirectUri, LoginHint = query.TryGetValue("login_hint", out var loginHint) ? loginHint.ToString() : null };
         }
 
         public bool IsValidReturnUrl(string returnUrl)

@@ -7,6 +7,9 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
+using MyIdentity.BI.MyEnum;
+using MyIdentity.Server.EntityFramework;
+using MyIdentity.Server.ServicePersistanceLicence;
 using ServerIdentity.Repository;
 using Xunit;
 
@@ -115,4 +118,49 @@ public class ServerIdentityTests : IDisposable
         var option = _factory.Services.GetRequiredService<IPersistedGrantRepositoryOption>();
         Assert.Null(new PersistedGrantRepository(NullLogger<PersistedGrantRepository>.Instance, option).TryGetValue("perime"));
     }
+
+    [Fact]
+    public async Task Login_WithAReturnUrl_ShowsTheSignInPage()
+    {
+        using HttpClient client = _factory.CreateClient();
+
+        HttpResponseMessage reponse = await client.GetAsync("/Account/Login?returnUrl=" + Uri.EscapeDataString(RetourAutorisation));
+
+        string page = await reponse.Content.ReadAsStringAsync();
+        Assert.True(reponse.StatusCode == HttpStatusCode.OK, reponse.StatusCode + " " + page);
+        Assert.Contains("action=\"/Account/ValidateAccount\"", page);
+    }
+
+    [Fact]
+    public async Task Authenticate_WithAnUnknownLogin_ShowsTheError()
+    {
+        using HttpClient client = _factory.CreateClient();
+        string choix = await client.GetStringAsync("/Account/Login?returnUrl=" + Uri.EscapeDataString(RetourAutorisation));
+        // The store takes an account only once the licensing service has validated its key: the test writes it in.
+        var contexte = SerialContext.GetInstance();
+        contexte.Comptes.Add(new CompteEF { CleLicence = "CLE-1", NomCompte = "Societe A", Edition = EnumEditionProduit.BusinessEvolution, Login = "societe.a" });
+        contexte.SaveChanges();
+
+        HttpResponseMessage compte = await client.PostAsync("/Account/ValidateAccount", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["NomCompte"] = "Societe A", ["__RequestVerificationToken"] = Jeton(choix),
+        }));
+        string connexion = await compte.Content.ReadAsStringAsync();
+        Assert.Contains("<h1>Sign in</h1>", connexion);
+
+        HttpResponseMessage reponse = await client.PostAsync("/Account/Authenticate", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["Username"] = "inconnu", ["Password"] = "secret", ["button"] = "login", ["__RequestVerificationToken"] = Jeton(connexion),
+        }));
+
+        string page = await reponse.Content.ReadAsStringAsync();
+        Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
+        Assert.Contains("<h1>Sign in</h1>", page);
+        Assert.DoesNotContain("<p></p>", page);
+    }
+
+    private static readonly string RetourAutorisation = "/connect/authorize?client_id=page_preview&redirect_uri=" + Uri.EscapeDataString("http://client.test/app/callback");
+
+    private static string Jeton(string page) =>
+        System.Text.RegularExpressions.Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
 }

@@ -35,6 +35,9 @@ namespace MyIdentity.BI.DTO
         [DataMember(Name = "IsSynchroAuto")]
         private readonly bool _isSynchroAuto;
 
+        [DataMember(Name = "Type")]
+        private readonly EnumType _type;
+
         public InfoCompteDTO(string nom, int id, string cleLicence, EnumEditionProduit edition, IConfigurationIdentityProvider configurationIdentityProvider, bool isSynchroAuto)
         {
             _nom = nom;
@@ -56,5 +59,8 @@ namespace MyIdentity.BI.DTO
         public IConfigurationIdentityProvider ConfigurationIdentityProvider => _configurationIdentityProvider;
 
         public bool IsSynchroAuto => _isSynchroAuto;
+
+        /// <summary>Type du compte (lu par le serveur d'identité)</summary>
+        public EnumType Type => _type;
     }
 }

@@ -98,5 +98,12 @@ public enum EnumErreurLicence
     /// <summary>
     /// La synchronisation de l'utilisateur avec le fournisseur d'identité a échoué (057 Authentification)
     /// </summary>
-    ErreurSynchronisation
+    ErreurSynchronisation,
+    // named by the sign-in server (093)
+    AttenteTokenLogin,
+    LicenceLectureBuilder,
+    UtilisateurDesactive,
+    LicencesUtilisateurExpirees,
+    LicencesUtilisateurPresqueExpirees,
+    LicenceAConsommationDepassee
 }

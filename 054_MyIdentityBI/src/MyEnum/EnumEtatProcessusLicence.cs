@@ -20,6 +20,13 @@ namespace MyIdentity.BI.MyEnum
         /// <summary>
         /// quitter le produit
         /// </summary>
-        QuitterProduit
+        QuitterProduit,
+        // the outcomes of the sign-in server's (093) licence check
+        OperationOk,
+        OperationPasOk,
+        OperationPasOkAvecWarning,
+        Indetermine,
+        EnErreur,
+        Aucun
     }
 }

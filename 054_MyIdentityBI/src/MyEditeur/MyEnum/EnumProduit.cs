@@ -123,5 +123,7 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         DesignerExpress,
         DesignerDeveloper,
         DesignerPlatform,
+        // the sign-in server's (093) authentication without a product
+        GlobalAuthentification,
     }
 }

@@ -14,6 +14,11 @@ namespace ServerIdentity.CustomUsers
             _motDePasseCrypted = motDePasseCrypted;
         }
 
+        /// <summary>Sign-in without a password (a login that a directory has vouched for)</summary>
+        internal AuthentificationLicenceCenter(string compte, string login) : this(compte, login, null)
+        {
+        }
+
         public string IdUser
         {
             get

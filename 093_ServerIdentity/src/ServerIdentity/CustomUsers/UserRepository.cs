@@ -98,7 +98,7 @@ namespace ServerIdentity.CustomUsers
 
             var retour = this.ValiderAuthentification(authentification, isPrevisu);
 
-            return new RetourAvecErreur<AuthentificationLicenceCenter?>(authentification, !retour.Item2 && retour.Item1 == EnumEtatProcessusLicence.OPERATION_OK, retour.Item3);
+            return new RetourAvecErreur<AuthentificationLicenceCenter?>(authentification, !retour.Item2 && retour.Item1 == EnumEtatProcessusLicence.OperationOk, retour.Item3);
         }
 
         public RetourAvecErreur<UserLicenceDTO> FindBySubjectId(string subjectId, bool isSid)
@@ -151,7 +151,7 @@ namespace ServerIdentity.CustomUsers
 
             using (Authentification authentification = CreateAuthentication())
             {
-                var retourLicences = authentification.GetLicencesUtilisateurByIdUser(id, true, types.Any() ? null : new Jeton(string.Empty, EnumProduit.PRODUIT_AUCUN));
+                var retourLicences = authentification.GetLicencesUtilisateurByIdUser(id, true, types.Any() ? null : new Jeton(string.Empty, EnumProduit.Inconnu));
 
                 if (!retourLicences.TryGetRetour(out Tuple<EnumErreurLicence, List<AuthLicenceDTO>?> retourLicencesListe))
                 {
@@ -187,11 +187,11 @@ namespace ServerIdentity.CustomUsers
             EnumProduit produit;
             if (isPrevisu)
             {
-                produit = EnumProduit.PRODUIT_AUCUN;
+                produit = EnumProduit.Inconnu;
             }
             else
             {
-                produit = EnumProduit.SERVEUR_DEDIE;
+                produit = EnumProduit.ServerCenter;
             }
 
             // On simule le login web mais sans les licences, elle sont filtrées plus tard
@@ -206,7 +206,7 @@ namespace ServerIdentity.CustomUsers
                 RetourAvecListErreurEtWarnings retourCheck;
                 if (!retour.TryGetRetour(out retour2))
                 {
-                    return Tuple.Create(EnumEtatProcessusLicence.OPERATION_PAS_OK, false, ServiceAuthentificationClient.TraduireErreur(retour.Retour!.Item1, retour.MessageErreur, user.Login, string.Empty, user.Compte));
+                    return Tuple.Create(EnumEtatProcessusLicence.OperationPasOk, false, ServiceAuthentificationClient.TraduireErreur(retour.Retour!.Item1, retour.MessageErreur, user.Login, string.Empty, user.Compte));
                 }
 
                 erreur = retour2.Item1;
@@ -218,18 +218,18 @@ namespace ServerIdentity.CustomUsers
 
                 var processus = erreur.ToEnumEtatProcessusLicence();
                 string message = erreur.GetMessageErreur(retour.MessageErreur, user);
-                bool isLicenceExpiree = erreur == EnumErreurLicence.LicencesUtilisateurExpirees || erreur == EnumErreurLicence.LicencesUtilisateurPresqueExpirees || erreur == EnumErreurLicence.LicencesUtilisateurSuspendues || erreur == EnumErreurLicence.LicenceAConsommationDepassee || erreur == EnumErreurLicence.UtilisateurSansLicences;
-                GestionPermissionsByLicences gestionPermissionsByLicences = new GestionPermissionsByLicences(-1, -1, string.Empty, authUserDTO?.Licences, EnumProduit.SERVEUR_DEDIE, null);
+                bool isLicenceExpiree = erreur == EnumErreurLicence.LicencesUtilisateurExpirees || erreur == EnumErreurLicence.LicencesUtilisateurPresqueExpirees || erreur == EnumErreurLicence.LicenceInactive || erreur == EnumErreurLicence.LicenceAConsommationDepassee || erreur == EnumErreurLicence.PasDeCleLicence;
+                GestionPermissionsByLicences gestionPermissionsByLicences = new GestionPermissionsByLicences(-1, -1, string.Empty, authUserDTO?.Licences, EnumProduit.ServerCenter, null);
                 retourCheck = gestionPermissionsByLicences.VerifierEtatLicences(user.Login);
 
                 if (retourCheck.Erreurs.Any())
                 {
-                    return Tuple.Create(EnumEtatProcessusLicence.OPERATION_PAS_OK_AVEC_WARNING, true, retourCheck.MessageErreur);
+                    return Tuple.Create(EnumEtatProcessusLicence.OperationPasOkAvecWarning, true, retourCheck.MessageErreur);
                 }
 
                 if (retourCheck.Warnings.Any())
                 {
-                    return Tuple.Create(EnumEtatProcessusLicence.OPERATION_OK, false, retourCheck.MessageErreur);
+                    return Tuple.Create(EnumEtatProcessusLicence.OperationOk, false, retourCheck.MessageErreur);
                 }
 
                 return Tuple.Create(processus, isLicenceExpiree, message);

@@ -130,7 +130,7 @@ public static class CustomProfileServiceHelper
         var clientSecretCredential = new ClientSecretCredential(
             config.TenantId,
             config.ClientId,
-            config.ClientSecret.DeCrypter(config.ClientId));
+            MyDES.DeCrypter(config.ClientSecret, config.ClientId));
        
         return new GraphServiceClient(clientSecretCredential, [StringLookup.ResolveString(722780795)]);
     }
@@ -160,9 +160,9 @@ public static class CustomProfileServiceHelper
             // AuthentificationLicenceCenter object, not from user input.
             RetourAvecErreur<Tuple<EnumErreurLicence, AuthUserDTO?>> retour = dbSecurity.Authentifier(authentificationLicenceCenter.Compte, authentificationLicenceCenter.Login, authentificationLicenceCenter.MotDePasseCrypted, false, jeton, false, false, false, true);
             // When the call fails without a result, the error code falls back to
-            // ExceptionTechnique so that translation always has a value.
+            // Exception so that translation always has a value.
             if (!retour.TryGetRetour(out Tuple<EnumErreurLicence, AuthUserDTO?>? authentification))
-                return new RetourAvecErreur<AuthUserDTO>(MyKernel.BI.Service.Authentification.ServiceAuthentificationClient.TraduireErreur(retour.Retour?.Item1 ?? EnumErreurLicence.ExceptionTechnique, retour.MessageErreur, login: authentificationLicenceCenter.Login, compte: authentificationLicenceCenter.Compte));
+                return new RetourAvecErreur<AuthUserDTO>(MyKernel.BI.Service.Authentification.ServiceAuthentificationClient.TraduireErreur(retour.Retour?.Item1 ?? EnumErreurLicence.Exception, retour.MessageErreur, login: authentificationLicenceCenter.Login, serveur: string.Empty, compte: authentificationLicenceCenter.Compte));
 
             return authentification.Item2;
         }
@@ -181,7 +181,7 @@ public static class CustomProfileServiceHelper
         {
             dbSecurity ??= UserRepository.CreateAuthentication();
             RetourAvecErreur<InfoCompteDTO> retourCompteInfo = dbSecurity.GetCompteByName(nomCompte);
-            if (!retourCompteInfo.TryGetRetour(out InfoCompteDTO? compteInfo))
+            if (!retourCompteInfo.TryGetRetour(out InfoCompteDTO compteInfo))
                 return retourCompteInfo.ToRetour<IConfigurationIdentityProviderGraph>();
 
             // An account whose provider is not the Graph kind, or whose Graph configuration is not

@@ -31,6 +31,10 @@ namespace MyKernel.BI.Classe
         /// </summary>
         internal Jeton() { }
 
+        public Jeton(EnumProduit produit) : this(null, produit)
+        {
+        }
+
         /// <summary>
         /// Backend token: the user name is built from the host name, for example a prefix followed
         /// by the host name "SRV01".
