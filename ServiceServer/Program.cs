@@ -54,7 +54,7 @@ MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureActiveDirectory.Initialise
 MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureB2C.InitialiserAzureB2C();
 MyIdentityProvider.FW.Classe.IdentityProviderAucun.InitialiserAucun();
 // The sign-in reaches the providers in process, through 061's proxy.
-MyIdentityProvider.Service.Fabrique.FabriqueServiceIdentityProvider.Initialiser((_, _, rechargement) => new MyIdentityProvider.Server.Classe.ServiceIdentityProviderProxy(rechargement));
+MyIdentityProvider.Service.Fabrique.FabriqueServiceIdentityProvider.Initialiser((_, _, rechargement) => new ServiceIdentityProviderProxy(rechargement));
 
 // The list of the projects that the server serves (the manager's sources), for the services that name one, and the
 // Center store of each project, as 082's MyServiceHelper and ProgramHelper set them up.

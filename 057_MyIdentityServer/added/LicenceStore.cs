@@ -71,7 +71,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
     /// </summary>
     internal static class MyCryptoHelper
     {
-        private static byte[] Cle => SHA256.HashData(Encoding.UTF8.GetBytes(SerialContext.MotDePasse));
+        private static readonly byte[] Cle = SHA256.HashData(Encoding.UTF8.GetBytes(SerialContext.MotDePasse));
 
         internal static string EncryptData(string valeur)
         {

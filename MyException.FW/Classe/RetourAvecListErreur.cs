@@ -74,7 +74,7 @@ namespace MyException.FW.Classe
 
         public void AddErreur(IRetourAvecErreur retourAvecErreur) => Add(retourAvecErreur);
 
-        public void AddSiErreur(IRetourAvecErreur retourAvecErreur) { if (!retourAvecErreur.IsOperationReussie) Add(retourAvecErreur); }
+        public void AddSiErreur(IRetourAvecErreur retourAvecErreur) => Add(retourAvecErreur);
 
         /// <summary>Construit la liste depuis une expression de collection: <c>[retour1, retour2]</c></summary>
         public static RetourAvecListErreur Creer(ReadOnlySpan<RetourAvecErreur> retours)
