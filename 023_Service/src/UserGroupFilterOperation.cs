@@ -27,4 +27,35 @@ internal sealed class UserGroupFilterOperation
     {
         source = sourceProjet;
     }
+
+    /// <summary>
+    /// Records each user and group whose data filter reads a model field, under that model and that
+    /// field; a user or group already recorded there is not added twice.
+    /// </summary>
+    public void ScanGestionUtilisateursGroupes(GestionUtilisateurs gestionUtilisateurs)
+    {
+        IEnumerable<MyKernel.BI.Securite.Classe.UtilisateurBase> porteurs = gestionUtilisateurs.Utilisateurs.Cast<MyKernel.BI.Securite.Classe.UtilisateurBase>().Concat(gestionUtilisateurs.Groupes);
+        foreach (var porteur in porteurs.Where(p => p.FiltreWhere != null))
+        {
+            var utilisation = ToUtilisation(porteur);
+            foreach (var filtre in porteur.FiltreWhere.Enumerer().OfType<MyKernel.BI.Securite.Classe.FiltreUtilisateur>())
+            {
+                if (filtre.Owner is not Modele modele) continue;
+                Ajouter(usagesModeles.GetOrAdd(modele, _ => DashboardOperation.NouvelleUtilisation(modele)), utilisation);
+                if (filtre.Champ != null) Ajouter(usagesChamps.GetOrAdd((modele, filtre.Champ), _ => DashboardOperation.NouvelleUtilisation(modele)), utilisation);
+            }
+        }
+    }
+
+    internal static UtilisationUtilisateurGroupe ToUtilisation(MyKernel.BI.Securite.Classe.UtilisateurBase utilisateur) => utilisateur switch
+    {
+        MyKernel.BI.Securite.Classe.UtilisateurGroupe groupe => new UtilisationUtilisateurGroupe { Identifiant = groupe.Identifiant, IsGroupe = true, Nom = groupe.Nom, Login = groupe.Nom },
+        MyKernel.BI.Securite.Classe.Utilisateur u => new UtilisationUtilisateurGroupe { Identifiant = u.Identifiant, Login = u.Login, Nom = u.NomUtilisateur, Prenom = u.Prenom },
+        _ => new UtilisationUtilisateurGroupe { Identifiant = utilisateur.Identifiant },
+    };
+
+    private static void Ajouter(UtilisationModele u, UtilisationUtilisateurGroupe utilisation)
+    {
+        if (u.GetProprietaires().All(p => p.Identifiant != utilisation.Identifiant)) u.GetProprietaires().Add(utilisation);
+    }
 }

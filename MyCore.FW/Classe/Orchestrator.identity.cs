@@ -16,6 +16,9 @@ namespace MyCore.FW.Classe
             _semaphore = new SemaphoreSlim(Math.Max(1, nombreMaxTaches));
         }
 
+        public Orchestrator(IEnumerable<(TKey, Func<TResult>)> taches, int nombreMaxTaches)
+            : this(taches.Select(t => (t.Item1, (Func<Task<TResult>>)(() => Task.Run(t.Item2)))), nombreMaxTaches) { }
+
         /// <summary>Démarre les tâches (un second appel ne relance rien)</summary>
         public void Lancer() => _execution ??= Executer();
 
