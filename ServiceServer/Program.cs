@@ -61,6 +61,9 @@ MyIdentityProvider.Service.Fabrique.FabriqueServiceIdentityProvider.Initialiser(
 MyServer.Service.ServiceProjetsServeur.InitialiserSingleton(manager.ConfigurationServer.Port, manager.ConfigurationServer, manager.Sources.Select(x => x.Configuration));
 MyPersistanceCenter.Interface.FabriquePersistanceCenter.InitialiserServeur(c => new MyPersistanceCenter.Server.PersistanceCenter(c));
 
+// The database connectors of the query services, as 082's ProgramHelper registers them.
+MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
+
 var app = builder.Build();
 app.MapGrpcService<ServiceIdentityProviderServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceCompte.ServiceCompteServeur>();
@@ -71,6 +74,7 @@ app.MapGrpcService<MyServer.RPC.ServiceRepartition.ServiceRepartitionServeur>();
 app.MapGrpcService<MyServer.RPC.CommentaireReportCache.ServiceCommentaireReportCacheServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
+app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurSQLServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

@@ -6,3 +6,8 @@ namespace GalroVik.FW.Extension.Extension { }
 namespace MyIdentity.RPC.Server.Interfaces { }
 namespace MyIdentity.Server.Service.Serialisation { }
 namespace GalroVik.RPC.Server.Converters { }
+namespace MyKernel.BI.Extension { }
+namespace MyKernel.BI.Service.Authentification.Classe { }
+namespace MyKernel.BI.Service.Authentification.Interface { }
+namespace MyKernel.BI.Service.Requeteur.Filtre { }
+namespace MyKernel.BI.Service.Requeteur.MaquetteTri { }

@@ -108,6 +108,7 @@ namespace MyDatabase.Interface.MyEnum
         SQLServerOLEDB,
         SQLServerOLEDBHighLoad,
         SQLServerOdbc,
-        Snowflake
+        Snowflake,
+        Hdv
     }
 }

@@ -52,6 +52,11 @@ namespace MyKernel.BI.Service.Requeteur
         {
         }
 
+        private readonly DateTime _lancement = DateTime.Now;
+
+        /// <summary>La requête de ce requêteur, dans la liste des opérations en cours du serveur.</summary>
+        public TacheEnCours GetTacheEnCours() => new TacheEnCours(null, string.Empty, nameof(RequeteurSQL), _lancement, EnumTypeTache.RequeteSQL, MyKernel.BI.Moteur.MyEnum.EnumEtatProgression.EnCours, 0, string.Empty, string.Empty);
+
         #endregion
 
         #region IRequeteurSQLSimple Membres

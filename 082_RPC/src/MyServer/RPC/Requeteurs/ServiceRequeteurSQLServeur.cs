@@ -37,7 +37,7 @@ public sealed class ServiceRequeteurSQLServeur : RequeteurSqlService.RequeteurSq
    /// </summary>
    static RetourAvecErreur<RequeteurSQL> ObtenirRequeteur(ServerCallContext cx)
    {
-      string? cle = cx.GetCleSession();
+      GalroVik.FW.Classe.CleSession? cle = cx.GetCleSession();
 
       RequeteurSQL? retour = ControleurRequeteurSQL.GetSessionService(cle);
 
