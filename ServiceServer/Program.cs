@@ -75,6 +75,7 @@ app.MapGrpcService<MyServer.RPC.CommentaireReportCache.ServiceCommentaireReportC
 app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurSQLServeur>();
+app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurTextServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

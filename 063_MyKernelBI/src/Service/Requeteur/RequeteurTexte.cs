@@ -30,6 +30,11 @@ namespace MyKernel.BI.Service.Requeteur
 
         }
 
+        private readonly DateTime _lancement = DateTime.Now;
+
+        /// <summary>Ce requêteur en mode construction, dans la liste des opérations en cours du serveur.</summary>
+        public TacheEnCours ToTacheEnCoursDeConstruction() => new TacheEnCours(null, string.Empty, nameof(RequeteurTexte), _lancement, EnumTypeTache.RequeteTexte, MyKernel.BI.Moteur.MyEnum.EnumEtatProgression.EnCours, 0, string.Empty, string.Empty);
+
         /// <summary>
         /// The finalizer releases the execution and the page enumerator when a caller never called
         /// FermerConnexion.

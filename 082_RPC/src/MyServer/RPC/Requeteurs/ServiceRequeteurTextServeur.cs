@@ -32,7 +32,7 @@ public sealed class ServiceRequeteurTextServeur : RequeteurTextService.Requeteur
 	/// </summary>
 	private static RetourAvecErreur<RequeteurTexte> GetRequeteurSession(ServerCallContext context)
 	{
-		string cleSession = MyGrpcHelper.GetCleSession(context);
+		GalroVik.FW.Classe.CleSession cleSession = MyGrpcHelper.GetCleSession(context);
 		RequeteurTexte sessionService = ControleurRequeteurTexte.GetSessionService(cleSession);
 		if (sessionService == null)
 		{
