@@ -15,7 +15,6 @@ using MyKernel.Engine.Moteur;
 using MyKernel.BI.BI.MyEnum;
 using MyETL.Engine.Moteur;
 using MyETL.Engine.Moteur.Event;
-using MyKernel.Engine.Execution.Classe;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Interface;
 using MyException.FW.Interface;
@@ -152,7 +151,7 @@ internal sealed partial class EtlJob : IMyKeyedItem<Modele>, IWorkItem
 		{
 			FiltreGroupe filtreSource = null;
 			// si on est mode insertion ou mode insertion sans existant on prend les filtres ETL pour filtrer les enregistrement et ne passer que les bons a la destination
-			if ((this.RefModele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion.IsIn(EnumModeInsertion.Insertion, EnumModeInsertion.InsertionSansExistant)) && !string.IsNullOrEmpty(this.RefModele.ConfigurationETL.ModeInsertion.Valeur.FiltreETL.TexteFormuleTelbeZa.TexteOrigine))
+			if ((this.RefModele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion.IsIn(EnumModeInsertion.MiseAJourLigneInsertion, EnumModeInsertion.InsertUpdate)) && !string.IsNullOrEmpty(this.RefModele.ConfigurationETL.ModeInsertion.Valeur.FiltreETL.TexteFormuleTelbeZa.TexteOrigine))
 			{
 				filtreSource = new FiltreGroupe(string.Empty, null);
 				// ajout du filtre sur l'etl
@@ -187,7 +186,7 @@ internal sealed partial class EtlJob : IMyKeyedItem<Modele>, IWorkItem
 
 				// The second preparation against the model runs only in plain Insertion mode.
 				// InsertionSansExistant gets only the generic preparation above.
-				if (this.RefModele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.Insertion)
+				if (this.RefModele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.MiseAJourLigneInsertion)
 				{
 					calcul.Preparer(this.RefModele);
 				}
@@ -228,7 +227,7 @@ internal sealed partial class EtlJob : IMyKeyedItem<Modele>, IWorkItem
 					{
 						bool isFichierRelatif = accesLocal.IsCheminFichierRelatif();
 
-						if ((!isFichierRelatif) || this.RefModele.ConfigurationETL.DestinationETL.DestinationType == EnumDestinationType.DestinationVersDatawarehouse)
+						if ((!isFichierRelatif) || this.RefModele.ConfigurationETL.DestinationETL.DestinationType == EnumDestinationType.DW)
 						{
 							identifiantConnexion = this._Processus.GetIdentifiantConnexion();
 						}
@@ -240,7 +239,7 @@ internal sealed partial class EtlJob : IMyKeyedItem<Modele>, IWorkItem
 				CompteurContainer _Bilan;
 
 				//lancer le processus d'etl
-				if (this.RefModele.ConfigurationETL.DestinationETL.DestinationType == EnumDestinationType.DestinationVersDatawarehouse)
+				if (this.RefModele.ConfigurationETL.DestinationETL.DestinationType == EnumDestinationType.DW)
 				{
 					// The load runs under the connection identity only for datawarehouse
 					// destinations. Other destinations run under the current identity.

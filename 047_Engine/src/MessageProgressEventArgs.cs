@@ -5,7 +5,7 @@ using MyKernel.BI.BI.Classe;
 /// Progress snapshot: current position out of a total, with the step number among the step count
 /// and the number of errors so far.
 /// </summary>
-internal sealed class MessageProgressEventArgs : EventArgs
+internal sealed partial class MessageProgressEventArgs : EventArgs
 {
     private readonly MessageRessource _message;
     private readonly int _position;

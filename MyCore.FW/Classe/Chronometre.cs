@@ -15,7 +15,7 @@ namespace MyCore.FW.Classe
         public Chronometre(bool isDemarrer)
         {
             if (isDemarrer)
-                _stopwatch.Start();
+                Start();
         }
 
         /// <summary>Durée mesurée (pauses exclues).</summary>
@@ -24,9 +24,23 @@ namespace MyCore.FW.Classe
         public bool IsEnCours => _stopwatch.IsRunning;
 
         /// <summary>Remet à zéro et démarre.</summary>
-        public void Start() => _stopwatch.Restart();
+        public void Start()
+        {
+            _stopwatch.Restart();
+            Debut = DateTime.Now;
+            Fin = null;
+        }
 
-        public void Stop() => _stopwatch.Stop();
+        public void Stop()
+        {
+            _stopwatch.Stop();
+            Fin = DateTime.Now;
+        }
+
+        /// <summary>Heure du dernier départ, et de l'arrêt qui l'a suivi.</summary>
+        public DateTime? Debut { get; private set; }
+
+        public DateTime? Fin { get; private set; }
 
         public void Pause() => _stopwatch.Stop();
 

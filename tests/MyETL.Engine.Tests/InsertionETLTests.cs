@@ -17,6 +17,7 @@ namespace MyETL.Engine.Tests;
 /// The ETL run of one model (DatabaseIterators.InsertConnectionAsync): the rows of a source go into its destination,
 /// here the ETL's CSV writer.
 /// </summary>
+[Collection("Connecteurs")]
 public class InsertionETLTests : IDisposable
 {
     private readonly string _Dossier = Directory.CreateTempSubdirectory("etl-run-").FullName;

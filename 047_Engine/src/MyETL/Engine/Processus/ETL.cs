@@ -51,7 +51,7 @@ public sealed class ETL : IETLSimple
     private DateTime _dateLancement;
     private int _nbModelesEnCours;
     private int _nbModelesTermines;
-    private EnumEtatTraitement _etatTraitement = EnumEtatTraitement.Arreter;
+    private EnumEtatTraitement _etatTraitement = EnumEtatTraitement.PasLanced;
     private bool _isLance;
     private EnumEtatProgression _etatProgression;
     private PersistanceMySystemClientProgramation _persistance;
@@ -115,6 +115,12 @@ public sealed class ETL : IETLSimple
 
     internal bool IsCsvBom() => GetProjet().IsCSVBOM;
 
+    internal ConfigurationMySystemLocal GetConfiguration() => _configuration;
+
+    internal string GetProgramId() => _programId;
+
+    internal string GetSchedulesId() => _schedulesId;
+
     internal bool GetIsSimulation() => _isSimulation;
 
     private void SetIsSimulation(bool isSimulation) => _isSimulation = isSimulation;
@@ -125,15 +131,15 @@ public sealed class ETL : IETLSimple
 
     private void LancerModele(EtlJob job)
     {
-        // A job that already reached ProjetCharge is skipped, so launching again never reloads a
+        // A job that already reached Termine is skipped, so launching again never reloads a
         // model that finished loading.
-        if (job.adf() == EnumEtatProgression.ProjetCharge)
+        if (job.adf() == EnumEtatProgression.Termine)
             return;
 
         _nbModelesEnCours++;
 
         var stopwatchModele = Stopwatch.StartNew();
-        job.ma(EnumEtatProgression.ChargementModeleEnCours, null);
+        job.ma(EnumEtatProgression.EnCours, null);
         ConnexionBaseDeDonnee datawarehouse = GetProjet().GetDatawarehouse();
         // With no schedule start date, the run date is used, so run logs always carry a date.
         if (_schedulesStartDateTime == null)
@@ -151,26 +157,26 @@ public sealed class ETL : IETLSimple
         //Filtre de l'ETL :
         var identifiantChamp = new ContainerGenerateurIdentifiantChamp(job.ade());
         //#52579 VALIDATION ETL AVEC FILTRE SAISIE MANUELLE (NIVEAU 1) - Filtre de l'ETL
-        if (job.ade().ConfigurationETL.ModeInsertion.Valeur.ModeInsertion.IsIn(new[] { EnumModeInsertion.Optimisee, EnumModeInsertion.Incrementale }))
+        if (job.ade().ConfigurationETL.ModeInsertion.Valeur.ModeInsertion.IsIn(new[] { EnumModeInsertion.MiseAJourLigneInsertion, EnumModeInsertion.InsertUpdate }))
         {
             Filtre z = job.ade().ConfigurationETL.ModeInsertion.Valeur.FiltreETL;
             if (!string.IsNullOrEmpty((z.TexteFormuleTelbeZa).TexteOrigine))
             {
                 z.IsActif = true;
-                ExecutionHelper.GenererFormuleFiltre(z, identifiantChamp, job.ade(), _recuperateur, true, true, EnumTypeExecution.ChargementDW);
+                ExecutionHelper.GenererFormuleFiltre(z, identifiantChamp, job.ade(), _recuperateur, true, true, EnumTypeExecution.ETL);
             }
         }
 
-        ConnexionBaseDeDonnee cbd = job.ade().GetConnexionBaseDeDonneeModele(EnumTypeExecution.ExecutionRequete);
+        ConnexionBaseDeDonnee cbd = job.ade().GetConnexionBaseDeDonneeModele(EnumTypeExecution.ETL);
         // SQL translation is used only when the model's query connection exists and supports
         // translating functions; otherwise formulas are generated for local evaluation.
         bool isSqlPossbile = cbd != null && cbd.IsTraductionFonctionSQL;
-        ExecutionHelper.GenererFormuleFiltreGroupe(whereFilter, identifiantChamp, job.ade(), _recuperateur, true, isSqlPossbile, EnumTypeExecution.ExecutionRequete);
+        ExecutionHelper.GenererFormuleFiltreGroupe(whereFilter, identifiantChamp, job.ade(), _recuperateur, true, isSqlPossbile, EnumTypeExecution.ETL);
         if (havingFilter != null)
-            ExecutionHelper.GenererFormuleFiltreGroupe(havingFilter, identifiantChamp, job.ade(), _recuperateur, true, isSqlPossbile, EnumTypeExecution.ExecutionRequete);
+            ExecutionHelper.GenererFormuleFiltreGroupe(havingFilter, identifiantChamp, job.ade(), _recuperateur, true, isSqlPossbile, EnumTypeExecution.ETL);
 
         foreach (Champ ch in columns) {
-            ExecutionHelper.GenererFormulesChampsCalculed(ch, true, true, false, _recuperateur, isSqlPossbile, EnumTypeExecution.ExecutionRequete);
+            ExecutionHelper.GenererFormulesChampsCalculed(ch, true, true, false, _recuperateur, isSqlPossbile, EnumTypeExecution.ETL);
         }
 
         RecuperateurValeursTablesDeCorrespondancesUtilisationHelper.AffecterTableDeCorrespondances(_recuperateur, whereFilter, havingFilter, columns);
@@ -178,7 +184,7 @@ public sealed class ETL : IETLSimple
         // Source models of a conso model that are not read from the warehouse run their own query,
         // so their filters, computed fields and lookup tables must be prepared here with their own
         // SQL capability.
-        if (job.ade().GetTypeModele() == EnumTypeModele.ModeleConso) {
+        if (job.ade().GetTypeModele() == EnumTypeModele.Conso) {
             foreach (TableDW t in job.ade().Tables.OfType<TableDW>()) {
                 if (!((ModeleConso)job.ade()).IsRequeterDW(t)) {
                     var tColumns = t.ModeleSource.GetChampDestinationPourCreerDW();
@@ -187,16 +193,16 @@ public sealed class ETL : IETLSimple
                     t.ModeleSource.RemplirFiltreWherePourSelect(tWhereFilter, null, null, true, false);
                     var tHavingFilter = t.ModeleSource.FiltreHaving;
 
-                    bool tIsSqlPossbile = t.ModeleSource.IsTraductionSQLPossible(EnumTypeExecution.ExecutionRequete);
+                    bool tIsSqlPossbile = t.ModeleSource.IsTraductionSQLPossible(EnumTypeExecution.ETL);
                     // A new field identifier generator is created for each source model, so the
                     // outer model's identifiers are not reused.
                     identifiantChamp = new ContainerGenerateurIdentifiantChamp(t.ModeleSource);
-                    ExecutionHelper.GenererFormuleFiltreGroupe(tWhereFilter, identifiantChamp, t.ModeleSource, _recuperateur, true, tIsSqlPossbile, EnumTypeExecution.ExecutionRequete);
+                    ExecutionHelper.GenererFormuleFiltreGroupe(tWhereFilter, identifiantChamp, t.ModeleSource, _recuperateur, true, tIsSqlPossbile, EnumTypeExecution.ETL);
                     if (tHavingFilter != null)
-                        ExecutionHelper.GenererFormuleFiltreGroupe(tHavingFilter, identifiantChamp, t.ModeleSource, _recuperateur, true, tIsSqlPossbile, EnumTypeExecution.ExecutionRequete);
+                        ExecutionHelper.GenererFormuleFiltreGroupe(tHavingFilter, identifiantChamp, t.ModeleSource, _recuperateur, true, tIsSqlPossbile, EnumTypeExecution.ETL);
 
                     foreach (Champ tch in tColumns) {
-                        ExecutionHelper.GenererFormulesChampsCalculed(tch, true, true, false, _recuperateur, tIsSqlPossbile, EnumTypeExecution.ExecutionRequete);
+                        ExecutionHelper.GenererFormulesChampsCalculed(tch, true, true, false, _recuperateur, tIsSqlPossbile, EnumTypeExecution.ETL);
                     }
 
                     RecuperateurValeursTablesDeCorrespondancesUtilisationHelper.AffecterTableDeCorrespondances(_recuperateur, tWhereFilter, tHavingFilter, tColumns);
@@ -242,7 +248,7 @@ public sealed class ETL : IETLSimple
             // TerminerLancement, which notifies the end and disconnects persistence, and only a
             // result of Ok counts as success.
             return Task<RetourAvecErreur>.Factory.StartNew(() => ExecuterEtl(),
-                TaskCreationOptions.LongRunning).ContinueWith(t => TerminerLancement(t.Result.Resultat == MyException.FW.Classe.EnumRetour.Ok));
+                TaskCreationOptions.LongRunning).ContinueWith(t => TerminerLancement(t.Result.IsOperationReussie));
         }
         catch (Exception ex)
         {
@@ -260,11 +266,11 @@ public sealed class ETL : IETLSimple
         {
             _dateLancement = DateTime.Now;
             // Re-entry while a load is running only releases the jobs still waiting (state
-            // Attente) and returns at once; dependency building, notification and scheduling below
+            // EnPause) and returns at once; dependency building, notification and scheduling below
             // are skipped, so they run once per load.
-            if (_etatTraitement == EnumEtatTraitement.EtatAnimeChargementDW)
+            if (_etatTraitement == EnumEtatTraitement.EnCours)
             {
-                foreach (var aLancerModele in _modeles.Where(x => x.adf() == EnumEtatProgression.Attente))
+                foreach (var aLancerModele in _modeles.Where(x => x.adf() == EnumEtatProgression.EnPause))
                 {
                     aLancerModele.ma(true);
                 }
@@ -285,7 +291,7 @@ public sealed class ETL : IETLSimple
                     {
                         job.adh().Add(dependance);
                     }
-                    else if (job.ade().GetTypeModele() == EnumTypeModele.ModeleConso && !((ModeleConso)job.ade()).IsRequeterDW(table))
+                    else if (job.ade().GetTypeModele() == EnumTypeModele.Conso && !((ModeleConso)job.ade()).IsRequeterDW(table))
                     {
                         foreach (TableDW tableSource in table.ModeleSource.Tables.OfType<TableDW>())
                         {
@@ -317,16 +323,16 @@ public sealed class ETL : IETLSimple
 
             //Trie
             Comparer<EtlJob> modelecomparer = Comparer<EtlJob>.Create((x, y) => calculateurRangModele.DefinitionBToanB(x.ade(), y.ade()));
-            // Parallelisation Modele runs models one after another on this thread; Etl hands them
+            // Parallelisation Sequentiel runs models one after another on this thread; Task hands them
             // to a task manager bounded by _nbThreadsPourETL. Any other value throws and is
             // returned to the caller as an error.
             bool resultat;
             switch (_parallelisation)
             {
-                case EnumParallelisation.Modele:
+                case EnumParallelisation.Sequentiel:
                     resultat = LancerModelesSequentiel(modelecomparer);
                     break;
-                case EnumParallelisation.Etl:
+                case EnumParallelisation.Task:
                     resultat = LancerModelesParallele(modelecomparer);
                     break;
                 default:
@@ -377,8 +383,8 @@ public sealed class ETL : IETLSimple
         modelesTries.Sort(comparer);
         foreach (var job in modelesTries)
             LancerModele(job);
-        // Success only if every job, not only the sorted ones, ended in ProjetCharge.
-        return _modeles.All(y => y.adf() == EnumEtatProgression.ProjetCharge);
+        // Success only if every job, not only the sorted ones, ended in Termine.
+        return _modeles.All(y => y.adf() == EnumEtatProgression.Termine);
     }
 
     private bool LancerModelesParallele(IComparer<EtlJob> comparer)
@@ -389,10 +395,10 @@ public sealed class ETL : IETLSimple
         try
         {
             // When any task faults, WaitAll throws; each faulted task's exception is logged and
-            // its job marked ModeleErreur. This assumes the task array is in the same order as
+            // its job marked TermineAvecErreur. This assumes the task array is in the same order as
             // _modeles.
             Task.WaitAll(travaux);
-            return _modeles.All(y => y.adf() == EnumEtatProgression.ProjetCharge);
+            return _modeles.All(y => y.adf() == EnumEtatProgression.Termine);
         }
         catch (Exception)
         {
@@ -401,7 +407,7 @@ public sealed class ETL : IETLSimple
                 if (!travaux[i].IsFaulted) continue;
                 if (travaux[i].Exception != null)
                    Journal.EcrireException(travaux[i].Exception);
-                _modeles[i].mb(EnumEtatProgression.ModeleErreur);
+                _modeles[i].mb(EnumEtatProgression.TermineAvecErreur);
             }
         }
 
@@ -448,14 +454,14 @@ public sealed class ETL : IETLSimple
         EnumParallelisation parallelisation, string nomConfiguration, GroupePersistantBinaire gpConfiguration,
         string launcherId, string launcherName, string launcherMachine, string programId,
         string programName, string schedulesId, string schedulesName, DateTime? schedulesStartDateTime, string cheminLogErreurSecondaire,
-        EnumProduit produit, bool isAvecBOM, bool isSimulation, int nbLigneALire, GroupePersistantBinaire gpIdentifiantConnexion, 
+        EnumProduit produit, bool isAvecBOM, bool isSimulation, int nbLigneALire, GroupePersistantBinaire? gpIdentifiantConnexion, 
         bool isCreerTablesAVide, string dossierDestinationServeur)
     {
         // The configuration is loaded once per instance; later calls reuse the first configuration
         // and ignore a new gpConfiguration.
         if (_configuration == null)
         {
-            _configuration = new ConfigurationMySystemLocal(string.Empty, EnumProduit.MySend);
+            _configuration = new ConfigurationMySystemLocal(string.Empty, EnumProduit.ETL);
             EnregistrableHelper.Charger(_configuration, gpConfiguration, EnumEnregistrerArgs.SansCache, false);
         }
 
@@ -465,7 +471,7 @@ public sealed class ETL : IETLSimple
         if (ControleurServeurSecondaire.ServeurPrincipal != null)
         {
             cmsS = Cloneur.Cloner(ControleurServeurSecondaire.ServeurPrincipal);
-            var j = new Jeton(GetJeton().NomProjet, EnumProduit.MySend);
+            var j = new Jeton(GetJeton().NomProjet, EnumProduit.ETL);
             _persistance = new PersistanceMySystemClientProgramation(new ServicePersistanceCallBackBouchon(false), cmsS, j, true);
         }
         else
@@ -492,7 +498,7 @@ public sealed class ETL : IETLSimple
         SetNbLigneALire(nbLigneALire);
         // Resets the run state so an instance can be initialised again; the job list is cleared
         // below and the project is recreated, dropping earlier folders and models.
-        _etatTraitement = EnumEtatTraitement.Arreter;
+        _etatTraitement = EnumEtatTraitement.PasLanced;
         _isLance = false;
 
         #region Fonctionnel
@@ -502,13 +508,13 @@ public sealed class ETL : IETLSimple
             IsCSVBOM = isAvecBOM
         });
         SetIdentifiantConnexion(new IdentifiantConnexion());
-        EnregistrableHelper.Charger(GetIdentifiantConnexion(), gpIdentifiantConnexion, EnumEnregistrerArgs.SansCache, false);
+        EnregistrableHelper.Charger(GetIdentifiantConnexion(), gpIdentifiantConnexion ?? GroupePersistantBinaire.Empty, EnumEnregistrerArgs.SansCache, false);
         SetDossierDestinationServeur(dossierDestinationServeur);
         #endregion
 
         // Authentication must succeed before extensions are fetched; on failure the error is
         // returned with no id, though the project is already reset.
-        using var sa = new ServiceAuthentificationClient(cmsS, EnumProduit.MySend);
+        using var sa = new ServiceAuthentificationClient(cmsS, EnumProduit.ETL);
         var retour = sa.Initialiser(true);
         if (retour.Resultat == MyException.FW.Classe.EnumRetour.Echec)
             return new RetourAvecErreur<int>(retour.ToRetourAvecErreur());
@@ -642,7 +648,7 @@ public sealed class ETL : IETLSimple
         {
             // Pause and resume only act on jobs whose model has BlocageModelesParallele; other
             // jobs keep running.
-            _etatTraitement = EnumEtatTraitement.EtatPause;
+            _etatTraitement = EnumEtatTraitement.EnPause;
             foreach (var job in _modeles.Where(x => x.ade().BlocageModelesParallele))
             {
                 job.ma(false);
@@ -662,7 +668,7 @@ public sealed class ETL : IETLSimple
     {
         try
         {
-            _etatTraitement = EnumEtatTraitement.EtatAnimeChargementDW;
+            _etatTraitement = EnumEtatTraitement.EnCours;
             foreach (var job in _modeles.Where(x => x.ade().BlocageModelesParallele))
             {
                 job.ma(true);
@@ -691,7 +697,7 @@ public sealed class ETL : IETLSimple
             // result is built.
             if (!_isLance)
             {
-                return Task.Factory.StartNew(() => new RetourAvecErreur(MyException.FW.Classe.EnumRetour.Ok, string.Empty));
+                return Task.Factory.StartNew(() => new RetourAvecErreur(true, string.Empty));
             }
 
             return Task.Factory.StartNew(() => RetourAvecErreur.OperationReussie);
@@ -719,7 +725,7 @@ public sealed class ETL : IETLSimple
         var temp = new List<TacheEnCours>();
         foreach (var x in _modeles)
         {
-            temp.Add(new TacheEnCours(GetJeton(), _schedulesId, x.ade().NomComplet, _dateLancement, EnumTypeTache.Execution, x.adf(), GetIdEtl(), x.ade().Identifiant, _programId));
+            temp.Add(new TacheEnCours(GetJeton(), _schedulesId, x.ade().NomComplet, _dateLancement, EnumTypeTache.Modele, x.adf(), GetIdEtl(), x.ade().Identifiant, _programId));
         }
 
         // One entry per prepared job, all stamped with the same run date and schedule.
@@ -793,7 +799,7 @@ public sealed class ETL : IETLSimple
     {
         try
         {
-            _etatTraitement = EnumEtatTraitement.EtatAnimeChargementDW;
+            _etatTraitement = EnumEtatTraitement.EnCours;
             _isLance = true;
             EnumLogHelper.Ecrire(EnumJournalDiagnostic.MethodeName, GetMessageLancement);
             GetCallBack().CallBack_LancerETL(GetIdEtl(), _programId, GetJeton(), _schedulesId, _dateLancement, _programName);
@@ -815,7 +821,7 @@ public sealed class ETL : IETLSimple
             EnumLogHelper.Ecrire(EnumJournalDiagnostic.MethodeName, GetMessageFin);
             // On failure the reported state is derived from the job states rather than a fixed
             // error.
-            GetCallBack().CallBack_ETLTermined(GetIdEtl(), _programId, GetJeton(), _schedulesId, resultats ? EnumEtatProgression.ProjetCharge : GetEtatProgressionEtl());
+            GetCallBack().CallBack_ETLTermined(GetIdEtl(), _programId, GetJeton(), _schedulesId, resultats ? EnumEtatProgression.Termine : GetEtatProgressionEtl());
         }
         catch (Exception ex)
         {
@@ -824,72 +830,67 @@ public sealed class ETL : IETLSimple
     }
 
     /// <summary>
-    /// Folds job states into one run state. A single job in ProjetCharge or ProcessusInterrompu
+    /// Folds job states into one run state. A single job in Termine or Annule
     /// decides the result at once. Otherwise, if any job is loading, the worst loading state wins
     /// (error over problem over in progress); if not, the worst pre-load state wins (error over
-    /// problem over start). An empty list gives DebutChargementModele, and an unknown state throws.
+    /// problem over start). An empty list gives EnAttente, and an unknown state throws.
     /// </summary>
     private EnumEtatProgression GetEtatProgressionEtl()
     {
-        // Example: jobs in DebutChargementModele and ModeleProbleme give ModeleProbleme; adding a
-        // job in ChargementModeleErreur gives ChargementModeleErreur.
-        EnumEtatProgression tres = EnumEtatProgression.ProjetInitialise;
-        EnumEtatProgression pres = EnumEtatProgression.ProjetInitialise;
+        // Example: jobs in EnAttente and TermineAvecProbleme give TermineAvecProbleme; adding a
+        // job in Erreur gives Erreur.
+        EnumEtatProgression tres = EnumEtatProgression.Inconnu;
+        EnumEtatProgression pres = EnumEtatProgression.Inconnu;
 
         //Verification si la liste des modeles est vide
-        if (_modeles.Count == 0) return EnumEtatProgression.DebutChargementModele;
+        if (_modeles.Count == 0) return EnumEtatProgression.EnAttente;
 
         //On récupere l'état de chaque modele
         foreach (var x in _modeles)
         {
             switch (x.adf())
             {
-                case EnumEtatProgression.ProjetInitialise:
-                    tres = EnumEtatProgression.ChargementModeleEnCours;
+                case EnumEtatProgression.Inconnu:
+                    tres = EnumEtatProgression.EnCours;
                     break;
-                case EnumEtatProgression.ChargementModeleEnCours:
-                    tres = EnumEtatProgression.ChargementModeleEnCours;
-                    if (pres == EnumEtatProgression.ProjetInitialise)
-                        pres = EnumEtatProgression.ChargementModeleEnCours;
+                case EnumEtatProgression.EnCours:
+                    tres = EnumEtatProgression.EnCours;
+                    if (pres == EnumEtatProgression.Inconnu)
+                        pres = EnumEtatProgression.EnCours;
                     break;
-                case EnumEtatProgression.ChargementModeleErreur:
-                    tres = EnumEtatProgression.ChargementModeleEnCours;
-                    if (pres == EnumEtatProgression.ProjetInitialise || pres == EnumEtatProgression.ChargementModeleEnCours)
-                        pres = EnumEtatProgression.ChargementModeleErreur;
+                case EnumEtatProgression.Erreur:
+                    tres = EnumEtatProgression.EnCours;
+                    if (pres == EnumEtatProgression.Inconnu || pres == EnumEtatProgression.EnCours)
+                        pres = EnumEtatProgression.Erreur;
                     break;
-                case EnumEtatProgression.ChargementModeleProbleme:
-                    tres = EnumEtatProgression.ChargementModeleEnCours;
-                    if (pres == EnumEtatProgression.ProjetInitialise || pres == EnumEtatProgression.ChargementModeleEnCours)
-                        pres = EnumEtatProgression.ChargementModeleProbleme;
+                case EnumEtatProgression.Probleme:
+                    tres = EnumEtatProgression.EnCours;
+                    if (pres == EnumEtatProgression.Inconnu || pres == EnumEtatProgression.EnCours)
+                        pres = EnumEtatProgression.Probleme;
                     break;
-                case EnumEtatProgression.ProjetCharge:
-                    return EnumEtatProgression.ProjetCharge;
-                case EnumEtatProgression.ProcessusInterrompu:
-                    return EnumEtatProgression.ProcessusInterrompu;
-                case EnumEtatProgression.ExterieurADebutChargementModeles:
-                    tres = EnumEtatProgression.ChargementModeleEnCours;
-                    if (pres == EnumEtatProgression.ProjetInitialise)
-                        pres = EnumEtatProgression.ChargementModeleEnCours;
+                case EnumEtatProgression.Termine:
+                    return EnumEtatProgression.Termine;
+                case EnumEtatProgression.Annule:
+                    return EnumEtatProgression.Annule;
+                case EnumEtatProgression.EnAttente:
+                    if (tres == EnumEtatProgression.Inconnu)
+                        tres = EnumEtatProgression.EnAttente;
                     break;
-                case EnumEtatProgression.DebutChargementModele:
-                    if (tres == EnumEtatProgression.ProjetInitialise)
-                        tres = EnumEtatProgression.DebutChargementModele;
+                case EnumEtatProgression.TermineAvecProbleme:
+                    if (tres == EnumEtatProgression.Inconnu || tres == EnumEtatProgression.EnAttente)
+                        tres = EnumEtatProgression.TermineAvecProbleme;
                     break;
-                case EnumEtatProgression.ModeleProbleme:
-                    if (tres == EnumEtatProgression.ProjetInitialise || tres == EnumEtatProgression.DebutChargementModele)
-                        tres = EnumEtatProgression.ModeleProbleme;
-                    break;
-                case EnumEtatProgression.ModeleErreur:
-                    if (tres == EnumEtatProgression.ProjetInitialise || tres == EnumEtatProgression.DebutChargementModele ||
-                        tres == EnumEtatProgression.ModeleProbleme)
-                        tres = EnumEtatProgression.ModeleErreur;
+                case EnumEtatProgression.TermineAvecErreur:
+                    if (tres == EnumEtatProgression.Inconnu || tres == EnumEtatProgression.EnAttente ||
+                        tres == EnumEtatProgression.TermineAvecProbleme)
+                        tres = EnumEtatProgression.TermineAvecErreur;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
         }
 
-        if (tres != EnumEtatProgression.ChargementModeleEnCours) return tres;
+        if (tres != EnumEtatProgression.EnCours) return tres;
         return pres;
     }
 
