@@ -71,6 +71,8 @@ app.MapGrpcService<MyServer.RPC.ServiceRepartition.ServiceRepartitionServeur>();
 app.MapGrpcService<MyServer.RPC.CommentaireReportCache.ServiceCommentaireReportCacheServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLEnCoursServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

@@ -20,4 +20,20 @@ public static class ConverterMessageRessourceHelper
         // Sans Parametres le tableau est null, comme à l'envoi d'un message sans paramètre.
         return new MessageRessource(type, proto.Parametres?.Liste.ToArray());
     }
+
+    /// <summary>Le message tel que le serveur l'envoie à ServiceETLGRPC, son membre repris par son nom.</summary>
+    public static MessageRessourceProto ToProto(this MessageRessource objet)
+    {
+        if (!Enum.TryParse(objet.MessageRessourceType.ToString(), true, out EnumMessageRessourceProto type))
+        {
+            throw new ArgumentOutOfRangeException(nameof(objet), objet.MessageRessourceType, null);
+        }
+
+        var proto = new MessageRessourceProto { EnumMessageRessourceProto = type, Parametres = new ListeStringProto() };
+        if (objet.Parametres != null)
+        {
+            proto.Parametres.Liste.Add(objet.Parametres);
+        }
+        return proto;
+    }
 }

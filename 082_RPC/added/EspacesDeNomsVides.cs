@@ -6,3 +6,6 @@ namespace GalroVik.FW.Extension.Extension { }
 namespace MyIdentity.RPC.Server.Interfaces { }
 namespace MyIdentity.Server.Service.Serialisation { }
 namespace GalroVik.RPC.Server.Converters { }
+namespace GalroVik.FW.Enumeration { }
+namespace MyIdentity.BI.util { }
+namespace MyIdentity.BI.Metier { }

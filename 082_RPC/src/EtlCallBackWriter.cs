@@ -13,14 +13,14 @@ using MyIdentity.Service.Converters;
 /// <summary>
 /// Callback utilisé pour transmettre au client les résultats de l'ETL.
 /// </summary>
-internal sealed class EtlCallBackWriter : CallBackWriter<CallBackResponseETL>
+internal sealed partial class EtlCallBackWriter : CallBackWriter<CallBackResponseETL>
 {
     #region Fields
 
     /// <summary>
     /// Instance d'ETL concernée par cet envoi.
     /// </summary>
-    readonly IETLSimple _ETLSimple;
+    IETLSimple _ETLSimple;
 
     /// <summary>
     /// Clé de la session concernée par cet envoi.
@@ -31,7 +31,7 @@ internal sealed class EtlCallBackWriter : CallBackWriter<CallBackResponseETL>
     /// The tuple holds the availability flag, the distribution client and the secondary server
     /// chosen for this ETL run.
     /// </summary>
-    private readonly (bool, ServiceRepartitionClient, ServeurSecondaire) _disponibilite;
+    private (bool, ServiceRepartitionClient, ServeurSecondaire) _disponibilite;
 
     #endregion
 

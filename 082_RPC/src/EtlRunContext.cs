@@ -7,7 +7,7 @@ using MyKernel.BI.Classe;
 using MyKernel.Engine.Moteur.Classe;
 using MyServer.RPC.ServiceETL;
 
-internal sealed class EtlRunContext
+internal sealed partial class EtlRunContext
 {
     private readonly ServiceETLServeur serviceETL;
     private readonly Jeton jeton;

@@ -121,7 +121,7 @@ internal sealed class EtlServiceProxy : IETLSimple
     }
 
     public RetourAvecErreur<int> InitialiserETL(int valeur1, RecuperateurValeurs valeur2, EnumParallelisation enumParallelisation, string cubeCourt, GroupePersistantBinaire valeur5, string cubeLong, string cubeEdn, string cubeDescription, string cubeNomFichierProjet, string cubeUrlFichierProjet, string texte1, string texte2, DateTime? cubeDateFichierProjet, string cube, EnumProduit cubeModeProduit, bool cubeAjouterDateDansNomDataWarehouse,
-        bool chargerImage, int valeur10, GroupePersistantBinaire valeur11, bool @is, string csDataControlAGerer)
+        bool chargerImage, int valeur10, GroupePersistantBinaire? valeur11, bool @is, string csDataControlAGerer)
     {
         try
         {
@@ -279,7 +279,7 @@ internal sealed class EtlServiceProxy : IETLSimple
         try
         {
             // The message lambda is passed to the logger rather than a built string.
-            EnumLogHelper.Ecrire(EnumJournalDiagnostic.Css3, () => "<Debut AnnulerETL " + idTransfert + ">");
+            EnumLogHelper.Ecrire(EnumJournalDiagnostic.Css, () => "<Debut AnnulerETL " + idTransfert + ">");
             // Cancellation passes neither jeton nor cleSession, so the controller gets only the
             // transfer id.
             return MyServer.RPC.ServiceETL.ControleurETL.CancelEtl(idTransfert, null);

@@ -74,7 +74,7 @@ public class ETLTests : IDisposable
         Executer(source, lignes == null ? "CREATE TABLE Autre (Id)" : "CREATE TABLE Client (Id, Nom TEXT); INSERT INTO Client VALUES " + lignes);
         string entrepot = Path.Combine(_Dossier, "entrepot.db");
 
-        var projet = new Projet(EnumProduit.ETL);
+        var projet = new Projet(EnumProduit.Data);
         Connexion(ConnexionBaseDeDonnee.NOM_BASE_DEFAUT, projet, entrepot);
         ConnexionBaseDeDonnee connexion = Connexion("Source", projet, source);
         var modele = new Modele("Clients", connexion, false);
@@ -92,9 +92,9 @@ public class ETLTests : IDisposable
 
         var ecouteur = new Ecouteur();
         var etl = new ETL(ecouteur, 1);
-        etl.Initialiser(new Jeton("Projet", EnumProduit.ETL));
+        etl.Initialiser(new Jeton("Projet", EnumProduit.Data));
         typeof(ETL).GetField("_projet", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(etl, projet);
-        typeof(ETL).GetField("_configuration", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(etl, new ConfigurationMySystemLocal(string.Empty, EnumProduit.ETL));
+        typeof(ETL).GetField("_configuration", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(etl, new ConfigurationMySystemLocal(string.Empty, EnumProduit.Data));
         return (etl, modele, ecouteur, entrepot);
     }
 

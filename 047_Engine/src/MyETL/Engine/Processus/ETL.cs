@@ -461,7 +461,7 @@ public sealed class ETL : IETLSimple
         // and ignore a new gpConfiguration.
         if (_configuration == null)
         {
-            _configuration = new ConfigurationMySystemLocal(string.Empty, EnumProduit.ETL);
+            _configuration = new ConfigurationMySystemLocal(string.Empty, EnumProduit.Data);
             EnregistrableHelper.Charger(_configuration, gpConfiguration, EnumEnregistrerArgs.SansCache, false);
         }
 
@@ -471,7 +471,7 @@ public sealed class ETL : IETLSimple
         if (ControleurServeurSecondaire.ServeurPrincipal != null)
         {
             cmsS = Cloneur.Cloner(ControleurServeurSecondaire.ServeurPrincipal);
-            var j = new Jeton(GetJeton().NomProjet, EnumProduit.ETL);
+            var j = new Jeton(GetJeton().NomProjet, EnumProduit.Data);
             _persistance = new PersistanceMySystemClientProgramation(new ServicePersistanceCallBackBouchon(false), cmsS, j, true);
         }
         else
@@ -514,7 +514,7 @@ public sealed class ETL : IETLSimple
 
         // Authentication must succeed before extensions are fetched; on failure the error is
         // returned with no id, though the project is already reset.
-        using var sa = new ServiceAuthentificationClient(cmsS, EnumProduit.ETL);
+        using var sa = new ServiceAuthentificationClient(cmsS, EnumProduit.Data);
         var retour = sa.Initialiser(true);
         if (retour.Resultat == MyException.FW.Classe.EnumRetour.Echec)
             return new RetourAvecErreur<int>(retour.ToRetourAvecErreur());

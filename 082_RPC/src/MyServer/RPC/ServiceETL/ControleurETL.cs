@@ -85,7 +85,7 @@ namespace MyServer.RPC.ServiceETL
 			if (jetonDestinataire != null
 				&& !string.IsNullOrEmpty(jetonDestinataire.NomProjet))
 			{
-				ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.InitialisationServeurETL, jetonDestinataire, string.Empty, serveurSecondaire.Item3);
+				ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.ETL, jetonDestinataire, string.Empty, serveurSecondaire.Item3);
 			}
 
 			// With no callback supplied, a forwarder is used so the ETL always has a callback
@@ -170,7 +170,7 @@ namespace MyServer.RPC.ServiceETL
 				// When no session matches, FirstOrDefault returns a default pair whose Value is
 				// null, so the method returns null rather than throwing. jetonOld must not be
 				// null.
-				return listeCallBack.Where(t => t.Value != null).Where(t => Jeton.ComparerIdEditeurEtProduit(t.Key.JetonDestinataire, jetonOld.IdEditeur, jetonOld.Produit)).FirstOrDefault().Value;
+				return listeCallBack.Where(t => t.Value != null).Where(t => t.Value.Jeton != null && t.Value.Jeton.NomUtilisateur == jetonOld.NomUtilisateur && t.Value.Jeton.Produit == jetonOld.Produit).FirstOrDefault().Value;
 			}
 		}
 
@@ -279,7 +279,7 @@ namespace MyServer.RPC.ServiceETL
 			if (idEtl == -1)
 				idEtl = NextEtlId();
 
-			ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.LancerETL, jeton, new System.Text.StringBuilder("idETL:")
+			ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.ETLDebut, jeton, new System.Text.StringBuilder("idETL:")
 															.Append(idEtl).Append(",idModele:")
 															.Append(idProgramId).Append(",idProgrammation:")
 															.Append(idGRP).Append(",nomETL:")
@@ -354,7 +354,7 @@ namespace MyServer.RPC.ServiceETL
 				{
 					// In partitioned mode the clients are told that the ETL is ready for
 					// partitioning before it waits or starts.
-					NotifyEtlState(idEtl, etlParametresExecution.ProgramId, string.Empty, EnumEtatProgression.PretPourPartition, 0, 0, 0, etlParametresExecution.JetonIdentification, etlParametresExecution.IdProgrammation, null);
+					NotifyEtlState(idEtl, etlParametresExecution.ProgramId, string.Empty, EnumEtatProgression.EnAttente, 0, 0, 0, etlParametresExecution.JetonIdentification, etlParametresExecution.IdProgrammation, null);
 				}
 
 				// Sauf removes the current entry, so the ETL never waits on its own completion
@@ -365,7 +365,7 @@ namespace MyServer.RPC.ServiceETL
 				Task<RetourAvecErreur> tache;
 				if (taskATerminer.Length > 0)
 				{
-					etlParametresExecution.EtatTraitement = EnumEtatTraitement.Attente;
+					etlParametresExecution.EtatTraitement = EnumEtatTraitement.EnAttente;
 					EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "LancerETL Id = " + idEtl.ToString() + " en attente");
 					// The new ETL waits on the completion task of every other registered ETL, so
 					// ETLs run one after another. The continuation blocks on .Result, which is why
@@ -397,7 +397,7 @@ namespace MyServer.RPC.ServiceETL
 		{
 			// The state and start time are set just before the service launch, so a queued ETL
 			// stays in Attente until its predecessors finish.
-			service.EtatTraitement = EnumEtatTraitement.EnExecution;
+			service.EtatTraitement = EnumEtatTraitement.EnCours;
 
 			service.DebutExecution = DateTime.Now;
 			EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "LancerETL Id = " + idEtl.ToString() + " Launch et InitAsync");
@@ -421,14 +421,14 @@ namespace MyServer.RPC.ServiceETL
 				var aTerminer = GetRunningEtls().Select(task => task.TaskETLTerminee).ToArray();
 				if (aTerminer.Length > 0)
 				{
-					objETL.EtatTraitement = EnumEtatTraitement.Attente;
+					objETL.EtatTraitement = EnumEtatTraitement.EnAttente;
 					// Here TaskETLTerminee is the continuation itself, with no extra ContinueWith
 					// as in StartEtl.
 					objETL.TaskETLTerminee = Task<RetourAvecErreur>.Factory.ContinueWhenAll(aTerminer, t => LancerETL(idETL, objETL, cs).Result, TaskContinuationOptions.LongRunning);
 				}
 				else
 				{
-					objETL.EtatTraitement = EnumEtatTraitement.EnExecution;
+					objETL.EtatTraitement = EnumEtatTraitement.EnCours;
 					// With nothing to wait for, the launch runs on the thread pool and the result
 					// is blocked on inside Task.Run, not on the caller's thread.
 					objETL.TaskETLTerminee = Task.Run(() => LancerETL(idETL, objETL, cs).Result);
@@ -454,17 +454,17 @@ namespace MyServer.RPC.ServiceETL
 				if (!listeETL.ContainsKey(idEtl))
 				{
 					EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "Le processus id:" + idEtl.ToString() + " soit déjà terminé.");
-					JournaliserActivite(EnumTypeActivite.PauserETL, idEtl, null, null, jeton);
+					JournaliserActivite(EnumTypeActivite.ETLMettreEnPause, idEtl, null, null, jeton);
 					return Task.Run(() => new RetourAvecErreur(new NullReferenceException("L'id ETL (" + idEtl + ") soit pas trouvable"), true,null));
 				}
 
 				EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "PauserETL Id = " + idEtl + ", objet trouvé pour id.");
 				var objETL = listeETL[idEtl];
-				JournaliserActivite(EnumTypeActivite.PauserETL, idEtl, objETL, null, jeton);
+				JournaliserActivite(EnumTypeActivite.ETLMettreEnPause, idEtl, objETL, null, jeton);
 
 				// The state is changed before the service call, so listings show Pause even if the
 				// call later fails.
-				objETL.EtatTraitement = EnumEtatTraitement.Pause;
+				objETL.EtatTraitement = EnumEtatTraitement.EnPause;
 
 				EcrireMessageLogEtlLanceUtilisateur((objETL.EstSimulation() ? Traduction.rs_TagSimulation : String.Empty) + string.Format(Traduction.rs_ETLPausedParXSurProjetYProduitZ,
 						objETL.JetonIdentification.NomUtilisateur, objETL.JetonIdentification.NomProjet, objETL.JetonIdentification.Produit.GetLibelle()));
@@ -487,15 +487,15 @@ namespace MyServer.RPC.ServiceETL
 				if (!listeETL.ContainsKey(idEtl))
 				{
 					EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "Le processus id:" + idEtl.ToString() + " soit déjà terminé.");
-					JournaliserActivite(EnumTypeActivite.ReprendreETL, idEtl, null, null, jeton);
+					JournaliserActivite(EnumTypeActivite.ETLReprendre, idEtl, null, null, jeton);
 					return Task.Run(() => new RetourAvecErreur(new NullReferenceException("L'id ETL (" + idEtl + ") soit pas trouvable"), true,null));
 				}
 				EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "Reprendre ETL Id = " + idEtl + ", objet trouvé pour id.");
 				EtlRunContext objETL = listeETL[idEtl];
-				JournaliserActivite(EnumTypeActivite.ReprendreETL, idEtl, objETL, null, jeton);
+				JournaliserActivite(EnumTypeActivite.ETLReprendre, idEtl, objETL, null, jeton);
 
 				// The state goes back to EnExecution before the service resumes the ETL.
-				objETL.EtatTraitement = EnumEtatTraitement.EnExecution;
+				objETL.EtatTraitement = EnumEtatTraitement.EnCours;
 
 				EcrireMessageLogEtlLanceUtilisateur((objETL.EstSimulation() ? Traduction.rs_TagSimulation : string.Empty) + string.Format(Traduction.rs_ETLReprisParXSurProjetYProduitZ,
 											objETL.JetonIdentification.NomUtilisateur,
@@ -524,11 +524,11 @@ namespace MyServer.RPC.ServiceETL
 				if (!listeETL.ContainsKey(idEtl))
 				{
 					EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "Le processus id:" + idEtl.ToString() + " soit déjà terminé.");
-					JournaliserActivite(EnumTypeActivite.AnnulerETL, idEtl, null, string.Empty, jeton);
+					JournaliserActivite(EnumTypeActivite.ETLAnnuler, idEtl, null, string.Empty, jeton);
 					return Task.Run(() => new RetourAvecErreur(new NullReferenceException("L'id ETL (" + idEtl + ") soit pas trouvable"), true,null));
 				}
 				EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "AnnulerETL Id = " + idEtl + ", objet trouvé pour id.");
-				JournaliserActivite(EnumTypeActivite.AnnulerETL, idEtl, objETL, string.Empty, jeton);
+				JournaliserActivite(EnumTypeActivite.ETLAnnuler, idEtl, objETL, string.Empty, jeton);
 
 				// The message uses the caller's jeton (or the stored one), not necessarily the
 				// jeton of the user who launched the ETL.
@@ -537,7 +537,7 @@ namespace MyServer.RPC.ServiceETL
 						jeton.NomUtilisateur,
 						jeton.NomProjet,
 						jeton.Produit.GetLibelle()));
-				objETL.EtatTraitement = EnumEtatTraitement.Annuler;
+				objETL.EtatTraitement = EnumEtatTraitement.PasLanced;
 				// The entry is removed from listeETL only after the cancellation task completes.
 				// If AnnulerEtlOnSimpleEtl returns null, the null propagates to the caller and
 				// nothing is removed here.
@@ -555,7 +555,7 @@ namespace MyServer.RPC.ServiceETL
 			lock (mutexListeETL)
 			{
 				EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "RetirerETLTermine Id = " + idEtl.ToString());
-				JournaliserActivite(EnumTypeActivite.RetirerETLTermine, idEtl, serveurETL, string.Empty, serveurETL.JetonIdentification);
+				JournaliserActivite(EnumTypeActivite.ETLFin, idEtl, serveurETL, string.Empty, serveurETL.JetonIdentification);
 				// The check makes a second removal of the same id a no-op; the activity is logged
 				// either way.
 				if (listeETL.ContainsKey(idEtl))
@@ -910,7 +910,7 @@ namespace MyServer.RPC.ServiceETL
 		internal static void NotifyEtlState(int idEtl, string programId, string idModele, EnumEtatProgression etatProgression, int nbModeleParEtlTotal, int nbModeleParEtlFini, int nbModeleParEtlEnCours, Jeton token, string idGRP, LogDetailErreur? detail)
 		{
 			// The description is read only when detail has a value.
-			EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "Callback Etat etl id:" + idModele + " etat:" + etatProgression + " " + (detail.HasValue ? detail.Value.Description : string.Empty));
+			EnumLogHelper.Ecrire(EnumJournalDiagnostic.DiagnosticDeBase, () => "Callback Etat etl id:" + idModele + " etat:" + etatProgression + " " + (detail.HasValue ? detail.Value.Erreur : string.Empty));
 
 			foreach (var callBackClientStreamGrpc in listeCallBack.Values)
 			{

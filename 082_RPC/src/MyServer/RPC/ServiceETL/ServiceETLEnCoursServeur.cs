@@ -31,10 +31,10 @@ namespace MyServer.RPC.ServiceETL
         {
             try
             {
-                // Null entries are skipped before the identifier match. The request's identifier
-                // is converted again for every entry, so a conversion failure lands in the catch
-                // below.
-                bool isEnCours = ((IEnumerable<EtlRunContext>)ControleurETL.GetRunningEtls()).Where(p => p != null).Where(p => p.InternalGuid == request.Identifiant.ToGuid()).Where(a => a.ETLEnCours).Any();
+                // Null entries are skipped before the match: a running ETL of the client's project
+                // (NomProjet) that loads the client's model (IdModele).
+                bool isEnCours = ((IEnumerable<EtlRunContext>)ControleurETL.GetRunningEtls()).Where(p => p != null).Where(p => p.JetonIdentification?.NomProjet == request.NomProjet).Where(a => a.ETLEnCours)
+                    .Any(p => p.Etl.IsOperationEnCours().Retour?.TachesEnCours.Any(t => t.IdItem == request.IdModele) ?? false);
                 return await Task.FromResult(new TelbeZa.RPC.IsETLEnCoursResponse() { IsEnCours = isEnCours});
             }
             catch (Exception ex)

@@ -417,7 +417,7 @@ public sealed class ServiceETLServeur : MyETLService.MyETLServiceBase
                 preparerETLResponse = new PreparerETLResponse { ListeJetonEtatTraitement = new ListeJetonEtatTraitementProto() };
                 // Each converted token is copied into the repeated field because protobuf repeated
                 // fields have no setter.
-                listeJetonEtatTraitement.Retour.ToProto().ForEach(e => preparerETLResponse.ListeJetonEtatTraitement.ListeJetonEtatTraitement.Add(e));
+                listeJetonEtatTraitement.Retour.ToProto().ForEach(e => preparerETLResponse.ListeJetonEtatTraitement.JetonEtatTraitement.Add(e));
             }
 
             return await Task.FromResult<PreparerETLResponse>(preparerETLResponse);
