@@ -9,3 +9,8 @@ namespace GalroVik.RPC.Server.Converters { }
 namespace GalroVik.FW.Enumeration { }
 namespace MyIdentity.BI.util { }
 namespace MyIdentity.BI.Metier { }
+namespace MyKernel.BI.Extension { }
+namespace MyKernel.BI.Service.Authentification.Classe { }
+namespace MyKernel.BI.Service.Authentification.Interface { }
+namespace MyKernel.BI.Service.Requeteur.Filtre { }
+namespace MyKernel.BI.Service.Requeteur.MaquetteTri { }
