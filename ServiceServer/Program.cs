@@ -74,6 +74,8 @@ app.MapGrpcService<MyServer.RPC.ServiceRepartition.ServiceRepartitionServeur>();
 app.MapGrpcService<MyServer.RPC.CommentaireReportCache.ServiceCommentaireReportCacheServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLEnCoursServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurSQLServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurTextServeur>();
 app.Run();

@@ -6,6 +6,9 @@ namespace GalroVik.FW.Extension.Extension { }
 namespace MyIdentity.RPC.Server.Interfaces { }
 namespace MyIdentity.Server.Service.Serialisation { }
 namespace GalroVik.RPC.Server.Converters { }
+namespace GalroVik.FW.Enumeration { }
+namespace MyIdentity.BI.util { }
+namespace MyIdentity.BI.Metier { }
 namespace MyKernel.BI.Extension { }
 namespace MyKernel.BI.Service.Authentification.Classe { }
 namespace MyKernel.BI.Service.Authentification.Interface { }
