@@ -45,3 +45,6 @@ namespace MyKernel.BI.Execution.MyException { }
 namespace MyKernel.BI.Execution.MyEnum { }
 namespace MyPersistance.FW.FW.MyException { }
 namespace MyKernel.BI.Exceptions { }
+// imported by src/MyBuilder/Engine/Classe/CreationTableau.cs
+namespace MyKernel.BI.Reporting.Classe { }
+namespace MyKernel.Engine.Service { }

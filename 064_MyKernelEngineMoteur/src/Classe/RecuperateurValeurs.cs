@@ -42,6 +42,12 @@ namespace MyKernel.Engine.Moteur.Classe
         /// <summary>
         /// Constructeur.
         /// </summary>
+        /// <summary>Erreur de la dernière création d'enregistrements faite avec ce récupérateur (null si elle a réussi).</summary>
+        public string RetourErreur { get; set; }
+
+        /// <summary>Détail de cette erreur.</summary>
+        public string RetourWarning { get; set; }
+
         public RecuperateurValeurs()
         {
             _dicZones = new Dictionary<string, List<object>>();

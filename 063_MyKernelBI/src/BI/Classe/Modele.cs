@@ -1764,6 +1764,8 @@ namespace MyKernel.BI.BI.Classe
         public override void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
         {
             base.Enregistrer(groupe, args);
+            // The kind that Dossier.CreerModele reads back to create the model before loading it.
+            groupe.AjouterValeur(this switch { ModeleRest => EnumGroupeOld.Rest, ModeleConso => EnumGroupeOld.Conso, ModeleFichier => GetTypeModele() switch { EnumTypeModele.Excel => EnumGroupeOld.Excel, EnumTypeModele.WebService => EnumGroupeOld.WebService, _ => EnumGroupeOld.Text }, _ => EnumGroupeOld.Modele }, EnumGroupeOld.Type, string.Empty);
             EnregistrerGroupeProprietes(groupe, args);
             groupe.AjouterIEnregistrable(args, this.DetailsDernierETL, false, nameof(DetailsDernierETL));
             groupe.AjouterIEnregistrable(args, this.ConfigurationETL, false, string.Empty);

@@ -114,10 +114,10 @@ namespace MyBuilder.Engine.Classe
         private ProcessusTableau CreateTableProcess(GroupePersistantBinaire x, AuditParametres y)
         {
             // Créer la liste des sources
-            var sources = this.sources?.Select(z => z as SourceBase).ToReadOnlyList();
+            var sources = this.sources?.Select(z => z.GetSource()).ToReadOnlyList();
 
             // Créer le report
-            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(new ManagerProjetRemote(models, sources));
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(new ManagerProjetRemote(models, sources), null);
 
             // The report is loaded from its persisted group together with its dependants,
             // recursively. This uses the models and sources given to ManagerProjetRemote just
@@ -125,12 +125,14 @@ namespace MyBuilder.Engine.Classe
             report.Charger(x, EnumEnregistrerArgs.AvecDependantRecursif);
 
             // Si le report est la matrice Waterfall, on vient initialiser le modèle
+#if AUTRE_VERSION_REPORT
             if (report.TypeReport == EnumTypeReport.MatriceWaterfallReport)
             {
                 // Waterfall matrices need their model initialised after loading and before the
                 // process is built from the report.
                 Moteur.MoteurWaterfall.InitialiserReportWaterfall(report);
             }
+#endif
 
             // On crée le processus de création du tableau
             var processus = new ProcessusTableau(report, user, userManager, login, maxAllowedMemory, auditTrail, y);
@@ -289,7 +291,11 @@ namespace MyBuilder.Engine.Classe
                 tableProcess = CreateTableProcess(gReport, parametresComplementairesAudit);
 
                 // On lance la tâche principale
+#if PIECE_MANQUANTE
                 var mainTask = Task.Run(() => tableProcess.CreerRetourTableur(tableur, dateHorodate, recuperateur, false, isViderReport));
+#else
+                var mainTask = Task.FromResult(new RetourAvecListErreurEtWarnings<RetourTableauTableur>(new RetourAvecErreur(false, Traduction.rs_Erreur)));
+#endif
 
                 // On met un timeout général de 50 minutes à ce que le calcul et la création du tableur soit effectué
                 if (await Task.WhenAny(mainTask, Task.Delay(50 * 60 * 1000)) == mainTask)
@@ -301,7 +307,7 @@ namespace MyBuilder.Engine.Classe
                 else
                 {
                     // l'opération a dépassé le délai, on envoie une erreur lisible à l'utilisateur.
-                    AnnulerCreerTableau(EnumEtatExecution.Losqueterminer, null);
+                    AnnulerCreerTableau(EnumEtatExecution.Annuler, null);
 
                     // Et on arrête le processus principal
                     return new RetourAvecListErreurEtWarnings<RetourTableauTableur>(new RetourAvecErreur(false, Traduction.rs_DelaiDExecutionDepasse));
@@ -329,7 +335,7 @@ namespace MyBuilder.Engine.Classe
 
                 // The process's errors and warnings are read from the recuperateur after the
                 // records are built.
-                return RetourAvecErreurHelper.CreateAvecErreur(collection, recuperateur.RetourErreur, recuperateur.RetourWarning);
+                return recuperateur.RetourErreur == null ? RetourAvecErreurHelper.Create(collection) : RetourAvecErreurHelper.CreateAvecErreur(collection, recuperateur.RetourErreur, recuperateur.RetourWarning);
             });
 
             // On met un timeout général de 50 minutes à ce que le calcul des enregistrements soit effectué
@@ -340,7 +346,7 @@ namespace MyBuilder.Engine.Classe
             else
             {
                 // l'opération a dépassé le délai, on envoie une erreur lisible à l'utilisateur.
-                AnnulerCreerTableau(EnumEtatExecution.Losqueterminer, null);
+                AnnulerCreerTableau(EnumEtatExecution.Annuler, null);
 
                 // Et on arrête le processus principal
                 return RetourAvecErreurHelper.CreateAvecErreur((List<Enregistrement>)null, Traduction.rs_DelaiDExecutionDepasse);
@@ -354,16 +360,21 @@ namespace MyBuilder.Engine.Classe
 
             // Unlike the table and sub-table paths, this call has no 50-minute race. It runs until
             // GetZoomRows returns or until AnnulerCreerTableau is called from outside.
+#if PIECE_MANQUANTE
             return await Task.Run(() =>
             {
                 return tableProcess.GetZoomRows(tableur, dateHorodate, recuperateur, coordonneeSelection, ruptures);
             });
+#else
+            return await Task.FromResult(new RetourAvecListErreurEtWarnings<IEnumerable<object[]>>(new RetourAvecErreur(false, Traduction.rs_Erreur)));
+#endif
         }
 
         /// <summary>
         /// Only selection items that are records, or cells tagged with a record, are yielded;
         /// anything else in ZoomSelection is skipped.
         /// </summary>
+#if PIECE_MANQUANTE
         static IEnumerable<Enregistrement> EnumerateTableRecords(Tableau x)
         {
             foreach (var element in x.ZoomSelection)
@@ -378,15 +389,16 @@ namespace MyBuilder.Engine.Classe
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Annule la destination du ou des tableaux
         /// </summary>
         public void AnnulerCreerTableau(EnumEtatExecution etatExecution, Jeton jetonAnnulation)
         {
-            // Only EnumEtatExecution.Losqueterminer passes true to SetCancelled; every other state
+            // Only EnumEtatExecution.Annuler passes true to SetCancelled; every other state
             // passes false. When no process has been created yet, the call does nothing.
-            tableProcess?.SetCancelled(etatExecution == EnumEtatExecution.Losqueterminer, jetonAnnulation);
+            tableProcess?.SetCancelled(etatExecution == EnumEtatExecution.Annuler, jetonAnnulation);
         }
 
         public RetourAvecErreur Fermer()

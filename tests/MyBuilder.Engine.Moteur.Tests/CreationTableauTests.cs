@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.Data.Sqlite;
+using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.MyEnum;
+using MyBuilder.Engine.Classe;
+using MyBuilder.Engine.MyEnum;
+using MyDatabase.Data.Config;
+using MyDatabase.Interface.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.Engine.Moteur.Classe;
+using MyPersistance.FW.Persistance.Classe;
+using Xunit;
+
+namespace MyBuilder.Engine.Moteur.Tests
+{
+    /// <summary>
+    /// La création d'un tableau telle que le service du serveur la mène (CreationTableau) : la connexion, le modèle et
+    /// le report reçus sous leur forme persistée, le listing calculé sur la source SQLite du modèle.
+    /// </summary>
+    public sealed class CreationTableauTests : IDisposable
+    {
+        private readonly string _dossier = Directory.CreateTempSubdirectory("creation-tableau-").FullName;
+
+        static CreationTableauTests()
+        {
+            MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
+        }
+
+        public void Dispose()
+        {
+            SqliteConnection.ClearAllPools();
+            Directory.Delete(_dossier, true);
+        }
+
+        private static GroupePersistantBinaire Groupe(string cle, Action<GroupePersistantDico> enregistrer)
+        {
+            var groupe = new GroupePersistantDico(cle);
+            enregistrer(groupe);
+            return groupe.ToGroupePersistantBinaire();
+        }
+
+        /// <summary>La connexion SQLite des ventes et son modèle (table Vente : Region, Montant).</summary>
+        private (ConnexionBaseDeDonnee, Modele, Champ region, Champ montant) Source()
+        {
+            string fichier = Path.Combine(_dossier, "ventes.db");
+            using (var connexion = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = fichier, Pooling = false }.ConnectionString))
+            {
+                connexion.Open();
+                using var commande = connexion.CreateCommand();
+                commande.CommandText = "CREATE TABLE Vente (Id INTEGER PRIMARY KEY, Region TEXT, Montant REAL);" +
+                                       "INSERT INTO Vente VALUES (1, 'Nord', 100), (2, 'Sud', 40), (3, 'Est', 35);";
+                commande.ExecuteNonQuery();
+            }
+            BaseDeDonnee baseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion("ventes", EnumConnexion.SQLite);
+            baseDeDonnee.Parametre[Constantes.Fichier] = fichier;
+            baseDeDonnee.Parametre[Constantes.Mdp] = string.Empty;
+            var connexionBdd = new ConnexionBaseDeDonnee("Ventes", null) { ConnexionType = EnumConnexion.SQLite };
+            connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimTableG] = connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimChampG] = "\"";
+            connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimTableD] = connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimChampD] = "\"";
+            connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimDateG] = connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimDateD] = "'";
+            connexionBdd.BaseDeDonnees.Add(baseDeDonnee);
+
+            var modele = new Modele { Parent = connexionBdd };
+            Table vente = modele.CreerTable(false, "Vente", modele.Identifiant, true, "VENTE");
+            var region = new Champ("region", "Region", "Region", null, vente) { Type = EnumChamp.Texte };
+            var montant = new Champ("montant", "Montant", "Montant", null, vente) { Type = EnumChamp.Decimal };
+            vente.Champs.AddRange(new[] { region, montant });
+            connexionBdd.Liste.Add(modele);
+            return (connexionBdd, modele, region, montant);
+        }
+
+        private static ChampReport ChampSur(ReportBuilder report, Champ champ)
+        {
+            ChampReport champReport = report.CreerChampReport(champ, EnumFonction.Listing);
+            champReport.TexteFormule.SetTexteOrigine("[" + champ.Identifiant + "]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            return champReport;
+        }
+
+        /// <summary>
+        /// La session reçoit la connexion mais pas le modèle du report : le report rechargé n'a pas de source, son calcul
+        /// est refusé et l'erreur revient avec une liste vide. (Un modèle persisté ne se recharge pas ici : son drapeau de
+        /// licence commerciale est chiffré par MyDES, que le README range parmi les textes cachés.)
+        /// </summary>
+        [Fact]
+        public async Task UnReportDontLeModeleNAPasEteRecuNEstPasCalcule()
+        {
+            var (connexion, modele, region, _) = Source();
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.Listing;
+            report.Modele = modele;
+            report.ChampListings.Add(ChampSur(report, region));
+
+            var creation = new CreationTableau(null, null, -1, null);
+            Assert.True((await creation.AjouterConnexionAsync(Groupe(connexion.Cle, g => connexion.Enregistrer(g)))).IsOperationReussie);
+
+            var recuperateur = new RecuperateurValeurs();
+            var retour = await creation.CreerSousTableauAsync(Groupe(report.Cle, g => report.Enregistrer(g, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.AvecDependantRecursif)), false, recuperateur, false, null);
+
+            Assert.False(retour.IsOperationReussie);
+            Assert.Empty(retour.Retour);
+            Assert.Equal(retour.MessageErreur, recuperateur.RetourErreur);
+        }
+    }
+}
