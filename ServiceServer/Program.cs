@@ -71,6 +71,10 @@ app.MapGrpcService<MyServer.RPC.ServiceRepartition.ServiceRepartitionServeur>();
 app.MapGrpcService<MyServer.RPC.CommentaireReportCache.ServiceCommentaireReportCacheServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
+// Table creation: the builder's report factory and the data connectors that it runs on, as MyServiceHelper and ProgramHelper register them.
+MyBuilder.BI.BI.Classe.ReportBuilder.InitialiserFabrique();
+MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
+app.MapGrpcService<MyServer.RPC.ServiceCreationTableau.ServiceCreationTableauServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

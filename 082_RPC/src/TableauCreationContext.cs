@@ -4,7 +4,7 @@ using MyKernel.BI.Service.Interface;
 using MyKernel.RPC.Client;
 using Jeton = MyKernel.BI.Classe.Jeton;
 
-internal sealed class TableauCreationContext
+internal sealed partial class TableauCreationContext
 {
     #region fields
     private ICreationTableauSimple _CreationTableau;

@@ -75,7 +75,7 @@ internal static partial class TableauSessionManager
             persistance = PersistanceMySystemClientLecture.InstancierLecture(new ServicePersistanceCallBackBouchon(false), configuration, token, true);
         audit?.SetPersistanceMySystem(persistance);
 
-        ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.CreationTableau, token, string.Empty, disponibilite.Item3);
+        ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.ExecutionReport, token, string.Empty, disponibilite.Item3);
 
         ICreationTableauSimple creationTableau;
         // The first tuple item picks between a local creation, which uses lastTableauId, and a

@@ -1,0 +1,91 @@
+using System.Collections.Concurrent;
+using Grpc.Core;
+using GalroVik.FW.Classe;
+using GalroVik.FW.MyEnum;
+using MyBuilder.Engine.Service;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Service.Interface;
+using MyKernel.RPC.Client;
+using TelbeZa.RPC;
+
+// Written from the calls of ServiceCreationTableauServeur and TableauSessionManager.CreerTableauAsync: a session
+// subscribes its callback stream (Abonner), then initialises its table creation, which each later call of the
+// session finds again; the creation is dropped when the subscription ends.
+
+internal sealed partial class TableauCreationContext
+{
+    public ICreationTableauSimple CreationTableau { get => _CreationTableau; set => _CreationTableau = value; }
+
+    public Jeton Jeton { get => _Jeton; set => _Jeton = value; }
+
+    public IServiceCreationTableauCallBack CallBack { get => _CreationTableauCallBack; set => _CreationTableauCallBack = value; }
+
+    public IServiceProgrammationCallBack ProgrammationCallBack { get => _ProgrammationCallBack; set => _ProgrammationCallBack = value; }
+
+    public (bool, ServiceRepartitionClient, ServeurSecondaire) Disponibilite { get => _Repartition; set => _Repartition = value; }
+}
+
+internal static partial class TableauSessionManager
+{
+    private static readonly ConcurrentDictionary<Jeton, DateTime> dernieresActivites = new ConcurrentDictionary<Jeton, DateTime>();
+
+    /// <summary>The session's callback stream, kept for the creation that Initialiser makes next.</summary>
+    internal static void Abonner(CleSession session, IServerStreamWriter<ServiceCreationTableauCallBackProto> responseStream, IServiceProgrammationCallBack? programmationCallBack)
+    {
+        var callBack = new CreationTableauCallBackWriter(responseStream);
+        sessions.AddOrUpdate(session,
+            _ => new TableauCreationContext { CallBack = callBack, ProgrammationCallBack = programmationCallBack },
+            (_, contexte) => { contexte.CallBack = callBack; contexte.ProgrammationCallBack = programmationCallBack; return contexte; });
+    }
+
+    internal static Task InitialiserAsync(CleSession session, Jeton token, Audit? audit) => CreerTableauAsync(session, token, audit);
+
+    internal static ICreationTableauSimple RecupererCreationTableau(CleSession session)
+    {
+        if (!sessions.TryGetValue(session, out TableauCreationContext? contexte) || contexte.CreationTableau == null)
+            throw new KeyNotFoundException(session.ToString());
+        DefinirDerniereActivite(contexte.Jeton, DateTime.Now);
+        return contexte.CreationTableau;
+    }
+
+    internal static void AnnulerCreerTableau(CleSession session, EnumEtatExecution etatExecution)
+    {
+        if (sessions.TryGetValue(session, out TableauCreationContext? contexte))
+            contexte.CreationTableau?.AnnulerCreerTableau(etatExecution, contexte.Jeton);
+    }
+
+    internal static void SupprimerCreationTableau(CleSession session)
+    {
+        if (sessions.TryRemove(session, out TableauCreationContext? contexte))
+        {
+            contexte.CreationTableau?.AnnulerCreerTableau(EnumEtatExecution.Annuler, contexte.Jeton);
+            contexte.CreationTableau?.Fermer();
+            if (contexte.Jeton != null)
+                dernieresActivites.TryRemove(contexte.Jeton, out _);
+        }
+    }
+
+    /// <summary>The last activity of a session's creation, by its token.</summary>
+    private static void DefinirDerniereActivite(Jeton token, DateTime date) => dernieresActivites[token] = date;
+}
+
+internal static partial class SecondaryServerPool
+{
+    /// <summary>
+    /// The secondary server that takes a table creation: the connected one with the most free processor; with none,
+    /// the creation runs on this server (first item true).
+    /// </summary>
+    internal static (bool, ServiceRepartitionClient, ServeurSecondaire) ObtenirServeurDisponible()
+    {
+        lock (_ServiceRepartitionsClient_LockObject)
+        {
+            var disponibles = _ServiceRepartitionsClient
+                .Select(x => (client: x.Item1, serveur: x.Item2, disponibilite: x.Item1.GetDisponibilite()))
+                .Where(x => x.disponibilite.IsOperationReussie && x.disponibilite.Retour != null)
+                .OrderByDescending(x => x.disponibilite.Retour.CPUDisponible)
+                .ToList();
+            return disponibles.Count == 0 ? (true, null!, null!) : (false, disponibles[0].client, disponibles[0].serveur);
+        }
+    }
+}
