@@ -61,8 +61,9 @@ MyIdentityProvider.Service.Fabrique.FabriqueServiceIdentityProvider.Initialiser(
 MyServer.Service.ServiceProjetsServeur.InitialiserSingleton(manager.ConfigurationServer.Port, manager.ConfigurationServer, manager.Sources.Select(x => x.Configuration));
 MyPersistanceCenter.Interface.FabriquePersistanceCenter.InitialiserServeur(c => new MyPersistanceCenter.Server.PersistanceCenter(c));
 
-// The database connectors of the query services, as 082's ProgramHelper registers them.
+// The database connectors of the query services and of table creation, and the builder's report factory, as 082's MyServiceHelper and ProgramHelper register them.
 MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
+MyBuilder.BI.BI.Classe.ReportBuilder.InitialiserFabrique();
 
 var app = builder.Build();
 app.MapGrpcService<ServiceIdentityProviderServeur>();
@@ -78,6 +79,7 @@ app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLEnCoursServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurSQLServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurTextServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceCreationTableau.ServiceCreationTableauServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

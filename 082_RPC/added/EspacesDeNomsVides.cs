@@ -14,3 +14,10 @@ namespace MyKernel.BI.Service.Authentification.Classe { }
 namespace MyKernel.BI.Service.Authentification.Interface { }
 namespace MyKernel.BI.Service.Requeteur.Filtre { }
 namespace MyKernel.BI.Service.Requeteur.MaquetteTri { }
+// imported by src/CreationTableauCallBackWriter.cs and src/MyServer/RPC/ServiceCreationTableau/ServiceCreationTableauServeur.cs
+namespace MyMessenger.BI.Service.Classe { }
+namespace MyMessenger.Engine.Moteur { }
+namespace MyMessenger.RPC.Client { }
+namespace MyServer.RPC.ServiceExpedition { }
+namespace MyDatabase.Interface.Connexion { }
+namespace MyKernel.BI.Connexion { }
