@@ -87,7 +87,7 @@ public sealed partial class TableurPpt : TableurExportBase
     }
     // Width and height are read from the shape when the action runs, not when it is built.
     Func<RetourAvecErreur> exportPpt = ()
-      => ExporterPpt(range, shape.GetShape().Width, shape.GetShape().Height);
+      => ExporterPpt(tableur, shape, range, shape.GetShape().Width, shape.GetShape().Height);
     try
     {
       tableur.Figer();
