@@ -4,7 +4,7 @@ using GalroVik.FW.Win;
 
 namespace MyExcel.FW.FW.Classe
 {
-    internal static class AssemblyIdentity
+    internal static partial class AssemblyIdentity
     {
         /// <summary>
         /// The GUID is held as a static value and is not read by any code here.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Microsoft.Office.Interop.Excel;
+using Range = Microsoft.Office.Interop.Excel.Range;
 using MyCore.FW.Data;
 using MyException.FW.Processor;
 using MyException.FW.Processor.Generator;
@@ -20,7 +21,7 @@ using Shape = Microsoft.Office.Interop.Excel.Shape;
 /// Wraps one Excel Range, or a shape's alternative text when a Shape is given, behind IMyRange; the
 /// COM range is released when the wrapper is finalized.
 /// </summary>
-internal sealed class ExcelRange : IMyRange
+internal sealed partial class ExcelRange : IMyRange
 {
     #region Membres privés
 
@@ -353,7 +354,7 @@ internal sealed class ExcelRange : IMyRange
 
         if (fusions != null && fusions.Count > 0)
         {
-            fusionrg = TableurXL.UnionRanges(app, fusions.Select(t => t._OriginRange).ToList());
+            fusionrg = TableurXL.UnionRanges(app, fusions.Select(t => ((ExcelRange)t).GetRange()).ToList());
         }
 
         // With no merges, or merges on another sheet, the range is empty only when CountA is 0.

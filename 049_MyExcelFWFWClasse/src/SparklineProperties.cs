@@ -7,7 +7,7 @@ using MyTableur.FW.FW.Interface;
 /// Snapshot of a SparklineGroup's formatting, read once in the constructor; every field is
 /// readonly, so later changes to the group are not reflected here.
 /// </summary>
-internal sealed class SparklineProperties : IProprieteSparkline
+internal sealed partial class SparklineProperties : IProprieteSparkline
 {
     #region champs privée
     /// <summary>

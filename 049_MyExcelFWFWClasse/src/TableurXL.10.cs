@@ -16,7 +16,7 @@ namespace MyExcel.FW.FW.Classe
     {
         static string ReadValueText(IMyRange r, object obj, string myformat)
         {
-            xl.Range r1 = ((ExcelRange)r).GetRangeXL();
+            xl.Range r1 = ((ExcelRange)r).GetRange();
             object currentformat = r1.NumberFormat;
             // The cell is borrowed to let the spreadsheet render the value with the given format,
             // then its value and previous format are restored, so the range must be a scratch
@@ -64,7 +64,7 @@ namespace MyExcel.FW.FW.Classe
         /// <returns></returns>
         public override IMyRange MyUnion(List<IMyRange> ranges)
         {
-            return new ExcelRange(UnionRanges(excelApplication, ranges.Select(a=>a.GetRangeXL()).ToList()),null);
+            return new ExcelRange(UnionRanges(excelApplication, ranges.Select(a=>((ExcelRange)a).GetRange()).ToList()),null);
         }
         private RetourAvecErreur<List<string>> ReadConfigurationKeys()
         {

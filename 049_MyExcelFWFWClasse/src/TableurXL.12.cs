@@ -187,7 +187,7 @@ namespace MyExcel.FW.FW.Classe
         private  void ConfigurePivotField(Microsoft.Office.Interop.Excel.PivotTable oPivotTable, ITableauCroiseDynamique pTableauCroise, PivotField oPivotField)
         {
             IEnumerable<IChampTcd> oChamps = new List<IChampTcd>(pTableauCroise.ChampsColonne).Concat(pTableauCroise.ChampsLigne);
-            IChampTcd oChampTotal = oChamps.FirstOrDefault(t => t.IdentifiantChamp == oPivotField.Name);
+            IChampTcd oChampTotal = oChamps.FirstOrDefault(t => t.Nom == oPivotField.Name);
 
             if (oChampTotal != null)
             {
@@ -195,7 +195,7 @@ namespace MyExcel.FW.FW.Classe
 
                 if (!String.IsNullOrEmpty(oChampTotal.TriIndicateur))
                 {
-                    IChampTcd pIndicateur = pTableauCroise.ChampsIndicateur.FirstOrDefault(t => t.IdentifiantChamp == oChampTotal.TriIndicateur);
+                    IChampTcd pIndicateur = pTableauCroise.ChampsIndicateur.FirstOrDefault(t => t.Nom == oChampTotal.TriIndicateur);
 
                     // The data field index is counted among visible indicators only and is
                     // 1-based. If the sort indicator is missing or hidden, IndexOf returns -1 and

@@ -22,7 +22,7 @@ public sealed partial class TableurXL : TableurBase
         string prevNamefield= field.SourceName;
         // Matches the Excel source name against the configured field name with the default ordinal
         // comparison. A field with no configuration is left unchanged and is only released.
-        var champ = parametre!.ChampsIndicateur.FirstOrDefault(x => x.ChampTcd.Nom.Equals(prevNamefield));
+        var champ = parametre!.ChampsIndicateur.FirstOrDefault(x => x.Nom.Equals(prevNamefield));
         if (champ != null)
         {
             field.Function = ToConsolidationFunction(champ.Agregation);
@@ -257,7 +257,7 @@ public sealed partial class TableurXL : TableurBase
         {
             var collectionFeuilles = (Microsoft.Office.Interop.Excel._Worksheet)workbook.ActiveSheet;
             Microsoft.Office.Interop.Excel.PivotTable range = collectionFeuilles.PivotTables(Type.Missing).Item(identifiantTcd);
-            ((ExcelRange)WrapPivotTableRange(range)).fu().Clear();
+            ((ExcelRange)WrapPivotTableRange(range)).GetRange().Clear();
         }
     }
 
@@ -302,11 +302,11 @@ public sealed partial class TableurXL : TableurBase
 
     public override RetourAvecErreurDisposable<FichierTemporaire> ExporterLaRange(IMyRange range)
     {
-        Microsoft.Office.Interop.Excel.Range rangeXl = ((ExcelRange)range).fu();
+        Microsoft.Office.Interop.Excel.Range rangeXl = ((ExcelRange)range).GetRange();
         // Puts the range on the clipboard as a picture. A temporary chart of the same size and
         // position then receives the paste so it can be exported as an image.
         rangeXl.CopyPicture(Microsoft.Office.Interop.Excel.XlPictureAppearance.xlScreen, Microsoft.Office.Interop.Excel.XlCopyPictureFormat.xlPicture);
-        Microsoft.Office.Interop.Excel.Worksheet sheet = ((ExcelRange)range).fu().Worksheet;
+        Microsoft.Office.Interop.Excel.Worksheet sheet = ((ExcelRange)range).GetRange().Worksheet;
         Microsoft.Office.Interop.Excel.ChartObject chartObject = sheet.ChartObjects(Type.Missing).Add(rangeXl.Left, rangeXl.Top, rangeXl.Width, rangeXl.Height);
         try
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Office.Interop.Excel;
+using Range = Microsoft.Office.Interop.Excel.Range;
 using MyCore.FW.Helper;
 using MyTableur.FW.FW.Classe;
 using MyTableur.FW.FW.Interface;
@@ -128,7 +129,7 @@ namespace MyExcel.FW.FW.Classe
             }
             // The cast throws if the returned sheet is not an ExcelWorksheetWrapper; a
             // non-Worksheet inner object ends the enumeration.
-            Worksheet worksheet = ((ExcelWorksheetWrapper)this.GetFeuille(nomFeuille)).ho() as Worksheet;
+            Worksheet worksheet = ((ExcelWorksheetWrapper)this.GetFeuille(nomFeuille)).GetExcelWorksheet() as Worksheet;
             if (worksheet == null)
             {
                 yield break;
@@ -156,7 +157,7 @@ namespace MyExcel.FW.FW.Classe
             Names names;
             if (feuille != null)
             {
-                names = feuille.ho().Names;
+                names = feuille.GetExcelWorksheet().Names;
             }
             else
             {

@@ -148,7 +148,7 @@ namespace MyExcel.FW.FW.Classe
         if (range != null)
         {
           selectionAvanced.Add((MyTableur.FW.FW.Interface.IMyRange) new ExcelRange(range, null));
-          selectionAvanced.AddRange(this.EnumerateCellRanges(range));
+          selectionAvanced.AddRange(this.EnumeratePivotSourceRanges(range));
         }
       }
       catch
@@ -174,7 +174,7 @@ namespace MyExcel.FW.FW.Classe
         Microsoft.Office.Interop.Excel.Range activeCell = this.excelApplication.ActiveCell;
         if (activeCell != null)
         {
-          List<MyTableur.FW.FW.Interface.IMyRange> list = this.EnumerateCellRanges(activeCell).ToList<MyTableur.FW.FW.Interface.IMyRange>();
+          List<MyTableur.FW.FW.Interface.IMyRange> list = this.EnumeratePivotSourceRanges(activeCell).ToList<MyTableur.FW.FW.Interface.IMyRange>();
           if (list.Any<MyTableur.FW.FW.Interface.IMyRange>())
             return list.First<MyTableur.FW.FW.Interface.IMyRange>();
           return (MyTableur.FW.FW.Interface.IMyRange) new ExcelRange(activeCell, null);
@@ -259,7 +259,7 @@ namespace MyExcel.FW.FW.Classe
     {
       // A null graph or a shape without a chart passes null on to the export.
       Chart chart = ((ExcelShapeWrapper) graph)?.GetShape()?.Chart;
-      return this.ExportChartToFile((_Chart) chart);
+      return ExportChartToFile((_Chart) chart);
     }
 
     public override string GetIdentifiantGraphiqueSelected()

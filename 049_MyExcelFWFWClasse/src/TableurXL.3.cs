@@ -156,7 +156,7 @@ namespace MyExcel.FW.FW.Classe
 		public override void SetSelectionActive(FeuillePlage selection)
 		{
 			// On sélectionne l'adresse souhaitée.
-			_Worksheet currentWorksheet = workbook.Worksheets.Cast<_Worksheet>().FirstOrDefault(feuille => feuille.Name == selection.NomFeuille);
+			_Worksheet currentWorksheet = workbook.Worksheets.Cast<_Worksheet>().FirstOrDefault(feuille => feuille.Name == selection.Feuille);
 			if (currentWorksheet != null)
 			{
 				try
@@ -182,7 +182,7 @@ namespace MyExcel.FW.FW.Classe
 			return base.GetCelluleCommentaire(celluleActive, commentaireReader, cancellationToken).FirstOrDefault();
 		}
 
-		public override (string Zone, List<string> ListNomsZones) GetZonesReportEnCours(ICommentaireReader commentaireReader, CancellationTokenSource cancellationToken)
+		public override (string zoneReport, List<string> chemins) GetZonesReportEnCours(ICommentaireReader commentaireReader, CancellationTokenSource cancellationToken)
 		{
 			ExcelRange celluleActive = (ExcelRange)GetCelluleActiveAvanced();
 			if (celluleActive == null)
@@ -208,7 +208,7 @@ namespace MyExcel.FW.FW.Classe
 			}
 
 			// Si on arrive ici, on essaye de récupérer celle de la cellule active.
-			Range rangeActive = celluleActive.GetExcelRange();
+			Range rangeActive = celluleActive.GetRange();
 
 			// On boucle pour trouver la zone.
 			object wbParent = rangeActive.Parent;
@@ -234,14 +234,14 @@ namespace MyExcel.FW.FW.Classe
 			ExcelRange cellWB = (ExcelRange)GetCellulePremiereFeuille("A1");
 			// The first sheet's A1 is used as a scratch cell; its local format is saved so the
 			// finally block can put it back whether the conversion worked or threw.
-			object oldFormat = cellWB.GetExcelRange().NumberFormatLocal;
+			object oldFormat = cellWB.GetRange().NumberFormatLocal;
 
 			try
 			{
 				// The application converts the mask: it is written in local form and read back in
 				// international form.
-				cellWB.GetExcelRange().NumberFormatLocal = masqueLocal;
-				return RetourAvecErreurHelper.TryCreate<string>(cellWB.GetExcelRange().NumberFormat);
+				cellWB.GetRange().NumberFormatLocal = masqueLocal;
+				return RetourAvecErreurHelper.TryCreate<string>(cellWB.GetRange().NumberFormat);
 			}
 			catch (Exception e)
 			{
@@ -249,22 +249,22 @@ namespace MyExcel.FW.FW.Classe
 			}
 			finally
 			{
-				cellWB.GetExcelRange().NumberFormatLocal = oldFormat;
+				cellWB.GetRange().NumberFormatLocal = oldFormat;
 			}
 		}
 
 		protected override RetourAvecErreur<string> InterneTraduireDeMasqueInternationalALocal(string masqueInternational)
 		{
 			ExcelRange cellWB = (ExcelRange)GetCellulePremiereFeuille("A1");
-			object oldFormat = cellWB.GetExcelRange().NumberFormat;
+			object oldFormat = cellWB.GetRange().NumberFormat;
 
 			try
 			{
 				// Reverse of the local-to-international conversion: the mask is written in
 				// international form and read back in local form, and A1's format is restored
 				// afterwards.
-				cellWB.GetExcelRange().NumberFormat = masqueInternational;
-				return RetourAvecErreurHelper.TryCreate<string>(cellWB.GetExcelRange().NumberFormatLocal);
+				cellWB.GetRange().NumberFormat = masqueInternational;
+				return RetourAvecErreurHelper.TryCreate<string>(cellWB.GetRange().NumberFormatLocal);
 			}
 			catch (Exception e)
 			{
@@ -272,7 +272,7 @@ namespace MyExcel.FW.FW.Classe
 			}
 			finally
 			{
-				cellWB.GetExcelRange().NumberFormat = oldFormat;
+				cellWB.GetRange().NumberFormat = oldFormat;
 			}
 		}
 
@@ -502,10 +502,12 @@ namespace MyExcel.FW.FW.Classe
 			return feuille;
 		}
 
+#if DOUBLON // the form that the class calls is TableurXL.14.cs's, which also filters out macro and hidden names
 		IEnumerable<Excel.Name> EnumerateNames(string nomFeuille)
 		{
 			return nomFeuille.ExtendSelectNotNull(nomFeuille => ((ExcelWorksheetWrapper)GetFeuille(nomFeuille)).GetExcelWorksheet().Names.Cast<Excel.Name>());
 		}
+#endif
 
 		public override IEnumerable<Zone> GetZones()
 		{
@@ -622,7 +624,7 @@ namespace MyExcel.FW.FW.Classe
 			if (zone != null)
 			{
 				// Pour chaque range dans le zone.
-				foreach (Range rg in ((ExcelRange)zone).GetExcelRange())
+				foreach (Range rg in ((ExcelRange)zone).GetRange())
 				{
 					// isRecupererTime chooses the raw cell value over the formatted one, for every
 					// cell of the range in turn.

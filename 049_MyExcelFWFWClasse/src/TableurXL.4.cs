@@ -27,7 +27,7 @@ public sealed partial class TableurXL : TableurBase
         var adresse = cellule.Adresse;
         var numeroColonne = TableurHelper.GetNumeroColonne(TableurHelper.GetLettreColonne(adresse));
         var numeroLigne = TableurHelper.GetNumeroLigne(adresse);
-        var valeurs = TableurHelper.GrouperDansTableau(tableauDeCellule.GetMasques(), numeroColonne, numeroLigne);
+        var valeurs = TableurHelper.GrouperDansTableau(tableauDeCellule.GetMasques(), numeroColonne, numeroLigne, EqualityComparer<string>.Default, true);
 
         var worksheet = cellule.Parent;
 

@@ -24,7 +24,7 @@ namespace MyExcel.FW.FW.Classe
         {
             // Unwrap the Interop range so FormatConditions can be added directly; the cast
             // requires that the caller always passes an ExcelRange.
-            Excel.Range excelRange = ((ExcelRange)range).Item();
+            Excel.Range excelRange = ((ExcelRange)range).GetRange();
             // Stays null when the alert type or date code matches no case below, so callers must
             // handle a null return.
             Excel.FormatCondition myExcelFormatCondition = null;
@@ -96,13 +96,13 @@ namespace MyExcel.FW.FW.Classe
                         // changed.
                         ExcelRange rangeEntre = GetRangeBelow(new ExcelRange(excelRange, null));
                         string formulaEntre = "=ET(" + adresse + " >= " + valeurDetail1 + ";" + adresse + " <= " + valeurDetail2 + ")";
-                        rangeEntre.Item().Formula = formulaEntre;
+                        rangeEntre.GetRange().Formula = formulaEntre;
                         // Read FormulaLocal before clearing the cell; after the clear it no longer
                         // holds the formula.
-                        object formulaToWrite = rangeEntre.Item().FormulaLocal;
+                        object formulaToWrite = rangeEntre.GetRange().FormulaLocal;
                         // Empty the helper cell so the conversion leaves no visible content in the
                         // sheet.
-                        rangeEntre.Item().Formula = string.Empty;
+                        rangeEntre.GetRange().Formula = string.Empty;
                         // The operator is ignored for an expression rule; only the converted
                         // formula decides the match.
                         myExcelFormatCondition = excelRange.FormatConditions.Add(XlFormatConditionType.xlExpression, XlFormatConditionOperator.xlBetween, formulaToWrite) as Excel.FormatCondition;
@@ -114,9 +114,9 @@ namespace MyExcel.FW.FW.Classe
                         // The value is placed between quotes and is not escaped, so it must
                         // contain no double quote.
                         string formulaCommencePar = "=CHERCHE(\"" + valeurDetail1 + "\";" + adresse + ")";
-                        rangeCommencePar.Item().Formula = formulaCommencePar;
-                        object formulaToWriteCommencePar = rangeCommencePar.Item().FormulaLocal;
-                        rangeCommencePar.Item().Formula = string.Empty;
+                        rangeCommencePar.GetRange().Formula = formulaCommencePar;
+                        object formulaToWriteCommencePar = rangeCommencePar.GetRange().FormulaLocal;
+                        rangeCommencePar.GetRange().Formula = string.Empty;
                         myExcelFormatCondition = excelRange.FormatConditions.Add(XlFormatConditionType.xlExpression, XlFormatConditionOperator.xlBetween, formulaToWriteCommencePar) as Excel.FormatCondition;
                         break;
                     case EnumAlerteAvanced.EnDehorsDesVleurs:
@@ -124,9 +124,9 @@ namespace MyExcel.FW.FW.Classe
                         // the first bound or above the second.
                         ExcelRange rangeEnDehors = GetRangeBelow(new ExcelRange(excelRange, null));
                         string formulaEnDehors = "=OU(" + adresse + " < " + valeurDetail1 + ";" + adresse + " > " + valeurDetail2 + ")";
-                        rangeEnDehors.Item().Formula = formulaEnDehors;
-                        object formulaToWriteEnDehors = rangeEnDehors.Item().FormulaLocal;
-                        rangeEnDehors.Item().Formula = string.Empty;
+                        rangeEnDehors.GetRange().Formula = formulaEnDehors;
+                        object formulaToWriteEnDehors = rangeEnDehors.GetRange().FormulaLocal;
+                        rangeEnDehors.GetRange().Formula = string.Empty;
                         myExcelFormatCondition = excelRange.FormatConditions.Add(XlFormatConditionType.xlExpression, XlFormatConditionOperator.xlBetween, formulaToWriteEnDehors) as Excel.FormatCondition;
                         break;
                     case EnumAlerteAvanced.Egal:
@@ -149,9 +149,9 @@ namespace MyExcel.FW.FW.Classe
                             formuleParmi += " NOT IN ";
                         }
 
-                        rangeParmi.Item().Formula = formuleParmi;
-                        object formulaToWriteParmi = rangeParmi.Item().FormulaLocal;
-                        rangeParmi.Item().Formula = string.Empty;
+                        rangeParmi.GetRange().Formula = formuleParmi;
+                        object formulaToWriteParmi = rangeParmi.GetRange().FormulaLocal;
+                        rangeParmi.GetRange().Formula = string.Empty;
                         // No operator is passed because an expression rule uses only its formula.
                         myExcelFormatCondition = excelRange.FormatConditions.Add(XlFormatConditionType.xlExpression, null, formulaToWriteParmi) as Excel.FormatCondition;
                         break;
@@ -214,9 +214,9 @@ namespace MyExcel.FW.FW.Classe
 
                         // Same helper-cell round trip as in the row and column branch: write
                         // through Formula, read FormulaLocal, then clear the cell.
-                        rangeParmi.Item().Formula = formuleParmi;
-                        object formulaToWriteParmi = rangeParmi.Item().FormulaLocal;
-                        rangeParmi.Item().Formula = string.Empty;
+                        rangeParmi.GetRange().Formula = formuleParmi;
+                        object formulaToWriteParmi = rangeParmi.GetRange().FormulaLocal;
+                        rangeParmi.GetRange().Formula = string.Empty;
                         myExcelFormatCondition = excelRange.FormatConditions.Add(XlFormatConditionType.xlExpression, null, formulaToWriteParmi) as Excel.FormatCondition;
                         break;
                     case EnumAlerteAvanced.Different2:

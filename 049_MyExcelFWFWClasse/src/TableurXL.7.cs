@@ -174,7 +174,7 @@ public sealed partial class TableurXL : TableurBase
     /// </summary>
     private Range ResolveRanges(IMyWorksheet sheet, IReadOnlyList<string> rangeNames)
     {
-        var xlSheet = ((ExcelWorksheetWrapper)sheet).GetWorksheet();
+        var xlSheet = ((ExcelWorksheetWrapper)sheet).GetExcelWorksheet();
 
         try
         {
@@ -706,7 +706,7 @@ public sealed partial class TableurXL : TableurBase
         if (!string.IsNullOrEmpty(nomFeuille))
         {
             var mySheet = GetFeuille(nomFeuille);
-            var sheet = ((ExcelWorksheetWrapper)mySheet).GetWorksheet();
+            var sheet = ((ExcelWorksheetWrapper)mySheet).GetExcelWorksheet();
             if (sheet != null)
             {
                 var shp = FindShapeInSheet(name, sheet, rangeReport);

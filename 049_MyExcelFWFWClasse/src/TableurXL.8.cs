@@ -54,7 +54,7 @@ namespace MyExcel.FW.FW.Classe
         /// </summary>
         public override List<string> GetIdentifiantsGraphiques(IMyWorksheet worksheet)
         {
-            return InterneGetGraphiques(((ExcelWorksheetWrapper)worksheet).GetWorksheet());
+            return InterneGetGraphiques(((ExcelWorksheetWrapper)worksheet).GetExcelWorksheet());
         }
         #endregion
 
@@ -199,7 +199,7 @@ namespace MyExcel.FW.FW.Classe
         /// </summary>
         public override void CreerGraphique(IMyRange rangeOldReport, IMyRange celluleGraphe, GraphiqueProperties properties, string feuilleDepart, IMyGraphe modele)
         {
-            InterneCreerGraphiqueEtBase(celluleGraphe, rangeOldReport, properties.Identifiant, properties.IsAjusterTaille, properties.Height, properties.Width, properties.TypeGraphe, properties.PositionLegende, properties.PositionTitre, properties.Titre,
+            CreerBaseGraphique(celluleGraphe, rangeOldReport, properties.Identifiant, properties.IsAjusterTaille, properties.Height, properties.Width, properties.TypeGraphe, properties.PositionLegende, properties.PositionTitre, properties.Titre,
                 properties.BackgroundColor1, properties.BackgroundColor2, properties.IsCoinsArrondi,
                 properties.Border, properties.BorderColor, properties.Series.Count, properties.IsRedefinition,
                 properties.HeightRedefini, properties.WidthRedefini, properties.PositionRedefini, properties.PositionTitreRedefini, properties.PositionLegendeRedefini,

@@ -358,7 +358,7 @@ namespace MyExcel.FW.FW.Classe
         /// </summary>
         private static void ApplyPointColors(Microsoft.Office.Interop.Excel.Shape shape, Microsoft.Office.Interop.Excel.Series series, List<ISurchargeSerie> surcharges)
         {
-            List<ISurchargeSerie> surchargesElement = surcharges.Where(new Func<ISurchargeSerie, bool>(isSurchargeSerie => isSurchargeSerie.IsAppliqueAElement)).ToList();
+            List<ISurchargeSerie> surchargesElement = surcharges.Where(new Func<ISurchargeSerie, bool>(isSurchargeSerie => isSurchargeSerie.IsDetail)).ToList();
             if (surchargesElement.Count == 0)
             {
                 return;
@@ -386,7 +386,7 @@ namespace MyExcel.FW.FW.Classe
                 // The same override is chosen on every pass: the last element-level one. Every
                 // point therefore gets that colour, and an override without a colour leaves all
                 // points unchanged.
-                ISurchargeSerie surcharge = surchargesElement.LastOrDefault(isSurchargeSerie => isSurchargeSerie.IsAppliqueAElement);
+                ISurchargeSerie surcharge = surchargesElement.LastOrDefault(isSurchargeSerie => isSurchargeSerie.IsDetail);
                 if (surcharge != null && surcharge.Couleur != null)
                 {
                     int num = ColorTranslator.ToOle(surcharge.Couleur.Value);
@@ -489,11 +489,11 @@ namespace MyExcel.FW.FW.Classe
         {
             // Overrides are matched to the series by name, ignoring case, against its report cell
             // reference.
-            List<ISurchargeSerie> surcharges = properties.SurchargeSeries.Where(new Func<ISurchargeSerie, bool>(isSurchargeSerie => String.Compare(isSurchargeSerie.Nom, serie.RangeReportCellule, true) == 0)).ToList();
+            List<ISurchargeSerie> surcharges = properties.SurchargeSeries.Where(new Func<ISurchargeSerie, bool>(isSurchargeSerie => String.Compare(isSurchargeSerie.NomSerie, serie.Identifiant, true) == 0)).ToList();
             List<ISurchargeSerie> surchargesTypees = surcharges.Where(new Func<ISurchargeSerie, bool>(isSurchargeSerie => isSurchargeSerie.Type != null)).ToList();
             // Where several overrides match, the last one in the list wins for type, axis and
             // colour. Only overrides that set a type are looked at for these three settings.
-            ISurchargeSerie surchargeType = surchargesTypees.LastOrDefault(new Func<ISurchargeSerie, bool>(isSurchargeSerie => !isSurchargeSerie.IsAppliqueAElement));
+            ISurchargeSerie surchargeType = surchargesTypees.LastOrDefault(new Func<ISurchargeSerie, bool>(isSurchargeSerie => !isSurchargeSerie.IsDetail));
             SetChartType(shape, surchargeType != null ? ChartTypeMapper.ToXlChartType(surchargeType.Type) : typeParDefaut, series);
             ISurchargeSerie surchargeAxe = surchargesTypees.LastOrDefault(new Func<ISurchargeSerie, bool>(isSurchargeSerie => isSurchargeSerie.IsAxeSecondaire.HasValue));
 

@@ -111,7 +111,7 @@ public sealed partial class TableurXL : TableurBase
       }
       else
       {
-         this.ApplyCellFormat(formatCondition, iAlerte.Format);
+         ApplyCellFormat(formatCondition, iAlerte.Format);
       }
 
       // Any other scope keeps the range chosen by BuildFormatCondition, so the row and column
@@ -261,7 +261,7 @@ public sealed partial class TableurXL : TableurBase
          }
          else
          {
-            this.ApplyCellFormat(formatCondition, iAlerte.Format);
+            ApplyCellFormat(formatCondition, iAlerte.Format);
          }
       }
       else
@@ -356,7 +356,7 @@ public sealed partial class TableurXL : TableurBase
          }
          else
          {
-            this.ApplyCellFormat(formatCondition, iAlerte.Format);
+            ApplyCellFormat(formatCondition, iAlerte.Format);
          }
 
          // StopIfTrue stays false so that rules lower in the priority list still apply to cells

@@ -633,7 +633,7 @@ namespace MyExcel.FW.FW.Classe
         {
             if (cellule is ExcelRange range)
             {
-                dynamic worksheet = range.ToRange().Parent;
+                dynamic worksheet = range.GetRange().Parent;
                 // An existing AutoFilter on the sheet is cleared first, because a sheet holds only
                 // one and the new one replaces it.
                 if (worksheet.AutoFilterMode == true)
@@ -642,7 +642,7 @@ namespace MyExcel.FW.FW.Classe
                 }
                 // The filter field is the last column of the range, and the final true leaves the
                 // dropdown arrows visible.
-                range.ToRange().AutoFilter(range.ToRange().Columns.Count, Type.Missing, Excel.XlAutoFilterOperator.xlAnd, Type.Missing, true);
+                range.GetRange().AutoFilter(range.GetRange().Columns.Count, Type.Missing, Excel.XlAutoFilterOperator.xlAnd, Type.Missing, true);
             }
         }
         #endregion
@@ -651,7 +651,7 @@ namespace MyExcel.FW.FW.Classe
         {
             // Works only with ExcelWorksheetWrapper; any other IMyWorksheet throws an
             // InvalidCastException.
-            Excel._Worksheet sheet = ((ExcelWorksheetWrapper)worksheet).ToWorksheet();
+            Excel._Worksheet sheet = ((ExcelWorksheetWrapper)worksheet).GetExcelWorksheet();
             sheet.Delete();
             ReleaseComObject(ref sheet);
         }

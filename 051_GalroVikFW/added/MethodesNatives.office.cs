@@ -78,3 +78,31 @@ namespace GalroVik.FW.Win.Helper
     {
     }
 }
+
+namespace GalroVik.FW.Win
+{
+    public static partial class MethodesNatives
+    {
+        /// <summary>The show commands of ShowWindow.</summary>
+        public enum EnumSwCommand
+        {
+            SwHide = 0,
+            SwShowNormal = 1,
+            SwShowMinimized = 2,
+            SwShowMaximized = 3,
+            SwShow = 5,
+            SwMinimize = 6,
+            SwRestore = 9
+        }
+
+        public static bool ShowWindow(IntPtr hWnd, EnumSwCommand nCmdShow) => OperatingSystem.IsWindows() && NativeShowWindow(hWnd, (int)nCmdShow);
+
+        public static IntPtr SetFocus(HandleRef hWnd) => OperatingSystem.IsWindows() ? NativeSetFocus(hWnd) : IntPtr.Zero;
+
+        [DllImport("user32.dll", EntryPoint = "ShowWindow")]
+        private static extern bool NativeShowWindow(IntPtr hWnd, int nCmdShow);
+
+        [DllImport("user32.dll", EntryPoint = "SetFocus")]
+        private static extern IntPtr NativeSetFocus(HandleRef hWnd);
+    }
+}

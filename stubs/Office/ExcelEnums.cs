@@ -10,7 +10,7 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlBordersIndex { xlEdgeBottom, xlEdgeLeft, xlEdgeRight, xlEdgeTop, xlInsideHorizontal, xlInsideVertical }
     public enum XlCalculation { xlCalculationAutomatic, xlCalculationManual }
     public enum XlCellType { xlCellTypeVisible }
-    public enum XlChartType { xlArea, xlBarStacked, xlColumnClustered, xlLine, xlPie, xlRadar, xlRadarFilled, xlRadarMarkers, xlWaterfall }
+    public enum XlChartType { xlArea, xlAreaStacked, xlAreaStacked100, xlBarClustered, xlBarStacked, xlBarStacked100, xlBubble, xlColumnClustered, xlColumnStacked, xlColumnStacked100, xl3DColumnClustered, xlDoughnut, xlLine, xlLineMarkers, xlLineStacked, xlPie, xlPieExploded, xl3DPie, xlRadar, xlRadarFilled, xlRadarMarkers, xlWaterfall }
     public enum XlColorIndex { xlColorIndexAutomatic, xlColorIndexNone }
     public enum XlConditionValueTypes { xlConditionValueHighestValue, xlConditionValueLowestValue, xlConditionValueNumber, xlConditionValuePercent, xlConditionValuePercentile }
     public enum XlConsolidationFunction { xlAverage, xlCount, xlCountNums, xlMax, xlMin, xlSum }
@@ -25,7 +25,7 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlDisplayBlanksAs {  }
     public enum XlDisplayUnit { xlThousands }
     public enum XlDupeUnique { xlDuplicate, xlUnique }
-    public enum XlFileFormat { xlCSV, xlHtml }
+    public enum XlFileFormat { xlCSV = 6, xlHtml = 44, xlOpenXMLWorkbook = 51, xlOpenXMLWorkbookMacroEnabled = 52, xlExcel8 = 56 }
     public enum XlFixedFormatQuality { xlQualityStandard }
     public enum XlFixedFormatType { xlTypePDF }
     public enum XlFormatConditionOperator { xlBetween, xlEqual, xlGreater, xlGreaterEqual, xlLess, xlLessEqual, xlNotBetween, xlNotEqual }
@@ -35,7 +35,7 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlLayoutRowType { xlCompactRow, xlOutlineRow }
     public enum XlLineStyle { xlContinuous, xlDash, xlDashDot, xlDashDotDot, xlDot, xlDouble, xlLineStyleNone }
     public enum XlPasteSpecialOperation { xlPasteSpecialOperationNone }
-    public enum XlPasteType { xlPasteFormats }
+    public enum XlPasteType { xlPasteAll, xlPasteFormats, xlPasteValues }
     public enum XlPattern { xlPatternAutomatic, xlPatternNone, xlPatternSolid }
     public enum XlPictureAppearance { xlScreen }
     public enum XlPivotFieldCalculation { xlDifferenceFrom, xlPercentDifferenceFrom, xlPercentOfParentColumn, xlPercentOfParentRow, xlRankAscending, xlRankDescending, xlRunningTotal }
@@ -56,5 +56,6 @@ namespace Microsoft.Office.Interop.Excel
     public enum XlUnderlineStyle { xlUnderlineStyleNone, xlUnderlineStyleSingle }
     public enum XlVAlign { xlVAlignBottom, xlVAlignCenter, xlVAlignTop }
     public enum XlWindowState { xlMaximized, xlMinimized }
-    public enum XlXLMMacroType { xlCommand, xlFunction }
+    public enum XlXLMMacroType { xlFunction = 1, xlCommand = 2, xlNotXLM = 3 }
+    public enum XlIconSet { xl3Arrows = 1, xl3ArrowsGray, xl3Flags, xl3TrafficLights1, xl3TrafficLights2, xl3Signs, xl3Symbols, xl3Symbols2, xl4Arrows, xl4ArrowsGray, xl4RedToBlack, xl4CRV, xl4TrafficLights, xl5Arrows, xl5ArrowsGray, xl5CRV, xl5Quarters }
 }

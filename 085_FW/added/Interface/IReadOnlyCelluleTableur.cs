@@ -32,6 +32,10 @@ namespace MyTableur.FW.FW.Interface
 
 		int NbValeursSparkline { get; }
 
+		IReadOnlyZoneValidation ReadOnlyZoneValidation { get; }
+
+		object ValeursZoneValidation { get; }
+
 		int NbValeursSparklineASauter { get; }
 	}
 }

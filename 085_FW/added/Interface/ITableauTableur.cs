@@ -5,8 +5,6 @@ namespace MyTableur.FW.FW.Interface
 	/// </summary>
 	public partial interface ITableauTableur<out T> : ITableauTableurSimple<T>
 	{
-		object[,] GetValeurs();
-
 		object[,] GetValeursColonne(int indexColonne);
 	}
 }

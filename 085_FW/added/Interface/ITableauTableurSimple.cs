@@ -16,5 +16,9 @@ namespace MyTableur.FW.FW.Interface
 		/// Redimensionne le tableau d'après les tailles de fusion lues dans le tableur.
 		/// </summary>
 		void ResetTableau(bool isEnLigne, IReadOnlyList<int> tailles);
+
+		object[,] GetValeurs();
+
+		object[,] GetValeursColonne(int indexColonne);
 	}
 }

@@ -14,6 +14,14 @@ namespace MyTableur.FW.FW.Interface
 			return new TableauSelect<IReadOnlyCelluleTableur, IReadOnlyCollection<IAlerte>>(tableau, i => i?.Alertes);
 		}
 
+		/// <summary>
+		/// Vue du tableau donnant, pour chaque cellule, son masque (null pour une cellule nulle).
+		/// </summary>
+		public static ITableau<string> GetMasques(this ITableau<IReadOnlyCelluleTableur> tableau)
+		{
+			return new TableauSelect<IReadOnlyCelluleTableur, string>(tableau, i => i?.Masque);
+		}
+
 		private sealed class TableauSelect<T, U> : ITableau<U>
 		{
 			private readonly ITableau<T> _Inner;

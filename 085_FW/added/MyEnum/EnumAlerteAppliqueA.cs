@@ -19,6 +19,10 @@ namespace MyTableur.FW.FW.MyEnum
 		Ligne,
 		Colonne,
 		ReportFocus,
-		ReportTotal
+		ReportTotal,
+		// The names under which the Excel driver (049) reads these values.
+		LigneEntiereSaufEntete,
+		Collone = Colonne,
+		LigneEnCours = Ligne
 	}
 }

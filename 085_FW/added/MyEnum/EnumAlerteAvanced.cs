@@ -103,6 +103,32 @@ namespace MyTableur.FW.FW.MyEnum
 		ValeurMoyenneInferieurA,
 		ValeurMoyenneSuperieurA,
 		Vert,
-		Violet
+		Violet,
+		// The names under which the Excel driver (049) reads these values.
+		ParmiLesValems,
+		PasParmiLesValeurs,
+		DefCommencePar,
+		PourcentageAuDessusDe,
+		PourcentageEnDessousDe,
+		PourcentageAuDessusDeLaMoyenne,
+		PourcentageEnDessousDeLaMoyenne,
+		NombreAuDessusDe,
+		NombreEnDessousDe,
+		ValeursEnDouble,
+		BarreDonneeBlanc = BarreBleuFonce,
+		BarreDonneeVertClair = BarreVert,
+		BarreDonneeJauneClair = BarreRouge,
+		BarreDonneeBleuClair = BarreJaune,
+		BarreDonneeBordeauxClair = BarreBleuClair,
+		BarreDonneeJaune = BarreRose,
+		Superieur = SurbrillanceSup,
+		SuperieurEgal = SurbrillanceSupOuEgal,
+		Inferieur = SurbrillanceInf,
+		InferieurEqual = SurbrillanceInfOuEgal,
+		EntreLesValeurs = SurbrillanceEntre,
+		EnDehorsDesVleurs = SurbrillanceNonEntre,
+		Egal = SurbrillanceEgal,
+		Different2 = SurbrillanceDifferentDe,
+		ADate = SurbrillanceDate
 	}
 }

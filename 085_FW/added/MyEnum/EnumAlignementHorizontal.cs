@@ -9,6 +9,10 @@ namespace MyTableur.FW.FW.MyEnum
 		Gauche,
 		Standard,
 		Centre,
-		Droite
+		Droite,
+		// The names under which the Excel driver (049) reads these values.
+		Left = Gauche,
+		Center = Centre,
+		Right = Droite
 	}
 }

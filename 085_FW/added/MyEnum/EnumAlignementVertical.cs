@@ -7,6 +7,10 @@ namespace MyTableur.FW.FW.MyEnum
 	{
 		Haut,
 		Centre,
-		Bas
+		Bas,
+		// The names under which the Excel driver (049) reads these values.
+		Top = Haut,
+		Center = Centre,
+		Bottom = Bas
 	}
 }

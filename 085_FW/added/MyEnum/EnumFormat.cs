@@ -15,6 +15,9 @@ namespace MyTableur.FW.FW.MyEnum
 		CSV,
 		PDF,
 		xlHtml,
-		xlWorkbookDefault
+		xlWorkbookDefault,
+		// The names under which the Excel driver (049) reads these values.
+		Normal = Classeur,
+		WebPage = Html
 	}
 }

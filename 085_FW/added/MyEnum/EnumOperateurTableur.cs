@@ -13,6 +13,8 @@ namespace MyTableur.FW.FW.MyEnum
 		INF,
 		INFEGAL,
 		BETWEENEXCULSIVE,
-		BETWEENINCULSIVE
+		BETWEENINCULSIVE,
+		// The names under which the Excel driver (049) reads these values.
+		SuperieurOuEgalA = SUPEGAL
 	}
 }

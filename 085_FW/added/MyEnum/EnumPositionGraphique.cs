@@ -8,6 +8,10 @@ namespace MyTableur.FW.FW.MyEnum
 		AuMilieu,
 		Droite,
 		Bas,
-		DroiteEtBas
+		DroiteEtBas,
+		// The names under which the Excel driver (049) reads these values.
+		HorizontalAuBas = Bas,
+		VerticalADroite = Droite,
+		ADroiteEtAuBas = DroiteEtBas
 	}
 }

@@ -8,6 +8,8 @@ namespace MyTableur.FW.FW.MyEnum
 		Top,
 		Bottom,
 		Inconnue,
-		Aucune
+		Aucune,
+		// The names under which the Excel driver (049) reads these values.
+		Masquer = Aucune
 	}
 }

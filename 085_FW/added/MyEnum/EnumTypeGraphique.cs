@@ -106,6 +106,11 @@ namespace MyTableur.FW.FW.MyEnum
 		Brochette3D,
 		Radar,
 		Waterfall,
-		Cascade
+		Cascade,
+		// The names under which the Excel driver (049) reads these values.
+		UnliensurGroupeColonneEmpileeHorizontale,
+		Jauge,
+		BarreVerticale,
+		BarreHorizontale
 	}
 }

@@ -6,6 +6,8 @@ namespace MyTableur.FW.FW.MyEnum
 	public enum EnumTypeJauge
 	{
 		Compteur,
-		Horizontale
+		Horizontale,
+		// The names under which the Excel driver (049) reads these values.
+		Horizontal = Horizontale
 	}
 }

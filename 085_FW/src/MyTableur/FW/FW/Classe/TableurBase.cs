@@ -291,13 +291,12 @@ public abstract partial class TableurBase : IDisposable
 	public IMyRange? GetRange(string cheminCellules, bool isAccepterFeuille = true)
 	{
 		// A path with '!' is read as sheet!cells, with surrounding quotes removed from the sheet
-		// name. The sheet names are upper-cased for the test but the name itself is not, so a
-		// lower-case name only matches if it was already upper case.
+		// name; the sheet is found whatever the case of its name.
 		if (cheminCellules.Contains('!'))
 		{
 			string[] array = cheminCellules.Split('!', StringSplitOptions.None);
 			string text = array[0].Trim('\'');
-			if (GetFeuilles(inclureFeuilleCached: true, inclureFeuillesVides: true).Select((string i) => i.ToUpper()).Contains(text))
+			if (GetFeuilles(inclureFeuilleCached: true, inclureFeuillesVides: true).Select((string i) => i.ToUpper()).Contains(text.ToUpper()))
 			{
 				return GetRange(text, array[1]);
 			}

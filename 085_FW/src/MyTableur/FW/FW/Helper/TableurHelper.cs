@@ -15,7 +15,7 @@ using System.Text;
 
 namespace MyTableur.FW.FW.Helper
 {
-    public static class TableurHelper
+    public static partial class TableurHelper
     {
         /// <summary>
         /// Turns a 1-based column number into letters: 1 -&gt; A, 26 -&gt; Z, 27 -&gt; AA, 52 -&gt;

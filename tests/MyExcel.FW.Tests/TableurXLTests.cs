@@ -1,0 +1,52 @@
+using GalroVik.FW.Win;
+using MyExcel.FW.FW.Classe;
+using MyKernel.BI.Moteur.Classe;
+using MyTableur.FW.FW.Classe;
+using MyTableur.FW.FW.Interface;
+using MyTableur.FW.FW.MyEnum;
+using MyTableur.FW.FW.Struct;
+using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
+
+namespace MyExcel.FW.Tests;
+
+public class TableurXLTests
+{
+    /// <summary>The host's part: the user starts Excel on a new workbook, and Excel registers itself as the running one.</summary>
+    private static Excel.Application DemarrerExcel()
+    {
+        var excel = new Excel.Application();
+        excel.Workbooks.Add();
+        MethodesNatives.CLSIDFromProgID("Excel.Application", out var clsid);
+        MethodesNatives.RegisterActiveObject(excel, ref clsid);
+        return excel;
+    }
+
+    [Fact]
+    public void Ecrire_PutsAReportTableWithItsMaskAndZoneIntoTheRunningWorkbook_AndReadsItBack()
+    {
+        var excel = DemarrerExcel();
+        TableurXL.Initialiser(false);
+        using var retour = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.NeRienFaire, false, false);
+        Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+        var tableur = retour.Retour;
+        var feuille = tableur.GetFeuilleActive().Nom;
+
+        var valeurs = new object[,] { { "Région", "Ventes" }, { "Nord", 12.5 }, { "Sud", 7.25 } };
+        var tableau = new TableauTableur(2, 3);
+        for (var ligne = 0; ligne < 3; ligne++)
+            for (var colonne = 0; colonne < 2; colonne++)
+                tableau[colonne, ligne] = new CelluleTableur(null, valeurs[ligne, colonne], ligne > 0 && colonne == 1 ? "0.00" : null, null, false);
+
+        tableur.Ecrire(tableur.GetRange(feuille, "B2"), tableau, true, true, false, "Ventes", 1, false, false, false, null, false, false, false, false, false, null);
+
+        Assert.Equal(new List<List<object>> { new() { "Région", "Ventes" }, new() { "Nord", 12.5 }, new() { "Sud", 7.25 } },
+            tableur.LirePlage(new FeuillePlage(feuille, "B2:C4")));
+
+        // What Excel holds: the mask on the values and the zone named on the data rows.
+        Excel.Worksheet sheet = excel.ActiveSheet;
+        Assert.Equal("0.00", (string)sheet.Range["C3:C4"].NumberFormat);
+        Assert.Equal("General", (string)sheet.Range["B3"].NumberFormat);
+        Assert.Equal(new List<List<object>> { new() { "Nord", 12.5 }, new() { "Sud", 7.25 } }, tableur.LirePlage(new FeuillePlage(feuille, "Ventes", true)));
+    }
+}
