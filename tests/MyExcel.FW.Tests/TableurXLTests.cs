@@ -49,4 +49,36 @@ public class TableurXLTests
         Assert.Equal("General", (string)sheet.Range["B3"].NumberFormat);
         Assert.Equal(new List<List<object>> { new() { "Nord", 12.5 }, new() { "Sud", 7.25 } }, tableur.LirePlage(new FeuillePlage(feuille, "Ventes", true)));
     }
+
+    [Fact]
+    public void SeConnecter_RefusesAnExcelWithNoWorkbookOpen()
+    {
+        var excel = new Excel.Application();
+        MethodesNatives.CLSIDFromProgID("Excel.Application", out var clsid);
+        MethodesNatives.RegisterActiveObject(excel, ref clsid);
+        TableurXL.Initialiser(false);
+
+        using var retour = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.NeRienFaire, false, false);
+
+        Assert.False(retour.IsOperationReussie);
+    }
+
+    [Fact]
+    public void CreerFeuille_PlacesTheSheetAfterTheOneNamed_OrFirst_AndKeepsExcelsNameWhenGivenNone()
+    {
+        var excel = DemarrerExcel();
+        TableurXL.Initialiser(false);
+        using var retour = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.NeRienFaire, false, false);
+        var tableur = retour.Retour;
+        var premiere = tableur.GetFeuilleActive().Nom;
+
+        Assert.Equal("Ventes", tableur.CreerFeuille("Ventes", premiere));
+        Assert.Equal("Sommaire", tableur.CreerFeuillePremierePosition("Sommaire"));
+        var sansNom = tableur.CreerFeuille(string.Empty, "Ventes");
+
+        Assert.Equal(new List<string> { "Sommaire", premiere, "Ventes", sansNom }, tableur.GetFeuilles(true, true));
+        Assert.True(tableur.IsFeuilleExiste(sansNom));
+        tableur.SupprimerFeuille(tableur.GetFeuille("Ventes"));
+        Assert.False(tableur.IsFeuilleExiste("Ventes"));
+    }
 }
