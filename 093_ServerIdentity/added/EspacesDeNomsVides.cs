@@ -16,3 +16,4 @@ namespace ServerIdentity.CustomUsers.Security { }
 namespace ServerIdentity.MyConfig { }
 namespace ServerIdentity.GestionException { }
 namespace MyIdentity.Server.Appli { }
+namespace MyIdentity.BI.BI.Classe { }

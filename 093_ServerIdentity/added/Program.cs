@@ -58,6 +58,8 @@ namespace ServerIdentity
             services.AddTransient<IResourceOwnerPasswordValidator, ResourceOwnerPasswordValidator>();
             services.AddTransient<IIdentityServerInteractionService, DefaultIdentityServerInteractionService>();
             services.AddTransient<IEventService, DefaultEventService>();
+            services.AddTransient<IProfileService, LicenceProfileService>();
+            services.AddTransient<ICustomTokenRequestValidator, CustomTokenValidator>();
 
             WebApplication app = builder.Build();
             app.UseExceptionHandlingMiddleware();

@@ -47,7 +47,7 @@ internal sealed partial class CustomTokenValidator() : ICustomTokenRequestValida
                 EnumInside.Inside,
                 extension.CleEditeurInside,
                 extension.NomEditeurInside,
-                EnumErreurLicenceLocatives.Aucune);
+                EnumErreurLicenceLocatives.Reussie);
         }
     }
 }

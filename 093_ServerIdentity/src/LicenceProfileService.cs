@@ -32,7 +32,7 @@ internal sealed partial class LicenceProfileService : IProfileService
     {
         // Without a resolvable user no claims are issued at all.
         RetourAvecErreur<UserLicenceDTO> retUser = GetSubject(context.Subject);
-        if (!retUser.TryGetRetour(idRet: out UserLicenceDTO user))
+        if (!retUser.TryGetRetour(out UserLicenceDTO user))
         {
             return Task.CompletedTask;
         }
@@ -67,9 +67,9 @@ internal sealed partial class LicenceProfileService : IProfileService
                 lstLicences ??= new List<IAuthLicencePermissions>();
                 // A single placeholder licence so the licence claims below are never empty for
                 // excluded requests.
-                lstLicences.Add(new AuthLicenceToken(wEvaluation: "Excluded" , wEvaluationStart: default , wEvaluationEnd: default
-                    , wLicence: EnumLicence.LicenceLess , wInside: EnumInside.LocalNetwork , wuri: string.Empty , wdefaultRedirection: string.Empty
-                    , wIdErreurLicenceLocatives: EnumErreurLicenceLocatives.Succes ));
+                lstLicences.Add(new AuthLicenceToken(idLicence: "Excluded" , dateActivation: default , dateDebutOffline: default
+                    , type: EnumLicence.AUCUN , inside: EnumInside.LocalNetwork , cleEditeurInside: string.Empty , nomEditeurInside: string.Empty
+                    , etatLicence: EnumErreurLicenceLocatives.Reussie ));
                 HasLicence = true;
             }
 
@@ -91,7 +91,7 @@ if (HasLicence)
         {
             // One claim per licence, all under the same type, so several licences produce repeated
             // claims.
-            var lst = lstLicences!.Select((l, i) => new Claim($"{nameof(AuthLicenceBaseDTO.WLicence)}", $"{l.WLicence}"))!;
+            var lst = lstLicences!.Select((l, i) => new Claim("WLicence", $"{l.Type}"))!;
             claims.AddRange(lst);
         }
 

@@ -18,6 +18,7 @@ namespace Duende.IdentityServer.Validation
         public string ClientId { get; set; }
         public string GrantType { get; set; }
         public ClaimsPrincipal Subject { get; set; }
+        public ICollection<Claim> ClientClaims { get; set; } = new HashSet<Claim>();
     }
 
     public class GrantValidationResult

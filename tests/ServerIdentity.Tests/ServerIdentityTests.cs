@@ -1,5 +1,7 @@
 using System.Net;
+using System.Security.Claims;
 using Duende.IdentityServer.Models;
+using Duende.IdentityServer.Validation;
 using Duende.IdentityServer.Services;
 using Duende.IdentityServer.Stores;
 using Microsoft.AspNetCore.Hosting;
@@ -157,6 +159,47 @@ public class ServerIdentityTests : IDisposable
         Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
         Assert.Contains("<h1>Sign in</h1>", page);
         Assert.DoesNotContain("<p></p>", page);
+    }
+
+    [Fact]
+    public async Task Profile_OfAUserWithoutLicence_IsInactiveOnceTheEvaluationIsOver()
+    {
+        var profil = _factory.Services.GetRequiredService<IProfileService>();
+        var contexte = SerialContext.GetInstance();
+        var utilisateur = new UserEF { Login = "jean", FirstName = "Jean", LastName = "Martin", IsActive = true, EndEvaluationDate = DateTime.Now.AddDays(-1),
+            Compte = new CompteEF { CleLicence = "CLE-1", NomCompte = "Societe A", Edition = EnumEditionProduit.BusinessEvolution, Login = "societe.a" } };
+        contexte.Users.Add(utilisateur);
+        contexte.SaveChanges();
+        var sujet = new ClaimsPrincipal(new ClaimsIdentity([new Claim("sub", utilisateur.Id.ToString())]));
+
+        var donnees = new ProfileDataRequestContext { Subject = sujet };
+        await profil.GetProfileDataAsync(donnees);
+        var actif = new IsActiveContext(sujet, null, "test");
+        await profil.IsActiveAsync(actif);
+
+        Assert.Contains(donnees.IssuedClaims, c => c.Type == "username" && c.Value == "jean");
+        Assert.Contains(donnees.IssuedClaims, c => c.Type == "HasLicence" && c.Value == "False");
+        Assert.False(actif.IsActive);
+    }
+
+    [Fact]
+    public async Task TokenRequest_TakesTheLicencesOfItsClientsInsideExtensionsOnly()
+    {
+        var validateur = _factory.Services.GetRequiredService<ICustomTokenRequestValidator>();
+        var contexte = SerialContext.GetInstance();
+        var projet = new ProjectEF { Name = "P", LocalPath = "/p", EmbeddedClientId = "client-p" };
+        ExtensionEF Extension(string editeur, bool inside) => new()
+        {
+            Nom = editeur, CleProduit = "produit", CleLicence = "licence", Commentaire = "", NomServeur = "", Version = "1", ProLicenseId = "pro",
+            Project = projet, IsInside = inside, CleEditeurInside = editeur, NomEditeurInside = editeur,
+        };
+        contexte.Extensions.AddRange(Extension("ED-1", true), Extension("ED-2", false));
+        contexte.SaveChanges();
+        var requete = new ValidatedTokenRequest { ClientId = "client-p" };
+
+        await validateur.ValidateAsync(new CustomTokenRequestValidationContext { Result = new TokenRequestValidationResult(requete) });
+
+        Assert.Contains("ED-1", Assert.Single(requete.ClientClaims).Value);
     }
 
     private static readonly string RetourAutorisation = "/connect/authorize?client_id=page_preview&redirect_uri=" + Uri.EscapeDataString("http://client.test/app/callback");

@@ -20,5 +20,7 @@ public enum EnumInside
     /// </summary>
     InsidePlus,
     // The level of a licence that another step may leave out of the groups (057 SQLiteLicenceHelper.ApplyLicenceChanges)
-    CanBeNotInsert
+    CanBeNotInsert,
+    // the placeholder licence of the requests that 093's profile service takes without a Center licence
+    LocalNetwork
 }

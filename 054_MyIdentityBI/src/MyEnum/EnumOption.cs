@@ -60,7 +60,9 @@ public enum EnumLicence
     DeveloppeurLocation,
     Utilisateur,
     // the creation licence that 057's Authentification checks at sign-in
-    Creation
+    Creation,
+    // the licence of an editor's extension that 093's token validator adds to a client's token
+    Extension
 }
 
 /// <summary>
