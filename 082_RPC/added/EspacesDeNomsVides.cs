@@ -6,3 +6,4 @@ namespace GalroVik.FW.Extension.Extension { }
 namespace MyIdentity.RPC.Server.Interfaces { }
 namespace MyIdentity.Server.Service.Serialisation { }
 namespace GalroVik.RPC.Server.Converters { }
+namespace MyKernel.RPC.Service { }

@@ -27,7 +27,8 @@ namespace Extension.API.Tests;
 public sealed class ExtensionEndpointsTests : IAsyncLifetime
 {
     private readonly WebApplicationFactory<serveurs::Program> _identite = new();
-    private readonly WebApplicationFactory<serveur::Program> _serveur = new();
+    private readonly WebApplicationFactory<serveur::Program> _serveur = new WebApplicationFactory<serveur::Program>()
+        .WithWebHostBuilder(b => b.UseSetting("DataFolder", Directory.CreateTempSubdirectory("extensions-serveur-").FullName));
     private WebApplication _relais;
     private WebApplicationFactory<Program> _api;
 
@@ -136,6 +137,16 @@ public sealed class ExtensionEndpointsTests : IAsyncLifetime
         // A user whose edit right on the project the back end doesn't confirm.
         var utilisateur = await Client(_api, (ClaimTypes.NameIdentifier, "12"));
         Assert.Equal(HttpStatusCode.Forbidden, (await utilisateur.PostAsync("/api/v1/extensions/test/lucca/P1/E1", corps)).StatusCode);
+    }
+
+    [Fact]
+    public async Task Un_projet_que_le_back_end_ne_sert_pas_repond_404()
+    {
+        var client = await Client(_api, ("email", "a@exemple.fr"));
+
+        var reponse = await client.GetAsync("/api/v1/extensions/project/Inconnu");
+
+        Assert.Equal(HttpStatusCode.NotFound, reponse.StatusCode);
     }
 
     [Fact]

@@ -12,7 +12,7 @@ namespace MyServer.RPC.Helper
         public static RetourAvecErreur<bool> CheckProductRights(ProjetServeur projet, EnumProduitsOptions produit, Utilisateur user)
         {
             bool isAble = projet.GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(produit, user);
-            return new RetourAvecErreur<bool>(sansRetour: isAble, retour: true);
+            return new RetourAvecErreur<bool>(isAble, true);
         }
         #endregion
 
@@ -21,19 +21,19 @@ namespace MyServer.RPC.Helper
         {
             // Dashboards are matched by exact, case-sensitive id; with duplicate ids the first
             // enumerated one wins.
-            Dashboard? myDash = ProjetPageHelper.EnumererDashboards(projet.Dashboards).FirstOrDefault(d => d.IdDashboard == dashboardId);
+            Dashboard? myDash = ProjetPageHelper.EnumererDashboards(projet.Dashboards).FirstOrDefault(d => d.Identifiant == dashboardId);
             if (myDash == null)
             {
                 // A missing dashboard returns retour false with a displayable message, unlike a
                 // denied right, which returns retour true with false.
                 return new RetourAvecErreur<bool>(
-                    sansRetour: false, retour: false, afficherErreur: true, messageErreur: Traduction.rs_TableauDeBordIntrouvableVerifierDroits);
+                    false, false, messageErreur: Traduction.rs_TableauDeBordIntrouvableVerifierDroits);
             }
 
             // Having this right here means being able to modify the dashboard, not merely view it.
             bool isAble = myDash.IsModifiable(projet.GestionUtilisateurs, user);
 
-            return new RetourAvecErreur<bool>(sansRetour: isAble, retour: true);
+            return new RetourAvecErreur<bool>(isAble, true);
         }
         #endregion
 

@@ -16,7 +16,7 @@ namespace MyServer.RPC.Helper
         {
             // Takes the first cached project with exactly this Id. Ids are compared
             // case-sensitively.
-            var proj = ProjectServerCache.GetProjets().FirstOrDefault(p => p.Identification.Id == idProject);
+            var proj = ProjectServerCache.GetProjets().FirstOrDefault(p => p.Nom == idProject);
             if (proj == null)
             {
                 var msgErreur = MyTranslation.FW.Traduction.rs_ProjetNonRetrouveOuNonScanne + " : " + idProject;

@@ -133,7 +133,7 @@ public sealed class ServiceExtensionManagerACyviVan
         if (retour.IsOperationReussie)
         {
             var listExtensionProto = new List<ExtensionProto>();
-            foreach (var item in liste.Where(e => e.Produit == GalroVik.FW.MyEnum.EnumProduit.MyServeur))
+            foreach (var item in liste.Where(e => e.Produit == MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server))
             {
                 var extensionProto = item.GetExtensionProto(request.IdProjet);
                 listExtensionProto.Add(extensionProto);
@@ -158,7 +158,7 @@ public sealed class ServiceExtensionManagerACyviVan
 
         return Task.FromResult(new ExistProto
         {
-            Exist = liste.Any(e => e.Identifiant == request.IdExtension)
+            Exist = liste.Any(e => e.IdExtension == request.IdExtension)
         });
     }
 
@@ -174,7 +174,7 @@ public sealed class ServiceExtensionManagerACyviVan
         }
 
 
-        var extensionDto = liste.FirstOrDefault(e => e.Identifiant == request.IdExtension);
+        var extensionDto = liste.FirstOrDefault(e => e.IdExtension == request.IdExtension);
         if (extensionDto == null)
         {
             return Task.FromResult(new GetExtensionByIdResponse()
@@ -216,7 +216,7 @@ public sealed class ServiceExtensionManagerACyviVan
         }
 
         var listConnection = ItemProjetHelper.EnumererArbreConnexionBase(projetServeur)
-            .Where(e => e.IdentifiantExtension == request.IdExtension)
+            .Where(e => e.InfoExtension?.IdExtension == request.IdExtension)
             .OfType<ConnexionBaseDeDonnee>()
             .ToList();
         if (listConnection.Count == 0)
@@ -278,8 +278,8 @@ public sealed class ServiceExtensionManagerACyviVan
                 baseDeDonneeCDataRest.URI = request.Url;
 
                 //Sauvegarde
-                var jeton = new Jeton(request.IdProjet, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyServeur);
-                PersistanceMySystemClientLecture.InstancierLecture(new ServicePersistanceCallBackBouchon(), projetServeur.SourceProjet.Configuration, jeton)
+                var jeton = new Jeton(request.IdProjet, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server);
+                PersistanceMySystemClientLecture.InstancierLecture(new ServicePersistanceCallBackBouchon(false), projetServeur.SourceProjet.Configuration, jeton, true)
                     .EnregistrerConnexion(connexion, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.MettreAJour);
                 return Task.FromResult(RetourAvecErreurExtensionManagerAPI.CreateSuccess());
             }
@@ -288,8 +288,8 @@ public sealed class ServiceExtensionManagerACyviVan
                 baseDeDonneeCDataOdata.URL = request.Url;
 
                 //Sauvegarde
-                var jeton = new Jeton(request.IdProjet, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyServeur);
-                PersistanceMySystemClientLecture.InstancierLecture(new ServicePersistanceCallBackBouchon(), projetServeur.SourceProjet.Configuration, jeton)
+                var jeton = new Jeton(request.IdProjet, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server);
+                PersistanceMySystemClientLecture.InstancierLecture(new ServicePersistanceCallBackBouchon(false), projetServeur.SourceProjet.Configuration, jeton, true)
                     .EnregistrerConnexion(connexion, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.MettreAJour);
                
                 return Task.FromResult(RetourAvecErreurExtensionManagerAPI.CreateSuccess());
@@ -315,7 +315,7 @@ public sealed class ServiceExtensionManagerACyviVan
             if (baseDeDonnee is BaseDeDonneeCDataRest baseDeDonneeCDataRest)
             {
                 var accessToken = baseDeDonneeCDataRest.ParametreSupplementaireConnecString
-                                        .FirstOrDefault(e => e.Libelle == EnumClesParamsCDATA.CustomHeader.ToString())?.RecupererValeurParametre()
+                                        .FirstOrDefault(e => e.Libelle == EnumClesParamsCDATA.CustomHeaders.ToString())?.RecupererValeurParametre()
                                         ?? string.Empty;
 
                 return RetourAvecErreurExtensionManagerAPI.AccessTokenResponseCreateSuccess(accessToken);
@@ -340,13 +340,13 @@ public sealed class ServiceExtensionManagerACyviVan
             if (baseDeDonnee is BaseDeDonneeCDataRest baseDeDonneeCDataRest)
             {
                 var newParam = baseDeDonneeCDataRest.ParametreSupplementaireConnecString
-                                        .FirstOrDefault(e => e.Libelle == EnumClesParamsCDATA.CustomHeader.ToString());
+                                        .FirstOrDefault(e => e.Libelle == EnumClesParamsCDATA.CustomHeaders.ToString());
 
                 if (newParam == null)
                 {
                     var paramCustomHeader = new ParametreSupplementaireCData()
                     {
-                        Libelle = EnumClesParamsCDATA.CustomHeader.ToString()
+                        Libelle = EnumClesParamsCDATA.CustomHeaders.ToString()
                     };
                     paramCustomHeader.Valeur.SetTexteOrigine(request.CustomHeader, MyTranslation.FW.MyEnum.EnumLangue.Francais);
 
@@ -358,9 +358,9 @@ public sealed class ServiceExtensionManagerACyviVan
                 }
               
 
-                var jeton = new Jeton(request.IdProjet, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyServeur);
+                var jeton = new Jeton(request.IdProjet, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server);
 
-                PersistanceMySystemClientLecture.InstancierLecture(new ServicePersistanceCallBackBouchon(),projetServeur.SourceProjet.Configuration, jeton)
+                PersistanceMySystemClientLecture.InstancierLecture(new ServicePersistanceCallBackBouchon(false),projetServeur.SourceProjet.Configuration, jeton, true)
                     .EnregistrerConnexion(connexion, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.MettreAJour);
 
                 return Task.FromResult(RetourAvecErreurExtensionManagerAPI.CreateSuccess());
@@ -416,12 +416,12 @@ public sealed class ServiceExtensionManagerACyviVan
 
         baseDeDonneeCDataBase.Login = request.BasicAuth.Login;
         baseDeDonneeCDataBase.PasswordCrypted = request.BasicAuth.Password;
-        baseDeDonneeCDataBase.TypeAuthentification = MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.Basic;
+        baseDeDonneeCDataBase.TypeAuthentification = MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.BasicAuth;
 
 
-        var jeton = new Jeton(request.IdProjet, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyServeur);
+        var jeton = new Jeton(request.IdProjet, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server);
 
-        PersistanceMySystemClientLecture.InstancierLecture(new ServicePersistanceCallBackBouchon(),projetServeur.SourceProjet.Configuration, jeton)
+        PersistanceMySystemClientLecture.InstancierLecture(new ServicePersistanceCallBackBouchon(false),projetServeur.SourceProjet.Configuration, jeton, true)
             .EnregistrerConnexion(connexion, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.MettreAJour);
 
         return Task.FromResult(RetourAvecErreurExtensionManagerAPI.CreateSuccess());
@@ -459,7 +459,7 @@ public sealed class ServiceExtensionManagerACyviVan
             return Task.FromResult(new CheckEditRightResponse() { HasRight = false });
         }
 
-        var retourCheckRight = AutorisationProjetHelper.CheckProductRights(projet, EnumProduitsOptions.MyDesignerTelbeZa, utilisateur);
+        var retourCheckRight = AutorisationProjetHelper.CheckProductRights(projet, EnumProduitsOptions.ExtensionManager, utilisateur);
         return Task.FromResult(new CheckEditRightResponse() { HasRight = RetourAvecErreurHelper.TryGetRetour(retourCheckRight, out var hasRight) && hasRight });
     }
 }
