@@ -7,3 +7,8 @@ namespace MyIdentity.RPC.Server.Interfaces { }
 namespace MyIdentity.Server.Service.Serialisation { }
 namespace GalroVik.RPC.Server.Converters { }
 namespace MyKernel.RPC.Service { }
+namespace MyKernel.BI.Extension { }
+namespace MyKernel.BI.Service.Authentification.Classe { }
+namespace MyKernel.BI.Service.Authentification.Interface { }
+namespace MyKernel.BI.Service.Requeteur.Filtre { }
+namespace MyKernel.BI.Service.Requeteur.MaquetteTri { }
