@@ -9,6 +9,7 @@ namespace GalroVik.RPC.Server.Converters { }
 namespace GalroVik.FW.Enumeration { }
 namespace MyIdentity.BI.util { }
 namespace MyIdentity.BI.Metier { }
+namespace MyKernel.RPC.Service { }
 namespace MyKernel.BI.Extension { }
 namespace MyKernel.BI.Service.Authentification.Classe { }
 namespace MyKernel.BI.Service.Authentification.Interface { }
