@@ -40,7 +40,7 @@ namespace MyKernel.RUI.Commun
         /// <summary>
         /// Names are always built from the current Produit, so set it before calling these.
         /// </summary>
-        public static string GetNomProduit(bool isAvecNomSolution, EnumGamme libelleGamme = EnumGamme.Expert)
+        public static string GetNomProduit(bool isAvecNomSolution, EnumGamme libelleGamme = EnumGamme.Court)
         {
             return Editeur.GetNomProduit(Produit, isAvecNomSolution, libelleGamme);
         }

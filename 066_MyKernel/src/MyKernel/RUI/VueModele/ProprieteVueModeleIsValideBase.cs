@@ -46,7 +46,7 @@ namespace MyKernel.RUI.VueModele
         public virtual RetourAvecErreur IsValide()
         {
             // With no rules, All returns true and validation succeeds.
-            if (Regles.All(serie => serie.IsOk))
+            if (Regles.All(serie => serie.IsRespected))
             {
                 // A null tooltip means nothing is shown, so it is cleared on every successful
                 // check.
@@ -58,7 +58,7 @@ namespace MyKernel.RUI.VueModele
 
             // Each failing rule contributes one line, in collection order, to the message.
             return new RetourAvecErreur(false, string.Join(Environment.NewLine,
-                Regles.Where(regle => !regle.IsOk).Select(regle => regle.MessageErreur)));
+                Regles.Where(regle => !regle.IsRespected).Select(regle => regle.Description)));
         }
 
         /// <summary>
@@ -66,13 +66,13 @@ namespace MyKernel.RUI.VueModele
         /// </summary>
         public virtual RetourAvecErreur IsAvertissement()
         {
-            if (Avertissements.All(avertissement => avertissement.IsOk))
+            if (Avertissements.All(avertissement => avertissement.IsRespected))
             {
                 return RetourAvecErreur.OperationReussie;
             }
 
             return new RetourAvecErreur(false, string.Join(Environment.NewLine,
-                Avertissements.Where(avertissement => !avertissement.IsOk).Select(avertissement => avertissement.MessageErreur)));
+                Avertissements.Where(avertissement => !avertissement.IsRespected).Select(avertissement => avertissement.Description)));
         }
         #endregion
 
