@@ -137,3 +137,5 @@ namespace MyKernel.FW.Model.Type { }
 namespace MyKernel.FW.Service.Type { }
 namespace MyTableur.FW.FW.Exception { }
 namespace MyTranslation.BI.Exception { }
+namespace MyResources.BI.Helper { }
+namespace MyResources.RUI.VueModele.Constantes { }

@@ -22,13 +22,13 @@ internal sealed class ToggleOperatorAction : MyKernel.RUI.UndoRedo.UndoRedoBase
 
     protected override void InternalDo()
     {
-        if (this.groupeVM.GetOperateur() == MyKernel.BI.BI.MyEnum.EnumOperateurLogique.AND)
+        if (this.groupeVM.GetOperateur() == MyKernel.BI.BI.MyEnum.EnumOperateurLogique.And)
         {
-            this.groupeVM.SetOperateur(MyKernel.BI.BI.MyEnum.EnumOperateurLogique.OR);
+            this.groupeVM.SetOperateur(MyKernel.BI.BI.MyEnum.EnumOperateurLogique.Or);
         }
         else
         {
-            this.groupeVM.SetOperateur(MyKernel.BI.BI.MyEnum.EnumOperateurLogique.AND);
+            this.groupeVM.SetOperateur(MyKernel.BI.BI.MyEnum.EnumOperateurLogique.And);
         }
 
         // Every displayed filter in the group's tree is notified so map views update to the new

@@ -29,16 +29,16 @@ internal sealed class ZoneFiltreUndo : UndoRedoBase
 		Filtre objetBindingInterne = _FiltreVM.ObjetBinded;
 		objetBindingInterne.Zone1 = _NewZone1;
 		objetBindingInterne.Zone2 = _NewZone2;
-		objetBindingInterne.TypeZone1 = EnumZone.Node;
-		objetBindingInterne.TypeZone2 = EnumZone.Node;
+		objetBindingInterne.TypeZone1 = EnumZone.Zone;
+		objetBindingInterne.TypeZone2 = EnumZone.Zone;
 	}
 	protected override void InternalUnDo()
 	{
 		Filtre objetBindingInterne = _FiltreVM.ObjetBinded;
 		objetBindingInterne.Zone1 = _OldZone1;
 		objetBindingInterne.Zone2 = _OldZone2;
-		objetBindingInterne.TypeZone1 = EnumZone.Node;
-		objetBindingInterne.TypeZone2 = EnumZone.Node;
+		objetBindingInterne.TypeZone1 = EnumZone.Zone;
+		objetBindingInterne.TypeZone2 = EnumZone.Zone;
 	}
 	protected override bool InternalIsUtile() => true;
 	public override String GetLibelle() => String.Empty;

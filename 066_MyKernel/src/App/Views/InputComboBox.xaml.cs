@@ -109,7 +109,7 @@ namespace App.Views
         #region Events
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            this.SetDialogResult(EnumDialogResult.OK);
+            this.SetDialogResult(EnumDialogResult.Ok);
             base.Close();
         }
 

@@ -54,7 +54,7 @@ namespace MyKernel.RUI.Helper
         else
         {
           // Advisory case: here OK is the update button, so the update runs on OK.
-          if (Prompt.ShowMessageAvecMessageExplicite(string.Format(Traduction.rs_VotreVersionDuProduitEstDifferenteVersionDuServeurDeProjet0IlEstConseilleDeMaj1, produit, version), null, EnumCustomDialogIcons.Exclamation, EnumBoutonsDialog.OKCancel, null, null, false, null, Traduction.rs_MettreAJour, null, Traduction.rs_ContinuerAvecMaVersion) == EnumDialogResult.OK)
+          if (Prompt.ShowMessageAvecMessageExplicite(string.Format(Traduction.rs_VotreVersionDuProduitEstDifferenteVersionDuServeurDeProjet0IlEstConseilleDeMaj1, produit, version), null, EnumCustomDialogIcons.Exclamation, EnumBoutonsDialog.OKCancel, null, null, false, null, Traduction.rs_MettreAJour, null, Traduction.rs_ContinuerAvecMaVersion) == EnumDialogResult.Ok)
           {
             var produitUpdater = EditeurRUI.Produit;
             var resultat = UpdaterManagerCLIHelper.LancerMiseAJour(produitUpdater.ToString(), version, produit, serveur, compte, project);

@@ -49,7 +49,7 @@ namespace MyKernel.RUI.UndoRedo
     protected override void InternalDo()
     {
       _Parent.AjouterFiltre(_NouveauFiltre, _Index);
-      _UpdateImpactEtDependance?.Invoke(_NouveauFiltre.ObjetBinded, EnumActionDeMiseAJour.Modifier);
+      _UpdateImpactEtDependance?.Invoke(_NouveauFiltre.ObjetBinded, EnumActionDeMiseAJour.Modification);
       _UpdateNbreFiltres?.Invoke();
     }
 
@@ -59,7 +59,7 @@ namespace MyKernel.RUI.UndoRedo
     /// </summary>
     protected override void InternalUnDo()
     {
-      _UpdateImpactEtDependance?.Invoke(_NouveauFiltre.ObjetBinded, EnumActionDeMiseAJour.Supprimer);
+      _UpdateImpactEtDependance?.Invoke(_NouveauFiltre.ObjetBinded, EnumActionDeMiseAJour.Suppression);
       _Parent.RemoveFiltre(_NouveauFiltre);
       _UpdateNbreFiltres?.Invoke();
     }

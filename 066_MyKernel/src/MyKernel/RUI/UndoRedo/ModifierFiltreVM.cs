@@ -45,7 +45,7 @@ namespace MyKernel.RUI.UndoRedo
         // The formula is translated from identifiers to contents once, up front; on failure the
         // error is logged and an empty formula is applied.
         _FormuleIdentifie = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule( _ProprieteFiltre.Formule, _ProprieteFiltre.Langue),
-          _ProprieteFiltre.GenerateurIdentifiant, EnumSensTraductionChamp.IdentifiantVersContenu, _ProprieteFiltre.GetModele()?.GetProjet());
+          _ProprieteFiltre.GenerateurIdentifiant, EnumSensTraductionChamp.NomVersIdentifiant, (_ProprieteFiltre.GetModele() as ItemProjetBase)?.GetProjet());
       }
       catch (Exception ex)
       {
@@ -62,7 +62,7 @@ namespace MyKernel.RUI.UndoRedo
       var filtre = _FiltreVM.ObjetBinded;
       // Old dependencies are removed before the fields change, and registered again in
       // InternalPostDo.
-      _UpdateImpactEtDependance?.Invoke(filtre, EnumActionDeMiseAJour.Supprimer);
+      _UpdateImpactEtDependance?.Invoke(filtre, EnumActionDeMiseAJour.Suppression);
 
       filtre.Champ = _ProprieteFiltre.SelectedChamp;
       filtre.Operateur = _ProprieteFiltre.SelectedNommableOperateur.Valeur;
@@ -83,7 +83,7 @@ namespace MyKernel.RUI.UndoRedo
       filtre.IsToujoursAppliqued = _ProprieteFiltre.IsToujoursAppliqued;
       filtre.IsAfficher = _ProprieteFiltre.IsAfficher;
       // When no aggregation is chosen, Group is used.
-      filtre.Agregation = _ProprieteFiltre.AgregationNommable?.Valeur ?? EnumAgregation.Group;
+      filtre.Agregation = _ProprieteFiltre.AgregationNommable?.Valeur ?? EnumAgregation.Aucune;
 
     }
 
@@ -112,7 +112,7 @@ namespace MyKernel.RUI.UndoRedo
         _FiltreVM.Parent.NotifyParentChanged();
       }
 
-      _UpdateImpactEtDependance?.Invoke(filtre, EnumActionDeMiseAJour.Modifier);
+      _UpdateImpactEtDependance?.Invoke(filtre, EnumActionDeMiseAJour.Modification);
       _UpdateNbreFiltres?.Invoke();
     }
 
@@ -122,7 +122,7 @@ namespace MyKernel.RUI.UndoRedo
     protected override void InternalUnDo()
     {
       var filtre = _FiltreVM.ObjetBinded;
-      _UpdateImpactEtDependance?.Invoke(filtre, EnumActionDeMiseAJour.Supprimer);
+      _UpdateImpactEtDependance?.Invoke(filtre, EnumActionDeMiseAJour.Suppression);
 
       filtre.Champ = _OldFiltre.Champ;
       filtre.Operateur = _OldFiltre.Operateur;
@@ -151,7 +151,7 @@ namespace MyKernel.RUI.UndoRedo
 
       _FiltreVM.Parent?.NotifyParentChanged();
 
-      _UpdateImpactEtDependance?.Invoke(_FiltreVM.ObjetBinded, EnumActionDeMiseAJour.Modifier);
+      _UpdateImpactEtDependance?.Invoke(_FiltreVM.ObjetBinded, EnumActionDeMiseAJour.Modification);
       _UpdateNbreFiltres?.Invoke();
     }
 

@@ -72,13 +72,13 @@ namespace MyKernel.RUI.UndoRedo
         {
             // The impact callback is told Add when a filter is removed and Remove when it is
             // restored, so it sees the opposite of the tree change.
-            _updateImpactEtDependance?.Invoke(_filtre.ObjetBinded, EnumActionDeMiseAJour.Add);
+            _updateImpactEtDependance?.Invoke(_filtre.ObjetBinded, EnumActionDeMiseAJour.Ajout);
             _parent.RemoveFiltre(_filtre);
             // With one or no children left, the operator is forced back to Et; undo restores the
             // saved value.
             if (_parent.Liste.Count <= 1)
             {
-                _parent.SetOperateur(EnumOperateurLogique.Et);
+                _parent.SetOperateur(EnumOperateurLogique.And);
             }
             MettreAJourFiltresGestions();
             ObservableCollection<RegleBase>? n = _reglesAVerifier;
@@ -96,7 +96,7 @@ namespace MyKernel.RUI.UndoRedo
             _parent.AjouterFiltre(_filtre, _index);
             _parent.SetOperateur(_operateur);
             MettreAJourFiltresGestions();
-            _updateImpactEtDependance?.Invoke(_filtre.ObjetBinded, EnumActionDeMiseAJour.Remove);
+            _updateImpactEtDependance?.Invoke(_filtre.ObjetBinded, EnumActionDeMiseAJour.Suppression);
             ObservableCollection<RegleBase>? n = _reglesAVerifier;
             if (n == null)
             {

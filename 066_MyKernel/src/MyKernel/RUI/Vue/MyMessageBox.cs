@@ -134,7 +134,7 @@ namespace MyKernel.RUI.Vue
             valeursaisie = retour.Item2;
             // valeursaisie is assigned from the window whatever the button; only the return value
             // tells OK apart from the rest.
-            return retour.Item1 == EnumDialogResult.OK;
+            return retour.Item1 == EnumDialogResult.Ok;
         }
 
         /// <summary>Affiche une fenêtre de saisie avec deux fonctions de validation</summary>
@@ -158,7 +158,7 @@ namespace MyKernel.RUI.Vue
             Tuple<EnumDialogResult, string, string> retour = func.Invoquer<Tuple<EnumDialogResult, string, string>>(DispatcherPriority.Normal);
             valeursaisie = retour.Item2;
             valeurSaisie2 = retour.Item3;
-            return retour.Item1 == EnumDialogResult.OK;
+            return retour.Item1 == EnumDialogResult.Ok;
         }
 
         /// <summary>Permettant de lancer une fenêtre de type SaveFileDialog</summary>
@@ -280,7 +280,7 @@ namespace MyKernel.RUI.Vue
                 _Windows.Remove(winSelection);
             }
             WindowHelper.SetCursor(old);
-            if (winSelection.GetDialogResult() == EnumDialogResult.OK)
+            if (winSelection.GetDialogResult() == EnumDialogResult.Ok)
             {
                 return new Tuple<EnumDialogResult, T>(winSelection.GetDialogResult(), (T)winSelection.ValeurSelectionnee);
             }
@@ -317,7 +317,7 @@ namespace MyKernel.RUI.Vue
             if (dialogResult == DialogResult.OK || dialogResult == DialogResult.Yes)
             {
                 retour = dialog.FileName;
-                return new Tuple<EnumDialogResult, string>(EnumDialogResult.OK, retour);
+                return new Tuple<EnumDialogResult, string>(EnumDialogResult.Ok, retour);
             }
             return new Tuple<EnumDialogResult, string>(EnumDialogResult.Cancel, retour);
         }
@@ -347,7 +347,7 @@ namespace MyKernel.RUI.Vue
                 retour = dialog.SelectedPath;
                 // Remembered only on OK or Yes, so a cancel keeps the previous folder.
                 _Path = retour;
-                return new Tuple<EnumDialogResult, string>(EnumDialogResult.OK, retour);
+                return new Tuple<EnumDialogResult, string>(EnumDialogResult.Ok, retour);
             }
             return new Tuple<EnumDialogResult, string>(EnumDialogResult.Cancel, retour);
         }

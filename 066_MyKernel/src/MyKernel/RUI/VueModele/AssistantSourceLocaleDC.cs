@@ -277,7 +277,7 @@ namespace MyKernel.RUI.VueModele
                         GalroVik.FW.MyEnum.EnumDialogResult dialogResult = Prompt.ShowMessage(
                             Traduction.rs_LaStructureATElleChange,
                             EnumCustomDialogIcons.Question,
-                            EnumBoutonsDialog.OuiNon,
+                            EnumBoutonsDialog.YesNo,
                             null,
                             null,
                             false,

@@ -492,13 +492,13 @@ namespace MyKernel.RUI.VueModele
 
                 if (IsConsoFichiers)
                 {
-                    if (Prompt.ShowFolderBrowserDialog(Traduction.rs_ChoixDossier, out var folder, dossier) != EnumDialogResult.OK) return;
+                    if (Prompt.ShowFolderBrowserDialog(Traduction.rs_ChoixDossier, out var folder, dossier) != EnumDialogResult.Ok) return;
                     CheminFichierAAfficher = folder;
                     return;
                 }
 
                 var filtreExcel = FichierExcelHelper.FiltreExcel;
-                if (Prompt.ShowOpenFileDialog(Traduction.rs_ChoixFichier, @"MyFile.Xmf", filtreExcel, true, out var fichier, dossier) != EnumDialogResult.OK) return;
+                if (Prompt.ShowOpenFileDialog(Traduction.rs_ChoixFichier, @"MyFile.Xmf", filtreExcel, true, out var fichier, dossier) != EnumDialogResult.Ok) return;
                 CheminFichierAAfficher = fichier;
             }
             else

@@ -303,7 +303,7 @@ public sealed class ElementsTableur : VueModeleBase
         }
 
         return !string.IsNullOrEmpty(cheminFichier)
-            ? FabriqueTableur.OuvrirClasseur(TableurRUI.TableurPourSourceExcel, cheminFichier, false, false, EnumFiger.Non)
+            ? FabriqueTableur.OuvrirClasseur(TableurRUI.TableurPourSourceExcel, cheminFichier, false, false, EnumFiger.No)
             : FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution);
     }
     #endregion

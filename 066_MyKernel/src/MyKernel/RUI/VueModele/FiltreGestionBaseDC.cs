@@ -609,8 +609,8 @@ namespace MyKernel.RUI.VueModele
         protected abstract bool SupprimerToutFiltreCanExecute();
         private void SupprimerToutFiltre_Execute()
         {
-            if (EnumDialogResult.Oui == Prompt.ShowMessage(Traduction.rs_VoulezVousSupprimerTousFiltres,
-                EnumCustomDialogIcons.Question, EnumBoutonsDialog.OuiNon, Traduction.rs_SupprimerToutFiltre))
+            if (EnumDialogResult.Yes == Prompt.ShowMessage(Traduction.rs_VoulezVousSupprimerTousFiltres,
+                EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNo, Traduction.rs_SupprimerToutFiltre))
             {
                 // The selection is cleared before everything is removed, so it does not keep
                 // pointing at items that no longer exist.

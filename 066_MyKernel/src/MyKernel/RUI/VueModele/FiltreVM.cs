@@ -24,7 +24,7 @@ namespace MyKernel.RUI.VueModele
     /// View model for a single criterion: display labels, activation and visibility changes that
     /// can be undone, and replacement of obsolete fields.
     /// </summary>
-    public class FiltreVM : FiltreBaseVM<Filtre>, IActivable, IElementObsoleteRemplacable
+    public partial class FiltreVM : FiltreBaseVM<Filtre>, IActivable, IElementObsoleteRemplacable
     {
         #region Membres de la class
 
@@ -286,7 +286,7 @@ namespace MyKernel.RUI.VueModele
                 return MoteurTraductionChampFormule.TraduireIdentifiantEtNom(
                     ObjetBinded.TexteFormuleTelbeZa,
                     new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner),
-                    EnumSensTraductionChamp.IdentifiantToNom,
+                    EnumSensTraductionChamp.IdentifiantVersNom,
                     projet
                     ).Remplacer(Environment.NewLine, string.Empty, StringComparison.OrdinalIgnoreCase);
 

@@ -437,7 +437,7 @@ namespace MyKernel.RUI.VueModele
                 // same value, asks the question again when a field is selected.
                 _IsTenirCompteFiltrePrecedent = value;
 
-                if (Parent.SelectedChamp != null && Prompt.ShowQuestion(string.Format(Traduction.rs_VoirValeurChampDemande, Parent.SelectedChamp.Nom), null) == EnumDialogResult.Oui)
+                if (Parent.SelectedChamp != null && Prompt.ShowQuestion(string.Format(Traduction.rs_VoirValeurChampDemande, Parent.SelectedChamp.Nom), null) == EnumDialogResult.Yes)
                 {
                     LancerRechercheValeurs();
                 }
@@ -462,7 +462,7 @@ namespace MyKernel.RUI.VueModele
             get
             {
                 //Cas des agrégations Dernière Date et Première Date
-                if (Parent.AgregationNommable != null && EnumAgregation.DernierJour.IsIn(Parent.AgregationNommable.Valeur, EnumAgregation.PremierJour)) //dernier + Première Date
+                if (Parent.AgregationNommable != null && EnumAgregation.Maximum.IsIn(Parent.AgregationNommable.Valeur, EnumAgregation.Minimum)) //dernier + Première Date
                     return false;
 
                 return Parent.SelectedChamp != null && EnumChamp.Date.IsIn(Parent.SelectedChamp.Type, EnumChamp.DateHeure);
@@ -489,7 +489,7 @@ namespace MyKernel.RUI.VueModele
             get
             {
                 //Cas des agrégations Dernière Date et Première Date
-                if (Parent.AgregationNommable != null && EnumAgregation.DernierJour.IsIn(Parent.AgregationNommable.Valeur, EnumAgregation.PremierJour)) //dernier + Première Date
+                if (Parent.AgregationNommable != null && EnumAgregation.Maximum.IsIn(Parent.AgregationNommable.Valeur, EnumAgregation.Minimum)) //dernier + Première Date
                     return false;
 
                 // DateHeure appears in both IsAfficherDatePicker and IsAfficherHeurePicker, so it
@@ -786,7 +786,7 @@ namespace MyKernel.RUI.VueModele
             // Previous filters apply only inside an AND group. TakeWhile keeps the siblings before
             // this filter and stops at it. For example, a group [A, B, this, C] yields [A, B]. An
             // empty group is returned otherwise, which means no restriction.
-            if (IsTenirCompteFiltrePrecedent && _GroupeParent != null && _GroupeParent.Operateur == EnumOperateurLogique.ET)
+            if (IsTenirCompteFiltrePrecedent && _GroupeParent != null && _GroupeParent.Operateur == EnumOperateurLogique.And)
             {
                 filtresPrecedents.Liste.AddRange(_GroupeParent.Liste.TakeWhile(p => IdentifiantFiltreDifferent(p)));
             }
@@ -1153,7 +1153,7 @@ namespace MyKernel.RUI.VueModele
         {
             // All parts are combined with AND: preceding filters, context, model filters, and the
             // search text. Empty groups are skipped.
-            FiltreGroupe filtreWhere = new FiltreGroupe { Operateur = EnumOperateurLogique.ET };
+            FiltreGroupe filtreWhere = new FiltreGroupe { Operateur = EnumOperateurLogique.And };
             if (filtrePrecedents != null && filtrePrecedents.Liste.Any())
                 filtreWhere.Liste.Add(filtrePrecedents);
 
@@ -1190,7 +1190,7 @@ namespace MyKernel.RUI.VueModele
                 Filtre filtreWhereEnCours = new Filtre(champ.Owner, string.Empty, filtreWhere)
                                             {
                                                 Champ = champ,
-                                                FiltreType = EnumFiltre.Normal,
+                                                FiltreType = EnumFiltre.Valeur,
                                                 Operateur = EnumOperateur.Contient,
                                             };
                 filtreWhereEnCours.Valeur1.Add(valeurChamp);

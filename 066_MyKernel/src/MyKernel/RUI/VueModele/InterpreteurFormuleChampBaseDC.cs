@@ -139,7 +139,7 @@ namespace MyKernel.RUI.VueModele
             // The formula is stored with identifiers and is translated to names before
             // interpretation; number and date formats are taken from the regional options only
             // when the model is a ModeleFichier, otherwise null is passed.
-            return Interpreteur.Interpreter(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(FormuleColorised.Formule, FormuleColorised.Langue), GenerateurIdentifiantChamp, EnumSensTraductionChamp.IdentifiantToNom, _TableCorrespondanceOwner), Langue, _IsAutoriserPreviousRecord, GenerateurIdentifiantChamp, null, null, myModeleFichier != null ? OptionRegionaleHelper.GetNumberFormatInfo(myModeleFichier) : null, myModeleFichier != null ? OptionRegionaleHelper.GetDateTimeFormatInfo(myModeleFichier) : null, null);
+            return Interpreteur.Interpreter(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(FormuleColorised.Formule, FormuleColorised.Langue), GenerateurIdentifiantChamp, EnumSensTraductionChamp.IdentifiantVersNom, _TableCorrespondanceOwner), Langue, _IsAutoriserPreviousRecord, GenerateurIdentifiantChamp, null, null, myModeleFichier != null ? OptionRegionaleHelper.GetNumberFormatInfo(myModeleFichier) : null, myModeleFichier != null ? OptionRegionaleHelper.GetDateTimeFormatInfo(myModeleFichier) : null, null);
         }
 
         private void GererChampsEnabled(Boolean cEstEnabled)

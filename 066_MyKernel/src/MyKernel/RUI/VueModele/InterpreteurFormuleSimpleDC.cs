@@ -71,7 +71,7 @@ namespace MyKernel.RUI.VueModele
         {
             // Like GetFormule, identifiers are translated to names first, then the formula is
             // typed for execution mode.
-            String myFormule = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(FormuleColorised.Formule, FormuleColorised.Langue), GenerateurIdentifiantChamp, EnumSensTraductionChamp.IdentifiantToNom, _TableCorrespondanceOwner);
+            String myFormule = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(FormuleColorised.Formule, FormuleColorised.Langue), GenerateurIdentifiantChamp, EnumSensTraductionChamp.IdentifiantVersNom, _TableCorrespondanceOwner);
             EnumTypeExecution myTypeExecution = GetTypeExecution();
             return Interpreteur.GetTypeFormule(myFormule, Langue, _TableCorrespondanceOwner, GenerateurIdentifiantChamp, myTypeExecution);
         }

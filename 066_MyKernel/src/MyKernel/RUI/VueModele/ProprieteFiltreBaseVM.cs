@@ -582,7 +582,7 @@ namespace MyKernel.RUI.VueModele
             {
                 if (FiltreValeur!.Valeurs1.Any() || FiltreValeur.Valeur2.Any())
                 {
-                    l_IsModif = Prompt.ShowMessage(Traduction.rs_ChangerChampSupprimeSelection, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.OuiNon, Traduction.rs_Confirmation, showCancelButton: false) == EnumDialogResult.Yes;
+                    l_IsModif = Prompt.ShowMessage(Traduction.rs_ChangerChampSupprimeSelection, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.YesNo, Traduction.rs_Confirmation, showCancelButton: false) == EnumDialogResult.Yes;
                 }
             }
             if (l_IsModif)
@@ -1031,11 +1031,11 @@ namespace MyKernel.RUI.VueModele
                                 {
                                     // Without a preference object there is nowhere to store "do
                                     // not ask again", so a plain yes/no dialog is shown.
-                                    l_Reponse = Prompt.ShowMessage(string.Format(Traduction.rs_VoirValeurChampDemande, SelectedChamp.Nom), EnumCustomDialogIcons.Question, EnumBoutonsDialog.OuiNon);
+                                    l_Reponse = Prompt.ShowMessage(string.Format(Traduction.rs_VoirValeurChampDemande, SelectedChamp.Nom), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNo);
                                 }
                                 else
                                 {
-                                    l_Reponse = Prompt.ShowMessageWithCheckBox(string.Format(Traduction.rs_VoirValeurChampDemande, SelectedChamp.Nom), EnumCustomDialogIcons.Question, ref l_NePlusDemander, Traduction.rs_NePlusAfficherCeMessage, EnumBoutonsDialog.OuiNon);
+                                    l_Reponse = Prompt.ShowMessageWithCheckBox(string.Format(Traduction.rs_VoirValeurChampDemande, SelectedChamp.Nom), EnumCustomDialogIcons.Question, ref l_NePlusDemander, Traduction.rs_NePlusAfficherCeMessage, EnumBoutonsDialog.YesNo);
                                 }
 
                                 switch (l_Reponse)

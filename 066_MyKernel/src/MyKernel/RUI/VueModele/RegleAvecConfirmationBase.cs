@@ -51,7 +51,7 @@ namespace MyKernel.RUI.VueModele
             // runs directly.
             if (!_Preference.IsConfirmerAvertissement
                 || EnumDialogResult.Yes == Prompt.ShowMessageWithCheckBox(this.MessageConfirmation, EnumCustomDialogIcons.Question,
-                ref doGoNextTime, Traduction.rs_NePlusAfficherCeMessage, EnumBoutonsDialog.OuiNon))
+                ref doGoNextTime, Traduction.rs_NePlusAfficherCeMessage, EnumBoutonsDialog.YesNo))
             {
                 // Called on both paths, so ticking the box also counts when the user answers No.
                 RetirerIsConfirmerAvertissement(doGoNextTime);

@@ -23,4 +23,6 @@ public interface IFiltreBaseVM : IMyCompositeVM<IFiltreBaseVM, FiltreGroupeVM, M
 
     bool IsNot { get; set; }
     bool IsHerited { get; }
+
+    MyException.FW.Classe.RetourAvecErreur IsValide();
 }

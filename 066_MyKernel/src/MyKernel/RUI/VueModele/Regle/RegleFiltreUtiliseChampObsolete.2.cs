@@ -35,7 +35,7 @@ namespace MyKernel.RUI.VueModele.Regle
             var texteFormule = objetFiltre.TexteFormuleTelbeZa;
             // The formula is reinterpreted on every enumeration, using the owner to resolve field
             // identifiers.
-            var result = Interpreteur.Interpreter(texteFormule, false, new ContainerGenerateurIdentifiantChamp(objetFiltre.Owner), objetFiltre.Owner);
+            var result = Interpreteur.Interpreter(texteFormule, false, new ContainerGenerateurIdentifiantChamp(objetFiltre.Owner), objetFiltre.Owner, null, null, null);
             // A formula that fails to interpret adds nothing, so only the bound field can be
             // reported.
             if (result.IsOperationReussie)

@@ -14,7 +14,7 @@ namespace MyKernel.RUI.VueModele.Regle
     /// Obsolete-field rule for a filter. It adds the filter's own field, or the fields used in its
     /// formula, to those the base finds in the formula text.
     /// </summary>
-    public sealed class RegleFiltreUtiliseChampObsolete : RegleUtiliseChampObsoleteDansFormuleBase
+    public sealed partial class RegleFiltreUtiliseChampObsolete : RegleUtiliseChampObsoleteDansFormuleBase
     {
         private readonly FiltreVM filtre;
         private readonly UndoRedoManager undoRedo;
@@ -36,7 +36,7 @@ namespace MyKernel.RUI.VueModele.Regle
 
             // An empty formula means the filter targets a single field directly. Otherwise every
             // field element of the formula is scanned.
-            if(filtre.ObjetBinded.Formule.IsEmpty)
+            if(filtre.ObjetBinded.TexteFormuleTelbeZa.IsFormuleVide())
             {
                 if(filtre.ObjetBinded.Champ != null && filtre.ObjetBinded.Champ.ChampSource != null && filtre.ObjetBinded.Champ.ChampSource.Obsolescence.IsObsolete)
                 {
@@ -47,10 +47,11 @@ namespace MyKernel.RUI.VueModele.Regle
             {
                 // The same obsolete field can be yielded more than once, from the base and from
                 // here.
-                foreach (FormuleChamp formuleChamp in filtre.Formule.GetListElementOrderByIndexDecroissant(true, typeof(FormuleChamp)).
-                    OfType<FormuleChamp>().Where(x => x.ChampBase != null && x.ChampBase.ChampSource != null && x.ChampBase.ChampSource.Obsolescence.IsObsolete))
+                var formule = MyKernel.BI.Execution.Interpreteur.Interpreter(filtre.ObjetBinded.TexteFormuleTelbeZa, false, new ContainerGenerateurIdentifiantChamp(filtre.ObjetBinded.Owner), filtre.ObjetBinded.Owner, null, null, null);
+                foreach (FormuleChamp formuleChamp in (formule.IsOperationReussie ? formule.Retour!.EnumererFormulesChamp() : Enumerable.Empty<FormuleChamp>())
+                    .Where(x => x.Champ != null && x.Champ.ChampSource != null && x.Champ.ChampSource.Obsolescence.IsObsolete))
                 {
-                    yield return formuleChamp.ChampBase.ChampSource;
+                    yield return formuleChamp.Champ.ChampSource;
                 }
             }
         }

@@ -120,8 +120,8 @@ namespace MyKernel.RUI.VueModele.Regle
                                 }
                                 break;
 
-                            case EnumChamp.Numerique:
-                            case EnumChamp.Distance:
+                            case EnumChamp.Entier:
+                            case EnumChamp.Decimal:
                                 // For example, 10 to 5 fails and 5 to 10 passes.
                                 bool isNumDu = double.TryParse(_FiltreVM.Valeurs1.FirstOrDefault()?.Nom, out double numDu);
                                 bool isNumAu = double.TryParse(_FiltreVM.Valeur2.FirstOrDefault()?.Nom, out double numAu);

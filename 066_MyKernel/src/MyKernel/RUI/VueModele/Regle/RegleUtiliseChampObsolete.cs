@@ -14,7 +14,7 @@ namespace MyKernel.RUI.VueModele.Regle
     /// <summary>
     /// Règle qui vérifie qu'un champ donné n'est pas obsolète
     /// </summary>
-    public sealed class RegleUtiliseChampObsolete : RegleUtiliseChampObsoleteDansFormuleBase
+    public sealed partial class RegleUtiliseChampObsolete : RegleUtiliseChampObsoleteDansFormuleBase
     {
 
         private readonly Champ champ;
@@ -58,7 +58,7 @@ namespace MyKernel.RUI.VueModele.Regle
             if (hasLocaliserRemplacer == false || champ.ChampSource != null && !champ.ChampSource.Obsolescence.IsObsolete)
             {
                 // Duplicates are removed and GUIDs are rendered as field names for display.
-                Detail = string.Join(System.Environment.NewLine, GetChampsObsoletes().Distinct().Select(champ => champ.RetranscritureGUIDToNom(ResourcesRUI.mdl_SeparateurChampCalcule, champ.Owner, ResourcesRUI.mdl_DerniereVersionSuffixe)));
+                Detail = string.Join(System.Environment.NewLine, GetChampsObsoletes().Distinct().Select(champ => champ.Nom));
                 base.AfficherMessageExecute(); // affichage normal(description des champs obsoletes)
 
                 return;

@@ -17,6 +17,11 @@ namespace MyKernel.RUI.VueModele.Regle
     public abstract partial class RegleUtiliseChampObsoleteDansFormuleBase : RegleBase
     {
         /// <summary>
+        /// Fields of the rule that are obsolete; by default those that the formula reads.
+        /// </summary>
+        public virtual IEnumerable<Champ> EnumererChampAssocie() => EnumererChampDansFormuleAssocie();
+
+        /// <summary>
         /// Permet d'énumerer les champs associées ayant un statut obsolete
         /// </summary>
         /// <returns>Retourne l'énumérateur sur les champs</returns>
@@ -25,7 +30,7 @@ namespace MyKernel.RUI.VueModele.Regle
             var texteFormule = formuleText;
             // The text is parsed again on each call; the result depends on the owner's current
             // fields.
-            var result = Interpreteur.Interpreter(texteFormule, false, new ContainerGenerateurIdentifiantChamp(champOwner), champOwner);
+            var result = Interpreteur.Interpreter(texteFormule, false, new ContainerGenerateurIdentifiantChamp(champOwner), champOwner, null, null, null);
             // A failed interpretation yields no fields rather than an error.
             if (result.IsOperationReussie)
             {

@@ -12,7 +12,7 @@ namespace MyKernel.RUI.VueModele.Regle
     /// Base for rules that flag a formula reading one or more fields marked obsolete; subclasses
     /// may override GetChampsObsoletes to change which fields count.
     /// </summary>
-    public abstract class RegleUtiliseChampObsoleteDansFormuleBase : RegleBase
+    public abstract partial class RegleUtiliseChampObsoleteDansFormuleBase : RegleBase
     {
         private readonly TexteFormule formuleText;
         private readonly IChampOwner champOwner;
@@ -27,17 +27,9 @@ namespace MyKernel.RUI.VueModele.Regle
         /// <returns>Les champs obsolètes</returns>
         protected virtual IEnumerable<Champ?> GetChampsObsoletes()
         {
-            // No execution formula means nothing to inspect, so the sequence is empty and the rule
-            // stays respected.
-            if (formuleText.TextFormuleObject?.FormuleExecution is null)
-                yield break;
-
-            // Only links whose field is obsolete are kept; a link with no field is dropped because
-            // IsObsolete is not true for it.
-            var FormuleChampsObsoletes = formuleText.TextFormuleObject?.FormuleExecution?.FormuleLiees.FormulesChamp.Where(i => i.Champ?.Obsolescence.IsObsolete is true).Select(i => i.Champ as Champ);
-
-            if (FormuleChampsObsoletes is null)
-                yield break;
+            // The fields that the formula reads and that are obsolete; a formula that does not
+            // parse gives none, so the rule stays respected.
+            var FormuleChampsObsoletes = EnumererChampDansFormuleAssocie();
 
             foreach (Champ? champObsolete in FormuleChampsObsoletes)
             {
