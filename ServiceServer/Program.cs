@@ -71,6 +71,7 @@ app.MapGrpcService<MyServer.RPC.ServiceRepartition.ServiceRepartitionServeur>();
 app.MapGrpcService<MyServer.RPC.CommentaireReportCache.ServiceCommentaireReportCacheServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceSerialisation.ServiceSerialisationServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

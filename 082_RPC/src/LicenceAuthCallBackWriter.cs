@@ -18,4 +18,10 @@ internal sealed class LicenceAuthCallBackWriter : ExpiringCallBackWriter<CallBac
         // obtains its own instance.
         _persistance = FabriquePersistanceLicence.Fabriquer();
     }
+
+    internal Authentification Authentification => _authen;
+
+    internal MyException.FW.Classe.RetourAvecErreur<Authentification> GetAuthentification() => new(_authen, true);
+
+    internal IPersistanceLicenceSimple GetPersistanceLicence() => _persistance;
 }

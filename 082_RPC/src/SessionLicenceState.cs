@@ -1,5 +1,10 @@
 using GalroVik.FW.Classe;
+using MyException.FW.Classe;
 using MyIdentity.BI.Service.Interface;
+using MyIdentity.Server.Service.Serialisation;
+using MyIdentity.Server.ServicePersistanceLicence;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Helper;
 
 internal static class SessionLicenceState
 {
@@ -10,4 +15,50 @@ internal static class SessionLicenceState
     /// the session key it was created for.
     /// </summary>
     private static MyIdentity.Server.ServicePersistanceLicence.IPersistanceLicenceSimple persistanceLicence;
+
+    /// <summary>
+    /// The serialiser of the session, null for any other key.
+    /// </summary>
+    internal static ISerialisationSimple Session(CleSession cleSession)
+    {
+        lock (verrou)
+            return serialisation.Item1 == cleSession ? serialisation.Item2 : null;
+    }
+
+    /// <summary>
+    /// A new serialiser, initialised, for the session; it takes the place of the one before.
+    /// </summary>
+    internal static void AjouterSession(CleSession cleSession)
+    {
+        var serialisationSimple = new Serialisation();
+        serialisationSimple.Initialiser();
+        lock (verrou)
+            serialisation = (cleSession, serialisationSimple);
+    }
+
+    internal static void LibererSession(CleSession cleSession) => FermerSession(cleSession);
+
+    internal static void FermerSession(CleSession cleSession)
+    {
+        lock (verrou)
+        {
+            if (serialisation.Item1 == cleSession)
+                serialisation = default;
+        }
+    }
+
+    /// <summary>
+    /// The account read from the licence store.
+    /// </summary>
+    internal static RetourAvecErreur<InfoCompte> InfoCompte(int idCompte)
+    {
+        lock (verrou)
+        {
+            persistanceLicence ??= FabriquePersistanceLicence.Fabriquer();
+            var compte = persistanceLicence.GetCompteLightById(idCompte);
+            return compte.TryGetRetour(out var dto) ? new RetourAvecErreur<InfoCompte>(dto.ToInfoCompte(), true) : new RetourAvecErreur<InfoCompte>(compte);
+        }
+    }
+
+    internal static RetourAvecErreur<InfoCompte> GetInfoCompte(int idCompte) => InfoCompte(idCompte);
 }

@@ -1,8 +1,5 @@
 using System.Reflection;
-using Grpc.Net.Client;
-using Microsoft.AspNetCore.Mvc.Testing;
 using MyIdentity.BI.MyEditeur;
-using MyIdentity.Service.Helper;
 using Xunit;
 
 namespace TelbeZa.Tests;
@@ -11,6 +8,7 @@ namespace TelbeZa.Tests;
 /// The command line through its own Main, on a temporary application-data folder; the server ones
 /// against ServiceServer hosted in memory.
 /// </summary>
+[Collection(nameof(ProgramTests))]
 public class ProgramTests : IDisposable
 {
     private readonly string _dossier = Directory.CreateTempSubdirectory("telbeza-cli").FullName;
@@ -23,7 +21,7 @@ public class ProgramTests : IDisposable
 
     public void Dispose() => Directory.Delete(_dossier, true);
 
-    private static async Task<(int code, string sortie)> Lancer(params string[] args)
+    internal static async Task<(int code, string sortie)> Lancer(params string[] args)
     {
         var sortie = new StringWriter();
         var console = Console.Out;
@@ -78,23 +76,6 @@ public class ProgramTests : IDisposable
 
         Assert.Equal(301, (await Lancer("login")).code);
         Assert.Equal(301, (await Lancer("server", "projects", "list")).code);
-    }
-
-    [Fact]
-    public async Task Login_sur_un_serveur_sans_service_de_serialisation_donne_l_erreur_de_la_commande()
-    {
-        using var factory = new WebApplicationFactory<Program>();
-        FabriqueGrpcChannel.Initialiser(() => GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpHandler = factory.Server.CreateHandler() }));
-        try
-        {
-            var (code, _) = await Lancer("login", "--host", "localhost", "--password", "secret");
-
-            Assert.Equal(301, code);
-        }
-        finally
-        {
-            FabriqueGrpcChannel.Initialiser(null);
-        }
     }
 
     [Fact]

@@ -18,7 +18,7 @@ namespace MyAdministrator.RPC.Client.Converters;
 /// licences embarquées, extensions, proxy et versions, vers leurs messages et retour.
 /// Chaque réponse porte soit l'erreur, soit la valeur ; une réponse vide lève une InterneException.
 /// </summary>
-public static class ConverterAdministratorHelper
+public static partial class ConverterAdministratorHelper
 {
     #region Retours
 

@@ -44,6 +44,8 @@ public static class Editeur
             {EnumProduit.Administrator, @"Administrator"},
             {EnumProduit.Page, @"Pages"},
             {EnumProduit.Center, @"ProDesigner_Center"},
+            // the command line (081), named as its program installs
+            {EnumProduit.TelbeZa, @"TelbeZa"},
         };
        
         // Paths relative to the parent of the assembly folder, with '/' replaced by the platform

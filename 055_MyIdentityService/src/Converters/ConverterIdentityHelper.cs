@@ -102,8 +102,8 @@ public static class ConverterIdentityHelper
 
 	public static RetourAvecErreurEtWarningsProto ToProto(this RetourAvecErreurEtWarning retour) => new()
 	{
-		Detail = retour.Detail,
-		Message = retour.Message,
+		Detail = retour.Detail ?? string.Empty,
+		Message = retour.Message ?? string.Empty,
 		Resultat = retour.Resultat.ToProto()
 	};
 
@@ -181,6 +181,7 @@ public static class ConverterIdentityHelper
 		EnumProduitProto.Page => EnumProduit.Page,
 		EnumProduitProto.Server => EnumProduit.Server,
 		EnumProduitProto.ServerCenter => EnumProduit.ServerCenter,
+		EnumProduitProto.TelbeZa => EnumProduit.TelbeZa,
 
 		_ => throw new NotImplementedException($"En cas d'erreur {proto.ToString()} pas implanté dans la conversion proto vers énum via ConverterIdentityHelper.EnumProduit")
 	};
@@ -198,6 +199,7 @@ public static class ConverterIdentityHelper
 		EnumProduit.Page => EnumProduitProto.Page,
 		EnumProduit.Server => EnumProduitProto.Server,
 		EnumProduit.ServerCenter => EnumProduitProto.ServerCenter,
+		EnumProduit.TelbeZa => EnumProduitProto.TelbeZa,
 
 		_ => throw new NotImplementedException($"En cas d'erreur {objet.ToString()} pas implanté dans la conversion proto vers énum via ConverterIdentityHelper.EnumProduit")
 	};

@@ -169,15 +169,17 @@ namespace MyIdentity.Server.ServicePersistanceLicence
         {
             try
             {
-                using (SerialContext db = new SerialContext())
+                // On the shared context, so that the accounts it has loaded lose the removed users too.
+                lock (syncLock)
                 {
+                    var db = GetCurrentContext();
                     // Materialised first so the query is finished before entities are removed; ids
                     // with no matching user are ignored.
                     foreach (var userEF in db.Users.Where(x => ids.Contains(x.Id)).ToList())
                         db.Users.Remove(userEF);
 
                     // One save removes all matched users together.
-                    await db.SaveChangesAsync();
+                    db.SaveChanges();
                     return RetourAvecErreurHelper.Create();
                 }
             }

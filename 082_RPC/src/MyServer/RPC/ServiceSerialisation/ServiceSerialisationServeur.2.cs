@@ -2,6 +2,8 @@ using Grpc.Core;
 using MyAdministrator.RPC.Client;
 using MyAdministrator.RPC.Client.Converters;
 using MyException.FW.Classe;
+using MyIdentity.Service.Converters;
+using MyKernel.RPC.Client.Converters;
 using MyIdentity.BI.DTO;
 using TelbeZa.RPC;
 using System;
@@ -27,12 +29,12 @@ namespace MyServer.RPC.ServiceSerialisation
             // failed gRPC status.
             try
             {
-                return SupprimerUtilisateurs(request);
+                return await SupprimerUtilisateur(request, context);
             }
             catch (Exception e)
             {
                 GalroVik.FW.Helper.Journal.EcrireException(e);
-                return new RetourAvecErreur<bool>(e, true).ToProto();
+                return new RetourAvecErreur(e, true).ToProto();
             }
         }
 
@@ -218,7 +220,7 @@ namespace MyServer.RPC.ServiceSerialisation
             // instance, not other instances.
             try
             {
-                return GetLicencesConnected();
+                return await GetAllListLicenceJetonDTOForProxy(request, context);
             }
             catch (Exception e)
             {
@@ -426,7 +428,7 @@ namespace MyServer.RPC.ServiceSerialisation
         {
             try
             {
-                return GetProjectsWithoutAccount();
+                return await GetProjetsSansCompte(request, context);
             }
             catch (Exception e)
             {
@@ -496,7 +498,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 // before the await.
                 var result = await Task.FromResult(serialisationSimple.ActiverExtensions(
                     request.NomProjet,
-                    request.Extensions.Select(item => (MyIdentity.BI.DTO.ExtensionDTO)item).ToList()).ToProto());
+                    request.Extensions.Select(item => item.ToObjet()).ToList()).ToProto());
 
                 return result;
             }
@@ -530,7 +532,7 @@ namespace MyServer.RPC.ServiceSerialisation
         {
             try
             {
-                return ImporterUtilisateursSerialisation(request);
+                return await ImporterUtilisateurs(request, context);
             }
             catch (Exception e)
             {
@@ -580,13 +582,13 @@ namespace MyServer.RPC.ServiceSerialisation
         {
             try
             {
-                return ValiderCompatibiliteSerialisationVersion(request);
+                return await ValiderCompatibiliteVersionSerialisation(request, context);
             }
             catch (Exception e)
             {
                 // The constructor takes a leading bool before the exception, unlike
                 // RetourAvecErreur<T>, which takes the exception first.
-                return new RetourAvecErreurEtWarnings(false, e, true).ToProto();
+                return new RetourAvecErreurEtWarning(new RetourAvecErreur(e, true)).ToProto();
             }
         }
 

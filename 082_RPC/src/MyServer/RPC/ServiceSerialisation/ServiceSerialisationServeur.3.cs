@@ -178,7 +178,7 @@ public sealed partial class ServiceSerialisationServeur : SerialisationServiceBa
                 return retourVerif.ToProto();
 
             // The same call both blocks and unblocks, depending on the request flag.
-            RetourAvecErreur bloquerDebloquerUtilisateur =  serialisationSimple.BloquerDebloquerUtilisateur(request.IdCompteUtilisateur,request.Bloquer);
+            RetourAvecErreur bloquerDebloquerUtilisateur =  serialisationSimple.BloquerUtilisateur(request.UserId.Id, request.Valeur);
 
             return bloquerDebloquerUtilisateur.ToProto();
         }
@@ -210,6 +210,7 @@ public sealed partial class ServiceSerialisationServeur : SerialisationServiceBa
         }
     }
     
+#if HORS_BUILD // loads the project into ProjectServerCache, whose members are in no part
     public override async Task<RetourStringProto> SetIdCompteAProjet(SetIdCompteAProjetRequest request, ServerCallContext context)
     {
         try
@@ -252,4 +253,5 @@ public sealed partial class ServiceSerialisationServeur : SerialisationServiceBa
         }
 
     }
+#endif
 }

@@ -25,6 +25,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
         #region Méthodes surchargées
 
+#if HORS_BUILD // empties the Center caches through 023's DispatcherCenterAPIHelper, which is out
         /// <summary>
         /// The licence cache is emptied after the service call whatever the call returned, since
         /// the result is not checked first.
@@ -64,6 +65,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur(e).ToProto();
             }
         }
+#endif
 
         public override async Task<RetourCompteSystemeDTOProto> GetCompteSysteme(IdCompteProto request, ServerCallContext context)
         {
@@ -239,7 +241,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 if (retourSerialisation.TryGetRetour(out serialisationSimple))
                 {
                     // Appel du service
-                    var r = serialisationSimple.ObtenirCleEnregistrementExtensions(request.NomProjet,request.Extensions.Select(x => x.ToDto() as ExtensionDTO).ToList());
+                    var r = serialisationSimple.ObtenirCleEnregistrementExtensions(request.NomProjet,request.Extensions.Select(x => x.ToObjet()).ToList());
                     // Each extension is converted with ToDto and cast with "as", so any item that
                     // is not an ExtensionDTO becomes null in the list.
                     return await Task.FromResult(r.ToProto());

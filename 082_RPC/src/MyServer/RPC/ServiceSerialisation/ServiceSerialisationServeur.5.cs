@@ -203,6 +203,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
+#if HORS_BUILD // counts the month's consultations, which no part holds
         public override async Task<RetourNombreConsultationEmbeddedProto> GetNombreConsultationsDuMois(GetNombreConsultationsDuMoisRequest request, ServerCallContext context)
         {
             try
@@ -218,6 +219,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur<NombreConsultationEmbedded>(ex).ToProto();
             }
         }
+#endif
 
         #endregion
     }

@@ -6,6 +6,9 @@ using Grpc.Core;
 using TelbeZa.RPC;
 using MyException.FW.Classe;
 using MyIdentity.BI.Service.Interface;
+using MyIdentity.BI.Service;
+using MyIdentity.Service.Converters;
+using MyAdministrator.RPC.Client.Converters;
 
 namespace MyServer.RPC.ServiceSerialisation
 {
@@ -69,17 +72,17 @@ namespace MyServer.RPC.ServiceSerialisation
             {
                 // The session key comes from the call context, so the session this creates is the
                 // one that every later call with the same key resolves to.
-                string l_CleSession = MyGrpcHelper.GetCleSession(context);
+                var l_CleSession = MyGrpcHelper.GetCleSession(context);
                 // Création du service ServiceSerialisationServeur
                 await Task.Run(() => SessionLicenceState.AjouterSession(l_CleSession));
-                l_RetourAvecErreur1 = new RetourAvecErreurProto(true, string.Empty);
+                l_RetourAvecErreur1 = RetourAvecErreur.OperationReussie.ToProto();
             }
             catch (Exception ex)
             {
                 // Failures are returned as a failed result with the exception message, not as a
                 // gRPC error status, so clients must check the flag in the reply.
-                l_RetourAvecErreur1 = new RetourAvecErreurProto(false,
-                    $"Il y a eu erreur lors de l’initialisation --> {ex.Message}");
+                l_RetourAvecErreur1 = new RetourAvecErreur(false,
+                    $"Il y a eu erreur lors de l’initialisation --> {ex.Message}").ToProto();
             }
             RetourAvecErreurProto l_RetourAvecErreur2 = l_RetourAvecErreur1;
             return l_RetourAvecErreur2;
@@ -92,12 +95,8 @@ namespace MyServer.RPC.ServiceSerialisation
         public override async Task AbonnerSerialisation(Empty request,
             IServerStreamWriter<Empty> responseStream, ServerCallContext context)
         {
-            // Unlike the other calls, this lookup is not checked for a missing session, so calling
-            // it without Initialiser makes the lambda fail on a null service.
-            ISerialisationSimple l_Service = SessionLicenceState.Session(MyGrpcHelper.GetCleSession(context));
-            // Cette méthode est asynchrone, cela signifie qu'elle peut prendre un certain temps à terminer. 
-            // Elle doit donc être attendue avec 'await'.
-            await Task.Run(() => l_Service.AbonnerSerialisation());
+            // The session's serialiser lives as long as this call: it is released once the client has gone away.
+            await ReleaseSession(context);
         }
 
 #if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
@@ -415,13 +414,10 @@ namespace MyServer.RPC.ServiceSerialisation
             // call inside the lambda fails, unlike the checked methods that reply with the session
             // error.
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
-            RetourAvecErreur l_Ret = await Task.Run(() =>
-            {
-                // The stream handed over belongs to this call. Anything the service writes to it
-                // after this method returns goes to a stream gRPC may already have completed.
-                return l_Retour.Resultat.AbonnerEcouteur(responseStream);
-            });
-            return MyRetourAvecErreurProtoHelper.Make(l_Ret);
+            if (!l_Retour.IsOperationReussie)
+                return l_Retour.ToProto();
+            // The session's listener is registered for as long as the call lasts.
+            return await SubscribeCallback(request, responseStream, context);
         }
 
         /// <summary>
@@ -440,7 +436,7 @@ namespace MyServer.RPC.ServiceSerialisation
             {
                 return l_Retour.Resultat.DesabonnerEcouteur();
             });
-            return MyRetourAvecErreurProtoHelper.Make(l_Ret);
+            return l_Ret.ToProto();
         }
 
 #if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
@@ -889,12 +885,12 @@ namespace MyServer.RPC.ServiceSerialisation
             {
                 // Closes the manual process for the given key. The reply is built from the service
                 // result.
-                RetourSortieTraitementLicenceDTO r = l_Retour.Resultat.SortieProcessLicenceManuel(request.Cle);
-                lret = MyRetourSortieTraitementLicenceProtoHelper.Make(r);
+                RetourAvecErreur<SortieTraitementLicence> r = l_Retour.Resultat.SortieProcessLicenceManuel(request.CleTraitement);
+                lret = r.ToProto();
             }
             else
             {
-                lret = new RetourSortieTraitementLicenceProto(MyRetourAvecErreurProtoHelper.Make(l_Retour)); ;
+                lret = new RetourAvecErreur<SortieTraitementLicence>(l_Retour).ToProto(); ;
             }
             return lret;
         }
