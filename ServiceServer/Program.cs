@@ -81,6 +81,7 @@ app.MapGrpcService<MyServer.RPC.ServiceExtension.ServiceExtensionManagerACyviVan
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurSQLServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurTextServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceCreationTableau.ServiceCreationTableauServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceSerialisation.ServiceSerialisationServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.
