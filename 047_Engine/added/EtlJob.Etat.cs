@@ -90,10 +90,18 @@ internal sealed partial class EtlJob
 
 	/// <summary>
 	/// Loads the model into the warehouse: the launch is notified, the step runs (TraiterAsync) and its end state,
-	/// the worst state met during the load, is notified.
+	/// the worst state met during the load, is notified; a step cancelled before its turn ends cancelled.
 	/// </summary>
 	internal async Task Initialiser(ConnexionBaseDeDonnee datawarehouse, ConnexionBase connexionParent)
 	{
+		if (_IsAnnule)
+		{
+			// Cancelled before its turn: nothing is read or written.
+			DefinirEtatExecution(EnumEtatProgression.Annule, null);
+			_Processus.NotifierModeleTermine(EnumEtatProgression.Annule, RefModele.Identifiant);
+			return;
+		}
+
 		DateTime debut = DateTime.Now;
 		_EtatFinal = EnumEtatProgression.EnCours;
 		_Processus.NotifierLancementModele(RefModele.Nom, debut, RefModele.Identifiant);

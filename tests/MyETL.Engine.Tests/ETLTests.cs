@@ -141,4 +141,18 @@ public class ETLTests : IDisposable
         Assert.Equal(EnumEtatProgression.TermineAvecErreur, ecouteur.EtatETL);
         Assert.Equal(new[] { "9|Ancien" }, Executer(entrepot, "SELECT Id, Nom FROM Client"));
     }
+
+    [Fact]
+    public void UnProgrammeAnnuleAvantSonLancementNeChargeRien()
+    {
+        var (etl, modele, ecouteur, entrepot) = Programme("(1, 'Durand')");
+        etl.PreparerETL(new[] { modele.Identifiant });
+
+        etl.AnnulerETL(1).GetAwaiter().GetResult();
+        etl.LancerETLAsync(1).GetAwaiter().GetResult();
+
+        Assert.Equal(new[] { EnumEtatProgression.Annule }, ecouteur.EtatsModeles);
+        Assert.Equal(EnumEtatProgression.Annule, ecouteur.EtatETL);
+        Assert.False(File.Exists(entrepot));
+    }
 }
