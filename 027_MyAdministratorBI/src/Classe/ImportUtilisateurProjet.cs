@@ -420,7 +420,7 @@ public sealed partial class ImportUtilisateurProjet : ImportCsvBase<StructureUti
     private RetourAvecErreur<IEnumerable<UserLicenceDTO>> GetRetourLicencesUtilisateurs()
     {
         using ServiceSerialisationClient serviceIdentity = new(_ConfigurationServeur, _ServiceSerialisationCallBack);
-        RetourAvecErreur retourConnexion = serviceIdentity.Initialiser(EnumProduit.MyData, true);
+        RetourAvecErreur retourConnexion = serviceIdentity.Initialiser(EnumProduit.Data, true);
 
         if (!retourConnexion.IsOperationReussie)
         {
