@@ -59,7 +59,6 @@ internal static partial class TableauSessionManager
     {
         if (sessions.TryRemove(session, out TableauCreationContext? contexte))
         {
-            contexte.CreationTableau?.AnnulerCreerTableau(EnumEtatExecution.Annuler, contexte.Jeton);
             contexte.CreationTableau?.Fermer();
             if (contexte.Jeton != null)
                 dernieresActivites.TryRemove(contexte.Jeton, out _);
