@@ -86,7 +86,7 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
                 // current state is read, and a second copy is not opened on top of it.
                 if (FabriqueTableur.IsTableurOuvert(EnumTableur.Excel))
                 {
-                    using var tableurFormes = FabriqueTableur.SeConnecter(EnumTableur.Excel, tout: true, debutValeurs: true);
+                    using var tableurFormes = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.Default, true, true);
                     if (!tableurFormes.IsOperationReussie)
                     {
                         return RetourAvecErreurHelper.ToRetourAvecErreur(tableurFormes);
@@ -110,7 +110,7 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
                 // end of the block.
                 if (!isTableurFormesModifie)
                 {
-                    using var tableurRapports = FabriqueTableur.OuvrirClasseur(EnumTableur.Excel, ressource.Key);
+                    using var tableurRapports = FabriqueTableur.OuvrirClasseur(EnumTableur.Excel, ressource.Key, false, true, EnumFiger.Default, true);
                     if (!tableurRapports.IsOperationReussie)
                     {
                         return RetourAvecErreurHelper.ToRetourAvecErreur(tableurRapports);
