@@ -1,4 +1,5 @@
 using GalroVik.FW.Win;
+using MyBuilder.BI.BI.Classe;
 using MyExcel.FW.FW.Classe;
 using MyKernel.BI.Moteur.Classe;
 using MyTableur.FW.FW.Classe;
@@ -23,7 +24,7 @@ public class TableurXLTests
     }
 
     [Fact]
-    public void Ecrire_PutsAReportTableWithItsMaskAndZoneIntoTheRunningWorkbook_AndReadsItBack()
+    public void Ecrire_PutsAReportTableWithItsFormatsMaskAndZoneIntoTheRunningWorkbook_AndReadsItBack()
     {
         var excel = DemarrerExcel();
         TableurXL.Initialiser(false);
@@ -32,19 +33,24 @@ public class TableurXLTests
         var tableur = retour.Retour;
         var feuille = tableur.GetFeuilleActive().Nom;
 
+        // The builder's formats: a bold header on a grey fill.
+        var entete = new Format { IsGras = true, BackColor = System.Drawing.Color.LightGray };
         var valeurs = new object[,] { { "Région", "Ventes" }, { "Nord", 12.5 }, { "Sud", 7.25 } };
         var tableau = new TableauTableur(2, 3);
         for (var ligne = 0; ligne < 3; ligne++)
             for (var colonne = 0; colonne < 2; colonne++)
-                tableau[colonne, ligne] = new CelluleTableur(null, valeurs[ligne, colonne], ligne > 0 && colonne == 1 ? "0.00" : null, null, false);
+                tableau[colonne, ligne] = new CelluleTableur(ligne == 0 ? entete : null, valeurs[ligne, colonne], ligne > 0 && colonne == 1 ? "0.00" : null, null, false);
 
         tableur.Ecrire(tableur.GetRange(feuille, "B2"), tableau, true, true, false, "Ventes", 1, false, false, false, null, false, false, false, false, false, null);
 
         Assert.Equal(new List<List<object>> { new() { "Région", "Ventes" }, new() { "Nord", 12.5 }, new() { "Sud", 7.25 } },
             tableur.LirePlage(new FeuillePlage(feuille, "B2:C4")));
 
-        // What Excel holds: the mask on the values and the zone named on the data rows.
+        // What Excel holds: the header's format, the mask on the values and the zone named on the data rows.
         Excel.Worksheet sheet = excel.ActiveSheet;
+        Assert.Equal(true, (bool)sheet.Range["B2:C2"].Font.Bold);
+        Assert.Equal(false, (bool)sheet.Range["B3"].Font.Bold);
+        Assert.Equal((double)System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.LightGray), System.Convert.ToDouble(sheet.Range["C2"].Interior.Color));
         Assert.Equal("0.00", (string)sheet.Range["C3:C4"].NumberFormat);
         Assert.Equal("General", (string)sheet.Range["B3"].NumberFormat);
         Assert.Equal(new List<List<object>> { new() { "Nord", 12.5 }, new() { "Sud", 7.25 } }, tableur.LirePlage(new FeuillePlage(feuille, "Ventes", true)));
