@@ -61,8 +61,13 @@ MyIdentityProvider.Service.Fabrique.FabriqueServiceIdentityProvider.Initialiser(
 MyServer.Service.ServiceProjetsServeur.InitialiserSingleton(manager.ConfigurationServer.Port, manager.ConfigurationServer, manager.Sources.Select(x => x.Configuration));
 MyPersistanceCenter.Interface.FabriquePersistanceCenter.InitialiserServeur(c => new MyPersistanceCenter.Server.PersistanceCenter(c));
 
-// The database connectors of the query services, as 082's ProgramHelper registers them.
+// The database connectors of the query services and the kernel's persistence callback of the served projects, as 082's
+// ProgramHelper registers them.
 MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
+MyKernel.BI.InjecteurDependanceMyKernel.Initialiser();
+// The persistence of the served projects (the manager's sources carry the server product), read and written with
+// their ETL programs, as 082's ProgramHelper registers the server's own persistence client, whose base is out of the build.
+MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.Server, MyData.BI.Persistance.Classe.PersistanceMySystemClientLectureEcriture.InstancierLectureEcriture);
 
 var app = builder.Build();
 app.MapGrpcService<ServiceIdentityProviderServeur>();

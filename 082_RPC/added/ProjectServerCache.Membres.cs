@@ -38,10 +38,15 @@ internal static partial class ProjectServerCache
     }
 
     /// <summary>
-    /// The projects loaded so far.
+    /// The projects that the server serves, each loaded on first call; a project whose load fails is left out.
     /// </summary>
     internal static IEnumerable<ProjetServeur> GetProjets()
     {
+        foreach (SourceProjetServeur source in Manager.Sources.ToList())
+        {
+            GetProjet(source.Nom);
+        }
+
         lock (_CacheLockInstance)
         {
             return _CacheProjets.Values.Where(c => c.Etat == EnumEtatChargementProjetServeur.Charge).Select(c => c.Projet).ToList();
@@ -117,6 +122,8 @@ internal static partial class ProjectServerCache
         IRetourAvecErreur retour = source.PersistanceProjet.CreerProjet(projet);
         if (!retour.IsOperationReussie) return retour;
         retour = projet.RechargerGestionUtilisateur();
+        if (!retour.IsOperationReussie) return retour;
+        retour = projet.ChargerEtlDansProjetData();
         if (!retour.IsOperationReussie) return retour;
         retour = projet.ChargerDiffusionsProjet();
         if (!retour.IsOperationReussie) return retour;
@@ -195,5 +202,83 @@ internal static partial class ProjectServerCache
                 .Select(d => d.Identifiant)
                 .ToList();
         }
+    }
+
+    /// <summary>
+    /// Serves the project of a source added to the server, loaded at once.
+    /// </summary>
+    internal static IRetourAvecErreur AjouterProjet(ConfigurationMySystemLocal configuration, SourceProjetServeur source)
+    {
+        lock (_OrchestratorSourceProjetLockInstance)
+        {
+            if (Manager.Sources.All(s => s.Nom != source.Nom))
+            {
+                Manager.Sources.Add(source);
+            }
+        }
+
+        return EnregistrerCache(source);
+    }
+
+    /// <summary>
+    /// Replaces the source of the project of the same name (its configuration changed) and loads the project again.
+    /// </summary>
+    internal static IRetourAvecErreur ChargerModifierProjetAssocier(ConfigurationMySystemLocal configuration, SourceProjetServeur source)
+    {
+        lock (_OrchestratorSourceProjetLockInstance)
+        {
+            Manager.Sources.RemoveAll(s => s.Nom == source.Nom);
+        }
+
+        ViderCacheProjet(source.Nom);
+        return AjouterProjet(configuration, source);
+    }
+
+    /// <summary>
+    /// Stops serving the project of the folder, which the server's configuration no longer references.
+    /// </summary>
+    internal static void SupprimerProjet(string cheminProjet)
+    {
+        List<SourceProjetServeur> sources;
+        lock (_OrchestratorSourceProjetLockInstance)
+        {
+            sources = Manager.Sources.Where(s => s.Configuration.CheminMySystem == cheminProjet).ToList();
+            Manager.Sources.RemoveAll(sources.Contains);
+        }
+
+        sources.ForEach(s => ViderCacheProjet(s.Nom));
+    }
+
+    /// <summary>
+    /// Loads the named project again from its store.
+    /// </summary>
+    internal static IRetourAvecErreur ActualiserProjet(string nomProjet)
+    {
+        ViderCacheProjet(nomProjet);
+        return GetProjet(nomProjet);
+    }
+
+    /// <summary>
+    /// Forgets the loaded project: the next call that names it loads it again.
+    /// </summary>
+    internal static void ViderCacheProjet(string nomProjet)
+    {
+        lock (_CacheLockInstance)
+        {
+            _CacheProjets.Remove(nomProjet ?? string.Empty);
+        }
+    }
+
+    /// <summary>
+    /// Forgets every loaded project.
+    /// </summary>
+    internal static RetourAvecErreur ViderCacheProjets()
+    {
+        lock (_CacheLockInstance)
+        {
+            _CacheProjets.Clear();
+        }
+
+        return RetourAvecErreur.OperationReussie;
     }
 }
