@@ -62,4 +62,25 @@ public class ScanneurProjetTests
         Assert.Empty(projet.ScanProjet.GetImpactEtDependanceModeles([modele.Identifiant]));
         Assert.Empty(projet.ScanProjet.GetImpactEtDependanceItemImpacted([(modele.Identifiant, champ.Identifiant)]));
     }
+
+    [Fact]
+    public void Une_diffusion_qui_envoie_le_tableau_de_bord_figure_dans_l_impact_de_son_modele_avec_son_createur()
+    {
+        var (projet, dashboard, modele, _) = ProjetAvecTableauDeBord();
+        projet.OnEnregistrerDashboard(dashboard);
+        var diffusion = new MyMessenger.BI.BI.Classe.DiffusionFTP("Envoi du lundi", null) { Createur = projet.GestionUtilisateurs.Utilisateurs[0] };
+        diffusion.ListeFichierDiffused.Add(new MyMessenger.BI.BI.Classe.FichierDiffused { Source = "Synthèse.xlsx" });
+        var autre = new MyMessenger.BI.BI.Classe.DiffusionFTP("Autre envoi", null);
+        autre.ListeFichierDiffused.Add(new MyMessenger.BI.BI.Classe.FichierDiffused { Source = "Autre.xlsx" });
+
+        projet.ScanProjet.ScanDiffusion(diffusion, null!);
+        projet.ScanProjet.ScanDiffusion(autre, null!);
+
+        var envoi = Assert.Single(projet.ScanProjet.GetImpactEtDependanceModeles([modele.Identifiant])[modele.Identifiant], i => i.Type == EnumImpactEtDependanceTypeItemImpacted.Diffusion);
+        Assert.Equal(("Envoi du lundi", "durand"), (envoi.Nom, Assert.Single(envoi.Proprietaires).Login));
+
+        projet.ScanProjet.RenameDiffusion(diffusion, "Envoi du mardi");
+        projet.ScanProjet.DeleteDashboard(dashboard);
+        Assert.Equal("Envoi du mardi", Assert.Single(projet.ScanProjet.GetImpactEtDependanceModeles([modele.Identifiant])[modele.Identifiant]).Nom);
+    }
 }
