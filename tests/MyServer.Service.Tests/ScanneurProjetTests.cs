@@ -83,4 +83,26 @@ public class ScanneurProjetTests
         projet.ScanProjet.DeleteDashboard(dashboard);
         Assert.Equal("Envoi du mardi", Assert.Single(projet.ScanProjet.GetImpactEtDependanceModeles([modele.Identifiant])[modele.Identifiant]).Nom);
     }
+
+    [Fact]
+    public void Le_filtre_de_donnees_d_un_groupe_figure_dans_l_impact_du_champ_qu_il_lit_une_seule_fois()
+    {
+        var (projet, _, modele, champ) = ProjetAvecTableauDeBord();
+        var groupe = new UtilisateurGroupe(projet, projet.GestionUtilisateurs) { Nom = "Commerciaux" };
+        groupe.FiltreWhere = new FiltreGroupe();
+        var filtre = new FiltreUtilisateur(projet, "F1", groupe.FiltreWhere) { Champ = champ };
+        filtre.ChangerOwner(modele);
+        groupe.FiltreWhere.Liste.Add(filtre);
+        projet.GestionUtilisateurs.Groupes.Add(groupe);
+
+        projet.ScanProjet.ScanFiltreUtilisateurGroupe(projet.GestionUtilisateurs, null!);
+        projet.ScanProjet.ScanFiltreUtilisateurGroupe(projet.GestionUtilisateurs, null!);
+
+        var impact = Assert.Single(projet.ScanProjet.GetImpactEtDependanceItemImpacted([(modele.Identifiant, champ.Identifiant)])[(modele.Identifiant, champ.Identifiant)]);
+        Assert.Equal((EnumImpactEtDependanceTypeItemImpacted.Filtre, "Commerciaux"), (impact.Type, impact.Nom));
+        Assert.True(Assert.Single(impact.Proprietaires).IsGroupe);
+
+        projet.ScanProjet.ClearAllFiltreUtilisateurGroupe();
+        Assert.Empty(projet.ScanProjet.GetImpactEtDependanceItemImpacted([(modele.Identifiant, champ.Identifiant)]));
+    }
 }
