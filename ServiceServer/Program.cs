@@ -61,9 +61,14 @@ MyIdentityProvider.Service.Fabrique.FabriqueServiceIdentityProvider.Initialiser(
 MyServer.Service.ServiceProjetsServeur.InitialiserSingleton(manager.ConfigurationServer.Port, manager.ConfigurationServer, manager.Sources.Select(x => x.Configuration));
 MyPersistanceCenter.Interface.FabriquePersistanceCenter.InitialiserServeur(c => new MyPersistanceCenter.Server.PersistanceCenter(c));
 
-// The database connectors of the query services and of table creation, and the builder's report factory, as 082's MyServiceHelper and ProgramHelper register them.
+// The database connectors of the query services and of table creation, the builder's report factory and the kernel's
+// persistence callback of the served projects, as 082's MyServiceHelper and ProgramHelper register them.
 MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
 MyBuilder.BI.BI.Classe.ReportBuilder.InitialiserFabrique();
+MyKernel.BI.InjecteurDependanceMyKernel.Initialiser();
+// The persistence of the served projects (the manager's sources carry the server product), read and written with
+// their ETL programs, as 082's ProgramHelper registers the server's own persistence client, whose base is out of the build.
+MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.Server, MyData.BI.Persistance.Classe.PersistanceMySystemClientLectureEcriture.InstancierLectureEcriture);
 
 var app = builder.Build();
 app.MapGrpcService<ServiceIdentityProviderServeur>();
