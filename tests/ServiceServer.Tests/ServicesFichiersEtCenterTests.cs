@@ -67,11 +67,19 @@ public class ServicesFichiersEtCenterTests
         // Nothing listens on that port.
         var principal = new ServeurSecondaire { Serveur = "127.0.0.1", Port = 1 };
 
-        Assert.True(client.Initialiser(principal.Enregistrer()).IsOperationReussie);
-        Assert.Equal("127.0.0.1", MyKernel.BI.Service.ControleurServeurSecondaire.ServeurPrincipal.Serveur);
+        try
+        {
+            Assert.True(client.Initialiser(principal.Enregistrer()).IsOperationReussie);
+            Assert.Equal("127.0.0.1", MyKernel.BI.Service.ControleurServeurSecondaire.ServeurPrincipal.Serveur);
 
-        // The secondary calls the main server back.
-        Assert.False(client.TesterConnexionRetour(principal.Enregistrer()).IsOperationReussie);
+            // The secondary calls the main server back.
+            Assert.False(client.TesterConnexionRetour(principal.Enregistrer()).IsOperationReussie);
+        }
+        finally
+        {
+            // The process serves the other tests as a main server again.
+            MyKernel.BI.Service.ControleurServeurSecondaire.ServeurPrincipal = null;
+        }
     }
 
     [Fact]
