@@ -50,8 +50,13 @@ public sealed class ExtensionEndpointsTests : IAsyncLifetime
     {
         builder.UseSetting("ChannelUrl", channelUrl);
         builder.UseSetting("SecrurityServerUrl", "http://localhost");
-        builder.ConfigureTestServices(services => services.AddHttpClient(OAuth2IntrospectionDefaults.BackChannelHttpClientName)
-            .ConfigurePrimaryHttpMessageHandler(() => _identite.Server.CreateHandler()));
+        builder.ConfigureTestServices(services =>
+        {
+            services.AddHttpClient(OAuth2IntrospectionDefaults.BackChannelHttpClientName)
+                .ConfigurePrimaryHttpMessageHandler(() => _identite.Server.CreateHandler());
+            // The extension-detail API of the settings: the stand-in, in memory.
+            services.AddHttpClient(nameof(Extension)).ConfigurePrimaryHttpMessageHandler(() => _identite.Server.CreateHandler());
+        });
     });
 
     /// <summary>A loopback HTTP/2 port that hands each request to ServiceServer's in-memory handler, trailers included.</summary>
@@ -137,6 +142,15 @@ public sealed class ExtensionEndpointsTests : IAsyncLifetime
         // A user whose edit right on the project the back end doesn't confirm.
         var utilisateur = await Client(_api, (ClaimTypes.NameIdentifier, "12"));
         Assert.Equal(HttpStatusCode.Forbidden, (await utilisateur.PostAsync("/api/v1/extensions/test/lucca/P1/E1", corps)).StatusCode);
+    }
+
+    [Fact]
+    public async Task La_disponibilite_passe_par_le_service_des_extensions_du_back_end()
+    {
+        var reponse = await _api.CreateClient().GetAsync("/health/ready");
+
+        Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
+        Assert.Equal("Healthy", await reponse.Content.ReadAsStringAsync());
     }
 
     [Fact]
