@@ -1,1 +1,2 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ServiceServer.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Extension.API.Tests")]

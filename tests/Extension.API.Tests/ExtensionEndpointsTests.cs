@@ -15,6 +15,14 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.Server.Kestrel.Core;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyIdentity.Server.EntityFramework;
+using MyIdentity.Server.ServicePersistanceLicence;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Persistance.Fabrique;
+using MyKernel.BI.Persistance.MyEnum;
+using MyPersistance.FW.Persistance.Classe;
 using Xunit;
 
 namespace Extension.API.Tests;
@@ -26,7 +34,8 @@ namespace Extension.API.Tests;
 /// </summary>
 public sealed class ExtensionEndpointsTests : IAsyncLifetime
 {
-    private readonly WebApplicationFactory<serveurs::Program> _identite = new();
+    private readonly WebApplicationFactory<serveurs::Program> _identite = new WebApplicationFactory<serveurs::Program>().WithWebHostBuilder(b => b
+        .UseSetting("Details:0:ProductKey", "LUCCA").UseSetting("Details:0:Version", "1").UseSetting("Details:0:Type", "Lucca").UseSetting("Details:0:InitProgrammation", "InitLucca"));
     private readonly WebApplicationFactory<serveur::Program> _serveur = new WebApplicationFactory<serveur::Program>()
         .WithWebHostBuilder(b => b.UseSetting("DataFolder", Directory.CreateTempSubdirectory("extensions-serveur-").FullName));
     private WebApplication _relais;
@@ -151,6 +160,48 @@ public sealed class ExtensionEndpointsTests : IAsyncLifetime
 
         Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
         Assert.Equal("Healthy", await reponse.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task Les_extensions_d_un_projet_servi_sont_listees_avec_les_reglages_de_leur_connexion()
+    {
+        // A project that the back end serves, with a Lucca connection, and its extension in the licence store.
+        var dossier = Directory.CreateTempSubdirectory("extensions-projet-").FullName;
+        var configuration = new ConfigurationMySystemLocal(dossier, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
+        var projet = new Projet(EnumProduit.Server) { Nom = "ProjetLucca" };
+        var groupe = new GroupePersistantDico(projet.Cle);
+        projet.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+        Assert.True(ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, "ProjetLucca", new InfoCompte())).IsOperationReussie);
+        var servi = ProjectServerCache.GetProjet("ProjetLucca").Retour;
+        var connexion = new ConnexionBaseDeDonnee("Lucca", servi);
+        ((MyKernel.BI.BI.Interface.IIdentifiableModifiable)connexion).SetIdentifiant("CNX_LUCCA");
+        connexion.InfoExtension.CleProduit = "LUCCA";
+        connexion.InfoExtension.Version = "1";
+        var rest = new BaseDeDonneeCDataRest("Lucca") { URI = "http://lucca.test/api" };
+        var entete = new ParametreSupplementaireCData { Libelle = "CustomHeaders" };
+        entete.Valeur.SetTexteOrigine("Authorization: Lucca application=jeton", MyTranslation.FW.MyEnum.EnumLangue.Francais);
+        rest.ParametreSupplementaireConnecString.Add(entete);
+        connexion.BaseDeDonnees.Add(rest);
+        if (!servi.Liste.Contains(connexion))
+            servi.Liste.Add(connexion);
+        var licences = SerialContext.GetInstance();
+        licences.Extensions.Add(new ExtensionEF
+        {
+            Nom = "Lucca", CleProduit = "LUCCA", Version = "1", CleLicence = "licence", Commentaire = "", NomServeur = "serveur", ProLicenseId = "pro",
+            Project = new ProjectEF { Name = "ProjetLucca", LocalPath = dossier },
+        });
+        licences.SaveChanges();
+        var client = await Client(_api, ("email", "a@exemple.fr"));
+
+        var reponse = await client.GetAsync("/api/v1/extensions/project/ProjetLucca");
+
+        string corps = await reponse.Content.ReadAsStringAsync();
+        Assert.True(reponse.StatusCode == HttpStatusCode.OK, reponse.StatusCode + " " + corps);
+        // Listed with the type of the detail API, and configured: the back end gave its connection's URL and token.
+        Assert.Contains("\"idExtension\":\"LUCCA_1\"", corps);
+        Assert.Contains("\"isFullyConfigured\":true", corps);
+        ProjectServerCache.SupprimerProjet(configuration.CheminMySystem);
     }
 
     [Fact]
