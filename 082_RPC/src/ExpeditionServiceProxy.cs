@@ -294,4 +294,35 @@ internal sealed partial class ExpeditionServiceProxy : IExpeditionSimple
             return new RetourAvecErreur(e, true);
         }
     }
+
+    public IEnumerable<string> GetNomsDiffusions()
+    {
+        return InnerExpedition.GetNomsDiffusions();
+    }
+
+    public async Task<RetourAvecListErreur<MyKernel.BI.BI.Classe.ScanInfoClasseur>> LancerAnalyseContenuFichier(string dossierDiffusion, GroupePersistantBinaire fichier, string identifiantLangue, bool isExport, GroupePersistantBinaire configuration, Jeton jeton, GroupePersistantBinaire identifiantConnexionDico, bool isCalculedModelesEtChampsUtilised, System.Threading.CancellationToken token)
+    {
+        try
+        {
+            return await InnerExpedition.LancerAnalyseContenuFichier(dossierDiffusion, fichier, identifiantLangue, isExport, configuration, jeton, identifiantConnexionDico, isCalculedModelesEtChampsUtilised, token);
+        }
+        catch (Exception e)
+        {
+            Journal.EcrireException(e);
+            return new RetourAvecListErreur<MyKernel.BI.BI.Classe.ScanInfoClasseur>(e, true);
+        }
+    }
+
+    public RetourAvecListErreur<int> CompterNombreGrapheAvecProblemeDiffusion(string dossierDiffusion, string fichier, string identifiantLangue, GroupePersistantBinaire configuration, Jeton jeton)
+    {
+        try
+        {
+            return InnerExpedition.CompterNombreGrapheAvecProblemeDiffusion(dossierDiffusion, fichier, identifiantLangue, configuration, jeton);
+        }
+        catch (Exception e)
+        {
+            Journal.EcrireException(e);
+            return new RetourAvecListErreur<int>(e, true);
+        }
+    }
 }

@@ -1,31 +1,16 @@
 using GalroVik.FW.Classe;
 using GalroVik.FW.Enumeration;
 using GalroVik.FW.Helper;
-using MyKernel.Engine.Source.Service;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.Moteur.Source.Service.Moteur;
-using MyKernel.BI.BI.Moteur.Changement.DataPortion.Interface;
-using MyKernel.BI.BI.Moteur.Changement.DataPortion.MyEnum;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Service;
 using MyMessenger.BI.Service.Classe;
-using MyMessenger.BI.Source.Service.Tache;
-using MyMessenger.Engine.Moteur;
-using MyMessenger.Engine.Source.Notification.Valeur;
-using MyMessenger.Engine.Source.Service;
 using MyMessenger.RPC.Client;
 using System.Collections.Concurrent;
 
-using TacheEnCoursMessenger = MyMessenger.BI.Service.Classe.TacheEnCours;
 using TacheEnCoursServeur = MyKernel.BI.Service.TacheEnCours;
 using MyExtensionManagerAPI.RPC.Client;
-using MyMessenger.BI.Service.Interface.Persitance;
-using Moteur = MyKernel.BI.Service.Moteur;
 using MyIdentity.BI.util;
-using MyMessenger.Engine.Source.Service.Obsolete;
-using MyMessenger.BI.Source.Service.Expedition;
-using MyKernel.BI.Service.Service;
-using MyMessenger.Engine.Persistances;
 
 /// <summary>
 /// Session d'envoi lancée par le serveur en utilisant les services de messenger.

@@ -13,7 +13,7 @@ using MyIdentity.Service.Converters;
 using MyKernel.BI.Service;
 using MyKernel.RPC.Client.Converters;
 using TelbeZa.RPC;
-using TelbeZa.RPC.ProgrammationService;
+using static TelbeZa.RPC.ProgrammationService;
 using MyServer.RPC.ServiceETL;
 
 namespace MyServer.RPC.ServiceProgrammation
