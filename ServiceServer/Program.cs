@@ -75,6 +75,7 @@ app.MapGrpcService<MyServer.RPC.CommentaireReportCache.ServiceCommentaireReportC
 app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceSerialisation.ServiceSerialisationServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceAuthentificationServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceAutorisationLicence.ServiceAutorisationLicence>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurSQLServeur>();
 app.Run();

@@ -122,4 +122,27 @@ public class ServeurTests : IClassFixture<ServeurTests.Serveur>, IDisposable
         Assert.True(code == 0, sortie);
         Assert.DoesNotContain("jdupont", sortie);
     }
+
+    [Fact]
+    public async Task Les_projets_du_serveur_se_listent_sous_leur_compte()
+    {
+        await EnregistrerLogin(MotDePasseCrypte);
+        using var contexte = new SerialContext();
+        var compte = contexte.Comptes.Single(c => c.NomCompte == "Societe T");
+        var projet = new ProjectEF { Name = "Ventes", LocalPath = Path.Combine(_dossier, "Ventes"), IdCompte = compte.Id, Edition = EnumEditionProduit.BusinessEvolution };
+        contexte.Projects.Add(projet);
+        contexte.SaveChanges();
+        try
+        {
+            var (code, sortie) = await ProgramTests.Lancer("server", "projects", "list");
+
+            Assert.True(code == 0, sortie);
+            Assert.Contains("Ventes", sortie);
+        }
+        finally
+        {
+            contexte.Projects.Remove(projet);
+            contexte.SaveChanges();
+        }
+    }
 }

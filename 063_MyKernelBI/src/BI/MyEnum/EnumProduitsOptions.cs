@@ -28,6 +28,17 @@ namespace MyKernel.BI.BI.MyEnum
         OptionProfilUtilisateur,
         BiDirection,
         OptionLiveDB,
-        ActivePeriodExtension
+        ActivePeriodExtension,
+        // the product options that 082's sign-in service names when it refuses a product
+        Administrator,
+        Integrator,
+        IntegratorModelisateur,
+        Jobs,
+        VisuOnly,
+        OldJobs,
+        ReportCreator,
+        ReportViewer,
+        Extension,
+        WorkflowManagement
     }
 }

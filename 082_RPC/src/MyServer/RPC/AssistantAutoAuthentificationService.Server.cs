@@ -106,7 +106,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
             {
                 RetourAvecErreur autorisationEnCours = VerifierDroitProduit(request.IsDroitProduitCreation, context);
                 if (!autorisationEnCours.IsOperationReussie)
-                    return Task.FromResult(new AuthentifierResponse { TupleEnumErreurLicenceOld = Tuple.Create(EnumErreurLicence.ErreurImpossibleAcceder, authentification.Licence).ToProto(autorisationEnCours) });
+                    return Task.FromResult(new AuthentifierResponse { TupleEnumErreurLicenceOld = Tuple.Create(EnumErreurLicence.DroitProduit, authentification.Licence).ToProto(autorisationEnCours) });
             }
 
             SessionRegistry.ConfirmerAuthentification(MyGrpcHelper.GetCleSession(context));
@@ -270,7 +270,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
 
             RetourAvecErreur<InfoCompteDTO> infoCompteDTO = Retour.Retour.GetCompteByName(request.NomCompte);
 
-            if (!infoCompteDTO.TryGetRetour(out InfoCompteDTO? dto))
+            if (!infoCompteDTO.TryGetRetour(out InfoCompteDTO dto))
             {
                 return Task.FromResult(new RetourInfoCompteDTOProto { Erreur = infoCompteDTO.ToProto() });
             }
@@ -311,7 +311,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
         configurationMySystemLocal.SetCheminMySystem(cheminMySystemsProjet);
         configurationMySystemLocal.NomProjet = authentification.Jeton.NomProjet;
 
-        RetourAvecErreur<ProjetServeur> retourAvecErreur = ProjectServerCache.GetProjetServeur(authentification.Jeton.NomProjet);
+        RetourAvecErreur<ProjetServeur> retourAvecErreur = ProjectServerCache.GetProjet(authentification.Jeton.NomProjet);
         if (!retourAvecErreur.TryGetRetour(out ProjetServeur? projetServeur))
         {
             return new RetourAvecErreur(
@@ -392,6 +392,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
         return (RetourAvecErreur<PersistanceProjetServeur>)persistance;
     }
 
+#if HORS_BUILD // creates the project with the MySSystems product, its warehouse and its schedules (ProgrammationScheduler), which no part holds
     public override Task<RetourAvecErreurProto> CreerProjetDistant(CreerProjetDistantRequest request, ServerCallContext context)
     {
         try
@@ -494,6 +495,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
             return Task.FromResult(new RetourAvecErreur(e, true).ToProto());
         }
     }
+#endif
 
     public override Task<RetourAvecErreurEtWarningsProto> ValiderCompatibiliteAuthentificationVersion(ValiderCompatibiliteVersionAuthentificationRequest request, ServerCallContext context)
     {
@@ -512,7 +514,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
     {
         try
         {
-            string nomProduit = Editeur.GetNomProduit(EnumProduit.MySSystems, true, EnumGamme.Long);
+            string nomProduit = Editeur.GetNomProduit(EnumProduit.Server, true, EnumGamme.Long);
             string nomProduitDemandeur = Editeur.GetNomProduit(request.Jeton.ToJeton().Produit, true, EnumGamme.Long);
 
             return Task.FromResult(new RetourAvecErreurEtWarning(EnumRetour.ErreurCompatibiliteVersion, string.Format(Traduction.rs_ClientTropAncien, nomProduitDemandeur, nomProduit, request.NomServeur, Editeur.VersionComplete), string.Empty).ToProto());
@@ -612,7 +614,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
 
             RetourAvecErreur<InfoUserLicenceDTO> retourLicence = authentification.GetInfoUserLicence(request.Requete.NomCompte, request.Requete.Login, request.IsChargementIdPHorsCacheAutorise);
 
-            if (!retourLicence.TryGetRetour(out InfoUserLicenceDTO? infoUserLicenceDTO))
+            if (!retourLicence.TryGetRetour(out InfoUserLicenceDTO infoUserLicenceDTO))
             {
                 return Task.FromResult(new GetInfoUserLicenceResponse { Erreur = retourLicence.ToProto() });
             }
@@ -754,6 +756,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
         }
     }
 
+#if HORS_BUILD // opens the project as the MySSystems product and reloads it in ProjectServerCache, members that no part holds
     public override Task<RetourAvecErreurProto> DefinirAdminsProjet(DefinirAdminsProjetRequest request, ServerCallContext context)
     {
         PersistanceMySystemClientProgramation? persistance = null;
@@ -835,6 +838,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
             persistance?.Deconnecter();
         }
     }
+#endif
 
 
     public override Task<GetUsersCompteEligiblesAdminResponse> GetUsersCompteEligiblesAdmin(IdCompteRequest request, ServerCallContext context)
@@ -863,7 +867,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
 
             GetUsersCompteEligiblesAdminResponse listeRetour = new() { UserLicences = new ListUserLicenceDTOProto() };
 
-            retourListeAvecErreur.Retour.ForEach(x => listeRetour.UserLicences.Users.Add(x.ToListUserLicenceDTO().ToProto()));
+            retourListeAvecErreur.Retour.ForEach(x => listeRetour.UserLicences.Users.Add(x.ToProto()));
 
             return Task.FromResult(listeRetour);
         }
@@ -907,7 +911,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
         LicenceAuthCallBackWriter? session = SessionRegistry.GetCallBackWriter(MyGrpcHelper.GetCleSession(context));
         if (session is null)
         {
-            return new RetourAvecErreur<Authentification>(Traduction.rs_ErreurSessionServeur, EnumImageMessageBox.IconeErreur);
+            return new RetourAvecErreur<Authentification>(Traduction.rs_ErreurSessionServeur);
         }
         return session.GetAuthentification();
     }
@@ -917,7 +921,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
         LicenceAuthCallBackWriter? session = SessionRegistry.GetCallBackWriter(MyGrpcHelper.GetCleSession(context));
         if (session is null)
         {
-            return new RetourAvecErreur<IPersistanceLicenceSimple>(Traduction.rs_ErreurSessionServeur, EnumImageMessageBox.IconeErreur);
+            return new RetourAvecErreur<IPersistanceLicenceSimple>(Traduction.rs_ErreurSessionServeur);
         }
         return new RetourAvecErreur<IPersistanceLicenceSimple>(session.GetPersistanceLicence());
     }
