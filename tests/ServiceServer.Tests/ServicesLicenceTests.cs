@@ -74,4 +74,21 @@ public class ServicesLicenceTests
             contexte.SaveChanges();
         }
     }
+
+    [Fact]
+    public void Sans_initialisation_la_serialisation_refuse_la_session()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var http = factory.CreateClient();
+        http.DefaultRequestHeaders.Add(GalroVik.FW.Classe.CleSession.SESSION_KEY, GalroVik.FW.Classe.CleSession.Creer().Cle);
+        var serialisation = new SerialisationService.SerialisationServiceClient(Grpc.Net.Client.GrpcChannel.ForAddress(http.BaseAddress!, new Grpc.Net.Client.GrpcChannelOptions { HttpClient = http }));
+
+        // A session that Initialiser didn't open gets the session error in the reply, not a failed call.
+        var comptes = serialisation.GetComptes(new Empty());
+        Assert.NotNull(comptes.Erreur);
+        Assert.False(comptes.Erreur.IsOperationReussie);
+
+        Assert.True(serialisation.Initialiser(new Empty()).IsOperationReussie);
+        Assert.Null(serialisation.GetComptes(new Empty()).Erreur);
+    }
 }

@@ -106,7 +106,7 @@ public class ServeurTests : IClassFixture<ServeurTests.Serveur>, IDisposable
     }
 
     [Fact]
-    public async Task Un_utilisateur_ajoute_se_liste_puis_se_retire()
+    public async Task Un_utilisateur_ajoute_se_liste_se_modifie_puis_se_retire()
     {
         await EnregistrerLogin(MotDePasseCrypte);
 
@@ -115,6 +115,11 @@ public class ServeurTests : IClassFixture<ServeurTests.Serveur>, IDisposable
         (code, sortie) = await ProgramTests.Lancer("licenses", "users", "list");
         Assert.True(code == 0, sortie);
         Assert.Contains("jdupont", sortie);
+
+        (code, sortie) = await ProgramTests.Lancer("licenses", "users", "modify", "--login", "jdupont", "--email", "jean.dupont@t.fr");
+        Assert.True(code == 0, sortie);
+        (code, sortie) = await ProgramTests.Lancer("licenses", "users", "list");
+        Assert.Contains("jean.dupont@t.fr", sortie);
 
         (code, sortie) = await ProgramTests.Lancer("licenses", "users", "remove", "--login", "jdupont");
         Assert.True(code == 0, sortie);

@@ -101,9 +101,9 @@ public static partial class SQLiteLicenceHelper
                     return retour;
                 }
                 var context = GetCurrentContext();
-                // The lookup uses user.Id from the DTO. An unknown id inserts a new user; a known
+                // The lookup uses the id given with the user. An unknown id inserts a new user; a known
                 // one is updated in place.
-                var userExist = context.Users.FirstOrDefault(u => u.Id == user.Id);
+                var userExist = context.Users.FirstOrDefault(u => u.Id == id);
                 if (userExist is null)
                 {
                     context.Users.Add(user.ConvertToUserEF());
