@@ -150,4 +150,14 @@ public class ServeurTests : IClassFixture<ServeurTests.Serveur>, IDisposable
             contexte.SaveChanges();
         }
     }
+
+    [Fact]
+    public async Task Le_compte_sans_fournisseur_d_identite_s_enregistre_par_la_serialisation()
+    {
+        await EnregistrerLogin(MotDePasseCrypte);
+
+        var (code, sortie) = await ProgramTests.Lancer("server", "accounts", "configure-idp", "remove");
+
+        Assert.True(code == 0, sortie);
+    }
 }

@@ -55,7 +55,6 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-#if HORS_BUILD // updates the account in ProjectServerCache, whose members are in no part
         /// <summary>
         /// Modifie un compte a l'aide du service de sérialisation.
         /// </summary>
@@ -86,7 +85,6 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur(exception).ToProto();
             }
         }
-#endif
 
         /// <summary>
         /// Supprime un compte a l'aide du service de sérialisation.
