@@ -76,7 +76,7 @@ public class ServicesLicenceTests
     }
 
     [Fact]
-    public void Sans_initialisation_la_serialisation_refuse_la_session()
+    public void Sans_initialisation_la_serialisation_refuse_la_session_et_un_projet_inconnu_ne_se_rattache_pas()
     {
         using var factory = ServeurDeTest.Creer();
         var http = factory.CreateClient();
@@ -90,5 +90,9 @@ public class ServicesLicenceTests
 
         Assert.True(serialisation.Initialiser(new Empty()).IsOperationReussie);
         Assert.Null(serialisation.GetComptes(new Empty()).Erreur);
+
+        // A project that the store doesn't hold is attached to no account: the store's error comes back in the reply.
+        var rattachement = serialisation.SetIdCompteAProjet(new SetIdCompteAProjetRequest { IdCompte = 4242, NomProjet = "Inconnu" });
+        Assert.NotNull(rattachement.Erreur);
     }
 }

@@ -210,7 +210,6 @@ public sealed partial class ServiceSerialisationServeur : SerialisationServiceBa
         }
     }
     
-#if HORS_BUILD // loads the project into ProjectServerCache, whose members are in no part
     public override async Task<RetourStringProto> SetIdCompteAProjet(SetIdCompteAProjetRequest request, ServerCallContext context)
     {
         try
@@ -253,5 +252,4 @@ public sealed partial class ServiceSerialisationServeur : SerialisationServiceBa
         }
 
     }
-#endif
 }
