@@ -21,7 +21,7 @@ namespace ServiceServer.Tests;
 public class ServiceAuthentificationServeurTests
 {
     [Fact]
-    public void Une_session_ouverte_refuse_un_login_inconnu_et_une_session_inconnue_est_refusee()
+    public void Une_session_ouverte_refuse_un_login_inconnu_et_un_projet_inconnu_et_une_session_inconnue_est_refusee()
     {
         using var factory = ServeurDeTest.Creer();
         var handler = factory.Server.CreateHandler();
@@ -51,6 +51,8 @@ public class ServiceAuthentificationServeurTests
             var refus = service.Authentifier("Societe A", "inconnu", "mot-de-passe-crypte", false, new Jeton("Ventes", "inconnu", EnumProduit.Data), true, false, true, false);
             Assert.False(refus.IsOperationReussie);
             Assert.Equal(EnumErreurLicence.CompteIncorrect, refus.Retour.Item1);
+            // A project that the store doesn't hold gets no administrators: the error comes back in the reply.
+            Assert.False(service.DefinirAdminsProjet("Inconnu", [], compte.Id).IsOperationReussie);
             // Closes the listener stream, which ends the session on the server.
             service.Deconnecter();
         }

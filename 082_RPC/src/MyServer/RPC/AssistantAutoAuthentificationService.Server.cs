@@ -756,7 +756,6 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
         }
     }
 
-#if HORS_BUILD // opens the project as the MySSystems product and reloads it in ProjectServerCache, members that no part holds
     public override Task<RetourAvecErreurProto> DefinirAdminsProjet(DefinirAdminsProjetRequest request, ServerCallContext context)
     {
         PersistanceMySystemClientProgramation? persistance = null;
@@ -775,7 +774,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
                 return Task.FromResult(retourChemin.ToRetourAvecErreur().ToProto());
             }
 
-            ConfigurationMySystemLocal configurationMySystemLocal = new ConfigurationMySystemLocal(EnumProduit.MySSystems);
+            ConfigurationMySystemLocal configurationMySystemLocal = new ConfigurationMySystemLocal(EnumProduit.MySystem_4_0);
             configurationMySystemLocal.SetCheminMySystem(retourChemin.Retour);
             configurationMySystemLocal.NomProjet = request.NomProjet;
 
@@ -838,7 +837,6 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
             persistance?.Deconnecter();
         }
     }
-#endif
 
 
     public override Task<GetUsersCompteEligiblesAdminResponse> GetUsersCompteEligiblesAdmin(IdCompteRequest request, ServerCallContext context)
