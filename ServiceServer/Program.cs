@@ -87,6 +87,8 @@ app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurSQLServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurTextServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceCreationTableau.ServiceCreationTableauServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceSerialisation.ServiceSerialisationServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceAuthentificationServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceAutorisationLicence.ServiceAutorisationLicence>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

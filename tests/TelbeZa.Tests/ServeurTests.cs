@@ -106,7 +106,7 @@ public class ServeurTests : IClassFixture<ServeurTests.Serveur>, IDisposable
     }
 
     [Fact]
-    public async Task Un_utilisateur_ajoute_se_liste_puis_se_retire()
+    public async Task Un_utilisateur_ajoute_se_liste_se_modifie_puis_se_retire()
     {
         await EnregistrerLogin(MotDePasseCrypte);
 
@@ -116,10 +116,48 @@ public class ServeurTests : IClassFixture<ServeurTests.Serveur>, IDisposable
         Assert.True(code == 0, sortie);
         Assert.Contains("jdupont", sortie);
 
+        (code, sortie) = await ProgramTests.Lancer("licenses", "users", "modify", "--login", "jdupont", "--email", "jean.dupont@t.fr");
+        Assert.True(code == 0, sortie);
+        (code, sortie) = await ProgramTests.Lancer("licenses", "users", "list");
+        Assert.Contains("jean.dupont@t.fr", sortie);
+
         (code, sortie) = await ProgramTests.Lancer("licenses", "users", "remove", "--login", "jdupont");
         Assert.True(code == 0, sortie);
         (code, sortie) = await ProgramTests.Lancer("licenses", "users", "list");
         Assert.True(code == 0, sortie);
         Assert.DoesNotContain("jdupont", sortie);
+    }
+
+    [Fact]
+    public async Task Les_projets_du_serveur_se_listent_sous_leur_compte()
+    {
+        await EnregistrerLogin(MotDePasseCrypte);
+        using var contexte = new SerialContext();
+        var compte = contexte.Comptes.Single(c => c.NomCompte == "Societe T");
+        var projet = new ProjectEF { Name = "Ventes", LocalPath = Path.Combine(_dossier, "Ventes"), IdCompte = compte.Id, Edition = EnumEditionProduit.BusinessEvolution };
+        contexte.Projects.Add(projet);
+        contexte.SaveChanges();
+        try
+        {
+            var (code, sortie) = await ProgramTests.Lancer("server", "projects", "list");
+
+            Assert.True(code == 0, sortie);
+            Assert.Contains("Ventes", sortie);
+        }
+        finally
+        {
+            contexte.Projects.Remove(projet);
+            contexte.SaveChanges();
+        }
+    }
+
+    [Fact]
+    public async Task Le_compte_sans_fournisseur_d_identite_s_enregistre_par_la_serialisation()
+    {
+        await EnregistrerLogin(MotDePasseCrypte);
+
+        var (code, sortie) = await ProgramTests.Lancer("server", "accounts", "configure-idp", "remove");
+
+        Assert.True(code == 0, sortie);
     }
 }

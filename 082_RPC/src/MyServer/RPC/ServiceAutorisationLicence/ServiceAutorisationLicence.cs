@@ -27,7 +27,7 @@ namespace MyServer.RPC.ServiceAutorisationLicence
         public override Task<GetAutorisationCroisementModeleFromLicenceStarterResponse> GetAutorisationCroisementModeleFromLicenceStarter(ListeModeleAVerifierProto request, ServerCallContext context)
         {
             var modelesId = request.ModelesId.ToList();
-            var nomProjet = request.NomProjet;
+            var nomProjet = request.NomProjet.Nom;
             return Task.FromResult(ComputeGetAutorisationCroisementModeleFromLicenceStarterResponse(modelesId, nomProjet));
         }
 

@@ -5,7 +5,7 @@ using MyIdentity.Service.Converters;
 
 namespace MyServer.RPC.ServiceMaintenance
 {
-    public class ServiceMaintenanceServeur : MaintenanceProjetServiceBase
+    public class ServiceMaintenanceServeur : MaintenanceProjetService.MaintenanceProjetServiceBase
     {
         #region Contructeur
         public ServiceMaintenanceServeur()
