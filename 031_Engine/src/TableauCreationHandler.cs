@@ -40,7 +40,7 @@ internal sealed partial class TableauCreationHandler : IServiceCreationTableauCa
             // Only a multi-report passes its sub-reports. A single report gives CreationTableau an
             // empty list.
             if (report.IsMultiReport)
-                reportList.AddRange(report.SousReportList.Select(y => y));
+                reportList.AddRange(report.SousReportList.Select(y => y.Source));
             this.m_Fabrique = new CreationTableau(this, reportList, quotaSecondes, pAudit);
         }
         else
@@ -49,9 +49,9 @@ internal sealed partial class TableauCreationHandler : IServiceCreationTableauCa
             this.m_Fabrique = FabriqueCreationTableauSimple.Fabriquer(configurationServeur, this);
         }
         Projet project = CreationTableauClientHelper.GetProject(report);
-        // Project and login may be null. With no project, the token falls back to EasyDataConnect
+        // Project and login may be null. With no project, the token falls back to the Data product
         // as its product.
-        var jeton = new Jeton(project?.Nom, configurationServeur?.Login, project?.Produit ?? EnumProduit.EasyDataConnect);
+        var jeton = new Jeton(project?.Nom, configurationServeur?.Login, project?.Produit ?? EnumProduit.Data);
         this.m_Fabrique.Initialiser(jeton, pAudit);
     }
 

@@ -25,6 +25,9 @@ namespace MyKernel.BI.BI.Classe
 
         public AuditParametresDiffusion? Diffusion { get; }
 
+        public static AuditParametres GetAuditParametreReportBuilder(string classeurNom, string classeurChemin, string celluleAdresseAbsolue)
+            => new AuditParametres(new AuditParametresClasseur(classeurNom, classeurChemin, celluleAdresseAbsolue), null, null, null, null);
+
         public static AuditParametres GetAuditParametresPourProto(AuditParametresClasseur? classeur, AuditParametresDashBoard? dashboard, AuditParametresDashBoardOnglet? dashboardOnglet, AuditParametresProgrammation? programmation, AuditParametresDiffusion? diffusion)
         {
             return new AuditParametres(classeur, dashboard, dashboardOnglet, programmation, diffusion);

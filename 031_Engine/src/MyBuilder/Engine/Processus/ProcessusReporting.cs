@@ -164,13 +164,13 @@ namespace MyBuilder.Engine.Processus
             if (!string.IsNullOrWhiteSpace(feuilleNameFirst))
             {
                 // Récupération de l'index de la feuille en premier
-                var index = cellules.IndexOf(x => x.Worksheet.Name.Equals(feuilleNameFirst));
+                var index = cellules.IndexOf(x => x.Worksheet.Nom.Equals(feuilleNameFirst));
 
                 // IndexOf gives 0 when the sheet is already first and -1 when it is absent. In the
                 // -1 case Find returns null and nothing moves.
                 if (index != 0)
                 {
-                    var feuilleaChanger = cellules.Find(x => x.Worksheet.Name.Equals(feuilleNameFirst));
+                    var feuilleaChanger = cellules.Find(x => x.Worksheet.Nom.Equals(feuilleNameFirst));
 
                     if (feuilleaChanger != null)
                     {
@@ -264,7 +264,7 @@ namespace MyBuilder.Engine.Processus
             bool isActualiserTcd,
             AuditParametres parametreAudit)
         {
-            // The verification always answers Generer, so every report runs and none is stopped.
+            // The verification always answers Continuer, so every report runs and none is stopped.
             // isMAJReport is false here.
             return MAJ_Classeur(
                 tableur,
@@ -272,7 +272,7 @@ namespace MyBuilder.Engine.Processus
                 isViderReport,
                 isZoom,
                 isSupprimerCommentairesTelbeZa,
-                (x, y) => EnumVerifExecutionReport.Generer,
+                (x, y) => EnumVerifExecutionReport.Continuer,
                 donneeUtilisateur,
                 gestionUtilisateurs,
                 recuperateur,
@@ -376,12 +376,12 @@ namespace MyBuilder.Engine.Processus
             bool isMAJReport = false)
         {
             // Pallier au problème de remonté les propriétés s
-            var tmp = reports.GroupBy(x => x.ReportCharged.SourceReport);
+            var tmp = reports.GroupBy(x => x.ReportCharged.Source);
 
             // Mise à jour du classeur ligne par ligne
             var retourAction = new RetourAvecListErreurEtWarnings(false);
-            // If no audit was injected, each call builds a new audit of type MiseAJourEffective.
-            var retourAudit = _audit ?? new Audit(EnumExecutionTypeAudit.MiseAJourEffective);
+            // If no audit was injected, each call builds a new audit of type BuilderUpdate.
+            var retourAudit = _audit ?? new Audit(EnumExecutionTypeAudit.BuilderUpdate);
             // The active sheet is captured before any report runs, because building reports can
             // change the active sheet.
             var worksheet = tableur.GetFeuilleActive();
@@ -491,8 +491,8 @@ namespace MyBuilder.Engine.Processus
             AuditParametres parametreAudit,
             RecuperateurValeurs recuperateur = null)
         {
-            // If no audit was injected, this run uses an Execution audit.
-            using (_cache = new TableauCreationHandler(report, _maxAllowedMemory, _audit ?? new Audit(EnumExecutionTypeAudit.Execution)))
+            // If no audit was injected, this run uses a BuilderCreation audit.
+            using (_cache = new TableauCreationHandler(report, _maxAllowedMemory, _audit ?? new Audit(EnumExecutionTypeAudit.BuilderCreation)))
             {
                 try
                 {
@@ -602,7 +602,7 @@ namespace MyBuilder.Engine.Processus
                     // run or stop the batch. Values not listed here fall through as Generer.
                     switch (verification(rangeItem, refreshData))
                     {
-                        case EnumVerifExecutionReport.Generer:
+                        case EnumVerifExecutionReport.Continuer:
                             break;
 
                         case EnumVerifExecutionReport.ExecuterVide:
@@ -717,7 +717,7 @@ namespace MyBuilder.Engine.Processus
                 // Stays empty when the model has neither kind of connection. The wrapper step
                 // still runs with the empty identifier.
                 var modelDbConnection = string.Empty;
-                var connexionBdd = modele.GetConnexionBaseDeDonneeModele();
+                var connexionBdd = modele.GetConnexionBaseDeDonneeModele(EnumTypeExecution.Normal);
                 if (connexionBdd != null)
                 {
                     modelDbConnection = connexionBdd.Identifiant;
@@ -808,7 +808,7 @@ namespace MyBuilder.Engine.Processus
             {
                 listeModele.Add(modele);
                 var modelDbConnection = string.Empty;
-                var connexionBdd = modele.GetConnexionBaseDeDonneeModele();
+                var connexionBdd = modele.GetConnexionBaseDeDonneeModele(EnumTypeExecution.Normal);
                 if (connexionBdd != null)
                 {
                     modelDbConnection = connexionBdd.Identifiant;
@@ -890,7 +890,7 @@ namespace MyBuilder.Engine.Processus
             RecuperateurValeurs recuperateur)
         {
             // Zoom uses its own Zoom audit and ignores the injected one.
-            using (_cache = new TableauCreationHandler(report, _maxAllowedMemory, new Audit(EnumExecutionTypeAudit.Zoom)))
+            using (_cache = new TableauCreationHandler(report, _maxAllowedMemory, new Audit(EnumExecutionTypeAudit.BuilderZoom)))
             {
                 // Vide le cache des connexions de la base
                 var retour = await GetConnexionBlocageAsync(new List<ReportBuilder> { report });
