@@ -18,24 +18,33 @@ namespace MyBuilder.Engine.Moteur.Tests
     /// </summary>
     public sealed class ProcessusReportingTests
     {
-        [Fact]
-        public void LesReportsDuClasseurSontLesCommentairesNonMarquesParUnModeleEtLePremierDeChaqueDetail()
+        /// <summary>Le classeur ouvert dans l'Excel en cours, et le nom de sa feuille active.</summary>
+        private static (TableurBase, string) Classeur()
         {
             var excel = new Excel.Application();
             excel.Workbooks.Add();
             MethodesNatives.CLSIDFromProgID("Excel.Application", out var clsid);
             MethodesNatives.RegisterActiveObject(excel, ref clsid);
             TableurXL.Initialiser(false);
-            using var connexion = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.NeRienFaire, false, false);
+            var connexion = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.NeRienFaire, false, false);
             Assert.True(connexion.IsOperationReussie, connexion.MessageErreur);
-            var tableur = connexion.Retour;
-            var feuille = tableur.GetFeuilleActive().Nom;
+            return (connexion.Retour, connexion.Retour.GetFeuilleActive().Nom);
+        }
 
-            var persistance = new MyBuilder.BI.Persistance.Classe.PersistanceReport();
+        private static string CommentaireDeReport()
+        {
             var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(MyBuilder.BI.BI.MyEnum.EnumCategorieReport.ReportBuilder, null, null);
+            return new MyBuilder.BI.Persistance.Classe.PersistanceReport().Enregistrer(new StructureTableau(), report);
+        }
+
+        [Fact]
+        public void LesReportsDuClasseurSontLesCommentairesNonMarquesParUnModeleEtLePremierDeChaqueDetail()
+        {
+            var (tableur, feuille) = Classeur();
+            var persistance = new MyBuilder.BI.Persistance.Classe.PersistanceReport();
             string Commentaire(bool? detail)
             {
-                var groupe = new GroupePersistantDico(report.Cle);
+                var groupe = new GroupePersistantDico("Report");
                 if (detail.HasValue)
                 {
                     groupe.AjouterValeur(true, "TagTypeReportModele");
@@ -44,7 +53,7 @@ namespace MyBuilder.Engine.Moteur.Tests
                 return persistance.GenererCommentaire(groupe);
             }
 
-            tableur.GetRange(feuille, "B2").Commentaire = persistance.Enregistrer(new StructureTableau(), report);
+            tableur.GetRange(feuille, "B2").Commentaire = CommentaireDeReport();
             tableur.GetRange(feuille, "D2").Commentaire = Commentaire(false);
             tableur.GetRange(feuille, "F2").Commentaire = Commentaire(true);
             tableur.GetRange(feuille, "H2").Commentaire = Commentaire(true);
@@ -53,6 +62,22 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             Assert.True(retour.IsOperationReussie, retour.MessageErreur);
             Assert.Equal(new[] { "$B$2", "$F$2" }, retour.Retour.Select(r => r.AdresseAbsolue.Split('!').Last()).OrderBy(a => a));
+        }
+
+        /// <summary>Une cellule que la vérification refuse laisse son erreur ; les autres sont encore examinées.</summary>
+        [Fact]
+        public void UneCelluleEnErreurNArretePasLaRechercheDesAutres()
+        {
+            var (tableur, feuille) = Classeur();
+            tableur.GetRange(feuille, "B2").Commentaire = CommentaireDeReport();
+            tableur.GetRange(feuille, "B5").Commentaire = CommentaireDeReport();
+
+            var retour = ProcessusReporting.GetReportsClasseur(tableur,
+                r => r.AdresseAbsolue.EndsWith("$B$2") ? RetourAvecErreurHelper.CreateAvecErreur(false, "refus") : RetourAvecErreurHelper.Create(true));
+
+            Assert.False(retour.IsOperationReussie);
+            Assert.Equal("refus", Assert.Single(retour.Erreurs).MessageErreur);
+            Assert.EndsWith("$B$5", Assert.Single(retour.Retour).AdresseAbsolue);
         }
     }
 }
