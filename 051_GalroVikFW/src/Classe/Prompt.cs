@@ -76,7 +76,7 @@ namespace GalroVik.FW.Classe
             ShowRetourAvecErreur(new RetourAvecErreur(false, retour.Message, retour.Detail), string.Empty);
         }
 
-        public static void ShowException(Exception ex, bool isAvecPileAppel, string message = null)
+        public static void ShowException(Exception ex, bool isAvecPileAppel = true, string message = null)
         {
             ShowRetourAvecErreur(new RetourAvecErreur(ex, isAvecPileAppel, message), string.Empty);
         }

@@ -20,7 +20,7 @@ namespace MyKernel.BI.Helper
         /// <summary>
         /// Default display form: login shown in parentheses, surname before first name.
         /// </summary>
-        public static string GetNomAffiched(UtilisateurBase u)
+        public static string GetNomAffiched(this UtilisateurBase u)
         {
             return GetNomAffichedModulable(u, true, false);
         }
@@ -28,7 +28,7 @@ namespace MyKernel.BI.Helper
         /// Only Utilisateur and UtilisateurGroupe produce text; a group shows its Nom, and any
         /// other subtype gives an empty string.
         /// </summary>
-        public static string GetNomAffichedModulable(UtilisateurBase u, bool isAfficherLoginUtilisateur, bool isAfficherPrenomEnPremier)
+        public static string GetNomAffichedModulable(this UtilisateurBase u, bool isAfficherLoginUtilisateur, bool isAfficherPrenomEnPremier)
         {
             if (u is Utilisateur utilisateur)
             {

@@ -13,7 +13,7 @@ public static class TableurRUI
   /// <summary>
   /// The spreadsheet used to edit Excel sources is fixed and cannot be changed.
   /// </summary>
-  private static readonly EnumTableur _tableurPourSourceExcel = EnumTableur.SourceExcel;
+  private static readonly EnumTableur _tableurPourSourceExcel = EnumTableur.Excel;
 
   #endregion
 

@@ -63,7 +63,7 @@ public sealed class ItemProjetComparer : IComparer<ItemProjetBase>
 
     // Between different types, only folders come before others; any other type difference returns
     // 1, which is not symmetric.
-    if (x.ItemProjetType == EnumItemProjetType.Repertoire)
+    if (x.ItemProjetType == EnumItemProjetType.Dossier)
     {
       return -1;
     }

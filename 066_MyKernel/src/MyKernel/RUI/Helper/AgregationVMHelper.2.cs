@@ -10,7 +10,7 @@ namespace MyKernel.RUI.Helper;
 /// <summary>
 ///     The aggregation vm helper class.
 /// </summary>
-public static class AgregationVMHelper {
+public static partial class AgregationVMHelper {
     #region IEnumerable
 
     /// <summary>

@@ -7,7 +7,7 @@ using System.Collections.ObjectModel;
 
 namespace MyKernel.RUI.Helper
 {
-    public static class AgregationVMHelper
+    public static partial class AgregationVMHelper
     {
         static readonly Dictionary<Tuple<EnumQualification, EnumChamp, bool, bool, bool>, ObservableCollection<NommableValeurTraduisibleVM<EnumAgregation>>> AgregationCache;
 

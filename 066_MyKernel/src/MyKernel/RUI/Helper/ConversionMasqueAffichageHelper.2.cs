@@ -12,7 +12,7 @@ namespace MyKernel.RUI.Helper;
 /// Lists the format categories, decimal counts and currencies a format picker offers. An empty
 /// sequence means the choice does not apply.
 /// </summary>
-public static class ConversionMasqueAffichageHelper {
+public static partial class ConversionMasqueAffichageHelper {
     #region 方法
 
     /// <summary>

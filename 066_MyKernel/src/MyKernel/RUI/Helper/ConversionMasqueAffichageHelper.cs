@@ -10,7 +10,7 @@ using MyKernel.RUI.VueModele.MyEnum;
 
 namespace MyKernel.RUI.Helper;
 
-public static class ConversionMasqueAffichageHelper
+public static partial class ConversionMasqueAffichageHelper
 {
     #region Méthodes Publiques
 

@@ -29,7 +29,7 @@ namespace MyKernel.RUI.VueModele
         /// Log view for one log type; history loads once at construction and again on each
         /// MettreAJourJournal call.
         /// </summary>
-        public bool IsLogEtl => TypeLog == EnumTypeLog.Etl;
+        public bool IsLogEtl => TypeLog == EnumTypeLog.ETL;
 		public SelecteurUnique<LogHistoriqueLancementVM> SelecteurHistorique => _selecteurHistorique;
 
 		public ObservableCollection<LogHistoriqueLancementVM> HistoriqueLancements => _historiqueLancements;

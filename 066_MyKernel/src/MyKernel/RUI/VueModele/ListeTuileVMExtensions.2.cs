@@ -3,7 +3,7 @@ namespace MyKernel.RUI.VueModele
     /// <summary>
     /// Extensions sur les listes de tuiles
     /// </summary>
-    public static class ListeTuileVMExtensions
+    public static partial class ListeTuileVMExtensions
     {
     }
 }

@@ -5,7 +5,7 @@ using MyKernel.RUI.VueModele.Interface;
 
 namespace MyKernel.RUI.VueModele;
 
-public static class ListeTuileVMExtensions
+public static partial class ListeTuileVMExtensions
 {
     /// <summary>
     /// Wraps each business item in a tile, giving its view model the list's single selector so that

@@ -30,7 +30,7 @@ using MyTranslation.FW;
 
 namespace MyKernel.RUI.VueModele;
 
-public sealed class PartageItemDC : ProprieteVueModeleDCBase
+public sealed partial class PartageItemDC : ProprieteVueModeleDCBase
 {
     private readonly Projet projet;
     private readonly IAccesVM accesVM;

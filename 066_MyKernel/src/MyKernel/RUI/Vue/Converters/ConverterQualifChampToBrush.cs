@@ -39,7 +39,7 @@ public sealed class ConverterQualifChampToBrush:IValueConverter
             switch (enumeration)
             {
                 // ReSharper disable ArrangeStaticMemberQualifier
-                case EnumQualification.DimensionAnalyse:
+                case EnumQualification.Dimension:
                     return CouleursItemsHelper.ModeleTpsReelOuDimensionAnalyse;
                 case EnumQualification.Indicateur:
                     return CouleursItemsHelper.ModeleAutoOuIndicateur;

@@ -40,10 +40,10 @@ public sealed class ConverterToolTipAccesPublic:IValueConverter
                 return null;
             case EnumDroit.Lecture:
                 return toolTipString + Traduction.rs_AccesPublicEnLecture.ToLower();
-            case EnumDroit.Ecriture:
+            case EnumDroit.Modification:
                 return toolTipString + Traduction.rs_AccesPublicEnModification.ToLower();
             // An administration right gets no tooltip, just like no right.
-            case EnumDroit.Administration:
+            case EnumDroit.Proprietaire:
                 return null;
             default:
                 throw new ArgumentOutOfRangeException();

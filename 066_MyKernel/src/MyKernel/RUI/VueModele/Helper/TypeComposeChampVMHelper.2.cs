@@ -5,7 +5,7 @@ namespace MyKernel.RUI.VueModele.Helper
     /// <summary>
     /// Helper des types de composé
     /// </summary>
-    public static class TypeComposeChampVMHelper
+    public static partial class TypeComposeChampVMHelper
     {
         /// <summary>
         /// Enumere les différents champs de type composé

@@ -9,7 +9,7 @@ namespace MyKernel.RUI.VueModele.Helper;
 /// Maps each compound field type of the view-model to its label and to and from the business field
 /// types, where location shares the text business type.
 /// </summary>
-public static class TypeComposeChampVMHelper
+public static partial class TypeComposeChampVMHelper
 {
     #region Methode
 

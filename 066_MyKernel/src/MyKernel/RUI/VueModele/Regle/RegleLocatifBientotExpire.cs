@@ -17,7 +17,7 @@ namespace MyKernel.RUI.VueModele.Regle
         {
             // IsRespected and Description are never reset here. Once the licence is flagged, the
             // rule stays failed even after its state changes.
-            if (_ItemLicenceLocative.EtatLicence == EnumErreurLicenceLocatives.EXPIRATION_BIENTOT)
+            if (_ItemLicenceLocative.EtatLicence == EnumErreurLicenceLocatives.LocationMoins7Jours)
             {
                 IsRespected = false;
 
