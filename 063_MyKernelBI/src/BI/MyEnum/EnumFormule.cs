@@ -330,5 +330,7 @@ namespace MyKernel.BI.BI.MyEnum
         CodePostalVille,
         CommuneByCodePostal,
         #endregion
+        // An SQL query inlaid in a formula (the formula editor shows its parameters as pairs)
+        IncrustationSqlRequeteSql,
     }
 }

@@ -45,7 +45,7 @@ public static partial class FormuleBIHelper
     /// GetTexteFormuleLangue1 and Excel uses GetTexteFormuleLangue2. Any other value throws
     /// ArgumentOutOfRangeException.
     /// </summary>
-    public static string[] GetTexteFormule(EnumFormule formule, EnumLangue langue)
+    public static string[] GetTexteFormule(this EnumFormule formule, EnumLangue langue)
     {
         return langue switch
                {
