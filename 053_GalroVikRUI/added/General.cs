@@ -7,5 +7,8 @@ namespace GalroVik.RUI.Resource
   {
     /// <summary>Line break between the lines of a message.</summary>
     public static readonly string RetourLigne = Environment.NewLine;
+
+    /// <summary>Prefix of a property's getter method name.</summary>
+    public const string Get = "get_";
   }
 }

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using GalroVik.RUI.VueModele.Interface;
 using MyCore.FW.Helper;
 using GalroVik.FW.Enum;
+using GalroVik.RUI.Resource;
 
 namespace MyKernel.RUI.VueModele
 {
