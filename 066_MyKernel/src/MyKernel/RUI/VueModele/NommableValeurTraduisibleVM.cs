@@ -18,5 +18,12 @@ namespace MyKernel.RUI.VueModele
         {
             TraductionManager.Add(this);
         }
+
+        /// <summary>
+        /// A value shown under its own text (its ToString, in the current language).
+        /// </summary>
+        public NommableValeurTraduisibleVM(T valeur) : this(valeur, v => v?.ToString())
+        {
+        }
     }
 }
