@@ -6,6 +6,7 @@ using GalroVik.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.VueModele.MyEnum;
 using MyKernel.RUI.VueModele.Regle;
+using MyKernel.RUI.VueModele.Helper;
 
 namespace MyKernel.RUI.VueModele
 {

@@ -4,7 +4,6 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.Commun.BIToFOM.Helper;
 using MyKernel.RPC.Class;
-using MyKernel.RUI.VueModele.Action;
 using MyKernel.RUI.VueModele.Resource;
 
 namespace MyKernel.RUI.VueModele.Helper

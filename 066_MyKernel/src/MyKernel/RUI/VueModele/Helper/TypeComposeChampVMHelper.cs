@@ -64,30 +64,30 @@ public static partial class TypeComposeChampVMHelper
         switch (typeCompose)
         {
             case EnumTypeComposeChampVM.Texte:
-                return EnumChamp.ChampTexteBI;
+                return EnumChamp.Texte;
 
             case EnumTypeComposeChampVM.Booleen:
-                return EnumChamp.ChampCaseCocherBI;
+                return EnumChamp.Booleen;
 
             case EnumTypeComposeChampVM.Entier:
-                return EnumChamp.ChampEntierBI;
+                return EnumChamp.Entier;
 
             case EnumTypeComposeChampVM.Decimal:
-                return EnumChamp.ChampDecimalBI;
+                return EnumChamp.Decimal;
 
             case EnumTypeComposeChampVM.Date:
-                return EnumChamp.ChampDateBI;
+                return EnumChamp.Date;
 
             case EnumTypeComposeChampVM.Heure:
-                return EnumChamp.ChampHeureBI;
+                return EnumChamp.Heure;
 
             case EnumTypeComposeChampVM.DateHeure:
-                return EnumChamp.ChampDateHeureBI;
+                return EnumChamp.DateHeure;
 
             // Location is stored as a plain text field; what marks it as a location lives outside
             // the field type.
             case EnumTypeComposeChampVM.Localisation:
-                return EnumChamp.ChampTexteBI;
+                return EnumChamp.Texte;
 
             default:
                 throw new InterneException(TextLookup.Id(1998374106));
@@ -105,27 +105,27 @@ public static partial class TypeComposeChampVMHelper
         // or location fields turn into plain text.
         switch (typeChamp)
         {
-            case EnumChamp.ChampTexteBI:
+            case EnumChamp.Texte:
                 if (geoloc == EnumGeolocalisation.Aucune)
                     return EnumTypeComposeChampVM.Texte;
                 return EnumTypeComposeChampVM.Localisation;
 
-            case EnumChamp.ChampCaseCocherBI:
+            case EnumChamp.Booleen:
                 return EnumTypeComposeChampVM.Booleen;
 
-            case EnumChamp.ChampEntierBI:
+            case EnumChamp.Entier:
                 return EnumTypeComposeChampVM.Entier;
 
-            case EnumChamp.ChampDecimalBI:
+            case EnumChamp.Decimal:
                 return EnumTypeComposeChampVM.Decimal;
 
-            case EnumChamp.ChampDateBI:
+            case EnumChamp.Date:
                 return EnumTypeComposeChampVM.Date;
 
-            case EnumChamp.ChampHeureBI:
+            case EnumChamp.Heure:
                 return EnumTypeComposeChampVM.Heure;
 
-            case EnumChamp.ChampDateHeureBI:
+            case EnumChamp.DateHeure:
                 return EnumTypeComposeChampVM.DateHeure;
 
             // Business types with no compound equivalent land here and throw, so only the seven
