@@ -18,10 +18,10 @@ namespace GalroVik.FW.Helper
 
         public EnumJournalDiagnostic TypeJournal { get; }
 
-        public bool IsActived { get; }
+        public bool IsActived { get; set; }
 
-        public int TailleJournal { get; }
+        public int TailleJournal { get; set; }
 
-        public DateTime DateDeFin { get; }
+        public DateTime DateDeFin { get; set; }
     }
 }
