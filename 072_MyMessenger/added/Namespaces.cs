@@ -39,3 +39,5 @@ namespace MyMessenger.RUI.VueModele.SearchFilterTree.Interface { }
 namespace MyTableur.FW.BI.Data { }
 namespace MyTableur.FW.RUI.Vue { }
 namespace MyTableur.FW.RUI.VueModele { }
+namespace MyTableur.FW.RUI.VueModele.MyEnum { }
+namespace MyTableur.FW.BI.Data.Classe { }

@@ -1,6 +1,7 @@
 using MyKernel.BI.Securite.Classe;
+using MyKernel.BI.BI.Classe;
 
-namespace MyKernel.BI.BI.Classe
+namespace MyKernel.BI.Securite.Classe
 {
     /// <summary>
     /// Un utilisateur ou un groupe désigné par un élément du projet (destinataire d'une diffusion), avec le niveau
