@@ -120,7 +120,7 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             theme.Charger(oldTheme);
             var servicePersistanceMySystemFichierBase = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirServicePersistanceMySystemServeur();
             var retour = await servicePersistanceMySystemFichierBase.EnregistrerPalettesProjet(oldPalettes, oldTheme, jeton);
-            var retourProjet = ProjectServerCache.ChargerProjetServeur(jeton.NomProjet);
+            var retourProjet = ProjectServerCache.GetProjet(jeton.NomProjet);
             if (!retourProjet.TryGetRetour(out var projet))
                 return retourProjet.ToProto();
             projet.OnEnregistrerPalettesProjet(palettes, theme, servicePersistanceMySystemFichierBase);
@@ -145,6 +145,7 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return new RetourAvecErreur<GroupePersistantBinaire>(ex).ToProto();
         }
     }
+#if DOUBLON
     public override async Task<RetourAvecErreurProto> LogUndoRedo(LogUndoRedoRequest request, ServerCallContext context)
     {
         try
@@ -169,6 +170,8 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return await Task.Run(() => new RetourAvecErreur(ex).ToProto());
         }
     }
+#endif
+#if DOUBLON
     public override async Task<RetourAvecErreurProto> TesterAlerte(TesterAlerteRequest request, ServerCallContext context)
     {
         try
@@ -192,4 +195,5 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return await new RetourAvecErreur(ex).ToProtoAsync();
         }
     }
+#endif
 }

@@ -144,7 +144,7 @@ namespace MyServer.RPC
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
                 CallBackPersistanceHandler servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context));
                 
-                RetourAvecErreur<ProjetServeur> retourProjet = ProjectServerCache.GetProjetParNom(request.Jeton.NomProjet);
+                RetourAvecErreur<ProjetServeur> retourProjet = ProjectServerCache.GetProjet(request.Jeton.NomProjet);
                 if (RetourAvecErreurHelper.TryGetRetour<ProjetServeur>(retourProjet, out ProjetServeur projet) == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retourProjet));
 
                 GestionUtilisateurs gestionUtilisateurs = new GestionUtilisateurs(projet);

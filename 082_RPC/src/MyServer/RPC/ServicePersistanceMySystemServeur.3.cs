@@ -23,7 +23,7 @@ namespace MyServer.RPC
     /// server-side error. The persistence session is looked up per call from the key that
     /// MyGrpcHelper.GetCleSession reads off the call context.
     /// </summary>
-    public sealed class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
+    public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
         public override Task<RetourAvecErreurProto> EnregistrerTableCorrespondance(EnregistrerTableCorrespondanceRequest request, ServerCallContext context)
         {
@@ -31,7 +31,7 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
                 Jeton jeton = request.Jeton.ToJeton();
-                RetourAvecErreur<ProjetServeur> projetRetour = ProjectServerCache.ObtenirProjetAuNomDe(jeton.NomProjet);
+                RetourAvecErreur<ProjetServeur> projetRetour = ProjectServerCache.GetProjet(jeton.NomProjet);
                 // If the project cannot be resolved from the token's project name, its error is
                 // returned as is. Nothing is saved and no other user is notified.
                 if (!projetRetour.TryGetRetour(out ProjetServeur projet))

@@ -196,6 +196,7 @@ namespace MyServer.RPC
             }
         }
 
+#if DOUBLON
         /// <summary>
         /// This method has no try/catch, unlike the others. Any engine or session exception reaches
         /// gRPC as a failed call, not as an error inside the returned proto.
@@ -207,7 +208,9 @@ namespace MyServer.RPC
             var retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().GetHistoriqueLancementFromLogAsync(request.IsAvecDesactive, request.IsTestEnregistrementLigneCommande, request.DateTimeFin?.ToDateTime());
             return retour.ToProto();
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// Like the launch history call, this method does not catch exceptions, so failures surface
         /// as RPC errors.
@@ -217,7 +220,9 @@ namespace MyServer.RPC
             var retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().GetHistoriqueLancementProgrammationFromLogAsync();
             return retour.ToProto();
         }
+#endif
 
+#if DOUBLON
         /// <summary>
         /// This method does not catch exceptions either, so failures surface as RPC errors.
         /// </summary>
@@ -228,6 +233,7 @@ namespace MyServer.RPC
             var retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().GetDetailsFromLogAsync(request.TypeLog?.ToEnum(), request.IdLog);
             return retour.ToProto();
         }
+#endif
 
         public override Task<GetImpactEtDependanceItemsImpactedResponse> GetImpactEtDependanceItemsImpacted(GetImpactEtDependanceItemsImpactedRequest request, ServerCallContext context)
         {

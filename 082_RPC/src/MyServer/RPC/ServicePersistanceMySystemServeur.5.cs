@@ -191,7 +191,7 @@ namespace MyServer.RPC
                 var groupeAEnregistrer = request.Groupe.ToGroupePersistantBinaire();
                 var sessionServeur = MyGrpcHelper.GetCleSession(context).GetSessionServeur();
                 var service = sessionServeur.GetServicePersistance();
-                var projetServeurRetour = ProjectServerCache.GetProjetAvecErreur(sessionServeur.GetJeton().NomProjet);
+                var projetServeurRetour = ProjectServerCache.GetProjet(sessionServeur.GetJeton().NomProjet);
                 if (!projetServeurRetour.TryGetRetour(out var projetServeur))
                 {
                     return Task.FromResult(projetServeurRetour.ToProto());
@@ -263,7 +263,7 @@ namespace MyServer.RPC
             {
                 var sessionServeur = MyGrpcHelper.GetCleSession(context).GetSessionServeur();
                 var service = sessionServeur.GetServicePersistance();
-                var projetServeurRetour = ProjectServerCache.GetProjetAvecErreur(sessionServeur.GetJeton().NomProjet);
+                var projetServeurRetour = ProjectServerCache.GetProjet(sessionServeur.GetJeton().NomProjet);
                 if (!projetServeurRetour.TryGetRetour(out var projetServeur))
                 {
                     return Task.FromResult(projetServeurRetour.ToProto());

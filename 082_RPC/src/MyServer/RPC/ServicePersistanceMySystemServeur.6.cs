@@ -429,6 +429,7 @@ namespace MyServer.RPC
             }
         }
 
+#if DOUBLON
         public override async Task<RetrouverAlertesResponse> RetrouverAlertes(RetrouverAlertesRequest request, ServerCallContext context)
         {
             try
@@ -458,6 +459,7 @@ namespace MyServer.RPC
                 };
             }
         }
+#endif
 
         #endregion
     }

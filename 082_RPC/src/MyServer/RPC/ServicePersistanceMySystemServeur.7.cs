@@ -98,6 +98,7 @@ namespace MyServer.RPC
             return retour;
         }
 
+#if DOUBLON
         public override Task<RetourAvecErreurProto> TesterAlerte(TesterAlerteRequest request, ServerCallContext context)
         {
             string nomProjetDistant = request.NomProjetDistant;
@@ -111,6 +112,7 @@ namespace MyServer.RPC
             RetourAvecErreur retour = ProcessReportPath(nomProjetDistant, nomFichier, nomFeuille, adresseCellulesAlerteDistantes, groupe, configMySystem, jeton);
             return Task.FromResult(retour.ToProto());
         }
+#endif
         
         private static RetourAvecErreur ProcessReportPath(string nomProjetDistant, string nomFichier, 
             string nomFeuille, string adresseCellulesAlerteDistantes, GroupePersistantBinaire persistance, 

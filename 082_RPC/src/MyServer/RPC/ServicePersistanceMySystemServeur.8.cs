@@ -265,6 +265,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         }
     }
     
+#if DOUBLON
     /// <summary>
     /// Méthode qui permet de charger un Dashboard
     /// </summary>
@@ -323,6 +324,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             };
         }
     }
+#endif
     
     /// <summary>
     /// Méthode qui permet d'enregistrer un Dashboard distant

@@ -74,7 +74,7 @@ namespace MyServer.RPC
                 {
                     return Task.FromResult(retour.ToProto());
                 }
-                RetourAvecErreur<ProjetServeur> projetLocal= ProjectServerCache.GetProjetParNom(token.NomProjet);
+                RetourAvecErreur<ProjetServeur> projetLocal= ProjectServerCache.GetProjet(token.NomProjet);
                 if (!projetLocal.TryGetRetour(out ProjetServeur projet))
                 {
                     return Task.FromResult(projetLocal.ToProto());
@@ -106,7 +106,7 @@ namespace MyServer.RPC
                 {
                     return Task.FromResult(retour.ToProto());
                 }
-                RetourAvecErreur<ProjetServeur> projetLocal = ProjectServerCache.GetProjetParNom(token.NomProjet);
+                RetourAvecErreur<ProjetServeur> projetLocal = ProjectServerCache.GetProjet(token.NomProjet);
 
 
                 if (!projetLocal.TryGetRetour(out ProjetServeur projet))
@@ -225,6 +225,7 @@ namespace MyServer.RPC
             }
         }
 
+#if DOUBLON
         public override async Task<RetourAvecListErreurProto> ActualiserTokensConnexions(NomProjetProtoRequest request, ServerCallContext context)
         {
             string nomProjet= request.Nom;
@@ -238,6 +239,7 @@ namespace MyServer.RPC
             return retourActualiserConnexions.ToProto();
 
         }
+#endif
 
         public override async Task<RetourAvecErreurProto> VerifierObsolescenceElements(NomProjetProtoRequest request, ServerCallContext context)
         {
@@ -373,12 +375,15 @@ namespace MyServer.RPC
             }
         }
 
+#if DOUBLON
         public override async Task<RetourAvecErreurProto> PurgeLog(Empty request, ServerCallContext context)
         {
             RetourAvecErreur retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().PurgerJournaux(ConstantesPurgeLog.CdeType, ConstantesPurgeLog.UserId, ConstantesPurgeLog.NomLog, ConstantesPurgeLog.HostMachine);
             return retour.ToProto();
         }
+#endif
 
+#if DOUBLON
         public override async Task<RetourAvecErreurProto> EnregistrerPalettesProjet(EnregistrerPalettesProjetProtoRequest request, ServerCallContext context)
         {
             var palettes = request.ListeSerie.Select(x => x.ToSeriePalette()).ToList();
@@ -387,6 +392,7 @@ namespace MyServer.RPC
             RetourAvecErreur retour = await persistance.EnregistrerPalettesProjet(new RequestParam() ,palettes, request.JetonModificateur.ToJeton());
             return retour.ToProto();
         }
+#endif
 
         public override async Task<ChargerPalettesProjetResponse> ChargerPalettesProjet(Empty request, ServerCallContext context)
         {

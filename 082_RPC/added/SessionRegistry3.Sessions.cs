@@ -1,0 +1,144 @@
+using System;
+using System.Linq;
+using GalroVik.FW.Classe;
+using Grpc.Core;
+using MyException.FW.Classe;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Service.Persistance;
+using MyServer.Service;
+using MyTranslation.FW;
+using TelbeZa.RPC;
+using Jeton = MyKernel.BI.Classe.Jeton;
+
+/// <summary>
+/// The project persistence's sessions (one callback handler per client session) and the
+/// project-wide locks that one client holds at a time (ETL management, mapping tables, the
+/// resending of failed messenger e-mails).
+/// </summary>
+internal static partial class SessionRegistry3
+{
+    #region Sessions
+
+    /// <summary>
+    /// Opens the session with its token, configuration and persistence (Initialiser), or gives an
+    /// open session its callback stream (Abonner, which passes no token).
+    /// </summary>
+    internal static RetourAvecErreur EnregistrerSession(CleSession cleSession, Jeton jeton, ConfigurationMySystemLocal configuration,
+        ServicePersistanceMySystemFichierBase servicePersistance, IServerStreamWriter<CallBackResponsePersistanceMySystem> callBack)
+    {
+        lock (verrouSessions)
+        {
+            if (jeton is null && sessions.TryGetValue(cleSession, out var handler))
+            {
+                handler.CallBack = callBack;
+                handler.ResetExpiry();
+                return RetourAvecErreur.OperationReussie;
+            }
+            if (jeton is null)
+                return new RetourAvecErreur(false, Traduction.rs_ErreurSessionServeur);
+            sessions[cleSession] = new CallBackPersistanceHandler(jeton, configuration, servicePersistance, callBack);
+        }
+        return RetourAvecErreur.OperationReussie;
+    }
+
+    internal static CallBackPersistanceHandler GetCallBackHandler(CleSession cleSession)
+    {
+        lock (verrouSessions)
+            return sessions.GetValueOrDefault(cleSession);
+    }
+
+    /// <summary>
+    /// Keeps the session alive for another period.
+    /// </summary>
+    internal static RetourAvecErreur Ping(CleSession cleSession)
+    {
+        var handler = GetCallBackHandler(cleSession);
+        if (handler is null)
+            return new RetourAvecErreur(false, Traduction.rs_ErreurSessionServeur);
+        handler.ResetExpiry();
+        return RetourAvecErreur.OperationReussie;
+    }
+
+    #endregion
+
+    #region Locks
+
+    internal static void VerrouillerGestionETL(Jeton jeton) => Verrouiller(verrouAccesMultiples1, accesMultiples1, jeton);
+
+    internal static void DeverrouillerGestionETL(Jeton jeton) => Deverrouiller(verrouAccesMultiples1, accesMultiples1, jeton);
+
+    internal static (bool, Jeton) IsGestionETLVerrouilled() => IsVerrouille(verrouAccesMultiples1, accesMultiples1);
+
+    internal static void VerrouillerTablesCorrespondances(Jeton jeton) => Verrouiller(verrouAccesMultiples2, accesMultiples2, jeton);
+
+    internal static void DeverrouillerTablesCorrespondances(Jeton jeton) => Deverrouiller(verrouAccesMultiples2, accesMultiples2, jeton);
+
+    internal static (bool, Jeton) IsTablesCorrespondancesVerrouilled() => IsVerrouille(verrouAccesMultiples2, accesMultiples2);
+
+    internal static void VerrouillerEmailSiErreurMessenger(Jeton jeton) => Verrouiller(verrouAccesMultiples3, accesMultiples3, jeton);
+
+    internal static void DeverrouillerEmailSiErreurMessenger(Jeton jeton) => Deverrouiller(verrouAccesMultiples3, accesMultiples3, jeton);
+
+    internal static Tuple<bool, Jeton> HasElementToResend()
+    {
+        var (verrouille, jeton) = IsVerrouille(verrouAccesMultiples3, accesMultiples3);
+        return Tuple.Create(verrouille, jeton);
+    }
+
+    /// <summary>
+    /// The lock goes to the token unless another session holds it.
+    /// </summary>
+    private static void Verrouiller(object verrou, GestionAccesConcurrents acces, Jeton jeton)
+    {
+        lock (verrou)
+        {
+            if (acces.IsUtilised && !EstMemeSession(acces.JetonModificateur, jeton))
+                return;
+            acces.JetonModificateur = jeton;
+            acces.IsUtilised = true;
+        }
+        jetonModifie?.Invoke(null, new GalroVik.FW.Events.EventArgs<Tuple<Jeton, bool>>(Tuple.Create(jeton, true)));
+    }
+
+    /// <summary>
+    /// Only the session that holds the lock releases it.
+    /// </summary>
+    private static void Deverrouiller(object verrou, GestionAccesConcurrents acces, Jeton jeton)
+    {
+        lock (verrou)
+        {
+            if (!acces.IsUtilised || !EstMemeSession(acces.JetonModificateur, jeton))
+                return;
+            acces.JetonModificateur = null;
+            acces.IsUtilised = false;
+        }
+        jetonModifie?.Invoke(null, new GalroVik.FW.Events.EventArgs<Tuple<Jeton, bool>>(Tuple.Create(jeton, false)));
+    }
+
+    private static (bool, Jeton) IsVerrouille(object verrou, GestionAccesConcurrents acces)
+    {
+        lock (verrou)
+            return (acces.IsUtilised, acces.JetonModificateur);
+    }
+
+    private static bool EstMemeSession(Jeton a, Jeton b) => new JetonComparer().Equals(a, b);
+
+    #endregion
+
+    #region Timer
+
+    private static double GetTimerInterval() => TimeSpan.FromSeconds(30).TotalMilliseconds;
+
+    /// <summary>
+    /// Sessions that no ping kept alive are dropped.
+    /// </summary>
+    private static void OnTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
+    {
+        lock (verrouSessions)
+            foreach (var cle in sessions.Where(x => x.Value.IsExpired()).Select(x => x.Key).ToList())
+                sessions.Remove(cle);
+    }
+
+    #endregion
+}
