@@ -79,6 +79,7 @@ app.MapGrpcService<MyServer.RPC.ServiceStreaming.ServiceStreamingServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceRepartition.ServiceRepartitionServeur>();
 app.MapGrpcService<MyServer.RPC.CommentaireReportCache.ServiceCommentaireReportCacheServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
+app.MapGrpcService<MyServer.RPC.ServicePersistanceMySystemServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLEnCoursServeur>();

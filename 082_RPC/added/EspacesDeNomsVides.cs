@@ -22,3 +22,5 @@ namespace MyMessenger.RPC.Client { }
 namespace MyServer.RPC.ServiceExpedition { }
 namespace MyDatabase.Interface.Connexion { }
 namespace MyKernel.BI.Connexion { }
+namespace VelmeRex.Engine { }
+namespace MyCore.FW.Service { }

@@ -28,4 +28,14 @@ internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBa
         _ServicePersistance = servicePersistance;
     }
     #endregion
+
+    #region methods
+    /// <summary>
+    /// The session's persistence; a session opened without one raises an error.
+    /// </summary>
+    public ServicePersistanceMySystemFichierBase GetPersistanceMySystemOuLevee()
+    {
+        return _ServicePersistance ?? throw new InvalidOperationException(MyTranslation.FW.Traduction.rs_ErreurSessionServeur);
+    }
+    #endregion
 }

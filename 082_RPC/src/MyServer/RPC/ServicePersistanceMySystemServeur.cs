@@ -24,6 +24,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
+using ProduitLogiciel = MyIdentity.BI.MyEditeur.MyEnum.EnumProduit;
+using TypeStockageMySystem = MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier;
+using CheminDossierPourPersistance = string;
+using FichierOuDossierOuVide = bool;
 
 namespace MyServer.RPC
 {
@@ -399,6 +403,7 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerModelManagement(EnregistrerModelManagementRequest request, ServerCallContext context)
         {
             try
@@ -425,6 +430,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, true, null).ToProto());
             }
         }
+#endif
 
         public override Task<RetourAvecErreurProto> EnregistrerProjectDictionnaire(EnregistrerProjectDictionnaireRequest request, ServerCallContext context)
         {
