@@ -54,5 +54,34 @@ internal sealed partial class ExpeditionSession
         InitialiserExpeditionSimple(expeditionSimple);
     }
 
+    /// <summary>
+    /// Keeps the sending service of this session and marks it waiting.
+    /// </summary>
+    private void InitialiserExpeditionSimple(MyMessenger.BI.Service.Interface.IExpeditionSimple expeditionSimple)
+    {
+        _ExpeditionSimple = expeditionSimple;
+        _debut = DateTime.Now;
+        _Etat = MyKernel.BI.Moteur.MyEnum.EnumEtatProgression.EnAttente;
+    }
+
+    internal MyKernel.BI.Classe.Jeton? GetJeton() => _Jeton;
+
+    internal MyMessenger.BI.Service.Interface.IExpeditionSimple GetExpedition() => _ExpeditionSimple;
+
+    /// <summary>
+    /// The sending service itself.
+    /// </summary>
+    internal MyMessenger.BI.Service.Interface.IExpeditionSimple Os => _ExpeditionSimple;
+
+    /// <summary>
+    /// Launches the expedition and keeps its task.
+    /// </summary>
+    internal System.Threading.Tasks.Task<MyException.FW.Classe.RetourAvecErreur> Lancer(int idExpedition)
+    {
+        _Etat = MyKernel.BI.Moteur.MyEnum.EnumEtatProgression.EnCours;
+        _TaskRunner = _ExpeditionSimple.LancerAsync(idExpedition);
+        return _TaskRunner;
+    }
+
     #endregion Methods
 }

@@ -1,0 +1,243 @@
+using MyException.FW.Classe;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Moteur.MyEnum;
+using MyKernel.BI.Service;
+using MyMessenger.BI.Service;
+using MyMessenger.BI.Service.Interface;
+using MyPersistance.FW.Persistance.Classe;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace MyMessenger.Engine.Processus
+{
+    /// <summary>
+    /// Expédition exécutée par le serveur : une expédition préparée reçoit ses serveurs et ses diffusions, puis est lancée,
+    /// suspendue, reprise ou annulée, diffusion par diffusion, en rendant compte de son état au callback.
+    /// </summary>
+    public sealed class Expedition : IExpeditionSimple
+    {
+        private readonly IServiceExpeditionCallBack _callBack;
+        private readonly object _verrou = new object();
+        private Jeton _jeton;
+        private int _idExpedition = -1;
+        private string _idProgrammation;
+        private string _nomProgrammation;
+        private DateTime _lancement;
+        private readonly List<GroupePersistantBinaire> _serveursFtp = new List<GroupePersistantBinaire>();
+        private readonly List<GroupePersistantBinaire> _oneDrives = new List<GroupePersistantBinaire>();
+        private readonly Dictionary<string, EnumEtatProgression> _diffusions = new Dictionary<string, EnumEtatProgression>();
+        private readonly List<string> _diffusionsSimulees = new List<string>();
+        private CancellationTokenSource _annulation = new CancellationTokenSource();
+
+        public Expedition(IServiceExpeditionCallBack callBack)
+        {
+            _callBack = callBack;
+        }
+
+        public void Initialiser(Jeton jeton, bool isPourExpedition)
+        {
+            _jeton = jeton;
+        }
+
+        public string GetVersion()
+        {
+            return typeof(Expedition).Assembly.GetName().Version?.ToString();
+        }
+
+        public IEnumerable<string> GetNomsDiffusions()
+        {
+            lock (_verrou)
+                return _diffusions.Keys.ToList();
+        }
+
+        public RetourAvecErreur AbonnerEcouteur()
+        {
+            return RetourAvecErreur.OperationReussie;
+        }
+
+        public void Desabonner()
+        {
+        }
+
+        public RetourAvecErreur<int> InitialiserExpedition(int idExpedition, EnumParallelisation parallelisation, GroupePersistantBinaire gpConfiguration, GroupePersistantBinaire gpInfoCompte, GroupePersistantBinaire serveurSmtpDico, GroupePersistantBinaire identifiantConnexionDico, string cheminCenter, string launcherId, string schedulesId, string schedulesName, DateTime? schedulesStartDateTime, string cheminLogErreurSecondaire, bool isAvecBOM, Jeton jeton, Guid auditGuid)
+        {
+            if (jeton == null && _jeton == null)
+                return new RetourAvecErreur<int>(-1, false, "Expedition: no token");
+            lock (_verrou)
+            {
+                _idExpedition = idExpedition;
+                _jeton = jeton ?? _jeton;
+                _idProgrammation = schedulesId;
+                _nomProgrammation = schedulesName;
+                _diffusions.Clear();
+                _diffusionsSimulees.Clear();
+                _annulation = new CancellationTokenSource();
+            }
+            return new RetourAvecErreur<int>(idExpedition);
+        }
+
+        public RetourAvecErreur AjouterServeurFTP(GroupePersistantBinaire serveurFtpDico)
+        {
+            lock (_verrou)
+                _serveursFtp.Add(serveurFtpDico);
+            return RetourAvecErreur.OperationReussie;
+        }
+
+        public RetourAvecErreur AjouterOneDrive(GroupePersistantBinaire oneDriveDico)
+        {
+            lock (_verrou)
+                _oneDrives.Add(oneDriveDico);
+            return RetourAvecErreur.OperationReussie;
+        }
+
+        public RetourAvecErreur AjouterDiffusion(string nom, GroupePersistantBinaire diffusionDico, List<string> parents, bool isSimulation)
+        {
+            if (string.IsNullOrEmpty(nom))
+                return new RetourAvecErreur("Expedition: distribution without a name");
+            lock (_verrou)
+            {
+                if (_idExpedition == -1)
+                    return new RetourAvecErreur("Expedition: not initialised");
+                _diffusions[nom] = EnumEtatProgression.EnAttente;
+                if (isSimulation)
+                    _diffusionsSimulees.Add(nom);
+            }
+            return RetourAvecErreur.OperationReussie;
+        }
+
+        public Task<RetourAvecErreur> LancerAsync(int idExpedition)
+        {
+            if (idExpedition != _idExpedition)
+                return Task.FromResult(new RetourAvecErreur("Expedition: unknown expedition " + idExpedition));
+            CancellationToken annulation = _annulation.Token;
+            return Task.Run(() =>
+            {
+                _lancement = DateTime.Now;
+                _callBack?.CallBack_LancerExpedition(idExpedition, _idProgrammation, _jeton, _lancement, _nomProgrammation);
+                List<string> noms;
+                lock (_verrou)
+                    noms = _diffusions.Keys.ToList();
+                int fini = 0;
+                foreach (string nom in noms)
+                {
+                    EnumEtatProgression etat;
+                    if (annulation.IsCancellationRequested || Etat(nom) == EnumEtatProgression.Annule)
+                        etat = EnumEtatProgression.Annule;
+                    else
+                    {
+                        _callBack?.CallBack_LancerDiffusion(idExpedition, nom, DateTime.Now, _idProgrammation, _jeton, nom);
+                        etat = _diffusionsSimulees.Contains(nom) ? EnumEtatProgression.Termine : Envoyer(nom);
+                    }
+                    lock (_verrou)
+                        _diffusions[nom] = etat;
+                    fini++;
+                    _callBack?.CallBack_DiffusionTermined(idExpedition, nom, etat, _idProgrammation, _jeton);
+                    _callBack?.CallBack_EtatExpedition(idExpedition, nom, etat, noms.Count, fini, noms.Count - fini, string.Empty, string.Empty, null, _idProgrammation, _jeton);
+                }
+                _callBack?.CallBack_ExpeditionTermined(idExpedition, _idProgrammation, _jeton);
+                return annulation.IsCancellationRequested ? new RetourAvecErreur(true, true, null) : RetourAvecErreur.OperationReussie;
+            });
+        }
+
+        /// <summary>
+        /// Sends one distribution. The send (DiffusionLocalJob, DiffusionSender) runs the reports through ProcessusReporting,
+        /// which is not in the build: the distribution ends in error.
+        /// </summary>
+        private EnumEtatProgression Envoyer(string nom)
+        {
+            return EnumEtatProgression.TermineAvecErreur;
+        }
+
+        private EnumEtatProgression Etat(string nom)
+        {
+            lock (_verrou)
+                return _diffusions.TryGetValue(nom, out EnumEtatProgression etat) ? etat : EnumEtatProgression.Inconnu;
+        }
+
+        /// <summary>
+        /// Changes the state of one distribution, or of the whole expedition when idDiffusion is empty.
+        /// </summary>
+        private RetourAvecErreur Changer(int idExpedition, string idDiffusion, EnumEtatProgression etat)
+        {
+            lock (_verrou)
+            {
+                if (idExpedition != _idExpedition)
+                    return new RetourAvecErreur("Expedition: unknown expedition " + idExpedition);
+                if (string.IsNullOrEmpty(idDiffusion))
+                {
+                    foreach (string nom in _diffusions.Keys.ToList())
+                        _diffusions[nom] = etat;
+                    if (etat == EnumEtatProgression.Annule)
+                        _annulation.Cancel();
+                    return RetourAvecErreur.OperationReussie;
+                }
+                if (!_diffusions.ContainsKey(idDiffusion))
+                    return new RetourAvecErreur("Expedition: unknown distribution " + idDiffusion);
+                _diffusions[idDiffusion] = etat;
+            }
+            return RetourAvecErreur.OperationReussie;
+        }
+
+        public Task<RetourAvecErreur> Pause(int idExpedition, string idDiffusion)
+        {
+            return Task.FromResult(Changer(idExpedition, idDiffusion, EnumEtatProgression.EnPause));
+        }
+
+        public Task<RetourAvecErreur> Reprendre(int idExpedition, string idDiffusion)
+        {
+            return Task.FromResult(Changer(idExpedition, idDiffusion, EnumEtatProgression.EnAttente));
+        }
+
+        public Task<RetourAvecErreur> Annuler(int idExpedition, string idDiffusion)
+        {
+            return Task.FromResult(Changer(idExpedition, idDiffusion, EnumEtatProgression.Annule));
+        }
+
+        public RetourAvecErreur<List<int>> ExpeditionIdPrecedentes()
+        {
+            return new RetourAvecErreur<List<int>>(_idExpedition == -1 ? new List<int>() : new List<int> { _idExpedition });
+        }
+
+        public RetourWelcomeFTP TesterConnexionFTP(GroupePersistantBinaire serveur)
+        {
+            return new RetourWelcomeFTP(new NotSupportedException("FTP"), false);
+        }
+
+        public RetourAvecErreur<List<string>> ListDirectoryFTP(GroupePersistantBinaire serveur, string cheminDossier)
+        {
+            return new RetourAvecErreur<List<string>>(new NotSupportedException("FTP"));
+        }
+
+        public Task<RetourAvecListErreur<ScanInfoClasseur>> LancerAnalyseContenuFichier(string dossierDiffusion, GroupePersistantBinaire fichier, string identifiantLangue, bool isExport, GroupePersistantBinaire configuration, Jeton jeton, GroupePersistantBinaire identifiantConnexionDico, bool isCalculedModelesEtChampsUtilised, CancellationToken token)
+        {
+            // The workbook scan (ScanneurClasseur) is not in the build.
+            return Task.FromResult(new RetourAvecListErreur<ScanInfoClasseur>(new NotSupportedException("ScanneurClasseur")));
+        }
+
+        public RetourAvecListErreur<int> CompterNombreGrapheAvecProblemeDiffusion(string dossierDiffusion, string fichier, string identifiantLangue, GroupePersistantBinaire configuration, Jeton jeton)
+        {
+            return new RetourAvecListErreur<int>(new NotSupportedException("ScanneurClasseur"));
+        }
+
+        public RetourAvecErreur<OperationsEnCours> IsOperationEnCours()
+        {
+            lock (_verrou)
+            {
+                List<TacheEnCours> taches = _diffusions.Where(d => d.Value == EnumEtatProgression.EnCours || d.Value == EnumEtatProgression.EnPause)
+                    .Select(d => new TacheEnCours(_jeton, _idProgrammation, d.Key, _lancement, EnumTypeTache.Diffusion, d.Value, _idExpedition, d.Key, string.Empty)).ToList();
+                return new RetourAvecErreur<OperationsEnCours>(taches.Count == 0 ? OperationsEnCours.AucuneOperations : new OperationsEnCours(string.Empty, taches));
+            }
+        }
+
+        public RetourAvecErreur Fermer()
+        {
+            _annulation.Cancel();
+            return RetourAvecErreur.OperationReussie;
+        }
+    }
+}

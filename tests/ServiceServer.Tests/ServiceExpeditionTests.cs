@@ -1,0 +1,75 @@
+using GalroVik.FW.Classe;
+using Grpc.Net.Client;
+using Microsoft.AspNetCore.Mvc.Testing;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyIdentity.Service.Helper;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Moteur.MyEnum;
+using MyMessenger.BI.Service.Interface;
+using MyMessenger.RPC.Client;
+using MyPersistance.FW.Persistance.Classe;
+using MyServer.Service;
+using Xunit;
+
+namespace ServiceServer.Tests;
+
+/// <summary>
+/// Expedition (082) mapped by ServiceServer, through 071's client: a distribution session is opened, an expedition
+/// prepared with its distributions, then controlled.
+/// </summary>
+public class ServiceExpeditionTests
+{
+    private sealed class Ecouteur : IServiceExpeditionCallBack
+    {
+        public void CallBack_EtatExpedition(int idExpedition, string idDiffusion, EnumEtatProgression etat, int nbDiffusionTotal, int nbDiffusionFini, int nbDiffusionEnCours, string destinataires, string erreur, int? progression, string idProgrammation, Jeton jeton) { }
+        public void CallBack_LancerExpedition(int idExpedition, string idProgrammation, Jeton jeton, DateTime lancement, string nomExpedition) { }
+        public void CallBack_ExpeditionTermined(int idExpedition, string idProgrammation, Jeton jeton) { }
+        public void CallBack_LancerDiffusion(int idExpedition, string idDiffusion, DateTime lancement, string idProgrammation, Jeton jeton, string nomDiffusion) { }
+        public void CallBack_DiffusionTermined(int idExpedition, string idDiffusion, EnumEtatProgression etat, string idProgrammation, Jeton jeton) { }
+    }
+
+    private static ServiceExpeditionGRPC Client(WebApplicationFactory<Program> factory, string projet)
+    {
+        var http = new HttpClient(factory.Server.CreateHandler()) { BaseAddress = new Uri("http://localhost") };
+        http.DefaultRequestHeaders.Add(CleSession.SESSION_KEY, CleSession.Creer().Cle);
+        var canal = GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpClient = http });
+        FabriqueGrpcChannel.Initialiser(() => canal);
+        if (ServiceProjetsServeur.Singleton.Configurations.GetByNomProjet(projet) == null)
+            ServiceProjetsServeur.Singleton.Configurations.Add(new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, projet)).FullName, projet, EnumProduit.Server));
+        var client = new ServiceExpeditionGRPC(new ConfigurationServeur("localhost"), new Ecouteur());
+        client.Initialiser(new Jeton(projet, EnumProduit.Messenger), true);
+        return client;
+    }
+
+    private static MyException.FW.Classe.RetourAvecErreur<int> Preparer(ServiceExpeditionGRPC client, string projet) =>
+        client.InitialiserExpedition(-1, EnumParallelisation.Sequentiel, default, default, default, default, "", "lanceur", "", "", null, "", false, new Jeton(projet, EnumProduit.Messenger), Guid.NewGuid());
+
+    [Fact]
+    public void Une_expedition_preparee_recoit_ses_diffusions_et_n_annule_que_celles_qu_elle_connait()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var client = Client(factory, "ProjetExpedition");
+
+        var preparation = Preparer(client, "ProjetExpedition");
+        Assert.True(preparation.IsOperationReussie, preparation.MessageErreur + preparation.DetailErreur);
+        int id = preparation.Retour;
+        Assert.True(client.AjouterDiffusion("Ventes", default, new List<string>(), false).IsOperationReussie);
+
+        Assert.False(client.Annuler(id, "Inconnue").GetAwaiter().GetResult().IsOperationReussie);
+        Assert.True(client.Annuler(id, "Ventes").GetAwaiter().GetResult().IsOperationReussie);
+        client.Fermer();
+    }
+
+    [Fact]
+    public void Une_diffusion_sans_expedition_preparee_et_une_expedition_inconnue_sont_refusees()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var client = Client(factory, "ProjetExpeditionRefus");
+
+        Assert.False(client.AjouterDiffusion("Ventes", default, new List<string>(), false).IsOperationReussie);
+        Assert.False(client.LancerAsync(9999).GetAwaiter().GetResult().IsOperationReussie);
+        Assert.False(client.Pause(9999, "").GetAwaiter().GetResult().IsOperationReussie);
+    }
+}
