@@ -63,6 +63,19 @@ public class ServiceExpeditionTests
     }
 
     [Fact]
+    public void Une_expedition_lancee_se_termine_et_rejoint_les_expeditions_precedentes()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var client = Client(factory, "ProjetExpeditionLancee");
+        int id = Preparer(client, "ProjetExpeditionLancee").Retour;
+        client.AjouterDiffusion("Essai", default, new List<string>(), true);
+
+        Assert.True(client.LancerAsync(id).GetAwaiter().GetResult().IsOperationReussie);
+        Assert.Contains(id, client.ExpeditionIdPrecedentes().Retour);
+        Assert.False(client.Annuler(id, "Essai").GetAwaiter().GetResult().IsOperationReussie);
+    }
+
+    [Fact]
     public void Une_diffusion_sans_expedition_preparee_et_une_expedition_inconnue_sont_refusees()
     {
         using var factory = ServeurDeTest.Creer();
