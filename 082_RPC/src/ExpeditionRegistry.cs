@@ -337,4 +337,31 @@ internal static partial class ExpeditionRegistry
             }
         });
     }
+
+    internal static Task<RetourAvecErreur> SuspendreExpeditionAsync(int idExpedition, string idDiffusion, Jeton? jeton) => Pause(idExpedition, idDiffusion, jeton);
+
+    internal static Task<RetourAvecErreur> AnnulerExpeditionAsync(int idExpedition, string idDiffusion, Jeton? jeton) => Annuler(idExpedition, idDiffusion, jeton);
+
+    internal static void NotifierFinExpedition(int idExpedition, string idProgrammation, Jeton jeton) => NotifierExpeditionTerminee(idExpedition, idProgrammation, jeton);
+
+    internal static void SupprimerExpedition(int idExpedition) => RetirerExpedition(idExpedition);
+
+    internal static OperationsEnCours GetOperationsEnCours(int idDemandeur) => IsOperationsEnCours(idDemandeur);
+
+    /// <summary>
+    /// Cancels every running expedition.
+    /// </summary>
+    internal static RetourAvecErreur ArreterOperations()
+    {
+        List<int> ids;
+        lock (verrouExpeditions)
+            ids = expeditions.Keys.ToList();
+        foreach (int id in ids)
+        {
+            RetourAvecErreur retour = Annuler(id, string.Empty, null).Result;
+            if (!retour.IsOperationReussie)
+                return retour;
+        }
+        return RetourAvecErreur.OperationReussie;
+    }
 }
