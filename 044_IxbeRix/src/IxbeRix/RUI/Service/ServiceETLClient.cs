@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using MyException.FW.Classe;
 
 using MyKernel.Engine.Moteur.Classe;
-using MyKernel.Engine.Moteur.MyEnum;
 using MyKernel.BI.Service;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
@@ -106,7 +105,7 @@ namespace IxbeRix.RUI.Service
             EnumParallelisation parallelisation, string nomConfiguration, GroupePersistantBinaire gpConfiguration,
             string launcherId, string launcherName, string launcherMachine, string programId, string programName,
             string schedulesId, string schedulesName, DateTime? schedulesStartDateTime, string cheminLogErreurSecondaire,
-            EnumProduit produit, bool isAvecBOM, bool isSimulation, int nbLigneALire, GroupePersistantBinaire gpIdentifiantConnexion,
+            EnumProduit produit, bool isAvecBOM, bool isSimulation, int nbLigneALire, GroupePersistantBinaire? gpIdentifiantConnexion,
             bool isCreerTablesAVide, string dossierDestinationServeur)
         {
             // Arguments are passed through unchanged and in the same order.
