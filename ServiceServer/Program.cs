@@ -82,6 +82,7 @@ app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLEnCoursServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceProgrammation.ServiceProgrammationServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceExtension.ServiceExtensionManagerACyviVan>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurSQLServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurTextServeur>();

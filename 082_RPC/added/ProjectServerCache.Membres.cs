@@ -26,7 +26,7 @@ internal static partial class ProjectServerCache
     /// <summary>
     /// The server's project manager, read from the server's data folder on first use.
     /// </summary>
-    private static ManagerProjetServer Manager
+    internal static ManagerProjetServer Manager
     {
         get
         {

@@ -8,6 +8,9 @@ using MyKernel.BI.Classe;
 using MyKernel.BI.Service.Interface;
 using MyKernel.RPC.Client;
 using TelbeZa.RPC;
+using MyException.FW.Classe;
+using MyKernel.BI.Moteur.MyEnum;
+using MyKernel.BI.Service;
 
 // Written from the calls of ServiceCreationTableauServeur and TableauSessionManager.CreerTableauAsync: a session
 // subscribes its callback stream (Abonner), then initialises its table creation, which each later call of the
@@ -86,5 +89,31 @@ internal static partial class SecondaryServerPool
                 .ToList();
             return disponibles.Count == 0 ? (true, null!, null!) : (false, disponibles[0].client, disponibles[0].serveur);
         }
+    }
+}
+
+internal static partial class TableauSessionManager
+{
+    /// <summary>The report creations of the open sessions.</summary>
+    internal static OperationsEnCours IsOperationsEnCours()
+    {
+        List<TacheEnCours> taches = sessions.Values.Where(contexte => contexte.Jeton != null)
+            .Select(contexte => new TacheEnCours(contexte.Jeton, string.Empty, contexte.Jeton.NomProjet, dernieresActivites.TryGetValue(contexte.Jeton, out DateTime date) ? date : DateTime.MinValue, EnumTypeTache.CreationTableau, EnumEtatProgression.EnCours, -1, null, null))
+            .ToList();
+        return taches.Count == 0 ? OperationsEnCours.AucuneOperations : new OperationsEnCours(string.Empty, taches);
+    }
+
+    /// <summary>The creation of the report's token is dropped and its caller told of the cancellation.</summary>
+    internal static Task<RetourAvecErreur> AnnulerReport(Jeton jeton, Jeton jetonAnnulation)
+    {
+        foreach (KeyValuePair<CleSession, TableauCreationContext> session in sessions.Where(item => Equals(item.Value.Jeton, jeton)).ToList())
+        {
+            if (sessions.TryRemove(session.Key, out TableauCreationContext? contexte))
+            {
+                contexte.CallBack?.CallBack_AnnulationCreation(jetonAnnulation);
+            }
+        }
+
+        return Task.FromResult(RetourAvecErreur.OperationReussie);
     }
 }

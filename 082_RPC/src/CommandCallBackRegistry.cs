@@ -28,4 +28,15 @@ static class CommandCallBackRegistry
     private static readonly List<WeakReference<IServiceCommandeCallBack>> _ServiceCommandeCallBacks = new List<WeakReference<IServiceCommandeCallBack>>();
 
     #endregion fields
+
+    /// <summary>The commands running on this server.</summary>
+    internal static MyKernel.BI.Service.OperationsEnCours IsOperationsEnCours()
+    {
+        List<MyKernel.BI.Service.TacheEnCours> taches;
+        lock (_ServiceCPUCommandesLocalLockInstance)
+        {
+            taches = _ServiceCPUCommandesLocal.Select(item => new MyKernel.BI.Service.TacheEnCours(item.Value.Jeton, item.Value.IdProg, item.Key.Nom, item.Value.Lancement, MyKernel.BI.Service.EnumTypeTache.Commande, MyKernel.BI.Moteur.MyEnum.EnumEtatProgression.EnCours, -1, item.Key.Identifiant, item.Key.Identifiant)).ToList();
+        }
+        return taches.Count == 0 ? MyKernel.BI.Service.OperationsEnCours.AucuneOperations : new MyKernel.BI.Service.OperationsEnCours(string.Empty, taches);
+    }
 }

@@ -49,5 +49,7 @@ internal sealed partial class EtlCallBackWriter : CallBackWriter<CallBackRespons
         this._Jeton = jeton;
         _disponibilite = disponibilite;
     }
+
+    internal Jeton GetJeton() => _Jeton;
     #endregion
 }

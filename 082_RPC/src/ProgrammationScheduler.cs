@@ -41,7 +41,7 @@ internal static partial class ProgrammationScheduler
     #region Programmation Serveur
     private static System.Timers.Timer _serveurProgrammation;
     private static System.Timers.Timer _serveurSurveillance;
-    private static ManagerProjetServer _managerProjet;
+    private static ManagerProjetServer _managerProjet => ProjectServerCache.Manager;
     private static int _nombreLignesLues;
     private static int _nombreLignesInserees;
     private static int _nombreLignesRejetees;
@@ -80,8 +80,8 @@ internal static partial class ProgrammationScheduler
         // The trees can hold the same model more than once and can have nodes without a model.
         // Dropping the empty nodes and collecting into a set means each model runs once.
         IEnumerable<Modele> modelesAExecuter = ArbreModeleHelper.EnumererDistinctArbreModele(arbres, null)
-            .Where(arbre => arbre.Modele != null)
-            .Select(arbre => arbre.Modele)
+            .Where(arbre => arbre.ModeleETL != null)
+            .Select(arbre => (Modele)arbre.ModeleETL)
             .ToHashSet();
         chrono.Stop();
         EnumLogHelper.Ecrire(EnumJournalDiagnostic.Performance, chrono, () => $"Sélection des modèles pour {programme.Nom}.");
@@ -128,7 +128,7 @@ internal static partial class ProgrammationScheduler
         if (source == null)
         {
             // An unknown project name gives a failure result instead of an exception.
-            return new RetourAvecErreur(false, BinaryStreamState.GetString(2084180380) + projetNom + BinaryStreamState.GetString(2084180396), null, false, null);
+            return new RetourAvecErreur(false, BinaryStreamState.auh(2084180380) + projetNom + BinaryStreamState.auh(2084180396), null, false, null);
         }
 
         RetourAvecErreur<ProjetAdministrator> retourAdmin = GetAdministration(source, false);
@@ -161,7 +161,7 @@ internal static partial class ProgrammationScheduler
         SourceProjetServeur source = NomHelper.GetByNomOrDefault(_managerProjet.Sources, projetNom);
         if (source == null)
         {
-            return new RetourAvecErreur(false, BinaryStreamState.GetString(2084180380) + projetNom + BinaryStreamState.GetString(2084180396), null, false, null);
+            return new RetourAvecErreur(false, BinaryStreamState.auh(2084180380) + projetNom + BinaryStreamState.auh(2084180396), null, false, null);
         }
 
         RetourAvecErreur<ProjetAdministrator> retourAdmin = GetAdministration(source, false);
@@ -174,6 +174,7 @@ internal static partial class ProgrammationScheduler
         return RetourAvecErreur.OperationReussie;
     }
 
+#if EXPEDITION
     /// <summary>
     /// Sets up a single delivery as its own expedition. The expedition is created and initialized
     /// first, and the FTP server or drive and then the delivery are attached before it is started.
@@ -223,13 +224,18 @@ internal static partial class ProgrammationScheduler
         expedition.AjouterDiffusion(diffusion.Nom, EnregistrableHelper.Enregistrer(diffusion, EnumEnregistrerArgs.Complet), parents, false);
         return await ExpeditionRegistry.LancerExpeditionAsync(retourExpedition.Retour, session);
     }
+#endif
 
     /// <summary>
     /// Dispatches on the concrete programme type. A type that no case matches counts as success. An
     /// exception is logged and turned into a failed result, so it never breaks the loop of the
     /// caller.
     /// </summary>
-    private static async Task<RetourAvecErreur> ExecuterProgrammableAsync(IProgrammable programmable, SourceProjetServeur source, ProjetAdministrator projet, EtlServiceProxy engine, ExpeditionServiceProxy expedition, string nom, ControleProgrammation controle, Guid guid, CleSession session)
+    private static async Task<RetourAvecErreur> ExecuterProgrammableAsync(IProgrammable programmable, SourceProjetServeur source, ProjetAdministrator projet, EtlServiceProxy engine,
+#if EXPEDITION
+        ExpeditionServiceProxy expedition,
+#endif
+        string nom, ControleProgrammation controle, Guid guid, CleSession session)
     {
         RetourAvecErreur resultat = RetourAvecErreur.OperationReussie;
         try
@@ -239,9 +245,11 @@ internal static partial class ProgrammationScheduler
                 case ProgrammeEtl programme:
                     resultat = await LancerProgrammeEtlAsync(source, projet, programme, engine, controle.Programmation, nom, controle.Start, controle.Jeton, controle);
                     break;
+#if EXPEDITION
                 case DiffusionLocal diffusion:
                     resultat = await LancerDiffusionAsync(projet, diffusion, expedition, controle.Programmation, nom, controle.Start, controle.Jeton, controle, guid, session);
                     break;
+#endif
                 case LigneCommande commande:
                     resultat = LancerCommande(source, projet, commande, controle.Programmation, nom, controle.Start, controle.Jeton);
                     break;
@@ -307,22 +315,30 @@ internal static partial class ProgrammationScheduler
                     // Only their sessions are removed after each step, while the session key and
                     // the guid stay shared for the whole planning.
                     EtlServiceProxy engine = new EtlServiceProxy(session, etlCallback);
+#if EXPEDITION
                     ExpeditionServiceProxy expedition = new ExpeditionServiceProxy(session, expeditionCallback);
+#endif
                     // The &= makes one failed programme mark the whole planning as failed, even if
                     // later programmes succeed.
-                    isSucces &= (await ExecuterProgrammableAsync(programmable, source, projet, engine, expedition, nom, controle, guid, session)).IsOperationReussie;
+                    isSucces &= (await ExecuterProgrammableAsync(programmable, source, projet, engine,
+#if EXPEDITION
+                        expedition,
+#endif
+                        nom, controle, guid, session)).IsOperationReussie;
                     chronoProgramme.Stop();
                     EnumLogHelper.Ecrire(EnumJournalDiagnostic.Performance, chronoProgramme, () => $"TimerGestionProgrammation fin de {programmable.Nom} : {isSucces}.");
                     // A pending stop request, or a failure while IsArretSiErreur is set, ends the
                     // loop. Because this happens before the session cleanup below, the sessions of
                     // the last programme are not removed on that path.
-                    if (controle.Etat == EnumEtatProgression.EnAttenteArret || !isSucces && controle.Programmation.IsArretSiErreur)
+                    if (controle.Etat == EnumEtatProgression.EnAttente || !isSucces && controle.Programmation.IsArretSiErreur)
                     {
                         break;
                     }
 
                     engine.SupprimerSession();
+#if EXPEDITION
                     ExpeditionRegistry.SupprimerSession(session);
+#endif
                 }
             }
 
@@ -440,7 +456,7 @@ internal static partial class ProgrammationScheduler
     /// </summary>
     private static async void LancerProgrammationServeur(ProjetAdministrator projet, Programmation programmation, SourceProjetServeur source)
     {
-        Jeton jeton = new Jeton(projet.Nom, Traduction.rs_InfoServeurProgrammation, EnumProduit.Runtime);
+        Jeton jeton = new Jeton(projet.Nom, Traduction.rs_InfoServeurProgrammation, EnumProduit.Server);
         ControleProgrammation controle = new ControleProgrammation(programmation, jeton, DateTime.Now);
         ProgrammationCallbacks callbacks = new ProgrammationCallbacks(source, controle);
         NotifierLancementProgrammation(programmation.Identifiant, jeton, controle.Start, programmation.Nom);
@@ -471,18 +487,20 @@ internal static partial class ProgrammationScheduler
             return retour;
         }
 
-        controle.SetEtat(EnumEtatProgression.EnAttenteArret);
+        controle.SetEtat(EnumEtatProgression.EnAttente);
         switch (controle.ProgrammeEnCours.TypeProgramme)
         {
-            case EnumTypeProgramme.ProgrammeEtl:
+            case EnumTypeProgramme.ETL:
                 await ControleurETL.PauseEtl(controle.IdProgrammeEnCours, jeton, session);
                 await Task.Delay(1000);
                 retour = await ControleurETL.CancelEtl(controle.IdProgrammeEnCours, jeton);
                 break;
             case EnumTypeProgramme.Diffusion:
+#if EXPEDITION
                 await ExpeditionRegistry.SuspendreExpeditionAsync(controle.IdProgrammeEnCours, string.Empty, jeton);
                 await Task.Delay(1000);
                 retour = await ExpeditionRegistry.AnnulerExpeditionAsync(controle.IdProgrammeEnCours, string.Empty, jeton);
+#endif
                 break;
             case EnumTypeProgramme.Maintenance:
                 break;
@@ -603,9 +621,11 @@ internal static partial class ProgrammationScheduler
 
                 // The ETL result is saved before the cache of the project is flushed, so readers
                 // reload the saved state.
-                _controle.SetEtat(EnumEtatProgression.ProgrammeTermine);
+                _controle.SetEtat(EnumEtatProgression.Termine);
                 ((PersistanceMySystemClientLectureEcriture)((PersistanceProjetBase)_source.PersistanceProjet).GetPersistance()).EnregistrerETLExecution(programme);
+#if PERSISTANCEMYSYSTEM
                 await DispatcherCenterAPIHelper.ViderCacheProjetAsync(jeton.NomProjet);
+#endif
             }
             catch (Exception ex)
             {
@@ -651,19 +671,21 @@ internal static partial class ProgrammationScheduler
 
                     PersistanceMySystemClientLectureEcriture persistance = (PersistanceMySystemClientLectureEcriture)((PersistanceProjetBase)_source.PersistanceProjet).GetPersistance();
                     Projet projet = ((PersistanceProjetBase)_source.PersistanceProjet).Projet;
+#if PERSISTANCEMYSYSTEM
                     // Uses the row counts from the latest progress callback.
                     ModeleHelper.CallbackModeleTermined(modele, projet, persistance, etat, _nombreLignesLues, _nombreLignesInserees, _nombreLignesRejetees);
 
                     ItemPersistantBinaire itemModele = new ItemPersistantBinaire(modele.Identifiant, modele.Nom, modele.GetPathDossier(false), ((ItemProjetBase)modele.Parent)?.Identifiant, ((DonneePersistanteBase)modele.CreerGroupePourETL()).ToGroupePersistantBinaire());
-                    SessionRegistry3.EnregistrerItem(modele.Identifiant, modele.Nom, GroupePersistantBinaire.Empty, jeton, itemModele, EnumContexteEnregistrement.Execution);
+                    SessionRegistry3.EnregistrerItem(modele.Identifiant, modele.Nom, GroupePersistantBinaire.Empty, jeton, itemModele, EnumContexteEnregistrement.EnregistrementFinETL);
 
                     // Models that depend on the finished one are saved again too, so their stored
                     // execution data follows the new state of the model.
                     foreach (Modele dependant in ItemProjetHelper.EnumererArbreModele(projet).Where(item => item.IsDependantDe(modele)))
                     {
                         ItemPersistantBinaire itemDependant = new ItemPersistantBinaire(dependant.Identifiant, dependant.Nom, dependant.GetPathDossier(false), ((ItemProjetBase)dependant.Parent)?.Identifiant, ((DonneePersistanteBase)dependant.CreerGroupePourETL()).ToGroupePersistantBinaire());
-                        SessionRegistry3.EnregistrerItem(dependant.Identifiant, dependant.Nom, GroupePersistantBinaire.Empty, jeton, itemDependant, EnumContexteEnregistrement.Execution);
+                        SessionRegistry3.EnregistrerItem(dependant.Identifiant, dependant.Nom, GroupePersistantBinaire.Empty, jeton, itemDependant, EnumContexteEnregistrement.EnregistrementFinETL);
                     }
+#endif
                 }
             }
             catch (Exception ex)
@@ -692,8 +714,10 @@ internal static partial class ProgrammationScheduler
         {
             // The end is notified before the expedition is removed from the registry, so listeners
             // can still resolve it by id.
+#if EXPEDITION
             ExpeditionRegistry.NotifierFinExpedition(identifiant, identifiantDiffusion, jeton);
             ExpeditionRegistry.SupprimerExpedition(identifiant);
+#endif
         }
 
         public void CallBack_LancerDiffusion(int identifiant, string identifiantDiffusion, DateTime dateHeure, string nomDiffusion, Jeton jeton, string adresseServeur)
@@ -717,7 +741,7 @@ internal static partial class ProgrammationScheduler
             {
                 if (((PersistanceProjetBase)_source.PersistanceProjet).Projet.Nom.Equals(jeton.NomProjet, StringComparison.OrdinalIgnoreCase) && IdentifiableHelper.GetByIdentifiant<IProgrammable>(_controle.Programmation.Programmes, identifiantDiffusion) is DiffusionLocal)
                 {
-                    _controle.SetEtat(EnumEtatProgression.ProgrammeTermine);
+                    _controle.SetEtat(EnumEtatProgression.Termine);
                 }
             }
             catch (Exception ex)
@@ -747,7 +771,7 @@ internal static partial class ProgrammationScheduler
             {
                 if (((PersistanceProjetBase)_source.PersistanceProjet).Projet.Nom.Equals(jeton.NomProjet, StringComparison.OrdinalIgnoreCase) && IdentifiableHelper.GetByIdentifiant<IProgrammable>(_controle.Programmation.Programmes, identifiantCommande) is LigneCommande)
                 {
-                    _controle.SetEtat(EnumEtatProgression.ProgrammeTermine);
+                    _controle.SetEtat(EnumEtatProgression.Termine);
                 }
             }
             catch (Exception ex)

@@ -22,4 +22,8 @@ internal sealed class RunningProcessInfo
         _process = process;
         _lancement = lancement;
     }
+
+    internal Jeton Jeton => _jeton;
+    internal string IdProg => _idProg;
+    internal DateTime Lancement => _lancement;
 }

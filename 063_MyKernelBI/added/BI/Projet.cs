@@ -23,7 +23,7 @@ namespace MyKernel.BI.BI.Classe
         public const string CacheClientCle = "CacheClient";
         public const string StockageCacheCle = "StockageCache";
 
-        private readonly EnumProduit _produit;
+        private EnumProduit _produit;
         private GestionUtilisateurs _gestionUtilisateurs;
 
         protected Projet() : base(null)
@@ -37,6 +37,11 @@ namespace MyKernel.BI.BI.Classe
         }
 
         public EnumProduit Produit => _produit;
+
+        /// <summary>A scheduled run handles the project as the product of its step (ETL, distribution).</summary>
+        public void SetProduitPourProgrammation(EnumProduit produit) => _produit = produit;
+
+        public ServeurSMTP ServeurSMTP { get; } = new ServeurSMTP();
 
         public GestionUtilisateurs GestionUtilisateurs => _gestionUtilisateurs;
 

@@ -58,6 +58,7 @@ namespace MyKernel.BI.Service
         #endregion
 
         #region Propriétés
+        public Exception ExceptionNotifier { get; set; }
 
         public Jeton Jeton
         {

@@ -162,6 +162,10 @@ public sealed class ProgrammeEtl :
         set => _modelesAEnlever = value;
     }
 
+    public bool IsModeleSelectionne(Modele modele) => ModelesACharger.Contains(modele.Identifiant);
+
+    public bool IsModeleExclu(Modele modele) => ModelesAEnlever.Contains(modele.Identifiant);
+
     /// <summary>
     /// Date à la quelle l'etl a été éxecuté pour la dernière fois
     /// </summary>

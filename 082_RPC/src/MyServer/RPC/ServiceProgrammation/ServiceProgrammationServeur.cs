@@ -106,7 +106,7 @@ namespace MyServer.RPC.ServiceProgrammation
 				// Result blocks until the scheduler task finishes. A fault in it surfaces as an
 				// AggregateException, which the catch below turns into an error proto instead of
 				// an RPC failure.
-				return await Task.FromResult(ProgrammationScheduler.LancerProgrammation(MyGrpcHelper.GetCleSession(context), request.NomProjet, request.Programmation.ToGroupePersistantBinaire(), request.LauncherId, request.LauncherName, null, null).Result.ToProto());
+				return await Task.FromResult(ProgrammationScheduler.LancerProgrammationGroupeAsync(request.NomProjet, request.LauncherName, request.Programmation.ToGroupePersistantBinaire(), MyGrpcHelper.GetCleSession(context), request.LauncherId, null, null).Result.ToProto());
 			}
 			catch (Exception ex)
 			{
@@ -122,7 +122,7 @@ namespace MyServer.RPC.ServiceProgrammation
 			{
 				// This starts the schedule by project and schedule name only, with no session key
 				// taken from the call context.
-				return await Task.FromResult(ProgrammationScheduler.LancerProgrammation(request.ProjectName, request.ProgrammationName, null, null, null, null).Result.ToProto());
+				return await Task.FromResult(ProgrammationScheduler.LancerProgrammationParNomAsync(request.ProgrammationName, request.ProjectName).Result.ToProto());
 			}
 			catch (Exception ex)
 			{
@@ -142,7 +142,9 @@ namespace MyServer.RPC.ServiceProgrammation
 					[
 						ProgrammationScheduler.IsOperationEnCours(String.Empty),
 						ControleurETL.GetOperationsEnCours(-1),
+#if EXPEDITION
 						ExpeditionRegistry.IsOperationsEnCours(-1),
+#endif
 						CommandCallBackRegistry.IsOperationsEnCours(),
 						TableauSessionManager.IsOperationsEnCours(),
 					];
@@ -157,9 +159,9 @@ namespace MyServer.RPC.ServiceProgrammation
 					tachesEnCoursATransferer.AddRange
 					(tachesEnCoursNonDoublons.Where((y) =>
 									y.IdProgrammation.Equals(tach.IdProgrammation)
-									&& y.IdOperation.Equals(tach.IdOperation)
-									&& y.IdTypeOperation.Equals(tach.IdTypeOperation)
-									&& y.IdMessageAssocie.Equals(tach.IdMessageAssocie))
+									&& y.IdTache.Equals(tach.IdTache)
+									&& y.TypeTache.Equals(tach.TypeTache)
+									&& Equals(y.IdItem, tach.IdItem))
 					);
 				}
 
@@ -170,7 +172,7 @@ namespace MyServer.RPC.ServiceProgrammation
 				// sources give five segments separated by four line breaks, even when some are
 				// empty.
 				return await Task.FromResult(operationsEnCours.Any() ?
-					new RetourAvecErreurOperationsEnCoursResponse() { OperationsEnCours = new OperationsEnCours(string.Join(Environment.NewLine, operationsEnCours.Select(x => x.LogImportation)), tachesEnCoursNonDoublons).ToProto() }
+					new RetourAvecErreurOperationsEnCoursResponse() { OperationsEnCours = new OperationsEnCours(string.Join(Environment.NewLine, operationsEnCours.Select(x => x.Message)), tachesEnCoursNonDoublons).ToProto() }
 					: new RetourAvecErreurOperationsEnCoursResponse() { OperationsEnCours = OperationsEnCours.AucuneOperations.ToProto() });
 			}
 			catch (Exception ex)
@@ -185,7 +187,7 @@ namespace MyServer.RPC.ServiceProgrammation
 		{
 			try
 			{
-				return await Task.FromResult(ProgrammationScheduler.AnnulerProgrammation(request.IdProgrammation, request.JetonAnnulation.ToJeton(), MyGrpcHelper.GetCleSession(context)).Result.ToProto());
+				return await Task.FromResult(ProgrammationScheduler.ArreterProgrammationAsync(request.IdProgrammation, request.JetonAnnulation.ToJeton(), MyGrpcHelper.GetCleSession(context)).Result.ToProto());
 			}
 			catch (Exception ex)
 			{
@@ -223,6 +225,7 @@ namespace MyServer.RPC.ServiceProgrammation
 			}
 		}
 
+#if EXPEDITION
 		//->Annuler diffusion
 		public override async Task<RetourAvecErreurProto> AnnulerDiffusion(AnnulerDiffusionRequest request, ServerCallContext context)
 		{
@@ -245,6 +248,8 @@ namespace MyServer.RPC.ServiceProgrammation
 				return ex.ToProto();
 			}
 		}
+
+#endif
 
 		//->Annuler report
 		public override async Task<RetourAvecErreurProto> AnnulerReport(AnnulerReportRequest request, ServerCallContext context)
@@ -292,6 +297,7 @@ namespace MyServer.RPC.ServiceProgrammation
 			}
 		}
 
+#if EXPEDITION
 		//->Get Detail Expedition
 		public override async Task<RetourAvecErreurOperationsEnCoursResponse> DetailExpedition(DetailRequest request, ServerCallContext context)
 		{
@@ -305,6 +311,8 @@ namespace MyServer.RPC.ServiceProgrammation
 				return new RetourAvecErreurOperationsEnCoursResponse() { Erreur = ex.ToProto() };
 			}
 		}
+
+#endif
 
 		#endregion
 	}
