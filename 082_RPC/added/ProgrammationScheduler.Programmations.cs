@@ -35,18 +35,21 @@ internal static partial class ProgrammationScheduler
                 return RetourAvecErreurHelper.Create(existant);
             }
 
-            RetourAvecErreur<Projet> retourProjet = source.PersistanceProjet.CreerProjet(new ProjetAdministrator(EnumProduit.Administrator));
+            // The served source already holds the project as the server serves it, so the planning's view is loaded
+            // through a source of its own on the same configuration.
+            SourceProjetServeur sourceProgrammation = new SourceProjetServeur(EnumProduit.Server, source.Configuration, source.Nom, new InfoCompte());
+            RetourAvecErreur<Projet> retourProjet = sourceProgrammation.PersistanceProjet.CreerProjet(new ProjetAdministrator(EnumProduit.Administrator));
             if (!retourProjet.IsOperationReussie)
             {
                 return retourProjet.ToRetour<ProjetAdministrator>();
             }
 
             ProjetAdministrator projet = (ProjetAdministrator)retourProjet.Retour;
-            PersistanceMySystemClientProgramation persistance = (PersistanceMySystemClientProgramation)source.PersistanceProjet.GetPersistance();
+            PersistanceMySystemClientProgramation persistance = (PersistanceMySystemClientProgramation)sourceProgrammation.PersistanceProjet.GetPersistance();
             IRetourAvecErreur retour = persistance.ChargerETLs(projet.ProgrammesETLs);
             if (retour.IsOperationReussie)
             {
-                retour = persistance.ChargerDiffusions(projet.ProjetMessenger, source);
+                retour = persistance.ChargerDiffusions(projet.ProjetMessenger, sourceProgrammation);
             }
 
             if (retour.IsOperationReussie)

@@ -21,7 +21,7 @@ internal sealed class ProgrammationCallBackWriter2 : CallBackWriter<CallBackResp
                 {
                     IdProgrammation = idProgrammation,
                     Jeton = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(jetonUti),
-                    Lancement = lancement.ToTimestamp(),
+                    Lancement = lancement.ToUniversalTime().ToTimestamp(),
                     NomProgrammation = nomProgrammation
                 }
             };

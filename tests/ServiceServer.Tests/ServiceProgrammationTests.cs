@@ -1,0 +1,67 @@
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Persistance.Classe;
+using MyKernel.BI.Persistance.Fabrique;
+using MyKernel.BI.Persistance.MyEnum;
+using MyPersistance.FW.Persistance.Classe;
+using TelbeZa.Programmation.RPC;
+using GalroVik.FW.Classe;
+using Grpc.Core;
+using Xunit;
+
+namespace ServiceServer.Tests;
+
+/// <summary>
+/// The scheduling service (ServiceProgrammationServeur, ProgrammationScheduler, 082) as the extensions' client (010)
+/// calls it: a planning saved in a served project is launched by its name and runs its step on the server.
+/// </summary>
+public class ServiceProgrammationTests
+{
+    private static SourceProjetServeur Source(string nom)
+    {
+        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
+        var projet = new Projet(EnumProduit.Server) { Nom = nom };
+        var groupe = new GroupePersistantDico(projet.Cle);
+        projet.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+        return new SourceProjetServeur(EnumProduit.Server, configuration, nom, new InfoCompte());
+    }
+
+    [Fact]
+    public async Task Une_programmation_lancee_par_son_nom_est_annoncee_aux_abonnes_puis_terminee()
+    {
+        using var factory = ServeurDeTest.Creer();
+        _ = factory.Server;
+        var source = Source("ProjetProgramme");
+        Assert.True(ProjectServerCache.AjouterProjet(source.Configuration, source).IsOperationReussie);
+        var programmation = new Programmation("Nuit", new MyAdministrator.BI.Classe.ProjetAdministrator(EnumProduit.Administrator));
+        var enregistrement = ((PersistanceMySystemClientProgramation)source.PersistanceProjet.GetPersistance()).EnregistrerProgrammation(programmation, true);
+        Assert.True(enregistrement.IsOperationReussie, enregistrement.MessageErreur);
+        var canal = ServeurDeTest.Canal(factory);
+        using var abonnement = new TelbeZa.RPC.ProgrammationService.ProgrammationServiceClient(canal).Initialiser(
+            new TelbeZa.RPC.InitialiserProgrammationRequest { IsAbonnerCallback = true },
+            new Metadata { { CleSession.SESSION_KEY, Guid.NewGuid().ToString() } });
+        await Task.Delay(500);
+
+        var retour = await new ProgrammationService.ProgrammationServiceClient(canal).LaunchProgrammationByNameAsync(new LaunchProgrammationByNameRequest { ProjectName = "ProjetProgramme", ProgrammationName = "Nuit" });
+
+        Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+        using var delai = new CancellationTokenSource(TimeSpan.FromSeconds(20));
+        Assert.True(await abonnement.ResponseStream.MoveNext(delai.Token));
+        Assert.Equal("Nuit", abonnement.ResponseStream.Current.CallBackLancerProgrammation.NomProgrammation);
+        Assert.True(await abonnement.ResponseStream.MoveNext(delai.Token));
+        Assert.Equal(programmation.Identifiant, abonnement.ResponseStream.Current.CallBackProgrammationTermined.IdProgrammation);
+    }
+
+    [Fact]
+    public async Task Un_projet_inconnu_est_refuse()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var client = new ProgrammationService.ProgrammationServiceClient(ServeurDeTest.Canal(factory));
+
+        var retour = await client.LaunchProgrammationByNameAsync(new LaunchProgrammationByNameRequest { ProjectName = "Inconnu", ProgrammationName = "Nuit" });
+
+        Assert.False(retour.IsOperationReussie);
+    }
+}
