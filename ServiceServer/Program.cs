@@ -79,15 +79,19 @@ app.MapGrpcService<MyServer.RPC.ServiceStreaming.ServiceStreamingServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceRepartition.ServiceRepartitionServeur>();
 app.MapGrpcService<MyServer.RPC.CommentaireReportCache.ServiceCommentaireReportCacheServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceCenterServeur>();
+app.MapGrpcService<MyServer.RPC.ServicePersistanceMySystemServeur>();
 app.MapGrpcService<MyServer.RPC.ServicePersistanceLicence.ServicePersistanceLicenceServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceETL.ServiceETLEnCoursServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceProgrammation.ServiceProgrammationServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceExpedition.ServiceExpeditionServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceExtension.ServiceExtensionManagerACyviVan>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurSQLServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurTextServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceCreationTableau.ServiceCreationTableauServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceSerialisation.ServiceSerialisationServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceAuthentificationServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceAutorisationLicence.ServiceAutorisationLicence>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.
