@@ -174,7 +174,6 @@ internal static partial class ProgrammationScheduler
         return RetourAvecErreur.OperationReussie;
     }
 
-#if EXPEDITION
     /// <summary>
     /// Sets up a single delivery as its own expedition. The expedition is created and initialized
     /// first, and the FTP server or drive and then the delivery are attached before it is started.
@@ -187,7 +186,7 @@ internal static partial class ProgrammationScheduler
         ItemProjetHelper.EnumererArbreModele(projet).ForEach(modele => modele.ReinitialiserEtat());
         expedition.Initialiser(jeton, true);
         (int identifiantExpedition, GroupePersistantBinaire groupeExpedition, GroupePersistantBinaire groupeParametres) = ExpeditionRegistry.CreerExpedition(-1, default(GroupePersistantBinaire), default(GroupePersistantBinaire), jeton, programmation.Identifiant, programmation.Nom, expedition.InnerExpedition);
-        RetourAvecErreur<int> retourExpedition = expedition.InitialiserExpedition(identifiantExpedition, EnumParallelisation.Aucune, groupeExpedition, groupeParametres, EnregistrableHelper.Enregistrer(((Projet)projet).ServeurSMTP, EnumEnregistrerArgs.Complet), EnregistrableHelper.Enregistrer(((Projet)projet).IdentifiantConnexion, EnumEnregistrerArgs.Complet), projet.ProjetMessenger.CheminCenter, chemin, programmation.Identifiant, programmation.Nom, dateExecution, programmation.CheminLogTempErreur, false, jeton, guid);
+        RetourAvecErreur<int> retourExpedition = expedition.InitialiserExpedition(identifiantExpedition, EnumParallelisation.Sequentiel, groupeExpedition, groupeParametres, EnregistrableHelper.Enregistrer(((Projet)projet).ServeurSMTP, EnumEnregistrerArgs.Complet), EnregistrableHelper.Enregistrer(((Projet)projet).IdentifiantConnexion, EnumEnregistrerArgs.Complet), projet.ProjetMessenger.CheminCenter, chemin, programmation.Identifiant, programmation.Nom, dateExecution, programmation.CheminLogTempErreur, false, jeton, guid);
         if (!retourExpedition.IsOperationReussie)
         {
             return RetourAvecErreurHelper.ToRetourAvecErreur(retourExpedition);
@@ -203,7 +202,7 @@ internal static partial class ProgrammationScheduler
         {
             // A delivery whose FTP server or drive no longer exists in the project is still sent,
             // just without that target attached.
-            ServeurFTP serveur = projet.ProjetMessenger.ServeursFTP.FirstOrDefault(item => item.Identifiant == diffusionFTP.IdentifiantServeurFTP);
+            ServeurFTP serveur = projet.ProjetMessenger.ServeursFTP.FirstOrDefault(item => item.Identifiant == diffusionFTP.IdentifiantFTP);
             if (serveur != null)
             {
                 expedition.AjouterServeurFTP(EnregistrableHelper.Enregistrer(serveur, EnumEnregistrerArgs.Complet));
@@ -224,7 +223,6 @@ internal static partial class ProgrammationScheduler
         expedition.AjouterDiffusion(diffusion.Nom, EnregistrableHelper.Enregistrer(diffusion, EnumEnregistrerArgs.Complet), parents, false);
         return await ExpeditionRegistry.LancerExpeditionAsync(retourExpedition.Retour, session);
     }
-#endif
 
     /// <summary>
     /// Dispatches on the concrete programme type. A type that no case matches counts as success. An
@@ -232,9 +230,7 @@ internal static partial class ProgrammationScheduler
     /// caller.
     /// </summary>
     private static async Task<RetourAvecErreur> ExecuterProgrammableAsync(IProgrammable programmable, SourceProjetServeur source, ProjetAdministrator projet, EtlServiceProxy engine,
-#if EXPEDITION
         ExpeditionServiceProxy expedition,
-#endif
         string nom, ControleProgrammation controle, Guid guid, CleSession session)
     {
         RetourAvecErreur resultat = RetourAvecErreur.OperationReussie;
@@ -245,11 +241,9 @@ internal static partial class ProgrammationScheduler
                 case ProgrammeEtl programme:
                     resultat = await LancerProgrammeEtlAsync(source, projet, programme, engine, controle.Programmation, nom, controle.Start, controle.Jeton, controle);
                     break;
-#if EXPEDITION
                 case DiffusionLocal diffusion:
                     resultat = await LancerDiffusionAsync(projet, diffusion, expedition, controle.Programmation, nom, controle.Start, controle.Jeton, controle, guid, session);
                     break;
-#endif
                 case LigneCommande commande:
                     resultat = LancerCommande(source, projet, commande, controle.Programmation, nom, controle.Start, controle.Jeton);
                     break;
@@ -315,15 +309,11 @@ internal static partial class ProgrammationScheduler
                     // Only their sessions are removed after each step, while the session key and
                     // the guid stay shared for the whole planning.
                     EtlServiceProxy engine = new EtlServiceProxy(session, etlCallback);
-#if EXPEDITION
                     ExpeditionServiceProxy expedition = new ExpeditionServiceProxy(session, expeditionCallback);
-#endif
                     // The &= makes one failed programme mark the whole planning as failed, even if
                     // later programmes succeed.
                     isSucces &= (await ExecuterProgrammableAsync(programmable, source, projet, engine,
-#if EXPEDITION
                         expedition,
-#endif
                         nom, controle, guid, session)).IsOperationReussie;
                     chronoProgramme.Stop();
                     EnumLogHelper.Ecrire(EnumJournalDiagnostic.Performance, chronoProgramme, () => $"TimerGestionProgrammation fin de {programmable.Nom} : {isSucces}.");
@@ -336,9 +326,7 @@ internal static partial class ProgrammationScheduler
                     }
 
                     engine.SupprimerSession();
-#if EXPEDITION
                     ExpeditionRegistry.SupprimerSession(session);
-#endif
                 }
             }
 
@@ -496,11 +484,9 @@ internal static partial class ProgrammationScheduler
                 retour = await ControleurETL.CancelEtl(controle.IdProgrammeEnCours, jeton);
                 break;
             case EnumTypeProgramme.Diffusion:
-#if EXPEDITION
                 await ExpeditionRegistry.SuspendreExpeditionAsync(controle.IdProgrammeEnCours, string.Empty, jeton);
                 await Task.Delay(1000);
                 retour = await ExpeditionRegistry.AnnulerExpeditionAsync(controle.IdProgrammeEnCours, string.Empty, jeton);
-#endif
                 break;
             case EnumTypeProgramme.Maintenance:
                 break;
@@ -714,10 +700,8 @@ internal static partial class ProgrammationScheduler
         {
             // The end is notified before the expedition is removed from the registry, so listeners
             // can still resolve it by id.
-#if EXPEDITION
             ExpeditionRegistry.NotifierFinExpedition(identifiant, identifiantDiffusion, jeton);
             ExpeditionRegistry.SupprimerExpedition(identifiant);
-#endif
         }
 
         public void CallBack_LancerDiffusion(int identifiant, string identifiantDiffusion, DateTime dateHeure, string nomDiffusion, Jeton jeton, string adresseServeur)

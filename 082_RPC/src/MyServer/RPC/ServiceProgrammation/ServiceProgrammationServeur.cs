@@ -142,9 +142,7 @@ namespace MyServer.RPC.ServiceProgrammation
 					[
 						ProgrammationScheduler.IsOperationEnCours(String.Empty),
 						ControleurETL.GetOperationsEnCours(-1),
-#if EXPEDITION
 						ExpeditionRegistry.IsOperationsEnCours(-1),
-#endif
 						CommandCallBackRegistry.IsOperationsEnCours(),
 						TableauSessionManager.IsOperationsEnCours(),
 					];
@@ -225,7 +223,6 @@ namespace MyServer.RPC.ServiceProgrammation
 			}
 		}
 
-#if EXPEDITION
 		//->Annuler diffusion
 		public override async Task<RetourAvecErreurProto> AnnulerDiffusion(AnnulerDiffusionRequest request, ServerCallContext context)
 		{
@@ -249,7 +246,6 @@ namespace MyServer.RPC.ServiceProgrammation
 			}
 		}
 
-#endif
 
 		//->Annuler report
 		public override async Task<RetourAvecErreurProto> AnnulerReport(AnnulerReportRequest request, ServerCallContext context)
@@ -297,7 +293,6 @@ namespace MyServer.RPC.ServiceProgrammation
 			}
 		}
 
-#if EXPEDITION
 		//->Get Detail Expedition
 		public override async Task<RetourAvecErreurOperationsEnCoursResponse> DetailExpedition(DetailRequest request, ServerCallContext context)
 		{
@@ -312,7 +307,6 @@ namespace MyServer.RPC.ServiceProgrammation
 			}
 		}
 
-#endif
 
 		#endregion
 	}
