@@ -41,7 +41,7 @@ internal static partial class ProgrammationScheduler
     #region Programmation Serveur
     private static System.Timers.Timer _serveurProgrammation;
     private static System.Timers.Timer _serveurSurveillance;
-    private static ManagerProjetServer _managerProjet;
+    private static ManagerProjetServer _managerProjet => ProjectServerCache.Manager;
     private static int _nombreLignesLues;
     private static int _nombreLignesInserees;
     private static int _nombreLignesRejetees;
@@ -80,8 +80,8 @@ internal static partial class ProgrammationScheduler
         // The trees can hold the same model more than once and can have nodes without a model.
         // Dropping the empty nodes and collecting into a set means each model runs once.
         IEnumerable<Modele> modelesAExecuter = ArbreModeleHelper.EnumererDistinctArbreModele(arbres, null)
-            .Where(arbre => arbre.Modele != null)
-            .Select(arbre => arbre.Modele)
+            .Where(arbre => arbre.ModeleETL != null)
+            .Select(arbre => (Modele)arbre.ModeleETL)
             .ToHashSet();
         chrono.Stop();
         EnumLogHelper.Ecrire(EnumJournalDiagnostic.Performance, chrono, () => $"Sélection des modèles pour {programme.Nom}.");
@@ -128,7 +128,7 @@ internal static partial class ProgrammationScheduler
         if (source == null)
         {
             // An unknown project name gives a failure result instead of an exception.
-            return new RetourAvecErreur(false, BinaryStreamState.GetString(2084180380) + projetNom + BinaryStreamState.GetString(2084180396), null, false, null);
+            return new RetourAvecErreur(false, BinaryStreamState.auh(2084180380) + projetNom + BinaryStreamState.auh(2084180396), null, false, null);
         }
 
         RetourAvecErreur<ProjetAdministrator> retourAdmin = GetAdministration(source, false);
@@ -161,7 +161,7 @@ internal static partial class ProgrammationScheduler
         SourceProjetServeur source = NomHelper.GetByNomOrDefault(_managerProjet.Sources, projetNom);
         if (source == null)
         {
-            return new RetourAvecErreur(false, BinaryStreamState.GetString(2084180380) + projetNom + BinaryStreamState.GetString(2084180396), null, false, null);
+            return new RetourAvecErreur(false, BinaryStreamState.auh(2084180380) + projetNom + BinaryStreamState.auh(2084180396), null, false, null);
         }
 
         RetourAvecErreur<ProjetAdministrator> retourAdmin = GetAdministration(source, false);
@@ -186,7 +186,7 @@ internal static partial class ProgrammationScheduler
         ItemProjetHelper.EnumererArbreModele(projet).ForEach(modele => modele.ReinitialiserEtat());
         expedition.Initialiser(jeton, true);
         (int identifiantExpedition, GroupePersistantBinaire groupeExpedition, GroupePersistantBinaire groupeParametres) = ExpeditionRegistry.CreerExpedition(-1, default(GroupePersistantBinaire), default(GroupePersistantBinaire), jeton, programmation.Identifiant, programmation.Nom, expedition.InnerExpedition);
-        RetourAvecErreur<int> retourExpedition = expedition.InitialiserExpedition(identifiantExpedition, EnumParallelisation.Aucune, groupeExpedition, groupeParametres, EnregistrableHelper.Enregistrer(((Projet)projet).ServeurSMTP, EnumEnregistrerArgs.Complet), EnregistrableHelper.Enregistrer(((Projet)projet).IdentifiantConnexion, EnumEnregistrerArgs.Complet), projet.ProjetMessenger.CheminCenter, chemin, programmation.Identifiant, programmation.Nom, dateExecution, programmation.CheminLogTempErreur, false, jeton, guid);
+        RetourAvecErreur<int> retourExpedition = expedition.InitialiserExpedition(identifiantExpedition, EnumParallelisation.Sequentiel, groupeExpedition, groupeParametres, EnregistrableHelper.Enregistrer(((Projet)projet).ServeurSMTP, EnumEnregistrerArgs.Complet), EnregistrableHelper.Enregistrer(((Projet)projet).IdentifiantConnexion, EnumEnregistrerArgs.Complet), projet.ProjetMessenger.CheminCenter, chemin, programmation.Identifiant, programmation.Nom, dateExecution, programmation.CheminLogTempErreur, false, jeton, guid);
         if (!retourExpedition.IsOperationReussie)
         {
             return RetourAvecErreurHelper.ToRetourAvecErreur(retourExpedition);
@@ -202,7 +202,7 @@ internal static partial class ProgrammationScheduler
         {
             // A delivery whose FTP server or drive no longer exists in the project is still sent,
             // just without that target attached.
-            ServeurFTP serveur = projet.ProjetMessenger.ServeursFTP.FirstOrDefault(item => item.Identifiant == diffusionFTP.IdentifiantServeurFTP);
+            ServeurFTP serveur = projet.ProjetMessenger.ServeursFTP.FirstOrDefault(item => item.Identifiant == diffusionFTP.IdentifiantFTP);
             if (serveur != null)
             {
                 expedition.AjouterServeurFTP(EnregistrableHelper.Enregistrer(serveur, EnumEnregistrerArgs.Complet));
@@ -229,7 +229,9 @@ internal static partial class ProgrammationScheduler
     /// exception is logged and turned into a failed result, so it never breaks the loop of the
     /// caller.
     /// </summary>
-    private static async Task<RetourAvecErreur> ExecuterProgrammableAsync(IProgrammable programmable, SourceProjetServeur source, ProjetAdministrator projet, EtlServiceProxy engine, ExpeditionServiceProxy expedition, string nom, ControleProgrammation controle, Guid guid, CleSession session)
+    private static async Task<RetourAvecErreur> ExecuterProgrammableAsync(IProgrammable programmable, SourceProjetServeur source, ProjetAdministrator projet, EtlServiceProxy engine,
+        ExpeditionServiceProxy expedition,
+        string nom, ControleProgrammation controle, Guid guid, CleSession session)
     {
         RetourAvecErreur resultat = RetourAvecErreur.OperationReussie;
         try
@@ -310,13 +312,15 @@ internal static partial class ProgrammationScheduler
                     ExpeditionServiceProxy expedition = new ExpeditionServiceProxy(session, expeditionCallback);
                     // The &= makes one failed programme mark the whole planning as failed, even if
                     // later programmes succeed.
-                    isSucces &= (await ExecuterProgrammableAsync(programmable, source, projet, engine, expedition, nom, controle, guid, session)).IsOperationReussie;
+                    isSucces &= (await ExecuterProgrammableAsync(programmable, source, projet, engine,
+                        expedition,
+                        nom, controle, guid, session)).IsOperationReussie;
                     chronoProgramme.Stop();
                     EnumLogHelper.Ecrire(EnumJournalDiagnostic.Performance, chronoProgramme, () => $"TimerGestionProgrammation fin de {programmable.Nom} : {isSucces}.");
                     // A pending stop request, or a failure while IsArretSiErreur is set, ends the
                     // loop. Because this happens before the session cleanup below, the sessions of
                     // the last programme are not removed on that path.
-                    if (controle.Etat == EnumEtatProgression.EnAttenteArret || !isSucces && controle.Programmation.IsArretSiErreur)
+                    if (controle.Etat == EnumEtatProgression.EnAttente || !isSucces && controle.Programmation.IsArretSiErreur)
                     {
                         break;
                     }
@@ -440,7 +444,7 @@ internal static partial class ProgrammationScheduler
     /// </summary>
     private static async void LancerProgrammationServeur(ProjetAdministrator projet, Programmation programmation, SourceProjetServeur source)
     {
-        Jeton jeton = new Jeton(projet.Nom, Traduction.rs_InfoServeurProgrammation, EnumProduit.Runtime);
+        Jeton jeton = new Jeton(projet.Nom, Traduction.rs_InfoServeurProgrammation, EnumProduit.Server);
         ControleProgrammation controle = new ControleProgrammation(programmation, jeton, DateTime.Now);
         ProgrammationCallbacks callbacks = new ProgrammationCallbacks(source, controle);
         NotifierLancementProgrammation(programmation.Identifiant, jeton, controle.Start, programmation.Nom);
@@ -471,10 +475,10 @@ internal static partial class ProgrammationScheduler
             return retour;
         }
 
-        controle.SetEtat(EnumEtatProgression.EnAttenteArret);
+        controle.SetEtat(EnumEtatProgression.EnAttente);
         switch (controle.ProgrammeEnCours.TypeProgramme)
         {
-            case EnumTypeProgramme.ProgrammeEtl:
+            case EnumTypeProgramme.ETL:
                 await ControleurETL.PauseEtl(controle.IdProgrammeEnCours, jeton, session);
                 await Task.Delay(1000);
                 retour = await ControleurETL.CancelEtl(controle.IdProgrammeEnCours, jeton);
@@ -603,9 +607,11 @@ internal static partial class ProgrammationScheduler
 
                 // The ETL result is saved before the cache of the project is flushed, so readers
                 // reload the saved state.
-                _controle.SetEtat(EnumEtatProgression.ProgrammeTermine);
+                _controle.SetEtat(EnumEtatProgression.Termine);
                 ((PersistanceMySystemClientLectureEcriture)((PersistanceProjetBase)_source.PersistanceProjet).GetPersistance()).EnregistrerETLExecution(programme);
+#if PERSISTANCEMYSYSTEM
                 await DispatcherCenterAPIHelper.ViderCacheProjetAsync(jeton.NomProjet);
+#endif
             }
             catch (Exception ex)
             {
@@ -651,19 +657,21 @@ internal static partial class ProgrammationScheduler
 
                     PersistanceMySystemClientLectureEcriture persistance = (PersistanceMySystemClientLectureEcriture)((PersistanceProjetBase)_source.PersistanceProjet).GetPersistance();
                     Projet projet = ((PersistanceProjetBase)_source.PersistanceProjet).Projet;
+#if PERSISTANCEMYSYSTEM
                     // Uses the row counts from the latest progress callback.
                     ModeleHelper.CallbackModeleTermined(modele, projet, persistance, etat, _nombreLignesLues, _nombreLignesInserees, _nombreLignesRejetees);
 
                     ItemPersistantBinaire itemModele = new ItemPersistantBinaire(modele.Identifiant, modele.Nom, modele.GetPathDossier(false), ((ItemProjetBase)modele.Parent)?.Identifiant, ((DonneePersistanteBase)modele.CreerGroupePourETL()).ToGroupePersistantBinaire());
-                    SessionRegistry3.EnregistrerItem(modele.Identifiant, modele.Nom, GroupePersistantBinaire.Empty, jeton, itemModele, EnumContexteEnregistrement.Execution);
+                    SessionRegistry3.EnregistrerItem(modele.Identifiant, modele.Nom, GroupePersistantBinaire.Empty, jeton, itemModele, EnumContexteEnregistrement.EnregistrementFinETL);
 
                     // Models that depend on the finished one are saved again too, so their stored
                     // execution data follows the new state of the model.
                     foreach (Modele dependant in ItemProjetHelper.EnumererArbreModele(projet).Where(item => item.IsDependantDe(modele)))
                     {
                         ItemPersistantBinaire itemDependant = new ItemPersistantBinaire(dependant.Identifiant, dependant.Nom, dependant.GetPathDossier(false), ((ItemProjetBase)dependant.Parent)?.Identifiant, ((DonneePersistanteBase)dependant.CreerGroupePourETL()).ToGroupePersistantBinaire());
-                        SessionRegistry3.EnregistrerItem(dependant.Identifiant, dependant.Nom, GroupePersistantBinaire.Empty, jeton, itemDependant, EnumContexteEnregistrement.Execution);
+                        SessionRegistry3.EnregistrerItem(dependant.Identifiant, dependant.Nom, GroupePersistantBinaire.Empty, jeton, itemDependant, EnumContexteEnregistrement.EnregistrementFinETL);
                     }
+#endif
                 }
             }
             catch (Exception ex)
@@ -717,7 +725,7 @@ internal static partial class ProgrammationScheduler
             {
                 if (((PersistanceProjetBase)_source.PersistanceProjet).Projet.Nom.Equals(jeton.NomProjet, StringComparison.OrdinalIgnoreCase) && IdentifiableHelper.GetByIdentifiant<IProgrammable>(_controle.Programmation.Programmes, identifiantDiffusion) is DiffusionLocal)
                 {
-                    _controle.SetEtat(EnumEtatProgression.ProgrammeTermine);
+                    _controle.SetEtat(EnumEtatProgression.Termine);
                 }
             }
             catch (Exception ex)
@@ -747,7 +755,7 @@ internal static partial class ProgrammationScheduler
             {
                 if (((PersistanceProjetBase)_source.PersistanceProjet).Projet.Nom.Equals(jeton.NomProjet, StringComparison.OrdinalIgnoreCase) && IdentifiableHelper.GetByIdentifiant<IProgrammable>(_controle.Programmation.Programmes, identifiantCommande) is LigneCommande)
                 {
-                    _controle.SetEtat(EnumEtatProgression.ProgrammeTermine);
+                    _controle.SetEtat(EnumEtatProgression.Termine);
                 }
             }
             catch (Exception ex)
