@@ -64,4 +64,20 @@ public class ServiceProgrammationTests
 
         Assert.False(retour.IsOperationReussie);
     }
+    [Fact]
+    public void La_ligne_de_commande_d_une_programmation_enregistree_se_relit_avec_elle()
+    {
+        var projet = new MyAdministrator.BI.Classe.ProjetAdministrator(EnumProduit.Administrator);
+        var programmation = new Programmation("Nuit", projet);
+        programmation.Programmes.Add(new LigneCommande { Commande = "sauvegarde.sh", Arguments = "--complet" });
+        var groupe = new GroupePersistantDico(programmation.Cle);
+        programmation.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+
+        var relue = new Programmation("Nuit", projet);
+        Assert.True(relue.Charger(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable, false).IsOperationReussie);
+
+        var ligne = Assert.IsType<LigneCommande>(Assert.Single(relue.Programmes));
+        Assert.Equal("sauvegarde.sh", ligne.Commande);
+        Assert.Equal("--complet", ligne.Arguments);
+    }
 }

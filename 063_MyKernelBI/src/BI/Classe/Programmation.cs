@@ -259,7 +259,8 @@ public sealed partial class Programmation : INom, IInfoExtension, IIdentifiableM
                 }
                 else
                 {
-                    groupeProg.AjouterIEnregistrable(args, p);
+                    // Written in the entry itself, where ChargerProgrammes reads the id and the program back.
+                    p.Enregistrer(groupeProg, args);
                     groupeProg.AjouterValeur(p.TypeProgramme, MyPersistance.FW.MyPersistance.rs_TypeProgramme);
                 }
                 groupeListProgramme.Add(groupeProg);
