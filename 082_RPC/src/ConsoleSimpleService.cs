@@ -1,4 +1,4 @@
-using TelbeZa.RPC.ConsoleService;
+using static TelbeZa.RPC.ConsoleService;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
@@ -872,5 +872,15 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
     public async Task<RetourAvecErreur> TesterServeurAuthentification()
     {
         return await DispatcherCenterAPIHelper.TesterServeurAuthentification();
+    }
+
+    public RetourAvecErreur<List<LogActivable>> GetListeDeLogActivable()
+    {
+        return Create(Journal.GetListeLogActivables());
+    }
+
+    public RetourAvecErreur EnregistrerLogActivable(LogActivable logActivables)
+    {
+        return Journal.ModifierLogActivable(logActivables);
     }
 }
