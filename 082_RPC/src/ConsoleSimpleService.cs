@@ -136,8 +136,8 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
             //On récupére la liste et on fusionne
             IReadOnlyList<OperationsEnCours> operations = new List<OperationsEnCours> { ControleurETL.GetOperationsEnCours(-1),
                                                                                        ExpeditionRegistry.GetOperationsEnCours(-1),
-                                                                                       CommandCallBackRegistry.GetOperationsEnCours(),
-                                                                                       TableauSessionManager.GetOperationsEnCours(),
+                                                                                       CommandCallBackRegistry.IsOperationsEnCours(),
+                                                                                       TableauSessionManager.IsOperationsEnCours(),
                                                                                        ControleurRequeteurSQL.GetOperationsEnCours(),
                                                                                        ControleurRequeteurTexte.GetOperationsEnCours(),
                                                                                        ControleurRequeteurExcel.GetOperationsEnCours(),
@@ -156,11 +156,11 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
             // empty merged object.
             if (operations.Count > 0)
             {
-                return Create(new OperationsEnCours(string.Join(Environment.NewLine, operations.Select(x => x.Cle)), tachesEnCours));
+                return RetourAvecErreurHelper.Create(new OperationsEnCours(string.Join(Environment.NewLine, operations.Select(x => x.Cle)), tachesEnCours));
             }
             else
             {
-                return Create(OperationsEnCours.AucuneOperations);
+                return RetourAvecErreurHelper.Create(OperationsEnCours.AucuneOperations);
             }
         }
         catch (Exception ex)
@@ -191,7 +191,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
             result.Add(ControleurRequeteurExcel.ArreterOperations());
             result.Add(SessionServiceCache.ArreterOperations());
 
-            return ToRetourAvecErreur(result);
+            return RetourAvecErreurHelper.ToRetourAvecErreur(result);
         }
         catch (Exception ex)
         {
@@ -405,7 +405,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
 
         // Without an account id, the only account is used when exactly one exists; with zero or
         // several, or when the listing fails, the project is added with no account.
-        if (p_idCompte == null && TryGetRetour(SessionLicenceState.ListerSansConnexion(), out retourComptes))
+        if (p_idCompte == null && RetourAvecErreurHelper.TryGetRetour(SessionLicenceState.ListerSansConnexion(), out retourComptes))
         {
             //Si un compte on le met par defaut
             if (retourComptes.Count == 1)
@@ -415,7 +415,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
         {
             // With an account id that cannot be loaded, the project is also added with no account
             // instead of failing.
-            if (p_idCompte != null && TryGetRetour(SessionLicenceState.ChargerSansConnexion(p_idCompte.Value), out InfoCompte p_infoCompte))
+            if (p_idCompte != null && RetourAvecErreurHelper.TryGetRetour(SessionLicenceState.ChargerSansConnexion(p_idCompte.Value), out InfoCompte p_infoCompte))
             {
                 return AjouterProjet(p_CheminProjet, p_infoCompte);
             }
@@ -537,8 +537,8 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
 
             RetourAvecErreur<X509Certificate2> retourCertif = MyStoreCertificateReader.GetSafeCertificate(X509FindType.FindBySubjectDistinguishedName, () => p_sujetCertificat, p_store, StoreLocation.LocalMachine, false);
 
-            if(!TryGetRetour(retourCertif, out X509Certificate2? x509CertificateValide))
-                return ToRetourAvecErreur(retourCertif);
+            if(!RetourAvecErreurHelper.TryGetRetour(retourCertif, out X509Certificate2? x509CertificateValide))
+                return RetourAvecErreurHelper.ToRetourAvecErreur(retourCertif);
 
             // Nothing is changed unless the certificate lookup succeeded; on failure the lookup
             // error is returned and the SSL flag and subject keep their previous values.
@@ -691,7 +691,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
             RetourAvecListErreur resultLoad = serveur.Charger(p_Donnees, EnumEnregistrerArgs.MemoireSeulement, false);
             if (!resultLoad.IsOperationReussie)
             {
-                return ToRetourAvecErreur(resultLoad);
+                return RetourAvecErreurHelper.ToRetourAvecErreur(resultLoad);
             }
 
             // A server is a duplicate when both its name and its port match one already listed;
@@ -826,7 +826,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
             RetourAvecListErreur resultLoad = serveur.Charger(p_Donnees, EnumEnregistrerArgs.MemoireSeulement, false);
             if (!resultLoad.IsOperationReussie)
             {
-                return ToRetourAvecErreur(resultLoad);
+                return RetourAvecErreurHelper.ToRetourAvecErreur(resultLoad);
             }
 
             ServiceRepartitionClient service = new ServiceRepartitionClient(serveur);
@@ -849,7 +849,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
                 result = service.TestConnexionRetour(serveurSource);
             }
 
-            return ToRetourAvecErreur(result);
+            return RetourAvecErreurHelper.ToRetourAvecErreur(result);
         }
         catch (Exception ex)
         {
@@ -876,7 +876,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
 
     public RetourAvecErreur<List<LogActivable>> GetListeDeLogActivable()
     {
-        return Create(Journal.GetListeLogActivables());
+        return RetourAvecErreurHelper.Create(Journal.GetListeLogActivables());
     }
 
     public RetourAvecErreur EnregistrerLogActivable(LogActivable logActivables)
