@@ -135,7 +135,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
         {
             //On récupére la liste et on fusionne
             IReadOnlyList<OperationsEnCours> operations = new List<OperationsEnCours> { ControleurETL.GetOperationsEnCours(-1),
-                                                                                       ExpeditionRegistry.GetOperationsEnCours(-1),
+                                                                                       ExpeditionRegistry.IsOperationsEnCours(-1),
                                                                                        CommandCallBackRegistry.IsOperationsEnCours(),
                                                                                        TableauSessionManager.IsOperationsEnCours(),
                                                                                        ControleurRequeteurSQL.GetOperationsEnCours(),

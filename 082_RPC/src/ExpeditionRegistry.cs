@@ -166,20 +166,12 @@ internal static partial class ExpeditionRegistry
         return Expedition(idExpedition)?.Lancer(idExpedition) ?? Inconnue(idExpedition);
     }
 
-    internal static Task<RetourAvecErreur> LancerExpeditionAsync(int idExpedition, CleSession cleSession)
-    {
-        return LancerAsync(idExpedition, cleSession);
-    }
 
     internal static Task<RetourAvecErreur> Pause(int idExpedition, string idDiffusion, Jeton? jeton)
     {
         return Expedition(idExpedition)?.GetExpedition().Pause(idExpedition, idDiffusion) ?? Inconnue(idExpedition);
     }
 
-    internal static Task<RetourAvecErreur> PauseDiffusion(int idExpedition, string idDiffusion, Jeton? jeton)
-    {
-        return Pause(idExpedition, idDiffusion, jeton);
-    }
 
     internal static Task<RetourAvecErreur> Reprendre(int idExpedition, string idDiffusion, CleSession? cleSession)
     {
@@ -191,10 +183,6 @@ internal static partial class ExpeditionRegistry
         return Expedition(idExpedition)?.GetExpedition().Annuler(idExpedition, idDiffusion) ?? Inconnue(idExpedition);
     }
 
-    internal static Task<RetourAvecErreur> AnnulerDiffusion(int idExpedition, string idDiffusion, Jeton? jeton)
-    {
-        return Annuler(idExpedition, idDiffusion, jeton);
-    }
 
     /// <summary>
     /// An ended expedition leaves the running ones and joins the previous ids.
@@ -214,10 +202,6 @@ internal static partial class ExpeditionRegistry
             return new RetourAvecErreur<List<int>>(idPrecedentes.ToList());
     }
 
-    internal static RetourAvecErreur<List<int>> ExpeditionIdPrecedentes()
-    {
-        return IdExpeditionsPrecedentes();
-    }
 
     /// <summary>
     /// The configuration that a file scan or a new expedition reads: the saved configuration of the token's project.
@@ -337,16 +321,6 @@ internal static partial class ExpeditionRegistry
             }
         });
     }
-
-    internal static Task<RetourAvecErreur> SuspendreExpeditionAsync(int idExpedition, string idDiffusion, Jeton? jeton) => Pause(idExpedition, idDiffusion, jeton);
-
-    internal static Task<RetourAvecErreur> AnnulerExpeditionAsync(int idExpedition, string idDiffusion, Jeton? jeton) => Annuler(idExpedition, idDiffusion, jeton);
-
-    internal static void NotifierFinExpedition(int idExpedition, string idProgrammation, Jeton jeton) => NotifierExpeditionTerminee(idExpedition, idProgrammation, jeton);
-
-    internal static void SupprimerExpedition(int idExpedition) => RetirerExpedition(idExpedition);
-
-    internal static OperationsEnCours GetOperationsEnCours(int idDemandeur) => IsOperationsEnCours(idDemandeur);
 
     /// <summary>
     /// Cancels every running expedition.

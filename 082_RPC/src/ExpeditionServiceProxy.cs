@@ -227,7 +227,7 @@ internal sealed partial class ExpeditionServiceProxy : IExpeditionSimple
         {
             // The previous dispatch ids come from the shared registry, not from this session's
             // inner service.
-            return ExpeditionRegistry.ExpeditionIdPrecedentes();
+            return ExpeditionRegistry.IdExpeditionsPrecedentes();
         }
         catch (Exception e)
         {

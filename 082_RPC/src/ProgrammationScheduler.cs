@@ -221,7 +221,7 @@ internal static partial class ProgrammationScheduler
 
         List<string> parents = diffusion.GetParents().ToList();
         expedition.AjouterDiffusion(diffusion.Nom, EnregistrableHelper.Enregistrer(diffusion, EnumEnregistrerArgs.Complet), parents, false);
-        return await ExpeditionRegistry.LancerExpeditionAsync(retourExpedition.Retour, session);
+        return await ExpeditionRegistry.LancerAsync(retourExpedition.Retour, session);
     }
 
     /// <summary>
@@ -484,9 +484,9 @@ internal static partial class ProgrammationScheduler
                 retour = await ControleurETL.CancelEtl(controle.IdProgrammeEnCours, jeton);
                 break;
             case EnumTypeProgramme.Diffusion:
-                await ExpeditionRegistry.SuspendreExpeditionAsync(controle.IdProgrammeEnCours, string.Empty, jeton);
+                await ExpeditionRegistry.Pause(controle.IdProgrammeEnCours, string.Empty, jeton);
                 await Task.Delay(1000);
-                retour = await ExpeditionRegistry.AnnulerExpeditionAsync(controle.IdProgrammeEnCours, string.Empty, jeton);
+                retour = await ExpeditionRegistry.Annuler(controle.IdProgrammeEnCours, string.Empty, jeton);
                 break;
             case EnumTypeProgramme.Maintenance:
                 break;
@@ -700,8 +700,8 @@ internal static partial class ProgrammationScheduler
         {
             // The end is notified before the expedition is removed from the registry, so listeners
             // can still resolve it by id.
-            ExpeditionRegistry.NotifierFinExpedition(identifiant, identifiantDiffusion, jeton);
-            ExpeditionRegistry.SupprimerExpedition(identifiant);
+            ExpeditionRegistry.NotifierExpeditionTerminee(identifiant, identifiantDiffusion, jeton);
+            ExpeditionRegistry.RetirerExpedition(identifiant);
         }
 
         public void CallBack_LancerDiffusion(int identifiant, string identifiantDiffusion, DateTime dateHeure, string nomDiffusion, Jeton jeton, string adresseServeur)

@@ -231,13 +231,13 @@ namespace MyServer.RPC.ServiceProgrammation
 			try
 			{
 				//=>Mettre la diffusion en pause
-				await ExpeditionRegistry.PauseDiffusion(request.IdExpedition, request.IdDiffusion, null);
+				await ExpeditionRegistry.Pause(request.IdExpedition, request.IdDiffusion, null);
 
 				//=>Attendre que la diffusion soit bien en pause
 				await Task.Delay(1000);
 
 				//=>Retourner que la diffusion a bien été annulée
-				return await Task.FromResult(ExpeditionRegistry.AnnulerDiffusion(request.IdExpedition, request.IdDiffusion, null).Result.ToProto());
+				return await Task.FromResult(ExpeditionRegistry.Annuler(request.IdExpedition, request.IdDiffusion, null).Result.ToProto());
 			}
 			catch (Exception ex)
 			{
