@@ -42,8 +42,6 @@ internal static partial class TableauSessionManager
             (_, contexte) => { contexte.CallBack = callBack; contexte.ProgrammationCallBack = programmationCallBack; return contexte; });
     }
 
-    internal static Task InitialiserAsync(CleSession session, Jeton token, Audit? audit) => CreerTableauAsync(session, token, audit);
-
     internal static ICreationTableauSimple RecupererCreationTableau(CleSession session)
     {
         if (!sessions.TryGetValue(session, out TableauCreationContext? contexte) || contexte.CreationTableau == null)

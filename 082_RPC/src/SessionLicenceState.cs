@@ -36,8 +36,6 @@ internal static class SessionLicenceState
             serialisation = (cleSession, serialisationSimple);
     }
 
-    internal static void LibererSession(CleSession cleSession) => FermerSession(cleSession);
-
     internal static void FermerSession(CleSession cleSession)
     {
         lock (verrou)
@@ -59,6 +57,4 @@ internal static class SessionLicenceState
             return compte.TryGetRetour(out var dto) ? new RetourAvecErreur<InfoCompte>(dto.ToInfoCompte(), true) : new RetourAvecErreur<InfoCompte>(compte);
         }
     }
-
-    internal static RetourAvecErreur<InfoCompte> GetInfoCompte(int idCompte) => InfoCompte(idCompte);
 }

@@ -429,7 +429,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
                 return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_App0NaPasLesDroitsEcritureDossierMySsystems, Editeur.GetNomProduit(EnumProduit.MySSystems, true, EnumGamme.Long)), null).ToProto());
             }
 
-            SessionLicenceState.GetInfoCompte(request.IdCompte).TryGetRetour(out InfoCompte? infoCompte);
+            SessionLicenceState.InfoCompte(request.IdCompte).TryGetRetour(out InfoCompte? infoCompte);
 
             SourceProjetServeur sourceProjetAjoute = new SourceProjetServeur(configurationMySystemLocal, request.Nom, infoCompte, $"{request.Nom}_{Guid.NewGuid()}", Fabrique<EnumProduit, Projet>.Fabriquer(EnumProduit.MySSystems));
             PersistanceMySystemClientLectureEcriture persistance = (PersistanceMySystemClientLectureEcriture)sourceProjetAjoute.GetPersistance();

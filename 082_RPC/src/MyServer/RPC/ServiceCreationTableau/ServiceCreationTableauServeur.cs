@@ -52,7 +52,7 @@ namespace MyServer.RPC.ServiceCreationTableau
             {
                 // Audit is optional and passed as null when absent; the session key ties this
                 // initialisation to the builder subscribed through Abonner.
-                await TableauSessionManager.InitialiserAsync(context.GetCleSession(), request.Jeton.ToJeton(), request.Audit == null ? null : request.Audit.ToObjet());
+                await TableauSessionManager.CreerTableauAsync(context.GetCleSession(), request.Jeton.ToJeton(), request.Audit == null ? null : request.Audit.ToObjet());
                 return new Empty();
             }
             catch (Exception exception)

@@ -137,7 +137,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 // Blocks until the call's cancellation token fires, which is when the call ends or
                 // is cancelled, so the session is freed only after the client has gone away.
                 await MyGrpcHelper.AwaitCancellation(context.CancellationToken);
-                SessionLicenceState.LibererSession(session);
+                SessionLicenceState.FermerSession(session);
             }
             catch (Exception ex)
             {
