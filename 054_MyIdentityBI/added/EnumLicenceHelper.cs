@@ -21,8 +21,6 @@ public static class EnumLicenceHelper
 
     public static bool CorrectCreationEdition(EnumLicence type) => type is EnumLicence.Creation or EnumLicence.Manager;
 
-    public static bool CorrectDesignerExpress(EnumLicence type) => IsLicenceDesigner(type);
-
     public static bool CorrectDesignerDeveloper(EnumLicence type) => type is EnumLicence.Developpeur or EnumLicence.DeveloppeurLocation;
 
     /// <summary>Une licence dont les membres suivent le fournisseur d'identité (celles d'un éditeur n'en font pas partie).</summary>

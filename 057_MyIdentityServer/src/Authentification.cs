@@ -742,7 +742,7 @@ namespace MyIdentity.Server
             }
             if (produit == EnumProduit.DesignerExpress)
             {
-                return licences.Where(p => EnumLicenceHelper.CorrectDesignerExpress(p.Type)).ToList();
+                return licences.Where(p => EnumLicenceHelper.IsLicenceDesigner(p.Type)).ToList();
             }
             if (produit == EnumProduit.DesignerDeveloper)
             {
@@ -768,7 +768,7 @@ namespace MyIdentity.Server
             }
             if (produit == EnumProduit.DesignerExpress)
             {
-                return groupes.Where(p => p.Categories.Any(c => EnumLicenceHelper.CorrectDesignerExpress(c.Type))).ToList();
+                return groupes.Where(p => p.Categories.Any(c => EnumLicenceHelper.IsLicenceDesigner(c.Type))).ToList();
             }
             if (produit == EnumProduit.DesignerPlatform)
             {
