@@ -319,10 +319,6 @@ namespace MyExcel.FW.FW.Classe
 
         internal static Excel.Range OffsetRange(this Excel.Range range, int lignes, int colonnes) => range.get_Offset(lignes, colonnes);
 
-        internal static Excel.Range GetPlage(this Excel.Range range, int lignes, int colonnes) => range.get_Offset(lignes, colonnes);
-
-        internal static Excel.Range GetOffsetPlage(this Excel.Range range, int hauteur, int largeur) => range.get_Resize(hauteur, largeur);
-
         internal static string WorksheetName(this Excel.Range range) => range.Worksheet.Name;
 
         /// <summary>The cells of the range, row by row.</summary>

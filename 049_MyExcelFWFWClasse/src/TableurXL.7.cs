@@ -360,8 +360,8 @@ public sealed partial class TableurXL : TableurBase
             Range rangeASupprimer;
             if (hasReportTitre)
             {
-                var xlreporttitreplg = rge.GetPlage(-report.DecalageLigne - report.DecalageTitre, -report.DecalageColonne)
-                                          .GetOffsetPlage(1, report.NombreColonne);
+                var xlreporttitreplg = rge.OffsetRange(-report.DecalageLigne - report.DecalageTitre, -report.DecalageColonne)
+                                          .AddressRange(1, report.NombreColonne);
                 rangeASupprimer = UnionRanges(excelApplication, new List<Range> { xlreportplg, xlreporttitreplg })!;
             }
             else
