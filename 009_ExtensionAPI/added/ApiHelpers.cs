@@ -78,11 +78,6 @@ namespace Extension.API.Utility
     public static class UtilityExtensions
     {
         public static XRPFlexProprietesDtoApi ToDto(this XRPFlexProprietes proprietes) => new(proprietes.Url.Url, proprietes.BasicAuth.Login, proprietes.BasicAuth.Password);
-
-        public static IDictionary<string, IList<ErrorInfoDto>> ToDictionaryListCodeErreur(this ValidationResult result) => result.ToErrorInfoDictionary();
-
-        public static IDictionary<string, IList<ErrorInfoDto>> ToDictionaryListCodeErreur<T, TApi>(this RetourAvecListCodeErreur<T> retour) where TApi : IDomainModel
-            => retour.ToErrorInfoDictionary<T, TApi>();
     }
 }
 
@@ -95,10 +90,5 @@ namespace Extension.API.Helper
         public static TalneriaProprietesDtoApi ConvertObjetDto(this TalneriaProprietes proprietes) => new(proprietes.Url.Url, proprietes.BasicAuth.Login, proprietes.BasicAuth.Password);
 
         public static TestExtensionDto ConvertObjetDto(this TestExtensionResult result) => result.ToDto();
-
-        public static IDictionary<string, IList<ErrorInfoDto>> ConvertListToDictionary(this ValidationResult result) => result.ToErrorInfoDictionary();
-
-        public static IDictionary<string, IList<ErrorInfoDto>> ConvertListToDictionary<T, TApi>(this RetourAvecListCodeErreur<T> retour) where TApi : IDomainModel
-            => retour.ToErrorInfoDictionary<T, TApi>();
     }
 }

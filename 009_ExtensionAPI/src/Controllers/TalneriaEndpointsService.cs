@@ -74,13 +74,13 @@ public sealed class TalneriaEndpointsService
             // This endpoint returns validation errors as lists of ErrorInfoDto per field, whereas
             // Get and Test use the plain string array dictionary, matching their declared
             // BadRequest types.
-            return TypedResults.BadRequest(validationResult.ConvertListToDictionary());
+            return TypedResults.BadRequest(validationResult.ToErrorInfoDictionary());
         }
         // 4 - Construction TalneriaProprieties a partir DTO
         var resultCreation = this.factory.ValiderEtCreer(request.Url, new Domain.Propriete.ProprieteODataBasicAuth(request.Login, request.Password));
         if (!resultCreation.IsOperationReussie)
         {
-            return TypedResults.BadRequest(resultCreation.ConvertListToDictionary<TalneriaProprietes, TalneriaProprietesDtoApi>());
+            return TypedResults.BadRequest(resultCreation.ToErrorInfoDictionary<TalneriaProprietes, TalneriaProprietesDtoApi>());
         }
         // 2 - Verification existence du projet = extension
         RetourAvecErreur<bool> checkExtension = await this.mediator.Send(new CheckExtensionQuery(filter.IdProject, filter.IdExtension), cancellationToken);

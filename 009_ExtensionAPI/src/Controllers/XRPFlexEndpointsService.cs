@@ -68,14 +68,14 @@ public sealed class XRPFlexEndpointsService
         // Set reports errors as lists of error codes, while Get and Test use string arrays. The
         // BadRequest type in each signature must match its dictionary shape.
         if (!validationResult.IsValid)
-            return TypedResults.BadRequest(validationResult.ToDictionaryListCodeErreur());
+            return TypedResults.BadRequest(validationResult.ToErrorInfoDictionary());
 
 
         // The address and login are validated and built before the existence check, so malformed
         // settings get a 400 without a mediator round trip.
         var proprieteResult = _xrpFlexFactory.ValiderEtCreer(request.Url, new Extension.Domain.Propriete.ProprieteODataBasicAuth(request.Login, request.Password, false));
         if (!proprieteResult.IsOperationReussie)
-            return TypedResults.BadRequest(proprieteResult.ToDictionaryListCodeErreur<XRPFlexProprietes, XRPFlexProprietesDtoApi>());
+            return TypedResults.BadRequest(proprieteResult.ToErrorInfoDictionary<XRPFlexProprietes, XRPFlexProprietesDtoApi>());
 
 
         var resultVerifExtensionExist = await _mediator.Send(new Extension.Event.MediatR.Extensions.Checks.CheckExtensionQuery(filter.IdProject, filter.IdExtension), cancellationToken);
