@@ -34,13 +34,6 @@ public class ServiceCreationTableauTests
         public void CallBack_AnnulationCreation(Jeton jeton) { }
     }
 
-    private static GrpcChannel Session(WebApplicationFactory<Program> factory, string cle)
-    {
-        var http = new HttpClient(factory.Server.CreateHandler()) { BaseAddress = new Uri("http://localhost") };
-        http.DefaultRequestHeaders.Add(CleSession.SESSION_KEY, cle);
-        return GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpClient = http });
-    }
-
     private static GroupePersistantBinaire Groupe(string cle, Action<GroupePersistantDico> enregistrer)
     {
         var groupe = new GroupePersistantDico(cle);
@@ -55,7 +48,7 @@ public class ServiceCreationTableauTests
         // The server's start registers the builder's report factory.
         _ = factory.Server;
         string cle = CleSession.Creer().Cle;
-        FabriqueGrpcChannel.Initialiser(() => Session(factory, cle));
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory, cle));
         InjecteurDependanceMyBuilderRpc.Initialiser();
 
         // A SQLite connection and, on it, a listing report whose model the session is not sent.
@@ -89,7 +82,7 @@ public class ServiceCreationTableauTests
         creation.Fermer();
 
         // Another session that initialised nothing: the service has no creation for it and answers the error case.
-        FabriqueGrpcChannel.Initialiser(() => Session(factory, CleSession.Creer().Cle));
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory, CleSession.Creer().Cle));
         var autre = new MyBuilder.RPC.Client.Client.ServiceCreationTableauGRPC(new ConfigurationServeur("localhost"));
         Assert.False((await autre.AjouterConnexionAsync(Groupe(connexion.Cle, g => connexion.Enregistrer(g)))).IsOperationReussie);
     }

@@ -32,9 +32,7 @@ public class ServiceExpeditionTests
 
     private static ServiceExpeditionGRPC Client(WebApplicationFactory<Program> factory, string projet)
     {
-        var http = new HttpClient(factory.Server.CreateHandler()) { BaseAddress = new Uri("http://localhost") };
-        http.DefaultRequestHeaders.Add(CleSession.SESSION_KEY, CleSession.Creer().Cle);
-        var canal = GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpClient = http });
+        var canal = ServeurDeTest.CanalDeSession(factory);
         FabriqueGrpcChannel.Initialiser(() => canal);
         if (ServiceProjetsServeur.Singleton.Configurations.GetByNomProjet(projet) == null)
             ServiceProjetsServeur.Singleton.Configurations.Add(new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, projet)).FullName, projet, EnumProduit.Server));

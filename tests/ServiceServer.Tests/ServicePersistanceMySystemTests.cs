@@ -23,9 +23,7 @@ public class ServicePersistanceMySystemTests
 {
     private static PersistanceMySystemService.PersistanceMySystemServiceClient Client(WebApplicationFactory<Program> factory)
     {
-        var http = new HttpClient(factory.Server.CreateHandler()) { BaseAddress = new Uri("http://localhost") };
-        http.DefaultRequestHeaders.Add(CleSession.SESSION_KEY, CleSession.Creer().Cle);
-        return new PersistanceMySystemService.PersistanceMySystemServiceClient(GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpClient = http }));
+        return new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory));
     }
 
     [Fact]

@@ -25,9 +25,7 @@ public class ServiceRequeteurSqlTests
 {
     private static RequeteurSqlService.RequeteurSqlServiceClient Client(WebApplicationFactory<Program> factory)
     {
-        var http = new HttpClient(factory.Server.CreateHandler()) { BaseAddress = new Uri("http://localhost") };
-        http.DefaultRequestHeaders.Add(CleSession.SESSION_KEY, CleSession.Creer().Cle);
-        return new RequeteurSqlService.RequeteurSqlServiceClient(GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpClient = http }));
+        return new RequeteurSqlService.RequeteurSqlServiceClient(ServeurDeTest.CanalDeSession(factory));
     }
 
     private static InitialiserRequeteSQLRequest Requete(string sql)

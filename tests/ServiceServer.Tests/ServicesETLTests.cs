@@ -32,18 +32,11 @@ public class ServicesETLTests
         public void CallBack_MiseAJourIndexTermined(int idETL, string programId, string idModele, EnumEtatProgression etat, string idProgrammation, string message, string detail) { }
     }
 
-    private static GrpcChannel Session(WebApplicationFactory<Program> factory)
-    {
-        var http = new HttpClient(factory.Server.CreateHandler()) { BaseAddress = new Uri("http://localhost") };
-        http.DefaultRequestHeaders.Add(CleSession.SESSION_KEY, CleSession.Creer().Cle);
-        return GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpClient = http });
-    }
-
     [Fact]
     public void Un_ETL_dont_l_authentification_n_aboutit_pas_n_est_pas_initialise_et_aucun_run_n_est_lance()
     {
         using var factory = ServeurDeTest.Creer();
-        var canal = Session(factory);
+        var canal = ServeurDeTest.CanalDeSession(factory);
         FabriqueGrpcChannel.Initialiser(() => canal);
         var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetETL")).FullName, "ProjetETL", EnumProduit.Server);
         ServiceProjetsServeur.Singleton.Configurations.Add(configuration);

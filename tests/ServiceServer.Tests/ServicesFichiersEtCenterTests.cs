@@ -22,13 +22,6 @@ namespace ServiceServer.Tests;
 /// </summary>
 public class ServicesFichiersEtCenterTests
 {
-    private static GrpcChannel Session(WebApplicationFactory<Program> factory)
-    {
-        var http = new HttpClient(factory.Server.CreateHandler()) { BaseAddress = new Uri("http://localhost") };
-        http.DefaultRequestHeaders.Add(CleSession.SESSION_KEY, CleSession.Creer().Cle);
-        return GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpClient = http });
-    }
-
     // A project of the server: a folder that ServiceProjetsServeur lists.
     private static ConfigurationMySystemLocal Projet(string nom)
     {
@@ -41,7 +34,7 @@ public class ServicesFichiersEtCenterTests
     public async Task Un_fichier_envoye_dans_le_dossier_du_projet_se_relit_et_sans_initialisation_l_envoi_revient_en_erreur()
     {
         using var factory = ServeurDeTest.Creer();
-        FabriqueGrpcChannel.Initialiser(() => Session(factory));
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
         var projet = Projet("ProjetStreaming");
         var contenu = Enumerable.Range(0, 3_000_000).Select(i => (byte)i).ToArray();
 
@@ -63,7 +56,7 @@ public class ServicesFichiersEtCenterTests
     public void Un_serveur_secondaire_retient_son_principal_et_refuse_un_principal_injoignable()
     {
         using var factory = ServeurDeTest.Creer();
-        var client = new RepartitionClient(Session(factory));
+        var client = new RepartitionClient(ServeurDeTest.CanalDeSession(factory));
         // Nothing listens on that port.
         var principal = new ServeurSecondaire { Serveur = "127.0.0.1", Port = 1 };
 
@@ -86,7 +79,7 @@ public class ServicesFichiersEtCenterTests
     public async Task Un_commentaire_en_cache_se_relit_et_un_inconnu_revient_en_erreur()
     {
         using var factory = ServeurDeTest.Creer();
-        FabriqueGrpcChannel.Initialiser(() => Session(factory));
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
         await using var client = new ServiceCommentaireReportCacheGRPC(new ConfigurationServeur("localhost"));
 
         var id = MyServer.Service.Classe.CommentaireReportCache.CommentaireReportCache.AjouterCommentaire("Chiffres du mois");
@@ -104,7 +97,7 @@ public class ServicesFichiersEtCenterTests
     {
         using var factory = ServeurDeTest.Creer();
         Projet("ProjetCenter");
-        var client = new PersistanceCenterService.PersistanceCenterServiceClient(Session(factory));
+        var client = new PersistanceCenterService.PersistanceCenterServiceClient(ServeurDeTest.CanalDeSession(factory));
         var projet = new Metadata { { "nomprojet", "ProjetCenter" } };
 
         var enregistre = client.EnregistrerDiffusionCenter(new DistributionDTOProto { DistributionId = "d1", Name = "Ventes", Description = "Mensuel" }, projet);

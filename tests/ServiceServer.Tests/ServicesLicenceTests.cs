@@ -79,9 +79,7 @@ public class ServicesLicenceTests
     public void Sans_initialisation_la_serialisation_refuse_la_session_et_un_projet_inconnu_ne_se_rattache_pas()
     {
         using var factory = ServeurDeTest.Creer();
-        var http = factory.CreateClient();
-        http.DefaultRequestHeaders.Add(GalroVik.FW.Classe.CleSession.SESSION_KEY, GalroVik.FW.Classe.CleSession.Creer().Cle);
-        var serialisation = new SerialisationService.SerialisationServiceClient(Grpc.Net.Client.GrpcChannel.ForAddress(http.BaseAddress!, new Grpc.Net.Client.GrpcChannelOptions { HttpClient = http }));
+        var serialisation = new SerialisationService.SerialisationServiceClient(ServeurDeTest.CanalDeSession(factory));
 
         // A session that Initialiser didn't open gets the session error in the reply, not a failed call.
         var comptes = serialisation.GetComptes(new Empty());
