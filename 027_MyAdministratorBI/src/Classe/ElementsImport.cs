@@ -5,31 +5,22 @@ using System.Collections.Generic;
 namespace MyAdministrator.BI.Classe
 {
     /// <summary>
-    /// Immutable import row that links a login to a group and a project.
+    /// Immutable import row that links a user, by login or e-mail, to a project group.
     /// </summary>
     public readonly struct GroupProjectImport : IElementImport
     {
-        private readonly string _Group;
-        private readonly string _Project;
-
-        internal GroupProjectImport(string login, string group, string project)
+        internal GroupProjectImport(string login, string email, string groupName)
         {
             Login = login;
-            _Group = group;
-            _Project = project;
+            Email = email;
+            GroupName = groupName;
         }
 
         public string Login { get; }
 
-        internal string GetGroup()
-        {
-            return _Group;
-        }
+        public string Email { get; }
 
-        internal string GetProject()
-        {
-            return _Project;
-        }
+        public string GroupName { get; }
     }
 
     /// <summary>

@@ -86,7 +86,7 @@ namespace MyAdministrator.BI.Classe
 
                         // Two rows naming the same user and group would otherwise be reported
                         // twice. Pairs are compared by identifier, not by reference.
-                        if (!aba.Any(a => a.Item1.ToIdentifiant() == di.ToIdentifiant() && a.Item2.ToIdentifiant() == cz.ToIdentifiant()))
+                        if (!aba.Any(a => a.Item1.Identifiant == di.Identifiant && a.Item2.Identifiant == cz.Identifiant))
                         {
                             aba.Add((di, cz));
                         }

@@ -15,9 +15,7 @@ internal static class GroupssModule
     {
         var command = new Command("groups", Traduction.rs_cli_DescriptionModuleProjectGroups);
 
-#if PERSISTANCE_PROJET_CLIENT
         ImportCommand.Generer(command);
-#endif
         ExportCommand.Generer(command);
         ListCommand.Generer(command);
         AttributsModule.Generer(command);
