@@ -18,9 +18,7 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Import
             System.CommandLine.Command command = new("import", MyTranslation.FW.Traduction.rs_cli_GestionImportUtilisateurs);
 
             // Import utilisateur CSV
-#if PERSISTANCE_PROJET_CLIENT
             CsvCommand.Generer(command);
-#endif
 
             // Import utilisateur avec clés licences
             LicensesCommand.Generer(command);

@@ -1,4 +1,3 @@
-#if PERSISTANCE_PROJET_CLIENT // The project-side CSV import/export of users, groups and attributes works through 027's project import classes (ImportUtilisateur*Projet, StructureAttribut*Projet), out of the build
 using GalroVik.FW.Classe;
 using MyAdministrator.BI.Classe;
 using MyAdministrator.BI.MyEnum;
@@ -45,7 +44,7 @@ static class CsvCommand
         if (!(authenticationResult.IsOperationReussie))
         {
             Prompt.ShowRetourAvecErreur(authenticationResult);
-            return Task.FromResult((int)EnumCodeRetour.AuthenticationFailed);
+            return Task.FromResult((int)EnumCodeRetourCommand.ErreurAuth);
         }
 
         var (authentificationProjet, compte) = authenticationResult.Retour;
@@ -54,14 +53,14 @@ static class CsvCommand
 
         var persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, config, authentificationProjet.Projet, compte);
 
-        // The callback stub is built with toujoursRefus false, so this run never stops to wait for
-        // interactive approval.
-        var retourInitialisation = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(toujoursRefus: false), authentificationProjet.LoginProjet);
+        // The callback stub answers the server's requests by itself; false: no save-and-close message on a
+        // disconnect request.
+        var retourInitialisation = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), authentificationProjet.LoginProjet);
 
         if (!retourInitialisation.IsOperationReussie)
         {
             Prompt.ShowRetourAvecErreur(retourInitialisation);
-            return Task.FromResult((int)EnumCodeRetour.ErrorWithoutException);
+            return Task.FromResult((int)EnumCodeRetourCommand.ErreurAvecMessage);
         }
 
         // Every path after a successful initialisation goes through the finally block, so the
@@ -72,12 +71,12 @@ static class CsvCommand
             // that list is read from this new instance.
             persistanceProjet.Projet = Fabrique<MyIdentity.BI.MyEditeur.MyEnum.EnumProduit, MyKernel.BI.BI.Classe.Projet>.Fabriquer(EnumProduit.TelbeZa);
 
-            var retourGestion = persistanceProjet.ChargerGestionUtilisateursComplete(gestionOrganisme: persistanceProjet.Projet.GestionUtilisateurs);
+            var retourGestion = persistanceProjet.ChargerGestionUtilisateursComplete(gestion: persistanceProjet.Projet.GestionUtilisateurs);
 
             if (!retourGestion.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourGestion);
-                return Task.FromResult((int)EnumCodeRetour.ErrorWithoutException);
+                return Task.FromResult((int)EnumCodeRetourCommand.ErreurAvecMessage);
             }
 
             // The cast throws if the persistence is not the read-write client type, and the
@@ -92,7 +91,7 @@ static class CsvCommand
             if (!retourLigne.Item1 || retourLigne.Item2 == null)
             {
                 Prompt.ShowRetourAvecErreur(new RetourAvecErreur(false, string.Format(Traduction.rs_LeFichierXNExistePas, file)));
-                return Task.FromResult((int)EnumCodeRetour.ErrorWithoutException);
+                return Task.FromResult((int)EnumCodeRetourCommand.ErreurAvecMessage);
             }
 
             foreach (var ligne in retourLigne.Item2)
@@ -106,9 +105,9 @@ static class CsvCommand
 
             // When --isUpdate is left out, it defaults to false and the lines are added as new
             // users.
-            var actionImport = isUpdate ? EnumTypeImport.MAJ : EnumTypeImport.Ajout;
+            var actionImport = isUpdate ? EnumTypeImport.Modification : EnumTypeImport.Ajout;
 
-            ImportUtilisateurProjet import = new ImportUtilisateurProjet(persistance, compte, config, persistanceProjet.Projet, actionImport, serviceCallback: new ServiceSerialisationCallBackBouchon());
+            ImportUtilisateurProjet import = new ImportUtilisateurProjet(persistance, compte, config, persistanceProjet.Projet, actionImport, serviceSerialisationCallBack: new ServiceSerialisationCallBackBouchon());
 
             // All lines are checked before anything is written, so one bad line stops the whole
             // import.
@@ -116,7 +115,7 @@ static class CsvCommand
             if (!retourRecuperationLigne.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourRecuperationLigne);
-                return Task.FromResult((int)EnumCodeRetour.ErrorWithoutException);
+                return Task.FromResult((int)EnumCodeRetourCommand.ErreurAvecMessage);
             }
             
             var retour = import.Importer();
@@ -125,11 +124,11 @@ static class CsvCommand
             if (retour.Resultat == MyException.FW.Classe.EnumRetour.DonneeNonConforme)
             {
                 Prompt.ShowRetourAvecErreur((MyException.FW.Interface.IRetourAvecErreur)RetourAvecErreurHelper.ToRetourAvecErreur(retour));
-                return Task.FromResult((int)EnumCodeRetour.ErrorWithoutException);
+                return Task.FromResult((int)EnumCodeRetourCommand.ErreurAvecMessage);
             }
 
             Prompt.ShowInformation(Traduction.rs_ligneCommandeSucces);
-            return Task.FromResult((int)EnumCodeRetour.Success);
+            return Task.FromResult((int)EnumCodeRetourCommand.Success);
         }
         finally
         {
@@ -137,4 +136,3 @@ static class CsvCommand
         }
     }
 }
-#endif
