@@ -48,6 +48,10 @@ builder.WebHost.ConfigureKestrel((context, kestrel) =>
     }
 });
 
+// The sign-in journals its activity with the server's projects and takes a licence that no other connection holds, as
+// 082's ProgramHelper initialises it.
+MyIdentity.Server.Authentification.Initialiser(MyServer.Service.ServiceProjetsServeur.JournaliserActivite, SessionRegistry.GetUtilisateurAutorise);
+
 // Identity providers, as 082's ProgramHelper registers them.
 MyActiveDirectory.FW.Classe.IdentityProviderActiveDirectory.InitialiserActiveDirectory();
 MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureActiveDirectory.InitialiserAzureActiveDirectory();
@@ -92,6 +96,7 @@ app.MapGrpcService<MyServer.RPC.ServiceCreationTableau.ServiceCreationTableauSer
 app.MapGrpcService<MyServer.RPC.ServiceSerialisation.ServiceSerialisationServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceAuthentificationServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceAutorisationLicence.ServiceAutorisationLicence>();
+app.MapGrpcService<MyServer.RPC.ServiceConsole.ServiceConsoleServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

@@ -1,2 +1,3 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ServiceServer.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Extension.API.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ServiceServer")]

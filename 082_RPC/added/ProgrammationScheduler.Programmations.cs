@@ -157,6 +157,32 @@ internal static partial class ProgrammationScheduler
     }
 
     /// <summary>The running plannings, all of them for an empty id.</summary>
+    internal static void AddEventHandlerMessage(EventHandler<MessageEventArgs> handler) { _messageRecu += handler; }
+
+    internal static void RemoveEventHandlerMessage(EventHandler<MessageEventArgs> handler) { _messageRecu -= handler; }
+
+    /// <summary>
+    /// Stops the schedule's timers, so that nothing new starts, and marks the running schedules to stop before their next programme.
+    /// </summary>
+    internal static RetourAvecErreur ArreterOperations()
+    {
+        _serveurProgrammation?.Stop();
+        _serveurSurveillance?.Stop();
+        lock (SyncroDicTache)
+            TacheExecutionEnCours.ForEach(x => x.SetEtat(EnumEtatProgression.EnAttente));
+        return RetourAvecErreur.OperationReussie;
+    }
+
+    /// <summary>
+    /// Forgets the administration of the project of the folder that the server no longer serves.
+    /// </summary>
+    internal static void OnProjetRemoved(string cheminProjet)
+    {
+        lock (LockDicProjetAdmin)
+            foreach (SourceProjetServeur source in DicServeursProjetProgrammation.Keys.Where(x => x.Configuration.CheminMySystem == cheminProjet).ToList())
+                DicServeursProjetProgrammation.Remove(source);
+    }
+
     internal static OperationsEnCours IsOperationEnCours(string idProgrammation)
     {
         List<TacheEnCours> taches;

@@ -24,6 +24,40 @@ internal static partial class SecondaryServerPool
     }
 
     /// <summary>The runs are spread when at least one secondary server is configured.</summary>
+    internal static void AddEventHandlerConnectionStateChanged(System.EventHandler<ConnectionStateChangedEventArgs> handler) { _MyEventDisponibiliteServeur += handler; }
+
+    internal static void RemoveEventHandlerConnectionStateChanged(System.EventHandler<ConnectionStateChangedEventArgs> handler) { _MyEventDisponibiliteServeur -= handler; }
+
+    internal static void AddEventHandlerMessage(System.EventHandler<GalroVik.FW.Events.MessageEventArgs> handler) { _DispatcheMessageWCF += handler; }
+
+    internal static void RemoveEventHandlerMessage(System.EventHandler<GalroVik.FW.Events.MessageEventArgs> handler) { _DispatcheMessageWCF -= handler; }
+
+    /// <summary>
+    /// The pool takes the server that the console added to the list.
+    /// </summary>
+    internal static MyException.FW.Classe.RetourAvecErreur OnServeurSecondaireAjoute(ServeurSecondaire serveur)
+    {
+        lock (_ServiceRepartitionsClient_LockObject)
+        {
+            if (!_ServiceRepartitionsClient.Any(c => c.Item2.IsEgaleA(serveur)))
+                _ServiceRepartitionsClient.Add((new ServiceRepartitionClient(serveur), serveur));
+        }
+        return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
+    }
+
+    internal static MyException.FW.Classe.RetourAvecErreur OnServeurSecondaireRetire(ServeurSecondaire serveur)
+    {
+        lock (_ServiceRepartitionsClient_LockObject)
+            _ServiceRepartitionsClient.RemoveAll(c => c.Item2.IsEgaleA(serveur));
+        return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
+    }
+
+    internal static IReadOnlyList<ServeurSecondaire> GetInstancesInstanciees()
+    {
+        lock (_ServiceRepartitionsClient_LockObject)
+            return _ServiceRepartitionsClient.Select(c => c.Item2).ToList();
+    }
+
     internal static bool EstPartitionnementActif()
     {
         lock (_ServiceRepartitionsClient_LockObject)

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using MyKernel.BI.Moteur.MyEnum;
+using MyKernel.BI.Service;
 using GalroVik.FW.Classe;
 using Grpc.Core;
 using MyException.FW.Classe;
@@ -60,9 +63,42 @@ internal static partial class SessionRegistry3
         return RetourAvecErreur.OperationReussie;
     }
 
+    /// <summary>
+    /// The users connected to the served projects, one task per open session.
+    /// </summary>
+    internal static RetourAvecErreur<OperationsEnCours> IsConnected()
+    {
+        List<TacheEnCours> taches;
+        lock (verrouSessions)
+            taches = sessions.Values.Select(x => new TacheEnCours(x.Jeton, string.Empty, x.Jeton?.NomUtilisateur, DateTime.Now, EnumTypeTache.Persistance, EnumEtatProgression.EnCours, -1, string.Empty, string.Empty)).ToList();
+        return new RetourAvecErreur<OperationsEnCours>(taches.Count == 0 ? OperationsEnCours.AucuneOperations : new OperationsEnCours(Traduction.rs_DesUtilisateursConnecteds, taches), true);
+    }
+
+    /// <summary>
+    /// Asks every connected client to disconnect, through its callback stream.
+    /// </summary>
+    internal static void DemanderUtilisateurDeconnecter()
+    {
+        List<CallBackPersistanceHandler> handlers;
+        lock (verrouSessions)
+            handlers = sessions.Values.ToList();
+        handlers.ForEach(x => x.WriteCallback(new CallBackResponsePersistanceMySystem { DemanderUtilisateurDeconnecter = new Empty() }));
+    }
+
     #endregion
 
     #region Locks
+
+    /// <summary>
+    /// Subscribes a handler to the lock changes once, however often it is added.
+    /// </summary>
+    internal static void AddUniqueHandle(EventHandler<GalroVik.FW.Events.EventArgs<Tuple<Jeton, bool>>> handler)
+    {
+        jetonModifie -= handler;
+        jetonModifie += handler;
+    }
+
+    internal static void RemoveUniqueHandle(EventHandler<GalroVik.FW.Events.EventArgs<Tuple<Jeton, bool>>> handler) => jetonModifie -= handler;
 
     internal static void VerrouillerGestionETL(Jeton jeton) => Verrouiller(verrouAccesMultiples1, accesMultiples1, jeton);
 

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using Grpc.Core;
 using GalroVik.FW.Classe;
+using GalroVik.FW.Events;
 using GalroVik.FW.MyEnum;
 using MyBuilder.Engine.Service;
 using MyKernel.BI.BI.Classe;
@@ -93,6 +94,20 @@ internal static partial class SecondaryServerPool
 internal static partial class TableauSessionManager
 {
     /// <summary>The report creations of the open sessions.</summary>
+    internal static void AddEventHandlerMessage(EventHandler<MessageEventArgs> handler) { messageHandler += handler; }
+
+    internal static void RemoveEventHandlerMessage(EventHandler<MessageEventArgs> handler) { messageHandler -= handler; }
+
+    /// <summary>
+    /// Cancels every table creation in progress.
+    /// </summary>
+    internal static RetourAvecErreur ArreterOperations()
+    {
+        foreach (CleSession session in sessions.Keys)
+            AnnulerCreerTableau(session, EnumEtatExecution.Annuler);
+        return RetourAvecErreur.OperationReussie;
+    }
+
     internal static OperationsEnCours IsOperationsEnCours()
     {
         List<TacheEnCours> taches = sessions.Values.Where(contexte => contexte.Jeton != null)

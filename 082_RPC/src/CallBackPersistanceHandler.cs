@@ -30,6 +30,8 @@ internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBa
     #endregion
 
     #region methods
+    public Jeton Jeton => _Jeton;
+
     /// <summary>
     /// The session's persistence; a session opened without one raises an error.
     /// </summary>

@@ -29,6 +29,22 @@ static class CommandCallBackRegistry
 
     #endregion fields
 
+    internal static void AddEventHandlerMessage(EventHandler<GalroVik.FW.Events.MessageEventArgs> handler) { _DispatcheMessageWCF += handler; }
+
+    internal static void RemoveEventHandlerMessage(EventHandler<GalroVik.FW.Events.MessageEventArgs> handler) { _DispatcheMessageWCF -= handler; }
+
+    /// <summary>
+    /// Ends the processes of the commands running on this server.
+    /// </summary>
+    internal static MyException.FW.Classe.RetourAvecErreur ArreterOperations()
+    {
+        List<RunningProcessInfo> processus;
+        lock (_ServiceCPUCommandesLocalLockInstance)
+            processus = _ServiceCPUCommandesLocal.Values.ToList();
+        processus.ForEach(x => x.Process?.Kill(true));
+        return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
+    }
+
     /// <summary>The commands running on this server.</summary>
     internal static MyKernel.BI.Service.OperationsEnCours IsOperationsEnCours()
     {

@@ -20,4 +20,6 @@ internal sealed class ConnectionStateChangedEventArgs : EventArgs
         m_eEnumEtatConnexion = psEnumEtatConnexion;
     }
     #endregion
+    public ServeurSecondaire Serveur => m_oServiceWin32;
+    public EnumEtatConnexion EtatConnexion => m_eEnumEtatConnexion;
 }

@@ -19,6 +19,8 @@ internal sealed class ConsoleCallBackWriter : CallBackWriter<CallBackResponseCon
     /// </summary>
     private readonly IConsoleSimple consoleSimple;
 
+    internal IConsoleSimple ConsoleSimple => consoleSimple;
+
     public ConsoleCallBackWriter(IConsoleSimple consoleSimple, IServerStreamWriter<CallBackResponseConsole> responseStream) : base(responseStream)
     {
         this.consoleSimple = consoleSimple;

@@ -60,7 +60,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
             _serviceCallBack = new ConsoleCallBack();
 
             //Le management du projet
-            _managerProjet = new ManagerProjetServer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MySystemE);
+            _managerProjet = new ManagerProjetServer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server);
 
             //on active la connection
             SessionRegistry3.AddUniqueHandle(this.EventUtilisateurContainerConnectedUnique);
@@ -140,8 +140,10 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
                                                                                        TableauSessionManager.IsOperationsEnCours(),
                                                                                        ControleurRequeteurSQL.GetOperationsEnCours(),
                                                                                        ControleurRequeteurTexte.GetOperationsEnCours(),
+#if HORS_BUILD
                                                                                        ControleurRequeteurExcel.GetOperationsEnCours(),
                                                                                        SessionServiceCache.GetOperationsEnCours()
+#endif
                                             }.
                                                                     Where(x => x.IsOperationEnCours).ToReadOnlyList();
 
@@ -156,7 +158,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
             // empty merged object.
             if (operations.Count > 0)
             {
-                return RetourAvecErreurHelper.Create(new OperationsEnCours(string.Join(Environment.NewLine, operations.Select(x => x.Cle)), tachesEnCours));
+                return RetourAvecErreurHelper.Create(new OperationsEnCours(string.Join(Environment.NewLine, operations.Select(x => x.Message)), tachesEnCours));
             }
             else
             {
@@ -188,8 +190,10 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
             result.Add(TableauSessionManager.ArreterOperations());
             result.Add(ControleurRequeteurSQL.ArreterOperations());
             result.Add(ControleurRequeteurTexte.ArreterOperations());
+#if HORS_BUILD
             result.Add(ControleurRequeteurExcel.ArreterOperations());
             result.Add(SessionServiceCache.ArreterOperations());
+#endif
 
             return RetourAvecErreurHelper.ToRetourAvecErreur(result);
         }
@@ -250,7 +254,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
         {
             // Same pattern for every setter below: the live value is changed first, then saved
             // through the manager, whose result is returned.
-            TableauSessionManager.MaxAllowedMemory = p_maxAllowedMemory;
+            TableauSessionManager.lastTableauId = p_maxAllowedMemory;
 
             return _managerProjet.SetMaxAllowedMemory(p_maxAllowedMemory);
         }
@@ -415,7 +419,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
         {
             // With an account id that cannot be loaded, the project is also added with no account
             // instead of failing.
-            if (p_idCompte != null && RetourAvecErreurHelper.TryGetRetour(SessionLicenceState.ChargerSansConnexion(p_idCompte.Value), out InfoCompte p_infoCompte))
+            if (p_idCompte != null && RetourAvecErreurHelper.TryGetRetour(SessionLicenceState.InfoCompte(p_idCompte.Value), out InfoCompte p_infoCompte))
             {
                 return AjouterProjet(p_CheminProjet, p_infoCompte);
             }
@@ -434,7 +438,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
 
             // First throws when no configuration has this directory; the source has already been
             // removed by then, and the exception is logged and returned as an error.
-            ConfigurationMySystemLocal configurationToRemove = ServiceProjetsServeur.Singleton.Configurations.First(x => x.Repertoire == p_CheminProjet);
+            ConfigurationMySystemLocal configurationToRemove = ServiceProjetsServeur.Singleton.Configurations.First(x => x.CheminMySystem == p_CheminProjet);
 
             ServiceProjetsServeur.Singleton.Configurations.Remove(configurationToRemove);
 
@@ -459,7 +463,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
     {
         try
         {
-            SourceProjetServeur source = _managerProjet.Sources.FirstOrDefault(x => x.PersistanceProjet.Repertoire == p_CheminActuel);
+            SourceProjetServeur source = _managerProjet.Sources.FirstOrDefault(x => x.Configuration.CheminMySystem == p_CheminActuel);
             if (source != null)
             {
                 //Le s'il existe déjà le projet
@@ -798,7 +802,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
 
                 // IsConnected is added next to the saved fields, so the client gets it without it
                 // being part of the stored data.
-                dico.Add(new ProprieteBool(nameof(ServeurSecondaire.IsConnected), isConnected));
+                dico.Add(new ProprieteBool(ServeurSecondaire.KEY_METHODE_CALLBACK_ISCONNECTED, isConnected));
 
                 Donnees.Add(dico);
             }
@@ -859,6 +863,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
         }
     }
 
+#if HORS_BUILD
     public async Task<RetourAvecErreur> TesterServeurCenter()
     {
         return await DispatcherCenterAPIHelper.TesterServeurCenter();
@@ -873,6 +878,14 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
     {
         return await DispatcherCenterAPIHelper.TesterServeurAuthentification();
     }
+#else
+    // 023's DispatcherCenterAPIHelper (out of the build) makes these tests: without it they report the test's failure.
+    public Task<RetourAvecErreur> TesterServeurCenter() => Task.FromResult(new RetourAvecErreur(false, Traduction.rs_EchecTestConnexionServeurCenter));
+
+    public Task<RetourAvecErreur> TesterServeurAPI() => Task.FromResult(new RetourAvecErreur(false, Traduction.rs_EchecTestConnexionServeurAPI));
+
+    public Task<RetourAvecErreur> TesterServeurAuthentification() => Task.FromResult(new RetourAvecErreur(false, Traduction.rs_EchecTestConnexionServeurAuthentification));
+#endif
 
     public RetourAvecErreur<List<LogActivable>> GetListeDeLogActivable()
     {

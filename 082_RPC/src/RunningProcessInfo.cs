@@ -26,4 +26,5 @@ internal sealed class RunningProcessInfo
     internal Jeton Jeton => _jeton;
     internal string IdProg => _idProg;
     internal DateTime Lancement => _lancement;
+    internal System.Diagnostics.Process Process => _process;
 }

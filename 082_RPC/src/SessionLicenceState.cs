@@ -46,6 +46,19 @@ internal static class SessionLicenceState
     }
 
     /// <summary>
+    /// The accounts of the licence store, read without a session.
+    /// </summary>
+    internal static RetourAvecErreur<List<MyIdentity.BI.DTO.CompteDTO>> ListerSansConnexion()
+    {
+        lock (verrou)
+        {
+            persistanceLicence ??= FabriquePersistanceLicence.Fabriquer();
+            var comptes = persistanceLicence.GetComptes();
+            return comptes.TryGetRetour(out var liste) ? new RetourAvecErreur<List<MyIdentity.BI.DTO.CompteDTO>>(liste ?? new List<MyIdentity.BI.DTO.CompteDTO>(), true) : new RetourAvecErreur<List<MyIdentity.BI.DTO.CompteDTO>>(comptes);
+        }
+    }
+
+    /// <summary>
     /// The account read from the licence store.
     /// </summary>
     internal static RetourAvecErreur<InfoCompte> InfoCompte(int idCompte)

@@ -164,6 +164,15 @@ internal static partial class SessionRegistry
     /// <summary>
     /// The signed-in licences, each with its tokens.
     /// </summary>
+    /// <summary>
+    /// A licence is free for the token unless a sign-in of another machine or session holds it.
+    /// </summary>
+    internal static bool GetUtilisateurAutorise(AuthUserDTO licence, Jeton jeton)
+    {
+        lock (licenceLock)
+            return !licenceCallBacks.Values.Select(x => x.Authentification).Any(a => a.Licence?.Id == licence.Id && a.Jeton is { } j && (j.Machine != jeton.Machine || j.Session != jeton.Session));
+    }
+
     internal static List<LicenceJetonsDTO> GetAllListLicenceJetonDTOForProxy()
     {
         lock (licenceLock)

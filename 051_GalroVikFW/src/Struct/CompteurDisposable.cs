@@ -43,6 +43,7 @@ namespace GalroVik.FW.Struct
         {
             this.element = element;
             CompteurDisposable.NbStreamOuvert++;
+            Diagnostics.InstanceCompteurDisposable.Compter(typeof(T).Name, true);
             Diagnostics.ConsoleHelper.WriteLine(string.Format("Stream : {0} Ouvert > Restant :{1}", Element, CompteurDisposable.NbStreamOuvert));
         }
 
@@ -53,6 +54,7 @@ namespace GalroVik.FW.Struct
             // A null element is not disposed, but the count still goes down.
             Element?.Dispose();
             CompteurDisposable.NbStreamOuvert--;
+            Diagnostics.InstanceCompteurDisposable.Compter(typeof(T).Name, false);
             Diagnostics.ConsoleHelper.WriteLine(string.Format("Stream : {0} Fermé > Restant :{1}", Element, CompteurDisposable.NbStreamOuvert));
         }
     }

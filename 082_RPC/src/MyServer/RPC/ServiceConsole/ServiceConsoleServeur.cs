@@ -878,6 +878,7 @@ namespace MyServer.RPC.ServiceConsole
             }
         }
 
+
         public override Task<RetourAvecErreurProto> SetSSL(SetSSLRequest request, ServerCallContext context)
         {
             try
@@ -913,7 +914,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // This is read from the global journal without a session key, so every console
                 // sees the same list.
-                return Task.FromResult(new GetListeDeLogActivableResponse { ListeLogsActivable = Journal.GetListeLogActivables().ToProto() });
+                return Task.FromResult(new GetListeDeLogActivableResponse { ListeLogsActivable = new ListeLogsActivableProto { Liste = { Journal.GetListeLogActivables().ToProto().ListeDeLogActivableProtoValue } } });
             }
             catch (Exception ex)
             {
@@ -934,6 +935,19 @@ namespace MyServer.RPC.ServiceConsole
             {
                 Journal.EcrireException(ex);
                 return Task.FromResult(ex.ToProto());
+            }
+        }
+
+        public override Task<RetourAvecErreurProto> SetPort(SetPortRequest request, ServerCallContext context)
+        {
+            try
+            {
+                return Task.FromResult(SessionRegistry2.SetPort(MyGrpcHelper.GetCleSession(context), request.Port).ToProto());
+            }
+            catch (Exception ex)
+            {
+                Journal.EcrireException(ex);
+                return Task.FromResult((new RetourAvecErreur(ex)).ToProto());
             }
         }
     }
