@@ -863,7 +863,6 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
         }
     }
 
-#if HORS_BUILD
     public async Task<RetourAvecErreur> TesterServeurCenter()
     {
         return await DispatcherCenterAPIHelper.TesterServeurCenter();
@@ -878,14 +877,6 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
     {
         return await DispatcherCenterAPIHelper.TesterServeurAuthentification();
     }
-#else
-    // 023's DispatcherCenterAPIHelper (out of the build) makes these tests: without it they report the test's failure.
-    public Task<RetourAvecErreur> TesterServeurCenter() => Task.FromResult(new RetourAvecErreur(false, Traduction.rs_EchecTestConnexionServeurCenter));
-
-    public Task<RetourAvecErreur> TesterServeurAPI() => Task.FromResult(new RetourAvecErreur(false, Traduction.rs_EchecTestConnexionServeurAPI));
-
-    public Task<RetourAvecErreur> TesterServeurAuthentification() => Task.FromResult(new RetourAvecErreur(false, Traduction.rs_EchecTestConnexionServeurAuthentification));
-#endif
 
     public RetourAvecErreur<List<LogActivable>> GetListeDeLogActivable()
     {

@@ -14,6 +14,7 @@ namespace MyServer.Service
             return ServerConnectionChecker.IsSet(ServiceProjetsServeur.Singleton.AdresseServeurAPI);
         }
 
+#if HORS_BUILD
         public static async Task<RetourAvecErreur> ViderCacheProjetAsync(string projectName)
         {
             return await ServerConnectionChecker.ActualiserDonneesAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI, ServiceProjetsServeur.Singleton.AdresseServeurAuthentification, projectName);
@@ -29,6 +30,8 @@ namespace MyServer.Service
             return await ServerConnectionChecker.SupprimerCacheDashboardAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI, ServiceProjetsServeur.Singleton.AdresseServeurAuthentification, projectName, dashboardId);
         }
 
+#endif
+
         public static async Task<RetourAvecErreur> TesterServeurCenter()
         {
             if (string.IsNullOrEmpty(ServiceProjetsServeur.Singleton.AdresseServeurCenter))
@@ -37,7 +40,7 @@ namespace MyServer.Service
             }
             else
             {
-                return await ServerConnectionChecker.TesterServeurCenterAsync(ServiceProjetsServeur.Singleton.AdresseServeurCenter);
+                return await ServerConnectionChecker.TestConnexionCenter(ServiceProjetsServeur.Singleton.AdresseServeurCenter);
             }
         }
 
@@ -49,7 +52,7 @@ namespace MyServer.Service
             }
             else
             {
-                return await ServerConnectionChecker.TesterServeurAPIAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI);
+                return await ServerConnectionChecker.TestConnexionServeurAPI(ServiceProjetsServeur.Singleton.AdresseServeurAPI);
             }
         }
 
@@ -61,13 +64,15 @@ namespace MyServer.Service
             }
             else
             {
-                return await ServerConnectionChecker.TesterServeurAuthentificationAsync(ServiceProjetsServeur.Singleton.AdresseServeurAuthentification);
+                return await ServerConnectionChecker.TestConnexionServeurAuthentification(ServiceProjetsServeur.Singleton.AdresseServeurAuthentification);
             }
         }
 
+#if HORS_BUILD
         public static async Task<RetourAvecErreur> ViderCacheLicencesAsync()
         {
             return await ServerConnectionChecker.ViderCacheServeurAuthAsync(ServiceProjetsServeur.Singleton.AdresseServeurAuthentification);
         }
+#endif
     }
 }
