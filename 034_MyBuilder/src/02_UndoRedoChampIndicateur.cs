@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 #region
 
 using MyKernel.BI.BI.Classe;

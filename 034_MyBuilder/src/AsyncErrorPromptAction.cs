@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 using MyBuilder.RUI;
 using GalroVik.FW.Classe;
 using System;

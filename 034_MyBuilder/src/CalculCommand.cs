@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 using System;
 using System.CommandLine;
 using MyTranslation.FW;

@@ -1,6 +1,5 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.MyPreference.Classe;
-using MyBuilder.RUI.MyPreference.Vue;
 using MyBuilder.RUI.VueModele;
 using GalroVik.RUI.VueModele;
 using MyKernel.RUI.UndoRedo;

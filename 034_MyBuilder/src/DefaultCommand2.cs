@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 /// <summary>
 /// Commande par défaut
 /// </summary>

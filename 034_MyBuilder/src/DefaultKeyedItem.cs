@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 /// <summary>
 /// Command with an empty label passed to the base.
 /// </summary>

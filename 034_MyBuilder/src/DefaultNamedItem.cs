@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 /// <summary>
 /// Command item whose label comes from a resource string.
 /// </summary>

@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 /// <summary>
 /// Command whose label comes from a resource lookup.
 /// </summary>

@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 using System;
 using System.Threading.Tasks;
 using MyBuilder.RUI;

@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 using System;
 
 internal sealed class EventHandlerAction : CommandBase

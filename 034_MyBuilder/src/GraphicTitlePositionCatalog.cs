@@ -1,10 +1,7 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.RUI;
-using MyBuilder.RUI.Extension;
 using MyBuilder.RUI.Service;
-using MyBuilder.RUI.Service.Interface;
 using GalroVik.FW.Helper;
-using GalroVik.RUI.Extension;
 using MyTableur.FW.FW.MyEnum;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 #nullable enable
 using MyBuilder.BI.BI.Classe;
-using MyBuilder.BI.BI.Enum.Export;
 using MyBuilder.BI.Persistance.Fabrique;
 using MyBuilder.Engine.Classe;
 using MyBuilder.Engine.Client.Moteur;

@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 #pragma warning disable IDE0044
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 /// <summary>
 /// Command with a name and no behaviour of its own beyond CommandBase.
 /// </summary>

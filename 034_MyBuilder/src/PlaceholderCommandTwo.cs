@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 /// <summary>
 /// Command holding only a resource-based description.
 /// </summary>

@@ -1,6 +1,5 @@
 #nullable enable
 using MyBuilder.BI.BI.Classe;
-using MyBuilder.RUI.View.Onglets;
 using MyBuilder.RUI.VueModele.Interface;
 using MyCore.FW.Helper;
 using GalroVik.FW.Classe;

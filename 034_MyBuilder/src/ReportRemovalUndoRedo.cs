@@ -1,5 +1,4 @@
 using MyBuilder.RUI;
-using MyBuilder.RUI.Extension;
 using MyBuilder.RUI.VueModele;
 using MyTranslation.FW;
 using MyKernel.BI.BI.Helper;

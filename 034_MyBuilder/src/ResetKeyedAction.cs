@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 /// <summary>
 /// Command identified only by the key passed to the base.
 /// </summary>

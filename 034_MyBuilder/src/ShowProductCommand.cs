@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 using MyBuilder.RUI;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;

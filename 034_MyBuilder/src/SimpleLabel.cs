@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 /// <summary>
 /// Commande simple portant uniquement un libellé
 /// </summary>

@@ -1,7 +1,6 @@
 using MyBuilder.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
 using MyKernel.RUI.VueModele;
-using MyKernel.RUI.VueModele.NonSerialized;
 
 /// <summary>
 /// Sort on an indicator; all behaviour comes from TriBaseVM.

@@ -1,3 +1,4 @@
+using MyKernel.RUI;
 using MyKernel.RUI.UndoRedo;
 using System;
 

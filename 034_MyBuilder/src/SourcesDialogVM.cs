@@ -1,6 +1,5 @@
 using App.Views;
 using MyBuilder.BI.BI.Classe;
-using MyBuilder.BI.Extension;
 using MyBuilder.RUI;
 using MyBuilder.RUI.VueModele;
 using MyCore.FW.Helper;

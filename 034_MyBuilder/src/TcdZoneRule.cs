@@ -1,8 +1,6 @@
 using MyKernel.BI.BI.Interface;
 using MyKernel.RUI.VueModele;
-using MyKernel.RUI.VueModele.NonSerialized;
 using MyKernel.RUI.VueModele.Tableur;
-using MyKernel.RUI.VueModele.Tableur.TableauCroise;
 using MyTranslation.FW;
 using System;
 

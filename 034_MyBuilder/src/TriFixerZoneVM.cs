@@ -2,10 +2,7 @@ using System.Linq.Expressions;
 using System.Windows;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
-using MyBuilder.BI.BI.MyEnum.Mises_En_Forme;
-using MyBuilder.RUI.Interface;
 using MyKernel.RUI.VueModele;
-using MyOffice.FW.Win.Helper;
 using MyTranslation.FW;
 
 /// <summary>

@@ -4,7 +4,6 @@ using System.Windows;
 using MyKernel.RUI.VueModele;
 
 using GalroVik.RUI.Vue.Fenetres;
-using GalroVik.RUI.Vue.Helper;
 
 using MyTranslation.FW;
 

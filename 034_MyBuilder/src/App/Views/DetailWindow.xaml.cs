@@ -1,5 +1,4 @@
 using GalroVik.RUI.Vue.Fenetres;
-using GalroVik.RUI.Vue.Helper;
 
 namespace App.Views;
 

@@ -1,7 +1,6 @@
 using System;
 
 using GalroVik.RUI.Vue.Fenetres;
-using GalroVik.RUI.Vue.Helper;
 
 namespace App.Views;
 

@@ -1,4 +1,3 @@
-using MyBuilder.RUI.Interface;
 using MyBuilder.RUI.VueModele;
 using MyKernel.RUI.UndoRedo;
 using MyTranslation.FW;

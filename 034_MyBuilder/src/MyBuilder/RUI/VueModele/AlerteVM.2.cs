@@ -1,5 +1,4 @@
 using MyBuilder.Engine.MyEnum;
-using MyBuilder.RUI.MessageEngine;
 using GalroVik.RUI.VueModele.Interface;
 using MyKernel.RUI.VueModele;
 using MyTableur.FW.FW.MyEnum;

@@ -11,7 +11,6 @@ using MyTranslation.FW;
 #if FULLETREELECTRON
 using MyCore.FW.Classe;
 using MyCore.FW.Interface;
-using MyCore.FW.Utile;
 #else
 using MyException.FW.Interface;
 using GalroVik.FW;

@@ -11,11 +11,8 @@ using System.Windows;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Helper;
 using MyBuilder.BI.BI.Interface;
-using MyBuilder.BI.Helper;
 using MyBuilder.BI.MyPreference.Classe;
 using MyBuilder.BI.Persistance.Interface;
-using MyBuilder.BI.Persistance.NonSerializee;
-using MyBuilder.BI.Projet;
 using MyBuilder.RPC.Client;
 using MyBuilder.RUI.VueModele.Helper;
 using MyCore.FW.Helper;
@@ -40,22 +37,12 @@ using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
 using MyKernel.RUI.VueModele.MyEnum;
 using MyKernel.RUI.VueModele.Regle;
-using MyKernel.RUI.VueModele.Regle.RepertoireObjet;
-using MyKernel.RUI.VueModele.Regle.RepertoireTexteCommandes;
-using MyOffice.FW.Csv.Export;
-using MyOffice.FW.Csv.Import;
-using MyOffice.FW.Generic;
-using MyOffice.FW.SauverTableur;
 using MyTranslation.FW;
 using MyBuilder.BI.BI.MyEnum;
-using MyBuilder.BI.MyEditeur.Config;
 using MyBuilder.BI.MyEnum;
-using MyBuilder.BI.MyObjet;
 using GalroVik.RUI.Helper;
 using MyKernel.BI.BI.Classe;
-using MyKernel.RUI.VueModele.Classe;
 using MyOffice.FW;
-using MyOffice.FW.Livre;
 
 #endregion
 

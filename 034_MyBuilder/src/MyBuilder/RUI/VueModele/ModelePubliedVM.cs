@@ -3,8 +3,6 @@
 using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
-using MyBuilder.BI.Persistance.NonSerializee;
-using MyBuilder.BI.Projet;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
@@ -19,7 +17,6 @@ using MyKernel.RUI.VueModele.MyEnum;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
 using MyKernel.RUI.VueModele.Regle;
-using MyOffice.FW.Csv.Export;
 
 #endregion
 

@@ -24,36 +24,18 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using MyTranslation.FW;
-using GalroVik.FW.Exception;
-using MyBuilder.BI.BI.RPC;
 using MyBuilder.BI.Classe;
-using MyBuilder.BI.Flux.Classe;
-using MyBuilder.BI.BI.Execution;
 using MyBuilder.Engine.MyEnum;
 using MyIdentity.BI;
 using GalroVik.FW.Helper;
-using GalroVik.FW.Classe.Boite;
-using MyBuilder.RUI.VueModele.Dialog;
-using GalroVik.RUI.VueModele.Dialog;
 using MyBuilder.Engine;
-using MyBuilder.BI.Erreur.Exception;
-using MyBuilder.RUI.Vue.Builder.Tableur;
 using MyException.FW.Interface;
-using MyBuilder.RUI.Vue.Classe;
 using MyException.FW.Exception;
-using GalroVik.RUI.VueModele.Boite;
 using MyIdentity.BI.MyEnum;
 using MyKernel.RPC.Client;
 using MyKernel.RUI;
-using MyKernel.RUI.Vue.Window;
-using MyKernel.RUI.VueModele.ListeFiltree;
-using GalroVik.FW.Interface.Identification;
 using MyKernel.BI.Execution;
-using MyBuilder.BI.Flux.Classe.Reporting;
-using MyKernel.RUI.Vue.Control.RightContent;
-using MyBuilder.Engine.Flux.Classe;
 using MyBuilder.Engine.Interface;
-using GalroVik.FW.Classe.Boite.Interface;
 
 namespace MyBuilder.RUI.VueModele
 {

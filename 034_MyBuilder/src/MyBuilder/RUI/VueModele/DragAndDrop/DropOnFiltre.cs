@@ -11,7 +11,6 @@ using MyKernel.RUI.VueModele;
 
 #if FULLETREELECTRON
 using MyCore.FW.Interface;
-using MyCore.FW.Utile;
 #else
 using MyException.FW.Interface;
 #endif

@@ -1,11 +1,7 @@
 using MyBuilder.BI.BI.Classe;
-using MyBuilder.BI.BI.Classe.Objectif;
-using MyBuilder.BI.BI.ExportReportMCR;
 using MyBuilder.BI.BI.Interface;
 using GalroVik.FW.Classe;
-using GalroVik.FW.StockageStatique;
 using GalroVik.RUI.Helper;
-using GalroVik.RUI.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyPersistance.FW.Persistance.Classe;
