@@ -5,7 +5,6 @@ using MyBuilder.RUI.VueModele;
 using MyCore.FW.Helper;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
-using MyKernel.RUI.Interface;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;

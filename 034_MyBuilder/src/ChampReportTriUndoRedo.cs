@@ -12,7 +12,6 @@ using MyBuilder.RUI.UndoRedo;
 using MyBuilder.RUI.VueModele;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
-using GalroVik.RUI.Service;
 using GalroVik.RUI.VueModele;
 using MyKernel.RUI.UndoRedo;
 using System;

@@ -4,7 +4,7 @@ using MyKernel.RUI.VueModele;
 /// <summary>
 /// Report-side filter view model; it forwards every argument to FiltreVM unchanged.
 /// </summary>
-internal sealed class FiltreReportVM : FiltreVM
+internal sealed partial class FiltreReportVM : FiltreVM
 {
     #region Fields
 

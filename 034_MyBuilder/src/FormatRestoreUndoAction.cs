@@ -6,7 +6,6 @@ using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
 using MyKernel.RUI.VueModele.MyEnum;
-using MyKernel.RUI.VueModele.Tableur;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Interface;
 using MyBuilder.BI.BI.MyEnum;

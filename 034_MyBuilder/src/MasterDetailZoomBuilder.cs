@@ -2,7 +2,6 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.Persistance.Fabrique;
 using MyBuilder.Engine.Classe;
-using MyBuilder.Engine.Client.Moteur;
 using MyBuilder.Engine.Events;
 using MyBuilder.RUI.VueModele.Helper;
 using MyCore.FW.Helper;

@@ -26,8 +26,6 @@ using Newtonsoft.Json.Serialization;
 using System.Windows;
 using Label = System.Windows.Controls.Label;
 using System.Runtime.CompilerServices;
-using MyBuilder.Engine.Classe.Exception;
-using MyKernel.FW;
 using MyKernel.BI.Service.Persistance;
 using MyKernel.RPC.Client;
 using System.ServiceModel;

@@ -5,7 +5,6 @@ using MyBuilder.RUI.VueModele;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
-using MyException.FW.Helpers;
 using MyFile.Data;
 using GalroVik.FW;
 using GalroVik.FW.Helper;
@@ -46,7 +45,6 @@ using MessageBox = System.Windows.MessageBox;
 using Path = System.IO.Path;
 using TabControl = System.Windows.Controls.TabControl;
 using ICommand = System.Windows.Input.ICommand;
-using MyKernel.FW;
 using SearchOption = MyFile.Data.SearchOption;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using Alignment = MyTableur.FW.FW.Primitive.Enumeration.Alignment;
@@ -54,14 +52,11 @@ using Visibility = System.Windows.Visibility;
 using Window = System.Windows.Window;
 using MyException.FW.Interface;
 using System.ServiceModel.Channels;
-using MyBuilder.Engine.Classe.Exception;
 using GalroVik.FW.Classe;
-using MyPersistance.FW.Classe;
 using MyKernel.BI.Service.Persistance.Interface;
 using MyKernel.RPC.Client;
 using System.ServiceModel;
 using GalroVik.RUI.VueModele.Interface;
-using MyKernel.FW.Helper;
 
 internal partial class ReportUpdateVM : VueModeleBaseDC
 {

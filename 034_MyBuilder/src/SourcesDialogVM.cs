@@ -3,7 +3,6 @@ using MyBuilder.BI.BI.Classe;
 using MyBuilder.RUI;
 using MyBuilder.RUI.VueModele;
 using MyCore.FW.Helper;
-using GalroVik.RUI.Service;
 using GalroVik.RUI.VueModele;
 using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.VueModele;

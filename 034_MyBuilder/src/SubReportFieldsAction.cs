@@ -20,7 +20,6 @@ using MyOffice.FW;
 using MyTableur.FW.FW.Struct;
 using MyKernel.BI.BI;
 using GalroVik.FW.Helper;
-using GalroVik.FW.FW.Interface;
 using MyBuilder.Engine.Moteur;
 using MyKernel.Engine.Moteur;
 

@@ -1,6 +1,5 @@
 using MyKernel.BI.BI.Interface;
 using MyKernel.RUI.VueModele;
-using MyKernel.RUI.VueModele.Tableur;
 using MyTranslation.FW;
 using System;
 

@@ -21,7 +21,6 @@ using GalroVik.FW.Classe;
 using GalroVik.FW.Helper;
 using GalroVik.FW.MyEnum;
 using GalroVik.RUI;
-using GalroVik.RUI.Classe;
 using GalroVik.RUI.Helper;
 using MyKernel.RUI.Commun;
 using MyKernel.RUI.Helper;

@@ -1,4 +1,3 @@
-using ICSharpCode.AvalonEdit.Highlighting.Xshd;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Interface;
 using MyBuilder.Engine.Client;
@@ -23,7 +22,6 @@ using MyTableur.FW.FW.MyEnum;
 using MyTranslation.FW;
 using MyException.FW;
 using MyKernel.RUI;
-using MyException.FW.Exception;
 using System.Drawing;
 using MyIdentity.BI;
 using System.Linq.Expressions;

@@ -8,7 +8,7 @@ using MyTranslation.FW;
 
 namespace MyBuilder.RUI.VueModele;
 
-public class AlerteVM : ProprieteSelectedBase, ISelectionAnnulable
+public partial class AlerteVM : ProprieteSelectedBase, ISelectionAnnulable
 {
     #region Propriétés
     #region Properties

@@ -4,7 +4,6 @@ using MyBuilder.RUI.VueModele.MyEnum;
 using GalroVik.RUI.Composant.Interface;
 using GalroVik.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.Enum;
 using MyKernel.BI.BI.Helper;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;

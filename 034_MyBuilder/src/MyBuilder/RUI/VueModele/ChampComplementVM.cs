@@ -23,7 +23,7 @@ namespace MyBuilder.RUI.VueModele;
 ///<summary>
 ///XXX_VM représente le view model pour un 'XXX'
 ///</summary>	
-public class ChampComplementVM : ChampBaseComplementBaseVM, INomChampUniqueVM, IChampVM, IMyFeuille<ChampBaseComplementBaseVM, ChampGroupeComplementVM, MyObservableChampComplementCollection>, IProprieteChampCalculedVM<Champ>, IElementObsoleteRemplacable
+public partial class ChampComplementVM : ChampBaseComplementBaseVM, INomChampUniqueVM, IChampVM, IMyFeuille<ChampBaseComplementBaseVM, ChampGroupeComplementVM, MyObservableChampComplementCollection>, IProprieteChampCalculedVM<Champ>, IElementObsoleteRemplacable
 {
     #region Constructeurs
 

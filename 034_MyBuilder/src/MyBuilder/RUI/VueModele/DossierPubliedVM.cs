@@ -1,4 +1,3 @@
-using MyBuilder.BI.Interface;
 using MyBuilder.RUI.VueModele.Interface;
 using MyException.FW.Classe;
 using MyIdentity.BI.DTO;

@@ -9,7 +9,6 @@ using MyKernel.RUI.Vue.DragAndDropManager;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;
-using GalroVik.FW.FW;
 using GalroVik.FW.MyEnum;
 using GalroVik.RUI.Helper;
 using GalroVik.RUI.Vue;

@@ -8,7 +8,6 @@ using MyBuilder.BI.BI.Classe;
 using GalroVik.FW;
 using GalroVik.FW.Interface;
 using MyKernel.BI.BI.Interface;
-using MyKernel.RPC.Client.Service;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
 using MyFile.Data;
@@ -16,7 +15,6 @@ using MyFile.Data;
 using MyCore.FW.Helper;
 using GalroVik.RUI.VueModele.Interface;
 using MyBuilder.BI.BI.Interface;
-using MyTableur.FW.Export;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using MyBuilder.Engine;
@@ -24,11 +22,9 @@ using ICSharpCode.AvalonEdit;
 
 using MyBuilder.Engine.Interface;
 using System.Xml.Serialization;
-using GalroVik.BI;
 using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.Vue.DragAndDropManager;
 using static MyBuilder.RUI.VueModele.SourceProjetBuilderVM;
-using MyBuilder.BI.BI.Attribut;
 using static MyKernel.BI.BI.Classe.MySpecifique;
 using static GalroVik.FW.Helper.WinTheme;
 

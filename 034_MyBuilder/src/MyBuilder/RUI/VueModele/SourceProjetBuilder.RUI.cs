@@ -19,7 +19,6 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
-using MyKernel.BI.Manager;
 using MyKernel.BI.Service.Authentification;
 using MyKernel.BI.Service.Persistance;
 using MyKernel.BI.Service.Persistance.Interface;

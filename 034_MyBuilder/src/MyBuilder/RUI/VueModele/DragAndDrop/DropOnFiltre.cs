@@ -2,7 +2,6 @@ using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
 using MyBuilder.BI.BI.Classe;
-using MyBuilder.BI.Interface;
 using MyBuilder.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.Classe;

@@ -6,7 +6,6 @@ using MyCore.FW.Helper;
 using GalroVik.FW.Classe;
 using GalroVik.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Helper;
-using MyKernel.FW;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;

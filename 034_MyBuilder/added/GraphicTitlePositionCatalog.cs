@@ -1,0 +1,10 @@
+using MyTableur.FW.FW.MyEnum;
+using System.Collections.Generic;
+
+internal static partial class GraphicTitlePositionCatalog
+{
+    /// <summary>
+    /// Every title position, filled by the static constructor.
+    /// </summary>
+    private static List<EnumPositionTitreGraphique> GetPositions() => _positions;
+}
