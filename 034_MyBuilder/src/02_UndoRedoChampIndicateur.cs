@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 #region
 
 using MyKernel.BI.BI.Classe;

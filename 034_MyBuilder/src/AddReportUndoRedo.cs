@@ -1,7 +1,9 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Helper;
+using MyBuilder.RPC.Client.Interface;
 using System.Linq;
 using MyBuilder.RUI.VueModele;
+using MyBuilder.RUI.Interface;
 using System.Windows;
 using MyCore.FW.Interface;
 using MyBuilder.BI.BI.MyEnum;
@@ -13,6 +15,8 @@ using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.Moteur.MyEnum;
+using MyTableur.FW.VueModele.Classe.MyTableauBase;
+using MyBuilder.Engine.Interface.Classe.TelbeZa;
 using MyIdentity.BI;
 
 

@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 using MyBuilder.RUI;
 using GalroVik.FW.Classe;
 using System;

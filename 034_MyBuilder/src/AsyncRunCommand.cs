@@ -1,10 +1,13 @@
-using MyKernel.RUI;
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.RUI.Interface;
+using GalroVik.FW.Enumerateur;
+using GalroVik.RUI.Behavior.Ribbon;
 using System;
 using System.Threading.Tasks;
 using GalroVik.FW.Classe;
 using MyBuilder.RUI.VueModele;
 using MyKernel.RUI.VueModele;
+using MyKernel.BI.BI.Classe.PropertySerializer;
 using MyKernel.BI.BI.MyEnum;
 using MyException.FW.Interface;
 using MyKernel.BI.BI.Helper;

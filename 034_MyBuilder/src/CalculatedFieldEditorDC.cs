@@ -4,6 +4,7 @@ using MyKernel.BI.BI.Interface;
 using MyBuilder.RUI.UndoRedo;
 using MyBuilder.RUI.VueModele;
 using MyCore.FW.Helper;
+using MyKernel.BI.Extension;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
 using GalroVik.RUI.VueModele;

@@ -1,10 +1,15 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Interface;
+using MyBuilder.BI.BI.Service;
 using MyBuilder.Engine.MyEnum;
+using MyBuilder.Engine.MyType;
 using MyBuilder.RUI.VueModele;
 using MyCore.FW.Helper;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
+using MyKernel.RUI.Helper.WPF;
+using MyKernel.RUI.Interface;
+using MyKernel.RUI.Mouse;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;

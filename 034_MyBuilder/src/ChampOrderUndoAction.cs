@@ -4,6 +4,8 @@ using MyBuilder.RUI.VueModele;
 using MyKernel.BI.BI.Interface;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele.Interface;
+using MyKernel.RUI.VueModele.Tableur;
+using MyKernel.RUI.VueModele.Tableur.TableauCroise;
 using MyTranslation.FW;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using App.Views;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.Engine.MyEnum;
+using MyBuilder.RUI.Ressource.Resources;
 using MyBuilder.RUI.VueModele;
 using MyBuilder.RUI.VueModele.MyEnum;
 using MyBuilder.RUI.VueModele.Regles;

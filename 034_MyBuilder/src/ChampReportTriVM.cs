@@ -3,7 +3,9 @@ using System.Windows.Input;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.Engine.Interface;
 using MyBuilder.Engine.MyEnum;
+using MyBuilder.RPC.Client.Demande;
 using MyBuilder.RUI.VueModele;
+using MyBuilder.RUI.VueModele.ObjetModele;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
@@ -16,6 +18,7 @@ using MyKernel.BI.Execution.Classe;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
+using MyOffice.FW.Win.Tableur;
 using MyPersistance.FW;
 using MyTranslation.FW;
 

@@ -1,6 +1,7 @@
 using MyBuilder.BI.BI.Classe;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
+using MyFile.Data.Interface;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Helper;
 using GalroVik.RUI.VueModele;
@@ -10,6 +11,7 @@ using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Moteur.MyEnum;
 using MyKernel.BI.MyPreference;
 using MyKernel.BI.Securite.Classe;
+using MyKernel.Engine.Interface.Moteur;
 using MyKernel.Engine.Moteur;
 using MyKernel.Engine.Moteur.Classe;
 using MyKernel.RUI.VueModele;

@@ -1,5 +1,6 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.MyPreference.Classe;
+using MyBuilder.RUI.MyPreference.Vue;
 using MyBuilder.RUI.VueModele;
 using GalroVik.RUI.VueModele;
 using MyKernel.RUI.UndoRedo;

@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 /// <summary>
 /// Commande par défaut
 /// </summary>

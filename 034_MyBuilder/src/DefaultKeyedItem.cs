@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 /// <summary>
 /// Command with an empty label passed to the base.
 /// </summary>

@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 /// <summary>
 /// Command item whose label comes from a resource string.
 /// </summary>

@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 /// <summary>
 /// Command whose label comes from a resource lookup.
 /// </summary>

@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 using System;
 
 /// <summary>

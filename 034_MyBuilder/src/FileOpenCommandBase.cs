@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 using System;
 using System.Collections.Generic;
 using System.CommandLine;

@@ -1,5 +1,7 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
+using MyBuilder.RPC.Client.Interface;
+using MyKernel.BI.BI.MyClasse.RequeteSimpleFiltre;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;

@@ -4,6 +4,7 @@ using MyBuilder.BI.BI.Interface;
 using MyBuilder.Engine.Interface;
 using MyBuilder.RUI.VueModele;
 using MyBuilder.RUI.VueModele.Helper;
+using MyBuilder.RUI.VueModele.Navigateur;
 using MyCore.FW.Helper;
 using GalroVik.FW.Interface;
 using GalroVik.RUI.VueModele;

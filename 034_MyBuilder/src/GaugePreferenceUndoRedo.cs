@@ -1,11 +1,13 @@
 using MyBuilder.BI.MyPreference.Classe;
 using MyBuilder.RUI;
+using MyBuilder.RUI.Extension;
 using MyBuilder.RUI.UndoRedo;
 using MyBuilder.RUI.VueModele;
 using GalroVik.FW.Helper;
 using MyTranslation.FW;
 using MyTableur.FW.FW.MyEnum;
 using MyKernel.RUI.UndoRedo;
+using MyKernel.RUI.Window;
 using System;
 using System.Runtime.CompilerServices;
 

@@ -1,7 +1,9 @@
 #nullable enable
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.Enum.Export;
 using MyBuilder.BI.Persistance.Fabrique;
 using MyBuilder.Engine.Classe;
+using MyBuilder.Engine.Client.Moteur;
 using MyBuilder.Engine.Events;
 using MyBuilder.RUI.VueModele.Helper;
 using MyCore.FW.Helper;

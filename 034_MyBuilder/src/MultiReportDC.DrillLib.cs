@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 #pragma warning disable IDE0044
 using System;
 using System.Collections.Generic;

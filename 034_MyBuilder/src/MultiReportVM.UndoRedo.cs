@@ -5,6 +5,7 @@ using System.Linq;
 using System.Collections.Generic;
 using MyBuilder.RUI.VueModele;
 using MyBuilder.RUI.VueModele.Helper;
+using MyBuilder.RUI.VueModele.Container;
 
 /// <summary>
 /// Représente la régénération des liaisons d'un multi report

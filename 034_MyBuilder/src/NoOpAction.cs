@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 /// <summary>
 /// Command with a name and no behaviour of its own beyond CommandBase.
 /// </summary>

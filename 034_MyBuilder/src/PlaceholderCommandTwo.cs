@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 /// <summary>
 /// Command holding only a resource-based description.
 /// </summary>

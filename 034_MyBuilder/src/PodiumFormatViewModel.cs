@@ -1,9 +1,11 @@
 #nullable enable
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.RUI.View.Onglets;
 using MyBuilder.RUI.VueModele.Interface;
 using MyCore.FW.Helper;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Interface;
+using GalroVik.RUI.Classe;
 using GalroVik.RUI.VueModele;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;

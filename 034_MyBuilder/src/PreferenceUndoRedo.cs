@@ -7,6 +7,7 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.MyManager.Classe;
+using MyKernel.BI.MyPreference.Classe;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.MyEnum;

@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 using System;
 using System.Threading.Tasks;
 using MyBuilder.RUI;

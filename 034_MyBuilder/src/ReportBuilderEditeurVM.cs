@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using MyBuilder.BI.Bi.Sys.Helper;
 
 using MyBuilder.Engine;
 using MyBuilder.Engine.Interface;
@@ -21,6 +22,7 @@ using System;
 using GalroVik.RUI.VueModele;
 using GalroVik.RUI.VueModele.Interface;
 using System.Windows.Input;
+using MyOffice.FW.Win.FYLK;
 using System.Windows;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.MyEnum;
@@ -29,7 +31,11 @@ using MyBuilder.RUI.VueModele.MyEnum;
 using MyKernel.RUI.Commun;
 using MyBuilder.RUI.VueModele;
 using MyBuilder.RUI.VueModele.Interface;
+using MyBuilder.BI.Bi.Sys.Classe.Serialisation;
+using MyBuilder.Engine.Moteur.VueModele.Clti.Report;
 using MyBuilder.RUI.VueModele.Ribbon;
+using MyBuilder.RUI.VueModele.Rubans;
+using MyOffice.FW.Win.FYLK.Helper;
 using MyKernel.RUI.UndoRedo;
 using MyException.FW;
 using MyException.FW.Classe;

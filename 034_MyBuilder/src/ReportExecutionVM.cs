@@ -1,13 +1,22 @@
 using MyBuilder.BI.BI.Classe;
 using GalroVik.FW;
+using GalroVik.FW.MyEnumeration;
 using GalroVik.RUI;
 using GalroVik.RUI.VueModele;
 using System;
 using System.Linq;
+using MyBuilder.Engine.Client.Service.Moteur.Connexion;
+using MyBuilder.Engine.Client.Service.Reporting.Notification;
 using MyBuilder.Engine.MyEnum;
 using MyBuilder.Engine.Interface;
+using MyBuilder.RUI.Controle.UiTraduction;
 using MyTableur.FW.FW.Classe;
+using GalroVik.RUI.VueModele.Container;
 using GalroVik.RUI.VueModele.Interface;
+using MyBuilder.RUI.VueModele.Container;
+using GalroVik.FW.MyEnumeration;
+using MyBuilder.Engine.Client.Service.Reporting.Interface;
+using MyBuilder.RUI.VueModele.MyContainers;
 
 /// <summary>
 /// Représente une vueModele d'exécution d'un report

@@ -1,4 +1,5 @@
 using MyBuilder.RUI;
+using MyBuilder.RUI.Extension;
 using MyBuilder.RUI.VueModele;
 using MyTranslation.FW;
 using MyKernel.BI.BI.Helper;

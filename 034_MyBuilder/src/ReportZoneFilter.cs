@@ -21,7 +21,9 @@ using MyTableur.FW.FW.Interface;
 using MyKernel.RUI.Commun;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.Vue.Fenetres;
+using MyKernel.RUI.Vue.UserControls.TreeView.Command;
 using MyKernel.RUI.VueModele;
+using MyKernel.RUI.VueModele.Menu;
 using MyException.FW.Classe;
 
 internal sealed partial class ReportZoneFilter : FiltreZoneVM

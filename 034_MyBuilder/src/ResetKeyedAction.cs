@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 /// <summary>
 /// Command identified only by the key passed to the base.
 /// </summary>

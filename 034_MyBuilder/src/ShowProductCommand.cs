@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 using MyBuilder.RUI;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;

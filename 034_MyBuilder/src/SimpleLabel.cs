@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 /// <summary>
 /// Commande simple portant uniquement un libellé
 /// </summary>

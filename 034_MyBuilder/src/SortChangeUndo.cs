@@ -4,6 +4,7 @@ using MyBuilder.RUI.VueModele;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Formule;
+using MyKernel.BI.Formule.Classe;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;

@@ -1,4 +1,3 @@
-using MyKernel.RUI;
 using MyKernel.RUI.UndoRedo;
 using System;
 

@@ -1,8 +1,10 @@
 using App.Views;
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.Extension;
 using MyBuilder.RUI;
 using MyBuilder.RUI.VueModele;
 using MyCore.FW.Helper;
+using GalroVik.RUI.Service;
 using GalroVik.RUI.VueModele;
 using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.VueModele;

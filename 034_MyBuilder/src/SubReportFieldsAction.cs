@@ -1,3 +1,5 @@
+using MyBuilder.RPC.Client.Service;
+using MyBuilder.RUI.MyPreference.Vue;
 using MyBuilder.RUI.VueModele;
 using MyBuilder.BI.BI.Classe;
 using MyOffice.FW.FW.Classe;
@@ -5,23 +7,37 @@ using MyTableur.FW.FW.MyEnum;
 using MyTranslation.FW;
 using System.Collections.Generic;
 using MyException.FW.Classe;
+using MyBuilder.Engine.Interface.Moteur;
 using System;
 using System.Linq;
+using MyBuilder.Engine.Moteur.Helpers;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Requete.Classe;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyBuilder.BI.MyPreference.Classe;
 using GalroVik.RUI.VueModele;
 using MyBuilder.BI.BI;
+using MyKernel.BI.KernelPurge.Interface;
+using MyBuilder.RUI.VueModele.Executable;
 using MyKernel.BI.BI.Interface;
 using MyException.FW.Interface;
 using MyKernel.BI.Securite.Classe;
+using MyKernel.BI.BI.Requete;
 using MyOffice.FW;
 using MyTableur.FW.FW.Struct;
 using MyKernel.BI.BI;
 using GalroVik.FW.Helper;
+using GalroVik.FW.FW.Interface;
 using MyBuilder.Engine.Moteur;
+using MyKernel.Engine.Interface.Moteur;
 using MyKernel.Engine.Moteur;
+using MyBuilder.RUI.VueModele.TelbeZaCouper;
+using MyKernel.BI.BI.Interface.Helper;
+using MyBuilder.RUI.VueModele.MyTable;
+using MyBuilder.BI.TimeStorage.Interface;
+using MyFile.Data.Interface;
+using MyKernel.BI.BI.Interface.Requete;
 
 internal sealed partial class SubReportFieldsAction : UndoRedoBase
 {

@@ -1,6 +1,8 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
+using GalroVik.FW.FW.Extension;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.RUI.VueModele;
 using MyOffice.FW.FW.Classe;

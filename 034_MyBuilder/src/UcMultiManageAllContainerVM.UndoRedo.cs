@@ -6,8 +6,11 @@ using MyKernel.RUI.UndoRedo;
 using MyBuilder.Engine.MyEnum;
 using MyBuilder.Engine.Interface;
 using MyBuilder.RUI.VueModele;
+using MyBuilder.RUI.VueModele.Container;
 using MyBuilder.BI.BI.MyEnum;
+using MyBuilder.RUI.Controle.UiTraduction;
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.RUI.VueModele.MyContainers;
 
 /// <summary>
 /// Undo redo sur la modification des sous totaux d'un champ de report

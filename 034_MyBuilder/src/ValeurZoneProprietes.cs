@@ -2,12 +2,16 @@ using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Interface;
 using GalroVik.RUI.VueModele;
 using System;
+using MyBuilder.RUI.Controle.UiTraduction;
 using System.Collections.Generic;
 using MyKernel.RUI.VueModele;
+using MyKernel.RUI.Controle.Binding;
 using MyBuilder.BI.BI.MyEnum;
 using MyBuilder.RUI.VueModele.Regles;
 using GalroVik.RUI;
 using MyKernel.RUI.UndoRedo;
+using MyBuilder.RUI.VueModele.Container;
+using GalroVik.RUI.VueModele.Container;
 using MyTableur.FW.FW.Classe;
 using MyKernel.BI.BI.MyEnum;
 

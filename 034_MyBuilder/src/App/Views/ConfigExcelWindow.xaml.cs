@@ -4,6 +4,7 @@ using System.Windows;
 using MyKernel.RUI.VueModele;
 
 using GalroVik.RUI.Vue.Fenetres;
+using GalroVik.RUI.Vue.Helper;
 
 using MyTranslation.FW;
 

@@ -1,4 +1,5 @@
 using GalroVik.RUI.Vue.Fenetres;
+using GalroVik.RUI.Vue.Helper;
 
 namespace App.Views;
 

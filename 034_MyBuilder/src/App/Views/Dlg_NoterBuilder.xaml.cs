@@ -10,6 +10,7 @@ namespace App.Views
 	using System.Windows.Controls;
 	using MyTranslation.FW;
 	using MyCore.FW.Helper;
+	using MyTranslation.FW.Extension;
 	using GalroVik.FW.Annexe;
 	using Registre = GalroVik.FW.Annexe.Registre;
 

@@ -1,6 +1,7 @@
 using System;
 
 using GalroVik.RUI.Vue.Fenetres;
+using GalroVik.RUI.Vue.Helper;
 
 namespace App.Views;
 

@@ -6,6 +6,7 @@ using MyBuilder.BI.BI.Classe;
 using MyKernel.RUI.VueModele;
 
 using GalroVik.RUI.Vue.Fenetres;
+using GalroVik.RUI.Vue.Helper;
 
 namespace App.Views;
 

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using System.Windows.Shell;
 using System.Windows.Threading;
 using App.Views;
+using AutorisationLicence.RPC.Client;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Interface;
 using MyBuilder.BI.MyPreference.Classe;

@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading.Tasks;
 using App.Views;
 using Newtonsoft.Json;
+using MyBuilder.RUI.ServiceFreemium;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Cryptage;

@@ -1,3 +1,4 @@
+using MyBuilder.RUI.Interface;
 using MyBuilder.RUI.VueModele;
 using MyKernel.RUI.UndoRedo;
 using MyTranslation.FW;

@@ -1,4 +1,5 @@
 using MyBuilder.Engine.MyEnum;
+using MyBuilder.RUI.MessageEngine;
 using GalroVik.RUI.VueModele.Interface;
 using MyKernel.RUI.VueModele;
 using MyTableur.FW.FW.MyEnum;
@@ -10,7 +11,7 @@ namespace MyBuilder.RUI.VueModele
     /// <summary>
     /// ViewModel d'une Alerte
     /// </summary>
-    public partial class AlerteVM : ProprieteSelectedBase, ISelectionAnnulable
+    public class AlerteVM : ProprieteSelectedBase, ISelectionAnnulable
     {
         #region Methodes protegees
 

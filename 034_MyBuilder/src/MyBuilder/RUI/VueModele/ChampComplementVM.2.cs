@@ -1,9 +1,12 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.RUI.MessageEngine;
 using MyBuilder.RUI.VueModele.Helper;
 using MyBuilder.RUI.VueModele.MyEnum;
 using GalroVik.RUI.Composant.Interface;
 using GalroVik.RUI.VueModele.Interface;
+using GalroVik.RUI.VueModele.Parametre.ParametreBase;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Enum;
 using MyKernel.BI.BI.Helper;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;

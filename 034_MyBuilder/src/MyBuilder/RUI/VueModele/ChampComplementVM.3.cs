@@ -1,15 +1,22 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Helper;
+using MyBuilder.BI.States.MyStates;
 using MyBuilder.RPC.Client;
+using MyBuilder.RUI.Composant;
+using MyBuilder.RUI.Fenetre;
+using MyBuilder.RUI.VueModele.ReglesMAJComplement;
 using GalroVik.RUI.Composant.Interface;
 using GalroVik.RUI.Helper;
 using GalroVik.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.RUI.States.MyStates;
 using MyKernel.RUI.VueModele;
+using MyKernel.RUI.VueModele.Chargeurs;
 using MyKernel.RUI.VueModele.Interface;
 using MyTranslation.FW;
 using System.Collections;
+using MyBuilder.BI.Helper;
 
 namespace MyBuilder.RUI.VueModele;
 

@@ -1,7 +1,9 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.RUI.MessageEngine;
 using MyBuilder.RUI.VueModele.Helper;
 using MyBuilder.RUI.VueModele.MyEnum;
 using GalroVik.RUI.VueModele.Interface;
+using GalroVik.RUI.VueModele.Parametre.ParametreBase;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;

@@ -1,15 +1,20 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.Collections;
 using MyBuilder.BI.BI.Helper;
 using MyBuilder.Engine.MyEnum;
+using MyBuilder.RUI.Composant;
 using MyBuilder.RUI.UndoRedo;
+using MyBuilder.RUI.VueModele.ReglesMAJReport;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.RUI.States.MyStates;
 using MyKernel.RUI.VueModele;
 using MyTableur.FW.FW.MyEnum;
 using MyTranslation.FW;
 using MyKernel.RUI.VueModele.Interface;
 using GalroVik.RUI.VueModele.Interface;
+using MyBuilder.BI.States.MyStates;
 
 namespace MyBuilder.RUI.VueModele;
 

@@ -1,4 +1,8 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.RUI.MessageEngine;
+using MyBuilder.RUI.VueModele.AgregationRegleVM;
+using MyBuilder.RUI.VueModele.BaseCharte;
+using MyBuilder.RUI.VueModele.BaseCharte.Interface;
 using MyBuilder.RUI.VueModele.Helper;
 using MyBuilder.RUI.VueModele.MyEnum;
 using MyKernel.BI.BI.Classe;

@@ -1,3 +1,4 @@
+using MyBuilder.BI.Interface;
 using MyBuilder.RUI.VueModele.Interface;
 using MyException.FW.Classe;
 using MyIdentity.BI.DTO;
@@ -10,6 +11,7 @@ using MyTranslation.FW;
 #if FULLETREELECTRON
 using MyCore.FW.Classe;
 using MyCore.FW.Interface;
+using MyCore.FW.Utile;
 #else
 using MyException.FW.Interface;
 using GalroVik.FW;

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using App.Views;
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.Constantes;
+using MyBuilder.RUI.Vue.ReportContent;
 using MyException.FW.Interface;
 using GalroVik.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Classe;

@@ -1,9 +1,19 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.RUI.MessageEngine;
+using MyBuilder.RUI.VueModele.AgregationRegleVM;
+using MyBuilder.RUI.VueModele.Behavior;
+using MyBuilder.RUI.VueModele.Behavior.Parametre;
 using MyBuilder.RUI.VueModele.Interface;
 using MyBuilder.RUI.VueModele.MyEnum;
+using MyBuilder.RUI.VueModele.TableauVM;
+using GalroVik.RUI.VueModele.Behavior.Parametre;
 using GalroVik.RUI.VueModele.Interface;
+using GalroVik.RUI.VueModele.Parametre.ParametreBase;
+using GalroVik.RUI.VueModele.Parametre.ParametreGestionVMChamp;
 using MyKernel.BI.BI.Helper;
 using MyKernel.RUI.VueModele;
+using MyKernel.RUI.VueModele.Behavior;
+using MyKernel.RUI.VueModele.Behavior.Parametre;
 using MyKernel.RUI.VueModele.Interface;
 using System.Collections.Generic;
 

@@ -10,6 +10,7 @@ using MyBuilder.BI.BI.Interface;
 using MyBuilder.BI.MyPreference.Classe;
 using MyBuilder.BI.Persistance.Fabrique;
 using MyBuilder.Engine.MyEnum;
+using MyBuilder.RPC.Client.HybridManager.Interface;
 using MyBuilder.RUI.Vue;
 using MyBuilder.RUI.VueModele.Interface;
 using MyCore.FW.Helper;
@@ -17,9 +18,11 @@ using MyFile.Data.Helper;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Helper;
 using GalroVik.FW.MyEnum;
+using GalroVik.FW.Resources.Langue;
 using GalroVik.RUI.Vue;
 using GalroVik.RUI.VueModele;
 using GalroVik.RUI.VueModele.Interface;
+using MyKernel.BI.MyIdentity.Classe;
 using MyKernel.BI.MyManager.Classe;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
@@ -36,7 +39,7 @@ namespace MyBuilder.RUI.VueModele
     /// AppliquerAuPreferences casts this to CrossTabFormatVM or ListingFormatVM depending on
     /// IsTableauCroise, so a subclass must be one of those two.
     /// </summary>
-    public abstract partial class FormatBaseDC : ProprieteVueModeleIsValideBase, ISelectionAnnulable
+    public abstract class FormatBaseDC : ProprieteVueModeleIsValideBase, ISelectionAnnulable
     {
         #region Fields
         protected readonly PreferenceBuilder _PreferenceBuilder;

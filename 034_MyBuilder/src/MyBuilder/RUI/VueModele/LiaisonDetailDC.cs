@@ -1,4 +1,6 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.Interface;
+using MyCore.FW.Exceptions;
 using GalroVik.RUI.VueModele;
 using GalroVik.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Classe;

@@ -1,4 +1,5 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.Interface;
 using MyBuilder.RUI.VueModele.Interface;
 using GalroVik.FW.Interface;
 using GalroVik.RUI;

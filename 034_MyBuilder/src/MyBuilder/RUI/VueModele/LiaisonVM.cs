@@ -1,5 +1,6 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
+using MyBuilder.BI.Interface;
 using MyBuilder.RUI.VueModele.Interface;
 using GalroVik.FW.Interface;
 using GalroVik.RUI;

@@ -2,6 +2,7 @@ using System.Linq;
 using App.Views;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.Engine.MyEnum;
+using MyBuilder.RUI.Resources;
 using MyCore.FW.Helper;
 using GalroVik.RUI.Helper;
 using GalroVik.RUI.Vue;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using MyBuilder.RUI.Resources;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.MyPreference.Classe;
 using MyBuilder.BI.Persistance;
@@ -10,6 +11,7 @@ using GalroVik.RUI.Helper;
 using MyIdentity.BI.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.BI.Report;
 using MyKernel.BI.MyManager.Classe;
 using MyKernel.BI.Service.Persistance.Interface;
 using MyKernel.RUI.UndoRedo;

@@ -27,6 +27,8 @@ using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele.MyEnum;
 using MyIdentity.BI.MyEditeur;
 using MyKernel.BI.Service.Persistance.Interface;
+using MyKernel.BI.MyModule;
+using MyKernel.BI.MyModule.MyInterne;
 using MyKernel.BI.MyManager.Classe;
 using MyKernel.RPC.Client;
 using MyTableur.FW.FW.Classe;
@@ -40,6 +42,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using MyKernel.BI.MyManager.MyEnum;
 
 namespace MyBuilder.RUI.VueModele
 {

@@ -1,6 +1,7 @@
 using MyBuilder.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.RUI.VueModele;
+using MyKernel.RUI.VueModele.View;
 using System.Collections.Generic;
 using GalroVik.RUI.VueModele.Interface;
 

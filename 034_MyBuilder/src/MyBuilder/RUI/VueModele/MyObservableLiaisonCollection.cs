@@ -1,5 +1,6 @@
 using MyBuilder.BI.BI.Classe;
 using MyKernel.RUI.VueModele;
+using MyKernel.RUI.VueModele.View;
 using System.Collections.Generic;
 using GalroVik.RUI.VueModele.Interface;
 

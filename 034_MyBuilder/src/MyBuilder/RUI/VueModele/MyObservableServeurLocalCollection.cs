@@ -1,6 +1,7 @@
 using MyBuilder.BI.BI.Classe;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
+using MyKernel.RUI.VueModele.View;
 using System.Collections.Generic;
 
 namespace MyBuilder.RUI.VueModele

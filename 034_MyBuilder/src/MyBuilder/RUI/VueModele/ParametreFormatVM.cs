@@ -2,6 +2,7 @@ using MyBuilder.RUI.VueModele.Interface;
 using MyCore.FW.Helper;
 using GalroVik.RUI.VueModele;
 using MyKernel.RUI.VueModele;
+using MyKernel.RUI.Vue.Helper;
 using MyTableur.FW.FW.MyEnum;
 using System.Collections.ObjectModel;
 using System.Linq;

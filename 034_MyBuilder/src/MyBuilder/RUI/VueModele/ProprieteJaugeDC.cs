@@ -1,6 +1,7 @@
 using MyKernel.RUI.VueModele;
 using System.Linq;
 using MyTableur.FW.FW.Interface;
+using MyBuilder.RUI.Classe;
 using System.Collections.ObjectModel;
 using MyTableur.FW.FW.MyEnum;
 using MyCore.FW.Helper;

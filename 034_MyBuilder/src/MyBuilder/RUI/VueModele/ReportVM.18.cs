@@ -2,16 +2,23 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Helper;
 using MyBuilder.RPC.Client;
+using MyBuilder.RUI.Vue.Dialog;
 using MyBuilder.RUI.VueModele.MyEnum;
 using MyBuilder.RUI.VueModele.Ribbon;
+using MyBuilder.RUI.VueModele.Sousement;
+using MyBuilder.RUI.VueModele.SpeechToText;
 using MyBuilder.Engine.MyEnum;
 using MyCore.FW.Classe;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.Execution.Classe;
+using MyKernel.BI.Execution.Classe.Execution;
+using MyKernel.BI.Execution.Classe.SpeechToText;
 using MyKernel.BI.Execution.Interface;
+using MyKernel.BI.Execution.Interface.EventArgsPattern;
 using MyKernel.BI.Moteur.Classe;
+using MyKernel.OutilManger.BI;
 using MyKernel.RPC.Client;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
@@ -29,6 +36,10 @@ using MyException.FW.Classe;
 using MyException.FW.Interface;
 using GalroVik.FW.Classe;
 using MyTranslation.FW;
+using MyKernel.RUI.Dialog;
+using MyKernel.RUI.Vue.Dialog;
+using MyBuilder.RUI.VueModele.Dialog;
+using MyKernel.RUI.VueModele.Selecteur;
 using MyTableur.FW.FW.Helper;
 #endregion
 

@@ -1,6 +1,8 @@
 namespace MyBuilder.RUI.VueModele
 {
     using MyBuilder.BI.BI.Classe;
+    using MyBuilder.RUI.Dialog;
+    using MyBuilder.RUI.Form;
     using MyBuilder.RUI.UndoRedo;
     using MyBuilder.RUI.VueModele.Helper;
     using MyBuilder.RUI.VueModele.Interface;
@@ -12,6 +14,7 @@ namespace MyBuilder.RUI.VueModele
     using GalroVik.FW.MyEnum;
     using GalroVik.RUI.VueModele.Interface;
     using MyKernel.BI.BI.Interface;
+    using MyKernel.RUI.Ribbon.Vue;
     using MyKernel.RUI.UndoRedo;
     using MyKernel.RUI.Vue.DragAndDropManager;
     using MyKernel.RUI.VueModele;

@@ -1,4 +1,5 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.RE.Classe;
 using MyBuilder.RUI.UndoRedo;
 using MyBuilder.RUI.VueModele.MyEnum;
 using MyCore.FW.Helper;

@@ -1,5 +1,6 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.RUI.VueModele.MyEnum;
+using MyBuilder.RUI.VueModele.Variable;
 
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
@@ -9,20 +10,28 @@ using GalroVik.FW.Helper;
 using GalroVik.FW.MyEnum;
 using GalroVik.RUI;
 using GalroVik.RUI.Helper;
+using GalroVik.RUI.Outil;
 using GalroVik.RUI.Vue;
 
 using MyIdentity.BI;
+using MyIdentity.BI.MyConstantes;
 using MyIdentity.BI.MyEditeur;
 
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Constantes;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.BI.MyEnum.Variables;
 using MyKernel.BI.Classe;
+using MyKernel.BI.Manager;
+using MyKernel.BI.MyConstantes;
 using MyKernel.BI.Service.Authentification;
+using MyKernel.BI.Service.Manager.AutorisationLicence.Client;
 using MyKernel.BI.Service.Persistance;
 using MyKernel.BI.Service.Persistance.Interface;
 using MyKernel.RUI.Commun;
+using MyKernel.RUI.MyConstantes;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
 
@@ -36,6 +45,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Threading;
+using GalroVik.RUI.MyClasse;
 using MyIdentity.BI.MyEditeur.MyEnum;
 
 namespace MyBuilder.RUI.VueModele

@@ -6,9 +6,13 @@ using System.Windows.Media;
 using MyBuilder.BI;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
+using GalroVik.FW.BI.General;
+using GalroVik.FW.FW.MyEnum;
 using GalroVik.FW.Helper;
+using GalroVik.RUI.Net.MyEnum;
 using GalroVik.RUI.VueModele;
 using MyKernel.RUI.VueModele;
+using MyKernel.RUI.VueModele.Soustache;
 using MyTableur.FW.FW.MyEnum;
 
 namespace MyBuilder.RUI.VueModele

@@ -1,5 +1,6 @@
 using System.Windows;
 using MyBuilder.RUI.VueModele;
+using MyBuilder.RUI.VueModele.DragAndDrop;
 using MyKernel.RUI.Vue.DragAndDropManager;
 
 namespace MyBuilder.RUI.Vue.UserControls;

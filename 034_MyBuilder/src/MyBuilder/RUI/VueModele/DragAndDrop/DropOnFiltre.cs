@@ -2,6 +2,7 @@ using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.Interface;
 using MyBuilder.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.Classe;
@@ -10,6 +11,7 @@ using MyKernel.RUI.VueModele;
 
 #if FULLETREELECTRON
 using MyCore.FW.Interface;
+using MyCore.FW.Utile;
 #else
 using MyException.FW.Interface;
 #endif

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using MyBuilder.BI.BI.Interface;
+using MyBuilder.BI.Interface;
 using MyBuilder.Engine.MyEnum;
 using MyBuilder.RUI.VueModele.Interface;
 using MyCore.FW.Classe;

@@ -1,9 +1,11 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.Engine.Helper;
 using MyBuilder.BI.BI.Interface;
 using MyBuilder.BI.Persistance.Fabrique;
 using MyBuilder.BI.Persistance.Interface;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
+using GalroVik.FW.Proprietes;
 using GalroVik.RUI.Helper;
 using GalroVik.RUI.VueModele;
 using MyIdentity.BI.MyEditeur;

@@ -17,6 +17,7 @@ using GalroVik.RUI.VueModele;
 using GalroVik.RUI.VueModele.Interface;
 using GalroVik.RUI.VueModele.RibbonVueModele;
 using MyKernel.RUI.UndoRedo;
+using MyKernel.RUI.Vue.Helper;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
 using MyKernel.RUI.VueModele.MyEnum;
