@@ -32,7 +32,7 @@ internal sealed class ConnectionConfigurationRule : RegleBase
 
             // An unset type is reported only once the connection is loaded; an unloaded connection
             // with no type passes.
-            if (connexion.IsCharged && typeDeBase == EnumConnexion.XNull)
+            if (connexion.IsCharged && typeDeBase == EnumConnexion.Undefined)
             {
                 IsRespected = false;
                 Description = string.Format(Traduction.rs_LaConnexionNEstPasConfiguree, connexion.Nom);
@@ -43,19 +43,19 @@ internal sealed class ConnectionConfigurationRule : RegleBase
                 // respected.
                 switch (typeDeBase)
                 {
-                    case EnumConnexion.ODBCGenericDb:
+                    case EnumConnexion.AS400Natif:
                         IsRespected = false;
                         Description = string.Format(Traduction.rs_ConnexionNativeAS400PlusSupporteeDetail, connexion.Nom);
                         // Native connections record their name in one field and the Oracle client
                         // in another, so the two groups stay apart.
                         connexionNomUtiliseOdbcNative = connexion.Nom;
                         break;
-                    case EnumConnexion.NativeInformix:
+                    case EnumConnexion.Informix:
                         IsRespected = false;
                         Description = string.Format(Traduction.rs_ConnexionInformixPlusSupporteeDetail, connexion.Nom);
                         connexionNomUtiliseOdbcNative = connexion.Nom;
                         break;
-                    case EnumConnexion.NativeInterbase:
+                    case EnumConnexion.Interbase:
                         IsRespected = false;
                         Description = string.Format(Traduction.rs_ConnexionInterbasePlusSupporteeDetail, connexion.Nom);
                         connexionNomUtiliseOdbcNative = connexion.Nom;

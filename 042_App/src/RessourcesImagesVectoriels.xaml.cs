@@ -17,13 +17,13 @@ internal sealed class JointureIconConverter : System.Windows.Data.IValueConverte
             return null;
         switch ((MyKernel.BI.BI.MyEnum.EnumJointure)value)
         {
-            case MyKernel.BI.BI.MyEnum.EnumJointure.Inner:
+            case MyKernel.BI.BI.MyEnum.EnumJointure.Simple:
                 return GalroVik.RUI.Vue.Resources.ResourceImagesVectorielles.DictionaryVectoriels[(object)StringDecoder.GetText(-1034653970)];
-            case MyKernel.BI.BI.MyEnum.EnumJointure.Left:
+            case MyKernel.BI.BI.MyEnum.EnumJointure.Gauche:
                 return GalroVik.RUI.Vue.Resources.ResourceImagesVectorielles.DictionaryVectoriels[(object)StringDecoder.GetText(-1034654072)];
-            case MyKernel.BI.BI.MyEnum.EnumJointure.Right:
+            case MyKernel.BI.BI.MyEnum.EnumJointure.Droite:
                 return GalroVik.RUI.Vue.Resources.ResourceImagesVectorielles.DictionaryVectoriels[(object)StringDecoder.GetText(-1034654038)];
-            case MyKernel.BI.BI.MyEnum.EnumJointure.Cross:
+            case MyKernel.BI.BI.MyEnum.EnumJointure.Totale:
                 return GalroVik.RUI.Vue.Resources.ResourceImagesVectorielles.DictionaryVectoriels[(object)StringDecoder.GetText(-1034653868)];
             default:
                 // A join type with no icon fails loudly here instead of showing a blank image.

@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media;
 using GalroVik.RUI.Composant;
+using GalroVik.RUI.Helper;
 using MyKernel.RUI.VueModele;
 
 namespace App.Views;
@@ -170,7 +171,7 @@ internal sealed class ChampsSearchTree : UserControl, IComponentConnector
 
 	private void RechercheTextBox_TextChanged(object sender, TextChangedEventArgs args)
 	{
-		ChampFilter.Filtrer(Champs, TexteRecherche);
+		Champs.Rechercher(TexteRecherche);
 	}
 
 	[DebuggerNonUserCode]

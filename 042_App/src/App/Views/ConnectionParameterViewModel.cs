@@ -107,7 +107,7 @@ namespace App.Views {
         public bool IsDisabled {
             // Only the editable key of a REST connection is enabled; every other key of a REST
             // connection, and every key of any other connection type, is disabled.
-            get { return GetConnexionType() != MyDatabase.Interface.MyEnum.EnumConnexion.Rest || !(Cle == "{ConnectionParameter_KeyEditable}"); }
+            get { return GetConnexionType() != MyDatabase.Interface.MyEnum.EnumConnexion.REST || !(Cle == "{ConnectionParameter_KeyEditable}"); }
         }
 
         #endregion

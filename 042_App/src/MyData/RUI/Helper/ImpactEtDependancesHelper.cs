@@ -16,37 +16,37 @@ public static class ImpactEtDependancesHelper
 		// here.
 		switch (categorie)
 		{
-		case EnumImpactEtDependanceTypeItemResume.TableauxDeBord:
+		case EnumImpactEtDependanceTypeItemResume.ImpactTableauxDeBord:
 			result = MyTranslation.FW.Traduction.rs_TableauxDeBord;
 			break;
-		case EnumImpactEtDependanceTypeItemResume.Diffusions:
+		case EnumImpactEtDependanceTypeItemResume.ImpactDiffusions:
 			result = MyTranslation.FW.Traduction.rs_Diffusions;
 			break;
-		case EnumImpactEtDependanceTypeItemResume.Classeurs:
+		case EnumImpactEtDependanceTypeItemResume.ImpactClasseurs:
 			result = MyTranslation.FW.Traduction.rs_Classeurs;
 			break;
-		case EnumImpactEtDependanceTypeItemResume.Modeles:
+		case EnumImpactEtDependanceTypeItemResume.ImpactModeles:
 			result = MyTranslation.FW.Traduction.rs_Modeles;
 			break;
-		case EnumImpactEtDependanceTypeItemResume.Champs:
+		case EnumImpactEtDependanceTypeItemResume.ImpactChamps:
 			result = MyTranslation.FW.Traduction.rs_Champs;
 			break;
-		case EnumImpactEtDependanceTypeItemResume.Filtres:
+		case EnumImpactEtDependanceTypeItemResume.ImpactFiltres:
 			result = MyTranslation.FW.Traduction.rs_Filtres;
 			break;
-		case EnumImpactEtDependanceTypeItemResume.Jointures:
+		case EnumImpactEtDependanceTypeItemResume.ImpactJointures:
 			result = MyTranslation.FW.Traduction.rs_Jointures;
 			break;
-		case EnumImpactEtDependanceTypeItemResume.Proprietaires:
+		case EnumImpactEtDependanceTypeItemResume.ImpactProprietaires:
 			result = MyTranslation.FW.Traduction.rs_Proprietaires;
 			break;
-		case EnumImpactEtDependanceTypeItemResume.Lecteurs:
+		case EnumImpactEtDependanceTypeItemResume.ImpactLecteurs:
 			result = MyTranslation.FW.Traduction.rs_Lecteurs;
 			break;
-		case EnumImpactEtDependanceTypeItemResume.ModelesSources:
+		case EnumImpactEtDependanceTypeItemResume.DependDeModelesSources:
 			result = MyTranslation.FW.Traduction.rs_ModelesSources;
 			break;
-		case EnumImpactEtDependanceTypeItemResume.ModelesIntermediaires:
+		case EnumImpactEtDependanceTypeItemResume.DependDeModelesIntermediaires:
 			result = MyTranslation.FW.Traduction.rs_ModelesIntermediaires;
 			break;
 		// Any other value is reported as unexpected, and the method then returns null rather than
