@@ -5,7 +5,6 @@ namespace MyData.RUI
     using MyKernel.BI;
     using MyKernel.BI.BI.MyEnum;
     using MyKernel.RUI.VueModele;
-    using MyKernel.RUI.UtilisateurAction;
 
     /// <summary>
     /// Rule: with insertion mode row by row, the filter must exist and carry a non-blank formula
@@ -28,7 +27,7 @@ namespace MyData.RUI
         {
             // Any other mode, including null, makes the rule respected without looking at the
             // filter.
-            if (this._GetModeInsertion.Invoke() == EnumModeInsertion.PARLIGNE)
+            if (this._GetModeInsertion.Invoke() == EnumModeInsertion.MiseAJourLigneInsertion)
             {
                 // The filter getter runs twice; the null check guards only the first result.
                 if (this._GetFiltre.Invoke() == null || string.IsNullOrWhiteSpace(this._GetFiltre.Invoke().TexteFormuleTelbeZa.TexteOrigine))
