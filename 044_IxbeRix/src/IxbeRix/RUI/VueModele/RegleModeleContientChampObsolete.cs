@@ -19,7 +19,7 @@ namespace IxbeRix.RUI.VueModele
         public RegleModeleContientChampObsolete(Modele modele)
         {
             _modele = modele;
-            RegleIcone = EnumRegleIcone.Error;
+            RegleIcone = EnumRegleIcone.WarningTrianglePleinRouge;
             Verifier();
         }
 
