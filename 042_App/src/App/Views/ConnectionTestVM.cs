@@ -1,5 +1,4 @@
 using MyCore.FW.Helper;
-using MyData.RUI.VueModele.TreeView;
 using MyDatabase.Interface.Struct;
 using MyException.FW.Classe;
 using GalroVik.RUI.Vue;

@@ -1,5 +1,4 @@
 using MyData.RUI.VueModele;
-using IxbeRix.RUI.Reseau.Service;
 using GalroVik.RUI.Vue.Fenetres;
 using System.Windows;
 using System.Windows.Controls;
