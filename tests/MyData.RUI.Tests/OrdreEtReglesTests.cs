@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using MyData.RUI;
+using MyDatabase.Interface.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.RUI.UndoRedo;
@@ -40,5 +41,27 @@ public class OrdreEtReglesTests
         Assert.False(parLigne.IsRespected);
         Assert.Equal("filtre requis", parLigne.Description);
         Assert.True(sansMode.IsRespected);
+    }
+}
+
+public class ConnectionConfigurationRuleTests
+{
+    private static bool Verifier(EnumConnexion type, bool isCharged)
+    {
+        ConnexionBaseDeDonnee connexion = new ConnexionBaseDeDonnee("Ventes", null) { ConnexionType = type, IsCharged = isCharged };
+        ConnectionConfigurationRule regle = new ConnectionConfigurationRule(connexion);
+        regle.Verifier();
+        return regle.IsRespected;
+    }
+
+    // The model editor's check of a connection: the types no longer served, and an unset type once loaded, break it.
+    [Fact]
+    public void A_connection_of_a_type_no_longer_served_or_unset_once_loaded_breaks_the_rule()
+    {
+        Assert.True(Verifier(EnumConnexion.SQLServer, true));
+        Assert.False(Verifier(EnumConnexion.Informix, true));
+        Assert.False(Verifier(EnumConnexion.OracleClient, true));
+        Assert.False(Verifier(EnumConnexion.Undefined, true));
+        Assert.True(Verifier(EnumConnexion.Undefined, false));
     }
 }
