@@ -1,7 +1,6 @@
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.BI.BI.Partage;
 using MyKernel.BI.Classe;
 using MyKernel.RUI.VueModele.Interface;
 
