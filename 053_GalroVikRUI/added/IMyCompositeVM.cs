@@ -26,4 +26,14 @@ namespace GalroVik.RUI.VueModele.Interface
       where L : class, IReadOnlyList<C>
   {
   }
+
+  /// <summary>
+  /// View model of an element of a tree that can be moved under another group.
+  /// </summary>
+  public interface IMyCompositeVMAvecSetParent<C, G, L> : IMyCompositeVM<C, G, L>, IMyCompositeAvecSetParent<C, G, L>
+      where C : class, IMyComposite<C, G, L>
+      where G : class, IMyGroupe<C, G, L>
+      where L : class, IReadOnlyList<C>
+  {
+  }
 }

@@ -23,7 +23,6 @@ namespace MyMessenger.BI.Service.Classe { }
 namespace MyMessenger.BI.Service.Exceptions { }
 namespace MyMessenger.BI.Service.Serveur { }
 namespace MyMessenger.RUI.Vue.Pages { }
-namespace MyMessenger.RUI.VueModele.MyDiffusionVM { }
 namespace MyMessenger.RUI.VueModele.SearchFilterTree { }
 namespace MyMessenger.RUI.VueModele.UndoRedo { }
 namespace MyPersistanceCenter.Interface.Constante { }
