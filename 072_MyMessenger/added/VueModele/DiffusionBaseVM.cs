@@ -106,8 +106,6 @@ public abstract class DiffusionBaseVM<T> : SelectedBaseVM<T>, IDiffusionBaseVM<T
 
     public void VerrouillerDiffusion()
     {
-        if (IsVerrouilleForOthers)
-            return;
         _projet.GetPersistance().VerrouillerDiffusion(Identifiant);
         Collaboratif.SetModificateur(_projet.GetJetonPersistance());
         IsVerrouilleForOthers = true;
