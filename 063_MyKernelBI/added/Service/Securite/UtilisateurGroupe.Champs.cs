@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using MyKernel.BI.BI.Classe;
 
 namespace MyKernel.BI.Securite.Classe
@@ -12,5 +13,10 @@ namespace MyKernel.BI.Securite.Classe
         /// Lu par nom dans les groupes enregistrés : vrai pour le groupe administrateur.
         /// </summary>
         public bool IsAdmin => IsGroupeAdmin;
+
+        /// <summary>
+        /// A group holds another when it is the base group or has all of its members (ElementAvecAutorisationsBaseVM, 066).
+        /// </summary>
+        public bool Contains(UtilisateurGroupe groupe) => IsGroupeBase || groupe.Utilisateurs.All(Contains);
     }
 }

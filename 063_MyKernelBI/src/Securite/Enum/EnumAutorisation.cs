@@ -9,6 +9,8 @@ namespace MyKernel.BI.Securite.Enum
         Interdit,
         AutorisedModification,
         AutorisedConsommation,
-        Autorised
+        Autorised,
+        RienFaire,
+        Uninitialized
     }
 }

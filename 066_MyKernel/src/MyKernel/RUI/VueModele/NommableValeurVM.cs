@@ -25,7 +25,7 @@ namespace MyKernel.RUI.VueModele
         /// <param name="valeur"></param>
         /// <param name="getNom"></param>
         /// <param name="selecteur"></param>
-        public NommableValeurVM(T valeur, Func<T, string> getNom, ISelecteur selecteur) : base(selecteur)
+        public NommableValeurVM(T valeur, Func<T, string> getNom, ISelecteur selecteur = null) : base(selecteur)
         {
             // Valeur is assigned through the setter before m_GetNom is stored, so a
             // PropertyChanged fires during construction while reading Nom would fail.

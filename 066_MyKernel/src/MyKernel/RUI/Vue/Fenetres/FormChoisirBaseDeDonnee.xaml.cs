@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using MyCore.FW.Helper;
 using GalroVik.RUI.Vue.Fenetres;
 using MyKernel.BI.BI.Classe;
-using MyKernel.RUI.Properties;
 using MyKernel.RUI.VueModele;
 using System.Windows;
 using System.Windows.Controls;

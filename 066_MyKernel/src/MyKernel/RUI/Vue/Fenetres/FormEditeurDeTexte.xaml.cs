@@ -7,9 +7,7 @@ using MyCore.FW.Helper;
 using GalroVik.FW.Vue;
 using GalroVik.RUI.Vue;
 using GalroVik.RUI.Vue.Fenetres;
-using MyKernel.RUI.Properties;
 using GalroVik.RUI.VueModele;
-using Texte = GalroVik.FW.Properties.Resources;
 
 namespace MyKernel.RUI.Vue.Fenetres
 {
@@ -68,7 +66,7 @@ namespace MyKernel.RUI.Vue.Fenetres
         private void Valider()
         {
             // Closes with a true result; the caller reads Texte afterwards to get the edited text.
-            WindowManager.CloseWindow(this, new bool?(true), true);
+            WindowManager.CloseWindow(this, true, true);
         }
 
         public ICommand AnnulerCommand
@@ -85,7 +83,7 @@ namespace MyKernel.RUI.Vue.Fenetres
         private void Annuler()
         {
             // Closes with a false result; the caller should ignore Texte.
-            WindowManager.CloseWindow(this, new bool?(false), true);
+            WindowManager.CloseWindow(this, false, true);
         }
     }
 }
