@@ -28,6 +28,11 @@ public sealed class EmailInformation : IEmail, ICopyable, IEnregistrable
     public bool IsUtiliserEmailParDefaut { get; set; }
 
     /// <summary>
+    /// Whether the recipient may list several addresses (the default error e-mail's, EmailErreurParDefautDC, 066).
+    /// </summary>
+    public bool IsEmailDestinataireMultipleAutorise { get; set; } = true;
+
+    /// <summary>
     /// Gets or sets the email recipient.
     /// </summary>
     /// <value>The email recipient.</value>

@@ -84,19 +84,19 @@ public sealed class AbonnementServiceIdentityProviderDC : VueModeleBase, IServic
   public void OnFaulted(String serveur)
   {
     // A connection fault marks every known provider as in error, then forwards the fault.
-    this.GetInformationsChargementCache().ForEach(x => this.MettreAJourEtat(x.Key, EnumEtatCacheIdentityProvider.Erreur));
+    this.GetInformationsChargementCache().ForEach(x => this.MettreAJourEtat(x.Key, EnumEtatCacheIdentityProvider.EnErreur));
     this.abonnes.ForEach(x => x.OnFaulted(serveur));
   }
 
   public void CallBack_Chargement_Debut(String serveur, IConfigurationIdentityProvider configurationIdentityProvider)
   {
-    this.MettreAJourEtat(configurationIdentityProvider, EnumEtatCacheIdentityProvider.ChargementEnCours);
+    this.MettreAJourEtat(configurationIdentityProvider, EnumEtatCacheIdentityProvider.EnCoursDeChargement);
     this.abonnes.ForEach(x => x.CallBack_Chargement_Debut(serveur, configurationIdentityProvider));
   }
 
   public void CallBack_Chargement_EnCours(String serveur, IConfigurationIdentityProvider configurationIdentityProvider, EnumProgressionChargementCacheIdP progression)
   {
-    this.MettreAJourEtat(configurationIdentityProvider, EnumEtatCacheIdentityProvider.ChargementEnCours);
+    this.MettreAJourEtat(configurationIdentityProvider, EnumEtatCacheIdentityProvider.EnCoursDeChargement);
     this.abonnes.ForEach(x => x.CallBack_Chargement_EnCours(serveur, configurationIdentityProvider, progression));
   }
 
@@ -110,7 +110,7 @@ public sealed class AbonnementServiceIdentityProviderDC : VueModeleBase, IServic
 
   public void CallBack_Chargement_EnErreur(String serveur, IConfigurationIdentityProvider configurationIdentityProvider, String message)
   {
-    this.MettreAJourEtat(configurationIdentityProvider, EnumEtatCacheIdentityProvider.Erreur);
+    this.MettreAJourEtat(configurationIdentityProvider, EnumEtatCacheIdentityProvider.EnErreur);
     this.abonnes.ForEach(x => x.CallBack_Chargement_EnErreur(serveur, configurationIdentityProvider, message));
   }
 

@@ -18,7 +18,7 @@ namespace MyKernel.RUI.VueModele
     {
       _nom = nom;
       _description = champ.TexteFormule.TexteOrigine == string.Empty ? null
-        : MoteurTraductionChampFormule.TraduireIdentifiantEtNom(champ.TexteFormule, generateur, EnumSensTraductionChamp.InterneAVisible, tableCorrespondanceOwner);
+        : MoteurTraductionChampFormule.TraduireIdentifiantEtNom(champ.TexteFormule, generateur, EnumSensTraductionChamp.IdentifiantVersNom, tableCorrespondanceOwner);
     }
 
     /// <summary>

@@ -105,7 +105,7 @@ public sealed class EmailErreurParDefautDC : ProprieteVueModeleDCBase, IValidata
         }
     }
 
-    public EnumTypeVariables TypeVariables => EnumTypeVariables.Email;
+    public EnumTypeVariables TypeVariables => EnumTypeVariables.EmailMessenger;
     #endregion
     #endregion
     #region Fonctions public
@@ -116,7 +116,12 @@ public sealed class EmailErreurParDefautDC : ProprieteVueModeleDCBase, IValidata
     /// </summary>
     public override UndoRedoBase CreerUndoRedoPourModification()
     {
-        return new EmailErreurModificationUndoRedo(this, _sauvegardeEmailErreurParDefaut, _emailErreurAMettreAJour, _persistanceMySystem);
+        return new EmailDefaultErrorUndoRedo(this, _sauvegardeEmailErreurParDefaut, _emailErreurAMettreAJour, _persistanceMySystem);
     }
+
+    /// <summary>
+    /// The screen only modifies the default e-mail (it is built out of creation mode).
+    /// </summary>
+    public override UndoRedoBase CreerUndoRedoPourCreation() => CreerUndoRedoPourModification();
     #endregion
 }

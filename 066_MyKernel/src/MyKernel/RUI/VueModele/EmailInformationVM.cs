@@ -39,7 +39,7 @@ namespace MyKernel.RUI.VueModele
                 RegleEmailErreurParDefaut.Verifier();
 
                 // Error e-mails always use result variables, whatever type the caller passed in.
-                TypeVariables = EnumTypeVariables.Resultat;
+                TypeVariables = EnumTypeVariables.EmailMessengerMailErreur;
             }
         }
 

@@ -15,7 +15,6 @@ using MyKernel.FW;
 using MyKernel.FW.Exception;
 using MyKernel.FW.Service.Interface;
 using MyKernel.RUI.Callback;
-using MyKernel.RUI.Exception;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele.Interface;
 using MyKernel.RUI.VueModele.Political;

@@ -1,10 +1,11 @@
 using System;
 using System.Windows.Media;
 
-using j = GalroVik.FENNOVO.Vue.Converters;
 
-namespace GalroVik.FENNOVO.Vue.Resources
-{ /// <summary>Renvoie les converters utilisés par FENNOVO.</summary>
+namespace GalroVik.RUI.Vue.Resources
+{
+  using j = GalroVik.RUI.Vue.Converters;
+ /// <summary>Renvoie les converters utilisés par FENNOVO.</summary>
   /// <summary>
   /// Holds one shared instance of each converter, so every layout that refers to a field uses the
   /// same object. Some instances differ only by how they were set up (visibility mode, Or comparer,
@@ -130,7 +131,7 @@ namespace GalroVik.FENNOVO.Vue.Resources
       // Setting the mode through a method call cannot be done inside an object initializer, so
       // this helper lets a field initializer set the mode in one expression. It is meant to run
       // only while a field is being initialised, before any binding can use the instance.
-      converter.SetVisibility(visibilite);
+      converter.SetDefaultVisibilityValue(visibilite);
       // Returns the same instance it was given, not a copy, so the field holds the converter that
       // was just configured.
       return converter;
@@ -142,7 +143,7 @@ namespace GalroVik.FENNOVO.Vue.Resources
       // Called once per field while it is being initialised. ConverterEclaircirCouleur passes true
       // and ConverterAssombrirCouleur passes false; otherwise the two fields are built the same
       // way.
-      converter.SetEclaircir(isEclaircir);
+      converter.IsModeSombreActif = isEclaircir;
       // Returns the same instance so the configured converter can be assigned straight to the
       // readonly field.
       return converter;
