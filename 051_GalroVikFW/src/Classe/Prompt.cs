@@ -25,6 +25,23 @@ namespace GalroVik.FW.Classe
             return _messageboxservice.ShowMessage(message, icon, boutons, caption, isTopmost, detail, isOuvrirDetail, hasPileAppel, pileAppel, libelleAutre, libelleAnnuler);
         }
 
+        /// <summary>
+        /// A message under a heading (the diagnostics window); the element it is shown beside is left to the
+        /// service. With manageException, a failure to show it goes to the console instead of up.
+        /// </summary>
+        public static EnumDialogResult ShowMessage(string entete, EnumCustomDialogIcons icon, object anchorElement, string titre, string message, bool manageException)
+        {
+            try
+            {
+                return ShowMessage(message, icon, EnumBoutonsDialog.Ok, titre ?? entete);
+            }
+            catch (Exception ex) when (manageException)
+            {
+                GalroVik.FW.Diagnostics.ConsoleHelper.WriteLine(ex.Message);
+                return EnumDialogResult.Cancel;
+            }
+        }
+
         public static EnumDialogResult ShowQuestion(String message, string caption = null)
         {
             return ShowMessage(message, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNo, caption);

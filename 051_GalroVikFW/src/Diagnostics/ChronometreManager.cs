@@ -42,6 +42,21 @@ namespace GalroVik.FW.Diagnostics
             }
         }
 
+        /// <summary>
+        /// The call counts alone (NouvelAppel).
+        /// </summary>
+        public static string ExportAppelMethode()
+        {
+            return string.Join(Environment.NewLine, _appels.OrderByDescending(p => p.Value).Select(p => $"{p.Key} : {p.Value} appels"));
+        }
+
+        public static void ReInitialiser()
+        {
+            _enCours.Clear();
+            _durees.Clear();
+            _appels.Clear();
+        }
+
         public static string Export()
         {
             return string.Join(Environment.NewLine, _durees.OrderByDescending(p => p.Value).Select(p => $"{p.Key} : {p.Value}")

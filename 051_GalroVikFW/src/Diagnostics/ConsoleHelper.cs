@@ -12,6 +12,7 @@ namespace GalroVik.FW.Diagnostics
             if (Diagnostics.IsActif)
             {
                 Console.WriteLine(message);
+                Ajouter(message);
             }
         }
     }

@@ -17,11 +17,13 @@ namespace GalroVik.FW.Diagnostics
         {
             this.nomType = nomType;
             instancesVivantes.AddOrUpdate(nomType, 1, (cle, nombre) => nombre + 1);
+            InstanceCompteurGC.Compteur.Construction(nomType);
         }
 
         ~EspionGC()
         {
             instancesVivantes.AddOrUpdate(nomType, 0, (cle, nombre) => nombre - 1);
+            InstanceCompteurGC.Compteur.Destruction(nomType);
         }
 
         /// <summary>

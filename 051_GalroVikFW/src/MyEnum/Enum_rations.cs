@@ -59,6 +59,7 @@ namespace GalroVik.FW.MyEnum
         Question,
         Erreur,
         Warning,
-        Check
+        Check,
+        HelpOutline
     }
 }

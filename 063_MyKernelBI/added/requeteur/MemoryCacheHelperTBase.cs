@@ -15,7 +15,7 @@ public interface ICle
 /// classe dérivée ne l'a pas activé (_IsActif) ; chaque entrée prend la priorité, la durée et la taille que la
 /// classe dérivée donne.
 /// </summary>
-public abstract class MemoryCacheHelperTBase<TCle, T> where TCle : ICle
+public abstract class MemoryCacheHelperTBase<TCle, T> : MemoryCacheHelperBase where TCle : ICle
 {
     private readonly MemoryCache _cache = new MemoryCache(new MemoryCacheOptions());
 
@@ -54,4 +54,6 @@ public abstract class MemoryCacheHelperTBase<TCle, T> where TCle : ICle
     }
 
     public void Supprimer(TCle cle) => _cache.Remove(cle);
+
+    protected override void ViderCache() => _cache.Compact(1.0);
 }
