@@ -21,6 +21,7 @@ namespace GalroVik.FW.MyEnum
                 case EnumBoutonsDialog.OkCancel:
                 case EnumBoutonsDialog.OkAutre:
                 case EnumBoutonsDialog.CancelAutre:
+                case EnumBoutonsDialog.OKCancelAutre:
                     return false;
 
                 default:
@@ -46,6 +47,7 @@ namespace GalroVik.FW.MyEnum
                 case EnumBoutonsDialog.OkCancel:
                 case EnumBoutonsDialog.OkAutre:
                 case EnumBoutonsDialog.CancelAutre:
+                case EnumBoutonsDialog.OKCancelAutre:
                     return false;
 
                 default:
@@ -63,6 +65,7 @@ namespace GalroVik.FW.MyEnum
                 case EnumBoutonsDialog.Ok:
                 case EnumBoutonsDialog.OkCancel:
                 case EnumBoutonsDialog.OkAutre:
+                case EnumBoutonsDialog.OKCancelAutre:
                     return true;
 
                 case EnumBoutonsDialog.YesNo:
@@ -87,6 +90,7 @@ namespace GalroVik.FW.MyEnum
                 case EnumBoutonsDialog.OkCancel:
                 case EnumBoutonsDialog.YesNoCancel:
                 case EnumBoutonsDialog.CancelAutre:
+                case EnumBoutonsDialog.OKCancelAutre:
                     return true;
 
                 case EnumBoutonsDialog.OkAutre:
@@ -110,6 +114,7 @@ namespace GalroVik.FW.MyEnum
                 case EnumBoutonsDialog.OkAutre:
                 case EnumBoutonsDialog.YesNoAutre:
                 case EnumBoutonsDialog.CancelAutre:
+                case EnumBoutonsDialog.OKCancelAutre:
                     return true;
 
                 case EnumBoutonsDialog.Ok:

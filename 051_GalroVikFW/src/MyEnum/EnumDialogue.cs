@@ -11,7 +11,8 @@ namespace GalroVik.FW.MyEnum
         YesNo,
         YesNoCancel,
         YesNoAutre,
-        CancelAutre
+        CancelAutre,
+        OKCancelAutre
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace GalroVik.RUI.Helper
       ((DispatcherObject) Application.Current)?.Dispatcher.Invoke(dispatcherPriority, (Delegate) action);
     }
 
-    public static T? Invoquer <T> (Func<T?> func, DispatcherPriority dispatcherPriority = DispatcherPriority.Send)
+    public static T? Invoquer <T> (this Func<T?> func, DispatcherPriority dispatcherPriority = DispatcherPriority.Send)
     {
       DispatcherObject current = (DispatcherObject) Application.Current;
       // The boxed result from Invoke is cast back to T.

@@ -156,7 +156,7 @@ namespace App.Views
                 messageTextBlock.HorizontalAlignment = HorizontalAlignment.Left;
                 messageTextBlock.MaxWidth = 400;
                 messageTextBlock.TextAlignment = TextAlignment.Left;
-                if (customDialogIcons == EnumCustomDialogIcons.WARNING)
+                if (customDialogIcons == EnumCustomDialogIcons.Warning)
                 {
                     //On met ce picto en rouge
                     iconControl.Foreground = Couleurs.RougeWarning;

@@ -355,7 +355,7 @@ namespace MyKernel.RUI.Vue
         private Tuple<EnumDialogResult, bool> ShowMessageWithCheckBoxInterne(string message, EnumCustomDialogIcons icon, EnumBoutonsDialog boutons, bool isTopmost,
             string messageCheckBox, bool isCheckBoxChecked, string caption)
         {
-            MessageDialog fenetre = new MessageDialog(message, null, boutons, isTopmost, messageCheckBox, icon, isCheckBoxChecked, caption);
+            MessageDialog fenetre = new MessageDialog(message, null, boutons, isCheckBoxChecked, messageCheckBox, icon, isTopmost, caption);
             fenetre.SetOwner(GetWindowQuiDoitEtreParent());
             Cursor oldCursor = Mouse.OverrideCursor;
             WindowHelper.SetCursorNull();
@@ -459,7 +459,7 @@ namespace MyKernel.RUI.Vue
             }
             // The last visible window in Application.Windows that is not the splash becomes the
             // owner; null when none is visible.
-            Window lastOuvert = MyApp.Current.Windows.OfType<Window>().LastOrDefault(l => l.IsVisible && !(l is SplashScreenWindow));
+            Window lastOuvert = MyApp.Current.Windows.OfType<Window>().LastOrDefault(l => l.IsVisible && !(l is SplashWindow));
             return lastOuvert;
         }
 
