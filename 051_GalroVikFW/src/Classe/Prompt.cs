@@ -26,6 +26,14 @@ namespace GalroVik.FW.Classe
         }
 
         /// <summary>
+        /// A message whose custom button (EnumBoutonsDialog.BoutonPerso) reads optionCaption.
+        /// </summary>
+        public static EnumDialogResult ShowMessage(String message, EnumCustomDialogIcons icon, EnumBoutonsDialog boutons, string caption, string detail, string optionCaption)
+        {
+            return ShowMessage(message, icon, boutons, caption, detail, libelleAutre: optionCaption);
+        }
+
+        /// <summary>
         /// A message under a heading (the diagnostics window); the element it is shown beside is left to the
         /// service. With manageException, a failure to show it goes to the console instead of up.
         /// </summary>

@@ -12,7 +12,11 @@ namespace GalroVik.FW.MyEnum
         YesNoCancel,
         YesNoAutre,
         CancelAutre,
-        OKCancelAutre
+        OKCancelAutre,
+        /// <summary>A close button alone: the Ok button.</summary>
+        Fermer = Ok,
+        /// <summary>With Fermer (Fermer | BoutonPerso), the custom button beside it: OkAutre.</summary>
+        BoutonPerso = OkAutre
     }
 
     /// <summary>
@@ -24,7 +28,9 @@ namespace GalroVik.FW.MyEnum
         Cancel,
         Yes,
         No,
-        Autre
+        Autre,
+        /// <summary>The custom button (EnumBoutonsDialog.BoutonPerso), the Autre button.</summary>
+        BoutonPerso = Autre
     }
 
     /// <summary>
