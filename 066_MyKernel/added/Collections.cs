@@ -49,10 +49,10 @@ namespace MyKernel.RUI.VueModele
     /// <summary>
     /// Values offered for a choice whose names are translated texts (days of the week, ordinal positions).
     /// </summary>
-    public class MyObservableNommableValeurTraduisibleCollection<T> : MyObservableNommableValeurCollection<T>
+    public class MyObservableNommableValeurTraduisibleCollection<T> : MyObservableCollectionSimple<NommableValeurTraduisibleVM<T>>
     {
         public MyObservableNommableValeurTraduisibleCollection(IEnumerable<T> valeurs, Func<T, string> getNom, ISelecteur selecteur = null)
-            : base(valeurs, getNom, selecteur)
+            : base(valeurs.Select(valeur => new NommableValeurTraduisibleVM<T>(valeur, getNom, selecteur)))
         {
         }
     }

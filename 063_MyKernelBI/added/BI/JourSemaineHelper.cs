@@ -1,13 +1,31 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
-namespace MyKernel.BI.BI.Classe
+namespace GalroVik.FW.Helper
 {
     /// <summary>
-    /// Le libellé d'un jour de la semaine, dans la culture courante.
+    /// Les jours de la semaine, du lundi au dimanche, et leur libellé dans la culture courante.
     /// </summary>
     public static class JourSemaineHelper
     {
         public static string GetLibelle(DayOfWeek jour) => CultureInfo.CurrentCulture.DateTimeFormat.GetDayName(jour);
+
+        /// <summary>
+        /// Le libellé commençant par une majuscule (listes de jours des fréquences).
+        /// </summary>
+        public static string GetLibelleMaj(DayOfWeek jour)
+        {
+            string libelle = GetLibelle(jour);
+            return string.IsNullOrEmpty(libelle) ? libelle : char.ToUpper(libelle[0], CultureInfo.CurrentCulture) + libelle.Substring(1);
+        }
+
+        public static IEnumerable<DayOfWeek> GetJours()
+        {
+            for (int i = 1; i <= 7; i++)
+            {
+                yield return (DayOfWeek)(i % 7);
+            }
+        }
     }
 }

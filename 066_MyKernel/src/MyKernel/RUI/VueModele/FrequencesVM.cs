@@ -136,7 +136,7 @@ namespace MyKernel.RUI.VueModele
             {
                 ChangerPropriete<FrequencesVM, EnumRecurrenceMensuelle> parent = new(this, ChangementRecurrenceMoisJourDuMois, ObjetBinded.RecurrenceMois, val, Traduction.rs_ChangementRecurrenceMois);
                 // Si l'enumrecurrencemensuelle == position ordinale
-                if (SelecteurRecurrenceMensuelle.SelectedItem.Valeur == EnumRecurrenceMensuelle.PositionOrdinale)
+                if (SelecteurRecurrenceMensuelle.SelectedItem.Valeur == EnumRecurrenceMensuelle.JoursDeLaSemaine)
                 {
                     // On set is dernier jour du mois a false
                     IsDernierJourDuMois = false;
@@ -166,7 +166,7 @@ namespace MyKernel.RUI.VueModele
 
             // For a yearly schedule, the weekday of the start date (or of today, if no start date
             // is set) is selected; for example, a start on a Tuesday selects Tuesday.
-            if (_nommableFrequence.Valeur == EnumFrequenceMAJ.Yearly)
+            if (_nommableFrequence.Valeur == EnumFrequenceMAJ.Annuelle)
             {
                 DateTime date = ObjetBinded.DateDebut ?? DateTime.Now;
                 NommableValeurTraduisibleVM<DayOfWeek>? resultat = ListJourSemaine.FirstOrDefault(x => date.DayOfWeek == x.Valeur);
@@ -175,11 +175,11 @@ namespace MyKernel.RUI.VueModele
                     resultat.IsSelected = true;
                 }
             }
-            else if (_nommableFrequence.Valeur == EnumFrequenceMAJ.Monthly)
+            else if (_nommableFrequence.Valeur == EnumFrequenceMAJ.Mensuelle)
             {
                 // Only the ordinal-position mode takes its weekday from the start date; the
                 // day-of-month mode keeps the first weekday chosen above.
-                if (SelecteurRecurrenceMensuelle.SelectedItem.Valeur == EnumRecurrenceMensuelle.PositionOrdinale)
+                if (SelecteurRecurrenceMensuelle.SelectedItem.Valeur == EnumRecurrenceMensuelle.JoursDeLaSemaine)
                 {
                     DateTime date = ObjetBinded.DateDebut ?? DateTime.Now;
                     NommableValeurTraduisibleVM<DayOfWeek>? cc = ListJourSemaine.FirstOrDefault(x => date.DayOfWeek == x.Valeur);
@@ -592,7 +592,7 @@ namespace MyKernel.RUI.VueModele
             SelecteurMultiple<NommableValeurVM<DayOfWeek>> selecteurJours = new(string.Empty);
             ListJourSemaine = new MyObservableNommableValeurTraduisibleCollection<DayOfWeek>(GalroVik.FW.Helper.JourSemaineHelper.GetJours().ToList(), GalroVik.FW.Helper.JourSemaineHelper.GetLibelleMaj, selecteurJours);
             SelecteurUnique<NommableValeurVM<EnumPositionOrdinale>> selecteurPositions = new(string.Empty);
-            PositionsOrdinale = new MyObservableNommableValeurTraduisibleCollection<EnumPositionOrdinale>(GalroVik.FW.Helper.EnumHelper.GetValeurs<EnumPositionOrdinale>().ToList(), x => x.Nom(), selecteurPositions);
+            PositionsOrdinale = new MyObservableNommableValeurTraduisibleCollection<EnumPositionOrdinale>(GalroVik.FW.Helper.EnumHelper.GetValeurs<EnumPositionOrdinale>().ToList(), x => x.GetLibelle(), selecteurPositions);
 
             // Runs before the weekday and ordinal handlers are attached, so restoring the saved
             // selections records no undo entries.
@@ -668,7 +668,7 @@ namespace MyKernel.RUI.VueModele
         /// </summary>
         private NommableValeurTraduisibleVM<EnumRecurrenceMensuelle> MakeNommableRecurrence(EnumRecurrenceMensuelle recu)
         {
-            return new NommableValeurTraduisibleVM<EnumRecurrenceMensuelle>(recu, x => x.Nom(), SelecteurRecurrenceMensuelle);
+            return new NommableValeurTraduisibleVM<EnumRecurrenceMensuelle>(recu, x => x.GetLibelle(), SelecteurRecurrenceMensuelle);
         }
         #endregion
 
