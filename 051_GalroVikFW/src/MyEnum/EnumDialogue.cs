@@ -11,7 +11,12 @@ namespace GalroVik.FW.MyEnum
         YesNo,
         YesNoCancel,
         YesNoAutre,
-        CancelAutre
+        CancelAutre,
+        OKCancelAutre,
+        /// <summary>A close button alone: the Ok button.</summary>
+        Fermer = Ok,
+        /// <summary>With Fermer (Fermer | BoutonPerso), the custom button beside it: OkAutre.</summary>
+        BoutonPerso = OkAutre
     }
 
     /// <summary>
@@ -23,7 +28,9 @@ namespace GalroVik.FW.MyEnum
         Cancel,
         Yes,
         No,
-        Autre
+        Autre,
+        /// <summary>The custom button (EnumBoutonsDialog.BoutonPerso), the Autre button.</summary>
+        BoutonPerso = Autre
     }
 
     /// <summary>
