@@ -19,7 +19,7 @@ internal sealed class ApplyDisplayAction : CommandBase
         this.forcer = forcer;
     }
 
-    protected override async Task ExecuterAsync()
+    protected override async Task Appliquer(System.CommandLine.Invocation.InvocationContext context)
     {
         // The callback and the force flag are passed through unchanged to the update helper.
         IRetourAvecErreur retour = await AppHelper.MiseAJourPowerPointAsync(true, this.rappel, this.forcer);

@@ -16,7 +16,7 @@ internal sealed class AsyncErrorPromptAction : CommandBase
     /// <summary>
     /// The result is checked only for failure; on success nothing is shown.
     /// </summary>
-    protected override async Task InternalExecuterAsync()
+    protected override async Task Appliquer(System.CommandLine.Invocation.InvocationContext context)
     {
         var ret = await AppHelper.ZoomerAsync(this.p_EventHandler);
 

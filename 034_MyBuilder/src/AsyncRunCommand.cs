@@ -27,7 +27,7 @@ internal sealed class AsyncRunCommand : CommandBase
         _isModal = isModal;
     }
 
-    private async Task ExecuterAsync()
+    protected override async Task Appliquer(System.CommandLine.Invocation.InvocationContext context)
     {
         IRetourAvecErreur retour = await MyBuilder.RUI.AppHelper.MiseAJourWordAsync(true, _eventHandler, _isModal);
         // Only a failed result is shown to the user; a success passes silently.

@@ -19,7 +19,7 @@ internal sealed class ErrorPromptAction : CommandBase
 		_methodeFichierExecuterEtResultatSousMulti = executeParametreFichier;
 		_isFusionner                               = isFusionner;
 	}
-	protected override async Task CommandExecute(object parameter)
+	protected override async Task Appliquer(System.CommandLine.Invocation.InvocationContext context)
 	{
 		// The first argument is always false here.
 		var item1 = await AppHelper.MiseAJourPowerPointAsync(false, _methodeFichierExecuterEtResultatSousMulti, _isFusionner);

@@ -60,7 +60,7 @@ internal abstract class FileOpenCommandBase : CommandBase
         CommandBaseExtensions.AddOptionCaseInsensitive(MyCommande, _filesOption);
     }
 
-    protected override async Task ExecuteAsync(InvocationContext pInvocationContext)
+    protected override async Task Appliquer(InvocationContext pInvocationContext)
     {
         // The constructor setting forces this on; the option can only turn it on, never off.
         bool lEstForce = _estForce || pInvocationContext.ParseResult.GetValueForOption(_flagOption);

@@ -19,7 +19,7 @@ internal sealed class RemoveDisplayAction : CommandBase
         this.forcer = forcer;
     }
 
-    protected override async Task ExecuterAsync()
+    protected override async Task Appliquer(System.CommandLine.Invocation.InvocationContext context)
     {
         // Unlike ApplyDisplayAction this passes false as the first argument.
         IRetourAvecErreur retour = await AppHelper.MiseAJourWordAsync(false, this.rappel, this.forcer);

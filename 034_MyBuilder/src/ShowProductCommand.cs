@@ -58,7 +58,7 @@ internal sealed class ShowProductCommand : CommandBase
     /// Exécute la commande
     /// </summary>
     /// <param name="context">Le contexte d'invocation</param>
-    public async Task InvokeAsync(InvocationContext context)
+    protected override async Task Appliquer(InvocationContext context)
     {
         string fichierP = context.ParseResult.GetValueForOption(_sourceParametre) ?? string.Empty;
 

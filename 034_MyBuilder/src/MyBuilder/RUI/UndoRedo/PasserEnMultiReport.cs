@@ -36,6 +36,14 @@ namespace MyBuilder.RUI.UndoRedo
         protected readonly BuilderBaseDC _BuilderDC;
         protected readonly EnumTypeReportVM _TypeReportFinal;
 
+        public PasserEnMultiReport(ReportExecutableBase report, ReportExecutableBase multiReport, BuilderBaseDC builderDC, EnumTypeReportVM typeReportFinal)
+        {
+            _Report = report;
+            _SousReport = multiReport;
+            _BuilderDC = builderDC;
+            _TypeReportFinal = typeReportFinal;
+        }
+
         private void ActioneMultiReport_SetTypeReportFinal(ReportVM reportVM, EnumTypeReportVM typeReport)
         {
             // The report-type change is pushed as its own action through the manager rather than
