@@ -71,7 +71,7 @@ namespace MyAdministrator.BI.Tests
 
             // In shadow mode every server read back is this machine's, at the shadow port.
             var comptes = Assert.Single(manager.ServeurComptes);
-            Assert.Equal(("localhost", TelbeZaShadowGlobalHelper.PortShadow), (comptes.Configuration.Serveur, comptes.Configuration.Port));
+            Assert.Equal(("localhost", TelbeZaShadowGlobalHelper.PortShadow), (comptes.ConfigurationServeur.Serveur, comptes.ConfigurationServeur.Port));
             Assert.Equal("Ventes", Assert.Single(comptes.ComptePresentation).NomCompte);
             var serveur = Assert.Single(manager.ServeursProjets);
             Assert.Equal(("localhost", TelbeZaShadowGlobalHelper.PortShadow), (serveur.Nom, serveur.ConfigurationServeur.Port));

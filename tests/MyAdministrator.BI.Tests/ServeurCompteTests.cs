@@ -14,7 +14,7 @@ namespace MyAdministrator.BI.Tests
         public void ServeurEtSesComptesRelus()
         {
             var serveur = new ServeurCompte();
-            serveur.Configuration.Copy(new ConfigurationServeur("127.0.0.1") { Port = 9089 }, new CopyArgs());
+            serveur.ConfigurationServeur.Copy(new ConfigurationServeur("127.0.0.1") { Port = 9089 }, new CopyArgs());
             serveur.ComptePresentation.Add(new ComptePresentation { Id = 4, NomCompte = "Ventes" });
             serveur.ComptePresentation.Add(new ComptePresentation { Id = 7, NomCompte = "Achats" });
             var groupe = new GroupePersistantDico(serveur.Cle);
@@ -24,7 +24,7 @@ namespace MyAdministrator.BI.Tests
             Assert.True(relu.Charger(groupe, EnumEnregistrerArgs.Defaut, false).IsOperationReussie);
 
             Assert.Equal([(4, "Ventes"), (7, "Achats")], relu.ComptePresentation.Select(c => (c.Id, c.NomCompte)));
-            Assert.Equal(("127.0.0.1", 9089), (relu.Configuration.Serveur, relu.Configuration.Port));
+            Assert.Equal(("127.0.0.1", 9089), (relu.ConfigurationServeur.Serveur, relu.ConfigurationServeur.Port));
         }
     }
 }

@@ -15,10 +15,10 @@ namespace MyKernel.BI.BI.Classe
 
         protected ServeurBase(ConfigurationServeur configuration) : this()
         {
-            Configuration = configuration;
+            ConfigurationServeur = configuration;
         }
 
-        public ConfigurationServeur Configuration { get; private set; }
+        public ConfigurationServeur ConfigurationServeur { get; private set; }
 
         public abstract string Cle { get; }
 
@@ -26,25 +26,25 @@ namespace MyKernel.BI.BI.Classe
 
         protected virtual void Initialiser()
         {
-            Configuration = new ConfigurationServeur();
+            ConfigurationServeur = new ConfigurationServeur();
         }
 
         public virtual RetourAvecListErreur Charger(GroupePersistantDico groupe, EnumEnregistrerArgs args, bool isChargerDepuisGray = false)
         {
             RetourAvecListErreur retour = new RetourAvecListErreur();
-            retour.AddRange(groupe.ChargerIEnregistrable(isChargerDepuisGray, args, Configuration, CleConfiguration));
+            retour.AddRange(groupe.ChargerIEnregistrable(isChargerDepuisGray, args, ConfigurationServeur, CleConfiguration));
             return retour;
         }
 
         public virtual void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
         {
-            groupe.AjouterIEnregistrable(args, Configuration, false, CleConfiguration);
+            groupe.AjouterIEnregistrable(args, ConfigurationServeur, false, CleConfiguration);
         }
 
         public virtual void Copy(ICopyable elementACopier, CopyArgs copyArgs)
         {
             if (elementACopier is ServeurBase serveur)
-                Configuration.Copy(serveur.Configuration, copyArgs);
+                ConfigurationServeur.Copy(serveur.ConfigurationServeur, copyArgs);
         }
     }
 }

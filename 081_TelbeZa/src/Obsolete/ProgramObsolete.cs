@@ -583,7 +583,7 @@ internal static class ProgramObsolete
             if (isCommandeLicenceUsed == true)
             {
                 if (manager.ServeurComptes.Count(sc => sc.ComptePresentation.Count(c => c.NomCompte == compte) > 0) <= 1)
-                    return manager.ServeurComptes.First().Configuration;
+                    return manager.ServeurComptes.First().ConfigurationServeur;
                 return null;
             }
 

@@ -1127,7 +1127,7 @@ namespace TelbeZa.Obsolete.Helper
                     return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, resultAjoutCompte.MessageErreur);
                 }
 
-                var serveurComptes = manager.ServeurComptes.FirstOrDefault(s => !ReferenceEquals(s.Configuration, serveurConfiguration));
+                var serveurComptes = manager.ServeurComptes.FirstOrDefault(s => !ReferenceEquals(s.ConfigurationServeur, serveurConfiguration));
                 if(serveurComptes == null)
                 {
                     serveurComptes = new ServeurCompte(serveurConfiguration);
