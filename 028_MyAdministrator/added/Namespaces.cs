@@ -204,3 +204,4 @@ namespace MyKernel.RUI.KERNEL.VueModele.Serveur { }
 namespace GalroVik.RUI.Configuration.PersonalizeVisual.Classe.Menu { }
 namespace MyAdministrator.RUI.Resources.Fenetres.Utilisateurs.TaskManager { }
 namespace MyKernel.RUI.Configuration.Composant.Controle.Securite { }
+namespace MyADMINISTRATOR.RPC.Common { }

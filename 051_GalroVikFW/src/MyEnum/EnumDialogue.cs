@@ -11,7 +11,10 @@ namespace GalroVik.FW.MyEnum
         YesNo,
         YesNoCancel,
         YesNoAutre,
-        CancelAutre
+        CancelAutre,
+        OK = Ok,
+        OKCancel = OkCancel,
+        OuiNon = YesNo
     }
 
     /// <summary>
@@ -23,7 +26,10 @@ namespace GalroVik.FW.MyEnum
         Cancel,
         Yes,
         No,
-        Autre
+        Autre,
+        OK = Ok,
+        Oui = Yes,
+        Non = No
     }
 
     /// <summary>

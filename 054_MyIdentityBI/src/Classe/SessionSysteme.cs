@@ -32,5 +32,10 @@ namespace MyIdentity.BI.Classe
         {
             get { return _isTSE; }
         }
+
+        /// <summary>
+        /// The session runs on this workstation.
+        /// </summary>
+        public bool IsPosteActuel => string.Equals(_machine, Environment.MachineName, StringComparison.OrdinalIgnoreCase);
     }
 }

@@ -7,7 +7,7 @@ namespace MyAdministrator.RUI.VueModele
     /// distributions, ETL programs, user groups and schedules. The export and import constructors
     /// fill the same six expanders from different sources.
     /// </summary>
-    public sealed class ExtensionResumeVM : GalroVik.RUI.VueModele.VueModeleBase
+    public sealed partial class ExtensionResumeVM : GalroVik.RUI.VueModele.VueModeleBase
     {
         #region fields
         public readonly ProjetAdministratorDC ProjetAdministratorDC;

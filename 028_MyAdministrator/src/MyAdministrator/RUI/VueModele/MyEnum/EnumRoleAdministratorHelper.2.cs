@@ -3,7 +3,7 @@ namespace MyAdministrator.RUI.VueModele.MyEnum
     using System.Collections.Generic;
     using MyADMINISTRATOR.RPC.Common;
 
-    public static class EnumRoleAdministratorHelper
+    public static partial class EnumRoleAdministratorHelper
     {
         #region ConvertDataBaseToDataUI
         /// <summary>

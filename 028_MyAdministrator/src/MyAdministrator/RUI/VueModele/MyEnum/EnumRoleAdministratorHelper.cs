@@ -10,7 +10,7 @@ namespace MyAdministrator.RUI.VueModele.MyEnum
     /// <summary>
     /// Lists the administrator roles and maps each one to its translated label.
     /// </summary>
-    public static class EnumRoleAdministratorHelper
+    public static partial class EnumRoleAdministratorHelper
     {
         public static IEnumerable<EnumRoleAdministrator> GetRoles()
         {

@@ -1,0 +1,10 @@
+namespace MyTranslation.FW
+{
+    /// <summary>
+    /// Textes appelés par l'Administrator (028) et le gestionnaire du serveur (084), absents des parties de Traduction, lus comme les autres par leur clé
+    /// </summary>
+    public static partial class Traduction
+    {
+        public static string rs_PosteActuel => GetRessource("rs_PosteActuel", ResourceStrings.Cult());
+    }
+}
