@@ -376,7 +376,7 @@ internal sealed class ImportCsvViewModel<T0, T1, T2> : ImportViewModel
     /// <summary>
     /// Redéfinition de l'action de la commande suivante.
     /// </summary>
-    protected override void AdvanceStep()
+    protected override void MoveToNextStep()
     {
         Etape++;
         // The step counter is increased before the simulation, and NSimuler is not awaited.

@@ -43,7 +43,7 @@ internal sealed partial class SessionLicencesViewModel : VueModeleBaseDC
     public bool HasPoste => Sessions.Count > 0;
     public ICommand SupprimerCommand => _SupprimerCommand ?? (_SupprimerCommand = new DelegateCommand<SessionItemVM>(async s =>
     {
-        if (Prompt.ShowQuestion(string.Format(Traduction.rs_VoulezVousSupprimerLePosteX, s.Nom)) != GalroVik.FW.MyEnum.EnumDialogResult.OK)
+        if (Prompt.ShowQuestion(string.Format(Traduction.rs_VoulezVousSupprimerLePosteX, s.Nom)) != GalroVik.FW.MyEnum.EnumDialogResult.Yes)
         {
             return;
         }

@@ -25,6 +25,11 @@ namespace GalroVik.FW.Classe
             return _messageboxservice.ShowMessage(message, icon, boutons, caption, isTopmost, detail, isOuvrirDetail, hasPileAppel, pileAppel, libelleAutre, libelleAnnuler);
         }
 
+        public static void ShowMessage(String message)
+        {
+            ShowInformation(message);
+        }
+
         public static EnumDialogResult ShowQuestion(String message, string caption = null)
         {
             return ShowMessage(message, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNo, caption);

@@ -89,13 +89,13 @@ namespace Dialogs
 
         private ICommand? okCommand;
 
-        public ICommand OkCommand => this.okCommand ??= new DelegateCommand(() => global::GalroVik.RUI.Vue.WindowManager.CloseWindow(this, isDialogSousFormulaire: true), () => this.RegleServeurCorrect.IsRespected);
+        public ICommand OkCommand => this.okCommand ??= new DelegateCommand(() => global::GalroVik.RUI.Vue.WindowManager.CloseWindow(this, true), () => this.RegleServeurCorrect.IsRespected);
 
         public override string NomUniquePourSizeForm => "DialogueServeurSecondaire";
 
         private ICommand? annulerCommand;
 
-        public ICommand? AnnulerCommand => annulerCommand ??= new DelegateCommand(() => global::GalroVik.RUI.Vue.WindowManager.CloseWindow(this, isDialogSousFormulaire: false));
+        public ICommand? AnnulerCommand => annulerCommand ??= new DelegateCommand(() => global::GalroVik.RUI.Vue.WindowManager.CloseWindow(this, false));
 
         private ICommand? testerCommand;
 

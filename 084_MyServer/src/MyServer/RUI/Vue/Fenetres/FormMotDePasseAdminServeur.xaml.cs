@@ -160,14 +160,14 @@ namespace MyServer.RUI.Vue.Fenetres
             if (this.IsErreur)
                 return;
 
-            WindowManager.CloseWindow(this, isDialogSousFormulaire: true);
+            WindowManager.CloseWindow(this, true);
         }
 
         public ICommand? _AnnulerCommand;
         public ICommand? AnnulerCommand => _AnnulerCommand ??= new DelegateCommand(OnClickAnnuler);
         private void OnClickAnnuler()
         {
-            WindowManager.CloseWindow(this, isDialogSousFormulaire: false);
+            WindowManager.CloseWindow(this, false);
         }
 
         #endregion Commands
