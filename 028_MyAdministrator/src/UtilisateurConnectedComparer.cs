@@ -3,13 +3,13 @@ using MyAdministrator.RUI.VueModele;
 
 internal sealed partial class UtilisateurConnectedComparer : IComparer
 {
-    private readonly UtilisateurSortOrder _ordreTri;
-    private readonly bool _isDescendant;
+    private readonly ColonneLicenceJetonEnum _ordreTri;
+    private readonly bool _isAscending;
 
-    public UtilisateurConnectedComparer(UtilisateurSortOrder ordreTri, bool isDescendant)
+    public UtilisateurConnectedComparer(ColonneLicenceJetonEnum ordreTri, bool isAscending)
     {
         _ordreTri = ordreTri;
-        _isDescendant = isDescendant;
+        _isAscending = isAscending;
     }
 
     /// <summary>

@@ -27,9 +27,9 @@ namespace MyAdministrator.RUI.VueModele
         /// Each token gives one line, in the same order across Produit, Machine and Session, so the
         /// nth line of each describes the same token. No tokens gives an empty string.
         /// </summary>
-        public String Produit => string.Join(Environment.NewLine, ObjetBinded.Jetons.Select(tu => tu.ProduitStr));
-        public String Machine => string.Join(Environment.NewLine, ObjetBinded.Jetons.Select(tu => tu.HostName));
-        public String Session => string.Join(Environment.NewLine, ObjetBinded.Jetons.Select(tu => tu.SessionStr));
+        public String Produit => string.Join(Environment.NewLine, ObjetBinded.Jetons.Select(tu => tu.Produit.ToString()));
+        public String Machine => string.Join(Environment.NewLine, ObjetBinded.Jetons.Select(tu => tu.Machine));
+        public String Session => string.Join(Environment.NewLine, ObjetBinded.Jetons.Select(tu => tu.Session));
         /// <summary>
         /// These three properties are computed from the token list, so whoever changes that list
         /// must call this to refresh the bindings.

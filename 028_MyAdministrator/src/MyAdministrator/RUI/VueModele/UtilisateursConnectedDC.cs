@@ -267,7 +267,7 @@ namespace MyAdministrator.RUI.VueModele
         /// </summary>
         internal void AddConnection(AuthUserDTO userConnecte, Jeton jeton, ServiceSerialisationClient serviceDc)
         {
-            var lic = UtilisateursConnected.FirstOrDefault(u => u.Id == userConnecte.UserId);
+            var lic = UtilisateursConnected.FirstOrDefault(u => u.GetUserId() == userConnecte.Id);
 
             if (lic is null)
             {
@@ -289,7 +289,7 @@ namespace MyAdministrator.RUI.VueModele
         /// </summary>
         internal void RemoveConnection(AuthUserDTO userConnecte, Jeton jeton)
         {
-            var lic = UtilisateursConnected.FirstOrDefault(u => u.Id == userConnecte.UserId);
+            var lic = UtilisateursConnected.FirstOrDefault(u => u.GetUserId() == userConnecte.Id);
 
             if (lic is not null)
             {
