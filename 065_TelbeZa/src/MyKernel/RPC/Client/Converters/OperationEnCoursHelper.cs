@@ -21,6 +21,14 @@ namespace MyKernel.RPC.Client.Converters
             return new OperationsEnCours(proto.Message, proto.ListeTacheEnCours.ToListTacheEnCours());
         }
 
+        /// <summary>
+        /// The running operations, or the error that the server sent instead.
+        /// </summary>
+        public static MyException.FW.Classe.RetourAvecErreur<OperationsEnCours> ToRetours(this RetourAvecErreurOperationsEnCoursResponse proto)
+        {
+            return proto.Erreur != null ? proto.Erreur.ToRetour<OperationsEnCours>() : new MyException.FW.Classe.RetourAvecErreur<OperationsEnCours>(proto.OperationsEnCours.ToOperationsEnCours(), true);
+        }
+
         public static OperationsEnCoursProto ToProto(this OperationsEnCours objet)
         {
             return new OperationsEnCoursProto()
