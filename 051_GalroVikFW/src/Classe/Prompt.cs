@@ -50,6 +50,11 @@ namespace GalroVik.FW.Classe
             }
         }
 
+        public static void ShowMessage(String message)
+        {
+            ShowInformation(message);
+        }
+
         public static EnumDialogResult ShowQuestion(String message, string caption = null)
         {
             return ShowMessage(message, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNo, caption);

@@ -16,7 +16,10 @@ namespace GalroVik.FW.MyEnum
         /// <summary>A close button alone: the Ok button.</summary>
         Fermer = Ok,
         /// <summary>With Fermer (Fermer | BoutonPerso), the custom button beside it: OkAutre.</summary>
-        BoutonPerso = OkAutre
+        BoutonPerso = OkAutre,
+        OK = Ok,
+        OKCancel = OkCancel,
+        OuiNon = YesNo
     }
 
     /// <summary>
@@ -30,7 +33,10 @@ namespace GalroVik.FW.MyEnum
         No,
         Autre,
         /// <summary>The custom button (EnumBoutonsDialog.BoutonPerso), the Autre button.</summary>
-        BoutonPerso = Autre
+        BoutonPerso = Autre,
+        OK = Ok,
+        Oui = Yes,
+        Non = No
     }
 
     /// <summary>
