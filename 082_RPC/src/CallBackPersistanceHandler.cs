@@ -30,6 +30,10 @@ internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBa
     #endregion
 
     #region methods
+    public Jeton GetJeton() => _Jeton;
+
+    public ConfigurationMySystemLocal ObtenirConfigurationMySystemLocal() => _ConfigurationLocal;
+
     /// <summary>
     /// The session's persistence; a session opened without one raises an error.
     /// </summary>

@@ -27,11 +27,12 @@ namespace MyServer.RPC;
 
 public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
 {
+#if HORS_BUILD
     public override async Task<RetourAvecErreurProto> ViderCacheMyExtension(Empty request, ServerCallContext context)
     {
         try
         {
-            var projet = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirConfigurationMySystemLocal();
+            var projet = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).ObtenirConfigurationMySystemLocal();
             ProjetDashboardHelper.ViderCacheExtension();
             return await Task.FromResult(new RetourAvecErreurProto(DispatcherCenterAPIHelper.ViderCacheProjetAsync(projet.NomProjet).Result.ToProto()));
         }
@@ -41,6 +42,8 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return await Task.FromResult(new RetourAvecErreurProto(new RetourAvecErreur(ex).ToProto()));
         }
     }
+#endif
+#if HORS_BUILD
     public override async Task<RetourAvecListErreurProto> ActualiserTokensConnexions(NomProjetProtoRequest request, ServerCallContext context)
     {
         var retour = await ControleurActionsQuotidiennes.ActualiserTokensConnexions(request.Nom);
@@ -50,11 +53,12 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
         };
         return retourProto;
     }
+#endif
     public override async Task<RetourListeLogHistoriqueLancementProto> GetHistoriqueLancementsFromLog(GetHistoriqueLancementsFromLogRequest request, ServerCallContext context)
     {
         try
         {
-            var retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirServicePersistanceMySystemServeur().GetHistoriqueLancementsFromLogAsync(request.TypeLog.ToEnum(), request.IdFilter);
+            var retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GetHistoriqueLancementsFromLogAsync(request.TypeLog.ToEnum(), request.IdFilter);
             if (!retour.TryGetRetour(out var logs))
                 return new RetourListeLogHistoriqueLancementProto
                 {
@@ -75,13 +79,14 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             };
         }
     }
+#if HORS_BUILD
     public override async Task<RetrouverAlertesResponse> RetrouverAlertes(RetrouverAlertesRequest request, ServerCallContext context)
     {
         try
         {
             var key = MyGrpcHelper.GetCleSession(context);
-            var configuration = SessionRegistry3.GetSession(key).ObtenirConfigurationMySystemLocal();
-            var jeton = SessionRegistry3.GetSession(key).ObtenirJeton();
+            var configuration = SessionRegistry3.GetCallBackHandler(key).ObtenirConfigurationMySystemLocal();
+            var jeton = SessionRegistry3.GetCallBackHandler(key).GetJeton();
             var groupePersistant = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
             return await Task.Factory.StartNew(() =>
             {
@@ -107,18 +112,19 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return await Task.Run(() => new RetrouverAlertesResponse { });
         }
     }
+#endif
     public override async Task<RetourAvecErreurProto> EnregistrerPalettesProjet(EnregistrerPalettesProjetProtoRequest request, ServerCallContext context)
     {
         try
         {
-            var jeton = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirJeton();
+            var jeton = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetJeton();
             var oldPalettes = request.PalettesManager.ToGroupePersistantBinaire();
             var palettes = new VelmeRex.BI.Classe.Theme.PalettesManager();
             palettes.Charger(oldPalettes);
             var oldTheme = request.ThemeProjet.ToGroupePersistantBinaire();
             var theme = new VelmeRex.BI.Classe.Theme.ThemeProjet(palettes);
             theme.Charger(oldTheme);
-            var servicePersistanceMySystemFichierBase = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirServicePersistanceMySystemServeur();
+            var servicePersistanceMySystemFichierBase = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
             var retour = await servicePersistanceMySystemFichierBase.EnregistrerPalettesProjet(oldPalettes, oldTheme, jeton);
             var retourProjet = ProjectServerCache.GetProjet(jeton.NomProjet);
             if (!retourProjet.TryGetRetour(out var projet))
@@ -132,11 +138,12 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return new RetourAvecErreur(ex).ToProto();
         }
     }
+#if HORS_BUILD
     public override async Task<RetourGroupePersistantBinaireProto> GetProjetMySystem(Empty request, ServerCallContext context)
     {
         try
         {
-            var retour = await ProjectServerCache.GroupePersistantBinaireProjetAsync(SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirJeton().NomProjet);
+            var retour = await ProjectServerCache.GroupePersistantBinaireProjetAsync(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetJeton().NomProjet);
             return retour.ToProto();
         }
         catch (System.Exception ex)
@@ -145,13 +152,14 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return new RetourAvecErreur<GroupePersistantBinaire>(ex).ToProto();
         }
     }
+#endif
 #if DOUBLON
     public override async Task<RetourAvecErreurProto> LogUndoRedo(LogUndoRedoRequest request, ServerCallContext context)
     {
         try
         {
-            var session = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context));
-            var jeton = session.ObtenirJeton();
+            var session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+            var jeton = session.GetJeton();
             return (await Task.Factory.StartNew(() =>
             {
                 var ps = MyServerHelper.GetProjetLocalServeur(jeton.NomProjet);
@@ -176,7 +184,7 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
     {
         try
         {
-            var nomProjet = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).ObtenirJeton().NomProjet;
+            var nomProjet = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetJeton().NomProjet;
             var jeton = request.Jeton.ToJeton();
             return (await Task.Factory.StartNew(() =>
             {

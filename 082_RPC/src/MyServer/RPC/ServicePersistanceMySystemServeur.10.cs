@@ -13,11 +13,12 @@ namespace MyServer.RPC
 {
     public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
+#if HORS_BUILD
         public override async Task<RetourGroupePersistantBinaireProto> ChargerDashboard(ChargerDashboardRequest request, ServerCallContext context)
         {
             try
             {
-                return MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(await ProjectServerCache.ChargerDashboard(SessionRegistry3.GetSession(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetJeton().NomProjet, request.Nom, request.Dossier, request.Identifiant));
+                return MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(await ProjectServerCache.ChargerDashboard(SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetJeton().NomProjet, request.Nom, request.Dossier, request.Identifiant));
             }
             catch (System.Exception ex)
             {
@@ -25,12 +26,13 @@ namespace MyServer.RPC
                 return MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(new RetourAvecErreur<GroupePersistantBinaire>(ex));
             }
         }
+#endif
 
         public override async Task<RetourListeLogHistoriqueLancementProto> GethistoriqueLancementProgrammationFromLog(GethistoriqueLancementProgrammationFromLogRequest request, ServerCallContext context)
         {
             try
             {
-                var retour = await SessionRegistry3.GetSession(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).ServicePersistanceMySystem().GethistoriqueLancementProgrammationFromLogAsync(request.IdFilter);
+                var retour = await SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GethistoriqueLancementProgrammationFromLogAsync(request.IdFilter);
                 return new RetourListeLogHistoriqueLancementProto { Retour = { retour.Retour.Select(l => new LogHistoriqueLancementProto()) }, Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour) };
             }
             catch (System.Exception ex)
@@ -40,11 +42,11 @@ namespace MyServer.RPC
             }
         }
 
-        public override async Task<RetourAvecErreurProto> PurgeLog(Google.Protobuf.WellKnownTypes.Empty request, ServerCallContext context)
+        public override async Task<RetourAvecErreurProto> PurgeLog(Empty request, ServerCallContext context)
         {
             try
             {
-                return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(await SessionRegistry3.GetSession(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).ServicePersistanceMySystem().PurgeLog());
+                return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(await SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().PurgeLog());
             }
             catch (System.Exception ex)
             {
@@ -53,11 +55,11 @@ namespace MyServer.RPC
             }
         }
 
-        public override async Task<ChargerPalettesProjetResponse> ChargerPalettesProjet(ExporterRequest request, ServerCallContext context)
+        public override async Task<ChargerPalettesProjetResponse> ChargerPalettesProjet(Empty request, ServerCallContext context)
         {
             try
             {
-                var retour = await SessionRegistry3.GetSession(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).ServicePersistanceMySystem().ChargerPalettesProjet();
+                var retour = await SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerPalettesProjet();
                 if (!retour.TryGetRetour(out var value))
                     return new ChargerPalettesProjetResponse { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour) };
 
@@ -78,6 +80,7 @@ namespace MyServer.RPC
         }
 #endif
 
+#if HORS_BUILD
         public override async Task ConnecterConsolWeb(ConnecterConsolWebRequest request, IServerStreamWriter<CallBackResponsePersistanceMySystem> responseStream, ServerCallContext context)
         {
             var cleSession = global::GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context);
@@ -88,12 +91,13 @@ namespace MyServer.RPC
             global::MyServer.Service.ServiceProjetsServeur.JournaliserActivite(MyIdentity.Server.MyEnum.EnumTypeActivite.DECONNEXION_CONSOLEWEB, jeton, string.Empty);
             SessionRegistry3.SupprimeCleSessionMirroir(cleSession);
         }
+#endif
 
         public override async Task<RetourListeLogDetailProto> GetDetailsFromLog(GetDetailsFromLogRequest request, ServerCallContext context)
         {
             try
             {
-                var retour = await SessionRegistry3.GetSession(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).ServicePersistanceMySystem().GetDetailsFromLogAsync(ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeLog), request.Date, request.IdFilter, request.IsProgrammation);
+                var retour = await SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GetDetailsFromLogAsync(ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeLog), request.Date, request.IdFilter, request.IsProgrammation);
                 return new RetourListeLogDetailProto { Retour = { retour.Retour.Select(l => new TelbeZa.RPC.LogDetailProto()) }, Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour) };
             }
             catch (System.Exception ex)

@@ -1,3 +1,4 @@
+using MyIdentity.Service.Converters;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -42,6 +43,7 @@ namespace MyServer.RPC
     /// </summary>
     public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.PersistanceMySystemService.PersistanceMySystemServiceBase
     {
+#if HORS_BUILD
         /// <summary>
         /// Tests an alert for the session's user and project. Any exception is logged and returned
         /// inside the reply instead of failing the call.
@@ -72,7 +74,9 @@ namespace MyServer.RPC
                 return retour;
             }
         }
+#endif
 
+#if HORS_BUILD
         /// <summary>
         /// Returns the identifiers of the session project's dashboards that changed since the
         /// versions the client sent, keyed by identifier.
@@ -105,5 +109,6 @@ namespace MyServer.RPC
                 return new GetDashboardsModifiedResponse() { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur<IEnumerable<(string, GroupePersistantBinaire)>>(e, true)) };
             }
         }
+#endif
     }
 }

@@ -17,7 +17,7 @@ using MyPersistance.FW.Persistance.Interface;
 using MyPersistance.FW.Persistance.MyEnum;
 
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.Constante;
+using static MyKernel.BI.BI.Constante;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
@@ -47,7 +47,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
                 IRetourAvecErreur retour = servicePersistanceMySystem.EnregistrerProjectInf(groupe, ConverterMyPersistanceMySystemHelper.ToEnum(request.EnumTypeStockageMySystem));
 
@@ -61,11 +61,12 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerConnexion(EnregistrerConnexionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 ItemPersistantBinaire connexion = ConverterKernelHelper.ToItemPersistantBinaire(request.Connexion);
                 GroupePersistantBinaire nouveauxDroits = ConverterKernelHelper.ToGroupePersistantBinaire(request.NouveauxDroits);
@@ -84,12 +85,14 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerModele(EnregistrerModeleRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 ItemPersistantBinaire modele = ConverterKernelHelper.ToItemPersistantBinaire(request.Modele);
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 EnumTypeStockageFichier typeStockageFichier = ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem);
@@ -114,12 +117,14 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerInfoETLModele(EnregistrerInfoETLModeleRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 ItemPersistantBinaire item = ConverterKernelHelper.ToItemPersistantBinaire(request.Item);
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 EnumTypeStockageFichier typeStockageFichier = ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem);
@@ -136,13 +141,15 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerUtilisateurs(EnregistrerUtilisateursRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
-                CallBackPersistanceHandler servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context));
+                CallBackPersistanceHandler servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context));
                 
                 RetourAvecErreur<ProjetServeur> retourProjet = ProjectServerCache.GetProjet(request.Jeton.NomProjet);
                 if (RetourAvecErreurHelper.TryGetRetour<ProjetServeur>(retourProjet, out ProjetServeur projet) == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retourProjet));
@@ -151,13 +158,13 @@ namespace MyServer.RPC
                 gestionUtilisateurs.Charger(groupe.ToGroupePersistantDico(), EnumEnregistrerArgs.ChargementPartiel, false);
                 gestionUtilisateurs.FinirChargementComplet(projet.ProjetData, projet.ProjetMessenger);
 
-                RetourAvecErreur retour = servicePersistanceMySystem.GetMasterStockageProject().EnregistrerUtilisateurs(gestionUtilisateurs, ConverterIdentityHelper.ToJeton(request.Jeton), false, request.IsEnregistrerHeritage);
+                RetourAvecErreur retour = servicePersistanceMySystem.GetPersistanceMySystemOuLevee().EnregistrerUtilisateurs(gestionUtilisateurs, ConverterIdentityHelper.ToJeton(request.Jeton), false, request.IsEnregistrerHeritage);
                 if (retour.IsOperationReussie)
                 {
                     ProjectServerCache.ViderCacheProjet(servicePersistanceMySystem.GetJeton().NomProjet);
                 }
 
-                Jeton configuration = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetJeton();
+                Jeton configuration = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetJeton();
 
                 if (request.IsOcculterErreurCenterNonRenseigned == true)
                 {
@@ -192,12 +199,14 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerDossier(EnregistrerDossierRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 ItemPersistantBinaire dossier = ConverterKernelHelper.ToItemPersistantBinaire(request.Dossier);
                 GroupePersistantBinaire nouveauxDroits = ConverterKernelHelper.ToGroupePersistantBinaire(request.NouveauxDroits);
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
@@ -216,12 +225,14 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerDiffusion(EnregistrerDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
 
@@ -238,12 +249,13 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
         public override Task<RetourAvecErreurProto> EnregistrerInfoExpeditionDiffusion(EnregistrerInfoExpeditionDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerInfoExpeditionDiffusion(request.NomDiffusion, request.NomDossier, groupe);
 
@@ -257,13 +269,14 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerDossierDiffusion(EnregistrerDossierDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
-                CallBackPersistanceHandler callBackPersistance = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context));
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = callBackPersistance.GetMasterStockageProject();
+                CallBackPersistanceHandler callBackPersistance = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context));
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = callBackPersistance.GetPersistanceMySystemOuLevee();
                 SessionRegistry3.EnregistrerPermission(request.NomDossier, request.NomParent, groupe, callBackPersistance.GetTicketFilAriane());
 
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerDossierDiffusion(request.NomDossier, request.NomParent, groupe, EnumTypeStockageFichier.Defaut) ;
@@ -277,12 +290,14 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerDiffusion(RenommerDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
 
                 SessionRegistry3.ModifierLibelle(request.Identifiant, request.NouveauNomDiffusion, jeton);
@@ -298,12 +313,14 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerModele(SupprimerModeleRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerModele(request.Identifiant, request.IdParent, request.NomDossier, request.NomModele, request.NiveauHeritage, jeton, request.IsSupprimerDonnees);
 
@@ -318,12 +335,14 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerDossier(SupprimerDossierRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerDossier(request.Identifiant, request.IdParent, request.NomDossierParent, request.NomDossier, jeton);
 
@@ -338,12 +357,14 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerConnexion(SupprimerConnexionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerConnexion(request.Identifiant, request.IdParent, request.NomDossierParent, request.NomConnexion, jeton);
 
@@ -358,7 +379,9 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerDiffusion(SupprimerDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -367,7 +390,7 @@ namespace MyServer.RPC
 
                 SessionRegistry3.SupprimerPermissionDepuisDescendant(request.Identifiant, request.IsDossier, jeton);
 
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.Instance(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetMasterStockageProject();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
 
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerDiffusion(request.Identifiant, request.NomDiffusion, request.NomDossier, request.IsDossier, request.NomDossierDonnees, request.IsSupprimerDonnees, jeton, request.NumeroHeritageFichier);
 
@@ -380,5 +403,6 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
+#endif
     }
 }

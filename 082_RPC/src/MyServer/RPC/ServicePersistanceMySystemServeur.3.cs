@@ -25,6 +25,7 @@ namespace MyServer.RPC
     /// </summary>
     public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerTableCorrespondance(EnregistrerTableCorrespondanceRequest request, ServerCallContext context)
         {
             try
@@ -49,10 +50,10 @@ namespace MyServer.RPC
                 // The result of this save is not checked. The cache clear and the
                 // OnEnregistrerItem notification below still run when retour carries an error, and
                 // the client only learns of the failure from the returned value.
-                RetourAvecErreur retour = SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().EnregistrerTableCorrespondance(request.IsPrevenirAutreUsers, request.NomTable, groupe, request.TypeStockageMySystem.ToEnum(), jeton);
+                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerTableCorrespondance(request.IsPrevenirAutreUsers, request.NomTable, groupe, request.TypeStockageMySystem.ToEnum(), jeton);
                 // This call is not awaited. The reply can go back before the project cache is
                 // emptied, and any failure inside it is not caught by the handler.
-                DispatcherCenterAPIHelper.ViderCacheProjetAsync(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetInfosProjet().NomProjet);
+                DispatcherCenterAPIHelper.ViderCacheProjetAsync(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetInfosProjet().NomProjet);
                 // Raises the item-saved event on the project with empty strings for the unused
                 // fields, so listeners see the table under the TableCorrespondance variable name.
                 projet.OnEnregistrerItem(string.Empty, request.NomTable, new ItemPersistantBinaire(CacheClient.NomVariable.TableCorrespondance, request.NomTable, string.Empty, string.Empty, groupe));
@@ -64,7 +65,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerTableCorrespondance(SupprimerTableCorrespondanceRequest request, ServerCallContext context)
         {
             try
@@ -73,7 +76,7 @@ namespace MyServer.RPC
                 // Only an exception from the lock check stops the delete, and the catch turns that
                 // exception into an error result. Any value the check might return is not used.
                 SessionRegistry3.VerifierSiTableEstVerrouille(request.TableNom, jeton);
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().SupprimerTableCorrespondance(request.TableNom, jeton).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().SupprimerTableCorrespondance(request.TableNom, jeton).ToProto());
             }
             catch (Exception ex)
             {
@@ -81,7 +84,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> AjouterTableCorrespondance(AjouterTableCorrespondanceRequest request, ServerCallContext context)
         {
             try
@@ -91,7 +96,7 @@ namespace MyServer.RPC
                 // This lock check also receives the group being added. As with delete, only an
                 // exception prevents the add.
                 SessionRegistry3.VerifierSiTableEstVerrouille(request.TableNom, groupe, jeton);
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().AjouterTableCorrespondance(request.TableNom, groupe, request.TypeStockageMySystem.ToEnum(), jeton).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().AjouterTableCorrespondance(request.TableNom, groupe, request.TypeStockageMySystem.ToEnum(), jeton).ToProto());
             }
             catch (Exception ex)
             {
@@ -99,12 +104,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         public override Task<RetourAvecErreurProto> SupprimerFichierSource(SupprimerFichierSourceRequest request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().SupprimerFichierSource(request.NomFichier).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().SupprimerFichierSource(request.NomFichier).ToProto());
             }
             catch (Exception ex)
             {
@@ -117,7 +123,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().ChargerServeursFTP().ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerServeursFTP().ToProto());
             }
             catch (Exception ex)
             {
@@ -126,12 +132,13 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerServeursFTP(EnregistrerServeursFTPRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
-                RetourAvecErreur retour = SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().EnregistrerServeursFTP(groupe);
+                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerServeursFTP(groupe);
                 // The in-memory registry is updated after the persisted save even if that save
                 // reported an error, so the two can differ until the next load.
                 SessionRegistry3.EnregistrerServeursFTP(groupe.ToGroupePersistantList(), MyGrpcHelper.GetCleSession(context));
@@ -143,6 +150,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         /// <summary>
         /// This is not a gRPC override. It always throws and catches internally, so every call logs
@@ -165,7 +173,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().ChargerEmailErreurParDefaut(request.EnumProduit.ToEnum()).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerEmailErreurParDefaut(request.EnumProduit.ToEnum()).ToProto());
             }
             catch (Exception ex)
             {
@@ -174,12 +182,13 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerEmailErreurParDefaut(EnregistrerEmailErreurParDefautRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
-                RetourAvecErreur retour = SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().EnregistrerEmailErreurParDefaut(groupe, request.EnumProduit.ToEnum());
+                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerEmailErreurParDefaut(groupe, request.EnumProduit.ToEnum());
                 // Same order as the FTP save: the persisted value is written first and the session
                 // registry second, with no check on retour in between.
                 SessionRegistry3.EnregistrerEmailErreurParDefaut(groupe, MyGrpcHelper.GetCleSession(context));
@@ -191,12 +200,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         public override Task<RetourGroupePersistantBinaireProto> ChargerIdentifiantConnexion(Empty empty, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().ChargerIdentifiantConnexion().ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerIdentifiantConnexion().ToProto());
             }
             catch (Exception ex)
             {
@@ -205,12 +215,13 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerIdentifiantConnexion(EnregistrerIdentifiantConnexionRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
-                RetourAvecErreur retour = SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().EnregistrerIdentifiantConnexion(groupe);
+                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerIdentifiantConnexion(groupe);
                 // Same order as the FTP save: the persisted value is written first and the session
                 // registry second, with no check on retour in between.
                 SessionRegistry3.EnregistrerIdentifiantConnexion(groupe, MyGrpcHelper.GetCleSession(context));
@@ -222,12 +233,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         public override Task<RetourGroupePersistantBinaireProto> ChargerProprietesOneDrives(Empty empty, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().ChargerProprietesOneDrives().ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerProprietesOneDrives().ToProto());
             }
             catch (Exception ex)
             {
@@ -236,12 +248,13 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerProprietesOneDrives(EnregistrerProprietesOneDrivesRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire proprietes = request.Groupe.ToGroupePersistantBinaire();
-                var retour = SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().EnregistrerProprietesOneDrives(proprietes);
+                var retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerProprietesOneDrives(proprietes);
                 // Same order as the FTP save: the persisted value is written first and the session
                 // registry second, with no check on retour in between.
                 SessionRegistry3.EnregistrerProprietesOneDrives(proprietes, MyGrpcHelper.GetCleSession(context));
@@ -254,12 +267,13 @@ namespace MyServer.RPC
             }
 
         }
+#endif
 
         public override Task<RetourGroupePersistantBinaireProto> ChargerTokensOAuth(Empty empty, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().ChargerTokensOAuth().ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerTokensOAuth().ToProto());
             }
             catch (Exception ex)
             {
@@ -268,13 +282,14 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerTokensOAuth(EnregistrerTokensOAuthRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire proprietes = request.Groupe.ToGroupePersistantBinaire();
-                CallBackPersistanceHandler session = SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context));
-                var retour = session.GetPersistanceMySystem().EnregistrerTokensOAuth(proprietes);
+                CallBackPersistanceHandler session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                var retour = session.GetPersistanceMySystemOuLevee().EnregistrerTokensOAuth(proprietes);
                 // Token groups are pulled out of the received settings only after the save call,
                 // so the save is handed the whole group. A null list means there are no tokens to
                 // register, and the loop is skipped.
@@ -315,12 +330,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         public override Task<RetourStringProto> ChargerProprietesCenter(Empty empty, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().ChargerProprietesCenter().ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerProprietesCenter().ToProto());
             }
             catch (Exception ex)
             {
@@ -329,11 +345,12 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerProprietesCenter(EnregistrerProprietesCenterRequest request, ServerCallContext context)
         {
             try
             {
-                var retour = SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().EnregistrerProprietesCenter(request.CheminCenter);
+                var retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerProprietesCenter(request.CheminCenter);
                 // Same order as the FTP save: the persisted value is written first and the session
                 // registry second, with no check on retour in between.
                 SessionRegistry3.EnregistrerProprietesCenter(request.CheminCenter, MyGrpcHelper.GetCleSession(context));
@@ -345,6 +362,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         public override Task<RetourAvecErreurProto> RenommerModele(RenommerModeleRequest request, ServerCallContext context)
         {
@@ -352,7 +370,7 @@ namespace MyServer.RPC
             {
                 // The inheritance level from the request is passed through unchanged; only models
                 // take one, while connections and folders are renamed by path and names alone.
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().RenommerModele(request.PathDossier, request.AncienNom, request.NouveauNom, request.NiveauHeritage).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerModele(request.PathDossier, request.AncienNom, request.NouveauNom, request.NiveauHeritage).ToProto());
             }
             catch (Exception ex)
             {
@@ -365,7 +383,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().RenommerConnexion(request.PathDossier, request.AncienNom, request.NouveauNom).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerConnexion(request.PathDossier, request.AncienNom, request.NouveauNom).ToProto());
             }
             catch (Exception ex)
             {
@@ -378,7 +396,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().RenommerDossier(request.PathDossier, request.AncienNom, request.NouveauNom).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerDossier(request.PathDossier, request.AncienNom, request.NouveauNom).ToProto());
             }
             catch (Exception ex)
             {
@@ -387,6 +405,7 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerTableCorrespondance(RenommerTableCorrespondanceRequest request, ServerCallContext context)
         {
             try
@@ -395,7 +414,7 @@ namespace MyServer.RPC
                 // Both the old and the new name go through the lock check, so the rename is
                 // refused if either name is held by another user.
                 SessionRegistry3.VerifierSiTableEstVerrouille(request.AncienNom, request.NouveauNom, jeton);
-                return Task.FromResult(SessionRegistry3.PersistanceMySystemSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystem().RenommerTableCorrespondance(request.AncienNom, request.NouveauNom, jeton).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerTableCorrespondance(request.AncienNom, request.NouveauNom, jeton).ToProto());
             }
             catch (Exception ex)
             {
@@ -403,6 +422,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         /// <summary>
         /// Success is reported whenever the unlock returns without throwing; nothing else is

@@ -117,6 +117,7 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EcrireLogExpeditionCSV(EcrireLogExpeditionCSVRequest request, ServerCallContext context)
         {
             try
@@ -126,7 +127,7 @@ namespace MyServer.RPC
                 LogExpeditionCSV log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
                 // The session is resolved from the key carried in this call's context, so the CSV
                 // is written by that client's own engine.
-                return Task.FromResult(SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogExpeditionCSV(log, request.IsAvecBOM).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogExpeditionCSV(log, request.IsAvecBOM).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -134,7 +135,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(esx).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EcrireLogExpeditionErrorCSV(EcrireLogExpeditionErrorCSVRequest request, ServerCallContext context)
         {
             try
@@ -142,7 +145,7 @@ namespace MyServer.RPC
                 // The same error-log type serves both expedition and ETL errors. PathSpecial
                 // selects the target path.
                 LogDetailErreur log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
-                return Task.FromResult(SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogExpeditionErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogExpeditionErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -150,13 +153,15 @@ namespace MyServer.RPC
                 return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(esx).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EcrireLogETLCSV(EcrireLogETLCSVRequest request, ServerCallContext context)
         {
             try
             {
                 LogETLCSV log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
-                return Task.FromResult(SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogETLCSV(log, request.IsAvecBOM).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogETLCSV(log, request.IsAvecBOM).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -164,7 +169,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(esx).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EcrireLogETLErrorCSV(EcrireLogETLErrorCSVRequest request, ServerCallContext context)
         {
             try
@@ -172,7 +179,7 @@ namespace MyServer.RPC
                 // The same error-log type serves both expedition and ETL errors. PathSpecial
                 // selects the target path.
                 LogDetailErreur log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
-                return Task.FromResult(SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogETLErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogETLErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -180,14 +187,16 @@ namespace MyServer.RPC
                 return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(esx).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> ViderJournal(ViderJournalRequest request, ServerCallContext context)
         {
             try
             {
                 // TypeLog picks which journal is cleared, and IsErreur picks the error journal
                 // rather than the normal one.
-                return Task.FromResult(SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().ViderJournal(request.TypeLog.ToEnum(), request.IsErreur, request.IsAvecBOM).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().ViderJournal(request.TypeLog.ToEnum(), request.IsErreur, request.IsAvecBOM).ToProto());
             }
             catch (System.Exception esz)
             {
@@ -195,6 +204,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(esz).ToProto());
             }
         }
+#endif
 
 #if DOUBLON
         /// <summary>
@@ -205,7 +215,7 @@ namespace MyServer.RPC
         {
             // A missing DateTimeFin is passed to the engine as null. Protobuf message fields
             // default to null when unset.
-            var retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().GetHistoriqueLancementFromLogAsync(request.IsAvecDesactive, request.IsTestEnregistrementLigneCommande, request.DateTimeFin?.ToDateTime());
+            var retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().GetHistoriqueLancementFromLogAsync(request.IsAvecDesactive, request.IsTestEnregistrementLigneCommande, request.DateTimeFin?.ToDateTime());
             return retour.ToProto();
         }
 #endif
@@ -217,7 +227,7 @@ namespace MyServer.RPC
         /// </summary>
         public override async Task<RetourListeLogHistoriqueLancementProto> GethistoriqueLancementProgrammationFromLog(GethistoriqueLancementProgrammationFromLogRequest request, ServerCallContext context)
         {
-            var retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().GetHistoriqueLancementProgrammationFromLogAsync();
+            var retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().GetHistoriqueLancementProgrammationFromLogAsync();
             return retour.ToProto();
         }
 #endif
@@ -230,18 +240,19 @@ namespace MyServer.RPC
         {
             // TypeLog is optional. When it is unset, null goes to the engine rather than a default
             // enum value.
-            var retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetEngine().GetDetailsFromLogAsync(request.TypeLog?.ToEnum(), request.IdLog);
+            var retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().GetDetailsFromLogAsync(request.TypeLog?.ToEnum(), request.IdLog);
             return retour.ToProto();
         }
 #endif
 
+#if HORS_BUILD
         public override Task<GetImpactEtDependanceItemsImpactedResponse> GetImpactEtDependanceItemsImpacted(GetImpactEtDependanceItemsImpactedRequest request, ServerCallContext context)
         {
             try
             {
                 // The session is fetched once and reused, so the project name and both engine
                 // calls refer to the same client session.
-                CallBackPersistanceHandler session = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context));
+                CallBackPersistanceHandler session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
                 var projet = ProjectServerCache.GetProjet(session.GetCleSession().NomProjet);
                 // An unknown or unscanned project gives a response with only Erreur set and no
                 // Valeur. Callers must check Erreur before reading the result.
@@ -299,12 +310,14 @@ namespace MyServer.RPC
                 });
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<GetImpactEtDependanceModelesResponse> GetImpactEtDependanceModeles(GetImpactEtDependanceModelesRequest request, ServerCallContext context)
         {
             try
             {
-                var projet = ProjectServerCache.GetProjet(SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetCleSession().NomProjet);
+                var projet = ProjectServerCache.GetProjet(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetCleSession().NomProjet);
                 // As with the field lookup, a missing project gives an error-only response with
                 // Valeur unset.
                 if (projet == null)
@@ -337,5 +350,6 @@ namespace MyServer.RPC
                 });
             }
         }
+#endif
     }
 }

@@ -29,6 +29,7 @@ namespace MyServer.RPC
     {
 
 
+#if HORS_BUILD
         public override Task<GetImpactEtDependanceDetailResponse> GetImpactEtDependanceDetail(GetImpactEtDependanceDetailRequest request, ServerCallContext context)
         {
             try
@@ -72,7 +73,9 @@ namespace MyServer.RPC
             }
 
         }
+#endif
 
+#if HORS_BUILD
         private static void FillDashboardUsages(List<ImpactEtDependanceDetailTableauDeBord> listeTableauDeBord, Jeton jeton)
         {
             //POUR CHAQUE ID DE TABLEAU DE BORD PARMI LES TABLEAUX DE BORDS DE LA LISTE
@@ -82,7 +85,9 @@ namespace MyServer.RPC
                 FillModelUsages(idTableauDeBord, tableauxDeBordAMettreAJour, jeton);
             }
         }
+#endif
 
+#if HORS_BUILD
         private static void FillModelUsages(string idTableauDeBord, List<ImpactEtDependanceDetailTableauDeBord> tableauxDeBordAMettreAJour, Jeton jeton)
         {
             var projetServeur = ProjectServerCache.GetProjet(jeton.NomProjet);
@@ -94,7 +99,9 @@ namespace MyServer.RPC
             {
             });
         }
+#endif
 
+#if HORS_BUILD
         private void FillDiffusionSenders(IEnumerable<ImpactEtDependanceDetailDiffusion> retour, Jeton jeton)
         {
             var listeUtilisationDiffusion = ProjectServerCache.GetProjet(jeton.NomProjet).UsagesModeles.SelectMany(x => x.Value.Diffusion);
@@ -106,7 +113,9 @@ namespace MyServer.RPC
                     analyseDiffusion.SetExpediteur(new AuditUtilisateur(utilisationDiffusion.ProprietaireDiffusion.Login, utilisationDiffusion.ProprietaireDiffusion.Prenom, utilisationDiffusion.ProprietaireDiffusion.Nom, utilisationDiffusion.ProprietaireDiffusion.Identifiant, utilisationDiffusion.ProprietaireDiffusion.IsGroupe));
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourListeLogDetailErreurProto> GetDetailErreursOfObjetFromLog(GetDetailErreursOfObjetFromLogRequest request, ServerCallContext context)
         {
             try
@@ -127,7 +136,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourListeLogDetailErreurProto { Erreur = new RetourAvecErreur<List<LogDetail>>(ex).ToProto() });
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourStringProto> DeplacerFichierSource(DeplacerFichierSourceRequest request, ServerCallContext context)
         {
             try
@@ -141,7 +152,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<string>(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenomerDossierConfigurationSourceModel(RenomerDossierConfigurationSourceModeleRequest request, ServerCallContext context)
         {
             try
@@ -155,7 +168,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> ExporterFichierSource(ExporterFichierSourceRequest request, ServerCallContext context)
         {
             try
@@ -169,7 +184,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> ImporterFichierSource(ImporterFichierSourceRequest request, ServerCallContext context)
         {
             try
@@ -183,7 +200,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerETL(EnregistrerETLRequest request, ServerCallContext context)
         {
             try
@@ -208,7 +227,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerETLExecution(EnregistrerETLExecutionRequest request, ServerCallContext context)
         {
             try
@@ -224,7 +245,9 @@ namespace MyServer.RPC
             }
 
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourGroupePersistantBinaireProto> ChargerETL(ChargerETLRequest request, ServerCallContext context)
         {
             try
@@ -238,7 +261,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<GroupePersistantBinaire>(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RecupererNomsETLsResponse> RecupererNomsETLs(Empty empty, ServerCallContext context)
         {
             try
@@ -256,7 +281,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RecupererNomsETLsResponse { Erreur = new RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerETL(SupprimerETLRequest request, ServerCallContext context)
         {
             try
@@ -277,7 +304,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerETL(RenommerETLRequest request, ServerCallContext context)
         {
             try
@@ -290,5 +319,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
     }
 }

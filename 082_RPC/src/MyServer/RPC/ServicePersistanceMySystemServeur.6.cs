@@ -18,6 +18,7 @@ namespace MyServer.RPC
     {
         #region Programmation
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerProgrammation(EnregistrerProgrammationRequest request, ServerCallContext context)
         {
             try
@@ -56,7 +57,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerProgrammationExecution(EnregistrerProgrammationExecutionRequest request, ServerCallContext context)
         {
             try
@@ -74,7 +77,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerProgrammation(RenommerProgrammationRequest request, ServerCallContext context)
         {
             try
@@ -98,7 +103,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourGroupePersistantBinaireProto> ChargerProgrammation(ChargerProgrammationRequest request, ServerCallContext context)
         {
             try
@@ -114,7 +121,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<GroupePersistantBinaire>(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RecupererNomsProgrammationsResponse> RecupererNomsProgrammations(Empty empty, ServerCallContext context)
         {
             try
@@ -137,7 +146,9 @@ namespace MyServer.RPC
                 });
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerProgrammation(SupprimerProgrammationRequest request, ServerCallContext context)
         {
             try
@@ -162,11 +173,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         #endregion
 
         #region Projet
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> AjouterItemProjet(AjouterItemProjetRequest request, ServerCallContext context)
         {
             try
@@ -183,7 +196,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> VerrouillerItem(VerrouillerItemRequest request, ServerCallContext context)
         {
             try
@@ -198,7 +213,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeverrouillerItem(DeverrouillerItemRequest request, ServerCallContext context)
         {
             try
@@ -213,7 +230,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerItem(RenommerItemRequest request, ServerCallContext context)
         {
             try
@@ -228,7 +247,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<GetItemsProjetVerrouilledCollaboratifResponse> GetItemsProjetVerrouilledCollaboratif(Empty empty, ServerCallContext context)
         {
             try
@@ -249,7 +270,9 @@ namespace MyServer.RPC
                 });
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<GetVerrouilleursCollaboratifResponse> GetVerrouilleursCollaboratif(GetVerrouilleursCollaboratifRequest request, ServerCallContext context)
         {
             try
@@ -272,11 +295,13 @@ namespace MyServer.RPC
                 });
             }
         }
+#endif
 
         #endregion
 
         #region Modeles Publiés
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> VerrouillerModelesPublied(JetonProto request, ServerCallContext context)
         {
             try
@@ -291,7 +316,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeverrouillerModelesPublied(JetonProto request, ServerCallContext context)
         {
             try
@@ -306,7 +333,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<IsModelesPubliedVerrouilledResponse> IsModelesPubliedVerrouilled(Empty empty, ServerCallContext context)
         {
             try
@@ -328,10 +357,12 @@ namespace MyServer.RPC
                 });
             }
         }
+#endif
         #endregion
 
         #region Utilitaires
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> IsFichierExiste(IsFichierExisteRequest request, ServerCallContext context)
         {
             try
@@ -352,7 +383,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_FichierNonAccessibleParServeur, request.CheminFichier)).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> IsCheminValide(IsCheminValideRequest request, ServerCallContext context)
         {
             try
@@ -371,7 +404,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_DossierNonAccessibleParServeur, request.Chemin)).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> IsConsoFichierExiste(IsConsoFichierExisteRequest request, ServerCallContext context)
         {
             try
@@ -391,7 +426,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_DossierNonAccessibleParServeur, request.Dossier)).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourListeGroupePersistantBinaireProto> ListerFichiersServeur(ListerFichiersServeurRequest request, ServerCallContext context)
         {
             try
@@ -412,7 +449,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<List<GroupePersistantBinaire>>(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourBoolProto> IsGestionUtilisateurPink(Empty empty, ServerCallContext context)
         {
             try
@@ -428,6 +467,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<bool>(ex).ToProto());
             }
         }
+#endif
 
 #if DOUBLON
         public override async Task<RetrouverAlertesResponse> RetrouverAlertes(RetrouverAlertesRequest request, ServerCallContext context)

@@ -1,3 +1,4 @@
+using MyIdentity.Service.Converters;
 using Grpc.Core;
 using MyBuilder.BI.BI.Interface;
 using MyBuilder.Engine.Interface;
@@ -43,6 +44,7 @@ namespace MyServer.RPC
 {
     public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
+#if HORS_BUILD
         private RetourAvecErreur<List<ClasseurDTO>> CollectClasseursFromFolders(string nomProjetDistant, IEnumerable<string> donnees, GroupePersistantBinaire persistance, ConfigurationMySystemLocal configMySystem, Jeton jeton)
         {
             try
@@ -81,6 +83,7 @@ namespace MyServer.RPC
                 return new RetourAvecErreur<List<ClasseurDTO>>(ex);
             }
         }
+#endif
 
         private static bool IsCheminDansDossier(string dossierBase, string chemin)
         {
@@ -90,6 +93,7 @@ namespace MyServer.RPC
             return cheminComplet.StartsWith(baseComplet, StringComparison.OrdinalIgnoreCase);
         }
 
+#if HORS_BUILD
         private static IRetourAvecErreur AddAlertClasseur(string nomProjetDistant, IManagerReport execution, ICollection<ClasseurDTO> rangesDto)
         {
             var retour = RetrouveurAlerte.RangesReportPossedeAlerte(execution, nomProjetDistant);
@@ -97,6 +101,7 @@ namespace MyServer.RPC
                 rangesDto.Add(rangesDTO);
             return retour;
         }
+#endif
 
 #if DOUBLON
         public override Task<RetourAvecErreurProto> TesterAlerte(TesterAlerteRequest request, ServerCallContext context)
@@ -114,6 +119,7 @@ namespace MyServer.RPC
         }
 #endif
         
+#if HORS_BUILD
         private static RetourAvecErreur ProcessReportPath(string nomProjetDistant, string nomFichier, 
             string nomFeuille, string adresseCellulesAlerteDistantes, GroupePersistantBinaire persistance, 
             ConfigurationMySystemLocal configMySystem, Jeton jeton)
@@ -148,7 +154,9 @@ namespace MyServer.RPC
 				return new RetourAvecErreur(ex);
 			}
         }
+#endif
 
+#if HORS_BUILD
         private static IRetourAvecErreur ValidateAlertReport(IManagerReport execution, string nomFichier,
             string nomFeuille, string adresseCellulesAlerteDistantes)
         {
@@ -206,6 +214,8 @@ namespace MyServer.RPC
 
             return new RetourAvecErreur(champs is not null && champs.Any(c => actions.Contains(c.ActionAlerte)), Traduction.rs_ReportSelectedSansAletreCondition);
         }
+#endif
+#if HORS_BUILD
         public override Task<GetVersionProjetResponse> GetVersionProjet(Empty empty, ServerCallContext context)
         {
             try
@@ -230,6 +240,8 @@ namespace MyServer.RPC
                 });
             }
         }
+#endif
+#if HORS_BUILD
         public override Task<RetourBoolProto> GetIsAuditActived(Empty empty, ServerCallContext context)
         {
             try
@@ -242,6 +254,8 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<bool>(ex).ToProto());
             }
         }
+#endif
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SetIsAuditActived(SetIsAuditActivedRequest request, ServerCallContext context)
         {
             try
@@ -255,6 +269,8 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
+#if HORS_BUILD
         public override Task<RetourIntProto> GetAuditDureeConservationEnJours(Empty empty, ServerCallContext context)
         {
             try
@@ -268,6 +284,8 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<int>(ex).ToProto());
             }
         }
+#endif
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SetAuditDureeConservationEnJours(SetAuditDureeConservationEnJoursRequest request, ServerCallContext context)
         {
             try
@@ -281,6 +299,8 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> CopierFichiersDonneesPourModeleFichier(CopierFichiersDonneesPourModeleFichierRequest request, ServerCallContext context)
         {
             try
@@ -294,6 +314,8 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> AjouterDiffusionPersistanceMySystem(AjouterDiffusionPersistanceMySystemRequest request, ServerCallContext context)
         {
             try
@@ -313,6 +335,8 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> VerrouillerDiffusion(VerrouillerDiffusionRequest request, ServerCallContext context)
         {
             try
@@ -328,6 +352,8 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeverrouillerDiffusion(DeverrouillerDiffusionRequest request, ServerCallContext context)
         {
             try
@@ -343,6 +369,8 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> VerrouillerDashboard(VerrouillerDashboardRequest request, ServerCallContext context)
         {
             try
@@ -359,6 +387,8 @@ namespace MyServer.RPC
 				return Task.FromResult(new RetourAvecErreur(ex).ToProto());
 			}
         }
+#endif
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeverrouillerDashboard(DeverrouillerDashboardRequest request, ServerCallContext context)
         {
             try
@@ -375,6 +405,8 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
+#if HORS_BUILD
         public override Task<GetDiffusionsVerrouilledResponse> GetDiffusionsVerrouilled(Empty empty, ServerCallContext context)
         {
             try
@@ -397,5 +429,6 @@ namespace MyServer.RPC
 				});
             }
         }
+#endif
 	}
 }

@@ -1,7 +1,14 @@
+using GalroVik.RPC.Server.Helper;
+using MyIdentity.Service.Converters;
+using Grpc.Core;
+using TelbeZa.RPC;
+using MyException.FW.Classe;
+using MyKernel.BI.Classe;
 namespace MyServer.RPC;
 
 public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.PersistanceMySystemService.PersistanceMySystemServiceBase
 {
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet d'obtenir la liste des dashboards verrouillés
     /// A ne pas confondre avec le dashboard modifié "Modified"
@@ -28,7 +35,9 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             });
         }
     }
+#endif
 
+#if DOUBLON
     /// <summary>
     /// Méthode qui permet d'obtenir la liste des dashboards modifiés
     /// A ne pas confondre avec le dashboard verrouillé "Verrouilled"
@@ -52,7 +61,9 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             };
         }
     }
+#endif
 
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de notifier le serveur SMTP d'envoyer le mail à destination d'un Groupe MyMessenger
     /// </summary>
@@ -61,7 +72,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         try
         {
             var sessionServeur = MyGrpcHelper.GetCleSession(context);
-            var jeton = SessionRegistry3.GetCallBackPersistance(sessionServeur).GetJeton();
+            var jeton = SessionRegistry3.GetCallBackHandler(sessionServeur).GetJeton();
             SessionRegistry3.NotifierSMTP(MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe), jeton);
 
             return Task.FromResult(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(MyException.FW.Classe.RetourAvecErreur.OperationReussie));
@@ -72,6 +83,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
         }
     }
+#endif
     
      /// <summary>
     /// Méthode qui permet de verrouiller l'email si erreur MyMessenger
@@ -140,6 +152,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         }
     }
 
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de journaliser une erreur Undo/Redo
     /// </summary>
@@ -168,7 +181,9 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex));
         }
     }
+#endif
 
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet l'ajout d'un élément dans une programmation
     /// </summary>
@@ -178,7 +193,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         {
             var session = MyGrpcHelper.GetCleSession(context);
             var jeton = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.Jeton);
-            RetourAvecErreur<bool> retour = SessionRegistry3.GetCallBackPersistance(session).GetPersistanceClient().AjouterProgrammeToProgrammation(request.NomProgrammation, request.IdProgramme, request.NomProgramme,
+            RetourAvecErreur<bool> retour = SessionRegistry3.GetCallBackHandler(session).GetPersistanceClient().AjouterProgrammeToProgrammation(request.NomProgrammation, request.IdProgramme, request.NomProgramme,
                 MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToEnum(request.Type), jeton);
 
             if (retour.IsOperationReussie)
@@ -194,7 +209,9 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult(MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(new RetourAvecErreur<bool>(ex)));
         }
     }
+#endif
 
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet la suppression d'un élément dans une programmation
     /// </summary>
@@ -204,7 +221,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         {
             var session = MyGrpcHelper.GetCleSession(context);
             var jeton = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.Jeton);
-            var retour = SessionRegistry3.GetCallBackPersistance(session).GetPersistanceClient().SupprimerProgrammeToProgrammation(request.NomProgrammation, request.IdProgramme, request.NomProgramme, jeton);
+            var retour = SessionRegistry3.GetCallBackHandler(session).GetPersistanceClient().SupprimerProgrammeToProgrammation(request.NomProgrammation, request.IdProgramme, request.NomProgramme, jeton);
 
             if (retour.IsOperationReussie)
             {
@@ -219,7 +236,9 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult(MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(new RetourAvecErreur<bool>(ex)));
         }
     }
+#endif
 
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de journaliser un accès à un Dashboard 
     /// </summary>
@@ -229,7 +248,9 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
 
         return RetourAvecErreur.OperationReussie;
     }
+#endif
 
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de charger la page index du projet (le serveur)
     /// </summary>
@@ -264,6 +285,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             };
         }
     }
+#endif
     
 #if DOUBLON
     /// <summary>
@@ -326,6 +348,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
     }
 #endif
     
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet d'enregistrer un Dashboard distant
     /// </summary>
@@ -354,7 +377,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             dashboardTmp.Charger(itemPersistantBinaireDashboard.Groupe);
             
             // CREATION du persistance distant du Dashboard
-            ConfigurationMySystemLocal configMySystemLocalDashboard = SessionRegistry3.GetCallBackPersistance(session).GetConfigurationMySystemLocal();
+            ConfigurationMySystemLocal configMySystemLocalDashboard = SessionRegistry3.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal();
             RetourAvecErreurDisposable<PersistanceMySystemClientLecture> retourRecuperationPersistance = MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.FabriquerEtInitialiser(new MyKernel.BI.Service.Persistance.ServicePersistanceCallBackBouchon(), configMySystemLocalDashboard, EnumProduit.MyExtensionManager, jetonModificateur.NomUtilisateur, jetonModificateur.NomProjet);
             if (!retourRecuperationPersistance.TryGetRetour(out var persistanceMySystemClientLecture))
             {
@@ -391,7 +414,9 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         }
         return Task.FromResult(retourProto);
     }
+#endif
     
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet Enregistrer un Dossier de Dashboard
     /// </summary>
@@ -402,7 +427,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         {
             ItemPersistantBinaire itemPersistantBinaireTmp = MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToItemPersistantBinaire(request.Dossier);
             var session = MyGrpcHelper.GetCleSession(context);
-            CallBackPersistanceHandler persistanceTmp = SessionRegistry3.GetCallBackPersistance(session);
+            CallBackPersistanceHandler persistanceTmp = SessionRegistry3.GetCallBackHandler(session);
             RetourAvecErreur<MyServer.Service.Classe.ProjetServeur> retourProjet = ProjectServerCache.GetProjet(persistanceTmp.GetJeton().NomProjet);
             if (!retourProjet.TryGetRetour(out var projetTmp))
             {
@@ -431,7 +456,9 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         }
         return Task.FromResult(retourProto);
     }
+#endif
 
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de supprimer un Dashboard
     /// </summary>
@@ -441,14 +468,14 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         {
             var session = MyGrpcHelper.GetCleSession(context);
             Jeton jetonModificateur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.JetonModificateur);
-            RetourAvecErreur retour = SessionRegistry3.GetCallBackPersistance(session).GetPersistanceClient().SupprimerDashboard(request.Nom, request.Parent, request.Identifiant, jetonModificateur, request.NiveauHeritage);
+            RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(session).GetPersistanceClient().SupprimerDashboard(request.Nom, request.Parent, request.Identifiant, jetonModificateur, request.NiveauHeritage);
             if (!retour.IsOperationReussie)
             {
                 return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour));
             }
 
             ProjectServerCache.SupprimerEtModifierReferencesDashboard(request.Identifiant, jetonModificateur.NomProjet);
-            DispatcherCenterAPIHelper.SupprimerCacheDashboardAsync(SessionRegistry3.GetCallBackPersistance(session).GetConfigurationMySystemLocal().NomProjet, request.Identifiant);
+            DispatcherCenterAPIHelper.SupprimerCacheDashboardAsync(SessionRegistry3.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal().NomProjet, request.Identifiant);
 
             return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour));
         }
@@ -458,7 +485,9 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
         }
     }
+#endif
     
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de supprimer un Dashboard dossier
     /// </summary>
@@ -470,14 +499,14 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
 
             var session = MyGrpcHelper.GetCleSession(context);
             Jeton jetonModificateur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.JetonModificateur);
-            RetourAvecErreur retour = SessionRegistry3.GetCallBackPersistance(session).GetPersistanceClient().SupprimerDashboardDossier(request.Nom, request.Parent, listIdentifiants, jetonModificateur, request.IdentifiantDashboardDossier);
+            RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(session).GetPersistanceClient().SupprimerDashboardDossier(request.Nom, request.Parent, listIdentifiants, jetonModificateur, request.IdentifiantDashboardDossier);
             if (!retour.IsOperationReussie)
             {
                 return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour));
             }
 
             ProjectServerCache.SupprimerEtModifierReferencesDashboard(jetonModificateur.NomProjet, request.Parent, listIdentifiants, request.IdentifiantDashboardDossier);
-            ConfigurationMySystemLocal configurationMySystemLocal = SessionRegistry3.GetCallBackPersistance(session).GetConfigurationMySystemLocal();
+            ConfigurationMySystemLocal configurationMySystemLocal = SessionRegistry3.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal();
             foreach (var idTmp in listIdentifiants)
             {
                 DispatcherCenterAPIHelper.SupprimerCacheDashboardAsync(configurationMySystemLocal.NomProjet, idTmp);
@@ -490,7 +519,9 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
         }
     }
+#endif
 
+#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de renommer un Dashboard
     /// </summary>
@@ -501,7 +532,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             var session = MyGrpcHelper.GetCleSession(context);
             Jeton jetonModificateur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.JetonModificateur);
 
-            RetourAvecErreur retour = SessionRegistry3.GetCallBackPersistance(session).GetPersistanceClient().RenommerDashboard(request.NomDossier, request.AncienNom, request.NouveauNom, request.IsDossier, request.Identifiant, jetonModificateur);
+            RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(session).GetPersistanceClient().RenommerDashboard(request.NomDossier, request.AncienNom, request.NouveauNom, request.IsDossier, request.Identifiant, jetonModificateur);
                 
             if (!retour.IsOperationReussie)
             {
@@ -510,7 +541,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
 
             SessionRegistry3.ModifierNomDashboardInDetailsProjet(request.Identifiant, request.NouveauNom, jetonModificateur);
 
-            ConfigurationMySystemLocal configurationMySystemLocal = SessionRegistry3.GetCallBackPersistance(session).GetConfigurationMySystemLocal();
+            ConfigurationMySystemLocal configurationMySystemLocal = SessionRegistry3.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal();
             DispatcherCenterAPIHelper.ViderCacheProjetAsync(configurationMySystemLocal.NomProjet);
             return Task.FromResult(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour));
         }
@@ -520,4 +551,5 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
         }
     }
+#endif
 }

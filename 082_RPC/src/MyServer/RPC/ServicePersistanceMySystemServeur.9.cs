@@ -51,8 +51,10 @@ using MyTranslation.FW.Constante;
 
 using MyServer.RPC.helper.Extension;
 
+#if HORS_BUILD
 using static MyServer.RPC.Factory.ConnexionFactoryHelper;
 using static MyServer.RPC.Factory.Connexion;
+#endif
 using MyServer.Service;
 using GalroVik.RPC.Server;
 using MyIdentity.Server;
@@ -62,13 +64,14 @@ namespace MyServer.RPC
 {
     public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeplacerDashboard(DeplacerDashboardRequest request, ServerCallContext context)
         {
 
             try
             {
                 Jeton token = request.JetonModificateur.ToJeton();
-                RetourAvecErreur retour =SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().DeplacerDashboard(request.NomFichierADeplacer, request.NouveauPathRelatif, request.Identifiant, request.IdentifiantNouveauParent, request.JetonModificateur.ToJeton());
+                RetourAvecErreur retour =SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().DeplacerDashboard(request.NomFichierADeplacer, request.NouveauPathRelatif, request.Identifiant, request.IdentifiantNouveauParent, request.JetonModificateur.ToJeton());
 
                 if (!retour.IsOperationReussie)
                 {
@@ -85,7 +88,7 @@ namespace MyServer.RPC
                 {
                     projet.OnDeplacerDashboard(dashboard, (DashboardGroupe)dashboardBase);
                 }
-                DispatcherCenterAPIHelper.SupprimerCacheDashboardAsync(SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceExterneService().NomProjet, request.Identifiant);
+                DispatcherCenterAPIHelper.SupprimerCacheDashboardAsync(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceExterneService().NomProjet, request.Identifiant);
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -94,13 +97,15 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex,true).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeplacerDossierDashboard(DeplacerDossierDashboardRequest request, ServerCallContext context)
         {
             try
             {
                 Jeton token = request.JetonModificateur.ToJeton();
-                RetourAvecErreur retour = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().DeplacerDossierDashboard(request.NomDossierADeplacer, request.NouveauPathRelatif, request.Identifiant, request.IdentifiantNouveauParent, request.JetonModificateur.ToJeton());
+                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().DeplacerDossierDashboard(request.NomDossierADeplacer, request.NouveauPathRelatif, request.Identifiant, request.IdentifiantNouveauParent, request.JetonModificateur.ToJeton());
 
                 if (!retour.IsOperationReussie)
                 {
@@ -114,7 +119,7 @@ namespace MyServer.RPC
                     return Task.FromResult(projetLocal.ToProto());
                 }
                 projet.OnDeplacerDashboardGroupe(request.Identifiant, request.IdentifiantNouveauParent);
-                DispatcherCenterAPIHelper.ViderCacheProjetAsync(SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceExterneService().NomProjet);
+                DispatcherCenterAPIHelper.ViderCacheProjetAsync(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceExterneService().NomProjet);
 
                 return Task.FromResult(retour.ToProto());
             }
@@ -124,7 +129,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, true).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> MettreAJourIdDashboard(MettreAJourIdDashboardRequest request, ServerCallContext context)
         {
             try
@@ -139,12 +146,13 @@ namespace MyServer.RPC
             }
 
         }
+#endif
 
         public override Task<RetourAvecErreurProto> BackUpGestionUtilisateurs(Empty empty, ServerCallContext context)
         {
             try
             {
-                RetourAvecErreur retour= SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().BackUpGestionUtilisateurs();
+                RetourAvecErreur retour= SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().BackUpGestionUtilisateurs();
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -155,6 +163,7 @@ namespace MyServer.RPC
         }
 
 
+#if HORS_BUILD
         public override async Task<RetourAvecErreurProto> ViderCacheProjet(Empty empty, ServerCallContext context)
         {
             RetourAvecErreur retour =await Task.Run(() => ProjectServerCache.ViderCacheProjets());
@@ -162,13 +171,15 @@ namespace MyServer.RPC
             return retour.ToProto();
             
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerAuditChamp(EnregistrerAuditChampRequest request, ServerCallContext context)
         {
             try
             {
 
-                RetourAvecErreur retour = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().EnregistrerAuditChamp(request.ListeDetailedFieldLogsDTOProto.Select(x=>x.ToDto()).ToList());
+                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditChamp(request.ListeDetailedFieldLogsDTOProto.Select(x=>x.ToDto()).ToList());
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -177,13 +188,15 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, true).ToProto());
             }
         }  
+#endif
         
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerAuditDiffusionProgrammation(EnregistrerAuditDiffusionProgrammationRequest request, ServerCallContext context)
         {
             try
             {
 
-                RetourAvecErreur retour = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().EnregistrerAuditDiffusionProgrammation(request.ListeDetailedDistributionLogsDTOProto.Select(x => x.ToDto()).ToList());
+                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditDiffusionProgrammation(request.ListeDetailedDistributionLogsDTOProto.Select(x => x.ToDto()).ToList());
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -192,13 +205,15 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, true).ToProto());
             }
         }  
+#endif
         
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerAuditDashboard(EnregistrerAuditDashboardRequest request, ServerCallContext context)
         {
             try
             {
                 List<DetailedDashboardLogsDTO> listeDashboardLog = request.ListeDetailedDashboardLogsDTOProto.Select(x => x.ToDTO()).Select(x => x.ToDto()).ToList();
-                RetourAvecErreur retour = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().EnregistrerAuditDashboard(listeDashboardLog);
+                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditDashboard(listeDashboardLog);
                 
                 return Task.FromResult(retour.ToProto());
             }
@@ -208,13 +223,14 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, true).ToProto());
             }
         }
+#endif
 
         public override Task<RetourListeGroupePersistantBinaireProto> ListerDossiersDashboards(ListerDossiersDashboardsRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire gpIdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
-                RetourAvecErreur<List<GroupePersistantBinaire>> RetourDossiers = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().ListerDossiersDashboards(gpIdentifiantConnexion, request.CheminRelatif);
+                RetourAvecErreur<List<GroupePersistantBinaire>> RetourDossiers = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ListerDossiersDashboards(gpIdentifiantConnexion, request.CheminRelatif);
 
                 return Task.FromResult(RetourDossiers.ToProto());
             }
@@ -230,7 +246,7 @@ namespace MyServer.RPC
         {
             string nomProjet= request.Nom;
 
-            RetourAvecListErreur retourActualiserConnexions = await Task.Run(() => SessionRegistry3.GetSession(nomProjet).GetPersistanceMySystemService().ActualiserTokensConnexions());
+            RetourAvecListErreur retourActualiserConnexions = await Task.Run(() => SessionRegistry3.GetCallBackHandler(nomProjet).GetPersistanceMySystemOuLevee().ActualiserTokensConnexions());
 
             if (!retourActualiserConnexions.IsOperationReussie)
             {
@@ -241,22 +257,24 @@ namespace MyServer.RPC
         }
 #endif
 
+#if HORS_BUILD
         public override async Task<RetourAvecErreurProto> VerifierObsolescenceElements(NomProjetProtoRequest request, ServerCallContext context)
         {
-            RetourAvecErreur retourObsolence = await Task.Run(() => SessionRegistry3.GetSession(request.Nom).GetPersistanceMySystemService().VerifierObsoletesModeles());
-            RetourAvecErreur retourPkObsolete = await Task.Run(() => SessionRegistry3.GetSession(request.Nom).GetPersistanceMySystemService().VerifierPkIncoherentes());
+            RetourAvecErreur retourObsolence = await Task.Run(() => SessionRegistry3.GetCallBackHandler(request.Nom).GetPersistanceMySystemOuLevee().VerifierObsoletesModeles());
+            RetourAvecErreur retourPkObsolete = await Task.Run(() => SessionRegistry3.GetCallBackHandler(request.Nom).GetPersistanceMySystemOuLevee().VerifierPkIncoherentes());
             if (retourObsolence.Obsolescence.Count > 0 || retourPkObsolete.Retour is Dictionary<Relation, bool> dicRelationObsolete && dicRelationObsolete.Any(x => x.Value))
             {
                 return new RetourAvecErreur(false, MessageTraduitHelper.GetTraduitDepuisConstante(ConstanteTraduction.MessageErreurIncoherenceReportGenerationRetry)).ToProto();
             }
             return new RetourAvecErreur(true).ToProto();
         }
+#endif
 
         public override Task<RetourGroupePersistantBinaireProto> GetFichierConfigExport(Empty empty, ServerCallContext context)
         {
             try
             {
-                RetourAvecErreur<GroupePersistantBinaire> retour2 = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().GetFichierConfigExport();
+                RetourAvecErreur<GroupePersistantBinaire> retour2 = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GetFichierConfigExport();
                 return Task.FromResult(retour2.ToProto());
             }
             catch (Exception ex)
@@ -270,7 +288,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur retour2 = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().EnregistrerAttribut(request.NomAttribut, request.Groupe.ToGroupePersistantBinaire(), request.TypeStockageFichier.ToEnum(), request.NiveauHeritage);
+                RetourAvecErreur retour2 = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAttribut(request.NomAttribut, request.Groupe.ToGroupePersistantBinaire(), request.TypeStockageFichier.ToEnum(), request.NiveauHeritage);
                 return Task.FromResult(retour2.ToProto());
             }
             catch (Exception ex)
@@ -284,7 +302,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur retour2 = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().ExporterFichierDiffused(request.FichierSource, request.CheminRel);
+                RetourAvecErreur retour2 = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ExporterFichierDiffused(request.FichierSource, request.CheminRel);
                 return Task.FromResult(retour2.ToProto());
             }
             catch (Exception ex)
@@ -299,7 +317,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur retour2 = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().ImporterFichierDiffused(request.CheminDossierMessenger, request.CheminRel, request.NomFichier);
+                RetourAvecErreur retour2 = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ImporterFichierDiffused(request.CheminDossierMessenger, request.CheminRel, request.NomFichier);
                 return Task.FromResult(retour2.ToProto());
             }
             catch (Exception ex)
@@ -309,11 +327,12 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RecupererNomsAttributsResponse> RecupererNomsAttributs(Empty request, ServerCallContext context)
         {
             try
             {
-                RetourAvecErreur<List<string>> retourAvecErreur = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().RecupererNomsAttributs();
+                RetourAvecErreur<List<string>> retourAvecErreur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RecupererNomsAttributs();
                 return Task.FromResult(new RecupererNomsAttributsResponse() { Retour = { retourAvecErreur.Retour }, Erreur = retourAvecErreur.ToProto() });
             }
             catch (Exception ex)
@@ -323,12 +342,13 @@ namespace MyServer.RPC
 
             }
         }
+#endif
 
         public override Task<RetourGroupePersistantBinaireProto> ChargerAttribut(ChargerAttributRequest request, ServerCallContext context)
         {
             try
             {
-                RetourAvecErreur<GroupePersistantBinaire> retourAvecErreur = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().ChargerAttribut(request.NomAttribut, request.NiveauHeritage);
+                RetourAvecErreur<GroupePersistantBinaire> retourAvecErreur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerAttribut(request.NomAttribut, request.NiveauHeritage);
                 return Task.FromResult(retourAvecErreur.ToProto());
             }
             catch (Exception ex)
@@ -338,17 +358,22 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> MiseAJourIdentifiantModele(NomProjetProtoRequest request, ServerCallContext context)
         {
-            Jeton jetonSystem = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).CreateJetonSystemPersVersDbLocal();
+            Jeton jetonSystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).CreateJetonSystemPersVersDbLocal();
             return Task.FromResult(ModeleFilters.MiseAJourIdentifiantModele(request.Nom, jetonSystem).ToProto());
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourBoolProto> GetModelsToUpdate(NomProjetProtoRequest request, ServerCallContext context)
         {
             return Task.FromResult(ModeleFilters.GetModelsToUpdate(request.Nom).ToProto());
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeclarerFinImportExtension(DeclarerFinImportExtensionRequest request, ServerCallContext context)
         {
             try
@@ -361,7 +386,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, false, ex.Message).ToProto());
             }
         }  
+#endif
         
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeclarerFinSuppressionExtension(DeclarerFinSuppressionExtensionRequest request, ServerCallContext context)
         {
             try
@@ -374,11 +401,12 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, false, ex.Message).ToProto());
             }
         }
+#endif
 
 #if DOUBLON
         public override async Task<RetourAvecErreurProto> PurgeLog(Empty request, ServerCallContext context)
         {
-            RetourAvecErreur retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().PurgerJournaux(ConstantesPurgeLog.CdeType, ConstantesPurgeLog.UserId, ConstantesPurgeLog.NomLog, ConstantesPurgeLog.HostMachine);
+            RetourAvecErreur retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().PurgerJournaux(ConstantesPurgeLog.CdeType, ConstantesPurgeLog.UserId, ConstantesPurgeLog.NomLog, ConstantesPurgeLog.HostMachine);
             return retour.ToProto();
         }
 #endif
@@ -387,18 +415,20 @@ namespace MyServer.RPC
         public override async Task<RetourAvecErreurProto> EnregistrerPalettesProjet(EnregistrerPalettesProjetProtoRequest request, ServerCallContext context)
         {
             var palettes = request.ListeSerie.Select(x => x.ToSeriePalette()).ToList();
-            var persistance = SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService();
+            var persistance = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
 
             RetourAvecErreur retour = await persistance.EnregistrerPalettesProjet(new RequestParam() ,palettes, request.JetonModificateur.ToJeton());
             return retour.ToProto();
         }
 #endif
 
+#if DOUBLON
         public override async Task<ChargerPalettesProjetResponse> ChargerPalettesProjet(Empty request, ServerCallContext context)
         {
-            RetourAvecErreur<List<SeriePalette>> retour = await SessionRegistry3.GetSession(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemService().ChargerPalettesProjet(new RequestParam());
+            RetourAvecErreur<List<SeriePalette>> retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerPalettesProjet(new RequestParam());
             return new ChargerPalettesProjetResponse() { Retour = { retour.Retour.Select(x => x.ToProto()) }, Erreur = retour.ToProto() };
         }
+#endif
 
 
     }
