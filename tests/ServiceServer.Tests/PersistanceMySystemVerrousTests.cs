@@ -1,0 +1,61 @@
+using Grpc.Net.Client;
+using Microsoft.AspNetCore.Mvc.Testing;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyIdentity.Service.Converters;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Persistance.Fabrique;
+using MyKernel.BI.Persistance.MyEnum;
+using MyKernel.RPC.Client.Converters;
+using MyPersistance.FW.Persistance.Classe;
+using MyServer.Service;
+using TelbeZa.RPC;
+using Xunit;
+
+namespace ServiceServer.Tests;
+
+/// <summary>
+/// The project persistence's locks as ServiceServer maps them: the mapping tables lock that one session holds at a time.
+/// </summary>
+public class PersistanceMySystemVerrousTests
+{
+    private static PersistanceMySystemService.PersistanceMySystemServiceClient Session(WebApplicationFactory<Program> factory, string projet, string login)
+    {
+        var client = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory));
+        var ouverture = client.InitialiserPersistanceMySystem(new InitialiserPersistanceMySystemRequest { Jeton = new Jeton(projet, login, EnumProduit.Data).ToProto() });
+        Assert.True(ouverture.ToRetour().IsOperationReussie, ouverture.ToRetour().MessageErreur);
+        return client;
+    }
+
+    private static void ServirProjet(WebApplicationFactory<Program> factory, string nom)
+    {
+        _ = factory.Server;
+        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, nom, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
+        var projet = new Projet(EnumProduit.Server) { Nom = nom };
+        var groupe = new GroupePersistantDico(projet.Cle);
+        projet.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+        ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
+    }
+
+    [Fact]
+    public void Le_verrou_des_tables_de_correspondance_reste_a_la_session_qui_le_tient_jusqu_a_ce_qu_elle_le_rende()
+    {
+        using var factory = ServeurDeTest.Creer();
+        ServirProjet(factory, "ProjetVerrouTables");
+        var alice = Session(factory, "ProjetVerrouTables", "alice");
+        var bob = Session(factory, "ProjetVerrouTables", "bob");
+        var jetonAlice = new Jeton("ProjetVerrouTables", "alice", EnumProduit.Data).ToProto();
+        var jetonBob = new Jeton("ProjetVerrouTables", "bob", EnumProduit.Data).ToProto();
+
+        Assert.True(alice.VerrouillerTablesCorrespondances(jetonAlice).ToRetour().IsOperationReussie);
+        bob.VerrouillerTablesCorrespondances(jetonBob);
+        bob.DeverrouillerTablesCorrespondances(jetonBob);
+        var etat = bob.IsTablesCorrespondancesVerrouilled(new Empty()).Retour;
+        Assert.True(etat.Bool);
+        Assert.Equal("alice", etat.Jeton.ToJeton().NomUtilisateur);
+
+        alice.DeverrouillerTablesCorrespondances(jetonAlice);
+        Assert.False(bob.IsTablesCorrespondancesVerrouilled(new Empty()).Retour.Bool);
+    }
+}
