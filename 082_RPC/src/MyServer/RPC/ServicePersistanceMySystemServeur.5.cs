@@ -34,23 +34,23 @@ namespace MyServer.RPC
         {
             try
             {
-                var sessionServeur = MyGrpcHelper.GetCleSession(context).GetSessionServeur();
+                var sessionServeur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
                 var parametres = new ImpactEtDependanceAnalyseDetailParametres(request.Parametres.IdChamps.Select(x => (x.NomTable, x.NomChamp)).ToList(), request.Parametres.DepuisLe.ToDateTime().ToLocalTime(), request.Parametres.IdsDiffusions.ToList(), request.Parametres.IdsTableauxDeBord.ToList());
-                var tbdRetour = sessionServeur.GetServicePersistance().GetImpactEtDependanceDetailTableauDeBord(parametres);
+                var tbdRetour = sessionServeur.GetPersistanceMySystemOuLevee().GetImpactEtDependanceDetailTableauDeBord(parametres);
                 if (!tbdRetour.IsOperationReussie)
                 {
                     return Task.FromResult(new GetImpactEtDependanceDetailResponse { Erreur = tbdRetour.ToProto() });
                 }
                 var listeTableauDeBord = tbdRetour.Retour.ToList();
                 FillDashboardUsages(listeTableauDeBord, sessionServeur.GetJeton());
-                var diffRetour = sessionServeur.GetServicePersistance().GetImpactEtDependanceDetailDiffusion(parametres);
+                var diffRetour = sessionServeur.GetPersistanceMySystemOuLevee().GetImpactEtDependanceDetailDiffusion(parametres);
                 if (!diffRetour.IsOperationReussie)
                 {
                     return Task.FromResult(new GetImpactEtDependanceDetailResponse { Erreur = diffRetour.ToProto() });
                 }
                 var listeDiffusion = diffRetour.Retour.ToList();
                 FillDiffusionSenders(listeDiffusion, sessionServeur.GetJeton());
-                var clsRetour = sessionServeur.GetServicePersistance().GetImpactEtDependanceDetailClasseur(parametres);
+                var clsRetour = sessionServeur.GetPersistanceMySystemOuLevee().GetImpactEtDependanceDetailClasseur(parametres);
                 if (!clsRetour.IsOperationReussie)
                 {
                     return Task.FromResult(new GetImpactEtDependanceDetailResponse { Erreur = clsRetour.ToProto() });
@@ -115,13 +115,12 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<RetourListeLogDetailErreurProto> GetDetailErreursOfObjetFromLog(GetDetailErreursOfObjetFromLogRequest request, ServerCallContext context)
         {
             try
             {
-                var retour = MyGrpcHelper.GetCleSession(context).GetSessionServeur()
-                    .GetServicePersistance().GetDetailErreursOfObjetFromLog(request.TypeLog.ToEnum(),
+                var retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                    .GetPersistanceMySystemOuLevee().GetDetailErreursOfObjetFromLog(request.TypeLog.ToEnum(),
                         request.StartDateTime, request.IdFilter, request.NomObjet);
 
                 return Task.FromResult(new RetourListeLogDetailErreurProto
@@ -136,14 +135,12 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourListeLogDetailErreurProto { Erreur = new RetourAvecErreur<List<LogDetail>>(ex).ToProto() });
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourStringProto> DeplacerFichierSource(DeplacerFichierSourceRequest request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().DeplacerFichierSource(request.NomFichier, request.CheminFichierSource, request.CheminDestinationMigration).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().DeplacerFichierSource(request.NomFichier, request.CheminFichierSource, request.CheminDestinationMigration).ToProto());
 
             }
             catch (Exception ex)
@@ -152,14 +149,12 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<string>(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenomerDossierConfigurationSourceModel(RenomerDossierConfigurationSourceModeleRequest request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().RenomerDossierConfigurationSourceModel(request.OldIdModel,request.OldIdModel).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenomerDossierConfigurationSourceModel(request.OldIdModel,request.OldIdModel).ToProto());
 
             }
             catch (Exception ex)
@@ -168,14 +163,12 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> ExporterFichierSource(ExporterFichierSourceRequest request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().ExporterFichierSource(request.FichierSource, request.CheminRel).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ExporterFichierSource(request.FichierSource, request.CheminRel).ToProto());
 
             }
             catch (Exception ex)
@@ -184,14 +177,12 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> ImporterFichierSource(ImporterFichierSourceRequest request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().ImporterFichierSource(request.CheminDossierDonnee, request.CheminRel,request.NomFichier).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ImporterFichierSource(request.CheminDossierDonnee, request.CheminRel,request.NomFichier).ToProto());
 
             }
             catch (Exception ex)
@@ -200,16 +191,14 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerETL(EnregistrerETLRequest request, ServerCallContext context)
         {
             try
             {
                 var groupeAEnregistrer = request.Groupe.ToGroupePersistantBinaire();
-                var sessionServeur = MyGrpcHelper.GetCleSession(context).GetSessionServeur();
-                var service = sessionServeur.GetServicePersistance();
+                var sessionServeur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                var service = sessionServeur.GetPersistanceMySystemOuLevee();
                 var projetServeurRetour = ProjectServerCache.GetProjet(sessionServeur.GetJeton().NomProjet);
                 if (!projetServeurRetour.TryGetRetour(out var projetServeur))
                 {
@@ -227,15 +216,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerETLExecution(EnregistrerETLExecutionRequest request, ServerCallContext context)
         {
             try
             {
                 var groupeAEnregistre = request.Groupe.ToGroupePersistantBinaire();
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().EnregistrerETLExecution(request.NomETL, groupeAEnregistre).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerETLExecution(request.NomETL, groupeAEnregistre).ToProto());
 
             }
             catch (Exception ex)
@@ -245,14 +232,12 @@ namespace MyServer.RPC
             }
 
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourGroupePersistantBinaireProto> ChargerETL(ChargerETLRequest request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().ChargerETL(request.CheminEtl, request.NomETL, request.NiveauHeritage).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerETL(request.CheminEtl, request.NomETL, request.NiveauHeritage).ToProto());
 
             }
             catch (Exception ex)
@@ -261,14 +246,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<GroupePersistantBinaire>(ex).ToProto());
             }
         }
-#endif
 
 #if HORS_BUILD
         public override Task<RecupererNomsETLsResponse> RecupererNomsETLs(Empty empty, ServerCallContext context)
         {
             try
             {
-                var retour = MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().RecupererNomsETLs();
+                var retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RecupererNomsETLs();
                 return Task.FromResult(new RecupererNomsETLsResponse
                 {
                     Retour = { retour.Retour },
@@ -283,13 +267,12 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerETL(SupprimerETLRequest request, ServerCallContext context)
         {
             try
             {
-                var sessionServeur = MyGrpcHelper.GetCleSession(context).GetSessionServeur();
-                var service = sessionServeur.GetServicePersistance();
+                var sessionServeur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                var service = sessionServeur.GetPersistanceMySystemOuLevee();
                 var projetServeurRetour = ProjectServerCache.GetProjet(sessionServeur.GetJeton().NomProjet);
                 if (!projetServeurRetour.TryGetRetour(out var projetServeur))
                 {
@@ -304,14 +287,12 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerETL(RenommerETLRequest request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().RenommerETL(request.AncienNom, request.NouveauNom, request.IdentifiantETL).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerETL(request.AncienNom, request.NouveauNom, request.IdentifiantETL).ToProto());
             }
             catch (Exception ex)
             {
@@ -319,6 +300,5 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
     }
 }

@@ -25,8 +25,8 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
                 Jeton jeton = request.Jeton.ToJeton();
-                RetourAvecErreur resultat = MyGrpcHelper.GetCleSession(context)
-                                                        .PersistanceMySystem
+                RetourAvecErreur resultat = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                        .GetPersistanceMySystemOuLevee()
                                                         .EnregistrerProgrammation(request.Nom,
                                                                                   request.Identifiant,
                                                                                   groupe,
@@ -59,15 +59,14 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerProgrammationExecution(EnregistrerProgrammationExecutionRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
 
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .EnregistrerProgrammationExecution(request.Nom, groupe)
                                                     .ToProto());
             }
@@ -77,15 +76,14 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
 #if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerProgrammation(RenommerProgrammationRequest request, ServerCallContext context)
         {
             try
             {
-                RetourAvecErreur result = MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                RetourAvecErreur result = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .RenommerProgrammation(request.AncienNom,
                                                                             request.NouveauNom,
                                                                             request.Identifiant);
@@ -105,13 +103,12 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<RetourGroupePersistantBinaireProto> ChargerProgrammation(ChargerProgrammationRequest request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .ChargerProgrammation(request.NomProgrammation, request.NiveauHeritage)
                                                     .ToProto());
             }
@@ -121,15 +118,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<GroupePersistantBinaire>(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RecupererNomsProgrammationsResponse> RecupererNomsProgrammations(Empty empty, ServerCallContext context)
         {
             try
             {
-                RetourAvecErreur<List<string>> result = MyGrpcHelper.GetCleSession(context)
-                                                                    .PersistanceMySystem
+                RetourAvecErreur<List<string>> result = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                                    .GetPersistanceMySystemOuLevee()
                                                                     .RecupererNomsProgrammations();
                 return Task.FromResult(new RecupererNomsProgrammationsResponse
                 {
@@ -146,7 +141,6 @@ namespace MyServer.RPC
                 });
             }
         }
-#endif
 
 #if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerProgrammation(SupprimerProgrammationRequest request, ServerCallContext context)
@@ -154,8 +148,8 @@ namespace MyServer.RPC
             try
             {
                 Jeton jeton = request.Jeton.ToJeton();
-                RetourAvecErreur result = MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                RetourAvecErreur result = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .SupprimerProgrammation(request.Nom, 
                                                                             request.Identifiant,
                                                                             jeton,
@@ -362,15 +356,14 @@ namespace MyServer.RPC
 
         #region Utilitaires
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> IsFichierExiste(IsFichierExisteRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .IsFichierExiste(request.Dossier,
                                                                     request.CheminFichier,
                                                                     request.Emplacement.ToEnum(),
@@ -383,17 +376,15 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_FichierNonAccessibleParServeur, request.CheminFichier)).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> IsCheminValide(IsCheminValideRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .IsCheminValide(request.Chemin,
                                                                     IdentifiantConnexion)
                                                     .ToProto());
@@ -404,17 +395,15 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_DossierNonAccessibleParServeur, request.Chemin)).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> IsConsoFichierExiste(IsConsoFichierExisteRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                .GetPersistanceMySystemOuLevee()
                                                 .IsConsoFichierExiste(request.Dossier,
                                                                     request.Masque,
                                                                     IdentifiantConnexion)
@@ -426,17 +415,15 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_DossierNonAccessibleParServeur, request.Dossier)).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourListeGroupePersistantBinaireProto> ListerFichiersServeur(ListerFichiersServeurRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                .GetPersistanceMySystemOuLevee()
                                                 .ListerFichiersServeur(
                                                     request.DossierServeur,
                                                     IdentifiantConnexion,
@@ -449,15 +436,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<List<GroupePersistantBinaire>>(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourBoolProto> IsGestionUtilisateurPink(Empty empty, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                .GetPersistanceMySystemOuLevee()
                                                 .IsGestionUtilisateurPink()
                                                 .ToProto());
             }
@@ -467,7 +452,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<bool>(ex).ToProto());
             }
         }
-#endif
 
 #if DOUBLON
         public override async Task<RetrouverAlertesResponse> RetrouverAlertes(RetrouverAlertesRequest request, ServerCallContext context)
@@ -478,8 +462,8 @@ namespace MyServer.RPC
                 Jeton UtilisateurProprietaire = request.Proprietaire.ToJeton();
                 Jeton jeton = request.Jeton.ToJeton();
                 ConditionPersistanceBinaire condition = request.Condition?.ToConditionPersistanceBinaire();
-                RetourAvecErreurProto result = await MyGrpcHelper.GetCleSession(context)
-                                                                    .PersistanceMySystem
+                RetourAvecErreurProto result = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                                    .GetPersistanceMySystemOuLevee()
                                                                     .RetrouverAlertes(identifiantConnexion,
                                                                                         UtilisateurProprietaire,
                                                                                         jeton,
