@@ -15,9 +15,10 @@ using Xunit;
 namespace ServiceServer.Tests;
 
 /// <summary>
-/// The project persistence's locks as ServiceServer maps them: the mapping tables lock that one session holds at a time.
+/// The project persistence's ETL programs and locks as ServiceServer maps them: an ETL program saved through the session into
+/// the project's execution folder, and the mapping tables lock that one session holds at a time.
 /// </summary>
-public class PersistanceMySystemVerrousTests
+public class PersistanceMySystemEtlEtVerrousTests
 {
     private static PersistanceMySystemService.PersistanceMySystemServiceClient Session(WebApplicationFactory<Program> factory, string projet, string login)
     {
@@ -27,7 +28,7 @@ public class PersistanceMySystemVerrousTests
         return client;
     }
 
-    private static void ServirProjet(WebApplicationFactory<Program> factory, string nom)
+    private static ConfigurationMySystemLocal ServirProjet(WebApplicationFactory<Program> factory, string nom)
     {
         _ = factory.Server;
         var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, nom, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
@@ -36,6 +37,7 @@ public class PersistanceMySystemVerrousTests
         projet.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
         Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
         ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
+        return configuration;
     }
 
     [Fact]
@@ -57,5 +59,22 @@ public class PersistanceMySystemVerrousTests
 
         alice.DeverrouillerTablesCorrespondances(jetonAlice);
         Assert.False(bob.IsTablesCorrespondancesVerrouilled(new Empty()).Retour.Bool);
+    }
+
+    [Fact]
+    public void Un_programme_ETL_enregistre_par_la_session_s_ecrit_dans_le_dossier_d_execution_du_projet()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var configuration = ServirProjet(factory, "ProjetETLPersiste");
+        Assert.True(ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, "ProjetETLPersiste", new InfoCompte())).IsOperationReussie);
+        var client = Session(factory, "ProjetETLPersiste", "alice");
+        var etl = new ProgrammeEtl("Chargement") { };
+        var groupe = new GroupePersistantDico(etl.Cle);
+        etl.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+
+        var enregistre = client.EnregistrerETL(new EnregistrerETLRequest { NomETL = "Chargement", IdentifiantETL = etl.Identifiant ?? "", Groupe = groupe.ToGroupePersistantBinaire().ToProto(), TypeStockageFichier = EnumTypeStockageFichier.XML.ToProto() }).ToRetour();
+        Assert.True(enregistre.IsOperationReussie, enregistre.MessageErreur + enregistre.DetailErreur);
+
+        Assert.Single(Directory.EnumerateFiles(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetETLPersiste"), "Chargement*", SearchOption.AllDirectories));
     }
 }
