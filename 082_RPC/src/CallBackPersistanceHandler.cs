@@ -30,7 +30,9 @@ internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBa
     #endregion
 
     #region methods
-    public Jeton Jeton => _Jeton;
+    public Jeton GetJeton() => _Jeton;
+
+    public ConfigurationMySystemLocal ObtenirConfigurationMySystemLocal() => _ConfigurationLocal;
 
     /// <summary>
     /// The session's persistence; a session opened without one raises an error.

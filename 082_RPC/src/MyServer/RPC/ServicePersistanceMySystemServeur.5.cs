@@ -29,27 +29,28 @@ namespace MyServer.RPC
     {
 
 
+#if HORS_BUILD
         public override Task<GetImpactEtDependanceDetailResponse> GetImpactEtDependanceDetail(GetImpactEtDependanceDetailRequest request, ServerCallContext context)
         {
             try
             {
-                var sessionServeur = MyGrpcHelper.GetCleSession(context).GetSessionServeur();
+                var sessionServeur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
                 var parametres = new ImpactEtDependanceAnalyseDetailParametres(request.Parametres.IdChamps.Select(x => (x.NomTable, x.NomChamp)).ToList(), request.Parametres.DepuisLe.ToDateTime().ToLocalTime(), request.Parametres.IdsDiffusions.ToList(), request.Parametres.IdsTableauxDeBord.ToList());
-                var tbdRetour = sessionServeur.GetServicePersistance().GetImpactEtDependanceDetailTableauDeBord(parametres);
+                var tbdRetour = sessionServeur.GetPersistanceMySystemOuLevee().GetImpactEtDependanceDetailTableauDeBord(parametres);
                 if (!tbdRetour.IsOperationReussie)
                 {
                     return Task.FromResult(new GetImpactEtDependanceDetailResponse { Erreur = tbdRetour.ToProto() });
                 }
                 var listeTableauDeBord = tbdRetour.Retour.ToList();
                 FillDashboardUsages(listeTableauDeBord, sessionServeur.GetJeton());
-                var diffRetour = sessionServeur.GetServicePersistance().GetImpactEtDependanceDetailDiffusion(parametres);
+                var diffRetour = sessionServeur.GetPersistanceMySystemOuLevee().GetImpactEtDependanceDetailDiffusion(parametres);
                 if (!diffRetour.IsOperationReussie)
                 {
                     return Task.FromResult(new GetImpactEtDependanceDetailResponse { Erreur = diffRetour.ToProto() });
                 }
                 var listeDiffusion = diffRetour.Retour.ToList();
                 FillDiffusionSenders(listeDiffusion, sessionServeur.GetJeton());
-                var clsRetour = sessionServeur.GetServicePersistance().GetImpactEtDependanceDetailClasseur(parametres);
+                var clsRetour = sessionServeur.GetPersistanceMySystemOuLevee().GetImpactEtDependanceDetailClasseur(parametres);
                 if (!clsRetour.IsOperationReussie)
                 {
                     return Task.FromResult(new GetImpactEtDependanceDetailResponse { Erreur = clsRetour.ToProto() });
@@ -72,7 +73,9 @@ namespace MyServer.RPC
             }
 
         }
+#endif
 
+#if HORS_BUILD
         private static void FillDashboardUsages(List<ImpactEtDependanceDetailTableauDeBord> listeTableauDeBord, Jeton jeton)
         {
             //POUR CHAQUE ID DE TABLEAU DE BORD PARMI LES TABLEAUX DE BORDS DE LA LISTE
@@ -82,7 +85,9 @@ namespace MyServer.RPC
                 FillModelUsages(idTableauDeBord, tableauxDeBordAMettreAJour, jeton);
             }
         }
+#endif
 
+#if HORS_BUILD
         private static void FillModelUsages(string idTableauDeBord, List<ImpactEtDependanceDetailTableauDeBord> tableauxDeBordAMettreAJour, Jeton jeton)
         {
             var projetServeur = ProjectServerCache.GetProjet(jeton.NomProjet);
@@ -94,7 +99,9 @@ namespace MyServer.RPC
             {
             });
         }
+#endif
 
+#if HORS_BUILD
         private void FillDiffusionSenders(IEnumerable<ImpactEtDependanceDetailDiffusion> retour, Jeton jeton)
         {
             var listeUtilisationDiffusion = ProjectServerCache.GetProjet(jeton.NomProjet).UsagesModeles.SelectMany(x => x.Value.Diffusion);
@@ -106,13 +113,14 @@ namespace MyServer.RPC
                     analyseDiffusion.SetExpediteur(new AuditUtilisateur(utilisationDiffusion.ProprietaireDiffusion.Login, utilisationDiffusion.ProprietaireDiffusion.Prenom, utilisationDiffusion.ProprietaireDiffusion.Nom, utilisationDiffusion.ProprietaireDiffusion.Identifiant, utilisationDiffusion.ProprietaireDiffusion.IsGroupe));
             }
         }
+#endif
 
         public override Task<RetourListeLogDetailErreurProto> GetDetailErreursOfObjetFromLog(GetDetailErreursOfObjetFromLogRequest request, ServerCallContext context)
         {
             try
             {
-                var retour = MyGrpcHelper.GetCleSession(context).GetSessionServeur()
-                    .GetServicePersistance().GetDetailErreursOfObjetFromLog(request.TypeLog.ToEnum(),
+                var retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                    .GetPersistanceMySystemOuLevee().GetDetailErreursOfObjetFromLog(request.TypeLog.ToEnum(),
                         request.StartDateTime, request.IdFilter, request.NomObjet);
 
                 return Task.FromResult(new RetourListeLogDetailErreurProto
@@ -132,7 +140,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().DeplacerFichierSource(request.NomFichier, request.CheminFichierSource, request.CheminDestinationMigration).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().DeplacerFichierSource(request.NomFichier, request.CheminFichierSource, request.CheminDestinationMigration).ToProto());
 
             }
             catch (Exception ex)
@@ -146,7 +154,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().RenomerDossierConfigurationSourceModel(request.OldIdModel,request.OldIdModel).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenomerDossierConfigurationSourceModel(request.OldIdModel,request.OldIdModel).ToProto());
 
             }
             catch (Exception ex)
@@ -160,7 +168,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().ExporterFichierSource(request.FichierSource, request.CheminRel).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ExporterFichierSource(request.FichierSource, request.CheminRel).ToProto());
 
             }
             catch (Exception ex)
@@ -174,7 +182,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().ImporterFichierSource(request.CheminDossierDonnee, request.CheminRel,request.NomFichier).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ImporterFichierSource(request.CheminDossierDonnee, request.CheminRel,request.NomFichier).ToProto());
 
             }
             catch (Exception ex)
@@ -189,8 +197,8 @@ namespace MyServer.RPC
             try
             {
                 var groupeAEnregistrer = request.Groupe.ToGroupePersistantBinaire();
-                var sessionServeur = MyGrpcHelper.GetCleSession(context).GetSessionServeur();
-                var service = sessionServeur.GetServicePersistance();
+                var sessionServeur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                var service = sessionServeur.GetPersistanceMySystemOuLevee();
                 var projetServeurRetour = ProjectServerCache.GetProjet(sessionServeur.GetJeton().NomProjet);
                 if (!projetServeurRetour.TryGetRetour(out var projetServeur))
                 {
@@ -214,7 +222,7 @@ namespace MyServer.RPC
             try
             {
                 var groupeAEnregistre = request.Groupe.ToGroupePersistantBinaire();
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().EnregistrerETLExecution(request.NomETL, groupeAEnregistre).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerETLExecution(request.NomETL, groupeAEnregistre).ToProto());
 
             }
             catch (Exception ex)
@@ -229,7 +237,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().ChargerETL(request.CheminEtl, request.NomETL, request.NiveauHeritage).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerETL(request.CheminEtl, request.NomETL, request.NiveauHeritage).ToProto());
 
             }
             catch (Exception ex)
@@ -239,11 +247,12 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RecupererNomsETLsResponse> RecupererNomsETLs(Empty empty, ServerCallContext context)
         {
             try
             {
-                var retour = MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().RecupererNomsETLs();
+                var retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RecupererNomsETLs();
                 return Task.FromResult(new RecupererNomsETLsResponse
                 {
                     Retour = { retour.Retour },
@@ -256,13 +265,14 @@ namespace MyServer.RPC
                 return Task.FromResult(new RecupererNomsETLsResponse { Erreur = new RetourAvecErreur(ex).ToProto() });
             }
         }
+#endif
 
         public override Task<RetourAvecErreurProto> SupprimerETL(SupprimerETLRequest request, ServerCallContext context)
         {
             try
             {
-                var sessionServeur = MyGrpcHelper.GetCleSession(context).GetSessionServeur();
-                var service = sessionServeur.GetServicePersistance();
+                var sessionServeur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                var service = sessionServeur.GetPersistanceMySystemOuLevee();
                 var projetServeurRetour = ProjectServerCache.GetProjet(sessionServeur.GetJeton().NomProjet);
                 if (!projetServeurRetour.TryGetRetour(out var projetServeur))
                 {
@@ -282,7 +292,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context).GetSessionServeur().GetServicePersistance().RenommerETL(request.AncienNom, request.NouveauNom, request.IdentifiantETL).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerETL(request.AncienNom, request.NouveauNom, request.IdentifiantETL).ToProto());
             }
             catch (Exception ex)
             {

@@ -18,14 +18,15 @@ namespace MyServer.RPC
     {
         #region Programmation
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerProgrammation(EnregistrerProgrammationRequest request, ServerCallContext context)
         {
             try
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
                 Jeton jeton = request.Jeton.ToJeton();
-                RetourAvecErreur resultat = MyGrpcHelper.GetCleSession(context)
-                                                        .PersistanceMySystem
+                RetourAvecErreur resultat = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                        .GetPersistanceMySystemOuLevee()
                                                         .EnregistrerProgrammation(request.Nom,
                                                                                   request.Identifiant,
                                                                                   groupe,
@@ -56,6 +57,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         public override Task<RetourAvecErreurProto> EnregistrerProgrammationExecution(EnregistrerProgrammationExecutionRequest request, ServerCallContext context)
         {
@@ -63,8 +65,8 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
 
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .EnregistrerProgrammationExecution(request.Nom, groupe)
                                                     .ToProto());
             }
@@ -75,12 +77,13 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerProgrammation(RenommerProgrammationRequest request, ServerCallContext context)
         {
             try
             {
-                RetourAvecErreur result = MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                RetourAvecErreur result = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .RenommerProgrammation(request.AncienNom,
                                                                             request.NouveauNom,
                                                                             request.Identifiant);
@@ -98,13 +101,14 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         public override Task<RetourGroupePersistantBinaireProto> ChargerProgrammation(ChargerProgrammationRequest request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .ChargerProgrammation(request.NomProgrammation, request.NiveauHeritage)
                                                     .ToProto());
             }
@@ -119,8 +123,8 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur<List<string>> result = MyGrpcHelper.GetCleSession(context)
-                                                                    .PersistanceMySystem
+                RetourAvecErreur<List<string>> result = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                                    .GetPersistanceMySystemOuLevee()
                                                                     .RecupererNomsProgrammations();
                 return Task.FromResult(new RecupererNomsProgrammationsResponse
                 {
@@ -138,13 +142,14 @@ namespace MyServer.RPC
             }
         }
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerProgrammation(SupprimerProgrammationRequest request, ServerCallContext context)
         {
             try
             {
                 Jeton jeton = request.Jeton.ToJeton();
-                RetourAvecErreur result = MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                RetourAvecErreur result = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .SupprimerProgrammation(request.Nom, 
                                                                             request.Identifiant,
                                                                             jeton,
@@ -162,11 +167,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
         #endregion
 
         #region Projet
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> AjouterItemProjet(AjouterItemProjetRequest request, ServerCallContext context)
         {
             try
@@ -183,7 +190,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> VerrouillerItem(VerrouillerItemRequest request, ServerCallContext context)
         {
             try
@@ -198,7 +207,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeverrouillerItem(DeverrouillerItemRequest request, ServerCallContext context)
         {
             try
@@ -213,7 +224,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerItem(RenommerItemRequest request, ServerCallContext context)
         {
             try
@@ -228,7 +241,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<GetItemsProjetVerrouilledCollaboratifResponse> GetItemsProjetVerrouilledCollaboratif(Empty empty, ServerCallContext context)
         {
             try
@@ -249,7 +264,9 @@ namespace MyServer.RPC
                 });
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<GetVerrouilleursCollaboratifResponse> GetVerrouilleursCollaboratif(GetVerrouilleursCollaboratifRequest request, ServerCallContext context)
         {
             try
@@ -272,11 +289,13 @@ namespace MyServer.RPC
                 });
             }
         }
+#endif
 
         #endregion
 
         #region Modeles Publiés
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> VerrouillerModelesPublied(JetonProto request, ServerCallContext context)
         {
             try
@@ -291,7 +310,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeverrouillerModelesPublied(JetonProto request, ServerCallContext context)
         {
             try
@@ -306,7 +327,9 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
+#endif
 
+#if HORS_BUILD
         public override Task<IsModelesPubliedVerrouilledResponse> IsModelesPubliedVerrouilled(Empty empty, ServerCallContext context)
         {
             try
@@ -328,6 +351,7 @@ namespace MyServer.RPC
                 });
             }
         }
+#endif
         #endregion
 
         #region Utilitaires
@@ -338,8 +362,8 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .IsFichierExiste(request.Dossier,
                                                                     request.CheminFichier,
                                                                     request.Emplacement.ToEnum(),
@@ -359,8 +383,8 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                    .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                    .GetPersistanceMySystemOuLevee()
                                                     .IsCheminValide(request.Chemin,
                                                                     IdentifiantConnexion)
                                                     .ToProto());
@@ -378,8 +402,8 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                .GetPersistanceMySystemOuLevee()
                                                 .IsConsoFichierExiste(request.Dossier,
                                                                     request.Masque,
                                                                     IdentifiantConnexion)
@@ -398,8 +422,8 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                .GetPersistanceMySystemOuLevee()
                                                 .ListerFichiersServeur(
                                                     request.DossierServeur,
                                                     IdentifiantConnexion,
@@ -417,8 +441,8 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(MyGrpcHelper.GetCleSession(context)
-                                                .PersistanceMySystem
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                .GetPersistanceMySystemOuLevee()
                                                 .IsGestionUtilisateurPink()
                                                 .ToProto());
             }
@@ -438,8 +462,8 @@ namespace MyServer.RPC
                 Jeton UtilisateurProprietaire = request.Proprietaire.ToJeton();
                 Jeton jeton = request.Jeton.ToJeton();
                 ConditionPersistanceBinaire condition = request.Condition?.ToConditionPersistanceBinaire();
-                RetourAvecErreurProto result = await MyGrpcHelper.GetCleSession(context)
-                                                                    .PersistanceMySystem
+                RetourAvecErreurProto result = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                                                                    .GetPersistanceMySystemOuLevee()
                                                                     .RetrouverAlertes(identifiantConnexion,
                                                                                         UtilisateurProprietaire,
                                                                                         jeton,
