@@ -70,7 +70,7 @@ internal static partial class SessionRegistry3
     {
         List<TacheEnCours> taches;
         lock (verrouSessions)
-            taches = sessions.Values.Select(x => new TacheEnCours(x.Jeton, string.Empty, x.Jeton?.NomUtilisateur, DateTime.Now, EnumTypeTache.Persistance, EnumEtatProgression.EnCours, -1, string.Empty, string.Empty)).ToList();
+            taches = sessions.Values.Select(x => new TacheEnCours(x.GetJeton(), string.Empty, x.GetJeton()?.NomUtilisateur, DateTime.Now, EnumTypeTache.Persistance, EnumEtatProgression.EnCours, -1, string.Empty, string.Empty)).ToList();
         return new RetourAvecErreur<OperationsEnCours>(taches.Count == 0 ? OperationsEnCours.AucuneOperations : new OperationsEnCours(Traduction.rs_DesUtilisateursConnecteds, taches), true);
     }
 
