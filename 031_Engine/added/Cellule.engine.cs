@@ -135,6 +135,11 @@ namespace MyTableur.FW.FW.MyEnum
         /// </summary>
         internal static bool IsCelluleTotal(EnumDisposition disposition) =>
             disposition is EnumDisposition.Total or EnumDisposition.LigneTotal or EnumDisposition.ColonneTotal or EnumDisposition.ColonneTotale or EnumDisposition.TotauxCroise;
+
+        /// <summary>
+        /// Vrai quand la cellule a une disposition et qu'elle porte celle-ci.
+        /// </summary>
+        internal static bool Has(EnumDisposition? disposition, EnumDisposition valeur) => disposition.HasValue && disposition.Value.Has(valeur);
     }
 }
 

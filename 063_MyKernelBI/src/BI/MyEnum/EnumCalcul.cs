@@ -10,6 +10,8 @@ namespace MyKernel.BI.BI.MyEnum
         SQL,
         Tableur,
         Inconnu, // cette valeur n'est pas officielle et elle est dediée a l'enregistrement des données calculés en BDD
-        NonCalcule
+        NonCalcule,
+        Numerique, // champ numérique que le tableur recalcule d'après les décimales des champs
+        NbOccurrencesDistinct // nombre d'occurrences distinctes, que le tableur recalcule
     }
 }

@@ -74,6 +74,13 @@ public sealed partial class CelluleTableur : IReadOnlyCelluleTableur, IBinarySer
     }
 
     /// <summary>
+    /// Cellule qui porte une alerte (ou aucune), au masque non forcé.
+    /// </summary>
+    public CelluleTableur(IReadOnlyFormat format, object valeur, string masque, EnumDisposition? disposition, IAlerte alerte): this(null, format, valeur, masque, disposition, alerte == null ? null : new[] { alerte }, null, false, false)
+    {
+    }
+
+    /// <summary>
     /// Dans le cas du capteur, on peut éventuellement outrepasser le masque excel si il est forcé.
     /// </summary>
     /// <param name="enregistrement"></param>

@@ -38,13 +38,13 @@ namespace MyBuilder.Engine.Moteur
 			// back to the indicator fields.
 			switch (report.GetTypeReport())
 			{
-				case EnumTypeReport.Indicateur:
+				case EnumTypeReport.Cellule:
 					champsPréfixLibellé = report.GetCellFields();
 					break;
-				case EnumTypeReport.Regroupement:
+				case EnumTypeReport.ListeDeroulante:
 					champsPréfixLibellé = report.GetDropdownFields();
 					break;
-				case EnumTypeReport.Rupture:
+				case EnumTypeReport.Invite:
 					champsPréfixLibellé = report.GetInviteFields();
 					break;
 				default:

@@ -73,7 +73,7 @@ namespace MyBuilder.Engine.Moteur
 
             switch (report.GetTypeReport())
             {
-                case EnumTypeReport.Value:
+                case EnumTypeReport.ListeDeroulante:
                     // The input and error messages come from the list properties and are attached
                     // whatever the later branch.
                     tableau[0, 0].ZoneValidation = new ZoneValidation(report.GetListProperties().TitreMessageSaisie, report.GetListProperties().MessageSaisie, report.GetListProperties().TitreMessageErreur, report.GetListProperties().MessageErreur);
@@ -198,7 +198,7 @@ namespace MyBuilder.Engine.Moteur
                     break;
         
 
-                case EnumTypeReport.Date:
+                case EnumTypeReport.Invite:
                     // A date prompt gets no validation list, only a value. For a remote update it
                     // is cleared.
                     if (miseAJourDistante == true)
@@ -301,13 +301,13 @@ namespace MyBuilder.Engine.Moteur
             var HeaderFormat = ReportFormatting.GetFormat(EnumDisposition.Entete | EnumDisposition.VerticaleGauche, FormatMerger);
             var AlertFormat = ReportFormatting.GetFormat(EnumDisposition.Entete | EnumDisposition.VerticaleDroite, FormatMerger);
 
-            String HeaderLabel = MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Filtre);
+            String HeaderLabel = MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueTexte);
 
             EnumDispositionEnteteTableau enumDispositionEnteteTableau = ReportFormatting.GetHeaderLayout();
 
             switch (enumDispositionEnteteTableau)
             {
-                case EnumDispositionEnteteTableau.Centralise:
+                case EnumDispositionEnteteTableau.LibelleSurValeur:
                     // The header block has one slot per item, counting hidden grouping fields too.
                     // Here each item is a column, with the label in row 0 and the value in row 1.
                     // Slots of hidden fields stay unfilled.
@@ -317,7 +317,7 @@ namespace MyBuilder.Engine.Moteur
                     donneeFiltre = WriteAlerteRow;
 
                     break;
-                case EnumDispositionEnteteTableau.HorizontaleCentralisee:
+                case EnumDispositionEnteteTableau.LibelleGaucheValeur2Cellules:
                     // Each item is a row here, with the label in column 0 and the value in column
                     // 1.
                     tableaufiltre = new TableauTableur(2, champMiseEnFormes.Count + nbreFiltreSupBase + nbreFiltreNonSupBase + nbreAlerte);
@@ -325,7 +325,7 @@ namespace MyBuilder.Engine.Moteur
                     actionAdapterDataLibelleCentralise = WriteTitleColumn;
                     donneeFiltre = WriteAlerteColumn;
                     break;
-                case EnumDispositionEnteteTableau.HorizontaleEclaree:
+                case EnumDispositionEnteteTableau.LibelleGaucheValeur1Cellule:
                     // A single column here. Each row holds "label : value" in one cell, so no
                     // separate title writer is set.
                     tableaufiltre = new TableauTableur(1, champMiseEnFormes.Count + nbreFiltreSupBase + nbreFiltreNonSupBase + nbreAlerte);
@@ -348,7 +348,7 @@ namespace MyBuilder.Engine.Moteur
                 String libelle1 = filtre.GetLibelle1();
                 String libelle2 = filtre.GetEnteteValeur();
 
-                if (filtre.FiltreType == EnumFiltre.IFiltreGlobal)
+                if (filtre.FiltreType == EnumFiltre.Zone)
                 {
                     // For global filters, zone names inside the displayed value are replaced
                     // through each formula zone.
@@ -390,15 +390,15 @@ namespace MyBuilder.Engine.Moteur
 
             switch (enumDispositionEnteteTableau)
             {
-                case EnumDispositionEnteteTableau.Centralise:
+                case EnumDispositionEnteteTableau.LibelleSurValeur:
                     donneeFiltre = WriteAlerteRowB;
 
                     break;
-                case EnumDispositionEnteteTableau.HorizontaleCentralisee:
+                case EnumDispositionEnteteTableau.LibelleGaucheValeur2Cellules:
                     donneeFiltre = WriteAlerteColumnB;
 
                     break;
-                case EnumDispositionEnteteTableau.HorizontaleEclaree:
+                case EnumDispositionEnteteTableau.LibelleGaucheValeur1Cellule:
                     donneeFiltre = WriteConcatAlerteRowB;
                     break;
             }
@@ -431,15 +431,15 @@ namespace MyBuilder.Engine.Moteur
             enumDispositionEnteteTableau = ReportFormatting.GetHeaderLayout();
             switch (enumDispositionEnteteTableau)
             {
-                case EnumDispositionEnteteTableau.Centralise:
+                case EnumDispositionEnteteTableau.LibelleSurValeur:
                     donneeFiltre = WriteAlerteRowC;
 
                     break;
-                case EnumDispositionEnteteTableau.HorizontaleCentralisee:
+                case EnumDispositionEnteteTableau.LibelleGaucheValeur2Cellules:
                     donneeFiltre = WriteAlerteColumnC;
 
                     break;
-                case EnumDispositionEnteteTableau.HorizontaleEclaree:
+                case EnumDispositionEnteteTableau.LibelleGaucheValeur1Cellule:
                     donneeFiltre = WriteConcatAlerteRowC;
                     break;
             }
@@ -447,18 +447,18 @@ namespace MyBuilder.Engine.Moteur
             foreach (IAlerte alerte in alertes)
             {
                 String libelle1 = alerte.GetLibelle();
-                String libelle2 = alerte.Detail1;
+                String libelle2 = alerte.GetValeurDetail1();
 
                 if (alerte.TypeAlerteAvancee.IsIn(EnumAlerteAvanced.DonneeDoublonsAvecSensibiliteMultiple, EnumAlerteAvanced.DonneeManquanteAvecSensibiliteMultiple))
                 {
                     // For multi-sensitivity duplicate or missing alerts, both details are shown
                     // joined by "and".
-                    libelle2 = libelle2 + ConstantKernel.ERROR + Traduction.rs_Et + ConstantKernel.ERROR + alerte.Detail2;
+                    libelle2 = libelle2 + ConstantKernel.ERROR + Traduction.rs_Et + ConstantKernel.ERROR + alerte.GetValeurDetail2();
                 }
 
                 // Alerts are copied with the advanced type reset and a fresh execution identifier,
                 // so the header cell never shares identity with the source alert.
-                Alerte alerteCleanWithouIdAndTypeAlerteReal = FabriqueAlerte.Fabriquer<Alerte>(EnumCategorieTypeAlerte.Standard);
+                Alerte alerteCleanWithouIdAndTypeAlerteReal = FabriqueAlerte.Fabriquer<Alerte>(EnumCategorieTypeAlerte.AlerteReport);
                 alerteCleanWithouIdAndTypeAlerteReal.Copy((Alerte)alerte, CopyArgs.Defaut);
                 alerteCleanWithouIdAndTypeAlerteReal.TypeAlerteAvancee = EnumAlerteAvanced.NonDefini;
                 alerteCleanWithouIdAndTypeAlerteReal.IdentifiantPourExecution = Guid.NewGuid().ToString();
@@ -616,7 +616,7 @@ namespace MyBuilder.Engine.Moteur
                 if (report.IsTimestamped() == true)
                 {
                     Int32 ligne = tableau.Hauteur - 1;
-                    tableau[0, ligne] = new CelluleTableur(null, dateExecution.Value, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Date), null, null);
+                    tableau[0, ligne] = new CelluleTableur(null, dateExecution.Value, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueDateHeure), null, null);
                 }
             }
         }

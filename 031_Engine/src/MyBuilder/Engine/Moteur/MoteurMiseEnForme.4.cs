@@ -361,7 +361,7 @@ namespace MyBuilder.Engine.Moteur
             var tableauMaterialise = new List<List<T>>();
 
             var isAlignementIndicateurPremier =
-                alignementIndicateur == EnumAlignementIndicateur.EnPremier;
+                alignementIndicateur == EnumAlignementIndicateur.Ligne;
             SetPremiersElements(
                 modelCouche, isRupture, indicateurs, dimensionX, dimensionY);
 
@@ -384,10 +384,10 @@ namespace MyBuilder.Engine.Moteur
             // indicator label when that label is shown. Which one depends on whether indicators
             // are placed first or last.
             if (miseEnForme.GetTypeReport().IsIn(EnumTypeReport.TableauCroise,
-                    EnumTypeReport.TableauCroiseDynamique))
+                    EnumTypeReport.TableauCroiseTcd))
             {
                 marginWidth = miseEnForme.IsIndicatorLabelShown() &&
-                              alignementIndicateur == EnumAlignementIndicateur.EnDernier
+                              alignementIndicateur == EnumAlignementIndicateur.Colonne
                     ? 1
                     : 0;
 

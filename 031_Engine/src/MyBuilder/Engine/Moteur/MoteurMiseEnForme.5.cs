@@ -53,7 +53,7 @@ namespace MyBuilder.Engine.Moteur
             }
 
             var format = report.GetFormat(disposition, fusionneur);
-            var masque = MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.Vide);
+            var masque = MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueStandard);
             if (report.IsIndicatorLabelShown() && !isCompact)
             {
                 var labelRow = 0;

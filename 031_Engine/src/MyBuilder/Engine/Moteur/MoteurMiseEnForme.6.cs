@@ -168,7 +168,7 @@ namespace MyBuilder.Engine.Moteur
                     {
                         if (compteurGlobal + compteur < tableau.Largeur && positionLigneForm < tableau.Hauteur)
                         {
-                            var valeur = ObjectValueHelper.ahj(reportAncre.Enregistrement[i]);
+                            var valeur = ObjectValueHelper.GetMoyenne(reportAncre.Enregistrement[i]);
                             var isIncremental = false;
                             // Numeric fields get a formula instead of the raw value, built from
                             // every field's decimal places keyed by identifier; such cells are

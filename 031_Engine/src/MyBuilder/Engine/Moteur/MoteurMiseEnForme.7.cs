@@ -42,13 +42,13 @@ namespace MyBuilder.Engine.Moteur
         // readOnlyTotaux and the i loop walks readOnlyMiddleTotaux.
         if (!vertical)
         {
-          readOnlyTotaux = currentCellule.ReadOnlyTotauxColonne != null ? currentCellule.ReadOnlyTotauxColonne.Where(x => x.IsCumulable).ToList() : new List<IReadOnlyTotal>();
-          readOnlyMiddleTotaux = currentCellule.ReadOnlyTotauxLigne != null ? currentCellule.ReadOnlyTotauxLigne.Where(x => x.IsCumulable).ToList() : new List<IReadOnlyTotal>();
+          readOnlyTotaux = currentCellule.ReadOnlyTotauxColonne != null ? currentCellule.ReadOnlyTotauxColonne.Where(x => !x.IsBaseSurSource).ToList() : new List<IReadOnlyTotal>();
+          readOnlyMiddleTotaux = currentCellule.ReadOnlyTotauxLigne != null ? currentCellule.ReadOnlyTotauxLigne.Where(x => !x.IsBaseSurSource).ToList() : new List<IReadOnlyTotal>();
         }
         else
         {
-          readOnlyTotaux = currentCellule.ReadOnlyTotauxLigne != null ? currentCellule.ReadOnlyTotauxLigne.Where(x => x.IsCumulable).ToList() : new List<IReadOnlyTotal>();
-          readOnlyMiddleTotaux = currentCellule.ReadOnlyTotauxColonne != null ? currentCellule.ReadOnlyTotauxColonne.Where(x => x.IsCumulable).ToList() : new List<IReadOnlyTotal>();
+          readOnlyTotaux = currentCellule.ReadOnlyTotauxLigne != null ? currentCellule.ReadOnlyTotauxLigne.Where(x => !x.IsBaseSurSource).ToList() : new List<IReadOnlyTotal>();
+          readOnlyMiddleTotaux = currentCellule.ReadOnlyTotauxColonne != null ? currentCellule.ReadOnlyTotauxColonne.Where(x => !x.IsBaseSurSource).ToList() : new List<IReadOnlyTotal>();
         }
         for (var i = 0; i < maxY; i++)
         {
@@ -73,7 +73,7 @@ namespace MyBuilder.Engine.Moteur
             (object value, var enumMasque) = GetIndicateurValeurEtMasque(currentCellule, structure.GetCalculation(), totalComparer, indexDansEnregistrement, readOnlyMiddleTotal, readOnlyTotal);
             if (enumMasque.HasValue)
             {
-              masque = enumMasque.Value.GetMasqueNatif();
+              masque = MasqueAffichageHelper.GetMasqueNatif(enumMasque.Value);
             }
             var indexIntersection = i;
             if (!reportMiseEnForme.IsIndicatorAbove())
@@ -83,12 +83,12 @@ namespace MyBuilder.Engine.Moteur
               indexIntersection *= nbColonnesSelect;
             }
             bool isFromRupture = false;
-            if (structure.GetCalculation() == EnumCalcul.Rupt)
+            if (structure.GetCalculation() == EnumCalcul.Tableur)
             {
               var controlesPourRupture = new Dictionary<string, int>();
               // This maps each field key to its position in the record so the break formula can
               // refer to other fields. A duplicate key would make the dictionary add fail.
-              controlesPourRupture.AddRange(enregistrement.Select((x, index) => new KeyValuePair<string, int>(x.ccz(), index)));
+              controlesPourRupture.AddRange(enregistrement.Select((x, index) => new KeyValuePair<string, int>(x.Identifiant, index)));
               // The previous formatableValue is passed back in, so each pass through the loop
               // builds on the one before it.
               formatableValue = BuildFormatedFormule(reportMiseEnForme.IsIndicatorAbove(), rangIndicateur, controlesPourRupture, calculNbLigneSelect, structure.GetFormulaDisplay(), formatableValue, vertical, id + indexIntersection, id2 + j);
@@ -133,10 +133,10 @@ namespace MyBuilder.Engine.Moteur
         object valeur = currentCellule.GetValeur(indexDansEnregistrement);
         string masqueFiche = structure.GetDisplayMask().MasqueNatif;
         bool isFromRupture = false;
-        if (structure.GetCalculation() == EnumCalcul.Rupt)
+        if (structure.GetCalculation() == EnumCalcul.Tableur)
         {
           var controlesPourRupture = new Dictionary<string, int>();
-          controlesPourRupture.AddRange(enregistrement.Select((x, index) => new KeyValuePair<string, int>(x.ccz(), index)));
+          controlesPourRupture.AddRange(enregistrement.Select((x, index) => new KeyValuePair<string, int>(x.Identifiant, index)));
           valeur = BuildFormatedFormule(reportMiseEnForme.IsIndicatorAbove(), rangIndicateur, controlesPourRupture, calculNbLigneSelect, structure.GetFormulaDisplay(), null, vertical, id, id2);
           isFromRupture = true;
           masqueFiche = NormalizeMasque(masqueFiche);
@@ -236,8 +236,8 @@ namespace MyBuilder.Engine.Moteur
     {
       EnumMasqueAffichage? masque = null;
       object valeur = null;
-      if ((currentCellule.ReadOnlyTotauxLigne == null || currentCellule.ReadOnlyTotauxLigne.Count(x => x.IsCumulable) == 0)
-          && (currentCellule.ReadOnlyTotauxColonne == null || currentCellule.ReadOnlyTotauxColonne.Count(x => x.IsCumulable) == 0))
+      if ((currentCellule.ReadOnlyTotauxLigne == null || currentCellule.ReadOnlyTotauxLigne.Count(x => !x.IsBaseSurSource) == 0)
+          && (currentCellule.ReadOnlyTotauxColonne == null || currentCellule.ReadOnlyTotauxColonne.Count(x => !x.IsBaseSurSource) == 0))
       {
         valeur = currentCellule.GetValeur(indexDansEnregistrement, TotalDefaults.ji());
         return (valeur, masque);
@@ -249,29 +249,29 @@ namespace MyBuilder.Engine.Moteur
         valeur = currentCellule.GetValeur(indexDansEnregistrement, totalOrdonnee);
         // Totals aggregated with a "no mask" mode show their value with the system mask instead of
         // the field's mask.
-        if (totalOrdonnee.AgregationGenerale.IsIn(EnumAgregation.NoMasqueTotal, EnumAgregation.NoMasqueBesoin))
+        if (totalOrdonnee.AgregationGenerale.IsIn(EnumAgregation.NombreDe, EnumAgregation.NombreDeSansDoublon))
         {
-          masque = EnumMasqueAffichage.ValeurSystem;
+          masque = EnumMasqueAffichage.MasqueStandard;
         }
       }
       else if (totalOrdonnee == null)
       {
         valeur = currentCellule.GetValeur(indexDansEnregistrement, totalAbscisse);
-        if (totalAbscisse.AgregationGenerale.IsIn(EnumAgregation.NoMasqueTotal, EnumAgregation.NoMasqueBesoin))
+        if (totalAbscisse.AgregationGenerale.IsIn(EnumAgregation.NombreDe, EnumAgregation.NombreDeSansDoublon))
         {
-          masque = EnumMasqueAffichage.ValeurSystem;
+          masque = EnumMasqueAffichage.MasqueStandard;
         }
       }
       else if (totalComparer.Equals(totalOrdonnee, totalAbscisse))
       {
         valeur = currentCellule.GetValeur(indexDansEnregistrement, totalAbscisse);
-        if (totalAbscisse.AgregationGenerale.IsIn(EnumAgregation.NoMasqueTotal, EnumAgregation.NoMasqueBesoin))
+        if (totalAbscisse.AgregationGenerale.IsIn(EnumAgregation.NombreDe, EnumAgregation.NombreDeSansDoublon))
         {
-          masque = EnumMasqueAffichage.ValeurSystem;
+          masque = EnumMasqueAffichage.MasqueStandard;
         }
       }
       // Break fields with no total value fall back to the raw record entry at the same index.
-      if (valeur == null && calcul == EnumCalcul.Rupt)
+      if (valeur == null && calcul == EnumCalcul.Tableur)
       {
         valeur = currentCellule.Enregistrement[indexDansEnregistrement];
       }
@@ -285,11 +285,11 @@ namespace MyBuilder.Engine.Moteur
       // merged only when the format is declared to include totals.
       if (disposition.IsIn(EnumDisposition.Indicateur | EnumDisposition.Horizontal, EnumDisposition.Indicateur | EnumDisposition.Vertical))
       {
-        r = fus.Fusionner(r, structure.GetCustomFormat(), isOneShot: false);
+        r = fus.Fusionner(r, structure.GetCustomFormat(), isFormatAvanced: false);
       }
       else if ((disposition.IsIn(EnumDisposition.Besoin | EnumDisposition.Horizontal, EnumDisposition.Besoin  | EnumDisposition.Vertical)) && structure.FormatIncludesTotal())
       {
-        r = fus.Fusionner(r, structure.GetCustomFormat(), isOneShot: false);
+        r = fus.Fusionner(r, structure.GetCustomFormat(), isFormatAvanced: false);
       }
       return r;
     }
@@ -336,7 +336,7 @@ namespace MyBuilder.Engine.Moteur
           {
             // This is never true inside the loop, since the loop only runs when cumulable totals
             // exist. The value is always taken from the else branch.
-            if (currentCellule.ReadOnlyTotauxLigne == null || currentCellule.ReadOnlyTotauxLigne.Count(x => x.IsCumulable) == 0)
+            if (currentCellule.ReadOnlyTotauxLigne == null || currentCellule.ReadOnlyTotauxLigne.Count(x => !x.IsBaseSurSource) == 0)
             {
               valeur = currentCellule.GetValeur(lineIndex, TotalDefaults.ji());
             }
@@ -347,20 +347,20 @@ namespace MyBuilder.Engine.Moteur
               valeur = structure.GetAggregation().IsAgreged() || (structure.GetTotals().Any(x => x.Identifiant == currentCellule.ReadOnlyTotauxLigne[index].Identifiant) || (reportMiseEnForme.ContainsTotalListing(currentCellule.ReadOnlyTotauxLigne[index].Identifiant))) 
                          ? currentCellule.GetValeur(structure.GetListingPosition(), currentCellule.ReadOnlyTotauxLigne[index]) : null;
             }
-            if (structure.GetAggregation().IsAgreged() && readOnlyTotaux[index].AgregationGenerale.IsIn(EnumAgregation.NoMasqueTotal, EnumAgregation.NoMasqueBesoin))
+            if (structure.GetAggregation().IsAgreged() && readOnlyTotaux[index].AgregationGenerale.IsIn(EnumAgregation.NombreDe, EnumAgregation.NombreDeSansDoublon))
             {
-              masque = EnumMasqueAffichage.ValeurSystem.GetMasqueNatif();
+              masque = MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueStandard);
             }
             else
             {
               masque = structure.GetDisplayMask().MasqueNatif;
             }
-            if (structure.GetCalculation() == EnumCalcul.Rupt)
+            if (structure.GetCalculation() == EnumCalcul.Tableur)
             {
               dictionaryPourCelluleRupture = new Dictionary<string, int>();
               // Only break fields are indexed here, so positions count break fields alone. This
               // differs from FillTotalCells, which indexes every field.
-              dictionaryPourCelluleRupture.AddRange(enregistrement.Where(x => x is ChampMiseEnFormeRupt).Select((x, i) => new KeyValuePair<string, int>(x.ccz(), i)));
+              dictionaryPourCelluleRupture.AddRange(enregistrement.Where(x => x is ChampMiseEnFormeRupt).Select((x, i) => new KeyValuePair<string, int>(x.Identifiant, i)));
               valeur = FormulaToText(lineIndex, dictionaryPourCelluleRupture,structure.GetFormulaDisplay());
               masque = NormalizeMasque(masque);
             }
@@ -382,7 +382,7 @@ namespace MyBuilder.Engine.Moteur
       {
         valeur = currentCellule.GetValeur(structure.GetListingPosition());
         masque = structure.GetDisplayMask().MasqueNatif;
-        if (structure.GetCalculation() == EnumCalcul.Rupt)
+        if (structure.GetCalculation() == EnumCalcul.Tableur)
         {
           if (!reportMiseEnForme.GeneratesWithoutData())
           {
@@ -391,7 +391,7 @@ namespace MyBuilder.Engine.Moteur
             if (formatsRupture[lineIndex] == null)
             {
               controlesPourRupture = new Dictionary<string, int>();
-              controlesPourRupture.AddRange(enregistrement.Where(x => x is ChampMiseEnFormeRupt).Select((x, i) => new KeyValuePair<string, int>(x.ccz(), i)));
+              controlesPourRupture.AddRange(enregistrement.Where(x => x is ChampMiseEnFormeRupt).Select((x, i) => new KeyValuePair<string, int>(x.Identifiant, i)));
               nouveauFormat = FormulaToText(lineIndex, controlesPourRupture, structure.GetFormulaDisplay());
               formatsRupture[lineIndex] = nouveauFormat;
               valeur = nouveauFormat;

@@ -172,7 +172,7 @@ namespace MyBuilder.Engine.Moteur
                 for (var indexHauteur = 0; indexHauteur < hauteur; indexHauteur++)
                 {
                     // Every cell gets its own instance, all sharing the same format and value.
-                    variationOrFakePositionVariation[indexLargeur, indexHauteur] = new CelluleTableur(formatfinal, value, string.Empty, null);
+                    variationOrFakePositionVariation[indexLargeur, indexHauteur] = new CelluleTableur(formatfinal, value, string.Empty, null, false);
                 }
             }
 
@@ -185,7 +185,7 @@ namespace MyBuilder.Engine.Moteur
             var retour = 1;
             // The width only applies when the alignment direction matches the axis being built:
             // columns with Augmenter, or rows without it, and only when isLigneColonne is set.
-            if ((isColonne == (alignement == BuilderEnum.EnumAlignementIndicateur.Augmenter)) && isLigneColonne)
+            if ((isColonne == (alignement == BuilderEnum.EnumAlignementIndicateur.Colonne)) && isLigneColonne)
             {
                 retour = largeur;
             }
@@ -283,7 +283,7 @@ namespace MyBuilder.Engine.Moteur
             var grpAsterisk = grpAsteriskUI.ToList();
             foreach (var varErreur in grpAsterisk)
             {
-                var varAsterisk = report.ChampsColonne.EnumererAvecIndex(0).FirstOrDefault(x => x.Key.Identifiant == chp.Identifiant);
+                var varAsterisk = report.ChampsColonne.EnumererAvecIndex(0).FirstOrDefault(x => x.Element.Identifiant == chp.Identifiant);
                 if (varAsterisk != null)
                 {
                     var index = varAsterisk.Index;
@@ -307,7 +307,7 @@ namespace MyBuilder.Engine.Moteur
             var grpAsterisk = grpAsteriskUI.ToList();
             foreach (var varErreur in grpAsterisk)
             {
-                var varAsterisk = report.ChampsLigne.EnumererAvecIndex(0).FirstOrDefault(x => x.Key.Identifiant == chp.Identifiant);
+                var varAsterisk = report.ChampsLigne.EnumererAvecIndex(0).FirstOrDefault(x => x.Element.Identifiant == chp.Identifiant);
                 if (varAsterisk != null)
                 {
                     varErreur.IndexLigneColonne = varAsterisk.Index;
@@ -345,7 +345,7 @@ namespace MyBuilder.Engine.Moteur
                 {
                     // Alerts stay untouched when the field is not among the listing fields.
                     var varGroupeTotal = report.GetListingFields().EnumererAvecIndex(0).FirstOrDefault(
-                        x => x.Key.Identifiant == chp.Identifiant);
+                        x => x.Element.Identifiant == chp.Identifiant);
                     if (varGroupeTotal != null)
                     {
                         varErreur.IndexLigneColonne = varGroupeTotal.Index;
