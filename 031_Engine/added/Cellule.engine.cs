@@ -140,6 +140,18 @@ namespace MyTableur.FW.FW.MyEnum
         /// Vrai quand la cellule a une disposition et qu'elle porte celle-ci.
         /// </summary>
         internal static bool Has(EnumDisposition? disposition, EnumDisposition valeur) => disposition.HasValue && disposition.Value.Has(valeur);
+
+        /// <summary>
+        /// Vrai pour un total d'indicateur qui croise l'autre axe.
+        /// </summary>
+        internal static bool IsTotalAvecCroise(this EnumDisposition disposition) =>
+            disposition is EnumDisposition.LigneIndicateurTotal or EnumDisposition.ColonneIndicateurTotal or EnumDisposition.IndicateurTotalCroise or EnumDisposition.IndicateurTotalTotalCroise;
+
+        /// <summary>
+        /// Vrai pour un sous-total d'indicateur qui croise l'autre axe.
+        /// </summary>
+        internal static bool IsSousTotalAvecCroise(this EnumDisposition disposition) =>
+            disposition is EnumDisposition.LigneIndicateurSousTotal or EnumDisposition.ColonneIndicateurSousTotal or EnumDisposition.LigneIndicateurSousTotalTotal or EnumDisposition.ColonneIndicateurSousTotalTotal;
     }
 }
 

@@ -19,6 +19,11 @@ internal static class TotalDefaults
         SumTotalOn = new global::MyBuilder.BI.BI.Classe.Total(global::MyKernel.BI.BI.MyEnum.EnumAgregation.Somme, true, false);
         SumTotalOff = new global::MyBuilder.BI.BI.Classe.Total(global::MyKernel.BI.BI.MyEnum.EnumAgregation.Somme, false, false);
     }
+
+    /// <summary>
+    /// The total a cell's value is read through when it has no cumulable total: the plain sum.
+    /// </summary>
+    internal static global::MyBuilder.Engine.Interface.IReadOnlyTotal ji() => SumTotalOff;
 }
 
 internal sealed class RowKeyComparer : IEqualityComparer<RecordKey>

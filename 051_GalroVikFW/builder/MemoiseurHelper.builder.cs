@@ -15,5 +15,14 @@ namespace GalroVik.FW.Helper
             var resultats = new ConcurrentDictionary<TArg, TResult>();
             return (argument => resultats.GetOrAdd(argument, fonction), () => resultats.Values);
         }
+
+        /// <summary>
+        /// As Memoiser, arguments being equal by the comparer given.
+        /// </summary>
+        public static Func<TArg, TResult> Memoiser<TArg, TResult>(Func<TArg, TResult> fonction, IEqualityComparer<TArg> comparateur)
+        {
+            var resultats = new ConcurrentDictionary<TArg, TResult>(comparateur);
+            return argument => resultats.GetOrAdd(argument, fonction);
+        }
     }
 }

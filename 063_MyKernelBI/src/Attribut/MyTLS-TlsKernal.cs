@@ -606,7 +606,10 @@ namespace MyKernel.BI.BI.Classe
 		EntierDollarZalralin = 100,
 		EntierEuroZalralin = 101,
 		DecimalDollarZalralin = 102,
-		DecimalEuroZalralin = 103
+		DecimalEuroZalralin = 103,
+		// yes/no display of a boolean, and of a number (non-zero yes, zero no)
+		Oui_Non = 104,
+		Oui_Non_Chiffre = 105
 	}
 	/// <summary>
 	/// The data contract serializes the English EnumMember values, not the French member names.

@@ -11,7 +11,7 @@ namespace MyTableur.FW.FW.Interface
 
 		EnumAlerteAppliqueA AppliqueA { get; }
 
-		int IndexLigneColonne { get; }
+		int IndexLigneColonne { get; set; }
 
 		int IndexColonneCelluleHautGauche { get; set; }
 

@@ -25,6 +25,8 @@ namespace MyKernel.BI.BI.Classe
             {
                 case EnumMasqueAffichage.MasqueStandard: return GetMasqueNatif_StandardInvariant();
                 case EnumMasqueAffichage.MasqueTexte: return GetMasqueNatif_Texte();
+                case EnumMasqueAffichage.Oui_Non: return GetMasqueNatif_Texte();
+                case EnumMasqueAffichage.Oui_Non_Chiffre: return "\"" + Traduction.rs_Oui + "\";\"" + Traduction.rs_Oui + "\";\"" + Traduction.rs_Non + "\"";
                 case EnumMasqueAffichage.Masque0Decimale: return GetMasqueNatif_0Decimale();
                 case EnumMasqueAffichage.Masque1Decimale: return GetMasqueNatif_StandardInvariant(1);
                 case EnumMasqueAffichage.Masque2Decimales: return GetMasqueNatif_StandardInvariant(2);

@@ -193,7 +193,7 @@ namespace MyBuilder.Engine.Moteur
 					offsetPrefixHauteurEnteteIndicateurs = 1;
 				}
 				// indicateurs ligne d'entete
-				List<string> libelles = champsIndicateur.Where(i => i.IsCrossTab).Select(i => i.Libelle).ToList();
+				List<string> libelles = champsIndicateur.Where(i => i.IsVisible()).Select(i => i.Nom).ToList();
 				for (int x = 0; x < libelles.Count; x++)
 				{
 					// Row labels fill the last header row, starting one column in when the
@@ -205,7 +205,7 @@ namespace MyBuilder.Engine.Moteur
 			if (sheetIndicateursLargeur > 0)
 			{
 				// Rupture ligne d'entete
-				List<string> libellesEntete = champsFixeCrossTab.Where(i => i.IsCrossTab).Select(i => i.Libelle).ToList();
+				List<string> libellesEntete = champsFixeCrossTab.Where(i => i.IsVisible()).Select(i => i.Nom).ToList();
 				// When there are more break labels than rows, the labels are joined into a single
 				// string. That string is written in the first eligible cell, and the remaining
 				// cells of the span are left without a value, presumably to be merged.

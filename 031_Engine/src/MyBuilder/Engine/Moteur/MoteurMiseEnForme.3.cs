@@ -266,11 +266,11 @@ namespace MyBuilder.Engine.Moteur
 
             // Grouping fields that are themselves filters are excluded, because they would
             // otherwise appear twice.
-            List<ChampMiseEnForme> champMiseEnFormes = ReportFormatting.GetRuptureFields().Where(a => !a.ChampTelbeZa.IsFiltrage()).ToList();
+            List<ChampMiseEnForme> champMiseEnFormes = ReportFormatting.GetRuptureFields().Where(a => a.IsActive()).ToList();
             // Base filters are excluded from both lists. Note that the having group feeds the
             // "NonSupBase" list and the where group feeds the "SupBase" list.
-            List<IFiltreExecution> filtreNonSupBase = filtresHaving.Enumerer().OfType<IFiltreExecution>().Where(a => !a.IsFiltreBase).ToList();
-            List<IFiltreExecution> filtreSupBase = filtresWhere.Enumerer().OfType<IFiltreExecution>().Where(a => !a.IsFiltreBase).ToList();
+            List<IFiltreExecution> filtreNonSupBase = filtresHaving.Enumerer().OfType<IFiltreExecution>().Where(a => a.IsAfficher).ToList();
+            List<IFiltreExecution> filtreSupBase = filtresWhere.Enumerer().OfType<IFiltreExecution>().Where(a => a.IsAfficher).ToList();
 
             if (ReportFormatting.IsInMultiReport() == true || ReportFormatting.IsConsolidated() == true)
             {
@@ -278,12 +278,12 @@ namespace MyBuilder.Engine.Moteur
                 // appended after the parent's, so they are written after them.
                 foreach (ReportMiseEnForme sousReport in ReportFormatting.GetSubReports())
                 {
-                    filtreSupBase.AddRange(sousReport.GetWhereFilter().Enumerer().OfType<IFiltreExecution>().Where(a => !a.IsFiltreBase).ToList());
-                    filtreNonSupBase.AddRange(sousReport.GetHavingFilter().Enumerer().OfType<IFiltreExecution>().Where(a => !a.IsFiltreBase).ToList());
+                    filtreSupBase.AddRange(sousReport.GetWhereFilter().Enumerer().OfType<IFiltreExecution>().Where(a => a.IsAfficher).ToList());
+                    filtreNonSupBase.AddRange(sousReport.GetHavingFilter().Enumerer().OfType<IFiltreExecution>().Where(a => a.IsAfficher).ToList());
                 }
             }
 
-            List<IAlerte> alertes = ReportFormatting.GetFormattedFields(true, true).SelectMany(a => a.GetAlerte()).Where(a => !a.IsAlerteSave).ToList();
+            List<IAlerte> alertes = ReportFormatting.GetFormattedFields(true, true).SelectMany(a => a.GetAlertes()).Where(a => a is Alerte alerteEntete && alerteEntete.IsAfficherEntete).ToList();
 
             // With nothing to show, the table is returned as is and indexRupture is not shifted.
             if (champMiseEnFormes.Count == 0 && filtreSupBase.Count == 0 && filtreNonSupBase.Count == 0 && alertes.Count == 0)
@@ -403,7 +403,7 @@ namespace MyBuilder.Engine.Moteur
                     break;
             }
 
-            List<ChampMiseEnForme> champMiseEnFormeSurRupture = ReportFormatting.GetRuptureFields().Where(a => !a.ChampTelbeZa.IsFiltrage()).ToList();
+            List<ChampMiseEnForme> champMiseEnFormeSurRupture = ReportFormatting.GetRuptureFields().Where(a => a.IsActive()).ToList();
 
             for (i = 0; i < champMiseEnFormeSurRupture.Count(); i++)
             {
@@ -446,7 +446,7 @@ namespace MyBuilder.Engine.Moteur
 
             foreach (IAlerte alerte in alertes)
             {
-                String libelle1 = alerte.GetLibelle();
+                String libelle1 = ((Alerte)alerte).GetLibelle();
                 String libelle2 = alerte.GetValeurDetail1();
 
                 if (alerte.TypeAlerteAvancee.IsIn(EnumAlerteAvanced.DonneeDoublonsAvecSensibiliteMultiple, EnumAlerteAvanced.DonneeManquanteAvecSensibiliteMultiple))
@@ -468,7 +468,7 @@ namespace MyBuilder.Engine.Moteur
                     actionAdapterDataLibelleCentralise(tableaufiltre, libelle1, indexLigne);
                 }
 
-                donneeFiltre(tableaufiltre, libelle1, libelle2, indexLigne, alerteCleanWithouIdAndTypeAlerteReal, alerte.GetMasque());
+                donneeFiltre(tableaufiltre, libelle1, libelle2, indexLigne, alerteCleanWithouIdAndTypeAlerteReal, ((Alerte)alerte).GetMasque());
                 indexLigne++;
             }
 

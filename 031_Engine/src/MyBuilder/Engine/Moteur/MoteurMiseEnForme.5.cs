@@ -87,7 +87,7 @@ namespace MyBuilder.Engine.Moteur
                             if (cellule.ReadOnlyTotauxLigne != null)
                             {
                                 for (var totalIndex = 0;
-                                     totalIndex < cellule.ReadOnlyTotauxLigne.Count(totalLigne => totalLigne.IsIn(EnumTotalAgregation.TotalSeul)); totalIndex++)
+                                     totalIndex < cellule.ReadOnlyTotauxLigne.Count(totalLigne => !totalLigne.IsBaseSurSource); totalIndex++)
                                 {
                                     var totalLabel = string.Empty;
                                     // The total's own label is used only when the table is one row
@@ -183,7 +183,7 @@ namespace MyBuilder.Engine.Moteur
                 // TotalSeul. Otherwise one cell is written per TotalSeul total.
                 if (cellule.Disposition == EnumDisposition.ReportSansLigneTotal ||
                     cellule.ReadOnlyTotauxLigne == null ||
-                    cellule.ReadOnlyTotauxLigne.Count(totalLigne => totalLigne.IsIn(EnumTotalAgregation.TotalSeul)) == 0)
+                    cellule.ReadOnlyTotauxLigne.Count(totalLigne => !totalLigne.IsBaseSurSource) == 0)
                 {
                     value = cellule.Enregistrement[state.StartIndex + index];
                     var isDistinct = false;
@@ -196,8 +196,8 @@ namespace MyBuilder.Engine.Moteur
                         // positions is keyed by ccd(), so two fields with the same ccd() value
                         // make this add fail or conflict.
                         EnumerableHelper.AddRange(positions,
-                            state.Champs.Select((champ, position) => new KeyValuePair<string, int>(champ.ccd(), position)));
-                        value = MoteurMiseEnForme<T>.BuildFormatedFormule(report.IsIndicatorAbove(), index, positions, 1, state.Champs[index].GetFormulaDisplay(), null, true, column,
+                            state.Champs.Select((champ, position) => new KeyValuePair<string, int>(champ.Identifiant, position)));
+                        value = MoteurMiseEnForme<T>.BuildFormatedFormule(report.IsIndicatorAbove(), index, positions, 1, state.Champs[index].GetFormulaDisplay().GetValueOrDefault(), null, true, column,
                             row + rowOffset);
                         isDistinct = true;
                         masqueChamp = MoteurMiseEnForme<T>.NormalizeMasque(masqueChamp);
@@ -228,7 +228,7 @@ namespace MyBuilder.Engine.Moteur
                 else if (cellule.ReadOnlyTotauxLigne != null)
                 {
                     for (int totalIndex = 0;
-                        totalIndex < cellule.ReadOnlyTotauxLigne.Count(totalLigne => totalLigne.IsIn(EnumTotalAgregation.TotalSeul));
+                        totalIndex < cellule.ReadOnlyTotauxLigne.Count(totalLigne => !totalLigne.IsBaseSurSource);
                         totalIndex++)
                     {
                         // Totals whose target cell falls outside the table are skipped one by one,

@@ -14,11 +14,11 @@ namespace MyBuilder.Engine.Moteur
 {
     public static partial class MoteurMiseEnForme<T> where T : ICelluleMoteurMiseEnForme<T>
     {
-        private const int DrapeauDispositionFin = 1;
-        private const int DrapeauDispositionTotal = 2;
-        private const int DrapeauDispositionLivre = 64;
-        private const int DrapeauDispositionDebut = 128;
-        private const int DrapeauDispositionIntermediaire = 256;
+        private const EnumDisposition DrapeauDispositionFin = EnumDisposition.Fin;
+        private const EnumDisposition DrapeauDispositionTotal = EnumDisposition.Total;
+        private const EnumDisposition DrapeauDispositionLivre = EnumDisposition.Livre;
+        private const EnumDisposition DrapeauDispositionDebut = EnumDisposition.Debut;
+        private const EnumDisposition DrapeauDispositionIntermediaire = EnumDisposition.Intermediaire;
 
         private static void FillReportCells(bool isActivationBandeParPageActif, T reportAncre, ReportMiseEnForme format, IReadOnlyList<ChampMiseEnForme> champMiseEnForme, TableauTableur tableau, int positionLigneForm, int positionColonneForm, string libelleTotal, int nbColonne, ICollection<CelluleTableur> liste, FusionneurFormat fusionneurFormat)
         {
@@ -178,7 +178,7 @@ namespace MyBuilder.Engine.Moteur
                                 var placesDecimales = new Dictionary<string, int>();
                                 EnumerableHelper.AddRange(placesDecimales, champMiseEnForme.Select(DelegateCache.Instance.MakeIdentifierPairB));
 
-                                valeur = BuildFormatedFormule(format.IsIndicatorAbove(), i, placesDecimales, 1, champMiseEnForme[i].GetFormulaDisplay(), null, false, compteurGlobal + compteur, positionLigneForm);
+                                valeur = BuildFormatedFormule(format.IsIndicatorAbove(), i, placesDecimales, 1, champMiseEnForme[i].GetFormulaDisplay().GetValueOrDefault(), null, false, compteurGlobal + compteur, positionLigneForm);
                                 isIncremental = true;
                                 nomMasque = NormalizeMasque(nomMasque);
                             }

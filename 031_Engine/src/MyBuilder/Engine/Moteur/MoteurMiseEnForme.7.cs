@@ -91,7 +91,7 @@ namespace MyBuilder.Engine.Moteur
               controlesPourRupture.AddRange(enregistrement.Select((x, index) => new KeyValuePair<string, int>(x.Identifiant, index)));
               // The previous formatableValue is passed back in, so each pass through the loop
               // builds on the one before it.
-              formatableValue = BuildFormatedFormule(reportMiseEnForme.IsIndicatorAbove(), rangIndicateur, controlesPourRupture, calculNbLigneSelect, structure.GetFormulaDisplay(), formatableValue, vertical, id + indexIntersection, id2 + j);
+              formatableValue = BuildFormatedFormule(reportMiseEnForme.IsIndicatorAbove(), rangIndicateur, controlesPourRupture, calculNbLigneSelect, structure.GetFormulaDisplay().GetValueOrDefault(), formatableValue, vertical, id + indexIntersection, id2 + j);
               value = formatableValue;
               isFromRupture = true;
               masque = NormalizeMasque(masque);
@@ -137,7 +137,7 @@ namespace MyBuilder.Engine.Moteur
         {
           var controlesPourRupture = new Dictionary<string, int>();
           controlesPourRupture.AddRange(enregistrement.Select((x, index) => new KeyValuePair<string, int>(x.Identifiant, index)));
-          valeur = BuildFormatedFormule(reportMiseEnForme.IsIndicatorAbove(), rangIndicateur, controlesPourRupture, calculNbLigneSelect, structure.GetFormulaDisplay(), null, vertical, id, id2);
+          valeur = BuildFormatedFormule(reportMiseEnForme.IsIndicatorAbove(), rangIndicateur, controlesPourRupture, calculNbLigneSelect, structure.GetFormulaDisplay().GetValueOrDefault(), null, vertical, id, id2);
           isFromRupture = true;
           masqueFiche = NormalizeMasque(masqueFiche);
         }
@@ -147,8 +147,8 @@ namespace MyBuilder.Engine.Moteur
         // The indicator name is put before or after them, matching where the indicator sits.
         if (reportMiseEnForme.RunsWithChart())
         {
-          int nbChampsLigne = reportMiseEnForme.ChampsLigne.Count(x => x is ChampMiseEnFormeRupt);
-          int nbChampsColonne = reportMiseEnForme.ChampsColonne.Count(x => x is ChampMiseEnFormeRupt);
+          int nbChampsLigne = reportMiseEnForme.ChampsLigne.Count(x => x.GetCalculation() == EnumCalcul.Tableur);
+          int nbChampsColonne = reportMiseEnForme.ChampsColonne.Count(x => x.GetCalculation() == EnumCalcul.Tableur);
           if (reportMiseEnForme.IsChartColumnAxis())
           {
             for (var k = 0; k < nbChampsLigne; k++)
@@ -331,7 +331,7 @@ namespace MyBuilder.Engine.Moteur
       {
         if (currentCellule.ReadOnlyTotauxLigne != null)
         {
-          readOnlyTotaux = currentCellule.ReadOnlyTotauxLigne.Where(x=> x.IsCumulable).ToList();
+          readOnlyTotaux = currentCellule.ReadOnlyTotauxLigne.Where(x => !x.IsBaseSurSource).ToList();
           for (var index = 0; index < readOnlyTotaux.Count; index++)
           {
             // This is never true inside the loop, since the loop only runs when cumulable totals
@@ -360,8 +360,8 @@ namespace MyBuilder.Engine.Moteur
               dictionaryPourCelluleRupture = new Dictionary<string, int>();
               // Only break fields are indexed here, so positions count break fields alone. This
               // differs from FillTotalCells, which indexes every field.
-              dictionaryPourCelluleRupture.AddRange(enregistrement.Where(x => x is ChampMiseEnFormeRupt).Select((x, i) => new KeyValuePair<string, int>(x.Identifiant, i)));
-              valeur = FormulaToText(lineIndex, dictionaryPourCelluleRupture,structure.GetFormulaDisplay());
+              dictionaryPourCelluleRupture.AddRange(enregistrement.Where(x => x.GetCalculation() == EnumCalcul.Tableur).Select((x, i) => new KeyValuePair<string, int>(x.Identifiant, i)));
+              valeur = FormulaToText(lineIndex, dictionaryPourCelluleRupture,structure.GetFormulaDisplay().GetValueOrDefault());
               masque = NormalizeMasque(masque);
             }
 
@@ -391,8 +391,8 @@ namespace MyBuilder.Engine.Moteur
             if (formatsRupture[lineIndex] == null)
             {
               controlesPourRupture = new Dictionary<string, int>();
-              controlesPourRupture.AddRange(enregistrement.Where(x => x is ChampMiseEnFormeRupt).Select((x, i) => new KeyValuePair<string, int>(x.Identifiant, i)));
-              nouveauFormat = FormulaToText(lineIndex, controlesPourRupture, structure.GetFormulaDisplay());
+              controlesPourRupture.AddRange(enregistrement.Where(x => x.GetCalculation() == EnumCalcul.Tableur).Select((x, i) => new KeyValuePair<string, int>(x.Identifiant, i)));
+              nouveauFormat = FormulaToText(lineIndex, controlesPourRupture, structure.GetFormulaDisplay().GetValueOrDefault());
               formatsRupture[lineIndex] = nouveauFormat;
               valeur = nouveauFormat;
             }

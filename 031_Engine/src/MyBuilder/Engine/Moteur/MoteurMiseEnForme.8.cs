@@ -92,7 +92,7 @@ namespace MyBuilder.Engine.Moteur
             // other condition keeps its substituted text as it is.
             if (variation.IsIfTextExcel() || variation.IsIfTextNumerique())
             {
-                newText = string.Format(variation.IsIfTextExcel() ? EnumFormule.IfExcel.FormatConvertionExcel() : EnumFormule.IfNumeriqueExcel.FormatConvertionExcel(), newText);
+                newText = string.Format(variation.IsIfTextExcel() ? ConstanteGdDevis.FormatIfExcel : ConstanteGdDevis.FormatIfNumeriqueExcel, newText);
             }
             ligneRetour.SetValeurIf($"{ConstanteGdDevis.PreparationIf}{newText.Trim()}");
             return ligneRetour;
@@ -196,7 +196,7 @@ namespace MyBuilder.Engine.Moteur
             if (celluleViewModel.Disposition != EnumDisposition.TotauxCroise)
             {
                 var others = (isColonne) ? celluleViewModel.ReadOnlyTotauxColonne : celluleViewModel.ReadOnlyTotauxLigne;
-                var othersFiltrer = (others != null) ? others.Where(x => !x.IsCacher).ToList() : new List<IReadOnlyTotal>();
+                var othersFiltrer = (others != null) ? others.Where(x => !x.IsBaseSurSource).ToList() : new List<IReadOnlyTotal>();
                 // With no visible totals the multiplier stays as computed rather than dropping to
                 // zero.
                 if (othersFiltrer.Count > 0)
@@ -257,19 +257,19 @@ namespace MyBuilder.Engine.Moteur
             // crossed variants, so callers must check for null.
             if (EnumDisposition.TotauxCroise == disposition)
             {
-                retour = allAlerte.Where(x => x.MyCodeType.Has(EnumCodeErreurType.Ignoree)).ToList();
+                retour = allAlerte.Where(x => x.AppliqueA == EnumAlerteAppliqueA.Totaux).ToList();
             }
             else
             {
                 if (disposition.IsTotalAvecCroise())
                 {
-                    retour = allAlerte.Where(x => x.MyCodeType.Has(EnumCodeErreurType.VariationColonne)).ToList();
+                    retour = allAlerte.Where(x => x.AppliqueA == EnumAlerteAppliqueA.Colonnes).ToList();
                 }
                 else
                 {
                     if (disposition.IsSousTotalAvecCroise())
                     {
-                        retour = allAlerte.Where(x => x.MyCodeType.Has(EnumCodeErreurType.VariationLigne)).ToList();
+                        retour = allAlerte.Where(x => x.AppliqueA == EnumAlerteAppliqueA.Lignes).ToList();
                     }
                 }
             }
@@ -279,7 +279,7 @@ namespace MyBuilder.Engine.Moteur
 
         private static IReadOnlyCollection<IAlerte> AssignColumnIndexes(ChampMiseEnForme chp, ReportMiseEnForme report)
         {
-            var grpAsteriskUI = chp.GetAlerts().Where(x => x.MyCodeType.Has(EnumCodeErreurType.Asterisk));
+            var grpAsteriskUI = chp.GetAlerts().Where(x => x.AppliqueA == EnumAlerteAppliqueA.Colonne);
             var grpAsterisk = grpAsteriskUI.ToList();
             foreach (var varErreur in grpAsterisk)
             {
@@ -303,7 +303,7 @@ namespace MyBuilder.Engine.Moteur
 
         private static IReadOnlyCollection<IAlerte> AssignRowIndexes(ChampMiseEnForme chp, ReportMiseEnForme report)
         {
-            var grpAsteriskUI = chp.GetAlerts().Where(x => x.MyCodeType.Has(EnumCodeErreurType.Asterisk));
+            var grpAsteriskUI = chp.GetAlerts().Where(x => x.AppliqueA == EnumAlerteAppliqueA.Ligne);
             var grpAsterisk = grpAsteriskUI.ToList();
             foreach (var varErreur in grpAsterisk)
             {
@@ -328,13 +328,13 @@ namespace MyBuilder.Engine.Moteur
             {
                 if (disposition.IsTotalAvecCroise())
                 {
-                    retour = chp.GetAlerts().Where(x => x.MyCodeType.Has(EnumCodeErreurType.VariationColonne)).ToList();
+                    retour = chp.GetAlerts().Where(x => x.AppliqueA == EnumAlerteAppliqueA.Colonnes).ToList();
                 }
                 else
                 {
                     if (disposition.IsSousTotalAvecCroise())
                     {
-                        retour = chp.GetAlerts().Where(x => x.MyCodeType.Has(EnumCodeErreurType.VariationLigne)).ToList();
+                        retour = chp.GetAlerts().Where(x => x.AppliqueA == EnumAlerteAppliqueA.Lignes).ToList();
                     }
                 }
             }

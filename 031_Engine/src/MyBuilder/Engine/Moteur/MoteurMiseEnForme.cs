@@ -129,7 +129,7 @@ namespace MyBuilder.Engine.Moteur
             // The height is the sum of rows each element spans, because an element may write
             // several lines through indexLigne.
             int hauteur = elements.Select(contexte.CountChamps).Sum();
-            var comparateur = new MyEqualityComparer<(EnumDisposition, ChampMiseEnForme)>(DelegateCache.Instance.ComparePairs);
+            var comparateur = FabriqueEqualityComparer<(EnumDisposition, ChampMiseEnForme)>.Fabriquer(DelegateCache.Instance.ComparePairs);
             // Formats are memoised per disposition and field pair, so each distinct pair builds
             // its format only once across all cells.
             Func<(EnumDisposition, ChampMiseEnForme), IReadOnlyFormat> formatter = MemoiseurHelper.Memoiser<(EnumDisposition, ChampMiseEnForme), IReadOnlyFormat>(contexte.BuildFormat, comparateur);

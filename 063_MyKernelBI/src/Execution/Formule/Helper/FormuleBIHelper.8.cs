@@ -8,6 +8,14 @@ namespace MyKernel.BI.Execution.Formule.Helper
     public static partial class FormuleBIHelper
     {
         /// <summary>
+        /// Marks of a predicate's text: a lambda parameter written without content.
+        /// </summary>
+        public static class FormulePredicat
+        {
+            public const string LAMBDA_PARAMETRE_SANS_CONTENU = "_";
+        }
+
+        /// <summary>
         /// Maps a formula function to the label used when building its expression; any value not
         /// listed throws, so a new EnumFormule member needs a case here before it can be labelled.
         /// </summary>
