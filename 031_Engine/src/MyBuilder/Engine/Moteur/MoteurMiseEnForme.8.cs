@@ -92,7 +92,7 @@ namespace MyBuilder.Engine.Moteur
             // other condition keeps its substituted text as it is.
             if (variation.IsIfTextExcel() || variation.IsIfTextNumerique())
             {
-                newText = string.Format(variation.IsIfTextExcel() ? EnumFormule.IfExcel.FormatConvertionExcel() : EnumFormule.IfNumeriqueExcel.FormatConvertionExcel(), newText);
+                newText = string.Format(variation.IsIfTextExcel() ? ConstanteGdDevis.FormatIfExcel : ConstanteGdDevis.FormatIfNumeriqueExcel, newText);
             }
             ligneRetour.SetValeurIf($"{ConstanteGdDevis.PreparationIf}{newText.Trim()}");
             return ligneRetour;
@@ -172,7 +172,7 @@ namespace MyBuilder.Engine.Moteur
                 for (var indexHauteur = 0; indexHauteur < hauteur; indexHauteur++)
                 {
                     // Every cell gets its own instance, all sharing the same format and value.
-                    variationOrFakePositionVariation[indexLargeur, indexHauteur] = new CelluleTableur(formatfinal, value, string.Empty, null);
+                    variationOrFakePositionVariation[indexLargeur, indexHauteur] = new CelluleTableur(formatfinal, value, string.Empty, null, false);
                 }
             }
 
@@ -185,7 +185,7 @@ namespace MyBuilder.Engine.Moteur
             var retour = 1;
             // The width only applies when the alignment direction matches the axis being built:
             // columns with Augmenter, or rows without it, and only when isLigneColonne is set.
-            if ((isColonne == (alignement == BuilderEnum.EnumAlignementIndicateur.Augmenter)) && isLigneColonne)
+            if ((isColonne == (alignement == BuilderEnum.EnumAlignementIndicateur.Colonne)) && isLigneColonne)
             {
                 retour = largeur;
             }
@@ -196,7 +196,7 @@ namespace MyBuilder.Engine.Moteur
             if (celluleViewModel.Disposition != EnumDisposition.TotauxCroise)
             {
                 var others = (isColonne) ? celluleViewModel.ReadOnlyTotauxColonne : celluleViewModel.ReadOnlyTotauxLigne;
-                var othersFiltrer = (others != null) ? others.Where(x => !x.IsCacher).ToList() : new List<IReadOnlyTotal>();
+                var othersFiltrer = (others != null) ? others.Where(x => !x.IsBaseSurSource).ToList() : new List<IReadOnlyTotal>();
                 // With no visible totals the multiplier stays as computed rather than dropping to
                 // zero.
                 if (othersFiltrer.Count > 0)
@@ -257,19 +257,19 @@ namespace MyBuilder.Engine.Moteur
             // crossed variants, so callers must check for null.
             if (EnumDisposition.TotauxCroise == disposition)
             {
-                retour = allAlerte.Where(x => x.MyCodeType.Has(EnumCodeErreurType.Ignoree)).ToList();
+                retour = allAlerte.Where(x => x.AppliqueA == EnumAlerteAppliqueA.Totaux).ToList();
             }
             else
             {
                 if (disposition.IsTotalAvecCroise())
                 {
-                    retour = allAlerte.Where(x => x.MyCodeType.Has(EnumCodeErreurType.VariationColonne)).ToList();
+                    retour = allAlerte.Where(x => x.AppliqueA == EnumAlerteAppliqueA.Colonnes).ToList();
                 }
                 else
                 {
                     if (disposition.IsSousTotalAvecCroise())
                     {
-                        retour = allAlerte.Where(x => x.MyCodeType.Has(EnumCodeErreurType.VariationLigne)).ToList();
+                        retour = allAlerte.Where(x => x.AppliqueA == EnumAlerteAppliqueA.Lignes).ToList();
                     }
                 }
             }
@@ -279,11 +279,11 @@ namespace MyBuilder.Engine.Moteur
 
         private static IReadOnlyCollection<IAlerte> AssignColumnIndexes(ChampMiseEnForme chp, ReportMiseEnForme report)
         {
-            var grpAsteriskUI = chp.GetAlerts().Where(x => x.MyCodeType.Has(EnumCodeErreurType.Asterisk));
+            var grpAsteriskUI = chp.GetAlerts().Where(x => x.AppliqueA == EnumAlerteAppliqueA.Colonne);
             var grpAsterisk = grpAsteriskUI.ToList();
             foreach (var varErreur in grpAsterisk)
             {
-                var varAsterisk = report.ChampsColonne.EnumererAvecIndex(0).FirstOrDefault(x => x.Key.Identifiant == chp.Identifiant);
+                var varAsterisk = report.ChampsColonne.EnumererAvecIndex(0).FirstOrDefault(x => x.Element.Identifiant == chp.Identifiant);
                 if (varAsterisk != null)
                 {
                     var index = varAsterisk.Index;
@@ -303,11 +303,11 @@ namespace MyBuilder.Engine.Moteur
 
         private static IReadOnlyCollection<IAlerte> AssignRowIndexes(ChampMiseEnForme chp, ReportMiseEnForme report)
         {
-            var grpAsteriskUI = chp.GetAlerts().Where(x => x.MyCodeType.Has(EnumCodeErreurType.Asterisk));
+            var grpAsteriskUI = chp.GetAlerts().Where(x => x.AppliqueA == EnumAlerteAppliqueA.Ligne);
             var grpAsterisk = grpAsteriskUI.ToList();
             foreach (var varErreur in grpAsterisk)
             {
-                var varAsterisk = report.ChampsLigne.EnumererAvecIndex(0).FirstOrDefault(x => x.Key.Identifiant == chp.Identifiant);
+                var varAsterisk = report.ChampsLigne.EnumererAvecIndex(0).FirstOrDefault(x => x.Element.Identifiant == chp.Identifiant);
                 if (varAsterisk != null)
                 {
                     varErreur.IndexLigneColonne = varAsterisk.Index;
@@ -328,13 +328,13 @@ namespace MyBuilder.Engine.Moteur
             {
                 if (disposition.IsTotalAvecCroise())
                 {
-                    retour = chp.GetAlerts().Where(x => x.MyCodeType.Has(EnumCodeErreurType.VariationColonne)).ToList();
+                    retour = chp.GetAlerts().Where(x => x.AppliqueA == EnumAlerteAppliqueA.Colonnes).ToList();
                 }
                 else
                 {
                     if (disposition.IsSousTotalAvecCroise())
                     {
-                        retour = chp.GetAlerts().Where(x => x.MyCodeType.Has(EnumCodeErreurType.VariationLigne)).ToList();
+                        retour = chp.GetAlerts().Where(x => x.AppliqueA == EnumAlerteAppliqueA.Lignes).ToList();
                     }
                 }
             }
@@ -345,7 +345,7 @@ namespace MyBuilder.Engine.Moteur
                 {
                     // Alerts stay untouched when the field is not among the listing fields.
                     var varGroupeTotal = report.GetListingFields().EnumererAvecIndex(0).FirstOrDefault(
-                        x => x.Key.Identifiant == chp.Identifiant);
+                        x => x.Element.Identifiant == chp.Identifiant);
                     if (varGroupeTotal != null)
                     {
                         varErreur.IndexLigneColonne = varGroupeTotal.Index;
