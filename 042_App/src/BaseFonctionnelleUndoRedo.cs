@@ -2,6 +2,7 @@ using App.Views;
 using MyCore.FW.Extension;
 using MyCore.FW.Helper;
 using MyData.BI.Persistance.Classe;
+using MyData.RUI;
 using MyData.RUI.UndoRedo;
 using MyData.RUI.vue.UC.Settings.ParametreAccesGlobal;
 using MyData.RUI.VueModele;

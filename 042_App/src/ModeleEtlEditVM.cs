@@ -2,6 +2,7 @@ using MyCData.Data;
 using MyCData.Data.Base;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
+using MyData.RUI;
 using MyData.RUI.VueModele;
 using MyDatabase.Interface.MyEnum;
 using MyException.FW.Classe;

@@ -1,4 +1,5 @@
 using MyData.RUI.VueModele.Helper;
+using MyData.RUI.VueModele.Interface;
 using MyData.RUI.VueModele.Regles;
 using MyData.RUI.VueModele.Vue;
 using MyCore.FW.Helper;
