@@ -8,9 +8,9 @@ using MyKernel.BI.BI.Classe;
 /// Published folders sort before models; folders are ordered by name and models by short name,
 /// ignoring case in the current culture.
 /// </summary>
-internal sealed class DossierPubliedComparer : IComparer<HierarchieItem>
+internal sealed class DossierPubliedComparer : IComparer<IHierarchyItem>
 {
-    public int Compare(HierarchieItem x, HierarchieItem y)
+    public int Compare(IHierarchyItem x, IHierarchyItem y)
     {
         if (x is DossierPubliedHierarchieVM dpHierarchieVM && y is DossierPubliedHierarchieVM dpHierarchieVM2)
         {
