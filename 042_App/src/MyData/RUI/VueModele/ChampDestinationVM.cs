@@ -42,7 +42,7 @@ namespace MyData.RUI.VueModele
     /// ViewModel pour un Champ destination
     /// </summary>
     [System.Diagnostics.DebuggerDisplay("ChampDestinationVM : Nom ({Nom})")]
-    public sealed class ChampDestinationVM : ChampBaseDestinationBaseVM, IChampAvecRegleNomSQLVM, IProprieteChampCalculedVM<Champ>, IElementObsoleteRemplacable
+    public sealed partial class ChampDestinationVM : ChampBaseDestinationBaseVM, IChampAvecRegleNomSQLVM, IProprieteChampCalculedVM<Champ>, IElementObsoleteRemplacable
     {
         #region Constructeur
         /// <summary>

@@ -21,7 +21,7 @@ namespace MyData.RUI.VueModele
 	/// display properties and re-runs its validation rules whenever tables, fields, filters or
 	/// virtual-link state change.
 	/// </summary>
-	public sealed class JointureVM : SelectedBaseVM<Jointure>, IJointureInformation
+	public sealed partial class JointureVM : SelectedBaseVM<Jointure>, IJointureInformation
 	{
 		#region Constructeurs
 
