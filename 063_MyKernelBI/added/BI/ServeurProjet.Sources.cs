@@ -10,5 +10,7 @@ namespace MyKernel.BI.BI.Classe
         public List<SourceProjetClient> Sources { get; } = new List<SourceProjetClient>();
 
         public IEnumerable<SourceProjetClient> GetSources() => Sources;
+
+        public List<SourceProjetClient> SourceProjets => Sources;
     }
 }

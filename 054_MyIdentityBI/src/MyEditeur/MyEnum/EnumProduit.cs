@@ -125,5 +125,14 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         DesignerPlatform,
         // the sign-in server's (093) authentication without a product
         GlobalAuthentification,
+        // the editions whose servers MyKernel.RUI's project list filters by kind
+        MyExcel,
+        MyProjet,
+        MyProjetAdmin,
+        MyWord,
+        MyVisio,
+        MyOutlook,
+        MyOutlookPlugin,
+        MyDocsClients,
     }
 }
