@@ -16,4 +16,10 @@ public enum EnumItemMenuAjouter
     ServeurProjet,
     NouveauServeur,
     NouveauCompte,
+    // the entries that the programs' configuration managers (034, 044, 072, 077) add
+    ConnexionServeurProjet,
+    AjouterConnexionServeurProjet,
+    Classeur,
+    SourceExcelInstanceEnCours,
+    ImporterSource,
 }
