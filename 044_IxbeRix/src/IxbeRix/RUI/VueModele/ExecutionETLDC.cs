@@ -46,6 +46,7 @@ using MyKernel.RUI.Interface;
 using MyKernel.RUI.VueModele;
 using MyPersistance.FW.Persistance.Classe;
 using MyTranslation.FW;
+using Arbre = ModelTreeBuilder;
 
 namespace IxbeRix.RUI.VueModele
 {
@@ -370,7 +371,7 @@ namespace IxbeRix.RUI.VueModele
         {
             get
             {
-                return EtatTraitement == EnumEtatTraitement.EnExecution;
+                return EtatTraitement == EnumEtatTraitement.EnCours;
             }
         }
 
@@ -674,7 +675,7 @@ namespace IxbeRix.RUI.VueModele
         {
             var isEnAttente = EtatTraitement == EnumEtatTraitement.EnAttente;
 
-            if (EtatTraitement == EnumEtatTraitement.EnExecution)
+            if (EtatTraitement == EnumEtatTraitement.EnCours)
                 PauseExecute();
             else
                 LancerExecute(isEnAttente);
@@ -711,7 +712,7 @@ namespace IxbeRix.RUI.VueModele
 
                 if (EtatTraitement == EnumEtatTraitement.EnPause)
                 {
-                    EtatTraitement = isReprendreEnAttente ? EnumEtatTraitement.EnAttente : EnumEtatTraitement.EnExecution;
+                    EtatTraitement = isReprendreEnAttente ? EnumEtatTraitement.EnAttente : EnumEtatTraitement.EnCours;
                     EtatProgressionETL = isReprendreEnAttente ? EnumEtatProgression.ETLEnAttente : EnumEtatProgression.ETLEnCours;
                     _serviceEtl.ReprendreETL(_idEtl);
                 }
@@ -857,7 +858,7 @@ namespace IxbeRix.RUI.VueModele
         {
             EtatProgressionETL = EnumEtatProgression.ETLAnnule;
             _idEtlAnnule = _idEtl;
-            EtatTraitement = EnumEtatTraitement.Aucune;
+            EtatTraitement = EnumEtatTraitement.PasLanced;
             await _serviceEtl.AnnulerETL(_idEtl);
         }
 
@@ -1054,11 +1055,11 @@ namespace IxbeRix.RUI.VueModele
                 // Progress states map to queue states; any state not listed counts as running.
                 if (_idEtl != idETL && StringHelper.IsStringNullOrEmpty(idModele))
                 {
-                    var etatTraitement = EnumEtatTraitement.EnExecution;
+                    var etatTraitement = EnumEtatTraitement.EnCours;
                     switch (etat)
                     {
                         case EnumEtatProgression.ETLAnnule:
-                            etatTraitement = EnumEtatTraitement.Aucune;
+                            etatTraitement = EnumEtatTraitement.PasLanced;
                             break;
                         case EnumEtatProgression.ETLEnPause:
                             etatTraitement = EnumEtatTraitement.EnPause;
@@ -1162,7 +1163,7 @@ namespace IxbeRix.RUI.VueModele
                 {
                     TempsEcoule.Reset();
                     TempsEcoule.Start();
-                    EtatTraitement = EnumEtatTraitement.EnExecution;
+                    EtatTraitement = EnumEtatTraitement.EnCours;
                     if (_programmeEtl != null)
                     {
                         _programmeEtl.DateDerniereExecution = DateTime.Now;
@@ -1174,7 +1175,7 @@ namespace IxbeRix.RUI.VueModele
                         string.Format(MyTranslation.FW.Traduction.rs_ETL0EnCours, nomETL)));
                 }
                 else
-                    MettreAJourFileAttente(jeton, EnumEtatTraitement.EnExecution);
+                    MettreAJourFileAttente(jeton, EnumEtatTraitement.EnCours);
             }
             catch (Exception e)
             {
@@ -1211,7 +1212,7 @@ namespace IxbeRix.RUI.VueModele
                     }
 
                     TempsEcoule.Stop();
-                    EtatTraitement = EnumEtatTraitement.Aucune;
+                    EtatTraitement = EnumEtatTraitement.PasLanced;
                     if (_programmeEtl != null)
                     {
                         _programmeEtl.Etat = etatProgressionEtl;
@@ -1227,7 +1228,7 @@ namespace IxbeRix.RUI.VueModele
                     _idEtl = -1;
                 }
                 else
-                    MettreAJourFileAttente(jeton, EnumEtatTraitement.Aucune);
+                    MettreAJourFileAttente(jeton, EnumEtatTraitement.PasLanced);
             }
             catch (Exception e)
             {

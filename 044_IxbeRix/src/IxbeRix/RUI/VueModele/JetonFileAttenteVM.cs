@@ -9,7 +9,7 @@ namespace IxbeRix.RUI.VueModele
     /// <summary>
     /// One queued run token, showing who started it and its processing state.
     /// </summary>
-    public sealed class JetonFileAttenteVM : VueModeleBase<Jeton>
+    public sealed partial class JetonFileAttenteVM : VueModeleBase<Jeton>
     {
         public string LibelleLanceur => ObjetBinded.NomUtilisateur;
 

@@ -9,6 +9,12 @@ namespace MyKernel.BI.Classe
     /// </summary>
     public sealed class JetonComparer : IEqualityComparer<Jeton>
     {
+        private readonly Jeton _jeton;
+        public JetonComparer() { }
+        /// <summary>Comparer bound to one token, which <see cref="Equals(Jeton)"/> matches others against.</summary>
+        public JetonComparer(Jeton jeton) { _jeton = jeton; }
+        public bool Equals(Jeton autre) => Equals(_jeton, autre);
+
         public bool Equals(Jeton x, Jeton y)
         {
             // A null token is unequal even to another null token.

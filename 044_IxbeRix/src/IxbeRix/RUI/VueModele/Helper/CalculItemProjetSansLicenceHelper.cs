@@ -40,7 +40,7 @@ namespace IxbeRix.RUI.VueModele.Helper
             {
                 ModeleExecutionETLVM  modeleVM = modelesAExaminer.Last();
 
-                IEnumerable<Modele> enfant = projet.GetModelesUtlisant(modeleVM.ObjetBinded);
+                IEnumerable<Modele> enfant = (projet as IProjet<Modele>)?.GetModelesUtlisant(modeleVM.ObjetBinded) ?? Enumerable.Empty<Modele>();
 
                 foreach (Modele modeleEnfant in enfant)
                 {

@@ -129,7 +129,7 @@ namespace IxbeRix.RUI.VueModele.Interface
 
                 if (!EnumEditionProduitHelper.IsAutoriseModelesNonSerialised(this._EditionProduit) && !ItemExtensionVM.IsLicenceCommerciale) return false;
 
-                if (!EnumEditionProduitHelper.IsAutoriseModelesWebService(this._EditionProduit) && this.ObjetBinded.GetTypeModele().IsIn(EnumTypeModele.ModeleExterneCall, EnumTypeModele.WebServicesConsommation)) return false;
+                if (!EnumEditionProduitHelper.IsAutoriseModelesWebService(this._EditionProduit) && this.ObjetBinded.GetTypeModele().IsIn(EnumTypeModele.WebService, EnumTypeModele.Rest)) return false;
 
                 return true;
 
@@ -150,7 +150,7 @@ namespace IxbeRix.RUI.VueModele.Interface
                 if (!EnumEditionProduitHelper.IsAutoriseModelesNonSerialised(this._EditionProduit) && !ObjetBinded.InfoExtension.IsLicenceCommerciale)
                     return Traduction.rs_ModelesNonSerializedNonUtilisablesEditionStarter;
 
-                if (!EnumEditionProduitHelper.IsAutoriseModelesWebService(this._EditionProduit) && this.ObjetBinded.GetTypeModele().IsIn(EnumTypeModele.ModeleExterneCall, EnumTypeModele.WebServicesConsommation))
+                if (!EnumEditionProduitHelper.IsAutoriseModelesWebService(this._EditionProduit) && this.ObjetBinded.GetTypeModele().IsIn(EnumTypeModele.WebService, EnumTypeModele.Rest))
                     return Traduction.rs_ModelesWebServiceNonUtilisablesEditionStarter;
 
                 return null;

@@ -1,0 +1,9 @@
+// Namespaces that the ETL run screens import but that no part fills, and from which they use no type:
+// declared empty so that their using directives resolve (no type is added here).
+namespace MyKernel.BI.BI.Jeton { }
+namespace MyKernel.BI.BI.Utils { }
+namespace MyKernel.RUI.Interface { }
+namespace MyKernel.RUI.VueModele.References { }
+namespace MyData.BI.Persistance.MyRequest { }
+namespace MyData.BI.Persistance.Interface { }
+namespace IxbeRix.RUI.Vue { }
