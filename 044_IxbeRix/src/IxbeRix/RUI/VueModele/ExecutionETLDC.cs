@@ -384,7 +384,7 @@ namespace IxbeRix.RUI.VueModele
             {
                 // Reports the last launchable model not cancelled. The counter example "Modèle
                 // 3/5" means 3 of 5 launchable models reached the loaded state.
-                ModeleETLVM modeleEnCours = this.ModelePourETLLancable.LastOrDefault(modele => modele.EtatProgression != EnumEtatProgression.ETLAnnule);
+                ModeleETLVM modeleEnCours = this.ModelePourETLLancable.LastOrDefault(modele => modele.EtatProgression != EnumEtatProgression.Annule);
                 if (modeleEnCours == null)
                     return string.Empty;
 
@@ -399,7 +399,7 @@ namespace IxbeRix.RUI.VueModele
         {
             get
             {
-                return ModelePourETLLancable.Count(modele => modele.EtatProgression == EnumEtatProgression.ModeleCharge);
+                return ModelePourETLLancable.Count(modele => modele.EtatProgression == EnumEtatProgression.Termine);
             }
         }
 
@@ -713,7 +713,7 @@ namespace IxbeRix.RUI.VueModele
                 if (EtatTraitement == EnumEtatTraitement.EnPause)
                 {
                     EtatTraitement = isReprendreEnAttente ? EnumEtatTraitement.EnAttente : EnumEtatTraitement.EnCours;
-                    EtatProgressionETL = isReprendreEnAttente ? EnumEtatProgression.ETLEnAttente : EnumEtatProgression.ETLEnCours;
+                    EtatProgressionETL = isReprendreEnAttente ? EnumEtatProgression.EnAttente : EnumEtatProgression.EnCours;
                     _serviceEtl.ReprendreETL(_idEtl);
                 }
                 else
@@ -763,7 +763,7 @@ namespace IxbeRix.RUI.VueModele
                         FileAttente.AddRange(jetonsEnAttente.Select(jetonEnAttente => new JetonFileAttenteVM(jetonEnAttente)));
 
                         foreach (var modele in ModelePourETLLancable)
-                            modele.EtatProgression = EnumEtatProgression.ETLEnAttente;
+                            modele.EtatProgression = EnumEtatProgression.EnAttente;
 
                         EtatTraitement = EnumEtatTraitement.EnAttente;
                         if (!MyApplication.IsLigneDeCommande)
@@ -796,7 +796,7 @@ namespace IxbeRix.RUI.VueModele
         {
             try
             {
-                EtatProgressionETL = EnumEtatProgression.ETLEnPause;
+                EtatProgressionETL = EnumEtatProgression.EnPause;
                 EtatTraitement = EnumEtatTraitement.EnPause;
                 _serviceEtl.PauseETL(_idEtl);
             }
@@ -856,7 +856,7 @@ namespace IxbeRix.RUI.VueModele
         /// </summary>
         public async Task AnnulerETL()
         {
-            EtatProgressionETL = EnumEtatProgression.ETLAnnule;
+            EtatProgressionETL = EnumEtatProgression.Annule;
             _idEtlAnnule = _idEtl;
             EtatTraitement = EnumEtatTraitement.PasLanced;
             await _serviceEtl.AnnulerETL(_idEtl);
@@ -1058,13 +1058,13 @@ namespace IxbeRix.RUI.VueModele
                     var etatTraitement = EnumEtatTraitement.EnCours;
                     switch (etat)
                     {
-                        case EnumEtatProgression.ETLAnnule:
+                        case EnumEtatProgression.Annule:
                             etatTraitement = EnumEtatTraitement.PasLanced;
                             break;
-                        case EnumEtatProgression.ETLEnPause:
+                        case EnumEtatProgression.EnPause:
                             etatTraitement = EnumEtatTraitement.EnPause;
                             break;
-                        case EnumEtatProgression.ETLEnAttente:
+                        case EnumEtatProgression.EnAttente:
                             etatTraitement = EnumEtatTraitement.EnAttente;
                             break;
                     }
@@ -1086,13 +1086,13 @@ namespace IxbeRix.RUI.VueModele
 
                     // Pause and resume also drive the global stopwatch and the model's own
                     // stopwatch, so elapsed times exclude paused spans.
-                    if (etat == EnumEtatProgression.ETLEnPause)
+                    if (etat == EnumEtatProgression.EnPause)
                     {
                         TempsEcoule.Pause();
                         m.Duree.Pause();
                     }
 
-                    if (etat == EnumEtatProgression.ETLEnCours)
+                    if (etat == EnumEtatProgression.EnCours)
                     {
                         TempsEcoule.UnPause();
                         m.Duree.UnPause();
@@ -1100,7 +1100,7 @@ namespace IxbeRix.RUI.VueModele
 
                     // A loaded state arriving here runs the same end-of-model handling as the
                     // dedicated callback, including persistence.
-                    if (etat == EnumEtatProgression.ModeleCharge)
+                    if (etat == EnumEtatProgression.Termine)
                         CallBack_ModeleTermined(idETL, programId, idModele, etat, string.Empty, jeton);
 
                     return;
@@ -1167,11 +1167,11 @@ namespace IxbeRix.RUI.VueModele
                     if (_programmeEtl != null)
                     {
                         _programmeEtl.DateDerniereExecution = DateTime.Now;
-                        _programmeEtl.Etat = EnumEtatProgression.ETLEnCours;
+                        _programmeEtl.Etat = EnumEtatProgression.EnCours;
                     }
 
-                    EtatProgressionETL = EnumEtatProgression.ETLEnCours;
-                    OnProgression(Tuple.Create(EnumEtatProgression.ETLEnCours,
+                    EtatProgressionETL = EnumEtatProgression.EnCours;
+                    OnProgression(Tuple.Create(EnumEtatProgression.EnCours,
                         string.Format(MyTranslation.FW.Traduction.rs_ETL0EnCours, nomETL)));
                 }
                 else
@@ -1207,7 +1207,7 @@ namespace IxbeRix.RUI.VueModele
                         // The project is saved here only when no model reached the loaded state.
                         // Loaded models are persisted one by one in CallBack_ModeleTermined. The
                         // lock keeps this check from interleaving with that per-model save.
-                        if (ModelePourETLLancable.All(modele => modele.EtatProgression != EnumEtatProgression.ModeleCharge))
+                        if (ModelePourETLLancable.All(modele => modele.EtatProgression != EnumEtatProgression.Termine))
                             SauvegarderProjet();
                     }
 
@@ -1220,7 +1220,7 @@ namespace IxbeRix.RUI.VueModele
                             .EnregistrerETLExecution(_programmeEtl);
                     }
 
-                    OnProgression(Tuple.Create(EnumEtatProgression.ETLTermine, MyTranslation.FW.Traduction.rs_ETLTermined));
+                    OnProgression(Tuple.Create(EnumEtatProgression.Termine, MyTranslation.FW.Traduction.rs_ETLTermined));
                     // Unsubscribing happens before the id is reset. If it throws, the catch below
                     // leaves _idEtl set to the finished run.
                     _serviceEtl.Desabonner();
