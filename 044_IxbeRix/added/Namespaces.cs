@@ -7,3 +7,6 @@ namespace MyKernel.RUI.VueModele.References { }
 namespace MyData.BI.Persistance.MyRequest { }
 namespace MyData.BI.Persistance.Interface { }
 namespace IxbeRix.RUI.Vue { }
+namespace MyKernel.BI.Localisation { }
+namespace MyKernel.FW.Classe.MyLocale { }
+namespace MyKernel.FW.MyTranslation { }

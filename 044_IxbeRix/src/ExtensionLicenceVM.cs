@@ -14,7 +14,7 @@ using System.Collections.Generic;
 /// Licence is invalid when the base check fails or when at least one model sits under an inactive
 /// extension.
 /// </summary>
-sealed class ExtensionLicenceVM : ItemExtensionVM
+sealed partial class ExtensionLicenceVM : ItemExtensionVM
 {
     private readonly IxbeRix.RUI.VueModele.Interface.ModeleExecutionETLVM _vm;
     private readonly List<global::MyKernel.BI.BI.Classe.Modele> _modelesExtensionNonActive;

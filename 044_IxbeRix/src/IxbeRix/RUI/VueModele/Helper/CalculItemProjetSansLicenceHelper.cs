@@ -47,7 +47,7 @@ namespace IxbeRix.RUI.VueModele.Helper
                     // Models used by the project but not present in modelesVM are left unmarked.
                     ModeleExecutionETLVM  modeleEnfantVM = modelesVM.FirstOrDefault(x => x.ObjetBinded == modeleEnfant);
                     if (modeleEnfantVM == null || modeleEnfantVM.ItemExtensionVM.IsLicenceCommercialeInvalide) continue;
-                    ((ItemExtensionModeleVM)modeleEnfantVM.ItemExtensionVM).SetLicenceCommercialeInvalide(modeleVM.ObjetBinded);
+                    ((ExtensionLicenceVM)modeleEnfantVM.ItemExtensionVM).SetLicenceCommercialeInvalide(modeleVM.ObjetBinded);
                     modelesAExaminer.Add(modeleEnfantVM);
                 }
 

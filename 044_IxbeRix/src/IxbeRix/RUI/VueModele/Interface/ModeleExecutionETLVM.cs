@@ -41,7 +41,7 @@ namespace IxbeRix.RUI.VueModele.Interface
         {
             _PersistanceMySystemClientLecture = persistanceMySystemClientLecture;
             _EditionProduit = editionProduit;
-            _ItemExtensionVM = new ItemExtensionModeleVM(ObjetBinded.InfoExtension, this);
+            _ItemExtensionVM = new ExtensionLicenceVM(ObjetBinded.InfoExtension, this);
             // The licence warnings are copied once, so warnings added to the extension later are
             // not shown here.
             MyCore.FW.Helper.EnumerableHelper.AddRange(Avertissements, ItemExtensionVM.Avertissements);
