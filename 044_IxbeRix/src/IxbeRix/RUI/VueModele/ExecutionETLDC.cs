@@ -46,6 +46,7 @@ using MyKernel.RUI.Interface;
 using MyKernel.RUI.VueModele;
 using MyPersistance.FW.Persistance.Classe;
 using MyTranslation.FW;
+using Arbre = ModelTreeBuilder;
 
 namespace IxbeRix.RUI.VueModele
 {
@@ -370,7 +371,7 @@ namespace IxbeRix.RUI.VueModele
         {
             get
             {
-                return EtatTraitement == EnumEtatTraitement.EnExecution;
+                return EtatTraitement == EnumEtatTraitement.EnCours;
             }
         }
 
@@ -383,7 +384,7 @@ namespace IxbeRix.RUI.VueModele
             {
                 // Reports the last launchable model not cancelled. The counter example "Modèle
                 // 3/5" means 3 of 5 launchable models reached the loaded state.
-                ModeleETLVM modeleEnCours = this.ModelePourETLLancable.LastOrDefault(modele => modele.EtatProgression != EnumEtatProgression.ETLAnnule);
+                ModeleETLVM modeleEnCours = this.ModelePourETLLancable.LastOrDefault(modele => modele.EtatProgression != EnumEtatProgression.Annule);
                 if (modeleEnCours == null)
                     return string.Empty;
 
@@ -398,7 +399,7 @@ namespace IxbeRix.RUI.VueModele
         {
             get
             {
-                return ModelePourETLLancable.Count(modele => modele.EtatProgression == EnumEtatProgression.ModeleCharge);
+                return ModelePourETLLancable.Count(modele => modele.EtatProgression == EnumEtatProgression.Termine);
             }
         }
 
@@ -674,7 +675,7 @@ namespace IxbeRix.RUI.VueModele
         {
             var isEnAttente = EtatTraitement == EnumEtatTraitement.EnAttente;
 
-            if (EtatTraitement == EnumEtatTraitement.EnExecution)
+            if (EtatTraitement == EnumEtatTraitement.EnCours)
                 PauseExecute();
             else
                 LancerExecute(isEnAttente);
@@ -711,8 +712,8 @@ namespace IxbeRix.RUI.VueModele
 
                 if (EtatTraitement == EnumEtatTraitement.EnPause)
                 {
-                    EtatTraitement = isReprendreEnAttente ? EnumEtatTraitement.EnAttente : EnumEtatTraitement.EnExecution;
-                    EtatProgressionETL = isReprendreEnAttente ? EnumEtatProgression.ETLEnAttente : EnumEtatProgression.ETLEnCours;
+                    EtatTraitement = isReprendreEnAttente ? EnumEtatTraitement.EnAttente : EnumEtatTraitement.EnCours;
+                    EtatProgressionETL = isReprendreEnAttente ? EnumEtatProgression.EnAttente : EnumEtatProgression.EnCours;
                     _serviceEtl.ReprendreETL(_idEtl);
                 }
                 else
@@ -762,7 +763,7 @@ namespace IxbeRix.RUI.VueModele
                         FileAttente.AddRange(jetonsEnAttente.Select(jetonEnAttente => new JetonFileAttenteVM(jetonEnAttente)));
 
                         foreach (var modele in ModelePourETLLancable)
-                            modele.EtatProgression = EnumEtatProgression.ETLEnAttente;
+                            modele.EtatProgression = EnumEtatProgression.EnAttente;
 
                         EtatTraitement = EnumEtatTraitement.EnAttente;
                         if (!MyApplication.IsLigneDeCommande)
@@ -795,7 +796,7 @@ namespace IxbeRix.RUI.VueModele
         {
             try
             {
-                EtatProgressionETL = EnumEtatProgression.ETLEnPause;
+                EtatProgressionETL = EnumEtatProgression.EnPause;
                 EtatTraitement = EnumEtatTraitement.EnPause;
                 _serviceEtl.PauseETL(_idEtl);
             }
@@ -855,9 +856,9 @@ namespace IxbeRix.RUI.VueModele
         /// </summary>
         public async Task AnnulerETL()
         {
-            EtatProgressionETL = EnumEtatProgression.ETLAnnule;
+            EtatProgressionETL = EnumEtatProgression.Annule;
             _idEtlAnnule = _idEtl;
-            EtatTraitement = EnumEtatTraitement.Aucune;
+            EtatTraitement = EnumEtatTraitement.PasLanced;
             await _serviceEtl.AnnulerETL(_idEtl);
         }
 
@@ -1054,16 +1055,16 @@ namespace IxbeRix.RUI.VueModele
                 // Progress states map to queue states; any state not listed counts as running.
                 if (_idEtl != idETL && StringHelper.IsStringNullOrEmpty(idModele))
                 {
-                    var etatTraitement = EnumEtatTraitement.EnExecution;
+                    var etatTraitement = EnumEtatTraitement.EnCours;
                     switch (etat)
                     {
-                        case EnumEtatProgression.ETLAnnule:
-                            etatTraitement = EnumEtatTraitement.Aucune;
+                        case EnumEtatProgression.Annule:
+                            etatTraitement = EnumEtatTraitement.PasLanced;
                             break;
-                        case EnumEtatProgression.ETLEnPause:
+                        case EnumEtatProgression.EnPause:
                             etatTraitement = EnumEtatTraitement.EnPause;
                             break;
-                        case EnumEtatProgression.ETLEnAttente:
+                        case EnumEtatProgression.EnAttente:
                             etatTraitement = EnumEtatTraitement.EnAttente;
                             break;
                     }
@@ -1085,13 +1086,13 @@ namespace IxbeRix.RUI.VueModele
 
                     // Pause and resume also drive the global stopwatch and the model's own
                     // stopwatch, so elapsed times exclude paused spans.
-                    if (etat == EnumEtatProgression.ETLEnPause)
+                    if (etat == EnumEtatProgression.EnPause)
                     {
                         TempsEcoule.Pause();
                         m.Duree.Pause();
                     }
 
-                    if (etat == EnumEtatProgression.ETLEnCours)
+                    if (etat == EnumEtatProgression.EnCours)
                     {
                         TempsEcoule.UnPause();
                         m.Duree.UnPause();
@@ -1099,7 +1100,7 @@ namespace IxbeRix.RUI.VueModele
 
                     // A loaded state arriving here runs the same end-of-model handling as the
                     // dedicated callback, including persistence.
-                    if (etat == EnumEtatProgression.ModeleCharge)
+                    if (etat == EnumEtatProgression.Termine)
                         CallBack_ModeleTermined(idETL, programId, idModele, etat, string.Empty, jeton);
 
                     return;
@@ -1162,19 +1163,19 @@ namespace IxbeRix.RUI.VueModele
                 {
                     TempsEcoule.Reset();
                     TempsEcoule.Start();
-                    EtatTraitement = EnumEtatTraitement.EnExecution;
+                    EtatTraitement = EnumEtatTraitement.EnCours;
                     if (_programmeEtl != null)
                     {
                         _programmeEtl.DateDerniereExecution = DateTime.Now;
-                        _programmeEtl.Etat = EnumEtatProgression.ETLEnCours;
+                        _programmeEtl.Etat = EnumEtatProgression.EnCours;
                     }
 
-                    EtatProgressionETL = EnumEtatProgression.ETLEnCours;
-                    OnProgression(Tuple.Create(EnumEtatProgression.ETLEnCours,
+                    EtatProgressionETL = EnumEtatProgression.EnCours;
+                    OnProgression(Tuple.Create(EnumEtatProgression.EnCours,
                         string.Format(MyTranslation.FW.Traduction.rs_ETL0EnCours, nomETL)));
                 }
                 else
-                    MettreAJourFileAttente(jeton, EnumEtatTraitement.EnExecution);
+                    MettreAJourFileAttente(jeton, EnumEtatTraitement.EnCours);
             }
             catch (Exception e)
             {
@@ -1206,12 +1207,12 @@ namespace IxbeRix.RUI.VueModele
                         // The project is saved here only when no model reached the loaded state.
                         // Loaded models are persisted one by one in CallBack_ModeleTermined. The
                         // lock keeps this check from interleaving with that per-model save.
-                        if (ModelePourETLLancable.All(modele => modele.EtatProgression != EnumEtatProgression.ModeleCharge))
+                        if (ModelePourETLLancable.All(modele => modele.EtatProgression != EnumEtatProgression.Termine))
                             SauvegarderProjet();
                     }
 
                     TempsEcoule.Stop();
-                    EtatTraitement = EnumEtatTraitement.Aucune;
+                    EtatTraitement = EnumEtatTraitement.PasLanced;
                     if (_programmeEtl != null)
                     {
                         _programmeEtl.Etat = etatProgressionEtl;
@@ -1219,7 +1220,7 @@ namespace IxbeRix.RUI.VueModele
                             .EnregistrerETLExecution(_programmeEtl);
                     }
 
-                    OnProgression(Tuple.Create(EnumEtatProgression.ETLTermine, MyTranslation.FW.Traduction.rs_ETLTermined));
+                    OnProgression(Tuple.Create(EnumEtatProgression.Termine, MyTranslation.FW.Traduction.rs_ETLTermined));
                     // Unsubscribing happens before the id is reset. If it throws, the catch below
                     // leaves _idEtl set to the finished run.
                     _serviceEtl.Desabonner();
@@ -1227,7 +1228,7 @@ namespace IxbeRix.RUI.VueModele
                     _idEtl = -1;
                 }
                 else
-                    MettreAJourFileAttente(jeton, EnumEtatTraitement.Aucune);
+                    MettreAJourFileAttente(jeton, EnumEtatTraitement.PasLanced);
             }
             catch (Exception e)
             {

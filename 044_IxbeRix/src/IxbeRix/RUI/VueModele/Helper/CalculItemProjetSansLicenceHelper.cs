@@ -40,14 +40,14 @@ namespace IxbeRix.RUI.VueModele.Helper
             {
                 ModeleExecutionETLVM  modeleVM = modelesAExaminer.Last();
 
-                IEnumerable<Modele> enfant = projet.GetModelesUtlisant(modeleVM.ObjetBinded);
+                IEnumerable<Modele> enfant = (projet as IProjet<Modele>)?.GetModelesUtlisant(modeleVM.ObjetBinded) ?? Enumerable.Empty<Modele>();
 
                 foreach (Modele modeleEnfant in enfant)
                 {
                     // Models used by the project but not present in modelesVM are left unmarked.
                     ModeleExecutionETLVM  modeleEnfantVM = modelesVM.FirstOrDefault(x => x.ObjetBinded == modeleEnfant);
                     if (modeleEnfantVM == null || modeleEnfantVM.ItemExtensionVM.IsLicenceCommercialeInvalide) continue;
-                    ((ItemExtensionModeleVM)modeleEnfantVM.ItemExtensionVM).SetLicenceCommercialeInvalide(modeleVM.ObjetBinded);
+                    ((ExtensionLicenceVM)modeleEnfantVM.ItemExtensionVM).SetLicenceCommercialeInvalide(modeleVM.ObjetBinded);
                     modelesAExaminer.Add(modeleEnfantVM);
                 }
 
