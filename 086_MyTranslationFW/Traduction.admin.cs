@@ -6,5 +6,11 @@ namespace MyTranslation.FW
     public static partial class Traduction
     {
         public static string rs_PosteActuel => GetRessource("rs_PosteActuel", ResourceStrings.Cult());
+
+        public static string rs_VVArreterProgrammationX => GetRessource("rs_VVArreterProgrammationX", ResourceStrings.Cult());
+
+        public static string rs_VVArreterReportX => GetRessource("rs_VVArreterReportX", ResourceStrings.Cult());
+
+        public static string rs_VVArreterDiffusionX => GetRessource("rs_VVArreterDiffusionX", ResourceStrings.Cult());
     }
 }

@@ -158,10 +158,10 @@ internal sealed class ImportCsvViewModel<T0, T1, T2> : ImportViewModel
     {
         // Ticking the option to update existing entities switches the import mode from Import to
         // Largage; only the licence and project-user imports receive this mode.
-        EnumTypeImport type = EnumTypeImport.Import;
+        EnumTypeImport type = EnumTypeImport.Ajout;
         if (IsMettreAJourEntitesExistantes)
         {
-            type = EnumTypeImport.Largage;
+            type = EnumTypeImport.AjoutEtMAJ;
         }
 
         // Each structure type maps to its own import class; the result is later cast to

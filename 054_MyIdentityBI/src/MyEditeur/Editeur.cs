@@ -153,6 +153,10 @@ public static class Editeur
                 nomProduit = nomProduit + " " + GammeCourt;
                 break;
             case EnumGamme.Aucun:
+            case EnumGamme.IndependantOuServeur:
+                break;
+            case EnumGamme.NomEditeur:
+                nomProduit = nomProduit + " " + Company;
                 break;
             default:
                 // An EnumGamme value added later must get a case here or it throws.

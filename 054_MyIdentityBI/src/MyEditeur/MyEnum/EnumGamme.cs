@@ -27,6 +27,9 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         Editeur,
         Standard,
         // named by 057's Authentification for the product name it shows
-        Affiche
+        Affiche,
+        // named by the Administrator's running-job tasks (028) for the token they cancel with
+        IndependantOuServeur,
+        NomEditeur
     }
 }
