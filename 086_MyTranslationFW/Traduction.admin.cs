@@ -11,6 +11,8 @@ namespace MyTranslation.FW
 
         public static string rs_VVArreterReportX => GetRessource("rs_VVArreterReportX", ResourceStrings.Cult());
 
+        public static string rs_MyEveryone => GetRessource("rs_MyEveryone", ResourceStrings.Cult());
+
         public static string rs_VVArreterDiffusionX => GetRessource("rs_VVArreterDiffusionX", ResourceStrings.Cult());
     }
 }

@@ -25,5 +25,7 @@ namespace MyResource.BI
         public static string PremiumAD => nameof(PremiumAD);
         public static string ValeurTrue => bool.TrueString;
         public static string ValeurFalse => bool.FalseString;
+        public static string DelimiteurValeur => "\"";
+        public static string SeparateurValeur => ";";
     }
 }

@@ -227,7 +227,7 @@ internal sealed class ImportCsvViewModel<T0, T1, T2> : ImportViewModel
             if (!retour.IsOperationReussie)
             {
                 // Only the failed entries are copied, so successes never count as errors.
-                retourBrutCsv.AddRange(retour.Where(x => !x.IsOperationReussie));
+                retourBrutCsv.AddRange(retour.Erreurs.Where(x => !x.IsOperationReussie));
             }
         }
         catch (Exception ex)
@@ -305,7 +305,7 @@ internal sealed class ImportCsvViewModel<T0, T1, T2> : ImportViewModel
 
                             // The loop stops at the first mismatched header, so at most one header
                             // error is reported.
-                            if (retour.Any())
+                            if (retour.Erreurs.Any())
                             {
                                 break;
                             }

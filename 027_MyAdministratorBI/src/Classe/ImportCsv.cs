@@ -95,7 +95,6 @@ namespace MyAdministrator.BI.Classe
         }
     }
 
-#if PERSISTANCE_PROJET_CLIENT // the project-side import takes StructureAttributGroupeProjet, out of the build
     /// <summary>
     /// Imports attribute values for user groups in a project. Groups not yet in the project are
     /// created, and all users are saved at the end.
@@ -255,5 +254,4 @@ namespace MyAdministrator.BI.Classe
             return retour.Build();
         }
     }
-#endif
 }

@@ -32,7 +32,7 @@ namespace MyAdministrator.BI.Classe
             List<Utilisateur> utilisateurs = new List<Utilisateur>();
             foreach (var element in _ElementsImporteds)
             {
-                var utilisateur = _ProjetGestionUtilisateurs.Utilisateurs.First(s => s.Login == element.Login);
+                var utilisateur = _ProjetGestionUtilisateurs.Utilisateurs.First(s => s.Login == element.GetCle());
                 utilisateurs.Add(utilisateur);
 
                 foreach (var attribut in element.GetValeursAttributs())
@@ -79,7 +79,7 @@ namespace MyAdministrator.BI.Classe
 
             if (!string.IsNullOrEmpty(login) || !string.IsNullOrEmpty(email))
             {
-                if (NameScope.GetUtilisateurByLoginOrEmail(_ProjetGestionUtilisateurs.Utilisateurs, login, email) is null)
+                if (NameScope.GetUtilisateurBy(_ProjetGestionUtilisateurs.Utilisateurs, login, email) is null)
                 {
                     var separator = " ";
                     var aLoginExtended = string.Empty;

@@ -14,6 +14,7 @@ namespace MyKernel.BI.BI.Classe
         private const string CleNomSysteme = "SystemName";
         private const string CleNom = "Name";
         private const string CleInfoExtension = "InfoExtension";
+        private const string CleType = "Type";
 
         public Attribut()
         {
@@ -29,6 +30,8 @@ namespace MyKernel.BI.BI.Classe
 
         public string Nom { get; set; }
 
+        public MyKernel.BI.BI.MyEnum.EnumChamp Type { get; set; }
+
         public InfoExtension InfoExtension { get; } = new InfoExtension();
 
         public bool Equals(Attribut other) => other != null && string.Equals(NomSysteme, other.NomSysteme, StringComparison.Ordinal);
@@ -41,6 +44,7 @@ namespace MyKernel.BI.BI.Classe
         {
             NomSysteme = groupe.GetProprieteAndRemove(CleNomSysteme, null, string.Empty);
             Nom = groupe.GetProprieteAndRemove(CleNom, null, NomSysteme);
+            Type = groupe.GetProprieteAndRemove(CleType, null, MyKernel.BI.BI.MyEnum.EnumChamp.Texte);
             return groupe.ChargerIEnregistrable(isChargerDepuisGray, args, InfoExtension, CleInfoExtension);
         }
 
@@ -48,6 +52,7 @@ namespace MyKernel.BI.BI.Classe
         {
             groupe.AjouterValeur(NomSysteme, CleNomSysteme);
             groupe.AjouterValeur(Nom, CleNom);
+            groupe.AjouterValeur(Type, CleType);
             groupe.AjouterIEnregistrable(args, InfoExtension, false, CleInfoExtension);
         }
     }

@@ -49,6 +49,8 @@ namespace MyKernel.BI.BI.Classe
 
         public List<Drive> Drives { get; } = new List<Drive>();
 
+        public List<Attribut> Attributs { get; } = new List<Attribut>();
+
         public List<Programmation> Programmations { get; } = new List<Programmation>();
 
         public List<DossierPublied> DossierPublies { get; } = new List<DossierPublied>();

@@ -11,6 +11,8 @@ namespace MyKernel.BI.BI.MyEnum
         Date,
         Heure,
         DateHeure,
-        Booleen
+        Booleen,
+        // the type of the user attributes that 027's CSV attribute files carry as columns
+        UNIQUEID
     }
 }
