@@ -380,7 +380,7 @@ namespace MyAdministrator.RUI.VueModele
 
 		protected override void PreviewEtatVisualisationChanged(EnumEtatVisualisationGeneral value)
 		{
-			if (value == EnumEtatVisualisationGeneral.Accueil)
+			if (value == EnumEtatVisualisationGeneral.VueAccueilSelectionProvider)
 			{
 				SelectedProjet = null;
 			}
