@@ -14,7 +14,6 @@ namespace MyServer.Service
             return ServerConnectionChecker.IsSet(ServiceProjetsServeur.Singleton.AdresseServeurAPI);
         }
 
-#if HORS_BUILD
         public static async Task<RetourAvecErreur> ViderCacheProjetAsync(string projectName)
         {
             return await ServerConnectionChecker.ActualiserDonneesAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI, ServiceProjetsServeur.Singleton.AdresseServeurAuthentification, projectName);
@@ -29,8 +28,6 @@ namespace MyServer.Service
         {
             return await ServerConnectionChecker.SupprimerCacheDashboardAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI, ServiceProjetsServeur.Singleton.AdresseServeurAuthentification, projectName, dashboardId);
         }
-
-#endif
 
         public static async Task<RetourAvecErreur> TesterServeurCenter()
         {
@@ -68,11 +65,9 @@ namespace MyServer.Service
             }
         }
 
-#if HORS_BUILD
         public static async Task<RetourAvecErreur> ViderCacheLicencesAsync()
         {
             return await ServerConnectionChecker.ViderCacheServeurAuthAsync(ServiceProjetsServeur.Singleton.AdresseServeurAuthentification);
         }
-#endif
     }
 }

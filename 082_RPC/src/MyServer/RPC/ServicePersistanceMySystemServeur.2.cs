@@ -61,7 +61,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerConnexion(EnregistrerConnexionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -71,7 +70,7 @@ namespace MyServer.RPC
                 ItemPersistantBinaire connexion = ConverterKernelHelper.ToItemPersistantBinaire(request.Connexion);
                 GroupePersistantBinaire nouveauxDroits = ConverterKernelHelper.ToGroupePersistantBinaire(request.NouveauxDroits);
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerConnexion(connexion, nouveauxDroits, ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem), jeton);
-                if (ServiceProjetsServeur.Singleton.IsJournalActiviteActif) ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.EnregistrerConnexion, jeton, connexion.NomDossier + connexion.NomItem);
+                if (ServiceProjetsServeur.Singleton.IsJournalActiviteActif) ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.EnregistrementConnexion, jeton, connexion.NomDossier + connexion.NomItem);
                 SessionRegistry3.EnregistrerPermission(connexion.IdentifiantItem, connexion.NomItem, nouveauxDroits, jeton, connexion);
 
                 DispatcherCenterAPIHelper.ViderCacheProjetAsync(jeton.NomProjet);
@@ -85,9 +84,7 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerModele(EnregistrerModeleRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -97,7 +94,7 @@ namespace MyServer.RPC
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 EnumTypeStockageFichier typeStockageFichier = ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem);
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerModele(modele, GroupePersistantBinaire.Empty, request.NumeroHeritageFichier, typeStockageFichier, jeton, false);
-                if (ServiceProjetsServeur.Singleton.IsJournalActiviteActif) ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.EnregistrerModele, jeton, modele.NomDossier + modele.NomItem);
+                if (ServiceProjetsServeur.Singleton.IsJournalActiviteActif) ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.EnregistrementModele, jeton, modele.NomDossier + modele.NomItem);
 
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.DroitsPourCallBackEnregistrerItem);
                     
@@ -117,7 +114,6 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
 #if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerInfoETLModele(EnregistrerInfoETLModeleRequest request, Grpc.Core.ServerCallContext context)
@@ -201,7 +197,6 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerDossier(EnregistrerDossierRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -213,7 +208,7 @@ namespace MyServer.RPC
                 EnumTypeStockageFichier typeStockageFichier = ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem);
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerDossier(dossier, nouveauxDroits, typeStockageFichier, jeton);
                 if(retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
-                if (ServiceProjetsServeur.Singleton.IsJournalActiviteActif) ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.EnregistrerDossier, jeton, dossier.NomDossier + dossier.NomItem);
+                if (ServiceProjetsServeur.Singleton.IsJournalActiviteActif) ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.EnregistrementDossier, jeton, dossier.NomDossier + dossier.NomItem);
                 SessionRegistry3.EnregistrerPermission(dossier.IdentifiantItem, dossier.NomItem, nouveauxDroits, jeton, dossier);
 
                 return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
@@ -225,9 +220,7 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerDiffusion(EnregistrerDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -249,7 +242,6 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
         public override Task<RetourAvecErreurProto> EnregistrerInfoExpeditionDiffusion(EnregistrerInfoExpeditionDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
@@ -292,7 +284,6 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerDiffusion(RenommerDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -313,9 +304,7 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerModele(SupprimerModeleRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -335,9 +324,7 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerDossier(SupprimerDossierRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -357,9 +344,7 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerConnexion(SupprimerConnexionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -379,9 +364,7 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerDiffusion(SupprimerDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -403,6 +386,5 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
     }
 }

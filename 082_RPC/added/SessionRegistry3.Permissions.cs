@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using System.Linq;
+using MyIdentity.Service.Converters;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.RPC.Client.Converters;
+using MyPersistance.FW.Persistance.Classe;
+using TelbeZa.RPC;
+using Jeton = MyKernel.BI.Classe.Jeton;
+
+/// <summary>
+/// Tells the other sessions of a project, through their callback streams, that an item of it was saved, renamed or
+/// deleted, with the rights that the item now carries.
+/// </summary>
+internal static partial class SessionRegistry3
+{
+    internal static void EnregistrerPermission(string idItem, string nomItem, GroupePersistantBinaire nouveauxDroits, Jeton jeton, ItemPersistantBinaire item,
+        EnumContexteEnregistrement contexte = EnumContexteEnregistrement.EnregistrementData)
+    {
+        Notifier(jeton, new CallBackResponsePersistanceMySystem
+        {
+            EnregistrerItem = new CallBack_EnregistrerItemProto { IdItem = idItem, NouveauxDroits = nouveauxDroits.ToProto(), JetonModificateur = jeton.ToProto(), ContexteEnregistrement = contexte.ToProto() }
+        });
+    }
+
+    internal static void EnregistrerPermissionDiffusion(string nomDiffusion, string idDiffusion, Jeton jeton, GroupePersistantBinaire groupe, string nomDossier) =>
+        Notifier(jeton, new CallBackResponsePersistanceMySystem { EnregistrerDiffusion = new CallBack_DiffusionProto { IdDiffusion = idDiffusion, JetonModificateur = jeton.ToProto() } });
+
+    internal static void ModifierLibelle(string identifiant, string nouveauNom, Jeton jeton) =>
+        Notifier(jeton, new CallBackResponsePersistanceMySystem { RenommerDiffusion = new CallBack_RenommerDiffusionProto { IdDiffusion = identifiant, Nom = nouveauNom } });
+
+    internal static void SupprimerAssociation(EnumItemProjetType type, string identifiant, string idParent, Jeton jeton)
+    {
+        Notifier(jeton, new CallBackResponsePersistanceMySystem
+        {
+            SupprimerItemProjet = new CallBack_ItemProjetProto
+            {
+                Conteneur = new ConteneurCollaboratifProto
+                {
+                    ItemProjetType = (EnumItemProjetTypeProto)(int)type,
+                    Base = new BaseProto { Identifiant = identifiant ?? string.Empty, IdentifiantParent = idParent ?? string.Empty, JetonModificateur = jeton.ToProto() }
+                }
+            }
+        });
+    }
+
+    internal static void SupprimerPermissionDepuisDescendant(string identifiant, bool isDossier, Jeton jeton) =>
+        Notifier(jeton, new CallBackResponsePersistanceMySystem
+        {
+            SupprimerDiffusion = new CallBack_ConteneurDiffusionProto
+            {
+                Conteneur = new ConteneurCollaboratifDataContractMessengerProto { IsDossier = isDossier, Base = new BaseProto { Identifiant = identifiant ?? string.Empty, JetonModificateur = jeton.ToProto() } }
+            }
+        });
+
+    /// <summary>
+    /// Every open session of the modifier's project but the modifier's own.
+    /// </summary>
+    private static void Notifier(Jeton jeton, CallBackResponsePersistanceMySystem reponse)
+    {
+        List<CallBackPersistanceHandler> handlers;
+        lock (verrouSessions)
+            handlers = sessions.Values.Where(x => x.CallBack != null && x.GetJeton()?.NomProjet == jeton?.NomProjet && !EstMemeSession(x.GetJeton(), jeton)).ToList();
+        handlers.ForEach(x => x.WriteCallback(reponse));
+    }
+}
