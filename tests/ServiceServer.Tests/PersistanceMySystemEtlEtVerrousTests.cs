@@ -62,7 +62,7 @@ public class PersistanceMySystemEtlEtVerrousTests
     }
 
     [Fact]
-    public void Un_programme_ETL_enregistre_par_la_session_s_ecrit_dans_le_dossier_d_execution_du_projet()
+    public void Un_programme_ETL_enregistre_par_la_session_s_ecrit_dans_le_dossier_d_execution_du_projet_et_se_relit_avec_son_nom()
     {
         using var factory = ServeurDeTest.Creer();
         var configuration = ServirProjet(factory, "ProjetETLPersiste");
@@ -76,5 +76,11 @@ public class PersistanceMySystemEtlEtVerrousTests
         Assert.True(enregistre.IsOperationReussie, enregistre.MessageErreur + enregistre.DetailErreur);
 
         Assert.Single(Directory.EnumerateFiles(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetETLPersiste"), "Chargement*", SearchOption.AllDirectories));
+        string nom = Assert.Single(client.RecupererNomsETLs(new Empty()).Retour);
+        var relu = client.ChargerETL(new ChargerETLRequest { NomETL = nom }).ToRetour();
+        Assert.True(relu.IsOperationReussie, relu.MessageErreur);
+        var charge = new ProgrammeEtl();
+        charge.Charger(relu.Retour.ToGroupePersistantDico(), MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable, false);
+        Assert.Equal("Chargement", charge.Nom);
     }
 }

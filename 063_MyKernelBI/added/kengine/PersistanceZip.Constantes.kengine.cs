@@ -116,7 +116,7 @@ namespace MyKernel.BI.Service.Persistance
         public const string ID_DATA_LIBELLE = nameof(ID_DATA_LIBELLE);
         public const string ID_DATA_NIVEAU_HERITAGE = nameof(ID_DATA_NIVEAU_HERITAGE);
         public const string ID_DATA_NOEUDS_DOSSIERS = nameof(ID_DATA_NOEUDS_DOSSIERS);
-        public const string ID_DATA_NOM = nameof(ID_DATA_NOM);
+        public const string ID_DATA_NOM = "Name"; // la clé sous laquelle les items lisent leur nom (Dossier, ProgrammeEtl)
         public const string ID_DATA_NUMERO_HERITAGE = nameof(ID_DATA_NUMERO_HERITAGE);
         public const string ID_DATA_OBSOLESCENCE = nameof(ID_DATA_OBSOLESCENCE);
         public const string ID_DATA_PROBA_LANGUE_1 = nameof(ID_DATA_PROBA_LANGUE_1);

@@ -247,7 +247,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RecupererNomsETLsResponse> RecupererNomsETLs(Empty empty, ServerCallContext context)
         {
             try
@@ -256,7 +255,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RecupererNomsETLsResponse
                 {
                     Retour = { retour.Retour },
-                    Erreur = retour.ToProto()
+                    Erreur = ((RetourAvecErreur)retour).ToProto()
                 });
             }
             catch (Exception ex)
@@ -265,7 +264,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RecupererNomsETLsResponse { Erreur = new RetourAvecErreur(ex).ToProto() });
             }
         }
-#endif
 
         public override Task<RetourAvecErreurProto> SupprimerETL(SupprimerETLRequest request, ServerCallContext context)
         {
