@@ -69,7 +69,7 @@ namespace MyCore.FW.Helper
         /// <summary>
         ///     Texte de l'objet, ou <paramref name="defaut"/> s'il est nul.
         /// </summary>
-        public static string ToSecureString(this object valeur, string defaut = null) => valeur?.ToString() ?? defaut;
+        public static string ToSecureString(this object valeur, string defaut = "") => valeur?.ToString() ?? defaut;
 
         public static string AjouterCrochet(this string texte) => "[" + texte + "]";
 

@@ -1,0 +1,108 @@
+using GalroVik.FW.Classe;
+using Microsoft.AspNetCore.Mvc.Testing;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyIdentity.Service.Converters;
+using MyIdentity.Service.Helper;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Persistance.Fabrique;
+using MyKernel.BI.Persistance.MyEnum;
+using MyKernel.BI.Service.Persistance;
+using MyKernel.RPC.Client;
+using MyPersistance.FW.Persistance.Classe;
+using MyServer.Service;
+using TelbeZa.RPC;
+using Xunit;
+
+namespace ServiceServer.Tests;
+
+/// <summary>
+/// A model saved through the project persistence's client (065) against ServiceServer: read back, announced to the
+/// project's other sessions, and refused to a session that the server never opened.
+/// </summary>
+[Collection(nameof(FabriqueGrpcChannel))]
+public class PersistanceMySystemClientTests
+{
+    private static string ServirProjet(WebApplicationFactory<Program> factory, string nom)
+    {
+        _ = factory.Server;
+        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, nom, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
+        var groupe = new GroupePersistantDico(new Projet(EnumProduit.Server) { Nom = nom }.Cle);
+        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+        ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
+        return nom;
+    }
+
+    private static string Ouvrir(WebApplicationFactory<Program> factory, string projet, string login)
+    {
+        var cle = CleSession.Creer().Cle;
+        var ouverture = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cle))
+            .InitialiserPersistanceMySystem(new InitialiserPersistanceMySystemRequest { Jeton = new Jeton(projet, login, EnumProduit.Data).ToProto() }).ToRetour();
+        Assert.True(ouverture.IsOperationReussie, ouverture.MessageErreur);
+        return cle;
+    }
+
+    private static ServicePersistanceMySystemGRPC Client(WebApplicationFactory<Program> factory, string cle)
+    {
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory, cle));
+        return new ServicePersistanceMySystemGRPC(new ConfigurationServeur("localhost"), new ServicePersistanceCallBackBouchon(false));
+    }
+
+    private static ItemPersistantBinaire Modele()
+    {
+        var groupe = new GroupePersistantDico("Modele");
+        groupe.AjouterValeur("Chiffre d'affaires", "Titre");
+        return new ItemPersistantBinaire("M1", "CA", "Commercial", null, groupe.ToGroupePersistantBinaire());
+    }
+
+    [Fact]
+    public async Task Un_modele_enregistre_par_le_client_se_relit_et_s_annonce_aux_autres_sessions_du_projet()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string projet = ServirProjet(factory, "ProjetModeleClient");
+        string cleAlice = Ouvrir(factory, projet, "alice");
+        string cleBob = Ouvrir(factory, projet, "bob");
+        using var fluxBob = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cleBob)).Abonner(new Empty());
+        await Task.Delay(300);
+        try
+        {
+            var alice = Client(factory, cleAlice);
+            var droits = new GroupePersistantDico("Droits");
+            droits.AjouterValeur("Lecture", "bob");
+
+            var enregistre = alice.EnregistrerModele(Modele(), droits.ToGroupePersistantBinaire(), 0, EnumTypeStockageFichier.XML, new Jeton(projet, "alice", EnumProduit.Data), false);
+            Assert.True(enregistre.IsOperationReussie, enregistre.MessageErreur + enregistre.DetailErreur);
+
+            var relu = alice.ChargerModele("Commercial", "CA", 0);
+            Assert.True(relu.IsOperationReussie, relu.MessageErreur);
+            Assert.Equal("Chiffre d'affaires", relu.Retour.ToGroupePersistantDico().GetPropriete("Titre"));
+
+            Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
+            var annonce = fluxBob.ResponseStream.Current.EnregistrerItem;
+            Assert.Equal("M1", annonce.IdItem);
+            Assert.Equal("alice", annonce.JetonModificateur.ToJeton().NomUtilisateur);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public void Un_modele_envoye_par_une_session_que_le_serveur_n_a_pas_ouverte_est_refuse_et_rien_n_est_ecrit()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string projet = ServirProjet(factory, "ProjetModeleRefuse");
+        try
+        {
+            var inconnu = Client(factory, CleSession.Creer().Cle);
+
+            Assert.False(inconnu.EnregistrerModele(Modele(), default, 0, EnumTypeStockageFichier.XML, new Jeton(projet, "eve", EnumProduit.Data), false).IsOperationReussie);
+            Assert.Empty(Directory.EnumerateFiles(Path.Combine(ServeurDeTest.DossierDonnees, projet), "CA*", SearchOption.AllDirectories));
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+}
