@@ -18,7 +18,7 @@ namespace ServiceServer.Tests;
 
 /// <summary>
 /// A model saved through the project persistence's client (065) against ServiceServer: read back, announced to the
-/// project's other sessions, and refused to a session that the server never opened.
+/// project's other sessions, and refused to a session that the server never opened; an attribute saved and listed.
 /// </summary>
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemClientTests
@@ -99,6 +99,28 @@ public class PersistanceMySystemClientTests
 
             Assert.False(inconnu.EnregistrerModele(Modele(), default, 0, EnumTypeStockageFichier.XML, new Jeton(projet, "eve", EnumProduit.Data), false).IsOperationReussie);
             Assert.Empty(Directory.EnumerateFiles(Path.Combine(ServeurDeTest.DossierDonnees, projet), "CA*", SearchOption.AllDirectories));
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public void Un_attribut_enregistre_par_le_client_figure_dans_les_attributs_du_projet()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string projet = ServirProjet(factory, "ProjetAttributClient");
+        try
+        {
+            var alice = Client(factory, Ouvrir(factory, projet, "alice"));
+            var attribut = new GroupePersistantDico("Attribut");
+            attribut.AjouterValeur("France", "Valeur");
+
+            Assert.True(alice.EnregistrerAttribut("Pays", attribut.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML, 0).IsOperationReussie);
+            var noms = alice.RecupererNomsAttributs();
+            Assert.True(noms.IsOperationReussie, noms.MessageErreur);
+            Assert.StartsWith("Pays", Assert.Single(noms.Retour));
         }
         finally
         {

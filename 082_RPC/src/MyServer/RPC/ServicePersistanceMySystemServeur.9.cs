@@ -327,13 +327,12 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RecupererNomsAttributsResponse> RecupererNomsAttributs(Empty request, ServerCallContext context)
         {
             try
             {
                 RetourAvecErreur<List<string>> retourAvecErreur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RecupererNomsAttributs();
-                return Task.FromResult(new RecupererNomsAttributsResponse() { Retour = { retourAvecErreur.Retour }, Erreur = retourAvecErreur.ToProto() });
+                return Task.FromResult(new RecupererNomsAttributsResponse() { Retour = { retourAvecErreur.Retour }, Erreur = ((RetourAvecErreur)retourAvecErreur).ToProto() });
             }
             catch (Exception ex)
             {
@@ -342,7 +341,6 @@ namespace MyServer.RPC
 
             }
         }
-#endif
 
         public override Task<RetourGroupePersistantBinaireProto> ChargerAttribut(ChargerAttributRequest request, ServerCallContext context)
         {
