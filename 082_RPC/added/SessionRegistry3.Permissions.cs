@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using GalroVik.FW.Classe;
 using MyIdentity.Service.Converters;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
@@ -10,7 +11,7 @@ using Jeton = MyKernel.BI.Classe.Jeton;
 
 /// <summary>
 /// Tells the other sessions of a project, through their callback streams, that an item of it was saved, renamed or
-/// deleted, with the rights that the item now carries.
+/// deleted, with the rights that the item now carries, and the project settings that a session changed.
 /// </summary>
 internal static partial class SessionRegistry3
 {
@@ -52,6 +53,33 @@ internal static partial class SessionRegistry3
                 Conteneur = new ConteneurCollaboratifDataContractMessengerProto { IsDossier = isDossier, Base = new BaseProto { Identifiant = identifiant ?? string.Empty, JetonModificateur = jeton.ToProto() } }
             }
         });
+
+    internal static void EnregistrerEmailErreurParDefaut(GroupePersistantBinaire groupe, CleSession cleSession) =>
+        NotifierDepuis(cleSession, new CallBackResponsePersistanceMySystem { EnregistrerEmailErreurParDefaut = new CallBack_GroupeProto { Groupe = groupe.ToProto() } });
+
+    internal static void EnregistrerIdentifiantConnexion(GroupePersistantBinaire groupe, CleSession cleSession) =>
+        NotifierDepuis(cleSession, new CallBackResponsePersistanceMySystem { EnregistrerProprietesIdentifiantConnexion = new CallBack_GroupeProto { Groupe = groupe.ToProto() } });
+
+    internal static void EnregistrerProprietesOneDrives(GroupePersistantBinaire proprietes, CleSession cleSession) =>
+        NotifierDepuis(cleSession, jeton => new CallBackResponsePersistanceMySystem { EnregistrerProprietesOneDrives = new CallBack_GroupeJetonProto { Groupe = proprietes.ToProto(), Jeton = jeton.ToProto() } });
+
+    internal static void EnregistrerProprietesCenter(string cheminCenter, CleSession cleSession) =>
+        NotifierDepuis(cleSession, new CallBackResponsePersistanceMySystem { EnregistrerProprietesCenter = new CallBack_EnregistrerProprietesCenterProto { CheminCenter = cheminCenter ?? string.Empty } });
+
+    internal static void NotifierSMTP(GroupePersistantBinaire groupe, Jeton jeton) =>
+        Notifier(jeton, new CallBackResponsePersistanceMySystem { NotifierServeurSMTP = new CallBack_GroupeProto { Groupe = groupe.ToProto() } });
+
+    private static void NotifierDepuis(CleSession cleSession, CallBackResponsePersistanceMySystem reponse) => NotifierDepuis(cleSession, _ => reponse);
+
+    /// <summary>
+    /// The project's other sessions, from the session that made the change.
+    /// </summary>
+    private static void NotifierDepuis(CleSession cleSession, System.Func<Jeton, CallBackResponsePersistanceMySystem> reponse)
+    {
+        Jeton jeton = GetCallBackHandler(cleSession)?.GetJeton();
+        if (jeton != null)
+            Notifier(jeton, reponse(jeton));
+    }
 
     /// <summary>
     /// Every open session of the modifier's project but the modifier's own.

@@ -182,7 +182,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerEmailErreurParDefaut(EnregistrerEmailErreurParDefautRequest request, ServerCallContext context)
         {
             try
@@ -200,7 +199,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         public override Task<RetourGroupePersistantBinaireProto> ChargerIdentifiantConnexion(Empty empty, ServerCallContext context)
         {
@@ -215,7 +213,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerIdentifiantConnexion(EnregistrerIdentifiantConnexionRequest request, ServerCallContext context)
         {
             try
@@ -233,7 +230,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         public override Task<RetourGroupePersistantBinaireProto> ChargerProprietesOneDrives(Empty empty, ServerCallContext context)
         {
@@ -248,7 +244,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerProprietesOneDrives(EnregistrerProprietesOneDrivesRequest request, ServerCallContext context)
         {
             try
@@ -267,7 +262,6 @@ namespace MyServer.RPC
             }
 
         }
-#endif
 
         public override Task<RetourGroupePersistantBinaireProto> ChargerTokensOAuth(Empty empty, ServerCallContext context)
         {
@@ -345,7 +339,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerProprietesCenter(EnregistrerProprietesCenterRequest request, ServerCallContext context)
         {
             try
@@ -362,7 +355,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         public override Task<RetourAvecErreurProto> RenommerModele(RenommerModeleRequest request, ServerCallContext context)
         {

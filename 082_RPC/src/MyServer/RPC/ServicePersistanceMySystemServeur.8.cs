@@ -63,7 +63,6 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
     }
 #endif
 
-#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de notifier le serveur SMTP d'envoyer le mail à destination d'un Groupe MyMessenger
     /// </summary>
@@ -83,7 +82,6 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
         }
     }
-#endif
     
      /// <summary>
     /// Méthode qui permet de verrouiller l'email si erreur MyMessenger
