@@ -117,7 +117,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EcrireLogExpeditionCSV(EcrireLogExpeditionCSVRequest request, ServerCallContext context)
         {
             try
@@ -127,7 +126,7 @@ namespace MyServer.RPC
                 LogExpeditionCSV log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
                 // The session is resolved from the key carried in this call's context, so the CSV
                 // is written by that client's own engine.
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogExpeditionCSV(log, request.IsAvecBOM).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogExpeditionCSV(log, request.IsAvecBOM).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -135,9 +134,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(esx).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EcrireLogExpeditionErrorCSV(EcrireLogExpeditionErrorCSVRequest request, ServerCallContext context)
         {
             try
@@ -145,7 +142,7 @@ namespace MyServer.RPC
                 // The same error-log type serves both expedition and ETL errors. PathSpecial
                 // selects the target path.
                 LogDetailErreur log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogExpeditionErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogExpeditionErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -153,15 +150,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(esx).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EcrireLogETLCSV(EcrireLogETLCSVRequest request, ServerCallContext context)
         {
             try
             {
                 LogETLCSV log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogETLCSV(log, request.IsAvecBOM).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogETLCSV(log, request.IsAvecBOM).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -169,9 +164,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(esx).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EcrireLogETLErrorCSV(EcrireLogETLErrorCSVRequest request, ServerCallContext context)
         {
             try
@@ -179,7 +172,7 @@ namespace MyServer.RPC
                 // The same error-log type serves both expedition and ETL errors. PathSpecial
                 // selects the target path.
                 LogDetailErreur log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().EcrireLogETLErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogETLErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -187,16 +180,14 @@ namespace MyServer.RPC
                 return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(esx).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> ViderJournal(ViderJournalRequest request, ServerCallContext context)
         {
             try
             {
                 // TypeLog picks which journal is cleared, and IsErreur picks the error journal
                 // rather than the normal one.
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().ViderJournal(request.TypeLog.ToEnum(), request.IsErreur, request.IsAvecBOM).ToProto());
+                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ViderJournal(request.TypeLog.ToEnum(), request.IsErreur, request.IsAvecBOM).ToProto());
             }
             catch (System.Exception esz)
             {
@@ -204,7 +195,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new MyException.FW.Classe.RetourAvecErreur(esz).ToProto());
             }
         }
-#endif
 
 #if DOUBLON
         /// <summary>
