@@ -18,7 +18,7 @@ namespace ServiceServer.Tests;
 
 /// <summary>
 /// A model saved through the project persistence's client (065) against ServiceServer: read back, announced to the
-/// project's other sessions, and refused to a session that the server never opened; an attribute saved and listed.
+/// project's other sessions, and refused to a session that the server never opened; an attribute saved and listed; an ETL launch logged and read back.
 /// </summary>
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemClientTests
@@ -121,6 +121,30 @@ public class PersistanceMySystemClientTests
             var noms = alice.RecupererNomsAttributs();
             Assert.True(noms.IsOperationReussie, noms.MessageErreur);
             Assert.StartsWith("Pays", Assert.Single(noms.Retour));
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public async Task Un_lancement_ETL_journalise_par_le_client_se_relit_dans_l_historique_du_projet()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string projet = ServirProjet(factory, "ProjetJournalClient");
+        try
+        {
+            var alice = Client(factory, Ouvrir(factory, projet, "alice"));
+            DateTime debut = new DateTime(2026, 12, 13, 9, 30, 0);
+            var log = new LogETLCSV(projet, "Clients", "Base", "Ajout", 12, 0, 0, 0, 0, 5, debut, debut.AddMinutes(2), TimeSpan.FromMinutes(2),
+                false, false, debut, "Data", "L1", "Lanceur", "P1", "Programme", "S1", "Planification", debut, "1.0");
+
+            Assert.True(alice.EcrireLogETLCSV(log, false).IsOperationReussie);
+            var historique = await alice.GetHistoriqueLancementsFromLogAsync(EnumTypeLog.ETL, null);
+
+            Assert.True(historique.IsOperationReussie, historique.MessageErreur);
+            Assert.Equal("Clients", Assert.Single(historique.Retour).NomObjet);
         }
         finally
         {

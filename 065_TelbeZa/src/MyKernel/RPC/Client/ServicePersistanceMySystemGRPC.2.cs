@@ -568,7 +568,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         var request = new GetHistoriqueLancementsFromLogRequest
         {
             TypeLog = typeLog.ToProto(),
-            IdFilter = idFilter
+            IdFilter = idFilter ?? string.Empty
         };
 
         // Appel du service
@@ -611,7 +611,7 @@ public sealed partial class ServicePersistanceMySystemGRPC : IPersistanceMySyste
         var request = new GetHistoriqueLancementsFromLogRequest
         {
             TypeLog = typeLog.ToProto(),
-            IdFilter = idFilter
+            IdFilter = idFilter ?? string.Empty
         };
 
         // Appel du service

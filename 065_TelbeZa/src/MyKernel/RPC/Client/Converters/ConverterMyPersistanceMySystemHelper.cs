@@ -411,7 +411,7 @@ namespace MyKernel.RPC.Client.Converters
             Date = objet.Date,
             StartTime = objet.StartTime,
             EndTime = objet.EndTime,
-            NomObjet = null,
+            NomObjet = objet.NomObjet,
             Type = objet.Type.ToProto(),
             ProgramId = objet.ProgramId,
             ProgramName = objet.ProgramName,
