@@ -21,7 +21,7 @@ namespace MyBuilder.BI.Tests
             var retour = structure.Charger(groupe, EnumEnregistrerArgs.Defaut, true);
 
             Assert.True(retour.IsOperationReussie);
-            Assert.Equal(StructureTableau.EnumTypeReport.RColor, structure.TypeReport);
+            Assert.Equal(MyBuilder.Engine.MyEnum.EnumTypeReport.RColor, structure.TypeReport);
             Assert.Equal(12, structure.NombreLigne);
             Assert.Equal(6, structure.DecalageLigne);
             Assert.Equal(1, structure.DecalageTitre);

@@ -20,7 +20,7 @@ namespace VelmeRex.BI.Tests
         private static ReportCenter Creer(EnumTypeReport type)
         {
             ReportCenter.InitialiserFabriqueCenter();
-            var report = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
+            var report = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, new MyBuilder.BI.Classe.ManagerProjetRemote(new List<MyKernel.BI.BI.Classe.Modele>(), null), string.Empty);
             report.TypeReport = type;
             return report;
         }

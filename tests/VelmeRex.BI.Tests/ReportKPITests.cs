@@ -22,7 +22,7 @@ namespace VelmeRex.BI.Tests
         private static ReportKPI Creer()
         {
             ReportCenter.InitialiserFabriqueReportCenterEtDerivees();
-            return FabriqueReportAndCo.Fabriquer<ReportKPI>(EnumCategorieReport.ReportKPI, null, string.Empty);
+            return FabriqueReportAndCo.Fabriquer<ReportKPI>(EnumCategorieReport.ReportKPI, new MyBuilder.BI.Classe.ManagerProjetRemote(new List<MyKernel.BI.BI.Classe.Modele>(), null), string.Empty);
         }
 
         [Fact]

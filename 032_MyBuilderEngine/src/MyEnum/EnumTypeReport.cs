@@ -20,5 +20,16 @@ public enum EnumTypeReport : int
     Liste,
     SaisieLibre,
     Carte,
-    Waterfall
+    Waterfall,
+    // The sheet layout kinds that StructureTableau reads back from the same TypeReport key (older formats).
+    RStandard,
+    RPromo,
+    RPL,
+    RLp,
+    RLogistique,
+    RColor,
+    RFlux,
+    RRang,
+    RSalon,
+    RTableau
 }
