@@ -31,7 +31,7 @@ namespace MyBuilder.Engine.Processus
             bool premier = true;
             foreach (Moteur.Tableau tableau in tableaux.Retour)
             {
-                RetourAvecListErreurEtWarnings<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> tableauTableur = MoteurMiseEnForme<Cellule>.ExecuteMiseEnForme(tableur, tableau, miseEnForme, premier, dateHorodate, fusionneurFormat, _FiltreWherePourExecution, null);
+                RetourAvecListErreurEtWarnings<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> tableauTableur = MoteurMiseEnForme<Cellule>.ExecuteMiseEnForme(tableur, tableau, miseEnForme, premier, dateHorodate, fusionneurFormat, _FiltreWherePourExecution, _Report.FiltreHaving);
                 retour.Warnings.AddRange(tableauTableur.Warnings);
                 if (!tableauTableur.IsOperationReussie)
                     return new RetourAvecListErreurEtWarnings<RetourTableauTableur>(tableauTableur);

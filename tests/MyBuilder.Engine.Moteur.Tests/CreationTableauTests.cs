@@ -14,6 +14,8 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.Engine.Moteur.Classe;
 using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using MyBuilder.BI.Classe;
 using Xunit;
 
 namespace MyBuilder.Engine.Moteur.Tests
@@ -104,6 +106,33 @@ namespace MyBuilder.Engine.Moteur.Tests
             Assert.False(retour.IsOperationReussie);
             Assert.Empty(retour.Retour);
             Assert.Equal(retour.MessageErreur, recuperateur.RetourErreur);
+        }
+
+        /// <summary>
+        /// Le report que CreationTableau recharge pour son processus garde son type, son modèle et ses champs avec leur
+        /// masque (un listing ne redevient pas un tableau croisé).
+        /// </summary>
+        [Fact]
+        public void UnListingRechargeResteUnListingAvecSesChamps()
+        {
+            var (_, modele, region, montant) = Source();
+            var manager = new ManagerProjetRemote(new[] { modele }, null);
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
+            report.TypeReport = EnumTypeReport.Listing;
+            report.Modele = modele;
+            ChampReport champMontant = ChampSur(report, montant);
+            champMontant.Masque = new MasqueAffichage("# ##0.00 €");
+            report.ChampListings.AddRange(new[] { ChampSur(report, region), champMontant });
+            var groupe = new GroupePersistantDico(report.Cle);
+            report.Enregistrer(groupe, EnumEnregistrerArgs.ExecutionTCPIP);
+
+            var recharge = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
+            Assert.True(((IEnregistrable)recharge).Charger(groupe.ToGroupePersistantBinaire(), EnumEnregistrerArgs.AvecDependantRecursif).IsOperationReussie);
+
+            Assert.Equal(EnumTypeReport.Listing, recharge.TypeReport);
+            Assert.Same(report.Modele, recharge.Modele);
+            Assert.Equal(new[] { "Region", "Montant" }, recharge.ChampListings.Select(c => c.Nom));
+            Assert.Equal("# ##0.00 €", recharge.ChampListings[1].Masque.MasqueNatif);
         }
     }
 }
