@@ -22,4 +22,10 @@ internal sealed class DragSourceInfo
         this.conteneurDraggable = _vIConteneurDraggable;
         this.objet = _vObject;
     }
+
+    /// <summary>The dragged item.</summary>
+    internal object GetConteneurDraggable() => objet;
+
+    /// <summary>The container the item is dragged from.</summary>
+    internal MyKernel.RUI.Vue.DragAndDropManager.IConteneurDraggable GetDraggable() => conteneurDraggable;
 }

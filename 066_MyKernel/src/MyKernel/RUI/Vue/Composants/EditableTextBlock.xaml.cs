@@ -1,3 +1,4 @@
+using MyKernel.RUI.Vue.Extension;
 using MyCore.FW.Helper;
 using GalroVik.FW;
 using GalroVik.RUI.Helper;

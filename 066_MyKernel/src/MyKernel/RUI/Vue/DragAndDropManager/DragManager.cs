@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using GalroVik.RUI.Vue.Helpers;
 using GalroVik.RUI.VueModele.Interface;
+using MyKernel.RUI.Vue.Extension;
 
 namespace MyKernel.RUI.Vue.DragAndDropManager;
 

@@ -7,3 +7,10 @@ public interface IDroppablePreview : IConteneurDroppablePosition
     /// </summary>
     void SetReceveur(object objet);
 }
+
+/// <summary>
+/// Preview-aware droppable that takes items of type T.
+/// </summary>
+public interface IDroppablePreview<in T> : IDroppablePreview, IConteneurDroppable<T>
+{
+}
