@@ -13,11 +13,11 @@ internal sealed class ZoneEqualityComparer : global::System.Collections.Generic.
 
     public override bool Equals(Zone _x, Zone _y)
     {
-        return _x.Nom == _y.Nom && _x.IsFeuille == _y.IsFeuille && _x.Range == _y.Range && _x.Commentaire == _y.Commentaire;
+        return _x.Nom == _y.Nom && _x.IsZoneFeuille == _y.IsZoneFeuille && _x.Reference == _y.Reference && _x.Commentaire == _y.Commentaire;
     }
 
     public override int GetHashCode(Zone _z)
     {
-        return MyCore.FW.Helper.HashCodeHelper.GetHashCode(new object[] { _z.Nom, _z.IsFeuille, _z.Range, _z.Commentaire });
+        return MyCore.FW.Helper.HashCodeHelper.GetHashCode(new object[] { _z.Nom, _z.IsZoneFeuille, _z.Reference, _z.Commentaire });
     }
 }

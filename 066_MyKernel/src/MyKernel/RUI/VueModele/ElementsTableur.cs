@@ -151,7 +151,7 @@ public sealed class ElementsTableur : VueModeleBase
                 return default;
             }
 
-            List<string> feuilles = objRetour.Retour.GetFeuilles().ToList();
+            List<string> feuilles = objRetour.Retour.GetFeuilles(inclureFeuilleCached: false, inclureFeuillesVides: true).ToList();
 
             if (cancellationTokenSourceAnalyse.IsCancellationRequested)
             {
@@ -227,14 +227,14 @@ public sealed class ElementsTableur : VueModeleBase
                 }
 
                 List<Zone> zones = donnees.Value.Zones;
-                // Set comparison through ZoneComparer, so a reordering alone is not a change. The
+                // Set comparison through ZoneEqualityComparer, so a reordering alone is not a change. The
                 // count test catches added duplicates that Except would hide.
                 bool isZonesChanged = _zones.Count != zones.Count ||
                                       zones
-                                          .Except(_zones, new ZoneComparer())
+                                          .Except(_zones, new ZoneEqualityComparer())
                                           .Any() ||
                                       _zones
-                                          .Except(zones, new ZoneComparer())
+                                          .Except(zones, new ZoneEqualityComparer())
                                           .Any();
 
                 if (isZonesChanged)
@@ -303,8 +303,8 @@ public sealed class ElementsTableur : VueModeleBase
         }
 
         return !string.IsNullOrEmpty(cheminFichier)
-            ? FabriqueTableur.OuvrirClasseur(TableurRUI.TableurPourSourceExcel, cheminFichier, false, false, EnumFiger.No)
-            : FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution);
+            ? FabriqueTableur.OuvrirClasseur(TableurRUI.TableurPourSourceExcel, cheminFichier, false, false, EnumFiger.No, false)
+            : FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, default(EnumFiger), true, false);
     }
     #endregion
     #region Types
