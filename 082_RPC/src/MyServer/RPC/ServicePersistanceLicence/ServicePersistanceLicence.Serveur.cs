@@ -376,13 +376,11 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override async Task<RetourAvecErreurProto> ViderCacheProjet(NomProjetProto request, ServerCallContext context)
         {
             return await Task.FromResult(DispatcherCenterAPIHelper.ViderCacheProjetAsync(request.Nom).Result.ToProto());
         }
-#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourAvecErreurProto> Ping(Empty request, ServerCallContext context)

@@ -201,7 +201,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
-#if HORS_BUILD
         public override async Task<RetourAvecErreurProto> BloquerUtilisateur(BloquerUtilisateurRequest request, ServerCallContext context)
         {
             try
@@ -223,6 +222,5 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(e);
             }
         }
-#endif
     }
 }

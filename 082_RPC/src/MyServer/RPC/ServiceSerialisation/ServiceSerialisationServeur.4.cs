@@ -25,7 +25,6 @@ namespace MyServer.RPC.ServiceSerialisation
 
         #region Méthodes surchargées
 
-#if HORS_BUILD // empties the Center caches through 023's DispatcherCenterAPIHelper, which is out
         /// <summary>
         /// The licence cache is emptied after the service call whatever the call returned, since
         /// the result is not checked first.
@@ -65,7 +64,6 @@ namespace MyServer.RPC.ServiceSerialisation
                 return new RetourAvecErreur(e).ToProto();
             }
         }
-#endif
 
         public override async Task<RetourCompteSystemeDTOProto> GetCompteSysteme(IdCompteProto request, ServerCallContext context)
         {
