@@ -111,6 +111,11 @@ namespace MyBuilder.Engine.Moteur
     internal static class ObjectValueHelper
     {
         /// <summary>
+        /// La valeur d'une cellule de détail pour un compte : une valeur de base vide compte comme absente.
+        /// </summary>
+        internal static object GetValeur(object valeur) => valeur is System.DBNull ? null : valeur;
+
+        /// <summary>
         /// La moyenne d'une valeur qui en porte plusieurs (une suite de nombres) ; une valeur simple est rendue telle quelle.
         /// </summary>
         internal static object GetMoyenne(object valeur)

@@ -11,6 +11,14 @@ internal sealed class RecordKey
         Values = values;
     }
 
+    /// <summary>
+    /// The key of a record made of its values at the indexes that the selector reads.
+    /// </summary>
+    internal RecordKey(global::MyKernel.BI.Execution.Classe.Enregistrement values, IReadOnlyList<global::MyBuilder.Engine.Moteur.SortChamp> sortChamps, global::System.Func<global::MyBuilder.Engine.Moteur.SortChamp, int> selector)
+        : this(global::System.Linq.Enumerable.ToArray(global::System.Linq.Enumerable.Select(sortChamps, sortChamp => values[selector(sortChamp)])))
+    {
+    }
+
     public object[] Values { get; }
 }
 
@@ -25,8 +33,13 @@ internal interface IRowSource
 /// Le rapport des totaux d'un groupe de rupture, rangé par total demandé ; ses membres sont ceux de la pièce du
 /// calcul des totaux (MoteurCalculTotal, hors build).
 /// </summary>
-internal sealed class ReportTotalLookup
+internal sealed class ReportTotalLookup(global::MyBuilder.Engine.Interface.IReportTotal report, IReadOnlyDictionary<RecordKey, global::MyKernel.BI.Execution.Classe.Enregistrement> enregistrements, IReadOnlyList<global::MyBuilder.Engine.Moteur.SortChamp> sortChamps)
 {
+    internal global::MyBuilder.Engine.Interface.IReportTotal GetReport() => report;
+
+    internal IReadOnlyDictionary<RecordKey, global::MyKernel.BI.Execution.Classe.Enregistrement> GetEnregistrements() => enregistrements;
+
+    internal IReadOnlyList<global::MyBuilder.Engine.Moteur.SortChamp> GetSortChamps() => sortChamps;
 }
 
 /// <summary>

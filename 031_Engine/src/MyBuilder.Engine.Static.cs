@@ -24,6 +24,10 @@ internal static class TotalDefaults
     /// The total a cell's value is read through when it has no cumulable total: the plain sum.
     /// </summary>
     internal static global::MyBuilder.Engine.Interface.IReadOnlyTotal ji() => SumTotalOff;
+
+    internal static global::MyBuilder.Engine.Interface.IReadOnlyTotal GetTotalGeneral() => SumTotalOn;
+
+    internal static global::MyBuilder.Engine.Interface.IReadOnlyTotal GetTotalTriSurIndicateur() => global::MyBuilder.BI.BI.Classe.Total.TotalTriSurIndicateur;
 }
 
 internal sealed class RowKeyComparer : IEqualityComparer<RecordKey>

@@ -31,5 +31,11 @@ public enum EnumTypeReport : int
     RFlux,
     RRang,
     RSalon,
-    RTableau
+    RTableau,
+    // Report kinds that the totals engine tests.
+    Tableau,
+    ListingGroupe,
+    Podium,
+    Indicateur,
+    Synthese
 }

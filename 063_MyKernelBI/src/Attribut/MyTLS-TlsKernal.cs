@@ -609,7 +609,13 @@ namespace MyKernel.BI.BI.Classe
 		DecimalEuroZalralin = 103,
 		// yes/no display of a boolean, and of a number (non-zero yes, zero no)
 		Oui_Non = 104,
-		Oui_Non_Chiffre = 105
+		Oui_Non_Chiffre = 105,
+		// date masks that a total's label applies to its group value
+		FormateMoisAnnee = 106,
+		FormateDateCourt = 107,
+		FormateDateMoyen = 108,
+		FormateDateLong = 109,
+		FormateMoisAnneeCourt = 110
 	}
 	/// <summary>
 	/// The data contract serializes the English EnumMember values, not the French member names.

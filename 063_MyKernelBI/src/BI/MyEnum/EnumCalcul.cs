@@ -12,6 +12,7 @@ namespace MyKernel.BI.BI.MyEnum
         Inconnu, // cette valeur n'est pas officielle et elle est dediée a l'enregistrement des données calculés en BDD
         NonCalcule,
         Numerique, // champ numérique que le tableur recalcule d'après les décimales des champs
-        NbOccurrencesDistinct // nombre d'occurrences distinctes, que le tableur recalcule
+        NbOccurrencesDistinct, // nombre d'occurrences distinctes, que le tableur recalcule
+        Formule // champ calculé par une formule
     }
 }
