@@ -20,7 +20,7 @@ namespace GalroVik.FW.Classe
             return _messageboxservice != null;
         }
 
-        public static EnumDialogResult ShowMessage(String message, EnumCustomDialogIcons icon, EnumBoutonsDialog boutons, string caption = null, string detail = null, bool isOuvrirDetail = false, bool hasPileAppel = false, string pileAppel = null, string libelleAutre = null, string libelleAnnuler = null, bool isTopmost = false)
+        public static EnumDialogResult ShowMessage(String message, EnumCustomDialogIcons icon, EnumBoutonsDialog boutons = EnumBoutonsDialog.Ok, string caption = null, string detail = null, bool isOuvrirDetail = false, bool hasPileAppel = false, string pileAppel = null, string libelleAutre = null, string libelleAnnuler = null, bool isTopmost = false)
         {
             return _messageboxservice.ShowMessage(message, icon, boutons, caption, isTopmost, detail, isOuvrirDetail, hasPileAppel, pileAppel, libelleAutre, libelleAnnuler);
         }

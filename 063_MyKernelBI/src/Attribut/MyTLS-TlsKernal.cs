@@ -741,7 +741,8 @@ namespace MyKernel.BI.BI.Classe
 		[EnumMember(Value = "Command")]
 		Commande = 4,
 		[EnumMember(Value = "All")]
-		Tout = 7
+		Tout = 7,
+		Log = 8
 	}
 	public enum EnumTypeToken
 	{

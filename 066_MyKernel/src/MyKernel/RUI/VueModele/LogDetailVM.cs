@@ -88,10 +88,10 @@ namespace MyKernel.RUI.VueModele
                     case EnumResultatLog.OK:
                         return null;
 
-                    case EnumResultatLog.Erreurs:
+                    case EnumResultatLog.Error:
                         return Traduction.rs_Erreurs;
 
-                    case EnumResultatLog.AvecAvertissements:
+                    case EnumResultatLog.Problem:
                         return Traduction.rs_Avertissement;
 
                     default:
@@ -102,7 +102,7 @@ namespace MyKernel.RUI.VueModele
 
         public bool IsErreurOuProbleme
         {
-            get { return ObjetBinded.Resultat.IsIn(EnumResultatLog.Erreurs, EnumResultatLog.AvecAvertissements); }
+            get { return ObjetBinded.Resultat.IsIn(EnumResultatLog.Error, EnumResultatLog.Problem); }
         }
 
         public ObservableCollectionAddRange<LogDetailVM> Details

@@ -150,10 +150,10 @@ namespace MyKernel.RUI.VueModele
                     case EnumResultatLog.OK:
                         return Traduction.rs_OK;
 
-                    case EnumResultatLog.Erreurs:
+                    case EnumResultatLog.Error:
                         return Traduction.rs_Erreurs;
 
-                    case EnumResultatLog.AvecAvertissements:
+                    case EnumResultatLog.Problem:
                         return Traduction.rs_Avertissement;
 
                     default:
@@ -176,7 +176,7 @@ namespace MyKernel.RUI.VueModele
                     case EnumResultatLog.OK:
                         return Traduction.rs_Succes;
 
-                    case EnumResultatLog.Erreurs:
+                    case EnumResultatLog.Error:
                         // While the details load, the label shows "..." and the word for the type
                         // without a count. Reading LogsDetails here would start the load on the
                         // first render.
@@ -186,14 +186,14 @@ namespace MyKernel.RUI.VueModele
                         // The count is taken from the loaded details, so it is 0 if the load
                         // failed or returned nothing. For example, 1 gives the singular word and 0
                         // or 3 give the plural.
-                        int nbErreurs = LogsDetails.Count(t => t.ResultatBrut == EnumResultatLog.Erreurs);
+                        int nbErreurs = LogsDetails.Count(t => t.ResultatBrut == EnumResultatLog.Error);
                         return nbErreurs.ToString() + " " + (nbErreurs > 1 ? Traduction.rs_Erreurs : Traduction.rs_Erreur);
 
-                    case EnumResultatLog.AvecAvertissements:
+                    case EnumResultatLog.Problem:
                         if (IsChargementDetailEnCours)
                             return "..." + Traduction.rs_Alertes;
 
-                        int nbAlertes = LogsDetails.Count(t => t.ResultatBrut == EnumResultatLog.AvecAvertissements);
+                        int nbAlertes = LogsDetails.Count(t => t.ResultatBrut == EnumResultatLog.Problem);
                         return nbAlertes.ToString() + " " + (nbAlertes > 1 ? Traduction.rs_Alertes : Traduction.rs_Alerte);
 
                     default:
