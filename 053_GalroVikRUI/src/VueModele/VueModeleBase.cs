@@ -61,6 +61,10 @@ namespace GalroVik.RUI.VueModele
     public void OnPropertyChanged(string propertyName) {
       OnPropertyChanged(this, propertyName);
     }
+
+    public void OnPropertyChanged<T>(Expression<Func<T>> propriete) {
+      OnPropertyChanged(((MemberExpression)propriete.Body).Member.Name);
+    }
     #endregion Public Methods
   }
 }

@@ -741,7 +741,9 @@ namespace MyKernel.BI.BI.Classe
 		[EnumMember(Value = "Command")]
 		Commande = 4,
 		[EnumMember(Value = "All")]
-		Tout = 7
+		Tout = 7,
+		[EnumMember(Value = "Database")]
+		BDD = 8
 	}
 	public enum EnumTypeToken
 	{

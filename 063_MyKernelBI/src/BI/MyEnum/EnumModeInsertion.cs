@@ -8,6 +8,10 @@ namespace MyKernel.BI.BI.MyEnum
         SuppressionTable, //Mode Suppression Table => dropper la table
         Cumul, //Mode Ajout => ajouter les nouvelles données à la fin de la table sans toucher aux données existantes
         MiseAJourLigneInsertion, //Mode Actualisation de la ligne d'insertion => pour chaque nouvelle données explorée depuis la source, on écrase les données de la ligne si nécessaire
-        InsertUpdate //Mode Insert puis Update
+        InsertUpdate, //Mode Insert puis Update
+        ModeSchemaReel,
+        ModeBaseBureau,
+        ModeTest,
+        ModeSimulation
     }
 }

@@ -10,6 +10,8 @@ namespace MyKernel.BI.BI.MyEnum
         Excel,
         Texte,
         WebService,
-        Rest
+        Rest,
+        ModeleTransversal,
+        MultiCube
     }
 }

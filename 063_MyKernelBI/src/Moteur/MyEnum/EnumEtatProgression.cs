@@ -26,6 +26,8 @@ namespace MyKernel.BI.Moteur.MyEnum
 		[EnumMember(Value = "CompletedWithError")] TermineAvecErreur,
 		[EnumMember(Value = "Cancelled")] Annule,
 		[EnumMember(Value = "Pause")] EnPause,
-		[EnumMember(Value = "Pending")] EnAttente
+		[EnumMember(Value = "Pending")] EnAttente,
+		[EnumMember(Value = "PauseMemory")] EnPauseMemoire,
+		[EnumMember(Value = "ResourceLimit")] LimitationDesRessourcesPhysiquesDuPC
 	}
 }

@@ -124,10 +124,10 @@ namespace IxbeRix.RUI.VueModele
         {
             var modelesExecution = _items.ToList();
             CalculItemProjetSansLicenceHelper.InitialiserElementsSansLicence(_projet, _source.Configuration, modelesExecution);
-            this._modelesExecution = modelesExecution.Where(item => item.IsEditable).ToList();
+            this._modelesExecution = modelesExecution.Where(item => item.IsCheckableForEtl).ToList();
 
             var modelesCharges = new HashSet<IModeleETL>();
-            var modeles = ItemProjetHelper.EnumererArbreModele(_modelesExecution.Select(item => item.ViewBindedObject).Cast<ItemProjetBase>())
+            var modeles = ItemProjetHelper.EnumererArbreModele(_modelesExecution.Select(item => item.ObjetBinded).Cast<ItemProjetBase>())
                 .Cast<Modele>();
             foreach (var modele in modeles)
             {
@@ -157,7 +157,7 @@ namespace IxbeRix.RUI.VueModele
             {
                 foreach (var identifiant in _programmeEtl.ModelesAEnlever)
                 {
-                    var modele = ((Projet)_projet).EnumererItemsProjetEtDataWareHouse().OfType<Modele>().
+                    var modele = ((Projet)_projet).GetModeles().
                              GetByIdentifiant(identifiant);
                     // Identifiers that no longer match a model in the project or warehouse are
                     // skipped.
@@ -461,11 +461,11 @@ namespace IxbeRix.RUI.VueModele
             // none.
             get
             {
-                return _parallelisation == EnumParallelisation.Enumerations;
+                return _parallelisation == EnumParallelisation.Task;
             }
             set
             {
-                _parallelisation = value ? EnumParallelisation.Enumerations : EnumParallelisation.Aucune;
+                _parallelisation = value ? EnumParallelisation.Task : EnumParallelisation.Sequentiel;
                 OnPropertyChanged(() => IsExecutionParallele);
             }
         }
@@ -932,7 +932,7 @@ namespace IxbeRix.RUI.VueModele
         {
             IsPremierETL = true;
             foreach (var modele in ModelePourETLLancable)
-                modele.sj();
+                modele.ViderLesErreurs();
             OnPropertyChanged(() => ProgressionGlobale);
             OnPropertyChanged(() => this.LibelleModeleEnCours);
         }
@@ -977,11 +977,11 @@ namespace IxbeRix.RUI.VueModele
         /// </summary>
         private void AjouterModele(Modele m, SourceProjetClient source)
         {
-            if (_modelesETL.FirstOrDefault(f => f.Modele.Identifiant == m.Identifiant) != null)
+            if (_modelesETL.FirstOrDefault(f => f.ObjetBinded.Identifiant == m.Identifiant) != null)
                 return;
 
             List<RegleBase> regles = new List<RegleBase>();
-            var modeleExecution = _modelesExecution.FirstOrDefault(f => f.Modele.Nom == m.Nom);
+            var modeleExecution = _modelesExecution.FirstOrDefault(f => f.ObjetBinded.Nom == m.Nom);
             if (modeleExecution != null)
             {
                 modeleExecution.CreerConstructionModele(false);
@@ -1082,7 +1082,7 @@ namespace IxbeRix.RUI.VueModele
                         return;
                     m.EtatProgression = etat;
                     if (logDetailErreur.HasValue)
-                        m.si(logDetailErreur.Value);
+                        m.AjouterLogDetailErreur(logDetailErreur.Value);
 
                     // Pause and resume also drive the global stopwatch and the model's own
                     // stopwatch, so elapsed times exclude paused spans.
@@ -1137,8 +1137,8 @@ namespace IxbeRix.RUI.VueModele
                     var modele = ModelePourETLLancable.FirstOrDefault(mN => mN.ObjetBinded.Identifiant == idModele);
                     if (modele != null)
                     {
-                        modele.si(((MessageRessource)message).Traduire());
-                        modele.si(nbAjouted, nbSupprimed, nbModified, nbErreur, nbWarning);
+                        modele.AssignerMessageErreurRUI(((MessageRessource)message).Traduire());
+                        modele.ModifierCompteur(nbAjouted, nbSupprimed, nbModified, nbErreur, nbWarning);
                         ThreadingHelper.DoEvents();
                     }
                 }
@@ -1247,7 +1247,7 @@ namespace IxbeRix.RUI.VueModele
                     // First() throws when the model is not in the launchable list. The catch below
                     // then logs the error and shows it to the user.
                     var i = ModelePourETLLancable.First(modele => modele.ObjetBinded.Identifiant == idModele);
-                    i.sk();
+                    i.Demarrer();
                     i.ObjetBinded.DetailsDernierETL.DateDernierETL = lancement;
                 }
             }
@@ -1272,7 +1272,7 @@ namespace IxbeRix.RUI.VueModele
                     lock (_verrou)
                     {
                         var m = ModelePourETLLancable.First(modele => modele.ObjetBinded.Identifiant == idModele);
-                        m.si(etat);
+                        m.Arreter(etat);
                         if (!_isSimulation)
                         {
                             var modele = m.ObjetBinded;
@@ -1373,8 +1373,8 @@ namespace IxbeRix.RUI.VueModele
                 var second = (ModeleETLVM)y;
                 // Sorts by wc() first, then by ETL name using ordinal comparison, so the order is
                 // culture-independent and case-sensitive.
-                if (premier.wc() != second.wc())
-                    return premier.wc().CompareTo(second.wc());
+                if (premier.GetRang() != second.GetRang())
+                    return premier.GetRang().CompareTo(second.GetRang());
 
                 return string.Compare(premier.ObjetBinded.GetNomPourETL(false), second.ObjetBinded.GetNomPourETL(false), StringComparison.Ordinal);
             }

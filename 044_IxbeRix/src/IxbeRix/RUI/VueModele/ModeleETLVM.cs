@@ -115,7 +115,7 @@ namespace IxbeRix.RUI.VueModele
             IRetourAvecErreur loResult = pSource.ChargerModeleEtConnexion(ObjetBinded, false);
             if (!loResult.IsOperationReussie)
             {
-                EtatProgression = EnumEtatProgression.EnErreur;
+                EtatProgression = EnumEtatProgression.Erreur;
                 _messageErreur = loResult.MessageErreur;
                 _detailErreur = loResult.DetailErreur;
                 return;
@@ -131,7 +131,7 @@ namespace IxbeRix.RUI.VueModele
                         loResult = pSource.ChargerModeleEtConnexion(lTableDW.ModeleSource, false);
                         if (!loResult.IsOperationReussie)
                         {
-                            EtatProgression = EnumEtatProgression.EnErreur;
+                            EtatProgression = EnumEtatProgression.Erreur;
                             _messageErreur = loResult.MessageErreur;
                             _detailErreur = loResult.DetailErreur;
                             return;
@@ -150,7 +150,7 @@ namespace IxbeRix.RUI.VueModele
             loResult = ExecutionHelper.GenererFormuleChampsEtFiltre(ObjetBinded, _champsDestination, EnumTypeExecution.ETL);
             if (!loResult.IsOperationReussie)
             {
-                EtatProgression = EnumEtatProgression.EnErreur;
+                EtatProgression = EnumEtatProgression.Erreur;
                 _messageErreur = loResult.MessageErreur;
                 _detailErreur = loResult.DetailErreur;
                 return;
@@ -166,7 +166,7 @@ namespace IxbeRix.RUI.VueModele
                         loResult = ExecutionHelper.GenererFormuleChampsDestinationEtFiltre(lTableDW.ModeleSource);
                         if (!loResult.IsOperationReussie)
                         {
-                            EtatProgression = EnumEtatProgression.EnErreur;
+                            EtatProgression = EnumEtatProgression.Erreur;
                             _messageErreur = loResult.MessageErreur;
                             _detailErreur = loResult.DetailErreur;
                             return;
@@ -182,7 +182,7 @@ namespace IxbeRix.RUI.VueModele
 
             if (!IsValide().IsOperationReussie)
             {
-                EtatProgression = EnumEtatProgression.EnErreur;
+                EtatProgression = EnumEtatProgression.Erreur;
                 _messageErreur = Traduction.rs_ModeleInvalide;
                 _detailErreur = ModeleETLValide.Description;
                 return;
@@ -339,8 +339,8 @@ namespace IxbeRix.RUI.VueModele
             {
                 // No suffix for a full load, or for a default load whose source model is set to
                 // automatic. Every other case is marked as loading nothing.
-                if (ObjetBinded.ChargementETL == EnumChargementETL.Total ||
-                    (ObjetBinded.ChargementETL == EnumChargementETL.Default && ObjetBinded.IsCocheModeleSourceAutomatique))
+                if (ObjetBinded.ChargementETL == EnumChargementETL.AvecETL ||
+                    (ObjetBinded.ChargementETL == EnumChargementETL.Automatique && ObjetBinded.IsCocheModeleSourceAutomatique))
                     return string.Empty;
 
                 return Traduction.rs_ModeleSansChargementParentheses;
@@ -480,7 +480,7 @@ namespace IxbeRix.RUI.VueModele
         {
             if (string.IsNullOrEmpty(_messageErreur) == false)
             {
-                Prompt.ShowMessage(_messageErreur, EnumCustomDialogIcons.Error, EnumBoutonsDialog.OK, EtatETLHelper.GetLibelle(EtatProgression), _detailErreur);
+                Prompt.ShowMessage(_messageErreur, EnumCustomDialogIcons.Erreur, EnumBoutonsDialog.OK, EtatETLHelper.GetLibelle(EtatProgression), _detailErreur);
                 return;
             }
             lock (_verrou)
@@ -489,7 +489,7 @@ namespace IxbeRix.RUI.VueModele
                 if (_logDetailErreurs.Count == 0)
                 {
                     Prompt.ShowMessage(Traduction.rs_AucunErreurDisponible + Environment.NewLine +
-                    Traduction.rs_AssurezVousQueLeLogDeSauvegardeEstBienActif, EnumCustomDialogIcons.Error, EnumBoutonsDialog.OK, EtatETLHelper.GetLibelle(EtatProgression));
+                    Traduction.rs_AssurezVousQueLeLogDeSauvegardeEstBienActif, EnumCustomDialogIcons.Erreur, EnumBoutonsDialog.OK, EtatETLHelper.GetLibelle(EtatProgression));
                     return;
                 }
 
@@ -508,7 +508,7 @@ namespace IxbeRix.RUI.VueModele
         {
             IsCommenced = false;
             Progression = 0;
-            EtatProgression = EnumEtatProgression.NonCommence;
+            EtatProgression = EnumEtatProgression.Inconnu;
             _messageErreur = string.Empty;
             _detailErreur = string.Empty;
 
