@@ -114,8 +114,8 @@ namespace MyData.BI.Helper
         public static void CallbackModeleTermined(Modele modele, Projet projet, PersistanceMySystemClientLectureEcriture persistance, EnumEtatProgression etat, int nombreDeLignesAjouted, int nombreDeLignesModified, int nombreDeLignesSupprimed)
         {
             if (etat.IsIn(
-                EnumEtatProgression.Binded,
-                EnumEtatProgression.SolutionEnregistree
+                EnumEtatProgression.Termine,
+                EnumEtatProgression.TermineAvecProbleme
                 )
             )
             {
@@ -130,8 +130,8 @@ namespace MyData.BI.Helper
             // tables flagged for integration, in every model that has a load, the current one
             // included.
             if (etat.IsIn(
-                EnumEtatProgression.Binded,
-                EnumEtatProgression.SolutionEnregistree
+                EnumEtatProgression.Termine,
+                EnumEtatProgression.TermineAvecProbleme
                 )
             )
             {

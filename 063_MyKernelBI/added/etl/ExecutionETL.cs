@@ -9,6 +9,19 @@ namespace MyKernel.BI.BI.Classe
         /// Dernier chargement du modèle (qui, quand), affiché dans les informations de l'écran d'exécution des ETL (044 ModeleETLVM).
         /// </summary>
         public HistoriqueChargement? HistoriqueChargement { get; set; }
+
+        /// <summary>
+        /// Le modèle est chargé par l'ETL (tout mode de chargement hors SansETL).
+        /// </summary>
+        public bool AChargement => ChargementETL != MyKernel.BI.BI.MyEnum.EnumChargementETL.SansETL;
+    }
+
+    public sealed partial class TableDW
+    {
+        /// <summary>
+        /// La table reprend la date du dernier ETL réussi de son modèle (041 ModeleHelper.CallbackModeleTermined).
+        /// </summary>
+        public bool IntegrationDw { get; set; }
     }
 
     /// <summary>
@@ -43,5 +56,17 @@ namespace MyKernel.BI.BI.Classe
         public string Nom { get; set; } = string.Empty;
 
         public bool IsDeleted { get; set; }
+    }
+}
+
+namespace MyKernel.BI.BI.Helper
+{
+    /// <summary>
+    /// Texte d'un message de ressource du moteur (clé rs_ suivie du type de message), ses paramètres insérés.
+    /// </summary>
+    public static class MessageRessourceHelper
+    {
+        public static string Traduire(this MyKernel.BI.BI.Classe.MessageRessource message) =>
+            string.Format(MyTranslation.FW.Traduction.GetRessource("rs_" + message.MessageRessourceType, System.Globalization.CultureInfo.CurrentUICulture), message.Parametres ?? Array.Empty<object>());
     }
 }

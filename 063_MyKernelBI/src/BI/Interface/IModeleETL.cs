@@ -13,5 +13,7 @@ namespace MyKernel.BI.BI.Interface
         bool IsInclureSourceETL { get; }
         EnumChargementETL ChargementETL { get; }
         bool IsCocheModeleSourceAutomatique { get; }
+        string GetNomPourETL(bool isNomComplet) => Nom;
+        EnumTypeModele GetTypeModele() => EnumTypeModele.Simple;
     }
 }

@@ -65,7 +65,7 @@ namespace IxbeRix.RUI.VueModele
                 {
                     // Unchecking removes only this model's rank from persistence; children are not
                     // unchecked here.
-                    _executionETLDC._persistanceLogiciel.RemoveRangModele(ObjetBinded.ModeleETL);
+                    _executionETLDC.CalculateurRang.RemoveRangModele((MyKernel.BI.BI.Interface.IModeleRang)ObjetBinded.ModeleETL);
                 }
                 else
                 {

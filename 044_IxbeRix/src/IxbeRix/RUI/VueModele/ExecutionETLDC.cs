@@ -498,7 +498,7 @@ namespace IxbeRix.RUI.VueModele
             {
                 // Several nodes can point to the same model, so matches are deduplicated on the
                 // bound object.
-                _arbreModelesFiltred.AddRange(EnumererArbreModelesVM(ArbreModeles).Where(IsMatchRecherche).Distinct(arbre => arbre.ObjetBinded));
+                _arbreModelesFiltred.AddRange(EnumererArbreModelesVM(ArbreModeles).Where(IsMatchRecherche).DistinctBy(arbre => arbre.ObjetBinded));
             }
         }
 
@@ -556,7 +556,7 @@ namespace IxbeRix.RUI.VueModele
         {
             // Dé-cochage des cases à cocher.
             foreach (ArbreModeleVM arbre in ArbreModeles)
-                arbre.gg();
+                arbre.ResetCoche();
 
             // Cochage des cases à cocher.
             SelectionnerModeles(EnumererArbreModelesVM(ArbreModeles).Where(arbre => arbre.IsChecked).Select(arbre => arbre.ObjetBinded));
@@ -615,7 +615,7 @@ namespace IxbeRix.RUI.VueModele
             SelectionModeleETL.CocherArbreModele(arbres.Select(arbre => arbre.ObjetBinded).ToList(),
                 new List<ArbreModele>(), (IProjet<IModeleETL>)_projet, true);
             foreach (var arbre in arbres)
-                arbre.gs();
+                arbre.RaffraichirEstCoche();
 
             SelectionnerModeles(arbres.Where(arbre => arbre.IsChecked).Select(arbre => arbre.ObjetBinded));
             WindowHelper.SetCursorNull();
@@ -644,7 +644,7 @@ namespace IxbeRix.RUI.VueModele
             if (_source == null)
                 return;
 
-            e.gs();
+            e.RaffraichirEstCoche();
             if (e.IsChecked)
                 AjouterModele(m, _source);
             else
@@ -949,7 +949,7 @@ namespace IxbeRix.RUI.VueModele
                 return;
 
             IEnumerable<Modele> mods =
-                ArbreModeleHelper.EnumererArbreModele(arbres).Where(arbre => arbre.IsChecked).Distinct().
+                ArbreModeleHelper.EnumererArbreModele(arbres).Where(arbre => arbre.IsCoched).Distinct().
                     Select(o => o.ModeleETL as Modele);
 
             _modelesETL.Clear();
@@ -1277,7 +1277,7 @@ namespace IxbeRix.RUI.VueModele
                         {
                             var modele = m.ObjetBinded;
                             var service = (PersistanceMySystemClientLectureEcriture)_source.PersistanceProjet.GetPersistance();
-                            ModeleHelper.CallbackModeleTermined(modele, (Projet)_projet, service, etat, m.DateCreationLocal, m.Auteur, m.AuteurIdentifier);
+                            ModeleHelper.CallbackModeleTermined(modele, (Projet)_projet, service, etat, m._nbLigneAjoutee, m._nbLigneModifiee, m._nbLigneSupprimee);
                             service.ViderCacheProjetAsync();
                         }
 
