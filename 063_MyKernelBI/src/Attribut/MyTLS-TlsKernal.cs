@@ -748,7 +748,9 @@ namespace MyKernel.BI.BI.Classe
 		Commande = 4,
 		[EnumMember(Value = "All")]
 		Tout = 7,
-		Log = 8
+		Log = 8,
+		[EnumMember(Value = "Database")]
+		BDD = 9
 	}
 	public enum EnumTypeToken
 	{
