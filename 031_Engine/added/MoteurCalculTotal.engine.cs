@@ -60,9 +60,4 @@ internal static class TotalMoteurExtensions
     internal static bool HasTotal(this IChampListingSousTotal champ) => champ.ReadOnlyTotauxMoteur.Any();
 
     internal static bool IsSsTotalAvecAucuneAgregation(this IChampListingSousTotal champ) => champ.IsSousTotalMoteur && champ.Agregation == EnumAgregation.Aucune;
-
-    internal static int IndexOf<T>(this IEnumerable<T> elements, T element, IEqualityComparer<T> comparateur)
-        => elements.Select((item, index) => (item, index)).FirstOrDefault(paire => comparateur.Equals(paire.item, element), (default, -1)).index;
-
-    internal static IEnumerable<T> Distinct<T, TCle>(this IEnumerable<T> source, Func<T, TCle> cle) => source.DistinctBy(cle);
 }

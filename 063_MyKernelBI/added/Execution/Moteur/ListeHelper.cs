@@ -6,12 +6,12 @@ namespace MyKernel.BI.Moteur
     /// <summary>
     /// Position d'un élément dans une liste selon une égalité donnée.
     /// </summary>
-    internal static class ListeHelper
+    public static class ListeHelper
     {
         /// <summary>
         /// Position du premier élément égal selon le comparateur, -1 si aucun.
         /// </summary>
-        internal static int IndexOf<T>(this IEnumerable<T> elements, T element, IEqualityComparer<T> comparateur)
+        public static int IndexOf<T>(this IEnumerable<T> elements, T element, IEqualityComparer<T> comparateur)
         {
             return IndexOf(elements, element, comparateur.Equals);
         }
@@ -19,7 +19,7 @@ namespace MyKernel.BI.Moteur
         /// <summary>
         /// Position du premier élément égal selon la fonction, -1 si aucun.
         /// </summary>
-        internal static int IndexOf<T>(this IEnumerable<T> elements, T element, Func<T, T, bool> egalite)
+        public static int IndexOf<T>(this IEnumerable<T> elements, T element, Func<T, T, bool> egalite)
         {
             int index = 0;
             foreach (var item in elements)

@@ -12,6 +12,7 @@ using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Execution.Formule;
 using MyKernel.BI.Execution.Helper;
+using MyKernel.BI.Moteur;
 using MyTableur.FW.FW.MyEnum;
 using System.Globalization;
 
@@ -1164,10 +1165,10 @@ public static partial class MoteurCalculTotal
         if (agregation == EnumAgregation.NombreDeSansDoublon)
         {
             if (x.CelluleColonne != null && x.CelluleColonne.Count > 0)
-                return x.CelluleColonne.Distinct(cellule => cellule.Enregistrement.GetIsDupliqued(index).Item2).Sum(cellule => GetNombre(cellule, agregation, index));
+                return x.CelluleColonne.DistinctBy(cellule => cellule.Enregistrement.GetIsDupliqued(index).Item2).Sum(cellule => GetNombre(cellule, agregation, index));
 
             if (x.CelluleLigne != null && x.CelluleLigne.Count > 0)
-                return x.CelluleLigne.Distinct(cellule => cellule.Enregistrement.GetIsDupliqued(index).Item2).Sum(cellule => GetNombre(cellule, agregation, index));
+                return x.CelluleLigne.DistinctBy(cellule => cellule.Enregistrement.GetIsDupliqued(index).Item2).Sum(cellule => GetNombre(cellule, agregation, index));
         }
         else
         {
