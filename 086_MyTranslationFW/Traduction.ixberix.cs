@@ -12,5 +12,7 @@ namespace MyTranslation.FW
         public static string rs_AucunErreurDisponible => GetRessource("rs_AucunErreurDisponible", ResourceStrings.Cult());
 
         public static string rs_AssurezVousQueLeLogDeSauvegardeEstBienActif => GetRessource("rs_AssurezVousQueLeLogDeSauvegardeEstBienActif", ResourceStrings.Cult());
+
+        public static string rs_ModeAdmin => GetRessource("rs_ModeAdmin", ResourceStrings.Cult());
     }
 }

@@ -10,3 +10,9 @@ namespace IxbeRix.RUI.Vue { }
 namespace MyKernel.BI.Localisation { }
 namespace MyKernel.FW.Classe.MyLocale { }
 namespace MyKernel.FW.MyTranslation { }
+namespace MyIdentity.BI.Persistance.Classe { }
+namespace MyKernel.BI.Persistance.MyRequest { }
+namespace MyKernel.RUI.Service.Interface { }
+namespace IxbeRix.RUI.VueModele.Visitor { }
+namespace MyKernel.RUI.VueModele.GestionEtl { }
+namespace MyKernel.BI.Localisation.MyLocale { }

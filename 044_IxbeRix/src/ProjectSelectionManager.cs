@@ -29,9 +29,9 @@ sealed class ProjectSelectionManager : IxbeRix.RUI.VueModele.ManagerConfiguratio
         // The callback must be a ProjetCyritiaDC, as built by CreerProjetDC. The selected project
         // is set before the calls below use it, and the view switches last.
         _cyritiaDC.SelectedProjet = (global::IxbeRix.RUI.VueModele.ProjetCyritiaDC)projet;
-        _cyritiaDC.SelectedProjet.__n8f95d852be3548400fcc22c8();
+        _cyritiaDC.SelectedProjet.InitialiserCommunication();
         _cyritiaDC.MettreAJourInfosUserLogged(sourceProjet);
-        _cyritiaDC.EtatVisualisation = MyKernel.RUI.VueModele.MyEnum.EnumEtatVisualisationGeneral.FormSelectTable;
+        _cyritiaDC.EtatVisualisation = MyKernel.RUI.VueModele.MyEnum.EnumEtatVisualisationGeneral.VuePrincipale;
         return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
     }
 
@@ -41,6 +41,6 @@ sealed class ProjectSelectionManager : IxbeRix.RUI.VueModele.ManagerConfiguratio
     /// </summary>
     protected override void OnSelectedSourceChanged()
     {
-        _cyritiaDC.EtatVisualisation = MyKernel.RUI.VueModele.MyEnum.EnumEtatVisualisationGeneral.FormSelectTable;
+        _cyritiaDC.EtatVisualisation = MyKernel.RUI.VueModele.MyEnum.EnumEtatVisualisationGeneral.VuePrincipale;
     }
 }

@@ -6,7 +6,7 @@ namespace MyKernel.RUI.VueModele
     /// <summary>
     /// Observable list of the view models (items of combo boxes, lists and trees).
     /// </summary>
-    public class MyObservableCollectionSimple<T> : ObservableCollection<T>
+    public class MyObservableCollectionSimple<T> : ObservableCollection<T>, Interface.IObservableCollection
     {
         public MyObservableCollectionSimple()
         {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 
 using MyCore.FW.Classe;
+using MyData.BI.Classe;
 using MyData.BI.Persistance.Classe;
 
 using IxbeRix.RUI.Vue.Fenetres;
@@ -117,18 +118,18 @@ namespace Shell
             // before the main window exists.
             ShutdownMode = ShutdownMode.OnExplicitShutdown;
 
-            TableurXL.Initialiser();
+            TableurXL.Initialiser(true);
             TableurRUI.TableurPourExecution = EnumTableur.Excel;
-            InitialiseAppHelper.InitialiserWPF(EnumProduit.IxbeRix, this, e.Args);
+            InitialiseAppHelper.InitialiserWPF(EnumProduit.Cyritia, this, e.Args);
             InjecteurDependanceMyETLGRPC.Initialiser();
             FabriquePersistanceMySystemClient.Add(EditeurRUI.Produit, PersistanceMySystemClientLectureEcriture.InstancierLectureEcriture);
-            Fabrique<EnumProduit, Projet>.Add(EditeurRUI.Produit, produit => new ProjetRUI());
-            FabriqueSourceProjet.Initialiser(serveur => new SourceProjetClient(serveur), (serveur, fichier) => new SourceProjetClient(serveur, fichier));
-            ManagerProjetClient managerProjetClient = new ManagerProjetClient(mayCreateManagerToolBox: true, EditeurRUI.Produit);
+            Fabrique<EnumProduit, Projet>.Add(EditeurRUI.Produit, produit => new ProjetData(produit));
+            FabriqueSourceProjet.Initialiser(serveur => new SourceProjetClient(EditeurRUI.Produit, serveur), (serveur, fichier) => new SourceProjetClient(EditeurRUI.Produit, serveur, fichier));
+            ManagerProjetClient managerProjetClient = new ManagerProjetClient(true, EditeurRUI.Produit);
             // The language is applied after the project manager is built, since the current
             // language is read from it, and before any window is created.
             TraductionManager.ChangerLangue(EnumLangueHelper.GetCultureInfo(managerProjetClient.ManagerLangue.LangueEnCours));
-            SplashScreenManager.InitialiserAsync(EnumProduit.IxbeRix);
+            SplashScreenManager.InitialiserAsync(EnumProduit.Cyritia);
             _cyritiaDC = new CyritiaDC(managerProjetClient,
                 isCyritia: true,
                 ReportHelper.RecupererCommentaire,

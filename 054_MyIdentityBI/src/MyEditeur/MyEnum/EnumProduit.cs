@@ -134,5 +134,8 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         MyOutlook,
         MyOutlookPlugin,
         MyDocsClients,
+        // Cyritia's editions that its ETL screens (044) name
+        CyriTiaStarter,
+        CyriTiaStudio,
     }
 }

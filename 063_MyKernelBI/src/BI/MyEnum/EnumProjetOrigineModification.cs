@@ -7,6 +7,10 @@ namespace MyKernel.BI.BI.MyEnum
     {
         ImportExtension = 1,
         MajIdentifiantsModels = 2,
-        SuppressionExtension = 3
+        SuppressionExtension = 3,
+        // the wholesale changes after which Cyritia (044) checks its connection and reselects a project
+        RestoreBackup = 4,
+        FusionProjet = 5,
+        ImportDossier = 6
     }
 }

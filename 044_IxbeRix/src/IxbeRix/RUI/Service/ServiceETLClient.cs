@@ -22,6 +22,11 @@ namespace IxbeRix.RUI.Service
     {
 
         private IETLSimple moteur;
+
+        /// <summary>
+        /// Set when a call to the server failed: the client is to be closed.
+        /// </summary>
+        public bool IsAFermer { get; set; }
         /// <summary>
         /// True once AbonnerService has succeeded; reset by Desabonner and SupprimerSession.
         /// </summary>

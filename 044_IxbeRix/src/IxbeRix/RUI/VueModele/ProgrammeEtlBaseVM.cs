@@ -62,7 +62,7 @@ namespace IxbeRix.RUI.VueModele
         /// <param name="source"> Source du projet </param>
         /// <param name="isCreerModelesSelected"> Valeur indiquant si les modèles du flux doivent être sélectionnés </param>
         protected ProgrammeEtlBaseVM(ProgrammeEtl item, IGestionEtlBaseVM gestionETLVM, SourceProjetClient source, bool isCreerModelesSelected)
-            : base(item)
+            : base(item, null)
         {
             _GestionETLVM = gestionETLVM;
             _Source = source;
@@ -87,7 +87,7 @@ namespace IxbeRix.RUI.VueModele
             // Each stored model id is looked up in the whole model tree, so the tree is enumerated
             // once per id. The result follows the order of the stored ids, and a repeated id gives
             // a repeated entry.
-            foreach (Modele modele in ObjetBinded.ModelesACharger.Select(t => _Projet.Liste.EnumererArbreModele().FirstOrDefault(m => m.IdLocal == t)))
+            foreach (Modele modele in ObjetBinded.ModelesACharger.Select(t => _Projet.Liste.EnumererArbreModele().FirstOrDefault(m => m.Identifiant == t)))
             {
                 // An id with no matching model in the project is skipped rather than failing.
                 if (modele == null)
@@ -286,7 +286,7 @@ namespace IxbeRix.RUI.VueModele
                 HistoriqueLancements.Clear();
 
                 PersistanceMySystemClientLectureEcriture persistanceSystem = (PersistanceMySystemClientLectureEcriture)_Source.PersistanceProjet.GetPersistance();
-                RetourAvecErreur<List<LogHistoriqueLancement>> retour = await persistanceSystem.GetHistoriqueLancementsFromLogAsync(EnumTypeLog.LogExecution, ObjetBinded.Identifiant);
+                RetourAvecErreur<List<LogHistoriqueLancement>> retour = await persistanceSystem.GetHistoriqueLancementsFromLogAsync(EnumTypeLog.ETL, ObjetBinded.Identifiant);
                 // On a failed result the error is shown and FinActualiserHistorique is not called.
                 // The finally block still resets the flag.
                 if (!retour.IsOperationReussie)
@@ -298,7 +298,7 @@ namespace IxbeRix.RUI.VueModele
                 // Each entry reports its own selection to SelecteurHistorique, so selection is
                 // shared across the history list.
                 HistoriqueLancements.AddRange(from h in retour.Retour
-                                              select new LogHistoriqueLancementVM(h, log => SelecteurHistorique.OnItemSelectionne(log)));
+                                              select new LogHistoriqueLancementVM(h, SelecteurHistorique, EnumTypeLog.ETL, ObjetBinded.Identifiant, persistanceSystem, false, false));
 
                 FinActualiserHistorique();
             }

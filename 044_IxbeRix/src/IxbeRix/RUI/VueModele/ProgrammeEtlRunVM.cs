@@ -111,7 +111,7 @@ namespace IxbeRix.RUI.VueModele
         /// <summary>
         /// Obtient ou définit une valeur indiquant si le programme d'ETL a eu une erreur
         /// </summary>
-        public bool IsErreur => HistoriqueLancements.Any() && HistoriqueLancements.First().ResultBrut.IsIn(EnumResultatLog.Echec, EnumResultatLog.ChargementDannuler);
+        public bool IsErreur => HistoriqueLancements.Any() && HistoriqueLancements.First().ResultBrut.IsIn(EnumResultatLog.Error, EnumResultatLog.Problem);
 
         /// <summary>
         /// Obtient ou définit l'ETL du programme

@@ -32,7 +32,7 @@ namespace IxbeRix.RUI.VueModele
     /// marshal through the dispatcher as VerifierConnexion does.
     /// </summary>
     [CallbackBehavior(UseSynchronizationContext = false)]
-    public sealed class ProjetCyritiaDC : GestionEtlBaseVM<ProgrammeEtlRunVM>, IAuthentificationPersistanceMySystemCallback, IPersistanceMySystemServiceContractCallBack, IServicePersistanceMySystemCallBack, IServiceAuthentificationCallBack
+    public sealed partial class ProjetCyritiaDC : GestionEtlBaseVM<ProgrammeEtlRunVM>, IAuthentificationPersistanceMySystemCallback, IPersistanceMySystemServiceContractCallBack, IServicePersistanceMySystemCallBack, IServiceAuthentificationCallBack
     {
         /// <summary>
         /// Parent view model; callbacks use its selected project and project list rather than this
@@ -109,11 +109,11 @@ namespace IxbeRix.RUI.VueModele
         /// <summary>
         /// May be called repeatedly; only the first call does any work.
         /// </summary>
-        internal override void __n8f95d852be3548400fcc22c8()
+        internal override void InitialiserCommunication()
         {
             if (!_isInitialise)
             {
-                base.__n8f95d852be3548400fcc22c8();
+                base.InitialiserCommunication();
                 // Programs must be loaded before the default view over ETLs is taken and filtered.
                 InitialiserETLs();
                 _vueETLs = System.Windows.Data.CollectionViewSource.GetDefaultView(ETLs);
@@ -248,7 +248,7 @@ namespace IxbeRix.RUI.VueModele
             {
                 return;
             }
-            Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.CyriTia, jetonModificateur));
+            Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.Cyritia, jetonModificateur));
             // Restores, merges and folder imports change the project wholesale, so the connection
             // is rechecked and the first project reselected.
             switch (origineModification)
@@ -271,7 +271,7 @@ namespace IxbeRix.RUI.VueModele
         {
             try
             {
-                Prompt.ShowInformation(string.Format(Traduction.rs_EnregistrerEtFermer, Editeur.GetNomProduit(EnumProduit.CyriTiaStudio)));
+                Prompt.ShowInformation(string.Format(Traduction.rs_EnregistrerEtFermer, Editeur.GetNomProduit(EnumProduit.CyriTiaStudio, true)));
             }
             catch (Exception ex)
             {

@@ -24,7 +24,7 @@ namespace MyKernel.RUI.Helper
       var version = versionService.Retour;
       // A warning equal to the running version means client and server match, so no prompt is
       // shown.
-      if (versionService.TryGetRetour(out var avertissement) != EnumRetour.AvecErreurs)
+      if (versionService.TryGetRetour(out var avertissement))
       {
         if (avertissement == Editeur.VersionComplete)
         {
@@ -40,7 +40,7 @@ namespace MyKernel.RUI.Helper
         {
           // Blocking case: Yes keeps the current version, so the update runs only on the other
           // answer.
-          if (Prompt.ShowMessageAvecMessageExplicite(string.Format(Traduction.rs_VotreVersionDuProduitNeVousPermetPasDeVousConnecterACeServeurDeProjet0VeuillezMettreAJour, produit, version), null, EnumCustomDialogIcons.Exclamation, EnumBoutonsDialog.YesNo, null, null, false, null, null, Traduction.rs_ContinuerAvecMaVersion, Traduction.rs_MettreAJour) == EnumDialogResult.Yes)
+          if (Prompt.ShowMessageAvecMessageExplicite(string.Format(Traduction.rs_VotreVersionDuProduitNeVousPermetPasDeVousConnecterACeServeurDeProjet0VeuillezMettreAJour, produit, version), null, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.YesNo, null, null, false, null, null, Traduction.rs_ContinuerAvecMaVersion, Traduction.rs_MettreAJour) == EnumDialogResult.Yes)
           {
             var produitUpdater = EditeurRUI.Produit;
             var resultat = UpdaterManagerCLIHelper.LancerMiseAJour(produitUpdater.ToString(), version, produit, serveur, compte, project);
@@ -54,7 +54,7 @@ namespace MyKernel.RUI.Helper
         else
         {
           // Advisory case: here OK is the update button, so the update runs on OK.
-          if (Prompt.ShowMessageAvecMessageExplicite(string.Format(Traduction.rs_VotreVersionDuProduitEstDifferenteVersionDuServeurDeProjet0IlEstConseilleDeMaj1, produit, version), null, EnumCustomDialogIcons.Exclamation, EnumBoutonsDialog.OKCancel, null, null, false, null, Traduction.rs_MettreAJour, null, Traduction.rs_ContinuerAvecMaVersion) == EnumDialogResult.Ok)
+          if (Prompt.ShowMessageAvecMessageExplicite(string.Format(Traduction.rs_VotreVersionDuProduitEstDifferenteVersionDuServeurDeProjet0IlEstConseilleDeMaj1, produit, version), null, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.OKCancel, null, null, false, null, Traduction.rs_MettreAJour, null, Traduction.rs_ContinuerAvecMaVersion) == EnumDialogResult.Ok)
           {
             var produitUpdater = EditeurRUI.Produit;
             var resultat = UpdaterManagerCLIHelper.LancerMiseAJour(produitUpdater.ToString(), version, produit, serveur, compte, project);
@@ -110,6 +110,11 @@ namespace MyKernel.RUI.Helper
         segments.Count > 2 ? ConvertirSegment(segments[2]) : 0,
         segments.Count > 3 ? ConvertirSegment(segments[3]) : 0);
     }
+
+    /// <summary>
+    /// Keeps the leading digits of a version segment ("3-beta" gives "3").
+    /// </summary>
+    private static string NormaliserSegment(string segment) => new string(segment.Trim().TakeWhile(char.IsDigit).ToArray());
 
     private static int ConvertirSegment(string segment)
     {

@@ -141,7 +141,7 @@ namespace IxbeRix.RUI.Vue.Fenetres
         private void InitialiserModeAdmin()
         {
             this.btn_ModeAdmin.Visibility = Visibility.Collapsed;
-            this.btn_ModeAdmin.Content = MyTranslation.rs_ModeAdmin;
+            this.btn_ModeAdmin.Content = global::MyTranslation.FW.Traduction.rs_ModeAdmin;
             this.cyritiaDC.ManagerConfigurationDataFriendsVM.BandeauOscillant.EstVisible = false;
         }
 
