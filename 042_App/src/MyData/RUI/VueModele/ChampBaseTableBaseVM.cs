@@ -57,7 +57,7 @@ public abstract class ChampBaseTableBaseVM
         this._Parent = parent;
         // The identifier rule is registered here so that every field view model gets it, whatever
         // its subclass.
-        this.Regles.Add(new RegleLambda(this.ValiderIdentifiant, EnumRegleIcone.Erreur));
+        this.Regles.Add(new RegleLambda(this.ValiderIdentifiant, EnumRegleIcone.WarningTrianglePleinRouge));
     }
 
     private RetourAvecErreur ValiderIdentifiant()

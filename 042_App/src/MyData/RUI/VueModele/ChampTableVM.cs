@@ -239,7 +239,7 @@ namespace MyData.RUI.VueModele
             {
                 // A size text is produced only for numeric fields; every other type yields null,
                 // which bindings must accept.
-                if (this.ObjetBinded.Type == EnumChamp.Numerique)
+                if (this.ObjetBinded.Type == EnumChamp.Decimal)
                 {
                     return string.Format(Traduction.rs_TailleX, this.ObjetBinded.Taille.Valeur);
                 }
@@ -371,7 +371,7 @@ namespace MyData.RUI.VueModele
             // The message names this field and lists the databases that lack it, one per line, in
             // the dialog's detail text.
             Prompt.ShowMessage(string.Format(Traduction.rs_Champ0AppartientPasAuxBasesSuivantes, this.Nom),
-                               GalroVik.FW.MyEnum.EnumCustomDialogIcons.Attention,
+                               GalroVik.FW.MyEnum.EnumCustomDialogIcons.Warning,
                                GalroVik.FW.MyEnum.EnumBoutonsDialog.Ok,
                                null,
                                string.Join(Environment.NewLine, this.ObjetBinded.BaseDeDonnesSansMoi));
