@@ -199,7 +199,7 @@ namespace MyBuilder.Engine.Moteur
         /// les feuilles, et en tableau croisé dynamique la cellule d'un champ à sous-total avant (Tete) ou après (Pied)
         /// ses enfants.
         /// </summary>
-        internal static List<T> MiseAPlat(T cellule, bool isLigne, ReportMiseEnForme report, IReadOnlyList<ChampMiseEnForme> champs, int profondeur, bool isPivot, bool avecIndicateurs)
+        public static List<T> MiseAPlat(T cellule, bool isLigne, ReportMiseEnForme report, IReadOnlyList<ChampMiseEnForme> champs, int profondeur, bool isPivot, bool avecIndicateurs)
         {
             var retour = new List<T>();
             IReadOnlyList<T> enfants = isLigne ? cellule.CelluleLigne : cellule.CelluleColonne;

@@ -5,6 +5,7 @@ using System.Linq;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Classe.Moteurs;
 using MyBuilder.BI.BI.Interface;
+using MyBuilder.BI.BI.MyEnum;
 using MyBuilder.BI.Persistance.Helper;
 using MyBuilder.Engine.Classe;
 using MyBuilder.Engine.Execution;
@@ -67,7 +68,7 @@ namespace VelmeRex.Engine.Moteur
 			this._gestionUtilisateurs = gestionUtilisateurs;
 			this._utilisateur = utilisateur;
 			this._recuperateurValeurs = new RecuperateurValeurs();
-			this._audit = new Audit(EnumExecutionTypeAudit.Dashboard);
+			this._audit = new Audit(EnumExecutionTypeAudit.Center);
 			this._auditParametres = new AuditParametresDashBoard(dashboard.Identifiant, dashboard.Nom, isEmbedded);
 			this._audit.SetDestinataire(utilisateur);
 			this._audit.SetPersistanceMySystem(persistance);
@@ -75,7 +76,7 @@ namespace VelmeRex.Engine.Moteur
 				, -1
 				, utilisateur.Sid
 				, authLicence
-				, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.VelmeRex
+				, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Center
 				, null);
 			this._maxAllowedMemory = maxAllowedMemory;
 			// Order matters: user filter groups must exist in each report's WHERE before the
@@ -146,11 +147,11 @@ namespace VelmeRex.Engine.Moteur
 		/// </summary>
 		public RetourAvecErreur<(ResultEngineKPI, bool, bool)> GetValeurKPI(string reportId, bool isEmpty)
 		{
-			if (!(_dashboard.GetByIdentifiant(reportId) is ReportKPI report))
+			if (!(_dashboard.GetByIdentifiant(reportId, (ReportBase)null) is ReportKPI report))
 			{
 				return new RetourAvecErreur<(ResultEngineKPI, bool, bool)>((null, true, false), false, Traduction.rs_KPIXNonTrouvedanssDashboards + reportId + Traduction.rs_VeuillezRecommencerAvecUnNomDeKPICorrect1);
 			}
-			if (report.TypeReport != EnumTypeReport.ReportKPI)
+			if (report.TypeReport != EnumTypeReport.KPI)
 			{
 				return new RetourAvecErreur<(ResultEngineKPI, bool, bool)>(Traduction.rs_LeReportXnEstPasUnKPI + TypeReportHelper.GetLibelle(report.TypeReport) + Traduction.rs_Retourner);
 			}
@@ -205,12 +206,12 @@ namespace VelmeRex.Engine.Moteur
 		{
 			// A direct cast: an identifier that resolves to a non-center report throws here
 			// instead of returning the "not found" result.
-			var report = (ReportCenter)_dashboard.GetByIdentifiant(reportId);
+			var report = (ReportCenter)_dashboard.GetByIdentifiant(reportId, (ReportBase)null);
 			if (report == null)
 			{
 				return new RetourAvecErreur<(ResultEngine, bool, bool)>((null, true, false), false, Traduction.rs_ReportListingXNonTrouvedanssDashboards + reportId + Traduction.rs_VeuillezRecommencerAvecUnNomDeReportListingCorrect);
 			}
-			if (report.TypeReport != EnumTypeReport.ReportListing)
+			if (report.TypeReport != EnumTypeReport.Listing)
 			{
 				return new RetourAvecErreur<(ResultEngine, bool, bool)>(Traduction.rs_LeReportXnEstPasUnReportListing + TypeReportHelper.GetLibelle(report.TypeReport) + Traduction.rs_Retourner1);
 			}
@@ -221,7 +222,7 @@ namespace VelmeRex.Engine.Moteur
 			}
 			// Inactive listing fields are removed on a clone so the stored report keeps them.
 			var rep = Cloneur.Cloner(report);
-			rep.ChampListings.RemoveAll(d => !d.IsActif());
+			rep.ChampListings.RemoveAll(d => !d.IsActif);
 			rep.GenererGestionnaireFichier();
 			foreach (var cr2 in rep.GetChampsReport(true, false, true))
 			{
@@ -300,12 +301,12 @@ namespace VelmeRex.Engine.Moteur
 
 		public RetourAvecErreur<(ResultEngine, bool, bool)> GetValeurTableauCroise(string reportId, in bool isEmpty)
 		{
-			var report = (ReportCenter)_dashboard.GetByIdentifiant(reportId);
+			var report = (ReportCenter)_dashboard.GetByIdentifiant(reportId, (ReportBase)null);
 			if (report == null)
 			{
 				return new RetourAvecErreur<(ResultEngine, bool, bool)>((null, true, false), false, Traduction.rs_ReportTableauCroiseXNonTrouvedanssDashboards + reportId + Traduction.rs_VeuillezRecommencerAvecUnNomDeReportTableauCroiseCorrect);
 			}
-			if (report.TypeReport != EnumTypeReport.ReportTableauCroise)
+			if (report.TypeReport != EnumTypeReport.TableauCroise)
 			{
 				return new RetourAvecErreur<(ResultEngine, bool, bool)>(Traduction.rs_LeReportXnEstPasUnReportTableauCroise + TypeReportHelper.GetLibelle(report.TypeReport) + Traduction.rs_Retourner2);
 			}
@@ -316,9 +317,9 @@ namespace VelmeRex.Engine.Moteur
 			}
 			var rep = Cloneur.Cloner(report);
 			// Inactive row, column and indicator fields are dropped on the clone before execution.
-			rep.ChampLignes.RemoveAll(d => !d.IsActif());
-			rep.ChampColonnes.RemoveAll(d => !d.IsActif());
-			rep.ChampIndicateurs.RemoveAll(d => !d.IsActif());
+			rep.ChampLignes.RemoveAll(d => !d.IsActif);
+			rep.ChampColonnes.RemoveAll(d => !d.IsActif);
+			rep.ChampIndicateurs.RemoveAll(d => !d.IsActif);
 			rep.GenererGestionnaireFichier();
 			
 			foreach (var cr2 in rep.GetChampsReport(true, false, true))
@@ -359,7 +360,7 @@ namespace VelmeRex.Engine.Moteur
 			var avecIndicateurs = reportMiseEnForme.ChampsIndicateur.Any();
 			// When indicators are aligned on row fields the flattening swaps axes: the outer pass
 			// walks column fields and the inner pass row fields.
-			var napFz = reportMiseEnForme.AlignementIndicateur == EnumAlignementIndicateur.ChampsLignes;
+			var napFz = reportMiseEnForme.AlignementIndicateur == EnumAlignementIndicateur.Ligne;
 			foreach (var listEnfants in MoteurMiseEnForme<Cellule>.MiseAPlat(retourTableauValeur.CelluleTotale
 				         , !napFz
 				         , reportMiseEnForme
@@ -418,12 +419,12 @@ namespace VelmeRex.Engine.Moteur
 
 		public RetourAvecErreur<(ResultMap, bool, bool)> GetValeurCarto(string reportId, bool isEmpty)
 		{
-			var report = (ReportCenter)_dashboard.GetByIdentifiant(reportId);
+			var report = (ReportCenter)_dashboard.GetByIdentifiant(reportId, (ReportBase)null);
 			if (report == null)
 			{
 				return new RetourAvecErreur<(ResultMap, bool, bool)>((null, true, false), false, Traduction.rs_ReportCartoX + reportId + Traduction.rs_VeuillezRecommencerAvecUnNomDeReportCarteCorrect);
 			}
-			if (!report.TypeReport.IsIn(EnumTypeReport.ReportCarto))
+			if (!report.TypeReport.IsIn(EnumTypeReport.Carte))
 			{
 				return new RetourAvecErreur<(ResultMap, bool, bool)>(Traduction.rs_LeReportXnEstPasUnReportCarte + TypeReportHelper.GetLibelle(report.TypeReport) + Traduction.rs_Retourner3);
 			}
@@ -457,11 +458,11 @@ namespace VelmeRex.Engine.Moteur
 		public RetourAvecErreur<(ReportCenter, IEnumerable<Enregistrement>, bool, bool)> GetValeurCondition(string conditionId, string recherche)
 		{
 			// Récupération de la table principale du Condition Report
-			if (_dashboard.GetByIdentifiant(conditionId) is not ReportCenter condition)
+			if (_dashboard.GetByIdentifiant(conditionId, (ReportBase)null) is not ReportCenter condition)
 			{
 				return new RetourAvecErreur<(ReportCenter, IEnumerable<Enregistrement>, bool, bool)>((null, null, true, false), false, Traduction.rs_ConditionMaitreXNonTrouveedDashboardY + conditionId + Traduction.rs_VeuillezRecommencerAvecUnNomConditionMaitreCorrect);
 			}
-			if (!condition.TypeReport.IsIn(EnumTypeReport.ReportConditionTableauCroise, EnumTypeReport.ReportConditionListe))
+			if (!condition.TypeReport.IsIn(EnumTypeReport.ListeDeroulante, EnumTypeReport.Liste))
 			{
 				return new RetourAvecErreur<(ReportCenter, IEnumerable<Enregistrement>, bool, bool)>(Traduction.rs_LeConditionReportXnEstPasUnReportTableauCroiseOuUneConditionReportListing + TypeReportHelper.GetLibelle(condition.TypeReport) + Traduction.rs_Retourner4);
 			}
@@ -558,11 +559,11 @@ namespace VelmeRex.Engine.Moteur
 		
 		public RetourAvecErreur<(ResultText, bool)> GetValeurTexte(string reportId)
 		{
-			if (!(_dashboard.GetByIdentifiant(reportId) is ReportTexte report))
+			if (!(_dashboard.GetByIdentifiant(reportId, (ReportBase)null) is ReportTexte report))
 			{
 				return new RetourAvecErreur<(ResultText, bool)>((null, true), false, Traduction.rs_ReportTexteXNonTrouvedanssDashboards + reportId + Traduction.rs_VeuillezRecommencerAvecUnNomDeReportTexteCorrect);
 			}
-			if (!report.TypeReport.IsIn(EnumTypeReport.ReportTexte))
+			if (!report.TypeReport.IsIn(EnumTypeReport.Titre))
 			{
 				return new RetourAvecErreur<(ResultText, bool)>(Traduction.rs_LeReportXnEstPasUnReportTexte + TypeReportHelper.GetLibelle(report.TypeReport) + Traduction.rs_Retourner5);
 			}
@@ -579,7 +580,7 @@ namespace VelmeRex.Engine.Moteur
 			if (formuleBase != null)
 			{
 #pragma warning disable CA1416 // Valider la compatibilité de la plate-forme
-				var libelleFormule3 = new LibelleFormule(MyBuilder.BI.BI.Classe.FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.Center, null, null), new TexteFormule(formuleBase.ToString()!)) { FormuleTelbeZa = formuleBase };
+				var libelleFormule3 = new LibelleFormule(MyBuilder.BI.BI.Classe.FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, null), new TexteFormule(formuleBase.ToString()!)) { FormuleTelbeZa = formuleBase };
 #pragma warning restore CA1416 // Valider la compatibilité de la plate-forme
 				RecuperateurValeursAttributsInitialisationHelper.InterneRemplirRecuperateurValeursZonesFromFormuleAttribut(RecuperateurValeurs, Utilisateur, formuleBase);
 				RecuperateurValeursZoneKernelUtilisationHelper.AffecterValeursZonesToFormuleZone(RecuperateurValeurs, formuleBase, true, true);
@@ -717,8 +718,8 @@ namespace VelmeRex.Engine.Moteur
 		{
 			switch (type1)
 			{
-				case EnumChamp.Numerique:
-				case EnumChamp.Temps:
+				case EnumChamp.Decimal:
+				case EnumChamp.Heure:
 					return c => c;
 				case EnumChamp.Date:
 					return c => c;
@@ -753,7 +754,7 @@ namespace VelmeRex.Engine.Moteur
 								{
 									Champ = champSource,
 									Operateur = EnumOperateur.EgalA,
-									FiltreType = EnumFiltre.Condition,
+									FiltreType = EnumFiltre.Zone,
 									Zone1 = cond.Nom,
 								};
 								GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltre(filtreReport, false);
@@ -808,7 +809,7 @@ namespace VelmeRex.Engine.Moteur
 		/// </summary>
 		public RetourAvecErreur<(byte[], string?, string?, bool)> ExporterReport(string reportId, EnumTypeExport format, int maxAllowedMemory)
 		{
-			var reportRecupere = (ReportCenter)_dashboard.GetByIdentifiant(reportId);
+			var reportRecupere = (ReportCenter)_dashboard.GetByIdentifiant(reportId, (ReportBase)null);
 			if (reportRecupere == null)
 			{
 				return new RetourAvecErreur<(byte[], string?, string?, bool)>((null, null, null, true), false, Traduction.rs_ReportCenterXNonTrouvedanssDashboards + reportId + Traduction.rs_VeuillezRecommencerAvecUnNomDeReportCenterCorrect);
@@ -842,7 +843,7 @@ namespace VelmeRex.Engine.Moteur
 					GenerateurFormuleReportHelper.GenererToutesLesFormules_AvecRemplirRecuperateur(reportRecupere, RecuperateurValeurs, _gestionUtilisateurs, Utilisateur, null, null, false, classeur);
 					var celInfoff = new ReportExecutionCellule(reportPrincipal, classeur.GetCelluleActiveAvanced())
 					                { IsChecked = true };
-					var onglet = _dashboard.Onglets.Find(tab => tab.Blocs.Exists(o => o.Reports.Exists(r => r.Identifiant == reportRecupere.Identifiant)));
+					var onglet = _dashboard.Onglets.Find(tab => tab.Blocs.Exists(o => o.Report?.Identifiant == reportRecupere.Identifiant));
 					// Falls back to an empty tab name when the report sits in no tab.
 					var export = new ExportCenter(classeur, celInfoff, reportPrincipal.ManagerReport, _gestionUtilisateurs, Utilisateur, RecuperateurValeurs, _audit, AuditParametres.GetAuditParametreDashBoardOnglet(_auditParametres, onglet?.Nom ?? string.Empty), maxAllowedMemory);
 					var retourExport = export.Execute();
@@ -857,7 +858,7 @@ namespace VelmeRex.Engine.Moteur
 			}
 				#endregion
 			#region ================ Word ================ 
-			else if (format == EnumTypeExport.Word && reports.Count == 1)
+			else if (format == EnumTypeExport.Mrex && reports.Count == 1)
 			{
 				// Un seul tableau
 				var rept = reports.First();
@@ -871,7 +872,7 @@ namespace VelmeRex.Engine.Moteur
 
 		public RetourAvecErreur<(string, bool)> GenererCommentairePourBuilder(string reportId)
 		{
-			var reportRecupere = (ReportCenter)_dashboard.GetByIdentifiant(reportId);
+			var reportRecupere = (ReportCenter)_dashboard.GetByIdentifiant(reportId, (ReportBase)null);
 			if (reportRecupere == null)
 			{
 				return RetourAvecErreurHelper.CreateAvecErreur<(string, bool)>((null, true), Traduction.rs_ReportCenterXNonTrouvedanssDashboards + reportId + Traduction.rs_VeuillezRecommencerAvecUnNomDeReportCenterCorrect);
@@ -903,9 +904,9 @@ namespace VelmeRex.Engine.Moteur
 			var listeFiltreATraiter = fg.Enumerer().OfType<Filtre>().ToList();
 			foreach (var f in listeFiltreATraiter)
 			{
-				if (f.Champ != null && f.FiltreType == EnumFiltre.Condition)
+				if (f.Champ != null && f.FiltreType == EnumFiltre.Zone)
 				{
-					f.FiltreType = EnumFiltre.Personnalise;
+					f.FiltreType = EnumFiltre.Valeur;
 					f.Valeur1.Clear();
 					f.Valeur2 = string.Empty;
 					if (!f.Operateur.IsOperateurSansValeur())
@@ -1008,29 +1009,29 @@ namespace VelmeRex.Engine.Moteur
 		private List<ReportBuilder> ConvertirReportEnReportBuilder(ReportCenter report, bool avecReportsSecondaires)
 		{
 			var output = new List<ReportBuilder>();
-			if (report.TypeReport == EnumTypeReport.ReportKPI && report is ReportKPI rKPI)
+			if (report.TypeReport == EnumTypeReport.KPI && report is ReportKPI rKPI)
 			{
-				rKPI.ReportPrincipal.TypeReport = EnumTypeReport.ReportTableau;
+				rKPI.ReportPrincipal.TypeReport = EnumTypeReport.Tableau;
 				output.Add(ConvertirBlocEnReportBuilder(rKPI.ReportPrincipal));
 				if (avecReportsSecondaires)
 				{
-					rKPI.ReportSecondaire.TypeReport = EnumTypeReport.ReportTableau;
+					rKPI.ReportSecondaire.TypeReport = EnumTypeReport.Tableau;
 					output.Add(ConvertirBlocEnReportBuilder(rKPI.ReportSecondaire));
-					rKPI.ReportTertiaire.TypeReport = EnumTypeReport.ReportTableau;
+					rKPI.ReportTertiaire.TypeReport = EnumTypeReport.Tableau;
 					output.Add(ConvertirBlocEnReportBuilder(rKPI.ReportTertiaire));
 				}
 			}
-			else if (report.TypeReport.IsIn(EnumTypeReport.ReportTableauCroise, EnumTypeReport.ReportTableauCroise101))
+			else if (report.TypeReport.IsIn(EnumTypeReport.TableauCroise, EnumTypeReport.TableauCroiseTcd))
 			{
 				output.Add(ConvertirBlocEnReportBuilder(report));
 			}
-			else if (report.TypeReport != EnumTypeReport.ReportListing)
+			else if (report.TypeReport != EnumTypeReport.Listing)
 			{
 				var listeChampReports = new List<ChampReport>();
 				var rep = ConvertirBlocEnReportBuilder(report);
 				switch (rep.TypeReport)
 				{
-					case EnumTypeReport.ReportAGraphique_BarreColonne:
+					case EnumTypeReport.Graphique:
 					{
 						listeChampReports.AddRange(rep.ChampLignes);
 						rep.ChampColonnes.ForEach(AppliquerFormatColonnesToLignes);
@@ -1062,7 +1063,7 @@ namespace VelmeRex.Engine.Moteur
 						output.Add(rep);
 						goto default;
 					}
-					case EnumTypeReport.ReportCarto:
+					case EnumTypeReport.Carte:
 					{
 						listeChampReports.AddRange(rep.ChampLignes);
 						foreach (var i in rep.ChampIndicateurs.OfType<ChampReportCenter>())
@@ -1076,8 +1077,8 @@ namespace VelmeRex.Engine.Moteur
 						output.Add(rep);
 						goto default;
 					}
-					case EnumTypeReport.ReportTableauCroise:
-					case EnumTypeReport.ReportTableauCroise101:
+					case EnumTypeReport.TableauCroise:
+					case EnumTypeReport.TableauCroiseTcd:
 						// Cross tables are handled in an earlier branch and cannot reach this
 						// switch.
 						throw new ArgumentOutOfRangeException();
@@ -1093,7 +1094,7 @@ namespace VelmeRex.Engine.Moteur
 						}
 						rep.ChampListings.Clear();
 						rep.ChampListings.AddRange(listeChampReports);
-						rep.TypeReport = EnumTypeReport.ReportListing;
+						rep.TypeReport = EnumTypeReport.Listing;
 						break;
 				}
 			}
@@ -1154,12 +1155,12 @@ namespace VelmeRex.Engine.Moteur
 		
 		private ReportBuilder ConvertirBlocEnReportBuilder(ReportCenter report)
 		{
-			var rbl = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.Builder, report.ManagerReport, report.IdentifiantLangueProjetEnCours);
+			var rbl = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, report.ManagerReport, report.IdentifiantLangueProjetEnCours);
 			// Formats are resolved by the freshly created report's model names before Copy, which
 			// then overwrites the content from the center report.
 			rbl.SetFormatTableauCroise(FormatReports.GetFormatTableauCroise(rbl.FormatTableauCroise.NomModeleFormat));
 			rbl.SetFormatListing(FormatReports.GetFormatListing(rbl.FormatListing.NomModeleFormat));
-			rbl.Copy(report);
+			rbl.Copy(report, new CopyArgs());
 			rbl.ProprieteListing.IsDistinct = report.IsDistinct;
 			return rbl;
 		}
@@ -1216,10 +1217,10 @@ namespace VelmeRex.Engine.Moteur
 				case EnumTypeExport.Excel:
 					fichier = Traduction.rs_ClasseurExcel;
 					break;
-				case EnumTypeExport.Word:
+				case EnumTypeExport.Mrex:
 					fichier = Traduction.rs_DocumentWord;
 					break;
-				case EnumTypeExport.Image:
+				case EnumTypeExport.Png:
 					throw new ArgumentOutOfRangeException(nameof(format), format, null);
 				default:
 					throw new ArgumentOutOfRangeException(nameof(format), format, null);
@@ -1242,8 +1243,8 @@ namespace VelmeRex.Engine.Moteur
 		private void SupprimerAlertesCI(ChampReportCenter cC)
 		{
 			//on recupere les nuanciers
-			var nuancierValeurBase = new NuancierAlerte(ThemeDashboard, NuancierAlerte.EnumTypeNuancierAlerte.ValeurBase);
-			var nuancierFonce = new NuancierAlerte(ThemeDashboard, NuancierAlerte.EnumTypeNuancierAlerte.CouleurFonce);
+			var nuancierValeurBase = new NuancierAlerte(ThemeDashboard, NuancierAlerte.EnumTypeNuancierAlerte.Fond);
+			var nuancierFonce = new NuancierAlerte(ThemeDashboard, NuancierAlerte.EnumTypeNuancierAlerte.Texte);
 
 			// on supprime les alertes et on applique les couleurs d'alertes pour les afficher dans le rapport
 			foreach (var alerte in cC.Alertes.OfType<AlerteCenter>())
@@ -1262,7 +1263,7 @@ namespace VelmeRex.Engine.Moteur
 			var name = Traduction.rs_StrBufDashboard + _dashboard.Nom + Environment.NewLine + Traduction.rs_StrBufAccount + Utilisateur.Login + Environment.NewLine;
 			if (!string.IsNullOrEmpty(reportId))
 			{
-				if (_dashboard.GetByIdentifiant(reportId) is ReportExecutableBase report)
+				if (_dashboard.GetByIdentifiant(reportId, (ReportBase)null) is ReportExecutableBase report)
 				{
 					var r = report.HasTitre() ? report.ProprieteGenerale.TitreReport.TexteOrigine : TypeReportHelper.GetLibelle(report.TypeReport);
 					name += Traduction.rs_R + r + Environment.NewLine;
@@ -1305,7 +1306,7 @@ namespace VelmeRex.Engine.Moteur
 			return _audit.EnregistrerAuditDashboard(param);
 		}
 
-		private string? GetTabName(ReportCenter report) => _dashboard.Onglets.FirstOrDefault(tab => tab.Blocs.Exists(o => o.Reports.Exists(r => r.Identifiant == report.Identifiant)))?.Nom;
+		private string? GetTabName(ReportCenter report) => _dashboard.Onglets.FirstOrDefault(tab => tab.Blocs.Exists(o => o.Report?.Identifiant == report.Identifiant))?.Nom;
 		#endregion
 		#endregion
 
