@@ -13,6 +13,22 @@ namespace MyTranslation.FW
 
         public static string rs_MyEveryone => GetRessource("rs_MyEveryone", ResourceStrings.Cult());
 
+        public static string rs_ServiceServerAlnenexHoteGerantTCPIP => GetRessource("rs_ServiceServerAlnenexHoteGerantTCPIP", ResourceStrings.Cult());
+
         public static string rs_VVArreterDiffusionX => GetRessource("rs_VVArreterDiffusionX", ResourceStrings.Cult());
+
+        public static string rs_PathMySystem => GetRessource("rs_PathMySystem", ResourceStrings.Cult());
+
+        public static string rs_NomMySystemUnique => GetRessource("rs_NomMySystemUnique", ResourceStrings.Cult());
+
+        public static string rs_AucunService => GetRessource("rs_AucunService", ResourceStrings.Cult());
+
+        public static string rs_TranstioninstallationService => GetRessource("rs_TranstioninstallationService", ResourceStrings.Cult());
+
+        public static string rs_TransitionDesinstallationService => GetRessource("rs_TransitionDesinstallationService", ResourceStrings.Cult());
+
+        public static string rs_TransitioningDemarrageService => GetRessource("rs_TransitioningDemarrageService", ResourceStrings.Cult());
+
+        public static string rs_TransitionArretService => GetRessource("rs_TransitionArretService", ResourceStrings.Cult());
     }
 }

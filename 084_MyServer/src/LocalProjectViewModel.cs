@@ -40,7 +40,7 @@ internal sealed partial class LocalProjectViewModel : ProprieteVueModeleDCBaseBa
         this.serverVM = serverVM;
         // The name must not match any project name the server already lists; the name and the list
         // are read through lambdas, so each check sees their current values.
-        this.regleNomUnique = new NomUniqueDansListeVariable(() => this.NomConfiguration, () => this.serverVM.SourceMySystemBIs.Select(x => x.Valeur.Nom), () => MyTranslation.FW.Traduction.rs_NomMySystemUnique);
+        this.regleNomUnique = new NomUniqueDansListeVariable(() => this.NomConfiguration, () => this.managerProjetServerVM.Providers.Select(x => x.Valeur.Nom), () => MyTranslation.FW.Traduction.rs_NomMySystemUnique);
         this.Regles.Add(this.RegleNomUnique);
         // This rule always returns a result with no error, so IsRespected depends only on how the
         // base rule treats such a result.
@@ -201,7 +201,7 @@ internal sealed partial class LocalProjectViewModel : ProprieteVueModeleDCBaseBa
             {
                 return false;
             }
-            return (MyFile.Data.Helper.FileHelper.IsFichierExiste(PathHelper.Combiner(pathConfiguration, ConfigurationMySystemLocal.NomFichierProject(EnumTypeStockageFichier.Xml))) == false && MyFile.Data.Helper.FileHelper.IsFichierExiste(PathHelper.Combiner(pathConfiguration, ConfigurationMySystemLocal.NomFichierProject(EnumTypeStockageFichier.Json))) == false);
+            return (MyFile.Data.Helper.FileHelper.IsFichierExiste(PathHelper.Combiner(pathConfiguration, ConfigurationMySystemLocal.NomFichierProject(EnumTypeStockageFichier.XML))) == false && MyFile.Data.Helper.FileHelper.IsFichierExiste(PathHelper.Combiner(pathConfiguration, ConfigurationMySystemLocal.NomFichierProject(EnumTypeStockageFichier.Binaire))) == false);
         }
     }
     private ICommand parcourirCommand;
@@ -245,7 +245,7 @@ internal sealed partial class LocalProjectViewModel : ProprieteVueModeleDCBaseBa
                 this.OnFermer();
                 // The window is closed only after the server accepts the configuration. forceClose
                 // skips any close prompt.
-                GalroVik.RUI.Vue.WindowManager.CloseWindow(this, forceClose: true);
+                GalroVik.RUI.Vue.WindowManager.CloseWindow(this, true);
             }
         }
     }));

@@ -34,4 +34,6 @@ internal sealed class TimedViewModel : VueModeleBase
     }
     private readonly System.DateTime dateCreation;
     private readonly string message;
+    internal System.DateTime GetDate() => this.dateCreation;
+    internal string GetStringMessage() => this.message;
 }

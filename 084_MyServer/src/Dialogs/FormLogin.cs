@@ -122,7 +122,7 @@ namespace Dialogs
                     }
                     else
                     {
-                        global::MyIdentityProvider.Abstraction.Classe.RetourAvecErreurIdentityProvider<bool> resultatledap = global::MyIdentityProvider.Server.Classe.ControleurIdentityProvider.VerifierMotDePasse(new global::MyIdentityProvider.Abstraction.Classe.ConfigurationIdPActiveDirectory(domain, string.Empty, string.Empty, false), userName, passwordCrypted, login);
+                        global::MyIdentityProvider.Abstraction.Classe.RetourAvecErreurIdentityProvider<bool> resultatledap = global::MyIdentityProvider.Server.Classe.ControleurIdentityProvider.VerifierMotDePasse(new global::MyIdentityProvider.Abstraction.Classe.ConfigurationIdPActiveDirectory(domain, string.Empty, string.Empty, false), userName, passwordCrypted, login, false);
                         if (!resultatledap.IsOperationReussie)
                         {
                             TexteErreur = resultatledap.MessageErreur;

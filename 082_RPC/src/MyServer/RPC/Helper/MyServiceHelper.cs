@@ -103,7 +103,7 @@ namespace MyServer.RPC.Helper
                 ProcessStartInfo processusInfos;
 
                 rs_ServiceServerAlnenexHoteGerantTCPIP = MyTranslation.FW.Traduction.rs_ServiceServerAlnenexHoteGerantTCPIP;
-                nomProduit = Editeur.GetNomProduit();
+                nomProduit = Editeur.GetNomProduit(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server, true);
                 nomService = Editeur.NomServiceServer;
                 cheminService = Editeur.GetCheminService();
                 cheminPourAccesExe = @"""";
@@ -357,7 +357,7 @@ namespace MyServer.RPC.Helper
         {
             try
             {
-                string nomProduit = Editeur.GetNomProduit();
+                string nomProduit = Editeur.GetNomProduit(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server, true);
                 string nomService = "LocalSystem";
                 string nomFichierExecutable = "sc.exe";
                 var processusInfos = new ProcessStartInfo(nomFichierExecutable, $"description {nomService} {nomProduit}")
@@ -383,6 +383,7 @@ namespace MyServer.RPC.Helper
         }
         #endregion
         #region ------------------- gestion des initialisations service/programme serveur -------------------------
+#if HORS_BUILD
         /// <summary>
         /// Initialise le manager des projets coté serveur
         /// </summary>
@@ -444,6 +445,7 @@ namespace MyServer.RPC.Helper
             //--- démarre l'initialisation des actions quotidiennes
             ControleurActionsQuotidiennes.ActualiserLesActionsQuotidiennes();
         }
+#endif
         #endregion
     }
 }

@@ -84,7 +84,7 @@ namespace MyServer.RUI.VueModele
         {
              // This is the non-interactive path. The new project is validated before anything is
              // saved, and a failed validation is returned without saving.
-             var projetSource = new LocalProjectViewModel(this, null, localProject: true, serverVm: this.m_serverVm) { CheminMySystem = cheminProjet };
+             var projetSource = new LocalProjectViewModel(this, null, true, this.m_serverVm) { CheminMySystem = cheminProjet };
 
             var chekErreurVM = projetSource.IsValide();
             if(chekErreurVM.IsOperationReussie is false)
@@ -111,7 +111,7 @@ namespace MyServer.RUI.VueModele
         {
             // A null source together with localProject set to true means a new project is being
             // created. The dialog then drives validation and saving.
-            LocalProjectViewModel projetSource = new LocalProjectViewModel(this, null, localProject: true, this.m_serverVm);
+            LocalProjectViewModel projetSource = new LocalProjectViewModel(this, null, true, this.m_serverVm);
             WindowManager.ShowWindow(new Dialogs.FormExplorateur(projetSource), projetSource);
         }
 
@@ -123,17 +123,7 @@ namespace MyServer.RUI.VueModele
 
         private void SupprimerProjetLocal(NommableValeurVM<SourceProjetServeur> valeurVm)
         {
-            var rep = Prompt.ShowMessage(string.Format(Traduction.rs_VoulezVousSupprimerLeProjet, EditeurRUI.GetNomProduit()),
-                            icon: EnumCustomDialogIcons.Question,
-                            buttons: EnumBoutonsDialog.OuiNon,
-                            caption: Traduction.rs_Confirmation,
-                            description: Traduction.rs_LeDossierContenantParametrageDuProjetConserve,
-                            containsCheckbox: false,
-                            verificationChecked: false,
-                            verificationText: null,
-                            downClickText: null,
-                            upClickText: null,
-                            deleteAfterCLick: false);
+            var rep = Prompt.ShowMessage(string.Format(Traduction.rs_VoulezVousSupprimerLeProjet, EditeurRUI.GetNomProduit(false)), EnumCustomDialogIcons.Question, EnumBoutonsDialog.OuiNon, Traduction.rs_Confirmation, Traduction.rs_LeDossierContenantParametrageDuProjetConserve);
             // Any answer other than Yes, including closing the dialog, cancels the removal.
             if(rep != EnumDialogResult.Yes)
             {
@@ -160,7 +150,7 @@ namespace MyServer.RUI.VueModele
         {
             // Editing passes the existing entry with localProject set to false, which separates it
             // from creation.
-            LocalProjectViewModel projetSource = new LocalProjectViewModel(this, valeurVm, localProject: false, this.m_serverVm);
+            LocalProjectViewModel projetSource = new LocalProjectViewModel(this, valeurVm, false, this.m_serverVm);
             WindowManager.ShowWindow(new Dialogs.FormExplorateur(projetSource), projetSource);
         }
         #endregion
@@ -275,7 +265,7 @@ namespace MyServer.RUI.VueModele
                 // among the secondary servers ends with the duplicate message, which overwrites
                 // the empty-name message. The comparison is ordinal and case-sensitive, and the
                 // getter is called again on each use.
-                if (this.m_serveursSecondaires.Select(item => item.NomServeur).Contains(this.m_getServeur()))
+                if (this.m_serveursSecondaires.Select(item => item.Serveur).Contains(this.m_getServeur()))
                 {
                     IsRespected = false;
                     Description = string.Format(Traduction.rs_ServeurXpresentListeServeurs, this.m_getServeur());

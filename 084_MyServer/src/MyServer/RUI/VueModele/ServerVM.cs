@@ -158,7 +158,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
         _port = _manager.ConfigurationServer.Port;
         _nbThreadsPourETL = _manager.ConfigurationServer.NbThreadsPourETL == -1? Math.Max(1, Environment.ProcessorCount - 2): _manager.ConfigurationServer.NbThreadsPourETL;
         _maxAllowedMemory = _manager.ConfigurationServer.MaxAllowedMemory;
-        RegleMaxAllowedMemory = new RegleInformation(Traduction.rs_AideMaxAllowedMemory);
+        RegleMaxAllowedMemory = new RegleInformation(() => Traduction.rs_AideMaxAllowedMemory);
         _isNbThreadParETLAutomatique = _manager.ConfigurationServer.NbThreadsPourETL == -1;
 
         _commandDemarrerLibelle = new NommableTraduisibleSimpleVM(() => Traduction.rs_Demarrer);
@@ -410,7 +410,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
             if (message != string.Empty)
                 message += Environment.NewLine;
 
-            int cpt = connexionUtilisateurs.TachesEnCours.Select(p => p.Utilisateur).Distinct().Count();
+            int cpt = connexionUtilisateurs.TachesEnCours.Select(p => p.Jeton.NomUtilisateur).Distinct().Count();
             message += string.Format(Traduction.rs_DesUtilisateursConnecteds, cpt);
 
             if (messageDetail != string.Empty)
@@ -422,7 +422,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
         if (!operationEnCours.IsOperationEnCours && !connexionUtilisateurs.IsOperationEnCours)
             return true;
 
-        EnumBoutonsDialog boutons = retourConnexionUtilisateurs.Retour.IsOperationEnCours ? EnumBoutonsDialog.OKCancelCustom : EnumBoutonsDialog.OKCancel;
+        EnumBoutonsDialog boutons = retourConnexionUtilisateurs.Retour.IsOperationEnCours ? EnumBoutonsDialog.OKCancelAutre : EnumBoutonsDialog.OKCancel;
         EnumDialogResult retour = Prompt.ShowMessage(message + Environment.NewLine
                                                      + string.Format(Traduction.rs_VoulezVousFermerServer, Editeur.GetLibelle(EnumProduit.Server)),
                                                      EnumCustomDialogIcons.Question,
@@ -447,7 +447,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
                 return false;
 
             // prévenir
-            case EnumDialogResult.Custom:
+            case EnumDialogResult.Autre:
                 GetServiceConsole()!.DemanderUtilisateurDeconnecter();
                 Prompt.ShowInformation(Traduction.rs_UtilisateursPrevenuDeVotreSouhaitDArret);
                 return null;
@@ -510,7 +510,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
             // contenu
             if (GetServiceConsole()!.GetListeDeLogActivable().TryGetRetour(out List<LogActivable>? listeDeLogActivable))
             {
-                List<LogActivableVM> listeVM = listeDeLogActivable.Where(p => p.IsVisible).Select(CreerVueModeleAvecValeur).ToList();
+                List<LogActivableVM> listeVM = listeDeLogActivable.Where(p => p.TypeJournal.IsParametrableParAdministrateur()).Select(CreerVueModeleAvecValeur).ToList();
                 LogsActivable.AddRange(listeVM);
             }
         }
@@ -906,7 +906,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
     {
         if (_certificatSSL == null)
         {
-            Prompt.ShowMessage(Traduction.rs_CertificatSSLPasRetrouveSelectionnezDeNouveauPourAfficher, EnumCustomDialogIcons.Exclamation, EnumBoutonsDialog.OK);
+            Prompt.ShowMessage(Traduction.rs_CertificatSSLPasRetrouveSelectionnezDeNouveauPourAfficher, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.OK);
             return;
         }
         X509Certificate2UI.DisplayCertificate(_certificatSSL, Process.GetCurrentProcess().MainWindowHandle);
@@ -1143,7 +1143,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
             RegleSsl.Verifier();
             if (!RegleSsl.IsRespected)
             {
-                ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.FinSujetCertificatNonRetrouvee, new Jeton(null, null, EnumProduit.Server), string.Empty);
+                ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.ConnexionSSLNotOperational, new Jeton(null, null, EnumProduit.Server), string.Empty);
                 Journaliser(RegleSsl.Description!);
                 await RafraichirEtatServiceAsync();
                 return;
@@ -1299,7 +1299,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
         RetourAvecErreur retour = await GetServiceConsole()!.TesterServeurAPI();
         Mouse.OverrideCursor = null;
 
-        Prompt.ShowMessage(retour.MessageErreur, retour.IsOperationReussie ? EnumCustomDialogIcons.Check : EnumCustomDialogIcons.Error, EnumBoutonsDialog.OK, Traduction.rs_TestConnexion, retour.DetailErreur);
+        Prompt.ShowMessage(retour.MessageErreur, retour.IsOperationReussie ? EnumCustomDialogIcons.Check : EnumCustomDialogIcons.Erreur, EnumBoutonsDialog.OK, Traduction.rs_TestConnexion, retour.DetailErreur);
     }
 
     private bool PouvoirTesterServeurApi()
@@ -1320,7 +1320,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
         RetourAvecErreur retour = await GetServiceConsole()!.TesterServeurAuthentification();
         Mouse.OverrideCursor = null;
 
-        Prompt.ShowMessage(retour.MessageErreur, retour.IsOperationReussie ? EnumCustomDialogIcons.Check : EnumCustomDialogIcons.Error, EnumBoutonsDialog.OK, Traduction.rs_TestConnexion, retour.DetailErreur);
+        Prompt.ShowMessage(retour.MessageErreur, retour.IsOperationReussie ? EnumCustomDialogIcons.Check : EnumCustomDialogIcons.Erreur, EnumBoutonsDialog.OK, Traduction.rs_TestConnexion, retour.DetailErreur);
     }
 
     private bool PouvoirTesterServeurAuthentification()
@@ -1504,7 +1504,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
         }
 
         RetourAvecErreur retour = GetServiceConsole()!.TesterServeurSecondaire(serveurSecondaireVM.ObjetBinded);
-        serveurSecondaireVM.EtatConnexion = retour.IsOperationReussie ? EnumEtatConnexion.Ok : EnumEtatConnexion.PbConnexion;
+        serveurSecondaireVM.EtatConnexion = retour.IsOperationReussie ? EnumEtatConnexion.Connected : EnumEtatConnexion.NonConnected;
     }
 
     #endregion
@@ -1586,7 +1586,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
             RegleSsl.Verifier();
             if (!RegleSsl.IsRespected)
             {
-                ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.FinSujetCertificatNonRetrouvee, new Jeton(null, null, EnumProduit.Server), string.Empty);
+                ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.ConnexionSSLNotOperational, new Jeton(null, null, EnumProduit.Server), string.Empty);
                 return;
             }
         }
@@ -1632,7 +1632,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
             Prompt.ShowInformation(retour.MessageErreur);
             return;
         }
-        WindowManager.CloseWindow(this);
+        WindowManager.CloseWindow(this, true);
     }
 
     private bool PouvoirCloseWindow() => IsValide().IsOperationReussie;
@@ -1665,7 +1665,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
     {
         ManagerVM.GetProjetServerManager().Sources.RemoveAll(p => p.Nom == nomProjet);
 
-        MyAppDispatcherHelper.BeginInvoquer(() => { ManagerVM.SourceCollection.OnSelectionValeurChange(); }, DispatcherPriority.Normal);
+        MyAppDispatcherHelper.BeginInvoquer(() => { ManagerVM.Providers.Remove(ManagerVM.Providers.FirstOrDefault(p => p.Valeur.Nom == nomProjet)); }, DispatcherPriority.Normal);
         Journaliser(string.Format(Traduction.rs_SuppressionProjet0, nomProjet));
     }
 
@@ -1723,7 +1723,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
                 ServeurSecondaireVM? serveurSecondaireVm = ServeursSecondaires.FirstOrDefault(p => p.Serveur == serveurSecondaire.Serveur);
                 if (serveurSecondaireVm != null)
                 {
-                    serveurSecondaireVm.EtatConnexion = EnumEtatConnexion.Ok;
+                    serveurSecondaireVm.EtatConnexion = EnumEtatConnexion.Connected;
                 }
             }
         }

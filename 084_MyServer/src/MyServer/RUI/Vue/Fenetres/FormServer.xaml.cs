@@ -221,7 +221,9 @@ public sealed partial class FormServer
 		{
 			using var persistance = FabriquePersistanceLicence.Fabriquer();
 			persistance.VerifierEtatBase();
+#if HORS_BUILD
 			EmbeddedHelper.VerifierEtatBase();
+#endif
 			// The stored administration password is replaced by the encrypted form of an empty
 			// string.
 			persistance.SetPasswordAdministrationServeur(MyDES.Crypter(string.Empty, null));
@@ -243,7 +245,9 @@ public sealed partial class FormServer
 
 	private void VerifierMiseAJourGestionnaireDeMiseAJour()
 	{
+#if HORS_BUILD
 		MyKernel.RUI.Helper.UpdaterManagerRUIHelper.VerifierNouvelleVersion(_serverVM.ManagerVM.BandeauOscillant);
+#endif
 	}
 
 	#endregion
