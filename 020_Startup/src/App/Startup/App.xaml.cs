@@ -183,10 +183,12 @@ namespace App.Startup
 #pragma warning disable CA1416
             if(global::GalroVik.FW.Divers.ArgsContientCle(startupArgs.Args,Divers.EnumCle.__Derive.__InstallerService.ToString()))
             {
-                global::MyIdentity.Server.Helper.MigrationDatabasesHelper.Migrer(global::MyIdentity.Server.Helper.EnumSourceProduitMigrationDatabases.MyServer);
+                global::MyIdentity.Server.Helper.MigrationDatabasesHelper.Migrer(global::MyIdentity.Server.Helper.EnumSourceProduitMigrationDatabases.ServerManager);
             }
-            global::MyKernel.RUI.Helper.InitialiseAppHelper.InitialiserWPF(global::MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyServer, this, startupArgs.Args);
+#if HORS_BUILD
+            global::MyKernel.RUI.Helper.InitialiseAppHelper.InitialiserWPF(global::MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server, this, startupArgs.Args);
             global::MyServer.RPC.ProgramHelper.Initialiser(true);
+#endif
 
             global::IxteTroExpressDS.FW.FW.Classe.TableurDEDS.Initialiser(false);
 
@@ -252,7 +254,7 @@ namespace App.Startup
                 using var persistanceDatabase = global::MyIdentity.Server.ServicePersistanceLicence.FabriquePersistanceLicence.Fabriquer();
                 persistanceDatabase.InitialiserBase();
         
-                global::MyServer.RPC.ServiceETL.ControleurETL.NbThreadsPourETL = new global::MyKernel.Server.ManagerProjetServer(global::MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyServer).ConfigurationServer.NbThreadsPourETL;
+                global::MyServer.RPC.ServiceETL.ControleurETL.NbThreadsPourETL = new global::MyKernel.Server.ManagerProjetServer(global::MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server).ConfigurationServer.NbThreadsPourETL;
                 
                 if (global::GalroVik.FW.Divers.ArgsContientCle(startupArgs.Args,Divers.EnumCle.__Derive.__ChangerMotDePasseAdminServeur.ToString()))
                 {
@@ -316,7 +318,7 @@ namespace App.Startup
                     WaitWhileServiceInTransition();
                     var nomFichier = global::MyFile.Data.Helper.PathHelper.GetNomFichier(src, true);
 
-                    if (VMServer.ManagerVM.Providers.FirstOrDefault(x => string.Equals(x.Valeur.ProjetSettingsService.ConfigurationSetting.SourceTypeEV.Infos.Value1,nomFichier,global::System.StringComparison.InvariantCultureIgnoreCase))==null)
+                    if (VMServer.ManagerVM.Providers.FirstOrDefault(x => string.Equals(global::MyFile.Data.Helper.PathHelper.GetNomFichier(x.Valeur.Configuration.CheminMySystem, true),nomFichier,global::System.StringComparison.InvariantCultureIgnoreCase))==null)
                     {
                         await VMServer.ConnecterAuServiceDistantAsync(false);
                         var retourAjouter = await VMServer.ManagerVM.AjouterProjet(src);
