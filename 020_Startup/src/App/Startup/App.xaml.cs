@@ -318,7 +318,7 @@ namespace App.Startup
                     WaitWhileServiceInTransition();
                     var nomFichier = global::MyFile.Data.Helper.PathHelper.GetNomFichier(src, true);
 
-                    if (VMServer.ManagerVM.Providers.FirstOrDefault(x => string.Equals(global::MyFile.Data.Helper.PathHelper.GetNomFichier(x.Valeur.Configuration.CheminMySystem, true),nomFichier,global::System.StringComparison.InvariantCultureIgnoreCase))==null)
+                    if (VMServer.ManagerVM.Providers.FirstOrDefault(x => string.Equals(global::MyFile.Data.Helper.PathHelper.GetNomFichier(x.Valeur.Configuration.CheminMySystem.TrimEnd('\\', '/'), true),nomFichier,global::System.StringComparison.InvariantCultureIgnoreCase))==null)
                     {
                         await VMServer.ConnecterAuServiceDistantAsync(false);
                         var retourAjouter = await VMServer.ManagerVM.AjouterProjet(src);
