@@ -43,4 +43,6 @@ internal static partial class FtpSupport
 internal static class TextResources
 {
     internal static string GetString(int id) => string.Empty;
+
+    internal static string rc(int id) => string.Empty;
 }

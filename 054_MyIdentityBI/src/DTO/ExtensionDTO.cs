@@ -169,6 +169,9 @@ namespace MyIdentity.BI.DTO
         /// </summary>
         public bool IsActif => !string.IsNullOrEmpty(ProLicenseId);
 
+        /// <summary>The publisher's licence of the extension holds: active and not an expired rental.</summary>
+        public bool EditeurValide => IsActif && !IsLocationExpired;
+
         /// <summary>The product that runs the extension: the server for an extension registered on a server (NomServeur).</summary>
         public MyIdentity.BI.MyEditeur.MyEnum.EnumProduit Produit => string.IsNullOrEmpty(NomServeur) ? default : MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server;
 

@@ -11,6 +11,7 @@ namespace MyTableur.FW.FW.MyEnum
 		Figer,
 		Defiger,
 		NeRienFaire,
-		DeclencheManuellement
+		/// <summary>Freezing is left to a manual trigger: nothing is done on opening (the same value as NeRienFaire).</summary>
+		DeclencheManuellement = NeRienFaire
 	}
 }

@@ -203,6 +203,9 @@ namespace MyKernel.BI.BI.Classe
       set { _isVerrouilled = value; }
     }
 
+    /// <summary>An item that an extension brings: under a commercial licence or locked, itself or by inheritance.</summary>
+    public bool IsExtension => IsLicenceCommerciale || IsVerrouilled || Heritage.IsItemVerrouilled;
+
     #endregion
 
     #region Methodes Publiques

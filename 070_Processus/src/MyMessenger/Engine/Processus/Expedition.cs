@@ -4,7 +4,11 @@ using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Moteur.MyEnum;
 using MyKernel.BI.Service;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyException.FW.Interface;
+using MyMessenger.BI.BI.Classe;
 using MyMessenger.BI.Service;
+using MyPersistance.FW.Persistance.Interface;
 using MyMessenger.BI.Service.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using System;
@@ -213,15 +217,57 @@ namespace MyMessenger.Engine.Processus
             return new RetourAvecErreur<List<string>>(new NotSupportedException("FTP"));
         }
 
+        /// <summary>
+        /// Scans one diffused workbook (ScanneurClasseur) on the served project named by the token, whose configuration comes with
+        /// the call: its models and fields, obsolete elements, extension errors and attribute formulas.
+        /// </summary>
         public Task<RetourAvecListErreur<ScanInfoClasseur>> LancerAnalyseContenuFichier(string dossierDiffusion, GroupePersistantBinaire fichier, string identifiantLangue, bool isExport, GroupePersistantBinaire configuration, Jeton jeton, GroupePersistantBinaire identifiantConnexionDico, bool isCalculedModelesEtChampsUtilised, CancellationToken token)
         {
-            // The workbook scan (ScanneurClasseur) is not in the build.
-            return Task.FromResult(new RetourAvecListErreur<ScanInfoClasseur>(new NotSupportedException("ScanneurClasseur")));
+            return Task.Run(() =>
+            {
+                RetourAvecErreur<ManagerReportExpedition> manager = CreerManagerReport(configuration, jeton);
+                if (!manager.IsOperationReussie)
+                    return new RetourAvecListErreur<ScanInfoClasseur>(manager.ToRetourAvecErreur());
+                var fichierDiffused = new FichierDiffused();
+                fichierDiffused.Charger(fichier);
+                var identifiantConnexion = new IdentifiantConnexion();
+                if (!identifiantConnexionDico.IsEmpty())
+                    identifiantConnexion.Charger(identifiantConnexionDico);
+                var scanneur = new ScanneurClasseur(source => CheminFichier(dossierDiffusion, source), manager.Retour, isExport ? EnumEtatScanneur.ScanneurExport : EnumEtatScanneur.ScanneurServeur);
+                IRetourAvecErreur scan = scanneur.ScannerClasseur(fichierDiffused, identifiantLangue, identifiantConnexion, token);
+                if (!scan.IsOperationReussie)
+                    return new RetourAvecListErreur<ScanInfoClasseur>(scan.ToRetourAvecErreur());
+                return new RetourAvecListErreur<ScanInfoClasseur>(scanneur.GetInformationsClasseur(fichierDiffused).ToScanInfoClasseur());
+            }, token);
         }
 
+        /// <summary>
+        /// Counts the charts of a diffused workbook whose type can't be diffused (ScanneurClasseur.CountObsoleteElements).
+        /// </summary>
         public RetourAvecListErreur<int> CompterNombreGrapheAvecProblemeDiffusion(string dossierDiffusion, string fichier, string identifiantLangue, GroupePersistantBinaire configuration, Jeton jeton)
         {
-            return new RetourAvecListErreur<int>(new NotSupportedException("ScanneurClasseur"));
+            RetourAvecErreur<ManagerReportExpedition> manager = CreerManagerReport(configuration, jeton);
+            if (!manager.IsOperationReussie)
+                return new RetourAvecListErreur<int>(manager.ToRetourAvecErreur());
+            return ScanneurClasseur.CountObsoleteElements(CheminFichier(dossierDiffusion, fichier), manager.Retour);
+        }
+
+        /// <summary>The reports of a diffused workbook run on the served project that the configuration describes.</summary>
+        private static RetourAvecErreur<ManagerReportExpedition> CreerManagerReport(GroupePersistantBinaire configuration, Jeton jeton)
+        {
+            if (jeton == null || configuration.IsEmpty())
+                return new RetourAvecErreur<ManagerReportExpedition>(null, false, "Expedition: no served project");
+            var configurationProjet = new ConfigurationMySystemLocal(EnumProduit.Server);
+            RetourAvecListErreur chargement = configurationProjet.Charger(configuration, EnumEnregistrerArgs.Complet);
+            if (!chargement.IsOperationReussie)
+                return chargement.ToRetourAvecErreur().ToRetour<ManagerReportExpedition>();
+            return new RetourAvecErreur<ManagerReportExpedition>(new ManagerReportExpedition(new SourceProjetServeur(configurationProjet, jeton.NomProjet)));
+        }
+
+        /// <summary>A file of the project's diffusion folder, or a file given by its full path.</summary>
+        private static string CheminFichier(string dossierDiffusion, string fichier)
+        {
+            return System.IO.Path.IsPathRooted(fichier) ? fichier : System.IO.Path.Combine(dossierDiffusion ?? string.Empty, fichier);
         }
 
         public RetourAvecErreur<OperationsEnCours> IsOperationEnCours()

@@ -1,4 +1,5 @@
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.Interface;
 using MyBuilder.BI.Persistance.Classe;
 using MyBuilder.Engine.Classe;
 using MyBuilder.Engine.Persistance.Classe;
@@ -171,7 +172,7 @@ namespace MyMessenger.Engine.Processus
 
                 // The dynamic section step is skipped only for TCS_IAPD files outside server mode;
                 // a failure there ends the scan before any information is recorded.
-                if (scanState == EnumEtatScanneur.ScanneurServeur || fichier.DonneeDuFichier != EnumDonneeFichier.TCS_IAPD)
+                if (scanState == EnumEtatScanneur.ScanneurServeur || fichier.DonneeDuFichier != EnumDonneeFichier.SansMiseAJour)
                 {
                     IRetourAvecErreur sectionDynamique = reportManager.vg(classeur);
 
@@ -320,13 +321,13 @@ namespace MyMessenger.Engine.Processus
             // whatever the reports contain.
             if (scanState == EnumEtatScanneur.ScanneurMessenger)
             {
-                if (fichier.DonneeDuFichier != EnumDonneeFichier.Document)
+                if (fichier.DonneeDuFichier != EnumDonneeFichier.Destinataire)
                 {
                     hasFormuleAttribut = false;
                 }
             }
 
-            List<string> textesFormules = formulesAttribut.Select(z => z.TextePlandeTravail).ToList();
+            List<string> textesFormules = formulesAttribut.Select(z => z.Identifiant).ToList();
             // Throws if this file was already scanned by this instance.
             informationsByFichier.Add(fichier, new InformationClasseur(hasFormuleAttribut, modelesEtChamps, nombreElementsObsoletes, erreursExtension.Where(z => !z.Retour.IsInside).Select(z => z.ToRetourAvecErreur()).ToList(), textesFormules));
             return RetourAvecErreur.OperationReussie;
@@ -371,7 +372,7 @@ namespace MyMessenger.Engine.Processus
         {
             // In Messenger mode TCS_IAPD files are not opened; a default entry is recorded
             // instead.
-            if (scanState == EnumEtatScanneur.ScanneurMessenger && fichier.DonneeDuFichier == EnumDonneeFichier.TCS_IAPD)
+            if (scanState == EnumEtatScanneur.ScanneurMessenger && fichier.DonneeDuFichier == EnumDonneeFichier.SansMiseAJour)
             {
                 informationsByFichier.Add(fichier, new InformationClasseur(false));
                 return RetourAvecErreur.OperationReussie;

@@ -253,8 +253,10 @@ namespace IxteTroExpressDS.FW.FW.Classe
             // The order of the delegates follows the ElementFabriqueTableur constructor: blank
             // workbook, file, stream, cancellable file, then the connection test, the release
             // action and the CSV opener.
+            // The same engine also opens the workbooks that are read without a screen (TableurApplication.TableurSecondaire).
+            foreach (var moteur in new[] { MyTableur.FW.FW.MyEnum.EnumTableur.DevExpress_Spreadsheet, MyTableur.FW.FW.MyEnum.EnumTableur.DevExpressDocServer })
             FabriqueTableur.Initialiser(
-                MyTableur.FW.FW.MyEnum.EnumTableur.DevExpress_Spreadsheet
+                moteur
                 , new ElementFabriqueTableur(
                     (figer, isAvecEntete, isCalculerFormules) =>
                         SeConnecter(figer, isAvecEntete, isCalculerFormules)
