@@ -21,11 +21,11 @@ internal sealed class ProgressStateToBrushConverter : IValueConverter
             switch (etatProgression)
             {
                 // Errors of either kind share one colour; cancelled items use the error red.
-                case EnumEtatProgression.OnErreur:
-                case EnumEtatProgression.OnfatalError:
+                case EnumEtatProgression.Erreur:
+                case EnumEtatProgression.TermineAvecErreur:
                     return new SolidColorBrush(Colors.DarkOrange);
 
-                case EnumEtatProgression.Canceled:
+                case EnumEtatProgression.Annule:
                     return Couleurs.RougeErreur;
 
                 case EnumEtatProgression.EnAttente:
@@ -33,7 +33,7 @@ internal sealed class ProgressStateToBrushConverter : IValueConverter
 
                 case EnumEtatProgression.EnCours:
                 // Running and completed share the progress bar green.
-                case EnumEtatProgression.Completed:
+                case EnumEtatProgression.Termine:
                     return Couleurs.VertProgressBar;
 
                 default:

@@ -34,7 +34,7 @@ namespace MyMessenger.RUI.Helper
 
             // Returns the user's OK or Cancel choice. The caller decides whether to trust the
             // certificate.
-            return Prompt.ShowMessageAvecMessageExplicite(message, messageExplicite, estExpire ? EnumCustomDialogIcons.Warning : EnumCustomDialogIcons.Question, EnumBoutonsDialog.OKCANCEL, Traduction.rs_CertificatInconnu, details, false, null, null, Traduction.rs_ValiderCertificat, null, false);
+            return Prompt.ShowMessageAvecMessageExplicite(message, messageExplicite, estExpire ? EnumCustomDialogIcons.Warning : EnumCustomDialogIcons.Question, EnumBoutonsDialog.OkCancel, Traduction.rs_CertificatInconnu, details, false, null, null, Traduction.rs_ValiderCertificat, null, false);
         }
     }
 }
