@@ -69,6 +69,8 @@ MyPersistanceCenter.Interface.FabriquePersistanceCenter.InitialiserServeur(c => 
 // persistence callback of the served projects, as 082's MyServiceHelper and ProgramHelper register them.
 MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
 MyBuilder.BI.BI.Classe.ReportBuilder.InitialiserFabrique();
+// The in-memory spreadsheet engine that opens the diffused workbooks, as 082's MyServiceHelper registers it.
+IxteTroExpressDS.FW.FW.Classe.TableurDEDS.Initialiser(false);
 MyKernel.BI.InjecteurDependanceMyKernel.Initialiser();
 // The persistence of the served projects (the manager's sources carry the server product), read and written with
 // their ETL programs, as 082's ProgramHelper registers the server's own persistence client, whose base is out of the build.

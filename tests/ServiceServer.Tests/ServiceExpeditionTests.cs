@@ -7,9 +7,13 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Moteur.MyEnum;
+using MyMessenger.BI.BI.Classe;
 using MyMessenger.BI.Service.Interface;
 using MyMessenger.RPC.Client;
 using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using MyTableur.FW.FW.Classe;
+using MyTableur.FW.FW.MyEnum;
 using MyServer.Service;
 using Xunit;
 
@@ -82,5 +86,31 @@ public class ServiceExpeditionTests
         Assert.False(client.AjouterDiffusion("Ventes", default, new List<string>(), false).IsOperationReussie);
         Assert.False(client.LancerAsync(9999).GetAwaiter().GetResult().IsOperationReussie);
         Assert.False(client.Pause(9999, "").GetAwaiter().GetResult().IsOperationReussie);
+    }
+
+    [Fact]
+    public void Un_classeur_du_dossier_de_diffusion_est_analyse_et_ses_graphes_comptes_par_le_serveur_et_un_classeur_absent_est_une_erreur()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var client = Client(factory, "ProjetExpeditionAnalyse");
+        Preparer(client, "ProjetExpeditionAnalyse");
+        string dossier = Directory.CreateTempSubdirectory().FullName;
+        using (var classeur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
+            classeur.EnregistrerSous(Path.Combine(dossier, "Ventes.xlsx"), EnumFormat.xlWorkbookDefault, null);
+        MyException.FW.Classe.RetourAvecListErreur<ScanInfoClasseur> Analyser(string fichier) =>
+            client.LancerAnalyseContenuFichier(dossier, new FichierDiffused { Source = fichier }.Enregistrer(), "fr", false, default,
+                new Jeton("ProjetExpeditionAnalyse", EnumProduit.Messenger), default, true, CancellationToken.None).GetAwaiter().GetResult();
+
+        var analyse = Analyser("Ventes.xlsx");
+        var absent = Analyser("Absent.xlsx");
+        var graphes = client.CompterNombreGrapheAvecProblemeDiffusion(dossier, "Ventes.xlsx", "fr", default, new Jeton("ProjetExpeditionAnalyse", EnumProduit.Messenger));
+
+        Assert.True(analyse.IsOperationReussie, analyse.MessageErreur + analyse.DetailErreur);
+        Assert.Equal(0, analyse.Retour.NombreElementsObsoletes);
+        Assert.Empty(analyse.Retour.ModelesEtChampsUtilised);
+        Assert.False(absent.IsOperationReussie);
+        Assert.True(graphes.IsOperationReussie, graphes.MessageErreur);
+        Assert.Equal(0, graphes.Retour);
+        client.Fermer();
     }
 }
