@@ -209,6 +209,19 @@ namespace MyBuilder.Engine.Moteur
                 return retour;
             }
 
+            // la cellule totale d'un listing qui porte ses totaux : leurs lignes en tête ou au pied du corps
+            if (profondeur == -1 && isLigne && report.GetListingTotalCount() > 0 && cellule.ReadOnlyTotauxLigne?.Any(total => !total.IsBaseSurSource) == true)
+            {
+                bool enTete = report.GetListingTotalPosition() == EnumPositionElement.Tete;
+                if (enTete)
+                    retour.Add(cellule);
+                foreach (T enfant in enfants)
+                    retour.AddRange(MiseAPlat(enfant, isLigne, report, champs, profondeur + 1, isPivot, avecIndicateurs));
+                if (!enTete)
+                    retour.Add(cellule);
+                return retour;
+            }
+
             ChampMiseEnForme champ = profondeur >= 0 && profondeur < champs.Count ? champ = champs[profondeur] : null;
             bool avecSousTotal = isPivot && avecIndicateurs && champ != null && champ.HasSubTotal();
             if (avecSousTotal && champ.GetSubTotalPosition() == EnumPositionElement.Tete)

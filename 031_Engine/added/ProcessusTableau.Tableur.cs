@@ -1,5 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using GalroVik.FW.Interface;
+using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Interface;
+using MyBuilder.Engine.Classe;
+using MyBuilder.Engine.Interface;
+using MyBuilder.Engine.MyEnum;
 using MyBuilder.Engine.Moteur;
 using MyBuilder.Engine.Moteur.Execution;
 using MyBuilder.Engine.Moteur.Helper;
@@ -15,7 +22,7 @@ namespace MyBuilder.Engine.Processus
     /// <summary>
     /// Le tableau mis en forme d'une exécution, que la création de tableau (CreationTableau) demande : les tableaux
     /// calculés (un par valeur de rupture) passés à la mise en forme, dans le format du report (listing ou tableau
-    /// croisé) ; la première erreur arrête.
+    /// croisé) ; la première erreur arrête. Un listing a d'abord son corps (une cellule par enregistrement) et ses totaux.
     /// </summary>
     public partial class ProcessusTableau
     {
@@ -31,6 +38,8 @@ namespace MyBuilder.Engine.Processus
             bool premier = true;
             foreach (Moteur.Tableau tableau in tableaux.Retour)
             {
+                if (_Report.TypeReport == EnumTypeReport.Listing)
+                    PreparerListing(tableau);
                 RetourAvecListErreurEtWarnings<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> tableauTableur = MoteurMiseEnForme<Cellule>.ExecuteMiseEnForme(tableur, tableau, miseEnForme, premier, dateHorodate, fusionneurFormat, _FiltreWherePourExecution, _Report.FiltreHaving);
                 retour.Warnings.AddRange(tableauTableur.Warnings);
                 if (!tableauTableur.IsOperationReussie)
@@ -39,6 +48,35 @@ namespace MyBuilder.Engine.Processus
                 premier = false;
             }
             return retour;
+        }
+
+        /// <summary>
+        /// Les enregistrements du listing en cellules de ligne sous la cellule totale ; celle-ci porte les totaux du
+        /// listing, que MoteurCalculTotal agrège sur les enregistrements (les champs du listing), leur libellé à la place
+        /// du premier champ.
+        /// </summary>
+        private void PreparerListing(Moteur.Tableau tableau)
+        {
+            Cellule totale = tableau.CelluleTotale;
+            List<Enregistrement> enregistrements = tableau.GetTousLesEnregistrements().ToList();
+            if (enregistrements.Count == 0 || totale.CelluleLigne?.Count > 0)
+                return;
+            totale.AddCells(true, enregistrements.Select(enregistrement => new Cellule(EnumTypeReport.Listing, enregistrement, 1, 0, null, null)));
+            foreach (IReadOnlyTotal total in _Report.GetTotauxListing())
+                totale.AddTotal(true, total, EqualityComparerTotal.Instance);
+            if (totale.ReadOnlyTotauxLigne == null)
+                return;
+
+            // les champs agrégés, ou tous quand chaque total a son agrégation ; les autres restent vides sur la ligne de total
+            List<ChampReport> champs = _Report.GetChampsReport(true, true, true);
+            bool agregationGenerale = totale.ReadOnlyTotauxLigne.All(total => total.AgregationGenerale != MyKernel.BI.BI.MyEnum.EnumAgregation.Aucune);
+            List<IMyIndex<IChampIndicateur>> indicateurs = champs.Select((champ, index) => (IMyIndex<IChampIndicateur>)new MyIndexItem<IChampIndicateur>(champ, index))
+                .Where(indicateur => _Report.ChampListings.Contains((ChampReport)indicateur.Element) && (agregationGenerale || indicateur.Element.Agregation != MyKernel.BI.BI.MyEnum.EnumAgregation.Aucune)).ToList();
+            foreach (IReadOnlyTotal total in totale.ReadOnlyTotauxLigne)
+                foreach (int index in Enumerable.Range(0, champs.Count).Except(indicateurs.Select(indicateur => indicateur.Index)))
+                    totale.SetValueForTotal(index, null, total);
+            MoteurCalculTotal.ProcessReportTotal(_Report, tableau, indicateurs, [], [], false, true, () => _IsAnnule);
+            MoteurCalculTotal.PropagateRowTotals(totale, [champs.IndexOf(_Report.ChampListings.First())], 0, true);
         }
 
         private IReadOnlyFormat GetFormatReport(EnumDisposition disposition)

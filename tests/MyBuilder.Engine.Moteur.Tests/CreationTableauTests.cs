@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -106,6 +107,37 @@ namespace MyBuilder.Engine.Moteur.Tests
             Assert.False(retour.IsOperationReussie);
             Assert.Empty(retour.Retour);
             Assert.Equal(retour.MessageErreur, recuperateur.RetourErreur);
+        }
+
+        /// <summary>
+        /// Un listing calculé par CreationTableau rend son en-tête, une ligne par vente, puis sa ligne de total : le libellé du total
+        /// à la place de la région, les montants sommés. (Le modèle est donné à la session tel que son chargement le
+        /// range : voir le test précédent.)
+        /// </summary>
+        [Fact]
+        public async Task UnListingCalculeRendSesLignesEtSaLigneDeTotal()
+        {
+            var (connexion, modele, region, montant) = Source();
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.Listing;
+            report.Modele = modele;
+            ChampReport champMontant = report.CreerChampReport(montant, EnumFonction.Listing);
+            champMontant.Agregation = EnumAgregation.Somme;
+            champMontant.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            report.ChampListings.AddRange(new[] { ChampSur(report, region), champMontant });
+            report.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total("Total"));
+
+            var creation = new CreationTableau(null, null, -1, null);
+            ((List<Modele>)typeof(CreationTableau).GetField("models", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(creation)).Add(modele);
+            Assert.True((await creation.AjouterConnexionAsync(Groupe(connexion.Cle, g => connexion.Enregistrer(g)))).IsOperationReussie);
+
+            var retour = await creation.CreerTableauAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif)), false, null, new RecuperateurValeurs(), null);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            var tableau = Assert.Single(retour.Retour.GetTableaux());
+            var lignes = Enumerable.Range(0, tableau.Hauteur).Select(y => (tableau[0, y]?.Valeur, tableau[1, y]?.Valeur)).Where(l => l.Item2 != null).ToList();
+            Assert.Equal(new object[] { "Region", "Nord", "Sud", "Est", "Total" }, lignes.Select(l => l.Item1));
+            Assert.Equal(new[] { 100m, 40m, 35m, 175m }, lignes.Skip(1).Select(l => Convert.ToDecimal(l.Item2)));
         }
 
         /// <summary>

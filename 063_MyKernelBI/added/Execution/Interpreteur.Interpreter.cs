@@ -183,6 +183,9 @@ namespace MyKernel.BI.Execution
         /// </summary>
         private static MyEnum.EnumFormule? TrouverFormule(string nom, int nombreParametres, MyTranslation.FW.MyEnum.EnumLangue langue)
         {
+            // une formule rechargée est en langue de l'interface (Fr à l'enregistrement) : ses noms sont ceux du SQL
+            if (langue is not (MyTranslation.FW.MyEnum.EnumLangue.Sql or MyTranslation.FW.MyEnum.EnumLangue.Delphi or MyTranslation.FW.MyEnum.EnumLangue.Excel))
+                langue = MyTranslation.FW.MyEnum.EnumLangue.Sql;
             var candidates = Enum.GetValues<MyEnum.EnumFormule>().Distinct().Where(x => string.Equals(Formule.Helper.FormuleBIHelper.GetNomFormule(x, langue), nom, StringComparison.OrdinalIgnoreCase)).ToList();
 
             if (candidates.Count == 0)

@@ -291,11 +291,7 @@ namespace MyBuilder.Engine.Classe
                 tableProcess = CreateTableProcess(gReport, parametresComplementairesAudit);
 
                 // On lance la tâche principale
-#if PIECE_MANQUANTE
                 var mainTask = Task.Run(() => tableProcess.CreerRetourTableur(tableur, dateHorodate, recuperateur, false, isViderReport));
-#else
-                var mainTask = Task.FromResult(new RetourAvecListErreurEtWarnings<RetourTableauTableur>(new RetourAvecErreur(false, Traduction.rs_Erreur)));
-#endif
 
                 // On met un timeout général de 50 minutes à ce que le calcul et la création du tableur soit effectué
                 if (await Task.WhenAny(mainTask, Task.Delay(50 * 60 * 1000)) == mainTask)

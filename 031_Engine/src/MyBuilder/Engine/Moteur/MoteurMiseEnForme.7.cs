@@ -327,9 +327,8 @@ namespace MyBuilder.Engine.Moteur
       IReadOnlyFormat formatSecondaire;
       Dictionary<string, int>  controlesPourRupture;
       string nouveauFormat;
-      if (currentCellule.Disposition != EnumDisposition.FichePaysage)
+      if (currentCellule.Disposition != EnumDisposition.FichePaysage && currentCellule.ReadOnlyTotauxLigne != null)
       {
-        if (currentCellule.ReadOnlyTotauxLigne != null)
         {
           readOnlyTotaux = currentCellule.ReadOnlyTotauxLigne.Where(x => !x.IsBaseSurSource).ToList();
           for (var index = 0; index < readOnlyTotaux.Count; index++)
