@@ -40,6 +40,15 @@ namespace MyBuilder.Engine.Processus
             {
                 if (_Report.TypeReport == EnumTypeReport.Listing)
                     PreparerListing(tableau);
+                else
+                    foreach (Cellule cellule in tableau.GetCellsWithTotal())
+                    {
+                        // une cellule sans total sur un axe y tient une place : sa valeur (la somme simple)
+                        if (cellule.ReadOnlyTotauxLigne == null)
+                            cellule.AddTotal(true, TotalDefaults.ji(), EqualityComparerTotal.Instance);
+                        if (cellule.ReadOnlyTotauxColonne == null)
+                            cellule.AddTotal(false, TotalDefaults.ji(), EqualityComparerTotal.Instance);
+                    }
                 RetourAvecListErreurEtWarnings<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> tableauTableur = MoteurMiseEnForme<Cellule>.ExecuteMiseEnForme(tableur, tableau, miseEnForme, premier, dateHorodate, fusionneurFormat, _FiltreWherePourExecution, _Report.FiltreHaving);
                 retour.Warnings.AddRange(tableauTableur.Warnings);
                 if (!tableauTableur.IsOperationReussie)

@@ -77,6 +77,19 @@ namespace MyBuilder.Engine.Moteur.Tests
             return (connexionBdd, modele, region, montant);
         }
 
+        /// <summary>Le tableau mis en forme que CreationTableau calcule pour le report, sa connexion et son modèle reçus.</summary>
+        private static async Task<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> Calculer(ConnexionBaseDeDonnee connexion, Modele modele, ReportBuilder report)
+        {
+            var creation = new CreationTableau(null, null, -1, null);
+            ((List<Modele>)typeof(CreationTableau).GetField("models", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(creation)).Add(modele);
+            Assert.True((await creation.AjouterConnexionAsync(Groupe(connexion.Cle, g => connexion.Enregistrer(g)))).IsOperationReussie);
+
+            var retour = await creation.CreerTableauAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif)), false, null, new RecuperateurValeurs(), null);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            return Assert.Single(retour.Retour.GetTableaux());
+        }
+
         private static ChampReport ChampSur(ReportBuilder report, Champ champ)
         {
             ChampReport champReport = report.CreerChampReport(champ, EnumFonction.Listing);
@@ -127,17 +140,34 @@ namespace MyBuilder.Engine.Moteur.Tests
             report.ChampListings.AddRange(new[] { ChampSur(report, region), champMontant });
             report.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total("Total"));
 
-            var creation = new CreationTableau(null, null, -1, null);
-            ((List<Modele>)typeof(CreationTableau).GetField("models", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(creation)).Add(modele);
-            Assert.True((await creation.AjouterConnexionAsync(Groupe(connexion.Cle, g => connexion.Enregistrer(g)))).IsOperationReussie);
+            var tableau = await Calculer(connexion, modele, report);
 
-            var retour = await creation.CreerTableauAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif)), false, null, new RecuperateurValeurs(), null);
-
-            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
-            var tableau = Assert.Single(retour.Retour.GetTableaux());
             var lignes = Enumerable.Range(0, tableau.Hauteur).Select(y => (tableau[0, y]?.Valeur, tableau[1, y]?.Valeur)).Where(l => l.Item2 != null).ToList();
             Assert.Equal(new object[] { "Region", "Nord", "Sud", "Est", "Total" }, lignes.Select(l => l.Item1));
             Assert.Equal(new[] { 100m, 40m, 35m, 175m }, lignes.Skip(1).Select(l => Convert.ToDecimal(l.Item2)));
+        }
+
+        /// <summary>
+        /// Un tableau croisé calculé par CreationTableau rend une ligne par région, son montant sommé à côté.
+        /// </summary>
+        [Fact]
+        public async Task UnTableauCroiseCalculeRendUneLigneParRegion()
+        {
+            var (connexion, modele, region, montant) = Source();
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.TableauCroise;
+            report.Modele = modele;
+            ChampReport ligne = report.CreerChampReport(region, EnumFonction.Ligne);
+            ligne.TexteFormule.SetTexteOrigine("[region]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
+            indicateur.Agregation = EnumAgregation.Somme;
+            indicateur.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            report.ChampLignes.Add(ligne);
+            report.ChampIndicateurs.Add(indicateur);
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            Assert.Equal(new[] { "Nord 100", "Sud 40", "Est 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
         }
 
         /// <summary>
