@@ -78,13 +78,13 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>Le tableau mis en forme que CreationTableau calcule pour le report, sa connexion et son modèle reçus.</summary>
-        private static async Task<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> Calculer(ConnexionBaseDeDonnee connexion, Modele modele, ReportBuilder report)
+        private static async Task<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> Calculer(ConnexionBaseDeDonnee connexion, Modele modele, ReportBuilder report, bool isViderReport = false)
         {
             var creation = new CreationTableau(null, null, -1, null);
             ((List<Modele>)typeof(CreationTableau).GetField("models", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(creation)).Add(modele);
             Assert.True((await creation.AjouterConnexionAsync(Groupe(connexion.Cle, g => connexion.Enregistrer(g)))).IsOperationReussie);
 
-            var retour = await creation.CreerTableauAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif)), false, null, new RecuperateurValeurs(), null);
+            var retour = await creation.CreerTableauAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif)), isViderReport, null, new RecuperateurValeurs(), null);
 
             Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
             return Assert.Single(retour.Retour.GetTableaux());
@@ -130,6 +130,33 @@ namespace MyBuilder.Engine.Moteur.Tests
         [Fact]
         public async Task UnListingCalculeRendSesLignesEtSaLigneDeTotal()
         {
+            var (connexion, modele, report) = ListingAvecTotal();
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            var lignes = Enumerable.Range(0, tableau.Hauteur).Select(y => (tableau[0, y]?.Valeur, tableau[1, y]?.Valeur)).Where(l => l.Item2 != null).ToList();
+            Assert.Equal(new object[] { "Region", "Nord", "Sud", "Est", "Total" }, lignes.Select(l => l.Item1));
+            Assert.Equal(new[] { 100m, 40m, 35m, 175m }, lignes.Skip(1).Select(l => Convert.ToDecimal(l.Item2)));
+        }
+
+        /// <summary>
+        /// Le listing vidé (généré sans données) garde son en-tête sur une ligne vide, sans ligne de total.
+        /// </summary>
+        [Fact]
+        public async Task UnListingVideNAQueSonEnTete()
+        {
+            var (connexion, modele, report) = ListingAvecTotal();
+
+            var tableau = await Calculer(connexion, modele, report, true);
+
+            Assert.Equal(2, tableau.Hauteur);
+            Assert.Equal(new object[] { "Region", "Montant" }, new[] { tableau[0, 0].Valeur, tableau[1, 0].Valeur });
+            Assert.Null(tableau[1, 1]?.Valeur);
+        }
+
+        /// <summary>Les ventes par région en listing, leur montant sommé, et le total du listing.</summary>
+        private (ConnexionBaseDeDonnee, Modele, ReportBuilder) ListingAvecTotal()
+        {
             var (connexion, modele, region, montant) = Source();
             var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
             report.TypeReport = EnumTypeReport.Listing;
@@ -139,12 +166,7 @@ namespace MyBuilder.Engine.Moteur.Tests
             champMontant.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             report.ChampListings.AddRange(new[] { ChampSur(report, region), champMontant });
             report.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total("Total"));
-
-            var tableau = await Calculer(connexion, modele, report);
-
-            var lignes = Enumerable.Range(0, tableau.Hauteur).Select(y => (tableau[0, y]?.Valeur, tableau[1, y]?.Valeur)).Where(l => l.Item2 != null).ToList();
-            Assert.Equal(new object[] { "Region", "Nord", "Sud", "Est", "Total" }, lignes.Select(l => l.Item1));
-            Assert.Equal(new[] { 100m, 40m, 35m, 175m }, lignes.Skip(1).Select(l => Convert.ToDecimal(l.Item2)));
+            return (connexion, modele, report);
         }
 
         /// <summary>
