@@ -8,9 +8,9 @@ namespace MyKernel.BI.BI.Classe
     /// </summary>
     public sealed class AttributExecution
     {
-        public AttributExecution(List<ValeurAttribut> valeurs, bool isGroupe, string nomGroupe)
+        public AttributExecution(IEnumerable<ValeurAttribut> valeurs, bool isGroupe, string nomGroupe)
         {
-            Valeurs = valeurs;
+            Valeurs = valeurs as List<ValeurAttribut> ?? [.. valeurs];
             IsGroupe = isGroupe;
             NomGroupe = nomGroupe;
         }
@@ -20,6 +20,10 @@ namespace MyKernel.BI.BI.Classe
         /// <summary>Vrai quand les valeurs viennent d'un groupe de l'utilisateur.</summary>
         public bool IsGroupe { get; }
 
+        public bool IsAttributGroupe => IsGroupe;
+
         public string NomGroupe { get; }
+
+        public string Groupe => NomGroupe;
     }
 }

@@ -214,10 +214,10 @@ namespace MyKernel.Engine.Moteur.Classe
         /// Retourne la liste des valeurs de l'attribut.
         /// </summary>
         /// <param name="nomAttribut">Nom de l'attribut.</param>
-        /// <returns>Liste des valeurs.</returns>
+        /// <returns>Liste des valeurs (vide pour un attribut que l'utilisateur n'a pas donné).</returns>
         public IReadOnlyList<AttributExecution> GetAttribut(string nomAttribut)
         {
-            return _dicAttributs[nomAttribut];
+            return _dicAttributs.TryGetValue(nomAttribut, out List<AttributExecution> valeurs) ? valeurs : [];
         }
 
         #endregion

@@ -12,6 +12,7 @@ namespace MyKernel.BI.BI.MyEnum
         Invite,
         Liste,
         SansParametre,
-        Variable
+        Variable,
+        Entete
     }
 }

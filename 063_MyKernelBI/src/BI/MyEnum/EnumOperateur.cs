@@ -20,6 +20,7 @@ namespace MyKernel.BI.BI.MyEnum
         FinitPar,
         NeFinitPasPar,
         EstRenseigne, 
-        NEstPasRenseigne // c'est pour des filtres qui sont NullZéroVide mais pas possible en SQLSimple sans jointure car le filtre est orienté sur des tables "filles"
+        NEstPasRenseigne, // c'est pour des filtres qui sont NullZéroVide mais pas possible en SQLSimple sans jointure car le filtre est orienté sur des tables "filles"
+        Aucun
     }
 }

@@ -352,9 +352,7 @@ public static class LanceurETL
             ClasseSystemUtilisateur? utilisateur = null;
 #endif
             RecuperateurValeursAttributsInitialisationHelper.RemplirRecuperateurValeursAttributs(recuperateurValeur, utilisateur, champs, modele.FiltreWhere, modele.FiltreHaving);
-#if RECUPERATEUR_ATTRIBUTS_UTILISATION
             RecuperateurValeursAttributsUtilisationHelper.AffecterValeursAttributs(recuperateurValeur, modele.FiltreWhere, modele.FiltreHaving, champs);
-#endif
         }
 
         foreach (TableCorrespondance tableCorrespondance in recuperateurValeur.ReadOnlyTablesCorrespondance)
