@@ -76,16 +76,18 @@ namespace MyBuilder.Engine.Processus
             if (totale.ReadOnlyTotauxLigne == null)
                 return;
 
-            // les champs agrégés, ou tous quand chaque total a son agrégation ; les autres restent vides sur la ligne de total
+            // les champs agrégés (une agrégation que le moteur des totaux calcule), ou tous quand chaque total a la sienne ;
+            // les autres restent vides sur la ligne de total
+            static bool IsCalculable(MyKernel.BI.BI.MyEnum.EnumAgregation agregation) => agregation is >= MyKernel.BI.BI.MyEnum.EnumAgregation.Somme and <= MyKernel.BI.BI.MyEnum.EnumAgregation.NombreDeSansDoublon;
             List<ChampReport> champs = _Report.GetChampsReport(true, true, true);
-            bool agregationGenerale = totale.ReadOnlyTotauxLigne.All(total => total.AgregationGenerale != MyKernel.BI.BI.MyEnum.EnumAgregation.Aucune);
+            bool agregationGenerale = totale.ReadOnlyTotauxLigne.All(total => IsCalculable(total.AgregationGenerale));
             List<IMyIndex<IChampIndicateur>> indicateurs = champs.Select((champ, index) => (IMyIndex<IChampIndicateur>)new MyIndexItem<IChampIndicateur>(champ, index))
-                .Where(indicateur => _Report.ChampListings.Contains((ChampReport)indicateur.Element) && (agregationGenerale || indicateur.Element.Agregation != MyKernel.BI.BI.MyEnum.EnumAgregation.Aucune)).ToList();
+                .Where(indicateur => _Report.ChampListings.Contains((ChampReport)indicateur.Element) && (agregationGenerale || IsCalculable(indicateur.Element.Agregation))).ToList();
             foreach (IReadOnlyTotal total in totale.ReadOnlyTotauxLigne)
                 foreach (int index in Enumerable.Range(0, champs.Count).Except(indicateurs.Select(indicateur => indicateur.Index)))
                     totale.SetValueForTotal(index, null, total);
             MoteurCalculTotal.ProcessReportTotal(_Report, tableau, indicateurs, [], [], false, true, () => _IsAnnule);
-            MoteurCalculTotal.PropagateRowTotals(totale, [champs.IndexOf(_Report.ChampListings.First())], 0, true);
+            MoteurCalculTotal.PropagateRowTotals(totale, [champs.IndexOf(_Report.ChampListings.First(champs.Contains))], 0, true);
         }
 
         private IReadOnlyFormat GetFormatReport(EnumDisposition disposition)
