@@ -90,6 +90,13 @@ namespace MyBuilder.Engine.Processus
             MoteurCalculTotal.PropagateRowTotals(totale, [champs.IndexOf(_Report.ChampListings.First(champs.Contains))], 0, true);
         }
 
+        /// <summary>
+        /// Les tableaux mis en forme que le zoom lit (positions de ses cellules et leurs enregistrements) : ceux de
+        /// CreerRetourTableur calculés pour un zoom, sur les données (le report n'est pas vidé).
+        /// </summary>
+        private RetourAvecListErreurEtWarnings<RetourTableauTableur> GetPropriete_Tableaux(EnumTableur tableur, bool isViderReport, DateTime? dateHorodate, RecuperateurValeurs recuperateur, bool isZoom, bool isZoomEnCours, bool isMAJReport)
+            => CreerRetourTableur(tableur, dateHorodate, recuperateur, isZoom, isViderReport);
+
         private IReadOnlyFormat GetFormatReport(EnumDisposition disposition)
         {
             if (_Report is IFormatTableauCroiseOwner croise)

@@ -12,5 +12,10 @@ namespace MyTranslation.FW
         /// Lu par son nom (appelé par la persistance des reports de MyBuilder.BI : l'en-tête {0} d'un commentaire qu'elle ne lit pas).
         /// </summary>
         public static string rs_Erreur0 => GetRessource(nameof(rs_Erreur0), ResourceStrings.Cult());
+
+        /// <summary>
+        /// Lu par son nom (appelé par le zoom du moteur du Builder : une sélection qui ne désigne aucune ligne).
+        /// </summary>
+        public static string rs_ZoomSelectionInsuffisante => GetRessource(nameof(rs_ZoomSelectionInsuffisante), ResourceStrings.Cult());
     }
 }

@@ -77,13 +77,19 @@ namespace MyBuilder.Engine.Moteur.Tests
             return (connexionBdd, modele, region, montant);
         }
 
-        /// <summary>Le tableau mis en forme que CreationTableau calcule pour le report, sa connexion et son modèle reçus.</summary>
-        private static async Task<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> Calculer(ConnexionBaseDeDonnee connexion, Modele modele, ReportBuilder report, bool isViderReport = false)
+        /// <summary>La session de création : le modèle tel que son chargement le range, la connexion reçue persistée.</summary>
+        private static async Task<CreationTableau> Session(ConnexionBaseDeDonnee connexion, Modele modele)
         {
             var creation = new CreationTableau(null, null, -1, null);
             ((List<Modele>)typeof(CreationTableau).GetField("models", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(creation)).Add(modele);
             Assert.True((await creation.AjouterConnexionAsync(Groupe(connexion.Cle, g => connexion.Enregistrer(g)))).IsOperationReussie);
+            return creation;
+        }
 
+        /// <summary>Le tableau mis en forme que CreationTableau calcule pour le report, sa connexion et son modèle reçus.</summary>
+        private static async Task<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> Calculer(ConnexionBaseDeDonnee connexion, Modele modele, ReportBuilder report, bool isViderReport = false)
+        {
+            var creation = await Session(connexion, modele);
             var retour = await creation.CreerTableauAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif)), isViderReport, null, new RecuperateurValeurs(), null);
 
             Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
@@ -167,6 +173,27 @@ namespace MyBuilder.Engine.Moteur.Tests
             report.ChampListings.AddRange(new[] { ChampSur(report, region), champMontant });
             report.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total("Total"));
             return (connexion, modele, report);
+        }
+
+        /// <summary>
+        /// Le zoom sur une cellule du listing rend l'enregistrement de sa ligne ; un clic hors du tableau ne désigne
+        /// aucune ligne et le zoom est refusé.
+        /// </summary>
+        [Fact]
+        public async Task LeZoomSurUneLigneDuListingRendSonEnregistrement()
+        {
+            var (connexion, modele, report) = ListingAvecTotal();
+            var creation = await Session(connexion, modele);
+            GroupePersistantBinaire groupe = Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif));
+
+            var zoom = await creation.CreerEnregistrementZoomAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, groupe, null, new RecuperateurValeurs(), [Tuple.Create(1, 2)], [], null);
+            var horsTableau = await creation.CreerEnregistrementZoomAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, groupe, null, new RecuperateurValeurs(), [Tuple.Create(5, 40)], [], null);
+
+            Assert.True(zoom.IsOperationReussie, zoom.MessageErreur);
+            object[] ligne = Assert.Single(zoom.Retour);
+            Assert.Equal("Sud", ligne[0]);
+            Assert.Equal(40m, Convert.ToDecimal(ligne[1]));
+            Assert.False(horsTableau.IsOperationReussie);
         }
 
         /// <summary>

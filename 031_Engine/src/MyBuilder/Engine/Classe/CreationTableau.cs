@@ -356,14 +356,10 @@ namespace MyBuilder.Engine.Classe
 
             // Unlike the table and sub-table paths, this call has no 50-minute race. It runs until
             // GetZoomRows returns or until AnnulerCreerTableau is called from outside.
-#if PIECE_MANQUANTE
             return await Task.Run(() =>
             {
                 return tableProcess.GetZoomRows(tableur, dateHorodate, recuperateur, coordonneeSelection, ruptures);
             });
-#else
-            return await Task.FromResult(new RetourAvecListErreurEtWarnings<IEnumerable<object[]>>(new RetourAvecErreur(false, Traduction.rs_Erreur)));
-#endif
         }
 
         /// <summary>

@@ -163,8 +163,7 @@ namespace MyBuilder.Engine.Processus
 			}
 		}
 
-#if PIECE_MANQUANTE
-		internal RetourAvecListErreurEtWarnings<IEnumerable<object[]>> GetZoomRows(EnumTableur enumTableur, DateTime? heure, RecuperateurValeurs recuperateur, IEnumerable<Tuple<int, int>> positionsSouris, IReadOnlyCollection<string> valeursRuptures, bool isZoomEnCours)
+		internal RetourAvecListErreurEtWarnings<IEnumerable<object[]>> GetZoomRows(EnumTableur enumTableur, DateTime? heure, RecuperateurValeurs recuperateur, IEnumerable<Tuple<int, int>> positionsSouris, IReadOnlyCollection<string> valeursRuptures, bool isZoomEnCours = false)
 		{
 			// Récupération du tableau (positions indices tableaux).
 			RetourAvecListErreurEtWarnings<RetourTableauTableur> retourRecupProprieteCalculTableur = GetPropriete_Tableaux(enumTableur, false, heure, recuperateur, true, isZoomEnCours, false);
@@ -221,6 +220,7 @@ namespace MyBuilder.Engine.Processus
 						return new RetourAvecListErreurEtWarnings<IEnumerable<object[]>>(new RetourAvecErreur(false, Traduction.rs_ZoomSelectionInsuffisante));
 
 					// Vérification que c'est un zoom de listing et non pas une formule sous total.
+#if AUTRE_VERSION_REPORT
 					if (_Report.TypeReport == EnumTypeReport.Listing && celluleTableur.Disposition.IsIn(EnumDisposition.A_SousTotalSeul))
 					{
 						// Si l'un des champs agrégé (soustotal) exist.
@@ -229,6 +229,7 @@ namespace MyBuilder.Engine.Processus
 							return new RetourAvecListErreurEtWarnings<IEnumerable<object[]>>(new RetourAvecErreur(false, Traduction.rs_IlPasPossibleFaireZoomSsTotalListingPossedantChampAgregeTrie));
 						}
 					}
+#endif
 
 					// Cas groupé
 					if (data.DetailGroupeAutre != null)
@@ -248,7 +249,6 @@ namespace MyBuilder.Engine.Processus
 
 			return new RetourAvecListErreurEtWarnings<IEnumerable<object[]>>(resultat, false);
 		}
-#endif
 
 		private RetourAvecErreur<List<Tableau>> _CreerSousTableau(bool isViderReport, RecuperateurValeurs recuperateur, bool isZoom, bool isZoneVideDonneAll, bool isAutoriserTableur)
 		{
