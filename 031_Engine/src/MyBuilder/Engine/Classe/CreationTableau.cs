@@ -291,11 +291,7 @@ namespace MyBuilder.Engine.Classe
                 tableProcess = CreateTableProcess(gReport, parametresComplementairesAudit);
 
                 // On lance la tâche principale
-#if PIECE_MANQUANTE
                 var mainTask = Task.Run(() => tableProcess.CreerRetourTableur(tableur, dateHorodate, recuperateur, false, isViderReport));
-#else
-                var mainTask = Task.FromResult(new RetourAvecListErreurEtWarnings<RetourTableauTableur>(new RetourAvecErreur(false, Traduction.rs_Erreur)));
-#endif
 
                 // On met un timeout général de 50 minutes à ce que le calcul et la création du tableur soit effectué
                 if (await Task.WhenAny(mainTask, Task.Delay(50 * 60 * 1000)) == mainTask)
@@ -360,14 +356,10 @@ namespace MyBuilder.Engine.Classe
 
             // Unlike the table and sub-table paths, this call has no 50-minute race. It runs until
             // GetZoomRows returns or until AnnulerCreerTableau is called from outside.
-#if PIECE_MANQUANTE
             return await Task.Run(() =>
             {
                 return tableProcess.GetZoomRows(tableur, dateHorodate, recuperateur, coordonneeSelection, ruptures);
             });
-#else
-            return await Task.FromResult(new RetourAvecListErreurEtWarnings<IEnumerable<object[]>>(new RetourAvecErreur(false, Traduction.rs_Erreur)));
-#endif
         }
 
         /// <summary>
