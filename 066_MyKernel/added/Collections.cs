@@ -41,6 +41,14 @@ namespace MyKernel.RUI.VueModele
             : base(textes.Select(texte => new ValeurTexteVM(texte, selecteur)))
         {
         }
+
+        /// <summary>
+        /// With isDistinct, a text that stands more than once is offered once.
+        /// </summary>
+        public MyObservableValeurTexteCollection(IEnumerable<string> textes, ISelecteur selecteur, bool isDistinct)
+            : this(isDistinct ? textes.Distinct() : textes, selecteur)
+        {
+        }
     }
 }
 

@@ -113,7 +113,7 @@ namespace MyKernel.RUI.WPF.Vue.WaitPopup { }
 namespace MyKernel.RpcClient { }
 namespace MyPersistance.FW.Controleur { }
 namespace MyTableur.FW.Controleur { }
-namespace MyTableur.FW.FW.Service { }
+
 namespace MyTableur.FW.FW.Service.Interface { }
 namespace MyTableur.FW.MyEnum { }
 namespace MyTranslation.BI.RUI.Helper { }

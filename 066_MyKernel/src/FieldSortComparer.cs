@@ -38,7 +38,7 @@ internal sealed class FieldSortComparer : IComparer<String>
 		{
 			case EnumChamp.Booleen:
 				return Convert.ToBoolean(x).CompareTo(Convert.ToBoolean(y)) * sens;
-			case EnumChamp.Reel:
+			case EnumChamp.Decimal:
 				return Convert.ToDouble(x).CompareTo(Convert.ToDouble(y)) * sens;
 			case EnumChamp.Entier:
 				return Convert.ToInt32(x).CompareTo(Convert.ToInt32(y)) * sens;

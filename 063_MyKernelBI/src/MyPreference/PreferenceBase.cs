@@ -55,6 +55,11 @@ namespace MyKernel.BI.MyPreference
         public bool IsAfficherPopupObsolescence { get; set; }
 
         /// <summary>
+        /// Tag of the selectors of a filter's field values.
+        /// </summary>
+        public string ChampSelecteurMultiple { get; set; } = string.Empty;
+
+        /// <summary>
         /// Replaces an undefined formula-language value, such as a number cast to the enum, with
         /// DEFAUT. It never reports an error.
         /// </summary>

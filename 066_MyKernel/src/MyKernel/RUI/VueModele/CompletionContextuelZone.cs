@@ -90,7 +90,7 @@ public sealed class CompletionContextuelZone : CompletionContextuelBase
       return null;
     }
     // Returns every zone name; no filtering by prefix is done here.
-    return this._listeZonesClasseur.Select(selector: nom => new FormuleVM(item: nom)).ToList<ICompletionData>();
+    return this._listeZonesClasseur.Select(selector: nom => new FormuleVM(MyKernel.BI.BI.MyEnum.EnumFormule.ZoneString, nom, null)).ToList<ICompletionData>();
   }
   #endregion
 }

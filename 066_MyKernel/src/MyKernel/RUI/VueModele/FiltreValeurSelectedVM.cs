@@ -35,5 +35,9 @@ public sealed class FiltreValeurSelectedVM : ValeurTexteModifiableVM
     /// Callers must invoke this when the allowed list or name changes; the property has no setter
     /// to raise it.
     /// </summary>
+    /// <summary>
+    /// The value stands for an empty field (the translated "empty" text that the add-empty command puts in).
+    /// </summary>
+    public bool IsValeurVide => Nom == MyTranslation.FW.Traduction.rs_Vide;
     internal void NotifyPersonnalisedChanged() => this.OnPropertyChanged(PropriétéImageIsValeurPersonnalisedNom);
 }

@@ -217,7 +217,7 @@ namespace MyKernel.RUI.VueModele
                 foreach (ValeurTexteVM itemCheck in _ValeursChamp1)
                 {
                     FiltreValeurSelectedVM selectedValue = Valeurs1
-                        .FirstOrDefault(valeur => valeur.IsPersonnalisee == false && valeur.Nom == itemCheck.Nom);
+                        .FirstOrDefault(valeur => valeur.IsValeurPersonnalised == false && valeur.Nom == itemCheck.Nom);
 
                     itemCheck.IsSelected = selectedValue != null;
                 }
@@ -352,7 +352,7 @@ namespace MyKernel.RUI.VueModele
                 {
                     FiltreValeurSelectedVM selectedValue =
                         Valeur2.FirstOrDefault(
-                            valeur => valeur.IsPersonnalisee == false && valeur.Nom == itemCheck.Nom);
+                            valeur => valeur.IsValeurPersonnalised == false && valeur.Nom == itemCheck.Nom);
                     itemCheck.IsSelected = selectedValue != null;
                 }
 
@@ -741,6 +741,43 @@ namespace MyKernel.RUI.VueModele
             VerifierReglesEtRecalculer();
         }
 
+        private void OnAjouterValeurPersoChamp1Command()
+        {
+            AjouterValeurPerso(Valeurs1, _RechercheValeur1VM, Date1Selected, Heure1Selected, Minute1Selected, Seconde1Selected, CreerSimpleFiltreValeurSelectedVM);
+        }
+
+        private void OnAjouterValeurPersoChamp2Command()
+        {
+            AjouterValeurPerso(Valeur2, _RechercheValeur2VM, Date2Selected, Heure2Selected, Minute2Selected, Seconde2Selected, CreerSimpleFiltreValeurSelectedVM2);
+        }
+
+        /// <summary>
+        /// Adds the typed text, or the picked date and time shown in the field's format, as a value of its own; a single-value
+        /// operator keeps only that value.
+        /// </summary>
+        private void AjouterValeurPerso(ObservableCollection<FiltreValeurSelectedVM> valeurs, RechercheValeurVM recherche, DateTime? date, int? heure, int? minute, int? seconde,
+            Func<string, ISelecteur, FiltreValeurSelectedVM> creer)
+        {
+            string valeur = recherche.RechercheValeur;
+            if (IsEspaceDateHeureEnabled)
+            {
+                TimeSpan temps = new TimeSpan(heure ?? 0, minute ?? 0, seconde ?? 0);
+                string invariant = IsAfficherDatePicker
+                    ? ((date ?? DateTime.Today).Date + temps).ToString(System.Globalization.CultureInfo.InvariantCulture)
+                    : temps.ToString(null, System.Globalization.CultureInfo.InvariantCulture);
+                valeur = Filtre.TraiterValeurCurrentCulture(Parent.SelectedChamp.Type, invariant);
+            }
+
+            if (!IsOperateurPlusieursValeurs)
+                valeurs.Clear();
+
+            if (!valeurs.Any(item => item.Nom == valeur))
+                valeurs.Add(creer(valeur, null));
+
+            recherche.RechercheValeur = string.Empty;
+            VerifierReglesEtRecalculer();
+        }
+
         public bool IsAjouterValeurVide1Enabled
         {
             // This disables the command once any value of Valeurs1 is the empty marker.
@@ -1126,7 +1163,7 @@ namespace MyKernel.RUI.VueModele
             }
 
             // Duplicates are removed, keeping the order of first appearance.
-            List<string> retourValeurChamp = retourMessageErreurList.Select(p => p.Retour.GetValeurChamp(newChamp.Identifiant)).Distinct().ToList();
+            List<string> retourValeurChamp = retourMessageErreurList.Select(p => Convert.ToString(p.Retour[0], System.Globalization.CultureInfo.InvariantCulture)).Distinct().ToList();
 
             //Le modèle fichier ne respecte pas le tri souhaité pour les champ non calculé
             if (modele.IsModeleFichierSansChargement || champ.IsChampLiaison)
@@ -1140,7 +1177,12 @@ namespace MyKernel.RUI.VueModele
             // Any previous query client is disposed before a new query runs.
             LibererRequeteur();
 
+#if KERNEL_RAFRAICHIR_VALEUR_CHAMP
             return GenerateurRafraichirValeurChampKernel.RafraichirValeurChamp((Modele )modele, baseDeDonnee, champ, filtreWhere, true, false, false, _GestionnaireTableur, _Configuration, _TypeExecution);
+#else
+            // The kernel's value reader (064 GenerateurRafraichirValeurChampKernel) is out of the build: the list reports it.
+            return RetourAvecErreurHelper.CreateAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>>(null, Traduction.rs_IncidentSurvenu);
+#endif
         }
 
         internal void LibererRequeteur()

@@ -25,11 +25,11 @@ namespace MyKernel.RUI.VueModele
         /// </summary>
         public static NommableCategorisedZoneVM CreerNommableCategorieValeur(this Zone zone, bool isPrefixerAvecEgal)
         {
-            string categorie = zone.IsFeuille == true
+            string categorie = zone.IsZoneFeuille
                 ? Traduction.rs_FeuillesClasseur
                 : Traduction.rs_ZonesDuClasseur;
 
-            return new NommableCategorisedZoneVM(zone, categorie, z => isPrefixerAvecEgal == true ? z.AdresseSansOnglet : z.Nom, null);
+            return new NommableCategorisedZoneVM(zone, categorie, z => isPrefixerAvecEgal == true ? z.Reference?.Split('!')[^1] : z.Nom, null);
         }
     }
 }

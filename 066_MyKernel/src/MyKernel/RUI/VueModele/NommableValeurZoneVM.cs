@@ -38,7 +38,7 @@ namespace MyKernel.RUI.VueModele
             // Only the title, range and name are taken from the zone; the display options keep
             // their defaults of null, 0 and false.
             Titre = titre;
-            m_Range = zone.Range;
+            m_Range = zone.Reference;
             ZoneExcel = zone.Nom;
             IsNouvelleZone = false;
         }

@@ -81,7 +81,7 @@ namespace MyKernel.RUI.VueModele
         private string? _EnteteValeur;
         private EnumOperateur _SelectedOperateur;
         /// <summary>
-        /// Filter type in use before a no-value operator forced FormuleBooleenne. It is restored
+        /// Filter type in use before a no-value operator forced SansParametre. It is restored
         /// when a value operator is chosen again.
         /// </summary>
         private EnumFiltre _TypeFiltreVerification;
@@ -111,7 +111,7 @@ namespace MyKernel.RUI.VueModele
             // OnSelectionChampChanged.
             _SelecteurFiltreChamp = new SelecteurUnique<ISelectable>(string.Empty);
             _SelecteurFiltreChamp.SelectionChanged += OnSelectionChampChanged;
-            Operateurs = new MyObservableNommableValeurCollection<EnumOperateur>(OperateurVMHelper.GetOperateursFiltre(), l_Operateur => l_Operateur.GetLibelle(), null);
+            Operateurs = new MyObservableNommableValeurCollection<EnumOperateur>(OperateurVMHelper.GetOperateursFiltre(), l_Operateur => l_Operateur.GetLibelle(false, false), null);
             _Projet = projet;
         }
 
@@ -355,12 +355,12 @@ namespace MyKernel.RUI.VueModele
             // Operators without a value, such as the ones reported by IsOperateurSansValeur, can
             // only be expressed as a boolean formula. The current type is saved so that it can be
             // restored later.
-            if (operateurChoisi.IsOperateurSansValeur() && SelectedTypeFiltre != EnumFiltre.FormuleBooleenne)
+            if (operateurChoisi.IsOperateurSansValeur() && SelectedTypeFiltre != EnumFiltre.SansParametre)
             {
                 _TypeFiltreVerification = SelectedTypeFiltre;
-                SelectedTypeFiltre = EnumFiltre.FormuleBooleenne;
+                SelectedTypeFiltre = EnumFiltre.SansParametre;
             }
-            else if (SelectedTypeFiltre == EnumFiltre.FormuleBooleenne)
+            else if (SelectedTypeFiltre == EnumFiltre.SansParametre)
             {
                 SelectedTypeFiltre = _TypeFiltreVerification;
             }
@@ -375,7 +375,7 @@ namespace MyKernel.RUI.VueModele
 
         public bool IsOperateur2Operandes => SelectedOperateur.IsOperateur2Valeurs();
 
-        public bool IsOperateurPlusieursValeurs => SelectedOperateur.IsIn(EnumOperateur.IN, EnumOperateur.NOTIN);
+        public bool IsOperateurPlusieursValeurs => SelectedOperateur.IsIn(EnumOperateur.EgalA, EnumOperateur.DifferentDe);
 
         public NommableValeurVM<EnumOperateur> SelectedNommableOperateur
         {
@@ -582,7 +582,7 @@ namespace MyKernel.RUI.VueModele
             {
                 if (FiltreValeur!.Valeurs1.Any() || FiltreValeur.Valeur2.Any())
                 {
-                    l_IsModif = Prompt.ShowMessage(Traduction.rs_ChangerChampSupprimeSelection, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.YesNo, Traduction.rs_Confirmation, showCancelButton: false) == EnumDialogResult.Yes;
+                    l_IsModif = Prompt.ShowMessage(Traduction.rs_ChangerChampSupprimeSelection, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.YesNo, Traduction.rs_Confirmation) == EnumDialogResult.Yes;
                 }
             }
             if (l_IsModif)
@@ -706,7 +706,7 @@ namespace MyKernel.RUI.VueModele
             // matches what SelectedOperateurChanged enforces.
             if (_Filtre.FiltreType == EnumFiltre.Valeur && _SelectedOperateur.IsOperateurSansValeur())
             {
-                _SelectedTypeFiltre = EnumFiltre.FormuleBooleenne;
+                _SelectedTypeFiltre = EnumFiltre.SansParametre;
             }
             else
             {
@@ -747,7 +747,7 @@ namespace MyKernel.RUI.VueModele
 
             // PreviousRecordRule is built from whether the execution type allows the
             // previous-record feature.
-            _RegleIChampFiltreElement = new PreviousRecordRule(this, _TypeExecution.IsAutorisePreviousRecord());
+            _RegleIChampFiltreElement = new MyKernel.RUI.VueModele.Regle.PreviousRecordRule(this, _TypeExecution.IsAutorisePreviousRecord());
             Regles.Add(_RegleIChampFiltreElement);
 
         }
@@ -945,7 +945,9 @@ namespace MyKernel.RUI.VueModele
 
                 RecuperateurValeursAttributsInitialisationHelper.RemplirRecuperateurValeursAttributs(recuperateur, _Source.UtilisateurLogged, l_Formules, groupe, null);
 
+#if KERNEL_AFFECTER_VALEURS_ATTRIBUTS
                 RecuperateurValeursAttributsUtilisationHelper.AffecterValeursAttributs(recuperateur, groupe, null, l_Formules);
+#endif
 
                 RecuperateurValeursVariablesInitialisationHelper.RemplirRecuperateurValeursVariables(recuperateur, l_Formules, baseDeDonnee, groupe, null);
 
@@ -1004,9 +1006,9 @@ namespace MyKernel.RUI.VueModele
 
                 FiltreChamp?.DisableChamp(SelectedChamp);
 
-                if (_SelecteurFiltreChamp.SelectedItem is IMyCompositeVM l_MyComposite && l_MyComposite.Parent is not null && !((IMyGroupeVM)l_MyComposite.Parent).IsOuvert)
+                if (_SelecteurFiltreChamp.SelectedItem is IMyCompositeVM l_MyComposite && l_MyComposite.Parent is not null && !((IOuvrable)l_MyComposite.Parent).IsOuvert)
                 {
-                    ((IMyGroupeVM)l_MyComposite.Parent).IsOuvert = true;
+                    ((IOuvrable)l_MyComposite.Parent).IsOuvert = true;
                 }
 
                 if (SelectedTypeFiltre == EnumFiltre.Valeur)

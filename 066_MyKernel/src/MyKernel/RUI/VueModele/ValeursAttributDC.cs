@@ -53,7 +53,7 @@ namespace MyKernel.RUI.VueModele
         {
             // True whenever the list holds an entry named like the "all" text, however it was
             // added.
-            get => ValeursSelected.HasByNom(Traduction.rs_Tout, valeur => valeur.Nom);
+            get => ValeursSelected.HasByNom(Traduction.rs_Tout, valeur => valeur.Valeur);
             set
             {
                 if (value)
@@ -65,7 +65,7 @@ namespace MyKernel.RUI.VueModele
                 }
                 else
                 {
-                    ValeursSelected.Remove(valeur => Traduction.rs_Tout.Equals(valeur.Nom));
+                    ValeursSelected.Remove(valeur => Traduction.rs_Tout.Equals(valeur.Valeur));
                 }
 
                 OnPropertyChanged(IsAjouterToutName);
@@ -77,7 +77,7 @@ namespace MyKernel.RUI.VueModele
         private static readonly string IsAjouterVideName = MyCore.FW.Helper.ReflexionHelper<ValeursAttributDC>.GetNomMembreAvecAjout(_owner => _owner.IsAjouterVide);
         public bool IsAjouterVide
         {
-            get => ValeursSelected.HasByNom(Traduction.rs_Vide, valeur => valeur.Nom);
+            get => ValeursSelected.HasByNom(Traduction.rs_Vide, valeur => valeur.Valeur);
             set
             {
                 if (value)
@@ -88,7 +88,7 @@ namespace MyKernel.RUI.VueModele
                 }
                 else
                 {
-                    ValeursSelected.Remove(valeur => Traduction.rs_Vide.Equals(valeur.Nom));
+                    ValeursSelected.Remove(valeur => Traduction.rs_Vide.Equals(valeur.Valeur));
                 }
                 
                 OnPropertyChanged(IsAjouterVideName);
@@ -140,7 +140,7 @@ namespace MyKernel.RUI.VueModele
                 return false;
             }
             
-            if (ValeursSelected.HasByNom(ValeurSaisie, valeur => valeur.Nom))
+            if (ValeursSelected.HasByNom(ValeurSaisie, valeur => valeur.Valeur))
             {
                 return false;
             }
@@ -169,7 +169,7 @@ namespace MyKernel.RUI.VueModele
                     return string.Format(Traduction.rs_ValeurXDejaPresenteDansListe, Traduction.rs_Vide);
                 }
 
-                if (ValeursSelected.HasByNom(ValeurSaisie, valeur => valeur.Nom))
+                if (ValeursSelected.HasByNom(ValeurSaisie, valeur => valeur.Valeur))
                 {
                     return string.Format(Traduction.rs_ValeurXDejaPresenteDansListe, ValeurSaisie);
                 }

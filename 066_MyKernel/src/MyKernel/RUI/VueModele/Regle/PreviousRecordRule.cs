@@ -26,7 +26,7 @@ internal sealed class PreviousRecordRule: RegleFiltreBase
         var text = string.Empty;
         try
         {
-            text = MyKernel.BI.Moteur.MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new MyKernel.BI.BI.Classe.TexteFormule(_Parent.GetTexteFormule(), _Parent.Langue), _Parent.GenerateurIdentifiant, MyKernel.BI.Moteur.EnumSensTraductionChamp.AvecNomVersIdentifiant, _Parent.GetModele()?.GetProjet());
+            text = MyKernel.BI.Moteur.MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new MyKernel.BI.BI.Classe.TexteFormule(_Parent.GetTexteFormule(), _Parent.Langue), _Parent.GenerateurIdentifiant, MyKernel.BI.Moteur.EnumSensTraductionChamp.NomVersIdentifiant, (_Parent.GetModele() as MyKernel.BI.BI.Classe.Modele)?.GetProjet());
         }
         catch (Exception ex)
         {
@@ -43,7 +43,7 @@ internal sealed class PreviousRecordRule: RegleFiltreBase
             return;
         }
 
-        if (retour.Retour.TypeRetour != MyKernel.BI.BI.MyEnum.EnumChamp.Boolean)
+        if (retour.Retour.TypeRetour != MyKernel.BI.BI.MyEnum.EnumChamp.Booleen)
         {
             IsRespected = false;
             Description = MyTranslation.FW.Traduction.rs_FormuleDoitRenvoyerBooleen;

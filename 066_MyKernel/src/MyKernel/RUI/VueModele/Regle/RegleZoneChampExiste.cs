@@ -63,7 +63,7 @@ namespace MyKernel.RUI.VueModele.Regle
 
             foreach (FormuleZone formuleZone in formule.EnumererFormulesZone())
             {
-                var zone = _ElementsTableur.GetZone(formuleZone.NomZone);
+                var zone = _ElementsTableur.GetZone(formuleZone.NomZone, null);
                 if (zone is null)
                 {
                     IsRespected = false;
