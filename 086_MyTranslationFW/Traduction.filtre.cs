@@ -10,3 +10,14 @@ namespace MyTranslation.FW
         public static string rs_ZonesDuClasseur => GetRessource("rs_ZonesDuClasseur", ResourceStrings.Cult());
     }
 }
+
+namespace MyTranslation.FW
+{
+    public static partial class Traduction
+    {
+        /// <summary>
+        /// The place of an item's name in an undo/redo label (Copier formats the label with the name when it holds it).
+        /// </summary>
+        public const string ks_Nom = "{0}";
+    }
+}

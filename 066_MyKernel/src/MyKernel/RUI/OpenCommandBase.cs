@@ -11,16 +11,16 @@ namespace MyKernel.RUI
   {
     #region Fields
 
-    protected readonly Option<string>? _OptServeur = new(MyTranslation.FW.Traduction.ks_OptionServeur);
-    protected readonly Option<int?> _OptAccount = new(MyTranslation.FW.Traduction.ks_OptionAccount);
-    protected readonly Option<string?> _OptProject = new(MyTranslation.FW.Traduction.ks_OptionProject);
-    protected readonly Option<string>? _OptProjectLogin = new(MyTranslation.FW.Traduction.ks_OptionProjectLogin);
+    protected readonly Option<string>? _OptServeur = new(MyKernel.BI.Constants.ConstantesLignesDeCommandeProduitsBE.OptionsProjet.SERVER_OPTION);
+    protected readonly Option<int?> _OptAccount = new(MyKernel.BI.Constants.ConstantesLignesDeCommandeProduitsBE.OptionsProjet.ACCOUNT_OPTION);
+    protected readonly Option<string?> _OptProject = new(MyKernel.BI.Constants.ConstantesLignesDeCommandeProduitsBE.OptionsProjet.PROJECT_OPTION);
+    protected readonly Option<string>? _OptProjectLogin = new(MyKernel.BI.Constants.ConstantesLignesDeCommandeProduitsBE.OptionsProjet.LOGIN_OPTION);
 
     #endregion Fields
 
     #region Constructeurs
 
-    protected OpenCommandBase() : base(MyTranslation.FW.Traduction.ks_OptionsOpen)
+    protected OpenCommandBase() : base(MyKernel.BI.Constants.ConstantesLignesDeCommandeProduitsBE.Commandes.OPEN_COMMAND)
     {
       MyCommande.AddOption(_OptServeur);
       MyCommande.AddOption(_OptAccount);
@@ -39,7 +39,7 @@ namespace MyKernel.RUI
     public (string Url, int Identifiant, string Project) RecupererValeurs(string[] args, Parser parser)
     {
       ParseResult parseArg = parser.Parse(args);
-      if (parseArg.CommandResult.Command.Name == MyTranslation.FW.Traduction.ks_OptionsOpen)
+      if (parseArg.CommandResult.Command.Name == MyKernel.BI.Constants.ConstantesLignesDeCommandeProduitsBE.Commandes.OPEN_COMMAND)
       {
         var url = parseArg.CommandResult.GetValueForOption(_OptServeur) ?? string.Empty;
         // -1 marks a missing account.
