@@ -28,6 +28,11 @@ namespace MyKernel.BI.Moteur.Classe.Zoom
 
         public abstract bool IsUtiliseToutChampPourZoom(IModeleSource modele);
 
+        /// <summary>Closes the connection that the zoom keeps open while its rows are read; a zoom that holds none has nothing to close.</summary>
+        public virtual void FermerConnexion()
+        {
+        }
+
         public virtual void Dispose()
         {
         }

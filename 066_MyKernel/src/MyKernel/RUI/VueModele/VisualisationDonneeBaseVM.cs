@@ -7,6 +7,7 @@ using GalroVik.RUI.Helper;
 using GalroVik.RUI.VueModele;
 using GalroVik.RUI.Vue;
 using MyKernel.BI;
+using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.MyManager.Classe;
 using MyKernel.BI.Moteur.Classe.Zoom;
@@ -75,12 +76,12 @@ namespace MyKernel.RUI.VueModele
     private static readonly string _ColonnesPropertyName = ReflexionHelper<VisualisationDonneeBaseVM>.GetNomMembreAvecAjout(m => m.Colonnes);
     private List<MetaChamp> _Champs;
     private List<string> _OrdreColonnesVisiblesFromGrille;
-    private readonly ObservableCollection<NommableValeurVM<EnumFormatExport>> _FormatsExport = new ObservableCollection<NommableValeurVM<EnumFormatExport>>((from t in EnumHelper.GetValeurs<EnumFormatExport>() select t.JavaScriptSerialisation<EnumFormatExport>()));
+    private readonly ObservableCollection<NommableValeurVM<EnumFormatExport>> _FormatsExport = new ObservableCollection<NommableValeurVM<EnumFormatExport>>((from t in EnumHelper.GetValeurs<EnumFormatExport>() select new NommableValeurVM<EnumFormatExport>(t, format => format.ToString())));
 
     private static readonly string _IsFormatExcelPropertyName = ReflexionHelper<VisualisationDonneeBaseVM>.GetNomMembreAvecAjout(m => m.IsFormatExcel);
     private static readonly string _SelectedFormatExportPropertyName = ReflexionHelper<VisualisationDonneeBaseVM>.GetNomMembreAvecAjout(m => m.SelectedFormatExport);
     private NommableValeurVM<EnumFormatExport> _SelectedFormatExport;
-    private readonly ObservableCollection<NommableValeurVM<EnumSeparateur>> _SeparateursColonnes = new ObservableCollection<NommableValeurVM<EnumSeparateur>>((from t in EnumHelper.GetValeurs<EnumSeparateur>() select t.JavaScriptSerialisation<EnumSeparateur>()));
+    private readonly ObservableCollection<NommableValeurVM<EnumSeparateur>> _SeparateursColonnes = new ObservableCollection<NommableValeurVM<EnumSeparateur>>((from t in EnumHelper.GetValeurs<EnumSeparateur>() select new NommableValeurVM<EnumSeparateur>(t, separateur => separateur.GetLibelle())));
 
     private static readonly string _SelectedSeparateurColonnesPropertyName = ReflexionHelper<VisualisationDonneeBaseVM>.GetNomMembreAvecAjout(m => m.SelectedSeparateurColonnes);
     private NommableValeurVM<EnumSeparateur> _SelectedSeparateurColonnes;
@@ -119,7 +120,7 @@ namespace MyKernel.RUI.VueModele
 
     private static readonly string _RegleFormatDatePropertyName = ReflexionHelper<VisualisationDonneeBaseVM>.GetNomMembreAvecAjout(m => m.RegleFormatDate);
     private RegleStringVide _RegleFormatDate;
-    private readonly RegleInformation _InformationFormatDate = new RegleInformation(MyTranslation.FW.Traduction.rs_AideFormatDate);
+    private readonly RegleInformation _InformationFormatDate = new RegleInformation(() => MyTranslation.FW.Traduction.rs_AideFormatDate);
 
     private static readonly string _IsNouveauClasseurPropertyName = ReflexionHelper<VisualisationDonneeBaseVM>.GetNomMembreAvecAjout(m => m.IsNouveauClasseur);
     private bool _IsNouveauClasseur;
@@ -155,11 +156,11 @@ namespace MyKernel.RUI.VueModele
       RegleSeparateurMillier = new RegleStringVide(RegleSeparateurMillierGetValeur, () => true, MyTranslation.FW.Traduction.rs_VousDevezRenseignereDelimiteurMilliers);
       RegleSeparateurDate = new RegleStringVide(RegleSeparateurDateGetValeur, () => true, MyTranslation.FW.Traduction.rs_VousDevezRenseignerDelimiteurDates);
       RegleFormatDate = new RegleStringVide(RegleFormatDateGetValeur, () => true, MyTranslation.FW.Traduction.rs_VousDevezRenseignerLeFormatDates);
-      CaracEchappement = EnumSeparateur.Tabulation.JavaScriptDeserialisation<string>();
-      SeparateurDecimal = EnumSeparateur.Point.JavaScriptDeserialisation<string>();
-      SeparateurMillier = EnumSeparateur.Virgule.JavaScriptDeserialisation<string>();
-      SeparateurDate = EnumSeparateur.Slash.JavaScriptDeserialisation<string>();
-      FormatDate = EnumSeparateur.MDY.JavaScriptDeserialisation<string>();
+      CaracEchappement = EnumSeparateur.Tabulation.GetSeparateur(null);
+      SeparateurDecimal = OptionRegionale.SEPARATEUR_DECIMALE_PAR_DEFAUT;
+      SeparateurMillier = OptionRegionale.SEPARATEUR_MILLIER_PAR_DEFAUT;
+      SeparateurDate = OptionRegionale.SEPARATEUR_DATE_PAR_DEFAUT;
+      FormatDate = OptionRegionale.FORMAT_DATE_PAR_DEFAUT;
     }
 
     #endregion Constructors
