@@ -945,9 +945,7 @@ namespace MyKernel.RUI.VueModele
 
                 RecuperateurValeursAttributsInitialisationHelper.RemplirRecuperateurValeursAttributs(recuperateur, _Source.UtilisateurLogged, l_Formules, groupe, null);
 
-#if KERNEL_AFFECTER_VALEURS_ATTRIBUTS
                 RecuperateurValeursAttributsUtilisationHelper.AffecterValeursAttributs(recuperateur, groupe, null, l_Formules);
-#endif
 
                 RecuperateurValeursVariablesInitialisationHelper.RemplirRecuperateurValeursVariables(recuperateur, l_Formules, baseDeDonnee, groupe, null);
 
