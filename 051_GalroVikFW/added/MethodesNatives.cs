@@ -26,5 +26,11 @@ namespace GalroVik.FW.Win
             GetCursorPos(out POINT point);
             return point;
         }
+
+        [DllImport("user32.dll")]
+        private static extern int GetSystemMetrics(int index);
+
+        /// <summary>True in a remote desktop (terminal server) session (SM_REMOTESESSION).</summary>
+        public static bool IsTSE() => OperatingSystem.IsWindows() && GetSystemMetrics(0x1000) != 0;
     }
 }

@@ -137,5 +137,7 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         // Cyritia's editions that its ETL screens (044) name
         CyriTiaStarter,
         CyriTiaStudio,
+        // the products whose colour, loader and images 066's start helpers (InitialiseAppHelper, FournisseurImages) name
+        MyDataDesigner, MyBuilderPage, MySharePointReporting, MyAuditeur, MyPortal, Uploader, Console, Updater, Edition, IdentityProvider, Telechargements,
     }
 }

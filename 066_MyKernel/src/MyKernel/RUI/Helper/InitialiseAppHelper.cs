@@ -48,15 +48,15 @@ public static class InitialiseAppHelper
 	{
 		switch (type)
 		{
-		case EnumProduit.MyData:
+		case EnumProduit.Data:
 		case EnumProduit.MyDataDesigner:
 			if (TelbeZaShadowGlobalHelper.IsModeShadow)
 			{
 				return CouleursHelper.ToDrawingColor(Couleurs.DataPrincipalColorShadow);
 			}
 			return CouleursHelper.ToDrawingColor(Couleurs.DataPrincipalColor);
-		case EnumProduit.MyMessenger:
-		case EnumProduit.MyMessengerAdmin:
+		case EnumProduit.Messenger:
+		case EnumProduit.MessengerRun:
 			if (TelbeZaShadowGlobalHelper.IsModeShadow)
 			{
 				return CouleursHelper.ToDrawingColor(Couleurs.MessengerPrincipalColorShadow);
@@ -70,13 +70,13 @@ public static class InitialiseAppHelper
 				return System.Drawing.Color.FromArgb(255, 98, 72, 13);
 			}
 			return System.Drawing.Color.FromArgb(255, 14, 18, 61);
-		case EnumProduit.MyUserPage:
+		case EnumProduit.Page:
 			if (TelbeZaShadowGlobalHelper.IsModeShadow)
 			{
 				return CouleursHelper.ToDrawingColor(Couleurs.PagePrincipalColorShadow);
 			}
 			return CouleursHelper.ToDrawingColor(Couleurs.PagePrincipalColor);
-		case EnumProduit.MyIndicator:
+		case EnumProduit.Builder:
 			if (TelbeZaShadowGlobalHelper.IsModeShadow)
 			{
 				return CouleursHelper.ToDrawingColor(Couleurs.BuilderPrincipalColorShadow);
@@ -101,23 +101,23 @@ public static class InitialiseAppHelper
 	{
 		switch (type)
 		{
-		case EnumProduit.MyData:
+		case EnumProduit.Data:
 		case EnumProduit.MyDataDesigner:
-			return EnumTypeLoader.MyDataDesigner;
-		case EnumProduit.MyMessenger:
-		case EnumProduit.MyMessengerAdmin:
-			return EnumTypeLoader.MyMessengerAdmin;
+			return EnumTypeLoader.Data;
+		case EnumProduit.Messenger:
+		case EnumProduit.MessengerRun:
+			return EnumTypeLoader.Messenger;
 		case EnumProduit.MyBuilderPage:
 		case EnumProduit.TelbeZa:
 		case EnumProduit.MySharePointReporting:
 		case EnumProduit.MyAuditeur:
-			return EnumTypeLoader.TelbeZa;
-		case EnumProduit.MyUserPage:
-			return EnumTypeLoader.MyUserPage;
-		case EnumProduit.MyIndicator:
-			return EnumTypeLoader.MyIndicatorDesigner;
+			return EnumTypeLoader.Center;
+		case EnumProduit.Page:
+			return EnumTypeLoader.Page;
+		case EnumProduit.Builder:
+			return EnumTypeLoader.Builder;
 		default:
-			return EnumTypeLoader.TelbeZa;
+			return EnumTypeLoader.Center;
 		}
 	}
 

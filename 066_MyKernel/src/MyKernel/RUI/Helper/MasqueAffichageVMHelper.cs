@@ -23,7 +23,7 @@ namespace MyKernel.RUI.Helper
         internal static string ResolveMask(MasqueAffichage info)
         {
             // Native masks are used as-is and ignore the global separators and general mask.
-            if (info.TypeMasque == EnumMasqueAffichage.Natif)
+            if (info.TypeMasque == EnumMasqueAffichage.MasquePersonnalised)
             {
                 return info.MasqueNatif;
             }
