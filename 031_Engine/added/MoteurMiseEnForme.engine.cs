@@ -199,13 +199,26 @@ namespace MyBuilder.Engine.Moteur
         /// les feuilles, et en tableau croisé dynamique la cellule d'un champ à sous-total avant (Tete) ou après (Pied)
         /// ses enfants.
         /// </summary>
-        internal static List<T> MiseAPlat(T cellule, bool isLigne, ReportMiseEnForme report, IReadOnlyList<ChampMiseEnForme> champs, int profondeur, bool isPivot, bool avecIndicateurs)
+        public static List<T> MiseAPlat(T cellule, bool isLigne, ReportMiseEnForme report, IReadOnlyList<ChampMiseEnForme> champs, int profondeur, bool isPivot, bool avecIndicateurs)
         {
             var retour = new List<T>();
             IReadOnlyList<T> enfants = isLigne ? cellule.CelluleLigne : cellule.CelluleColonne;
             if (enfants == null || enfants.Count == 0)
             {
                 retour.Add(cellule);
+                return retour;
+            }
+
+            // la cellule totale d'un listing qui porte ses totaux : leurs lignes en tête ou au pied du corps
+            if (profondeur == -1 && isLigne && report.GetListingTotalCount() > 0 && cellule.ReadOnlyTotauxLigne?.Any(total => !total.IsBaseSurSource) == true)
+            {
+                bool enTete = report.GetListingTotalPosition() == EnumPositionElement.Tete;
+                if (enTete)
+                    retour.Add(cellule);
+                foreach (T enfant in enfants)
+                    retour.AddRange(MiseAPlat(enfant, isLigne, report, champs, profondeur + 1, isPivot, avecIndicateurs));
+                if (!enTete)
+                    retour.Add(cellule);
                 return retour;
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -76,6 +77,25 @@ namespace MyBuilder.Engine.Moteur.Tests
             return (connexionBdd, modele, region, montant);
         }
 
+        /// <summary>La session de création : le modèle tel que son chargement le range, la connexion reçue persistée.</summary>
+        private static async Task<CreationTableau> Session(ConnexionBaseDeDonnee connexion, Modele modele)
+        {
+            var creation = new CreationTableau(null, null, -1, null);
+            ((List<Modele>)typeof(CreationTableau).GetField("models", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(creation)).Add(modele);
+            Assert.True((await creation.AjouterConnexionAsync(Groupe(connexion.Cle, g => connexion.Enregistrer(g)))).IsOperationReussie);
+            return creation;
+        }
+
+        /// <summary>Le tableau mis en forme que CreationTableau calcule pour le report, sa connexion et son modèle reçus.</summary>
+        private static async Task<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> Calculer(ConnexionBaseDeDonnee connexion, Modele modele, ReportBuilder report, bool isViderReport = false)
+        {
+            var creation = await Session(connexion, modele);
+            var retour = await creation.CreerTableauAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif)), isViderReport, null, new RecuperateurValeurs(), null);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            return Assert.Single(retour.Retour.GetTableaux());
+        }
+
         private static ChampReport ChampSur(ReportBuilder report, Champ champ)
         {
             ChampReport champReport = report.CreerChampReport(champ, EnumFonction.Listing);
@@ -106,6 +126,97 @@ namespace MyBuilder.Engine.Moteur.Tests
             Assert.False(retour.IsOperationReussie);
             Assert.Empty(retour.Retour);
             Assert.Equal(retour.MessageErreur, recuperateur.RetourErreur);
+        }
+
+        /// <summary>
+        /// Un listing calculé par CreationTableau rend son en-tête, une ligne par vente, puis sa ligne de total : le libellé du total
+        /// à la place de la région, les montants sommés. (Le modèle est donné à la session tel que son chargement le
+        /// range : voir le test précédent.)
+        /// </summary>
+        [Fact]
+        public async Task UnListingCalculeRendSesLignesEtSaLigneDeTotal()
+        {
+            var (connexion, modele, report) = ListingAvecTotal();
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            var lignes = Enumerable.Range(0, tableau.Hauteur).Select(y => (tableau[0, y]?.Valeur, tableau[1, y]?.Valeur)).Where(l => l.Item2 != null).ToList();
+            Assert.Equal(new object[] { "Region", "Nord", "Sud", "Est", "Total" }, lignes.Select(l => l.Item1));
+            Assert.Equal(new[] { 100m, 40m, 35m, 175m }, lignes.Skip(1).Select(l => Convert.ToDecimal(l.Item2)));
+        }
+
+        /// <summary>
+        /// Le listing vidé (généré sans données) garde son en-tête sur une ligne vide, sans ligne de total.
+        /// </summary>
+        [Fact]
+        public async Task UnListingVideNAQueSonEnTete()
+        {
+            var (connexion, modele, report) = ListingAvecTotal();
+
+            var tableau = await Calculer(connexion, modele, report, true);
+
+            Assert.Equal(2, tableau.Hauteur);
+            Assert.Equal(new object[] { "Region", "Montant" }, new[] { tableau[0, 0].Valeur, tableau[1, 0].Valeur });
+            Assert.Null(tableau[1, 1]?.Valeur);
+        }
+
+        /// <summary>Les ventes par région en listing, leur montant sommé, et le total du listing.</summary>
+        private (ConnexionBaseDeDonnee, Modele, ReportBuilder) ListingAvecTotal()
+        {
+            var (connexion, modele, region, montant) = Source();
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.Listing;
+            report.Modele = modele;
+            ChampReport champMontant = report.CreerChampReport(montant, EnumFonction.Listing);
+            champMontant.Agregation = EnumAgregation.Somme;
+            champMontant.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            report.ChampListings.AddRange(new[] { ChampSur(report, region), champMontant });
+            report.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total("Total"));
+            return (connexion, modele, report);
+        }
+
+        /// <summary>
+        /// Le zoom sur une cellule du listing rend l'enregistrement de sa ligne ; un clic hors du tableau ne désigne
+        /// aucune ligne et le zoom est refusé.
+        /// </summary>
+        [Fact]
+        public async Task LeZoomSurUneLigneDuListingRendSonEnregistrement()
+        {
+            var (connexion, modele, report) = ListingAvecTotal();
+            var creation = await Session(connexion, modele);
+            GroupePersistantBinaire groupe = Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif));
+
+            var zoom = await creation.CreerEnregistrementZoomAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, groupe, null, new RecuperateurValeurs(), [Tuple.Create(1, 2)], [], null);
+            var horsTableau = await creation.CreerEnregistrementZoomAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, groupe, null, new RecuperateurValeurs(), [Tuple.Create(5, 40)], [], null);
+
+            Assert.True(zoom.IsOperationReussie, zoom.MessageErreur);
+            object[] ligne = Assert.Single(zoom.Retour);
+            Assert.Equal("Sud", ligne[0]);
+            Assert.Equal(40m, Convert.ToDecimal(ligne[1]));
+            Assert.False(horsTableau.IsOperationReussie);
+        }
+
+        /// <summary>
+        /// Un tableau croisé calculé par CreationTableau rend une ligne par région, son montant sommé à côté.
+        /// </summary>
+        [Fact]
+        public async Task UnTableauCroiseCalculeRendUneLigneParRegion()
+        {
+            var (connexion, modele, region, montant) = Source();
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.TableauCroise;
+            report.Modele = modele;
+            ChampReport ligne = report.CreerChampReport(region, EnumFonction.Ligne);
+            ligne.TexteFormule.SetTexteOrigine("[region]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
+            indicateur.Agregation = EnumAgregation.Somme;
+            indicateur.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            report.ChampLignes.Add(ligne);
+            report.ChampIndicateurs.Add(indicateur);
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            Assert.Equal(new[] { "Nord 100", "Sud 40", "Est 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
         }
 
         /// <summary>
