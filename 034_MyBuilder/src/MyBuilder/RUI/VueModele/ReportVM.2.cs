@@ -57,7 +57,6 @@ using MyKernel.RUI.VueModele.SelectedList;
 using MyKernel.BI.Erreur.BI;
 using MyKernel.RUI.VueModele.Command;
 using static MyBuilder.RUI.VueModele.SourceProjetBuilderVM;
-using MyKernel.BI.BI.Classe.Attribut;
 using MyBuilder.BI.BI.Attribut;
 using static MyKernel.BI.BI.Classe.MySpecifique;
 using MyBuilder.RUI.VueModele.Liveshare;

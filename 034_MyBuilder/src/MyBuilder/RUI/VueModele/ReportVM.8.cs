@@ -24,7 +24,6 @@ using MyKernel.BI.MyManager.Classe;
 using MyKernel.BI.Securite.Classe;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
-using MyKernel.RUI.VueModele.ElementsTableur;
 using MyKernel.RUI.VueModele.Interface;
 using MyKernel.BI.Helper;
 using MyCore.FW.Helper;
