@@ -134,7 +134,7 @@ internal sealed class ReportContext2 : BuilderBaseDC
                 return r.ToRetour<Tuple<bool, List<IMyRange>>>();
             return Tuple.Create(true, r.Retour);
         };
-        await vm.bvu(null);
+        await vm.Initialiser(null);
         App.Views.TreeSelectionWindow2 fenetre = new App.Views.TreeSelectionWindow2(vm, reportsLies);
         fenetre.ContentRendered += contentRendered;
         GalroVik.RUI.Vue.WindowManager.ShowWindow(fenetre, vm, false, true);

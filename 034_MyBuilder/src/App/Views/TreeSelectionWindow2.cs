@@ -41,7 +41,7 @@ namespace App.Views {
         }
 
         private async void OnContentRendered(object sender, System.EventArgs e) {
-            await this.vueModele.bvu(this.fonctionListeOnglets);
+            await this.vueModele.Initialiser(this.fonctionListeOnglets);
         }
         
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]

@@ -623,7 +623,7 @@ namespace MyBuilder.RUI
                     tb.SeparateurDecimal, tb.SeparateurMillier);
 
                 ReportUpdateVM vm = new ReportUpdateVM(tb, _produitVM.jgx(), isFiltre, _produitVM, true);
-                await vm.bvu(null);
+                await vm.Initialiser(null);
 
                 // GetReportLists is passed as a delegate, so tb is captured. The window shows
                 // non-modally after the using block has disposed the connection.
