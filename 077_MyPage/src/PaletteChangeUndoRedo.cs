@@ -7,7 +7,7 @@ using VelmeRex.BI.Classe.Theme;
 using VelmeRex.BI.Interface.Theme;
 using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.UndoRedo;
-using static MyPage.RUI.VueModele.MyDashboardVM;
+using MyPage.RUI.VueModele.MyDashboardVM;
 using MyCore.FW.Helper;
 
 /// <summary>

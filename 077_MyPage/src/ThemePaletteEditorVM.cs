@@ -1,5 +1,4 @@
 using VelmeRex.BI.Classe;
-using VelmeRex.BI.Classe.Onglet;
 using VelmeRex.BI.Classe.Theme;
 using VelmeRex.BI.Classe.Theme.Nuancier;
 using VelmeRex.BI.Interface.Theme;

@@ -1,3 +1,4 @@
+using VelmeRex.BI.Classe;
 using System;
 using System.Linq.Expressions;
 using VelmeRex.BI.Classe.Theme;
