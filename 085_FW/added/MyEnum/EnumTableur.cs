@@ -13,6 +13,7 @@ namespace MyTableur.FW.FW.MyEnum
 		EPPlus,
 		Spire,
 		Bouchon,
-		DevExpress_Spreadsheet
+		DevExpress_Spreadsheet,
+		NoSet
 	}
 }
