@@ -185,8 +185,8 @@ namespace App.Startup
             {
                 global::MyIdentity.Server.Helper.MigrationDatabasesHelper.Migrer(global::MyIdentity.Server.Helper.EnumSourceProduitMigrationDatabases.ServerManager);
             }
-#if HORS_BUILD
             global::MyKernel.RUI.Helper.InitialiseAppHelper.InitialiserWPF(global::MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server, this, startupArgs.Args);
+#if HORS_BUILD
             global::MyServer.RPC.ProgramHelper.Initialiser(true);
 #endif
 
