@@ -41,5 +41,12 @@ internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBa
     {
         return _ServicePersistance ?? throw new InvalidOperationException(MyTranslation.FW.Traduction.rs_ErreurSessionServeur);
     }
+
+    /// <summary>
+    /// The project that the session opened, read and written through its persistence.
+    /// </summary>
+    public ServicePersistanceMySystemFichierBase GetProjetActif() => GetPersistanceMySystemOuLevee();
+
+    public ServicePersistanceMySystemFichierBase GetPersistanceClient() => GetPersistanceMySystemOuLevee();
     #endregion
 }

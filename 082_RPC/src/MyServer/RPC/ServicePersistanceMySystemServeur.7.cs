@@ -215,7 +215,6 @@ namespace MyServer.RPC
             return new RetourAvecErreur(champs is not null && champs.Any(c => actions.Contains(c.ActionAlerte)), Traduction.rs_ReportSelectedSansAletreCondition);
         }
 #endif
-#if HORS_BUILD
         public override Task<GetVersionProjetResponse> GetVersionProjet(Empty empty, ServerCallContext context)
         {
             try
@@ -225,8 +224,8 @@ namespace MyServer.RPC
                     return Task.FromResult(new GetVersionProjetResponse { Erreur = Converter.ToProto(retour) });
                 EnumVersionProjetProto retourProto = retour.Retour switch
                 {
-                    EnumVersionProjet.MyKernel => EnumVersionProjetProto.Kernel,
-                    EnumVersionProjet.MyAdministrator => EnumVersionProjetProto.Administrator,
+                    EnumVersionProjet.Gray => EnumVersionProjetProto.Gray,
+                    EnumVersionProjet.Pink => EnumVersionProjetProto.Pink,
                     _ => throw new ArgumentOutOfRangeException()
                 };
                 return Task.FromResult(new GetVersionProjetResponse { Version = retourProto });
@@ -240,8 +239,6 @@ namespace MyServer.RPC
                 });
             }
         }
-#endif
-#if HORS_BUILD
         public override Task<RetourBoolProto> GetIsAuditActived(Empty empty, ServerCallContext context)
         {
             try
@@ -254,8 +251,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<bool>(ex).ToProto());
             }
         }
-#endif
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SetIsAuditActived(SetIsAuditActivedRequest request, ServerCallContext context)
         {
             try
@@ -269,8 +264,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
-#if HORS_BUILD
         public override Task<RetourIntProto> GetAuditDureeConservationEnJours(Empty empty, ServerCallContext context)
         {
             try
@@ -284,8 +277,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur<int>(ex).ToProto());
             }
         }
-#endif
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SetAuditDureeConservationEnJours(SetAuditDureeConservationEnJoursRequest request, ServerCallContext context)
         {
             try
@@ -299,8 +290,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> CopierFichiersDonneesPourModeleFichier(CopierFichiersDonneesPourModeleFichierRequest request, ServerCallContext context)
         {
             try
@@ -314,8 +303,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> AjouterDiffusionPersistanceMySystem(AjouterDiffusionPersistanceMySystemRequest request, ServerCallContext context)
         {
             try
@@ -335,8 +322,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> VerrouillerDiffusion(VerrouillerDiffusionRequest request, ServerCallContext context)
         {
             try
@@ -352,8 +337,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeverrouillerDiffusion(DeverrouillerDiffusionRequest request, ServerCallContext context)
         {
             try
@@ -369,8 +352,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> VerrouillerDashboard(VerrouillerDashboardRequest request, ServerCallContext context)
         {
             try
@@ -387,8 +368,6 @@ namespace MyServer.RPC
 				return Task.FromResult(new RetourAvecErreur(ex).ToProto());
 			}
         }
-#endif
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeverrouillerDashboard(DeverrouillerDashboardRequest request, ServerCallContext context)
         {
             try
@@ -405,8 +384,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
-#if HORS_BUILD
         public override Task<GetDiffusionsVerrouilledResponse> GetDiffusionsVerrouilled(Empty empty, ServerCallContext context)
         {
             try
@@ -429,6 +406,5 @@ namespace MyServer.RPC
 				});
             }
         }
-#endif
 	}
 }

@@ -4,11 +4,17 @@ using Grpc.Core;
 using TelbeZa.RPC;
 using MyException.FW.Classe;
 using MyKernel.BI.Classe;
+using GalroVik.FW.Helper;
+using MyKernel.BI.Service.Persistance;
+using MyPersistance.FW.Persistance.Classe;
+using MyServer.Service;
+using VelmeRex.BI.Classe;
+using MyCore.FW.Helper;
+using MyKernel.BI.BI.Classe;
 namespace MyServer.RPC;
 
 public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.PersistanceMySystemService.PersistanceMySystemServiceBase
 {
-#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet d'obtenir la liste des dashboards verrouillés
     /// A ne pas confondre avec le dashboard modifié "Modified"
@@ -35,7 +41,6 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             });
         }
     }
-#endif
 
 #if DOUBLON
     /// <summary>
@@ -181,7 +186,6 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
     }
 #endif
 
-#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet l'ajout d'un élément dans une programmation
     /// </summary>
@@ -207,9 +211,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult(MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(new RetourAvecErreur<bool>(ex)));
         }
     }
-#endif
 
-#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet la suppression d'un élément dans une programmation
     /// </summary>
@@ -234,7 +236,6 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult(MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(new RetourAvecErreur<bool>(ex)));
         }
     }
-#endif
 
 #if HORS_BUILD
     /// <summary>
@@ -414,7 +415,6 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
     }
 #endif
     
-#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet Enregistrer un Dossier de Dashboard
     /// </summary>
@@ -454,9 +454,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         }
         return Task.FromResult(retourProto);
     }
-#endif
 
-#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de supprimer un Dashboard
     /// </summary>
@@ -483,9 +481,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
         }
     }
-#endif
     
-#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de supprimer un Dashboard dossier
     /// </summary>
@@ -517,9 +513,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
         }
     }
-#endif
 
-#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de renommer un Dashboard
     /// </summary>
@@ -549,5 +543,4 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
         }
     }
-#endif
 }

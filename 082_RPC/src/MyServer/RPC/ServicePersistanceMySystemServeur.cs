@@ -51,6 +51,7 @@ namespace MyServer.RPC
 
                 ServicePersistanceMySystemFichierBase servicePersistance = FabriquePersistanceMySystem.Fabriquer(configuration);
                 servicePersistance.Initialiser(jetonCourant);
+                MyKernel.BI.Service.Log.FabriquePersistanceLog.Fabriquer().VerifierEtatBase(configuration.CheminMySystem);
 
                 CleSession cleSession = MyGrpcHelper.GetCleSession(context);
                 RetourAvecErreur retour = SessionRegistry3.EnregistrerSession(cleSession, jetonCourant, configuration, servicePersistance, null);
