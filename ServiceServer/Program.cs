@@ -97,6 +97,7 @@ app.MapGrpcService<MyServer.RPC.ServiceSerialisation.ServiceSerialisationServeur
 app.MapGrpcService<MyServer.RPC.ServiceAuthentificationServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceAutorisationLicence.ServiceAutorisationLicence>();
 app.MapGrpcService<MyServer.RPC.ServiceConsole.ServiceConsoleServeur>();
+app.MapGrpcService<MyServer.RPC.ServiceAutorisationProjet.ServiceAutorisationProjet>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

@@ -78,3 +78,5 @@ namespace VelmeRex.RPC.Client { }
 namespace MyIdentity.BI.Classe.ObjetMetier.AutoGen { }
 namespace MyServer.RPC.helper.Extension { }
 namespace MyPersistance.FW.Constante { }
+namespace MyFW.RPC.Helper { }
+namespace MyKernel.Server.API { }

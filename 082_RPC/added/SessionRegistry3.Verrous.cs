@@ -99,6 +99,8 @@ internal static partial class SessionRegistry3
             }
         });
 
+    internal static void NotifierProjet(Jeton jeton, CallBackResponsePersistanceMySystem reponse) => Notifier(jeton, reponse);
+
     internal static void CallClientsPourNotificationProgrammation(string nomProgrammation, Jeton jeton) =>
         Notifier(jeton, new CallBackResponsePersistanceMySystem { ModifierProgrammation = new CallBack_ModifierProgrammationProto { NomProgrammation = nomProgrammation ?? string.Empty, Jeton = jeton.ToProto() } });
 

@@ -17,7 +17,7 @@ using Xunit;
 namespace ServiceServer.Tests;
 
 /// <summary>
-/// A served project's audit settings and dashboard locks through the project persistence's client (065).
+/// A served project's audit settings, dashboard locks and collaborative item locks through the project persistence's client (065).
 /// </summary>
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemDashboardsTests
@@ -87,6 +87,32 @@ public class PersistanceMySystemDashboardsTests
 
             Client(factory, cleAlice).DeverrouillerDashboard("D1", alice);
             Assert.False(bob.GetDashboardsVerrouilled().Retour.ContainsKey("D1"));
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public void Un_modele_verrouille_par_une_session_est_liste_avec_son_detenteur_et_les_modeles_publies_aussi()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cleAlice = Ouvrir(factory, "ProjetVerrouItem", "alice");
+        string cleBob = Ouvrir(factory, "ProjetVerrouItem", "bob");
+        try
+        {
+            var alice = new Jeton("ProjetVerrouItem", "alice", EnumProduit.Data);
+            Assert.True(Client(factory, cleAlice).VerrouillerItem("M1", alice).IsOperationReussie);
+            Assert.True(Client(factory, cleAlice).VerrouillerModelesPublied(alice).IsOperationReussie);
+
+            var bob = Client(factory, cleBob);
+            bob.VerrouillerItem("M1", new Jeton("ProjetVerrouItem", "bob", EnumProduit.Data));
+            Assert.Equal("alice", bob.GetItemsProjetVerrouilledCollaboratif().Retour["M1"].NomUtilisateur);
+            var publies = bob.IsModelesPubliedVerrouilled().Retour;
+            Assert.True(publies.Item1);
+            Assert.Equal("alice", publies.Item2.NomUtilisateur);
+            Assert.Equal("alice", Assert.Single(bob.GetVerrouilleursCollaboratif("ProjetVerrouItem").Retour).NomUtilisateur);
         }
         finally
         {

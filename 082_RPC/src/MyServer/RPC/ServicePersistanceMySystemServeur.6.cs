@@ -173,7 +173,6 @@ namespace MyServer.RPC
 
         #region Projet
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> AjouterItemProjet(AjouterItemProjetRequest request, ServerCallContext context)
         {
             try
@@ -190,9 +189,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> VerrouillerItem(VerrouillerItemRequest request, ServerCallContext context)
         {
             try
@@ -207,9 +204,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeverrouillerItem(DeverrouillerItemRequest request, ServerCallContext context)
         {
             try
@@ -224,9 +219,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerItem(RenommerItemRequest request, ServerCallContext context)
         {
             try
@@ -241,9 +234,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<GetItemsProjetVerrouilledCollaboratifResponse> GetItemsProjetVerrouilledCollaboratif(Empty empty, ServerCallContext context)
         {
             try
@@ -264,9 +255,7 @@ namespace MyServer.RPC
                 });
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<GetVerrouilleursCollaboratifResponse> GetVerrouilleursCollaboratif(GetVerrouilleursCollaboratifRequest request, ServerCallContext context)
         {
             try
@@ -289,13 +278,11 @@ namespace MyServer.RPC
                 });
             }
         }
-#endif
 
         #endregion
 
         #region Modeles Publiés
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> VerrouillerModelesPublied(JetonProto request, ServerCallContext context)
         {
             try
@@ -310,9 +297,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeverrouillerModelesPublied(JetonProto request, ServerCallContext context)
         {
             try
@@ -327,9 +312,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<IsModelesPubliedVerrouilledResponse> IsModelesPubliedVerrouilled(Empty empty, ServerCallContext context)
         {
             try
@@ -351,7 +334,6 @@ namespace MyServer.RPC
                 });
             }
         }
-#endif
         #endregion
 
         #region Utilitaires

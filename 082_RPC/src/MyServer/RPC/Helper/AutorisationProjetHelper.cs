@@ -6,7 +6,7 @@ using MyServer.Service.Classe;
 using MyTranslation.FW;
 namespace MyServer.RPC.Helper
 {
-    public static class AutorisationProjetHelper
+    public static partial class AutorisationProjetHelper
     {
         #region Product
         public static RetourAvecErreur<bool> CheckProductRights(ProjetServeur projet, EnumProduitsOptions produit, Utilisateur user)

@@ -8,7 +8,7 @@ using MyIdentity.Service.Interface;
 
 namespace MyServer.RPC.ServiceAutorisationProjet;
 
-public sealed class ServiceAutorisationProjet : CenterAutorisationProjetService.CenterAutorisationProjetServiceBase
+public sealed partial class ServiceAutorisationProjet : CenterAutorisationProjetService.CenterAutorisationProjetServiceBase
 {
     public sealed override async Task CheckProductRights(CheckProductsRightsRequest request, IServerStreamWriter<AutorisationProduit> responseStream, ServerCallContext context)
     {
@@ -22,7 +22,7 @@ public sealed class ServiceAutorisationProjet : CenterAutorisationProjetService.
         }
     }
 
-    private static IEnumerable<AutorisationProduit> GetAutorisationsProduits(string projetId, MyIdentity.BI.MyEditeur.Service.Interface.IUtilisateurLicence user)
+    private static IEnumerable<AutorisationProduit> GetAutorisationsProduits(string projetId, MyIdentity.BI.Interface.IUtilisateurLicence user)
     {
         foreach (var result in MyKernel.BI.BI.MyEnum.EnumProduitsOptionsHelper.GetFonctionnalitesLancablesDepuisCenter())
         {
@@ -32,7 +32,7 @@ public sealed class ServiceAutorisationProjet : CenterAutorisationProjetService.
 
             yield return new AutorisationProduit()
             {
-                Produit = MyIdentity.BI.MyEditeur.Editeur.GetCode(result.Produit),
+                Produit = MyIdentity.BI.MyEditeur.Editeur.GetCode(result.produit),
                 IsAutorise = isAutorise
             };
         }

@@ -16,7 +16,7 @@ namespace MyServer.RPC.ServiceAutorisationProjet
     /// <summary>
     /// RPC des autorisations sur le produit <br/>
     /// </summary>
-    public sealed class ServiceAutorisationProjet : CenterAutorisationProjetService.CenterAutorisationProjetServiceBase
+    public sealed partial class ServiceAutorisationProjet : CenterAutorisationProjetService.CenterAutorisationProjetServiceBase
     {
         public ServiceAutorisationProjet()
         {
