@@ -48,5 +48,15 @@ internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBa
     public ServicePersistanceMySystemFichierBase GetProjetActif() => GetPersistanceMySystemOuLevee();
 
     public ServicePersistanceMySystemFichierBase GetPersistanceClient() => GetPersistanceMySystemOuLevee();
+
+    /// <summary>
+    /// The session's token, which names its project.
+    /// </summary>
+    public Jeton GetCleSession() => _Jeton;
+
+    /// <summary>
+    /// The session's persistence, which reads the impacts that the project's logs and workbooks record.
+    /// </summary>
+    public ServicePersistanceMySystemFichierBase GetEngine() => GetPersistanceMySystemOuLevee();
     #endregion
 }

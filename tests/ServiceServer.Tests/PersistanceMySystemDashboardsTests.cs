@@ -10,14 +10,21 @@ using MyKernel.BI.Persistance.MyEnum;
 using MyKernel.BI.Service.Persistance;
 using MyKernel.RPC.Client;
 using MyPersistance.FW.Persistance.Classe;
+using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.MyEnum;
+using MyBuilder.Engine.MyEnum;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Securite.Classe;
 using MyServer.Service;
+using VelmeRex.BI.Classe;
+using VelmeRex.BI.Classe.Theme;
 using TelbeZa.RPC;
 using Xunit;
 
 namespace ServiceServer.Tests;
 
 /// <summary>
-/// A served project's audit settings, dashboard locks and collaborative item locks through the project persistence's client (065).
+/// A served project's audit settings, dashboard locks, collaborative item locks and impacts through the project persistence's client (065).
 /// </summary>
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemDashboardsTests
@@ -28,8 +35,12 @@ public class PersistanceMySystemDashboardsTests
         if (!ServiceProjetsServeur.Singleton.Configurations.Any(x => x.NomProjet == projet))
         {
             var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, projet)).FullName, projet, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-            Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(new GroupePersistantDico(new Projet(EnumProduit.Server) { Nom = projet }.Cle).ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+            var enregistre = new Projet(EnumProduit.Server) { Nom = projet };
+            var groupe = new GroupePersistantDico(enregistre.Cle);
+            enregistre.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+            Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
             ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
+            Assert.True(ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, projet, new InfoCompte())).IsOperationReussie);
         }
         var cle = CleSession.Creer().Cle;
         Assert.True(new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cle))
@@ -113,6 +124,38 @@ public class PersistanceMySystemDashboardsTests
             Assert.True(publies.Item1);
             Assert.Equal("alice", publies.Item2.NomUtilisateur);
             Assert.Equal("alice", Assert.Single(bob.GetVerrouilleursCollaboratif("ProjetVerrouItem").Retour).NomUtilisateur);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public void Le_tableau_de_bord_qui_utilise_un_champ_figure_dans_l_impact_de_ce_champ_lu_par_la_session()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cle = Ouvrir(factory, "ProjetImpacts", "alice");
+        var projet = ProjectServerCache.GetProjet("ProjetImpacts").Retour;
+        var modele = new ModeleFichier("Commandes", null, new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Fichier), EnumTypeModele.Texte, false);
+        var champ = new Champ("CLIENT", "Client", "Client", null, modele) { Type = EnumChamp.Texte };
+        ReportCenter.InitialiserFabriqueReportCenterEtDerivees();
+        ChampReportCenter.InitialiserFabriqueReport();
+        var palettes = new PalettesManager();
+        var dashboard = new Dashboard("Synthèse", null, null, palettes, new ThemeProjet(palettes));
+        var rapport = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
+        rapport.Modele = modele;
+        rapport.ChampLignes.Add(rapport.CreerChampReport(champ, EnumFonction.Ligne));
+        var onglet = new Onglet(null, dashboard);
+        onglet.Blocs.Add(new Bloc(null) { Report = rapport });
+        dashboard.Onglets.Add(onglet);
+        projet.OnEnregistrerDashboard(dashboard);
+        try
+        {
+            var impacts = Client(factory, cle).GetImpactEtDependanceItemsImpacted([(modele.Identifiant, champ.Identifiant)]);
+
+            Assert.True(impacts.IsOperationReussie, impacts.MessageErreur);
+            Assert.Equal("Synthèse", Assert.Single(impacts.Retour[(modele.Identifiant, champ.Identifiant)]).Nom);
         }
         finally
         {

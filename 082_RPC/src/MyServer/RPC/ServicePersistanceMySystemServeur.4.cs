@@ -235,7 +235,6 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<GetImpactEtDependanceItemsImpactedResponse> GetImpactEtDependanceItemsImpacted(GetImpactEtDependanceItemsImpactedRequest request, ServerCallContext context)
         {
             try
@@ -243,7 +242,7 @@ namespace MyServer.RPC
                 // The session is fetched once and reused, so the project name and both engine
                 // calls refer to the same client session.
                 CallBackPersistanceHandler session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
-                var projet = ProjectServerCache.GetProjet(session.GetCleSession().NomProjet);
+                var projet = ProjectServerCache.GetProjet(session.GetCleSession().NomProjet).Retour;
                 // An unknown or unscanned project gives a response with only Erreur set and no
                 // Valeur. Callers must check Erreur before reading the result.
                 if (projet == null)
@@ -253,10 +252,10 @@ namespace MyServer.RPC
                         Erreur = new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ProjetNonRetrouveOuNonScanne, null, false, null).ToProto()
                     });
                 }
-                // Keys are built as (Categorie, NumeroChamp) in that order. The project lookup and
+                // Keys are built as (IdentifiantModele, IdentifiantChamp) in that order. The project lookup and
                 // the workbook lookup must use the same tuple order, or the merge below will not
                 // line up entries for the same field.
-                List<(string, string)> clesChamp = request.ClesChamp.Select(x => (x.Categorie, x.NumeroChamp)).ToList();
+                List<(string, string)> clesChamp = request.ClesChamp.Select(x => (x.IdentifiantModele, x.IdentifiantChamp)).ToList();
 
                 var retour = projet.GetImpactEtDependanceItemImpacted(clesChamp);
 
@@ -300,14 +299,12 @@ namespace MyServer.RPC
                 });
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<GetImpactEtDependanceModelesResponse> GetImpactEtDependanceModeles(GetImpactEtDependanceModelesRequest request, ServerCallContext context)
         {
             try
             {
-                var projet = ProjectServerCache.GetProjet(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetCleSession().NomProjet);
+                var projet = ProjectServerCache.GetProjet(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetCleSession().NomProjet).Retour;
                 // As with the field lookup, a missing project gives an error-only response with
                 // Valeur unset.
                 if (projet == null)
@@ -340,6 +337,5 @@ namespace MyServer.RPC
                 });
             }
         }
-#endif
     }
 }

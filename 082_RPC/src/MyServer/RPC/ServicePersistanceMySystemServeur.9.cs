@@ -173,13 +173,12 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerAuditChamp(EnregistrerAuditChampRequest request, ServerCallContext context)
         {
             try
             {
 
-                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditChamp(request.ListeDetailedFieldLogsDTOProto.Select(x=>x.ToDto()).ToList());
+                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditChamp(request.ListeDetailedFieldLogsDTOProto.Select(x => x.ToObjet()).ToList());
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -188,15 +187,13 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, true).ToProto());
             }
         }  
-#endif
         
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerAuditDiffusionProgrammation(EnregistrerAuditDiffusionProgrammationRequest request, ServerCallContext context)
         {
             try
             {
 
-                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditDiffusionProgrammation(request.ListeDetailedDistributionLogsDTOProto.Select(x => x.ToDto()).ToList());
+                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditDiffusionProgrammation(request.ListeDetailedDistributionLogsDTOProto.Select(x => x.ToObjet()).ToList());
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -205,14 +202,12 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, true).ToProto());
             }
         }  
-#endif
         
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerAuditDashboard(EnregistrerAuditDashboardRequest request, ServerCallContext context)
         {
             try
             {
-                List<DetailedDashboardLogsDTO> listeDashboardLog = request.ListeDetailedDashboardLogsDTOProto.Select(x => x.ToDTO()).Select(x => x.ToDto()).ToList();
+                List<DetailedDashboardLogsDTO> listeDashboardLog = request.ListeDetailedDashboardLogsDTOProto.Select(x => x.ToObjet()).ToList();
                 RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditDashboard(listeDashboardLog);
                 
                 return Task.FromResult(retour.ToProto());
@@ -223,7 +218,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, true).ToProto());
             }
         }
-#endif
 
         public override Task<RetourListeGroupePersistantBinaireProto> ListerDossiersDashboards(ListerDossiersDashboardsRequest request, ServerCallContext context)
         {
