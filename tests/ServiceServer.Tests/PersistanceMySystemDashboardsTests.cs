@@ -24,7 +24,7 @@ using Xunit;
 namespace ServiceServer.Tests;
 
 /// <summary>
-/// A served project's audit settings, dashboard locks, collaborative item locks and impacts through the project persistence's client (065).
+/// A served project's audit settings, dashboard locks, collaborative item locks, mapping tables and impacts through the project persistence's client (065).
 /// </summary>
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemDashboardsTests
@@ -159,6 +159,35 @@ public class PersistanceMySystemDashboardsTests
         }
         finally
         {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public async Task Une_table_de_correspondance_est_refusee_tant_qu_une_autre_session_tient_les_tables_puis_s_annonce()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cleAlice = Ouvrir(factory, "ProjetTables", "alice");
+        string cleBob = Ouvrir(factory, "ProjetTables", "bob");
+        using var fluxBob = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cleBob)).Abonner(new Empty());
+        await Task.Delay(300);
+        var alice = new Jeton("ProjetTables", "alice", EnumProduit.Data);
+        try
+        {
+            var table = new GroupePersistantDico("Table").ToGroupePersistantBinaire();
+            Assert.True(Client(factory, cleAlice).VerrouillerTablesCorrespondances(alice).IsOperationReussie);
+
+            var refus = Client(factory, cleBob).AjouterTableCorrespondance("Pays", table, EnumTypeStockageFichier.XML, new Jeton("ProjetTables", "bob", EnumProduit.Data));
+            Assert.False(refus.IsOperationReussie);
+
+            var ajout = Client(factory, cleAlice).AjouterTableCorrespondance("Pays", table, EnumTypeStockageFichier.XML, alice);
+            Assert.True(ajout.IsOperationReussie, ajout.MessageErreur + ajout.DetailErreur);
+            Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
+            Assert.Equal("Pays", fluxBob.ResponseStream.Current.AjouterTableCorrespondance.TableNom);
+        }
+        finally
+        {
+            Client(factory, cleAlice).DeverrouillerTablesCorrespondances(alice);
             FabriqueGrpcChannel.Initialiser(null);
         }
     }

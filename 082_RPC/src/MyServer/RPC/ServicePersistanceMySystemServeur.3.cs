@@ -67,7 +67,6 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerTableCorrespondance(SupprimerTableCorrespondanceRequest request, ServerCallContext context)
         {
             try
@@ -84,9 +83,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> AjouterTableCorrespondance(AjouterTableCorrespondanceRequest request, ServerCallContext context)
         {
             try
@@ -104,7 +101,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         public override Task<RetourAvecErreurProto> SupprimerFichierSource(SupprimerFichierSourceRequest request, ServerCallContext context)
         {
@@ -132,7 +128,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerServeursFTP(EnregistrerServeursFTPRequest request, ServerCallContext context)
         {
             try
@@ -150,7 +145,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         /// <summary>
         /// This is not a gRPC override. It always throws and catches internally, so every call logs
@@ -397,7 +391,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerTableCorrespondance(RenommerTableCorrespondanceRequest request, ServerCallContext context)
         {
             try
@@ -414,7 +407,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         /// <summary>
         /// Success is reported whenever the unlock returns without throwing; nothing else is
