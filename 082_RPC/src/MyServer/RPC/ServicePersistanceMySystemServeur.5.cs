@@ -29,13 +29,12 @@ namespace MyServer.RPC
     {
 
 
-#if HORS_BUILD
         public override Task<GetImpactEtDependanceDetailResponse> GetImpactEtDependanceDetail(GetImpactEtDependanceDetailRequest request, ServerCallContext context)
         {
             try
             {
                 var sessionServeur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
-                var parametres = new ImpactEtDependanceAnalyseDetailParametres(request.Parametres.IdChamps.Select(x => (x.NomTable, x.NomChamp)).ToList(), request.Parametres.DepuisLe.ToDateTime().ToLocalTime(), request.Parametres.IdsDiffusions.ToList(), request.Parametres.IdsTableauxDeBord.ToList());
+                var parametres = new ImpactEtDependanceAnalyseDetailParametres(request.Parametres.IdChamps.Select(x => (x.IdentifiantModele, x.IdentifiantChamp)).ToList(), request.Parametres.DepuisLe.ToDateTime().ToLocalTime(), request.Parametres.IdsDiffusions.ToList(), request.Parametres.IdsTableauxDeBord.ToList());
                 var tbdRetour = sessionServeur.GetPersistanceMySystemOuLevee().GetImpactEtDependanceDetailTableauDeBord(parametres);
                 if (!tbdRetour.IsOperationReussie)
                 {
@@ -73,9 +72,7 @@ namespace MyServer.RPC
             }
 
         }
-#endif
 
-#if HORS_BUILD
         private static void FillDashboardUsages(List<ImpactEtDependanceDetailTableauDeBord> listeTableauDeBord, Jeton jeton)
         {
             //POUR CHAQUE ID DE TABLEAU DE BORD PARMI LES TABLEAUX DE BORDS DE LA LISTE
@@ -85,12 +82,10 @@ namespace MyServer.RPC
                 FillModelUsages(idTableauDeBord, tableauxDeBordAMettreAJour, jeton);
             }
         }
-#endif
 
-#if HORS_BUILD
         private static void FillModelUsages(string idTableauDeBord, List<ImpactEtDependanceDetailTableauDeBord> tableauxDeBordAMettreAJour, Jeton jeton)
         {
-            var projetServeur = ProjectServerCache.GetProjet(jeton.NomProjet);
+            var projetServeur = ProjectServerCache.GetProjet(jeton.NomProjet).Retour;
             if (projetServeur is null) return;
             var modele = projetServeur.GetUtilisationModele(idTableauDeBord);
             if (modele is null) return;
@@ -99,12 +94,10 @@ namespace MyServer.RPC
             {
             });
         }
-#endif
 
-#if HORS_BUILD
         private void FillDiffusionSenders(IEnumerable<ImpactEtDependanceDetailDiffusion> retour, Jeton jeton)
         {
-            var listeUtilisationDiffusion = ProjectServerCache.GetProjet(jeton.NomProjet).UsagesModeles.SelectMany(x => x.Value.Diffusion);
+            var listeUtilisationDiffusion = ProjectServerCache.GetProjet(jeton.NomProjet).Retour.UsagesModeles.SelectMany(x => x.Value.Diffusion);
 
             foreach (var analyseDiffusion in retour)
             {
@@ -113,7 +106,6 @@ namespace MyServer.RPC
                     analyseDiffusion.SetExpediteur(new AuditUtilisateur(utilisationDiffusion.ProprietaireDiffusion.Login, utilisationDiffusion.ProprietaireDiffusion.Prenom, utilisationDiffusion.ProprietaireDiffusion.Nom, utilisationDiffusion.ProprietaireDiffusion.Identifiant, utilisationDiffusion.ProprietaireDiffusion.IsGroupe));
             }
         }
-#endif
 
         public override Task<RetourListeLogDetailErreurProto> GetDetailErreursOfObjetFromLog(GetDetailErreursOfObjetFromLogRequest request, ServerCallContext context)
         {
