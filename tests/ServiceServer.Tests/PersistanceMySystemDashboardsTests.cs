@@ -24,7 +24,7 @@ using Xunit;
 namespace ServiceServer.Tests;
 
 /// <summary>
-/// A served project's audit settings, dashboard locks, collaborative item locks, mapping tables and impacts through the project persistence's client (065).
+/// A served project's audit settings, dashboard folders, dashboard locks, collaborative item locks, mapping tables and impacts through the project persistence's client (065).
 /// </summary>
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemDashboardsTests
@@ -188,6 +188,32 @@ public class PersistanceMySystemDashboardsTests
         finally
         {
             Client(factory, cleAlice).DeverrouillerTablesCorrespondances(alice);
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public void Un_dossier_de_tableaux_de_bord_enregistre_par_le_client_entre_dans_le_projet_servi_puis_en_sort_a_sa_suppression()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cle = Ouvrir(factory, "ProjetDossiers", "alice");
+        var jeton = new Jeton("ProjetDossiers", "alice", EnumProduit.Data);
+        var groupe = new GroupePersistantDico("DashboardGroupe");
+        var dossier = new DashboardGroupe("Ventes", null);
+        dossier.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+        try
+        {
+            var client = Client(factory, cle);
+            var enregistre = client.EnregistrerDashboardDossier(new ItemPersistantBinaire(dossier.Identifiant, "Ventes", string.Empty, null, groupe.ToGroupePersistantBinaire()));
+            Assert.True(enregistre.IsOperationReussie, enregistre.MessageErreur + enregistre.DetailErreur);
+            Assert.Contains(ProjectServerCache.GetProjet("ProjetDossiers").Retour.Dashboards, d => d.Nom == "Ventes");
+
+            var supprime = client.SupprimerDashboardDossier("Ventes", string.Empty, [], jeton, dossier.Identifiant);
+            Assert.True(supprime.IsOperationReussie, supprime.MessageErreur + supprime.DetailErreur);
+            Assert.DoesNotContain(ProjectServerCache.GetProjet("ProjetDossiers").Retour.Dashboards, d => d.Nom == "Ventes");
+        }
+        finally
+        {
             FabriqueGrpcChannel.Initialiser(null);
         }
     }
