@@ -41,5 +41,22 @@ internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBa
     {
         return _ServicePersistance ?? throw new InvalidOperationException(MyTranslation.FW.Traduction.rs_ErreurSessionServeur);
     }
+
+    /// <summary>
+    /// The project that the session opened, read and written through its persistence.
+    /// </summary>
+    public ServicePersistanceMySystemFichierBase GetProjetActif() => GetPersistanceMySystemOuLevee();
+
+    public ServicePersistanceMySystemFichierBase GetPersistanceClient() => GetPersistanceMySystemOuLevee();
+
+    /// <summary>
+    /// The session's token, which names its project.
+    /// </summary>
+    public Jeton GetCleSession() => _Jeton;
+
+    /// <summary>
+    /// The session's persistence, which reads the impacts that the project's logs and workbooks record.
+    /// </summary>
+    public ServicePersistanceMySystemFichierBase GetEngine() => GetPersistanceMySystemOuLevee();
     #endregion
 }
