@@ -59,7 +59,7 @@ namespace MyBuilder.Engine.Moteur.Helper
             IRetourAvecErreur
                 result = GenererToutesLesFormules(report, null, false, false, null, null, filtreWherePourExecution,
                     filtreHavingPourExecution, isAutoriserTableur, null,
-                    null, report.TypeReport == EnumTypeReport.TableurDonneeTableauCroise,
+                    null, report.TypeReport == EnumTypeReport.TableauCroiseTcd,
                     false, false, false);
 
             return result;
@@ -72,7 +72,7 @@ namespace MyBuilder.Engine.Moteur.Helper
         public static IRetourAvecErreur GenererToutesLesFormules_SansRemplirRecuperateur(this ReportExecutableBase report, RecuperateurValeurs recuperateur, GestionUtilisateurs gestionUtilisateurs, Utilisateur utilisateur, FiltreGroupe filtreWherePourExecution, FiltreGroupe filtreHavingPourExecution, bool isAutoriserTableur, bool isZoneVideDonneAll, bool isFromCenter = false, bool forcerUtilisationChampsInactifs = false)
 	    {
             IRetourAvecErreur result = GenererToutesLesFormules(report, recuperateur, false, true, gestionUtilisateurs, utilisateur, filtreWherePourExecution, filtreHavingPourExecution, isAutoriserTableur, null, null,
-				report.TypeReport == EnumTypeReport.TableurDonneeTableauCroise, isZoneVideDonneAll, isFromCenter, forcerUtilisationChampsInactifs);
+				report.TypeReport == EnumTypeReport.TableauCroiseTcd, isZoneVideDonneAll, isFromCenter, forcerUtilisationChampsInactifs);
 
             return result;
         }
@@ -81,10 +81,10 @@ namespace MyBuilder.Engine.Moteur.Helper
         /// Same as the unfilled variant, but also fills the retriever and passes the tableur and
         /// target cell; the center and inactive-field flags are always off here.
         /// </summary>
-        public static IRetourAvecErreur GenererToutesLesFormules_AvecRemplirRecuperateur(this ReportExecutableBase report, RecuperateurValeurs recuperateur, GestionUtilisateurs gestionUtilisateurs, Utilisateur utilisateur, FiltreGroupe filtreWherePourExecution, FiltreGroupe filtreHavingPourExecution, bool isAutoriserTableur, TableurBase tableur, IMyRange cellule, bool isZoneVideDonneAll)
+        public static IRetourAvecErreur GenererToutesLesFormules_AvecRemplirRecuperateur(this ReportExecutableBase report, RecuperateurValeurs recuperateur, GestionUtilisateurs gestionUtilisateurs, Utilisateur utilisateur, FiltreGroupe filtreWherePourExecution, FiltreGroupe filtreHavingPourExecution, bool isAutoriserTableur, TableurBase tableur = null, IMyRange cellule = null, bool isZoneVideDonneAll = false)
         {
             IRetourAvecErreur result = GenererToutesLesFormules(report, recuperateur, true, true, gestionUtilisateurs, utilisateur, filtreWherePourExecution, filtreHavingPourExecution, isAutoriserTableur, tableur, cellule,
-				report.TypeReport == EnumTypeReport.TableurDonneeTableauCroise, isZoneVideDonneAll, false, false);
+				report.TypeReport == EnumTypeReport.TableauCroiseTcd, isZoneVideDonneAll, false, false);
 
             return result;
         }
@@ -97,13 +97,13 @@ namespace MyBuilder.Engine.Moteur.Helper
 				return RetourAvecErreur.OperationReussie;
 			}
 
-			List<ReportExecutableBase> list = reports.SelectMany((ReportExecutableBase x) => x.aut()).ToList();
+			List<ReportExecutableBase> list = reports.SelectMany((ReportExecutableBase x) => x.GetReportEtSousReports()).ToList();
 
 			if (recuperateur != null && isRemplirRecuperateurValeur)
 			{
 				// Projects are deduplicated and nulls dropped, so each project's correspondence
 				// tables are added to the retriever only once even when several reports share it.
-				foreach (Projet item in (from x in new HashSet<Projet>(list.Select((ReportExecutableBase x) => x.Projet)) where x != null select x).ToList())
+				foreach (Projet item in (from x in new HashSet<Projet>(list.Select((ReportExecutableBase x) => x.GetProjet())) where x != null select x).ToList())
 				{
 					recuperateur.TablesCorrespondance.AddRange(item.TablesCorrespondance);
 				}
@@ -112,13 +112,13 @@ namespace MyBuilder.Engine.Moteur.Helper
 			// Only models whose query is SQL-translatable or locked on the data warehouse, and
 			// whose warehouse is not flagged EstMySpecimen, get field formulas; the hash set keeps
 			// a model shared by several reports from being regenerated twice.
-			foreach (IModeleSource item2 in (from x in list where x.Modele != null && (x.IsTraductionSQLPossible(EnumTypeExecution.Normal) == EnumDbRequeteAvecErreur.Possible || x.Modele.GetTableDefinitionFromTypeExecution(EnumTypeExecution.Normal).IsDwRequeteLocked) && x.Modele.GetTableDefinitionFromTypeExecution(EnumTypeExecution.Normal).DataWarehouse.EstMySpecimen == false select x.Modele).ToReadOnlyList().ToHashSet())
+			foreach (IModeleSource item2 in (from x in list where x.Modele != null && (x.Modele.IsTraductionSQLPossible(EnumTypeExecution.Normal) || x.Modele.IsRequeteSurDW(EnumTypeExecution.Normal)) select x.Modele).ToReadOnlyList().ToHashSet())
 			{
 				foreach (Champ item3 in item2.EnumererChampDest<Champ>().ToReadOnlyList())
 				{
 					// Regeneration is forced for each field, but not pushed down to sub-fields nor
 					// run through the calculated-field hierarchy.
-					IRetourAvecErreur<IFormuleExecutionBI<IFormuleBI>> retourAvecErreur = ExecutionHelper.GenererFormulesChampsCalculed(item3, doitGererHierarchieChampCalculed: false, doitForcerRegeneration: true, doitForcerMettreRegenerationSousChamps: false, recuperateur, item2.IsTraductionSQLPossible(EnumTypeExecution.Normal), EnumTypeExecution.Normal);
+					IRetourAvecErreur<IFormuleExecutionBI<IFormuleBI>> retourAvecErreur = ExecutionHelper.GenererFormulesChampsCalculed(item3, false, true, false, recuperateur, item2.IsTraductionSQLPossible(EnumTypeExecution.Normal), EnumTypeExecution.Normal);
 					if (!retourAvecErreur.IsOperationReussie)
 					{
 						// Stops at the first field that fails; fields already regenerated keep
@@ -152,11 +152,11 @@ namespace MyBuilder.Engine.Moteur.Helper
 		/// </summary>
 		private static bool IsFormuleAvecParametre(ChampReport x)
 		{
-			if (x.Calcul == EnumCalcul.Fonction && x.FormuleTelbeZa != null)
+			if (x.Calcul == EnumCalcul.Formule && x.FormuleTelbeZa != null)
 			{
 				if (x.FormuleTelbeZa.EnumererFormulesChamp().Any((FormuleChamp xx) => xx.Champ != null))
 				{
-					return x.FormuleTelbeZa.EnumererToutesFormules().OfType<FormuleXParametre>().Any((FormuleXParametre xx) => xx.Parametre != null);
+					return x.FormuleTelbeZa.EnumererToutesFormules().OfType<FormuleXParametre>().Any((FormuleXParametre xx) => xx.Parametres.Any((FormuleBase p) => p is FormuleVariable));
 				}
 			}
 
@@ -171,7 +171,7 @@ namespace MyBuilder.Engine.Moteur.Helper
 		{
 			foreach (ChampReport item in champReports.Where((ChampReport xx) => xx.IsVisible))
 			{
-				if (item.Calcul == EnumCalcul.Liaison)
+				if (item.IsChampLiaison)
 				{
 					// A link whose first referenced field is missing or aggregated by this report
 					// can still be evaluated in the query.
@@ -185,7 +185,7 @@ namespace MyBuilder.Engine.Moteur.Helper
 
 				// A plain field from the report's own model only needs extra work when it is a
 				// link and the model is not queried on the data warehouse.
-				if (item.Calcul == EnumCalcul.Normal && item.ChampSource != null && item.ChampSource.Owner == report.Modele)
+				if (item.Calcul == EnumCalcul.NonCalcule && item.ChampSource != null && item.ChampSource.Owner == report.Modele)
 				{
 					if (!item.ChampSource.IsLiaisonHorsDataWarehouse(report))
 					{
@@ -199,7 +199,7 @@ namespace MyBuilder.Engine.Moteur.Helper
 				// the report itself has an aggregated field.
 				if (champReports.Any((ChampReport xx) => xx.IsAgrege))
 				{
-					if (item.Calcul == EnumCalcul.Normal && item.ChampSource != null && item.ChampSource.IsAgrege)
+					if (item.Calcul == EnumCalcul.NonCalcule && item.ChampSource != null && item.ChampSource.IsAgrege)
 					{
 						return true;
 					}
@@ -235,7 +235,7 @@ namespace MyBuilder.Engine.Moteur.Helper
 						return true;
 					}
 
-					if (ActivableHelper.GetActifs(filtreGroupeCalcul.Enumerer().OfType<Filtre>()).Any((Filtre xx) => xx.Calcul == EnumCalcul.Fonction))
+					if (ActivableHelper.GetActifs(filtreGroupeCalcul.Enumerer().OfType<Filtre>()).Any((Filtre xx) => xx.Calcul == EnumCalcul.Formule))
 					{
 						return true;
 					}
@@ -267,12 +267,12 @@ namespace MyBuilder.Engine.Moteur.Helper
 				return false;
 			}
 
-			return x.Calcul == EnumCalcul.Liaison;
+			return x.IsChampLiaison;
 		}
 
 		private static bool IsAgregationCalculee(this ChampReport x)
         {
-            return x.Agregation.IsIn(EnumAgregation.Calcul, EnumAgregation.Fonction) && x.Calcul.IsIn(EnumCalcul.Normal, EnumCalcul.Fonction);
+            return x.AgregationFormule.IsIn(EnumAgregationFormule.Champ, EnumAgregationFormule.Formule) && x.Calcul.IsIn(EnumCalcul.NonCalcule, EnumCalcul.Formule);
         }
 
         private static bool IsLiaisonOuFormuleAvecChamp(this ChampReport x)
@@ -282,7 +282,7 @@ namespace MyBuilder.Engine.Moteur.Helper
             {
                 return false;
             }
-            if (x.Calcul != EnumCalcul.Liaison)
+            if (!x.IsChampLiaison)
             {
                 return x.FormuleTelbeZa?.EnumererFormulesChamp().Any((FormuleChamp xx) => xx.IsTieuChampOuLiaison()) == true;
             }
@@ -291,9 +291,9 @@ namespace MyBuilder.Engine.Moteur.Helper
 
         private static bool IsFiltreLiaisonOuFormuleAvecChamp(this Filtre x)
 		{
-			if (x.Calcul != EnumCalcul.Liaison)
+			if (x.Champ?.IsChampLiaison != true)
 			{
-				return x.FormuleTelbeZa?.EnumererFormulesChamp().Any((FormuleChamp xx) => xx.p()) == true;
+				return x.FormuleTelbeZa?.EnumererFormulesChamp().Any((FormuleChamp xx) => xx.IsTieuChampOuLiaison()) == true;
 			}
 			return true;
 		}
