@@ -9,5 +9,6 @@ namespace MyBuilder.BI.BI.Classe
     public interface IChampMaitreDetail
     {
         EnumChamp Type { get; }
+        string Identifiant { get; }
     }
 }

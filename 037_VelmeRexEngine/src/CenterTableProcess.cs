@@ -20,7 +20,7 @@ using MyTranslation.FW;
 /// Table process for center reports. It keeps a typed reference to the report alongside the base
 /// process.
 /// </summary>
-internal sealed class CenterTableProcess : MyBuilder.Engine.Processus.ProcessusTableau
+internal sealed partial class CenterTableProcess : MyBuilder.Engine.Processus.ProcessusTableau
 {
     private readonly ReportCenter _reportCenter;
 

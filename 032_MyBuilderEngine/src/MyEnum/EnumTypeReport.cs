@@ -37,5 +37,6 @@ public enum EnumTypeReport : int
     ListingGroupe,
     Podium,
     Indicateur,
-    Synthese
+    Synthese,
+    ReportAGraphique_Courbe
 }

@@ -278,14 +278,14 @@ namespace VelmeRex.Engine.Moteur
 			}
 			// Fields of type Vide count toward the grouping depth only when they carry an
 			// aggregation.
-			var nonVidesListing = rep.ChampListings.GetActifs().Where(c => c.Champ.Type != EnumChamp.Vide).ToList();
-			var permanentsListing = rep.ChampListings.GetActifs().Where(c => c.Champ.Type == EnumChamp.Vide).ToList();
+			var nonVidesListing = rep.ChampListings.GetActifs().Where(c => c.Type != EnumChamp.Vide).ToList();
+			var permanentsListing = rep.ChampListings.GetActifs().Where(c => c.Type == EnumChamp.Vide).ToList();
 			// With no non-empty active field the depth stays 1, so only first-level cells and
 			// unaggregated or synthesis cells are kept.
 			var profondeur = 1;
 			if (nonVidesListing.Any())
 			{
-				var unionV = nonVidesListing.Union(permanentsListing.Where(c => c.Champ.Agregation != EnumAgregation.Aucune)).ToList();
+				var unionV = nonVidesListing.Union(permanentsListing.Where(c => c.Agregation != EnumAgregation.Aucune)).ToList();
 				profondeur = CelluleHelper.CalculerNiveauRegroupementAvecProfondeurMaxAvecSparadrap(retourListingValeur.IsSparadrapProfondeurTableauCroisePrendTotal, new OperationIndicateur(() => EnumOperation.Aucune), unionV, new List<IIdentifiable>()).Item1;
 			}
 			// Keeps detail rows at the computed depth plus any cell whose field is unaggregated or
@@ -391,7 +391,7 @@ namespace VelmeRex.Engine.Moteur
 				{
 					// First throws if a chart field has no matching report field; every chart
 					// field is expected to come from this report.
-					cd.Agregation = listeChampReport.First(cr => cr.GetIdentifiant() == cd.Identifiant).Agregation;
+					cd.Agregation = listeChampReport.First(cr => cr.Identifiant == cd.Identifiant).Agregation;
 				}
 				resultat.ResultChart.Add(nEntete);
 			}
@@ -519,7 +519,7 @@ namespace VelmeRex.Engine.Moteur
 					var typeEnum = report.GetChampCondition()?.Type;
 					// A formula whose return type does not match the condition field's type, or a
 					// report with no condition field, is rejected.
-					if (typeEnum == null || !formuleBase.TypeRetour.IsTypesCompatibleCondition(typeEnum.Value))
+					if (typeEnum == null || !EnumChampHelper.IsTypesCompatibleCondition(formuleBase.TypeRetour, typeEnum.Value))
 					{
 						return new RetourAvecErreur<(object, bool)>(string.Format(Traduction.rs_FormuleMauvaisType, typeEnum), null);
 					}
@@ -545,8 +545,8 @@ namespace VelmeRex.Engine.Moteur
 						RecuperateurValeursAttributsUtilisationHelper.InterneAffecterValeursAttributsToFormuleAttribut(recuperateurValeurs, formuleBase);
 					}
 
-					var valeurFormule = new LibelleFormule(report, new TexteFormule(formuleBase.ToString()!, valeur.Langue)
-					                                         { FormuleTelbeZa = formuleBase }).CalculerValeur(string.Empty);
+					var valeurFormule = new LibelleFormule(report, new TexteFormule(formuleBase.ToString()!, valeur.Langue))
+					                                         { FormuleTelbeZa = formuleBase }.CalculerValeur(string.Empty);
 					if (valeurFormule != null)
 					{
 						r = valeurFormule;
@@ -610,7 +610,7 @@ namespace VelmeRex.Engine.Moteur
 			if (condition == null)
 				return new RetourAvecErreur(false, string.Format(Traduction.rs_ConditionXNonTrouvedDansDashboardY, conditionId, _dashboard.Nom));
 			// Récupération du champ principale
-			var type = condition.GetChampsReport(false).First(c => c.TypeZone.IsPermanentAScreenDashboard()).Type;
+			var type = condition.GetChampsReport(false, true, true).First(c => c.TypeZone.IsPermanentAScreenDashboard()).Type;
 
 			// Every branch of the formatter returns the value unchanged, so values are stored as
 			// given.
@@ -642,7 +642,7 @@ namespace VelmeRex.Engine.Moteur
 			var filtresExo = reportMaitre.GetFiltreHavingPourZoom();
 			if (!reinitialiser)
 			{
-				var enregistrement = GenererMaitreDetailEnregistrement(reportMaitre.GetChampsReport(false), valeurs);
+				var enregistrement = GenererMaitreDetailEnregistrement(reportMaitre.GetChampsReport(false, true, true), valeurs);
 				MaitreDetailHelper.GenererFiltresMaitreDetail(reportMaitre, filtresEndo, [enregistrement]);
 			}
 			// Récupération des tables détails
@@ -687,7 +687,7 @@ namespace VelmeRex.Engine.Moteur
 			var maitreValeurs = new List<MaitreDetailValeur>();
 			foreach (var cm in champMaitres)
 			{
-				var data = groupement.FirstOrDefault(g => g.Key == cm.Element.Champ.Identifiant);
+				var data = groupement.FirstOrDefault(g => g.Key == cm.Element.Identifiant);
 				if (data == null)
 				{
 					// Si la donnée n'existe pas pour cette colonne là
@@ -739,7 +739,7 @@ namespace VelmeRex.Engine.Moteur
 			var reports = _dashboard.EnumererReportsEtConditions();
 			foreach (var report in reports)
 			{
-				foreach (var (rep, indexs) in _dashboard.GetConditionsOfReport(report))
+				foreach (var (rep, indexs) in report.EnumererReportsEtSesConditions())
 				{
 					if (rep.FiltreWhere.Liste.GetByIdentifiant(Traduction.rs_FiltresUtilisateursGR) == null)
 					{
@@ -766,9 +766,9 @@ namespace VelmeRex.Engine.Moteur
 						// name taken by the wrapper.
 						var groupeOrigine = Cloneur.Cloner(rep.FiltreWhere);
 						filtreUtilisateurGroupe.Liste.Insert(0, groupeOrigine);
-						GenerateurIdentifiant.ModifierId(rep, groupeOrigine, Traduction.rs_FiltresUtilisateursGR + StringHelper.GenererChaineAleatoire(4), false);
+						GenerateurIdentifiant.ModifierId<FiltreBase>(rep, groupeOrigine, Traduction.rs_FiltresUtilisateursGR + StringHelper.GenererChaineAleatoire(4), false);
 						// On remplace le contenu du filtre du report avec la copie du groupe des filtres de la condition
-						rep.FiltreWhere.Copy(filtreUtilisateurGroupe);
+						rep.FiltreWhere.Copy(filtreUtilisateurGroupe, new CopyArgs());
 					}
 				}
 			}
@@ -836,7 +836,7 @@ namespace VelmeRex.Engine.Moteur
 				if (reports.Count > 0)
 				{
 					var reportPrincipal = reports.First();
-					using var classeur = FabriqueTableur.CreerClasseur(EnumTableur.MyGrid, "");
+					using var classeur = FabriqueTableur.CreerClasseur(EnumTableur.MyGrid, "", true);
 					// Formulas are regenerated on the original report so the spreadsheet formulas
 					// see current zone values.
 					GenerateurFormuleReportHelper.GenererToutesLesFormulesChampsModeles(RecuperateurValeurs, true, new[] { reportRecupere });
@@ -1104,7 +1104,7 @@ namespace VelmeRex.Engine.Moteur
 			}
 			foreach (var ro in output)
 			{
-				if (ExecutionHelper.GenererFormuleFiltreGroupe(ro.FiltreWhere, new ContainerGenerateurIdentifiantChamp(ro), ro, RecuperateurValeurs, true, true, EnumTypeExecution.Export).IsOperationReussie)
+				if (ExecutionHelper.GenererFormuleFiltreGroupe(ro.FiltreWhere, new ContainerGenerateurIdentifiantChamp(ro), ro, RecuperateurValeurs, true, true, EnumTypeExecution.Report).IsOperationReussie)
 				{
 					// Si on est plus dans le cadre du detail d'un report on supprime les filtres vers les parents
 					foreach (var chr in ro.ChampMaitre)
@@ -1113,7 +1113,7 @@ namespace VelmeRex.Engine.Moteur
 						if (RetourAvecErreurHelper.TryGetRetour(CalculerValeurFormule(Cloneur.Cloner(chr.TexteFormule), chr.Owner)
 							, out var formule))
 						{
-							ro.FiltreWhere.Enumerer().OfType<FiltreReport>().Where(fg => fg.Champ.GetIdentifiant().IsEquals(chr.Champ.GetIdentifiant())).ForEach(
+							ro.FiltreWhere.Enumerer().OfType<FiltreReport>().Where(fg => fg.Champ.Identifiant.IsEquals(chr.Identifiant)).ForEach(
 								fr =>
 								{
 									fr.Champ.TexteFormule.ReEcrireLeSqlDepuisLeTextOrigine();

@@ -8,6 +8,7 @@ namespace MyBuilder.BI.BI.MyEnum
 		Infobulle,
 		Principale,
 		Secondaire,
-		Tertiaire
+		Tertiaire,
+		Tableau
 	}
 }

@@ -8,5 +8,6 @@ public enum EnumRepresentationCarte
     Choroplethe,
     Bulle,
     Jalon,
-    InfoBulle
+    InfoBulle,
+    Focus
 }

@@ -17,6 +17,7 @@ namespace MyKernel.BI.BI.MyEnum
         /// Defaut resolves to Somme for Decimal fields and to NombreDe for the other types.
         /// </summary>
         Defaut, // = "Somme" if Type = Decimal, "NombreDe" else
-        Indicateur // pour ne pas avoir de Somme automatique sur les indicateurs dans les Aggrege.
+        Indicateur, // pour ne pas avoir de Somme automatique sur les indicateurs dans les Aggrege.
+        Synthese
     }
 }

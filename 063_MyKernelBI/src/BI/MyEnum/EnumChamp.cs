@@ -13,6 +13,7 @@ namespace MyKernel.BI.BI.MyEnum
         DateHeure,
         Booleen,
         // the type of the user attributes that 027's CSV attribute files carry as columns
-        UNIQUEID
+        UNIQUEID,
+        Vide
     }
 }
