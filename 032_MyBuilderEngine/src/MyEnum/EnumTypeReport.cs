@@ -38,5 +38,7 @@ public enum EnumTypeReport : int
     Podium,
     Indicateur,
     Synthese,
-    ReportAGraphique_Courbe
+    ReportAGraphique_Courbe,
+    TEC,
+    ReportUniversePersonnalise
 }
