@@ -9,7 +9,7 @@ internal sealed partial class CenterTableProcess
 {
     /// <summary>
     /// Keeps only the condition's values that contain the searched text: a filter on the condition's field is added
-    /// to the report's WHERE. An empty search, or a report with no condition field, lists every value.
+    /// to the WHERE that this run executes. An empty search, or a report with no condition field, lists every value.
     /// </summary>
     internal void AppliquerRecherche(string recherche)
     {
@@ -18,7 +18,7 @@ internal sealed partial class CenterTableProcess
         {
             return;
         }
-        var filtre = new FiltreReport(_reportCenter, _reportCenter.Identifiant, _reportCenter.FiltreWhere)
+        var filtre = new FiltreReport(_reportCenter, _reportCenter.Identifiant, _FiltreWherePourExecution)
         {
             Champ = champSource,
             Operateur = EnumOperateur.Contient,
@@ -26,6 +26,6 @@ internal sealed partial class CenterTableProcess
         };
         filtre.Valeur1.Add(recherche);
         GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltre(filtre, false);
-        _reportCenter.FiltreWhere.Liste.Add(filtre);
+        _FiltreWherePourExecution.Liste.Add(filtre);
     }
 }
