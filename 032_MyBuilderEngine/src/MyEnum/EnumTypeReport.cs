@@ -37,5 +37,8 @@ public enum EnumTypeReport : int
     ListingGroupe,
     Podium,
     Indicateur,
-    Synthese
+    Synthese,
+    ReportAGraphique_Courbe,
+    TEC,
+    ReportUniversePersonnalise
 }
