@@ -42,4 +42,12 @@ internal sealed class DiffusionEventArgs : EventArgs
         _etat = etat;
         _progression = progression;
     }
+
+    internal string Libelle => _libelle;
+
+    internal string Description => _description;
+
+    internal EnumEtatProgression Etat => _etat;
+
+    internal int Progression => _progression;
 }

@@ -102,7 +102,7 @@ internal sealed partial class DiffusionLocalJob : IMyKeyedItem<DiffusionLocal>
         _chronometre = new Chronometre(false);
         // The audit always gets the system identifier. The scheduling parameters are added only
         // when a scheduling identifier is given, otherwise they stay null.
-        _audit = new Audit(EnumExecutionTypeAudit.Diffusion, auditIdGuidSystem);
+        _audit = new Audit(EnumExecutionTypeAudit.Messenger, auditIdGuidSystem);
         if (!StringHelper.IsStringNullOrEmpty(auditIdGuidProgrammation))
         {
             _auditParametresProgrammation = new AuditParametresProgrammation(auditIdGuidProgrammation, auditNomProgrammation);
@@ -152,9 +152,9 @@ internal sealed partial class DiffusionLocalJob : IMyKeyedItem<DiffusionLocal>
                     // The progress is first closed at 100 as interrupted, then the pending states
                     // are cancelled, and only then is the global error written. Keeping this order
                     // leaves no step shown as still running.
-                    EcrireEtatProgression(EnumEtatProgression.Interrompu, null, description, 100);
+                    EcrireEtatProgression(EnumEtatProgression.Annule, null, description, 100);
                     AnnulerEtatProgressions();
-                    EcrireEtatProgression(string.Empty, description, EnumEtatProgression.EnErreur);
+                    EcrireEtatProgression(string.Empty, description, EnumEtatProgression.Erreur);
 
                     // Trial runs write nothing to the system log, so the end of progress is
                     // recorded only for real runs.
@@ -195,7 +195,7 @@ internal sealed partial class DiffusionLocalJob : IMyKeyedItem<DiffusionLocal>
                 }
             }
 
-            List<string> idsGroupes = Diffusion.IdDestinatairesGroupes.Select(idGroupe => idGroupe.Id).Distinct().ToList();
+            List<string> idsGroupes = Diffusion.IdDestinatairesGroupes.Select(idGroupe => idGroupe.IdGroupe).Distinct().ToList();
 
             // If loading fails, nothing is sent. The error is reported and the job ends.
             RetourAvecListErreurEtWarnings retourChargement = persistanceProjet.ChargerUtilisateursAvecGroupes(idsUtilisateurs, idsGroupes, true, true, true, EnumEnregistrerArgs.SansSauvegarde, true);
@@ -203,8 +203,8 @@ internal sealed partial class DiffusionLocalJob : IMyKeyedItem<DiffusionLocal>
             {
                 AnnulerEtatProgressions();
                 var description = (retourChargement.MessageErreur + FonctionsEx.DernierSautDeLigne + retourChargement.DetailErreur).Trim();
-                EcrireEtatProgression(string.Empty, description, EnumEtatProgression.EnErreur);
-                EcrireEtatProgression(EnumEtatProgression.EnErreur, null, description, 100);
+                EcrireEtatProgression(string.Empty, description, EnumEtatProgression.Erreur);
+                EcrireEtatProgression(EnumEtatProgression.Erreur, null, description, 100);
 
                 if (!_isEssai)
                 {
@@ -219,8 +219,8 @@ internal sealed partial class DiffusionLocalJob : IMyKeyedItem<DiffusionLocal>
             if (retourChargement.Warnings.Count > 0)
             {
                 var avertissement = (retourChargement.MessageWarnings + FonctionsEx.DernierSautDeLigne + retourChargement.DetailWarnings).Trim();
-                EcrireEtatProgression(string.Empty, avertissement, EnumEtatProgression.Avertissement);
-                EcrireEtatProgression(EnumEtatProgression.Avertissement, null, avertissement, null);
+                EcrireEtatProgression(string.Empty, avertissement, EnumEtatProgression.Probleme);
+                EcrireEtatProgression(EnumEtatProgression.Probleme, null, avertissement, null);
             }
 
             // The project has to be initialised and the audit linked to its persistence before the
@@ -260,9 +260,9 @@ internal sealed partial class DiffusionLocalJob : IMyKeyedItem<DiffusionLocal>
 
             // Any exception is caught here and never leaves the method, which matters because an
             // async void method has no caller to pass it to.
-            EcrireEtatProgression(EnumEtatProgression.Interrompu, null, ExceptionHelper.GetMessage(ex, false), 100);
+            EcrireEtatProgression(EnumEtatProgression.Annule, null, ExceptionHelper.GetMessage(ex, false), 100);
             AnnulerEtatProgressions();
-            EcrireEtatProgression(string.Empty, ExceptionHelper.GetMessage(ex, false), EnumEtatProgression.EnErreur);
+            EcrireEtatProgression(string.Empty, ExceptionHelper.GetMessage(ex, false), EnumEtatProgression.Erreur);
 
             // Ecriture de l'erreur dans le journal technique
             Journal.EcrireException(ex, Diffusion.Nom);
@@ -285,6 +285,7 @@ internal sealed partial class DiffusionLocalJob : IMyKeyedItem<DiffusionLocal>
             // The message is built lazily, so the string is only made when the log is active. The
             // fields are quoted and tab-separated.
             EnumLogHelper.Ecrire(EnumJournalDiagnostic.AuditArchivageGlobalDiffusion, swGlobal, () => "\"Archivage global diffusion\"\t\"" + Diffusion.Nom + "\"\t\"" + bytesBeforeRecrutement + "\"\t\"" + memoryUsedRecrutement + "\"\t\"" + "-" + "\"");
+            _fin.TrySetResult(_etatProgressionDestinataireSysteme);
         }
     }
 

@@ -102,7 +102,7 @@ internal sealed partial class DiffusionSender
             EnumEtatScanneur.ScanneurMessenger);
         _PersistanceCenter = FabriquePersistanceCenter.Fabriquer(_ServeurPersistance, projet.Projet.Nom);
         _UrlJalriNiaFrontOffice = urlJalriNiaFrontOffice;
-        if (diffusion.Type == EnumTypeDiffusion.Cloud)
+        if (diffusion.Type == EnumTypeDiffusion.CenterBE)
         {
             var result= _PersistanceCenter.GetDiffusionCenterById(diffusion.Identifiant);
             if (result.TryGetRetour(out var diffusionCenter))
@@ -151,7 +151,7 @@ internal sealed partial class DiffusionSender
                     string? ancienFichier = null;
                     // Only the Archive policy passes a path for the old file; with any other
                     // policy the streaming call gets null for it.
-                    if (fichierDiffused.GestionFichierExistant == EnumFichierExistant.Archiver)
+                    if (fichierDiffused.GestionFichierExistant == EnumFichierExistant.Deplacer)
                     {
                         ancienFichier = ConstruireCheminDestination(nomFichier, fichierDiffused.PathAncienFichier.GetPath(false),
                             fileTuple.Item3, extension, utilisateur);
@@ -431,7 +431,7 @@ internal sealed partial class DiffusionSender
                         {
                             fichierParaValue.AddRange(PreparerListeVersionFichierMessenger(utilisateur.Login, file, true));
                         }
-                        else if (file.DonneeDuFichier == EnumDonneeFichier.DansPassword)
+                        else if (file.DonneeDuFichier == EnumDonneeFichier.Destinataire)
                         {
                             fichierParaValue.AddRange(PreparerListeVersionFichierMessenger(groupeDestinataire.Key.Login, file, isPremierDuGroupe));
                         }
@@ -489,7 +489,7 @@ internal sealed partial class DiffusionSender
         Arreter();
         // The centre record is saved only after the run is stopped, and the cache is refreshed
         // only if that save succeeded.
-        if (_Diffusion.Type == EnumTypeDiffusion.Cloud && _PersistanceCenter.EnregistrerDiffusionCenter(GetDiffusionCenter()).IsOperationReussie)
+        if (_Diffusion.Type == EnumTypeDiffusion.CenterBE && _PersistanceCenter.EnregistrerDiffusionCenter(GetDiffusionCenter()).IsOperationReussie)
         {
             MettreCacheAJour();
         }
@@ -521,7 +521,7 @@ internal sealed partial class DiffusionSender
                 // This cast assumes every file of a Cloud distribution is a centre file.
                 var centerFile = (FichierDiffusedCenterBE)fichierDiffused;
                 var executionDto = GetDiffusionCenter().Executions.FirstOrDefault(x =>
-                    x.UserId == utilisateur.Identifiant && x.Login == utilisateur.Login);
+                    x.CreateurId == utilisateur.Identifiant);
                 var extension = PathHelper.GetExtension(sourcePath);
                 string? fileGuid;
                 if (!isNew)
@@ -565,7 +565,7 @@ internal sealed partial class DiffusionSender
                             fichierDiffused.NomDuFichier, utilisateur, _Diffusion.Nom, PathHelper.GetNomFichier(sourcePath, false),
                             string.Empty, DateTime.Now, true, _Projet.Projet.DossierDestinationServeur, null,
                             centerFile.NumeroVersion, string.Empty,
-                            new List<EnumVariables> { EnumVariables.Date, EnumVariables.Heure, EnumVariables.DateHeure });
+                            new List<EnumVariables> { EnumVariables.Date, EnumVariables.Time });
 
                         var fileDto = new FileDTO()
                         {
@@ -628,10 +628,10 @@ internal sealed partial class DiffusionSender
         RetourAvecErreurEtWarning retourAvecErreurEtWarning;
         switch (_Diffusion.Type)
         {
-            case EnumTypeDiffusion.Cloud:
+            case EnumTypeDiffusion.CenterBE:
                 retourAvecErreurEtWarning = new RetourAvecErreurEtWarning(await _EnvoyerCloud(userLocal, listeFichierAssocie));
                 break;
-            case EnumTypeDiffusion.Dossier:
+            case EnumTypeDiffusion.ReseauLocal:
                 retourAvecErreurEtWarning = new RetourAvecErreurEtWarning(await _EnvoyerDossier(userLocal, listeFichierAssocie));
                 break;
             case EnumTypeDiffusion.Email:
@@ -654,13 +654,10 @@ internal sealed partial class DiffusionSender
                 // DiffusionLocal.
                 retourAvecErreurEtWarning = _EnvoyerParametres((DiffusionEmail)(object)_Diffusion, userLocal, userLocal.Email, destin, null);
                 break;
-            case EnumTypeDiffusion.FTP:
+            case EnumTypeDiffusion.ServeurFTP:
                 retourAvecErreurEtWarning = new RetourAvecErreurEtWarning(_EnvoyerFtp(userLocal, listeFichierAssocie));
                 break;
-            case EnumTypeDiffusion.SFTP:
-                retourAvecErreurEtWarning = new RetourAvecErreurEtWarning(_EnvoyerSftp(userLocal, listeFichierAssocie));
-                break;
-            case EnumTypeDiffusion.Drive:
+            case EnumTypeDiffusion.Cloud:
                 // Drive delivery is asynchronous but is waited for synchronously here.
                 retourAvecErreurEtWarning = AsyncHelper.CallAndWait(() => _EnvoyerDrive(userLocal, listeFichierAssocie, isForced));
                 break;

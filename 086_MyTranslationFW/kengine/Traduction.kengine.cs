@@ -60,3 +60,14 @@ namespace MyTranslation.FW
         public static string rs_CalculateurFiltreHaving => GetRessource(nameof(rs_CalculateurFiltreHaving), ResourceStrings.Cult());
     }
 }
+
+namespace MyTranslation.FW
+{
+    public static partial class Traduction
+    {
+        /// <summary>Separators that the distribution's sender puts between names.</summary>
+        public const string Espace = " ";
+        public const string Underscore = "_";
+        public const string PointFinSansRC = ".";
+    }
+}

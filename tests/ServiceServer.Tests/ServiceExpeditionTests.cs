@@ -7,7 +7,10 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Moteur.MyEnum;
+using MyKernel.BI.Persistance.Fabrique;
+using MyKernel.BI.Persistance.MyEnum;
 using MyMessenger.BI.BI.Classe;
+using MyMessenger.BI.BI.MyEnum;
 using MyMessenger.BI.Service.Interface;
 using MyMessenger.RPC.Client;
 using MyPersistance.FW.Persistance.Classe;
@@ -111,6 +114,28 @@ public class ServiceExpeditionTests
         Assert.False(absent.IsOperationReussie);
         Assert.True(graphes.IsOperationReussie, graphes.MessageErreur);
         Assert.Equal(0, graphes.Retour);
+        client.Fermer();
+    }
+
+    [Fact]
+    public void Une_diffusion_vers_un_dossier_du_reseau_local_y_depose_le_classeur()
+    {
+        using var factory = ServeurDeTest.Creer();
+        _ = factory.Server;
+        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetExpeditionDossier")).FullName, "ProjetExpeditionDossier", EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
+        FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(new GroupePersistantDico(new Projet(EnumProduit.Server) { Nom = "ProjetExpeditionDossier" }.Cle).ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML);
+        ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
+        var client = Client(factory, "ProjetExpeditionDossier");
+        int id = Preparer(client, "ProjetExpeditionDossier").Retour;
+        string source = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Ventes.xlsx"), destination = Directory.CreateTempSubdirectory().FullName;
+        using (var classeur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
+            classeur.EnregistrerSous(source, EnumFormat.xlWorkbookDefault, null);
+        var diffusion = new DiffusionLocal("Ventes", null) { IsDiffusionPublic = true };
+        diffusion.ListeFichierDiffused.Add(new FichierDiffused { Source = source, Destination = new MyPath(destination), DonneeDuFichier = EnumDonneeFichier.Destinataire });
+
+        Assert.True(client.AjouterDiffusion("Ventes", diffusion.Enregistrer(), new List<string>(), false).IsOperationReussie);
+        Assert.True(client.LancerAsync(id).GetAwaiter().GetResult().IsOperationReussie);
+        Assert.True(File.Exists(Path.Combine(destination, "Ventes.xlsx")));
         client.Fermer();
     }
 }

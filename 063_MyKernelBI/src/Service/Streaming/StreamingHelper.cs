@@ -107,7 +107,7 @@ namespace MyKernel.BI.Service.Streaming
                         fichierDiffused.NomDossierDestination,
                         fichierDiffused.Emplacement), identifiant).Invoke());
 #else
-                throw new NotSupportedException(nameof(InfoFichierDiffused) + " : NomDossierSource, NomDossierDestination, Emplacement");
+                return new MyMessageRetour(Impersonator.Impersonner((Func<IRetourAvecErreur>)(() => EcrireFichierDiffused(fichierDiffused)), identifiant).Invoke());
 #endif
             }
             catch (Exception ex)
@@ -115,6 +115,25 @@ namespace MyKernel.BI.Service.Streaming
                 Journal.EcrireException(ex);
                 return new MyMessageRetour(ex, true);
             }
+        }
+
+        /// <summary>The sent file written to its destination; a file already there is first moved to PathDeplacement when one is given.</summary>
+        private static IRetourAvecErreur EcrireFichierDiffused(InfoFichierDiffused fichierDiffused)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(fichierDiffused.PathDestination)!);
+            if (!string.IsNullOrEmpty(fichierDiffused.PathDeplacement) && File.Exists(fichierDiffused.PathDestination))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(fichierDiffused.PathDeplacement)!);
+                File.Move(fichierDiffused.PathDestination, fichierDiffused.PathDeplacement, true);
+            }
+
+            using (FileStream sortie = File.Create(fichierDiffused.PathDestination))
+            {
+                fichierDiffused.Fichier.Position = 0;
+                fichierDiffused.Fichier.CopyTo(sortie);
+            }
+
+            return new MyMessageRetour(Path.GetFileName(fichierDiffused.PathDestination), fichierDiffused.PathDestination);
         }
 
         public void SupprimerFichier(string nomDossier, string nomFichier, EnumEmplacementFichier emplacement)

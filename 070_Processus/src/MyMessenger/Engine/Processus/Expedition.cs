@@ -36,6 +36,10 @@ namespace MyMessenger.Engine.Processus
         private readonly List<GroupePersistantBinaire> _oneDrives = new List<GroupePersistantBinaire>();
         private readonly Dictionary<string, EnumEtatProgression> _diffusions = new Dictionary<string, EnumEtatProgression>();
         private readonly List<string> _diffusionsSimulees = new List<string>();
+        private readonly Dictionary<string, GroupePersistantBinaire> _diffusionsDico = new Dictionary<string, GroupePersistantBinaire>();
+        private GroupePersistantBinaire _configuration;
+        private GroupePersistantBinaire _infoCompte;
+        private Guid _auditGuid;
         private CancellationTokenSource _annulation = new CancellationTokenSource();
 
         public Expedition(IServiceExpeditionCallBack callBack)
@@ -78,6 +82,10 @@ namespace MyMessenger.Engine.Processus
                 _jeton = jeton ?? _jeton;
                 _idProgrammation = schedulesId;
                 _nomProgrammation = schedulesName;
+                _configuration = gpConfiguration;
+                _infoCompte = gpInfoCompte;
+                _auditGuid = auditGuid;
+                _diffusionsDico.Clear();
                 _diffusions.Clear();
                 _diffusionsSimulees.Clear();
                 _annulation = new CancellationTokenSource();
@@ -108,6 +116,7 @@ namespace MyMessenger.Engine.Processus
                 if (_idExpedition == -1)
                     return new RetourAvecErreur("Expedition: not initialised");
                 _diffusions[nom] = EnumEtatProgression.EnAttente;
+                _diffusionsDico[nom] = diffusionDico;
                 if (isSimulation)
                     _diffusionsSimulees.Add(nom);
             }
@@ -135,7 +144,7 @@ namespace MyMessenger.Engine.Processus
                     else
                     {
                         _callBack?.CallBack_LancerDiffusion(idExpedition, nom, DateTime.Now, _idProgrammation, _jeton, nom);
-                        etat = _diffusionsSimulees.Contains(nom) ? EnumEtatProgression.Termine : Envoyer(nom);
+                        etat = _diffusionsSimulees.Contains(nom) ? EnumEtatProgression.Termine : Envoyer(nom, annulation);
                     }
                     lock (_verrou)
                         _diffusions[nom] = etat;
@@ -149,12 +158,28 @@ namespace MyMessenger.Engine.Processus
         }
 
         /// <summary>
-        /// Sends one distribution. The send (DiffusionLocalJob, DiffusionSender) runs the reports through ProcessusReporting,
-        /// which is not in the build: the distribution ends in error.
+        /// Sends one distribution: the distribution and the served project are loaded, then DiffusionLocalJob sends it and
+        /// its end state is the distribution's.
         /// </summary>
-        private EnumEtatProgression Envoyer(string nom)
+        private EnumEtatProgression Envoyer(string nom, CancellationToken annulation)
         {
-            return EnumEtatProgression.TermineAvecErreur;
+            RetourAvecErreur<ManagerReportExpedition> manager = CreerManagerReport(_configuration, _jeton);
+            if (!manager.IsOperationReussie)
+                return EnumEtatProgression.TermineAvecErreur;
+            var configurationProjet = ((SourceProjetServeur)manager.Retour.GetSource(_jeton.NomProjet, null, true)).Configuration;
+            var infoCompte = new InfoCompte();
+            if (!_infoCompte.IsEmpty())
+                infoCompte.Charger(_infoCompte);
+            PersistanceProjetServeur persistance = FabriquePersistanceProjet.Creer(EnumProduit.Server, configurationProjet, _jeton.NomProjet, infoCompte);
+            var projet = new Projet(_jeton.Produit);
+            if (!persistance.GetPersistance().ChargerProjet(projet, true).IsOperationReussie)
+                return EnumEtatProgression.TermineAvecErreur;
+            persistance.Projet = projet;
+            var diffusion = new DiffusionLocal(nom, null);
+            if (!diffusion.Charger(_diffusionsDico[nom]).IsOperationReussie)
+                return EnumEtatProgression.TermineAvecErreur;
+            var job = new DiffusionLocalJob(this, diffusion, false, _auditGuid, _idProgrammation, _nomProgrammation);
+            return job.ExpedierAsync(persistance, new ProjetMessenger(projet), manager.Retour, annulation).GetAwaiter().GetResult();
         }
 
         private EnumEtatProgression Etat(string nom)
