@@ -117,25 +117,49 @@ public class ServiceExpeditionTests
         client.Fermer();
     }
 
-    [Fact]
-    public void Une_diffusion_vers_un_dossier_du_reseau_local_y_depose_le_classeur()
+    /// <summary>A saved workbook distributed publicly through the expedition service, with the file's settings given.</summary>
+    private static void Diffuser(string projet, Action<FichierDiffused> reglages)
     {
         using var factory = ServeurDeTest.Creer();
         _ = factory.Server;
-        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetExpeditionDossier")).FullName, "ProjetExpeditionDossier", EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-        FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(new GroupePersistantDico(new Projet(EnumProduit.Server) { Nom = "ProjetExpeditionDossier" }.Cle).ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML);
+        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, projet)).FullName, projet, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
+        FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(new GroupePersistantDico(new Projet(EnumProduit.Server) { Nom = projet }.Cle).ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML);
         ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
-        var client = Client(factory, "ProjetExpeditionDossier");
-        int id = Preparer(client, "ProjetExpeditionDossier").Retour;
-        string source = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Ventes.xlsx"), destination = Directory.CreateTempSubdirectory().FullName;
+        var client = Client(factory, projet);
+        int id = Preparer(client, projet).Retour;
+        string source = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Ventes.xlsx");
         using (var classeur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
             classeur.EnregistrerSous(source, EnumFormat.xlWorkbookDefault, null);
+        var fichier = new FichierDiffused { Source = source, DonneeDuFichier = EnumDonneeFichier.Destinataire };
+        reglages(fichier);
         var diffusion = new DiffusionLocal("Ventes", null) { IsDiffusionPublic = true };
-        diffusion.ListeFichierDiffused.Add(new FichierDiffused { Source = source, Destination = new MyPath(destination), DonneeDuFichier = EnumDonneeFichier.Destinataire });
+        diffusion.ListeFichierDiffused.Add(fichier);
 
         Assert.True(client.AjouterDiffusion("Ventes", diffusion.Enregistrer(), new List<string>(), false).IsOperationReussie);
         Assert.True(client.LancerAsync(id).GetAwaiter().GetResult().IsOperationReussie);
-        Assert.True(File.Exists(Path.Combine(destination, "Ventes.xlsx")));
         client.Fermer();
+    }
+
+    [Fact]
+    public void Une_diffusion_vers_un_dossier_du_reseau_local_y_depose_le_classeur()
+    {
+        string destination = Directory.CreateTempSubdirectory().FullName;
+        Diffuser("ProjetExpeditionDossier", fichier => fichier.Destination = new MyPath(destination));
+        Assert.True(File.Exists(Path.Combine(destination, "Ventes.xlsx")));
+    }
+
+    [Fact]
+    public void Un_classeur_deja_depose_est_deplace_vers_son_archive_avant_d_etre_remplace()
+    {
+        string destination = Directory.CreateTempSubdirectory().FullName, archive = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(destination, "Ventes.xlsx"), "ancien");
+        Diffuser("ProjetExpeditionArchive", fichier =>
+        {
+            fichier.Destination = new MyPath(destination);
+            fichier.GestionFichierExistant = EnumFichierExistant.Deplacer;
+            fichier.PathAncienFichier = new MyPath(archive);
+        });
+        Assert.Equal("ancien", File.ReadAllText(Path.Combine(archive, "Ventes.xlsx")));
+        Assert.NotEqual("ancien", File.ReadAllText(Path.Combine(destination, "Ventes.xlsx")));
     }
 }
