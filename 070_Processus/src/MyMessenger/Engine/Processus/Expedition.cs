@@ -144,6 +144,8 @@ namespace MyMessenger.Engine.Processus
                     else
                     {
                         _callBack?.CallBack_LancerDiffusion(idExpedition, nom, DateTime.Now, _idProgrammation, _jeton, nom);
+                        lock (_verrou)
+                            _diffusions[nom] = EnumEtatProgression.EnCours;
                         etat = _diffusionsSimulees.Contains(nom) ? EnumEtatProgression.Termine : Envoyer(nom, annulation);
                     }
                     lock (_verrou)
