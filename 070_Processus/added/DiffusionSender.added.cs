@@ -16,6 +16,8 @@ using MyMessenger.BI.BI.MyEnum;
 using MyMessenger.Engine.Processus;
 using MyPersistanceCenter.Interface.Classes.DTO;
 using MyTableur.FW.FW.MyEnum;
+using MyTableur.FW.FW.Classe;
+using MyKernel.Engine.Moteur.Classe;
 using MyTranslation.FW;
 
 /// <summary>
@@ -139,13 +141,41 @@ internal sealed partial class DiffusionSender
     private string ObtenirNomFichierModifie(string source) =>
         PathHelper.IsCheminAbsolu(source) || _ServeurPersistance is not ConfigurationMySystemLocal local ? source : Path.Combine(local.CheminDossierDonneeMessenger(), source);
 
-    /// <summary>The version of a workbook that a user receives, named after the file's name with its variables.</summary>
+    /// <summary>
+    /// The version of a workbook that a user receives: a workbook with reports is refreshed with that user's data (the
+    /// first time for its group) into the distribution's folder of that user; a workbook without reports is sent as it is.
+    /// </summary>
     private IEnumerable<(FichierDiffused fichierDiffused, string nomFichier, string descriptif, bool isNouvelleVersion, bool isNew)> PreparerListeVersionFichierMessenger(
         string login, FichierDiffused fichier, bool isNew)
     {
         var source = ObtenirNomFichierModifie(fichier.Source);
-        _Logs[fichier] = login;
-        yield return (fichier, source, string.Empty, !fichier.IsUploadDansProjet(), isNew);
+        var version = Path.Combine(Path.GetTempPath(), _Diffusion.Identifiant ?? _Diffusion.Nom, login ?? string.Empty, Path.GetFileName(source));
+        if (!isNew)
+        {
+            return new[] { (fichier, File.Exists(version) ? version : source, string.Empty, !File.Exists(version) && !fichier.IsUploadDansProjet(), isNew) };
+        }
+
+        var utilisateur = _Diffusion.GetDestinataires().FirstOrDefault(u => u.Login == login) ?? _Diffusion.Expediteur;
+        using (var classeur = FabriqueTableur.OuvrirClasseur(TableurApplication.TableurSecondaire, source, false, true, EnumFiger.DeclencheManuellement, false))
+        {
+            var reports = classeur.IsOperationReussie ? _Processus.GetReportsClasseurEtFabriquer(classeur.Retour, _Diffusion.IdentifiantLangue, _ => new RetourAvecErreur<bool>(true)) : null;
+            if (reports == null || !reports.IsOperationReussie || reports.Retour.Count == 0)
+            {
+                if (reports != null && !reports.IsOperationReussie)
+                    _PassValeurEvolution(login ?? string.Empty, new RetourAvecErreurEtWarning(reports), 70);
+                return new[] { (fichier, source, string.Empty, !fichier.IsUploadDansProjet(), isNew) };
+            }
+
+            var miseAJour = _Processus.MAJ_Classeur(classeur.Retour, reports.Retour, false, false, fichier.IsSupprimerCommentairesTelbeZa, utilisateur, _Projet.Projet.GestionUtilisateurs,
+                new RecuperateurValeurs(), fichier.IsActualiserTcd, AuditParametres.GetAuditParametreDiffusion(_AuditParametresProgrammation, _AuditParametresDiffusion));
+            if (!miseAJour.IsOperationReussie)
+                _PassValeurEvolution(login ?? string.Empty, new RetourAvecErreurEtWarning(miseAJour), 70);
+            Directory.CreateDirectory(Path.GetDirectoryName(version)!);
+            classeur.Retour.EnregistrerSous(version, EnumFormat.xlWorkbookDefault, null);
+        }
+
+        _Logs[fichier] = version;
+        return new[] { (fichier, version, string.Empty, false, isNew) };
     }
 
     /// <summary>The destination's path: the folder, then the file's name and description, then its extension.</summary>
