@@ -7,7 +7,10 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Moteur.MyEnum;
+using MyKernel.BI.Persistance.Fabrique;
+using MyKernel.BI.Persistance.MyEnum;
 using MyMessenger.BI.BI.Classe;
+using MyMessenger.BI.BI.MyEnum;
 using MyMessenger.BI.Service.Interface;
 using MyMessenger.RPC.Client;
 using MyPersistance.FW.Persistance.Classe;
@@ -112,5 +115,51 @@ public class ServiceExpeditionTests
         Assert.True(graphes.IsOperationReussie, graphes.MessageErreur);
         Assert.Equal(0, graphes.Retour);
         client.Fermer();
+    }
+
+    /// <summary>A saved workbook distributed publicly through the expedition service, with the file's settings given.</summary>
+    private static void Diffuser(string projet, Action<FichierDiffused> reglages)
+    {
+        using var factory = ServeurDeTest.Creer();
+        _ = factory.Server;
+        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, projet)).FullName, projet, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
+        FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(new GroupePersistantDico(new Projet(EnumProduit.Server) { Nom = projet }.Cle).ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML);
+        ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
+        var client = Client(factory, projet);
+        int id = Preparer(client, projet).Retour;
+        string source = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Ventes.xlsx");
+        using (var classeur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
+            classeur.EnregistrerSous(source, EnumFormat.xlWorkbookDefault, null);
+        var fichier = new FichierDiffused { Source = source, DonneeDuFichier = EnumDonneeFichier.Destinataire };
+        reglages(fichier);
+        var diffusion = new DiffusionLocal("Ventes", null) { IsDiffusionPublic = true };
+        diffusion.ListeFichierDiffused.Add(fichier);
+
+        Assert.True(client.AjouterDiffusion("Ventes", diffusion.Enregistrer(), new List<string>(), false).IsOperationReussie);
+        Assert.True(client.LancerAsync(id).GetAwaiter().GetResult().IsOperationReussie);
+        client.Fermer();
+    }
+
+    [Fact]
+    public void Une_diffusion_vers_un_dossier_du_reseau_local_y_depose_le_classeur()
+    {
+        string destination = Directory.CreateTempSubdirectory().FullName;
+        Diffuser("ProjetExpeditionDossier", fichier => fichier.Destination = new MyPath(destination));
+        Assert.True(File.Exists(Path.Combine(destination, "Ventes.xlsx")));
+    }
+
+    [Fact]
+    public void Un_classeur_deja_depose_est_deplace_vers_son_archive_avant_d_etre_remplace()
+    {
+        string destination = Directory.CreateTempSubdirectory().FullName, archive = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(destination, "Ventes.xlsx"), "ancien");
+        Diffuser("ProjetExpeditionArchive", fichier =>
+        {
+            fichier.Destination = new MyPath(destination);
+            fichier.GestionFichierExistant = EnumFichierExistant.Deplacer;
+            fichier.PathAncienFichier = new MyPath(archive);
+        });
+        Assert.Equal("ancien", File.ReadAllText(Path.Combine(archive, "Ventes.xlsx")));
+        Assert.NotEqual("ancien", File.ReadAllText(Path.Combine(destination, "Ventes.xlsx")));
     }
 }
