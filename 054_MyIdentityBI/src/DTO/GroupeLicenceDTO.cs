@@ -29,5 +29,8 @@ namespace MyIdentity.BI.DTO
         /// <summary>The store keeps no inactive groups: a group is active unless a caller says otherwise.</summary>
         [DataMember(Name = "IsActive")]
         public bool IsActive { get; set; } = true;
+
+        [DataMember(Name = "IsRunnyGroupe")]
+        public bool IsRunnyGroupe { get; set; }
     }
 }

@@ -756,7 +756,8 @@ namespace MyKernel.BI.BI.Classe
 	{
 		OAuth = 0,
 		Graph = 1,
-		CData = 2
+		CData = 2,
+		GoogleAdminDrive = 3
 	}
 	public interface IHeritable
 	{

@@ -45,16 +45,16 @@ public sealed class DriveRUIHelper
 	}
 
 	/// <summary>
-	/// Internal sign-in passes isFreeLicense false; the public Authentifier passes true.
+	/// Internal sign-in passes isAuthImplicite false; the public Authentifier passes true.
 	/// </summary>
 	internal async Task<RetourAvecErreur<TokenBase>> AuthentifierInterneAsync(TokenBase token, Drive drive, bool isAccesCompte)
 	{
-		return await driveHelper.AuthentifierAsync(token, isFreeLicense: false, drive, isAccesCompte, configuration);
+		return await driveHelper.AuthentifierAsync(token, isAuthImplicite: false, drive, isAccesCompte, configuration);
 	}
 
 	public async Task<RetourAvecErreur<TokenBase>> Authentifier(TokenBase token, Drive drive, bool isAccesCompte)
 	{
-		return await driveHelper.AuthentifierAsync(token, isFreeLicense: true, drive, isAccesCompte, configuration);
+		return await driveHelper.AuthentifierAsync(token, isAuthImplicite: true, drive, isAccesCompte, configuration);
 	}
 
 	/// <summary>

@@ -62,7 +62,7 @@ namespace MyKernel.RUI.VueModele
 				// Set before clearing so the emptied list is not shown as having no history.
 				IsHistoriqueLancementChargementEnCours = true;
 				ViderVisualisationJournal();
-				RetourAvecErreur<System.Collections.Generic.List<LogHistoriqueLancement>> retourAvecErreur = await _persistanceMySystemClientProgramation.GetHistoriqueLancementsFromLogAsync(TypeLog);
+				RetourAvecErreur<System.Collections.Generic.List<LogHistoriqueLancement>> retourAvecErreur = await _persistanceMySystemClientProgramation.GetHistoriqueLancementsFromLogAsync(TypeLog, null);
 				if (!((RetourAvecErreurBase)retourAvecErreur).IsOperationReussie)
 				{
 					// A failed result shows the server's error and leaves the list empty; the

@@ -115,7 +115,7 @@ namespace MyKernel.RUI.VueModele
             {
                 DriveRUIHelper lDriveRUIHelper = DriveRUIHelper.Creer(this.SelectedDrive.Valeur.TypeDeDrive, this.Token.TypeToken, _ConfigurationServeur);
                 // This blocks the calling thread until the refresh completes.
-                RetourAvecErreur<TokenBase> lRetourAvecErreur = AsyncHelper.CallAndWait(() => lDriveRUIHelper.Refresh(this.Token, this.SelectedDrive.Valeur, _IsModel));
+                RetourAvecErreur<TokenBase> lRetourAvecErreur = AsyncHelper.CallAndWait(() => lDriveRUIHelper.AuthentifierInterneAsync(this.Token, this.SelectedDrive.Valeur, _IsModel));
                 if (!lRetourAvecErreur.IsOperationReussie)
                 {
                     this.Token.Clean();

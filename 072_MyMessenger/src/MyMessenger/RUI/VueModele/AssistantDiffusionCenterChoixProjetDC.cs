@@ -22,9 +22,9 @@ public sealed class AssistantDiffusionCenterChoixProjetDC : ProprieteVueModeleDC
     {
         // Sources are read once here; later changes in the manager show only if Sources is
         // reassigned.
+        _selecteurSource = new SelecteurUnique<NommableValeurVM<SourceBase>>(string.Empty);
         var sources = manager.GetSources();
         Sources = new MyObservableCollectionSimple<NommableSourceServeurVM>(sources.Select(GetSource));
-        _selecteurSource = new SelecteurUnique<NommableValeurVM<SourceBase>>(string.Empty);
     }
 
     public SelecteurUnique<NommableValeurVM<SourceBase>> SelecteurSource => _selecteurSource;
@@ -44,17 +44,10 @@ public sealed class AssistantDiffusionCenterChoixProjetDC : ProprieteVueModeleDC
     }
 
     /// <summary>
-    /// The extra label is empty unless a virtual tag manager refers to this source id, and its text
-    /// then depends on whether the source is manual. The lookup sits inside the lambda, so it uses
-    /// the manager's state at the time the label is computed.
+    /// A source is listed under its server, by its name.
     /// </summary>
     private NommableSourceServeurVM GetSource(SourceBase source)
     {
-        return new NommableSourceServeurVM(source, NomServeurSourceHelper.GetNomServeur(source), s => s.NomSource, s =>
-            {
-                return TotalManagerProjet<SourceBase>.Manager.GetTousLesVirtuelles<VueModele.Tag.TagDiffusionReseauVueModeleVirtuel>().Any(x => x.MonManagerId == s.Id)
-                    ? TradHelper.GetLocalisation(s.EstManuell ? "ESMS_SourceAvecVirtuelleEtConnexion" : "ESMS_SourceAvecVirtuelle")
-                    : string.Empty;
-            }, SelecteurSource);
+        return new NommableSourceServeurVM(source, NomServeurSourceHelper.GetNomServeur(source), s => s.Nom, s => s.Nom, SelecteurSource);
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using App.Search;
 using MyException.FW.Classe;
+using MyException.FW.Interface;
 using GalroVik.FW.Classe;
 using GalroVik.FW.MyEnum;
 using GalroVik.RUI.Helper;
