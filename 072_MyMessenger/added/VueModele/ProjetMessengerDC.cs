@@ -28,6 +28,8 @@ public sealed class ProjetMessengerDC : VueModeleBase<ProjetMessenger>
 
     public MessengerDC MessengerDC { get; }
 
+    public SourceProjetClient Source => _source;
+
     public EnumEditionProduit Edition { get; }
 
     public UndoRedoManager UndoRedoManager { get; }
