@@ -179,7 +179,7 @@ namespace MyMessenger.RUI.VueModele
             //Diffusion
             switch (TypeDiffusion)
             {
-                case EnumTypeDiffusion.DiffusionReseauLocal:
+                case EnumTypeDiffusion.ReseauLocal:
                     _DiffusionReseauLocalVM =
                         new DiffusionReseauLocalVM(diffusionVM, sourceProjetClient, this);
                     break;
@@ -188,25 +188,25 @@ namespace MyMessenger.RUI.VueModele
                     _DiffusionServeurFTPVM = new DiffusionServeurFTPVM(Projet, diffusionVM, sourceProjetClient, this);
                     break;
 
-                case EnumTypeDiffusion.DiffusionEmail:
+                case EnumTypeDiffusion.Email:
                     _DiffusionEmailVM =
                         new DiffusionEmailVM(diffusionVM, sourceProjetClient,
                             this);
                     break;
 
-                case EnumTypeDiffusion.DiffusionOneDrive:
+                case EnumTypeDiffusion.Cloud:
                     _DiffusionDriveVM = new DiffusionDriveVM(diffusionVM, sourceProjetClient, this);
                     break;
 
                 // An InstanceCenter job reuses the local-network sub-model class, held in its own
                 // field.
-                case EnumTypeDiffusion.InstanceCenter:
+                case EnumTypeDiffusion.Center:
                     _DiffusionCenterVM =
                         new DiffusionReseauLocalVM(diffusionVM,
                             sourceProjetClient, this);
                     break;
 
-                case EnumTypeDiffusion.InstanceCenterBE:
+                case EnumTypeDiffusion.CenterBE:
                     _DiffusionCenterBEVM = new DiffusionCenterBEVM(diffusionVM, sourceProjetClient, this);
                     break;
 
@@ -282,7 +282,7 @@ namespace MyMessenger.RUI.VueModele
 
             // For Center BE, automatic task pick-up is added as a warning, not as a blocking rule.
             // IsEnvoyerAccessible therefore checks that rule on its own.
-            if (TypeDiffusion == EnumTypeDiffusion.InstanceCenterBE)
+            if (TypeDiffusion == EnumTypeDiffusion.CenterBE)
             {
                 Avertissements.Add(diffusionVM.GetReglePriseEnChargeAutomatiqueDesTaches());
                 Avertissements.First(_ => _.RegleID == DiffusionValidationRule.ReglePriseEnChargeTacheParCenter).Verifier();
@@ -294,8 +294,8 @@ namespace MyMessenger.RUI.VueModele
             {
                 // For Center BE and local network, a missing recipient URL is only a warning. For
                 // every other type it is a blocking rule.
-                if (TypeDiffusion == EnumTypeDiffusion.InstanceCenterBE ||
-                    TypeDiffusion == EnumTypeDiffusion.DiffusionReseauLocal)
+                if (TypeDiffusion == EnumTypeDiffusion.CenterBE ||
+                    TypeDiffusion == EnumTypeDiffusion.ReseauLocal)
                 {
                     Avertissements.Add(diffusionVM.GetReglePriseEnChargeAutomatiqueDesTachesDestinataireUrlIsFilled());
                     Avertissements.First(_ => _.RegleID == DiffusionValidationRule.ReglePriseEnChargeTacheParDestinataire).Verifier();
@@ -436,14 +436,14 @@ namespace MyMessenger.RUI.VueModele
 
         private bool IsAccessibleAdresseExpeditionOneDrive()
         {
-            return TypeDiffusion != EnumTypeDiffusion.DiffusionOneDrive ||
+            return TypeDiffusion != EnumTypeDiffusion.Cloud ||
                    (DiffusionOneDrive != null &&
                     DiffusionOneDrive.SelectionOneDrive.ListeDrive.Count > 0);
         }
 
         private bool IsAccessibleOneDriveSelected()
         {
-            if (TypeDiffusion == EnumTypeDiffusion.DiffusionOneDrive)
+            if (TypeDiffusion == EnumTypeDiffusion.Cloud)
             {
                 return DiffusionOneDrive?.SelectionOneDrive.SelectedDrive != null;
             }
@@ -452,7 +452,7 @@ namespace MyMessenger.RUI.VueModele
 
         private bool IsAccessibleOwnerOneDrive()
         {
-            if (TypeDiffusion == EnumTypeDiffusion.DiffusionOneDrive)
+            if (TypeDiffusion == EnumTypeDiffusion.Cloud)
             {
                 return DiffusionOneDrive?.SelectionOneDrive.SelectedDrive != null &&
                        !DiffusionOneDrive.SelectionOneDrive.IsCanAuthentifierDrive;
@@ -622,12 +622,12 @@ namespace MyMessenger.RUI.VueModele
 
         public bool IsDiffusionEmail
         {
-            get { return TypeDiffusion.IsIn(EnumTypeDiffusion.DiffusionEmail, EnumTypeDiffusion.DiffusionOneDrive); }
+            get { return TypeDiffusion.IsIn(EnumTypeDiffusion.Email, EnumTypeDiffusion.Cloud); }
         }
 
         public bool IsDiffusionCenterBE
         {
-            get { return TypeDiffusion.IsIn(EnumTypeDiffusion.InstanceCenterBE); }
+            get { return TypeDiffusion.IsIn(EnumTypeDiffusion.CenterBE); }
         }
 
         /// <summary>
@@ -1013,7 +1013,7 @@ namespace MyMessenger.RUI.VueModele
         {
             // A test that sends mail needs a sender e-mail address, so the test stops early with
             // an explanation when the address is missing.
-            if (DiffusionVM.Type == EnumTypeDiffusion.DiffusionEmail || IsEnvoyerEmailInformation)
+            if (DiffusionVM.Type == EnumTypeDiffusion.Email || IsEnvoyerEmailInformation)
             {
                 if (string.IsNullOrEmpty(Expediteur?.ObjetBinded.Email))
                 {
@@ -1026,7 +1026,7 @@ namespace MyMessenger.RUI.VueModele
             // files by mail. An information e-mail adds a mail to the destination test. Otherwise
             // only the destination is tested.
             EnumDialogResult dialogResult;
-            if (DiffusionVM.Type == EnumTypeDiffusion.DiffusionEmail)
+            if (DiffusionVM.Type == EnumTypeDiffusion.Email)
             {
                 dialogResult = Prompt.ShowQuestion(Traduction.rs_MessageTestEnvoiDiffusionTestMailAvecFichier);
             }
@@ -1063,7 +1063,7 @@ namespace MyMessenger.RUI.VueModele
         /// </summary>
         private bool IsEnvoyerAccessible()
         {
-            if (TypeDiffusion == EnumTypeDiffusion.InstanceCenterBE)
+            if (TypeDiffusion == EnumTypeDiffusion.CenterBE)
             {
                 return Regles.All(_ => _.IsRespected) && DiffusionVM.GetReglePriseEnChargeAutomatiqueDesTaches().IsRespected;
             }
@@ -1170,7 +1170,7 @@ namespace MyMessenger.RUI.VueModele
         {
             // True when the job is itself sent by mail or OneDrive, or when either the information
             // or the error e-mail is enabled.
-            return TypeDiffusion.IsIn(EnumTypeDiffusion.DiffusionEmail, EnumTypeDiffusion.DiffusionOneDrive)
+            return TypeDiffusion.IsIn(EnumTypeDiffusion.Email, EnumTypeDiffusion.Cloud)
                    || IsEnvoyerEmailInformation
                    || IsEnvoyerEmailErreur;
         }
@@ -1297,13 +1297,13 @@ namespace MyMessenger.RUI.VueModele
                 return;
             }
 
-            if (TypeDiffusion != EnumTypeDiffusion.DiffusionReseauLocal && !IsDiffusionPublicUndoRedo && !Destinataires.Any())
+            if (TypeDiffusion != EnumTypeDiffusion.ReseauLocal && !IsDiffusionPublicUndoRedo && !Destinataires.Any())
             {
                 Resume = Traduction.rs_AucunDestinataire;
                 return;
             }
 
-            if (TypeDiffusion == EnumTypeDiffusion.DiffusionReseauLocal && !Destinataires.Any())
+            if (TypeDiffusion == EnumTypeDiffusion.ReseauLocal && !Destinataires.Any())
             {
                 if (GetFichiersDiffused().Any(_ => _.IsDiffusionAvecDroitDestinataires))
                 {
@@ -1333,22 +1333,22 @@ namespace MyMessenger.RUI.VueModele
         {
             switch (TypeDiffusion)
             {
-                case EnumTypeDiffusion.DiffusionReseauLocal:
+                case EnumTypeDiffusion.ReseauLocal:
                     return DiffusionReseauLocal;
 
-                case EnumTypeDiffusion.DiffusionEmail:
+                case EnumTypeDiffusion.Email:
                     return DiffusionEmail;
 
                 case EnumTypeDiffusion.ServeurFTP:
                     return DiffusionServeurFTP;
 
-                case EnumTypeDiffusion.DiffusionOneDrive:
+                case EnumTypeDiffusion.Cloud:
                     return DiffusionOneDrive;
 
-                case EnumTypeDiffusion.InstanceCenter:
+                case EnumTypeDiffusion.Center:
                     return DiffusionCenter;
 
-                case EnumTypeDiffusion.InstanceCenterBE:
+                case EnumTypeDiffusion.CenterBE:
                     return DiffusionCenterBE;
 
                 default:
@@ -1365,22 +1365,22 @@ namespace MyMessenger.RUI.VueModele
         {
             switch (TypeDiffusion)
             {
-                case EnumTypeDiffusion.DiffusionReseauLocal:
+                case EnumTypeDiffusion.ReseauLocal:
                     return Traduction.rs_SurLeReseauLocal;
 
-                case EnumTypeDiffusion.DiffusionEmail:
+                case EnumTypeDiffusion.Email:
                     return Traduction.rs_ParEmail;
 
                 case EnumTypeDiffusion.ServeurFTP:
                     return string.Format(Traduction.rs_SurLeserveurX, DiffusionServeurFTP.SelectedServeurFTPUndoRedo.Nom);
 
-                case EnumTypeDiffusion.InstanceCenter:
+                case EnumTypeDiffusion.Center:
                     return Traduction.rs_VersCenter;
 
-                case EnumTypeDiffusion.InstanceCenterBE:
+                case EnumTypeDiffusion.CenterBE:
                     return Traduction.rs_parCenterBE;
 
-                case EnumTypeDiffusion.DiffusionOneDrive:
+                case EnumTypeDiffusion.Cloud:
                     // The Google Drive personal account is recognised by comparing the drive name
                     // with its translated label.
                     if (DiffusionOneDrive.SelectionOneDrive.SelectedDrive.Nom == Traduction.rs_CompteGoogleDrivePerso)
@@ -1402,7 +1402,7 @@ namespace MyMessenger.RUI.VueModele
         {
             switch (TypeDiffusion)
             {
-                case EnumTypeDiffusion.DiffusionReseauLocal:
+                case EnumTypeDiffusion.ReseauLocal:
                     SelectedIndex = 0;
                     break;
 
@@ -1410,19 +1410,19 @@ namespace MyMessenger.RUI.VueModele
                     SelectedIndex = 1;
                     break;
 
-                case EnumTypeDiffusion.DiffusionEmail:
+                case EnumTypeDiffusion.Email:
                     SelectedIndex = 2;
                     break;
 
-                case EnumTypeDiffusion.DiffusionOneDrive:
+                case EnumTypeDiffusion.Cloud:
                     SelectedIndex = 3;
                     break;
 
-                case EnumTypeDiffusion.InstanceCenter:
+                case EnumTypeDiffusion.Center:
                     SelectedIndex = 4;
                     break;
 
-                case EnumTypeDiffusion.InstanceCenterBE:
+                case EnumTypeDiffusion.CenterBE:
                     if (IsEnvoyerEmailInformation)
                     {
                         SelectedIndexCenterBE = 0;
@@ -1446,7 +1446,7 @@ namespace MyMessenger.RUI.VueModele
         {
             switch (TypeDiffusion)
             {
-                case EnumTypeDiffusion.DiffusionReseauLocal:
+                case EnumTypeDiffusion.ReseauLocal:
                     VerifierClasseurContientElementObsoleteDesFiles(DiffusionReseauLocal.ListeFichierDiffused.ToList());
                     break;
 
@@ -1454,19 +1454,19 @@ namespace MyMessenger.RUI.VueModele
                     VerifierClasseurContientElementObsoleteDesFiles(DiffusionServeurFTP.ListeFichierDiffused.ToList());
                     break;
 
-                case EnumTypeDiffusion.DiffusionEmail:
+                case EnumTypeDiffusion.Email:
                     VerifierClasseurContientElementObsoleteDesFiles(DiffusionEmail.ListeFichierDiffused.ToList());
                     break;
 
-                case EnumTypeDiffusion.DiffusionOneDrive:
+                case EnumTypeDiffusion.Cloud:
                     VerifierClasseurContientElementObsoleteDesFiles(DiffusionOneDrive.ListeFichierDiffused.ToList());
                     break;
 
-                case EnumTypeDiffusion.InstanceCenter:
+                case EnumTypeDiffusion.Center:
                     VerifierClasseurContientElementObsoleteDesFiles(DiffusionCenter.ListeFichierDiffused.ToList());
                     break;
 
-                case EnumTypeDiffusion.InstanceCenterBE:
+                case EnumTypeDiffusion.CenterBE:
                     VerifierClasseurContientElementObsoleteDesFiles(DiffusionCenterBE.ListeFichierDiffused.ToList());
                     break;
 
