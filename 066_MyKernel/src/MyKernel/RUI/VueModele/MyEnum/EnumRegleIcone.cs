@@ -11,4 +11,6 @@ public enum EnumRegleIcone
     Information,
     WarningTrianglePleinOrange,
     WarningTrianglePleinGris,
+    Error,
+    Aucun,
 }

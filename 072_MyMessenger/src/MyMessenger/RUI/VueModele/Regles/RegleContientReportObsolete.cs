@@ -21,7 +21,7 @@ public sealed class RegleContientReportObsolete : RegleBase
     protected override void InternalVerifier()
     {
         // An empty file list passes.
-        if (_diffusion.ListeFichierDiffused.Any(f=>f.IsReportObsolete))
+        if (_diffusion.ListeFichierDiffused.Any(f=>f.NombreElementsObsoletes > 0))
         {
             IsRespected = false;
             Description = TradMyMessenger.rs_DiffusionContientFichierObsolete;
