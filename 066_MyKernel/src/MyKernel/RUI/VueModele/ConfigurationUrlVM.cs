@@ -59,7 +59,7 @@ public sealed class ConfigurationUrlVM : VueModeleBase<IUri>
         _isProtocoleVerrouile = false;
 
         EnumProtocole[] enumProtocoleSupportesArr = enumProtocoleSupportes as EnumProtocole[] ?? enumProtocoleSupportes.ToArray();
-        _protocoleSupportes = new ObservableCollection<NommableValeurVM<EnumProtocole>>(enumProtocoleSupportesArr.Select(e => new NommableValeurVM<EnumProtocole>(TransfoEnumInStringHelper.ObtenirProtocoleNom(e), e)).ToList());
+        _protocoleSupportes = new ObservableCollection<NommableValeurVM<EnumProtocole>>(enumProtocoleSupportesArr.Select(e => new NommableValeurVM<EnumProtocole>(e, EnumProtocoleHelper.GetLibelle)).ToList());
 
         if(_isCheckUrl)
         {
@@ -74,7 +74,7 @@ public sealed class ConfigurationUrlVM : VueModeleBase<IUri>
 
         // Falls back to the first supported protocol when the configured one is not in the list;
         // First throws if the supported list is empty.
-        _selectedProtocol = ProtocoleSupportes.FirstOrDefault(e => e.Valeur == config.ProtocoleEnum, ProtocoleSupportes.First());
+        _selectedProtocol = ProtocoleSupportes.FirstOrDefault(e => e.Valeur == config.Protocole, ProtocoleSupportes.First());
     }
 
     public bool IsModeLabelSimplifier
@@ -188,5 +188,5 @@ public sealed class ConfigurationUrlVM : VueModeleBase<IUri>
     /// One line per broken rule, in the order rules were added, including rules added through
     /// AjouterRegle.
     /// </summary>
-    public string ReglesMessage => string.Join('\n', Regles.Where(p => !p.IsRespected).Select(e => e.Message));
+    public string ReglesMessage => string.Join('\n', Regles.Where(p => !p.IsRespected).Select(e => e.Description));
 }
