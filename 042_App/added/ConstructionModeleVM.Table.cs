@@ -1,0 +1,22 @@
+using MyKernel.RUI.UndoRedo;
+
+namespace MyData.RUI.VueModele
+{
+    public partial class ConstructionModeleVM
+    {
+        /// <summary>
+        /// The project tree's item of the edited model.
+        /// </summary>
+        public ItemModeleDataVM ItemModeleDataVM => itemModeleData;
+
+        /// <summary>
+        /// The model can't be edited while its item is locked (imported or taken by another user).
+        /// </summary>
+        public bool IsVerrouilled => itemModeleData.IsVerrouilled;
+
+        /// <summary>
+        /// The undo manager that the editor's changes go through.
+        /// </summary>
+        public UndoRedoManager GetGestionnaireUndoRedo() => _UndoRedoManagerData;
+    }
+}
