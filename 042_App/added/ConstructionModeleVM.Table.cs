@@ -1,3 +1,4 @@
+using MyKernel.BI.BI.Interface;
 using MyKernel.RUI.UndoRedo;
 
 namespace MyData.RUI.VueModele
@@ -18,5 +19,10 @@ namespace MyData.RUI.VueModele
         /// The undo manager that the editor's changes go through.
         /// </summary>
         public UndoRedoManager GetGestionnaireUndoRedo() => _UndoRedoManagerData;
+
+        /// <summary>
+        /// The model itself owns the destination fields that the editor adds, moves and removes.
+        /// </summary>
+        public IModeleEtTableDW GetModeleEtTableDW() => ObjetBinded;
     }
 }
