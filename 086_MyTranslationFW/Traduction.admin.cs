@@ -17,6 +17,10 @@ namespace MyTranslation.FW
 
         public static string rs_VVArreterDiffusionX => GetRessource("rs_VVArreterDiffusionX", ResourceStrings.Cult());
 
+        public static string rs_VVArreterETLX => GetRessource("rs_VVArreterETLX", ResourceStrings.Cult());
+
+        public static string rs_WizWiz => GetRessource("rs_WizWiz", ResourceStrings.Cult());
+
         public static string rs_PathMySystem => GetRessource("rs_PathMySystem", ResourceStrings.Cult());
 
         public static string rs_NomMySystemUnique => GetRessource("rs_NomMySystemUnique", ResourceStrings.Cult());

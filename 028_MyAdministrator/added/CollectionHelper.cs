@@ -12,7 +12,7 @@ namespace MyAdministrator.RUI.VueModele
         /// <summary>
         /// The items, then their children, then their grandchildren, level by level.
         /// </summary>
-        internal static IEnumerable<T> ChildrenBreadthFirst<T>(IEnumerable<T> items)
+        internal static IEnumerable<T> Aplatir<T>(IEnumerable<T> items)
         {
             var file = new Queue<T>(items);
             while (file.Count > 0)

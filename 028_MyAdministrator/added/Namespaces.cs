@@ -40,7 +40,7 @@ namespace MyAdministrator.RUI.VueModele.Convertisseurs { }
 namespace MyAdministrator.RUI.VueModele.Exceptions { }
 namespace MyAdministrator.RUI.VueModele.Factory { }
 namespace MyAdministrator.RUI.VueModele.Interface { }
-namespace MyAdministrator.RUI.VueModele.ManagerConfigurationAdministratorVM { }
+namespace DotNetVersion { }
 namespace MyAdministrator.RUI.VueModele.MyEnumHelper { }
 namespace MyAdministrator.RUI.VueModele.ProprieteAttributsVM { }
 namespace MyAdministrator.RUI.VueModele.Serveur { }

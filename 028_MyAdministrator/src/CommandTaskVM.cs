@@ -14,6 +14,11 @@ internal sealed class CommandTaskVM : TacheEnCoursBaseVM
     /// <summary>Le nom de la commande</summary>
     private readonly string _nomCommande;
 
+    /// <summary>The program's id, which the running-jobs list hands in as the command's name.</summary>
+    internal string IdProjet => _nomCommande;
+
+    internal string IdProgrammation => (Parent as ProgrammationTask)?.IdProgrammation;
+
     #endregion Fields
 
     #region Constructeur

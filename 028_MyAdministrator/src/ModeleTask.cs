@@ -23,6 +23,9 @@ internal sealed class ModeleTask : TacheEnCoursBaseVM
 
     private readonly string _nomModele;
 
+    /// <summary>The model's id, which the running-jobs list hands in as the model's name.</summary>
+    internal string GetIdModele() => _nomModele;
+
     public override string TypeTache
     {
         get { return Traduction.rs_Modele; }

@@ -25,6 +25,9 @@ internal sealed class ProgrammationTask(Jeton qJeton, DateTime qDate, string qNo
 	/// </summary>
 	private readonly string _NomTask = qNomTask;
 
+	/// <summary>The programmation's id, the name that cancellation sends.</summary>
+	internal string IdProgrammation => _NomTask;
+
 	/// <inheritdoc />
 	public override string TypeTache => Traduction.rs_Programmation;
 

@@ -17,6 +17,8 @@ internal sealed class ReportStopTask : TacheEnCoursBaseVM
 
     }
 
+    internal Jeton Jeton => _Jeton;
+
     public override String TypeTache
     {
         get

@@ -32,6 +32,18 @@ namespace MyKernel.BI.Service
         [EnumMember(Value = "Persistence")]
         Persistance,
         [EnumMember(Value = "WebServiceQuery")]
-        RequeteWebService
+        RequeteWebService,
+        [EnumMember(Value = "ETLTask")]
+        TacheETL,
+        [EnumMember(Value = "ExpeditionTask")]
+        TacheExpedition,
+        [EnumMember(Value = "DistributionTask")]
+        TacheDiffusion,
+        [EnumMember(Value = "Mail")]
+        Mail,
+        [EnumMember(Value = "IndexUpdate")]
+        MAJIndex,
+        [EnumMember(Value = "Table")]
+        Tableau
     }
 }

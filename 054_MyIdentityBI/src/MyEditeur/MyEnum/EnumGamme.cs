@@ -30,6 +30,7 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         Affiche,
         // named by the Administrator's running-job tasks (028) for the token they cancel with
         IndependantOuServeur,
-        NomEditeur
+        NomEditeur,
+        ServeurProjet
     }
 }

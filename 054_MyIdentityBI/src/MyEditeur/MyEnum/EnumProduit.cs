@@ -134,6 +134,8 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         MyOutlook,
         MyOutlookPlugin,
         MyDocsClients,
+        // the ETL service that the Administrator's running ETL task (028) names in the token it cancels with
+        MyETLService,
         // Cyritia's editions that its ETL screens (044) name
         CyriTiaStarter,
         CyriTiaStudio,

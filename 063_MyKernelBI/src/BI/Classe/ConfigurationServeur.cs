@@ -163,6 +163,9 @@ public sealed class ConfigurationServeur : ConfigurationMySystemBase, MyIdentity
 
     public string LoginIdentifier => Login;
 
+    /// <summary>The key that the password is encrypted with (the login).</summary>
+    public string Sel => Login;
+
     #endregion
 
     #region Interface ICopyable

@@ -368,6 +368,9 @@ public partial class SourceProjetClient : SourceProjetBase , IEnregistrable , IC
         return base.Deconnecter(isDeconnecterService);
     }
 
+    /// <summary>Closes the source for good: disconnected from the service too.</summary>
+    public void Dispose() => Deconnecter(true);
+
     #endregion Pool
 
     #region Méthodes publiques

@@ -24,7 +24,7 @@ namespace MyAdministrator.RUI.VueModele
     /// Vue Modele d'un administrateur de VelmeRex
     /// </summary>
     [CallbackBehavior(UseSynchronizationContext = false)]
-    public sealed class AdministrateurServeurDC : VueModeleBase, IServiceSerialisationCallBack
+    public sealed partial class AdministrateurServeurDC : VueModeleBase, IServiceSerialisationCallBack
     {
         #region METHODES PUBLIQUES
 
@@ -46,9 +46,8 @@ namespace MyAdministrator.RUI.VueModele
             MyAppDispatcherHelper.BeginInvoquer(
                 (() =>
                 {
-                    // Removal relies on the AuthUserDTO sent by the server matching an item
-                    // already in the list; otherwise nothing is removed.
-                    UserConnected?.Items.Remove(licence);
+                    // The user is found by id and the token released; an unknown user is ignored.
+                    UserConnected?.RemoveConnection(licence, jeton);
                 }), System.Windows.Threading.DispatcherPriority.ContextIdle);
         }
 
@@ -137,7 +136,7 @@ namespace MyAdministrator.RUI.VueModele
         public EnumAdministratorServeursItem SelectedServeursMenu
         {
             get => _selectedServeursMenu;
-            set { _selectedServeursMenu = value; OnPropertyChanged();}
+            set { _selectedServeursMenu = value; OnPropertyChanged(nameof(SelectedServeursMenu));}
         }
         /// <summary>
         /// The jobs-in-progress page is selected first.
@@ -146,19 +145,19 @@ namespace MyAdministrator.RUI.VueModele
         public UtilisateursConnectedDC UserConnected
         {
             get { return _userConnected; }
-            private set { _userConnected = value; OnPropertyChanged(); }
+            private set { _userConnected = value; OnPropertyChanged(nameof(UserConnected)); }
         }
         private UtilisateursConnectedDC _userConnected;
         public TravauxEnCoursDC TravauxEnCoursDC
         {
             get { return _travauxEnCoursDC; }
-            private set { _travauxEnCoursDC = value; OnPropertyChanged(); }
+            private set { _travauxEnCoursDC = value; OnPropertyChanged(nameof(TravauxEnCoursDC)); }
         }
         private TravauxEnCoursDC _travauxEnCoursDC;
         public ConfigurationProxyVM ConfigurationProxySerialisation
         {
             get { return _configurationProxySerialisation; }
-            private set { _configurationProxySerialisation = value; OnPropertyChanged(); }
+            private set { _configurationProxySerialisation = value; OnPropertyChanged(nameof(ConfigurationProxySerialisation)); }
         }
         private ConfigurationProxyVM _configurationProxySerialisation;
 

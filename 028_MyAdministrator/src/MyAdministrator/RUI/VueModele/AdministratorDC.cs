@@ -182,7 +182,7 @@ namespace MyAdministrator.RUI.VueModele
 		{
 			if (_selectedProjet != null)
 			{
-				return _selectedProjet.Regles.All(e => e.EstValide);
+				return _selectedProjet.Regles.All(e => e.IsRespected);
 			}
 
 			return false;
@@ -341,7 +341,7 @@ namespace MyAdministrator.RUI.VueModele
 		{
 			if (_selectedProjet != null)
 			{
-				return _selectedProjet.Regles.All(e => e.EstValide);
+				return _selectedProjet.Regles.All(e => e.IsRespected);
 			}
 
 			return base.RetourAccueilCanExecute();

@@ -39,7 +39,7 @@ namespace MyAdministrator.RUI.VueModele
         /// Users first, then groups. The users come from a search with an empty text in exact
         /// phrase mode; groups are added only when a base group exists.
         /// </summary>
-        protected override IEnumerable<SelectedUtilisateurBaseVM> CurrentUtilisateurSourceDetails
+        private IEnumerable<SelectedUtilisateurBaseVM> CurrentUtilisateurSourceDetails
         {
             get
             {

@@ -93,6 +93,9 @@ namespace MyAdministrator.RUI.VueModele
             }
         }
 
+        /// <summary>The start, sortable as text.</summary>
+        public string DateDebutAsString => DebutTache.ToString("s");
+
         public string NomProjet => _Jeton.NomProjet;
         public string NomUtilisateur => _Jeton.NomUtilisateur;
 

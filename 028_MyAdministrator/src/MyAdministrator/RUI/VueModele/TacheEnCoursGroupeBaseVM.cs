@@ -78,7 +78,7 @@ namespace MyAdministrator.RUI.VueModele
         {
             // Returns all descendants level by level, unlike GetEnumerator, which yields only
             // direct children.
-            return CollectionHelper.ChildrenBreadthFirst(Liste);
+            return CollectionHelper.Aplatir(Liste);
         }
 
         public IEnumerator<TacheEnCoursBaseVM> GetEnumerator()

@@ -785,7 +785,7 @@ namespace MyAdministrator.RUI.VueModele
             lock (_synchro)
             {
                 // S'il s'agit du message de fin du ETL, on rafraichit l'information.
-                if (string.IsNullOrEmpty(idModele) && etat == EnumEtatProgression.CompletOk)
+                if (string.IsNullOrEmpty(idModele) && etat == EnumEtatProgression.Termine)
                 {
                     // On recharge le detail de l'ETL dans le thread de l'IHM.
                     MyAppDispatcherHelper.Invoquer(() => ChargerDetailEtl(idETL),
@@ -1045,7 +1045,7 @@ namespace MyAdministrator.RUI.VueModele
                 // S'il s'agit du message de fin de l'expedition on rafraichit l'information.
                 if (string.IsNullOrEmpty(idDiffusion)
                     && string.IsNullOrEmpty(idProgrammation)
-                    && etat == EnumEtatProgression.CompletOk)
+                    && etat == EnumEtatProgression.Termine)
                 {
                     // On recharge le detail de l'expedition dans le thread de l'IHM.
                     MyAppDispatcherHelper.Invoquer(() => ChargerDetailExpedition(idExpedition),

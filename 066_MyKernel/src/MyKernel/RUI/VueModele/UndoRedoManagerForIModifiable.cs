@@ -21,6 +21,10 @@ namespace MyKernel.RUI.VueModele
         /// </summary>
         /// <param name="getUndoRedo">Méthode pour créer l'undo redo adapté</param>
         /// <param name="status">La StatusBar de l'application</param>
+        public UndoRedoManagerForIModifiable(Func<UndoRedoBase, UndoRedoIModifiable> getUndoRedo) : this(getUndoRedo, null)
+        {
+        }
+
         public UndoRedoManagerForIModifiable(Func<UndoRedoBase, UndoRedoIModifiable> getUndoRedo, IStatusBar status) : base(status)
         {
             _getUndoRedo = getUndoRedo;
