@@ -44,6 +44,12 @@ namespace MyAdministrator.RUI.VueModele
 
         public PersistanceProjetClient PersistanceProjet => contexteProjet.PersistanceProjet;
 
+        /// <summary>The Administrator's connection to the project's server.</summary>
+        public SourceProjetClient CnxAdministrator => contexteProjet;
+
+        /// <summary>The session's token, which the server's maintenance calls carry.</summary>
+        public Jeton Jeton => contexteProjet.GetPersistance().Jeton;
+
         public bool IsModified
         {
             get => _isModified;

@@ -164,7 +164,7 @@ namespace MyAdministrator.RUI.Vue.Forms
         private void MenuLogs(object sender, RoutedEventArgs e)
         {
             // Opens the app data folder through the shell without writing a log entry.
-            ProcessHelper.Start(AppDataHelper.GetCheminAppData(writelog: false), string.Empty, useShell: true, redirectStandardError: false, redirectStandardOutput: false);
+            ProcessHelper.Start(AppDataHelper.GetCheminAppData(false), string.Empty, true, false, false);
         }
 
         private void MenuItemSansAction_OnClick(object sender, RoutedEventArgs e)
