@@ -205,3 +205,4 @@ namespace GalroVik.RUI.Configuration.PersonalizeVisual.Classe.Menu { }
 namespace MyAdministrator.RUI.Resources.Fenetres.Utilisateurs.TaskManager { }
 namespace MyKernel.RUI.Configuration.Composant.Controle.Securite { }
 namespace MyADMINISTRATOR.RPC.Common { }
+namespace IxbeRix.RUI.Resource.TabItem { }

@@ -56,6 +56,8 @@ namespace MyAdministrator.RUI.VueModele
             set { _isModified = value; OnPropertyChanged(nameof(IsModified)); }
         }
 
+        internal void SetIsModified(bool isModified) => IsModified = isModified;
+
         public bool IsChargementEnCours
         {
             get => _isChargementEnCours;
