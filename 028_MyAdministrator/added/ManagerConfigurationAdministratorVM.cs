@@ -8,6 +8,9 @@ using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.MyEnum;
 using GalroVik.RUI.VueModele;
+using GalroVik.FW.Classe;
+using MyException.FW.Classe;
+using MyKernel.RUI.Commun;
 
 namespace MyAdministrator.RUI.VueModele
 {
@@ -46,7 +49,8 @@ namespace MyAdministrator.RUI.VueModele
         }
 
         /// <summary>
-        /// A system administrator who picks a server opens its administration; a project is opened as
+        /// A system administrator who picks a server opens its administration once the server has accepted the
+        /// connection (version check); a project is opened as
         /// the base class does.
         /// </summary>
         protected override void SelecteurSourceOnSelectionChanged(object sender, SelectionEventArgs e)
@@ -55,7 +59,16 @@ namespace MyAdministrator.RUI.VueModele
             {
                 ConfigurationServeur configuration = serveur.ObjetBinded.ConfigurationServeur;
                 AdministrateurServeurDC administrateurServeur = new AdministrateurServeurDC(configuration, () => _administratorDC.InnerRetourAccueilExecute(false, false, false));
-                administrateurServeur.InitializeServices(new ServiceSerialisationClient(configuration, administrateurServeur));
+                ServiceSerialisationClient service = new ServiceSerialisationClient(configuration, administrateurServeur);
+                RetourAvecErreur retour = service.Initialiser(EditeurRUI.Produit, true);
+                if (!retour.IsOperationReussie)
+                {
+                    Prompt.ShowRetourAvecErreur(retour);
+                    service.Dispose();
+                    return;
+                }
+
+                administrateurServeur.InitializeServices(service);
                 _administratorDC.AdministrationServeur = administrateurServeur;
                 _administratorDC.EtatVisualisation = EnumEtatVisualisationGeneral.VueServeurs;
                 return;
