@@ -44,7 +44,7 @@ internal sealed partial class ExcelFileReader : TraitementFichierBase
    internal override bool AppliquerModele(List<Champ> champs, ModeleFichier modeleFichier)
    {
       // Invalid settings reject the columns before any comparison.
-      if (!_Structure.CheckSettings().IsOperationReussie)
+      if (!_Structure.ValiderChampsEtSyntaxeVariables().IsOperationReussie)
       {
          return false;
       }

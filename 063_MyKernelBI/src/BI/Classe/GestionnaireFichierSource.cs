@@ -204,7 +204,7 @@ namespace MyKernel.BI.BI.Classe
                     // The group is removed once read, so it is not processed a second time by
                     // later loaders of the same group.
                     var donnee = groupe.GetGroupeDicoAndRemove("ConfigFichier");
-                    Configuration.Charger(donnee, args, isChargerDepuisGray);
+                    donnee?.ChargerIEnregistrable(isChargerDepuisGray, args, Configuration);
                     if (Source == EnumSourceFichier.Local)
                     {
                         // Only local sources need a path manager. Drive sources keep the manager

@@ -13,8 +13,6 @@ using MyKernel.BI.Service.Authentification.Classe;
 using MyKernel.BI.Service.Authentification.Interface;
 using MyKernel.BI.Service.Requeteur;
 using MyKernel.BI.Service.Requeteur.Interface;
-using MyKernel.BI.Service.Requeteur.RequeteurExtension;
-using MyExcelSystem=MyTableur.FW.Excel.MyExcelSystem;
 
 
 namespace MyServer.RPC.Requeteurs
