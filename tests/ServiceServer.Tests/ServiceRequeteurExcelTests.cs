@@ -76,6 +76,22 @@ public class ServiceRequeteurExcelTests
     }
 
     [Fact]
+    public void Les_champs_sources_reviennent_sous_la_cle_que_le_client_lit()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var client = Client(factory);
+        Assert.True(client.InitialiserSession(new Empty()).ToRetour().IsOperationReussie);
+        Assert.True(client.InitialiserRequeteExcel(Requete(Classeur())).ToRetour().IsOperationReussie);
+
+        var modele = new ModeleFichier("Ventes", null, new ConfigurationFichier(EnumStructure.Excel, EnumAcces.Fichier), EnumTypeModele.Excel, false);
+        var table = modele.CreerTable(false, "Ventes", modele.Identifiant, true, "VENTES").Enregistrer(EnumEnregistrerArgs.CopieNormale);
+        var retour = client.CreerChampsSource(new CreerChampsSourceRequest { GTable = table.ToProto() }).ToRetour();
+        Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+        // RequeteurClientBase reads the source fields under Table.Champs.
+        Assert.Equal(2, retour.Retour.ToGroupePersistantDico().GetGroupeListAndRemove(nameof(Table.Champs))?.Count);
+    }
+
+    [Fact]
     public void Un_classeur_absent_revient_en_erreur()
     {
         using var factory = ServeurDeTest.Creer();

@@ -351,11 +351,10 @@ namespace MyKernel.BI.Service.Requeteur
                 {
                     return champs.ToRetour<GroupePersistantBinaire>();
                 }
-                // Source columns are saved in a dictionary group keyed by the ChampSource property
-                // name and sent back as a binary group.
+                // Source columns are saved in a dictionary group under the key the client reads
+                // (Table.Champs) and sent back as a binary group.
                 GroupePersistantDico gChampsSource = new GroupePersistantDico(EnumProprieteSource.ChampSource.ToString());
-                gChampsSource.AjouterFromList(EnumEnregistrerArgs.CompletBinaire, champs.Retour,
-                                                EnumProprieteSource.ChampSource.ToString());
+                gChampsSource.AjouterFromList(EnumEnregistrerArgs.CompletBinaire, champs.Retour, nameof(Table.Champs));
                 return RetourAvecErreurHelper.Create(gChampsSource.ToGroupePersistantBinaire());
             }
             catch (Exception ex)

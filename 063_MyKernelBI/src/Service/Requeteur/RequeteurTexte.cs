@@ -268,7 +268,7 @@ namespace MyKernel.BI.Service.Requeteur
         }
 
         /// <summary>
-        /// Loads the source fields of the given table and packs them into a "TableSource" group,
+        /// Loads the source fields of the given table and packs them under the key the client reads (Table.Champs),
         /// returning the loader's error unchanged when it fails.
         /// </summary>
         public RetourAvecErreur<GroupePersistantBinaire> CreerChampsSource(GroupePersistantBinaire gTable)
@@ -282,7 +282,7 @@ namespace MyKernel.BI.Service.Requeteur
                 }
                 GroupePersistantDico gpTableSource = new GroupePersistantDico("TableSource");
 
-                gpTableSource.AjouterFromList(EnumEnregistrerArgs.PourCheminAcces, reponseChampSouce.Retour, "TableSource");
+                gpTableSource.AjouterFromList(EnumEnregistrerArgs.PourCheminAcces, reponseChampSouce.Retour, nameof(Table.Champs));
                 return RetourAvecErreurHelper.Create(gpTableSource.ToGroupePersistantBinaire());
             }
             catch (System.Exception ex)

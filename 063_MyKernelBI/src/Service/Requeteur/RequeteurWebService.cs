@@ -331,7 +331,7 @@ namespace MyKernel.BI.Service.Requeteur
                 var gb = new GroupePersistantDico(string.Empty);
                 // The created fields are serialised into a dictionary group so they can cross the
                 // service boundary as binary.
-                gb.AjouterFromList(EnumEnregistrerArgs.Como, retour.Retour, string.Empty);
+                gb.AjouterFromList(EnumEnregistrerArgs.Como, retour.Retour, nameof(Table.Champs));
 
                 return gb.ToGroupePersistantBinaire().Create();
             }
