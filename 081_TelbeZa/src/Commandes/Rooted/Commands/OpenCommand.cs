@@ -10,6 +10,7 @@ using MyException.FW.Classe;
 using MyFile.Data.Helper;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Helper;
+using GalroVik.FW.Win;
 using MyIdentity.BI.MyEditeur.MyEnum;
 
 namespace TelbeZa.Commandes.Rooted.Commands
