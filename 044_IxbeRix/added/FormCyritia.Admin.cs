@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
+using GalroVik.RUI.Vue.Helpers;
 
 namespace IxbeRix.RUI.Vue.Fenetres
 {
@@ -21,25 +22,6 @@ namespace IxbeRix.RUI.Vue.Fenetres
             /// Records that a window refused to close, which stops closing the others.
             /// </summary>
             public void fq(object sender, CancelEventArgs e) => IsCancelled |= e.Cancel;
-        }
-
-        /// <summary>
-        /// A sequence of keys followed one key at a time; a wrong key starts it again.
-        /// </summary>
-        private sealed class SequenceTouches(params Key[] touches)
-        {
-            private int _position;
-
-            public bool IsCompletedBy(Key touche)
-            {
-                _position = touches[_position] == touche ? _position + 1 : (touches[0] == touche ? 1 : 0);
-                if (_position < touches.Length)
-                {
-                    return false;
-                }
-                _position = 0;
-                return true;
-            }
         }
     }
 }
