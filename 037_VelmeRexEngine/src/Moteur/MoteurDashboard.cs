@@ -260,7 +260,7 @@ namespace VelmeRex.Engine.Moteur
 					celluleDatas.AddRange(cLigne.MiseAPlat(true));
 				}
 			}
-			foreach (var tuple in TotalHelpers.EnumererAgregationsTotaux(rep))
+			foreach (var tuple in MoteurCalculTotal.GetReportsTotauxSsTotaux(rep))
 			{
 				// Cells whose field has a parent that is explicitly unchecked are dropped; cells
 				// with no field, or whose parent state is unknown, are kept.
@@ -292,7 +292,7 @@ namespace VelmeRex.Engine.Moteur
 			// synthesis, since those appear on every level.
 			var celluleListing = celluleDatas.Where(c =>
 				(c.ChampReport?.Champ.Parent?.IsChecked != false) &&
-				(c.Profondeur == profondeur || (c.ChampReport?.Champ.Agregation.IsIn(EnumAgregation.Aucune, EnumAgregation.Synthese) == true))
+				(c.ProfondeurLigne == profondeur || (c.ChampReport?.Champ.Agregation.IsIn(EnumAgregation.Aucune, EnumAgregation.Synthese) == true))
 			);
 			var resultatListing = TotalHelpers.PreparerResultEngineData(rep, celluleListing, ThemeDashboard, null, false);
 			resultat.ResultChart.Add(resultatListing);
@@ -378,7 +378,7 @@ namespace VelmeRex.Engine.Moteur
 					, avecIndicateurs));
 			}
 			var celluleDatas = lignes.SelectMany(l => l).ToList();
-			var res = TotalHelpers.EnumererAgregationsTotaux(rep);
+			var res = MoteurCalculTotal.GetReportsTotauxSsTotaux(rep);
 			// On recupere les champReport utilisé
 			var listeChampReport = rep.GetChampsReport(true, true, true);
 			foreach (var res2 in res)
@@ -403,7 +403,7 @@ namespace VelmeRex.Engine.Moteur
 				, reportMiseEnForme.ChampsColonne);
 			var celluleDataFiltre = celluleDatas.Where(c =>
 				(c.ChampReport?.Champ.Parent?.IsChecked != false) &&
-				(((c.ChampReport == null || c.ChampReport.ExibitionLibelleEqualsValeur) && c.Profondeur == profondeurMaxAvecSparadrap) || 
+				(((c.ChampReport == null || c.ChampReport.ExibitionLibelleEqualsValeur) && c.ProfondeurLigne == profondeurMaxAvecSparadrap) || 
 				 (c.ExibitionLibelleEqualsValeur || (c.ChampReport?.Champ.Agregation.IsIn(EnumAgregation.Defaut, EnumAgregation.Aucune, EnumAgregation.Synthese) == true)))
 			);
 			// A pivot-style table keeps every cell, overriding the depth filter above.
