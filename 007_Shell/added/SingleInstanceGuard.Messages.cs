@@ -1,9 +1,6 @@
-using GalroVik.FW.Events;
+using GalroVik.FW.Win;
 
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Pipes;
-using System.Threading;
 
 /// <summary>
 /// The message passing between instances: the first instance listens on a named pipe called after
@@ -18,42 +15,11 @@ internal static partial class SingleInstanceGuard
     /// list.
     /// </summary>
     public static void StartListening()
-    {
-        Thread thread = new Thread(() =>
-        {
-            while (true)
-            {
-                List<string> arguments = new List<string>();
-                using (NamedPipeServerStream pipe = new NamedPipeServerStream(MaitreOpportunNomPipeServeur, PipeDirection.In, 1))
-                {
-                    pipe.WaitForConnection();
-                    using StreamReader reader = new StreamReader(pipe);
-                    string? ligne;
-                    while ((ligne = reader.ReadLine()) is not null)
-                    {
-                        arguments.Add(ligne);
-                    }
-                }
-                FichierOuvert?.Invoke(null, new EventArgs<List<string>>(arguments));
-            }
-        })
-        {
-            IsBackground = true,
-        };
-        thread.Start();
-    }
+        => InstanceApplication.GererLancementApplication(MaitreOpportunNomPipeServeur, (sender, e) => FichierOuvert?.Invoke(sender, e));
 
     /// <summary>
     /// Hands the arguments to the first instance.
     /// </summary>
     public static void SendMessage(List<string> arguments)
-    {
-        using NamedPipeClientStream pipe = new NamedPipeClientStream(".", MaitreOpportunNomPipeServeur, PipeDirection.Out);
-        pipe.Connect(DelaiConnexionMs);
-        using StreamWriter writer = new StreamWriter(pipe);
-        foreach (string argument in arguments)
-        {
-            writer.WriteLine(argument);
-        }
-    }
+        => InstanceApplication.EnvoyerArguments(MaitreOpportunNomPipeServeur, arguments, DelaiConnexionMs);
 }

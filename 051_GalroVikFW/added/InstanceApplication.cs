@@ -17,19 +17,25 @@ namespace GalroVik.FW.Win
         {
             try
             {
-                using var pipe = new NamedPipeClientStream(".", produit, PipeDirection.Out);
-                pipe.Connect(DelaiConnexionMs);
-                using var writer = new StreamWriter(pipe);
-                foreach (string argument in arguments)
-                {
-                    writer.WriteLine(argument);
-                }
+                EnvoyerArguments(produit, arguments, DelaiConnexionMs);
             }
             catch (Exception ex) when (ex is TimeoutException or IOException or UnauthorizedAccessException)
             {
                 return;
             }
             Environment.Exit(0);
+        }
+
+        /// <summary>Writes the arguments, one a line, to the running copy listening on the pipe; throws when none answers in time.</summary>
+        public static void EnvoyerArguments(string produit, IEnumerable<string> arguments, int delaiConnexionMs)
+        {
+            using var pipe = new NamedPipeClientStream(".", produit, PipeDirection.Out);
+            pipe.Connect(delaiConnexionMs);
+            using var writer = new StreamWriter(pipe);
+            foreach (string argument in arguments)
+            {
+                writer.WriteLine(argument);
+            }
         }
 
         /// <summary>Listens on a background thread; each later launch's lines reach the handler as one list.</summary>
