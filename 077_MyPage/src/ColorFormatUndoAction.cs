@@ -1,4 +1,5 @@
 #nullable disable
+using MyPage.RUI.VueModele;
 /// <summary>
 /// Undo action that swaps a podium format's text and fill colours between the values it had when
 /// the action was built and the ones chosen in the view model.

@@ -49,6 +49,11 @@ namespace MyPage.RUI.VueModele
             }
         }
         
+        /// <summary>
+        /// The swatch's rank in its colour's shades, fullest first.
+        /// </summary>
+        public Int32 Ordre => Opacite;
+
         public bool IsSansCouleur
         {
             get

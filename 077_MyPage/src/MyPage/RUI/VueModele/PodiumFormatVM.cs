@@ -28,8 +28,8 @@ internal sealed class PodiumFormatVM : VueModeleBase<FormatPodiumCenter>, IForma
         _description         = description;
         _isAfficherCouleurTexte = isAfficherCouleurTexte;
         // Each palette gets its own selector so fill and text selections stay independent.
-        _nuancierRemplissage  = new NuancierVM(themeFormatPodium.CouleurRemplissage, nuancierRemplissage, new SelecteurUnique<CouleurNuancierVM>(nameof(NuancierVM.SelectedValeurGrille)));
-        _nuancierTexte        = new NuancierVM(themeFormatPodium.CouleurTexte, nuancierTexte, new SelecteurUnique<CouleurNuancierVM>(nameof(NuancierVM.SelectedValeurGrille)));
+        _nuancierRemplissage  = new NuancierVM(themeFormatPodium.CouleurRemplissage, nuancierRemplissage, new SelecteurUnique<CouleurNuancierVM>(nameof(NuancierVM.SelectedCouleurNuancier)));
+        _nuancierTexte        = new NuancierVM(themeFormatPodium.CouleurTexte, nuancierTexte, new SelecteurUnique<CouleurNuancierVM>(nameof(NuancierVM.SelectedCouleurNuancier)));
     }
     #endregion Constructors
 
