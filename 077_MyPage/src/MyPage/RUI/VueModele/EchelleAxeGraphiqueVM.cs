@@ -212,7 +212,7 @@ namespace MyPage.RUI.VueModele
         {
             get
             {
-                return GetTypeValeur().Valeur == EnumEchelleAxeGraphique.PlageFixe;
+                return GetTypeValeur().Valeur == EnumEchelleAxeGraphique.Personnalised;
             }
         }
 

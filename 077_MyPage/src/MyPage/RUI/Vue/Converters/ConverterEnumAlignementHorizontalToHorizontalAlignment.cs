@@ -22,9 +22,9 @@ namespace MyPage.RUI.Vue.Converters
 				{
 					case EnumAlignementHorizontal.Gauche:
 						return HorizontalAlignment.Left;
-					case EnumAlignementHorizontal.Droit:
+					case EnumAlignementHorizontal.Droite:
 						return HorizontalAlignment.Right;
-					case EnumAlignementHorizontal.Centré:
+					case EnumAlignementHorizontal.Centre:
 						return HorizontalAlignment.Center;
 					default:
 						throw new ArgumentOutOfRangeException();

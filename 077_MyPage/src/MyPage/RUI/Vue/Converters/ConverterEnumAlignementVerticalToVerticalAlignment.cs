@@ -24,7 +24,7 @@ namespace MyPage.RUI.Vue.Converters
 						return VerticalAlignment.Top;
 					case EnumAlignementVertical.Bas:
 						return VerticalAlignment.Bottom;
-					case EnumAlignementVertical.Centré:
+					case EnumAlignementVertical.Centre:
 						return VerticalAlignment.Center;
 					default:
 						throw new ArgumentOutOfRangeException();
