@@ -72,7 +72,7 @@ namespace MyPage.RUI.VueModele
             var couleur = _funcCouleurs().ElementAt(GetIndexCouleur());
             // The shade blends the base colour toward its complementary colour by the nuance
             // amount.
-            return couleur.GetNuanceCouleur(GetNuance(), couleur.GetCouleurComplementaire()).ToSolidColorBrush();
+            return TraitementCouleursHelper.GetNuanceCouleur(couleur, GetNuance(), TraitementCouleursHelper.GetCouleurComplementaire(couleur)).ToSolidColorBrush();
         }
 
         #endregion
