@@ -357,7 +357,7 @@ public partial class SourceProjetClient : SourceProjetBase , IEnregistrable , IC
     /// </summary>
     /// <param name="isDeconnecterService">Défini si il faut également déconnecter de la persistance (WCF, ASP .net core,etc) ou juste localement</param>
     /// <returns>Résultat de la déconnexion.</returns>
-    public override IRetourAvecErreur Deconnecter(bool isDeconnecterService)
+    public override IRetourAvecErreur Deconnecter(bool isDeconnecterService = true)
     {
         //on reset l'utilisateur
         SetUtilisateurEtLicence(null, null, false, null);

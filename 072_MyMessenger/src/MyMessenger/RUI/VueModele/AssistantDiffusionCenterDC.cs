@@ -41,7 +41,7 @@ using MyFile.Data.Helper;
 
 namespace MyMessenger.RUI.VueModele;
 
-public sealed class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEtapeAssistantDiffusionCenter>, IServiceExpeditionCallBack
+public sealed partial class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEtapeAssistantDiffusionCenter>, IServiceExpeditionCallBack
 {
     #region Méthodes privées
 

@@ -9,4 +9,6 @@ public enum EnumEtatVisualisationGeneral
     VuePrincipale,
     VueServeurs,
     VueLicencesComptes,
+    Projet,
+    Diffusions,
 }
