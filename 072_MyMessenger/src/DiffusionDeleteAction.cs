@@ -60,7 +60,7 @@ internal sealed class DiffusionDeleteAction : UndoRedoBase
             using var streamingClient = new StreamingClient(_configurationServeur, _projetMessengerVM.ObjetBinded.Projet.Nom);
             foreach (var item in _diffusion.ListeFichierDiffused)
             {
-                streamingClient.SupprimerFichier(_diffusion.GetNomDossierDiffusionUnique(), item.Source, EnumEmplacementFichier.SERVEUR);
+                streamingClient.SupprimerFichier(_diffusion.GetNomDossierDiffusionUnique(), item.Source, EnumEmplacementFichier.Messenger);
             }
         }
         // Top-level items live in the project list, and nested items live in their parent's list.

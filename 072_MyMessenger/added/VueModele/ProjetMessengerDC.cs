@@ -13,6 +13,7 @@ using MyMessenger.BI.Persistance.Classe;
 using MyMessenger.RUI.VueModele.Interface;
 using MyMessenger.RUI.VueModele.MyDiffusionVM;
 using MyPersistance.FW.Persistance.Classe;
+using MyPersistanceCenter.Interface;
 
 namespace MyMessenger.RUI.VueModele;
 
@@ -50,6 +51,23 @@ public sealed class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, IAuthent
     public PersistanceMySystemClientLectureMessenger GetPersistance() => (PersistanceMySystemClientLectureMessenger)_source.PersistanceProjet.GetPersistance();
 
     internal MyKernel.BI.Classe.Jeton GetJetonPersistance() => GetPersistance().Jeton;
+
+    /// <summary>
+    /// The Center's side of the project's diffusions (a Center diffusion's record is removed there).
+    /// </summary>
+    public IPersistanceCenter PersistanceMySystemLectureMessengerClient => GetPersistanceCenter();
+
+    /// <summary>
+    /// The project's diffusions as stored on its server (their folders and names).
+    /// </summary>
+    public PersistanceMySystemClientLectureMessenger? GetExplorateurDiffusion() => GetPersistance();
+
+    /// <summary>
+    /// The Center's persistence of the project (its Center diffusions and their history).
+    /// </summary>
+    public IPersistanceCenter GetPersistanceCenter() => FabriquePersistanceCenter.Fabriquer(_source.Configuration, Nom);
+
+    public void RafraichirDiffusions() => OnPropertyChanged(nameof(Diffusions));
 
     /// <summary>
     /// The diffusions read after the connection get their view models.
