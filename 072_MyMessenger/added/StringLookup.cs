@@ -2,4 +2,5 @@
 internal static class StringLookup
 {
     internal static string jl(int id) => string.Empty;
+    internal static string Get(int id) => string.Empty;
 }

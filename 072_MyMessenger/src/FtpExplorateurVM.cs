@@ -59,7 +59,7 @@ internal sealed partial class FtpExplorateurVM : ExplorateurBaseVM
     /// </summary>
     protected override void GenererListeFichierAsync(MyPath chemin)
     {
-        using (ServiceExpeditionClient client = new ServiceExpeditionClient(new ServiceExpeditionCallBackBouchon(), m_Configuration, new Jeton(m_Identifiant, m_Configuration.Login, EnumProduit.MyMessenger), false))
+        using (ServiceExpeditionClient client = new ServiceExpeditionClient(new ServiceExpeditionCallBackBouchon(), m_Configuration, new Jeton(m_Identifiant, m_Configuration.Login, EnumProduit.Messenger), false))
         {
             RetourAvecErreur<List<string>> retour = client.ListDirectory(m_ServeurFtp, chemin.GetPath(true));
             // On failure the error is shown and the list is left as it was.

@@ -63,5 +63,22 @@ namespace MyMessenger.BI.Tests
             Assert.True(Persistance().ChargerServeursFTP(relus).IsOperationReussie);
             Assert.Empty(relus);
         }
+
+        [Fact]
+        public void DiffusionEnregistreeFigureDansLesDiffusionsDuProjetOuvert()
+        {
+            var persistance = Persistance();
+            var diffusion = new DiffusionLocal("Ventes du mois", null);
+            Assert.True(persistance.EnregistrerDiffusion(diffusion, persistance.Jeton, 0).IsOperationReussie);
+
+            // L'ouverture du projet dans le Messenger lit les noms des diffusions enregistrées.
+            var noms = persistance.ServicePersistanceMySystem.ChargerNomsDiffusions();
+            Assert.True(noms.IsOperationReussie);
+            var messenger = new ProjetMessenger(new Projet(EnumProduit.Data));
+            messenger.ChargerMessenger(noms.Retour, null!);
+
+            DiffusionBase relue = Assert.Single(messenger.Diffusions);
+            Assert.Equal("Ventes du mois", relue.Nom);
+        }
     }
 }
