@@ -5,6 +5,10 @@ using MyKernel.BI.BI.Classe;
 using GalroVik.FW.Interface;
 using MyKernel.BI.BI.Interface;
 using MyPersistance.FW.Persistance.Classe;
+using MyKernel.BI.Helper;
+using MyKernel.BI.BI.Helper;
+using MyKernel.BI.BI.MyEnum;
+using MyCore.FW.Helper;
 
 namespace MyMessenger.BI.BI.Classe
 {
@@ -13,7 +17,7 @@ namespace MyMessenger.BI.BI.Classe
     /// Center. Écrit depuis ses appelants (027 ProjetAdministrator, 023 ProjetServeur, 082, 070) ; son chargement
     /// (ChargerMessenger, ChargerDerniere) passe par PersistanceProjetBase, hors de la construction.
     /// </summary>
-    public sealed class ProjetMessenger : IProjetMessenger, IGenerateurIdentifiant<IProgrammable>
+    public sealed class ProjetMessenger : IProjetMessenger, IGenerateurIdentifiant<IProgrammable>, IProjetProgrammation
     {
         public ProjetMessenger(Projet projet)
         {
@@ -29,6 +33,23 @@ namespace MyMessenger.BI.BI.Classe
         public List<ServeurFTP> ServeursFTP { get; } = new List<ServeurFTP>();
 
         public string CheminCenter { get; set; }
+
+        /// <summary>L'e-mail envoyé par défaut quand une diffusion échoue.</summary>
+        public EmailInformation EmailErreurParDefaut { get; } = new EmailInformation();
+
+        /// <summary>Les programmes ETL que les programmations du projet nomment à côté des diffusions.</summary>
+        public List<ProgrammeEtl> ProgrammesETLs { get; } = new List<ProgrammeEtl>();
+
+        public bool IsProgrammationsETLsCharged { get; set; }
+
+        /// <summary>La messagerie ne tient pas de modèle : aucun nom d'index.</summary>
+        public IEnumerable<string> RecuperNomsIndexProjet() => Enumerable.Empty<string>();
+
+        public IEnumerable<ProgrammeEtl> GetProgrammesETLsExtension(string cleProduit) => ProgrammesETLs.FiltrerElementsExtension(cleProduit);
+
+        public string GetPrefixeIdentifiant(ProgrammeEtl type) => EnumTypeProgramme.ETL.ToString();
+
+        public ProgrammeEtl GetByIdentifiant(string id, ProgrammeEtl type) => ProgrammesETLs.GetByIdentifiant(id);
 
         /// <summary>
         /// Les diffusions nommées par le groupe des noms (un sous-groupe par diffusion enregistrée) ; leur contenu se

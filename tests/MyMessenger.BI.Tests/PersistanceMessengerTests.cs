@@ -9,6 +9,8 @@ using MyKernel.BI.Persistance.MyEnum;
 using MyKernel.BI.Service.Persistance.Interface;
 using MyMessenger.BI.BI.Classe;
 using MyMessenger.BI.Persistance.Interface;
+using MyMessenger.BI.Persistance.Classe;
+using MyKernel.BI.Service.Persistance;
 using Xunit;
 
 namespace MyMessenger.BI.Tests
@@ -65,20 +67,22 @@ namespace MyMessenger.BI.Tests
         }
 
         [Fact]
-        public void DiffusionEnregistreeFigureDansLesDiffusionsDuProjetOuvert()
+        public void LeProjetOuvertDansLeMessengerLitSesDiffusionsEtSesServeursFtp()
         {
             var persistance = Persistance();
-            var diffusion = new DiffusionLocal("Ventes du mois", null);
-            Assert.True(persistance.EnregistrerDiffusion(diffusion, persistance.Jeton, 0).IsOperationReussie);
+            var enregistre = new ProjetMessenger(new Projet(EnumProduit.Data));
+            enregistre.ServeursFTP.Add(new ServeurFTP("Dépôt") { Hote = "127.0.0.1", Port = 2121 });
+            Assert.True(persistance.EnregistrerServeursFTP(enregistre).IsOperationReussie);
+            Assert.True(persistance.EnregistrerDiffusion(new DiffusionLocal("Ventes du mois", null), persistance.Jeton, 0).IsOperationReussie);
 
-            // L'ouverture du projet dans le Messenger lit les noms des diffusions enregistrées.
-            var noms = persistance.ServicePersistanceMySystem.ChargerNomsDiffusions();
-            Assert.True(noms.IsOperationReussie);
-            var messenger = new ProjetMessenger(new Projet(EnumProduit.Data));
-            messenger.ChargerMessenger(noms.Retour, null!);
+            var configuration = new ConfigurationMySystemLocal(_dossier, EnumProduit.Data) { StockageMySystem = EnumStockageMySystem.Dossier };
+            var lecture = new PersistanceMySystemClientLectureMessenger(new ServicePersistanceCallBackBouchon(false), configuration, persistance.Jeton, true);
+            var ouvert = new ProjetMessenger(new Projet(EnumProduit.Data));
+            var retour = lecture.ChargerProjet(ouvert, null!);
 
-            DiffusionBase relue = Assert.Single(messenger.Diffusions);
-            Assert.Equal("Ventes du mois", relue.Nom);
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+            Assert.Equal("Ventes du mois", Assert.Single(ouvert.Diffusions).Nom);
+            Assert.Equal("Dépôt", Assert.Single(ouvert.ServeursFTP).Nom);
         }
     }
 }

@@ -79,12 +79,13 @@ public sealed class MessengerDC : VueModeleBase
     public ICommand EnregistrerProjet => _enregistrerProjet ??= new DelegateCommand(() => SelectedProjet!.EnregistrerObjet(), () => SelectedProjet != null);
 
     /// <summary>
-    /// After the connection: the project's diffusions are read from the server and the logged
-    /// user's name is kept for the window and the diffusions' senders.
+    /// After the connection: the project's Messenger part is read from the server (its diffusions,
+    /// FTP servers, Center path, default error e-mail, connection identifiers and schedules) and
+    /// the logged user's name is kept for the window and the diffusions' senders.
     /// </summary>
     public IRetourAvecErreur ChargerInfoCenterDCApresConnexion(ServeurProjet serveurLogged, ProjetMessenger projet, PersistanceMySystemClientLectureMessenger persistance, Utilisateur utilisateurLogged)
     {
-        IRetourAvecErreur retour = persistance.ChargerDiffusions(projet, null);
+        IRetourAvecErreur retour = persistance.ChargerProjet(projet, null!);
         if (retour.IsOperationReussie)
         {
             NomUtilisateurLogged = utilisateurLogged.GetNomAffiched();

@@ -44,7 +44,6 @@ namespace MyMessenger.BI.Persistance.Classe
             get { return _ServicePersistanceMySystem; }
         }
 
-#if PERSISTANCE_PROJET_MESSENGER
         /// <summary>
         /// Loads a project in a fixed order and stops at the first failed step, returning that
         /// step's error; later parts stay unloaded in that case.
@@ -69,7 +68,7 @@ namespace MyMessenger.BI.Persistance.Classe
                 return retourAvecErreur;
             }
 
-            retourAvecErreur = ChargerEmailErreurParDefaut(projet.EmailErreurParDefaut, EnumProduit.MyMessenger);
+            retourAvecErreur = ChargerEmailErreurParDefaut(projet.EmailErreurParDefaut, EnumProduit.Messenger);
             if (!retourAvecErreur.IsOperationReussie)
             {
                 return retourAvecErreur;
@@ -91,6 +90,7 @@ namespace MyMessenger.BI.Persistance.Classe
             return RetourAvecErreur.OperationReussie;
         }
 
+#if PERSISTANCE_PROJET_MESSENGER
         public IRetourAvecErreur ChargerDiffusion(DiffusionLocal diffusionLocal, Projet projet, PersistanceProjetBase persistanceProjet)
         {
             // Loading is skipped once IsCharged is set, so repeated calls do not reload or
