@@ -107,7 +107,7 @@ public sealed class MessengerDC : VueModeleBase
     /// </summary>
     public bool VerifierNonPerteDonnee()
     {
-        var diffusionsModifiees = SelectedProjet?.Diffusions.OfType<DiffusionVM>().Where(d => d.IsModified).ToList() ?? [];
+        var diffusionsModifiees = SelectedProjet?.DiffusionsVM().Where(d => d.IsModified).ToList() ?? [];
         if (diffusionsModifiees.Count == 0)
         {
             return true;

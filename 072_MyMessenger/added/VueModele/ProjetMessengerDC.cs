@@ -96,7 +96,7 @@ public sealed class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, IAuthent
         }
     }
 
-    private IEnumerable<DiffusionVM> DiffusionsVM() => Diffusions.SelectMany(d => d is DiffusionGroupeVM g ? g.Enumerer() : [d]).OfType<DiffusionVM>();
+    internal IEnumerable<DiffusionVM> DiffusionsVM() => Diffusions.SelectMany(d => d is DiffusionGroupeVM g ? g.Enumerer() : [d]).OfType<DiffusionVM>();
 
     private DiffusionVM? GetDiffusion(string idDiffusion) => DiffusionsVM().FirstOrDefault(d => d.Identifiant == idDiffusion);
 
