@@ -94,7 +94,8 @@ public sealed class MessengerDC : VueModeleBase
     }
 
     /// <summary>
-    /// The diffusions of the opened project start unmodified and unlocked.
+    /// The opened project starts with an empty undo history: no change of the project shown
+    /// before can be undone on it.
     /// </summary>
     public void InitialiserMarkerDelaiDiffusion(SourceProjetClient sourceProjet)
     {
