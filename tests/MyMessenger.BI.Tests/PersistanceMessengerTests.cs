@@ -9,6 +9,8 @@ using MyKernel.BI.Persistance.MyEnum;
 using MyKernel.BI.Service.Persistance.Interface;
 using MyMessenger.BI.BI.Classe;
 using MyMessenger.BI.Persistance.Interface;
+using MyMessenger.BI.Persistance.Classe;
+using MyKernel.BI.Service.Persistance;
 using Xunit;
 
 namespace MyMessenger.BI.Tests
@@ -62,6 +64,25 @@ namespace MyMessenger.BI.Tests
 
             Assert.True(Persistance().ChargerServeursFTP(relus).IsOperationReussie);
             Assert.Empty(relus);
+        }
+
+        [Fact]
+        public void LeProjetOuvertDansLeMessengerLitSesDiffusionsEtSesServeursFtp()
+        {
+            var persistance = Persistance();
+            var enregistre = new ProjetMessenger(new Projet(EnumProduit.Data));
+            enregistre.ServeursFTP.Add(new ServeurFTP("Dépôt") { Hote = "127.0.0.1", Port = 2121 });
+            Assert.True(persistance.EnregistrerServeursFTP(enregistre).IsOperationReussie);
+            Assert.True(persistance.EnregistrerDiffusion(new DiffusionLocal("Ventes du mois", null), persistance.Jeton, 0).IsOperationReussie);
+
+            var configuration = new ConfigurationMySystemLocal(_dossier, EnumProduit.Data) { StockageMySystem = EnumStockageMySystem.Dossier };
+            var lecture = new PersistanceMySystemClientLectureMessenger(new ServicePersistanceCallBackBouchon(false), configuration, persistance.Jeton, true);
+            var ouvert = new ProjetMessenger(new Projet(EnumProduit.Data));
+            var retour = lecture.ChargerProjet(ouvert, null!);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+            Assert.Equal("Ventes du mois", Assert.Single(ouvert.Diffusions).Nom);
+            Assert.Equal("Dépôt", Assert.Single(ouvert.ServeursFTP).Nom);
         }
     }
 }
