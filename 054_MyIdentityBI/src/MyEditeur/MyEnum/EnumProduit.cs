@@ -141,5 +141,7 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         CyriTiaStudio,
         // the products whose colour, loader and images 066's start helpers (InitialiseAppHelper, FournisseurImages) name
         MyDataDesigner, MyBuilderPage, MySharePointReporting, MyAuditeur, MyPortal, Uploader, Console, Updater, Edition, IdentityProvider, Telechargements,
+        // the editions whose mask categories and field lists 066's field view models (ConversionMasqueAffichageHelper, CollectionProprieteChamp) name
+        KeyUser, Gl2000, MyBI, MyTranslation, Studio,
     }
 }

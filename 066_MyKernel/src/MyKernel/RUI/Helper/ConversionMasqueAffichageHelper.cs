@@ -49,43 +49,43 @@ public static partial class ConversionMasqueAffichageHelper
         // a new EnumMasqueAffichage value needs an arm here.
         return masqueAffichage.TypeMasque switch
         {
-            EnumMasqueAffichage.Standard => EnumMasqueCategorie.Standard,
-            EnumMasqueAffichage.Chaine => EnumMasqueCategorie.Texte,
+            EnumMasqueAffichage.MasqueStandard => EnumMasqueCategorie.Standard,
+            EnumMasqueAffichage.MasqueTexte => EnumMasqueCategorie.Texte,
 
-            EnumMasqueAffichage.Float0 => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Numerique : EnumMasqueCategorie.NumeriqueAuto,
-            EnumMasqueAffichage.Float1TresGrand => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Numerique : EnumMasqueCategorie.NumeriqueAuto,
-            EnumMasqueAffichage.Float2 => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Numerique : EnumMasqueCategorie.NumeriqueAuto,
-            EnumMasqueAffichage.Float2TresGrand => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Numerique : EnumMasqueCategorie.NumeriqueAuto,
+            EnumMasqueAffichage.Masque0Decimale => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Numerique : EnumMasqueCategorie.NumeriqueAuto,
+            EnumMasqueAffichage.Masque1Decimale => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Numerique : EnumMasqueCategorie.NumeriqueAuto,
+            EnumMasqueAffichage.Masque2Decimales => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Numerique : EnumMasqueCategorie.NumeriqueAuto,
+            EnumMasqueAffichage.Masque3Decimales => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Numerique : EnumMasqueCategorie.NumeriqueAuto,
 
-            EnumMasqueAffichage.MonetaireKiloFloat0 or EnumMasqueAffichage.MonetaireKiloFloat1 or EnumMasqueAffichage.MonetaireKiloFloat2 or EnumMasqueAffichage.MonetaireKiloFloat3
+            EnumMasqueAffichage.MasqueKiloMonetaireEuro0Decimale or EnumMasqueAffichage.MasqueKiloMonetaireEuro1Decimale or EnumMasqueAffichage.MasqueKiloMonetaireEuro2Decimales or EnumMasqueAffichage.MasqueKiloMonetaireEuro3Decimales
                 => produit != EnumProduit.KeyUser ? EnumMasqueCategorie.MonetaireKilo : EnumMasqueCategorie.MonetaireAuto,
-            EnumMasqueAffichage.Monetaire0 => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire: EnumMasqueCategorie.MonetaireAuto,
-            EnumMasqueAffichage.Monetaire1 => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire: EnumMasqueCategorie.MonetaireAuto,
-            EnumMasqueAffichage.Monetaire2 => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire: EnumMasqueCategorie.MonetaireAuto,
-            EnumMasqueAffichage.Monetaire2TresGrand => produit !=EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire: EnumMasqueCategorie.MonetaireAuto,
+            EnumMasqueAffichage.MasqueEuros0Decimale => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire: EnumMasqueCategorie.MonetaireAuto,
+            EnumMasqueAffichage.MasqueEuros1Decimale => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire: EnumMasqueCategorie.MonetaireAuto,
+            EnumMasqueAffichage.MasqueEuros2Decimales => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire: EnumMasqueCategorie.MonetaireAuto,
+            EnumMasqueAffichage.MasqueEuros3Decimales => produit !=EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire: EnumMasqueCategorie.MonetaireAuto,
 
-            EnumMasqueAffichage.MonetaireKiloDollarFloat0 or EnumMasqueAffichage.MonetaireKiloDollarFloat1 or EnumMasqueAffichage.MonetaireKiloDollarFloat2 or EnumMasqueAffichage.MonetaireKiloDollarFloat3
+            EnumMasqueAffichage.MasqueKiloMonetaireDollar0Decimale or EnumMasqueAffichage.MasqueKiloMonetaireDollar1Decimale or EnumMasqueAffichage.MasqueKiloMonetaireDollar2Decimales or EnumMasqueAffichage.MasqueKiloMonetaireDollar3Decimales
                 => produit != EnumProduit.KeyUser ? EnumMasqueCategorie.MonetaireKilo : EnumMasqueCategorie.MonetaireAuto,
-            EnumMasqueAffichage.MonetaireDollar0 => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire :EnumMasqueCategorie.MonetaireAuto,
-            EnumMasqueAffichage.MonetaireDollar1 => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire :EnumMasqueCategorie.MonetaireAuto,
-            EnumMasqueAffichage.MonetaireDollar2 => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire :EnumMasqueCategorie.MonetaireAuto,
-            EnumMasqueAffichage.MonetaireDollar2TresGrand => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire :EnumMasqueCategorie.MonetaireAuto,
+            EnumMasqueAffichage.MasqueDollars0Decimale => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire :EnumMasqueCategorie.MonetaireAuto,
+            EnumMasqueAffichage.MasqueDollars1Decimale => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire :EnumMasqueCategorie.MonetaireAuto,
+            EnumMasqueAffichage.MasqueDollars2Decimales => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire :EnumMasqueCategorie.MonetaireAuto,
+            EnumMasqueAffichage.MasqueDollars3Decimales => produit != EnumProduit.KeyUser || !masqueAffichage.IsAdaptatif ? EnumMasqueCategorie.Monetaire :EnumMasqueCategorie.MonetaireAuto,
 
-            EnumMasqueAffichage.Pourcentage0 => EnumMasqueCategorie.Pourcentage,
-            EnumMasqueAffichage.Pourcentage1TresGrand => EnumMasqueCategorie.Pourcentage,
-            EnumMasqueAffichage.Pourcentage2 => EnumMasqueCategorie.Pourcentage,
-            EnumMasqueAffichage.Pourcentage2TresGrand => EnumMasqueCategorie.Pourcentage,
+            EnumMasqueAffichage.MasquePourcentage0Decimale => EnumMasqueCategorie.Pourcentage,
+            EnumMasqueAffichage.MasquePourcentage1Decimale => EnumMasqueCategorie.Pourcentage,
+            EnumMasqueAffichage.MasquePourcentage2Decimales => EnumMasqueCategorie.Pourcentage,
+            EnumMasqueAffichage.MasquePourcentage3Decimales => EnumMasqueCategorie.Pourcentage,
 
-            EnumMasqueAffichage.Comptable0 => EnumMasqueCategorie.Comptable,
-            EnumMasqueAffichage.Comptable2 => EnumMasqueCategorie.Comptable,
-            EnumMasqueAffichage.DateCourte => EnumMasqueCategorie.DateCourte,
-            EnumMasqueAffichage.DateLongue => EnumMasqueCategorie.DateLongue,
-            EnumMasqueAffichage.HeureCourte => EnumMasqueCategorie.HeureCourte,
-            EnumMasqueAffichage.HeureLongue => EnumMasqueCategorie.HeureLongue,
-            EnumMasqueAffichage.DateHeure => EnumMasqueCategorie.DateHeure,
-            EnumMasqueAffichage.DureeCourte => EnumMasqueCategorie.DureeCourte,
-            EnumMasqueAffichage.DureeLongue => EnumMasqueCategorie.DureeLongue,
-            EnumMasqueAffichage.Personalise => EnumMasqueCategorie.Personnalised,
+            EnumMasqueAffichage.MasqueComptable0Decimale => EnumMasqueCategorie.Comptable,
+            EnumMasqueAffichage.MasqueComptable2Decimales => EnumMasqueCategorie.Comptable,
+            EnumMasqueAffichage.MasqueDateCourte => EnumMasqueCategorie.DateCourte,
+            EnumMasqueAffichage.MasqueDateLongue => EnumMasqueCategorie.DateLongue,
+            EnumMasqueAffichage.MasqueHeureCourte => EnumMasqueCategorie.HeureCourte,
+            EnumMasqueAffichage.MasqueHeureLongue => EnumMasqueCategorie.HeureLongue,
+            EnumMasqueAffichage.MasqueDateHeure => EnumMasqueCategorie.DateHeure,
+            EnumMasqueAffichage.MasqueDureeCourte => EnumMasqueCategorie.DureeCourte,
+            EnumMasqueAffichage.MasqueDureeLongue => EnumMasqueCategorie.DureeLongue,
+            EnumMasqueAffichage.MasquePersonnalised => EnumMasqueCategorie.Personnalised,
             _ => throw new ArgumentOutOfRangeException(nameof(masqueAffichage), masqueAffichage.TypeMasque, null)
         };
     }
@@ -100,14 +100,14 @@ public static partial class ConversionMasqueAffichageHelper
     {
         return enumMasqueAffichage switch
         {
-            EnumMasqueAffichage.Standard or EnumMasqueAffichage.Chaine or EnumMasqueAffichage.DateCourte or EnumMasqueAffichage.DateLongue or EnumMasqueAffichage.HeureCourte or EnumMasqueAffichage.HeureLongue or EnumMasqueAffichage.DateHeure or EnumMasqueAffichage.Personalise
-                or EnumMasqueAffichage.DureeCourte or EnumMasqueAffichage.DureeLongue => null,
-            EnumMasqueAffichage.Float0 or EnumMasqueAffichage.MonetaireKiloFloat0 or EnumMasqueAffichage.MonetaireKiloDollarFloat0 or EnumMasqueAffichage.Pourcentage0 or EnumMasqueAffichage.Comptable0
-                or EnumMasqueAffichage.Monetaire0 or EnumMasqueAffichage.MonetaireDollar0=> EnumMasqueDecimale.Zero,
-            EnumMasqueAffichage.Float1TresGrand or EnumMasqueAffichage.Monetaire1 or EnumMasqueAffichage.MonetaireDollar1 or EnumMasqueAffichage.Pourcentage1TresGrand or EnumMasqueAffichage.MonetaireKiloFloat1 or EnumMasqueAffichage.MonetaireKiloDollarFloat1 =>
+            EnumMasqueAffichage.MasqueStandard or EnumMasqueAffichage.MasqueTexte or EnumMasqueAffichage.MasqueDateCourte or EnumMasqueAffichage.MasqueDateLongue or EnumMasqueAffichage.MasqueHeureCourte or EnumMasqueAffichage.MasqueHeureLongue or EnumMasqueAffichage.MasqueDateHeure or EnumMasqueAffichage.MasquePersonnalised
+                or EnumMasqueAffichage.MasqueDureeCourte or EnumMasqueAffichage.MasqueDureeLongue => null,
+            EnumMasqueAffichage.Masque0Decimale or EnumMasqueAffichage.MasqueKiloMonetaireEuro0Decimale or EnumMasqueAffichage.MasqueKiloMonetaireDollar0Decimale or EnumMasqueAffichage.MasquePourcentage0Decimale or EnumMasqueAffichage.MasqueComptable0Decimale
+                or EnumMasqueAffichage.MasqueEuros0Decimale or EnumMasqueAffichage.MasqueDollars0Decimale=> EnumMasqueDecimale.Zero,
+            EnumMasqueAffichage.Masque1Decimale or EnumMasqueAffichage.MasqueEuros1Decimale or EnumMasqueAffichage.MasqueDollars1Decimale or EnumMasqueAffichage.MasquePourcentage1Decimale or EnumMasqueAffichage.MasqueKiloMonetaireEuro1Decimale or EnumMasqueAffichage.MasqueKiloMonetaireDollar1Decimale =>
                 EnumMasqueDecimale.Un,
-            EnumMasqueAffichage.Float2 or EnumMasqueAffichage.Monetaire2 or EnumMasqueAffichage.MonetaireDollar2 or EnumMasqueAffichage.Pourcentage2 or EnumMasqueAffichage.Comptable2 or EnumMasqueAffichage.MonetaireKiloFloat2 or EnumMasqueAffichage.MonetaireKiloDollarFloat2 => EnumMasqueDecimale.Deux,
-            EnumMasqueAffichage.Float2TresGrand or EnumMasqueAffichage.Monetaire2TresGrand or EnumMasqueAffichage.MonetaireDollar2TresGrand or EnumMasqueAffichage.Pourcentage2TresGrand or EnumMasqueAffichage.MonetaireKiloFloat3 or EnumMasqueAffichage.MonetaireKiloDollarFloat3
+            EnumMasqueAffichage.Masque2Decimales or EnumMasqueAffichage.MasqueEuros2Decimales or EnumMasqueAffichage.MasqueDollars2Decimales or EnumMasqueAffichage.MasquePourcentage2Decimales or EnumMasqueAffichage.MasqueComptable2Decimales or EnumMasqueAffichage.MasqueKiloMonetaireEuro2Decimales or EnumMasqueAffichage.MasqueKiloMonetaireDollar2Decimales => EnumMasqueDecimale.Deux,
+            EnumMasqueAffichage.Masque3Decimales or EnumMasqueAffichage.MasqueEuros3Decimales or EnumMasqueAffichage.MasqueDollars3Decimales or EnumMasqueAffichage.MasquePourcentage3Decimales or EnumMasqueAffichage.MasqueKiloMonetaireEuro3Decimales or EnumMasqueAffichage.MasqueKiloMonetaireDollar3Decimales
                 => EnumMasqueDecimale.Trois,
             _ => throw new ArgumentOutOfRangeException(nameof(enumMasqueAffichage), enumMasqueAffichage, null)
         };
@@ -121,13 +121,13 @@ public static partial class ConversionMasqueAffichageHelper
     {
         return enumMasqueAffichage switch
         {
-            EnumMasqueAffichage.Float0 or EnumMasqueAffichage.Float1TresGrand or EnumMasqueAffichage.Float2 or EnumMasqueAffichage.Float2TresGrand or EnumMasqueAffichage.Pourcentage0 or EnumMasqueAffichage.Pourcentage1TresGrand or EnumMasqueAffichage.Pourcentage2 or EnumMasqueAffichage.Pourcentage2TresGrand
-                or EnumMasqueAffichage.Comptable0 or EnumMasqueAffichage.Comptable2 or EnumMasqueAffichage.DateCourte or EnumMasqueAffichage.DateLongue or EnumMasqueAffichage.HeureCourte or EnumMasqueAffichage.HeureLongue or EnumMasqueAffichage.DateHeure or EnumMasqueAffichage.Personalise
-                or EnumMasqueAffichage.Standard or EnumMasqueAffichage.Chaine or EnumMasqueAffichage.DureeCourte or EnumMasqueAffichage.DureeLongue => null,
-            EnumMasqueAffichage.Monetaire0 or EnumMasqueAffichage.Monetaire1 or EnumMasqueAffichage.Monetaire2 or EnumMasqueAffichage.Monetaire2TresGrand or EnumMasqueAffichage.MonetaireKiloFloat0 or EnumMasqueAffichage.MonetaireKiloFloat1 or EnumMasqueAffichage.MonetaireKiloFloat2
-                or EnumMasqueAffichage.MonetaireKiloFloat3 => EnumMasqueDevise.Euro,
-            EnumMasqueAffichage.MonetaireDollar0 or EnumMasqueAffichage.MonetaireDollar1 or EnumMasqueAffichage.MonetaireDollar2 or EnumMasqueAffichage.MonetaireDollar2TresGrand or EnumMasqueAffichage.MonetaireKiloDollarFloat0 or EnumMasqueAffichage.MonetaireKiloDollarFloat1 or EnumMasqueAffichage.MonetaireKiloDollarFloat2
-                or EnumMasqueAffichage.MonetaireKiloDollarFloat3 => EnumMasqueDevise.UsDollar,
+            EnumMasqueAffichage.Masque0Decimale or EnumMasqueAffichage.Masque1Decimale or EnumMasqueAffichage.Masque2Decimales or EnumMasqueAffichage.Masque3Decimales or EnumMasqueAffichage.MasquePourcentage0Decimale or EnumMasqueAffichage.MasquePourcentage1Decimale or EnumMasqueAffichage.MasquePourcentage2Decimales or EnumMasqueAffichage.MasquePourcentage3Decimales
+                or EnumMasqueAffichage.MasqueComptable0Decimale or EnumMasqueAffichage.MasqueComptable2Decimales or EnumMasqueAffichage.MasqueDateCourte or EnumMasqueAffichage.MasqueDateLongue or EnumMasqueAffichage.MasqueHeureCourte or EnumMasqueAffichage.MasqueHeureLongue or EnumMasqueAffichage.MasqueDateHeure or EnumMasqueAffichage.MasquePersonnalised
+                or EnumMasqueAffichage.MasqueStandard or EnumMasqueAffichage.MasqueTexte or EnumMasqueAffichage.MasqueDureeCourte or EnumMasqueAffichage.MasqueDureeLongue => null,
+            EnumMasqueAffichage.MasqueEuros0Decimale or EnumMasqueAffichage.MasqueEuros1Decimale or EnumMasqueAffichage.MasqueEuros2Decimales or EnumMasqueAffichage.MasqueEuros3Decimales or EnumMasqueAffichage.MasqueKiloMonetaireEuro0Decimale or EnumMasqueAffichage.MasqueKiloMonetaireEuro1Decimale or EnumMasqueAffichage.MasqueKiloMonetaireEuro2Decimales
+                or EnumMasqueAffichage.MasqueKiloMonetaireEuro3Decimales => EnumMasqueDevise.Euro,
+            EnumMasqueAffichage.MasqueDollars0Decimale or EnumMasqueAffichage.MasqueDollars1Decimale or EnumMasqueAffichage.MasqueDollars2Decimales or EnumMasqueAffichage.MasqueDollars3Decimales or EnumMasqueAffichage.MasqueKiloMonetaireDollar0Decimale or EnumMasqueAffichage.MasqueKiloMonetaireDollar1Decimale or EnumMasqueAffichage.MasqueKiloMonetaireDollar2Decimales
+                or EnumMasqueAffichage.MasqueKiloMonetaireDollar3Decimales => EnumMasqueDevise.UsDollar,
             _ => throw new ArgumentOutOfRangeException(nameof(enumMasqueAffichage), enumMasqueAffichage, null)
         };
     }
@@ -246,128 +246,128 @@ public static partial class ConversionMasqueAffichageHelper
         return (categorie, decimale, devise) switch
         {
             (EnumMasqueCategorie.Standard, _, _)
-                => (EnumMasqueAffichage.Standard, false),
+                => (EnumMasqueAffichage.MasqueStandard, false),
             (EnumMasqueCategorie.Texte, _, _)
-                => (EnumMasqueAffichage.Chaine, false),
+                => (EnumMasqueAffichage.MasqueTexte, false),
 
             (EnumMasqueCategorie.Numerique, EnumMasqueDecimale.Zero, _)
-                => (EnumMasqueAffichage.Float0, false),
+                => (EnumMasqueAffichage.Masque0Decimale, false),
             (EnumMasqueCategorie.Numerique, EnumMasqueDecimale.Un, _)
-                => (EnumMasqueAffichage.Float1TresGrand, false),
+                => (EnumMasqueAffichage.Masque1Decimale, false),
             (EnumMasqueCategorie.Numerique, EnumMasqueDecimale.Trois, _)
-                => (EnumMasqueAffichage.Float2TresGrand, false),
+                => (EnumMasqueAffichage.Masque3Decimales, false),
             (EnumMasqueCategorie.Numerique, _, _)
-                => (EnumMasqueAffichage.Float2, false),
+                => (EnumMasqueAffichage.Masque2Decimales, false),
 
             (EnumMasqueCategorie.NumeriqueAuto, EnumMasqueDecimale.Zero, _)
-                => (EnumMasqueAffichage.Float0, true),
+                => (EnumMasqueAffichage.Masque0Decimale, true),
             (EnumMasqueCategorie.NumeriqueAuto, EnumMasqueDecimale.Un, _)
-                => (EnumMasqueAffichage.Float1TresGrand, true),
+                => (EnumMasqueAffichage.Masque1Decimale, true),
             (EnumMasqueCategorie.NumeriqueAuto, EnumMasqueDecimale.Trois, _)
-                => (EnumMasqueAffichage.Float2TresGrand, true),
+                => (EnumMasqueAffichage.Masque3Decimales, true),
             (EnumMasqueCategorie.NumeriqueAuto, _, _)
-                => (EnumMasqueAffichage.Float2, true),
+                => (EnumMasqueAffichage.Masque2Decimales, true),
 
             (EnumMasqueCategorie.Pourcentage, EnumMasqueDecimale.Zero, _)
-                => (EnumMasqueAffichage.Pourcentage0, false),
+                => (EnumMasqueAffichage.MasquePourcentage0Decimale, false),
             (EnumMasqueCategorie.Pourcentage, EnumMasqueDecimale.Un, _)
-                => (EnumMasqueAffichage.Pourcentage1TresGrand, false),
+                => (EnumMasqueAffichage.MasquePourcentage1Decimale, false),
             (EnumMasqueCategorie.Pourcentage, EnumMasqueDecimale.Trois, _)
-                => (EnumMasqueAffichage.Pourcentage2TresGrand, false),
+                => (EnumMasqueAffichage.MasquePourcentage3Decimales, false),
             (EnumMasqueCategorie.Pourcentage, _, _)
-                => (EnumMasqueAffichage.Pourcentage2, false),
+                => (EnumMasqueAffichage.MasquePourcentage2Decimales, false),
 
             (EnumMasqueCategorie.Monetaire, EnumMasqueDecimale.Zero, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.Monetaire0, false),
+                => (EnumMasqueAffichage.MasqueEuros0Decimale, false),
             (EnumMasqueCategorie.Monetaire, EnumMasqueDecimale.Un, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.Monetaire1, false),
+                => (EnumMasqueAffichage.MasqueEuros1Decimale, false),
             (EnumMasqueCategorie.Monetaire, EnumMasqueDecimale.Deux, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.Monetaire2, false),
+                => (EnumMasqueAffichage.MasqueEuros2Decimales, false),
             (EnumMasqueCategorie.Monetaire, EnumMasqueDecimale.Trois, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.Monetaire2TresGrand, false),
+                => (EnumMasqueAffichage.MasqueEuros3Decimales, false),
 
             (EnumMasqueCategorie.Monetaire, EnumMasqueDecimale.Zero, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireDollar0, false),
+                => (EnumMasqueAffichage.MasqueDollars0Decimale, false),
             (EnumMasqueCategorie.Monetaire, EnumMasqueDecimale.Un, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireDollar1, false),
+                => (EnumMasqueAffichage.MasqueDollars1Decimale, false),
             (EnumMasqueCategorie.Monetaire, EnumMasqueDecimale.Trois, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireDollar2TresGrand, false),
+                => (EnumMasqueAffichage.MasqueDollars3Decimales, false),
             (EnumMasqueCategorie.Monetaire, _, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireDollar2, false),
+                => (EnumMasqueAffichage.MasqueDollars2Decimales, false),
             (EnumMasqueCategorie.Monetaire, _, _)
-                => (EnumMasqueAffichage.Monetaire2, false),
+                => (EnumMasqueAffichage.MasqueEuros2Decimales, false),
 
             (EnumMasqueCategorie.MonetaireKilo, EnumMasqueDecimale.Zero, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.MonetaireKiloFloat0, false),
+                => (EnumMasqueAffichage.MasqueKiloMonetaireEuro0Decimale, false),
             (EnumMasqueCategorie.MonetaireKilo, EnumMasqueDecimale.Un, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.MonetaireKiloFloat1, false),
+                => (EnumMasqueAffichage.MasqueKiloMonetaireEuro1Decimale, false),
             (EnumMasqueCategorie.MonetaireKilo, EnumMasqueDecimale.Deux, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.MonetaireKiloFloat2, false),
+                => (EnumMasqueAffichage.MasqueKiloMonetaireEuro2Decimales, false),
             (EnumMasqueCategorie.MonetaireKilo, EnumMasqueDecimale.Trois, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.MonetaireKiloFloat3, false),
+                => (EnumMasqueAffichage.MasqueKiloMonetaireEuro3Decimales, false),
 
             (EnumMasqueCategorie.MonetaireKilo, EnumMasqueDecimale.Un, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireKiloDollarFloat1, false),
+                => (EnumMasqueAffichage.MasqueKiloMonetaireDollar1Decimale, false),
             (EnumMasqueCategorie.MonetaireKilo, EnumMasqueDecimale.Deux, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireKiloDollarFloat2, false),
+                => (EnumMasqueAffichage.MasqueKiloMonetaireDollar2Decimales, false),
             (EnumMasqueCategorie.MonetaireKilo, EnumMasqueDecimale.Trois, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireKiloDollarFloat3, false),
+                => (EnumMasqueAffichage.MasqueKiloMonetaireDollar3Decimales, false),
             (EnumMasqueCategorie.MonetaireKilo, _, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireKiloDollarFloat0, false),
+                => (EnumMasqueAffichage.MasqueKiloMonetaireDollar0Decimale, false),
             (EnumMasqueCategorie.MonetaireKilo, _, _)
-                => (EnumMasqueAffichage.MonetaireKiloFloat0, false),
+                => (EnumMasqueAffichage.MasqueKiloMonetaireEuro0Decimale, false),
 
             (EnumMasqueCategorie.MonetaireAuto, EnumMasqueDecimale.Zero, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.Monetaire0, true),
+                => (EnumMasqueAffichage.MasqueEuros0Decimale, true),
             (EnumMasqueCategorie.MonetaireAuto, EnumMasqueDecimale.Un, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.Monetaire1, true),
+                => (EnumMasqueAffichage.MasqueEuros1Decimale, true),
             (EnumMasqueCategorie.MonetaireAuto, EnumMasqueDecimale.Deux, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.Monetaire2, true),
+                => (EnumMasqueAffichage.MasqueEuros2Decimales, true),
             (EnumMasqueCategorie.MonetaireAuto, EnumMasqueDecimale.Trois, EnumMasqueDevise.Euro)
-                => (EnumMasqueAffichage.Monetaire2TresGrand, true),
+                => (EnumMasqueAffichage.MasqueEuros3Decimales, true),
 
             (EnumMasqueCategorie.MonetaireAuto, EnumMasqueDecimale.Zero, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireDollar0, true),
+                => (EnumMasqueAffichage.MasqueDollars0Decimale, true),
             (EnumMasqueCategorie.MonetaireAuto, EnumMasqueDecimale.Un, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireDollar1, true),
+                => (EnumMasqueAffichage.MasqueDollars1Decimale, true),
             (EnumMasqueCategorie.MonetaireAuto, EnumMasqueDecimale.Trois, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireDollar2TresGrand, true),
+                => (EnumMasqueAffichage.MasqueDollars3Decimales, true),
             (EnumMasqueCategorie.MonetaireAuto, _, EnumMasqueDevise.UsDollar)
-                => (EnumMasqueAffichage.MonetaireDollar2, true),
+                => (EnumMasqueAffichage.MasqueDollars2Decimales, true),
             (EnumMasqueCategorie.MonetaireAuto, _, _)
-                => (EnumMasqueAffichage.Monetaire2, true),
+                => (EnumMasqueAffichage.MasqueEuros2Decimales, true),
 
             (EnumMasqueCategorie.Comptable, EnumMasqueDecimale.Zero, _)
-                => (EnumMasqueAffichage.Comptable0, false),
+                => (EnumMasqueAffichage.MasqueComptable0Decimale, false),
             (EnumMasqueCategorie.Comptable, _, _)
-                => (EnumMasqueAffichage.Comptable2, false),
+                => (EnumMasqueAffichage.MasqueComptable2Decimales, false),
 
             (EnumMasqueCategorie.DateCourte, _, _)
-                => (EnumMasqueAffichage.DateCourte, false),
+                => (EnumMasqueAffichage.MasqueDateCourte, false),
             (EnumMasqueCategorie.DateLongue, _, _)
-                => (EnumMasqueAffichage.DateLongue, false),
+                => (EnumMasqueAffichage.MasqueDateLongue, false),
             (EnumMasqueCategorie.DateHeure, _, _)
-                => (EnumMasqueAffichage.DateHeure, false),
+                => (EnumMasqueAffichage.MasqueDateHeure, false),
 
             (EnumMasqueCategorie.HeureCourte, _, _)
-                => (EnumMasqueAffichage.HeureCourte, false),
+                => (EnumMasqueAffichage.MasqueHeureCourte, false),
             (EnumMasqueCategorie.HeureLongue, _, _)
-                => (EnumMasqueAffichage.HeureLongue, false),
+                => (EnumMasqueAffichage.MasqueHeureLongue, false),
 
             (EnumMasqueCategorie.DureeCourte, _, _)
-                => (EnumMasqueAffichage.DureeCourte, false),
+                => (EnumMasqueAffichage.MasqueDureeCourte, false),
             (EnumMasqueCategorie.DureeLongue, _, _)
-                => (EnumMasqueAffichage.DureeLongue, false),
+                => (EnumMasqueAffichage.MasqueDureeLongue, false),
 
             (EnumMasqueCategorie.Personnalised, _, _)
-                => (EnumMasqueAffichage.Personalise, false),
+                => (EnumMasqueAffichage.MasquePersonnalised, false),
 
             _ => throw new ArgumentOutOfRangeException(nameof(categorie), categorie, null),
         };
     }
 
     /// <summary>
-    /// Swaps a custom mask for the registered instance with the same spaced, interpreted pattern.
+    /// Swaps a custom mask for the registered instance with the same native pattern.
     /// When none matches, the field type's default mask is used. Null or non-custom masks are
     /// returned unchanged.
     /// </summary>
@@ -375,9 +375,8 @@ public static partial class ConversionMasqueAffichageHelper
     {
         if (masqueAffichage is not null && masqueAffichage.IsMasquePersonnalised)
         {
-            // The comparison uses MasqueInterpreteAvecEspace, so the registered masks are matched
-            // against the spaced form and not the raw pattern.
-            var masquePersoReadOnly = CollectionProprieteChamp.MasquesAffichagePersonnalised.FirstOrDefault(m => m.Masque.Equals(masqueAffichage.MasqueInterpreteAvecEspace));
+            // The registered masks are matched on the native pattern.
+            var masquePersoReadOnly = CollectionProprieteChamp.MasquesAffichagePersonnalised.FirstOrDefault(m => m.Masque.Equals(masqueAffichage.MasqueNatif));
             return masquePersoReadOnly != null ? masquePersoReadOnly.ObjetBinded : FabriqueMasqueAffichage.ParDefaut(typeChamp);
         }
 

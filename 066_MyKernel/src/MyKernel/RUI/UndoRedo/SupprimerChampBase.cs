@@ -60,7 +60,7 @@ namespace MyKernel.RUI.UndoRedo
     {
       // The dependent fields are found once at construction; later formula changes are not seen.
       _ListChampUtilsantChampASupprimer = new List<Champ>();
-      var champListe = _ArbrePrincipal.EnumererArbre().OfType<IChampVM>();
+      var champListe = _ArbrePrincipal.EnumererArbre<C, G, L>().OfType<IChampVM>();
       foreach (var item in champListe)
       {
         if (item != _ChampASupprimer)

@@ -10,7 +10,6 @@ using MyKernel.BI.BI.Interface.Action;
 using MyKernel.BI.Moteur.MyEnum;
 using MyKernel.RUI.Commun.Interface;
 using MyKernel.RUI.VueModele.Interface;
-using MyKernel.RUI.VueModele.Interface.Action;
 using MyKernel.RUI.VueModele.Prisme;
 using MyTranslation.FW;
 

@@ -22,7 +22,7 @@ namespace MyKernel.RUI.VueModele;
 /// View model for one computed destination field, validated by a unique-name rule and a formula
 /// rule that both sit in Regles.
 /// </summary>
-public sealed class ChampLocalVM : ChampBaseLocalBaseVM, IChampAvecRegleNomVM
+public sealed class ChampLocalVM : ChampBaseLocalBaseVM, IChampAvecRegleNomVM, IProprieteChampCalculedVM<Champ>
 {
     #region Fields
 
@@ -148,7 +148,7 @@ public sealed class ChampLocalVM : ChampBaseLocalBaseVM, IChampAvecRegleNomVM
     /// MettreAJourTexteFormuleAvecNomChamp when field names change elsewhere.
     /// </summary>
     public string TexteFormuleAvecNomChamp =>
-        MoteurTraductionChampFormule.TraduireIdentifiantEtNom(ObjetBinded.TexteFormule, new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.Identifiant, null);
+        MoteurTraductionChampFormule.TraduireIdentifiantEtNom(ObjetBinded.TexteFormule, new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.IdentifiantVersNom, null);
 
     public void MettreAJourTexteFormuleAvecNomChamp()
     {
@@ -162,7 +162,7 @@ public sealed class ChampLocalVM : ChampBaseLocalBaseVM, IChampAvecRegleNomVM
     public void SetFormuleAvecNomChamp(string formule, EnumLangue langue)
     {
         ObjetBinded.TexteFormule.SetTexte(
-            MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(formule, langue), new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.Nom, null), langue, ObjetBinded.Owner);
+            MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(formule, langue), new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.NomVersIdentifiant, null), langue, ObjetBinded.Owner);
         RegleFormuleValide
             ?.Verifier();
         OnPropertyChanged(proprieteTexteFormuleAvecNomChamp);

@@ -25,7 +25,7 @@ public static class CollectionProprieteChamp
   /// </summary>
   public static readonly ReadOnlyObservableCollection<ItemListeVM<EnumTypeComposeChampVM>> TypeComposeChamp = new(new ObservableCollection<ItemListeVM<EnumTypeComposeChampVM>>(from enumTypeComposeChampBase in EnumHelper.GetValeurs<EnumTypeComposeChampVM>()
                                                                                                                                     where enumTypeComposeChampBase != EnumTypeComposeChampVM.Localisation || EditeurRUI.Produit != MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Studio
-                                                                                                                                    select new ItemListeVM<EnumTypeComposeChampVM>(e: enumTypeComposeChampBase, nom: () => enumTypeComposeChampBase.GetStringValue(valeurParDefaut: enumTypeComposeChampBase.ToString()))));
+                                                                                                                                    select new ItemListeVM<EnumTypeComposeChampVM>(enumTypeComposeChampBase, () => enumTypeComposeChampBase.GetStringValue(valeurParDefaut: enumTypeComposeChampBase.ToString()))));
 
   /// <summary>
   /// Only two qualifications exist. Labels are read through delegates so each item shows the
@@ -33,8 +33,8 @@ public static class CollectionProprieteChamp
   /// </summary>
   public static readonly ReadOnlyObservableCollection<ItemListeVM<EnumQualification>> QualificationChamp = new(new ObservableCollection<ItemListeVM<EnumQualification>>()
   {
-    new ItemListeVM<EnumQualification>(e: EnumQualification.Local, nom: () => Libelles.QualificationLocal),
-    new ItemListeVM<EnumQualification>(e: EnumQualification.International, nom: () => Libelles.QualificationInternational)
+    new ItemListeVM<EnumQualification>(EnumQualification.Dimension, () => EnumQualification.Dimension.GetLibelle()),
+    new ItemListeVM<EnumQualification>(EnumQualification.Indicateur, () => EnumQualification.Indicateur.GetLibelle())
   });
 
   #endregion
@@ -43,7 +43,7 @@ public static class CollectionProprieteChamp
   /// <summary>
   /// Categories depend on the product and are computed once, during static initialization.
   /// </summary>
-  private static readonly ObservableCollection<NommableValeurVM<EnumMasqueCategorie>> _categoriesMasquesAffichage = new(ConversionMasqueAffichageHelper.GetCategoriesForProduit(EditeurRUI.Produit).Select(m => new NommableValeurVM<EnumMasqueCategorie>(m.GetStringValue(valeurParDefaut: m.ToString()), m)));
+  private static readonly ObservableCollection<NommableValeurVM<EnumMasqueCategorie>> _categoriesMasquesAffichage = new(ConversionMasqueAffichageHelper.GetCategoriesForProduit(EditeurRUI.Produit).Select(m => new NommableValeurVM<EnumMasqueCategorie>(m, c => c.GetStringValue(valeurParDefaut: c.ToString()))));
   public static ReadOnlyObservableCollection<NommableValeurVM<EnumMasqueCategorie>> CategoriesMasquesAffichage { get; } = new(_categoriesMasquesAffichage);
 
 
@@ -75,7 +75,7 @@ public static class CollectionProprieteChamp
     var erreurs = new RetourAvecListErreur();
     // Only masks of category Personnalisé are translated. Masks of other categories keep their
     // display unchanged.
-    foreach (var masquePersonnalised in MasquesAffichagePersonnalised.Where(m => m.TypeMasqueEnum == EnumMasqueCategorie.Personnalisé))
+    foreach (var masquePersonnalised in MasquesAffichagePersonnalised.Where(m => m.TypeMasqueEnum == EnumMasqueCategorie.Personnalised))
     {
       var masqueInternationalALocalRetour = tableur.TraduireDeMasqueInternationalALocal(masquePersonnalised.ObjetBinded.MasqueNatif);
       if (masqueInternationalALocalRetour.IsOperationReussie)

@@ -101,7 +101,7 @@ namespace MyKernel.RUI.VueModele
 
                 // The text is always translated from origin to translated form in the current
                 // language, using the field identifier generator.
-                _TexteFormule.SetTexte(value, _TexteFormule.Langue, EnumSensTraductionChamp.OrigineVersTraduction, _GenerateurIdentifiantChamp);
+                _TexteFormule.SetTexte(value, _TexteFormule.Langue, EnumSensTraductionChamp.IdentifiantVersIdentifiantNom, _GenerateurIdentifiantChamp);
                 MiseAJourClient();
             }
         }
@@ -120,7 +120,7 @@ namespace MyKernel.RUI.VueModele
         /// </summary>
         internal void SetTexteFormule(string formule, EnumLangue langue)
         {
-            _TexteFormule.SetTexte(formule, langue, EnumSensTraductionChamp.OrigineVersTraduction, _GenerateurIdentifiantChamp);
+            _TexteFormule.SetTexte(formule, langue, EnumSensTraductionChamp.IdentifiantVersIdentifiantNom, _GenerateurIdentifiantChamp);
             MiseAJourClient();
         }
         #endregion IClient

@@ -33,7 +33,7 @@ namespace MyKernel.RUI.VueModele.Regle
             {
                 // Opening a connection can fail, and its message is then shown. The connection is
                 // disposed after the check.
-                using (var retour = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.Oui, true))
+                using (var retour = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.Figer, true, false))
                 {
                     if (!retour.IsOperationReussie)
                     {
