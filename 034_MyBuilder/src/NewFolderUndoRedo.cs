@@ -83,7 +83,7 @@ internal sealed class NewFolderUndoRedo : UndoRedoBase
             // collection, so two folders at different levels never share a default name.
             var nom = NomHelper.NouveauNom(_listeChampLocal.EnumererArbreChamp<ChampBaseLocalBaseVM>().OfType<ChampGroupeLocalVM>(), ChampGroupe.NomParDefaut, false, false, 1);
 
-            _newObjectVM = new ChampGroupeLocalVM(new ChampGroupe(identifiant, nom, _parent?.ObjetBinded, _modele), _tableCorrespondanceOwner, _configurationFichierBaseVM, _selecteur, EnumTypeExecution.Client, _parent);
+            _newObjectVM = new ChampGroupeLocalVM(new ChampGroupe(identifiant, nom, _parent?.ObjetBinded, _modele), _tableCorrespondanceOwner, _configurationFichierBaseVM, _selecteur, EnumTypeExecution.Source, _parent);
         }
 
         _collectionParent.Add(_newObjectVM);

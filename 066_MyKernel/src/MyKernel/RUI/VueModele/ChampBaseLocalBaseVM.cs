@@ -14,7 +14,7 @@ namespace MyKernel.RUI.VueModele
   /// Base view model for a local field or field group shown in the tree; the parent link is kept on
   /// both the view model and the bound object.
   /// </summary>
-  public abstract class ChampBaseLocalBaseVM : SelectedBaseVM<ChampBase>, IChampBaseVM<ChampBase>, IMyCompositeVM<ChampBaseLocalBaseVM, ChampGroupeLocalVM, MyObservableChampLocalCollection>, IElementBringIntoView
+  public abstract class ChampBaseLocalBaseVM : SelectedBaseVM<ChampBase>, IChampBaseVM<ChampBase>, MyKernel.BI.BI.Interface.INom, IMyCompositeVM<ChampBaseLocalBaseVM, ChampGroupeLocalVM, MyObservableChampLocalCollection>, IElementBringIntoView
   {
     #region Attributs
 

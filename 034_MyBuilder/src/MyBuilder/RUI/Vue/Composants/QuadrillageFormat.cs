@@ -77,11 +77,11 @@ public sealed class QuadrillageFormat : Control
 
     /// <summary>
     /// Each of the six edges (four outer, two inner) has its own thickness. All six default to
-    /// Aucune, so a fresh control shows no border until one is set.
+    /// AucuneBordure, so a fresh control shows no border until one is set.
     /// </summary>
     public static readonly DependencyProperty BordureHautProperty = DependencyProperty.Register(_BordureHautPropertyName, typeof(EnumEpaisseurBordure),
         typeof(QuadrillageFormat),
-        new UIPropertyMetadata(EnumEpaisseurBordure.Aucune));
+        new UIPropertyMetadata(EnumEpaisseurBordure.AucuneBordure));
 
     public EnumEpaisseurBordure BordureHaut
     {
@@ -93,7 +93,7 @@ public sealed class QuadrillageFormat : Control
 
     public static readonly DependencyProperty BordureInterneHorizontaleProperty = DependencyProperty.Register(_BordureInterneHorizontalePropertyName, typeof(EnumEpaisseurBordure),
         typeof(QuadrillageFormat),
-        new UIPropertyMetadata(EnumEpaisseurBordure.Aucune));
+        new UIPropertyMetadata(EnumEpaisseurBordure.AucuneBordure));
 
     public EnumEpaisseurBordure BordureInterneHorizontale
     {
@@ -105,7 +105,7 @@ public sealed class QuadrillageFormat : Control
 
     public static readonly DependencyProperty BordureBasProperty = DependencyProperty.Register(_BordureBasPropertyName, typeof(EnumEpaisseurBordure),
         typeof(QuadrillageFormat),
-        new UIPropertyMetadata(EnumEpaisseurBordure.Aucune));
+        new UIPropertyMetadata(EnumEpaisseurBordure.AucuneBordure));
 
     public EnumEpaisseurBordure BordureBas
     {
@@ -117,7 +117,7 @@ public sealed class QuadrillageFormat : Control
 
     public static readonly DependencyProperty BordureGaucheProperty = DependencyProperty.Register(_BordureGauchePropertyName, typeof(EnumEpaisseurBordure),
         typeof(QuadrillageFormat),
-        new UIPropertyMetadata(EnumEpaisseurBordure.Aucune));
+        new UIPropertyMetadata(EnumEpaisseurBordure.AucuneBordure));
 
     public EnumEpaisseurBordure BordureGauche
     {
@@ -129,7 +129,7 @@ public sealed class QuadrillageFormat : Control
 
     public static readonly DependencyProperty BordureInterneVerticaleProperty = DependencyProperty.Register(_BordureInterneVerticalePropertyName, typeof(EnumEpaisseurBordure),
         typeof(QuadrillageFormat),
-        new UIPropertyMetadata(EnumEpaisseurBordure.Aucune));
+        new UIPropertyMetadata(EnumEpaisseurBordure.AucuneBordure));
 
     public EnumEpaisseurBordure BordureInterneVerticale
     {
@@ -141,7 +141,7 @@ public sealed class QuadrillageFormat : Control
 
     public static readonly DependencyProperty BordureDroiteProperty = DependencyProperty.Register(_BordureDroitePropertyName, typeof(EnumEpaisseurBordure),
         typeof(QuadrillageFormat),
-        new UIPropertyMetadata(EnumEpaisseurBordure.Aucune));
+        new UIPropertyMetadata(EnumEpaisseurBordure.AucuneBordure));
 
     public EnumEpaisseurBordure BordureDroite
     {

@@ -113,7 +113,7 @@ public sealed class RegleNomZone : RegleBase
             if (_elementsTableur != null &&
                 nomZone.Equals(_elementsTableur.ZoneActive, StringComparison.OrdinalIgnoreCase) == false &&
                 _elementsTableur.ZonesInternesAuReportSelectionned.Contains(nomZone, StringComparer.OrdinalIgnoreCase) == false &&
-                _elementsTableur.Zones.Any(zone => string.Equals(zone.NomDeZone, nomZone, StringComparison.OrdinalIgnoreCase)))
+                _elementsTableur.Zones.Any(zone => string.Equals(zone.Nom, nomZone, StringComparison.OrdinalIgnoreCase)))
                 {
                     isRespected = false;
                     descriptif = descriptif + Traduction.rs_ValeurExisteDejaDansTableur + " : \"" + nomZone + "\".";
@@ -147,14 +147,14 @@ public sealed class RegleNomZone : RegleBase
         if (_uniqueReport && _toutNomDeZone != null && _elementsTableur is not null)
         {
             var autreReport = _toutNomDeZone().ToList();
-            var allConflitTableur = _elementsTableur.Zones.Select(i=>i.NomDeZone).Except(_elementsTableur.ZonesInternesAuReportSelectionned).ToList();
+            var allConflitTableur = _elementsTableur.Zones.Select(i=>i.Nom).Except(_elementsTableur.ZonesInternesAuReportSelectionned).ToList();
 
             if (_isActif())
             {
                 var nomZone = _nomDeZone();
                 // The current name is removed once from the spreadsheet zones, so it does not
                 // conflict with itself in the intersection below.
-                var nomZoneIndex = EnumerableHelper.IndexOf(allConflitTableur, nomZone, StringComparer.OrdinalIgnoreCase);
+                var nomZoneIndex = EnumerableHelper.IndexOf(allConflitTableur, nom => StringComparer.OrdinalIgnoreCase.Equals(nom, nomZone));
                 if (nomZoneIndex >= 0)
                 {
                     allConflitTableur.RemoveAt(nomZoneIndex);
