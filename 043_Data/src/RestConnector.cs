@@ -39,8 +39,8 @@ internal sealed partial class RestConnector : ConnecteurBase
 
         {
             if (
-                  parametres.GetParametre( parametres.GetSousParametres( StringTable.ct(2077019742) ),
-                                           StringTable.ct(2077020066) )
+                  parametres.GetSousParametres( StringTable.ct(2077019742) )
+                            .GetParametre( StringTable.ct(2077020066) )
                             .Item2
                   == null
                   & isTypeCompatible
@@ -218,7 +218,7 @@ internal sealed partial class RestConnector : ConnecteurBase
             xml = xml.Remplacer( source, StringTable.ct(2077019959), StringComparison.InvariantCulture );
         }
 
-        retour.Retour?.Add( new MetaChamp( StringTable.ct(2077018195), xml, EnumChampDatabase.TYPE_STRING, false, 0, false, false, string.Empty ) );
+        retour.Retour?.Add( new MetaChamp( StringTable.ct(2077018195), xml, EnumChampDatabase.Texte, false, 0, false, false, string.Empty ) );
 
         return retour;
     }

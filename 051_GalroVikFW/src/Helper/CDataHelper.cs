@@ -143,6 +143,18 @@ namespace GalroVik.FW.Helper
 			}
 			#endregion "OData"
 
+			/// <summary>
+			/// Keys that every driver's connection string may hold: the source it reads and the name tag of the connection.
+			/// </summary>
+			public readonly struct General
+			{
+				public readonly struct Parametre
+				{
+					public const string BDD = Rest.Cles.URI;
+					public const string Tag = "Tag";
+				}
+			}
+
 			#region "Rest"
 			public readonly struct Rest
 			{

@@ -33,6 +33,7 @@ public static class FabriqueConnecteurCoreInitialiseur
 #endif
         FabriqueConnecteur.Add(EnumConnexion.ODBC, (p, s, t) => new OdbcDatabaseConnector(EnumConnexion.ODBC, p, s));
         FabriqueConnecteur.Add(EnumConnexion.Firebird, (p, s, t) => new FirebirdConnector(p, s));
+        FabriqueConnecteur.Add(EnumConnexion.REST, (p, s, t) => new RestConnector(p, s));
 #if CONNECTEURS_AUTRE_VERSION
         FabriqueConnecteur.Add(EnumConnexion.CData, (p, s, t) => new MyCData(p, s, t));
         FabriqueConnecteur.Add(EnumConnexion.MyFile, (p, s, t) => new MyFile(p, s, t));
