@@ -1,6 +1,6 @@
 using MyKernel.BI.BI.Interface;
 
-namespace MyData.RUI.VueModele.Interface
+namespace MyData.RUI.VueModele
 {
     /// <summary>
     /// A field group that a rename of the destination's group is carried to.

@@ -24,7 +24,7 @@ internal sealed class ProjetItemIconConverter : IValueConverter
         {
             case EnumItemProjetType.Dossier:
                 return ResourceImagesVectorielles.DictionaryVectoriels["IconDossierKey"];
-            case EnumItemProjetType.ConnexionBase:
+            case EnumItemProjetType.Connexion:
                 return ResourceImagesVectorielles.DictionaryVectoriels["IconConnexionKey"];
             default:
                 throw new ArgumentOutOfRangeException();

@@ -30,7 +30,6 @@ using MyPersistance.FW.Persistance.Interface;
 
 namespace MyData.RUI.VueModele
 {
-    [CallbackBehaviorAttribute(UseSynchronizationContext = false)]
     public sealed partial class ProjetDataDC : VueModeleBase<data:: ProjetData>, IDossierVM<data:: ProjetData>, IAuthentificationPersistanceMySystemCallback
     {
         public IEnumerable<IItemProjetVM> EnumererArbre()

@@ -14,7 +14,7 @@ namespace MyData.RUI.VueModele.Interface;
 /// <summary>
 /// Common contract for every item shown in the project tree, parented by a folder view model.
 /// </summary>
-public interface IItemProjetVM : IElementArborscentRecherchable, IPartageVM, INom, IMyCompositeVM<IItemProjetVM, IDossierVM<Dossier>, MyObservableItemProjetCollection>, IModifiable, IIdentifiable
+public interface IItemProjetVM : IElementArborscentRecherchable, ISelectable, IPartageVM, INom, IMyCompositeVM<IItemProjetVM, IDossierVM<Dossier>, MyObservableItemProjetCollection>, IModifiable, IIdentifiable
 {
     EnumItemProjetType ItemProjetType { get; }
     void SetNom(string nom);
