@@ -17,7 +17,7 @@ public static class MoteurAgregation
     {
         // Only an Enregistrement can mark a detail row as duplicated; any other row type counts as
         // not duplicated, with index 0.
-        var retour = groupes.Agreger(nbValeurs, (enregs, nb) => AgregerGeneric(enregs, indicateurs, nb, isSourcePreAgreged, e => e.GetDetailsAgregation(), (e, i) => (e is Enregistrement eTRG) ? eTRG.GetIsDupliqued(i) : (false, 0)), isAffecterDetailAgregation);
+        var retour = groupes.Agreger(nbValeurs, (enregs, nb) => AgregerGeneric(enregs, indicateurs, nb, isSourcePreAgreged, e => e.GetEnregistrementsEnfants(), (e, i) => (e is Enregistrement eTRG) ? eTRG.GetIsDupliqued(i) : (false, 0)), isAffecterDetailAgregation);
 
         return retour;
 

@@ -47,14 +47,14 @@ public static partial class MoteurGenerationEnregistementNonSQL
 	{
 		// Only the requested field counts as a destination. Every field reached through its
 		// ChampSource chain below is added as a helper column.
-		AjouterFormuleAPreparation(champEnoncieExecution, destination, true, champEnoncieExecution.Calcul != CalculEnum.LigneEnCours);
+		AjouterFormuleAPreparation(champEnoncieExecution, destination, true, champEnoncieExecution.Calcul != EnumCalcul.Aucun);
 
 		// Follows the ChampSource chain until it is null, adding each source before moving on to
 		// the next one.
 		while (champEnoncieExecution.FormuleBI.ChampSource is not null)
 		{
 			var sourceExecutionBi = FabriqueFormuleExecution.CreerChampFormuleExecutionBI(champEnoncieExecution.FormuleBI.ChampSource);
-			AjouterFormuleAPreparation(sourceExecutionBi, destination, false, sourceExecutionBi.Calcul != CalculEnum.LigneEnCours);
+			AjouterFormuleAPreparation(sourceExecutionBi, destination, false, sourceExecutionBi.Calcul != EnumCalcul.Aucun);
 			champEnoncieExecution = sourceExecutionBi;
 		}
 	}
@@ -80,7 +80,7 @@ public static partial class MoteurGenerationEnregistementNonSQL
 				// is computed. The duplicate check above ends repeated visits of the same formula.
 				foreach (var champInterne in champEnoncieExecution.FormuleTelbeZa.EnumererFormulesChamp().Select(c => c.FormuleBI))
 				{
-					AjouterFormuleAPreparation(FabriqueFormuleExecution.CreerChampFormuleExecutionBI(champInterne), destination, false, champInterne.Calcul != CalculEnum.LigneEnCours);
+					AjouterFormuleAPreparation(FabriqueFormuleExecution.CreerChampFormuleExecutionBI(champInterne), destination, false, champInterne.Calcul != EnumCalcul.Aucun);
 				}				
 			}			
 		}
@@ -110,14 +110,14 @@ public static partial class MoteurGenerationEnregistementNonSQL
 		foreach (var champ in preparation.ChampUtilises)
 		{
 			var isChampDest = champsDestinationMoteur.Contains(champ.FormuleBI);
-			var isCalcul = isMultiReport && (champ.Calcul == CalculEnum.LigneEnCours || champ.FormuleBI.IsChampDeSousReport);
+			var isCalcul = isMultiReport && (champ.Calcul == EnumCalcul.Aucun || champ.FormuleBI.IsChampDeSousReport);
 			var champCalcul = new ChampCalculateur(champ, champ.FormuleBI, isChampDest, isCalcul, champ.Name);
 			listeChampCalculWhere.Add(champCalcul);
 		}
 
 		// The WHERE filter runs before distinct and grouping, so removed records never reach the
 		// aggregation.
-		enregitsretderForumle = calculateurWhere.CalculerEtFiltrer(enregitsretderForumle, listeChampCalculWhere, filtreWhere, isRemonterProblemeFiltre: isRemonterProblemeFiltre);
+		enregitsretderForumle = calculateurWhere.CalculerEtFiltrer(enregitsretderForumle, listeChampCalculWhere, filtreWhere, false, isRemonterProblemeFiltre);
 
 		if (isMultiReport)
 		{
@@ -146,7 +146,7 @@ public static partial class MoteurGenerationEnregistementNonSQL
 				}
 			}
 
-			enregitsretderForumle = enregitsretderForumle.Distinct(FabriqueEqualityComparer.CreerEqualityComparerEnregistrement(indexChampDest));
+			enregitsretderForumle = enregitsretderForumle.Distinct(FabriqueEqualityComparer<RetourAvecListErreur<Enregistrement>>.Fabriquer(r => r.Retour, FabriqueEqualityComparer.GetEqualityComparerEnregistrement(indexChampDest)));
 		}
 
 		IndexKeyedCollection<IReadOnlyChampTriHierarchique> champsTriHierarchiqueAvecAgregation = new IndexKeyedCollection<IReadOnlyChampTriHierarchique>();
@@ -197,14 +197,14 @@ public static partial class MoteurGenerationEnregistementNonSQL
         {
 	        var erreurs = new List<RetourAvecListErreur<Enregistrement>>();
 			var enregitsretderForumle2 = MoteurRegroupementEnregistrement.RegrouperEtAjouterValeurSansOccurence(enregitsretderForumle.ToTAvecErreur(erreurs),
-				champsTriHierarchiqueAvecAgregation, isDemandeAnnuler : isDemandeAnnuler);
+				champsTriHierarchiqueAvecAgregation, 0, false, isDemandeAnnuler, false);
 			// Any record error or a failed grouping stops the processing here.
 			if (erreurs.Count != 0 || !enregitsretderForumle2.IsOperationReussie)
 			{
 				return erreurs;
 			}
 
-			enregitsretderForumle = MoteurAgregation.Agreger(enregitsretderForumle2.Retour!, champsAgregationHaving, preparation.ChampUtilises.Count, isMultiReport: isMultiReport).ToEnumerableRetourAvecListErreur();
+			enregitsretderForumle = MoteurAgregation.Agreger(enregitsretderForumle2.Retour!, champsAgregationHaving, preparation.ChampUtilises.Count, false).ToEnumerableRetourAvecListErreur();
         }
 
 		//à faire avant de supprimer les champs inutiles
@@ -218,11 +218,11 @@ public static partial class MoteurGenerationEnregistementNonSQL
 			{
 				// In a multi-report, only current-line fields that the HAVING part does not keep
 				// are flagged for computing here.
-				var isDest = isMultiReport && champ.Calcul==CalculEnum.LigneEnCours && !colonneToKeepHaving.Contains(champ.Identifiant) ;
+				var isDest = isMultiReport && champ.Calcul==EnumCalcul.Aucun && !colonneToKeepHaving.Contains(champ.Identifiant) ;
 				var champCalcul = new ChampCalculateur(champ, champ.FormuleBI, false, isDest, champ.Name);
 				listeChampCalculHaving.Add(champCalcul);
 			}
-			enregitsretderForumle = calculateurHaving.CalculerEtFiltrer(enregitsretderForumle, listeChampCalculHaving, filtreHaving : filtreHaving, isRemonterProblemeFiltre: isRemonterProblemeFiltre, isDoitCalculerChampDest : false);
+			enregitsretderForumle = calculateurHaving.CalculerEtFiltrer(enregitsretderForumle, listeChampCalculHaving, filtreHaving, false, isRemonterProblemeFiltre, false);
 		}			
 
 		if (isDemandeAnnuler())
@@ -251,7 +251,7 @@ public static partial class MoteurGenerationEnregistementNonSQL
 	private static IEnumerable<Enregistrement> ProjeterEnregistrements(IEnumerable<Enregistrement> enregitsretderForumle, IReadOnlyPreparationMoteurNonSQL preparation, int nbChampTotal)
 	{
 		// The current column count is read from the first record.
-		switch (preparation.SupprimerChampInutile(enregitsretderForumle.First().Valeurs.Count, nbChampTotal, out var colonnesAConserver))
+		switch (preparation.SupprimerChampInutile(enregitsretderForumle, nbChampTotal, out var colonnesAConserver))
 		{
 			case RetourAvecErreur<List<Enregistrement>> a when a.IsOperationReussie == true:
 				// On success, each record is wrapped so that only the kept columns are exposed. In

@@ -6,8 +6,8 @@ namespace MyTranslation.FW.MyEnum;
 
 public static partial class EnumLangueHelper {
     /// <summary>
-    /// Every distinct value of the enum, whatever value it is called on.
+    /// The languages of the interface (those with a label and a culture), whatever value it is called on.
     /// </summary>
     public static IEnumerable<EnumLangue> GetValues(this EnumLangue langue) =>
-        Enum.GetValues<EnumLangue>().Distinct();
+        new[] { EnumLangue.Francais, EnumLangue.Anglais };
 }

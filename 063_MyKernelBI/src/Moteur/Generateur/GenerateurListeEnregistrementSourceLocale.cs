@@ -40,6 +40,7 @@ namespace MyKernel.BI.Moteur.Generateur
                 MoteurGenerationEnregistementNonSQL.CreerPreparationMoteurSQL(
                     champsDestination, filtreWhere,
                     champsFiltreHaving);
+#if REQUETEUR_HELPER
             // System models go through a reader chosen by TypeRequeteur; other models load through
             // a file execution built from the model settings.
             if (modeleFichier.IsModeleMySystem)
@@ -49,7 +50,7 @@ namespace MyKernel.BI.Moteur.Generateur
                 // configuration, possibly null, is used.
                 if (configuration == null
                     && ControleurServeurSecondaire.ServeurPrincipal != null
-                    && gestionnaire.Manager?.jnt()?.AccesFichier is AccesLocal accesLocal
+                    && gestionnaire.Manager?.GetConfigurationFichier()?.AccesFichier is AccesLocal accesLocal
                     && accesLocal.IsUploadedDansProjet)
                 {
                     configuration = ControleurServeurSecondaire.ServeurPrincipal;
@@ -90,6 +91,7 @@ namespace MyKernel.BI.Moteur.Generateur
                     preparation, champsDestination, filtreWhere, filtreHaving, champsFiltreHaving,
                     isDistinct, false, isRemonterProblemeFiltre, isDemandeAnnuler);
             }
+#endif
 
             RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> enumerableMySystem =
                 ExecutionFichierBase.CreateExecution(
