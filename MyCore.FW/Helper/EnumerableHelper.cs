@@ -130,6 +130,7 @@ namespace MyCore.FW.Helper
 
         #region Concaténation
         public static string Concatener<T>(this IEnumerable<T> elements, string separateur) => string.Join(separateur, elements);
+        public static string Concatener<T>(this IEnumerable<T> elements) => Concatener(elements, Environment.NewLine);
 
         public static string ConcatenerStruct<T>(this IEnumerable<T> elements, string separateur) where T : struct => string.Join(separateur, elements);
         #endregion

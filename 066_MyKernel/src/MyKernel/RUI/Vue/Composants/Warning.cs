@@ -137,14 +137,14 @@ namespace MyKernel.RUI.Vue.Composants {
         private void OnReglesCollectionChanged(object sender, NotifyCollectionChangedEventArgs arg) => Verifier();
         private void OnRegleItemPropertyChanged(object sender, PropertyChangedEventArgs arg) => Verifier();
         /// <summary>
-        /// Builds the combined result. Any rule whose Statut is not Ok fails the whole check, and
-        /// the message concatenates each failing status's text. With no rules, or with all rules
-        /// Ok, it returns OperationReussie.
+        /// Builds the combined result. Any rule that is not respected fails the whole check, and
+        /// the message concatenates each failing rule's description. With no rules, or with all rules
+        /// respected, it returns OperationReussie.
         /// </summary>
         private RetourAvecErreur Verifier() {
-            List<RegleBase> lIncompletes = Regles.Where(i => i.Statut != EnumRegleStatut.Ok).ToList();
+            List<RegleBase> lIncompletes = Regles.Where(i => !i.IsRespected).ToList();
             if (lIncompletes.Any()) {
-                string messageIncomplet = EnumerableHelper.Concatener(lIncompletes.Select(i => EnumRegleStatutHelper.GetABraqueFromStatut(i.Statut)));
+                string messageIncomplet = EnumerableHelper.Concatener(lIncompletes.Select(i => i.Description));
                 return new RetourAvecErreur(false, messageIncomplet);
             } else {
                 return RetourAvecErreur.OperationReussie;
