@@ -35,7 +35,7 @@ namespace App.Views
             this.ValeurSelectionnee = valeurSelectionne;
             // convertToString is called once per value to get its display text, and it must accept
             // every value in the list.
-            this.Items = new ObservableCollection<SelectionBoxValeur>( values.Select(o => new MyKernel.RUI.Vue.Fenetres.Dialogs.SelectionBoxValeur(null,null, o, convertToString(o))));
+            this.Items = new ObservableCollection<SelectionBoxValeur>( values.Select(o => new MyKernel.RUI.Vue.Fenetres.Dialogs.SelectionBoxValeur(convertToString(o), o)));
             if(this.ValeurSelectionnee!=null)
             {
                 // The match uses reference equality on object, so boxed value types or equal but

@@ -8,10 +8,10 @@ namespace MyKernel.RUI.Vue.ProprietesAttacheds;
 public static partial class VariablesAttached
 {
     /// <summary>
-    /// The kind of variable inserted by the element. It defaults to Aucune.
+    /// The kind of variable inserted by the element. It defaults to Toutes, every variable.
     /// </summary>
     public static readonly DependencyProperty TypeVariableProperty = DependencyProperty.RegisterAttached("TypeVariable", typeof(EnumTypeVariables), typeof(VariablesAttached),
-        new PropertyMetadata(EnumTypeVariables.Aucune));
+        new PropertyMetadata(EnumTypeVariables.Toutes));
 
     /// <summary>
     /// The control that receives the variable. Setting it on a Button hooks the click.
