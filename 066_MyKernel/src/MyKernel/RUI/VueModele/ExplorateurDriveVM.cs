@@ -48,7 +48,7 @@ public sealed class ExplorateurDriveVM : ExplorateurBaseVM
         {
             foreach (var child in retour.Retour)
             {
-                if (!forbiddenExtensions.Any(extension => child.Nom.Contains(extension)))
+                if (!forbiddenExtensions.Any(extension => child.Name.Contains(extension)))
                 {
                     ListeFichier.Add(new FichierExplorateurVM(child, Selecteur));
                 }
