@@ -78,5 +78,16 @@ namespace MyKernel.BI.Tests
 
             Assert.Equal(new[] { "Martin", "Martin" }, lignes.Select(l => l[0]));
         }
+        [Fact]
+        public void UnFichierAbsentRendUneErreurSansEnregistrement()
+        {
+            File.Delete(Path.Combine(_configuration.CheminDossierDonnee(), "ventes.csv"));
+
+            var retour = GenerateurListeEnregistrementSourceLocale.GenererListeEnregistrementSourceLocale(_modele, new IdentifiantConnexion(),
+                new[] { _client }.Select(FabriqueFormuleExecution.CreerChampFormuleExecutionBI).ToList(), new FiltreGroupe(), new FiltreGroupe(), false,
+                new GestionnaireFichierSource(new ManagerCheminFichier(_configuration)), null, false, () => false);
+
+            Assert.False(retour.IsOperationReussie && retour.Retour.All(r => r.IsOperationReussie));
+        }
     }
 }
