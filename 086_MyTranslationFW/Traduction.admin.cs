@@ -34,5 +34,9 @@ namespace MyTranslation.FW
         public static string rs_TransitioningDemarrageService => GetRessource("rs_TransitioningDemarrageService", ResourceStrings.Cult());
 
         public static string rs_TransitionArretService => GetRessource("rs_TransitionArretService", ResourceStrings.Cult());
+
+        public static string rs_XTermine => GetRessource("rs_XTermine", ResourceStrings.Cult());
+
+        public static string rs_ActuallySMTPServerNotManageOauth => GetRessource("rs_ActuallySMTPServerNotManageOauth", ResourceStrings.Cult());
     }
 }

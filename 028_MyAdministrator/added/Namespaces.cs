@@ -206,3 +206,5 @@ namespace MyAdministrator.RUI.Resources.Fenetres.Utilisateurs.TaskManager { }
 namespace MyKernel.RUI.Configuration.Composant.Controle.Securite { }
 namespace MyADMINISTRATOR.RPC.Common { }
 namespace IxbeRix.RUI.Resource.TabItem { }
+namespace MyKernel.RUI.Configuration.Composant.Controle.Securite.Affichage.Projet.Administration { }
+namespace IxbeRix.RUI.VueModele.BI.Validation { }

@@ -5,4 +5,6 @@
 internal static class StringTable
 {
     internal static string Get(int id) => string.Empty;
+
+    internal static string adi(int id) => string.Empty;
 }

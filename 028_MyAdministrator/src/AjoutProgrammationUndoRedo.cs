@@ -3,6 +3,7 @@ using MyKernel.BI.Persistance.MyEnum;
 using MyKernel.RUI.UndoRedo;
 using System.Collections.Generic;
 using MyData.BI.Persistance.Classe;
+using MyKernel.BI.Persistance.Classe;
 
 internal sealed class AjoutProgrammationUndoRedo : UndoRedoBase
 {
@@ -45,8 +46,8 @@ internal sealed class AjoutProgrammationUndoRedo : UndoRedoBase
         // condition.
         if (_isSauvegarder)
         {
-            _gestionProgrammationVm.GetSourceProjet().PersistanceProjet.GetPersistance<PersistanceMySystemClientLectureEcriture>()
-                .EnregistrerProgrammation(_programmationVm.ObjetBinded, true, EnumTypeStockageFichier.Memoire);
+            ((PersistanceMySystemClientProgramation)_gestionProgrammationVm.GetSourceProjet().PersistanceProjet.GetPersistance())
+                .EnregistrerProgrammation(_programmationVm.ObjetBinded, true, EnumTypeStockageFichier.Binaire);
         }
         // Raised last, after both collections have been updated.
         _gestionProgrammationVm.NotifyNombreProgrammationsChanged();
@@ -58,7 +59,7 @@ internal sealed class AjoutProgrammationUndoRedo : UndoRedoBase
         _gestionProgrammationVm.GetProjetAdministrateur().Programmations.Remove(_programmationVm.ObjetBinded);
         if (_isSauvegarder)
         {
-            _gestionProgrammationVm.GetSourceProjet().PersistanceProjet.GetPersistance<PersistanceMySystemClientLectureEcriture>().SupprimerProgrammation(_programmationVm.ObjetBinded);
+            ((PersistanceMySystemClientProgramation)_gestionProgrammationVm.GetSourceProjet().PersistanceProjet.GetPersistance()).SupprimerProgrammation(_programmationVm.ObjetBinded);
         }
         _gestionProgrammationVm.NotifyNombreProgrammationsChanged();
     }

@@ -60,9 +60,9 @@ internal sealed class AjouterProgrammesUndo : UndoRedoBase
         if (lSelectedItem != null)
         {
             // Rows are new instances after the rebuild, so the previous selection is found again
-            // by IdProgramme. If it is gone, the last row is selected. If nothing was selected,
+            // by Identifiant. If it is gone, the last row is selected. If nothing was selected,
             // nothing is selected.
-            var lSelectedNew = this.mProgrammationVM.Programmes.FirstOrDefault(i => i.Valeur.IdProgramme == lSelectedItem.Valeur.IdProgramme);
+            var lSelectedNew = this.mProgrammationVM.Programmes.FirstOrDefault(i => i.Valeur.Identifiant == lSelectedItem.Valeur.Identifiant);
             if (lSelectedNew != null)
             {
                 lSelectedNew.IsSelected = true;
@@ -100,7 +100,7 @@ internal sealed class AjouterProgrammesUndo : UndoRedoBase
 
         if (lSelectedItem != null)
         {
-            var lSelectedOld = this.mProgrammationVM.Programmes.FirstOrDefault(i => i.Valeur.IdProgramme == lSelectedItem.Valeur.IdProgramme);
+            var lSelectedOld = this.mProgrammationVM.Programmes.FirstOrDefault(i => i.Valeur.Identifiant == lSelectedItem.Valeur.Identifiant);
             if (lSelectedOld != null)
             {
                 lSelectedOld.IsSelected = true;

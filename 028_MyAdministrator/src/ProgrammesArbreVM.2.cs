@@ -4,7 +4,7 @@ using MyKernel.BI.BI.Interface;
 using MyKernel.RUI.VueModele;
 using System.Collections.Generic;
 
-internal sealed class ProgrammesArbreVM : VueModeleBaseDC
+internal sealed partial class ProgrammesArbreVM : VueModeleBaseDC
 {
     /// <summary>
     /// Groups are never yielded, only their leaf programmes at any depth. Example: group A holding

@@ -141,7 +141,7 @@ internal class ServeurSmtpUndoRedo : UndoRedoBase
         _serveurSMTP.EmailExpediteur = _emailExpediteurVueModele;
         _serveurSMTP.NomExpediteur = _nomExpediteurVueModele;
         _serveurSMTP.SetTypeAuthentificationParametres(_typeAuthentificationVueModele);
-        _serveurSMTP.AuthentificationParametres.Protocole = _protocoleVueModele.GetEnum();
+        _serveurSMTP.AuthentificationParametres.Protocole = _protocoleVueModele.GetEnum<EnumProtocole>();
         // A null or empty server name is stored as the translated "not filled in" placeholder
         // rather than left empty.
         _serveurSMTP.AuthentificationParametres.Serveur = _serveurVueModele.IsStringNullOrEmpty() ? Traduction.rs_CleServeurNonRenseigner : _serveurVueModele;
@@ -174,7 +174,7 @@ internal class ServeurSmtpUndoRedo : UndoRedoBase
         _serveurSMTP.EmailExpediteur = _email;
         _serveurSMTP.NomExpediteur = _nom;
         _serveurSMTP.SetTypeAuthentificationParametres(_typeAuthentification);
-        _serveurSMTP.AuthentificationParametres.Protocole = _protocole.GetEnum();
+        _serveurSMTP.AuthentificationParametres.Protocole = _protocole.GetEnum<EnumProtocole>();
         // Undoing from an empty original server name also yields the placeholder, not the empty
         // value.
         _serveurSMTP.AuthentificationParametres.Serveur = _serveur.IsStringNullOrEmpty() ? Traduction.rs_CleServeurNonRenseigner : _serveur;

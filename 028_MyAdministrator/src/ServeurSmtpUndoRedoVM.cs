@@ -23,5 +23,10 @@ internal sealed class ServeurSmtpUndoRedoVM : SmtpServerEditor
     /// Each modification records an undo step that also carries the scheduling view-model and the
     /// project.
     /// </summary>
-    public override UndoRedoBase CreerUndoRedoPourModification() => new ServeurSmtpModificationUndoRedo(programmation, this, projet);
+    public override UndoRedoBase CreerUndoRedoPourModification() => new SmtpSettingsUndoRedo(programmation, this, projet);
+
+    /// <summary>
+    /// The project's server is only ever edited, so a creation records the same step.
+    /// </summary>
+    public override UndoRedoBase CreerUndoRedoPourCreation() => CreerUndoRedoPourModification();
 }

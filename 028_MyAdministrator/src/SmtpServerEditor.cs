@@ -86,7 +86,7 @@ abstract partial class SmtpServerEditor : ProprieteVueModeleDCBase, IServeurSMTP
 			// Save must run before load; the copy is filled only from what this call writes into
 			// the group.
 			serveurSmtp.Enregistrer(groupePersistantDico, EnumEnregistrerArgs.InsertOrIgnore);
-			serveurSmtpDefaut.Charger(groupePersistantDico, EnumEnregistrerArgs.InsertOrIgnore, isPartial: false);
+			serveurSmtpDefaut.Charger(groupePersistantDico, EnumEnregistrerArgs.InsertOrIgnore, false);
 
 			// Surcharge du Serveur SMTP
 			if (StringHelper.IsStringNullOrEmpty(serveurSmtpDefaut.AuthentificationParametres.Serveur))
@@ -107,7 +107,7 @@ abstract partial class SmtpServerEditor : ProprieteVueModeleDCBase, IServeurSMTP
 
 		// Ports are limited to 1 through 65535; the server field is static and the protocol starts
 		// locked.
-		_configurationUrlVm = new ConfigurationUrlVM(AuthentificationParametres, EnumProtocoleHelper.GetProtocoleSmtp(), port1: 1, port2: 65535, isServeurStatic: true, isProtocoleVerrouilled: true);
+		_configurationUrlVm = new ConfigurationUrlVM(AuthentificationParametres, EnumProtocoleHelper.GetProtocoleSmtp(), 1, 65535) { IsProtocoleVerrouilled = true };
 		_configurationUrlVm.PropertyChanged += OnConfigurationChanged;
 		_configurationUrlVm.PropertyChanged += CanTestConnection;
 
@@ -120,24 +120,24 @@ abstract partial class SmtpServerEditor : ProprieteVueModeleDCBase, IServeurSMTP
 		// these entries.
 		_dicoServeurSmtp = new Dictionary<EnumTypeAuthentification, IAuthentificationParametres>()
 		{
-			{ EnumTypeAuthentification.Aucune, new AucuneAuthentificationParametres(AuthentificationParametres) },
-			{ EnumTypeAuthentification.LoginMotDePasse, new AuthentificationLoginMotDePasseParametresSMTP(AuthentificationParametres, _emailExpediteur) },
-			{ EnumTypeAuthentification.Oauth2c, new AuthentificationClientCredentialParametresSMTP(AuthentificationParametres, _emailExpediteur) }
+			{ EnumTypeAuthentification.Aucun, new AucuneAuthentificationParametres(AuthentificationParametres) },
+			{ EnumTypeAuthentification.LoginMdp, new AuthentificationLoginMotDePasseParametresSMTP(AuthentificationParametres, _emailExpediteur) },
+			{ EnumTypeAuthentification.ClientCredentials, new AuthentificationClientCredentialParametresSMTP(AuthentificationParametres, _emailExpediteur) }
 		};
 
-		_typeAuthentifications = new ObservableCollection<ItemListeVM<EnumTypeAuthentification>>([.. ServeurSMTP.GetTypeAuthentifications().Select(p => new ItemListeVM<EnumTypeAuthentification>(p))]);
+		_typeAuthentifications = new ObservableCollection<ItemListeVM<EnumTypeAuthentification>>([.. ServeurSMTP.GetTypeAuthentifications().Select(p => new ItemListeVM<EnumTypeAuthentification>(p, () => p.GetLibelle()))]);
 
 		#endregion
 
 		#region Règles
 
 		// The email rule applies only when login and password is the selected type.
-		_regleEmail = new RegleEmailValide(() => EmailExpediteur, () => SelectedTypeAuthentification.Item == EnumTypeAuthentification.LoginMotDePasse);
+		_regleEmail = new RegleEmailValide(() => EmailExpediteur, () => SelectedTypeAuthentification.Item == EnumTypeAuthentification.LoginMdp);
 		// Choosing OAuth2 raises a warning, not a blocking rule.
 		_regleIsOAuth2 = new RegleLambda(() =>
-				!Equals(SelectedTypeAuthentification.Item, EnumTypeAuthentification.Oauth2c)
+				!Equals(SelectedTypeAuthentification.Item, EnumTypeAuthentification.ClientCredentials)
 				? null
-				: RetourAvecErreur.Creer(MyTranslation.FW.Traduction.rs_ActuallySMTPServerNotManageOauth)
+				: new MyException.FW.Classe.RetourAvecErreur(MyTranslation.FW.Traduction.rs_ActuallySMTPServerNotManageOauth)
 			);
 		Avertissements.Add(RegleIsOAuth2);
 		Avertissements.AddRange(_configurationUrlVm.Regles);
@@ -271,10 +271,10 @@ abstract partial class SmtpServerEditor : ProprieteVueModeleDCBase, IServeurSMTP
 	{
 		get
 		{
-			if (_serveurSmtpTypeAuthentification == EnumTypeAuthentification.Oauth2c)
+			if (_serveurSmtpTypeAuthentification == EnumTypeAuthentification.ClientCredentials)
 			{
 				ConfigurationUrlVM.IsProtocoleVerrouilled = true;
-				ConfigurationUrlVM.SelectedProtocol = ConfigurationUrlVM.ProtocoleSupportes.First(p => Equals(p.NomValeur, EnumProtocole.smtps));
+				ConfigurationUrlVM.SelectedProtocol = ConfigurationUrlVM.ProtocoleSupportes.First(p => Equals(p.Valeur, EnumProtocole.SMTPS));
 			}
 			else
 			{
@@ -282,7 +282,7 @@ abstract partial class SmtpServerEditor : ProprieteVueModeleDCBase, IServeurSMTP
 			}
 
 			// Help is shown only for OAuth2 and only when the configuration check passes.
-			return (OnConfigurationChanged() && _serveurSmtpTypeAuthentification == EnumTypeAuthentification.Oauth2c);
+			return (OnConfigurationChanged() && _serveurSmtpTypeAuthentification == EnumTypeAuthentification.ClientCredentials);
 		}
 	}
 	

@@ -53,7 +53,7 @@ internal sealed class SuppressionProgrammationUndoRedo : UndoRedoBase
         _gestionProgrammationVm.GetProjetAdministrateur().Programmations.Add(_programmationVm.ObjetBinded);
         if (_isSauvegarder)
         {
-            _persistanceMySystemClientProgramation.EnregistrerProgrammation(_programmationVm.ObjetBinded, false, EnumTypeStockageFichier.Memoire);
+            _persistanceMySystemClientProgramation.EnregistrerProgrammation(_programmationVm.ObjetBinded, false, EnumTypeStockageFichier.Binaire);
         }
         _gestionProgrammationVm.NotifyNombreProgrammationsChanged();
     }

@@ -49,10 +49,10 @@ namespace App
             // interface language below is read from the manager.
             FabriquePreference.Initialiser(() => new MyAdministrator.RUI.Helper.PreferenceAdministrator() );
 
-            FW.Classe.Fabrique<EnumProduit, FW_BI.Projet>.Add(EditeurRUI.Produit, (produit) => new BI.Administrator() );
+            FW.Classe.Fabrique<EnumProduit, FW_BI.Projet>.Add(EditeurRUI.Produit, (produit) => new BI.Classe.ProjetAdministrator(produit) );
             FW_BI.FabriqueSourceProjet.Initialiser(
-                (serveur) => new MyKernel.BI.BI.Classe.SourceProjetLocalPleinProjetClient(serveur),
-                (serveur, repertoire) => new MyKernel.BI.BI.Classe.SourceProjetLocalTemplateClient(serveur, repertoire)
+                (serveur) => new MyKernel.BI.BI.Classe.SourceProjetClient(EditeurRUI.Produit, serveur),
+                (serveur, repertoire) => new MyKernel.BI.BI.Classe.SourceProjetClient(EditeurRUI.Produit, serveur, repertoire)
             );
             MyBuilder.BI.BI.Classe.ChampReport.InitialiserFabrique();
             VelmeRex.BI.Helper.InjecteurDependanceVelmeRex.Initialiser();
@@ -82,7 +82,7 @@ namespace App
 
             //--------------------------------------------------------------------------
             // Initialisation du TableurDEDS
-            IxteTroExpressDS.FW.FW.Classe.TableurDEDS.Initialiser(true, MyTableur.FW.FW.MyEnum.EnumTableur.DevExpress);
+            IxteTroExpressDS.FW.FW.Classe.TableurDEDS.Initialiser(true, MyTableur.FW.FW.MyEnum.EnumTableur.DevExpress_Spreadsheet);
 
             //-------------------------------------------------------------------------
             // Start app

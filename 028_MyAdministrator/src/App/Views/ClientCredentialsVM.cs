@@ -21,7 +21,7 @@ namespace App.Views
             // The rule tests the secret after decrypting it with ClientId, so an encrypted value
             // that decrypts to empty still fails the rule.
             _regleClientSecret = new RegleStringVide(() => MyDES.DeCrypter(ClientSecret, ClientId), () => true, MyTranslation.FW.Traduction.rs_VeuillezRenseignerClientSecret);
-            _regleUriAutorite = new RegleLambda(Valider, MyKernel.RUI.VueModele.MyEnum.EnumRegleIcone.Aucune);
+            _regleUriAutorite = new RegleLambda(Valider, MyKernel.RUI.VueModele.MyEnum.EnumRegleIcone.Aucun);
 
             if (initialiserParDefautSiVide)
             {
@@ -131,12 +131,12 @@ namespace App.Views
         {
             if(UriAutorite.Contains(MyTranslation.FW.Traduction.rs_VotreTenantID))
             {
-                return new MyException.FW.Classe.RetourAvecErreur(_operationReussie: false, MyTranslation.FW.Traduction.rs_RemplacerVotreTenantID);
+                return new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_RemplacerVotreTenantID);
             }
 
             if (string.IsNullOrEmpty(UriAutorite))
             {
-                return new MyException.FW.Classe.RetourAvecErreur(_operationReussie: false, MyTranslation.FW.Traduction.rs_VeuillezRenseignerUriAutorite);
+                return new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_VeuillezRenseignerUriAutorite);
             }
 
             return MyException.FW.Classe.RetourAvecErreur.OperationReussie;

@@ -31,7 +31,6 @@ using MyCore.FW;
 using MyKernel.BI.Serveur;
 using GalroVik.FW.Chiffrement;
 using MyKernel.BI.Core.Classe;
-using DevExpress.Xpf.Grid;
 using GalroVik.RUI.VueModele.BI.DbColumns;
 using MyKernel.RUI.VueModele.Comparaison;
 using GalroVik.RUI.Composant.ComposantFiltrage;

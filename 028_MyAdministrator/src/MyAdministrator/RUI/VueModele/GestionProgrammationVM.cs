@@ -87,7 +87,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
         // construction.
         if (((PersistanceProjetBase) GetSourceProjet().PersistanceProjet).GetAuthentification().GetExtensions(GetProjetAdministrateur().Nom).TryGetRetour(out var extensions))
         {
-            GetProjetAdministrateur().Programmations.ForEach(item => item.ActualiserIsVisible(extensions));
+            GetProjetAdministrateur().Programmations.ForEach(item => item.SetProprietesInside(extensions));
         }
     }
 
@@ -144,7 +144,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
     /// </summary>
     public ICommand AjouterProgrammationCommand => dAjouterProgrammationCommand ??= new DelegateCommand(() =>
     {
-        var programmation = new Programmation(NomHelper.NouveauNom(Programmations.Select(_ => _.Nom), Traduction.rs_Programmation),GetProjetAdministrateur());
+        var programmation = new Programmation(NomHelper.NouveauNom(Programmations.Select(_ => _.Nom), Traduction.rs_Programmation, false),GetProjetAdministrateur());
         var  programmationVm = new ProgrammationVM(this.ProjetAdministratorDC,this, programmation, dUndoredoManager, dSource.UtilisateurLogged);
         // It is flagged as modified so the next save writes it. Until then it exists only on the
         // client.
@@ -152,7 +152,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
         var programmationCreer = programmationVm;
 
         // The job is added to the list by the undo entry, not here, so undo can take it back out.
-        var undo = new AjouterProgrammationUndo(this, programmationCreer, true);
+        var undo = new AjoutProgrammationUndoRedo(this, programmationCreer, true);
         dUndoredoManager.AjouterEtDo(undo);
     });
     
@@ -177,7 +177,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             var mysystemProgrammation = (PersistanceMySystemClientProgramation)((PersistanceProjetBase)dSource.PersistanceProjet).GetPersistance();
 
 
-            var undo = new SupprimerProgrammationUndo((ProgrammationVM) programmation, this,mysystemProgrammation, true);
+            var undo = new SuppressionProgrammationUndoRedo((ProgrammationVM) programmation, this,mysystemProgrammation, true);
             dUndoredoManager.AjouterEtDo(undo);
 
         }
@@ -262,11 +262,11 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
     {
         if (Programmations != null)
         {
-            foreach (var programmation in Programmations.Where(_ => _.RegleSMTPValide.IsOk ))
+            foreach (var programmation in Programmations.Where(_ => _.RegleSMTPValide.IsRespected ))
             {
                 // The persistence passed in must be a PersistanceMySystemClientProgramation, or
                 // the cast throws.
-                var retour = ((PersistanceMySystemClientProgramation) persistanceMysystem).EnregistrerProgrammation(programmation.ObjetBinded);
+                var retour = ((PersistanceMySystemClientProgramation) persistanceMysystem).EnregistrerProgrammation(programmation.ObjetBinded, false);
                 if (!retour.IsOperationReussie)
                 {
                     return retour;
@@ -326,7 +326,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             dIsInExecutionCallBack = true;
             if (GetProjetAdministrateur().Nom.Equals(jeton.NomProjet, StringComparison.OrdinalIgnoreCase))
             {
-                Programmations?.FirstOrDefault(programmationVM => programmationVM.ObjetBinded.Id == idProgrammation)
+                Programmations?.FirstOrDefault(programmationVM => programmationVM.ObjetBinded.Identifiant == idProgrammation)
                                ?.CallBack_LancerProgrammation(idProgrammation, jeton, lancement, nomProgrammation);
             }
         }
@@ -352,7 +352,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             dIsInExecutionCallBack = true;
             if (GetProjetAdministrateur().Nom.Equals(jeton.NomProjet, StringComparison.OrdinalIgnoreCase))
             {
-                Programmations?.FirstOrDefault(programmationVM => programmationVM.ObjetBinded.Id == idProgrammation)
+                Programmations?.FirstOrDefault(programmationVM => programmationVM.ObjetBinded.Identifiant == idProgrammation)
                                ?.CallBack_ProgrammationTermined(idProgrammation, jeton);
             }
         }
@@ -378,7 +378,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             dIsInExecutionCallBack = true;
             if (Programmations != null)
             {
-                Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                ?.CallBack_EtatETL(idETL, programId, idModele, etat, nbModeleTotal, nbModeleFini, nbModeleEnCours, jeton, idProgrammation, logDetailErreur);
             }
         }
@@ -401,7 +401,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             dIsInExecutionCallBack = true;
             if (Programmations != null)
             {
-                Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                ?.CallBack_MettreAJourNombreLigne(idETL, programId, idModele, message, nbAjouted, nbModified, nbSupprimed, nbtErreur, nbWarning, idProgrammation, jeton);
             }
         }
@@ -424,7 +424,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             dIsInExecutionCallBack = true;
             if (Programmations != null)
             {
-                Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                ?.CallBack_LancerETL(idETL, programId, jeton, idProgrammation, lancement, nomETL);
             }
         }
@@ -446,7 +446,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             dIsInExecutionCallBack = true;
             if (Programmations != null)
             {
-                Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                ?.CallBack_ETLTermined(idETL, programId, jeton, idProgrammation, etatProgressionEtl);
             }
         }
@@ -473,7 +473,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             {
                 if (Programmations != null)
                 {
-                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                    ?.CallBack_LancerModele(idETL, programId, idModele, lancement, idProgrammation, nomModele, jeton);
                 }
             }
@@ -498,7 +498,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             {
                 if (Programmations != null)
                 {
-                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                    ?.CallBack_ModeleTermined(idETL, programId, idModele, etat, idProgrammation, jeton);
                 }
             }
@@ -534,7 +534,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             {
                 if (Programmations != null)
                 {
-                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                    ?.CallBack_EtatExpedition(idExpedition, idDiffusion, etat, nbDiffusionTotal, nbDiffusionFini, nbDiffusionEnCours, destinataires, erreur, progression, idProgrammation,
                                                              jeton);
                 }
@@ -560,7 +560,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             {
                 if (Programmations != null)
                 {
-                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                    ?.CallBack_LancerExpedition(idExpedition, idProgrammation, jeton, lancement, nomExpedition);
                 }
             }
@@ -585,7 +585,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             {
                 if (Programmations != null)
                 {
-                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                    ?.CallBack_ExpeditionTermined(idExpedition, idProgrammation, jeton);
                 }
             }
@@ -610,7 +610,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             {
                 if (Programmations != null)
                 {
-                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                    ?.CallBack_LancerDiffusion(idExpedition, idDiffusion, lancement, idProgrammation, jeton, nomDiffusion);
                 }
             }
@@ -635,7 +635,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             {
                 if (Programmations != null)
                 {
-                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                    ?.CallBack_DiffusionTermined(idExpedition, idDiffusion, etat, idProgrammation, jeton);
                 }
             }
@@ -660,7 +660,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             {
                 if (Programmations != null)
                 {
-                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                    ?.CallBack_LancerCommande(programId, idProgrammation, jeton, lancement, nomCommande);
                 }
             }
@@ -685,7 +685,7 @@ public sealed partial class GestionProgrammationVM : VueModeleBase,IGestionProgr
             {
                 if (Programmations != null)
                 {
-                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Id == idProgrammation)
+                    Programmations?.FirstOrDefault(vm => vm.ObjetBinded.Identifiant == idProgrammation)
                                    ?.CallBack_CommandeTermined(programId, etat, idProgrammation, jeton);
                 }
             }

@@ -28,6 +28,22 @@ namespace MyAdministrator.RUI.VueModele
             }
         }
 
+        /// <summary>
+        /// A row of a programmation's list, sharing the programmation's selector.
+        /// </summary>
+        internal NommableValeurArbreProgrammeVM(ProgrammationVM programmationVM, IProgrammable programmable) : this(programmable, element => element.Nom, programmationVM.GetSelecteurProgrammes(), false)
+        {
+        }
+
+        /// <summary>
+        /// A checked row is a chosen one.
+        /// </summary>
+        public bool IsCheked
+        {
+            get => IsSelected;
+            set => IsSelected = value;
+        }
+
 		/// <summary>
 		/// Returns the selectable flag given at construction.
 		/// </summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using MyIdentity.BI.DTO;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -417,7 +419,7 @@ namespace MyAdministrator.RUI.VueModele
 
             _selecteurDetailJournal = new SelecteurUnique<LogDetailVM>(string.Empty);
             // The error e-mail view model falls back on the project's default error e-mail.
-            _emailInfoErreur = new EmailInformationVM(programmationVm.EmailErreur, EnumTypeVariables.None, true, _administratorWCF.EmailErreurParDefaut, _undoRedoManager);
+            _emailInfoErreur = new EmailInformationVM(programmationVm.EmailErreur, EnumTypeVariables.EmailMessengerMailErreur, true, _administratorWCF.EmailErreurParDefaut, _undoRedoManager);
 
             // Régle - Email valide
             _regleServeurSMTPValide = new RegleSMTPValide(_administratorWCF.ServeurSMTP, () => true);
@@ -461,7 +463,7 @@ namespace MyAdministrator.RUI.VueModele
         {
             // nameof yields only the member name "InfosModele", which is raised on this view
             // model.
-            OnPropertyChanged(nameof(Frequences.InfosModele));
+            OnPropertyChanged("InfosModele");
         }
 
         /// <summary>
@@ -764,6 +766,11 @@ namespace MyAdministrator.RUI.VueModele
                 OnPropertyChanged(NomProprieteIsVisible);
             }
         }
+
+        /// <summary>
+        /// Shows the programmation only when its extension's licence is active.
+        /// </summary>
+        internal void ActualiserIsVisible(IEnumerable<ExtensionDTO> extensions) => IsVisible = MyKernel.BI.BI.Helper.LicenceCommercialeHelper.HasExtensionValide(ObjetBinded, extensions).IsOperationReussie;
         #endregion
 
         #region Extension
@@ -1146,7 +1153,7 @@ namespace MyAdministrator.RUI.VueModele
                 // text.
                 if (r.IsOperationReussie)
                 {
-                    HistoriqueLancements.AddRange(r.Retour.Select(log => new LogHistoriqueLancementVM(log, _undoRedoManager)));
+                    HistoriqueLancements.AddRange(r.Retour.Select(log => new LogHistoriqueLancementVM(log, _selecteurHistorique, EnumTypeLog.Tout, ObjetBinded.Identifiant, (PersistanceMySystemClientProgramation)persistance, true, _administratorWCF.IsCSVBOM, _selecteurDetailJournal)));
                 }
 
                 // Status mirrors the result of the first entry, taken as the most recent launch.
@@ -1317,7 +1324,7 @@ namespace MyAdministrator.RUI.VueModele
                     string suffixe = " - " + Traduction.rs_Succes + "!";
                     // Default when the history is empty or the last result maps to no case: the
                     // run is reported as successful with the generic success suffix.
-                    EtatProgression = EnumEtatProgression.Reussi;
+                    EtatProgression = EnumEtatProgression.Termine;
                     if (HistoriqueLancements.Any())
                     {
                         LogHistoriqueLancementVM lastLog=HistoriqueLancements.First();
@@ -1326,16 +1333,16 @@ namespace MyAdministrator.RUI.VueModele
                         // drives the final state shown and sent with ProgressionEvent.
                         switch (lastLog.ResultBrut)
                         {
-                            case EnumResultatLog.Reussi:
-                                EtatProgression = EnumEtatProgression.Reussi;
+                            case EnumResultatLog.OK:
+                                EtatProgression = EnumEtatProgression.Termine;
                                 break;
 
-                            case EnumResultatLog.Avertissement:
-                                EtatProgression = EnumEtatProgression.Avertissement;
+                            case EnumResultatLog.Problem:
+                                EtatProgression = EnumEtatProgression.TermineAvecProbleme;
                                 break;
 
-                            case EnumResultatLog.Erreur:
-                                EtatProgression = EnumEtatProgression.Erreur;
+                            case EnumResultatLog.Error:
+                                EtatProgression = EnumEtatProgression.TermineAvecErreur;
                                 break;
                         }
                         suffixe = " - " + lastLog.LibelleResult + "!";
@@ -1390,7 +1397,7 @@ namespace MyAdministrator.RUI.VueModele
         /// [CallBackIpc_Log]
         /// Callback qui permet à l'ETL de mettre à jour le nombre de lignes
         /// </summary>
-        public void CallBack_MettreAJourNombreLigne(int idETL, string programId, string? idModele, MessageRessource? message,
+        public void CallBack_MettreAJourNombreLigne(int idETL, string programId, string? idModele, MessageRessource message,
             int nbAjouted, int nbModified, int nbSupprimed, int nbtErreur, int nbWarning, string idProgrammation, Jeton jeton)
         {
             // Kept outside the lock. Each call overwrites the previous counts, and
@@ -1496,7 +1503,7 @@ namespace MyAdministrator.RUI.VueModele
                     {
                         MAJProgressionApresEtl(programId);
 
-                        Modele? modele = _administratorWCF.GetByIdentifiant<Modele>(idModele, null);
+                        Modele? modele = _administratorWCF.GetByIdentifiant(idModele, (Modele)null);
 
                         // An identifier not found in the project ends the callback without logging
                         // the model line.
@@ -1531,7 +1538,7 @@ namespace MyAdministrator.RUI.VueModele
                     // On vérifie que c'est bien le projet qui est en cours d'édition
                     if (_administratorWCF.Nom.Equals(jeton.NomProjet, StringComparison.OrdinalIgnoreCase))
                     {
-                        Modele? modele = _administratorWCF.GetByIdentifiant<Modele>(idModele, null);
+                        Modele? modele = _administratorWCF.GetByIdentifiant(idModele, (Modele)null);
                         PersistanceMySystemClientLectureEcriture persistanceProjet = (PersistanceMySystemClientLectureEcriture)_gestionProgrammationVm.GetSourceProjet().PersistanceProjet.GetPersistance();
 
                         if (modele == null)
@@ -1648,7 +1655,7 @@ namespace MyAdministrator.RUI.VueModele
 
                         // Lets the project refresh its programmation logs on the UI thread once a
                         // mailing ends.
-                        Application.Current?.Dispatcher.Invoke(() => _gestionProgrammationVm.ProjetAdministratorDC.ActualiserModeleProjetEvent(EnumTypeLog.Programmation));
+                        Application.Current?.Dispatcher.Invoke(() => _gestionProgrammationVm.ProjetAdministratorDC.ActualiserModeleProjetEvent(EnumTypeLog.Tout));
                     }
                 }
             }
@@ -1771,7 +1778,7 @@ namespace MyAdministrator.RUI.VueModele
                         // Command progress is set here directly, using the same (index + 1) * 100
                         // / count rule as MAJProgressionApresEtl.
                         Progression = (Programmes.IndexOf(ligneCommande) + 1) * 100 / Programmes.Count;
-                        Application.Current?.Dispatcher.Invoke(() => _gestionProgrammationVm.ProjetAdministratorDC.ActualiserModeleProjetEvent(EnumTypeLog.Programmation));
+                        Application.Current?.Dispatcher.Invoke(() => _gestionProgrammationVm.ProjetAdministratorDC.ActualiserModeleProjetEvent(EnumTypeLog.Tout));
                     }
                 }
             }
