@@ -1,3 +1,4 @@
+using GalroVik.FW.Classe;
 using MyAdministrator.RUI.VueModele;
 using MyKernel.BI.Persistance.Classe;
 using MyKernel.RUI.UndoRedo;
@@ -29,7 +30,12 @@ internal sealed class RenommerProgrammationUndo : UndoRedoBase
 
     private void Renommer(string ancienNom, string nouveauNom)
     {
-        _persistance.RenommerProgrammation(ancienNom, nouveauNom, _programmationVm.ObjetBinded.Identifiant);
+        var retour = _persistance.RenommerProgrammation(ancienNom, nouveauNom, _programmationVm.ObjetBinded.Identifiant);
+        if (!retour.IsOperationReussie)
+        {
+            Prompt.ShowRetourAvecErreur(retour);
+            return;
+        }
         _programmationVm.Nom = nouveauNom;
         _programmationVm.IsInEdition = false;
         _gestionProgrammationVm.NotifyNombreProgrammationsChanged();

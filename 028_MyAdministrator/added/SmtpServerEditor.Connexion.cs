@@ -25,11 +25,11 @@ abstract partial class SmtpServerEditor
 	private void CanTestConnection(object? sender, PropertyChangedEventArgs e) => _testerConnexionCommand?.RaiseCanExecuteChanged();
 
 	/// <summary>
-	/// Reads the authentication type from the parameters being edited.
+	/// Reads the authentication type from the parameters being edited; parameters of no listed type count as none.
 	/// </summary>
 	private void CheckConfiguration()
 	{
-		_serveurSmtpTypeAuthentification = _dicoServeurSmtp.First(p => p.Value.GetType() == AuthentificationParametres.GetType()).Key;
+		_serveurSmtpTypeAuthentification = _dicoServeurSmtp.FirstOrDefault(p => p.Value.GetType() == AuthentificationParametres.GetType()).Key;
 	}
 
 	/// <summary>
