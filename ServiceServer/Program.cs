@@ -95,6 +95,7 @@ app.MapGrpcService<MyServer.RPC.ServiceExtension.ServiceExtensionManagerACyviVan
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurSQLServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurTextServeur>();
 app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurExcelServeur>();
+app.MapGrpcService<MyServer.RPC.Requeteurs.ServiceRequeteurWebServiceServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceCreationTableau.ServiceCreationTableauServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceSerialisation.ServiceSerialisationServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceAuthentificationServeur>();

@@ -40,4 +40,21 @@ public static class ConverterRequeteurWebServiceHelper
                 throw new MyCore.FW.Classe.InterneException($"{nameof(proto.RetourCase)}:{proto.RetourCase}");
         }
     }
+
+    /// <summary>
+    /// Le côté serveur des deux réponses (ServiceRequeteurWebServiceServeur), dans la forme que ToRetour lit.
+    /// </summary>
+    public static GetTokensOAuth2Response ToProto(this RetourAvecErreur<TokenOAuth> retour)
+    {
+        if (!retour.IsOperationReussie)
+            return new GetTokensOAuth2Response { Erreur = ((RetourAvecErreur)retour).ToProto() };
+        var groupe = new GroupePersistantDico(string.Empty);
+        retour.Retour.Enregistrer(groupe, EnumEnregistrerArgs.Service);
+        return new GetTokensOAuth2Response { Token = groupe.ToGroupePersistantBinaire().ToProto() };
+    }
+
+    public static GetTexteRetourResponse ToProto(this RetourAvecErreur<Tuple<string, bool>> retour)
+        => retour.IsOperationReussie
+            ? new GetTexteRetourResponse { Valeur = new TupleStringBoolProto { Item1 = retour.Retour.Item1 ?? string.Empty, Item2 = retour.Retour.Item2 } }
+            : new GetTexteRetourResponse { Erreur = ((RetourAvecErreur)retour).ToProto() };
 }

@@ -140,10 +140,8 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
                                                                                        TableauSessionManager.IsOperationsEnCours(),
                                                                                        ControleurRequeteurSQL.GetOperationsEnCours(),
                                                                                        ControleurRequeteurTexte.GetOperationsEnCours(),
-#if HORS_BUILD
                                                                                        ControleurRequeteurExcel.GetOperationsEnCours(),
                                                                                        SessionServiceCache.GetOperationsEnCours()
-#endif
                                             }.
                                                                     Where(x => x.IsOperationEnCours).ToReadOnlyList();
 
@@ -190,10 +188,8 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
             result.Add(TableauSessionManager.ArreterOperations());
             result.Add(ControleurRequeteurSQL.ArreterOperations());
             result.Add(ControleurRequeteurTexte.ArreterOperations());
-#if HORS_BUILD
             result.Add(ControleurRequeteurExcel.ArreterOperations());
             result.Add(SessionServiceCache.ArreterOperations());
-#endif
 
             return RetourAvecErreurHelper.ToRetourAvecErreur(result);
         }

@@ -4,7 +4,7 @@ using GalroVik.FW.Classe;
 /// <summary>
 /// Holds one web-service query engine per session key, shared across calls.
 /// </summary>
-internal static class SessionServiceCache
+internal static partial class SessionServiceCache
 {
     #region
     /// <summary>

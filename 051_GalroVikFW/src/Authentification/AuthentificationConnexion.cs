@@ -14,7 +14,9 @@ namespace GalroVik.FW.Authentification
         LoginMdp,
         OAuth20,
         BasicAuth,
-        ClientCredentials
+        ClientCredentials,
+        ServiceAccountOIDCFichier,
+        OAuth2 = OAuth20
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.MyEnum;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 
@@ -20,6 +21,22 @@ namespace MyKernel.BI.BI.Classe
         /// </summary>
         public string UrlSuivanteProprieteNom { get; set; } = string.Empty;
 
+        /// <summary>
+        /// La pagination des appels : son type, le paramètre qui porte le décalage (nom, méthode, valeur de départ, pas)
+        /// et s'il est envoyé dès le premier appel.
+        /// </summary>
+        public EnumTypePagination TypePagination { get; set; }
+
+        public string PaginationNomOffset { get; set; } = string.Empty;
+
+        public EnumMethodeWebService MethodePagination { get; set; }
+
+        public int? ValeurInitialeWebService { get; set; }
+
+        public int PaginationValeurOffset { get; set; }
+
+        public bool PaginationIsUtiliserOffsetPremierAppel { get; set; }
+
         internal override RetourAvecErreur ValiderCheminFichier(bool isUriRelatifVerif) => RetourAvecErreur.OperationReussie;
 
         internal override bool EstEquivalent(AccesFichierBase objet) => objet is AccesWebServiceModele autre && autre.SuffixeURLDonnees.Equals(SuffixeURLDonnees);
@@ -34,6 +51,12 @@ namespace MyKernel.BI.BI.Classe
             SuffixeURLDonnees = new MyURL();
             retour.AddRange(groupe.ChargerIEnregistrable(isChargerDepuisGray, args, SuffixeURLDonnees, CleSuffixeURLDonnees));
             UrlSuivanteProprieteNom = groupe.GetProprieteAndRemove(nameof(UrlSuivanteProprieteNom), null, string.Empty);
+            TypePagination = groupe.GetProprieteAndRemove(nameof(TypePagination), null, EnumTypePagination.Aucun);
+            PaginationNomOffset = groupe.GetProprieteAndRemove(nameof(PaginationNomOffset), null, string.Empty);
+            MethodePagination = groupe.GetProprieteAndRemove(nameof(MethodePagination), null, EnumMethodeWebService.GET);
+            ValeurInitialeWebService = groupe.GetProprieteAndRemove(nameof(ValeurInitialeWebService), null, 0);
+            PaginationValeurOffset = groupe.GetProprieteAndRemove(nameof(PaginationValeurOffset), null, 0);
+            PaginationIsUtiliserOffsetPremierAppel = groupe.GetProprieteAndRemove(nameof(PaginationIsUtiliserOffsetPremierAppel), null, false);
             return retour;
         }
 
@@ -42,6 +65,12 @@ namespace MyKernel.BI.BI.Classe
             base.Enregistrer(groupe, args);
             groupe.AjouterIEnregistrable(args, SuffixeURLDonnees, false, CleSuffixeURLDonnees);
             groupe.AjouterValeur(UrlSuivanteProprieteNom, nameof(UrlSuivanteProprieteNom));
+            groupe.AjouterValeur(TypePagination, nameof(TypePagination));
+            groupe.AjouterValeur(PaginationNomOffset, nameof(PaginationNomOffset));
+            groupe.AjouterValeur(MethodePagination, nameof(MethodePagination));
+            groupe.AjouterValeur(ValeurInitialeWebService ?? 0, nameof(ValeurInitialeWebService));
+            groupe.AjouterValeur(PaginationValeurOffset, nameof(PaginationValeurOffset));
+            groupe.AjouterValeur(PaginationIsUtiliserOffsetPremierAppel, nameof(PaginationIsUtiliserOffsetPremierAppel));
         }
 
         public override void Copy(ICopyable elementACopier, CopyArgs copyArgs)
@@ -53,6 +82,12 @@ namespace MyKernel.BI.BI.Classe
             }
             SuffixeURLDonnees.Copy(acces.SuffixeURLDonnees, copyArgs);
             UrlSuivanteProprieteNom = acces.UrlSuivanteProprieteNom;
+            TypePagination = acces.TypePagination;
+            PaginationNomOffset = acces.PaginationNomOffset;
+            MethodePagination = acces.MethodePagination;
+            ValeurInitialeWebService = acces.ValeurInitialeWebService;
+            PaginationValeurOffset = acces.PaginationValeurOffset;
+            PaginationIsUtiliserOffsetPremierAppel = acces.PaginationIsUtiliserOffsetPremierAppel;
         }
     }
 }

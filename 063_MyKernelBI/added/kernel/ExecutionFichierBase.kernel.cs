@@ -27,3 +27,28 @@ public abstract partial class ExecutionFichierBase
     /// </summary>
     internal List<RetourAvecErreur<List<string>>> GetLignesBrutWithPosition(int nbLigneMax) => new() { TraitementTexte.ReadLinesFromStreams(GetStream(), nbLigneMax) };
 }
+
+public abstract partial class ExecutionFichierBase
+{
+    /// <summary>
+    /// Le jeton OAuth 2 de la connexion web service (RequeteurWebService.GetTokensOAuth2).
+    /// </summary>
+    internal RetourAvecErreur<MyKernel.BI.BI.Classe.TokenOAuth> GetTokensOAuth2() => ((RecuperationWebService)_RecuperationFichier).GetTokensOAuth2();
+
+    /// <summary>
+    /// Le texte brut de la première réponse de la source (RequeteurWebService.GetTexteRetour).
+    /// </summary>
+    internal RetourAvecErreur<string> GetTexteRetour()
+    {
+        foreach (RetourAvecErreurDisposable<GalroVik.FW.Struct.MyDisposable<Stream>> page in _RecuperationFichier.GetStream(false))
+        {
+            using (page)
+            {
+                if (!page.IsOperationReussie)
+                    return new RetourAvecErreur<string>(page);
+                return new RetourAvecErreur<string>(new StreamReader(page.Retour.Element).ReadToEnd());
+            }
+        }
+        return new RetourAvecErreur<string>(string.Empty);
+    }
+}

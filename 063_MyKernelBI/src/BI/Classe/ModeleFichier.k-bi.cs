@@ -6,7 +6,8 @@ namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
     /// Champs et clés de persistance du modèle fichier que le premier commit utilise sans les déclarer. Les clés
-    /// reprennent le nom de leur constante (README).
+    /// reprennent le nom de leur constante (README), sauf celles de la configuration : celles que
+    /// ConfigurationFichier.Enregistrer écrit.
     /// </summary>
     public partial class ModeleFichier
     {
@@ -17,8 +18,8 @@ namespace MyKernel.BI.BI.Classe
         private string _cheminDossierCourantServeur;
 
         private const string cle_Configuration = "Configuration";
-        private const string cle_ConfigurationAcces = "Acces";
-        private const string cle_ConfigurationStructure = "Structure";
+        private const string cle_ConfigurationAcces = "AccesFichier";
+        private const string cle_ConfigurationStructure = "StructureFichier";
         private const string cle_Dossier = "Dossier";
         private const string cle_DossierRacine = "DossierRacine";
 

@@ -8,6 +8,9 @@ namespace MyKernel.BI.BI.MyEnum
         Aucun = 0,
         NumeroDePage = 1,
         NombreElements = 2,
-        UrlSuivante = 3
+        UrlSuivante = 3,
+        AucunType = Aucun,
+        Paires = NumeroDePage,
+        Offset = NombreElements
     }
 }
