@@ -40,3 +40,32 @@ internal static partial class SessionRegistry3
     internal static void EnregistrerServeursFTP(GroupePersistantList serveurs, CleSession cleSession) =>
         NotifierDepuis(cleSession, jeton => new CallBackResponsePersistanceMySystem { EnregistrerServeursFTP = new CallBack_GroupeJetonProto { Groupe = serveurs.ToGroupePersistantBinaire().ToProto(), Jeton = jeton.ToProto() } });
 }
+
+internal static partial class SessionRegistry3
+{
+    /// <summary>
+    /// A mapping table that a session saved, announced to the project's other sessions.
+    /// </summary>
+    internal static void EnregistrerTableAutresUsers(string nomTable, GroupePersistantBinaire groupe, Jeton jeton) =>
+        Notifier(jeton, new CallBackResponsePersistanceMySystem { EnregistrerTableCorrespondance = new CallBack_TableCorrespondanceProto { TableNom = nomTable ?? string.Empty, Groupe = groupe.ToProto() } });
+}
+
+/// <summary>
+/// The names under which the server announces a saved item to its served project (ProjetServeur.OnEnregistrerItem).
+/// </summary>
+internal static class CacheClient
+{
+    internal static class NomVariable
+    {
+        internal const string TableCorrespondance = nameof(TableCorrespondance);
+    }
+}
+
+internal static partial class SessionRegistry3
+{
+    /// <summary>
+    /// The OAuth tokens that a session saved, announced to the project's other sessions (they reload them).
+    /// </summary>
+    internal static void EnregistrerTokensOAuth(CleSession cleSession) =>
+        NotifierDepuis(cleSession, new CallBackResponsePersistanceMySystem { EnregistrerTokensOAuth = new Empty() });
+}

@@ -55,6 +55,11 @@ internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBa
     public Jeton GetCleSession() => _Jeton;
 
     /// <summary>
+    /// The session's token, read for the name of its project.
+    /// </summary>
+    public Jeton GetInfosProjet() => _Jeton;
+
+    /// <summary>
     /// The session's persistence, which reads the impacts that the project's logs and workbooks record.
     /// </summary>
     public ServicePersistanceMySystemFichierBase GetEngine() => GetPersistanceMySystemOuLevee();

@@ -193,6 +193,63 @@ public class PersistanceMySystemDashboardsTests
     }
 
     [Fact]
+    public async Task Une_table_de_correspondance_enregistree_s_annonce_aux_autres_sessions_et_entre_dans_le_projet_servi()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cleAlice = Ouvrir(factory, "ProjetTablesEnregistrees", "alice");
+        string cleBob = Ouvrir(factory, "ProjetTablesEnregistrees", "bob");
+        using var fluxBob = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cleBob)).Abonner(new Empty());
+        await Task.Delay(300);
+        try
+        {
+            var table = new GroupePersistantDico(nameof(TableCorrespondance)).ToGroupePersistantBinaire();
+            var retour = Client(factory, cleAlice).EnregistrerTableCorrespondance(true, "Pays", table, EnumTypeStockageFichier.XML, new Jeton("ProjetTablesEnregistrees", "alice", EnumProduit.Data));
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
+            Assert.Equal("Pays", fluxBob.ResponseStream.Current.EnregistrerTableCorrespondance.TableNom);
+            Assert.Contains(ProjectServerCache.GetProjet("ProjetTablesEnregistrees").Retour.TablesCorrespondance, t => t.Nom == "Pays");
+
+            // A token whose project is served by no configuration is refused before anything is saved.
+            Assert.False(Client(factory, cleAlice).EnregistrerTableCorrespondance(false, "Pays", table, EnumTypeStockageFichier.XML, new Jeton("ProjetAbsent", "alice", EnumProduit.Data)).IsOperationReussie);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public async Task Les_jetons_OAuth_envoyes_entrent_dans_le_registre_du_projet_et_s_annoncent_aux_autres_sessions()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cleAlice = Ouvrir(factory, "ProjetJetons", "alice");
+        string cleBob = Ouvrir(factory, "ProjetJetons", "bob");
+        using var fluxBob = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cleBob)).Abonner(new Empty());
+        await Task.Delay(300);
+        try
+        {
+            var jeton = new TokenOAuth { Token = "acces", RefreshToken = "rafraichissement" };
+            var groupeJeton = new GroupePersistantDico(nameof(TokenOAuth));
+            jeton.Enregistrer(groupeJeton, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Charger);
+            var proprietes = new GroupePersistantDico("Proprietes");
+            proprietes.AjouterGroupeList("TokenOAuth").Add(groupeJeton);
+
+            // The folder persistence's token file is named by a hidden string (README), so the save itself answers an error;
+            // the tokens still enter the project's registry and the other sessions are told to reload them.
+            Client(factory, cleAlice).EnregistrerTokensOAuth(proprietes.ToGroupePersistantBinaire());
+
+            Assert.IsType<TokenOAuth>(ControleurTokenOAuth.GetToken(jeton.Identifiant));
+            Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
+            Assert.Equal(CallBackResponsePersistanceMySystem.RetourOneofCase.EnregistrerTokensOAuth, fluxBob.ResponseStream.Current.RetourCase);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
     public void Un_dossier_de_tableaux_de_bord_enregistre_par_le_client_entre_dans_le_projet_servi_puis_en_sort_a_sa_suppression()
     {
         using var factory = ServeurDeTest.Creer();

@@ -25,7 +25,6 @@ namespace MyServer.RPC
     /// </summary>
     public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerTableCorrespondance(EnregistrerTableCorrespondanceRequest request, ServerCallContext context)
         {
             try
@@ -65,7 +64,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         public override Task<RetourAvecErreurProto> SupprimerTableCorrespondance(SupprimerTableCorrespondanceRequest request, ServerCallContext context)
         {
@@ -270,7 +268,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerTokensOAuth(EnregistrerTokensOAuthRequest request, ServerCallContext context)
         {
             try
@@ -318,7 +315,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         public override Task<RetourStringProto> ChargerProprietesCenter(Empty empty, ServerCallContext context)
         {
