@@ -132,6 +132,31 @@ public class PersistanceMySystemDashboardsTests
     }
 
     [Fact]
+    public async Task Les_tableaux_de_bord_modifies_sont_ceux_dont_la_version_servie_differe_de_celle_du_client()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cle = Ouvrir(factory, "ProjetVersions", "alice");
+        var palettes = new PalettesManager();
+        var dashboard = new Dashboard("Synthèse", null, null, palettes, new ThemeProjet(palettes));
+        ProjectServerCache.GetProjet("ProjetVersions").Retour.OnEnregistrerDashboard(dashboard);
+        var ancienneVersion = new IdVersion();
+        try
+        {
+            var client = Client(factory, cle);
+            var aJour = await client.GetDashboardsModifiedAsync([(dashboard.Identifiant, dashboard.IdVersion)]);
+            Assert.True(aJour.IsOperationReussie, aJour.MessageErreur);
+            Assert.Empty(aJour.Retour);
+
+            var modifies = await client.GetDashboardsModifiedAsync([(dashboard.Identifiant, ancienneVersion), ("supprime", ancienneVersion)]);
+            Assert.Equal(new[] { dashboard.Identifiant, "supprime" }, modifies.Retour);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
     public void Le_tableau_de_bord_qui_utilise_un_champ_figure_dans_l_impact_de_ce_champ_lu_par_la_session()
     {
         using var factory = ServeurDeTest.Creer();

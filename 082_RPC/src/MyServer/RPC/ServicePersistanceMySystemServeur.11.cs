@@ -76,7 +76,6 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         /// <summary>
         /// Returns the identifiers of the session project's dashboards that changed since the
         /// versions the client sent, keyed by identifier.
@@ -87,15 +86,15 @@ namespace MyServer.RPC
             {
                 var session = ctx(MyGrpcHelper.GetCleSession(context));
 
-                // Each client version is converted to its binary form under the same key. The keys
-                // come from a protobuf map, so they cannot repeat.
-                var eae = await ProjectServerCache.GetDashboardsModified(session.Projet.NomProjet, request.ListIdVersion.ToDictionary(p => p.Key, p => p.Value.ToBinaire()));
+                // Each dashboard the client sent is keyed by its identifier with its version, as 065's client
+                // sends them (Dashboards).
+                var eae = await ProjectServerCache.GetDashboardsModified(session.Projet.NomProjet, request.Dashboards.ToDictionary(p => p.Identifiant, p => p.Version));
 
                 if (eae.TryGetRetour(out var res))
                 {
                     // On success, Erreur is still filled with OperationReussie, so the client
-                    // always finds a status.
-                    return new GetDashboardsModifiedResponse { Identifiants = { res}, Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(RetourAvecErreur.OperationReussie) };
+                    // always finds a status. The identifiers go where 065's client reads them (Retour).
+                    return new GetDashboardsModifiedResponse { Retour = { res}, Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(RetourAvecErreur.OperationReussie) };
                 }
                 else
                 {
@@ -105,10 +104,9 @@ namespace MyServer.RPC
             catch (Exception e)
             {
                 GalroVik.FW.Helper.Journal.EcrireException(e);
-                // On an exception, Identifiants stays empty and Erreur carries the exception.
+                // On an exception, Retour stays empty and Erreur carries the exception.
                 return new GetDashboardsModifiedResponse() { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(new RetourAvecErreur<IEnumerable<(string, GroupePersistantBinaire)>>(e, true)) };
             }
         }
-#endif
     }
 }
