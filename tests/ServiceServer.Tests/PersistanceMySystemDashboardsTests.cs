@@ -132,6 +132,31 @@ public class PersistanceMySystemDashboardsTests
     }
 
     [Fact]
+    public async Task Les_donnees_ETL_d_un_modele_enregistrees_s_annoncent_aux_autres_sessions_comme_une_fin_d_ETL()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cleAlice = Ouvrir(factory, "ProjetInfosETL", "alice");
+        string cleBob = Ouvrir(factory, "ProjetInfosETL", "bob");
+        using var fluxBob = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cleBob)).Abonner(new Empty());
+        await Task.Delay(300);
+        var modele = new ModeleFichier("Commandes", null, new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Fichier), EnumTypeModele.Texte, false);
+        try
+        {
+            var item = new ItemPersistantBinaire(modele.Identifiant, modele.Nom, string.Empty, null, modele.CreerGroupePourETL().ToGroupePersistantBinaire());
+            var retour = Client(factory, cleAlice).EnregistrerInfoETLModele(item, EnumTypeStockageFichier.XML, new Jeton("ProjetInfosETL", "alice", EnumProduit.Data));
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
+            Assert.Equal(modele.Identifiant, fluxBob.ResponseStream.Current.EnregistrerItem.IdItem);
+            Assert.Equal(EnumContexteEnregistrementProto.EnregistrementFinEtl, fluxBob.ResponseStream.Current.EnregistrerItem.ContexteEnregistrement);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
     public async Task Les_tableaux_de_bord_modifies_sont_ceux_dont_la_version_servie_differe_de_celle_du_client()
     {
         using var factory = ServeurDeTest.Creer();

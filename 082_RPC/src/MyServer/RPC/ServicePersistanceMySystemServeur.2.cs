@@ -115,7 +115,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerInfoETLModele(EnregistrerInfoETLModeleRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -126,7 +125,8 @@ namespace MyServer.RPC
                 EnumTypeStockageFichier typeStockageFichier = ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem);
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerInfoETLModele(item, typeStockageFichier, jeton);
 
-                SessionRegistry3.EnregistrerPermission(item.IdentifiantItem, item.NomItem, GroupePersistantBinaire.Empty, jeton, item, EnumContexteEnregistrement.EnregistrerInfoETLModele);
+                // Announced as the end of an ETL run, the one context of a model's ETL data that the clients read.
+                SessionRegistry3.EnregistrerPermission(item.IdentifiantItem, item.NomItem, GroupePersistantBinaire.Empty, jeton, item, EnumContexteEnregistrement.EnregistrementFinETL);
 
                 return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
             }
@@ -137,7 +137,6 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
 #if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerUtilisateurs(EnregistrerUtilisateursRequest request, Grpc.Core.ServerCallContext context)
