@@ -29,7 +29,7 @@ namespace ServiceServer.Tests;
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemDashboardsTests
 {
-    private static string Ouvrir(WebApplicationFactory<Program> factory, string projet, string login)
+    internal static string Ouvrir(WebApplicationFactory<Program> factory, string projet, string login)
     {
         _ = factory.Server;
         if (!ServiceProjetsServeur.Singleton.Configurations.Any(x => x.NomProjet == projet))
@@ -48,7 +48,7 @@ public class PersistanceMySystemDashboardsTests
         return cle;
     }
 
-    private static ServicePersistanceMySystemGRPC Client(WebApplicationFactory<Program> factory, string cle)
+    internal static ServicePersistanceMySystemGRPC Client(WebApplicationFactory<Program> factory, string cle)
     {
         FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory, cle));
         return new ServicePersistanceMySystemGRPC(new ConfigurationServeur("localhost"), new ServicePersistanceCallBackBouchon(false));

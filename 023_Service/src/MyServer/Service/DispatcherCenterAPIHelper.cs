@@ -3,6 +3,7 @@ using GalroVik.FW.Helper;
 using MyMessenger.BI.Classe;
 using MyTranslation.FW;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace MyServer.Service
@@ -17,6 +18,24 @@ namespace MyServer.Service
         public static async Task<RetourAvecErreur> ViderCacheProjetAsync(string projectName)
         {
             return await ServerConnectionChecker.ActualiserDonneesAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI, ServiceProjetsServeur.Singleton.AdresseServeurAuthentification, projectName);
+        }
+
+        /// <summary>
+        /// Empties the Center's cache of every project this server serves; nothing to do while no Center API is set.
+        /// </summary>
+        public static async Task<RetourAvecErreur> ViderTousCachesClientsPourTousProjetsAsync()
+        {
+            if (!IsBaseAddressRenseigned())
+                return RetourAvecErreur.OperationReussie;
+
+            foreach (string nomProjet in ServiceProjetsServeur.Singleton.Configurations.Select(c => c.NomProjet).ToList())
+            {
+                RetourAvecErreur retour = await ViderCacheProjetAsync(nomProjet);
+                if (!retour.IsOperationReussie)
+                    return retour;
+            }
+
+            return RetourAvecErreur.OperationReussie;
         }
 
         public static async Task<RetourAvecErreur> MettreAJourCacheDashboardAsync(string projectName, string dashboardId)

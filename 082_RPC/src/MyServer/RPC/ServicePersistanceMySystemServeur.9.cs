@@ -163,7 +163,6 @@ namespace MyServer.RPC
         }
 
 
-#if HORS_BUILD
         public override async Task<RetourAvecErreurProto> ViderCacheProjet(Empty empty, ServerCallContext context)
         {
             RetourAvecErreur retour =await Task.Run(() => ProjectServerCache.ViderCacheProjets());
@@ -171,7 +170,6 @@ namespace MyServer.RPC
             return retour.ToProto();
             
         }
-#endif
 
         public override Task<RetourAvecErreurProto> EnregistrerAuditChamp(EnregistrerAuditChampRequest request, ServerCallContext context)
         {
