@@ -157,6 +157,28 @@ public class PersistanceMySystemDashboardsTests
     }
 
     [Fact]
+    public void Le_tableau_de_bord_servi_prend_l_identifiant_que_le_client_lui_donne()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cle = Ouvrir(factory, "ProjetIdentifiants", "alice");
+        var palettes = new PalettesManager();
+        var dashboard = new Dashboard("Synthèse", null, null, palettes, new ThemeProjet(palettes));
+        string ancien = dashboard.Identifiant;
+        ProjectServerCache.GetProjet("ProjetIdentifiants").Retour.OnEnregistrerDashboard(dashboard);
+        try
+        {
+            var retour = Client(factory, cle).MettreAJourIdDashboard(ancien, "nouvel-identifiant", "Synthèse", new Jeton("ProjetIdentifiants", "alice", EnumProduit.Data));
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+            Assert.Equal("nouvel-identifiant", dashboard.Identifiant);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
     public async Task Les_tableaux_de_bord_modifies_sont_ceux_dont_la_version_servie_differe_de_celle_du_client()
     {
         using var factory = ServeurDeTest.Creer();

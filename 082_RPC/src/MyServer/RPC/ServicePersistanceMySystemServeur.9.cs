@@ -131,7 +131,6 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> MettreAJourIdDashboard(MettreAJourIdDashboardRequest request, ServerCallContext context)
         {
             try
@@ -146,7 +145,6 @@ namespace MyServer.RPC
             }
 
         }
-#endif
 
         public override Task<RetourAvecErreurProto> BackUpGestionUtilisateurs(Empty empty, ServerCallContext context)
         {
