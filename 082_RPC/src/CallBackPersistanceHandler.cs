@@ -60,6 +60,11 @@ internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBa
     public Jeton GetInfosProjet() => _Jeton;
 
     /// <summary>
+    /// The configuration of the session's project, read for its name.
+    /// </summary>
+    public ConfigurationMySystemLocal GetPersistanceExterneService() => _ConfigurationLocal;
+
+    /// <summary>
     /// The session's persistence, which reads the impacts that the project's logs and workbooks record.
     /// </summary>
     public ServicePersistanceMySystemFichierBase GetEngine() => GetPersistanceMySystemOuLevee();

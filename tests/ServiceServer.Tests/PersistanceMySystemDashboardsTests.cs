@@ -322,6 +322,35 @@ public class PersistanceMySystemDashboardsTests
     }
 
     [Fact]
+    public void Un_dossier_de_tableaux_de_bord_deplace_par_le_client_change_de_parent_dans_le_projet_servi()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cle = Ouvrir(factory, "ProjetDeplacements", "alice");
+        var jeton = new Jeton("ProjetDeplacements", "alice", EnumProduit.Data);
+        try
+        {
+            var client = Client(factory, cle);
+            var dossiers = new[] { new DashboardGroupe("Ventes", null), new DashboardGroupe("Archives", null) };
+            foreach (var dossier in dossiers)
+            {
+                var groupe = new GroupePersistantDico("DashboardGroupe");
+                dossier.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+                Assert.True(client.EnregistrerDashboardDossier(new ItemPersistantBinaire(dossier.Identifiant, dossier.Nom, string.Empty, null, groupe.ToGroupePersistantBinaire())).IsOperationReussie);
+            }
+
+            var deplace = client.DeplacerDossierDashboard("Ventes", "Archives", dossiers[0].Identifiant, dossiers[1].Identifiant, jeton);
+
+            Assert.True(deplace.IsOperationReussie, deplace.MessageErreur + deplace.DetailErreur);
+            var ventes = ProjectServerCache.GetProjet("ProjetDeplacements").Retour.GetByIdentifiantOuNomComplet(dossiers[0].Identifiant);
+            Assert.Equal(dossiers[1].Identifiant, ventes?.Parent?.Identifiant);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
     public void Un_dossier_de_tableaux_de_bord_enregistre_par_le_client_entre_dans_le_projet_servi_puis_en_sort_a_sa_suppression()
     {
         using var factory = ServeurDeTest.Creer();

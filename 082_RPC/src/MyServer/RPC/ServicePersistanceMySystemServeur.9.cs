@@ -64,7 +64,6 @@ namespace MyServer.RPC
 {
     public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeplacerDashboard(DeplacerDashboardRequest request, ServerCallContext context)
         {
 
@@ -97,9 +96,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex,true).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeplacerDossierDashboard(DeplacerDossierDashboardRequest request, ServerCallContext context)
         {
             try
@@ -129,7 +126,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, true).ToProto());
             }
         }
-#endif
 
         public override Task<RetourAvecErreurProto> MettreAJourIdDashboard(MettreAJourIdDashboardRequest request, ServerCallContext context)
         {
