@@ -29,7 +29,7 @@ namespace ServiceServer.Tests;
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemDashboardsTests
 {
-    private static string Ouvrir(WebApplicationFactory<Program> factory, string projet, string login)
+    internal static string Ouvrir(WebApplicationFactory<Program> factory, string projet, string login)
     {
         _ = factory.Server;
         if (!ServiceProjetsServeur.Singleton.Configurations.Any(x => x.NomProjet == projet))
@@ -48,7 +48,7 @@ public class PersistanceMySystemDashboardsTests
         return cle;
     }
 
-    private static ServicePersistanceMySystemGRPC Client(WebApplicationFactory<Program> factory, string cle)
+    internal static ServicePersistanceMySystemGRPC Client(WebApplicationFactory<Program> factory, string cle)
     {
         FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory, cle));
         return new ServicePersistanceMySystemGRPC(new ConfigurationServeur("localhost"), new ServicePersistanceCallBackBouchon(false));
@@ -132,6 +132,78 @@ public class PersistanceMySystemDashboardsTests
     }
 
     [Fact]
+    public async Task Les_donnees_ETL_d_un_modele_enregistrees_s_annoncent_aux_autres_sessions_comme_une_fin_d_ETL()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cleAlice = Ouvrir(factory, "ProjetInfosETL", "alice");
+        string cleBob = Ouvrir(factory, "ProjetInfosETL", "bob");
+        using var fluxBob = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cleBob)).Abonner(new Empty());
+        await Task.Delay(300);
+        var modele = new ModeleFichier("Commandes", null, new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Fichier), EnumTypeModele.Texte, false);
+        try
+        {
+            var item = new ItemPersistantBinaire(modele.Identifiant, modele.Nom, string.Empty, null, modele.CreerGroupePourETL().ToGroupePersistantBinaire());
+            var retour = Client(factory, cleAlice).EnregistrerInfoETLModele(item, EnumTypeStockageFichier.XML, new Jeton("ProjetInfosETL", "alice", EnumProduit.Data));
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
+            Assert.Equal(modele.Identifiant, fluxBob.ResponseStream.Current.EnregistrerItem.IdItem);
+            Assert.Equal(EnumContexteEnregistrementProto.EnregistrementFinEtl, fluxBob.ResponseStream.Current.EnregistrerItem.ContexteEnregistrement);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public void Le_tableau_de_bord_servi_prend_l_identifiant_que_le_client_lui_donne()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cle = Ouvrir(factory, "ProjetIdentifiants", "alice");
+        var palettes = new PalettesManager();
+        var dashboard = new Dashboard("Synthèse", null, null, palettes, new ThemeProjet(palettes));
+        string ancien = dashboard.Identifiant;
+        ProjectServerCache.GetProjet("ProjetIdentifiants").Retour.OnEnregistrerDashboard(dashboard);
+        try
+        {
+            var retour = Client(factory, cle).MettreAJourIdDashboard(ancien, "nouvel-identifiant", "Synthèse", new Jeton("ProjetIdentifiants", "alice", EnumProduit.Data));
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+            Assert.Equal("nouvel-identifiant", dashboard.Identifiant);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public async Task Les_tableaux_de_bord_modifies_sont_ceux_dont_la_version_servie_differe_de_celle_du_client()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cle = Ouvrir(factory, "ProjetVersions", "alice");
+        var palettes = new PalettesManager();
+        var dashboard = new Dashboard("Synthèse", null, null, palettes, new ThemeProjet(palettes));
+        ProjectServerCache.GetProjet("ProjetVersions").Retour.OnEnregistrerDashboard(dashboard);
+        var ancienneVersion = new IdVersion();
+        try
+        {
+            var client = Client(factory, cle);
+            var aJour = await client.GetDashboardsModifiedAsync([(dashboard.Identifiant, dashboard.IdVersion)]);
+            Assert.True(aJour.IsOperationReussie, aJour.MessageErreur);
+            Assert.Empty(aJour.Retour);
+
+            var modifies = await client.GetDashboardsModifiedAsync([(dashboard.Identifiant, ancienneVersion), ("supprime", ancienneVersion)]);
+            Assert.Equal(new[] { dashboard.Identifiant, "supprime" }, modifies.Retour);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
     public void Le_tableau_de_bord_qui_utilise_un_champ_figure_dans_l_impact_de_ce_champ_lu_par_la_session()
     {
         using var factory = ServeurDeTest.Creer();
@@ -188,6 +260,92 @@ public class PersistanceMySystemDashboardsTests
         finally
         {
             Client(factory, cleAlice).DeverrouillerTablesCorrespondances(alice);
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public async Task Une_table_de_correspondance_enregistree_s_annonce_aux_autres_sessions_et_entre_dans_le_projet_servi()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cleAlice = Ouvrir(factory, "ProjetTablesEnregistrees", "alice");
+        string cleBob = Ouvrir(factory, "ProjetTablesEnregistrees", "bob");
+        using var fluxBob = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cleBob)).Abonner(new Empty());
+        await Task.Delay(300);
+        try
+        {
+            var table = new GroupePersistantDico(nameof(TableCorrespondance)).ToGroupePersistantBinaire();
+            var retour = Client(factory, cleAlice).EnregistrerTableCorrespondance(true, "Pays", table, EnumTypeStockageFichier.XML, new Jeton("ProjetTablesEnregistrees", "alice", EnumProduit.Data));
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
+            Assert.Equal("Pays", fluxBob.ResponseStream.Current.EnregistrerTableCorrespondance.TableNom);
+            Assert.Contains(ProjectServerCache.GetProjet("ProjetTablesEnregistrees").Retour.TablesCorrespondance, t => t.Nom == "Pays");
+
+            // A token whose project is served by no configuration is refused before anything is saved.
+            Assert.False(Client(factory, cleAlice).EnregistrerTableCorrespondance(false, "Pays", table, EnumTypeStockageFichier.XML, new Jeton("ProjetAbsent", "alice", EnumProduit.Data)).IsOperationReussie);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public async Task Les_jetons_OAuth_envoyes_entrent_dans_le_registre_du_projet_et_s_annoncent_aux_autres_sessions()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cleAlice = Ouvrir(factory, "ProjetJetons", "alice");
+        string cleBob = Ouvrir(factory, "ProjetJetons", "bob");
+        using var fluxBob = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cleBob)).Abonner(new Empty());
+        await Task.Delay(300);
+        try
+        {
+            var jeton = new TokenOAuth { Token = "acces", RefreshToken = "rafraichissement" };
+            var groupeJeton = new GroupePersistantDico(nameof(TokenOAuth));
+            jeton.Enregistrer(groupeJeton, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Charger);
+            var proprietes = new GroupePersistantDico("Proprietes");
+            proprietes.AjouterGroupeList("TokenOAuth").Add(groupeJeton);
+
+            // The folder persistence's token file is named by a hidden string (README), so the save itself answers an error;
+            // the tokens still enter the project's registry and the other sessions are told to reload them.
+            Client(factory, cleAlice).EnregistrerTokensOAuth(proprietes.ToGroupePersistantBinaire());
+
+            Assert.IsType<TokenOAuth>(ControleurTokenOAuth.GetToken(jeton.Identifiant));
+            Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
+            Assert.Equal(CallBackResponsePersistanceMySystem.RetourOneofCase.EnregistrerTokensOAuth, fluxBob.ResponseStream.Current.RetourCase);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public void Un_dossier_de_tableaux_de_bord_deplace_par_le_client_change_de_parent_dans_le_projet_servi()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cle = Ouvrir(factory, "ProjetDeplacements", "alice");
+        var jeton = new Jeton("ProjetDeplacements", "alice", EnumProduit.Data);
+        try
+        {
+            var client = Client(factory, cle);
+            var dossiers = new[] { new DashboardGroupe("Ventes", null), new DashboardGroupe("Archives", null) };
+            foreach (var dossier in dossiers)
+            {
+                var groupe = new GroupePersistantDico("DashboardGroupe");
+                dossier.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+                Assert.True(client.EnregistrerDashboardDossier(new ItemPersistantBinaire(dossier.Identifiant, dossier.Nom, string.Empty, null, groupe.ToGroupePersistantBinaire())).IsOperationReussie);
+            }
+
+            var deplace = client.DeplacerDossierDashboard("Ventes", "Archives", dossiers[0].Identifiant, dossiers[1].Identifiant, jeton);
+
+            Assert.True(deplace.IsOperationReussie, deplace.MessageErreur + deplace.DetailErreur);
+            var ventes = ProjectServerCache.GetProjet("ProjetDeplacements").Retour.GetByIdentifiantOuNomComplet(dossiers[0].Identifiant);
+            Assert.Equal(dossiers[1].Identifiant, ventes?.Parent?.Identifiant);
+        }
+        finally
+        {
             FabriqueGrpcChannel.Initialiser(null);
         }
     }

@@ -64,7 +64,6 @@ namespace MyServer.RPC
 {
     public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeplacerDashboard(DeplacerDashboardRequest request, ServerCallContext context)
         {
 
@@ -97,9 +96,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex,true).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeplacerDossierDashboard(DeplacerDossierDashboardRequest request, ServerCallContext context)
         {
             try
@@ -129,9 +126,7 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, true).ToProto());
             }
         }
-#endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> MettreAJourIdDashboard(MettreAJourIdDashboardRequest request, ServerCallContext context)
         {
             try
@@ -146,7 +141,6 @@ namespace MyServer.RPC
             }
 
         }
-#endif
 
         public override Task<RetourAvecErreurProto> BackUpGestionUtilisateurs(Empty empty, ServerCallContext context)
         {
@@ -163,7 +157,6 @@ namespace MyServer.RPC
         }
 
 
-#if HORS_BUILD
         public override async Task<RetourAvecErreurProto> ViderCacheProjet(Empty empty, ServerCallContext context)
         {
             RetourAvecErreur retour =await Task.Run(() => ProjectServerCache.ViderCacheProjets());
@@ -171,7 +164,6 @@ namespace MyServer.RPC
             return retour.ToProto();
             
         }
-#endif
 
         public override Task<RetourAvecErreurProto> EnregistrerAuditChamp(EnregistrerAuditChampRequest request, ServerCallContext context)
         {
