@@ -173,6 +173,7 @@ internal static partial class GroupRecords
         IReadOnlyCollection<IMyIndex<ICalculExecution>> indicateurs = report.ChampIndicateurs
             .Where(x => champs.Contains(x)).Select(x => (IMyIndex<ICalculExecution>)new MyIndexItem<ICalculExecution>(new ChampFormuleExecutionBI<Champ>(x, x.FormuleTelbeZa, x.Agregation, x.Calcul), champs.IndexOf(x))).ToList();
         var cellules = new Dictionary<(MyGroupe, MyGroupe), Cellule>();
+        List<ChampReport> champsLigne = report.ChampLignes.Where(champs.Contains).ToList(), champsColonne = report.ChampColonnes.Where(champs.Contains).ToList();
 
         Cellule Creer(MyGroupe ligne, int profondeurLigne, MyGroupe colonne, int profondeurColonne, IReadOnlyList<Enregistrement> enregistrements)
         {
@@ -181,6 +182,7 @@ internal static partial class GroupRecords
             var enregistrement = new Enregistrement(MoteurAgregation.AgregerGeneric(enregistrements, indicateurs, champs.Count, false, e => e.GetEnregistrementsEnfants(), (e, i) => e.GetIsDupliqued(i)));
             enregistrement.SetDetailsAgregation(enregistrements);
             var cellule = new Cellule(report.TypeReport, enregistrement, profondeurLigne, profondeurColonne, ligne, colonne);
+            cellule.ChampReport = profondeurLigne > 0 ? champsLigne[profondeurLigne - 1] : profondeurColonne > 0 ? champsColonne[profondeurColonne - 1] : null;
             cellules[(ligne, colonne)] = cellule;
             foreach (MyGroupe fille in (ligne == null ? groupesLigne : ligne.Groupes) ?? Enumerable.Empty<MyGroupe>())
             {

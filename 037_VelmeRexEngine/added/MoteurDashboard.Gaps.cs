@@ -1,3 +1,6 @@
+using MyBuilder.Engine.Moteur.Helper;
+using MyTableur.FW.FW.Interface;
+using MyTableur.FW.FW.MyEnum;
 using MyBuilder.BI.BI.Classe;
 using VelmeRex.BI.Classe;
 
@@ -22,6 +25,24 @@ namespace VelmeRex.Engine.Moteur
         private static bool ChampRangTriable(ChampReport champ)
         {
             return champ.IsTri;
+        }
+
+        /// <summary>
+        /// A field that a chart or a map hands to the export's listing loses the sort rank of its former axis; the
+        /// sortable fields are ranked again in the listing's order.
+        /// </summary>
+        private static void RaffraichirChampListing(ChampReport champ)
+        {
+            champ.IndexTri = 0;
+        }
+
+        /// <summary>
+        /// The dashboard hands its cells' values to the Center, which formats them with the dashboard's theme: the cells
+        /// take no format of the report.
+        /// </summary>
+        private static IReadOnlyFormat FormatFusionDisposition(EnumDisposition disposition, FusionneurFormat fusionneur)
+        {
+            return null;
         }
     }
 
@@ -50,5 +71,18 @@ namespace VelmeRex.Engine.Moteur
         {
             return string.Equals(identifiant, autre, System.StringComparison.Ordinal);
         }
+    }
+}
+
+namespace VelmeRex.Engine.Moteur
+{
+    /// <summary>
+    /// The fixed cells of an exported table: the whole sheet, from its first cell to the last one a workbook holds.
+    /// </summary>
+    internal static class Variables
+    {
+        internal const string CellulePremiereCelluleTableau = "A1";
+
+        internal const string CelluleDerniereCelluleTableau = "XFD1048576";
     }
 }

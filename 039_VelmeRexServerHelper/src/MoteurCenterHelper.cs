@@ -61,7 +61,7 @@ public static class MoteurCenterHelper
     /// </summary>
     public static void DeleteCalcul(long calculId)
     {
-        MemoryCacheMoteurDashboardHelper.Instance.Supprimer(new CleMemoryCacheMoteurDashboard(calculId));
+        MemoryCacheMoteurDashboardHelper.GetInstance().Supprimer(new CleMemoryCacheMoteurDashboard(calculId));
     }
     
     /// <summary>
@@ -464,7 +464,7 @@ public static class MoteurCenterHelper
         var calculId = nouveauCalculId.ToString();
         // The engine must be in the cache before the id is handed out, because every later call
         // finds it only through TryObtenirCalc.
-        MemoryCacheMoteurDashboardHelper.Definir(new CleMemoryCacheMoteurDashboard(nouveauCalculId), moteurDashboard);
+        MemoryCacheMoteurDashboardHelper.AddToMemoryCache(new CleMemoryCacheMoteurDashboard(nouveauCalculId), moteurDashboard);
         var diagnostic = moteurDashboard.GetInfosDiagnostic();
         
         return (new CalculIdDTO { CalculId = calculId }, diagnostic);
@@ -480,7 +480,7 @@ public static class MoteurCenterHelper
     /// </summary>
     private static bool TryObtenirCalc(long calculId, out MoteurDashboard result)
     {
-        return MemoryCacheMoteurDashboardHelper.Instance.TryGetValue(new CleMemoryCacheMoteurDashboard(calculId), out result!);
+        return MemoryCacheMoteurDashboardHelper.GetInstance().TryGetValue(new CleMemoryCacheMoteurDashboard(calculId), out result!);
     }
 
     /// <summary>

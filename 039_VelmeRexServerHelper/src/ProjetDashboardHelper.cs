@@ -55,7 +55,7 @@ namespace VelmeRex.Server.Helper
                 return new List<string> { login + "+" + resultUserLicence.MessageErreur + "+" + resultUserLicence.DetailErreur };
             }
             var userLicence = resultUserLicence.Retour;
-            var resultListeProjet = authentification.GetProjets(infoCompteResult.Retour!, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.VelmeRex, idUserLicence, login, userLicence?.Sid ?? string.Empty);
+            var resultListeProjet = authentification.GetProjets(infoCompteResult.Retour!, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Center, idUserLicence, login, userLicence?.Sid ?? string.Empty);
             if (!resultListeProjet.IsOperationReussie)
             {
                 return new List<string> { login + "+" + resultListeProjet.MessageErreur + "+" + resultListeProjet.DetailErreur };
@@ -64,7 +64,7 @@ namespace VelmeRex.Server.Helper
             var listProjet = resultListeProjet.Retour;
             if(listProjet != null)
             {
-                result.AddRange(from p in listProjet where p.IsAllow select p.ProjetId + "~" + p.Nom);
+                result.AddRange(from p in listProjet where p.IsCenter select p.IdSain + "~" + p.Nom);
             }
             return result;
         }
@@ -214,7 +214,7 @@ namespace VelmeRex.Server.Helper
 
         private static string BuildDownloadFileName(MyPersistanceCenter.Interface.Classes.DTO.DistributionFileDTO fileDownload, Utilisateur user)
         {
-            var nomDeFichier = fileDownload.Nom.TraiterChaineAvecVariables(user, extension: string.Empty, serveur: string.Empty, operateur: string.Empty, dateTime: System.DateTime.Now);
+            var nomDeFichier = EnumVariablesHelper.TraiterChaineAvecVariables(fileDownload.Nom, user, string.Empty, string.Empty, string.Empty, System.DateTime.Now, false, string.Empty, null, string.Empty, string.Empty, new List<EnumVariables>());
             return nomDeFichier;
         }
 

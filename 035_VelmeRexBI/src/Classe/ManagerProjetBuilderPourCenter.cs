@@ -29,11 +29,16 @@ namespace VelmeRex.BI.Classe
     }
 
     /// <summary>
-    /// Every key, "PieChart" and "Heatmap" too, gives ReportCenter: the Center's charts are all
-    /// Center reports.
+    /// A KPI's and a text's keys give their own kinds; every other key, "PieChart" and "Heatmap" too,
+    /// gives ReportCenter: the Center's charts are all Center reports.
     /// </summary>
     public EnumCategorieReport GetEnumCategorieReport(string cle)
     {
+      // A KPI and a text keep their own kind; every other key is a Center report.
+      if (cle == ReportKPI.CLE_REPORT_KPI)
+        return EnumCategorieReport.ReportKPI;
+      if (cle == UtilCenter.CLE_REPORT_TEXT)
+        return EnumCategorieReport.ReportTexte;
       if (cle == "PieChart")
         return EnumCategorieReport.ReportCenter;
       return cle == "Heatmap" ? EnumCategorieReport.ReportCenter : EnumCategorieReport.ReportCenter;

@@ -38,10 +38,15 @@ namespace VelmeRex.BI.Classe
     public override IRetourAvecErreur ChargerServeurs() => throw new InterneException(Langue.ManagerProjetBuilderPourAjaxText_ChargerServeurMethodNotAvailable);
 
     /// <summary>
-    /// Same mapping as the Center manager: every key, "PieChart" and "Heatmap" too, gives ReportCenter.
+    /// Same mapping as the Center manager: a KPI and a text keep their kinds, every other key gives ReportCenter.
     /// </summary>
     public override EnumCategorieReport GetEnumCategorieReport(string cle)
     {
+      // A KPI and a text keep their own kind; every other key is a Center report.
+      if (cle == ReportKPI.CLE_REPORT_KPI)
+        return EnumCategorieReport.ReportKPI;
+      if (cle == UtilCenter.CLE_REPORT_TEXT)
+        return EnumCategorieReport.ReportTexte;
       if (cle == "PieChart")
         return EnumCategorieReport.ReportCenter;
       return cle == "Heatmap" ? EnumCategorieReport.ReportCenter : EnumCategorieReport.ReportCenter;

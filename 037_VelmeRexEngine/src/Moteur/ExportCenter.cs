@@ -105,10 +105,10 @@ namespace VelmeRex.Engine.Moteur
                         identifiantConnexionAModele = projet?.IdentifiantConnexion;
                     }
 
-                    // The output range is fixed, running from
+                    // The output range is fixed on the report cell's sheet, running from
                     // Variables.CellulePremiereCelluleTableau to
                     // Variables.CelluleDerniereCelluleTableau.
-                    var retour = _processusReporting.Executer(_premiereReportExecutionCellule.ReportCharged, tableur, tableur.GetRange(Variables.CellulePremiereCelluleTableau, Variables.CelluleDerniereCelluleTableau), isGenererTableurSansIndex, _gestionUtilisateurs, _utilisateur,identifiantConnexionAModele,new(),_auditParametresDashboard,_recuperateurValeurs);
+                    var retour = _processusReporting.Executer(_premiereReportExecutionCellule.ReportCharged, tableur, tableur.GetRange(_premiereReportExecutionCellule.Cellule.NomFeuille, Variables.CellulePremiereCelluleTableau + ":" + Variables.CelluleDerniereCelluleTableau), isGenererTableurSansIndex, _gestionUtilisateurs, _utilisateur,identifiantConnexionAModele,new(),_auditParametresDashboard,_recuperateurValeurs);
 
                     // A failure returns before warnings are examined.
                     if (!retour.IsOperationReussie)

@@ -262,9 +262,8 @@ namespace VelmeRex.Engine.Moteur
 			}
 			foreach (var tuple in MoteurCalculTotal.GetReportsTotauxSsTotaux(rep))
 			{
-				// Cells whose field has a parent that is explicitly unchecked are dropped; cells
-				// with no field, or whose parent state is unknown, are kept.
-				var cellulesFinal = celluleDatas.Where(c => c.ChampReport == null || c.ChampReport.Champ.Parent?.IsChecked != false);
+				// Cells whose field is unchecked (inactive) are dropped; cells with no field are kept.
+				var cellulesFinal = celluleDatas.Where(c => c.ChampReport == null || c.ChampReport.IsActif);
 				var nEntete = TotalHelpers.PreparerResultEngineData(tuple.Item2, cellulesFinal, ThemeDashboard, tuple.Item1.TotalDemanded, false);
 				foreach (var cd in nEntete.Champs)
 				{
@@ -291,8 +290,8 @@ namespace VelmeRex.Engine.Moteur
 			// Keeps detail rows at the computed depth plus any cell whose field is unaggregated or
 			// synthesis, since those appear on every level.
 			var celluleListing = celluleDatas.Where(c =>
-				(c.ChampReport?.Champ.Parent?.IsChecked != false) &&
-				(c.ProfondeurLigne == profondeur || (c.ChampReport?.Champ.Agregation.IsIn(EnumAgregation.Aucune, EnumAgregation.Synthese) == true))
+				(c.ChampReport?.IsActif != false) &&
+				(c.ProfondeurLigne == profondeur || (c.ChampReport?.Agregation.IsIn(EnumAgregation.Aucune, EnumAgregation.Synthese) == true))
 			);
 			var resultatListing = TotalHelpers.PreparerResultEngineData(rep, celluleListing, ThemeDashboard, null, false);
 			resultat.ResultChart.Add(resultatListing);
@@ -402,9 +401,9 @@ namespace VelmeRex.Engine.Moteur
 				, reportMiseEnForme.ChampsLigne
 				, reportMiseEnForme.ChampsColonne);
 			var celluleDataFiltre = celluleDatas.Where(c =>
-				(c.ChampReport?.Champ.Parent?.IsChecked != false) &&
+				(c.ChampReport?.IsActif != false) &&
 				(((c.ChampReport == null || c.ChampReport.ExibitionLibelleEqualsValeur) && c.ProfondeurLigne == profondeurMaxAvecSparadrap) || 
-				 (c.ExibitionLibelleEqualsValeur || (c.ChampReport?.Champ.Agregation.IsIn(EnumAgregation.Defaut, EnumAgregation.Aucune, EnumAgregation.Synthese) == true)))
+				 (c.ExibitionLibelleEqualsValeur || (c.ChampReport?.Agregation.IsIn(EnumAgregation.Defaut, EnumAgregation.Aucune, EnumAgregation.Synthese) == true)))
 			);
 			// A pivot-style table keeps every cell, overriding the depth filter above.
 			if (report.IsTcd)
@@ -1149,7 +1148,7 @@ namespace VelmeRex.Engine.Moteur
 			var baseEnfants = formuleBase!.EnumererFormulesChamp().Where(f => !f.IsEnfant).ToList();
 			if (!baseEnfants.Any()) return txt;
 			
-			baseEnfants.ForEach(fc => fc.Remplacer(fc.Owner!.GetByIdentifiant(fc.RefChampIdentifiant, fc)!.GetFormule().EnumererFormulesChamp().First()));
+			baseEnfants.ForEach(fc => txt.RemplacerChampParTexteFormule(fc.Champ, fc.Champ.TexteFormule));
 			return CalculerValeurFormule(txt, owner);
 		}
 		
@@ -1258,7 +1257,7 @@ namespace VelmeRex.Engine.Moteur
 		}
 
 		#region ================ REGION Context ================
-		public string GetInfosDiagnostic(string reportId)
+		public string GetInfosDiagnostic(string reportId = null)
 		{
 			var name = Traduction.rs_StrBufDashboard + _dashboard.Nom + Environment.NewLine + Traduction.rs_StrBufAccount + Utilisateur.Login + Environment.NewLine;
 			if (!string.IsNullOrEmpty(reportId))

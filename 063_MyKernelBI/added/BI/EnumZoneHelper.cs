@@ -6,5 +6,11 @@ namespace MyKernel.BI.BI.MyEnum
     public static class EnumZoneHelper
     {
         public static string GetChaineVariableZone(EnumZone zone) => zone + " {0}";
+
+        /// <summary>
+        /// A list or a drop-down list stays on a dashboard's screen, where its values are chosen at any time; a zone, an
+        /// invite or a free entry is asked before the run.
+        /// </summary>
+        public static bool IsPermanentAScreenDashboard(this EnumZone zone) => zone is EnumZone.Liste or EnumZone.ListeDeroulante;
     }
 }

@@ -23,7 +23,7 @@ namespace MyKernel.BI.Execution.Helper
     /// <summary>
     /// Classe utilitaire permettant générer les informations utiles à l'exécution du modèle.
     /// </summary>
-    public static class ExecutionHelper
+    public static partial class ExecutionHelper
     {
         /// <summary>
         /// Génère la formule TelbeZa pour un groupe de filtre ainsi que pour les filtres enfants.

@@ -204,7 +204,7 @@ namespace MyBuilder.Engine.Moteur.Helper
 						return true;
 					}
 
-					if (item.FormuleTelbeZa.EnumererFormulesChamp().Any((FormuleChamp xx) => xx.Champ != null && xx.Champ.IsAgrege))
+					if (item.FormuleTelbeZa?.EnumererFormulesChamp().Any((FormuleChamp xx) => xx.Champ != null && xx.Champ.IsAgrege) == true)
 					{
 						return true;
 					}

@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Data.Sqlite;
+using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.MyEnum;
+using MyBuilder.Engine.MyEnum;
+using MyDatabase.Data.Config;
+using MyDatabase.Interface.MyEnum;
+using MyIdentity.BI.DTO;
+using MyIdentity.BI.Interface;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyIdentity.BI.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Securite.Classe;
+using VelmeRex.BI.Classe;
+using VelmeRex.BI.Classe.Theme;
+using VelmeRex.Engine.Moteur;
+using Xunit;
+
+namespace VelmeRex.Engine.Tests
+{
+    /// <summary>
+    /// A dashboard computed by its engine (MoteurDashboard) over a small SQLite source: a KPI tile's value is the sum of
+    /// the sales, a report the user's licences don't allow is refused, an unknown tile is reported as not found.
+    /// </summary>
+    public sealed class MoteurDashboardTests : IDisposable
+    {
+        private readonly string _dossier = Directory.CreateTempSubdirectory("dashboard-").FullName;
+
+        static MoteurDashboardTests()
+        {
+            // What the server's start registers: the connectors, then the builder's and the Center's reports.
+            MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
+            ReportBuilder.InitialiserFabrique();
+            ReportCenter.InitialiserFabriqueReportCenterEtDerivees();
+        }
+
+        public void Dispose()
+        {
+            SqliteConnection.ClearAllPools();
+            Directory.Delete(_dossier, true);
+        }
+
+        /// <summary>A table Vente (Region, Montant) in a SQLite file, and its model.</summary>
+        private (Modele, Champ region, Champ montant) Source()
+        {
+            string fichier = Path.Combine(_dossier, "ventes.db");
+            using (var connexion = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = fichier, Pooling = false }.ConnectionString))
+            {
+                connexion.Open();
+                using var commande = connexion.CreateCommand();
+                commande.CommandText = "CREATE TABLE Vente (Id INTEGER PRIMARY KEY, Region TEXT, Montant REAL);" +
+                                       "INSERT INTO Vente VALUES (1, 'Nord', 100), (2, 'Sud', 40), (3, 'Nord', 35);";
+                commande.ExecuteNonQuery();
+            }
+            BaseDeDonnee baseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion("ventes", EnumConnexion.SQLite);
+            baseDeDonnee.Parametre[Constantes.Fichier] = fichier;
+            baseDeDonnee.Parametre[Constantes.Mdp] = string.Empty;
+            var connexionBdd = new ConnexionBaseDeDonnee("Ventes", null) { ConnexionType = EnumConnexion.SQLite };
+            connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimTableG] = connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimChampG] = "\"";
+            connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimTableD] = connexionBdd.SyntaxeSQL[EnumSyntaxeSQL.DelimChampD] = "\"";
+            connexionBdd.BaseDeDonnees.Add(baseDeDonnee);
+            var modele = new Modele { Parent = connexionBdd };
+            Table vente = modele.CreerTable(false, "Vente", modele.Identifiant, true, "VENTE");
+            var region = new Champ("region", "Region", "Region", null, vente) { Type = EnumChamp.Texte };
+            var montant = new Champ("montant", "Montant", "Montant", null, vente) { Type = EnumChamp.Decimal };
+            vente.Champs.AddRange(new[] { region, montant });
+            return (modele, region, montant);
+        }
+
+        /// <summary>A dashboard whose one tab holds a KPI tile: the sum of the sales.</summary>
+        private Dashboard Tableau(out ReportKPI kpi)
+        {
+            var (modele, _, montant) = Source();
+            var palettes = new PalettesManager();
+            var dashboard = new Dashboard("Ventes", null, null, palettes, new ThemeProjet(palettes));
+            var manager = new ManagerProjetBuilderPourCenter(null);
+            kpi = FabriqueReportAndCo.Fabriquer<ReportKPI>(EnumCategorieReport.ReportKPI, manager, string.Empty);
+            kpi.TypeReport = EnumTypeReport.KPI;
+            kpi.ReportPrincipal.Modele = modele;
+            ChampReport indicateur = FabriqueChampReport.Fabriquer<ChampReport>(montant, kpi.ReportPrincipal);
+            indicateur.Agregation = EnumAgregation.Somme;
+            kpi.ReportPrincipal.ChampIndicateurs.Add(indicateur);
+            var onglet = new Onglet(null, dashboard);
+            onglet.Blocs.Add(new Bloc(manager) { Report = kpi });
+            dashboard.Onglets.Add(onglet);
+            return dashboard;
+        }
+
+        private static MoteurDashboard Moteur(Dashboard dashboard, params IAuthLicencePermissions[] licences)
+        {
+            var projet = new Projet(EnumProduit.Center);
+            var utilisateur = new Utilisateur(projet, projet.GestionUtilisateurs, "jdupont");
+            return new MoteurDashboard(dashboard, projet.GestionUtilisateurs, utilisateur, false, null, licences, -1);
+        }
+
+        private static AuthLicenceDTO Licence(EnumErreurLicenceLocatives etat)
+            => new(1, "L1", DateTime.Today, false, null, null, null, EnumLicence.Viewer, EnumInside.Non, string.Empty, string.Empty) { EtatLicence = etat };
+
+        [Fact]
+        public void LeKpiDuTableauDeBordSommeLesVentes()
+        {
+            var dashboard = Tableau(out ReportKPI kpi);
+
+            var retour = Moteur(dashboard, Licence(EnumErreurLicenceLocatives.Ok)).GetValeurKPI(kpi.Identifiant, false);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            Assert.Equal(175m, Convert.ToDecimal(retour.Retour.Item1.ValeurPrincipale.Valeur));
+        }
+
+        [Fact]
+        public void UnKpiQueLaLicenceNePermetPasEstRefuse()
+        {
+            var dashboard = Tableau(out ReportKPI kpi);
+
+            var retour = Moteur(dashboard, Licence(EnumErreurLicenceLocatives.LocationTermined)).GetValeurKPI(kpi.Identifiant, false);
+
+            Assert.False(retour.IsOperationReussie);
+            Assert.Equal((false, true), (retour.Retour.Item2, retour.Retour.Item3));
+        }
+
+        [Fact]
+        public void UneTuileInconnueNEstPasTrouvee()
+        {
+            var retour = Moteur(Tableau(out _), Licence(EnumErreurLicenceLocatives.Ok)).GetValeurKPI("inconnu", false);
+
+            Assert.False(retour.IsOperationReussie);
+            Assert.True(retour.Retour.Item2);
+        }
+    }
+}
