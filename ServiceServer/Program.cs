@@ -69,6 +69,9 @@ MyPersistanceCenter.Interface.FabriquePersistanceCenter.InitialiserServeur(c => 
 // persistence callback of the served projects, as 082's MyServiceHelper and ProgramHelper register them.
 MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
 MyBuilder.BI.BI.Classe.ReportBuilder.InitialiserFabrique();
+// The Center's reports and the cache of its dashboard engines, as 082's MyServiceHelper registers and turns them on.
+VelmeRex.BI.Classe.ReportCenter.InitialiserFabriqueReportCenterEtDerivees();
+VelmeRex.Server.Helper.MemoryCacheMoteurDashboardHelper.Activer();
 // The in-memory spreadsheet engine that opens the diffused workbooks, as 082's MyServiceHelper registers it.
 IxteTroExpressDS.FW.FW.Classe.TableurDEDS.Initialiser(false);
 MyKernel.BI.InjecteurDependanceMyKernel.Initialiser();
@@ -101,6 +104,7 @@ app.MapGrpcService<MyServer.RPC.ServiceAuthentificationServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceAutorisationLicence.ServiceAutorisationLicence>();
 app.MapGrpcService<MyServer.RPC.ServiceConsole.ServiceConsoleServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceAutorisationProjet.ServiceAutorisationProjet>();
+app.MapGrpcService<MyServer.RPC.ServiceCenterAPI.ServiceCenterACyviVan>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.

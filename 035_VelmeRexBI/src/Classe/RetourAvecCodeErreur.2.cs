@@ -48,7 +48,7 @@ namespace VelmeRex.BI.Classe
         {
         }
 
-        public RetourAvecCodeErreur(Exception ex, bool isAvecPileAppel, string message = null)
+        public RetourAvecCodeErreur(Exception ex, bool isAvecPileAppel = false, string message = null)
     : this(ex, isAvecPileAppel, CodesErreur.OperationEnErreurCode, message)
         {
         }

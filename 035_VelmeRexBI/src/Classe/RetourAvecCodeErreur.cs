@@ -21,7 +21,7 @@ namespace VelmeRex.BI.Classe
         {
         }
 
-        public RetourAvecCodeErreur(Exception ex, bool isAvecPileAppel, string message = null)
+        public RetourAvecCodeErreur(Exception ex, bool isAvecPileAppel = false, string message = null)
             : base(ex, isAvecPileAppel, null, message)
 
 

@@ -88,7 +88,7 @@ namespace MyServer.RPC.ServiceCenterAPI
         {
             try
             {
-                var maitreDetail = request.Liste.Select(x => (x.ReportIdChild, x.MaitreDetailCondition)).ToList();
+                var maitreDetail = request.Liste.Select(x => (x.CalcId, x.ColId)).ToList();
 
                 VelmeRex.Server.Helper.MoteurCenterHelper.DefineMaitreDetail(request.CalculId, request.ReportId, request.Reinitialiser, maitreDetail);
 
@@ -186,6 +186,7 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
+#if HORS_BUILD
         #region GetValeurListing
         public override async Task<GetValeurListingTableauCroiseChartResponse> GetValeurListing(GetValeurListingRequest request, ServerCallContext context)
         {
@@ -346,6 +347,7 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
+#endif
         #region GetValeurKPI
         public override async Task<GetValeurKPIResponse> GetValeurKPI(GetValeurKPIRequest request, ServerCallContext context)
         {
@@ -378,6 +380,7 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
+#if HORS_BUILD
         #region GetValeurReportChart
         public override async Task<GetValeurListingTableauCroiseChartResponse> GetValeurReportChart(GetValeurReportChartRequest request, ServerCallContext context)
         {
@@ -409,6 +412,7 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
+#endif
         #region ExportReport
         public override async Task<ExportReportResponse> ExportReport(ExportReportRequest request, ServerCallContext context)
         {
@@ -470,6 +474,7 @@ namespace MyServer.RPC.ServiceCenterAPI
 
         #endregion
 
+#if HORS_BUILD
         #region GetCalcul
 
         public override async Task<GetCalculResponse> GetCalcul(GetCalculRequest request, ServerCallContext context)
@@ -796,7 +801,9 @@ namespace MyServer.RPC.ServiceCenterAPI
             return Task.FromResult(new Empty());
         }
 
+#endif
         #region permission
+#if HORS_BUILD
         public override Task<GetReportsAutorisedDashboardForUserResponse> GetReportsAutorisedDashboardForUser(GetReportsAutorisedDashboardForUserRequest request, ServerCallContext context)
         {
             string projectId = request.ProjectId;
@@ -844,11 +851,11 @@ namespace MyServer.RPC.ServiceCenterAPI
                     {
                         var isPrincipalSecondaire = reportKPI.ReportSecondaire.Modele as Modele;
                         if (isPrincipalSecondaire is null
-                            || projetPage.GestionUtilisateurs.CanUtilisateurUtiliserModele(isPrincipalSecondaire, utilisateurKernel) == MyKernel.BI.Securite.Enum.EnumAutorisation.Autoriser)
+                            || projetPage.GestionUtilisateurs.CanUtilisateurUtiliserModele(isPrincipalSecondaire, utilisateurKernel) == MyKernel.BI.Securite.Enum.EnumAutorisation.Autorised)
                         {
                             var isPrincipalTertiaire = reportKPI.ReportTertiaire.Modele as Modele;
                             if (isPrincipalTertiaire is null
-                                || projetPage.GestionUtilisateurs.CanUtilisateurUtiliserModele(isPrincipalTertiaire, utilisateurKernel) == MyKernel.BI.Securite.Enum.EnumAutorisation.Autoriser)
+                                || projetPage.GestionUtilisateurs.CanUtilisateurUtiliserModele(isPrincipalTertiaire, utilisateurKernel) == MyKernel.BI.Securite.Enum.EnumAutorisation.Autorised)
                             {
                                 reportIdAccessibles.Add(currentReport.Identifiant);
                             }
@@ -871,14 +878,14 @@ namespace MyServer.RPC.ServiceCenterAPI
             if (!currentReport.IsMultiReport)
             {
                 var modele = currentReport.Modele as Modele;
-                return modele is not null && gestionUtilisateurs.CanUtilisateurUtiliserModele(modele, utilisateur) == MyKernel.BI.Securite.Enum.EnumAutorisation.Autoriser;
+                return modele is not null && gestionUtilisateurs.CanUtilisateurUtiliserModele(modele, utilisateur) == MyKernel.BI.Securite.Enum.EnumAutorisation.Autorised;
             }
             else
             {
                 foreach (var item in currentReport.SousReportList)
                 {
                     var modele = item.Modele as Modele;
-                    if (modele is null || gestionUtilisateurs.CanUtilisateurUtiliserModele(modele, utilisateur) != MyKernel.BI.Securite.Enum.EnumAutorisation.Autoriser)
+                    if (modele is null || gestionUtilisateurs.CanUtilisateurUtiliserModele(modele, utilisateur) != MyKernel.BI.Securite.Enum.EnumAutorisation.Autorised)
                     {
                         return false;
                     }
@@ -886,6 +893,7 @@ namespace MyServer.RPC.ServiceCenterAPI
                 return true;
             }
         }
+#endif
         public override Task<ConfigurationExterneResponse> GetConfigurationExterne(Empty request, ServerCallContext context)
         {
             try
