@@ -18,7 +18,7 @@ namespace VelmeRex.Engine.Helper
     /// Extension helpers that turn dashboard engine results into transfer objects sent back with
     /// the caller's request id.
     /// </summary>
-    public static class EngineToDTOHelper
+    public static partial class EngineToDTOHelper
     {
         /// <summary>
         /// The main value is always converted, so the KPI must carry one; each comparison part is
@@ -75,7 +75,6 @@ namespace VelmeRex.Engine.Helper
             };
         }
 
-#if CHAMP_ALERTE_AUTRE_VERSION
         /// <summary>
         /// Alerts apply only to the last chart series (index Count - 1), and only when
         /// isGererAlertes is set. An empty ResultChart gives an empty list.
@@ -96,11 +95,10 @@ namespace VelmeRex.Engine.Helper
 
             // The alert engine sees only fields of type ChampReportCenter; other field types are
             // dropped from the list it gets, while all records still pass through.
-            var enregistrements = isGererAlertes ? MoteurAlertesCenter.GererAlertes(data.Champs.OfType<BI.Classe.ChampReportCenter>().ToList(), data.Enregistrements, themeDashboard, recuperateurValeurs).Select(x => ToRecordDTO(x)).ToList() : data.Enregistrements.Select(x => ToRecordDTO(x)).ToList();
+            var enregistrements = isGererAlertes ? MoteurAlertesCenter.GererAlertes(ChampsAlertes(data.Champs), data.Enregistrements, themeDashboard, recuperateurValeurs).Select(x => ToRecordDTO(x)).ToList() : data.Enregistrements.Select(x => ToRecordDTO(x)).ToList();
 
             return new BI.Classe.DTO.ResultGenericDataDTO(champs, enregistrements);
         }
-#endif
 
 #if AUTRE_VERSION_CHAMP
         public static BI.Classe.DTO.ResultEngineConditionDTO ToConditionDTO(ReportCenter condition, System.Collections.Generic.IEnumerable<Enregistrement> enregistrements, string requestId, bool afficherTout, BI.Classe.DTO.Enum.EnumSorter sorter, RecuperateurValeurs recuperateurValeurs, Utilisateur utilisateur)
@@ -148,7 +146,6 @@ namespace VelmeRex.Engine.Helper
         }
 #endif
 
-#if CHAMP_ALERTE_AUTRE_VERSION
         public static BI.Classe.DTO.ResultMapDTO ToResultMapDTO(this ResultMap resultMap, string requestId)
         {
             // Map data is always converted without alerts and without a theme.
@@ -170,7 +167,6 @@ namespace VelmeRex.Engine.Helper
 
             return new BI.Classe.DTO.ResultMapDataDTO(resultatChart.Champs, resultatChart.Valeurs, resultatRegroupement);
         }
-#endif
 
         public static BI.Classe.DTO.ResultTextDTO ToResultTextDTO(this ResultText resultText, string requestId)
         {

@@ -186,7 +186,6 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
-#if HORS_BUILD
         #region GetValeurListing
         public override async Task<GetValeurListingTableauCroiseChartResponse> GetValeurListing(GetValeurListingRequest request, ServerCallContext context)
         {
@@ -283,6 +282,7 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
+#if HORS_BUILD
         #region GetValeurCondition
         public override async Task<GetValeurConditionResponse> GetValeurCondition(GetValeurConditionRequest request, ServerCallContext context)
         {
@@ -380,7 +380,6 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
-#if HORS_BUILD
         #region GetValeurReportChart
         public override async Task<GetValeurListingTableauCroiseChartResponse> GetValeurReportChart(GetValeurReportChartRequest request, ServerCallContext context)
         {
@@ -412,7 +411,6 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
-#endif
         #region ExportReport
         public override async Task<ExportReportResponse> ExportReport(ExportReportRequest request, ServerCallContext context)
         {
