@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Microsoft.Data.Sqlite;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
@@ -91,6 +92,34 @@ namespace VelmeRex.Engine.Tests
             return dashboard;
         }
 
+        /// <summary>A report field on a model field: its formula names the field by its identifier.</summary>
+        private static ChampReport ChampSur(ReportCenter report, Champ champ, EnumFonction fonction)
+        {
+            ChampReport champReport = report.CreerChampReport(champ, fonction);
+            champReport.TexteFormule.SetTexteOrigine("[" + champ.Identifiant + "]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            return champReport;
+        }
+
+        /// <summary>A dashboard whose one tab holds a cross table: the sales summed by region.</summary>
+        private Dashboard TableauCroise(out ReportCenter croise)
+        {
+            var (modele, region, montant) = Source();
+            var palettes = new PalettesManager();
+            var dashboard = new Dashboard("Ventes", null, null, palettes, new ThemeProjet(palettes));
+            var manager = new ManagerProjetBuilderPourCenter(null);
+            croise = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, manager, string.Empty);
+            croise.TypeReport = EnumTypeReport.TableauCroise;
+            croise.Modele = modele;
+            croise.ChampLignes.Add(ChampSur(croise, region, EnumFonction.Ligne));
+            ChampReport indicateur = ChampSur(croise, montant, EnumFonction.Indicateur);
+            indicateur.Agregation = EnumAgregation.Somme;
+            croise.ChampIndicateurs.Add(indicateur);
+            var onglet = new Onglet(null, dashboard);
+            onglet.Blocs.Add(new Bloc(manager) { Report = croise });
+            dashboard.Onglets.Add(onglet);
+            return dashboard;
+        }
+
         private static MoteurDashboard Moteur(Dashboard dashboard, params IAuthLicencePermissions[] licences)
         {
             var projet = new Projet(EnumProduit.Center);
@@ -110,6 +139,19 @@ namespace VelmeRex.Engine.Tests
 
             Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
             Assert.Equal(175m, Convert.ToDecimal(retour.Retour.Item1.ValeurPrincipale.Valeur));
+        }
+
+        [Fact]
+        public void LeTableauCroiseDuTableauDeBordDonneLesVentesParRegion()
+        {
+            var dashboard = TableauCroise(out ReportCenter croise);
+
+            var retour = Moteur(dashboard, Licence(EnumErreurLicenceLocatives.Ok)).GetValeurTableauCroise(croise.Identifiant, false);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            var donnees = retour.Retour.Item1.ResultChart[^1];
+            int r = donnees.Champs.FindIndex(c => c.Type == EnumChamp.Texte), m = donnees.Champs.FindIndex(c => c.Type == EnumChamp.Decimal);
+            Assert.Equal(new[] { ("Nord", 135m), ("Sud", 40m) }, donnees.Enregistrements.Where(e => e[r] is string).Select(e => ((string)e[r], Convert.ToDecimal(e[m]))).OrderBy(x => x.Item1));
         }
 
         [Fact]
