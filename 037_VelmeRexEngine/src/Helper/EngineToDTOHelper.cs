@@ -100,18 +100,17 @@ namespace VelmeRex.Engine.Helper
             return new BI.Classe.DTO.ResultGenericDataDTO(champs, enregistrements);
         }
 
-#if AUTRE_VERSION_CHAMP
         public static BI.Classe.DTO.ResultEngineConditionDTO ToConditionDTO(ReportCenter condition, System.Collections.Generic.IEnumerable<Enregistrement> enregistrements, string requestId, bool afficherTout, BI.Classe.DTO.Enum.EnumSorter sorter, RecuperateurValeurs recuperateurValeurs, Utilisateur utilisateur)
         {
-            // Uses the first visible field. First throws if none is visible. The index is the
-            // field's position in the full list, which is also its column in each record.
-            var champ = condition.GetChampsReport(true).EnumererAvecIndex().First(c => c.Element.ProprieteVisibilite?.Selection == MyEnum.Visibilite.Visible);
+            // Uses the first visible (active) field. First throws if none is active. The index is the
+            // field's position in the list of active fields, which is also its column in each record.
+            var champ = condition.GetChampsReport(true, true, true).EnumererAvecIndex().First();
             
             object[] resultats;
 
             // Descending reverses the incoming order and does not sort. Ascending also skips null
             // records.
-            if (sorter == BI.Classe.DTO.Enum.EnumSorter.Decroissant)
+            if (sorter == BI.Classe.DTO.Enum.EnumSorter.Desc)
                 resultats = enregistrements.Select(enr => enr[champ.Index]).Reverse().ToArray();
             else
                 resultats = enregistrements.Where(e => e != null).Select(enr => enr[champ.Index]).ToArray();
@@ -138,13 +137,12 @@ namespace VelmeRex.Engine.Helper
 
         public static BI.Classe.DTO.ResultEngineConditionValeurParDefautDTO ToValeurParDefautDTO(ReportCenter condition, object valeurParDefaut, bool isDynamic, string requestId)
         {
-            // Same rule as the condition list: the first visible field, or an exception if there
-            // is none.
-            var champ = condition.GetChampsReport(true).EnumererAvecIndex().First(c => c.Element.ProprieteVisibilite?.Selection == MyEnum.Visibilite.Visible);
+            // Same rule as the condition list: the first visible (active) field, or an exception if
+            // there is none.
+            var champ = condition.GetChampsReport(true, true, true).EnumererAvecIndex().First();
 
             return new BI.Classe.DTO.ResultEngineConditionValeurParDefautDTO(new BI.Classe.DTO.ResultEngineChampDTO(champ.Element.Identifiant, champ.Element.Type), requestId, valeurParDefaut, isDynamic);
         }
-#endif
 
         public static BI.Classe.DTO.ResultMapDTO ToResultMapDTO(this ResultMap resultMap, string requestId)
         {

@@ -282,7 +282,6 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
-#if HORS_BUILD
         #region GetValeurCondition
         public override async Task<GetValeurConditionResponse> GetValeurCondition(GetValeurConditionRequest request, ServerCallContext context)
         {
@@ -347,7 +346,6 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
-#endif
         #region GetValeurKPI
         public override async Task<GetValeurKPIResponse> GetValeurKPI(GetValeurKPIRequest request, ServerCallContext context)
         {
