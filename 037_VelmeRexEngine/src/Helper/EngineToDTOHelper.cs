@@ -18,7 +18,7 @@ namespace VelmeRex.Engine.Helper
     /// Extension helpers that turn dashboard engine results into transfer objects sent back with
     /// the caller's request id.
     /// </summary>
-    public static class EngineToDTOHelper
+    public static partial class EngineToDTOHelper
     {
         /// <summary>
         /// The main value is always converted, so the KPI must carry one; each comparison part is
@@ -75,7 +75,6 @@ namespace VelmeRex.Engine.Helper
             };
         }
 
-#if CHAMP_ALERTE_AUTRE_VERSION
         /// <summary>
         /// Alerts apply only to the last chart series (index Count - 1), and only when
         /// isGererAlertes is set. An empty ResultChart gives an empty list.
@@ -96,24 +95,22 @@ namespace VelmeRex.Engine.Helper
 
             // The alert engine sees only fields of type ChampReportCenter; other field types are
             // dropped from the list it gets, while all records still pass through.
-            var enregistrements = isGererAlertes ? MoteurAlertesCenter.GererAlertes(data.Champs.OfType<BI.Classe.ChampReportCenter>().ToList(), data.Enregistrements, themeDashboard, recuperateurValeurs).Select(x => ToRecordDTO(x)).ToList() : data.Enregistrements.Select(x => ToRecordDTO(x)).ToList();
+            var enregistrements = isGererAlertes ? MoteurAlertesCenter.GererAlertes(ChampsAlertes(data.Champs), data.Enregistrements, themeDashboard, recuperateurValeurs).Select(x => ToRecordDTO(x)).ToList() : data.Enregistrements.Select(x => ToRecordDTO(x)).ToList();
 
             return new BI.Classe.DTO.ResultGenericDataDTO(champs, enregistrements);
         }
-#endif
 
-#if AUTRE_VERSION_CHAMP
         public static BI.Classe.DTO.ResultEngineConditionDTO ToConditionDTO(ReportCenter condition, System.Collections.Generic.IEnumerable<Enregistrement> enregistrements, string requestId, bool afficherTout, BI.Classe.DTO.Enum.EnumSorter sorter, RecuperateurValeurs recuperateurValeurs, Utilisateur utilisateur)
         {
-            // Uses the first visible field. First throws if none is visible. The index is the
-            // field's position in the full list, which is also its column in each record.
-            var champ = condition.GetChampsReport(true).EnumererAvecIndex().First(c => c.Element.ProprieteVisibilite?.Selection == MyEnum.Visibilite.Visible);
+            // Uses the first visible (active) field. First throws if none is active. The index is the
+            // field's position in the list of active fields, which is also its column in each record.
+            var champ = condition.GetChampsReport(true, true, true).EnumererAvecIndex().First();
             
             object[] resultats;
 
             // Descending reverses the incoming order and does not sort. Ascending also skips null
             // records.
-            if (sorter == BI.Classe.DTO.Enum.EnumSorter.Decroissant)
+            if (sorter == BI.Classe.DTO.Enum.EnumSorter.Desc)
                 resultats = enregistrements.Select(enr => enr[champ.Index]).Reverse().ToArray();
             else
                 resultats = enregistrements.Where(e => e != null).Select(enr => enr[champ.Index]).ToArray();
@@ -140,15 +137,13 @@ namespace VelmeRex.Engine.Helper
 
         public static BI.Classe.DTO.ResultEngineConditionValeurParDefautDTO ToValeurParDefautDTO(ReportCenter condition, object valeurParDefaut, bool isDynamic, string requestId)
         {
-            // Same rule as the condition list: the first visible field, or an exception if there
-            // is none.
-            var champ = condition.GetChampsReport(true).EnumererAvecIndex().First(c => c.Element.ProprieteVisibilite?.Selection == MyEnum.Visibilite.Visible);
+            // Same rule as the condition list: the first visible (active) field, or an exception if
+            // there is none.
+            var champ = condition.GetChampsReport(true, true, true).EnumererAvecIndex().First();
 
             return new BI.Classe.DTO.ResultEngineConditionValeurParDefautDTO(new BI.Classe.DTO.ResultEngineChampDTO(champ.Element.Identifiant, champ.Element.Type), requestId, valeurParDefaut, isDynamic);
         }
-#endif
 
-#if CHAMP_ALERTE_AUTRE_VERSION
         public static BI.Classe.DTO.ResultMapDTO ToResultMapDTO(this ResultMap resultMap, string requestId)
         {
             // Map data is always converted without alerts and without a theme.
@@ -170,7 +165,6 @@ namespace VelmeRex.Engine.Helper
 
             return new BI.Classe.DTO.ResultMapDataDTO(resultatChart.Champs, resultatChart.Valeurs, resultatRegroupement);
         }
-#endif
 
         public static BI.Classe.DTO.ResultTextDTO ToResultTextDTO(this ResultText resultText, string requestId)
         {
