@@ -10,6 +10,14 @@ namespace MyTableur.FW.FW.MyEnum
 		Inconnue,
 		Aucune,
 		// The names under which the Excel driver (049) reads these values.
-		Masquer = Aucune
+		Masquer = Aucune,
+		// The names under which the Builder's chart ribbon reads these values.
+		NePasAfficher = Aucune,
+		Haut = Top,
+		Droite,
+		PointeHaut,
+		PointeDroite,
+		PointeBas,
+		PointeGauche
 	}
 }
