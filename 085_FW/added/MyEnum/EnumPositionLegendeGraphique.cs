@@ -11,9 +11,8 @@ namespace MyTableur.FW.FW.MyEnum
 		Aucune,
 		// The names under which the Excel driver (049) reads these values.
 		Masquer = Aucune,
-		// The names under which the Builder's chart ribbon reads these values.
-		NePasAfficher = Aucune,
-		Haut = Top,
+		// The positions of the Builder's chart ribbon that the others do not hold: right, and the pointed
+		// legends on each side.
 		Droite,
 		PointeHaut,
 		PointeDroite,

@@ -9,6 +9,13 @@ namespace MyTableur.FW.FW.MyEnum
 		ToutEnHaut,
 		Haut,
 		Gauche,
-		Aucun
+		Aucun,
+		// The title states of the Builder's chart and gauge ribbons that the others do not hold: shown as set
+		// (Auto), forced on once a title is typed (Forcer, PAS_DE_TITRE), back to the default once it is
+		// emptied (DEFAUT).
+		Auto,
+		Forcer,
+		PAS_DE_TITRE,
+		DEFAUT
 	}
 }
