@@ -10,6 +10,13 @@ namespace MyTableur.FW.FW.MyEnum
 		Inconnue,
 		Aucune,
 		// The names under which the Excel driver (049) reads these values.
-		Masquer = Aucune
+		Masquer = Aucune,
+		// The positions of the Builder's chart ribbon that the others do not hold: right, and the pointed
+		// legends on each side.
+		Droite,
+		PointeHaut,
+		PointeDroite,
+		PointeBas,
+		PointeGauche
 	}
 }
