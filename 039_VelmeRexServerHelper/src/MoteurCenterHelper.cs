@@ -15,6 +15,8 @@ using System.Security.Cryptography;
 
 namespace VelmeRex.Server.Helper;
 
+using Traduction = MyTranslation.FW.Traduction;
+
 /// <summary>
 /// Static facade over dashboard calculations kept in the memory cache. Each calculation is a
 /// MoteurDashboard stored under a random long id. Every method except GetCalcul looks the engine up

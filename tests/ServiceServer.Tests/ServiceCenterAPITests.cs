@@ -1,5 +1,25 @@
+using Microsoft.Data.Sqlite;
+using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.MyEnum;
+using MyBuilder.Engine.MyEnum;
+using MyDatabase.Data.Config;
+using MyDatabase.Interface.MyEnum;
+using MyIdentity.BI.DTO;
+using MyIdentity.BI.Interface;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyIdentity.BI.MyEnum;
 using MyIdentity.Service.Helper;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Persistance.Fabrique;
+using MyKernel.BI.Persistance.MyEnum;
+using MyKernel.BI.Securite.Classe;
+using MyPersistance.FW.Persistance.Classe;
+using VelmeRex.BI.Classe;
+using VelmeRex.BI.Classe.DTO;
+using VelmeRex.BI.Classe.Theme;
 using VelmeRex.RPC.Client;
 using Xunit;
 
@@ -7,22 +27,90 @@ namespace ServiceServer.Tests;
 
 /// <summary>
 /// The Center's API (082's CenterAPI service) mapped by ServiceServer, through 038's client as the Center's web server
-/// makes it: the server answers, and a value asked of a dashboard computation that its cache doesn't hold comes back
-/// with the cache's error code.
+/// makes it: a dashboard of a served project is computed (GetCalcul) and its KPI read under the id handed back; a value
+/// asked of a computation that the cache doesn't hold comes back with the cache's error code.
 /// </summary>
 public class ServiceCenterAPITests
 {
+    /// <summary>A served project holding a user and a dashboard whose KPI tile sums the sales of a SQLite table.</summary>
+    private static ReportKPI ProjetAvecTableauDeBord(string nom, string login, out Dashboard dashboard)
+    {
+        string dossier = Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName;
+        var configuration = new ConfigurationMySystemLocal(dossier, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
+        var enregistre = new Projet(EnumProduit.Server) { Nom = nom };
+        var groupe = new GroupePersistantDico(enregistre.Cle);
+        enregistre.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+        Assert.True(ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, nom, new InfoCompte())).IsOperationReussie);
+        var projet = ProjectServerCache.GetProjet(nom).Retour;
+        projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeBase(new Utilisateur(projet, projet.GestionUtilisateurs, login));
+
+        string fichier = Path.Combine(dossier, "ventes.db");
+        using (var sqlite = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = fichier, Pooling = false }.ConnectionString))
+        {
+            sqlite.Open();
+            using var commande = sqlite.CreateCommand();
+            commande.CommandText = "CREATE TABLE Vente (Id INTEGER PRIMARY KEY, Region TEXT, Montant REAL); INSERT INTO Vente VALUES (1, 'Nord', 100), (2, 'Sud', 40), (3, 'Nord', 35);";
+            commande.ExecuteNonQuery();
+        }
+        BaseDeDonnee baseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion("ventes", EnumConnexion.SQLite);
+        baseDeDonnee.Parametre[Constantes.Fichier] = fichier;
+        baseDeDonnee.Parametre[Constantes.Mdp] = string.Empty;
+        var connexion = new ConnexionBaseDeDonnee("Ventes", null) { ConnexionType = EnumConnexion.SQLite };
+        connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimTableG] = connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimChampG] = "\"";
+        connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimTableD] = connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimChampD] = "\"";
+        connexion.BaseDeDonnees.Add(baseDeDonnee);
+        var modele = new Modele { Parent = connexion };
+        Table vente = modele.CreerTable(false, "Vente", modele.Identifiant, true, "VENTE");
+        var montant = new Champ("montant", "Montant", "Montant", null, vente) { Type = EnumChamp.Decimal };
+        vente.Champs.Add(montant);
+
+        var palettes = new PalettesManager();
+        dashboard = new Dashboard("Ventes", null, null, palettes, new ThemeProjet(palettes));
+        dashboard.Droit.AccesPublic = EnumDroit.Lecture;
+        var manager = new ManagerProjetBuilderPourCenter(null);
+        var kpi = FabriqueReportAndCo.Fabriquer<ReportKPI>(EnumCategorieReport.ReportKPI, manager, string.Empty);
+        kpi.TypeReport = EnumTypeReport.KPI;
+        ((MyKernel.BI.BI.Interface.IIdentifiableModifiable)kpi).SetIdentifiant("kpi");
+        kpi.ReportPrincipal.Modele = modele;
+        ChampReport indicateur = FabriqueChampReport.Fabriquer<ChampReport>(montant, kpi.ReportPrincipal);
+        indicateur.Agregation = EnumAgregation.Somme;
+        kpi.ReportPrincipal.ChampIndicateurs.Add(indicateur);
+        var onglet = new Onglet(null, dashboard);
+        onglet.Blocs.Add(new Bloc(manager) { Report = kpi });
+        dashboard.Onglets.Add(onglet);
+        projet.Dashboards.Add(dashboard);
+        return kpi;
+    }
+
     [Fact]
-    public void Le_Center_repond_et_un_KPI_d_un_calcul_inconnu_revient_avec_le_code_du_cache()
+    public void Le_KPI_d_un_tableau_de_bord_calcule_par_le_serveur_se_lit_sous_l_id_du_calcul()
     {
         using var factory = ServeurDeTest.Creer();
+        _ = factory.Server;
         FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
-        var client = InjecteurDependanceCenterApiGrpc.CreerServiceCenterApiGrpc(new ConfigurationServeur("localhost"));
+        try
+        {
+            var kpi = ProjetAvecTableauDeBord("ProjetCenterKpi", "jdupont", out Dashboard dashboard);
+            var client = InjecteurDependanceCenterApiGrpc.CreerServiceCenterApiGrpc(new ConfigurationServeur("localhost"));
+            var licence = new AuthLicenceDTO(1, "L1", DateTime.Today, false, null, null, null, EnumLicence.Viewer, EnumInside.Non, string.Empty, string.Empty) { EtatLicence = EnumErreurLicenceLocatives.Ok };
 
-        Assert.True(client.TestConnexionServeurApi().IsOperationReussie);
+            var calcul = client.GetCalcul("ProjetCenterKpi", "jdupont", "1", dashboard.Identifiant, new List<AttributDTO>(), false, new List<IAuthLicencePermissions> { licence }, string.Empty, string.Empty);
+            Assert.True(calcul.IsOperationReussie, calcul.CodeErreur + " " + calcul.MessageErreur + calcul.DetailErreur);
 
-        var kpi = client.GetValeurKPI(42, "kpi", false, "r1");
-        Assert.False(kpi.IsOperationReussie);
-        Assert.Equal("MoteurCenterHelper-20", kpi.CodeErreur);
+            var valeur = client.GetValeurKPI(long.Parse(calcul.Retour.result.CalculId), kpi.Identifiant, false, "r1");
+            Assert.True(valeur.IsOperationReussie, valeur.CodeErreur + " " + valeur.MessageErreur + valeur.DetailErreur);
+            Assert.Equal(175m, Convert.ToDecimal(valeur.Retour.result.ValeurPrincipale.Valeur));
+
+            var inconnu = client.GetValeurKPI(42, kpi.Identifiant, false, "r1");
+            Assert.False(inconnu.IsOperationReussie);
+            Assert.Equal("MoteurCenterHelper-20", inconnu.CodeErreur);
+            Assert.False(client.GetCalcul("ProjetCenterKpi", "inconnu", "1", dashboard.Identifiant, new List<AttributDTO>(), false, new List<IAuthLicencePermissions> { licence }, string.Empty, string.Empty).IsOperationReussie);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+            ProjectServerCache.SupprimerProjet(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetCenterKpi"));
+        }
     }
 }

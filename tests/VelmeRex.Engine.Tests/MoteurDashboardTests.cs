@@ -26,7 +26,7 @@ namespace VelmeRex.Engine.Tests
 {
     /// <summary>
     /// A dashboard computed by its engine (MoteurDashboard) over a small SQLite source: a KPI tile's value is the sum of
-    /// the sales, a report the user's licences don't allow is refused, an unknown tile is reported as not found.
+    /// the sales, a list condition's values are the regions, a report the user's licences don't allow is refused, an unknown tile is reported as not found.
     /// </summary>
     public sealed class MoteurDashboardTests : IDisposable
     {
@@ -152,6 +152,24 @@ namespace VelmeRex.Engine.Tests
             var donnees = retour.Retour.Item1.ResultChart[^1];
             int r = donnees.Champs.FindIndex(c => c.Type == EnumChamp.Texte), m = donnees.Champs.FindIndex(c => c.Type == EnumChamp.Decimal);
             Assert.Equal(new[] { ("Nord", 135m), ("Sud", 40m) }, donnees.Enregistrements.Where(e => e[r] is string).Select(e => ((string)e[r], Convert.ToDecimal(e[m]))).OrderBy(x => x.Item1));
+        }
+
+        [Fact]
+        public void UneConditionListeDonneLesRegionsDeLaSource()
+        {
+            var (modele, region, _) = Source();
+            var palettes = new PalettesManager();
+            var dashboard = new Dashboard("Ventes", null, null, palettes, new ThemeProjet(palettes));
+            var condition = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, new ManagerProjetBuilderPourCenter(null), string.Empty);
+            condition.TypeReport = EnumTypeReport.Liste;
+            condition.Modele = modele;
+            condition.ChampLignes.Add(ChampSur(condition, region, EnumFonction.Ligne));
+            dashboard.Conditions.Add(condition);
+
+            var retour = Moteur(dashboard, Licence(EnumErreurLicenceLocatives.Ok)).GetValeurCondition(condition.Identifiant, null);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            Assert.Equal(new[] { "Nord", "Sud" }, retour.Retour.Item2.Select(e => e[0]).OfType<string>().Distinct().OrderBy(x => x));
         }
 
         [Fact]

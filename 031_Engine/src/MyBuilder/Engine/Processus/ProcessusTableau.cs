@@ -403,6 +403,7 @@ namespace MyBuilder.Engine.Processus
 						break;
 
 					case EnumTypeReport.Listing:
+					case EnumTypeReport.Liste:
 #if AUTRE_VERSION_REPORT
 					case EnumTypeReport.ConnecteurExcel:
 					case EnumTypeReport.ConnecteurPowerPoint:

@@ -470,7 +470,6 @@ namespace MyServer.RPC.ServiceCenterAPI
 
         #endregion
 
-#if HORS_BUILD
         #region GetCalcul
 
         public override async Task<GetCalculResponse> GetCalcul(GetCalculRequest request, ServerCallContext context)
@@ -516,6 +515,7 @@ namespace MyServer.RPC.ServiceCenterAPI
         #endregion
 
         #region GetDashboardById
+#if HORS_BUILD
         public override Task<GetDashboardResponse> GetDashboardById(GetDashboardByIdProto request, ServerCallContext context)
         {
             GetDashboardResponse result = new GetDashboardResponse();
@@ -551,6 +551,7 @@ namespace MyServer.RPC.ServiceCenterAPI
             }
         }
 
+#endif
         private static RetourAvecCodeErreur<(ProjetPage, Utilisateur)> GetProjetFromUtilisateurCenter(GetDashboardByIdProto request)
         {
             string nomProjet = request.UtilisateurCenter.NomProjet;
@@ -611,6 +612,7 @@ namespace MyServer.RPC.ServiceCenterAPI
         #endregion
 
         #region GetAllDashboardsAndDistributions
+#if HORS_BUILD
         public override Task<GetAllDashboardsAndDistributionsResponse> GetAllDashboardsAndDistributions(UtilisateurCenterProto request, ServerCallContext context)
         {
             GetAllDashboardsAndDistributionsResponse result;
@@ -701,6 +703,7 @@ namespace MyServer.RPC.ServiceCenterAPI
             return GetOrCreateDossierCenterDTO(dossierCenterDTO, pathCenterDistribution[1..], listDossierDTO);
         }
 
+#endif
         private static RetourAvecErreur<MyPersistanceCenter.Interface.IPersistanceCenter> ConstruirePersistanceCenter(string nomProjet)
         {
             var retourConfigMySysteme = ProjectServerCache.GetConfigMySystemeForProject(nomProjet);
@@ -797,9 +800,7 @@ namespace MyServer.RPC.ServiceCenterAPI
             return Task.FromResult(new Empty());
         }
 
-#endif
         #region permission
-#if HORS_BUILD
         public override Task<GetReportsAutorisedDashboardForUserResponse> GetReportsAutorisedDashboardForUser(GetReportsAutorisedDashboardForUserRequest request, ServerCallContext context)
         {
             string projectId = request.ProjectId;
@@ -889,7 +890,6 @@ namespace MyServer.RPC.ServiceCenterAPI
                 return true;
             }
         }
-#endif
         public override Task<ConfigurationExterneResponse> GetConfigurationExterne(Empty request, ServerCallContext context)
         {
             try

@@ -226,6 +226,11 @@ public static class ConverterSerialProtoHelper
             EnumErreurLicenceLocativesProto.OfflineMoins10Jours => EnumErreurLicenceLocatives.OfflineMoins10Jours,
             EnumErreurLicenceLocativesProto.LocationTermined => EnumErreurLicenceLocatives.LocationTermined,
             EnumErreurLicenceLocativesProto.LocationMoins7Jours => EnumErreurLicenceLocatives.LocationMoins7Jours,
+            EnumErreurLicenceLocativesProto.Ok => EnumErreurLicenceLocatives.Ok,
+            EnumErreurLicenceLocativesProto.OkLocatif => EnumErreurLicenceLocatives.OkLocatif,
+            EnumErreurLicenceLocativesProto.OfflineExpiree => EnumErreurLicenceLocatives.OfflineExpiree,
+            EnumErreurLicenceLocativesProto.OfflineTerminee => EnumErreurLicenceLocatives.OfflineTerminee,
+            EnumErreurLicenceLocativesProto.LocationExpire => EnumErreurLicenceLocatives.LocationExpire,
             _ => throw new ArgumentOutOfRangeException(nameof(proto), proto, null)
         };
     }
@@ -240,6 +245,11 @@ public static class ConverterSerialProtoHelper
             EnumErreurLicenceLocatives.OfflineMoins10Jours => EnumErreurLicenceLocativesProto.OfflineMoins10Jours,
             EnumErreurLicenceLocatives.LocationTermined => EnumErreurLicenceLocativesProto.LocationTermined,
             EnumErreurLicenceLocatives.LocationMoins7Jours => EnumErreurLicenceLocativesProto.LocationMoins7Jours,
+            EnumErreurLicenceLocatives.Ok => EnumErreurLicenceLocativesProto.Ok,
+            EnumErreurLicenceLocatives.OkLocatif => EnumErreurLicenceLocativesProto.OkLocatif,
+            EnumErreurLicenceLocatives.OfflineExpiree => EnumErreurLicenceLocativesProto.OfflineExpiree,
+            EnumErreurLicenceLocatives.OfflineTerminee => EnumErreurLicenceLocativesProto.OfflineTerminee,
+            EnumErreurLicenceLocatives.LocationExpire => EnumErreurLicenceLocativesProto.LocationExpire,
             _ => throw new ArgumentOutOfRangeException(nameof(objet), objet, null)
         };
     }
