@@ -8,5 +8,9 @@ namespace MyTranslation.FW
         public static string rs_DeuxPoints => GetRessource("rs_DeuxPoints", ResourceStrings.Cult());
 
         public static string rs_EspaceTireEspace => GetRessource("rs_EspaceTireEspace", ResourceStrings.Cult());
+
+        public static string rs_XValeur => GetRessource("rs_XValeur", ResourceStrings.Cult());
+
+        public static string rs_XValeurs => GetRessource("rs_XValeurs", ResourceStrings.Cult());
     }
 }

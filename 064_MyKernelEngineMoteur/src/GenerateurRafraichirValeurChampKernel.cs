@@ -7,14 +7,12 @@ using GalroVik.FW.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
-using MyKernel.BI.BI.Moteur.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Execution.Formule;
 using MyKernel.BI.Execution.Helper;
 using MyKernel.BI.Execution.Interface;
 using MyKernel.BI.Moteur.Generateur;
-using MyKernel.BI.Moteur.Helper;
 using MyKernel.BI.Moteur.MyEnum;
 using MyKernel.Engine.Moteur;
 using MyTranslation.FW;
@@ -70,7 +68,7 @@ namespace MyKernel.Engine.Moteur
                     // If any CData database of the model connection has not connected, the method
                     // stops here and returns the authentication error, before any formula is
                     // generated.
-                    if (connexionBdd.BaseDeDonnees.OfType<BaseDeDonneeCDataBase>().Where(i => !i.IsConnexionReussie).Any())
+                    if (connexionBdd.BaseDeDonnees.OfType<BaseDeDonneeCDataBase>().Where(i => i.IsOAuth2 && (i.TokenOAuth == null || i.TokenOAuth.IsVide())).Any())
                     {
                         return RetourAvecErreurHelper.CreateAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>>(
                             null,
@@ -113,7 +111,7 @@ namespace MyKernel.Engine.Moteur
             }
 
             List<IFormuleExecutionBI<Champ>> formules = new List<IFormuleExecutionBI<Champ>>();
-            EnumCalcul enumCalcul = EnumCalcul.DIRECT;
+            EnumCalcul enumCalcul = EnumCalcul.Aucun;
             ChampFormuleExecutionBI<Champ> champQuery;
             if (champ.FormuleTelbeZa != null)
             {
@@ -129,8 +127,8 @@ namespace MyKernel.Engine.Moteur
                 // other models it is also POST_CALCUL when a database is given and the field is
                 // not CALCUL. For example, a non-infocentre model with no database gives CALCUL,
                 // and an infocentre model always gives POST_CALCUL.
-                bool isCountSurCalcul = modele.GetTypeModele() != EnumTypeModele.MODELE_INFOCENTRE && (baseDeDonnee == null || enumCalcul == EnumCalcul.CALCUL);
-                EnumCalcul typeCalculCount = isCountSurCalcul ? EnumCalcul.CALCUL : EnumCalcul.POST_CALCUL;
+                bool isCountSurCalcul = modele.GetTypeModele() != EnumTypeModele.Conso && (baseDeDonnee == null || enumCalcul == EnumCalcul.Interne);
+                EnumCalcul typeCalculCount = isCountSurCalcul ? EnumCalcul.Interne : EnumCalcul.SQL;
                 // The wrapper allows SQL calculation only when the count is POST_CALCUL. It is the
                 // inverse of isCountSurCalcul.
                 Champ champCountBase = ChampHelper.CreerChampCount(GenerateurIdentifiant.GenererIdentifiant<IChampBase>(modele, true, "Count", true, null, 6), typeCalculCount, new ChampOwnerWrapper(champ.Owner, !isCountSurCalcul));
@@ -192,7 +190,7 @@ namespace MyKernel.Engine.Moteur
                     false,
                     () => false);
             }
-            else if (execution == EnumTypeExecution.CACHE)
+            else if (execution == EnumTypeExecution.Report && modele.IsRequeteSurDW(execution))
             {
                 ConnexionBaseDeDonnee baseDeDonneeDW = modele.GetProjet().GetDatawarehouse();
                 // The cache query always uses the first database of the data warehouse connection.
@@ -216,8 +214,9 @@ namespace MyKernel.Engine.Moteur
                     execution,
                     () => false);
             }
-            else if (execution == EnumTypeExecution.DW)
+            else if (execution == EnumTypeExecution.RequeteDW)
             {
+#if MULTI_REQUETE
                 if (modele.IsSourceMultiRequete)
                 {
                     retour = GenerateurListeEnregistrementMultiRequete.GenererListeEnregistrementMultiRequete(
@@ -234,6 +233,7 @@ namespace MyKernel.Engine.Moteur
                         () => false);
                 }
                 else
+#endif
                 {
                     retour = GenerateurListeEnregistrementKernel.GenererListeEnregistrementModeleSimple(
                         modele,
@@ -254,6 +254,7 @@ namespace MyKernel.Engine.Moteur
                         () => false);
                 }
             }
+#if MODELE_CONSO_INTRA_SOURCE
             else if (modele.GetTypeModele() == EnumTypeModele.MODELE_INFOCENTRE && champ is ChampConso)
             {
                 if (filtre != null)
@@ -337,6 +338,8 @@ namespace MyKernel.Engine.Moteur
                     () => false,
                     champCount);
             }
+#endif
+#if MULTI_REQUETE
             else if (modele.IsSourceMultiRequete)
             {
                 retour = GenerateurListeEnregistrementMultiRequete.GenererListeEnregistrementMultiRequete(
@@ -352,6 +355,7 @@ namespace MyKernel.Engine.Moteur
                     execution,
                     () => false);
             }
+#endif
             else
             {
                 retour = GenerateurListeEnregistrementKernel.GenererListeEnregistrementModeleSimple(

@@ -80,14 +80,14 @@ namespace MyKernel.BI.Execution.Classe
 
         /// <summary>
         /// Only a Champ owner whose ChampSource is also a Champ gets a dependency. The match is the
-        /// first candidate sharing the same formula instance by reference. If none matches, any
-        /// dependency already set is kept.
+        /// first other candidate sharing the same formula instance by reference (two fields read
+        /// as they are both have none). If none matches, any dependency already set is kept.
         /// </summary>
         internal void _SetChampDependance(IEnumerable<ChampCalculateur> champsToSearch)
         {
             if (_formuleOwner is Champ champSQL && champSQL.ChampSource is Champ champforInternalSQL)
             {
-                var champDependance = champsToSearch.FirstOrDefault(x => ReferenceEquals(x.FormuleTelbeZa, champforInternalSQL.FormuleTelbeZa));
+                var champDependance = champsToSearch.FirstOrDefault(x => x != this && ReferenceEquals(x.FormuleTelbeZa, champforInternalSQL.FormuleTelbeZa));
                 if (champDependance != null)
                 {
                     _SetChampDependance(champDependance);

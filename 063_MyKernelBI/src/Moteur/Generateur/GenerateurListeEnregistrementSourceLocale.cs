@@ -34,8 +34,8 @@ namespace MyKernel.BI.Moteur.Generateur
             Func<bool> isDemandeAnnuler)
         {
             // HAVING fields are gathered first so the preparation reads them from the source
-            // alongside the destination fields.
-            List<IFormuleExecutionBI<Champ>> champsFiltreHaving = FabriqueFormuleExecution.GetChampsFiltre(filtreHaving).ToList();
+            // alongside the destination fields; a run with no HAVING filter (null) has none.
+            List<IFormuleExecutionBI<Champ>> champsFiltreHaving = filtreHaving == null ? new List<IFormuleExecutionBI<Champ>>() : FabriqueFormuleExecution.GetChampsFiltre(filtreHaving).ToList();
             IReadOnlyPreparationMoteurNonSQL preparation =
                 MoteurGenerationEnregistementNonSQL.CreerPreparationMoteurSQL(
                     champsDestination, filtreWhere,

@@ -1177,12 +1177,7 @@ namespace MyKernel.RUI.VueModele
             // Any previous query client is disposed before a new query runs.
             LibererRequeteur();
 
-#if KERNEL_RAFRAICHIR_VALEUR_CHAMP
             return GenerateurRafraichirValeurChampKernel.RafraichirValeurChamp((Modele )modele, baseDeDonnee, champ, filtreWhere, true, false, false, _GestionnaireTableur, _Configuration, _TypeExecution);
-#else
-            // The kernel's value reader (064 GenerateurRafraichirValeurChampKernel) is out of the build: the list reports it.
-            return RetourAvecErreurHelper.CreateAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>>(null, Traduction.rs_IncidentSurvenu);
-#endif
         }
 
         internal void LibererRequeteur()

@@ -111,11 +111,11 @@ namespace MyKernel.RUI.VueModele
                 }
                 if (!retour.IsOperationReussie)
                 {
-                    // Errors from a CData connection go through ConnexionHelper.TraduireLesErreurs
-                    // first; errors from other databases are shown as returned.
+                    // Errors from a CData connection are shown as a failed sign-in to the database,
+                    // the driver's message as detail; errors from other databases are shown as returned.
                     if (_BaseDeDonnee is BaseDeDonneeCDataBase)
                     {
-                        Prompt.ShowRetourAvecErreur(ConnexionHelper.TraduireLesErreurs(retour));
+                        Prompt.ShowRetourAvecErreur(new RetourAvecErreur(MyTranslation.FW.Traduction.rs_EchecAuthentificationBddVeuillezVerifierProprietesConnexion, retour.MessageErreur));
                     }
                     else
                     {
@@ -170,7 +170,7 @@ namespace MyKernel.RUI.VueModele
             // For spreadsheet sources the same value can come back once per sheet; rows sharing a
             // display value are merged and their counts added, e.g. "Paris" with 3 and "Paris"
             // with 5 gives one "Paris" with 8.
-            if (_Modele != null && _Modele.GetTypeModele() == EnumTypeModele.FichierSourceTableur)
+            if (_Modele != null && _Modele.GetTypeModele() == EnumTypeModele.Excel)
             {
                 // #4997 Regroupement des valeurs "doublons" par nom de feuille
 
@@ -264,17 +264,9 @@ namespace MyKernel.RUI.VueModele
             }
 
             FiltreGroupe filtre = new FiltreGroupe(string.Empty, null);
-            // A clone is used so turning off the per-project daily date filter does not change the
-            // model the user is editing.
+            // A clone is used so the filters taken from it do not change the model the user is editing.
             var modele = _Modele.Cloner();
-            foreach (Filtre filtreTmp in modele.FiltreWhere.Enumerer().OfType<Filtre>())
-            {
-                if (filtreTmp.FiltreType == EnumFiltre.DateQuotidiennePourChaqueProjet)
-                {
-                    filtreTmp.IsActif = false;
-                }
-            }
-            modele.RemplirFiltreWherePourSelect(filtre, gestionUtilisateurs, utilisateur, isScriptParOrientation: false, isBuilderAndCo: isBuilderAndCo);
+            modele.RemplirFiltreWherePourSelect(filtre, gestionUtilisateurs, utilisateur, isAvecFiltreETL: false, isAvecFiltreUtilisateur: isBuilderAndCo);
             // Formula generation and value substitution below modify the filter group, so they
             // work on a copy.
             var filtreClone = filtre.Cloner();
@@ -293,7 +285,7 @@ namespace MyKernel.RUI.VueModele
                     return;
                 }
 
-                ExecutionHelper.GenererFormulesChampsCalculed(_Champ, false, withPremiereDimension: true, owner: _Modele, isRemplirPourFilleModele: false, projet, isTraductionSQLPossible, _TypeExecution, isCloneFormule: true);
+                ExecutionHelper.GenererFormulesChampsCalculed(_Champ, false, true, _Modele, false, projet, isTraductionSQLPossible, _TypeExecution);
 
                 configuration = _Source.Configuration;
 
