@@ -23,12 +23,11 @@ namespace MyKernel.RUI.Vue.Converters
             }
             switch ((EnumResultatLog)value)
             {
-                case EnumResultatLog.NumeroLiaison:
-                    // NumeroLiaison is drawn as a warning, success and None in the normal grey,
-                    // every other result in orange.
+                case EnumResultatLog.Problem:
+                    // A problem is drawn as a warning, success in the normal grey, every other
+                    // result in orange.
                     return Couleurs.RougeWarning;
-                case EnumResultatLog.Sucess:
-                case EnumResultatLog.None:
+                case EnumResultatLog.OK:
                     return Couleurs.Gris32Foreground;
             }
             return Brushes.Orange;

@@ -36,12 +36,10 @@ namespace MyKernel.RUI.Vue.Converters
             }
             switch ((EnumResultatLog)value)
             {
-                case EnumResultatLog.Sucess:
+                case EnumResultatLog.OK:
                     return this._LineSelected;
-                case EnumResultatLog.NumeroLiaison:
+                case EnumResultatLog.Problem:
                     return this._WhiteRed;
-                case EnumResultatLog.None:
-                    return this._Fond;
             }
             // Results without a case of their own fall back to deep pink so they stand out.
             return Brushes.DeepPink;

@@ -54,11 +54,11 @@ public sealed class ConverterPictoResultatETL:IValueConverter
         // Any other non-null, non-enum value makes the cast throw.
         switch ((EnumResultatLog)value)
         {
-            case EnumResultatLog.Ok:
+            case EnumResultatLog.OK:
                 return ResourceImagesVectorielles.DictionaryVectoriels[_NomPictoOk];
-            case EnumResultatLog.Exception:
+            case EnumResultatLog.Error:
                 return ResourceImagesVectorielles.DictionaryVectoriels[_NomPictoErreur];
-            case EnumResultatLog.LitigeExecution:
+            case EnumResultatLog.Problem:
                 return ResourceImagesVectorielles.DictionaryVectoriels[_NomPictoLitigeExecution];
             default:
                 return ResourceImagesVectorielles.DictionaryVectoriels["Image_Inconnu"];

@@ -47,19 +47,21 @@ public sealed class ConverterProgressionEtlToSolidColorBrush:IValueConverter
         {
             switch (valeur)
             {
-                case EnumEtatProgression.ChargementNonAbouti:
-                case EnumEtatProgression.ETLInterrompueSousCondition:
+                case EnumEtatProgression.Probleme:
+                case EnumEtatProgression.EnPause:
+                case EnumEtatProgression.EnPauseMemoire:
+                case EnumEtatProgression.LimitationDesRessourcesPhysiquesDuPC:
                     return Couleurs.OrangeChargementEtl;
-                case EnumEtatProgression.ErreurChargementTechnique:
-                case EnumEtatProgression.IncoherenceRepriseChargementFaitPartielment:
+                case EnumEtatProgression.Erreur:
+                case EnumEtatProgression.TermineAvecErreur:
                     return Couleurs.RougeChargementEtl;
                 case EnumEtatProgression.Inconnu:
-                case EnumEtatProgression.Annulee:
+                case EnumEtatProgression.Annule:
                     return _isInconnuEtAnnuledBlanc ? Couleurs.BlancPur : Couleurs.GrisBA;
-                case EnumEtatProgression.EnAttenteDesInstructions:
-                case EnumEtatProgression.ETLEnCours:
-                case EnumEtatProgression.ChargementEffectueAvecWarning:
-                case EnumEtatProgression.Terminee:
+                case EnumEtatProgression.EnAttente:
+                case EnumEtatProgression.EnCours:
+                case EnumEtatProgression.TermineAvecProbleme:
+                case EnumEtatProgression.Termine:
                     return Couleurs.VertChargementEtl;
                 // A state added to the enum without a case here throws when it is displayed.
                 default:
