@@ -97,10 +97,10 @@ public sealed class RegleFichierExiste : RegleBase
       return;
     }
 
-    // The rule fails without a token, or when both drive type and token type are None, because no
-    // helper can be built for that pair.
+    // The rule fails without a token, or on the old API's pair (a OneDrive drive with an OAuth
+    // token), because no helper can be built for that pair.
     if (result.Retour.Item1 == null || result.Retour.Item1.IsVide()
-                                    || (result.Retour.Item2.TypeDeDrive == EnumTypeDrive.None && result.Retour.Item1.TypeToken == EnumTypeToken.None))
+                                    || (result.Retour.Item2.TypeDeDrive == EnumTypeDrive.OneDrive && result.Retour.Item1.TypeToken == EnumTypeToken.OAuth))
     {
       IsRespected = false;
       Description = string.Format(Traduction.rs_ImpossibleConnecterCompteOneDriveX, result.Retour.Item2.Nom);
@@ -109,7 +109,7 @@ public sealed class RegleFichierExiste : RegleBase
 
     var driveHelper = FabriqueDriveHelper.FabriquerReadOnly(result.Retour.Item2.TypeDeDrive, result.Retour.Item1.TypeToken);
     // The async drive calls are waited on synchronously because InternalVerifier cannot be async.
-    var retourSetToken = ThreadingHelper.CallAndWait(() => driveHelper.SetTokenAsync(result.Retour.Item1));
+    var retourSetToken = ThreadingHelper.CallAndWait(() => driveHelper.AuthentifierAsync(result.Retour.Item1, false, result.Retour.Item2, false, _configuration));
     if (!retourSetToken.IsOperationReussie)
     {
       IsRespected = false;

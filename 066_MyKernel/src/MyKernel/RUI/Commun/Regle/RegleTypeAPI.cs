@@ -70,9 +70,9 @@ public sealed class RegleTypeAPI : RegleBase
       return;
     }
 
-    // Only None for both the token type and the drive type counts as the old API; a null value for
-    // either passes.
-    if (enumTypeAPI == EnumTypeToken.None && enumTypeDrive == EnumTypeDrive.None)
+    // Only a OneDrive drive with an OAuth token (not the Graph one) counts as the old API; a null
+    // value for either passes.
+    if (enumTypeAPI == EnumTypeToken.OAuth && enumTypeDrive == EnumTypeDrive.OneDrive)
     {
       IsRespected = false;
       Description = _fichierVerifiable != null ? Traduction.rs_modeleSurAncienneAPI : Traduction.rs_diffusionSurAncienneAPI;
