@@ -4,7 +4,7 @@ namespace MyBuilder.RUI.VueModele.Interface
     /// A link or one of its details, as the multi-report lists them and as they are dragged onto a
     /// report's field lists (the drop target tells the two apart by their class).
     /// </summary>
-    public interface ILiaisonVM
+    public interface ILiaisonVM : GalroVik.RUI.VueModele.Interface.ISelectable
     {
     }
 }

@@ -240,4 +240,6 @@ internal sealed class EmptyUndoAction : CommandBase
         : base(ResourceStrings.GetString(-1113803800))
     {
     }
+
+    protected override System.Threading.Tasks.Task Appliquer(System.CommandLine.Invocation.InvocationContext context) => System.Threading.Tasks.Task.CompletedTask;
 }

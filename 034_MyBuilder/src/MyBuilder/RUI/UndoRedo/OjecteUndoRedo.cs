@@ -50,6 +50,27 @@ namespace MyBuilder.RUI.UndoRedo
         readonly ChampComplementVM champComplementVM;
 
         /// <summary>
+        /// Adds the field to the list under the given function, at index (-1 appends). In a
+        /// sub-report the field also gets its complement in the final report's group of that
+        /// sub-report.
+        /// </summary>
+        public AjouterChampDansListe(ReportVM report, MyObservableChampReportCollection champs, ChampReportVM champ, EnumFonction fonction, int index)
+        {
+            reportBinded = report;
+            champReportVMs = champs;
+            champReportVM = champ;
+            fonctionInitKielInitialsisation = champ.Fonction;
+            fonctionNext = fonction;
+            indexToAdd = index;
+            if (report.IsSousReport && !report.IsSousReportKPI)
+            {
+                var complementModele = report.GetReportFinalVM().SelectedComplementModeleVM;
+                champGroupeComplementVM = MyKernel.BI.BI.Helper.IdentifiableHelper.GetByIdentifiant(complementModele.ChampsDestinations.OfType<ChampGroupeComplementVM>(), report.Identifiant);
+                champComplementVM = new ChampComplementVM(champ.ObjetBinded, complementModele, null) { Parent = champGroupeComplementVM };
+            }
+        }
+
+        /// <summary>
         /// Sets the new function and resorts the fields before adding the field, so the list
         /// receives it already in its final state.
         /// </summary>

@@ -62,6 +62,11 @@ namespace MyBuilder.RUI.UndoRedo
             this._ReportVM.AjouterEnleverFonctionUnicite();
         }
 
+        public override string GetLibelle()
+        {
+            return MyTranslation.FW.Traduction.rs_Reinitialiser;
+        }
+
         protected override bool InternalIsUtile()
         {
             // An empty list records no action; this is checked at the time of use, not at

@@ -11,7 +11,7 @@ namespace MyBuilder.RUI.VueModele
     /// <summary>
     /// ViewModel d'une Alerte
     /// </summary>
-    public class AlerteVM : ProprieteSelectedBase, ISelectionAnnulable
+    public partial class AlerteVM : ProprieteSelectedBase, ISelectionAnnulable
     {
         #region Methodes protegees
 

@@ -300,6 +300,12 @@ namespace MyBuilder.RUI.VueModele
                 SetMasque(value);
             }
         }
+
+        public void SetMasque(MasqueAffichage masque)
+        {
+            ObjetBinded.Masque = ConversionMasqueAffichageHelper.RetrouverMasqueSiPersonnalised(masque, TypeComposeChampVMHelper.ConvertTypeToBI(Type));
+            OnPropertyChanged(nameof(Masque));
+        }
         private static readonly string CategorieMasqueUndoRedoName = ReflexionHelper<ChampReportVM>.GetNomMembreAvecAjout(x => x.CategorieMasqueUndoRedo);
         private static readonly string DecimaleMasqueUndoRedoName = ReflexionHelper<ChampReportVM>.GetNomMembreAvecAjout(x => x.DecimaleMasqueUndoRedo);
         private readonly MyObservableCollectionSimple<NommableValeurVM<EnumMasqueDecimale>> decimaleMasques = new MyObservableCollectionSimple<NommableValeurVM<EnumMasqueDecimale>>();
@@ -533,6 +539,14 @@ namespace MyBuilder.RUI.VueModele
             get
             {
                 return TypeComposeChampVMHelper.ConvertTypeToVM(ObjetBinded.Type, ObjetBinded.ReferentielLocalisation);
+            }
+            set
+            {
+                if (value != Type)
+                {
+                    ObjetBinded.Type = TypeComposeChampVMHelper.ConvertTypeToBI(value);
+                    OnPropertyChanged(TypeName);
+                }
             }
         }
 

@@ -39,7 +39,7 @@ namespace MyBuilder.RUI.VueModele
     /// AppliquerAuPreferences casts this to CrossTabFormatVM or ListingFormatVM depending on
     /// IsTableauCroise, so a subclass must be one of those two.
     /// </summary>
-    public abstract class FormatBaseDC : ProprieteVueModeleIsValideBase, ISelectionAnnulable
+    public abstract partial class FormatBaseDC : ProprieteVueModeleIsValideBase, ISelectionAnnulable
     {
         #region Fields
         protected readonly PreferenceBuilder _PreferenceBuilder;

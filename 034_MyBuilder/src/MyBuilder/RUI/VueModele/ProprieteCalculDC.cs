@@ -959,6 +959,11 @@ namespace MyBuilder.RUI.VueModele
             return new ChampReportCalculUndo(this);
         }
 
+        public override UndoRedoBase CreerUndoRedoPourCreation()
+        {
+            return CreerUndoRedoPourModification();
+        }
+
         /// <summary>
         /// Requires Rang.ReferenceLigne and the entry's Valeur to be non-null. The constructor
         /// ensures both before calling this.

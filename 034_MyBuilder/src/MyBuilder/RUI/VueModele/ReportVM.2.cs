@@ -58,9 +58,7 @@ using MyKernel.BI.Erreur.BI;
 using MyKernel.RUI.VueModele.Command;
 using static MyBuilder.RUI.VueModele.SourceProjetBuilderVM;
 using MyBuilder.BI.BI.Attribut;
-using static MyKernel.BI.BI.Classe.MySpecifique;
 using MyBuilder.RUI.VueModele.Liveshare;
-using static GalroVik.FW.Helper.WinTheme;
 
 
 namespace MyBuilder.RUI.VueModele

@@ -65,6 +65,12 @@ namespace MyBuilder.RUI.VueModele.DragAndDrop
             return DragDropEffects.Move;
         }
 
+        public DragDropEffects IsAllowDrop(IList<IChampBaseComplementVM> objetADropper)
+        {
+            // A model field is copied into the report's list; the model keeps it.
+            return DragDropEffects.Copy;
+        }
+
         public DragDropEffects IsAllowDrop(IList<ILiaisonVM> objetADropper)
         {
             return DragDropEffects.Copy;

@@ -6,7 +6,7 @@ namespace MyBuilder.RUI.VueModele.Helper
     /// <summary>
     /// Classe d'aide pour le type report
     /// </summary>
-    public static class TypeReportVMHelper
+    public static partial class TypeReportVMHelper
     {
         /// <summary>
         /// Liste des supertypereport en fonction des attentes de la CustomList

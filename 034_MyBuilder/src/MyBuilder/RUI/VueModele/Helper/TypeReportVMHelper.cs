@@ -9,7 +9,7 @@ using System.Collections.Generic;
 
 namespace MyBuilder.RUI.VueModele.Helper;
 
-public static class TypeReportVMHelper
+public static partial class TypeReportVMHelper
 {
     /// <summary>
     /// Yields the report families the designer offers, in enum declaration order, so the order of

@@ -20,5 +20,10 @@ namespace MyBuilder.RUI.VueModele.Regles
     protected override string LibelleAssistant => null;
     protected override bool IsAfficherAssistant => false;
     protected override void Assister() => _AlerteVm.IsValeurEnEdition = true;
+
+    protected override void InternalVerifier()
+    {
+      IsRespected = _AlerteVm.IsZoneExcelVisible || !string.IsNullOrWhiteSpace(_AlerteVm.Valeur);
+    }
   }
 }
