@@ -172,6 +172,24 @@ internal sealed class ChampVisibilityUndoAction : UndoRedoBase
     private readonly ChampGroupeComplementVM parent;
     private readonly ChampComplementVM childDetail;
 
+    /// <summary>
+    /// Shows or hides the field; in a sub-report its complement in the final report's group of
+    /// that sub-report follows.
+    /// </summary>
+    internal ChampVisibilityUndoAction(ReportVM reportVM, ChampReportVM cpsVM, bool isChecked)
+    {
+        this.reportVM = reportVM;
+        this.cpsVM = cpsVM;
+        this.isChecked = isChecked;
+        if (reportVM.IsSousReport && !reportVM.IsSousReportKPI)
+        {
+            var complementModele = reportVM.GetReportFinalVM().SelectedComplementModeleVM;
+            this.parent = MyKernel.BI.BI.Helper.IdentifiableHelper.GetByIdentifiant(complementModele.ChampsDestinations.OfType<ChampGroupeComplementVM>(), reportVM.Identifiant);
+            this.childDetail = this.parent.Liste.OfType<ChampComplementVM>().FirstOrDefault(c => c.Identifiant == cpsVM.Identifiant)
+                ?? new ChampComplementVM(cpsVM.ObjetBinded, complementModele, null) { Parent = this.parent };
+        }
+    }
+
     protected override void InternalDo()
     {
         this.cpsVM.IsChampVisible = this.isChecked;

@@ -28,7 +28,7 @@ namespace MyBuilder.RUI.UndoRedo
             {
                 // Filter builders are passed only when filters are to be cleaned up; otherwise
                 // null.
-                this.AddSousAction(new RemoveChampReportAction(report, _ListChampReportEnCours, champReportVM, 
+                this.AddSousAction(new RemoveFieldUndoRedo(report, _ListChampReportEnCours, champReportVM, 
                     isNettoyerFiltres ? report.FiltreWhereBuilder : null,
                     isNettoyerFiltres ? report.FiltreHavingBuilder : null,
                     false,

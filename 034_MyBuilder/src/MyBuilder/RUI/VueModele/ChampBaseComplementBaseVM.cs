@@ -14,7 +14,7 @@ namespace MyBuilder.RUI.VueModele
     /// the bound ChampBase to the model-complement view model whose name check runs after every
     /// rename.
     /// </summary>
-    public abstract class ChampBaseComplementBaseVM : SelectedBaseVM<ChampBase>, IChampBaseComplementVM, IChampBaseVM<ChampBase>, IMyCompositeVM<ChampBaseComplementBaseVM, ChampGroupeComplementVM, MyObservableChampComplementCollection>
+    public abstract class ChampBaseComplementBaseVM : SelectedBaseVM<ChampBase>, IChampBaseComplementVM, IChampBaseVM<ChampBase>, IMyCompositeVM<ChampBaseComplementBaseVM, ChampGroupeComplementVM, MyObservableChampComplementCollection>, GalroVik.FW.Interface.IIdentifiable
     {
         #region Constructeurs
 
