@@ -8,7 +8,7 @@ internal sealed partial class FiltreReportVM : FiltreVM
 {
     #region Fields
 
-    private TableurElementsRule regleFiltre;
+    private MyKernel.RUI.VueModele.Regle.RegleFiltreZone regleFiltre;
 
     #endregion
 
@@ -27,7 +27,7 @@ internal sealed partial class FiltreReportVM : FiltreVM
     /// Only the private setter assigns this, and this class never calls it, so the value stays null
     /// here.
     /// </summary>
-    public TableurElementsRule RegleFiltreReport
+    public MyKernel.RUI.VueModele.Regle.RegleFiltreZone RegleFiltreReport
     {
         get
         {

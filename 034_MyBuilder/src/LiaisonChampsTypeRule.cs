@@ -43,12 +43,12 @@ internal sealed class LiaisonChampsTypeRule : RegleBase
 
     protected override void InternalVerifier()
     {
-        List<Champ> checkedChamps = _LiaisonVM.LiaisonDetails.Select(x => x.ChampRapportSource).Where(x => x != null).ToList();
+        List<Champ> checkedChamps = _LiaisonVM.LiaisonDetails.Select(x => x.ObjetBinded.Champ).Where(x => x != null).ToList();
 
         // The first non-null field is the reference, and fields without an SQL source are skipped;
         // if that first field has no SQL source while another does, this dereferences null. An
         // empty list is respected.
-        if (checkedChamps.Any(x => x.ChampSQLSource != null && x.ChampSQLSource.Colonne.TypeBI != checkedChamps[0].ChampSQLSource.Colonne.TypeBI))
+        if (checkedChamps.Any(x => x.TypeAvecAgregation != checkedChamps[0].TypeAvecAgregation))
         {
             IsRespected = false;
             Description = String.Format(Traduction.rs_LaisonChampsTypeDifferent);

@@ -69,7 +69,7 @@ internal sealed partial class ReportTotalsUndoAction : UndoRedoBase
         }
         else
         {
-            this.newSparkline = EnumPositionElement.Inactif;
+            this.newSparkline = EnumPositionElement.Aucun;
         }
     }
 

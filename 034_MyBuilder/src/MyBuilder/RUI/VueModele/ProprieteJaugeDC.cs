@@ -184,7 +184,7 @@ namespace MyBuilder.RUI.VueModele
 
             // Going through the setter raises change notifications for the default Dessus. Line
             // 190 then overwrites mPositionTitre with the stored value.
-            SelectedNommablePositionTitre = ListePositionTitre.First(x => x.Valeur == EnumPositionTitreGraphique.Dessus);
+            SelectedNommablePositionTitre = ListePositionTitre.First(x => x.Valeur == EnumPositionTitreGraphique.Haut);
 
             mAffichageValeurPourcent = new MyObservableNommableValeurCollection<EnumAffichageJauge>(EnumAffichageJaugeHelper.Affichages.ToList(),
                                                                                                     EnumAffichageJaugeHelper.GetLibelle);
@@ -312,7 +312,7 @@ namespace MyBuilder.RUI.VueModele
                 // Aucune, even when the old title was empty as well.
                 if (string.IsNullOrEmpty(value))
                 {
-                    mPositionTitre = EnumPositionTitreGraphique.Aucune;
+                    mPositionTitre = EnumPositionTitreGraphique.Aucun;
                 }
 
                 mTitreGraphe = value;
@@ -326,7 +326,7 @@ namespace MyBuilder.RUI.VueModele
         public bool IsTitreJaugeEnabled
         {
             // The title can be edited for any position except Aucune.
-            get { return mPositionTitre != EnumPositionTitreGraphique.Aucune; }
+            get { return mPositionTitre != EnumPositionTitreGraphique.Aucun; }
         }
 
         /// <summary>

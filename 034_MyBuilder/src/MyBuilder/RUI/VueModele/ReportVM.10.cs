@@ -54,7 +54,7 @@ namespace MyBuilder.RUI.VueModele
         private void NouveauSeuilHaut()
         {
             var champKpi = FabriqueChampReport.Fabriquer<ChampReport>(ObjetBinded, EnumQualification.Mesure);
-            champKpi.Fonction = EnumFonction.Kpi1;
+            champKpi.Fonction = EnumFonction.SeuilHaut;
             NouveauChampReport(champKpi);
         }
 
@@ -75,7 +75,7 @@ namespace MyBuilder.RUI.VueModele
         private void AjouterSeuilBas()
         {
             var champKpi1 = FabriqueChampReport.Fabriquer<ChampReport>(ObjetBinded, EnumQualification.Mesure);
-            champKpi1.Fonction = EnumFonction.Kpi0;
+            champKpi1.Fonction = EnumFonction.SeuilBas;
             NouveauChampReport(champKpi1);
         }
 
@@ -187,11 +187,11 @@ namespace MyBuilder.RUI.VueModele
 
         private void HandleSeuilDoubleClick(EnumFonction c)
         {
-            if (c == EnumFonction.Kpi1 && !SeuilHaut.Any())
-                this.CelluleVM.fnt(EnumFonction.Kpi1);
-            else if (c == EnumFonction.Kpi0 && !SeuilBas.Any())
-                this.CelluleVM.fnt(EnumFonction.Kpi0);
-            else if (c.IsIn(EnumFonction.Kpi0, EnumFonction.Kpi1))
+            if (c == EnumFonction.SeuilHaut && !SeuilHaut.Any())
+                this.CelluleVM.fnt(EnumFonction.SeuilHaut);
+            else if (c == EnumFonction.SeuilBas && !SeuilBas.Any())
+                this.CelluleVM.fnt(EnumFonction.SeuilBas);
+            else if (c.IsIn(EnumFonction.SeuilBas, EnumFonction.SeuilHaut))
                 this.CelluleVM.fnu(c);
         }
 

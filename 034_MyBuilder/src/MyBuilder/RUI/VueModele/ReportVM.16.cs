@@ -44,7 +44,7 @@ using MyBuilder.BI.BI.Interface;
 using MyKernel.BI.Moteur.MyEnum;
 using IChampOwner = MyKernel.BI.BI.Interface.IChampOwner;
 using BaseDeDonnee = MyKernel.BI.BI.Classe.BaseDeDonnee;
-using IReport = MyBuilder.BI.BI.Classe.ReportExecutable;
+using IReport = MyBuilder.BI.BI.Classe.ReportExecutableBase;
 
 
 namespace MyBuilder.RUI.VueModele

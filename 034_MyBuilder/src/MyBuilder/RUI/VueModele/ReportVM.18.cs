@@ -59,7 +59,7 @@ namespace MyBuilder.RUI.VueModele
             {
                 // An empty or null title sets the position to Vide. Any other title sets it to
                 // Auto.
-                EnumPositionTitreGraphique position = string.IsNullOrEmpty(nouveauTitre) ? EnumPositionTitreGraphique.Vide : EnumPositionTitreGraphique.Auto;
+                EnumPositionTitreGraphique position = string.IsNullOrEmpty(nouveauTitre) ? EnumPositionTitreGraphique.Rien : EnumPositionTitreGraphique.Auto;
                 // The current position is read before the change so undo can put it back exactly.
                 ChangerPropriete<ProprieteGraphiqueVM, EnumPositionTitreGraphique> changementPosition = new(ProprieteGraphique, (propriete, valeur) => propriete.ChangerPositionTitreGraphique(valeur), ProprieteGraphique.GetPositionTitre(), position, Traduction.rs_PositionTitre);
                 changementTitre.AddSousAction(changementPosition);

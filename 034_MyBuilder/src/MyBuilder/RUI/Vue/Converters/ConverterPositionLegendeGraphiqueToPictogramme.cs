@@ -27,11 +27,11 @@ public sealed class ConverterPositionLegendeGraphiqueToPictogramme : DataConvert
             // dictionary is indexed.
             switch (nommableValeurGraphique.Valeur)
             {
-                case EnumPositionLegendeGraphique.NePasAfficher:
+                case EnumPositionLegendeGraphique.Aucune:
                     return ResourceImagesVectorielles.DictionaryVectoriels["svg_without legend"];
                 case EnumPositionLegendeGraphique.Droite:
                     return ResourceImagesVectorielles.DictionaryVectoriels["svg_right legend"];
-                case EnumPositionLegendeGraphique.Haut:
+                case EnumPositionLegendeGraphique.Top:
                     return ResourceImagesVectorielles.DictionaryVectoriels["svg_top legend"];
                 case EnumPositionLegendeGraphique.PointeHaut:
                     return ResourceImagesVectorielles.DictionaryVectoriels["svg_pointed top legend"];

@@ -191,14 +191,14 @@ namespace MyBuilder.RUI.VueModele.Ribbon
                                                                      value ? Traduction.rs_PassageGrahiqueAutonome : Traduction.rs_PassageGraphiqueEtReport );
 
         var undo2 = new ChangerPropriete<ProprieteGraphiqueVM, NommableValeurTraduisibleVM<EnumPositionGraphique>>( this, ( c, v ) => c.SetPositionGraphique( v ),
-                                                                                                                  GetPositionGraphique(), Positions.First( p => p.Valeur == EnumPositionGraphique.AGauche ), string.Empty, false );
+                                                                                                                  GetPositionGraphique(), Positions.First( p => p.Valeur == EnumPositionGraphique.AuMilieu ), string.Empty, false );
         undo.AddSousAction( undo2 );
         var undo3 = new ChangerPropriete<ProprieteGraphiqueVM, bool>( this, ( c, v ) => c.SetIsAjusterTaille( v ), GetIsAjusterTaille(), false, Traduction.rs_AdapteeAuReport );
         undo.AddSousAction( undo3 );
         if ( m_ReportVM.ObjetBinded.HasTitre() )
         {
           var undo4 = new ChangerPropriete<ProprieteGraphiqueVM, EnumPositionTitreGraphique>( this, ( c, v ) => c.SetPositionTitre( v ),
-                                                                                            GetPositionTitre(), EnumPositionTitreGraphique.EnHaut, Traduction.rs_PositionTitre );
+                                                                                            GetPositionTitre(), EnumPositionTitreGraphique.ToutEnHaut, Traduction.rs_PositionTitre );
           undo.AddSousAction( undo4 );
         }
 
@@ -427,7 +427,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       get
       {
         return string.Format( Traduction.rs_Hauteur,
-                              GetIsAjusterTaille() && ObjetBinded.PositionGraphe.IsIn( EnumPositionGraphique.AGauche, EnumPositionGraphique.ADroite )
+                              GetIsAjusterTaille() && ObjetBinded.PositionGraphe.IsIn( EnumPositionGraphique.Droite, EnumPositionGraphique.DroiteEtBas )
                                 ? Traduction.rs_Minimale_
                                 : string.Empty );
       }
@@ -483,7 +483,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       get
       {
         return string.Format( Traduction.rs_Largeur,
-                              GetIsAjusterTaille() && ObjetBinded.PositionGraphe.IsIn( EnumPositionGraphique.EnHaut, EnumPositionGraphique.ADroite )
+                              GetIsAjusterTaille() && ObjetBinded.PositionGraphe.IsIn( EnumPositionGraphique.Bas, EnumPositionGraphique.DroiteEtBas )
                                 ? Traduction.rs_Minimale_ : string.Empty );
       }
     }

@@ -163,7 +163,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
                 // restores the previous position and adjustment too. First throws if DESSOUS is
                 // missing from Positions.
                 ChangerPropriete<ProprieteJaugeVM, bool> changerIsAutonome = new ChangerPropriete<ProprieteJaugeVM, bool>(this, ChangerIsAutonome, ObjetBinded.IsGraphiqueAutonome, value, value ? Traduction.rs_PassageGrahiqueAutonome : Traduction.rs_PassageGraphiqueEtReport);
-                ChangerPropriete<ProprieteJaugeVM, NommableValeurTraduisibleVM<EnumPositionGraphique>> changerPrositionGraph = new ChangerPropriete<ProprieteJaugeVM, NommableValeurTraduisibleVM<EnumPositionGraphique>>(this, ChangerPositionGraphe, SelectedPositionGraphiqueUndoRedo, Positions.First(_ => _.Valeur == EnumPositionGraphique.DESSOUS), string.Empty);
+                ChangerPropriete<ProprieteJaugeVM, NommableValeurTraduisibleVM<EnumPositionGraphique>> changerPrositionGraph = new ChangerPropriete<ProprieteJaugeVM, NommableValeurTraduisibleVM<EnumPositionGraphique>>(this, ChangerPositionGraphe, SelectedPositionGraphiqueUndoRedo, Positions.First(_ => _.Valeur == EnumPositionGraphique.AuMilieu), string.Empty);
                 changerIsAutonome.AddSousAction(changerPrositionGraph);
                 ChangerPropriete<ProprieteJaugeVM, bool> changerAdapterTaille = new ChangerPropriete<ProprieteJaugeVM, bool>(this, ChangerIsAjusterTaille, IsAjusterTailleUndoRedo, false, Traduction.rs_AdapteeAuReport);
                 changerIsAutonome.AddSousAction(changerAdapterTaille);
@@ -353,7 +353,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
             }
         }
         /// <inheritdoc cref="ProprieteJauge.HauteurGraphe"/>
-        public string LibelleHauteur => string.Format(Traduction.rs_Hauteur, IsAjusterTailleUndoRedo && ObjetBinded.PositionGraphe.IsIn(EnumPositionGraphique.DEDANS, EnumPositionGraphique.DEDANS_CIRCULAIRE) ? Traduction.rs_Minimale_ : string.Empty);
+        public string LibelleHauteur => string.Format(Traduction.rs_Hauteur, IsAjusterTailleUndoRedo && ObjetBinded.PositionGraphe.IsIn(EnumPositionGraphique.Droite, EnumPositionGraphique.DroiteEtBas) ? Traduction.rs_Minimale_ : string.Empty);
 
 
         /// <inheritdoc cref="ProprieteJauge.LargeurGraphe"/>
@@ -388,7 +388,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
         }
 
         /// <inheritdoc cref="ProprieteJauge.LargeurGraphe"/>
-        public string LibelleLargeur => string.Format(Traduction.rs_Largeur, IsAjusterTailleUndoRedo && ObjetBinded.PositionGraphe.IsIn(EnumPositionGraphique.CENTRE, EnumPositionGraphique.DEDANS_CIRCULAIRE) ? Traduction.rs_Minimale_ : string.Empty);
+        public string LibelleLargeur => string.Format(Traduction.rs_Largeur, IsAjusterTailleUndoRedo && ObjetBinded.PositionGraphe.IsIn(EnumPositionGraphique.Bas, EnumPositionGraphique.DroiteEtBas) ? Traduction.rs_Minimale_ : string.Empty);
 
         /// <inheritdoc cref="ProprieteJauge.IsConserverProportion"/>
         internal bool GetIsConserverProportion()
