@@ -962,17 +962,17 @@ namespace MyBuilder.RUI.VueModele
                 // Each flag pairs a report mode with the list that owns this field.
                 // ReferenceEquals matters: the same mode must be applied to the exact list
                 // instance, not to an equal one.
-                bool isValeurRuptureVD = Report.jzz() || Report.kaa();
-                bool isTableauCroise = Report.kab() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes);
-                bool isCarteSurLieu = Report.kac() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateurs);
-                bool isSelecteur = Report.kad() && ReferenceEquals(GetListeChamps(), Report.ListeChampsListeDeroulante);
-                bool isIsopleSurLieu = Report.kae() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursChoroplethe);
-                bool isProportionnelSurLieu = Report.kaf() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursMarqueur);
-                bool isGraphique = Report.kah() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiques);
-                bool isGraphiqueSecondaire = Report.kai() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiquesSecondaires);
-                bool isGraphiqueTertiaire = Report.kao() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiquesTertiaires);
-                bool isCroisementLigne = Report.kaq() && ReferenceEquals(GetListeChamps(), Report.ListeChampsLignes);
-                bool isCroisementIndicateur = Report.kar() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateurs);
+                bool isValeurRuptureVD = Report.IsExecuterAvecGraphe() || Report.IsExecuterAvecKpi();
+                bool isTableauCroise = Report.IsExecuterAvecGrapheTypeGraphiqueCenter() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes);
+                bool isCarteSurLieu = Report.IsExecuterAvecGrapheTypeSecteurAnneau() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateurs);
+                bool isSelecteur = Report.IsExecuterAvecGrapheConditionCenter() && ReferenceEquals(GetListeChamps(), Report.ListeChampsListeDeroulante);
+                bool isIsopleSurLieu = Report.IsExecuterAvecGrapheTypeCarteChoroplethe() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursChoroplethe);
+                bool isProportionnelSurLieu = Report.IsExecuterAvecGrapheTypeCarteMarqueur() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursMarqueur);
+                bool isGraphique = Report.IsExecuterAvecGrapheTypeBullePointPrimaire() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiques);
+                bool isGraphiqueSecondaire = Report.IsExecuterAvecGrapheTypeBullePointSecondaire() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiquesSecondaires);
+                bool isGraphiqueTertiaire = Report.IsExecuterAvecGrapheTypeBulle() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiquesTertiaires);
+                bool isCroisementLigne = Report.IsExecuterAvecGrapheTypeWaterfallTotalParent() && ReferenceEquals(GetListeChamps(), Report.ListeChampsLignes);
+                bool isCroisementIndicateur = Report.IsExecuterAvecGrapheTypeWaterfallValeur() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateurs);
                 // Showing a field in one of these modes hides every other visible field of the
                 // target list, so at most one stays visible. Each hide is its own sub-action, so a
                 // single undo restores them all together.
@@ -1078,7 +1078,7 @@ namespace MyBuilder.RUI.VueModele
                 // In this mode, activating a column field first deactivates every active column
                 // field. This runs as sub-actions of the same command, so one undo reverts all of
                 // them.
-                bool isTableauCroise = Report.kap() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes);
+                bool isTableauCroise = Report.IsExecuterAvecGrapheTypeWaterfallDescription() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes);
                 if (value && isTableauCroise)
                 {
                     foreach (var itemLigne in Report.ListeChampsColonnes.Where(x => x.IsActif))
@@ -1729,7 +1729,7 @@ namespace MyBuilder.RUI.VueModele
 
         internal void MettreAJourDimensionActif()
         {
-            if (Report.kap() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes))
+            if (Report.IsExecuterAvecGrapheTypeWaterfallDescription() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes))
             {
                 HasChampDimensionActif = true;
                 return;
