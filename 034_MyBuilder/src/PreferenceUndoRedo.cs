@@ -149,21 +149,21 @@ internal sealed class PreferenceUndoRedo : UndoRedoBase
         // keeps the current value.
         if(m_PreferenceDc.IsAlignementTotalListingEnHaut)
         {
-            m_PreferenceBuilder.ProprieteListing.ProprieteTotalListing.PositionTotal = EnumPositionElement.Haut;
+            m_PreferenceBuilder.ProprieteListing.ProprieteTotalListing.PositionTotal = EnumPositionElement.Tete;
         }
         if(m_PreferenceDc.IsAlignementTotalListingEnBas)
         {
-            m_PreferenceBuilder.ProprieteListing.ProprieteTotalListing.PositionTotal = EnumPositionElement.Bas;
+            m_PreferenceBuilder.ProprieteListing.ProprieteTotalListing.PositionTotal = EnumPositionElement.Pied;
         }
 
         m_PreferenceBuilder.IsAjouterTotauxEnLigne = m_PreferenceDc.IsAjouterTotauxEnLigne;
         if(m_PreferenceDc.IsAlignementTotalLigneEnHaut)
         {
-            m_PreferenceBuilder.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Haut;
+            m_PreferenceBuilder.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Tete;
         }
         if(m_PreferenceDc.IsAlignementTotalLigneEnBas)
         {
-            m_PreferenceBuilder.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Bas;
+            m_PreferenceBuilder.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Pied;
         }
 
         m_PreferenceBuilder.IsAjouterTotauxEnColonne = m_PreferenceDc.IsAjouterTotauxEnColonne;

@@ -848,16 +848,16 @@ namespace MyBuilder.RUI.VueModele
                     triVM = new AucunTriVM((TriAucun)ObjetBinded.Tri);
                     break;
 
-                case EnumTri.AlphaCroissant:
-                case EnumTri.AlphaDecroissant:
+                case EnumTri.Croissant:
+                case EnumTri.Decroissant:
                     triVM = new AlphaNumericSortVM((TriAlphaNumerique)ObjetBinded.Tri);
                     break;
 
-                case EnumTri.SurIndicateur:
+                case EnumTri.Indicateur:
                     triVM = new SortIndicateurVM((TriSurIndicateur)ObjetBinded.Tri);
                     break;
 
-                case EnumTri.Fixee:
+                case EnumTri.FixerValeur:
                     triVM = new TriFixerVM((TriFixer)ObjetBinded.Tri);
                     break;
 
@@ -877,13 +877,13 @@ namespace MyBuilder.RUI.VueModele
                 switch (TypeTri)
                 {
                     case EnumTri.Aucun:
-                    case EnumTri.AlphaCroissant:
-                    case EnumTri.AlphaDecroissant:
-                    case EnumTri.Fixee:
+                    case EnumTri.Croissant:
+                    case EnumTri.Decroissant:
+                    case EnumTri.FixerValeur:
                     case EnumTri.FixerZone:
                         return TypeTri.GetLibelle(false);
 
-                    case EnumTri.SurIndicateur:
+                    case EnumTri.Indicateur:
                         // The first indicator decides whether the tooltip says ascending or
                         // descending.
                         var triSurIndicateur = (SortIndicateurVM)TriVM;
@@ -1650,7 +1650,7 @@ namespace MyBuilder.RUI.VueModele
                 case Engine.MyEnum.EnumFonction.TableauCroise:
                     if (TypeTri == EnumTri.Aucun)
                     {
-                        TypeTri = EnumTri.AlphaCroissant;
+                        TypeTri = EnumTri.Croissant;
                     }
                     SetAgregation(EnumAgregation.Aucune);
                     break;
@@ -1668,7 +1668,7 @@ namespace MyBuilder.RUI.VueModele
                     {
                         if (TypeTri == EnumTri.Aucun)
                         {
-                            TypeTri = EnumTri.AlphaCroissant;
+                            TypeTri = EnumTri.Croissant;
                         }
                     }
                     else

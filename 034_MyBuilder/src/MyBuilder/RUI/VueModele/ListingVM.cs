@@ -51,7 +51,7 @@ public sealed class ListingVM : VueModeleBase<ReportExecutableBase>
     /// </summary>
     private bool? IsTotalHaut()
     {
-        if (ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal != EnumPositionElement.Haut) return false;
+        if (ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal != EnumPositionElement.Tete) return false;
         if (ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Count == 0) return false;
         if (ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Count == 1) return true;
         return null;
@@ -70,7 +70,7 @@ public sealed class ListingVM : VueModeleBase<ReportExecutableBase>
                 // A total is added only when none exists, so turning the flag on twice keeps a
                 // single default sum total.
                 if (!ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Any()) ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme)));
-                ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal = EnumPositionElement.Haut;
+                ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal = EnumPositionElement.Tete;
             }
             else
             {
@@ -115,7 +115,7 @@ public sealed class ListingVM : VueModeleBase<ReportExecutableBase>
 
     private bool? IsTotalBas()
     {
-        if (ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal != EnumPositionElement.Bas) return false;
+        if (ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal != EnumPositionElement.Pied) return false;
         if (ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Count == 0) return false;
         if (ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Count == 1) return true;
         return null;
@@ -131,7 +131,7 @@ public sealed class ListingVM : VueModeleBase<ReportExecutableBase>
             if (value.Value)
             {
                 if (!ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Any()) ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme)));
-                ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal = EnumPositionElement.Bas;
+                ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal = EnumPositionElement.Pied;
             }
             else
             {

@@ -499,7 +499,7 @@ namespace MyBuilder.RUI.VueModele
             // missing sort even if it is also inactive or last.
             foreach (var champRapportVM in this.ListeChampsLignes)
             {
-                if (champRapportVM.TypeTri == EnumTri.SansTri)
+                if (champRapportVM.TypeTri == EnumTri.Aucun)
                 {
                     champRapportVM.IsAccepteSousTotal = false;
                     champRapportVM.DescriptionSousTotal = MyTranslation.FW.Traduction.rs_UnChampDoitEtreTriePourAjouterSousTotal;
@@ -529,7 +529,7 @@ namespace MyBuilder.RUI.VueModele
             // Columns follow the same rules as rows, with the last active column refused.
             foreach (var champRapportVM in this.ListeChampsColonnes)
             {
-                if (champRapportVM.TypeTri == EnumTri.SansTri)
+                if (champRapportVM.TypeTri == EnumTri.Aucun)
                 {
                     champRapportVM.IsAccepteSousTotal = false;
                     champRapportVM.DescriptionSousTotal = MyTranslation.FW.Traduction.rs_UnChampDoitEtreTriePourAjouterSousTotal;
@@ -560,7 +560,7 @@ namespace MyBuilder.RUI.VueModele
             // field has a case-sensitive ascending or descending sort, every listing field is
             // refused a subtotal. An empty aggregate list also lands here, because All is true on
             // an empty sequence.
-            if (identifiantChampAgrege.All(c => !c.TypeTri.IsIn(EnumTri.CroissantCaseSensitive, EnumTri.DecroissantCaseSensitive)))
+            if (identifiantChampAgrege.All(c => !c.TypeTri.IsIn(EnumTri.Croissant, EnumTri.Decroissant)))
             {
                 foreach (var champRapportVM in this.ListeChampsListing)
                 {
@@ -573,10 +573,10 @@ namespace MyBuilder.RUI.VueModele
             {
                 // Only case-sensitive sorts count as a sort here; any other sort type leaves
                 // isAucunTri true.
-                var isAucunTri = this.ListeChampsListing.Where(c => !c.IsChampAgregat).All(c => !c.TypeTri.IsIn(EnumTri.CroissantCaseSensitive, EnumTri.DecroissantCaseSensitive));
+                var isAucunTri = this.ListeChampsListing.Where(c => !c.IsChampAgregat).All(c => !c.TypeTri.IsIn(EnumTri.Croissant, EnumTri.Decroissant));
                 foreach (var champRapportVM in this.ListeChampsListing)
                 {
-                    if (champRapportVM.TypeTri == EnumTri.SansTri)
+                    if (champRapportVM.TypeTri == EnumTri.Aucun)
                     {
                         champRapportVM.IsAccepteSousTotal = false;
                         champRapportVM.DescriptionSousTotal = MyTranslation.FW.Traduction.rs_UnChampDoitEtreTriePourAjouterSousTotal;

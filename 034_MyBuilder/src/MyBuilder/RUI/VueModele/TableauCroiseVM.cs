@@ -73,8 +73,8 @@ namespace MyBuilder.RUI.VueModele
         #region IsTotalHaut
 
         /// <summary>
-        /// <b>True</b> if the total have to be on the top of the cross table (<see cref="EnumPositionElement.UnSeulZalralin"/>).<br/>
-        /// <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Invisible"/>) or at the bottom of the cross table (<see cref="EnumPositionElement.ChaqueZalralin"/>)<br/>
+        /// <b>True</b> if the total have to be on the top of the cross table (<see cref="EnumPositionElement.Tete"/>).<br/>
+        /// <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Aucun"/>) or at the bottom of the cross table (<see cref="EnumPositionElement.Pied"/>)<br/>
         /// <b>Null</b> if there are several totals
         /// </summary>
         private bool? GetIsTotalHaut()
@@ -83,7 +83,7 @@ namespace MyBuilder.RUI.VueModele
             // is not UnSeulZalralin still read as false. With UnSeulZalralin, 0 totals reads false, 1
             // reads true, and 2 or more read null. For example, UnSeulZalralin with 3 totals gives
             // null, which makes the public setter open the options window.
-            if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal != EnumPositionElement.UnSeulZalralin)
+            if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal != EnumPositionElement.Tete)
                 return false;
 
             if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux.Count == 0)
@@ -106,14 +106,14 @@ namespace MyBuilder.RUI.VueModele
                 {
                     if (!ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux.Any())
                         ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme, false)));
-                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.UnSeulZalralin;
+                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Tete;
                 }
                 else //<== Deuxième et troisième cas, total invisible OU total en bas
                 {
                     // Clearing removes every row total, not just the top one. Unchecking either
                     // top or bottom therefore hides row totals entirely.
                     ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux.Clear();
-                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Invisible;
+                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Aucun;
                 }
             }
 
@@ -127,8 +127,8 @@ namespace MyBuilder.RUI.VueModele
         }
 
         /// <summary>
-        ///  <b>True</b> if the total have to be on the top of the cross table (<see cref="EnumPositionElement.UnSeulZalralin"/>).<br/>
-        ///  <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Invisible"/>) or at the bottom of the cross table (<see cref="EnumPositionElement.ChaqueZalralin"/>) <br/>
+        ///  <b>True</b> if the total have to be on the top of the cross table (<see cref="EnumPositionElement.Tete"/>).<br/>
+        ///  <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Aucun"/>) or at the bottom of the cross table (<see cref="EnumPositionElement.Pied"/>) <br/>
         ///  If there are several totals, setting the value opens the line totals options.
         /// </summary>
         public bool? IsTotalHautUndoRedo
@@ -161,15 +161,15 @@ namespace MyBuilder.RUI.VueModele
         #region IsTotalBas
 
         /// <summary>
-        /// <b>True</b> if the total is at the bottom of the cross table (<see cref="EnumPositionElement.ChaqueZalralin"/>).<br/>
-        /// <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Invisible"/>) or at the top of the cross table (<see cref="EnumPositionElement.UnSeulZalralin"/>).<br/>
+        /// <b>True</b> if the total is at the bottom of the cross table (<see cref="EnumPositionElement.Pied"/>).<br/>
+        /// <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Aucun"/>) or at the top of the cross table (<see cref="EnumPositionElement.Tete"/>).<br/>
         /// <b>Null</b> if there are several totals
         /// </summary>
         private bool? GetIsTotalBas()
         {
             // Same rule as the top flag, but against ChaqueZalralin. For example, ChaqueZalralin with 1
             // total reads true here and false for the top flag.
-            if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal != EnumPositionElement.ChaqueZalralin)
+            if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal != EnumPositionElement.Pied)
                 return false;
 
             if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux.Count == 0)
@@ -191,13 +191,13 @@ namespace MyBuilder.RUI.VueModele
                 {
                     if (!ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux.Any())
                         ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme, false)));
-                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.ChaqueZalralin;
+                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Pied;
                 }
                 else //<== Deuxième et troisième cas, total invisible OU total en haut
                 {
                     // Clears all row totals and hides them, which also turns the top flag off.
                     ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux.Clear();
-                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Invisible;
+                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = EnumPositionElement.Aucun;
                 }
             }
             // Same null path as the top setter: no model change, but rules are rechecked and the
@@ -208,8 +208,8 @@ namespace MyBuilder.RUI.VueModele
         }
 
         /// <summary>
-        ///  <b>True</b> if the total have to be on the bottom of the cross table (<see cref="EnumPositionElement.ChaqueZalralin"/>).<br/>
-        ///  <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Invisible"/>) or at the top of the cross table (<see cref="EnumPositionElement.UnSeulZalralin"/>) <br/>
+        ///  <b>True</b> if the total have to be on the bottom of the cross table (<see cref="EnumPositionElement.Pied"/>).<br/>
+        ///  <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Aucun"/>) or at the top of the cross table (<see cref="EnumPositionElement.Tete"/>) <br/>
         ///  If there are several totals, setting the value opens the line totals options.
         /// </summary>
         public bool? IsTotalBasUndoRedo
@@ -249,8 +249,8 @@ namespace MyBuilder.RUI.VueModele
         #region IsTotalGauche
 
         /// <summary>
-        /// <b>True</b> if the total have to be on the left of the cross table (<see cref="EnumPositionElement.UnSeulZalralin"/>).<br/>
-        /// <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Invisible"/>) or at the right of the cross table (<see cref="EnumPositionElement.ChaqueZalralin"/>).<br/>
+        /// <b>True</b> if the total have to be on the left of the cross table (<see cref="EnumPositionElement.Tete"/>).<br/>
+        /// <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Aucun"/>) or at the right of the cross table (<see cref="EnumPositionElement.Pied"/>).<br/>
         /// <b>Null</b> if there are several totals
         /// </summary>
         /// <returns></returns>
@@ -258,7 +258,7 @@ namespace MyBuilder.RUI.VueModele
         {
             // Column totals follow the same rule as row totals, reading ProprieteTotalEnColonne.
             // Left maps to UnSeulZalralin.
-            if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal != EnumPositionElement.UnSeulZalralin)
+            if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal != EnumPositionElement.Tete)
                 return false;
 
             if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux.Count == 0)
@@ -280,13 +280,13 @@ namespace MyBuilder.RUI.VueModele
                     // column totals are kept and moved.
                     if (!ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux.Any())
                         ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme, false)));
-                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal = EnumPositionElement.UnSeulZalralin;
+                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal = EnumPositionElement.Tete;
                 }
                 else //<== Deuxième et troisième cas, total invisible OU total à droite
                 {
                     // Clearing empties every column total, so the right flag also becomes false.
                     ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux.Clear();
-                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal = EnumPositionElement.Invisible;
+                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal = EnumPositionElement.Aucun;
                 }
             }
             _reportVM.RegleVM.Verifier();
@@ -296,8 +296,8 @@ namespace MyBuilder.RUI.VueModele
         }
 
         /// <summary>
-        ///  <b>True</b> if the total have to be on the left of the cross table (<see cref="EnumPositionElement.UnSeulZalralin"/>).<br/>
-        ///  <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Invisible"/>) or at the right of the cross table (<see cref="EnumPositionElement.ChaqueZalralin"/>) <br/>
+        ///  <b>True</b> if the total have to be on the left of the cross table (<see cref="EnumPositionElement.Tete"/>).<br/>
+        ///  <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Aucun"/>) or at the right of the cross table (<see cref="EnumPositionElement.Pied"/>) <br/>
         ///  If there are several totals, setting the value opens the column totals options.
         /// </summary>
         public bool? IsTotalGaucheUndoRedo
@@ -320,8 +320,8 @@ namespace MyBuilder.RUI.VueModele
         }
 
         /// <summary>
-        /// <b>True</b> if the total have to be on the right of the cross table (<see cref="EnumPositionElement.ChaqueZalralin"/>).<br/>
-        /// <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Invisible"/>) or at the left of the cross table (<see cref="EnumPositionElement.UnSeulZalralin"/>).<br/>
+        /// <b>True</b> if the total have to be on the right of the cross table (<see cref="EnumPositionElement.Pied"/>).<br/>
+        /// <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Aucun"/>) or at the left of the cross table (<see cref="EnumPositionElement.Tete"/>).<br/>
         /// <b>Null</b> if there are several totals
         /// </summary>
         /// <returns></returns>
@@ -329,7 +329,7 @@ namespace MyBuilder.RUI.VueModele
         {
             // Right maps to ChaqueZalralin. With 2 or more column totals the result is null, whatever
             // the side.
-            if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal != EnumPositionElement.ChaqueZalralin)
+            if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal != EnumPositionElement.Pied)
                 return false;
 
             if (ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux.Count == 0)
@@ -351,13 +351,13 @@ namespace MyBuilder.RUI.VueModele
                     // the right, not replaced.
                     if (!ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux.Any())
                         ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme, false)));
-                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal = EnumPositionElement.ChaqueZalralin;
+                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal = EnumPositionElement.Pied;
                 }
                 else //<== Deuxième et troisième cas, total invisible OU total à gauche
                 {
                     // Unchecking right clears every column total and hides them.
                     ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux.Clear();
-                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal = EnumPositionElement.Invisible;
+                    ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal = EnumPositionElement.Aucun;
                 }
             }
             _reportVM.RegleVM.Verifier();
@@ -366,8 +366,8 @@ namespace MyBuilder.RUI.VueModele
         }
 
         /// <summary>
-        ///  <b>True</b> if the total have to be on the right of the cross table (<see cref="EnumPositionElement.ChaqueZalralin"/>).<br/>
-        ///  <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Invisible"/>) or at the left of the cross table (<see cref="EnumPositionElement.UnSeulZalralin"/>) <br/>
+        ///  <b>True</b> if the total have to be on the right of the cross table (<see cref="EnumPositionElement.Pied"/>).<br/>
+        ///  <b>False</b> if the total is invisible (<see cref="EnumPositionElement.Aucun"/>) or at the left of the cross table (<see cref="EnumPositionElement.Tete"/>) <br/>
         ///  If there are several totals, setting the value opens the column totals options.
         /// </summary>
         public bool? IsTotalDroiteUndoRedo
@@ -437,13 +437,13 @@ namespace MyBuilder.RUI.VueModele
             {
                 // Top and bottom row sparklines share one SparklineLigne value, so at most one of
                 // them can be true.
-                return ObjetBinded.ProprieteTableauCroise.SparklineLigne == EnumPositionElement.UnSeulZalralin;
+                return ObjetBinded.ProprieteTableauCroise.SparklineLigne == EnumPositionElement.Tete;
             }
             set
             {
                 // False always writes Invisible, even when the current position is the other side.
                 // Setting top to false while bottom is on therefore also turns bottom off.
-                ObjetBinded.ProprieteTableauCroise.SparklineLigne = value ? EnumPositionElement.UnSeulZalralin : EnumPositionElement.Invisible;
+                ObjetBinded.ProprieteTableauCroise.SparklineLigne = value ? EnumPositionElement.Tete : EnumPositionElement.Aucun;
                 // One enum value drives four flags and the enabled states, so everything is
                 // refreshed.
                 NotifySparklineChanged();
@@ -482,12 +482,12 @@ namespace MyBuilder.RUI.VueModele
             get
             {
                 // Bottom maps to ChaqueZalralin on the same SparklineLigne value as top.
-                return ObjetBinded.ProprieteTableauCroise.SparklineLigne == EnumPositionElement.ChaqueZalralin;
+                return ObjetBinded.ProprieteTableauCroise.SparklineLigne == EnumPositionElement.Pied;
             }
             set
             {
                 // True replaces a top sparkline. False hides row sparklines whatever their side.
-                ObjetBinded.ProprieteTableauCroise.SparklineLigne = value ? EnumPositionElement.ChaqueZalralin : EnumPositionElement.Invisible;
+                ObjetBinded.ProprieteTableauCroise.SparklineLigne = value ? EnumPositionElement.Pied : EnumPositionElement.Aucun;
                 NotifySparklineChanged();
             }
         }
@@ -520,13 +520,13 @@ namespace MyBuilder.RUI.VueModele
             {
                 // Left and right column sparklines share SparklineColonne, so they are mutually
                 // exclusive.
-                return ObjetBinded.ProprieteTableauCroise.SparklineColonne == EnumPositionElement.UnSeulZalralin;
+                return ObjetBinded.ProprieteTableauCroise.SparklineColonne == EnumPositionElement.Tete;
             }
             set
             {
                 // False writes Invisible even if the sparkline was on the right, turning that off
                 // too.
-                ObjetBinded.ProprieteTableauCroise.SparklineColonne = value ? EnumPositionElement.UnSeulZalralin : EnumPositionElement.Invisible;
+                ObjetBinded.ProprieteTableauCroise.SparklineColonne = value ? EnumPositionElement.Tete : EnumPositionElement.Aucun;
                 NotifySparklineChanged();
             }
         }
@@ -557,12 +557,12 @@ namespace MyBuilder.RUI.VueModele
         {
             get
             {
-                return ObjetBinded.ProprieteTableauCroise.SparklineColonne == EnumPositionElement.ChaqueZalralin;
+                return ObjetBinded.ProprieteTableauCroise.SparklineColonne == EnumPositionElement.Pied;
             }
             set
             {
                 // True replaces a left sparkline. False hides column sparklines on either side.
-                ObjetBinded.ProprieteTableauCroise.SparklineColonne = value ? EnumPositionElement.ChaqueZalralin : EnumPositionElement.Invisible;
+                ObjetBinded.ProprieteTableauCroise.SparklineColonne = value ? EnumPositionElement.Pied : EnumPositionElement.Aucun;
                 NotifySparklineChanged();
             }
         }

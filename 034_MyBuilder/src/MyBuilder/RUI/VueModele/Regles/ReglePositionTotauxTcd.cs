@@ -33,7 +33,7 @@ public sealed class ReglePositionTotauxTcd:RegleBase
         {
             if (_isPositionTotalPossible)
             {
-                IsRespected = _proprieteSousTotalVM.PositionTotal != EnumPositionElement.Haut;
+                IsRespected = _proprieteSousTotalVM.PositionTotal != EnumPositionElement.Tete;
                 if (IsRespected == false)
                 {
                     Description = Traduction.rs_EnTCDTotalPasEnHaut;
@@ -44,7 +44,7 @@ public sealed class ReglePositionTotauxTcd:RegleBase
             {
                 // Both branches test the same condition, Haut. They differ only in the message,
                 // which depends on isPositionTotalPossible.
-                IsRespected = _proprieteSousTotalVM.PositionTotal != EnumPositionElement.Haut;
+                IsRespected = _proprieteSousTotalVM.PositionTotal != EnumPositionElement.Tete;
                 if (IsRespected == false)
                 {
                     Description = Traduction.rs_EnTCDTotalPasAGauche;
