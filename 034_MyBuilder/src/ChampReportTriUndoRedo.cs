@@ -45,13 +45,13 @@ internal sealed class ChampReportTriUndoRedo : UndoRedoBase
 			_champReportVM.TypeTri = _champReportTriVM.SelecteurTypeTri.SelectedItem.Valeur;
 			// The podium flag only applies to indicator sorting, so any other sort type turns it
 			// off.
-			if (_champReportVM.TypeTri != EnumTri.SurIndicateur)
+			if (_champReportVM.TypeTri != EnumTri.Indicateur)
 			{
 				_champReportVM.IsPodium = false;
 			}
 			switch (_champReportVM.TypeTri)
 			{
-			case EnumTri.SurIndicateur:
+			case EnumTri.Indicateur:
 			{
 				TriSurIndicateur triSurIndicateur = (TriSurIndicateur)((VueModeleBase<ChampReport>)_champReportVM).ObjetBinded.Tri;
 				// Existing indicator entries are cleared first so that repeated redo does not
@@ -68,7 +68,7 @@ internal sealed class ChampReportTriUndoRedo : UndoRedoBase
 				}
 				break;
 			}
-			case EnumTri.Personnalise:
+			case EnumTri.FixerValeur:
 			{
 				TriFixer triFixer = (TriFixer)((VueModeleBase<ChampReport>)_champReportVM).ObjetBinded.Tri;
 				triFixer.ValeursTriPersonnalise.Clear();
@@ -76,7 +76,7 @@ internal sealed class ChampReportTriUndoRedo : UndoRedoBase
 				triFixer.IsAfficherSansValeur = ((TriFixerBaseDC)(TriPersonnaliseDC)(object)_champReportTriVM.TriDC).IsAfficherSansValeur;
 				break;
 			}
-			case EnumTri.Zone:
+			case EnumTri.FixerZone:
 			{
 				TriFixerZone triFixerZone = (TriFixerZone)((VueModeleBase<ChampReport>)_champReportVM).ObjetBinded.Tri;
 				var selectedItem = _champReportTriVM.SelecteurValeur.SelectedItem;
@@ -107,7 +107,7 @@ internal sealed class ChampReportTriUndoRedo : UndoRedoBase
 			_champReportVM.TypeTri = ((Champ)_champReportOriginal).Tri.TypeTri;
 			switch (_champReportVM.TypeTri)
 			{
-			case EnumTri.SurIndicateur:
+			case EnumTri.Indicateur:
 			{
 				TriSurIndicateur triSurIndicateur = (TriSurIndicateur)((Champ)_champReportOriginal).Tri;
 				TriSurIndicateur triSurIndicateur2 = (TriSurIndicateur)((VueModeleBase<ChampReport>)_champReportVM).ObjetBinded.Tri;
@@ -116,7 +116,7 @@ internal sealed class ChampReportTriUndoRedo : UndoRedoBase
 				triSurIndicateur2.Indicateurs.AddRange(triSurIndicateur.Indicateurs);
 				break;
 			}
-			case EnumTri.Personnalise:
+			case EnumTri.FixerValeur:
 			{
 				TriFixer triFixer2 = (TriFixer)((Champ)_champReportOriginal).Tri;
 				TriFixer triFixer = (TriFixer)((VueModeleBase<ChampReport>)_champReportVM).ObjetBinded.Tri;
@@ -125,7 +125,7 @@ internal sealed class ChampReportTriUndoRedo : UndoRedoBase
 				triFixer.IsAfficherSansValeur = triFixer2.IsAfficherSansValeur;
 				break;
 			}
-			case EnumTri.Zone:
+			case EnumTri.FixerZone:
 			{
 				TriFixerZone triFixerZone = (TriFixerZone)((Champ)_champReportOriginal).Tri;
 				TriFixerZone triFixerZone2 = (TriFixerZone)((VueModeleBase<ChampReport>)_champReportVM).ObjetBinded.Tri;

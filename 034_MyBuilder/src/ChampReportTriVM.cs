@@ -46,7 +46,7 @@ internal sealed partial class ChampReportTriVM : ProprieteVueModeleDCBase<ChampR
         TypesTri = new MyObservableNommableValeurCollection<EnumTri>(types, o => o.GetNom(), SelecteurTypeTri);
         // Alphanumeric is preselected and First throws if the list lacks it, so every combination
         // of the three flags must include it.
-        TypesTri.First(o => o.Valeur == EnumTri.Alphanumerique).IsSelected = true;
+        TypesTri.First(o => o.Valeur == EnumTri.Croissant).IsSelected = true;
         InitialiserTri();
         // Subscribing after the preselection and InitialiserTri keeps the default choice from
         // firing TypeTriSelected during construction.
@@ -149,17 +149,17 @@ internal sealed partial class ChampReportTriVM : ProprieteVueModeleDCBase<ChampR
     /// </summary>
     public bool IsTriIndicateur => SelecteurTypeTri.SelectedItem != null && SelecteurTypeTri.SelectedItem.Valeur == EnumTri.Indicateur;
 
-    public bool IsTriPersonnalised => SelecteurTypeTri.SelectedItem != null && SelecteurTypeTri.SelectedItem.Valeur == EnumTri.Personnalise;
+    public bool IsTriPersonnalised => SelecteurTypeTri.SelectedItem != null && SelecteurTypeTri.SelectedItem.Valeur == EnumTri.FixerValeur;
 
-    public bool IsTriFixerBase => SelecteurTypeTri.SelectedItem != null && SelecteurTypeTri.SelectedItem.Valeur.IsIn(EnumTri.Personnalise, EnumTri.Zone);
+    public bool IsTriFixerBase => SelecteurTypeTri.SelectedItem != null && SelecteurTypeTri.SelectedItem.Valeur.IsIn(EnumTri.FixerValeur, EnumTri.FixerZone);
 
     /// <summary>
     /// Every sort kind except those not listed here shows the value list.
     /// </summary>
-    public bool IsTriValeurs => SelecteurTypeTri.SelectedItem != null && SelecteurTypeTri.SelectedItem.Valeur.IsIn(EnumTri.Personnalise, EnumTri.Alphanumerique, EnumTri.NumeriqueCroissant,
-    EnumTri.Indicateur, EnumTri.Zone, EnumTri.NumeriqueDecroissant);
+    public bool IsTriValeurs => SelecteurTypeTri.SelectedItem != null && SelecteurTypeTri.SelectedItem.Valeur.IsIn(EnumTri.FixerValeur, EnumTri.Croissant,
+    EnumTri.Indicateur, EnumTri.FixerZone, EnumTri.Decroissant);
 
-    public bool IsTriZone => SelecteurTypeTri.SelectedItem != null && SelecteurTypeTri.SelectedItem.Valeur == EnumTri.Zone;
+    public bool IsTriZone => SelecteurTypeTri.SelectedItem != null && SelecteurTypeTri.SelectedItem.Valeur == EnumTri.FixerZone;
 
     public bool IsLoading
     {

@@ -46,7 +46,7 @@ internal sealed class RemoveTriIndicateurUndo : UndoRedoBase
             // removed.
             this.m_TriIndicateur = this.m_Champ.ObjetBinded.Tri as TriSurIndicateur;
 
-            this.m_Champ.ObjetBinded.Tri = new MyKernel.BI.BI.Classe.TriAlphaNumerique(MyKernel.BI.BI.MyEnum.EnumTri.AlphaCroissant);
+            this.m_Champ.ObjetBinded.Tri = new MyKernel.BI.BI.Classe.TriAlphaNumerique(MyKernel.BI.BI.MyEnum.EnumTri.Croissant);
             this.m_Champ.InitialiserTriVM();
             this.m_Champ.IsPodium = false;
         }

@@ -142,7 +142,7 @@ internal sealed partial class SortChangeUndo : UndoRedoBase
         _champReportVM.TypeTri = _newTypeTri;
 
         // A podium exists only with an indicator sort, so any other type switches it off.
-        if (_champReportVM.TypeTri != EnumTri.SurIndicateur)
+        if (_champReportVM.TypeTri != EnumTri.Indicateur)
         {
             _champReportVM.IsPodium = false;
         }

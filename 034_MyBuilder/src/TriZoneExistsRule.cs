@@ -27,7 +27,7 @@ internal sealed class TriZoneExistsRule : RegleBase
 
     protected override void InternalVerifier()
     {
-        if (_champReport.TriVM.TypeTri == EnumTri.TrisFixerZone)
+        if (_champReport.TriVM.TypeTri == EnumTri.FixerZone)
         {
             // The cast holds because the sort type was just checked.
             var zone = ((TriFixerZone)_champReport.TriVM.TriBase).SelectedZone;
