@@ -90,8 +90,8 @@ namespace MyBuilder.RUI.VueModele
 			{
 				WindowHelper.SetCursorWait();
 				SelectDossierPublied(null);
-				base.SelectedSourceBaseVM = sourceBase;
-				if (base.SelectedSourceBaseVM != null)
+				this.SelectedSourceBaseVM = sourceBase;
+				if (this.SelectedSourceBaseVM != null)
 				{
 					WindowHelper.SetCursorWait();
 					BuilderDC.ManagerConfigurationVM.IsMenuAjoutSourceChecked = false;
@@ -119,11 +119,11 @@ namespace MyBuilder.RUI.VueModele
 							Prompt.ShowRetourAvecErreur(resultat.ToRetourAvecErreur());
 						}
 					}
-					base.ObjetBinded.AffecterSource(base.SelectedSourceBaseVM.ObjetBinded);
-					if (base.SelectedSourceBaseVM.ObjetBinded.IsSourceFichier())
+					base.ObjetBinded.AffecterSource(this.SelectedSourceBaseVM.ObjetBinded);
+					if (this.SelectedSourceBaseVM.ObjetBinded.IsSourceFichier())
 					{
-						ComplementModele complementModele = ((SourceLocale)(object)base.SelectedSourceBaseVM.ObjetBinded).ComplementModele;
-						IRetourAvecErreur r = GetManagerProjetBuilder().ChargerComplementModele(complementModele, base.SelectedSourceBaseVM.ObjetBinded);
+						ComplementModele complementModele = ((SourceLocale)(object)this.SelectedSourceBaseVM.ObjetBinded).ComplementModele;
+						IRetourAvecErreur r = GetManagerProjetBuilder().ChargerComplementModele(complementModele, this.SelectedSourceBaseVM.ObjetBinded);
 						if (!r.IsOperationReussie)
 						{
 							Prompt.ShowRetourAvecErreur(r);
@@ -137,12 +137,12 @@ namespace MyBuilder.RUI.VueModele
 					}
 					else
 					{
-						SourceProjetClient sourceProjetClient2 = (SourceProjetClient)(object)base.SelectedSourceBaseVM.ObjetBinded;
+						SourceProjetClient sourceProjetClient2 = (SourceProjetClient)(object)this.SelectedSourceBaseVM.ObjetBinded;
 						base.ObjetBinded.IdentifiantLangueProjetEnCours = sourceProjetClient2.IdLangue;
 					}
 					// While undo is suspended, a model waiting to be applied to a file source is
 					// applied now that its extras are loaded.
-					if (IsUndoSuspended && base.SelectedSourceBaseVM.ObjetBinded.IsSourceFichier())
+					if (IsUndoSuspended && this.SelectedSourceBaseVM.ObjetBinded.IsSourceFichier())
 					{
 						ApplyPendingModeleSource();
 					}

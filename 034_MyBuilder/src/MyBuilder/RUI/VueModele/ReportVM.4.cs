@@ -235,7 +235,7 @@ namespace MyBuilder.RUI.VueModele
             private set
             {
                 nommableCelluleValeur = value;
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(LibelleExpanderChampsCellules));
             }
         }
 
@@ -248,7 +248,7 @@ namespace MyBuilder.RUI.VueModele
                 // to them and they are computed from this collection. The notifications fire only
                 // when the whole collection is replaced, not when items are added or removed.
                 collectionChampsCelluleValeur = value;
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(SeuilBas));
                 OnPropertyChanged(nameof(IsSeuilBas));
                 OnPropertyChanged(nameof(IsSeuilBasValeur));
             }
@@ -274,7 +274,7 @@ namespace MyBuilder.RUI.VueModele
             private set
             {
                 nommableCelluleFond = value;
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(LibelleExpanderSeuilBas));
             }
         }
 
@@ -284,7 +284,7 @@ namespace MyBuilder.RUI.VueModele
             private set
             {
                 collectionChampsCelluleFond = value;
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(SeuilHaut));
                 OnPropertyChanged(nameof(IsSeuilHaut));
                 OnPropertyChanged(nameof(IsSeuilHautValeur));
             }
@@ -308,7 +308,7 @@ namespace MyBuilder.RUI.VueModele
             private set
             {
                 nommableFiltre = value;
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(LibelleExpanderSeuilHaut));
             }
         }
 
@@ -548,7 +548,7 @@ namespace MyBuilder.RUI.VueModele
             set
             {
                 isAffichageTitre = value;
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(IsFiltreWhereSelected));
             }
         }
 
@@ -558,7 +558,7 @@ namespace MyBuilder.RUI.VueModele
             set
             {
                 isTypeReportModifie = value;
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(IsFiltreHavingSelected));
             }
         }
 
@@ -578,7 +578,7 @@ namespace MyBuilder.RUI.VueModele
             internal set
             {
                 ObjetBinded.Nom = value;
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(Nom));
             }
         }
 
@@ -588,7 +588,7 @@ namespace MyBuilder.RUI.VueModele
             private set
             {
                 formuleTitre = value;
-                OnPropertyChanged();
+                OnPropertyChanged(nameof(TitreFormule));
             }
         }
 
