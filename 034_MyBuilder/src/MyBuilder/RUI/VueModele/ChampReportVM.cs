@@ -300,6 +300,12 @@ namespace MyBuilder.RUI.VueModele
                 SetMasque(value);
             }
         }
+
+        public void SetMasque(MasqueAffichage masque)
+        {
+            ObjetBinded.Masque = ConversionMasqueAffichageHelper.RetrouverMasqueSiPersonnalised(masque, TypeComposeChampVMHelper.ConvertTypeToBI(Type));
+            OnPropertyChanged(nameof(Masque));
+        }
         private static readonly string CategorieMasqueUndoRedoName = ReflexionHelper<ChampReportVM>.GetNomMembreAvecAjout(x => x.CategorieMasqueUndoRedo);
         private static readonly string DecimaleMasqueUndoRedoName = ReflexionHelper<ChampReportVM>.GetNomMembreAvecAjout(x => x.DecimaleMasqueUndoRedo);
         private readonly MyObservableCollectionSimple<NommableValeurVM<EnumMasqueDecimale>> decimaleMasques = new MyObservableCollectionSimple<NommableValeurVM<EnumMasqueDecimale>>();
@@ -533,6 +539,14 @@ namespace MyBuilder.RUI.VueModele
             get
             {
                 return TypeComposeChampVMHelper.ConvertTypeToVM(ObjetBinded.Type, ObjetBinded.ReferentielLocalisation);
+            }
+            set
+            {
+                if (value != Type)
+                {
+                    ObjetBinded.Type = TypeComposeChampVMHelper.ConvertTypeToBI(value);
+                    OnPropertyChanged(TypeName);
+                }
             }
         }
 
@@ -834,16 +848,16 @@ namespace MyBuilder.RUI.VueModele
                     triVM = new AucunTriVM((TriAucun)ObjetBinded.Tri);
                     break;
 
-                case EnumTri.AlphaCroissant:
-                case EnumTri.AlphaDecroissant:
+                case EnumTri.Croissant:
+                case EnumTri.Decroissant:
                     triVM = new AlphaNumericSortVM((TriAlphaNumerique)ObjetBinded.Tri);
                     break;
 
-                case EnumTri.SurIndicateur:
+                case EnumTri.Indicateur:
                     triVM = new SortIndicateurVM((TriSurIndicateur)ObjetBinded.Tri);
                     break;
 
-                case EnumTri.Fixee:
+                case EnumTri.FixerValeur:
                     triVM = new TriFixerVM((TriFixer)ObjetBinded.Tri);
                     break;
 
@@ -863,13 +877,13 @@ namespace MyBuilder.RUI.VueModele
                 switch (TypeTri)
                 {
                     case EnumTri.Aucun:
-                    case EnumTri.AlphaCroissant:
-                    case EnumTri.AlphaDecroissant:
-                    case EnumTri.Fixee:
+                    case EnumTri.Croissant:
+                    case EnumTri.Decroissant:
+                    case EnumTri.FixerValeur:
                     case EnumTri.FixerZone:
                         return TypeTri.GetLibelle(false);
 
-                    case EnumTri.SurIndicateur:
+                    case EnumTri.Indicateur:
                         // The first indicator decides whether the tooltip says ascending or
                         // descending.
                         var triSurIndicateur = (SortIndicateurVM)TriVM;
@@ -948,17 +962,17 @@ namespace MyBuilder.RUI.VueModele
                 // Each flag pairs a report mode with the list that owns this field.
                 // ReferenceEquals matters: the same mode must be applied to the exact list
                 // instance, not to an equal one.
-                bool isValeurRuptureVD = Report.jzz() || Report.kaa();
-                bool isTableauCroise = Report.kab() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes);
-                bool isCarteSurLieu = Report.kac() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateurs);
-                bool isSelecteur = Report.kad() && ReferenceEquals(GetListeChamps(), Report.ListeChampsListeDeroulante);
-                bool isIsopleSurLieu = Report.kae() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursChoroplethe);
-                bool isProportionnelSurLieu = Report.kaf() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursMarqueur);
-                bool isGraphique = Report.kah() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiques);
-                bool isGraphiqueSecondaire = Report.kai() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiquesSecondaires);
-                bool isGraphiqueTertiaire = Report.kao() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiquesTertiaires);
-                bool isCroisementLigne = Report.kaq() && ReferenceEquals(GetListeChamps(), Report.ListeChampsLignes);
-                bool isCroisementIndicateur = Report.kar() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateurs);
+                bool isValeurRuptureVD = Report.IsExecuterAvecGraphe() || Report.IsExecuterAvecKpi();
+                bool isTableauCroise = Report.IsExecuterAvecGrapheTypeGraphiqueCenter() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes);
+                bool isCarteSurLieu = Report.IsExecuterAvecGrapheTypeSecteurAnneau() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateurs);
+                bool isSelecteur = Report.IsExecuterAvecGrapheConditionCenter() && ReferenceEquals(GetListeChamps(), Report.ListeChampsListeDeroulante);
+                bool isIsopleSurLieu = Report.IsExecuterAvecGrapheTypeCarteChoroplethe() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursChoroplethe);
+                bool isProportionnelSurLieu = Report.IsExecuterAvecGrapheTypeCarteMarqueur() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursMarqueur);
+                bool isGraphique = Report.IsExecuterAvecGrapheTypeBullePointPrimaire() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiques);
+                bool isGraphiqueSecondaire = Report.IsExecuterAvecGrapheTypeBullePointSecondaire() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiquesSecondaires);
+                bool isGraphiqueTertiaire = Report.IsExecuterAvecGrapheTypeBulle() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateursGraphiquesTertiaires);
+                bool isCroisementLigne = Report.IsExecuterAvecGrapheTypeWaterfallTotalParent() && ReferenceEquals(GetListeChamps(), Report.ListeChampsLignes);
+                bool isCroisementIndicateur = Report.IsExecuterAvecGrapheTypeWaterfallValeur() && ReferenceEquals(GetListeChamps(), Report.ListeChampsIndicateurs);
                 // Showing a field in one of these modes hides every other visible field of the
                 // target list, so at most one stays visible. Each hide is its own sub-action, so a
                 // single undo restores them all together.
@@ -1064,7 +1078,7 @@ namespace MyBuilder.RUI.VueModele
                 // In this mode, activating a column field first deactivates every active column
                 // field. This runs as sub-actions of the same command, so one undo reverts all of
                 // them.
-                bool isTableauCroise = Report.kap() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes);
+                bool isTableauCroise = Report.IsExecuterAvecGrapheTypeWaterfallDescription() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes);
                 if (value && isTableauCroise)
                 {
                     foreach (var itemLigne in Report.ListeChampsColonnes.Where(x => x.IsActif))
@@ -1636,7 +1650,7 @@ namespace MyBuilder.RUI.VueModele
                 case Engine.MyEnum.EnumFonction.TableauCroise:
                     if (TypeTri == EnumTri.Aucun)
                     {
-                        TypeTri = EnumTri.AlphaCroissant;
+                        TypeTri = EnumTri.Croissant;
                     }
                     SetAgregation(EnumAgregation.Aucune);
                     break;
@@ -1654,7 +1668,7 @@ namespace MyBuilder.RUI.VueModele
                     {
                         if (TypeTri == EnumTri.Aucun)
                         {
-                            TypeTri = EnumTri.AlphaCroissant;
+                            TypeTri = EnumTri.Croissant;
                         }
                     }
                     else
@@ -1715,7 +1729,7 @@ namespace MyBuilder.RUI.VueModele
 
         internal void MettreAJourDimensionActif()
         {
-            if (Report.kap() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes))
+            if (Report.IsExecuterAvecGrapheTypeWaterfallDescription() && ReferenceEquals(GetListeChamps(), Report.ListeChampsColonnes))
             {
                 HasChampDimensionActif = true;
                 return;
