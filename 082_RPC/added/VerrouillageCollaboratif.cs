@@ -99,7 +99,7 @@ internal sealed class VerrouillageCollaboratifTelbeZa
 /// <summary>
 /// The project items that a session adds or renames, announced to the project's other sessions.
 /// </summary>
-internal sealed class ProjetCollaboratif
+internal sealed partial class ProjetCollaboratif
 {
     internal static readonly ProjetCollaboratif Instance = new ProjetCollaboratif();
 

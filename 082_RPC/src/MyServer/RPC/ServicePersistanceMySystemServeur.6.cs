@@ -18,7 +18,6 @@ namespace MyServer.RPC
     {
         #region Programmation
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerProgrammation(EnregistrerProgrammationRequest request, ServerCallContext context)
         {
             try
@@ -57,7 +56,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         public override Task<RetourAvecErreurProto> EnregistrerProgrammationExecution(EnregistrerProgrammationExecutionRequest request, ServerCallContext context)
         {
@@ -77,7 +75,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> RenommerProgrammation(RenommerProgrammationRequest request, ServerCallContext context)
         {
             try
@@ -101,7 +98,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         public override Task<RetourGroupePersistantBinaireProto> ChargerProgrammation(ChargerProgrammationRequest request, ServerCallContext context)
         {
@@ -142,7 +138,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> SupprimerProgrammation(SupprimerProgrammationRequest request, ServerCallContext context)
         {
             try
@@ -167,7 +162,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex).ToProto());
             }
         }
-#endif
 
         #endregion
 
