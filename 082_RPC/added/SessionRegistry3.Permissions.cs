@@ -86,9 +86,13 @@ internal static partial class SessionRegistry3
     /// </summary>
     private static void Notifier(Jeton jeton, CallBackResponsePersistanceMySystem reponse)
     {
-        List<CallBackPersistanceHandler> handlers;
+        List<KeyValuePair<CleSession, CallBackPersistanceHandler>> handlers;
         lock (verrouSessions)
-            handlers = sessions.Values.Where(x => x.CallBack != null && x.GetJeton()?.NomProjet == jeton?.NomProjet && !EstMemeSession(x.GetJeton(), jeton)).ToList();
-        handlers.ForEach(x => x.WriteCallback(reponse));
+            handlers = sessions.Where(x => x.Value.GetJeton()?.NomProjet == jeton?.NomProjet && !EstMemeSession(x.Value.GetJeton(), jeton)).ToList();
+        foreach (var (cle, handler) in handlers)
+        {
+            handler.WriteCallback(reponse);
+            GetMiroir(cle)?.WriteCallback(reponse);
+        }
     }
 }

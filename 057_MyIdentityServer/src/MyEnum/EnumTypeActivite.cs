@@ -149,5 +149,10 @@ namespace MyIdentity.Server.MyEnum
         /// Reprendre l'exécution d'un ETL 
         /// </summary>
         [EnumMember(Value = "ETLResume")]ETLReprendre = 33,
+        /// <summary>
+        /// Connexion et déconnexion de la console Web à une session du projet
+        /// </summary>
+        [EnumMember(Value = "WebConsoleConnection")]CONNEXION_CONSOLEWEB = 34,
+        [EnumMember(Value = "WebConsoleDeconnection")]DECONNEXION_CONSOLEWEB = 35,
     }
 }

@@ -125,6 +125,12 @@ namespace MyIdentity.Server.MyEnum
                 case EnumTypeActivite.ETLReprendre:
                     return "Reprise ETL";
 
+                case EnumTypeActivite.CONNEXION_CONSOLEWEB:
+                    return "Connexion console Web";
+
+                case EnumTypeActivite.DECONNEXION_CONSOLEWEB:
+                    return "Déconnexion console Web";
+
                 // Any value not listed above throws instead of returning a fallback label,
                 // including numeric casts outside the enum and members added later without a case
                 // here.

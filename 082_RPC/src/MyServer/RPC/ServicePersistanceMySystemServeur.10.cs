@@ -13,7 +13,6 @@ namespace MyServer.RPC
 {
     public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
-#if HORS_BUILD
         public override async Task<RetourGroupePersistantBinaireProto> ChargerDashboard(ChargerDashboardRequest request, ServerCallContext context)
         {
             try
@@ -26,7 +25,6 @@ namespace MyServer.RPC
                 return MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(new RetourAvecErreur<GroupePersistantBinaire>(ex));
             }
         }
-#endif
 
         public override async Task<RetourListeLogHistoriqueLancementProto> GethistoriqueLancementProgrammationFromLog(GethistoriqueLancementProgrammationFromLogRequest request, ServerCallContext context)
         {
@@ -80,7 +78,6 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override async Task ConnecterConsolWeb(ConnecterConsolWebRequest request, IServerStreamWriter<CallBackResponsePersistanceMySystem> responseStream, ServerCallContext context)
         {
             var cleSession = global::GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context);
@@ -91,7 +88,6 @@ namespace MyServer.RPC
             global::MyServer.Service.ServiceProjetsServeur.JournaliserActivite(MyIdentity.Server.MyEnum.EnumTypeActivite.DECONNEXION_CONSOLEWEB, jeton, string.Empty);
             SessionRegistry3.SupprimeCleSessionMirroir(cleSession);
         }
-#endif
 
         public override async Task<RetourListeLogDetailProto> GetDetailsFromLog(GetDetailsFromLogRequest request, ServerCallContext context)
         {

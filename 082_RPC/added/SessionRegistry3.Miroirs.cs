@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using GalroVik.FW.Classe;
+using GalroVik.RPC.Server.Helper;
+using Grpc.Core;
+using TelbeZa.RPC;
+
+/// <summary>
+/// The Web console's mirror of a session: the callbacks that the session receives are written to the console's stream too.
+/// </summary>
+internal static partial class SessionRegistry3
+{
+    private static readonly Dictionary<CleSession, CallBackMiroir> miroirs = new Dictionary<CleSession, CallBackMiroir>();
+
+    internal static void AjouteCleSessionMirroir(CleSession cleSession, IServerStreamWriter<CallBackResponsePersistanceMySystem> flux)
+    {
+        lock (miroirs)
+            miroirs[cleSession] = new CallBackMiroir(flux);
+    }
+
+    internal static void SupprimeCleSessionMirroir(CleSession cleSession)
+    {
+        lock (miroirs)
+            miroirs.Remove(cleSession);
+    }
+
+    private static CallBackMiroir GetMiroir(CleSession cleSession)
+    {
+        lock (miroirs)
+            return miroirs.GetValueOrDefault(cleSession);
+    }
+
+    private sealed class CallBackMiroir(IServerStreamWriter<CallBackResponsePersistanceMySystem> flux) : CallBackWriter<CallBackResponsePersistanceMySystem>(flux);
+}
