@@ -1,5 +1,7 @@
 using MyIdentity.BI.MyEditeur.MyEnum;
+using MyIdentity.Service.Converters;
 using MyIdentity.Service.Helper;
+using MyKernel.RPC.Client.Converters;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Persistance.Fabrique;
@@ -12,7 +14,7 @@ using Xunit;
 namespace ServiceServer.Tests;
 
 /// <summary>
-/// A saved dashboard read back through the project persistence's client (065), and the Web console that mirrors a session's callbacks.
+/// A saved dashboard and the whole served project read back through the project persistence's client (065), and the Web console that mirrors a session's callbacks.
 /// </summary>
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemConsoleWebTests
@@ -37,6 +39,20 @@ public class PersistanceMySystemConsoleWebTests
         {
             FabriqueGrpcChannel.Initialiser(null);
         }
+    }
+
+    [Fact]
+    public void Le_projet_servi_se_relit_entier_et_son_cache_d_extensions_se_vide()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var client = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, PersistanceMySystemDashboardsTests.Ouvrir(factory, "ProjetRelu", "alice")));
+
+        var projet = client.GetProjetMySystem(new Empty()).ToRetour();
+
+        Assert.True(projet.IsOperationReussie, projet.MessageErreur + projet.DetailErreur);
+        Assert.Contains("ProjetRelu", projet.Retour.ToGroupePersistantDico().ToStringXML());
+        // The extensions' cache empties on the server; with no Center set, the Center's own cache answers its error.
+        Assert.False(client.ViderCacheMyExtension(new Empty()).IsException);
     }
 
     [Fact]

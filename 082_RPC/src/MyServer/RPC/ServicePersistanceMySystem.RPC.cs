@@ -27,7 +27,6 @@ namespace MyServer.RPC;
 
 public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
 {
-#if HORS_BUILD
     public override async Task<RetourAvecErreurProto> ViderCacheMyExtension(Empty request, ServerCallContext context)
     {
         try
@@ -42,7 +41,6 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return await Task.FromResult(new RetourAvecErreurProto(new RetourAvecErreur(ex).ToProto()));
         }
     }
-#endif
 #if HORS_BUILD
     public override async Task<RetourAvecListErreurProto> ActualiserTokensConnexions(NomProjetProtoRequest request, ServerCallContext context)
     {
@@ -138,7 +136,6 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return new RetourAvecErreur(ex).ToProto();
         }
     }
-#if HORS_BUILD
     public override async Task<RetourGroupePersistantBinaireProto> GetProjetMySystem(Empty request, ServerCallContext context)
     {
         try
@@ -152,7 +149,6 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return new RetourAvecErreur<GroupePersistantBinaire>(ex).ToProto();
         }
     }
-#endif
 #if DOUBLON
     public override async Task<RetourAvecErreurProto> LogUndoRedo(LogUndoRedoRequest request, ServerCallContext context)
     {
