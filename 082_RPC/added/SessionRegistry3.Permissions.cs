@@ -15,7 +15,7 @@ using Jeton = MyKernel.BI.Classe.Jeton;
 /// </summary>
 internal static partial class SessionRegistry3
 {
-    internal static void EnregistrerPermission(string idItem, string nomItem, GroupePersistantBinaire nouveauxDroits, Jeton jeton, ItemPersistantBinaire item,
+    internal static void EnregistrerPermission(string idItem, string nomItem, GroupePersistantBinaire nouveauxDroits, Jeton jeton, ItemPersistantBinaire item = default,
         EnumContexteEnregistrement contexte = EnumContexteEnregistrement.EnregistrementData)
     {
         Notifier(jeton, new CallBackResponsePersistanceMySystem

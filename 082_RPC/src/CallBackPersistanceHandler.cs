@@ -59,6 +59,8 @@ internal sealed class CallBackPersistanceHandler : ExpiringCallBackWriter<CallBa
     /// </summary>
     public Jeton GetInfosProjet() => _Jeton;
 
+    public Jeton GetTicketFilAriane() => _Jeton;
+
     /// <summary>
     /// The configuration of the session's project, read for its name.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace ServiceServer.Tests;
 
 /// <summary>
-/// A served project's schedules saved, renamed and deleted through the project persistence's client (065), each change announced to the project's other sessions.
+/// A served project's distribution folders saved, and its schedules saved, renamed and deleted, through the project persistence's client (065), each change announced to the project's other sessions.
 /// </summary>
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemProgrammationsTests
@@ -42,6 +42,28 @@ public class PersistanceMySystemProgrammationsTests
             Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
             Assert.Equal("P1", fluxBob.ResponseStream.Current.SupprimerProgrammation.Identifiant);
             Assert.Empty(alice.RecupererNomsProgrammations().Retour);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public async Task Un_dossier_de_diffusion_enregistre_s_annonce_aux_autres_sessions()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cleAlice = PersistanceMySystemDashboardsTests.Ouvrir(factory, "ProjetDossiersDiffusion", "alice");
+        string cleBob = PersistanceMySystemDashboardsTests.Ouvrir(factory, "ProjetDossiersDiffusion", "bob");
+        using var fluxBob = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cleBob)).Abonner(new Empty());
+        await Task.Delay(300);
+        try
+        {
+            var enregistre = PersistanceMySystemDashboardsTests.Client(factory, cleAlice).EnregistrerDossierDiffusion("Mensuels", string.Empty, new GroupePersistantDico("Dossier").ToGroupePersistantBinaire());
+
+            Assert.True(enregistre.IsOperationReussie, enregistre.MessageErreur + enregistre.DetailErreur);
+            Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
+            Assert.Equal("Mensuels", fluxBob.ResponseStream.Current.EnregistrerItem.IdItem);
         }
         finally
         {

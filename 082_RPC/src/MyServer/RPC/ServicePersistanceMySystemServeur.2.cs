@@ -260,7 +260,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerDossierDiffusion(EnregistrerDossierDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -270,7 +269,7 @@ namespace MyServer.RPC
                 ServicePersistanceMySystemFichierBase servicePersistanceMySystem = callBackPersistance.GetPersistanceMySystemOuLevee();
                 SessionRegistry3.EnregistrerPermission(request.NomDossier, request.NomParent, groupe, callBackPersistance.GetTicketFilAriane());
 
-                RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerDossierDiffusion(request.NomDossier, request.NomParent, groupe, EnumTypeStockageFichier.Defaut) ;
+                RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerDossierDiffusion(request.NomDossier, request.NomParent, groupe, request.TypeStockageFichier.ToEnum());
 
                 return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
             }
@@ -281,7 +280,6 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
         public override Task<RetourAvecErreurProto> RenommerDiffusion(RenommerDiffusionRequest request, Grpc.Core.ServerCallContext context)
         {
