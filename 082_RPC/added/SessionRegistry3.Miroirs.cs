@@ -31,3 +31,18 @@ internal static partial class SessionRegistry3
 
     private sealed class CallBackMiroir(IServerStreamWriter<CallBackResponsePersistanceMySystem> flux) : CallBackWriter<CallBackResponsePersistanceMySystem>(flux);
 }
+
+internal static partial class SessionRegistry3
+{
+    /// <summary>
+    /// A served project changed on the server's side: its cache is emptied and the sessions of the modifier's project, but the modifier's own, are told where the change comes from.
+    /// </summary>
+    internal static void ViderCacheProjet(string nomProjet, MyKernel.BI.Classe.Jeton jeton, MyKernel.BI.BI.MyEnum.EnumProjetOrigineModification origine)
+    {
+        ProjectServerCache.ViderCacheProjet(nomProjet);
+        Notifier(jeton, new CallBackResponsePersistanceMySystem
+        {
+            ProjetModified = new CallBack_ProjetModifiedProto { NomProjet = nomProjet ?? string.Empty, OrigineModification = MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(origine), JetonModificateur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(jeton) }
+        });
+    }
+}

@@ -10,7 +10,7 @@ using Xunit;
 namespace ServiceServer.Tests;
 
 /// <summary>
-/// A served project's distribution folders saved, and its schedules saved, renamed and deleted, through the project persistence's client (065), each change announced to the project's other sessions.
+/// The end of an extension's import announced, a served project's distribution folders saved, and its schedules saved, renamed and deleted, through the project persistence's client (065), each change announced to the project's other sessions.
 /// </summary>
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemProgrammationsTests
@@ -64,6 +64,28 @@ public class PersistanceMySystemProgrammationsTests
             Assert.True(enregistre.IsOperationReussie, enregistre.MessageErreur + enregistre.DetailErreur);
             Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
             Assert.Equal("Mensuels", fluxBob.ResponseStream.Current.EnregistrerItem.IdItem);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public async Task La_fin_d_import_d_une_extension_s_annonce_aux_autres_sessions_du_projet()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cleAlice = PersistanceMySystemDashboardsTests.Ouvrir(factory, "ProjetExtensionImportee", "alice");
+        string cleBob = PersistanceMySystemDashboardsTests.Ouvrir(factory, "ProjetExtensionImportee", "bob");
+        using var fluxBob = new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cleBob)).Abonner(new Empty());
+        await Task.Delay(300);
+        try
+        {
+            var jeton = new Jeton("ProjetExtensionImportee", "alice", EnumProduit.Data);
+            Assert.True(PersistanceMySystemDashboardsTests.Client(factory, cleAlice).DeclarerFinImportExtension("ProjetExtensionImportee", jeton).IsOperationReussie);
+
+            Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));
+            Assert.Equal(EnumProjetOrigineModificationProto.ImportExtension, fluxBob.ResponseStream.Current.ProjetModified.OrigineModification);
         }
         finally
         {

@@ -357,12 +357,11 @@ namespace MyServer.RPC
         }
 #endif
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeclarerFinImportExtension(DeclarerFinImportExtensionRequest request, ServerCallContext context)
         {
             try
             {
-                SessionRegistry3.ViderCacheProjet(request.NomProjet, request.JetonModificateur.ToJeton(), EnumProjetOrigineModification.FinImportExtension);
+                SessionRegistry3.ViderCacheProjet(request.NomProjet, request.JetonModificateur.ToJeton(), EnumProjetOrigineModification.ImportExtension);
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (Exception ex)
@@ -370,14 +369,12 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, false, ex.Message).ToProto());
             }
         }  
-#endif
         
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> DeclarerFinSuppressionExtension(DeclarerFinSuppressionExtensionRequest request, ServerCallContext context)
         {
             try
             {
-                SessionRegistry3.ViderCacheProjet(request.NomProjet, request.JetonModificateur.ToJeton(), EnumProjetOrigineModification.FinDesinstallationExtension);
+                SessionRegistry3.ViderCacheProjet(request.NomProjet, request.JetonModificateur.ToJeton(), EnumProjetOrigineModification.SuppressionExtension);
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (Exception ex)
@@ -385,7 +382,6 @@ namespace MyServer.RPC
                 return Task.FromResult(new RetourAvecErreur(ex, false, ex.Message).ToProto());
             }
         }
-#endif
 
 #if DOUBLON
         public override async Task<RetourAvecErreurProto> PurgeLog(Empty request, ServerCallContext context)
