@@ -15,7 +15,7 @@ using Jeton = MyKernel.BI.Classe.Jeton;
 /// </summary>
 internal static partial class SessionRegistry3
 {
-    internal static void EnregistrerPermission(string idItem, string nomItem, GroupePersistantBinaire nouveauxDroits, Jeton jeton, ItemPersistantBinaire item,
+    internal static void EnregistrerPermission(string idItem, string nomItem, GroupePersistantBinaire nouveauxDroits, Jeton jeton, ItemPersistantBinaire item = default,
         EnumContexteEnregistrement contexte = EnumContexteEnregistrement.EnregistrementData)
     {
         Notifier(jeton, new CallBackResponsePersistanceMySystem
@@ -86,9 +86,13 @@ internal static partial class SessionRegistry3
     /// </summary>
     private static void Notifier(Jeton jeton, CallBackResponsePersistanceMySystem reponse)
     {
-        List<CallBackPersistanceHandler> handlers;
+        List<KeyValuePair<CleSession, CallBackPersistanceHandler>> handlers;
         lock (verrouSessions)
-            handlers = sessions.Values.Where(x => x.CallBack != null && x.GetJeton()?.NomProjet == jeton?.NomProjet && !EstMemeSession(x.GetJeton(), jeton)).ToList();
-        handlers.ForEach(x => x.WriteCallback(reponse));
+            handlers = sessions.Where(x => x.Value.GetJeton()?.NomProjet == jeton?.NomProjet && !EstMemeSession(x.Value.GetJeton(), jeton)).ToList();
+        foreach (var (cle, handler) in handlers)
+        {
+            handler.WriteCallback(reponse);
+            GetMiroir(cle)?.WriteCallback(reponse);
+        }
     }
 }
