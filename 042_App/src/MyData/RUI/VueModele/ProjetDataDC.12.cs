@@ -131,14 +131,6 @@ public sealed partial class ProjetDataDC :
     #endregion
 
     #region ChargerModeles
-    private async Task ChargerModelesAsync()
-    {
-        // The flag is false for as long as the background load runs and is only set back to true
-        // after it completes. If ChargerModeles throws, it stays false.
-        IsChargementModeleTermined = false;
-        await Task.Run(ChargerModeles);
-        IsChargementModeleTermined = true;
-    }
     #endregion
 
     #region SelectionnerModele

@@ -75,7 +75,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using System.Windows.Threading;
-using MyWindow = GalroVik.RUI.Vue.MyWindow;
+using MyWindow = GalroVik.RUI.Vue.Fenetres.MyWindow;
 namespace MyData.RUI.VueModele
 {
     /// <summary>
