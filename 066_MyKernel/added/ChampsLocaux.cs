@@ -54,6 +54,7 @@ namespace MyKernel.RUI.VueModele
         private readonly ModeleFichier _modeleFichier;
         private MyObservableChampLocalCollection _champsDestinations;
         private bool _hasModifications;
+        private System.Collections.ObjectModel.ObservableCollection<System.Collections.Generic.List<object>> _visualisation;
 
         protected ConfigurationFichierBaseVM(ModeleFichier modeleFichier)
         {
@@ -69,6 +70,20 @@ namespace MyKernel.RUI.VueModele
             {
                 _champsDestinations = value;
                 OnPropertyChanged(nameof(ChampsDestinations));
+            }
+        }
+
+        /// <summary>
+        /// The rows read from the file for the preview; the destination fields' types are worked
+        /// out from them.
+        /// </summary>
+        public System.Collections.ObjectModel.ObservableCollection<System.Collections.Generic.List<object>> Visualisation
+        {
+            get => _visualisation;
+            protected set
+            {
+                _visualisation = value;
+                OnPropertyChanged(nameof(Visualisation));
             }
         }
 

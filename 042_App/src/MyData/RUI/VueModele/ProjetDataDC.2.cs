@@ -316,12 +316,12 @@ namespace MyData.RUI.VueModele
 
         internal MyKernel.BI.BI.Classe.SourceProjetClient GetSourceProjetClient()
         {
-            return hyr;
+            return sourceProjetClient;
         }
 
         internal MyKernel.RUI.UndoRedo.UndoRedoManager GetUndoRedoManager()
         {
-            return hys;
+            return undoRedoManager;
         }
 
         internal ProjetTablesViewModel GetProjetTables()

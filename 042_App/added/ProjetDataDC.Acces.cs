@@ -4,12 +4,35 @@ using MyData.BI.Persistance.Classe;
 using MyData.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Persistance.Classe;
+using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.Vue.DragAndDropManager;
+using MyKernel.RUI.VueModele;
 
 namespace MyData.RUI.VueModele;
 
 public sealed partial class ProjetDataDC
 {
+    /// <summary>The project's items: several can be selected together.</summary>
+    internal SelecteurMultiple<IItemProjetVM<ItemProjetBase>> GetSelecteurItems() => itemsSelector;
+
+    internal SelecteurMultiple<IItemProjetVM<ItemProjetBase>> GetSelecteurItemProjet() => itemsSelector;
+
+    /// <summary>The undo manager that the project's edits go through.</summary>
+    internal UndoRedoManager GetModeEdition() => undoRedoManager;
+
+    internal UndoRedoManager GetHistoryManager() => undoRedoManager;
+
+    /// <summary>The server's project source that the project was opened from.</summary>
+    internal SourceProjetClient GetContexteProjet() => sourceProjetClient;
+
+    internal SourceProjetClient GetSourceProjet() => sourceProjetClient;
+
+    internal SourceProjetClient ObtenirProjet() => sourceProjetClient;
+
+    /// <summary>The project's client persistence, which loads connections and models.</summary>
+    internal PersistanceMySystemClientLecture GetPersistanceClient() => sourceProjetClient.PersistanceProjet.GetPersistance();
+
     /// <summary>
     /// The project itself is never locked for others (IsVerrouilleForOthers): its items take the
     /// locks, so it has none to take or release.
