@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using GalroVik.RUI.VueModele.Interface;
-using MyException.FW.Classe;
 using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.Vue.DragAndDropManager;
@@ -42,27 +41,16 @@ namespace MyData.RUI.VueModele
 
         /// <summary>
         /// Each table field becomes a destination field of the model, at the index (or at the end
-        /// with -1) of the list or of the group; one undo step holds them all.
+        /// with -1) of the list or of the group, through one undo step.
         /// </summary>
         internal void AjouterChampsTable(IList<ChampTableVM> champsTable, int index, ChampGroupeDestinationVM groupe)
         {
             if (champsTable.Count == 0) return;
-            var actions = new List<UndoRedoBase>();
-            var modele = _constructionModele.ObjetBinded;
-            foreach (ChampTableVM champTable in champsTable)
-            {
-                Champ source = champTable.ObjetBinded;
-                Champ champ = _constructionModele.CreerChampDepuisTable(source.Nom, source.NomSQL, champTable);
-                int position = index < 0 ? -1 : index++;
-                actions.Add(new UndoRedoGenerique<bool>(false, true, isAjoute =>
-                {
-                    if (isAjoute) modele.AjouterChampBase(champ, groupe?.ObjetBinded, position);
-                    else modele.RetirerChampBase(champ);
-                    _constructionModele.RechargerChampsDestinations();
-                    return RetourAvecErreur.OperationReussie;
-                }));
-            }
-            _constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new UndoRedoComposite(actions));
+            List<ChampBaseDestinationBaseVM> champs = champsTable
+                .Select(champTable => (ChampBaseDestinationBaseVM)_constructionModele.CreerChampDestinationVM(
+                    _constructionModele.CreerChampDepuisTable(champTable.ObjetBinded.Nom, champTable.ObjetBinded.NomSQL, champTable)))
+                .ToList();
+            _constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new AddChampsToGroupAction(champs, groupe, _constructionModele, index));
         }
     }
 
@@ -88,38 +76,15 @@ namespace MyData.RUI.VueModele
         public bool IsAllowDrag(object objet) => !_constructionModele.IsVerrouilled && objet is ChampBaseDestinationBaseVM;
 
         /// <summary>
-        /// Moves the fields in the model to the index, or into the group under the pointer; one
-        /// undo step puts them back where they were.
+        /// The fields leave their place and go to the index of the list, or into the group under
+        /// the pointer, through one undo step.
         /// </summary>
         internal void DeplacerChamps(IList<ChampBaseDestinationBaseVM> champs, int index, ChampGroupeDestinationVM groupe)
         {
             if (champs.Count == 0) return;
             var modele = _constructionModele.ObjetBinded;
-            List<ChampBase> avant = modele.ChampDestinations.ToList();
-            List<ChampBase> deplaces = champs.Select(c => c.ObjetBinded).ToList();
-            var actions = new List<UndoRedoBase>
-            {
-                new UndoRedoGenerique<bool>(false, true, isDeplace =>
-                {
-                    if (isDeplace)
-                    {
-                        int position = index;
-                        foreach (ChampBase champ in deplaces)
-                        {
-                            modele.RetirerChampBase(champ);
-                            modele.AjouterChampBase(champ, groupe?.ObjetBinded, position < 0 ? -1 : position++);
-                        }
-                    }
-                    else
-                    {
-                        foreach (ChampBase champ in deplaces) modele.RetirerChampBase(champ);
-                        foreach (ChampBase champ in deplaces) modele.AjouterChampBase(champ, null, avant.IndexOf(champ));
-                    }
-                    _constructionModele.RechargerChampsDestinations();
-                    return RetourAvecErreur.OperationReussie;
-                }),
-            };
-            _constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new UndoRedoComposite(actions));
+            var retrait = new UndoRedoComposite(champs.Select(champ => (UndoRedoBase)new SupprimerChampDestinationAction(champ, _constructionModele.ChampsDestinations, modele, modele)));
+            _constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new GroupDestinationChampsUndo(champs, groupe, _constructionModele, index, retrait));
         }
     }
 

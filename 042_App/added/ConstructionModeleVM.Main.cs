@@ -101,7 +101,7 @@ namespace MyData.RUI.VueModele
         #region Fields
 
         /// <summary>A destination field of the model gets the view model of its kind.</summary>
-        private ChampBaseDestinationBaseVM CreerChampDestinationVM(ChampBase champ)
+        internal ChampBaseDestinationBaseVM CreerChampDestinationVM(ChampBase champ)
         {
             if (champ is ChampGroupe groupe)
                 return new ChampGroupeDestinationVM(groupe, this, champSelector, ObjetBinded, _ProjetDataDC.ObjetBinded);
@@ -137,21 +137,6 @@ namespace MyData.RUI.VueModele
 
         internal Champ CreerChampDepuisTable(string nom, string nomSql, ChampTableVM champTableVM) => CreerChamp(null, nom, nomSql, champTableVM, false);
 
-        /// <summary>
-        /// The field list follows the model's top-level fields after an add or a move: a field keeps
-        /// its view model, a new field gets one.
-        /// </summary>
-        internal void RechargerChampsDestinations()
-        {
-            var existants = destinationChamps.EnumererArbreChamp().ToDictionary(c => c.ObjetBinded);
-            var champs = ObjetBinded.ChampDestinations
-                .Select(c => existants.TryGetValue(c, out ChampBaseDestinationBaseVM vm) ? vm : CreerChampDestinationVM(c)).ToList();
-            destinationChamps.Clear();
-            destinationChamps.AddRange(champs);
-            OnPropertyChanged(ChampsPropertyName);
-            ItemModeleDataVM.IsModified = true;
-        }
-
         /// <summary>Names a new field's view model so that the name rules see it.</summary>
         private void InitialiserChampDestination(ChampDestinationVM champ)
         {
@@ -160,8 +145,17 @@ namespace MyData.RUI.VueModele
             champs.Add(champ);
         }
 
-        /// <summary>A field that leaves or joins the model is added to or removed from the list of transformed fields.</summary>
-        private void EnregistrerChampDestination(ChampDestinationVM champ)
+        /// <summary>The list of transformed fields is shown again after a change.</summary>
+        internal void RafraichirChampsTransformed() => OnPropertyChanged(ChampsTransformesPropertyName);
+
+        /// <summary>After fields are added or removed, the model's rules are checked again.</summary>
+        internal void SetIsDirty(bool isDirty)
+        {
+            if (!isDirty) RegleHelper.VerifierAsync(Regles);
+        }
+
+        /// <summary>A calculated field joins or leaves the list of transformed fields as its formula changes.</summary>
+        internal void EnregistrerChampDestination(ChampDestinationVM champ)
         {
             champ.PropertyChanged += ChampDestination_PropertyChanged;
         }

@@ -15,4 +15,10 @@ internal sealed class FieldGroupTableVM : ChampsGroupeUndoRedo<ChampBaseTableBas
         // Also handed to the base constructor; kept here as well.
         this._Table = table;
     }
+
+    protected override void AjouterChampSansPosition(ChampBaseTableBaseVM champ) => _Table.Champs.Add(champ);
+
+    protected override void AjouterChampALaPosition(int i, ChampBaseTableBaseVM champ) => _Table.Champs.Insert(i, champ);
+
+    protected override void AnnulerAjoutChamp(ChampBaseTableBaseVM champ) => _Table.Champs.Remove(champ);
 }
