@@ -1,4 +1,3 @@
-using DevExpress.Mvvm;
 using MyCData.Data.Factory;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;

@@ -1,4 +1,3 @@
-using DevExpress.Mvvm;
 using KellermanSoftware.CompareNetObjects;
 using MyCore.FW.Helper;
 using MyData.RUI.VueModele.MyEnum;
