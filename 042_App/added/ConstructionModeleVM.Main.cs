@@ -84,6 +84,19 @@ namespace MyData.RUI.VueModele
 
         public ObservableCollection<TableVM> GetTables() => tables;
 
+        public ObservableCollection<TableVM> ListeTablesVM => tables;
+
+        public SelecteurUnique<RequeteVM> SelecteurRequetes => requeteSelector;
+
+        public RequeteVM RequeteSelectionne => requeteSelector.SelectedItem;
+
+        public bool IsModeleFichier => ObjetBinded is ModeleFichier;
+
+        /// <summary>The project tree's item of the model, whose sharing rights the filters check.</summary>
+        internal ItemModeleDataVM GetItemProjetDataDC() => itemModeleData;
+
+        internal void NotifyPropertyChanged(string nomPropriete) => OnPropertyChanged(nomPropriete);
+
         public IEnumerable<TableVM> GetTableVMs() => tables;
 
         public SelecteurMultiple<JointureVM> GetSelecteurJointures() => jointureSelector;
@@ -143,6 +156,15 @@ namespace MyData.RUI.VueModele
             if (!destinationChampsByName.TryGetValue(champ.Nom, out List<ChampBaseDestinationBaseVM> champs))
                 destinationChampsByName[champ.Nom] = champs = new List<ChampBaseDestinationBaseVM>();
             champs.Add(champ);
+        }
+
+        /// <summary>The transformed fields are listed again from the field tree: the calculated ones.</summary>
+        internal void GererListeChampsTransformed()
+        {
+            champsTransformedList.Clear();
+            foreach (ChampDestinationVM champ in destinationChamps.EnumererArbreChamp().OfType<ChampDestinationVM>().Where(ChampDestinationFilter.Instance.EstChampTransforme))
+                champsTransformedList.Add(champ);
+            RafraichirChampsTransformed();
         }
 
         /// <summary>The list of transformed fields is shown again after a change.</summary>
