@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Linq;
+using MyData.BI.Persistance.Classe;
+using MyData.RUI.VueModele.Interface;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Persistance.Classe;
+using MyKernel.RUI.UndoRedo;
+using MyKernel.RUI.Vue.DragAndDropManager;
+using MyKernel.RUI.VueModele;
+
+namespace MyData.RUI.VueModele;
+
+public sealed partial class ProjetDataDC
+{
+    /// <summary>The project's items: several can be selected together.</summary>
+    internal SelecteurMultiple<IItemProjetVM<ItemProjetBase>> GetSelecteurItems() => itemsSelector;
+
+    internal SelecteurMultiple<IItemProjetVM<ItemProjetBase>> GetSelecteurItemProjet() => itemsSelector;
+
+    /// <summary>The undo manager that the project's edits go through.</summary>
+    internal UndoRedoManager GetModeEdition() => undoRedoManager;
+
+    internal UndoRedoManager GetHistoryManager() => undoRedoManager;
+
+    /// <summary>The server's project source that the project was opened from.</summary>
+    internal SourceProjetClient GetContexteProjet() => sourceProjetClient;
+
+    internal SourceProjetClient GetSourceProjet() => sourceProjetClient;
+
+    internal SourceProjetClient ObtenirProjet() => sourceProjetClient;
+
+    /// <summary>The project's client persistence, which loads connections and models.</summary>
+    internal PersistanceMySystemClientLecture GetPersistanceClient() => sourceProjetClient.PersistanceProjet.GetPersistance();
+
+    /// <summary>
+    /// The project itself is never locked for others (IsVerrouilleForOthers): its items take the
+    /// locks, so it has none to take or release.
+    /// </summary>
+    public void VerrouillerItem()
+    {
+    }
+
+    public void DeverrouillerItem()
+    {
+    }
+
+    public void MettreAJourVerrouillage() => OnPropertyChanged(nameof(IsVerrouilled));
+
+    /// <summary>
+    /// Moves the dropped items into the folder under the pointer (a dataset's folder for a
+    /// dataset, the project itself when there is none), through one undo step.
+    /// </summary>
+    public void Dropper(IList<IItemProjetVM<ItemProjetBase>> objet, int index, IConteneurDraggable draggable)
+    {
+        if (IsAllowDrop(objet) == System.Windows.DragDropEffects.None) return;
+        IDossierVM<Dossier> destination = receiver == null || ReferenceEquals(receiver, this)
+            ? this
+            : receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.DATASETDATA ? receiver.Parent : receiver as IDossierVM<Dossier> ?? receiver.Parent;
+        GetUndoRedoManager().AjouterEtDo(new MoveItemsUndoRedo(this, objet.ToList(), destination, (PersistanceMySystemClientLectureEcriture)GetPersistanceClient()));
+        draggable?.FinaliserDrag();
+    }
+}
