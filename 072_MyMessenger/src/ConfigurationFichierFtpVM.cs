@@ -23,7 +23,7 @@ internal sealed class ConfigurationFichierFtpVM : ConfigurationFichierDiffusedBa
     DiffusionReseauLocalVM diffusionVM,
     UndoRedoManager redoManager,
     SourceProjetClient source)
-    : base(fichierDiffusedVM, projet, EnumTypeDiffusion.ReseauInterne, isFichierRapport, diffusionVM, redoManager, source, false, string.Empty, null)
+    : base(fichierDiffusedVM, projet, EnumTypeDiffusion.ServeurFTP, isFichierRapport, diffusionVM, redoManager, source, false, string.Empty, null)
   {
     _Serveur = serveur;
   }

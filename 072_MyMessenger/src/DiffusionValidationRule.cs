@@ -105,17 +105,17 @@ internal sealed partial class DiffusionValidationRule : RegleBase
         {
             // With no recipients, a non-private distribution or one that sends an information
             // email is blocked.
-            if (_objetVM.TypeDiffusion != EnumTypeDiffusion.Prive || _objetVM.IsEnvoyerEmailInformation)
+            if (_objetVM.TypeDiffusion != EnumTypeDiffusion.ReseauLocal || _objetVM.IsEnvoyerEmailInformation)
             {
-                RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(Traduction.rs_AucunDestinataireDiffusion, TypeRetourAvecErreur.Blocage), EnumRegleIcone.Warning);
+                RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(Traduction.rs_AucunDestinataireDiffusion), EnumRegleIcone.Warning);
 
                 regle.Verifier();
 
                 listeRegleDestinataires.Add(regle);
             }
-            else if (_objetVM.GetFichiersDiffused().Any(f => !f.DonneeDuFichier.IsIn(EnumDonneeFichier.Fichier, EnumDonneeFichier.FichierAvecContenuGras)))
+            else if (_objetVM.GetFichiersDiffused().Any(f => !f.DonneeDuFichier.IsIn(EnumDonneeFichier.SansMiseAJour, EnumDonneeFichier.FichierAvecContenuGras)))
             {
-                RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(Traduction.rs_AucunDestinataireDiffusion, TypeRetourAvecErreur.Blocage), EnumRegleIcone.Warning);
+                RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(Traduction.rs_AucunDestinataireDiffusion), EnumRegleIcone.Warning);
 
                 regle.Verifier();
 
@@ -127,7 +127,7 @@ internal sealed partial class DiffusionValidationRule : RegleBase
         // is empty.
         if (!hasFichier && _objetVM.DiffusionCenterBE == null)
         {
-            RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(Traduction.rs_NeuPasEnvoyerDeMailSansFichier, TypeRetourAvecErreur.Blocage), EnumRegleIcone.Warning);
+            RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(Traduction.rs_NeuPasEnvoyerDeMailSansFichier), EnumRegleIcone.Warning);
 
             regle.Verifier();
 
@@ -137,7 +137,7 @@ internal sealed partial class DiffusionValidationRule : RegleBase
         // This check applies only when the distribution is public and error emails are enabled.
         if (_objetVM.IsDiffusionPublicUndoRedo && _objetVM.IsEnvoyerEmailErreur && !_objetVM.EmailErreur.RegleEmailDestinataire.IsRespected)
         {
-            RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(Traduction.rs_AucunDestinataireDiffusionErreur, TypeRetourAvecErreur.Blocage), EnumRegleIcone.Warning);
+            RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(Traduction.rs_AucunDestinataireDiffusionErreur), EnumRegleIcone.Warning);
 
             regle.Verifier();
 
@@ -147,7 +147,7 @@ internal sealed partial class DiffusionValidationRule : RegleBase
         // A missing sender reuses the no-recipient message.
         if (_objetVM.Expediteur == null)
         {
-            RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(Traduction.rs_AucunDestinataireDiffusion, TypeRetourAvecErreur.Blocage), EnumRegleIcone.Warning);
+            RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(Traduction.rs_AucunDestinataireDiffusion), EnumRegleIcone.Warning);
 
             regle.Verifier();
 
@@ -159,8 +159,8 @@ internal sealed partial class DiffusionValidationRule : RegleBase
         if (listeRegleDestinataires.Any())
         {
             IsRespected = false;
-            Description = string.Join(StringLookup.GetString(-1611807559), listeRegleDestinataires.Where(r => !r.IsRespected).Select(r => r.Description));
-            Detail = string.Join(StringLookup.GetString(-1611807559), listeRegleDestinataires.Where(r => !r.IsRespected).Select(r => r.Detail));
+            Description = string.Join(StringLookup.Get(-1611807559), listeRegleDestinataires.Where(r => !r.IsRespected).Select(r => r.Description));
+            Detail = string.Join(StringLookup.Get(-1611807559), listeRegleDestinataires.Where(r => !r.IsRespected).Select(r => r.Detail));
         }
     }
 

@@ -10,7 +10,7 @@ using MyTranslation.FW;
 using PathHelper = MyFile.Data.Helper.PathHelper;
 using MyKernel.RUI.UndoRedo;
 
-internal sealed class FichierDiffusedConfigurationVM(FichierDiffusedVM fichierDiffused, Projet projet, bool isRepertoire, DiffusionReseauLocalVM destination, UndoRedoManager undoRedoManager, SourceProjetClient source) : ConfigurationFichierDiffusedBaseVM(fichierDiffused, projet, MyKernel.BI.BI.MyEnum.EnumTypeDiffusion.LIVRAISON, isRepertoire, destination, undoRedoManager, source)
+internal sealed class FichierDiffusedConfigurationVM(FichierDiffusedVM fichierDiffused, Projet projet, bool isRepertoire, DiffusionReseauLocalVM destination, UndoRedoManager undoRedoManager, SourceProjetClient source) : ConfigurationFichierDiffusedBaseVM(fichierDiffused, projet, MyKernel.BI.BI.MyEnum.EnumTypeDiffusion.ReseauLocal, isRepertoire, destination, undoRedoManager, source)
 {
     #region Methodes
 
@@ -25,14 +25,14 @@ internal sealed class FichierDiffusedConfigurationVM(FichierDiffusedVM fichierDi
         string fichier = null;
         if (IsAfficherExplorateurServeur)
         {
-            var vueModele = new ExplorateurFichierServeurVM(_Projet.DossierDestinationServeur, _Source, ExplorateurBaseVM.EnumTypeFiltre.TOUT, new MyPath());
+            var vueModele = new ExplorateurFichierServeurVM(_Projet.DossierDestinationServeur, _Source, ExplorateurBaseVM.EnumTypeFiltre.Tout, new MyPath());
             if (!WindowManager.ShowWindow(new FormExplorateur(vueModele), vueModele, true, true))
             {
                 // A cancelled dialog leaves the current path untouched.
                 return;
             }
             string chemin = vueModele.PathFichier;
-            destination = MyKernel.BI.BI.MyEnum.EnumVariablesHelper.GetLibelle(MyKernel.BI.BI.MyEnum.EnumVariables.DESTINATION_ABSOLUE_DES_FICHIERS);
+            destination = MyKernel.BI.BI.MyEnum.EnumVariablesHelper.GetLibelle(MyKernel.BI.BI.MyEnum.EnumVariables.DossierServeur);
 
             // A path with an extension is taken as a file and split into folder and file name.
             // Without an extension, the whole path is treated as a folder.

@@ -37,7 +37,7 @@ internal sealed partial class FichierOrigineEditVM : ProprieteVueModeleDCBase
     {
       serviceExpeditionClient = _DiffusionEmailVM.GetDiffusionVM().GetServeurMessenger().ServiceExpeditionClient;
     }
-    _ConfigurationFichierOrigine = new ConfigurationFichierOrigineVM(EnumTypeDiffusion.Messenger, fichierDiffusedVM.ObjetBinded,
+    _ConfigurationFichierOrigine = new ConfigurationFichierOrigineVM(EnumTypeDiffusion.Email, fichierDiffusedVM.ObjetBinded,
       diffusionEmailVM.ObjetBinded.GetNomDossierDiffusionUnique(), diffusionEmailVM.ListeFichierDiffused.Select(p => p.ObjetBinded),
       source.PersistanceProjet, _DiffusionEmailVM.GetDiffusionVM(), serviceExpeditionClient, () => { }, null);
     // These rules block the edit when they fail, while the one added to Avertissements only warns.

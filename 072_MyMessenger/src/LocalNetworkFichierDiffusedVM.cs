@@ -12,7 +12,7 @@ internal sealed class LocalNetworkFichierDiffusedVM : ConfigurationFichierDiffus
     public LocalNetworkFichierDiffusedVM(FichierDiffusedVM fichierDiffused, Projet projet, 
         bool afficherSelectionFichier, DiffusionReseauLocalVM diffusionLocal, MyKernel.RUI.UndoRedo.UndoRedoManager undoRedoManager,
         SourceProjetClient sourceProjetClient):
-        base(fichierDiffused, projet, MyKernel.BI.BI.MyEnum.EnumTypeDiffusion.Reseau, afficherSelectionFichier, diffusionLocal, undoRedoManager, sourceProjetClient)
+        base(fichierDiffused, projet, MyKernel.BI.BI.MyEnum.EnumTypeDiffusion.ReseauLocal, afficherSelectionFichier, diffusionLocal, undoRedoManager, sourceProjetClient)
     {
     }
 

@@ -88,7 +88,7 @@ internal sealed class ModifyAttachmentAction : UndoRedoBase
 
         // Scan errors are cleared only for plain file content, so stale workbook scan errors do
         // not remain once the file is sent as-is.
-        if (_fichierModified.DonneeDuFichier.IsIn(EnumDonneeFichier.Fichier, EnumDonneeFichier.FichierAvecContenuGras))
+        if (_fichierModified.DonneeDuFichier.IsIn(EnumDonneeFichier.SansMiseAJour, EnumDonneeFichier.FichierAvecContenuGras))
         {
             _fichierModified.erreursScan.Clear();
         }

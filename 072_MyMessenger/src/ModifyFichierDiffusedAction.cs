@@ -123,7 +123,7 @@ internal class ModifyFichierDiffusedAction : UndoRedoBase
     {
         this.m_FichierDiffusedVM.RegleFichierExiste.Verifier();
         // The destination rule only applies to mail distributions.
-        if (this.m_DiffusionReseauLocalVM.ObjetBinded.Type is EnumTypeDiffusion.Messagerie)
+        if (this.m_DiffusionReseauLocalVM.ObjetBinded.Type is EnumTypeDiffusion.Email)
         {
             this.m_FichierDiffusedVM.RegleDestination.Verifier();
         }
@@ -139,7 +139,7 @@ internal class ModifyFichierDiffusedAction : UndoRedoBase
     protected override void InternalPostUnDo()
     {
         this.m_FichierDiffusedVM.RegleFichierExiste.Verifier();
-        if (this.m_DiffusionReseauLocalVM.ObjetBinded.Type is EnumTypeDiffusion.Messagerie)
+        if (this.m_DiffusionReseauLocalVM.ObjetBinded.Type is EnumTypeDiffusion.Email)
         {
             this.m_FichierDiffusedVM.RegleDestination.Verifier();
         }

@@ -91,7 +91,7 @@ internal sealed partial class NouvelleDiffusionVM : VueModeleBaseDC
     public bool IsDiffusionCenterBESelected
     {
         // False while nothing is selected, so the binding never dereferences a null item.
-        get { return m_SelecteurType.SelectedItem != null && m_SelecteurType.SelectedItem.Valeur == EnumTypeDiffusion.MyPuttySela; }
+        get { return m_SelecteurType.SelectedItem != null && m_SelecteurType.SelectedItem.Valeur == EnumTypeDiffusion.CenterBE; }
     }
 
 

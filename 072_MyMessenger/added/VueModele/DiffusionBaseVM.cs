@@ -129,7 +129,7 @@ public abstract class DiffusionBaseVM<T> : SelectedBaseVM<T>, IDiffusionBaseVM<T
 /// One diffusion of the project: its files, recipients and channel.
 /// </summary>
 [DebuggerDisplay("Nom : {Nom}")]
-public sealed class DiffusionVM : DiffusionBaseVM<DiffusionLocal>, IMyFeuille<IDiffusionBaseVM, DiffusionGroupeVM, MyObservableDiffusionCollection>
+public sealed partial class DiffusionVM : DiffusionBaseVM<DiffusionLocal>, IMyFeuille<IDiffusionBaseVM, DiffusionGroupeVM, MyObservableDiffusionCollection>
 {
     internal DiffusionVM(DiffusionLocal diffusion, DiffusionGroupeVM? parent, ProjetMessengerDC projet, ISelecteur selecteur) : base(diffusion, parent, projet, selecteur)
     {

@@ -9,7 +9,7 @@ namespace MyMessenger.RUI.VueModele;
 /// <summary>
 /// The view models of a list of diffusions and groups.
 /// </summary>
-public sealed class MyObservableDiffusionCollection : MyObservableVueModeleCollectionSimpleBase<IDiffusionBaseVM, DiffusionBase>
+public sealed partial class MyObservableDiffusionCollection : MyObservableVueModeleCollectionSimpleBase<IDiffusionBaseVM, DiffusionBase>
 {
     private readonly ProjetMessengerDC _projet;
     private readonly ISelecteur _selecteur;

@@ -21,7 +21,7 @@ namespace MyMessenger.RUI.VueModele;
 /// A Messenger project opened in the main window: its tree of diffusions, read through the
 /// project's persistence client, and the server's notices about them (locks, saves, renames).
 /// </summary>
-public sealed class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, IAuthentificationPersistanceMySystemCallback
+public sealed partial class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, IAuthentificationPersistanceMySystemCallback
 {
     private readonly SourceProjetClient _source;
 

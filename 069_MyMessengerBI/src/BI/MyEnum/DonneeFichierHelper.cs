@@ -30,6 +30,21 @@ namespace MyMessenger.BI.BI.MyEnum {
                 case EnumDonneeFichier.SansMiseAJour:
                     return Traduction.rs_SansMiseAJour;
 
+                case EnumDonneeFichier.FichierAvecContenuGras:
+                    return Traduction.rs_DonneeFichierFichierAvecContenuGras;
+
+                case EnumDonneeFichier.TCDCalc:
+                    return Traduction.rs_DonneeFichierTCDCalc;
+
+                case EnumDonneeFichier.AutocomCalc:
+                    return Traduction.rs_DonneeFichierAutocomCalc;
+
+                case EnumDonneeFichier.Tableaux:
+                    return Traduction.rs_DonneeFichierTableaux;
+
+                case EnumDonneeFichier.TableauxHistorique:
+                    return Traduction.rs_DonneeFichierTableauxHistorique;
+
                 default:
                     throw new ArgumentOutOfRangeException("donnee");
             }

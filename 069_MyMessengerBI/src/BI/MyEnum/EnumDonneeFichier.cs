@@ -8,5 +8,10 @@ public enum EnumDonneeFichier
     Aucune,
     Expediteur,
     Destinataire,
-    SansMiseAJour
+    SansMiseAJour,
+    FichierAvecContenuGras,
+    TCDCalc,
+    AutocomCalc,
+    Tableaux,
+    TableauxHistorique
 }

@@ -33,11 +33,11 @@ namespace App.Search
         protected async override void OnClosing(CancelEventArgs e)
         {
             // A shipment waiting asynchronously is cancelled without asking.
-            var lAnnulerExpedition = _context.GetEtatTraitement() == EnumEtatTraitement.EnAttenteAsynchrone;
+            var lAnnulerExpedition = _context.GetEtatTraitement() == EnumEtatTraitement.EnAttente;
 
-            if (MyCore.FW.Helper.ExtensionsHelper.IsIn(_context.GetEtatTraitement(), new[] { EnumEtatTraitement.Debute, EnumEtatTraitement.EnLancement }))
+            if (MyCore.FW.Helper.ExtensionsHelper.IsIn(_context.GetEtatTraitement(), new[] { EnumEtatTraitement.EnCours, EnumEtatTraitement.EnAttente }))
             {
-                var lEnCoursExecutionTraitement = _context.GetEtatTraitement() == EnumEtatTraitement.Debute;
+                var lEnCoursExecutionTraitement = _context.GetEtatTraitement() == EnumEtatTraitement.EnCours;
 
                 // A running shipment is paused while the prompt is open. If the user declines to
                 // stop, it is relaunched, so the pause never outlives the prompt.
@@ -46,7 +46,7 @@ namespace App.Search
                     _context.PauseExpedition();
                 }
 
-                if (GalroVik.FW.Classe.Prompt.ShowMessage(MyTranslation.FW.Traduction.rs_FermerFenetreArreteExpedition, GalroVik.FW.MyEnum.EnumCustomDialogIcons.Important, GalroVik.FW.MyEnum.EnumBoutonsDialog.YESNO) == GalroVik.FW.MyEnum.EnumDialogResult.OK)
+                if (GalroVik.FW.Classe.Prompt.ShowMessage(MyTranslation.FW.Traduction.rs_FermerFenetreArreteExpedition, GalroVik.FW.MyEnum.EnumCustomDialogIcons.Warning, GalroVik.FW.MyEnum.EnumBoutonsDialog.YesNo) == GalroVik.FW.MyEnum.EnumDialogResult.OK)
                 {
                     lAnnulerExpedition = true;
                 }
@@ -70,7 +70,7 @@ namespace App.Search
                 }
             }
 
-            if (_context.GetEtatTraitement() == EnumEtatTraitement.TermineleSucces)
+            if (_context.GetEtatTraitement() == EnumEtatTraitement.PasLanced)
             {
                 // Outstanding work is drained before the base close runs.
                 _context.WaitUntilNoneRunning();

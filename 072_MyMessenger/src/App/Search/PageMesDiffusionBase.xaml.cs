@@ -51,7 +51,7 @@ namespace App.Search
                 // handlers.
                 if (dragManager == null)
                 {
-                    dragManager = FabriqueDragManager.Create<IDiffusionBaseVM<MyMessenger.BI.BI.Classe.DiffusionBase>>(DiffusionTree, _currentProjet, EnumComposant.MesDiffusions);
+                    dragManager = FabriqueDragManager.Create<IDiffusionBaseVM<MyMessenger.BI.BI.Classe.DiffusionBase>>(DiffusionTree, _currentProjet, EnumComposant.TreeView);
                     dropManager = new DropManagerPreview<ListViewItem>(DiffusionTree, _currentProjet);
                 }
                 else

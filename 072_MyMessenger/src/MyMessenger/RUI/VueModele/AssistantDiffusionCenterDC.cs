@@ -631,7 +631,7 @@ public sealed partial class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEta
             }
 
             DiffusedFileVM diffusedFileVM = new(SelectedDiffusion()!, diffusedCenterBE, SelectedSource().PersistanceProjet!, SelectedDiffusion()!.ConstructionDiffusionVM.ServiceExpeditionClient!);
-            ConfigurationFichierDiffusedCenterBEVM = new ConfigurationFichierDiffusedCenterBEVM(diffusedFileVM, SelectedProjet().ObjetBinded.Projet!, EnumTypeDiffusion.DiffusedCenter, isExisting, diffusionCenterBEVM, MessengerDC.UndoRedoManager!, this.SelectedSource(), IsAssistantCenterBE,
+            ConfigurationFichierDiffusedCenterBEVM = new ConfigurationFichierDiffusedCenterBEVM(diffusedFileVM, SelectedProjet().ObjetBinded.Projet!, EnumTypeDiffusion.CenterBE, isExisting, diffusionCenterBEVM, MessengerDC.UndoRedoManager!, this.SelectedSource(), IsAssistantCenterBE,
                                                                                                SelectedDiffusion()!.ConstructionDiffusionVM.GetHistoriqueVersionsCenter, cheminFichier,
                                                                                                isCheminAbsolu);
         }
@@ -656,7 +656,7 @@ public sealed partial class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEta
     private void ResetProgression()
     {
         Progression = 0;
-        EtatProgression = EnumEtatProgression.Initialisation;
+        EtatProgression = EnumEtatProgression.EnAttente;
         ErreurDiffusion = string.Empty;
     }
 
@@ -684,7 +684,7 @@ public sealed partial class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEta
 
             InformationAutreExpedition = Traduction.rs_EnvoiDesInformationsAuServeur;
 
-            RetourAvecErreur<int> retour = expeditionService.InitialiserExpedition(EnumParallelisation.Aucune, SelectedProjet().ObjetBinded.Projet!.ServeurSMTP,
+            RetourAvecErreur<int> retour = expeditionService.InitialiserExpedition(EnumParallelisation.Sequentiel, SelectedProjet().ObjetBinded.Projet!.ServeurSMTP,
                                                                                    SelectedProjet().ObjetBinded.Projet!.IdentifiantConnexion,
                                                                                    SelectedProjet().ObjetBinded.CheminCenter,
                                                                                    SelectedSource().UtilisateurLogged!.Identifiant, string.Empty, Traduction.rs_ExpeditionSurOrdre,
@@ -716,7 +716,7 @@ public sealed partial class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEta
         {
             // Any failure sets the state back to Aucune and drops the client, so the next attempt
             // creates a new connection.
-            EtatProgression = EnumEtatProgression.Aucune;
+            EtatProgression = EnumEtatProgression.Inconnu;
             Journal.EcrireException(ex);
             Prompt.ShowException(ex);
             expeditionService = null;
@@ -770,7 +770,7 @@ public sealed partial class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEta
 
         // The state Aucune never overwrites the current progress state, so a message that only
         // carries text or a percentage leaves the displayed state as it was.
-        if (etat != EnumEtatProgression.Aucune)
+        if (etat != EnumEtatProgression.Inconnu)
         {
             EtatProgression = etat;
         }
@@ -778,7 +778,7 @@ public sealed partial class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEta
         // For server or recipient errors the text is appended, so errors from successive callbacks
         // pile up line by line in ErreurDiffusion until ResetProgression clears it at the next
         // send.
-        if (etat.IsIn(EnumEtatProgression.ErreurServeur, EnumEtatProgression.ErreurDestinataire))
+        if (etat.IsIn(EnumEtatProgression.Erreur, EnumEtatProgression.TermineAvecErreur))
         {
             if (!string.IsNullOrEmpty(destinataires))
             {

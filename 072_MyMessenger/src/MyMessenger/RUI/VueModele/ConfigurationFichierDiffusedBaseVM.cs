@@ -90,7 +90,7 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
         // CenterDirectory shows no explorer; the local network shows the client explorer only on a
         // localhost configuration and otherwise the server explorer if the project has a server
         // folder; every other type shows the server explorer.
-        if (ObtenirTypeDiffusion() == EnumTypeDiffusion.CenterDirectory)
+        if (ObtenirTypeDiffusion() == EnumTypeDiffusion.Center)
         {
             _IsAfficherExplorateurClient = false;
             _IsAfficherExplorateurServeur = false;
@@ -110,11 +110,11 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
         // contain the NOM_POUR_SERVEUR variable.
         _RegleChoixDossierServeur = new RegleLambda(() =>
                                                     {
-                                                        if (SelectedGestionFichierExistant.Valeur != EnumFichierExistant.DeplacerAncien)
+                                                        if (SelectedGestionFichierExistant.Valeur != EnumFichierExistant.Deplacer)
                                                             return new RetourAvecErreur(true, Traduction.rs_DestinationVariableUserNecessaire);
-                                                        return new RetourAvecErreur(Destination.IsContient(EnumVariablesHelper.GetLibelle(EnumVariables.NOM_POUR_SERVEUR)), Traduction.rs_DestinationVariableUserNecessaire);
+                                                        return new RetourAvecErreur(Destination.IsContient(EnumVariablesHelper.GetLibelle(EnumVariables.User)), Traduction.rs_DestinationVariableUserNecessaire);
                                                     },
-                                                    EnumRegleIcone.SUPPRESSION);
+                                                    EnumRegleIcone.Warning);
         // The rule is checked once here but is not added to Regles, so it is not re-evaluated with
         // the other rules.
         RegleChoixDossierServeur.Verifier();
@@ -141,7 +141,7 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
                                            false);
         Regles.Add(RegleAncien);
 
-        _RegleDestinataire = new RegleLambda(RegleDestinataireCall, EnumRegleIcone.INFO);
+        _RegleDestinataire = new RegleLambda(RegleDestinataireCall, EnumRegleIcone.Information);
         Regles.Add(RegleDestinataire);
 
         // The sending service is passed only when the diffusion uses the central server; otherwise
@@ -182,7 +182,7 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
         // The backing field is set directly so that RegleAncien.Verifier and the change
         // notifications in the public setter do not run during construction; new instances always
         // start on Supprimer, whatever was saved.
-        _SelectedGestionFichierExistant = ListeGestionFichier.First(p => p.Valeur == EnumFichierExistant.Supprimer);
+        _SelectedGestionFichierExistant = ListeGestionFichier.First(p => p.Valeur == EnumFichierExistant.Ecraser);
         AncienFichier = pFichierDiffused.ObjetBinded.PathAncienFichier;
 
     }
@@ -211,14 +211,14 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
     /// </summary>
     private RetourAvecErreur RegleDestinataireCall()
     {
-        if (ConfigurationFichierOrigine.SelectedDonneeFichier.Valeur != EnumDonneeFichier.Variable)
+        if (ConfigurationFichierOrigine.SelectedDonneeFichier.Valeur != EnumDonneeFichier.Destinataire)
             return new RetourAvecErreur(true, Traduction.rs_DestinationVariableUserNecessaire);
 
         bool lCondition;
         if (ObtenirTypeDiffusion() == EnumTypeDiffusion.CenterBE)
-            lCondition = ConfigurationFichierOrigine.NomFichierJoint.Contains(EnumVariablesHelper.GetLibelle(EnumVariables.OBJET), StringComparison.Ordinal);
+            lCondition = ConfigurationFichierOrigine.NomFichierJoint.Contains(EnumVariablesHelper.GetLibelle(EnumVariables.ElementName), StringComparison.Ordinal);
         else
-            lCondition = Destination.IsVide() == false && Destination.GetPath(false).Contains(EnumVariablesHelper.GetLibelle(EnumVariables.OBJET), StringComparison.Ordinal);
+            lCondition = Destination.IsVide() == false && Destination.GetPath(false).Contains(EnumVariablesHelper.GetLibelle(EnumVariables.ElementName), StringComparison.Ordinal);
 
         return new RetourAvecErreur(lCondition, Traduction.rs_DestinationVariableUserNecessaire);
     }
@@ -236,16 +236,16 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
             if (ObtenirTypeDiffusion() == EnumTypeDiffusion.CenterBE)
             {
                 if (string.IsNullOrEmpty(_ConfigurationFichierOrigine.NomFichierJoint))
-                    _ConfigurationFichierOrigine.NomFichierJoint = EnumVariablesHelper.GetLibelle(EnumVariables.OBJET);
+                    _ConfigurationFichierOrigine.NomFichierJoint = EnumVariablesHelper.GetLibelle(EnumVariables.ElementName);
                 else
-                    _ConfigurationFichierOrigine.NomFichierJoint = _ConfigurationFichierOrigine.NomFichierJoint + " " + EnumVariablesHelper.GetLibelle(EnumVariables.OBJET);
+                    _ConfigurationFichierOrigine.NomFichierJoint = _ConfigurationFichierOrigine.NomFichierJoint + " " + EnumVariablesHelper.GetLibelle(EnumVariables.ElementName);
             }
             else
             {
                 if (string.IsNullOrEmpty(DestinationAAfficher))
-                    DestinationAAfficher = EnumVariablesHelper.GetLibelle(EnumVariables.OBJET);
+                    DestinationAAfficher = EnumVariablesHelper.GetLibelle(EnumVariables.ElementName);
                 else
-                    DestinationAAfficher = DestinationAAfficher + " " + EnumVariablesHelper.GetLibelle(EnumVariables.OBJET);
+                    DestinationAAfficher = DestinationAAfficher + " " + EnumVariablesHelper.GetLibelle(EnumVariables.ElementName);
             }
         }
     }
@@ -268,7 +268,7 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
         {
             if (string.IsNullOrEmpty(fichier))
             {
-                var lLibelleNomFichier = EnumVariablesHelper.GetLibelle(EnumVariables.NOM_FICHIER);
+                var lLibelleNomFichier = EnumVariablesHelper.GetLibelle(EnumVariables.FileName);
                 DestinationAAfficher = dossier + lLibelleNomFichier;
             }
             else
@@ -290,9 +290,9 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
     public string Titre => ObtenirTypeDiffusion() switch
     {
         EnumTypeDiffusion.ReseauLocal => Traduction.rs_FichierEnvoyerSurReseauLocal,
-        EnumTypeDiffusion.Ftp => Traduction.rs_FichierEnvoyerSurFTP,
-        EnumTypeDiffusion.OneDrive => Traduction.rs_FichierEnvoyerSurOneDrive,
-        EnumTypeDiffusion.CenterDirectory => Traduction.rs_FichierEnvoyerSurCenter,
+        EnumTypeDiffusion.ServeurFTP => Traduction.rs_FichierEnvoyerSurFTP,
+        EnumTypeDiffusion.Cloud => Traduction.rs_FichierEnvoyerSurOneDrive,
+        EnumTypeDiffusion.Center => Traduction.rs_FichierEnvoyerSurCenter,
         EnumTypeDiffusion.CenterBE => Traduction.rs_FichierEnvoyerSurCenterBE,
         _ => throw new ArgumentOutOfRangeException()
     };
@@ -308,7 +308,7 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
             // A leading "!" is stripped from the path only for OneDrive; for other types the "!"
             // stays part of the path, so "!Docs\a.txt" on OneDrive becomes "Docs\a.txt" but stays
             // "!Docs\a.txt" on FTP.
-            if (DestinationAAfficher.StartsWith("!", StringComparison.CurrentCultureIgnoreCase) && ObtenirTypeDiffusion() == EnumTypeDiffusion.OneDrive)
+            if (DestinationAAfficher.StartsWith("!", StringComparison.CurrentCultureIgnoreCase) && ObtenirTypeDiffusion() == EnumTypeDiffusion.Cloud)
                 Destination.StringToPath(_DestinationAAfficher.Remove(0, 1));
             else
                 Destination.StringToPath(_DestinationAAfficher);
@@ -348,7 +348,7 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
         }
     }
 
-    public bool IsDeplacerFichierExistant => SelectedGestionFichierExistant.Valeur == EnumFichierExistant.DeplacerAncien;
+    public bool IsDeplacerFichierExistant => SelectedGestionFichierExistant.Valeur == EnumFichierExistant.Deplacer;
 
     public string AncienFichierAAfficher
     {

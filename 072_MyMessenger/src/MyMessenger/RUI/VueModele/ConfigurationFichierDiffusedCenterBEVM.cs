@@ -84,7 +84,7 @@ namespace MyMessenger.RUI.VueModele
 
          // The rule must exist before the increment below, because setting NumeroVersion runs its
          // check and so shows whether the raised label is valid.
-         _regleNumeroVersion = new RegleLambda(ValiderNumeroVersion, EnumRegleIcone.Erreur);
+         _regleNumeroVersion = new RegleLambda(ValiderNumeroVersion, EnumRegleIcone.Error);
          Regles.Add(RegleNumeroVersion);
          // A new setup in the assistant starts from the model's label, which may already be
          // published, so it is pushed to the next free one.

@@ -52,13 +52,13 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
 
         foreach (EnumDonneeFichier lDonneeFichier in DonneeFichierHelper.GetDonneeFichiers())
         {
-            ListeDonneeFichier.Add(new NommableValeurTraduisibleVM<EnumDonneeFichier>(lDonneeFichier, pDonneeFichier => pDonneeFichier.ToStringTraduit()));
+            ListeDonneeFichier.Add(new NommableValeurTraduisibleVM<EnumDonneeFichier>(lDonneeFichier, pDonneeFichier => pDonneeFichier.GetLibelle()));
         }
 
         // Captures where PdfPpt sits while the list is still complete. MettreAJourDonneesFichier
         // reinserts Destinataire at this index, so it returns to the same place after a
         // public/non-public round trip.
-        selectedDonneeIndex = ListeDonneeFichier.IndexOf(pDonneeFichier => pDonneeFichier.Valeur == EnumDonneeFichier.PdfPpt);
+        selectedDonneeIndex = ListeDonneeFichier.IndexOf(pDonneeFichier => pDonneeFichier.Valeur == EnumDonneeFichier.SansMiseAJour);
 
         // Runs before SelectedDonneeFichier is set, so in a public send only the removal branch
         // has an effect. Destinataire is then never offered, and line 74 falls back to another
@@ -83,7 +83,7 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
         // IsExpediteurEnCopie, which is why line 78 restores the stored flag afterwards.
         SelectedDonneeFichier = ListeDonneeFichier.FirstOrDefault(pDonneeFichier => pDonneeFichier.Valeur == lFichierDiffused.EnumDonneefichier) ?? ListeDonneeFichier.First();
 
-        if (SelectedDonneeFichier.Valeur.IsIn(EnumDonneeFichier.Destinataire, EnumDonneeFichier.PdfPpt)) IsEnabledActualiserTcd = true;
+        if (SelectedDonneeFichier.Valeur.IsIn(EnumDonneeFichier.Destinataire, EnumDonneeFichier.SansMiseAJour)) IsEnabledActualiserTcd = true;
         // Assigned after the format is chosen, because the format setter clears this flag whenever
         // the format is not Excel97ans2000. The getter applies that gating anyway.
         isSupprimerCommentairesTelbeZa = lFichierDiffused.IsSupprimerCommentairesTelbeZa;
@@ -184,7 +184,7 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
         // Inserting only when absent keeps repeated calls from duplicating Destinataire.
         if (!ListeDonneeFichier.ToList().Exists(pDonneeFichier => pDonneeFichier.Valeur == EnumDonneeFichier.Destinataire))
         {
-            ListeDonneeFichier.Insert(selectedDonneeIndex, new NommableValeurTraduisibleVM<EnumDonneeFichier>(EnumDonneeFichier.Destinataire, pDonneeFichier => pDonneeFichier.ToStringTraduit()));
+            ListeDonneeFichier.Insert(selectedDonneeIndex, new NommableValeurTraduisibleVM<EnumDonneeFichier>(EnumDonneeFichier.Destinataire, pDonneeFichier => pDonneeFichier.GetLibelle()));
         }
     }
 
@@ -287,16 +287,16 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
     {
         // MyMessenger sends get a blank first entry, so for them "first format" at line 251 is
         // that blank item.
-        if (diffusionType == EnumTypeDiffusion.MyMessenger) yield return GetItemVide();
+        if (diffusionType == EnumTypeDiffusion.Email) yield return GetItemVide();
 
-        yield return new NommableFormatVM(EnumFormat.Excel97ans2000);
-        yield return new NommableFormatVM(EnumFormat.Excel365Debut);
+        yield return new NommableFormatVM(EnumFormat.Classeur);
+        yield return new NommableFormatVM(EnumFormat.xlWorkbookDefault);
         yield return new NommableFormatVM(EnumFormat.OpenOffice);
         yield return new NommableFormatVM(EnumFormat.Csv);
-        yield return new NommableFormatVM(EnumFormat.Txt);
+        yield return new NommableFormatVM(EnumFormat.Texte);
         yield return new NommableFormatVM(EnumFormat.Xps);
         yield return new NommableFormatVM(EnumFormat.Pdf);
-        yield return new NommableFormatVM(EnumFormat.Xhtml);
+        yield return new NommableFormatVM(EnumFormat.Html);
     }
 
     /// <summary>
@@ -350,7 +350,7 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
 
             // Only Excel sources can carry data other than PdfPpt, so a non-Excel source always
             // falls back to it.
-            if (!IsFichierExcel) SelectedDonneeFichier = ListeDonneeFichier.First(pDonneeFichier => pDonneeFichier.Valeur == EnumDonneeFichier.PdfPpt);
+            if (!IsFichierExcel) SelectedDonneeFichier = ListeDonneeFichier.First(pDonneeFichier => pDonneeFichier.Valeur == EnumDonneeFichier.SansMiseAJour);
 
             OnPropertyChanged(nameof(IsFichierExcel));
             OnPropertyChanged(nameof(FichierOrigine));
@@ -382,21 +382,21 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
             if (selectedFormatFichier != null)
             {
                 // Only ContactusXact sends notify the owner, always with false.
-                if (EnumTypeDiffusion.ContactusXact == diffusionType) onFormatSelectionChanged(false);
+                if (EnumTypeDiffusion.Email == diffusionType) onFormatSelectionChanged(false);
 
                 // Comment removal only applies to Excel97ans2000 output, so the stored flag is
                 // cleared for any other format.
-                if (selectedFormatFichier.Valeur != EnumFormat.Excel97ans2000) IsSupprimerCommentairesTelbeZa = false;
+                if (selectedFormatFichier.Valeur != EnumFormat.Classeur) IsSupprimerCommentairesTelbeZa = false;
             }
         }
     }
     private NommableValeurTraduisibleVM<EnumFormat> selectedFormatFichier;
 
-    public bool IsSortieFichierExcel => SelectedFormatFichier?.Valeur == EnumFormat.Excel97ans2000;
+    public bool IsSortieFichierExcel => SelectedFormatFichier?.Valeur == EnumFormat.Classeur;
 
     public bool IsSourceEtSortieFichierExcel => IsSortieFichierExcel && IsFichierExcel;
 
-    public bool IsAfficherOptionsCsv => SelectedFormatFichier?.Valeur == EnumFormat.Csv && SelectedDonneeFichier.Valeur != EnumDonneeFichier.Xl;
+    public bool IsAfficherOptionsCsv => SelectedFormatFichier?.Valeur == EnumFormat.Csv && SelectedDonneeFichier.Valeur != EnumDonneeFichier.Expediteur;
 
     public bool IsActualiserTcd
     {
@@ -439,13 +439,13 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
             // locked. Other data let the user choose. Every branch clears copying the sender.
             switch (selectedDonneeFichier.Valeur)
             {
-                case EnumDonneeFichier._TelbeZa:
+                case EnumDonneeFichier.Destinataire:
                     IsEnabledActualiserTcd = false;
                     IsActualiserTcd        = true;
                     IsExpediteurEnCopie    = false;
                     break;
 
-                case EnumDonneeFichier.Xl:
+                case EnumDonneeFichier.Expediteur:
                     IsEnabledActualiserTcd = false;
                     IsActualiserTcd        = false;
                     IsExpediteurEnCopie    = false;

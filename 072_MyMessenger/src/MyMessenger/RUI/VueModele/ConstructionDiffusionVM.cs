@@ -217,7 +217,7 @@ namespace MyMessenger.RUI.VueModele
             MettreAJourSelectedIndex();
 
             //EmailInformation
-            EnumTypeVariables emailInformationMessageType = IsDiffusionCenterBE ? EnumTypeVariables.CenterBE_Informations : EnumTypeVariables.Messenger_Emails;
+            EnumTypeVariables emailInformationMessageType = IsDiffusionCenterBE ? EnumTypeVariables.CenterBE : EnumTypeVariables.EmailMessenger;
             // E-mail and OneDrive jobs get no information e-mail sub-model, so EmailInformation is
             // null for them. The error e-mail sub-model is always built.
             if (!IsDiffusionEmail)
@@ -309,7 +309,7 @@ namespace MyMessenger.RUI.VueModele
             Regles.Add(GetRegleDiffusion());
             // The conditions rule is rebuilt from every condition each time it is verified, so it
             // reflects conditions added or removed after construction.
-            _RegleConditionDiffusion = new RegleLambda(VerifierConditionsDiffusion, EnumRegleIcone.Invalide);
+            _RegleConditionDiffusion = new RegleLambda(VerifierConditionsDiffusion, EnumRegleIcone.Error);
             Regles.Add(RegleConditionDiffusion);
             // All rules are verified once here so the screen opens with their current state.
             RegleHelper.Verifier(Regles);
@@ -343,7 +343,7 @@ namespace MyMessenger.RUI.VueModele
 
             if (reglesNonRespectees.Any())
             {
-                return new RetourAvecErreur(false, Traduction.rs_ConditionInvalideMessenger + "\n" + reglesNonRespectees.Select(_ => _.Message).Concatener("\n"));
+                return new RetourAvecErreur(false, Traduction.rs_ConditionInvalideMessenger + "\n" + reglesNonRespectees.Select(_ => _.Description).Concatener("\n"));
             }
 
             return RetourAvecErreur.OperationReussie;
@@ -931,7 +931,7 @@ namespace MyMessenger.RUI.VueModele
         {
             ChoixUtilisateursDC choixUtilisateursDC = new ChoixUtilisateursDC(Projet.Source.PersistanceProjet,
                 Traduction.rs_AjouterUnDesDestinataires, Traduction.rs_RechercherUnDesDestinataires, Traduction.rs_DestinatairesDiffusion, true, false, true, Destinataires.Select(_ => _.DestinataireHeritageBase),
-                null, true, EnumModeRechercheUtilisateur.Utilisateurs);
+                null, true, EnumModeRechercheUtilisateur.UtilisateursProjet);
             if (WindowManager.ShowWindow(new FormChoixUtilisateurs(choixUtilisateursDC), choixUtilisateursDC))
             {
                 ModifierDestinatairesUndoRedo ajouterDestinataireUndoRedo =
@@ -989,7 +989,7 @@ namespace MyMessenger.RUI.VueModele
 
             ChoixUtilisateursDC choixUtilisateursDC = new ChoixUtilisateursDC(Projet.Source.PersistanceProjet,
                 Traduction.rs_MajModifierExpediteur, Traduction.rs_RechercherExpediteur, Traduction.rs_ExpediteurDiffusion, false, false, true, utilisateurExclus,
-                null, false, EnumModeRechercheUtilisateur.Utilisateurs);
+                null, false, EnumModeRechercheUtilisateur.UtilisateursProjet);
             if (WindowManager.ShowWindow(new FormChoixUtilisateurs(choixUtilisateursDC), choixUtilisateursDC))
             {
                 // Only the first selected user becomes the sender. An empty selection changes
@@ -1102,14 +1102,14 @@ namespace MyMessenger.RUI.VueModele
                     // and is disposed of afterwards. The shared ServiceExpeditionClient is not
                     // used.
                     ServiceExpeditionClient serviceExpeditionClient = new ServiceExpeditionClient(new ServiceExpeditionCallBackBouchon(),
-                        Projet.Source.Configuration, jeton);
+                        Projet.Source.Configuration, jeton, false);
 
                     try
                     {
                         RetourWelcomeFTP r = serviceExpeditionClient.TesterConnexion(selectedServeurFTP.Valeur);
                         switch (r.Result)
                         {
-                            case EnumConnexionFTP.ConnexionEstablished:
+                            case EnumConnexionFTP.Reussie:
                                 Prompt.ShowMessage(r.Message, EnumCustomDialogIcons.Information,
                                     EnumBoutonsDialog.Ok, null, r.Detail);
                                 break;
@@ -1117,16 +1117,16 @@ namespace MyMessenger.RUI.VueModele
                             // When the user accepts the unknown certificate, the server is
                             // switched to ignore unknown certificates and the test runs again with
                             // that setting.
-                            case EnumConnexionFTP.ConnexionEstablishedUnknownCertificate:
+                            case EnumConnexionFTP.ProblemeCertificat:
                                 if (CertificatFTPHelper.ShowCertificat(r.Certificat) == EnumDialogResult.Ok)
                                 {
-                                    selectedServeurFTP.Valeur.ValidationCertificat = EnumValidationCertificat.IgnoreCertificatUnknown;
+                                    selectedServeurFTP.Valeur.ValidationCertificat = EnumValidationCertificat.Accepted;
                                     TesterConnexionFtp();
                                 }
                                 break;
 
                             default:
-                                Prompt.ShowMessage(r.Message, EnumCustomDialogIcons.Error, EnumBoutonsDialog.Ok, null, r.Detail);
+                                Prompt.ShowMessage(r.Message, EnumCustomDialogIcons.Erreur, EnumBoutonsDialog.Ok, null, r.Detail);
                                 break;
                         }
                     }

@@ -49,7 +49,7 @@ namespace MyMessenger.RUI.VueModele
             SelectionOneDrive = new SelectionDriveOwnerVM(_diffusion, GetConstructionDiffusionVM().Projet.ObjetBinded.Projet, () => SelectionOneDrive.SelectedDrive?.Valeur.UtilisateurAssocie?.Login, ActualiserEtatBoutons, this.GererChange, source,
                                                           conteneur.GetUndoRedoManager(), _Configuration);
 
-            EmailBase = new EmailOneDriveVM(conteneur, _diffusion, EnumTypeVariables.Drive, GetConstructionDiffusionVM().GetUndoRedoManager());
+            EmailBase = new EmailOneDriveVM(conteneur, _diffusion, EnumTypeVariables.OneDrive, GetConstructionDiffusionVM().GetUndoRedoManager());
 
             // The rule is checked once here so its initial state is known before it joins the rule
             // list and the list is verified.

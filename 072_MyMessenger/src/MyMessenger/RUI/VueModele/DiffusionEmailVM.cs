@@ -31,7 +31,7 @@ namespace MyMessenger.RUI.VueModele
         internal DiffusionEmailVM(DiffusionVM owner, SourceProjetClient source, ConstructionDiffusionVM conteneur) : base(owner, source, conteneur)
         {
             // The owner's bound object must be a DiffusionEmail or the cast throws.
-            _emailBase = new EmailBaseVM<DiffusionEmail>((DiffusionEmail)owner.ObjetBinded, EnumTypeVariables.Email, GetConstructionDiffusionVM().GetUndoRedoManager());
+            _emailBase = new EmailBaseVM<DiffusionEmail>((DiffusionEmail)owner.ObjetBinded, EnumTypeVariables.EmailMessenger, GetConstructionDiffusionVM().GetUndoRedoManager());
         }
 
         #endregion
@@ -72,7 +72,7 @@ namespace MyMessenger.RUI.VueModele
         {
             // Removal goes through the undo manager so it can be undone; it happens only when the
             // dialog returns YesCancel.
-            if (Prompt.ShowQuestion(Traduction.rs_VVSupprimerPieceJointe) == EnumDialogResult.YesCancel)
+            if (Prompt.ShowQuestion(Traduction.rs_VVSupprimerPieceJointe) == EnumDialogResult.Yes)
             {
                 UndoRedoManager.Do(new RemoveFichierDiffusedAction(piece, ListeFichierDiffused, GetDiffusionVM(), _Configuration, ((SourceBase)_Source).Nom));
             }

@@ -72,7 +72,7 @@ namespace MyMessenger.RUI.VueModele
                              ChangerFichierDiffused);
             // Only the web variant needs the center path, so the folder rule is added, and checked
             // once so its state is known at once, only for that type.
-            if (diffusionVM.ObjetBinded.Type == EnumTypeDiffusion.ReseauLocalWeb)
+            if (diffusionVM.ObjetBinded.Type == EnumTypeDiffusion.ReseauLocal)
             {
                 var regle = new RegleLambda(VerificationDossier);
                 regle.Verifier();
@@ -154,7 +154,7 @@ namespace MyMessenger.RUI.VueModele
 
             // The window's view model follows the parent's distribution type. The true flag marks
             // a new file, while Edit passes false for an existing one.
-            if (_Mere.TypeDiffusion == EnumTypeDiffusion.ReseauLocalWeb)
+            if (_Mere.TypeDiffusion == EnumTypeDiffusion.ReseauLocal)
             {
                 configuration = new LocalNetworkFichierDiffusedVM
                     (
@@ -220,7 +220,7 @@ namespace MyMessenger.RUI.VueModele
         {
             ConfigurationFichierDiffusedBaseVM configuration;
 
-            if (_Mere.TypeDiffusion == EnumTypeDiffusion.ReseauLocalWeb)
+            if (_Mere.TypeDiffusion == EnumTypeDiffusion.ReseauLocal)
             {
                 configuration = new LocalNetworkFichierDiffusedVM
                     (

@@ -69,7 +69,7 @@ namespace MyMessenger.RUI.VueModele
         {
             // The match is case-insensitive and looks for the variable's label anywhere in the
             // body.
-            if (!Corps.Contains(EnumVariablesHelper.GetLibelle(EnumVariables.ONEDRIVEHYPERLINK), StringComparison.OrdinalIgnoreCase))
+            if (!Corps.Contains(EnumVariablesHelper.GetLibelle(EnumVariables.DriveLink), StringComparison.OrdinalIgnoreCase))
             {
                 return new RetourAvecErreur(false, Traduction.rs_MailNePossedePasLienOneDrive);
             }

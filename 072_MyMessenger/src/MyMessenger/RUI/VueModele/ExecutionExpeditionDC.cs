@@ -52,7 +52,7 @@ namespace MyMessenger.RUI.VueModele
         private ServiceExpeditionClient? _service;
         private int _idExpedition = -1;
         private List<int>? _idPrecedentes;
-        private EnumEtatTraitement _etatTraitement = EnumEtatTraitement.Nul;
+        private EnumEtatTraitement _etatTraitement = EnumEtatTraitement.PasLanced;
         private readonly ObservableCollection<SelectedDiffusionBaseVM> _diffusions;
         private readonly ObservableCollectionAddRange<SelectedDiffusionBaseVM> _diffusionsFiltred;
         private readonly ObservableCollection<SelectedDiffusionVM> _selectedDiffusions;
@@ -135,6 +135,8 @@ namespace MyMessenger.RUI.VueModele
 
         internal EnumEtatTraitement GetEtatTraitement() => _etatTraitement;
 
+        public bool IsLanced => _etatTraitement != EnumEtatTraitement.PasLanced;
+
         /// <summary>
         /// Every state change refreshes IsLanced and IsPlayed and re-evaluates CanExecute on all
         /// commands, since the buttons depend on this state.
@@ -188,7 +190,7 @@ namespace MyMessenger.RUI.VueModele
                 // Takes the last selected item that has not gone past Executing. For example, with
                 // the counter at 2 and 5 items selected, the label reads "<diffusion> 2/5,
                 // <name>".
-                SelectedDiffusionVM selectedDiffusion = SelectedDiffusions.LastOrDefault(x => x.EtatProgression <= EnumEtatProgression.Executing);
+                SelectedDiffusionVM selectedDiffusion = SelectedDiffusions.LastOrDefault(x => x.EtatProgression <= EnumEtatProgression.EnCours);
                 if (selectedDiffusion is null)
                 {
                     return string.Empty;
@@ -210,7 +212,7 @@ namespace MyMessenger.RUI.VueModele
         }
 
         private static readonly string isPlayedName = ReflexionHelper<ExecutionExpeditionDC>.GetNomMembreAvecAjout(x => x.IsPlayed);
-        public bool IsPlayed => GetEtatTraitement() == EnumEtatTraitement.Player;
+        public bool IsPlayed => GetEtatTraitement() == EnumEtatTraitement.EnCours;
 
         private bool _isPremierExpedition;
         private static readonly string isPremierExpeditionName = ReflexionHelper<ExecutionExpeditionDC>.GetNomMembreAvecAjout(x => x.IsPremierExpedition);
@@ -270,7 +272,7 @@ namespace MyMessenger.RUI.VueModele
             // The queued state is read before the pause or launch, so resuming later goes back to
             // waiting instead of playing.
             bool reprendreEnAttente = GetEtatTraitement() == EnumEtatTraitement.EnAttente;
-            if (GetEtatTraitement() == EnumEtatTraitement.Player)
+            if (GetEtatTraitement() == EnumEtatTraitement.EnCours)
             {
                 PauseExpedition();
             }
@@ -279,7 +281,7 @@ namespace MyMessenger.RUI.VueModele
                 LancerAsync(reprendreEnAttente);
             }
         },
-        () => SelectedDiffusions.Any(x => x.EtatProgression <= EnumEtatProgression.Executing));
+        () => SelectedDiffusions.Any(x => x.EtatProgression <= EnumEtatProgression.EnCours));
 
         ICommand _stopCommand;
         public ICommand ArreterCommand => _stopCommand ??= new DelegateCommand(async () =>
@@ -321,7 +323,7 @@ namespace MyMessenger.RUI.VueModele
             DiffusionBaseEnumerators.ConvertirEn(Diffusions)
                       .Where(x => x is SelectedDiffusionVM)
                       .OfType<SelectedDiffusionVM>()
-                      .Where(x => x.EtatProgression <= EnumEtatProgression.Executing)
+                      .Where(x => x.EtatProgression <= EnumEtatProgression.EnCours)
                       .ForEach(x => x.IsSelected = false);
         });
 
@@ -335,7 +337,7 @@ namespace MyMessenger.RUI.VueModele
                 DiffusionBaseEnumerators.ConvertirEn(Diffusions)
                           .Where(x => x is SelectedDiffusionVM)
                           .OfType<SelectedDiffusionVM>()
-                          .Where(x => x.EtatProgression <= EnumEtatProgression.Executing && x.IsExecutable && !x.IsFille)
+                          .Where(x => x.EtatProgression <= EnumEtatProgression.EnCours && x.IsExecutable && !x.IsFille)
                           .ForEach(x => x.IsSelected = true);
             }
             else
@@ -343,7 +345,7 @@ namespace MyMessenger.RUI.VueModele
                 DiffusionBaseEnumerators.ConvertirEn(DiffusionsFiltred)
                           .Where(x => x is SelectedDiffusionVM)
                           .OfType<SelectedDiffusionVM>()
-                          .Where(x => x.EtatProgression <= EnumEtatProgression.Executing && x.IsExecutable)
+                          .Where(x => x.EtatProgression <= EnumEtatProgression.EnCours && x.IsExecutable)
                           .ForEach(x => x.IsSelected = true);
             }
         });
@@ -357,7 +359,7 @@ namespace MyMessenger.RUI.VueModele
         {
             while (DiffusionBaseEnumerators.ConvertirEn(Diffusions)
                                            .OfType<SelectedDiffusionVM>()
-                                           .Any(x => x.EtatProgression == EnumEtatProgression.Executing))
+                                           .Any(x => x.EtatProgression == EnumEtatProgression.EnCours))
             {
                 await Task.Delay(100);
             }
@@ -384,9 +386,9 @@ namespace MyMessenger.RUI.VueModele
                 // Resuming reuses the existing run id and sends none of the distributions again;
                 // the state goes back to waiting if the run was queued behind others when it was
                 // paused.
-                if (GetEtatTraitement() == EnumEtatTraitement.Pause)
+                if (GetEtatTraitement() == EnumEtatTraitement.EnPause)
                 {
-                    SetEtatTraitement(isReprendreEnAttente ? EnumEtatTraitement.EnAttente : EnumEtatTraitement.Player);
+                    SetEtatTraitement(isReprendreEnAttente ? EnumEtatTraitement.EnAttente : EnumEtatTraitement.EnCours);
                     _service.Reprendre(_idExpedition);
                     return;
                 }
@@ -400,14 +402,14 @@ namespace MyMessenger.RUI.VueModele
                 SelectedDiffusionVM firstDiffusion = SelectedDiffusions.FirstOrDefault();
                 if (firstDiffusion is not null)
                 {
-                    firstDiffusion.EtatProgression = EnumEtatProgression.Executing;
+                    firstDiffusion.EtatProgression = EnumEtatProgression.EnCours;
                     firstDiffusion.EtapeProgression = Traduction.rs_EnvoiDesInformationsAuServeur;
                 }
 
                 // A failed initialisation shows the server's error and returns without touching
                 // the state, so the screen stays as it was and the first item keeps its
                 // sending-in-progress label.
-                RetourAvecErreur<int> result = _service.InitialiserExpedition(EnumParallelisation.Alway,
+                RetourAvecErreur<int> result = _service.InitialiserExpedition(EnumParallelisation.Task,
                                                                               _projet.ObjetBinded.Projet.ServeurSMTP,
                                                                               _projet.ObjetBinded.Projet.IdentifiantConnexion,
                                                                               _projet.ObjetBinded.CheminCenter,
@@ -475,7 +477,7 @@ namespace MyMessenger.RUI.VueModele
                     InformationAutreExpedition = string.Format(Traduction.rs_XDiffusionExecuterSurServeur, _idPrecedentes.Count);
                     foreach (SelectedDiffusionVM item in selectedDiffusions)
                     {
-                        item.EtatProgression = EnumEtatProgression.Attente;
+                        item.EtatProgression = EnumEtatProgression.EnAttente;
                     }
 
                     SetEtatTraitement(EnumEtatTraitement.EnAttente);
@@ -486,7 +488,7 @@ namespace MyMessenger.RUI.VueModele
                 SelectedDiffusionVM firstDiffusion = SelectedDiffusions.FirstOrDefault();
                 if (firstDiffusion is not null)
                 {
-                    firstDiffusion.EtatProgression = EnumEtatProgression.Nexiste;
+                    firstDiffusion.EtatProgression = EnumEtatProgression.Erreur;
                     firstDiffusion.EtapeProgression = null;
                 }
 
@@ -505,7 +507,7 @@ namespace MyMessenger.RUI.VueModele
 
         internal async Task CancelExpeditionAsync()
         {
-            SetEtatTraitement(EnumEtatTraitement.Nul);
+            SetEtatTraitement(EnumEtatTraitement.PasLanced);
             _ = await _service.Annuler(_idExpedition);
         }
 
@@ -513,7 +515,7 @@ namespace MyMessenger.RUI.VueModele
         {
             try
             {
-                SetEtatTraitement(EnumEtatTraitement.Pause);
+                SetEtatTraitement(EnumEtatTraitement.EnPause);
                 _service.Pause(_idExpedition);
             }
             catch (Exception ex)
@@ -566,7 +568,7 @@ namespace MyMessenger.RUI.VueModele
             // For failed items, recipients and the error are appended to DetailErreur with a blank
             // line after each, so the details build up over repeated callbacks instead of
             // replacing each other.
-            if (etat.IsIn(EnumEtatProgression.TermineAvecErreur, EnumEtatProgression.EchecEnvoi))
+            if (etat.IsIn(EnumEtatProgression.TermineAvecErreur, EnumEtatProgression.Erreur))
             {
                 if (!string.IsNullOrEmpty(destinataires))
                 {
@@ -579,7 +581,7 @@ namespace MyMessenger.RUI.VueModele
                     selectedDiffusion.DetailErreur += erreur + Environment.NewLine + Environment.NewLine;
                 }
             }
-            else if (etat == EnumEtatProgression.CorrigerContenu)
+            else if (etat == EnumEtatProgression.Probleme)
             {
                 if (!string.IsNullOrEmpty(destinataires))
                 {
@@ -615,7 +617,7 @@ namespace MyMessenger.RUI.VueModele
 
             // The progress event is raised before the run id check, so it also fires for earlier
             // queued runs of the same project. First() throws if nothing is selected.
-            LeveProgression(Tuple.Create(EnumEtatProgression.Executing, string.Format(Traduction.rs_Diffusion0EnCours, SelectedDiffusions.First().Nom)));
+            LeveProgression(Tuple.Create(EnumEtatProgression.EnCours, string.Format(Traduction.rs_Diffusion0EnCours, SelectedDiffusions.First().Nom)));
             if (_idExpedition != idExpedition)
             {
                 // Another run of the same project started on the server before ours; the message
@@ -623,7 +625,7 @@ namespace MyMessenger.RUI.VueModele
                 InformationAutreExpedition = string.Format(Traduction.rs_XDiffusionExecuterSurServeur, _idPrecedentes.Count);
                 return;
             }
-            SetEtatTraitement(EnumEtatTraitement.Player);
+            SetEtatTraitement(EnumEtatTraitement.EnCours);
         }
 
         public void CallBack_ExpeditionTermined(int idExpedition, string idProgrammation, Jeton jeton)
@@ -638,7 +640,7 @@ namespace MyMessenger.RUI.VueModele
                 if (_idExpedition == idExpedition)
                 {
                     TempsEcoule.Stop();
-                    SetEtatTraitement(EnumEtatTraitement.Nul);
+                    SetEtatTraitement(EnumEtatTraitement.PasLanced);
                     InformationAutreExpedition = string.Empty;
                     LeveProgression(Tuple.Create(EnumEtatProgression.Termine, string.Format(Traduction.rs_Diffusion0Termined,
                                                                                             SelectedDiffusions.First().Nom)));

@@ -64,9 +64,9 @@ namespace MyMessenger.RUI.VueModele
       // The destination-path rule is always built, but it is only verified and registered for
       // single-type mailings.
       regleDestination = new ReglePathValide(persistance, persistanceProjetActif.Projet.IdentifiantConnexion, () => Source
-      , () => diffusion.ObjetBinded.Type == EnumTypeDiffusion.Unique, () => diffusion.ObjetBinded.Type == EnumTypeDiffusion.Multiple
+      , () => diffusion.ObjetBinded.Type == EnumTypeDiffusion.ReseauLocal, () => diffusion.ObjetBinded.Type == EnumTypeDiffusion.ReseauLocal
       , Traduction.rs_LeCheminFichierDestDoitPasEtreVide, false, true);
-      if (diffusion.ObjetBinded.Type == EnumTypeDiffusion.Unique)
+      if (diffusion.ObjetBinded.Type == EnumTypeDiffusion.ReseauLocal)
       {
         RegleDestination.Verifier();
         Regles.Add(RegleDestination);

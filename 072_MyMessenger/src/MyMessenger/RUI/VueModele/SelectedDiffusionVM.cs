@@ -144,6 +144,18 @@ public sealed class SelectedDiffusionVM : SelectedDiffusionBaseVM, IRecherchable
 
     public bool IsAnyMessageErreur => !string.IsNullOrEmpty(Erreur);
 
+    public bool IsErreur => EtatProgression is EnumEtatProgression.Erreur or EnumEtatProgression.TermineAvecErreur;
+
+    /// <summary>
+    /// A job runs only while its blocking rules hold.
+    /// </summary>
+    public bool IsExecutable => IsRegleValide?.IsRespected == true;
+
+    /// <summary>
+    /// A job inside a group.
+    /// </summary>
+    public bool IsFille => ((GalroVik.FW.Interface.IMyComposite)this).Parent != null;
+
     public EnumEtatProgression EtatProgression
     {
         get => _etatProgression;
@@ -192,7 +204,7 @@ public sealed class SelectedDiffusionVM : SelectedDiffusionBaseVM, IRecherchable
 
         EtapeProgression = string.Empty;
         Progression = 0;
-        EtatProgression = EnumEtatProgression.AFaire;
+        EtatProgression = EnumEtatProgression.EnAttente;
         DetailErreur = string.Empty;
         Erreur = string.Empty;
         Duree = new ChronometreRUI();
