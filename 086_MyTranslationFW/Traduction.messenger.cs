@@ -38,5 +38,14 @@ namespace MyTranslation.FW
         public static string rs_PriseEnChargeAutomatiqueDesTachesParCenter => GetRessource("rs_PriseEnChargeAutomatiqueDesTachesParCenter", ResourceStrings.Cult());
 
         public static string rs_PriseEnChargeAutomatiqueDesTachesParDestinataire => GetRessource("rs_PriseEnChargeAutomatiqueDesTachesParDestinataire", ResourceStrings.Cult());
+    
+
+        public static string rs_ConfigurationDiffusion => GetRessource("rs_ConfigurationDiffusion", ResourceStrings.Cult());
+
+        public static string rs_SelectionDestinataire => GetRessource("rs_SelectionDestinataire", ResourceStrings.Cult());
+
+        public static string rs_ConfigurationFichier => GetRessource("rs_ConfigurationFichier", ResourceStrings.Cult());
+
+        public static string rs_UploadEtResultat => GetRessource("rs_UploadEtResultat", ResourceStrings.Cult());
     }
 }

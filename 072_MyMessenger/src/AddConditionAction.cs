@@ -44,7 +44,7 @@ internal sealed class AddConditionAction : UndoRedoBase
         this.m_ConditionMessengerVM.ObjetBinded.Classeur = this.m_ConditionMessengerVM.Classeur.Nom;
         this.m_ConditionMessengerVM.ObjetBinded.Feuille = this.m_ConditionMessengerVM.Feuille.Nom;
         // The cell is stored as an identifier, with its label kept beside it for display.
-        this.m_ConditionMessengerVM.ObjetBinded.Cellule = this.m_ConditionMessengerVM.Cellule.ToCelluleID();
+        this.m_ConditionMessengerVM.ObjetBinded.Cellule = this.m_ConditionMessengerVM.Cellule.GetNom();
         this.m_ConditionMessengerVM.ObjetBinded.LibelleCellule = this.m_ConditionMessengerVM.Cellule.Libelle;
     }
 
@@ -57,7 +57,7 @@ internal sealed class AddConditionAction : UndoRedoBase
 
         // Resets the last check status of the condition rules so they are checked anew after the
         // list changes.
-        this.m_ConditionMessengerVM.Regles.ForEach(x => x.ReinitialiserVerificationStatutDernier());
+        this.m_ConditionMessengerVM.Regles.ForEach(x => x.Verifier());
         // Refreshes the condition header, which depends on the list's contents.
         this.m_ConstructionDiffusionVM.NotifierHeaderCondition();
     }
@@ -68,7 +68,7 @@ internal sealed class AddConditionAction : UndoRedoBase
         this.m_ConstructionDiffusionVM.ObjetBinded.Conditions.Remove(this.m_ConditionMessengerVM.ObjetBinded);
         this.m_ConstructionDiffusionVM.ConditionsVM.Remove(this.m_ConditionMessengerVM);
 
-        this.m_ConditionMessengerVM.Regles.ForEach(x => x.ReinitialiserVerificationStatutDernier());
+        this.m_ConditionMessengerVM.Regles.ForEach(x => x.Verifier());
         this.m_ConstructionDiffusionVM.NotifierHeaderCondition();
     }
 

@@ -70,6 +70,8 @@ internal sealed partial class AjouterFichierDiffusedUndoRedo : UndoRedoBase
             Task.Run(() => ReverifierRegleClasseur());
     }
 
+    private void ReverifierRegleClasseur() => m_FichierDiffused.RegleClasseurContientElementInside.Verifier();
+
     protected override bool InternalIsUtile()
     {
         return true;

@@ -47,7 +47,7 @@ internal sealed class ConditionMessengerEditAction : UndoRedoBase
         _modelonjet.Feuille = _modeltem.Feuille;
         _modelonjet.ObjetBinded.Feuille = _modeltem.Feuille.Nom;
         _modelonjet.Cellule = _modeltem.Cellule;
-        _modelonjet.ObjetBinded.Cellule = _modeltem.Cellule.Nom();
+        _modelonjet.ObjetBinded.Cellule = _modeltem.Cellule.GetNom();
         _modelonjet.ObjetBinded.LibelleCellule = _modeltem.Cellule.Libelle;
         // Rules are re-checked on the construction and on its diffusion after every change, so
         // validation reflects the new condition.

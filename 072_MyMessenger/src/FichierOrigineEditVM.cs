@@ -22,6 +22,8 @@ internal sealed partial class FichierOrigineEditVM : ProprieteVueModeleDCBase
   private readonly ConfigurationFichierOrigineVM _ConfigurationFichierOrigine;
   private bool _IsUploadEnCours;
 
+  internal FichierDiffusedVM GetFichierDiffused() => _FichierDiffusedVM;
+
   internal FichierOrigineEditVM(FichierDiffusedVM fichierDiffusedVM, bool isFichierRapport, DiffusionEmailVM diffusionEmailVM,
     UndoRedoManager redoManager, SourceProjetClient source)
     : base(isFichierRapport, redoManager, false)

@@ -57,11 +57,11 @@ internal sealed partial class NouvelleDiffusionVM : VueModeleBaseDC
         // Both rules read the name through a delegate, so they always check the current value when
         // verified.
         m_NomUnique = new NomUniqueDansListe(()=> NomDiffusion, nomRestreint);
-        m_NomFichierValide = new NomFichierValide(()=> NomDiffusion);
+        m_NomFichierValide = new NomFichierValide(()=> NomDiffusion, false);
 
         // Setting the name here runs both checks at once, so the rules hold a state before the
         // screen is shown.
-        NomDiffusion = NomHelper.NouveauNom(nomRestreint, Traduction.rs_Diffusion);
+        NomDiffusion = NomHelper.NouveauNom(nomRestreint, Traduction.rs_Diffusion, false);
 
     }
 

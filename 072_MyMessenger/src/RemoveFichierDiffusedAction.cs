@@ -48,7 +48,7 @@ internal sealed class RemoveFichierDiffusedAction : UndoRedoBase
         // folder; the client is disposed at the end of the method.
         using var streamingClient = new StreamingClient(this.m_ConfigurationServeur, this.m_Projet);
         streamingClient.SupprimerFichier(this.m_DiffusionVM.ObjetBinded.GetNomDossierDiffusionUnique(), this.m_FichierDiffusedVMASupprimer.Source,
-            EnumEmplacementFichier.Operation);
+            EnumEmplacementFichier.Messenger);
         // Marks the distribution modified and refreshes the summary before rules are checked
         // again.
         this.m_DiffusionVM.IsModified = true;

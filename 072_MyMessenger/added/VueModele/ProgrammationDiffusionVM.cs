@@ -36,5 +36,15 @@ public sealed class ProgrammationDiffusionVM : VueModeleBase<Programmation>
         }
     }
 
+    /// <summary>
+    /// The program sends the diffusion to the Center's public.
+    /// </summary>
+    public bool IsDiffusionPublic => IsActif && ObjetBinded.IsPublic;
+
+    /// <summary>
+    /// The program sends the diffusion and is locked by the project it inherits from.
+    /// </summary>
+    public bool IsHeriteVerrouillee => IsActif && ObjetBinded.InfoExtension.Heritage.IsItemVerrouilled;
+
     internal void RafraichirProgrammes() => OnPropertyChanged(nameof(IsActif));
 }

@@ -31,7 +31,7 @@ public sealed partial class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, 
         MessengerDC = messengerDC;
         Edition = edition;
         UndoRedoManager = undoRedoManager;
-        Diffusions = new MyObservableDiffusionCollection(projet.Diffusions, this, new SelecteurUnique<IDiffusionBaseVM>());
+        Diffusions = new MyObservableDiffusionCollection(projet.Diffusions, this, DiffusionsSelecteur);
     }
 
     public MessengerDC MessengerDC { get; }
@@ -45,6 +45,11 @@ public sealed partial class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, 
     public MyObservableDiffusionCollection Diffusions { get; private set; }
 
     public IDiffusionBaseVM? SelectedDiffusion { get; set; }
+
+    /// <summary>
+    /// The selection in the project's tree of diffusions.
+    /// </summary>
+    public SelecteurUnique<IDiffusionBaseVM> DiffusionsSelecteur { get; } = new();
 
     public string Nom => ObjetBinded.Projet.Nom;
 
@@ -74,7 +79,7 @@ public sealed partial class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, 
     /// </summary>
     public void Initialiser()
     {
-        Diffusions = new MyObservableDiffusionCollection(ObjetBinded.Diffusions, this, new SelecteurUnique<IDiffusionBaseVM>());
+        Diffusions = new MyObservableDiffusionCollection(ObjetBinded.Diffusions, this, DiffusionsSelecteur);
         OnPropertyChanged(nameof(Diffusions));
     }
 

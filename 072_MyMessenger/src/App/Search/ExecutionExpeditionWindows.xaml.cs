@@ -24,7 +24,7 @@ namespace App.Search
             DataContext = context;
         }
 
-        public override string NomUniquePourSizeForm => nameof(ExpeditionViewModel);
+        public override string NomUniquePourSizeForm => nameof(ExecutionExpeditionDC);
 
         /// <summary>
         /// The window may close only once the shipment is TermineleSucces. In any other state the

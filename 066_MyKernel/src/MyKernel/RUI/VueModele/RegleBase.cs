@@ -39,6 +39,11 @@ namespace MyKernel.RUI.VueModele
             }
         }
 
+        /// <summary>
+        /// Names a rule so that it can be found again in a list of rules.
+        /// </summary>
+        public string RegleID { get; init; }
+
         private EnumRegleIcone _RegleIcone;
         /// <summary>
         /// Icone de la règle

@@ -640,7 +640,7 @@ public sealed partial class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEta
         // configuration is reused.
         if (isExisting)
         {
-            ConfigurationFichierDiffusedCenterBEVM!.ConfigurationFichierOrigine.MettreAJourTermineValideA(SelectedDiffusion()!.ConstructionDiffusionVM.IsDiffusionPublicUndoRedo);
+            ConfigurationFichierDiffusedCenterBEVM!.ConfigurationFichierOrigine.MettreAJourDonneesFichier(SelectedDiffusion()!.ConstructionDiffusionVM.IsDiffusionPublicUndoRedo);
         }
 
         // The configuration rules are added on every call. EtapePrecedenteExecute clears them,

@@ -316,6 +316,11 @@ namespace MyMessenger.RUI.VueModele
         /// Change le choix du classeur/feuille/cellule
         /// </summary>
         /// <remarks>Le classeur/feuille/cellule a pu changer donc on a mis à jour la collection de classeurs en amont donc c'est plus simple de récupérer l'instance mise à jour de classeur/feuille/cellule avant d'appeler le setter</remarks>
+        /// <summary>
+        /// Checks the condition's rules again, after its file changed.
+        /// </summary>
+        internal void ReverifierRegles() => RegleHelper.Verifier(Regles);
+
         internal void RestoreSelection(string nom, string nomClasseur, string nomFeuille, string nomCellule)
         {
             Nom = nom;

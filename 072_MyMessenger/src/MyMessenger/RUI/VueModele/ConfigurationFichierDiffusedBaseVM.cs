@@ -63,7 +63,7 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
 
     #region Initialisation
 
-    internal ConfigurationFichierDiffusedBaseVM(FichierDiffusedVM pFichierDiffused, Projet pProjet, EnumTypeDiffusion pType, bool pIsAvecValidation, DiffusionReseauLocalVM pAdjRl, UndoRedoManager pManager, SourceProjetClient pSource, bool pIsPublie, string pNomDefaut = "", bool? pIsUpload = null) : base(pIsAvecValidation, pManager, false)
+    internal ConfigurationFichierDiffusedBaseVM(FichierDiffusedVM pFichierDiffused, Projet pProjet, EnumTypeDiffusion pType, bool pIsAvecValidation, DiffusionReseauLocalVM pAdjRl, UndoRedoManager pManager, SourceProjetClient pSource, bool pIsPublie = false, string pNomDefaut = "", bool? pIsUpload = null) : base(pIsAvecValidation, pManager, false)
     {
         // A default name replaces the source when the current file name already equals it, or when
         // validation is off.
@@ -175,7 +175,7 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
 
         _ListeGestionFichier = new ObservableCollection<NommableValeurTraduisibleVM<EnumFichierExistant>>();
         foreach (var lEnum in EnumHelper.GetValeurs<EnumFichierExistant>())
-            ListeGestionFichier.Add(new NommableValeurTraduisibleVM<EnumFichierExistant>(lEnum, Enum => Enum.EnumToTraduction()));
+            ListeGestionFichier.Add(new NommableValeurTraduisibleVM<EnumFichierExistant>(lEnum, Enum => Enum.GetLibelle()));
 
         // Chargement précédente configuration
         Destination = pFichierDiffused.ObjetBinded.Destination;

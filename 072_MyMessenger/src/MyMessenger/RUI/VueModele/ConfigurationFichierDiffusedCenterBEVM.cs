@@ -205,7 +205,7 @@ namespace MyMessenger.RUI.VueModele
          }
 
          // Deletable elements are only enabled when the publishing itself is public.
-         ConfigurationFichierOrigine.IsActiverElementsSupprimables(_diffusion.ObjetBinded.IsDiffusionPublic);
+         ConfigurationFichierOrigine.MettreAJourDonneesFichier(_diffusion.ObjetBinded.IsDiffusionPublic);
       }
 
       // Gestion Undo/Redo

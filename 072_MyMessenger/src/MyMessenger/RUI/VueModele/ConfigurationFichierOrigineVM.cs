@@ -76,12 +76,12 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
         // first format through the property, which also calls onFormatSelectionChanged. Line 72
         // then overwrites the field with the saved format without raising those effects again.
         RefreshListeFormat();
-        selectedFormatFichier = ListeFormat.FirstOrDefault(pFormat => pFormat.Valeur == lFichierDiffused.EnumFormat);
+        selectedFormatFichier = ListeFormat.FirstOrDefault(pFormat => pFormat.Valeur == lFichierDiffused.Format);
 
         // The setter's switch runs here. For _TelbeZa it forces IsActualiserTcd to true and
         // disables the checkbox, overriding the value read at line 69. For every value it clears
         // IsExpediteurEnCopie, which is why line 78 restores the stored flag afterwards.
-        SelectedDonneeFichier = ListeDonneeFichier.FirstOrDefault(pDonneeFichier => pDonneeFichier.Valeur == lFichierDiffused.EnumDonneefichier) ?? ListeDonneeFichier.First();
+        SelectedDonneeFichier = ListeDonneeFichier.FirstOrDefault(pDonneeFichier => pDonneeFichier.Valeur == lFichierDiffused.DonneeDuFichier) ?? ListeDonneeFichier.First();
 
         if (SelectedDonneeFichier.Valeur.IsIn(EnumDonneeFichier.Destinataire, EnumDonneeFichier.SansMiseAJour)) IsEnabledActualiserTcd = true;
         // Assigned after the format is chosen, because the format setter clears this flag whenever
@@ -110,7 +110,7 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
         RegleFichierExiste = new RegleFichierExiste(EnumEmplacementFichier.Local, p_chemin, lPersistanceAbstraite, p_persistanceProjetClient.Projet.IdentifiantConnexion, this, lConfigurationServeur, lPropositionLibelleErreur);
         RegleFichierExiste.Verifier();
 
-        List<string> ltNomFichierDejaDiffused = p_fichiersDiffuses.Where(pFichier => pFichier.EnumDonneefichier != lFichierDiffused.EnumDonneefichier)
+        List<string> ltNomFichierDejaDiffused = p_fichiersDiffuses.Where(pFichier => pFichier.DonneeDuFichier != lFichierDiffused.DonneeDuFichier)
                                                                   .Select(pFichier => pFichier.NomDuFichier)
                                                                   .ToList();
 
@@ -122,9 +122,9 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
         RegleFichierDiffusedUniqueSurServeur.Verifier();
 
         RegleNomFichierValide = new NomFichierValide(() => FichierOrigine, false);
-        RegleInfoActualiserTcd = new RegleInformation(Traduction.rs_ActualisationTcdClasseursVolumineuxProblemesPerformances);
+        RegleInfoActualiserTcd = new RegleInformation(() => Traduction.rs_ActualisationTcdClasseursVolumineuxProblemesPerformances);
 
-        RegleInfoMailCopieExpediteur = new RegleInformation(Traduction.rs_NombreMailsTooltip);
+        RegleInfoMailCopieExpediteur = new RegleInformation(() => Traduction.rs_NombreMailsTooltip);
 
         nomFichierJoint     = lFichierDiffused.NomDuFichier;
         onNomFichierChanged = p_refresh;
@@ -138,7 +138,7 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
         RegleDelimiteurDates.Verifier();
         RegleFormatDate = new RegleStringVide(() => FormatDate, () => IsOptionSystemCSV, Traduction.rs_VousDevezRenseignerLeFormatDates);
         RegleFormatDate.Verifier();
-        InformationFormatDate = new RegleInformation(Traduction.rs_AideFormatDate);
+        InformationFormatDate = new RegleInformation(() => Traduction.rs_AideFormatDate);
 
         // These assignments go through the property setters, which call Verifier on the CSV rules.
         // The rules must therefore already exist (lines 114 to 123). The rules read the values
@@ -282,6 +282,11 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
 
         OnPropertyChanged(nameof(SelectedFormatFichier));
     }
+
+    /// <summary>
+    /// The blank entry: the format of the result itself.
+    /// </summary>
+    private static NommableFormatVM GetItemVide() => new(EnumFormat.Resultat);
 
     private IEnumerable<NommableFormatVM> CreateFormats()
     {

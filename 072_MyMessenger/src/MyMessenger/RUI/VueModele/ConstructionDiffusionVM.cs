@@ -149,6 +149,17 @@ namespace MyMessenger.RUI.VueModele
         #region Constructors
 
         /// <summary>
+        /// The editor of a job of the project, over the project's history, persistences and
+        /// sending service.
+        /// </summary>
+        internal ConstructionDiffusionVM(MyDiffusionVM.DiffusionVM diffusionVM, ProjetMessengerDC projet)
+            : this(diffusionVM, projet, projet.UndoRedoManager, projet.GetPersistance(), projet.GetPersistanceCenter(),
+                new ServiceExpeditionClient(new ServiceExpeditionCallBackBouchon(), projet.Source.Configuration,
+                    new Jeton(projet.Nom, projet.MessengerDC.NomUtilisateurLogged, EditeurRUI.Produit), false))
+        {
+        }
+
+        /// <summary>
         /// The order of steps matters. The type-specific sub-model must exist before
         /// MettreAJourSelectedIndex, GetFichiersDiffused and MettreAJourResume run. _RegleDiffusion
         /// must exist before IsDiffusionPublic is assigned at the end, because that setter calls it
@@ -1263,7 +1274,7 @@ namespace MyMessenger.RUI.VueModele
         internal void ChargerProgrammations()
         {
             Programmations = new ObservableCollection<ProgrammationDiffusionVM>();
-            foreach (Programmation programmeParRaport in Projet.ObjetBinded.Projet.Programmations.Where(_ => _.Visible))
+            foreach (Programmation programmeParRaport in Projet.ObjetBinded.Projet.Programmations.Where(_ => _.IsPublic))
             {
                 Programmations.Add(new ProgrammationDiffusionVM(programmeParRaport, DiffusionVM, GetUndoRedoManager(), _PersistanceMySystemClientLectureMessenger));
             }

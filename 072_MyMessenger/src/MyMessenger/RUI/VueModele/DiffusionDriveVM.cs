@@ -68,7 +68,7 @@ namespace MyMessenger.RUI.VueModele
         /// </summary>
         private IRetourAvecErreur ValiderUtilisateurUtiliseOneDrive()
         {
-            return new RetourAvecErreur(SelectionOneDrive.SelectedDrive?.Valeur.GetToken(_diffusion.Expediteur.Identifiant) != null, string.Format(Traduction.rs_AucunCompteOneDriveNEstAssocieX, GetConstructionDiffusionVM().Expediteur.PrenomNom));
+            return new RetourAvecErreur(SelectionOneDrive.SelectedDrive?.Valeur.GetToken(_diffusion.Expediteur.Identifiant, false) != null, string.Format(Traduction.rs_AucunCompteOneDriveNEstAssocieX, GetConstructionDiffusionVM().Expediteur.PrenomNom));
         }
 
         #endregion
@@ -116,13 +116,13 @@ namespace MyMessenger.RUI.VueModele
                 {
                     WindowHelper.SetCursorWait();
 
-                    var tok = SelectionOneDrive.SelectedDrive.Valeur.GetToken(_diffusion.Expediteur.Identifiant);
+                    var tok = SelectionOneDrive.SelectedDrive.Valeur.GetToken(_diffusion.Expediteur.Identifiant, false);
 
                     // The helper is created once from the first drive type and token type seen,
                     // then reused even if another drive is selected later.
                     _helper ??= DriveRUIHelper.Creer(SelectionOneDrive.SelectedDrive.Valeur.TypeDeDrive, tok.TypeToken, _Configuration);
 
-                    var retour = await _helper.Authentifier(tok, SelectionOneDrive.SelectedDrive.Valeur);
+                    var retour = await _helper.Authentifier(tok, SelectionOneDrive.SelectedDrive.Valeur, false);
 
                     // A cancelled authentication returns silently; only real failures are shown to
                     // the user.
@@ -183,9 +183,9 @@ namespace MyMessenger.RUI.VueModele
         {
             if (SelectionOneDrive.SelectedDrive != null)
             {
-                var tok = SelectionOneDrive.SelectedDrive.Valeur.GetToken(_diffusion.Expediteur.Identifiant);
+                var tok = SelectionOneDrive.SelectedDrive.Valeur.GetToken(_diffusion.Expediteur.Identifiant, false);
                 _helper ??= DriveRUIHelper.Creer(SelectionOneDrive.SelectedDrive.Valeur.TypeDeDrive, tok.TypeToken, _Configuration);
-                var retour = await _helper.Authentifier(tok, SelectionOneDrive.SelectedDrive.Valeur);
+                var retour = await _helper.Authentifier(tok, SelectionOneDrive.SelectedDrive.Valeur, false);
 
                 if (!retour.IsOperationReussie)
                 {

@@ -333,7 +333,7 @@ namespace MyMessenger.RUI.VueModele
                         await
                         client.RecupererFichier(PathHelper.GetNomFichier(fichier.Source, true),
                                                 GetDiffusionVM().ObjetBinded.GetNomDossierDiffusionUnique(), fichierPath,
-                                                EnumEmplacementFichier.SousDossier);
+                                                EnumEmplacementFichier.Messenger);
                     // A failed result shows its errors and skips the success message.
                     if (!retour.IsOperationReussie)
                     {

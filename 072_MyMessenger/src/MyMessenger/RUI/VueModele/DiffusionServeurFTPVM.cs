@@ -116,7 +116,7 @@ namespace MyMessenger.RUI.VueModele
             OnPropertyChanged(SelectedServeurFTPName);
             ListeServeursFTP =
                 new ObservableCollection<NommableValeurVM<ServeurFTP>>(
-                    _ProjetDC.ObjetBinded.ServeursFTP.Select(oFTP => new NommableValeurVM<ServeurFTP>(oFTP)));
+                    _ProjetDC.ObjetBinded.ServeursFTP.Select(oFTP => new NommableValeurVM<ServeurFTP>(oFTP, f => f.Nom)));
             // Sorting by name is applied to the default view only, so the collection itself keeps
             // the model's order.
             _VueServeursFTP = CollectionViewSource.GetDefaultView(ListeServeursFTP);

@@ -92,7 +92,7 @@ namespace MyMessenger.RUI.VueModele
       {
         if (erreursScan.Any())
         {
-          return new RetourAvecErreur(false, string.Format(Traduction.rs_Classeur0DiffusionContientElementsEnErreur, ObjetBinded.Source), string.Join(Environment.NewLine, erreursScan.Select(x => x.ErreurMessage)));
+          return new RetourAvecErreur(false, string.Format(Traduction.rs_Classeur0DiffusionContientElementsEnErreur, ObjetBinded.Source), string.Join(Environment.NewLine, erreursScan.Select(x => x.MessageErreur)));
         }
         else
         {
@@ -174,6 +174,16 @@ namespace MyMessenger.RUI.VueModele
     {
       get { return true; }
     }
+
+    /// <summary>
+    /// The file carries each recipient's own data.
+    /// </summary>
+    public bool IsDiffusionAvecDroitDestinataires => ObjetBinded.DonneeDuFichier == EnumDonneeFichier.Destinataire;
+
+    /// <summary>
+    /// The file's obsolete elements are removed when it is sent.
+    /// </summary>
+    public bool IsFichierSuppressionPossible => ObjetBinded.IsSupprimerCommentairesTelbeZa;
 
     public bool IsFichierDrive
     {

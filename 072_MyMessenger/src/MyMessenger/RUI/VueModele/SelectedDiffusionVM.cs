@@ -1,3 +1,4 @@
+using GalroVik.FW.MyEnum;
 using System.ComponentModel;
 using System.Windows.Input;
 using MyMessenger.BI.BI.Classe;
@@ -187,7 +188,7 @@ public sealed class SelectedDiffusionVM : SelectedDiffusionBaseVM, IRecherchable
     {
         // Details start expanded only when there is detail text; the accept button shows the label
         // of the current state.
-        Prompt.ShowMessage(Erreur, detailsTxt: DetailErreur,isDetailsExpanded:StringHelper.IsStringNotNullOrEmpty(DetailErreur), txtAccepter: EtatETLHelper.GetLibelle(EtatProgression));
+        Prompt.ShowMessage(Erreur, EnumCustomDialogIcons.Erreur, EnumBoutonsDialog.Ok, EtatETLHelper.GetLibelle(EtatProgression), DetailErreur, isOuvrirDetail: StringHelper.IsStringNotNullOrEmpty(DetailErreur));
     }
 
     /// <summary>

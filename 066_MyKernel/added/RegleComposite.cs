@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MyKernel.RUI.VueModele;
 
-namespace IxbeRix.RUI.VueModele
+namespace MyKernel.RUI.VueModele
 {
     /// <summary>
     /// Rule made of several rules: respected when each of them is, and then showing the first
