@@ -47,5 +47,8 @@ namespace MyTranslation.FW
         public static string rs_ConfigurationFichier => GetRessource("rs_ConfigurationFichier", ResourceStrings.Cult());
 
         public static string rs_UploadEtResultat => GetRessource("rs_UploadEtResultat", ResourceStrings.Cult());
+    
+
+        public static string rs_VeuillezSelectionnerUneDiffusion => GetRessource("rs_VeuillezSelectionnerUneDiffusion", ResourceStrings.Cult());
     }
 }

@@ -16,6 +16,7 @@ namespace MyTableur.FW.FW.MyEnum
 		PDF,
 		xlHtml,
 		xlWorkbookDefault,
+		OpenOffice,
 		// The names under which the Excel driver (049) reads these values.
 		Normal = Classeur,
 		WebPage = Html

@@ -112,7 +112,7 @@ public abstract class ConfigurationFichierDiffusedBaseVM : ProprieteVueModeleDCB
                                                     {
                                                         if (SelectedGestionFichierExistant.Valeur != EnumFichierExistant.Deplacer)
                                                             return new RetourAvecErreur(true, Traduction.rs_DestinationVariableUserNecessaire);
-                                                        return new RetourAvecErreur(Destination.IsContient(EnumVariablesHelper.GetLibelle(EnumVariables.User)), Traduction.rs_DestinationVariableUserNecessaire);
+                                                        return new RetourAvecErreur(Destination.GetPath(false).Contains(EnumVariablesHelper.GetLibelle(EnumVariables.User), StringComparison.Ordinal), Traduction.rs_DestinationVariableUserNecessaire);
                                                     },
                                                     EnumRegleIcone.Warning);
         // The rule is checked once here but is not added to Regles, so it is not re-evaluated with

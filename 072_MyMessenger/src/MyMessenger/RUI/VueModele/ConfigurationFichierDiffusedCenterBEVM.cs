@@ -78,7 +78,7 @@ namespace MyMessenger.RUI.VueModele
                   .TryGetRetour(
                      dernieresVersionsPourDiffusion(),
                      out var dernieresVersionsPourDiffusionRetour)))
-            listeVersionParVersion.AddRange(dernieresVersionsPourDiffusionRetour.Select(x => x.RevisionNumber));
+            listeVersionParVersion.AddRange(dernieresVersionsPourDiffusionRetour.Select(x => x.Version));
 
          _dernieresVersionsPourveuesDeDiffusion = listeVersionParVersion;
 

@@ -941,7 +941,7 @@ namespace MyMessenger.RUI.VueModele
         private void AjouterDestinataire()
         {
             ChoixUtilisateursDC choixUtilisateursDC = new ChoixUtilisateursDC(Projet.Source.PersistanceProjet,
-                Traduction.rs_AjouterUnDesDestinataires, Traduction.rs_RechercherUnDesDestinataires, Traduction.rs_DestinatairesDiffusion, true, false, true, Destinataires.Select(_ => _.DestinataireHeritageBase),
+                Traduction.rs_AjouterUnDesDestinataires, Traduction.rs_RechercherUnDesDestinataires, Traduction.rs_DestinatairesDiffusion, true, false, true, Destinataires.Select(_ => _.UtilisateurBaseHeritage),
                 null, true, EnumModeRechercheUtilisateur.UtilisateursProjet);
             if (WindowManager.ShowWindow(new FormChoixUtilisateurs(choixUtilisateursDC), choixUtilisateursDC))
             {
