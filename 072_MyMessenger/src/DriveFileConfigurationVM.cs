@@ -33,7 +33,7 @@ internal sealed class DriveFileConfigurationVM : ConfigurationFichierDiffusedBas
     protected override void SelectionneFichierExecute(bool obj)
     {
         EnumIdentificationFichier typeDeDrive = this.m_DriveRUIHelper.TypeDeDrive.ToIdentificationFichier();
-        var vm = new ExplorateurDriveVM(this.m_DriveRUIHelper, ExplorateurDriveVM.EnumTypeFiltre.FiltreOnlyDossier, new MyPath(typeDeDrive, Constante.C_SequenceSeparateurUNIXLike));
+        var vm = new ExplorateurDriveVM(this.m_DriveRUIHelper, ExplorateurDriveVM.EnumTypeFiltre.DossiersUniquement, new MyPath(typeDeDrive, PathHelper.Slash));
         // Nothing changes if the dialog is cancelled.
         if (WindowManager.ShowWindow(new FormExplorateur(vm), vm, isDialog: true))
         {
@@ -47,12 +47,12 @@ internal sealed class DriveFileConfigurationVM : ConfigurationFichierDiffusedBas
 
                 // Folders always end with the forward slash separator, whether picked directly or
                 // taken from a file path.
-                nomDossier = nomDossier.InsureSeparatorFinal(Constante.C_SequenceSeparateurUNIXLike);
+                nomDossier = nomDossier.InsureSeparatorFinal(PathHelper.Slash);
                 this.AffecterChemin(obj, nomDossier, nomFichier);
             }
             else
             {
-                selectedFolder = selectedFolder.InsureSeparatorFinal(Constante.C_SequenceSeparateurUNIXLike);
+                selectedFolder = selectedFolder.InsureSeparatorFinal(PathHelper.Slash);
                 // A plain folder leaves the file name empty.
                 this.AffecterChemin(obj, selectedFolder, string.Empty);
             }

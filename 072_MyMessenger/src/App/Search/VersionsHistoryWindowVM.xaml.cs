@@ -135,7 +135,7 @@ internal sealed partial class VersionsHistoryWindowVM : FormVM
             }
             var currentVersionToUpdate = _internalVersions.First(v => v.Version == versionAEnregistrer.Version);
             var allExec = versionAEnregistrer.Executions;
-            currentVersionToUpdate.Executions.AddRange(allExec.Select(e => new TimedGuidItem(e.Source, e.ErreursSource, e.DiffusionName, e.FileTypeName, e.Date, e.IsTimerBoite)));
+            currentVersionToUpdate.Executions.AddRange(allExec.Select(e => new TimedGuidItem(e.Guid, e.Date.GetValueOrDefault())));
         }
         _hasBeenDisplayed = true;
         OnPropertyChanged(HasVersionsPropertyName);
