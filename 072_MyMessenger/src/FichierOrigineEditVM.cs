@@ -22,6 +22,8 @@ internal sealed partial class FichierOrigineEditVM : ProprieteVueModeleDCBase
   private readonly ConfigurationFichierOrigineVM _ConfigurationFichierOrigine;
   private bool _IsUploadEnCours;
 
+  internal FichierDiffusedVM GetFichierDiffused() => _FichierDiffusedVM;
+
   internal FichierOrigineEditVM(FichierDiffusedVM fichierDiffusedVM, bool isFichierRapport, DiffusionEmailVM diffusionEmailVM,
     UndoRedoManager redoManager, SourceProjetClient source)
     : base(isFichierRapport, redoManager, false)
@@ -37,7 +39,7 @@ internal sealed partial class FichierOrigineEditVM : ProprieteVueModeleDCBase
     {
       serviceExpeditionClient = _DiffusionEmailVM.GetDiffusionVM().GetServeurMessenger().ServiceExpeditionClient;
     }
-    _ConfigurationFichierOrigine = new ConfigurationFichierOrigineVM(EnumTypeDiffusion.Messenger, fichierDiffusedVM.ObjetBinded,
+    _ConfigurationFichierOrigine = new ConfigurationFichierOrigineVM(EnumTypeDiffusion.Email, fichierDiffusedVM.ObjetBinded,
       diffusionEmailVM.ObjetBinded.GetNomDossierDiffusionUnique(), diffusionEmailVM.ListeFichierDiffused.Select(p => p.ObjetBinded),
       source.PersistanceProjet, _DiffusionEmailVM.GetDiffusionVM(), serviceExpeditionClient, () => { }, null);
     // These rules block the edit when they fail, while the one added to Avertissements only warns.

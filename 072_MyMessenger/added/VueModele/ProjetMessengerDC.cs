@@ -21,7 +21,7 @@ namespace MyMessenger.RUI.VueModele;
 /// A Messenger project opened in the main window: its tree of diffusions, read through the
 /// project's persistence client, and the server's notices about them (locks, saves, renames).
 /// </summary>
-public sealed class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, IAuthentificationPersistanceMySystemCallback
+public sealed partial class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, IAuthentificationPersistanceMySystemCallback
 {
     private readonly SourceProjetClient _source;
 
@@ -31,7 +31,7 @@ public sealed class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, IAuthent
         MessengerDC = messengerDC;
         Edition = edition;
         UndoRedoManager = undoRedoManager;
-        Diffusions = new MyObservableDiffusionCollection(projet.Diffusions, this, new SelecteurUnique<IDiffusionBaseVM>());
+        Diffusions = new MyObservableDiffusionCollection(projet.Diffusions, this, DiffusionsSelecteur);
     }
 
     public MessengerDC MessengerDC { get; }
@@ -45,6 +45,11 @@ public sealed class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, IAuthent
     public MyObservableDiffusionCollection Diffusions { get; private set; }
 
     public IDiffusionBaseVM? SelectedDiffusion { get; set; }
+
+    /// <summary>
+    /// The selection in the project's tree of diffusions.
+    /// </summary>
+    public SelecteurUnique<IDiffusionBaseVM> DiffusionsSelecteur { get; } = new();
 
     public string Nom => ObjetBinded.Projet.Nom;
 
@@ -74,7 +79,7 @@ public sealed class ProjetMessengerDC : VueModeleBase<ProjetMessenger>, IAuthent
     /// </summary>
     public void Initialiser()
     {
-        Diffusions = new MyObservableDiffusionCollection(ObjetBinded.Diffusions, this, new SelecteurUnique<IDiffusionBaseVM>());
+        Diffusions = new MyObservableDiffusionCollection(ObjetBinded.Diffusions, this, DiffusionsSelecteur);
         OnPropertyChanged(nameof(Diffusions));
     }
 

@@ -78,13 +78,13 @@ namespace MyMessenger.RUI.VueModele
                   .TryGetRetour(
                      dernieresVersionsPourDiffusion(),
                      out var dernieresVersionsPourDiffusionRetour)))
-            listeVersionParVersion.AddRange(dernieresVersionsPourDiffusionRetour.Select(x => x.RevisionNumber));
+            listeVersionParVersion.AddRange(dernieresVersionsPourDiffusionRetour.Select(x => x.Version));
 
          _dernieresVersionsPourveuesDeDiffusion = listeVersionParVersion;
 
          // The rule must exist before the increment below, because setting NumeroVersion runs its
          // check and so shows whether the raised label is valid.
-         _regleNumeroVersion = new RegleLambda(ValiderNumeroVersion, EnumRegleIcone.Erreur);
+         _regleNumeroVersion = new RegleLambda(ValiderNumeroVersion, EnumRegleIcone.Error);
          Regles.Add(RegleNumeroVersion);
          // A new setup in the assistant starts from the model's label, which may already be
          // published, so it is pushed to the next free one.
@@ -205,7 +205,7 @@ namespace MyMessenger.RUI.VueModele
          }
 
          // Deletable elements are only enabled when the publishing itself is public.
-         ConfigurationFichierOrigine.IsActiverElementsSupprimables(_diffusion.ObjetBinded.IsDiffusionPublic);
+         ConfigurationFichierOrigine.MettreAJourDonneesFichier(_diffusion.ObjetBinded.IsDiffusionPublic);
       }
 
       // Gestion Undo/Redo

@@ -149,6 +149,17 @@ namespace MyMessenger.RUI.VueModele
         #region Constructors
 
         /// <summary>
+        /// The editor of a job of the project, over the project's history, persistences and
+        /// sending service.
+        /// </summary>
+        internal ConstructionDiffusionVM(MyDiffusionVM.DiffusionVM diffusionVM, ProjetMessengerDC projet)
+            : this(diffusionVM, projet, projet.UndoRedoManager, projet.GetPersistance(), projet.GetPersistanceCenter(),
+                new ServiceExpeditionClient(new ServiceExpeditionCallBackBouchon(), projet.Source.Configuration,
+                    new Jeton(projet.Nom, projet.MessengerDC.NomUtilisateurLogged, EditeurRUI.Produit), false))
+        {
+        }
+
+        /// <summary>
         /// The order of steps matters. The type-specific sub-model must exist before
         /// MettreAJourSelectedIndex, GetFichiersDiffused and MettreAJourResume run. _RegleDiffusion
         /// must exist before IsDiffusionPublic is assigned at the end, because that setter calls it
@@ -217,7 +228,7 @@ namespace MyMessenger.RUI.VueModele
             MettreAJourSelectedIndex();
 
             //EmailInformation
-            EnumTypeVariables emailInformationMessageType = IsDiffusionCenterBE ? EnumTypeVariables.CenterBE_Informations : EnumTypeVariables.Messenger_Emails;
+            EnumTypeVariables emailInformationMessageType = IsDiffusionCenterBE ? EnumTypeVariables.CenterBE : EnumTypeVariables.EmailMessenger;
             // E-mail and OneDrive jobs get no information e-mail sub-model, so EmailInformation is
             // null for them. The error e-mail sub-model is always built.
             if (!IsDiffusionEmail)
@@ -309,7 +320,7 @@ namespace MyMessenger.RUI.VueModele
             Regles.Add(GetRegleDiffusion());
             // The conditions rule is rebuilt from every condition each time it is verified, so it
             // reflects conditions added or removed after construction.
-            _RegleConditionDiffusion = new RegleLambda(VerifierConditionsDiffusion, EnumRegleIcone.Invalide);
+            _RegleConditionDiffusion = new RegleLambda(VerifierConditionsDiffusion, EnumRegleIcone.Error);
             Regles.Add(RegleConditionDiffusion);
             // All rules are verified once here so the screen opens with their current state.
             RegleHelper.Verifier(Regles);
@@ -343,7 +354,7 @@ namespace MyMessenger.RUI.VueModele
 
             if (reglesNonRespectees.Any())
             {
-                return new RetourAvecErreur(false, Traduction.rs_ConditionInvalideMessenger + "\n" + reglesNonRespectees.Select(_ => _.Message).Concatener("\n"));
+                return new RetourAvecErreur(false, Traduction.rs_ConditionInvalideMessenger + "\n" + reglesNonRespectees.Select(_ => _.Description).Concatener("\n"));
             }
 
             return RetourAvecErreur.OperationReussie;
@@ -930,8 +941,8 @@ namespace MyMessenger.RUI.VueModele
         private void AjouterDestinataire()
         {
             ChoixUtilisateursDC choixUtilisateursDC = new ChoixUtilisateursDC(Projet.Source.PersistanceProjet,
-                Traduction.rs_AjouterUnDesDestinataires, Traduction.rs_RechercherUnDesDestinataires, Traduction.rs_DestinatairesDiffusion, true, false, true, Destinataires.Select(_ => _.DestinataireHeritageBase),
-                null, true, EnumModeRechercheUtilisateur.Utilisateurs);
+                Traduction.rs_AjouterUnDesDestinataires, Traduction.rs_RechercherUnDesDestinataires, Traduction.rs_DestinatairesDiffusion, true, false, true, Destinataires.Select(_ => _.UtilisateurBaseHeritage),
+                null, true, EnumModeRechercheUtilisateur.UtilisateursProjet);
             if (WindowManager.ShowWindow(new FormChoixUtilisateurs(choixUtilisateursDC), choixUtilisateursDC))
             {
                 ModifierDestinatairesUndoRedo ajouterDestinataireUndoRedo =
@@ -989,7 +1000,7 @@ namespace MyMessenger.RUI.VueModele
 
             ChoixUtilisateursDC choixUtilisateursDC = new ChoixUtilisateursDC(Projet.Source.PersistanceProjet,
                 Traduction.rs_MajModifierExpediteur, Traduction.rs_RechercherExpediteur, Traduction.rs_ExpediteurDiffusion, false, false, true, utilisateurExclus,
-                null, false, EnumModeRechercheUtilisateur.Utilisateurs);
+                null, false, EnumModeRechercheUtilisateur.UtilisateursProjet);
             if (WindowManager.ShowWindow(new FormChoixUtilisateurs(choixUtilisateursDC), choixUtilisateursDC))
             {
                 // Only the first selected user becomes the sender. An empty selection changes
@@ -1102,14 +1113,14 @@ namespace MyMessenger.RUI.VueModele
                     // and is disposed of afterwards. The shared ServiceExpeditionClient is not
                     // used.
                     ServiceExpeditionClient serviceExpeditionClient = new ServiceExpeditionClient(new ServiceExpeditionCallBackBouchon(),
-                        Projet.Source.Configuration, jeton);
+                        Projet.Source.Configuration, jeton, false);
 
                     try
                     {
                         RetourWelcomeFTP r = serviceExpeditionClient.TesterConnexion(selectedServeurFTP.Valeur);
                         switch (r.Result)
                         {
-                            case EnumConnexionFTP.ConnexionEstablished:
+                            case EnumConnexionFTP.Reussie:
                                 Prompt.ShowMessage(r.Message, EnumCustomDialogIcons.Information,
                                     EnumBoutonsDialog.Ok, null, r.Detail);
                                 break;
@@ -1117,16 +1128,16 @@ namespace MyMessenger.RUI.VueModele
                             // When the user accepts the unknown certificate, the server is
                             // switched to ignore unknown certificates and the test runs again with
                             // that setting.
-                            case EnumConnexionFTP.ConnexionEstablishedUnknownCertificate:
+                            case EnumConnexionFTP.ProblemeCertificat:
                                 if (CertificatFTPHelper.ShowCertificat(r.Certificat) == EnumDialogResult.Ok)
                                 {
-                                    selectedServeurFTP.Valeur.ValidationCertificat = EnumValidationCertificat.IgnoreCertificatUnknown;
+                                    selectedServeurFTP.Valeur.ValidationCertificat = EnumValidationCertificat.Accepted;
                                     TesterConnexionFtp();
                                 }
                                 break;
 
                             default:
-                                Prompt.ShowMessage(r.Message, EnumCustomDialogIcons.Error, EnumBoutonsDialog.Ok, null, r.Detail);
+                                Prompt.ShowMessage(r.Message, EnumCustomDialogIcons.Erreur, EnumBoutonsDialog.Ok, null, r.Detail);
                                 break;
                         }
                     }
@@ -1263,7 +1274,7 @@ namespace MyMessenger.RUI.VueModele
         internal void ChargerProgrammations()
         {
             Programmations = new ObservableCollection<ProgrammationDiffusionVM>();
-            foreach (Programmation programmeParRaport in Projet.ObjetBinded.Projet.Programmations.Where(_ => _.Visible))
+            foreach (Programmation programmeParRaport in Projet.ObjetBinded.Projet.Programmations.Where(_ => _.IsPublic))
             {
                 Programmations.Add(new ProgrammationDiffusionVM(programmeParRaport, DiffusionVM, GetUndoRedoManager(), _PersistanceMySystemClientLectureMessenger));
             }

@@ -64,9 +64,9 @@ namespace MyMessenger.RUI.VueModele
       // The destination-path rule is always built, but it is only verified and registered for
       // single-type mailings.
       regleDestination = new ReglePathValide(persistance, persistanceProjetActif.Projet.IdentifiantConnexion, () => Source
-      , () => diffusion.ObjetBinded.Type == EnumTypeDiffusion.Unique, () => diffusion.ObjetBinded.Type == EnumTypeDiffusion.Multiple
+      , () => diffusion.ObjetBinded.Type == EnumTypeDiffusion.ReseauLocal, () => diffusion.ObjetBinded.Type == EnumTypeDiffusion.ReseauLocal
       , Traduction.rs_LeCheminFichierDestDoitPasEtreVide, false, true);
-      if (diffusion.ObjetBinded.Type == EnumTypeDiffusion.Unique)
+      if (diffusion.ObjetBinded.Type == EnumTypeDiffusion.ReseauLocal)
       {
         RegleDestination.Verifier();
         Regles.Add(RegleDestination);
@@ -92,7 +92,7 @@ namespace MyMessenger.RUI.VueModele
       {
         if (erreursScan.Any())
         {
-          return new RetourAvecErreur(false, string.Format(Traduction.rs_Classeur0DiffusionContientElementsEnErreur, ObjetBinded.Source), string.Join(Environment.NewLine, erreursScan.Select(x => x.ErreurMessage)));
+          return new RetourAvecErreur(false, string.Format(Traduction.rs_Classeur0DiffusionContientElementsEnErreur, ObjetBinded.Source), string.Join(Environment.NewLine, erreursScan.Select(x => x.MessageErreur)));
         }
         else
         {
@@ -174,6 +174,16 @@ namespace MyMessenger.RUI.VueModele
     {
       get { return true; }
     }
+
+    /// <summary>
+    /// The file carries each recipient's own data.
+    /// </summary>
+    public bool IsDiffusionAvecDroitDestinataires => ObjetBinded.DonneeDuFichier == EnumDonneeFichier.Destinataire;
+
+    /// <summary>
+    /// The file's obsolete elements are removed when it is sent.
+    /// </summary>
+    public bool IsFichierSuppressionPossible => ObjetBinded.IsSupprimerCommentairesTelbeZa;
 
     public bool IsFichierDrive
     {

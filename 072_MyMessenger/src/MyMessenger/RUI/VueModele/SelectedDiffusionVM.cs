@@ -1,3 +1,4 @@
+using GalroVik.FW.MyEnum;
 using System.ComponentModel;
 using System.Windows.Input;
 using MyMessenger.BI.BI.Classe;
@@ -144,6 +145,18 @@ public sealed class SelectedDiffusionVM : SelectedDiffusionBaseVM, IRecherchable
 
     public bool IsAnyMessageErreur => !string.IsNullOrEmpty(Erreur);
 
+    public bool IsErreur => EtatProgression is EnumEtatProgression.Erreur or EnumEtatProgression.TermineAvecErreur;
+
+    /// <summary>
+    /// A job runs only while its blocking rules hold.
+    /// </summary>
+    public bool IsExecutable => IsRegleValide?.IsRespected == true;
+
+    /// <summary>
+    /// A job inside a group.
+    /// </summary>
+    public bool IsFille => ((GalroVik.FW.Interface.IMyComposite)this).Parent != null;
+
     public EnumEtatProgression EtatProgression
     {
         get => _etatProgression;
@@ -175,7 +188,7 @@ public sealed class SelectedDiffusionVM : SelectedDiffusionBaseVM, IRecherchable
     {
         // Details start expanded only when there is detail text; the accept button shows the label
         // of the current state.
-        Prompt.ShowMessage(Erreur, detailsTxt: DetailErreur,isDetailsExpanded:StringHelper.IsStringNotNullOrEmpty(DetailErreur), txtAccepter: EtatETLHelper.GetLibelle(EtatProgression));
+        Prompt.ShowMessage(Erreur, EnumCustomDialogIcons.Erreur, EnumBoutonsDialog.Ok, EtatETLHelper.GetLibelle(EtatProgression), DetailErreur, isOuvrirDetail: StringHelper.IsStringNotNullOrEmpty(DetailErreur));
     }
 
     /// <summary>
@@ -192,7 +205,7 @@ public sealed class SelectedDiffusionVM : SelectedDiffusionBaseVM, IRecherchable
 
         EtapeProgression = string.Empty;
         Progression = 0;
-        EtatProgression = EnumEtatProgression.AFaire;
+        EtatProgression = EnumEtatProgression.EnAttente;
         DetailErreur = string.Empty;
         Erreur = string.Empty;
         Duree = new ChronometreRUI();
