@@ -31,5 +31,6 @@ namespace VelmeRex.BI.Interface.Theme
         IEnumerable<CouleurTheme> GetCouleurs();
         IEnumerable<CouleurTheme> GetCouleursTendances();
         IPalette GetPaletteSelectionned();
+        EnumAlignementHorizontal PositionHorizontaleTitre => EnumAlignementHorizontal.Gauche;
     }
 }

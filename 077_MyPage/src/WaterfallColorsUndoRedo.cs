@@ -2,7 +2,7 @@ using VelmeRex.BI.Classe.Theme;
 using MyKernel.RUI.UndoRedo;
 using MyTranslation.FW;
 
-public sealed partial class WaterfallColorsUndoRedo(
+internal sealed partial class WaterfallColorsUndoRedo(
     WaterfallColorsVM model,
     ThemeWaterfall themeWaterfall) : UndoRedoBase
 {

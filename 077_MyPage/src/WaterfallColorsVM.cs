@@ -5,6 +5,7 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyPage.RUI.VueModele;
+using MyTranslation.FW;
 
 /// <summary>
 /// Vue-modèle des couleurs d'un thème waterfall (total, hausse, baisse).
@@ -23,7 +24,7 @@ internal sealed partial class WaterfallColorsVM : ProprieteVueModeleDCBase
 
 	#region Constructor
 	internal WaterfallColorsVM(ThemeWaterfall themeWaterfallOrigine, IThemeDashboard themeParent, UndoRedoManager undoRedoManager)
-		: base(manageAlwaysFalse: false, undoRedoManager: undoRedoManager, backupVariables: true)
+		: base(false, undoRedoManager, true)
 	{
 		_ThemeWaterfallOrigine = themeWaterfallOrigine;
 		_ThemeParent = themeParent;
@@ -33,27 +34,27 @@ internal sealed partial class WaterfallColorsVM : ProprieteVueModeleDCBase
 		// The colour is cloned, so editing it does not touch _ThemeWaterfallOrigine before the
 		// undo/redo action runs.
 		var nuancierWaterfallVMTotal = new NuancierVM(
-							nuancier: Cloneur.Cloner<CouleurNuancier>(_ThemeWaterfallOrigine.CouleurTotal),
-							parentNuancier: _NuancierWaterfallForWaterfallVM,
+							Cloneur.Cloner<CouleurNuancier>(_ThemeWaterfallOrigine.CouleurTotal),
+							_NuancierWaterfallForWaterfallVM,
 							null,
 							MarquerCouleursModifiees,
-							tooltipTextProposer: p => p.TooltipDisplay.TooltipDisplayString + NuancierDisplay.WATERFALL_TOTAL);
+							_ => Traduction.rs_CouleurTotal);
 
 		var nuancierWaterfallItemVMHausse = new NuancierVM(
-							nuancier: Cloneur.Cloner<CouleurNuancier>(_ThemeWaterfallOrigine.CouleurHausse),
-							parentNuancier: _NuancierWaterfallForWaterfallVM,
+							Cloneur.Cloner<CouleurNuancier>(_ThemeWaterfallOrigine.CouleurHausse),
+							_NuancierWaterfallForWaterfallVM,
 							null,
 							MarquerCouleursModifiees,
-							tooltipTextProposer: p => p.TooltipDisplay.TooltipDisplayString + NuancierDisplay.WATERFALL_ECART_POSITIF);
+							_ => Traduction.rs_CouleurHausse);
 
 		var nuancierWaterfallItemVMBaisse = new NuancierVM(
-							nuancier: Cloneur.Cloner<CouleurNuancier>(this._ThemeWaterfallOrigine.CouleurBaisse),
-							parentNuancier: _NuancierWaterfallForWaterfallVM,
+							Cloneur.Cloner<CouleurNuancier>(this._ThemeWaterfallOrigine.CouleurBaisse),
+							_NuancierWaterfallForWaterfallVM,
 							null,
 							MarquerCouleursModifiees,
-							tooltipTextProposer: p => p.TooltipDisplay.TooltipDisplayString + NuancierDisplay.WATERFALL_ECART_NEGATIF);
+							_ => Traduction.rs_CouleurBaisse);
 
-		// The order is fixed as total, rise, then fall, matching the tooltip suffixes given above.
+		// The order is fixed as total, rise, then fall, matching the labels given above.
 		this._CouleursWaterfall = new MyObservableCollectionSimple<NuancierVM>
 		{
 			nuancierWaterfallVMTotal,
@@ -94,7 +95,7 @@ internal sealed partial class WaterfallColorsVM : ProprieteVueModeleDCBase
 	}
 
 	public override UndoRedoBase CreerUndoRedoPourModification()
-		=> new WaterfallColorsUndoRedo(viewModel: this, themeWaterfallOrigine: this._ThemeWaterfallOrigine);
+		=> new WaterfallColorsUndoRedo(this, this._ThemeWaterfallOrigine);
 	#endregion
 
 	#region Commands

@@ -41,7 +41,7 @@ namespace Dialogs
             this.InitializeComponent();
             // Both the drag and the drop handlers use the same view model, so swatches are
             // reordered within this one list.
-            FabriqueDragManager.Create<NuancierVM>(this.swatchList, _vm, EnumComposant.Contenu);
+            FabriqueDragManager.Create<NuancierVM>(this.swatchList, _vm, EnumComposant.ListBox);
             new DropItemsControlManager<ListBoxItem>(this.swatchList, _vm);
         }
 

@@ -35,7 +35,7 @@ namespace Dialogs
             // A palette flagged IsPaletteTelbeZa gets no drag or drop handlers, so its entries
             // cannot be reordered from this list.
             if (_vm.IsPaletteTelbeZa) return;
-            FabriqueDragManager.Create<ItemPaletteVM>(this.paletteList, _vm, EnumComposant.Contenu);
+            FabriqueDragManager.Create<ItemPaletteVM>(this.paletteList, _vm, EnumComposant.ListBox);
             new DropItemsControlManager<ListBoxItem>(this.paletteList, _vm);
         }
 

@@ -45,10 +45,10 @@ namespace MyPage.RUI.VueModele
             var nuanciers = nuancierTitre.GetCouleursNuanciersParTypeCouleur();
             // Main colours are listed dark text first, then central-object colours; this order is
             // the display order.
-            CouleursPrincipales.AddRange(nuanciers[VelmeRex.BI.MyEnum.Theme.EnumTypeCouleur.TexteNoir].Select(_ => new CouleurNuancierVM(_, nuancierTitre)));
-            CouleursPrincipales.AddRange(nuanciers[VelmeRex.BI.MyEnum.Theme.EnumTypeCouleur.ObjetCentral].Select(_ => new CouleurNuancierVM(_, nuancierTitre)));
+            CouleursPrincipales.AddRange(nuanciers[VelmeRex.BI.MyEnum.Theme.EnumTypeCouleur.Complementaire].Select(_ => new CouleurNuancierVM(_, nuancierTitre)));
+            CouleursPrincipales.AddRange(nuanciers[VelmeRex.BI.MyEnum.Theme.EnumTypeCouleur.Independante].Select(_ => new CouleurNuancierVM(_, nuancierTitre)));
 
-            Couleurs.AddRange(nuanciers[VelmeRex.BI.MyEnum.Theme.EnumTypeCouleur.Couleur].Select(_ => new CouleurNuancierVM(_, nuancierTitre)));
+            Couleurs.AddRange(nuanciers[VelmeRex.BI.MyEnum.Theme.EnumTypeCouleur.Palette].Select(_ => new CouleurNuancierVM(_, nuancierTitre)));
 
             // Nuanciers joins both lists so the current or restored colour can be found whichever
             // list holds it.

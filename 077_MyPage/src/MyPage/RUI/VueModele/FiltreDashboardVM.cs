@@ -41,7 +41,7 @@ namespace MyPage.RUI.VueModele
 
         #region Constructeurs
 
-        internal FiltreDashboardVM(ReportCenter reportCenter, FiltreGestionDashboardDC filtreGestionDashboardDC, ReportCenter reportCenterDashboard, UndoRedoManager undoRedoManager)
+        internal FiltreDashboardVM(ReportCenter reportCenter, FiltreGestionDashboardDC filtreGestionDashboardDC, ReportCenter reportCenterDashboard, UndoRedoManager undoRedoManager) : base(null)
         {
             _reportCenter = reportCenter;
             _filtreGestionDashboardDC = filtreGestionDashboardDC;

@@ -30,7 +30,7 @@ namespace MyPage.RUI.VueModele
         {
             // Only list reports with exactly one field become rows; FiltreDashboardVM relies on
             // that field existing at index 0.
-            _filtres = new MyObservableCollectionSimple<FiltreDashboardVM>(reportCenters.Where(reportCenter => reportCenter.TypeReport == ETypeReport.Liste && reportCenter.GetChampsReport(false, false, true).Count == 1).Select(reportCenter => new FiltreDashboardVM(reportCenter, this, report, undoRedoManager)));
+            _filtres = new MyObservableCollectionSimple<FiltreDashboardVM>(reportCenters.Where(reportCenter => reportCenter.TypeReport == EnumTypeReport.ListeDeroulante && reportCenter.GetChampsReport(false, false, true).Count == 1).Select(reportCenter => new FiltreDashboardVM(reportCenter, this, report, undoRedoManager)));
         }
         #endregion
 
@@ -60,9 +60,7 @@ namespace MyPage.RUI.VueModele
         {
             get
             {
-                // The count uses IsChecked, not IsCheckedUndoRedo, so the caption reflects
-                // whatever that base property holds.
-                return string.Format(Traduction.rs_FiltresTableauDeBordX, Filtres.Count(filtre => filtre.IsChecked));
+                return string.Format(Traduction.rs_FiltresTableauDeBordX, Filtres.Count(filtre => filtre.IsCheckedUndoRedo));
             }
         }
 
