@@ -113,4 +113,32 @@ public class ServiceCenterAPITests
             ProjectServerCache.SupprimerProjet(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetCenterKpi"));
         }
     }
+
+    [Fact]
+    public void Un_tableau_de_bord_servi_se_lit_avec_ses_onglets_et_ses_blocs()
+    {
+        using var factory = ServeurDeTest.Creer();
+        _ = factory.Server;
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
+        try
+        {
+            ProjetAvecTableauDeBord("ProjetCenterDashboard", "jdupont", out Dashboard dashboard);
+            var client = InjecteurDependanceCenterApiGrpc.CreerServiceCenterApiGrpc(new ConfigurationServeur("localhost"));
+
+            var lu = client.GetDashboardById("ProjetCenterDashboard", dashboard.Identifiant, "jdupont", "1", new List<AttributDTO>(), false, string.Empty, string.Empty);
+            Assert.True(lu.IsOperationReussie, lu.CodeErreur + " " + lu.MessageErreur + lu.DetailErreur);
+            Assert.Equal("Ventes", lu.Retour.Name);
+            var bloc = Assert.Single(Assert.Single(lu.Retour.Tabs).Blocs);
+            Assert.Equal("kpi", Assert.IsType<CenterReportKPIDTO>(bloc.Report).Id);
+
+            var inconnu = client.GetDashboardById("ProjetCenterDashboard", "inconnu", "jdupont", "1", new List<AttributDTO>(), false, string.Empty, string.Empty);
+            Assert.False(inconnu.IsOperationReussie);
+            Assert.Equal("ProjetDashboardHelper", inconnu.CodeErreur);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+            ProjectServerCache.SupprimerProjet(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetCenterDashboard"));
+        }
+    }
 }

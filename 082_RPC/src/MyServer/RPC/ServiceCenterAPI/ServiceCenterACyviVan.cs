@@ -12,6 +12,7 @@ using GalroVik.FW.Helper;
 using MyIdentity.Server.ServicePersistanceLicence;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Securite.Classe;
+using MyPersistance.FW.Persistance.Classe;
 using TelbeZa.RPC;
 using VelmeRex.RPC.Client;
 using VelmeRex.RPC.Client.Converters;
@@ -515,7 +516,6 @@ namespace MyServer.RPC.ServiceCenterAPI
         #endregion
 
         #region GetDashboardById
-#if HORS_BUILD
         public override Task<GetDashboardResponse> GetDashboardById(GetDashboardByIdProto request, ServerCallContext context)
         {
             GetDashboardResponse result = new GetDashboardResponse();
@@ -551,7 +551,6 @@ namespace MyServer.RPC.ServiceCenterAPI
             }
         }
 
-#endif
         private static RetourAvecCodeErreur<(ProjetPage, Utilisateur)> GetProjetFromUtilisateurCenter(GetDashboardByIdProto request)
         {
             string nomProjet = request.UtilisateurCenter.NomProjet;
@@ -612,7 +611,6 @@ namespace MyServer.RPC.ServiceCenterAPI
         #endregion
 
         #region GetAllDashboardsAndDistributions
-#if HORS_BUILD
         public override Task<GetAllDashboardsAndDistributionsResponse> GetAllDashboardsAndDistributions(UtilisateurCenterProto request, ServerCallContext context)
         {
             GetAllDashboardsAndDistributionsResponse result;
@@ -703,7 +701,6 @@ namespace MyServer.RPC.ServiceCenterAPI
             return GetOrCreateDossierCenterDTO(dossierCenterDTO, pathCenterDistribution[1..], listDossierDTO);
         }
 
-#endif
         private static RetourAvecErreur<MyPersistanceCenter.Interface.IPersistanceCenter> ConstruirePersistanceCenter(string nomProjet)
         {
             var retourConfigMySysteme = ProjectServerCache.GetConfigMySystemeForProject(nomProjet);
