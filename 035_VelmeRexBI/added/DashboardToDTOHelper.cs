@@ -158,30 +158,40 @@ namespace VelmeRex.BI.Helper
             }
             var reportCenter = (ReportCenter)report;
             CenterReportBaseDTO dto;
-            if ((reportCenter is ReportKPI kpi ? kpi.ReportPrincipal : reportCenter).IsEnErreurModele)
+            if ((reportCenter is ReportKPI reportKPI ? reportKPI.ReportPrincipal : reportCenter).IsEnErreurModele)
             {
                 dto = new CenterReportErreurDTO { MessageErreur = MyTranslation.FW.Traduction.rs_RapportDashboardErreurChargementCarModeleSupprimed };
             }
             else if (isCondition)
             {
-                dto = new CenterReportConditionDTO { NomCondition = reportCenter.Nom };
+                var liste = reportCenter.ProprieteListe;
+                dto = new CenterReportConditionDTO
+                {
+                    NomCondition = reportCenter.Nom,
+                    Filigrane = liste.Filigrane,
+                    IsAfficherVide = liste.IsAfficherValeurVide,
+                    IsAfficherTout = liste.IsAfficherValeurTout,
+                    IsActiverRecherche = liste.IsActiverRecherche,
+                    IsSelectionMultiple = liste.IsSelectionMultiple,
+                };
             }
             else
             {
                 switch (reportCenter.TypeReport)
                 {
                     case EnumTypeReport.KPI:
-                        dto = new CenterReportKPIDTO();
+                        var kpi = (ReportKPI)reportCenter;
+                        dto = new CenterReportKPIDTO { ChoixAlerte = kpi.ChoixAlerte, CouleurDeFond = ToHtml(kpi.CouleurDeFond, theme) };
                         break;
                     case EnumTypeReport.Carte:
                         var carte = reportCenter.ProprieteCarte;
-                        dto = new CenterReportCarteDTO { Zoom = carte.Zoom ?? 0, Centrage = carte.Centrage, PositionLegende = (EnumPositionLegendeGraphiqueDTO)(int)carte.PositionLegende };
+                        dto = new CenterReportCarteDTO { Zoom = carte.Zoom ?? 0, Centrage = carte.Centrage, IsAfficherLegende = carte.PositionLegende != MyTableur.FW.FW.MyEnum.EnumPositionLegendeGraphique.Aucune };
                         break;
                     case EnumTypeReport.Graphique:
                     case EnumTypeReport.Camembert:
                     case EnumTypeReport.Jauge:
                     case EnumTypeReport.Waterfall:
-                        dto = new CenterReportChartDTO();
+                        dto = new CenterReportChartDTO { ProprieteGraphique = ToDTO(reportCenter.ProprieteGraphiqueCenter, theme) };
                         break;
                     case EnumTypeReport.TableauCroise:
                     case EnumTypeReport.TableauCroiseTcd:
@@ -198,6 +208,27 @@ namespace VelmeRex.BI.Helper
             dto.FormatTitre = ToDTO(reportCenter.FormatTitre, theme);
             return dto;
         }
+
+        private static ProprieteGraphiqueCenterDTO ToDTO(ProprieteGraphiqueCenter graphique, ThemeDashboard theme) =>
+            new ProprieteGraphiqueCenterDTO
+            {
+                TypeGraphique = graphique.TypeGraphique,
+                IsGraphiqueCombined = graphique.IsGraphiqueCombined,
+                IsGraphiqueCombinedCourbeAxeSecondaire = graphique.IsGraphiqueCombinedCourbeAxeSecondaire,
+                IsAfficherCible = graphique.IsAfficherCible,
+                ValeurCible = graphique.ValeurCible,
+                ValeurCibleCouleur = ToHtml(graphique.ValeurCibleCouleur, theme),
+                IsEtiquetteFixe = graphique.IsEtiquetteFixe,
+                IsEtiquetteAfficherPourcentage = graphique.IsEtiquetteAfficherPourcentage,
+                IsInfoBulleAfficherLibelleValeur = graphique.IsInfoBulleAfficherLibelleValeur,
+                IsInfoBulleAfficherValeur = graphique.IsInfoBulleAfficherValeur,
+                IsInfoBulleAfficherPourcentage = graphique.IsInfoBulleAfficherPourcentage,
+                IsAfficherLibelleOrdonnees = graphique.IsAfficherLibelleOrdonnees,
+                IsAfficherPoints = graphique.IsAfficherPoints,
+                AffichageLabelsAxeGraphique = (EnumAffichageLabelsAxeGraphiqueDTO)(int)graphique.AffichageLabelsAxeGraphique,
+                OrientationLabelsAxeGraphique = (EnumOrientationLabelsAxeGraphiqueDTO)(int)graphique.OrientationLabelsAxeGraphique,
+                TexteLongLabelsAxeGraphique = (EnumTexteLongLabelsAxeGraphiqueDTO)(int)graphique.TexteLongLabelsAxeGraphique,
+            };
 
         private static FormatTitreDTO ToDTO(FormatTitre format, ThemeDashboard theme) =>
             new FormatTitreDTO { AlignementHorizontal = format.AlignementHorizontal, Couleur = ToHtml(format.Couleur, theme), IsTitreActived = format.IsTitreActived };

@@ -115,7 +115,7 @@ public class ServiceCenterAPITests
     }
 
     [Fact]
-    public void Un_tableau_de_bord_servi_se_lit_avec_ses_onglets_et_ses_blocs()
+    public void Les_tableaux_de_bord_servis_se_listent_et_se_lisent_avec_leurs_onglets_et_leurs_blocs()
     {
         using var factory = ServeurDeTest.Creer();
         _ = factory.Server;
@@ -130,6 +130,10 @@ public class ServiceCenterAPITests
             Assert.Equal("Ventes", lu.Retour.Name);
             var bloc = Assert.Single(Assert.Single(lu.Retour.Tabs).Blocs);
             Assert.Equal("kpi", Assert.IsType<CenterReportKPIDTO>(bloc.Report).Id);
+
+            var arbre = client.GetDashboardsEtDiffusions("ProjetCenterDashboard", "jdupont", "1");
+            Assert.True(arbre.IsOperationReussie, arbre.CodeErreur + " " + arbre.MessageErreur + arbre.DetailErreur);
+            Assert.Equal(dashboard.Identifiant, Assert.Single(arbre.Retour.Dashboards).Id);
 
             var inconnu = client.GetDashboardById("ProjetCenterDashboard", "inconnu", "jdupont", "1", new List<AttributDTO>(), false, string.Empty, string.Empty);
             Assert.False(inconnu.IsOperationReussie);
