@@ -113,4 +113,36 @@ public class ServiceCenterAPITests
             ProjectServerCache.SupprimerProjet(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetCenterKpi"));
         }
     }
+
+    [Fact]
+    public void Les_tableaux_de_bord_servis_se_listent_et_se_lisent_avec_leurs_onglets_et_leurs_blocs()
+    {
+        using var factory = ServeurDeTest.Creer();
+        _ = factory.Server;
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
+        try
+        {
+            ProjetAvecTableauDeBord("ProjetCenterDashboard", "jdupont", out Dashboard dashboard);
+            var client = InjecteurDependanceCenterApiGrpc.CreerServiceCenterApiGrpc(new ConfigurationServeur("localhost"));
+
+            var lu = client.GetDashboardById("ProjetCenterDashboard", dashboard.Identifiant, "jdupont", "1", new List<AttributDTO>(), false, string.Empty, string.Empty);
+            Assert.True(lu.IsOperationReussie, lu.CodeErreur + " " + lu.MessageErreur + lu.DetailErreur);
+            Assert.Equal("Ventes", lu.Retour.Name);
+            var bloc = Assert.Single(Assert.Single(lu.Retour.Tabs).Blocs);
+            Assert.Equal("kpi", Assert.IsType<CenterReportKPIDTO>(bloc.Report).Id);
+
+            var arbre = client.GetDashboardsEtDiffusions("ProjetCenterDashboard", "jdupont", "1");
+            Assert.True(arbre.IsOperationReussie, arbre.CodeErreur + " " + arbre.MessageErreur + arbre.DetailErreur);
+            Assert.Equal(dashboard.Identifiant, Assert.Single(arbre.Retour.Dashboards).Id);
+
+            var inconnu = client.GetDashboardById("ProjetCenterDashboard", "inconnu", "jdupont", "1", new List<AttributDTO>(), false, string.Empty, string.Empty);
+            Assert.False(inconnu.IsOperationReussie);
+            Assert.Equal("ProjetDashboardHelper", inconnu.CodeErreur);
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+            ProjectServerCache.SupprimerProjet(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetCenterDashboard"));
+        }
+    }
 }
