@@ -23,6 +23,29 @@ namespace MyKernel.Engine.Tests
         [Fact]
         public void LesValeursDuChampSontRenduesUneFois()
         {
+            var retour = RafraichirClient(true, false);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            var valeurs = retour.Retour.Select(r => { Assert.True(r.IsOperationReussie, r.MessageErreur); return Convert.ToString(r.Retour[0]); });
+            Assert.Equal(new[] { "Durand", "Martin" }, valeurs.OrderBy(s => s));
+        }
+
+        /// <summary>
+        /// La fenêtre des valeurs d'un champ (VoirValeurChampVM) demande aussi le compte, avec le distinct du modèle (non) :
+        /// colonne calculée, que le lecteur du fichier ne cherche pas parmi les colonnes du fichier.
+        /// </summary>
+        [Fact]
+        public void LeCompteSuitChaqueValeur()
+        {
+            var retour = RafraichirClient(false, true);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            var valeurs = retour.Retour.Select(r => { Assert.True(r.IsOperationReussie, r.MessageErreur); return Convert.ToString(r.Retour[0]) + "=" + Convert.ToString(r.Retour[1]); });
+            Assert.Equal(new[] { "Durand=2", "Martin=1" }, valeurs.OrderBy(s => s));
+        }
+
+        private MyException.FW.Classe.RetourAvecErreur<System.Collections.Generic.IEnumerable<MyException.FW.Classe.RetourAvecListErreur<MyKernel.BI.Execution.Classe.Enregistrement>>> RafraichirClient(bool isDistinct, bool isAjouterCount)
+        {
             string fichier = Path.Combine(_dossier, "ventes.csv");
             File.WriteAllText(fichier, "Client;Montant\nDurand;100\nMartin;80\nDurand;20\n");
             var config = new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Fichier);
@@ -35,12 +58,8 @@ namespace MyKernel.Engine.Tests
             var client = new Champ("CLIENT", "Client", "Client", null, modele) { Type = EnumChamp.Texte, ChampSource = colonne, Calcul = EnumCalcul.NonCalcule };
             modele.ChampDestinations.Add(client);
 
-            var retour = GenerateurRafraichirValeurChampKernel.RafraichirValeurChamp(modele, null, client, new FiltreGroupe(), true, false, false,
+            return GenerateurRafraichirValeurChampKernel.RafraichirValeurChamp(modele, null, client, new FiltreGroupe(), isDistinct, isAjouterCount, false,
                 null, null, EnumTypeExecution.Normal);
-
-            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
-            var valeurs = retour.Retour.Select(r => { Assert.True(r.IsOperationReussie, r.MessageErreur); return Convert.ToString(r.Retour[0]); });
-            Assert.Equal(new[] { "Durand", "Martin" }, valeurs.OrderBy(s => s));
         }
     }
 }

@@ -35,7 +35,12 @@ namespace MyKernel.BI.Moteur.Classe
             foreach (Champ champ in champsDestination)
             {
                 string nomchamp;
-                if (champ.ChampSource != null)
+                // A field computed from its formula (the count, a formula field) has no column: it stays null here.
+                if (champ.ChampSource == null && champ.Calcul == EnumCalcul.Interne)
+                {
+                    nomchamp = null;
+                }
+                else if (champ.ChampSource != null)
                 {
                     nomchamp = champ.ChampSource.Nom;
                 }
@@ -75,14 +80,12 @@ namespace MyKernel.BI.Moteur.Classe
                 {
                     yield break; // finished
                 }
-                // With a header, every field counts as found. Otherwise a field is found when some
+                // With a header, every read field counts as found. Otherwise a field is found when some
                 // trimmed value ends with its source name, e.g. "Total Montant" for Montant.
-                List<bool> boolvaleurs = !isChampDansLeTableau
-                            ? champsSource.Select(_ => true).ToList()
-                            : champsSource.Select(c => record.Any(v => v.Trim().EndsWith(c.Item1))).ToList();
+                List<bool> boolvaleurs = champsSource.Select(c => c.Item1 != null && (!isChampDansLeTableau || record.Any(v => v.Trim().EndsWith(c.Item1)))).ToList();
 
                 // A line that matches no field is skipped, not treated as the end.
-                if (!boolvaleurs.Any(v => v))
+                if (isChampDansLeTableau && !boolvaleurs.Any(v => v))
                 {
                     continue;
                 }
