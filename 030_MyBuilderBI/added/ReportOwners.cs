@@ -1,3 +1,5 @@
+using MyBuilder.Engine.MyEnum;
+
 namespace MyBuilder.BI.BI.Classe
 {
     // The report that owns each of these elements: a field of the pieces of their classes that are not in the
@@ -5,6 +7,9 @@ namespace MyBuilder.BI.BI.Classe
     public partial class ChampReport
     {
         protected ReportExecutableBase _ReportOwner;
+
+        /// <summary>The field's number, from 1, among its report's fields of the same role (0 outside them).</summary>
+        public int CleLibelleNum => (Fonction switch { EnumFonction.Ligne => _ReportOwner?.ChampLignes, EnumFonction.Colonne => _ReportOwner?.ChampColonnes, EnumFonction.Indicateur => _ReportOwner?.ChampIndicateurs, _ => null })?.IndexOf(this) + 1 ?? 0;
     }
 
     public sealed partial class ProprieteMultiReport

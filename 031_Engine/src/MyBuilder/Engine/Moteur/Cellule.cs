@@ -70,6 +70,9 @@ namespace MyBuilder.Engine.Moteur
         internal Cellule(EnumTypeReport typeReport, Enregistrement enregistrement)
             : this(typeReport, enregistrement, 0, 0, null, null) { }
 
+        internal Cellule(EnumTypeReport typeReport, Enregistrement enregistrement, int profondeurLigne, int profondeurColonne)
+            : this(typeReport, enregistrement, profondeurLigne, profondeurColonne, null, null) { }
+
         #endregion
         #region Méthodes et propiétés
 

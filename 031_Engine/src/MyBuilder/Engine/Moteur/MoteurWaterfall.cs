@@ -57,7 +57,7 @@ namespace MyBuilder.Engine.Moteur
             int nbChampsLignes = report.ChampLignes.Where(x => !(x.CleLibelleNum == 1)).Count() + 1;
             // declaration de la cellule totale ("total")
             var enr = tableau.CelluleTotale.Enregistrement;
-            var celTotale = new Cellule(EnumTypeReport.SousTotauxTotauxCroises, enr);
+            var celTotale = new Cellule(EnumTypeReport.Waterfall, enr);
             // The new table starts with a fresh break value and reuses the record of the original
             // total cell.
             var nouveauTableau = new Tableau(celTotale, ValeurRupture.Create());
@@ -74,7 +74,7 @@ namespace MyBuilder.Engine.Moteur
                     // total.
                     var enrRowTot = celTot.EnregistrementsAgregationTotalSsTotal.Values.First(); //enregistrement référence Total ligne
                     
-                    var celTotale1 = new Cellule(EnumTypeReport.SousTotauxTotauxCroises, enrRowTot, 1, 0);
+                    var celTotale1 = new Cellule(EnumTypeReport.Waterfall, enrRowTot, 1, 0);
                     // on lance la recursive pour extraire les valeurs représentatives du waterfall 
                     RecursiveWaterfall(celTotale1, celTot.CelluleLigne, 2, nbChampsLignes); 
                     celTotale.AddCell(true, celTotale1);
@@ -107,7 +107,7 @@ namespace MyBuilder.Engine.Moteur
                     // recursion skips its whole branch otherwise.
                     if (enr[enr.Count - 2] != null)
                     {
-                        var enrTotal = new Cellule(EnumTypeReport.SousTotauxTotauxCroises, enr, numChampLigne, 0);
+                        var enrTotal = new Cellule(EnumTypeReport.Waterfall, enr, numChampLigne, 0);
                         RecursiveWaterfall(enrTotal, cel.CelluleLigne, numChampLigne + 1, nbChampsLignes);
                         celTotale.AddCell(true, enrTotal);
                     }
@@ -122,7 +122,7 @@ namespace MyBuilder.Engine.Moteur
                         var enr = cel.Enregistrement;
                         if (enr[enr.Count - 2] != null)
                         {
-                            var enrTotal = new Cellule(EnumTypeReport.SousTotauxTotauxCroises, cel.Enregistrement, numChampLigne, 0);
+                            var enrTotal = new Cellule(EnumTypeReport.Waterfall, cel.Enregistrement, numChampLigne, 0);
                             celTotale.AddCell(true, enrTotal);
                         }
                     }
