@@ -16,3 +16,6 @@ namespace MyKernel.BI.Projet { }
 namespace MyKernel.BI.Resources.Helper { }
 namespace MyPersistanceCenter.Interface.Services { }
 namespace VelmeRex.BI.Enum { }
+namespace MyMessenger.BI.BI.Helper { }
+namespace MyKernel.BI.MyManager.MyEnum { }
+namespace MyKernel.BI.Persistance.MyParam { }

@@ -186,7 +186,7 @@ public sealed class ChoixUtilisateursDC : VueModeleBaseDC
     {
         // Duplicates are found by Id of the underlying user or group, so a second view model for
         // the same entry is ignored.
-        if (Destinataires.Any(f => f.ObjetBinded.UtilisateurBase.Id == e.ObjetBinded.UtilisateurBase.Id))
+        if (Destinataires.Any(f => f.Identifiant == e.Identifiant))
         {
             return;
         }

@@ -171,7 +171,7 @@ public class RechercheUtilisateurBaseVM : VueModeleBase
     {
         // An entry is disabled, not removed, when its IdDb matches the Id of a non-selectable
         // user. A null list means everything can be selected.
-        return _utilisateursNonSelectionnable == null || _utilisateursNonSelectionnable.All(p => user.IdDb != p.Id);
+        return _utilisateursNonSelectionnable == null || _utilisateursNonSelectionnable.All(p => user.Identifiant != p.Identifiant);
     }
 
     #endregion
@@ -228,8 +228,8 @@ public class RechercheUtilisateurBaseVM : VueModeleBase
         // Operator precedence: `and` binds tighter than `or`, so in Tout mode the IdP is queried
         // even when the provider is Incassable; the Incassable exclusion only applies to
         // UtilisateursIdP mode.
-        if (modeRecherche is EnumModeRechercheUtilisateur.Tout or EnumModeRechercheUtilisateur.UtilisateursIdP &&
-            persistanceProjet.InfoCompte.IdentityProviderType != EnumIdentityProviderType.Incassable)
+        if (modeRecherche is EnumModeRechercheUtilisateur.Tout or EnumModeRechercheUtilisateur.IdentityProviderUniquement &&
+            persistanceProjet.InfoCompte.IdentityProviderType != EnumIdentityProviderType.Aucun)
         {
             var rUsersIdp = persistanceProjet.GetInfosUtilisateursFromIdPBySearch(rechercheUtilisateur, isRecupererDependances);
             if (rUsersIdp.IsOperationReussie)
@@ -244,7 +244,7 @@ public class RechercheUtilisateurBaseVM : VueModeleBase
         // Same precedence rule: in Tout mode the licence branch runs without calling
         // GetUsersLicenseByAccount, so usersLicenses is never assigned there; the `and` clause
         // only runs for UtilisateursLicencies.
-        if (modeRecherche is EnumModeRechercheUtilisateur.Tout or EnumModeRechercheUtilisateur.UtilisateursLicencies &&
+        if (modeRecherche is EnumModeRechercheUtilisateur.Tout or EnumModeRechercheUtilisateur.UtilisateursLicences &&
             RetourAvecErreurHelper.TryGetRetour<List<UserLicenceDTO>>(persistanceProjet.GetUsersLicenseByAccount(persistanceProjet.InfoCompte.Id),
                 out var usersLicenses))
         {
@@ -254,10 +254,10 @@ public class RechercheUtilisateurBaseVM : VueModeleBase
 
             // Récupération du detail des informations de l'IdP pour les licences
             if (RetourAvecErreurHelper.TryGetRetour<List<InfoUtilisateurIdentityProvider>>(persistanceProjet.GetInfosUtilisateursFromIdPBySids(
-                    userLicenses.Select(x => x.Usid)
+                    userLicenses.Select(x => x.Sid)
                        .ToList()), out var utilisateursInfo))
                 utilisateursInfo
-                   .Join(userLicenses, x => x.Usid, y => y.Usid, (x, y) => (UserLicense: y, UserIdP: x), StringComparer.Ordinal)
+                   .Join(userLicenses, x => x.Sid, y => y.Sid, (x, y) => (UserLicense: y, UserIdP: x), StringComparer.Ordinal)
                    .ForEach(p =>
                     {
                         // Compares the licence Email with the Login of entries already added, so a
@@ -306,16 +306,16 @@ public class RechercheUtilisateurBaseVM : VueModeleBase
     {
         IEnumerable<SelectedUtilisateurGroupeVM> result;
 
-        // With Incassable the IdP returns no groups, so groups come only from the project, except
+        // Without an identity provider no group comes from it, so groups come only from the project, except
         // in IdP-only mode, which then gives an empty result.
-        if (persistanceProjet.InfoCompte.IdentityProviderType == EnumIdentityProviderType.Incassable)
+        if (persistanceProjet.InfoCompte.IdentityProviderType == EnumIdentityProviderType.Aucun)
         {
-            if (modeRecherche is not EnumModeRechercheUtilisateur.UtilisateursIdP)
+            if (modeRecherche is not EnumModeRechercheUtilisateur.IdentityProviderUniquement)
                 result = ChargerGroupesSelectionnablesSansIdP(gestionUtilisateurs, rechercheGroupe);
             else
                 result = new Collection<SelectedUtilisateurGroupeVM>();
         }
-        else if (modeRecherche is EnumModeRechercheUtilisateur.Tout or EnumModeRechercheUtilisateur.UtilisateursIdP &&
+        else if (modeRecherche is EnumModeRechercheUtilisateur.Tout or EnumModeRechercheUtilisateur.IdentityProviderUniquement &&
                  RetourAvecErreurHelper
                     .TryGetRetour<List<InfoGroupeIdentityProvider>>(persistanceProjet.GetInformationsGroupesFromIdPBySearch(rechercheGroupe),
                         out var groupesIdP))
@@ -340,29 +340,29 @@ public class RechercheUtilisateurBaseVM : VueModeleBase
         // An empty IdP reply skips straight to the project groups below.
         if (groupesIdP.Any())
         {
-            if (modeRecherche is EnumModeRechercheUtilisateur.Tout or EnumModeRechercheUtilisateur.UtilisateursIdP)
-                listUtilisateurGroupe.AddRange(groupesIdP.Select(p => new SelectedUtilisateurGroupeVM(p)));
+            if (modeRecherche is EnumModeRechercheUtilisateur.Tout or EnumModeRechercheUtilisateur.IdentityProviderUniquement)
+                listUtilisateurGroupe.AddRange(groupesIdP.Select(p => new SelectedUtilisateurGroupeVM(true, p)));
             else
             {
                 // Récupération de la info complémentaire des groupes existant pour plus d'info pour l'affichage dans la recherche
-                var listGroupesExistants = gestionUtilisateurs.Groupes.Select(p => p.Login)
+                var listGroupesExistants = gestionUtilisateurs.Groupes.Select(p => p.Nom)
                    .ToList();
-                listUtilisateurGroupe.AddRange(groupesIdP.Where(p => listGroupesExistants.Contains(p.Login))
-                   .Select(p => new SelectedUtilisateurGroupeVM(p)));
+                listUtilisateurGroupe.AddRange(groupesIdP.Where(p => listGroupesExistants.Contains(p.Nom))
+                   .Select(p => new SelectedUtilisateurGroupeVM(true, p)));
             }
         }
 
         // Adds project groups the IdP did not return, matched by Login. An empty search text
         // matches them all.
-        if (modeRecherche is not EnumModeRechercheUtilisateur.UtilisateursIdP)
+        if (modeRecherche is not EnumModeRechercheUtilisateur.IdentityProviderUniquement)
         {
             // On ajoute les groupes manquants
-            var logins = listUtilisateurGroupe.Select(p => p.Login)
+            var logins = listUtilisateurGroupe.Select(p => p.Nom)
                .ToList();
-            listUtilisateurGroupe.AddRange(gestionUtilisateurs.Groupes.Where(p => !logins.Contains(p.Login))
+            listUtilisateurGroupe.AddRange(gestionUtilisateurs.Groupes.Where(p => !logins.Contains(p.Nom))
                .Where(p => string.IsNullOrEmpty(rechercheGroupe) ||
-                           p.Login.fpz()
-                              .Contains(rechercheGroupe.fpz()))
+                           p.Nom.ToLowerInvariant()
+                              .Contains(rechercheGroupe.ToLowerInvariant()))
                .Select(p => new SelectedUtilisateurGroupeVM(p)));
         }
 
@@ -380,8 +380,8 @@ public class RechercheUtilisateurBaseVM : VueModeleBase
         // IdP = Incassable, aucun groupe n'est remonté, il faut donc rechercher parmi les groupes existants
 
         return gestionUtilisateurs.Groupes
-           .Where(p => string.IsNullOrEmpty(rechercheGroupe) || p.Login.fpz()
-              .Contains(rechercheGroupe.fpz()))
+           .Where(p => string.IsNullOrEmpty(rechercheGroupe) || p.Nom.ToLowerInvariant()
+              .Contains(rechercheGroupe.ToLowerInvariant()))
            .Select(p => new SelectedUtilisateurGroupeVM(p));
     }
 
