@@ -36,14 +36,14 @@ namespace MyAdministrator.RUI.VueModele
     {
         #region Methodes Servie WCF
         /// <summary>
-        /// Users first, then groups. The users come from a search with an empty text in exact
-        /// phrase mode; groups are added only when a base group exists.
+        /// Users first, then groups. The users are the project's own, read with an empty search
+        /// text; groups are added only when a base group exists.
         /// </summary>
         private IEnumerable<SelectedUtilisateurBaseVM> CurrentUtilisateurSourceDetails
         {
             get
             {
-                foreach (var item in RechercheUtilisateurBaseVM.RechercherUtilisateursByNomPrenomOuLogin(this.ObjetBinded.GestionUtilisateurs, this.contexteProjet.PersistanceProjet, string.Empty, MyKernel.RUI.VueModele.MyEnum.EnumModeRechercheUtilisateur.ExactPhrase, true))
+                foreach (var item in RechercheUtilisateurBaseVM.RechercherUtilisateursByNomPrenomOuLogin(this.ObjetBinded.GestionUtilisateurs, this.contexteProjet.PersistanceProjet, string.Empty, MyKernel.RUI.VueModele.MyEnum.EnumModeRechercheUtilisateur.UtilisateursProjet, true))
                 {
                     yield return item;
                 }
@@ -57,7 +57,7 @@ namespace MyAdministrator.RUI.VueModele
                 // The base group is excluded by reference inequality, so an equal but distinct
                 // instance would still be listed. Each enumeration builds new
                 // SelectedUtilisateurGroupeVM objects.
-                var list = this.ObjetBinded.GestionUtilisateurs.Groupes.Where(u => u != this.ObjetBinded.GestionUtilisateurs.GroupeBase).Select(u => new SelectedUtilisateurGroupeVM(u, this.PersistanceProjet));
+                var list = this.ObjetBinded.GestionUtilisateurs.Groupes.Where(u => u != this.ObjetBinded.GestionUtilisateurs.GroupeBase).Select(u => new SelectedUtilisateurGroupeVM(u));
                 foreach (var item in list)
                 {
                     yield return item;
