@@ -208,3 +208,4 @@ namespace MyADMINISTRATOR.RPC.Common { }
 namespace IxbeRix.RUI.Resource.TabItem { }
 namespace MyKernel.RUI.Configuration.Composant.Controle.Securite.Affichage.Projet.Administration { }
 namespace IxbeRix.RUI.VueModele.BI.Validation { }
+namespace DevExpress.Xpf.Grid { }

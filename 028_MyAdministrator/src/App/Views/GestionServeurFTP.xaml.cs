@@ -127,7 +127,7 @@ namespace App.Views
                 // Changing the host resets the certificate check from the current protocol: FTPS
                 // forces a valid certificate, any other protocol turns validation off. A choice
                 // made by hand in ValidationCertificat is overwritten on every host edit.
-                ValidationCertificat = Protocole.Valeur == EnumProtocolFTP.FTPS ? EnumValidationCertificat.A_obligatoirement_un_certificat_valide : EnumValidationCertificat.Aucune_validation;
+                ValidationCertificat = Protocole.Valeur == EnumProtocolFTP.FTPS ? EnumValidationCertificat.Refused : EnumValidationCertificat.Accepted;
                 OnPropertyChanged(ms_HoteProperty);
 
             }
@@ -146,7 +146,7 @@ namespace App.Views
                 IsModified = true;
                 // Same reset as in Hote: editing the port also discards any certificate check
                 // chosen by hand and re-derives it from the protocol.
-                ValidationCertificat = Protocole.Valeur == EnumProtocolFTP.FTPS ? EnumValidationCertificat.A_obligatoirement_un_certificat_valide : EnumValidationCertificat.Aucune_validation;
+                ValidationCertificat = Protocole.Valeur == EnumProtocolFTP.FTPS ? EnumValidationCertificat.Refused : EnumValidationCertificat.Accepted;
                 OnPropertyChanged(ms_PortProperty);
             }
         }
@@ -224,15 +224,15 @@ namespace App.Views
                 // The certificate check is derived from the protocol, so it has to be set after
                 // the protocol field changes. Hote and Port repeat this same rule.
                 if (value.Valeur == EnumProtocolFTP.FTPS)
-                    ValidationCertificat = EnumValidationCertificat.A_obligatoirement_un_certificat_valide;
+                    ValidationCertificat = EnumValidationCertificat.Refused;
                 else
-                    ValidationCertificat = EnumValidationCertificat.Aucune_validation;
+                    ValidationCertificat = EnumValidationCertificat.Accepted;
 
                 // Every protocol other than SFTP is forced back to login and password. This setter
                 // only sets it and does not check that the entry exists, so First throws if
                 // TypesAuthentification has no Login_MotDePasse value.
                 if (value.Valeur != EnumProtocolFTP.SFTP)
-                    TypeAuthentification = TypesAuthentification.First(q => q.Valeur == EnumAuthentificationFTP.Login_MotDePasse);
+                    TypeAuthentification = TypesAuthentification.First(q => q.Valeur == EnumAuthentificationFTP.LoginPassword);
 
 
             }
@@ -287,7 +287,7 @@ namespace App.Views
         {
             get
             {
-                return TypeAuthentification.Valeur == EnumAuthentificationFTP.Login_MotDePasse;
+                return TypeAuthentification.Valeur == EnumAuthentificationFTP.LoginPassword;
             }
         }
 
