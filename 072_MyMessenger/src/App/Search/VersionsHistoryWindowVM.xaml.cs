@@ -55,7 +55,7 @@ internal sealed partial class VersionsHistoryWindowVM : FormVM
             // before any result is shown.
             IsChargementEnCours = true;
             LibelleChargementEnCours = Traduction.rs_SuppressionEnCours;
-            var retour = await Task.Run(() => _persistanceCenter.SupprimerHistoryCenter(_currentFile, versionCourante.Version));
+            var retour = await Task.Run(() => _persistanceCenter.SupprimerVersionCenter(_currentFile, false, versionCourante.Version, null));
             IsChargementEnCours = false;
             LibelleChargementEnCours = string.Empty;
             if (!retour.IsOperationReussie) { Prompt.ShowRetourAvecErreur(retour); return; }
@@ -78,7 +78,8 @@ internal sealed partial class VersionsHistoryWindowVM : FormVM
         if (Prompt.ShowQuestion(string.Format(Traduction.rs_VoulezVousSupprimerExecutionDuA, datesVersionEtExec[0], datesVersionEtExec[1])) != EnumDialogResult.Oui) return;
         IsChargementEnCours = true;
         LibelleChargementEnCours = Traduction.rs_SuppressionEnCours;
-        var retour = await Task.Run(() => _persistanceCenter.SupprimerHistoryCenterExecution(_currentFile, datesVersionEtExec[0], datesVersionEtExec[1]));
+        var version = _internalVersions.First(v => v.Executions.Contains(execution)).Version;
+        var retour = await Task.Run(() => _persistanceCenter.SupprimerVersionCenter(_currentFile, true, version, execution.Guid));
         IsChargementEnCours = false;
         LibelleChargementEnCours = string.Empty;
         if (!retour.IsOperationReussie) { Prompt.ShowRetourAvecErreur(retour); return; }
