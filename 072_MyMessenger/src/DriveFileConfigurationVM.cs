@@ -35,7 +35,7 @@ internal sealed class DriveFileConfigurationVM : ConfigurationFichierDiffusedBas
         EnumIdentificationFichier typeDeDrive = this.m_DriveRUIHelper.TypeDeDrive.ToIdentificationFichier();
         var vm = new ExplorateurDriveVM(this.m_DriveRUIHelper, ExplorateurDriveVM.EnumTypeFiltre.DossiersUniquement, new MyPath(typeDeDrive, PathHelper.Slash));
         // Nothing changes if the dialog is cancelled.
-        if (WindowManager.ShowWindow(new FormExplorateur(vm), vm, isDialog: true))
+        if (WindowManager.ShowWindow(new FormExplorateur(vm), vm, isShowDialog: true))
         {
             var selectedFolder = vm.PathFichier;
             // A path with an extension is treated as a file: it is split into folder and file

@@ -107,7 +107,7 @@ public sealed class ConfigurationFichierOrigineVM : VueModeleBase, IFichierVerif
         ConfigurationServeur lConfigurationServeur = p_persistanceProjetClient.Configuration;
 
         string lPropositionLibelleErreur = string.Format(Traduction.rs_PropositionRendreFichierAccessibleOuCocherCaseEnregistrer, Traduction.rs_EnregistrerFichierProjet);
-        RegleFichierExiste = new RegleFichierExiste(EnumEmplacementFichier.Local, p_chemin, lPersistanceAbstraite, p_persistanceProjetClient.Projet.IdentifiantConnexion, this, lConfigurationServeur, lPropositionLibelleErreur);
+        RegleFichierExiste = new RegleFichierExiste(EnumEmplacementFichier.ConfigurationLocale, p_chemin, lPersistanceAbstraite, p_persistanceProjetClient.Projet.IdentifiantConnexion, this, lConfigurationServeur, lPropositionLibelleErreur);
         RegleFichierExiste.Verifier();
 
         List<string> ltNomFichierDejaDiffused = p_fichiersDiffuses.Where(pFichier => pFichier.DonneeDuFichier != lFichierDiffused.DonneeDuFichier)

@@ -46,7 +46,7 @@ namespace MyMessenger.RUI.VueModele
             _diffusion = (DiffusionDrive)ObjetBinded;
             // The login callback is evaluated lazily, so it sees the drive selected at call time
             // rather than at construction.
-            SelectionOneDrive = new SelectionDriveOwnerVM(_diffusion, GetConstructionDiffusionVM().Projet.ObjetBinded.Projet, () => SelectionOneDrive.SelectedDrive?.Valeur.UtilisateurAssocie?.Login, ActualiserEtatBoutons, this.GererChange, source,
+            SelectionOneDrive = new SelectionDriveOwnerVM(_diffusion, GetConstructionDiffusionVM().Projet.ObjetBinded.Projet, () => _diffusion.Createur?.Login, ActualiserEtatBoutons, this.GererChange, source,
                                                           conteneur.GetUndoRedoManager(), _Configuration);
 
             EmailBase = new EmailOneDriveVM(conteneur, _diffusion, EnumTypeVariables.OneDrive, GetConstructionDiffusionVM().GetUndoRedoManager());

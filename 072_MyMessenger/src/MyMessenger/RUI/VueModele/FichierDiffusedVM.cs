@@ -56,7 +56,7 @@ namespace MyMessenger.RUI.VueModele
       persistance.ChargerIdentifiantConnexion(persistanceProjetActif.Projet.IdentifiantConnexion);
       configurationServeur = persistanceProjetActif.Configuration;
       // Existence is checked on the server under the mailing's own folder.
-      regleFichierExiste = new RegleFichierExiste(EnumEmplacementFichier.Serveur, diffusion.ObjetBinded.GetNomDossierDiffusionUnique(), persistance, persistanceProjetActif.Projet.IdentifiantConnexion, this, configurationServeur, null);
+      regleFichierExiste = new RegleFichierExiste(EnumEmplacementFichier.Messenger, diffusion.ObjetBinded.GetNomDossierDiffusionUnique(), persistance, persistanceProjetActif.Projet.IdentifiantConnexion, this, configurationServeur, null);
       // Verified now so the result is shown before the user edits anything.
       RegleFichierExiste.Verifier();
       Regles.Add(RegleFichierExiste);
