@@ -27,4 +27,10 @@ internal readonly struct StringQuad
         this.controlName = _controlname;
         this.text = _text;
     }
+
+    // Read by RSSManagerVM, which builds it as (title, link, image, description).
+    internal string Titre => shortName;
+    internal string Lien => outerHtml;
+    internal string Image => controlName;
+    internal string Description => text;
 }

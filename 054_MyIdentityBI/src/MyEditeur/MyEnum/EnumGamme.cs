@@ -31,6 +31,8 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         // named by the Administrator's running-job tasks (028) for the token they cancel with
         IndependantOuServeur,
         NomEditeur,
-        ServeurProjet
+        ServeurProjet,
+        // named by 066's RSSManagerVM for the product name it sends with a feed link
+        Reseau
     }
 }
