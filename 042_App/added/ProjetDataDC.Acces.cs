@@ -13,6 +13,9 @@ namespace MyData.RUI.VueModele;
 
 public sealed partial class ProjetDataDC
 {
+    /// <summary>Set while another user holds the correspondence tables (IsModificationTablesCorrespondanceVerrouillee).</summary>
+    private bool isModificationTablesCorrespondanceVerrouillee;
+
     /// <summary>The project's items: several can be selected together.</summary>
     internal SelecteurMultiple<IItemProjetVM<ItemProjetBase>> GetSelecteurItems() => itemsSelector;
 

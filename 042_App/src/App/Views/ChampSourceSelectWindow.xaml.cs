@@ -19,6 +19,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Input;
+using Table = MyKernel.BI.BI.Classe.Table;
 
 namespace App.Views
 {

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace App.Views
 {
-    internal sealed class ConnexionEditorVM : MyKernel.RUI.VueModele.ProprieteVueModeleDCBase
+    internal sealed partial class ConnexionEditorVM : MyKernel.RUI.VueModele.ProprieteVueModeleDCBase
     {
         /// <summary>
         /// The host name first, then its IPv4 addresses only. IPv6 entries are filtered out. DNS

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using Table = MyKernel.BI.BI.Classe.Table;
 
 namespace App.Views
 {

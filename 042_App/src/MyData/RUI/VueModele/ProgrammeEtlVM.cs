@@ -558,6 +558,7 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
 
     string IProgrammationVM.Nom
     {
+        get => Nom;
         set => Nom = value;
     }
 

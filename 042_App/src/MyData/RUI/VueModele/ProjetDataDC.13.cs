@@ -146,7 +146,7 @@ namespace MyData.RUI.VueModele
             this.DataDC.ManagerConfigurationDataVM.LibelleChargementEnCours = Traduction.rs_ChargementProjetEnCours;
             // One read client serves all three blocking calls below, so they share the same
             // connection.
-            var clientLecture = this.kfl();
+            var clientLecture = this.GetPersistance();
             AsyncHelper.CallAndWait(() => this.ips(clientLecture));
 
             this.DataDC.ManagerConfigurationDataVM.LibelleChargementEnCours = Traduction.rs_RecuperationLiensModeleSourceEnCours;
@@ -162,25 +162,25 @@ namespace MyData.RUI.VueModele
             this.DataDC.ManagerConfigurationDataVM.LibelleChargementEnCours = Traduction.rs_ChargementProjetEnCours;
             // Rights are computed before the item collection is built, and the collection is
             // handed this instance.
-            this.DroitUtilisateurLogued = DroitChecker.cwh(this.Droit, this.kfb().UtilisateurLogged, this.ObjetBinded);
+            this.DroitUtilisateurLogued = DroitChecker.cwh(this.Droit, this.GetSourceProjetClient().UtilisateurLogged, this.ObjetBinded);
 
-            this.Liste = new MyObservableItemProjetCollection(this.ObjetBinded.Liste, this.kfc(), this, this.kfb(), this, this.ObjetBinded, this.kff(), true);
+            this.Liste = new MyObservableItemProjetCollection(this.ObjetBinded.Liste, this.GetUndoRedoManager(), this, this.GetSourceProjetClient(), this, this.ObjetBinded, this.GetSelecteurItemsProjet(), true);
             // First throws if the project has no item with the main connection type, which aborts
             // loading in this async void method.
-            this.idj(this.Liste.OfType<ConnexionItemVM>().First(p => p.TypeConnexion == EnumTypeDossierConnection.ConnectionPrincipale));
+            this.SetConnexion(this.Liste.OfType<ConnexionItemVM>().First(p => p.TypeConnexion == EnumTypeDossierConnection.ConnectionPrincipale));
 
-            this.kfj().IsOuvert = true;
+            this.GetConnexion().IsOuvert = true;
 
             this.OnHierarchieSelectionChanged();
 
             this.idl();
 
-            // ibf starts as a new empty list wrapped in its own collection, replacing any earlier
+            // itemsProjet starts as a new empty list wrapped in its own collection, replacing any earlier
             // contents.
-            this.ibf = new List<ItemProjetBase>();
-            this.idj(new MyObservableItemProjetCollection(this.ibf, this.kfc(), this, this.kfb(), this, this.ObjetBinded, this.kff(), true));
+            this.itemsProjet = new List<ItemProjetBase>();
+            this.SetItems(new MyObservableItemProjetCollection(this.itemsProjet, this.GetUndoRedoManager(), this, this.GetSourceProjetClient(), this, this.ObjetBinded, this.GetSelecteurItemsProjet(), true));
 
-            this.DossiersPublied = new MyObservableDossierHierarchieCollectionBase(this.ObjetBinded.DossierPublies, this, this.kfc(), this.hierarchieSelector);
+            this.DossiersPublied = new MyObservableDossierHierarchieCollectionBase(this.ObjetBinded.DossierPublies, this, this.GetUndoRedoManager(), this.hierarchieSelector);
             // Published folders are sorted once, right after they are wrapped.
             DossierPubliedSorter.cls(this.DossiersPublied);
 

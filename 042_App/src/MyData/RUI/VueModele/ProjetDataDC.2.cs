@@ -102,12 +102,12 @@ namespace MyData.RUI.VueModele
         /// </summary>
         private int getChargement_nombreModeleTotal()
         {
-            return hyl;
+            return compteurModeles;
         }
 
         private void setChargement_nombreModeleTotal(int value)
         {
-            hyl = value;
+            compteurModeles = value;
         }
 
 
@@ -116,12 +116,12 @@ namespace MyData.RUI.VueModele
         /// </summary>
         private int getChargement_nombreModeleCharges()
         {
-            return hym;
+            return compteurChargement;
         }
 
         private void setChargement_nombreModeleCharges(int value)
         {
-            hym = value;
+            compteurChargement = value;
         }
 
 
@@ -137,10 +137,10 @@ namespace MyData.RUI.VueModele
             // computed.
             setChargement_nombreModeleTotal(orchestratorModeles.GetTachesATraiter().Count + getChargement_nombreModeleCharges());
 
-            // hyk may be absent. In that case only the label is updated.
-            if (hyk is not null)
+            // executionETL may be absent. In that case only the label is updated.
+            if (executionETL is not null)
             {
-                hyk.UpdateNombreModeles(getChargement_nombreModeleTotal(), getChargement_nombreModeleCharges());
+                executionETL.UpdateNombreModeles(getChargement_nombreModeleTotal(), getChargement_nombreModeleCharges());
             }
 
             // The format arguments are loaded count first, then total, matching the order in the
@@ -152,13 +152,13 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return hyo;
+                return libelleChargementModeles;
             }
             set
             {
-                hyo = value;
-                // hyn holds the property name raised for this label.
-                OnPropertyChanged(hyn);
+                libelleChargementModeles = value;
+                // LibelleChargementModelesPropertyName holds the property name raised for this label.
+                OnPropertyChanged(LibelleChargementModelesPropertyName);
             }
         }
 
@@ -180,11 +180,11 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return hyp;
+                return estCharge;
             }
             private set
             {
-                hyp = value;
+                estCharge = value;
             }
         }
 
@@ -310,7 +310,7 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return hyq;
+                return dataDC;
             }
         }
 
@@ -326,22 +326,22 @@ namespace MyData.RUI.VueModele
 
         internal ProjetTablesViewModel GetProjetTables()
         {
-            return hyt;
+            return projetTables;
         }
 
         internal ProjetTablesViewModel GetProjetTablesBis()
         {
-            return hyu;
+            return projetTablesConnecteur;
         }
 
         internal MyKernel.RUI.Vue.DragAndDropManager.IDroppablePreview GetDroppablePreview()
         {
-            return hyv;
+            return dropPreview;
         }
 
         internal MyKernel.RUI.VueModele.SelecteurMultiple<MyData.RUI.VueModele.Interface.IItemProjetVM<MyKernel.BI.BI.Classe.ItemProjetBase>> GetSelecteurItemsProjet()
         {
-            return hyw;
+            return itemsSelector;
         }
 
         /// <summary>
@@ -358,11 +358,11 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return hyx;
+                return droit;
             }
             set
             {
-                hyx = value;
+                droit = value;
             }
         }
 
@@ -370,7 +370,7 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return hyy;
+                return verrouillageProjet;
             }
         }
 
@@ -382,7 +382,7 @@ namespace MyData.RUI.VueModele
         {
             add
             {
-                EventHandler initialHandler = this.hyz;
+                EventHandler initialHandler = this.chargementHandler;
                 EventHandler newHandler;
                 do
                 {
@@ -390,13 +390,13 @@ namespace MyData.RUI.VueModele
                     EventHandler value2 = (EventHandler)Delegate.Combine(newHandler, value);
                     // CompareExchange returns the value it actually found. If that differs from
                     // the snapshot, the loop rebuilds the combined delegate from the newer list.
-                    initialHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.hyz, value2, newHandler);
+                    initialHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.chargementHandler, value2, newHandler);
                 }
                 while ((object)initialHandler != (object)newHandler);
             }
             remove
             {
-                EventHandler initialHandler = this.hyz;
+                EventHandler initialHandler = this.chargementHandler;
                 EventHandler newHandler;
                 do
                 {
@@ -404,7 +404,7 @@ namespace MyData.RUI.VueModele
                     // Removing a handler that is not registered leaves the list unchanged, and the
                     // loop ends after one pass.
                     EventHandler value2 = (EventHandler)Delegate.Remove(newHandler, value);
-                    initialHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.hyz, value2, newHandler);
+                    initialHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.chargementHandler, value2, newHandler);
                 }
                 while ((object)initialHandler != (object)newHandler);
             }
@@ -414,17 +414,17 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return hzb;
+                return areModelesLoading;
             }
-            // The external state (hyk) is updated before the property change is raised.
+            // The external state (executionETL) is updated before the property change is raised.
             set
             {
-                hzb = value;
-                if (hyk is not null)
+                areModelesLoading = value;
+                if (executionETL is not null)
                 {
-                    hyk.UpdateModeleLoadingState(hzb);
+                    executionETL.UpdateModeleLoadingState(areModelesLoading);
                 }
-                OnPropertyChanged(hza);
+                OnPropertyChanged(AreModelesLoadingPropertyName);
             }
         }
 
@@ -437,7 +437,7 @@ namespace MyData.RUI.VueModele
             set
             {
                 constructionModeleCache = value;
-                OnPropertyChanged(hzd);
+                OnPropertyChanged(ConstructionModelePropertyName);
             }
         }
 
@@ -445,13 +445,13 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return hze;
+                return listeSourceItemsProjet;
             }
 
             private set
             {
-                hze = value;
-                OnPropertyChanged(hzf);
+                listeSourceItemsProjet = value;
+                OnPropertyChanged(ListeSourceItemsProjetPropertyName);
             }
         }
 
@@ -480,12 +480,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return hzh;
+                return dossiersPublied;
             }
             private set
             {
-                hzh = value;
-                this.OnPropertyChanged(hzi);
+                dossiersPublied = value;
+                this.OnPropertyChanged(DossiersPubliedPropertyName);
             }
         }
 
@@ -493,15 +493,15 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return hzk;
+                return texteRechercheModelePublied;
             }
             set
             {
-                hzk = value;
+                texteRechercheModelePublied = value;
                 // Setting the search text immediately filters the published folders tree, before
                 // the change is notified.
                 GalroVik.RUI.Helper.TreeViewHelper.Rechercher(this.DossiersPublied, value, false);
-                OnPropertyChanged(hzj);
+                OnPropertyChanged(TexteRechercheModelePubliedPropertyName);
             }
         }
         #endregion
@@ -517,14 +517,14 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return this.hzm;
+                return this.isAfficherOngletPublication;
               }
             // Showing the publication tab moves a selected model to its node in the publication
             // hierarchy.
             set
             {
-                this.hzm = value;
-                OnPropertyChanged(hzn);
+                this.isAfficherOngletPublication = value;
+                OnPropertyChanged(IsAfficherOngletPublicationPropertyName);
 
                 if (value)
                 {
@@ -555,16 +555,16 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return this.hzp;
+                return this.isOngletSourcesSelected;
             }
             // The equality guard makes repeated assignments of the same value no-ops, so the
             // selection is not cleared again.
             set
             {
-                if (this.hzp != value)
+                if (this.isOngletSourcesSelected != value)
                 {
                     this.GetSelecteurItemsProjet().Deselectionner(true);
-                    this.hzp = value;
+                    this.isOngletSourcesSelected = value;
                     if (value)
                     {
                         // When the tab becomes selected, the model returned by kfp is reselected
@@ -579,7 +579,7 @@ namespace MyData.RUI.VueModele
                     // The hierarchy selection is always cleared when the tab changes, whichever
                     // direction the change goes.
                     this.hierarchieSelector.Deselectionner(true);
-                    this.OnPropertyChanged(hzo);
+                    this.OnPropertyChanged(IsOngletSourcesSelectedPropertyName);
                 }
             }
         }
@@ -588,15 +588,15 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return this.hzq;
+                return this.isOngletDatawareHouseSelected;
             }
             // Same flow as IsOngletSourcesSelected, except the field is stored before the project
             // selection is cleared.
             set
             {
-                if (this.hzq != value)
+                if (this.isOngletDatawareHouseSelected != value)
                 {
-                    this.hzq = value;
+                    this.isOngletDatawareHouseSelected = value;
                     this.GetSelecteurItemsProjet().Deselectionner(true);
                     if (value)
                     {
@@ -608,7 +608,7 @@ namespace MyData.RUI.VueModele
                     }
 
                     this.hierarchieSelector.Deselectionner(true);
-                    this.OnPropertyChanged(hzr);
+                    this.OnPropertyChanged(IsOngletDatawareHouseSelectedPropertyName);
                 }
             }
         }
@@ -617,12 +617,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return this.hzs;
+                return this.isPublicationVerrouilled;
             }
             private set
             {
-                this.hzs = value;
-                this.OnPropertyChanged(hzt);
+                this.isPublicationVerrouilled = value;
+                this.OnPropertyChanged(IsPublicationVerrouilledPropertyName);
             }
 
 
@@ -633,12 +633,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return this.hzu;
+                return this.toolTipCadenatPublication;
             }
             private set
             {
-                this.hzu = value;
-                this.OnPropertyChanged(hzv);
+                this.toolTipCadenatPublication = value;
+                this.OnPropertyChanged(ToolTipCadenatPublicationPropertyName);
             }
         }
 
@@ -651,28 +651,28 @@ namespace MyData.RUI.VueModele
         }
         internal bool IsModifiedModelesAudite()
         {
-            return this.hzw;
+            return this.areConnexionsRespectees;
         }
         internal void SetIsModifiedModelesAudite(bool value)
         {
-            this.hzw = value;
+            this.areConnexionsRespectees = value;
         }
         internal bool IsModifiedTablesCorrespondance()
         {
-            return this.hzx;
+            return this.areNommagesMappingCorrects;
         }
         internal void SetIsModifiedTablesCorrespondance(bool value)
         {
-            this.hzx = value;
+            this.areNommagesMappingCorrects = value;
         }
 
         internal bool IsModifiedConnexions()
         {
-            return this.hzy;
+            return this.areRegleNComplexitesMappingRespectees;
         }
         internal void SetIsModifiedConnexions(bool value)
         {
-            this.hzy = value;
+            this.areRegleNComplexitesMappingRespectees = value;
         }
 
         /// <summary>
@@ -711,11 +711,11 @@ namespace MyData.RUI.VueModele
 
         internal bool IsModificationTablesCorrespondanceVerrouillee()
         {
-            return this.hzz;
+            return this.isModificationTablesCorrespondanceVerrouillee;
         }
         internal void SetIsModificationTablesCorrespondanceVerrouillee(bool value)
         {
-            this.hzz = value;
+            this.isModificationTablesCorrespondanceVerrouillee = value;
         }
 
 
@@ -731,12 +731,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return iab;
+                return accesPublic;
             }
             set
             {
-                iab = value;
-                this.OnPropertyChanged(iaa);
+                accesPublic = value;
+                this.OnPropertyChanged(AccesPublicPropertyName);
             }
         }
 
@@ -747,11 +747,11 @@ namespace MyData.RUI.VueModele
         #region Interface ISyncroBase
         internal bool IsVerrouilleProgrammationTransverse()
         {
-            return this.iac;
+            return this.isMessageCorrespondanceVerrouilled;
         }
         private void SetAutoriserModificationPlanificationTransverse(bool value)
         {
-            this.iac = value;
+            this.isMessageCorrespondanceVerrouilled = value;
         }
         /// <summary>
         /// Accepting the cross-project lock stores the flag and builds a message naming the user
@@ -776,12 +776,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return iad;
+                return messageCorrespondanceVerrouilled;
             }
             private set
             {
-                iad = value;
-                OnPropertyChanged(iae);
+                messageCorrespondanceVerrouilled = value;
+                OnPropertyChanged(MessageCorrespondanceVerrouilledPropertyName);
             }
         }
 
@@ -790,7 +790,7 @@ namespace MyData.RUI.VueModele
         /// </summary>
         private void SetIsModificationGestionETLVerrouillee(bool value, MyKernel.BI.Classe.Jeton jeton)
         {
-            this.iaf = value;
+            this.isMessageGestionETLVerrouilled = value;
             if (value)
             {
                 this.MessageGestionETLVerrouilled = string.Format(MyTranslation.FW.Traduction.rs_GestionETLPeutPasEtreModifieeCarUtiliseParX, jeton.NomUtilisateur);
@@ -818,12 +818,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return iag;
+                return messageGestionETLVerrouilled;
             }
             private set
             {
-                iag = value;
-                OnPropertyChanged(iah);
+                messageGestionETLVerrouilled = value;
+                OnPropertyChanged(MessageGestionETLVerrouilledPropertyName);
             }
         }
 
@@ -911,16 +911,16 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return this.iam;
+                return this.isMappingAffiche;
             }
             set
             {
-                this.iam = value;
+                this.isMappingAffiche = value;
 
-                this.OnPropertyChanged(ian);
-                this.OnPropertyChanged(iau);
-                this.OnPropertyChanged(ias);
-                this.OnPropertyChanged(iap);
+                this.OnPropertyChanged(IsAfficherMappingPropertyName);
+                this.OnPropertyChanged(MinWidthZoneChampsDestinationPropertyName);
+                this.OnPropertyChanged(WidthZoneChampsDestinationPropertyName);
+                this.OnPropertyChanged(IsListeTableEnabledPropertyName);
             }
         }
 
@@ -930,12 +930,12 @@ namespace MyData.RUI.VueModele
             {
                 // The table list is enabled only while the mapping is shown, whatever value was
                 // last assigned.
-                return this.iao && this.IsAfficherMapping;
+                return this.isListeTableEnabled && this.IsAfficherMapping;
             }
             set
             {
-                this.iao = value;
-                OnPropertyChanged(iap);
+                this.isListeTableEnabled = value;
+                OnPropertyChanged(IsListeTableEnabledPropertyName);
             }
         }
 
@@ -944,12 +944,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return iaq;
+                return isAfficherDocumentation;
             }
             set
             {
-                iaq = value;
-                this.OnPropertyChanged(iar);
+                isAfficherDocumentation = value;
+                this.OnPropertyChanged(IsAfficherDocumentationPropertyName);
             }
         }
 
@@ -962,7 +962,7 @@ namespace MyData.RUI.VueModele
                 // when the mapping is shown again.
                 if (this.IsAfficherMapping)
                 {
-                    return iat;
+                    return widthZoneChampsDestination;
                 }
                 else
                 {
@@ -976,9 +976,9 @@ namespace MyData.RUI.VueModele
                 // still notified.
                 if (this.IsAfficherMapping)
                 {
-                    iat = value;
+                    widthZoneChampsDestination = value;
                 }
-                this.OnPropertyChanged(ias);
+                this.OnPropertyChanged(WidthZoneChampsDestinationPropertyName);
             }
         }
 
@@ -1004,15 +1004,15 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return iav;
+                return isLoading;
             }
             set
             {
-                this.iav = value;
+                this.isLoading = value;
                 // Command states are refreshed first, then this view-model and DataDC raise their
                 // change notifications.
                 this.NotifierEtatCommandes();
-                this.OnPropertyChanged(iaw);
+                this.OnPropertyChanged(IsLoadingPropertyName);
                 GalroVik.RUI.VueModele.VueModeleBase.OnPropertyChanged(this.DataDC, MyData.RUI.VueModele.DataDC.isAfficherMappingPropertyName);
             }
         }
@@ -1025,7 +1025,7 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                if (iav)
+                if (isLoading)
                 {
                     return MyTranslation.FW.Traduction.rs_ChargementEnCours;
                 }
@@ -1073,7 +1073,7 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                if (iav)
+                if (isLoading)
                 {
                     return true;
                 }
@@ -1115,11 +1115,11 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return iaz;
+                return isProprietesChampsOuvert;
             }
             set
             {
-                this.iaz = value;
+                this.isProprietesChampsOuvert = value;
                 // Opening the properties panel passes the currently selected destination fields to
                 // the construction model. Nothing is passed when there is no construction model.
                 if (value)
@@ -1127,7 +1127,7 @@ namespace MyData.RUI.VueModele
                     this.ConstructionModele?.gxc(this.ConstructionModele.SelecteurChamps.SelectedItems.ToList<ChampBaseDestinationBaseVM>());
 
                 }
-                OnPropertyChanged(iba);
+                OnPropertyChanged(IsProprietesChampsOuvertPropertyName);
             }
         }
 

@@ -43,7 +43,7 @@ namespace MyData.RUI.VueModele
 		IEnumerable, IMyGroupeVM, IItemProjetVM<ProjetData>, IVueModeleBase<ProjetData>, IMyCompositeVMAvecSetParent<IItemProjetVM, IDossierVM<Dossier>, MyObservableItemProjetCollection>, IMyCompositeAvecSetParent<IItemProjetVM, IDossierVM<Dossier>, MyObservableItemProjetCollection>, IConteneurDraggable<IItemProjetVM<ItemProjetBase>>, IConteneurDraggable, IConteneurDraggable<HierarchieVM>, IConteneurDroppable<IList<IItemProjetVM<ItemProjetBase>>>, IConteneurDroppable, IDroppablePreview, IConteneurDroppablePosition,
 		IAuthentificationPersistanceMySystemCallback, IPersistanceMySystemServiceContractCallBack, IServicePersistanceMySystemCallBack, IServiceAuthentificationCallBack
 	{
-		public ObservableCollection<NommableValeurVM<TraductionLangue>> LanguesProjet => ibc;
+		public ObservableCollection<NommableValeurVM<TraductionLangue>> LanguesProjet => langues;
 
 		public bool HasLangueProjet => LanguesProjet.Count > 0;
 
@@ -61,28 +61,28 @@ namespace MyData.RUI.VueModele
 
 			// The count-based property is raised after the list is rebuilt because it has no own
 			// change notification.
-			OnPropertyChanged(ibd);
+			OnPropertyChanged(HasLangueProjetPropertyName);
 			constructionModeleCache?.ProprieteMultiChamps?.InitialiserProprietes();
 		}
 
 		internal ConnexionItemVM GetConnexion()
 		{
-			return ibe;
+			return connexionItem;
 		}
 
 		private void SetConnexion(ConnexionItemVM value)
 		{
-			ibe = value;
+			connexionItem = value;
 		}
 
 		internal MyObservableItemProjetCollection GetItems()
 		{
-			return ibg;
+			return listeFiltree;
 		}
 
 		private void SetItems(MyObservableItemProjetCollection value)
 		{
-			ibg = value;
+			listeFiltree = value;
 		}
 
 		#region ICommand
@@ -93,13 +93,13 @@ namespace MyData.RUI.VueModele
 		}
 
 		public ICommand NouveauDossierPubliedCommand {
-			get { return ibh ?? (ibh = new DelegateCommand(NouveauDossierPublied, CanNouveauDossierPublied)); }
+			get { return commande01 ?? (commande01 = new DelegateCommand(NouveauDossierPublied, CanNouveauDossierPublied)); }
 		}
 
 		private bool CanNouveauDossierPublied()
 		{
 			// While the folder mode is active, none of the publication commands is available.
-			if (hzs)
+			if (isPublicationVerrouilled)
 			{
                 return false;
 			}
@@ -129,17 +129,17 @@ namespace MyData.RUI.VueModele
 
         public ICommand PublierCommand
         {
-            get { return ibi ?? (ibi = new DelegateCommand(Publier, CanPublier)); }
+            get { return commande02 ?? (commande02 = new DelegateCommand(Publier, CanPublier)); }
         }
 
         public ICommand RenommerDossierPubliedCommand
         {
-            get { return ibj ?? (ibj = new DelegateCommand(RenommerDossierPublied, CanRenommerDossierPublied)); }
+            get { return commande03 ?? (commande03 = new DelegateCommand(RenommerDossierPublied, CanRenommerDossierPublied)); }
         }
 
         private bool CanRenommerDossierPublied()
         {
-            if (hzs)
+            if (isPublicationVerrouilled)
             {
                 return false;
             }
@@ -183,12 +183,12 @@ namespace MyData.RUI.VueModele
 
 		public ICommand SupprimerDossierPubliedCommand
 		{
-			get { return ibk ?? (ibk = new DelegateCommand(SupprimerDossierPublied, CanSupprimerDossierPublied)); }
+			get { return commande04 ?? (commande04 = new DelegateCommand(SupprimerDossierPublied, CanSupprimerDossierPublied)); }
 		}
 
 		private bool CanSupprimerDossierPublied()
 		{
-			if (hzs)
+			if (isPublicationVerrouilled)
 			{
 				return false;
 			}
@@ -222,12 +222,12 @@ namespace MyData.RUI.VueModele
 
 		public ICommand RetirerPublicationCommand
 		{
-			get { return ibl ?? (ibl = new DelegateCommand(RetirerPublication, CanRetirerPublication)); }
+			get { return commande05 ?? (commande05 = new DelegateCommand(RetirerPublication, CanRetirerPublication)); }
 		}
 
 		private bool CanRetirerPublication()
 		{
-			if (hzs)
+			if (isPublicationVerrouilled)
 			{
 				return false;
 			}
@@ -273,12 +273,12 @@ namespace MyData.RUI.VueModele
 
 		public ICommand TraduireLibelleCommand
 		{
-			get { return ibm ?? (ibm = new DelegateCommand(TraduireLibelle, CanTraduireLibelle)); }
+			get { return commande06 ?? (commande06 = new DelegateCommand(TraduireLibelle, CanTraduireLibelle)); }
 		}
 
 		private bool CanTraduireLibelle()
 		{
-			if (hzs)
+			if (isPublicationVerrouilled)
 			{
 				return false;
 			}
@@ -318,12 +318,12 @@ namespace MyData.RUI.VueModele
 
 		public ICommand TraduireDescriptionCommand
 		{
-			get { return ibn ?? (ibn = new DelegateCommand(TraduireDescription, CanTraduireDescription)); }
+			get { return commande07 ?? (commande07 = new DelegateCommand(TraduireDescription, CanTraduireDescription)); }
 		}
 
 		private bool CanTraduireDescription()
 		{
-			if (hzs)
+			if (isPublicationVerrouilled)
 			{
 				return false;
 			}
@@ -348,12 +348,12 @@ namespace MyData.RUI.VueModele
 
 		public ICommand ExporterTraductionsModeleCommand
 		{
-			get { return ibo ?? (ibo = new DelegateCommand(ExporterTraductionsModele, CanExporterTraductionsModele)); }
+			get { return commande08 ?? (commande08 = new DelegateCommand(ExporterTraductionsModele, CanExporterTraductionsModele)); }
 		}
 
 		private bool CanExporterTraductionsModele()
 		{
-			if (hzs)
+			if (isPublicationVerrouilled)
 			{
 				return false;
 			}
@@ -391,7 +391,7 @@ namespace MyData.RUI.VueModele
 
 		public ICommand SupprimerItemProjetCommand
 		{
-			get { return ibp ?? (ibp = new DelegateCommand(SupprimerItemProjet, CanSupprimerItemProjet)); }
+			get { return commande09 ?? (commande09 = new DelegateCommand(SupprimerItemProjet, CanSupprimerItemProjet)); }
 		}
 
 		private bool CanSupprimerItemProjet(IItemProjetVM<ItemProjetBase> itemProjetVM)
@@ -421,7 +421,7 @@ namespace MyData.RUI.VueModele
 
 					// In folder mode a model that appears in any published hierarchy cannot be
 					// deleted, so a publication never points at a missing model.
-					if(hzs && DossiersPublied.Any(dossierPublied => dossierPublied.Hierarchies.Any(hierarchie => hierarchie.Modele == modele)))
+					if(isPublicationVerrouilled && DossiersPublied.Any(dossierPublied => dossierPublied.Hierarchies.Any(hierarchie => hierarchie.Modele == modele)))
 						return false;
 
 					break;
@@ -448,7 +448,7 @@ namespace MyData.RUI.VueModele
 
 		public ICommand EtlSurOrdreCommand
 		{
-			get { return ibq ?? (ibq = new DelegateCommand<bool>(EtlSurOrdre, CanEtlSurOrdre)); }
+			get { return commande10 ?? (commande10 = new DelegateCommand<bool>(EtlSurOrdre, CanEtlSurOrdre)); }
 		}
 
 		private bool CanEtlSurOrdre(bool isPermissionTest)
@@ -472,12 +472,12 @@ namespace MyData.RUI.VueModele
 		{
 			// No can-execute predicate is given, so this command is never disabled by the view
 			// model.
-			get { return ibr ?? (ibr = new DelegateCommand<bool>(EtlProjet, null)); }
+			get { return commande11 ?? (commande11 = new DelegateCommand<bool>(EtlProjet, null)); }
 		}
 
 		public ICommand EtlModeleUtilisantCommand
 		{
-			get { return ibs ?? (ibs = new DelegateCommand<bool>(EtlModeleUtilisant, CanEtlModeleUtilisant)); }
+			get { return commande12 ?? (commande12 = new DelegateCommand<bool>(EtlModeleUtilisant, CanEtlModeleUtilisant)); }
 		}
 
 		private bool CanEtlModeleUtilisant(bool isPermissionTest)
@@ -513,7 +513,7 @@ namespace MyData.RUI.VueModele
 
 		public ICommand MettreAJourIndexCommand
 		{
-			get { return ibt ?? (ibt = new DelegateCommand(MettreAJourIndex, CanMettreAJourIndex)); }
+			get { return commande13 ?? (commande13 = new DelegateCommand(MettreAJourIndex, CanMettreAJourIndex)); }
 		}
 
 		private bool CanMettreAJourIndex()
@@ -549,7 +549,7 @@ namespace MyData.RUI.VueModele
 
 		public ICommand MettreAJourDescriptionCommand
 		{
-			get { return ibu ?? (ibu = new DelegateCommand(MettreAJourDescription)); }
+			get { return commande14 ?? (commande14 = new DelegateCommand(MettreAJourDescription)); }
 		}
 
 		private async void MettreAJourDescription()
@@ -584,7 +584,7 @@ namespace MyData.RUI.VueModele
 
         	public ICommand RenommerItemProjetCommand
 		{
-			get { return ibv ?? (ibv = new DelegateCommand(RenommerItemProjet, CanRenommerItemProjet)); }
+			get { return commande15 ?? (commande15 = new DelegateCommand(RenommerItemProjet, CanRenommerItemProjet)); }
 		}
 
 		internal bool CanRenommerItemProjet()
@@ -600,7 +600,7 @@ namespace MyData.RUI.VueModele
 
 			// In folder mode, renaming is blocked for a published model and for a folder whose
 			// tree contains a model in use.
-			if (hzs)
+			if (isPublicationVerrouilled)
 			{
 				// Dans l'utilisation d'un répertoire, il ne faut pas que l'utilisateur renomme un modèle de données publié
 				if (SelectedItemProjet.ItemProjetType == EnumItemProjetType.Modele)

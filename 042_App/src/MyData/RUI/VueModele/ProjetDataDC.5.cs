@@ -30,7 +30,7 @@ namespace MyData.RUI.VueModele
 
         /// <summary>
         /// Resolves the folder that should receive a new item. On the data warehouse tab, the root
-        /// from kfj is used when nothing is selected or the selection is outside that tree.
+        /// from GetConnexion is used when nothing is selected or the selection is outside that tree.
         /// Otherwise a selection outside the project list falls back to this project itself.
         /// </summary>
         IDossierVM<Dossier> GetDossierSelectionneOuCourant()
@@ -38,9 +38,9 @@ namespace MyData.RUI.VueModele
             if (IsOngletDatawareHouseSelected)
             {
                 if (SelectedItemProjet == null)
-                    return kfj();
+                    return GetConnexion();
 
-                if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)kfj()).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
+                if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)GetConnexion()).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
                 {
                     // A selected project is not a folder, so its parent is used as the container
                     // instead.
@@ -48,7 +48,7 @@ namespace MyData.RUI.VueModele
                     return (IDossierVM<Dossier>)dos;
                 }
 
-                return kfj();
+                return GetConnexion();
             }
 
             if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)Liste).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
@@ -84,7 +84,7 @@ namespace MyData.RUI.VueModele
         /// </summary>
         internal void VerifieImporterTableau(LogCategory projetVm)
         {
-            ProjetEditeurVM vm = new ProjetEditeurVM(this, kfb().PersistanceProjet, projetVm);
+            ProjetEditeurVM vm = new ProjetEditeurVM(this, GetSourceProjetClient().PersistanceProjet, projetVm);
 
             var win = new TabbedWindow(vm);
 
@@ -109,7 +109,7 @@ namespace MyData.RUI.VueModele
 
         void OuvrirTraductionFromRuban()
         {
-            var vm = new TraductionViewModel(this, kfc());
+            var vm = new TraductionViewModel(this, GetUndoRedoManager());
             var win = new TraductionWindow(vm);
 
             WindowManager.ShowWindow(win, vm, true, true);
@@ -135,12 +135,12 @@ namespace MyData.RUI.VueModele
         {
             var a_isVerrouilled = constructionModeleCache != null && constructionModeleCache.IsVerrouilled;
 
-            return kfb().UtilisateurLogged != null && kfb().IsUtilisateurLoggedAdmin && !a_isVerrouilled;
+            return GetSourceProjetClient().UtilisateurLogged != null && GetSourceProjetClient().IsUtilisateurLoggedAdmin && !a_isVerrouilled;
         }
 
         void PartageGlobal()
         {
-            var vm = new ItemSharingViewModel(this, kfb());
+            var vm = new ItemSharingViewModel(this, GetSourceProjetClient());
             var win = new ContextWindow(vm);
 
             WindowManager.ShowWindow(win, vm, true, true);
@@ -173,10 +173,10 @@ namespace MyData.RUI.VueModele
         {
             // Without a logged-in licence nothing can be created, and the licence is not
             // dereferenced.
-            if (kfb().LicenceLogged == null)
+            if (GetSourceProjetClient().LicenceLogged == null)
                 return false;
 
-            if (kfb().LicenceLogged.IsAutoriseCreerDossierOuConnexion())
+            if (GetSourceProjetClient().LicenceLogged.IsAutoriseCreerDossierOuConnexion())
             {
                 // Connections are never created from the data warehouse tab.
                 if (IsOngletDatawareHouseSelected) return false;
@@ -201,7 +201,7 @@ namespace MyData.RUI.VueModele
         {
             // The edition check runs on execution as well as in the Can method, so a restricted
             // edition gets an explanatory warning instead of a silent refusal.
-            if (!EnumEditionProduitHelper.IsAutoriseCreationConnexionDossierModele(kfg()))
+            if (!EnumEditionProduitHelper.IsAutoriseCreationConnexionDossierModele(GetEdition()))
             {
                 Prompt.ShowWarning(MyTranslation.FW.Traduction.rs_CreationConnexionsDossiersModelesBridedStarter);
                 return;
@@ -212,7 +212,7 @@ namespace MyData.RUI.VueModele
 
             // Counts every connection in the whole project tree against the edition's limit before
             // any dialog opens.
-            var droitProjet = StarterHelper.HasNombreDeConnexionCorrect(kfg(), ItemProjetHelper.EnumererArbreOfType<ConnexionBase>(ObjetBinded.Liste), true);
+            var droitProjet = StarterHelper.HasNombreDeConnexionCorrect(GetEdition(), ItemProjetHelper.EnumererArbreOfType<ConnexionBase>(ObjetBinded.Liste), true);
             if (!droitProjet.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(droitProjet);
@@ -235,7 +235,7 @@ namespace MyData.RUI.VueModele
             if (!WindowManager.ShowWindow(win, win, true, true))
                 return;
 
-            foreach (var item in kfh().ToList())
+            foreach (var item in GetSelectedItemsProjet().ToList())
             {
                 ((ISelectable)item).IsSelected = false;
             }
@@ -251,11 +251,11 @@ namespace MyData.RUI.VueModele
 
                 ((Projet)ObjetBinded).GenererEtModifierId(cwb);
 
-                var vm = new ConnexionItemVM(cwb, this, kfb(), kfc(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, kff());
+                var vm = new ConnexionItemVM(cwb, this, GetSourceProjetClient(), GetUndoRedoManager(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, GetSelecteurItemsProjet());
                 // The creator of a new connection edits it with administrator rights.
                 vm.DroitUtilisateurLogued = EnumDroit.Administrateur;
 
-                hxz = new ConnexionWebServiceEditionVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, kfc(), this, kfb().Configuration);
+                hxz = new ConnexionWebServiceEditionVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, GetUndoRedoManager(), this, GetSourceProjetClient().Configuration);
                 var win1 = new WebServiceParameterWindow(hxz);
 
                 WindowManager.ShowWindow(win1, hxz, true, true);
@@ -295,10 +295,10 @@ namespace MyData.RUI.VueModele
                     connexionBaseDeDonnee.BaseDeDonnees.Add(baseDeDonnee);
                 }
 
-                var vm = new ConnexionItemVM(connexionBaseDeDonnee, this, kfb(), kfc(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, kff());
+                var vm = new ConnexionItemVM(connexionBaseDeDonnee, this, GetSourceProjetClient(), GetUndoRedoManager(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, GetSelecteurItemsProjet());
                 vm.DroitUtilisateurLogued = EnumDroit.Administrateur;
 
-                verrouCourant = new ConnexionEditorVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, kfc(), this, true);
+                verrouCourant = new ConnexionEditorVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, GetUndoRedoManager(), this, true);
                 var win1 = new ConnexionBaseDeDonneeWindow(verrouCourant);
 
                 WindowManager.ShowWindow(win1, verrouCourant, true, true);
@@ -349,10 +349,10 @@ namespace MyData.RUI.VueModele
         /// <returns>Boolean</returns>
         bool CanNouveauDossier()
         {
-            if (kfb().LicenceLogged == null)
+            if (GetSourceProjetClient().LicenceLogged == null)
                 return false;
 
-            if (kfb().LicenceLogged.IsAutoriseCreerDossierOuConnexion())
+            if (GetSourceProjetClient().LicenceLogged.IsAutoriseCreerDossierOuConnexion())
             {
                 if (SelectedItemProjet != null)
                 {
@@ -378,7 +378,7 @@ namespace MyData.RUI.VueModele
         /// </summary>
         void NouveauDossier()
         {
-            if (!EnumEditionProduitHelper.IsAutoriseCreationConnexionDossierModele(kfg()))
+            if (!EnumEditionProduitHelper.IsAutoriseCreationConnexionDossierModele(GetEdition()))
             {
                 Prompt.ShowWarning(MyTranslation.FW.Traduction.rs_CreationConnexionsDossiersModelesBridedStarter);
                 return;
@@ -393,14 +393,14 @@ namespace MyData.RUI.VueModele
             if (IsOngletDatawareHouseSelected)
             {
                 if (SelectedItemProjet == null)
-                    vmItemProjetParent = kfj();
-                else if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)kfj()).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
+                    vmItemProjetParent = GetConnexion();
+                else if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)GetConnexion()).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
                 {
                     var dos = (SelectedItemProjet.ItemProjetType != EnumItemProjetType.Projet) ? SelectedItemProjet : SelectedItemProjet.Parent;
                     vmItemProjetParent = (IDossierVM<Dossier>)dos;
                 }
                 else
-                    vmItemProjetParent = kfj();
+                    vmItemProjetParent = GetConnexion();
             }
             else
             {
@@ -453,7 +453,7 @@ namespace MyData.RUI.VueModele
                 ((Projet)ObjetBinded).GenererEtModifierId(dossierData);
                 // Clears the previous selection before the undoable add, so the new folder can be
                 // the only selected item afterwards.
-                kff().Deselectionner(true);
+                GetSelecteurItemsProjet().Deselectionner(true);
 
                 var undo = new AddItemProjetUndoRedo(this, dossierData, vmItemProjetParent, false, true);
 
@@ -461,17 +461,17 @@ namespace MyData.RUI.VueModele
 
                 // Adding through the undo stack lets the creation be undone; the item is made
                 // visible first so it appears at once.
-                kfc().AjouterEtDo(undo);
+                GetUndoRedoManager().AjouterEtDo(undo);
 
                 // Refreshes the tree of the active tab: the data warehouse root when that tab is
                 // selected, otherwise the project list.
                 if (IsOngletDatawareHouseSelected)
-                    ItemProjetRegistry.eaj(kfj().Liste);
+                    ItemProjetRegistry.eaj(GetConnexion().Liste);
                 else
                     ItemProjetRegistry.eaj(Liste);
 
                 // Deselection de tous
-                foreach (var item in kfh().ToList())
+                foreach (var item in GetSelectedItemsProjet().ToList())
                 {
                     ((ISelectable)item).IsSelected = false;
                 }
@@ -514,7 +514,7 @@ namespace MyData.RUI.VueModele
             // On the data warehouse tab with no selection, the warehouse root is the target.
             if (item == null && IsOngletDatawareHouseSelected)
             {
-                item = kfj();
+                item = GetConnexion();
             }
 
             if (item != null)
@@ -529,8 +529,8 @@ namespace MyData.RUI.VueModele
                 var infoExtensions = kfn();
 
                 bool autorise = isCouche
-                    ? kfb().LicenceLogged.IsAutoriseCreerModeleConnexion(infoExtensions, IsOngletDatawareHouseSelected)
-                    : kfb().LicenceLogged.IsAutoriseCreerModeleFichier(infoExtensions, IsOngletDatawareHouseSelected);
+                    ? GetSourceProjetClient().LicenceLogged.IsAutoriseCreerModeleConnexion(infoExtensions, IsOngletDatawareHouseSelected)
+                    : GetSourceProjetClient().LicenceLogged.IsAutoriseCreerModeleFichier(infoExtensions, IsOngletDatawareHouseSelected);
 
                 if (!autorise)
                     return false;

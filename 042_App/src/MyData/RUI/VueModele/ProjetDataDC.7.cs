@@ -205,7 +205,7 @@ namespace MyData.RUI.VueModele
 
         private bool CanExecuteGestionETL()
         {
-            return !iaf;
+            return !isMessageGestionETLVerrouilled;
         }
 
         private void ExecuterGestionETL()
@@ -582,10 +582,10 @@ namespace MyData.RUI.VueModele
 
         public IDossierVM<Dossier> Parent
         {
-            get => icy;
+            get => parent;
             private set
             {
-                icy = value;
+                parent = value;
             }
         }
 
@@ -596,10 +596,10 @@ namespace MyData.RUI.VueModele
         /// </summary>
         public bool IsSelected
         {
-            get => icz;
+            get => isSelected;
             set
             {
-                icz = value;
+                isSelected = value;
             }
         }
 
@@ -608,19 +608,19 @@ namespace MyData.RUI.VueModele
         /// </summary>
         public bool IsOuvert
         {
-            get => ida;
+            get => isExpanded;
             set
             {
-                ida = value;
+                isExpanded = value;
             }
         }
 
         public string Nom
         {
-            get => idb;
+            get => nom;
             private set
             {
-                idb = value;
+                nom = value;
             }
         }
 
@@ -662,10 +662,10 @@ namespace MyData.RUI.VueModele
 
         public MyObservableItemProjetCollection Liste
         {
-            get => idf;
+            get => liste;
             private set
             {
-                idf = value;
+                liste = value;
             }
         }
 
@@ -684,9 +684,9 @@ namespace MyData.RUI.VueModele
 
         private bool CanDragHierarchie(HierarchieVM dragged)
         {
-            // Dragging hierarchies is blocked while hzs is set; otherwise any non-null item can be
+            // Dragging hierarchies is blocked while isPublicationVerrouilled is set; otherwise any non-null item can be
             // dragged.
-            if (hzs)
+            if (isPublicationVerrouilled)
             {
                 return false;
             }
