@@ -540,7 +540,9 @@ namespace MyKernel.BI.Attribut
 		TypeDeBase = 0,
 		ListeDeTypeDeBase = 1,
 		ListeDObjet = 2,
-		TypeDObjet = 3
+		TypeDObjet = 3,
+		// named by 042's PreferenceData for a flag copied as it stands
+		CopieDeReference = 4
 	}
 }
 namespace MyKernel.BI.BI.Classe

@@ -72,8 +72,8 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return ica ?? (
-                    ica = new DelegateCommand<LogCategory>(
+                return commande16 ?? (
+                    commande16 = new DelegateCommand<LogCategory>(
                         VerifieImporterTableau, null, false
                     )
                 );
@@ -99,8 +99,8 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return icb ?? (
-                    icb = new DelegateCommand(
+                return commande17 ?? (
+                    commande17 = new DelegateCommand(
                         OuvrirTraductionFromRuban
                     )
                 );
@@ -119,8 +119,8 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return icc ?? (
-                    icc = new DelegateCommand(
+                return commande18 ?? (
+                    commande18 = new DelegateCommand(
                         PartageGlobal, CanPartageGlobal
                     )
                 );
@@ -155,8 +155,8 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return icd ?? (
-                    icd = new DelegateCommand(
+                return commande19 ?? (
+                    commande19 = new DelegateCommand(
                         NouvelleConnexion, CanNouvelleConnexion
                     )
                 );
@@ -333,8 +333,8 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return ice ?? (
-                    ice = new DelegateCommand(
+                return commande20 ?? (
+                    commande20 = new DelegateCommand(
                         NouveauDossier, CanNouveauDossier
                     )
                 );
@@ -493,8 +493,8 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return icf ?? (
-                    icf = new DelegateCommand(
+                return commande21 ?? (
+                    commande21 = new DelegateCommand(
                         NouveauModele, CanNouveauModele
                     )
                 );

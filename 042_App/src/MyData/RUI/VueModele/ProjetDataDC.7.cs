@@ -148,12 +148,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                if (icu is null)
+                if (commande35 is null)
                 {
-                    icu = new DelegateCommand(ExecuterProprietesItemProjet, CanExecuteProprietesItemProjet);
+                    commande35 = new DelegateCommand(ExecuterProprietesItemProjet, CanExecuteProprietesItemProjet);
                 }
 
-                return icu;
+                return commande35;
             }
         }
 
@@ -194,12 +194,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                if (icv is null)
+                if (commande36 is null)
                 {
-                    icv = new DelegateCommand(ExecuterGestionETL, CanExecuteGestionETL);
+                    commande36 = new DelegateCommand(ExecuterGestionETL, CanExecuteGestionETL);
                 }
 
-                return icv;
+                return commande36;
             }
         }
 
@@ -223,12 +223,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                if (icw is null)
+                if (commande37 is null)
                 {
-                    icw = new DelegateCommand(ExecuterRecenserProblemes);
+                    commande37 = new DelegateCommand(ExecuterRecenserProblemes);
                 }
 
-                return icw;
+                return commande37;
             }
         }
 
@@ -348,12 +348,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                if (icx is null)
+                if (commande38 is null)
                 {
-                    icx = new DelegateCommand(ExecuterElementsObsoletes);
+                    commande38 = new DelegateCommand(ExecuterElementsObsoletes);
                 }
 
-                return icx;
+                return commande38;
             }
         }
 
