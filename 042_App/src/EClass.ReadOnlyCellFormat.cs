@@ -37,5 +37,7 @@ internal sealed class ReadOnlyCellFormat : IReadOnlyFormat, IReadOnlyFormatPodiu
     public EnumEpaisseurBordure? BordG { get; }
     public EnumEpaisseurBordure? BordB { get; }
     public EnumEpaisseurBordure? BordH { get; }
+    public bool IsDrillable { get; }
+    public bool IsSecondaryDrillable { get; }
     public string IdentifiantPourExecution { get; }
 }

@@ -6,7 +6,7 @@ using MyData.RUI.VueModele;
 
 namespace App.Views
 {
-    internal sealed class AnalysisDiagramControl : DiagramControl
+    internal sealed partial class AnalysisDiagramControl : DiagramControl
     {
         /// <summary>
         /// Builds the diagram context menu from the first selected container only. No selection, or

@@ -4,7 +4,7 @@ namespace App.Views {
     /// <summary>
     /// Control de diagramme
     /// </summary>
-    internal sealed class AnalysisDiagramControl : DevExpress.Xpf.Diagram.DiagramControl {
+    internal sealed partial class AnalysisDiagramControl : DevExpress.Xpf.Diagram.DiagramControl {
         #region Constructeur
 
         /// <summary>

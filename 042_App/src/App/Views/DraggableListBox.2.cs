@@ -5,7 +5,7 @@ namespace App.Views
 {
     [TemplatePart(Name = "PART_DragCanvas", Type = typeof(DragCanvas))]
     [StyleTypedProperty(Property = "ItemContainerStyle", StyleTargetType = typeof(DraggableResizableItem))]
-    internal sealed class DraggableListBox : MyData.RUI.Vue.Composants.ListBoxDragCanvasBase
+    internal sealed partial class DraggableListBox : MyData.RUI.Vue.Composants.ListBoxDragCanvasBase
     {
         /// <summary>
         /// Yields grid offsets walking outward from the centred position, alternating left then

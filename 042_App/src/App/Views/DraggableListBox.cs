@@ -19,7 +19,7 @@ namespace App.Views
     /// </summary>
     [TemplatePart(Name = "PART_DragCanvas", Type = typeof(DragCanvas))]
     [StyleTypedProperty(Property = "ItemContainerStyle", StyleTargetType = typeof(DraggableResizableItem))]
-    internal sealed class DraggableListBox : ListBoxDragCanvasBase
+    internal sealed partial class DraggableListBox : ListBoxDragCanvasBase
     {
         #region Champs
         private static readonly string CanvasPartName = "PART_DragCanvas";
