@@ -148,12 +148,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                if (icu is null)
+                if (commande35 is null)
                 {
-                    icu = new DelegateCommand(ExecuterProprietesItemProjet, CanExecuteProprietesItemProjet);
+                    commande35 = new DelegateCommand(ExecuterProprietesItemProjet, CanExecuteProprietesItemProjet);
                 }
 
-                return icu;
+                return commande35;
             }
         }
 
@@ -194,18 +194,18 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                if (icv is null)
+                if (commande36 is null)
                 {
-                    icv = new DelegateCommand(ExecuterGestionETL, CanExecuteGestionETL);
+                    commande36 = new DelegateCommand(ExecuterGestionETL, CanExecuteGestionETL);
                 }
 
-                return icv;
+                return commande36;
             }
         }
 
         private bool CanExecuteGestionETL()
         {
-            return !iaf;
+            return !isMessageGestionETLVerrouilled;
         }
 
         private void ExecuterGestionETL()
@@ -223,12 +223,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                if (icw is null)
+                if (commande37 is null)
                 {
-                    icw = new DelegateCommand(ExecuterRecenserProblemes);
+                    commande37 = new DelegateCommand(ExecuterRecenserProblemes);
                 }
 
-                return icw;
+                return commande37;
             }
         }
 
@@ -348,12 +348,12 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                if (icx is null)
+                if (commande38 is null)
                 {
-                    icx = new DelegateCommand(ExecuterElementsObsoletes);
+                    commande38 = new DelegateCommand(ExecuterElementsObsoletes);
                 }
 
-                return icx;
+                return commande38;
             }
         }
 
@@ -582,10 +582,10 @@ namespace MyData.RUI.VueModele
 
         public IDossierVM<Dossier> Parent
         {
-            get => icy;
+            get => parent;
             private set
             {
-                icy = value;
+                parent = value;
             }
         }
 
@@ -596,10 +596,10 @@ namespace MyData.RUI.VueModele
         /// </summary>
         public bool IsSelected
         {
-            get => icz;
+            get => isSelected;
             set
             {
-                icz = value;
+                isSelected = value;
             }
         }
 
@@ -608,19 +608,19 @@ namespace MyData.RUI.VueModele
         /// </summary>
         public bool IsOuvert
         {
-            get => ida;
+            get => isExpanded;
             set
             {
-                ida = value;
+                isExpanded = value;
             }
         }
 
         public string Nom
         {
-            get => idb;
+            get => nom;
             private set
             {
-                idb = value;
+                nom = value;
             }
         }
 
@@ -662,10 +662,10 @@ namespace MyData.RUI.VueModele
 
         public MyObservableItemProjetCollection Liste
         {
-            get => idf;
+            get => liste;
             private set
             {
-                idf = value;
+                liste = value;
             }
         }
 
@@ -684,9 +684,9 @@ namespace MyData.RUI.VueModele
 
         private bool CanDragHierarchie(HierarchieVM dragged)
         {
-            // Dragging hierarchies is blocked while hzs is set; otherwise any non-null item can be
+            // Dragging hierarchies is blocked while isPublicationVerrouilled is set; otherwise any non-null item can be
             // dragged.
-            if (hzs)
+            if (isPublicationVerrouilled)
             {
                 return false;
             }
