@@ -235,23 +235,6 @@ namespace MyBuilder.BI.BI.Classe
 		/// </summary>
 		private void Postinit(GroupePersistantDico groupe)
 		{
-			switch (GetOperation())
-			{
-			case EnumOperation.Pourcentage:
-				groupe.AjouterValeur("IsRefL", "OpIsRefL");
-				break;
-			case EnumOperation.Cumul:
-				groupe.AjouterValeur("CumulIsLigne", "CumulIsRow");
-				break;
-			case EnumOperation.Difference:
-				groupe.AjouterValeur("DifVarIsLigne", "DifVarIsRow");
-				break;
-			case EnumOperation.Variation:
-				groupe.AjouterValeur("IsRankOnRow", "DifVarIsRow");
-				break;
-			case EnumOperation.Aucune:
-				break;
-			}
 			// Overwrites any identifier read by Charger; if ChargerChamp has not resolved a field,
 			// that identifier is replaced with an empty string at the next save.
 			m_OperationChampRow = ((ReferenceLigne != null) ? ReferenceLigne.Identifiant : string.Empty);
