@@ -28,6 +28,7 @@ namespace MyBuilder.Engine.Moteur.Tests
     public sealed class CreationTableauTests : IDisposable
     {
         private readonly string _dossier = Directory.CreateTempSubdirectory("creation-tableau-").FullName;
+        private Champ _annee, _canal;
 
         static CreationTableauTests()
         {
@@ -55,8 +56,8 @@ namespace MyBuilder.Engine.Moteur.Tests
             {
                 connexion.Open();
                 using var commande = connexion.CreateCommand();
-                commande.CommandText = "CREATE TABLE Vente (Id INTEGER PRIMARY KEY, Region TEXT, Montant REAL);" +
-                                       "INSERT INTO Vente VALUES (1, 'Nord', 100), (2, 'Sud', 40), (3, 'Est', 35);";
+                commande.CommandText = "CREATE TABLE Vente (Id INTEGER PRIMARY KEY, Region TEXT, Montant REAL, Annee INTEGER, Canal TEXT);" +
+                                       "INSERT INTO Vente VALUES (1, 'Nord', 100, 2023, 'Web'), (2, 'Sud', 40, 2024, 'Web'), (3, 'Est', 35, 2024, 'Magasin');";
                 commande.ExecuteNonQuery();
             }
             BaseDeDonnee baseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion("ventes", EnumConnexion.SQLite);
@@ -72,7 +73,9 @@ namespace MyBuilder.Engine.Moteur.Tests
             Table vente = modele.CreerTable(false, "Vente", modele.Identifiant, true, "VENTE");
             var region = new Champ("region", "Region", "Region", null, vente) { Type = EnumChamp.Texte };
             var montant = new Champ("montant", "Montant", "Montant", null, vente) { Type = EnumChamp.Decimal };
-            vente.Champs.AddRange(new[] { region, montant });
+            _annee = new Champ("annee", "Annee", "Annee", null, vente) { Type = EnumChamp.Entier };
+            _canal = new Champ("canal", "Canal", "Canal", null, vente) { Type = EnumChamp.Texte };
+            vente.Champs.AddRange(new[] { region, montant, _annee, _canal });
             connexionBdd.Liste.Add(modele);
             return (connexionBdd, modele, region, montant);
         }
@@ -217,6 +220,38 @@ namespace MyBuilder.Engine.Moteur.Tests
             var tableau = await Calculer(connexion, modele, report);
 
             Assert.Equal(new[] { "Nord 100", "Sud 40", "Est 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
+        }
+
+        /// <summary>
+        /// Un waterfall (années et régions en ligne, canal en colonne) dont l'indicateur porte une différence sur la
+        /// colonne : CreationTableau recharge le report, le prépare (le champ des différences, les sous-totaux) puis le
+        /// calcule ; chaque vente en ressort avec son canal.
+        /// </summary>
+        [Fact]
+        public async Task UnWaterfallAvecUneDifferenceSeRechargeEtSeCalcule()
+        {
+            var (connexion, modele, region, montant) = Source();
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.Waterfall;
+            report.Modele = modele;
+            ChampReport annee = report.CreerChampReport(_annee, EnumFonction.Ligne);
+            annee.TexteFormule.SetTexteOrigine("[annee]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            ChampReport ligne = report.CreerChampReport(region, EnumFonction.Ligne);
+            ligne.TexteFormule.SetTexteOrigine("[region]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            ChampReport colonne = report.CreerChampReport(_canal, EnumFonction.Colonne);
+            colonne.TexteFormule.SetTexteOrigine("[canal]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
+            indicateur.Agregation = EnumAgregation.Somme;
+            indicateur.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            indicateur.SetVariationDifference(new OperationIndicateur(() => EnumOperation.Difference) { IsReferenceColonne = true });
+            indicateur.IsDifference = true;
+            report.ChampLignes.AddRange(new[] { annee, ligne });
+            report.ChampColonnes.Add(colonne);
+            report.ChampIndicateurs.Add(indicateur);
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            Assert.Equal(new[] { "Web 100", "Web 40", "Magasin 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
         }
 
         /// <summary>

@@ -125,14 +125,12 @@ namespace MyBuilder.Engine.Classe
             report.Charger(x, EnumEnregistrerArgs.AvecDependantRecursif);
 
             // Si le report est la matrice Waterfall, on vient initialiser le modèle
-#if AUTRE_VERSION_REPORT
-            if (report.TypeReport == EnumTypeReport.MatriceWaterfallReport)
+            if (report.TypeReport == EnumTypeReport.Waterfall)
             {
                 // Waterfall matrices need their model initialised after loading and before the
                 // process is built from the report.
                 Moteur.MoteurWaterfall.InitialiserReportWaterfall(report);
             }
-#endif
 
             // On crée le processus de création du tableau
             var processus = new ProcessusTableau(report, user, userManager, login, maxAllowedMemory, auditTrail, y);
