@@ -30,11 +30,6 @@ namespace MyBuilder.Engine.Moteur.Tests
         private readonly string _dossier = Directory.CreateTempSubdirectory("creation-tableau-").FullName;
         private Champ _annee, _canal;
 
-        static CreationTableauTests()
-        {
-            MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
-        }
-
         public void Dispose()
         {
             SqliteConnection.ClearAllPools();

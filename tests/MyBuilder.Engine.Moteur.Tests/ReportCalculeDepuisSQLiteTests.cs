@@ -27,12 +27,6 @@ namespace MyBuilder.Engine.Moteur.Tests
     {
         private readonly string _dossier = Directory.CreateTempSubdirectory("report-sqlite-").FullName;
 
-        static ReportCalculeDepuisSQLiteTests()
-        {
-            // Les connecteurs de 043, comme le démarrage les inscrit.
-            MyDatabase.Data.FabriqueConnecteurCoreInitialiseur.Initialiser(false);
-        }
-
         public void Dispose()
         {
             SqliteConnection.ClearAllPools();
