@@ -80,7 +80,7 @@ namespace MyAdministrator.BI.Persistance
         {
 
             PersistanceMySystemClientAdministrator persistanceDash = (PersistanceMySystemClientAdministrator)source.PersistanceProjet.GetPersistance();
-            ManagerProjetBuilderPourPage managerProjetBuilder = new ManagerProjetBuilderPourPage(EnumProduit.DataCenter,source,false);
+            ManagerProjetBuilderPourPage managerProjetBuilder = new ManagerProjetBuilderPourPage(EnumProduit.Center,source,false);
             return InterfacePersistanceMySystemClientDashboardHelper.ChargerProjetPage(persistanceDash, projet, managerProjetBuilder);
         }
         #endregion Fichier
@@ -104,7 +104,7 @@ namespace MyAdministrator.BI.Persistance
             string version = ProjetExtensionExporte.Version ?? string.Empty;
             ConfigurationMySystemLocal configurationMySystemLocal = new ConfigurationMySystemLocal(destination, produit)
             {
-                StockageMySystem = EnumStockageMySystem.FichierSql
+                StockageMySystem = EnumStockageMySystem.Zip
             };
             using RetourAvecErreurDisposable<PersistanceMySystemClientLecture> result = FabriquePersistanceMySystemClient.FabriquerEtInitialiser(callBack, configurationMySystemLocal, produit, nomUserLogue,
                                                                                                                                                 configurationMySystemLocal.NomProjet);
@@ -202,7 +202,7 @@ namespace MyAdministrator.BI.Persistance
                 {
                     // Correspondence tables are loaded from the source project before writing,
                     // because the export list may hold only their headers.
-                    retour = sourceProjetChargement.PersistanceProjet.GetPersistance().ChargerTableCorrespondance(tableCor);
+                    retour = sourceProjetChargement.PersistanceProjet.GetPersistance().ChargerTableCorrespondance(tableCor, null);
                     if (!retour.IsOperationReussie)
                         return retour.ToRetourAvecErreur();
                     retour = persistanceAdministrator.EnregistrerTableCorrespondance(false, tableCor);
@@ -217,7 +217,7 @@ namespace MyAdministrator.BI.Persistance
                         return retour.ToRetourAvecErreur();
                 }
 
-                retour = persistanceAdministrator.EnregistrerModelManagement(exportedDossierPublied: dossiersPublies);
+                retour = persistanceAdministrator.EnregistrerModelManagement(dossiersPublies);
                 if (!retour.IsOperationReussie)
                     return retour.ToRetourAvecErreur();
 
@@ -300,7 +300,7 @@ namespace MyAdministrator.BI.Persistance
             catch (Exception ex)
             {
                 Journal.EcrireException(ex);
-                return new RetourAvecErreur(ex, autoriseDeculpabilisation: true);
+                return new RetourAvecErreur(ex);
             }
             finally
             {
@@ -337,7 +337,7 @@ namespace MyAdministrator.BI.Persistance
                 if (FileHelper.IsFichierExiste(pathDest))
                     FileHelper.SupprimerFichier(pathDest);
                 using StreamingClient streamingClient = new StreamingClient(configServeur, IdentifiantClient);
-                IRetourAvecErreur retour = await streamingClient.RecupererFichier(Fichier.Source, DossierNom, pathDest, EnumEmplacementFichier.DossierDonneesMessenger);
+                IRetourAvecErreur retour = await streamingClient.RecupererFichier(Fichier.Source, DossierNom, pathDest, EnumEmplacementFichier.Messenger);
                 if (!retour.IsOperationReussie)
                     return retour.ToRetourAvecErreur();
                 path = pathDest;
@@ -371,7 +371,7 @@ namespace MyAdministrator.BI.Persistance
                 int niveauHeritage = niveau <= 0 ? programmation.InfoExtension.Heritage.GetNiveauHeritage() :
                                     programmation.InfoExtension.Heritage.GetNiveauHeritage() - niveau;
                 RetourAvecErreur retour = _ServicePersistanceMySystem.EnregistrerProgrammation(programmation.Nom, programmation.Identifiant,
-                                            programmation.Enregistrer(), (isAEcraser ? EnumTypeStockageFichier.FichierExtension : EnumTypeStockageFichier.Defaut), true, Jeton, niveauHeritage);
+                                            programmation.Enregistrer(), (isAEcraser ? EnumTypeStockageFichier.Binaire : EnumTypeStockageFichier.XML), true, Jeton, niveauHeritage);
 
                 if (!retour.IsOperationReussie)
                     return retour;
@@ -445,7 +445,7 @@ namespace MyAdministrator.BI.Persistance
                 int niveauHeritage = niveau <= 0 ? programmeEtl.InfoExtension.Heritage.GetNiveauHeritage() :
                                     programmeEtl.InfoExtension.Heritage.GetNiveauHeritage() - niveau;
                 RetourAvecErreur retour = _ServicePersistanceMySystem.EnregistrerETL(programmeEtl.Nom, programmeEtl.Identifiant,
-                                            programmeEtl.Enregistrer(), (isAEcraser ? EnumTypeStockageFichier.FichierExtension : EnumTypeStockageFichier.Defaut), niveauHeritage);
+                                            programmeEtl.Enregistrer(), (isAEcraser ? EnumTypeStockageFichier.Binaire : EnumTypeStockageFichier.XML), niveauHeritage);
                 if (!retour.IsOperationReussie)
                     return retour;
 
@@ -501,7 +501,7 @@ namespace MyAdministrator.BI.Persistance
                 int niveauHeritage = niveau <= 0 ? attribut.InfoExtension.Heritage.GetNiveauHeritage() :
                                     attribut.InfoExtension.Heritage.GetNiveauHeritage() - niveau;
                 RetourAvecErreur retour = _ServicePersistanceMySystem.EnregistrerAttribut(attribut.Nom, attribut.Enregistrer(),
-                                            (isAEcraser ? EnumTypeStockageFichier.FichierExtension : EnumTypeStockageFichier.Defaut), niveauHeritage);
+                                            (isAEcraser ? EnumTypeStockageFichier.Binaire : EnumTypeStockageFichier.XML), niveauHeritage);
                 if (!retour.IsOperationReussie)
                     return retour;
 
@@ -615,7 +615,7 @@ namespace MyAdministrator.BI.Persistance
 
             if (!retourModeles.IsOperationReussie)
                 return retourModeles.ToRetour<(List<ItemProjetBase>, List<TableCorrespondance>)>();
-            IRetourAvecErreur retourTables = ((ServicePersistanceMySystemFichierBase)_ServicePersistanceMySystem).ChargerTablesDeCorrespondance(dico);
+            IRetourAvecErreur retourTables = ((ServicePersistanceMySystemFichierBase)_ServicePersistanceMySystem).ChargerTablesDeCorrespondance(dico, null);
             if (!retourTables.IsOperationReussie)
                 return retourTables.ToRetour<(List<ItemProjetBase>, List<TableCorrespondance>)>();
 
@@ -627,7 +627,7 @@ namespace MyAdministrator.BI.Persistance
             MigrationConnexionWebService(projet);
             foreach (var con in projet.EnumererArbreConnexionBaseDeDonnee())
             {
-                RetourAvecErreur retour = ChargerConnexion(con, true, false);
+                RetourAvecErreur retour = (RetourAvecErreur)ChargerConnexion(con, true, false);
                 if (!retour.IsOperationReussie)
                     return retour.ToRetour<(List<ItemProjetBase>, List<TableCorrespondance>)>();
 
@@ -647,7 +647,7 @@ namespace MyAdministrator.BI.Persistance
             }
             foreach (var tableCor in projet.ReadOnlyTablesCorrespondance)
             {
-                IRetourAvecErreur retour = ChargerTableCorrespondance(tableCor);
+                IRetourAvecErreur retour = ChargerTableCorrespondance(tableCor, null);
                 if (!retour.IsOperationReussie)
                     return retour.ToRetour<(List<ItemProjetBase>, List<TableCorrespondance>)>();
             }
@@ -663,7 +663,7 @@ namespace MyAdministrator.BI.Persistance
             ProjetPage projet = new ProjetPage(Jeton.Produit);
             // Uses sourceProjetChargement, so this must run after ChargerProjetExtension has set
             // it.
-            ManagerProjetBuilderPourPage managerProjetBuilder = new ManagerProjetBuilderPourPage(EnumProduit.DataCenter, sourceProjetChargement, true);
+            ManagerProjetBuilderPourPage managerProjetBuilder = new ManagerProjetBuilderPourPage(EnumProduit.Center, sourceProjetChargement, true);
             var retour = InterfacePersistanceMySystemClientDashboardHelper.ChargerProjetPage(this, projet, managerProjetBuilder);
             if (!retour.IsOperationReussie)
                 return retour.ToRetour<List<DashboardBase>>();
@@ -930,7 +930,7 @@ namespace MyAdministrator.BI.Persistance
                 SynchroListeAutorisation(correspondantBd.AutorisationsDiffusions, utilisateurGroupe.AutorisationsDiffusions);
             }
             else
-                utilisateurGroupe.Copy(correspondantBd);
+                utilisateurGroupe.Copy(correspondantBd, CopyArgs.Defaut);
             return RetourAvecErreur.OperationReussie;
         }
 
@@ -959,14 +959,14 @@ namespace MyAdministrator.BI.Persistance
         {
             var anciennePartieItem = groupe.Attributs.ToList();
             groupe.Attributs.Clear();
-            correspondantBd.Attributs.ForEach(x => x.Value.ForEach(v => v.InfoExtension.Heritage.AugmenterHeritage()));
+            correspondantBd.Attributs.ForEach(x => x.Value.ForEach(v => v.Heritage.AugmenterHeritage()));
             groupe.Attributs.AddRange(correspondantBd.Attributs);
             foreach (var item in anciennePartieItem)
             {
                 if (groupe.Attributs.ContainsKey(item.Key))
-                    groupe.Attributs[item.Key].AddRange(item.Value.Where(x => x.InfoExtension.IsVerrouilled));
+                    groupe.Attributs[item.Key].AddRange(item.Value.Where(x => x.Heritage.IsItemVerrouilled));
                 else
-                    groupe.Attributs.Add(item.Key, item.Value.Where(x => x.InfoExtension.IsVerrouilled).ToList());
+                    groupe.Attributs.Add(item.Key, item.Value.Where(x => x.Heritage.IsItemVerrouilled).ToList());
             }
         }
 
@@ -1161,7 +1161,7 @@ namespace MyAdministrator.BI.Persistance
         {
             if (sourceProjetChargement == null)
                 return new RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_SystemError);
-            ManagerProjetBuilderPourPage managerProjetBuilder = new ManagerProjetBuilderPourPage(EnumProduit.DataCenter, sourceProjetChargement, true);
+            ManagerProjetBuilderPourPage managerProjetBuilder = new ManagerProjetBuilderPourPage(EnumProduit.Center, sourceProjetChargement, true);
             Dashboard dashboard = new Dashboard(importedDashboard.Nom, importedDashboard.Parent, managerProjetBuilder, projet.PalettesManager, projet.Theme);
             GroupePersistantDico dico = new GroupePersistantDico(importedDashboard.Cle);
             importedDashboard.Enregistrer(dico); ;
@@ -1177,7 +1177,7 @@ namespace MyAdministrator.BI.Persistance
 
         private static void ForceCopyDashboard(Dashboard autoImport, Dashboard autoBd)
         {
-            autoBd.Copy(autoImport);
+            autoBd.Copy(autoImport, CopyArgs.Defaut);
         }
 
         /// <summary>
@@ -1186,9 +1186,9 @@ namespace MyAdministrator.BI.Persistance
         /// </summary>
         private void ForceCopyDashboard(ProjetPage projet, Dashboard autoImport, Dashboard autoBd)
         {
-            var droitAExporter = autoBd.Droit.DroitUtilisateursBase.Where(x => x.Heritage.IsEcrasable).Select(x => x).ToList();
+            var droitAExporter = autoBd.Droit.DroitUtilisateursBase.Where(x => x.Heritage.IsItemModifiable).Select(x => x).ToList();
             Heritage heritBd = autoBd.InfoExtension.Heritage.Cloner();
-            autoBd.Copy(autoImport);
+            autoBd.Copy(autoImport, CopyArgs.Defaut);
             foreach (var item in autoBd.Droit.DroitUtilisateursBase)
             {
                 item.Heritage.AugmenterHeritage();
@@ -1211,7 +1211,7 @@ namespace MyAdministrator.BI.Persistance
                     return retour.ToRetourAvecErreur();
             }
             List<DiffusionLocal> DiffusionsLocales = listDiff.EnumererDiffusion().ToList();
-            ManagerProjetBuilder managerProjet = new ManagerProjetBuilder(EnumProduit.Admin, true);
+            ManagerProjetBuilder managerProjet = new ManagerProjetBuilder(EnumProduit.Administrator, true);
             IRetourAvecErreur retourServ = managerProjet.ChargerServeurs();
             if (!retourServ.IsOperationReussie)
                 return retourServ.ToRetourAvecErreur();
@@ -1257,7 +1257,7 @@ namespace MyAdministrator.BI.Persistance
             }
 
             using StreamingClient streamingClient = new StreamingClient(configServeur, nomSource);
-            Task<MyMessageRetour> envoi = streamingClient.EnvoyerFichier(nomDossier, pathFichier, EnumEmplacementFichier.DossierDonneesMessenger, false);
+            Task<MyMessageRetour> envoi = streamingClient.EnvoyerFichier(nomDossier, pathFichier, EnumEmplacementFichier.Messenger, false);
             // Blocks until the upload finishes.
             envoi.Wait();
             return envoi.Result.ToRetourAvecErreur();
@@ -1341,7 +1341,7 @@ namespace MyAdministrator.BI.Persistance
         private IRetourAvecErreur AjouterDiffusion(ProjetMessenger projet, DiffusionLocal importedDiffusion, DiffusionLocal correspondantBd, DiffusionGroupe? groupeParent, EnumLangue langueParDefaut)
         {
             DiffusionLocal diffBdCopie = new DiffusionLocal(correspondantBd.Nom, correspondantBd.Parent);
-            diffBdCopie.Copy(correspondantBd);
+            diffBdCopie.Copy(correspondantBd, CopyArgs.Defaut);
             if (importedDiffusion.InfoExtension.IsVerrouilled)
                 ForceCopyDiffusionVerrouillee(importedDiffusion, correspondantBd);
             else
@@ -1444,7 +1444,7 @@ namespace MyAdministrator.BI.Persistance
         {
             projetItem.IdCreateur = diffusionLocal.IdCreateur;// il faut set la variable expediteur avant de faire la copie sinon les fichiers diffuseds ne seront pas correctement creer
             projetItem.IdExpediteur = diffusionLocal.IdExpediteur;
-            diffusionLocal.Copy(projetItem);
+            diffusionLocal.Copy(projetItem, CopyArgs.Defaut);
         }
 
         /// <summary>
@@ -1460,12 +1460,12 @@ namespace MyAdministrator.BI.Persistance
 
             //Export des destinataires
             var listeDestUtilisateurs = diffusionLocal.IdDestinatairesUtilisateurs.Select(x => x.Cloner()).ToList();
-            var listeDestGroupe = diffusionLocal.IdDestinatairesGroupes.Where(x => x.Heritage.IsEcrasable).Select(x => x.Cloner()).ToList();
+            var listeDestGroupe = diffusionLocal.IdDestinatairesGroupes.Where(x => x.Heritage.IsItemModifiable).Select(x => x.Cloner()).ToList();
 
             //Export des heritage
 
             Heritage heritBd = diffusionLocal.InfoExtension.Heritage.Cloner();
-            diffusionLocal.Copy(projetItem);
+            diffusionLocal.Copy(projetItem, CopyArgs.Defaut);
             foreach (IdDestinataireGroup idGr in diffusionLocal.IdDestinatairesGroupes)
             {
                 idGr.Heritage.AugmenterHeritage();
@@ -1537,7 +1537,7 @@ namespace MyAdministrator.BI.Persistance
             else
             {
                 // Etl sans verrouillage, copie en écrasant tous les éléments (localisation des models surtout)
-                etlDest.Copy(etlOrigine);
+                etlDest.Copy(etlOrigine, CopyArgs.Defaut);
             }
 
         }
@@ -1622,7 +1622,7 @@ namespace MyAdministrator.BI.Persistance
             else
             {
                 // Programmation sans verrouillage, copie en écrasant tous les éléments (localisation des models surtout)
-                dest.Copy(origine);
+                dest.Copy(origine, CopyArgs.Defaut);
             }
 
         }
@@ -1723,7 +1723,7 @@ namespace MyAdministrator.BI.Persistance
                 }
                 else if (!groupe.Liste.OfType<IInfoExtension>().Any(x => !string.IsNullOrEmpty(x.InfoExtension.CleProduit) && x.InfoExtension.CleProduit == projetExtension.CleProduit))
                 {
-                    infoGr.InfoExtension.Copy(new InfoExtension());
+                    infoGr.InfoExtension.Copy(new InfoExtension(), CopyArgs.Defaut);
                     IRetourAvecErreur retour = funcGr.Invoke(groupe);
                     if (!retour.IsOperationReussie)
                         return retour;
@@ -1766,7 +1766,7 @@ namespace MyAdministrator.BI.Persistance
                 }
                 if (isToOverride)
                 {
-                    ((IInfoExtension)itemPatterne).InfoExtension.Copy(new InfoExtension());
+                    ((IInfoExtension)itemPatterne).InfoExtension.Copy(new InfoExtension(), CopyArgs.Defaut);
                     // The result of saving the parent group is not checked.
                     funcGr.Invoke((U)itemPatterne);
                 }
