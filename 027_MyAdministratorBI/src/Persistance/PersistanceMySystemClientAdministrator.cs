@@ -241,7 +241,7 @@ namespace MyAdministrator.BI.Persistance
                     if (gestionUtilisateurs.Groupes.Any())
                     {
                         gestionUtilisateurs.IsExportVerrouilled = verrouillageExport;
-                        retour = persistanceAdministrator.EnregistrerUtilisateurs(gestionUtilisateurs, forceEnregistrement: true, forceEcrasement: false);
+                        retour = persistanceAdministrator.EnregistrerUtilisateurs(gestionUtilisateurs, true, false);
                         if (!retour.IsOperationReussie)
                             return retour.ToRetourAvecErreur();
                     }
@@ -874,7 +874,7 @@ namespace MyAdministrator.BI.Persistance
 
             // Users are saved last with overwriting forced, so the merged groups replace the
             // stored ones.
-            retourMig = EnregistrerUtilisateurs(projetClient.GestionUtilisateurs, forceEnregistrement: true, forceEcrasement: true);
+            retourMig = EnregistrerUtilisateurs(projetClient.GestionUtilisateurs, true, true);
             if (!retourMig.IsOperationReussie)
                 return retourMig.ToRetourAvecErreur();
 
@@ -1532,7 +1532,7 @@ namespace MyAdministrator.BI.Persistance
                 etlDest.InfoExtension.CoordonneesContactExtension = etlOrigine.InfoExtension.CoordonneesContactExtension;
                 etlDest.InfoExtension.NomExtension = etlOrigine.InfoExtension.NomExtension;
                 etlDest.InfoExtension.IsLicenceCommerciale = etlOrigine.InfoExtension.IsLicenceCommerciale;
-                etlDest.SetIdentifiant(etlOrigine.Identifiant);
+                ((IIdentifiableModifiable)etlDest).SetIdentifiant(etlOrigine.Identifiant);
             }
             else
             {
@@ -1617,7 +1617,7 @@ namespace MyAdministrator.BI.Persistance
                 dest.InfoExtension.CoordonneesContactExtension = origine.InfoExtension.CoordonneesContactExtension;
                 dest.InfoExtension.NomExtension = origine.InfoExtension.NomExtension;
                 dest.InfoExtension.IsLicenceCommerciale = origine.InfoExtension.IsLicenceCommerciale;
-                dest.SetIdentifiant(origine.Identifiant);
+                ((IIdentifiableModifiable)dest).SetIdentifiant(origine.Identifiant);
             }
             else
             {
