@@ -5,6 +5,8 @@ namespace MyTranslation.FW
     /// </summary>
     public static partial class Traduction
     {
+        public static string rs_SystemError => GetRessource("rs_SystemError", ResourceStrings.Cult());
+
         public static string rs_PosteActuel => GetRessource("rs_PosteActuel", ResourceStrings.Cult());
 
         public static string rs_VVArreterProgrammationX => GetRessource("rs_VVArreterProgrammationX", ResourceStrings.Cult());

@@ -109,6 +109,8 @@ namespace MyDatabase.Interface.MyEnum
         SQLServerOLEDBHighLoad,
         SQLServerOdbc,
         Snowflake,
-        Hdv
+        Hdv,
+        // A folder holding a dynamic connection (read from an extension) works with the logged data storage.
+        PourProgramme
     }
 }

@@ -736,6 +736,7 @@ namespace MyAdministrator.BI.Persistance
             return attributs;
         }
 
+#if NOYAU_AUTRE_VERSION
         /// <summary>
         /// Merges an extension into the client project in a fixed order: groups, models, published
         /// folders, dashboard and mailing contents, dashboard and mailing trees, jobs, group
@@ -881,12 +882,14 @@ namespace MyAdministrator.BI.Persistance
             return RetourAvecErreur.OperationReussie;
 
         }
+#endif
 
         public void DeclarerFinImportExtension(string nom)
         {
             _ServicePersistanceMySystem.DeclarerFinImportExtension(nom, Jeton);
         }
 
+#if NOYAU_AUTRE_VERSION
         private RetourAvecErreur ImporterUtilisateurGroupes(Projet projet, List<UtilisateurGroupe> groupes, EnumLangue langueParDfaut)
         {
             foreach (var groupe in groupes)
@@ -933,6 +936,7 @@ namespace MyAdministrator.BI.Persistance
                 utilisateurGroupe.Copy(correspondantBd, CopyArgs.Defaut);
             return RetourAvecErreur.OperationReussie;
         }
+#endif
 
 
 

@@ -21,6 +21,8 @@ namespace VelmeRex.BI.Classe
     [ClasseAutomatizedAttribute(Cle = "DashboardGroup")]
     public sealed class DashboardGroupe : DashboardBase, IMyGroupe<DashboardBase, DashboardGroupe, List<DashboardBase>>, IReadOnlyCollection<DashboardBase>
     {
+        /// <summary>Clé de la liste des dossiers dans l'index des tableaux de bord.</summary>
+        public const string XmlKey = "Dossiers";
         #region Fields
 
         private readonly List<DashboardBase> _Liste;

@@ -32,7 +32,7 @@ namespace MyKernel.BI.BI.Classe
 
         public MyKernel.BI.BI.MyEnum.EnumChamp Type { get; set; }
 
-        public InfoExtension InfoExtension { get; } = new InfoExtension();
+        public InfoExtension InfoExtension { get; private set; } = new InfoExtension();
 
         public bool Equals(Attribut other) => other != null && string.Equals(NomSysteme, other.NomSysteme, StringComparison.Ordinal);
 

@@ -18,9 +18,8 @@ namespace VelmeRex.BI.Persistance.Interface;
 /// <summary>
 /// Helpers pour persister les datas en utilisant le <see cref="MySystemServiceClient"/>
 /// </summary>
-public static class InterfacePersistanceMySystemClientDashboardHelper
+public static partial class InterfacePersistanceMySystemClientDashboardHelper
 {
-#if AUTRE_VERSION_PERSISTANCE
     /// <summary>
     /// Charger le contenu du projet
     /// </summary>
@@ -49,6 +48,7 @@ public static class InterfacePersistanceMySystemClientDashboardHelper
 
         return RetourAvecErreur.OperationReussie;
     }
+#if AUTRE_VERSION_PERSISTANCE
     /// <summary>
     /// Charger les thèmes du projet
     /// </summary>
@@ -101,6 +101,7 @@ public static class InterfacePersistanceMySystemClientDashboardHelper
         projetPage.Theme.OwnerChargementFini(projetPage.PalettesManager);
         return RetourAvecErreur.OperationReussie;
     }
+#endif
 
     /// <summary>
     /// Builds a temporary root folder from the dashboard index; its direct children are detached
@@ -174,7 +175,6 @@ public static class InterfacePersistanceMySystemClientDashboardHelper
                 dossier.Liste.Add(dashboard);
             }
     }
-#endif
     /// <summary>
     /// Charger le dashboard
     /// </summary>

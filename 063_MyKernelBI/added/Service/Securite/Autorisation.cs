@@ -14,7 +14,7 @@ namespace MyKernel.BI.Securite.Classe
     /// Autorisation d'un utilisateur ou d'un groupe sur un élément du projet (modèle, champ, tâche programmée).
     /// Son niveau d'héritage est celui de son InfoExtension.
     /// </summary>
-    public abstract class AutorisationBase<T> : IEnregistrable, ICopyable
+    public abstract class AutorisationBase<T> : IEnregistrable, ICopyable, IHeritable
     {
         protected const string CleElement = "Element";
         protected const string CleAutorisation = "Authorization";
