@@ -209,3 +209,5 @@ namespace IxbeRix.RUI.Resource.TabItem { }
 namespace MyKernel.RUI.Configuration.Composant.Controle.Securite.Affichage.Projet.Administration { }
 namespace IxbeRix.RUI.VueModele.BI.Validation { }
 namespace DevExpress.Xpf.Grid { }
+namespace DevExpress.Mvvm { }
+namespace DevExpress.Data { }

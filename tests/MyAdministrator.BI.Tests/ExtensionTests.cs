@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using MyAdministrator.BI.Classe;
+using MyAdministrator.BI.Helpers;
 using MyAdministrator.BI.MyEnum;
 using MyAdministrator.BI.Persistance;
 using MyIdentity.BI.MyEditeur.MyEnum;
@@ -9,6 +10,7 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Persistance.Fabrique;
 using MyKernel.BI.Persistance.MyEnum;
+using MyKernel.BI.Securite.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using Xunit;
 
@@ -16,7 +18,7 @@ namespace MyAdministrator.BI.Tests
 {
     /// <summary>
     /// An extension exported by the administrator's persistence client into an archive, then read back from that archive
-    /// by the same client, opened on it as the extension import opens it.
+    /// by the same client, opened on it as the extension import opens it; and an extension's elements removed from a project.
     /// </summary>
     public sealed class ExtensionTests : IDisposable
     {
@@ -67,6 +69,31 @@ namespace MyAdministrator.BI.Tests
             Assert.Equal("Region", relu.Nom);
             Assert.True(relu.InfoExtension.IsVerrouilled);
             Assert.Equal("Ventes", relu.InfoExtension.NomExtension);
+        }
+
+        [Fact]
+        public void ExtensionRetireeDuProjet()
+        {
+            var configuration = new ConfigurationMySystemLocal(_dossier, EnumProduit.Administrator) { StockageMySystem = EnumStockageMySystem.Dossier };
+            using var initialisation = FabriquePersistanceMySystemClient.FabriquerEtInitialiser(null, configuration, EnumProduit.Administrator, "admin", "Ventes");
+            Assert.True(initialisation.IsOperationReussie, initialisation.MessageErreur);
+            var client = (PersistanceMySystemClientAdministrator)initialisation.Retour!;
+            var projet = new ProjetAdministrator(EnumProduit.Administrator);
+            var groupeExtension = new UtilisateurGroupe(projet, projet.GestionUtilisateurs, "Commerciaux");
+            groupeExtension.InfoExtension.CleProduit = "VENTES-1";
+            var groupeClient = new UtilisateurGroupe(projet, projet.GestionUtilisateurs, "Direction");
+            projet.GestionUtilisateurs.Groupes.AddRange([groupeExtension, groupeClient]);
+            var etl = new ProgrammeEtl("Chargement des ventes");
+            etl.InfoExtension.CleProduit = "VENTES-1";
+            projet.ProgrammesETLs.Add(etl);
+            var extension = new ExtensionASupprimer { CleProduit = "VENTES-1" };
+            extension.RecupererElementsASupprimer(projet, "VENTES-1");
+
+            var retour = client.SupprimerElementsPlusImported(extension, projet, null!, false);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+            Assert.Equal(groupeClient, Assert.Single(projet.GestionUtilisateurs.Groupes));
+            Assert.Empty(projet.ProgrammesETLs);
         }
     }
 }
