@@ -5,5 +5,15 @@ public enum EnumDispositionEnteteTableau : int
     LibelleSurValeur,
     LibelleGaucheValeur2Cellules,
     LibelleGaucheValeur1Cellule,
-    Aucun
+    Aucun,
+    Aplat,
+    AucuneTraduction,
+    Continu,
+    Defaut,
+    EnteteColonne,
+    EnteteLigne,
+    GaucheParDefaut,
+    Libelle,
+    Rien,
+    Table
 }

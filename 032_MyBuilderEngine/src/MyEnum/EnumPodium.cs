@@ -8,5 +8,7 @@ public enum EnumPodium : int
     Count,
     Value,
     Pourcentage,
-    Vide
+    Vide,
+    ChiffresSeuls,
+    Evolution
 }

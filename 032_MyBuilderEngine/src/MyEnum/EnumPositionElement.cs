@@ -4,5 +4,9 @@ public enum EnumPositionElement : int
 {
     Aucun,
     Tete,
-    Pied
+    Pied,
+    Debut,
+    Droite,
+    Fin,
+    Gauche
 }

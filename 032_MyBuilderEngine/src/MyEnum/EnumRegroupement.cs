@@ -6,5 +6,6 @@ public enum EnumRegroupement : int
     Regrouped,
     RegroupedEnCascade,
     Top,
-    Bas
+    Bas,
+    Niveau
 }

@@ -11,5 +11,6 @@ public enum EnumRupture : int
     Ligne,
     Colonne,
     Feuille,
-    None
+    None,
+    Title
 }

@@ -40,5 +40,9 @@ public enum EnumTypeReport : int
     Synthese,
     ReportAGraphique_Courbe,
     TEC,
-    ReportUniversePersonnalise
+    ReportUniversePersonnalise,
+    ArbreRepetitif,
+    ArbreSuperposition,
+    Nomenclature,
+    Report
 }

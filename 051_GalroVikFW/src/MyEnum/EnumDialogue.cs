@@ -19,7 +19,8 @@ namespace GalroVik.FW.MyEnum
         BoutonPerso = OkAutre,
         OK = Ok,
         OKCancel = OkCancel,
-        OuiNon = YesNo
+        OuiNon = YesNo,
+        OuiNonAnnuler = YesNoCancel
     }
 
     /// <summary>
@@ -36,7 +37,14 @@ namespace GalroVik.FW.MyEnum
         BoutonPerso = Autre,
         OK = Ok,
         Oui = Yes,
-        Non = No
+        Non = No,
+        Ignorer = 5,
+        YESTOALL = 6,
+        YESYESTOALL = 7,
+        abandon = 8,
+        Annuler = Cancel,
+        non = No,
+        oui = Yes
     }
 
     /// <summary>

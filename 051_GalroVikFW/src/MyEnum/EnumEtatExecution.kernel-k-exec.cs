@@ -12,5 +12,8 @@ namespace GalroVik.FW.MyEnum
         EnAttente = 4,
         Annule = 5,
         Termine = 6,
+        AskToContinue = 7,
+        Canceled = 8,
+        Continue = 9
     }
 }

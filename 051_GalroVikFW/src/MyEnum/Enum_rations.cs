@@ -60,6 +60,14 @@ namespace GalroVik.FW.MyEnum
         Erreur,
         Warning,
         Check,
-        HelpOutline
+        HelpOutline,
+        ERREUR,
+        Error,
+        Exclamation,
+        Forbidden,
+        Help,
+        Info,
+        Interrogation,
+        Logo_Application
     }
 }

@@ -21,5 +21,7 @@ public enum EnumEditionProduit
     BusinessEvolution = 2,
     // kernel-k-bi: named by MyKernel.BI (063) GestionPermissionsByLicences, appended
     Advanced,
-    Professionnel
+    Professionnel,
+    AucuneLimiteEdition = 5,
+    Basic = 6
 }

@@ -617,7 +617,11 @@ namespace MyKernel.BI.BI.Classe
 		FormateDateCourt = 107,
 		FormateDateMoyen = 108,
 		FormateDateLong = 109,
-		FormateMoisAnneeCourt = 110
+		FormateMoisAnneeCourt = 110,
+		GenericCalcul = 111,
+		MasquePourcentage = 112,
+		MasqueRang = 113,
+		Personnalisé = 114
 	}
 	/// <summary>
 	/// The data contract serializes the English EnumMember values, not the French member names.
@@ -710,7 +714,8 @@ namespace MyKernel.BI.BI.Classe
 		[EnumMember] FinJetonCache = 52,
 		[EnumMember] FinJetonCreation = 53,
 		[EnumMember] LibelleColonne = 54,
-		[EnumMember] LibelleLigne = 55
+		[EnumMember] LibelleLigne = 55,
+		GenerationZoom = 56
 	}
 	/// <summary>
 	/// The contract name is LogResult, which differs from the CLR name. Serialized data matches on
@@ -730,7 +735,13 @@ namespace MyKernel.BI.BI.Classe
 	{
 		Excel = 0,
 		Texte = 1,
-		XmlJson = 2
+		XmlJson = 2,
+		Cube = 3,
+		Fichier = 4,
+		Requete = 5,
+		Table = 6,
+		WebService = 7,
+		ZipProjet = 8
 	}
 	/// <summary>
 	/// The values are single bits, and Tout is 7, which is 1 | 2 | 4, the union of all three kinds.

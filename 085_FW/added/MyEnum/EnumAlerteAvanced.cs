@@ -129,6 +129,11 @@ namespace MyTableur.FW.FW.MyEnum
 		EnDehorsDesVleurs = SurbrillanceNonEntre,
 		Egal = SurbrillanceEgal,
 		Different2 = SurbrillanceDifferentDe,
-		ADate = SurbrillanceDate
+		ADate = SurbrillanceDate,
+		Date = 109,
+		Doublon = 110,
+		Entre = 111,
+		NonEntre = 112,
+		Numerique = 113
 	}
 }

@@ -54,6 +54,18 @@ namespace MyTableur.FW.FW.MyEnum
 		Epaisse = BordureEpaisse,
 		Moyenne = BordureMoyenne,
 		DoubleLine = DoubleLigne,
-		DotLine = Point
+		DotLine = Point,
+		Epaisseur500 = 44,
+		MoyenPointMoyen = 45,
+		MoyenTireMoyen = 46,
+		MoyenTiretPointMoyen = 47,
+		MoyenTiretPointPoinMoyen = 48,
+		Moyen_pointile_moyen = 49,
+		NonDefini = 50,
+		TirePointille = 51,
+		Epais = BordureEpaisse,
+		Fin = BordureFine,
+		FinPointill = BordureFinePointillee,
+		Invisible = AucuneBordure
 	}
 }

@@ -12,6 +12,12 @@ namespace MyTableur.FW.FW.MyEnum
 		Defiger,
 		NeRienFaire,
 		/// <summary>Freezing is left to a manual trigger: nothing is done on opening (the same value as NeRienFaire).</summary>
-		DeclencheManuellement = NeRienFaire
+		DeclencheManuellement = NeRienFaire,
+		Aucun = 6,
+		Figer_Aucun = 7,
+		NePasFiger = 8,
+		ToutDansFormule = 9,
+		XEcritureSeule = 10,
+		YVisible = 11
 	}
 }

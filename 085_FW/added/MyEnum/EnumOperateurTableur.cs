@@ -15,6 +15,9 @@ namespace MyTableur.FW.FW.MyEnum
 		BETWEENEXCULSIVE,
 		BETWEENINCULSIVE,
 		// The names under which the Excel driver (049) reads these values.
-		SuperieurOuEgalA = SUPEGAL
+		SuperieurOuEgalA = SUPEGAL,
+		Egal = 9,
+		SuperieurPlage = 10,
+		SuperieurOuEgal = SUPEGAL
 	}
 }

@@ -111,6 +111,10 @@ namespace MyTableur.FW.FW.MyEnum
 		UnliensurGroupeColonneEmpileeHorizontale,
 		Jauge,
 		BarreVerticale,
-		BarreHorizontale
+		BarreHorizontale,
+		Bulle,
+		COCKPIT,
+		ComboGraph,
+		Vide
 	}
 }

@@ -7,6 +7,9 @@ namespace MyBuilder.BI.BI.MyEnum
 	{
 		Affecter,
 		NePasAffecter,
-		AffecterExecution
+		AffecterExecution,
+		Libelle,
+		Valeur,
+		ValeurEtoile
 	}
 }

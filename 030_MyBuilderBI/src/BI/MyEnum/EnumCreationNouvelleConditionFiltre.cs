@@ -6,6 +6,8 @@ namespace MyBuilder.BI.BI.MyEnum
 	public enum EnumCreationNouvelleConditionFiltre
 	{
 		ListeDeroulante,
-		Invite
+		Invite,
+		CreationAnnuaireTouteListeLieeV2_Client,
+		CreationDossier
 	}
 }

@@ -9,6 +9,10 @@ namespace MyBuilder.BI.BI.MyEnum
 		Principale,
 		Secondaire,
 		Tertiaire,
-		Tableau
+		Tableau,
+		IndicateurInfobulle,
+		IndicateurPrincipal,
+		IndicateurSecondaire,
+		IndicateurTertiaire
 	}
 }

@@ -7,5 +7,6 @@ public enum EnumPositionTcd
 {
     AZalralin,
     NouvelleFeuille,
-    AutreFeuille
+    AutreFeuille,
+    FeuilleSuivante
 }

@@ -9,5 +9,7 @@ public enum EnumRepresentationCarte
     Bulle,
     Jalon,
     InfoBulle,
-    Focus
+    Focus,
+    ChoroplétheMarqueur,
+    Marqueur
 }

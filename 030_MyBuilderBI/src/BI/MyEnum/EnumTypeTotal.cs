@@ -9,5 +9,7 @@ namespace MyBuilder.BI.BI.MyEnum
 		Ligne,
 		Colonne,
 		SousTotal,
+		TotalTableauCroisePleinColonne,
+		TotalTableauCroisePleinLigne
 	}
 }

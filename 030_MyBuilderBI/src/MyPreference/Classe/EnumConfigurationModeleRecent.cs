@@ -10,6 +10,11 @@ namespace MyBuilder.BI.MyPreference.Classe
 		Excel = 2,
 		Texte = 3,
 		MySystemTCPIP = 4,
-		WebService = 7
+		WebService = 7,
+		ConfigurationFichier = 8,
+		ConfigurationRequete = 9,
+		ConfigurationTable = 10,
+		ControlesProDossier = 11,
+		Rapport = 12
 	}
 }

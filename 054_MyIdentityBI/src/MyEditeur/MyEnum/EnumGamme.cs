@@ -33,6 +33,8 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         NomEditeur,
         ServeurProjet,
         // named by 066's RSSManagerVM for the product name it sends with a feed link
-        Reseau
+        Reseau,
+        Professionnel,
+        ULTIMATE
     }
 }

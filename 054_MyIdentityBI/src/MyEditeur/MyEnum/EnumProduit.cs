@@ -143,5 +143,9 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         MyDataDesigner, MyBuilderPage, MySharePointReporting, MyAuditeur, MyPortal, Uploader, Console, Updater, Edition, IdentityProvider, Telechargements,
         // the editions whose mask categories and field lists 066's field view models (ConversionMasqueAffichageHelper, CollectionProprieteChamp) name
         KeyUser, Gl2000, MyBI, MyTranslation, Studio,
+        Identity = 78,
+        MyBrowser = 79,
+        MyBuilder = 80,
+        Office = 81
     }
 }

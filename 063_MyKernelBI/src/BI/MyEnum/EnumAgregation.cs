@@ -18,6 +18,14 @@ namespace MyKernel.BI.BI.MyEnum
         /// </summary>
         Defaut, // = "Somme" if Type = Decimal, "NombreDe" else
         Indicateur, // pour ne pas avoir de Somme automatique sur les indicateurs dans les Aggrege.
-        Synthese
+        Synthese,
+        AUCUN,
+        Hasard,
+        MoyInterv,
+        NbNoNulls,
+        Personnalisee,
+        Sum,
+        sourceSeule,
+        sourceSeulePresenceRegroupement
     }
 }

@@ -13,6 +13,14 @@ namespace MyKernel.BI.BI.MyEnum
         NonCalcule,
         Numerique, // champ numérique que le tableur recalcule d'après les décimales des champs
         NbOccurrencesDistinct, // nombre d'occurrences distinctes, que le tableur recalcule
-        Formule // champ calculé par une formule
+        Formule, // champ calculé par une formule
+        Agrege,
+        AgregeExcelThenSql,
+        AgregeSqlThenExcel,
+        Calcule,
+        Colonne,
+        IsChampAgrege,
+        Moyenne,
+        NonMonoReport
     }
 }

@@ -14,6 +14,10 @@ namespace MyKernel.BI.BI.MyEnum
         Booleen,
         // the type of the user attributes that 027's CSV attribute files carry as columns
         UNIQUEID,
-        Vide
+        Vide,
+        Boolean,
+        Reel,
+        Standard,
+        other
     }
 }

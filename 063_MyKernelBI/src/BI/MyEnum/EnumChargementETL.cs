@@ -9,6 +9,9 @@ namespace MyKernel.BI.BI.MyEnum
         AvecETL,
         SansETL,
         Differentiel,
-        TableauComplet
+        TableauComplet,
+        DejaPresentMaisIsModifiePourMaj,
+        DejaPresentSiModifieIlFautRecommencerCalcul,
+        Report
     }
 }

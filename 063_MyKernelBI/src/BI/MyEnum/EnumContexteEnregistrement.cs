@@ -8,6 +8,8 @@ namespace MyKernel.BI.BI.MyEnum
     {
         EnregistrementData,
         EnregistrementPage,
-        EnregistrementFinETL
+        EnregistrementFinETL,
+        EnregistrerEtl,
+        ModifierApercu
     }
 }

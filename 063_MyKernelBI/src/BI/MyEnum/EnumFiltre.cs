@@ -13,6 +13,8 @@ namespace MyKernel.BI.BI.MyEnum
         Liste,
         SansParametre,
         Variable,
-        Entete
+        Entete,
+        Entre,
+        LOGIQUE
     }
 }

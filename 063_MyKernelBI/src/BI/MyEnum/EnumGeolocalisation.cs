@@ -12,5 +12,11 @@ namespace MyKernel.BI.BI.MyEnum
         CodeDepartement = 5,
         FranceCommune = 6,
         Herite = 8,
+        Aucun = 9,
+        Commune = 10,
+        Monde = 11,
+        NomDepartement = 12,
+        NumeroDepartement = 13,
+        ObjetReferencedType = 14
     }
 }

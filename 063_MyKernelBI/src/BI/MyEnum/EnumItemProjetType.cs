@@ -15,6 +15,7 @@ namespace MyKernel.BI.BI.MyEnum
         [EnumMember(Value = "Connection")]
         Connexion,
         [EnumMember(Value = "Project")]
-        Projet
+        Projet,
+        ModeleSource
     }
 }

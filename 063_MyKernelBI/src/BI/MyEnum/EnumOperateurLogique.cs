@@ -6,6 +6,7 @@ namespace MyKernel.BI.BI.MyEnum
     public enum EnumOperateurLogique
     {
         Or = 0,
-        And = 1
+        And = 1,
+        Et = 2
     }
 } 

@@ -39,6 +39,7 @@ namespace MyKernel.BI.BI.MyEnum
         ReportCreator,
         ReportViewer,
         Extension,
-        WorkflowManagement
+        WorkflowManagement,
+        Builder
     }
 }

@@ -11,6 +11,12 @@ namespace MyKernel.BI.BI.MyEnum
         // the wholesale changes after which Cyritia (044) checks its connection and reselects a project
         RestoreBackup = 4,
         FusionProjet = 5,
-        ImportDossier = 6
+        ImportDossier = 6,
+        ImportationEnvironnement = 7,
+        ModeleManagement = 8,
+        Remplacement = 9,
+        Renommage = 10,
+        Suppression = 11,
+        Systeme = 12
     }
 }

@@ -13,6 +13,12 @@ namespace MyKernel.BI.BI.MyEnum
         // named by Champ and Table, appended
         Mesure,
         CEE,
-        Nominale
+        Nominale,
+        Continue,
+        Indicateurs,
+        Metrique,
+        Nominatif,
+        QUALIFIE,
+        Texte
     }
 }

@@ -12,6 +12,9 @@ namespace MyKernel.BI.BI.MyEnum
         Indicateur = 4,
         FixerZone = 5,
         // named by Champ (tri hérité), appended
-        DecroissantSansValeur
+        DecroissantSansValeur,
+        AgregationCroisee = 7,
+        IndicateurAlphanumerique = 8,
+        TCroissantNonEditable = 9
     }
 }

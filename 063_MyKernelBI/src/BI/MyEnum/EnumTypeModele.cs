@@ -12,6 +12,9 @@ namespace MyKernel.BI.BI.MyEnum
         WebService,
         Rest,
         ModeleTransversal,
-        MultiCube
+        MultiCube,
+        Rpc,
+        WebServiceClient,
+        WebServiceProvider
     }
 }

@@ -9,6 +9,10 @@ namespace MyKernel.BI.BI.MyEnum
         Invite,
         Liste,
         ListeDeroulante,
-        SaisieLibre
+        SaisieLibre,
+        Deroulante,
+        ZoneTotal,
+        ZoneTout,
+        ZoneVide
     }
 }

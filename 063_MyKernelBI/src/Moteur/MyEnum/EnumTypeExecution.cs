@@ -20,6 +20,16 @@ namespace MyKernel.BI.Moteur.MyEnum
         Normal,
         Source,
         ModeMixte,
-        EnregistrementExecutable
+        EnregistrementExecutable,
+        AvecTableuir,
+        ExecutionReel,
+        Interne,
+        Modele,
+        PourExecution,
+        Previsualisation,
+        Reporting,
+        Rue,
+        Serveur_SQL,
+        Total
     }
 }

@@ -11,6 +11,9 @@ namespace MyKernel.BI.Securite.Enum
         AutorisedConsommation,
         Autorised,
         RienFaire,
-        Uninitialized
+        Uninitialized,
+        AutoriserExecuter,
+        Deny,
+        NonAutorise
     }
 }

@@ -11,4 +11,8 @@ public enum EnumComposant
     ListBox,
     ListView,
     TabControl,
+    CP_EnteteLigne,
+    Listing,
+    Report,
+    TableSousTotal
 }

@@ -8,4 +8,7 @@ public enum EnumChoixPreference
     PoserLaQuestion,
     TjrsRepondreOui,
     TjrsRepondreNon,
+    Aucune,
+    Non,
+    Oui
 }

@@ -17,4 +17,10 @@ public enum EnumOnglet
     TotauxListing,
     TotauxLigne,
     TotauxColonne,
+    Conception,
+    ExtendedPropertiesGraphique,
+    Formater,
+    Listing,
+    OnglSansSousTotalATA,
+    OnglSansSousTotalATous
 }

@@ -13,4 +13,6 @@ public enum EnumRegleIcone
     WarningTrianglePleinGris,
     Error,
     Aucun,
+    Checked,
+    Erreur
 }

@@ -13,4 +13,5 @@ public enum EnumTypeComposeChampVM
     DateHeure,
     Localisation,
     Booleen,
+    Segment
 }
