@@ -11,6 +11,7 @@ namespace App.Views
     using MyBuilder.BI.BI.Helper;
     using MyCore.FW.Helper;
     using MyKernel.RUI.VueModele;
+    using MyBuilder.BI.BI.Classe;
 
     /// <summary>
     /// Vue modele pour les donnees a traiter en masse
