@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using GalroVik.RUI.Composant.Interface;
 using GalroVik.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Classe;
@@ -34,6 +35,12 @@ namespace MyKernel.RUI.VueModele.Helper
                 return new SelectedChampVM(feuille, selecteur, parent, parentBringIntoView);
             return null;
         }
+
+        /// <summary>
+        /// The selectable tree of the given fields, in their order; fields that the filter refuses are left out.
+        /// </summary>
+        public static ObservableCollection<SelectedChampBaseVM> ConvertirToSelectedChampBaseVMCollection(this IEnumerable<ChampBase> champs, ISelecteur selecteur = null, IElementBringIntoView parentBringIntoView = null, Func<Champ, bool> filtreChamp = null)
+            => new ObservableCollection<SelectedChampBaseVM>(champs.Select(c => ConvertirChampBaseVM(c, selecteur, null, parentBringIntoView, filtreChamp)).Where(c => c != null));
     }
 }
 

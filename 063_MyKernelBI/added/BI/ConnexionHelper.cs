@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using MyDatabase.Interface.MyEnum;
+using MyException.FW.Classe;
+using MyException.FW.Interface;
 
 namespace MyKernel.BI.BI.Classe
 {
@@ -20,6 +22,17 @@ namespace MyKernel.BI.BI.Classe
                 parametres[parDefaut.Key] = parametresSauvegardes.TryGetValue(parDefaut.Key, out string valeur) ? valeur : parDefaut.Value;
             }
             return parametres;
+        }
+
+        /// <summary>
+        /// The errors of a connection (a REST model's server names its errors by their translation resource, rs_...):
+        /// a message or detail that is such a name is shown in the user's language, any other text stays.
+        /// </summary>
+        public static RetourAvecErreur TraduireLesErreurs(IRetourAvecErreur retour)
+        {
+            static string Traduire(string texte) => texte != null && texte.StartsWith("rs_") && !texte.Contains(' ')
+                ? MyTranslation.FW.Traduction.GetRessource(texte, System.Globalization.CultureInfo.CurrentUICulture) : texte;
+            return new RetourAvecErreur(retour.IsOperationReussie, retour.IsAnnuled, Traduire(retour.MessageErreur), Traduire(retour.DetailErreur));
         }
     }
 }

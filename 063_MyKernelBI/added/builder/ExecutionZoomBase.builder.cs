@@ -16,6 +16,9 @@ namespace MyKernel.BI.Moteur.Classe.Zoom
         /// <summary>Vrai pour le zoom d'un multi-report, dont les champs sont groupés par report.</summary>
         public virtual bool IsExecutionMultiReport => false;
 
+        /// <summary>Vrai pour le zoom d'un modèle du projet, dont la requête est lue par le moteur.</summary>
+        public virtual bool IsExecutionMySystem => false;
+
         public abstract IEnumerable<Table> GetTablesDesChamps(IModeleSource modele, IEnumerable<Champ> champsDestination, FiltreGroupe where, FiltreGroupe having, EnumTypeExecution execution);
 
         public abstract IEnumerable<ChampBase> GetChampsZoom(IModeleSource modele);

@@ -10,5 +10,8 @@ namespace MyKernel.BI.BI.Classe
         /// requêteurs fichier le passent à leur lecteur.
         /// </summary>
         internal GroupePersistantBinaire EnregistrerSimplement() => this.Enregistrer(EnumEnregistrerArgs.Defaut);
+
+        /// <summary>Un champ binaire (blob) ne se filtre pas et sa valeur est masquée dans les listes.</summary>
+        public bool IsFiltrable => !IsBlob;
     }
 }

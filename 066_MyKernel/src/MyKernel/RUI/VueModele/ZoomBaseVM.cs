@@ -318,7 +318,7 @@ namespace MyKernel.RUI.VueModele
                 // the fetched rows only once.
                 _EnregistrementsMemoized = new MemoizedEnumerable<EnregistrementVM>(
                     retour.Retour.EnumererAvecIndex(1)
-                    .Select(x => new EnregistrementVM(x.ItemWhitoutIndex, (int)x.Index))
+                    .Select(x => new EnregistrementVM(x))
                 );
 
                 Enregistrements = new TemporisationSansCountCollectionView<EnregistrementVM>(_EnregistrementsMemoized);
@@ -363,7 +363,7 @@ namespace MyKernel.RUI.VueModele
             IReadOnlyCollection<Champ> champsZoom)
         {
             return RetourAvecErreurHelper.Create<IEnumerable<Enregistrement>>(
-                base.MyToT(EnumererZoomMySystem(_Preparation, champsZoom, where, having, execution as ExecutionZoomMySystem))
+                MyToT(EnumererZoomMySystem(_Preparation, champsZoom, where, having, execution as ExecutionZoomMySystem))
                 );
         }
 
@@ -380,7 +380,7 @@ namespace MyKernel.RUI.VueModele
 
             var retourEnumerable = execution.EnumererEnregistrement();
 
-            var champsExec = champs.Select(c => new ChampFormuleExecutionBI<Champ>(c)).ToList();
+            var champsExec = champs.Select(c => new ChampFormuleExecutionBI<Champ>(c, c.FormuleTelbeZa, c.Agregation, c.Calcul)).ToList();
 
             return GenerateurListeEnregistrementKernel.EnumererCalculerEtFiltrerEnregistrements(retourEnumerable, preparation, 
                 filtreWhere, calculateurWhere, filtreHaving, calculateurHaving, champsExec, null, false, true, () => false).Retour;
@@ -394,7 +394,7 @@ namespace MyKernel.RUI.VueModele
             ExecutionZoomFichier executionSourceFichier,
             ConfigurationServeur configuration)
         {
-            var champsExecutionBi = champs.Select(c => new ChampFormuleExecutionBI<Champ>(c)).ToList();
+            var champsExecutionBi = champs.Select(c => new ChampFormuleExecutionBI<Champ>(c, c.FormuleTelbeZa, c.Agregation, c.Calcul)).ToList();
 
             IdentifiantConnexion identifiantConnexion = null;
             var accesLocal = modele.Configuration.AccesFichier as AccesLocal;
@@ -424,7 +424,7 @@ namespace MyKernel.RUI.VueModele
 
             executionSourceFichier.NombreLigneZoom = retour.Count;
 
-            return RetourAvecErreurHelper.Create<IEnumerable<Enregistrement>>(base.MyToT(retour));
+            return RetourAvecErreurHelper.Create<IEnumerable<Enregistrement>>(MyToT(retour));
         }
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace MyKernel.RUI.VueModele
         /// afterwards. Failed items whose result is null are skipped without ending the
         /// enumeration.
         /// </summary>
-        protected new IEnumerable<T> MyToT<T>(IEnumerable<RetourAvecListErreur<T>> enumerable)
+        protected IEnumerable<T> MyToT<T>(IEnumerable<RetourAvecListErreur<T>> enumerable)
             where T : class
         {
             foreach (var i in enumerable)
@@ -556,7 +556,7 @@ namespace MyKernel.RUI.VueModele
         {
             return EcritureEnregistrement.EcrireEnregistrement(
                ReorganiserValeursEnregistrement(tableau, champsPourExport, allChampsVisibles.Where(x => x.ObjetBinded is Champ).ToList()),
-               champsPourExport.Select(c => c.TypeConverti),
+               champsPourExport.Select(c => c.ObjetBinded.GetTypeRetourCalculateur()),
                optionsRegionales, string.Empty, caractereSeparation);
         }
 
@@ -647,7 +647,7 @@ namespace MyKernel.RUI.VueModele
 
                 // recenser les index champs à exporter/visibles
                 RecenserIndexValeursDansEnregistrements(champsPourExport, allChamps);
-                string separateur = EnumSeparateurHelper.GetSeparateur(SelectedSeparateurColonnes.Valeur);
+                string separateur = EnumSeparateurHelper.GetSeparateur(SelectedSeparateurColonnes.Valeur, null);
 
                 // ligne des libellés des champs
                 if (IsInclureLibelle == true)

@@ -20,7 +20,7 @@ namespace MyKernel.RUI.VueModele.Helper
         /// <param name="racine"> Root servant a l'énumeration</param>
         /// <returns>Retourne l'énumérateur sur les SelectedChampBaseVM</returns>
         [NoScript]
-        public static IEnumerable<SelectedChampBaseVM> EnumererArbre(IEnumerable<SelectedChampBaseVM> racine)
+        public static IEnumerable<SelectedChampBaseVM> EnumererArbre(this IEnumerable<SelectedChampBaseVM> racine)
         {
             // A null root gives an empty sequence instead of an exception.
             if (racine != null)
