@@ -6,7 +6,7 @@ using MyKernel.RUI.VueModele.Interface;
 /// <summary>Classe <c>FormulaCompletionProvider</c> Completion Contextuel pour un groupe de compléetions.</summary>
 /// <param name="vIFormuleModifierDC">Zone d'édition de la formule.</param>
 /// <param name="vListeFiltre">Liste des formules.</param>
-internal sealed class FormulaCompletionProvider : MyKernel.RUI.VueModele.CompletionContextuelBase
+internal sealed partial class FormulaCompletionProvider : MyKernel.RUI.VueModele.CompletionContextuelBase
 {
     /// <summary>
     /// The editor context is stored here but is not read by the completion lookup.

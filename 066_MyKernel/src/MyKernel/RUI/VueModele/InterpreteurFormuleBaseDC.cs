@@ -214,7 +214,7 @@ namespace MyKernel.RUI.VueModele
         {
             // Any other formula value is ignored, so this command inserts only the two variable
             // kinds.
-            if (!formule.IsIn(EnumFormule.Variable_littéral, EnumFormule.Variable_numérique)) return;
+            if (!formule.IsIn(EnumFormule.VariableString, EnumFormule.VariableFloat)) return;
             FormuleVM formuleVM = new(formule, Langue, SelecteurFormule, true);
             OnFormuleMouseDoubleClick(formuleVM, EventArgs.Empty);
         }
@@ -240,7 +240,7 @@ namespace MyKernel.RUI.VueModele
         {
             // Identifiers are translated to field form and then interpreted in the current
             // language. The two trailing arguments are passed as null.
-            return Interpreteur.Interpreter(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(FormuleColorised.Formule, FormuleColorised.Langue), GenerateurIdentifiantChamp, EnumSensTraductionChamp.EnElementEnChamp, _TableCorrespondanceOwner), Langue, _IsAutoriserPreviousRecord, GenerateurIdentifiantChamp, null, null);
+            return Interpreteur.Interpreter(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(FormuleColorised.Formule, FormuleColorised.Langue), GenerateurIdentifiantChamp, EnumSensTraductionChamp.IdentifiantVersNom, _TableCorrespondanceOwner), Langue, _IsAutoriserPreviousRecord, GenerateurIdentifiantChamp, null, null);
         }
 
         public void DesabonnerElementsTableur()
@@ -268,7 +268,7 @@ namespace MyKernel.RUI.VueModele
                 // This refreshes the zone completion list as well, so that completion matches the
                 // zones listed here.
                 MiseAJourZones();
-                foreach (FormuleVM formule in _ElementsTableur.Zones.Select(itemZone => new FormuleVM(itemZone)).ToList())
+                foreach (FormuleVM formule in _ElementsTableur.Zones.Select(itemZone => new FormuleVM(EnumFormule.ZoneString, itemZone.Nom, SelecteurFormule)).ToList())
                 {
                     if (formule.IsMatchRecherche(TexteRechercheFonction, false))
                     {
@@ -326,7 +326,7 @@ namespace MyKernel.RUI.VueModele
         private void OnTablecorrespondancebaseFormuleMouseDoubleClick(object sender, EventArgs e)
         {
             FormuleVM formule = (FormuleVM) sender;
-            string fonction = FormuleBIHelper.GetNomFormule(EnumFormule.Valeur_de_correspondance, Langue);
+            string fonction = FormuleBIHelper.GetNomFormule(EnumFormule.Correspondance, Langue);
             string formuleTexte = fonction + "(" + formule.Nom + ")";
             // The cursor offset is counted from the start of the inserted text "name(value)": with
             // a function name of 6 characters, the cursor lands at 9, which is two characters past
@@ -345,7 +345,7 @@ namespace MyKernel.RUI.VueModele
             FormuleColorised.PositionSelectionInitiale = FormuleColorised.Formule.Length - formule.Parametres.Count * 3 + 1;
             // Once the whole formula is replaced, the Standardmathematiques category is selected
             // if it is present. If it is absent, the current category stays.
-            NommableValeurTraduisibleVM<EnumThemeFormule> categorieFormule = CategorieFormule.FirstOrDefault(e => e.Valeur == EnumThemeFormule.Standardmathematiques);
+            NommableValeurTraduisibleVM<EnumThemeFormule> categorieFormule = CategorieFormule.FirstOrDefault(e => e.Valeur == EnumThemeFormule.Mathematiques);
             if (categorieFormule != null)
             {
                 categorieFormule.IsSelected = true;
@@ -431,7 +431,7 @@ namespace MyKernel.RUI.VueModele
             TexteFormule texteFormule = new TexteFormule(FormuleColorised.Formule, FormuleColorised.Langue);
             // Field names are translated into their identifier form before validation, with the
             // same translation and direction that GetFormule uses.
-            string formuleTraduitendeObjet = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(texteFormule, GenerateurIdentifiantChamp, EnumSensTraductionChamp.EnElementEnChamp, _TableCorrespondanceOwner);
+            string formuleTraduitendeObjet = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(texteFormule, GenerateurIdentifiantChamp, EnumSensTraductionChamp.IdentifiantVersNom, _TableCorrespondanceOwner);
             EnumTypeExecution typeExecution = GetTypeExecution();
             IRetourAvecErreur formuleValid = Interpreteur.IsFormuleValide(formuleTraduitendeObjet, Langue, _TableCorrespondanceOwner, GenerateurIdentifiantChamp, IsTraductionSqlPossible(), typeExecution);
 
@@ -456,7 +456,7 @@ namespace MyKernel.RUI.VueModele
 
         private FormuleVM OnTableCorrespondanceBase(TableCorrespondance e)
         {
-            return new FormuleVM(EnumFormule.Valeur_de_correspondance, e.Nom, SelecteurFormule, string.Empty);
+            return new FormuleVM(EnumFormule.Correspondance, e.Nom, SelecteurFormule, string.Empty);
         }
 
         private void MiseAJourNomFormule(FormuleVM e)

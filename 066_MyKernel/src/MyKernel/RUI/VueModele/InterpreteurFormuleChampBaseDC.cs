@@ -191,7 +191,7 @@ namespace MyKernel.RUI.VueModele
         {
             // Lists every Champ in the tree except the edited one as a named description; groups
             // are dropped by the OfType filter.
-            return MyObservableChampBaseCollectionHelper.EnumererArbre(Champs2).Where(t => t.Identifiant != _ChampVM.Identifiant).Select(t => t.ChampBase).OfType<Champ>().Select(c => new ChampDescriptionNommed(c, GenerateurIdentifiantChamp, _TableCorrespondanceOwner));
+            return MyObservableChampBaseCollectionHelper.EnumererArbre(Champs2).Where(t => t.Identifiant != _ChampVM.Identifiant).Select(t => t.ObjetBinded).OfType<Champ>().Select(c => new ChampDescriptionNommed(c, GenerateurIdentifiantChamp, _TableCorrespondanceOwner));
         }
 
         public virtual void FiltrerChampsRecherche()
@@ -247,7 +247,7 @@ namespace MyKernel.RUI.VueModele
                     }
                 }
                 // Groups are expanded so the user sees every field without opening each node.
-                ChampHelper.EnumererArbreChamp(myScope).OfType<ChampGroupe>().ForEach(t => t.IsExpanded = true);
+                ChampHelper.EnumererArbreChamp(myScope).OfType<ChampGroupe>().ForEach(t => t.IsOuvert = true);
                 galroVik.Liste.AddRange(myScope);
                 liste.Add(galroVik);
             }
@@ -278,7 +278,7 @@ namespace MyKernel.RUI.VueModele
                     }
                 }
                 // On étend tous les groupes de champs.
-                ChampHelper.EnumererArbreChamp(myScope).OfType<ChampGroupe>().ForEach(t => t.IsExpanded = true);
+                ChampHelper.EnumererArbreChamp(myScope).OfType<ChampGroupe>().ForEach(t => t.IsOuvert = true);
                 liste.AddRange(myScope);
             }
         }

@@ -55,6 +55,9 @@ namespace MyKernel.RUI.VueModele
             return _UndoRedoModification(FormuleColorised.Formule);
         }
 
+        // The simple editor only modifies a formula that its caller holds, so creation undoes the same way.
+        public override UndoRedoBase CreerUndoRedoPourCreation() => CreerUndoRedoPourModification();
+
         protected override Boolean OkCanExecute()
         {
             // Rules are checked before validity is read, so IsValide reflects the current formula.
