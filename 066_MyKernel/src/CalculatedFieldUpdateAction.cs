@@ -1,7 +1,6 @@
 using System;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
-using MyKernel.RUI.Element;
 using MyKernel.RUI.VueModele.Interface;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
@@ -65,12 +64,12 @@ internal sealed class CalculatedFieldUpdateAction : MyKernel.RUI.UndoRedo.UndoRe
         this.ancienCalcul = _champVM.ObjetBinded.Calcul;
 
         // A formula that is only a field reference keeps that field as its source and uses the
-        // Stationnaire mode. Any other formula has no source, and its mode is worked out from the
+        // NonCalcule mode. Any other formula has no source, and its mode is worked out from the
         // execution context.
         if (_formuleChamp is MyKernel.BI.Execution.Formule.FormuleChamp formuleChamp)
         {
             this.nouveauChampSource = formuleChamp.Champ;
-            this.nouveauCalcul = MyKernel.BI.BI.MyEnum.EnumCalcul.Stationnaire;
+            this.nouveauCalcul = MyKernel.BI.BI.MyEnum.EnumCalcul.NonCalcule;
         }
         else
         {
@@ -83,8 +82,8 @@ internal sealed class CalculatedFieldUpdateAction : MyKernel.RUI.UndoRedo.UndoRe
 
     protected override void InternalDo()
     {
-        // Geolocation comes from the source field, or Inconnu when there is no source.
-        this.champVM.Type = MyKernel.RUI.VueModele.Helper.TypeComposeChampVMHelper.ConvertTypeToVM(this.nouveauType, (this.nouveauChampSource == null) ? MyKernel.BI.BI.MyEnum.EnumGeolocalisation.Inconnu : this.nouveauChampSource.ReferentielLocalisation);
+        // Geolocation comes from the source field, or none when there is no source.
+        this.champVM.Type = MyKernel.RUI.VueModele.Helper.TypeComposeChampVMHelper.ConvertTypeToVM(this.nouveauType, (this.nouveauChampSource == null) ? MyKernel.BI.BI.MyEnum.EnumGeolocalisation.Aucune : this.nouveauChampSource.ReferentielLocalisation);
 
         if (this.ancienType != this.nouveauType)
         {
@@ -102,7 +101,7 @@ internal sealed class CalculatedFieldUpdateAction : MyKernel.RUI.UndoRedo.UndoRe
     protected override void InternalUnDo()
     {
         // Undo uses the same order as Do, with the old values.
-        this.champVM.Type = MyKernel.RUI.VueModele.Helper.TypeComposeChampVMHelper.ConvertTypeToVM(this.ancienType, (this.ancienChampSource == null) ? MyKernel.BI.BI.MyEnum.EnumGeolocalisation.Inconnu : this.ancienChampSource.ReferentielLocalisation);
+        this.champVM.Type = MyKernel.RUI.VueModele.Helper.TypeComposeChampVMHelper.ConvertTypeToVM(this.ancienType, (this.ancienChampSource == null) ? MyKernel.BI.BI.MyEnum.EnumGeolocalisation.Aucune : this.ancienChampSource.ReferentielLocalisation);
 
         if (this.ancienType != this.nouveauType)
         {

@@ -343,7 +343,7 @@ namespace MyKernel.RUI.VueModele
             // The cursor is placed before the parameter area, three characters per parameter. For
             // example, a completion text of 20 characters with 2 parameters gives 20 - 6 + 1 = 15.
             FormuleColorised.PositionSelectionInitiale = FormuleColorised.Formule.Length - formule.Parametres.Count * 3 + 1;
-            // Once the whole formula is replaced, the Standardmathematiques category is selected
+            // Once the whole formula is replaced, the Mathematiques category is selected
             // if it is present. If it is absent, the current category stays.
             NommableValeurTraduisibleVM<EnumThemeFormule> categorieFormule = CategorieFormule.FirstOrDefault(e => e.Valeur == EnumThemeFormule.Mathematiques);
             if (categorieFormule != null)

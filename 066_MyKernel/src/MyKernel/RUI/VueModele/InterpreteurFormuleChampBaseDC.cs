@@ -288,7 +288,7 @@ namespace MyKernel.RUI.VueModele
             // The formula is interpreted again so the undo action stores the interpreted result
             // alongside the field, this view model and the model.
             IRetourAvecErreur<FormuleBase> result = GetFormule();
-            return new FormuleModificationUndoRedo(_ChampVM, this, result.Retour, _Modele, GetTypeExecution());
+            return new CalculatedFieldUpdateAction(_ChampVM, this, result.Retour, _Modele, GetTypeExecution());
         }
         protected override Boolean IsTraductionSqlPossible()
         {
