@@ -311,7 +311,7 @@ namespace IxbeRix.RUI.VueModele
                 var s = this._managerConfigurationVM.ServeursProjets.First(this.LambdaServeurProjet);
                 // The persistence file name appends a new Guid to the project name, so two
                 // projects with the same name get distinct files.
-                var sourceProjet = new SourceProjetClient(EditeurRUI.Produit, s.ObjetBinded, this.NomProjet!.Trim()) { NomFichierPersistance = this.NomProjet!.Trim() + GalroVik.FW.Constantes.Chemin_Srp + Guid.NewGuid().ToString() };
+                var sourceProjet = new SourceProjetClient(EditeurRUI.Produit, s.ObjetBinded, this.NomProjet!.Trim()) { NomFichierPersistance = this.NomProjet!.Trim() + ".myProjet" + "_" + Guid.NewGuid().ToString() };
                 sourceProjet.IsMessenger = sourceProjet.IsPage = sourceProjet.IsData = sourceProjet.IsBuilder = sourceProjet.IsAdministrator = sourceProjet.IsCyritia = true;
                 // The collection is bound to the UI, so it is changed on the dispatcher at Send
                 // priority, which runs the change before other queued work.
