@@ -210,13 +210,28 @@ internal sealed partial class DiffusionSender
             logErreurs ?? string.Empty, false, _Projet.Projet.DossierDestinationServeur, string.Empty, string.Empty, string.Empty, false, fichiers.ToArray());
     }
 
-    private IRetourAvecErreur _EnvoyerFtp(Utilisateur utilisateur, List<(FichierDiffused fichierDiffused, string nomFichier, string descriptif, bool isNouvelleVersion, bool isNew)> fichiers) =>
-        CanalIndisponible(EnumTypeDiffusion.ServeurFTP);
+    /// <summary>Each file uploaded to the distribution's FTP server, at the path that a folder delivery would give it.</summary>
+    private IRetourAvecErreur _EnvoyerFtp(Utilisateur utilisateur, List<(FichierDiffused fichierDiffused, string nomFichier, string descriptif, bool isNouvelleVersion, bool isNew)> fichiers)
+    {
+        var serveur = _Projet.ServeursFTP.FirstOrDefault(s => s.Identifiant == (_Diffusion as DiffusionFTP)?.IdentifiantFTP);
+        if (serveur == null)
+            return new RetourAvecErreur(false, Traduction.rs_LaDiffusionPasServeurFTPRenseigne);
+        foreach (var fichier in fichiers)
+        {
+            var destination = ConstruireCheminDestination(PathHelper.GetNomFichier(fichier.nomFichier, false), fichier.fichierDiffused.Destination.GetPath(false),
+                fichier.descriptif, PathHelper.GetExtension(fichier.nomFichier), utilisateur);
+            var retour = FtpSupport.Envoyer(serveur, destination, fichier.nomFichier);
+            if (!retour.IsOperationReussie)
+                return retour;
+        }
+
+        return RetourAvecErreur.OperationReussie;
+    }
 
     private Task<RetourAvecErreurEtWarning> _EnvoyerDrive(Utilisateur utilisateur, List<(FichierDiffused fichierDiffused, string nomFichier, string descriptif, bool isNouvelleVersion, bool isNew)> fichiers, bool isForced) =>
         Task.FromResult(new RetourAvecErreurEtWarning(CanalIndisponible(EnumTypeDiffusion.Cloud)));
 
-    /// <summary>The FTP and Drive uploads are not in the snapshot: a distribution on these channels ends in error.</summary>
+    /// <summary>The Drive uploads are in no part: a distribution on this channel ends in error.</summary>
     private static RetourAvecErreur CanalIndisponible(EnumTypeDiffusion type) => new RetourAvecErreur(false, "Distribution channel not available on this server: " + type);
     #endregion
 

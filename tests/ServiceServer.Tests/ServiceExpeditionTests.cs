@@ -118,7 +118,7 @@ public class ServiceExpeditionTests
     }
 
     /// <summary>A saved workbook distributed publicly through the expedition service, with the file's settings given.</summary>
-    private static void Diffuser(string projet, Action<FichierDiffused> reglages)
+    private static void Diffuser(string projet, Action<FichierDiffused> reglages, DiffusionLocal? diffusion = null, Action<ServiceExpeditionGRPC>? preparer = null)
     {
         using var factory = ServeurDeTest.Creer();
         _ = factory.Server;
@@ -132,8 +132,10 @@ public class ServiceExpeditionTests
             classeur.EnregistrerSous(source, EnumFormat.xlWorkbookDefault, null);
         var fichier = new FichierDiffused { Source = source, DonneeDuFichier = EnumDonneeFichier.Destinataire };
         reglages(fichier);
-        var diffusion = new DiffusionLocal("Ventes", null) { IsDiffusionPublic = true };
+        diffusion ??= new DiffusionLocal("Ventes", null);
+        diffusion.IsDiffusionPublic = true;
         diffusion.ListeFichierDiffused.Add(fichier);
+        preparer?.Invoke(client);
 
         Assert.True(client.AjouterDiffusion("Ventes", diffusion.Enregistrer(), new List<string>(), false).IsOperationReussie);
         Assert.True(client.LancerAsync(id).GetAwaiter().GetResult().IsOperationReussie);
@@ -161,5 +163,37 @@ public class ServiceExpeditionTests
         });
         Assert.Equal("ancien", File.ReadAllText(Path.Combine(archive, "Ventes.xlsx")));
         Assert.NotEqual("ancien", File.ReadAllText(Path.Combine(destination, "Ventes.xlsx")));
+    }
+
+    private static GroupePersistantBinaire Ftp(ServeurFTP serveur) => serveur.Enregistrer(EnumEnregistrerArgs.Service);
+
+    [Fact]
+    public void Un_serveur_FTP_est_teste_et_son_dossier_liste_par_le_serveur_et_un_serveur_injoignable_est_en_echec()
+    {
+        using var ftp = new ServeurFtpDeTest();
+        ftp.Fichiers["/depot/Ventes.xlsx"] = [1];
+        using var factory = ServeurDeTest.Creer();
+        var client = Client(factory, "ProjetExpeditionFtp");
+
+        var test = client.TesterConnexionFTP(Ftp(new ServeurFTP("Depot") { Hote = "127.0.0.1" }));
+        var liste = client.ListDirectoryFTP(Ftp(new ServeurFTP("Depot") { Hote = "127.0.0.1" }), "/depot/");
+        var injoignable = client.TesterConnexionFTP(Ftp(new ServeurFTP("Absent") { Hote = "127.0.0.2" }));
+
+        Assert.Equal(EnumConnexionFTP.Reussie, test.Result);
+        Assert.Contains("Connecte", test.Message);
+        Assert.True(liste.IsOperationReussie, liste.MessageErreur + liste.DetailErreur);
+        Assert.Equal(["Ventes.xlsx"], liste.Retour);
+        Assert.Equal(EnumConnexionFTP.Echoued, injoignable.Result);
+        client.Fermer();
+    }
+
+    [Fact]
+    public void Une_diffusion_FTP_depose_le_classeur_sur_le_serveur_FTP_que_l_expedition_a_recu()
+    {
+        using var ftp = new ServeurFtpDeTest();
+        var serveur = new ServeurFTP("Depot") { Hote = "127.0.0.1" };
+        Diffuser("ProjetExpeditionFtpDiffusion", fichier => fichier.Destination = new MyPath("/depot"),
+            new DiffusionFTP("Ventes", null) { IdentifiantFTP = serveur.Identifiant }, client => client.AjouterServeurFTP(Ftp(serveur)));
+        Assert.True(ftp.Fichiers.ContainsKey("/depot/Ventes.xlsx"), string.Join(", ", ftp.Fichiers.Keys));
     }
 }

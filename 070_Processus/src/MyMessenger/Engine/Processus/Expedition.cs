@@ -177,11 +177,14 @@ namespace MyMessenger.Engine.Processus
             if (!persistance.GetPersistance().ChargerProjet(projet, true).IsOperationReussie)
                 return EnumEtatProgression.TermineAvecErreur;
             persistance.Projet = projet;
-            var diffusion = new DiffusionLocal(nom, null);
+            var diffusion = FabriqueDiffusion.Creer(_diffusionsDico[nom].ToGroupePersistantDico().GetPropriete("Type", EnumTypeDiffusion.ReseauLocal), nom, null);
             if (!diffusion.Charger(_diffusionsDico[nom]).IsOperationReussie)
                 return EnumEtatProgression.TermineAvecErreur;
+            var projetMessenger = new ProjetMessenger(projet);
+            lock (_verrou)
+                projetMessenger.ServeursFTP.AddRange(_serveursFtp.Select(ChargerServeurFTP));
             var job = new DiffusionLocalJob(this, diffusion, false, _auditGuid, _idProgrammation, _nomProgrammation);
-            return job.ExpedierAsync(persistance, new ProjetMessenger(projet), manager.Retour, annulation).GetAwaiter().GetResult();
+            return job.ExpedierAsync(persistance, projetMessenger, manager.Retour, annulation).GetAwaiter().GetResult();
         }
 
         private EnumEtatProgression Etat(string nom)
@@ -236,12 +239,19 @@ namespace MyMessenger.Engine.Processus
 
         public RetourWelcomeFTP TesterConnexionFTP(GroupePersistantBinaire serveur)
         {
-            return new RetourWelcomeFTP(new NotSupportedException("FTP"), false);
+            return FtpSupport.TesterConnexion(ChargerServeurFTP(serveur));
         }
 
         public RetourAvecErreur<List<string>> ListDirectoryFTP(GroupePersistantBinaire serveur, string cheminDossier)
         {
-            return new RetourAvecErreur<List<string>>(new NotSupportedException("FTP"));
+            return FtpSupport.ListerDossier(ChargerServeurFTP(serveur), cheminDossier);
+        }
+
+        private static ServeurFTP ChargerServeurFTP(GroupePersistantBinaire groupe)
+        {
+            var serveur = new ServeurFTP(string.Empty);
+            serveur.Charger(groupe, EnumEnregistrerArgs.Service);
+            return serveur;
         }
 
         /// <summary>
