@@ -38,7 +38,6 @@ namespace MyKernel.BI.Interface { }
 namespace MyKernel.BI.Service.API { }
 namespace MyKernel.BI.Service.Data { }
 namespace MyKernel.BI.Service.Message { }
-namespace MyKernel.BI.Service.Progression { }
 namespace MyKernel.Engine.Classes { }
 namespace MyKernel.Engine.Helpers { }
 namespace MyKernel.RPC.Client.Factory { }

@@ -7,6 +7,7 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Persistance.Fabrique;
 using MyKernel.BI.Persistance.MyEnum;
+using MyKernel.BI.Securite.Classe;
 using MyKernel.BI.Service.Persistance;
 using MyKernel.RPC.Client;
 using MyPersistance.FW.Persistance.Classe;
@@ -121,6 +122,47 @@ public class PersistanceMySystemClientTests
             var noms = alice.RecupererNomsAttributs();
             Assert.True(noms.IsOperationReussie, noms.MessageErreur);
             Assert.StartsWith("Pays", Assert.Single(noms.Retour));
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public void Les_utilisateurs_enregistres_par_le_client_sont_ecrits_dans_le_projet_servi()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string projet = ServirProjet(factory, "ProjetUtilisateursClient");
+        var configuration = ServiceProjetsServeur.Singleton.Configurations.GetByNomProjet(projet);
+        Assert.True(ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, projet, new InfoCompte())).IsOperationReussie);
+        try
+        {
+            var alice = Client(factory, Ouvrir(factory, projet, "alice"));
+            var projetClient = new Projet(EnumProduit.Server) { Nom = projet };
+            projetClient.GestionUtilisateurs.Utilisateurs.Add(new Utilisateur(projetClient, projetClient.GestionUtilisateurs, "jdupont") { Prenom = "Jean" });
+
+            var enregistre = alice.EnregistrerUtilisateurs(projetClient.GestionUtilisateurs, new Jeton(projet, "alice", EnumProduit.Data), false, false);
+            Assert.True(enregistre.IsOperationReussie, enregistre.MessageErreur + enregistre.DetailErreur);
+
+            Assert.Contains(Directory.GetFiles(configuration.CheminMySystem), f => File.ReadAllText(f).Contains("<Propriete Cle=\"FirstName\">Jean</Propriete>"));
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
+
+    [Fact]
+    public void Des_utilisateurs_envoyes_pour_un_projet_que_le_serveur_n_a_pas_charge_sont_refuses()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string projet = ServirProjet(factory, "ProjetUtilisateursNonCharge");
+        try
+        {
+            var alice = Client(factory, Ouvrir(factory, projet, "alice"));
+            var projetClient = new Projet(EnumProduit.Server) { Nom = projet };
+            Assert.False(alice.EnregistrerUtilisateurs(projetClient.GestionUtilisateurs, new Jeton(projet, "alice", EnumProduit.Data), false, false).IsOperationReussie);
         }
         finally
         {

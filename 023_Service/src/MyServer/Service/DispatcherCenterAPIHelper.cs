@@ -38,6 +38,18 @@ namespace MyServer.Service
             return RetourAvecErreur.OperationReussie;
         }
 
+        /// <summary>
+        /// The Center reads the project's users and rights again when it rebuilds the project's cache: the saved users reach
+        /// it through the emptying of that cache, reported from start to end.
+        /// </summary>
+        public static async Task<RetourAvecErreur> EnregistrerUtilisateursProjetAsync(string projectName, string userName, MyKernel.BI.BI.Classe.GestionUtilisateurs gestionUtilisateurs, bool isEnregistrerHeritage, MyKernel.BI.Service.Progression.ProgressBase progress)
+        {
+            progress.Report(0);
+            RetourAvecErreur retour = await ViderCacheProjetAsync(projectName);
+            progress.Report(100);
+            return retour;
+        }
+
         public static async Task<RetourAvecErreur> MettreAJourCacheDashboardAsync(string projectName, string dashboardId)
         {
             return await ServerConnectionChecker.ActualiserDonneesAsync(ServiceProjetsServeur.Singleton.AdresseServeurAPI, ServiceProjetsServeur.Singleton.AdresseServeurAuthentification, projectName, dashboardId);

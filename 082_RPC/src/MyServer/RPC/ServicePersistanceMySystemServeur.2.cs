@@ -138,7 +138,6 @@ namespace MyServer.RPC
             }
         }
 
-#if HORS_BUILD
         public override Task<RetourAvecErreurProto> EnregistrerUtilisateurs(EnregistrerUtilisateursRequest request, Grpc.Core.ServerCallContext context)
         {
             try
@@ -194,7 +193,6 @@ namespace MyServer.RPC
                 return Task.FromResult(ConverterIdentityHelper.ToProto(new RetourAvecErreur(ex)));
             }
         }
-#endif
 
         public override Task<RetourAvecErreurProto> EnregistrerDossier(EnregistrerDossierRequest request, Grpc.Core.ServerCallContext context)
         {
