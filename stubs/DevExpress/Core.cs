@@ -11,3 +11,12 @@ namespace DevExpress.Xpf.Core
         public static bool UseDefaultSvgImages { get; set; }
     }
 }
+
+namespace DevExpress.Xpf.Core.Native
+{
+    public static class ConvertExtensions
+    {
+        public static System.Drawing.Color ToDrawingColor(this System.Windows.Media.Color color)
+            => System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
+    }
+}

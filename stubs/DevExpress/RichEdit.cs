@@ -22,6 +22,14 @@ namespace DevExpress.Xpf.RichEdit
 
         public Document Document { get; } = new Document();
 
+        public static readonly DependencyProperty BarManagerProperty = DependencyProperty.Register(nameof(BarManager), typeof(BarManager), typeof(RichEditControl));
+
+        /// <summary>The bar manager whose bars act on this editor.</summary>
+        public BarManager BarManager { get => (BarManager)GetValue(BarManagerProperty); set => SetValue(BarManagerProperty, value); }
+
+        /// <summary>The view that shows the document.</summary>
+        public RichEditView ActiveView { get; } = new RichEditView();
+
         public RichEditControlOptions Options { get; } = new RichEditControlOptions();
 
         public event EventHandler HtmlTextChanged;
@@ -34,6 +42,11 @@ namespace DevExpress.Xpf.RichEdit
             PopupMenuShowing?.Invoke(this, new PopupMenuShowingEventArgs(new PopupMenu()));
             base.OnContextMenuOpening(e);
         }
+    }
+
+    public class RichEditView
+    {
+        public System.Drawing.Color BackColor { get; set; }
     }
 
     public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
