@@ -152,4 +152,9 @@ internal static class DatabaseProviders
                 throw new ArgumentOutOfRangeException(StringDecoder.GetText(-1034678505), (object)type, null);
         }
     }
+
+    /// <summary>
+    /// The database kind's name, which the connection search matches.
+    /// </summary>
+    public static string GetNomEtableFromEnum(DatabaseType type) => type.ToString();
 }

@@ -355,15 +355,13 @@ namespace MyData.BI.Persistance.Classe
     }
 #endif
 
-#if NOYAU_AUTRE_VERSION
     public RetourAvecErreur AjouterTableCorrespondance(TableCorrespondance table)
     {
-      var ret = _ServicePersistanceMySystem.AjouterTableCorrespondance(table.Nom, table.Enregistrer(EnumEnregistrerArgs.EnregistrementTournage), table.TypeStockageFichier, Jeton);
+      var ret = _ServicePersistanceMySystem.AjouterTableCorrespondance(table.Nom, table.Enregistrer(EnumEnregistrerArgs.EnregistrementTournage), ((IPersistableFichier)table).TypeStockageFichier, Jeton);
       // As with saving, the flag is cleared whatever the service returned.
       table.IsModified = false;
       return ret;
     }
-#endif
 
     public RetourAvecErreur SupprimerTableCorrespondance(TableCorrespondance table)
     {
