@@ -324,7 +324,7 @@ namespace MyData.RUI.VueModele
         /// </summary>
         public RetourAvecErreur<List<ChampBase>> ChargerChamps(string nomTable, ConnexionBaseDeDonnee connexion, BaseDeDonnee baseDeDonnee)
         {
-            using RequeteurClientSQL requeteur = new RequeteurClientSQL(this.constructionModele.ItemModeleDataVM.ProjetDataDC.kfb().Configuration);
+            using RequeteurClientSQL requeteur = new RequeteurClientSQL(this.constructionModele.ItemModeleDataVM.ProjetDataDC.GetSourceProjetClient().Configuration);
             RetourAvecErreur<List<MetaChamp>> metaChamps = requeteur.GetMetaChamps(nomTable, true, true, connexion, baseDeDonnee);
             if (!metaChamps.IsOperationReussie)
             {
@@ -379,7 +379,7 @@ namespace MyData.RUI.VueModele
         public void VoirValeursDuChamp(Champ champ)
         {
             ConnexionBaseDeDonnee connexion = this.constructionModele.ObjetBinded.GetConnexionBaseDeDonneeModele(EnumTypeExecution.Normal);
-            var valeurs = new ChampValueSelectionVM(this.constructionModele.ItemModeleDataVM.ProjetDataDC.kfb(), this.constructionModele.ObjetBinded, connexion.BaseDeDonnees.First(), champ, null, null);
+            var valeurs = new ChampValueSelectionVM(this.constructionModele.ItemModeleDataVM.ProjetDataDC.GetSourceProjetClient(), this.constructionModele.ObjetBinded, connexion.BaseDeDonnees.First(), champ, null, null);
             WindowManager.ShowWindow(new Window { Content = valeurs, Title = champ.Nom, SizeToContent = SizeToContent.WidthAndHeight }, null, true, true);
         }
 

@@ -64,7 +64,7 @@ internal sealed class ConfigurationChangeAction : UndoRedoBase
 
         _ModeleDataVM = modeleDataVM;
 
-        _Modele = (FileModelConstructionVM)_ModeleDataVM.GetConstructionModeleData();
+        _Modele = (FileModelConstructionVM)_ModeleDataVM.GetConstructionModele();
         _ChargementETLBegin = _ModeleFichierClone.ChargementETL;
         _ChargementETLCible = _ModeleFichierClone.ChargementETL;
 

@@ -90,10 +90,10 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
             #region "Changer format"
 
             // Joins and virtual links that use any changed field get their own action.
-            var listJointure = itemModeleVM.kel().Jointures.Concat(itemModeleVM.kel().LiensVirtuels).Where(p => listChampsAChanger.Intersect(p.ObjetBinded.GetChampsFromStructure()).Any()).ToList();
+            var listJointure = itemModeleVM.GetConstructionModele().Jointures.Concat(itemModeleVM.GetConstructionModele().LiensVirtuels).Where(p => listChampsAChanger.Intersect(p.ObjetBinded.GetChampsFromStructure()).Any()).ToList();
             foreach (var jointureTableVM in listJointure)
             {
-                AddSousAction(new JointureLinkAction(jointureTableVM, itemModeleVM.kel()));
+                AddSousAction(new JointureLinkAction(jointureTableVM, itemModeleVM.GetConstructionModele()));
             }
 
             #region "Formule"
@@ -104,13 +104,13 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
             {
                 // Only the first destination field that points at each changed field is queued for
                 // deletion.
-                var firstChampDestinationVM = itemModeleVM.kel().ChampsDestinations.EnumererArbreChamp().OfType<ChampDestinationVM>().Where(p => p.LienSource == champ2).FirstOrDefault();
+                var firstChampDestinationVM = itemModeleVM.GetConstructionModele().ChampsDestinations.EnumererArbreChamp().OfType<ChampDestinationVM>().Where(p => p.LienSource == champ2).FirstOrDefault();
                 if (firstChampDestinationVM != null)
                     listChampDestinations.Add(firstChampDestinationVM);
 
                 // The match is a case-insensitive text search for the field identifier, so a
                 // formula that merely contains the identifier as a substring also matches.
-                var listChampDestinationVM = itemModeleVM.kel().ChampsDestinations.EnumererArbreChamp().OfType<ChampDestinationVM>().Where(p => p.ObjetBinded.TexteFormule.TexteOrigine.Contains(champ2.Identifiant, StringComparison.OrdinalIgnoreCase)).ToList();
+                var listChampDestinationVM = itemModeleVM.GetConstructionModele().ChampsDestinations.EnumererArbreChamp().OfType<ChampDestinationVM>().Where(p => p.ObjetBinded.TexteFormule.TexteOrigine.Contains(champ2.Identifiant, StringComparison.OrdinalIgnoreCase)).ToList();
 
                 foreach (ChampDestinationVM champDestinationVM in listChampDestinationVM)
                 {
@@ -119,14 +119,14 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
                     // The interpreted field header is removed from the formula text, ignoring
                     // case.
                     var texteFormuleNouveau = MyCore.FW.Helper.StringHelper.Remplacer(champDestinationVM.ObjetBinded.TexteFormule.TexteOrigine, entete, string.Empty, StringComparison.OrdinalIgnoreCase);
-                    listUndoRedoReaffecter.Add(new ChampDestinationFormuleUndo(champDestinationVM, texteFormuleOrigine, texteFormuleNouveau, string.Empty, itemModeleVM.kel()));
+                    listUndoRedoReaffecter.Add(new ChampDestinationFormuleUndo(champDestinationVM, texteFormuleOrigine, texteFormuleNouveau, string.Empty, itemModeleVM.GetConstructionModele()));
                 }
             }
 
             // Destination fields are deleted before the formulas are rewritten, and the rewrites
             // are queued in the order they were found.
             if (listChampDestinations.Any())
-                AddSousAction(new SupprimerChampsDestination(listChampDestinations, itemModeleVM.kel(), projetDataVM, string.Empty));
+                AddSousAction(new SupprimerChampsDestination(listChampDestinations, itemModeleVM.GetConstructionModele(), projetDataVM, string.Empty));
 
             foreach (ChampDestinationFormuleUndo undoRedoReaffecter in listUndoRedoReaffecter)
             {

@@ -111,7 +111,7 @@ internal sealed partial class JointureEditVM : MyKernel.RUI.VueModele.ProprieteV
     /// <param name="isPropCreation">Si la création est en cours.</param>
     /// <param name="constructionModeleVM">Le champ logique du modèle en cours.</param>
     internal JointureEditVM(MyData.RUI.VueModele.JointureVM jointureVM, bool isPropCreation, MyData.RUI.VueModele.ConstructionModeleVM constructionModeleVM)
-        : base(isPropCreation, constructionModeleVM.jzn(), !isPropCreation)
+        : base(isPropCreation, constructionModeleVM.GetGestionnaireUndoRedo(), !isPropCreation)
     {
         // The view model works on a copy of the join's indexes and warning flag; nothing reaches
         // the model until OK creates the undo action.

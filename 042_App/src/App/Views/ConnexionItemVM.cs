@@ -113,12 +113,12 @@ namespace App.Views
             }
 
             //Si Utilisateur non identifié, pas besoin de vérifier la validité de la connexion en cours
-            if (ProjetDataDC.kfb().UtilisateurLogged == null)
+            if (ProjetDataDC.GetSourceProjetClient().UtilisateurLogged == null)
             {
                 return false;
             }
             //Si l'utilisateur est admin, on peut charger la connexion (car il n'a pas de token) ou la décharger
-            if (ProjetDataDC.kfb().IsUtilisateurLoggedAdmin)
+            if (ProjetDataDC.GetSourceProjetClient().IsUtilisateurLoggedAdmin)
             {
                 return true;
             }

@@ -759,7 +759,7 @@ namespace App.Views
                 {
                     timeSpan = timeOut.GetValueOrDefault();
                 }
-                ConnectionTestVM connectionTest = new ConnectionTestVM(this.connexionEditor.GetProjetData().kfb().Configuration, new ParametresConnexion(connexionType, timeSpan), baseDeDonnee);
+                ConnectionTestVM connectionTest = new ConnectionTestVM(this.connexionEditor.GetProjetData().GetSourceProjetClient().Configuration, new ParametresConnexion(connexionType, timeSpan), baseDeDonnee);
                 WindowManager.ShowWindow(connectionTest, connectionTest, true, true);
             }
         }

@@ -588,7 +588,7 @@ namespace MyData.RUI.VueModele
                 // change the collection being enumerated.
                 foreach (var itemModele in SelectedProjetData.kfh().OfType<ItemModeleDataVM>().ToList())
                 {
-                    var retour = SelectedProjetData.kfb().ChargerModeleEtConnexion(itemModele.ObjetBinded, true);
+                    var retour = SelectedProjetData.GetSourceProjetClient().ChargerModeleEtConnexion(itemModele.ObjetBinded, true);
                     if (!retour.IsOperationReussie)
                     {
                         Prompt.ShowRetourAvecErreur(retour);
@@ -648,9 +648,9 @@ namespace MyData.RUI.VueModele
         {
             try
             {
-                var utilisateur = SelectedProjetData.kfb().UtilisateurLogged;
-                var configuration = SelectedProjetData.kfb().Configuration;
-                var formChangerMotDePasse = new FormChangerMotDePasse(SelectedProjetData.kfb().IsUtilisateurLoggedAdmin, configuration);
+                var utilisateur = SelectedProjetData.GetSourceProjetClient().UtilisateurLogged;
+                var configuration = SelectedProjetData.GetSourceProjetClient().Configuration;
+                var formChangerMotDePasse = new FormChangerMotDePasse(SelectedProjetData.GetSourceProjetClient().IsUtilisateurLoggedAdmin, configuration);
                 // If the dialog is cancelled, the method returns before the wait cursor is set;
                 // the finally block still resets the cursor.
                 if (!WindowManager.ShowWindow(formChangerMotDePasse, formChangerMotDePasse, true, true))
@@ -659,7 +659,7 @@ namespace MyData.RUI.VueModele
                 }
 
                 WindowHelper.SetCursorWait();
-                var sourceProjet = SelectedProjetData.kfb();
+                var sourceProjet = SelectedProjetData.GetSourceProjetClient();
                 // The account and login are read before authenticating again, from the user and
                 // licence that were logged in when the dialog opened.
                 var accountId = sourceProjet.LicenceLogged.AccountId;
@@ -707,7 +707,7 @@ namespace MyData.RUI.VueModele
 
         private bool CanChangerMotDePasse()
         {
-            var utilisateur = SelectedProjetData?.kfb()?.UtilisateurLogged;
+            var utilisateur = SelectedProjetData?.GetSourceProjetClient()?.UtilisateurLogged;
             // AD users cannot change their password here, and no logged user disables the command.
             return utilisateur != null && !utilisateur.IsAD;
         }

@@ -255,7 +255,7 @@ namespace MyData.RUI.VueModele
                             // The using model has to be loaded before its destination fields can
                             // be searched. If loading fails the error is shown and the whole
                             // visibility change is abandoned.
-                            var result = projetData.kfb().ChargerModeleEtConnexion(itTmp.ObjetBinded, false);
+                            var result = projetData.GetSourceProjetClient().ChargerModeleEtConnexion(itTmp.ObjetBinded, false);
                             if (!result.IsOperationReussie)
                             {
                                 Prompt.ShowRetourAvecErreur(result, string.Empty);

@@ -43,7 +43,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
 		List<Champ> champsUtilises;
 		RecuperateurValeurs recuperateur = new ();
 		Int32 maxLongueur;
-		SourceProjetClient sourceProjet = projetData.kfb();
+		SourceProjetClient sourceProjet = projetData.GetSourceProjetClient();
 		RetourAvecErreur retourChampsUtilises;
 		PersistanceMySystemClientLectureEcriture persistance = (PersistanceMySystemClientLectureEcriture)((PersistanceProjetBase)sourceProjet.PersistanceProjet).GetPersistance();
 		RetourAvecErreur retourTables;
@@ -63,7 +63,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
 		// The field itself is added after its dependencies so the value retrievers are filled for
 		// every field the computation touches, including this one.
 		champsUtilises.Add(champ);
-		RecuperateurValeursAttributsInitialisationHelper.RemplirRecuperateurValeursAttributs(recuperateur, projetData.kfb().UtilisateurLogged, champsUtilises, null, null);
+		RecuperateurValeursAttributsInitialisationHelper.RemplirRecuperateurValeursAttributs(recuperateur, projetData.GetSourceProjetClient().UtilisateurLogged, champsUtilises, null, null);
 		RecuperateurValeursAttributsUtilisationHelper.AffecterValeursAttributs(recuperateur, null, null, champsUtilises);
 		RecuperateurValeursVariablesInitialisationHelper.RemplirRecuperateurValeursVariables(recuperateur, champsUtilises, baseDeDonnee, null, null);
 		RecuperateurValeursVariablesUtilisationHelper.AffecterValeursVariables(recuperateur, null, null, champsUtilises);
