@@ -375,4 +375,30 @@ public class PersistanceMySystemDashboardsTests
             FabriqueGrpcChannel.Initialiser(null);
         }
     }
+
+    [Fact]
+    public void Un_tableau_de_bord_enregistre_a_distance_par_le_client_s_ecrit_dans_le_projet_dont_l_index_se_lit()
+    {
+        using var factory = ServeurDeTest.Creer();
+        string cle = Ouvrir(factory, "ProjetDashboardDistant", "alice");
+        var palettes = new PalettesManager();
+        var dashboard = new Dashboard("Synthèse", null, null, palettes, new ThemeProjet(palettes));
+        var groupe = new GroupePersistantDico(dashboard.Cle);
+        try
+        {
+            var client = Client(factory, cle);
+            var enregistre = client.EnregistrerDashboardDistant(new ItemPersistantBinaire(dashboard.Identifiant, "Synthèse", "", "", groupe.ToGroupePersistantBinaire()), false,
+                new Jeton("ProjetDashboardDistant", "alice", EnumProduit.Data));
+            Assert.True(enregistre.IsOperationReussie, enregistre.MessageErreur + enregistre.DetailErreur);
+
+            var index = client.ChargerDashboardIndex();
+            Assert.True(index.IsOperationReussie, index.MessageErreur + index.DetailErreur);
+            Assert.Contains(Directory.GetFiles(ServiceProjetsServeur.Singleton.Configurations.GetByNomProjet("ProjetDashboardDistant").CheminMySystem, "*", SearchOption.AllDirectories),
+                f => Path.GetFileNameWithoutExtension(f) == "Synthèse");
+        }
+        finally
+        {
+            FabriqueGrpcChannel.Initialiser(null);
+        }
+    }
 }

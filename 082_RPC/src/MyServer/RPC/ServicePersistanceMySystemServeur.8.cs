@@ -249,7 +249,6 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
     }
 #endif
 
-#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet de charger la page index du projet (le serveur)
     /// </summary>
@@ -262,7 +261,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             RetourAvecErreur retour = new(true);
             ItemPersistantBinaire itemPersistant = new();
             var session = MyGrpcHelper.GetCleSession(context);
-            RetourAvecErreur<Persistance.Classe.PersistanceMySystemClientServeur> persistanceRetour = FabriquePersistanceMySystemServeur.Persistance(session);
+            RetourAvecErreur<MyServer.Service.Classe.PersistanceMySystemClientServeur> persistanceRetour = FabriquePersistanceMySystemServeur.Persistance(session);
             if (persistanceRetour.TryGetRetour(out var persistanceTmp))
             {
                 itemPersistant = persistanceTmp.GetDashboardIndexDansItemPersistantBinaire(out retour);
@@ -284,7 +283,6 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             };
         }
     }
-#endif
     
 #if DOUBLON
     /// <summary>
@@ -301,7 +299,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             ItemPersistantBinaire itemPersistant = new();
             RetourAvecErreur retour = new(true);
             var session = MyGrpcHelper.GetCleSession(context);
-            RetourAvecErreur<Persistance.Classe.PersistanceMySystemClientServeur> persistanceRetour = FabriquePersistanceMySystemServeur.Persistance(session);
+            RetourAvecErreur<MyServer.Service.Classe.PersistanceMySystemClientServeur> persistanceRetour = FabriquePersistanceMySystemServeur.Persistance(session);
             if (persistanceRetour.TryGetRetour(out var persistanceTmp))
             {
                 itemPersistant = persistanceTmp.GetDashboardDansItemPersistantBinaire(request.IdentifiantOuNomComplet, out retour);
@@ -347,7 +345,6 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
     }
 #endif
     
-#if HORS_BUILD
     /// <summary>
     /// Méthode qui permet d'enregistrer un Dashboard distant
     /// </summary>
@@ -377,14 +374,14 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             
             // CREATION du persistance distant du Dashboard
             ConfigurationMySystemLocal configMySystemLocalDashboard = SessionRegistry3.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal();
-            RetourAvecErreurDisposable<PersistanceMySystemClientLecture> retourRecuperationPersistance = MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.FabriquerEtInitialiser(new MyKernel.BI.Service.Persistance.ServicePersistanceCallBackBouchon(), configMySystemLocalDashboard, EnumProduit.MyExtensionManager, jetonModificateur.NomUtilisateur, jetonModificateur.NomProjet);
+            RetourAvecErreurDisposable<MyKernel.BI.Persistance.Classe.PersistanceMySystemClientLecture> retourRecuperationPersistance = MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.FabriquerEtInitialiser(new MyKernel.BI.Service.Persistance.ServicePersistanceCallBackBouchon(false), configMySystemLocalDashboard, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server, jetonModificateur.NomUtilisateur, jetonModificateur.NomProjet);
             if (!retourRecuperationPersistance.TryGetRetour(out var persistanceMySystemClientLecture))
             {
                 return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retourRecuperationPersistance));
             }
 
             // SAUVEGARDE DU DASHBOARD
-            RetourAvecErreur retourSauvegardeDashboard = ((MyAdministrator.BI.Persistance.PersistanceMySystemClientAdministrator)(MyServer.Service.Classe.PersistanceMySystemClientServeur)persistanceMySystemClientLecture).EnregistrerDashboardBase(dashboardTmp, request.IsEnregistrerAncetre);
+            MyException.FW.Interface.IRetourAvecErreur retourSauvegardeDashboard = ((MyAdministrator.BI.Persistance.PersistanceMySystemClientAdministrator)(MyServer.Service.Classe.PersistanceMySystemClientServeur)persistanceMySystemClientLecture).EnregistrerDashboardBase(dashboardTmp, request.IsEnregistrerAncetre);
 
             if (!retourSauvegardeDashboard.IsOperationReussie)
             {
@@ -413,7 +410,6 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         }
         return Task.FromResult(retourProto);
     }
-#endif
     
     /// <summary>
     /// Méthode qui permet Enregistrer un Dossier de Dashboard

@@ -30,6 +30,17 @@ namespace MyServer.Service.Classe
         }
 
         /// <summary>
+        /// The project's dashboard index (its dashboards and their folders) read from the store, handed on as an item whose
+        /// group is the index.
+        /// </summary>
+        public ItemPersistantBinaire GetDashboardIndexDansItemPersistantBinaire(out MyException.FW.Classe.RetourAvecErreur retour)
+        {
+            var index = _ServicePersistanceMySystem.ChargerDashboardIndex();
+            retour = MyException.FW.Classe.RetourAvecErreurHelper.ToRetourAvecErreur(index);
+            return new ItemPersistantBinaire(null, null, null, null, index.Retour);
+        }
+
+        /// <summary>
         /// Reachable only through the dashboard interface; it returns the service member as
         /// declared on PersistanceMySystemClientLecture.
         /// </summary>
@@ -37,7 +48,7 @@ namespace MyServer.Service.Classe
         {
             get
             {
-                return ((MyKernel.BI.Persistance.Classe.PersistanceMySystemClientLecture)this)._ServicePersistanceMySystem;
+                return _ServicePersistanceMySystem;
             }
         }
     }
