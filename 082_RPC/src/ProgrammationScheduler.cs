@@ -609,9 +609,7 @@ internal static partial class ProgrammationScheduler
                 // reload the saved state.
                 _controle.SetEtat(EnumEtatProgression.Termine);
                 ((PersistanceMySystemClientLectureEcriture)((PersistanceProjetBase)_source.PersistanceProjet).GetPersistance()).EnregistrerETLExecution(programme);
-#if PERSISTANCEMYSYSTEM
                 await DispatcherCenterAPIHelper.ViderCacheProjetAsync(jeton.NomProjet);
-#endif
             }
             catch (Exception ex)
             {
