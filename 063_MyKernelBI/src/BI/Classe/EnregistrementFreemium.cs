@@ -16,6 +16,14 @@ namespace MyKernel.BI.BI.Classe
     [ClasseAutomatized(Cle = "FreemiumAuth")]
     public sealed class EnregistrementFreemium : ICopyable
     {
+        // The restricted features that the Builder names when it warns of the limits of its free edition.
+        public const string FREEMIUM_DIFFUSION = "Diffusion";
+        public const string FREEMIUM_COPIER_POWERPOINT = "CopierPowerPoint";
+        public const string FREEMIUM_COPIER_WORD = "CopierWord";
+        public const string FREEMIUM_ACTUALISER_SOURCE = "ActualiserSource";
+        public const string FREEMIUM_SOURCE_PROJET = Constante.FREEMIUM_MYSYSTEM;
+        public const string FREEMIUM_SOURCE_WEBSERVICE = Constante.FREEMIUM_WEBSERVICES;
+
         #region Propriétés
         /// <summary>
         /// Gets or sets the code freemium.
