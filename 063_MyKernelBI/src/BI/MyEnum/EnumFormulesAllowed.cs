@@ -13,6 +13,7 @@ namespace MyKernel.BI.BI.MyEnum
         /// </summary>
         SQL = 1,
         Interne = 2,
-        Excel = 4
+        Excel = 4,
+        RestreindreAuxFormulesCalculees = 8
     }
 }
