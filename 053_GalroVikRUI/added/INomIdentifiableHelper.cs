@@ -1,0 +1,13 @@
+using System;
+
+namespace GalroVik.RUI.Vue.Helper
+{
+    /// <summary>
+    /// The name under which a window keeps its last position and size (written from the windows' NomUniquePourSizeForm):
+    /// its type's full name, one per window class.
+    /// </summary>
+    public static class INomIdentifiableHelper
+    {
+        public static string DonnerNomIdentifiant(Type type) => type.FullName;
+    }
+}
