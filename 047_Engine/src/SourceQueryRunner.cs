@@ -132,7 +132,6 @@ internal sealed partial class SourceQueryRunner : ITimestamped
     /// </summary>
     private async Task<IRetourAvecErreur> TesterConnexion( IdentifiantConnexion identifiantConnexion, IReadOnlyBaseDeDonnee baseDeDonnee )
     {
-#if REQUETEUR_HELPER
         if( modele.IsFichier )
         {
             var modeleFichier = (ModeleFichier)modele;
@@ -161,7 +160,6 @@ internal sealed partial class SourceQueryRunner : ITimestamped
 
             return await requeteur.TesterConnexion();
         }
-#endif
 
         var connexion = modele.GetConnexionBaseDeDonneeModele( EnumTypeExecution.ETL );
         var connecteur = FabriqueConnecteur.GetConnecteur( new ParametresConnexion( connexion.ConnexionType, connexion.TimeOut )

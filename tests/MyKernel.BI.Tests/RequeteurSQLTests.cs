@@ -71,6 +71,19 @@ namespace MyKernel.BI.Tests
         }
 
         [Fact]
+        public void LeRequeteurCreeParLAideEstLuJusquALAnnulation()
+        {
+            var (connexion, baseDeDonnee) = Source();
+            using var requeteur = RequeteurHelper.CreerRequeteur(null!, MyKernel.BI.BI.MyEnum.EnumTypeRequeteur.SQL);
+            Assert.True(requeteur.InitialiserRequete(new ParametreRequeteurSQL("SELECT Client FROM Vente ORDER BY Id", connexion, baseDeDonnee, new List<int>(), TimeSpan.Zero, false)).IsOperationReussie);
+            int lus = 0;
+
+            var lignes = RequeteurHelper.EnumererRequeteur(requeteur, () => ++lus > 2).ToList();
+
+            Assert.Equal(new object[] { "Durand", "Martin" }, lignes.Select(l => l.Retour[0]));
+        }
+
+        [Fact]
         public void UneRequeteSurUneTableAbsenteRenvoieLErreurAvecLaRequete()
         {
             var (connexion, baseDeDonnee) = Source();

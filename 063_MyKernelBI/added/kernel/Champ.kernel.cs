@@ -10,5 +10,15 @@ namespace MyKernel.BI.BI.Classe
         /// requêteurs fichier le passent à leur lecteur.
         /// </summary>
         internal GroupePersistantBinaire EnregistrerSimplement() => this.Enregistrer(EnumEnregistrerArgs.Defaut);
+
+        /// <summary>
+        /// Le champ enregistré avec son identifiant et sa persistance, pour la lecture d'un requêteur web service.
+        /// </summary>
+        internal GroupePersistantBinaire EnregistrerEnBinaire() => this.Enregistrer(EnumEnregistrerArgs.EnregistrerIdEtPersistance);
+
+        /// <summary>
+        /// Le champ enregistré simplement, pour la configuration d'un requêteur web service.
+        /// </summary>
+        internal GroupePersistantBinaire EnregistrerPourConfigurationEnBinaire() => EnregistrerSimplement();
     }
 }

@@ -40,7 +40,6 @@ namespace MyKernel.BI.Moteur.Generateur
                 MoteurGenerationEnregistementNonSQL.CreerPreparationMoteurSQL(
                     champsDestination, filtreWhere,
                     champsFiltreHaving);
-#if REQUETEUR_HELPER
             // System models go through a reader chosen by TypeRequeteur; other models load through
             // a file execution built from the model settings.
             if (modeleFichier.IsModeleMySystem)
@@ -91,7 +90,6 @@ namespace MyKernel.BI.Moteur.Generateur
                     preparation, champsDestination, filtreWhere, filtreHaving, champsFiltreHaving,
                     isDistinct, false, isRemonterProblemeFiltre, isDemandeAnnuler);
             }
-#endif
 
             RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> enumerableMySystem =
                 ExecutionFichierBase.CreateExecution(

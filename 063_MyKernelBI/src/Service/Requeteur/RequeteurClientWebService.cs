@@ -59,11 +59,11 @@ namespace MyKernel.BI.Service.Requeteur
 
             // Destination fields are saved to binary groups so they can cross the service boundary
             // along with the source manager and the model.
-            List<GroupePersistantBinaire> champsDestinationBin = p.ChampsDestination
+            List<GroupePersistantBinaire> champsDestinationBin = p.GetChamps()
                                                                   .Select(t => t.EnregistrerEnBinaire())
                                                                   .ToList();
-            return requeteurWebService.InitialiserRequete(p.GestionnaireFichierSource.Enregistrer(EnumEnregistrerArgs.CompletBinaire),
-                                                                  p.ModeleFichier.Enregistrer(EnumEnregistrerArgs.CompletBinaire),
+            return requeteurWebService.InitialiserRequete(p.GetModele().Enregistrer(EnumEnregistrerArgs.CompletBinaire),
+                                                                  p.GetConnexionWebService().Enregistrer(EnumEnregistrerArgs.CompletBinaire),
                                                                   champsDestinationBin);
         }
 
@@ -76,12 +76,12 @@ namespace MyKernel.BI.Service.Requeteur
 
             // Same as InitialiserRequete, except the fields are saved through
             // EnregistrerPourConfigurationEnBinaire and the configuration entry point is called.
-            List<GroupePersistantBinaire> champsDestinationBin = p.ChampsDestination
+            List<GroupePersistantBinaire> champsDestinationBin = p.GetChamps()
                                                                   .Select(t => t.EnregistrerPourConfigurationEnBinaire())
                                                                   .ToList();
 
-            return requeteurWebService.InitialiserRequetePourConfiguration(p.GestionnaireFichierSource.Enregistrer(EnumEnregistrerArgs.CompletBinaire),
-                                                                                   p.ModeleFichier.Enregistrer(EnumEnregistrerArgs.CompletBinaire),
+            return requeteurWebService.InitialiserRequetePourConfiguration(p.GetModele().Enregistrer(EnumEnregistrerArgs.CompletBinaire),
+                                                                                   p.GetConnexionWebService().Enregistrer(EnumEnregistrerArgs.CompletBinaire),
                                                                                    champsDestinationBin);
         }
 
@@ -114,33 +114,9 @@ namespace MyKernel.BI.Service.Requeteur
         /// </summary>
         public override IEnumerable<RetourAvecListErreur<Enregistrement>> EnumererEnregistrement()
         {
-            // Pages are requested one by one from the first page number given by the base class;
-            // int.MaxValue is only an upper bound, and the loop normally stops on one of the two
-            // checks below.
-            for (int noPage = DefinirNoPremierePage(); noPage < int.MaxValue; noPage++)
-            {
-                RetourAvecErreurBase<List<List<Enregistrement>>> pageRetour = requeteurWebService.GetTablePretraiteParCoeur(noPage);
-                // A failed page, or one the web-service options treat as the logical end of the
-                // file within TimeOutExecutionMax, ends the enumeration without yielding it.
-                if (!pageRetour.IsOperationReussie || Configuration.OptionsRequetageWS.IsFinLogiqueFichier(pageRetour.Retour, TimeOutExecutionMax))
-                {
-                    break;
-                }
-
-                foreach (List<Enregistrement> item in pageRetour.Retour)
-                {
-                    // Each record list is wrapped as a result and handed to the debug helper.
-                    MyDebugHelper.ReporterException(RetourAvecErreurHelper.Create(item));
-                }
-                // The page is yielded before the last-page test, so the final page is still
-                // returned to the caller.
-                yield return pageRetour.ToRetourAvecListErreur();
-
-                if (Configuration.OptionsRequetageWS.IsPageDerniere(pageRetour.Retour))
-                {
-                    break;
-                }
-            }
+            // The service hands its records page by page (MoveNext/Current); a failed move or
+            // page ends the enumeration as a last item in error.
+            return requeteurWebService.EnumererEnregistrement();
         }
 
         /// <summary>

@@ -45,32 +45,19 @@ public static class RequeteurHelper
     }
 
     /// <summary>
-    /// The isDemandeAnnuler callback is never read, so cancellation has to come from the page
-    /// loop's own end conditions.
+    /// The client's records, read until isDemandeAnnuler asks to stop; a failed page ends the
+    /// enumeration as a last item in error.
     /// </summary>
     public static IEnumerable<RetourAvecListErreur<Enregistrement>> EnumererRequeteur(RequeteurClientBase requeteur, Func<bool> isDemandeAnnuler)
     {
-        // Repeats RequeteurClientWebService.EnumererEnregistrement for any client: a failed or
-        // logically ended page stops before being yielded, and the last page is yielded before the
-        // loop stops.
-        for (int noPage = requeteur.DefinirNoPremierePage(); noPage < int.MaxValue; noPage++)
+        foreach (RetourAvecListErreur<Enregistrement> enregistrement in requeteur.EnumererEnregistrement())
         {
-            RetourAvecErreurBase<List<List<Enregistrement>>> pageRetour = requeteur.GetTablePretraiteParCoeur(noPage);
-            if (!pageRetour.IsOperationReussie || requeteur.Configuration.OptionsRequetageWS.IsFinLogiqueFichier(pageRetour.Retour, requeteur.TimeOutExecutionMax))
+            if (isDemandeAnnuler?.Invoke() == true)
             {
-                break;
+                yield break;
             }
 
-            foreach (List<Enregistrement> item in pageRetour.Retour)
-            {
-                MyDebugHelper.ReporterException(item.ToRetourAvecErreur());
-            }
-            yield return pageRetour.ToRetourAvecListErreur();
-
-            if (requeteur.Configuration.OptionsRequetageWS.IsPageDerniere(pageRetour.Retour))
-            {
-                break;
-            }
+            yield return enregistrement;
         }
     }
 }
