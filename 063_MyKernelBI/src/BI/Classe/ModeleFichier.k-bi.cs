@@ -17,6 +17,11 @@ namespace MyKernel.BI.BI.Classe
         private string _cheminFichierCourantServeur;
         private string _cheminDossierCourantServeur;
 
+        /// <summary>
+        /// Le modèle lit une source de données (une connexion web service parente) et non un fichier.
+        /// </summary>
+        public bool IsDatasource => GetConnexionWebServiceParent() != null;
+
         private const string cle_Configuration = "Configuration";
         private const string cle_ConfigurationAcces = "AccesFichier";
         private const string cle_ConfigurationStructure = "StructureFichier";

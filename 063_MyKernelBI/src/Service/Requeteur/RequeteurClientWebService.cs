@@ -30,7 +30,7 @@ namespace MyKernel.BI.Service.Requeteur
         /// <summary>
         /// Crée du Requeteur WS depuis la config de serveur
         /// </summary>
-        public RequeteurClientWebService(ConfigurationServeur configuration, TimeSpan? timeOut)
+        public RequeteurClientWebService(ConfigurationServeur configuration, TimeSpan? timeOut = null)
             : base()
         {
             // With no server configuration, or when the query engine is set to run locally,

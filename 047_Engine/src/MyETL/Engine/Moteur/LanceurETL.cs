@@ -101,7 +101,6 @@ public static class LanceurETL
     /// </summary>
     private static IRetourAvecErreur ChargerTableReferentielTechnique(Projet projet, SourceProjetBase provider, IReadOnlyList<Modele> modelesToSend)
     {
-#if REQUETEUR_WEB_SERVICE
         ConfigurationServeur? config = (provider as SourceProjetClient)?.Configuration;
 
         foreach (ModeleFichier modele in modelesToSend.OfType<ModeleFichier>().Where(x => x.IsDatasource))
@@ -147,7 +146,6 @@ public static class LanceurETL
                 }
             }
         }
-#endif
 
         return RetourAvecErreur.OperationReussie;
     }
@@ -346,11 +344,7 @@ public static class LanceurETL
 
             // The logged user exists only for a client project source; for other sources a null
             // user is passed to attribute filling.
-#if PERSISTANCE_PROJET_CLIENT
             ClasseSystemUtilisateur? utilisateur = (provider as SourceProjetClient)?.UtilisateurLogged;
-#else
-            ClasseSystemUtilisateur? utilisateur = null;
-#endif
             RecuperateurValeursAttributsInitialisationHelper.RemplirRecuperateurValeursAttributs(recuperateurValeur, utilisateur, champs, modele.FiltreWhere, modele.FiltreHaving);
             RecuperateurValeursAttributsUtilisationHelper.AffecterValeursAttributs(recuperateurValeur, modele.FiltreWhere, modele.FiltreHaving, champs);
         }
