@@ -79,6 +79,39 @@ namespace MyKernel.BI.Tests
             Assert.Equal(new[] { "Martin", "Martin" }, lignes.Select(l => l[0]));
         }
         [Fact]
+        public void LesLignesDUnClasseurSontSommeesParClient()
+        {
+            using (var classeur = new ClosedXML.Excel.XLWorkbook())
+            {
+                var feuille = classeur.AddWorksheet("Ventes");
+                feuille.Cell(1, 1).Value = "Client";
+                feuille.Cell(1, 2).Value = "Montant";
+                feuille.Cell(2, 1).Value = "Durand";
+                feuille.Cell(2, 2).Value = 100;
+                feuille.Cell(3, 1).Value = "Martin";
+                feuille.Cell(3, 2).Value = 80;
+                feuille.Cell(4, 1).Value = "Durand";
+                feuille.Cell(4, 2).Value = 20;
+                classeur.SaveAs(Path.Combine(_configuration.CheminDossierDonnee(), "ventes.xlsx"));
+            }
+            var config = new ConfigurationFichier(EnumStructure.Excel, EnumAcces.Fichier);
+            ((AccesLocal)config.AccesFichier).CheminFichier.StringToPath("ventes.xlsx");
+            var modele = new ModeleFichier("Ventes", null, config, EnumTypeModele.Excel, false);
+            var client = new Champ("CLIENT", "Client", "Client", null, modele) { Type = EnumChamp.Texte };
+            var montant = new Champ("MONTANT", "Montant", "Montant", null, modele) { Type = EnumChamp.Decimal, Agregation = EnumAgregation.Somme };
+            modele.ChampDestinations.Add(client);
+            modele.ChampDestinations.Add(montant);
+
+            var retour = GenerateurListeEnregistrementSourceLocale.GenererListeEnregistrementSourceLocale(modele, new IdentifiantConnexion(),
+                new[] { client, montant }.Select(FabriqueFormuleExecution.CreerChampFormuleExecutionBI).ToList(), new FiltreGroupe(), new FiltreGroupe(), false,
+                new GestionnaireFichierSource(new ManagerCheminFichier(_configuration)), null, false, () => false);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            var lignes = retour.Retour.Select(r => { Assert.True(r.IsOperationReussie, r.MessageErreur + r.DetailErreur); return r.Retour.GetTableau(); }).ToList();
+            Assert.Equal(new[] { "Durand:120", "Martin:80" }, lignes.Select(l => l[0] + ":" + Convert.ToDecimal(l[1])).OrderBy(s => s));
+        }
+
+        [Fact]
         public void UnFichierAbsentRendUneErreurSansEnregistrement()
         {
             File.Delete(Path.Combine(_configuration.CheminDossierDonnee(), "ventes.csv"));

@@ -9,6 +9,7 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
+using MyKernel.BI.Execution.Helper;
 using MyKernel.BI.Moteur.Classe;
 using MyTableur.FW.FW.Struct;
 
@@ -124,7 +125,8 @@ internal sealed partial class ExcelFileReader
          {
             yield break;
          }
-         yield return new RetourAvecListErreur<Enregistrement>(new Enregistrement(colonnes.Select(i => i >= 0 && i < ligne.Count ? ligne[i] : null)));
+         // Each value takes its destination field's type, as the text reader gives it.
+         yield return new RetourAvecListErreur<Enregistrement>(new Enregistrement(champs.Select((champ, k) => colonnes[k] >= 0 && colonnes[k] < ligne.Count ? champ.Type.StringToType(ligne[colonnes[k]]?.ToString()) : null)));
       }
    }
 

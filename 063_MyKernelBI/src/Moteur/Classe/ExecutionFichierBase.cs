@@ -66,11 +66,9 @@ public abstract partial class ExecutionFichierBase : IExecutionFichier, IDisposa
             // supplies the default one below.
             switch (configuration.StructureFichier)
             {
-#if LECTURE_EXCEL
                 case StructureExcel structureFichierExcel:
                     _traitementFichier = new ExcelFileReader(structureFichierExcel, this);
                     break;
-#endif
                 case StructureTexte structureTexteFichier:
                     _traitementFichier = new TraitementTexte(structureTexteFichier, this);
                     break;
@@ -82,7 +80,6 @@ public abstract partial class ExecutionFichierBase : IExecutionFichier, IDisposa
             }
         }
         // A web service connection always replaces any local fetcher chosen above.
-#if RECUPERATION_WEB_SERVICE
         if(connexionWebService != null)
         {
             _RecuperationFichier = new RecuperationWebService(configuration, connexionWebService, timeOut, GetInfoDossierDataUnique);
@@ -91,7 +88,6 @@ public abstract partial class ExecutionFichierBase : IExecutionFichier, IDisposa
             if (_traitementFichier == null)
                 _traitementFichier = new TraitementXMLJson(null, null, this, _ => { });
         }
-#endif
 	
         _listEnteteSpecifique = new List<String>();
         // A new execution starts in the finished state, not running.
@@ -102,9 +98,7 @@ public abstract partial class ExecutionFichierBase : IExecutionFichier, IDisposa
         ConnexionWebService connexionWebService, IIdentifiantConnexion identifiantConnexion, String nomFichierjson, String nomDossierDataUnique, TimeSpan timeOut) =>
         config.TypeStructure switch
     {
-#if LECTURE_EXCEL
         EnumStructure.Excel => new ExcelExecutionEngine(config, gestionnaire, identifiantConnexion, nomFichierjson, nomDossierDataUnique, timeOut),
-#endif
         EnumStructure.Texte => new FileExecution(config, gestionnaire, identifiantConnexion, nomFichierjson, nomDossierDataUnique, timeOut),
         EnumStructure.XmlJson => new FileExecutor(config, gestionnaire, connexionWebService, identifiantConnexion, nomFichierjson, nomDossierDataUnique, timeOut),
         _ => throw new ArgumentOutOfRangeException(nameof(config), config, null)
