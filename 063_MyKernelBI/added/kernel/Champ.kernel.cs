@@ -13,5 +13,15 @@ namespace MyKernel.BI.BI.Classe
 
         /// <summary>Un champ binaire (blob) ne se filtre pas et sa valeur est masquée dans les listes.</summary>
         public bool IsFiltrable => !IsBlob;
+
+        /// <summary>
+        /// Le champ enregistré avec son identifiant et sa persistance, pour la lecture d'un requêteur web service.
+        /// </summary>
+        internal GroupePersistantBinaire EnregistrerEnBinaire() => this.Enregistrer(EnumEnregistrerArgs.EnregistrerIdEtPersistance);
+
+        /// <summary>
+        /// Le champ enregistré simplement, pour la configuration d'un requêteur web service.
+        /// </summary>
+        internal GroupePersistantBinaire EnregistrerPourConfigurationEnBinaire() => EnregistrerSimplement();
     }
 }
