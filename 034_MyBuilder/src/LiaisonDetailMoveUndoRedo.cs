@@ -22,7 +22,7 @@ internal sealed class LiaisonDetailMoveUndoRedo : UndoRedoBase
 			_nouvelIndex = nouvelIndex;
 			// First throws if no detail belongs to the report, so the report must already be
 			// linked.
-			LiaisonDetailVM liaisonDetailVM = liaisonVM.LiaisonDetails.First((LiaisonDetailVM detail) => detail.Report == reportVM);
+			LiaisonDetailVM liaisonDetailVM = liaisonVM.LiaisonDetails.First((LiaisonDetailVM detail) => detail.Report == reportVM.ObjetBinded);
 			_ancienIndex = liaisonVM.LiaisonDetails.IndexOf(liaisonDetailVM);
 		}
 

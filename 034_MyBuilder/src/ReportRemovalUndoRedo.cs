@@ -47,7 +47,7 @@ internal sealed class ReportRemovalUndoRedo : UndoRedoBase
 			_multiReportDC.SelectionnerReportEtRegenererLiaisons(_multiReportDC.SousReports[0]);
 			foreach (LiaisonVM liaison in _multiReportDC.Liaisons)
 			{
-				LiaisonDetailVM item = liaison.LiaisonDetails.FirstOrDefault((LiaisonDetailVM detail) => detail.Report == _reportVM);
+				LiaisonDetailVM item = liaison.LiaisonDetails.FirstOrDefault((LiaisonDetailVM detail) => detail.Report == _reportVM.ObjetBinded);
 				if (item != null)
 				{
 					// Each removed detail is kept per link so that undo only restores the links

@@ -22,7 +22,7 @@ namespace MyBuilder.RUI.VueModele
     /// View model for one link: holds its details, the rule on the types of their fields, and
     /// renaming with undo.
     /// </summary>
-    public sealed class LiaisonVM : SelectedBaseVM<Liaison>, IElementBringIntoView, ILiaisonVM, INom,IMyGroupeVM
+    public sealed partial class LiaisonVM : SelectedBaseVM<Liaison>, IElementBringIntoView, ILiaisonVM, INom,IMyGroupeVM
     {
         #region Fields
 
