@@ -72,7 +72,7 @@ internal sealed class ChampReportTriUndoRedo : UndoRedoBase
 			{
 				TriFixer triFixer = (TriFixer)((VueModeleBase<ChampReport>)_champReportVM).ObjetBinded.Tri;
 				triFixer.ValeursTriPersonnalise.Clear();
-				triFixer.ValeursTriPersonnalise.AddRange(_champReportTriVM.Valeurs.Select((ValeurTexteModifiableVM valeurVM) => valeurVM.Valeur).ToList());
+				triFixer.ValeursTriPersonnalise.AddRange(_champReportTriVM.Valeurs.Select((ValeurTexteModifiableVM valeurVM) => valeurVM.Nom).ToList());
 				triFixer.IsAfficherSansValeur = ((TriFixerBaseDC)(TriPersonnaliseDC)(object)_champReportTriVM.TriDC).IsAfficherSansValeur;
 				break;
 			}

@@ -63,7 +63,7 @@ internal sealed class RegenerateLiaisonsAction : UndoRedoBase
     protected override void InternalDo()
     {
         this.liaisons.Clear();
-        this.liaisons.AddRange(this.nouvelleLiaison);
+        foreach (LiaisonVM liaison in this.nouvelleLiaison) this.liaisons.Add(liaison);
         foreach (LiaisonVM liaison in this.liaisons)
         {
             MyKernel.BI.BI.Classe.Champ champ = liaison.ObjetBinded.GetChamp();
@@ -97,7 +97,7 @@ internal sealed class RegenerateLiaisonsAction : UndoRedoBase
     protected override void InternalUnDo()
     {
         this.liaisons.Clear();
-        this.liaisons.AddRange(this.liaisonsEnCours);
+        foreach (LiaisonVM liaison in this.liaisonsEnCours) this.liaisons.Add(liaison);
         foreach (LiaisonVM liaison in this.multiReportDC.Liaisons)
         {
             liaison.renameRule.Verifier();

@@ -69,7 +69,7 @@ public sealed class ListingVM : VueModeleBase<ReportExecutableBase>
             {
                 // A total is added only when none exists, so turning the flag on twice keeps a
                 // single default sum total.
-                if (!ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Any()) ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme)));
+                if (!ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Any()) ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme, false)));
                 ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal = EnumPositionElement.Tete;
             }
             else
@@ -130,7 +130,7 @@ public sealed class ListingVM : VueModeleBase<ReportExecutableBase>
         {
             if (value.Value)
             {
-                if (!ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Any()) ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme)));
+                if (!ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Any()) ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.Somme, false)));
                 ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal = EnumPositionElement.Pied;
             }
             else
