@@ -28,7 +28,7 @@ internal sealed class ReportChampsRule : RegleBase
         // Reset before the result is set, so a report with no used fields passes.
         IsRespected = true;
         Description = string.Empty;
-        if (retour.Any())
+        if (retour.Erreurs.Any())
         {
             IsRespected = false;
             Description = string.Format(Traduction.rs_DesChampsReportSontEnErreurX, retour.MessageErreur);

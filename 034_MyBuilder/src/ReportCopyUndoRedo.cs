@@ -30,7 +30,7 @@ internal sealed class ReportCopyUndoRedo : UndoRedoBase
         // or model. Otherwise the incoming content inherits them from the current report.
         if (reportNew.IsMultiReport || reportNew.IsSousReport || isSortieMultiReport)
         {
-            reportTemp.AffecterSource(null);
+            reportTemp.AffecterSource((SourceReportBase)null);
             reportTemp.DossierPublied = null;
             reportTemp.Modele = null;
         }

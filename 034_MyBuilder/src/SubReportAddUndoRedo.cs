@@ -50,8 +50,8 @@ internal sealed class SubReportAddUndoRedo : UndoRedoBase
                 : m_Name
             , isConsolidation);
 
-        var newTitrereport = resultVerif.Nom;
-        var isAborted = resultVerif.IsAborted;
+        var newTitrereport = resultVerif.newNom;
+        var isAborted = resultVerif.isUserCancel;
 
         selection.Nom = newTitrereport;
 

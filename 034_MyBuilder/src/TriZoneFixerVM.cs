@@ -29,7 +29,7 @@ internal sealed partial class TriZoneFixerVM : TriFixerBaseDC
 
         if (!string.IsNullOrEmpty(source.SelectedZone))
         {
-            var valeur = Proprietes.Valeurs.FirstOrDefault(v => v.Valeur == source.SelectedZone);
+            var valeur = Proprietes.Valeurs.FirstOrDefault(v => v.Nom == source.SelectedZone);
             // A saved zone missing from the workbook is left unselected rather than failing.
             if (valeur != null)
             {

@@ -400,13 +400,13 @@ namespace MyBuilder.RUI.VueModele
                 foreach (var currentReport in groupeReport.SousReportList)
                 {
                     var retourErreurs = ValiderReport(currentReport);
-                    retourAvecErreur.Erreurs.AddRange(retourErreurs);
+                    retourAvecErreur.Erreurs.AddRange(retourErreurs.Erreurs);
                 }
             }
             else
             {
                 var retourErreurs = ValiderReport(groupeReport);
-                retourAvecErreur.Erreurs.AddRange(retourErreurs);
+                retourAvecErreur.Erreurs.AddRange(retourErreurs.Erreurs);
             }
 
             // The report is assigned even when validation found errors; those errors only go to
