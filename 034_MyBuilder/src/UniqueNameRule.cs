@@ -21,5 +21,10 @@ internal sealed class UniqueNameRule : RegleBase
     {
     }
 
+    /// <summary>
+    /// The report's unique-names rule tells each field whether its name is unique.
+    /// </summary>
+    internal void SetIsNomOk(bool isNomOk) => IsRespected = isNomOk;
+
     #endregion Methods
 }
