@@ -1,7 +1,7 @@
 namespace MyTranslation.FW
 {
     /// <summary>
-    /// Textes appelés par la boîte de message de 066 (MessageDialog) et absents des parties de Traduction, lus comme les autres par leur clé
+    /// Textes appelés par 066 (la boîte de message MessageDialog, le partage) et absents des parties de Traduction, lus comme les autres par leur clé
     /// </summary>
     public static partial class Traduction
     {
@@ -12,5 +12,7 @@ namespace MyTranslation.FW
         public static string rs_XValeur => GetRessource("rs_XValeur", ResourceStrings.Cult());
 
         public static string rs_XValeurs => GetRessource("rs_XValeurs", ResourceStrings.Cult());
+
+        public static string ex_NotImplemented => GetRessource("ex_NotImplemented", ResourceStrings.Cult());
     }
 }

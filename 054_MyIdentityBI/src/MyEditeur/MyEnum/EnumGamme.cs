@@ -35,6 +35,7 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         // named by 066's RSSManagerVM for the product name it sends with a feed link
         Reseau,
         Professionnel,
-        ULTIMATE
+        ULTIMATE,
+        Entreprise
     }
 }

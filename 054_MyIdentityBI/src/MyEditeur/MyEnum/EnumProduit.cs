@@ -146,6 +146,8 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         Identity = 78,
         MyBrowser = 79,
         MyBuilder = 80,
-        Office = 81
+        Office = 81,
+        MyLicences = 82,
+        MyIdentity = Identity
     }
 }

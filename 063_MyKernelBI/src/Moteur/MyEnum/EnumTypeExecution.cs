@@ -30,6 +30,7 @@ namespace MyKernel.BI.Moteur.MyEnum
         Reporting,
         Rue,
         Serveur_SQL,
-        Total
+        Total,
+        Execution
     }
 }

@@ -154,7 +154,7 @@ public sealed partial class PartageItemDC : ProprieteVueModeleDCBase
     private void AjouterUtilisateurs()
     {
         // The users already listed are passed to the picker along with the current users.
-        var window = new ChoixUtilisateursDC(sourceProjetClient.PersistanceProjet, Traduction.rs_AjouterUnDesUtilisateurs, Traduction.rs_RechercherUnElement, Traduction.rs_ElementsSelectionnes, true, true, HasAccesModification, null, ListeUtilisateursUtilised.Select(x => x.UtilisateurBase).ToList(), true, EnumModeRechercheUtilisateur.UtilisateursLicences);
+        var window = new ChoixUtilisateursDC(sourceProjetClient.PersistanceProjet, Traduction.rs_AjouterUnDesUtilisateurs, Traduction.rs_RechercherUnElement, Traduction.rs_ElementsSelectionnes, true, true, HasAccesModification, null, ListeUtilisateursUtilised.Select(x => x.ObjetBinded).ToList(), true, EnumModeRechercheUtilisateur.UtilisateursLicences);
         if (WindowManager.ShowWindow(new FormChoixUtilisateurs(window), window, true, true))
         {
             foreach (var item in window.Destinataires)
@@ -184,7 +184,7 @@ public sealed partial class PartageItemDC : ProprieteVueModeleDCBase
                     item.AffecterInformationsUtilisateurIdentityProvider(utilisateurBase);
                 }
                 // Every added entry receives the single right chosen in the picker.
-                ListeUtilisateursUtilised.Add(new UtilisateurDroitVM(this, utilisateurBase, window.SelectedDroit.Valeur, HasAccesModification, new Heritage(default)));
+                ListeUtilisateursUtilised.Add(new UtilisateurDroitVM(this, utilisateurBase, window.SelectedDroit.Valeur, HasAccesModification, new Heritage()));
             }
         }
     }
@@ -248,20 +248,20 @@ public sealed partial class PartageItemDC : ProprieteVueModeleDCBase
 
     private IEnumerable<UtilisateurDroitVM> GetUtilisateursParDefaut()
     {
-        // Default users are those whose rights allow viewing shared users. They are listed without
-        // modification rights and with the current public right. Sorting uses the upper-cased
-        // identifier, so "bob" and "Bob" sort together.
+        // Default users are the project's administrators, who may view shared users. They are
+        // listed with the current public right. Sorting uses the upper-cased identifier, so "bob"
+        // and "Bob" sort together.
         return from user in projet.GestionUtilisateurs.Utilisateurs
-               where user.DroitsPourAccessListeUtilisateur(projet.GestionUtilisateurs).Any(x => x.IsOperationAutorisee(SecurityOperation.ConsultationUtilisateursPartages))
-               select new UtilisateurDroitVM(this, user, gestionUtilisateursAssocie: false, hasRightForModification: false, accesVM.Droit.AccesPublic, HasAccesModification, default)
+               where user.IsUtilisateurAdmin
+               select new UtilisateurDroitVM(this, user, accesVM.Droit.AccesPublic, HasAccesModification, new Heritage())
                into x
-               orderby x.Identifiant.ToUpper()
+               orderby x.ObjetBinded.Identifiant.ToUpper()
                select x;
     }
 
     private NommableValeurTraduisibleVM<EnumDroit> CreateAccesPublicItem(EnumDroit droit)
     {
-        return new NommableValeurTraduisibleVM<EnumDroit>(droit, EnumDroitHelper.GetNomCourt, SelecteurAccesPublic);
+        return new NommableValeurTraduisibleVM<EnumDroit>(droit, EnumDroitHelper.GetLibelle, SelecteurAccesPublic);
     }
 
     private bool IsMatchingAccesPublic(NommableValeurTraduisibleVM<EnumDroit> r)
@@ -284,7 +284,7 @@ public sealed partial class PartageItemDC : ProprieteVueModeleDCBase
         // is re-read from the loaded directory so it refers to the same instance held there.
         if (!projet.GestionUtilisateurs.IsCharged)
         {
-            var retourAvecErreur = sourceProjetClient.PersistanceProjet.ChargerGestionUtilisateursComplete(projet.GestionUtilisateurs, null, chargerUsersTraduction: false, chargerUsersParametre: false);
+            var retourAvecErreur = sourceProjetClient.PersistanceProjet.ChargerGestionUtilisateursComplete(projet.GestionUtilisateurs, null, false, false);
             if (!retourAvecErreur.IsOperationReussie)
             {
                 // On failure the logged user is left unchanged and the rights are not loaded.
