@@ -26,6 +26,29 @@ namespace MyKernel.BI.BI.MyEnum
         Personnalisee,
         Sum,
         sourceSeule,
-        sourceSeulePresenceRegroupement
+        sourceSeulePresenceRegroupement,
+        // the aggregations that 066's AgregationVMHelper offers for a field
+        AutoMatique,
+        Count,
+        CountDistinct,
+        Cumul,
+        CumulWaterfallGagnant,
+        CumulWaterfallPerdant,
+        Cumule,
+        Dernier,
+        Hierarchique,
+        Liste,
+        ListeDistinct,
+        Mediane,
+        Minimal,
+        Nevermore,
+        None,
+        Premier,
+        Sequence,
+        Solde,
+        Standard,
+        Variance,
+        VarianceFormule,
+        VariationEnPourcentage
     }
 }

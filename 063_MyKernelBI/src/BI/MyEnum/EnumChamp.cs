@@ -18,6 +18,11 @@ namespace MyKernel.BI.BI.MyEnum
         Boolean,
         Reel,
         Standard,
-        other
+        other,
+        // field kinds that 066's AgregationVMHelper tests as flags, apart from the data types
+        Kpi = 16,
+        MesureAgregeeParListes = 32,
+        Item1 = 64,
+        Item2 = 128
     }
 }

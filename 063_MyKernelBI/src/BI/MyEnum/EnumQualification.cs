@@ -19,6 +19,10 @@ namespace MyKernel.BI.BI.MyEnum
         Metrique,
         Nominatif,
         QUALIFIE,
-        Texte
+        Texte,
+        // qualifications that 066's AgregationVMHelper names
+        GrandTotalCategories,
+        TotalCategories,
+        Quantitative
     }
 }

@@ -26,11 +26,8 @@ namespace MyKernel.RUI.Helper
             // one throws.
             if (!AgregationCache.ContainsKey(key))
                 AgregationCache.Add(key, new(EnumerateAgregations(qualification, type, isAvecAgregationAucune, isDefaut, isWaterfall)
-                                              .Select(cA => new NommableValeurTraduisibleVM<EnumAgregation>
-                                              {
-                                                  Nom = isListing ? cA.ToString().Remove(cA.ToString().Length - 10) : cA.ToString(),
-                                                  Valeur = cA
-                                              })
+                                              .Select(cA => new NommableValeurTraduisibleVM<EnumAgregation>(cA,
+                                                  a => isListing ? a.ToString().Remove(a.ToString().Length - 10) : a.ToString()))
                                               .ToList()));
 
             // Every caller with the same key shares this one collection instance, so changes to it
