@@ -36,14 +36,14 @@ public static class ProcessusAuthentificationHelper
         RetourAvecErreurEtWarning retourAvecErreurEtWarning = source.PersistanceProjet.InitialiserAuthentification(source.Configuration, source.AuthentificationCallback, produit, isVerifierCompatiblite);
         if (retourAvecErreurEtWarning.Resultat == EnumRetour.Erreur)
         {
-            return new RetourAuthentification(RetourAvecErreurHelper.ToRetourAvecErreur(retourAvecErreurEtWarning), isInitialisationComposants: false, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+            return new RetourAuthentification(RetourAvecErreurHelper.ToRetourAvecErreur(retourAvecErreurEtWarning), isConnectedToServeur: false, isAnnuled: false, isMettreAJourProjets: false);
         }
         ServiceAuthentificationClient authentification = source.PersistanceProjet.GetAuthentification();
-        RetourAuthentificationClient retourAuthentificationClient = authentification.Authentifier(compte, login, password, isDroitProduitCreation, jeton, isSaas: true, isAdminASP: false, isInitialisationComposants: true, isAuthentificationPlugIn: true, isAuthorizedForViewer);
+        RetourAuthentificationClient retourAuthentificationClient = authentification.Authentifier(compte, login, password, isDroitProduitCreation, jeton, isPourConnexion: true, isRecupererProjet: false, isVerifierDroit: true, isVerifierSession: true, isAuthorizedForViewer);
         if (!retourAuthentificationClient.IsOperationReussie)
         {
             source.Deconnecter(true);
-            return new RetourAuthentification(retourAuthentificationClient, isInitialisationComposants: true, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+            return new RetourAuthentification(retourAuthentificationClient, isConnectedToServeur: true, isAnnuled: false, isMettreAJourProjets: false);
         }
         return source.InitialiserPersistanceAvecLoginEtCreerProjet(authentification, retourAuthentificationClient, login);
     }
@@ -52,33 +52,33 @@ public static class ProcessusAuthentificationHelper
     {
         if (source.AuthentificationCallback == null)
         {
-            return new RetourAuthentification(EnumRetour.Erreur, Traduction.rs_ErreurLorsDeLAuthentification, Traduction.rs_AuthentificationCallbackNonInstancieConnexionProjet, isInitialisationComposants: true, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+            return new RetourAuthentification(EnumRetour.Erreur, Traduction.rs_ErreurLorsDeLAuthentification, Traduction.rs_AuthentificationCallbackNonInstancieConnexionProjet, isConnectedToServeur: true, isAnnuled: false, isMettreAJourProjets: false);
         }
         RetourAvecErreur<InfoCompte> retourAvecErreur = serviceAuthentification.GetInfoCompteByName(source.PersistanceProjet.InfoCompte.Nom);
         if (!retourAvecErreur.TryGetRetour(out var retour))
         {
-            return new RetourAuthentification(retourAvecErreur, isInitialisationComposants: false, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+            return new RetourAuthentification(retourAvecErreur, isConnectedToServeur: false, isAnnuled: false, isMettreAJourProjets: false);
         }
         source.PersistanceProjet.InfoCompte.Copy(retour, CopyArgs.Defaut);
         RetourAvecErreur retourAvecErreur2 = source.PersistanceProjet.InitialiserPersistance(source.AuthentificationCallback, login);
         if (!retourAvecErreur2.IsOperationReussie)
         {
-            return new RetourAuthentification(retourAvecErreur2, isInitialisationComposants: false, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+            return new RetourAuthentification(retourAvecErreur2, isConnectedToServeur: false, isAnnuled: false, isMettreAJourProjets: false);
         }
         RetourAvecErreur<Projet> retourAvecErreur3 = source.CreerProjet();
         if (!retourAvecErreur3.IsOperationReussie)
         {
-            return new RetourAuthentification(retourAvecErreur3, isInitialisationComposants: true, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+            return new RetourAuthentification(retourAvecErreur3, isConnectedToServeur: true, isAnnuled: false, isMettreAJourProjets: false);
         }
         RetourAvecListErreurEtWarnings retourAvecListErreur = source.PersistanceProjet.ChargerUtilisateurAvecGroupes(source.PersistanceProjet.GetPersistance(), login, retourAuthentification.Licence.Id, retourAuthentification.Licence.SidUser);
         if (!retourAvecListErreur.IsOperationReussie)
         {
-            return new RetourAuthentification(retourAvecListErreur, isInitialisationComposants: true, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+            return new RetourAuthentification(retourAvecListErreur, isConnectedToServeur: true, isAnnuled: false, isMettreAJourProjets: false);
         }
         IRetourAvecErreur retourAvecErreur4 = source.PersistanceProjet.ChargerIdentifiantConnexion();
         if (!retourAvecErreur4.IsOperationReussie)
         {
-            return new RetourAuthentification(retourAvecErreur4, isInitialisationComposants: true, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+            return new RetourAuthentification(retourAvecErreur4, isConnectedToServeur: true, isAnnuled: false, isMettreAJourProjets: false);
         }
         Utilisateur byLogin = UtilisateurHelper.GetByLogin(source.PersistanceProjet.Projet.GestionUtilisateurs.Utilisateurs, login);
         RetourAvecErreur<List<ExtensionDTO>> extensions = serviceAuthentification.GetExtensions(source.Nom);
@@ -88,13 +88,13 @@ public static class ProcessusAuthentificationHelper
         
         if (retourApresTraitementLicence.Erreurs.Any())
         {
-            return new RetourAuthentification(EnumRetour.Erreur, retourApresTraitementLicence.MessageErreur, retourApresTraitementLicence.DetailErreur, isInitialisationComposants: true, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+            return new RetourAuthentification(EnumRetour.Erreur, retourApresTraitementLicence.MessageErreur, retourApresTraitementLicence.DetailErreur, isConnectedToServeur: true, isAnnuled: false, isMettreAJourProjets: false);
         }
         if (retourApresTraitementLicence.Warnings.Any())
         {
-            return new RetourAuthentification(EnumRetour.Avertissement, retourApresTraitementLicence.MessageWarnings, retourApresTraitementLicence.DetailWarnings, isInitialisationComposants: true, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+            return new RetourAuthentification(EnumRetour.Avertissement, retourApresTraitementLicence.MessageWarnings, retourApresTraitementLicence.DetailWarnings, isConnectedToServeur: true, isAnnuled: false, isMettreAJourProjets: false);
         }
-        return new RetourAuthentification(retourAuthentification, isInitialisationComposants: true, isOperationMaj: false, isVerifierFormatCompteUtilisateurLicence: false);
+        return new RetourAuthentification(retourAuthentification, isConnectedToServeur: true, isAnnuled: false, isMettreAJourProjets: false);
     }
 
 }

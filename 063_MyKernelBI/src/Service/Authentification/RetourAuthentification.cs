@@ -22,7 +22,7 @@ public sealed class RetourAuthentification
 
     private readonly bool _isMettreAJourProjets;
 
-    public RetourAuthentification(MyException.FW.Classe.EnumRetour resultat, string message, string detail, bool isConnectedToServeur, bool isAnnuled, bool isMettreAJourProjets)
+    public RetourAuthentification(MyException.FW.Classe.EnumRetour resultat, string message, string detail, bool isConnectedToServeur, bool isAnnuled, bool isMettreAJourProjets = false)
     {
         _resultat = resultat;
         _message = message;
@@ -36,7 +36,7 @@ public sealed class RetourAuthentification
     /// Collapses the success flag into OperationReussie or Erreur, then copies the exception flag
     /// and call stack that the base constructor does not take.
     /// </summary>
-    public RetourAuthentification(MyException.FW.Interface.IRetourAvecErreur retour, bool isConnectedToServeur, bool isAnnuled, bool isMettreAJourProjets)
+    public RetourAuthentification(MyException.FW.Interface.IRetourAvecErreur retour, bool isConnectedToServeur, bool isAnnuled, bool isMettreAJourProjets = false)
         : this(retour.IsOperationReussie ? MyException.FW.Classe.EnumRetour.OperationReussie : MyException.FW.Classe.EnumRetour.Erreur, retour.MessageErreur, retour.DetailErreur, isConnectedToServeur, isAnnuled, isMettreAJourProjets)
     {
         _isException = retour.IsException;
