@@ -33,12 +33,13 @@ public static partial class MoteurCalculTotal
 internal static class CellTraversal
 {
     /// <summary>
-    /// The cells under x that have no child cell, through the row cells and, when asked, the column cells.
+    /// The cells under x that have no child cell, through the row cells and, when asked, the column cells; each once,
+    /// a cross table's cell being reached through both axes.
     /// </summary>
     internal static IEnumerable<Cellule> GetCellulesFeuilles(Cellule x, bool avecColonnes)
     {
         var enfants = (x.CelluleLigne ?? []).Concat(avecColonnes ? x.CelluleColonne ?? [] : []).ToList();
-        return enfants.Count == 0 ? [x] : enfants.SelectMany(enfant => GetCellulesFeuilles(enfant, avecColonnes));
+        return enfants.Count == 0 ? [x] : enfants.SelectMany(enfant => GetCellulesFeuilles(enfant, avecColonnes)).Distinct(ReferenceEqualityComparer.Instance).Cast<Cellule>();
     }
 }
 

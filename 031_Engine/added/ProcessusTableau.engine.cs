@@ -6,6 +6,8 @@ using GalroVik.FW.Interface;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.Engine.Moteur;
 using MyBuilder.Engine.MyEnum;
+using MyBuilder.Engine.Interface;
+using MyBuilder.Engine.Classe;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
 using MyKernel.BI.Execution;
@@ -202,7 +204,36 @@ internal static partial class GroupRecords
         Cellule totale = Creer(null, 0, null, 0, groupe.EnregistrementsPourPresentation);
         if (isAnnule())
             return RetourAvecErreurHelper.CreateAnnuled<Tableau>();
-        return new RetourAvecErreur<Tableau>(new Tableau(totale, groupe.GetKey()));
+        var tableau = new Tableau(totale, groupe.GetKey());
+        AttacherTotaux(report, tableau, champs, champsLigne, champsColonne, isAnnule);
+        return new RetourAvecErreur<Tableau>(tableau);
+    }
+
+    /// <summary>
+    /// Les totaux du tableau croisé : une cellule qui a des cellules filles sur un axe porte, à la profondeur 0, les
+    /// totaux du report sur cet axe (en ligne : la ligne de total sous chaque colonne), plus bas les sous-totaux du
+    /// champ de ses filles ; le moteur des totaux les calcule sur les cellules de détail, ceux qu'il recalcule sur la
+    /// source restent vides.
+    /// </summary>
+    private static void AttacherTotaux(ReportExecutableBase report, Tableau tableau, List<ChampReport> champs, List<ChampReport> champsLigne, List<ChampReport> champsColonne, Func<bool> isAnnule)
+    {
+        static void Attacher(Cellule cellule, bool isLigne, int profondeur, List<ChampReport> champsAxe, IReadOnlyList<IReadOnlyTotal> totaux)
+        {
+            if ((isLigne ? cellule.CelluleLigne : cellule.CelluleColonne)?.Count > 0 && profondeur < champsAxe.Count)
+                foreach (IReadOnlyTotal total in profondeur == 0 ? totaux : ((IChampSousTotal)champsAxe[profondeur]).ReadOnlyTotauxMoteur)
+                    cellule.AddTotal(isLigne, total, EqualityComparerTotal.Instance);
+        }
+
+        foreach (Cellule cellule in tableau.GetCellsWithTotal().Distinct(ReferenceEqualityComparer.Instance).Cast<Cellule>())
+        {
+            Attacher(cellule, true, cellule.ProfondeurLigne, champsLigne, report.GetTotauxLigne());
+            Attacher(cellule, false, cellule.ProfondeurColonne, champsColonne, report.GetTotauxColonne());
+        }
+        var indicateurs = report.ChampIndicateurs.Where(champs.Contains).Select(x => (IMyIndex<IChampIndicateur>)new MyIndexItem<IChampIndicateur>(x, champs.IndexOf(x))).ToList();
+        var lignes = champsLigne.Select((x, i) => (IMyIndex<IChampSousTotal>)new MyIndexItem<IChampSousTotal>(x, i)).ToList();
+        var colonnes = champsColonne.Select((x, i) => (IMyIndex<IChampSousTotal>)new MyIndexItem<IChampSousTotal>(x, i)).ToList();
+        MoteurCalculTotal.ProcessReportTotal(report, tableau, indicateurs, lignes, colonnes, false, true, isAnnule);
+        MoteurCalculTotal.ProcessReportTotal(report, tableau, indicateurs, lignes, colonnes, false, false, isAnnule);
     }
 
     /// <summary>

@@ -220,7 +220,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         /// <summary>
         /// Un waterfall (années et régions en ligne, canal en colonne) dont l'indicateur porte une différence sur la
         /// colonne : CreationTableau recharge le report, le prépare (le champ des différences, les sous-totaux) puis le
-        /// calcule ; chaque vente en ressort avec son canal.
+        /// calcule ; le tableau du waterfall, tiré des totaux de chaque canal, en rend les années, leurs régions sommées.
         /// </summary>
         [Fact]
         public async Task UnWaterfallAvecUneDifferenceSeRechargeEtSeCalcule()
@@ -244,9 +244,18 @@ namespace MyBuilder.Engine.Moteur.Tests
             report.ChampColonnes.Add(colonne);
             report.ChampIndicateurs.Add(indicateur);
 
+            // une seconde région vendue sur le web en 2023 : le waterfall la range dans son année
+            using (var sqlite = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Path.Combine(_dossier, "ventes.db"), Pooling = false }.ConnectionString))
+            {
+                sqlite.Open();
+                using var commande = sqlite.CreateCommand();
+                commande.CommandText = "INSERT INTO Vente VALUES (4, 'Ouest', 60, 2023, 'Web')";
+                commande.ExecuteNonQuery();
+            }
+
             var tableau = await Calculer(connexion, modele, report);
 
-            Assert.Equal(new[] { "Web 100", "Web 40", "Magasin 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
+            Assert.Equal(new[] { "Web 160", "Web 40", "Magasin 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
         }
 
         /// <summary>

@@ -393,12 +393,10 @@ namespace MyBuilder.Engine.Processus
 
 						// The waterfall table is built from the regular grouped table, so it must
 						// come after the cell-cap check and after grouping.
-#if PIECE_MANQUANTE
 						if (_Report.TypeReport == EnumTypeReport.Waterfall)
 						{
 							leTableau = MoteurWaterfall.BuildWaterfallTable(leTableau, _Report);
 						}
-#endif
 
 						break;
 
