@@ -56,7 +56,7 @@ namespace MyAdministrator.BI.Tests
         [Fact]
         public void ProjetChargeDepuisLeDossierDuServeur()
         {
-            var premier = new ManagerProjetAdministrator(false, EnumProduit.MyRecordCli);
+            var premier = new ManagerProjetAdministrator(false, EnumProduit.Administrator);
             premier.ServeursProjets.Add(new ServeurProjet(new ConfigurationServeur("serveur-ventes") { Port = 9100 }));
             Assert.True(premier.EnregistrerServeursProjets().IsOperationReussie);
             var serveurComptes = new ServeurCompte(new ConfigurationServeur("serveur-comptes"));
@@ -67,7 +67,7 @@ namespace MyAdministrator.BI.Tests
             ecrite.Langue = "fr";
             EcrireProjet(ecrite);
 
-            var manager = new ManagerProjetAdministrator(true, EnumProduit.MyRecordCli);
+            var manager = new ManagerProjetAdministrator(true, EnumProduit.Administrator);
 
             // In shadow mode every server read back is this machine's, at the shadow port.
             var comptes = Assert.Single(manager.ServeurComptes);
@@ -85,7 +85,7 @@ namespace MyAdministrator.BI.Tests
         [Fact]
         public void ProjetSansFichierDansSonDossierNEstPasCharge()
         {
-            var manager = new ManagerProjetAdministrator(false, EnumProduit.MyRecordCli);
+            var manager = new ManagerProjetAdministrator(false, EnumProduit.Administrator);
             var source = NouvelleSource(new ServeurProjet(new ConfigurationServeur("serveur-ventes")));
             new PersistanceConfigurationFichier(EnumProduit.MyRecordCli).EnregistrerComplementModele(new GroupePersistantDico("Complement"), source.NomFichierPersistance, "Ventes");
 

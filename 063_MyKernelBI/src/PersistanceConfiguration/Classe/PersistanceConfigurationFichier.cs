@@ -121,6 +121,7 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                 case EnumProduit.MyRecordCli:
                 case EnumProduit.TelbeZa:
                 case EnumProduit.ClientTelbeZa:
+                case EnumProduit.Administrator:
                     return PathHelper.Combiner(AppDataHelper.GetCheminAppDataUserRacine(), Constantes.DossierMyRecord);
                 case EnumProduit.MyTable:
                 case EnumProduit.MyTableConception:
@@ -131,6 +132,7 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                     return PathHelper.Combiner(AppDataHelper.GetCheminAppDataMachineRacine(), _dossierMKD);
                 case EnumProduit.MyRecordServeur:
                 case EnumProduit.Server:
+                case EnumProduit.Center:
                     return PathHelper.Combiner(AppDataHelper.GetCheminAppDataMachineRacine(), _dossierMKD);
                 case EnumProduit.MyRecordService:
                     return PathHelper.Combiner(AppDataHelper.GetCheminAppDataUserRacine(), _cheminURLPerso);

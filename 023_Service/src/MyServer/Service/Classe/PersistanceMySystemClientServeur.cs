@@ -37,7 +37,7 @@ namespace MyServer.Service.Classe
         {
             get
             {
-                return ((MyKernel.BI.Persistance.Classe.PersistanceMySystemClientLecture)this)._ServicePersistanceMySystem;
+                return this._ServicePersistanceMySystem;
             }
         }
     }
