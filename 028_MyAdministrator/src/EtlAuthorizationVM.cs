@@ -101,7 +101,7 @@ internal sealed class EtlAuthorizationVM : ElementAvecAutorisationsBaseVM
                 case EnumActionAutorisation.Modification:
                     autorisationProgrammable.Autorised = autorisation;
                     break;
-                case EnumActionAutorisation.Suppresion:
+                case EnumActionAutorisation.Suppression:
                     utilisateurVMAvecAutorisationEtl.ObjetBinded.AutorisationsEtl.Remove(autorisationProgrammable);
                     break;
             }

@@ -1,6 +1,6 @@
 namespace MyKernel.BI.Securite.Enum
 {
-    public static class EnumAutorisationHelper
+    public static partial class EnumAutorisationHelper
     {
         /// <summary>
         /// Vrai pour une autorisation en lecture seule (consommation).
