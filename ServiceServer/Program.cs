@@ -75,9 +75,9 @@ VelmeRex.Server.Helper.MemoryCacheMoteurDashboardHelper.Activer();
 // The in-memory spreadsheet engine that opens the diffused workbooks, as 082's MyServiceHelper registers it.
 IxteTroExpressDS.FW.FW.Classe.TableurDEDS.Initialiser(false);
 MyKernel.BI.InjecteurDependanceMyKernel.Initialiser();
-// The persistence of the served projects (the manager's sources carry the server product), read and written with
-// their ETL programs, as 082's ProgramHelper registers the server's own persistence client, whose base is out of the build.
-MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.Server, MyData.BI.Persistance.Classe.PersistanceMySystemClientLectureEcriture.InstancierLectureEcriture);
+// The persistence of the served projects (the manager's sources carry the server product): the server's own persistence
+// client, as 082's ProgramHelper registers it.
+MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.Server, MyServer.Service.Classe.PersistanceMySystemClientServeur.InstancierServeur);
 
 var app = builder.Build();
 app.MapGrpcService<ServiceIdentityProviderServeur>();
