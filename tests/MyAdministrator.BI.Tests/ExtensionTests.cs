@@ -1,12 +1,15 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using GalroVik.FW.Helper;
 using MyAdministrator.BI.Classe;
 using MyAdministrator.BI.Helpers;
 using MyAdministrator.BI.MyEnum;
 using MyAdministrator.BI.Persistance;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface;
+using MyKernel.BI.MyPreference;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Persistance.Fabrique;
 using MyKernel.BI.Persistance.MyEnum;
@@ -20,17 +23,32 @@ namespace MyAdministrator.BI.Tests
     /// An extension exported by the administrator's persistence client into an archive, then read back from that archive
     /// by the same client, opened on it as the extension import opens it; and an extension's elements removed from a project.
     /// </summary>
+    [Collection(nameof(ModeShadow))]
     public sealed class ExtensionTests : IDisposable
     {
+        private readonly string _dossierShadowPrecedent = TelbeZaShadowGlobalHelper.DossierShadow;
         private readonly string _dossier = Path.Combine(Path.GetTempPath(), "admin-extension-" + Guid.NewGuid().ToString("N"));
 
         public ExtensionTests()
         {
             Directory.CreateDirectory(_dossier);
+            // The configuration folders (the Center's preferences read with the dashboards) stay in the test's folder.
+            TelbeZaShadowGlobalHelper.DossierShadow = _dossier;
             FabriquePersistanceMySystemClient.Add(EnumProduit.Administrator, PersistanceMySystemClientAdministrator.InstancierAdministrator);
+            FabriquePreference.Initialiser(() => new PreferenceAdministrateur());
         }
 
-        public void Dispose() => Directory.Delete(_dossier, true);
+        /// <summary>The Administrator's preferences, as its start registers them: the ones every program shares.</summary>
+        private sealed class PreferenceAdministrateur : PreferenceBase
+        {
+            public override ICopyable CreerInstance() => new PreferenceAdministrateur();
+        }
+
+        public void Dispose()
+        {
+            TelbeZaShadowGlobalHelper.DossierShadow = _dossierShadowPrecedent;
+            Directory.Delete(_dossier, true);
+        }
 
         [Fact]
         public async Task ExtensionExporteeEstRelueDepuisSonArchive()
@@ -69,6 +87,13 @@ namespace MyAdministrator.BI.Tests
             Assert.Equal("Region", relu.Nom);
             Assert.True(relu.InfoExtension.IsVerrouilled);
             Assert.Equal("Ventes", relu.InfoExtension.NomExtension);
+
+            // The import reads the whole extension back, its dashboards through the Center's configuration.
+            var source = new SourceProjetClient(EnumProduit.Administrator, new ServeurProjet(new ConfigurationServeur("serveur-ventes")), "Ventes");
+            var lecture = client.ChargerProjetExtension(source, out var relue, out _);
+            Assert.True(lecture.IsOperationReussie, lecture.MessageErreur + lecture.DetailErreur);
+            Assert.Equal(("Ventes", "VENTES-1", EnumTypeExportExtension.Verrouilled), (relue.Nom, relue.CleProduit, relue.Type));
+            Assert.Equal("Region", Assert.Single(relue.ListeAttributs).Nom);
         }
 
         [Fact]
