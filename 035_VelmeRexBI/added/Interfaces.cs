@@ -17,6 +17,7 @@ namespace VelmeRex.BI.Interface
 namespace VelmeRex.BI.Interface.Theme
 {
     using VelmeRex.BI.Classe.Theme;
+    using VelmeRex.BI.MyEnum.Theme;
 
     /// <summary>A colour theme (the palettes): its colours (Palette compares two palettes by them).</summary>
     public interface ITheme
@@ -32,5 +33,13 @@ namespace VelmeRex.BI.Interface.Theme
         IEnumerable<CouleurTheme> GetCouleursTendances();
         IPalette GetPaletteSelectionned();
         EnumAlignementHorizontal PositionHorizontaleTitre => EnumAlignementHorizontal.Gauche;
+
+        /// <summary>A complementary colour of the theme (the greys of the target-value swatch), numbered by its place in its group.</summary>
+        CouleurTheme GetCouleurComplementaire(EnumCouleurComplementaire couleur) => new CouleurTheme(EnumTypeCouleur.Complementaire, couleur.GetNumero(), couleur switch
+        {
+            EnumCouleurComplementaire.ValueTarget0 => MyKernel.BI.Resources.CouleursTheme.Gris5,
+            EnumCouleurComplementaire.ValueTarget1 => MyKernel.BI.Resources.CouleursTheme.Gris4,
+            _ => MyKernel.BI.Resources.CouleursTheme.Gris3,
+        });
     }
 }

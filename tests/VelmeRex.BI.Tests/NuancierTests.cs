@@ -41,5 +41,18 @@ namespace VelmeRex.BI.Tests
             Assert.Equal(Color.Gold.ToArgb(), nuancier.GetCouleur(new CouleurNuancier(EnumTypeCouleur.Tendance, 4)).ToArgb());
             Assert.Equal(Color.Navy.ToArgb(), nuancier.GetCouleur(new CouleurNuancier(EnumTypeCouleur.Palette, 2)).ToArgb());
         }
+
+        [Fact]
+        public void LeNuancierValeurCibleOffreLesGrisComplementairesDuTheme()
+        {
+            var nuancier = new NuancierValeurCible(new Theme());
+
+            Assert.Equal(
+                [new CouleurNuancier(EnumTypeCouleur.Complementaire, 0), new CouleurNuancier(EnumTypeCouleur.Complementaire, 1), new CouleurNuancier(EnumTypeCouleur.Complementaire, 2),
+                 new CouleurNuancier(EnumTypeCouleur.Independante, 0), new CouleurNuancier(EnumTypeCouleur.Palette, 0), new CouleurNuancier(EnumTypeCouleur.Palette, 1),
+                 new CouleurNuancier(EnumTypeCouleur.Tendance, 0), new CouleurNuancier(EnumTypeCouleur.Tendance, 1), new CouleurNuancier(EnumTypeCouleur.Tendance, 2)],
+                nuancier.GetCouleursNuanciers());
+            Assert.Equal(Color.FromArgb(123, 138, 160).ToArgb(), nuancier.GetCouleur(new CouleurNuancier(EnumTypeCouleur.Complementaire, 1)).ToArgb());
+        }
     }
 }

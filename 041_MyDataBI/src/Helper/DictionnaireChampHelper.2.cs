@@ -1,3 +1,4 @@
+#if NOYAU_AUTRE_VERSION
 using MyData.BI.Bl.Classe;
 using MyData.BI.Classe;
 using MyData.BI.Manager;
@@ -25,6 +26,7 @@ using MyKernel.BI.Extracteur.Initialisateur.Base;
 using MyKernel.BI.Serveur.Manager;
 using MyKernel.BI.Persistance.Helper;
 using MyKernel.BI.Extension;
+#endif
 using System.Collections.Generic;
 using System.Linq;
 
@@ -32,6 +34,7 @@ namespace MyData.BI.Helper
 {
     public static partial class DictionnaireChampHelper
     {
+#if NOYAU_AUTRE_VERSION
         /// <summary>
         /// Lazy iterator: nothing runs until enumerated, and each enumeration walks the models
         /// again.
@@ -73,5 +76,6 @@ namespace MyData.BI.Helper
                 }
             }
         }
+#endif
     }
 }

@@ -12,6 +12,7 @@ namespace MyData.BI.Helper
     /// </summary>
     public static partial class DictionnaireChampHelper
     {
+#if NOYAU_AUTRE_VERSION
         /// <summary>
         /// Balaye les dictionnaires d'une collection de modèles et retourne toutes les clés associées à ces dictionnaires.
         /// </summary>
@@ -35,5 +36,6 @@ namespace MyData.BI.Helper
                 }
             }
         }
+#endif
     }
 }

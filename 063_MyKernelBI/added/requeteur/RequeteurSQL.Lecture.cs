@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Threading;
 using MyDatabase.Interface.Classe;
 using MyDatabase.Interface.Helper;
 using MyDatabase.Interface.Struct;
@@ -30,6 +31,7 @@ namespace MyKernel.BI.BI.Classe
 		private DbCommand? _commande;
 		private IDataReader? _reader;
 		private volatile EnumEtatExecution _executionEtat = EnumEtatExecution.Aucun;
+		private readonly CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
 
 		/// <param name="champsNull">colonnes du résultat que la requête ne lit pas (laissées nulles)</param>
 		public RequeteurSQL(ParametresConnexion parametresConnexion, BaseDeDonnee baseDeDonnee, string requete, List<int>? champsNull, bool isArreterSiErreur)
@@ -97,68 +99,23 @@ namespace MyKernel.BI.BI.Classe
 		}
 
 		/// <summary>
-		/// Une ligne par enregistrement : les colonnes masquées restent nulles, une cellule illisible
-		/// donne une erreur sur la ligne, une lecture en erreur arrête si demandé ou si le fournisseur l'exige.
+		/// Une ligne par enregistrement, lue par LireAvecRetourLigne ; sans reader ouvert, aucune.
 		/// </summary>
 		public IEnumerable<RetourAvecListErreur<Enregistrement>> GetEnregistrements()
 		{
-			try
-			{
-				for (int maLigne = 0; ; maLigne++)
-				{
-					if (_executionEtat == EnumEtatExecution.Annuler || _executionEtat == EnumEtatExecution.Annule || _reader == null)
-						yield break;
-
-					bool isLu = false;
-					RetourAvecListErreur<Enregistrement>? maLecture = null;
-					bool isArretAdOrigine = false;
-					try
-					{
-						isLu = _reader.Read();
-					}
-					catch (Exception ex)
-					{
-						Journal.EcrireException(ex);
-						maLecture = new RetourAvecListErreur<Enregistrement>(ex);
-						isArretAdOrigine = _fournisseur!.VerifierException(ex);
-					}
-
-					if (maLecture != null)
-					{
-						yield return maLecture;
-						if (_isArretDemande || isArretAdOrigine || _reader.IsClosed)
-							yield break;
-						continue;
-					}
-					if (!isLu)
-						yield break;
-
-					var mesValeurs = new object?[_reader.FieldCount + _listeColonneMasque.Count];
-					var monRetourLigne = new RetourAvecListErreur<Enregistrement>(new Enregistrement());
-					var maColonneEnCours = 0;
-					for (int maColonne = 0; maColonne < mesValeurs.Length; maColonne++)
-					{
-						if (_listeColonneMasque.Contains(maColonne))
-							continue;
-						try
-						{
-							mesValeurs[maColonne] = _fournisseur!.GetValeur(_reader, maColonneEnCours);
-						}
-						catch (Exception ex)
-						{
-							monRetourLigne.Add(new RetourAvecErreur(false, string.Concat(string.Format(Traduction.rs_LigneXColonneY, maLigne + 1, maColonneEnCours + 1), ExceptionHelper.GetMessage(ex, false))));
-						}
-						maColonneEnCours++;
-					}
-					monRetourLigne.Retour.SetTableau(mesValeurs!);
-					yield return monRetourLigne;
-				}
-			}
-			finally
-			{
-				Fermer();
-			}
+			return _reader == null ? Array.Empty<RetourAvecListErreur<Enregistrement>>() : LireAvecRetourLigne(null!, null, false, _cancellationTokenSource, null!);
 		}
+
+		// L'état de traitement de la lecture est celui du requêteur : fin de lecture, puis fermeture synchrone.
+		private RequeteurSQL _parametresTraitement => this;
+
+		private void FinaliserLecture()
+		{
+			_reader?.Dispose();
+			_reader = null;
+		}
+
+		private void PasserEnModeFermeSynchrone() => Fermer();
 
 		private void Fermer()
 		{

@@ -35,6 +35,7 @@ namespace MyKernel.BI.Execution.Helper.LocalisationClassesJSONHelper
         string NomSysteme { get; }
         string CapitaleAnglais { get; }
         string CapitaleFrancais { get; }
+        string Nom => NomFrancais;
     }
 
     /// <summary>
