@@ -39,6 +39,16 @@ namespace VelmeRex.BI.Tests
         }
 
         [Fact]
+        public void LesTendancesDuThemeSontCellesDeLaPaletteIntegree()
+        {
+            var tendancesV5 = PaletteTelbeZaV5.CouleursTendances.Select(c => c.ToArgb()).ToList();
+
+            var tendances = new ThemeDashboard(new ThemeProjet(new PalettesManager())).GetCouleursTendances().Select(c => c.Couleur.ToArgb());
+
+            Assert.Equal([tendancesV5[0], tendancesV5[2], tendancesV5[1]], tendances);
+        }
+
+        [Fact]
         public void UnePaletteDUnGenreInconnuArreteLeChargement()
         {
             var groupe = new GroupePersistantDico("PalettesManager");

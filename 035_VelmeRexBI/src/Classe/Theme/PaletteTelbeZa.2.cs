@@ -11,7 +11,9 @@ namespace VelmeRex.BI.Classe.Theme
     /// <summary>
     /// Variations de la palette DefautTelbeZa (utilisée au niveau de l'application)
     /// </summary>
+#if AUTRE_VERSION_PALETTE
     [ClasseAutomatizedAttribute(Cle = "PaletteTelbeZa", HasPostCharger = true)]
+#endif
     public sealed partial class PaletteTelbeZa : IPalette
     {
         #region IPalette
@@ -30,6 +32,7 @@ namespace VelmeRex.BI.Classe.Theme
 
         #endregion
 
+#if AUTRE_VERSION_PALETTE
         /// <summary>
         /// Couleurs de la palette selon la variation
         /// </summary>
@@ -79,12 +82,13 @@ namespace VelmeRex.BI.Classe.Theme
                     yield break;
             }            
         }
+#endif
     }
 
     /// <summary>
     /// Variation utilisée pour TelbeZa V5
     /// </summary>
-    public static class PaletteTelbeZaV5
+    public static partial class PaletteTelbeZaV5
     {
         /// <summary>
         /// Couleurs complètes avec les couleurs spécifiques à la division

@@ -29,7 +29,7 @@ namespace VelmeRex.BI.Classe.Theme
     /// the variation and the trend colours are stored.
     /// </summary>
     [ClasseAutomatized(Cle = nameof(PaletteTelbeZa), HasPostCharger = true)]
-    public sealed class PaletteTelbeZa : IPalette, ITheme, IIdentifiable, IEquatable<IPalette>, IEnregistrable, ICopyable
+    public sealed partial class PaletteTelbeZa : IPalette, ITheme, IIdentifiable, IEquatable<IPalette>, IEnregistrable, ICopyable
     {
         private EnumVariationPalette _variation;
 

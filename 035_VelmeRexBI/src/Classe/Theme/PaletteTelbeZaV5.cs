@@ -7,7 +7,7 @@ namespace VelmeRex.BI.Classe.Theme
     /// Fixed colour tables. The order of GetCouleurs sets the order of the built-in palette's
     /// colours.
     /// </summary>
-    public static class PaletteTelbeZaV5
+    public static partial class PaletteTelbeZaV5
     {
         /// <summary>
         /// Seven colours, one fewer than MAX_COULEURS_PALETTE.
