@@ -71,6 +71,20 @@ namespace MyKernel.BI.Tests
         }
 
         [Fact]
+        public void UneColonneMasqueeResteNulleEtLesColonnesLuesPassentApres()
+        {
+            var (connexion, baseDeDonnee) = Source();
+            using var requeteur = new RequeteurClientSQL(null!);
+            Assert.True(requeteur.InitialiserRequete(new ParametreRequeteurSQL("SELECT Client, Montant FROM Vente ORDER BY Id", connexion, baseDeDonnee, new List<int> { 1 }, TimeSpan.Zero, false)).IsOperationReussie);
+
+            var premiere = requeteur.EnumererEnregistrement().First().Retour;
+
+            Assert.Equal("Durand", premiere[0]);
+            Assert.Null(premiere[1]);
+            Assert.Equal(120.5, Convert.ToDouble(premiere[2]));
+        }
+
+        [Fact]
         public void LeRequeteurCreeParLAideEstLuJusquALAnnulation()
         {
             var (connexion, baseDeDonnee) = Source();
