@@ -59,7 +59,7 @@ public sealed partial class ProjetDataDC
         if (IsAllowDrop(objet) == System.Windows.DragDropEffects.None) return;
         IDossierVM<Dossier> destination = receiver == null || ReferenceEquals(receiver, this)
             ? this
-            : receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.DATASETDATA ? receiver.Parent : receiver as IDossierVM<Dossier> ?? receiver.Parent;
+            : receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.Modele ? receiver.Parent : receiver as IDossierVM<Dossier> ?? receiver.Parent;
         GetUndoRedoManager().AjouterEtDo(new MoveItemsUndoRedo(this, objet.ToList(), destination, (PersistanceMySystemClientLectureEcriture)GetPersistanceClient()));
         draggable?.FinaliserDrag();
     }

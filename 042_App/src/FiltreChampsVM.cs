@@ -84,7 +84,7 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
         UndoRedoManager undoRedoManager, bool isModeCreation, ManagerProjetClient managerProjetClient, EnumModeEdition modeEdition,
         bool isChampsTables, bool isAfficherAjouterFiltre, bool isReadOnlyEdition, FiltreGroupeVM parent, int indexFiltre, SelecteurUnique<IFiltreBaseVM> selecteurFitre, Action updateNbreFiltres, bool isAjoutTraductionInRegle = true)
         : base(managerProjetClient.Preference, filtre, parent, indexFiltre, isModeCreation, isReadOnlyEdition, undoRedoManager,
-        new ContainerGenerateurIdentifiantChamp(elementSrc.ObjetBinded), source.PersistanceProjet.Projet, new GalroVik.RUI.VueModele.WorkerManager(), managerProjetClient, source, updateNbreFiltres, EnumTypeExecution.Etl, isAjoutTraductionInRegle, elementSrc.GetEnsembleSourceDonneeParent())
+        new ContainerGenerateurIdentifiantChamp(elementSrc.ObjetBinded), source.PersistanceProjet.Projet, new GalroVik.RUI.VueModele.WorkerManager(), managerProjetClient, source, updateNbreFiltres, EnumTypeExecution.ETL, isAjoutTraductionInRegle, elementSrc.GetEnsembleSourceDonneeParent())
     {
         _ItemModeleData = elementSrc;
         _ModeEdition = modeEdition;
@@ -92,7 +92,7 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
 
         // Computed once, before the switch, so every destination predicate below sees the same
         // answer about SQL translation for the source model.
-        var traductionSqlPossible = GetModeleSource().IsTraductionSQLPossible(EnumTypeExecution.Etl);
+        var traductionSqlPossible = GetModeleSource().IsTraductionSQLPossible(EnumTypeExecution.ETL);
 
         switch (GetModeEdition())
         {
@@ -219,7 +219,7 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
             gestionnaire = GestionnaireFichierSource.Creer(_Projet, modele).Retour;
         }
 
-        return new FiltreValeurVM(_Element.ObjetBinded, this, _GenerateurIdentifiant, _Preference, _WorkerManager, true, _Source.Configuration, gestionnaire, EnumTypeExecution.Etl,
+        return new FiltreValeurVM(_Element.ObjetBinded, this, _GenerateurIdentifiant, _Preference, _WorkerManager, true, _Source.Configuration, gestionnaire, EnumTypeExecution.ETL,
             _Source.PersistanceProjet.Projet.GestionUtilisateurs, _Source.UtilisateurLogged);
     }
 

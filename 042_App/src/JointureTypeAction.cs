@@ -34,7 +34,7 @@ internal sealed partial class JointureTypeAction : UndoRedoBase
         }
         else
         {
-            _JointureNew.Type = EnumJointure.Inner;
+            _JointureNew.Type = EnumJointure.Simple;
             foreach (var filtre in _JointureNew.FiltresSupp.Enumerer().OfType<Filtre>())
                 filtre.IsActif = false;
         }

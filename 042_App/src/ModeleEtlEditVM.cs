@@ -434,7 +434,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
             OnPropertyChanged(IsAvecChargementProperty);
             OnPropertyChanged(NommableChargementETLProperty);
             var modele = m_ListModele.First();
-            if (IsAvecChargement && !IsPlusieursModelesSelected && modele.ObjetBinded.ConfigurationETL.DestinationETL.DestinationType == EnumDestinationType.Datawarehouse)
+            if (IsAvecChargement && !IsPlusieursModelesSelected && modele.ObjetBinded.ConfigurationETL.DestinationETL.DestinationType == EnumDestinationType.DW)
             {
                 if (string.IsNullOrEmpty((modele.ObjetBinded.ConfigurationETL.DestinationETL as DestinationETLDW)?.NomTableSQL?.Valeur))
                 {
@@ -532,7 +532,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
             if(value is not null)
             {
                 //Destination     => DataWarehouse
-                if (NommableDestination.Valeur == EnumDestinationType.Datawarehouse)
+                if (NommableDestination.Valeur == EnumDestinationType.DW)
                 {
                     IsConserverIndex = false;
                     IsNomTableSQLDynamique = false;
@@ -934,10 +934,10 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
     }
 
     private static readonly string IsExportCSVProperty = MyCore.FW.Helper.ReflexionHelper<ModeleEtlEditVM>.GetNomMembreAvecAjout(o => o.IsExportCSV);
-    public bool IsExportCSV => NommableDestination is not null && NommableDestination.Valeur == EnumDestinationType.Fichier;
+    public bool IsExportCSV => NommableDestination is not null && NommableDestination.Valeur == EnumDestinationType.CSV;
 
     private static readonly string IsExportDWProperty = MyCore.FW.Helper.ReflexionHelper<ModeleEtlEditVM>.GetNomMembreAvecAjout(o => o.IsExportDW);
-    public bool IsExportDW => NommableDestination is not null && NommableDestination.Valeur == EnumDestinationType.Datawarehouse;
+    public bool IsExportDW => NommableDestination is not null && NommableDestination.Valeur == EnumDestinationType.DW;
 
     private bool m_IsReinitialiserETLEnabled = true;
     private static readonly string IsReinitialiserETLEnabledProperty = MyCore.FW.Helper.ReflexionHelper<ModeleEtlEditVM>.GetNomMembreAvecAjout(o => o.IsReinitialiserETLEnabled);
@@ -1048,7 +1048,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
     public ObservableCollection<NommableValeurTraduisibleVM<EnumFichierExistant>> ListeGestionFichier => m_ListeGestionFichier;
 
     private static readonly string IsDeplacerFichierExistantProperty = MyCore.FW.Helper.ReflexionHelper<ModeleEtlEditVM>.GetNomMembreAvecAjout(o => o.IsDeplacerFichierExistant);
-    public bool IsDeplacerFichierExistant => NommableGestionFichierExistant is not null && NommableGestionFichierExistant.Valeur == EnumFichierExistant.DeplacerFichierExistant;
+    public bool IsDeplacerFichierExistant => NommableGestionFichierExistant is not null && NommableGestionFichierExistant.Valeur == EnumFichierExistant.Deplacer;
 
     private readonly bool m_IsSupporteRenommageTable;
     public bool IsSupporteRenommageTable => m_IsSupporteRenommageTable;
@@ -1354,7 +1354,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
                 FormatDate = MyTranslation.FW.Traduction.rs_FormatDate;
                 IsOptionSystem = true;
 
-                NommableGestionFichierExistant = m_ListeGestionFichier.First(o => o.Valeur == EnumFichierExistant.RemplacerFichierExistant);
+                NommableGestionFichierExistant = m_ListeGestionFichier.First(o => o.Valeur == EnumFichierExistant.Ecraser);
                 AncienFichier = string.Empty;
             }
             else
@@ -1475,7 +1475,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
             // destination setters may check it. A null destination (mixed) also counts as a CSV
             // destination for this rule.
             m_RegleDestinationCSV_ModeleDW = new ReglePathValide(m_ObjetBinded.Object.GetPersistance(),
-                m_ObjetBinded.ObjetBinded.IdentifiantConnexion, () => CheminDestinationCSV, () => NommableDestination == null || NommableDestination.Valeur == EnumDestinationType.Fichier,
+                m_ObjetBinded.ObjetBinded.IdentifiantConnexion, () => CheminDestinationCSV, () => NommableDestination == null || NommableDestination.Valeur == EnumDestinationType.CSV,
                 () => true, MyTranslation.FW.Traduction.rs_LeCheminDestinationPasValide);
             Regles.Add(m_RegleDestinationCSV_ModeleDW);
 

@@ -71,7 +71,7 @@ internal sealed partial class RenommageUndo : UndoRedoBase
             case EnumItemProjetType.Dossier:
                 _libelle = string.Format(MyTranslation.FW.Traduction.rs_RenommageDuDossierX, _itemProjetVM.Nom);
                 break;
-            case EnumItemProjetType.ConnexionBase:
+            case EnumItemProjetType.Connexion:
                 {
                     _libelle = string.Format(MyTranslation.FW.Traduction.rs_RenommageDeLaConnexionX, _itemProjetVM.Nom);
                     ConnexionItemVM connexionBaseDeDonneeVM = (ConnexionItemVM)(object)_itemProjetVM;
@@ -125,7 +125,7 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                     }
                     break;
                 }
-            case EnumItemProjetType.ConnexionBase:
+            case EnumItemProjetType.Connexion:
                 if (_baseDeDonnee != null)
                 {
                     if (_baseDeDonnee.Parametre.Any((KeyValuePair<string, string> l) => string.Equals(l.Key, "Mot de passe", StringComparison.OrdinalIgnoreCase)))
@@ -184,7 +184,7 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                     }
                     break;
                 }
-            case EnumItemProjetType.ConnexionBase:
+            case EnumItemProjetType.Connexion:
                 if (_baseDeDonnee != null)
                 {
                     if (_baseDeDonnee.Parametre.Any((KeyValuePair<string, string> l) => string.Equals(l.Key, "Mot de passe", StringComparison.OrdinalIgnoreCase)))

@@ -732,7 +732,7 @@ namespace App.Views
             // The item view model comes from the add action and gets write rights. The
             // modification sub-action built just below uses it as its target.
             connexionModifiable = (ConnexionItemVM)l_SupprimerDataCommande.GetItemVM();
-            connexionModifiable.DroitUtilisateurLogued = EnumDroit.Ecriture;
+            connexionModifiable.DroitUtilisateurLogued = EnumDroit.Modification;
             connexionModifiable.IsVisible = true;
 
             l_SupprimerDataCommande.AddSousAction(CreerUndoRedoPourModification());

@@ -523,7 +523,7 @@ namespace App.Views
             get
             {
                 EnumTypeAuthentification vEnumTypeAuthentification = this.SelectedTypeAuthentification.Item;
-                return vEnumTypeAuthentification == EnumTypeAuthentification.Basic || vEnumTypeAuthentification == EnumTypeAuthentification.JsonWebToken;
+                return vEnumTypeAuthentification == EnumTypeAuthentification.BasicAuth || vEnumTypeAuthentification == EnumTypeAuthentification.JsonWebToken;
             }
         }
         private static readonly String mIsLoginMotDePassePropertyName = MyCore.FW.Helper.ReflexionHelper<ConnexionWebServiceEditionVM>.GetNomMembreAvecAjout(x => x.IsLoginMotDePasse);

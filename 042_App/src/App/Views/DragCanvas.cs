@@ -61,7 +61,7 @@ namespace App.Views
         /// </summary>
         public UIElement GetDraggedElement()
         {
-            if (DragMode == DragMode.None)
+            if (DragMode == DragMode.NoDragging)
             {
                 return null;
             }
@@ -77,7 +77,7 @@ namespace App.Views
             {
                 _ElementDeplace.ReleaseMouseCapture();
             }
-            if (DragMode == DragMode.None)
+            if (DragMode == DragMode.NoDragging)
             {
                 _ElementDeplace = null;
                 return;

@@ -12,6 +12,21 @@ namespace MyKernel.BI.BI.MyEnum
         TableauComplet,
         DejaPresentMaisIsModifiePourMaj,
         DejaPresentSiModifieIlFautRecommencerCalcul,
-        Report
+        Report,
+        // The loading modes that the data editor's ETL screens offer and test.
+        Avec,
+        Seul,
+        Complet,
+        Incremental,
+        Integral,
+        Calcul,
+        Interne,
+        NonCharge,
+        ADesactive,
+        AuPrealableIndex,
+        ChargementCache,
+        ChargementVoir,
+        ModeAdvanced,
+        ModelePoubelle,
     }
 }

@@ -6,6 +6,9 @@ namespace MyKernel.BI.BI.MyEnum
     public enum EnumDestinationType
     {
         DW,
-        CSV
+        CSV,
+        // A materialised view, and a temporary table that no load keeps.
+        VueMaterialisee,
+        Temporaire,
     }
 }

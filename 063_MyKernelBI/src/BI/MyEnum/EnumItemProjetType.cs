@@ -16,6 +16,14 @@ namespace MyKernel.BI.BI.MyEnum
         Connexion,
         [EnumMember(Value = "Project")]
         Projet,
-        ModeleSource
+        ModeleSource,
+        // The data editor's tree kinds: database and REST connections, the datawarehouse tab, file models, hierarchies, consolidation models.
+        ConnexionBaseDeDonnee,
+        CONNEXIONDATABASEDATA,
+        CONNEXIONRESTDATA,
+        DataWareHouse,
+        FichierData,
+        Hierarchie,
+        ModeleDataConso,
     }
 }

@@ -12,6 +12,17 @@ namespace MyKernel.BI.BI.MyEnum
         ModeSchemaReel,
         ModeBaseBureau,
         ModeTest,
-        ModeSimulation
+        ModeSimulation,
+        // The insertion modes under the names that the data editor's ETL screens use.
+        Selection,
+        MAJ,
+        Suppression,
+        InsertionTotale,
+        SupprLigneInsert,
+        Supprimer,
+        Append,
+        Update,
+        UpSert,
+        CreationNouvelleTable,
     }
 }

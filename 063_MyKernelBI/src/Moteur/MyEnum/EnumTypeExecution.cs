@@ -30,6 +30,16 @@ namespace MyKernel.BI.Moteur.MyEnum
         Reporting,
         Rue,
         Serveur_SQL,
-        Total
+        Total,
+        // The run contexts under which the data editor checks that a formula translates to SQL.
+        Projet,
+        Execution,
+        AvecInhibition,
+        Envers,
+        Jointure,
+        Select,
+        Simulation,
+        Sql,
+        VISU,
     }
 }

@@ -489,7 +489,7 @@ namespace MyData.RUI.VueModele
                 }
                 // The stored formula holds identifiers; this gives the display form with field
                 // names, built again on every read.
-                return MoteurTraductionChampFormule.TraduireIdentifiantEtNom(ObjetBinded.TexteFormule, new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.IdentifiantAuNom, projet);
+                return MoteurTraductionChampFormule.TraduireIdentifiantEtNom(ObjetBinded.TexteFormule, new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.IdentifiantVersNom, projet);
             }
         }
 
@@ -510,7 +510,7 @@ namespace MyData.RUI.VueModele
         public void SetFormuleAvecNomChamp(string formule, EnumLangue langue)
         {
             //traduction
-            string texte = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(formule, langue), new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.NomAlIdentifiant, projet);
+            string texte = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(formule, langue), new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.NomVersIdentifiant, projet);
             ObjetBinded.TexteFormule.SetTexte(texte, langue, ObjetBinded.Owner);
             RegleFormuleValide?.Verifier();
             GetRegleMultiRequete()?.Verifier();

@@ -312,7 +312,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
     /// </summary>
     private void ExecuteJointureSimple()
     {
-        ChangerTypeJointures(EnumJointure.jsJointureSimple, rs_JointureSimpleUnElement, rs_JointureSimplePlusieursElements);
+        ChangerTypeJointures(EnumJointure.Simple, rs_JointureSimpleUnElement, rs_JointureSimplePlusieursElements);
     }
 
     /// <summary>
@@ -349,7 +349,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
 
         // Needs an editable model (not a file model and not locked), at least one join that is not
         // simple, and modify rights that take sharing into account.
-        return !IsModeleFichier && !IsVerrouilled && JointuresVM.Any(j => j.TypeJointure != EnumJointure.jsJointureSimple) && DroitChecker.PeutModifier(ObtenirDroits(), ProjetDataDC.ObtenirPartages(this));
+        return !IsModeleFichier && !IsVerrouilled && JointuresVM.Any(j => j.TypeJointure != EnumJointure.Simple) && DroitChecker.PeutModifier(ObtenirDroits(), ProjetDataDC.ObtenirPartages(this));
     }
 
     /// <summary>
@@ -360,7 +360,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         get
         {
             // False when there are no joins, even though All alone would return true.
-            return JointuresVM.All(j => j.TypeJointure == EnumJointure.jsJointureSimple) && JointuresVM.Any();
+            return JointuresVM.All(j => j.TypeJointure == EnumJointure.Simple) && JointuresVM.Any();
         }
     }
     #endregion JointureSimpleCommand
@@ -380,7 +380,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
     /// </summary>
     private void ExecuteJointureGauche()
     {
-        ChangerTypeJointures(EnumJointure.jsJointureGauche, rs_JointureGaucheUnElement, rs_JointureGauchePlusieursElements);
+        ChangerTypeJointures(EnumJointure.Gauche, rs_JointureGaucheUnElement, rs_JointureGauchePlusieursElements);
     }
 
     /// <summary>
@@ -391,7 +391,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         get
         {
             // Same empty-list rule as AreJointuresSimples.
-            return JointuresVM.All(j => j.TypeJointure == EnumJointure.jsJointureGauche) && JointuresVM.Any();
+            return JointuresVM.All(j => j.TypeJointure == EnumJointure.Gauche) && JointuresVM.Any();
         }
     }
     #endregion JointureGaucheCommand
@@ -414,7 +414,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
     /// </summary>
     private void ExecuteJointureDroite()
     {
-        ChangerTypeJointures(EnumJointure.jsJointureDroite, rs_JointureDroiteUnElement, rs_JointureDroitePlusieursElements);
+        ChangerTypeJointures(EnumJointure.Droite, rs_JointureDroiteUnElement, rs_JointureDroitePlusieursElements);
     }
 
     /// <summary>
@@ -425,7 +425,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         get
         {
             // Same empty-list rule as AreJointuresSimples.
-            return JointuresVM.All(j => j.TypeJointure == EnumJointure.jsJointureDroite) && JointuresVM.Any();
+            return JointuresVM.All(j => j.TypeJointure == EnumJointure.Droite) && JointuresVM.Any();
         }
     }
     #endregion JointureDroiteCommand
@@ -448,7 +448,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
     /// </summary>
     private void ExecuteJointureTotale()
     {
-        ChangerTypeJointures(EnumJointure.jsJointureTotale, rs_JointureTotaleUnElement, rs_JointureTotalePlusieursElements);
+        ChangerTypeJointures(EnumJointure.Totale, rs_JointureTotaleUnElement, rs_JointureTotalePlusieursElements);
     }
 
     /// <summary>
@@ -459,7 +459,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         get
         {
             // Same empty-list rule as AreJointuresSimples.
-            return JointuresVM.All(j => j.TypeJointure == EnumJointure.jsJointureTotale) && JointuresVM.Any();
+            return JointuresVM.All(j => j.TypeJointure == EnumJointure.Totale) && JointuresVM.Any();
         }
     }
     #endregion JointureTotaleCommand

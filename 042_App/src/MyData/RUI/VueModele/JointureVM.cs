@@ -163,7 +163,7 @@ namespace MyData.RUI.VueModele
 			get
 			{
 				// Table 1 keeps unmatched rows for a left or full join.
-				return this.Type.IsIn(EnumJointure.Gauche, EnumJointure.Complet);
+				return this.Type.IsIn(EnumJointure.Gauche, EnumJointure.Totale);
 			}
 			set
 			{
@@ -175,13 +175,13 @@ namespace MyData.RUI.VueModele
 					{
 						// Turning side 1 outer on: inner becomes left, right becomes full; the
 						// other kinds already include it.
-						if (this.Type == EnumJointure.Interne)
+						if (this.Type == EnumJointure.Simple)
 						{
 							this.Type = EnumJointure.Gauche;
 						}
 						else if (this.ObjetBinded.Type == EnumJointure.Droite)
 						{
-							this.Type = EnumJointure.Complet;
+							this.Type = EnumJointure.Totale;
 						}
 					}
 					else
@@ -189,9 +189,9 @@ namespace MyData.RUI.VueModele
 						// Turning side 1 outer off: left becomes inner, full becomes right.
 						if (this.Type == EnumJointure.Gauche)
 						{
-							this.Type = EnumJointure.Interne;
+							this.Type = EnumJointure.Simple;
 						}
-						else if (this.ObjetBinded.Type == EnumJointure.Complet)
+						else if (this.ObjetBinded.Type == EnumJointure.Totale)
 						{
 							this.Type = EnumJointure.Droite;
 						}
@@ -211,7 +211,7 @@ namespace MyData.RUI.VueModele
 			get
 			{
 				// Table 2 keeps unmatched rows for a right or full join.
-				return this.Type.IsIn(EnumJointure.Droite, EnumJointure.Complet);
+				return this.Type.IsIn(EnumJointure.Droite, EnumJointure.Totale);
 			}
 			set
 			{
@@ -221,22 +221,22 @@ namespace MyData.RUI.VueModele
 					{
 						// Mirror of IsExterne1: inner becomes right, left becomes full; turning
 						// off maps right to inner and full to left.
-						if (this.Type == EnumJointure.Interne)
+						if (this.Type == EnumJointure.Simple)
 						{
 							this.Type = EnumJointure.Droite;
 						}
 						else if (this.Type == EnumJointure.Gauche)
 						{
-							this.Type = EnumJointure.Complet;
+							this.Type = EnumJointure.Totale;
 						}
 					}
 					else
 					{
 						if (this.Type == EnumJointure.Droite)
 						{
-							this.Type = EnumJointure.Interne;
+							this.Type = EnumJointure.Simple;
 						}
-						else if (this.Type == EnumJointure.Complet)
+						else if (this.Type == EnumJointure.Totale)
 						{
 							this.Type = EnumJointure.Gauche;
 						}

@@ -265,14 +265,14 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
 
     public bool IsExecutionParallele
     {
-        get { return _parallelisation == EnumParallelisation.ParallelitionActive; }
+        get { return _parallelisation == EnumParallelisation.Task; }
         set
         {
             // The new mode is stored locally right away. The undo entry carries the old value from
             // ObjetBinded and the new one, and the model is updated through that entry.
             _parallelisation = value
-                ? EnumParallelisation.ParallelitionActive
-                : EnumParallelisation.ParallelisationInactive;
+                ? EnumParallelisation.Task
+                : EnumParallelisation.Sequentiel;
 
             SetPendingChanges(true);
 

@@ -1055,7 +1055,7 @@ namespace MyData.RUI.VueModele
                         {
                             return MyTranslation.FW.Traduction.rs_ModelesNonSerializedNonUtilisablesEditionStarter;
                         }
-                        if (!MyIdentity.BI.MyEnum.EnumEditionProduitHelper.IsAutoriseModelesWebService(this.GetEdition()) && mdc.ObjetBinded.GetTypeModele().IsIn(MyKernel.BI.BI.MyEnum.EnumTypeModele.ModeleWebService,MyKernel.BI.BI.MyEnum.EnumTypeModele.TableWebService))
+                        if (!MyIdentity.BI.MyEnum.EnumEditionProduitHelper.IsAutoriseModelesWebService(this.GetEdition()) && mdc.ObjetBinded.GetTypeModele().IsIn(MyKernel.BI.BI.MyEnum.EnumTypeModele.WebService,MyKernel.BI.BI.MyEnum.EnumTypeModele.TableWebService))
                         {
                             return MyTranslation.FW.Traduction.rs_ModelesWebServiceNonUtilisablesEditionStarter;
                         }
@@ -1099,7 +1099,7 @@ namespace MyData.RUI.VueModele
                         {
                             return true;
                         }
-                        if (!MyIdentity.BI.MyEnum.EnumEditionProduitHelper.IsAutoriseModelesWebService(this.GetEdition()) && mdc.ObjetBinded.GetTypeModele().IsIn(MyKernel.BI.BI.MyEnum.EnumTypeModele.ModeleWebService, MyKernel.BI.BI.MyEnum.EnumTypeModele.TableWebService))
+                        if (!MyIdentity.BI.MyEnum.EnumEditionProduitHelper.IsAutoriseModelesWebService(this.GetEdition()) && mdc.ObjetBinded.GetTypeModele().IsIn(MyKernel.BI.BI.MyEnum.EnumTypeModele.WebService, MyKernel.BI.BI.MyEnum.EnumTypeModele.TableWebService))
                         {
                             return true;
                         }

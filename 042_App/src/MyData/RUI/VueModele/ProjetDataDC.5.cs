@@ -541,7 +541,7 @@ namespace MyData.RUI.VueModele
                         // For a project, rights on its parent container decide.
                         return DroitChecker.cwh(item.Parent.DroitUtilisateurLogued, null);
                     case EnumItemProjetType.Dossier:
-                    case EnumItemProjetType.ConnexionBase:
+                    case EnumItemProjetType.Connexion:
                         return DroitChecker.cwh(item.DroitUtilisateurLogued, null);
                     // A data warehouse item only accepts a model while its own tab is selected.
                     case EnumItemProjetType.DataWareHouse: return IsOngletDatawareHouseSelected;

@@ -52,7 +52,7 @@ namespace MyData.RUI.VueModele
             {
                 // A DATASETDATA receiver is a leaf, so its parent folder is used as the
                 // destination for rights and name-clash checks.
-                parentDestination = (receiver.ObjetBinded.ItemProjetType != EnumItemProjetType.DATASETDATA) ? (IDossierVM)receiver : (IDossierVM)receiver.Parent;
+                parentDestination = (receiver.ObjetBinded.ItemProjetType != EnumItemProjetType.Modele) ? (IDossierVM)receiver : (IDossierVM)receiver.Parent;
             }
 
             // With no receiver, or when the destination is the project itself, clashes are checked
@@ -71,8 +71,8 @@ namespace MyData.RUI.VueModele
             }
 
             // Branch for selections that contain no folders and no datasets, such as connections.
-            if (objetADropper.All(item => item.ItemProjetType != EnumItemProjetType.DOSSIERDATA
-                                        && item.ItemProjetType != EnumItemProjetType.DATASETDATA))
+            if (objetADropper.All(item => item.ItemProjetType != EnumItemProjetType.Dossier
+                                        && item.ItemProjetType != EnumItemProjetType.Modele))
 
             {
                 if (objetADropper.All(item => item.ItemProjetType != EnumItemProjetType.CONNEXIONDATABASEDATA))
@@ -87,14 +87,14 @@ namespace MyData.RUI.VueModele
                                             ? receiver.ObjetBinded.GetConnexionWebServiceParent()
                                             : receiver.ObjetBinded.GetConnexionBaseDeDonneeParent();
 
-                    ItemProjetBase connexion1 = receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.CONNEXIONDATA
+                    ItemProjetBase connexion1 = receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.Connexion
                                             ? receiver.ObjetBinded
                                             : connexionDestination;
 
                     if (connexion1 != null)
                     {
                         // A connection cannot be nested under another connection or inside one.
-                        if (objetADropper.All(item => item.ItemProjetType == EnumItemProjetType.CONNEXIONDATA)) return DragDropEffects.None;
+                        if (objetADropper.All(item => item.ItemProjetType == EnumItemProjetType.Connexion)) return DragDropEffects.None;
 
                         // REST connections cannot go under a database connection.
                         if (((ConnexionBase)connexion1).IsConnexionDatabase && objetADropper.All(item => item.ItemProjetType == EnumItemProjetType.CONNEXIONRESTDATA))
@@ -102,9 +102,9 @@ namespace MyData.RUI.VueModele
                             return DragDropEffects.None;
                         }
                     }
-                    else if (objetADropper.All(item => item.ItemProjetType != EnumItemProjetType.CONNEXIONDATA)) return DragDropEffects.None;
+                    else if (objetADropper.All(item => item.ItemProjetType != EnumItemProjetType.Connexion)) return DragDropEffects.None;
 
-                    if (receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.DATASETDATA && objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.CONNEXIONDATA)) return DragDropEffects.None;
+                    if (receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.Modele && objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.Connexion)) return DragDropEffects.None;
 
                     // An item cannot be dropped onto itself.
                     if (objetADropper.Any(item => item == receiver)) return DragDropEffects.None;
@@ -115,28 +115,28 @@ namespace MyData.RUI.VueModele
                     if (ReferenceEquals(receiver, this) || receiver == null) return DragDropEffects.None;
 
 
-                    ItemProjetBase connexion1 = receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.CONNEXIONDATA
+                    ItemProjetBase connexion1 = receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.Connexion
                                             ? receiver.ObjetBinded
                                             : receiver.ObjetBinded.GetConnexionBaseDeDonneeParent();
 
                     // The target must be, or sit inside, a database connection; a web service
                     // connection is refused.
                     if (connexion1 is null || (connexion1 is ConnexionBase connexionBase && !connexionBase.IsConnexionDatabase)) return DragDropEffects.None;
-                    if (receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.DATASETDATA
+                    if (receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.Modele
                     && objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.CONNEXIONDATABASEDATA))
                     {
                         return DragDropEffects.None;
                     }
 
 
-                    if (objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.CONNEXIONDATA)) return DragDropEffects.None;
+                    if (objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.Connexion)) return DragDropEffects.None;
                 }
             }
 
 
             // Folder moves: folders that contain unpinned processes cannot go to the root, and any
             // other folder move is checked further.
-            if (objetADropper.All(item => item.ItemProjetType == EnumItemProjetType.DOSSIERDATA))
+            if (objetADropper.All(item => item.ItemProjetType == EnumItemProjetType.Dossier))
             {
                 //Controle En cas de déplacement du DossierData à la racine du projet
                 if (ReferenceEquals(receiver, this) || receiver == null)
@@ -148,7 +148,7 @@ namespace MyData.RUI.VueModele
                     return DragDropEffects.Move;
                 }
 
-                if (receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.CONNEXIONDATA)
+                if (receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.Connexion)
                 {
                     return DragDropEffects.None;
                 }
@@ -169,7 +169,7 @@ namespace MyData.RUI.VueModele
 
                 // Kept for mixed selections: when every item is DOSSIERDATA, no item can be
                 // PROJETDATA.
-                if (receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.DATASETDATA && objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.PROJETDATA))
+                if (receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.Modele && objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.Projet))
                 {
                     return DragDropEffects.None;
                 }
@@ -187,7 +187,7 @@ namespace MyData.RUI.VueModele
             // Dataset moves must keep the same database connection: a dataset outside any
             // connection can only go where there is none, and one inside a connection can only go
             // within that same connection (compared by Identifiant).
-            if (objetADropper.All(item => item.ItemProjetType == EnumItemProjetType.DATASETDATA))
+            if (objetADropper.All(item => item.ItemProjetType == EnumItemProjetType.Modele))
             {
                 // Only the first item's connection is used, so all dragged datasets are assumed to
                 // share it.
@@ -206,7 +206,7 @@ namespace MyData.RUI.VueModele
                 }
                 else
                 {
-                    ItemProjetBase connexionDataDestination = receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.CONNEXIONDATA
+                    ItemProjetBase connexionDataDestination = receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.Connexion
                                             ? receiver.ObjetBinded
                                             : receiver.ObjetBinded.GetConnexionBaseDeDonneeParent();
 
@@ -222,13 +222,13 @@ namespace MyData.RUI.VueModele
                         dossierParent = dossierParent.Parent;
                     }
 
-                    if (receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.DATASETDATA
-                        && objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.PROJETDATA))
+                    if (receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.Modele
+                        && objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.Projet))
                     {
                         return DragDropEffects.None;
                     }
 
-                    if (objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.CONNEXIONDATA)) return DragDropEffects.None;
+                    if (objetADropper.Any(item => item.ItemProjetType == EnumItemProjetType.Connexion)) return DragDropEffects.None;
 
                     //On vérifie que les connexions sont identiques
                     if (connexionData == null)
@@ -236,7 +236,7 @@ namespace MyData.RUI.VueModele
                         // A dataset with no connection cannot enter a database connection.
                         if (connexionDataDestination != null) return DragDropEffects.None;
 
-                        connexionDataDestination = receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.CONNEXIONDATA
+                        connexionDataDestination = receiver.ObjetBinded.ItemProjetType == EnumItemProjetType.Connexion
                                                 ? receiver.ObjetBinded
                                                 : receiver.ObjetBinded.GetConnexionWebServiceParent();
 

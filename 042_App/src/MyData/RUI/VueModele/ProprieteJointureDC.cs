@@ -107,7 +107,7 @@ namespace MyData.RUI.VueModele
          // For this connection kind the Complete join type is not offered.
          if ( lConnexion != null && lConnexion.IsMySQL && lConnexion.IsMariaDB )
          {
-            lTypesJointures = lTypesJointures.Where ( x => x != EnumJointure.Complete ) ;
+            lTypesJointures = lTypesJointures.Where ( x => x != EnumJointure.Totale ) ;
          }
 
          foreach ( var lTypeJointure in lTypesJointures )

@@ -194,18 +194,18 @@ public sealed partial class ProprieteMultiChampsVM : GalroVik.RUI.VueModele.VueM
     private void RefreshAgregations()
     {
         Agregations.Clear();
-        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_Aucune, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.EnumAgregation_Aucune)));
+        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Aucune, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Aucune)));
         // Average and median are offered only when every selected field is numeric or boolean; an
         // empty selection passes All and gets them too.
         if (GetChampsDestination().All(p => p.IsTypeNumericOrBool))
         {
-            Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_Moyenne, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.EnumAgregation_Moyenne)));
+            Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Moyenne, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Moyenne)));
             Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_Median, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.EnumAgregation_Median)));
         }
-        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_Somme, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.EnumAgregation_Somme)));
+        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Somme, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Somme)));
         Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_SommeDistinct, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.EnumAgregation_SommeDistinct)));
-        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_Minimum, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.EnumAgregation_Minimum)));
-        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_Maximum, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.EnumAgregation_Maximum)));
+        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Minimum, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Minimum)));
+        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Maximum, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Maximum)));
         OnPropertyChanged(MasquePropertyName);
     }
 
