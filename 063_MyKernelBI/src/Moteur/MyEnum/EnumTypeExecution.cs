@@ -31,9 +31,9 @@ namespace MyKernel.BI.Moteur.MyEnum
         Rue,
         Serveur_SQL,
         Total,
+        Execution,
         // The run contexts under which the data editor checks that a formula translates to SQL.
         Projet,
-        Execution,
         AvecInhibition,
         Envers,
         Jointure,
