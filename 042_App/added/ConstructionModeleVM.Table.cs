@@ -24,5 +24,20 @@ namespace MyData.RUI.VueModele
         /// The model itself owns the destination fields that the editor adds, moves and removes.
         /// </summary>
         public IModeleEtTableDW GetModeleEtTableDW() => ObjetBinded;
+
+        /// <summary>
+        /// The joins and virtual links selected in the diagram, that the join commands act on.
+        /// </summary>
+        private System.Collections.Generic.IEnumerable<JointureVM> JointuresVM => jointureSelector.SelectedItems;
+
+        /// <summary>
+        /// The tables selected in the diagram, that the anchoring commands act on.
+        /// </summary>
+        private System.Collections.Generic.IEnumerable<TableVM> TablesVMSelected => tableSelector.SelectedItems;
+
+        /// <summary>
+        /// A virtual link when isLienVirtuel is set, a join otherwise.
+        /// </summary>
+        private static bool IsLienVirtuelOuJointureSimple(JointureVM jointure, bool isLienVirtuel) => jointure.IsLienVirtuel == isLienVirtuel;
     }
 }

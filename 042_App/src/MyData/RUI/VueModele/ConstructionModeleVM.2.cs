@@ -196,7 +196,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
             // JointuresPropertyName2 is raised on do and on undo, so the views refresh.
             undoRedo.AjouterPropertyChanged(this, JointuresPropertyName2);
             // The action is added to history and run in one step, so it can be undone.
-            UndoRedoManagerData.AjouterEtDo(undoRedo);
+            _UndoRedoManagerData.AjouterEtDo(undoRedo);
         }
     }
 
@@ -259,7 +259,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         UndoRedoComposite jointureConvertirLienVirtuel = JointureTypeAction.OperationConvertirLienVirtuel(this, isLienVirtuel);
         jointureConvertirLienVirtuel.AjouterPropertyChanged(this, ConvertedLinksPropertyName);
         jointureConvertirLienVirtuel.AjouterPropertyChanged(this, LiensPropertyName);
-        UndoRedoManagerData.AjouterEtDo(jointureConvertirLienVirtuel);
+        _UndoRedoManagerData.AjouterEtDo(jointureConvertirLienVirtuel);
     }
 
     #endregion ConvertirJointureLienVirtuelCommand
@@ -323,13 +323,13 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
     /// <param name="messageMultiple">Le message si plusieurs jointures sont affectées.</param>
     private void ChangerTypeJointures(EnumJointure typeJointure, string messageUn, string messageMultiple)
     {
-        // Only joins whose TypeJointure is above zero are changed.
-        List<JointureVM> listeJointure = JointuresVM.Where(j => j.TypeJointure > 0).ToList();
+        // Only joins whose Type is above zero are changed.
+        List<JointureVM> listeJointure = JointuresVM.Where(j => j.Type > 0).ToList();
         // The undo description uses the plural message when more than one join is changed.
         string description = listeJointure.Count > 1 ? messageMultiple : messageUn;
         // Each join keeps its own previous type, so undo restores mixed types one by one.
-        UndoRedoComposite undoRedoComposite = new(listeJointure.Select(jointure => new ChangerPropriete<JointureVM, EnumJointure>(jointure, (j, p) => j.TypeJointure = p, jointure.TypeJointure, typeJointure)), description);
-        UndoRedoManagerData.AjouterEtDo(undoRedoComposite);
+        UndoRedoComposite undoRedoComposite = new(listeJointure.Select(jointure => new ChangerPropriete<JointureVM, EnumJointure>(jointure, (j, p) => j.Type = p, jointure.Type, typeJointure)), description);
+        _UndoRedoManagerData.AjouterEtDo(undoRedoComposite);
     }
 
     /// <summary>
@@ -349,7 +349,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
 
         // Needs an editable model (not a file model and not locked), at least one join that is not
         // simple, and modify rights that take sharing into account.
-        return !IsModeleFichier && !IsVerrouilled && JointuresVM.Any(j => j.TypeJointure != EnumJointure.Simple) && DroitChecker.PeutModifier(ObtenirDroits(), ProjetDataDC.ObtenirPartages(this));
+        return !IsModeleFichier && !IsVerrouilled && JointuresVM.Any(j => j.Type != EnumJointure.Simple) && DroitChecker.PeutModifier(ObtenirDroits(), ProjetDataDC.ObtenirPartages(this));
     }
 
     /// <summary>
@@ -360,7 +360,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         get
         {
             // False when there are no joins, even though All alone would return true.
-            return JointuresVM.All(j => j.TypeJointure == EnumJointure.Simple) && JointuresVM.Any();
+            return JointuresVM.All(j => j.Type == EnumJointure.Simple) && JointuresVM.Any();
         }
     }
     #endregion JointureSimpleCommand
@@ -391,7 +391,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         get
         {
             // Same empty-list rule as AreJointuresSimples.
-            return JointuresVM.All(j => j.TypeJointure == EnumJointure.Gauche) && JointuresVM.Any();
+            return JointuresVM.All(j => j.Type == EnumJointure.Gauche) && JointuresVM.Any();
         }
     }
     #endregion JointureGaucheCommand
@@ -425,7 +425,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         get
         {
             // Same empty-list rule as AreJointuresSimples.
-            return JointuresVM.All(j => j.TypeJointure == EnumJointure.Droite) && JointuresVM.Any();
+            return JointuresVM.All(j => j.Type == EnumJointure.Droite) && JointuresVM.Any();
         }
     }
     #endregion JointureDroiteCommand
@@ -459,7 +459,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         get
         {
             // Same empty-list rule as AreJointuresSimples.
-            return JointuresVM.All(j => j.TypeJointure == EnumJointure.Totale) && JointuresVM.Any();
+            return JointuresVM.All(j => j.Type == EnumJointure.Totale) && JointuresVM.Any();
         }
     }
     #endregion JointureTotaleCommand

@@ -137,15 +137,15 @@ namespace MyData.RUI.VueModele
                 // Left null outside propagation mode, so the helper gets no enable filter in that
                 // mode.
                 System.Func<Champ, bool> ConditionPourEtreEnable = null;
-                if (ConfigItemVM.jog() == EnumModeEdition.FiltreDataPropagation)
+                if (ConfigItemVM.GetModeEdition() == EnumModeEdition.FiltreDataPropagation)
                 {
                     ConditionPourEtreEnable = ChampPropagationEnabledCondition;
                 }
                 // Both destination lists are built from the same source fields. They differ only
                 // by the selector passed for each operand, so a field can be chosen independently
                 // as low and high threshold.
-                ChampsDestinations1 = SelectedChampBaseVMHelper.ConvertirToSelectedChampBaseVMCollection(ConfigItemVM.jof().ChampDestinations, base.SelecteurChamp1, null, ConditionPourEtreEnable);
-                ChampsDestinations2 = SelectedChampBaseVMHelper.ConvertirToSelectedChampBaseVMCollection(ConfigItemVM.jof().ChampDestinations, base.SelecteurChamp2, null, ConditionPourEtreEnable);
+                ChampsDestinations1 = SelectedChampBaseVMHelper.ConvertirToSelectedChampBaseVMCollection(ConfigItemVM.GetModeleSource().ChampDestinations, base.SelecteurChamp1, null, ConditionPourEtreEnable);
+                ChampsDestinations2 = SelectedChampBaseVMHelper.ConvertirToSelectedChampBaseVMCollection(ConfigItemVM.GetModeleSource().ChampDestinations, base.SelecteurChamp2, null, ConditionPourEtreEnable);
             }
             if (ConfigItemVM.IsChampsTables)
             {
@@ -274,7 +274,7 @@ namespace MyData.RUI.VueModele
         /// </summary>
         private bool ChampPropagationEnabledCondition(Champ champ)
         {
-            return champ.IsVisible && champ.IsCompatibleSQL(MyKernel.BI.Moteur.MyEnum.EnumTypeExecution.Envers, ConfigItemVM.jof().IsTraductionSQLPossible(MyKernel.BI.Moteur.MyEnum.EnumTypeExecution.Envers));
+            return champ.IsVisible && champ.IsCompatibleSQL(MyKernel.BI.Moteur.MyEnum.EnumTypeExecution.Envers, ConfigItemVM.GetModeleSource().IsTraductionSQLPossible(MyKernel.BI.Moteur.MyEnum.EnumTypeExecution.Envers));
         }
     }
 }

@@ -89,7 +89,7 @@ namespace MyData.RUI.VueModele
 
 		internal PersistanceMySystemClientLecture GetPersistance()
 		{
-			return ((PersistanceProjetBase)GetProjetData().PersistanceProjet).GetPersistance();
+			return ((PersistanceProjetBase)GetSourceProjetClient().PersistanceProjet).GetPersistance();
 		}
 
 		public ICommand NouveauDossierPubliedCommand {
@@ -431,7 +431,7 @@ namespace MyData.RUI.VueModele
 					// Operator precedence makes this (logged-in non-admin user AND non-empty
 					// folder) OR locked folder; a locked folder is never deletable, even for an
 					// admin or when empty.
-					if (GetProjetData().UtilisateurLogged != null && !GetProjetData().IsUtilisateurLoggedAdmin && dossier.Liste.Any() || dossier.InfoExtension.IsVerrouilled)
+					if (GetSourceProjetClient().UtilisateurLogged != null && !GetSourceProjetClient().IsUtilisateurLoggedAdmin && dossier.Liste.Any() || dossier.InfoExtension.IsVerrouilled)
 						return false;
 					break;
 				case EnumItemProjetType.Connexion:
@@ -571,7 +571,7 @@ namespace MyData.RUI.VueModele
 
 		internal bool CanAjouterItemProjet()
 		{
-			if (GetProjetData().UtilisateurLogged == null)
+			if (GetSourceProjetClient().UtilisateurLogged == null)
 				return false;
 
 			if (SelectedItemProjet != null && SelectedItemProjet.IsVerrouilled)
@@ -579,7 +579,7 @@ namespace MyData.RUI.VueModele
 
 			// With nothing selected any logged-in user may add; otherwise the user must be an
 			// admin or have write rights on the selection.
-			return SelectedItemProjet == null || (GetProjetData().IsUtilisateurLoggedAdmin || DroitChecker.CanEcriture(SelectedItemProjet.DroitUtilisateurLogued));
+			return SelectedItemProjet == null || (GetSourceProjetClient().IsUtilisateurLoggedAdmin || DroitChecker.CanEcriture(SelectedItemProjet.DroitUtilisateurLogued));
 		}
 
         	public ICommand RenommerItemProjetCommand
@@ -642,7 +642,7 @@ namespace MyData.RUI.VueModele
 
         internal UndoRedoBase GetRenommerItemProjetAction(IItemProjetVM<ItemProjetBase> itemProjetVM, string nom)
         {
-            return new RenameItemProjetUndo(itemProjetVM, nom, GetProjetData(), this, true);
+            return new RenameItemProjetUndo(itemProjetVM, nom, GetSourceProjetClient(), this, true);
         }
 
 		/// <summary>

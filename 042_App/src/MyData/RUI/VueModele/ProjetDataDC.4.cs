@@ -132,12 +132,12 @@ namespace MyData.RUI.VueModele
             copie.Enregistrer(list, EnumEnregistrerArgs.NonTemporaire | EnumEnregistrerArgs.Copie);
 
             // Récupérer les infos de serveur
-            var configurationServeur = GetProjetData().Configuration;
+            var configurationServeur = GetSourceProjetClient().Configuration;
 
             // Conserver le serveur, nom de la connexion et clé du modèle source
             var data = new Dictionary<string, string>();
             data.Add(nameof(ConfigurationServeur.Serveur), configurationServeur.Serveur);
-            data.Add(nameof(SourceBase.Nom), GetProjetData().Nom);
+            data.Add(nameof(SourceBase.Nom), GetSourceProjetClient().Nom);
             // A model under a data warehouse connection is keyed with the data warehouse model key
             // instead of its own key, so paste can restrict where it may land.
             data.Add("Cle", (connexionParent != null && connexionParent.IsDatawarehouse ? ModeleDataWareHouse.CLE_MODELE_DATAWAREHOUSE : copie.Cle));
@@ -171,10 +171,10 @@ namespace MyData.RUI.VueModele
                 return false;
 
             var itemModele = (ItemModeleDataVM)SelectedItemProjet;
-            if (GetProjetData().LicenceLogged == null)
+            if (GetSourceProjetClient().LicenceLogged == null)
                 return false;
 
-            if (!GetProjetData().LicenceLogged.IsAutoriseCopierCollerModelesEtChamps(itemModele.ItemExtensionVM))
+            if (!GetSourceProjetClient().LicenceLogged.IsAutoriseCopierCollerModelesEtChamps(itemModele.ItemExtensionVM))
                 return false;
 
             // Copy is refused when the commercial licence is invalid, the model is locked, or
@@ -294,7 +294,7 @@ namespace MyData.RUI.VueModele
                 // Files are copied only when the clipboard came from the same server and the same
                 // project name, compared case-insensitively; otherwise the pasted model keeps its
                 // settings and no data file is touched.
-                if (GetProjetData().Configuration.Serveur.Equals(clip["Serveur"], StringComparison.OrdinalIgnoreCase) && GetProjetData().Nom.Equals(clip["Nom"], StringComparison.OrdinalIgnoreCase))
+                if (GetSourceProjetClient().Configuration.Serveur.Equals(clip["Serveur"], StringComparison.OrdinalIgnoreCase) && GetSourceProjetClient().Nom.Equals(clip["Nom"], StringComparison.OrdinalIgnoreCase))
                 {
                     var dossierSource = clip["Dossier"];
                     var dossierDestination = modeleFichier.GetNomDossierDataUnique();

@@ -305,7 +305,7 @@ namespace MyData.RUI.VueModele
             bool purgerApresCalcul)
         {
             var connexion = projetData.GetConnexion().ObjetBinded;
-            var retour = projetData.GetProjetData().PersistanceProjet.GetPersistance().ChargerConnexion(connexion, true, false);
+            var retour = projetData.GetSourceProjetClient().PersistanceProjet.GetPersistance().ChargerConnexion(connexion, true, false);
             if (!retour.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retour, string.Empty);
