@@ -31,6 +31,15 @@ namespace MyKernel.BI.Moteur.MyEnum
         Rue,
         Serveur_SQL,
         Total,
-        Execution
+        Execution,
+        // The run contexts under which the data editor checks that a formula translates to SQL.
+        Projet,
+        AvecInhibition,
+        Envers,
+        Jointure,
+        Select,
+        Simulation,
+        Sql,
+        VISU,
     }
 }
