@@ -122,7 +122,8 @@ internal static partial class ProjectServerCache
         IRetourAvecErreur retour = source.PersistanceProjet.CreerProjet(projet);
         if (!retour.IsOperationReussie) return retour;
         retour = projet.RechargerGestionUtilisateur();
-        if (!retour.IsOperationReussie) return retour;
+        // A project that has no users file yet is served with no users.
+        if (!retour.IsOperationReussie && retour.MessageErreur != MyTranslation.FW.Traduction.rs_FichierUtilisateurNonTrouved) return retour;
         retour = projet.ChargerEtlDansProjetData();
         if (!retour.IsOperationReussie) return retour;
         retour = projet.ChargerDiffusionsProjet();

@@ -130,7 +130,7 @@ public class PersistanceMySystemClientTests
     }
 
     [Fact]
-    public void Les_utilisateurs_enregistres_par_le_client_sont_ecrits_dans_le_projet_servi()
+    public void Les_utilisateurs_enregistres_par_le_client_se_relisent_dans_le_projet_servi()
     {
         using var factory = ServeurDeTest.Creer();
         string projet = ServirProjet(factory, "ProjetUtilisateursClient");
@@ -145,7 +145,11 @@ public class PersistanceMySystemClientTests
             var enregistre = alice.EnregistrerUtilisateurs(projetClient.GestionUtilisateurs, new Jeton(projet, "alice", EnumProduit.Data), false, false);
             Assert.True(enregistre.IsOperationReussie, enregistre.MessageErreur + enregistre.DetailErreur);
 
-            Assert.Contains(Directory.GetFiles(configuration.CheminMySystem), f => File.ReadAllText(f).Contains("<Propriete Cle=\"FirstName\">Jean</Propriete>"));
+            var relus = alice.ChargerUtilisateurs(true);
+            Assert.True(relus.IsOperationReussie, relus.MessageErreur + relus.DetailErreur);
+            var gestion = new Projet(EnumProduit.Server) { Nom = projet }.GestionUtilisateurs;
+            Assert.True(gestion.Charger(relus.Retour.ToGroupePersistantDico(), MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable, false).IsOperationReussie);
+            Assert.Equal("Jean", Assert.Single(gestion.Utilisateurs, u => u.Login == "jdupont").Prenom);
         }
         finally
         {

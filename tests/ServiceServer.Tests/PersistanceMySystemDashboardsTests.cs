@@ -393,8 +393,8 @@ public class PersistanceMySystemDashboardsTests
 
             var index = client.ChargerDashboardIndex();
             Assert.True(index.IsOperationReussie, index.MessageErreur + index.DetailErreur);
-            Assert.Contains(Directory.GetFiles(ServiceProjetsServeur.Singleton.Configurations.GetByNomProjet("ProjetDashboardDistant").CheminMySystem, "*", SearchOption.AllDirectories),
-                f => Path.GetFileNameWithoutExtension(f) == "Synthèse");
+            Assert.Contains(index.Retour.ToGroupePersistantDico().GetGroupeListAndRemove(Dashboard.XmlKey)!,
+                d => ((GroupePersistantDico)d).GetPropriete(ItemPersistantBinaire.XmlKeyNom) == "Synthèse");
         }
         finally
         {

@@ -479,21 +479,31 @@ namespace MyKernel.BI.Service.Persistance
         }
 
         /// <summary>
-        /// L'index des tableaux de bord : un groupe par tableau de bord (son nom, son dossier relatif) dans une liste.
+        /// L'index des tableaux de bord d'un dossier, comme le lit VelmeRex.BI : ses sous-dossiers (liste « Dossiers », chacun
+        /// nommé et indexé à son tour) puis ses tableaux de bord (liste « DashboardIndex », chacun nommé par son fichier).
         /// </summary>
         private static RetourAvecErreur RemplirGroupePersistantIndexFichier(GroupePersistantDico groupe, string chemin)
         {
             try
             {
-                GroupePersistantList liste = groupe.AjouterGroupeList(NomVariableHelper.groupe);
-                foreach (string fichier in DirectoryHelper.EnumererFichiers(chemin, true)
+                GroupePersistantList dossiers = groupe.AjouterGroupeList(VoStructure.EnteteDossiersSimpleXml);
+                foreach (string dossier in DirectoryHelper.EnumererDossiers(chemin, false).OrderBy(d => d, StringComparer.Ordinal))
+                {
+                    GroupePersistantDico gpDossier = dossiers.AjouterGroupe(VoStructure.EnteteDossierSimpleXml);
+                    gpDossier.AjouterValeur(DirectoryHelper.GetNomDossier(dossier), DataPrivateConst.ID_DATA_LIBELLE);
+                    RetourAvecErreur retour = RemplirGroupePersistantIndexFichier(gpDossier, dossier);
+                    if (!retour.IsOperationReussie)
+                    {
+                        return retour;
+                    }
+                }
+
+                GroupePersistantList dashboards = groupe.AjouterGroupeList(VoStructure.EnteteDashboardIndexSimpleXml);
+                foreach (string fichier in DirectoryHelper.EnumererFichiers(chemin, false)
                              .Where(f => f.EndsWith(ExtensionHelper.mysy, StringComparison.Ordinal) || f.EndsWith(ExtensionHelper.mysyenc, StringComparison.Ordinal))
                              .OrderBy(f => f, StringComparer.Ordinal))
                 {
-                    GroupePersistantDico dico = new GroupePersistantDico(NomVariableHelper.dico);
-                    dico.AjouterValeur(PathHelper.GetNomFichier(fichier, false), NomVariableHelper.nom);
-                    dico.AjouterValeur(Path.GetRelativePath(chemin, DirectoryHelper.GetNomCompletDossierParent(fichier)), _CLE_DOSSIER);
-                    liste.Add(dico);
+                    dashboards.AjouterGroupe(VoStructure.EnteteDashboardSimpleXml).AjouterValeur(PathHelper.GetNomFichier(fichier, false), DataPrivateConst.ID_DATA_LIBELLE);
                 }
 
                 return RetourAvecErreur.OperationReussie;

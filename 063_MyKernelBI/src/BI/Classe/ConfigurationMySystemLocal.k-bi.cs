@@ -7,6 +7,6 @@ public sealed partial class ConfigurationMySystemLocal
     /// <summary>Dossier des tableaux de bord (nom appelé par FilePersistenceService).</summary>
     internal string GetCheminDashboard() => GetCheminDossierDashboard();
 
-    /// <summary>Fichier projet (Project.xml ou Project.bin) selon le stockage.</summary>
-    internal string GetCheminFichier(EnumTypeStockageFichier stockage) => GetCheminFichierProject(stockage);
+    /// <summary>Fichier des utilisateurs (Reporting.xml ou Reporting.bin) selon le stockage.</summary>
+    internal string GetCheminFichier(EnumTypeStockageFichier stockage) => GetCheminDossierStockageType(stockage);
 }

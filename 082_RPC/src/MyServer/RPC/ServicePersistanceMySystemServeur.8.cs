@@ -268,9 +268,12 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             }
             if (retour.IsOperationReussie)
             {
-                response.Groupe = MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(itemPersistant.Groupe);
+                response.Valeur = MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(itemPersistant.Groupe);
             }
-            response.Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour);
+            else
+            {
+                response.Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour);
+            }
 
             return await Task.FromResult(response);
         }
