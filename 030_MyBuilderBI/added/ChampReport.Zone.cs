@@ -23,5 +23,10 @@ namespace MyBuilder.BI.BI.Classe
         /// The field's values are their own labels: it has no label formula.
         /// </summary>
         public bool ExibitionLibelleEqualsValeur => LibelleFormule?.FormuleTelbeZa == null;
+
+        /// <summary>
+        /// The alert that the field puts on its cells: the kind of its first active alert, NonDefini without one.
+        /// </summary>
+        public MyTableur.FW.FW.MyEnum.EnumAlerteAvanced ActionAlerte => Alertes?.Find(a => a.IsActif)?.TypeAlerteAvancee ?? MyTableur.FW.FW.MyEnum.EnumAlerteAvanced.NonDefini;
     }
 }

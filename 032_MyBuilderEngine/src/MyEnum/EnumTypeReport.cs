@@ -44,5 +44,9 @@ public enum EnumTypeReport : int
     ArbreRepetitif,
     ArbreSuperposition,
     Nomenclature,
-    Report
+    Report,
+    // The dynamic indicator and listing kinds and the text report that the alert test reads.
+    IndicateurDynamique,
+    ListingDynamique,
+    Texte
 }

@@ -103,30 +103,28 @@ namespace MyServer.RPC
         }
 #endif
 
-#if DOUBLON
         public override Task<RetourAvecErreurProto> TesterAlerte(TesterAlerteRequest request, ServerCallContext context)
         {
-            string nomProjetDistant = request.NomProjetDistant;
-            string nomFichier = request.NomFichier;
-            string nomFeuille = request.NomFeuille;
-            string adresseCellulesAlerteDistantes = request.AdresseCellulesAlerteDistantes;
-            GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
-            ConfigurationMySystemLocal configMySystem = Converter.ToConfigurationMySystemLocal(request.Configuration);
-            Jeton jeton = Converter.ToJeton(request.Jeton);
+            string nomProjetDistant = request.FichierCode;
+            string nomFichier = request.ClasseurLib;
+            string nomFeuille = request.FeuilleLib;
+            string adresseCellulesAlerteDistantes = request.CelluleLib;
+            GroupePersistantBinaire groupe = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
+            var session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+            ConfigurationMySystemLocal configMySystem = session.ObtenirConfigurationMySystemLocal();
+            Jeton jeton = session.GetJeton();
 
             RetourAvecErreur retour = ProcessReportPath(nomProjetDistant, nomFichier, nomFeuille, adresseCellulesAlerteDistantes, groupe, configMySystem, jeton);
             return Task.FromResult(retour.ToProto());
         }
-#endif
-        
-#if HORS_BUILD
+
         private static RetourAvecErreur ProcessReportPath(string nomProjetDistant, string nomFichier, 
             string nomFeuille, string adresseCellulesAlerteDistantes, GroupePersistantBinaire persistance, 
             ConfigurationMySystemLocal configMySystem, Jeton jeton)
         {
             try
             {
-	            SourceProjetServeur sourceProjet = new SourceProjetServeur(EnumProduit.MyIdentity, configMySystem, jeton.NomProjet, new InfoCompte());
+	            SourceProjetServeur sourceProjet = new SourceProjetServeur(configMySystem, jeton.NomProjet);
 	            ManagerReportExpedition execution = new ManagerReportExpedition(sourceProjet);
 	            IdentifiantConnexion idConnexion = new IdentifiantConnexion();
 
@@ -154,16 +152,14 @@ namespace MyServer.RPC
 				return new RetourAvecErreur(ex);
 			}
         }
-#endif
 
-#if HORS_BUILD
         private static IRetourAvecErreur ValidateAlertReport(IManagerReport execution, string nomFichier,
             string nomFeuille, string adresseCellulesAlerteDistantes)
         {
             if (!FileHelper.IsFichierExiste(nomFichier))
                 return new RetourAvecErreur(false, string.Format(Traduction.rs_FichierNexistePas, PathHelper.GetNomFichier(nomFichier, true)));
 
-            using var retourOuverture = FabriqueTableur.OuvrirClasseur(TableurApplication.TableurSecondaire, nomFichier);
+            using var retourOuverture = FabriqueTableur.OuvrirClasseur(TableurApplication.TableurSecondaire, nomFichier, false, true, EnumFiger.DeclencheManuellement, false);
 
             if (!retourOuverture.IsOperationReussie)
                 return retourOuverture.ToRetourAvecErreur();
@@ -214,7 +210,6 @@ namespace MyServer.RPC
 
             return new RetourAvecErreur(champs is not null && champs.Any(c => actions.Contains(c.ActionAlerte)), Traduction.rs_ReportSelectedSansAletreCondition);
         }
-#endif
         public override Task<GetVersionProjetResponse> GetVersionProjet(Empty empty, ServerCallContext context)
         {
             try

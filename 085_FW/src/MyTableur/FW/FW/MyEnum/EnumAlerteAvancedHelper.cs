@@ -28,6 +28,11 @@ public static class EnumAlerteAvancedHelper
 	}
 
 	/// <summary>
+	///     Les alertes de surbrillance qu'une condition de diffusion peut tester : celles de Values.
+	/// </summary>
+	public static IEnumerable<EnumAlerteAvanced> GetAlertesSurbrillanceCondition() => Values();
+
+	/// <summary>
 	///     Get les différents alertes avancée pour un tableur
 	/// </summary>
 	public static IEnumerable<EnumAlerteAvanced> GetBarres()
