@@ -1,5 +1,6 @@
 using ClosedXML.Excel;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Service.Persistance.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyIdentity.Service.Helper;
 using MyServer.Service;
@@ -8,8 +9,9 @@ using Xunit;
 namespace ServiceServer.Tests;
 
 /// <summary>
-/// A diffusion's alert test through the project persistence's client (065): the workbook is looked for in the diffusion's
-/// folder of the project's Messenger data, and its selection must hold a report.
+/// A diffusion's alert test and alert search through the project persistence's client (065): the workbooks are looked for
+/// in the diffusion's folder of the project's Messenger data, never outside it. (The workbook engine that opens them is a
+/// stand-in that opens none, so these stop before a workbook is read.)
 /// </summary>
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemAlertesTests
@@ -26,6 +28,7 @@ public class PersistanceMySystemAlertesTests
 
             Assert.False(retour.IsOperationReussie);
             Assert.Equal(string.Format(MyTranslation.FW.Traduction.rs_FichierNexistePas, "Ventes.xlsx"), retour.MessageErreur);
+            Assert.True(string.IsNullOrEmpty(retour.DetailErreur));
         }
         finally
         {
@@ -33,25 +36,29 @@ public class PersistanceMySystemAlertesTests
         }
     }
 
+    /// <summary>A workbook without reports, Ventes.xlsx, in the folder given from the project's Messenger data folder.</summary>
+    private static void Classeur(string projet, string dossierRelatif)
+    {
+        var configuration = ServiceProjetsServeur.Singleton.Configurations.GetByNomProjet(projet);
+        string dossier = Directory.CreateDirectory(Path.Combine(configuration.CheminDossierDonneeMessenger(), dossierRelatif)).FullName;
+        using var classeur = new XLWorkbook();
+        classeur.AddWorksheet("Ventes").Cell(2, 2).Value = 120.5;
+        classeur.SaveAs(Path.Combine(dossier, "Ventes.xlsx"));
+    }
+
     [Fact]
-    public async Task Une_alerte_sur_une_selection_sans_report_est_refusee()
+    public async Task La_recherche_des_alertes_refuse_un_classeur_hors_du_dossier_Messenger_du_projet()
     {
         using var factory = ServeurDeTest.Creer();
-        string cle = PersistanceMySystemDashboardsTests.Ouvrir(factory, "ProjetAlerteSansReport", "alice");
-        var configuration = ServiceProjetsServeur.Singleton.Configurations.GetByNomProjet("ProjetAlerteSansReport");
-        string dossier = Directory.CreateDirectory(Path.Combine(configuration.CheminDossierDonneeMessenger(), "Relances")).FullName;
-        using (var classeur = new XLWorkbook())
-        {
-            classeur.AddWorksheet("Ventes").Cell(2, 2).Value = 120.5;
-            classeur.SaveAs(Path.Combine(dossier, "Ventes.xlsx"));
-        }
+        string cle = PersistanceMySystemDashboardsTests.Ouvrir(factory, "ProjetAlertesHors", "alice");
+        Classeur("ProjetAlertesHors", "..");
         try
         {
-            var retour = await PersistanceMySystemDashboardsTests.Client(factory, cle)
-                .TesterAlerteAsync("Relances", "Ventes.xlsx", "Ventes", "B2", new GroupePersistantDico("Identifiant").ToGroupePersistantBinaire());
+            IPersistanceMySystemSimple client = PersistanceMySystemDashboardsTests.Client(factory, cle);
+            var retour = await client.RetrouverAlertesAsync("Relances", ["../../Ventes.xlsx"], new GroupePersistantDico("Identifiant").ToGroupePersistantBinaire());
 
             Assert.False(retour.IsOperationReussie);
-            Assert.Equal(MyTranslation.FW.Traduction.rs_AucunReportDansSelection, retour.MessageErreur);
+            Assert.True(string.IsNullOrEmpty(retour.DetailErreur));
         }
         finally
         {

@@ -44,12 +44,11 @@ namespace MyServer.RPC
 {
     public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
-#if HORS_BUILD
         private RetourAvecErreur<List<ClasseurDTO>> CollectClasseursFromFolders(string nomProjetDistant, IEnumerable<string> donnees, GroupePersistantBinaire persistance, ConfigurationMySystemLocal configMySystem, Jeton jeton)
         {
             try
             {
-                var sourceProjet = new SourceProjetServeur(EnumProduit.MyIdentity, configMySystem, jeton.NomProjet, new InfoCompte());
+                var sourceProjet = new SourceProjetServeur(configMySystem, jeton.NomProjet);
                 var execution = new ManagerReportExpedition(sourceProjet);
                 var rangesDTO = new List<ClasseurDTO>();
                 var idConnexion = new IdentifiantConnexion();
@@ -83,7 +82,6 @@ namespace MyServer.RPC
                 return new RetourAvecErreur<List<ClasseurDTO>>(ex);
             }
         }
-#endif
 
         private static bool IsCheminDansDossier(string dossierBase, string chemin)
         {
@@ -93,7 +91,6 @@ namespace MyServer.RPC
             return cheminComplet.StartsWith(baseComplet, StringComparison.OrdinalIgnoreCase);
         }
 
-#if HORS_BUILD
         private static IRetourAvecErreur AddAlertClasseur(string nomProjetDistant, IManagerReport execution, ICollection<ClasseurDTO> rangesDto)
         {
             var retour = RetrouveurAlerte.RangesReportPossedeAlerte(execution, nomProjetDistant);
@@ -101,7 +98,6 @@ namespace MyServer.RPC
                 rangesDto.Add(rangesDTO);
             return retour;
         }
-#endif
 
         public override Task<RetourAvecErreurProto> TesterAlerte(TesterAlerteRequest request, ServerCallContext context)
         {
