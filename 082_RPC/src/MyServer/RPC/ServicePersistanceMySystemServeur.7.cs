@@ -44,12 +44,11 @@ namespace MyServer.RPC
 {
     public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySystemService.PersistanceMySystemServiceBase
     {
-#if HORS_BUILD
         private RetourAvecErreur<List<ClasseurDTO>> CollectClasseursFromFolders(string nomProjetDistant, IEnumerable<string> donnees, GroupePersistantBinaire persistance, ConfigurationMySystemLocal configMySystem, Jeton jeton)
         {
             try
             {
-                var sourceProjet = new SourceProjetServeur(EnumProduit.MyIdentity, configMySystem, jeton.NomProjet, new InfoCompte());
+                var sourceProjet = new SourceProjetServeur(configMySystem, jeton.NomProjet);
                 var execution = new ManagerReportExpedition(sourceProjet);
                 var rangesDTO = new List<ClasseurDTO>();
                 var idConnexion = new IdentifiantConnexion();
@@ -83,7 +82,6 @@ namespace MyServer.RPC
                 return new RetourAvecErreur<List<ClasseurDTO>>(ex);
             }
         }
-#endif
 
         private static bool IsCheminDansDossier(string dossierBase, string chemin)
         {
@@ -93,7 +91,6 @@ namespace MyServer.RPC
             return cheminComplet.StartsWith(baseComplet, StringComparison.OrdinalIgnoreCase);
         }
 
-#if HORS_BUILD
         private static IRetourAvecErreur AddAlertClasseur(string nomProjetDistant, IManagerReport execution, ICollection<ClasseurDTO> rangesDto)
         {
             var retour = RetrouveurAlerte.RangesReportPossedeAlerte(execution, nomProjetDistant);
@@ -101,32 +98,29 @@ namespace MyServer.RPC
                 rangesDto.Add(rangesDTO);
             return retour;
         }
-#endif
 
-#if DOUBLON
         public override Task<RetourAvecErreurProto> TesterAlerte(TesterAlerteRequest request, ServerCallContext context)
         {
-            string nomProjetDistant = request.NomProjetDistant;
-            string nomFichier = request.NomFichier;
-            string nomFeuille = request.NomFeuille;
-            string adresseCellulesAlerteDistantes = request.AdresseCellulesAlerteDistantes;
-            GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
-            ConfigurationMySystemLocal configMySystem = Converter.ToConfigurationMySystemLocal(request.Configuration);
-            Jeton jeton = Converter.ToJeton(request.Jeton);
+            string nomProjetDistant = request.FichierCode;
+            string nomFichier = request.ClasseurLib;
+            string nomFeuille = request.FeuilleLib;
+            string adresseCellulesAlerteDistantes = request.CelluleLib;
+            GroupePersistantBinaire groupe = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
+            var session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+            ConfigurationMySystemLocal configMySystem = session.ObtenirConfigurationMySystemLocal();
+            Jeton jeton = session.GetJeton();
 
             RetourAvecErreur retour = ProcessReportPath(nomProjetDistant, nomFichier, nomFeuille, adresseCellulesAlerteDistantes, groupe, configMySystem, jeton);
             return Task.FromResult(retour.ToProto());
         }
-#endif
-        
-#if HORS_BUILD
+
         private static RetourAvecErreur ProcessReportPath(string nomProjetDistant, string nomFichier, 
             string nomFeuille, string adresseCellulesAlerteDistantes, GroupePersistantBinaire persistance, 
             ConfigurationMySystemLocal configMySystem, Jeton jeton)
         {
             try
             {
-	            SourceProjetServeur sourceProjet = new SourceProjetServeur(EnumProduit.MyIdentity, configMySystem, jeton.NomProjet, new InfoCompte());
+	            SourceProjetServeur sourceProjet = new SourceProjetServeur(configMySystem, jeton.NomProjet);
 	            ManagerReportExpedition execution = new ManagerReportExpedition(sourceProjet);
 	            IdentifiantConnexion idConnexion = new IdentifiantConnexion();
 
@@ -154,16 +148,14 @@ namespace MyServer.RPC
 				return new RetourAvecErreur(ex);
 			}
         }
-#endif
 
-#if HORS_BUILD
         private static IRetourAvecErreur ValidateAlertReport(IManagerReport execution, string nomFichier,
             string nomFeuille, string adresseCellulesAlerteDistantes)
         {
             if (!FileHelper.IsFichierExiste(nomFichier))
                 return new RetourAvecErreur(false, string.Format(Traduction.rs_FichierNexistePas, PathHelper.GetNomFichier(nomFichier, true)));
 
-            using var retourOuverture = FabriqueTableur.OuvrirClasseur(TableurApplication.TableurSecondaire, nomFichier);
+            using var retourOuverture = FabriqueTableur.OuvrirClasseur(TableurApplication.TableurSecondaire, nomFichier, false, true, EnumFiger.DeclencheManuellement, false);
 
             if (!retourOuverture.IsOperationReussie)
                 return retourOuverture.ToRetourAvecErreur();
@@ -214,7 +206,6 @@ namespace MyServer.RPC
 
             return new RetourAvecErreur(champs is not null && champs.Any(c => actions.Contains(c.ActionAlerte)), Traduction.rs_ReportSelectedSansAletreCondition);
         }
-#endif
         public override Task<GetVersionProjetResponse> GetVersionProjet(Empty empty, ServerCallContext context)
         {
             try
