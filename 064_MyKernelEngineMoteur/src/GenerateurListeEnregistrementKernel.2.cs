@@ -44,7 +44,7 @@ namespace MyKernel.Engine.Moteur
             // Requested columns with a null Champ are dropped, but their original Index is kept so
             // values are read at the row's full width.
             var champsConserves = MyIndexHelper.EnumererAvecIndex(champsDemandes, 0)
-                .Where(x => x.Valeur.Champ != null).ToList();
+                .Where(x => x.Element.FormuleBI != null).ToList();
             foreach (var item in enregistrements)
             {
                 if (item.IsOperationReussie)
@@ -76,7 +76,7 @@ namespace MyKernel.Engine.Moteur
                 // ChampUtilises or -1. For example, with three requested columns where only the
                 // second matches at position 4, this is [-1, 4, -1].
                 var indexDansResultat = new List<int>();
-                var champsUtilises = ((PreparationMoteurSQL)preparation).ChampUtilises.Select(x => x.Champ).ToList();
+                var champsUtilises = ((PreparationMoteurSQL)preparation).ChampUtilises.Select(x => x.FormuleBI).ToList();
                 foreach (var formule in champsDemandes)
                     if (formule.FormuleBI is ChampConso champConso)
                         indexDansResultat.Add(ChampTrouverIndexDansChampUtilise(preparation.TableDWpourConso, champsUtilises, champConso));
@@ -119,7 +119,7 @@ namespace MyKernel.Engine.Moteur
                 // connection and filters. Any other table reads the model's connection with the
                 // default database and no filters.
                 if (modeleSource != null &&
-                    modeleSource.ChargementETL.IsIn(EnumChargementETL.Aucun, EnumChargementETL.Direct))
+                    modeleSource.ChargementETL.IsIn(EnumChargementETL.SansETL, EnumChargementETL.Automatique))
                 {
                     connexion = modeleSource.GetConnexionBaseDeDonneeParent();
                     baseDeDonnee = connexion?.GetPremiereBaseDeDonnees;
@@ -164,9 +164,9 @@ namespace MyKernel.Engine.Moteur
                 }
 
                 yield return GenererListeEnregistrementUneRequete(preparation, connexion, baseDeDonnee,
-                    ((PreparationMoteurSQL)preparation).ChampUtilises, null, filtreWhere, filtreHaving, parametres,
-                    null, false, configurationServeur, true, true, nombreLignesMax, modeDebug, jetonAnnulation,
-                    modele.GetTimeOut());
+                    ((PreparationMoteurSQL)preparation).ChampUtilises, null, filtreWhere, filtreHaving, false,
+                    null, false, configurationServeur, true, true, false, MyKernel.BI.Moteur.MyEnum.EnumTypeExecution.Report,
+                    () => jetonAnnulation.IsCancellationRequested, modele.GetTimeOut());
             }
         }
     }
@@ -180,7 +180,7 @@ namespace MyKernel.Engine.Moteur
         {
             // Tags are grouped by TableIndex; a null RequeteFusion in ensembleTag would make
             // SelectMany throw.
-            var listeTag = ensembleTag.SelectMany(r => r?.Tag).GroupBy(x => x.TableIndex).ToList();
+            var listeTag = ensembleTag.SelectMany(r => r?.ObtenirTags()).GroupBy(x => x.Id).ToList();
             foreach (var enr in listeEnregistrement)
             {
                 foreach (var groupe in listeTag)
@@ -190,7 +190,7 @@ namespace MyKernel.Engine.Moteur
                     object valeur = null;
                     foreach (var tag in groupe)
                     {
-                        var index = TrouverIndexTag(ensembleTag, tag);
+                        var index = EnumGetIndex(ensembleTag, tag);
                         if (index == -1) continue;
                         var valeurTag = enr[index];
                         if (valeurTag != null)
@@ -204,15 +204,15 @@ namespace MyKernel.Engine.Moteur
                     if (valeur == null) continue;
                     foreach (var tag in groupe)
                     {
-                        var index = TrouverIndexTag(ensembleTag, tag);
+                        var index = EnumGetIndex(ensembleTag, tag);
                         if (index != -1)
                             enr[index] = valeur;
                         // The value is also copied into every requested column whose CleConso
                         // equals the tag's key, and a tag with no column of its own still receives
                         // it.
                         if (tag is TagChamp tagChamp)
-                            foreach (var indexChamp in champs
-                                         .Where(x => x.Champ.CleConso.Equals(tagChamp.GetCle()))
+                            foreach (var indexChamp in champs.EnumererAvecIndex()
+                                         .Where(x => Equals(x.Element.FormuleBI, tagChamp.Champ))
                                          .Select(y => y.Index))
                                 enr[indexChamp] = valeur;
                     }
@@ -220,6 +220,27 @@ namespace MyKernel.Engine.Moteur
 
                 yield return enr;
             }
+        }
+
+        private static int EnumGetIndex(IEnumerable<RequeteFusion> requetesFusions,
+                                        ITag tag)
+        {
+            // Column positions add up across the queries in list order. If the first query's records
+            // hold 4 columns and the tag belongs to the second query with Index 1, the result is 5.
+            // The result is -1 when no query holds the tag.
+            var delta = 0;
+
+            foreach (var requete in requetesFusions)
+            {
+                if (requete.ObtenirTags().Contains(tag))
+                {
+                    return tag.Index + delta;
+                }
+
+                delta += requete.Get_TailleDeLenregistrement();
+            }
+
+            return -1;
         }
     }
 }

@@ -448,34 +448,13 @@ namespace MyKernel.Engine.Moteur
             // A query holds at most one tag per equal field, so a field that appears twice in a
             // select only counts once as a merge key. The shared list grows in step with the
             // query's own tags.
-            if (requeteFusion.TagChamps.OfType<TagChamp>().All(tag => !tag.Champ.EstEgal(champSource)))
+            if (requeteFusion.ObtenirTags().OfType<TagChamp>().All(tag => !tag.Champ.EstEgal(champSource)))
             {
                 var tagChamp = new TagChamp(idTmp, champSource.Type, id, champSource);
 
                 requeteFusion.AddTag(tagChamp);
                 listeTagChamp.Add(tagChamp);
             }
-        }
-
-        private static int EnumGetIndex(IEnumerable<RequeteFusion> requetesFusions,
-                                        ITag tag)
-        {
-            // Column positions add up across the queries in list order. If the first query has
-            // NbColonne 4 and the tag belongs to the second query with Index 1, the result is 5.
-            // The result is -1 when no query holds the tag.
-            var delta = 0;
-
-            foreach (var requete in requetesFusions)
-            {
-                if (requete.TagChamps.Contains(tag))
-                {
-                    return tag.Index + delta;
-                }
-
-                delta += requete.NbColonne;
-            }
-
-            return -1;
         }
 
         private static RetourAvecErreur<IEnumerable<Enregistrement>>
