@@ -76,7 +76,7 @@ namespace MyKernel.Engine.Moteur
 
             var preparationRequetes = erreurPreparationRequete.Retour.ToList();
 
-            var champDosetination = preparationRequetes.SelectMany(requete => requete.ChampDestination)
+            var champDosetination = preparationRequetes.SelectMany(requete => requete.TakeChamps())
                                                         .ToList();
 
             champOrderBy.ForEach(champ => champ.FormuleBI.RestaurerChampTopSiNecessaire());
@@ -341,19 +341,19 @@ namespace MyKernel.Engine.Moteur
             // the chain position as the id, and later ids then follow those.
             foreach (var preparationRequete in preparationRequetes)
             {
-                var requeteFusion = new RequeteFusion(preparationRequete.PreparationSelectQuery.ChampUtilises.Count,
-                                                      preparationRequete.PreparationSelectQuery.ChampDansSelect.Count(champ => !champ.IsDouble));
+                var requeteFusion = new RequeteFusion(preparationRequete.TakePreparationMoteurSQL().ChampUtilises.Count,
+                                                      preparationRequete.TakePreparationMoteurSQL().ChampDansSelect.Count(champ => !champ.IsDouble));
 
                 dic.Add(preparationRequete, requeteFusion);
             }
 
             foreach (var req in preparationRequetes)
             {
-                for (var i = 0; i < req.PreparationSelectQuery.ChampDansSelect.Count; i++)
+                for (var i = 0; i < req.TakePreparationMoteurSQL().ChampDansSelect.Count; i++)
                 {
                     var requeteFusion = dic[req];
 
-                    var champSource = (Champ)req.PreparationSelectQuery.ChampDansSelect[i].ChampSource;
+                    var champSource = (Champ)req.TakePreparationMoteurSQL().ChampDansSelect[i].ChampSource;
 
                     if (champSource != null)
                     {
@@ -377,11 +377,11 @@ namespace MyKernel.Engine.Moteur
             // virtual link covers it.
             foreach (var req in preparationRequetes)
             {
-                for (var i = 0; i < req.PreparationSelectQuery.ChampDansSelect.Count; i++)
+                for (var i = 0; i < req.TakePreparationMoteurSQL().ChampDansSelect.Count; i++)
                 {
                     var requeteFusion = dic[req];
 
-                    var champSource = (Champ)req.PreparationSelectQuery.ChampDansSelect[i].ChampSource;
+                    var champSource = (Champ)req.TakePreparationMoteurSQL().ChampDansSelect[i].ChampSource;
 
                     if (champSource != null)
                     {
@@ -574,7 +574,7 @@ namespace MyKernel.Engine.Moteur
             // prepared queries.
             foreach (var requete in requetes)
             {
-                var champRequeteGenerateur = requete.ChampDestination.ToList()
+                var champRequeteGenerateur = requete.TakeChamps().ToList()
                                                     .ToEnumerableChampFormule()
                                                     .ToList();
 
@@ -584,7 +584,7 @@ namespace MyKernel.Engine.Moteur
                                                                                             ?.IsUsed != false)
                                                                        .ToList();
 
-                var erreur = GenerateurListeEnregistrementKernel.GenererListeEnregistrementUneRequete(requete.PreparationSelectQuery,
+                var erreur = GenerateurListeEnregistrementKernel.GenererListeEnregistrementUneRequete(requete.TakePreparationMoteurSQL(),
                     requete.RequeteSQL,
                     connexionBaseDeDonnee,
                     baseDeDonnee,
@@ -594,11 +594,11 @@ namespace MyKernel.Engine.Moteur
                     null,
                     configuration,
                     false,
-                    initialiserParam: true,
-                    closeConnexion: true,
+                    isCalculerEnregistrements: true,
+                    isRemonterProblemeFiltre: true,
                     isDemandeAnnuler: isDemandeAnnuler,
                     timeOut: timeOut,
-                    arreterExecutionSiErreur: TypeExecutionHelper.IsArreterSelectSiErreur(execution));
+                    isArreterSiErreur: execution.IsArreterSelectSiErreur());
 
                 if (!erreur.IsOperationReussie)
                 {
