@@ -76,7 +76,7 @@ namespace MyKernel.Engine.Moteur
 
             var preparationRequetes = erreurPreparationRequete.Retour.ToList();
 
-            var champDosetination = preparationRequetes.SelectMany(requete => requete.ChampDestination)
+            var champDosetination = preparationRequetes.SelectMany(requete => requete.TakeChamps())
                                                         .ToList();
 
             champOrderBy.ForEach(champ => champ.FormuleBI.RestaurerChampTopSiNecessaire());
@@ -341,19 +341,19 @@ namespace MyKernel.Engine.Moteur
             // the chain position as the id, and later ids then follow those.
             foreach (var preparationRequete in preparationRequetes)
             {
-                var requeteFusion = new RequeteFusion(preparationRequete.PreparationSelectQuery.ChampUtilises.Count,
-                                                      preparationRequete.PreparationSelectQuery.ChampDansSelect.Count(champ => !champ.IsDouble));
+                var requeteFusion = new RequeteFusion(preparationRequete.TakePreparationMoteurSQL().ChampUtilises.Count,
+                                                      preparationRequete.TakePreparationMoteurSQL().ChampDansSelect.Count(champ => !champ.IsDouble));
 
                 dic.Add(preparationRequete, requeteFusion);
             }
 
             foreach (var req in preparationRequetes)
             {
-                for (var i = 0; i < req.PreparationSelectQuery.ChampDansSelect.Count; i++)
+                for (var i = 0; i < req.TakePreparationMoteurSQL().ChampDansSelect.Count; i++)
                 {
                     var requeteFusion = dic[req];
 
-                    var champSource = (Champ)req.PreparationSelectQuery.ChampDansSelect[i].ChampSource;
+                    var champSource = (Champ)req.TakePreparationMoteurSQL().ChampDansSelect[i].ChampSource;
 
                     if (champSource != null)
                     {
@@ -377,11 +377,11 @@ namespace MyKernel.Engine.Moteur
             // virtual link covers it.
             foreach (var req in preparationRequetes)
             {
-                for (var i = 0; i < req.PreparationSelectQuery.ChampDansSelect.Count; i++)
+                for (var i = 0; i < req.TakePreparationMoteurSQL().ChampDansSelect.Count; i++)
                 {
                     var requeteFusion = dic[req];
 
-                    var champSource = (Champ)req.PreparationSelectQuery.ChampDansSelect[i].ChampSource;
+                    var champSource = (Champ)req.TakePreparationMoteurSQL().ChampDansSelect[i].ChampSource;
 
                     if (champSource != null)
                     {
@@ -448,34 +448,13 @@ namespace MyKernel.Engine.Moteur
             // A query holds at most one tag per equal field, so a field that appears twice in a
             // select only counts once as a merge key. The shared list grows in step with the
             // query's own tags.
-            if (requeteFusion.TagChamps.OfType<TagChamp>().All(tag => !tag.Champ.EstEgal(champSource)))
+            if (requeteFusion.ObtenirTags().OfType<TagChamp>().All(tag => !tag.Champ.EstEgal(champSource)))
             {
                 var tagChamp = new TagChamp(idTmp, champSource.Type, id, champSource);
 
                 requeteFusion.AddTag(tagChamp);
                 listeTagChamp.Add(tagChamp);
             }
-        }
-
-        private static int EnumGetIndex(IEnumerable<RequeteFusion> requetesFusions,
-                                        ITag tag)
-        {
-            // Column positions add up across the queries in list order. If the first query has
-            // NbColonne 4 and the tag belongs to the second query with Index 1, the result is 5.
-            // The result is -1 when no query holds the tag.
-            var delta = 0;
-
-            foreach (var requete in requetesFusions)
-            {
-                if (requete.TagChamps.Contains(tag))
-                {
-                    return tag.Index + delta;
-                }
-
-                delta += requete.NbColonne;
-            }
-
-            return -1;
         }
 
         private static RetourAvecErreur<IEnumerable<Enregistrement>>
@@ -595,7 +574,7 @@ namespace MyKernel.Engine.Moteur
             // prepared queries.
             foreach (var requete in requetes)
             {
-                var champRequeteGenerateur = requete.ChampDestination.ToList()
+                var champRequeteGenerateur = requete.TakeChamps().ToList()
                                                     .ToEnumerableChampFormule()
                                                     .ToList();
 
@@ -605,7 +584,7 @@ namespace MyKernel.Engine.Moteur
                                                                                             ?.IsUsed != false)
                                                                        .ToList();
 
-                var erreur = GenerateurListeEnregistrementKernel.GenererListeEnregistrementUneRequete(requete.PreparationSelectQuery,
+                var erreur = GenerateurListeEnregistrementKernel.GenererListeEnregistrementUneRequete(requete.TakePreparationMoteurSQL(),
                     requete.RequeteSQL,
                     connexionBaseDeDonnee,
                     baseDeDonnee,
@@ -615,11 +594,11 @@ namespace MyKernel.Engine.Moteur
                     null,
                     configuration,
                     false,
-                    initialiserParam: true,
-                    closeConnexion: true,
+                    isCalculerEnregistrements: true,
+                    isRemonterProblemeFiltre: true,
                     isDemandeAnnuler: isDemandeAnnuler,
                     timeOut: timeOut,
-                    arreterExecutionSiErreur: TypeExecutionHelper.IsArreterSelectSiErreur(execution));
+                    isArreterSiErreur: execution.IsArreterSelectSiErreur());
 
                 if (!erreur.IsOperationReussie)
                 {
