@@ -9,4 +9,9 @@ public sealed partial class ComplementModele
     /// liste le charge ensuite depuis son groupe.
     /// </summary>
     internal static ComplementModele Charger(GroupePersistantDico groupe) => new ComplementModele(null);
+
+    /// <summary>
+    /// Whether this complement is the one of the given model (SourceReportProjetBuilder keeps one per model).
+    /// </summary>
+    internal bool IsEqualWith(MyKernel.BI.BI.Interface.IModeleSource modele) => ReferenceEquals(_modele, modele);
 }

@@ -126,8 +126,8 @@ internal sealed partial class AdvancedAlerteVM : ProprieteVueModeleDCBaseBase
         // Only these two operators are offered. An operator stored on the alert that is not one of
         // them leaves the matching OperateurN null, and Appliquer then keeps the alert's existing
         // operator.
-        Operateurs = new(new[] { EnumOperateurTableur.Egal, EnumOperateurTableur.SuperieurPlage }.Select(x => new NommableValeurVM<EnumOperateurTableur>(x)));
-        ProprieteTypes = new(EnumHelper.GetValeurs<EnumTypeProprieteJeuIcone>().Select(x => new NommableValeurVM<EnumTypeProprieteJeuIcone>(x)));
+        Operateurs = new(new[] { EnumOperateurTableur.Egal, EnumOperateurTableur.SuperieurPlage }.Select(x => new NommableValeurVM<EnumOperateurTableur>(x, o => o.ToString())));
+        ProprieteTypes = new(EnumHelper.GetValeurs<EnumTypeProprieteJeuIcone>().Select(x => new NommableValeurVM<EnumTypeProprieteJeuIcone>(x, EnumTypeProprieteJeuIconeHelper.GetLibelle)));
         _typeAlerte = alerteAvanced;
         _isFormatAutomatique = alerte.IsFormatAutomatique;
         _isInverseIcone = alerte.IsInverseIcone;

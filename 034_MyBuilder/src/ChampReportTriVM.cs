@@ -43,7 +43,7 @@ internal sealed partial class ChampReportTriVM : ProprieteVueModeleDCBase<ChampR
         // an operator, whether that function is a two-operand operator, and whether the bound
         // object is not aggregated.
         var types = EnumTriHelper.GetTypeTri(!_Element.Fonction.IsIn(EnumFonction.Aucune, EnumFonction.Operateur2Operandes, EnumFonction.OperateurMultiple), EnumFonction.Operateur2Operandes == _Element.Fonction, !_Element.ObjetBinded.IsAgrege).ToList();
-        TypesTri = new MyObservableNommableValeurCollection<EnumTri>(types, o => o.GetNom(), SelecteurTypeTri);
+        TypesTri = new MyObservableNommableValeurCollection<EnumTri>(types, o => o.GetLibelle(false), SelecteurTypeTri);
         // Alphanumeric is preselected and First throws if the list lacks it, so every combination
         // of the three flags must include it.
         TypesTri.First(o => o.Valeur == EnumTri.Croissant).IsSelected = true;

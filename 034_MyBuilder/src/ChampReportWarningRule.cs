@@ -46,9 +46,9 @@ internal sealed class ChampReportWarningRule : RegleBase
     {
         if (Prompt.ShowMessage(
             message: Description,
-            boutonsDialog: EnumBoutonsDialog.YesNo,
-            icones: EnumCustomDialogIcons.Help,
-            title: Traduction.rs_Description) == EnumDialogResult.Yes)
+            boutons: EnumBoutonsDialog.YesNo,
+            icon: EnumCustomDialogIcons.Help,
+            caption: Traduction.rs_Description) == EnumDialogResult.Yes)
         {
             // Clearing the warning and checking again makes the rule respected and empties its
             // description.

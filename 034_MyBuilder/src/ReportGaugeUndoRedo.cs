@@ -160,9 +160,9 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
     /// </summary>
     protected override void InternalDo()
     {
-        if(m_ReportVM.ProprieteJauge.GetPositionJauge() != m_NewPositionJauge)
+        if(m_ReportVM.ProprieteJauge.GetPositionGraphique() != m_NewPositionJauge)
         {
-            m_ReportVM.ProprieteJauge.SetPositionJauge(m_NewPositionJauge);
+            m_ReportVM.ProprieteJauge.SetPositionGraphique(m_NewPositionJauge);
         }
 
         if(m_ReportVM.ProprieteJauge.IsActiverJauge != m_NewIsActiverJauge)
@@ -170,14 +170,14 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
             m_ReportVM.ProprieteJauge.IsActiverJauge = m_NewIsActiverJauge;
         }
 
-        if(m_ReportVM.ProprieteJauge.GetPositionTitreJauge() != m_NewPositionTitreJauge)
+        if(m_ReportVM.ProprieteJauge.GetPositionTitre() != m_NewPositionTitreJauge)
         {
-            m_ReportVM.ProprieteJauge.SetPositionTitreJauge(m_NewPositionTitreJauge);
+            m_ReportVM.ProprieteJauge.SetPositionTitre(m_NewPositionTitreJauge);
         }
 
-        if(m_ReportVM.ProprieteJauge.GetTitreJauge() != m_NewTexteTitreJauge)
+        if(m_ReportVM.ProprieteJauge.GetTitreGraphe() != m_NewTexteTitreJauge)
         {
-            m_ReportVM.ProprieteJauge.SetTitreJauge(m_NewTexteTitreJauge);
+            m_ReportVM.ProprieteJauge.SetTitreGraphe(m_NewTexteTitreJauge);
         }
         // Keeping proportions is turned off before the height and width are set, so each size is
         // applied as given and not rescaled from the other; the flag is set to its final value
@@ -209,9 +209,9 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
             m_ReportVM.ProprieteJauge.SetTypeJauge(m_NewTypeJauge);
         }
 
-        if(m_ReportVM.ProprieteJauge.GetAffichage() != m_NewAffichage)
+        if(m_ReportVM.ProprieteJauge.GetAffichageValeur() != m_NewAffichage)
         {
-            m_ReportVM.ProprieteJauge.SetAffichage(m_NewAffichage);
+            m_ReportVM.ProprieteJauge.SetAffichageValeur(m_NewAffichage);
         }
 
         // Proportion is a double, so a difference of 0.001 or less counts as equal; for example
@@ -224,9 +224,9 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
 
     protected override void InternalUnDo()
     {
-        if(m_ReportVM.ProprieteJauge.GetPositionJauge() != m_OldPositionJauge)
+        if(m_ReportVM.ProprieteJauge.GetPositionGraphique() != m_OldPositionJauge)
         {
-            m_ReportVM.ProprieteJauge.SetPositionJauge(m_OldPositionJauge);
+            m_ReportVM.ProprieteJauge.SetPositionGraphique(m_OldPositionJauge);
         }
 
         if(m_ReportVM.ProprieteJauge.IsActiverJauge != m_OldIsActiverJauge)
@@ -234,14 +234,14 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
             m_ReportVM.ProprieteJauge.IsActiverJauge = m_OldIsActiverJauge;
         }
 
-        if(m_ReportVM.ProprieteJauge.GetPositionTitreJauge() != m_OldPositionTitreJauge)
+        if(m_ReportVM.ProprieteJauge.GetPositionTitre() != m_OldPositionTitreJauge)
         {
-            m_ReportVM.ProprieteJauge.SetPositionTitreJauge(m_OldPositionTitreJauge);
+            m_ReportVM.ProprieteJauge.SetPositionTitre(m_OldPositionTitreJauge);
         }
 
-        if(m_ReportVM.ProprieteJauge.GetTitreJauge() != m_OldTexteTitreJauge)
+        if(m_ReportVM.ProprieteJauge.GetTitreGraphe() != m_OldTexteTitreJauge)
         {
-            m_ReportVM.ProprieteJauge.SetTitreJauge(m_OldTexteTitreJauge);
+            m_ReportVM.ProprieteJauge.SetTitreGraphe(m_OldTexteTitreJauge);
         }
         // Same order as in Do: proportions are unlocked before the old height and width are set
         // back.
@@ -272,9 +272,9 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
             m_ReportVM.ProprieteJauge.SetTypeJauge(m_OldTypeJauge);
         }
 
-        if(m_ReportVM.ProprieteJauge.GetAffichage() != m_OldAffichage)
+        if(m_ReportVM.ProprieteJauge.GetAffichageValeur() != m_OldAffichage)
         {
-            m_ReportVM.ProprieteJauge.SetAffichage(m_OldAffichage);
+            m_ReportVM.ProprieteJauge.SetAffichageValeur(m_OldAffichage);
         }
 
         if(Math.Abs(m_ReportVM.ObjetBinded.ProprieteGraphique.Proportion - m_OldProportion) > 0.001)
@@ -288,16 +288,16 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
     /// sub-actions are not checked here.
     /// </summary>
     protected override bool InternalIsUtile() =>
-        m_ReportVM.ProprieteJauge.GetPositionJauge() != m_NewPositionJauge ||
+        m_ReportVM.ProprieteJauge.GetPositionGraphique() != m_NewPositionJauge ||
         m_ReportVM.ProprieteJauge.IsActiverJauge != m_NewIsActiverJauge ||
-        m_ReportVM.ProprieteJauge.GetPositionTitreJauge() != m_NewPositionTitreJauge ||
-        m_ReportVM.ProprieteJauge.GetTitreJauge() != m_NewTexteTitreJauge ||
+        m_ReportVM.ProprieteJauge.GetPositionTitre() != m_NewPositionTitreJauge ||
+        m_ReportVM.ProprieteJauge.GetTitreGraphe() != m_NewTexteTitreJauge ||
         m_ReportVM.ProprieteJauge.GetHauteur() != m_NewHauteurJaugue ||
         m_ReportVM.ProprieteJauge.GetLargeur() != m_NewLargeurJaugue ||
         m_ReportVM.ProprieteJauge.GetIsAjusterTaille() != m_NewAjusterTaille ||
         m_ReportVM.ProprieteJauge.GetIsConserverProportion() != m_NewIsConserverProportion ||
         m_ReportVM.ProprieteJauge.GetTypeJauge() != m_NewTypeJauge ||
-        m_ReportVM.ProprieteJauge.GetAffichage() != m_NewAffichage ||
+        m_ReportVM.ProprieteJauge.GetAffichageValeur() != m_NewAffichage ||
         Math.Abs(m_ReportVM.ObjetBinded.ProprieteGraphique.Proportion - m_NewProportion) > 0.001;
     #endregion
 

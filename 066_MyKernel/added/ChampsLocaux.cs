@@ -113,11 +113,11 @@ namespace MyKernel.RUI.VueModele
     /// <summary>
     /// A display mask as listed, read-only: its pattern and its category.
     /// </summary>
-    public class MasqueAffichageReadOnlyVM : VueModeleBase<MasqueAffichage>
+    public class MasqueAffichageReadOnlyVM : SelectedBaseVM<MasqueAffichage>
     {
         private string _affichage;
 
-        public MasqueAffichageReadOnlyVM(MasqueAffichage masque) : base(masque)
+        public MasqueAffichageReadOnlyVM(MasqueAffichage masque) : base(masque, null)
         {
             _affichage = masque.MasqueNatif;
         }

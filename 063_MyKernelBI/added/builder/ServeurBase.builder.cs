@@ -20,6 +20,9 @@ namespace MyKernel.BI.BI.Classe
 
         public ConfigurationServeur ConfigurationServeur { get; private set; }
 
+        /// <summary>The server's name as its configuration holds it (the machine it runs on).</summary>
+        public string Nom => ConfigurationServeur.Serveur;
+
         public abstract string Cle { get; }
 
         public abstract ICopyable CreerInstance();

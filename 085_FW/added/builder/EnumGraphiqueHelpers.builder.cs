@@ -33,6 +33,7 @@ namespace MyTableur.FW.FW.MyEnum
     public static class EnumTypeJaugeHelper
     {
         public static IEnumerable<EnumTypeJauge> Types => Enum.GetValues<EnumTypeJauge>().Distinct();
+        public static string GetLibelle(EnumTypeJauge type) => type.ToString();
     }
 
     public static partial class EnumEpaisseurBordureHelper

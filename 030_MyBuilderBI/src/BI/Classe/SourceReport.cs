@@ -155,7 +155,6 @@ namespace MyBuilder.BI.BI.Classe
         public abstract IRetourAvecErreur ChargerModeleEtConnexion(Modele modele);
     }
 
-#if PERSISTANCE_PROJET_CLIENT
     public sealed class SourceReportProjetBuilder : SourceReportProjetBase
     {
         private readonly SourceProjetBuilder m_SourceInterne;
@@ -233,7 +232,7 @@ namespace MyBuilder.BI.BI.Classe
             // model runs with Aucun.
             if (!modele.IsModeleFichierSansChargement) typeRequeteur = EnumTypeRequeteur.Aucun;
             TimeSpan? timeOut = null;
-            if (typeRequeteur == EnumTypeRequeteur.Sql)
+            if (typeRequeteur == EnumTypeRequeteur.SQL)
             {
                 // A timeout applies only to Sql, and that path assumes the model is a Modele;
                 // another IModeleSource type would throw on the cast.
@@ -266,7 +265,6 @@ namespace MyBuilder.BI.BI.Classe
             return SourceProjet.Configuration.IsValide();
         }
     }
-#endif
 
     public sealed class SourceReportProjetClient : SourceReportProjetBase
     {

@@ -376,7 +376,7 @@ namespace MyBuilder.BI.MyPreference.Classe
         /// listing, cell and chart settings, formats, and then the header layout. The totals flags
         /// are passed through to the crossed table and listing steps.
         /// </summary>
-        public void AppliquerPreference(ReportExecutableBase report, bool isNewReport, bool canTotalsBeCleared)
+        public void AppliquerPreference(ReportExecutableBase report, bool isNewReport = false, bool canTotalsBeCleared = false)
         {
             if (report.IsReportCenter)
                 return;

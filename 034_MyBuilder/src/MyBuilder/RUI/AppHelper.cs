@@ -359,7 +359,7 @@ namespace MyBuilder.RUI
             // The preference factory is lazy. It resolves the spreadsheet when a preference is
             // built, not now.
             FabriquePreference.Initialiser(() =>
-                new PreferenceBuilder(MyFabriqueTableurHelper.GetTableur(MyKernel.RUI.Commun.TableurRUI.TableurPourExecution)));
+                new PreferenceBuilder());
             FabriqueSourceProjet.Initialiser(s => new MyBuilder.BI.BI.Classe.SourceProjetBuilder(s),
                 (s, p) => new MyBuilder.BI.BI.Classe.SourceProjetBuilder(s, p));
             ReportBuilder.InitialiserFabrique();

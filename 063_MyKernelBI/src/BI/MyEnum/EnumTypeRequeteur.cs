@@ -8,6 +8,8 @@ namespace MyKernel.BI.BI.MyEnum
         SQL,
         Excel,
         Texte,
-        WebService
+        WebService,
+        // a model run by no requester of its own (the Builder's project sources)
+        Aucun
     }
 }

@@ -189,13 +189,13 @@ namespace MyBuilder.RUI.UndoRedo
                 // A channel of the chosen colour that equals the colour it would replace is stored
                 // as null, so only real overrides are kept; the same rule applies to fore colour,
                 // bold, italic and underline below.
-                if (alerteVM.GetFormatAlerte().GetFormatReplace() != null && alerteVM.GetFormatAlerte().GetFormatReplace().BackColor != null && color == alerteVM.GetFormatAlerte().GetFormatReplace().BackColor)
+                if (alerteVM.GetFormatAlerte().GetFormatParent() != null && alerteVM.GetFormatAlerte().GetFormatParent().BackColor != null && color == alerteVM.GetFormatAlerte().GetFormatParent().BackColor)
                     alerte.FormatAlerte.BackColor = null;
                 else
                     alerte.FormatAlerte.BackColor = color;
 
                 color = Color.FromArgb(alerteVM.GetFormatAlerte().ForeColor.A, alerteVM.GetFormatAlerte().ForeColor.R, alerteVM.GetFormatAlerte().ForeColor.G, alerteVM.GetFormatAlerte().ForeColor.B);
-                if (alerteVM.GetFormatAlerte().GetFormatReplace() != null && alerteVM.GetFormatAlerte().GetFormatReplace().ForeColor != null && color == alerteVM.GetFormatAlerte().GetFormatReplace().ForeColor)
+                if (alerteVM.GetFormatAlerte().GetFormatParent() != null && alerteVM.GetFormatAlerte().GetFormatParent().ForeColor != null && color == alerteVM.GetFormatAlerte().GetFormatParent().ForeColor)
                     alerte.FormatAlerte.ForeColor = null;
                 else
                     alerte.FormatAlerte.ForeColor = color;
@@ -203,17 +203,17 @@ namespace MyBuilder.RUI.UndoRedo
                 // Bold is cleared to null only when the replaced format defines bold and the
                 // chosen value matches it; when the replaced format leaves it unset, the chosen
                 // value is always stored.
-                if (alerteVM.GetFormatAlerte().GetFormatReplace() != null && alerteVM.GetFormatAlerte().GetFormatReplace().IsGras != null && alerteVM.GetFormatAlerte().IsGras == alerteVM.GetFormatAlerte().GetFormatReplace().IsGras)
+                if (alerteVM.GetFormatAlerte().GetFormatParent() != null && alerteVM.GetFormatAlerte().GetFormatParent().IsGras != null && alerteVM.GetFormatAlerte().IsGras == alerteVM.GetFormatAlerte().GetFormatParent().IsGras)
                     alerte.FormatAlerte.IsGras = null;
                 else
                     alerte.FormatAlerte.IsGras = alerteVM.GetFormatAlerte().IsGras;
 
-                if (alerteVM.GetFormatAlerte().GetFormatReplace() != null && alerteVM.GetFormatAlerte().GetFormatReplace().IsItalic != null && alerteVM.GetFormatAlerte().IsItalic == alerteVM.GetFormatAlerte().GetFormatReplace().IsItalic)
+                if (alerteVM.GetFormatAlerte().GetFormatParent() != null && alerteVM.GetFormatAlerte().GetFormatParent().IsItalic != null && alerteVM.GetFormatAlerte().IsItalic == alerteVM.GetFormatAlerte().GetFormatParent().IsItalic)
                     alerte.FormatAlerte.IsItalic = null;
                 else
                     alerte.FormatAlerte.IsItalic = alerteVM.GetFormatAlerte().IsItalic;
 
-                if (alerteVM.GetFormatAlerte().GetFormatReplace() != null && alerteVM.GetFormatAlerte().GetFormatReplace().IsSouligne != null && alerteVM.GetFormatAlerte().IsSouligne == alerteVM.GetFormatAlerte().GetFormatReplace().IsSouligne)
+                if (alerteVM.GetFormatAlerte().GetFormatParent() != null && alerteVM.GetFormatAlerte().GetFormatParent().IsSouligne != null && alerteVM.GetFormatAlerte().IsSouligne == alerteVM.GetFormatAlerte().GetFormatParent().IsSouligne)
                     alerte.FormatAlerte.IsSouligne = null;
                 else
                     alerte.FormatAlerte.IsSouligne = alerteVM.GetFormatAlerte().IsSouligne;

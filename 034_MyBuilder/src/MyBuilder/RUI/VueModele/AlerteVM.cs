@@ -302,7 +302,7 @@ namespace MyBuilder.RUI.VueModele
         {
             // This holds the only alert types allowed when the target is a row or a column.
             // FilterAlerte checks it for every item.
-            LigneColonneAlertes = Enumerable.ToList<MyTableur.FW.FW.MyEnum.EnumAlerteAvanced>(EnumAlerteAvancedHelper.GetAlertesSurbrillanceLigneColonne());
+            LigneColonneAlertes = Enumerable.ToList<MyTableur.FW.FW.MyEnum.EnumAlerteAvanced>(EnumAlerteAvancedHelper.GetToutesValeurs());
             selectedTypeAlerteName = ReflexionHelper<AlerteVM>.GetNomMembreAvecAjout<NommableAlerteAvancedVM>(vm => vm.SelectedTypeAlerte);
             isComboBoxTypesAlerteOpenedName = ReflexionHelper<AlerteVM>.GetNomMembreAvecAjout<bool>(vm => vm.IsComboBoxTypesAlerteOpened);
             zonesName = ReflexionHelper<AlerteVM>.GetNomMembreAvecAjout<ListCollectionView>(vm => vm.Zones);
@@ -1068,11 +1068,11 @@ namespace MyBuilder.RUI.VueModele
         /// </summary>
         protected virtual void AddCategories(List<NommableAlerteAvancedVM> categoriesAlertes)
         {
-            AlerteVM.AddCategory(categoriesAlertes, MyTranslation.FW.Traduction.rs_AlerteSurbrillance, EnumAlerteAvancedHelper.GetAlertesSurbrillance(false));
-            AlerteVM.AddCategory(categoriesAlertes, MyTranslation.FW.Traduction.rs_AlerteValeur, EnumAlerteAvancedHelper.GetAlertesValeur());
-            AlerteVM.AddCategory(categoriesAlertes, MyTranslation.FW.Traduction.rs_AlerteBarre, EnumAlerteAvancedHelper.GetAlertesBarre());
-            AlerteVM.AddCategory(categoriesAlertes, MyTranslation.FW.Traduction.rs_AlerteNuance, EnumAlerteAvancedHelper.GetAlertesNuance());
-            AlerteVM.AddCategory(categoriesAlertes, MyTranslation.FW.Traduction.rs_AlerteIcone, EnumAlerteAvancedHelper.GetAlertesIcones());
+            AlerteVM.AddCategory(categoriesAlertes, MyTranslation.FW.Traduction.rs_AlerteSurbrillance, EnumAlerteAvancedHelper.GetValeurs(false));
+            AlerteVM.AddCategory(categoriesAlertes, MyTranslation.FW.Traduction.rs_AlerteValeur, EnumAlerteAvancedHelper.GetDivers());
+            AlerteVM.AddCategory(categoriesAlertes, MyTranslation.FW.Traduction.rs_AlerteBarre, EnumAlerteAvancedHelper.GetBarres());
+            AlerteVM.AddCategory(categoriesAlertes, MyTranslation.FW.Traduction.rs_AlerteNuance, EnumAlerteAvancedHelper.GetNuances());
+            AlerteVM.AddCategory(categoriesAlertes, MyTranslation.FW.Traduction.rs_AlerteIcone, EnumAlerteAvancedHelper.GetIcones());
         }
 
         

@@ -295,10 +295,10 @@ namespace MyBuilder.RUI.VueModele
         /// </summary>
         private IEnumerable<NommableValeurVM<String>> CreateThemeEnumerable()
         {
-            yield return new NommableValeurVM<String>(MyTranslation.FW.Traduction.rs_defaut);
+            yield return new NommableValeurVM<String>(MyTranslation.FW.Traduction.rs_defaut, s => s);
             foreach (var format in ManagerThemeFormat.GetListeFormatReport(false).Concat(ManagerThemeFormat.GetListeFormatReport(true)))
             {
-                yield return new NommableValeurVM<String>(format.Key);
+                yield return new NommableValeurVM<String>(format.Key, s => s);
             }
         }
 

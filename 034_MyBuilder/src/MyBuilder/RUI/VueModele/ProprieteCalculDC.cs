@@ -38,7 +38,7 @@ namespace MyBuilder.RUI.VueModele
                 // reference. For example, 4 fields give 3 entries, and then the default entry is
                 // added at index 0. With no fields, Take(-1) yields nothing, so only the default
                 // entry remains.
-                ChampsNonAgregedTriedNom = new ObservableCollection<NommableValeurVM<ChampReport>>(lChampListing.Take(lChampListing.Count - 1).Select(champ => new NommableValeurVM<ChampReport>(champ)));
+                ChampsNonAgregedTriedNom = new ObservableCollection<NommableValeurVM<ChampReport>>(lChampListing.Take(lChampListing.Count - 1).Select(champ => new NommableValeurVM<ChampReport>(champ, c => c.Nom)));
                 // This inserts the null-valued default entry at index 0. The constructor relies on
                 // this when it falls back to index 0 further down.
                 AddDefautValue_Invariant(ChampsNonAgregedTriedNom);

@@ -140,9 +140,9 @@ namespace MyBuilder.RUI.VueModele
 
             // FirstOrDefault leaves the selection null when no item carries the stored chart type.
             if (proprieteGraphique.TypeGraphe == EnumTypeGraphique.ComboGraph)
-                this._selectedTypeGraphique = donnees.FirstOrDefault(n => n.Valeur == EnumTypeGraphique.ComboGraph);
+                this._selectedTypeGraphique = donnees.FirstOrDefault(n => n.Item == EnumTypeGraphique.ComboGraph);
             else
-                this._selectedTypeGraphique = donnees.FirstOrDefault(n => n.Valeur == proprieteGraphique.TypeGraphe);
+                this._selectedTypeGraphique = donnees.FirstOrDefault(n => n.Item == proprieteGraphique.TypeGraphe);
 
             this._selecteurUnique = new SelecteurUnique<SurchargeSerieVM>(String.Empty);
 

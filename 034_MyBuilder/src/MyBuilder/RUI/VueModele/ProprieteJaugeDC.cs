@@ -189,7 +189,7 @@ namespace MyBuilder.RUI.VueModele
             mAffichageValeurPourcent = new MyObservableNommableValeurCollection<EnumAffichageJauge>(EnumAffichageJaugeHelper.Affichages.ToList(),
                                                                                                     EnumAffichageJaugeHelper.GetLibelle);
 
-            mItemsTypesJauge = new ObservableCollection<ItemListeVM<EnumTypeJauge>>(EnumTypeJaugeHelper.Types.Select(x => new ItemListeVM<EnumTypeJauge>(x)).ToList());
+            mItemsTypesJauge = new ObservableCollection<ItemListeVM<EnumTypeJauge>>(EnumTypeJaugeHelper.Types.Select(x => new ItemListeVM<EnumTypeJauge>(x, () => EnumTypeJaugeHelper.GetLibelle(x))).ToList());
 
             mSelectedTypeJauge = jauge.TypeJauge;
             mPositionTitre = jauge.PositionTitreGraphe;

@@ -61,7 +61,7 @@ namespace MyBuilder.RUI.VueModele
                 // Auto.
                 EnumPositionTitreGraphique position = string.IsNullOrEmpty(nouveauTitre) ? EnumPositionTitreGraphique.Rien : EnumPositionTitreGraphique.Auto;
                 // The current position is read before the change so undo can put it back exactly.
-                ChangerPropriete<ProprieteGraphiqueVM, EnumPositionTitreGraphique> changementPosition = new(ProprieteGraphique, (propriete, valeur) => propriete.ChangerPositionTitreGraphique(valeur), ProprieteGraphique.GetPositionTitre(), position, Traduction.rs_PositionTitre);
+                ChangerPropriete<ProprieteGraphiqueVM, EnumPositionTitreGraphique> changementPosition = new(ProprieteGraphique, (propriete, valeur) => propriete.SetPositionTitre(valeur), ProprieteGraphique.GetPositionTitre(), position, Traduction.rs_PositionTitre);
                 changementTitre.AddSousAction(changementPosition);
             }
             // The change is registered and applied in one step. The title is only changed here,

@@ -21,7 +21,7 @@ namespace MyBuilder.RUI.VueModele
     /// Holds one override of a chart series: colour, name, chart type, axis choice and removal from
     /// the owning graph properties.
     /// </summary>
-    public sealed class SurchargeSerieVM : ProprieteSelectedBase
+    public sealed partial class SurchargeSerieVM : ProprieteSelectedBase
     {
         #region Variables
 

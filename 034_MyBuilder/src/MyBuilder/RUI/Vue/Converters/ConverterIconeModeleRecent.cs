@@ -17,6 +17,16 @@ public sealed partial class ConverterIconeModeleRecent : IValueConverter
     #region Méthodes de IValueConverter
 
     /// <summary>
+    /// The vector pictogram of a recent model's configuration kind, keyed by the kind's name; a key
+    /// the dictionary lacks gives null.
+    /// </summary>
+    public Object Convert(Object value, Type targetType, Object parameter, CultureInfo culture)
+    {
+        string cle = value is EnumConfigurationModeleRecent configuration ? "svg_modele " + configuration : null;
+        return cle != null && GalroVik.RUI.Vue.Resources.ResourceImagesVectorielles.DictionaryVectoriels.Contains(cle) ? GalroVik.RUI.Vue.Resources.ResourceImagesVectorielles.DictionaryVectoriels[cle] : null;
+    }
+
+    /// <summary>
     /// Conversion is one-way only. A binding that writes back through this converter throws
     /// NotSupportedException.
     /// </summary>

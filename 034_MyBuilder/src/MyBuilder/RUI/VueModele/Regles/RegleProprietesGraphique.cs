@@ -42,7 +42,7 @@ public sealed class RegleProprietesGraphique : RegleBase
             return;
         }
 
-        var surchList = _proprieteGraphique.SurchargeSeries.Select(i => i.TypeGraphique).ToList();
+        var surchList = _proprieteGraphique.SurchargeSeries.Select(i => i.SelectedTypeGraphique.Item).ToList();
         // The main chart type is added to the overload types, so the combination check covers
         // every series.
         surchList.Add(val.Value);

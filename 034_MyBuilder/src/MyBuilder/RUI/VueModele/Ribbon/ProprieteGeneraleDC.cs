@@ -336,7 +336,7 @@ public sealed class ProprieteGeneraleDC : ProprieteVueModeleIsValideBase
 
 
 		mSelecteurPositionSegment = new SelecteurUnique<NommableValeurVM<EnumPositionSegment>>("");
-		mListePositionsSegment = new(EnumHelper.GetValeurs<EnumPositionSegment>().ToList(), pValeur => pValeur.GetMessage(), mSelecteurPositionSegment);
+		mListePositionsSegment = new(EnumHelper.GetValeurs<EnumPositionSegment>().ToList(), pValeur => pValeur.GetLibelle(), mSelecteurPositionSegment);
 		mListePositionsSegment.First(pTmp => pModelePropriete.PositionSegment == pTmp.Valeur).IsSelected = true;
 
 		#region Zone de rapport
@@ -348,7 +348,7 @@ public sealed class ProprieteGeneraleDC : ProprieteVueModeleIsValideBase
 		//On initialise les valeurs sur le model
 		mHasTCD=pModelePropriete.IsTcd;
 
-		mPositionsTcd = new(EnumPositionTcdHelper.PositionsTcd.ToList(), pValeur => pValeur.GetMessage(), null);
+		mPositionsTcd = new(EnumPositionTcdHelper.PositionsTcd.ToList(), pValeur => pValeur.GetLibelle(pReportVM.SelectedTypeReportVM.IsIn(EnumTypeReportVM.Listing, EnumTypeReportVM.ListingTcd)), null);
 		mSelectedNommablePositionTcd = mPositionsTcd.First(pPosition => pPosition.Valeur == pModelePropriete.PositionTcd);
 		FeuillesTcd = new(mElementsTableur.Feuilles, null);
 		mSelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuille => pFeuille.Valeur == pModelePropriete.NomFeuilleTcd);

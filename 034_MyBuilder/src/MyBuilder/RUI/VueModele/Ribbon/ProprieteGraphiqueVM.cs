@@ -216,6 +216,17 @@ namespace MyBuilder.RUI.VueModele.Ribbon
 
     public ReadOnlyObservableCollection<NommableValeurTraduisibleVM<EnumPositionGraphique>> Positions { get; private set; }
 
+    // The chart's settings as the undo steps set them, without a new undo step.
+    internal NommableValeurTraduisibleVM<EnumPositionGraphique> Position { get => GetPositionGraphique(); set => SetPositionGraphique( value ); }
+    internal EnumPositionTitreGraphique SelectedPositionTitre { get => GetPositionTitre(); set => SetPositionTitre( value ); }
+    internal EnumPositionLegendeGraphique SelectedPositionLegende { get => GetPositionLegende(); set => SetPositionLegende( value ); }
+    internal int Hauteur { get => GetHauteur(); set => SetHauteur( value ); }
+    internal int Largeur { get => GetLargeur(); set => SetLargeur( value ); }
+    internal bool IsAjusterTaille { get => GetIsAjusterTaille(); set => SetIsAjusterTaille( value ); }
+    internal bool IsConserverProportion { get => GetConserverProportion(); set => SetConserverProportion( value ); }
+    internal bool IsAbscisseColonne { get => GetAbscisseColonne(); set => SetAbscisseColonne( value ); }
+    internal string TitreGraphe { get => ObjetBinded.TitreGraphe; set => ObjetBinded.TitreGraphe = value; }
+
     internal NommableValeurTraduisibleVM<EnumPositionGraphique> GetPositionGraphique()
     {
       return Positions.FirstOrDefault( p => p.Valeur == ObjetBinded.PositionGraphe );
@@ -309,7 +320,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
           {
             EnumPositionTitreGraphique titre = position;
             galleryCategoryData.GalleryItemDataCollection.Add(
-              new ItemListeVM<EnumPositionTitreGraphique>( titre, () => titre.Traduction(),
+              new ItemListeVM<EnumPositionTitreGraphique>( titre, () => EnumPositionTitreGraphiqueHelper.GetLibelle( titre ),
                                                           EnumPositionTitreGraphiqueHelper.GetImage( titre, false ) ) );
           }
 
@@ -367,7 +378,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
           foreach ( EnumPositionLegendeGraphique position in
             EnumHelper.GetValeurs<EnumPositionLegendeGraphique>() )
             galleryCategoryData.GalleryItemDataCollection.Add(
-              new NommableValeurVM<EnumPositionLegendeGraphique>( position, n => n.Traduction() ) );
+              new NommableValeurVM<EnumPositionLegendeGraphique>( position, EnumPositionLegendeGraphiqueHelper.GetLibelle ) );
 
           m_positionLegende.CategoryDataCollection.Add( galleryCategoryData );
         }
@@ -1108,7 +1119,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       {
         if ( value != null )
         {
-          ObjetBinded.BorderColor = ColorConverter.GetSystemDrawingColor( value.Value );
+          ObjetBinded.BorderColor = CouleursHelper.ToDrawingColor( value.Value );
         }
         else
         {
@@ -1132,7 +1143,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
         {
           // Choosing the inherited border colour stores null, so the chart keeps following later
           // changes to the format.
-          if ( ColorConverter.IsSameColor( ColorConverter.GetSystemDrawingColor( value.Value ), m_ProprieteFormat.BorderColor ) )
+          if ( CouleursHelper.ToDrawingColor( value.Value ).ToArgb() == m_ProprieteFormat.BorderColor?.ToArgb() )
           {
             value = null;
           }
@@ -1189,7 +1200,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       {
         if ( value != null )
         {
-          ObjetBinded.BackColor1 = ColorConverter.GetSystemDrawingColor( value.Value );
+          ObjetBinded.BackColor1 = CouleursHelper.ToDrawingColor( value.Value );
         }
         else
         {
@@ -1215,7 +1226,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
         {
           // Picking the colour the format already provides stores null instead, so the chart keeps
           // inheriting from the format rather than pinning a copy of it.
-          if ( ColorConverter.IsSameColor( ColorConverter.GetSystemDrawingColor( value.Value ), m_ProprieteFormat.BackColor ) )
+          if ( CouleursHelper.ToDrawingColor( value.Value ).ToArgb() == m_ProprieteFormat.BackColor?.ToArgb() )
           {
             value = null;
           }
@@ -1269,7 +1280,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       {
         if ( value != null )
         {
-          ObjetBinded.BackColor2 = ColorConverter.GetSystemDrawingColor( value.Value );
+          ObjetBinded.BackColor2 = CouleursHelper.ToDrawingColor( value.Value );
         }
         else
         {
@@ -1291,7 +1302,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       {
         if ( value != null )
         {
-          if ( ColorConverter.IsSameColor( ColorConverter.GetSystemDrawingColor( value.Value ), m_ProprieteFormat.BackColor ) )
+          if ( CouleursHelper.ToDrawingColor( value.Value ).ToArgb() == m_ProprieteFormat.BackColor?.ToArgb() )
           {
             value = null;
           }
@@ -1399,7 +1410,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       {
         if ( value != null )
         {
-          ObjetBinded.TotalColor = ColorConverter.GetSystemDrawingColor( value.Value );
+          ObjetBinded.TotalColor = CouleursHelper.ToDrawingColor( value.Value );
         }
         else
         {
@@ -1421,7 +1432,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       {
         if ( value != null )
         {
-          if ( ColorConverter.IsSameColor( ColorConverter.GetSystemDrawingColor( value.Value ), m_ProprieteFormat.TotalColor ) )
+          if ( CouleursHelper.ToDrawingColor( value.Value ).ToArgb() == m_ProprieteFormat.TotalColor?.ToArgb() )
           {
             value = null;
           }
@@ -1473,7 +1484,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       {
         if ( value != null )
         {
-          ObjetBinded.PositiveColor = ColorConverter.GetSystemDrawingColor( value.Value );
+          ObjetBinded.PositiveColor = CouleursHelper.ToDrawingColor( value.Value );
         }
         else
         {
@@ -1495,7 +1506,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       {
         if ( value != null )
         {
-          if ( ColorConverter.IsSameColor( ColorConverter.GetSystemDrawingColor( value.Value ), m_ProprieteFormat.PositiveColor ) )
+          if ( CouleursHelper.ToDrawingColor( value.Value ).ToArgb() == m_ProprieteFormat.PositiveColor?.ToArgb() )
           {
             value = null;
           }
@@ -1547,7 +1558,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       {
         if ( value != null )
         {
-          ObjetBinded.NegativeColor = ColorConverter.GetSystemDrawingColor( value.Value );
+          ObjetBinded.NegativeColor = CouleursHelper.ToDrawingColor( value.Value );
         }
         else
         {
@@ -1569,7 +1580,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       {
         if ( value != null )
         {
-          if ( ColorConverter.IsSameColor( ColorConverter.GetSystemDrawingColor( value.Value ), m_ProprieteFormat.NegativeColor ) )
+          if ( CouleursHelper.ToDrawingColor( value.Value ).ToArgb() == m_ProprieteFormat.NegativeColor?.ToArgb() )
           {
             value = null;
           }

@@ -134,7 +134,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
                         foreach (ChampReportVM champ in champsVisibles)
                         {
                             ChangerPropriete<ChampReportVM, bool> changerChampNonVisible = new ChangerPropriete<ChampReportVM, bool>(champ, (c, visible) => c.IsChampVisible = visible, champ.IsChampVisible, false, string.Empty);
-                            _ = changerProprieteJauge.AddSousAction(changerChampNonVisible);
+                            changerProprieteJauge.AddSousAction(changerChampNonVisible);
                         }
                         // This records a single undo entry, so one undo restores both the gauge
                         // state and the visibility of every hidden field.
@@ -214,7 +214,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
                     GalleryCategoryData<ItemListeVM<EnumPositionTitreGraphique>>? category = new GalleryCategoryData<ItemListeVM<EnumPositionTitreGraphique>>();
                     foreach (EnumPositionTitreGraphique item in EnumHelper.GetValeurs<EnumPositionTitreGraphique>())
                     {
-                        category.GalleryItemDataCollection.Add(new ItemListeVM<EnumPositionTitreGraphique>(item, () => item.GetNomTraduit(), item.GetImage(true)));
+                        category.GalleryItemDataCollection.Add(new ItemListeVM<EnumPositionTitreGraphique>(item, () => EnumPositionTitreGraphiqueHelper.GetLibelle(item), item.GetImage(true)));
                     }
                     _galeryPositionTitre.CategoryDataCollection.Add(category);
                 }
@@ -313,7 +313,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
                     GalleryCategoryData<ItemListeVM<EnumTypeJauge>>? category = new GalleryCategoryData<ItemListeVM<EnumTypeJauge>>();
                     foreach (EnumTypeJauge positionItem in EnumHelper.GetValeurs<EnumTypeJauge>())
                     {
-                        category.GalleryItemDataCollection.Add(new ItemListeVM<EnumTypeJauge>(positionItem, () => positionItem.GetNomTraduit(), positionItem.GetImage()));
+                        category.GalleryItemDataCollection.Add(new ItemListeVM<EnumTypeJauge>(positionItem, () => EnumTypeJaugeHelper.GetLibelle(positionItem), positionItem.GetImage()));
                     }
                     _galeryTypeJauge.CategoryDataCollection.Add(category);
                 }
@@ -575,7 +575,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
             _ = WindowManager.ShowWindow(new ReportOptionsWindow(configurerGraphiqueVM), configurerGraphiqueVM, true, true);
             // The rules are checked again after ShowWindow returns, so they reflect whatever was
             // changed in the window.
-            _ = _report.RegleVM!.Verifier();
+            _report.RegleVM!.Verifier();
         }
 
         #endregion
