@@ -796,7 +796,7 @@ namespace MyBuilder.RUI.VueModele
                 {
                     itemIndex.Element.IndexTri = itemIndex.Index + 1;
                 }
-                Report.idv();
+                Report.VerifierTypeReport();
             }
         }
 
@@ -935,7 +935,7 @@ namespace MyBuilder.RUI.VueModele
                 if (value != ObjetBinded.IsVisible)
                 {
                     ObjetBinded.IsVisible = value;
-                    Report.ids();
+                    Report.VerifierReport();
                     Report.MettreAJourProprietesConditionCenter();
                     Report.MettreAJourProprietesCarteCenter();
                     OnPropertyChanged(IsChampVisibleUndoRedoName);
@@ -1042,7 +1042,7 @@ namespace MyBuilder.RUI.VueModele
             set
             {
                 ObjetBinded.IsActif = value;
-                Report.idv();
+                Report.VerifierTypeReport();
                 Report.GetReportKwRules().Verifier();
                 GetRegleFormule().Verifier();
                 foreach (var item in Report.GetChampsUtilised())

@@ -415,13 +415,13 @@ namespace MyBuilder.RUI.VueModele
             // multi-report it goes into Regles. Otherwise it only goes into Avertissements.
             if (ObjetBinded.IsMultiReport)
             {
-                RegleStarter = new RegleLambda(() => RegleStartable(), EnumRegleIcone.Checked);
+                RegleStarter = new RegleLambda(() => IsLimitationCroisementModeleStarterAchieved(), EnumRegleIcone.Checked);
                 RegleStarter.Verifier();
                 Regles.Add(RegleStarter);
             } 
             else
             {
-                RegleStarter = new RegleLambda(() => RegleStartable(), EnumRegleIcone.Checked);
+                RegleStarter = new RegleLambda(() => IsLimitationCroisementModeleStarterAchieved(), EnumRegleIcone.Checked);
                 RegleStarter.Verifier();
                 Avertissements.Add(RegleStarter);
             }

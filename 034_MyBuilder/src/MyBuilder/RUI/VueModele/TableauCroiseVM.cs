@@ -19,7 +19,7 @@ namespace MyBuilder.RUI.VueModele
     /// <summary>
     /// UI VueModele of the cross table.
     /// </summary>
-    public sealed class TableauCroiseVM : VueModeleBase<ReportExecutableBase>
+    public sealed partial class TableauCroiseVM : VueModeleBase<ReportExecutableBase>
     {
         #region Fields
 

@@ -302,7 +302,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
                     // A pivot table needs a named zone, so the zone is forced on before the type
                     // and fields are rearranged.
                     SetHasZoneReport(true);  //Pour être sur que le tableau soit nommé
-                    _reportVM.ReportTypeName(Sys.rs_Tableau);
+                    _reportVM.TesterNomZone(Sys.rs_Tableau);
                     _reportVM.ListeChampsSegments.Clear();
                     foreach (ChampReportVM lChampRupture in _reportVM.ListeChampsRuptures)
                     {
