@@ -171,9 +171,9 @@ internal sealed class ReportPropertiesUndoRedo : UndoRedoBase
 
         // The views are refreshed only after all three total lists are changed; a missing listing
         // or crosstab view is skipped.
-        ReportVM.ListingVM?.ActualiserTotaux();
-        ReportVM.TableauCroiseVM?.ActualiserTotauxLigne();
-        ReportVM.TableauCroiseVM?.ActualiserTotauxColonne();
+        ReportVM.ListingVM?.RaiseListingStateChanged();
+        ReportVM.TableauCroiseVM?.RafraichirTotalLigne();
+        ReportVM.TableauCroiseVM?.RafraichirTotalColonne();
         // The header layout is read from the crosstab format view model, which is assumed to hold
         // a named value of the header layout enum.
         Report.DispositionEntete = ((NommableValeurVM<EnumDispositionEnteteTableau>)Preferences.FormatTableauCroiseVM.Entete).Valeur;
@@ -217,9 +217,9 @@ internal sealed class ReportPropertiesUndoRedo : UndoRedoBase
         ReportVM.ProprieteGenerale.PositionTcd = ReportSauvegarde.ProprieteGenerale.PositionTcd;
 
         // Views are refreshed after the totals are restored, in the same order as in the do step.
-        ReportVM.ListingVM?.ActualiserTotaux();
-        ReportVM.TableauCroiseVM?.ActualiserTotauxLigne();
-        ReportVM.TableauCroiseVM?.ActualiserTotauxColonne();
+        ReportVM.ListingVM?.RaiseListingStateChanged();
+        ReportVM.TableauCroiseVM?.RafraichirTotalLigne();
+        ReportVM.TableauCroiseVM?.RafraichirTotalColonne();
         Report.DispositionEntete = ReportSauvegarde.DispositionEntete;
         ReportVM.ProprieteListing.SetIsAfficheLibelleListing(ReportSauvegarde.ProprieteListing.IsAfficheLibelleListing);
         ReportVM.ProprieteListing.SetIsDistinct(ReportSauvegarde.ProprieteListing.IsDistinct);

@@ -409,7 +409,7 @@ internal partial class ReportUpdateVM : VueModeleBaseDC
     /// </summary>
     internal async Task ConfigurerTableurAsync(TableurBase tableur)
     {
-        await projet.ManagerConfigurationBuilderVM.AppliquerConfigurationAsync(true, tableur);
+        await projet.ManagerConfigurationBuilderVM.ChargerSourcesAsync(true, tableur);
     }
 
     #endregion

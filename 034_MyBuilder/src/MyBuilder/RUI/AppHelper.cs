@@ -1216,7 +1216,7 @@ namespace MyBuilder.RUI
             try
             {
                 _produit = ProduitBuilderVM.ReqGestionVisualisation;
-                _produitVM.ManagerConfigurationBuilderVM?.god(contentRendered);
+                _produitVM.ManagerConfigurationBuilderVM?.AjouterSourceDepuisSelectionTableur(contentRendered);
                 return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
             }
             finally

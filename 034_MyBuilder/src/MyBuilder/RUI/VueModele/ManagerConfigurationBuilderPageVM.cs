@@ -30,7 +30,7 @@ namespace MyBuilder.RUI.VueModele;
 /// <summary>
 /// Représente le manager des configurations.
 /// </summary>
-public class ManagerConfigurationBuilderPageVM : ManagerConfigurationBaseVM
+public partial class ManagerConfigurationBuilderPageVM : ManagerConfigurationBaseVM
 {
     #region Fields
 

@@ -340,7 +340,7 @@ namespace MyBuilder.RUI.VueModele
 					{
 						// A logged user without the product option may not create reports from
 						// this project.
-						if (sourceProjetClient2.UtilisateurLogged != null && !sourceProjetClient2.GetProjet().GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(BuilderDC.ManagerConfigurationVM.Options, sourceProjetClient2.UtilisateurLogged))
+						if (sourceProjetClient2.UtilisateurLogged != null && !sourceProjetClient2.GetProjet().GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(BuilderDC.ManagerConfigurationVM.GetProduitsOptions(), sourceProjetClient2.UtilisateurLogged))
 						{
 							Prompt.ShowRetourAvecErreur(new RetourAvecErreur(estOperationReussite: false, string.Format(MyTranslation.FW.Traduction.rs_LUtilisateurXNaPasLesDroitsCreationRapport, sourceProjetClient2.UtilisateurLogged.NomUtilisateur)));
 							return false;

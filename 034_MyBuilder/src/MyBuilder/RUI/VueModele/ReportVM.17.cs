@@ -98,7 +98,7 @@ namespace MyBuilder.RUI.VueModele
                         Prompt.ShowRetourAvecErreur(retour);
                         return false;
                     }
-                    if (source.UtilisateurLogged != null && !source.GetProjet().GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(this.BuilderDC.ManagerConfigurationVM.ObjetBinded, source.UtilisateurLogged)) //Si l'utilisateur Logger n'as pas les droits on affiche un message et on sort de la méthode.
+                    if (source.UtilisateurLogged != null && !source.GetProjet().GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(this.BuilderDC.ManagerConfigurationVM.GetProduitsOptions(), source.UtilisateurLogged)) //Si l'utilisateur Logger n'as pas les droits on affiche un message et on sort de la méthode.
                     {
                         Prompt.ShowRetourAvecErreur(new RetourAvecErreur(false, string.Format(Traduction.rs_LUtilisateurXNaPasLesDroitsCreationRapport, source.UtilisateurLogged.NomUtilisateur), string.Empty));
                         return false;

@@ -262,7 +262,7 @@ namespace MyBuilder.RUI.VueModele
             }
 
             // on met à jour la configuration
-            BuilderDC.ManagerConfigurationVM.AjouterOuModifierConfig(SelectedSourceBaseVM.NomServeur, ((INom)SelectedSourceBaseVM).Nom,
+            BuilderDC.ManagerConfigurationVM.AddRecentModel(SelectedSourceBaseVM.NomServeur, ((INom)SelectedSourceBaseVM).Nom,
                 SelectedDossierPublied?.Nom, SelectedModelePubliedVM?.Nom, GetConfigurationModeleRecent(SelectedSourceBaseVM.ObjetBinded));
             OnPropertyChanged(cleComplementLibelle);
         }
@@ -442,7 +442,7 @@ namespace MyBuilder.RUI.VueModele
             // otherwise nothing happens.
             if (SelectedSourceBaseVM != null && SelectedDossierPublied != null && SelectedModelePubliedVM != null)
             {
-                BuilderDC.ManagerConfigurationVM.AjouterOuModifierConfig(SelectedSourceBaseVM.NomServeur, ((INom)SelectedSourceBaseVM).Nom, SelectedDossierPublied.Nom, SelectedModelePubliedVM.Nom, GetConfigurationModeleRecent(SelectedSourceBaseVM.ObjetBinded));
+                BuilderDC.ManagerConfigurationVM.AddRecentModel(SelectedSourceBaseVM.NomServeur, ((INom)SelectedSourceBaseVM).Nom, SelectedDossierPublied.Nom, SelectedModelePubliedVM.Nom, GetConfigurationModeleRecent(SelectedSourceBaseVM.ObjetBinded));
             }
         }
         #endregion
