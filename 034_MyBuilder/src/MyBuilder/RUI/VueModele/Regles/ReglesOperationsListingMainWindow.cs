@@ -137,7 +137,7 @@ public sealed class ReglesOperationsListingMainWindow : ReglesOperationsListingB
             // ways gets a single correction.
             if (miseAJourCumul || miseAJourDivergence|| miseAJourPourcentage || miseAJourRang)
             {
-                _ListeActions.Add(new ChampOperationUndo(c, miseAJourCumul, miseAJourDivergence, miseAJourPourcentage, miseAJourRang));
+                _ListeActions.Add(new ChampSousTotalResetUndo(c, miseAJourCumul, miseAJourDivergence, miseAJourPourcentage, miseAJourRang));
             }
 
         }
