@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using MyBuilder.BI.BI.Classe;
 
 namespace MyBuilder.RUI.VueModele
 {
@@ -53,6 +54,15 @@ namespace MyBuilder.RUI.VueModele
         internal void ChangerTitre(string titre) => TitreFormule.SetEffectifTextFormule(titre);
 
         private bool CanFormatChamp(ChampReportVM champ) => champ != null;
+
+        /// <summary>
+        /// Adds a new field to the list of its function, in edition so that the user names it, as one undoable
+        /// step; an index of -1 appends it.
+        /// </summary>
+        private void NouveauChampReport(ChampReport champ, int index = -1)
+        {
+            UndoRedoManager.AjouterEtDo(AjouterChamp(champ, champ.Fonction, GetListeChamps(champ), true, index));
+        }
 
         /// <summary>
         /// Shows again the step of the Builder's window that the report's state calls for.

@@ -180,7 +180,7 @@ namespace MyBuilder.RUI.VueModele
                     // selecting the report field also selects its source field.
                     SelecteurChampDestination.Deselectionner(true);
                     if (SelecteurChampReport.SelectedItem?.ObjetBinded.ChampSource != null)
-                        SelectionnerChampSource(SelecteurChampReport.SelectedItem.ObjetBinded.ChampSource.Identifiant, false);
+                        RefreshSelecteur(SelecteurChampReport.SelectedItem.ObjetBinded.ChampSource.Identifiant, false);
                 }
 
                 this.TableauCroiseVM.NotifySparklineChanged();

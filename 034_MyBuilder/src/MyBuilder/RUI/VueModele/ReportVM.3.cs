@@ -575,7 +575,7 @@ public partial class ReportVM : SelectedBaseVM<ReportExecutableBase>, INom, IIde
         isFiltreDeselectionSuspended = true;
         if (selecteurFiltreSecondaire.SelectedItem is FiltreVM filtreVM)
         {
-            SelectionnerChampSource(filtreVM.ObjetBinded.Champ.Identifiant, true);
+            RefreshSelecteur(filtreVM.ObjetBinded.Champ.Identifiant, true);
         }
 
         isFiltreDeselectionSuspended = false;
@@ -598,7 +598,7 @@ public partial class ReportVM : SelectedBaseVM<ReportExecutableBase>, INom, IIde
         if (selecteurFiltrePrincipal.SelectedItem is FiltreVM filtreVM)
         {
             // The filter's field may be null here, in which case a null identifier is passed on.
-            SelectionnerChampSource(filtreVM.ObjetBinded.Champ?.Identifiant, true);
+            RefreshSelecteur(filtreVM.ObjetBinded.Champ?.Identifiant, true);
         }
 
         isFiltreDeselectionSuspended = false;
