@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Data;
 using GalroVik.RUI.Helper;
 using GalroVik.RUI.VueModele;
+using MyBuilder.BI.BI.Classe;
 using MyKernel.RUI.VueModele;
 using MyTableur.FW.FW.Interface;
 
