@@ -228,7 +228,7 @@ internal sealed partial class ListingFormatVM : FormatBaseDC
         var f = new FusionneurFormat();
         // With built-in defaults, the theme flagged as default is selected first; First throws if
         // no theme has that flag.
-        if (valeurParDefaut) SelectedTheme = Themes.First(t => t.IsValeurParDefaut);
+        if (valeurParDefaut) SelectedTheme = Themes.First(t => t.Valeur == Traduction.rs_defaut);
 
         foreach (var fv in _Formats)
         {

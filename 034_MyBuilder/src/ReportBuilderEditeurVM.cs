@@ -478,12 +478,12 @@ internal sealed partial class SourceSelectionVM2 : VueModeleBaseDC
         {
             // Tri-state for a "select all" checkbox: true when all are active, false when none
             // are, null when mixed. An empty list gives true, because All is true on no items.
-            if (this.Sources.All(monvm => monvm.Isactif))
+            if (this.Sources.All(monvm => monvm.IsSelected))
             {
                 return true;
             }
 
-            if (this.Sources.All(monvm => !monvm.Isactif))
+            if (this.Sources.All(monvm => !monvm.IsSelected))
             {
                 return false;
             }
@@ -498,11 +498,11 @@ internal sealed partial class SourceSelectionVM2 : VueModeleBaseDC
             {
                 if (value.Value)
                 {
-                    this.Sources.ForEach(monvm => monvm.Isactif = true);
+                    this.Sources.ForEach(monvm => monvm.IsSelected = true);
                 }
                 else
                 {
-                    this.Sources.ForEach(monvm => monvm.Isactif = false);
+                    this.Sources.ForEach(monvm => monvm.IsSelected = false);
                 }
             }
 

@@ -4,6 +4,7 @@ using System.Windows.Data;
 using GalroVik.RUI.Helper;
 using GalroVik.RUI.VueModele;
 using MyBuilder.BI.BI.Classe;
+using MyKernel.RUI.Vue.Helper;
 using MyKernel.RUI.VueModele;
 using MyTableur.FW.FW.MyEnum;
 

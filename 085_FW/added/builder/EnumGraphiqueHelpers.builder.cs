@@ -22,6 +22,7 @@ namespace MyTableur.FW.FW.MyEnum
     public static class EnumPositionTitreGraphiqueHelper
     {
         public static string GetLibelle(EnumPositionTitreGraphique position) => position.ToString();
+        public static string GetImage(this EnumPositionTitreGraphique position, bool isJauge) => ImagesGraphique.Uri((isJauge ? "JaugeTitre" : "GraphiqueTitre") + position);
     }
 
     public static class EnumAffichageJaugeHelper
@@ -34,6 +35,18 @@ namespace MyTableur.FW.FW.MyEnum
     {
         public static IEnumerable<EnumTypeJauge> Types => Enum.GetValues<EnumTypeJauge>().Distinct();
         public static string GetLibelle(EnumTypeJauge type) => type.ToString();
+        public static string GetImage(this EnumTypeJauge type) => ImagesGraphique.Uri("Jauge" + type);
+    }
+
+    /// <summary>
+    /// The pictograms of the chart and gauge galleries: pack URIs of the Builder's image resources, one per value
+    /// (the image files are not in the repository).
+    /// </summary>
+    public static class ImagesGraphique
+    {
+        public static string Uri(string nom) => "pack://application:,,,/MyBuilder.RUI;component/Vue/Resources/Images/" + nom + ".png";
+
+        public static string GetImage(this EnumTypeGraphique type) => Uri("Graphique" + type);
     }
 
     public static partial class EnumEpaisseurBordureHelper

@@ -51,7 +51,7 @@ public sealed class RegleProprietesGraphique : RegleBase
         // type.
         if (surchList.Count(i => i != EnumTypeGraphique.Bulle) >= 2)
         {
-            if (surchList.Any(i => i.IsGraphique3D()))
+            if (surchList.Any(i => i.IsTypeEn3D()))
             {
                 IsRespected = false;
                 Description = Traduction.rs_UnGraphique3DNePeutPasEtreCombined;

@@ -1,6 +1,7 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
 using MyBuilder.Engine.MyEnum;
+using MyBuilder.RUI.VueModele.MyEnum;
 using MyBuilder.RUI.VueModele.Regles;
 using MyCore.FW.Helper;
 using GalroVik.FW.Helper;
