@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MyBuilder.BI.BI.Classe;
+using MyKernel.BI.BI.Classe;
 
 namespace MyBuilder.RUI.VueModele
 {
@@ -54,6 +55,14 @@ namespace MyBuilder.RUI.VueModele
         internal void ChangerTitre(string titre) => TitreFormule.SetEffectifTextFormule(titre);
 
         private bool CanFormatChamp(ChampReportVM champ) => champ != null;
+
+        private bool CanPodiumChamp(ChampReportVM champ) => champ != null;
+
+        /// <summary>
+        /// A calculated field's formula was validated in its editor (whose own step adds a new field to the
+        /// model): the report's fields and rules, which may use it, are checked again.
+        /// </summary>
+        private void ValiderChampCalcule(Champ champ) => VerifierReport();
 
         /// <summary>
         /// Adds a new field to the list of its function, in edition so that the user names it, as one undoable

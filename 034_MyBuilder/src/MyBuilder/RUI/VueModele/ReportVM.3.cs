@@ -293,11 +293,11 @@ public partial class ReportVM : SelectedBaseVM<ReportExecutableBase>, INom, IIde
             // sees the previous state.
             if (value == EnumEtatVisualisationBuilder.VueChamp)
             {
-                PreparerVueChamp();
+                MiseAJourSourceSelecteur();
             }
 
             etatVisualisationCourant = value;
-            MettreAJourEtatVisualisation();
+            RafraichirEtat();
             OnPropertyChanged(cleTitreFormule);
             OnPropertyChanged(cleComplementAide);
             OnPropertyChanged(cleSourceCode);
