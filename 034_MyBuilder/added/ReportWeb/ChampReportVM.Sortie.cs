@@ -95,6 +95,15 @@ namespace MyBuilder.RUI.VueModele
         public bool IsRuptureAutourGraphe => ObjetBinded.Rupture is EnumRupture.Ligne or EnumRupture.Colonne;
         #endregion
 
+        /// <summary>
+        /// Gives the field its new displayed name.
+        /// </summary>
+        private void ChangerNom(string nom)
+        {
+            ObjetBinded.Nom = nom;
+            OnPropertyChanged(NomName);
+        }
+
         internal void SetModePlan(bool isModePlan) => SetIsModePlan(isModePlan);
 
         /// <summary>
