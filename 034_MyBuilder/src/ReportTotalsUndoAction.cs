@@ -87,7 +87,7 @@ internal sealed partial class ReportTotalsUndoAction : UndoRedoBase
             // SetTotal writes the view-model totals into the model list, while Undo assigns the
             // stored snapshot list back instead.
             SetTotal(this.reportVM.ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux, this.newTotaux);
-            this.reportVM.ListingVM?.RafraichirTotaux();
+            this.reportVM.ListingVM?.RaiseListingStateChanged();
         }
         else if (this.isTableauCroiseTotalLigne)
         {
@@ -135,7 +135,7 @@ internal sealed partial class ReportTotalsUndoAction : UndoRedoBase
             // redo cycles reuse the same instance.
             this.reportVM.ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux = this.oldTotaux;
 
-            this.reportVM.ListingVM?.RafraichirTotaux();
+            this.reportVM.ListingVM?.RaiseListingStateChanged();
         }
         else if (this.isTableauCroiseTotalLigne)
         {

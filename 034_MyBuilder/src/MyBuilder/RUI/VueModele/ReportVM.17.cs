@@ -275,7 +275,7 @@ namespace MyBuilder.RUI.VueModele
         private void RefreshChampsFiltresUtilises()
         {
             foreach (ChampReportVM item in GetChampsUtilised())
-                item.AnnulerModifFiltreSortie();
+                item.ChangedVariable();
             foreach (FiltreVM item in FiltreWhereBuilder.FiltreGroupe.Enumerer().OfType<FiltreVM>())
             {
                 item.AnnulerModifFiltreSortie();
