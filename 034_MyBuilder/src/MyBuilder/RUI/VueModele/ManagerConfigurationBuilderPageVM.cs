@@ -249,7 +249,7 @@ public partial class ManagerConfigurationBuilderPageVM : ManagerConfigurationBas
     internal void InsertRecentModel(ModeleRecent modeleRecent)
     {
         var configurations = ((PreferenceBuilder)ManagerConfigurationProjet.Preference).ModelesRecents;
-        configurations.RemoveAll(x => x.Path == modeleRecent.Path);
+        configurations.RemoveAll(x => x.Nom == modeleRecent.Nom);
 
         // The loop trims to five before the insert. Example: six entries become five, and the
         // insert brings the list back to six.
@@ -274,7 +274,7 @@ public partial class ManagerConfigurationBuilderPageVM : ManagerConfigurationBas
     /// </summary>
     internal void RenameRecentModel(string path, string nomConfiguration)
     {
-        var modeleRecent = ((PreferenceBuilder)ManagerConfigurationProjet.Preference).ModelesRecents.FirstOrDefault(x => x.Path == path);
+        var modeleRecent = ((PreferenceBuilder)ManagerConfigurationProjet.Preference).ModelesRecents.FirstOrDefault(x => x.NomConfiguration == path);
         modeleRecent?.SetNomConfiguration(nomConfiguration);
 
         ManagerConfigurationProjet.EnregistrerPreference();

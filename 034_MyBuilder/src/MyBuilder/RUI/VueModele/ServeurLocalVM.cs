@@ -12,7 +12,7 @@ namespace MyBuilder.RUI.VueModele;
 /// Tree node for a local server; its sources are shown sorted by name, and the node starts
 /// expanded.
 /// </summary>
-public sealed class ServeurLocalVM: SelectedBaseVM<ServeurLocal>, ISelectableProjetSourceVM
+public sealed partial class ServeurLocalVM: SelectedBaseVM<ServeurLocal>, ISelectableProjetSourceVM
 {
     private readonly MyObservableSourceLocaleCollection _sources;
     private readonly System.ComponentModel.ICollectionView _sourcesView;
