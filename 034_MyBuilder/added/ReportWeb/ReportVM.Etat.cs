@@ -74,6 +74,16 @@ namespace MyBuilder.RUI.VueModele
         }
 
         /// <summary>
+        /// The report's type changed: the listing's and the cross table's total flags are read again.
+        /// </summary>
+        internal void MettreAJourZonesHaveTotalVisible()
+        {
+            ListingVM?.RaiseListingStateChanged();
+            TableauCroiseVM?.NotifyTotalHautBasChanged();
+            TableauCroiseVM?.NotifyTotalGaucheDroiteChanged();
+        }
+
+        /// <summary>
         /// Shows again the step of the Builder's window that the report's state calls for.
         /// </summary>
         internal void RafraichirEtat() => BuilderDC?.RafraichirEtatVisualisation();
