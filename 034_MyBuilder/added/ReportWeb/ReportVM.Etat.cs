@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MyBuilder.BI.BI.Classe;
+using MyKernel.BI.BI.Classe;
 
 namespace MyBuilder.RUI.VueModele
 {
@@ -55,6 +56,14 @@ namespace MyBuilder.RUI.VueModele
 
         private bool CanFormatChamp(ChampReportVM champ) => champ != null;
 
+        private bool CanPodiumChamp(ChampReportVM champ) => champ != null;
+
+        /// <summary>
+        /// A calculated field's formula was validated in its editor (whose own step adds a new field to the
+        /// model): the report's fields and rules, which may use it, are checked again.
+        /// </summary>
+        private void ValiderChampCalcule(Champ champ) => VerifierReport();
+
         /// <summary>
         /// Adds a new field to the list of its function, in edition so that the user names it, as one undoable
         /// step; an index of -1 appends it.
@@ -62,6 +71,16 @@ namespace MyBuilder.RUI.VueModele
         private void NouveauChampReport(ChampReport champ, int index = -1)
         {
             UndoRedoManager.AjouterEtDo(AjouterChamp(champ, champ.Fonction, GetListeChamps(champ), true, index));
+        }
+
+        /// <summary>
+        /// The report's type changed: the listing's and the cross table's total flags are read again.
+        /// </summary>
+        internal void MettreAJourZonesHaveTotalVisible()
+        {
+            ListingVM?.RaiseListingStateChanged();
+            TableauCroiseVM?.NotifyTotalHautBasChanged();
+            TableauCroiseVM?.NotifyTotalGaucheDroiteChanged();
         }
 
         /// <summary>
