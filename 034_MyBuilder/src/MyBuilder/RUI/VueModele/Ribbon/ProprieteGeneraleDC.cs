@@ -352,7 +352,7 @@ public sealed class ProprieteGeneraleDC : ProprieteVueModeleIsValideBase
 		mPositionsTcd = new(EnumPositionTcdHelper.PositionsTcd.ToList(), pValeur => pValeur.GetLibelle(pReportVM.SelectedTypeReportVM.IsIn(EnumTypeReportVM.Listing, EnumTypeReportVM.ListingTcd)), null);
 		mSelectedNommablePositionTcd = mPositionsTcd.First(pPosition => pPosition.Valeur == pModelePropriete.PositionTcd);
 		FeuillesTcd = new(mElementsTableur.Feuilles, null);
-		mSelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuille => pFeuille.Valeur == pModelePropriete.NomFeuilleTcd);
+		mSelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuille => pFeuille.Nom == pModelePropriete.NomFeuilleTcd);
 		#endregion
 
 		#region Listing depuis TCD
@@ -751,18 +751,18 @@ public sealed class ProprieteGeneraleDC : ProprieteVueModeleIsValideBase
 			var lFeuilles = mElementsTableur.Feuilles.ToList();
 
 			//On gère la liste des feuilles de détails en réinstanciant la collection
-			var lSelection = feuillesSelecteur.SelectedItems.Select(pTmp => pTmp.Valeur).ToList();
+			var lSelection = feuillesSelecteur.SelectedItems.Select(pTmp => pTmp.Nom).ToList();
 			feuillesSelecteur.Deselectionner(true);
 			FeuillesDetails = new(lFeuilles, feuillesSelecteur);
 			//On coche les feuilles précédement selectionnées
-			foreach(var lFeuille in FeuillesDetails.Where(pTmp => lSelection.Contains(pTmp.Valeur)))
+			foreach(var lFeuille in FeuillesDetails.Where(pTmp => lSelection.Contains(pTmp.Nom)))
 				lFeuille.IsSelected = true;
 
 			//On gere la liste des feuilles de TCD
 			var lFeuilleSelectionneeTcd = mSelectedFeuillePositionTcd;
 			FeuillesTcd = new(lFeuilles, null);
 			if(lFeuilleSelectionneeTcd != null)
-				SelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuilleTcd => pFeuilleTcd.Valeur == lFeuilleSelectionneeTcd.Valeur);
+				SelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuilleTcd => pFeuilleTcd.Nom == lFeuilleSelectionneeTcd.Nom);
 			}
 		}
 	#endregion Events

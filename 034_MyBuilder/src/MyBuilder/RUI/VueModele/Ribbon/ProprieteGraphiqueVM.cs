@@ -226,6 +226,8 @@ namespace MyBuilder.RUI.VueModele.Ribbon
     internal bool IsConserverProportion { get => GetConserverProportion(); set => SetConserverProportion( value ); }
     internal bool IsAbscisseColonne { get => GetAbscisseColonne(); set => SetAbscisseColonne( value ); }
     internal string TitreGraphe { get => ObjetBinded.TitreGraphe; set => ObjetBinded.TitreGraphe = value; }
+    // The chart's rules are checked again once an undo step has put its settings back.
+    internal void MettreAJourIsRespected() => RegleHelper.Verifier( Regles );
 
     internal NommableValeurTraduisibleVM<EnumPositionGraphique> GetPositionGraphique()
     {
