@@ -6,5 +6,5 @@ internal static partial class GraphicTitlePositionCatalog
     /// <summary>
     /// Every title position, filled by the static constructor.
     /// </summary>
-    private static List<EnumPositionTitreGraphique> GetPositions() => _positions;
+    internal static List<EnumPositionTitreGraphique> GetPositions() => _positions;
 }

@@ -68,10 +68,9 @@ public sealed class FormatGraphiqueDC : ProprieteVueModeleIsValideBase
         _mModeGraphique = _proprietegraphe.IsModeGraphique;
         _mBorders = new ObservableCollection<EnumEpaisseurBordure>(EnumEpaisseurBordureHelper.Bordures);
         // First throws if the chosen width is not in EnumEpaisseurBordureHelper.Bordures, so every
-        // width stored on the chart or the format must be one of those entries.
+        // width stored on the chart must be one of those entries.
         Border = Borders.First(x =>
-            x == (_proprietegraphe.BorderWidth ??
-                  GetFormat().BorderWidth ?? EnumEpaisseurBordure.Invisible));
+            x == _proprietegraphe.Border);
         var color = _proprietegraphe.BorderColor ?? GetFormat().BorderColor ?? System.Drawing.Color.Red;
         // Alpha is forced to 255 so a translucent source colour becomes opaque. For example, (128,
         // 10, 20, 30) gives (255, 10, 20, 30).

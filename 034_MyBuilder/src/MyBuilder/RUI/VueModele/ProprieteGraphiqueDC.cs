@@ -106,11 +106,11 @@ namespace MyBuilder.RUI.VueModele
             // First throws if the stored position is not in the helper's list, so stored values
             // must stay within EnumPositionGraphiqueHelper.Positions. The same rule applies to the
             // legend and title lists below.
-            this._selectedPosition = this.Positions.First(n => n.Valeur == proprieteGraphique.Position);
+            this._selectedPosition = this.Positions.First(n => n.Valeur == proprieteGraphique.PositionGraphe);
             this._listePositionLegende = new MyObservableNommableValeurCollection<EnumPositionLegendeGraphique>(EnumPositionLegendeGraphiqueHelper.Legendes.ToList(), EnumPositionLegendeGraphiqueHelper.GetLibelle);
-            this._selectedPositionLegende = this.ListePositionLegende.First(n => n.Valeur == proprieteGraphique.PositionLegende);
-            this._listePositionTitre = new MyObservableNommableValeurCollection<EnumPositionTitreGraphique>(GraphicTitlePositionCatalog.GetPositionsTitre().ToList(), EnumPositionTitreGraphiqueHelper.GetLibelle);
-            this._selectedNommablePositionTitre = this.ListePositionTitre.First(n => n.Valeur == proprieteGraphique.PositionTitre);
+            this._selectedPositionLegende = this.ListePositionLegende.First(n => n.Valeur == proprieteGraphique.PositionLegendeGraphe);
+            this._listePositionTitre = new MyObservableNommableValeurCollection<EnumPositionTitreGraphique>(GraphicTitlePositionCatalog.GetPositions().ToList(), EnumPositionTitreGraphiqueHelper.GetLibelle);
+            this._selectedNommablePositionTitre = this.ListePositionTitre.First(n => n.Valeur == proprieteGraphique.PositionTitreGraphe);
 
             this._isSeparationAvecTitreReport = proprieteGraphique.IsSeparationAvecTitreReport;
 

@@ -179,7 +179,7 @@ namespace MyBuilder.RUI.VueModele
             // shows that position.
             mItemPosition = Positions.First(x => x.Valeur == EnumPositionGraphique.Droite);
 
-            mListePositionTitre = new MyObservableNommableValeurCollection<EnumPositionTitreGraphique>(GraphicTitlePositionCatalog.GetPositionsTitres().ToList(),
+            mListePositionTitre = new MyObservableNommableValeurCollection<EnumPositionTitreGraphique>(GraphicTitlePositionCatalog.GetPositions().ToList(),
                                                                                                        EnumPositionTitreGraphiqueHelper.GetLibelle);
 
             // Going through the setter raises change notifications for the default Dessus. Line
