@@ -217,7 +217,7 @@ public sealed class ProprieteTableauCroiseDC : ProprieteVueModeleIsValideBase
     /// </summary>
     private void FixerLigne()
     {
-        var vm = new ValueFixerVM(isFixerLigne: true, _rvm, TriFixerLigne);
+        var vm = new ValueFixerVM(enLigne: true, _rvm, TriFixerLigne);
         var win = new TreeSelectionWindow(vm);
         var dialogResult = WindowManager.ShowWindow(win, vm);
         if (dialogResult )
@@ -246,7 +246,7 @@ public sealed class ProprieteTableauCroiseDC : ProprieteVueModeleIsValideBase
     }
     private void FixerColonne()
     {
-        var vm = new ValueFixerVM(isFixerLigne: false, _rvm, TriFixerColonne);
+        var vm = new ValueFixerVM(enLigne: false, _rvm, TriFixerColonne);
         var win = new TreeSelectionWindow(vm);
         var dialogResult = WindowManager.ShowWindow(win, vm);
         if (dialogResult)
