@@ -123,7 +123,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
                     // are already hidden. Their names are listed in the prompt, and each one gets
                     // a sub-action that sets it to not visible.
                     List<ChampReportVM>? champsVisibles = _report.ListeChampsCellules.Where(IsAutreQuePremierChampVisible).ToList();
-                    string libelleChampVisible = string.Join(Helper.Constante.SEPARATION_LIGNE, champsVisibles.Select(_ => _.ObjetBinded.ChampText.Nom));
+                    string libelleChampVisible = string.Join(Helper.Constante.SEPARATION_LIGNE, champsVisibles.Select(_ => _.Nom));
                     if (Prompt.ShowMessage(string.Format(Traduction.rs_LaJaugeNeSeCreeQueSurUnChampLesAutresChampsSerontMasque, libelleChampVisible), EnumCustomDialogIcons.Interrogation, EnumBoutonsDialog.YesNo) == EnumDialogResult.Yes)
                     {
                         // The undoable step always sets the gauge to enabled, starting from the

@@ -1,0 +1,11 @@
+namespace MyBuilder.RUI.VueModele.Helper
+{
+    /// <summary>
+    /// The Builder's view-model constants (written from their callers): the separator between the lines of a message
+    /// that lists several fields.
+    /// </summary>
+    internal static class Constante
+    {
+        internal static readonly string SEPARATION_LIGNE = System.Environment.NewLine;
+    }
+}
