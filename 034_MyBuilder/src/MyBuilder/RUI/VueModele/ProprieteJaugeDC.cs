@@ -179,7 +179,7 @@ namespace MyBuilder.RUI.VueModele
             // shows that position.
             mItemPosition = Positions.First(x => x.Valeur == EnumPositionGraphique.Droite);
 
-            mListePositionTitre = new MyObservableNommableValeurCollection<EnumPositionTitreGraphique>(GraphicTitlePositionCatalog.GetPositionsTitres().ToList(),
+            mListePositionTitre = new MyObservableNommableValeurCollection<EnumPositionTitreGraphique>(GraphicTitlePositionCatalog.GetPositions().ToList(),
                                                                                                        EnumPositionTitreGraphiqueHelper.GetLibelle);
 
             // Going through the setter raises change notifications for the default Dessus. Line
@@ -189,7 +189,7 @@ namespace MyBuilder.RUI.VueModele
             mAffichageValeurPourcent = new MyObservableNommableValeurCollection<EnumAffichageJauge>(EnumAffichageJaugeHelper.Affichages.ToList(),
                                                                                                     EnumAffichageJaugeHelper.GetLibelle);
 
-            mItemsTypesJauge = new ObservableCollection<ItemListeVM<EnumTypeJauge>>(EnumTypeJaugeHelper.Types.Select(x => new ItemListeVM<EnumTypeJauge>(x)).ToList());
+            mItemsTypesJauge = new ObservableCollection<ItemListeVM<EnumTypeJauge>>(EnumTypeJaugeHelper.Types.Select(x => new ItemListeVM<EnumTypeJauge>(x, () => EnumTypeJaugeHelper.GetLibelle(x))).ToList());
 
             mSelectedTypeJauge = jauge.TypeJauge;
             mPositionTitre = jauge.PositionTitreGraphe;

@@ -98,7 +98,7 @@ namespace MyBuilder.RUI.VueModele
                         Prompt.ShowRetourAvecErreur(retour);
                         return false;
                     }
-                    if (source.UtilisateurLogged != null && !source.GetProjet().GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(this.BuilderDC.ManagerConfigurationVM.ObjetBinded, source.UtilisateurLogged)) //Si l'utilisateur Logger n'as pas les droits on affiche un message et on sort de la méthode.
+                    if (source.UtilisateurLogged != null && !source.GetProjet().GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(this.BuilderDC.ManagerConfigurationVM.GetProduitsOptions(), source.UtilisateurLogged)) //Si l'utilisateur Logger n'as pas les droits on affiche un message et on sort de la méthode.
                     {
                         Prompt.ShowRetourAvecErreur(new RetourAvecErreur(false, string.Format(Traduction.rs_LUtilisateurXNaPasLesDroitsCreationRapport, source.UtilisateurLogged.NomUtilisateur), string.Empty));
                         return false;
@@ -180,7 +180,7 @@ namespace MyBuilder.RUI.VueModele
                     // selecting the report field also selects its source field.
                     SelecteurChampDestination.Deselectionner(true);
                     if (SelecteurChampReport.SelectedItem?.ObjetBinded.ChampSource != null)
-                        SelectionnerChampSource(SelecteurChampReport.SelectedItem.ObjetBinded.ChampSource.Identifiant, false);
+                        RefreshSelecteur(SelecteurChampReport.SelectedItem.ObjetBinded.ChampSource.Identifiant, false);
                 }
 
                 this.TableauCroiseVM.NotifySparklineChanged();
@@ -275,7 +275,7 @@ namespace MyBuilder.RUI.VueModele
         private void RefreshChampsFiltresUtilises()
         {
             foreach (ChampReportVM item in GetChampsUtilised())
-                item.AnnulerModifFiltreSortie();
+                item.ChangedVariable();
             foreach (FiltreVM item in FiltreWhereBuilder.FiltreGroupe.Enumerer().OfType<FiltreVM>())
             {
                 item.AnnulerModifFiltreSortie();

@@ -1,6 +1,7 @@
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
 using MyBuilder.Engine.MyEnum;
+using MyBuilder.RUI.VueModele.MyEnum;
 using MyBuilder.RUI.VueModele.Regles;
 using MyCore.FW.Helper;
 using GalroVik.FW.Helper;
@@ -336,7 +337,7 @@ public sealed class ProprieteGeneraleDC : ProprieteVueModeleIsValideBase
 
 
 		mSelecteurPositionSegment = new SelecteurUnique<NommableValeurVM<EnumPositionSegment>>("");
-		mListePositionsSegment = new(EnumHelper.GetValeurs<EnumPositionSegment>().ToList(), pValeur => pValeur.GetMessage(), mSelecteurPositionSegment);
+		mListePositionsSegment = new(EnumHelper.GetValeurs<EnumPositionSegment>().ToList(), pValeur => pValeur.GetLibelle(), mSelecteurPositionSegment);
 		mListePositionsSegment.First(pTmp => pModelePropriete.PositionSegment == pTmp.Valeur).IsSelected = true;
 
 		#region Zone de rapport
@@ -348,10 +349,10 @@ public sealed class ProprieteGeneraleDC : ProprieteVueModeleIsValideBase
 		//On initialise les valeurs sur le model
 		mHasTCD=pModelePropriete.IsTcd;
 
-		mPositionsTcd = new(EnumPositionTcdHelper.PositionsTcd.ToList(), pValeur => pValeur.GetMessage(), null);
+		mPositionsTcd = new(EnumPositionTcdHelper.PositionsTcd.ToList(), pValeur => pValeur.GetLibelle(pReportVM.SelectedTypeReportVM.IsIn(EnumTypeReportVM.Listing, EnumTypeReportVM.ListingTcd)), null);
 		mSelectedNommablePositionTcd = mPositionsTcd.First(pPosition => pPosition.Valeur == pModelePropriete.PositionTcd);
 		FeuillesTcd = new(mElementsTableur.Feuilles, null);
-		mSelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuille => pFeuille.Valeur == pModelePropriete.NomFeuilleTcd);
+		mSelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuille => pFeuille.Nom == pModelePropriete.NomFeuilleTcd);
 		#endregion
 
 		#region Listing depuis TCD
@@ -750,18 +751,18 @@ public sealed class ProprieteGeneraleDC : ProprieteVueModeleIsValideBase
 			var lFeuilles = mElementsTableur.Feuilles.ToList();
 
 			//On gère la liste des feuilles de détails en réinstanciant la collection
-			var lSelection = feuillesSelecteur.SelectedItems.Select(pTmp => pTmp.Valeur).ToList();
+			var lSelection = feuillesSelecteur.SelectedItems.Select(pTmp => pTmp.Nom).ToList();
 			feuillesSelecteur.Deselectionner(true);
 			FeuillesDetails = new(lFeuilles, feuillesSelecteur);
 			//On coche les feuilles précédement selectionnées
-			foreach(var lFeuille in FeuillesDetails.Where(pTmp => lSelection.Contains(pTmp.Valeur)))
+			foreach(var lFeuille in FeuillesDetails.Where(pTmp => lSelection.Contains(pTmp.Nom)))
 				lFeuille.IsSelected = true;
 
 			//On gere la liste des feuilles de TCD
 			var lFeuilleSelectionneeTcd = mSelectedFeuillePositionTcd;
 			FeuillesTcd = new(lFeuilles, null);
 			if(lFeuilleSelectionneeTcd != null)
-				SelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuilleTcd => pFeuilleTcd.Valeur == lFeuilleSelectionneeTcd.Valeur);
+				SelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuilleTcd => pFeuilleTcd.Nom == lFeuilleSelectionneeTcd.Nom);
 			}
 		}
 	#endregion Events
