@@ -1,4 +1,8 @@
+using System.IO;
+using System.Linq;
 using System.Windows;
+using MyException.FW.Classe;
+using MyException.FW.Interface;
 using GalroVik.FW.Diagnostics;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
@@ -12,7 +16,7 @@ using MyMessenger.RUI.VueModele;
 
 /// <summary>
 /// The Messenger's start: the product's factories, the project manager, then the main window on
-/// the project servers' sources.
+/// the project servers' sources, or the Center diffusion wizard when a verb asks for it.
 /// </summary>
 internal static partial class DiffusionCenterLauncher
 {
@@ -31,8 +35,45 @@ internal static partial class DiffusionCenterLauncher
         GalroVik.RUI.Traductions.TraductionManager.ChangerLangue(MyTranslation.FW.MyEnum.EnumLangueHelper.GetCultureInfo(managerProjetClient.ManagerLangue.LangueEnCours));
 
         var messengerDC = new MessengerDC(managerProjetClient);
+        var options = MyMessenger.RUI.CommandLineHelperMessengerRUI.Parse(e.Args);
+        if (options.IsParsedAjouterDiffusionCenter || options.IsParsedModifierDiffusionCenter)
+        {
+            // The Center diffusion wizard alone, on the workbook named after the verb; its project
+            // is opened once the window exists.
+            var chemin = options.AutresArguments?.FirstOrDefault();
+            ConfigurationJsonFolder = Path.GetDirectoryName(chemin);
+            ConfigurationJsonName = Path.GetFileName(chemin);
+            _ManagerProjetClient = managerProjetClient;
+            _MessengerDC = messengerDC;
+            var vueModele = new AssistantDiffusionCenterDC(messengerDC, options.IsParsedAjouterDiffusionCenter, true);
+            _FormAssistantDiffusionCenter = new FormAssistantDiffusionCenter(vueModele);
+            _FormAssistantDiffusionCenter.Loaded += (sender, _) => _InitialiserDatabase(managerProjetClient, vueModele, sender!);
+            application.MainWindow = _FormAssistantDiffusionCenter;
+            _FormAssistantDiffusionCenter.Show();
+            return;
+        }
         var formMessenger = new FormMessenger(messengerDC);
         application.MainWindow = formMessenger;
         formMessenger.Show();
     }
+
+    /// <summary>
+    /// Opens the chosen source's project in the Messenger as its configuration screen does, then
+    /// sets the wizard on it and on the workbook.
+    /// </summary>
+    private static IRetourAvecErreur _ChargerProjet(AssistantDiffusionCenterDC vueModele, SourceBase source)
+    {
+        var manager = _MessengerDC!.ManagerConfigurationVM;
+        if (source is not SourceProjetClient sourceProjet || !manager.SelectionnerSourceProjet(manager.FabriquerSourceProjetClientVM(sourceProjet), false))
+        {
+            return new RetourAvecErreur(false, true, null);
+        }
+        vueModele.Initialiser(ConfigurationJsonName is null ? null : Path.Combine(ConfigurationJsonFolder ?? string.Empty, ConfigurationJsonName), ConfigurationJsonName ?? string.Empty);
+        return RetourAvecErreur.OperationReussie;
+    }
+
+    /// <summary>
+    /// The project choice comes to the front over the wizard.
+    /// </summary>
+    private static void _FormAssistantDiffusionCenterChoixProjetLoaded(object sender, RoutedEventArgs e) => ((Window)sender).Activate();
 }

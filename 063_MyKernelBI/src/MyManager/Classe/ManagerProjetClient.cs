@@ -23,7 +23,7 @@ namespace MyKernel.BI.MyManager.Classe
     /// Holds the project servers of this workstation and the user's preferences. The server list is
     /// filled only by ChargerServeurs, and Preference stays null until ChargerPreference runs.
     /// </summary>
-    public class ManagerProjetClient : IManagerSource
+    public partial class ManagerProjetClient : IManagerSource
     {
         protected readonly IPersistanceConfigurationProjet _PersistanceConfiguration;
         private readonly List<ServeurProjet> _ServeursProjets;
