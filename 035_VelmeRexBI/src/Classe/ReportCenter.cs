@@ -423,14 +423,12 @@ namespace VelmeRex.BI.Classe
 				
 				// This is an error when the project source no longer contains a model with the
 				// report's model identifier.
-#if PERSISTANCE_PROJET_CLIENT
 				if (Source is SourceReportProjetBuilder && DossierPublied is DossierPublied && Modele != null &&
 				    (((SourceReportProjetBuilder)Source).SourceProjet).Modeles
 				    .All(x => x.Id.Id != Modele.Identifiant))
 				{
 					return true;
 				}
-#endif
 				
 				return !IsMultiReport && Source is SourceMultiReport && Modele is ModeleMultiReport;
 			}

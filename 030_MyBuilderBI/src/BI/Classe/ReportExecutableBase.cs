@@ -955,13 +955,11 @@ namespace MyBuilder.BI.BI.Classe
             }
 #endif
 
-#if PERSISTANCE_PROJET_CLIENT
             var spb = source as SourceProjetBuilder;
             if (spb != null)
             {
                 return new SourceReportProjetBuilder(spb);
             }
-#endif
 
             var spc = source as SourceProjetClient;
             if (spc != null)
