@@ -16,7 +16,8 @@ namespace GalroVik.FW.Authentification
         BasicAuth,
         ClientCredentials,
         ServiceAccountOIDCFichier,
-        OAuth2 = OAuth20
+        OAuth2 = OAuth20,
+        OAUTH2 = OAuth20
     }
 
     /// <summary>

@@ -6,6 +6,8 @@ namespace MyKernel.BI.BI.MyEnum
         /// CheminCellules is 0, so it is the default.
         /// </summary>
         CheminCellules,
-        NumeroFeuille
+        NumeroFeuille,
+        Feuille,
+        FeuilleOuZone = Feuille
     }
 }

@@ -9,6 +9,7 @@ namespace MyKernel.BI.BI.MyEnum
         PointVirgule,
         Virgule,
         Espace,
-        Autre
+        Autre,
+        LargeurFixe
     }
 }

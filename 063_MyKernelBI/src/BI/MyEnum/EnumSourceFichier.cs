@@ -7,6 +7,8 @@ namespace MyKernel.BI.BI.MyEnum
     {
         Local,
         Drives,
-        DrivesGraph
+        DrivesGraph,
+        Serveur,
+        OneDrive = Drives
     }
 }

@@ -6,6 +6,8 @@ namespace MyKernel.BI.BI.MyEnum
     public enum EnumTypeFichier
     {
         Delimite,
-        Fixe
+        Fixe,
+        Separateur = Delimite,
+        TexteLargeurFixe = Fixe
     }
 }

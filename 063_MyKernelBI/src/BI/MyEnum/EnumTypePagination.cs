@@ -11,6 +11,8 @@ namespace MyKernel.BI.BI.MyEnum
         UrlSuivante = 3,
         AucunType = Aucun,
         Paires = NumeroDePage,
-        Offset = NombreElements
+        Offset = NombreElements,
+        Numero = NumeroDePage,
+        NbElement = NombreElements
     }
 }

@@ -46,6 +46,7 @@ namespace MyKernel.BI.Service.Streaming
         /// The member is named ConfigurationLocale but goes over the wire as "LocalConfiguration".
         /// </summary>
         [EnumMember(Value = "LocalConfiguration")]
-        ConfigurationLocale
+        ConfigurationLocale,
+        Client = ConfigurationLocale
     }
 }

@@ -51,6 +51,8 @@ public sealed class ChampSourceVM : SelectedBaseVM<Champ>
 
     #endregion
 
+    public static explicit operator Champ(ChampSourceVM champSource) => champSource.ObjetBinded;
+
     #region Properties
 
     public NomUniqueDansListe NomChampUnique => nomChampUnique;

@@ -200,7 +200,7 @@ namespace MyKernel.RUI.VueModele
             _ShowFormListingOuTableauCroise = false;
             var fenetreChoixMode = new ModeChoiceWindow();
             WindowManager.ShowWindow(fenetreChoixMode);
-            switch (fenetreChoixMode.GetModeChoisi())
+            switch (fenetreChoixMode.GetModeChoice())
             {
                 // Closing the window without a choice counts as automatic: the mode is found from
                 // the next data load.
@@ -480,7 +480,7 @@ namespace MyKernel.RUI.VueModele
 
         private async Task ChercherDossier()
         {
-            if (ModeleFichier.Configuration.SourceFichier == EnumSourceFichier.Local)
+            if (SelectedSourceDeFichier.Valeur == EnumSourceFichier.Local)
             {
                 var dossier = string.Empty;
                 if (!CheminFichier.IsVide())
@@ -567,7 +567,7 @@ namespace MyKernel.RUI.VueModele
         private MyException.FW.Classe.RetourAvecErreurDisposable<TableurBase> GetTableurConsole(EnumTableur tableur)
         {
             if (IsInstanceEnCours)
-                return FabriqueTableur.SeConnecter(tableur, EnumFiger.Aucun, visible: true, blocageSave: false);
+                return FabriqueTableur.SeConnecter(tableur, EnumFiger.Aucun, isVisible: true, isCalculerFormules: false);
             if (IsConsoFichiers)
             {
                 // For consolidated files only the first file matching the mask is opened to pick a
@@ -772,9 +772,9 @@ namespace MyKernel.RUI.VueModele
                 {
                     foreach (var e in zonesAChercher)
                         if (e.IsFeuille)
-                            FeuillesEtZones.Add(new NommableCategorisedZoneVM(Traduction.rs_FEUILLES, e.Nom, e));
+                            FeuillesEtZones.Add(new NommableCategorisedZoneVM(e, Traduction.rs_FEUILLES, zone => zone.Nom, null));
                         else
-                            FeuillesEtZones.Add(new NommableCategorisedZoneVM(Traduction.rs_ZONES, e.Nom, e));
+                            FeuillesEtZones.Add(new NommableCategorisedZoneVM(e, Traduction.rs_ZONES, zone => zone.Nom, null));
                 });
                 MyAppDispatcherHelper.Invoquer(() => NumerosFeuille.Clear());
                 MyAppDispatcherHelper.Invoquer(() =>

@@ -369,7 +369,7 @@ namespace MyKernel.RUI.VueModele
 
 			IdentifiantConnexion idOneDrive = projet?.IdentifiantConnexion ?? new IdentifiantConnexion();
 
-			_SourcesDeFichier = new ObservableCollection<NommableValeurVM<EnumSourceFichier>>(SourceFichierHelper.GetAll().Select(_ => new NommableValeurVM<EnumSourceFichier>(_)));
+			_SourcesDeFichier = new ObservableCollection<NommableValeurVM<EnumSourceFichier>>(SourceFichierHelper.GetAll().Select(_ => new NommableValeurVM<EnumSourceFichier>(_, source => source.ToString(), null)));
 
 			// The drive selection exists only on the data side. Elsewhere _SelectionOneDrive stays
 			// null, and the source is always the first entry.
@@ -627,7 +627,9 @@ namespace MyKernel.RUI.VueModele
 			}
 
 			GenererNomsChampVariables();
+#if CHAMPS_SOURCE_PAR_POSITION
 			_Requeteur.CreerChampDestinationFromSourceAvecRecalculeDuType(true, ModeleFichier, Visualisation, _LangueParDefaut);
+#endif
 			MettreAJourChampsDestination();
 
 			foreach (ChampLocalVM champLocal in ChampVMHelper.EnumererArbreChamp(ChampsDestinations).OfType<ChampLocalVM>())

@@ -106,7 +106,7 @@ namespace MyKernel.RUI.VueModele
             // Loading the existing widths and values must not count as a user modification.
             HasModifications = false;
 
-            _RegleInformationLargeurFixe = new RegleInformation(
+            _RegleInformationLargeurFixe = new RegleInformation(() =>
                 Traduction.rs_AideLargeurFixeTitre + Environment.NewLine + Traduction.rs_AideLargeurFixeContenu);
 
             // Sets the backing field directly so the constructor does not run the setter's side

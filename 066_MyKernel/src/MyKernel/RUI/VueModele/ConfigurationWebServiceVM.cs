@@ -102,8 +102,8 @@ namespace MyKernel.RUI.VueModele
             _connexionWebService = modele.GetConnexionWebServiceParent();            
 
             _timeOut = new TimeoutVM(modele);
-            _methodeWebServices = new ObservableCollection<ItemListeVM<EnumMethodeWebService>>((from m in EnumMethodeWebServiceHelper.GetMethodes() select new ItemListeVM<EnumMethodeWebService>(m)));
-            _typePaginations = new ObservableCollection<ItemListeVM<EnumTypePagination>>((from m in EnumTypePaginationHelper.GetTypePaginations() select new ItemListeVM<EnumTypePagination>(m)));
+            _methodeWebServices = new ObservableCollection<ItemListeVM<EnumMethodeWebService>>((from m in EnumMethodeWebServiceHelper.GetMethodes() select new ItemListeVM<EnumMethodeWebService>(m, () => m.GetLibelle())));
+            _typePaginations = new ObservableCollection<ItemListeVM<EnumTypePagination>>((from m in EnumTypePaginationHelper.GetTypePaginations() select new ItemListeVM<EnumTypePagination>(m, () => m.GetLibelle())));
             // Initial page values offered to the user: 0 or 1, matching the defaults set when the
             // pagination type changes.
             _valeurInitialeWebServices = [0, 1];
@@ -324,7 +324,7 @@ namespace MyKernel.RUI.VueModele
 
         public int SelectedValeurInitialeWebService
         {
-            get { return _accesWebService.ValeurInitialeWebService; }
+            get { return _accesWebService.ValeurInitialeWebService.GetValueOrDefault(); }
             set
             {
                 _accesWebService.ValeurInitialeWebService = value;
@@ -628,7 +628,9 @@ namespace MyKernel.RUI.VueModele
 
             //initialisation du requeteur
             InitialiserConnexion();
+#if CHAMPS_SOURCE_PAR_POSITION
             _Requeteur!.CreerChampDestinationFromSourceAvecRecalculeDuType(true, ModeleFichier, Visualisation, _LangueParDefaut);
+#endif
             //mise à jour des champs destinations
             MettreAJourChampsDestination();
 

@@ -1,5 +1,6 @@
 using MyKernel.BI.BI.MyEnum;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace MyKernel.RUI.VueModele.MyEnum
 {
@@ -17,6 +18,15 @@ namespace MyKernel.RUI.VueModele.MyEnum
             // Local is listed first, then server.
             yield return EnumSourceFichier.Local;
             yield return EnumSourceFichier.Serveur;
+        }
+
+        /// <summary>
+        /// The places a file source can be read from: a local or network path, or a drive.
+        /// </summary>
+        public static IEnumerable<EnumSourceFichier> GetAll()
+        {
+            yield return EnumSourceFichier.Local;
+            yield return EnumSourceFichier.OneDrive;
         }
     }
 }
