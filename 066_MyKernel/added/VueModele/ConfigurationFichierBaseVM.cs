@@ -271,9 +271,13 @@ namespace MyKernel.RUI.VueModele
 
         internal virtual bool VerifierFichierSourceIdentique() => false;
 
+        /// <summary>
+        /// A step is done when the rules of the configuration hold: the source's settings for the
+        /// first step; the other steps have nothing more to check here.
+        /// </summary>
         internal virtual bool IsEtapeTerminee(EnumEtapeConfigurationFichier etape)
         {
-            return true;
+            return etape != EnumEtapeConfigurationFichier.ParametresFichier || IsValide().IsOperationReussie;
         }
 
         public virtual void AjouterChampDestinationsManquants()

@@ -33,17 +33,17 @@ namespace App.Views
             // selection.
             if (item is ConfigurationFichierBaseVM tri_ConfigurationFichier)
             {
-                switch (tri_ConfigurationFichier.GetTypeContenuFichier_EFD())
+                switch (tri_ConfigurationFichier.TypeStructure)
                 {
-                    case EnumStructure.EXCELSTRUCTURE:
+                    case EnumStructure.Excel:
                         //On utilise le template Excel
                         return ExcelTemplate;
 
-                    case EnumStructure.TXTSTRUCTURE:
+                    case EnumStructure.Texte:
                         //On utilise le template texte
                         return TexteTemplate;
 
-                    case EnumStructure.WSSTRUCTURE:
+                    case EnumStructure.WebService:
                         //On utilise le template web service
                         return WebServiceTemplate;
 

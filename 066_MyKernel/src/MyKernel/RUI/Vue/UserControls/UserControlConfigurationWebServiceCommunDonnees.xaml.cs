@@ -5,7 +5,6 @@ using GalroVik.RUI.Commande;
 using GalroVik.RUI.Exception;
 using MyKernel.FW.Model.Persistance;
 using MyKernel.FW.Model.Type;
-using MyKernel.RUI.Exception;
 using MyKernel.RUI.Vue.Framework.Persistance;
 using MyKernel.RUI.VueModele;
 using MyPersistance.FW.Controleur;
