@@ -39,7 +39,7 @@ namespace MyKernel.RUI.VueModele
         private string _libelleTravauxEnCours = string.Empty;
         private System.Collections.ObjectModel.ObservableCollection<System.Collections.Generic.List<object>> _visualisation;
         private System.Collections.ObjectModel.ObservableCollection<ChampSourceVM> _champsSource = new();
-        private RegleBase _regleConfigurationFichier;
+        private readonly RegleBase _regleConfigurationFichier;
 
         /// <summary>Number of rows read from the source for the preview.</summary>
         protected int _NbRowsToDisplay = 100;
@@ -59,6 +59,11 @@ namespace MyKernel.RUI.VueModele
             _Projet = projet;
             _IsCreation = isCreation;
             _isVerrouilled = isVerrouilled;
+            _regleConfigurationFichier = new RegleLambda(() => _modeleFichier.Configuration?.StructureFichier != null && _modeleFichier.Configuration.AccesFichier != null
+                ? RetourAvecErreur.OperationReussie
+                : new RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ConfigurationIncorrectOuIncomplete));
+            _regleConfigurationFichier.Verifier();
+            Regles.Add(_regleConfigurationFichier);
         }
 
         public ModeleFichier ModeleFichier => _modeleFichier;
@@ -66,7 +71,10 @@ namespace MyKernel.RUI.VueModele
         /// <summary>Whether the wizard runs in the data-model editor (MyData) rather than in a report's source.</summary>
         public bool IsZalralinData => EditeurRUI.Produit == MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Data;
 
-        /// <summary>The prepared-base type the model is read from, if any.</summary>
+        /// <summary>
+        /// The prepared-base type the model is read from: a file source has none, so going back in
+        /// the wizard reads the data again.
+        /// </summary>
         public object TypeBasePreparee => null;
 
         /// <summary>The source's columns, one per source field of the model.</summary>
@@ -95,17 +103,7 @@ namespace MyKernel.RUI.VueModele
         protected RegleBase GetRegleCheminFichier() => ((ConfigurationFichierLocalBaseVM)this).RegleFichierExiste;
 
         /// <summary>The rule that the source's settings let its requester read it.</summary>
-        protected RegleBase MyVerifierConfigurationFichier()
-        {
-            if (_regleConfigurationFichier == null)
-            {
-                _regleConfigurationFichier = new RegleLambda(() => _modeleFichier.Configuration?.StructureFichier != null
-                    ? RetourAvecErreur.OperationReussie
-                    : new RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ConfigurationSourceFichierTexte));
-                Regles.Add(_regleConfigurationFichier);
-            }
-            return _regleConfigurationFichier;
-        }
+        protected RegleBase MyVerifierConfigurationFichier() => _regleConfigurationFichier;
 
         /// <summary>Drops the requester; the source builds a new one when it reads again.</summary>
         protected void CreateRequeteur()
