@@ -5,7 +5,7 @@ using MyData.RUI.VueModele;
 /// Applies the value through a setter supplied by the caller, so one class can serve any field
 /// property.
 /// </summary>
-abstract class DelegatePropertyModifier<T0> : ModifierProprieteChampBase<T0> where T0 : System.IEquatable<T0>
+abstract class DelegatePropertyModifier<T0> : ModifierProprieteChampBase<T0>
 {
     protected readonly System.Action<IChampModeleVM, T0> Setter;
 

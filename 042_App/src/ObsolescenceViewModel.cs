@@ -270,6 +270,11 @@ internal sealed partial class ObsolescenceViewModel : ProprieteVueModeleDCBase
     }
   }
 
+  /// <summary>
+  /// An obsolescence is only ever modified here, never created.
+  /// </summary>
+  public override UndoRedoBase CreerUndoRedoPourCreation() => throw new MyCore.FW.Classe.InterneException(Traduction.rs_FonctionNonSupporte);
+
   public override UndoRedoBase CreerUndoRedoPourModification()
   {
     _getItem();

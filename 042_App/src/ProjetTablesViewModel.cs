@@ -343,6 +343,8 @@ internal sealed partial class ProjetTablesViewModel : VueModeleBaseDC, IProjectI
         private set { m_listeAAfficher = value; }
         }
 
+    public GalroVik.RUI.VueModele.Interface.ISelecteur<NomTablesAvecInfosVM> Selecteur => m_selecteurNomTables;
+
     public SelecteurMultiple<IItemProjetVM<ItemProjetBase>> SelecteurItemProjet
         {
         get { return m_selecteurItemProjet; }

@@ -189,6 +189,11 @@ internal sealed partial class InterpreteurFormuleChampConsoVM : InterpreteurForm
     }
 
     /// <summary>
+    /// The formula of a field is only ever modified here, never created.
+    /// </summary>
+    public override UndoRedoBase CreerUndoRedoPourCreation() => throw new MyCore.FW.Classe.InterneException(Traduction.rs_FonctionNonSupporte);
+
+    /// <summary>
     /// Vérifie si on peut voir les valeurs des champs
     /// </summary>
     /// <returns>True si possible sinon false</returns>

@@ -14,10 +14,10 @@ internal sealed class ImpactedItemVM : ItemAnalyseBaseVM
 	private readonly string _vmChamp;
 
 	/// <summary>
-	/// Casts the bound object on every access, so the base must always hold an ImpactedItemModel or
+	/// Casts the bound object on every access, so the base must always hold an ObsoleteElement or
 	/// this throws.
 	/// </summary>
-	private ImpactedItemModel Ori => (ImpactedItemModel)ObjetBinded;
+	private ObsoleteElement Ori => (ObsoleteElement)ObjetBinded;
 
 	public override string Identifiant => Ori.Identifiant;
 
@@ -27,7 +27,7 @@ internal sealed class ImpactedItemVM : ItemAnalyseBaseVM
 
 	public EnumImpactEtDependanceTypeItemImpacted Type => Ori.Type;
 
-	internal ImpactedItemVM(ImpactedItemModel item, int iemeIndex, int nombre, bool isAfficherIndexsEtCles, bool isAfficherDetailRessourceTechnique, Action<IElementObsolete> aDoubleClickItem, Action<IElementObsolete> aEditerItem, Action<Func<ItemAnalyseBaseVM>> aAddAssocie, Action<ItemAnalyseBaseVM> aAssocier, Action aListerTousLesHabilitables, Func<string, ItemAnalyseBaseVM> aAjouter, Action aSupprimerAssocie, Action aConfigurer, Action<ItemAnalyseBaseVM> aAjouterDependance)
+	internal ImpactedItemVM(ObsoleteElement item, int iemeIndex, int nombre, bool isAfficherIndexsEtCles, bool isAfficherDetailRessourceTechnique, Action<IElementObsolete> aDoubleClickItem, Action<IElementObsolete> aEditerItem, Action<Func<ItemAnalyseBaseVM>> aAddAssocie, Action<ItemAnalyseBaseVM> aAssocier, Action aListerTousLesHabilitables, Func<string, ItemAnalyseBaseVM> aAjouter, Action aSupprimerAssocie, Action aConfigurer, Action<ItemAnalyseBaseVM> aAjouterDependance)
 		: base(item, iemeIndex, nombre, isAfficherIndexsEtCles, isAfficherDetailRessourceTechnique, aDoubleClickItem, aEditerItem, aAddAssocie, aAssocier, aListerTousLesHabilitables, aAjouter, aSupprimerAssocie, aConfigurer, aAjouterDependance)
 	{
 	}
