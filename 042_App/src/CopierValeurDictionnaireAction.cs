@@ -19,6 +19,34 @@ internal sealed class CopierValeurDictionnaireAction<T> : UndoRedoBase, IActionU
    private readonly ValeurDictionnaire _OldContent;
    private readonly ValeurDictionnaire _NewContent;
 
+   internal CopierValeurDictionnaireAction(string key, EnumTypeModifictation typeModification, T valeur, ProjetDataDC projetDataVM)
+   {
+      _Key = key;
+      _TypeModification = typeModification;
+      _ProjetDataVM = projetDataVM;
+      ValeurDictionnaire valeurCourante = projetDataVM.ObjetBinded.Dictionnaire[key];
+      _OldContent = new ValeurDictionnaire();
+      _OldContent.Copy(valeurCourante, CopyArgs.Defaut);
+      _NewContent = new ValeurDictionnaire();
+      _NewContent.Copy(valeurCourante, CopyArgs.Defaut);
+      UpdateValue(valeur);
+   }
+
+   /// <summary>
+   /// Sets the property that the modification kind names on the copy that Do applies.
+   /// </summary>
+   public void UpdateValue(T t)
+   {
+      switch (_TypeModification)
+      {
+         case EnumTypeModifictation.Libelle: _NewContent.Libelle = (string)(object)t; break;
+         case EnumTypeModifictation.Qualification: _NewContent.Qualification = (MyKernel.BI.BI.MyEnum.EnumQualification)(object)t; break;
+         case EnumTypeModifictation.Description: _NewContent.Description = (string)(object)t; break;
+         case EnumTypeModifictation.Masque: _NewContent.Masque = (MyKernel.BI.BI.Classe.MasqueAffichage)(object)t; break;
+         case EnumTypeModifictation.Type: _NewContent.Type = (MyKernel.BI.BI.MyEnum.EnumChamp)(object)t; break;
+      }
+   }
+
    protected override void InternalDo()
    {
       // The entry for _Key must already exist, because the indexer is read and not assigned. Copy

@@ -1,5 +1,4 @@
 namespace App.Views {
-    using Autofac;
     using MyData.BI.Classe;
     using MyData.RUI.VueModele;
     using MyData.RUI.VueModele.Interface;
