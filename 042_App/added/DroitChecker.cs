@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using IxbeRix.RUI.VueModele.Interface;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Securite.Classe;
+
+/// <summary>
+/// The Data editor's checks of rights: the logged user's right on an item, read from the item's sharing rights and
+/// the project's users, and whether a right lets that user write.
+/// </summary>
+internal static class DroitChecker
+{
+    /// <summary>
+    /// The right of the user logged on the project source: their own entry, else the highest of their application
+    /// and directory groups' rights.
+    /// </summary>
+    internal static EnumDroit cwh(Droit droit, SourceProjetClient sourceProjet, Projet projet) => droit.GetItemProjetDroitUtilisateur(sourceProjet, projet.GestionUtilisateurs);
+
+    internal static EnumDroit cwh(Droit droit, Utilisateur utilisateur, Projet projet) => GetDroit(droit, utilisateur, projet);
+
+    internal static EnumDroit GetDroit(Droit droit, Utilisateur utilisateur, Projet projet) => droit.GetDroitUtilisateur(projet.GestionUtilisateurs, utilisateur);
+
+    /// <summary>
+    /// A right from Modification upwards lets the user change the item or add to it.
+    /// </summary>
+    internal static bool CanEcriture(EnumDroit droit) => droit.IsDroitModification();
+
+    internal static bool cwh(EnumDroit droit, IEnumerable<IPartageVM> partages) => CanEcriture(droit);
+}
