@@ -14,7 +14,7 @@ using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.Constante;
+using static MyKernel.BI.BI.Constante;
 
 /// <summary>
 /// Permission row for a distribution channel. A channel group becomes a node whose children are
@@ -74,8 +74,8 @@ internal sealed class DiffusionAuthorisationVM : ElementAvecAutorisationsBaseVM
     }
 
     /// <summary>
-    /// A group's value is the common value of its children. For example, children Oui and Oui give
-    /// Oui, Oui and Non give Indetermine, and a group with no children gives Indetermine.
+    /// A group's value is the common value of its children. For example, children Autorised and Autorised give
+    /// Autorised, Autorised and Interdit give Herited, and a group with no children gives Herited.
     /// </summary>
     protected override EnumAutorisation InnerGetAutorisation(IUtilisateurBaseVM utilisateurBase)
     {
@@ -83,16 +83,16 @@ internal sealed class DiffusionAuthorisationVM : ElementAvecAutorisationsBaseVM
         if (this.IsGroupe)
         {
             List<EnumAutorisation> listeAutorisations = this.ListeEnfants.Select(p => p.GetAutorisation(utilisateurBase)).ToList();
-            if (listeAutorisations.Any() && listeAutorisations.All(p => p == EnumAutorisation.Oui))
+            if (listeAutorisations.Any() && listeAutorisations.All(p => p == EnumAutorisation.Autorised))
             {
-                return EnumAutorisation.Oui;
+                return EnumAutorisation.Autorised;
             }
-            if (listeAutorisations.Any() && listeAutorisations.All(p => p == EnumAutorisation.Non))
+            if (listeAutorisations.Any() && listeAutorisations.All(p => p == EnumAutorisation.Interdit))
             {
-                return EnumAutorisation.Non;
+                return EnumAutorisation.Interdit;
             }
 
-            return EnumAutorisation.Indetermine;
+            return EnumAutorisation.Herited;
         }
 
         // Users are checked through the user-management rules and converted. Groups get their
@@ -108,7 +108,7 @@ internal sealed class DiffusionAuthorisationVM : ElementAvecAutorisationsBaseVM
         }
 
         // Raised when the argument is neither a user nor a group view model.
-        throw new MyCore.FW.Classe.InterneException(MyTranslation.FW.Traduction.rs_erreurInterne);
+        throw new MyCore.FW.Classe.InterneException(MyTranslation.FW.Traduction.rs_ErreurInterneCData);
     }
 
     /// <summary>
@@ -133,8 +133,8 @@ internal sealed class DiffusionAuthorisationVM : ElementAvecAutorisationsBaseVM
         }
 
         // Leaf channel: overridden when the user's own stored value is anything other than
-        // Indetermine.
-        return utilisateur.UtilisateurDeBase.AutorisationDiffusion(_DiffusionBase) != EnumAutorisation.Indetermine;
+        // Herited.
+        return utilisateur.UtilisateurDeBase.AutorisationDiffusion(_DiffusionBase) != EnumAutorisation.Herited;
     }
 
     protected override void InterneCheckChanged(IUtilisateurBaseVM utilisateurBase, EnumAutorisation value)
@@ -151,13 +151,13 @@ internal sealed class DiffusionAuthorisationVM : ElementAvecAutorisationsBaseVM
 
             switch (choice)
             {
-                case EnumActionAutorisation.Ajouter:
+                case EnumActionAutorisation.Ajout:
                     utilisateurBaseVM.ObjetBinded.AutorisationsDiffusions.Add(new AutorisationProgrammable(this._DiffusionBase, value));
                     break;
-                case EnumActionAutorisation.Modifier:
+                case EnumActionAutorisation.Modification:
                     autorisation.Autorised = value;
                     break;
-                case EnumActionAutorisation.Supprimer:
+                case EnumActionAutorisation.Suppression:
                     utilisateurBaseVM.ObjetBinded.AutorisationsDiffusions.Remove(autorisation);
                     break;
                 default:

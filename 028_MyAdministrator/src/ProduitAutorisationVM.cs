@@ -28,7 +28,7 @@ internal sealed class ProduitAutorisationVM : ElementAvecAutorisationsBaseVM
 
     // One child per feature of the product; the product's own state is derived from these
     // children.
-    ListeEnfants.AddRange(MyKernel.BI.BI.MyEnum.EnumProduitsOptionsHelper.GetFonctionnalitesProduit(produit).Select(c => new FonctionnaliteVM(c, this, undoRedoMgr, gestionUtilisateurs, owner, OnCounterChanged)));
+    ListeEnfants.AddRange(MyKernel.BI.BI.MyEnum.EnumProduitsOptionsHelper.GetFonctionnalitesProduit(produit).Select(c => new ProduitOptionAutorisationVM(this, undoRedoMgr, gestionUtilisateurs, c, owner, OnCounterChanged)));
   }
 
   public override string Nom
@@ -45,22 +45,22 @@ internal sealed class ProduitAutorisationVM : ElementAvecAutorisationsBaseVM
   {
     // En fonction de l'autorisation de ses enfants
     List<EnumAutorisation> enfantsLicences = ListeEnfants.Select(p => p.GetAutorisation(utilisateurVM)).ToList();
-    // The product shows Accorde or AccordeEnLecture only when every feature has that same value; a
-    // mix, or no features at all, gives NonDefini.
+    // The product shows Autorised or AutorisedConsommation only when every feature has that same value; a
+    // mix, or no features at all, gives Herited.
     if (enfantsLicences.Any())
     {
-      if (enfantsLicences.All(p => p == EnumAutorisation.Accorde))
+      if (enfantsLicences.All(p => p == EnumAutorisation.Autorised))
       {
-        return EnumAutorisation.Accorde;
+        return EnumAutorisation.Autorised;
       }
-      else if (enfantsLicences.All(p => p == EnumAutorisation.AccordeEnLecture))
+      else if (enfantsLicences.All(p => p == EnumAutorisation.AutorisedConsommation))
       {
-        return EnumAutorisation.AccordeEnLecture;
+        return EnumAutorisation.AutorisedConsommation;
       }
     }
 
     // Par défaut
-    return EnumAutorisation.NonDefini;
+    return EnumAutorisation.Herited;
   }
 
   public override bool IsSurcharge(IUtilisateurBaseVM utilisateurVM)

@@ -62,7 +62,7 @@ internal sealed class ProduitOptionAutorisationVM : ElementAvecAutorisationsBase
             {
                 // Clearing an overridden element or a base group removes its setting (null)
                 // instead of storing a refusal, so it goes back to inheriting.
-                if (check == EnumAutorisation.Rien)
+                if (check == EnumAutorisation.RienFaire)
                 {
                     vue.ObjetBinded.SetAutorisationProduit(_Value, null);
                     return;
@@ -70,7 +70,7 @@ internal sealed class ProduitOptionAutorisationVM : ElementAvecAutorisationsBase
             }
 
             // Clearing an element without an override writes nothing.
-            if (check != EnumAutorisation.Rien)
+            if (check != EnumAutorisation.RienFaire)
             {
                 vue.ObjetBinded.SetAutorisationProduit(_Value, check.ConverterBack());
                 // Granting Administration also grants UniteDeProduction. Revoking Administration
@@ -91,7 +91,7 @@ internal sealed class ProduitOptionAutorisationVM : ElementAvecAutorisationsBase
         // this element. This row must have a parent.
         if (_Value == EnumProduitsOptions.Administration)
         {
-            _Parent!.ListeEnfants.ForEach(elementVM => elementVM.MettreAJourLigne(element));
+            _Parent!.ListeEnfants.ForEach(elementVM => elementVM.MettreAJourLigne(element.ToEnumerable()));
         }
     }
 }

@@ -9,5 +9,8 @@ namespace MyKernel.BI.Securite.Enum
             false => EnumAutorisation.Interdit,
             null => EnumAutorisation.Herited
         };
+
+        /// <summary>The yes or no that a right stores: only Autorised reads as allowed.</summary>
+        public static bool ConverterBack(this EnumAutorisation autorisation) => autorisation == EnumAutorisation.Autorised;
     }
 }

@@ -40,6 +40,8 @@ namespace MyKernel.BI.BI.MyEnum
         ReportViewer,
         Extension,
         WorkflowManagement,
-        Builder
+        Builder,
+        Administration,
+        UniteDeProduction
     }
 }

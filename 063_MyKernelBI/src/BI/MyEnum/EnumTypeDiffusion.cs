@@ -10,6 +10,7 @@ namespace MyKernel.BI.BI.MyEnum
         ServeurFTP,
         Center,
         Cloud,
-        CenterBE
+        CenterBE,
+        EtablieLocalement
     }
 }
