@@ -14,7 +14,7 @@ internal sealed class AutorisationCheminConverter : IMultiValueConverter
 		{
 			// The parent headers are reversed and joined with backslashes; the column's parent and
 			// the user name follow, e.g. A\B\Group\Name.
-			var tResult = $"{string.Join(@"\", qItemVM.EnumererParents().Reverse().Select(x => x.Header))}";
+			var tResult = $"{string.Join(@"\", qItemVM.EnumererParents().Reverse().Select(x => x.Nom))}";
 
 			if (qColonne.Parent != null)
 				tResult += $@"\{qColonne.Parent.Header}";
