@@ -23,13 +23,13 @@ namespace MyKernel.RUI.VueModele.Regle
             // Starts as null and not empty. The second check appends to it.
             Description = null;
 
-            if (_TableCorrespondanceVM.Lignes != null && _TableCorrespondanceVM.Lignes.Count != _TableCorrespondanceVM.Lignes.Select(x => x.ValeurCle).Distinct(StringComparer.CurrentCulture).Count())
+            if (_TableCorrespondanceVM.Lignes != null && _TableCorrespondanceVM.Lignes.Count != _TableCorrespondanceVM.Lignes.Select(x => x.Clef.Nom).Distinct(StringComparer.CurrentCulture).Count())
             {
                 IsRespected = false;
                 Description = string.Format(Traduction.rs_TableXContientClesDouble, _TableCorrespondanceVM.Nom);
             }
 
-            if (_TableCorrespondanceVM.NomColonnes != null && _TableCorrespondanceVM.NomColonnes.Count != _TableCorrespondanceVM.NomColonnes.Select(x => x.Valeur).Distinct(StringComparer.CurrentCulture).Count())
+            if (_TableCorrespondanceVM.NomColonnes != null && _TableCorrespondanceVM.NomColonnes.Count != _TableCorrespondanceVM.NomColonnes.Select(x => x.Nom).Distinct(StringComparer.CurrentCulture).Count())
             {
                 // Adds a line break only when the duplicate-key message is already present.
                 if (!IsRespected)
