@@ -121,9 +121,10 @@ internal static partial class ProjectServerCache
         projet.SetSourceProjet(source);
         IRetourAvecErreur retour = source.PersistanceProjet.CreerProjet(projet);
         if (!retour.IsOperationReussie) return retour;
+        bool isFichierUtilisateur = source.Configuration.IsFichierUtilisateurExiste();
         retour = projet.RechargerGestionUtilisateur();
         // A project that has no users file yet is served with no users.
-        if (!retour.IsOperationReussie && retour.MessageErreur != MyTranslation.FW.Traduction.rs_FichierUtilisateurNonTrouved) return retour;
+        if (!retour.IsOperationReussie && isFichierUtilisateur) return retour;
         retour = projet.ChargerEtlDansProjetData();
         if (!retour.IsOperationReussie) return retour;
         retour = projet.ChargerDiffusionsProjet();
