@@ -106,6 +106,7 @@ app.MapGrpcService<MyServer.RPC.ServiceAutorisationLicence.ServiceAutorisationLi
 app.MapGrpcService<MyServer.RPC.ServiceConsole.ServiceConsoleServeur>();
 app.MapGrpcService<MyServer.RPC.ServiceAutorisationProjet.ServiceAutorisationProjet>();
 app.MapGrpcService<MyServer.RPC.ServiceCenterAPI.ServiceCenterACyviVan>();
+app.MapGrpcService<MyServer.RPC.ServiceMaintenance.ServiceMaintenanceServeur>();
 app.Run();
 
 // A store that can't be opened stops the start: journaled, then thrown.
