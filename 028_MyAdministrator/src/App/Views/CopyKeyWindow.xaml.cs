@@ -69,7 +69,7 @@ namespace App.Views
         /// </summary>
         private void Run_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            ProcessHelper.Start((sender as Run).Text, string.Empty, shellExecute: true, waitForExit: false, useCustomProcess: false);
+            ProcessHelper.Start((sender as Run).Text, string.Empty, utiliserShellExecute: true);
         }
 
         private readonly string _cle;

@@ -189,7 +189,7 @@ namespace App.Views
 
         private void Aide()
         {
-            ProcessHelper.Start("https://syteren.com/geodocument/connexion-onedrive", string.Empty, shellExecute: true, waitForExit: false, useCustomProcess: false);
+            ProcessHelper.Start("https://syteren.com/geodocument/connexion-onedrive", string.Empty, utiliserShellExecute: true);
         }
 
         #endregion
