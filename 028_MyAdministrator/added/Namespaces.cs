@@ -42,7 +42,6 @@ namespace MyAdministrator.RUI.VueModele.Factory { }
 namespace MyAdministrator.RUI.VueModele.Interface { }
 namespace DotNetVersion { }
 namespace MyAdministrator.RUI.VueModele.MyEnumHelper { }
-namespace MyAdministrator.RUI.VueModele.ProprieteAttributsVM { }
 namespace MyAdministrator.RUI.VueModele.Serveur { }
 namespace MyCore.BI { }
 namespace MyCore.FW.Exception { }
@@ -105,14 +104,12 @@ namespace MyKernel.RUI.MyEnum { }
 namespace MyKernel.RUI.Service { }
 namespace MyKernel.RUI.UndoRedo.Serveur { }
 namespace MyKernel.RUI.VueModele.BI { }
-namespace MyKernel.RUI.VueModele.BandeAutorisationBaseVM { }
 namespace MyKernel.RUI.VueModele.Comparaison { }
 namespace MyKernel.RUI.VueModele.Configuration { }
 namespace MyKernel.RUI.VueModele.DateUniverselBI { }
 namespace MyKernel.RUI.VueModele.Exceptions { }
 namespace MyKernel.RUI.VueModele.Extension { }
 namespace MyKernel.RUI.VueModele.Interface.IApplication { }
-namespace MyKernel.RUI.VueModele.Interface.ISelectableProjetSourceVM { }
 namespace MyKernel.RUI.VueModele.MyEnumHelper { }
 namespace MyKernel.RUI.VueModele.ObjetBase { }
 namespace MyKernel.RUI.VueModele.ProjetBI { }
@@ -122,7 +119,6 @@ namespace MyKernel.RUI.VueModele.RegleCollection { }
 namespace MyKernel.RUI.VueModele.Regles { }
 namespace MyKernel.RUI.VueModele.Securite { }
 namespace MyKernel.RUI.VueModele.Serveur { }
-namespace MyKernel.RUI.VueModele.ServeurProjetVM { }
 namespace MyKernel.RUI.VueModele.Thematique { }
 namespace MyKernel.RUI.VueModele.Utilisateur { }
 namespace MyKernel.RUI.VueModele.Visiteur { }
@@ -155,7 +151,6 @@ namespace MyAdministrator.BI.Message.Serveur { }
 namespace MyAdministrator.RUI.KERNEL.VueModele { }
 namespace MyAdministrator.RUI.Resources.Fenetres { }
 namespace MyAdministrator.RUI.VueModele.Factory.Contrat { }
-namespace MyAdministrator.RUI.VueModele.Interface.IProprietesUtilisateurBaseVM { }
 namespace MyCore.BI.Extension { }
 namespace MyData.BI.BI.Classe { }
 namespace MyException.FW.Exception.IncidentException { }

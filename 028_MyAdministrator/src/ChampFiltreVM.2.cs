@@ -2,7 +2,7 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.VueModele;
 using System.Collections.Generic;
 
-internal sealed class ChampFiltreVM : ProprieteFiltreBaseVM
+internal sealed partial class ChampFiltreVM : ProprieteFiltreBaseVM
 {
     /// <summary>
     /// Pre-order walk that yields each subgroup before its own fields, at any depth, skipping the

@@ -332,7 +332,7 @@ namespace MyAdministrator.RUI.VueModele
                     MotDePasse = string.IsNullOrWhiteSpace(_identifiantActiveDirectory) ? string.Empty : _motDePasseActiveDirectory,
                     IsOnlyFirstLevel = _isOnlyFirstLevelAD
                 },
-                EnumIdentityProviderType.AzureAD => new ConfigurationAzureActiveDirectory(_tenantName ?? string.Empty, _tenantId ?? string.Empty, _clientId, string.IsNullOrWhiteSpace(_clientId) ? string.Empty : _clientSecret),
+                EnumIdentityProviderType.AzureActiveDirectory => new ConfigurationAzureActiveDirectory(_tenantName ?? string.Empty, _tenantId ?? string.Empty, _clientId, string.IsNullOrWhiteSpace(_clientId) ? string.Empty : _clientSecret),
                 EnumIdentityProviderType.AzureB2C => new ConfigurationAzureB2C(_tenantName ?? string.Empty, _tenantId ?? string.Empty, _clientId, string.IsNullOrWhiteSpace(_clientId) ? string.Empty : _clientSecret, _domainName, _loginPolicy, _ropcPolicy),
                 _ => new ConfigurationIdentityProviderAucun()
             };

@@ -21,7 +21,7 @@ namespace MyAdministrator.RUI.VueModele
     /// Base for single export items that have no children. Change notifications use member names
     /// resolved once per closed generic type in the static constructor.
     /// </summary>
-    public abstract class ExportableElementBaseVM<T> : MyKernel.RUI.VueModele.VueModeleBase<T>, IICheckableArborescent, IExportableBaseVM<T>, IExtensionItemBaseVM, IElementArborscentRecherchable
+    public abstract class ExportableElementBaseVM<T> : MyKernel.RUI.VueModele.VueModeleBase<T>, IICheckableArborescent, IExportableBaseVM<T>, IExtensionItemBaseVM, IElementArborscentRecherchable, IImpactEtDependance
         where T : MyKernel.BI.BI.Interface.INom, GalroVik.FW.Interface.IIdentifiable
     {
         readonly ImpactEtDependance _interaction;
