@@ -52,13 +52,13 @@ internal sealed partial class DriveOwnerVM : ProprieteVueModeleDCBase
         : base(false, undoRedoManager, true)
     {
         _projetAdministratorDC = projetAdministratorDC;
-        // The selector key joins the OneDriveOptionVM name and the project name, e.g.
-        // "OneDriveOptionVM_Paris" for a project named Paris.
-        _selecteur = new SelecteurUnique<DriveRenameVM>($@"{nameof(OneDriveOptionVM)}_{projetAdministratorDC.ObjetBinded.Nom}");
+        // The selector key joins the DriveOwnerVM name and the project name, e.g.
+        // "DriveOwnerVM_Paris" for a project named Paris.
+        _selecteur = new SelecteurUnique<DriveRenameVM>($@"{nameof(DriveOwnerVM)}_{projetAdministratorDC.ObjetBinded.Nom}");
 
         // Only OneDrive_Pro drives are listed. Other drives in the project are neither shown nor
         // edited here.
-        OneDrives = new ObservableCollection<DriveRenameVM>(_projetAdministratorDC.ObjetBinded.Drives.Where(p => p.EnumTypeDrive == EnumTypeDrive.OneDrive_Pro).Select(OnSelectedOneDriveConfigChanged));
+        OneDrives = new ObservableCollection<DriveRenameVM>(_projetAdministratorDC.ObjetBinded.Drives.Where(p => p.IsDrivePro).Select(OnSelectedOneDriveConfigChanged));
 
         // WPF gives a ListCollectionView as the default view of a list source, and CustomSort
         // requires that type. The sort applies to the view only; OneDrives keeps its own order.
@@ -90,8 +90,8 @@ internal sealed partial class DriveOwnerVM : ProprieteVueModeleDCBase
     /// </summary>
     private async void OnTesterConnexionCommand()
     {
-        var configuration = _projetAdministratorDC.RepositoryDataContext.Configuration;
-        var driveRUIHelper = new DriveRUIHelper(EnumTypeDrive.OneDrive_Pro, configuration);
+        var configuration = _projetAdministratorDC.CnxAdministrator.Configuration;
+        var driveRUIHelper = new DriveRUIHelper(EnumTypeDrive.OneDrive, configuration);
         var drive = new Drive { Nom = Selecteur.SelectedItem.Nom, CleOneDriveProCrypted = Selecteur.SelectedItem.CleOneDriveProCrypted, ServiceResource = Selecteur.SelectedItem.ServiceResource, IsDrivePro = true};
         var retour = await driveRUIHelper.Authentifier(new TokenGraph(), drive, true);
         // A cancelled authentication shows no message.

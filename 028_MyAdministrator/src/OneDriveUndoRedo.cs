@@ -54,7 +54,7 @@ internal sealed class OneDriveUndoRedo : UndoRedoBase
         }
 
         _proj.ObjetBinded.Drives.AddRange(oneDrivesNew);
-        _proj.NotifierModificationPersistance(true);
+        _proj.SetIsModified(true);
     }
 
     #endregion Methods
@@ -67,7 +67,7 @@ internal sealed class OneDriveUndoRedo : UndoRedoBase
             item.IsModified = false;
         }
 
-        _proj.NotifierModificationPersistance(true);
+        _proj.SetIsModified(true);
     }
 
     protected override void InternalUnDo()

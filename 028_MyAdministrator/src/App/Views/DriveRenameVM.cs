@@ -21,7 +21,7 @@ namespace App.Views
     /// Holds an editable copy of a drive's fields; IsModified starts true for a new drive and turns
     /// true on any real change.
     /// </summary>
-    internal sealed class DriveRenameVM : MyKernel.RUI.VueModele.SelectedBaseVM<Drive>, INom
+    internal sealed partial class DriveRenameVM : MyKernel.RUI.VueModele.SelectedBaseVM<Drive>, INom
     {
         private bool _isModified;
 
