@@ -163,8 +163,8 @@ namespace MyAdministrator.RUI.VueModele
             {
                 var message = global::MyTranslation.FW.Traduction.rs_ListeOptions + ":" + Environment.NewLine;
                 message += Environment.NewLine;
-                // Each option appends its own text through Enumerer to the heading built above.
-                this.ObjetBinded.Options?.ForEach(option => { message += option.Enumerer(EnumClasseIdentite.ExtensionOptionBase, EnumPropriete.Libelle); });
+                // Each option appends its label, one per line, to the heading built above.
+                this.ObjetBinded.Options?.ForEach(option => { message += option.GetLibelle() + Environment.NewLine; });
                 Prompt.ShowInformation(message);
             }
         });
