@@ -188,11 +188,11 @@ sealed partial class ServerAccountEditor : ProprieteVueModeleDCBaseBase
 		persistanceConfigurationFichier.EnregistrerServeursComptes(groupePersistantDico);
 
 		// The window closes as valid only after the file has been saved.
-		WindowManager.CloseWindow(this, isValide: true);
+		WindowManager.CloseWindow(this, true);
 	}
 
 	protected override void AnnulerExecute()
 	{
-		WindowManager.CloseWindow(this, isValide: false);
+		WindowManager.CloseWindow(this, false);
 	}
 }
