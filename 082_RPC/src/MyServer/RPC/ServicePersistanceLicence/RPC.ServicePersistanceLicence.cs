@@ -48,13 +48,12 @@ namespace MyServer.RPC.ServicePersistanceLicence
 
         
 
-#if HORS_BUILD
         public override async Task<RetourListUserLicenceDTOProto> GetUsersToReleaseByAccountLicenseType(
             GetUsersToReleaseByAccountLicenseTypeRequest request, ServerCallContext context)
         {
             try
             {
-                return ConvertersMyUtilisateurLicenceHelper.ToRetourUserLicenceDTOProto(persistanceLicence.GetUsersToReleaseByAccountLicenseType(ConverterPersistanceLicence.ToDto(request.CompteId), ConverterSerialProtoHelper.ToEnum(request.Type)));
+                return ConvertersMyUtilisateurLicenceHelper.ToRetourUserLicenceDTOProto(persistanceLicence.GetUsersToReleaseByAccountLicenseType(ConverterPersistanceLicence.ToDto(request.CompteId), ConverterLicenceHelper.ToEnum(request.Type)));
             }
             catch (Exception ex)
             {
@@ -62,7 +61,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return new RetourListUserLicenceDTOProto() { Erreur = ConverterIdentityHelper.ToProto(ex) };
             }
         }
-#endif
 
         public override async Task<RetourStringProto> GetKeyAccount(
             AccountIdProto request, ServerCallContext context)

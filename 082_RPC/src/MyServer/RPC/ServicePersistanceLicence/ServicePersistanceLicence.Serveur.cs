@@ -157,13 +157,12 @@ namespace MyServer.RPC.ServicePersistanceLicence
             }
         }
 
-#if HORS_BUILD
         //-----------------------------------------------------------------------------------
         public override Task<GetOpenIdResponse> GetOpenId(Empty request, ServerCallContext context)
         {
             try
             {
-                return Task.FromResult(persistanceLicence.GetOpenId().ToProto());
+                return Task.FromResult(persistanceLicence.GetOpenId().ToRetourOpenIdProto());
             }
             catch (System.Exception ex)
             {
@@ -171,7 +170,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
                 return Task.FromResult(new GetOpenIdResponse() { Erreur = new MyException.FW.Classe.RetourAvecErreur(ex).ToProto() });
             }
         }
-#endif
 
         //-----------------------------------------------------------------------------------
         public override Task<RetourStringProto> GetClePublicationManuelleEnAttente(NomCompteProto request, ServerCallContext context)

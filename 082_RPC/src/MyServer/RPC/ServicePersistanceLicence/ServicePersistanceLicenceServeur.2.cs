@@ -413,7 +413,6 @@ namespace MyServer.RPC.ServicePersistanceLicence
         }
 #endif
 
-#if HORS_BUILD
         /// <summary>
         /// Get le password de la connexion administration server.
         /// </summary>
@@ -424,9 +423,8 @@ namespace MyServer.RPC.ServicePersistanceLicence
         {
             // No client input is forwarded. The value returned comes entirely from the service and
             // is sent back in the reply as is.
-            return await Task.FromResult(await MyServeurLogique.Instance.Session.PersistanceLicenceService.GetPasswordAdministrationServeur());
+            return await Task.FromResult(MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(persistanceLicence.GetPasswordAdministrationServeur()));
         }
-#endif
 
 #if DOUBLON
         /// <summary>
