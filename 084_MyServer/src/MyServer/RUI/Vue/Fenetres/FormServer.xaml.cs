@@ -245,9 +245,7 @@ public sealed partial class FormServer
 
 	private void VerifierMiseAJourGestionnaireDeMiseAJour()
 	{
-#if HORS_BUILD
 		MyKernel.RUI.Helper.UpdaterManagerRUIHelper.VerifierNouvelleVersion(_serverVM.ManagerVM.BandeauOscillant);
-#endif
 	}
 
 	#endregion
