@@ -36,13 +36,13 @@ public class ServicePersistanceLicenceLecturesTests
         contexte.SaveChanges();
         try
         {
-            var idUser = persistance.AjouterUtilisateur(new UserDTO(compte.Id, "Martin", "Paul", "paul@r.fr", "pmartin", "MDP-P", false, true, "S-1-5-21-7", true, [])).Retour!.Id;
+            var idUser = persistance.AjouterUtilisateur(new UserDTO(compte.Id, "Martin", "Paul", "paul@r.fr", "pmartin", "MDP-P", false, false, null, true, [])).Retour!.Id;
             var categorie = new CategoryEF { IdCompte = compte.Id, TypeLicence = EnumLicence.Viewer, CleEditeurInside = "", NomEditeurInside = "" };
             contexte.Categories.Add(categorie);
             contexte.Licences.Add(new LicenceEF { IdUser = idUser, IdLicence = "L-1", DateActivation = DateTime.Today, Category = categorie });
             contexte.SaveChanges();
 
-            // The licence type travels as the client sends it: the viewer's user, and none for a manager licence.
+            // The licence type travels as the client sends it: the viewer's user (a local one, with no Sid), and none for a manager licence.
             var viewers = client.GetUsersToReleaseByAccountLicenseType(compte.Id, EnumLicence.Viewer);
             Assert.True(viewers.IsOperationReussie, viewers.MessageErreur);
             Assert.Equal(idUser, Assert.Single(viewers.Retour!).Id);

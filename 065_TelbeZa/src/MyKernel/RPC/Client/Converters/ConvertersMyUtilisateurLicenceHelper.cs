@@ -124,7 +124,7 @@ public static class ConvertersMyUtilisateurLicenceHelper
 				Id = dto.Id,
 				Nom = dto.Nom,
 				IsAD = dto.IsAD,
-				Sid = dto.Sid,
+				Sid = dto.Sid ?? string.Empty,
 			};
 
 	internal static CategorieGroupeLicenceDTO ToCategorieGroupeLicenceDTO(this CategorieGroupeLicenceDTOProto proto)
