@@ -15,7 +15,7 @@ internal sealed class PublishedDossierVM : SelectedEnabledBaseVM
 
     public MyObservableCollectionSimple<LinkedReportVM> LinkedReports { get; } = new MyObservableCollectionSimple<LinkedReportVM>();
     
-    internal PublishedDossierVM( IDossierPublied pDossier, IModeleSource pModele ) : base()
+    internal PublishedDossierVM( IDossierPublied pDossier, IModeleSource pModele ) : base(null)
     {
         _dossier = pDossier;
         _modele = pModele;
@@ -24,6 +24,8 @@ internal sealed class PublishedDossierVM : SelectedEnabledBaseVM
     internal IDossierPublied GetDossier() => _dossier;
 
     internal IModeleSource GetModelSource() => _modele;
+
+    internal IDossierPublied NomReportModele => _dossier;
 
     /// <summary>
     /// A null folder shows the model-folder label inside the same format string. A missing model

@@ -50,6 +50,8 @@ public class LinkedReportVM : SelectedEnabledBaseVM
       return _reportCenter;
    }
 
+   internal IDossierPublied NomReportModele => _reportCenter.DossierPublied;
+
    /// <summary>
    /// Always the same collection instance, created in the constructor.
    /// </summary>
