@@ -25,7 +25,7 @@ internal sealed partial class PaletteChangeUndoRedo : UndoRedoBase
 	private readonly PalettesManager _PalettesManager;
 	private readonly IThemeSelectionnable _SelectionnableTheme;
 	private readonly IReadOnlyList<PaletteEditorVM> _OldPalettes;
-	private readonly IEnumerable<MyDashboardVM.DashboardVM> _DashboardsVMs;
+	private readonly IEnumerable<DashboardVM> _DashboardsVMs;
 	private readonly IEnumerable<VelmeRex.BI.Classe.Dashboard> _Dashboards;
 
 	private readonly PersistanceProjetClient _Persistance;

@@ -13,6 +13,7 @@ using GalroVik.RUI.Vue.Composants;
 using MyBuilder.Engine.Interface;
 using MyTranslation.FW;
 using Dialogs;
+using MyPage.RUI.VueModele;
 using static IdentityModel.OidcConstants;
 using MyBuilder.RUI.Vue.Fenetres;
 

@@ -1,4 +1,5 @@
 using GalroVik.RUI.Vue.Fenetres;
+using MyPage.RUI.VueModele;
 
 namespace Dialogs
 {
