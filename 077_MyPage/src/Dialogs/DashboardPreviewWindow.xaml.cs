@@ -16,14 +16,6 @@ using Microsoft.Web.WebView2.Core;
 
 namespace Dialogs
 {
-    enum ConnexionResult
-    {
-        RetourOk,
-        RetourErreur,
-        EnCours,
-        EchecConnexion
-    }
-
     internal sealed partial class DashboardPreviewWindow : FormVM
     {
         private readonly string m_UrlBase;
