@@ -494,7 +494,7 @@ namespace MyPage.RUI.VueModele
 			}
 			// The secret comes back encrypted and is decrypted before it is handed to the settings
 			// dialog.
-			EmbeddedDashboardSettings vmAccesEmbedded = new(this, dashboardVM, infosCenter, retourClientId.Retour, MyDES.DeCrypter(retourClientSecret.Retour, string.Empty), pageDC.dxr());
+			EmbeddedDashboardSettings vmAccesEmbedded = new(this, dashboardVM, infosCenter, retourClientId.Retour, MyDES.DeCrypter(retourClientSecret.Retour, string.Empty), pageDC.GetCoreWebView2Environment());
 			WindowManager.ShowWindow(new SizeFormWindow(vmAccesEmbedded), vmAccesEmbedded, true, true);
 		}
 		private bool IsParametresEmbeddedAccessible() {
@@ -752,7 +752,7 @@ namespace MyPage.RUI.VueModele
 				}
 				FocusHelper.MyFocus(apercuWindow);
 			} else {
-				apercuWindow = new ApercuWindow(pageDC.dxr());
+				apercuWindow = new ApercuWindow(pageDC.GetCoreWebView2Environment());
 				apercuWindow.bei(isAfficherUrlApercu);
 				WindowManager.ShowWindow(apercuWindow, apercuWindow, false, false);
 			}
