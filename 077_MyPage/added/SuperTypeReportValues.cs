@@ -6,15 +6,15 @@ using VelmeRex.BI.Classe;
 namespace MyBuilder.RUI.VueModele.MyEnum;
 
 /// <summary>
-/// The designer's report kinds of a dashboard report: a chart (pie and waterfall included) takes the kind
-/// named by its chart type, a combined column chart takes the combined kind, any other report the kind of
-/// the same name as its report type.
+/// The designer's report kinds of a dashboard report: a chart or a pie takes the kind named by its chart
+/// type, a combined column chart takes the combined kind, any other report the kind of the same name as its
+/// report type.
 /// </summary>
 internal static class SuperTypeReportValues
 {
     internal static EnumTypeReportVM GetTypeReportVM(ReportCenter report)
     {
-        if (!report.TypeReport.IsIn(EnumTypeReport.Camembert, EnumTypeReport.Graphique, EnumTypeReport.Waterfall))
+        if (!report.TypeReport.IsIn(EnumTypeReport.Camembert, EnumTypeReport.Graphique))
         {
             return Enum.Parse<EnumTypeReportVM>(report.TypeReport.ToString());
         }
