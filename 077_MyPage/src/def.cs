@@ -130,7 +130,7 @@ internal sealed partial class DashboardEditVM : MyKernel.RUI.VueModele.Propriete
         // The flag is set before the edit action is built, whether or not the user actually
         // changed anything.
         _projetPageDC.embeddedGuidPending = true;
-        return new DashboardInfoEdit(this, _dashboard, _projetPageDC);
+        return new MyPage.RUI.VueModele.DashboardInfoEdit(this, _dashboard, _projetPageDC);
     }
 
     [System.Serializable]
@@ -572,8 +572,8 @@ internal sealed class PodiumPropertiesDC : MyBuilder.RUI.VueModele.ProprietePodi
         // and bottom formats.
         VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium aNuancier = new VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium(theme, default(VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium.EnumTypeNuancierPodium));
         VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium aNuancier2 = new VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium(theme, VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium.EnumTypeNuancierPodium.FOND);
-        base.FormatParLeHaut = new PodiumFormatVM((VelmeRex.BI.Classe.FormatPodiumCenter)(object)podium.FormatParLeHaut, aNuancier, aNuancier2, aIsReportLibre, ConfigStore.zt(1897961206));
-        base.FormatAutre = new PodiumFormatVM((VelmeRex.BI.Classe.FormatPodiumCenter)(object)podium.FormatAutre, aNuancier, aNuancier2, aIsReportLibre, ConfigStore.zt(1897961195));
-        base.FormatParLeBas = new PodiumFormatVM((VelmeRex.BI.Classe.FormatPodiumCenter)(object)podium.FormatParLeBas, aNuancier, aNuancier2, aIsReportLibre, ConfigStore.zt(1897961119));
+        base.FormatParLeHaut = new MyPage.RUI.VueModele.PodiumFormatVM((VelmeRex.BI.Classe.FormatPodiumCenter)(object)podium.FormatParLeHaut, aNuancier, aNuancier2, aIsReportLibre, ConfigStore.zt(1897961206));
+        base.FormatAutre = new MyPage.RUI.VueModele.PodiumFormatVM((VelmeRex.BI.Classe.FormatPodiumCenter)(object)podium.FormatAutre, aNuancier, aNuancier2, aIsReportLibre, ConfigStore.zt(1897961195));
+        base.FormatParLeBas = new MyPage.RUI.VueModele.PodiumFormatVM((VelmeRex.BI.Classe.FormatPodiumCenter)(object)podium.FormatParLeBas, aNuancier, aNuancier2, aIsReportLibre, ConfigStore.zt(1897961119));
     }
 }
