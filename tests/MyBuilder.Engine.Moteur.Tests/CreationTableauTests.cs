@@ -85,10 +85,10 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>Le tableau mis en forme que CreationTableau calcule pour le report, sa connexion et son modèle reçus.</summary>
-        private static async Task<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> Calculer(ConnexionBaseDeDonnee connexion, Modele modele, ReportBuilder report, bool isViderReport = false)
+        private static async Task<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> Calculer(ConnexionBaseDeDonnee connexion, Modele modele, ReportBuilder report, bool isViderReport = false, DateTime? dateHorodate = null)
         {
             var creation = await Session(connexion, modele);
-            var retour = await creation.CreerTableauAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif)), isViderReport, null, new RecuperateurValeurs(), null);
+            var retour = await creation.CreerTableauAsync(MyTableur.FW.FW.MyEnum.EnumTableur.Excel, Groupe(report.Cle, g => report.Enregistrer(g, EnumEnregistrerArgs.AvecDependantRecursif)), isViderReport, dateHorodate, new RecuperateurValeurs(), null);
 
             Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
             return Assert.Single(retour.Retour.GetTableaux());
@@ -141,6 +141,26 @@ namespace MyBuilder.Engine.Moteur.Tests
             var lignes = Enumerable.Range(0, tableau.Hauteur).Select(y => (tableau[0, y]?.Valeur, tableau[1, y]?.Valeur)).Where(l => l.Item2 != null).ToList();
             Assert.Equal(new object[] { "Region", "Nord", "Sud", "Est", "Total" }, lignes.Select(l => l.Item1));
             Assert.Equal(new[] { 100m, 40m, 35m, 175m }, lignes.Skip(1).Select(l => Convert.ToDecimal(l.Item2)));
+        }
+
+        /// <summary>
+        /// Le listing mis en forme par MoteurMiseEnForme : les montants et leur total portent le masque de leur champ, les
+        /// régions le masque standard ; un report horodaté a sous son tableau la date de l'exécution au masque date-heure.
+        /// </summary>
+        [Fact]
+        public async Task UnListingMisEnFormePorteLeMasqueDeSesChampsEtSonHorodatage()
+        {
+            var (connexion, modele, report) = ListingAvecTotal();
+            report.ChampListings[1].Masque = new MasqueAffichage("# ##0.00 €");
+            report.ProprieteGenerale.IsHorodate = true;
+            var execution = new DateTime(2026, 3, 2, 9, 30, 0);
+
+            var tableau = await Calculer(connexion, modele, report, false, execution);
+
+            Assert.Equal(6, tableau.Hauteur);
+            Assert.All(Enumerable.Range(1, 4), y => Assert.Equal("# ##0.00 €", tableau[1, y].Masque));
+            Assert.All(Enumerable.Range(1, 4), y => Assert.Equal(MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueStandard), tableau[0, y].Masque));
+            Assert.Equal((execution, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueDateHeure)), (tableau[0, 5].Valeur, tableau[0, 5].Masque));
         }
 
         /// <summary>
