@@ -48,6 +48,7 @@ namespace MyBuilder.BI.Tests
         public ModificationParLotHelperTests()
         {
             Directory.CreateDirectory(_dossier);
+            TelbeZaShadowGlobalHelper.VersionShadow ??= new Version(1, 0, 0);
             TelbeZaShadowGlobalHelper.DossierShadow = _dossier;
         }
 
@@ -64,9 +65,16 @@ namespace MyBuilder.BI.Tests
             return cellule;
         }
 
-        [Fact]
-        public void LesReportsPointentLeNouveauDossierEtModele()
+        /// <summary>
+        /// Edited in their saved group, or, when asked to load them, after a load that fails (their source "Achats" is
+        /// on no server): the group is edited all the same.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void LesReportsPointentLeNouveauDossierEtModele(bool chargerReports)
         {
+            ReportBuilder.InitialiserFabrique();
             var manager = new ManagerProjetBuilder(EnumProduit.MyRecordCli, false);
             var serveur = new ServeurProjet(new ConfigurationServeur("serveur-ventes"));
             serveur.Sources.Add(new SourceProjetClient(EnumProduit.MyRecordCli, serveur, "Ventes"));
@@ -82,7 +90,7 @@ namespace MyBuilder.BI.Tests
             ModificationParLotHelper.Execute(
                 [new ItemModificationParLot(false, report, null, "Rapport", "", "Achats", "Achats 2024", "M1", "Modele 1"),
                  new ItemModificationParLot(false, texte, null, "Note", "", "", "", "", "")],
-                manager, "serveur-ventes", "Ventes", "Ventes 2025", "M2", "Modele 2", chargerReports: false);
+                manager, "serveur-ventes", "Ventes", "Ventes 2025", "M2", "Modele 2", chargerReports);
 
             var relu = _persistance.CreerGroupeDicoDepuisCommentaire(report.Commentaire).Retour.Item1;
             Assert.Equal(("serveur-ventes", "Ventes", "Ventes 2025", "M2", "Modele 2"),

@@ -34,17 +34,22 @@ public class ServiceExpeditionTests
         public void CallBack_LancerExpedition(int idExpedition, string idProgrammation, Jeton jeton, DateTime lancement, string nomExpedition) { }
         public void CallBack_ExpeditionTermined(int idExpedition, string idProgrammation, Jeton jeton) { }
         public void CallBack_LancerDiffusion(int idExpedition, string idDiffusion, DateTime lancement, string idProgrammation, Jeton jeton, string nomDiffusion) { }
-        public void CallBack_DiffusionTermined(int idExpedition, string idDiffusion, EnumEtatProgression etat, string idProgrammation, Jeton jeton) { }
+        public void CallBack_DiffusionTermined(int idExpedition, string idDiffusion, EnumEtatProgression etat, string idProgrammation, Jeton jeton) => DiffusionTerminee.TrySetResult(etat);
+
+        /// <summary>The end state of the first distribution sent.</summary>
+        internal readonly TaskCompletionSource<EnumEtatProgression> DiffusionTerminee = new(TaskCreationOptions.RunContinuationsAsynchronously);
     }
 
-    private static ServiceExpeditionGRPC Client(WebApplicationFactory<Program> factory, string projet)
+    private static ServiceExpeditionGRPC Client(WebApplicationFactory<Program> factory, string projet, Ecouteur? ecouteur = null)
     {
         var canal = ServeurDeTest.CanalDeSession(factory);
         FabriqueGrpcChannel.Initialiser(() => canal);
         if (ServiceProjetsServeur.Singleton.Configurations.GetByNomProjet(projet) == null)
             ServiceProjetsServeur.Singleton.Configurations.Add(new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, projet)).FullName, projet, EnumProduit.Server));
-        var client = new ServiceExpeditionGRPC(new ConfigurationServeur("localhost"), new Ecouteur());
+        var client = new ServiceExpeditionGRPC(new ConfigurationServeur("localhost"), ecouteur ?? new Ecouteur());
         client.Initialiser(new Jeton(projet, EnumProduit.Messenger), true);
+        if (ecouteur != null)
+            client.AbonnerEcouteur();
         return client;
     }
 
@@ -118,14 +123,14 @@ public class ServiceExpeditionTests
     }
 
     /// <summary>A saved workbook distributed publicly through the expedition service, with the file's settings given.</summary>
-    private static void Diffuser(string projet, Action<FichierDiffused> reglages, DiffusionLocal? diffusion = null, Action<ServiceExpeditionGRPC>? preparer = null)
+    private static void Diffuser(string projet, Action<FichierDiffused> reglages, DiffusionLocal? diffusion = null, Action<ServiceExpeditionGRPC>? preparer = null, Ecouteur? ecouteur = null)
     {
         using var factory = ServeurDeTest.Creer();
         _ = factory.Server;
         var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, projet)).FullName, projet, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
         FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(new GroupePersistantDico(new Projet(EnumProduit.Server) { Nom = projet }.Cle).ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML);
         ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
-        var client = Client(factory, projet);
+        var client = Client(factory, projet, ecouteur);
         int id = Preparer(client, projet).Retour;
         string source = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Ventes.xlsx");
         using (var classeur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
@@ -146,8 +151,26 @@ public class ServiceExpeditionTests
     public void Une_diffusion_vers_un_dossier_du_reseau_local_y_depose_le_classeur()
     {
         string destination = Directory.CreateTempSubdirectory().FullName;
-        Diffuser("ProjetExpeditionDossier", fichier => fichier.Destination = new MyPath(destination));
+        var ecouteur = new Ecouteur();
+        Diffuser("ProjetExpeditionDossier", fichier => fichier.Destination = new MyPath(destination), ecouteur: ecouteur);
         Assert.True(File.Exists(Path.Combine(destination, "Ventes.xlsx")));
+        Assert.True(ecouteur.DiffusionTerminee.Task.Wait(TimeSpan.FromSeconds(20)));
+        Assert.Equal(EnumEtatProgression.Termine, ecouteur.DiffusionTerminee.Task.Result);
+    }
+
+    [Fact]
+    public void Une_diffusion_d_un_classeur_absent_se_termine_en_erreur_sans_rien_deposer()
+    {
+        string destination = Directory.CreateTempSubdirectory().FullName;
+        var ecouteur = new Ecouteur();
+        Diffuser("ProjetExpeditionAbsent", fichier =>
+        {
+            fichier.Source = Path.Combine(destination, "Absent.xlsx");
+            fichier.Destination = new MyPath(destination);
+        }, ecouteur: ecouteur);
+        Assert.True(ecouteur.DiffusionTerminee.Task.Wait(TimeSpan.FromSeconds(20)));
+        Assert.Equal(EnumEtatProgression.TermineAvecErreur, ecouteur.DiffusionTerminee.Task.Result);
+        Assert.Empty(Directory.GetFiles(destination));
     }
 
     [Fact]
