@@ -144,6 +144,7 @@ public class ServiceExpeditionTests
 
         Assert.True(client.AjouterDiffusion("Ventes", diffusion.Enregistrer(), new List<string>(), false).IsOperationReussie);
         Assert.True(client.LancerAsync(id).GetAwaiter().GetResult().IsOperationReussie);
+        Assert.True(ecouteur?.DiffusionTerminee.Task.Wait(TimeSpan.FromSeconds(20)) ?? true);
         client.Fermer();
     }
 
@@ -154,7 +155,6 @@ public class ServiceExpeditionTests
         var ecouteur = new Ecouteur();
         Diffuser("ProjetExpeditionDossier", fichier => fichier.Destination = new MyPath(destination), ecouteur: ecouteur);
         Assert.True(File.Exists(Path.Combine(destination, "Ventes.xlsx")));
-        Assert.True(ecouteur.DiffusionTerminee.Task.Wait(TimeSpan.FromSeconds(20)));
         Assert.Equal(EnumEtatProgression.Termine, ecouteur.DiffusionTerminee.Task.Result);
     }
 
@@ -168,7 +168,6 @@ public class ServiceExpeditionTests
             fichier.Source = Path.Combine(destination, "Absent.xlsx");
             fichier.Destination = new MyPath(destination);
         }, ecouteur: ecouteur);
-        Assert.True(ecouteur.DiffusionTerminee.Task.Wait(TimeSpan.FromSeconds(20)));
         Assert.Equal(EnumEtatProgression.TermineAvecErreur, ecouteur.DiffusionTerminee.Task.Result);
         Assert.Empty(Directory.GetFiles(destination));
     }
