@@ -74,7 +74,6 @@ namespace MyBuilder.BI.Tests
         [InlineData(true)]
         public void LesReportsPointentLeNouveauDossierEtModele(bool chargerReports)
         {
-            ReportBuilder.InitialiserFabrique();
             var manager = new ManagerProjetBuilder(EnumProduit.MyRecordCli, false);
             var serveur = new ServeurProjet(new ConfigurationServeur("serveur-ventes"));
             serveur.Sources.Add(new SourceProjetClient(EnumProduit.MyRecordCli, serveur, "Ventes"));
