@@ -45,6 +45,7 @@ namespace MyKernel.Engine.Moteur
                 return RetourAvecErreurHelper.CreateAnnuled<IEnumerable<RetourAvecListErreur<Enregistrement>>>();
             }
 
+#if TRI_ETENDU
             var champOrderBy = champsDestination.Where(champ => champ.FormuleBI.TriEtendue != EnumTriEtendue.Aucun)
                                                  .ToList();
 
@@ -52,6 +53,7 @@ namespace MyKernel.Engine.Moteur
             // queries must see the added fields, while the later steps must see the fields as they
             // were.
             champOrderBy.ForEach(champ => champ.FormuleBI.AjouterChampTopSiNecessaire());
+#endif
 
             //Preparation des requetes
             var erreurPreparationRequete = PreparateurMultiRequete.PreparationDesRequetes(requetes,
@@ -79,7 +81,9 @@ namespace MyKernel.Engine.Moteur
             var champDosetination = preparationRequetes.SelectMany(requete => requete.TakeChamps())
                                                         .ToList();
 
+#if TRI_ETENDU
             champOrderBy.ForEach(champ => champ.FormuleBI.RestaurerChampTopSiNecessaire());
+#endif
 
             //Execution des requetes
             var erreurExecution = ExecuterRequete(modele,
@@ -108,14 +112,14 @@ namespace MyKernel.Engine.Moteur
             // supply.
             foreach (var jointure in modele.LiensVirtuels)
             {
-                if (requetes.Any(requete => requete.Champs.Any(champ => champ.Owner.Equals(jointure.Colonne1.Owner))) ||
-                    requetes.Any(requete => requete.Champs.Any(champ => champ.Owner.Equals(jointure.Colonne2.Owner))))
+                if (requetes.Any(requete => requete.Champs.Any(champ => champ.Owner.Equals(jointure.Champ1.Owner))) ||
+                    requetes.Any(requete => requete.Champs.Any(champ => champ.Owner.Equals(jointure.Champ2.Owner))))
                 {
                     liendVirtuelARequeter.Add(jointure);
                 }
             }
 
-            var chainagesAFusionner = requetes.GetChainages(liendVirtuelARequeter)
+            var chainagesAFusionner = ChainageHelper.GetChainages(requetes, liendVirtuelARequeter)
                                               .ToList();
 
             // A destination field that comes back from more than one prepared query gets its own
@@ -124,7 +128,7 @@ namespace MyKernel.Engine.Moteur
             {
                 if (champDosetination.Count(c => c.Equals(champ.FormuleBI)) > 1)
                 {
-                    chainagesAFusionner.Add(requetes.AddChamp(champ.FormuleBI));
+                    chainagesAFusionner.Add(ChainageHelper.AddChamp(requetes, champ.FormuleBI));
                 }
             }
 
@@ -234,9 +238,9 @@ namespace MyKernel.Engine.Moteur
                 var trouve = false;
 
                 // The ChampSource links are followed down to the root field so that it can be
-                // compared with ChampBI on the chain links, which is the level the chains are
+                // compared with the field of the chain links, which is the level the chains are
                 // built at. A null source stays null, and chains are then searched for a null
-                // ChampBI.
+                // field.
                 descendant = champ.FormuleBI.ChampSource;
 
                 if (descendant != null)
@@ -247,20 +251,19 @@ namespace MyKernel.Engine.Moteur
                     }
                 }
 
-                var correspondanceChamp = listeChainage.FirstOrDefault(chainage => chainage.Chainons.Any(chainon => chainon.ChampBI == descendant));
+                var correspondanceChamp = listeChainage.FirstOrDefault(chainage => chainage.Chainons.Any(chainon => chainon.Champ == descendant));
 
                 if (correspondanceChamp != null)
                 {
-                    // Only the links whose Colonne2 owner is read by a query that is not a select
-                    // context, or whose context is SelectInner, are kept. The first of those links
-                    // whose owner has a field in the ordered list supplies the index.
-                    var correspondance = correspondanceChamp.Chainons.Where(chainon => requetes.Where(req => req.Champs.Any(c => c.Owner.Nom.ValeurChaine.Equals(chainon.Jointure.Colonne2.Owner.Nom.ValeurChaine)))
-                                                                                               .Any(req => !(req.Container is ISelectContexte) || ((ISelectContexte)req.Container).SelectInner))
+                    // Only the links whose field's owner is read by one of the queries are kept. The
+                    // first of those links whose owner has a field in the ordered list supplies the
+                    // index.
+                    var correspondance = correspondanceChamp.Chainons.Where(chainon => requetes.Any(req => req.Champs.Any(c => c.Owner == chainon.Champ.Owner)))
                                                             .ToList();
 
                     foreach (var chainon in correspondance)
                     {
-                        var indexChampId = champOrdered.IndexOf(ch => ch.FormuleBI.Owner.Equals(chainon.ChampBI.Owner));
+                        var indexChampId = champOrdered.IndexOf(ch => ch.FormuleBI.Owner.Equals(chainon.Champ.Owner));
 
                         if (indexChampId != -1)
                         {
@@ -307,18 +310,17 @@ namespace MyKernel.Engine.Moteur
                 }
             }
 
-            var correspondanceChamp = listeChainage.FirstOrDefault(chainage => chainage.Chainons.Any(chainon => chainon.ChampBI == descendant));
+            var correspondanceChamp = listeChainage.FirstOrDefault(chainage => chainage.Chainons.Any(chainon => chainon.Champ == descendant));
 
             if (correspondanceChamp != null)
             {
                 var correspondance =
-                    correspondanceChamp.Chainons.Where(chainon => requetes.Where(req => req.Champs.Any(c => c.Owner.Nom.ValeurChaine.Equals(chainon.Jointure.Colonne2.Owner.Nom.ValeurChaine)))
-                                                                          .Any(req => !(req.Container is ISelectContexte) || ((ISelectContexte)req.Container).SelectInner))
+                    correspondanceChamp.Chainons.Where(chainon => requetes.Any(req => req.Champs.Any(c => c.Owner == chainon.Champ.Owner)))
                                        .ToList();
 
                 foreach (var chainon in correspondance)
                 {
-                    if (champOrdered.Any(borderBy => borderBy.FormuleBI.Owner.Equals(chainon.ChampBI.Owner)))
+                    if (champOrdered.Any(borderBy => borderBy.FormuleBI.Owner.Equals(chainon.Champ.Owner)))
                     {
                         return false;
                     }
@@ -342,7 +344,7 @@ namespace MyKernel.Engine.Moteur
             foreach (var preparationRequete in preparationRequetes)
             {
                 var requeteFusion = new RequeteFusion(preparationRequete.TakePreparationMoteurSQL().ChampUtilises.Count,
-                                                      preparationRequete.TakePreparationMoteurSQL().ChampDansSelect.Count(champ => !champ.IsDouble));
+                                                      preparationRequete.TakePreparationMoteurSQL().ChampDansSelect.Count);
 
                 dic.Add(preparationRequete, requeteFusion);
             }
@@ -363,7 +365,7 @@ namespace MyKernel.Engine.Moteur
                         }
                     }
 
-                    var index = listeChainage.IndexOf(cha => cha.Chainons.Any(cho => cho.ChampBI == champSource));
+                    var index = listeChainage.IndexOf(cha => cha.Chainons.Any(cho => cho.Champ == champSource));
 
                     if (index != -1)
                     {
@@ -391,14 +393,14 @@ namespace MyKernel.Engine.Moteur
                         }
                     }
 
-                    if (listeChainage.Any(chainage => chainage.Chainons.Any(chainon => chainon.ChampBI == champSource)))
+                    if (listeChainage.Any(chainage => chainage.Chainons.Any(chainon => chainon.Champ == champSource)))
                     {
                         continue;
                     }
 
                     var table = champSource?.Owner as Table;
 
-                    if (table == null || listeRequete.Count(tab => tab.Table == table) <= 1)
+                    if (table == null || listeRequete.Count(tab => tab.ContainsTable(table)) <= 1)
                     {
                         continue;
                     }
@@ -490,7 +492,7 @@ namespace MyKernel.Engine.Moteur
             var retourRegroupement = MoteurRegroupementEnregistrement.RegrouperEtAjouterValeurSansOccurence(enregistrements,
                                                                                                             listeChampTriHierarchique,
                                                                                                             0,
-                                                                                                            starterIndexGenerator: false,
+                                                                                                            isViderReport: false,
                                                                                                             isDemandeAnnuler: isDemandeAnnuler,
                                                                                                             true,
                                                                                                             false);
@@ -580,9 +582,13 @@ namespace MyKernel.Engine.Moteur
 
                 // A field with no SelectContexteInformations counts as used. It is dropped only
                 // when IsUsed is explicitly false.
+#if SELECT_CONTEXTE
                 var champRequeteGenerateurUsed = champRequeteGenerateur.Where(champ => champ.FormuleBI.FormulaInformations.GetInfos<SelectContexteInformations>()
                                                                                             ?.IsUsed != false)
                                                                        .ToList();
+#else
+                var champRequeteGenerateurUsed = champRequeteGenerateur;
+#endif
 
                 var erreur = GenerateurListeEnregistrementKernel.GenererListeEnregistrementUneRequete(requete.TakePreparationMoteurSQL(),
                     requete.RequeteSQL,

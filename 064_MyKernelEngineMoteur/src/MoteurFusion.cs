@@ -14,7 +14,7 @@ namespace MyKernel.Engine.Moteur
         /// disposes the iteration. A null item inside a sequence is treated like the end of that
         /// side for that step.
         /// </summary>
-        private static IEnumerable<U> Fusionner<T, U>(IEnumerable<T> gauche, IEnumerable<T> droite, IFusionneur<T, U> fusionneur, int niveau) where T : class
+        internal static IEnumerable<U> Fusionner<T, U>(IEnumerable<T> gauche, IEnumerable<T> droite, IFusionneur<T, U> fusionneur, int niveau) where T : class
         {
             using IEnumerator<T> enumerateurGauche = gauche.GetEnumerator();
             using IEnumerator<T> enumerateurDroite = droite.GetEnumerator();

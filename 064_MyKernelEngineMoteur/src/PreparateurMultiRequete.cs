@@ -6,6 +6,7 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Execution.Formule;
 using MyKernel.BI.Execution.Interface;
 using MyKernel.BI.Moteur;
@@ -40,7 +41,7 @@ namespace MyKernel.Engine.Moteur
             {
                 // A virtual link is kept only when a request uses it as its parent relation or as
                 // a child key. Unused links never take part in the request chainings.
-                if (requetes.Any(x => x.RelationParent == liaisonvirtuel) || requetes.Any(x => x.Filles.ContainsKeyExt(liaisonvirtuel)))
+                if (requetes.Any(x => x.Champs.Any(champ => ReferenceEquals(champ, liaisonvirtuel.Champ1) || ReferenceEquals(champ, liaisonvirtuel.Champ2))))
                 {
                     liaisonVirtuels.Add(liaisonvirtuel);
                 }
@@ -57,7 +58,7 @@ namespace MyKernel.Engine.Moteur
             #region Séparation des champs
 
             // On ne prend que les champs qui sont liés à une requete
-            foreach (var champDestination in champsDestination.Where(x => x.FormuleTelbeZa.Target is Champ).Select(x => (Champ)x.FormuleTelbeZa.Target))
+            foreach (var champDestination in champsDestination.Select(x => x.FormuleBI))
             {
                 var result = new List<Champ>();
                 // Collects the source fields the destination field depends on, so a constant ends
@@ -106,7 +107,7 @@ namespace MyKernel.Engine.Moteur
                 {
                     // Si on trouve l'une d'elle dans les requetes, cela veut dire qu'on ne cherche pas dans les chainages mais sa propre requete
                     IList<IRequete> requetesTables =
-                        requetes.Where(x => tables.Contains(x.Table)).ToList();
+                        requetes.Where(x => tables.Any(x.ContainsTable)).ToList();
                     // A request built directly on a source table takes the whole destination
                     // field. Chainings are not consulted in that case.
                     if (requetesTables.Count > 0)
@@ -128,7 +129,7 @@ namespace MyKernel.Engine.Moteur
                             {
                                 // The fallback adds raw source fields to every request whose
                                 // tables contain them.
-                                var requetesEnCours = requetes.Where(x => x.Table.ContainsTable(champSource)).ToList();
+                                var requetesEnCours = requetes.Where(x => champSource.Owner is Table table && x.ContainsTable(table)).ToList();
                                 if (requetesEnCours.Count > 0)
                                 {
                                     foreach (var requete in requetesEnCours)
@@ -151,12 +152,12 @@ namespace MyKernel.Engine.Moteur
                 // rewrites fields in place. A shared filter would carry one request's changes into
                 // the next.
                 var IFiltreGroupeExecution_where =
-                    filtreWhere != null ? filtreWhere.Cloner() : null;
+                    filtreWhere != null ? (IFiltreGroupeExecution)((ICopyable)filtreWhere).Cloner() : null;
 
                 if (IFiltreGroupeExecution_where != null)
                     TraitementFiltre(IFiltreGroupeExecution_where, requete, chainages);
 
-                var IFiltreGroupeExecution_having = filtreHaving != null ? filtreHaving.Cloner() : null;
+                var IFiltreGroupeExecution_having = filtreHaving != null ? (IFiltreGroupeExecution)((ICopyable)filtreHaving).Cloner() : null;
 
                 if (IFiltreGroupeExecution_having != null)
                     TraitementFiltre(IFiltreGroupeExecution_having, requete, chainages);
@@ -198,7 +199,7 @@ namespace MyKernel.Engine.Moteur
             if (premierChamp == null) return;
 
             Table tableParent = (Table)premierChamp.Owner;
-            IRequete requeteTableParent = requetes.FirstOrDefault(x => x.Table == tableParent);
+            IRequete requeteTableParent = requetes.FirstOrDefault(x => x.ContainsTable(tableParent));
             // With no request on the anchor's table, the formula and dictionary are left
             // untouched.
             if (requeteTableParent == null) return;
@@ -294,7 +295,7 @@ namespace MyKernel.Engine.Moteur
             EnumTypeExecution execution)
         {
             var selectedFormuleChamps =
-                champSelect.Select(x => x as IFormuleExecutionBI<Champ>).ToList();
+                champSelect.ToEnumerableChampFormule().ToList();
             
             var myresult = new PreparationMoteurSQL(false);
 

@@ -49,6 +49,8 @@ namespace MyKernel.BI.BI.MyEnum
         Standard,
         Variance,
         VarianceFormule,
-        VariationEnPourcentage
+        VariationEnPourcentage,
+        // one value per record, read by the multi-query generation (no row limit)
+        AgregationEnregistrement
     }
 }

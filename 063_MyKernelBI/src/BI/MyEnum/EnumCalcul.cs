@@ -21,6 +21,7 @@ namespace MyKernel.BI.BI.MyEnum
         Colonne,
         IsChampAgrege,
         Moyenne,
-        NonMonoReport
+        NonMonoReport,
+        Count // un count(*) sur chaque table, sans distinct (génération multi-requête)
     }
 }
