@@ -87,7 +87,7 @@ public sealed partial class RecuperationWebService
     /// Demande un jeton à l'URL de jeton de la connexion : par le jeton de rafraîchissement, sinon par le code
     /// d'autorisation, sinon par les identifiants du client (Login et mot de passe de la connexion).
     /// </summary>
-    internal static RetourAvecErreur<TokenOAuth> GetToken(ConnexionWebService connexion, string code, string refreshToken)
+    public static RetourAvecErreur<TokenOAuth> GetToken(ConnexionWebService connexion, string code, string refreshToken)
     {
         try
         {

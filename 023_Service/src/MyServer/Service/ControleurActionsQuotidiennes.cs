@@ -35,17 +35,21 @@ namespace MyServer.Service
 
         private static Action _rafraichirCacheIdp;
 
+#if DRIVES_REST
         private static IDriveReadOnlyHelper _driveRestHelper;
 
         private static IDriveReadOnlyHelper _driveCloudConnectHelper;
+#endif
         /// <summary>
         /// When isService is false, no timer is started. The helpers and the project source are
         /// still stored so the public on-demand methods work.
         /// </summary>
         public static void Initialiser(bool isService, Func<IEnumerable<ProjetServeur>> getProjects, Action rafraichirCacheIdp)
         {
+#if DRIVES_REST
             _driveRestHelper = MyKernel.BI.BI.Helper.FabriqueDriveHelper.FabriquerReadOnly(EnumTypeDrive.Rest);
             _driveCloudConnectHelper = MyKernel.BI.BI.Helper.FabriqueDriveHelper.FabriquerReadOnly(EnumTypeDrive.CloudConnect);
+#endif
             _getProjects = getProjects;
             _rafraichirCacheIdp = rafraichirCacheIdp;
 
@@ -221,7 +225,7 @@ namespace MyServer.Service
                         if (!toutLeTemps && !Demarrer(connexionWs.Recurrence, connexionWs.RecurrenceHebdomadaire, heure.Value, 0))
                             continue;
 
-                        if (connexionWs.TypeAuthentification != EnumTypeAuthentification.OAuth)
+                        if (connexionWs.TypeAuthentification != EnumTypeAuthentification.OAuth20)
                             continue;
 
                         // A missing token, a token of another type, or an empty refresh token is
@@ -244,7 +248,7 @@ namespace MyServer.Service
                             tokenOAuth.Token = nouveauTokenOauth.Token; // On modifie le token de l'idp
                             tokenOAuth.RefreshToken = nouveauTokenOauth.RefreshToken;
 
-                            connexionWs.TokenOAuth.Copy(tokenOAuth);    // Et on modifie le token de la connexion (qui avait été créé comme une copie et retourné par le moteur)
+                            connexionWs.TokenOAuth.Copy(tokenOAuth, CopyArgs.Defaut);    // Et on modifie le token de la connexion (qui avait été créé comme une copie et retourné par le moteur)
 
                             aEteModifie = true;
                             messages.Add(new RetourAvecErreur(true, string.Format(Traduction.rs_TokenConnexion01CorrectementActualise, connexionWs.Nom, Traduction.rs_WebService)));
@@ -256,6 +260,7 @@ namespace MyServer.Service
                             messages.Add(new RetourAvecErreur(false, messageErreur));
                         }
                     }
+#if CDATA_REST_CONNECT
                     else if (connexion is ConnexionBaseDeDonnee connexionDb)
                     {
                         foreach (var cDataBase in connexionDb.BaseDeDonnees.OfType<BaseDeDonneeCDataBase>())
@@ -326,6 +331,7 @@ namespace MyServer.Service
                             }
                         }
                     }
+#endif
                 }
 
                 // The OAuth configuration is written once, only if at least one connection
@@ -357,6 +363,7 @@ namespace MyServer.Service
             // AuthentifierAsync updating tokenBase in place.
             var tokenAValider = tokenBase.Cloner();
             RetourAvecErreur<TokenBase> retourValidationTokenDrive;
+#if DRIVES_REST
             switch (tokenBase.TypeToken)
             {
                 case EnumTypeToken.Csrf:
@@ -379,6 +386,13 @@ namespace MyServer.Service
                 System.Diagnostics.Debugger.Break();
                 return RetourAvecErreur.OperationReussie;
             }
+#else
+            // The helper that the factory registers for the drive's kind and the token's kind. It is
+            // disconnected before the result is examined.
+            IDriveReadOnlyHelper driveHelper = MyKernel.BI.BI.Helper.FabriqueDriveHelper.FabriquerReadOnly(drive.TypeDeDrive, tokenBase.TypeToken);
+            retourValidationTokenDrive = await driveHelper.AuthentifierAsync(tokenBase, false, drive, false, null);
+            await driveHelper.DeconnecterAsync();
+#endif
 
             if (!retourValidationTokenDrive.IsOperationReussie)
                 return new RetourAvecErreur(false, string.Format(Traduction.rs_ErreurAuthentificationRafraichissementTokenDuDrive01, drive.Nom, retourValidationTokenDrive.MessageErreur));
@@ -397,6 +411,7 @@ namespace MyServer.Service
             return toReturn;
         }
 
+#if CDATA_REST_CONNECT
         private static RetourAvecErreur TestConnexionAccessTokenOAuth(BaseDeDonneeCDataBase cDataBase, string nomProjet)
         {
             try
@@ -445,9 +460,11 @@ namespace MyServer.Service
                 return new RetourAvecErreur(ex, false, string.Format(Traduction.rs_ErreurLorsRecuperationTokenPourConnexion0Projet12, cDataBase.Nom, nomProjet, ex.Message));
             }
         }
+#endif
 
         private static async Task VerifierObsolescenceElements(bool toutLeTemps, DateTime heure, ProjetServeur projetServeur)
         {
+#if OBSOLESCENCE_AUTRE_VERSION
             await Task.Run(
                 () =>
                 {
@@ -550,6 +567,7 @@ namespace MyServer.Service
                     }
                 }
             }
+#endif
         }
 
         /// <summary>
@@ -562,7 +580,7 @@ namespace MyServer.Service
             {
                 IsRecurrenceActive = true,
                 DateDebut = new DateTime(1,1,1, heureDebut, 0, 0),
-                FrequenceType = EnumFrequenceMAJ.Mensuel,
+                FrequenceType = EnumFrequenceMAJ.Mensuelle,
                 Recurrence = recurrence,
                 RecurrenceHebdomadaire = recurrenceHebdomadaire.ToList(),
                 RecurrenceMinutes = 4,
