@@ -344,7 +344,7 @@ namespace MyKernel.Engine.Moteur
             foreach (var preparationRequete in preparationRequetes)
             {
                 var requeteFusion = new RequeteFusion(preparationRequete.TakePreparationMoteurSQL().ChampUtilises.Count,
-                                                      preparationRequete.TakePreparationMoteurSQL().ChampDansSelect.Count);
+                                                      preparationRequete.TakePreparationMoteurSQL().ChampDansSelect.Count(champ => !champ.IsDouble));
 
                 dic.Add(preparationRequete, requeteFusion);
             }

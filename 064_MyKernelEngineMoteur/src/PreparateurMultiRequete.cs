@@ -86,10 +86,10 @@ namespace MyKernel.Engine.Moteur
                 bool needFilterDistinct = false;
                 if (result.Count == 1)
                 {
-                    // A single source field whose table appears in a model chaining is replaced by
+                    // A single source field that a model chaining holds (a link key) is replaced by
                     // the chained field of each link. Only the links whose request belongs to this
                     // preparation are used.
-                    List<Chainage> chainagesMatched = chainagesModele.Where(x => x.Chainons.Any(y => y.Champ.Owner == result[0].Owner)).ToList();
+                    List<Chainage> chainagesMatched = chainagesModele.Where(x => x.Chainons.Any(y => y.Champ == result[0])).ToList();
                     if (chainagesMatched.Any())
                     {
                         needFilterDistinct = true;
@@ -333,7 +333,8 @@ namespace MyKernel.Engine.Moteur
 
             internal void AjouterChamp(Champ champ)
             {
-                _champSelect.Add(champ);
+                if (!_champSelect.Contains(champ))
+                    _champSelect.Add(champ);
             }
 
             internal List<Champ> ObtenirChamps()

@@ -80,14 +80,15 @@ namespace MyKernel.BI.Execution.Classe
 
         /// <summary>
         /// Only a Champ owner whose ChampSource is also a Champ gets a dependency. The match is the
-        /// first other candidate sharing the same formula instance by reference (two fields read
-        /// as they are both have none). If none matches, any dependency already set is kept.
+        /// first other candidate that is the source field itself, or that shares its formula
+        /// instance by reference (a field read as it is has none, and is matched only as itself).
+        /// If none matches, any dependency already set is kept.
         /// </summary>
         internal void _SetChampDependance(IEnumerable<ChampCalculateur> champsToSearch)
         {
             if (_formuleOwner is Champ champSQL && champSQL.ChampSource is Champ champforInternalSQL)
             {
-                var champDependance = champsToSearch.FirstOrDefault(x => x != this && ReferenceEquals(x.FormuleTelbeZa, champforInternalSQL.FormuleTelbeZa));
+                var champDependance = champsToSearch.FirstOrDefault(x => x != this && (ReferenceEquals(x._formuleOwner, champforInternalSQL) || champforInternalSQL.FormuleTelbeZa != null && ReferenceEquals(x.FormuleTelbeZa, champforInternalSQL.FormuleTelbeZa)));
                 if (champDependance != null)
                 {
                     _SetChampDependance(champDependance);
