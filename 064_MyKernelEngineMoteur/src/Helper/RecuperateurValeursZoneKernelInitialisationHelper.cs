@@ -41,9 +41,9 @@ namespace MyKernel.Engine.Moteur.Helper
                                                                        IFiltreGroupeExecution filtreHaving,
                                                                        IEnumerable<IFormuleExecutionBI<IFormuleBI>> champs)
         {
-            // Zone values are only fetched for the ClientExcel requeteur type; every other type
+            // Zone values are only fetched for the Excel requeteur type; every other type
             // returns success without filling anything.
-            if (modele.TypeRequeteur == EnumTypeRequeteur.ClientExcel)
+            if (modele.TypeRequeteur == EnumTypeRequeteur.Excel)
             {
                 // A connection identifier is only passed for a local file with an absolute path.
                 // For a relative path or another kind of access it stays null.

@@ -38,7 +38,6 @@ namespace MyKernel.Engine.Moteur.Helper
             }
         }
 
-#if ENUM_CALCUL_SOMME
         /// <summary>
         /// Affecter les valeurs des zones à ses filtres
         /// </summary>
@@ -59,7 +58,6 @@ namespace MyKernel.Engine.Moteur.Helper
             }
         }
 
-#endif
         /// <summary>
         /// Affecter les valeurs des zones à ses filtres
         /// </summary>

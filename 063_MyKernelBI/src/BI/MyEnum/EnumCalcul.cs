@@ -22,6 +22,7 @@ namespace MyKernel.BI.BI.MyEnum
         IsChampAgrege,
         Moyenne,
         NonMonoReport,
-        Count // un count(*) sur chaque table, sans distinct (génération multi-requête)
+        Count, // un count(*) sur chaque table, sans distinct (génération multi-requête)
+        Somme // champ calculé par une somme, dont les zones reçoivent leurs valeurs comme celles d'un champ Calcule
     }
 }

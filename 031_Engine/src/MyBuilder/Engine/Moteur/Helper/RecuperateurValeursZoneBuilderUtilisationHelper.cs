@@ -45,9 +45,7 @@ namespace MyBuilder.Engine.Moteur.Helper
         {
             foreach (var champReport in champs)
             {
-#if ENUM_CALCUL_SOMME
                 recuperateur.AffecterValeursZonesToUnChampCalcule(champReport, isZoneVideDonneAll, isFromCenter);
-#endif
                 var champChiffreReport = champReport as ChampReport;
                 // LibelleFormule is dereferenced without a null check, so every ChampReport must
                 // carry one. Non-ChampReport fields fall out through the first '?.'.
