@@ -21,6 +21,8 @@ namespace MyKernel.BI.BI.MyEnum
         Colonne,
         IsChampAgrege,
         Moyenne,
-        NonMonoReport
+        NonMonoReport,
+        Count, // un count(*) sur chaque table, sans distinct (génération multi-requête)
+        Somme // champ calculé par une somme, dont les zones reçoivent leurs valeurs comme celles d'un champ Calcule
     }
 }
