@@ -1,7 +1,10 @@
 using MyBuilder.BI.BI.Interface;
 using MyBuilder.BI.BI.MyEnum;
 using MyBuilder.BI.Classe;
+using MyException.FW.Classe;
 using MyKernel.BI.BI.Interface;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
 using MyTableur.FW.FW.Interface;
 using MyTableur.FW.FW.MyEnum;
 
@@ -38,6 +41,22 @@ namespace MyBuilder.BI.BI.Classe
 
         /// <summary>Format propre du report en listing.</summary>
         public FormatListing FormatListing { get; } = new FormatListing();
+
+        /// <summary>Le report, puis ses deux formats propres, chacun sous sa clé (ceux d'un report qui n'en a pas restent les formats par défaut).</summary>
+        public override RetourAvecListErreur Charger(GroupePersistantDico groupe, EnumEnregistrerArgs args, bool isChargerDepuisGray)
+        {
+            var retour = base.Charger(groupe, args, isChargerDepuisGray);
+            retour.AddRange(groupe.ChargerIEnregistrable(isChargerDepuisGray, args, FormatTableauCroise));
+            retour.AddRange(groupe.ChargerIEnregistrable(isChargerDepuisGray, args, FormatListing));
+            return retour;
+        }
+
+        public override void Enregistrer(GroupePersistantDico groupe, EnumEnregistrerArgs args)
+        {
+            base.Enregistrer(groupe, args);
+            groupe.AjouterIEnregistrable(args, FormatTableauCroise);
+            groupe.AjouterIEnregistrable(args, FormatListing);
+        }
 
         /// <summary>
         /// Reprend les styles du format donné ; le report garde le nom de son format (its callers set that name first, then

@@ -32,7 +32,7 @@ namespace MyBuilder.Engine.Processus
             if (!tableaux.IsOperationReussie)
                 return new RetourAvecListErreurEtWarnings<RetourTableauTableur>(tableaux);
 
-            var miseEnForme = new ReportMiseEnForme(_Report, (disposition, fusionneur) => GetFormatReport(disposition));
+            var miseEnForme = new ReportMiseEnForme(_Report, GetFormatReport);
             var fusionneurFormat = new FusionneurFormat();
             var retour = new RetourAvecListErreurEtWarnings<RetourTableauTableur>(new RetourTableauTableur(), false);
             bool premier = true;
@@ -97,11 +97,24 @@ namespace MyBuilder.Engine.Processus
         private RetourAvecListErreurEtWarnings<RetourTableauTableur> GetPropriete_Tableaux(EnumTableur tableur, bool isViderReport, DateTime? dateHorodate, RecuperateurValeurs recuperateur, bool isZoom, bool isZoomEnCours, bool isMAJReport)
             => CreerRetourTableur(tableur, dateHorodate, recuperateur, isZoom, isViderReport);
 
-        private IReadOnlyFormat GetFormatReport(EnumDisposition disposition)
+        /// <summary>
+        /// Le format complet d'une cellule : le format propre du report fusionné sur son modèle de format. Une cellule de
+        /// listing porte la disposition de sa place parmi les cellules (l'en-tête, une ligne, la ligne du total), que le
+        /// format du listing range sous les siennes. Une disposition que le format du report ne range pas n'a pas de format.
+        /// </summary>
+        private IReadOnlyFormat GetFormatReport(EnumDisposition disposition, FusionneurFormat fusionneur)
         {
-            if (_Report is IFormatTableauCroiseOwner croise)
-                return croise.FormatTableauCroise.GetFormat(disposition);
-            return (_Report as IFormatListingOwner)?.FormatListing.GetFormat(disposition);
+            if (!_Report.TypeReport.IsFormatTableauCroise())
+                disposition = disposition switch
+                {
+                    EnumDisposition.GeneralIndicateur => EnumDisposition.ListingLibelle,
+                    EnumDisposition.Fin_Vide_Sparadrap => EnumDisposition.Ligne1,
+                    EnumDisposition.Fin_DoubleSparadrap => EnumDisposition.Total,
+                    _ => disposition,
+                };
+            if (_Report is not IReportFormat report || report.GetFormat(disposition, false, fusionneur, report.TypeReport) == null)
+                return null;
+            return report.GetFullFormat(disposition, fusionneur);
         }
     }
 }

@@ -146,6 +146,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         /// <summary>
         /// Le listing mis en forme par MoteurMiseEnForme : les montants et leur total portent le masque de leur champ, les
         /// régions le masque standard ; un report horodaté a sous son tableau la date de l'exécution au masque date-heure.
+        /// Le format propre du listing, rechargé avec le report, habille son en-tête, ses lignes et sa ligne de total.
         /// </summary>
         [Fact]
         public async Task UnListingMisEnFormePorteLeMasqueDeSesChampsEtSonHorodatage()
@@ -153,6 +154,9 @@ namespace MyBuilder.Engine.Moteur.Tests
             var (connexion, modele, report) = ListingAvecTotal();
             report.ChampListings[1].Masque = new MasqueAffichage("# ##0.00 €");
             report.ProprieteGenerale.IsHorodate = true;
+            report.FormatListing.LibelleListing.FontName = "Verdana";
+            report.FormatListing.Ligne1Listing.ForeColor = System.Drawing.Color.Navy;
+            report.FormatListing.TotalListing.IsGras = true;
             var execution = new DateTime(2026, 3, 2, 9, 30, 0);
 
             var tableau = await Calculer(connexion, modele, report, false, execution);
@@ -161,6 +165,7 @@ namespace MyBuilder.Engine.Moteur.Tests
             Assert.All(Enumerable.Range(1, 4), y => Assert.Equal("# ##0.00 €", tableau[1, y].Masque));
             Assert.All(Enumerable.Range(1, 4), y => Assert.Equal(MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueStandard), tableau[0, y].Masque));
             Assert.Equal((execution, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueDateHeure)), (tableau[0, 5].Valeur, tableau[0, 5].Masque));
+            Assert.Equal(("Verdana", System.Drawing.Color.Navy.ToArgb(), true), (tableau[1, 0].Format?.FontName, tableau[0, 2].Format?.ForeColor?.ToArgb(), tableau[1, 4].Format?.IsGras));
         }
 
         /// <summary>
