@@ -87,7 +87,7 @@ internal sealed partial class UtilisateurEditVM : ProprieteVueModeleDCBaseBase, 
         Regles.Add(regleNouvelUtilisateurPasswordLongueurMin);
 
 
-        IsAccepteActiveDirectory = compteSysteme.ConfigurationIdentityProvider.Type != ENUM_AD_PROVIDER.NONE;
+        IsAccepteActiveDirectory = compteSysteme.ConfigurationIdentityProvider.Type != MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.Aucun;
 
         _regleUtilisateurAD = new RegleLambda(() => CheckUtilisateurAD());
         Regles.Add(_regleUtilisateurAD);

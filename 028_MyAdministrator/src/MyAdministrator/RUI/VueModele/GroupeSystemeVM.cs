@@ -51,28 +51,28 @@ namespace MyAdministrator.RUI.VueModele
         public bool IsLicenceManager { get => ObjetBinded.IsGroupeOf(GetTypeLicenceAffected(EnumLicence.Manager)); set { ActiverDesactiverLicence(value, GetTypeLicenceAffected(EnumLicence.Manager)); OnPropertyChanged(NomMembreIsLicenceManager); DestroyLicenceDependante(); } }
 
         private static readonly string NomMembreIsLicenceManagerEnabled = ReflexionHelper<GroupeSystemeVM>.GetNomMembreAvecAjout(obj => obj.IsLicenceManagerEnabled);
-        public bool IsLicenceManagerEnabled => LicenceRuleHelper.GroupeSystemeXLicenceManagerIsEnable(this);
+        public bool IsLicenceManagerEnabled => LicenceRuleHelper.LicenceManager(this);
 
         private static readonly string NomMembreLicenceManagerTooltip = ReflexionHelper<GroupeSystemeVM>.GetNomMembreAvecAjout(obj => obj.LicenceManagerTooltip);
-        public string LicenceManagerTooltip => LicenceRuleHelper.GroupeSystemeXLicenceManagerIsEnable(this, true);
+        public string LicenceManagerTooltip => LicenceRuleHelper.LicenceManager(this, true);
 
         private static readonly string NomMembreIsLicenceViewer = ReflexionHelper<GroupeSystemeVM>.GetNomMembreAvecAjout(obj => obj.IsLicenceViewer);
         public bool IsLicenceViewer { get => ObjetBinded.IsGroupeOf(GetTypeLicenceAffected(EnumLicence.Viewer)); set { ActiverDesactiverLicence(value, GetTypeLicenceAffected(EnumLicence.Viewer)); OnPropertyChanged(NomMembreIsLicenceViewer); DestroyLicenceDependante(); } }
 
         private static readonly string NomMembreIsLicenceViewerEnable = ReflexionHelper<GroupeSystemeVM>.GetNomMembreAvecAjout(obj => obj.IsLicenceViewerEnabled);
-        public bool IsLicenceViewerEnabled => LicenceRuleHelper.GroupeSystemeXLicenceViewerIsEnable(this);
+        public bool IsLicenceViewerEnabled => LicenceRuleHelper.LicenceViewer(this);
 
         private static readonly string NomMembreLicenceViewerTooltip = ReflexionHelper<GroupeSystemeVM>.GetNomMembreAvecAjout(obj => obj.LicenceViewerTooltip);
-        public string LicenceViewerTooltip => LicenceRuleHelper.GroupeSystemeXLicenceViewerIsEnable(this, true);
+        public string LicenceViewerTooltip => LicenceRuleHelper.LicenceViewer(this, true);
 
         private static readonly string NomMembreIsLicenceCenter = ReflexionHelper<GroupeSystemeVM>.GetNomMembreAvecAjout(obj => obj.IsLicenceCenter);
         public bool IsLicenceCenter { get => ObjetBinded.IsGroupeOf(GetTypeLicenceAffected(EnumLicence.Center)); set { ActiverDesactiverLicence(value, GetTypeLicenceAffected(EnumLicence.Center)); OnPropertyChanged(NomMembreIsLicenceCenter); DestroyLicenceDependante(); } }
 
         private static readonly string NomMembreIsLicenceCenterEnable = ReflexionHelper<GroupeSystemeVM>.GetNomMembreAvecAjout(obj => obj.IsLicenceCenterEnabled);
-        public bool IsLicenceCenterEnabled => LicenceRuleHelper.GroupeSystemeXLicenceCenterIsEnable(this);
+        public bool IsLicenceCenterEnabled => LicenceRuleHelper.LicenceCenter(this);
 
         private static readonly string NomMembreLicenceCenterTooltip = ReflexionHelper<GroupeSystemeVM>.GetNomMembreAvecAjout(obj => obj.LicenceCenterTooltip);
-        public string LicenceCenterTooltip => LicenceRuleHelper.GroupeSystemeXLicenceCenterIsEnable(this, true);
+        public string LicenceCenterTooltip => LicenceRuleHelper.LicenceCenter(this, true);
 
         /// <summary>
         /// Each licence flag can change whether the others are allowed, so every enabled state and

@@ -211,7 +211,7 @@ namespace MyAdministrator.RUI.VueModele
         /// </summary>
         public bool IsLicenceManagerEnabled
         {
-            get { return LicenceRuleHelper.CanExecuteLmCommand(this) && !IsBloqued && !HasGroupADManager(); }
+            get { return LicenceRuleHelper.LicenceManager(this) && !IsBloqued && !HasGroupADManager(); }
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace MyAdministrator.RUI.VueModele
                 {
                     return BuildGraoupsADToolTip(ObjetBinded.Groupes.Where(HasGroupADManager));
                 }
-                return IsBloqued ? Traduction.rs_CetUtilisateurEstBloqued : LicenceRuleHelper.CanExecuteLmDescription(this, false);
+                return IsBloqued ? Traduction.rs_CetUtilisateurEstBloqued : LicenceRuleHelper.LicenceManager(this, false);
             }
         }
 
@@ -304,7 +304,7 @@ namespace MyAdministrator.RUI.VueModele
 
         public bool IsLicenceViewerEnabled
         {
-            get { return LicenceRuleHelper.CanExecuteLvCommand(this) && !IsBloqued && !HasGroupADViewer(); }
+            get { return LicenceRuleHelper.LicenceViewer(this) && !IsBloqued && !HasGroupADViewer(); }
 
         }
 
@@ -316,7 +316,7 @@ namespace MyAdministrator.RUI.VueModele
                 {
                     return BuildGraoupsADToolTip(ObjetBinded.Groupes.Where(HasGroupADViewer));
                 }
-                return IsBloqued ? Traduction.rs_CetUtilisateurEstBloqued : LicenceRuleHelper.CanExecuteLvDescription(this, false);
+                return IsBloqued ? Traduction.rs_CetUtilisateurEstBloqued : LicenceRuleHelper.LicenceViewer(this, false);
             }
         }
 
@@ -385,7 +385,7 @@ namespace MyAdministrator.RUI.VueModele
 
         public bool IsLicenceCenterEnabled
         {
-            get { return LicenceRuleHelper.CanExecuteLcCommand(this) && !IsBloqued && !HasGroupADCenter(); }
+            get { return LicenceRuleHelper.LicenceCenter(this) && !IsBloqued && !HasGroupADCenter(); }
         }
 
         public string LicenceCenterTooltip
@@ -396,7 +396,7 @@ namespace MyAdministrator.RUI.VueModele
                 {
                     return BuildGraoupsADToolTip(ObjetBinded.Groupes.Where(HasGroupADCenter));
                 }
-                return IsBloqued ? Traduction.rs_CetUtilisateurEstBloqued : LicenceRuleHelper.CanExecuteLcDescription(this, false);
+                return IsBloqued ? Traduction.rs_CetUtilisateurEstBloqued : LicenceRuleHelper.LicenceCenter(this, false);
             }
         }
 
