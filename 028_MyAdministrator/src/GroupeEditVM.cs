@@ -35,11 +35,11 @@ internal sealed partial class GroupeEditVM : IdentityProviderSearchProperties
     private ICommand _annulerCommand;
 
     internal GroupeEditVM(ProjetAdministratorDC projetAdministratorDC, PersistanceProjetClient persistanceProjet)
-        : base(projetAdministratorDC, persistanceProjet.InfoCompte.IdentityProviderType != ENUM_AD_PROVIDER.NONE)
+        : base(projetAdministratorDC, persistanceProjet.InfoCompte.IdentityProviderType != MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.Aucun)
     {
         _nouveauGroupeTelbeZa = new UtilisateurGroupe(persistanceProjet.Projet, persistanceProjet.Projet.GestionUtilisateurs);
 
-        _rechercheGroupe = new RechercheUtilisateurBaseVM(EnumTypeRechercheUtilisateur.CREATION_GROUPE, persistanceProjet, persistanceProjet.Projet.GestionUtilisateurs.Groupes.OfType<UtilisateurBase>().ToList());
+        _rechercheGroupe = new RechercheUtilisateurBaseVM(EnumTypeRechercheUtilisateur.Groupes, persistanceProjet, persistanceProjet.Projet.GestionUtilisateurs.Groupes.OfType<UtilisateurBase>().ToList(), EnumModeRechercheUtilisateur.IdentityProviderUniquement, false);
 
         _regleNouveauGroupeNomRenseigned = new RegleStringVide(() => Nom, () => IsAjoutNouvelUtilisateurTelbeZa, Traduction.rs_LeNomNePeutPasEtreVide);
         Regles.Add(RegleNouveauGroupeNomRenseigned);
