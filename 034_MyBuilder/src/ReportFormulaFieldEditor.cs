@@ -76,7 +76,7 @@ internal sealed partial class ReportFormulaFieldEditor
         }
         else
         {
-            _ReportVM.VoirValeurChamp2(first.ObjetBinded);
+            _ReportVM.IsClickDetailValeur(first.ObjetBinded);
         }
     }
 

@@ -910,9 +910,19 @@ internal sealed partial class ReportPreferencesVM : ProprieteVueModeleDCBase, IC
     /// Preferences are always recorded for undo first. The open report is refreshed only when one
     /// is attached and it is in field view or final report view.
     /// </summary>
+    public override UndoRedoBase CreerUndoRedoPourCreation()
+    {
+        return CreerUndoRedoPourModification();
+    }
+
+    public override UndoRedoBase CreerUndoRedoPourModification()
+    {
+        return new PreferenceUndoRedo(this, _PreferenceBuilder, _ManagerProjetBuilder);
+    }
+
     protected override void Appliquer()
     {
-        UndoRedoManager.Do(new PreferenceUndoRedo(this, _PreferenceBuilder, _ManagerProjetBuilder));
+        UndoRedoManager.Do(CreerUndoRedoPourModification());
 
         // ReportVM may be null so that a result can be built only to test a preference; the report
         // refresh is then skipped.
