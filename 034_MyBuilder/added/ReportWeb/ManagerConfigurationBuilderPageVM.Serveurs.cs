@@ -1,4 +1,12 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using GalroVik.FW.Classe;
+using MyBuilder.BI.MyPreference.Classe;
 using MyException.FW.Classe;
+using MyKernel.BI.Helper;
+using MyKernel.RUI.VueModele;
+using MyTranslation.FW;
 
 namespace MyBuilder.RUI.VueModele;
 
@@ -14,4 +22,54 @@ public partial class ManagerConfigurationBuilderPageVM
             RemplirServeursProjets();
         return retour;
     }
+
+    /// <summary>
+    /// The project of that name that the server serves to that account, or null.
+    /// </summary>
+    internal SourceProjetClientVM GetSourceProjetVMToOpenByIdCompte(string projet, string serveur, int idCompte)
+    {
+        return ServeursProjets.Where(s => s.NomServeur == serveur && s.ObjetBinded.Compte.Id == idCompte)
+            .SelectMany(s => s.Projets).FirstOrDefault(p => p.Nom == projet);
+    }
+
+    /// <summary>
+    /// Asks the server for its projects again, saves the servers and lists them anew.
+    /// </summary>
+    internal async Task ActualiserServeurProjet(ServeurProjetVM serveurVM)
+    {
+        var serveur = serveurVM.ObjetBinded;
+        RetourAvecErreur retour = await Task.Run(() => ServeurProjetHelper.Load(serveur.SourceProjets, serveur.ConfigurationServeur));
+        if (retour.IsOperationReussie)
+            retour = ManagerConfigurationProjet.EnregistrerServeursProjets();
+        if (!retour.IsOperationReussie)
+        {
+            Prompt.ShowRetourAvecErreur(retour);
+            return;
+        }
+        RemplirServeursProjets();
+        PostActualisationServeurProjet(serveurVM);
+    }
+
+    /// <summary>
+    /// A recent model whose project is not open: the project of its server and name is opened, then its folder
+    /// and model are chosen as one undoable step.
+    /// </summary>
+    internal void ChargerModele(ModeleRecent modeleRecent)
+    {
+        var source = AllSources.OfType<SourceProjetClientVM>().FirstOrDefault(s => string.Equals(s.NomServeur, modeleRecent.NomServeur, StringComparison.OrdinalIgnoreCase) && s.Nom == modeleRecent.NomConfiguration);
+        if (source == null)
+        {
+            Prompt.ShowMessage(string.Format(Traduction.rs_Projet0IntrouvableSurServeur1, modeleRecent.NomConfiguration, modeleRecent.NomServeur));
+            return;
+        }
+        if (!SelectionnerSourceProjet(source, false))
+            return;
+        _builderBaseDC.UndoRedoManager.AjouterEtDo(new SelectSourceUndoAction(_builderBaseDC.ReportVM, source, modeleRecent.NomDossier, modeleRecent.NomModele));
+        AfficherModeleCharger(modeleRecent);
+    }
+
+    /// <summary>
+    /// The recent model that was opened goes back to the top of the list.
+    /// </summary>
+    internal void AfficherModeleCharger(ModeleRecent modeleRecent) => InsertRecentModel(modeleRecent);
 }

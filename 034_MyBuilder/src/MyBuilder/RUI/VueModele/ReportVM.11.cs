@@ -180,7 +180,7 @@ namespace MyBuilder.RUI.VueModele
             ModeleSource = Cloneur.Cloner<IModeleSource>(ObjetBinded.Modele);
             // The fields are remapped only when the edit is confirmed. If it is cancelled, the
             // clone is simply replaced on the next edit.
-            if (BuilderDC.ManagerConfigurationVM.EditerSourceLocale(SelectedSourceBaseUndoRedo.ObjetBinded, true))
+            if (BuilderDC.ManagerConfigurationVM.IsSourceSelectable(SelectedSourceBaseUndoRedo.ObjetBinded, true))
             {
                 RafraichirDepuisSource();
             }
