@@ -526,6 +526,16 @@ namespace MyBuilder.RUI.VueModele.Ribbon
       OnPropertyChanged( IsConserverProportionUndoRedoName );
     }
 
+    /// <summary>
+    /// Locks or frees the proportion without taking a new ratio, so that a height and a width written next
+    /// both stand as given.
+    /// </summary>
+    internal void ChangementElementDimensionnement( bool isConserverProportion )
+    {
+      ObjetBinded.IsConserverProportion = isConserverProportion;
+      OnPropertyChanged( IsConserverProportionUndoRedoName );
+    }
+
     private static readonly string IsConserverProportionUndoRedoName = ReflexionHelper<ProprieteGraphiqueVM>.GetNomMembreAvecAjout( n => n.IsConserverProportionUndoRedo );
     public bool IsConserverProportionUndoRedo
     {
