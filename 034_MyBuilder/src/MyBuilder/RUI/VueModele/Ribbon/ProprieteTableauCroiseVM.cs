@@ -133,6 +133,44 @@ public sealed class ProprieteTableauCroiseVM : VueModeleBase<MyBuilder.BI.BI.Cla
     #endregion
 
 
+    #region Options of the axes
+
+    // The stored freeze flags; each option of an axis is offered once the other axis holds a field, so the
+    // report raises the column options when a row field changes and the row options when a column field does.
+    public bool IsFixerLigne => ObjetBinded.IsFixerLigne;
+    public bool IsFixerColonne => ObjetBinded.IsFixerColonne;
+    private bool HasLignes => _rvm.ListeChampsLignes.Count > 0;
+    private bool HasColonnes => _rvm.ListeChampsColonnes.Count > 0;
+    public bool IsTotalColonnesFixer => HasLignes;
+    public bool IsTotalColonnesCalculer => HasLignes;
+    public bool IsTotalColonnesSurveiller => HasLignes;
+    public bool IsTotalColonnesValorise => HasLignes;
+    public bool IsResultatColonnesFixer => HasLignes;
+    public bool IsResultatColonnesRepeter => HasLignes;
+    public bool IsResultatColonnesIntegrer => HasLignes;
+    public bool IsResultatColonnesValorise => HasLignes;
+    public bool IsCalculIndicateursColonnesFixer => HasLignes;
+    public bool IsCalculIndicateursColonnesCroiser => HasLignes;
+    public bool IsDimensionColonnesFixer => HasLignes;
+    public bool IsDimensionColonnesCroiser => HasLignes;
+    public bool IsDimensionColonnesValorise => HasLignes;
+    public bool IsTotalLignesFixer => HasColonnes;
+    public bool IsTotalLignesCalculer => HasColonnes;
+    public bool IsTotalLignesSurveiller => HasColonnes;
+    public bool IsTotalLignesValorise => HasColonnes;
+    public bool IsResultatLignesFixer => HasColonnes;
+    public bool IsResultatLignesRepeter => HasColonnes;
+    public bool IsResultatLignesIntegrer => HasColonnes;
+    public bool IsResultatLignesValorise => HasColonnes;
+    public bool IsCalculIndicateursLignesFixer => HasColonnes;
+    public bool IsCalculIndicateursLignesCroiser => HasColonnes;
+    public bool IsDimensionLignesFixer => HasColonnes;
+    public bool IsDimensionLignesCroiser => HasColonnes;
+    public bool IsDimensionLignesValorise => HasColonnes;
+    public bool IsCalculIndicateursValorise => HasLignes || HasColonnes;
+
+    #endregion
+
     private void modifierIsAfficheLibelleIndicateur(ProprieteTableauCroiseVM vm, bool value)
     {
         SetIsAfficheLibelleIndicateur(value);
