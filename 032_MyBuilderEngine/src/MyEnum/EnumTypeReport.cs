@@ -48,5 +48,7 @@ public enum EnumTypeReport : int
     // The dynamic indicator and listing kinds and the text report that the alert test reads.
     IndicateurDynamique,
     ListingDynamique,
-    Texte
+    Texte,
+    // A dashboard page that a multi-report may hold as a sub-report.
+    Page
 }

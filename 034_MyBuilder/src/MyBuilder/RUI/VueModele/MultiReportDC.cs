@@ -79,13 +79,13 @@ namespace MyBuilder.RUI.VueModele
             {
                 // A multi-report is never left with zero sub-reports: when the bound object
                 // arrives with an empty SousReportList, one blank child is created here.
-                ReportExecutableBase reportFils = FabriqueReportAndCo.Fabriquer<ReportExecutableBase>(builderBaseDC.ManagerReport);
+                ReportExecutableBase reportFils = FabriqueReportAndCo.Fabriquer<ReportExecutableBase>(builderBaseDC.ManagerReport, ObjetBinded.IdentifiantLangueProjetEnCours);
                 reportFils.IsSousReport = true;
                 builderBaseDC.Preference.AppliquerPreference(reportFils);
                 ObjetBinded.SousReportList.Add(reportFils);
                 // The id is generated after the child is added to SousReportList, so the generator
                 // sees the child inside its parent's list.
-                GenerateurIdentifiant.GenererEtModifierId(ObjetBinded, reportFils, true);
+                GenerateurIdentifiant.GenererEtModifierId(ObjetBinded, reportFils, true, string.Empty);
             }
 
             // Reuses the caller's ReportVM when given; otherwise builds one over the bound
@@ -539,7 +539,7 @@ namespace MyBuilder.RUI.VueModele
             // Proposed name based on the translated sub-report label in upper case followed by
             // "1"; NomHelper adjusts it to be unique among the sub-reports.
             string nouveauNom = NomHelper.NouveauNom(SousReports, Traduction.rs_SousReport.ToUpper() + "1", true);
-            ReportExecutableBase reportFils = FabriqueReportAndCo.Fabriquer<ReportExecutableBase>(_BuilderBase.ManagerReport);
+            ReportExecutableBase reportFils = FabriqueReportAndCo.Fabriquer<ReportExecutableBase>(_BuilderBase.ManagerReport, ObjetBinded.IdentifiantLangueProjetEnCours);
             reportFils.Nom = nouveauNom;
             reportFils.IsSousReport = true;
             // The new sub-report inherits the source, folder and model of the last sub-report.
@@ -1019,10 +1019,10 @@ namespace MyBuilder.RUI.VueModele
             }
 
             //Création du multi report
-            ReportExecutableBase multiReport = FabriqueReportAndCo.Fabriquer<ReportExecutableBase>(manager);
+            ReportExecutableBase multiReport = FabriqueReportAndCo.Fabriquer<ReportExecutableBase>(manager, report.IdentifiantLangueProjetEnCours);
             builder.Preference.AppliquerPreference(multiReport);
             multiReport.SousReportList.Add(report);
-            GenerateurIdentifiant.GenererEtModifierId(multiReport, report, true);
+            GenerateurIdentifiant.GenererEtModifierId(multiReport, report, true, string.Empty);
             if (string.IsNullOrWhiteSpace(report.Nom))
             {
                 // Default name: the report title when it has one, otherwise the sub-report label
@@ -1063,13 +1063,13 @@ namespace MyBuilder.RUI.VueModele
                 }
                 while (multiReport.SousReportList.Any(x => x.Nom == nom));
 
-                ReportExecutableBase sousReportFils = FabriqueReportAndCo.Fabriquer<ReportExecutableBase>(builder.ManagerReport);
+                ReportExecutableBase sousReportFils = FabriqueReportAndCo.Fabriquer<ReportExecutableBase>(builder.ManagerReport, report.IdentifiantLangueProjetEnCours);
                 sousReportFils.Nom = nom;
                 sousReportFils.IsSousReport = true;
                 // The second sub-report inherits the consolidation mode and the source, folder and
                 // model of the first.
                 sousReportFils.IsConsolidation = report.IsConsolidation;
-                GenerateurIdentifiant.GenererEtModifierId(multiReport, sousReportFils, true);
+                GenerateurIdentifiant.GenererEtModifierId(multiReport, sousReportFils, true, string.Empty);
                 builder.Preference.AppliquerPreference(sousReportFils);
                 InitialiserSourceDossierModele(sousReportFils, report);
                 multiReport.SousReportList.Add(sousReportFils);

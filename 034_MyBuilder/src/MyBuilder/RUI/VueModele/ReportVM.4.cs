@@ -6,6 +6,7 @@ using System.Linq;
 using MyBuilder.BI.BI.Classe;
 using MyCore.FW.Helper;
 using MyKernel.BI.BI.Helper;
+using MyBuilder.RUI.VueModele.Helper;
 
 namespace MyBuilder.RUI.VueModele
 {
@@ -619,8 +620,8 @@ namespace MyBuilder.RUI.VueModele
             // one sub-report of type Page. The null checks make this return false, not throw, when
             // there is no multi-report.
             return (source is MyBuilder.BI.BI.Classe.SourceProjetBuilder sourceProjetBuilder && sourceProjetBuilder.Serveur != null && sourceProjetBuilder.Serveur.Compte is { Edition: MyIdentity.BI.MyEnum.EnumEditionProduit.Basic}) ||
-                   MultiReportDC.IsNotNull() && ObjetBinded.IsNotNull() && ObjetBinded.IsMultiReport &&
-                   MultiReportDC.SousReports.Any(r => r.ObjetBinded.TypeReport == MyBuilder.BI.BI.MyEnum.EnumTypeReport.Page);
+                   MultiReportDC != null && ObjetBinded != null && ObjetBinded.IsMultiReport &&
+                   MultiReportDC.SousReports.Any(r => r.ObjetBinded.TypeReport == MyBuilder.Engine.MyEnum.EnumTypeReport.Page);
         }
 
         internal bool IsNomUniqueSousReport(string nomSousReport)
