@@ -29,6 +29,9 @@ namespace MyBuilder.BI.BI.Classe
 
         public string Cle => nameof(TriSurIndicateur);
 
+        /// <summary>One item, in ascending order, for each of the given indicators.</summary>
+        public void CreerTriIndicateurs(IEnumerable<IChampIndicateur> indicateurs) => Indicateurs.AddRange(System.Linq.Enumerable.Select(indicateurs, i => new ItemTriIndicateur(i)));
+
         /// <summary>Resolves each item's indicator in the report that now owns the sorted field.</summary>
         internal void ChangeOwner(IChampOwner owner) => Indicateurs.ForEach(i => i.PostCharger(owner));
 

@@ -2,6 +2,7 @@ using System.Linq;
 using MyBuilder.Engine.Interface;
 using MyBuilder.RUI.VueModele;
 using MyBuilder.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
 using MyKernel.RUI.UndoRedo;
 using MyTranslation.FW;
 
@@ -129,7 +130,7 @@ internal sealed class PodiumModificationUndo : UndoRedoBase
                 // An empty indicator sort is filled from the numeric fields of the report before
                 // the podium indicator is looked up.
                 if (!tri.Indicateurs.Any())
-                    tri.CreerTriIndicateurs(this.m_Report.GetChampsReport(true, false, true).Select(champ => champ.ObjetBinded).Where(champ => champ.TypeValeurChamp.IsNumerique()));
+                    tri.CreerTriIndicateurs(this.m_Report.GetChampsReport(true, false, true).Select(champ => champ.ObjetBinded).Where(champ => champ.TypeAvecAgregation.IsNumerique()));
 
                 if (tri.Indicateurs.Any())
                 {

@@ -16,6 +16,7 @@ using MyKernel.BI.Execution.Helper;
 using MyKernel.BI.Moteur;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.MyEnum;
+using MyKernel.RUI.VueModele.Helper;
 using MyTranslation.FW;
 
 internal sealed partial class ReportFormulaFieldEditor
@@ -176,7 +177,7 @@ internal sealed partial class ReportFormulaFieldEditor
                 // In a crosstab report, a spreadsheet formula also may not use row fields, the
                 // referential fields behind row fields, or the referential fields behind column
                 // fields.
-                if (_ReportExecutable.TypeReport == EnumTypeReport.Croise)
+                if (_ReportExecutable.TypeReport == EnumTypeReport.TableauCroise)
                 {
                     // These lists only depend on the report, yet they are rebuilt for every field
                     // name checked.

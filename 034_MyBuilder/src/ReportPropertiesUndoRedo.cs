@@ -51,7 +51,7 @@ internal sealed class ReportPropertiesUndoRedo : UndoRedoBase
         }
 
         AddSousAction(Preferences.ProprieteGraphique.CreerUndoRedoPourModification());
-        AddSousAction(Preferences.ProprieteJauge.CreerUndoRedoPourModification());
+        AddSousAction(Preferences.ProprieteJauge.CreateUndoRedo());
     }
     #endregion
 
