@@ -277,12 +277,12 @@ namespace MyBuilder.RUI.VueModele
             if (ObjetBinded.IsMultiReport)
                 this.VoirValeurChamp(GetChampsDestinationSelectionnes().First().ObjetBinded);
             else
-                idt();
+                IsClickDetailValeur();
         }
 
         public ICommand DupliquerChampCommand
         {
-            get { return commandeAjouterLigne ?? (commandeAjouterLigne = new DelegateCommand<ChampReportVM>(Dupliquer, icj)); }
+            get { return commandeAjouterLigne ?? (commandeAjouterLigne = new DelegateCommand<ChampReportVM>(Dupliquer, CanEditerChampReport)); }
         }
 
         private void Dupliquer(ChampReportVM c)

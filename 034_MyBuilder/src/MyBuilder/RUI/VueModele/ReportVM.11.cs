@@ -255,7 +255,7 @@ namespace MyBuilder.RUI.VueModele
 
             // WHERE and HAVING filters are processed together because both hold formulas with
             // model identifiers.
-            foreach (Filtre filtre in ObjetBinded.FiltreWhere.Enumerer().Concat(ObjetBinded.FiltreHaving.Enumerer()).OfType<Filtre>())
+            foreach (MyKernel.BI.BI.Classe.Filtre filtre in ObjetBinded.FiltreWhere.Enumerer().Concat(ObjetBinded.FiltreHaving.Enumerer()).OfType<MyKernel.BI.BI.Classe.Filtre>())
             {
                 string formuleFiltre = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(
                     new TexteFormule(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(filtre.TexteFormuleTelbeZa, generateurInitial, EnumSensTraductionChamp.IdentifiantVersNom, ObjetBinded.Modele.GetProjet()), filtre.TexteFormuleTelbeZa.Langue),
@@ -440,7 +440,7 @@ namespace MyBuilder.RUI.VueModele
                     }
                     // This recurses into the sub-report's own collection. Its state guard applies,
                     // and only entries passing RetourErreurFilter are kept.
-                    erreursSousReport.AddRange(sousReport.CollecterErreurs().Where(RetourErreurFilter));
+                    erreursSousReport.AddRange(sousReport.CollecterErreurs().Erreurs.Where(RetourErreurFilter));
                     if (erreursSousReport.Erreurs.Count > 0)
                     {
                         retour.Erreurs.Add(new RetourAvecErreur(false, string.Format(Traduction.rs_SousReportXInvalideErreursY, sousReport.Nom, erreursSousReport.MessageErreur), null, false, null));
