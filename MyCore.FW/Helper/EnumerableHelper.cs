@@ -73,6 +73,15 @@ namespace MyCore.FW.Helper
 
         public static IEnumerable<T> AjouterEnFin<T>(this IEnumerable<T> elements, params T[] fin) => elements.Concat(fin);
 
+        /// <summary>
+        ///     Le seul élément de la séquence, ou la valeur par défaut si elle en a zéro ou plusieurs.
+        /// </summary>
+        public static T GetPremierSiUnique<T>(this IEnumerable<T> elements)
+        {
+            List<T> deux = elements.Take(2).ToList();
+            return deux.Count == 1 ? deux[0] : default;
+        }
+
         public static int MyIndexOf<T>(this IEnumerable<T> elements, T element)
         {
             int index = 0;

@@ -498,7 +498,7 @@ null)
             // This runs after the view state is set, so selection listeners see the final setup.
             OnSelectionChanged();
             // The multi-report information rule is created here but is not added to any rule list.
-            regleInformationMultiReport = new MyKernel.RUI.VueModele.Regle.RegleInformation(MyTranslation.FW.Traduction.rs_hasTotauxModelesInMulti);
+            regleInformationMultiReport = new MyKernel.RUI.VueModele.Regle.RegleInformation(() => MyTranslation.FW.Traduction.rs_hasTotauxModelesInMulti);
             // The cast gives null when the selected source is not a client project source.
             BuilderDC.ManagerConfigurationVM.LicenceContainer.AfficherLicence(SelectedSourceBaseVM as SourceProjetClientVM, BuilderDC.ManagerConfigurationVM.BandeauOscillant);
             // The regeneration flag is cleared only after every check above has run, so those
