@@ -153,7 +153,7 @@ namespace MyBuilder.RUI.VueModele
 				}
 				else
 				{
-					base.ObjetBinded.AffecterSource(null);
+					base.ObjetBinded.AffecterSource((SourceBase)null);
 				}
 				if (HasSourceMySystem)
 				{
@@ -277,14 +277,14 @@ namespace MyBuilder.RUI.VueModele
 					}
 					SelectedComplementModeleVM = new ComplementModeleVM(this, complementModele, SelecteurChampDestination, BuilderDC, UndoRedoManager, base.ObjetBinded.Source, BuilderDC.ManagerReport);
 					// Clears any selection that referred to the previous model's fields.
-					DeselectionnerTout(resultat: true);
+					DeselectionnerTout(true);
 				}
 				return true;
 			}
 			catch (CommunicationException ex)
 			{
 				Journal.EcrireException(ex);
-				Prompt.ShowException(ex, estImportant: true);
+				Prompt.ShowException(ex, true);
 				SelectedSourceProjetBuilder?.ObjetBinded?.PersistanceProjet.Invalidate();
 				return false;
 			}
@@ -342,7 +342,7 @@ namespace MyBuilder.RUI.VueModele
 						// this project.
 						if (sourceProjetClient2.UtilisateurLogged != null && !sourceProjetClient2.GetProjet().GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(BuilderDC.ManagerConfigurationVM.GetProduitsOptions(), sourceProjetClient2.UtilisateurLogged))
 						{
-							Prompt.ShowRetourAvecErreur(new RetourAvecErreur(estOperationReussite: false, string.Format(MyTranslation.FW.Traduction.rs_LUtilisateurXNaPasLesDroitsCreationRapport, sourceProjetClient2.UtilisateurLogged.NomUtilisateur)));
+							Prompt.ShowRetourAvecErreur(new RetourAvecErreur(false, string.Format(MyTranslation.FW.Traduction.rs_LUtilisateurXNaPasLesDroitsCreationRapport, sourceProjetClient2.UtilisateurLogged.NomUtilisateur)));
 							return false;
 						}
 						SourceProjetBuilderVM projet = (SourceProjetBuilderVM)(object)sourceVM;

@@ -310,7 +310,7 @@ namespace MyBuilder.RUI.VueModele
                 return;
             }
 
-            var liaisonVM = this.MultiReportDC?.Liaisons.GetByNomOrDefault(Identifiant, l => l.Libelle);
+            var liaisonVM = this.MultiReportDC?.Liaisons.GetByNomOrDefault(Identifiant, l => l.Nom);
             if (liaisonVM != null)
             {
                 liaisonVM.IsSelected = true;
@@ -346,7 +346,7 @@ namespace MyBuilder.RUI.VueModele
                     {
                         var compléement = champ.Owner as ComplementModele;
                         if (compléement != null)
-                            modele = compléement.Modele;
+                            modele = (Modele)compléement.Modele;
                         else
                             throw new InterneException("");
                     }

@@ -362,7 +362,7 @@ namespace MyBuilder.RUI.VueModele
                         // Measures dropped outside the indicator zones are redirected to the main
                         // indicator list for the current report type and appended at its end,
                         // ignoring the requested index and function.
-                        if (champComplement.Qualification == EnumQualification.Mesure)
+                        if (champComplement.Qualification == MyKernel.BI.BI.MyEnum.EnumQualification.Mesure)
                         {
                             if (this.SelectedTypeReportVM.IsIn(EnumTypeReportVM.TableauCroise, EnumTypeReportVM.TableauCroiseTcd, EnumTypeReportVM.Waterfall) && !ReferenceEquals(list, this.ListeChampsIndicateurs))
                             {
@@ -608,7 +608,7 @@ namespace MyBuilder.RUI.VueModele
             if (this.MultiReportDC != null && ObjetBinded != null && CanEditMultiReport())
             {
                 var sousReports = this.MultiReportDC.SousReports.Select(o => o.SelectedSourceBaseVM?.ObjetBinded);
-                List<SourceProjetBuilder> sources = sousReports.OfType<SourceProjetBuilder>().Distinct(o => o.PersistanceProjet.Id).ToList();
+                List<SourceProjetBuilder> sources = sousReports.OfType<SourceProjetBuilder>().DistinctBy(o => o.PersistanceProjet.Id).ToList();
                 if (sources.Count() > 1)
                     return new RetourAvecErreur(false, Traduction.rs_LimitationsCroisementModeleStarter, Traduction.rs_LimitationsCroisementModeleStarter);
 

@@ -72,9 +72,8 @@ namespace MyBuilder.RUI.VueModele
         #region changer prop
         private List<Champ> GetRuptureChamps()
         {
-            // Keeps only the break fields whose bool conversion is true, then only those that are
-            // Champ instances. Anything else in ChampRuptures is dropped.
-            return ObjetBinded.ChampRuptures.Where(c => (bool)c).OfType<Champ>().ToList();
+            // Keeps only the active break fields.
+            return ObjetBinded.ChampRuptures.Where(c => c.IsActif).OfType<Champ>().ToList();
         }
         private string? BuildLigneHeaderTitle()
         {
