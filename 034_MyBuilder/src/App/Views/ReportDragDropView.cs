@@ -75,9 +75,9 @@ namespace App.Views
                 var dropSeuilHautSystem = new DropItemsControlManager<ListViewItem>(this.upperThresholdListView, this.dropSeuilHaut);
                 var dropSeuilBasSysteme = new DropItemsControlManager<ListViewItem>(this.lowerThresholdListView, this.dropSeuilBas);
 
-                this.dragManagerChampsCellule = FabriqueDragManager.Create(this.cellChampsListView, this.ReportVM, EnumComposant.ListView);
-                this.dragManagerSeuilHaut = FabriqueDragManager.Create(this.upperThresholdListView, this.ReportVM, EnumComposant.ListView);
-                this.dragManagerSeuilBas = FabriqueDragManager.Create(this.lowerThresholdListView, this.ReportVM, EnumComposant.ListView);
+                this.dragManagerChampsCellule = FabriqueDragManager.Create<ChampReportVM>(this.cellChampsListView, this.ReportVM, EnumComposant.ListView);
+                this.dragManagerSeuilHaut = FabriqueDragManager.Create<ChampReportVM>(this.upperThresholdListView, this.ReportVM, EnumComposant.ListView);
+                this.dragManagerSeuilBas = FabriqueDragManager.Create<ChampReportVM>(this.lowerThresholdListView, this.ReportVM, EnumComposant.ListView);
             }
             else
             {
