@@ -204,7 +204,7 @@ namespace MyBuilder.RUI.VueModele
             // selected.
             if (!string.IsNullOrEmpty(nomSouceFichierPersistanceSelectionePrecedemment))
             {
-                SourceLocaleVM selectedSource = currentLocalServeur?.Sources.FirstOrDefault(s => s.NomFichierPersistance == nomSouceFichierPersistanceSelectionePrecedemment);
+                SourceLocaleVM selectedSource = currentLocalServeur?.Sources.FirstOrDefault(s => s.ObjetBinded.NomFichierPersistance == nomSouceFichierPersistanceSelectionePrecedemment);
 
                 if (selectedSource != null)
                     selectedSource.IsSelected = true;
@@ -321,7 +321,7 @@ namespace MyBuilder.RUI.VueModele
             {
                 // A recent model stays only if some source, whether a base or a local one, still
                 // has the same persistence name.
-                ISourceVM<SourceBase> sourceVM = AllSources.FirstOrDefault(source => source.NomFichierPersistance == modeleRecent.NomFichierPersistance);
+                ISourceVM<SourceBase> sourceVM = AllSources.FirstOrDefault(source => source.ObjetBinded.NomFichierPersistance == modeleRecent.NomFichierPersistance);
 
                 //Si aucune source correspondante, on supprime le model recent
                 if (sourceVM == null)
@@ -374,8 +374,8 @@ namespace MyBuilder.RUI.VueModele
                 // The configuration is changed first, then the model and the configuration are
                 // copied from the wizard. Keep this order so the source ends up with exactly the
                 // wizard's model and configuration.
-                source.ModeleFichier.Copy(dataContext.ConfigurationVM.ModeleFichier);
-                source.Configuration.Copy(dataContext.ConfigurationVM.ModeleFichier.Configuration);
+                source.ModeleFichier.Copy(dataContext.ConfigurationVM.ModeleFichier, CopyArgs.Defaut);
+                source.Configuration.Copy(dataContext.ConfigurationVM.ModeleFichier.Configuration, CopyArgs.Defaut);
 
                 // The copy above brought in the wizard model's name, so the model is renamed back
                 // to the source name for new or renamed sources.
@@ -512,7 +512,7 @@ namespace MyBuilder.RUI.VueModele
             //On la sélectionne
             this.BuilderBaseDC.ReportVM.EtatVisualisationBuilder = EnumEtatVisualisationBuilder.VueSources;
 
-            ISourceVM<SourceBase> sourceVM = AllSources.GetByNomOrDefault(source.NomFichierPersistance, s => s.NomFichierPersistance);
+            ISourceVM<SourceBase> sourceVM = AllSources.GetByNomOrDefault(source.NomFichierPersistance, s => s.ObjetBinded.NomFichierPersistance);
 
             if (sourceVM != null)
             {
@@ -782,7 +782,7 @@ namespace MyBuilder.RUI.VueModele
 
             // A brand-new source has nothing to load, so its complement is marked as already
             // loaded before the wizard opens.
-            SourceLocale source = new SourceLocale(new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Local), NomHelper.NouveauNom(AllSources, Traduction.rs_MaSource)) { ComplementModele = { IsCharged = true } };
+            SourceLocale source = new SourceLocale(new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Local), NomHelper.NouveauNom(AllSources, Traduction.rs_MaSource, false)) { ComplementModele = { IsCharged = true } };
             ChampMaskEditorVM dataContext = new ChampMaskEditorVM(BuilderBaseDC.ReportVM, manager, source, ObtenirLangueFormule(), true);
 
             if (WindowManager.ShowWindow(new ConfigExcelWindow(dataContext), dataContext))
@@ -854,7 +854,7 @@ namespace MyBuilder.RUI.VueModele
             configEnCours.StructureFichier.IsUtiliseCache = !hasChart;
             ((StructureExcel)configEnCours.StructureFichier).CheminCellules = selection;
 
-            SourceLocale sourceEnCours = new SourceLocale(configEnCours, NomHelper.NouveauNom(AllSources, Traduction.rs_MaSource)) { ComplementModele = { IsCharged = true } };
+            SourceLocale sourceEnCours = new SourceLocale(configEnCours, NomHelper.NouveauNom(AllSources, Traduction.rs_MaSource, false)) { ComplementModele = { IsCharged = true } };
             ((StructureExcel)((ModeleFichier)sourceEnCours.ComplementModele.Modele).Configuration.StructureFichier).IsInstanceEnCours = hasChart;
 
             ChampMaskEditorVM assistantEnCoursDataContext = new ChampMaskEditorVM(BuilderBaseDC.ReportVM, manager, sourceEnCours, ObtenirLangueFormule(), true);
