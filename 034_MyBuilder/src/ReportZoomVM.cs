@@ -77,12 +77,12 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
       MasqueAffichageVMHelper.Initialiser(_TableurBase.TraductionMasqueGeneral, _TableurBase.SeparateurDecimal, _TableurBase.SeparateurMillier);
     }
     _ChampsInitiaux = new List<Champ>();
-    foreach (Champ lItemChampTMP in _ReportBuilder.GetChampsReport(pIsMultiReport: true, pIsDejaTraduitPossible: true, pIsFeuilleAutoriseToutChamp: true).ToList())
+    foreach (Champ lItemChampTMP in _ReportBuilder.GetChampsReport(true, true, true).ToList())
     {
       lItemChampTMP.RemplirChampUtilise(_ChampsInitiaux, lItemChampTMP.Owner);
     }
     _ChampsUtilised = new List<Champ>();
-    foreach (Champ lItemChampTMP in _ReportBuilder.GetChampsReport(pIsMultiReport: true, pIsDejaTraduitPossible: true, pIsFeuilleAutoriseToutChamp: true).ToList())
+    foreach (Champ lItemChampTMP in _ReportBuilder.GetChampsReport(true, true, true).ToList())
     {
       lItemChampTMP.RemplirChampUtilise(_ChampsUtilised, lItemChampTMP.Owner);
     }
@@ -255,7 +255,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     // carries on as a success.
     if (lResultat.Warnings.Any())
     {
-      Prompt.ShowRetourAvecErreur(new RetourAvecErreur(pIsOk: false, lResultat.MessageWarnings, lResultat.DetailWarnings), string.Empty);
+      Prompt.ShowRetourAvecErreur(new RetourAvecErreur(false, lResultat.MessageWarnings, lResultat.DetailWarnings), string.Empty);
     }
     Result = RetourAvecErreur.OperationReussie;
     foreach (Champ lItemChampTMP in _ReportBuilder.Modele.EnumererChampDest<Champ>().Where((Champ x_Champ) => x_Champ.ChampAInitialiser(EnumTypeInitialisation.ChampExecution)))
@@ -291,19 +291,19 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     // _Where and _Having are rebuilt only after every sub-report carries its cell filter, so both
     // pick up the selected cell's conditions. The having group is also created under the name
     // "WHERE".
-    _Where = new FiltreGroupe("WHERE");
-    _ReportBuilder.RemplirFiltreWherePourExecution(_Where, pIsDevantEtreSimplifie: true, lGestionUtilisateur, lUtilisateurConnecte);
-    _Having = new FiltreGroupe("WHERE");
-    _ReportBuilder.RemplirFiltreHavingPourExecution(_Having, pIsDevantEtreSimplifie: true);
+    _Where = new FiltreGroupe("WHERE", null);
+    _ReportBuilder.RemplirFiltreWherePourExecution(_Where, true, lGestionUtilisateur, lUtilisateurConnecte);
+    _Having = new FiltreGroupe("WHERE", null);
+    _ReportBuilder.RemplirFiltreHavingPourExecution(_Having, true);
     // A failure here is shown to the user but does not stop the method, so the second generation
     // step still runs.
-    RetourAvecErreur lResultatTMP = GenerateurFormuleReportHelper.GenererToutesLesFormulesChampsModeles(_Recuperateur, pGenererFormuleAvecData: true, _ReportBuilder);
+    MyException.FW.Interface.IRetourAvecErreur lResultatTMP = GenerateurFormuleReportHelper.GenererToutesLesFormulesChampsModeles(_Recuperateur, true, _ReportBuilder);
     if (!lResultatTMP.IsOperationReussie)
     {
       IsLoading = false;
       Prompt.ShowRetourAvecErreur(lResultatTMP, string.Empty);
     }
-    lResultatTMP = GenerateurFormuleReportHelper.GenererToutesLesFormules_AvecRemplirRecuperateur(_ReportBuilder, _Recuperateur, lGestionUtilisateur, lUtilisateurConnecte, _Where, _Having, pIsPourApplication: true, _TableurBase, _TableurBase.GetCelluleActiveAvanced());
+    lResultatTMP = GenerateurFormuleReportHelper.GenererToutesLesFormules_AvecRemplirRecuperateur(_ReportBuilder, _Recuperateur, lGestionUtilisateur, lUtilisateurConnecte, _Where, _Having, true, _TableurBase, _TableurBase.GetCelluleActiveAvanced());
     if (!lResultatTMP.IsOperationReussie)
     {
       IsLoading = false;
@@ -389,7 +389,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
         {
           ModeleFichier lModeleFichier = (ModeleFichier)lModele;
           IParametreRequeteur lParamTMP;
-          if (lModele.TypeRequeteur == EnumTypeRequeteur.Texte)
+          if (lModele.TypeRequeteur == MyKernel.BI.BI.MyEnum.EnumTypeRequeteur.Texte)
           {
             IdentifiantConnexion lIdCon = null;
             // A connection identity is passed only for a local file whose path is not relative.
@@ -399,7 +399,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
             }
             lParamTMP = new ParametreRequeteurTexte(lIdCon, lModeleFichier, _Preparation.ChampUtilises.Select((IFormuleExecutionBI<Champ> x_Fme) => (Champ)x_Fme), _ReportBuilder.Gestionnaire);
           }
-          else if (lModele.TypeRequeteur == EnumTypeRequeteur.Excel)
+          else if (lModele.TypeRequeteur == MyKernel.BI.BI.MyEnum.EnumTypeRequeteur.Excel)
           {
             IdentifiantConnexion lIdCon = null;
             if (lModeleFichier.Configuration.AccesFichier is AccesLocal lAccesLocal && !lAccesLocal.IsCheminFichierRelatif())
@@ -408,7 +408,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
             }
             lParamTMP = new ParametreRequeteurExcel(lIdCon, lModeleFichier, _Preparation.ChampUtilises.Select((IFormuleExecutionBI<Champ> x_Fme) => (Champ)x_Fme), _ReportBuilder.Gestionnaire);
           }
-          else if (lModele.TypeRequeteur == EnumTypeRequeteur.ServiceWeb)
+          else if (lModele.TypeRequeteur == MyKernel.BI.BI.MyEnum.EnumTypeRequeteur.WebService)
           {
             lParamTMP = new ParametreRequeteurWebService(lModeleFichier, _Preparation.ChampUtilises.Select((IFormuleExecutionBI<Champ> x_Fme) => (Champ)x_Fme));
           }
@@ -474,10 +474,10 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     if (p_ExecutionZoom.IsExecutionMultiReport)
     {
       List<IFormuleExecutionBI<Champ>> lChampUtilisesTMP = p_Champ.OfType<ChampReport>().Select<ChampReport, IFormuleExecutionBI<Champ>>((ChampReport x_Champ) => x_Champ).ToList();
-      FiltreGroupe lFiltreWhereTMP = new FiltreGroupe("WHERE");
-      _ReportBuilder.RemplirFiltreWherePourExecution(lFiltreWhereTMP, pIsDevantEtreSimplifie: true, _ReportBuilder.Source.GetGestionUtilisateurs(), _ReportBuilder.Source.GetUtilisateurLogged());
-      FiltreGroupe lFiltreHavingTMP = new FiltreGroupe("WHERE");
-      _ReportBuilder.RemplirFiltreHavingPourExecution(lFiltreHavingTMP, pIsDevantEtreSimplifie: true);
+      FiltreGroupe lFiltreWhereTMP = new FiltreGroupe("WHERE", null);
+      _ReportBuilder.RemplirFiltreWherePourExecution(lFiltreWhereTMP, true, _ReportBuilder.Source.GetGestionUtilisateurs(), _ReportBuilder.Source.GetUtilisateurLogged());
+      FiltreGroupe lFiltreHavingTMP = new FiltreGroupe("WHERE", null);
+      _ReportBuilder.RemplirFiltreHavingPourExecution(lFiltreHavingTMP, true);
       List<RetourAvecListErreur<Enregistrement>> lLignes = GenerateurListeEnregistrementMultiReport.GenererListeEnregistrementMultiReport(_ReportBuilder, (ModeleMultiReport)p_Modele, lChampUtilisesTMP, lFiltreWhereTMP, lFiltreHavingTMP, pIsDistinct: false, pIsZoom: false, _Recuperateur, null, null, IsAnnulationEnCours, _Preference.MaxAllowedMemory).Retour.ToList();
       ((ExecutionZoomMultiReport)p_ExecutionZoom).NombreLigneZoom = lLignes.Count;
       return RetourAvecErreurHelper.Create(lLignes.ToT());
