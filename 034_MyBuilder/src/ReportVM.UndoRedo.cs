@@ -51,7 +51,7 @@ internal sealed class ReplaceSubReportUndoRedo : UndoRedoBase
 
         this.newReport.Nom = reportVM.ObjetBinded.Nom;
 
-        var champReports = this.newReport.GetChampsReport(true, true).ToList();
+        var champReports = this.newReport.GetChampsReport(true, true, false).ToList();
 
         // Fields matched by name inherit the old identifiers, including in formulas, so links from
         // the final report still resolve. Unmatched fields keep their own identifiers until the id
@@ -66,7 +66,7 @@ internal sealed class ReplaceSubReportUndoRedo : UndoRedoBase
             }
         }
 
-        GenerateurIdentifiant.GenererEtModifierId(multiReport.ReportFinalVM.ObjetBinded, this.newReport);
+        GenerateurIdentifiant.GenererEtModifierId(multiReport.ReportFinalVM.ObjetBinded, this.newReport, true, string.Empty);
         newReportVM = builderVM.CreerReportVM(this.newReport, builderVM, builderVM.UndoRedoManager, builderVM.ManagerReport, builderVM.SelecteurReport, isSelection: false);
 
         // Position taken once; Do and Undo both insert at this index and then remove the other

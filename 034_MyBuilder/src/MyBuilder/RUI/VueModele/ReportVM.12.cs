@@ -53,7 +53,7 @@ public partial class ReportVM: SelectedBaseVM<ReportExecutableBase>, INom, IIden
 	private void SelectDefaultSourceAndModele()
 	{
 
-		ISourceVM? sourceVM = BuilderDC.ManagerConfigurationVM.GetSourceVM(ObjetBinded.Source.GetSource());
+		ISourceVM<SourceBase>? sourceVM = BuilderDC.ManagerConfigurationVM.GetSourceVM(ObjetBinded.Source.GetSource());
 		// An invalid source stops everything here, so no folder, model or visualisation state is
 		// changed.
 		if (!ValidateSource(sourceVM)) return;

@@ -82,17 +82,17 @@ namespace MyBuilder.RUI.VueModele
                     // The cast assumes every field with IsTriCroise carries a TriSurIndicateur;
                     // any other sort type would throw here.
                     isTrisUtilises = ListeChampsColonnes.Where(x => x.IsTriCroise)
-                        .Select(x => (TriSurIndicateur)x.Tri).Any(ti => ti.Indicateurs.Contains(champReportVM));
+                        .Select(x => (TriSurIndicateur)x.Tri).Any(ti => ti.Indicateurs.Any(i => i.Indicateur == champReportVM.ObjetBinded));
                     if (!isTrisUtilises)
                     {
                         isTrisUtilises = ListeChampsLignes.Where(x => x.IsTriCroise)
-                            .Select(x => (TriSurIndicateur)x.Tri).Any(ti => ti.Indicateurs.Contains(champReportVM));
+                            .Select(x => (TriSurIndicateur)x.Tri).Any(ti => ti.Indicateurs.Any(i => i.Indicateur == champReportVM.ObjetBinded));
                     }
                 }
                 else if (SelectedTypeReportVM.IsIn(EnumTypeReportVM.Listing, EnumTypeReportVM.ListingTcd))
                 {
                     isTrisUtilises = ListeChampsListing.Where(x => x.IsTriCroise)
-                        .Select(x => (TriSurIndicateur)x.Tri).Any(ti => ti.Indicateurs.Contains(champReportVM));
+                        .Select(x => (TriSurIndicateur)x.Tri).Any(ti => ti.Indicateurs.Any(i => i.Indicateur == champReportVM.ObjetBinded));
                 }
 
                 // Refusing here blocks the removal. The sorts themselves are not queued for

@@ -236,7 +236,7 @@ namespace MyBuilder.RUI.VueModele
             // commands do not act on a field chosen earlier.
             this.SelecteurChampDestination.Deselectionner(true);
 
-            var vueModeleChampEdition = new CalculatedFieldEditorDC(this.ValiderChampCalcule, champVM, false, this.ObjetBinded.Modele, this.UndoRedoManager, this.SelectedComplementModeleVM, this.GetManagerProjetBuilder(),
+            var vueModeleChampEdition = new CalculatedFieldEditorDC(this.ValiderChampCalcule, champVM, false, (Modele)this.ObjetBinded.Modele, this.UndoRedoManager, this.SelectedComplementModeleVM, this.GetManagerProjetBuilder(),
                                                                              this.ObjetBinded.Source.GetSource(), ElementsTableur.Vide, true);
             WindowManager.ShowWindow(new FormChampCalculed(vueModeleChampEdition), vueModeleChampEdition, true, true);
         }
@@ -318,7 +318,7 @@ namespace MyBuilder.RUI.VueModele
             if (champ == null)
                 return;
 
-            CalculatedFieldEditorDC vueModeleChampEdition = new CalculatedFieldEditorDC(this.ValiderChampCalcule, champ, false, this.ObjetBinded.Modele, this.UndoRedoManager, this.SelectedComplementModeleVM, this.GetManagerProjetBuilder(),
+            CalculatedFieldEditorDC vueModeleChampEdition = new CalculatedFieldEditorDC(this.ValiderChampCalcule, champ, false, (Modele)this.ObjetBinded.Modele, this.UndoRedoManager, this.SelectedComplementModeleVM, this.GetManagerProjetBuilder(),
                                                                                           this.ObjetBinded.Source.GetSource(), ElementsTableur.Vide, false);
             WindowManager.ShowWindow(new FormChampCalculed(vueModeleChampEdition), vueModeleChampEdition, true, true);
         }
