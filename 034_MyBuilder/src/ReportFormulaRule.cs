@@ -94,7 +94,7 @@ internal sealed class ReportFormulaRule : RegleBase
 								lstDesciptions.Add(String.Format(Traduction.rs_Champ0IncompatibleExcelFormuleExcelX, champVM.Nom)); continue;
 							}
 						}
-						if (formule.EnumererFormulesChamp().Any(f => f.IsAgrege))
+						if (formule.EnumererFormulesChamp().Any(f => f.Champ.IsAgrege))
 						{
 							// An aggregated sub-field cannot be combined with any active field
 							// computed internally; the message lists those fields.
@@ -137,17 +137,17 @@ internal sealed class ReportFormulaRule : RegleBase
 						break;
 					case EnumCalcul.Interne:
 						// Plus exactement, formule.IsCalculIntegral
-						if (formule.EnumererFormulesChamp().Any(f => f.Calcul == EnumCalcul.AgregeSqlThenExcel)) { lstDesciptions.Add(String.Format(Traduction.rs_ChampSQL0UtiliseChampIncompatible, champVM.Nom)); }
+						if (formule.EnumererFormulesChamp().Any(f => f.Champ.Calcul == EnumCalcul.AgregeSqlThenExcel)) { lstDesciptions.Add(String.Format(Traduction.rs_ChampSQL0UtiliseChampIncompatible, champVM.Nom)); }
 						break;
 					case EnumCalcul.AgregeExcelThenSql:
 						// A field of this mode may not depend on an internal field.
-						if (formule.EnumererFormulesChamp().Any(f => f.Calcul == EnumCalcul.Interne)) { lstDesciptions.Add(String.Format(Traduction.rs_ChampInterne0UtiliseChampExcel, champVM.Nom)); continue; }
+						if (formule.EnumererFormulesChamp().Any(f => f.Champ.Calcul == EnumCalcul.Interne)) { lstDesciptions.Add(String.Format(Traduction.rs_ChampInterne0UtiliseChampExcel, champVM.Nom)); continue; }
 						// 4.5.4.2 Optimisation du calcul en Excel lorsque les sources de données sont sur la même base. Le Having n'est pas opérationnel, s'il y a un champ calculé en SQL dans le Having, le calcul total des champs calculé en SQL se fera quand même.
 						if (champVM.ObjetBinded.IsAgrege)
 						{
 							// This reads the formula through the bound object again; it is the
 							// same formula checked above.
-							if (champVM.ObjetBinded.FormuleTelbeZa.EnumererFormulesChamp().Any(f => f.IsAgrege))
+							if (champVM.ObjetBinded.FormuleTelbeZa.EnumererFormulesChamp().Any(f => f.Champ.IsAgrege))
 							{
 								IEnumerable<String> lignes = _reportVM.ObjetBinded.GetChampsReport(true, true, true).Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Description);
 								IEnumerable<String> having = _reportVM.ObjetBinded.FiltreHaving.Enumerer().OfType<Filtre>().Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Description);

@@ -86,7 +86,7 @@ public partial class ReportVM: SelectedBaseVM<ReportExecutableBase>, INom, IIden
 
 		if (SelectedDossierPublied != null)
 		{
-			ModelePubliedVM? sev = SelectedDossierPublied.ModelesAutorised.GetByNomOrDefault(modele.Identifiant,n=>n.ObjetBinded.Modele.Identifiant);
+			ModelePubliedVM? sev = SelectedDossierPublied.ModelesAutorised.GetByNomOrDefault(modele.Identifiant,n=>n.ObjetBinded.Identifiant);
 			// When the model is not valid for this folder, the method returns quietly and no
 			// message is shown.
 			if (!IsSelectionModeleValide(sev)) return;
