@@ -816,7 +816,7 @@ internal sealed partial class ReportPreferencesVM : ProprieteVueModeleDCBase, IC
         }
     }
 
-    private RegleBase _RegleAideMaxAllowedMemory = new MyKernel.RUI.VueModele.Regle.RegleInformation(Traduction.rs_AideMaxAllowedMemory);
+    private RegleBase _RegleAideMaxAllowedMemory = new MyKernel.RUI.VueModele.Regle.RegleInformation(() => Traduction.rs_AideMaxAllowedMemory);
     public RegleBase RegleAideMaxAllowedMemory
     {
         get { return _RegleAideMaxAllowedMemory; }
