@@ -7,6 +7,8 @@ using GalroVik.RUI.VueModele;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.RUI.VueModele;
+using MyKernel.RUI.VueModele.Interface;
+using MyKernel.BI.BI.Interface;
 using MyTranslation.FW;
 using System;
 using System.Collections;
@@ -17,8 +19,15 @@ using System.Threading.Tasks;
 using System.Windows.Data;
 using System.Windows.Input;
 
+/// <summary>
+/// The formula of a report field under edit: the report's other fields are offered for completion beside the model's.
+/// </summary>
 internal sealed class FormuleWrapper : ProprieteFormuleDC
 {
+    internal FormuleWrapper(IProprieteChampCalculedVM<Champ> champ, ContainerGenerateurIdentifiantChamp generateur, IReadOnlyTableCorrespondanceOwner tableCorrespondanceOwner, IEnumerable<IDescriptionNommed> descriptions, IEnumerable<ChampReport> champsReport)
+        : base(champ.TexteFormuleAvecNomChamp, champ.Langue, descriptions.Concat(champsReport.Where(c => c.Identifiant != champ.Identifiant).Select(c => new ChampDescriptionNommed(c, generateur, tableCorrespondanceOwner))), generateur)
+    {
+    }
 }
 
 internal sealed partial class ReportFilterVM : NommableValeurVM<ReportBuilder>
