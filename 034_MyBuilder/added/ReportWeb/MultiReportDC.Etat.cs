@@ -10,6 +10,11 @@ namespace MyBuilder.RUI.VueModele
         /// The final report's type changed: the name shown for it, which falls back on its type, is read again.
         /// </summary>
         internal void RefreshTitreReportAFormuler() => OnPropertyChanged(nameof(NomOuTypeReportFinal));
+
+        /// <summary>
+        /// A sub-report added by crossing or consolidating becomes the report shown.
+        /// </summary>
+        internal void ActiverSousReport(ReportVM sousReport) => ApplySelectedReport(sousReport);
     }
 
     /// <summary>

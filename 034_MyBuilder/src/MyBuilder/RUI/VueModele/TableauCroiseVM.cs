@@ -592,7 +592,7 @@ namespace MyBuilder.RUI.VueModele
             {
                 // This is read only. It is refreshed through NotifySparklineChanged, so callers
                 // that change the column fields or the general properties need to raise that too.
-                return !_reportVM.ProprieteGenerale.ish() && ObjetBinded.ChampColonnes.HasActif();
+                return !_reportVM.ProprieteGenerale.GetIsTcd() && ObjetBinded.ChampColonnes.HasActif();
             }
         }
         #endregion
@@ -605,7 +605,7 @@ namespace MyBuilder.RUI.VueModele
             {
                 // The row counterpart depends on the row fields having an active entry and on the
                 // same general property check.
-                return !_reportVM.ProprieteGenerale.ish() && ObjetBinded.ChampLignes.HasActif();
+                return !_reportVM.ProprieteGenerale.GetIsTcd() && ObjetBinded.ChampLignes.HasActif();
             }
         }
 
