@@ -429,7 +429,7 @@ internal sealed partial class ReportZoneFilter : FiltreZoneVM
     private async Task AjouterZone(bool isPremiereZone)
     {
         //connexion au tableur
-        using RetourAvecErreurDisposable<TableurBase> connexion = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution);
+        using RetourAvecErreurDisposable<TableurBase> connexion = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, default(MyTableur.FW.FW.MyEnum.EnumFiger), true, false);
 
         // If the connection fails, the error is shown and nothing else happens. Focus is not
         // restored in this case.

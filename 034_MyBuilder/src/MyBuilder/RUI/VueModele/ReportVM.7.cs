@@ -103,7 +103,7 @@ namespace MyBuilder.RUI.VueModele
 
                 // The spreadsheet connection is disposed when this block ends, so the query list
                 // is finished before the window opens after it.
-                using (var retour = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution))
+                using (var retour = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, default(MyTableur.FW.FW.MyEnum.EnumFiger), true, false))
                 {
                     if (!retour.IsOperationReussie)
                     {
@@ -340,7 +340,7 @@ namespace MyBuilder.RUI.VueModele
             catch (Exception ex)
             {
                 // The exception is logged before it is shown to the user.
-                ex.EcrireException();
+                Journal.EcrireException(ex);
                 Prompt.ShowException(ex);
             }
         }
