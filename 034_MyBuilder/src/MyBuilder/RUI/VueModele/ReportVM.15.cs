@@ -109,7 +109,7 @@ namespace MyBuilder.RUI.VueModele
 						if (SelectedSourceProjetBuilder.Dossiers.Count == 0)
 						{
 							EnumerableHelper.AddRange(SelectedSourceProjetBuilder.Dossiers, from d in SelectedSourceProjetBuilder.ObjetBinded.Dossiers
-																							select DossierPubliedVM.Create(d));
+																							select new DossierPubliedVM(d, sourceProjetClient));
 						}
 						RetourAvecListErreur resultat = DossierPubliedVMHelper.Publier(SelectedSourceProjetBuilder.Dossiers, SelectedSourceProjetBuilder.ObjetBinded);
 						if (!resultat.IsOperationReussie)
