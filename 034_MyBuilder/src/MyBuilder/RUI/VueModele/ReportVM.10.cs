@@ -291,7 +291,7 @@ namespace MyBuilder.RUI.VueModele
             ChampReport d = FabriqueChampReport.Fabriquer<ChampReport>(ObjetBinded, c.Fonction == EnumFonction.Mesure ? EnumQualification.Mesure : EnumQualification.Dimension);
             d.Copy(c.ObjetBinded, CopyArgs.Defaut);
             d.Nom = p;
-            GenerateurIdentifiant.GenererEtModifierId(ObjetBinded, d, true, p);
+            GenerateurIdentifiant.GenererEtModifierId<IChampBase>(ObjetBinded, d, true, p);
             ChampReportVM dVM = new ChampReportVM(d, c.Fonction, UndoRedoManager, c.GetListeChamps(), SelecteurChampReport, false, this);
             AddChampUndo e = new AddChampUndo(dVM, -1, this);
             UndoRedoManager.AjouterEtDo(e);
