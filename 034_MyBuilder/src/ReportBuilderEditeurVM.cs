@@ -454,10 +454,10 @@ internal sealed partial class SourceSelectionVM2 : VueModeleBaseDC
 
         // Only sources the user is allowed to use are listed.
         List<SourceProjetClient> datasources = 
-                ServeurProjetVM.GetListeAutorised(managerConfig.ManagerConfigurationProjet.ServeursProjets.EnumererSources().ToList());
+                ServeurProjetVM.GetListeAutorised(managerConfig.ManagerConfigurationProjet.ServeursProjets.SelectMany(serveur => serveur.GetSources()).ToList());
 
         // Items are named by GetNom and share one multiple selector.
-        this._sources = new MyObservableNommableValeurCollection<SourceProjetClient>(datasources, monsource => monsource.GetNom(), this._selecteurMultiple);
+        this._sources = new MyObservableNommableValeurCollection<SourceProjetClient>(datasources, monsource => monsource.Nom, this._selecteurMultiple);
 
         // Sorting happens before the handler is attached, so the initial ordering raises no
         // selection notification here.
