@@ -199,7 +199,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     MiseAJourReportElementVM p_ReportUpdateTMP = new MiseAJourReportElementVM(new ReportExecutionCellule(_ReportZoom, lTableur.GetCelluleActiveBasique())
     {
       IsChecked = true
-    });
+    }, null, string.Empty, null, false, null);
     ReportExecutionVM lExecution = new ReportExecutionVM(lTableur, true, p_ReportUpdateTMP, (ManagerProjetBuilder)_ManagerConfiguration, null, base.WorkerManager, Traduction.rs_ExportEnCours, true);
     // A cancelled execution returns before running, so a new workbook is left unfrozen.
     if (lExecution.IsAnnulationDemanded)
@@ -380,7 +380,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
       // type: text, Excel or web service. Any other type throws.
       if (Modele.IsModeleFichierSansChargement)
       {
-        RetourAvecErreur lResultatTMP = _ReportBuilder.GenererGestionnaireFichier();
+        IRetourAvecErreur lResultatTMP = _ReportBuilder.GenererGestionnaireFichier();
         if (!lResultatTMP.IsOperationReussie)
         {
           return new RetourAvecErreur<string>(lResultatTMP);

@@ -47,7 +47,7 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
         // The source choices are copied from AllSources once, at construction; sources added to
         // the configuration later do not appear here.
         this.sources = new ObservableCollection<NommableValeurVM<ISourceVM<SourceBase>>>(from source in this.reportContext.ManagerConfigurationBuilderVM.AllSources
-            select new NommableValeurArbreVM<ISourceVM<SourceBase>>(source));
+            select new NommableValeurArbreVM<ISourceVM<SourceBase>>(source, s => s.ObjetBinded.Nom, null));
         this.dossiers = new ObservableCollectionAddRange<NommableValeurVM<DossierPubliedVM>>();
         this.modeles = new ObservableCollection<NommableValeurVM<ModelePubliedVM>>();
     }

@@ -264,7 +264,7 @@ namespace MyBuilder.RUI.VueModele
 						return false;
 					}
 					base.ObjetBinded.Modele = modele.ObjetBinded;
-					SelectedSourceProjetBuilder?.ObjetBinded.ChargerChampsInterdit(complementModele.Modele);
+					SelectedSourceProjetBuilder?.ObjetBinded.ChargerChampsInterdit((Modele)complementModele.Modele);
 					List<Champ> champ2 = new List<Champ>(complementModele.Modele.EnumererChampDest<Champ>());
 					champ2.AddRange(complementModele.MesChampsCalculed.ChampsCalculed);
 					// Favourites that no longer match a model field or calculated field are
