@@ -857,7 +857,7 @@ internal sealed partial class ReportPreferencesVM : ProprieteVueModeleDCBase, IC
     {
         get
         {
-            return OngletSelected == EnumOnglet.FORMAT_TABLEAU;
+            return OngletSelected == EnumOnglet.MiseEnPageTableau;
         }
     }
 
@@ -955,7 +955,7 @@ internal sealed partial class ReportPreferencesVM : ProprieteVueModeleDCBase, IC
                 m_Message += "\r\n";
                 m_Message += Traduction.rs_AttentionVousAllezPerdreVosSurchargesDeFormat;
                 Boolean m_DoNotShowAgain = false;
-                m_Result = Prompt.ShowMessageWithCheckBox(m_Message, EnumCustomDialogIcons.INTERROGATION, ref m_DoNotShowAgain, Traduction.rs_NePlusAfficherCeMessage, EnumBoutonsDialog.YESNO);
+                m_Result = Prompt.ShowMessageWithCheckBox(m_Message, EnumCustomDialogIcons.Question, ref m_DoNotShowAgain, Traduction.rs_NePlusAfficherCeMessage, EnumBoutonsDialog.YesNo);
                 // Ticking the box forces the result to OK even if No was clicked, and switches on
                 // always-apply so later applies skip the prompt.
                 if (m_DoNotShowAgain == true)
