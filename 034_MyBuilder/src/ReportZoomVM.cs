@@ -480,7 +480,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
       _ReportBuilder.RemplirFiltreHavingPourExecution(lFiltreHavingTMP, true);
       List<RetourAvecListErreur<Enregistrement>> lLignes = GenerateurListeEnregistrementMultiReport.GenererListeEnregistrementMultiReport(_ReportBuilder, (ModeleMultiReport)p_Modele, lChampUtilisesTMP, lFiltreWhereTMP, lFiltreHavingTMP, pIsDistinct: false, pIsZoom: false, _Recuperateur, null, null, IsAnnulationEnCours, _Preference.MaxAllowedMemory).Retour.ToList();
       ((ExecutionZoomMultiReport)p_ExecutionZoom).NombreLigneZoom = lLignes.Count;
-      return RetourAvecErreurHelper.Create(lLignes.ToT());
+      return RetourAvecErreurHelper.Create(MyToT(lLignes));
     }
     // A multi-query source uses _Preparation from GenererRequeteZoom, so that method must have run
     // first. A source that fails the MySystem cast falls through to the file and base cases.
