@@ -816,7 +816,7 @@ internal sealed partial class ReportPreferencesVM : ProprieteVueModeleDCBase, IC
         }
     }
 
-    private RegleBase _RegleAideMaxAllowedMemory = new MyKernel.RUI.VueModele.Regle.RegleInformation(Traduction.rs_AideMaxAllowedMemory);
+    private RegleBase _RegleAideMaxAllowedMemory = new MyKernel.RUI.VueModele.Regle.RegleInformation(() => Traduction.rs_AideMaxAllowedMemory);
     public RegleBase RegleAideMaxAllowedMemory
     {
         get { return _RegleAideMaxAllowedMemory; }
@@ -857,7 +857,7 @@ internal sealed partial class ReportPreferencesVM : ProprieteVueModeleDCBase, IC
     {
         get
         {
-            return OngletSelected == EnumOnglet.FORMAT_TABLEAU;
+            return OngletSelected == EnumOnglet.MiseEnPageTableau;
         }
     }
 
@@ -910,9 +910,19 @@ internal sealed partial class ReportPreferencesVM : ProprieteVueModeleDCBase, IC
     /// Preferences are always recorded for undo first. The open report is refreshed only when one
     /// is attached and it is in field view or final report view.
     /// </summary>
+    public override UndoRedoBase CreerUndoRedoPourCreation()
+    {
+        return CreerUndoRedoPourModification();
+    }
+
+    public override UndoRedoBase CreerUndoRedoPourModification()
+    {
+        return new PreferenceUndoRedo(this, _PreferenceBuilder, _ManagerProjetBuilder);
+    }
+
     protected override void Appliquer()
     {
-        UndoRedoManager.Do(new PreferenceUndoRedo(this, _PreferenceBuilder, _ManagerProjetBuilder));
+        UndoRedoManager.Do(CreerUndoRedoPourModification());
 
         // ReportVM may be null so that a result can be built only to test a preference; the report
         // refresh is then skipped.
@@ -945,7 +955,7 @@ internal sealed partial class ReportPreferencesVM : ProprieteVueModeleDCBase, IC
                 m_Message += "\r\n";
                 m_Message += Traduction.rs_AttentionVousAllezPerdreVosSurchargesDeFormat;
                 Boolean m_DoNotShowAgain = false;
-                m_Result = Prompt.ShowMessageWithCheckBox(m_Message, EnumCustomDialogIcons.INTERROGATION, ref m_DoNotShowAgain, Traduction.rs_NePlusAfficherCeMessage, EnumBoutonsDialog.YESNO);
+                m_Result = Prompt.ShowMessageWithCheckBox(m_Message, EnumCustomDialogIcons.Question, ref m_DoNotShowAgain, Traduction.rs_NePlusAfficherCeMessage, EnumBoutonsDialog.YesNo);
                 // Ticking the box forces the result to OK even if No was clicked, and switches on
                 // always-apply so later applies skip the prompt.
                 if (m_DoNotShowAgain == true)

@@ -109,7 +109,7 @@ namespace MyBuilder.RUI.VueModele
 						if (SelectedSourceProjetBuilder.Dossiers.Count == 0)
 						{
 							EnumerableHelper.AddRange(SelectedSourceProjetBuilder.Dossiers, from d in SelectedSourceProjetBuilder.ObjetBinded.Dossiers
-																							select DossierPubliedVM.Create(d));
+																							select new DossierPubliedVM(d, sourceProjetClient));
 						}
 						RetourAvecListErreur resultat = DossierPubliedVMHelper.Publier(SelectedSourceProjetBuilder.Dossiers, SelectedSourceProjetBuilder.ObjetBinded);
 						if (!resultat.IsOperationReussie)
@@ -153,7 +153,7 @@ namespace MyBuilder.RUI.VueModele
 				}
 				else
 				{
-					base.ObjetBinded.AffecterSource(null);
+					base.ObjetBinded.AffecterSource((SourceBase)null);
 				}
 				if (HasSourceMySystem)
 				{
@@ -264,7 +264,7 @@ namespace MyBuilder.RUI.VueModele
 						return false;
 					}
 					base.ObjetBinded.Modele = modele.ObjetBinded;
-					SelectedSourceProjetBuilder?.ObjetBinded.ChargerChampsInterdit(complementModele.Modele);
+					SelectedSourceProjetBuilder?.ObjetBinded.ChargerChampsInterdit((Modele)complementModele.Modele);
 					List<Champ> champ2 = new List<Champ>(complementModele.Modele.EnumererChampDest<Champ>());
 					champ2.AddRange(complementModele.MesChampsCalculed.ChampsCalculed);
 					// Favourites that no longer match a model field or calculated field are
@@ -277,14 +277,14 @@ namespace MyBuilder.RUI.VueModele
 					}
 					SelectedComplementModeleVM = new ComplementModeleVM(this, complementModele, SelecteurChampDestination, BuilderDC, UndoRedoManager, base.ObjetBinded.Source, BuilderDC.ManagerReport);
 					// Clears any selection that referred to the previous model's fields.
-					DeselectionnerTout(resultat: true);
+					DeselectionnerTout(true);
 				}
 				return true;
 			}
 			catch (CommunicationException ex)
 			{
 				Journal.EcrireException(ex);
-				Prompt.ShowException(ex, estImportant: true);
+				Prompt.ShowException(ex, true);
 				SelectedSourceProjetBuilder?.ObjetBinded?.PersistanceProjet.Invalidate();
 				return false;
 			}
@@ -342,7 +342,7 @@ namespace MyBuilder.RUI.VueModele
 						// this project.
 						if (sourceProjetClient2.UtilisateurLogged != null && !sourceProjetClient2.GetProjet().GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(BuilderDC.ManagerConfigurationVM.GetProduitsOptions(), sourceProjetClient2.UtilisateurLogged))
 						{
-							Prompt.ShowRetourAvecErreur(new RetourAvecErreur(estOperationReussite: false, string.Format(MyTranslation.FW.Traduction.rs_LUtilisateurXNaPasLesDroitsCreationRapport, sourceProjetClient2.UtilisateurLogged.NomUtilisateur)));
+							Prompt.ShowRetourAvecErreur(new RetourAvecErreur(false, string.Format(MyTranslation.FW.Traduction.rs_LUtilisateurXNaPasLesDroitsCreationRapport, sourceProjetClient2.UtilisateurLogged.NomUtilisateur)));
 							return false;
 						}
 						SourceProjetBuilderVM projet = (SourceProjetBuilderVM)(object)sourceVM;
