@@ -473,7 +473,7 @@ namespace MyKernel.BI.Moteur
             x.Append(ChampResolver.bov(a.Champ2, b, g, m, u).Retour);
           }
         }
-        else if (EnumTypeJointure.Classic != b.GetTypeJointure || a.Type != EnumJointure.Complet)
+        else if (EnumTypeJointure.Classic != b.GetTypeJointure || a.Type != EnumJointure.Totale)
         {
           if (a.IsFormule1Perso)
           {

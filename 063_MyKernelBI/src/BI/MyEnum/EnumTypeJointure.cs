@@ -7,6 +7,7 @@ namespace MyKernel.BI.BI.MyEnum
     {
         Informix,
         Classic,
-        Oracle
+        Oracle,
+        SQLServer
     } 
 }
