@@ -19,11 +19,11 @@ namespace MyKernel.BI.Moteur
     /// Écriture SQL d'une préparation (la partie principale de MoteurSQL, absente de l'instantané, écrite depuis ses
     /// appels : GenerateurListeEnregistrementKernel.GenererRequeteSQL, 042, 047) : le SELECT des colonnes des champs
     /// sources, dans l'ordre des champs du select, depuis les tables de la préparation et leurs jointures. Les filtres où
-    /// et having et les formules calculées par le noyau le sont en mémoire par le générateur d'enregistrements ; la
-    /// requête ne porte donc aucune valeur. Une formule ou un filtre à traduire en SQL (InterpreteurSQL, hors build) est
-    /// refusé.
+    /// et having et les formules calculées par le noyau le sont en mémoire par le générateur d'enregistrements. Un champ
+    /// calculé en SQL et un filtre où dont tous les filtres actifs sont calculés en SQL sont écrits par InterpreteurSQL ;
+    /// un filtre having ou un filtre où mêlé calculés en SQL, et une jointure sur formule, sont refusés.
     /// </summary>
-    public sealed partial class MoteurSQL
+    public sealed partial class MoteurSQL : ITableAliasProvider
     {
         private readonly IReadOnlyPreparationMoteurSQL _preparation;
         private readonly IReadOnlyConnexion _executionBDDInfoSource;
@@ -32,6 +32,8 @@ namespace MyKernel.BI.Moteur
         private readonly IFiltreGroupeExecution? _filtreHaving;
         private readonly EnumTypeExecution _execution;
         private readonly Dictionary<Table, string> _tablesAliasSQL = new();
+
+        IReadOnlyDictionary<Table, string> ITableAliasProvider.TablesAliasSQL => _tablesAliasSQL;
 
         public MoteurSQL(IReadOnlyPreparationMoteurSQL preparation, IReadOnlyConnexion connexion, IReadOnlyBaseDeDonnee baseDeDonnee, IFiltreGroupeExecution? filtreWhere, IFiltreGroupeExecution? filtreHaving, EnumTypeExecution execution)
         {
@@ -56,8 +58,11 @@ namespace MyKernel.BI.Moteur
         /// <param name="isRequeteSource">Requête sur la source ; les noms de colonne sont dans les deux cas ceux que GetNomSourceSQL donne pour l'exécution, le drapeau n'est pas lu autrement.</param>
         public RetourAvecErreur<string> GenererSQL(bool isDistinct, bool isOrdonnerClePrimaire, bool isRequeteSource)
         {
-            // Un filtre que le noyau a choisi de calculer en SQL ne l'est pas en mémoire sur les champs lus : il est refusé.
-            IFiltreExecution? filtreSQL = new[] { _filtreWhere, _filtreHaving }.Where(x => x != null).SelectMany(x => x!.Enumerer().OfType<IFiltreExecution>())
+            // Un filtre que le noyau a choisi de calculer en SQL ne l'est pas en mémoire sur les champs lus : la clause where
+            // l'écrit quand tous les filtres où actifs le sont, les autres cas sont refusés.
+            List<IFiltreExecution> filtresWhere = _filtreWhere?.Enumerer().OfType<IFiltreExecution>().Where(x => x.IsActifEtNotAll).ToList() ?? new();
+            bool isWhereSQL = filtresWhere.Count > 0 && filtresWhere.All(x => x.Calcul == EnumCalcul.SQL);
+            IFiltreExecution? filtreSQL = (isWhereSQL ? new[] { _filtreHaving } : new[] { _filtreWhere, _filtreHaving }).Where(x => x != null).SelectMany(x => x!.Enumerer().OfType<IFiltreExecution>())
                 .FirstOrDefault(x => x.IsActifEtNotAll && x.Calcul == EnumCalcul.SQL);
             if (filtreSQL != null)
             {
@@ -95,6 +100,12 @@ namespace MyKernel.BI.Moteur
 
             sql.Append(string.Join(", ", colonnes));
             sql.Append(" FROM ").Append(from.Retour);
+            string where = isWhereSQL ? InterpreteurSQL.GetFiltreSql(_filtreWhere, _executionBDDInfoSource, _baseDeDonnee, 0, _execution, this).Trim() : string.Empty;
+            if (where.Length > 0)
+            {
+                sql.Append(" WHERE ").Append(where);
+            }
+
             if (isOrdonnerClePrimaire && clesPrimaires.Count > 0)
             {
                 sql.Append(" ORDER BY ").Append(string.Join(", ", clesPrimaires));
@@ -104,8 +115,8 @@ namespace MyKernel.BI.Moteur
         }
 
         /// <summary>
-        /// La colonne d'un champ : celle de sa table, celle de son champ source, ou celle du champ que sa formule nomme
-        /// seul ; une autre formule demanderait sa traduction en SQL.
+        /// La colonne d'un champ : celle de sa table, celle de son champ source, celle du champ que sa formule nomme seul,
+        /// ou sa formule calculée en SQL traduite par InterpreteurSQL.
         /// </summary>
         private RetourAvecErreur<string> GetColonneSQL(IChampSQL champ, IChampSQL champSelect)
         {
@@ -121,6 +132,11 @@ namespace MyKernel.BI.Moteur
                     return GetColonneSQL(champAvecSource.ChampSource, champSelect);
                 case { FormuleTelbeZa: FormuleChamp formuleChamp } when formuleChamp.Champ != null && formuleChamp.Champ != champ:
                     return GetColonneSQL(formuleChamp.Champ, champSelect);
+            }
+
+            if (champ.Calcul == EnumCalcul.SQL)
+            {
+                return InterpreteurSQL.GetChampSql(champ, EnumAgregation.Aucune, _executionBDDInfoSource, _baseDeDonnee, false, _execution, this);
             }
 
             return new RetourAvecErreur<string>(Traduction.rs_ErreurLorsGenerationRequeteSQL, string.Format(Traduction.rs_FormuleIncompatibleSQL, champSelect.Nom));

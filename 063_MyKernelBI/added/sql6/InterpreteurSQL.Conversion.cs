@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text;
 using MyCore.FW.Helper;
 using MyException.FW.Classe;
 using MyKernel.BI.BI.Classe;
@@ -150,8 +151,22 @@ namespace MyKernel.BI.Moteur
             switch (formule)
             {
                 case FormuleChamp formuleChamp:
-                    RetourAvecErreur<string> champ = InterpreteurSQL.GetChampSql(formuleChamp.Champ, EnumAgregation.Aucune, connexion, baseDeDonnee, false, execution, aliasProvider);
-                    return champ.IsOperationReussie ? champ.Retour : throw new NotSupportedException();
+                    // Un champ vaut sa colonne, celle de son champ source, ou sa propre formule calculée en SQL.
+                    Champ champ = formuleChamp.Champ;
+                    while (champ.Calcul != EnumCalcul.SQL && champ.ChampSource != null)
+                    {
+                        champ = champ.ChampSource;
+                    }
+
+                    if (champ.Calcul == EnumCalcul.SQL)
+                    {
+                        RetourAvecErreur<string> formuleSQL = InterpreteurSQL.GetChampSql(champ, EnumAgregation.Aucune, connexion, baseDeDonnee, false, execution, aliasProvider);
+                        return formuleSQL.IsOperationReussie ? formuleSQL.Retour : throw new NotSupportedException();
+                    }
+
+                    var colonne = new StringBuilder();
+                    InterpreteurSQL.AppendChampSource(champ, connexion, baseDeDonnee, colonne, execution, aliasProvider);
+                    return colonne.Length > 0 ? colonne.ToString() : throw new NotSupportedException();
                 case FormuleEntier entier:
                     return entier.Element.ToString(CultureInfo.InvariantCulture);
                 case FormuleDecimal @decimal:

@@ -388,7 +388,7 @@ namespace MyKernel.BI.Moteur
     /// <param name="i">SQL under construction</param>
     /// <param name="m">Execution type.</param>
     /// <param name="u">Formule culture.</param>
-    private static void AppendChampSource(IChampSQL a, IReadOnlyConnexion b, IReadOnlyBaseDeDonnee g, StringBuilder i, MyEnum.EnumTypeExecution m, ITableAliasProvider u)
+    internal static void AppendChampSource(IChampSQL a, IReadOnlyConnexion b, IReadOnlyBaseDeDonnee g, StringBuilder i, MyEnum.EnumTypeExecution m, ITableAliasProvider u)
     {
       // In a consolidation, a database found in this field's exclusion list gets a placeholder
       // table name instead of a real reference.
