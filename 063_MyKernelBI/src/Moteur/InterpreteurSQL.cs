@@ -388,7 +388,7 @@ namespace MyKernel.BI.Moteur
     /// <param name="i">SQL under construction</param>
     /// <param name="m">Execution type.</param>
     /// <param name="u">Formule culture.</param>
-    private static void AppendChampSource(IChampSQL a, IReadOnlyConnexion b, IReadOnlyBaseDeDonnee g, StringBuilder i, MyEnum.EnumTypeExecution m, ITableAliasProvider u)
+    internal static void AppendChampSource(IChampSQL a, IReadOnlyConnexion b, IReadOnlyBaseDeDonnee g, StringBuilder i, MyEnum.EnumTypeExecution m, ITableAliasProvider u)
     {
       // In a consolidation, a database found in this field's exclusion list gets a placeholder
       // table name instead of a real reference.
@@ -473,7 +473,7 @@ namespace MyKernel.BI.Moteur
             x.Append(ChampResolver.bov(a.Champ2, b, g, m, u).Retour);
           }
         }
-        else if (EnumTypeJointure.Classic != b.GetTypeJointure || a.Type != EnumJointure.Complet)
+        else if (EnumTypeJointure.Classic != b.GetTypeJointure || a.Type != EnumJointure.Totale)
         {
           if (a.IsFormule1Perso)
           {
