@@ -22,6 +22,7 @@ namespace MyKernel.Engine.Tests
     /// Les enregistrements d'une requête SQL lus par le générateur d'enregistrements (une source SQLite) : valeurs
     /// converties dans le type de leur champ.
     /// </summary>
+    [Collection("Connecteurs")]
     public sealed class GenerateurListeEnregistrementKernelTests : IDisposable
     {
         private readonly string _dossier = Directory.CreateTempSubdirectory("generateur-enregistrements-").FullName;

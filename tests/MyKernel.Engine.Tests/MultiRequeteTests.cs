@@ -20,6 +20,7 @@ namespace MyKernel.Engine.Tests
     /// Un modèle à deux requêtes (les ventes, les stocks) liées par un lien virtuel sur le client, lu par la génération
     /// multi-requête sur une source SQLite : une requête par table, leurs lignes fusionnées sur le client.
     /// </summary>
+    [Collection("Connecteurs")]
     public sealed class MultiRequeteTests : IDisposable
     {
         private readonly string _dossier = Directory.CreateTempSubdirectory("multi-requete-").FullName;
