@@ -17,6 +17,11 @@ internal sealed class DefaultLabelItem : CommandBase
     }
 
     #endregion
+
+    /// <summary>
+    /// The command only names itself: it runs nothing.
+    /// </summary>
+    protected override System.Threading.Tasks.Task Appliquer(System.CommandLine.Invocation.InvocationContext context) => System.Threading.Tasks.Task.CompletedTask;
 }
 
 internal sealed class AucunTriVM : TriBaseVM<TriAucun>

@@ -12,7 +12,6 @@ using MyTranslation.FW;
 using System;
 using System.Linq;
 using MyKernel.BI.MyPreference;
-using EnumHelper = MyKernel.BI.BI.MyEnum.EnumHelper;
 
 sealed partial class CumulReferenceRule : ReglesOperationsListingBase
 {

@@ -8,7 +8,6 @@ using MyKernel.BI.BI.MyEnum;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;
-using EnumHelper = MyKernel.BI.BI.MyEnum.EnumHelper;
 
 sealed partial class FieldActivationCommand : UndoRedoBase
 {

@@ -3,10 +3,10 @@ internal sealed partial class FiltreReportVM : MyKernel.RUI.VueModele.FiltreVM
     /// <summary>
     /// The report-specific rule comes first, then the rules shared by all filters.
     /// </summary>
-    protected override System.Collections.Generic.IEnumerable<MyKernel.RUI.VueModele.RegleBase> ListeDesRegles()
+    public override System.Collections.Generic.IEnumerable<MyKernel.RUI.VueModele.RegleBase> EnumererRegle()
     {
         yield return RegleFiltreReport;
-        foreach (var regle in ListeDesRegleCommune())
+        foreach (var regle in base.EnumererRegle())
             yield return regle;
     }
 }

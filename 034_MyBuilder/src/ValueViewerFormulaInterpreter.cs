@@ -24,7 +24,7 @@ internal sealed class ValueViewerFormulaInterpreter : InterpreteurFormuleChampBa
     #region Constructors
 
     public ValueViewerFormulaInterpreter(Action<Champ> editerLeChampParametreAction, IProprieteChampCalculedVM<Champ> vm, IModeleSource iModeleSource, ElementsTableur elementsTableur, IReadOnlyTableCorrespondanceOwner readOnlyTableCorrespondanceOwner)
-        : base(vm, true, true, iModeleSource, null, true, readOnlyTableCorrespondanceOwner, elementsTableur, false, isAccessibleDepuisReport: true)
+        : base(vm, true, true, iModeleSource, null, true, readOnlyTableCorrespondanceOwner, elementsTableur, false, true)
     {
         _editerLeChampParametreAction = editerLeChampParametreAction;
 
@@ -67,6 +67,11 @@ internal sealed class ValueViewerFormulaInterpreter : InterpreteurFormuleChampBa
 
         _editerLeChampParametreAction(selectedVM.ObjetBinded);
     }
+
+    /// <summary>
+    /// The formula is only read here, never created.
+    /// </summary>
+    public override UndoRedoBase CreerUndoRedoPourCreation() => throw new NotSupportedException();
 
     protected override EnumTypeExecution GetTypeExecution()
     {

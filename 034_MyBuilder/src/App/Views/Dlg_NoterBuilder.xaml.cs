@@ -12,7 +12,6 @@ namespace App.Views
 	using MyCore.FW.Helper;
 	using MyTranslation.FW.Extension;
 	using GalroVik.FW.Annexe;
-	using Registre = GalroVik.FW.Annexe.Registre;
 
 	#endregion
 

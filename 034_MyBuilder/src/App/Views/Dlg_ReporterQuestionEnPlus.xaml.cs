@@ -11,7 +11,6 @@ namespace App.Views
 	using MyTranslation.FW;
 	using MyCore.FW.Helper;
 	using GalroVik.FW.Annexe;
-	using Registre = GalroVik.FW.Annexe.Registre;
 
 	#endregion
 

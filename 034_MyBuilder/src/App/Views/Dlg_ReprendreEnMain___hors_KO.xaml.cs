@@ -2,7 +2,6 @@ using System.Windows;
 using GalroVik.RUI.Vue.Fenetres;
 using MyTableur.FW.FW.Classe;
 using MyTranslation.FW.Extension;
-using Registre = GalroVik.FW.Annexe.Registre;
 
 namespace App.Views
 {

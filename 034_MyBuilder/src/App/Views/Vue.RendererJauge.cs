@@ -2,7 +2,6 @@ namespace App.Views
 {
     using MyBuilder.RUI.VueModele;
     using GalroVik.RUI.Vue.Resources;
-    using static MyKernel.RUI.Vue.Resources.Converters;
     using System;
     using System.Collections.Specialized;
     using System.Linq;

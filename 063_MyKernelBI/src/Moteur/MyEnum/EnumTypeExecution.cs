@@ -41,5 +41,9 @@ namespace MyKernel.BI.Moteur.MyEnum
         Simulation,
         Sql,
         VISU,
+        /// <summary>
+        /// A formula read to show a field's values, with no run behind it.
+        /// </summary>
+        Light,
     }
 }
