@@ -6,6 +6,11 @@ namespace MyBuilder.BI.BI.Classe
     public partial class ChampReport
     {
         /// <summary>
+        /// The identifiers of the fields that the field's sub-totals are grouped on.
+        /// </summary>
+        public IEnumerable<string> ReadOnlyParentesTotaux => GetTotaux().SelectMany(t => t.ReadOnlyParentesTotaux);
+
+        /// <summary>
         /// Les totaux du listing (ceux du report, pour un champ de listing) puis les sous-totaux du champ (written from its
         /// caller GetTotauxReverse: "listing and subtotal totals come first").
         /// </summary>

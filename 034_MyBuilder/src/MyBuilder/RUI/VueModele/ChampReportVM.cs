@@ -321,10 +321,10 @@ namespace MyBuilder.RUI.VueModele
             var masqueCategorie = ConversionMasqueAffichageHelper.ToEnumMasqueCategorie(masque, EditeurRUI.Produit);
             DecimaleMasques.Clear();
             DecimaleMasques.AddRange(ConversionMasqueAffichageHelper.GetMasqueDecimales(masqueCategorie)
-                .Select(x => MasqueAffichageHelper.GetNommableValeur(x)));
+                .Select(x => new NommableValeurVM<EnumMasqueDecimale>(x, d => d.GetStringValue(valeurParDefaut: d.ToString()))));
             DeviseMasques.Clear();
             DeviseMasques.AddRange(ConversionMasqueAffichageHelper.GetMasqueDevises(masqueCategorie)
-                .Select(x => MasqueAffichageHelper.GetNommableValeur(x)));
+                .Select(x => new NommableValeurVM<EnumMasqueDevise>(x, d => d.GetStringValue(valeurParDefaut: d.ToString()))));
         }
 
         private void SetMasqueFromParts(EnumMasqueCategorie categorie, EnumMasqueDecimale? decimale, EnumMasqueDevise? devise)
