@@ -20,8 +20,13 @@ namespace GalroVik.FW.Classe
             return _messageboxservice != null;
         }
 
-        public static EnumDialogResult ShowMessage(String message, EnumCustomDialogIcons icon, EnumBoutonsDialog boutons = EnumBoutonsDialog.Ok, string caption = null, string detail = null, bool isOuvrirDetail = false, bool hasPileAppel = false, string pileAppel = null, string libelleAutre = null, string libelleAnnuler = null, bool isTopmost = false)
+        /// <summary>
+        /// okText, when given, labels the OK button; the service takes it through ShowMessageAvecMessageExplicite.
+        /// </summary>
+        public static EnumDialogResult ShowMessage(String message, EnumCustomDialogIcons icon, EnumBoutonsDialog boutons = EnumBoutonsDialog.Ok, string caption = null, string detail = null, bool isOuvrirDetail = false, bool hasPileAppel = false, string pileAppel = null, string libelleAutre = null, string libelleAnnuler = null, bool isTopmost = false, string okText = null)
         {
+            if (okText != null)
+                return _messageboxservice.ShowMessageAvecMessageExplicite(message, null, icon, boutons, isTopmost, caption, detail, hasPileAppel, pileAppel, libelleAutre, libelleAnnuler, okText);
             return _messageboxservice.ShowMessage(message, icon, boutons, caption, isTopmost, detail, isOuvrirDetail, hasPileAppel, pileAppel, libelleAutre, libelleAnnuler);
         }
 

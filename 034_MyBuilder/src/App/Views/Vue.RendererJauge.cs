@@ -2,6 +2,7 @@ namespace App.Views
 {
     using MyBuilder.RUI.VueModele;
     using GalroVik.RUI.Vue.Resources;
+    using static MyKernel.RUI.Vue.Resources.Converters;
     using System;
     using System.Collections.Specialized;
     using System.Linq;

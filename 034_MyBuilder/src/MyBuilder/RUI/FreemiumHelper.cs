@@ -114,7 +114,7 @@ namespace MyBuilder.RUI
             // and the registration window opens.
             if (retourFreemium.Retour != null)
             {
-                enregistrementFreemium.Charger(retourFreemium.Retour, EnumEnregistrerArgs.ChargerInterfaceUtilisateur);
+                enregistrementFreemium.Charger(retourFreemium.Retour, EnumEnregistrerArgs.ChargerInterfaceUtilisateur, false);
             }
 
             // Only when the stored code is not accepted is the user asked to register; closing the
@@ -122,7 +122,7 @@ namespace MyBuilder.RUI
             if (!enregistrementFreemium.IsCodeOK())
             {
                 FreemiumRegistrationWindow frm = new FreemiumRegistrationWindow(enregistrementFreemium, persistanceFreemium);
-                frm.ContentRendered += AppHelper.AfficherAPropos;
+                frm.ContentRendered += (sender, e) => AppHelper.AfficherAPropos(null);
                 if (!WindowManager.ShowWindow(frm, frm))
                 {
                     return new RetourAvecErreur<EnregistrementFreemium>(string.Empty);
