@@ -22,4 +22,15 @@ sealed partial class FieldActivationCommand
                 ?? new ChampComplementVM(champ.ObjetBinded, complementModele, null) { Parent = _groupeComplement };
         }
     }
+
+    private sealed partial class FieldActivationCache
+    {
+        /// <summary>
+        /// The sub-report's complement lists the active fields, in the report's order: the field switched on already
+        /// counts among them, and so does the field switched back on by an undo.
+        /// </summary>
+        public bool MatchesOnDo(ChampReportVM champ) => champ.IsActif;
+
+        public bool MatchesOnUndo(ChampReportVM champ) => champ.IsActif;
+    }
 }

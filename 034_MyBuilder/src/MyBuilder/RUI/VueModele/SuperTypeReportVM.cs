@@ -14,7 +14,7 @@ namespace MyBuilder.RUI.VueModele
     /// Groups report types under one category. The icon follows the selected child, then the open
     /// list, then the category's own value.
     /// </summary>
-    public sealed class SuperTypeReportVM : NommableValeurTraduisibleVM<EnumSuperTypeReportVM>
+    public sealed partial class SuperTypeReportVM : NommableValeurTraduisibleVM<EnumSuperTypeReportVM>
     {
         private readonly ObservableCollection<TypeReportVM> _liste;
         private static readonly string ImageSuperTypePropertyName;

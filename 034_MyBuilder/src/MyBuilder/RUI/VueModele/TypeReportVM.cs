@@ -11,7 +11,7 @@ namespace MyBuilder.RUI.VueModele
         readonly SuperTypeReportVM superTypeReport;
 
         internal TypeReportVM(MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM valeur, Func<MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM, string> methodeLibelle, MyKernel.RUI.VueModele.SelecteurUnique<TypeReportVM> selecteur, SuperTypeReportVM superType) :
-            base(valeur: valeur, methodeLibelle: methodeLibelle, selectorOwner: selecteur)
+            base(valeur, methodeLibelle, selecteur)
         {
             superTypeReport = superType;
         }
@@ -26,7 +26,7 @@ namespace MyBuilder.RUI.VueModele
             get
             {
                 // Pictogram resolved from the type on every read; nothing is cached.
-                return MyBuilder.RUI.VueModele.Helper.TypeReportVMHelper.GetPictogramme(type: Valeur);
+                return MyBuilder.RUI.VueModele.Helper.TypeReportVMHelper.GetPictogramme(Valeur);
             }
         }
     }

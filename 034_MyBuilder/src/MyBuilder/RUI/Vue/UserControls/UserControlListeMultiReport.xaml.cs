@@ -27,7 +27,7 @@ public sealed partial class UserControlListeMultiReport : System.Windows.Control
         {
             // The same list box is both drag source and drop target, which lets linked reports be
             // reordered within it.
-            dragMultiReport = FabriqueDragManager.Create(ReportListBox, dc);
+            dragMultiReport = FabriqueDragManager.Create<ReportVM>(ReportListBox, dc);
             dropManager = new DropItemsControlManager<System.Windows.Controls.ListBoxItem>(ReportListBox, dc);
         }
         else

@@ -55,7 +55,7 @@ public sealed partial class UserControlListing : System.Windows.Controls.UserCon
             // listing filter function.
             dropListe = new DropOnListe(ReportVM, EnumFonction.FiltreSynchroniseListing, ReportVM.ListeChampsListing);
             new DropItemsControlManager<ListViewItem>(ChampListView, dropListe);
-            dragColonne = FabriqueDragManager.Create(ChampListView, ReportVM, EnumComposant.Listing);
+            dragColonne = FabriqueDragManager.Create<ChampReportVM>(ChampListView, ReportVM, EnumComposant.Listing);
         }
         else
         {

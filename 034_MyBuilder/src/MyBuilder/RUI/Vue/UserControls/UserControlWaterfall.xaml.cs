@@ -88,9 +88,9 @@ public sealed partial class UserControlWaterfall : UserControl
             DropItemsControlManager<ListViewItem> _DropManager_Colonnes = new(columnsList, m_dropOnListe_Colonnes);
             DropItemsControlManager<ListViewItem> _DropManager_Indicateurs = new(valuesList, m_dropOnListe_Indicateurs);
             // ========================================================
-            m_Drag_Lignes = FabriqueDragManager.Create(rowsList, VM, EnumComposant.CP_EnteteLigne);
-            m_Drag_Colonnes = FabriqueDragManager.Create(columnsList, VM, EnumComposant.CP_EnteteLigne);
-            m_Drag_Indicateurs = FabriqueDragManager.Create(valuesList, VM, EnumComposant.CP_EnteteLigne);
+            m_Drag_Lignes = FabriqueDragManager.Create<ChampReportVM>(rowsList, VM, EnumComposant.CP_EnteteLigne);
+            m_Drag_Colonnes = FabriqueDragManager.Create<ChampReportVM>(columnsList, VM, EnumComposant.CP_EnteteLigne);
+            m_Drag_Indicateurs = FabriqueDragManager.Create<ChampReportVM>(valuesList, VM, EnumComposant.CP_EnteteLigne);
         }
         else
         {

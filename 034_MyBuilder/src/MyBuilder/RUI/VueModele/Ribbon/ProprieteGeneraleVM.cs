@@ -61,7 +61,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
             _isSelectionReady = false;
 
 
-            _feuillesTCD = new MyObservableCollectionSimple<ValeurTexteVM>(_reportVM.BuilderDC.ElementsTableur.Feuilles.Select(pNomFeuille => new ValeurTexteVM(pNomFeuille)));
+            _feuillesTCD = new MyObservableCollectionSimple<ValeurTexteVM>(_reportVM.BuilderDC.ElementsTableur.Feuilles.Select(pNomFeuille => new ValeurTexteVM(pNomFeuille, null)));
 
 
             _positionsTcd = new MyObservableNommableValeurTraduisibleCollection<EnumPositionTcd>(EnumPositionTcdHelper.PositionsTcd, GetTexteEmplacementTcd);
@@ -526,7 +526,7 @@ namespace MyBuilder.RUI.VueModele.Ribbon
 
                 //TCD
                 FeuillesTCD.Clear();
-                FeuillesTCD.AddRange(lFeuilles.Select(pNomFeuille => new ValeurTexteVM(pNomFeuille)));
+                FeuillesTCD.AddRange(lFeuilles.Select(pNomFeuille => new ValeurTexteVM(pNomFeuille, null)));
                 // The pivot table sheet is kept only if a sheet of that name still exists.
                 // Otherwise it becomes null, and the setter raises the notifications that refresh
                 // the bindings.

@@ -12,4 +12,20 @@ public static class FabriqueDragManager
     {
         return new DragManager<T>(itemsControl, draggable, composant);
     }
+
+    /// <summary>
+    /// The kind of control is read from the control itself.
+    /// </summary>
+    public static DragManager<T> Create<T>(ItemsControl itemsControl, IConteneurDraggable<T> draggable) where T : ISelectable
+    {
+        EnumComposant composant = itemsControl switch
+        {
+            TreeView => EnumComposant.TreeView,
+            ListView => EnumComposant.ListView,
+            ListBox => EnumComposant.ListBox,
+            TabControl => EnumComposant.TabControl,
+            _ => EnumComposant.Report
+        };
+        return Create(itemsControl, draggable, composant);
+    }
 }
