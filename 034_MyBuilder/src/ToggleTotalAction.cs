@@ -27,7 +27,7 @@ internal sealed partial class ToggleTotalAction : UndoRedoBase
         {
             // Added as a sub-action so the plan-mode change is undone and redone together with the
             // total.
-            this.AddSousAction(new MyKernel.RUI.UndoRedo.ChangerPropriete<ChampReportVM, bool>(champReportVM, (p, q) => p.IsModePlan(q), champReportVM.IsModePlan(), false, string.Empty, false));
+            this.AddSousAction(new MyKernel.RUI.UndoRedo.ChangerPropriete<ChampReportVM, bool>(champReportVM, (p, q) => p.SetIsModePlan(q), champReportVM.IsModePlan(), false, string.Empty, false));
         }
     }
 
