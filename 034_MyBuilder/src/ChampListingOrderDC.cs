@@ -66,9 +66,9 @@ internal sealed partial class ChampListingOrderDC : ProprieteVueModeleDCBase, IC
 
         _SelecteurChampListingUnique = new SelecteurUnique<SortOrderItemVM>();
         //CHAMP LISTING ORDONNES
-        IOrderedEnumerable<ChampReportVM> champsListingOrdonne = pReportVM.ListeChampsListing.Where(pChampListingVM => pChampListingVM.ChampsPourBarreDOperation).OrderBy(pChampReportVM => pChampReportVM.ObjetBinded.NumeroOrdreListing);
+        IOrderedEnumerable<ChampReportVM> champsListingOrdonne = pReportVM.ListeChampsListing.Where(pChampListingVM => pChampListingVM.ChampsPourBarreDOperation).OrderBy(pChampReportVM => pChampReportVM.ObjetBinded.IndexTri);
 
-        _ChampListingListOrdonneList = new MyObservableCollectionSimple<SortOrderItemVM>(champsListingOrdonne.Select(pChampReportVM => new SortOrderItemVM(pChampReportVM)));
+        _ChampListingListOrdonneList = new MyObservableCollectionSimple<SortOrderItemVM>(champsListingOrdonne.Select(pChampReportVM => new SortOrderItemVM(pChampReportVM, _SelecteurChampListingUnique)));
         _ChampsListSortedView = CollectionViewSource.GetDefaultView(ChampListingListOrdonne); 
         
         #region Reglè
@@ -171,7 +171,7 @@ internal sealed partial class ChampListingOrderDC : ProprieteVueModeleDCBase, IC
         // The selection is cleared before the undo is built.
         if (_SelecteurChampListingUnique.SelectedItem is not null) _SelecteurChampListingUnique.SelectedItem.IsSelected = false;
         // Takes a snapshot of the current order of the fields' view models.
-        UndoRedoBase undoRedoMove = new ChampOrderUndoAction(ChampListingListOrdonne.Select(pChampListingVM => pChampListingVM.ObjetVM).ToList(), _ReportVM);
+        UndoRedoBase undoRedoMove = new ChampOrderUndoAction(ChampListingListOrdonne.Select(pChampListingVM => pChampListingVM.Valeur).ToList(), _ReportVM);
 
         // If the rule is broken, confirming may produce a corrective action. It is attached only
         // when the confirmation succeeds; otherwise the move is recorded on its own.
