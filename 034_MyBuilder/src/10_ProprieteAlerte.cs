@@ -223,7 +223,7 @@ internal sealed partial class AlerteBornesProprieteVM : ProprieteVueModeleDCBase
         _VmParent = vmParent;
         // Zones are captured once here; the view models wrap the spreadsheet zones as they stand
         // when the dialog opens.
-        _Zones = new List<NommableCategorisedZoneVM>(_VmParent.GetElementsTableur().Zones.Select(x => new NommableCategorisedZoneVM(x)));
+        _Zones = new List<NommableCategorisedZoneVM>(_VmParent.GetElementsTableur().Zones.Select(x => x.CreerNommableCategorieValeur(false)));
         _VmParent.GetElementsTableur().ElementsChanged += OnElementsChanged;
 
         _TypeAlerte = typeAlerte;

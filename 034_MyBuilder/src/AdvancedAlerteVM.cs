@@ -120,7 +120,7 @@ internal sealed partial class AdvancedAlerteVM : ProprieteVueModeleDCBaseBase
         // subscribing to ElementsChanged. OnFermer removes the handler, so the dialog must always
         // be closed through it, otherwise the elements keep this view model alive.
         _alerte = alerte;
-        _zones = new(_alerte.GetElementsTableur().Zones.Select(x => new NommableCategorisedZoneVM(x)));
+        _zones = new(_alerte.GetElementsTableur().Zones.Select(x => x.CreerNommableCategorieValeur(false)));
         _alerte.GetElementsTableur().ElementsChanged += alerte_ElementsChanged;
 
         // Only these two operators are offered. An operator stored on the alert that is not one of
