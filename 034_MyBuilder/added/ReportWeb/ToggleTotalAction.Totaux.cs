@@ -10,7 +10,7 @@ internal sealed partial class ToggleTotalAction
     /// </summary>
     private void DoTotal()
     {
-        proprieteTotal.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.NbNoNulls, true)) { AgregationGenerale = EnumAgregation.NbNoNulls });
+        proprieteTotal.Totaux.Add(new Total(ProprieteTotal.GetLibelle(EnumAgregation.NombreDe, true)) { AgregationGenerale = EnumAgregation.NombreDe });
         objetBinded.NotifierShowSousTotal();
     }
 

@@ -1405,8 +1405,8 @@ namespace MyBuilder.RUI.VueModele
                 {
                     return false;
                 }
-                if (ObjetBinded.SousTotal.Totaux.Count == 1 && ObjetBinded.SousTotal.Totaux[0].AgregationGenerale == EnumAgregation.NbNoNulls
-                    && ObjetBinded.SousTotal.Totaux[0].Libelle == ProprieteTotal.GetLibelle(EnumAgregation.NbNoNulls, true))
+                if (ObjetBinded.SousTotal.Totaux.Count == 1 && ObjetBinded.SousTotal.Totaux[0].AgregationGenerale == EnumAgregation.NombreDe
+                    && ObjetBinded.SousTotal.Totaux[0].Libelle == ProprieteTotal.GetLibelle(EnumAgregation.NombreDe, true))
                 {
                     return true;
                 }

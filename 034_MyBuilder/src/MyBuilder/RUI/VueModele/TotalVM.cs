@@ -36,7 +36,7 @@ namespace MyBuilder.RUI.VueModele
             {
                 // The displayed label shows the translated placeholder in place of the
                 // "{cle($$Valeurs)}" key; the computed label keeps the raw key.
-                libelle = MyCore.FW.Helper.StringHelper.Remplacer(c: total.Libelle, old: "{cle($$Valeurs)}", neo: MyTranslation.FW.Traduction.rs_ValeurAccolade, comparisonType: System.StringComparison.OrdinalIgnoreCase);
+                libelle = MyCore.FW.Helper.StringHelper.Remplacer(total.Libelle, "{cle($$Valeurs)}", MyTranslation.FW.Traduction.rs_ValeurAccolade, System.StringComparison.OrdinalIgnoreCase);
                 SetLibelleCalcule(total.Libelle);
             }
             baseSurSource = total.IsBaseSurSource;
@@ -96,7 +96,7 @@ namespace MyBuilder.RUI.VueModele
             }
             // Both rules are built after every field is set because VerifierRegles skips checks
             // while either rule is still null.
-            regleTotauxTcd = new MyBuilder.RUI.VueModele.Regles.RegleTotauxTcd(totalVM: this, bTotalTcd: report.TypeReport == MyBuilder.Engine.MyEnum.EnumTypeReport.TableauCroiseTcd);
+            regleTotauxTcd = new MyBuilder.RUI.VueModele.Regles.RegleTotauxTcd(this, report.TypeReport == MyBuilder.Engine.MyEnum.EnumTypeReport.TableauCroiseTcd);
             Regles.Add(item: RegleTotauxTcd);
             regleAvertissementTotauxTcd = new MyBuilder.RUI.VueModele.Regles.RegleAvertissementTotauxTcd(totalVM: this, bTotalTcd: report.TypeReport == MyBuilder.Engine.MyEnum.EnumTypeReport.TableauCroiseTcd);
             Avertissements.Add(item: RegleAvertissementTotauxTcd);
@@ -157,7 +157,7 @@ namespace MyBuilder.RUI.VueModele
                 {
                     // The reverse of the constructor's substitution: the translated placeholder
                     // goes back to the raw key in the computed label.
-                    SetLibelleCalcule(MyCore.FW.Helper.StringHelper.Remplacer(c: value, old: MyTranslation.FW.Traduction.rs_ValeurAccolade, neo: "{cle($$Valeurs)}", comparisonType: System.StringComparison.OrdinalIgnoreCase));
+                    SetLibelleCalcule(MyCore.FW.Helper.StringHelper.Remplacer(value, MyTranslation.FW.Traduction.rs_ValeurAccolade, "{cle($$Valeurs)}", System.StringComparison.OrdinalIgnoreCase));
                 }
                 OnPropertyChanged(propertyName: NomLibelle);
             }
@@ -188,7 +188,7 @@ namespace MyBuilder.RUI.VueModele
             {
                 // The old default label is taken before the aggregation changes; a label still
                 // equal to it is replaced by the new default, while a user-edited label stays.
-                var ancienLibelleParDefaut = MyBuilder.BI.BI.Classe.ProprieteTotal.GetLibelle(agregation: AgregationGenerale.Valeur, bCreerValeurs: creerValeurs);
+                var ancienLibelleParDefaut = MyBuilder.BI.BI.Classe.ProprieteTotal.GetLibelle(AgregationGenerale.Valeur, creerValeurs);
                 agregationGenerale = value;
                 OnPropertyChanged(propertyName: NomAgregationGenerale);
                 // Source-only aggregations change IsSourceEtRegroupementPossible, so the bound
@@ -255,7 +255,7 @@ namespace MyBuilder.RUI.VueModele
         {
             // Assigning through Libelle refreshes the computed label and raises the change
             // notification.
-            Libelle = MyCore.FW.Helper.StringHelper.Remplacer(c: MyBuilder.BI.BI.Classe.ProprieteTotal.GetLibelle(agregation: AgregationGenerale.Valeur, bCreerValeurs: creerValeurs), old: "{cle($$Valeurs)}", neo: MyTranslation.FW.Traduction.rs_ValeurAccolade, comparisonType: System.StringComparison.OrdinalIgnoreCase);
+            Libelle = MyCore.FW.Helper.StringHelper.Remplacer(MyBuilder.BI.BI.Classe.ProprieteTotal.GetLibelle(AgregationGenerale.Valeur, creerValeurs), "{cle($$Valeurs)}", MyTranslation.FW.Traduction.rs_ValeurAccolade, System.StringComparison.OrdinalIgnoreCase);
         }
 
         [System.Serializable]
