@@ -129,7 +129,7 @@ public partial class ChampComplementVM : ChampBaseComplementBaseVM, INomChampUni
                 // reinitialised and the formula change is notified.
                 MettreAJourTexteFormuleAvecNomChamp();
             }
-            return MoteurTraductionChampFormule.TraduireIdentifiantEtNom(ObjetBinded.TexteFormule, new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner));
+            return MoteurTraductionChampFormule.TraduireIdentifiantEtNom(ObjetBinded.TexteFormule, new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.IdentifiantVersNom, (ObjetBinded.Owner as Modele)?.GetProjet());
         }
     }
 
@@ -146,7 +146,7 @@ public partial class ChampComplementVM : ChampBaseComplementBaseVM, INomChampUni
     {
         // Field names in the formula are turned into identifiers before storing, so the stored
         // text never depends on display names.
-        ObjetBinded.TexteFormule.SetTexte(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(formule, langue), new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.NomVersIdentifiant), langue, ObjetBinded.Owner);
+        ObjetBinded.TexteFormule.SetTexte(MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(formule, langue), new ContainerGenerateurIdentifiantChamp(ObjetBinded.Owner), EnumSensTraductionChamp.NomVersIdentifiant, (ObjetBinded.Owner as Modele)?.GetProjet()), langue, ObjetBinded.Owner);
         OnPropertyChanged(texteFormulePropertyName);
     }
 
