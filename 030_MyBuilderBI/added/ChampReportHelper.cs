@@ -1,3 +1,7 @@
+using MyBuilder.BI.BI.Classe;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface;
+using MyKernel.BI.Helper;
 using MyBuilder.Engine.MyEnum;
 using MyKernel.BI.BI.MyEnum;
 
@@ -20,6 +24,29 @@ namespace MyBuilder.BI.BI.Helper
             }
 
             return type == EnumChamp.Decimal ? EnumAgregation.Somme : EnumAgregation.NombreDe;
+        }
+
+        /// <summary>
+        /// The elements that the field's formula names, and those that the calculated fields it names use in turn, as
+        /// the field manager resolves their identifiers.
+        /// </summary>
+        public static IEnumerable<T> GetChampsUtilised<T>(ChampReport champ, IGestionnaireChamp gestionnaireChamp, IEnumerable<T> elements, Func<T, string> getIdentifiant)
+        {
+            var identifiants = new HashSet<string>();
+            var aLire = new Stack<Champ>();
+            aLire.Push(champ);
+            while (aLire.Count > 0)
+            {
+                Champ courant = aLire.Pop();
+                foreach (string identifiant in TexteFormuleHelper.RechercherChampsDansFormule(courant.TexteFormule?.TexteOrigine ?? string.Empty, false).Select(t => t.Item1))
+                {
+                    if (identifiants.Add(identifiant) && gestionnaireChamp?.GetChampByIdentifiant<Champ>(identifiant) is Champ utilise)
+                    {
+                        aLire.Push(utilise);
+                    }
+                }
+            }
+            return elements.Where(e => identifiants.Contains(getIdentifiant(e)));
         }
     }
 }
