@@ -144,7 +144,7 @@ internal sealed partial class ChampMaskEditorVM : AssistantSourceLocaleDC, INomU
     /// The custom mask editor is shown only while the current category is the custom one, and is
     /// hidden when no mask exists.
     /// </summary>
-    public bool IsMasquePersonnalisedVisible => this.CategorieMasque?.Valeur == EnumMasqueCategorie.Personalised;
+    public bool IsMasquePersonnalisedVisible => this.CategorieMasque?.Valeur == EnumMasqueCategorie.Personnalised;
 
     private static readonly string NomMasquePersonnalised = ReflexionHelper<ChampMaskEditorVM>.GetNomMembreAvecAjout((o) => o.MasquePersonnalised);
 
