@@ -7,7 +7,7 @@ using GalroVik.RUI.VueModele.Interface;
 
 namespace MyBuilder.RUI.VueModele
 {
-    public sealed class MyObservableChampCalculedCollection : MyObservableVueModeleCollectionSimpleBase<ChampCalculedVM, ChampCalculed>
+    public sealed partial class MyObservableChampCalculedCollection : MyObservableVueModeleCollectionSimpleBase<ChampCalculedVM, ChampCalculed>
     {
         private readonly ComplementModeleVM _complementModeleVM;
         private readonly ISelecteur _selecteur;
