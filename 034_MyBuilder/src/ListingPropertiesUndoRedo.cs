@@ -48,14 +48,14 @@ internal sealed class ListingPropertiesUndoRedo : UndoRedoBase
             reportVM.ProprieteListing.ObjetBinded.HasZoneNomChamp = _boolApres;
         }
 
-        if (reportVM.ProprieteListing.IsAfficheLibelleListing != hasDescriptionChampApres)
+        if (reportVM.ProprieteListing.GetIsAfficheLibelleListing() != hasDescriptionChampApres)
         {
-            reportVM.ProprieteListing.IsAfficheLibelleListing = hasDescriptionChampApres;
+            reportVM.ProprieteListing.SetIsAfficheLibelleListing(hasDescriptionChampApres);
         }
 
-        if (reportVM.ProprieteListing.IsDistinct != hasUnitesChampApres)
+        if (reportVM.ProprieteListing.GetIsDistinct() != hasUnitesChampApres)
         {
-            reportVM.ProprieteListing.IsDistinct = hasUnitesChampApres;
+            reportVM.ProprieteListing.SetIsDistinct(hasUnitesChampApres);
         }
 
         if (reportVM.ProprieteListing.IsFiltreAuto != hasSourceChampApres)
@@ -71,14 +71,14 @@ internal sealed class ListingPropertiesUndoRedo : UndoRedoBase
             reportVM.ProprieteListing.ObjetBinded.HasZoneNomChamp = _boolAvant;
         }
 
-        if (reportVM.ProprieteListing.IsAfficheLibelleListing != hasDescriptionChampAvant)
+        if (reportVM.ProprieteListing.GetIsAfficheLibelleListing() != hasDescriptionChampAvant)
         {
-            reportVM.ProprieteListing.IsAfficheLibelleListing = hasDescriptionChampAvant;
+            reportVM.ProprieteListing.SetIsAfficheLibelleListing(hasDescriptionChampAvant);
         }
 
-        if (reportVM.ProprieteListing.IsDistinct != hasUnitesChampAvant)
+        if (reportVM.ProprieteListing.GetIsDistinct() != hasUnitesChampAvant)
         {
-            reportVM.ProprieteListing.IsDistinct = hasUnitesChampAvant;
+            reportVM.ProprieteListing.SetIsDistinct(hasUnitesChampAvant);
         }
 
         if (reportVM.ProprieteListing.IsFiltreAuto != hasSourceChampAvant)
