@@ -11,12 +11,12 @@ namespace MyKernel.RUI.Vue.Fenetres
     /// The choice of the cells an Excel source reads: one of the open workbook's sheets or named
     /// zones, or a range typed in, starting from the current one.
     /// </summary>
-    internal sealed class FormPlageExcel : MyWindow
+    public sealed class FormPlageExcel : MyWindow
     {
         private readonly ComboBox _Zones;
         private readonly TextBox _Plage;
 
-        internal FormPlageExcel(TableurBase tableur, string plage, bool isUniquementZone)
+        public FormPlageExcel(TableurBase tableur, string plage, bool isUniquementZone)
         {
             Title = Traduction.rs_ConfigurationSourceFichierExcel;
             Width = 420;
@@ -54,9 +54,9 @@ namespace MyKernel.RUI.Vue.Fenetres
         public override string NomUniquePourSizeForm => "6C1F0B7E-2A44-4D8E-9E51-0F4B2C7D9A13";
 
         /// <summary>The sheet or zone chosen, or null when a range is typed in.</summary>
-        internal NommableCategorisedZoneVM SelectedZone => (_Zones.SelectedItem as ComboBoxItem)?.Tag as NommableCategorisedZoneVM;
+        public NommableCategorisedZoneVM SelectedZone => (_Zones.SelectedItem as ComboBoxItem)?.Tag as NommableCategorisedZoneVM;
 
         /// <summary>The range typed in.</summary>
-        internal string Plage => _Plage.Text;
+        public string Plage => _Plage.Text;
     }
 }
