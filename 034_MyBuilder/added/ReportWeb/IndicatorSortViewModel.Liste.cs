@@ -1,7 +1,13 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Data;
 using App.Views;
+using GalroVik.FW.Classe;
+using GalroVik.FW.MyEnum;
+using MyBuilder.BI.BI.Classe;
+using MyBuilder.RUI.VueModele;
+using MyTranslation.FW;
 
 internal sealed partial class IndicatorSortViewModel
 {
@@ -44,5 +50,25 @@ internal sealed partial class IndicatorSortViewModel
     {
         Indicateurs.Remove((SortIndicatorVM)element);
         _collectionView?.Refresh();
+    }
+
+    /// <summary>
+    /// The report's indicators that the sort does not read yet.
+    /// </summary>
+    private List<ChampReportVM> GetIndicateursDisponibles() => _reportVM.ListeChampsIndicateurs.Where(c => Indicateurs.All(i => i.Indicateur != c)).ToList();
+
+    private bool IsItemEditable() => GetIndicateursDisponibles().Count > 0;
+
+    /// <summary>
+    /// The indicator chosen among those left is added at the end of the sort, ascending.
+    /// </summary>
+    private void AjouterIndicateur()
+    {
+        List<ChampReportVM> disponibles = GetIndicateursDisponibles();
+        if (Prompt.ShowSelectionBox(out ChampReportVM choix, Traduction.rs_SelectionnezIndicateurAAjouterAuTri, Traduction.rs_Indicateur, null, 300, c => c.Nom, disponibles[0], disponibles.ToArray()) == EnumDialogResult.Ok && choix != null)
+        {
+            Indicateurs.Add(new SortIndicatorVM(new ItemTriIndicateur(choix.ObjetBinded) { IsTriCroissant = true }, choix, _selection));
+            _collectionView?.Refresh();
+        }
     }
 }
