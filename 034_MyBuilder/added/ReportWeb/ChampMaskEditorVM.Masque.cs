@@ -39,4 +39,15 @@ internal sealed partial class ChampMaskEditorVM
         this.OnPropertyChanged(ChampMaskEditorVM.NomIsMasquePersonnalisedVisible);
         this.OnPropertyChanged(ChampMaskEditorVM.NomMasquePersonnalised);
     }
+
+    /// <summary>
+    /// Renaming starts on the selected field, from its name.
+    /// </summary>
+    private void RenommerExecute()
+    {
+        this.SelectedChamp!.NomEnCoursRenommage = this.SelectedChamp.Nom;
+        this.SelectedChamp.IsInEdition = true;
+    }
+
+    private bool RenommerCanExecute() => this.SelectedChamp != null;
 }
