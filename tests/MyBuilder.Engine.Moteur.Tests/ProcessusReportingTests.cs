@@ -16,6 +16,7 @@ namespace MyBuilder.Engine.Moteur.Tests
     /// La première étape d'une exécution de classeur (ProcessusReporting) : les cellules de reports trouvées par leurs
     /// commentaires dans le classeur Excel ouvert.
     /// </summary>
+    [Collection("Excel")]
     public sealed class ProcessusReportingTests
     {
         /// <summary>Le classeur ouvert dans l'Excel en cours, et le nom de sa feuille active.</summary>

@@ -32,7 +32,7 @@ public static partial class GenerateurListeEnregistrementMultiReport
    {
       // For a pivot report, aggregation is removed from the destination fields before preparation.
       // This changes the caller's field objects in place.
-      if (report.TypeReport == EnumTypeReport.Tcd)
+      if (report.TypeReport == EnumTypeReport.TableauCroiseTcd)
       {
          foreach (IFormuleExecutionBI<Champ> item in champsDestination)
          {

@@ -37,14 +37,14 @@ namespace MyBuilder.Engine.Moteur
             IReadOnlyBaseDeDonnee readOnlyBaseDeDonnees = null;
             if (report.Modele.IsModeleMySystem)
             {
-                var connexion = report.Modele.GetConnexionBaseDeDonneeModele(EnumTypeExecution.SousRapport);
+                var connexion = ((Modele)report.Modele).GetConnexionBaseDeDonneeModele(EnumTypeExecution.Report);
                 if (connexion != null)
                     readOnlyBaseDeDonnees = connexion.BaseDeDonnees.ElementAt(0);
             }
             #endregion
             // The spreadsheet session is disposed right after the formulas are generated and is
             // not used by the value query itself.
-            var t = MyTableur.FW.FW.Classe.FabriqueTableur.SeConnecter(MyTableur.FW.FW.Classe.TableurApplication.Tableur, MyTableur.FW.FW.MyEnum.EnumFiger.No, true, true);
+            var t = MyTableur.FW.FW.Classe.FabriqueTableur.SeConnecter(MyTableur.FW.FW.Classe.TableurApplication.Tableur, MyTableur.FW.FW.MyEnum.EnumFiger.NeRienFaire, true, true);
             using (t)
             {
                 if (!t.IsOperationReussie)
@@ -61,13 +61,13 @@ namespace MyBuilder.Engine.Moteur
                 var rep = modeleMulti.GetReport();
                 // For a multi-source detail report the field's source field is queried when it has
                 // one.
-                var ch = champ.ChampSource != null && report.TypeReport == EnumTypeReport.MultiUniversDetail ? champ.ChampSource : champ;
+                var ch = champ.ChampSource != null && report.IsReportDetail ? champ.ChampSource : champ;
                 return RafraichirValeurChampMultiReport(rep, ch, filtreGroupe, isAjouterCount, recuperateur, maxAllowedMemory);
             }
             report.GenererGestionnaireFichier();
             // Distinct values and counts are mutually exclusive: asking for counts turns off the
             // distinct flag.
-            return GenerateurRafraichirValeurChampKernel.RafraichirValeurChamp(report.Modele, readOnlyBaseDeDonnees, champ, filtreGroupe, !isAjouterCount, isAjouterCount, false, report.Gestionnaire, configuration, EnumTypeExecution.SousRapport);
+            return GenerateurRafraichirValeurChampKernel.RafraichirValeurChamp((Modele)report.Modele, readOnlyBaseDeDonnees, champ, filtreGroupe, !isAjouterCount, isAjouterCount, false, report.Gestionnaire, configuration, EnumTypeExecution.Report);
         }
 
         /// <summary>
@@ -87,13 +87,13 @@ namespace MyBuilder.Engine.Moteur
                 var champ2 = FabriqueChampReport.Fabriquer<ChampReport>(report);
                 champ2.NomSQL = "PodiumCountResult";
                 champ2.Nom = "PodiumCountResult";
-                champ2.Type = EnumChamp.Calcule;
+                champ2.Type = EnumChamp.Entier;
                 champ2.ChampSource = null;
                 champ2.TexteFormule = new TexteFormule("1");
                 champ2.Agregation = EnumAgregation.Somme;
-                champ2.Calcul = EnumCalcul.NC;
+                champ2.Calcul = EnumCalcul.NonCalcule;
                 var tableCorrespondances = report.Modele.GetProjet();
-                var result = ExecutionHelper.GenererFormulesChampsCalculed(champ2, false, false, false, tableCorrespondances, report.Modele.IsTraductionSQLPossible(EnumTypeExecution.SousRapport), EnumTypeExecution.SousRapport);
+                var result = ExecutionHelper.GenererFormulesChampsCalculed(champ2, false, false, false, tableCorrespondances, report.Modele.IsTraductionSQLPossible(EnumTypeExecution.Report), EnumTypeExecution.Report);
                 // A count formula that fails to compile aborts the whole listing with a generic
                 // incident message.
                 if (!result.IsOperationReussie)
@@ -101,7 +101,7 @@ namespace MyBuilder.Engine.Moteur
                 champExecution.Add(new ChampFormuleExecutionBI<Champ>(champ2, champ2.FormuleTelbeZa, champ2.Agregation, champ2.Calcul));
             }
 
-            return GenerateurListeEnregistrementMultiReport.GenererListeEnregistrementMultiReport(report, (ModeleMultiReport)report.Modele, champExecution, filtreGroupe, null, !isAjouterCount, false, recuperateurValeurs, null, null, () => true, maxAllowedMemory);
+            return GenerateurListeEnregistrementMultiReport.GenererListeEnregistrementMultiReport(report, (ModeleMultiReport)report.Modele, champExecution, filtreGroupe, null, !isAjouterCount, false, recuperateurValeurs, null, null, () => false, maxAllowedMemory, false, null, null);
         }
         /// <summary>
         /// Queries each report that a link field uses and merges the results into one list.
@@ -119,16 +119,16 @@ namespace MyBuilder.Engine.Moteur
                 IReadOnlyBaseDeDonnee readOnlyBaseDeDonnees = null;
                 if (report2.Modele.IsModeleMySystem)
                 {
-                    var connexion = report2.Modele.GetConnexionBaseDeDonneeModele(EnumTypeExecution.SousRapport);
+                    var connexion = ((Modele)report2.Modele).GetConnexionBaseDeDonneeModele(EnumTypeExecution.Report);
                     if (connexion != null)
                         readOnlyBaseDeDonnees = connexion.BaseDeDonnees.First();
                 }
                 // Aggregation is turned off only for this query so raw values come back; it is
                 // restored right after, but not if the kernel call throws.
                 var agregation = item.Agregation;
-                item.Agregation = EnumAgregation.NA;
+                item.Agregation = EnumAgregation.Aucune;
                 report2.GenererGestionnaireFichier();
-                var result2 = GenerateurRafraichirValeurChampKernel.RafraichirValeurChamp(report2.Modele, readOnlyBaseDeDonnees, item, report2.FiltreWhere, !isAjouterCount, isAjouterCount, true, report2.Gestionnaire, (report2.Source as SourceReportProjetBase)?.GetConfigurationServeur(), EnumTypeExecution.SousRapport);
+                var result2 = GenerateurRafraichirValeurChampKernel.RafraichirValeurChamp((Modele)report2.Modele, readOnlyBaseDeDonnees, item, report2.FiltreWhere, !isAjouterCount, isAjouterCount, true, report2.Gestionnaire, (report2.Source as SourceReportProjetBase)?.GetConfigurationServeur(), EnumTypeExecution.Report);
                 item.Agregation = agregation;
                 // The first failing report stops the merge and its result is returned as is.
                 if (!result2.IsOperationReussie)
