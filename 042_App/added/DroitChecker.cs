@@ -26,4 +26,25 @@ internal static class DroitChecker
     internal static bool CanEcriture(EnumDroit droit) => droit.IsDroitModification();
 
     internal static bool cwh(EnumDroit droit, IEnumerable<IPartageVM> partages) => CanEcriture(droit);
+
+    internal static bool EstAutoriseEdition(EnumDroit droit, IEnumerable<IPartageVM> partages) => CanEcriture(droit);
+
+    internal static bool PeutModifier(EnumDroit droit, IEnumerable<IPartageVM> partages) => CanEcriture(droit);
+
+    /// <summary>
+    /// Items are dropped into a folder that the user may write to.
+    /// </summary>
+    internal static bool IsPrioritaireDroit(EnumDroit droit, IEnumerable<IPartageVM> partages) => CanEcriture(droit);
+
+    internal static bool CheckHasDroitPublicationdDossier(EnumDroit droit, IEnumerable<IPartageVM> partages) => CanEcriture(droit);
+
+    /// <summary>
+    /// The owner's right, which moves an item even while it is locked.
+    /// </summary>
+    internal static bool IsDroitPublic(EnumDroit droit) => droit == EnumDroit.Proprietaire;
+
+    /// <summary>
+    /// The filters of a shared model are changed with the right to write to the model.
+    /// </summary>
+    internal static bool IsAllowedToModelePartageModifie(IPartageVM modele, IEnumerable<IPartageVM> partages) => modele != null && CanEcriture(modele.DroitUtilisateurLogued);
 }

@@ -63,4 +63,10 @@ public sealed partial class ProjetDataDC
         GetUndoRedoManager().AjouterEtDo(new MoveItemsUndoRedo(this, objet.ToList(), destination, (PersistanceMySystemClientLectureEcriture)GetPersistanceClient()));
         draggable?.FinaliserDrag();
     }
+
+    /// <summary>The model's item in the project's tree; null when the project holds no model with this identifier.</summary>
+    internal ItemModeleDataVM GetItemModeleDataVM(string identifiant) => ItemProjetHelper2.EnumererItems(Liste).OfType<ItemModeleDataVM>().FirstOrDefault(item => item.ObjetBinded.Identifiant == identifiant);
+
+    /// <summary>The connection's item in the project's tree; null when the project holds no connection with this identifier.</summary>
+    internal App.Views.ConnexionItemVM GetItemFichierData(string identifiant) => ItemProjetHelper2.EnumererItems(Liste).OfType<App.Views.ConnexionItemVM>().FirstOrDefault(item => item.ObjetBinded.Identifiant == identifiant);
 }

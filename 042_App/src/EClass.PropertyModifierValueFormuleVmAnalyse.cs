@@ -6,7 +6,7 @@ using ICSharpCode.AvalonEdit.CodeCompletion;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
 
-internal sealed class FormuleCompletionProvider : CompletionContextuelBase
+internal sealed partial class FormuleCompletionProvider : CompletionContextuelBase
 {
     private readonly IFormuleModifierDC _GenerateurWPF;
     private readonly List<FormuleVM> _ParametreFormuleVMs;

@@ -69,7 +69,7 @@ internal sealed class ModifierTriChampAction : MyData.RUI.UndoRedo.ModifierPropr
 
         // Only a fixed sort carries custom values and the show-without-value flag; other sort
         // types need nothing more.
-        if (propriete == EnumTri.TriFixer)
+        if (propriete == EnumTri.FixerValeur)
         {
             MyKernel.BI.BI.Classe.TriFixer triFixer = (MyKernel.BI.BI.Classe.TriFixer)((MyKernel.RUI.VueModele.Interface.IVueModeleBase<MyKernel.BI.BI.Classe.Champ>)this._Champ).ObjetBinded.TriPourBuilder;
 

@@ -69,13 +69,13 @@ internal sealed class PreferenceChangeUndoRedo : UndoRedoBase
          // always ask gives false. Any other value throws before anything is saved.
          switch (_NouvellePreferenceData.SelecteurChoixIsConfirmationVoirValeurFiltre.SelectedItem.Valeur)
          {
-            case EnumChoixPreference.Demander:
+            case EnumChoixPreference.Aucune:
                preferenceData.IsConfirmationVoirValeurFiltre = null;
                break;
-            case EnumChoixPreference.JamaisDemander:
+            case EnumChoixPreference.Oui:
                preferenceData.IsConfirmationVoirValeurFiltre = true;
                break;
-            case EnumChoixPreference.ToujoursDemander:
+            case EnumChoixPreference.Non:
                preferenceData.IsConfirmationVoirValeurFiltre = false;
                break;
             default:
@@ -84,13 +84,13 @@ internal sealed class PreferenceChangeUndoRedo : UndoRedoBase
 
          switch (_NouvellePreferenceData.SelecteurChoixIsMessageModificationDictionnaire.SelectedItem.Valeur)
          {
-            case EnumChoixPreference.Demander:
+            case EnumChoixPreference.Aucune:
                preferenceData.IsMessageModificationDictionnaire = null;
                break;
-            case EnumChoixPreference.JamaisDemander:
+            case EnumChoixPreference.Oui:
                preferenceData.IsMessageModificationDictionnaire = true;
                break;
-            case EnumChoixPreference.ToujoursDemander:
+            case EnumChoixPreference.Non:
                preferenceData.IsMessageModificationDictionnaire = false;
                break;
             default:
@@ -99,13 +99,13 @@ internal sealed class PreferenceChangeUndoRedo : UndoRedoBase
 
          switch (_NouvellePreferenceData.SelecteurChoixIsMessageDescriptionAS400.SelectedItem.Valeur)
          {
-            case EnumChoixPreference.Demander:
+            case EnumChoixPreference.Aucune:
                preferenceData.IsMessageDescriptionAS400 = null;
                break;
-            case EnumChoixPreference.JamaisDemander:
+            case EnumChoixPreference.Oui:
                preferenceData.IsMessageDescriptionAS400 = true;
                break;
-            case EnumChoixPreference.ToujoursDemander:
+            case EnumChoixPreference.Non:
                preferenceData.IsMessageDescriptionAS400 = false;
                break;
             default:

@@ -52,10 +52,10 @@ internal sealed partial class TriChampVM : ProprieteVueModeleDCBase, IProprieteT
         _SelecteurTypeTri = new SelecteurUnique<NommableValeurVM<EnumTri>>();
         // Only these four sort kinds are offered, in this order, with their descriptions as
         // display names.
-        List<EnumTri> lListeEnum = new() {EnumTri.Ascendant, EnumTri.Descendant, EnumTri.Basée, EnumTri.Personnalisé};
+        List<EnumTri> lListeEnum = new() {EnumTri.Croissant, EnumTri.Decroissant, EnumTri.Aucun, EnumTri.FixerValeur};
         _TypesTri = new MyObservableNommableValeurCollection<EnumTri>(lListeEnum, pEnumTypeTri => pEnumTypeTri.ToDescription(), this.SelecteurTypeTri);
         // Ascending is preselected so the selector is never empty when the dialog opens.
-        this.TypesTri.First(nvlVM => nvlVM.Valeur == EnumTri.Ascendant).IsSelected = true;
+        this.TypesTri.First(nvlVM => nvlVM.Valeur == EnumTri.Croissant).IsSelected = true;
         // Runs before the SelectionChanged handler is attached, so the initial selection is
         // applied here and not through the event.
         this.AppliquerTypeTri();
@@ -86,13 +86,13 @@ internal sealed partial class TriChampVM : ProprieteVueModeleDCBase, IProprieteT
     /// <summary>
     /// False while nothing is selected, so bindings can read this before a sort kind is chosen.
     /// </summary>
-    public bool IsTriPersonnalised => SelecteurTypeTri.SelectedItem is not null && SelecteurTypeTri.SelectedItem.Valeur == EnumTri.Personnalisé;
+    public bool IsTriPersonnalised => SelecteurTypeTri.SelectedItem is not null && SelecteurTypeTri.SelectedItem.Valeur == EnumTri.FixerValeur;
     
     /// <summary>
     /// Currently only the custom kind counts as a fixed base order, so this always equals
     /// IsTriPersonnalised.
     /// </summary>
-    public bool IsTriFixerBase => SelecteurTypeTri.SelectedItem is not null && SelecteurTypeTri.SelectedItem.Valeur.IsIn(EnumTri.Personnalisé);
+    public bool IsTriFixerBase => SelecteurTypeTri.SelectedItem is not null && SelecteurTypeTri.SelectedItem.Valeur.IsIn(EnumTri.FixerValeur);
     
     public bool IsLoading
     {

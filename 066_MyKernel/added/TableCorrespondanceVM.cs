@@ -11,7 +11,7 @@ namespace MyKernel.RUI.VueModele;
 /// A lookup table being edited: a copy of the stored table, its column names and its rows (the
 /// default-value row first, with a key that can't be edited).
 /// </summary>
-public sealed class TableCorrespondanceVM : VueModeleBase<TableCorrespondance>
+public sealed partial class TableCorrespondanceVM : VueModeleBase<TableCorrespondance>
 {
     public static readonly string NomName = ReflexionHelper<TableCorrespondanceVM>.GetNomMembreAvecAjout(x => x.Nom);
     public static readonly string NomColonnesName = ReflexionHelper<TableCorrespondanceVM>.GetNomMembreAvecAjout(x => x.NomColonnes);

@@ -1,4 +1,3 @@
-using DevExpress.Xpf.Editors;
 using MyCore.FW.Helper;
 using GalroVik.RUI.Helper;
 using MyKernel.BI.BI.Classe;

@@ -172,7 +172,7 @@ namespace App.Views
                     {
                         Mode = BindingMode.OneWay,
                         Converter = GalroVik.RUI.Vue.Resources.Converters.ConverterBoolToVisibilityOr,
-                        ConverterParameter = GalroVik.RUI.Vue.Converters.EnumConverterVisibility.PasVisibility
+                        ConverterParameter = GalroVik.RUI.Vue.Converters.EnumConverterVisibility.CollapseInvert
                     };
                     multiBinding.Bindings.Add(new Binding(DraggableResizableItem.IsEnCoursDeplacementName) { Source = lien._champ1 });
                     multiBinding.Bindings.Add(new Binding(DraggableResizableItem.IsEnCoursDeplacementName) { Source = lien._champ2 });
@@ -220,7 +220,7 @@ namespace App.Views
                     {
                         Mode = BindingMode.OneWay,
                         Converter = GalroVik.RUI.Vue.Resources.Converters.ConverterBoolToVisibilityOr,
-                        ConverterParameter = GalroVik.RUI.Vue.Converters.EnumConverterVisibility.PasVisibility
+                        ConverterParameter = GalroVik.RUI.Vue.Converters.EnumConverterVisibility.CollapseInvert
                     };
                     multiBinding.Bindings.Add(new Binding(DraggableResizableItem.IsEnCoursDeplacementName) { Source = lien._champ1 });
                     multiBinding.Bindings.Add(new Binding(DraggableResizableItem.IsEnCoursDeplacementName) { Source = lien._champ2 });

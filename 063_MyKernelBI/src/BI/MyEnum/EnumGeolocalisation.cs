@@ -17,6 +17,19 @@ namespace MyKernel.BI.BI.MyEnum
         Monde = 11,
         NomDepartement = 12,
         NumeroDepartement = 13,
-        ObjetReferencedType = 14
+        ObjetReferencedType = 14,
+        // MyData's geolocation references and conversions.
+        Inconnu = 15,
+        France = 16,
+        Geographique = 17,
+        Point = 18,
+        ReferenceDonnee = 19,
+        Datawarehouse = 20,
+        FichierEntreeCP = 21,
+        CpVersVille = 22,
+        VilleVersCp = 23,
+        VilleVersPays = 24,
+        LatitudeLongitudeVersPays = 25,
+        LatitudeLongitudeVersCommune = 26
     }
 }

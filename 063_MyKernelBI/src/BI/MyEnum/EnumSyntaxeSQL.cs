@@ -31,6 +31,30 @@ namespace MyKernel.BI.BI.MyEnum
         DelimTriBinG = 19,
         DelimTriBinD = 20,
         DelimTimeG = 21,
-        DelimTimeD = 22
+        DelimTimeD = 22,
+        // Operators, functions and joins whose SQL text MyData's syntax editor sets.
+        Different = 23,
+        Egal = 24,
+        EstNul = 25,
+        EstNonNul = 26,
+        Entre_inclus_inf_et_sup = 27,
+        Entre_exclus_inf_et_sup = 28,
+        Entre_inclus_inf_et_exclus_sup = 29,
+        Entre_exclus_inf_et_inclus_sup = 30,
+        DansLaListe = 31,
+        CommenceParLeTexte = 32,
+        FinitParLeTexte = 33,
+        Contient = 34,
+        PlusGrande = 35,
+        PlusGrandeEgale = 36,
+        PlusPetit = 37,
+        PlusPetiteEgale = 38,
+        Collate_Latin_General = 39,
+        Somme = 40,
+        Moyenne = 41,
+        Min = 42,
+        Max = 43,
+        JourDeLAnnee = 44,
+        Jointure = 45
     }
 }

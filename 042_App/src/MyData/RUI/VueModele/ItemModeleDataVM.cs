@@ -38,7 +38,7 @@ namespace MyData.RUI.VueModele
     /// it must handle the case where it is not built yet.
     /// </summary>
     [System.Diagnostics.DebuggerDisplay("NomComplet = {NomComplet}")]
-    public class ItemModeleDataVM : ModeleExecutionETLVM, IItemProjetVM<Modele>, IEquatable<ItemModeleDataVM>
+    public partial class ItemModeleDataVM : ModeleExecutionETLVM, IItemProjetVM<Modele>, IEquatable<ItemModeleDataVM>
     {
         #region Implémentation de IMyCompositeVM
 

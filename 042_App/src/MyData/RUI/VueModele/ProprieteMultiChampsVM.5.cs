@@ -317,7 +317,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
     /// <summary>
     /// True only when the shared builder sort is the last-index sort.
     /// </summary>
-    public bool IsFixerValeursTrisPourBuilder => TriPourBuilder is not null && TriPourBuilder.Item == EnumTri.DernierIndex;
+    public bool IsFixerValeursTrisPourBuilder => TriPourBuilder is not null && TriPourBuilder.Item == EnumTri.FixerValeur;
 
     public ObservableCollection<NommableValeurTraduisibleVM<EnumGeolocalisation>> ReferentielsLocalisations => localisationItems;
 }

@@ -97,16 +97,16 @@ namespace MyData.RUI.VueModele
             // includes AscReferentiel, so the two lists must not be merged into one.
             primarySortOptions =
             [
-                new(EnumTri.AscChargement, () => Traduction.rs_TriValeurNonStoquee),
-                new(EnumTri.AlphaDesc, () => Traduction.rs_TriAlphabetiqueDecroissant),
-                new(EnumTri.AlphaAsc, () => Traduction.rs_TriAlphabetiqueCroissant),
+                new(EnumTri.Aucun, () => Traduction.rs_TriValeurNonStoquee),
+                new(EnumTri.Decroissant, () => Traduction.rs_TriAlphabetiqueDecroissant),
+                new(EnumTri.Croissant, () => Traduction.rs_TriAlphabetiqueCroissant),
             ];
             secondarySortOptions =
             [
-                new(EnumTri.AscChargement, () => Traduction.rs_TriAscChargement),
-                new(EnumTri.AlphaDesc, () => Traduction.rs_TriAlphabetiqueDecroissant),
-                new(EnumTri.AlphaAsc, () => Traduction.rs_TriAlphabetiqueCroissant),
-                new(EnumTri.AscReferentiel, () => Traduction.rs_TriAscReferentiel),
+                new(EnumTri.Aucun, () => Traduction.rs_TriAscChargement),
+                new(EnumTri.Decroissant, () => Traduction.rs_TriAlphabetiqueDecroissant),
+                new(EnumTri.Croissant, () => Traduction.rs_TriAlphabetiqueCroissant),
+                new(EnumTri.FixerValeur, () => Traduction.rs_TriAscReferentiel),
             ];
             nomIndexRule = new RegleNomIndexUnique(this, projetData.ObjetBinded);
             // The cast to VueModeleBase<Modele> throws InvalidCastException if the construction
