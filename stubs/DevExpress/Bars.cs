@@ -55,7 +55,7 @@ namespace DevExpress.Xpf.Bars
     }
 
     /// <summary>A button of a bar: raises ItemClick when clicked.</summary>
-    public class BarButtonItem : Button
+    public class BarButtonItem : Button, IBarManagerControllerAction
     {
         public event ItemClickEventHandler ItemClick;
 

@@ -388,14 +388,14 @@ namespace App.Views
                 // Added height depends on the insertion mode; other modes add 0.
                 switch (eExpand.Modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion)
                 {
-                    case EnumModeInsertion.Ajouter:
+                    case EnumModeInsertion.Append:
                         hauteurContainer = 41;
                         break;
-                    case EnumModeInsertion.Ajouter_puis_supprimer:
-                    case EnumModeInsertion.Vider:
+                    case EnumModeInsertion.Supprimer:
+                    case EnumModeInsertion.Update:
                         hauteurContainer = 58;
                         break;
-                    case EnumModeInsertion.Remplacer:
+                    case EnumModeInsertion.UpSert:
                         hauteurContainer = 75;
                         break;
                 }
