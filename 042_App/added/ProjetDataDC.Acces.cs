@@ -33,6 +33,8 @@ public sealed partial class ProjetDataDC
 
     internal SourceProjetClient ObtenirProjet() => sourceProjetClient;
 
+    internal SourceProjetClient GetProjet() => sourceProjetClient;
+
     /// <summary>The project's client persistence, which loads connections and models.</summary>
     internal PersistanceMySystemClientLecture GetPersistanceClient() => sourceProjetClient.PersistanceProjet.GetPersistance();
 

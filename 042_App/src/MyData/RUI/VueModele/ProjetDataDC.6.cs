@@ -316,7 +316,7 @@ namespace MyData.RUI.VueModele
             // window or open a new window on the same instance.
             if (_explorateurDonnees == null)
             {
-                _explorateurDonnees = new VisualisationRecordVM(this, DataDC.ManagerConfigurationDataVM.GetProjetUrlServeur(), ProduitsLogged.Configuration, EditeurRUI.Produit, ProduitsLogged.PersistanceProjet, EnumTypeRequeteur.Requete, timeOut);
+                _explorateurDonnees = new VisualisationRecordVM(this, DataDC.ManagerConfigurationDataVM.GetProjetUrlServeur(), ProduitsLogged.Configuration, EditeurRUI.Produit, ProduitsLogged.PersistanceProjet, EnumTypeRequeteur.SQL, timeOut);
             }
 
             if (WindowManager.IsWindowOpened(_explorateurDonnees))
