@@ -73,7 +73,7 @@ namespace App.Views {
             System.Collections.Generic.List<string> columnNames = this.viewModel.Colonnes;
             System.Collections.Generic.List<MyDatabase.Interface.MetaChamp> fields = this.viewModel.Champs;
             if ((columnNames != null)) {
-                this.RecordsGrid.Columns.Add(new System.Windows.Controls.DataGridTextColumn { Header = MyTranslation.FW.Traduction.rs_Ligne, Binding = new System.Windows.Data.Binding(nameof(MyData.RUI.VueModele.LineVM.NumeroLigneGrille)) { Mode = System.Windows.Data.BindingMode.OneTime }, CanUserSort = false, Width = System.Windows.Controls.DataGridLength.Auto, IsReadOnly = true });
+                this.RecordsGrid.Columns.Add(new System.Windows.Controls.DataGridTextColumn { Header = MyTranslation.FW.Traduction.rs_Ligne, Binding = new System.Windows.Data.Binding(nameof(MyKernel.RUI.VueModele.EnregistrementVM.NoLigne)) { Mode = System.Windows.Data.BindingMode.OneTime }, CanUserSort = false, Width = System.Windows.Controls.DataGridLength.Auto, IsReadOnly = true });
                 for (int index = 0; (index < columnNames.Count); index = (index + 1)) {
                     MyKernel.BI.BI.MyEnum.EnumChamp fieldType = default(MyKernel.BI.BI.MyEnum.EnumChamp);
                     if (((fields != null) 
@@ -81,7 +81,7 @@ namespace App.Views {
                         fieldType = MyKernel.BI.BI.Classe.Champ.ConvertToEnumChamp(fields[index].Type);
                     }
                     System.Windows.Controls.DataGridTextColumn column = new System.Windows.Controls.DataGridTextColumn { Header = columnNames[index] };
-                    column.Binding = new System.Windows.Data.Binding($"{nameof(MyData.RUI.VueModele.LineVM.Line)}[{index.ToString()}]") {
+                    column.Binding = new System.Windows.Data.Binding($"{nameof(MyKernel.RUI.VueModele.EnregistrementVM.Valeurs)}[{index.ToString()}]") {
                             Mode = System.Windows.Data.BindingMode.OneTime, Converter = MyKernel.RUI.Vue.Resources.Converters.ConverterTimeSpanToDateTime, StringFormat = (MyKernel.BI.BI.MyEnum.EnumChampHelper.IsDateOuHeure(fieldType) ? MyKernel.RUI.Helper.MasqueAffichageVMHelper.GetMasqueAffichage(fieldType)
                             : null)
                         };
