@@ -35,6 +35,35 @@ public sealed partial class ProjetDataDC
 
     internal SourceProjetClient GetProjet() => sourceProjetClient;
 
+    internal SourceProjetClient GetCurrentProjetClient() => sourceProjetClient;
+
+    internal SourceProjetClient GetProjetClient() => sourceProjetClient;
+
+    internal SourceProjetClient GetManagerProjetClient() => sourceProjetClient;
+
+    internal SourceProjetClient GetSource() => sourceProjetClient;
+
+    internal SourceProjetClient GetPartageSource() => sourceProjetClient;
+
+    internal SourceProjetClient GetUtilisateurs() => sourceProjetClient;
+
+    /// <summary>The project source, which also holds the logged user.</summary>
+    internal SourceProjetClient GetContexteGlobal() => sourceProjetClient;
+
+    internal SourceProjetClient SourceProjet => sourceProjetClient;
+
+    internal SourceProjetClient SourceProjetDataDC => sourceProjetClient;
+
+    internal SourceProjetClient PersistanceProjetDataDC => sourceProjetClient;
+
+    /// <summary>The undo manager that the project's dialogs record their edits in.</summary>
+    internal UndoRedoManager GetContexteDialogue() => undoRedoManager;
+
+    /// <summary>The session's token, under which the logged user's changes and locks are made.</summary>
+    internal MyKernel.BI.Classe.Jeton GetJetonSession() => GetPersistanceClient().Jeton;
+
+    internal MyKernel.BI.Classe.Jeton GetUtilisateurCourant() => GetPersistanceClient().Jeton;
+
     /// <summary>The project's client persistence, which loads connections and models.</summary>
     internal PersistanceMySystemClientLecture GetPersistanceClient() => sourceProjetClient.PersistanceProjet.GetPersistance();
 
