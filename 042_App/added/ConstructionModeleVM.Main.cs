@@ -233,8 +233,8 @@ namespace MyData.RUI.VueModele
 
         public void UpdateListesFiltres()
         {
-            filtreGestionData.UpdateListesFiltres();
-            filtreGestionDataSecond.UpdateListesFiltres();
+            filtreGestionData.UpdateListesFiltresEtVerifier();
+            filtreGestionDataSecond.UpdateListesFiltresEtVerifier();
         }
 
         #endregion

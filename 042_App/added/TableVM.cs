@@ -272,7 +272,8 @@ namespace MyData.RUI.VueModele
             ItemModeleDataVM source = ItemProjetHelper2.GetDescendants(projet.Liste).OfType<ItemModeleDataVM>().FirstOrDefault(x => x.ObjetBinded.Nom == this.ObjetBinded.GetModelName());
             if (source != null)
             {
-                projet.SelectedItemProjet = source;
+                projet.GetSelecteurItemsProjet().Deselectionner();
+                source.IsSelected = true;
             }
         });
 
