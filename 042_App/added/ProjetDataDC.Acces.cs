@@ -56,6 +56,30 @@ public sealed partial class ProjetDataDC
 
     internal SourceProjetClient PersistanceProjetDataDC => sourceProjetClient;
 
+    internal SourceProjetClient Object => sourceProjetClient;
+
+    /// <summary>The project source, with the logged user's licence, the server's configuration and the project's persistence.</summary>
+    internal SourceProjetClient ProduitsLogged => sourceProjetClient;
+
+    internal System.Collections.ObjectModel.ObservableCollection<IItemProjetVM<ItemProjetBase>> GetItemProjetSelectedList() => GetSelectedItemsProjet();
+
+    /// <summary>The model open in the editor (ModeleActif); opening another one goes through OpenModeleUndo.</summary>
+    internal ItemModeleDataVM ModeleOuvert
+    {
+        get => currentModele;
+        set => currentModele = value;
+    }
+
+    internal ItemModeleDataVM ModeleActif => currentModele;
+
+    /// <summary>Marks the project changed, or saved: every change flag that IsModified reads takes the value.</summary>
+    internal void SetIsModified(bool value)
+    {
+        SetIsModifiedConnexions(value);
+        SetIsModifiedModelesAudite(value);
+        SetIsModifiedTablesCorrespondance(value);
+    }
+
     /// <summary>The undo manager that the project's dialogs record their edits in.</summary>
     internal UndoRedoManager GetContexteDialogue() => undoRedoManager;
 

@@ -302,7 +302,7 @@ namespace MyData.RUI.VueModele
             // The model's timeout is used only when the explorer is first created. An existing
             // explorer keeps its original timeout.
             DemarrerExplorateurDonnees(((ItemModeleDataVM)this.SelectedItemProjet)?.ObjetBinded.GetTimeOut());
-            _explorateurDonnees.DemarrerExplorateurDonnees(nomTable, typeRequeteur, nomConnexion);
+            visualisationRecord.DemarrerExplorateurDonnees(nomTable, typeRequeteur, nomConnexion);
         }
 
         private void DemarrerExplorateurDonnees()
@@ -314,27 +314,27 @@ namespace MyData.RUI.VueModele
         {
             // The explorer view-model is created once and reused. Later calls reactivate the open
             // window or open a new window on the same instance.
-            if (_explorateurDonnees == null)
+            if (visualisationRecord == null)
             {
-                _explorateurDonnees = new VisualisationRecordVM(this, DataDC.ManagerConfigurationDataVM.GetProjetUrlServeur(), ProduitsLogged.Configuration, EditeurRUI.Produit, ProduitsLogged.PersistanceProjet, EnumTypeRequeteur.SQL, timeOut);
+                visualisationRecord = new VisualisationRecordVM(this, DataDC.ManagerConfigurationDataVM.GetProjetUrlServeur(), ProduitsLogged.Configuration, EditeurRUI.Produit, ProduitsLogged.PersistanceProjet, EnumTypeRequeteur.SQL, timeOut);
             }
 
-            if (WindowManager.IsWindowOpened(_explorateurDonnees))
+            if (WindowManager.IsWindowOpened(visualisationRecord))
             {
-                _explorateurDonnees.ActiverExplorateurDonnees();
+                visualisationRecord.ActiverExplorateurDonnees();
             }
             else
             {
                 // The window is kept so FermerExplorateurDonnees can close it; it is replaced
                 // every time the window is reopened.
-                _fenetreParentProjet = new ColumnsGridWindow(_explorateurDonnees);
-                WindowManager.ShowWindow(_fenetreParentProjet, _explorateurDonnees, false, false);
+                columnsGridWindow = new ColumnsGridWindow(visualisationRecord);
+                WindowManager.ShowWindow(columnsGridWindow, visualisationRecord, false, false);
             }
         }
 
         internal void FermerExplorateurDonnees()
         {
-            _fenetreParentProjet?.Close();
+            columnsGridWindow?.Close();
         }
 
         public ICommand FermerProprietesChampsCommand => _cmdFermerProprietesChamps ?? (_cmdFermerProprietesChamps = new DelegateCommand(CmdFermerProprietesChamps));
