@@ -8,6 +8,7 @@ using DevExpress.Xpf.Core;
 using App.Views;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
+using MyException.FW.Classe;
 using MyData.RUI.UndoRedo;
 using MyData.RUI.VueModele;
 using MyDatabase.Interface.MyEnum;

@@ -1,6 +1,7 @@
 using App.Views;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
+using MyData.BI.Classe;
 using MyData.BI.Persistance.Classe;
 using MyData.RUI.VueModele;
 using MyException.FW.Classe;

@@ -6,6 +6,7 @@ using MyDatabase.Interface.Helper;
 using MyDatabase.Interface.MyEnum;
 using MyDatabase.Interface.Struct;
 using MyException.FW.Classe;
+using GalroVik.RUI.VueModele;
 using GalroVik.FW.Classe;
 using GalroVik.FW.Events;
 using GalroVik.FW.MyEnum;

@@ -49,9 +49,9 @@ public sealed class MyObservableItemProjetCollection : MyObservableVueModeleColl
     public override IItemProjetVM<ItemProjetBase> Convertir(ItemProjetBase objet) {
         //BINDING MConverter :  ItemProjet -> ItemProjetVM
         IItemProjetVM<ItemProjetBase> rslt = objet.ItemProjetType switch {
-            MyEnum.EnumItemProjetType.Modele => ModeleVMBuilder.ccn((Modele)objet, _projetDataDC, _undoRedoManager, _dossierParent, _selecteur, _option),
-            MyEnum.EnumItemProjetType.Dossier => new DossierPresenter((Dossier)objet, _projetDataDC, _sourceProjetClient, _undoRedoManager, _dossierParent, _projetData, _selecteur),
-            MyEnum.EnumItemProjetType.Connexion => ((ConnexionBase)objet).IsConnexionDatabase ? new ConnexionItemVM((ConnexionBaseDeDonnee)objet, _projetDataDC, _sourceProjetClient, _undoRedoManager, _dossierParent, _projetData, _selecteur) : new ConnexionItemVM((ConnexionWebService)objet, _projetDataDC, _sourceProjetClient, _undoRedoManager, _dossierParent, _projetData, _selecteur),
+            EnumItemProjetType.Modele => ModeleVMBuilder.ccn((Modele)objet, _projetDataDC, _undoRedoManager, _dossierParent, _selecteur, _option),
+            EnumItemProjetType.Dossier => new DossierPresenter((Dossier)objet, _projetDataDC, _sourceProjetClient, _undoRedoManager, _dossierParent, _projetData, _selecteur),
+            EnumItemProjetType.Connexion => ((ConnexionBase)objet).IsConnexionDatabase ? new ConnexionItemVM((ConnexionBaseDeDonnee)objet, _projetDataDC, _sourceProjetClient, _undoRedoManager, _dossierParent, _projetData, _selecteur) : new ConnexionItemVM((ConnexionWebService)objet, _projetDataDC, _sourceProjetClient, _undoRedoManager, _dossierParent, _projetData, _selecteur),
             _ => throw new ArgumentOutOfRangeException()
         };
         // The right is computed once the view item exists, from its own Droit together with the
