@@ -24,7 +24,7 @@ internal sealed partial class FormuleCompletionProvider : CompletionContextuelBa
     {
         // The match is ordinal, so it is case-sensitive; an expression differing only in case
         // still gets suggestions.
-        if (_ParametreFormuleVMs.Any(x => x.IdentifiantNum.Equals(expression, StringComparison.Ordinal)))
+        if (_ParametreFormuleVMs.Any(x => x.Text.Equals(expression, StringComparison.Ordinal)))
         {
             // Returns null rather than an empty list to signal that there is nothing to propose.
             return null!;

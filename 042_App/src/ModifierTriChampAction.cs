@@ -79,7 +79,7 @@ internal sealed class ModifierTriChampAction : MyData.RUI.UndoRedo.ModifierPropr
                 // Going forward to the selected sort: the values are taken from the selector in
                 // its current order.
                 triFixer.ValeursTriPersonnalise.Clear();
-                triFixer.ValeursTriPersonnalise.AddRange(this._SelecteurTriDC.Valeurs.Select(x => x.Valeur));
+                triFixer.ValeursTriPersonnalise.AddRange(this._SelecteurTriDC.Valeurs.Select(x => x.Nom));
                 triFixer.IsAfficherSansValeur = ((MyKernel.RUI.VueModele.TriFixerBaseDC)((MyKernel.RUI.VueModele.TriPersonnaliseDC)this._SelecteurTriDC.TriDC)).IsAfficherSansValeur;
             }
             else

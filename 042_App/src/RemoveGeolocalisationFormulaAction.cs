@@ -61,7 +61,7 @@ internal sealed class RemoveGeolocalisationFormulaAction : UndoRedoBase
        if (m_newGeoloc == EnumGeolocalisation.FichierEntreeCP)
        {
         var context = new ChampDestinationSelectionWindow(destination.ObjetBinded, Traduction.rs_ChoixCodePostal, string.Format(Traduction.rs_VeuillezChoisirChampCpCorrespondantChampX, m_destino.Nom));
-        if (WindowManager.ShowWindow(context, context, isDialog: true))
+        if (WindowManager.ShowWindow(context, context, isShowDialog: true))
         {
         // The selector is assumed to have a selected item whenever the dialog returns true.
         champSelectionner = (context.SelecteurChamp.SelectedItem!.ObjetBinded as Champ)!;

@@ -5,6 +5,7 @@ using GalroVik.FW.Interface;
 using GalroVik.RUI.Composant.Interface;
 using GalroVik.RUI.VueModele;
 using GalroVik.RUI.VueModele.Interface;
+using MyKernel.BI.BI.MyEnum;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;
 
@@ -43,7 +44,7 @@ namespace MyData.RUI.VueModele
 		    {
 			    // A user without visibility on the model sees a generic label in place of the
 			    // folder path.
-			    if (Modele.DroitUtilisateurLogued.IsVisible())
+			    if (Modele.DroitUtilisateurLogued.IsDroitLecture())
 			    {
 				    return Modele.NomComplet;
 			    }

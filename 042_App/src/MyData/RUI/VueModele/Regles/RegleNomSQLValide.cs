@@ -37,7 +37,7 @@ public sealed class RegleNomSQLValide : RegleBase
             this.IsRespected = false;
             this.Description = string.Format(Traduction.rs_LeNomSQLDeXNeDoitPasDepasserYCarac, this._championDestination.Nom, this._getMaxCharLengthForNomSqlChamp());
         }
-        else if (!this._championDestination.NomSQL.IsNomSQLValide())
+        else if (!RegexHelper.IsNomSQLValide(this._championDestination.NomSQL))
         {
             this.IsRespected = false;
             this.Description = string.Format(Traduction.rs_NomSQLChampXInvalide, this._championDestination.Nom);
