@@ -9,7 +9,7 @@ namespace App.Views
     /// The project's data dictionary as its window shows it: one row per stored value, the rows selected in the grid
     /// read anew when a row's selection changes.
     /// </summary>
-    internal sealed class DicoVM : GalroVik.RUI.VueModele.VueModeleBase
+    internal sealed class DicoVM : GalroVik.RUI.VueModele.VueModeleBaseDC
     {
         internal DicoVM(ProjetDataDC projetDataDC)
         {

@@ -28,7 +28,7 @@ namespace MyData.RUI.VueModele
     /// A table of the model editor: its box on the diagram (position, size, open, movable), its fields' tree
     /// and the commands of its box; anchored means not movable on the diagram.
     /// </summary>
-    public sealed class TableVM : SelectedBaseVM<Table>, ITableVM, ITableMapping
+    public sealed class TableVM : SelectedBaseVM<Table>, ITableVM, ITableMapping, IModeleEtTableDWVM
     {
         private readonly ConstructionModeleVM constructionModele;
         private readonly ObservableCollectionAddRange<ChampBaseTableBaseVM> champs = new ObservableCollectionAddRange<ChampBaseTableBaseVM>();
@@ -36,6 +36,9 @@ namespace MyData.RUI.VueModele
         private bool isDimension;
         private bool isFocus;
         private IElementBringIntoView elementIntoView;
+
+        /// <summary>The warehouse table whose field groups the field moves change; null for a source table.</summary>
+        IModeleEtTableDW IModeleEtTableDWVM.GetModeleEtTableDW() => ObjetBinded as IModeleEtTableDW;
 
         public static readonly string TitreName = ReflexionHelper<TableVM>.GetNomMembreAvecAjout(x => x.Titre);
         public static readonly string ChampsName = ReflexionHelper<TableVM>.GetNomMembreAvecAjout(x => x.Champs);
