@@ -1566,8 +1566,8 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
         {
             m_PartageItemDC = new PartageItemDC(pObjetBinded.ObjetBinded, m_ListModele.First(), pObjetBinded.Object, _UndoRedoManager);
         }
-        m_InformationChangerDestinationModeleDW = new RegleInformation(MyTranslation.FW.Traduction.rs_ImpossibleChangerDestinationModeleDW);
-        m_InformationFormatDate = new RegleInformation(MyTranslation.FW.Traduction.rs_AideFormatDate);
+        m_InformationChangerDestinationModeleDW = new RegleInformation(() => MyTranslation.FW.Traduction.rs_ImpossibleChangerDestinationModeleDW);
+        m_InformationFormatDate = new RegleInformation(() => MyTranslation.FW.Traduction.rs_AideFormatDate);
 
         // Table renaming is only supported for database connections whose type allows it;
         // otherwise the flag keeps its default false.

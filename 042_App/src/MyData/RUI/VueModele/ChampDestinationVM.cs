@@ -77,7 +77,7 @@ namespace MyData.RUI.VueModele
                 this.Regles.Add(RegleNom);
                 regleMultiRequete = new MyKernel.RUI.VueModele.Regle.RegleChampCalculedMultiRequete(ObjetBinded, champOwner as Modele);
                 this.Regles.Add(GetRegleMultiRequete());
-                regleInformationEtl = new RegleInformation(MyTranslation.FW.Traduction.rs_ChampVerrouillePourETL);
+                regleInformationEtl = new RegleInformation(() => MyTranslation.FW.Traduction.rs_ChampVerrouillePourETL);
                 regleQualite = new RegleQualite(this, constructionModele.ProjetDataDC, projetData, constructionModele.ObjetBinded, constructionModele.PersistanceMySystemClientLecture);
                 this.Regles.Add(GetRegleQualite());
                 // May return null, hence the guard before adding it and the ?. on every later

@@ -746,7 +746,7 @@ namespace MyData.RUI.VueModele
             ModeleFichier modeleFichier = this.mConstructionModeleVM.ObjetBinded as ModeleFichier;
             // Number and date formats come from the model's regional options only for a
             // ModeleFichier. Otherwise null is passed.
-            IRetourAvecErreur<FormuleBase> formuleAvecErreur = Interpreteur.Interpreter(traduction, this.FormulePersonnalised1.Langue, true, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IChampOwner) this.mConstructionModeleVM.ObjetBinded, (IReadOnlyTableCorrespondanceOwner) null, modeleFichier != null ? (object) OptionRegionaleHelper.GetNumberFormatInfo(modeleFichier) : (object) null, modeleFichier != null ? (object) OptionRegionaleHelper.GetDateTimeFormatInfo(modeleFichier) : (object) null, new EnumAgregation?());
+            IRetourAvecErreur<FormuleBase> formuleAvecErreur = Interpreteur.Interpreter(traduction, this.FormulePersonnalised1.Langue, true, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IChampOwner) this.mConstructionModeleVM.ObjetBinded, (IReadOnlyTableCorrespondanceOwner) null, modeleFichier != null ? OptionRegionaleHelper.GetNumberFormatInfo(modeleFichier) : null, modeleFichier != null ? OptionRegionaleHelper.GetDateTimeFormatInfo(modeleFichier) : null, new EnumAgregation?());
             if (formuleAvecErreur.IsOperationReussie)
             {
                lType = formuleAvecErreur.Retour.TypeRetour;
@@ -770,7 +770,7 @@ namespace MyData.RUI.VueModele
          {
                   var traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(this.FormulePersonnalised2.Formule, this.FormulePersonnalised2.Langue), new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), EnumSensTraductionChamp.Affichage, this.mConstructionModeleVM.ObjetBinded.GetProjet() );
                   ModeleFichier modeleFichier = this.mConstructionModeleVM.ObjetBinded as ModeleFichier;
-                  IRetourAvecErreur<FormuleBase> formuleAvecErreur = Interpreteur.Interpreter(traduction, this.FormulePersonnalised2.Langue, true, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IChampOwner) this.mConstructionModeleVM.ObjetBinded, (IReadOnlyTableCorrespondanceOwner) null, modeleFichier != null ? (object) OptionRegionaleHelper.GetNumberFormatInfo(modeleFichier) : (object) null, modeleFichier != null ? (object) OptionRegionaleHelper.GetDateTimeFormatInfo(modeleFichier) : (object) null, new EnumAgregation?());
+                  IRetourAvecErreur<FormuleBase> formuleAvecErreur = Interpreteur.Interpreter(traduction, this.FormulePersonnalised2.Langue, true, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IChampOwner) this.mConstructionModeleVM.ObjetBinded, (IReadOnlyTableCorrespondanceOwner) null, modeleFichier != null ? OptionRegionaleHelper.GetNumberFormatInfo(modeleFichier) : null, modeleFichier != null ? OptionRegionaleHelper.GetDateTimeFormatInfo(modeleFichier) : null, new EnumAgregation?());
                   if (formuleAvecErreur.IsOperationReussie)
             {
                lType = formuleAvecErreur.Retour.TypeRetour;
@@ -796,7 +796,7 @@ namespace MyData.RUI.VueModele
 
          var lModeleFichier = mConstructionModeleVM.ObjetBinded as ModeleFichier ;
 
-         IRetourAvecErreur<FormuleBase> lInterpreterOut = MyKernel.BI.Execution.Interpreteur.Interpreter(this.FormulePersonnalised1.Formule, this.FormulePersonnalised1.Langue, true, new ContainerGenerateurIdentifiantChamp((IChampOwner)mConstructionModeleVM.ObjetBinded), (IChampOwner) mConstructionModeleVM.ObjetBinded, (IReadOnlyTableCorrespondanceOwner) null, lModeleFichier != null ? (object)OptionRegionaleHelper.GetNumberFormatInfo ( lModeleFichier ) : null , lModeleFichier != null ? (object)OptionRegionaleHelper.GetDateTimeFormatInfo ( lModeleFichier ) : null );
+         IRetourAvecErreur<FormuleBase> lInterpreterOut = MyKernel.BI.Execution.Interpreteur.Interpreter(this.FormulePersonnalised1.Formule, this.FormulePersonnalised1.Langue, true, new ContainerGenerateurIdentifiantChamp((IChampOwner)mConstructionModeleVM.ObjetBinded), (IChampOwner) mConstructionModeleVM.ObjetBinded, (IReadOnlyTableCorrespondanceOwner) null, lModeleFichier != null ? OptionRegionaleHelper.GetNumberFormatInfo ( lModeleFichier ) : null , lModeleFichier != null ? OptionRegionaleHelper.GetDateTimeFormatInfo ( lModeleFichier ) : null );
          // Formula mode stays off only when the text parses to a plain field reference. For
          // example, "[T1].[Id]" gives a FormuleChamp and turns formula mode off. A text that fails
          // to parse, or an expression such as a sum, leaves it on.
@@ -850,7 +850,7 @@ namespace MyData.RUI.VueModele
 
          var lModeleFichier = mConstructionModeleVM.ObjetBinded as ModeleFichier ;
 
-         IRetourAvecErreur<FormuleBase> lInterpreterOut = MyKernel.BI.Execution.Interpreteur.Interpreter(this.FormulePersonnalised2.Formule, this.FormulePersonnalised2.Langue, true, new ContainerGenerateurIdentifiantChamp((IChampOwner) mConstructionModeleVM.ObjetBinded), (IChampOwner) mConstructionModeleVM.ObjetBinded, (IReadOnlyTableCorrespondanceOwner) null, lModeleFichier != null ? (object) OptionRegionaleHelper.GetNumberFormatInfo ( lModeleFichier ) : null , lModeleFichier != null ? (object) OptionRegionaleHelper.GetDateTimeFormatInfo ( lModeleFichier ) : null );
+         IRetourAvecErreur<FormuleBase> lInterpreterOut = MyKernel.BI.Execution.Interpreteur.Interpreter(this.FormulePersonnalised2.Formule, this.FormulePersonnalised2.Langue, true, new ContainerGenerateurIdentifiantChamp((IChampOwner) mConstructionModeleVM.ObjetBinded), (IChampOwner) mConstructionModeleVM.ObjetBinded, (IReadOnlyTableCorrespondanceOwner) null, lModeleFichier != null ? OptionRegionaleHelper.GetNumberFormatInfo ( lModeleFichier ) : null , lModeleFichier != null ? OptionRegionaleHelper.GetDateTimeFormatInfo ( lModeleFichier ) : null );
          SetChamps2Enabled(!lInterpreterOut.IsOperationReussie || !(lInterpreterOut.Retour is FormuleChamp));
          this.InformationJointureTypeChamp?.VerifierAsync();
 
