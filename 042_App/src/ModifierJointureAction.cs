@@ -86,13 +86,13 @@ internal sealed class ModifierJointureAction : UndoRedoBase
       // the same container and project are used for both sides.
       var texte = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(_Edition.FormulePersonnalised1.TexteFormule.ObjetBinded,
                                                   l_ChampContainer,
-                                                  EnumSensTraductionChamp.GETNOM,
+                                                  EnumSensTraductionChamp.IdentifiantVersNom,
                                                   l_Modele);
       _Jointure.ObjetBinded.FormulePersonnalised1.SetTexte(texte, _Edition.FormulePersonnalised1.Langue, _ModeleVM.ObjetBinded);
 
       texte = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(_Edition.FormulePersonnalised2.TexteFormule.ObjetBinded,
                                                    l_ChampContainer,
-                                                   EnumSensTraductionChamp.GETNOM,
+                                                   EnumSensTraductionChamp.IdentifiantVersNom,
                                                    l_Modele);
       _Jointure.ObjetBinded.FormulePersonnalised2.SetTexte(texte, _Edition.FormulePersonnalised2.Langue, _ModeleVM.ObjetBinded);
 

@@ -276,7 +276,7 @@ namespace MyData.RUI.VueModele
 				var texte = new TexteFormule(GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltreGroupe(this.ObjetBinded.FiltresSupp));
 				texte.SetLangueEtTraduire(this.modeleVM.GetLangueDeConsultation());
 
-				return MoteurTraductionChampFormule.TraduireIdentifiantEtNom(texte, new ContainerGenerateurIdentifiantChamp(this.modeleVM.ObjetBinded), EnumSensTraductionChamp.NomTechnique, this.modeleVM.ObjetBinded.GetProjet());
+				return MoteurTraductionChampFormule.TraduireIdentifiantEtNom(texte, new ContainerGenerateurIdentifiantChamp(this.modeleVM.ObjetBinded), EnumSensTraductionChamp.IdentifiantVersNom, this.modeleVM.ObjetBinded.GetProjet());
 			}
 		}
 
@@ -316,10 +316,10 @@ namespace MyData.RUI.VueModele
 				// otherwise falls back to the custom formula, e.g. "A.Id" + operator label +
 				// "B.Id".
 				var nomTable1 = this.Table1 is not null && this.Champ1 is not null && !this.ObjetBinded.IsFormule1Perso ? this.Table1.Alias + "." + this.Champ1.Nom
-																																: MoteurTraductionChampFormule.TraduireIdentifiantEtNom(this.ObjetBinded.FormulePersonnalised1, containerGenerateur, EnumSensTraductionChamp.NomTechnique, projetModele);
+																																: MoteurTraductionChampFormule.TraduireIdentifiantEtNom(this.ObjetBinded.FormulePersonnalised1, containerGenerateur, EnumSensTraductionChamp.IdentifiantVersNom, projetModele);
 				var operateur = OperateurVMHelper.GetLibellePourRUI(this.ObjetBinded.Operateur);
 				var nomTable2 = this.Table2 is not null && this.Champ2 is not null && !this.ObjetBinded.IsFormule2Perso ? this.Table2.Alias + "." + this.Champ2.Nom
-																																: MoteurTraductionChampFormule.TraduireIdentifiantEtNom(this.ObjetBinded.FormulePersonnalised2, containerGenerateur, EnumSensTraductionChamp.NomTechnique, projetModele);
+																																: MoteurTraductionChampFormule.TraduireIdentifiantEtNom(this.ObjetBinded.FormulePersonnalised2, containerGenerateur, EnumSensTraductionChamp.IdentifiantVersNom, projetModele);
 
 				return nomTable1 + operateur + nomTable2;
 			}

@@ -164,11 +164,11 @@ namespace MyData.RUI.VueModele
          var projet = parent.ObjetBinded.GetProjet();
          // Stored formulas hold internal identifiers and are translated before they are shown for
          // editing.
-         string traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(lJointure.FormulePersonnalised1, container, EnumSensTraductionChamp.Interne, projet);
+         string traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(lJointure.FormulePersonnalised1, container, EnumSensTraductionChamp.IdentifiantVersNom, projet);
          // The first formula names fields through c.Nom, while the second uses c.Alias.
          FormulePersonnalised1 = new FormuleLightDC(new TexteFormule(traduction, lJointure.FormulePersonnalised1.Langue), EnumFormulesAllowed.ChampOnly, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IReadOnlyTableCorrespondanceOwner) this.mConstructionModeleVM.ObjetBinded.GetProjet(), new Func<List<MyKernel.BI.BI.Classe.Champ>>(GetListeChampFormule1), (Action<string, string>) null, false, c => c.Nom);
 
-         traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(lJointure.FormulePersonnalised2, container, EnumSensTraductionChamp.Interne, projet);
+         traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(lJointure.FormulePersonnalised2, container, EnumSensTraductionChamp.IdentifiantVersNom, projet);
          FormulePersonnalised2 = new FormuleLightDC(new TexteFormule(traduction, lJointure.FormulePersonnalised2.Langue), EnumFormulesAllowed.ChampOnly, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IReadOnlyTableCorrespondanceOwner) this.mConstructionModeleVM.ObjetBinded.GetProjet(), new Func<List<Champ>>(GetListeChampFormule2), (Action<string, string>) null, false, c => c.Alias);
 
          FormulePersonnalised1.FormuleChanged += ChampFormule1_SelectionChanged;
@@ -742,7 +742,7 @@ namespace MyData.RUI.VueModele
          if (this.GetChamps1Enabled())
          {
             // The text is translated in the Affichage direction before it is interpreted.
-            var traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(this.FormulePersonnalised1.Formule, this.FormulePersonnalised1.Langue), new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), EnumSensTraductionChamp.Affichage, this.mConstructionModeleVM.ObjetBinded.GetProjet() );
+            var traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(this.FormulePersonnalised1.Formule, this.FormulePersonnalised1.Langue), new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), EnumSensTraductionChamp.IdentifiantVersNom, this.mConstructionModeleVM.ObjetBinded.GetProjet() );
             ModeleFichier modeleFichier = this.mConstructionModeleVM.ObjetBinded as ModeleFichier;
             // Number and date formats come from the model's regional options only for a
             // ModeleFichier. Otherwise null is passed.
@@ -768,7 +768,7 @@ namespace MyData.RUI.VueModele
          var lType = this.GetChamp22().Type;
          if (this.GetChamps2Enabled())
          {
-                  var traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(this.FormulePersonnalised2.Formule, this.FormulePersonnalised2.Langue), new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), EnumSensTraductionChamp.Affichage, this.mConstructionModeleVM.ObjetBinded.GetProjet() );
+                  var traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(new TexteFormule(this.FormulePersonnalised2.Formule, this.FormulePersonnalised2.Langue), new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), EnumSensTraductionChamp.IdentifiantVersNom, this.mConstructionModeleVM.ObjetBinded.GetProjet() );
                   ModeleFichier modeleFichier = this.mConstructionModeleVM.ObjetBinded as ModeleFichier;
                   IRetourAvecErreur<FormuleBase> formuleAvecErreur = Interpreteur.Interpreter(traduction, this.FormulePersonnalised2.Langue, true, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IChampOwner) this.mConstructionModeleVM.ObjetBinded, (IReadOnlyTableCorrespondanceOwner) null, modeleFichier != null ? OptionRegionaleHelper.GetNumberFormatInfo(modeleFichier) : null, modeleFichier != null ? OptionRegionaleHelper.GetDateTimeFormatInfo(modeleFichier) : null, new EnumAgregation?());
                   if (formuleAvecErreur.IsOperationReussie)

@@ -389,7 +389,7 @@ namespace MyData.RUI.VueModele
 		{
 			get
 			{
-				return SelecteurTypeChamp.SelectedItem != null && SelecteurTypeChamp.SelectedItem.Item == EnumTypeComposeChampVM.ChampLocalisation;
+				return SelecteurTypeChamp.SelectedItem != null && SelecteurTypeChamp.SelectedItem.Item == EnumTypeComposeChampVM.Localisation;
 			}
 		}
 
@@ -456,8 +456,8 @@ namespace MyData.RUI.VueModele
 			{
 				return IsUnSeulChampSelected && SelectedChampUnique.Type.IsIn(new EnumTypeComposeChampVM[]
 				{
-					EnumTypeComposeChampVM.ChampTexte,
-					EnumTypeComposeChampVM.ChampLocalisation
+					EnumTypeComposeChampVM.Texte,
+					EnumTypeComposeChampVM.Localisation
 				});
 			}
 		}
@@ -466,7 +466,7 @@ namespace MyData.RUI.VueModele
 		{
 			get
 			{
-				return GetChampsDestination().All<ChampDestinationVM>(n => n.Type == EnumTypeComposeChampVM.ChampTexte) && GetChampsDestination().All<ChampDestinationVM>(n => !n.IsChampCalcule());
+				return GetChampsDestination().All<ChampDestinationVM>(n => n.Type == EnumTypeComposeChampVM.Texte) && GetChampsDestination().All<ChampDestinationVM>(n => !n.IsChampCalcule());
 			}
 		}
 
@@ -474,7 +474,7 @@ namespace MyData.RUI.VueModele
 		{
 			get
 			{
-				return GetChampsDestination().All<ChampDestinationVM>(n => n.Type == EnumTypeComposeChampVM.ChampTexte) || GetChampsDestination().All<ChampDestinationVM>(n => n.Type == EnumTypeComposeChampVM.ChampLocalisation);
+				return GetChampsDestination().All<ChampDestinationVM>(n => n.Type == EnumTypeComposeChampVM.Texte) || GetChampsDestination().All<ChampDestinationVM>(n => n.Type == EnumTypeComposeChampVM.Localisation);
 			}
 		}
 

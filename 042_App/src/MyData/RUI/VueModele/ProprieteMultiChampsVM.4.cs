@@ -105,7 +105,7 @@ namespace MyData.RUI.VueModele
                     // the default, a nonzero source-field reference wins, and otherwise the first
                     // georeferencable field in the formula is used. A reference of 0 counts as
                     // unset in both places.
-                    if (typeChampVM != EnumTypeComposeChampVM.Geolocalisation && typeCibleVM == EnumTypeComposeChampVM.Geolocalisation)
+                    if (typeChampVM != EnumTypeComposeChampVM.Localisation && typeCibleVM == EnumTypeComposeChampVM.Localisation)
                     {
                         EnumGeolocalisation geolocalisationAAppliquer;
                         geolocalisationAAppliquer = EnumGeolocalisation.Point;
@@ -127,7 +127,7 @@ namespace MyData.RUI.VueModele
                     {
                         // Leaving the geolocation type uses a separate action that receives the
                         // field's current geolocation, so an undo can restore it.
-                        if (typeChampVM == EnumTypeComposeChampVM.Geolocalisation && typeCibleVM != EnumTypeComposeChampVM.Geolocalisation)
+                        if (typeChampVM == EnumTypeComposeChampVM.Localisation && typeCibleVM != EnumTypeComposeChampVM.Localisation)
                         {
                             undoRedoBaseChangerTypeChamp.AddSousAction(new RemoveGeolocalisationFormuleUndoRedo(champ, geolocalisation, constructionModele));
                         }
