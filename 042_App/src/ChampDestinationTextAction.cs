@@ -20,7 +20,7 @@ class ChampDestinationTextAction : ModifierProprieteChampBase<string>
     {
         // The text is kept in the current language of the formula and converted to its machine
         // form, with identifiers generated within the field's owner.
-        this.championeVM.ObjetBinded.QualiteTexteFormuleValidation.SetTexte(valeur, this.championeVM.ObjetBinded.QualiteTexteFormuleValidation.Langue, MyKernel.BI.Moteur.EnumSensTraductionChamp.TraductionVersMachine, new ContainerGenerateurIdentifiantChamp(this.championeVM.ObjetBinded.Owner));
+        this.championeVM.ObjetBinded.QualiteTexteFormuleValidation.SetTexte(valeur, this.championeVM.ObjetBinded.QualiteTexteFormuleValidation.Langue, MyKernel.BI.Moteur.EnumSensTraductionChamp.NomVersIdentifiant, new ContainerGenerateurIdentifiantChamp(this.championeVM.ObjetBinded.Owner));
     }
 
     protected override string GetPropriete()

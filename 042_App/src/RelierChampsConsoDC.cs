@@ -79,7 +79,7 @@ internal sealed class RegleFormuleChampSourceModeleConso : RegleBase
                 // view models.
                 string texte = MyKernel.BI.Moteur.MoteurTraductionChampFormule.TraduireIdentifiantEtNom(
                     new TexteFormule(_import.GetTexteFormule(), _import.Langue), _import.GenerateurIdentifiant,
-                    MyKernel.BI.Moteur.EnumSensTraductionChamp.IdentifiantsVersNoms, (IReadOnlyTableCorrespondanceOwner)_modele.GetProjet());
+                    MyKernel.BI.Moteur.EnumSensTraductionChamp.IdentifiantVersNom, (IReadOnlyTableCorrespondanceOwner)_modele.GetProjet());
                 texteFormuleChamp = new TexteFormule(texte, _import.Langue);
             }
             else if (_proprieteMultiChampsVM != null)

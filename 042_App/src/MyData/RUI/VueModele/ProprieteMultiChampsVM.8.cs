@@ -217,7 +217,7 @@ namespace MyData.RUI.VueModele
         /// A location field set to no reference system counts as not a location field here, which
         /// hides the location quality options.
         /// </summary>
-        public bool IsChampTypeLocalisationUnique => IsUnSeulChampSelected && SelectedChampUnique.Type.IsIn(EnumTypeComposeChampVM.ChampTypeLocalisation)
+        public bool IsChampTypeLocalisationUnique => IsUnSeulChampSelected && SelectedChampUnique.Type.IsIn(EnumTypeComposeChampVM.Localisation)
             && SelectedChampUnique.ObjetBinded.ReferentielLocalisation != EnumGeolocalisation.Aucun;
     #endregion Champ de type localisation
 
