@@ -335,8 +335,8 @@ internal sealed partial class JointureEditVM : MyKernel.RUI.VueModele.ProprieteV
         var continuer = true;
         // Only a field set to a plain index that is not a primary key needs the extra
         // confirmation.
-        var getModele1 = this.SelectedIndex1.Valeur == MyKernel.BI.BI.MyEnum.EnumIndexChamp.index && !this._Jointure.Champ1.IsClePrimaire;
-        var getModele2 = this.SelectedIndex2.Valeur == MyKernel.BI.BI.MyEnum.EnumIndexChamp.index && !this._Jointure.Champ2.IsClePrimaire;
+        var getModele1 = this.SelectedIndex1.Valeur == MyKernel.BI.BI.MyEnum.EnumIndexChamp.Index && !this._Jointure.Champ1.IsClePrimaire;
+        var getModele2 = this.SelectedIndex2.Valeur == MyKernel.BI.BI.MyEnum.EnumIndexChamp.Index && !this._Jointure.Champ2.IsClePrimaire;
 
         if (getModele1 && getModele2)
         {

@@ -460,7 +460,7 @@ namespace App.Views
 
             switch (pEnumTypeAuthentification)
             {
-                case EnumTypeAuthentification.OAuth2AvecClientSecret:
+                case EnumTypeAuthentification.ClientCredentials:
 
                     ParametreWebServiceEditionVM vAccesWebServiceParamOAuthToken;
 
@@ -513,7 +513,7 @@ namespace App.Views
             get
             {
                 EnumTypeAuthentification vEnumTypeAuthentification = this.SelectedTypeAuthentification.Item;
-                return vEnumTypeAuthentification == EnumTypeAuthentification.OAuth2SansClientSecret || vEnumTypeAuthentification == EnumTypeAuthentification.OAuth2AvecClientSecret;
+                return vEnumTypeAuthentification == EnumTypeAuthentification.OAuth20 || vEnumTypeAuthentification == EnumTypeAuthentification.ClientCredentials;
             }
         }
         private static readonly String mIsOAuth2PropertyName = MyCore.FW.Helper.ReflexionHelper<ConnexionWebServiceEditionVM>.GetNomMembreAvecAjout(x => x.IsOAuth2);
@@ -881,7 +881,7 @@ namespace App.Views
 
                     ParametreRequeteurWebService vParamReq = new ParametreRequeteurWebService(vModele, new List<Champ>());
 
-                    if (vConnexionWebService.TypeAuthentification == EnumTypeAuthentification.OAuth2SansClientSecret)
+                    if (vConnexionWebService.TypeAuthentification == EnumTypeAuthentification.OAuth20)
                     {
                         //Dans la version sans client secret OAuth2, le serveur se charge de rafraichir les tokens
                         //MAIS il renvoi chaque fois la date d'expiration depuis le début du temps ce qui fait qu'il peut être considéré
@@ -903,7 +903,7 @@ namespace App.Views
                         return vRetourAvecErreur;
                     }
 
-                    if (vConnexionWebService.TypeAuthentification == EnumTypeAuthentification.OAuth2SansClientSecret)
+                    if (vConnexionWebService.TypeAuthentification == EnumTypeAuthentification.OAuth20)
                     {
                         RetourAvecErreur<TokenOAuth> vRetourAvecErreur2 = itsRequeteurClientWebService.GetTokensOAuth2();
 
@@ -1043,7 +1043,7 @@ namespace App.Views
         /// </summary>
         private IRetourAvecErreur VerifierOAuthURLAuthentification()
         {
-            if (Connexion.TypeAuthentification == EnumTypeAuthentification.OAuth2SansClientSecret && String.IsNullOrEmpty(URLAuthentification))
+            if (Connexion.TypeAuthentification == EnumTypeAuthentification.OAuth20 && String.IsNullOrEmpty(URLAuthentification))
                 return new RetourAvecErreur(false, Traduction.rs_VeuillezRenseignerOAuthURLAuthentification);
 
             return RetourAvecErreur.OperationReussie;
@@ -1054,7 +1054,7 @@ namespace App.Views
         /// </summary>
         private IRetourAvecErreur VerifierOAuthURLRetour()
         {
-            if (Connexion.TypeAuthentification == EnumTypeAuthentification.OAuth2SansClientSecret && String.IsNullOrEmpty(URLRetour))
+            if (Connexion.TypeAuthentification == EnumTypeAuthentification.OAuth20 && String.IsNullOrEmpty(URLRetour))
                 return new RetourAvecErreur(false, Traduction.rs_VeuillezRenseignerOAuthURLRetour);
 
             return RetourAvecErreur.OperationReussie;
@@ -1065,7 +1065,7 @@ namespace App.Views
         /// </summary>
         private IRetourAvecErreur VerifierOAuthURLToken()
         {
-            if (Connexion.TypeAuthentification == EnumTypeAuthentification.OAuth2SansClientSecret || Connexion.TypeAuthentification == EnumTypeAuthentification.OAuth2AvecClientSecret)
+            if (Connexion.TypeAuthentification == EnumTypeAuthentification.OAuth20 || Connexion.TypeAuthentification == EnumTypeAuthentification.ClientCredentials)
             {
                 if (String.IsNullOrEmpty(URLToken))
                     return new RetourAvecErreur(false, Traduction.rs_VeuillezRenseignerOAuthURLToken);

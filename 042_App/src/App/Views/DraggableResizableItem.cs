@@ -283,7 +283,7 @@ namespace App.Views
                     // to the manager.
                     if (dragManager == null)
                     {
-                        dragManager = FabriqueDragManager.Create(GetTreeView(), DataContext as IConteneurDraggable<ChampBaseTableBaseVM>, EnumComposant.TerminalTreeViewItem);
+                        dragManager = FabriqueDragManager.Create(GetTreeView(), DataContext as IConteneurDraggable<ChampBaseTableBaseVM>, EnumComposant.MultipleSelectionTreeView);
                     }
                     else
                     {
@@ -932,7 +932,7 @@ namespace App.Views
             {
                 if (i.dragManager == null)
                 {
-                    i.dragManager = FabriqueDragManager.Create(i.GetTreeView(), i.DataContext as IConteneurDraggable<ChampBaseTableBaseVM>, EnumComposant.TerminalTreeViewItem);
+                    i.dragManager = FabriqueDragManager.Create(i.GetTreeView(), i.DataContext as IConteneurDraggable<ChampBaseTableBaseVM>, EnumComposant.MultipleSelectionTreeView);
                 }
                 else
                 {

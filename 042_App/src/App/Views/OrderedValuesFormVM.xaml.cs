@@ -46,7 +46,7 @@ namespace App.Views
 
             // Wires drag and drop on the list box. The drop manager is kept only through its
             // constructor, which hooks it to the control.
-            FabriqueDragManager.Create(itemsListBox, this, EnumComposant.UniqueItem);
+            FabriqueDragManager.Create(itemsListBox, this, EnumComposant.ListBox);
             // ReSharper disable once UnusedVariable
             DropItemsControlManager<ListBoxItem> dropItemControlManager = new DropItemsControlManager<ListBoxItem>(itemsListBox, this);
         }

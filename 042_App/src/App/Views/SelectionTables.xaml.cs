@@ -70,9 +70,9 @@ namespace App.Views
             // null DataContext would fail here.
             if (mCurrentDragSourceTablesList == null)
             {
-                mCurrentDragSourceTablesList = FabriqueDragManager.Create<NomTablesAvecInfosVM>(this.ListBoxSourceProjetTabs, this.GetSelectionTablesVM(), EnumComposant.List);
-                mCurrentDragSourceProjetTree = FabriqueDragManager.Create<IItemProjetVM<ItemProjetBase>>(this.projectTree.fnt, this.GetSelectionTablesVM().boa(), EnumComposant.Tree);
-                mCurrentDragSourceTablesTreePersonnel = FabriqueDragManager.Create<NomTablesAvecInfosVM>(this.ListBoxTablesPerso, this.GetSelectionTablesVM(), EnumComposant.List);
+                mCurrentDragSourceTablesList = FabriqueDragManager.Create<NomTablesAvecInfosVM>(this.ListBoxSourceProjetTabs, this.GetSelectionTablesVM(), EnumComposant.ListBox);
+                mCurrentDragSourceProjetTree = FabriqueDragManager.Create<IItemProjetVM<ItemProjetBase>>(this.projectTree.fnt, this.GetSelectionTablesVM().boa(), EnumComposant.MultipleSelectionTreeView);
+                mCurrentDragSourceTablesTreePersonnel = FabriqueDragManager.Create<NomTablesAvecInfosVM>(this.ListBoxTablesPerso, this.GetSelectionTablesVM(), EnumComposant.ListBox);
             }
             else
             {
