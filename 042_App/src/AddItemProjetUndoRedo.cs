@@ -60,7 +60,7 @@ internal sealed partial class AddItemProjetUndoRedo : UndoRedoBase
                     _ItemProjet.Droit.DroitUtilisateursBase.Remove(utilisateur.Identifiant);
                 }
 
-                _ItemProjet.Droit.DroitUtilisateursBase.Add(new ItemDroitUtilisateurBase(projetDataDC.PersistanceProjetDataDC.UtilisateurLogged, EnumDroit.ToutAutorise));
+                _ItemProjet.Droit.DroitUtilisateursBase.Add(new ItemDroitUtilisateurBase(projetDataDC.PersistanceProjetDataDC.UtilisateurLogged, EnumDroit.Proprietaire));
             }
 
 

@@ -742,7 +742,7 @@ namespace App.Views
             itsModele = (ConnexionItemVM)undoCreation.GetObjetCopieVM();
 
             // On surcharge les propriétés orientées utilisateurs qui viennent du modèle mais qu'on souhaite voir appliquées à notre fichier
-            itsModele.DroitUtilisateurLogued = EnumDroit.Admin;
+            itsModele.DroitUtilisateurLogued = EnumDroit.Proprietaire;
             itsModele.IsVisible = true;
 
             undoCreation.AddSousAction(CreerUndoRedoPourModification());

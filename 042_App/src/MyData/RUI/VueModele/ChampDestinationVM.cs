@@ -111,7 +111,7 @@ namespace MyData.RUI.VueModele
         private RetourAvecErreur ValiderTailleTexte()
         {
             // Verif que la taille du champ est valide
-            if (ObjetBinded.Type == EnumChamp.Varchar && ObjetBinded.Taille.Valeur <= 0)
+            if (ObjetBinded.Type == EnumChamp.Texte && ObjetBinded.Taille.Valeur <= 0)
                 return new RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_TailleDuChampTexteInvalide, null);
 
             return RetourAvecErreur.OperationReussie;
@@ -320,7 +320,7 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return ObjetBinded.Type == EnumChamp.Varchar
+                return ObjetBinded.Type == EnumChamp.Texte
                     ? string.Format(MyTranslation.FW.Traduction.rs_TailleX, ObjetBinded.Taille.Valeur)
                     : null;
             }

@@ -381,7 +381,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                     // warned when models using it are read-only for them, since those dependants
                     // make the selected model read-only as well. One dependant gives the singular
                     // message, two or more give a comma-separated list, and zero gives no message.
-                    if (itemModeleDataTemp.DroitUtilisateurLogued.IsIn(EnumDroit.Modification, EnumDroit.Administration))
+                    if (itemModeleDataTemp.DroitUtilisateurLogued.IsIn(EnumDroit.Modification, EnumDroit.Proprietaire))
                     {
                         var modeleETLDependants = this.ObjetBinded.GetModelesUtlisant(itemModeleDataTemp.ObjetBinded).ToList();
                         var modelesVMLectureSeul = ItemProjetHelper2.GetDescendants(this.Liste).OfType<ItemModeleDataVM>().Where(modeleVM => modeleETLDependants.Contains(modeleVM.ObjetBinded)).Where(i=>i.DroitUtilisateurLogued == EnumDroit.Lecture).ToList();

@@ -253,7 +253,7 @@ namespace MyData.RUI.VueModele
 
                 var vm = new ConnexionItemVM(cwb, this, GetSourceProjetClient(), GetUndoRedoManager(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, GetSelecteurItemsProjet());
                 // The creator of a new connection edits it with administrator rights.
-                vm.DroitUtilisateurLogued = EnumDroit.Administrateur;
+                vm.DroitUtilisateurLogued = EnumDroit.Proprietaire;
 
                 hxz = new ConnexionWebServiceEditionVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, GetUndoRedoManager(), this, GetSourceProjetClient().Configuration);
                 var win1 = new WebServiceParameterWindow(hxz);
@@ -296,7 +296,7 @@ namespace MyData.RUI.VueModele
                 }
 
                 var vm = new ConnexionItemVM(connexionBaseDeDonnee, this, GetSourceProjetClient(), GetUndoRedoManager(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, GetSelecteurItemsProjet());
-                vm.DroitUtilisateurLogued = EnumDroit.Administrateur;
+                vm.DroitUtilisateurLogued = EnumDroit.Proprietaire;
 
                 verrouCourant = new ConnexionEditorVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, GetUndoRedoManager(), this, true);
                 var win1 = new ConnexionBaseDeDonneeWindow(verrouCourant);

@@ -200,7 +200,7 @@ public sealed partial class ProprieteMultiChampsVM : GalroVik.RUI.VueModele.VueM
         if (GetChampsDestination().All(p => p.IsTypeNumericOrBool))
         {
             Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Moyenne, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Moyenne)));
-            Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_Median, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.EnumAgregation_Median)));
+            Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Mediane, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Mediane)));
         }
         Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Somme, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Somme)));
         Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_SommeDistinct, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.EnumAgregation_SommeDistinct)));
