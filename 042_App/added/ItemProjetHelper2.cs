@@ -16,6 +16,8 @@ internal static class ItemProjetHelper2
 
     internal static IEnumerable<IItemProjetVM> EnumererItems(IDossierVM<Dossier> dossier) => EnumererItems(dossier.Liste);
 
+    internal static IEnumerable<IItemProjetVM> EnumerateItems(this MyObservableItemProjetCollection liste) => EnumererItems(liste);
+
     internal static IEnumerable<IItemProjetVM> Aplatir(IEnumerable<IItemProjetVM> liste) => EnumererItems(liste);
 
     internal static IEnumerable<IItemProjetVM> EnumererArbre(IEnumerable<IItemProjetVM> liste) => EnumererItems(liste);

@@ -180,9 +180,9 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
         ItemProjetHelper2.GetDescendants(this.Liste).ForEach(i => i.AccepterModifications());
         ItemProjetHelper2.GetDescendants(this.Liste).Where(i => !i.IsFavoris).ForEach(i => i.Fermer());
 
-        if (this.ObjetBinded.TablesCorrespondance.Any(i => i.IsChange))
+        if (this.ObjetBinded.TablesCorrespondance.Any(i => i.IsModified))
         {
-            this.ObjetBinded.TablesCorrespondance.ForEach(i => i.IsChange = false);
+            this.ObjetBinded.TablesCorrespondance.ForEach(i => i.IsModified = false);
         }
 
         // The shared locks on correspondence tables, ETL management and publication are released
