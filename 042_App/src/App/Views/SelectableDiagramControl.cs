@@ -137,7 +137,7 @@ namespace App.Views {
             if (!liens_selectionnes) {
                 // Joins are considered only when no virtual link was selected before this move.
                 foreach (TreeLinkItem jointure in GetJointurePart()!.GetCanvas().Children) {
-                    Rect zone_jointure = new Rect(new Point(jointure.SourceX * zoom, jointure.SourceY * zoom), new Point(jointure.TargetX * zoom, jointure.TargetY * zoom));
+                    Rect zone_jointure = new Rect(new Point(jointure.X1 * zoom, jointure.Y1 * zoom), new Point(jointure.X2 * zoom, jointure.Y2 * zoom));
                     // A link counts only when its whole source-to-target rectangle lies inside the
                     // box, not when it merely crosses it.
                     if (n.GetBounds().Contains(zone_jointure)) {
@@ -149,7 +149,7 @@ namespace App.Views {
             // in this pass, so joins take priority.
             if (!jointures_selectionnees && GetJointurePart()!.SelectedItems.Count == 0) {
                 foreach (TreeLinkItem lien in GetVirtualLinkPart()!.GetCanvas().Children) {
-                    Rect zone_lien = new Rect(new Point(lien.SourceX * zoom, lien.SourceY * zoom), new Point(lien.TargetX * zoom, lien.TargetY * zoom));
+                    Rect zone_lien = new Rect(new Point(lien.X1 * zoom, lien.Y1 * zoom), new Point(lien.X2 * zoom, lien.Y2 * zoom));
                     if (n.GetBounds().Contains(zone_lien)) {
                         lien.IsSelected = true;
                     }
