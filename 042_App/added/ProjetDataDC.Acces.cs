@@ -33,6 +33,61 @@ public sealed partial class ProjetDataDC
 
     internal SourceProjetClient ObtenirProjet() => sourceProjetClient;
 
+    internal SourceProjetClient GetProjet() => sourceProjetClient;
+
+    internal SourceProjetClient GetCurrentProjetClient() => sourceProjetClient;
+
+    internal SourceProjetClient GetProjetClient() => sourceProjetClient;
+
+    internal SourceProjetClient GetManagerProjetClient() => sourceProjetClient;
+
+    internal SourceProjetClient GetSource() => sourceProjetClient;
+
+    internal SourceProjetClient GetPartageSource() => sourceProjetClient;
+
+    internal SourceProjetClient GetUtilisateurs() => sourceProjetClient;
+
+    /// <summary>The project source, which also holds the logged user.</summary>
+    internal SourceProjetClient GetContexteGlobal() => sourceProjetClient;
+
+    internal SourceProjetClient SourceProjet => sourceProjetClient;
+
+    internal SourceProjetClient SourceProjetDataDC => sourceProjetClient;
+
+    internal SourceProjetClient PersistanceProjetDataDC => sourceProjetClient;
+
+    internal SourceProjetClient Object => sourceProjetClient;
+
+    /// <summary>The project source, with the logged user's licence, the server's configuration and the project's persistence.</summary>
+    internal SourceProjetClient ProduitsLogged => sourceProjetClient;
+
+    internal System.Collections.ObjectModel.ObservableCollection<IItemProjetVM<ItemProjetBase>> GetItemProjetSelectedList() => GetSelectedItemsProjet();
+
+    /// <summary>The model open in the editor (ModeleActif); opening another one goes through OpenModeleUndo.</summary>
+    internal ItemModeleDataVM ModeleOuvert
+    {
+        get => currentModele;
+        set => currentModele = value;
+    }
+
+    internal ItemModeleDataVM ModeleActif => currentModele;
+
+    /// <summary>Marks the project changed, or saved: every change flag that IsModified reads takes the value.</summary>
+    internal void SetIsModified(bool value)
+    {
+        SetIsModifiedConnexions(value);
+        SetIsModifiedModelesAudite(value);
+        SetIsModifiedTablesCorrespondance(value);
+    }
+
+    /// <summary>The undo manager that the project's dialogs record their edits in.</summary>
+    internal UndoRedoManager GetContexteDialogue() => undoRedoManager;
+
+    /// <summary>The session's token, under which the logged user's changes and locks are made.</summary>
+    internal MyKernel.BI.Classe.Jeton GetJetonSession() => GetPersistanceClient().Jeton;
+
+    internal MyKernel.BI.Classe.Jeton GetUtilisateurCourant() => GetPersistanceClient().Jeton;
+
     /// <summary>The project's client persistence, which loads connections and models.</summary>
     internal PersistanceMySystemClientLecture GetPersistanceClient() => sourceProjetClient.PersistanceProjet.GetPersistance();
 
@@ -63,4 +118,10 @@ public sealed partial class ProjetDataDC
         GetUndoRedoManager().AjouterEtDo(new MoveItemsUndoRedo(this, objet.ToList(), destination, (PersistanceMySystemClientLectureEcriture)GetPersistanceClient()));
         draggable?.FinaliserDrag();
     }
+
+    /// <summary>The model's item in the project's tree; null when the project holds no model with this identifier.</summary>
+    internal ItemModeleDataVM GetItemModeleDataVM(string identifiant) => ItemProjetHelper2.EnumererItems(Liste).OfType<ItemModeleDataVM>().FirstOrDefault(item => item.ObjetBinded.Identifiant == identifiant);
+
+    /// <summary>The connection's item in the project's tree; null when the project holds no connection with this identifier.</summary>
+    internal App.Views.ConnexionItemVM GetItemFichierData(string identifiant) => ItemProjetHelper2.EnumererItems(Liste).OfType<App.Views.ConnexionItemVM>().FirstOrDefault(item => item.ObjetBinded.Identifiant == identifiant);
 }

@@ -6,7 +6,7 @@ using ICSharpCode.AvalonEdit.CodeCompletion;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
 
-internal sealed class FormuleCompletionProvider : CompletionContextuelBase
+internal sealed partial class FormuleCompletionProvider : CompletionContextuelBase
 {
     private readonly IFormuleModifierDC _GenerateurWPF;
     private readonly List<FormuleVM> _ParametreFormuleVMs;
@@ -24,7 +24,7 @@ internal sealed class FormuleCompletionProvider : CompletionContextuelBase
     {
         // The match is ordinal, so it is case-sensitive; an expression differing only in case
         // still gets suggestions.
-        if (_ParametreFormuleVMs.Any(x => x.IdentifiantNum.Equals(expression, StringComparison.Ordinal)))
+        if (_ParametreFormuleVMs.Any(x => x.Text.Equals(expression, StringComparison.Ordinal)))
         {
             // Returns null rather than an empty list to signal that there is nothing to propose.
             return null!;

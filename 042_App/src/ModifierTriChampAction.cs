@@ -69,7 +69,7 @@ internal sealed class ModifierTriChampAction : MyData.RUI.UndoRedo.ModifierPropr
 
         // Only a fixed sort carries custom values and the show-without-value flag; other sort
         // types need nothing more.
-        if (propriete == EnumTri.TriFixer)
+        if (propriete == EnumTri.FixerValeur)
         {
             MyKernel.BI.BI.Classe.TriFixer triFixer = (MyKernel.BI.BI.Classe.TriFixer)((MyKernel.RUI.VueModele.Interface.IVueModeleBase<MyKernel.BI.BI.Classe.Champ>)this._Champ).ObjetBinded.TriPourBuilder;
 
@@ -79,7 +79,7 @@ internal sealed class ModifierTriChampAction : MyData.RUI.UndoRedo.ModifierPropr
                 // Going forward to the selected sort: the values are taken from the selector in
                 // its current order.
                 triFixer.ValeursTriPersonnalise.Clear();
-                triFixer.ValeursTriPersonnalise.AddRange(this._SelecteurTriDC.Valeurs.Select(x => x.Valeur));
+                triFixer.ValeursTriPersonnalise.AddRange(this._SelecteurTriDC.Valeurs.Select(x => x.Nom));
                 triFixer.IsAfficherSansValeur = ((MyKernel.RUI.VueModele.TriFixerBaseDC)((MyKernel.RUI.VueModele.TriPersonnaliseDC)this._SelecteurTriDC.TriDC)).IsAfficherSansValeur;
             }
             else
