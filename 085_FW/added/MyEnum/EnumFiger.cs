@@ -5,12 +5,14 @@ namespace MyTableur.FW.FW.MyEnum
 	/// </summary>
 	public enum EnumFiger
 	{
-		No,
-		Default,
-		ValeurTextuellesEtFiger,
+		/// <summary>Nothing is done on opening: the default value, which the spreadsheets' freezing accepts.</summary>
+		NeRienFaire,
 		Figer,
 		Defiger,
-		NeRienFaire,
+		ValeurTextuellesEtFiger,
+		/// <summary>The callers' default and "no freezing" leave the workbook as it is (the same value as NeRienFaire).</summary>
+		Default = NeRienFaire,
+		No = NeRienFaire,
 		/// <summary>Freezing is left to a manual trigger: nothing is done on opening (the same value as NeRienFaire).</summary>
 		DeclencheManuellement = NeRienFaire,
 		Aucun = 6,
