@@ -64,6 +64,13 @@ MyIdentityProvider.Service.Fabrique.FabriqueServiceIdentityProvider.Initialiser(
 // Center store of each project, as 082's MyServiceHelper and ProgramHelper set them up.
 MyServer.Service.ServiceProjetsServeur.InitialiserSingleton(manager.ConfigurationServer.Port, manager.ConfigurationServer, manager.Sources.Select(x => x.Configuration));
 MyPersistanceCenter.Interface.FabriquePersistanceCenter.InitialiserServeur(c => new MyPersistanceCenter.Server.PersistanceCenter(c));
+// The daily actions over the served projects, as 082's MyServiceHelper starts them: when the server runs as the service
+// (not a development run, such as the tests' host, which keeps the on-demand refreshes), the five-minute schedule of the
+// projects' drive and web-service tokens and of the identity providers' caches, these caches loaded once at start.
+var isService = !builder.Environment.IsDevelopment();
+MyServer.Service.ControleurActionsQuotidiennes.Initialiser(isService, ProjectServerCache.GetProjets, MyServer.Service.ControleurActionsQuotidiennes.ActualiserLesActionsQuotidiennes);
+if (isService)
+    _ = Task.Run(MyServer.Service.ControleurActionsQuotidiennes.ActualiserLesActionsQuotidiennes);
 
 // The database connectors of the query services and of table creation, the builder's report factory and the kernel's
 // persistence callback of the served projects, as 082's MyServiceHelper and ProgramHelper register them.

@@ -25,7 +25,7 @@ namespace MyServer.Service
     /// provider cache refresh. All state is static, so Initialiser sets the one shared
     /// configuration for the process.
     /// </summary>
-    public static class ControleurActionsQuotidiennes
+    public static partial class ControleurActionsQuotidiennes
     {
         private static System.Timers.Timer? _minuntu;
 

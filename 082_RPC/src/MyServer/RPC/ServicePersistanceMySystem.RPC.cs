@@ -41,7 +41,6 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return await Task.FromResult(new RetourAvecErreurProto(new RetourAvecErreur(ex).ToProto()));
         }
     }
-#if HORS_BUILD
     public override async Task<RetourAvecListErreurProto> ActualiserTokensConnexions(NomProjetProtoRequest request, ServerCallContext context)
     {
         var retour = await ControleurActionsQuotidiennes.ActualiserTokensConnexions(request.Nom);
@@ -51,7 +50,6 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
         };
         return retourProto;
     }
-#endif
     public override async Task<RetourListeLogHistoriqueLancementProto> GetHistoriqueLancementsFromLog(GetHistoriqueLancementsFromLogRequest request, ServerCallContext context)
     {
         try

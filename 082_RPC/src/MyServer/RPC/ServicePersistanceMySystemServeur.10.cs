@@ -70,13 +70,11 @@ namespace MyServer.RPC
             }
         }
 
-#if DOUBLON
         public override async Task<RetourAvecErreurProto> VerifierObsolescenceElements(NomProjetProtoRequest request, ServerCallContext context)
         {
             await global::MyServer.Service.ControleurActionsQuotidiennes.VerifierObsolescenceElements(request.Nom);
             return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(RetourAvecErreur.OperationReussie);
         }
-#endif
 
         public override async Task ConnecterConsolWeb(ConnecterConsolWebRequest request, IServerStreamWriter<CallBackResponsePersistanceMySystem> responseStream, ServerCallContext context)
         {
