@@ -1,0 +1,102 @@
+using System.Net;
+using System.Text;
+using GalroVik.FW.Authentification;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyIdentity.Service.Helper;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Classe;
+using MyKernel.BI.Persistance.Fabrique;
+using MyKernel.BI.Persistance.MyEnum;
+using MyKernel.BI.Securite.Classe;
+using MyKernel.BI.Service.Persistance;
+using MyKernel.RPC.Client;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using MyServer.Service;
+using Xunit;
+
+namespace ServiceServer.Tests;
+
+/// <summary>
+/// The refresh of a served project's web-service OAuth tokens (ActualiserTokensConnexions, 082, through 023's daily
+/// actions) asked by the project persistence's client (065): the token that the server registered for the project is exchanged
+/// at the connection's token URL, an endpoint that the test serves on this machine.
+/// </summary>
+[Collection(nameof(FabriqueGrpcChannel))]
+public class ActualiserTokensConnexionsTests
+{
+    /// <summary>A token endpoint on a free port of this machine, answering a new token pair; the bodies received are kept.</summary>
+    private static (HttpListener, string, List<string>) PointDeJeton()
+    {
+        var port = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        port.Start();
+        int numero = ((IPEndPoint)port.LocalEndpoint).Port;
+        port.Stop();
+        var listener = new HttpListener();
+        listener.Prefixes.Add($"http://localhost:{numero}/");
+        listener.Start();
+        var recus = new List<string>();
+        _ = Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext contexte;
+                try { contexte = await listener.GetContextAsync(); } catch { return; }
+                using (var lecteur = new StreamReader(contexte.Request.InputStream))
+                    recus.Add(await lecteur.ReadToEndAsync());
+                contexte.Response.ContentType = "application/json";
+                byte[] corps = Encoding.UTF8.GetBytes("{\"access_token\":\"jeton-neuf\",\"refresh_token\":\"rafraichissement-neuf\",\"token_type\":\"Bearer\",\"expires_in\":3600}");
+                await contexte.Response.OutputStream.WriteAsync(corps);
+                contexte.Response.Close();
+            }
+        });
+        return (listener, $"http://localhost:{numero}", recus);
+    }
+
+    [Fact]
+    public async Task Le_jeton_OAuth_d_une_connexion_web_service_est_rafraichi_a_son_url_de_jeton()
+    {
+        var (listener, adresse, recus) = PointDeJeton();
+        using var ecoute = listener;
+        using var factory = ServeurDeTest.Creer();
+        _ = factory.Server;
+        const string nom = "ProjetJetonsOAuth";
+        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, nom, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
+        var groupeProjet = new GroupePersistantDico(new Projet(EnumProduit.Server).Cle);
+        new Projet(EnumProduit.Server) { Nom = nom }.Enregistrer(groupeProjet, EnumEnregistrerArgs.Enregistrable);
+        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupeProjet.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+        var ajout = ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, nom, new InfoCompte()));
+        Assert.True(ajout.IsOperationReussie, ajout.MessageErreur + ajout.DetailErreur);
+
+        // The served project holds a loaded web-service connection signed in by OAuth 2, whose token the server knows.
+        var projet = ProjectServerCache.GetProjet(nom).Retour;
+        var token = new TokenOAuth { Token = "jeton-ancien", RefreshToken = "rafraichissement-ancien" };
+        var connexion = new ConnexionWebService("Ventes", projet) { TypeAuthentification = EnumTypeAuthentification.OAuth20, IdTokenOAuth = token.Identifiant, Login = "client", IsCharged = true };
+        connexion.URLToken.URL = adresse + "/token";
+        projet.Liste.Add(connexion);
+        ControleurTokenOAuth.AjouterToken(nom, token);
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
+        var client = new ServicePersistanceMySystemGRPC(new ConfigurationServeur("localhost"), new ServicePersistanceCallBackBouchon(false));
+
+        var retours = await client.ActualiserTokensConnexions(nom);
+
+        Assert.True(retours[0].IsOperationReussie, retours[0].MessageErreur);
+        Assert.Contains("refresh_token=rafraichissement-ancien", Assert.Single(recus));
+        Assert.Equal("jeton-neuf", token.Token);
+        Assert.Equal("rafraichissement-neuf", token.RefreshToken);
+        Assert.Equal("jeton-neuf", connexion.TokenOAuth.Token);
+    }
+
+    [Fact]
+    public async Task Un_projet_que_le_serveur_ne_sert_pas_revient_en_erreur()
+    {
+        using var factory = ServeurDeTest.Creer();
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
+        var client = new ServicePersistanceMySystemGRPC(new ConfigurationServeur("localhost"), new ServicePersistanceCallBackBouchon(false));
+
+        var retour = Assert.Single(await client.ActualiserTokensConnexions("ProjetInconnu"));
+
+        Assert.False(retour.IsOperationReussie);
+    }
+}
