@@ -1,9 +1,8 @@
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
-using MyKernel.RUI.VueModele;
 using MyTranslation.FW;
 
-namespace MyData.RUI.VueModele;
+namespace MyKernel.RUI.VueModele;
 
 /// <summary>
 /// Broken while an obsolete field or model has been made invisible.
