@@ -70,14 +70,14 @@ internal sealed partial class ModeleAutorisationVM : ElementAvecAutorisationsBas
 
       switch (action)
       {
-        case EnumActionAutorisation.Add:
+        case EnumActionAutorisation.Ajout:
           {
             Autorisation<Modele> addAuth = new Autorisation<Modele>(_Modele, autorisation);
             userVM.ObjetBinded.Autorisations.Add(addAuth);
           }
           break;
 
-        case EnumActionAutorisation.Update:
+        case EnumActionAutorisation.Modification:
           {
             // Only the user's own entry is changed here; an entry inherited from a group is left
             // alone.
@@ -86,7 +86,7 @@ internal sealed partial class ModeleAutorisationVM : ElementAvecAutorisationsBas
           }
           break;
 
-        case EnumActionAutorisation.Remove:
+        case EnumActionAutorisation.Suppression:
           {
             Autorisation<Modele> removeAuth = AutorisationHelper.GetAutorisation<Autorisation<Modele>, Modele>(userVM.ObjetBinded.Autorisations, _Modele, false); // On ne veut pas le héritage des groupes sur cette modification
             userVM.ObjetBinded.Autorisations.Remove(removeAuth);
@@ -123,7 +123,7 @@ internal sealed partial class ModeleAutorisationVM : ElementAvecAutorisationsBas
 
   protected override EnumAutorisation GetAutorisationSuivante(EnumAutorisation autIni)
   {
-    return EnumAutorisationHelper.GetAutorisationSuivanteFull(autIni);
+    return GetAutorisationSuivanteFull(autIni);
   }
 
   public override bool IsSurcharge(IUtilisateurBaseVM utilisateurVM)
@@ -136,9 +136,9 @@ internal sealed partial class ModeleAutorisationVM : ElementAvecAutorisationsBas
     else
     {
       // The model counts as overridden as soon as the user's own authorisation is anything other
-      // than NonDefini.
+      // than Herited.
       EnumAutorisation autorisationInterne = GestionUtilisateursHelper.Autorisation(utilisateurVM.UtilisateurDeBase, _Modele);
-      return autorisationInterne != EnumAutorisation.NonDefini;
+      return autorisationInterne != EnumAutorisation.Herited;
     }
   }
 
@@ -160,6 +160,6 @@ internal sealed partial class ModeleAutorisationVM : ElementAvecAutorisationsBas
         return;
       }
     }
-    this.ListeEnfants.AddRange(_Modele.ChampDestinations.Select(cb => new ChampVM(cb, this, _undoRedoMgr, _GestionUtilisateurs, _Owner, OnCounterChanged)).ToList());
+    this.ListeEnfants.AddRange(_Modele.ChampDestinations.Select(cb => new ChampVM(cb, this, _UndoRedoManager, _GestionUtilisateurs, _CountersOwner, _AfficherToaster)).ToList());
   }
 }

@@ -66,7 +66,7 @@ internal sealed class RemoveValeurAttributUndo : MyKernel.RUI.UndoRedo.UndoRedoB
     protected override void InternalDo() {
         this.m_ProprieteAttributsVM.ObjetBinded.Attributs[this.m_AttributEtValeursVM.Cle].Clear();
         this.m_ProprieteAttributsVM.ObjetBinded.Attributs[this.m_AttributEtValeursVM.Cle].AddRange((System.Collections.Generic.IEnumerable<MyKernel.BI.BI.Classe.ValeurAttribut>)this.m_ValeursApres);
-        foreach (MyAdministrator.RUI.VueModele.ValeurAttributVM valeurAttributVm in System.Linq.Enumerable.ToList<MyAdministrator.RUI.VueModele.ValeurAttributVM>(System.Linq.Enumerable.Where<MyAdministrator.RUI.VueModele.ValeurAttributVM>(this.m_AttributEtValeursVM.Valeurs, (valeursV1i => this.m_ValeursApres.Contains(valeursV1i.objetBinded))))) {
+        foreach (MyAdministrator.RUI.VueModele.ValeurAttributVM valeurAttributVm in System.Linq.Enumerable.ToList<MyAdministrator.RUI.VueModele.ValeurAttributVM>(System.Linq.Enumerable.Where<MyAdministrator.RUI.VueModele.ValeurAttributVM>(this.m_AttributEtValeursVM.Valeurs, (valeursV1i => this.m_ValeursApres.Contains(valeursV1i.Valeur))))) {
             MyAdministrator.RUI.VueModele.ValeurAttributVM attributVmDelete = valeurAttributVm;
             this.m_AttributEtValeursVM.Valeurs.Remove(attributVmDelete);
         }
@@ -77,7 +77,7 @@ internal sealed class RemoveValeurAttributUndo : MyKernel.RUI.UndoRedo.UndoRedoB
     protected override void InternalUnDo() {
         this.m_ProprieteAttributsVM.ObjetBinded.Attributs[this.m_AttributEtValeursVM.Cle].Clear();
         this.m_ProprieteAttributsVM.ObjetBinded.Attributs[this.m_AttributEtValeursVM.Cle].AddRange((System.Collections.Generic.IEnumerable<MyKernel.BI.BI.Classe.ValeurAttribut>)this.m_ValeursPrecedentes);
-        foreach (MyAdministrator.RUI.VueModele.ValeurAttributVM valeurAttributVm in System.Linq.Enumerable.ToList<MyAdministrator.RUI.VueModele.ValeurAttributVM>(System.Linq.Enumerable.Where<MyAdministrator.RUI.VueModele.ValeurAttributVM>(this.m_AttributEtValeursVM.Valeurs, (valeursV1i => this.m_ValeursPrecedentes.Contains(valeursV1i.objetBinded))))) {
+        foreach (MyAdministrator.RUI.VueModele.ValeurAttributVM valeurAttributVm in System.Linq.Enumerable.ToList<MyAdministrator.RUI.VueModele.ValeurAttributVM>(System.Linq.Enumerable.Where<MyAdministrator.RUI.VueModele.ValeurAttributVM>(this.m_AttributEtValeursVM.Valeurs, (valeursV1i => this.m_ValeursPrecedentes.Contains(valeursV1i.Valeur))))) {
             MyAdministrator.RUI.VueModele.ValeurAttributVM attributVmDelete = valeurAttributVm;
             this.m_AttributEtValeursVM.Valeurs.Remove(attributVmDelete);
         }
@@ -238,21 +238,9 @@ namespace App.Views {
         #endregion
     }
     internal static class Converters2 {
-        public static readonly cu ReferenceConverter = new cu();
-
-        public static readonly bh DisplayConverter = new bh();
-
-        public static readonly ab NotesConverter = new ab();
-
-        public static readonly em StatusConverter = new em();
-
         public static readonly UserGroupTitleConverter UserGroupTitle = new UserGroupTitleConverter();
 
         public static readonly MyAdministrator.RUI.Vue.Converters.ConverterBoolToDxFixedStyle BoolToDxFixedStyle = new MyAdministrator.RUI.Vue.Converters.ConverterBoolToDxFixedStyle();
-
-        public static readonly cw ColorConverter = new cw();
-
-        public static readonly ek VisibilityConverter = new ek();
 
         public static readonly ToolTipElementConverter SizeConverter = new ToolTipElementConverter();
     }

@@ -23,8 +23,8 @@ namespace MyAdministrator.RUI.VueModele
         internal AttributEtValeursVM(Attribut cle, IEnumerable<ValeurAttribut> valeurs, bool isModifiable, ProprieteAttributsVM proprieteAttributsVM, UndoRedoManager undoRedoManager)
 		{
             _cle = cle;
-            _valeurs = new ObservableCollection<ValeurAttributVM>(valeurs.Select(e => new ValeurAttributVM(e)));
 			_isModifiable= isModifiable;
+            _valeurs = new ObservableCollection<ValeurAttributVM>(valeurs.Select(e => new ValeurAttributVM(e, this, proprieteAttributsVM.ObjetBinded)));
 			_proprieteAttributs = proprieteAttributsVM;
 			_undoRedoManager= undoRedoManager;
 		}
@@ -52,7 +52,7 @@ namespace MyAdministrator.RUI.VueModele
 		{
             // The undo receives the attribute's remaining values, meaning every value except the
             // removed one, and it is applied immediately through AjouterEtDo.
-            RemoveValeurAttributUndo undo = new RemoveValeurAttributUndo(ProprieteAttributs, this, ProprieteAttributs.ObjetBinded.Attributs[Cle].Where(valeur => valeur != e.Valeur));
+            RemoveValeurAttributUndo undo = new RemoveValeurAttributUndo(ProprieteAttributs, this, ProprieteAttributs.ObjetBinded.Attributs[Cle].Where(valeur => !valeur.Equals(e.Valeur)));
 
             _undoRedoManager.AjouterEtDo(undo);
         }

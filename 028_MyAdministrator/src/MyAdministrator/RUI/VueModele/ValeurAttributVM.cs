@@ -26,6 +26,11 @@ namespace MyAdministrator.RUI.VueModele
             _parent = parent;
         }
 
+        internal ValeurAttributVM(ValeurAttribut valeur, AttributEtValeursVM attribut, MyKernel.BI.Securite.Classe.UtilisateurBase utilisateur)
+            : this(valeur, attribut.IsModifiable, MyKernel.BI.Helper.GestionUtilisateursHelper.GetNomAffiched(utilisateur))
+        {
+        }
+
         #endregion
 
         #region Properties
