@@ -98,9 +98,33 @@ namespace MyBuilder.Engine.Processus
             => CreerRetourTableur(tableur, dateHorodate, recuperateur, isZoom, isViderReport);
 
         /// <summary>
-        /// Le format complet d'une cellule : le format propre du report fusionné sur son modèle de format. Une cellule de
-        /// listing porte la disposition de sa place parmi les cellules (l'en-tête, une ligne, la ligne du total), que le
-        /// format du listing range sous les siennes. Une disposition que le format du report ne range pas n'a pas de format.
+        /// Les places d'une cellule de valeur du tableau croisé, sur la ligne puis sur la colonne : 0 une feuille, 1 un
+        /// sous-total (la cellule a des enfants sur l'axe), 2 le total (profondeur nulle sur l'axe).
+        /// </summary>
+        private static readonly Dictionary<EnumDisposition, (int Ligne, int Colonne)> PlacesValeur = new()
+        {
+            [EnumDisposition.Fin_Sous_Disposition] = (0, 0), [EnumDisposition.Fin_Vide_Sous_Disposition] = (0, 1), [EnumDisposition.Fin_Vide_Sparadrap] = (0, 2),
+            [EnumDisposition.Fin] = (1, 0), [EnumDisposition.Fin_Double_Sous_Disposition] = (1, 1), [EnumDisposition.Fin_Sparadrap] = (1, 2),
+            [EnumDisposition.Fin_Vide] = (2, 0), [EnumDisposition.Fin_Sudivision] = (2, 1), [EnumDisposition.Fin_DoubleSparadrap] = (2, 2),
+        };
+
+        /// <summary>
+        /// Les dispositions du format du tableau croisé pour ses valeurs, rangées comme dans son éditeur : la ligne des
+        /// valeurs, des sous-totaux puis du total, croisée avec la colonne des valeurs, des sous-totaux puis du total.
+        /// </summary>
+        private static readonly EnumDisposition[,] DispositionsValeur =
+        {
+            { EnumDisposition.IndicateurValeur, EnumDisposition.LigneIndicateurSousTotal, EnumDisposition.LigneIndicateurTotal },
+            { EnumDisposition.ColonneIndicateurSousTotal, EnumDisposition.IndicateurTotalCroise, EnumDisposition.LigneIndicateurSousTotalTotal },
+            { EnumDisposition.ColonneIndicateurTotal, EnumDisposition.ColonneIndicateurSousTotalTotal, EnumDisposition.IndicateurTotalTotalCroise },
+        };
+
+        /// <summary>
+        /// Le format complet d'une cellule : le format propre du report fusionné sur son modèle de format. Une cellule
+        /// porte la disposition de sa place parmi les cellules, que le format du report range sous les siennes : pour un
+        /// listing, l'en-tête, une ligne, un sous-total, la ligne du total ; pour un tableau croisé, les valeurs des
+        /// champs en ligne (Livre) et en colonne (ColonneTotale), et chaque valeur d'indicateur à sa place sur les deux
+        /// axes (un axe sans champ n'a que des feuilles). Une disposition que le format du report ne range pas n'a pas de format.
         /// </summary>
         private IReadOnlyFormat GetFormatReport(EnumDisposition disposition, FusionneurFormat fusionneur)
         {
@@ -109,9 +133,16 @@ namespace MyBuilder.Engine.Processus
                 {
                     EnumDisposition.GeneralIndicateur => EnumDisposition.ListingLibelle,
                     EnumDisposition.Fin_Vide_Sparadrap => EnumDisposition.Ligne1,
+                    EnumDisposition.Fin_Sparadrap => EnumDisposition.SousTotal,
                     EnumDisposition.Fin_DoubleSparadrap => EnumDisposition.Total,
                     _ => disposition,
                 };
+            else if (disposition == EnumDisposition.Livre)
+                disposition = EnumDisposition.LigneValeur;
+            else if (disposition == EnumDisposition.ColonneTotale)
+                disposition = EnumDisposition.ColonneValeur;
+            else if (PlacesValeur.TryGetValue(disposition, out var place))
+                disposition = DispositionsValeur[_Report.ChampLignes.Count == 0 ? 0 : place.Ligne, _Report.ChampColonnes.Count == 0 ? 0 : place.Colonne];
             if (_Report is not IReportFormat report || report.GetFormat(disposition, false, fusionneur, report.TypeReport) == null)
                 return null;
             return report.GetFullFormat(disposition, fusionneur);

@@ -220,7 +220,8 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>
-        /// Un tableau croisé calculé par CreationTableau rend une ligne par région, son montant sommé à côté.
+        /// Un tableau croisé calculé par CreationTableau rend une ligne par région, son montant sommé à côté. Son format
+        /// propre habille les valeurs de son champ en ligne et celles de son indicateur.
         /// </summary>
         [Fact]
         public async Task UnTableauCroiseCalculeRendUneLigneParRegion()
@@ -236,10 +237,13 @@ namespace MyBuilder.Engine.Moteur.Tests
             indicateur.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             report.ChampLignes.Add(ligne);
             report.ChampIndicateurs.Add(indicateur);
+            report.FormatTableauCroise.LigneValeur.IsGras = true;
+            report.FormatTableauCroise.IndicValeur.BackColor = System.Drawing.Color.Teal;
 
             var tableau = await Calculer(connexion, modele, report);
 
             Assert.Equal(new[] { "Nord 100", "Sud 40", "Est 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
+            Assert.All(Enumerable.Range(0, tableau.Hauteur), y => Assert.Equal((true, System.Drawing.Color.Teal.ToArgb()), (tableau[0, y].Format?.IsGras, tableau[1, y].Format?.BackColor?.ToArgb())));
         }
 
         /// <summary>
