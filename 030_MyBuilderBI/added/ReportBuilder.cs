@@ -58,6 +58,19 @@ namespace MyBuilder.BI.BI.Classe
             groupe.AjouterIEnregistrable(args, FormatListing);
         }
 
+        /// <summary>Le report, puis les deux formats propres d'un report du builder.</summary>
+        public override void Copy(ICopyable elementACopier, CopyArgs copyArgs)
+        {
+            base.Copy(elementACopier, copyArgs);
+            if (elementACopier is not ReportBuilder report)
+                return;
+            FormatTableauCroise.Copy(report.FormatTableauCroise, copyArgs);
+            FormatListing.Copy(report.FormatListing, copyArgs);
+        }
+
+        /// <summary>Un listing zébré l'est par son format propre.</summary>
+        public override bool IsFormatZebre => FormatListing.IsFormatZebre;
+
         /// <summary>
         /// Reprend les styles du format donné ; le report garde le nom de son format (its callers set that name first, then
         /// the styles, from a preference or from the predefined format of that name).
