@@ -14,11 +14,13 @@ internal sealed partial class HierarchicalSortComparer
     private static Tuple<int, Comparison<object>> CreerComparaison(IMyIndex<IReadOnlyChampTriHierarchique> champ)
     {
         EnumChamp type = champ.Element.Type;
+        // sans type de champ (Vide), les valeurs se comparent telles quelles
+        Comparison<object> comparer = type == EnumChamp.Vide ? System.Collections.Generic.Comparer<object>.Default.Compare : (x, y) => ChampTypeHelper.CompareTo(type, x, y);
         Comparison<object> comparaison = champ.Element.TypeTri switch
         {
             EnumTri.Aucun => (x, y) => 0,
-            EnumTri.Croissant => (x, y) => ChampTypeHelper.CompareTo(type, x, y),
-            _ => (x, y) => ChampTypeHelper.CompareTo(type, y, x),
+            EnumTri.Croissant => comparer,
+            _ => (x, y) => comparer(y, x),
         };
         return Tuple.Create(champ.Index, comparaison);
     }

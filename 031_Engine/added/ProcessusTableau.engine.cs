@@ -234,6 +234,10 @@ internal static partial class GroupRecords
         var colonnes = champsColonne.Select((x, i) => (IMyIndex<IChampSousTotal>)new MyIndexItem<IChampSousTotal>(x, i)).ToList();
         MoteurCalculTotal.ProcessReportTotal(report, tableau, indicateurs, lignes, colonnes, false, true, isAnnule);
         MoteurCalculTotal.ProcessReportTotal(report, tableau, indicateurs, lignes, colonnes, false, false, isAnnule);
+        // le waterfall lit lui-même la différence de son indicateur
+        foreach (IMyIndex<IChampIndicateur> indicateur in report.TypeReport == EnumTypeReport.Waterfall ? [] : indicateurs)
+            foreach (IReadOnlyOperationIndicateur operation in MoteurOperation.GetOperations(indicateur.Element))
+                MoteurOperation.ApplyOperation(operation, tableau, champsLigne, champsColonne, indicateur, true);
     }
 
     /// <summary>

@@ -27,6 +27,11 @@ internal static class TotalDefaults
 
     internal static global::MyBuilder.Engine.Interface.IReadOnlyTotal GetTotalGeneral() => SumTotalOn;
 
+    /// <summary>
+    /// The key of a cell's record that belongs to no total (no aggregation, no grouping).
+    /// </summary>
+    internal static global::MyBuilder.Engine.Interface.IReadOnlyTotal GetAucunTotal() => global::MyBuilder.Engine.Moteur.AgregationTotalNull.Instance;
+
     internal static global::MyBuilder.Engine.Interface.IReadOnlyTotal GetTotalTriSurIndicateur() => global::MyBuilder.BI.BI.Classe.Total.TotalTriSurIndicateur;
 }
 

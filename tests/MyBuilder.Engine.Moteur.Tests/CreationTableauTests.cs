@@ -243,6 +243,34 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>
+        /// Un tableau croisé par région dont le montant est rendu en cumul, puis en rang : le cumul court le long des
+        /// lignes, le plus grand montant a le rang 1.
+        /// </summary>
+        [Theory]
+        [InlineData(false, new[] { "Nord 100", "Sud 140", "Est 175" })]
+        [InlineData(true, new[] { "Nord 1", "Sud 2", "Est 3" })]
+        public async Task UnTableauCroiseRendLeCumulOuLeRangDeSonIndicateur(bool isRang, string[] attendu)
+        {
+            var (connexion, modele, region, montant) = Source();
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.TableauCroise;
+            report.Modele = modele;
+            ChampReport ligne = report.CreerChampReport(region, EnumFonction.Ligne);
+            ligne.TexteFormule.SetTexteOrigine("[region]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
+            indicateur.Agregation = EnumAgregation.Somme;
+            indicateur.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            indicateur.IsCumul = !isRang;
+            indicateur.IsRang = isRang;
+            report.ChampLignes.Add(ligne);
+            report.ChampIndicateurs.Add(indicateur);
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            Assert.Equal(attendu, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
+        }
+
+        /// <summary>
         /// Un waterfall (années et régions en ligne, canal en colonne) dont l'indicateur porte une différence sur la
         /// colonne : CreationTableau recharge le report, le prépare (le champ des différences, les sous-totaux) puis le
         /// calcule ; le tableau du waterfall, tiré des totaux de chaque canal, en rend les années, leurs régions sommées.

@@ -10,6 +10,8 @@ namespace MyBuilder.BI.BI.MyEnum
 		Colonne,
 		SousTotal,
 		TotalTableauCroisePleinColonne,
-		TotalTableauCroisePleinLigne
+		TotalTableauCroisePleinLigne,
+		// a total that shows its label alone (no aggregation)
+		Texte
 	}
 }

@@ -2,6 +2,7 @@
 
 using System.Collections.Generic;
 using System.Linq;
+using MyBuilder.BI.BI.MyEnum;
 using MyBuilder.Engine.Classe;
 using MyBuilder.Engine.Interface;
 using MyBuilder.Engine.MyEnum;
@@ -18,7 +19,7 @@ public static partial class MoteurOperation
     /// Yields each distinct row or column total once, using the total comparer, and omits text
     /// totals.
     /// </summary>
-    public static IEnumerable<IReadOnlyTotal> TousTotauxLigneEtColonne(this Report report)
+    public static IEnumerable<IReadOnlyTotal> TousTotauxLigneEtColonne(this Cellule report)
     {
         // Both lists null or empty means nothing to yield, so no set is built.
         if ((report.ReadOnlyTotauxColonne == null || report.ReadOnlyTotauxColonne.Count == 0) &&

@@ -19,7 +19,7 @@ namespace MyBuilder.Engine.Moteur
         {
             // A sum referenced on both rows and columns is split into two masked passes, first
             // along rows and then along columns, each with its own action.
-            if (operation.GetOperation() == EnumOperation.Somme && operation.IsReferenceColonne && operation.IsReferenceLigne)
+            if (operation.GetOperation() == EnumOperation.Cumul && operation.IsReferenceColonne && operation.IsReferenceLigne)
             {
                 ApplyOperation(new MaskedOperation(operation, true, false), tableau, sousTotaux, sousTotauxTotal, CreateOperationAction(operation, champIndicateur, isLigne));
                 // The second pass always runs with isLigne false, so it works along columns
