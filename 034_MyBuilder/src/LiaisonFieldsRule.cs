@@ -2,6 +2,7 @@ using MyBuilder.BI.BI.Classe;
 using MyBuilder.RUI.VueModele;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.MyEnum;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;
 using System.Linq;
@@ -37,10 +38,10 @@ internal sealed class LiaisonFieldsRule : RegleBase
         // Numeric and the other field kind match only their own kind; text and date may be linked
         // to each other.
         if (champs.Any(c =>
-                c is ChampNumerique && champs.Any(c2 => c2 is ChampMaton || c2 is ChampTexte || c2 is ChampDate) ||
-                c is ChampMaton && champs.Any(c2 => c2 is ChampNumerique || c2 is ChampTexte || c2 is ChampDate) ||
-                c is ChampTexte && champs.Any(c2 => c2 is ChampNumerique || c2 is ChampMaton) ||
-                c is ChampDate && champs.Any(c2 => c2 is ChampNumerique || c2 is ChampMaton)))
+                IsNumerique(c) && champs.Any(c2 => IsAutre(c2) || IsTexte(c2) || IsDate(c2)) ||
+                IsAutre(c) && champs.Any(c2 => IsNumerique(c2) || IsTexte(c2) || IsDate(c2)) ||
+                IsTexte(c) && champs.Any(c2 => IsNumerique(c2) || IsAutre(c2)) ||
+                IsDate(c) && champs.Any(c2 => IsNumerique(c2) || IsAutre(c2))))
         {
             IsRespected = false;
             Description = string.Format(Traduction.rs_LaisonChampsTypeDifferent);
@@ -50,4 +51,15 @@ internal sealed class LiaisonFieldsRule : RegleBase
         IsRespected = true;
         Description = string.Empty;
     }
+
+    private static bool IsNumerique(Champ champ) => champ.Type.IsNumerique();
+
+    private static bool IsDate(Champ champ) => champ.Type.IsDateOuHeure();
+
+    private static bool IsTexte(Champ champ) => champ.Type == EnumChamp.Texte;
+
+    /// <summary>
+    /// Any other field kind (boolean, identifier, ...).
+    /// </summary>
+    private static bool IsAutre(Champ champ) => !IsNumerique(champ) && !IsDate(champ) && !IsTexte(champ);
 }

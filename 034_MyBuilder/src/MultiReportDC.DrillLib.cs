@@ -122,5 +122,10 @@ internal sealed class LabelActionItem : CommandBase
         : base(ResourceStrings.diy(-1113803148))
     {
     }
+
+    /// <summary>
+    /// The command only names itself: it runs nothing.
+    /// </summary>
+    protected override System.Threading.Tasks.Task Appliquer(System.CommandLine.Invocation.InvocationContext context) => System.Threading.Tasks.Task.CompletedTask;
 }
 #pragma warning restore IDE0044

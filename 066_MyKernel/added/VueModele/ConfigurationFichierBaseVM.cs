@@ -21,7 +21,7 @@ namespace MyKernel.RUI.VueModele
     /// the wizard's steps, the preview read through the source's requester, the source columns and
     /// the destination fields shown in the tree, and the modified flag.
     /// </summary>
-    public abstract class ConfigurationFichierBaseVM : ProprieteVueModeleIsValideBase
+    public abstract partial class ConfigurationFichierBaseVM : ProprieteVueModeleIsValideBase
     {
         private readonly ModeleFichier _modeleFichier;
         protected readonly SelecteurMultiple<ChampBaseLocalBaseVM> _SelecteurChampDestination;

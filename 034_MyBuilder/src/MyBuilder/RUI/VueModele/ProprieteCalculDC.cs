@@ -8,6 +8,7 @@ using MyKernel.RUI.UndoRedo;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
+using MyKernel.BI.BI.MyEnum;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.VueModele.Regle;
 using MyTranslation.FW;
@@ -32,8 +33,8 @@ namespace MyBuilder.RUI.VueModele
 
             if (IsListing)
             {
-                var lChampListingAgreged = mReportVM.ObjetBinded.ChampListings.GetActifs<ChampReport>().Where(r => ((ChampListing)r).IsAgreged).OrderBy(r => r.Ordre).ToList();
-                var lChampListing = mReportVM.ObjetBinded.ChampListings.GetActifs<ChampReport>().Where(r => !((ChampListing)r).IsAgreged).OrderBy(r => r.Ordre).ToList();
+                var lChampListingAgreged = mReportVM.ObjetBinded.ChampListings.GetActifs<ChampReport>().Where(r => r.Agregation.IsAgreged()).OrderBy(r => r.Ordre).ToList();
+                var lChampListing = mReportVM.ObjetBinded.ChampListings.GetActifs<ChampReport>().Where(r => !r.Agregation.IsAgreged()).OrderBy(r => r.Ordre).ToList();
                 // Every non-aggregated field except the last one in order is offered as a
                 // reference. For example, 4 fields give 3 entries, and then the default entry is
                 // added at index 0. With no fields, Take(-1) yields nothing, so only the default
@@ -129,13 +130,13 @@ namespace MyBuilder.RUI.VueModele
                 {
                     // Only ChampListing values can match an indicator reference. A missing match
                     // leaves the selection at the default that GetByNomOrDefault returns.
-                    mPourcentageIndicateur = ChampsAgregedTried.Where(r => r.Valeur is ChampListing).GetByNomOrDefault(GetChampReportVm().ObjetBinded.Pourcentage.ReferenceIndicateur.Identifiant, r => r.Valeur!.Identifiant);
+                    mPourcentageIndicateur = ChampsAgregedTried.Where(r => r.Valeur is ChampReport).GetByNomOrDefault(GetChampReportVm().ObjetBinded.Pourcentage.ReferenceIndicateur.Identifiant, r => r.Valeur!.Identifiant);
                 }
                 else
                 {
                     // With no indicator reference, the percentage is taken relative to the edited
                     // field itself, matched by its own identifier.
-                    mPourcentageIndicateur = ChampsAgregedTried.Where(r => r.Valeur is ChampListing).GetByNomOrDefault(GetChampReportVm().Identifiant, r => r.Valeur!.Identifiant);
+                    mPourcentageIndicateur = ChampsAgregedTried.Where(r => r.Valeur is ChampReport).GetByNomOrDefault(GetChampReportVm().Identifiant, r => r.Valeur!.Identifiant);
                 }
 
                 if (GetChampReportVm().ObjetBinded.Pourcentage.ReferenceLigne != null)

@@ -52,7 +52,7 @@ namespace MyBuilder.RUI.VueModele
             // Each zone is wrapped once into a list shared by both zone views; on a zone change
             // that list is cleared and refilled in place, so the existing views only need a
             // refresh.
-            this.zones = new List<NommableCategorisedZoneVM>(this.GetElementsTableur().Zones.Select(c => new NommableCategorisedZoneVM(c.ToNommable(), new ItemListeVM<EnumCategorieZone>(c.TypeZone), c.Libelle, c.Categorie)));
+            this.zones = new List<NommableCategorisedZoneVM>(this.GetElementsTableur().Zones.Select(c => c.CreerNommableCategorieValeur(false)));
             // This handler stays attached for the lifetime of the shared sheet elements; nothing
             // shown here detaches it.
             this.GetElementsTableur().ElementsChanged += this.OnElementsTableurChanged;
@@ -604,7 +604,7 @@ namespace MyBuilder.RUI.VueModele
             if (e.IsZonesChanged)
             {
                 zones.Clear();
-                zones.AddRange(GetElementsTableur().Zones.Select(c => new NommableCategorisedZoneVM(c.ToNommable(), new ItemListeVM<EnumCategorieZone>(c.TypeZone), c.Libelle, c.Categorie)));
+                zones.AddRange(GetElementsTableur().Zones.Select(c => c.CreerNommableCategorieValeur(false)));
                 this.ZonesBas?.Refresh();
                 this.ZonesHaut?.Refresh();
             }

@@ -68,11 +68,11 @@ namespace MyBuilder.Engine.Client.Moteur
                 return null;
 
             if (!ret.IsOperationReussie)
-                return new RetourAvecListErreurEtWarnings<IEnumerable<IGestionnaireChamp>>(ret.Erreurs);
+                return new RetourAvecListErreurEtWarnings<IEnumerable<IGestionnaireChamp>>(ret);
 
             // Select is lazy, so the records are wrapped only when the filter generation
             // enumerates them.
-            IEnumerable<MaitreDetailEnregistremet> maitreDetailEnregistremets = ret.Retour.Select(retour => new MaitreDetailEnregistremet(retour));
+            IEnumerable<MaitreDetailEnregistremet> maitreDetailEnregistremets = ret.Retour.Select(retour => new MaitreDetailEnregistremet(retour.Select(valeur => new MaitreDetailValeur(valeur))));
             RetourAvecListErreurEtWarnings<IEnumerable<IGestionnaireChamp>> retour = new RetourAvecListErreurEtWarnings<IEnumerable<IGestionnaireChamp>>(MaitreDetailHelper.GenererFiltresMaitreDetail(report, wheres, maitreDetailEnregistremets));
 
             // Warnings from the fetch are copied onto the result so they reach the caller along

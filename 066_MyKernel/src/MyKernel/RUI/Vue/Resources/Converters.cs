@@ -12,7 +12,7 @@ namespace MyKernel.RUI.Vue.Resources;
 /// Single converter instances shared by every binding that references them. Changing a property on
 /// one at runtime affects all of its users.
 /// </summary>
-public static class Converters
+public static partial class Converters
 {
     public static readonly ConverterBold ConverterBold = new();
 
