@@ -173,11 +173,11 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
     {
         get
         {
-            if (this.ReportsView.OfType<ItemModificationVM>().All((ItemModificationVM report) => report.IsSelected))
+            if (this.ReportsView.OfType<ItemModificationVM>().All((ItemModificationVM report) => report.IsChecked))
             {
                 return new bool?(true);
             }
-            if (this.ReportsView.OfType<ItemModificationVM>().All((ItemModificationVM report) => !report.IsSelected))
+            if (this.ReportsView.OfType<ItemModificationVM>().All((ItemModificationVM report) => !report.IsChecked))
             {
                 return new bool?(false);
             }
@@ -194,13 +194,13 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
                 if (value.Value)
                 {
                     this.ReportsView.OfType<ItemModificationVM>().ForEach(delegate(ItemModificationVM report) {
-                        report.IsSelected = true;
+                        report.IsChecked = true;
                     });
                 }
                 else
                 {
                     this.ReportsView.OfType<ItemModificationVM>().ForEach(delegate(ItemModificationVM report) {
-                        report.IsSelected = false;
+                        report.IsChecked = false;
                     });
                 }
             }
