@@ -50,7 +50,7 @@ namespace MyAdministrator.RUI.VueModele
 
         /// <summary>
         /// A system administrator who picks a server opens its administration once the server has accepted the
-        /// connection (version check); a project is opened as
+        /// connection (version check), with the server's licences and accounts on a connection of their own; a project is opened as
         /// the base class does.
         /// </summary>
         protected override void SelecteurSourceOnSelectionChanged(object sender, SelectionEventArgs e)
@@ -70,6 +70,11 @@ namespace MyAdministrator.RUI.VueModele
 
                 administrateurServeur.InitializeServices(service);
                 _administratorDC.AdministrationServeur = administrateurServeur;
+                ServiceSerialisationClient licences = new ServiceSerialisationClient(configuration, administrateurServeur);
+                if (licences.Initialiser(EditeurRUI.Produit, false).IsOperationReussie)
+                {
+                    _administratorDC.Licences = new SerialisationDC(licences);
+                }
                 _administratorDC.EtatVisualisation = EnumEtatVisualisationGeneral.VueServeurs;
                 return;
             }
