@@ -43,7 +43,7 @@ namespace App.Views
         /// <summary>
         /// Initialise une nouvelle instance de la classe <see cref="MyWindowUtilisateurLicence"/>.
         /// </summary>
-        public MyWindowUtilisateurLicence(iy viewModel)
+        public MyWindowUtilisateurLicence(UtilisateurEditVM viewModel)
         {
             this.DataContext = viewModel;
             this.InitializeComponent();
