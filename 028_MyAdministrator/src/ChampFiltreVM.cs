@@ -70,10 +70,10 @@ internal sealed partial class ChampFiltreVM : ProprieteFiltreBaseVM
         set
         {
             _SelectedTypeFiltre = value;
-            // An IsVide filter compares against the model built from the current selection, so
+            // A field filter compares against the model built from the current selection, so
             // that model is refreshed here.
-            if (SelectedTypeFiltre == EnumFiltre.IsVide)
-                ((FiltreChampModeleVM)FiltreChamp).Modele = GetModele();
+            if (SelectedTypeFiltre == EnumFiltre.Champ)
+                ((FiltreChampModeleVM)FiltreChamp).Modele = ConstruireModele();
             VerifierRegles();
             CalculerFormule();
             OnPropertyChanged(_SelectedTypeFiltreName);
@@ -144,10 +144,10 @@ internal sealed partial class ChampFiltreVM : ProprieteFiltreBaseVM
     protected override void OnSelectionChampChanged(object sender, SelectionEventArgs e)
     {
         base.OnSelectionChampChanged(sender, e);
-        // Keeps the IsVide model in step when the selected field changes, as the
+        // Keeps the field filter's model in step when the selected field changes, as the
         // SelectedTypeFiltre setter does.
-        if (SelectedTypeFiltre == EnumFiltre.IsVide)
-            ((FiltreChampModeleVM)FiltreChamp).Modele = GetModele();
+        if (SelectedTypeFiltre == EnumFiltre.Champ)
+            ((FiltreChampModeleVM)FiltreChamp).Modele = ConstruireModele();
     }
 
     protected override FiltreChampBaseVM CreerFiltreChampVM()

@@ -29,7 +29,7 @@ internal sealed partial class FiltreValeurPrecedentVM : FiltreValeurVM
     FiltreGroupe ret = new FiltreGroupe();
     // Earlier filters are taken into account only under AND; under OR, or with no parent group, an
     // empty group is returned.
-    if (IsTenirCompteFiltrePrecedent && _GroupeParent != null && _GroupeParent.Operateur == EnumOperateurLogique.AND)
+    if (IsTenirCompteFiltrePrecedent && _GroupeParent != null && _GroupeParent.Operateur == EnumOperateurLogique.And)
     {
       // Siblings are taken up to this filter's own instance, compared by reference, so equal but
       // different filters do not cut the list short.

@@ -148,6 +148,7 @@ namespace MyKernel.RUI.VueModele
         private bool _IsOuvert = true;
         private bool _IsSelected;
         private bool _IsVisible = true;
+        private bool _IsEnabled = true;
 
         protected FiltreBaseVM(T objet, UndoRedoManager undoRedoManager, ISelecteur selecteur) : base(objet)
         {
@@ -222,7 +223,11 @@ namespace MyKernel.RUI.VueModele
             }
         }
 
-        public bool IsEnabled => true;
+        public bool IsEnabled
+        {
+            get => _IsEnabled;
+            set { _IsEnabled = value; OnPropertyChanged(nameof(IsEnabled)); }
+        }
 
         public bool IsVisible
         {

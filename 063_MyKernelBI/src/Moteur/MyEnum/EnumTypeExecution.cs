@@ -45,5 +45,13 @@ namespace MyKernel.BI.Moteur.MyEnum
         /// A formula read to show a field's values, with no run behind it.
         /// </summary>
         Light,
+        /// <summary>
+        /// A filter's values read from the records already loaded in memory.
+        /// </summary>
+        Memoire,
+        /// <summary>
+        /// A user's rights filter, run on the server against the project's local copy of the data.
+        /// </summary>
+        SYNCHRONIZE_LOCALY,
     }
 }

@@ -236,7 +236,7 @@ namespace MyAdministrator.RUI.VueModele
 			// The filter is created under filtreGroupe.ObjetBinded, and ChampFiltreVM receives the
 			// index where it is to be inserted.
 			var vm = FabriqueFiltreVM.CreerFiltreVM(new FiltreUtilisateur(((PersistanceProjetBase)this._Source.PersistanceProjet).Projet, identifiant, filtreGroupe.ObjetBinded), this._Manager, _UndoRedoManager, SelecteurFiltre, UpdateListesFiltresEtVerifier, null, _Projet);
-			var modeles = this._dossiers.SelectMany(dossier => dossier.ModelID);
+			var modeles = this._dossiers.SelectMany(dossier => dossier.Modeles);
 			ChampFiltreVM ajFiltre = new ChampFiltreVM(vm, filtreGroupe, this._dossiers, index,true, new ContainerGenerateurIdentifiantChamp(modeles.ToArray()), this._UndoRedoManager, _WorkerManagerModele, this._Source,_Owner,SelecteurFiltre, UpdateListesFiltresEtVerifier);
 			// The window opens before the lists are refreshed, so the refresh after it sees what
 			// the dialog changed.
@@ -253,7 +253,7 @@ namespace MyAdministrator.RUI.VueModele
 			FiltreGroupeVM filtreGroupe = this.SelectedFiltre.Parent;
 			int index = filtreGroupe.Liste.IndexOf(this.SelectedFiltre as IFiltreBaseVM<FiltreBase>);
 
-			var modeles = this._dossiers.SelectMany(dossier => dossier.ModelID);
+			var modeles = this._dossiers.SelectMany(dossier => dossier.Modeles);
 
 			ChampFiltreVM ajFiltre = new ChampFiltreVM(this.SelectedFiltre as FiltreVM, filtreGroupe, this._dossiers, index,false, new ContainerGenerateurIdentifiantChamp(modeles.ToArray()), this._UndoRedoManager, _WorkerManagerModele, this._Source,_Owner,SelecteurFiltre, UpdateListesFiltresEtVerifier);
 			WindowManager.ShowWindow(new FiltreWindow(ajFiltre), ajFiltre, true, true);
@@ -290,7 +290,7 @@ namespace MyAdministrator.RUI.VueModele
 		protected override void SupprimerFiltre_Execute()
 		{
 			IFiltreBaseVM select = this.SelectedFiltre;
-			if (Prompt.ShowQuestion(Traduction.rs_VoulezVousSupprimerLeFiltre, Traduction.rs_SupprimerFiltre) == EnumDialogResult.YES)
+			if (Prompt.ShowQuestion(Traduction.rs_VoulezVousSupprimerLeFiltre, Traduction.rs_SupprimerFiltre) == EnumDialogResult.Yes)
 			{
 				if (select is IFiltreBaseVM<FiltreBase> filtreBaseVM)
 				{

@@ -404,7 +404,7 @@ namespace MyAdministrator.RUI.VueModele
 		{
 			// Lookup is by filter name among the user's where-filters; the type argument is not
 			// used, and a missing name gives the default result.
-			return MyKernel.BI.BI.Helper.NomHelper.GetByNomOrDefault<MyKernel.BI.BI.Classe.FiltreBase>(this.ObjetBinded.FiltreWhere.Enumerer(), id, filtre => filtre.Nom);
+			return MyKernel.BI.BI.Helper.NomHelper.GetByNomOrDefault<MyKernel.BI.BI.Classe.FiltreBase>(this.ObjetBinded.FiltreWhere.Enumerer(), id, filtre => filtre.Identifiant);
 		}
 
 		/// <summary>

@@ -25,7 +25,7 @@ namespace MyKernel.RUI.VueModele
     /// ArbreAvecAffiche holds the same criteria with a FiltreAfficheVM separator between each pair,
     /// for display.
     /// </summary>
-    public sealed class FiltreGroupeVM : FiltreBaseVM<FiltreGroupe>, IMyGroupe<IFiltreBaseVM, FiltreGroupeVM, MyObservableFiltreBaseCollection>
+    public sealed partial class FiltreGroupeVM : FiltreBaseVM<FiltreGroupe>, IMyGroupe<IFiltreBaseVM, FiltreGroupeVM, MyObservableFiltreBaseCollection>
     {
 
         #region Membres de la classe

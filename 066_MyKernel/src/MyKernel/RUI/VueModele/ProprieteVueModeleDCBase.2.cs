@@ -7,7 +7,7 @@ namespace MyKernel.RUI.VueModele
     /// Same apply flow as the non-generic base, but the element being edited is passed to the
     /// undo/redo factories.
     /// </summary>
-    public abstract class ProprieteVueModeleDCBase<T> : ProprieteVueModeleDCBaseBase where T : IVueModeleBase
+    public abstract partial class ProprieteVueModeleDCBase<T> : ProprieteVueModeleDCBaseBase where T : IVueModeleBase
 
     {
         protected T _Element;
