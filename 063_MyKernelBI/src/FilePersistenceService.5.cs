@@ -116,7 +116,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
 
                 // chargement via le chemin IdentifiantConnexion personnalise
                 cheminDossierMySystem = _Configuration.GetCheminDossierMySystemPersonnalise();
-                string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, StringResources.GetString(-2049119579));
+                string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, _NOM_FICHIER_IDENTIFIANT_CONNEXION);
                 // The personalised folder takes priority. The default folder is read only when no
                 // personalised file exists. When neither file exists, an empty group is returned
                 // as a success.
@@ -139,7 +139,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                 {
                     // on charge l'identifiant de connexion par defaut
                     cheminDossierMySystem = _Configuration.GetCheminDossierMySystemDefaut();
-                    cheminFichier = PathHelper.Combiner(cheminDossierMySystem, StringResources.GetString(-2049119579));
+                    cheminFichier = PathHelper.Combiner(cheminDossierMySystem, _NOM_FICHIER_IDENTIFIANT_CONNEXION);
                     if (FileHelper.IsFichierExiste(cheminFichier))
                     {
                         // on lock le fichier en lecture et on le charge
@@ -187,7 +187,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                 DirectoryHelper.CreerDossier(cheminDossierMySystem);
             }
             
-            string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, StringResources.GetString(-2049119579));
+            string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, _NOM_FICHIER_IDENTIFIANT_CONNEXION);
 
             using (LockerFichier locker = new LockerFichier(cheminFichier, false))
             {
@@ -204,7 +204,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
 
             // on verifie si le fichier ne viendrait pas de identifiant de connexion par defaut
             // si c'est le cas, on le supprime du dossier par defaut                
-            string cheminFichierDossierMySystemDefaut = PathHelper.Combiner(_Configuration.GetCheminDossierMySystemDefaut(), StringResources.GetString(-2049119579));
+            string cheminFichierDossierMySystemDefaut = PathHelper.Combiner(_Configuration.GetCheminDossierMySystemDefaut(), _NOM_FICHIER_IDENTIFIANT_CONNEXION);
             if (FileHelper.IsFichierExiste(cheminFichierDossierMySystemDefaut))
             {
                 // The default file is deleted under a write lock so it is not removed while
@@ -252,7 +252,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
 
                     // charchement valeur via le chemin configuration personnalise
                     cheminDossierMySystem = _Configuration.GetCheminDossierMySystemPersonnalise();
-                    string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, StringResources.GetString(-2049119651));
+                    string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, _NOM_FICHIER_ONE_DRIVE);
                     // As with the login identifier, the personalised file is read first and the
                     // default file is read only when the personalised one does not exist.
                     if (FileHelper.IsFichierExiste(cheminFichier))
@@ -272,7 +272,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                     {
                         // charger les valeurs depuis le dossier configuration par defaut
                         cheminDossierMySystem = _Configuration.GetCheminDossierMySystemDefaut();
-                        cheminFichier = PathHelper.Combiner(cheminDossierMySystem, StringResources.GetString(-2049119651));
+                        cheminFichier = PathHelper.Combiner(cheminDossierMySystem, _NOM_FICHIER_ONE_DRIVE);
                         if (FileHelper.IsFichierExiste(cheminFichier))
                         {
                             // on lock le fichier en lecture et on le charge
@@ -322,7 +322,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                     DirectoryHelper.CreerDossier(cheminDossierMySystem);
                 }
                 // on enregistre la nouvelle valeur
-                string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, StringResources.GetString(-2049119651));
+                string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, _NOM_FICHIER_ONE_DRIVE);
                 using (LockerFichier locker = new LockerFichier(cheminFichier, false))
                 {
                     if (FileHelper.IsFichierExiste(cheminFichier))
@@ -372,7 +372,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
 
                     // charchement valeur via le chemin configuration personnalise
                     cheminDossierMySystem = _Configuration.GetCheminDossierMySystemPersonnalise();
-                    string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, StringResources.GetString(-2049119631));
+                    string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, _NOM_FICHIER_OAUTH);
                     // Tokens are read only from the personalised folder, with no fallback to the
                     // default folder. A missing file gives an empty group as a success.
                     if (FileHelper.IsFichierExiste(cheminFichier))
@@ -423,7 +423,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                     DirectoryHelper.CreerDossier(cheminDossierMySystem);
                 }
                 // on enregistre la nouvelle valeur
-                string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, StringResources.GetString(-2049119631));
+                string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, _NOM_FICHIER_OAUTH);
                 using (LockerFichier locker = new LockerFichier(cheminFichier, false))
                 {
                     if (FileHelper.IsFichierExiste(cheminFichier))
@@ -470,7 +470,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
             // The central-server properties are read from and written to the default folder only,
             // never the personalised one.
             string cheminDossierMySystem = _Configuration.GetCheminDossierMySystemDefaut();
-            string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, StringResources.GetString(-2049119641));
+            string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, _NOM_FICHIER_CENTER);
 
             if (FileHelper.IsFichierExiste(cheminFichier))
             {
@@ -525,7 +525,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                 DirectoryHelper.CreerDossier(cheminDossierMySystem);
             }
 
-            string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, StringResources.GetString(-2049119641));
+            string cheminFichier = PathHelper.Combiner(cheminDossierMySystem, _NOM_FICHIER_CENTER);
 
             using (LockerFichier locker = new LockerFichier(cheminFichier, false))
             {

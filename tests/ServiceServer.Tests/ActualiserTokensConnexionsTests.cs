@@ -6,7 +6,7 @@ using MyIdentity.Service.Helper;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
-using MyKernel.BI.Persistance.Fabrique;
+using MyKernel.BI.Persistance.Classe;
 using MyKernel.BI.Persistance.MyEnum;
 using MyKernel.BI.Securite.Classe;
 using MyKernel.BI.Service.Persistance;
@@ -63,29 +63,37 @@ public class ActualiserTokensConnexionsTests
         _ = factory.Server;
         const string nom = "ProjetJetonsOAuth";
         var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, nom, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-        var groupeProjet = new GroupePersistantDico(new Projet(EnumProduit.Server).Cle);
-        new Projet(EnumProduit.Server) { Nom = nom }.Enregistrer(groupeProjet, EnumEnregistrerArgs.Enregistrable);
-        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupeProjet.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+
+        // The project, its web-service connection signed in by OAuth 2 and the connection's token are saved in the project's folder.
+        var persistance = new PersistanceMySystemClientProgramation(null, configuration, new Jeton(nom, "admin", EnumProduit.Server), true);
+        var enregistre = new Projet(EnumProduit.Server) { Nom = nom };
+        var token = new TokenOAuth { Token = "jeton-ancien", RefreshToken = "rafraichissement-ancien" };
+        enregistre.Tokens.Add(token);
+        var connexionEnregistree = new ConnexionWebService("Ventes", enregistre) { TypeAuthentification = EnumTypeAuthentification.OAuth20, IdTokenOAuth = token.Identifiant, Login = "client" };
+        connexionEnregistree.URLToken.URL = adresse + "/token";
+        Assert.True(persistance.EnregistrerProjectInf(enregistre).IsOperationReussie);
+        Assert.True(persistance.EnregistrerConnexion(connexionEnregistree, EnumEnregistrerArgs.Enregistrable).IsOperationReussie);
+        Assert.True(persistance.EnregistrerConfigsOAuth(enregistre).IsOperationReussie);
         var ajout = ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, nom, new InfoCompte()));
         Assert.True(ajout.IsOperationReussie, ajout.MessageErreur + ajout.DetailErreur);
 
-        // The served project holds a loaded web-service connection signed in by OAuth 2, whose token the server knows.
+        // The served project names the connection, which the refresh loads from its file; the server knows the project's token.
         var projet = ProjectServerCache.GetProjet(nom).Retour;
-        var token = new TokenOAuth { Token = "jeton-ancien", RefreshToken = "rafraichissement-ancien" };
-        var connexion = new ConnexionWebService("Ventes", projet) { TypeAuthentification = EnumTypeAuthentification.OAuth20, IdTokenOAuth = token.Identifiant, Login = "client", IsCharged = true };
-        connexion.URLToken.URL = adresse + "/token";
+        var connexion = new ConnexionWebService("Ventes", projet);
         projet.Liste.Add(connexion);
-        ControleurTokenOAuth.AjouterToken(nom, token);
+        ControleurTokenOAuth.AjouterToken(nom, Assert.Single(projet.Tokens));
         FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
         var client = new ServicePersistanceMySystemGRPC(new ConfigurationServeur("localhost"), new ServicePersistanceCallBackBouchon(false));
 
         var retours = await client.ActualiserTokensConnexions(nom);
 
-        Assert.True(retours[0].IsOperationReussie, retours[0].MessageErreur);
+        Assert.True(Assert.Single(retours).IsOperationReussie, retours[0].MessageErreur);
         Assert.Contains("refresh_token=rafraichissement-ancien", Assert.Single(recus));
-        Assert.Equal("jeton-neuf", token.Token);
-        Assert.Equal("rafraichissement-neuf", token.RefreshToken);
         Assert.Equal("jeton-neuf", connexion.TokenOAuth.Token);
+        // The new refresh token (a file keeps no access token) is saved in the project's folder and read back from it.
+        var relu = new Projet(EnumProduit.Server);
+        Assert.True(persistance.ChargerTokensOAuth(relu).IsOperationReussie);
+        Assert.Equal("rafraichissement-neuf", Assert.IsType<TokenOAuth>(Assert.Single(relu.Tokens)).RefreshToken);
     }
 
     [Fact]

@@ -307,9 +307,7 @@ public class PersistanceMySystemDashboardsTests
             var proprietes = new GroupePersistantDico("Proprietes");
             proprietes.AjouterGroupeList("TokenOAuth").Add(groupeJeton);
 
-            // The folder persistence's token file is named by a hidden string (README), so the save itself answers an error;
-            // the tokens still enter the project's registry and the other sessions are told to reload them.
-            Client(factory, cleAlice).EnregistrerTokensOAuth(proprietes.ToGroupePersistantBinaire());
+            Assert.True(Client(factory, cleAlice).EnregistrerTokensOAuth(proprietes.ToGroupePersistantBinaire()).IsOperationReussie);
 
             Assert.IsType<TokenOAuth>(ControleurTokenOAuth.GetToken(jeton.Identifiant));
             Assert.True(await fluxBob.ResponseStream.MoveNext(CancellationToken.None));

@@ -19,7 +19,7 @@ namespace MyKernel.BI.BI.Classe
         public const string KeyIsAutorisedOneDrivePersoCle = "isAutorisedOneDrivePerso";
         public const string KeyIsAutorisedGoogleDrivePersoCle = "isAutorisedGoogleDrivePerso";
         public const string KeysDrivesKey = "drives";
-        public const string KeysTokensConfig = "TokensOAuth";
+        public const string KeysTokensConfig = "TokenOAuth";
         public const string CacheClientCle = "CacheClient";
         public const string StockageCacheCle = "StockageCache";
 

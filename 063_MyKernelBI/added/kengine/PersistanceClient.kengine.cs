@@ -13,7 +13,7 @@ namespace MyKernel.BI.Persistance.Classe
     {
         public const string DETACHE = nameof(DETACHE);
         public const string USER = "User";
-        public const string TOKENS_OAUTH = nameof(TOKENS_OAUTH);
+        public const string TOKENS_OAUTH = Projet.KeysTokensConfig;
         public const string CLASSE_NAME = nameof(CLASSE_NAME);
         public const string C_DATA_SOURCE = nameof(C_DATA_SOURCE);
         public const string MA_ONEDRIVE_PERSO = nameof(MA_ONEDRIVE_PERSO);

@@ -3,6 +3,7 @@ namespace MyKernel.BI.Service.Persistance
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using MyKernel.BI.Persistance.Classe;
     using MyKernel.BI.Persistance.Helper;
     using GalroVik.FW.Helper;
     using MyTranslation.FW;
@@ -42,8 +43,8 @@ namespace MyKernel.BI.Service.Persistance
 
                 string cheminMetaDataLocal = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + StringResources.arw(-2049170074));
                 string cheminMetaDataLocalBin = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + StringResources.arw(-2049120111));
-                string cheminMetaDataMySystem = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + StringResources.arw(-2049170054));
-                string cheminMetaDataMySystemBin = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + StringResources.arw(-2049120127));
+                string cheminMetaDataMySystem = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + _EXTENSION_GENERIQUE_BIN);
+                string cheminMetaDataMySystemBin = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + _EXTENSION_GENERIQUE_GRAY);
                 string cheminMetaDataMySocietaire = PathHelper.Combiner(base._Configuration.jlg(), type, nomConnexion, nomConnexion + StringResources.arw(-2049118315));
                 // The local files fill this group, which is kept apart from the outer group.
                 GroupePersistantDico donneePersistanteDico = new GroupePersistantDico(StringResources.arw(-2049168976));
@@ -91,7 +92,7 @@ namespace MyKernel.BI.Service.Persistance
                         }
                         // The value is set only after a successful load, so a failed read returns
                         // before the group is marked.
-                        groupePersistantDico.AjouterValeur(nomConnexion, StringResources.arw(-2049173913), string.Empty);
+                        groupePersistantDico.AjouterValeur(nomConnexion, Str.DETACHE, string.Empty);
                     }
                 }
                 else if (FileHelper.IsFichierExiste(cheminMetaDataMySystem))
@@ -101,7 +102,7 @@ namespace MyKernel.BI.Service.Persistance
                         using (Stream sr = GetStreamCharger(cheminMetaDataMySystem))
                         {
                             groupePersistantDico.Add(ChargerBinaire(sr));
-                            groupePersistantDico.AjouterValeur(nomConnexion, StringResources.arw(-2049173913), string.Empty);
+                            groupePersistantDico.AjouterValeur(nomConnexion, Str.DETACHE, string.Empty);
                         }
                     }
                 }
