@@ -278,7 +278,7 @@ namespace MyServer.RPC
                 // Token groups are pulled out of the received settings only after the save call,
                 // so the save is handed the whole group. A null list means there are no tokens to
                 // register, and the loop is skipped.
-                GroupePersistantList groupesTokens = proprietes.ToGroupePersistantDico().GetGroupeListAndRemove("TokenOAuth");
+                GroupePersistantList groupesTokens = proprietes.ToGroupePersistantDico().GetGroupeListAndRemove(Projet.KeysTokensConfig);
                 if (groupesTokens != null)
                 {
                     foreach (GroupePersistantDico group in groupesTokens.OfType<GroupePersistantDico>())
