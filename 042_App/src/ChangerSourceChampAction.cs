@@ -44,7 +44,7 @@ internal sealed partial class ChangerSourceChampAction : UndoRedoBase
 
       // The project is notified after the source has already changed, using the quick-conversion
       // update kind. Undo does the same.
-      _ConstruireModeleVM.ItemModeleDataVM.GetProjetData()
+      _ConstruireModeleVM.ItemModeleDataVM.ProjetDataDC
                                           .BeforeSimplePropertyChanged(_ConstruireModeleVM.ItemModeleDataVM,
                                                                        _ChampDestinationVM.ObjetBinded,
                                                                        MyKernel.BI.BI.MyEnum.EnumActionDeMiseAJour.CONVERTION_FORMULE_CHAMP_RAPIDE);
@@ -54,7 +54,7 @@ internal sealed partial class ChangerSourceChampAction : UndoRedoBase
    {
       ChangeChampSource(_OldSource);
 
-      _ConstruireModeleVM.ItemModeleDataVM.GetProjetData()
+      _ConstruireModeleVM.ItemModeleDataVM.ProjetDataDC
                                           .BeforeSimplePropertyChanged(_ConstruireModeleVM.ItemModeleDataVM,
                                                                        _ChampDestinationVM.ObjetBinded,
                                                                        MyKernel.BI.BI.MyEnum.EnumActionDeMiseAJour.CONVERTION_FORMULE_CHAMP_RAPIDE);

@@ -39,7 +39,7 @@ internal sealed class ModifierJointureAction : UndoRedoBase
    {
       // The project is told of the change with the old join state first, and AfterPropertyChanged
       // at the end receives the new one.
-      _ModeleVM.ItemModeleDataVM.GetProjetData().BeforePropertyChanged(_ModeleVM.ItemModeleDataVM,
+      _ModeleVM.ItemModeleDataVM.ProjetDataDC.BeforePropertyChanged(_ModeleVM.ItemModeleDataVM,
                                          _Jointure_Old);
 
       _Jointure.Type = _Edition.SelecteurTypeJointure.SelectedItem.Valeur;
@@ -106,7 +106,7 @@ internal sealed class ModifierJointureAction : UndoRedoBase
       RegleHelper.VerifierAsync(_Jointure.Regles);
 
       _ModeleVM?.GetModeleVMParent()?.SetFormuleChange(true);
-      _ModeleVM.ItemModeleDataVM.GetProjetData().AfterPropertyChanged(_ModeleVM.ItemModeleDataVM,
+      _ModeleVM.ItemModeleDataVM.ProjetDataDC.AfterPropertyChanged(_ModeleVM.ItemModeleDataVM,
                                                                     _Jointure.ObjetBinded);
    }
 
@@ -117,7 +117,7 @@ internal sealed class ModifierJointureAction : UndoRedoBase
    protected override void InternalUnDo()
    {
       // Before and After get the current and old join objects here, the reverse of InternalDo.
-      _ModeleVM.ItemModeleDataVM.GetProjetData().BeforePropertyChanged(_ModeleVM.ItemModeleDataVM,
+      _ModeleVM.ItemModeleDataVM.ProjetDataDC.BeforePropertyChanged(_ModeleVM.ItemModeleDataVM,
                                        _Jointure.ObjetBinded);
 
       _Jointure.Type = _Jointure_Old.Type;
@@ -167,7 +167,7 @@ internal sealed class ModifierJointureAction : UndoRedoBase
       
       _ModeleVM?.GetModeleVMParent()?.SetFormuleChange(true);
 
-      _ModeleVM.ItemModeleDataVM.GetProjetData().AfterPropertyChanged(_ModeleVM.ItemModeleDataVM,
+      _ModeleVM.ItemModeleDataVM.ProjetDataDC.AfterPropertyChanged(_ModeleVM.ItemModeleDataVM,
                                             _Jointure_Old);
    }
 

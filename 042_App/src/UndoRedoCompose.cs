@@ -246,12 +246,12 @@ class UpdateTokenAction : UndoRedoBase
         // single saved token.
         if (this.isSuppressionTokenIfEmpty)
         {
-            this.projetDataDC.ObjetBinded.Tokens.RemoveAll(tokenExistant => tokenExistant is MyKernel.BI.BI.Classe.TokenCData tokenUnit && tokenUnit.ConnexionId == tokenDeserialise.ConnexionId);
+            this.projetDataDC.ObjetBinded.Tokens.RemoveAll(tokenExistant => tokenExistant is MyKernel.BI.BI.Classe.TokenCData tokenUnit && tokenUnit.Identifiant == tokenDeserialise.Identifiant);
         }
         else
         {
-            // Tokens are matched by connection id; at most the first match is updated.
-            MyKernel.BI.BI.Classe.TokenBase token = this.projetDataDC.ObjetBinded.Tokens.FirstOrDefault(tokenExistant => tokenExistant is MyKernel.BI.BI.Classe.TokenCData && ((MyKernel.BI.BI.Classe.TokenCData)tokenExistant).ConnexionId == ((MyKernel.BI.BI.Classe.TokenCData)this.tokenSerialise).ConnexionId);
+            // Tokens are matched by the identifier that the connection keeps (IdTokenOAuth); at most the first match is updated.
+            MyKernel.BI.BI.Classe.TokenBase token = this.projetDataDC.ObjetBinded.Tokens.FirstOrDefault(tokenExistant => tokenExistant is MyKernel.BI.BI.Classe.TokenCData && ((MyKernel.BI.BI.Classe.TokenCData)tokenExistant).Identifiant == ((MyKernel.BI.BI.Classe.TokenCData)this.tokenSerialise).Identifiant);
             if (token == null)
             {
                 this.projetDataDC.ObjetBinded.Tokens.Add(this.tokenSerialise);
@@ -274,14 +274,14 @@ class UpdateTokenAction : UndoRedoBase
         }
         else
         {
-            MyKernel.BI.BI.Classe.TokenBase token = this.projetDataDC.ObjetBinded.Tokens.FirstOrDefault(tokenExistant => tokenExistant is MyKernel.BI.BI.Classe.TokenCData && ((MyKernel.BI.BI.Classe.TokenCData)tokenExistant).ConnexionId == ((MyKernel.BI.BI.Classe.TokenCData)this.tokenDeserialise).ConnexionId);
+            MyKernel.BI.BI.Classe.TokenBase token = this.projetDataDC.ObjetBinded.Tokens.FirstOrDefault(tokenExistant => tokenExistant is MyKernel.BI.BI.Classe.TokenCData && ((MyKernel.BI.BI.Classe.TokenCData)tokenExistant).Identifiant == ((MyKernel.BI.BI.Classe.TokenCData)this.tokenDeserialise).Identifiant);
             if (token == null)
             {
                 this.projetDataDC.ObjetBinded.Tokens.Add(this.tokenDeserialise);
             }
             else if (tokenDeserialise.IsVide())
             {
-                this.projetDataDC.ObjetBinded.Tokens.RemoveAll(tokenExistant => tokenExistant is MyKernel.BI.BI.Classe.TokenCData && ((MyKernel.BI.BI.Classe.TokenCData)tokenExistant).ConnexionId == tokenDeserialise.ConnexionId);
+                this.projetDataDC.ObjetBinded.Tokens.RemoveAll(tokenExistant => tokenExistant is MyKernel.BI.BI.Classe.TokenCData && ((MyKernel.BI.BI.Classe.TokenCData)tokenExistant).Identifiant == tokenDeserialise.Identifiant);
             }
             else
             {

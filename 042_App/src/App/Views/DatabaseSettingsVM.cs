@@ -726,7 +726,7 @@ namespace App.Views
                 WindowHelper.BringToFront(Application.Current.MainWindow);
                 if (retourAvecErreur.IsOperationReussie)
                 {
-                    this.AuthentificationCDataVM.ajo();
+                    this.AuthentificationCDataVM.MarquerConnexionTestee();
                     Prompt.ShowInformation(Traduction.rs_ConnexionRealiseeAvecSucces);
                 }
                 else
@@ -938,7 +938,7 @@ namespace App.Views
         {
             // Each extra option calls back into the authentication view model when it changes; a
             // non-CData entry has none, and this line would fail for it.
-            ParametreSupplementaireCDataVM parametreSupplementaireCDataVM = new ParametreSupplementaireCDataVM(new ParametreSupplementaireCData(), new Action(this.AuthentificationCDataVM.ajn), EnumTypeParamCDATA.Connection);
+            ParametreSupplementaireCDataVM parametreSupplementaireCDataVM = new ParametreSupplementaireCDataVM(new ParametreSupplementaireCData(), new Action(this.AuthentificationCDataVM.NotifierModification), EnumTypeParamCDATA.Connection);
             this.ParametreSupplementaireConnecString.Add(parametreSupplementaireCDataVM);
         }
 
@@ -998,7 +998,7 @@ namespace App.Views
             this.TokenOAuth.Clean();
             base.OnPropertyChanged(StringDecoder.GetText(-1034680259));
             this.connexionEditor.GetConnexion().RegleTokensConnexionValide.Verifier();
-            this.AuthentificationCDataVM.ajn();
+            this.AuthentificationCDataVM.NotifierModification();
         }
 
         public ICommand AfficherInfoDeconnectionCommand
@@ -1073,7 +1073,7 @@ namespace App.Views
             // LoadDataSourcesConnectCloud to clear the loading flag, and that method returns early
             // when the token is null.
             UndoRedoManager.Do(new UpdateTokenAction(this.connexionEditor.GetProjetData(), retour, tokenCData, false));
-            this.AuthentificationCDataVM.ajo();
+            this.AuthentificationCDataVM.MarquerConnexionTestee();
             this.OnPropertyChanged(StringDecoder.GetText(-1034680259));
         }
 
@@ -1093,7 +1093,7 @@ namespace App.Views
 
         private ParametreSupplementaireCDataVM CreerParametreSupplementaireVM(ParametreSupplementaireCData eo1)
         {
-            return new ParametreSupplementaireCDataVM(Cloneur.Cloner<ParametreSupplementaireCData>(eo1), new Action(this.AuthentificationCDataVM.ajn), EnumTypeParamCDATA.Connection);
+            return new ParametreSupplementaireCDataVM(Cloneur.Cloner<ParametreSupplementaireCData>(eo1), new Action(this.AuthentificationCDataVM.NotifierModification), EnumTypeParamCDATA.Connection);
         }
 
         private List<string> GetValeursVariables()

@@ -474,10 +474,10 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
         //On coche les modèles sélectionnés de la commande
         var listItemModeleDataVms = ItemsProjet.EnumerateItems().OfType<ItemModeleDataVM>().ToList();
 
-        // Stored identifiers are matched by FullPathIdentifier. An identifier with no matching
+        // Stored identifiers are matched by Identifiant. An identifier with no matching
         // item, or an item that cannot be ticked, is skipped, so stale entries leave no box
         // ticked.
-        foreach (var item in ObjetBinded.ModelesACharger.Select(m => listItemModeleDataVms.Find(i => i.FullPathIdentifier == m))
+        foreach (var item in ObjetBinded.ModelesACharger.Select(m => listItemModeleDataVms.Find(i => i.Identifiant == m))
                      .Where(item => item?.IsCheckableForEtl == true))
         {
             item.IsCheckedForEtl = true;
@@ -485,7 +485,7 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
 
         // Exclusions are applied after inclusions, so an identifier listed in both ends up
         // unticked.
-        foreach (var item in ObjetBinded.ModelesAEnlever.Select(m => listItemModeleDataVms.Find(i => i.FullPathIdentifier == m))
+        foreach (var item in ObjetBinded.ModelesAEnlever.Select(m => listItemModeleDataVms.Find(i => i.Identifiant == m))
                      .Where(item => item?.IsCheckableForEtl == true))
         {
             item.IsCheckedForEtl = false;
@@ -523,7 +523,7 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
     {
         if (modele.IsInclureSourceETL)
         {
-            foreach (var modeleItemProjet in ItemsProjet.EnumerateItems().OfType<ItemModeleDataVM>().Where(item => item.FullPathIdentifier == modele.Dependance))
+            foreach (var modeleItemProjet in ItemsProjet.EnumerateItems().OfType<ItemModeleDataVM>().Where(item => item.Identifiant == modele.Dependance))
             {
                 if (modeleItemProjet.IsCheckedForEtl != false && !ModelesACharger.Contains(modeleItemProjet) &&
                     modeleItemProjet.IsCheckableForEtl)
@@ -536,13 +536,13 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
     }
 
     /// <summary>
-    /// Looks up the tree item whose FullPathIdentifier equals the model identifier, or null when
+    /// Looks up the tree item whose Identifiant equals the model identifier, or null when
     /// there is none.
     /// </summary>
     protected override ModeleExecutionETLVM? GetItemModeleVM(Modele modele)
     {
         var modeleVM = ItemsProjet.EnumerateItems().OfType<ItemModeleDataVM>()
-            .FirstOrDefault(item => item.FullPathIdentifier == modele.Identifiant);
+            .FirstOrDefault(item => item.Identifiant == modele.Identifiant);
         return modeleVM;
     }
 

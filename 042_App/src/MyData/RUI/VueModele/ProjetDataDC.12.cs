@@ -96,13 +96,13 @@ public sealed partial class ProjetDataDC :
         // The inside values are applied after opening, so a model opened here still gets them.
         // When the extension is not inside, false and empty values are written, which clears any
         // earlier inside state.
-        modele.Donnees.InfoExtension.SetProprietesInside(isInside, cleEditeurInside, libelleEditeurInside);
+        modele.ObjetBinded.InfoExtension.SetProprietesInside(isInside, cleEditeurInside, libelleEditeurInside);
         modele.ChargerModeleQualite(false);
         modele.MettreAJourIconeModele();
 
         // Refreshing the parent connection after the quality model is built keeps its displayed
         // state in step with the model just loaded. A missing connection item is skipped.
-        var connexion = modele.Donnees.GetConnexionBaseDeDonneeParent();
+        var connexion = modele.ObjetBinded.GetConnexionBaseDeDonneeParent();
         if (connexion != null)
         {
             GetConnexionItem(connexion.Identifiant)?.RefreshState();
@@ -111,7 +111,7 @@ public sealed partial class ProjetDataDC :
         // Each quality field points to a range model that must be copied into the workspace too.
         // Ids with no matching item are skipped, and the first failed copy ends the whole build
         // with that result.
-        foreach (var champQualite in modele.Donnees.EnumererChampQualites)
+        foreach (var champQualite in modele.ObjetBinded.EnumererChampQualites)
         {
             var modeleEnfant = GetItemModele(champQualite.QualitePlageModeleId);
             if (modeleEnfant is null)
@@ -144,7 +144,7 @@ public sealed partial class ProjetDataDC :
             return;
         }
 
-        var connexion = modele.Donnees.GetConnexionBaseDeDonneeParent();
+        var connexion = modele.ObjetBinded.GetConnexionBaseDeDonneeParent();
         if (connexion != null)
         {
             // A failed connection load deselects the item but does not stop the method: the

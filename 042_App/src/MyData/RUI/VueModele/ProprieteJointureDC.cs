@@ -673,8 +673,8 @@ namespace MyData.RUI.VueModele
 
          // First throws when no table in the model holds the selected field, so both fields must
          // be set before a creation action is built.
-         var lChampTable1 = ChampTableFilters.CreateChampVM ( this.mConstructionModeleVM.ListTables.First ( fn => fn.Champs.Enumerer().OfType<ChampTableVM>().Any ( chfn => chfn.ObjetBinded == lChamp1 ) ).Champs , false ).OfType<ChampTableVM>().FirstOrDefault ( fn => fn.ObjetBinded == lChamp1 ) ;
-         var lChampTable2 = ChampTableFilters.CreateChampVM ( this.mConstructionModeleVM.ListTables.First ( fn => fn.Champs.Enumerer().OfType<ChampTableVM>().Any ( chfn => chfn.ObjetBinded == lChamp2 ) ).Champs , false ).OfType<ChampTableVM>().FirstOrDefault ( fn => fn.ObjetBinded == lChamp2 ) ;
+         var lChampTable1 = ChampTableFilters.CreateChampVM ( this.mConstructionModeleVM.Tables.First ( fn => fn.Champs.OfType<ChampTableVM>().Any ( chfn => chfn.ObjetBinded == lChamp1 ) ).Champs , false ).OfType<ChampTableVM>().FirstOrDefault ( fn => fn.ObjetBinded == lChamp1 ) ;
+         var lChampTable2 = ChampTableFilters.CreateChampVM ( this.mConstructionModeleVM.Tables.First ( fn => fn.Champs.OfType<ChampTableVM>().Any ( chfn => chfn.ObjetBinded == lChamp2 ) ).Champs , false ).OfType<ChampTableVM>().FirstOrDefault ( fn => fn.ObjetBinded == lChamp2 ) ;
 
          // The new join takes the next free join code from the model.
          var lNewJointure = new JointureVM ( new Jointure ( lChampTable1 ?.ObjetBinded , lChampTable2?.ObjetBinded ) , lChampTable1?.Table as TableVM , lChampTable2?.Table as TableVM , this.mConstructionModeleVM , this.mConstructionModeleVM.GetProchainCodeJointure ( ) , mLienVirtuel ) ;
@@ -701,7 +701,7 @@ namespace MyData.RUI.VueModele
       private void RemplirCollectionChampSelect(System.Collections.ObjectModel.ObservableCollection<SelectedChampBaseVM> pCollection, bool pTable1)
       {
          // Tables are listed by alias order, with each table as one group.
-         var listTablesB = from tab in this.mConstructionModeleVM.ListTables
+         var listTablesB = from tab in this.mConstructionModeleVM.Tables
                            orderby tab.Alias
                            select tab;
 
