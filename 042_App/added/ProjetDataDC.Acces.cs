@@ -16,6 +16,9 @@ public sealed partial class ProjetDataDC
     /// <summary>Set while another user holds the correspondence tables (IsModificationTablesCorrespondanceVerrouillee).</summary>
     private bool isModificationTablesCorrespondanceVerrouillee;
 
+    /// <summary>The clipboard format under which a copied project item is kept for pasting.</summary>
+    private const string CLIP_FORMAT = nameof(ProjetDataDC);
+
     /// <summary>The project's items: several can be selected together.</summary>
     internal SelecteurMultiple<IItemProjetVM<ItemProjetBase>> GetSelecteurItems() => itemsSelector;
 

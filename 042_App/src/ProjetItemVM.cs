@@ -271,7 +271,7 @@ internal abstract class ProjetItemVM<T> : SelectedBaseVM<T>, IItemExtensionVM, I
     {
 	    // Takes the lock only when a user is logged in, this item has not already locked it, the
 	    // item is not locked itself, and the user's rights allow edits; otherwise it does nothing.
-	    if (ProjetDataDC.UtilisateurLogged == null || IsVerrouilleForOthers || IsVerrouilled || !PartageRights.EstModifiable(DroitUtilisateurLogued, null))
+	    if (ProjetDataDC.UtilisateurLogged == null || IsVerrouilleForOthers || IsVerrouilled || !DroitChecker.PeutModifier(DroitUtilisateurLogued, null))
 			return;
 
 	    ProjetDataDC.VerrouillageData.VerrouillerItem(ObjetBinded);

@@ -674,7 +674,7 @@ namespace App.Views
         /// </summary>
         internal void MettreAJourDroits()
         {
-            IsDroitEcriture = PartageRights.CanWrite(GetConnexion().DroitUtilisateurLogued, null) && !GetConnexion().IsVerrouilled;
+            IsDroitEcriture = DroitChecker.EstAutoriseEdition(GetConnexion().DroitUtilisateurLogued, null) && !GetConnexion().IsVerrouilled;
             // Refreshes the CanExecute state of the commands, since OK depends on IsDroitEcriture.
             CommandHelper.MettreAJourCanExecute();
         }

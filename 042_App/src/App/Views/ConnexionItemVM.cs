@@ -122,7 +122,7 @@ namespace App.Views
             {
                 return true;
             }
-            return PartageRights.cwh(DroitUtilisateurLogued);
+            return DroitChecker.CanEcriture(DroitUtilisateurLogued);
         }
         #endregion tokens
         #endregion

@@ -703,7 +703,7 @@ namespace App.Views
 
         private void SetIsDroitEcriture()
         {
-            IsDroitEcriture = PartageRights.HasDroitSuffisant(ConnexionVM.DroitUtilisateurLogued, null) && !ConnexionVM.IsVerrouilled;
+            IsDroitEcriture = DroitChecker.EstAutoriseEdition(ConnexionVM.DroitUtilisateurLogued, null) && !ConnexionVM.IsVerrouilled;
 
             //met à jour les boutons Ok si on modile la prop Droit utilisateur
             CommandHelper.MettreAJourCanExecute();

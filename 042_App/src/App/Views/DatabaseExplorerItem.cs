@@ -190,7 +190,7 @@ namespace App.Views
                 System.Collections.Generic.IEnumerable<Modele> tousLesModeles = ItemProjetHelper.EnumererArbreModele(projet);
                 foreach (Modele modele in tousLesModeles)
                 {
-                    if (PartageRights.FusionnerDroit(modele.Droit, utilisateur, projet) != MyKernel.BI.BI.MyEnum.EnumDroit.Aucun)
+                    if (DroitChecker.GetDroit(modele.Droit, utilisateur, projet) != MyKernel.BI.BI.MyEnum.EnumDroit.Aucun)
                     {
                         // A table is matched to a model by its endpoint, case-insensitively; the
                         // first match wins, and models without a matching table are skipped.

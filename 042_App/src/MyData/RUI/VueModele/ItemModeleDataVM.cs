@@ -196,7 +196,7 @@ namespace MyData.RUI.VueModele
         #region IsAutorisedToDeleteDuplicate
 
         /// <inheritdoc />
-        public bool IsAutorisedToDeleteDuplicate => this.IsHeritageVerrouilled() || this.IsVerrouilled || (this.GetConstructionModele() != null && !PartageRights.IsAllowedByPublic(this.GetConstructionModele().GetDroit(), null));
+        public bool IsAutorisedToDeleteDuplicate => this.IsHeritageVerrouilled() || this.IsVerrouilled || (this.GetConstructionModele() != null && !DroitChecker.EstAutoriseEdition(this.GetConstructionModele().GetDroit(), null));
 
         /// <summary>
         /// This is true when the model's inheritance extension is locked. It feeds
@@ -727,7 +727,7 @@ namespace MyData.RUI.VueModele
                 this.ProjetDataDC.GetUtilisateurLoggedVM().UtilisateurLogged != null &&
                 IsVerrouilleForOthers == false &&
                 this.IsVerrouilledCollaboratif == false &&
-                PartageRights.IsAllowedByPublic(DroitUtilisateurLogued, null)
+                DroitChecker.EstAutoriseEdition(DroitUtilisateurLogued, null)
                 )
             {
                 // Verrouiler

@@ -160,12 +160,12 @@ namespace MyData.RUI.VueModele
         private bool CanExecuteProprietesItemProjet()
         {
             // No selection means nothing to show properties for.
-            if (ListeFichier().Count == 0)
+            if (GetSelectedItemsProjet().Count == 0)
                 return false;
 
             // Models that have a ModeleReference have their properties disabled, even when mixed
             // with other items.
-            if (ListeFichier().OfType<ItemModeleDataVM>().Any(x => x.GetBaseModele().ModeleReference != null))
+            if (GetSelectedItemsProjet().OfType<ItemModeleDataVM>().Any(x => x.GetBaseModele().ModeleReference != null))
                 return false;
 
             if (SelectedItemProjet != null && SelectedItemProjet.ItemProjetType == EnumItemProjetType.Modele)
@@ -176,8 +176,8 @@ namespace MyData.RUI.VueModele
 
             // For a multi-selection, properties are only offered when every item is a connection
             // or a model.
-            if (ListeFichier().Any())
-                return ListeFichier().All(x => x.ItemProjetType == EnumItemProjetType.Connexion || x.ItemProjetType == EnumItemProjetType.Modele);
+            if (GetSelectedItemsProjet().Any())
+                return GetSelectedItemsProjet().All(x => x.ItemProjetType == EnumItemProjetType.Connexion || x.ItemProjetType == EnumItemProjetType.Modele);
             else
                 return false;
         }
@@ -254,7 +254,7 @@ namespace MyData.RUI.VueModele
             RetourAvecListErreur retour = new();
             // Models are checked first, then connections; each failing item adds its own message,
             // so the result lists every invalid item, not just the first.
-            foreach (ItemModeleDataVM data in ListeFichier().OfType<ItemModeleDataVM>().Where(static x => x.ItemProjetType == EnumItemProjetType.Modele))
+            foreach (ItemModeleDataVM data in GetSelectedItemsProjet().OfType<ItemModeleDataVM>().Where(static x => x.ItemProjetType == EnumItemProjetType.Modele))
             {
                 RetourAvecErreur retour1 = RecenserLesProblemes(data);
                 if (!retour1.IsOperationReussie)
@@ -263,7 +263,7 @@ namespace MyData.RUI.VueModele
                 }
             }
 
-            foreach (ConnexionItemVM connexion in ListeFichier().OfType<ConnexionItemVM>().Where(static x => x.ItemProjetType == EnumItemProjetType.Connexion))
+            foreach (ConnexionItemVM connexion in GetSelectedItemsProjet().OfType<ConnexionItemVM>().Where(static x => x.ItemProjetType == EnumItemProjetType.Connexion))
             {
                 RetourAvecErreur retour1 = RecenserLesProblemes(connexion);
                 if (!retour1.IsOperationReussie)
