@@ -46,7 +46,7 @@ internal sealed partial class MoveItemsUndoRedo : UndoRedoBase
         var rebuildModelMngt = false;
         // Published models are captured before any item moves, so a moved model can be checked
         // against the published set as it was.
-        var listOriginalModeleRef = _Projet.DossiersPublied.EnumererHierarchies().Select(x => x.ItemModele).ToList();
+        var listOriginalModeleRef = _Projet.DossiersPublied.EnumererHierarchies().Select(x => x.Modele).ToList();
         foreach (var itemProjetVM in _ItemProjets)
         {
             // The old folder comes from the map filled when the command was built; an item missing

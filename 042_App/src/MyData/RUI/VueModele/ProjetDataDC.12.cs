@@ -62,7 +62,7 @@ public sealed partial class ProjetDataDC :
 
     #region RécupérerModèleChargé
     private bool EstDansDossierPublie(Modele e) =>
-        DossiersPublied.Any((DossierPubliedHierarchieVM d) => d.Donnees.Any((ItemModeleDataVM m) => m.NomComplet == e.NomComplet));
+        DossiersPublied.Any((DossierPubliedHierarchieVM d) => d.Hierarchies.Select(h => h.Modele).Any((ItemModeleDataVM m) => m.NomComplet == e.NomComplet));
     #endregion
 
     #region ConstruireModeleQualitéAsync

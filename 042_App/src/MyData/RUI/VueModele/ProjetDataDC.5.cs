@@ -255,18 +255,18 @@ namespace MyData.RUI.VueModele
                 // The creator of a new connection edits it with administrator rights.
                 vm.DroitUtilisateurLogued = EnumDroit.Proprietaire;
 
-                hxz = new ConnexionWebServiceEditionVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, GetUndoRedoManager(), this, GetSourceProjetClient().Configuration);
-                var win1 = new WebServiceParameterWindow(hxz);
+                connexionWebServiceEdition = new ConnexionWebServiceEditionVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, GetUndoRedoManager(), this, GetSourceProjetClient().Configuration);
+                var win1 = new WebServiceParameterWindow(connexionWebServiceEdition);
 
-                WindowManager.ShowWindow(win1, hxz, true, true);
+                WindowManager.ShowWindow(win1, connexionWebServiceEdition, true, true);
 
                 // Captured before the editor reference is cleared below; the result decides
                 // whether a further connection is offered.
-                isConnexionBaseDeDonneeCree = hxz.GetPrecedentDemande();
+                isConnexionBaseDeDonneeCree = connexionWebServiceEdition.GetPrecedentDemande();
 
                 // The editor field only holds the editor while its window is open, and is cleared
                 // once the modal window returns.
-                hxz = null;
+                connexionWebServiceEdition = null;
             }
             else
             {
@@ -298,16 +298,16 @@ namespace MyData.RUI.VueModele
                 var vm = new ConnexionItemVM(connexionBaseDeDonnee, this, GetSourceProjetClient(), GetUndoRedoManager(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, GetSelecteurItemsProjet());
                 vm.DroitUtilisateurLogued = EnumDroit.Proprietaire;
 
-                verrouCourant = new ConnexionEditorVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, GetUndoRedoManager(), this, true);
-                var win1 = new ConnexionBaseDeDonneeWindow(verrouCourant);
+                connexionEditor = new ConnexionEditorVM(true, vm, (IDossierVM<Dossier>)connexionBaseDeDonneeParent, vm, GetUndoRedoManager(), this, true);
+                var win1 = new ConnexionBaseDeDonneeWindow(connexionEditor);
 
-                WindowManager.ShowWindow(win1, verrouCourant, true, true);
+                WindowManager.ShowWindow(win1, connexionEditor, true, true);
 
-                isConnexionBaseDeDonneeCree = verrouCourant.IsPrecedentDemande();
+                isConnexionBaseDeDonneeCree = connexionEditor.IsPrecedentDemande();
 
                 // Cleared after the modal editor closes, so the field refers to an editor only
                 // while a connection window is showing.
-                verrouCourant = null;
+                connexionEditor = null;
             }
 
             if (isConnexionBaseDeDonneeCree)
