@@ -266,7 +266,7 @@ internal sealed partial class TraductionsEditorVM : ProprieteVueModeleDCBase, IG
 
             // The default file name joins the translation label, a separator and the project name,
             // and it defaults to xlsx. The filter has no xls entry, unlike the import filter.
-            var resultDeDialogue = Prompt.ShowSaveFileDialog(Traduction.rs_Export, Traduction.rs_Traduction + Constante.CarSouligne + this.data.GetById().Nom, Constante.Xlsx, FichierExcelHelper.FiltreExcelSansXls, false, out var chemin);
+            var resultDeDialogue = Prompt.ShowSaveFileDialog(Traduction.rs_Export, Traduction.rs_Traduction + MyKernel.BI.BI.Constante.UNDERSCORE + this.data.GetById().Nom, FichierExcelHelper.EXTENSION_XLSX, FichierExcelHelper.FiltreExcelSansXls, false, out var chemin);
             if (resultDeDialogue == EnumDialogResult.OK)
             {
                 this.LibelleTravail = Traduction.rs_ChargementEnCours;
@@ -353,7 +353,7 @@ internal sealed partial class TraductionsEditorVM : ProprieteVueModeleDCBase, IG
     /// </summary>
     public async void ScannerModele(ItemModeleDataVM modele)
     {
-        var resultDeDialogue = Prompt.ShowSaveFileDialog(Traduction.rs_Export, Traduction.rs_Traduction + Constante.CarSouligne + StringHelper.ToNomBonPourFichier(modele.NomComplet), Constante.Xlsx, FichierExcelHelper.FiltreExcelSansXls, false, out var chemin);
+        var resultDeDialogue = Prompt.ShowSaveFileDialog(Traduction.rs_Export, Traduction.rs_Traduction + MyKernel.BI.BI.Constante.UNDERSCORE + StringHelper.ToNomBonPourFichier(modele.NomComplet), FichierExcelHelper.EXTENSION_XLSX, FichierExcelHelper.FiltreExcelSansXls, false, out var chemin);
         if (resultDeDialogue == EnumDialogResult.OK)
         {
             // Sauvegarde de modele pour prise en compte des MAJ des traductions
