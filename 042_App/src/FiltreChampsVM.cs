@@ -315,18 +315,18 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
         // Table-only, destination-only or both; with neither list enabled the result is null.
         if (IsChampsTables && !IsChampsDest)
         {
-            return ChampsTables.Select(d => d.ChampSource);
+            return ChampsTables.Select(d => d.ObjetBinded);
         }
 
         if (IsChampsDest && !IsChampsTables)
         {
-            return ChampsDestinations.Select(d => d.ChampSource);
+            return ChampsDestinations.Select(d => d.ObjetBinded);
         }
 
         if (IsChampsDest && IsChampsTables)
         {
             // When both lists are present, destination fields come before table fields.
-            return ChampsDestinations.Concat(ChampsTables).Select(d => d.ChampSource);
+            return ChampsDestinations.Concat(ChampsTables).Select(d => d.ObjetBinded);
         }
 
         return null;

@@ -96,7 +96,7 @@ namespace MyKernel.BI.BI.Classe
     /// <summary>
     /// Le mode mise à jour : les lignes que choisit le filtre ETL sont supprimées puis insérées à nouveau.
     /// </summary>
-    public sealed class ModeInsertionSupprLigneInsert : ModeInsertionBase
+    public sealed partial class ModeInsertionSupprLigneInsert : ModeInsertionBase
     {
         private ModeInsertionSupprLigneInsert()
         {
