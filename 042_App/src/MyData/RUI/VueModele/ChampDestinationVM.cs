@@ -235,7 +235,7 @@ namespace MyData.RUI.VueModele
                 // the edit is marked and the UI is notified.
                 ObjetBinded.Type = TypeComposeChampVMHelper.ConvertTypeToBI(value);
                 RegleFormuleValide?.Verifier();
-                ConstructionModeleDataVM?.GetEditeurModele()?.MarquerModifie(true);
+                ConstructionModeleDataVM?.ItemModeleDataVM.IsModified = true;
                 OnPropertyChanged(TypeProperty);
                 OnPropertyChanged(TypeAvecAgregationProperty);
             }
@@ -336,7 +336,7 @@ namespace MyData.RUI.VueModele
             {
                 ObjetBinded.NomSQL = value;
                 RegleNomSQL.Verifier();
-                ConstructionModeleDataVM?.GetEditeurModele()?.MarquerModifie(true);
+                ConstructionModeleDataVM?.ItemModeleDataVM.IsModified = true;
                 OnPropertyChanged(NomSqlProperty);
             }
         }
@@ -514,7 +514,7 @@ namespace MyData.RUI.VueModele
             ObjetBinded.TexteFormule.SetTexte(texte, langue, ObjetBinded.Owner);
             RegleFormuleValide?.Verifier();
             GetRegleMultiRequete()?.Verifier();
-            ConstructionModeleDataVM?.GetEditeurModele()?.MarquerModifie(true);
+            ConstructionModeleDataVM?.ItemModeleDataVM.IsModified = true;
             GetRegleUtiliseChampObsolete()?.Verifier();
             OnPropertyChanged(TexteFormuleAvecNomChampProperty);
             OnPropertyChanged(LangueProperty);
@@ -531,7 +531,7 @@ namespace MyData.RUI.VueModele
             ChampFormuleHelper.SetFormule(ObjetBinded, formule, langue);
             RegleFormuleValide?.Verifier();
             GetRegleMultiRequete()?.Verifier();
-            ConstructionModeleDataVM?.GetEditeurModele()?.MarquerModifie(true);
+            ConstructionModeleDataVM?.ItemModeleDataVM.IsModified = true;
             GetRegleUtiliseChampObsolete()?.Verifier();
             OnPropertyChanged(TexteFormuleAvecNomChampProperty);
             OnPropertyChanged(LangueProperty);
@@ -549,7 +549,7 @@ namespace MyData.RUI.VueModele
                 ObjetBinded.TexteFormule.SetLangueEtTraduire(value);
                 RegleFormuleValide?.Verifier();
                 GetRegleMultiRequete()?.Verifier();
-                ConstructionModeleDataVM?.GetEditeurModele()?.MarquerModifie(true);
+                ConstructionModeleDataVM?.ItemModeleDataVM.IsModified = true;
 
                 OnPropertyChanged(TexteFormuleAvecNomChampProperty);
                 OnPropertyChanged(LangueProperty);
