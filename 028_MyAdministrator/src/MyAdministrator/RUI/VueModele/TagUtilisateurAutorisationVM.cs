@@ -38,6 +38,10 @@ namespace MyAdministrator.RUI.VueModele
             return _IsUtilisateursSurcharged;
         }
 
+        public IUtilisateurBaseVM UtilisateurVM => _Utilisateur;
+
+        public object Autorisation => _Utilisateur?.UtilisateurDeBase;
+
         public bool IsUtilisateur => GetUtilisateur() is UtilisateurVM;
 
         public bool IsGroupe => GetUtilisateur() is UtilisateurGroupeVM;

@@ -18,7 +18,7 @@ using System.Linq;
 /// </summary>
 
 [DebuggerDisplay("Nom = {Nom}")]
-public sealed class SelectedUtilisateurGroupeVM : SelectedUtilisateurBaseVM
+public sealed partial class SelectedUtilisateurGroupeVM : SelectedUtilisateurBaseVM
 {
     #region Attributs privés
     private readonly Heritage _infoHeritage;
