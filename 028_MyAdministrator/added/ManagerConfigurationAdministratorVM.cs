@@ -45,6 +45,7 @@ namespace MyAdministrator.RUI.VueModele
         protected override void OnSelectedSourceChanged()
         {
             _administratorDC.SelectedProjet = (ProjetAdministratorDC)SelectedSourceProjet.ObjetBinded.AuthentificationCallback;
+            _administratorDC.SelectedProjet.ChargerUtilisateurs();
             _administratorDC.EtatVisualisation = EnumEtatVisualisationGeneral.VuePrincipale;
         }
 

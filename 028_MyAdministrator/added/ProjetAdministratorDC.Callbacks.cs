@@ -37,6 +37,7 @@ namespace MyAdministrator.RUI.VueModele
         {
             _administratorDC = administratorDC;
             contexteProjet = source;
+            SelectedTypeAutorisationUndoRedo.PropertyChanged += (_, _) => OnPropertyChanged(nameof(ElementsAutorisations));
         }
 
         /// <summary>The source (server connection) the project was opened from.</summary>

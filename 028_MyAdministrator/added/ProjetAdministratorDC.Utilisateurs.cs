@@ -11,6 +11,8 @@ namespace MyAdministrator.RUI.VueModele
     {
         private ProprietesUtilisateursVM? _proprietesUtilisateurs;
         private ProprietesGroupesVM? _proprietesGroupes;
+        private ProprietesUtilisateurVM? _proprietesUtilisateur;
+        private SelecteurUnique<ProprietesUtilisateurVM>? _selecteurProprietesUtilisateur;
 
         /// <summary>The project's users, one view model each, as the users' list shows them.</summary>
         public ObservableCollection<UtilisateurVM> UtilisateurVMs { get; } = [];
@@ -30,6 +32,13 @@ namespace MyAdministrator.RUI.VueModele
 
         public ProprietesGroupesVM ProprietesGroupes => _proprietesGroupes ??= new ProprietesGroupesVM(this);
 
+        /// <summary>The property panel of the one user selected in the users' list.</summary>
+        public ProprietesUtilisateurVM? ProprietesUtilisateur
+        {
+            get => _proprietesUtilisateur;
+            private set { _proprietesUtilisateur = value; OnPropertyChanged(nameof(ProprietesUtilisateur)); }
+        }
+
         /// <summary>Reads the project's users and the rights tab's users and groups from the loaded project.</summary>
         internal void ChargerUtilisateurs()
         {
@@ -39,6 +48,7 @@ namespace MyAdministrator.RUI.VueModele
                 UtilisateurVMs.Add(new UtilisateurVM(utilisateur));
             }
             ChargerUtilisateursAutorisations();
+            ChargerAutorisations();
         }
 
         internal void ChargerUtilisateursAutorisations()
@@ -54,13 +64,33 @@ namespace MyAdministrator.RUI.VueModele
             }
         }
 
-        internal void ResetSelectedItems() => SelectedUtilisateurs.Clear();
+        internal void ResetSelectedItems()
+        {
+            SelectedUtilisateurs.Clear();
+            ChangerProprietesUtilisateur();
+        }
 
         internal void SelectUsers_Secured(IEnumerable<IUtilisateurBaseVM> utilisateurs)
         {
             foreach (var utilisateur in utilisateurs.Where(u => u != null && !SelectedUtilisateurs.Contains(u)).ToList())
             {
                 SelectedUtilisateurs.Add(utilisateur);
+            }
+            ChangerProprietesUtilisateur();
+        }
+
+        /// <summary>One selected user opens its property panel; none or several close it.</summary>
+        private void ChangerProprietesUtilisateur()
+        {
+            if (SelectedUtilisateurs.Count != 1 || SelectedUtilisateurs[0] is not UtilisateurVM utilisateurVM)
+            {
+                ProprietesUtilisateur = null;
+                return;
+            }
+            if (ProprietesUtilisateur?.GetUtilisateurVM() != utilisateurVM)
+            {
+                _selecteurProprietesUtilisateur ??= new SelecteurUnique<ProprietesUtilisateurVM>(string.Empty);
+                ProprietesUtilisateur = new ProprietesUtilisateurVM(utilisateurVM, _administratorDC.ManagerConfigurationAdministratorVM.ManagerConfigurationProjet, contexteProjet, _administratorDC.WorkerManager, _administratorDC.UndoRedoManager, _selecteurProprietesUtilisateur);
             }
         }
 

@@ -25,10 +25,13 @@ namespace MyAdministrator.RUI.VueModele
 
         internal List<UtilisateurVM> GetSelectedUtilisateurs() => _selectedUtilisateurs.ToList();
 
-        internal void SelectionnerUtilisateurs(IEnumerable<UtilisateurVM> utilisateurs)
+        /// <summary>The rows selected in the list become the project's selected users, whose panel opens when there is one.</summary>
+        public void SelectionnerUtilisateurs(IEnumerable<UtilisateurVM> utilisateurs)
         {
             _selectedUtilisateurs.Clear();
             _selectedUtilisateurs.AddRange(utilisateurs);
+            ProjetAdministratorDC.ResetSelectedItems();
+            ProjetAdministratorDC.SelectUsers_Secured(_selectedUtilisateurs);
         }
 
         internal void ResetSelectedItems_UndoRedo() => _selectedUtilisateurs.Clear();
