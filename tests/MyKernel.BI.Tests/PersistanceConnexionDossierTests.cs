@@ -43,12 +43,12 @@ namespace MyKernel.BI.Tests
 
             var projet = new Projet(EnumProduit.MyRecord);
             using var lecture = Persistance();
-            Assert.True(lecture.ChargerProjet(projet, false).IsOperationReussie);
-            var connexion = new ConnexionWebService("Api", projet);
-            var retour = lecture.ChargerConnexion(connexion, false);
+            var retour = lecture.ChargerProjet(projet);
 
             Assert.True(retour.IsOperationReussie, retour.MessageErreur);
             Assert.Equal("Ventes", projet.Nom);
+            var connexion = Assert.IsType<ConnexionWebService>(Assert.Single(projet.Liste));
+            Assert.Equal("Api", connexion.Nom);
             Assert.Equal(EnumTypeAuthentification.OAuth20, connexion.TypeAuthentification);
             Assert.Equal("client", connexion.Login);
             Assert.Equal("http://localhost/token", connexion.URLToken.URL);

@@ -52,9 +52,9 @@ namespace MyKernel.BI.Tests
             Assert.True(projetRelu.IsOperationReussie, projetRelu.MessageErreur);
             GroupePersistantDico gpProjet = projetRelu.Retour.ToGroupePersistantDico();
             Assert.Equal("Ventes", gpProjet.GetPropriete("Nom"));
-            GroupePersistantDico dossier = ((GroupePersistantList)gpProjet["Fichiers"]).OfType<GroupePersistantDico>().Single();
+            GroupePersistantDico dossier = ((GroupePersistantList)gpProjet["Items"]).OfType<GroupePersistantDico>().Single();
             Assert.Equal("Commercial", dossier.GetPropriete("Nom"));
-            Assert.Equal("CA", ((GroupePersistantList)dossier["Fichiers"]).OfType<GroupePersistantDico>().Single().GetPropriete("Nom"));
+            Assert.Equal("CA", ((GroupePersistantList)dossier["Items"]).OfType<GroupePersistantDico>().Single().GetPropriete("Nom"));
             Assert.True(modele.IsOperationReussie, modele.MessageErreur);
             GroupePersistantDico gpModele = modele.Retour.ToGroupePersistantDico();
             Assert.Equal("Chiffre d'affaires", gpModele.GetPropriete("Titre"));

@@ -77,10 +77,9 @@ public class ActualiserTokensConnexionsTests
         var ajout = ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, nom, new InfoCompte()));
         Assert.True(ajout.IsOperationReussie, ajout.MessageErreur + ajout.DetailErreur);
 
-        // The served project names the connection, which the refresh loads from its file; the server knows the project's token.
+        // The served project holds the connection read from its file; the server knows the project's token.
         var projet = ProjectServerCache.GetProjet(nom).Retour;
-        var connexion = new ConnexionWebService("Ventes", projet);
-        projet.Liste.Add(connexion);
+        var connexion = Assert.Single(projet.Liste.OfType<ConnexionWebService>());
         ControleurTokenOAuth.AjouterToken(nom, Assert.Single(projet.Tokens));
         FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
         var client = new ServicePersistanceMySystemGRPC(new ConfigurationServeur("localhost"), new ServicePersistanceCallBackBouchon(false));

@@ -24,9 +24,9 @@ namespace MyKernel.BI.Service.Persistance
     /// </summary>
     internal sealed partial class FilePersistenceService
     {
-        private const string _ENTETE_DOSSIER = "Dossier";
+        private const string _ENTETE_DOSSIER = EnumGroupe.Folder;
         private const string _ENTETE_MODELE = "Modele";
-        private const string _ENTETE_FICHIERS = "Fichiers";
+        private const string _ENTETE_FICHIERS = EnumGroupe.Items;
         private const string _CLE_NOM = "Nom";
         private const string _CLE_DOSSIER = "Dossier";
         private const string _ENTETE_DICTIONNAIRE = "Dictionnaire";
@@ -199,10 +199,11 @@ namespace MyKernel.BI.Service.Persistance
         }
 
         /// <summary>
-        /// L'arbre des modèles du projet (le dossier d'import) : chaque dossier est un groupe « Dossier » (son nom, les
-        /// propriétés de son fichier de dossier, ses sous-dossiers et ses modèles), chaque modèle de version 0 un groupe
-        /// « Modele » (son nom, son dossier). Les noms de valeurs par défaut publiées et isAvecDonnees ne changent pas la
-        /// lecture des fichiers (la règle qui les prend n'est pas dans l'instantané).
+        /// L'arbre des éléments du projet (le dossier d'import), dans la liste « Items » que le projet charge : chaque
+        /// dossier est un groupe « Folder » (son nom, les propriétés de son fichier de dossier, ses éléments), chaque
+        /// connexion (un dossier qui tient le fichier « .inf » ou « .infb » à son nom) le groupe de ce fichier, chaque
+        /// modèle de version 0 un groupe « Modele » (son nom, son dossier). Les noms de valeurs par défaut publiées et
+        /// isAvecDonnees ne changent pas la lecture des fichiers (la règle qui les prend n'est pas dans l'instantané).
         /// </summary>
         private RetourAvecErreur bgk(GroupePersistantDico projet, HashSet<string> nomsValeursDefaut, bool isAvecDonnees)
         {
@@ -229,6 +230,19 @@ namespace MyKernel.BI.Service.Persistance
             foreach (string sousDossier in DirectoryHelper.EnumererDossiers(dossier, false).OrderBy(d => d, StringComparer.Ordinal))
             {
                 string nom = DirectoryHelper.GetNomDossier(sousDossier);
+                string fichierConnexion = new[] { _EXTENSION_GENERIQUE_GRAY, _EXTENSION_GENERIQUE_BIN }
+                    .Select(extension => PathHelper.Combiner(sousDossier, nom + extension)).FirstOrDefault(FileHelper.IsFichierExiste);
+                if (fichierConnexion != null)
+                {
+                    using (new LockerFichier(fichierConnexion, true))
+                    using (Stream stream = GetStreamCharger(fichierConnexion))
+                    {
+                        fichiers.Add(IsFichierBinaire(fichierConnexion) ? ChargerBinaire(stream) : ConvertisseurFromXML.GroupeFromXML(stream, null, false));
+                    }
+
+                    continue;
+                }
+
                 GroupePersistantDico gpDossier = new GroupePersistantDico(_ENTETE_DOSSIER);
                 gpDossier.AjouterValeur(nom, _CLE_NOM);
                 foreach (string extension in new[] { _EXTENSION_DOSSIER_XML, _EXTENSION_DOSSIER_BIN })
