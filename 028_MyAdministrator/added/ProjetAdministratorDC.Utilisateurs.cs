@@ -28,6 +28,8 @@ namespace MyAdministrator.RUI.VueModele
 
         public SourceProjetClient Environnement => contexteProjet;
 
+        internal MyKernel.RUI.UndoRedo.UndoRedoManager UndoRedoManager => _administratorDC.UndoRedoManager;
+
         public ProprietesUtilisateursVM ProprietesUtilisateurs => _proprietesUtilisateurs ??= new ProprietesUtilisateursVM(this);
 
         public ProprietesGroupesVM ProprietesGroupes => _proprietesGroupes ??= new ProprietesGroupesVM(this);

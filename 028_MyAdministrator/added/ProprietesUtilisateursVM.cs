@@ -11,6 +11,7 @@ namespace MyAdministrator.RUI.VueModele
     public sealed class ProprietesUtilisateursVM : VueModeleBase
     {
         private readonly List<UtilisateurVM> _selectedUtilisateurs = [];
+        private List<ValeursGroupesVM>? _valeursGroupes;
 
         internal ProprietesUtilisateursVM(ProjetAdministratorDC projetAdministratorDC)
         {
@@ -21,9 +22,14 @@ namespace MyAdministrator.RUI.VueModele
 
         public IEnumerable<UtilisateurVM> Utilisateurs => ProjetAdministratorDC.UtilisateurVMs;
 
+        /// <summary>One check box per group for the selected users' membership, in the comparer's order.</summary>
+        public IReadOnlyList<ValeursGroupesVM> ValeursGroupes => _valeursGroupes ??= ProjetAdministratorDC.ObjetBinded.GestionUtilisateurs.Groupes
+            .Select(g => new ValeursGroupesVM(new UtilisateurGroupeVM(g), this, ProjetAdministratorDC.UndoRedoManager))
+            .OrderBy(v => v, new ValeursGroupesComparer()).ToList();
+
         internal IEnumerable<UtilisateurVM> GetProprietesUtilisateurs() => ProjetAdministratorDC.UtilisateurVMs;
 
-        internal List<UtilisateurVM> GetSelectedUtilisateurs() => _selectedUtilisateurs.ToList();
+        internal List<UtilisateurVM> GetSelectedUtilisateurs() => ProjetAdministratorDC.SelectedUtilisateurs.OfType<UtilisateurVM>().ToList();
 
         /// <summary>The rows selected in the list become the project's selected users, whose panel opens when there is one.</summary>
         public void SelectionnerUtilisateurs(IEnumerable<UtilisateurVM> utilisateurs)
@@ -32,11 +38,16 @@ namespace MyAdministrator.RUI.VueModele
             _selectedUtilisateurs.AddRange(utilisateurs);
             ProjetAdministratorDC.ResetSelectedItems();
             ProjetAdministratorDC.SelectUsers_Secured(_selectedUtilisateurs);
+            AfficherToutesLesCoches();
         }
 
         internal void ResetSelectedItems_UndoRedo() => _selectedUtilisateurs.Clear();
 
-        internal void AfficherToutesLesCoches() => OnPropertyChanged(nameof(Utilisateurs));
+        internal void AfficherToutesLesCoches()
+        {
+            OnPropertyChanged(nameof(Utilisateurs));
+            _valeursGroupes?.ForEach(v => v.NotifierChangementGroupe());
+        }
 
         internal void RafraichirLaGrille() => OnPropertyChanged(nameof(Utilisateurs));
 

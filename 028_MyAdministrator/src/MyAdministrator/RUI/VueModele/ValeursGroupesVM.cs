@@ -78,7 +78,7 @@ namespace MyAdministrator.RUI.VueModele
                 // With an Active Directory group, the box is disabled if any selected user is
                 // external without a licence; with no selection it is always disabled.
                 if (listeUtililisateur.Any() && (!UtilisateurGroupe.IsFromActiveDirectory
-                    || !listeUtililisateur.Any(x => x.InfoDTO.InfoType.TypeEnum == EnumTypeUtilisateur.ExterneSansLicence)))
+                    || !listeUtililisateur.Any(x => !x.ObjetBinded.IsUserLicence && !x.ObjetBinded.IsAD)))
                 {
                     // Base groups can never be toggled by hand.
                     return !UtilisateurGroupe.IsGroupeBase;
