@@ -330,7 +330,7 @@ namespace App.Views
         /// This is computed and has no setter that raises notifications, so every field setter and
         /// OnValiderFormulaire raise its change notification by hand.
         /// </summary>
-        public bool IsChampManquant => _listRegle.Any(p => !p.EstValide);
+        public bool IsChampManquant => _listRegle.Any(p => !p.IsRespected);
 
         #region Confirmation
 
