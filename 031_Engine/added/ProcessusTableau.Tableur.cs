@@ -74,7 +74,10 @@ namespace MyBuilder.Engine.Processus
             foreach (IReadOnlyTotal total in _Report.GetTotauxListing())
                 totale.AddTotal(true, total, EqualityComparerTotal.Instance);
             if (totale.ReadOnlyTotauxLigne == null)
+            {
+                AppliquerOperationsListing(tableau);
                 return;
+            }
 
             // les champs agrégés (une agrégation que le moteur des totaux calcule), ou tous quand chaque total a la sienne ;
             // les autres restent vides sur la ligne de total
@@ -88,6 +91,19 @@ namespace MyBuilder.Engine.Processus
                     totale.SetValueForTotal(index, null, total);
             MoteurCalculTotal.ProcessReportTotal(_Report, tableau, indicateurs, [], [], false, true, () => _IsAnnule);
             MoteurCalculTotal.PropagateRowTotals(totale, [champs.IndexOf(_Report.ChampListings.First(champs.Contains))], 0, true);
+            AppliquerOperationsListing(tableau);
+        }
+
+        /// <summary>
+        /// Les opérations des champs du listing (cumul, différence ou variation, rang) sur ses lignes, une fois ses
+        /// totaux calculés sur les valeurs des enregistrements, comme pour le tableau croisé.
+        /// </summary>
+        private void AppliquerOperationsListing(Moteur.Tableau tableau)
+        {
+            List<ChampReport> champs = _Report.GetChampsReport(true, true, true);
+            foreach (ChampReport champ in _Report.ChampListings.Where(champs.Contains))
+                foreach (IReadOnlyOperationIndicateur operation in MoteurOperation.GetOperations(champ))
+                    MoteurOperation.ApplyOperation(operation, tableau, [], [], new MyIndexItem<IChampIndicateur>(champ, champs.IndexOf(champ)), true);
         }
 
         /// <summary>

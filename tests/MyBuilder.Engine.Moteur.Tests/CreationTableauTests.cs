@@ -275,6 +275,21 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>
+        /// Un listing dont le montant est rendu en cumul : le cumul court le long de ses lignes, son total reste la
+        /// somme des montants.
+        /// </summary>
+        [Fact]
+        public async Task UnListingRendLeCumulDeSonMontant()
+        {
+            var (connexion, modele, report) = ListingAvecTotal();
+            report.ChampListings[1].IsCumul = true;
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            Assert.Equal(new[] { 100m, 140m, 175m, 175m }, Enumerable.Range(1, 4).Select(y => Convert.ToDecimal(tableau[1, y].Valeur)));
+        }
+
+        /// <summary>
         /// Un waterfall (années et régions en ligne, canal en colonne) dont l'indicateur porte une différence sur la
         /// colonne : CreationTableau recharge le report, le prépare (le champ des différences, les sous-totaux) puis le
         /// calcule ; le tableau du waterfall, tiré des totaux de chaque canal, en rend les années, leurs régions sommées.
