@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.Linq;
+using GalroVik.RUI.VueModele.Interface;
+using MyData.RUI.VueModele.Interface;
+using MyKernel.BI.BI.Classe;
+
+/// <summary>
+/// The project's items by identifier, registered as the tree is built, moved or renamed; and the tree collapsed.
+/// </summary>
+internal static class ItemProjetRegistry
+{
+    private static readonly Dictionary<string, ItemProjetBase> _items = new Dictionary<string, ItemProjetBase>();
+
+    internal static void eaj(IEnumerable<ItemProjetBase> items)
+    {
+        foreach (var item in items.Where(i => i?.Identifiant != null))
+            _items[item.Identifiant] = item;
+    }
+
+    internal static void eaj(IEnumerable<IItemProjetVM> liste) => eaj(ItemProjetHelper2.EnumererItems(liste).OfType<IItemProjetVM<ItemProjetBase>>().Select(vm => vm.ObjetBinded));
+
+    internal static void AddOrUpdate(IEnumerable<IItemProjetVM> liste) => eaj(liste);
+
+    internal static void ReplierTout(IEnumerable<IItemProjetVM> liste)
+    {
+        foreach (var item in ItemProjetHelper2.EnumererItems(liste).OfType<IOuvrable>())
+            item.IsOuvert = false;
+    }
+}
