@@ -125,13 +125,13 @@ namespace App.Views
 
         private IRetourAvecErreur RunModele(Modele pModele)
         {
-            var lUtilisateur = _lObjetBinded.MajDataWpfVM.UtilisateurLogged;
+            var lUtilisateur = _lObjetBinded.GetSourceProjetClient().UtilisateurLogged;
             string pLogin = lUtilisateur.Identifiant;
             string pPwd = string.Empty;
             string pLibelle = Traduction.rs_ETLSurOrdre;
-            var jeton = new Jeton(_lObjetBinded.MajDataWpfVM.Nom, GestionUtilisateursHelper.GetNomAffiched(lUtilisateur), MyKernel.RUI.Commun.EditeurRUI.Produit);
-            _lClientService = new ServiceETLClient(this, _lObjetBinded.MajDataWpfVM.Configuration, jeton);
-            var lRetourListeETL = MyETL.Engine.Moteur.LanceurETL.PreparerMiseAJourIndex(new List<Modele>() { pModele }, _lObjetBinded.MajDataWpfVM, _lClientService, false, -1, EnumParallelisation.CPU, (ConnexionBaseDeDonnee)_lObjetBinded.ConnexionBaseDeDonnees.ObjetBinded, pLogin, pPwd, pLibelle, String.Empty, string.Empty, null, string.Empty, jeton,_lObjetBinded.ObjetBinded.DossierDestinationServeur);
+            var jeton = new Jeton(_lObjetBinded.GetSourceProjetClient().Nom, GestionUtilisateursHelper.GetNomAffiched(lUtilisateur), MyKernel.RUI.Commun.EditeurRUI.Produit);
+            _lClientService = new ServiceETLClient(this, _lObjetBinded.GetSourceProjetClient().Configuration, jeton);
+            var lRetourListeETL = MyETL.Engine.Moteur.LanceurETL.PreparerMiseAJourIndex(new List<Modele>() { pModele }, _lObjetBinded.GetSourceProjetClient(), _lClientService, false, -1, EnumParallelisation.CPU, (ConnexionBaseDeDonnee)_lObjetBinded.ConnexionBaseDeDonnees.ObjetBinded, pLogin, pPwd, pLibelle, String.Empty, string.Empty, null, string.Empty, jeton,_lObjetBinded.ObjetBinded.DossierDestinationServeur);
             if (!lRetourListeETL.IsOperationReussie)
             {
                 return lRetourListeETL;
