@@ -114,7 +114,7 @@ namespace App.Views
 
             foreach (DayOfWeek vJourSemaine in Connexion.RecurrenceHebdomadaire)
             {
-                vListJourSemaine.First(x => x.ObjetBinded.Valeur == vJourSemaine).IsSelected = true;
+                vListJourSemaine.First(x => x.Valeur == vJourSemaine).IsSelected = true;
             }
 
             RegleURLDonnees = new RegleLambda(VerifierURLDonnees);
