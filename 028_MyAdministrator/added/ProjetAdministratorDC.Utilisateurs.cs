@@ -11,6 +11,7 @@ namespace MyAdministrator.RUI.VueModele
     {
         private ProprietesUtilisateursVM? _proprietesUtilisateurs;
         private ProprietesGroupesVM? _proprietesGroupes;
+        private ProprietesGroupeVM? _monoUtilisateurs;
         private ProprietesUtilisateurVM? _proprietesUtilisateur;
         private SelecteurUnique<ProprietesUtilisateurVM>? _selecteurProprietesUtilisateur;
 
@@ -33,6 +34,9 @@ namespace MyAdministrator.RUI.VueModele
         public ProprietesUtilisateursVM ProprietesUtilisateurs => _proprietesUtilisateurs ??= new ProprietesUtilisateursVM(this);
 
         public ProprietesGroupesVM ProprietesGroupes => _proprietesGroupes ??= new ProprietesGroupesVM(this);
+
+        /// <summary>The base group, that holds every user, which the groups' list leaves out.</summary>
+        public ProprietesGroupeVM MonoUtilisateurs => _monoUtilisateurs ??= new ProprietesGroupeVM(new UtilisateurGroupeVM(ObjetBinded.GestionUtilisateurs.GroupeBase));
 
         /// <summary>The property panel of the one user selected in the users' list.</summary>
         public ProprietesUtilisateurVM? ProprietesUtilisateur
@@ -97,5 +101,14 @@ namespace MyAdministrator.RUI.VueModele
         }
 
         internal void RaiseCollectionChanged() => OnPropertyChanged(nameof(UtilisateurVMs));
+
+        /// <summary>Shows again every value of the users and groups whose membership changed.</summary>
+        internal void PropageChildrenEvents(IEnumerable<IUtilisateurBaseVM> utilisateurs)
+        {
+            foreach (var utilisateur in utilisateurs.OfType<GalroVik.RUI.VueModele.VueModeleBase>())
+            {
+                utilisateur.OnPropertyChanged(string.Empty);
+            }
+        }
     }
 }

@@ -11,9 +11,12 @@ namespace MyAdministrator.RUI.VueModele
         internal ProprietesGroupeVM(UtilisateurGroupeVM groupeVM) : base(groupeVM.ObjetBinded)
         {
             GroupeVM = groupeVM;
+            groupeVM.ObjetBinded.VMUtilisateurBase = groupeVM;
         }
 
         public UtilisateurGroupeVM GroupeVM { get; }
+
+        public UtilisateurGroupeVM VMUtilisateur => GroupeVM;
 
         public UtilisateurGroupe UtilisateurGroupe => ObjetBinded;
 

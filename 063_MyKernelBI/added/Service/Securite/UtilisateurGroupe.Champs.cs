@@ -15,6 +15,16 @@ namespace MyKernel.BI.Securite.Classe
         public bool IsAdmin => IsGroupeAdmin;
 
         /// <summary>
+        /// Vrai pour le groupe de base, qui tient tous les utilisateurs.
+        /// </summary>
+        public bool IsDefaut => IsGroupeBase;
+
+        /// <summary>
+        /// La vue modèle qui affiche le groupe (MyAdministrator).
+        /// </summary>
+        public object VMUtilisateurBase { get; set; }
+
+        /// <summary>
         /// A group holds another when it is the base group or has all of its members (ElementAvecAutorisationsBaseVM, 066).
         /// </summary>
         public bool Contains(UtilisateurGroupe groupe) => IsGroupeBase || groupe.Utilisateurs.All(Contains);
