@@ -197,6 +197,7 @@ namespace MyKernel.RUI.Configuration.Composant.Grille { }
 namespace MyKernel.RUI.KERNEL.Vue.UserControls { }
 namespace MyKernel.RUI.KERNEL.VueModele.Serveur { }
 namespace GalroVik.RUI.Configuration.PersonalizeVisual.Classe.Menu { }
+namespace GalroVik.RUI.Configuration.PersonalizeVisual.Classe.Menu.Value { }
 namespace MyAdministrator.RUI.Resources.Fenetres.Utilisateurs.TaskManager { }
 namespace MyKernel.RUI.Configuration.Composant.Controle.Securite { }
 namespace MyADMINISTRATOR.RPC.Common { }

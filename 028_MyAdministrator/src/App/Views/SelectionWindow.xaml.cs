@@ -1,5 +1,6 @@
 using GalroVik.RUI.VueModele;
 using GalroVik.RUI.Vue.Fenetres;
+using MyAdministrator.RUI.VueModele;
 
 namespace App.Views
 {
