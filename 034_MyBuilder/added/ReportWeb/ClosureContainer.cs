@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using MyBuilder.RUI.VueModele.Ribbon;
 using MyKernel.RUI.VueModele;
 using MyTableur.FW.FW.MyEnum;
 
@@ -18,21 +19,7 @@ internal static class ClosureContainer
     /// </summary>
     internal static IList CreerCollectionLectureSeule(List<ItemListeVM<EnumTypeGraphique>> donnees, bool avec3D, bool avecComboGraph)
     {
-        var familles = new (string Titre, Func<bool, IEnumerable<EnumTypeGraphique>> Types)[]
-        {
-            (EnumTypeGraphiqueHelper.HistogrammesTitle, EnumTypeGraphiqueHelper.GetHistogrammes),
-            (EnumTypeGraphiqueHelper.BarresTitle, EnumTypeGraphiqueHelper.GetBarres),
-            (EnumTypeGraphiqueHelper.CourbesTitle, EnumTypeGraphiqueHelper.GetCourbes),
-            (EnumTypeGraphiqueHelper.SecteursTitle, EnumTypeGraphiqueHelper.GetSecteurs),
-            (EnumTypeGraphiqueHelper.AnneauxTitle, EnumTypeGraphiqueHelper.GetAnneaux),
-            (EnumTypeGraphiqueHelper.AiresTitle, EnumTypeGraphiqueHelper.GetAires),
-            (EnumTypeGraphiqueHelper.NuageDePointsTitle, EnumTypeGraphiqueHelper.GetNuageDePoints),
-            (EnumTypeGraphiqueHelper.BoursiersTitle, EnumTypeGraphiqueHelper.GetBoursiers),
-            (EnumTypeGraphiqueHelper.SurfacesTitle, EnumTypeGraphiqueHelper.GetSurface),
-            (EnumTypeGraphiqueHelper.BullesTitle, EnumTypeGraphiqueHelper.GetBulles),
-            (EnumTypeGraphiqueHelper.RadarTitle, EnumTypeGraphiqueHelper.GetRadars),
-        };
-        donnees.AddRange(familles.SelectMany(f => f.Types(avec3D).Select(type => new ItemListeVM<EnumTypeGraphique>(type, type.ToString, null, f.Titre))));
+        donnees.AddRange(GalleryTypeGraphiqueHelper.Familles.SelectMany(f => f.Types(avec3D).Select(type => new ItemListeVM<EnumTypeGraphique>(type, type.ToString, null, f.Titre))));
         if (avecComboGraph)
             donnees.Add(new ItemListeVM<EnumTypeGraphique>(EnumTypeGraphique.ComboGraph, EnumTypeGraphique.ComboGraph.ToString, null, string.Empty));
         return new ReadOnlyCollection<ItemListeVM<EnumTypeGraphique>>(donnees);

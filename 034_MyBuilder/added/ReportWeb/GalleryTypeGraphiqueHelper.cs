@@ -11,23 +11,25 @@ namespace MyBuilder.RUI.VueModele.Ribbon
     /// </summary>
     internal static class GalleryTypeGraphiqueHelper
     {
+        /// <summary>The chart families in the order the settings show them: each family's title and its types (3D ones on demand).</summary>
+        internal static readonly (string Titre, Func<bool, IEnumerable<EnumTypeGraphique>> Types)[] Familles =
+        {
+            (EnumTypeGraphiqueHelper.HistogrammesTitle, EnumTypeGraphiqueHelper.GetHistogrammes),
+            (EnumTypeGraphiqueHelper.BarresTitle, EnumTypeGraphiqueHelper.GetBarres),
+            (EnumTypeGraphiqueHelper.CourbesTitle, EnumTypeGraphiqueHelper.GetCourbes),
+            (EnumTypeGraphiqueHelper.SecteursTitle, EnumTypeGraphiqueHelper.GetSecteurs),
+            (EnumTypeGraphiqueHelper.AnneauxTitle, EnumTypeGraphiqueHelper.GetAnneaux),
+            (EnumTypeGraphiqueHelper.AiresTitle, EnumTypeGraphiqueHelper.GetAires),
+            (EnumTypeGraphiqueHelper.NuageDePointsTitle, EnumTypeGraphiqueHelper.GetNuageDePoints),
+            (EnumTypeGraphiqueHelper.BoursiersTitle, EnumTypeGraphiqueHelper.GetBoursiers),
+            (EnumTypeGraphiqueHelper.SurfacesTitle, EnumTypeGraphiqueHelper.GetSurface),
+            (EnumTypeGraphiqueHelper.BullesTitle, EnumTypeGraphiqueHelper.GetBulles),
+            (EnumTypeGraphiqueHelper.RadarTitle, EnumTypeGraphiqueHelper.GetRadars),
+        };
+
         internal static void FillTypeGraphique(this GalleryData<EnumTypeGraphique> gallery)
         {
-            var familles = new (string Titre, Func<bool, IEnumerable<EnumTypeGraphique>> Types)[]
-            {
-                (EnumTypeGraphiqueHelper.HistogrammesTitle, EnumTypeGraphiqueHelper.GetHistogrammes),
-                (EnumTypeGraphiqueHelper.BarresTitle, EnumTypeGraphiqueHelper.GetBarres),
-                (EnumTypeGraphiqueHelper.CourbesTitle, EnumTypeGraphiqueHelper.GetCourbes),
-                (EnumTypeGraphiqueHelper.SecteursTitle, EnumTypeGraphiqueHelper.GetSecteurs),
-                (EnumTypeGraphiqueHelper.AnneauxTitle, EnumTypeGraphiqueHelper.GetAnneaux),
-                (EnumTypeGraphiqueHelper.AiresTitle, EnumTypeGraphiqueHelper.GetAires),
-                (EnumTypeGraphiqueHelper.NuageDePointsTitle, EnumTypeGraphiqueHelper.GetNuageDePoints),
-                (EnumTypeGraphiqueHelper.BoursiersTitle, EnumTypeGraphiqueHelper.GetBoursiers),
-                (EnumTypeGraphiqueHelper.SurfacesTitle, EnumTypeGraphiqueHelper.GetSurface),
-                (EnumTypeGraphiqueHelper.BullesTitle, EnumTypeGraphiqueHelper.GetBulles),
-                (EnumTypeGraphiqueHelper.RadarTitle, EnumTypeGraphiqueHelper.GetRadars),
-            };
-            foreach (var (titre, types) in familles)
+            foreach (var (titre, types) in Familles)
             {
                 var categorie = new GalleryCategoryData<EnumTypeGraphique> { Label = titre };
                 foreach (EnumTypeGraphique type in types(true))
