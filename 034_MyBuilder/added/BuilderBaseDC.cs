@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GalroVik.RUI.VueModele;
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.Engine.MyEnum;
 using MyBuilder.BI.MyPreference.Classe;
 using MyBuilder.RUI.UndoRedo;
 using MyBuilder.RUI.VueModele.MyEnum;
@@ -17,7 +18,7 @@ namespace MyBuilder.RUI.VueModele
     /// configuration, the undo/redo history and the workbook's zones that the report's rules check.
     /// The Builder's ReportContext2 and MyPage's BuilderPageDC derive from it.
     /// </summary>
-    public abstract class BuilderBaseDC : VueModeleBase, IStatusBar
+    public abstract class BuilderBaseDC : VueModeleBase, IStatusBar, IComplementModeleArbre
     {
         private ReportVM _reportVM;
         private MultiReportDC _multiReport;
@@ -144,6 +145,24 @@ namespace MyBuilder.RUI.VueModele
         }
 
         public abstract bool IsModePage();
+
+        /// <summary>A complement field goes to the rows (true) or the columns (false) of the report on screen, as one undoable step.</summary>
+        void IComplementModeleArbre.ArbreMove(IChampBaseComplementVM champ, bool sens)
+        {
+            if (ReportVM == null) return;
+            MyObservableChampReportCollection liste = sens ? ReportVM.ListeChampsLignes : ReportVM.ListeChampsColonnes;
+            UndoRedoManager.AjouterEtDo(ReportVM.AjouterChampsComplement(champ, liste.Count, sens ? EnumFonction.Ligne : EnumFonction.Colonne, liste));
+        }
+
+        /// <summary>The model's complement (calculated fields, favourites, tree) is saved with the source of the report on screen.</summary>
+        void IComplementModeleArbre.EnregistrerComplementModele(ComplementModele complementModele)
+        {
+            SourceBase source = ReportVM?.ObjetBinded.Source?.GetSource();
+            if (source == null) return;
+            var retour = ManagerReport.EnregistrerComplementModele(source, complementModele, source is SourceLocale sourceLocale && sourceLocale.IsInstanceEnCours());
+            if (!retour.IsOperationReussie)
+                GalroVik.FW.Classe.Prompt.ShowRetourAvecErreur(retour);
+        }
 
         /// <summary>The worker that runs the designer's long tasks (execution, value loading).</summary>
         public WorkerManager GetContexteExecution() => _workerManager;

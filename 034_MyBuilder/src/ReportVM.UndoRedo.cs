@@ -84,7 +84,7 @@ internal sealed class ReplaceSubReportUndoRedo : UndoRedoBase
             newIdentifiable.Liste.Add(item);
         }
 
-        newIdentifiableVM = new ChampGroupeComplementVM(newIdentifiable, multiReport.ReportFinalVM.SelectedComplementModeleVM, multiReport.ReportFinalVM.SelectedComplementModeleVM.GetContextTableauReadOnlyVM());
+        newIdentifiableVM = new ChampGroupeComplementVM(newIdentifiable, multiReport.ReportFinalVM.SelectedComplementModeleVM, multiReport.ReportFinalVM.SelectedComplementModeleVM.GetSelecteur());
     }
 
     #endregion

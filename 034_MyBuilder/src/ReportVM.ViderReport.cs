@@ -47,7 +47,7 @@ internal sealed class ClearReportUndoRedo : UndoRedoBase
 
         // Records the current IsTcd flag as the value to apply, so the sub-action sets the flag
         // back to what it already was.
-        AddSousAction(new ChangerPropriete<ProprieteGeneraleVM, bool>(_reportVM.ProprieteGenerale, (x, value) => x.SetIsTcd(value), _reportVM.ProprieteGenerale.GetIsTcd()));
+        AddSousAction(new ChangerPropriete<ProprieteGeneraleVM, bool>(_reportVM.ProprieteGenerale, (x, value) => x.SetIsTcd(value), _reportVM.ProprieteGenerale.GetIsTcd(), _reportVM.ProprieteGenerale.GetIsTcd(), string.Empty));
         // The two true flags are passed identically for every list; ListeChampsCellules is queued
         // twice, at this line and again further down.
         AddSousAction(new ViderListeChamp(_reportVM, _reportVM.ListeChampsCellules, true, true));
@@ -82,7 +82,7 @@ internal sealed class ClearReportUndoRedo : UndoRedoBase
             if (preference.IsAjouterTotauxListing)
             {
                 var totalIni = new Total(ProprieteTotal.GetLibelle(EnumAgregation.Sum, false));
-                proprieteTotal.Totaux.Add(new TotalVM(_reportVM.ObjetBinded, null, totalIni));
+                proprieteTotal.Totaux.Add(new TotalVM(_reportVM.ObjetBinded, null, totalIni, false, true, true, null));
             }
 
             proprieteTotal.PositionTotal = preference.ProprieteListing.ProprieteTotalListing.PositionTotal;
@@ -96,7 +96,7 @@ internal sealed class ClearReportUndoRedo : UndoRedoBase
             if (preference.IsAjouterTotauxEnLigne)
             {
                 var totalIni = new Total(ProprieteTotal.GetLibelle(EnumAgregation.Sum, false));
-                proprieteTotal.Totaux.Add(new TotalVM(_reportVM.ObjetBinded, null, totalIni, false, false));
+                proprieteTotal.Totaux.Add(new TotalVM(_reportVM.ObjetBinded, null, totalIni, false, false, true, null));
             }
 
             proprieteTotal.PositionTotal = preference.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal;
@@ -110,7 +110,7 @@ internal sealed class ClearReportUndoRedo : UndoRedoBase
             if (preference.IsAjouterTotauxEnLigne)
             {
                 var totalIni2 = new Total(ProprieteTotal.GetLibelle(EnumAgregation.Sum, false));
-                totalEnColonne.Totaux.Add(new TotalVM(_reportVM.ObjetBinded, null, totalIni2, false, false, false));
+                totalEnColonne.Totaux.Add(new TotalVM(_reportVM.ObjetBinded, null, totalIni2, false, false, false, null));
             }
 
             totalEnColonne.PositionTotal = preference.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal;

@@ -14,7 +14,7 @@ namespace MyBuilder.RUI.UndoRedo
     /// <summary>
     /// Classe d'action de déplacement d'un champ d'un report.
     /// </summary>
-    public class DeplacerChampReport : UndoRedoBase
+    public partial class DeplacerChampReport : UndoRedoBase
     {
         private readonly ReportVM _ReportVM;
         private readonly EnumFonction _NewFonction;

@@ -120,8 +120,6 @@ namespace MyBuilder.RUI.VueModele
                     }
                     break;
                 case EnumTypeReportVM.ListeDeroulante:
-                case EnumTypeReportVM.ListeDeroulanteMultiple:
-                case EnumTypeReportVM.ListeDeroulanteArborescente:
                     {
                         var champLD = FabriqueChampReport.Fabriquer<ChampReport>(ObjetBinded, EnumQualification.Dimension);
                         champLD.Fonction = EnumFonction.ListeDeroulante;
@@ -236,7 +234,7 @@ namespace MyBuilder.RUI.VueModele
                 BaseDeDonnee baseDeDonnee = null;
                 if (!ObjetBinded.IsMultiReport)
                 {
-                    ConnexionBaseDeDonnee connexionBaseDeDonnee = ObjetBinded.Modele.GetConnexionBaseDeDonneeModele(EnumTypeExecution.Interne);
+                    ConnexionBaseDeDonnee connexionBaseDeDonnee = (ObjetBinded.Modele as Modele)?.GetConnexionBaseDeDonneeModele(EnumTypeExecution.Interne);
                     if (connexionBaseDeDonnee != null)
                         baseDeDonnee = connexionBaseDeDonnee.BaseDeDonnees.First();
                 }
@@ -269,7 +267,7 @@ namespace MyBuilder.RUI.VueModele
         private bool CanVoirValeursChampModele()
         {
             ChampComplementVM c = GetChampsDestinationSelectionnes().GetPremierSiUnique();
-            return c != null && SelectedComplementModeleVM.ChampsCalculedReport.All(a => a != c) && (modelePublieVM != null && modelePublieVM.ObjetBinded.ChargementETL != EnumChargementETL.Report || !c.ObjetBinded.IsAgrege);
+            return c != null && SelectedComplementModeleVM.ChampsCalculedReport.All(a => (object)a != c) && (modelePublieVM != null && modelePublieVM.ObjetBinded.ChargementETL != EnumChargementETL.Report || !c.ObjetBinded.IsAgrege);
         }
 
         private void VoirValeursChampModele()

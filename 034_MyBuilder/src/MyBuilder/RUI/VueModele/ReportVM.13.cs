@@ -206,7 +206,7 @@ namespace MyBuilder.RUI.VueModele
             ParentesToDeactivate.AddRange(tempChampReports.Where(e => e.Identifiant != destination.Identifiant && e.ReadOnlyParentesTotaux.Contains(destination.Identifiant))); 
             if (tempTotaux != null)
             {
-                totaux.AddRange(tempTotaux.Where(t => t.Identifiant != destination.Identifiant && t.ReadOnlyParentesTotaux.Contains(destination.Identifiant)));
+                totaux.AddRange(tempTotaux.Where(t => t.Identifiant.ToString() != destination.Identifiant && t.ReadOnlyParentesTotaux.Contains(destination.Identifiant)));
             }
             // The move is simple only when no field and no total depends on the moved field.
             if (!totaux.Any() && !ParentesToDeactivate.Any())
@@ -254,7 +254,7 @@ namespace MyBuilder.RUI.VueModele
                 champReports.AddRange(tempChampReports.Where(e => e.Identifiant != destination.Identifiant && e.ReadOnlyParentesTotaux.Contains(champVM.ObjetBinded.Identifiant)));
                 if (tempTotaux != null)
                 {
-                    totaux.AddRange(tempTotaux.Where(e => e.Identifiant != destination.Identifiant && e.ReadOnlyParentesTotaux.Contains(champVM.ObjetBinded.Identifiant)));
+                    totaux.AddRange(tempTotaux.Where(e => e.Identifiant.ToString() != destination.Identifiant && e.ReadOnlyParentesTotaux.Contains(champVM.ObjetBinded.Identifiant)));
                 }
                 if (totaux.Any() || champReports.Any())
                 {

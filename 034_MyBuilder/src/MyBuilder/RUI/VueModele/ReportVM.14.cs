@@ -110,7 +110,7 @@ namespace MyBuilder.RUI.VueModele
                 var surcharges = ObjetBinded.ProprieteGraphique.SurchargeSerie;
                 // Only the last override that contains the field is offered for removal, even when
                 // several contain it.
-                var surcharge = surcharges.LastOrDefault(x => x.Elements.Contains(champReportVM));
+                var surcharge = surcharges.LastOrDefault(x => x.NomSerie == champReportVM.Nom);
 
                 if (surcharge != null && Prompt.ShowQuestion(string.Format(Traduction.rs_confirmationSuppressionSurcharge,surcharge.Nom)) == EnumDialogResult.Yes)
                     undoRedoBase.AddSousAction(new RemoveSurchargeSerieUndoRedo(surcharges, surcharge));

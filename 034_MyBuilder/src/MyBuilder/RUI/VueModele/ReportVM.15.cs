@@ -271,7 +271,7 @@ namespace MyBuilder.RUI.VueModele
 					// dropped. ToList is taken first because the collection is changed inside the
 					// loop.
 					foreach (ChampBase item3 in complementModele.ChampsFavoris.Where((ChampBase c) => !c.Identifiant.IsIn(from ch in champ2
-																														  select ((IChampToModele)ch).IdChamp)).ToList())
+																														  select ch.Identifiant)).ToList())
 					{
 						complementModele.ChampsFavoris.Remove(item3);
 					}
@@ -351,7 +351,7 @@ namespace MyBuilder.RUI.VueModele
 							// Authentication runs for a plain report, or for a multi- or
 							// sub-report whose project is not loaded yet; a sub-report of a loaded
 							// project reuses the existing session.
-							ProcessusAuthentification.EtatProcessusAuth mon = ProcessusAuthentification.ProcederAuthentification(projet.ObjetBinded, GetManagerProjetBuilder(), estLocalSiPossible: true, (SourceProjetClient source, Projet projet) => new AuthentificationPersistanceMySystem(source, projet));
+							MyKernel.BI.Service.Authentification.RetourAuthentification mon = ProcessusAuthentification.ProcederAuthentification(projet.ObjetBinded, GetManagerProjetBuilder(), true, (source, projetSource) => projet, false);
 							if (mon.Resultat == EnumRetour.Echec)
 							{
 								return false;

@@ -105,12 +105,12 @@ namespace MyBuilder.RUI.VueModele
                     }
                     // Authentication only stops the reload when the user abandons it; other
                     // results go on to load the model.
-                    if (ProcessusAuthentification.ProcederAuthentification(source, GetManagerProjetBuilder(), true, (client, projet) => new AuthentificationPersistance_PasswordCallBack(projet), false, null, Traduction.rs_ServerRedemarrerVVReconnecter).Resultat == EnumRetour.Abandon)
+                    if (ProcessusAuthentification.ProcederAuthentification(source, GetManagerProjetBuilder(), true, (client, projet) => sourceVm, false, null, Traduction.rs_ServerRedemarrerVVReconnecter).Resultat == EnumRetour.Abandon)
                     {
                         return false;
                     }
 
-                    Modele modeleLoad = source.PersistanceProjet.Projet.GetDossierPublied(nomSelectedDossierRename).Modeles.GetByNomOrDefault(nomSelectedModeleRename);
+                    Modele modeleLoad = source.PersistanceProjet.Projet.DossierPublies.GetByNomOrDefault(nomSelectedDossierRename).Modeles.GetByNomOrDefault(nomSelectedModeleRename);
                     IRetourAvecErreur retourModele = source.ChargerModeleEtConnexion(modeleLoad);
                     if (!retourModele.IsOperationReussie)
                     {
@@ -608,7 +608,7 @@ namespace MyBuilder.RUI.VueModele
             if (this.MultiReportDC != null && ObjetBinded != null && CanEditMultiReport())
             {
                 var sousReports = this.MultiReportDC.SousReports.Select(o => o.SelectedSourceBaseVM?.ObjetBinded);
-                List<SourceProjetBuilder> sources = sousReports.OfType<SourceProjetBuilder>().DistinctBy(o => o.PersistanceProjet.Id).ToList();
+                List<SourceProjetBuilder> sources = sousReports.OfType<SourceProjetBuilder>().DistinctBy(o => o.PersistanceProjet.Projet?.Identifiant).ToList();
                 if (sources.Count() > 1)
                     return new RetourAvecErreur(false, Traduction.rs_LimitationsCroisementModeleStarter, Traduction.rs_LimitationsCroisementModeleStarter);
 

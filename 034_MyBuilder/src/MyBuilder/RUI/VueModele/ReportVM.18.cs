@@ -208,18 +208,22 @@ namespace MyBuilder.RUI.VueModele
             MemoryCacheListListObjectHelper.Singleton.Supprimer(new CleMemoryCacheListListObject(sourceLocale.Nom, true));
             MemoryCacheListListObjectHelper.Singleton.Supprimer(new CleMemoryCacheListListObject(sourceLocale.Nom, false));
             ConfigurationFichierBaseVM? configuration = null;
+            var selecteurDestination = new SelecteurMultiple<ChampBaseLocalBaseVM>(Traduction.rs_ListeChampsDestination);
+            var selecteurColonne = new SelecteurMultiple<ChampSourceVM>(Traduction.rs_ListeColonnesSource);
+            var langue = GetManagerProjetBuilder().GetLangueEffectivePourFormule();
+            bool isVerrouilled = ((ItemProjetBase)modeleFichier).InfoExtension.Heritage.IsItemVerrouilled;
             // The configuration view model is rebuilt from the stored structure type. An unhandled
             // type throws instead of going on without a configuration.
             switch (sourceLocale.Configuration.TypeStructure)
             {
                 case EnumStructure.Texte:
-                    configuration = new ConfigurationTexteVM(modeleFichier, langue: GetManagerProjetBuilder().GetLangueEffectivePourFormule(), typeOrigine: ((ItemProjetBase)modeleFichier).InfoExtension.Heritage.IsItemVerrouilled);
+                    configuration = new ConfigurationTexteVM(modeleFichier, selecteurDestination, selecteurColonne, null, langue, null, null, false, isVerrouilled);
                     break;
                 case EnumStructure.WebService:
-                    configuration = new ConfigurationWebServiceVM(modeleFichier, langue: GetManagerProjetBuilder().GetLangueEffectivePourFormule(), typeOrigine: ((ItemProjetBase)modeleFichier).InfoExtension.Heritage.IsItemVerrouilled);
+                    configuration = new ConfigurationWebServiceVM(modeleFichier, selecteurDestination, selecteurColonne, null, langue, null, null, false, isVerrouilled);
                     break;
                 case EnumStructure.Excel:
-                    ConfigurationExcelVM configurationExcel = new(modeleFichier, langue: GetManagerProjetBuilder().GetLangueEffectivePourFormule(), typeOrigine: ((ItemProjetBase)modeleFichier).InfoExtension.Heritage.IsItemVerrouilled);
+                    ConfigurationExcelVM configurationExcel = new(modeleFichier, selecteurDestination, selecteurColonne, null, langue, null, null, false, isVerrouilled);
                     // An Excel configuration must load its zones before data can be generated, so
                     // this is awaited first.
                     await configurationExcel.RecupererZoneAsync(false);

@@ -522,7 +522,7 @@ namespace MyBuilder.RUI.VueModele
             // The current value is reapplied to each TCD position view model so that it recomputes
             // its state for the new report type. This relies on ChangeCurrentValue reacting even
             // when the value is unchanged.
-            MyCore.FW.Helper.EnumerableHelper.ForEach(ProprieteGenerale.PositionsTcd, vm => vm.ChangeCurrentValue(vm.Valeur));
+            MyCore.FW.Helper.EnumerableHelper.ForEach(ProprieteGenerale.PositionsTcd, vm => vm.Valeur = vm.Valeur);
             RefreshFonctionChamps();
             // A prompt report always opens on the WHERE filter tab. For other types the previous
             // tab selection is kept.

@@ -66,7 +66,7 @@ namespace MyBuilder.RUI.VueModele
                     return;
                 }
 
-                var modele = ObjetBinded.Modele;
+                var modele = (Modele)ObjetBinded.Modele;
 
                 var connexionPourExecution = modele.GetConnexionBaseDeDonneeModele(EnumTypeExecution.PourExecution);
 
@@ -184,7 +184,7 @@ namespace MyBuilder.RUI.VueModele
                         // the list is empty, and the outer catch then reports that exception.
                         var retourPrepMulti = PreparateurMultiRequete.PreparationDesRequetes(selectRequetes, modele,
                             champsDispo, filtreWhere, filtreHaving, afficheLigneVide, connexionPourExecution,
-                            connexionPourExecution.BaseDeDonnees.First());
+                            connexionPourExecution.BaseDeDonnees.First(), false, EnumTypeExecution.PourExecution);
 
                         if (!retourPrepMulti.IsOperationReussie)
                         {
@@ -206,11 +206,11 @@ namespace MyBuilder.RUI.VueModele
                         PreparationMoteurSQL preparation = PreparateurMoteurSQL.PreparerGenererListeEnregistrementSourceOuDW(
                             modele,
                             modele, champsDispo,
-                            filtreWhere, filtreHaving);
+                            filtreWhere, filtreHaving, false, EnumTypeExecution.PourExecution, false);
 
                         var valeur2 = GenerateurListeEnregistrementKernel.GenererRequeteSQL(connexionPourExecution,
                             connexionPourExecution.BaseDeDonnees.First(), preparation, filtreWhere, filtreHaving,
-                            afficheLigneVide);
+                            afficheLigneVide, false, true, EnumTypeExecution.PourExecution);
 
                         if (!valeur2.IsOperationReussie)
                         {
@@ -281,7 +281,7 @@ namespace MyBuilder.RUI.VueModele
                             {
                                 // The comparison is on exact SQL text. A total whose query matches
                                 // one already listed, including the main query, is skipped.
-                                if (voirRequeteVMs.Select(x => x.RequeteSQL).Contains(preparationRequete.RequeteSQL))
+                                if (voirRequeteVMs.Select(x => x.Requete).Contains(preparationRequete.RequeteSQL))
                                 {
                                     continue;
                                 }
@@ -318,7 +318,7 @@ namespace MyBuilder.RUI.VueModele
 
                         // The same exact-text duplicate rule as in the multi-query branch applies
                         // here.
-                        if (!voirRequeteVMs.Select(x => x.RequeteSQL).Contains(retourString))
+                        if (!voirRequeteVMs.Select(x => x.Requete).Contains(retourString))
                         {
                             voirRequeteVMs.Add(new VoirRequeteVM(
                                 SelectedTypeReportVM == EnumTypeReportVM.TableauCroise
@@ -513,12 +513,12 @@ namespace MyBuilder.RUI.VueModele
 
             var preparation =
                 PreparateurMoteurSQL.PreparerGenererListeEnregistrementSourceOuDW(report,
-                    modele, champsAgreges, filtreWhere, filtreHaving);
+                    modele, champsAgreges, filtreWhere, filtreHaving, false, EnumTypeExecution.Total, false);
 
             // Like the main query, this targets the first database of the connection.
             var valeur = GenerateurListeEnregistrementKernel.GenererRequeteSQL(connexionPourExecution,
                 connexionPourExecution.BaseDeDonnees.First(), preparation, filtreWhere,
-                filtreHaving, afficheLigneVide);
+                filtreHaving, afficheLigneVide, false, true, EnumTypeExecution.Total);
 
             return valeur;
         }

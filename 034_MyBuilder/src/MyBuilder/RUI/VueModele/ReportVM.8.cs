@@ -36,6 +36,7 @@ using MyCore.FW.Helper;
 
 
 using MyKernel.BI.Execution.Interface;
+using MyKernel.BI.Execution.Helper;
 using MyException.FW.Classe;
 using MyKernel.Engine.Moteur;
 using MyKernel.Engine.Moteur.Classe;
@@ -147,7 +148,7 @@ namespace MyBuilder.RUI.VueModele
             // whose own aggregation is not Personnalisee is used for all of them instead.
             AppliquerAgregation(champFinal, total.AgregationGenerale);
             // Mappe en formule execution.
-            var firstSelect = (from c in report.GetChampsReport(true, true, true) select c.BaseColonne).Cast<IFormuleExecutionBI<Champ>>().ToList();
+            var firstSelect = (from c in report.GetChampsReport(true, true, true) select FabriqueFormuleExecution.CreerChampFormuleExecutionBI(c)).ToList();
             // Only the formulas that pass IsFormuleExecutionAPreparer are changed for the total
             // run. The same list is used afterwards to restore them, so the two steps must keep
             // working on the same items.

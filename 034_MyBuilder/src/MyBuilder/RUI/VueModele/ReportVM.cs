@@ -376,7 +376,7 @@ namespace MyBuilder.RUI.VueModele
             // rules are checked right away with Verifier so their state is correct before the view
             // first binds.
             Avertissements.Add(GetReportDossierRules());
-            Avertissements.Add(new gp(ObjetBinded));
+            Avertissements.Add(new MyBuilder.RUI.VueModele.Regles.RegleTitreReportUtiliseChampObsolete(ObjetBinded));
             controleurPi = new ReportFieldsRule(this);
             Regles.Add(GetReportPiRules());
             controleurKw = new ReportFormulaRule(this);
