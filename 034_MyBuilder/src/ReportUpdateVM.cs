@@ -389,7 +389,7 @@ internal partial class ReportUpdateVM : VueModeleBaseDC
                 // In the command-line context every flagged field in the flattened tree whose
                 // report type is the default, Matrice or TableauSurfaceMontee gets the chart flag
                 // set before the update starts.
-                foreach (var ronfleuse in ReportElementFlattener.Flatten(this.Classeur.Liste).Select(x => x.ChampBuilder).Where(x => x.IsDoette))
+                foreach (var ronfleuse in ReportElementFlattener.Aplatir(this.Classeur.Liste).Select(x => x.ChampBuilder).Where(x => x.IsDoette))
                 {
                     if (ronfleuse.TypeReport().IsIn(default(EnumTypeReport), EnumTypeReport.Matrice, EnumTypeReport.TableauSurfaceMontee))
                     {
