@@ -377,7 +377,7 @@ internal partial class ReportUpdateVM : VueModeleBaseDC
 
         // needsRefresh starts false and is only ever set to false here, so the automatic update
         // branch below is never entered with the code as shown.
-        if (listeMiseAJourVm.Any(x => x.ChampBuilder.IsDoette))
+        if (listeMiseAJourVm.Any(x => x.ObjetBinded.IsChecked == true))
         {
             needsRefresh = false;
         }
@@ -386,10 +386,10 @@ internal partial class ReportUpdateVM : VueModeleBaseDC
         {
             if (_isUtiliseDansContexteCli)
             {
-                // In the command-line context every flagged field in the flattened tree whose
+                // In the command-line context every ticked report in the flattened tree whose
                 // report type is the default, Matrice or TableauSurfaceMontee gets the chart flag
                 // set before the update starts.
-                foreach (var ronfleuse in ReportElementFlattener.Aplatir(this.Classeur.Liste).Select(x => x.ChampBuilder).Where(x => x.IsDoette))
+                foreach (var ronfleuse in ReportElementFlattener.Aplatir(this.Classeur.Liste).Select(x => x.ObjetBinded).Where(x => x.IsChecked == true))
                 {
                     if (ronfleuse.TypeReport().IsIn(default(EnumTypeReport), EnumTypeReport.Matrice, EnumTypeReport.TableauSurfaceMontee))
                     {

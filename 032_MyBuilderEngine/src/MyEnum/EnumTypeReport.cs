@@ -50,5 +50,8 @@ public enum EnumTypeReport : int
     ListingDynamique,
     Texte,
     // A dashboard page that a multi-report may hold as a sub-report.
-    Page
+    Page,
+    // The kinds that the workbook update draws with their chart from the command line.
+    Matrice,
+    TableauSurfaceMontee
 }

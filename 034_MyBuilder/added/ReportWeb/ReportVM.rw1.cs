@@ -4,6 +4,7 @@ using MyBuilder.BI.BI.Classe;
 using MyException.FW.Classe;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Execution;
+using MyKernel.BI.Execution.Interface;
 
 namespace MyBuilder.RUI.VueModele
 {
@@ -34,6 +35,16 @@ namespace MyBuilder.RUI.VueModele
         /// and the dossier rules follow the field that is selected.
         /// </summary>
         private void OnSelectionChanged() => OnChampReportSelectionChanged(SelecteurChampReport, null);
+
+        /// <summary>
+        /// A total's queries are prepared with the distinct counts cleared, as the multi-query display does, and
+        /// the counts are set back afterwards.
+        /// </summary>
+        private static bool IsFormuleExecutionAPreparer(IFormuleExecutionBI<Champ> formule) => formule.IsDistinct;
+
+        private static void PreparerFormuleExecution(IFormuleExecutionBI<Champ> formule) => formule.IsDistinct = false;
+
+        private static void RestaurerFormuleExecution(IFormuleExecutionBI<Champ> formule) => formule.IsDistinct = true;
     
         /// <summary>
         /// The field whose grouping a removal breaks, and the totals of the other fields that are grouped on it.
