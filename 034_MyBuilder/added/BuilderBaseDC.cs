@@ -81,7 +81,7 @@ namespace MyBuilder.RUI.VueModele
             }
         }
 
-        public virtual ReportVM CreerReportVM(ReportExecutableBase report, BuilderBaseDC builderDC, UndoRedoManager undoRedoManager, ManagerProjetBuilderBase manager, GalroVik.RUI.VueModele.Interface.ISelecteur selecteur, bool isSelection)
+        public virtual ReportVM CreerReportVM(ReportExecutableBase report, BuilderBaseDC builderDC, UndoRedoManager undoRedoManager, ManagerProjetBuilderBase manager, GalroVik.RUI.VueModele.Interface.ISelecteur selecteur, bool isSelection = false)
         {
             return new ReportVM(report, builderDC, undoRedoManager, manager, selecteur, isSelection);
         }

@@ -37,6 +37,11 @@ namespace MyBuilder.RUI.VueModele
         private void OnSelectionChanged() => OnChampReportSelectionChanged(SelecteurChampReport, null);
 
         /// <summary>
+        /// Everything is deselected: the filters, the model's fields and the report's fields.
+        /// </summary>
+        public void DeselectionnerTout() => DeselectionnerTout(true);
+
+        /// <summary>
         /// A total's queries are prepared with the distinct counts cleared, as the multi-query display does, and
         /// the counts are set back afterwards.
         /// </summary>
