@@ -18,33 +18,31 @@ internal sealed class ReportExecutionAccessor
 
     /// <summary>
     /// The arguments are the check that gives the cells of the reports to update (all the workbook's reports when
-    /// there is none; the flag tells an explicit choice, whose reports come ticked) and the update window. Each
-    /// report read becomes an element under the window's workbook; a report that cannot be read is a warning.
+    /// there is none) and the update window. Each report read that the window does not list yet becomes a ticked
+    /// element under the window's workbook; a report that cannot be read is a warning.
     /// </summary>
     internal RetourAvecListErreurEtWarnings<List<MiseAJourReportElementVM>> RetournerMiseAJourV2(object[] arguments)
     {
         var verification = (Func<RetourAvecErreur<Tuple<bool, List<IMyRange>>>>)arguments[0];
         var miseAJour = (ReportUpdateVM)arguments[1];
         List<IMyRange> cellules = null;
-        bool isChoixExplicite = false;
         if (verification != null)
         {
             var retourVerification = verification();
             if (!retourVerification.IsOperationReussie)
                 return new RetourAvecListErreurEtWarnings<List<MiseAJourReportElementVM>>(retourVerification);
-            isChoixExplicite = retourVerification.Retour.Item1;
             cellules = retourVerification.Retour.Item2;
         }
 
         var processus = new ProcessusReporting(manager, null, manager.GetPreferenceMaxAllowedMemory());
         var reports = processus.GetReportsClasseurEtFabriquer(miseAJour.TableurGenerer, string.Empty,
-            cellule => cellules == null || cellules.Any(c => c.Equals(cellule)));
+            cellule => (cellules == null || cellules.Any(c => c.Equals(cellule))) && !miseAJour.Classeur.Liste.Any(e => cellule.Equals(e.ObjetBinded.Cellule)));
         var retour = new RetourAvecListErreurEtWarnings<List<MiseAJourReportElementVM>>(new List<MiseAJourReportElementVM>());
         retour.Warnings.AddRange(reports.Erreurs);
         retour.Warnings.AddRange(reports.Warnings);
         foreach (ReportExecutionCellule report in reports.Retour)
         {
-            report.IsChecked = isChoixExplicite || cellules == null;
+            report.IsChecked = true;
             retour.Retour.Add(new MiseAJourReportElementVM(report, miseAJour.Classeur, report.GetNomReport(), report.Cellule.NomFeuille, false, report.ReportCharged));
         }
         return retour;

@@ -15,13 +15,14 @@ internal partial class ReportUpdateVM
     internal TableurBase TableurGenerer => _tableurGenerer;
 
     /// <summary>
-    /// The run that updates the workbook is made once, without its own cancellation window: this window shows its
-    /// progress. The save option starts from the preference.
+    /// The run that updates the workbook is made once, without its own cancellation window or question: this window
+    /// shows its progress, and its save option, which starts from the preference when the caller allows saving, saves
+    /// the workbook after the update.
     /// </summary>
     private void InitialisationGenerale()
     {
-        IsSauvegarde = _isSauvegreExecution;
-        _updateExecutionReportVM = new ReportExecutionVM(_tableurGenerer, false, Classeur, projectBuilderManager, this, _workerManager, Titre, _isSauvegardeExecution);
+        IsSauvegarde = _isSauvegreExecution && _isSauvegardeExecution;
+        _updateExecutionReportVM = new ReportExecutionVM(_tableurGenerer, false, Classeur, projectBuilderManager, this, _workerManager, Titre, false);
     }
 
     /// <summary>
