@@ -21,6 +21,9 @@ namespace MyAdministrator.RUI.VueModele
 
         public ObservableCollection<ProprietesGroupeVM> ProprietesGroupes { get; }
 
+        /// <summary>Shows the groups again, which lets the group editing window validate.</summary>
+        internal void IsVider() => OnPropertyChanged(nameof(ProprietesGroupes));
+
         /// <summary>A group removed from the project leaves the list.</summary>
         internal void ProprieteaSelected(UtilisateurGroupeVM groupeVM)
         {

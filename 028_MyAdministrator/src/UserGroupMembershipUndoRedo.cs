@@ -10,8 +10,8 @@ using MyAdministrator.RUI.VueModele;
 
 /// <summary>
 /// Records one edit of a user's group memberships so it can be applied and reversed. The removed
-/// groups are read from the view model when the change is constructed, so it must be built after
-/// the edit is reflected there.
+/// groups are read from the view model when the change is constructed: the listed groups that
+/// are not among the added ones.
 /// </summary>
 internal sealed class UserGroupMembershipUndoRedo : UndoRedoBase
 {
@@ -25,9 +25,9 @@ internal sealed class UserGroupMembershipUndoRedo : UndoRedoBase
     {
         this._Utilisateur = utilisateur;
         this._ProprietesGroupesVM = proprietesGroupesVM;
-        // A group counts as removed when it is listed in the group properties but does not
-        // currently contain the user.
-        this._GroupeEnlevees = this._ProprietesGroupesVM.ProprietesGroupes.Select(p => p.UtilisateurGroupe).Where(ug => !ug.Utilisateurs.Contains(utilisateur)).ToList();
+        // A group counts as removed when it is listed in the group properties but is not among the
+        // added groups; the admin group, which the caller leaves out, stays as it is.
+        this._GroupeEnlevees = this._ProprietesGroupesVM.ProprietesGroupes.Select(p => p.UtilisateurGroupe).Where(ug => !groupeAjoutes.Contains(ug) && !ug.IsGroupeAdmin).ToList();
         this._GroupeAjoutes = groupeAjoutes;
 
         // Distinct keeps a group from being listed twice when it appears in both the added and

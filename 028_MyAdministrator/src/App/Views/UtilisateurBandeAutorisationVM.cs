@@ -15,6 +15,7 @@ using MyKernel.BI.Securite.Classe;
 using MyKernel.RUI.VueModele;
 using GalroVik.RUI.VueModele.BI.DbColumns;
 using MyKernel.RUI.VueModele.Interface;
+using MyAdministrator.RUI.VueModele;
 using MyAdministrator.RUI.VueModele.BI;
 using MyKernel.RUI.VueModele.Comparaison.Interface;
 using MyKernel.RUI.VueModele.Comparaison.ResultatComparaison;

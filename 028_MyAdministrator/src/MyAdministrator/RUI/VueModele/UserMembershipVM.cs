@@ -103,7 +103,7 @@ namespace MyAdministrator.RUI.VueModele
             // so the warning appears on opening.
             if (utilisateurBase is UtilisateurGroupe userGroup && userGroup.IsGroupeAdmin)
             {
-                RegleLambda regle = new RegleLambda(() => ((Projet)projetDC.ObjetBinded).GestionUtilisateurs.AdminSupprimable(), EnumRegleIcone.WarningType);
+                RegleLambda regle = new RegleLambda(() => new RetourAvecErreur(((Projet)projetDC.ObjetBinded).GestionUtilisateurs.AdminSupprimable(), Traduction.rs_ReglePresenceUtilisateurAdmin), EnumRegleIcone.WarningType);
                 Regles.Add(regle);
                 RegleHelper.Verifier(Regles);
             }

@@ -6,7 +6,7 @@ using System.Windows.Documents;
 
 namespace MyKernel.RUI.VueModele
 {
-	public static class ObservableCollectionHelper
+	public static partial class ObservableCollectionHelper
 	{
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace MyKernel.RUI.VueModele
     /// <summary>
     /// VM d'une base d'<see cref="UtilisateurBase"/>
     /// </summary>
-    public class UtilisateurBaseVM<T> : VueModeleBase<T>, IUtilisateurBaseVM, IRecherchable where T : UtilisateurBase
+    public partial class UtilisateurBaseVM<T> : VueModeleBase<T>, IUtilisateurBaseVM, IRecherchable where T : UtilisateurBase
     {
         /// <summary>
         /// Le nom en cache de la propriété <see cref="Nom"/>

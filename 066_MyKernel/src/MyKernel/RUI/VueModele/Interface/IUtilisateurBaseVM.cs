@@ -4,7 +4,7 @@ using MyKernel.BI.Securite.Classe;
 
 namespace MyKernel.RUI.VueModele.Interface;
 
-public interface IUtilisateurBaseVM : INom, IRecherchable
+public partial interface IUtilisateurBaseVM : INom, IRecherchable
 {
     UtilisateurBase UtilisateurDeBase { get; }
 

@@ -14,5 +14,6 @@ public enum EnumRegleIcone
     Error,
     Aucun,
     Checked,
-    Erreur
+    Erreur,
+    WarningType = Warning
 }
