@@ -25,7 +25,7 @@ internal sealed class RenameReportCommand : UndoRedoBase
     protected override void InternalDo()
     {
         report.Nom = newName;
-        dns();
+        report.NotifyPropertyChangedInternal();
         // Fields with a null name are skipped so EndsWith is never called on null.
         foreach (var cReportVM in report.GetReportFinalVM().GetChampsUtilised().Where(c => c.Nom != null))
         {
@@ -49,7 +49,7 @@ internal sealed class RenameReportCommand : UndoRedoBase
     protected override void InternalUnDo()
     {
         report.Nom = oldName;
-        dns();
+        report.NotifyPropertyChangedInternal();
         foreach (var cReportVM in report.GetReportFinalVM().GetChampsUtilised().Where(c => c.Nom != null))
         {
             // Undo reverses the match, looking for names that end with the new name.

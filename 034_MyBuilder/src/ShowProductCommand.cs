@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 /// <summary>
 /// Commande affichant le produit, avec ouverture éventuelle d'un projet ou d'un rapport
 /// </summary>
-internal sealed class ShowProductCommand : CommandBase
+internal sealed partial class ShowProductCommand : CommandBase
 {
     /// <summary>
     /// L'événement à brancher sur l'affichage de la fenêtre principale

@@ -19,6 +19,8 @@ namespace MyTableur.FW.FW.MyEnum
 		OpenOffice,
 		// The names under which the Excel driver (049) reads these values.
 		Normal = Classeur,
-		WebPage = Html
+		WebPage = Html,
+		// The Open XML workbook (.xlsx) that the default workbook format writes.
+		XlOpenXmlWorkbook = xlWorkbookDefault
 	}
 }

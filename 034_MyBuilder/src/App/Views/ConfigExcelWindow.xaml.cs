@@ -39,7 +39,7 @@ sealed partial class ConfigExcelWindow : MyWindow
         // indicator.
         if (GetVueModele().ConfigurationVM is ConfigurationExcelVM vm)
         {
-            await vm.RecupererZoneAsync();
+            await vm.RecupererZoneAsync(false);
         }
 
         // Not reached if RecupererZoneAsync throws, so the window would stay in its loading state.

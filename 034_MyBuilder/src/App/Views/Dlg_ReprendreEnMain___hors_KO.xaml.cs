@@ -117,7 +117,7 @@ namespace App.Views
 
 			// Without an initial copy, the open content is saved back to the workbook path as it
 			// is.
-			if (IsFichierExiste(initialFilePath))
+			if (FileHelper.IsFichierExiste(initialFilePath))
 			{
 				Message = Traduction.rs_OuvertureAncienneVersion;
 
@@ -141,7 +141,7 @@ namespace App.Views
 			#region Supprimer les fichiers temporaires
 
 			// Only the initial copy is deleted; the final copy is left in place.
-			SupprimerFichier(initialFilePath);
+			FileHelper.SupprimerFichier(initialFilePath);
 
 			#endregion
 

@@ -26,7 +26,7 @@ namespace App.Views
             this.ContentRendered += this.FenetreEnteteSection_ContentRendered;
             this.valueTextBox.IsEnabledChanged += this.TbLibelleSectionSiVide_IsEnabledChanged;
             
-            this.Title = string.Format(Traduction.rs_ProprieteDuChamp, dataContext.Titre());
+            this.Title = string.Format(Traduction.rs_ProprieteDuChamp, dataContext.Nom);
         }
 
         public override string NomUniquePourSizeForm

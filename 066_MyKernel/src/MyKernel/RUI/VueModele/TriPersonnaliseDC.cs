@@ -28,7 +28,7 @@ using MyKernel.BI.Execution.Classe;
      /// <summary>
      /// Editable custom order: add, import, export, and reorder values.
      /// </summary>
-     public sealed class TriPersonnaliseDC
+     public sealed partial class TriPersonnaliseDC
          : TriFixerBaseDC
          , IConteneurDraggable<ValeurTexteModifiableVM>
      {
