@@ -360,8 +360,8 @@ namespace MyBuilder.RUI
             // built, not now.
             FabriquePreference.Initialiser(() =>
                 new PreferenceBuilder());
-            FabriqueSourceProjet.Initialiser(s => new MyBuilder.BI.BI.Classe.SourceProjetBuilder(s),
-                (s, p) => new MyBuilder.BI.BI.Classe.SourceProjetBuilder(s, p));
+            FabriqueSourceProjet.Initialiser(s => new MyBuilder.BI.BI.Classe.SourceProjetBuilder(EditeurRUI.Produit, s),
+                (s, p) => new MyBuilder.BI.BI.Classe.SourceProjetBuilder(EditeurRUI.Produit, s, p));
             ReportBuilder.InitialiserFabrique();
             InjecteurServiceAutorisationLicence.Initialiser();
 
@@ -694,7 +694,7 @@ namespace MyBuilder.RUI
                 foreach (IMyRange r in ranges)
                 {
                     var r2 = tb.GetReportRange(r, reader);
-                    reports.AddRange(r2.SelectMany(c => c.ImyRanges));
+                    reports.AddRange(r2.SelectMany(c => c.Cellules));
                 }
 
                 // Reports found under the selected ranges win. The workbook-wide scan runs only
@@ -800,7 +800,7 @@ namespace MyBuilder.RUI
                     }
 
                     SourceProjetClientVM? r1 = _produitVM.ManagerConfigurationBuilderVM.AllSources
-                        .FirstOrDefault(s => s.CleSource == sourceReportProjet.GetCle()) as SourceProjetClientVM;
+                        .FirstOrDefault(s => s.ObjetBinded == sourceReportProjet.SourceProjet) as SourceProjetClientVM;
                     if (r1 != null)
                     {
                         // Authentication is run again for the matching configured source. If the
