@@ -228,7 +228,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     Finaliser();
   }
 
-  private async Task GenererRecuperateur()
+  internal async Task GenererRecuperateur()
   {
     if (_ReportBuilder.Source is SourceReportProjetBuilder lSourceProjet)
     {

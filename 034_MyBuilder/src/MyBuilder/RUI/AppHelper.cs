@@ -871,7 +871,7 @@ namespace MyBuilder.RUI
                 if (report2.ProprieteGenerale.IsMaitre)
                 {
                     MasterDetailZoomBuilder zoom = new MasterDetailZoomBuilder(tb, anc, ancre, _produitVM.jgx(), _produitVM, false);
-                    await zoom.ahw();
+                    await zoom.ExecuterZoomAsync();
 
                     return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
                 }
@@ -881,7 +881,7 @@ namespace MyBuilder.RUI
 
                 ReportZoomVM zoom2 = new ReportZoomVM(tb, anc, ancre,
                     _produitVM.ManagerReport, report2, exeZoom);
-                await zoom2.jif();
+                await zoom2.GenererRecuperateur();
                 // A null or failed zoom result closes nothing and shows nothing. It is treated as
                 // cancelled.
                 if (zoom2.Result == null || !zoom2.Result.IsOperationReussie)
