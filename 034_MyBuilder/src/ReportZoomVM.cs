@@ -373,7 +373,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     if (_ExecutionSource.IsExecutionMySystem)
     {
       Modele lModele = (Modele)Modele;
-      List<IFormuleExecutionBI<Champ>> lChampUtilisesTMP = p_Champ.Select<Champ, IFormuleExecutionBI<Champ>>((Champ x_Fme) => x_Fme).ToList();
+      List<IFormuleExecutionBI<Champ>> lChampUtilisesTMP = p_Champ.Select<Champ, IFormuleExecutionBI<Champ>>((Champ x_Fme) => (IFormuleExecutionBI<Champ>)x_Fme).ToList();
       _Preparation = PreparateurMoteurSQL.PreparerGenererListeEnregistrementSourceOuDW(Modele, lModele, lChampUtilisesTMP, _Where, _Having, pGenererMultiEtendue: false, EnumTypeExecution.Affichage, pUseTableZoom: false);
       ExecutionZoomMySystem? lExecutionZoomMySystem = _ExecutionSource as ExecutionZoomMySystem;
       // An unloaded file model has no SQL. Instead, a reader parameter is built from the requeteur
@@ -438,12 +438,12 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
       // Without a MySystem execution, no SQL is generated and an empty query string is returned.
       if (lExecutionZoomMySystem != null)
       {
-        RetourAvecErreur lResultatTMP = lExecutionZoomMySystem.PersistanceProjet.GetPersistance().ChargerConnexion(lConn);
+        IRetourAvecErreur lResultatTMP = lExecutionZoomMySystem.PersistanceProjet.GetPersistance().ChargerConnexion(lConn, true);
         if (!lResultatTMP.IsOperationReussie)
         {
           return new RetourAvecErreur<string>(lResultatTMP);
         }
-        RetourAvecErreur<string> lRetourAvecErreur = GenerateurListeEnregistrementKernel.GenererRequeteSQL(lConn, lBaseDeDonnee, _Preparation, _Where, _Having, lModele.IsDistinct, pIsZoom: false, pIgnorerOptimisationProcedure: true, lTypeExec);
+        RetourAvecErreur<string> lRetourAvecErreur = GenerateurListeEnregistrementKernel.GenererRequeteSQL(lConn, lBaseDeDonnee, _Preparation, _Where, _Having, lModele.IsDistinct, false, true, lTypeExec);
         if (!lRetourAvecErreur.IsOperationReussie)
         {
           return lRetourAvecErreur;
@@ -463,7 +463,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
 
   protected override IReadOnlyCollection<Champ> GetChampRequete()
   {
-    return _ExecutionSource.GetChampsDesTables(Modele, _TablesInitiales.Concat(_TablesZoom).ToList()).OfType<Champ>().ToList();
+    return _ExecutionSource.GetChampsDesTables(Modele, _TablesInitiales.Concat(_TablesZoom).ToList(), null).OfType<Champ>().ToList();
   }
 
   protected override RetourAvecErreur<IEnumerable<Enregistrement>> GenererEnregistrements(ExecutionZoomBase p_ExecutionZoom, IModeleSource p_Modele, FiltreGroupe p_Where, FiltreGroupe p_Having, IReadOnlyCollection<Champ> p_Champ)
@@ -473,7 +473,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     // the rows are returned.
     if (p_ExecutionZoom.IsExecutionMultiReport)
     {
-      List<IFormuleExecutionBI<Champ>> lChampUtilisesTMP = p_Champ.OfType<ChampReport>().Select<ChampReport, IFormuleExecutionBI<Champ>>((ChampReport x_Champ) => x_Champ).ToList();
+      List<IFormuleExecutionBI<Champ>> lChampUtilisesTMP = p_Champ.OfType<ChampReport>().Select<ChampReport, IFormuleExecutionBI<Champ>>((ChampReport x_Champ) => (IFormuleExecutionBI<Champ>)x_Champ).ToList();
       FiltreGroupe lFiltreWhereTMP = new FiltreGroupe("WHERE", null);
       _ReportBuilder.RemplirFiltreWherePourExecution(lFiltreWhereTMP, true, _ReportBuilder.Source.GetGestionUtilisateurs(), _ReportBuilder.Source.GetUtilisateurLogged());
       FiltreGroupe lFiltreHavingTMP = new FiltreGroupe("WHERE", null);

@@ -68,6 +68,7 @@ namespace GalroVik.FW.MyEnum
         Help,
         Info,
         Interrogation,
-        Logo_Application
+        Logo_Application,
+        Love
     }
 }

@@ -1472,7 +1472,7 @@ namespace App.Views
                         // A failure is reported from inside the task. Without this catch the
                         // exception would stay in an unobserved task and the user would see
                         // nothing.
-                        UtilitairePrompt.ShowException(ex, true);
+                        Prompt.ShowException(ex, true);
                     }
                 });
             }

@@ -195,7 +195,7 @@ namespace App.Views
         /// UseShellExecute is required in .NET 8 to open a URL with the default browser, because
         /// its default is false there.
         /// </summary>
-        private void HandleClickHyperLink(object sender, MouseButtonEventArgs e) => new Process() { StartInfo = { FileName = UrlHelper.SiteFreemium, UseShellExecute = true } }.Start();
+        private void HandleClickHyperLink(object sender, MouseButtonEventArgs e) => new Process() { StartInfo = { FileName = Url.UrlFreemium.SiteFreemium, UseShellExecute = true } }.Start();
         #region RegleDeValidation
 
         public RegleLambda RegleIsAccepteContrat { get; set; }

@@ -53,5 +53,9 @@ namespace MyKernel.BI.Moteur.MyEnum
         /// A user's rights filter, run on the server against the project's local copy of the data.
         /// </summary>
         SYNCHRONIZE_LOCALY,
+        /// <summary>
+        /// A report cell's zoom: the source rows behind the cell, read to be shown.
+        /// </summary>
+        Affichage,
     }
 }
