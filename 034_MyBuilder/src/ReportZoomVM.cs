@@ -260,7 +260,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     Result = RetourAvecErreur.OperationReussie;
     foreach (Champ lItemChampTMP in _ReportBuilder.Modele.EnumererChampDest<Champ>().Where((Champ x_Champ) => x_Champ.ChampAInitialiser(EnumTypeInitialisation.ChampExecution)))
     {
-      ExecutionHelper.GenererFormulesChampsCalculed(lItemChampTMP, pSeulementTraduction: true, pIsNePasSupprimerChampSiPasExpressionSQL: true, _ReportBuilder.Modele, _ReportBuilder.IsMultiReport, _ReportBuilder.GetProjet(), _ReportBuilder.Modele.IsTraductionSQLPossible(EnumTypeExecution.Affichage), EnumTypeExecution.Affichage);
+      ExecutionHelper.GenererFormulesChampsCalculed(lItemChampTMP, true, true, _ReportBuilder.Modele, _ReportBuilder.IsMultiReport, _ReportBuilder.GetProjet(), _ReportBuilder.Modele.IsTraductionSQLPossible(EnumTypeExecution.Affichage), EnumTypeExecution.Affichage);
     }
     _Recuperateur = new RecuperateurValeurs();
     foreach (ReportExecutableBase lItemReportSousJacentTMP in _ReportBuilder.GetReportEtSousReports().ToList())
@@ -374,7 +374,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     {
       Modele lModele = (Modele)Modele;
       List<IFormuleExecutionBI<Champ>> lChampUtilisesTMP = p_Champ.Select<Champ, IFormuleExecutionBI<Champ>>((Champ x_Fme) => (IFormuleExecutionBI<Champ>)x_Fme).ToList();
-      _Preparation = PreparateurMoteurSQL.PreparerGenererListeEnregistrementSourceOuDW(Modele, lModele, lChampUtilisesTMP, _Where, _Having, pGenererMultiEtendue: false, EnumTypeExecution.Affichage, pUseTableZoom: false);
+      _Preparation = PreparateurMoteurSQL.PreparerGenererListeEnregistrementSourceOuDW(Modele, lModele, lChampUtilisesTMP, _Where, _Having, false, EnumTypeExecution.Affichage, false);
       ExecutionZoomMySystem? lExecutionZoomMySystem = _ExecutionSource as ExecutionZoomMySystem;
       // An unloaded file model has no SQL. Instead, a reader parameter is built from the requeteur
       // type: text, Excel or web service. Any other type throws.
@@ -478,7 +478,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
       _ReportBuilder.RemplirFiltreWherePourExecution(lFiltreWhereTMP, true, _ReportBuilder.Source.GetGestionUtilisateurs(), _ReportBuilder.Source.GetUtilisateurLogged());
       FiltreGroupe lFiltreHavingTMP = new FiltreGroupe("WHERE", null);
       _ReportBuilder.RemplirFiltreHavingPourExecution(lFiltreHavingTMP, true);
-      List<RetourAvecListErreur<Enregistrement>> lLignes = GenerateurListeEnregistrementMultiReport.GenererListeEnregistrementMultiReport(_ReportBuilder, (ModeleMultiReport)p_Modele, lChampUtilisesTMP, lFiltreWhereTMP, lFiltreHavingTMP, pIsDistinct: false, pIsZoom: false, _Recuperateur, null, null, IsAnnulationEnCours, _Preference.MaxAllowedMemory).Retour.ToList();
+      List<RetourAvecListErreur<Enregistrement>> lLignes = GenerateurListeEnregistrementMultiReport.GenererListeEnregistrementMultiReport(_ReportBuilder, (ModeleMultiReport)p_Modele, lChampUtilisesTMP, lFiltreWhereTMP, lFiltreHavingTMP, false, false, _Recuperateur, null, null, IsAnnulationEnCours, _Preference.MaxAllowedMemory, false, null, null).Retour.ToList();
       ((ExecutionZoomMultiReport)p_ExecutionZoom).NombreLigneZoom = lLignes.Count;
       return RetourAvecErreurHelper.Create(MyToT(lLignes));
     }
@@ -495,7 +495,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
         {
           lBaseDeDonnee = lConnexion.BaseDeDonnees.First();
         }
-        RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> lResultatMultiRequeteEtendueTMP = GenerateurListeEnregistrementMultiRequete.GenererListeEnregistrementMultiRequete(lModeleSource, lBaseDeDonnee, _Preparation.ChampUtilises, p_Where, p_Having, pIsDistinct: false, lConnexion, pIsZoom: false, lExecutionZoomMySystem.Configuration, EnumTypeExecution.Affichage, IsAnnulationEnCours);
+        RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> lResultatMultiRequeteEtendueTMP = GenerateurListeEnregistrementMultiRequete.GenererListeEnregistrementMultiRequete(lModeleSource, lBaseDeDonnee, _Preparation.ChampUtilises, p_Where, p_Having, false, lConnexion, false, lExecutionZoomMySystem.Configuration, EnumTypeExecution.Affichage, IsAnnulationEnCours);
         if (!lResultatMultiRequeteEtendueTMP.IsOperationReussie)
         {
           return new RetourAvecErreur<IEnumerable<Enregistrement>>(lResultatMultiRequeteEtendueTMP);
