@@ -78,7 +78,7 @@ internal sealed partial class MasterDetailZoomBuilder : ReportUpdateVM
         // when generation fails.
         recuperateurValeurs = new RecuperateurValeurs();
 
-        var retourFiltres = await MoteurZoomBuilder.GenererFiltreCelluleSelectionned(celluleSelectionne, celluleCommentaire, GetTableur(), reportMaitre, projectBuilderManager, filtresWhere, utilisateur, gestionUtilisateurs, recuperateurValeurs);
+        var retourFiltres = await MoteurZoomBuilder.GenererFiltreCelluleSelectionned(celluleSelectionne, celluleCommentaire, TableurGenerer, reportMaitre, projectBuilderManager, filtresWhere, utilisateur, gestionUtilisateurs, recuperateurValeurs);
         if (!retourFiltres.IsOperationReussie)
         {
             return new RetourAvecErreurEtWarning(EnumRetour.Erreur, retourFiltres.MessageErreur, retourFiltres.DetailErreur);
@@ -89,7 +89,7 @@ internal sealed partial class MasterDetailZoomBuilder : ReportUpdateVM
             Prompt.ShowRetourAvecErreur(new RetourAvecErreur(false, retourFiltres.MessageWarnings, retourFiltres.DetailWarnings, false, null), string.Empty);
         }
 
-        var retourElements = CreerElementsMiseAJour(GetTableur().GetReportFeuille(reportMaitre.ProprieteGenerale.FeuillesDetail));
+        var retourElements = CreerElementsMiseAJour(TableurGenerer.GetReportFeuille(reportMaitre.ProprieteGenerale.FeuillesDetail));
         if (!retourElements.IsOperationReussie)
         {
             return new RetourAvecErreurEtWarning(EnumRetour.Erreur, retourElements.MessageErreur, retourElements.DetailErreur);

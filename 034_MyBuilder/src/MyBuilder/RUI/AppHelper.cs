@@ -570,7 +570,7 @@ namespace MyBuilder.RUI
 
                     // Pre-processing step with splash progress. Returning false cancels the
                     // deletion without an error.
-                    if (!ReportExecutionVM.byw(tb, (ManagerProjetClient)_produitVM.ManagerReport,
+                    if (!ReportExecutionVM.PeutExecuter(tb, (ManagerProjetClient)_produitVM.ManagerReport,
                             (message, progression) => SplashScreenManager.ChangerMessage(message)))
                     {
                         return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
@@ -803,12 +803,13 @@ namespace MyBuilder.RUI
                         .FirstOrDefault(s => s.ObjetBinded == sourceReportProjet.SourceProjet) as SourceProjetClientVM;
                     if (r1 != null)
                     {
-                        // Authentication is run again for the matching configured source. If the
-                        // user refuses it, the zoom is dropped quietly.
+                        // Authentication is run again for the matching configured source, whose
+                        // view model takes the server's callbacks. If the user refuses it, the zoom
+                        // is dropped quietly.
                         if (ProcessusAuthentification.ProcederAuthentification(r1.ObjetBinded,
                                 (ManagerProjetClient)_produitVM.ManagerReport,
                                 false,
-                                (sourceProjet, projet) => ((PersistanceProjetBase)sourceProjet.PersistanceProjet).GetAuthentification(),
+                                (sourceProjet, projet) => r1 as SourceProjetBuilderVM,
                                 true, null, string.Empty).Resultat ==
                             EnumRetour.NonValider)
                         {
