@@ -280,7 +280,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
           .ToList();
         for (int lInt = 0; lInt < lConditions.Count; lInt++)
         {
-          lItemReportSousJacentTMP.ModifierId(lConditions[lInt], "WHERE" + (lInt + 1));
+          lItemReportSousJacentTMP.ModifierId<FiltreBase>(lConditions[lInt], "WHERE" + (lInt + 1));
         }
         lItemReportSousJacentTMP.FiltreWhere.Liste.Add(lClone);
         // The parent link is set on the clone by hand after it is added, so the clone and the
