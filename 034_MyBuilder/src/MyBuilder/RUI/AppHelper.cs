@@ -360,8 +360,8 @@ namespace MyBuilder.RUI
             // built, not now.
             FabriquePreference.Initialiser(() =>
                 new PreferenceBuilder());
-            FabriqueSourceProjet.Initialiser(s => new MyBuilder.BI.BI.Classe.SourceProjetBuilder(s),
-                (s, p) => new MyBuilder.BI.BI.Classe.SourceProjetBuilder(s, p));
+            FabriqueSourceProjet.Initialiser(s => new MyBuilder.BI.BI.Classe.SourceProjetBuilder(EditeurRUI.Produit, s),
+                (s, p) => new MyBuilder.BI.BI.Classe.SourceProjetBuilder(EditeurRUI.Produit, s, p));
             ReportBuilder.InitialiserFabrique();
             InjecteurServiceAutorisationLicence.Initialiser();
 
@@ -570,7 +570,7 @@ namespace MyBuilder.RUI
 
                     // Pre-processing step with splash progress. Returning false cancels the
                     // deletion without an error.
-                    if (!ReportExecutionVM.byw(tb, (ManagerProjetClient)_produitVM.ManagerReport,
+                    if (!ReportExecutionVM.PeutExecuter(tb, (ManagerProjetClient)_produitVM.ManagerReport,
                             (message, progression) => SplashScreenManager.ChangerMessage(message)))
                     {
                         return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
@@ -694,7 +694,7 @@ namespace MyBuilder.RUI
                 foreach (IMyRange r in ranges)
                 {
                     var r2 = tb.GetReportRange(r, reader);
-                    reports.AddRange(r2.SelectMany(c => c.ImyRanges));
+                    reports.AddRange(r2.SelectMany(c => c.Cellules));
                 }
 
                 // Reports found under the selected ranges win. The workbook-wide scan runs only
@@ -800,15 +800,16 @@ namespace MyBuilder.RUI
                     }
 
                     SourceProjetClientVM? r1 = _produitVM.ManagerConfigurationBuilderVM.AllSources
-                        .FirstOrDefault(s => s.CleSource == sourceReportProjet.GetCle()) as SourceProjetClientVM;
+                        .FirstOrDefault(s => s.ObjetBinded == sourceReportProjet.SourceProjet) as SourceProjetClientVM;
                     if (r1 != null)
                     {
-                        // Authentication is run again for the matching configured source. If the
-                        // user refuses it, the zoom is dropped quietly.
+                        // Authentication is run again for the matching configured source, whose
+                        // view model takes the server's callbacks. If the user refuses it, the zoom
+                        // is dropped quietly.
                         if (ProcessusAuthentification.ProcederAuthentification(r1.ObjetBinded,
                                 (ManagerProjetClient)_produitVM.ManagerReport,
                                 false,
-                                (sourceProjet, projet) => ((PersistanceProjetBase)sourceProjet.PersistanceProjet).GetAuthentification(),
+                                (sourceProjet, projet) => r1 as SourceProjetBuilderVM,
                                 true, null, string.Empty).Resultat ==
                             EnumRetour.NonValider)
                         {
@@ -871,7 +872,7 @@ namespace MyBuilder.RUI
                 if (report2.ProprieteGenerale.IsMaitre)
                 {
                     MasterDetailZoomBuilder zoom = new MasterDetailZoomBuilder(tb, anc, ancre, _produitVM.jgx(), _produitVM, false);
-                    await zoom.ahw();
+                    await zoom.ExecuterZoomAsync();
 
                     return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
                 }
@@ -881,7 +882,7 @@ namespace MyBuilder.RUI
 
                 ReportZoomVM zoom2 = new ReportZoomVM(tb, anc, ancre,
                     _produitVM.ManagerReport, report2, exeZoom);
-                await zoom2.jif();
+                await zoom2.GenererRecuperateur();
                 // A null or failed zoom result closes nothing and shows nothing. It is treated as
                 // cancelled.
                 if (zoom2.Result == null || !zoom2.Result.IsOperationReussie)
