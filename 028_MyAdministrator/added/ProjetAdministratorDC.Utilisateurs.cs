@@ -68,6 +68,7 @@ namespace MyAdministrator.RUI.VueModele
                 }
                 UtilisateursAutorisations.Add(item);
             }
+            ChargerBandes();
         }
 
         internal void ResetSelectedItems()
@@ -100,7 +101,11 @@ namespace MyAdministrator.RUI.VueModele
             }
         }
 
-        internal void RaiseCollectionChanged() => OnPropertyChanged(nameof(UtilisateurVMs));
+        internal void RaiseCollectionChanged()
+        {
+            OnPropertyChanged(nameof(UtilisateurVMs));
+            ChargerBandes();
+        }
 
         /// <summary>Shows again every value of the users and groups whose membership changed.</summary>
         internal void PropageChildrenEvents(IEnumerable<IUtilisateurBaseVM> utilisateurs)

@@ -24,7 +24,7 @@ namespace MyAdministrator.RUI.VueModele
         /// <summary>Shows the groups again, which lets the group editing window validate.</summary>
         internal void IsVider() => OnPropertyChanged(nameof(ProprietesGroupes));
 
-        /// <summary>A group removed from the project leaves the list.</summary>
+        /// <summary>A group removed from the project leaves the list and the rights grid.</summary>
         internal void ProprieteaSelected(UtilisateurGroupeVM groupeVM)
         {
             var proprietes = ProprietesGroupes.FirstOrDefault(p => p.GroupeVM == groupeVM);
@@ -32,15 +32,17 @@ namespace MyAdministrator.RUI.VueModele
             {
                 ProprietesGroupes.Remove(proprietes);
             }
+            ProjetAdministratorDC.ChargerBandes();
         }
 
-        /// <summary>A group put back into the project joins the list again.</summary>
+        /// <summary>A group put back into the project joins the list and the rights grid again.</summary>
         internal void ProprieteaAjoutee(UtilisateurGroupeVM groupeVM)
         {
             if (ProprietesGroupes.All(p => p.GroupeVM != groupeVM))
             {
                 ProprietesGroupes.Add(new ProprietesGroupeVM(groupeVM));
             }
+            ProjetAdministratorDC.ChargerBandes();
         }
     }
 }
