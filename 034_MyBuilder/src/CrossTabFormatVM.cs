@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Media;
+using App.Views;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Interface;
 using MyBuilder.BI.MyPreference.Classe;
@@ -33,8 +34,8 @@ internal sealed partial class CrossTabFormatVM : FormatBaseDC
         _IFormatTableauCroiseOwner = owner;
         _SelectedNomFormatReport = _IFormatTableauCroiseOwner.FormatTableauCroise.NomModeleFormat;
 
-        _AffectationFormat = FormatChoices.StaticOptionLists.AffectationFormats.FirstOrDefault(i => Equals(i.Valeur, EnumNomFormatDefaut.TableauCroise));
-        _Entete = FormatChoices.StaticOptionLists.DispositionHeaderOptions.FirstOrDefault(e => Equals(e.Valeur, EnumDispositionEnteteTableau.Defaut));
+        _AffectationFormat = StaticOptionLists.AffectationFormats.FirstOrDefault(i => Equals(i.Valeur, owner.AffectationFormat));
+        _Entete = StaticOptionLists.DispositionHeaderOptions.FirstOrDefault(e => Equals(e.Valeur, owner.DispositionEntete));
     }
 
     #endregion //Constructeur
@@ -67,7 +68,7 @@ internal sealed partial class CrossTabFormatVM : FormatBaseDC
 
             // Runs only on a real change; First throws if the collection has no Defaut or
             // IndicValeur entry, so those dispositions must stay in the collection.
-            ParametreFormatVM.ChangerCouleurTableauCroise(colBack,choixBack);
+            ParametreFormatVM.ReplaceBackColor(colBack,choixBack);
         }
     }
 
@@ -269,11 +270,11 @@ internal sealed partial class CrossTabFormatVM : FormatBaseDC
     /// </summary>
     protected override GroupePersistantDico GetGroupePersistantDico()
     {
-        GroupePersistantDico d = new GroupePersistantDico(MyBuilder.RUI.Resources.rs_WidgetTableauCroise);
+        GroupePersistantDico d = new GroupePersistantDico(MyFormatConst.FormatWord);
          
         FormatTableauCroise fmt = new FormatTableauCroise();
         // Going through the undo manager makes this capture undoable like any other edit.
-        UndoRedoManager.Do(CreerUndoRedo(fmt, null));
+        UndoRedoManager.Do(CreerUndoRedoPourModification(fmt, null));
 
         fmt.Enregistrer(d, EnumEnregistrerArgs.Defaut);
 
@@ -294,7 +295,7 @@ internal sealed partial class CrossTabFormatVM : FormatBaseDC
         CreerFormats(false); //Recréer complétement tous les formats
         // Colours are recomputed without arguments once the full format is loaded, instead of
         // moved from one template to another.
-        ParametreFormatVM.ChangerCouleurTableauCroise();
+        ParametreFormatVM.RefreshAllProperties();
     }
 
     /// <summary>
@@ -376,14 +377,14 @@ internal sealed partial class CrossTabFormatVM : FormatBaseDC
         FusionneurFormat formatMaker = new FusionneurFormat();
 
         if (resetPref)
-            SelectedTheme = Themes.First(i => Equals(i.Valeur, EnumTheme.ThemeAutomatique));
+            SelectedTheme = Themes.First(i => Equals(i.Valeur, Traduction.rs_defaut));
 
         foreach (FormatVM formatVM in _Formats)
         {
             Format maj;
 
             if (resetPref)
-                maj = formatMaker.Fusionner(formatVM.FormatParDefaut, _PreferenceBuilder.FormatTableauCroise.GetFormat(formatVM.Disposition), healthCheckSeulement:true);
+                maj = formatMaker.Fusionner(formatVM.FormatParDefaut, _PreferenceBuilder.FormatTableauCroise.GetFormat(formatVM.Disposition), true);
             else
                 maj = formatVM.FormatParDefaut;
 

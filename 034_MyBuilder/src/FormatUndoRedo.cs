@@ -2,6 +2,7 @@ using MyTableur.FW.FW.MyEnum;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.RUI.VueModele;
 using System.Drawing;
+using GalroVik.RUI.Helper;
 using MyKernel.RUI.UndoRedo;
 
 /// <summary>
@@ -79,31 +80,30 @@ internal sealed class FormatUndoRedo : UndoRedoBase
         this.Format = pF;
 
         //Calcul des nouvelles valeurs
-        NBackColor = FV.BackColor;
-        NForeColor = FV.ForeColor;
-        // The view model exposes the font as PolicyString while the format stores it as FontName;
-        // both sides must stay the same kind of value for the equality check in InternalIsUtile to
-        // mean anything.
-        NPolicy = FV.PolicyString;
-        NSize = FV.FontSize;
-        NUnderline = FV.Underline;
-        NItalic = FV.Italic;
-        NStrikeout = FV.StrikeOut;
-        NBold = FV.Bold;
-        NAlignH = FV.HAlignment;
-        NAlignV = FV.VAlignment;
-        NMulti = FV.Wrap;
-        NDegre = FV.Degre;
-        NBordColor = FV.BorderColor;
-        NBordH = FV.BorderHaut;
-        NBordB = FV.BorderBas;
-        NBordG = FV.BorderGauche;
-        NBordD = FV.BorderDroite;
-        NBordIH = FV.BorderHorz;
-        NBordIV = FV.BorderVert;
-        NTotalisationBackColor = FV.TotalisationBackColor;
-        NTotalisationValueTrueColor = FV.TotalisationValueTrueColor;
-        NTotalisationValueFalseColor = FV.TotalisationValueFalseColor;
+        NBackColor = FV.BackColor.ToDrawingColor();
+        NForeColor = FV.ForeColor.ToDrawingColor();
+        // The view model holds the font as a family and the format stores its name; both sides must
+        // stay the same kind of value for the equality check in InternalIsUtile to mean anything.
+        NPolicy = FV.Font?.Source;
+        NSize = FV.Size;
+        NUnderline = FV.IsSouligne;
+        NItalic = FV.IsItalic;
+        NStrikeout = FV.IsBarre;
+        NBold = FV.IsBold;
+        NAlignH = FV.AlignementHorizontalTableur;
+        NAlignV = FV.AlignementVerticalTableur;
+        NMulti = FV.IsDecorationLocked();
+        NDegre = FV.Rotation;
+        NBordColor = FV.BorderColor.ToDrawingColor();
+        NBordH = FV.BordH;
+        NBordB = FV.BordB;
+        NBordG = FV.BordG;
+        NBordD = FV.BordD;
+        NBordIH = FV.BordIH;
+        NBordIV = FV.BordIV;
+        NTotalisationBackColor = FV.TotalColor.ToDrawingColor();
+        NTotalisationValueTrueColor = FV.PositiveColor.ToDrawingColor();
+        NTotalisationValueFalseColor = FV.NegativeColor.ToDrawingColor();
 
         //Valeurs à restorer lors des undo
         AncBackColor = this.Format.BackColor;

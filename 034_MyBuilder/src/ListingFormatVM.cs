@@ -48,8 +48,8 @@ internal sealed partial class ListingFormatVM : FormatBaseDC
 
         _SelectedNomFormatReport = _FormatListingOwner.FormatListing.NomModeleFormat;
         _AffectationFormat = StaticOptionLists
-            .AffectationFormats.FirstOrDefault(v => v.Valeur == EnumAffectationFormat.Specifique);
-        _Entete = StaticOptionLists.DispositionHeaderOptions.FirstOrDefault(v => v.Valeur == _FormatListingOwner.FormatListing.DispositionEntete);
+            .AffectationFormats.FirstOrDefault(v => v.Valeur == _FormatListingOwner.AffectationFormat);
+        _Entete = StaticOptionLists.DispositionHeaderOptions.FirstOrDefault(v => v.Valeur == _FormatListingOwner.DispositionEntete);
 
         _IsZebrage = _FormatListingOwner.FormatListing.IsFormatZebre;
     }
@@ -146,7 +146,7 @@ internal sealed partial class ListingFormatVM : FormatBaseDC
         var f = new FormatListing();
         // The current cell formats are written into a fresh FormatListing through the undo
         // manager, and that copy, not _FormatListing, is what gets saved.
-        UndoRedoManager.Do(MettreAJourFormatListing(f, _FormatListingOwner));
+        UndoRedoManager.Do(CreerUndoRedoPourModification(f, _FormatListingOwner));
         f.Enregistrer(groupePersistantDico, EnumEnregistrerArgs.Defaut);
         return groupePersistantDico;
     }
@@ -164,7 +164,7 @@ internal sealed partial class ListingFormatVM : FormatBaseDC
         // Assigned through the property, not the field, so the detail-row visibility and the
         // change notification follow the loaded value.
         IsZebrage = _FormatListing.IsFormatZebre;
-        ParametreFormatVM.AutoriserNotificationActive();
+        ParametreFormatVM.RefreshAllProperties();
     }
 
     /// <inheritdoc />

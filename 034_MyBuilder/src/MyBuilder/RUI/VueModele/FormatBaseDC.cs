@@ -81,7 +81,7 @@ namespace MyBuilder.RUI.VueModele
             projectManager = managerReport;
             isPreferenceMode = isPreference;
             
-            _SelecteurFormats = new SelecteurMultiple<FormatVM>(-1);
+            _SelecteurFormats = new SelecteurMultiple<FormatVM>(string.Empty);
             _SelecteurFormats.SelectionChanged += OnSelectedFormatsChanged;
             parametreFormat = new ParametreFormatVM(this, ownerGraphiqueVM);
             themeItems = new ObservableCollectionAddRange<NommableValeurVM<string>>(CreateThemeEnumerable());
@@ -105,7 +105,7 @@ namespace MyBuilder.RUI.VueModele
         {
             // True only when the selection is non-null and all selected styles share one
             // disposition; an empty selection gives zero distinct values and so false.
-            return _SelecteurFormats.SelectedItems != null && _SelecteurFormats.SelectedItems.Distinct(_ => _.Disposition).Count() == 1;
+            return _SelecteurFormats.SelectedItems != null && _SelecteurFormats.SelectedItems.DistinctBy(_ => _.Disposition).Count() == 1;
         }
 
         public ObservableCollection<FormatVM> Formats
@@ -345,11 +345,11 @@ namespace MyBuilder.RUI.VueModele
             {
                 if (IsTableauCroise)
                 {
-                    UndoRedoManager.Do(((CrossTabFormatVM)this).CreerUndoRedoSurchargerFormat(_PreferenceBuilder.FormatTableauCroise, (IFormatTableauCroiseOwner)_PreferenceBuilder));
+                    UndoRedoManager.Do(((CrossTabFormatVM)this).CreerUndoRedoPourModification(_PreferenceBuilder.FormatTableauCroise, (IFormatTableauCroiseOwner)_PreferenceBuilder));
                 }
                 else
                 {
-                    UndoRedoManager.Do(((ListingFormatVM)this).CreerUndoRedoSurchargerFormat(_PreferenceBuilder.FormatListing, (IFormatListingOwner)_PreferenceBuilder));
+                    UndoRedoManager.Do(((ListingFormatVM)this).CreerUndoRedoPourModification(_PreferenceBuilder.FormatListing, (IFormatListingOwner)_PreferenceBuilder));
                 }
 
                 projectManager.EnregistrerPreference();
