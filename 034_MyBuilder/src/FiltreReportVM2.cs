@@ -48,7 +48,7 @@ internal sealed partial class FiltreReportVM2 : ProprieteFiltreBaseVM, ITableLia
 
     #region Constructeurs
     internal FiltreReportVM2(ReportVM source, PreferenceBase preference, FiltreVM element, Champ initialisationChamp, ContainerGenerateurIdentifiantChamp generateurIdentifiant, UndoRedoManager undoRedoManager, bool readOnly, ManagerProjetClient managerProjet, IEnumerable<ChampReportVM> champsReportSelectionnable, IEnumerable<ChampReportVM> champsReport, MultiReportDC multiReportDCVM, ComplementModele complementModele, ElementsTableur elementsTableurVM, bool isToutDeplier, FiltreGroupeVM filtreContainerReport, int nbreMaxTypeDeFiltreAvecType, SelecteurUnique<IFiltreBaseVM> selecteurFiltre, Action actionLicence, bool regleChampExit)
-        : base(preference, element, filtreContainerReport, nbreMaxTypeDeFiltreAvecType, readOnly, isToutDeplier, undoRedoManager, generateurIdentifiant, source.ObjetBinded.Modele.GetProjet(), new WorkerManager(), managerProjet, (source.ObjetBinded.Source as SourceReportProjetBuilder)?.SourceProjet, actionLicence)
+        : base(preference, element, filtreContainerReport, nbreMaxTypeDeFiltreAvecType, readOnly, isToutDeplier, undoRedoManager, generateurIdentifiant, source.ObjetBinded.Modele.GetProjet(), new WorkerManager(), managerProjet, (source.ObjetBinded.Source as SourceReportProjetBuilder)?.SourceProjet, actionLicence, MyKernel.BI.Moteur.MyEnum.EnumTypeExecution.Report)
     {
         ChampsReport = new ObservableCollection<SelectedChampVM>();
         // A WHERE filter may only offer report fields marked as selectable, while other filters
@@ -57,20 +57,20 @@ internal sealed partial class FiltreReportVM2 : ProprieteFiltreBaseVM, ITableLia
         {
             if (champsReportSelectionnable is not null)
                 foreach (ChampReport champ in champsReportSelectionnable.Where(cVM => cVM.CanBeDisplayed).Select(cVM => cVM.ObjetBinded))
-                    ChampsReport.Add(new SelectedChampVM(champ, _SelecteurFiltreChamp));
+                    ChampsReport.Add(new SelectedChampVM(champ, _SelecteurFiltreChamp, null, null));
         }
         else
         {
             if (champsReport is not null)
                 foreach (ChampReport champ in champsReport.Where(cVM => cVM.CanBeDisplayed).Select(cVM => cVM.ObjetBinded))
-                    ChampsReport.Add(new SelectedChampVM(champ, _SelecteurFiltreChamp));
+                    ChampsReport.Add(new SelectedChampVM(champ, _SelecteurFiltreChamp, null, null));
         }
         _source = source;
         _multiReportDCVM = multiReportDCVM;
         _elementsTableurVM = elementsTableurVM;
         _selecteurFiltre = selecteurFiltre;
         _regleChampExit = regleChampExit;
-        _complementModele = new ComplementModeleVM(null, complementModele, _SelecteurFiltreChamp, null, _UndoRedoManager);
+        _complementModele = new ComplementModeleVM(null, complementModele, _SelecteurFiltreChamp, null, _UndoRedoManager, null, null);
 
         // Links exist only for multi-reports, so the Liaisons collection is left unset otherwise.
         // The label depends on whether the multi-report is a consolidation.
@@ -195,14 +195,13 @@ internal sealed partial class FiltreReportVM2 : ProprieteFiltreBaseVM, ITableLia
         // The spreadsheet connection is opened only after the base values are read and is disposed
         // when the block ends, so zone values can only be read while the open spreadsheet is
         // reachable.
-        using (RetourAvecErreurDisposable<MyTableur.FW.FW.Classe.TableurBase> retourTableur = MyTableur.FW.FW.Classe.FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution))
+        using (RetourAvecErreurDisposable<MyTableur.FW.FW.Classe.TableurBase> retourTableur = MyTableur.FW.FW.Classe.FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, default(MyTableur.FW.FW.MyEnum.EnumFiger), true, false))
         {
             if (!retourTableur.IsOperationReussie)
                 return RetourAvecErreurHelper.ToRetourAvecErreur(retourTableur);
 
-            // The reconnect delegate is memoised so repeated zone reads share one reconnection
-            // instead of connecting again each time.
-            RetourAvecErreur retourRemplir = RecuperateurValeursZoneBuilderInitialisationHelper.RemplirRecuperateurValeursZonesFromFiltresReport(recuperateurValeurs, ((Func<RetourAvecErreurDisposable<MyTableur.FW.FW.Classe.TableurBase>>)retourTableur.ReconnecterLieSiMemoise).Memoiser(), retourTableur.Retour.GetCelluleActiveAvanced(), filtreGroupe, false);
+            // Every zone read shares this one connection instead of connecting again each time.
+            RetourAvecErreur retourRemplir = RecuperateurValeursZoneBuilderInitialisationHelper.RemplirRecuperateurValeursZonesFromFiltresReport(recuperateurValeurs, () => retourTableur, retourTableur.Retour.GetCelluleActiveAvanced(), filtreGroupe, false);
             if (!retourRemplir.IsOperationReussie)
                 return retourRemplir;
             // Values are only assigned to the report filters after every zone has been filled, so
@@ -263,12 +262,12 @@ internal sealed partial class FiltreReportVM2 : ProprieteFiltreBaseVM, ITableLia
         base.AjouterExecute();
         // The new filter's identifier is generated against the model so it does not collide with
         // identifiers already in use there.
-        string generationIdentifiant = GenerateurIdentifiant.GenererIdentifiant<IChampBase>((IGenerateurIdentifiant<IChampBase>)_source.ObjetBinded.Modele, false, MyKernel.BI.BI.Classe.Filtre.IdentifiantParDefaut, true, null, 6);
+        string generationIdentifiant = MyKernel.BI.BI.Helper.GenerateurIdentifiant.GenererIdentifiant<IChampBase>((IGenerateurIdentifiant<IChampBase>)_source.ObjetBinded.Modele, false, MyKernel.BI.BI.Classe.Filtre.IdentifiantParDefaut, true, null, 6);
 
         FiltreReport newFiltreReport = new FiltreReport(_Element.ObjetBinded.Owner, generationIdentifiant, _Element.ObjetBinded.Parent);
         // The view model is rebound to a fresh filter with the same owner and parent, so the
         // editor can go on to enter another filter.
-        this._Element = FabriqueFiltreVM.CreerFiltreVM((MyKernel.BI.BI.Classe.Filtre)newFiltreReport, (ManagerProjetBuilderBase)_source.ObjetBinded.ManagerReport, _UndoRedoManager, _selecteurFiltre, _UpdateNbreFiltres, CreerRegle, _Projet, false);
+        this._Element = FabriqueFiltreVM.CreerFiltreVM((MyKernel.BI.BI.Classe.Filtre)newFiltreReport, (ManagerProjetBuilderBase)_source.ObjetBinded.ManagerReport, _UndoRedoManager, _selecteurFiltre, _UpdateNbreFiltres, () => _source.RegleReportContientChampObsolete, _Projet, false);
 
         // The old values and the field selection are cleared before initialising with no field, so
         // nothing carries over from the filter just added.
@@ -294,7 +293,7 @@ internal sealed partial class FiltreReportVM2 : ProprieteFiltreBaseVM, ITableLia
             toutesLesActions.Add(FiltreReportZone.CreerUndoRedoPourModification(objSource));
 
         // An empty name is used when no field is selected.
-        ModifierFiltreVM actionModifierFiltre = new ModifierFiltreVM(objSource, this, SelectedChamp is not null ? SelectedChamp.Nom : string.Empty, _UpdateNbreFiltres);
+        ModifierFiltreVM actionModifierFiltre = new ModifierFiltreVM(objSource, this, SelectedChamp is not null ? SelectedChamp.Nom : string.Empty, _UpdateNbreFiltres, null);
         toutesLesActions.Add(actionModifierFiltre);
         return new UndoRedoComposite(toutesLesActions, actionModifierFiltre.GetLibelle());
     }

@@ -445,7 +445,7 @@ internal sealed partial class ReportZoneFilter : FiltreZoneVM
 
         string plageInitiale = string.Empty;
 
-        FormPlageExcel fenetre = new FormPlageExcel(connexion.Retour, plageInitiale);
+        FormPlageExcel fenetre = new FormPlageExcel(connexion.Retour, plageInitiale, false);
 
         if (WindowManager.ShowWindow(fenetre))
         {
@@ -527,7 +527,7 @@ internal sealed partial class ReportZoneFilter : FiltreZoneVM
                     // The name is given to the cell range the user picked. The spreadsheet's zones
                     // are then reloaded so the new name appears in the zone lists before it is
                     // selected.
-                    connexion.Retour.AffecterZone(connexion.Retour.GetRange(fenetre.Plage), nomZone, true);
+                    connexion.Retour.AffecterZone(connexion.Retour.GetRange(fenetre.Plage), nomZone, true, false, false);
 
                     if (_ElementsTableur != null)
                     {

@@ -86,7 +86,7 @@ namespace MyBuilder.RUI.VueModele
 
             // The generated name is shared with groups through FiltreBase, so filters and groups
             // get identifiers that do not clash within the report.
-            var nom = GenerateurIdentifiant.GenererIdentifiant<FiltreBase>(_Owner.ObjetBinded, false, Filtre.IdentifiantParDefaut, true, null, 6);
+            var nom = GenerateurIdentifiant.GenererIdentifiant<FiltreBase>(_Owner.ObjetBinded, false, MyKernel.BI.BI.Classe.Filtre.IdentifiantParDefaut, true, null, 6);
             filtreReport = new FiltreReport(_Owner.ObjetBinded, nom, groupe.ObjetBinded);
 
             // A calculated field that is neither a report field nor a link field is copied into
@@ -190,9 +190,9 @@ namespace MyBuilder.RUI.VueModele
         /// </summary>
         protected override bool SupprimerToutFiltreCanExecute()
         {
-            // The root group is Depth 0 and always exists. Only real filters or nested groups make
+            // The root group has no parent and always exists. Only real filters or nested groups make
             // "delete all" available, so an empty tree disables the command.
-            return FiltreGroupe.Enumerer().Any(p => p is FiltreVM || (p is FiltreGroupeVM && ((FiltreGroupeVM)p).Depth > 0));
+            return FiltreGroupe.Enumerer().Any(p => p is FiltreVM || (p is FiltreGroupeVM && ((FiltreGroupeVM)p).Parent != null));
         }
         #endregion
 
@@ -202,7 +202,7 @@ namespace MyBuilder.RUI.VueModele
 
         protected override string GetIdentifiantGroupe()
         {
-            return GenerateurIdentifiant.GenererIdentifiant<FiltreBase>(_Owner.ObjetBinded, false, FiltreGroupe.IdentifiantParDefaut, true, null, 6);
+            return GenerateurIdentifiant.GenererIdentifiant<FiltreBase>(_Owner.ObjetBinded, false, MyKernel.BI.BI.Classe.FiltreGroupe.IdentifiantParDefaut, true, null, 6);
         }
 
         protected override EnumTypeExecution GetTypeExecution()
