@@ -12,7 +12,7 @@ using EnumZone = MyKernel.BI.BI.MyEnum.EnumZone;
 /// Undo step that swaps a whole set of prompt and zone settings for both conditions of a report
 /// filter between their new and old values.
 /// </summary>
-internal sealed class FilterSettingsUndoRedo : UndoRedoBase
+internal sealed partial class FilterSettingsUndoRedo : UndoRedoBase
 {
     #region Private Fields
 
