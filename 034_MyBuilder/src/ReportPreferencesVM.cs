@@ -657,11 +657,7 @@ internal sealed partial class ReportPreferencesVM : ProprieteVueModeleDCBase, IC
         get { return _MasquesAffichage; }
     }
 
-    /// <summary>
-    /// Selection is matched by the mask's internal name, not by instance, so two masks with the
-    /// same internal name cannot be told apart by this selector.
-    /// </summary>
-    private readonly SelecteurUnique<MasqueAffichageVM> _SelecteurMasque = new SelecteurUnique<MasqueAffichageVM>((c, s) => c.MasqueAffichage.NomInterne == s);
+    private readonly SelecteurUnique<MasqueAffichageVM> _SelecteurMasque = new SelecteurUnique<MasqueAffichageVM>();
     public SelecteurUnique<MasqueAffichageVM> SelecteurMasque
     {
         get { return _SelecteurMasque; }
