@@ -80,7 +80,7 @@ namespace MyBuilder.RUI.VueModele
                     // descending.
                     if (champReportVM.ObjetBinded.Tri.TypeTri == EnumTri.IndicateurAlphanumerique)
                     {
-                        var firstOrDefault = ((TriSurIndicateur)champReportVM.ObjetBinded.Tri).Indicateurs.FirstOrDefault(c2 => c2.ObjetBinded == podium.Indicateur);
+                        var firstOrDefault = ((TriSurIndicateur)champReportVM.ObjetBinded.Tri).Indicateurs.FirstOrDefault(c2 => c2.Indicateur == podium.Indicateur);
                         if (firstOrDefault != null)
                         {
                             this.isCroissant = firstOrDefault.TypeTri == EnumTri.Croissant;
@@ -109,7 +109,7 @@ namespace MyBuilder.RUI.VueModele
                 this.isParLeHaut = podium.IsParLeHaut;
                 // An unknown stored type falls back to the first entry, the "figures only" choice,
                 // as built just above.
-                this.typePodiumHaut = this.TypesPodium.FirstOrDefault(c => c.Item == podium.TypeHaut) ?? this.TypesPodium.FirstOrDefault();
+                this.typePodiumHaut = this.TypesPodium.FirstOrDefault(c => c.Item == podium.TypePodiumHaut) ?? this.TypesPodium.FirstOrDefault();
                 this.valeurHaut = podium.ValeurHaut;
                 // Formats are created only for non-page reports built on a ReportBuilder;
                 // otherwise the three format properties stay null, so the view must cope with a
@@ -153,7 +153,7 @@ namespace MyBuilder.RUI.VueModele
                     this.libelleAutre = Traduction.rs_Autres;
                 }
                 this.isParLeBas = podium.IsParLeBas;
-                this.typePodiumBas = this.TypesPodium.FirstOrDefault(c => c.Item == podium.TypeBas) ?? this.TypesPodium.FirstOrDefault();
+                this.typePodiumBas = this.TypesPodium.FirstOrDefault(c => c.Item == podium.TypePodiumBas) ?? this.TypesPodium.FirstOrDefault();
                 this.valeurBas = podium.ValeurBasse;
                 // The checks that follow read the local fields set above, so they must stay after
                 // every field is loaded; a rule with no group switched on is reopened with the top

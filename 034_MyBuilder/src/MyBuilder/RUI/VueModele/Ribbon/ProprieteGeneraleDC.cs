@@ -352,7 +352,7 @@ public sealed class ProprieteGeneraleDC : ProprieteVueModeleIsValideBase
 		mPositionsTcd = new(EnumPositionTcdHelper.PositionsTcd.ToList(), pValeur => pValeur.GetLibelle(pReportVM.SelectedTypeReportVM.IsIn(EnumTypeReportVM.Listing, EnumTypeReportVM.ListingTcd)), null);
 		mSelectedNommablePositionTcd = mPositionsTcd.First(pPosition => pPosition.Valeur == pModelePropriete.PositionTcd);
 		FeuillesTcd = new(mElementsTableur.Feuilles, null);
-		mSelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuille => pFeuille.Nom == pModelePropriete.NomFeuilleTcd);
+		mSelectedFeuillePositionTcd = FeuillesTcd.FirstOrDefault(pFeuille => pFeuille.Nom == pModelePropriete.FeuillePositionTcd);
 		#endregion
 
 		#region Listing depuis TCD
