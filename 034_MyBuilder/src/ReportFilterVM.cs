@@ -427,7 +427,7 @@ internal sealed partial class ReportFilterVM : NommableValeurVM<ReportBuilder>
 				this.ValeursSelected.Clear();
 				// The list was just cleared, so this lookup always returns null and the removal
 				// below never runs.
-				PersistableValue? tout = this.ValeursSelected.FirstOrDefault((PersistableValue valeur) => valeur.ReplaceTWith == Traduction.rs_Tout);
+				PersistableValue? tout = this.ValeursSelected.FirstOrDefault((PersistableValue valeur) => valeur.GetValeurPersistance == Traduction.rs_Tout);
 				
 				if ((object?)tout != null)
 				{
@@ -481,7 +481,7 @@ internal sealed partial class ReportFilterVM : NommableValeurVM<ReportBuilder>
 			}
 			else
 			{
-				PersistableValue? vide = this.ValeursSelected.FirstOrDefault((PersistableValue valeur) => valeur.ReplaceTWith == Traduction.rs_Vide);
+				PersistableValue? vide = this.ValeursSelected.FirstOrDefault((PersistableValue valeur) => valeur.GetValeurPersistance == Traduction.rs_Vide);
 				if (vide != null)
 				{
 					this.ValeursSelected.Remove(vide);
