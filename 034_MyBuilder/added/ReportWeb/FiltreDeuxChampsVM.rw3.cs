@@ -1,5 +1,6 @@
 using System.Linq;
 using GalroVik.FW.Interface;
+using GalroVik.RUI.VueModele.Interface;
 using MyBuilder.RUI.VueModele;
 using MyKernel.RUI.VueModele.Interface;
 
@@ -13,6 +14,21 @@ internal sealed partial class FiltreDeuxChampsVM
         foreach (var champ in champs.ChampsDestinations.EnumererArbreChamp().Where(c => c.Identifiant == element.Identifiant && c.IsSelected))
         {
             champ.IsSelected = false;
+        }
+    }
+
+    /// <summary>
+    /// A folder chosen in a threshold's list shows or hides its fields.
+    /// </summary>
+    private void DossierValeurShow1() => BasculerDossier(SelecteurChamp1.SelectedItem);
+
+    private void DossierValeurShow2() => BasculerDossier(SelecteurChamp2.SelectedItem);
+
+    private static void BasculerDossier(object element)
+    {
+        if (element is ChampGroupeComplementVM dossier)
+        {
+            dossier.IsOuvert = !dossier.IsOuvert;
         }
     }
 }

@@ -8,7 +8,6 @@ using GalroVik.FW.Classe;
 using GalroVik.FW.MyEnum;
 using MyBuilder.BI.BI.Classe;
 using MyKernel.BI.BI.Classe;
-using MyKernel.Engine.Moteur.Classe;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;
 
@@ -178,31 +177,14 @@ internal sealed partial class ReportFilterVM
     }
 
     /// <summary>
-    /// The prompted field's distinct values, under the report's where filter as in a preview; an error is shown and
-    /// gives no value.
+    /// The prompted field's distinct values, under the report's where filter as in a preview.
     /// </summary>
     private List<string> LireValeursChamp()
     {
         IsLoading = true;
         try
         {
-            var source = Valeur.Source;
-            var gestionUtilisateurs = source.GetGestionUtilisateurs();
-            var utilisateur = source.GetUtilisateurLogged();
-            var filtre = new FiltreGroupe(Traduction.rs_Filtre, null);
-            Valeur.RemplirFiltreWherePourExecution(filtre, true, gestionUtilisateurs, utilisateur);
-            var sourceProjet = (source as SourceReportProjetBuilder)?.SourceProjet;
-            var configuration = sourceProjet?.PersistanceProjet != null ? sourceProjet.Configuration : null;
-            var retour = MyBuilder.Engine.Moteur.GenerateurRafraichirValeurChampBuilder.RafraichirValeursChamp(new RecuperateurValeurs(), Valeur, Valeur.ChampInvites.First(), filtre, false,
-                configuration, gestionUtilisateurs, utilisateur, _window.Report.BuilderDC.Preference.MaxAllowedMemory);
-            var resultats = retour.IsOperationReussie ? retour.Retour.ToList() : null;
-            var erreur = resultats == null ? (MyException.FW.Interface.IRetourAvecErreur)retour : resultats.FirstOrDefault(r => !r.IsOperationReussie);
-            if (erreur != null)
-            {
-                Prompt.ShowRetourAvecErreur(erreur, string.Empty);
-                return new List<string>();
-            }
-            return resultats!.Select(r => Convert.ToString(r.Retour[0], CultureInfo.InvariantCulture)).Distinct().ToList();
+            return ValeursChampReport.Lire(Valeur, Valeur.ChampInvites.First(), true, _window.Report.BuilderDC.Preference.MaxAllowedMemory);
         }
         finally
         {
