@@ -1,4 +1,8 @@
+using System.Collections.ObjectModel;
 using System.Linq;
+using GalroVik.FW.Helper;
+using MyCore.FW.Helper;
+using MyTranslation.FW.MyEnum;
 using GalroVik.FW.Classe;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
@@ -24,6 +28,9 @@ internal sealed partial class ReportPreferencesVM
     private void AppliquerPreferenceParDefaut(PreferenceBuilder preference, EnumOnglet? onglet)
     {
         bool IsOnglet(params EnumOnglet[] onglets) => onglet == null || onglets.Contains(onglet.Value);
+        PositionsSegment ??= new(EnumHelper.GetValeurs<EnumPositionSegment>().ToList(), position => position.GetLibelle(), null);
+        PositionsTcd ??= new(EnumPositionTcdHelper.PositionsTcdPreference.ToList(), position => position.GetLibelle(false), null);
+        Langues ??= new ObservableCollection<EnumLanguePourFormule>(EnumHelper.GetValeurs<EnumLanguePourFormule>());
         if (IsOnglet(EnumOnglet.General))
         {
             IsConfirmationSuppressionElementReport = preference.IsConfirmationSuppressionElementReport;
@@ -96,11 +103,11 @@ internal sealed partial class ReportPreferencesVM
         }
         if (IsOnglet(EnumOnglet.Graphique))
         {
-            ProprieteGraphique = new ProprieteGraphiqueDC(preference.ProprieteGraphique, new Format(), null, true);
+            ProprieteGraphique = new ProprieteGraphiqueDC(preference.ProprieteGraphique, new Format(), _ReportVM, true);
         }
         if (IsOnglet(EnumOnglet.Jauge))
         {
-            ProprieteJauge = new ProprieteJaugeDC(preference.ProprieteJauge, new Format(), null, true);
+            ProprieteJauge = new ProprieteJaugeDC(preference.ProprieteJauge, new Format(), _ReportVM, true);
         }
     }
 
