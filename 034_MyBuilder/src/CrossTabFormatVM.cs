@@ -293,8 +293,8 @@ internal sealed partial class CrossTabFormatVM : FormatBaseDC
         // All views are rebuilt because the loaded values replace what the existing views were
         // built from.
         CreerFormats(false); //Recréer complétement tous les formats
-        // Colours are recomputed without arguments once the full format is loaded, instead of
-        // moved from one template to another.
+        // The panel shows the loaded colours once the full format is loaded; they are not moved
+        // from one template to another.
         ParametreFormatVM.RefreshAllProperties();
     }
 
@@ -368,7 +368,7 @@ internal sealed partial class CrossTabFormatVM : FormatBaseDC
     }
 
     /// <summary>
-    /// With resetPref, the theme goes back to automatic and each area merges the template default
+    /// With resetPref, the theme goes back to the default one and each area merges the template default
     /// with the user preference for that disposition; without it, each area takes the template
     /// default as is.
     /// </summary>
