@@ -65,7 +65,11 @@ public sealed partial class FormatVM
     }
 
     /// <summary>
-    /// Vrai quand la zone ne montre plus les valeurs de son format par défaut.
+    /// Vrai quand la zone ne montre plus les valeurs que son format par défaut seul lui donne.
     /// </summary>
-    internal bool IsModifie() => formatParDefaut != null && CreateUndoRedoFor(formatParDefaut).IsUtile();
+    internal bool IsModifie() =>
+        formatParDefaut != null && !Valeurs().Equals(new FormatVM(null, disposition, formatParDefaut, true, null, Ligne, Colonne, EtendueColonne, EtendueLigne).Valeurs());
+
+    private object Valeurs() => (ForeColor, BackColor, Font?.Source, Size, IsBold, IsSouligne, IsBarre, IsItalic, AlignementHorizontal, AlignementVertical, IsDecorationLocked(),
+        Rotation, BorderColor, BordH, BordB, BordG, BordD, BordIV, BordIH, TotalColor, PositiveColor, NegativeColor);
 }
