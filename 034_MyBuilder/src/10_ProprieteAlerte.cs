@@ -123,7 +123,7 @@ internal sealed partial class AlerteBornesProprieteVM : ProprieteVueModeleDCBase
 
     public string TitreFenetre
     {
-        get { return EnumAlerteAvancedHelper.GetLibelle(_TypeAlerte, false); }
+        get { return _TypeAlerte.GetLibelle(); }
     }
 
     #region Valeurs

@@ -88,8 +88,8 @@ internal sealed class CalculatedFieldEditUndo : UndoRedoBase
         this._previousIsAfficherVide = liaison.IsAfficherVide;
         this._previousIsAfficherZero = liaison.IsAfficherZero;
         this._previousIsLibelleDynamique = liaison.IsLibelleDynamique;
-        this._previousMasque = liaison.jij();
-        this._previousDictionaryTraduction = liaison.Langues.ToDictionary(x => x.Langue, x => x.Libelle);
+        this._previousMasque = liaison.GetMasqueAffichage();
+        this._previousDictionaryTraduction = liaison.Langues.ToDictionary(x => x.IdLangue, x => x.Traduction);
         // A model calculated field carries a qualification and a report field carries an active
         // flag; only the matching one is captured, and the other keeps its default.
         if (_champReport.IsChampCalculedModele)
@@ -294,6 +294,6 @@ internal sealed class CalculatedFieldEditUndo : UndoRedoBase
     {
         // The label names the field through the panel, so it shows the name current when the label
         // is asked for.
-        return string.Format(Traduction.rs_ProprieteDuChamp, this._liaison.auk());
+        return string.Format(Traduction.rs_ProprieteDuChamp, this._liaison.Nom);
     }
 }

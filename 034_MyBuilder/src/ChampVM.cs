@@ -86,13 +86,13 @@ internal sealed class ReportFormuleChampValidator : FormuleValide<ChampReport>
 
         // The formula is parsed again here only to list the fields it references; a parse failure
         // is passed back to the caller.
-        var retour = Interpreteur.Interpreter(c.TexteFormule, false, _FournisseurChamp);
+        var retour = Interpreteur.Interpreter(c.TexteFormule, false, _FournisseurChamp, c.Owner, null, null, null);
         if (!retour.IsOperationReussie)
         {
             return retour;
         }
 
-        List<Champ> champList = retour.Retour.EnumererFormulesChamp().Select(p => p.FormuleChampAssocie).ToList();
+        List<Champ> champList = retour.Retour.EnumererFormulesChamp().Select(p => p.Champ).ToList();
         // A single inactive report field among the references fails the whole formula.
         if (champList.OfType<ChampReport>().Any(p => p.IsActif == false))
         {
@@ -101,7 +101,7 @@ internal sealed class ReportFormuleChampValidator : FormuleValide<ChampReport>
 
         // The second argument to GetChampById is true. The first reference that cannot be resolved
         // from the owner is the one named in the error.
-        Champ? introuvableChamp = champList.FirstOrDefault(p => c.Owner.GetChampById(p.Id, true) is null);
+        Champ? introuvableChamp = champList.FirstOrDefault(p => c.Owner.GetChampByIdentifiant<Champ>(p.Identifiant) is null);
         if (introuvableChamp is not null)
         {
             return new RetourAvecErreur(false, string.Format(Traduction.rs_ChpIntrouvable, introuvableChamp.Nom));
@@ -202,7 +202,7 @@ internal sealed partial class ReportFilterValueVM : FiltreValeurVM
             // opening a second spreadsheet.
             RetourAvecErreurDisposable<TableurBase> controleFabricationTableur() => tableur;
 
-            IEnumerable<FormuleExecutionValeursZone> listeFormuleZone = listeChamps.Select(p => new FormuleExecutionValeursZone(p.Nom));
+            IEnumerable<FormuleExecutionValeursZone> listeFormuleZone = listeChamps.Select(p => new FormuleExecutionValeursZone(p.Calcul, p.Type, p.Agregation, p.Identifiant, p.FormuleTelbeZa, null, EnumTri.Aucun, null, false, null));
             RetourAvecErreur generateurRecuperateurZone = recuperateurValeur.RemplirRecuperateurValeursZonesReport(MemoiseurHelper.Memoiser<RetourAvecErreurDisposable<TableurBase>>(controleFabricationTableur), tableur.Retour.GetCelluleActiveAvanced(), _ReportExecutableBase.TypeReport == EnumTypeReport.Nomenclature, filtreGroupe, null, listeFormuleZone);
             if (!generateurRecuperateurZone.IsOperationReussie)
             {
@@ -282,7 +282,7 @@ internal sealed partial class ReportFilterValueVM : FiltreValeurVM
 
             // Only the filters placed before this one in the group are used. If this filter is not
             // in the list, all of them are taken.
-            foreach (FiltreBase? controleFiltre in _GroupeParent.Liste.TakeWhile(p => p != this).ToList())
+            foreach (FiltreBase? controleFiltre in _GroupeParent.Liste.TakeWhile(p => p.Identifiant != _Identifiant).ToList())
             {
                 FiltreHaving(groupe, controleFiltre, enteteList);
             }

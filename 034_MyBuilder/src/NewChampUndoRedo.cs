@@ -56,7 +56,7 @@ abstract class NewChampUndoRedo<TVueModele, TVueModeleEnfant, TVueModeleGroupe, 
         _listeAvantGroupe = liste;
         // With no group, the insertion target is the same list as the one scanned for existing
         // names.
-        _listeEnfantsGroupe = groupe?.Liste ?? _listeAvantGroupe;
+        _listeEnfantsGroupe = groupe != null ? (TList)groupe.Liste : _listeAvantGroupe;
         _champ = champ;
         _index = index;
         Selector = selecteur;
@@ -90,7 +90,7 @@ abstract class NewChampUndoRedo<TVueModele, TVueModeleEnfant, TVueModeleGroupe, 
         {
             List<TVueModele> autre = [];
             RecupererVMGroupe(autre, _listeAvantGroupe);
-            var nomDefaut = NomHelper.NouveauNom(autre, Champ.NomParDefaut);
+            var nomDefaut = NomHelper.NouveauNom(autre, Champ.NomParDefaut, false);
             Champ champ;
             // No source field: a new computed real field averaging its values; otherwise a clone
             // moved to this manager.
@@ -107,12 +107,12 @@ abstract class NewChampUndoRedo<TVueModele, TVueModeleEnfant, TVueModeleGroupe, 
             else
             {
                 champ = _champ.Cloner();
-                champ.ChangeOwner(_gestionnaireChamp);
+                champ.ChangeOwner(_gestionnaireChamp, false);
                 champ.Calcul = EnumCalcul.Moyenne;
             }
             // Runs after the clone or construction so the id is generated against this manager
             // with the unique default name.
-            GenerateurIdentifiant.GenererEtModifierId(_gestionnaireChamp, champ, true, nomDefaut);
+            GenerateurIdentifiant.GenererEtModifierId((IGenerateurIdentifiant<IChampBase>)_gestionnaireChamp, champ, true, nomDefaut);
             _vm = CreateItem(champ);
         }
 
@@ -120,10 +120,10 @@ abstract class NewChampUndoRedo<TVueModele, TVueModeleEnfant, TVueModeleGroupe, 
         // Redo relies on the index still being valid; an index past the list's count makes Insert
         // throw.
         listeFinale.Insert(_index, _vm);
-        if (ParentGroup != null)
+        if (ParentGroup is IOuvrable groupeOuvrable)
         {
             // Opens the parent group so the inserted field is visible when it gets selected.
-            ParentGroup.IsOuvert = true;
+            groupeOuvrable.IsOuvert = true;
         }
 
         _vm.IsSelected = true;

@@ -5,7 +5,7 @@ using MyKernel.RUI.VueModele.MyEnum;
 
 internal sealed partial class ChampPropertiesVM
 {
-    private MasqueAffichage GetMasqueAffichage() => _masqueAffichage;
+    internal MasqueAffichage GetMasqueAffichage() => _masqueAffichage;
 
     /// <summary>
     /// The category, decimals, currency and custom mask shown are all read from the mask, so each is raised again.

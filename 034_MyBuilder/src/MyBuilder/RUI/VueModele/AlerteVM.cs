@@ -1043,12 +1043,28 @@ namespace MyBuilder.RUI.VueModele
         
         private static IEnumerable<MyTableur.FW.FW.MyEnum.EnumAlerteAppliqueA> GetAlertesAppliquerA(MyBuilder.Engine.MyEnum.EnumFonction fonction)
         {
-            // The allowed targets depend on the field's function and are produced lazily by the
-            // iterator.
-            return new AlerteVM.AlerteAppliqueAIterator(-2)
+            // The allowed targets depend on the field's function: a row or column field's own cells
+            // or header, an indicator's values or totals, any other field's values.
+            switch (fonction)
             {
-                Fonction = fonction
-            };
+                case MyBuilder.Engine.MyEnum.EnumFonction.Ligne:
+                    yield return MyTableur.FW.FW.MyEnum.EnumAlerteAppliqueA.Ligne;
+                    yield return MyTableur.FW.FW.MyEnum.EnumAlerteAppliqueA.LigneEnTete;
+                    break;
+                case MyBuilder.Engine.MyEnum.EnumFonction.Colonne:
+                    yield return MyTableur.FW.FW.MyEnum.EnumAlerteAppliqueA.Colonne;
+                    yield return MyTableur.FW.FW.MyEnum.EnumAlerteAppliqueA.ColonneEnTete;
+                    break;
+                case MyBuilder.Engine.MyEnum.EnumFonction.Indicateur:
+                    yield return MyTableur.FW.FW.MyEnum.EnumAlerteAppliqueA.Valeur;
+                    yield return MyTableur.FW.FW.MyEnum.EnumAlerteAppliqueA.Lignes;
+                    yield return MyTableur.FW.FW.MyEnum.EnumAlerteAppliqueA.Colonnes;
+                    yield return MyTableur.FW.FW.MyEnum.EnumAlerteAppliqueA.Totaux;
+                    break;
+                default:
+                    yield return MyTableur.FW.FW.MyEnum.EnumAlerteAppliqueA.Valeur;
+                    break;
+            }
         }
 
         

@@ -11,10 +11,12 @@ namespace MyBuilder.RUI.VueModele
     {
         private readonly ComplementModeleVM _complementModeleVM;
         private readonly ISelecteur _selecteur;
+        private readonly List<ChampCalculed> _ListBase;
 
         internal MyObservableChampCalculedCollection(List<ChampCalculed> listeSource, ComplementModeleVM complementModeleVM, ISelecteur selecteur):base(listeSource)
         {
             _selecteur = selecteur;
+            _ListBase = listeSource;
             _complementModeleVM = complementModeleVM;
             // Fields must be assigned before PeuplerCollection, because populating calls
             // Convertir, which reads _complementModeleVM and _selecteur.

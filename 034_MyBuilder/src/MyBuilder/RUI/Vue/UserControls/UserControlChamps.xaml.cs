@@ -15,10 +15,10 @@ public sealed partial class UserControlChamps : UserControl
     /// Each drag or drop manager is built once, on the first DataContext change, and from then on
     /// only retargeted to the new report.
     /// </summary>
-    DragManager<ChampBaseComplementBaseVM> dragChampsModele;
-    DragManager<ChampBaseComplementBaseVM> dragChampsPublicModele;
-    DragManager<ChampBaseComplementBaseVM> dragFavoris;
-    DragManager<ChampBaseComplementBaseVM> dragModele;
+    DragManager<IChampBaseComplementVM> dragChampsModele;
+    DragManager<IChampBaseComplementVM> dragChampsPublicModele;
+    DragManager<IChampBaseComplementVM> dragFavoris;
+    DragManager<IChampBaseComplementVM> dragModele;
     DropItemsControlManager<ListViewItem> dropManager;
 
     public UserControlChamps()
@@ -40,10 +40,10 @@ public sealed partial class UserControlChamps : UserControl
 
         if (dragChampsModele == null)
         {
-            dragChampsModele = FabriqueDragManager.Create(SecondTreeView, report!);
-            dragChampsPublicModele = FabriqueDragManager.Create(ThirdTreeView, report!);
-            dragFavoris = FabriqueDragManager.Create(FourthTreeView, report!);
-            dragModele = FabriqueDragManager.Create(FirstTreeView, report!);
+            dragChampsModele = FabriqueDragManager.Create<IChampBaseComplementVM>(SecondTreeView, report!);
+            dragChampsPublicModele = FabriqueDragManager.Create<IChampBaseComplementVM>(ThirdTreeView, report!);
+            dragFavoris = FabriqueDragManager.Create<IChampBaseComplementVM>(FourthTreeView, report!);
+            dragModele = FabriqueDragManager.Create<IChampBaseComplementVM>(FirstTreeView, report!);
             dropManager = new DropItemsControlManager<ListViewItem>(FirstTreeView, report!);
         }
         else
@@ -86,7 +86,7 @@ public sealed partial class UserControlChamps : UserControl
     {
         ReportVM? report = this.ReportVM;
 
-        report?.DeselectionnerTout();
+        report?.DeselectionnerTout(true);
     }
 
 }

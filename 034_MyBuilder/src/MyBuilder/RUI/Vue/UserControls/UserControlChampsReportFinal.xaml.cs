@@ -1,3 +1,4 @@
+using MyBuilder.RUI.VueModele.Interface;
 using MyBuilder.RUI.VueModele;
 using MyKernel.RUI.Vue.DragAndDropManager;
 using MyKernel.RUI.Vue.UserControls;
@@ -16,8 +17,8 @@ public sealed partial class UserControlChampsReportFinal : System.Windows.Contro
     /// rebuilds all three if any is missing.
     /// </summary>
     DragManager<IChampBaseComplementVM> dragChampsModele;
-    DragManager<LiaisonVM> dragRelations;
-    DragManager<LiaisonDetailVM> dragRelationDetail;
+    DragManager<ILiaisonVM> dragRelations;
+    DragManager<ILiaisonVM> dragRelationDetail;
 
     public UserControlChampsReportFinal()
     {
@@ -35,9 +36,9 @@ public sealed partial class UserControlChampsReportFinal : System.Windows.Contro
             dragRelations == null ||
             dragRelationDetail == null)
         {
-            dragChampsModele = FabriqueDragManager.Create(ThirdTreeView, DataManager!);
-            dragRelations = FabriqueDragManager.Create(FirstTreeView, DataManager!);
-            dragRelationDetail = FabriqueDragManager.Create(SecondTreeView, DataManager!);
+            dragChampsModele = FabriqueDragManager.Create<IChampBaseComplementVM>(ThirdTreeView, DataManager!);
+            dragRelations = FabriqueDragManager.Create<ILiaisonVM>(FirstTreeView, DataManager!);
+            dragRelationDetail = FabriqueDragManager.Create<ILiaisonVM>(SecondTreeView, DataManager!);
         }
         else
         {
@@ -59,7 +60,7 @@ public sealed partial class UserControlChampsReportFinal : System.Windows.Contro
         SecondTreeView.UnselectAll();
         ThirdTreeView.UnselectAll();
         
-        ReportFinalVM!.DeselectionnerTout();
+        ReportFinalVM!.DeselectionnerTout(true);
     }
 
     /// <summary>
@@ -71,7 +72,7 @@ public sealed partial class UserControlChampsReportFinal : System.Windows.Contro
         FirstTreeView.UnselectAll();
         ThirdTreeView.UnselectAll();
 
-        ReportFinalVM!.DeselectionnerTout();
+        ReportFinalVM!.DeselectionnerTout(true);
     }
 
     /// <summary>
@@ -83,7 +84,7 @@ public sealed partial class UserControlChampsReportFinal : System.Windows.Contro
         FirstTreeView.UnselectAll();
         SecondTreeView.UnselectAll();
 
-        ReportFinalVM!.DeselectionnerTout();
+        ReportFinalVM!.DeselectionnerTout(false);
     }
 
     private void ScrollViewer_PreviewMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)

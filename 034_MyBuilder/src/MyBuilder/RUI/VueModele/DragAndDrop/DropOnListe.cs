@@ -88,7 +88,7 @@ namespace MyBuilder.RUI.VueModele.DragAndDrop
                     var champsDestinations =_report.SelectedComplementModeleVM.ChampsDestinations;
                     // The calculated, report-calculated and destination fields are joined in this
                     // order to give the reference order for the comparer.
-                    var list2 = champsCalculed.Concat(champsCalculedReport).Concat(champsDestinations).ToList();
+                    var list2 = champsCalculed.Cast<IChampBaseComplementVM>().Concat(champsCalculedReport).Concat(champsDestinations).ToList();
                     // Items are sorted by that reference order and then reversed, because each one
                     // is inserted at the same index, so the last inserted ends up first and the
                     // list keeps the reference order.
