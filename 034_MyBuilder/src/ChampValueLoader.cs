@@ -52,10 +52,10 @@ internal sealed class ChampValueLoader : VoirValeurChampVM
 
             GestionUtilisateurs gestionUtilisateurs = _report.Source.GetGestionUtilisateurs();
             Utilisateur utilisateur = _report.Source.GetUtilisateurLogged();
-            FiltreGroupe filtre = new FiltreGroupe("Liste valeur Builder");
+            FiltreGroupe filtre = new FiltreGroupe("Liste valeur Builder", null);
             _report.RemplirFiltreWherePourExecution(filtre, true, gestionUtilisateurs, utilisateur);
 
-            IGestionnaireFichierSource gestionnaireFichierSource = _report.GenererGestionnaireFichier();
+            IRetourAvecErreur gestionnaireFichierSource = _report.GenererGestionnaireFichier();
             // If the source files cannot be prepared, the error is returned and no query runs.
             if (!gestionnaireFichierSource.IsOperationReussie)
             {

@@ -30,7 +30,7 @@ abstract class NewChampUndoRedo<TVueModele, TVueModeleEnfant, TVueModeleGroupe, 
                        , IVueModeleBase<Champ>
     where TVueModeleGroupe : class, TVueModeleEnfant
                              , IMyGroupe
-                             , IVueModeleBase<ChampGroupe>
+                             , IVueModeleBase<ChampBase>
                              , IMyCompositeVM
     where TList : IList<TVueModeleEnfant>
 {
@@ -96,7 +96,7 @@ abstract class NewChampUndoRedo<TVueModele, TVueModeleEnfant, TVueModeleGroupe, 
             // moved to this manager.
             if (_champ == null)
             {
-                champ = new Champ(null, null, nomDefaut, ParentGroup?.ObjetBinded, _gestionnaireChamp)
+                champ = new Champ(null, null, nomDefaut, ParentGroup?.ObjetBinded as ChampGroupe, _gestionnaireChamp)
                 {
                     Type = EnumChamp.Reel,
                     Calcul = EnumCalcul.Moyenne,

@@ -83,7 +83,7 @@ internal sealed partial class ReportFormulaFieldEditor
 
     protected override IEnumerable<EnumThemeFormule> ListeFormules()
     {
-        return EnumThemeFormuleHelper.GetThemesBuilder();
+        return EnumThemeFormuleHelper.EnumererThemesFormules();
     }
 
     protected override void RemplirChampsModele(bool pRemplirFormatConditionnel, List<ChampBase> pChampsDisponible, bool pRemplirVariableReportSeulement)
@@ -94,7 +94,7 @@ internal sealed partial class ReportFormulaFieldEditor
         {
             IsOuvert = false
         };
-        champGroupe.Liste.AddRange(_ReportExecutable.ProprieteMultiReport.Liaisons.Select(p => (Champ)p));
+        champGroupe.Liste.AddRange(_ReportExecutable.ProprieteMultiReport.Liaisons.Select(p => p.GetChamp()));
         if (champGroupe.Any())
         {
             pChampsDisponible.Add(champGroupe);
@@ -182,8 +182,8 @@ internal sealed partial class ReportFormulaFieldEditor
                     // These lists only depend on the report, yet they are rebuilt for every field
                     // name checked.
                     List<string> listVariable = _ReportExecutable.ChampLignes.Select(p => p.Nom).ToList();
-                    List<string> listVariableCol = _ReportExecutable.ChampColonnes.Select(p => p.ChampReferentiel.Nom).ToList();
-                    List<string> listMesureReference = _ReportExecutable.ChampLignes.Select(p => p.ChampReferentiel.Nom).ToList();
+                    List<string> listVariableCol = _ReportExecutable.ChampColonnes.Select(p => p.ChampSource.Nom).ToList();
+                    List<string> listMesureReference = _ReportExecutable.ChampLignes.Select(p => p.ChampSource.Nom).ToList();
                     if (listVariable.Any(p => p == champ) || listVariableCol.Any(p => p == champ) || listMesureReference.Any(p => p == champ))
                     {
                         return new RetourAvecErreur(false, Traduction.rs_FormuleExcelIndicateurs, _ChampVM.Nom);

@@ -79,7 +79,7 @@ namespace MyBuilder.RUI.VueModele
                 // The untranslated name is kept, and the displayed name becomes the translation
                 // for the current language; the given name is passed to GetTraduction as well.
                 this.ObjetBinded.NomAvantTraduction = nom;
-                this.Nom = this.ObjetBinded.GetTraduction(idLangue, this.ComplementModeleVM.ObjetBinded.Modele?.GetProjet()?.InternationalisationProjet, nom);
+                this.Nom = this.ObjetBinded.GetTraduction(idLangue, (this.ComplementModeleVM.ObjetBinded.Modele as Modele)?.GetProjet()?.InternationalisationProjet, nom);
             }
         }
 

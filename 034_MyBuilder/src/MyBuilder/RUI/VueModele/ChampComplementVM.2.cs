@@ -54,7 +54,7 @@ namespace MyBuilder.RUI.VueModele
                     yield break;
 
                 //récupération des champ du sous report ds le mutliReport en cours
-                foreach (var champVM in sousReportVM.GetChampsReport(true, includeCopy: true))
+                foreach (var champVM in sousReportVM.GetChampsReport(true, true, false))
                 {
                     // Every field of the sub-report, copies included, contributes its rule, then
                     // the report-level rule closes the list.

@@ -34,11 +34,11 @@ namespace MyBuilder.RUI.VueModele
             get
             {
                 //si le champ est bien obsolete
-                if (this.Nom.Contains(Champ.EtiquetteChampObsolete))
+                if (this.Nom.Contains(ReportVM.EtiquetteValeurChampObsolete))
                 {
                     // The rule compares the current name against the obsolete value label and
                     // reports the rename message when they match.
-                    yield return new RegleStaticValeurVM(this.Nom, ReportVM.EtiquetteValeurChampObsolete, RessourcesMyBuilder.ChampReportVMMessageErreurRenomerObsolete);
+                    yield return new RegleStaticValeurVM(this.Nom, ReportVM.EtiquetteValeurChampObsolete, MyTranslation.FW.Traduction.rs_ModifierChampObsolete);
                 }
             }
         }

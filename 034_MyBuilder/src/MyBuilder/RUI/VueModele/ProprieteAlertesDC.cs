@@ -73,7 +73,7 @@ namespace MyBuilder.RUI.VueModele
                 // The row/column hint only applies to free-form reports, and only when the field
                 // has at least one alert and is not the last field of its list. IndexOf of -1 also
                 // counts as not last.
-                if (ChampReportVM.Report.SelectedTypeReportVM == EnumTypeReport.Libre)
+                if (ChampReportVM.Report.SelectedTypeReportVM == MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM.SaisieLibre)
                 {
                     if (Alertes.Any())
                     {

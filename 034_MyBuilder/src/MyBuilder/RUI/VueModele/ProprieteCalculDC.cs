@@ -293,7 +293,7 @@ namespace MyBuilder.RUI.VueModele
 
             // This information rule is not added to Regles, so RegleHelper.Verifier never checks
             // it.
-            mInformationPourcentageRealiseRapportObjectif = new RegleInformation(rs_ExempleAffichagePourcentageRealiseRapportObjectif);
+            mInformationPourcentageRealiseRapportObjectif = new RegleInformation(() => rs_ExempleAffichagePourcentageRealiseRapportObjectif);
         }
 
         internal ChampReportVM GetChampReportVm() { return mObjetBinded; }
