@@ -33,8 +33,8 @@ namespace MyBuilder.RUI.VueModele
 
             if (IsListing)
             {
-                var lChampListingAgreged = mReportVM.ObjetBinded.ChampListings.GetActifs<ChampReport>().Where(r => r.Agregation.IsAgreged()).OrderBy(r => r.Ordre).ToList();
-                var lChampListing = mReportVM.ObjetBinded.ChampListings.GetActifs<ChampReport>().Where(r => !r.Agregation.IsAgreged()).OrderBy(r => r.Ordre).ToList();
+                var lChampListingAgreged = mReportVM.ObjetBinded.ChampListings.GetActifs<ChampReport>().Where(r => r.Agregation.IsAgreged()).ToList();
+                var lChampListing = mReportVM.ObjetBinded.ChampListings.GetActifs<ChampReport>().Where(r => !r.Agregation.IsAgreged()).ToList();
                 // Every non-aggregated field except the last one in order is offered as a
                 // reference. For example, 4 fields give 3 entries, and then the default entry is
                 // added at index 0. With no fields, Take(-1) yields nothing, so only the default
@@ -927,7 +927,7 @@ namespace MyBuilder.RUI.VueModele
         /// </summary>
         private static void AddDefautValue_Invariant(ObservableCollection<NommableValeurVM<ChampReport>> source)
         {
-            source.Insert(0, new NommableValeurTraduisibleVM<ChampReport>(null, (ChampReport champ) => ChampBase.Nom_Invariant));
+            source.Insert(0, new NommableValeurTraduisibleVM<ChampReport>(null, (ChampReport champ) => rs_ParDefaut));
         }
 
         /// <summary>
