@@ -79,7 +79,7 @@ internal sealed class ChampCalculedReportDC : ChampCalculedBaseDC
         // field. Fields with any other sort type get none.
         foreach (ChampReport champReport in _ReportVM.ObjetBinded.GetChampsReport(true, false, false))
         {
-            if (champReport.Tri.TypeTri == EnumTri.TriPersoHierarchiqueChamp)
+            if (champReport.Tri.TypeTri == EnumTri.Indicateur)
             {
                 undoRedoParentAjouterChamp.AddSousAction(new AddIndicatorSortAction(champReport, _ChampReportVM.ObjetBinded));
             }

@@ -1,4 +1,5 @@
 using System;
+using MyBuilder.RUI.Properties;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;

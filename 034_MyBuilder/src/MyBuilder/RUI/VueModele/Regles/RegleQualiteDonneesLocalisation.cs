@@ -48,7 +48,7 @@ public sealed class RegleQualiteDonneesLocalisation : RegleBase
     {
         // The check works on a clone, so preparing filters and the file manager does not change
         // the edited report.
-        var reportBackup = _reportVM.ObjetBinded.Clone();
+        var reportBackup = _reportVM.ObjetBinded.Cloner();
         var gestionUtilisateur = reportBackup.Source.GetGestionUtilisateurs();
         var util = reportBackup.Source.GetUtilisateurLogged();
         // For ObjetReferencedType, the referenced field is evaluated instead. When no referenced
@@ -59,7 +59,7 @@ public sealed class RegleQualiteDonneesLocalisation : RegleBase
             return;
         }
 
-        var filtreGroupe = new FiltreGroupe(Keys.Key_FiltreGroupe);
+        var filtreGroupe = new FiltreGroupe(Keys.Key_FiltreGroupe, null);
         reportBackup.RemplirFiltreWherePourExecution(filtreGroupe, true, gestionUtilisateur, util);
         reportBackup.GenererGestionnaireFichier();
         var retGet = MyBuilder.Engine.Moteur.GenerateurRafraichirValeurChampBuilder.RafraichirValeursChamp(new RecuperateurValeurs(), reportBackup, champEvaluation, filtreGroupe, true, (reportBackup.Source as SourceReportProjetBase)?.GetConfigurationServeur(), gestionUtilisateur, util, _reportVM.BuilderDC.Preference.MaxAllowedMemory);
