@@ -41,7 +41,7 @@ namespace MyBuilder.RUI.VueModele.Regles
         }
         if (listeFiltreObsolettesEfc.Count != 0)
         {
-          var listeFiltreObsolettesEfcLibelle = listeFiltreObsolettesEfc.Select(c => c.Libelle).Distinct().ToList();
+          var listeFiltreObsolettesEfcLibelle = listeFiltreObsolettesEfc.Select(c => c.ObjetBinded.CalculerEnteteLibelle()).Distinct().ToList();
           // A single filter label is appended on the same line; several are put one per line after
           // a line break.
           Detail += listeFiltreObsolettesEfcLibelle.Count == 1 ? listeFiltreObsolettesEfcLibelle[0] : Environment.NewLine + string.Join(Environment.NewLine, listeFiltreObsolettesEfcLibelle);

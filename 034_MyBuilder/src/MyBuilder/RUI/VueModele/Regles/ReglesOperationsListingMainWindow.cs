@@ -96,7 +96,7 @@ public sealed class ReglesOperationsListingMainWindow : ReglesOperationsListingB
         }
 
         //verification de l'unicité
-        foreach (var c in _Report.ListeChampsListing.GetActifs().Where(c => !c.ObjetBinded.Qualification.EstCalcule()))
+        foreach (var c in _Report.ListeChampsListing.GetActifs().Where(c => c.ObjetBinded.ChampSource != null))
         {
             var miseAJourCumul = false;
             var miseAJourDivergence = false;
