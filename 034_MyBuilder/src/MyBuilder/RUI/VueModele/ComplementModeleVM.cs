@@ -514,7 +514,7 @@ namespace MyBuilder.RUI.VueModele
 
                 // Calculated fields that depend on this single field are told their source
                 // changed, so they refresh against the new favourite state.
-                foreach (ChampComplementVM champVm in ChampsCalculed.Where(p => p.ObjetBinded.ChampDependantSeul?.ObjetBinded == pc.ObjetBinded).OfType<ChampComplementVM>())
+                foreach (ChampComplementVM champVm in ChampsCalculed.Where(p => p.ObjetBinded.ChampSource == pc.ObjetBinded).OfType<ChampComplementVM>())
                 {
                     champVm.SourceChanged();
                 }
