@@ -16,7 +16,7 @@ namespace MyBuilder.BI.BI.Classe
     /// base with its own pivot-table and listing formats (IReportFormat), made by the report factory for its category, as
     /// 035's ReportCenter is for the Center.
     /// </summary>
-    public class ReportBuilder : ReportExecutableBase, IReportFormat
+    public partial class ReportBuilder : ReportExecutableBase, IReportFormat
     {
         internal ReportBuilder(IManagerReport managerReport, string identifiantLangueProjetEnCours) : base(managerReport, identifiantLangueProjetEnCours)
         {

@@ -117,7 +117,8 @@ internal sealed class AddReportUndoRedo : UndoRedoBase
             builderBaseVM,
             builderBaseVM.UndoRedoManager,
             builderBaseVM.ManagerReport,
-            builderBaseVM.SelecteurReport);
+            builderBaseVM.SelecteurReport,
+            false);
 
         // On ajoute a la collection que apres avoir initialisé l'UndoRedo
 
@@ -128,7 +129,7 @@ internal sealed class AddReportUndoRedo : UndoRedoBase
         // The target group is filled with the report's fields once, at construction, so later
         // changes to the report's fields are not reflected in it.
         champDestination.Liste.AddRange(reportInstance.GetChampsReport(true, false, true));
-        _champDestination = new ChampGroupeComplementVM(champDestination, reportFinalVM.SelectedComplementModeleVM, reportFinalVM.SelectedComplementModeleVM.jra());
+        _champDestination = new ChampGroupeComplementVM(champDestination, reportFinalVM.SelectedComplementModeleVM, reportFinalVM.SelectedComplementModeleVM.GetSelecteur());
     }
 
     #endregion

@@ -31,7 +31,7 @@ internal sealed class LiaisonFieldsRule : RegleBase
 
         // Rows without a chosen field are ignored by the type check.
         var champs = _fenetreLiaison.LiaisonsDetails
-            .Select(l => l.ObjetBinde.Champ)
+            .Select(l => l.GetSelecteur().SelectedItem?.Valeur)
             .Where(c => c != null)
             .ToList();
 

@@ -44,9 +44,9 @@ internal sealed class LiaisonEditAction : UndoRedoBase
 
         foreach (LiaisonDetailDC ldetail in liaisonDC.LiaisonsDetails)
         {
-            // Each dialog row is matched to its detail by order; First throws if no detail has
-            // that order, so orders must line up.
-            LiaisonDetailVM detVM = _Liaison.LiaisonDetails.First(x => x.Object.Ordre == ldetail.OrdreLiaison);
+            // Each dialog row is matched to the detail it was built on; First throws if the link
+            // no longer holds it.
+            LiaisonDetailVM detVM = _Liaison.LiaisonDetails.First(x => x.ObjetBinded == ldetail.GetLiaisonDetail());
             // A row with no selection, a null value or an empty name clears the field of that
             // detail.
             if (ldetail.GetSelecteur().SelectedItem?.Valeur == null ||
@@ -58,7 +58,7 @@ internal sealed class LiaisonEditAction : UndoRedoBase
             {
                 // Takes the detail's own field wrapper whose object is the selected value; First
                 // throws if the detail does not offer it.
-                _ChampDansLiaison.Add(detVM, detVM.Champs.First(x => x.Object == ldetail.GetSelecteur().SelectedItem.Valeur));
+                _ChampDansLiaison.Add(detVM, detVM.Champs.First(x => x.Valeur == ldetail.GetSelecteur().SelectedItem.Valeur));
             }
         }
     }

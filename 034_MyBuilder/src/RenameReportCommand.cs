@@ -9,7 +9,7 @@ using MyTranslation.FW;
 /// Undoable rename of a report that also renames matching field references and the linked group
 /// field in the selected complement model.
 /// </summary>
-internal sealed class RenameReportCommand : UndoRedoBase
+internal sealed partial class RenameReportCommand : UndoRedoBase
 {
     private readonly ReportVM report;
     private readonly string oldName;

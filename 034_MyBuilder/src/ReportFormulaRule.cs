@@ -115,7 +115,7 @@ internal sealed class ReportFormulaRule : RegleBase
 						if (champVM.ObjetBinded.IsAgrege && formule.IsFormuleEntierementCompatibleSQL(MyKernel.BI.Moteur.MyEnum.EnumTypeExecution.Serveur_SQL, isTraductionSQLPossible))
 						{
 							IEnumerable<String> calculLignes = _reportVM.ObjetBinded.GetChampsReport(true, true, true).Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Description);
-							IEnumerable<String> havingLignes = _reportVM.ObjetBinded.FiltreHaving.Enumerer().OfType<Filtre>().Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Description);
+							IEnumerable<String> havingLignes = _reportVM.ObjetBinded.FiltreHaving.Enumerer().OfType<Filtre>().Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Champ?.Description);
 							String msg = String.Join(Environment.NewLine, calculLignes.Concat(havingLignes));
 							lstDesciptions.Add(String.Format(Traduction.rs_ChampAgregeSQLNonCalculableSQL, champVM.Nom, msg)); continue;
 						}
@@ -129,7 +129,7 @@ internal sealed class ReportFormulaRule : RegleBase
 						if (champVM.ObjetBinded.IsAgrege && champVM.ObjetBinded.ChampSource != null && champVM.ObjetBinded.ChampSource.Owner == _reportVM.ObjetBinded.Modele && champVM.ObjetBinded.ChampSource.Calcul == EnumCalcul.AgregeSqlThenExcel)
 						{
 							IEnumerable<String> calculLignes = _reportVM.ObjetBinded.GetChampsReport(true, true, true).Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Description);
-							IEnumerable<String> lignes = _reportVM.ObjetBinded.FiltreHaving.Enumerer().OfType<Filtre>().Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Description);
+							IEnumerable<String> lignes = _reportVM.ObjetBinded.FiltreHaving.Enumerer().OfType<Filtre>().Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Champ?.Description);
 							String msg = String.Join(Environment.NewLine, calculLignes.Concat(lignes));
 							lstDesciptions.Add(String.Format(Traduction.rs_ChampAgregeSQLNonCalculableSQL, champVM.Nom, msg));
 						}
@@ -150,7 +150,7 @@ internal sealed class ReportFormulaRule : RegleBase
 							if (champVM.ObjetBinded.FormuleTelbeZa.EnumererFormulesChamp().Any(f => f.Champ.IsAgrege))
 							{
 								IEnumerable<String> lignes = _reportVM.ObjetBinded.GetChampsReport(true, true, true).Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Description);
-								IEnumerable<String> having = _reportVM.ObjetBinded.FiltreHaving.Enumerer().OfType<Filtre>().Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Description);
+								IEnumerable<String> having = _reportVM.ObjetBinded.FiltreHaving.Enumerer().OfType<Filtre>().Where(c => c.Calcul == EnumCalcul.Interne).Select(c => c.Champ?.Description);
 								String msg = String.Join(Environment.NewLine, lignes.Concat(having));lstDesciptions.Add(String.Format(Traduction.rs_ChampAgregeSQLNonCalculableSQL, champVM.Nom, msg));
 							}
 						}

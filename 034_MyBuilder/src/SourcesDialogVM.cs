@@ -132,7 +132,7 @@ internal sealed partial class SourcesDialogVM : VueModeleBaseDC
 			_selecteurSource = new SelecteurUnique<NommableValeurVM<SourceBase>>(string.Empty);
 			// Each source is wrapped in its own selection view model; an empty sequence gives an
 			// empty list and no preselection.
-			Sources = new MyObservableCollectionSimple<SourceSelectionViewModel>(sources.Select((SourceBase source) => new SourceSelectionViewModel(source)));
+			Sources = new MyObservableCollectionSimple<SourceSelectionViewModel>(sources.Select((SourceBase source) => new SourceSelectionViewModel(source, source.IsSourceProjet() ? MyTranslation.FW.Traduction.rs_Projet : MyTranslation.FW.Traduction.rs_Fichier, s => s.Nom, s => s.Nom, _selecteurSource)));
 			// Only the first entry is marked selected, and only when there is at least one source.
 			if (Sources.Count() > 0)
 			{

@@ -64,7 +64,7 @@ internal sealed class SubReportAddUndo : UndoRedoBase
 			_monReportApresAjout.SousReportList.Add(reportAvantAjoutClone);
 			// Ids are generated after the clone joins SousReportList, so they are made against the
 			// multi-report that now holds it.
-			GenerateurIdentifiant.GenererEtModifierId(_monReportApresAjout, reportAvantAjoutClone);
+			GenerateurIdentifiant.GenererEtModifierId(_monReportApresAjout, reportAvantAjoutClone, true, string.Empty);
 		}
 		
 		
@@ -96,13 +96,13 @@ internal sealed class SubReportAddUndo : UndoRedoBase
 	{
 		base.InternalPostDo();
 		// Selects the added sub-report by name; when no name matches, null is passed.
-		_managerReportVM.MultiReport.ApplySelectedReport(_managerReportVM.MultiReport.SousReports.FirstOrDefault(z => z.Report.Nom.Valeur == _monSousReport.Nom.Valeur));
+		_managerReportVM.MultiReport.ApplySelectedReport(_managerReportVM.MultiReport.SousReports.FirstOrDefault(z => z.Nom == _monSousReport.Nom));
 	}
 
 	protected override void InternalUnDo()
 	{
 		(_monReportAvantAjout.Modele as ModeleMultiReport)?.SetReport(_monReportAvantAjout);
-		_gestionnaireReportHandler.AfficherReport(_monReportAvantAjout, false);
+		_gestionnaireReportHandler.AfficherReport(_monReportAvantAjout, false, null);
 	}
 
     protected override bool InternalIsUtile()

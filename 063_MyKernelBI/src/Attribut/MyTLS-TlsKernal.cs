@@ -741,7 +741,8 @@ namespace MyKernel.BI.BI.Classe
 		Requete = 5,
 		Table = 6,
 		WebService = 7,
-		ZipProjet = 8
+		ZipProjet = 8,
+		Saisie = 9
 	}
 	/// <summary>
 	/// The values are single bits, and Tout is 7, which is 1 | 2 | 4, the union of all three kinds.

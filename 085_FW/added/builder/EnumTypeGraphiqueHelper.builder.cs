@@ -7,7 +7,7 @@ namespace MyTableur.FW.FW.MyEnum
     /// <summary>
     /// Règles sur les types de graphique (written from its callers in 030 and in the Builder's chart gallery and type image).
     /// </summary>
-    public static class EnumTypeGraphiqueHelper
+    public static partial class EnumTypeGraphiqueHelper
     {
         /// <summary>
         /// Vrai pour les variantes en relief (Pie3D, Barre3DReel, Camembert3DExplose, ...).

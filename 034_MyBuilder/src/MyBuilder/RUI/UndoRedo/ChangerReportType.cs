@@ -157,11 +157,11 @@ namespace MyBuilder.RUI.UndoRedo
                     // A title starting with the localized list or prompt label is treated as a
                     // default title from the old type, and the filter is restored. The comparison
                     // is ordinal and ignores case.
-                    if (_OldReportType == VueModele.MyEnum.EnumTypeReportVM.ListeDeroulante && _Report.ProprieteGenerale.Titre2.StartsWith(MyTranslation.FW.Traduction.rs_Liste, StringComparison.OrdinalIgnoreCase))
+                    if (_OldReportType == VueModele.MyEnum.EnumTypeReportVM.ListeDeroulante && _Report.ObjetBinded.ProprieteGenerale.TitreReport.TexteOrigine.StartsWith(MyTranslation.FW.Traduction.rs_Liste, StringComparison.OrdinalIgnoreCase))
                     {
                         isRestaurerFiltre = true;
                     }
-                    else if (_OldReportType == VueModele.MyEnum.EnumTypeReportVM.Invite && _Report.ProprieteGenerale.Titre2.StartsWith(MyTranslation.FW.Traduction.rs_Invite, StringComparison.OrdinalIgnoreCase))
+                    else if (_OldReportType == VueModele.MyEnum.EnumTypeReportVM.Invite && _Report.ObjetBinded.ProprieteGenerale.TitreReport.TexteOrigine.StartsWith(MyTranslation.FW.Traduction.rs_Invite, StringComparison.OrdinalIgnoreCase))
                     {
                         isRestaurerFiltre = true;
                     }
@@ -947,7 +947,7 @@ namespace MyBuilder.RUI.UndoRedo
                 case VueModele.MyEnum.EnumTypeReportVM.ListingTcd:
                     #region Listing
 
-                    _Report.ListingVM.MettreAJourColumnFromVisibiliteColumnChanged();
+                    _Report.ListingVM.RaiseListingStateChanged();
 
                     goto case VueModele.MyEnum.EnumTypeReportVM.Cellule;
                     #endregion

@@ -75,7 +75,7 @@ namespace MyBuilder.RUI.VueModele
         {
             RetourAvecListErreur retour = new RetourAvecListErreur();
             List<ExtensionDTO> extensionList = new List<ExtensionDTO>();
-            if (dossiers.Any(m => m.ObjetBinded.Modeles.Any(modele => modele.ExtensionDependante != 0)))
+            if (dossiers.Any(m => m.ObjetBinded.Modeles.Any(modele => modele.InfoExtension.IsLicenceCommerciale)))
             {
                 var retourExtension = source.PersistanceProjet.GetAuthentification().GetExtensions(source.Nom);
                 if (!retourExtension.IsOperationReussie)

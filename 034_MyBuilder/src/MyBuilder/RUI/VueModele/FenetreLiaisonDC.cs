@@ -38,7 +38,7 @@ namespace MyBuilder.RUI.VueModele
             {
                 // A detail whose source report is not among the sub-reports gets a null report
                 // view model.
-                var visuaReport = multi.SousReports.FirstOrDefault(report => report.ObjetBinded == liaisonDetail.ReportSource);
+                var visuaReport = multi.SousReports.FirstOrDefault(report => report.ObjetBinded == liaisonDetail.Report);
                 LiaisonsDetails.Add(new LiaisonDetailDC(liaisonDetail, visuaReport, this));
             }
 

@@ -39,7 +39,7 @@ namespace MyBuilder.RUI.VueModele
 
             // Fields filled by manual entry are left out, and each choice is labelled as the
             // owning report name, a dot, then the identifier.
-            List<NommableChampVM> list = new List<NommableChampVM>(reportVM.ObjetBinded.GetChampsReport(champUniquementSelectionnable: false, withSousReport: false, onlyChampOut: true).Where(r=>r.ModeRemplissageQualification != EnumModeRemplissageQualification.Saisie).Select(c=>new NommableChampVM(c,r=>r.ReportOwner.Nom + "." + r.Identifiant, GetSelecteur())));
+            List<NommableChampVM> list = new List<NommableChampVM>(reportVM.ObjetBinded.GetChampsReport(true, true, false).Where(r=>r.ModeRemplissageQualification != EnumModeRemplissageQualification.Saisie).Select(c=>new NommableChampVM(c,r=>reportVM.ObjetBinded.Nom + "." + r.Identifiant, GetSelecteur())));
             // With more than two sub-reports, an empty, pre-selected entry goes first so a table
             // can take no part in the link.
             if(fenetreLiaisonDC != null && fenetreLiaisonDC.GetMultiReport().SousReports.Count > 2)
@@ -69,6 +69,9 @@ namespace MyBuilder.RUI.VueModele
         public IEnumerable<NommableChampVM> Champs => champs;
 
         public ReportVM ReportVM => reportVM;
+
+        /// <summary>A field is chosen for this detail.</summary>
+        internal bool IsChecked => _champs.SelectedItem?.Valeur != null;
 
         #endregion Properties
 

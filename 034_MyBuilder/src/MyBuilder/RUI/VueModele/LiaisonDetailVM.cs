@@ -22,7 +22,7 @@ namespace MyBuilder.RUI.VueModele
     /// View model for one table's side of a link; setting the field rebuilds the link formula and
     /// re-checks the link rules.
     /// </summary>
-    public sealed class LiaisonDetailVM : SelectedBaseVM<LiaisonDetail>, IElementBringIntoView, ILiaisonVM
+    public sealed partial class LiaisonDetailVM : SelectedBaseVM<LiaisonDetail>, IElementBringIntoView, ILiaisonVM
     {
         #region Fields
 

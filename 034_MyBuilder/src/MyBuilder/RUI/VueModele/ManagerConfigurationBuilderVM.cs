@@ -46,7 +46,7 @@ using MyKernel.BI.MyManager.MyEnum;
 
 namespace MyBuilder.RUI.VueModele
 {
-    public sealed class ManagerConfigurationBuilderVM : ManagerConfigurationBuilderPageVM
+    public sealed partial class ManagerConfigurationBuilderVM : ManagerConfigurationBuilderPageVM
     {
         #region Champs privés
 
@@ -224,7 +224,7 @@ namespace MyBuilder.RUI.VueModele
             // Rights are checked only when a user is logged on the project. Viewer access checks
             // the viewer option, and any other access checks the developer option.
             if (sourceProjet.ObjetBinded.UtilisateurLogged != null)
-                if (!sourceProjet.ObjetBinded.GetProjet().GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(isAuthorizedForViewer ? EnumProduitsOptions.BuilderVui : EnumProduitsOptions.BuilderDev, sourceProjet.ObjetBinded.UtilisateurLogged))
+                if (!sourceProjet.ObjetBinded.GetProjet().GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(isAuthorizedForViewer ? EnumProduitsOptions.BuilderVisualisation : EnumProduitsOptions.BuilderCreation, sourceProjet.ObjetBinded.UtilisateurLogged))
                 {
                     Prompt.ShowRetourAvecErreur(new RetourAvecErreur(false, string.Format(isAuthorizedForViewer ? Traduction.rs_LUtilisateurXNaPasLesDroitsVisualisationDeRapport : Traduction.rs_LUtilisateurXNaPasLesDroitsCreationRapport, sourceProjet.ObjetBinded.UtilisateurLogged.NomUtilisateur), string.Empty));
 
@@ -320,8 +320,8 @@ namespace MyBuilder.RUI.VueModele
             foreach (ModeleRecent modeleRecent in modelesRecents.ToList())
             {
                 // A recent model stays only if some source, whether a base or a local one, still
-                // has the same persistence name.
-                ISourceVM<SourceBase> sourceVM = AllSources.FirstOrDefault(source => source.ObjetBinded.NomFichierPersistance == modeleRecent.NomFichierPersistance);
+                // has its server and name.
+                ISourceVM<SourceBase> sourceVM = AllSources.FirstOrDefault(source => string.Equals(source.NomServeur, modeleRecent.NomServeur, StringComparison.OrdinalIgnoreCase) && source.Nom == modeleRecent.NomConfiguration);
 
                 //Si aucune source correspondante, on supprime le model recent
                 if (sourceVM == null)
@@ -366,7 +366,7 @@ namespace MyBuilder.RUI.VueModele
                 if (isNouvelleSource)
                 {
                     // Mise à jours du nom de la source locale si elle est nouvelle
-                    source.NomFichierPersistance = $"{dataContext.ConfigurationVM.Nom}{MyModuleHelper.MyModuleSeparateur}{Guid.NewGuid().ToString()}";
+                    source.NomFichierPersistance = $"{dataContext.ConfigurationVM.Nom}_{Guid.NewGuid().ToString()}";
                 }
 
                 // Mise à jours du modèle de la source locale
@@ -554,7 +554,7 @@ namespace MyBuilder.RUI.VueModele
                     if (isInstanceEnCours)
                     {
                         isExporterFichier = true;
-                        using RetourAvecErreurDisposable<TableurBase> tbl = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, EnumFiger.ToutFiger);
+                        using RetourAvecErreurDisposable<TableurBase> tbl = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, EnumFiger.Figer);
                         if (!tbl.IsOperationReussie)
                         {
                             Prompt.ShowRetourAvecErreur(tbl);
@@ -675,7 +675,7 @@ namespace MyBuilder.RUI.VueModele
                 // rebuilt on the calling context.
                 IRetourAvecErreur retourAvecErreur = await Task.Run<IRetourAvecErreur>(() =>
                 {
-                    return manager.ActualiserSourceTableur(tableur, isUniquementInstanceEnCours);
+                    return manager.ChargerSourceInstanceEnCours(tableur, true);
                 });
 
                 if (!retourAvecErreur.IsOperationReussie)
@@ -782,7 +782,7 @@ namespace MyBuilder.RUI.VueModele
 
             // A brand-new source has nothing to load, so its complement is marked as already
             // loaded before the wizard opens.
-            SourceLocale source = new SourceLocale(new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Local), NomHelper.NouveauNom(AllSources, Traduction.rs_MaSource, false)) { ComplementModele = { IsCharged = true } };
+            SourceLocale source = new SourceLocale(new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Fichier), NomHelper.NouveauNom(AllSources, Traduction.rs_MaSource, false)) { ComplementModele = { IsCharged = true } };
             ChampMaskEditorVM dataContext = new ChampMaskEditorVM(BuilderBaseDC.ReportVM, manager, source, ObtenirLangueFormule(), true);
 
             if (WindowManager.ShowWindow(new ConfigExcelWindow(dataContext), dataContext))
@@ -818,7 +818,7 @@ namespace MyBuilder.RUI.VueModele
 
                 // The connection is disposed before the product window is shown and the wizard
                 // opens.
-                using (RetourAvecErreurDisposable<TableurBase> tbl = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, EnumFiger.AucunFiger, true, true))
+                using (RetourAvecErreurDisposable<TableurBase> tbl = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, EnumFiger.NePasFiger, true, true))
                 {
                     if (!tbl.IsOperationReussie)
                     {
@@ -849,7 +849,7 @@ namespace MyBuilder.RUI.VueModele
         private void CreerSourceDepuisCellules(bool hasChart, string selection, EventHandler contentRendered)
         {
             // Configuration avec instance en cours
-            ConfigurationFichier configEnCours = new ConfigurationFichier(EnumStructure.Excel, EnumAcces.Local);
+            ConfigurationFichier configEnCours = new ConfigurationFichier(EnumStructure.Excel, EnumAcces.Fichier);
             ((StructureExcel)configEnCours.StructureFichier).IsInstanceEnCours = hasChart;
             configEnCours.StructureFichier.IsUtiliseCache = !hasChart;
             ((StructureExcel)configEnCours.StructureFichier).CheminCellules = selection;
@@ -982,7 +982,7 @@ namespace MyBuilder.RUI.VueModele
 
                     // The model and connection are reloaded unless the user abandons
                     // authentication.
-                    if (ProcessusAuthentification.ProcederAuthentification(clientVM.ObjetBinded, manager, true, (sourceClient, projet) => (sourceClient as SourceProjetBuilder)?.GetAuthentificationPersistanceMySystemCallback()).Resultat != EnumRetour.iOperationAbandonnee)
+                    if (ProcessusAuthentification.ProcederAuthentification(clientVM.ObjetBinded, manager, true, (sourceClient, projet) => clientVM as IAuthentificationPersistanceMySystemCallback).Resultat != EnumRetour.iOperationAbandonnee)
                     {
                         retour = sourceProjet.ChargerModeleEtConnexion((Modele)this.BuilderBaseDC.ReportVM.SelectedComplementModeleVM.ObjetBinded.Modele, true);
                         if (!retour.IsOperationReussie)
@@ -1080,7 +1080,7 @@ namespace MyBuilder.RUI.VueModele
         /// <returns>Le produit option</returns>
         internal override EnumProduitsOptions GetProduitsOptions()
         {
-            return EnumProduitsOptions.BuilderDev;
+            return EnumProduitsOptions.BuilderCreation;
         }
 
         /// <summary>

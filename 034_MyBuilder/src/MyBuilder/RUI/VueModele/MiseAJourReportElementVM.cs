@@ -328,7 +328,7 @@ namespace MyBuilder.RUI.VueModele
 
             //On met à jour les informations
 
-            var modeleSource = ObjetBinded.GetModeleDossierSource(manager);
+            var modeleSource = ObjetBinded.GetModeleDossierSource(manager, false);
 
             //Info connexion
 

@@ -25,7 +25,7 @@ namespace MyBuilder.RUI.VueModele
     /// <summary>
     /// Représente un modèle publié dans la liste.
     /// </summary>
-    public sealed class ModelePubliedVM : VueModeleBase<Modele>, INom, IItemExtensionVM
+    public sealed partial class ModelePubliedVM : VueModeleBase<Modele>, INom, IItemExtensionVM
     {
         #region Variables privées
 

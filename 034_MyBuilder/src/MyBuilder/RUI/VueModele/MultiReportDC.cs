@@ -206,7 +206,7 @@ namespace MyBuilder.RUI.VueModele
         {
             // Throws when no field in the list carries the parent/child link id; callers must pass
             // a list that contains it.
-            ChampComplementVM champComplement = champs.First(x => x.IdChamp == LiaisonDetail.CONSTANTE_ID_LIAISON_PARENT_FILS);
+            ChampComplementVM champComplement = champs.First(x => x?.Identifiant == LiaisonDetail.CONSTANTE_ID_LIAISON_PARENT_FILS);
             LiaisonVM liaisonVM = new LiaisonVM(new Liaison(ReportFinalVM.ObjetBinded, ObjetBinded.Modele), this, SelecteurMultiReport)
             {
                 //On affecte un nom à la liaison par défaut sur le nom du champ

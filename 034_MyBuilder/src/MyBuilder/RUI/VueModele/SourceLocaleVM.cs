@@ -23,7 +23,7 @@ public sealed class SourceLocaleVM : SourceBaseVM<SourceLocale>
         objetBinded = c;
     }
 
-    public override string NomServeur => NameHelper.bzr((SourceBase)ObjetBinded, false);
+    public override string NomServeur => Environment.MachineName;
 
     public override SourceLocale ObjetBinded => objetBinded;
 

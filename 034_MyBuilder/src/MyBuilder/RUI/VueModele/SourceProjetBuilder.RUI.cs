@@ -314,7 +314,7 @@ namespace MyBuilder.RUI.VueModele
             else
             {
                 //S'il s'agit d'un report normal
-                DossierPublied dossierActuel = dossiersPublieds.FirstOrDefault(d => string.Equals(d.Identifiant, managerConfigurationBuilderVM.BuilderBaseDC.ReportVM.SelectedModelePubliedVM.ObjetBinded.IdentifiantDossierParent, StringComparison.OrdinalIgnoreCase));
+                DossierPublied dossierActuel = dossiersPublieds.FirstOrDefault(d => string.Equals(d.Nom, managerConfigurationBuilderVM.BuilderBaseDC.ReportVM.SelectedModelePubliedVM.ObjetBinded.Parent?.Nom, StringComparison.OrdinalIgnoreCase));
 
                 // The model counts as withdrawn when its parent folder is gone or no longer lists
                 // the model's identifier; it is reported by its full name.
@@ -350,9 +350,9 @@ namespace MyBuilder.RUI.VueModele
                     //on ne traite jamais les MultiReports seuls
                     continue;
                 }
-                DossierPublied dossierActuel = dossiersPublieds.FirstOrDefault(d => string.Equals(d.Identifiant, report.IdentifiantDossierParent, StringComparison.OrdinalIgnoreCase));
+                DossierPublied dossierActuel = dossiersPublieds.FirstOrDefault(d => string.Equals(d.Nom, report.DossierPublied?.Nom, StringComparison.OrdinalIgnoreCase));
 
-                if (dossierActuel == null || !dossierActuel.Modeles.Any(m => m.Identifiant.Equals(report.IdentifiantDossierParent)))
+                if (dossierActuel == null || !dossierActuel.Modeles.Any(m => m.Identifiant.Equals((report.Modele as ItemProjetBase)?.Identifiant)))
                 {
                     modelesDepublies.Add(report.Modele.GetModelFullName());
                 }
@@ -821,7 +821,7 @@ namespace MyBuilder.RUI.VueModele
                 return;
             }
             // Only models are looked up; an item that is not a model, or is unknown, is ignored.
-            var modele = ((ItemProjetBase)_sourceProjet.PersistanceProjet.Projet).EnumererArbreModele().GetByIdentifiantNoThrow(idItem);
+            var modele = _sourceProjet.PersistanceProjet.Projet.EnumererArbreModele().GetByIdentifiant(idItem);
             if (modele == null)
             {
                 return;

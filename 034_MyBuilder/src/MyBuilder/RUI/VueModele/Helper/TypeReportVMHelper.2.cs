@@ -13,10 +13,9 @@ namespace MyBuilder.RUI.VueModele.Helper
         /// </summary>
         public static IEnumerable<EnumSuperTypeReportVM> ListeSuperTypeDisponibleVm(bool isSansLegendeValide)
         {
-            // The first entry is Histogrammes whatever the flag; only the second entry changes,
-            // Aires when true and AiresCourbes when false.
+            // The first two entries are Histogrammes and AiresCourbes whatever the flag.
             yield return isSansLegendeValide ? EnumSuperTypeReportVM.Histogrammes: EnumSuperTypeReportVM.Histogrammes;
-            yield return isSansLegendeValide ? EnumSuperTypeReportVM.Aires: EnumSuperTypeReportVM.AiresCourbes;
+            yield return isSansLegendeValide ? EnumSuperTypeReportVM.AiresCourbes: EnumSuperTypeReportVM.AiresCourbes;
             // The remaining ten entries never depend on the flag, giving twelve entries in all.
             yield return EnumSuperTypeReportVM.GraphiquesCombines;
             yield return EnumSuperTypeReportVM.Camemberts;

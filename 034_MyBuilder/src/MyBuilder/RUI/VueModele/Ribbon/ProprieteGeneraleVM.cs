@@ -21,7 +21,7 @@ using Sys = MyTranslation.FW.Traduction;
 
 namespace MyBuilder.RUI.VueModele.Ribbon
 {
-    public sealed class ProprieteGeneraleVM : VueModeleBase<ProprieteGenerale>
+    public sealed partial class ProprieteGeneraleVM : VueModeleBase<ProprieteGenerale>
     {
         readonly ReportVM _reportVM;
         readonly UndoRedoManager _undoRedoManager;
