@@ -5,7 +5,7 @@ using GalroVik.FW.Classe;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;
 
-internal sealed class ListingPropertyVM : ProprieteVueModeleIsValideBase
+internal sealed partial class ListingPropertyVM : ProprieteVueModeleIsValideBase
 {
 
 	#region VariablesMembres

@@ -554,7 +554,7 @@ namespace MyBuilder.RUI.VueModele
                     if (isInstanceEnCours)
                     {
                         isExporterFichier = true;
-                        using RetourAvecErreurDisposable<TableurBase> tbl = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, EnumFiger.Figer);
+                        using RetourAvecErreurDisposable<TableurBase> tbl = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, EnumFiger.Figer, true, false);
                         if (!tbl.IsOperationReussie)
                         {
                             Prompt.ShowRetourAvecErreur(tbl);
@@ -982,7 +982,7 @@ namespace MyBuilder.RUI.VueModele
 
                     // The model and connection are reloaded unless the user abandons
                     // authentication.
-                    if (ProcessusAuthentification.ProcederAuthentification(clientVM.ObjetBinded, manager, true, (sourceClient, projet) => clientVM as IAuthentificationPersistanceMySystemCallback).Resultat != EnumRetour.iOperationAbandonnee)
+                    if (ProcessusAuthentification.ProcederAuthentification(clientVM.ObjetBinded, manager, true, (sourceClient, projet) => clientVM as IAuthentificationPersistanceMySystemCallback, false).Resultat != EnumRetour.iOperationAbandonnee)
                     {
                         retour = sourceProjet.ChargerModeleEtConnexion((Modele)this.BuilderBaseDC.ReportVM.SelectedComplementModeleVM.ObjetBinded.Modele, true);
                         if (!retour.IsOperationReussie)
