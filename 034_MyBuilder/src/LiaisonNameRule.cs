@@ -19,7 +19,7 @@ internal sealed class LiaisonNameRule : RegleBase
 	/// </summary>
 	protected override void InternalVerifier()
 	{
-		if (_m.GetMultiReport().Liaisons.Sauf(_m.GetLiaison()).Select(z => z.Nom).ToList().Any(_m.GetLiaison().Nom.Contains))
+		if (_m.GetMultiReport().Liaisons.Sauf(_m.GetLiaison()).Select(z => z.Nom).ToList().Any((_m.NomLiaison ?? string.Empty).Contains))
 		{
 			IsRespected   = false;
 			Description = Traduction.rs_ChaqueLiaisonDoitAvoirNomUnique;
