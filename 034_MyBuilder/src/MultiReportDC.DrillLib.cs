@@ -44,8 +44,8 @@ internal sealed class LiaisonEditAction : UndoRedoBase
 
         foreach (LiaisonDetailDC ldetail in liaisonDC.LiaisonsDetails)
         {
-            // Each dialog row is matched to the detail it was built on; First throws if the link
-            // no longer holds it.
+            // Each dialog row is matched to the detail it edits; First throws if the link has no
+            // such detail.
             LiaisonDetailVM detVM = _Liaison.LiaisonDetails.First(x => x.ObjetBinded == ldetail.GetLiaisonDetail());
             // A row with no selection, a null value or an empty name clears the field of that
             // detail.

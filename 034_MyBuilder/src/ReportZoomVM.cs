@@ -228,7 +228,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     Finaliser();
   }
 
-  private async Task GenererRecuperateur()
+  internal async Task GenererRecuperateur()
   {
     if (_ReportBuilder.Source is SourceReportProjetBuilder lSourceProjet)
     {
@@ -260,7 +260,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     Result = RetourAvecErreur.OperationReussie;
     foreach (Champ lItemChampTMP in _ReportBuilder.Modele.EnumererChampDest<Champ>().Where((Champ x_Champ) => x_Champ.ChampAInitialiser(EnumTypeInitialisation.ChampExecution)))
     {
-      ExecutionHelper.GenererFormulesChampsCalculed(lItemChampTMP, pSeulementTraduction: true, pIsNePasSupprimerChampSiPasExpressionSQL: true, _ReportBuilder.Modele, _ReportBuilder.IsMultiReport, _ReportBuilder.GetProjet(), _ReportBuilder.Modele.IsTraductionSQLPossible(EnumTypeExecution.Affichage), EnumTypeExecution.Affichage);
+      ExecutionHelper.GenererFormulesChampsCalculed(lItemChampTMP, true, true, _ReportBuilder.Modele, _ReportBuilder.IsMultiReport, _ReportBuilder.GetProjet(), _ReportBuilder.Modele.IsTraductionSQLPossible(EnumTypeExecution.Affichage), EnumTypeExecution.Affichage);
     }
     _Recuperateur = new RecuperateurValeurs();
     foreach (ReportExecutableBase lItemReportSousJacentTMP in _ReportBuilder.GetReportEtSousReports().ToList())
@@ -280,7 +280,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
           .ToList();
         for (int lInt = 0; lInt < lConditions.Count; lInt++)
         {
-          lItemReportSousJacentTMP.ModifierId(lConditions[lInt], "WHERE" + (lInt + 1));
+          lItemReportSousJacentTMP.ModifierId<FiltreBase>(lConditions[lInt], "WHERE" + (lInt + 1));
         }
         lItemReportSousJacentTMP.FiltreWhere.Liste.Add(lClone);
         // The parent link is set on the clone by hand after it is added, so the clone and the
@@ -373,8 +373,8 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     if (_ExecutionSource.IsExecutionMySystem)
     {
       Modele lModele = (Modele)Modele;
-      List<IFormuleExecutionBI<Champ>> lChampUtilisesTMP = p_Champ.Select<Champ, IFormuleExecutionBI<Champ>>((Champ x_Fme) => x_Fme).ToList();
-      _Preparation = PreparateurMoteurSQL.PreparerGenererListeEnregistrementSourceOuDW(Modele, lModele, lChampUtilisesTMP, _Where, _Having, pGenererMultiEtendue: false, EnumTypeExecution.Affichage, pUseTableZoom: false);
+      List<IFormuleExecutionBI<Champ>> lChampUtilisesTMP = p_Champ.Select<Champ, IFormuleExecutionBI<Champ>>((Champ x_Fme) => (IFormuleExecutionBI<Champ>)x_Fme).ToList();
+      _Preparation = PreparateurMoteurSQL.PreparerGenererListeEnregistrementSourceOuDW(Modele, lModele, lChampUtilisesTMP, _Where, _Having, false, EnumTypeExecution.Affichage, false);
       ExecutionZoomMySystem? lExecutionZoomMySystem = _ExecutionSource as ExecutionZoomMySystem;
       // An unloaded file model has no SQL. Instead, a reader parameter is built from the requeteur
       // type: text, Excel or web service. Any other type throws.
@@ -438,12 +438,12 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
       // Without a MySystem execution, no SQL is generated and an empty query string is returned.
       if (lExecutionZoomMySystem != null)
       {
-        RetourAvecErreur lResultatTMP = lExecutionZoomMySystem.PersistanceProjet.GetPersistance().ChargerConnexion(lConn);
+        IRetourAvecErreur lResultatTMP = lExecutionZoomMySystem.PersistanceProjet.GetPersistance().ChargerConnexion(lConn, true);
         if (!lResultatTMP.IsOperationReussie)
         {
           return new RetourAvecErreur<string>(lResultatTMP);
         }
-        RetourAvecErreur<string> lRetourAvecErreur = GenerateurListeEnregistrementKernel.GenererRequeteSQL(lConn, lBaseDeDonnee, _Preparation, _Where, _Having, lModele.IsDistinct, pIsZoom: false, pIgnorerOptimisationProcedure: true, lTypeExec);
+        RetourAvecErreur<string> lRetourAvecErreur = GenerateurListeEnregistrementKernel.GenererRequeteSQL(lConn, lBaseDeDonnee, _Preparation, _Where, _Having, lModele.IsDistinct, false, true, lTypeExec);
         if (!lRetourAvecErreur.IsOperationReussie)
         {
           return lRetourAvecErreur;
@@ -463,7 +463,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
 
   protected override IReadOnlyCollection<Champ> GetChampRequete()
   {
-    return _ExecutionSource.GetChampsDesTables(Modele, _TablesInitiales.Concat(_TablesZoom).ToList()).OfType<Champ>().ToList();
+    return _ExecutionSource.GetChampsDesTables(Modele, _TablesInitiales.Concat(_TablesZoom).ToList(), null).OfType<Champ>().ToList();
   }
 
   protected override RetourAvecErreur<IEnumerable<Enregistrement>> GenererEnregistrements(ExecutionZoomBase p_ExecutionZoom, IModeleSource p_Modele, FiltreGroupe p_Where, FiltreGroupe p_Having, IReadOnlyCollection<Champ> p_Champ)
@@ -473,12 +473,12 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
     // the rows are returned.
     if (p_ExecutionZoom.IsExecutionMultiReport)
     {
-      List<IFormuleExecutionBI<Champ>> lChampUtilisesTMP = p_Champ.OfType<ChampReport>().Select<ChampReport, IFormuleExecutionBI<Champ>>((ChampReport x_Champ) => x_Champ).ToList();
+      List<IFormuleExecutionBI<Champ>> lChampUtilisesTMP = p_Champ.OfType<ChampReport>().Select<ChampReport, IFormuleExecutionBI<Champ>>((ChampReport x_Champ) => (IFormuleExecutionBI<Champ>)x_Champ).ToList();
       FiltreGroupe lFiltreWhereTMP = new FiltreGroupe("WHERE", null);
       _ReportBuilder.RemplirFiltreWherePourExecution(lFiltreWhereTMP, true, _ReportBuilder.Source.GetGestionUtilisateurs(), _ReportBuilder.Source.GetUtilisateurLogged());
       FiltreGroupe lFiltreHavingTMP = new FiltreGroupe("WHERE", null);
       _ReportBuilder.RemplirFiltreHavingPourExecution(lFiltreHavingTMP, true);
-      List<RetourAvecListErreur<Enregistrement>> lLignes = GenerateurListeEnregistrementMultiReport.GenererListeEnregistrementMultiReport(_ReportBuilder, (ModeleMultiReport)p_Modele, lChampUtilisesTMP, lFiltreWhereTMP, lFiltreHavingTMP, pIsDistinct: false, pIsZoom: false, _Recuperateur, null, null, IsAnnulationEnCours, _Preference.MaxAllowedMemory).Retour.ToList();
+      List<RetourAvecListErreur<Enregistrement>> lLignes = GenerateurListeEnregistrementMultiReport.GenererListeEnregistrementMultiReport(_ReportBuilder, (ModeleMultiReport)p_Modele, lChampUtilisesTMP, lFiltreWhereTMP, lFiltreHavingTMP, false, false, _Recuperateur, null, null, IsAnnulationEnCours, _Preference.MaxAllowedMemory, false, null, null).Retour.ToList();
       ((ExecutionZoomMultiReport)p_ExecutionZoom).NombreLigneZoom = lLignes.Count;
       return RetourAvecErreurHelper.Create(MyToT(lLignes));
     }
@@ -495,7 +495,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
         {
           lBaseDeDonnee = lConnexion.BaseDeDonnees.First();
         }
-        RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> lResultatMultiRequeteEtendueTMP = GenerateurListeEnregistrementMultiRequete.GenererListeEnregistrementMultiRequete(lModeleSource, lBaseDeDonnee, _Preparation.ChampUtilises, p_Where, p_Having, pIsDistinct: false, lConnexion, pIsZoom: false, lExecutionZoomMySystem.Configuration, EnumTypeExecution.Affichage, IsAnnulationEnCours);
+        RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> lResultatMultiRequeteEtendueTMP = GenerateurListeEnregistrementMultiRequete.GenererListeEnregistrementMultiRequete(lModeleSource, lBaseDeDonnee, _Preparation.ChampUtilises, p_Where, p_Having, false, lConnexion, false, lExecutionZoomMySystem.Configuration, EnumTypeExecution.Affichage, IsAnnulationEnCours);
         if (!lResultatMultiRequeteEtendueTMP.IsOperationReussie)
         {
           return new RetourAvecErreur<IEnumerable<Enregistrement>>(lResultatMultiRequeteEtendueTMP);
